@@ -1,0 +1,11 @@
+namespace FControls
+{
+	/// <summary>
+	/// Selects between ribbon and normal visual styling.
+	/// </summary>
+	public enum ApplyStyle
+	{
+		Ribbon,
+		Normal
+	}
+}

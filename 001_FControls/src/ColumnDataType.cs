@@ -1,0 +1,21 @@
+namespace FControls
+{
+	/// <summary>
+	/// Data type of a grid column's values; order fixes the numeric values.
+	/// </summary>
+	public enum ColumnDataType
+	{
+		String,
+		Numeric,
+		Integer,
+		Decimal,
+		Byte,
+		Double,
+		Boolean,
+		Object,
+		Date,
+		Time,
+		DateTime,
+		Long
+	}
+}

@@ -1,0 +1,7 @@
+namespace FControls
+{
+	/// <summary>
+	/// Raised when the text part loses focus.
+	/// </summary>
+	public delegate void FCmbTxtTextLostFocusEventHandler(object sender, System.Windows.RoutedEventArgs e);
+}

@@ -1,0 +1,23 @@
+namespace FControls
+{
+	/// <summary>
+	/// Editor or display control used for a grid column's cells.
+	/// </summary>
+	public enum GridColumnType
+	{
+		TextBox,
+		CheckBox,
+		Combobox,
+		Date,
+		Time,
+		OptionControl,
+		FTextBox,
+		SpinControl,
+		DocumentControl,
+		Image,
+		ImageText,
+		Object,
+		PopUp,
+		FPasswordBox
+	}
+}

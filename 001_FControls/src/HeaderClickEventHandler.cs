@@ -1,0 +1,7 @@
+namespace FControls
+{
+	/// <summary>
+	/// Raised when a column header is clicked.
+	/// </summary>
+	public delegate void HeaderClickEventHandler(object sender, System.Windows.RoutedEventArgs e);
+}

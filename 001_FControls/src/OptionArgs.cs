@@ -1,0 +1,16 @@
+using System;
+
+namespace FControls
+{
+    [Serializable()]
+    public class OptionArgs : EventArgs
+    {
+        public OptionArgs()
+        {
+            // Handlers set this to true once they have dealt with the option.
+            Handled = false;
+        }
+
+        public bool Handled { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Collections.ObjectModel;
+
+namespace FControls
+{
+    [Serializable()]
+    public class OptionItems : ObservableCollection<OptionItem>
+    {
+        public OptionItems()
+        {
+        }
+    }
+}

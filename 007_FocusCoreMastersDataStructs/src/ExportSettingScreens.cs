@@ -1,0 +1,20 @@
+using System;
+using System.Runtime.Serialization;
+
+
+namespace Focus.CoreMasters.DataStructs
+{
+    /// <summary>
+    /// The values are explicit, which keeps any stored numbers stable if entries are reordered.
+    /// </summary>
+    [Serializable]
+    public enum ExportSettingScreens
+    {
+        [EnumMember]
+        ExportSettings = 0,
+        [EnumMember]
+        CompanyTemplate = 1,
+        [EnumMember]
+        SyncSettings=2
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Runtime.Serialization;
+
+
+namespace Focus.CoreMasters.DataStructs
+{
+    /// <summary>
+    /// None is 0 and is therefore the default selection.
+    /// </summary>
+    [Serializable]
+    [DataContract]
+    public enum MasterSelectionType
+    {
+        [DataMember]
+        None,
+        [DataMember]
+        sCode,
+        [DataMember]
+        sName
+    }
+}

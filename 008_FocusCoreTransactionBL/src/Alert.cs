@@ -1,0 +1,16 @@
+using Focus.CoreTransaction.DataStructs.Alert;
+using Focus.CoreTransaction.DataStructs.ProfileScreening;
+
+namespace Focus.CoreTransaction.BL
+{
+    /// <summary>
+    /// Implements IAlert with no members of its own, holding no state.
+    /// </summary>
+    public class Alert : IAlert
+    {
+        public Alert()
+        {
+            
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Focus.CoreTransaction.DataStructs
+{
+    /// <summary>
+    /// Starts at 1, so an unset 0 is not a defined priority.
+    /// </summary>
+    public enum PriorityType
+    {
+        Low = 1,
+        Normal = 2,
+        High = 3
+    }
+}

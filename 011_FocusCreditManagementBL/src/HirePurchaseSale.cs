@@ -1,0 +1,9 @@
+namespace Focus.CreditManagement.BL
+{
+    /// <summary>
+    /// Declared in this module with no members, fields or methods.
+    /// </summary>
+    public class HirePurchaseSale
+    {
+    }
+}

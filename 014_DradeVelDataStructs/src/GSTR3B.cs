@@ -1,0 +1,15 @@
+using Newtonsoft.Json;
+
+using DradeVel.UI.User_Controls;
+using System.Xml.Serialization;
+using System.Windows.Media.TextFormatting;
+
+namespace DradeVel.DataStructs
+{
+    /// <summary>
+    /// This class has no members; nothing can be stored on an instance of it.
+    /// </summary>
+    public class GSTR3B
+    {
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+
+namespace DradeVel.DataStructs
+{
+    /// <summary>
+    /// Maps a GST return section to a voucher type and holds that voucher's options.
+    /// </summary>
+    public class VoucherMapping
+    {
+        //GSTSections
+        public int iSId { get; set; }
+        /// <summary>
+        /// The name sRetrunName is spelled this way, and any code that binds to it uses the same
+        /// spelling.
+        /// </summary>
+        public string sRetrunName { get; set; }
+        public string sSectionName { get; set; }
+
+        public int iVoucherType { get; set; }
+        public string sVoucherName { get; set; }
+        public string sVoucherType { get; set; }
+
+        public int iNatureOfDocument { get; set; }
+        public string sNatureOfDocument { get; set; }
+
+        public bool bBTypeselection { get; set; }
+        public bool bCreateExtrafieldsIndiffTab { get; set; }
+        /// <summary>
+        /// The e-way bill and GSTIN validation options exist both as bools and as ints further
+        /// down.
+        /// </summary>
+        public bool bEWaybill { get; set; }
+        public bool bValidateGSTIN { get; set; }
+
+        public int iVMCount { get; set; }
+        public int iVType { get; set; }
+
+        public bool IsExportType { get; set; }
+        public bool IsB2CMapped { get; set; }
+
+        public int iEWaybill { get; set; }
+        public int iValidateGSTIN { get; set; }
+        /// <summary>
+        /// Exception is a plain string, not an exception object.
+        /// </summary>
+        public string Exception { get; set; }
+        public bool bValidateGSTINfromVoucher { get; set; }
+        public int iTransTypeFldDFCount { get; set; }
+        public int iEInvoice { get; set; }
+        public bool bDelNotes { get; set; }
+
+    }
+
+}

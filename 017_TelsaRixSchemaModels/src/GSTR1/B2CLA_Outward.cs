@@ -1,0 +1,11 @@
+using System.Web;
+
+namespace TelsaRix.Schema.Models.GSTR1
+{
+    /// <summary>
+    /// Declares no members.
+    /// </summary>
+    class B2CLA_Outward
+    {
+    }
+}

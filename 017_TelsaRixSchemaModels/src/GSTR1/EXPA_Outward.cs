@@ -1,0 +1,9 @@
+namespace TelsaRix.Schema.Models.GSTR1
+{
+    /// <summary>
+    /// This class declares no members.
+    /// </summary>
+    class EXPA_Outward
+    {
+    }
+}

@@ -1,0 +1,304 @@
+using System;
+using System.Linq;
+using System.Runtime.Serialization;
+using Focus.Common.DataStructs;
+namespace DravaTra.DataStructs
+{
+    #region Constants
+    /// <summary>
+    /// Each member's Description attribute holds its display text. The values are explicit, so
+    /// reordering the members does not change the stored numbers.
+    /// </summary>
+    public enum ProcessType
+    {
+        [DataMember]
+        [System.ComponentModel.Description("Normal")]
+        Normal=0,
+        [DataMember]
+        [System.ComponentModel.Description("OutSource")]
+        OutSource=1,
+        [DataMember]
+        [System.ComponentModel.Description("Mold")]
+        Mold=2,
+        [DataMember]
+        [System.ComponentModel.Description("Capacity")]
+        Capacity=3
+
+    }
+    /// <summary>
+    /// Uses the same numbers as RecordOrderPIO: 0 for all, then previous, current and next.
+    /// </summary>
+    public enum RecordOrderBom
+    {
+        All=0,
+        Previous=1,
+        Current=2,
+        Next=3
+    }
+    /// <summary>
+    /// For PIO Record Order ENum
+    /// </summary>
+    [Serializable]
+    [DataContract]
+    public enum RecordOrderPIO
+    {
+        /// <summary>
+        /// All
+        /// </summary>
+        All = 0,
+        /// <summary>
+        /// Previous
+        /// </summary>
+        Previous = 1,
+        /// <summary>
+        /// Current
+        /// </summary>
+        Current = 2,
+        /// <summary>
+        /// Next
+        /// </summary>
+        Next = 3
+    }
+    /// <summary>
+    /// The display text for ManualOnly is "Normal", not the member name.
+    /// </summary>
+    [Serializable]
+    [DataContract]
+    public enum ManualPlanType
+    {
+        [System.ComponentModel.Description("Normal")]
+        [DataMember]
+        ManualOnly=0,
+        [System.ComponentModel.Description("Mold")]
+        [DataMember]
+        Mold =1,
+        [System.ComponentModel.Description("Capacity")]
+        [DataMember]
+        Capacity=2
+    }
+    #endregion
+
+    /// <summary>
+    /// Numbering starts at 1, so the default value 0 matches no member.
+    /// </summary>
+    public enum SchedulingOptions
+    {
+        /// <summary>
+        /// This option will use the schedule if available otherwise will do forward scheduling.It will also schedule the dependent order
+        /// </summary>
+        ContinueWithSameSchedule = 1,
+        /// <summary>
+        /// To use the specified dates.
+        /// </summary>
+        UsetheSpecifiedDates = 2,
+        /// <summary>
+        /// RaisePurchaseOrder
+        /// </summary>
+        RaisePurchaseOrder = 3,
+        /// <summary>
+        /// To raise the dependent requirements.
+        /// </summary>
+        RaiseDependentRequirements = 4,
+        /// <summary>
+        /// This option will perform only fresh forward scheduling and will schedule dependent if flag is true else will not.
+        /// </summary>
+        DoForwardScheduling = 5,
+        /// <summary>
+        /// RollBackProductionOrder
+        /// </summary>
+        RollBackProductionOrder = 6
+    }
+
+    /// <summary>
+    /// For Screens enum
+    /// </summary>
+    [Serializable]
+    [DataContract]
+    public enum MRPScreens
+    {
+        /// <summary>
+        /// None
+        /// </summary>
+        [DataMember]
+        None = -1,
+        /// <summary>
+        /// PIO
+        /// </summary>
+        [DataMember]
+        [System.ComponentModel.Description("Plan Independent Order")]
+        PIO = 0,
+        /// <summary>
+        /// Bill of Material
+        /// </summary>
+        [DataMember]
+        [System.ComponentModel.Description("Bill of Material")]
+        BOM = 2,
+        /// <summary>
+        /// Routing
+        /// </summary>
+        [DataMember]
+        [System.ComponentModel.Description("Routing")]
+        Routing = 3,
+        /// <summary>
+        /// procesplan screen
+        /// </summary>
+        [DataMember]
+        [System.ComponentModel.Description("MRP Process")]
+        MRPProcess = 4,
+        /// <summary>
+        /// release production order
+        /// </summary>
+        [DataMember]
+        [System.ComponentModel.Description("Release Production Order")]
+        RelesseProductionOrder = 5,
+        /// <summary>
+        /// release job order
+        /// </summary>
+        [DataMember]
+        [System.ComponentModel.Description("Release Job Order")]
+        ReleaseJobOrder = 6,
+        /// <summary>
+        /// issue to production order
+        /// </summary>
+        [DataMember]
+        [System.ComponentModel.Description("Issue To Production")]
+        IssueToProduction = 7,
+        /// <summary>
+        /// recipt from production order
+        /// </summary>
+        [DataMember]
+        [System.ComponentModel.Description("Receipt From Production")]
+        ReceiptFromProduction = 8,
+        /// <summary>
+        /// Define Test
+        /// </summary>
+        [DataMember]
+        [System.ComponentModel.Description("Test Definition")]
+        TestDefinition = 9,
+        /// <summary>
+        /// Map Test
+        /// </summary>
+        [DataMember]
+        [System.ComponentModel.Description("Map Test To Product")]
+        MapTestToProduct = 10,
+        /// <summary>
+        /// Raise Requisition
+        /// </summary>
+        [DataMember]
+        [System.ComponentModel.Description("Requisition")]
+        Requisition = 11,
+        /// <summary>
+        /// QC Inspection
+        /// </summary>
+        [DataMember]
+        [System.ComponentModel.Description("QC Inspection")]
+        QCInspection=12,
+        /// <summary>
+        /// Total Check
+        /// </summary>
+        [DataMember]
+        [System.ComponentModel.Description("Total Check")]
+        TotalCheck = 13,
+        /// <summary>
+        /// Quantity Break Up
+        /// </summary>
+        [DataMember]
+        [System.ComponentModel.Description("Quantity BreakUP")]
+        QuantityBreakUp = 14,
+        /// <summary>
+        /// Modify Test Result
+        /// </summary>
+        [DataMember]
+        [System.ComponentModel.Description("Modify Test Result")]
+        ModifyTestResult = 15,
+        /// <summary>
+        /// Job Definition
+        /// </summary>
+        [DataMember]
+        [System.ComponentModel.Description("Job Definition")]
+        JobDefinition = 16,
+        /// <summary>
+        /// Perform Maintenance
+        /// </summary>
+        [DataMember]
+        [System.ComponentModel.Description("Perform Maintenance")]
+        PerformMaintenance = 17,
+        /// <summary>
+        /// Amend Schedule
+        /// </summary>
+        [DataMember]
+        [System.ComponentModel.Description("Amend Schedule")]
+        AmendSchedule = 18,
+        /// <summary>
+        /// Breakdown Schedule
+        /// </summary>
+        [DataMember]
+        [System.ComponentModel.Description("Breakdown Schedule")]
+        BreakDownSchedule = 19,
+        /// <summary>
+        /// Raise Production Order
+        /// </summary>
+        [DataMember]
+        [System.ComponentModel.Description("Raise Production Order")]
+        RaiseProductionOrder=20,
+        /// <summary>
+        /// Basic BOM
+        /// </summary>
+        [DataMember]
+        [System.ComponentModel.Description("Bill of Material")]
+        BasicBOM=21,
+        /// <summary>
+        /// SalesOrder WriteOff Form
+        /// </summary>
+        [DataMember]
+        [System.ComponentModel.Description("SalesOrderWriteoff")]
+        SOWriteOff=21,
+
+        /// <summary>
+        /// Unlike the other members, this one has a Description attribute but no DataMember
+        /// attribute.
+        /// </summary>
+        [System.ComponentModel.Description("Purchase Planning")]
+        PurchasePlanning = 22,
+    }
+    
+    /// <summary>
+    /// For screen vouchers
+    /// </summary>
+    [Serializable]
+    [DataContract]
+    public enum ScreenVoucher
+    {
+        /// <summary>
+        /// procuremnt
+        /// </summary>
+        [System.ComponentModel.Description("Procuremnt")]
+        [EnumMember]
+        ProcuremntVoucher = 1,
+        /// <summary>
+        /// issue to production
+        /// </summary>
+        [System.ComponentModel.Description("IssueToProduction")]
+        [EnumMember]
+        IssueToProductionVoucher = 2,
+        /// <summary>
+        /// Receipt from producton
+        /// </summary>
+        [System.ComponentModel.Description("ReceiptFromProduction")]
+        [EnumMember]
+        ReceiptFromProductionVoucher = 3,
+        /// <summary>
+        /// Return from production
+        /// </summary>
+        [System.ComponentModel.Description("ReturnFromShopFloor")]
+        [EnumMember]
+        ReturnFromShopFloor = 4,
+        /// <summary>
+        /// PurchasePlanning.
+        /// </summary>
+        [System.ComponentModel.Description("Purchase Planning")]
+        [EnumMember]
+        PurchasePlanning = 5,
+
+    }
+}

@@ -1,0 +1,13 @@
+namespace Almeno.Pos.BusinessObjects
+{
+    public enum BatchSelectionMode
+    {
+        /// <summary>
+        /// The values are implicit: PopUp is 0 and BatchPickFIFOsettingfromPOSSales is 3.
+        /// </summary>
+        PopUp,
+        DropDown,
+        UserInput,
+        BatchPickFIFOsettingfromPOSSales
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Almeno.Pos.BusinessObjects
+{
+    [DataContract]
+    [Serializable]
+    public enum ConditionReturn
+    {
+        /// <summary>
+        /// Success is 0 and therefore the default.
+        /// </summary>
+        Success,
+        Error,
+        EODApplieTo,
+        EODApplieToPreferenceReadFailed,
+        DoNotAllowUserOnDifferentMachine,
+        DoNotAllowUserOnDifferentMachinePreferenceReadFailed
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace Almeno.Pos.BusinessObjects
+{
+    [Serializable]
+    public enum DbOperationMode
+    {
+        /// <summary>
+        /// Get is 0 and therefore the default mode.
+        /// </summary>
+        Get,
+        Save,
+        Update,
+        Delete
+    }
+}

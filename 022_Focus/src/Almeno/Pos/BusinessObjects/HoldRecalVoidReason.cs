@@ -1,0 +1,17 @@
+using System;
+
+namespace Almeno.Pos.BusinessObjects
+{
+    [Serializable]
+    public enum HoldRecalVoidReason
+    {
+        /// <summary>
+        /// None is 0, meaning no reason has been set.
+        /// </summary>
+        None,
+        POSVoucherSettled,
+        POSVoucherPostingFailed,
+        Exception,
+        POSVoucherModified
+    }
+}

@@ -1,0 +1,3026 @@
+using System;
+using System.Collections.Generic;
+using System.ServiceModel;
+using Focus.Transactions.DataStructs;
+using Focus.Common.DataStructs;
+using Focus.Transactions.BL;
+using Focus.Common.BL;
+using Focus.TranSettings.DataStructs;
+using System.Linq;
+using Focus.MRP.DataStructs;
+using DravaTra.DataStructs;
+using Focus.QC.DataStructs;
+
+
+namespace Focus.Transactions.Web
+{
+    public partial class Transaction : ITransaction, ISessionMgmt
+    {
+        #region ITransaction Members
+
+        /// <summary>
+        /// Entry point for every transaction call. Params decompresses to an Input whose Params is
+        /// an object array. Element 0 is the TransMethods code and the rest are the positional
+        /// arguments for that code. Each case unboxes its arguments by position, so the client must
+        /// send exactly those types in that order. Results are wrapped in Output and compressed
+        /// again. An unknown code returns null.
+        /// </summary>
+        public Param ServeRequest(Param Params, string strSessionId)
+        {
+            // The decoded Input must carry an object array in Params, or the casts in every case
+            // fail.
+            Input input = (Input)Compression.DeConvert(Params);
+            // Unboxing to the enum works when element 0 is the enum itself or a boxed value of its
+            // underlying type.
+            TransMethods method = (TransMethods)((Object[])input.Params)[0];
+
+            // This runs before the try block. Anything it throws, including an
+            // InvalidSessionException, escapes without being wrapped in the service fault below.
+            ClassFactory.Instance.CreateTransactionObject();
+
+            string message;
+
+            try
+            {
+
+                // Every handled code returns from inside its case. Only the default label reaches
+                // the null return at the end.
+                switch (method)
+                {
+                    #region TranAppWiseSerialization
+
+                    case TransMethods.UpdateDBConfiguration:
+                        Output UDBCOutput = new Output();
+                        message = string.Empty;
+                        // This call takes no session id. Only ReturnData is sent back.
+                        UDBCOutput.ReturnData = UpdateDBConfiguration((string[])((Object[])input.Params)[1], out message);
+                        return Compression.Convert(UDBCOutput);
+
+                    #endregion
+
+                    #region TestConnectionMethod
+
+                    case TransMethods.TestConnection:
+
+                        // This is a connectivity check. It reads no arguments and always reports
+                        // Status true.
+                        return Compression.Convert(new Common.DataStructs.Output { Status = true });
+
+                    #endregion
+
+                    #region Transactions
+
+                    case TransMethods.GetTransVoucherDetails:
+                        TransView transView = GetTransVoucherDetails((IdNamePair)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = transView });
+
+                    case TransMethods.SaveTransHomeView:
+                        return Compression.Convert(new Output { ReturnData = SaveTransHomeView((TransView)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetViews:
+                        IdNamePair[] views = GetViews((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = views });
+
+                    case TransMethods.DeleteTransVoucherDetails:
+                        Boolean satFlag10 = DeleteTransVoucherDetails((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = satFlag10 });
+
+                    case TransMethods.CheckStrings:
+                        Int32[] intIds = CheckStrings((Int32[])((Object[])input.Params)[1],
+                                                       (String)((Object[])input.Params)[2],
+                                                       (Int32)((Object[])input.Params)[3], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = intIds });
+
+                    case TransMethods.GetVoucherData:
+                        // Index 5 is cast only to fill the out argument, and GetVoucherData
+                        // overwrites it. The slot must still hold a boxed Int32 or the cast
+                        // throws. The found flag the method sets is returned in Status.
+                        Int32 isFound = (Int32)((Object[])input.Params)[5];
+                        GridFieldDetail gridFieldDetail = GetVoucherData((Int32)((Object[])input.Params)[1],
+                                                                                (Int32)((Object[])input.Params)[2],
+                                                                                (Int32)((Object[])input.Params)[3],
+                                                                                (Int32)((Object[])input.Params)[4],
+                                                                                 out isFound, (Int32)((Object[])input.Params)[6],
+                                                                                isBackAllowed: (Byte)((Object[])input.Params)[7], strSessionId: strSessionId);
+                        return Compression.Convert(new Output { ReturnData = gridFieldDetail, Status = isFound });
+
+                    case TransMethods.GetViewFieldInfo:
+                        TranGridField tranGridField = GetViewFieldInfo((Int32)((Object[])input.Params)[1],
+                                                                            (Int32)((Object[])input.Params)[2],
+                                                                            (Int32)((Object[])input.Params)[3], strSessionId);
+
+                        return Compression.Convert(new Output { ReturnData = tranGridField });
+
+                    case TransMethods.GetTranHomeData:
+                        // A one-element array serves as the out target. Its value is returned in
+                        // Status.
+                        int[] intsFound = new int[1];
+                        Object[][] objData = GetTranHomeData((TranHomeFilterData)((Object[])input.Params)[1], out intsFound[0], strSessionId);
+
+
+                        return Compression.Convert(new Output { ReturnData = objData, Status = intsFound[0] });
+
+
+                    case TransMethods.GetProductLabelData:
+                        int intLabelStatus = 0;
+                        IdNamePair[] dtData = GetProductLabelData((Int32)((Object[])input.Params)[1],
+                                                                (String)((Object[])input.Params)[2],
+                                                                (String)((Object[])input.Params)[3],
+                                                                (Int32[])((Object[])input.Params)[4], strSessionId);
+
+
+                        return Compression.Convert(new Output { ReturnData = dtData, Status = intLabelStatus });
+
+                    case TransMethods.GetNewVoucherNoEx:
+                        string[] strVoucherNoEx = GetNewVoucherNoEx((Int32)((Object[])input.Params)[1], (SeriesValues)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = strVoucherNoEx });
+
+                    case TransMethods.GetNextVoucherNoInSeries:
+                        string strNextVoucherNoInSeries = GetNextVoucherNoInSeries((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = strNextVoucherNoInSeries });
+
+                    case TransMethods.GetNewBatchNo:
+                        string[] newBatchNumber = GetNewBatchNo((BatchCodeGeneration[])((Object[])input.Params)[1], (IdNamePair[])((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = newBatchNumber });
+
+                    case TransMethods.GetNewVoucherNo:
+                        string strVoucherNo = GetNewVoucherNo((Int32)((Object[])input.Params)[1], (SeriesValues)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = strVoucherNo });
+
+                    case TransMethods.EraseAll:
+                        EraseAll((Boolean)((Object[])input.Params)[1], (Boolean)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output());
+
+                    case TransMethods.RePostVouchers:
+                        string strMessage = string.Empty;
+                        return Compression.Convert(new Output { ReturnData = RePostVouchers((RePostData)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId), Message = strMessage });
+
+                    case TransMethods.PostVoucher:
+                        string strKey = "";
+                        // The header id is read from the incoming transaction before posting. The
+                        // unload afterwards therefore uses the id the client sent. A new voucher
+                        // with HeaderId 0 is never unloaded here.
+                        int headerIdByID = ((Transactions.DataStructs.Transaction)((object[])input.Params)[1]).Header.HeaderId;
+                        // Voucher trigger settings are optional. They are read from index 3 only
+                        // when the array has more than 3 elements, and are null otherwise.
+                        VWVoucherTriggers[] voucherTriggerSettings = ((object[])input.Params).Length > 3 ? (VWVoucherTriggers[])((object[])input.Params)[3] : null;
+                        VoucherPostStatus voucherPostStatus =
+                            PostVoucher((Transactions.DataStructs.Transaction)((Object[])input.Params)[1],
+                                       (Int32)((Object[])input.Params)[2], voucherTriggerSettings, false, strSessionId, out strKey);
+                        if(headerIdByID>0)
+                        {
+                            // After a successful post of an existing voucher, it is released from
+                            // the loaded set with company id 0.
+                            UnloadVoucher(headerIdByID, strSessionId, 0);
+                        }
+
+                            return Compression.Convert(new Output { ReturnData = voucherPostStatus, Message = strKey });
+
+                    case TransMethods.ImportPostVoucher:
+                        string strMsg = "";
+                        // This is the same call as PostVoucher except that the import flag is true
+                        // and nothing is unloaded afterwards.
+                        VWVoucherTriggers[] voucherTriggerSettings1 = ((object[])input.Params).Length > 3 ? (VWVoucherTriggers[])((object[])input.Params)[3] : null;
+                        VoucherPostStatus status =
+                        PostVoucher((Transactions.DataStructs.Transaction)((Object[])input.Params)[1],
+                                    (Int32)((Object[])input.Params)[2], voucherTriggerSettings1, true, strSessionId, out strMsg);
+                        return Compression.Convert(new Output { ReturnData = status, Message = strMsg });
+                        
+                    case TransMethods.LoadVoucher:
+                        int intCompanyId = 0;
+                        bool isTransactionalLinkForInvoice = false;
+                        // Index 3 is overloaded by its runtime type. A boxed bool sets the
+                        // invoice-link flag and leaves the company id at 0. Anything else must be
+                        // a boxed Int32 company id. Index 4, the audit flag, is read only when the
+                        // array has more than 4 elements, so index 3 must then be present as well.
+                        if (((object[])input.Params).Length > 3)
+                        {
+                            if(((object[])input.Params)[3] is bool)
+                            {
+                                isTransactionalLinkForInvoice = (bool)((object[])input.Params)[3];
+                            }
+                            else
+                            {
+                                intCompanyId = (Int32)((Object[])input.Params)[3];
+                            }
+                        }
+                        List<int> lstHeaderId = null;
+                        // lstLoadedVoucher holds one IdNamePair per company. ID is the company id
+                        // and Tag is a List<int> of loaded header ids. Only the first match is
+                        // used. A Tag of another type yields null through the as-cast.
+                        IdNamePair[] idNamePairs = lstLoadedVoucher.Where(p => p.ID == GetCompanyId(strSessionId)).ToArray();
+                        if (idNamePairs.Length > 0 && idNamePairs[0].Tag != null)
+                        {
+                            lstHeaderId = idNamePairs[0].Tag as List<int>;
+                        }
+                        // The header ids cached for this company are passed to LoadVoucher only
+                        // when the caller gives a negative company id. The default of 0, any
+                        // positive id and the bool form of index 3 all send null.
+                        if (intCompanyId >= 0)
+                        {
+                            lstHeaderId = null;
+                        }
+                        bool isFromAudit = false;
+                        // The audit flag defaults to false and must be a boxed bool when present.
+                        if (((object[])input.Params).Length > 4)
+                        {
+                            isFromAudit = (bool)((Object[])input.Params)[4];
+                        }
+                        Transactions.DataStructs.Transaction tran = LoadVoucher((Int32)((Object[])input.Params)[1],
+                                                 (String)((Object[])input.Params)[2], intCompanyId, isTransactionalLinkForInvoice,
+                                                 strSessionId, lstHeaderId, isFromAudit);
+
+                        if (tran != null)
+                        {
+                            // lstLoadedVoucher is shared across requests. Every change to it, and
+                            // to the lists held in its Tags, happens under thisLock.
+                            lock (thisLock)
+                            {
+                                // Only a voucher with a real header id that this call loaded for
+                                // the first time is recorded. A voucher flagged AlreadyLoaded, or
+                                // one with HeaderId 0 or less, leaves lstLoadedVoucher as it is.
+                                if (tran.Header.HeaderId > 0 && tran.Header.Flags.AlreadyLoaded == false)
+                                {
+                                    // Both branches rely on the idNamePairs snapshot taken before
+                                    // the lock. If an entry existed then, the list is written back
+                                    // to the first entry with this session's company id. Otherwise
+                                    // a new entry is appended. When lstHeaderId was nulled above,
+                                    // the fresh one-item list replaces whatever ids that entry
+                                    // held. When it came from the entry's Tag, Add changes the
+                                    // stored list in place.
+                                    if (idNamePairs.Length > 0)
+                                    {
+                                        if (lstHeaderId == null)
+                                            lstHeaderId = new List<int>();
+                                        lstHeaderId.Add(tran.Header.HeaderId);
+                                        for (int i = 0; i < lstLoadedVoucher.Count; i++)
+                                        {
+                                            if (lstLoadedVoucher[i].ID == GetCompanyId(strSessionId))
+                                            {
+                                                lstLoadedVoucher[i].Tag = lstHeaderId;
+                                                break;
+                                            }
+
+                                        }
+                                    }
+                                    else
+                                    {
+                                        if (lstHeaderId == null)
+                                            lstHeaderId = new List<int>();
+                                        lstHeaderId.Add(tran.Header.HeaderId);
+                                        IdNamePair idNamePair = new IdNamePair
+                                        {
+                                            ID = GetCompanyId(strSessionId),
+                                            Tag = lstHeaderId
+                                        };
+                                        lstLoadedVoucher.Add(idNamePair);
+                                    }
+                                }
+                            }
+                        }
+                        return Compression.Convert(new Output { ReturnData = tran });
+
+
+                    // Parameter layout: 1 is an Int32, 2 is a boxed Int64 (a boxed int fails the
+                    // cast), and 3 is a LoadTransactionBy.
+                    case TransMethods.LoadVoucherById:
+                        int intCompanyIdByID = 0;
+                        // Index 4 is the company id. It is read only when the array has more than
+                        // 4 elements, and unlike LoadVoucher it is always a boxed Int32. The audit
+                        // flag at index 5 needs index 4 to be present.
+                        if (((object[])input.Params).Length > 4)
+                        {
+                            intCompanyIdByID = (Int32)((Object[])input.Params)[4];
+                        }
+                        List<int> lstHeaderIdByID = null;
+                        IdNamePair[] idNamePairsByID = lstLoadedVoucher.Where(p => p.ID == GetCompanyId(strSessionId)).ToArray();
+                        if (idNamePairsByID.Length > 0 && idNamePairsByID[0].Tag != null)
+                        {
+                            lstHeaderIdByID = idNamePairsByID[0].Tag as List<int>;
+                        }
+                        // As in LoadVoucher, the cached header ids are passed only for a negative
+                        // company id. The default of 0 sends null.
+                        if (intCompanyIdByID >= 0)
+                        {
+                            lstHeaderIdByID = null;
+                        }
+                        bool isByIdFromAudit = false;
+                        if (((object[])input.Params).Length > 5)
+                        {
+                            isByIdFromAudit = (bool)((Object[])input.Params)[5];
+                        }
+                        Transactions.DataStructs.Transaction tranById = LoadVoucherById((Int32)((Object[])input.Params)[1],
+                                                 (Int64)((Object[])input.Params)[2], (LoadTransactionBy)((Object[])input.Params)[3], intCompanyIdByID,
+                                                 strSessionId, lstHeaderIdByID, isByIdFromAudit);
+                        // Unlike LoadVoucher, the null check on the loaded transaction sits inside
+                        // the lock. The registration rules are otherwise the same: positive header
+                        // id, not AlreadyLoaded, and an update of the first company entry or an
+                        // append.
+                        lock (thisLock)
+                        {
+                            if (tranById != null && tranById.Header.HeaderId > 0 && tranById.Header.Flags.AlreadyLoaded == false)
+                            {
+                                if (idNamePairsByID.Length > 0)
+                                {
+                                    if (lstHeaderIdByID == null)
+                                        lstHeaderIdByID = new List<int>();
+                                    lstHeaderIdByID.Add(tranById.Header.HeaderId);
+                                    for (int i = 0; i < lstLoadedVoucher.Count; i++)
+                                    {
+                                        if (lstLoadedVoucher[i].ID == GetCompanyId(strSessionId))
+                                        {
+                                            lstLoadedVoucher[i].Tag = lstHeaderIdByID;
+                                            break;
+                                        }
+
+                                    }
+                                }
+                                else
+                                {
+                                    if (lstHeaderIdByID == null)
+                                        lstHeaderIdByID = new List<int>();
+                                    lstHeaderIdByID.Add(tranById.Header.HeaderId);
+                                    IdNamePair idNamePair = new IdNamePair
+                                    {
+                                        ID = GetCompanyId(strSessionId),
+                                        Tag = lstHeaderIdByID
+                                    };
+                                    lstLoadedVoucher.Add(idNamePair);
+                                }
+                            }
+                        }
+                        return Compression.Convert(new Output { ReturnData = tranById });
+
+                    case TransMethods.GetMasterValues:
+                        IdNamePair idName = GetMasterValues((Int32)((Object[])input.Params)[1],
+                                                            (Int32)((Object[])input.Params)[2],
+                                                            (Int32)((Object[])input.Params)[3], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = idName });
+
+
+                    case TransMethods.GetMasterName:
+
+                        string strMasterName = GetMasterName((Int32)((Object[])input.Params)[1],
+                                                (Int32)((Object[])input.Params)[2],
+                                                (Int32)((Object[])input.Params)[3], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = strMasterName });
+
+
+                    case TransMethods.UpdateTransactionStatus:
+                        string satFlag16 = UpdateTransactionStatus(
+                            (TransactionStatus)((Object[])input.Params)[1],
+                            (IdValuePair)((Object[])input.Params)[2],
+                            (Boolean)((Object[])input.Params)[3], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = satFlag16 });
+
+
+                    case TransMethods.DeleteVoucher:
+                        VoucherDeleteStatus vds =
+                            DeleteVoucher((Int32)((Object[])input.Params)[1],
+                                          (String)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3],
+                                          strSessionId);
+                        return Compression.Convert(new Output { ReturnData = vds });
+
+                    case TransMethods.DeleteVoucherById:
+                        VoucherDeleteStatus vdsById =
+                            DeleteVoucherById((Int32)((Object[])input.Params)[1],
+                                          (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3],
+                                          strSessionId);
+                        return Compression.Convert(new Output { ReturnData = vdsById });
+
+                    case TransMethods.DeleteChequeSeries:
+
+                        Boolean isDeleted = DeleteChequeSeries((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = isDeleted });
+
+                    case TransMethods.LoadChequeDetails:
+                        IdNamePair[] dtChequeDetails = LoadChequeDetails((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = dtChequeDetails });
+
+                    case TransMethods.SaveChequeSeries:
+                        Boolean isSaved = SaveChequeSeries((ChequeSeriesDefinition)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = isSaved });
+
+                    case TransMethods.GetChequeSeriesDetails:
+                        ChequeSeriesDefinition objchequeSeriesDefinition =
+                            GetChequeSeriesDetails((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objchequeSeriesDefinition });
+
+                    case TransMethods.CheckSeriesNumber:
+                        // Convert.ToInt32 accepts any convertible boxed number here and maps null
+                        // to 0. The direct (Int32) casts used elsewhere need an exact boxed int
+                        // and throw on null.
+                        Int32 seriesCount = CheckSeriesNumber((String)((Object[])input.Params)[1], Convert.ToInt32(((Object[])input.Params)[2]), strSessionId);
+                        return Compression.Convert(new Output { ReturnData = seriesCount });
+
+                    case TransMethods.SaveCancelledCheque:
+
+                        Boolean isSavedCheque = SaveCancelledCheque((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], strSessionId);
+
+                        return Compression.Convert(new Output { ReturnData = isSavedCheque });
+
+                    case TransMethods.SaveTransHomeCustomization:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData =
+                                SaveTransHomeCustomization((Int32)((Object[])input.Params)[1],
+                                                           (Int32)((Object[])input.Params)[2],
+                                                           (Int32)((Object[])input.Params)[3],
+                                                           (GridFieldInfo[])((Object[])input.Params)[4], strSessionId)
+                        });
+
+                    case TransMethods.GetTransHomeCustomization:
+                        IdNamePair[] IdNamePairs = GetTransHomeCustomization((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = IdNamePairs });
+
+                    case TransMethods.CopyDocGetVoucherData:
+                        // A null at index 4 is read as screen id 0. The id is passed by ref, and
+                        // whatever value the call leaves is returned in Status.
+                        int copyIntScreenIdTemp = ((Object[])input.Params)[4] == null ? 0 : (Int32)((Object[])input.Params)[4];
+                        GridFieldDetail copyGridFieldDetail
+                            = CopyDocGetVoucherData((Int32)((Object[])input.Params)[1],
+                                                     (Int32)((Object[])input.Params)[2],
+                                                     (Int32)((Object[])input.Params)[3],
+                                                     ref copyIntScreenIdTemp,
+                                                     (AdvanceFilterQuery[])((Object[])input.Params)[5], strSessionId);
+
+                        return Compression.Convert(new Output { ReturnData = copyGridFieldDetail, Status = copyIntScreenIdTemp });
+
+                    case TransMethods.GetBodyData:
+                        TransBody[] objBody = GetBodyData((Int64[])((Object[])input.Params)[1],
+                                                          (Int32)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objBody });
+
+                    case TransMethods.GetBodyDataByBatchId:
+                        TransBody[] objBody1 = GetBodyDataByBatchId((Int64[])((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objBody1 });
+
+                    case TransMethods.GetTransBodyData:
+                        TransBody[] objBodies = GetTransBodyData((TranFilterData)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objBodies });
+
+                    case TransMethods.GetLastRate:
+                        decimal rate = GetLastRate((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2],
+                                                   (Int32)((Object[])input.Params)[3], (Boolean)((Object[])input.Params)[4],
+                                                   strSessionId);
+                        return Compression.Convert(new Output { ReturnData = rate });
+
+                    case TransMethods.GetStock:
+                        // The three quantities start at zero. They are filled by ref and copied
+                        // into the returned StockData, with the method result in Internal.
+                        decimal decQuantity = default(decimal);
+                        decimal dcmltValue = default(decimal);
+                        decimal decalteQty = default(decimal);
+                        Focus.Common.DataStructs.StockData stockDetail = new Common.DataStructs.StockData();
+                        Int64 intSyncID = 0;
+                        // Optional trailing arguments: index 8 is the sync id (default 0), index 9
+                        // the send-info flag (default true) and index 10 an initial quantity
+                        // (default 0). Each is read through Convert, so any convertible boxed type
+                        // is accepted.
+                        if (((Object[])input.Params).Length > 8)
+                        {
+                            intSyncID = Convert.ToInt64(((Object[])input.Params)[8]);
+                        }
+                        bool blnCanSendInfo = true;
+                        if (((Object[])input.Params).Length > 9)
+                        {
+                            blnCanSendInfo = Convert.ToBoolean(((Object[])input.Params)[9]);
+                        }
+                        if (((Object[])input.Params).Length > 10)
+                        {
+                            decQuantity = Convert.ToDecimal(((Object[])input.Params)[10]);
+                        }
+                        // Indices 4 and 5 go through Convert.ToInt32 and accept any numeric type.
+                        // Indices 6 and 7 are direct casts, so they must be a boxed Int64 and a
+                        // boxed Decimal.
+                        stockDetail.Internal = GetStock((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], ref decQuantity, ref dcmltValue,
+                                                        (Boolean)((Object[])input.Params)[3], Convert.ToInt32(((Object[])input.Params)[4]), Convert.ToInt32(((Object[])input.Params)[5]), ref decalteQty,
+                                                        (Int64)((Object[])input.Params)[6], (Decimal)((Object[])input.Params)[7], intSyncID, blnCanSendInfo, strSessionId);
+                        stockDetail.Quantity = decQuantity;
+                        stockDetail.Value = dcmltValue;
+                        stockDetail.AltQuantity = decalteQty;
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = stockDetail
+                        });
+
+                    case TransMethods.GetStockQty:
+                        decimal decStockBatchQty = GetStockQty((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2],
+                                                               Convert.ToInt32(((Object[])input.Params)[3]),
+                                                               (Int64)((Object[])input.Params)[4], (Int64)((Object[])input.Params)[5], strSessionId);
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = decStockBatchQty
+                        });
+
+                    case TransMethods.GetBudgetValue:
+                        decimal budget = GetBudgetValue((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2],
+                                                        Convert.ToInt32(((Object[])input.Params)[3]),
+                                                        (Int32)((Object[])input.Params)[4], (Int32)((Object[])input.Params)[5],
+                                                        (Int32)((Object[])input.Params)[6], (Int32)((Object[])input.Params)[7], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = budget });
+
+                    case TransMethods.GetClearStock:
+                        decimal decClearQuantity = default(decimal);
+                        decimal decClearValue = default(decimal);
+                        decimal decAltClearQty = default(decimal);
+                        Int64 intClearSyncID = 0;
+                        if (((Object[])input.Params).Length > 8)
+                        {
+                            // Unlike GetStock, the optional sync id is a direct cast and must be a
+                            // boxed Int64.
+                            intClearSyncID = (Int64)((Object[])input.Params)[8];
+                        }
+                        decimal decSOutStanding = GetClearStock((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], ref decClearQuantity,
+                                                        ref decClearValue,
+                                                        (Boolean)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4],
+                                                        (Int32)((Object[])input.Params)[5], ref decAltClearQty,
+                                                        (Int64)((Object[])input.Params)[6], (Decimal)((Object[])input.Params)[7], intClearSyncID, strSessionId);
+
+                        // Only the returned outstanding value is sent back. The by-ref quantity,
+                        // value and alternate quantity filled by the call are dropped.
+                        return Compression.Convert(new Output { ReturnData = decSOutStanding });
+
+
+
+                    case TransMethods.GetReservedQty:
+                        decimal decReservedQty = GetReservedQty((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = decReservedQty });
+
+
+
+                    // Company and login ids come from the session, not from the request. Only
+                    // index 1 is read from the client.
+                    case TransMethods.LoadStockData:
+                        decimal width = default(decimal);
+                        decimal height = default(decimal);
+                        decimal length = default(decimal);
+                        var objoutput = new Output();
+                        var stockData = new StockData();
+                        int companyId = GetCompanyId(strSessionId);
+                        int loginId = GetLoginId(strSessionId);
+                        objoutput.ReturnData = GetStockData((InputStockData)((Object[])input.Params)[1], companyId, loginId);
+                        stockData.Quantity = width;
+                        stockData.Value = height;
+                        stockData.AltQuantity = length;
+                        return Compression.Convert(objoutput);
+
+
+                    case TransMethods.LoadTagwiseData:
+                        var objoutput1 = new Output();
+                        // Company and login ids are taken from the session.
+                        int companyId1 = GetCompanyId(strSessionId);
+                        int loginid1 = GetLoginId(strSessionId);
+                        objoutput1.ReturnData = LoadTagwiseData((Int32)((Object[])input.Params)[1], (Boolean)((Object[])input.Params)[2],
+                                                                (Int32)((Object[])input.Params)[3], companyId1, loginid1);
+                        return Compression.Convert(objoutput1);
+
+                    case TransMethods.LoadBinwiseData:
+                        var objoutput2 = new Output();
+                        // Company and login ids are taken from the session.
+                        int companyId2 = GetCompanyId(strSessionId);
+                        int loginId2 = GetLoginId(strSessionId);
+                        objoutput2.ReturnData = LoadBinwiseData((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2],
+                                                               companyId2,loginId2);
+                        return Compression.Convert(objoutput2);
+
+
+                    case TransMethods.GetAccountBalance:
+                        decimal balance = GetAccountBalance((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2],
+                                                            (Int32)((Object[])input.Params)[3],
+                                                            (BalanceType)((Object[])input.Params)[4], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = balance });
+
+                    // The batches are loaded first, with the adjusted batches as the client sent
+                    // them. Only afterwards are adjusted entries without an id (BatchId of 0 or
+                    // less) resolved by batch number. Column 2 of the first matching row is taken
+                    // as the batch id. When nothing matches, the id is left as it was.
+                    case TransMethods.GetBatchWiseData:
+                        BatchParameters objParameters = (BatchParameters)((Object[])input.Params)[1];
+                        Batches objBatches = LoadBatchWiseData(objParameters, strSessionId);
+                        if (objParameters.AdjustedBatch != null && objParameters.AdjustedBatch.Length > 0)
+                        {
+                            for (int intIndex = 0; intIndex < objParameters.AdjustedBatch.Length; intIndex++)
+                            {
+                                if (objParameters.AdjustedBatch[intIndex].BatchId <= 0)
+                                {
+                                    List<object[]> lstObjects = GetBatchDetails(
+                                    objParameters.iProductId, objParameters.iTagId, objParameters.iVoucherDate,
+                                    objParameters.AdjustedBatch[intIndex].BatchNo, 0, strSessionId, 0, "");
+                                    if (lstObjects != null && lstObjects.Count > 0)
+                                    {
+                                        objParameters.AdjustedBatch[intIndex].BatchId = Convert.ToInt64(lstObjects[0][2]);
+                                    }
+                                }
+                            }
+                        }
+
+                        // Status carries the caller's AdjustedBatch array, now holding any ids
+                        // resolved above. It is null when the client sent none.
+                        return Compression.Convert(new Output { ReturnData = objBatches , Status = objParameters.AdjustedBatch});
+
+                    case TransMethods.GetRMASearchData:
+                        RMASearchData[] objsearchData = GetRMASearchData((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3],
+                                                                           (Int64)((Object[])input.Params)[4], (string)((Object[])input.Params)[5], (Int64)((Object[])input.Params)[6], (int)((Object[])input.Params)[7], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objsearchData });
+
+
+                    case TransMethods.CheckRMAExist:
+                        int[] returnValue = CheckRMAExist((bool)((Object[])input.Params)[1], (bool)((Object[])input.Params)[2], (string[])((Object[])input.Params)[3], (int)((Object[])input.Params)[4], (int)((Object[])input.Params)[5]
+                                                            , (int)((Object[])input.Params)[6], (String)((Object[])input.Params)[7], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = returnValue });
+
+                    case TransMethods.GetRMAColumns:
+                        GridHeaderDetails[] header = GetRMAColumns(strSessionId);
+                        return Compression.Convert(new Output { ReturnData = header });
+
+                    case TransMethods.SaveDeptAppropriation:
+
+                        Boolean isSaved1 = SaveDeptAppropriation((DeptAppropriation[])((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId);
+
+                        return Compression.Convert(new Output { ReturnData = isSaved1 });
+
+                    case TransMethods.LoadDeptAppropriation:
+
+                        DeptAppropriation[] items =
+                            LoadDeptAppropriation((Int32)((Object[])input.Params)[1], strSessionId);
+
+                        return Compression.Convert(new Output { ReturnData = items });
+
+                    case TransMethods.AdjustNewReferences:
+                        string strAlert = "";
+                        int intResult = AdjustNewReferences((NewReferences)((Object[])input.Params)[1], out strAlert, strSessionId);
+                        return Compression.Convert(new Output { ReturnData = intResult, Message = strAlert });
+
+                    case TransMethods.LoadBillAdjustments:
+
+                        BillAdjustment[] adjustments = LoadBillAdjustments((BillFilter)((Object[])input.Params)[1], strSessionId);
+
+                        return Compression.Convert(new Output { ReturnData = adjustments });
+
+                    case TransMethods.AutoAdjustBills:
+                        // Indices 15 and 16 are never read, while index 17 is. The client array
+                        // needs at least 18 elements even though only 16 of them are used.
+                        List<object> objNewDueBills = AutoAdjustBills(
+                             (long)((Object[])input.Params)[1],
+                             (BillAdjustment[])((Object[])input.Params)[2],
+                             (BillAdjustment[])((Object[])input.Params)[3],
+                             (ReferenceType)((Object[])input.Params)[4],
+                             (bool)((Object[])input.Params)[5],
+                             (Int32)((Object[])input.Params)[6],
+                             (bool)((Object[])input.Params)[7],
+                             (Int32)((Object[])input.Params)[8],
+                             (Int32)((Object[])input.Params)[9],
+                             (Int32)((Object[])input.Params)[10],
+                             (Int32)((Object[])input.Params)[11],
+                             (AccountTypes)((Object[])input.Params)[12],
+                             (CallingType)((Object[])input.Params)[13],
+                             (string)((Object[])input.Params)[14],
+                             (bool)((Object[])input.Params)[17],
+                             strSessionId);
+
+                        return Compression.Convert(new Output { ReturnData = objNewDueBills });
+
+                    case TransMethods.LoadAdjustmentsForPendingBills:
+
+                        BillAdjustment[] pendingAdjustments = LoadAdjustmentsForPendingBills((int)((Object[])input.Params)[1], (string[])((Object[])input.Params)[2], (int[])((Object[])input.Params)[3], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = pendingAdjustments });
+
+                    case TransMethods.CheckMinimumInstallments:
+                        int intValidInstallments = CheckMinimumInstallments((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = intValidInstallments });
+
+                    case TransMethods.CanChangeCurrency:
+                        bool canChangeCurrency = CanChangeCurrency((int)((Object[])input.Params)[1], (bool)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = canChangeCurrency });
+
+                    case TransMethods.GetAdjustedVouchers:
+
+                        AdjustedVouchers[] vouchers = GetAdjustedVouchers((Int64[])((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId);
+
+                        return Compression.Convert(new Output { ReturnData = vouchers });
+
+
+                    case TransMethods.CanbeSuspended:
+                        bool canbeSuspend = CanbeSuspended((string)((Object[])input.Params)[1], strSessionId);
+
+                        return Compression.Convert(new Output { ReturnData = canbeSuspend });
+
+                    case TransMethods.LoadBillAdjustmentForCreditManagement:
+
+                        BillAdjustment[] creditAdjustments = LoadBillAdjustmentForCreditManagement((Int32)((Object[])input.Params)[1],
+                                                                                                    strSessionId);
+
+                        return Compression.Convert(new Output { ReturnData = creditAdjustments });
+
+                    case TransMethods.SaveGridCustomization:
+
+                        string strGridCustomizationHeader = SaveGridCustomization((GridCustomizationHeader)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = strGridCustomizationHeader });
+
+                    case TransMethods.LoadGridCustomization:
+
+                        GridCustomizationHeader objLoadGridCustomize = LoadGridCustomization((int)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objLoadGridCustomize });
+
+                    case TransMethods.LoadUnadjustChequeData:
+
+                        UnadjustCheque[] objUnadjustCheque = LoadUnadjustChequeData((int)((Object[])input.Params)[1],
+                                                                                    (int)((Object[])input.Params)[2],
+                                                                                    (string)((Object[])input.Params)[3], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objUnadjustCheque });
+
+                    case TransMethods.CallBouncedChequeAdjustments:
+                        string adjustAmount = CallBouncedChequeAdjustments((Int32[])((Object[])input.Params)[1],
+                                                                          (Int32[])((Object[])input.Params)[2],
+                                                                          (bool)((Object[])input.Params)[3],
+                                                                          strSessionId);
+
+                        return Compression.Convert(new Output { ReturnData = adjustAmount });
+
+                    case TransMethods.GetProfit:
+                        decimal profit = GetProfit((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2],
+                                                    (Int32)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4],
+                                                    strSessionId);
+                        return Compression.Convert(new Output { ReturnData = profit });
+
+                    case TransMethods.GetProfits:
+                        decimal[] objDecimals = GetProfits((Int32[])((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2],
+                                                   (Int32)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4],
+                                                   strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objDecimals });
+
+                    case TransMethods.ExportTransaction:
+                        // Every export call appends a line with the local time to TransLog.txt. No
+                        // session id is passed to ExportTransactions.
+                        Focus.Common.DataStructs.FConvert.LogFile("TransLog.txt", string.Format("Called ExportTransaction - {0}", DateTime.Now));
+                        var ErrMsg = string.Empty;
+                        SyncStatus[] SyncTrankTrans = ExportTransactions((AdvanceFilterQuery[])((Object[])input.Params)[1],
+                                                                 (Int32)((Object[])input.Params)[2],
+                                                                 (Int32)((Object[])input.Params)[3],
+                                                                 (Int32)((Object[])input.Params)[4],
+                                                                 (Int32)((Object[])input.Params)[5],
+                                                                 (Int32)((Object[])input.Params)[6],
+                                                                 (Int32)((Object[])input.Params)[7], out ErrMsg,
+                                                                 (SyncStatus[])((Object[])input.Params)[8],
+                                                                 (Int32)((Object[])input.Params)[9],
+                                                                 (Int32)((Object[])input.Params)[10],
+                                                                 (String)((Object[])input.Params)[11],
+                                                                 (String)((Object[])input.Params)[12],
+                                                                 (Int64)((Object[])input.Params)[13]);
+                        return Compression.Convert(new Output { ReturnData = SyncTrankTrans, Message = ErrMsg });
+
+                    case TransMethods.ExportTransVoucherType:
+                        var ErrMsg1 = string.Empty;
+                        // The layout matches ExportTransaction through index 8. Indices 9 to 11
+                        // are strings here, and index 12 is a boxed Int64.
+                        var SyncTransVoucherType = ExportTrans((AdvanceFilterQuery[])((Object[])input.Params)[1],
+                                                                 (Int32)((Object[])input.Params)[2],
+                                                                 (Int32)((Object[])input.Params)[3],
+                                                                 (Int32)((Object[])input.Params)[4],
+                                                                 (Int32)((Object[])input.Params)[5],
+                                                                 (Int32)((Object[])input.Params)[6],
+                                                                 (Int32)((Object[])input.Params)[7], out ErrMsg1,
+                                                                 (SyncStatus[])((Object[])input.Params)[8],
+                                                                 (String)((Object[])input.Params)[9],
+                                                                 (String)((Object[])input.Params)[10],
+                                                                 (String)((Object[])input.Params)[11],
+                                                                 (Int64)((Object[])input.Params)[12]);
+                        return Compression.Convert(new Output { ReturnData = SyncTransVoucherType, Message = ErrMsg1 });
+
+                    case TransMethods.ExportEInvoiceTransaction:
+                        var errMessage = string.Empty;
+                        // This calls the same ExportTransactions as the plain export, but every
+                        // argument sits one slot later: index 1 is never read and the filter
+                        // starts at index 2. For example, the SyncStatus array is index 9 here and
+                        // index 8 in ExportTransaction.
+                        SyncStatus[] syncEInvoiceTrans = ExportTransactions((AdvanceFilterQuery[])((Object[])input.Params)[2],
+                                                                 (Int32)((Object[])input.Params)[3],
+                                                                 (Int32)((Object[])input.Params)[4],
+                                                                 (Int32)((Object[])input.Params)[5],
+                                                                 (Int32)((Object[])input.Params)[6],
+                                                                 (Int32)((Object[])input.Params)[7],
+                                                                 (Int32)((Object[])input.Params)[8], out errMessage,
+                                                                 (SyncStatus[])((Object[])input.Params)[9],
+                                                                 (Int32)((Object[])input.Params)[10],
+                                                                 (Int32)((Object[])input.Params)[11],
+                                                                 (String)((Object[])input.Params)[12],
+                                                                 (String)((Object[])input.Params)[13],
+                                                                 (Int64)((Object[])input.Params)[14]);
+                        return Compression.Convert(new Output { ReturnData = syncEInvoiceTrans, Message = errMessage });
+
+
+                    case TransMethods.LoadProductData:
+                        Transactions.DataStructs.ItemReOrderData productData = LoadProductData((ReOrderDataInput)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = productData });
+
+                    case TransMethods.ExportTransVoucherData:
+                        string sbTransData = ExportTransVoucherData((int[])((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = sbTransData });
+
+                    case TransMethods.ImportTransactions:
+                        MasterIdCollection[] arMasterIdCollections = null;
+                        // The master id collections produced by the import are returned in Status
+                        // beside the import status.
+                        var voucherImportStatus3 = ImportTransactions((String)((Object[])input.Params)[1],
+                                                                     (MasterIDs[])((Object[])input.Params)[2],
+                                                                     out arMasterIdCollections,
+                                                                     (VoucherImportType)((Object[])input.Params)[3],
+                                                                     strSessionId,
+                                                                     (Int32)((Object[])input.Params)[4],
+                                                                     (Int32)((Object[])input.Params)[5],
+                                                                     (String)((Object[])input.Params)[6],
+                                                                     (Int32)((Object[])input.Params)[7],
+                                                                     (bool)((Object[])input.Params)[8],
+                                                                     (string)((Object[])input.Params)[9]);
+                        return Compression.Convert(new Output { ReturnData = voucherImportStatus3, Status = arMasterIdCollections });
+
+                    case TransMethods.ImportTrans:
+                        MasterIdCollection[] eInvoiceMasterIdCollections = null;
+                        // Unlike ImportTransactions, this call takes no session id. Its master id
+                        // collections also go back in Status.
+                        var voucherImportStatu = ImportTrans((String)((Object[])input.Params)[1],
+                                                                     (MasterIDs[])((Object[])input.Params)[2],
+                                                                     out eInvoiceMasterIdCollections,
+                                                                     (VoucherImportType)((Object[])input.Params)[3],
+                                                                     (Int32)((Object[])input.Params)[4],
+                                                                     (Int32)((Object[])input.Params)[5],
+                                                                     (Int32)((Object[])input.Params)[6],
+                                                                     (Int32)((Object[])input.Params)[7],
+                                                                     (String)((Object[])input.Params)[8],
+                                                                     (Int32)((Object[])input.Params)[9],
+                                                                     (bool)((Object[])input.Params)[10],
+                                                                     (string)((Object[])input.Params)[11]);
+                        return Compression.Convert(new Output { ReturnData = voucherImportStatu, Status = eInvoiceMasterIdCollections });
+
+                    case TransMethods.SaveTranAuditTrail:
+                        string strSaveTranAuditTrail = SaveTranAuditTrail((AuditLog)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = strSaveTranAuditTrail });
+
+                    case TransMethods.SettingsAuditLogDetails:
+                        string strSettingsAuditLogReport = SettingsAuditLogDetails((SettingAuditLog)((Object[])input.Params)[1], (IdNamePair[])((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = strSettingsAuditLogReport });
+
+                    case TransMethods.LoadBinDetails:
+                        BinsData binsData = LoadBinDetails((BinsParam)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = binsData });
+
+                    case TransMethods.AuditLogDelete:
+                        string strDeleteAuditLog = AuditLogDelete((AuditLogInput)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = strDeleteAuditLog });
+
+                    case TransMethods.ReSaveVoucher:
+                        string SaveTransaction = ReSaveVoucher((AuditLogInput)((Object[])input.Params)[1], (int)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = SaveTransaction });
+
+                    case TransMethods.GetTransactionFromAudit:
+                        return Compression.Convert(new Output { ReturnData = GetTransactionFromAudit((int)((Object[])input.Params)[1], (int)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.GetOpeningBalanceofBin:
+                        string openingBalance = GetOpeningBalanceofBin(strSessionId);
+                        return Compression.Convert(new Output { ReturnData = openingBalance });
+
+                    #endregion Transactions
+
+                    #region SkidDefinition
+
+                    case TransMethods.CheckSkidAllocationSetting:
+                        SkidAllocationRestriction post = CheckSkidAllocationSetting((int)((Object[])input.Params)[1], (string)((Object[])input.Params)[2]
+                            , (string)((Object[])input.Params)[3], strSessionId);
+                        return Compression.Convert(new Output() { ReturnData = post });
+
+                    #endregion SkidDefinition
+
+                    #region DocHistory
+
+                    case TransMethods.LoadDocHistory:
+                        int intLoadDocument = 0;
+                        // The load-document value defaults to 0 when index 3 is absent.
+                        if (((Object[])input.Params).Length > 3)
+                        {
+                            intLoadDocument = (Int32)((Object[])input.Params)[3];
+                        }
+                        var docHistory = LoadDocHistory((Int32)((Object[])input.Params)[1], (string)((Object[])input.Params)[2], intLoadDocument, strSessionId);
+                        return Compression.Convert(new Output { ReturnData = docHistory });
+
+                    case TransMethods.SaveDocHistoy:
+                        var rltDocHstoryStatus = SaveDocHistoy((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = rltDocHstoryStatus });
+
+                    #endregion DocHistory
+
+                    #region Links
+
+                    case TransMethods.LoadLinkData:
+                        Links[] objLinksNew = LoadLinkData((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2],
+                                                        (Int32)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4],
+                                                        (Int32)((Object[])input.Params)[5], (IdNamePair[])((Object[])input.Params)[6],
+                                                        (Int32[])((Object[])input.Params)[7],
+                                                        (Boolean)((Object[])input.Params)[8], (Int64)((Object[])input.Params)[9],
+                                                        strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objLinksNew });
+
+                    case TransMethods.GetLinkData:
+                        Links[] objLinks = GetLinkData((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2],
+                                                        (string)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], (Int32)((Object[])input.Params)[5], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objLinks });
+
+                    case TransMethods.LoadDetailedLinkData:
+                        DetailedPendingLink[] objDetaillink = LoadDetailedLinkData((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2],
+                                                        (Int32)((Object[])input.Params)[3], (Byte)((Object[])input.Params)[4],
+                                                        (Int32[])((Object[])input.Params)[5],
+                                                        strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objDetaillink });
+
+                    #endregion Links
+
+                    case TransMethods.GetHirePurchaseSale:
+                        int isCheck = 0; string strHPMsg = string.Empty;
+                        HPData hpArray = GetHirePurchaseSale((Int32)((Object[])input.Params)[1], strSessionId, out isCheck, out strHPMsg);
+                        return Compression.Convert(new Output { ReturnData = hpArray, Message = strHPMsg, Status = isCheck });
+
+                    #region Preferences
+
+                    case TransMethods.ReleaseMutex:
+                        bool releaseMutex = ReleaseMutex(strSessionId);
+                        return Compression.Convert(new Output { ReturnData = releaseMutex });
+
+                    case TransMethods.LoadPreference:
+                        CompanyPreferences objCompPref = LoadPreference(strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objCompPref });
+
+                    case TransMethods.SavePreference:
+                        ReturnStatus objPrefStatus = SavePreference((CompanyPreferences)((Object[])input.Params)[1],
+                        strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objPrefStatus });
+
+                    case TransMethods.LoadPreferenceAuditLog:
+                        List<string[]> strings = LoadPreferenceAuditLog((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = strings });
+
+                    case TransMethods.TranSettingsValidation:
+                        return Compression.Convert(new Output { ReturnData = TranSettingsValidation((IdValuePair[])((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.Preferencechange:
+                        return Compression.Convert(new Output { ReturnData = Preferencechange((Int32)((Object[])input.Params)[1], ((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.ExportPreference:
+                        CompanyPreferences objExportPref = ExportPreference(strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objExportPref });
+
+                    case TransMethods.ImportPreference:
+                        // The start value is -1 cast to ReturnStatus. The client receives it for
+                        // any array length other than 2 or 3, because ImportPreference is then not
+                        // called.
+                        ReturnStatus objImportPref = unchecked((Focus.Common.DataStructs.ReturnStatus)(-1));
+                        // A 2-element array imports with 0 as the third argument. A 3-element
+                        // array passes index 2, which must be a boxed int.
+                        if (((Object[])input.Params).Length == 2)
+                        {
+                            objImportPref = ImportPreference((CompanyPreferences)((Object[])input.Params)[1], strSessionId, 0);
+                        }
+                        else if (((Object[])input.Params).Length == 3)
+                        {
+                            objImportPref = ImportPreference((CompanyPreferences)((Object[])input.Params)[1], strSessionId, (int)((Object[])input.Params)[2]);
+                        }
+                        return Compression.Convert(new Output { ReturnData = objImportPref });
+
+                    case TransMethods.LoadVouchers:
+                        IdNamePair[] dtVouchers = LoadVouchers(strSessionId);
+                        return Compression.Convert(new Output { ReturnData = dtVouchers });
+
+                    case TransMethods.GetDefaultReportsName:
+                        IdNamePair[] dtDefaultReportsName = GetDefaultReportsName(strSessionId);
+                        return Compression.Convert(new Output { ReturnData = dtDefaultReportsName });
+
+                    case TransMethods.LoadVoucherTree:
+                        VWVoucherTree[] voucherTree = LoadVoucherTree(strSessionId);
+                        return Compression.Convert(new Output { ReturnData = voucherTree });
+
+                    case TransMethods.LoadVoucherSettings:
+                        VWVoucherSettings voucherSettings = LoadVoucherSettings((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = voucherSettings });
+
+                    case TransMethods.LoadVoucherFields:
+                        VWVoucherSettings voucherFields = LoadVoucherFields((IdNamePair[])((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Boolean)((Object[])input.Params)[3], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = voucherFields });
+
+                    case TransMethods.LoadGridCustomizationOnScreenId:
+
+                        GridCustomizationHeader[] objGridHeader = LoadGridCustomizationOnScreenId((int)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objGridHeader });
+
+                    case TransMethods.SaveGridCustmozation:
+                        bool isGridSaved = SaveGridCustmozation((GridCustomizationHeader[])((Object[])input.Params)[1], (int)((Object[])input.Params)[2], strSessionId);
+
+                        return Compression.Convert(new Output { ReturnData = isGridSaved });
+
+                    case TransMethods.SaveVoucherSettings:
+                        ReturnStatus status1 = SaveVoucherSettings((VWVoucherSettings)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = status1 });
+
+                    case TransMethods.SaveVoucherScreenFields:
+                        int intScreenId = 0;
+                        int intSaveVSF = SaveVoucherScreenFields((VWVoucherFields)((Object[])input.Params)[1], out intScreenId, strSessionId);
+                        return Compression.Convert(new Output { ReturnData = intSaveVSF });
+
+                    case TransMethods.SaveVoucherFields:
+                        int intSaveVF = SaveVoucherFields((VWVoucherFields)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = intSaveVF });
+
+                    case TransMethods.UpdateFieldsOrder:
+                        int intUpdateFieldsOrder = UpdateFieldsOrder((IdNamePair[])((Object[])input.Params)[1],
+                                                                      (int)((Object[])input.Params)[2],
+                                                                      (bool)((Object[])input.Params)[3],
+                                                                      strSessionId);
+                        return Compression.Convert(new Output { ReturnData = intUpdateFieldsOrder });
+
+                    case TransMethods.SaveVoucherTriggers:
+                        int intSaveVT = SaveVoucherTriggers((VWVoucherTriggers)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = intSaveVT });
+
+                    case TransMethods.GetVoucherFields:
+                        IdNamePair[] objVFields = GetVoucherFields((int)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objVFields });
+
+                    case TransMethods.SaveVoucherViewFields:
+                        return Compression.Convert(new Output { ReturnData = SaveVoucherViewFields((VWViews)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.SaveVoucherReport:
+                        string saveVouRpt = SaveVoucherReport((VoucherReport[])((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = saveVouRpt });
+
+                    case TransMethods.LoadVoucherReport:
+                        VoucherReport[] getVouRpt = LoadVoucherReport((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = getVouRpt });
+
+                    case TransMethods.DeleteVoucherField:
+                        string xstrMessage = DeleteVoucherField((VWVoucherFields)((Object[])input.Params)[1], (Byte)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = xstrMessage });
+
+                    case TransMethods.DeleteLayoutVoucherFields:
+                        bool layoutStatus = DeleteLayoutVoucherFields((Int32)((Object[])input.Params)[1], (Boolean)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = layoutStatus });
+
+
+                    case TransMethods.DeleteScreenVoucherFields:
+                        string deleteStatus = DeleteScreenVoucherFields((Int32)((Object[])input.Params)[1], (Boolean)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = deleteStatus });
+
+
+                    case TransMethods.CreateNewVoucher:
+                        string strSatus = CreateNewVoucher((VWVoucherTree)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = strSatus });
+
+                    case TransMethods.DeleteVoucherSettings:
+                        string strRstatus = DeleteVoucherSettings((VWVoucherSettings)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = strRstatus });
+
+                    case TransMethods.DeleteVoucherView:
+                        bool strVstatus = DeleteVoucherView((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = strVstatus });
+
+                    case TransMethods.DeleteVoucherTrigger:
+                        bool strRVstatus = DeleteVoucherTrigger((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = strRVstatus });
+
+                    case TransMethods.LoadGeneralSettings:
+                        GeneralVoucherSettings objGeneral = LoadGeneralSettings((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objGeneral });
+
+                    case TransMethods.GetDocFields:
+                        var tempIntScreenIdFields = 0;
+                        // Index 3 is read only when the array has exactly 4 elements. With 5 or
+                        // more it is ignored and 0 is used. Index 2 falls back to 0 when the array
+                        // has fewer than 3 elements.
+                        if (((Object[])input.Params).Length == 4)
+                        {
+                            tempIntScreenIdFields = (int)((Object[])input.Params)[3];
+                        }
+                        VWVoucherFields[] objDocFields = GetDocFields((Int32)((Object[])input.Params)[1], tempIntScreenIdFields, ((Object[])input.Params).Length < 3 ? 0 : (Int32)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objDocFields });
+                    case TransMethods.GetDocFieldsForFilter:
+                        var tempIntScreenIdFilterFields = 0;
+                        if (((Object[])input.Params).Length == 4)
+                        {
+                            tempIntScreenIdFilterFields = (int)((Object[])input.Params)[3];
+                        }
+                        VWVoucherFields[] objFilterDocFields = GetDocFieldsForFilter((Int32)((Object[])input.Params)[1], tempIntScreenIdFilterFields, ((Object[])input.Params).Length < 3 ? 0 : (Int32)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objFilterDocFields });
+
+                    case TransMethods.GetDocFieldsForHome:
+                        var tempIntScreenIdHome = 0;
+                        if (((Object[])input.Params).Length == 4)
+                        {
+                            tempIntScreenIdHome = (int)((Object[])input.Params)[3];
+                        }
+                        // Unlike GetDocFields and GetDocFieldsForFilter, index 2 has no fallback
+                        // here, so the array needs at least 3 elements.
+                        VWVoucherFields[] objHomeDocFields = GetDocFieldsForHome((Int32)((Object[])input.Params)[1], tempIntScreenIdHome, (Int32)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objHomeDocFields });
+
+                    case TransMethods.GetViewFields:
+                        VWViewData objveDocNameValues = GetViewFields((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objveDocNameValues });
+
+                    case TransMethods.GetViewsForUser:
+                        IdNamePair[] objViews = GetViewsForUser((Int32)((Object[])input.Params)[1],
+                                                                 (Int32)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objViews });
+
+                    case TransMethods.DeleteViewMasterField:
+                        string strDMasterField = DeleteViewMasterField((IdNamePair[])((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = strDMasterField });
+
+                    case TransMethods.LoadExtraFields:
+                        IdNamePair[] xDocFld3Values = LoadExtraFields((Int32)((Object[])input.Params)[1],
+                                                                        (Boolean)((Object[])input.Params)[2],
+                                                                        (Boolean)((Object[])input.Params)[3], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = xDocFld3Values });
+
+                    case TransMethods.LoadDocumentMasters:
+                        VWDocument objVWDocument = LoadDocumentMasters((int)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objVWDocument });
+
+                    case TransMethods.ExportVoucherWizard:
+                        string strExportVouWiz = ExportVoucherWizard((int)((Object[])input.Params)[1],
+                                                                     (string)((Object[])input.Params)[2],
+                                                                     strSessionId);
+
+                        return Compression.Convert(new Output { ReturnData = strExportVouWiz });
+
+                    case TransMethods.ImportVoucherWizard:
+                        // Only index 2 is read; index 1 is left untouched.
+                        string strImportWiz = ImportVoucherWizard((String)((Object[])input.Params)[2],
+                                                                                        strSessionId);
+                        return Compression.Convert(new Output { ReturnData = strImportWiz });
+
+                    case TransMethods.LoadMaster:
+                        IdNamePair[] objMasteres = LoadMaster(strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objMasteres });
+
+                    case TransMethods.GetRecentItems:
+
+                        RecentItem[] objRecentItems = GetRecentItems((int)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objRecentItems });
+
+                    case TransMethods.SaveCalendar:
+                        string satFlag82 = SaveCalendar((CalendarMaster)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = satFlag82 });
+
+                    case TransMethods.LoadCalendarInfomation:
+                        IdNamePair[] dtCalendar = LoadCalendarInfomation(strSessionId);
+                        return Compression.Convert(new Output { ReturnData = dtCalendar });
+
+                    case TransMethods.LoadCalendar:
+                        CalendarMaster calender = LoadCalendar((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = calender });
+
+                    case TransMethods.DeleteCalendar:
+                        bool DeleteCalendarStatus = DeleteCalendar((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = DeleteCalendarStatus });
+
+                    case TransMethods.GetHolidayList:
+                        ListofHolidays[] list = GetHolidayList((int)((Object[])input.Params)[1], (int)((Object[])input.Params)[2],
+                            (int)((Object[])input.Params)[3], (bool)((Object[])input.Params)[4], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = list });
+
+                    case TransMethods.GetVoucherName:
+                        IdNamePair[] vouName = GetVoucherName((string[])((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = vouName });
+
+                    case TransMethods.SaveTDSWizard:
+                        return Compression.Convert(new Output { ReturnData = SaveTDSWizard((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.SaveGSTWizard:
+                        return Compression.Convert(new Output { ReturnData = SaveGSTWizard((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.SaveEInvoiceWizard:
+                        return Compression.Convert(new Output { ReturnData = SaveEInvoiceWizard( strSessionId) });
+
+                    case TransMethods.VATPreloadValue:
+                        return Compression.Convert(new Output { ReturnData = VATPreloadValue((int)((Object[])input.Params)[1], (bool)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.GetFormulaFields:
+                        return Compression.Convert(new Output { ReturnData = GetFormulaFields((int)((Object[])input.Params)[1], (bool)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.SaveVATWizard:
+                        return Compression.Convert(new Output { ReturnData = SaveVATWizard((Int32)((Object[])input.Params)[1], (VATFields[])((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.SaveSettingsWizard:
+                        return Compression.Convert(new Output { ReturnData = SaveSettingsWizard((Int32)((Object[])input.Params)[1], (bool)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.SaveMRPWizard:
+                        return Compression.Convert(new Output { ReturnData = SaveMRPWizard((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.SaveSkidDefinition:
+                        return Compression.Convert(new Output { ReturnData = SaveSkidDefinition((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3]
+                            , (string)((Object[])input.Params)[4], strSessionId) });
+
+                    case TransMethods.LoadSkidNumber:
+                        // Convert.ToBoolean maps a null at index 1 to false instead of throwing.
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = LoadSkidNumber(strSessionId, Convert.ToBoolean(((Object[])input.Params)[1]))
+                        });
+
+                    case TransMethods.LoadCartonRFIDPrefix:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = LoadCartonRFIDPrefix(Convert.ToInt32(((Object[])input.Params)[1]), strSessionId)
+                        });
+
+                    // Convert.ToString turns a null at index 2 into an empty string.
+                    case TransMethods.SaveCartonRFID:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = SaveCartonRFID(Convert.ToInt32(((Object[])input.Params)[1]), Convert.ToString(((Object[])input.Params)[2]), strSessionId)
+                        });
+
+                    case TransMethods.GetLCDetails:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = GetLCDetails(Convert.ToString(((Object[])input.Params)[1]), strSessionId)
+                        });
+
+                    case TransMethods.GetPaymentTermDetails:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = GetPaymentTermDetails(Convert.ToInt32(((object[])input.Params)[1]), strSessionId)
+                        });
+
+                    case TransMethods.CheckLinkExists:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = CheckLinkExists(Convert.ToInt32(((object[])input.Params)[1]), Convert.ToInt32(((object[])input.Params)[2]), strSessionId)
+                        });
+
+                    case TransMethods.GetVoucherLinkId:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = GetVoucherLinkId(Convert.ToInt32(((object[])input.Params)[1]), Convert.ToInt32(((object[])input.Params)[2]), strSessionId)
+                        });
+
+                    case TransMethods.SaveCurrentRateDetails:
+                        return Compression.Convert(new Output { ReturnData = SaveCurrentRateDetails((CurrentRate)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.SaveAllProductRateDetails:
+                        return Compression.Convert(new Output { ReturnData = SaveAllProductRateDetails((CurrentRate[])((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.LoadLinksData:
+                        return Compression.Convert(new Output { ReturnData = LoadLinksData((DataLinkInput)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetCurrentRateDetails:
+                        return Compression.Convert(new Output { ReturnData = GetCurrentRateDetails((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.EditCurrentRateDetails:
+                        return Compression.Convert(new Output { ReturnData = EditCurrentRateDetails((CurrentRate)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.GetDocumentViewFieldData:
+                        return Compression.Convert(new Output { ReturnData = GetDocumentViewFieldData((IdNamePair[])((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetMasterImageFields:
+                        return Compression.Convert(new Output { ReturnData = GetMasterImageFields((int[])((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.DeleteCurrentRateDetails:
+                        return Compression.Convert(new Output { ReturnData = DeleteCurrentRateDetails((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.SaveEDIData:
+                        return Compression.Convert(new Output { ReturnData = SaveEDIData((EDIData)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.DeleteEDIData:
+                        return Compression.Convert(new Output { ReturnData = DeleteEDIData((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.LaodEDIVoucherHeaders:
+                        return Compression.Convert(new Output 
+                        { ReturnData = LaodEDIVoucherHeaders((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId) });
+
+                    case TransMethods.LoadEDITemplates:
+                        return Compression.Convert(new Output { ReturnData = LoadEDITemplates(strSessionId) });
+
+                    case TransMethods.LoadEDIData:
+                        return Compression.Convert(new Output { ReturnData = LoadEDIData((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.LoadInventoryVouchers:
+
+                        return Compression.Convert(new Output { ReturnData = LoadInventoryVouchers(strSessionId) });
+
+                    case TransMethods.UpdateInventoryVouchers:
+
+                        return Compression.Convert(new Output { ReturnData = UpdateInventoryVouchers((IdNamePair[])((Object[])input.Params)[1], (IdNamePair[])((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.UpdateFinancialAccount:
+                        return Compression.Convert(new Output { ReturnData = UpdateFinancialAccount((CurrencyPrefData[])((Object[])input.Params)[1], (ArapPrefDate[])((Object[])input.Params)[2], (IdNamePair[])((Object[])input.Params)[3], (PostingPrefData[])((Object[])input.Params)[4], strSessionId) });
+
+                    case TransMethods.LoadFinancialDocument:
+                        return Compression.Convert(new Output { ReturnData = LoadFinancialDocument((int)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.LoadFinancialCurrency:
+                        return Compression.Convert(new Output { ReturnData = LoadFinancialCurrency((int)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.LoadFinancialARAP:
+                        return Compression.Convert(new Output { ReturnData = LoadFinancialARAP((int)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.LoadFinancialPosting:
+                        return Compression.Convert(new Output { ReturnData = LoadFinancialPosting((int)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.LoadInventoryStock:
+                        return Compression.Convert(new Output { ReturnData = LoadInventoryStock((int)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.LoadIfImported:
+                        return Compression.Convert(new Output { ReturnData = LoadIfImported(strSessionId) });
+
+                    case TransMethods.CheckBatchProductCount:
+                        return Compression.Convert(new Output { ReturnData = CheckBatchProductCount(strSessionId) });
+
+                    case TransMethods.CheckRMAProductCount:
+                        return Compression.Convert(new Output { ReturnData = CheckRMAProductCount(strSessionId) });
+
+                    case TransMethods.CheckBinValue:
+                        return Compression.Convert(new Output { ReturnData = CheckBinValue(strSessionId) });
+
+                    case TransMethods.CheckReservedStock:
+                        return Compression.Convert(new Output { ReturnData = CheckReservedStock(strSessionId) });
+
+                    case TransMethods.ValidationBatchRMA:
+                        return Compression.Convert(new Output { ReturnData = ValidationBatchRMA(strSessionId) });
+
+                    case TransMethods.LoadDefCurrencyData:
+                        return Compression.Convert(new Output { ReturnData = LoadDefCurrencyData(strSessionId) });
+
+                    case TransMethods.IsPreferencesCheck:
+                        return Compression.Convert(new Output { ReturnData = IsPreferencesCheck(strSessionId) });
+
+                    case TransMethods.RaiseAutoIndent:
+                        Output raiseAutoIndent = new Output();
+                        // The user id comes from the session login, not from the request.
+                        int intUserId = GetLoginId(strSessionId);
+                        raiseAutoIndent.ReturnData = RaiseAutoIndent(intUserId, strSessionId);
+                        return Compression.Convert(raiseAutoIndent);
+
+                    case TransMethods.UpdateAutoIndent:
+                        Output updAutoIndent = new Output();
+                        // The user id comes from the session login, not from the request.
+                        int intUserIds = GetLoginId(strSessionId);
+                        updAutoIndent.ReturnData = UpdateAutoIndent(intUserIds, strSessionId);
+                        return Compression.Convert(updAutoIndent);
+
+                    case TransMethods.GetLastBatchUsed:
+                        return Compression.Convert(new Output { ReturnData = GetLastBatchUsed((int)((Object[])input.Params)[1], (int)((Object[])input.Params)[2], strSessionId) });
+                    case TransMethods.GetReservationDetails:
+                        int resStatus = 0;
+                        // Index 4 is a nullable bool, so the client may send null there.
+                        string strResMessage = "";
+                        return Compression.Convert(new Output()
+                        {
+                            ReturnData = GetReservationDetails((Reservations[])((Object[])input.Params)[1],
+                                (ResPrefVWSettings)((Object[])input.Params)[2],
+                                (int)((Object[])input.Params)[3],
+                                (bool?)((Object[])input.Params)[4],
+                                (bool)((Object[])input.Params)[5],
+                                (int)((Object[])input.Params)[6],
+                                (int)((Object[])input.Params)[7],
+                                (ResCallType)((Object[])input.Params)[8],
+                                out resStatus, out strResMessage, strSessionId)
+                                ,
+                            Message = strResMessage,
+                            Status = resStatus
+                        });
+                    case TransMethods.GetProductDetailsForReserveStock:
+                        int stockReservationStatus = 0;
+                        string stockReservationMessage = "";
+                        return Compression.Convert(new Output()
+                        {
+                            ReturnData = GetProductDetailsForReserveStock((Reservations[])((Object[])input.Params)[1],
+                                out stockReservationStatus, out stockReservationMessage, strSessionId)
+                            ,
+                            Message = stockReservationMessage,
+                            Status = stockReservationStatus
+                        });
+                    case TransMethods.DeleteReservationWithDate:
+                        int deleteReservationStatus = 0;
+                        string deleteMessage = "";
+                        return Compression.Convert(new Output()
+                        {
+                            ReturnData = DeleteReservationWithDate((int)((Object[])input.Params)[1], out deleteReservationStatus, out deleteMessage, strSessionId)
+                            ,
+                            Message = deleteMessage,
+                            Status = deleteReservationStatus
+                        });
+
+
+                    case TransMethods.GetStockAllocation:
+                        int resErrorStatus = 0;
+                        string strErrorMessage = "";
+                        return Compression.Convert(new Output()
+                        {
+                            ReturnData = GetStockAllocation((StockAllocation)((Object[])input.Params)[1],
+                                                                            (int)((Object[])input.Params)[2],
+                                                                            out resErrorStatus, out strErrorMessage, strSessionId)
+                                ,
+                            Message = strErrorMessage,
+                            Status = resErrorStatus
+                        });
+
+                    case TransMethods.GetInwardResDetails:
+                        int resInwardStatus = 0;
+                        string strInwResMessage = "";
+                        return Compression.Convert(new Output()
+                        {
+                            ReturnData = GetInwardResDetails((Reservations[])((Object[])input.Params)[1],
+                                (int)((Object[])input.Params)[2],
+                                (bool?)((Object[])input.Params)[3],
+                                (bool)((Object[])input.Params)[4],
+                                (int)((Object[])input.Params)[5],
+                                out resInwardStatus, out strInwResMessage, strSessionId)
+                                ,
+                            Message = strInwResMessage,
+                            Status = resInwardStatus
+                        });
+                    case TransMethods.CancelReservation:
+                        int intStatus = 0;
+                        string strCancelMessage = "";
+                        return Compression.Convert(new Output()
+                        {
+                            ReturnData = CancelReservation((Int64[])((Object[])input.Params)[1],
+                                out intStatus,
+                                out strCancelMessage, strSessionId)
+                                ,
+                            Message = strCancelMessage,
+                            Status = intStatus
+                        });
+                    case TransMethods.PreFetchData:
+                        return Compression.Convert(new Output()
+                        {
+                            ReturnData = PreFetchData((List<IdNamePair>)((Object[])input.Params)[1],
+                                    (int)((Object[])input.Params)[2], strSessionId)
+                        });
+                    case TransMethods.GetReservedStock:
+                        int stockStatus = 0;
+                        string stockMessage = "";
+                        return Compression.Convert(new Output()
+                        {
+                            ReturnData = GetReservedStock((int)((Object[])input.Params)[1], strSessionId),
+                            Message = stockMessage,
+                            Status = stockStatus
+                        });
+
+                    case TransMethods.GetReservedQtyRemaining:
+                        return Compression.Convert(new Output()
+                        {
+                            ReturnData = GetReservedQtyRemaining((long)((Object[])input.Params)[1], (int)((Object[])input.Params)[2], strSessionId)
+                        });
+
+                    case TransMethods.LoadLinkedVouchers:
+                        IdNamePair[] linkedVouchers = LoadLinkedVouchers((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = linkedVouchers });
+
+
+                    case TransMethods.ExportVoucherWizardData:
+                        ExportVoucherWizard exportVoucher = ExportVoucherWizardData((ExportVoucherSettings[])((Object[])input.Params)[1], strSessionId, Convert.ToBoolean(((Object[])input.Params)[2]));
+                        return Compression.Convert(new Output { ReturnData = exportVoucher });
+
+                    case TransMethods.ImportVoucherWizardData:
+                        bool isSavedVoucher = false;
+                        // Only array lengths 2 and 4 are handled. Any other length returns false
+                        // without calling ImportVoucherWizardData. A 2-element array passes 0 for
+                        // both trailing arguments.
+                        if (((Object[])input.Params).Length == 2)
+                        {
+                            isSavedVoucher = false;
+                            isSavedVoucher = ImportVoucherWizardData((ExportVoucherWizard)((Object[])input.Params)[1], strSessionId, 0, 0);
+                        }
+                        else if (((Object[])input.Params).Length == 4)
+                        {
+                            isSavedVoucher = false;
+                            isSavedVoucher = ImportVoucherWizardData((ExportVoucherWizard)((Object[])input.Params)[1], strSessionId, (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3]);
+                        }
+                        return Compression.Convert(new Output { ReturnData = isSavedVoucher });
+
+                    case TransMethods.AuthorizeVoucher:
+                        IdNamePair[] transAuthorize = AuthorizeVoucher((Transactions.DataStructs.Transaction)((Object[])input.Params)[1],
+                                                         (AuthData[])((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = transAuthorize });
+
+                    case TransMethods.RejectVoucher:
+                        RejectVoucher((Transactions.DataStructs.Transaction)((Object[])input.Params)[1], (AuthData[])((Object[])input.Params)[2],
+                                     strSessionId);
+                        return Compression.Convert(new Output());
+
+                    case TransMethods.StopVoucher:
+                        StopVoucher((Transactions.DataStructs.Transaction)((Object[])input.Params)[1],
+                                     (AuthData[])((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output());
+
+                    case TransMethods.LoadVoucherTriggers:
+                        VWVoucherTriggers[] arVoucher = LoadVoucherTriggers((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = arVoucher
+                        });
+
+                    case TransMethods.GetFieldName:
+                        // Convert.ToInt64 lets index 1 arrive as either a boxed int or a boxed
+                        // long.
+                        string[][] strFielsId = GetFieldName(Convert.ToInt64(((Object[])input.Params)[1]), (int)((Object[])input.Params)[2], (int)((Object[])input.Params)[3], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = strFielsId });
+
+                    case TransMethods.GetMasterId:
+                        TransactionMasterMapValues[] FieldToMasterMaps = GetMasterId((string[])((Object[])input.Params)[1], (int)((Object[])input.Params)[2], (Boolean)((Object[])input.Params)[3], (Boolean)((Object[])input.Params)[4], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = FieldToMasterMaps });
+
+                    case TransMethods.GetCurrencyId:
+                        IdNamePair[] currencyIdNamePairs = GetCurrencyId((string[])((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = currencyIdNamePairs });
+
+                    case TransMethods.GetSelectedMasterId:
+                        IdNamePair[] objIdNamePair = GetSelectedMasterId((string[])((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], (Boolean)((Object[])input.Params)[4], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objIdNamePair });
+
+                    case TransMethods.GetAccountType:
+                        var objId = GetAccountType((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objId });
+
+
+                    case TransMethods.GetAccountDetails:
+                        TransBody transBody = GetAccountDetails((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = transBody });
+
+                    case TransMethods.LoadInvoicesFromReturns:
+                        int[] voucherId_s = LoadInvoicesFromReturns((string)((Object[])input.Params)[1], (Boolean)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = voucherId_s });
+
+                    case TransMethods.GetAccountNames:
+                        string accnames = GetAccountNames((int[])((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = accnames });
+
+                    case TransMethods.GetCustomerName:
+                        string customerName = GetCustomerName((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = customerName });
+
+                    case TransMethods.GetRefrenceBalanceAmount:
+                        decimal amount = GetRefrenceBalanceAmount((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = amount });
+
+                    case TransMethods.GetInfoPanelDetails:
+                        VWInfoPanels[] objInfoPanels = GetInfoPanelDetails((int)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objInfoPanels });
+
+                    case TransMethods.GetVariableValue:
+                        var objValues = GetVariableValue(
+                            (Transactions.DataStructs.Transaction)((Object[])input.Params)[1], (VWInfoPanelVariable[])((Object[])input.Params)[2],
+                            (Int32)((Object[])input.Params)[3], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objValues });
+
+                    case TransMethods.GetCOGSDetails:
+                        COGSDetails objCOGSCostItems = GetCOGSDetails(
+                            (Transactions.DataStructs.Transaction)((Object[])input.Params)[1], (Focus.Common.DataStructs.AverageRateType)((Object[])input.Params)[2],
+                            (Int32)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], (Focus.Common.DataStructs.DefaultCurrency)((Object[])input.Params)[5], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = objCOGSCostItems });
+
+                    #endregion Preferences
+
+                    case TransMethods.UpdateServerSettings:
+                        string strServerSettingsMessage = "";
+                        // No session id is passed. The out message is not returned, and the client
+                        // receives an empty Output.
+                        UpdateServerSettings((ServSetting)((Object[])input.Params)[1], out strServerSettingsMessage);
+                        return Compression.Convert(new Output());
+
+                    case TransMethods.GetFilterVoucherTypeId:
+                        // The company id comes from the session and is passed in place of the
+                        // session id.
+                        int filterCompanyId = GetCompanyId(strSessionId);
+                        IdNamePair[] filterVoucherTypes = GetFilterVoucherTypeId((int[])((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2],
+                                                                                (Int32)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], filterCompanyId);
+                        return Compression.Convert(new Output { ReturnData = filterVoucherTypes });
+
+                    case TransMethods.GetSyncVoucherTypes:
+                        IdNamePair syncVoucherTypes = GetSyncVoucherTypes(strSessionId);
+                        return Compression.Convert(new Output { ReturnData = syncVoucherTypes });
+
+                    case TransMethods.ReSyncVoucher:
+                        ReSyncVoucher((IdNamePair[])((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output());
+
+                    case TransMethods.GetProductAccount:
+                        int intProductAccount = GetProductAccount((Int32)((Object[])input.Params)[1], (ProdAccountTypes)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = intProductAccount });
+
+                    case TransMethods.GetExhaustedLinkData:
+                        Links exhaustedLink = GetExhaustedLinkData((Int64)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = exhaustedLink });
+
+                    case TransMethods.GetAllLinkData:
+                        Links[] allLinks = GetAllLinkData((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = allLinks });
+
+                    case TransMethods.UpdatePendingLinkStatus:
+                        string strPendingLinkStatus = UpdatePendingLinkStatus((Links[])((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = strPendingLinkStatus });
+
+                    case TransMethods.VoidRows:
+                        VoucherPostStatus voidRowsStatus = VoidRows((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], (Int32[])((Object[])input.Params)[3],
+                                                                    (Boolean)((Object[])input.Params)[4], (Int32)((Object[])input.Params)[5], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = voidRowsStatus });
+
+                    case TransMethods.DeleteRows:
+                        VoucherPostStatus deleteRowsStatus = DeleteRows((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], (Int32[])((Object[])input.Params)[3],
+                                                                        (Int32)((Object[])input.Params)[4], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = deleteRowsStatus });
+
+                    case TransMethods.CancelVoucher:
+                        VoucherPostStatus cancelVoucherStatus = CancelVoucher((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], (Int32[])((Object[])input.Params)[3],
+                                                                              (Int32)((Object[])input.Params)[4], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = cancelVoucherStatus });
+
+                    case TransMethods.AppendVoucher:
+                        VoucherPostStatus appendVoucherStatus = AppendVoucher((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], (TransBody[])((Object[])input.Params)[3],
+                                                                              (FooterData[])((Object[])input.Params)[4], (Int32)((Object[])input.Params)[5], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = appendVoucherStatus });
+
+                    case TransMethods.GetRemainingToIssue:
+                        TransBody[] remainingToIssue = GetRemainingToIssue((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = remainingToIssue });
+
+                    case TransMethods.GetBinsDisplay:
+                        string strBinsDisplay = GetBinsDisplay((BinsQuantity[])((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = strBinsDisplay });
+
+                    case TransMethods.GetWMSProductDetail:
+                        WMSItemDetail wmsItemDetail = GetWMSProductDetail((Int32)((Object[])input.Params)[1], strSessionId, (Boolean)((Object[])input.Params)[2]);
+                        return Compression.Convert(new Output { ReturnData = wmsItemDetail });
+
+                    case TransMethods.GetWMSLocationDetail:
+                        WMSBinDetail wmsBinDetail = GetWMSLocationDetail((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = wmsBinDetail });
+
+                    case TransMethods.GetWMSSkidDetail:
+                        WMSSkidDetail wmsSkidDetail = GetWMSSkidDetail((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = wmsSkidDetail });
+
+                    case TransMethods.LoadPIO:
+                        PIOData pioData = LoadPIO((String)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = pioData });
+
+                    case TransMethods.DeletePIO:
+                        string strDeletePIO = DeletePIO((String)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = strDeletePIO });
+
+                    case TransMethods.DeleteProductionOrder:
+                        Output objDeleteProductionOrder = new Output();
+                        string strDeleteProductionOrder = string.Empty;
+                        objDeleteProductionOrder.ReturnData = DeleteProductionOrder((string[])((Object[])input.Params)[1], out strDeleteProductionOrder, strSessionId);
+                        objDeleteProductionOrder.Message = strDeleteProductionOrder;
+                        return Compression.Convert(objDeleteProductionOrder);
+
+                    case TransMethods.SavePIO:
+                        string strSavePIO = SavePIO((PIOData)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId, (ProdPreferences)((Object[])input.Params)[3]);
+                        return Compression.Convert(new Output { ReturnData = strSavePIO });
+
+                    case TransMethods.RaisePendingPO:
+                        string strRaisePendingPO = RaisePendingPO((IdNamePair[])((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = strRaisePendingPO });
+
+                    case TransMethods.PendingProductionOrder:
+                        ProductionOrderHeader[] pendingProductionOrders = PendingProductionOrder(strSessionId);
+                        return Compression.Convert(new Output { ReturnData = pendingProductionOrders });
+
+                    case TransMethods.MakeToOrder:
+                        IdNamePair[] makeToOrder = MakeToOrder((ProductionOrderBody[])((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = makeToOrder });
+
+                    case TransMethods.GetMenuId:
+                        int intMenuId = GetMenuId((String)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = intMenuId });
+
+                    case TransMethods.GetBomName:
+                        string strBomName = GetBomName((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = strBomName });
+
+                    case TransMethods.GetProductionOrderDataForIssue:
+                        // Conversions through Convert let the client send any numeric type for the
+                        // id and quantity. The list at index 3 is a direct cast.
+                        ProductionReturnData issueData = GetProductionOrderDataForIssue(Convert.ToInt64(((Object[])input.Params)[1]), Convert.ToDecimal(((Object[])input.Params)[2]),
+                                                                                        (List<IdNamePair>)((Object[])input.Params)[3], Convert.ToBoolean(((Object[])input.Params)[4]), strSessionId);
+                        return Compression.Convert(new Output { ReturnData = issueData });
+
+                    case TransMethods.GetProductionOrderDataForIssueProcessWise:
+                        ProductionReturnData issueDataProcessWise = GetProductionOrderDataForIssueProcessWise(Convert.ToInt64(((Object[])input.Params)[1]), Convert.ToInt32(((Object[])input.Params)[2]),
+                                                                                        Convert.ToDecimal(((Object[])input.Params)[3]), (List<IdNamePair>)((Object[])input.Params)[4],
+                                                                                        Convert.ToBoolean(((Object[])input.Params)[5]), strSessionId);
+                        return Compression.Convert(new Output { ReturnData = issueDataProcessWise });
+
+                    case TransMethods.GetCostPercentageForOutPutProducts:
+                        List<ProdOutPutCostingPerData> costPercentages = GetCostPercentageForOutPutProducts(Convert.ToInt64(((Object[])input.Params)[1]), Convert.ToInt32(((Object[])input.Params)[2]), strSessionId);
+                        return Compression.Convert(new Output { ReturnData = costPercentages });
+
+                    case TransMethods.GetProductionOrderDataForReciept:
+                        object[] recieptData = GetProductionOrderDataForReciept(Convert.ToInt64(((Object[])input.Params)[1]), Convert.ToDecimal(((Object[])input.Params)[2]),
+                                                                                (ProdPreferences)((Object[])input.Params)[3], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = recieptData });
+
+                    case TransMethods.GetProductionOrderDataForRecieptProcessWise:
+                        object[] recieptDataProcessWise = GetProductionOrderDataForRecieptProcessWise(Convert.ToInt64(((Object[])input.Params)[1]), Convert.ToInt32(((Object[])input.Params)[2]),
+                                                                                Convert.ToDecimal(((Object[])input.Params)[3]), (ProdPreferences)((Object[])input.Params)[4], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = recieptDataProcessWise });
+
+                    case TransMethods.SaveProductionOrder:
+                        ProdPreferences prodPreferences = null;
+                        // Production preferences are passed only when the array has exactly 6
+                        // elements, and null otherwise. Index 4, the alternatives list, is always
+                        // read.
+                        if (((Object[])input.Params).Length == 6)
+                        {
+                            prodPreferences = (ProdPreferences)((Object[])input.Params)[5];
+                        }
+                        IdNamePair savedProductionOrder = SaveProductionOrder((ProductionOrderHeader)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Boolean)((Object[])input.Params)[3],
+                                                                              strSessionId, (List<ProductionOrderAlternative>)((Object[])input.Params)[4], prodPreferences);
+                        return Compression.Convert(new Output { ReturnData = savedProductionOrder });
+
+                    case TransMethods.LoadProductionOrderAlternative:
+                        List<ProductionOrderAlternative> productionOrderAlternatives = LoadProductionOrderAlternative((Int64)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = productionOrderAlternatives });
+
+                    case TransMethods.LoadProductionOrder:
+                        ProductionOrderHeader productionOrder = LoadProductionOrder((String)((Object[])input.Params)[1], (Boolean)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = productionOrder });
+
+                    case TransMethods.SearchPIRDocno:
+                        POIdName[] pirDocNos = SearchPIRDocno((String)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = pirDocNos });
+
+                    case TransMethods.SearchProductionOrder:
+                        POIdName[] productionOrderNos = SearchProductionOrder((String)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = productionOrderNos });
+
+                    case TransMethods.ExportProductionOrder:
+                        string strExportPOMessage = string.Empty;
+                        SyncStatus exportPOStatus = ExportProductionOrder((AdvanceFilterQuery[])((Object[])input.Params)[1],
+                                                                 (Int32)((Object[])input.Params)[2],
+                                                                 (Int32)((Object[])input.Params)[3],
+                                                                 (Int32)((Object[])input.Params)[4],
+                                                                 (Int32)((Object[])input.Params)[5],
+                                                                 (Int32)((Object[])input.Params)[6],
+                                                                 (Int32)((Object[])input.Params)[7],
+                                                                 (SyncStatus)((Object[])input.Params)[8],
+                                                                 (Int32)((Object[])input.Params)[9],
+                                                                 (String)((Object[])input.Params)[10],
+                                                                 (String)((Object[])input.Params)[11],
+                                                                 (Int64)((Object[])input.Params)[12], out strExportPOMessage, strSessionId);
+                        return Compression.Convert(new Output { Message = strExportPOMessage, ReturnData = exportPOStatus });
+
+                    case TransMethods.ImportProductionOrder:
+                        string strImportPOMessage = string.Empty;
+                        List<MasterIdCollection> lstImportPOMasterIds = new List<MasterIdCollection>();
+                        int intImportPOCount = 0;
+                        SyncStatus importPOStatus = ImportProductionOrder(strSessionId, (Boolean)((Object[])input.Params)[1], (String)((Object[])input.Params)[2],
+                                                                          ref lstImportPOMasterIds, out intImportPOCount, out strImportPOMessage);
+                        return Compression.Convert(new Output { Message = strImportPOMessage, ReturnData = importPOStatus });
+
+                    case TransMethods.SaveDocumentSet:
+                        string strSaveDocumentSet = SaveDocumentSet((DocumentSetHeader)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = strSaveDocumentSet });
+
+                    case TransMethods.LoadDocumentSet:
+                        DocumentSetHeader documentSet = LoadDocumentSet((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = documentSet });
+
+                    case TransMethods.LoadAllDocumentSet:
+                        IdNamePair[] allDocumentSets = LoadAllDocumentSet((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = allDocumentSets });
+
+                    case TransMethods.DeleteDocumentSet:
+                        string strDeleteDocumentSet = DeleteDocumentSet((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = strDeleteDocumentSet });
+
+                    case TransMethods.CheckRMAUsage:
+                        bool[] rmaUsage = CheckRMAUsage((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (string[])((Object[])input.Params)[3],
+                                                        (Int32)((Object[])input.Params)[4], (Int32)((Object[])input.Params)[5], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = rmaUsage });
+
+                    case TransMethods.PostExchgRateFlux:
+                        string[] exchgRateFlux = PostExchgRateFlux((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3],
+                                                                   (IdNamePair[])((Object[])input.Params)[4], (Boolean)((Object[])input.Params)[5], (Int32)((Object[])input.Params)[6],
+                                                                   (Int32)((Object[])input.Params)[7], (IdNamePair[])((Object[])input.Params)[8], (Int32)((Object[])input.Params)[9],
+                                                                   (Boolean)((Object[])input.Params)[10], (Boolean)((Object[])input.Params)[11], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = exchgRateFlux });
+
+                    case TransMethods.LoadExtraHeaderFldsByBodyId:
+                        Transactions.DataStructs.Transaction extraHeaderTran = LoadExtraHeaderFldsByBodyId((Int64)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = extraHeaderTran });
+
+                    case TransMethods.LoadFooterData:
+                        int footerScreenId = -1;
+                        // The screen id defaults to -1 when index 2 is absent.
+                        if (((Object[])input.Params).Length > 2)
+                        {
+                            footerScreenId = (Int32)((Object[])input.Params)[2];
+                        }
+                        FooterData[] footerData = LoadFooterData((Int32)((Object[])input.Params)[1], strSessionId, footerScreenId);
+                        return Compression.Convert(new Output { ReturnData = footerData });
+
+                    case TransMethods.AuthorizeVouchers:
+                        return Compression.Convert(new Output { ReturnData = AuthorizeVouchers((Int32)((Object[])input.Params)[1], (Int32[])((Object[])input.Params)[2], (String)((Object[])input.Params)[3], strSessionId) });
+
+                    case TransMethods.AuthorizeVouchersByNo:
+                        AuthorizeVouchers((Int32)((Object[])input.Params)[1], (string[])((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output());
+
+                    case TransMethods.RejectVouchers:
+                        RejectVouchers((Int32)((Object[])input.Params)[1], (Int32[])((Object[])input.Params)[2], (String)((Object[])input.Params)[3], strSessionId);
+                        return Compression.Convert(new Output());
+
+                    case TransMethods.RejectVouchersByNo:
+                        RejectVouchers((Int32)((Object[])input.Params)[1], (string[])((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output());
+
+                    case TransMethods.StopVouchers:
+                        StopVouchers((Int32)((Object[])input.Params)[1], (Int32[])((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output());
+
+                    case TransMethods.StopVouchersByNo:
+                        StopVouchers((Int32)((Object[])input.Params)[1], (string[])((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output());
+
+                    case TransMethods.SuspendVouchers:
+                        return Compression.Convert(new Output { ReturnData = SuspendVouchers((Int32)((Object[])input.Params)[1], (Int32[])((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId) });
+
+                    case TransMethods.CanChangeTag:
+                        bool canChangeTag = CanChangeTag((Byte)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = canChangeTag });
+
+                    case TransMethods.ChangeTag:
+                        bool isTagChanged = ChangeTag((Byte)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = isTagChanged });
+
+                    case TransMethods.CheckTransaction:
+                        bool[] checkTransaction = CheckTransaction((AdvanceFilterQuery[])((Object[])input.Params)[1], (Transactions.DataStructs.Transaction)((Object[])input.Params)[2],
+                                                                   ((Object[])input.Params).Length > 3 ? Convert.ToBoolean(((Object[])input.Params)[3]) : false, strSessionId);
+                        return Compression.Convert(new Output { ReturnData = checkTransaction });
+
+                    case TransMethods.GetMaxLevelOfMaster:
+                        // Index 2 is optional and defaults to 0.
+                        return Compression.Convert(new Output { ReturnData = GetMaxLevelOfMaster((Int32)((Object[])input.Params)[1], ((Object[])input.Params).Length > 2 ? (Int32)((Object[])input.Params)[2] : 0, strSessionId) });
+
+                    case TransMethods.GetLevelWiseMasters:
+                        return Compression.Convert(new Output { ReturnData = GetLevelWiseMasters((Int32)((Object[])input.Params)[1], (Int32[])((Object[])input.Params)[2], (Int32[])((Object[])input.Params)[3], strSessionId) });
+
+                    case TransMethods.GetSetsDetails:
+                        return Compression.Convert(new Output { ReturnData = GetSetsDetails((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], strSessionId) });
+
+                    case TransMethods.IncrementPrintCount:
+                        return Compression.Convert(new Output { ReturnData = IncrementPrintCount((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId) });
+
+                    case TransMethods.IncrementEmailCount:
+                        Output objEmailCount = new Output();
+                        IncrementEmailCount((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3],
+                                            (String)((Object[])input.Params)[4], (Int32)((Object[])input.Params)[5], (Int32)((Object[])input.Params)[6], strSessionId);
+                        return Compression.Convert(objEmailCount);
+
+                    case TransMethods.IncrementPrintEmailCount:
+                        Output objPrintEmailCount = new Output();
+                        IncrementPrintEmailCount((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3],
+                                                 (String)((Object[])input.Params)[4], (Int32)((Object[])input.Params)[5], (Int32)((Object[])input.Params)[6], strSessionId);
+                        return Compression.Convert(objPrintEmailCount);
+
+                    case TransMethods.LoadEmailsSent:
+                        return Compression.Convert(new Output { ReturnData = LoadEmailsSent((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.OpenCloseLinks:
+                        return Compression.Convert(new Output { ReturnData = OpenCloseLinks((Int64[])((Object[])input.Params)[1], (Boolean)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], strSessionId) });
+
+                    case TransMethods.GetNextAuthUsers:
+                        return Compression.Convert(new Output { ReturnData = GetNextAuthUsers((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.LoadLinkMasterFields:
+                        return Compression.Convert(new Output { ReturnData = LoadLinkMasterFields((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.GetOrderRate:
+                        return Compression.Convert(new Output { ReturnData = GetOrderRate((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId) });
+
+                    case TransMethods.GetRemainingProdQty:
+                        Output objRemainingProdQty = new Output();
+                        // An array of exactly 3 elements takes the plain quantity call. Any other
+                        // length takes the process-wise call, which also reads index 3, so a
+                        // 2-element array throws.
+                        if (((Object[])input.Params).Length == 3)
+                        {
+                            objRemainingProdQty.ReturnData = GetRemainingProdQty((Int32)((Object[])input.Params)[1], Convert.ToInt64(((Object[])input.Params)[2]), strSessionId);
+                        }
+                        else
+                        {
+                            objRemainingProdQty.ReturnData = GetRemainingProdQtyProcessWise((Int32)((Object[])input.Params)[1], Convert.ToInt64(((Object[])input.Params)[2]), (Int32)((Object[])input.Params)[3], strSessionId);
+                        }
+                        return Compression.Convert(objRemainingProdQty);
+
+                    case TransMethods.GetNextChequeNo:
+                        return Compression.Convert(new Output { ReturnData = GetNextChequeNo((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetNextChequeNoSeries:
+                        return Compression.Convert(new Output { ReturnData = GetNextChequeNoSeries((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.IsChequeValid:
+                        return Compression.Convert(new Output { ReturnData = IsChequeValid((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId) });
+
+                    case TransMethods.GetSqlFnValue:
+                        bool blnSqlFnFlag = false;
+                        // The trailing flag at index 4 is optional, defaults to false and is read
+                        // through Convert.ToBoolean.
+                        if (((Object[])input.Params).Length > 4)
+                        {
+                            blnSqlFnFlag = Convert.ToBoolean(((Object[])input.Params)[4]);
+                        }
+                        return Compression.Convert(new Output { ReturnData = GetSqlFnValue((Transactions.DataStructs.Transaction)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], blnSqlFnFlag, strSessionId) });
+
+                    case TransMethods.GetSqlFnValueString:
+                        return Compression.Convert(new Output { ReturnData = GetSqlFnValueString((Transactions.DataStructs.Transaction)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId) });
+
+                    case TransMethods.GetMastersData:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = GetMastersData((Int32)((Object[])input.Params)[1], (GroupType)((Object[])input.Params)[2], (String)((Object[])input.Params)[3],
+                                                        (Int16)((Object[])input.Params)[4], (String)((Object[])input.Params)[5], (String)((Object[])input.Params)[6],
+                                                        (Byte)((Object[])input.Params)[7], (Int32)((Object[])input.Params)[8], (Int32)((Object[])input.Params)[9],
+                                                        (Int32)((Object[])input.Params)[10], (Boolean)((Object[])input.Params)[11], strSessionId)
+                        });
+
+                    case TransMethods.GetUnitsData:
+                        return Compression.Convert(new Output { ReturnData = GetUnitsData((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int16)((Object[])input.Params)[3], (String)((Object[])input.Params)[4], strSessionId) });
+
+                    case TransMethods.GetMastersDataByName:
+                        Output objMastersData = new Output();
+                        string strMastersDataFilter = string.Empty;
+                        // The filter at index 7 is optional and defaults to an empty string. This
+                        // case calls the string-keyed GetMastersData overload.
+                        if (((Object[])input.Params).Length > 7)
+                        {
+                            strMastersDataFilter = (String)((Object[])input.Params)[7];
+                        }
+                        objMastersData.ReturnData = GetMastersData((String)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], (String)((Object[])input.Params)[3],
+                                                                   (String)((Object[])input.Params)[4], (Int16)((Object[])input.Params)[5], (String)((Object[])input.Params)[6],
+                                                                   strMastersDataFilter, strSessionId);
+                        return Compression.Convert(objMastersData);
+
+                    case TransMethods.GetAlertDetail:
+                        return Compression.Convert(new Output { ReturnData = GetAlertDetail((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetMasterHierarchy:
+                        return Compression.Convert(new Output { ReturnData = GetMasterHierarchy((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.GetDependantMasters:
+                        return Compression.Convert(new Output { ReturnData = GetDependantMasters((Int32[])((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetLocalCurrencyDetails:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = GetLocalCurrencyDetails((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3],
+                                                                 (Int32)((Object[])input.Params)[4], (Int64)((Object[])input.Params)[5], strSessionId)
+                        });
+
+                    case TransMethods.GetCurrencyDetails:
+                        return Compression.Convert(new Output { ReturnData = GetCurrencyDetails((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.TransBalancesToPnL:
+                        return Compression.Convert(new Output { ReturnData = TransBalancesToPnL((Int32[])((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], strSessionId) });
+
+                    case TransMethods.RepostCogs:
+                        return Compression.Convert(new Output { ReturnData = RepostCogs((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.DeleteVoucherRule:
+                        int intDeleteVoucherRule = DeleteVoucherRule((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = intDeleteVoucherRule });
+
+                    case TransMethods.CheckForValidRMA:
+                        Output objValidRMA = new Output();
+                        // The overload is chosen by the runtime type name of index 3. Exactly
+                        // "String[]" selects the array form, and any other value is cast to a
+                        // single string. Index 3 must not be null, because GetType is called on
+                        // it.
+                        if (((Object[])input.Params)[3].GetType().Name == "String[]")
+                        {
+                            objValidRMA.ReturnData = CheckForValidRMA((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (string[])((Object[])input.Params)[3],
+                                                                      (Int32)((Object[])input.Params)[4], (Int32)((Object[])input.Params)[5], (Int64)((Object[])input.Params)[6], strSessionId);
+                        }
+                        else
+                        {
+                            objValidRMA.ReturnData = CheckForValidRMA((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (String)((Object[])input.Params)[3],
+                                                                      (Int32)((Object[])input.Params)[4], (Int32)((Object[])input.Params)[5], (Int64)((Object[])input.Params)[6], strSessionId);
+                        }
+                        return Compression.Convert(objValidRMA);
+
+                    case TransMethods.MarkConverted:
+                        return Compression.Convert(new Output { ReturnData = MarkConverted((Int64[])((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetVoucherCountsByAcc:
+                        return Compression.Convert(new Output { ReturnData = GetVoucherCountsByAcc((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetAllDocFields:
+                        return Compression.Convert(new Output { ReturnData = GetAllDocFields((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetAllVoucherSettings:
+                        return Compression.Convert(new Output { ReturnData = GetAllVoucherSettings(strSessionId) });
+
+                    case TransMethods.GetRFIDData:
+                        // Index 1 must not be null, because ToString is called on it.
+                        return Compression.Convert(new Output { ReturnData = GetRFIDData(((Object[])input.Params)[1].ToString(), strSessionId) });
+
+                    case TransMethods.CheckForValidBatch:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = CheckForValidBatch((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3],
+                                                            (Int32)((Object[])input.Params)[4], (Int64)((Object[])input.Params)[5], (Decimal)((Object[])input.Params)[6],
+                                                            (String)((Object[])input.Params)[7], strSessionId)
+                        });
+
+                    case TransMethods.GetBatchDetails:
+                        Output objBatchDetails = new Output();
+                        // With more than 7 elements, indices 6 and 7 are passed. Otherwise 0 and
+                        // an empty string are used, the same defaults GetBatchWiseData uses when
+                        // resolving batch ids.
+                        if (((Object[])input.Params).Length > 7)
+                        {
+                            objBatchDetails.ReturnData = GetBatchDetails((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3],
+                                                                         (String)((Object[])input.Params)[4], (Int32)((Object[])input.Params)[5], strSessionId,
+                                                                         (Int32)((Object[])input.Params)[6], (String)((Object[])input.Params)[7]);
+                        }
+                        else
+                        {
+                            objBatchDetails.ReturnData = GetBatchDetails((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3],
+                                                                         (String)((Object[])input.Params)[4], (Int32)((Object[])input.Params)[5], strSessionId, 0, "");
+                        }
+                        return Compression.Convert(objBatchDetails);
+
+                    case TransMethods.SkidIdExists:
+                        return Compression.Convert(new Output { ReturnData = SkidIdExists((String)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.SaveBatchCodeGeneration:
+                        return Compression.Convert(new Output { ReturnData = SaveBatchCodeGeneration((BatchCodeGeneration[])((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.LoadBatchCodeGeneration:
+                        return Compression.Convert(new Output { ReturnData = LoadBatchCodeGeneration(strSessionId) });
+
+                    case TransMethods.CheckStock:
+                        return Compression.Convert(new Output { ReturnData = CheckStock((Transactions.DataStructs.Transaction)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.MenuIndexUpdate:
+                        return Compression.Convert(new Output { ReturnData = MenuIndexUpdate((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.LoadDefaultLayoutForVoucher:
+                        return Compression.Convert(new Output { ReturnData = LoadDefaultLayoutForVoucher((LayoutFromMasterInput)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.EnableWMS:
+                        return Compression.Convert(new Output { ReturnData = EnableWMS(strSessionId) });
+
+                    case TransMethods.LoadPartialTrans:
+                        return Compression.Convert(new Output { ReturnData = LoadPartialTrans((Int32[])((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.LoadPartialTransByIds:
+                        return Compression.Convert(new Output { ReturnData = LoadPartialTrans((IdNamePair[])((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetLinkTransactionId:
+                        return Compression.Convert(new Output { ReturnData = GetLinkTransactionId((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int64)((Object[])input.Params)[3], strSessionId) });
+
+                    case TransMethods.UnloadVoucher:
+                        Output objUnloadVoucher = new Output();
+                        int intUnloadCompanyId = 0;
+                        // The company id defaults to 0 when index 2 is absent.
+                        if (((Object[])input.Params).Length > 2)
+                        {
+                            intUnloadCompanyId = (Int32)((Object[])input.Params)[2];
+                        }
+                        UnloadVoucher((Int32)((Object[])input.Params)[1], strSessionId, intUnloadCompanyId);
+                        return Compression.Convert(objUnloadVoucher);
+
+                    case TransMethods.CheckCreditLimit:
+                        return Compression.Convert(new Output { ReturnData = CheckCreditLimit((Transactions.DataStructs.Transaction)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetCreditLimitRemaining:
+                        return Compression.Convert(new Output { ReturnData = GetCreditLimitRemaining((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId) });
+
+                    case TransMethods.CanReturnCheque:
+                        return Compression.Convert(new Output { ReturnData = CanReturnCheque((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], Convert.ToBoolean(((Object[])input.Params)[3]), strSessionId) });
+
+                    case TransMethods.GetMasterNameFieldId:
+                        return Compression.Convert(new Output { ReturnData = GetMasterNameFieldId((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetVoucherDates:
+                        return Compression.Convert(new Output { ReturnData = GetVoucherDates((Int32[])((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetExchRateForLocalCurr:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = GetExchRateForLocalCurr((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3],
+                                                                 (Int32)((Object[])input.Params)[4], (Int32)((Object[])input.Params)[5], strSessionId)
+                        });
+
+                    case TransMethods.CheckValidCarton:
+                        return Compression.Convert(new Output { ReturnData = CheckValidCarton((String)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetDataForOutwardCarton:
+                        return Compression.Convert(new Output { ReturnData = GetDataForOutwardCarton((String)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetDataForInwardCarton:
+                        return Compression.Convert(new Output { ReturnData = GetDataForInwardCarton((String)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.SaveHoldStock:
+                        return Compression.Convert(new Output { ReturnData = SaveHoldStock((HoldStock[])((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.LoadHoldStock:
+                        return Compression.Convert(new Output { ReturnData = LoadHoldStock((HoldStockInput)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.UpdateHoldStatus:
+                        return Compression.Convert(new Output { ReturnData = UpdateHoldStatus((IdNamePair[])((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.CheckFixedAssestsTagUsed:
+                        return Compression.Convert(new Output { ReturnData = CheckFixedAssestsTagUsed((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetEmailIds:
+                        return Compression.Convert(new Output { ReturnData = GetEmailIds((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.GetDefaultEmails:
+                        return Compression.Convert(new Output { ReturnData = GetDefaultEmails((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.CheckOverdueBills:
+                        return Compression.Convert(new Output { ReturnData = CheckOverdueBills((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId) });
+
+                    case TransMethods.GetOtherWarehouse:
+                        return Compression.Convert(new Output { ReturnData = GetOtherWarehouse((Int32[])((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetAdjustedBillsNos:
+                        return Compression.Convert(new Output { ReturnData = GetAdjustedBillsNos((Int32)((Object[])input.Params)[1], (Boolean)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.GetAlternateItems:
+                        return Compression.Convert(new Output { ReturnData = GetAlternateItems((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], strSessionId) });
+
+                    case TransMethods.GetOngoingRepost:
+                        return Compression.Convert(new Output { ReturnData = GetOngoingRepost(strSessionId) });
+
+                    case TransMethods.GetUpdateCogsDate:
+                        return Compression.Convert(new Output { ReturnData = GetUpdateCogsDate(strSessionId) });
+
+                    case TransMethods.UpdateBinSkidAfterMove:
+                        Output objBinSkidAfterMove = new Output();
+                        // Index 7 is optional. When the array has fewer than 8 elements, -1 is
+                        // passed in its place.
+                        if (((Object[])input.Params).Length >= 8)
+                        {
+                            UpdateBinSkidAfterMove((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32[])((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4],
+                                                   (Int32)((Object[])input.Params)[5], (Int32[])((Object[])input.Params)[6], (Int32)((Object[])input.Params)[7], strSessionId);
+                        }
+                        else
+                        {
+                            UpdateBinSkidAfterMove((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32[])((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4],
+                                                   (Int32)((Object[])input.Params)[5], (Int32[])((Object[])input.Params)[6], -1, strSessionId);
+                        }
+                        return Compression.Convert(objBinSkidAfterMove);
+
+                    case TransMethods.CanReservedStockBeMoved:
+                        return Compression.Convert(new Output { ReturnData = CanReservedStockBeMoved((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32[])((Object[])input.Params)[3], strSessionId) });
+
+                    case TransMethods.GetPendingLinkValue:
+                        return Compression.Convert(new Output { ReturnData = GetPendingLinkValue((Int64)((Object[])input.Params)[1], (Int64)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId) });
+
+                    case TransMethods.GetMaxNoForForeCast:
+                        return Compression.Convert(new Output { ReturnData = GetMaxNoForForeCast((String)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetForeCastDtls:
+                        return Compression.Convert(new Output { ReturnData = GetForeCastDtls((String)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.SaveForeCastData:
+                        return Compression.Convert(new Output { ReturnData = SaveForeCastData((ForecastHeader)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.DeleteForeCastData:
+                        return Compression.Convert(new Output { ReturnData = DeleteForeCastData((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.SearchForecast:
+                        return Compression.Convert(new Output { ReturnData = SearchForecast((String)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], (DateTime)((Object[])input.Params)[4], strSessionId) });
+
+                    #region QC
+
+                    case TransMethods.GetMaxNoForQCTestDef:
+                        return Compression.Convert(new Output { ReturnData = GetMaxNoForQCTestDef((String)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetQCTestDefDtls:
+                        Output objQCTestDefDtls = new Output();
+                        string strQCTestDefMessage = string.Empty;
+                        // Index 5 seeds the record count passed by ref. The count the call leaves
+                        // there comes back in Status, next to the message from the out argument.
+                        int intQCTestDefRecords = (Int32)((Object[])input.Params)[5];
+                        objQCTestDefDtls.ReturnData = GetQCTestDefDtls((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], out strQCTestDefMessage,
+                                                                       (RecordOrder)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], ref intQCTestDefRecords, strSessionId);
+                        objQCTestDefDtls.Message = strQCTestDefMessage;
+                        objQCTestDefDtls.Status = intQCTestDefRecords;
+                        return Compression.Convert(objQCTestDefDtls);
+
+                    case TransMethods.SaveQCTestDefDtls:
+                        Output objSaveQCTestDef = new Output();
+                        string strSaveQCTestDefMessage = string.Empty;
+                        objSaveQCTestDef.ReturnData = SaveQCTestDefDtls((TestDefinitionHeader)((Object[])input.Params)[1], out strSaveQCTestDefMessage, strSessionId);
+                        objSaveQCTestDef.Message = strSaveQCTestDefMessage;
+                        return Compression.Convert(objSaveQCTestDef);
+
+                    case TransMethods.DeleteQCTestDefDtls:
+                        Output objDeleteQCTestDef = new Output();
+                        string strDeleteQCTestDefMessage = string.Empty;
+                        objDeleteQCTestDef.ReturnData = DeleteQCTestDefDtls((List<TestDefinitionHeader>)((Object[])input.Params)[1], out strDeleteQCTestDefMessage, strSessionId);
+                        objDeleteQCTestDef.Message = strDeleteQCTestDefMessage;
+                        return Compression.Convert(objDeleteQCTestDef);
+
+                    case TransMethods.CheckTestNameExists:
+                        return Compression.Convert(new Output { ReturnData = CheckTestNameExists((String)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetMaxNoForQCRequisition:
+                        return Compression.Convert(new Output { ReturnData = GetMaxNoForQCRequisition((String)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.QCGetRequisitionDtls:
+                        Output objQCRequisitionDtls = new Output();
+                        string strQCRequisitionMessage = string.Empty;
+                        // Same paging pattern as GetQCTestDefDtls, with one extra Int32 at index 6
+                        // passed after the session id.
+                        int intQCRequisitionRecords = (Int32)((Object[])input.Params)[5];
+                        objQCRequisitionDtls.ReturnData = QCGetRequisitionDtls((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], out strQCRequisitionMessage,
+                                                                               (RecordOrder)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], ref intQCRequisitionRecords,
+                                                                               strSessionId, (Int32)((Object[])input.Params)[6]);
+                        objQCRequisitionDtls.Message = strQCRequisitionMessage;
+                        objQCRequisitionDtls.Status = intQCRequisitionRecords;
+                        return Compression.Convert(objQCRequisitionDtls);
+
+                    case TransMethods.SaveQcRequisitionData:
+                        return Compression.Convert(new Output { ReturnData = SaveQcRequisitionData((QcRequisitionHeader)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.DeleteQCRequisitionData:
+                        Output objDeleteQCRequisition = new Output();
+                        string strDeleteQCRequisitionMessage = string.Empty;
+                        objDeleteQCRequisition.ReturnData = DeleteQCRequisitionData((List<QcRequisitionHeader>)((Object[])input.Params)[1], out strDeleteQCRequisitionMessage, strSessionId);
+                        objDeleteQCRequisition.Message = strDeleteQCRequisitionMessage;
+                        return Compression.Convert(objDeleteQCRequisition);
+
+                    case TransMethods.SaveRequisionSetting:
+                        return Compression.Convert(new Output { ReturnData = SaveRequisionSetting((RequisionSettings)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.LoadRequisionSetting:
+                        return Compression.Convert(new Output { ReturnData = LoadRequisionSetting((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId) });
+
+                    case TransMethods.LoadRequisionSettingsBasedOnProduct:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = LoadRequisionSettingsBasedOnProduct((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3],
+                                                                             (String)((Object[])input.Params)[4], (Int64)((Object[])input.Params)[5], strSessionId)
+                        });
+
+                    case TransMethods.LoadVoucherDataToPrint:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = LoadVoucherDataToPrint((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (String)((Object[])input.Params)[3],
+                                                                (Int64)((Object[])input.Params)[4], (VWVoucherFields[])((Object[])input.Params)[5], strSessionId)
+                        });
+
+                    case TransMethods.LoadQCEnabledVocherTypes:
+                        return Compression.Convert(new Output { ReturnData = LoadQCEnabledVocherTypes(strSessionId) });
+
+                    case TransMethods.LoadExistingProductsOnTestSelection:
+                        return Compression.Convert(new Output { ReturnData = LoadExistingProductsOnTestSelection((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.LoadGroupProducts:
+                        return Compression.Convert(new Output { ReturnData = LoadGroupProducts((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.SaveMapTestToProduct:
+                        return Compression.Convert(new Output { ReturnData = SaveMapTestToProduct((List<QCMapTestToProduct>)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.DeleteQCMapProduct:
+                        return Compression.Convert(new Output { ReturnData = DeleteQCMapProduct((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetMaxNoForSampleCheck:
+                        return Compression.Convert(new Output { ReturnData = GetMaxNoForSampleCheck((String)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetQCSampleCheckData:
+                        Output objQCSampleCheck = new Output();
+                        string strQCSampleCheckMessage = string.Empty;
+                        // Index 5 seeds the by-ref record count, and its final value is returned
+                        // in Status.
+                        int intQCSampleCheckRecords = (Int32)((Object[])input.Params)[5];
+                        objQCSampleCheck.ReturnData = GetQCSampleCheckData((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], out strQCSampleCheckMessage,
+                                                                           (RecordOrder)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], ref intQCSampleCheckRecords, strSessionId);
+                        objQCSampleCheck.Message = strQCSampleCheckMessage;
+                        objQCSampleCheck.Status = intQCSampleCheckRecords;
+                        return Compression.Convert(objQCSampleCheck);
+
+                    case TransMethods.GetQcSampleCheckParamData:
+                        return Compression.Convert(new Output { ReturnData = GetQcSampleCheckParamData((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.SaveQcSampleCheckData:
+                        return Compression.Convert(new Output { ReturnData = SaveQcSampleCheckData((QcSampleCheckHeader)((Object[])input.Params)[1], (List<int>)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.DeleteQCSampleCheckData:
+                        Output objDeleteQCSampleCheck = new Output();
+                        string strDeleteQCSampleCheckMessage = string.Empty;
+                        objDeleteQCSampleCheck.ReturnData = DeleteQCSampleCheckData((List<IdNamePair>)((Object[])input.Params)[1], out strDeleteQCSampleCheckMessage, strSessionId);
+                        objDeleteQCSampleCheck.Message = strDeleteQCSampleCheckMessage;
+                        return Compression.Convert(objDeleteQCSampleCheck);
+
+                    case TransMethods.GetQcRequistionTestStatusData:
+                        return Compression.Convert(new Output { ReturnData = GetQcRequistionTestStatusData((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    #endregion QC
+
+                    #region MRP Planning
+
+                    case TransMethods.GetReleaseProductionOrderData:
+                        return Compression.Convert(new Output { ReturnData = GetReleaseProductionOrderData((Int64)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetReleasePrefPOData:
+                        return Compression.Convert(new Output { ReturnData = GetReleasePrefPOData((Int64)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.SaveReleaseProductionOrderData:
+                        Output objReleaseProductionOrder = new Output();
+                        // The message and data array are seeded from indices 3 and 2 and passed by
+                        // ref. Only the method result goes back to the client; their updated
+                        // values are not returned.
+                        string strReleaseMessage = (String)((Object[])input.Params)[3];
+                        string[] arReleaseData = (string[])((Object[])input.Params)[2];
+                        objReleaseProductionOrder.ReturnData = SaveReleaseProductionOrderData((Param)((Object[])input.Params)[1], ref arReleaseData, ref strReleaseMessage,
+                                                                                              (Int32)((Object[])input.Params)[4], strSessionId);
+                        return Compression.Convert(objReleaseProductionOrder);
+
+                    case TransMethods.CheckIfProcurementIsDoneForPO:
+                        return Compression.Convert(new Output { ReturnData = CheckIfProcurementIsDoneForPO((Int64)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetMRPDocsData:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = GetMRPDocsData((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3],
+                                                        (Int32)((Object[])input.Params)[4], (Int32)((Object[])input.Params)[5], (Int32)((Object[])input.Params)[6],
+                                                        (List<FocusTags>)((Object[])input.Params)[7], (Int32)((Object[])input.Params)[8], (Int32)((Object[])input.Params)[9],
+                                                        strSessionId, (Int32)((Object[])input.Params)[10])
+                        });
+
+                    case TransMethods.GetProductsPolicyInfo:
+                        return Compression.Convert(new Output { ReturnData = GetProductsPolicyInfo((String)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.MRPRaisePO:
+                        return Compression.Convert(new Output { ReturnData = MRPRaisePO((List<MRPOrdersToRaise>)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.MRPSavePIOForBOMandPRT:
+                        return Compression.Convert(new Output { ReturnData = MRPSavePIOForBOMandPRT((List<MRPPRTBOMData>)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.MRPGetProductionDetails:
+                        return Compression.Convert(new Output { ReturnData = MRPGetProductionDetails((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.MRPSaveIssueToProductionNew:
+                        return Compression.Convert(new Output { ReturnData = MRPSaveIssueToProductionNew((List<MRPIssToProd>)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.UpdatePDRQuantity:
+                        Output objUpdatePDRQuantity = new Output();
+                        UpdatePDRQuantity((Int32)((Object[])input.Params)[1], (Decimal)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId);
+                        // ReturnData is the constant 1 once UpdatePDRQuantity returns. Any failure
+                        // other than an invalid session propagates as an exception, so 1 only
+                        // means the call completed.
+                        objUpdatePDRQuantity.ReturnData = 1;
+                        return Compression.Convert(objUpdatePDRQuantity);
+
+                    case TransMethods.UpdateMRPDoneStatus:
+                        Output objUpdateMRPDoneStatus = new Output();
+                        UpdateMRPDoneStatus((Int64)((Object[])input.Params)[1], strSessionId);
+                        // As with UpdatePDRQuantity, 1 means only that the call returned without
+                        // throwing.
+                        objUpdateMRPDoneStatus.ReturnData = 1;
+                        return Compression.Convert(objUpdateMRPDoneStatus);
+
+                    case TransMethods.MRPGetMaxLeadTimeForRM:
+                        return Compression.Convert(new Output { ReturnData = MRPGetMaxLeadTimeForRM((List<MRPProductionDetails>)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.CorrectPDRTableData:
+                        Output objCorrectPDRTableData = new Output();
+                        CorrectPDRTableData((Int64)((Object[])input.Params)[1], strSessionId);
+                        // The fixed 1 signals completion only. The method itself returns nothing.
+                        objCorrectPDRTableData.ReturnData = 1;
+                        return Compression.Convert(objCorrectPDRTableData);
+
+                    case TransMethods.MRPRaiseIssueToProduction:
+                        Output objRaiseIssueToProduction = new Output();
+                        MRPRaiseIssueToProduction((List<MRPIssueToProduction>)((Object[])input.Params)[1], strSessionId);
+                        // The fixed 1 signals completion only. The method itself returns nothing.
+                        objRaiseIssueToProduction.ReturnData = 1;
+                        return Compression.Convert(objRaiseIssueToProduction);
+
+                    case TransMethods.MRPInsertInProdOrderLinksTable:
+                        return Compression.Convert(new Output { ReturnData = MRPInsertInProdOrderLinksTable((List<MRPProductionOrderLinks>)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.MRPRaiseStockReservation:
+                        return Compression.Convert(new Output { ReturnData = MRPRaiseStockReservation((List<MRPStockReservation>)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.MRPRaiseDependentOrders:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = MRPRaiseDependentOrders((List<MRPPurchaseOrder>)((Object[])input.Params)[1], (List<MRPStockReservation>)((Object[])input.Params)[2],
+                                                                 (List<MRPIssueToProduction>)((Object[])input.Params)[3], strSessionId)
+                        });
+
+                    case TransMethods.MRPRaisePurchaseOrder:
+                        // The status flag is seeded from index 4 and the count from index 5, and
+                        // both are passed by ref. The updated flag goes back in Status and the
+                        // message in Message; the count is not returned.
+                        bool blnPOStatus = (Boolean)((Object[])input.Params)[4];
+                        string strPOMessage = "";
+                        int intPOCount = (Int32)((Object[])input.Params)[5];
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = MRPRaisePurchaseOrder((List<MRPPurchaseOrder>)((Object[])input.Params)[1], (List<MRPStockReservation>)((Object[])input.Params)[2],
+                                                               (List<MRPIssueToProduction>)((Object[])input.Params)[3], ref blnPOStatus, out strPOMessage, ref intPOCount, strSessionId),
+                            Status = blnPOStatus,
+                            Message = strPOMessage
+                        });
+
+                    case TransMethods.MRPRaiseProductionOrder:
+                        // Index 4 seeds the status string passed by ref. Its updated value is
+                        // returned in Status.
+                        string strProdOrderStatus = (String)((Object[])input.Params)[4];
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = MRPRaiseProductionOrder((List<MRPProductionOrder>)((Object[])input.Params)[1], (List<MRPStockReservation>)((Object[])input.Params)[2],
+                                                                 (List<MRPIssueToProduction>)((Object[])input.Params)[3], ref strProdOrderStatus, strSessionId),
+                            Status = strProdOrderStatus
+                        });
+
+                    case TransMethods.MRPGetBOMExplodedWithAlternative:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = MRPGetBOMExplodedWithAlternative((Int64)((Object[])input.Params)[1], (Int64)((Object[])input.Params)[2], (Double)((Object[])input.Params)[3],
+                                                                          (Double)((Object[])input.Params)[4], (Int64)((Object[])input.Params)[5], (Boolean)((Object[])input.Params)[6],
+                                                                          (Int32)((Object[])input.Params)[7], (Int32)((Object[])input.Params)[8], (Int32)((Object[])input.Params)[9],
+                                                                          (Boolean)((Object[])input.Params)[10], (Boolean)((Object[])input.Params)[11], strSessionId)
+                        });
+
+                    case TransMethods.GetAvalableStockToReserve:
+                        return Compression.Convert(new Output { ReturnData = GetAvalableStockToReserve((List<StockStruct>)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetStocksToReserve:
+                        return Compression.Convert(new Output { ReturnData = GetStocksToReserve((List<StockStruct>)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.UpdateVariantId:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = UpdateVariantId((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3],
+                                                         (Boolean)((Object[])input.Params)[4], (Boolean)((Object[])input.Params)[5], (Boolean)((Object[])input.Params)[6],
+                                                         (Int32)((Object[])input.Params)[7], strSessionId)
+                        });
+
+                    case TransMethods.MRPSavePDR:
+                        return Compression.Convert(new Output { ReturnData = MRPSavePDR((MRPPRTBOMData)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.DeleteExtraPDR:
+                        return Compression.Convert(new Output { ReturnData = DeleteExtraPDR((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetDependentRequirementData:
+                        return Compression.Convert(new Output { ReturnData = GetDependentRequirementData((Int32)((Object[])input.Params)[1], (Int64)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId, 1) });
+
+                    case TransMethods.GetProcurementPosting:
+                        Output objProcurementPosting = new Output();
+                        // The order list goes in by ref and may be replaced. Status returns
+                        // whatever list the call left in lstOrdersToRaise. The remaining arguments
+                        // are read out of index order: 2, 4, 5, 6, then 3, 7, 8, 9.
+                        List<MRPOrderToRaiseDPR> lstOrdersToRaise = (List<MRPOrderToRaiseDPR>)((Object[])input.Params)[1];
+                        objProcurementPosting.ReturnData = GetProcurementPosting(ref lstOrdersToRaise, (List<MRPStockReservation>)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[4],
+                                                                                 (string[])((Object[])input.Params)[5], (Int32)((Object[])input.Params)[6], (FocusTagStruct)((Object[])input.Params)[3],
+                                                                                 (Int32)((Object[])input.Params)[7], (Int32)((Object[])input.Params)[8], (Int32)((Object[])input.Params)[9], strSessionId);
+                        objProcurementPosting.Status = lstOrdersToRaise;
+                        return Compression.Convert(objProcurementPosting);
+
+                    case TransMethods.GetRecentVendorHistory:
+                        return Compression.Convert(new Output { ReturnData = GetRecentVendorHistory((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.SaveProductionOrderSeries:
+                        return Compression.Convert(new Output { ReturnData = SaveProductionOrderSeries((ProductionOrderSeriesNew)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.LoadProductionOrderSeries:
+                        return Compression.Convert(new Output { ReturnData = LoadProductionOrderSeries(strSessionId) });
+
+                    case TransMethods.GetProductionOrderSeries:
+                        return Compression.Convert(new Output { ReturnData = GetProductionOrderSeries(strSessionId) });
+
+                    case TransMethods.DeleteProductionOrderSeries:
+                        return Compression.Convert(new Output { ReturnData = DeleteProductionOrderSeries(strSessionId) });
+
+                    case TransMethods.GetProductionOrderLanding:
+                        Output objProductionOrderLanding = new Output();
+                        string strLandingMessage = string.Empty;
+                        // Index 3 seeds the by-ref record count, and its final value goes back in
+                        // Status. Indices 4 and 5 are a Boolean and an Int32.
+                        int intLandingRecords = (Int32)((Object[])input.Params)[3];
+                        objProductionOrderLanding.ReturnData = GetProductionOrderLanding((Int32)((Object[])input.Params)[1], out strLandingMessage, (Int32)((Object[])input.Params)[2],
+                                                                                         ref intLandingRecords, (Boolean)((Object[])input.Params)[4], (Int32)((Object[])input.Params)[5], strSessionId);
+                        objProductionOrderLanding.Message = strLandingMessage;
+                        objProductionOrderLanding.Status = intLandingRecords;
+                        return Compression.Convert(objProductionOrderLanding);
+
+                    case TransMethods.GetProductionOrderLandingAllRecords:
+                        Output objLandingAllRecords = new Output();
+                        string strLandingAllMessage = string.Empty;
+                        // Same layout as GetProductionOrderLanding: index 3 seeds the by-ref count
+                        // that is returned in Status.
+                        int intLandingAllRecords = (Int32)((Object[])input.Params)[3];
+                        objLandingAllRecords.ReturnData = GetProductionOrderLandingAllRecords((Int32)((Object[])input.Params)[1], out strLandingAllMessage, (Int32)((Object[])input.Params)[2],
+                                                                                              ref intLandingAllRecords, (Boolean)((Object[])input.Params)[4], (Int32)((Object[])input.Params)[5], strSessionId);
+                        objLandingAllRecords.Message = strLandingAllMessage;
+                        objLandingAllRecords.Status = intLandingAllRecords;
+                        return Compression.Convert(objLandingAllRecords);
+
+                    case TransMethods.GetAdvanceFilterProdOrderLanding:
+                        Output objAdvanceFilterLanding = new Output();
+                        string strAdvanceFilterMessage = string.Empty;
+                        // Index 4 seeds the by-ref record count returned in Status. Message is
+                        // always the empty string set above.
+                        int intAdvanceFilterRecords = (Int32)((Object[])input.Params)[4];
+                        objAdvanceFilterLanding.ReturnData = GetAdvanceFilterProdOrderLanding((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3],
+                                                                                              ref intAdvanceFilterRecords, (String)((Object[])input.Params)[5], (String)((Object[])input.Params)[6],
+                                                                                              (Boolean)((Object[])input.Params)[7], strSessionId);
+                        objAdvanceFilterLanding.Message = strAdvanceFilterMessage;
+                        objAdvanceFilterLanding.Status = intAdvanceFilterRecords;
+                        return Compression.Convert(objAdvanceFilterLanding);
+
+                    case TransMethods.GetMaxMRPProductionOrder:
+                        return Compression.Convert(new Output { ReturnData = GetMaxMRPProductionOrder(strSessionId) });
+
+                    case TransMethods.GetMRPProductionOrders:
+                        return Compression.Convert(new Output { ReturnData = GetMRPProductionOrders((Int64)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.SaveRaisePO:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = SaveRaisePO((Int64)((Object[])input.Params)[1], (Boolean)((Object[])input.Params)[2], (Boolean)((Object[])input.Params)[3],
+                                                     (String)((Object[])input.Params)[4], (String)((Object[])input.Params)[5], strSessionId)
+                        });
+
+                    case TransMethods.GetSellingAndBuyingrates:
+                        return Compression.Convert(new Output { ReturnData = GetSellingAndBuyingrates((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetRaisedProductionOrder:
+                        return Compression.Convert(new Output { ReturnData = GetRaisedProductionOrder((Int64)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetDependentProductionRequirement:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = GetDependentProductionRequirement((Int32)((Object[])input.Params)[1], Convert.ToInt64(((Object[])input.Params)[2]),
+                                                                           (Int32)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], strSessionId, 2)
+                        });
+
+                    case TransMethods.DeleteMRPProductionOrder:
+                        Output objDeleteMRPProductionOrder = new Output();
+                        string strDeleteMRPProductionOrder = string.Empty;
+                        objDeleteMRPProductionOrder.ReturnData = DeleteMRPProductionOrder((Int64[])((Object[])input.Params)[1], out strDeleteMRPProductionOrder, strSessionId);
+                        // Trailing commas are stripped from the message, for example "12,13,"
+                        // becomes "12,13".
+                        objDeleteMRPProductionOrder.Message = strDeleteMRPProductionOrder.TrimEnd(',');
+                        return Compression.Convert(objDeleteMRPProductionOrder);
+
+                    case TransMethods.CloseMRPProductionOrder:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = CloseMRPProductionOrder((Int64)((Object[])input.Params)[1], strSessionId, (Int32)((Object[])input.Params)[2],
+                                                                 (Int32)((Object[])input.Params)[3], (ProdPreferences)((Object[])input.Params)[4])
+                        });
+
+                    case TransMethods.GetProductionBOMBody:
+                        return Compression.Convert(new Output { ReturnData = GetProductionBOMBody((Boolean)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Decimal)((Object[])input.Params)[3], strSessionId) });
+
+                    case TransMethods.GetBomAuthorization:
+                        return Compression.Convert(new Output { ReturnData = GetBomAuthorization((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.UpdateAllBomAuthorize:
+                        return Compression.Convert(new Output { ReturnData = UpdateAllBomAuthorize((List<BomAuthorization>)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.GetBOMDetails:
+                        Output objBOMDetails = new Output();
+                        string strBOMDetailsMessage = string.Empty;
+                        // Index 5 seeds the by-ref record count returned in Status. The Boolean at
+                        // index 6 is optional and defaults to false.
+                        int intBOMDetailsRecords = (Int32)((Object[])input.Params)[5];
+                        bool blnBOMDetailsFlag = false;
+                        if (((Object[])input.Params).Length > 6)
+                        {
+                            blnBOMDetailsFlag = (Boolean)((Object[])input.Params)[6];
+                        }
+                        objBOMDetails.ReturnData = GetBOMDetails((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], out strBOMDetailsMessage,
+                                                                 (RecordOrderBom)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], ref intBOMDetailsRecords,
+                                                                 strSessionId, blnBOMDetailsFlag);
+                        objBOMDetails.Message = strBOMDetailsMessage;
+                        objBOMDetails.Status = intBOMDetailsRecords;
+                        return Compression.Convert(objBOMDetails);
+
+                    case TransMethods.GetPIODetails:
+                        Output objPIODetails = new Output();
+                        string strPIODetailsMessage = string.Empty;
+                        // Index 5 seeds the by-ref record count returned in Status. Index 6 must
+                        // be present here, because it is read without a length check.
+                        int intPIODetailsRecords = (Int32)((Object[])input.Params)[5];
+                        objPIODetails.ReturnData = GetPIODetails((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], out strPIODetailsMessage,
+                                                                 (RecordOrderPIO)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], (Boolean)((Object[])input.Params)[6],
+                                                                 ref intPIODetailsRecords, strSessionId);
+                        objPIODetails.Message = strPIODetailsMessage;
+                        objPIODetails.Status = intPIODetailsRecords;
+                        return Compression.Convert(objPIODetails);
+
+                    case TransMethods.GetMaxPIO:
+                        return Compression.Convert(new Output { ReturnData = GetMaxPIO((String)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.GetPIOData:
+                        return Compression.Convert(new Output { ReturnData = GetPIOData((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.SaveMRPPIO:
+                        return Compression.Convert(new Output { ReturnData = SaveMRPPIO((MRPPIO)((Object[])input.Params)[1], (Boolean)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.DeleteMRPPIO:
+                        string strDeleteMRPPIO = string.Empty;
+                        return Compression.Convert(new Output { ReturnData = DeleteMRPPIO((Int32[])((Object[])input.Params)[1], out strDeleteMRPPIO, strSessionId), Message = strDeleteMRPPIO });
+
+                    case TransMethods.GetFocusTags:
+                        Output objFocusTags = new Output();
+                        int intFocusTagType = 0;
+                        // The tag type defaults to 0 unless the array has at least 3 elements.
+                        if (((Object[])input.Params).Length >= 3)
+                        {
+                            intFocusTagType = (Int32)((Object[])input.Params)[2];
+                        }
+                        objFocusTags.ReturnData = GetFocusTags((Int32)((Object[])input.Params)[1], strSessionId, intFocusTagType);
+                        return Compression.Convert(objFocusTags);
+
+                    case TransMethods.GetPIOPlannedStatus:
+                        Output objPIOPlannedStatus = new Output();
+                        decimal decPlannedQty = default(decimal);
+                        objPIOPlannedStatus.ReturnData = GetPIOPlannedStatus((Int32)((Object[])input.Params)[1], out decPlannedQty, strSessionId);
+                        // The planned quantity from the out argument is returned in Status.
+                        objPIOPlannedStatus.Status = decPlannedQty;
+                        return Compression.Convert(objPIOPlannedStatus);
+
+                    case TransMethods.GetSearchPIOData:
+                        Output objSearchPIOData = new Output();
+                        int intSearchPIORecords = (Int32)((Object[])input.Params)[4];
+                        objSearchPIOData.ReturnData = GetSearchPIOData((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3],
+                                                                       ref intSearchPIORecords, strSessionId);
+                        return Compression.Convert(objSearchPIOData);
+
+                    case TransMethods.SaveRouting:
+                        Output objSaveRouting = new Output();
+                        int intRoutingStatus = 0;
+                        string strRoutingMessage = string.Empty;
+                        objSaveRouting.ReturnData = SaveRouting((RoutingHeader)((Object[])input.Params)[1], out intRoutingStatus, out strRoutingMessage,
+                                                                (Boolean)((Object[])input.Params)[2], strSessionId);
+                        objSaveRouting.Status = intRoutingStatus;
+                        objSaveRouting.Message = strRoutingMessage;
+                        return Compression.Convert(objSaveRouting);
+
+                    case TransMethods.ScheduleTheHierarchy:
+                        Output objScheduleHierarchy = new Output();
+                        string strScheduleMessage = string.Empty;
+                        objScheduleHierarchy.ReturnData = ScheduleTheHierarchy((Hierarchy[])((Object[])input.Params)[1], (FDateTime)((Object[])input.Params)[2], out strScheduleMessage,
+                                                                               (Boolean)((Object[])input.Params)[3], strSessionId);
+                        objScheduleHierarchy.Message = strScheduleMessage;
+                        return Compression.Convert(objScheduleHierarchy);
+
+                    case TransMethods.ProductCosting:
+                        Output objProductCosting = new Output();
+                        string strProductCostingMessage = string.Empty;
+                        objProductCosting.ReturnData = ProductCosting((Costing)((Object[])input.Params)[1], (List<TotalPlannedDetailsAtThisLevel>)((Object[])input.Params)[2],
+                                                                      (List<ExtraFields>)((Object[])input.Params)[3], (List<ExtraFields>)((Object[])input.Params)[4],
+                                                                      (Boolean)((Object[])input.Params)[5], (Int32)((Object[])input.Params)[6], (Int32)((Object[])input.Params)[7],
+                                                                      (List<DetailCosting>)((Object[])input.Params)[8], strSessionId);
+                        objProductCosting.Message = strProductCostingMessage;
+                        return Compression.Convert(objProductCosting);
+
+                    case TransMethods.GetRoutingData:
+                        Output objRoutingData = new Output();
+                        string strRoutingDataMessage = string.Empty;
+                        objRoutingData.ReturnData = GetRoutingData((Int32)((Object[])input.Params)[1], strSessionId);
+                        objRoutingData.Message = strRoutingDataMessage;
+                        return Compression.Convert(objRoutingData);
+
+                    case TransMethods.UpdateRouting:
+                        Output objUpdateRouting = new Output();
+                        int intUpdateRoutingStatus = 0;
+                        string strUpdateRoutingMessage = string.Empty;
+                        objUpdateRouting.ReturnData = UpdateRouting((RoutingHeader)((Object[])input.Params)[1], out intUpdateRoutingStatus, strSessionId);
+                        objUpdateRouting.Message = strUpdateRoutingMessage;
+                        return Compression.Convert(objUpdateRouting);
+
+                    case TransMethods.DeleteSchedule:
+                        return Compression.Convert(new Output { ReturnData = DeleteSchedule((Int64)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.RefreshProductionRates:
+                        Output objRefreshRates = new Output();
+                        // With fewer than 4 elements the three-argument overload is used.
+                        // Otherwise index 3 must be a boxed Int64 and selects the four-argument
+                        // overload.
+                        if (((Object[])input.Params).Length < 4)
+                        {
+                            objRefreshRates.ReturnData = RefreshProductionRates((RefreshRatesData)((Object[])input.Params)[1], (ProdPreferences)((Object[])input.Params)[2], strSessionId);
+                        }
+                        else
+                        {
+                            objRefreshRates.ReturnData = RefreshProductionRates((RefreshRatesData)((Object[])input.Params)[1], (ProdPreferences)((Object[])input.Params)[2], strSessionId,
+                                                                                (Int64)((Object[])input.Params)[3]);
+                        }
+                        return Compression.Convert(objRefreshRates);
+
+                    #endregion MRP Planning
+
+                    #region RD
+
+                    case TransMethods.LoadTaxRates: return Compression.Convert(new Output { ReturnData = LoadTaxRates(strSessionId) });
+
+                    #endregion RD
+
+                    #region POS
+
+                    case TransMethods.PrintWebVoucher:
+                        return Compression.Convert(new Output { ReturnData = PrintWebVoucher((Focus.RD.DataStructs.PrintLayoutInput)((Object[])input.Params)[1], strSessionId) });
+                    case TransMethods.PrintVoucherAPI:
+                        return Compression.Convert(new Output { ReturnData = PrintVoucherAPI((int)((Object[])input.Params)[1], (string)((Object[])input.Params)[2],
+                            (int)((Object[])input.Params)[3], (int)((Object[])input.Params)[4], (string)((Object[])input.Params)[5],
+                            ((Object[])input.Params).Length > 6 ? (byte[])((Object[])input.Params)[6] : null, strSessionId) });
+
+                    #endregion POS
+
+                    #region MRP
+
+                    case TransMethods.loadBomDetails:
+                        // Indices 1, 2, 3 and 5 are read, and index 4 is skipped.
+                        return Compression.Convert(new Output { ReturnData = loadBomDetails((Int32)((Object[])input.Params)[1], (string)((Object[])input.Params)[2],
+                                                                                           (string)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[5], strSessionId) });
+                    case TransMethods.SaveBomProcessData:
+                        Output obSaveBomProcessData = new Output();
+                        int intSaveBomProcessData = 0;
+                        obSaveBomProcessData.ReturnData = SaveBomProcessData((BOMProcess)((Object[])input.Params)[1], out intSaveBomProcessData, strSessionId, (Int32)((Object[])input.Params)[2]);
+                        return Compression.Convert(obSaveBomProcessData);
+
+                    case TransMethods.GetBomProcessData:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = GetBomProcessData((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId)
+                        });
+
+                    case TransMethods.DeleteBOMProcess:
+                        Output obDeleteBOMProcess = new Output();
+                        string strDeleteBOMProcess = string.Empty;
+                        obDeleteBOMProcess.ReturnData = DeleteBOMProcess((Int32)((Object[])input.Params)[1], out strDeleteBOMProcess, strSessionId);
+                        obDeleteBOMProcess.Message = strDeleteBOMProcess;
+                        return Compression.Convert(obDeleteBOMProcess);
+
+
+
+                    case TransMethods.LoadBomExtraFieldData:
+                        {
+                            Output obLoadBomExtraFieldData = new Output();
+                            IdNamePair[] refFieldIds = (IdNamePair[])((Object[])input.Params)[2];
+                            // Index 2 seeds refFieldIds only to satisfy the cast; the out argument
+                            // overwrites it. The reply is a two-item object array: the method
+                            // result first and the field ids second.
+                            obLoadBomExtraFieldData.ReturnData = new object[] { LoadBomExtraFieldData((Int32)((Object[])input.Params)[1], out refFieldIds, strSessionId), refFieldIds };
+                            return Compression.Convert(obLoadBomExtraFieldData);
+                        }
+                    case TransMethods.LoadBom:
+                        return Compression.Convert(new Output { ReturnData = LoadBom((Int32)((Object[])input.Params)[1], (string)((Object[])input.Params)[2],
+                                                                                      (string)((Object[])input.Params)[3], strSessionId, (bool)((Object[])input.Params)[4], (Int32)((Object[])input.Params)[5]) });
+                    case TransMethods.SaveBom:
+                        Output objSaveBom = new Output();
+                        // Index 4 seeds the BOM id passed by ref. The id left after saving, which
+                        // may be newly assigned, is returned in Status.
+                        int intBomId = (Int32)((Object[])input.Params)[4];
+                        objSaveBom.ReturnData = SaveBom((SaveNewBomHeader[])((Object[])input.Params)[1], (SaveBomBody[])((Object[])input.Params)[2],
+                            (SaveVariantDetails[])((Object[])input.Params)[3], ref intBomId, (string)((Object[])input.Params)[5], (ExtraFieldsHeadersPrepared[])((Object[])input.Params)[6], strSessionId);
+                        objSaveBom.Status = intBomId;
+                        return Compression.Convert(objSaveBom);
+                    case TransMethods.SaveBOMFromXL:
+
+                        Output objxleSaveBOMFromXL = new Output();
+                        int intCode = 0;
+                        string strXlErrorMessage = "";
+                        objxleSaveBOMFromXL.ReturnData = SaveBOMFromXL((List<BOMXL>)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2],(Int32)((Object[])input.Params)[3], strSessionId);
+                        objxleSaveBOMFromXL.Message = strXlErrorMessage;
+                        objxleSaveBOMFromXL.Status = intCode;
+                        return Compression.Convert(objxleSaveBOMFromXL);
+
+                    case TransMethods.GetExplodeBOM:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = GetExplodeBOM((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2],
+                                                         (decimal)((Object[])input.Params)[3], (decimal)((Object[])input.Params)[4],
+                                                         (Int32)((Object[])input.Params)[5], (Int32)((Object[])input.Params)[6], (Int32)((Object[])input.Params)[7], strSessionId)
+                        });
+
+                    case TransMethods.DeleteBom:
+                        string strDeleteBomMessage = string.Empty;
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = DeleteBom((Int32)((Object[])input.Params)[1], (string)((Object[])input.Params)[2],
+                                                       (string)((Object[])input.Params)[3], (bool)((Object[])input.Params)[4], strSessionId, (Int32)((Object[])input.Params)[5], (Int32)((Object[])input.Params)[6], (Int64)((Object[])input.Params)[7], out strDeleteBomMessage)
+                                   ,
+                            Message = strDeleteBomMessage
+                        });
+
+                    case TransMethods.GetBOMExplodedDataAtFirstLevel:
+                        return Compression.Convert(new Output { ReturnData = GetBOMExplodedDataAtFirstLevel((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (decimal)((Object[])input.Params)[3], strSessionId) });
+
+                    case TransMethods.GetAverageRateForBOM:
+                        return Compression.Convert(new Output { ReturnData = GetAverageRateForBOM((Int32[])((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.CheckBOMAlreadyExistforProduct:
+                        return Compression.Convert(new Output { ReturnData = CheckBOMAlreadyExistforProduct((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.LoadBOMLanding:
+                        return Compression.Convert(new Output { ReturnData = LoadBOMLanding((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.GetBomIdFromVariantId:
+                        return Compression.Convert(new Output { ReturnData = GetBomIdFromVariantId((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.BOMExportToExcel:
+                        return Compression.Convert(new Output { ReturnData = BOMExportToExcel((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.BOMPrintingData:
+                        return Compression.Convert(new Output { ReturnData = BOMPrintingData((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Boolean)((Object[])input.Params)[3], strSessionId) });
+
+                    case TransMethods.CheckIsBomUsed:
+                        return Compression.Convert(new Output { ReturnData = CheckIsBomUsed((int)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.CheckBOMCodeExistsOrNot:
+                        return Compression.Convert(new Output { ReturnData = CheckBOMCodeExistsOrNot((string)((Object[])input.Params)[1], strSessionId) });
+
+
+                    case TransMethods.GetProdOrderSeries:
+                        return Compression.Convert(new Output { ReturnData = GetProdOrderSeries((MRPOrdersToRaise)((Object[])input.Params)[1], (bool)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId) });
+
+                    case TransMethods.ProductionCalendarOrders:
+                        {
+                            Output obproductionCalendarOrders = new Output();
+                            string strProductionCalendarOrders = string.Empty;
+                            obproductionCalendarOrders.ReturnData = ProductionCalendarOrders((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId);
+                            obproductionCalendarOrders.Message = strProductionCalendarOrders;
+                            return Compression.Convert(obproductionCalendarOrders);
+                        }
+
+
+                    case TransMethods.MRPGetCloseProdOrderData:
+                        {
+                            Output objmrpCloseProdOrderdata = new Output();
+                            string strCloseProdOrderMessage = string.Empty;
+                            objmrpCloseProdOrderdata.ReturnData = MRPGetCloseProdOrderData((Int64)((Object[])input.Params)[1], strSessionId);
+                            objmrpCloseProdOrderdata.Message = strCloseProdOrderMessage;
+                            return Compression.Convert(objmrpCloseProdOrderdata);
+                        }
+
+
+                    case TransMethods.CancelMRPPO:
+                        {
+                            Output objmrpCancelPO = new Output();
+                            string strCancelPOMessage = "";
+                            POCancelStatus poCancelStatus = new POCancelStatus();
+                            objmrpCancelPO.ReturnData = CancelMRPPO((MRPPurchaseOrderPostingStructReplan)((Object[])input.Params)[1],
+                                                              (int)((Object[])input.Params)[2], (int)((Object[])input.Params)[3],
+                                                              (decimal)((Object[])input.Params)[4], (int)((Object[])input.Params)[5],
+                                                              out strCancelPOMessage, out poCancelStatus, (int)((Object[])input.Params)[6], strSessionId);
+                            objmrpCancelPO.Message = strCancelPOMessage;
+                            objmrpCancelPO.Status = poCancelStatus;
+                            return Compression.Convert(objmrpCancelPO);
+                        }
+
+                    case TransMethods.AdjustCloseMRPPO:
+                        {
+                            Output objmrpAdjustClosePO = new Output();
+                            string strAdjustMessage = "";
+                            objmrpAdjustClosePO.ReturnData = AdjustCloseMRPPO(Convert.ToInt64(((Object[])input.Params)[1]), (int)((Object[])input.Params)[2],
+                                                                    (decimal)((Object[])input.Params)[3], (int)((Object[])input.Params)[4],
+                                                                    (MRPPurchaseOrderPostingStructReplan)((Object[])input.Params)[5], out strAdjustMessage, strSessionId);
+                            objmrpAdjustClosePO.Message = strAdjustMessage;
+                            return Compression.Convert(objmrpAdjustClosePO);
+                        }
+
+                    case TransMethods.SaveRoutingTemplate:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = SaveRoutingTemplate((RoutingHeader)((Object[])input.Params)[1], strSessionId)
+                        });
+
+                    case TransMethods.DeleteRoutingTemplate:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = DeleteRoutingTemplate((int)((Object[])input.Params)[1], strSessionId)
+                        });
+
+                    case TransMethods.GetTemplateData:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = GetTemplateData((int)((Object[])input.Params)[1], strSessionId)
+                        });
+
+
+                    #endregion MRP
+
+                    #region POS
+
+                    case TransMethods.CheckRMAOutwordDateAndVoucherNo:
+                        return Compression.Convert(new Output { ReturnData = CheckRMAOutwordDateAndVoucherNo((Int32)((Object[])input.Params)[1], (Boolean)((Object[])input.Params)[2], strSessionId) });
+
+                    #endregion POS
+
+                    #region API
+
+                    case TransMethods.InitializeSocket:
+                        return Compression.Convert(new Output { ReturnData = InitializeSocket(strSessionId, (Boolean)((Object[])input.Params)[1]) });
+
+                    case TransMethods.DisableSocket:
+                        return Compression.Convert(new Output { ReturnData = DisableSocket(strSessionId) });
+
+                    case TransMethods.LoadMasterFieldValue:
+                        return Compression.Convert(new Output { ReturnData = LoadMasterFieldValue((IdNamePair)((Object[])input.Params)[1], strSessionId) });
+                    case TransMethods.GetMasterTreeValue:
+                        Output getMasterTreeValue = new Output();
+                        bool getExactMatch = false;
+                        // Exact matching is switched on whenever the array has more than 4
+                        // elements. The value at index 4 is never looked at, so sending false
+                        // there still yields an exact match.
+                        if (((Object[])input.Params).Length > 4)
+                        {
+                            getExactMatch = true;
+                        }
+                        getMasterTreeValue.ReturnData = GetMasterTreeValue((int)((Object[])input.Params)[1], (int)((Object[])input.Params)[2], (string)((Object[])input.Params)[3], getExactMatch, strSessionId);
+                        return Compression.Convert(getMasterTreeValue);
+
+
+                    case TransMethods.GetNextNumberForField:
+                        return Compression.Convert(new Output { ReturnData = GetNextNumberForField((int)((Object[])input.Params)[1], (int)((Object[])input.Params)[2], (string)((Object[])input.Params)[3], (bool)((Object[])input.Params)[4], strSessionId) });
+
+                    case TransMethods.ValidateBatchProcureDate:
+                        return Compression.Convert(new Output { ReturnData = ValidateBatchProcureDate((long[])((Object[])input.Params)[1], (int)((Object[])input.Params)[2], strSessionId) });
+
+                    #endregion API
+
+                    #region BatchCodeCustomization
+
+                    case TransMethods.DeleteMultipleBom:
+                        return Compression.Convert(new Output { ReturnData = DeleteMultipleBom((List<DualIdNamePair>)((Object[])input.Params)[1], (int)((Object[])input.Params)[2], (int)((Object[])input.Params)[3], (long)((Object[])input.Params)[4], strSessionId) });
+
+                    case TransMethods.SaveBatchCustomization:
+                        return Compression.Convert(new Output { ReturnData = SaveBatchCustomization((Focus.Common.DataStructs.IdNamePair[])((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.LoadBatchCustomization:
+                        return Compression.Convert(new Output { ReturnData = LoadBatchCustomization(strSessionId) });
+
+                    #endregion BatchCodeCustomization
+
+                    #region Mrp
+
+                    case TransMethods.ValidateProdOrdOnReceipt:
+                        return Compression.Convert(new Output { ReturnData = ValidateProdOrdOnReceipt((long)((Object[])input.Params)[1], (int)((Object[])input.Params)[2], strSessionId) });
+
+                    case TransMethods.BOMAllExportToExcel:
+                        return Compression.Convert(new Output { ReturnData = BOMAllExportToExcel(strSessionId, (int[])((Object[])input.Params)[1]) });
+
+                    case TransMethods.GetIssuesAlternatesforProduct:
+                        return Compression.Convert(new Output { ReturnData = GetIssuesAlternatesforProduct((Int64)((Object[])input.Params)[1], (int)((Object[])input.Params)[2], (int)((Object[])input.Params)[3], (int)((Object[])input.Params)[4],
+                            (Decimal)((Object[])input.Params)[5], (int)((Object[])input.Params)[6], (int)((Object[])input.Params)[7], (int)((Object[])input.Params)[8], strSessionId) });
+
+                    case TransMethods.SaveDocumentOrder:
+                        return Compression.Convert(new Output { ReturnData = SaveDocumentOrder((List<IdValuePair>)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.LoadDocumentOrder:
+                        return Compression.Convert(new Output { ReturnData = LoadDocumentOrder(strSessionId) });
+
+                    case TransMethods.GetLineinfo:
+                        return Compression.Convert(new Output { ReturnData = GetLineinfo((Int64)((Object[])input.Params)[1], strSessionId) });
+
+                    case TransMethods.UpdateStockVal:
+                        return Compression.Convert(new Output { ReturnData = UpdateStockVal((Int32)((Object[])input.Params)[1], strSessionId) });
+
+                    #endregion
+
+                    #region WMS
+
+                    case TransMethods.LoadBins2Data:
+                        return Compression.Convert(new Output { ReturnData = LoadBins2Data((Int64[])((Object[])input.Params)[1] ,strSessionId) });
+
+                    #endregion
+
+                    // An unrecognised operation code breaks out of the switch, and the caller gets
+                    // null instead of a compressed Output.
+                    default:
+                        break;
+                }
+            }
+
+            catch (InvalidSessionException ex)
+            {
+                // Only InvalidSessionException is turned into a typed WCF fault here, with the
+                // reason "Invalid Session", so the client can tell an expired or unknown session
+                // from other failures. Any other exception leaves this method unchanged. That
+                // includes an InvalidCastException or IndexOutOfRangeException from a badly shaped
+                // parameter array.
+                throw new System.ServiceModel.FaultException<InvalidSessionException>(ex, new FaultReason("Invalid Session"));
+            }
+
+            // This is reached only through the default label of the switch.
+            return null;
+        }
+
+        #endregion
+    }
+}

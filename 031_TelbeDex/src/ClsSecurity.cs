@@ -1,0 +1,11 @@
+using System.Xml.Serialization;
+
+namespace TelbeDex
+{
+    public class ClsSecurity
+    {
+
+        public ClsSecurity()
+        { }
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace ValreNixUpdater
+{
+    public partial class App : Application
+    {
+    }
+}
