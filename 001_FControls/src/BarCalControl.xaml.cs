@@ -7,8 +7,6 @@ using System.Windows.Media;
 
 namespace FControls
 {
-    public delegate void NextMonthClickEventHandler(object sender, RoutedEventArgs e);
-    public delegate void PrevioustMonthClickEventHandler(object sender, RoutedEventArgs e);
     /// <summary>
     /// Interaction logic for BarCalControl.xaml
     /// </summary>

@@ -11,7 +11,6 @@ using Focus.Common.DataStructs;
 
 namespace FControls
 {
-    public delegate void OnRBtnClick(object sender, System.Windows.Input.MouseEventArgs e);
     /// <summary>
     /// Interaction logic for ftabribbon.xaml
     /// </summary>

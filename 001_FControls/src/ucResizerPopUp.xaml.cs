@@ -8,8 +8,6 @@ using System.Windows.Media.Animation;
 
 namespace FControls
 {
-    public delegate void FPopUpOpenClick(object sender, EventArgs e);
-    public delegate void FPopUpClosing(object sender, EventArgs e);
   
     public partial class ucResizerPopUp : System.Windows.Controls.UserControl
     {

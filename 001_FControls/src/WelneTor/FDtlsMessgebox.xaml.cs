@@ -1,4 +1,4 @@
-using WelneTor;
+using FControls;
 using System;
 using System.Collections.Generic;
 using System.Windows;
