@@ -9,11 +9,8 @@ using System.Data;
 using System.Collections.Generic;
 using Focus.Common.DataStructs;
 using Focus.Common;
-using MasterCader;
 using System.Text;
-using AdvaMsgBox;
 using System.Windows.Media.Animation;
-using FControls.Filter.Controls;
 
 /// <summary>
 /// Advance filter namespace

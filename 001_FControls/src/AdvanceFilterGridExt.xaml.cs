@@ -7,7 +7,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using FilterClass;
 using Focus.Common.DataStructs;
 
 namespace FControls

@@ -8,7 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Resources;
 using Focus.Common.DataStructs;
-using FWpfControls;
+using FocusWpfControls;
 using System.Windows.Input.StylusPlugIns;
 namespace FControls
 {

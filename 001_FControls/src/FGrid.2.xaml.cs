@@ -14,7 +14,6 @@ using TextBox = System.Windows.Controls.TextBox;
 using WF = System.Windows.Forms;
 using WC = System.Windows.Controls;
 using ComboBox = System.Windows.Controls.ComboBox;
-using FControls.AttributedText;
 using System.Windows.Controls.Primitives;
 using System.Runtime.Remoting.Messaging;
 namespace FControls

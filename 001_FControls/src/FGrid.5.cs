@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Focus.Common.DataStructs;
-using Focus.Wpf.UserControls;
 
 namespace FControls
 {

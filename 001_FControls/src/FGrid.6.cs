@@ -18,7 +18,6 @@ using System.Windows.Threading;
 using System.Windows.Automation.Peers;
 using Microsoft.Win32;
 using Transitionals;
-using DocumentStore;
 
 namespace FControls
 {

@@ -9,9 +9,7 @@ using FControls;
 using System.Collections.Generic;
 using Focus;
 using System.Reflection;
-using Focus.ModelConnector;
 using Focus.Common.DataStructs;
-using Focus.Common.GlobalServices;
 
 namespace FControls
 {

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using Focus.Common.DataStructs;
-using WpfControls.Editors;
 
 
 namespace FControls

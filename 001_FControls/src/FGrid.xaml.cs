@@ -19,7 +19,6 @@ using Control = System.Windows.Controls.Control;
 using TextBox = System.Windows.Controls.TextBox;
 using Focus.Common.DataStructs;
 using Focus.Common;
-using WpfControls;
 using System.Windows.Threading;
 using System.Runtime.InteropServices;
 using System.Linq;

@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using Common.Structs;
-using FCSSequence.Windows;
 using System.ServiceModel;
 using System.Resources;
 

@@ -7,14 +7,10 @@ using System.Windows.Controls.Primitives;
 using System.ComponentModel;
 using System.Windows.Data;
 using Focus.Common.DataStructs;
-using AssemblyVersionUpgraded.System.Windows.Controls;
-using AssemblyVersionUpgraded.System.Windows.Media;
-using AssemblyVersionUpgraded.System.Windows.Input;
-using Common.Controls.CommonColumns;
 using System.Windows.Baml2006;
 using System.Windows.Markup;
 using System.Linq;
-using FOCUSWPFControls;
+using FocusWpfControls;
 
 namespace FControls
 {

@@ -10,7 +10,6 @@ using Focus.Common.DataStructs;
 using Focus.Common;
 using System.Windows.Media.Animation;
 using System.Text.RegularExpressions;
-using Focus.Common.Code;
 using System.ServiceModel;
 #endregion Using
 

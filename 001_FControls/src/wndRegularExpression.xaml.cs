@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using FocusWPFControls;
+using FocusWpfControls;
 using System.Text.RegularExpressions; 
 
 namespace FControls

@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace FocusWpfControls
+{
+    /// <summary>
+    /// The program's own window type that its dialogs derive from (XAML root element).
+    /// </summary>
+    public class CustomWindow : Window
+    {
+    }
+}
