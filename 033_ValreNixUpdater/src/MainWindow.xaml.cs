@@ -101,7 +101,7 @@ namespace ValreNixUpdater
                 string[] allfFilesNames = Assembly.GetExecutingAssembly().GetManifestResourceNames();
                 foreach (string fileName in allfFilesNames)
                 {
-                    string sFileName = fileName.Substring(17);
+                    string sFileName = fileName.Substring(16);
                     if (sFileName != "g.resources" && sFileName != "Properties.Resources.resources")
                     {
                         string temp = "";
