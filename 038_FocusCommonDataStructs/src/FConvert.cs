@@ -1,0 +1,50 @@
+using System;
+
+namespace Focus.Common.DataStructs
+{
+    /// <summary>
+    /// Conversions shared by every part. A company id carries its financial year: the id is a
+    /// number of base-36 digits whose last digit is the year id, so the company code "AB3" is year
+    /// 3 of company "AB0", and the ids of one company's years are consecutive.
+    /// </summary>
+    public static class FConvert
+    {
+        private const int CODE_BASE = 36;
+        private const string CODE_DIGITS = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ";
+
+        /// <summary>
+        /// The year id held in the last base-36 digit of the company id.
+        /// </summary>
+        public static int GetYearId(int iCompanyId)
+        {
+            return iCompanyId % CODE_BASE;
+        }
+
+        /// <summary>
+        /// The three-character company code of a company id, for example 100 gives "02S".
+        /// </summary>
+        public static string CompanyCodeFromId(int iCompanyId)
+        {
+            char[] arrCode = new char[3];
+            for (int i = arrCode.Length - 1; i >= 0; i--)
+            {
+                arrCode[i] = CODE_DIGITS[iCompanyId % CODE_BASE];
+                iCompanyId /= CODE_BASE;
+            }
+            return new string(arrCode);
+        }
+
+        /// <summary>
+        /// The company id of a company code, the reverse of CompanyCodeFromId.
+        /// </summary>
+        public static int CompanyIdFromCode(string strCompanyCode)
+        {
+            int iCompanyId = 0;
+            foreach (char chDigit in strCompanyCode.ToUpperInvariant())
+            {
+                iCompanyId = iCompanyId * CODE_BASE + CODE_DIGITS.IndexOf(chDigit);
+            }
+            return iCompanyId;
+        }
+    }
+}
