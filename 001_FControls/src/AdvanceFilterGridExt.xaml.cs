@@ -7,6 +7,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using static FControls.FilterClass;
 using Focus.Common.DataStructs;
 
 namespace FControls

@@ -11,7 +11,7 @@ using System.Windows.Shapes;
 using System.Windows.Threading;
 
 
-using MessageBox = FocusWpfControls.FMessageBox;
+using MessageBox = FControls.FMessageBox;
 using System.Linq;
 
 namespace FControls

@@ -24,7 +24,7 @@ namespace FControls
     /// <summary>
     /// Interaction logic for FGrid.xaml
     /// </summary>
-    public partial class FGrid : Grid, IComponentConnector
+    public partial class FGrid : Grid
     {
         /// <summary>
         /// Function for Filling Class to Array

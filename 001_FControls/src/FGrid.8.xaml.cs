@@ -1,3 +1,4 @@
+using WelneTor;
 using System;
 using System.Collections.Generic;
 using System.IO;

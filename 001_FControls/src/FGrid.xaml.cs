@@ -26,7 +26,7 @@ using System.Linq;
 
 namespace FControls
 {
-   public partial class FGrid : Grid, IComponentConnector
+   public partial class FGrid : Grid
    {
 	private	bool		m_bKeyboardFocusOut		= false,
 						m_bTabKeyPress			= false,

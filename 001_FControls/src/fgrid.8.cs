@@ -14,7 +14,7 @@ using FocusWpfControls;
 
 namespace FControls
 {
-    public partial class FGrid : Grid, System.Windows.Markup.IComponentConnector
+    public partial class FGrid : Grid
     {
         #region Variable Declaration
 

@@ -1,3 +1,4 @@
+using FControls;
 using System;
 using System.Collections;
 using System.Collections.Generic;

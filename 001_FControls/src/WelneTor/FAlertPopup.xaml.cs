@@ -1,3 +1,4 @@
+using FControls;
 using System;
 using System.Globalization;
 using System.Windows;

@@ -1,3 +1,4 @@
+using FControls;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;

@@ -9,6 +9,7 @@ namespace WelneTor
     using System.Collections.ObjectModel;
     using System.Windows.Media;
     using Focus.Common.DataStructs;
+    using FControls;
     using System.Windows.Controls;
     using System.Windows.Media.Imaging;
 

@@ -1,0 +1,9 @@
+namespace Focus.Common.DataStructs
+{
+    public enum ColumnAlignment
+    {
+        Left,
+        Center,
+        Right
+    }
+}

@@ -1,0 +1,6 @@
+namespace Focus.Common.DataStructs
+{
+    public enum ReportRowType
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace FControls
+{
+    public class ComboTreeViewModel
+    {
+    }
+}

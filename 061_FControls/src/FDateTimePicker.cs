@@ -1,0 +1,9 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace FControls
+{
+    public class FDateTimePicker : UserControl
+    {
+    }
+}
