@@ -1,4 +1,3 @@
-using TelsaRix.Schema.Helpers;
 using System.ComponentModel.DataAnnotations;
 
 namespace TelsaRix.Schema.Models.EWaybill

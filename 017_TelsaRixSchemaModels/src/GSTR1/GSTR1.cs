@@ -502,7 +502,7 @@ namespace TelsaRix.Schema.Models.GSTR1
     /// Root payload of the return. Attribute checks apply only to this object's own properties, not
     /// to the nested section lists.
     /// </summary>
-    public class GSTR1_Total
+    public partial class GSTR1_Total
     {
         /// <summary>
         /// The regex accepts two 15-character layouts. The first is 2 digits, 5 letters, 4 digits,
@@ -529,42 +529,7 @@ namespace TelsaRix.Schema.Models.GSTR1
         [RegularExpression(@"^((0[1-9]|1[012])((19|20)\d\d))$", ErrorMessage = "Financial Period is not valid.")]
         public string fp { get; set; }
 
-        /// <summary>
-        /// Range bounds are given as doubles and compared after conversion. The regex runs against
-        /// the value's string form and requires a decimal point with one or two digits after it. So
-        /// 1500.5 matches, but a value whose text is "1500" does not.
-        /// </summary>
-        [Display(Name = "Gross Turnover of the taxpayer in the previous FY")]
-        [Range(0, 999999999999999.99, ErrorMessage = "Gross Turnover previous FY must be between 0 to 999999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Gross Turnover previous FY is not valid. Valid decimal number with maximum 2 decimal places.")]
-        public decimal gt { get; set; }
-
-        /// <summary>
-        /// Carries the same Range and pattern rules as gt, with its own messages.
-        /// </summary>
-        [Display(Name = "Gross Turnover of the taxpayer in the previous FY")]
-        [Range(0, 999999999999999.99, ErrorMessage = "Gross Turnover previous FY (Apr-Jun 2017) must be between 0 to 999999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Gross Turnover previous FY (Apr-Jun 2017) is not valid. Valid decimal number with maximum 2 decimal places.")]
-        public decimal cur_gt { get; set; }
         public string hash { get; set; }
-        public string version { get; set; }
-
-        public List<B2B_Outward> b2b { get; set; }
-        public List<B2CL_Outward> b2cl { get; set; }
-        public List<B2CS_Outward> b2cs { get; set; }
-        /// <summary>
-        /// The nil, hsn and doc_issue sections are single objects, while the other sections are
-        /// lists. The JSON must use an object, not an array, for these three keys.
-        /// </summary>
-        public NilRated_Outward nil { get; set; }
-        public List<EXP_Outward> exp { get; set; }
-        public List<AT_Outward> at { get; set; }
-        public List<TaxPaidData_Outward> txpd { get; set; }
-        public List<CDNR_Outward> cdnr { get; set; }
-        public List<CDNUR_Outward> cdnur { get; set; }
-        public HSN_Summary hsn { get; set; }
-        public Doc_Issued doc_issue { get; set; }
-
     }
 
 	/// <summary>

@@ -1,4 +1,3 @@
-using TelsaRix.Schema.Models.GSTMaster;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;

@@ -9,7 +9,7 @@ namespace TelsaRix.Schema.Models.GSTR1
     /// zero. This keeps serialisation and the section loops free of null checks, but it also means
     /// an empty string meets the Required checks.
     /// </summary>
-    public class GSTR1_Total
+    public partial class GSTR1_Total
     {
         public GSTR1_Total()
         {
@@ -47,29 +47,6 @@ namespace TelsaRix.Schema.Models.GSTR1
         [Range(0, 999999999999.99, ErrorMessage = "Turnover must be between 0 to 999999999999.99")]
         [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Turnover is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal cur_gt { get; set; }
-
-        /// <summary>
-        /// The first two digits must be 01 to 37, followed by five letters, four digits, one
-        /// letter, one character from 1-9 or a letter, a Z, and one alphanumeric character: 15
-        /// characters in all. The trailing + allows repeats, but MaxLength(15) caps the value at
-        /// one group.
-        /// </summary>
-        [Required]
-        [Display(Name = "GSTIN of the taxpayer")]
-        [MaxLength(15)]
-        [RegularExpression("^([0][1-9]|[1-2][0-9]|[3][0-7])([a-zA-Z]{5}[0-9]{4}[a-zA-Z]{1}[1-9a-zA-Z]{1}[zZ]{1}[0-9a-zA-Z]{1})+$")]
-        public string gstin { get; set; }
-
-        /// <summary>
-        /// The period is in MMYYYY form, with a month from 01 to 12 and a year from 2000 to 2099.
-        /// For example, "032024". The pattern is not anchored, though RegularExpressionAttribute
-        /// requires the match to cover the whole value.
-        /// </summary>
-        [Required]
-        [Display(Name = "return period")]
-        [RegularExpression("(((0)[1-9])|((1)[0-2]))(20)\\d{2}", ErrorMessage = "Return period is not valid.")]
-        [MaxLength(6)]
-        public string fp { get; set; }
 
         [Required]
         [Display(Name = "version")]

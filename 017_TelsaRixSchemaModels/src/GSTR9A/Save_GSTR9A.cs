@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using System.ComponentModel.DataAnnotations;
+using TelsaRix.Schema.Models.GSTR9;
 
 
 namespace TelsaRix.Schema.Models.GSTR9A

@@ -1,4 +1,5 @@
 using TelsaRix.Schema.Models;
+using GSTR4 = TelsaRix.Schema.Models.GSTR4;
 using Newtonsoft.Json;
 using System;
 using System.Collections;

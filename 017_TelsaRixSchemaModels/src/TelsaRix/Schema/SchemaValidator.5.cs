@@ -12,10 +12,6 @@ using System.Linq;
 
 using Newtonsoft.Json;
 
-using TelsaRix.Entity;
-using TelsaRix.Entity.ResponseModel;
-using TelsaRix.Entity.RequestModel;
-using TelsaRix.Database;
 using TelsaRix.Schema.Models.GSTR9A;
 #endregion Imports
 

@@ -4,11 +4,9 @@ using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Schema;
 using TelsaRix.Schema.Models;
-using TelsaRix.Schema.Models.HSNSUMMARY;
 using System.IO;
 using System.Web;
 using System.ComponentModel.DataAnnotations;
-using TelsaRix.Schema.Models.GSTJSON2A;
 
 namespace TelsaRix.Schema
 {

@@ -8,7 +8,6 @@ using System.Globalization;
 using System.Web;
 using Newtonsoft.Json.Linq;
 using System.Linq;
-using TelsaRix.Schema.Class;
 
 namespace TelsaRix.Schema
 {

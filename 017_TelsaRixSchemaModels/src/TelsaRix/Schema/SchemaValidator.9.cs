@@ -1,10 +1,8 @@
-using TelsaRix.Schema.Models.EWayBill;
 using TelsaRix.Schema.Models.GSTR1;
 using TelsaRix.Schema.Models.GSTR3B;
 using TelsaRix.Schema.Models.GSTR4;
 using TelsaRix.Schema.Models.GSTR9;
 using TelsaRix.Schema.Models.GSTR9A;
-using TelsaRix.Schema.Models.eInvoice;
 using Newtonsoft.Json;
 using System;
 using System.IO;
