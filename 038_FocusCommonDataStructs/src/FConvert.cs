@@ -1,4 +1,7 @@
 using System;
+using System.Globalization;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 
 namespace Focus.Common.DataStructs
 {
@@ -45,6 +48,52 @@ namespace Focus.Common.DataStructs
                 iCompanyId = iCompanyId * CODE_BASE + CODE_DIGITS.IndexOf(chDigit);
             }
             return iCompanyId;
+        }
+
+        /// <summary>
+        /// Joins the items of a list kept in one string (column lists, selected rows).
+        /// </summary>
+        public const string SEPARATOR = ",";
+
+        /// <summary>
+        /// Splits the values packed into one string (captions, search text).
+        /// </summary>
+        public const char SPLIT_CHAR = '|';
+
+        public static byte[] ObjectToByteArray(object obj)
+        {
+            if (obj == null)
+                return null;
+            using (MemoryStream stream = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(stream, obj);
+                return stream.ToArray();
+            }
+        }
+
+        public static object ByteArrayToObject(byte[] arrBytes)
+        {
+            if (arrBytes == null || arrBytes.Length == 0)
+                return null;
+            using (MemoryStream stream = new MemoryStream(arrBytes))
+            {
+                return new BinaryFormatter().Deserialize(stream);
+            }
+        }
+
+        public static bool IsNumeric(string strValue)
+        {
+            double dValue;
+            return double.TryParse(strValue, NumberStyles.Any, CultureInfo.InvariantCulture, out dValue);
+        }
+
+        /// <summary>
+        /// Appends a dated line to the log file beside the program.
+        /// </summary>
+        public static void LogFile(string strFileName, string strMessage)
+        {
+            string strPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, strFileName);
+            File.AppendAllText(strPath, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + strMessage + Environment.NewLine);
         }
     }
 }

@@ -102,7 +102,7 @@ namespace WelneTor
             //// Add image
             BitmapImage myImage = new BitmapImage();
             myImage.BeginInit();
-            myImage.UriSource = new Uri("pack://application:,,,/WelneTor;component/Resources/g_close.png");
+            myImage.UriSource = new Uri("pack://application:,,,/FControls;component/Resources/g_close.png");
             myImage.EndInit();
 
             Image myImg = new Image();

@@ -727,9 +727,9 @@ namespace WelneTor
             // Groups get the folder icon and other rows the document icon, both read from the
             // assembly's pack resources.
             if (IsGroup)
-                objImage.UriSource = new Uri("pack://application:,,,/WelneTor;component/Resources/Folder.png");
+                objImage.UriSource = new Uri("pack://application:,,,/FControls;component/Resources/Folder.png");
             else
-                objImage.UriSource = new Uri("pack://application:,,,/WelneTor;component/Resources/DocumentBlue.png");
+                objImage.UriSource = new Uri("pack://application:,,,/FControls;component/Resources/DocumentBlue.png");
 
             objImage.EndInit();
             g.DrawImage(objImage, rctSort);
