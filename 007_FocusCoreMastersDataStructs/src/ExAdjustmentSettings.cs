@@ -1,6 +1,4 @@
-using Focus.Common.Constants;
 using Focus.Common.DataStructs;
-using Focus.Common.DataStructs.Pos;
 using System;
 using System.Runtime.Serialization;
 

@@ -1,5 +1,4 @@
 using Focus.Common.DataStructs;
-using Focus.Core;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
