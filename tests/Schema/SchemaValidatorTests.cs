@@ -1,0 +1,134 @@
+using System.Collections.Generic;
+using System.IO;
+using TelsaRix.Schema;
+using TelsaRix.Schema.Models.EInvoice;
+using TelsaRix.Schema.Models.EWaybill;
+using TelsaRix.Schema.Models.GSTR1;
+using TelsaRix.Schema.Models.GSTR3B;
+using GSTR4_Total = TelsaRix.Schema.Models.GSTR4.GSTR4_Total;
+using TelsaRix.Schema.Models.GSTR9;
+using TelsaRix.Schema.Models.GSTR9A;
+using Xunit;
+
+namespace Focus.Tests.Schema
+{
+    // One class: the failing validations write their logs by the second, so they must not run side by side.
+    public class SchemaValidatorTests
+    {
+        const string Gstin = "27AAPFU0939F1ZV", Buyer = "29AWGPV7107B1Z1";
+        readonly SchemaValidator v = new SchemaValidator();
+        string err = "";
+
+        // The returns write their errors only to the log file named in the response.
+        static string Log(SchemaResponse r) { Assert.False(r.result); Assert.Null(r.json); return File.ReadAllText(r.logfilepath); }
+
+        [Fact]
+        public void Gstr1_ValidReturnGivesItsJson_MissingInvoiceNumberIsReported()
+        {
+            var itm = new ItmDet { rt = 18.00m, txval = 1000.00m, iamt = 180.00m, camt = 0.00m, samt = 0.00m, csamt = 0.00m };
+            var inv = new B2BInv { inum = "INV-1", idt = "01-03-2024", val = 1180.00m, pos = "29", rchrg = "N", inv_typ = "R",
+                itms = new List<B2Bitem> { new B2Bitem { num = 1, itm_det = itm } } };
+            var t = new GSTR1_Total { gstin = Gstin, fp = "032024", gt = 1500.50m, cur_gt = 200.00m, version = "3.0", nil = null, hsn = null, doc_issue = null };
+            t.b2b.Add(new B2B_Outward { ctin = Buyer, inv = new List<B2BInv> { inv } });
+            var r = v.ValidateGSTR1Schema(t, ref err);
+            Assert.True(r.result);
+            Assert.Contains("\"inum\":\"INV-1\"", r.json);
+            inv.inum = null;
+            Assert.Contains("(inum) The Supplier Invoice Number field is required.", Log(v.ValidateGSTR1Schema(t, ref err)));
+        }
+
+        [Fact]
+        public void Gstr3b_Gstr4_Gstr9a_HeaderChecks()
+        {
+            var g3 = new GSTR3B_Total { gstin = Gstin, ret_period = "032024" };
+            Assert.Contains("\"ret_period\":\"032024\"", v.ValidateGSTR3BSchema(g3, ref err).json);
+            g3.gstin = "27AAPF";
+            Assert.Contains("(gstin) Supplier GSTIN length must be 15.", Log(v.ValidateGSTR3BSchema(g3, ref err)));
+
+            var g4 = new GSTR4_Total { gstin = Gstin, fp = "062024" };
+            Assert.Contains("\"fp\":\"062024\"", v.ValidateGSTR4Schema(g4, ref err).json);
+            g4.fp = "052024"; // GSTR-4 periods are quarter ends only
+            Assert.Contains("(fp) Financial Period is not valid.", Log(v.ValidateGSTR4Schema(g4, ref err)));
+
+            var g9a = new Save_GSTR9A { gstin = Gstin, fp = "032024", table5 = new TelsaRix.Schema.Models.GSTR9A.Table5 { gt = 100.00m } };
+            Assert.Contains("\"gt\":100.00", v.ValidateGSTR9ASchema(g9a, ref err).json);
+            g9a.fp = "0324";
+            Assert.Contains("(fp) Financial Period length must be 6.", Log(v.ValidateGSTR9ASchema(g9a, ref err)));
+        }
+
+        [Fact]
+        public void Gstr9_HsnLinesAreChecked()
+        {
+            var item = new Item { hsn_sc = "1001", isconcesstional = "N", txval = 100.00m, rt = 5.00m, iamt = 5.00m, camt = 0.00m, samt = 0.00m, csamt = 0.00m };
+            var g9 = new Save_GSTR9 { table17 = new Table17 { flag = "A", items = new List<Item> { item } } };
+            Assert.Contains("\"hsn_sc\":\"1001\"", v.ValidateGSTR9Schema(g9, ref err).json);
+            item.hsn_sc = "1";
+            Assert.Contains("(hsn_sc) line item No:1-HSN or SAC is not valid.", Log(v.ValidateGSTR9Schema(g9, ref err)));
+        }
+
+        [Fact]
+        public void EWaybill_BulkAndOnline()
+        {
+            var item = new TelsaRix.Schema.Models.EWaybill.ItemList { itemNo = 1, hsnCode = "1001", quantity = 1.000m, taxableAmount = 100.00m, sgstRate = 0.000m, cgstRate = 0.000m, igstRate = 18.000m, cessRate = 0.000m };
+            var bulk = new EWaybill_Data { version = "1.0.0219", billLists = new List<BillList> { new BillList { docNo = "INV-1", itemList = new List<TelsaRix.Schema.Models.EWaybill.ItemList> { item } } } };
+            Assert.Contains("\"docNo\":\"INV-1\"", v.ValidateEWaybillSchema(bulk, ref err).json);
+            item.hsnCode = null;
+            Assert.Contains("(hsnCode) line item No:1-The HSN Code field is required.", Log(v.ValidateEWaybillSchema(bulk, ref err)));
+
+            var line = new onlineItemList { itemNo = 1, hsnCode = "1001", quantity = 1.000m, taxableAmount = 100.00m, sgstRate = 0.000m, cgstRate = 0.000m, igstRate = 18.000m, cessRate = 0.000m };
+            var online = new EWaybill_OnlineData { docNo = "INV-1", supplyType = "O", subSupplyType = "1", fromGstin = Gstin, toGstin = Buyer,
+                fromStateCode = 27, toStateCode = 29, igstValue = 18.00m, itemList = new List<onlineItemList> { line } };
+            Assert.Contains("\"igstValue\":18.00", v.ValidateOnline_EWaybillSchema(online, ref err).json);
+            online.toStateCode = 27; // IGST on an intra-state supply
+            Assert.Contains("For Intra-state transaction, IGST amount is not applicable", Log(v.ValidateOnline_EWaybillSchema(online, ref err)));
+            online.toGstin = Gstin; online.toStateCode = 29; // same GSTIN both ends needs a challan/others type
+            Assert.Contains("Invalid document type for the given supply type", Log(v.ValidateOnline_EWaybillSchema(online, ref err)));
+        }
+
+        [Fact]
+        public void EWaybill_PartBAndExtendValidity()
+        {
+            var partB = new UpdatePartB { ewbNo = "181001234567", vehicleNo = "KA01AB1234", transMode = "1", vehicleType = "R" };
+            Assert.Empty(v.ValidateOnline_UpdatePartB(partB, ref err));
+            partB.ewbNo = null;
+            Assert.Equal(new[] { "(ewbNo) The E-Way Bill Number field is required." }, v.ValidateOnline_UpdatePartB(partB, ref err));
+
+            var extend = new ExtendValidity { ewbNo = "181001234567", vehicleNo = "KA01AB1234", transMode = "1", remainingDistance = 50 };
+            Assert.Empty(v.ValidateOnline_ExtendValidity(extend, ref err));
+            extend.vehicleNo = "K";
+            Assert.Equal(new[] { "(vehicleNo) Vehicle Number is not valid." }, v.ValidateOnline_ExtendValidity(extend, ref err));
+        }
+
+        [Fact]
+        public void EInvoice_ValidGivesJson_ShortNameAndGstinStateMismatchAreReported()
+        {
+            var e = new eInvoice_Data
+            {
+                TranDtls = new TranDtls { TaxSch = "GST", SupTyp = "B2B" },
+                DocDtls = new DocDtls { Typ = "INV", No = "INV1", Dt = "01/04/2024" },
+                SellerDtls = new SellerDtls { Gstin = Gstin, LglNm = "Seller Ltd", Addr1 = "Road 1", Loc = "Pune", Pin = 411001, Stcd = "27" },
+                BuyerDtls = new BuyerDtls { Gstin = Buyer, LglNm = "Buyer Ltd", Pos = "29", Addr1 = "Road 2", Loc = "Bengaluru", Pin = 560001, Stcd = "29" },
+            };
+            var r = v.ValidateEInvoiceSchema(e, ref err);
+            Assert.True(r.result);
+            Assert.Contains("\"No\":\"INV1\"", r.json);
+            e.SellerDtls.LglNm = "AB";
+            Assert.Contains("(LglNm) Legal Name length must be 3.", v.ValidateEInvoiceSchema(e, ref err).errmsg);
+            e.SellerDtls.LglNm = "Seller Ltd"; e.SellerDtls.Stcd = "29";
+            Assert.Contains("(Gstin) Seller GSTIN does not match with the state code", v.ValidateEInvoiceSchema(e, ref err).errmsg);
+        }
+
+        [Fact]
+        public void EWaybillByIrn_ValidGivesJson_ShortIrnIsReported()
+        {
+            var d = new eWayBillByIRN_Data { Irn = new string('a', 64), Distance = 100, TransMode = "1", VehNo = "KA01AB1234", VehType = "R" };
+            var r = v.ValidateEWaybillByIRNSchema(d, ref err);
+            Assert.True(r.result);
+            Assert.Contains("\"Distance\":100", r.json);
+            d.Irn = "abc";
+            r = v.ValidateEWaybillByIRNSchema(d, ref err);
+            Assert.False(r.result);
+            Assert.Contains("(Irn) Irn Number length must be 64.", r.errmsg);
+        }
+    }
+}
