@@ -1,12 +1,15 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace Focus.Common.DataStructs
 {
-    [Serializable]
+    [Serializable, DataContract]
     public class FilterHeaderStruct
     {
+        [DataMember]
         public int FilterId { get; set; }
 
+        [DataMember]
         public string FilterName { get; set; }
     }
 }

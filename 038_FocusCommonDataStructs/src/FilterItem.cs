@@ -1,12 +1,15 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace Focus.Common.DataStructs
 {
-    [Serializable]
+    [Serializable, DataContract]
     public class FilterItem
     {
+        [DataMember]
         public int ItemId { get; set; }
 
+        [DataMember]
         public string ItemName { get; set; }
     }
 }

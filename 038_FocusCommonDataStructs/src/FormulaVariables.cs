@@ -1,20 +1,27 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace Focus.Common.DataStructs
 {
-    [Serializable]
+    [Serializable, DataContract]
     public class FormulaVariables
     {
+        [DataMember]
         public string FieldName { get; set; }
 
+        [DataMember]
         public string FieldAbbr { get; set; }
 
+        [DataMember]
         public int FieldOrder { get; set; }
 
+        [DataMember]
         public int Category { get; set; }
 
+        [DataMember]
         public bool Body { get; set; }
 
+        [DataMember]
         public FieldType IFieldType { get; set; }
     }
 }

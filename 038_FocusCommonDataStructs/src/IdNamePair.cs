@@ -1,8 +1,13 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace Focus.Common.DataStructs
 {
-    [Serializable]
+    /// <summary>
+    /// An id with its display name and a free tag (a list of ids, a field value, a row) that
+    /// travels with it.
+    /// </summary>
+    [Serializable, DataContract]
     public class IdNamePair
     {
         public IdNamePair()
@@ -22,10 +27,13 @@ namespace Focus.Common.DataStructs
             Tag = tag;
         }
 
+        [DataMember]
         public int ID { get; set; }
 
+        [DataMember]
         public string Name { get; set; }
 
+        [DataMember]
         public object Tag { get; set; }
     }
 }

@@ -1,8 +1,9 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace Focus.Common.DataStructs
 {
-    [Serializable]
+    [Serializable, DataContract]
     public class IdNameTag
     {
         public IdNameTag()
@@ -16,10 +17,13 @@ namespace Focus.Common.DataStructs
             Tag = tag;
         }
 
+        [DataMember]
         public int ID { get; set; }
 
+        [DataMember]
         public string Name { get; set; }
 
+        [DataMember]
         public object Tag { get; set; }
     }
 }

@@ -1,8 +1,9 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace Focus.Common.DataStructs
 {
-    [Serializable]
+    [Serializable, DataContract]
     public class IdValuePair
     {
         public IdValuePair()
@@ -15,8 +16,10 @@ namespace Focus.Common.DataStructs
             Value = value;
         }
 
+        [DataMember]
         public int ID { get; set; }
 
+        [DataMember]
         public object Value { get; set; }
     }
 }

@@ -1,8 +1,9 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace Focus.Common.DataStructs
 {
-    [Serializable]
+    [Serializable, DataContract]
     public class OptionFlds
     {
         public OptionFlds()
@@ -15,14 +16,19 @@ namespace Focus.Common.DataStructs
             Display = display;
         }
 
+        [DataMember]
         public string Name { get; set; }
 
+        [DataMember]
         public byte TableType { get; set; }
 
+        [DataMember]
         public string Display { get; set; }
 
+        [DataMember]
         public short Width { get; set; }
 
+        [DataMember]
         public byte Alignment { get; set; }
     }
 }

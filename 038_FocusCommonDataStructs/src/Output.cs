@@ -1,10 +1,12 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace Focus.Common.DataStructs
 {
-    [Serializable]
+    [Serializable, DataContract]
     public class Output
     {
+        [DataMember]
         public object ReturnData { get; set; }
     }
 }

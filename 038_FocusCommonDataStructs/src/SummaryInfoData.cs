@@ -1,8 +1,9 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace Focus.Common.DataStructs
 {
-    [Serializable]
+    [Serializable, DataContract]
     public class SummaryInfoData
     {
         public SummaryInfoData()
@@ -18,16 +19,22 @@ namespace Focus.Common.DataStructs
             Tag = tag;
         }
 
+        [DataMember]
         public int ID { get; set; }
 
+        [DataMember]
         public string Name { get; set; }
 
+        [DataMember]
         public decimal Value { get; set; }
 
+        [DataMember]
         public int NoDecimals { get; set; }
 
+        [DataMember]
         public object Tag { get; set; }
 
+        [DataMember]
         public byte Effect { get; set; }
     }
 }
