@@ -854,7 +854,7 @@ namespace FControls
                     }
                     else if (SelectedField.ControlType == FilterClass.FilterControlType.TimePicker)
                     {
-                        strCompareValue = Focus.Common.DataStructs.FConvert.IntToStringTime(Convert.ToInt32(strValue));
+                        strCompareValue = global::Focus.Common.DataStructs.FConvert.IntToStringTime(Convert.ToInt32(strValue));
                         return true;
                     }
                 }

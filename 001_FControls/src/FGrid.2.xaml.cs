@@ -592,7 +592,7 @@ namespace FControls
         /// <param name="MandatoryColumn"></param>
         /// <returns></returns>
 
-        private object GetMandatoryValue(int iColIndex, string MandatoryColumnName, int iMandatoryColIndex)
+        private object GetMandatoryValue(int iColIndex, string MandatoryColumnName, int iMandatoryColIndex = 0)
         {
             // A null column name selects the mandatory value by index, cast to byte, so the index
             // must be 0 to 255.

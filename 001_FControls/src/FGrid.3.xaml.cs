@@ -323,7 +323,7 @@ namespace FControls
             int iCmb = (RowHeaderVisible) ? iColIndex + 1 : iColIndex;
             if (Columns[iColIndex].ColumnType == GridColumnType.CheckBox)
                 objReturn = m_chkControl;
-            else if (Columns[iColIndex].ColumnType == GridColumnType.Text)
+            else if (Columns[iColIndex].ColumnType == GridColumnType.TextBox)
                 objReturn = m_txtControl;
             else if (Columns[iColIndex].ColumnType == GridColumnType.FTextBox)
             {

@@ -423,7 +423,7 @@ namespace FControls
         /// </summary>
         private void DrawIfMergedCells(double dblX, double dblY, int iStartColIndex, ref int iColCOunt, object
             strValue, ref double dTextHeight, int iStartRowIndex, int iCnt, double dColLocation, DrawingContext g,
-            bool bHorizontal, bool bDrawFrozenRowText, bool bDrawFrozenColumnText)
+            bool bHorizontal, bool bDrawFrozenRowText, bool bDrawFrozenColumnText = false)
         {
             double dHeightOfTheRow = m_arrRowWidth[iCnt - 1];
             Rect rctMergedCells = new Rect();

@@ -210,7 +210,7 @@ namespace FControls
                                 }
                                 if (iRowCount > 0)
                                 {
-                                    if (m_arrBrRows.Where(p => p.iRowIndex == iRowCount - 1).ToArray().Length == 0)
+                                    if (m_arrBrRows.Where(p => p.iRowIndx == iRowCount - 1).ToArray().Length == 0)
                                     {
                                         DrawAlternateRows(rect, g, iRowCount, dGridHeight, false);
                                     }
@@ -280,7 +280,7 @@ namespace FControls
                             if (iRowCount > 0)
                             {
                                 BrushRows[] brShared;
-                                brShared = m_arrBrRows.Where(p => p.iRowIndex == iRowCount - 1).ToArray();
+                                brShared = m_arrBrRows.Where(p => p.iRowIndx == iRowCount - 1).ToArray();
                                 if (brShared.Length == 0)
                                 {
                                     DrawAlternateRows(rect, g, iRowCount, dGridHeight, false);
@@ -336,7 +336,7 @@ namespace FControls
                                 rect.Height = m_arrRowHeight[iRowCount];
                                 dHeight = m_arrRowHeight[m_arrRowHeight.Length - 1];
 
-                                if (m_arrBrRows.Where(p => p.iRowIndex == iRowCount - 1).ToArray().Length == 0)
+                                if (m_arrBrRows.Where(p => p.iRowIndx == iRowCount - 1).ToArray().Length == 0)
                                 {
                                     DrawAlternateRows(rect, g, iRowCount, dGridHeight, false);
                                 }

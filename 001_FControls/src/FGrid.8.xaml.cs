@@ -645,7 +645,7 @@ namespace FControls
             {
                 switch (outputType)
                 {
-                    case Output.Print:
+                    case Output.Printer:
                         PrintDialog printDialog = new PrintDialog();
                         bool? print = printDialog.ShowDialog();
 

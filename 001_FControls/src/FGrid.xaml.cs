@@ -717,7 +717,7 @@ namespace FControls
 		m_frmSearchControl.imgClose.PreviewMouseDown	+= new MouseButtonEventHandler(imgClose_PreviewMouseDown);
 		m_frmSearchControl.btnDown.PreviewMouseDown		+= new MouseButtonEventHandler(btnDown_Click);
 		m_frmSearchControl.btnUp.PreviewMouseDown		+= new MouseButtonEventHandler(btnUp_Click);
-		m_frmSearchControl.txtSearch.TextChanged		+= new TextChangedEventHandler(txtSearch_TextChanged);
+		m_frmSearchControl.txtSearch.TextChanged		+= new System.Windows.Controls.TextChangedEventHandler(txtSearch_TextChanged);
 
 		this.LostFocus						+= new RoutedEventHandler(FGrid_LostFocus);
 		this.GotFocus						+= new RoutedEventHandler(FGrid_GotFocus);

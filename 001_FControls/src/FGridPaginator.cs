@@ -331,11 +331,11 @@ namespace FControls
             // spilling into the next column.
             txt.MaxTextWidth = gc.Width;
 
-            if (gc.ColumnAlignment == Focus.Common.DataStructs.ColumnAlignment.Center)
+            if (gc.ColumnAlignment == global::Focus.Common.DataStructs.ColumnAlignment.Center)
             {
                 txt.TextAlignment = TextAlignment.Center;
             }
-            else if (gc.ColumnAlignment == Focus.Common.DataStructs.ColumnAlignment.right ||
+            else if (gc.ColumnAlignment == global::Focus.Common.DataStructs.ColumnAlignment.Right ||
                 gc.DataType == ColumnDataType.Decimal || gc.DataType == ColumnDataType.Double ||
                 gc.DataType == ColumnDataType.Numeric || gc.DataType == ColumnDataType.Integer || gc.DataType == ColumnDataType.Long)
             {

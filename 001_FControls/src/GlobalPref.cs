@@ -45,7 +45,7 @@ namespace FControls
         #endregion
 
         #region webservice call
-        public static object CallServeRequest(object[] arrParams)
+        public static object CallServeRequest(params object[] arrParams)
         {
             // The byte counter limits the copy loop: with more than 255 parameters it wraps to 0
             // and never ends.

@@ -131,7 +131,7 @@ namespace FControls
         /// With false, the sum stops before it, giving its left edge. For example, with widths 50,
         /// 80 and 60 and iColIndex 2, true gives 190 and false gives 130.
         /// </summary>
-        protected double getColumnLocation(int iColIndex, bool blnCheck)
+        protected double getColumnLocation(int iColIndex, bool blnCheck = false)
         {
             double dLocation = 0;
             if (blnCheck)

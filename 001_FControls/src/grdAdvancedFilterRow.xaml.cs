@@ -153,7 +153,7 @@ namespace FControls
 
                 // The label reading "Field" means no field has been chosen, so there is nothing to
                 // reselect.
-                if (((TextBlock)((Label)sender).Content).Text == Focus.Common.DataStructs.CompareWith.Field.ToString())
+                if (((TextBlock)((Label)sender).Content).Text == global::Focus.Common.DataStructs.CompareWith.Field.ToString())
                     return;
                   
                 cmbOptSelectField.SelectedItem = SelectedField; 
@@ -214,7 +214,7 @@ namespace FControls
                     fFormula.Visibility = System.Windows.Visibility.Collapsed;
                     // The value editor depends on the field's control type, so a field must be
                     // chosen first. The label is put back and the user is told.
-                    if (((TextBlock)(lblSelectField.Content)).Text == Focus.Common.DataStructs.CompareWith.Field.ToString())
+                    if (((TextBlock)(lblSelectField.Content)).Text == global::Focus.Common.DataStructs.CompareWith.Field.ToString())
                     {
                         ((TextBlock)(lblCompareText.Content)).Text = "Type a Value";
                         lblCompareText.Visibility = System.Windows.Visibility.Visible;
@@ -276,7 +276,7 @@ namespace FControls
                 // Compare Text is LIKE or NOT LIKE then show a textbox
                 else if (((TextBlock)(lblCompareWith.Content)).Text == "LIKE" || ((TextBlock)(lblCompareWith.Content)).Text == "NOT LIKE")
                 {
-                    if (((TextBlock)(lblCompareText.Content)).Text != Focus.Common.DataStructs.CompareWith.Value.ToString())
+                    if (((TextBlock)(lblCompareText.Content)).Text != global::Focus.Common.DataStructs.CompareWith.Value.ToString())
                         txtCompareText.Text = ((TextBlock)(lblCompareText.Content)).Text;
 
                     txtCompareText.Visibility = System.Windows.Visibility.Visible;
@@ -510,7 +510,7 @@ namespace FControls
             }
             else
             {
-                ((TextBlock)(lblSelectField.Content)).Text = Focus.Common.DataStructs.CompareWith.Field.ToString();
+                ((TextBlock)(lblSelectField.Content)).Text = global::Focus.Common.DataStructs.CompareWith.Field.ToString();
                 // With nothing selected, the label falls back to "Field", the text other handlers
                 // test through CompareWith.Field.ToString() to mean no field chosen. Tag 0 and a
                 // null SelectedField go with it.
@@ -591,12 +591,12 @@ namespace FControls
             // Each mode clears what the others stored: SelectedValue always, and
             // strCompareWithValue for Formula, Field and Constants. Value keeps
             // strCompareWithValue, so switching back shows the last typed value.
-            if (((ComboBox)sender).SelectedIndex == (int)Focus.Common.DataStructs.CompareWith.Value)
+            if (((ComboBox)sender).SelectedIndex == (int)global::Focus.Common.DataStructs.CompareWith.Value)
             {
                 // If the compare with is value then there is a possibility of selecting
                 // only values so
                 SelectedValue = null;
-                SelectedCompareWith = Focus.Common.DataStructs.CompareWith.Value;
+                SelectedCompareWith = global::Focus.Common.DataStructs.CompareWith.Value;
                 if (strCompareWithValue.Length != 0)
                 {
                     ((TextBlock)lblCompareText.Content).Text = strCompareWithValue;
@@ -606,28 +606,28 @@ namespace FControls
                     ((TextBlock)lblCompareText.Content).Text = "Type a Value";
                 }
             }
-            else if (((ComboBox)sender).SelectedIndex == (int)Focus.Common.DataStructs.CompareWith.Formula)
+            else if (((ComboBox)sender).SelectedIndex == (int)global::Focus.Common.DataStructs.CompareWith.Formula)
             {
                 SelectedValue = null;
                 txtCompareText.Text = "";
                 strCompareWithValue = string.Empty;
-                SelectedCompareWith = Focus.Common.DataStructs.CompareWith.Formula;
+                SelectedCompareWith = global::Focus.Common.DataStructs.CompareWith.Formula;
                 ((TextBlock)lblCompareText.Content).Text = "Type a Formula";
             }
-            else if (((ComboBox)sender).SelectedIndex == (int)Focus.Common.DataStructs.CompareWith.Field)
+            else if (((ComboBox)sender).SelectedIndex == (int)global::Focus.Common.DataStructs.CompareWith.Field)
             {
                 SelectedValue = null;
                 strCompareWithValue = string.Empty;
-                SelectedCompareWith = Focus.Common.DataStructs.CompareWith.Field;
+                SelectedCompareWith = global::Focus.Common.DataStructs.CompareWith.Field;
                 ((TextBlock)lblCompareText.Content).Text = "Select a Field";
             }
-            else if (((ComboBox)sender).SelectedIndex == (int)Focus.Common.DataStructs.CompareWith.Constants)
+            else if (((ComboBox)sender).SelectedIndex == (int)global::Focus.Common.DataStructs.CompareWith.Constants)
             {
                 // Constants combo only support DateTime and integer types
                 if (SelectedField != null && SelectedField.ControlType == FilterControlType.DatePicker)
                 {
                     strCompareWithValue = string.Empty;
-                    SelectedCompareWith = Focus.Common.DataStructs.CompareWith.Constants;
+                    SelectedCompareWith = global::Focus.Common.DataStructs.CompareWith.Constants;
                     AssignDateRangeControlData();
                 }
                 else
@@ -635,7 +635,7 @@ namespace FControls
                     ((ComboBox)sender).SelectedIndex = 0;
                     strCompareWithValue = string.Empty;
                     ((TextBlock)lblCompareText.Content).Text = "Type a Value";
-                    SelectedCompareWith = Focus.Common.DataStructs.CompareWith.Value;
+                    SelectedCompareWith = global::Focus.Common.DataStructs.CompareWith.Value;
                 }
             }
         }
@@ -664,7 +664,7 @@ namespace FControls
                 if (objField == null)
                     return;
 
-                if (cboCompareWith.SelectedIndex == (int)Focus.Common.DataStructs.CompareWith.Field)
+                if (cboCompareWith.SelectedIndex == (int)global::Focus.Common.DataStructs.CompareWith.Field)
                 {
                     // The fields are compared by their displayed text, so two fields sharing a
                     // header count as the same field.
@@ -769,21 +769,21 @@ namespace FControls
             MakeCompareTextControlsCollapsed(); 
             try
             {
-                if (cboCompareWith.SelectedIndex == (int)Focus.Common.DataStructs.CompareWith.Value)
+                if (cboCompareWith.SelectedIndex == (int)global::Focus.Common.DataStructs.CompareWith.Value)
                 {
                     ((TextBlock)lblCompareText.Content).Text = "Type a Value";
                 }
-                else if (cboCompareWith.SelectedIndex == (int)Focus.Common.DataStructs.CompareWith.Formula)
+                else if (cboCompareWith.SelectedIndex == (int)global::Focus.Common.DataStructs.CompareWith.Formula)
                 {
                     ((TextBlock)lblCompareText.Content).Text = "Type a Formula";
                 }
-                else if (cboCompareWith.SelectedIndex == (int)Focus.Common.DataStructs.CompareWith.Field)
+                else if (cboCompareWith.SelectedIndex == (int)global::Focus.Common.DataStructs.CompareWith.Field)
                 {
                     ((TextBlock)lblCompareText.Content).Text = "Select a Field";
 
                     SelectedValue = null;
                 }
-                else if (cboCompareWith.SelectedIndex == (int)Focus.Common.DataStructs.CompareWith.Constants)
+                else if (cboCompareWith.SelectedIndex == (int)global::Focus.Common.DataStructs.CompareWith.Constants)
                 {
                     ((TextBlock)lblCompareText.Content).Text = "Select Date Range";
                     SelectedValue = null;
@@ -851,7 +851,7 @@ namespace FControls
         {
             try
             {
-                if (cboCompareWith.SelectedIndex != (int)Focus.Common.DataStructs.CompareWith.Formula)
+                if (cboCompareWith.SelectedIndex != (int)global::Focus.Common.DataStructs.CompareWith.Formula)
                     return;
 
                 if (fFormula.Visibility != System.Windows.Visibility.Visible)
@@ -915,21 +915,21 @@ namespace FControls
 
             switch ((Focus.Common.DataStructs.MasterDataType)iFieldIdType)
             {
-                case Focus.Common.DataStructs.MasterDataType.Integer:
-                case Focus.Common.DataStructs.MasterDataType.Decimal:
-                case Focus.Common.DataStructs.MasterDataType.Float:
-                case Focus.Common.DataStructs.MasterDataType.Double:
-                case Focus.Common.DataStructs.MasterDataType.Date:
-                case Focus.Common.DataStructs.MasterDataType.Time:
-                case Focus.Common.DataStructs.MasterDataType.Money:
-                case Focus.Common.DataStructs.MasterDataType.Percent:
-                case Focus.Common.DataStructs.MasterDataType.Boolean:
-                case Focus.Common.DataStructs.MasterDataType.Object:
+                case global::Focus.Common.DataStructs.MasterDataType.Integer:
+                case global::Focus.Common.DataStructs.MasterDataType.Decimal:
+                case global::Focus.Common.DataStructs.MasterDataType.Float:
+                case global::Focus.Common.DataStructs.MasterDataType.Double:
+                case global::Focus.Common.DataStructs.MasterDataType.Date:
+                case global::Focus.Common.DataStructs.MasterDataType.Time:
+                case global::Focus.Common.DataStructs.MasterDataType.Money:
+                case global::Focus.Common.DataStructs.MasterDataType.Percent:
+                case global::Focus.Common.DataStructs.MasterDataType.Boolean:
+                case global::Focus.Common.DataStructs.MasterDataType.Object:
                     iFieldIdType = 0;
                     break;
 
-                case Focus.Common.DataStructs.MasterDataType.Varchar:
-                case Focus.Common.DataStructs.MasterDataType.Text:
+                case global::Focus.Common.DataStructs.MasterDataType.Varchar:
+                case global::Focus.Common.DataStructs.MasterDataType.Text:
                     iFieldIdType = 1;
                     
                     break;
@@ -937,21 +937,21 @@ namespace FControls
 
             switch ((Focus.Common.DataStructs.MasterDataType)iCompareTypeFieldId)
             {
-                case Focus.Common.DataStructs.MasterDataType.Integer:
-                case Focus.Common.DataStructs.MasterDataType.Decimal:
-                case Focus.Common.DataStructs.MasterDataType.Float:
-                case Focus.Common.DataStructs.MasterDataType.Double:
-                case Focus.Common.DataStructs.MasterDataType.Date:
-                case Focus.Common.DataStructs.MasterDataType.Time:
-                case Focus.Common.DataStructs.MasterDataType.Money:
-                case Focus.Common.DataStructs.MasterDataType.Percent:
-                case Focus.Common.DataStructs.MasterDataType.Boolean:
-                case Focus.Common.DataStructs.MasterDataType.Object:
+                case global::Focus.Common.DataStructs.MasterDataType.Integer:
+                case global::Focus.Common.DataStructs.MasterDataType.Decimal:
+                case global::Focus.Common.DataStructs.MasterDataType.Float:
+                case global::Focus.Common.DataStructs.MasterDataType.Double:
+                case global::Focus.Common.DataStructs.MasterDataType.Date:
+                case global::Focus.Common.DataStructs.MasterDataType.Time:
+                case global::Focus.Common.DataStructs.MasterDataType.Money:
+                case global::Focus.Common.DataStructs.MasterDataType.Percent:
+                case global::Focus.Common.DataStructs.MasterDataType.Boolean:
+                case global::Focus.Common.DataStructs.MasterDataType.Object:
                     iCompareTypeFieldId = 0;
                     break;
 
-                case Focus.Common.DataStructs.MasterDataType.Varchar:
-                case Focus.Common.DataStructs.MasterDataType.Text:
+                case global::Focus.Common.DataStructs.MasterDataType.Varchar:
+                case global::Focus.Common.DataStructs.MasterDataType.Text:
                     iCompareTypeFieldId = 1;
                     break;
             }
@@ -978,10 +978,10 @@ namespace FControls
                     int iSelectFieldId;
                     switch (cboCompareWith.SelectedIndex)
                     {
-                        case (int)Focus.Common.DataStructs.CompareWith.Value:
+                        case (int)global::Focus.Common.DataStructs.CompareWith.Value:
 
                             string strCtrl = ((TextBlock)lblSelectField.Content).Text;
-                            if (strCtrl == Focus.Common.DataStructs.CompareWith.Field.ToString())
+                            if (strCtrl == global::Focus.Common.DataStructs.CompareWith.Field.ToString())
                                 return;
                             if (lblSelectField.Tag == null)
                                 return;
@@ -1049,7 +1049,7 @@ namespace FControls
                             }
                             break;
                         // Textbox mode is FORMULA
-                        case (int)Focus.Common.DataStructs.CompareWith.Formula:
+                        case (int)global::Focus.Common.DataStructs.CompareWith.Formula:
                             if ((fFormula.Text != null) && (fFormula.Text.Length > 0))
                             {
                                 ((TextBlock)lblCompareText.Content).Text = fFormula.Text;
@@ -1061,7 +1061,7 @@ namespace FControls
                             MakeCompareTextControlsCollapsed();
                             break;
                         // Textbox mode is FIELD
-                        case (int)Focus.Common.DataStructs.CompareWith.Field:
+                        case (int)global::Focus.Common.DataStructs.CompareWith.Field:
                             // In Field mode the stored field is reselected and shown by its
                             // FieldHeader.
                             if (SelectedValue != null && SelectedValue is DynamicFilterFields)
@@ -1077,7 +1077,7 @@ namespace FControls
                             }
                             break;
                         // Textbox mode is CONSTANT
-                        case (int)Focus.Common.DataStructs.CompareWith.Constants:
+                        case (int)global::Focus.Common.DataStructs.CompareWith.Constants:
                             AssignDateRangeControlData();
 
                             break;
@@ -1301,7 +1301,7 @@ namespace FControls
             // text. They must stay equal to the label texts set elsewhere.
             if (strValue != "" && strValue != "Type a Value")
             {
-                if (strValue != Focus.Common.DataStructs.CompareWith.Value.ToString())
+                if (strValue != global::Focus.Common.DataStructs.CompareWith.Value.ToString())
                 {
                     objDateTimePicker.IsChecked = true;
                     int iNum = 0;
@@ -1360,22 +1360,22 @@ namespace FControls
 
                     switch (objField.OptionControlSettings.OptionType)
                     {
-                        case Focus.Common.DataStructs.OptionControlType.GROUP:
-                        case Focus.Common.DataStructs.OptionControlType.User:
-                        case Focus.Common.DataStructs.OptionControlType.Location:
-                        case Focus.Common.DataStructs.OptionControlType.Regional:
-                        case Focus.Common.DataStructs.OptionControlType.POST:
+                        case global::Focus.Common.DataStructs.OptionControlType.GROUP:
+                        case global::Focus.Common.DataStructs.OptionControlType.User:
+                        case global::Focus.Common.DataStructs.OptionControlType.Location:
+                        case global::Focus.Common.DataStructs.OptionControlType.Regional:
+                        case global::Focus.Common.DataStructs.OptionControlType.POST:
                             break;
-                        case Focus.Common.DataStructs.OptionControlType.Master:
+                        case global::Focus.Common.DataStructs.OptionControlType.Master:
                         {
-                            objOptionCtrl.OptionType = Focus.Common.DataStructs.OptionControlType.Master;
+                            objOptionCtrl.OptionType = global::Focus.Common.DataStructs.OptionControlType.Master;
                             objOptionCtrl.MasterTypeId = objField.OptionControlSettings.MasterTypeId;
                             objOptionCtrl.IncludeGroups = objField.OptionControlSettings.IncludeGroups;
                             break;
                         }
-                        case Focus.Common.DataStructs.OptionControlType.DataView:
+                        case global::Focus.Common.DataStructs.OptionControlType.DataView:
                         {
-                            objOptionCtrl.OptionType = Focus.Common.DataStructs.OptionControlType.DataView;
+                            objOptionCtrl.OptionType = global::Focus.Common.DataStructs.OptionControlType.DataView;
                             objOptionCtrl.TableView = objField.OptionControlSettings.TableOrViewName;
                             objOptionCtrl.DisplayColumn = objField.OptionControlSettings.DisplayColumn;
                             objOptionCtrl.PrimaryColumn = objField.OptionControlSettings.PrimaryColumn;
@@ -1394,7 +1394,7 @@ namespace FControls
             // "0" selects nothing. Digits beyond the Int32 range make Parse throw, and a message
             // is shown.
             if (((strValue != "Type a Value") && (strValue != "")) ||
-                ((strValue.Length != 0) && (strValue != Focus.Common.DataStructs.CompareWith.Value.ToString())))
+                ((strValue.Length != 0) && (strValue != global::Focus.Common.DataStructs.CompareWith.Value.ToString())))
             {
                 try
                 {
@@ -1450,7 +1450,7 @@ namespace FControls
                 {
                     // Varchar fields list plain names: "North,South" gives two items, selected by
                     // Name.
-                    if (objField.MasterDataType == Focus.Common.DataStructs.MasterDataType.Varchar)
+                    if (objField.MasterDataType == global::Focus.Common.DataStructs.MasterDataType.Varchar)
                     {
                         String[] arr = objField.DefaultValue.Split(',');
                         Focus.Common.DataStructs.IdNamePair[] obj = new Focus.Common.DataStructs.IdNamePair[arr.Length];
@@ -1492,7 +1492,7 @@ namespace FControls
             else
             {
                 objCmb.ItemsSource = objField.ComboBoxSettings.ComboItemSource;
-                if (objField.MasterDataType == Focus.Common.DataStructs.MasterDataType.Varchar)
+                if (objField.MasterDataType == global::Focus.Common.DataStructs.MasterDataType.Varchar)
                     objCmb.SelectedValuePath = "Name";
                 else
                     objCmb.SelectedValuePath = "ID";
@@ -1572,7 +1572,7 @@ namespace FControls
 
                 if ((strValue != "") && (strValue.Length != 0))
                 {
-                    if ((strValue != Focus.Common.DataStructs.CompareWith.Value.ToString()) &&
+                    if ((strValue != global::Focus.Common.DataStructs.CompareWith.Value.ToString()) &&
                         (strValue != "Type a Value"))
                     {
                         objTxt.Text = strValue;
@@ -1641,7 +1641,7 @@ namespace FControls
 
             if ((strValue != "") && (strValue.Length != 0))
             {
-                if ((strValue != Focus.Common.DataStructs.CompareWith.Value.ToString()) &&
+                if ((strValue != global::Focus.Common.DataStructs.CompareWith.Value.ToString()) &&
                     (strValue != "Type a Value"))
                 {
                     // Convert.ToBoolean accepts only "True" or "False", in any case. Other text

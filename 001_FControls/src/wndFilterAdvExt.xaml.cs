@@ -149,7 +149,7 @@ namespace FControls
 
                             for (int j = 1; j < m_arrGetDataSource[i].Children.Count; j++)
                             {
-                                if (m_arrGetDataSource[i].Children[j].DynamicField?.MasterDataType == Focus.Common.DataStructs.MasterDataType.DbControl)
+                                if (m_arrGetDataSource[i].Children[j].DynamicField?.MasterDataType == global::Focus.Common.DataStructs.MasterDataType.DbControl)
                                 {
                                     field = m_arrGetDataSource[i].Children[j];
                                     if (!CheckFieldSettings(field, objIdAsKey, ref DefaultCounter))
@@ -730,7 +730,7 @@ namespace FControls
                     objParField = arrDefFilter[i];
                     if (!objParField.IsParent)
                     {
-                        if (objParField.DynamicField?.MasterDataType == Focus.Common.DataStructs.MasterDataType.DbControl)
+                        if (objParField.DynamicField?.MasterDataType == global::Focus.Common.DataStructs.MasterDataType.DbControl)
                         {
                             IsInternalMaster = true;
                         }
@@ -1194,7 +1194,7 @@ namespace FControls
                     {
                         // Local lists keep only the names and select by Name. The ids in
                         // DefaultValue are skipped, so they need not be numeric here.
-                        if (objField.DynamicField.MasterDataType == Focus.Common.DataStructs.MasterDataType.Local)
+                        if (objField.DynamicField.MasterDataType == global::Focus.Common.DataStructs.MasterDataType.Local)
                         {
                             string[] sValue = objField.DynamicField.DefaultValue.Split(',');
                             objField.DynamicField.ComboBoxSettings.ComboItemSource = new Focus.Common.DataStructs.IdNamePair[sValue.Length / 2];
@@ -1237,7 +1237,7 @@ namespace FControls
                 else
                 {
                     cmb.ItemsSource = objField.DynamicField.ComboBoxSettings.ComboItemSource;
-                    if (objField.DynamicField.MasterDataType == Focus.Common.DataStructs.MasterDataType.Local)
+                    if (objField.DynamicField.MasterDataType == global::Focus.Common.DataStructs.MasterDataType.Local)
                     {
                         cmb.SelectedValuePath = "Name";
                     }
@@ -1246,7 +1246,7 @@ namespace FControls
                         cmb.SelectedValuePath = "ID";
                         // A supplied non-Local list is retagged as Procedure. cmb_SelectionChanged
                         // then converts the selected value to an int id.
-                        objField.DynamicField.MasterDataType = Focus.Common.DataStructs.MasterDataType.Procedure;
+                        objField.DynamicField.MasterDataType = global::Focus.Common.DataStructs.MasterDataType.Procedure;
                     }
                     cmb.DisplayMemberPath = "Name";
 
@@ -1481,8 +1481,8 @@ namespace FControls
                 {
                     // Procedure and NewDB combos select by ID, so the value is an int id. Others
                     // pass the selected value as is, which for Local is the name.
-                    if (objSelected.DynamicField.MasterDataType == Focus.Common.DataStructs.MasterDataType.Procedure
-                        || objSelected.DynamicField.MasterDataType == Focus.Common.DataStructs.MasterDataType.NewDB)
+                    if (objSelected.DynamicField.MasterDataType == global::Focus.Common.DataStructs.MasterDataType.Procedure
+                        || objSelected.DynamicField.MasterDataType == global::Focus.Common.DataStructs.MasterDataType.NewDB)
                     {
                         iSetId = Convert.ToInt32(cmb.SelectedValue);
                         objSetId = iSetId;
@@ -1624,7 +1624,7 @@ namespace FControls
                     SetControlValue(strSelectedField, strCompareValue, 0);
                     m_objAdvGrd.m_arrLstControls.Add(strSelectedField);
                     // Local and Empty fields match by "Contains". All others match by "Equal to".
-                    if (objSelected.DynamicField.MasterDataType == Focus.Common.DataStructs.MasterDataType.Local || objSelected.DynamicField.MasterDataType == Focus.Common.DataStructs.MasterDataType.Empty)
+                    if (objSelected.DynamicField.MasterDataType == global::Focus.Common.DataStructs.MasterDataType.Local || objSelected.DynamicField.MasterDataType == global::Focus.Common.DataStructs.MasterDataType.Empty)
                     {
                         m_objAdvGrd.AddDefaultFilter(objSelected, "AND", objSelected.DynamicField.FieldHeader, "Contains", "Value", strCompareValue, iDate, null, strSelectedField);
                     }

@@ -1,4 +1,4 @@
-namespace WelneTor
+namespace FControls
 {
   using System;
   using System.Windows;
@@ -223,7 +223,7 @@ namespace WelneTor
                 switch (this.Columns[iColIndex].ColumnType)
                 {
                   #region Case CombosublistidListidNameComboboxStyle
-                  case GridColumnType.Combo:
+                  case GridColumnType.Combobox:
                     {
                       foreach (StoreComboColumns objStoreComboColumns in this.m_arrComboColumnList)
                       {
@@ -249,7 +249,7 @@ namespace WelneTor
                   #region BooleanCase
                   // Boolean cells are not changed by paste, but the column index still advances
                   // past them.
-                  case GridColumnType.Boolean:
+                  case GridColumnType.CheckBox:
                     break;
                   #endregion BooleanCase
 
@@ -264,7 +264,7 @@ namespace WelneTor
                   #endregion Case Time
 
                   #region Case Name Optional
-                  case GridColumnType.FOptionalControl:
+                  case GridColumnType.OptionControl:
                     foreach (StoreOptionControls objStoreOptionalControls in this.m_arrOptionColumnList)
                     {
                       if (objStoreOptionalControls.iColIndex == iActualColumnIndex)
