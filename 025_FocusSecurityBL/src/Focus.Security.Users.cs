@@ -11,7 +11,6 @@ using System.Xml;
 using System.IO;
 using Focus.Security.DataStructs;
 using Focus.Common.DataStructs;
-using Focus.Common.BL;
 using Focus.DatabaseFactory;
 
 

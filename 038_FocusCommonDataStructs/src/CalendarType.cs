@@ -1,0 +1,8 @@
+using System;
+
+namespace Focus.Common.DataStructs
+{
+    public enum CalendarType
+    {
+    }
+}

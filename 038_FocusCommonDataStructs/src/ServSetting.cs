@@ -1,0 +1,9 @@
+using System;
+
+namespace Focus.Common.DataStructs
+{
+    [Serializable]
+    public class ServSetting
+    {
+    }
+}

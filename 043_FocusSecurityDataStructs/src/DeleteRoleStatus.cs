@@ -1,0 +1,8 @@
+using System;
+
+namespace Focus.Security.DataStructs
+{
+    public enum DeleteRoleStatus
+    {
+    }
+}

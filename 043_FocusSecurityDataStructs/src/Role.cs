@@ -1,0 +1,9 @@
+using System;
+
+namespace Focus.Security.DataStructs
+{
+    [Serializable]
+    public class Role
+    {
+    }
+}
