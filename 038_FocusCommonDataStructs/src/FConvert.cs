@@ -1,4 +1,6 @@
 using System;
+using System.Configuration;
+using System.IO;
 
 namespace Focus.Common.DataStructs
 {
@@ -45,6 +47,26 @@ namespace Focus.Common.DataStructs
                 iCompanyId = iCompanyId * CODE_BASE + CODE_DIGITS.IndexOf(chDigit);
             }
             return iCompanyId;
+        }
+
+        /// <summary>
+        /// Whether the optional logs are written: the appSettings key "WriteLog" of the program's
+        /// config file set to true or 1.
+        /// </summary>
+        public static bool ContainsLog()
+        {
+            string strValue = ConfigurationManager.AppSettings["WriteLog"];
+            return strValue == "1" || string.Equals(strValue, "true", StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// Appends one line to the named file in the Log folder of the program's base directory.
+        /// </summary>
+        public static void LogFile(string strFileName, string strText)
+        {
+            string strDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log");
+            Directory.CreateDirectory(strDir);
+            File.AppendAllText(Path.Combine(strDir, strFileName), strText + Environment.NewLine);
         }
     }
 }

@@ -1,8 +1,0 @@
-using System;
-
-namespace Focus.Common.DataStructs
-{
-    public enum CalendarType
-    {
-    }
-}

@@ -1,9 +1,0 @@
-using System;
-
-namespace Focus.Common.DataStructs
-{
-    [Serializable]
-    public class ServSetting
-    {
-    }
-}

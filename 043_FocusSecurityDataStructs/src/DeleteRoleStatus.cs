@@ -1,8 +1,0 @@
-using System;
-
-namespace Focus.Security.DataStructs
-{
-    public enum DeleteRoleStatus
-    {
-    }
-}

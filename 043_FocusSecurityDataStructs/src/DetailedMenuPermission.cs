@@ -1,9 +1,0 @@
-using System;
-
-namespace Focus.Security.DataStructs
-{
-    [Serializable]
-    public class DetailedMenuPermission
-    {
-    }
-}
