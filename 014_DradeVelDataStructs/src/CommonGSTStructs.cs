@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using TelbeDex;
 using TelsaRix.Schema.Models.GSTR3B;
 
 namespace DradeVel.DataStructs

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 
-using DradeVel.UI.User_Controls;
 using System.Xml.Serialization;
 using System.Windows.Media.TextFormatting;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using TelbeDex;
 using System.ComponentModel;
 using System.Xml.Serialization;
 

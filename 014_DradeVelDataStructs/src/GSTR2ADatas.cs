@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using Newtonsoft.Json;
 
-using DradeVel.UI.User_Controls;
 using System.Xml.Serialization;
 using System.Windows.Media.TextFormatting;
 

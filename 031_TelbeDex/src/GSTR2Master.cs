@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using System.Security.Cryptography;
 using System.Windows.Forms;
+using TelsaRix.Schema.Models.GSTR2A;
 
 namespace TelbeDex
 {
