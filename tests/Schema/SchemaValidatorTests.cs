@@ -100,7 +100,7 @@ namespace Focus.Tests.Schema
         }
 
         [Fact]
-        public void EInvoice_ValidGivesJson_ShortNameAndGstinStateMismatchAreReported()
+        public void EInvoice_ValidGivesJson_ShortNameGstinStateMismatchAndFutureDateAreReported()
         {
             var e = new eInvoice_Data
             {
@@ -116,6 +116,8 @@ namespace Focus.Tests.Schema
             Assert.Contains("(LglNm) Legal Name length must be 3.", v.ValidateEInvoiceSchema(e, ref err).errmsg);
             e.SellerDtls.LglNm = "Seller Ltd"; e.SellerDtls.Stcd = "29";
             Assert.Contains("(Gstin) Seller GSTIN does not match with the state code", v.ValidateEInvoiceSchema(e, ref err).errmsg);
+            e.SellerDtls.Stcd = "27"; e.DocDtls.Dt = System.DateTime.Today.AddDays(1).ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+            Assert.Contains("The document date should not be future date", v.ValidateEInvoiceSchema(e, ref err).errmsg);
         }
 
         [Fact]
