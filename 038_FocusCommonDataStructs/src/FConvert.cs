@@ -1,6 +1,8 @@
 using System;
 using System.Configuration;
+using System.Globalization;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 
 namespace Focus.Common.DataStructs
 {
@@ -50,6 +52,43 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// Joins the items of a list kept in one string (column lists, selected rows).
+        /// </summary>
+        public const string SEPARATOR = ",";
+
+        /// <summary>
+        /// Splits the values packed into one string (captions, search text).
+        /// </summary>
+        public const char SPLIT_CHAR = '|';
+
+        public static byte[] ObjectToByteArray(object obj)
+        {
+            if (obj == null)
+                return null;
+            using (MemoryStream stream = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(stream, obj);
+                return stream.ToArray();
+            }
+        }
+
+        public static object ByteArrayToObject(byte[] arrBytes)
+        {
+            if (arrBytes == null || arrBytes.Length == 0)
+                return null;
+            using (MemoryStream stream = new MemoryStream(arrBytes))
+            {
+                return new BinaryFormatter().Deserialize(stream);
+            }
+        }
+
+        public static bool IsNumeric(string strValue)
+        {
+            double dValue;
+            return double.TryParse(strValue, NumberStyles.Any, CultureInfo.InvariantCulture, out dValue);
+        }
+
+        /// <summary>
         /// Whether the optional logs are written: the appSettings key "WriteLog" of the program's
         /// config file set to true or 1.
         /// </summary>
@@ -60,13 +99,12 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
-        /// Appends one line to the named file in the Log folder of the program's base directory.
+        /// Appends a dated line to the log file beside the program.
         /// </summary>
-        public static void LogFile(string strFileName, string strText)
+        public static void LogFile(string strFileName, string strMessage)
         {
-            string strDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log");
-            Directory.CreateDirectory(strDir);
-            File.AppendAllText(Path.Combine(strDir, strFileName), strText + Environment.NewLine);
+            string strPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, strFileName);
+            File.AppendAllText(strPath, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + strMessage + Environment.NewLine);
         }
     }
 }
