@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Globalization;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -85,6 +86,16 @@ namespace Focus.Common.DataStructs
         {
             double dValue;
             return double.TryParse(strValue, NumberStyles.Any, CultureInfo.InvariantCulture, out dValue);
+        }
+
+        /// <summary>
+        /// Whether the optional logs are written: the appSettings key "WriteLog" of the program's
+        /// config file set to true or 1.
+        /// </summary>
+        public static bool ContainsLog()
+        {
+            string strValue = ConfigurationManager.AppSettings["WriteLog"];
+            return strValue == "1" || string.Equals(strValue, "true", StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>
