@@ -101,7 +101,7 @@ namespace FControls
             {
                 g.DrawLine(new Pen(Brushes.Gray, 0.6), new Point(i, 0), new Point(i, mySize.Height));
             }
-            if (en == enDate.dd)
+            if (en == enDate.Day)
             {
                 // Columns run from day iAdd up to iMaxDays-1, and stop at the right edge. With
                 // iAdd at or above NumberOfDays, only the grid lines are drawn.

@@ -131,7 +131,7 @@ namespace FControls
             if (dragSource != null && e.Source is FButton)
             {
                FButton cms = (FButton)e.Source;
-               if (cms.Mode == SplitButtonMode.Normal)
+               if (cms.Mode == SplitButtonMode.Button)
                {
                   dragSource = null;
                   return;

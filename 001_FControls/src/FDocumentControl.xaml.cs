@@ -13,6 +13,7 @@ using System.ServiceModel;
 using System.Drawing.Imaging;
 using Focus.Common.DataStructs;
 using FocusWpfControls;
+using WelneTor;
 
 namespace FControls
 {    

@@ -206,10 +206,10 @@ namespace FControls
             table.GridRows = arr.Length;
 
 
-            IDName[] dd = new IDName[arr.Length];
+            IdNamePair[] dd = new IdNamePair[arr.Length];
             for (int i = 0; i < arr.Length; i++)
             {
-                dd[i] = new IDName();
+                dd[i] = new IdNamePair();
                 dd[i].Name = arr[i];
             }
             table.DataSource = dd;           
@@ -276,7 +276,7 @@ namespace FControls
             obj1.DataType = ColumnDataType.String;
             obj1.ColumnType = GridColumnType.FTextBox;
             obj1.Name = "Variable";
-            // The Variable column is read-only and shows IDName.Name. Values are typed into the ID
+            // The Variable column is read-only and shows IdNamePair.Name. Values are typed into the ID
             // column.
             obj1.DataPropertyname = "Name";
             obj1.ReadOnly = true ;

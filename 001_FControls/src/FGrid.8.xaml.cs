@@ -84,6 +84,7 @@ namespace FControls
             Children.Add(scrlViewerCalculate);
 
             popupSearch = new FMovingPanel();
+            popupSearch.Content = new FSearchControl();
             Children.Add(popupSearch);
 
             popUpFilter = new Popup();

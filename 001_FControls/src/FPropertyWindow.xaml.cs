@@ -219,7 +219,7 @@ namespace FControls
 							else if (grdMain.Children[iIndex + 1].GetType() == typeof(ComboBox))
 							{
 								int nJ = -1;
-								IDName[] arrtIdNamePair = (grdMain.Children[iIndex + 1] as ComboBox).ItemsSource as IDName[];
+								IdNamePair[] arrtIdNamePair = (grdMain.Children[iIndex + 1] as ComboBox).ItemsSource as IdNamePair[];
 								// An int matches the ID column, and anything else matches the Name
 								// column.
 								if (Value.GetType() == typeof(int))
@@ -647,9 +647,9 @@ namespace FControls
 							{
 								// SelectedItem is null when nothing is selected. GetType then
 								// throws and is caught the same way.
-								if ((grdMain.Children[iIndex + 1] as ComboBox).SelectedItem.GetType() == typeof(IDName))
+								if ((grdMain.Children[iIndex + 1] as ComboBox).SelectedItem.GetType() == typeof(IdNamePair))
 								{
-									return ((grdMain.Children[iIndex + 1] as ComboBox).SelectedItem as IDName).ID;
+									return ((grdMain.Children[iIndex + 1] as ComboBox).SelectedItem as IdNamePair).ID;
 								}
 								return (grdMain.Children[iIndex + 1] as ComboBox).SelectedItem;
 							}
@@ -702,7 +702,7 @@ namespace FControls
 							else if (grdMain.Children[iIndex + 1].GetType() == typeof(ComboBox))
 							{
 								int nJ = -1;
-								IDName[] arrtIdNamePair = (grdMain.Children[iIndex + 1] as ComboBox).ItemsSource as IDName[];
+								IdNamePair[] arrtIdNamePair = (grdMain.Children[iIndex + 1] as ComboBox).ItemsSource as IdNamePair[];
 								if (Value.GetType() == typeof(int))
 								{
 									for (nJ = 0; nJ < arrtIdNamePair.Length; nJ++)
@@ -808,7 +808,7 @@ namespace FControls
 								else if (grdMain.Children[iIndex + 1].GetType() == typeof(ComboBox))
 								{
 									int nJ = -1;
-									IDName[] arrtIdNamePair = (grdMain.Children[iIndex + 1] as ComboBox).ItemsSource as IDName[];
+									IdNamePair[] arrtIdNamePair = (grdMain.Children[iIndex + 1] as ComboBox).ItemsSource as IdNamePair[];
 									// With a null value, nJ stays -1. The ID retry then fails on
 									// Convert.ToInt32(null) = 0 only if no ID is 0.
 									if (objValue != null)

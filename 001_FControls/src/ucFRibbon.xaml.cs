@@ -158,7 +158,7 @@ namespace FControls
                     // header, as ConvertToToolBar builds it.
                     if (((((tbRibbon.Items[i] as Menu).Items[0] as MenuItem).Header as FButton).Name.ToLower() == strButton))
                     {
-                        ((((tbRibbon.Items[i] as Menu).Items[0] as MenuItem).Header as FButton).IsEnabled = bEnable);
+                        (((tbRibbon.Items[i] as Menu).Items[0] as MenuItem).Header as FButton).IsEnabled = bEnable;
                     }
                 }
             }
@@ -488,7 +488,7 @@ namespace FControls
                     }
                 }
                 objRibbonStructure.RibbonGroup = lstRibbonGroup.ToArray();
-                GlobalPref.CallServeRequest(Focus.Common.DataStructs.CommonMethods.SetRibbonStructure, objRibbonStructure, GlobalPref.LoginId);
+                GlobalPref.CallServeRequest(global::Focus.Common.DataStructs.CommonMethods.SetRibbonStructure, objRibbonStructure, GlobalPref.LoginId);
                 return true;
             }
             catch(Exception ex)
@@ -507,7 +507,7 @@ namespace FControls
         {
             try
             {
-                RibbonStructure objRibbonStructure = (RibbonStructure)GlobalPref.CallServeRequest(Focus.Common.DataStructs.CommonMethods.GetRibbonStructure, strFormName,
+                RibbonStructure objRibbonStructure = (RibbonStructure)GlobalPref.CallServeRequest(global::Focus.Common.DataStructs.CommonMethods.GetRibbonStructure, strFormName,
                     iUserId);                
                 if (objRibbonStructure != null)
                 {

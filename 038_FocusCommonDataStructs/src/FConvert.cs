@@ -3,6 +3,7 @@ using System.Configuration;
 using System.Globalization;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Xml.Serialization;
 
 namespace Focus.Common.DataStructs
 {
@@ -105,6 +106,36 @@ namespace Focus.Common.DataStructs
         {
             string strPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, strFileName);
             File.AppendAllText(strPath, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + strMessage + Environment.NewLine);
+        }
+
+        /// <summary>
+        /// The user's favorites, kept in UserFavorites.xml in the user's application data folder;
+        /// null while none were written.
+        /// </summary>
+        public static UserFavorites ReadFavorites()
+        {
+            string strPath = FavoritesPath();
+            if (!File.Exists(strPath))
+                return null;
+            using (FileStream stream = File.OpenRead(strPath))
+            {
+                return (UserFavorites)new XmlSerializer(typeof(UserFavorites)).Deserialize(stream);
+            }
+        }
+
+        public static void WriteFavorites(UserFavorites objFavorites)
+        {
+            string strPath = FavoritesPath();
+            Directory.CreateDirectory(Path.GetDirectoryName(strPath));
+            using (FileStream stream = File.Create(strPath))
+            {
+                new XmlSerializer(typeof(UserFavorites)).Serialize(stream, objFavorites);
+            }
+        }
+
+        private static string FavoritesPath()
+        {
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Focus", "UserFavorites.xml");
         }
     }
 }

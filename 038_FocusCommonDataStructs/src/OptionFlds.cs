@@ -26,7 +26,7 @@ namespace Focus.Common.DataStructs
         public string Display { get; set; }
 
         [DataMember]
-        public short Width { get; set; }
+        public int Width { get; set; }
 
         [DataMember]
         public byte Alignment { get; set; }

@@ -45,7 +45,7 @@ namespace FControls
             comboCtrl.IsTextSearchEnabled = false;
             comboCtrl.DisplayMemberPath = "Name";
             comboCtrl.SelectionChanged += comboCtrl_SelectionChanged;
-            comboCtrl.AddHandler(TextBox.TextChangedEvent, new TextChangedEventHandler(comboCtrl_TextChanged));
+            comboCtrl.AddHandler(TextBox.TextChangedEvent, new System.Windows.Controls.TextChangedEventHandler(comboCtrl_TextChanged));
             comboCtrl.PreviewKeyDown += comboCtrl_PreviewKeyDown;
             Content = comboCtrl;
             LostKeyboardFocus += FOptionControl_LostKeyboardFocus;
@@ -79,7 +79,7 @@ namespace FControls
         /// <summary>
         /// The data read with a bar code (in bar-code mode); the grid reads and clears it.
         /// </summary>
-        public object BarCodeData { get; set; }
+        public IdValuePair[] BarCodeData { get; set; }
 
         /// <summary>
         /// The extra columns (joined by FConvert.SEPARATOR) whose values come with each row.

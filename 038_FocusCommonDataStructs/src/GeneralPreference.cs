@@ -1,0 +1,19 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Focus.Common.DataStructs
+{
+    /// <summary>
+    /// The company's general preferences (kept in Application.Current.Properties["Pref"]).
+    /// </summary>
+    [Serializable, DataContract]
+    public class GeneralPreference
+    {
+        /// <summary>
+        /// How digits are grouped in amounts: 0 Indian (12,34,567.00), otherwise international
+        /// (1,234,567.00).
+        /// </summary>
+        [DataMember]
+        public int NumericSeparator { get; set; }
+    }
+}

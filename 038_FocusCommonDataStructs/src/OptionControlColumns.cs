@@ -1,0 +1,24 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Focus.Common.DataStructs
+{
+    [Serializable, DataContract]
+    public class OptionControlColumns
+    {
+        [DataMember]
+        public string Name { get; set; }
+
+        [DataMember]
+        public byte TableType { get; set; }
+
+        [DataMember]
+        public string Display { get; set; }
+
+        [DataMember]
+        public byte Alignment { get; set; }
+
+        [DataMember]
+        public int Width { get; set; }
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+
+namespace Focus.Common.DataStructs
+{
+    /// <summary>
+    /// A time of day as the program stores it: one int packed as hour * 65536 | minute * 256 |
+    /// second, so that the ints of two times compare as the times do.
+    /// </summary>
+    [Serializable]
+    public class Time
+    {
+        private int m_iValue;
+
+        public Time(int iHour, int iMinute, int iSecond)
+        {
+            m_iValue = (iHour << 16) | (iMinute << 8) | iSecond;
+        }
+
+        public Time(DateTime dtTime)
+            : this(dtTime.Hour, dtTime.Minute, dtTime.Second)
+        {
+        }
+
+        public static DateTime IntToTime(int iTime)
+        {
+            return DateTime.Today.Add(new TimeSpan(iTime >> 16, (iTime >> 8) & 0xFF, iTime & 0xFF));
+        }
+
+        public static explicit operator int(Time tmTime)
+        {
+            return tmTime.m_iValue;
+        }
+    }
+}
