@@ -8,10 +8,6 @@ using Focus.Common.DataStructs;
 using System.ServiceModel.Description;
 using System.ServiceModel.Channels;
 using Focus.CoreMasters.DataStructs;
-using Focus.Pos.Conn;
-using Focus.CoreMasters.DataStructs.Accounts;
-using Focus.CoreMasters.DataStructs.MasterAccounting;
-using Focus.CoreMasters.DataStructs.CostCentre;
 namespace Focus.Conn
 {
     public static partial class Connection

@@ -35,8 +35,8 @@ namespace Focus.Conn
 
             // The arguments are positional and their order must match what ChangeCompanySession
             // expects on the service side; the numbered comments mark that order.
-            Focus.Security.DataStructs.LoginStruct objstruct = (Focus.Security.DataStructs.LoginStruct)CallServeRequestSecurity(
-                Focus.Common.DataStructs.SecurityMethods.ChangeCompanySession, //1
+            global::Focus.Security.DataStructs.LoginStruct objstruct = (global::Focus.Security.DataStructs.LoginStruct)CallServeRequestSecurity(
+                global::Focus.Common.DataStructs.SecurityMethods.ChangeCompanySession, //1
                 txtUsername.Text.Trim(), //2
                 txtPassword.Text, //3
                 Environment.UserDomainName, //4
@@ -49,7 +49,7 @@ namespace Focus.Conn
                 
             
 
-                if (objstruct.Status == Focus.Security.DataStructs.LoginStatus.LoginSuccessfull)
+                if (objstruct.Status == global::Focus.Security.DataStructs.LoginStatus.LoginSuccessfull)
                 {
                     System.Windows.Application.Current.Properties["SessionId"] = objstruct.SessionId;
 
@@ -70,12 +70,12 @@ namespace Focus.Conn
 
             // Runs after the general message above, so on a last allowed attempt this warning
             // replaces the invalid-password text.
-            if (objstruct.Status == Focus.Security.DataStructs.LoginStatus.LoginPasswordInvalid && objstruct.bLastAttempt)
+            if (objstruct.Status == global::Focus.Security.DataStructs.LoginStatus.LoginPasswordInvalid && objstruct.bLastAttempt)
                 lblError.Text = Convert.ToString(this.TryFindResource("msgLastAttempt"));
 
             // A LoginDisabled status also stores the returned SessionId and closes the dialog with
             // DialogResult true.
-            if (objstruct.Status == Focus.Security.DataStructs.LoginStatus.LoginDisabled) 
+            if (objstruct.Status == global::Focus.Security.DataStructs.LoginStatus.LoginDisabled) 
             {
                 System.Windows.Application.Current.Properties["SessionId"] = objstruct.SessionId;
 
@@ -87,12 +87,12 @@ namespace Focus.Conn
 
         }
 
-        private Focus.Common.DataStructs.Output CallServeRequestSecurity(params object[] arrParams)
+        private global::Focus.Common.DataStructs.Output CallServeRequestSecurity(params object[] arrParams)
         {
             Input objInput = new Input();
             objInput.Params = arrParams;
 
-            return Connection.ServeRequest(Focus.Common.DataStructs.ServiceType.Security, objInput);
+            return Connection.ServeRequest(global::Focus.Common.DataStructs.ServiceType.Security, objInput);
 
         }
 
