@@ -178,9 +178,9 @@ namespace Focus.Common.BL
             }
             catch (Exception exp)
             {
-                // An error is reported through FormName with a leading "!". If the failure
-                // happened before objData was created, this line itself throws a
-                // NullReferenceException.
+                // An error is reported through FormName with a leading "!", also when the
+                // failure happened before objData was created.
+                objData = objData ?? new RibbonStructure();
                 objData.FormName = "!" + exp.Message;
             }
             finally
