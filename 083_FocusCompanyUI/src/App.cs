@@ -1,0 +1,22 @@
+using System;
+using System.Configuration;
+using System.Windows;
+
+namespace Focus.Company.UI
+{
+    public partial class App
+    {
+        /// <summary>
+        /// Puts the program's settings (the service addresses that Focus.Conn.GlobalPref reads, such
+        /// as MasterServer or TransactionServer) into the application properties before the first
+        /// window opens, and the messages the windows look up.
+        /// </summary>
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            foreach (string strKey in ConfigurationManager.AppSettings)
+                Properties[strKey] = ConfigurationManager.AppSettings[strKey];
+            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("/Focus.Company.UI;component/Messages.xaml", UriKind.Relative) });
+            base.OnStartup(e);
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using Focus.Common.DataStructs;
+
+namespace Focus.Company.UI
+{
+    /// <summary>
+    /// The main window after login: its Screens menu opens the top-level screens of the parts and
+    /// hosts each as a tab (one tab per ITabMdi.UniqueTabName; a screen closes its tab through
+    /// CloseInitiated). A screen that is a window of its own opens over the main window.
+    /// </summary>
+    public partial class wndMain : Window
+    {
+        /// <summary>
+        /// The screens the Screens menu offers, by title. Screens of parts that come into the build
+        /// later (003's search, filter, e-mail, formatting and grid windows; 010, 015, 028) join
+        /// here as one line each, and their project is referenced by Focus.Company.UI.
+        /// </summary>
+        private static readonly List<KeyValuePair<string, Func<FrameworkElement>>> m_lstScreens = new List<KeyValuePair<string, Func<FrameworkElement>>>
+        {
+            // 003_FocusCommonUI
+            new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
+        };
+
+        public wndMain()
+        {
+            InitializeComponent();
+            Title = Convert.ToString(Application.Current.Properties["CompName"]);
+            foreach (KeyValuePair<string, Func<FrameworkElement>> objScreen in m_lstScreens)
+            {
+                MenuItem objItem = new MenuItem { Header = objScreen.Key };
+                Func<FrameworkElement> fnCreate = objScreen.Value;
+                string strTitle = objScreen.Key;
+                objItem.Click += (sender, e) => OpenScreen(fnCreate(), strTitle);
+                mnuScreens.Items.Add(objItem);
+            }
+        }
+
+        /// <summary>
+        /// Shows a screen: a window opens over the main window, anything else becomes (or selects)
+        /// its tab.
+        /// </summary>
+        public void OpenScreen(FrameworkElement objScreen, string strTitle)
+        {
+            Window objWindow = objScreen as Window;
+            if (objWindow != null)
+            {
+                objWindow.Owner = this;
+                objWindow.Show();
+                return;
+            }
+
+            ITabMdi objTab = objScreen as ITabMdi;
+            string strName = objTab != null ? objTab.UniqueTabName : strTitle;
+            TabItem objItem = tabScreens.Items.OfType<TabItem>().FirstOrDefault(p => Equals(p.Tag, strName));
+            if (objItem == null)
+            {
+                objItem = new TabItem { Header = objTab != null ? objTab.Title : strTitle, Content = objScreen, Tag = strName };
+                if (objTab != null)
+                    objTab.CloseInitiated += (sender, e) => tabScreens.Items.Remove(objItem);
+                tabScreens.Items.Add(objItem);
+            }
+            tabScreens.SelectedItem = objItem;
+        }
+    }
+}
