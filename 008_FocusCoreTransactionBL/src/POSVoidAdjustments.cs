@@ -34,7 +34,7 @@ namespace Focus.CoreTransaction.BL
                 Inner Join mCore_Units on mCore_Units.iMasterId=tCore_Indta_{0}.iUnit
                 Inner Join (select iBodyId,iTagId,iTagValue  from tCore_Data_Tags_{0}   ) EmployeeTag on EmployeeTag.iBodyId = tCore_Data_{0}.iBodyId
                 Inner Join vmPay_Employee on vmPay_Employee.iMasterId=EmployeeTag.iTag800
-                inner join tCore_Data{1}_{0} on tCore_Data{1}_{0}.iBodyId =tCore_Data_0.iBodyId 
+                inner join tCore_Data{1}_{0} on tCore_Data{1}_{0}.iBodyId =tCore_Data_{0}.iBodyId 
                 inner join mPos_VoidRemarks on tCore_Data{1}_{0}.iVoidRemarks =mPos_VoidRemarks.iMasterId
                 Where iDate between  {2} and {3}  and iVoucherType={1} 
                 and bVoid=1  and bChecked=0 and tCore_HeaderData{1}_{0}.iStatus in (2,3) ", FConvert.GetYearId(iCompnayId),iVoucherTypeId,iFromDate,iToDate);

@@ -1,4 +1,4 @@
-using Focus.CreditManagement.DataStructs;
+using Focus.CoreTransaction.DataStructs;
 using Focus.Common.DataStructs;
 
 namespace Focus.CreditManagement.BL

@@ -106,5 +106,25 @@ namespace Focus.Common.DataStructs
             string strPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, strFileName);
             File.AppendAllText(strPath, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + strMessage + Environment.NewLine);
         }
+
+        /// <summary>
+        /// Rounds an amount to a multiple of the step dRoundOffTo: up, down, or to the nearest
+        /// multiple (Normal and RoundNearest; halves go away from zero). A step of 0 leaves the
+        /// amount as it is.
+        /// </summary>
+        public static decimal RoundOff(decimal dValue, decimal dRoundOffTo, RoundingType roundingType)
+        {
+            if (dRoundOffTo == 0m)
+                return dValue;
+            switch (roundingType)
+            {
+                case RoundingType.RoundUp:
+                    return decimal.Ceiling(dValue / dRoundOffTo) * dRoundOffTo;
+                case RoundingType.RoundDown:
+                    return decimal.Floor(dValue / dRoundOffTo) * dRoundOffTo;
+                default:
+                    return decimal.Round(dValue / dRoundOffTo, MidpointRounding.AwayFromZero) * dRoundOffTo;
+            }
+        }
     }
 }

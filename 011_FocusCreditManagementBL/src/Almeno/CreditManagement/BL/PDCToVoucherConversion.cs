@@ -5,11 +5,11 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;
 using System.Data;
 using System.Data.SqlClient;
-using Almeno.Common.DataStructs;
-using Almeno.CreditManagement.DataStructs;
-using Almeno.DatabaseFactory;
+using Focus.Common.DataStructs;
+using Focus.CoreTransaction.DataStructs;
+using Focus.DatabaseFactory;
 
-namespace Almeno.CreditManagement.BL
+namespace Focus.CreditManagement.BL
 {
    /// <summary>
    /// Lists the cheque document types of one company's database; each call opens and closes its own

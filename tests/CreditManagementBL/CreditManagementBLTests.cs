@@ -1,0 +1,22 @@
+using Focus.CoreTransaction.DataStructs;
+using Focus.CreditManagement.BL;
+using Xunit;
+
+namespace Focus.Tests.CreditManagementBL
+{
+    // No SQL Server runs here: the job's error path when the company database can't be opened.
+    public class CreditManagementBLTests
+    {
+        [Fact]
+        public void PdcDocumentNamesReportTheFailureAndNoArray()
+        {
+            int iErrorNo = 0;
+            string strError = string.Empty;
+            PDCConversionDetails[] arrDocs = new PDCConversionDetails[0];
+            new PDCToVoucherConversion().GetPDCDocNames(72, ref arrDocs, ref iErrorNo, ref strError);
+            Assert.Equal(-1, iErrorNo);
+            Assert.Null(arrDocs);
+            Assert.NotEmpty(strError);
+        }
+    }
+}
