@@ -46,5 +46,13 @@ namespace Focus.Common.DataStructs
             }
             return iCompanyId;
         }
+
+        /// <summary>
+        /// A time packed as hour * 65536 | minute * 256 | second, shown as "HH:mm".
+        /// </summary>
+        public static string IntToStringTime(int iTime)
+        {
+            return string.Format("{0:00}:{1:00}", iTime >> 16, (iTime >> 8) & 0xFF);
+        }
     }
 }

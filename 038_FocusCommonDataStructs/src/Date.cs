@@ -1,0 +1,91 @@
+using System;
+using System.Globalization;
+
+namespace Focus.Common.DataStructs
+{
+    /// <summary>
+    /// A date as the program stores it: one int packed as year * 65536 | month * 256 | day, so that
+    /// the ints of two dates compare as the dates do. The calendar type says how the date is shown.
+    /// </summary>
+    [Serializable]
+    public class Date
+    {
+        private const string DATE_FORMAT = "dd/MM/yyyy";
+
+        private int m_iValue;
+        private CalendarType m_eCalType;
+
+        public Date()
+        {
+        }
+
+        public Date(CalendarType eCalType)
+        {
+            m_eCalType = eCalType;
+        }
+
+        public Date(int iDate, CalendarType eCalType)
+        {
+            m_iValue = iDate;
+            m_eCalType = eCalType;
+        }
+
+        /// <summary>
+        /// The packed int of the date.
+        /// </summary>
+        public int Value
+        {
+            get { return m_iValue; }
+            set { m_iValue = value; }
+        }
+
+        /// <summary>
+        /// The date moved by iCount days, months or years.
+        /// </summary>
+        public Date Add(int iCount, DateAdd ePart)
+        {
+            DateTime dtDate = IntToDate(m_iValue);
+            switch (ePart)
+            {
+                case DateAdd.Month:
+                    dtDate = dtDate.AddMonths(iCount);
+                    break;
+                case DateAdd.Year:
+                    dtDate = dtDate.AddYears(iCount);
+                    break;
+                default:
+                    dtDate = dtDate.AddDays(iCount);
+                    break;
+            }
+            return new Date(DateToInt(dtDate), m_eCalType);
+        }
+
+        public DateTime IntToDate(int iDate)
+        {
+            return new DateTime(iDate >> 16, (iDate >> 8) & 0xFF, iDate & 0xFF);
+        }
+
+        public static int DateToInt(DateTime dtDate)
+        {
+            return (dtDate.Year << 16) | (dtDate.Month << 8) | dtDate.Day;
+        }
+
+        /// <summary>
+        /// The number of days from dtFrom to dtTo.
+        /// </summary>
+        public static int operator -(Date dtTo, Date dtFrom)
+        {
+            return (int)(dtTo.IntToDate(dtTo.m_iValue) - dtFrom.IntToDate(dtFrom.m_iValue)).TotalDays;
+        }
+
+        public static explicit operator int(Date dtDate)
+        {
+            return dtDate.m_iValue;
+        }
+
+        public override string ToString()
+        {
+            return IntToDate(m_iValue).ToString(DATE_FORMAT, CultureInfo.InvariantCulture);
+        }
+    }
+}

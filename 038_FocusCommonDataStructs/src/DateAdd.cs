@@ -1,0 +1,12 @@
+namespace Focus.Common.DataStructs
+{
+    /// <summary>
+    /// The part of a date that Date.Add moves.
+    /// </summary>
+    public enum DateAdd
+    {
+        Day,
+        Month,
+        Year
+    }
+}

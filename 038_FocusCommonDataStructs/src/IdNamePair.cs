@@ -1,0 +1,22 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Focus.Common.DataStructs
+{
+    /// <summary>
+    /// An id with its display name and a free tag (a list of ids, a field value, a row) that
+    /// travels with it.
+    /// </summary>
+    [Serializable, DataContract]
+    public class IdNamePair
+    {
+        [DataMember]
+        public int ID { get; set; }
+
+        [DataMember]
+        public string Name { get; set; }
+
+        [DataMember]
+        public object Tag { get; set; }
+    }
+}
