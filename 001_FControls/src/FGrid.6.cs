@@ -18,14 +18,13 @@ using System.Windows.Threading;
 using System.Windows.Automation.Peers;
 using Microsoft.Win32;
 using Transitionals;
-using DocumentStore;
 
 namespace FControls
 {
     /// <summary>
     /// Interaction logic for FGrid.xaml
     /// </summary>
-    public partial class FGrid : Grid, IComponentConnector
+    public partial class FGrid : Grid
     {
         /// <summary>
         /// Function for Filling Class to Array

@@ -19,7 +19,6 @@ using Control = System.Windows.Controls.Control;
 using TextBox = System.Windows.Controls.TextBox;
 using Focus.Common.DataStructs;
 using Focus.Common;
-using WpfControls;
 using System.Windows.Threading;
 using System.Runtime.InteropServices;
 using System.Linq;
@@ -27,7 +26,7 @@ using System.Linq;
 
 namespace FControls
 {
-   public partial class FGrid : Grid, IComponentConnector
+   public partial class FGrid : Grid
    {
 	private	bool		m_bKeyboardFocusOut		= false,
 						m_bTabKeyPress			= false,

@@ -10,6 +10,23 @@ namespace Focus.Common.DataStructs
     [Serializable, DataContract]
     public class IdNamePair
     {
+        public IdNamePair()
+        {
+        }
+
+        public IdNamePair(int iD, string name)
+        {
+            ID = iD;
+            Name = name;
+        }
+
+        public IdNamePair(int iD, string name, object tag)
+        {
+            ID = iD;
+            Name = name;
+            Tag = tag;
+        }
+
         [DataMember]
         public int ID { get; set; }
 
