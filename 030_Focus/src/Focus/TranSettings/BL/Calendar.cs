@@ -996,13 +996,13 @@ namespace Focus.TranSettings.BL
         }
         /// <summary>
         /// RecurenceEndValue is read as the last date as an int. The walk starts from iStartDate
-        /// and moves on only from occurrences inside the range.
+        /// and ends at the first occurrence past the end date or past the range.
         /// </summary>
         private List<ListofHolidays> EndTypeIsEndBy(CalendarTaskSchedule objTaskSchedule, int iStartDate, int iEndDate, bool IsHoliday)
         {
             List<ListofHolidays> lstHolidayList = new List<ListofHolidays>();
             int iReccurStartDate = 0, iValue = iStartDate;
-            while (iReccurStartDate < objTaskSchedule.RecurenceEndValue)
+            while (iReccurStartDate < objTaskSchedule.RecurenceEndValue && iReccurStartDate <= iEndDate)
             {
                 if (iReccurStartDate >= iStartDate && iReccurStartDate <= iEndDate)
                 {
@@ -1111,15 +1111,15 @@ namespace Focus.TranSettings.BL
                             {
                                 if (RecurrenceType.DayofTheMonth <= DateTime.DaysInMonth(dtNextDate.Year + 1, RecurrenceType.MonthEvery - (12 - dtNextDate.Month)))
                                 {
-                                    date = new DateTime(Temp.Year + 1, RecurrenceType.MonthEvery - (12 - dtNextDate.Month), RecurrenceType.DayofTheMonth);
+                                    date = new DateTime(dtNextDate.Year + 1, RecurrenceType.MonthEvery - (12 - dtNextDate.Month), RecurrenceType.DayofTheMonth);
                                 }
                                     
                             }
                             else
                             {
-                                if (RecurrenceType.DayofTheMonth <= DateTime.DaysInMonth(Temp.Year, dtNextDate.Month + RecurrenceType.MonthEvery))
+                                if (RecurrenceType.DayofTheMonth <= DateTime.DaysInMonth(dtNextDate.Year, dtNextDate.Month + RecurrenceType.MonthEvery))
                                 {
-                                    date = new DateTime(Temp.Year, dtNextDate.Month + RecurrenceType.MonthEvery, RecurrenceType.DayofTheMonth);
+                                    date = new DateTime(dtNextDate.Year, dtNextDate.Month + RecurrenceType.MonthEvery, RecurrenceType.DayofTheMonth);
                                 }
                             }
                             Temp = date;
