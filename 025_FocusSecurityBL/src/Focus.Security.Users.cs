@@ -11,6 +11,7 @@ using System.Xml;
 using System.IO;
 using Focus.Security.DataStructs;
 using Focus.Common.DataStructs;
+using Focus.Common.BL;
 using Focus.DatabaseFactory;
 
 

@@ -3,6 +3,7 @@ using System.Data.Common;
 using System.Reflection;
 using System.Xml;
 using System.Xml.XPath;
+using Focus.Common.BL;
 
 using Focus.Common.DataStructs;
 using Focus.Security.DataStructs;

@@ -15,7 +15,9 @@ using Focus.Common.DataStructs;
 using Focus.Security.DataStructs;
 using System.Data.SqlClient;
 using StackExchange.Redis;
+using Focus.TranSettings.DataStructs;
 using Focus.DataLayer;
+using Focus.Common.BL;
 using Focus.DatabaseFactory;
 using Focus.Pos.DataAccessLayer;
 

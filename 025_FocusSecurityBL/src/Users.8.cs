@@ -10,6 +10,7 @@ using Focus.Security.DataStructs;
 using Focus.Common.DataStructs;
 using Focus.DatabaseFactory;
 using Focus.Pos.DataAccessLayer;
+using Focus.Common.BL;
 using Focus.DataLayer;
 
 namespace Focus.Security.BL

@@ -3,11 +3,14 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using Focus.Common.BL;
 using Focus.Common.DataStructs;
 using Focus.DataLayer;
 using Focus.DatabaseFactory;
 using Focus.Security.DataStructs;
+using Focus.TranSettings.DataStructs;
 using Focus.Pos.DataAccessLayer;
+using Focus.Session.BL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 namespace Focus.Security.BL

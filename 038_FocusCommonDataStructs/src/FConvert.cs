@@ -19,9 +19,9 @@ namespace Focus.Common.DataStructs
         /// <summary>
         /// The year id held in the last base-36 digit of the company id.
         /// </summary>
-        public static int GetYearId(int iCompanyId)
+        public static byte GetYearId(int iCompanyId)
         {
-            return iCompanyId % CODE_BASE;
+            return (byte)(iCompanyId % CODE_BASE);
         }
 
         /// <summary>

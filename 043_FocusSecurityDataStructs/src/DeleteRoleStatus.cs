@@ -1,0 +1,12 @@
+using System;
+
+namespace Focus.Security.DataStructs
+{
+    /// <summary>
+    /// Why a role could not be deleted, or that it was.
+    /// </summary>
+    public enum DeleteRoleStatus
+    {
+
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Focus.Security.DataStructs
+{
+    /// <summary>
+    /// A master tree a role may be restricted on.
+    /// </summary>
+    [Serializable, DataContract]
+    public class MasterTrees
+    {
+
+    }
+}
