@@ -19,9 +19,9 @@ namespace Focus.Common.DataStructs
         /// <summary>
         /// The year id held in the last base-36 digit of the company id.
         /// </summary>
-        public static int GetYearId(int iCompanyId)
+        public static byte GetYearId(int iCompanyId)
         {
-            return iCompanyId % CODE_BASE;
+            return (byte)(iCompanyId % CODE_BASE);
         }
 
         /// <summary>
@@ -125,6 +125,14 @@ namespace Focus.Common.DataStructs
                 default:
                     return decimal.Round(dValue / dRoundOffTo, MidpointRounding.AwayFromZero) * dRoundOffTo;
             }
+        }
+
+        /// <summary>
+        /// A time packed as hour * 65536 | minute * 256 | second, shown as "HH:mm".
+        /// </summary>
+        public static string IntToStringTime(int iTime)
+        {
+            return string.Format("{0:00}:{1:00}", iTime >> 16, (iTime >> 8) & 0xFF);
         }
     }
 }

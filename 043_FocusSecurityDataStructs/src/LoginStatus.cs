@@ -1,12 +1,74 @@
+using System;
+
 namespace Focus.Security.DataStructs
 {
     /// <summary>
-    /// Outcome of a sign-in as the Security service reports it in LoginStruct.Status.
+    /// The outcome of a login or of one of its checks; OK lets the login go on.
     /// </summary>
     public enum LoginStatus
     {
+        OK,
+        Success,
+        LoginSuccess,
         LoginSuccessfull,
+        LoggedIn,
+        Error,
+        PasswordExpired,
+        PasswordExpiredAndMustChanged,
+        ChangePassword,
+        AccountLocked,
+        AccountDisabled,
+        Account_disabled,
+        LoginDisabled,
+        ValidationRequired,
+        PrevSessionExists,
+        AllreadyLoggedIn,
+        LicenseExpiredEmployee,
+        DomainException,
+        UnAuthorizeDomain,
+        UnAuthorizeComp,
+        UserNotAuthorisedForTime,
+        UserNotAuthorisedForExpiryDate,
+        UserNotAuthorisedForDate,
+        TableDefinationError,
+        SqlLoginFailed,
+        RestrictedIPAccess,
+        Restrcited_FromTime_ToTime,
+        Restrcited_FromDate_ToDate,
+        OTP_Requirement,
+        OTP_Required,
+        OTP_MISMATCH,
+        OTP_Expired,
+        OTP_EXPIRED,
+        OTPUpdated,
+        INVALID_OTP,
+        Not_Mapped_Any_Login,
+        Not_Authorized_to_login_from_comp,
+        NotPosManager,
+        NotAllowedToOutlet,
+        Noaccess_on_domain,
+        Network_policy_Failed,
         LoginPasswordInvalid,
-        LoginDisabled
+        InventoryUsersExceeds,
+        FAUsersExceeds,
+        ConcurrentUsersExceeds,
+        Invalid_username,
+        Invalid_password,
+        InvalidUserNameOrPassword,
+        InvalidUserName,
+        InvalidPermissions,
+        Invalid,
+        IncorrectLoginMethod,
+        FIRST_LOGIN,
+        EnterpriseNotDone,
+        DayInNotDoneByAnyUser,
+        CompanyDBDoesNotExist,
+        CompanyDBAccessFailed,
+        Communication_Error,
+        Cannot_login_this_time,
+        Cannot_login_this_day,
+        BlockDate,
+        Acct_Block_FromDate_ToDate,
+        Account_lock_due_to_invalid_attempt
     }
 }
