@@ -25,6 +25,14 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// The suffix of the year's tables of the company, for example "_3" for year 3.
+        /// </summary>
+        public static string GetSuffix(int iCompanyId)
+        {
+            return "_" + GetYearId(iCompanyId);
+        }
+
+        /// <summary>
         /// The three-character company code of a company id, for example 100 gives "02S".
         /// </summary>
         public static string CompanyCodeFromId(int iCompanyId)

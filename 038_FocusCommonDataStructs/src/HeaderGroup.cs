@@ -1,0 +1,18 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Focus.Common.DataStructs
+{
+    /// <summary>
+    /// A group of template fields (company, users, ...) whose values fill a print layout.
+    /// </summary>
+    [Serializable, DataContract]
+    public class HeaderGroup
+    {
+        [DataMember]
+        public string GroupName { get; set; }
+
+        [DataMember]
+        public TemplateFields[] Fields { get; set; }
+    }
+}

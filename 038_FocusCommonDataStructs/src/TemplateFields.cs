@@ -1,0 +1,18 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Focus.Common.DataStructs
+{
+    /// <summary>
+    /// A field of a print template and its values (an array, one per row).
+    /// </summary>
+    [Serializable, DataContract]
+    public class TemplateFields
+    {
+        [DataMember]
+        public string Name { get; set; }
+
+        [DataMember]
+        public object Values { get; set; }
+    }
+}
