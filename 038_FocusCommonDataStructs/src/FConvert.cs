@@ -114,5 +114,13 @@ namespace Focus.Common.DataStructs
             string strPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, strFileName);
             File.AppendAllText(strPath, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + strMessage + Environment.NewLine);
         }
+
+        /// <summary>
+        /// A time packed as hour * 65536 | minute * 256 | second, shown as "HH:mm".
+        /// </summary>
+        public static string IntToStringTime(int iTime)
+        {
+            return string.Format("{0:00}:{1:00}", iTime >> 16, (iTime >> 8) & 0xFF);
+        }
     }
 }
