@@ -1,7 +1,11 @@
 namespace Focus.Common.DataStructs
 {
+    /// <summary>
+    /// The calendar in which dates are shown and entered.
+    /// </summary>
     public enum CalendarType
     {
-        Gregorian
+        Gregorian,
+        Default
     }
 }

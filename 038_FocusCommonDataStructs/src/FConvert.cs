@@ -20,9 +20,17 @@ namespace Focus.Common.DataStructs
         /// <summary>
         /// The year id held in the last base-36 digit of the company id.
         /// </summary>
-        public static int GetYearId(int iCompanyId)
+        public static byte GetYearId(int iCompanyId)
         {
-            return iCompanyId % CODE_BASE;
+            return (byte)(iCompanyId % CODE_BASE);
+        }
+
+        /// <summary>
+        /// The suffix of the year's tables of the company, for example "_3" for year 3.
+        /// </summary>
+        public static string GetSuffix(int iCompanyId)
+        {
+            return "_" + GetYearId(iCompanyId);
         }
 
         /// <summary>
@@ -53,14 +61,16 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
-        /// Joins the items of a list kept in one string (column lists, selected rows).
+        /// Joins the items of a list kept in one string (column lists, selected rows, the fields
+        /// of an option row). The same tab as SPLIT_CHAR: callers test a value for SEPARATOR and
+        /// then split it on SPLIT_CHAR, and the option search splits its rows on '\t'.
         /// </summary>
-        public const string SEPARATOR = ",";
+        public const string SEPARATOR = "\t";
 
         /// <summary>
-        /// Splits the values packed into one string (captions, search text).
+        /// Splits the values packed into one string (captions, search text, option rows).
         /// </summary>
-        public const char SPLIT_CHAR = '|';
+        public const char SPLIT_CHAR = '\t';
 
         public static byte[] ObjectToByteArray(object obj)
         {
@@ -136,6 +146,34 @@ namespace Focus.Common.DataStructs
         private static string FavoritesPath()
         {
             return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Focus", "UserFavorites.xml");
+        }
+
+        /// <summary>
+        /// Rounds an amount to a multiple of the step dRoundOffTo: up, down, or to the nearest
+        /// multiple (Normal and RoundNearest; halves go away from zero). A step of 0 leaves the
+        /// amount as it is.
+        /// </summary>
+        public static decimal RoundOff(decimal dValue, decimal dRoundOffTo, RoundingType roundingType)
+        {
+            if (dRoundOffTo == 0m)
+                return dValue;
+            switch (roundingType)
+            {
+                case RoundingType.RoundUp:
+                    return decimal.Ceiling(dValue / dRoundOffTo) * dRoundOffTo;
+                case RoundingType.RoundDown:
+                    return decimal.Floor(dValue / dRoundOffTo) * dRoundOffTo;
+                default:
+                    return decimal.Round(dValue / dRoundOffTo, MidpointRounding.AwayFromZero) * dRoundOffTo;
+            }
+        }
+
+        /// <summary>
+        /// A time packed as hour * 65536 | minute * 256 | second, shown as "HH:mm".
+        /// </summary>
+        public static string IntToStringTime(int iTime)
+        {
+            return string.Format("{0:00}:{1:00}", iTime >> 16, (iTime >> 8) & 0xFF);
         }
     }
 }
