@@ -9,6 +9,5 @@ namespace Focus.Common.DataStructs
     [Serializable, DataContract]
     public class ServSetting
     {
-
     }
 }

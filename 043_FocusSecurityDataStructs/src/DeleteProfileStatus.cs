@@ -7,6 +7,5 @@ namespace Focus.Security.DataStructs
     /// </summary>
     public enum DeleteProfileStatus
     {
-
     }
 }

@@ -9,6 +9,5 @@ namespace Focus.Security.DataStructs
     [Serializable, DataContract]
     public class MasterTrees
     {
-
     }
 }

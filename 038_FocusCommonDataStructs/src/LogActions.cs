@@ -1,0 +1,11 @@
+using System;
+
+namespace Focus.Common.DataStructs
+{
+    /// <summary>
+    /// The action a log entry records.
+    /// </summary>
+    public enum LogActions
+    {
+    }
+}
