@@ -1,5 +1,3 @@
-using Focus.CoreTransaction.DataStructs.Alert;
-using Focus.CoreTransaction.DataStructs.ProfileScreening;
 
 namespace Focus.CoreTransaction.BL
 {
