@@ -1,4 +1,4 @@
-using System;using System.Linq;using System.Reflection;using System.Runtime.Serialization;using System.Collections;using System.Collections.Generic;using System.Collections.ObjectModel;using System.Diagnostics;using System.Threading.Tasks;using Focus.Common.DataStructs;using Focus.Masters.DataStructs;using Focus.POS.BusinessObjects;using Focus.Transactions.DataStructs;using Focus.TranSettings.DataStructs;using Focus.RD.DataStructs;
+using System;using System.Linq;using System.Reflection;using System.Runtime.Serialization;using System.Collections;using System.Collections.Generic;using System.Collections.ObjectModel;using System.Diagnostics;using System.Threading.Tasks;using Focus.Common.DataStructs;using Focus.Masters.DataStructs;using Focus.Pos.BusinessObjects;using Focus.Transactions.DataStructs;using Focus.TranSettings.DataStructs;using Focus.RD.DataStructs;
 namespace Focus.Transactions.DataStructs{
 [Serializable] [DataContract] public class AutoReservation{
 #region Properties

@@ -10,6 +10,23 @@ namespace Focus.Common.DataStructs
     [Serializable, DataContract]
     public class IdNamePair
     {
+        public IdNamePair()
+        {
+        }
+
+        public IdNamePair(int iId, object objTag)
+        {
+            ID = iId;
+            Tag = objTag;
+        }
+
+        public IdNamePair(int iId, string strName, object objTag)
+        {
+            ID = iId;
+            Name = strName;
+            Tag = objTag;
+        }
+
         [DataMember]
         public int ID { get; set; }
 

@@ -1,4 +1,4 @@
-namespace Almeno.Pos.BusinessObjects
+namespace Focus.Pos.BusinessObjects
 {
     /// <summary>
     /// Yes is 0, so an unset value of this type reads as Yes.

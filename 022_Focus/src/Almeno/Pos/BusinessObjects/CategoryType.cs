@@ -1,5 +1,5 @@
 using System;
-namespace Almeno.Pos.BusinessObjects
+namespace Focus.Pos.BusinessObjects
 {
     [Serializable]
     public enum CategoryType

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace Almeno.Pos.BusinessObjects
+namespace Focus.Pos.BusinessObjects
 {
     [DataContract]
     [Serializable]

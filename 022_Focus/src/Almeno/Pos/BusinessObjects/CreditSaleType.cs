@@ -1,4 +1,4 @@
-namespace Almeno.Pos.BusinessObjects
+namespace Focus.Pos.BusinessObjects
 {
     /// <summary>
     /// The underlying type is sbyte, so values must stay within -128..127. FIFO is 0 and is the

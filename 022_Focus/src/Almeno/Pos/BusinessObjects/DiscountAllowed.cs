@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace Almeno.Pos.BusinessObjects
+namespace Focus.Pos.BusinessObjects
 {
     public enum DiscountAllowed:byte
     {

@@ -1,6 +1,6 @@
 using System.Runtime.Serialization;
 
-namespace Almeno.Pos.BusinessObjects
+namespace Focus.Pos.BusinessObjects
 {
     public enum EODCalculationTypePos
     {

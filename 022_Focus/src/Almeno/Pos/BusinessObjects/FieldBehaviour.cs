@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 
-namespace Almeno.Pos.BusinessObjects
+namespace Focus.Pos.BusinessObjects
 {
     [Serializable]
     public enum FieldBehaviour

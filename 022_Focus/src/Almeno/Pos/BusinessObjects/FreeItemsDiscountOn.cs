@@ -1,4 +1,4 @@
-namespace Almeno.Pos.BusinessObjects
+namespace Focus.Pos.BusinessObjects
 {
     public enum FreeItemsDiscountOn
     {

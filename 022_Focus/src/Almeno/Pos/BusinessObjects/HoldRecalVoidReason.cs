@@ -1,6 +1,6 @@
 using System;
 
-namespace Almeno.Pos.BusinessObjects
+namespace Focus.Pos.BusinessObjects
 {
     [Serializable]
     public enum HoldRecalVoidReason

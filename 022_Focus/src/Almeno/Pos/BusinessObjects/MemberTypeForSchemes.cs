@@ -1,4 +1,4 @@
-namespace Almeno.Pos.BusinessObjects
+namespace Focus.Pos.BusinessObjects
 {
    /// <summary>
    /// A selectable member type. Every setter notifies on each assignment, whether or not the value

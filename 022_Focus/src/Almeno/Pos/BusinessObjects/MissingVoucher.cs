@@ -2,7 +2,7 @@ using System;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
 
-namespace Almeno.Pos.BusinessObjects
+namespace Focus.Pos.BusinessObjects
 {
     [DataContract]
     [Serializable]

@@ -1,6 +1,6 @@
 using System.Runtime.Serialization;
 
-namespace Almeno.Pos.BusinessObjects
+namespace Focus.Pos.BusinessObjects
 {
    /// <summary>
    /// A selectable salesman used in scheme setup. Every setter notifies on each assignment,

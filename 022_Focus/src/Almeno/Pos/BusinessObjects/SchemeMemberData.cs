@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace Almeno.Pos.BusinessObjects
+namespace Focus.Pos.BusinessObjects
 {
     /// <summary>
     /// Records which member a scheme body line was applied for.

@@ -1,6 +1,6 @@
 using System.Runtime.Serialization;
 
-namespace Almeno.Pos.BusinessObjects
+namespace Focus.Pos.BusinessObjects
 {
     /// <summary>
     /// One line of a scheme set: an item with its rate and quantity, plus the gross and

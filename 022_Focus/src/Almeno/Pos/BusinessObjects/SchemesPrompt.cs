@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.Serialization;
-using Almeno.Transactions.DataStructs;
+using Focus.Transactions.DataStructs;
 
-namespace Almeno.Pos.BusinessObjects
+namespace Focus.Pos.BusinessObjects
 {
     /// <summary>
     /// Prompt row shown to the cashier when a scheme applies. It covers free items, discounts and

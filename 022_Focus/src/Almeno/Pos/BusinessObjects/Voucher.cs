@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace Almeno.Pos.BusinessObjects
+namespace Focus.Pos.BusinessObjects
 {
     /// <summary>
     /// Derives from NotifyPropertyChangedBase, but these setters raise no change notification. A

@@ -1,4 +1,4 @@
-namespace Almeno.Pos.BusinessObjects
+namespace Focus.Pos.BusinessObjects
 {
     /// <summary>
     /// A selectable weekday row. Each setter raises its change notification on every assignment,

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.Serialization;
 using System.IO.Ports;
 
-namespace Almeno.Pos.BusinessObjects
+namespace Focus.Pos.BusinessObjects
 {
     /// <summary>
     /// Serial-port settings for a scale. Parity, StopBits and Handshake are System.IO.Ports enum

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
+using Focus.CoreTransaction.DataStructs;
 
 namespace Focus.Pos.BusinessObjects
 {

@@ -1,0 +1,8 @@
+namespace Focus.Common.DataStructs
+{
+    public enum CalendarType
+    {
+        Gregorian,
+        BS
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Focus.Common.DataStructs
+{
+    [Serializable, DataContract]
+    public class DefaultCurrency
+    {
+        [DataMember]
+        public string GeneralRoundOff { get; set; }
+
+        [DataMember]
+        public int RoundingType { get; set; }
+    }
+}

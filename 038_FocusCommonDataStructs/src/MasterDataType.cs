@@ -1,0 +1,31 @@
+namespace Focus.Common.DataStructs
+{
+    public enum MasterDataType : byte
+    {
+        Text,
+        STRING,
+        Account,
+        FREIGHTVALUE,
+        Numeric,
+        String,
+        Boolean,
+        Fixed,
+        Integer,
+        INT,
+        Amount,
+        YesNo,
+        DATE,
+        ACCOUNT,
+        CalendarDate,
+        Date,
+        External,
+        Time,
+        Image,
+        CalendarTime,
+        INT32,
+        VARCHAR,
+        BLOB,
+        Key,
+        CalendarDateTime
+    }
+}

@@ -1,0 +1,7 @@
+namespace Focus.Common.DataStructs
+{
+    public enum RefType
+    {
+
+    }
+}

@@ -1,0 +1,9 @@
+namespace Focus.Common.DataStructs
+{
+    public enum VOUCHER_FIELD
+    {
+        MAINPRODUCT,
+        MODIFIERS,
+        ALIAS
+    }
+}

@@ -1,0 +1,9 @@
+namespace Focus.Common.DataStructs
+{
+    public enum _FieldBehaviour
+    {
+        Hidden,
+        ReadOnly,
+        TabStop
+    }
+}

@@ -1,0 +1,10 @@
+namespace Focus.Common.DataStructs
+{
+    public enum _SectionFieldPrefs
+    {
+        AfterProduct,
+        AfterQuantityUnit,
+        AfterRfid,
+        AfterQuantity
+    }
+}

@@ -1,0 +1,7 @@
+namespace Focus.Masters.DataStructs
+{
+    public enum ProductType
+    {
+
+    }
+}

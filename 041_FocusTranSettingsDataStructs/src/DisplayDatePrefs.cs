@@ -1,0 +1,7 @@
+namespace Focus.TranSettings.DataStructs
+{
+    public enum DisplayDatePrefs
+    {
+        DisplayExpDateMonthYear
+    }
+}

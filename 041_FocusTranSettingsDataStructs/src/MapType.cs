@@ -1,0 +1,8 @@
+namespace Focus.TranSettings.DataStructs
+{
+    public enum MapType
+    {
+        DirectMap,
+        FixedMap
+    }
+}
