@@ -1,4 +1,8 @@
 using System;
+using System.Configuration;
+using System.Globalization;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 
 namespace Focus.Common.DataStructs
 {
@@ -15,9 +19,9 @@ namespace Focus.Common.DataStructs
         /// <summary>
         /// The year id held in the last base-36 digit of the company id.
         /// </summary>
-        public static int GetYearId(int iCompanyId)
+        public static byte GetYearId(int iCompanyId)
         {
-            return iCompanyId % CODE_BASE;
+            return (byte)(iCompanyId % CODE_BASE);
         }
 
         /// <summary>
@@ -45,6 +49,62 @@ namespace Focus.Common.DataStructs
                 iCompanyId = iCompanyId * CODE_BASE + CODE_DIGITS.IndexOf(chDigit);
             }
             return iCompanyId;
+        }
+
+        /// <summary>
+        /// Joins the items of a list kept in one string (column lists, selected rows).
+        /// </summary>
+        public const string SEPARATOR = ",";
+
+        /// <summary>
+        /// Splits the values packed into one string (captions, search text).
+        /// </summary>
+        public const char SPLIT_CHAR = '|';
+
+        public static byte[] ObjectToByteArray(object obj)
+        {
+            if (obj == null)
+                return null;
+            using (MemoryStream stream = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(stream, obj);
+                return stream.ToArray();
+            }
+        }
+
+        public static object ByteArrayToObject(byte[] arrBytes)
+        {
+            if (arrBytes == null || arrBytes.Length == 0)
+                return null;
+            using (MemoryStream stream = new MemoryStream(arrBytes))
+            {
+                return new BinaryFormatter().Deserialize(stream);
+            }
+        }
+
+        public static bool IsNumeric(string strValue)
+        {
+            double dValue;
+            return double.TryParse(strValue, NumberStyles.Any, CultureInfo.InvariantCulture, out dValue);
+        }
+
+        /// <summary>
+        /// Whether the optional logs are written: the appSettings key "WriteLog" of the program's
+        /// config file set to true or 1.
+        /// </summary>
+        public static bool ContainsLog()
+        {
+            string strValue = ConfigurationManager.AppSettings["WriteLog"];
+            return strValue == "1" || string.Equals(strValue, "true", StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// Appends a dated line to the log file beside the program.
+        /// </summary>
+        public static void LogFile(string strFileName, string strMessage)
+        {
+            string strPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, strFileName);
+            File.AppendAllText(strPath, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + strMessage + Environment.NewLine);
         }
     }
 }

@@ -14,17 +14,23 @@ namespace Focus.Common.DataStructs
         {
         }
 
-        public IdNamePair(int iId, object objTag)
+        public IdNamePair(int iD, string name)
         {
-            ID = iId;
-            Tag = objTag;
+            ID = iD;
+            Name = name;
         }
 
-        public IdNamePair(int iId, string strName, object objTag)
+        public IdNamePair(int iD, object tag)
         {
-            ID = iId;
-            Name = strName;
-            Tag = objTag;
+            ID = iD;
+            Tag = tag;
+        }
+
+        public IdNamePair(int iD, string name, object tag)
+        {
+            ID = iD;
+            Name = name;
+            Tag = tag;
         }
 
         [DataMember]

@@ -1,0 +1,12 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Focus.Common.DataStructs
+{
+    [Serializable, DataContract]
+    public class Output
+    {
+        [DataMember]
+        public object ReturnData { get; set; }
+    }
+}
