@@ -13,7 +13,7 @@ namespace Focus.TranSettings.DataStructs
         public int iNewDocFieldId { get; set; }
 
         [DataMember]
-        public int MapType { get; set; }
+        public MapType MapType { get; set; }
 
         [DataMember]
         public string sValue { get; set; }
