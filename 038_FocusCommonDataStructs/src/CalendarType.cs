@@ -1,8 +1,12 @@
 namespace Focus.Common.DataStructs
 {
+    /// <summary>
+    /// The calendar in which dates are shown and entered.
+    /// </summary>
     public enum CalendarType
     {
         Gregorian,
+        Default,
         BS
     }
 }

@@ -25,6 +25,14 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// The suffix of the year's tables of the company, for example "_3" for year 3.
+        /// </summary>
+        public static string GetSuffix(int iCompanyId)
+        {
+            return "_" + GetYearId(iCompanyId);
+        }
+
+        /// <summary>
         /// The three-character company code of a company id, for example 100 gives "02S".
         /// </summary>
         public static string CompanyCodeFromId(int iCompanyId)
@@ -105,6 +113,14 @@ namespace Focus.Common.DataStructs
         {
             string strPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, strFileName);
             File.AppendAllText(strPath, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + strMessage + Environment.NewLine);
+        }
+
+        /// <summary>
+        /// A time packed as hour * 65536 | minute * 256 | second, shown as "HH:mm".
+        /// </summary>
+        public static string IntToStringTime(int iTime)
+        {
+            return string.Format("{0:00}:{1:00}", iTime >> 16, (iTime >> 8) & 0xFF);
         }
     }
 }

@@ -3,6 +3,9 @@ using System.Runtime.Serialization;
 
 namespace Focus.Common.DataStructs
 {
+    /// <summary>
+    /// A field of a print template and its values (an array, one per row).
+    /// </summary>
     [Serializable, DataContract]
     public class TemplateFields
     {
@@ -16,7 +19,7 @@ namespace Focus.Common.DataStructs
         public MasterDataType DataType { get; set; }
 
         [DataMember]
-        public object[] Values { get; set; }
+        public object Values { get; set; }
 
         [DataMember]
         public int MasterType { get; set; }
