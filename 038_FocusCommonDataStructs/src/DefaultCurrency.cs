@@ -7,7 +7,7 @@ namespace Focus.Common.DataStructs
     public class DefaultCurrency
     {
         [DataMember]
-        public string GeneralRoundOff { get; set; }
+        public decimal GeneralRoundOff { get; set; }
 
         [DataMember]
         public int RoundingType { get; set; }

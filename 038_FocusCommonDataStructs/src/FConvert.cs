@@ -122,5 +122,76 @@ namespace Focus.Common.DataStructs
         {
             return string.Format("{0:00}:{1:00}", iTime >> 16, (iTime >> 8) & 0xFF);
         }
+    
+
+        /// <summary>
+        /// The voucher class is the high byte of a voucher type (VoucherType &amp; 0xFF00); the low
+        /// byte numbers the voucher types of one class.
+        /// </summary>
+        private const int VOUCHER_CLASS_MASK = 0xFF00;
+
+        /// <summary>
+        /// The classes of the sales side: sales order, quotation, indent, kitchen, delivery and
+        /// sales (the sales list of MappingFilter).
+        /// </summary>
+        private static readonly int[] SALES_CLASSES = { 0x0D00, 0x0700, 0x1600, 0x0A00, 0x1D00, 0x1800 };
+
+        /// <summary>
+        /// The classes of the inward side: purchase indent, receipt note, material receipt,
+        /// purchase, kitchen and debit note (the purchase list of MappingFilter).
+        /// </summary>
+        private static readonly int[] INWARD_CLASSES = { 0x0300, 0x1900, 0x2000, 0x0900, 0x0A00, 0x0500 };
+
+        /// <summary>
+        /// The classes of stock transfers and of vouchers whose amounts are stored negated. The
+        /// source names no voucher class as either, so none is counted yet.
+        /// </summary>
+        private static readonly int[] TRANSFER_CLASSES = { };
+        private static readonly int[] NEGATIVE_CLASSES = { };
+
+        public static bool IsItSales(int iVoucherType)
+        {
+            return Array.IndexOf(SALES_CLASSES, iVoucherType & VOUCHER_CLASS_MASK) >= 0;
+        }
+
+        public static bool IsItInwardVoucher(int iVoucherType)
+        {
+            return Array.IndexOf(INWARD_CLASSES, iVoucherType & VOUCHER_CLASS_MASK) >= 0;
+        }
+
+        public static bool IsItTransfer(int iVoucherType)
+        {
+            return Array.IndexOf(TRANSFER_CLASSES, iVoucherType & VOUCHER_CLASS_MASK) >= 0;
+        }
+
+        public static bool IsItNegative(int iVoucherType)
+        {
+            return Array.IndexOf(NEGATIVE_CLASSES, iVoucherType & VOUCHER_CLASS_MASK) >= 0;
+        }
+
+        /// <summary>
+        /// dValue rounded to a multiple of dRoundOffTo: to the nearer multiple (halves away from
+        /// zero), down or up. A round-off of 0 or less leaves the value as it is. For example
+        /// 12.37 to 0.05 gives 12.35, 12.40 up, 12.35 down.
+        /// </summary>
+        public static double RoundOff(double dValue, double dRoundOffTo, RoundingType eRoundingType)
+        {
+            if (dRoundOffTo <= 0)
+                return dValue;
+            double dUnits = Math.Round(dValue / dRoundOffTo, 9);
+            switch (eRoundingType)
+            {
+                case RoundingType.RoundDown:
+                    dUnits = Math.Floor(dUnits);
+                    break;
+                case RoundingType.RoundUp:
+                    dUnits = Math.Ceiling(dUnits);
+                    break;
+                default:
+                    dUnits = Math.Round(dUnits, MidpointRounding.AwayFromZero);
+                    break;
+            }
+            return Math.Round(dUnits * dRoundOffTo, 9);
+        }
     }
 }

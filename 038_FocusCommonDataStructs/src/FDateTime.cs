@@ -3,8 +3,22 @@ using System.Runtime.Serialization;
 
 namespace Focus.Common.DataStructs
 {
+    /// <summary>
+    /// A date with its time as the program stores it (one long) and the calendar it is shown in.
+    /// </summary>
     [Serializable, DataContract]
     public class FDateTime
     {
+        [DataMember]
+        private long m_lValue;
+
+        [DataMember]
+        private CalendarType m_eCalType;
+
+        public FDateTime(long lValue, CalendarType eCalType)
+        {
+            m_lValue = lValue;
+            m_eCalType = eCalType;
+        }
     }
 }

@@ -7,6 +7,6 @@ namespace Focus.Common.DataStructs
     public class TaxRates
     {
         [DataMember]
-        public string EffectiveDate { get; set; }
+        public int EffectiveDate { get; set; }
     }
 }

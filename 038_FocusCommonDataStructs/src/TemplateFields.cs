@@ -19,7 +19,7 @@ namespace Focus.Common.DataStructs
         public MasterDataType DataType { get; set; }
 
         [DataMember]
-        public object Values { get; set; }
+        public object[] Values { get; set; }
 
         [DataMember]
         public int MasterType { get; set; }

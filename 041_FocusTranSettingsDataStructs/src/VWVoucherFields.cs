@@ -4,9 +4,82 @@ using Focus.Masters.DataStructs;
 
 namespace Focus.TranSettings.DataStructs
 {
+    /// <summary>
+    /// The settings of one voucher field as a voucher view shows it.
+    /// </summary>
     [Serializable, DataContract]
     public class VWVoucherFields
     {
+        public VWVoucherFields()
+        {
+        }
+
+        /// <summary>
+        /// A copy of objField's settings; arrays and the tag are shared with it, not cloned.
+        /// </summary>
+        public VWVoucherFields(VWVoucherFields objField)
+        {
+            sDefaultValue = objField.sDefaultValue;
+            sColumnToType = objField.sColumnToType;
+            iMaxSize = objField.iMaxSize;
+            bReadOnly = objField.bReadOnly;
+            bHidden = objField.bHidden;
+            FormulaBehaviour = objField.FormulaBehaviour;
+            sCaption = objField.sCaption;
+            sFieldName = objField.sFieldName;
+            iVoucherType = objField.iVoucherType;
+            iDataTypeId = objField.iDataTypeId;
+            bBody = objField.bBody;
+            iMasterLink = objField.iMasterLink;
+            sGroupName = objField.sGroupName;
+            sExternalTableName = objField.sExternalTableName;
+            sExternalDisplayMember = objField.sExternalDisplayMember;
+            sExternalValueMember = objField.sExternalValueMember;
+            iMasterTypeId = objField.iMasterTypeId;
+            iNoDecimal = objField.iNoDecimal;
+            Tag = objField.Tag;
+            iColMap = objField.iColMap;
+            iFieldId = objField.iFieldId;
+            dMinimumValue = objField.dMinimumValue;
+            dMaximumValue = objField.dMaximumValue;
+            sFormula = objField.sFormula;
+            sPreload = objField.sPreload;
+            sRestrictFormula = objField.sRestrictFormula;
+            sEntryValidation = objField.sEntryValidation;
+            iRoundOff = objField.iRoundOff;
+            sRestrictMessage = objField.sRestrictMessage;
+            sValidationMessage = objField.sValidationMessage;
+            iAddToNet = objField.iAddToNet;
+            iAddToStock = objField.iAddToStock;
+            sRegularExpression = objField.sRegularExpression;
+            sErrorMessage = objField.sErrorMessage;
+            sVariableName = objField.sVariableName;
+            bMandatory = objField.bMandatory;
+            iFieldOrder = objField.iFieldOrder;
+            iDebitAccount = objField.iDebitAccount;
+            iCreditAccount = objField.iCreditAccount;
+            iDebitAccountType = objField.iDebitAccountType;
+            iCreditAccountType = objField.iCreditAccountType;
+            bPostToAccount = objField.bPostToAccount;
+            ArrFilterCriteria = objField.ArrFilterCriteria;
+            ArrRules = objField.ArrRules;
+            ArrExternalModules = objField.ArrExternalModules;
+            bValueInBaseCurrency = objField.bValueInBaseCurrency;
+            iBehaviour = objField.iBehaviour;
+            iPosition = objField.iPosition;
+            fRoundOffTo = objField.fRoundOffTo;
+            bHideNetFromSummary = objField.bHideNetFromSummary;
+            sFilterCondition = objField.sFilterCondition;
+            iApportion = objField.iApportion;
+            sDrAccVariable = objField.sDrAccVariable;
+            sCrAccVariable = objField.sCrAccVariable;
+            iFieldBehaviour = objField.iFieldBehaviour;
+            bClearDate = objField.bClearDate;
+            bMandatoryView = objField.bMandatoryView;
+            iColSpan = objField.iColSpan;
+            iPrevDataTypeId = objField.iPrevDataTypeId;
+        }
+
         [DataMember]
         public string sDefaultValue { get; set; }
 
@@ -62,7 +135,7 @@ namespace Focus.TranSettings.DataStructs
         public int iNoDecimal { get; set; }
 
         [DataMember]
-        public string Tag { get; set; }
+        public object Tag { get; set; }
 
         [DataMember]
         public int iColMap { get; set; }

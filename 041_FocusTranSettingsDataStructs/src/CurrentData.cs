@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+
+namespace Focus.TranSettings.DataStructs
+{
+    /// <summary>
+    /// The settings of the signed-in session, one instance per program: the preference values
+    /// of the company, by category and preference id.
+    /// </summary>
+    public class CurrentData
+    {
+        private static readonly CurrentData m_objCurrent = new CurrentData();
+
+        private readonly Dictionary<PreferenceCategories, Dictionary<int, int>> m_dicPreferences = new Dictionary<PreferenceCategories, Dictionary<int, int>>();
+
+        public static CurrentData Get()
+        {
+            return m_objCurrent;
+        }
+
+        /// <summary>
+        /// The preference values loaded for the company, by category and preference id.
+        /// </summary>
+        public Dictionary<PreferenceCategories, Dictionary<int, int>> Preferences
+        {
+            get { return m_dicPreferences; }
+        }
+
+        /// <summary>
+        /// The value of a preference; 0 (off) when it was never set.
+        /// </summary>
+        public int GetPreferenceValue(PreferenceCategories eCategory, int iPreferenceId)
+        {
+            Dictionary<int, int> dicValues;
+            int iValue;
+            if (m_dicPreferences.TryGetValue(eCategory, out dicValues) && dicValues.TryGetValue(iPreferenceId, out iValue))
+            {
+                return iValue;
+            }
+            return 0;
+        }
+    }
+}
