@@ -116,6 +116,26 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// Rounds an amount to a multiple of the step dRoundOffTo: up, down, or to the nearest
+        /// multiple (Normal and RoundNearest; halves go away from zero). A step of 0 leaves the
+        /// amount as it is.
+        /// </summary>
+        public static decimal RoundOff(decimal dValue, decimal dRoundOffTo, RoundingType roundingType)
+        {
+            if (dRoundOffTo == 0m)
+                return dValue;
+            switch (roundingType)
+            {
+                case RoundingType.RoundUp:
+                    return decimal.Ceiling(dValue / dRoundOffTo) * dRoundOffTo;
+                case RoundingType.RoundDown:
+                    return decimal.Floor(dValue / dRoundOffTo) * dRoundOffTo;
+                default:
+                    return decimal.Round(dValue / dRoundOffTo, MidpointRounding.AwayFromZero) * dRoundOffTo;
+            }
+        }
+
+        /// <summary>
         /// A time packed as hour * 65536 | minute * 256 | second, shown as "HH:mm".
         /// </summary>
         public static string IntToStringTime(int iTime)
@@ -170,28 +190,11 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
-        /// dValue rounded to a multiple of dRoundOffTo: to the nearer multiple (halves away from
-        /// zero), down or up. A round-off of 0 or less leaves the value as it is. For example
-        /// 12.37 to 0.05 gives 12.35, 12.40 up, 12.35 down.
+        /// RoundOff for amounts held as double.
         /// </summary>
         public static double RoundOff(double dValue, double dRoundOffTo, RoundingType eRoundingType)
         {
-            if (dRoundOffTo <= 0)
-                return dValue;
-            double dUnits = Math.Round(dValue / dRoundOffTo, 9);
-            switch (eRoundingType)
-            {
-                case RoundingType.RoundDown:
-                    dUnits = Math.Floor(dUnits);
-                    break;
-                case RoundingType.RoundUp:
-                    dUnits = Math.Ceiling(dUnits);
-                    break;
-                default:
-                    dUnits = Math.Round(dUnits, MidpointRounding.AwayFromZero);
-                    break;
-            }
-            return Math.Round(dUnits * dRoundOffTo, 9);
+            return (double)RoundOff((decimal)dValue, (decimal)dRoundOffTo, eRoundingType);
         }
     }
 }
