@@ -40,6 +40,14 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// Today's date in the given calendar type.
+        /// </summary>
+        public Date GetToday(CalendarType eCalType)
+        {
+            return new Date(DateToInt(DateTime.Today), eCalType);
+        }
+
+        /// <summary>
         /// The date moved by iCount days, months or years.
         /// </summary>
         public Date Add(int iCount, DateAdd ePart)

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace Focus.Common.DataStructs
 {
@@ -6,9 +7,10 @@ namespace Focus.Common.DataStructs
     /// A time of day as the program stores it: one int packed as hour * 65536 | minute * 256 |
     /// second, so that the ints of two times compare as the times do.
     /// </summary>
-    [Serializable]
+    [Serializable, DataContract]
     public class Time
     {
+        [DataMember]
         private int m_iValue;
 
         public Time(int iHour, int iMinute, int iSecond)

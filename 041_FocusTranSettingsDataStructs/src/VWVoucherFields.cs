@@ -1,0 +1,260 @@
+using System;
+using System.Runtime.Serialization;
+using Focus.Masters.DataStructs;
+
+namespace Focus.TranSettings.DataStructs
+{
+    /// <summary>
+    /// The settings of one voucher field as a voucher view shows it.
+    /// </summary>
+    [Serializable, DataContract]
+    public class VWVoucherFields
+    {
+        public VWVoucherFields()
+        {
+        }
+
+        /// <summary>
+        /// A copy of objField's settings; arrays and the tag are shared with it, not cloned.
+        /// </summary>
+        public VWVoucherFields(VWVoucherFields objField)
+        {
+            sDefaultValue = objField.sDefaultValue;
+            sColumnToType = objField.sColumnToType;
+            iMaxSize = objField.iMaxSize;
+            bReadOnly = objField.bReadOnly;
+            bHidden = objField.bHidden;
+            FormulaBehaviour = objField.FormulaBehaviour;
+            sCaption = objField.sCaption;
+            sFieldName = objField.sFieldName;
+            iVoucherType = objField.iVoucherType;
+            iDataTypeId = objField.iDataTypeId;
+            bBody = objField.bBody;
+            iMasterLink = objField.iMasterLink;
+            sGroupName = objField.sGroupName;
+            sExternalTableName = objField.sExternalTableName;
+            sExternalDisplayMember = objField.sExternalDisplayMember;
+            sExternalValueMember = objField.sExternalValueMember;
+            iMasterTypeId = objField.iMasterTypeId;
+            iNoDecimal = objField.iNoDecimal;
+            Tag = objField.Tag;
+            iColMap = objField.iColMap;
+            iFieldId = objField.iFieldId;
+            dMinimumValue = objField.dMinimumValue;
+            dMaximumValue = objField.dMaximumValue;
+            sFormula = objField.sFormula;
+            sPreload = objField.sPreload;
+            sRestrictFormula = objField.sRestrictFormula;
+            sEntryValidation = objField.sEntryValidation;
+            iRoundOff = objField.iRoundOff;
+            sRestrictMessage = objField.sRestrictMessage;
+            sValidationMessage = objField.sValidationMessage;
+            iAddToNet = objField.iAddToNet;
+            iAddToStock = objField.iAddToStock;
+            sRegularExpression = objField.sRegularExpression;
+            sErrorMessage = objField.sErrorMessage;
+            sVariableName = objField.sVariableName;
+            bMandatory = objField.bMandatory;
+            iFieldOrder = objField.iFieldOrder;
+            iDebitAccount = objField.iDebitAccount;
+            iCreditAccount = objField.iCreditAccount;
+            iDebitAccountType = objField.iDebitAccountType;
+            iCreditAccountType = objField.iCreditAccountType;
+            bPostToAccount = objField.bPostToAccount;
+            ArrFilterCriteria = objField.ArrFilterCriteria;
+            ArrRules = objField.ArrRules;
+            ArrExternalModules = objField.ArrExternalModules;
+            bValueInBaseCurrency = objField.bValueInBaseCurrency;
+            iBehaviour = objField.iBehaviour;
+            iPosition = objField.iPosition;
+            fRoundOffTo = objField.fRoundOffTo;
+            bHideNetFromSummary = objField.bHideNetFromSummary;
+            sFilterCondition = objField.sFilterCondition;
+            iApportion = objField.iApportion;
+            sDrAccVariable = objField.sDrAccVariable;
+            sCrAccVariable = objField.sCrAccVariable;
+            iFieldBehaviour = objField.iFieldBehaviour;
+            bClearDate = objField.bClearDate;
+            bMandatoryView = objField.bMandatoryView;
+            iColSpan = objField.iColSpan;
+            iPrevDataTypeId = objField.iPrevDataTypeId;
+        }
+
+        [DataMember]
+        public string sDefaultValue { get; set; }
+
+        [DataMember]
+        public string sColumnToType { get; set; }
+
+        [DataMember]
+        public int iMaxSize { get; set; }
+
+        [DataMember]
+        public bool bReadOnly { get; set; }
+
+        [DataMember]
+        public bool bHidden { get; set; }
+
+        [DataMember]
+        public int FormulaBehaviour { get; set; }
+
+        [DataMember]
+        public string sCaption { get; set; }
+
+        [DataMember]
+        public string sFieldName { get; set; }
+
+        [DataMember]
+        public int iVoucherType { get; set; }
+
+        [DataMember]
+        public byte iDataTypeId { get; set; }
+
+        [DataMember]
+        public bool bBody { get; set; }
+
+        [DataMember]
+        public int iMasterLink { get; set; }
+
+        [DataMember]
+        public string sGroupName { get; set; }
+
+        [DataMember]
+        public string sExternalTableName { get; set; }
+
+        [DataMember]
+        public string sExternalDisplayMember { get; set; }
+
+        [DataMember]
+        public string sExternalValueMember { get; set; }
+
+        [DataMember]
+        public int iMasterTypeId { get; set; }
+
+        [DataMember]
+        public int iNoDecimal { get; set; }
+
+        [DataMember]
+        public object Tag { get; set; }
+
+        [DataMember]
+        public int iColMap { get; set; }
+
+        [DataMember]
+        public int iFieldId { get; set; }
+
+        [DataMember]
+        public double dMinimumValue { get; set; }
+
+        [DataMember]
+        public double dMaximumValue { get; set; }
+
+        [DataMember]
+        public string sFormula { get; set; }
+
+        [DataMember]
+        public string sPreload { get; set; }
+
+        [DataMember]
+        public string sRestrictFormula { get; set; }
+
+        [DataMember]
+        public string sEntryValidation { get; set; }
+
+        [DataMember]
+        public byte iRoundOff { get; set; }
+
+        [DataMember]
+        public string sRestrictMessage { get; set; }
+
+        [DataMember]
+        public string sValidationMessage { get; set; }
+
+        [DataMember]
+        public byte iAddToNet { get; set; }
+
+        [DataMember]
+        public byte iAddToStock { get; set; }
+
+        [DataMember]
+        public string sRegularExpression { get; set; }
+
+        [DataMember]
+        public string sErrorMessage { get; set; }
+
+        [DataMember]
+        public string sVariableName { get; set; }
+
+        [DataMember]
+        public bool bMandatory { get; set; }
+
+        [DataMember]
+        public int iFieldOrder { get; set; }
+
+        [DataMember]
+        public int iDebitAccount { get; set; }
+
+        [DataMember]
+        public int iCreditAccount { get; set; }
+
+        [DataMember]
+        public int iDebitAccountType { get; set; }
+
+        [DataMember]
+        public int iCreditAccountType { get; set; }
+
+        [DataMember]
+        public bool bPostToAccount { get; set; }
+
+        [DataMember]
+        public FilterCriteria[] ArrFilterCriteria { get; set; }
+
+        [DataMember]
+        public Rules[] ArrRules { get; set; }
+
+        [DataMember]
+        public ExternalModules[] ArrExternalModules { get; set; }
+
+        [DataMember]
+        public bool bValueInBaseCurrency { get; set; }
+
+        [DataMember]
+        public byte iBehaviour { get; set; }
+
+        [DataMember]
+        public byte iPosition { get; set; }
+
+        [DataMember]
+        public decimal fRoundOffTo { get; set; }
+
+        [DataMember]
+        public bool bHideNetFromSummary { get; set; }
+
+        [DataMember]
+        public string sFilterCondition { get; set; }
+
+        [DataMember]
+        public int iApportion { get; set; }
+
+        [DataMember]
+        public string sDrAccVariable { get; set; }
+
+        [DataMember]
+        public string sCrAccVariable { get; set; }
+
+        [DataMember]
+        public int iFieldBehaviour { get; set; }
+
+        [DataMember]
+        public bool bClearDate { get; set; }
+
+        [DataMember]
+        public bool bMandatoryView { get; set; }
+
+        [DataMember]
+        public int iColSpan { get; set; }
+
+        [DataMember]
+        public int iPrevDataTypeId { get; set; }
+    }
+}
