@@ -11,11 +11,9 @@ using Focus.DatabaseFactory;
 using Focus.Transactions.DataStructs;
 using Focus.Masters.DataStructs;
 using Focus.TranSettings.DataStructs;
-using Focus.Home.DataStructs;
 using Focus.CoreTransaction.DataStructs;
 using System.ServiceModel.Description;
 using System.ServiceModel;
-using Focus.Synchronization.DataStructs;
 using Focus.Security.DataStructs;
 
 

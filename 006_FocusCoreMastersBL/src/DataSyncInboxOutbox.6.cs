@@ -10,8 +10,6 @@ using Focus.CoreMasters.DataStructs;
 using System.IO;
 using System.Linq;
 using Focus.Transactions.DataStructs;
-using Focus.Home.DataStructs;
-using Focus.Home.BL;
 using Focus.Transactions.BL;
 using Focus.Masters.BL;
 

@@ -16,7 +16,6 @@ using Focus.Pos.DataAccessLayer;
 using Focus.Masters.BL;
 using System.Reflection;
 using System.ServiceModel;
-using Focus.RD.BL;
 
 
 namespace Focus.CoreMasters.BL

@@ -14,7 +14,6 @@ using Focus.Common.DataStructs;
 using Focus.DatabaseFactory;
 using Focus.Masters.DataStructs;
 using Focus.Masters.BL;
-using Focus.Synchronization.DataStructs;
 using Focus.Security.DataStructs;
 using Focus.Security.BL;
 using Focus.Masters;
@@ -23,10 +22,7 @@ using Focus.Transactions.BL;
 using Focus.TranSettings.BL;
 using Focus.Transactions.DataStructs;
 using Focus.TranSettings.DataStructs;
-using Focus.Home.DataStructs;
-using Focus.Home.BL;
 using Focus.RD.DataStructs;
-using Focus.RD.BL;
 using Focus.Pos.BusinessObjects;
 using Focus.Pos.DataAccessLayer;
 

@@ -12,7 +12,7 @@ using Focus.Security.DataStructs;
 
 namespace Focus.CoreMasters.BL
 {
-    public class PriceBook : IPriceBook
+    public partial class PriceBook : IPriceBook
     {
         #region IPriceBook interface
         #region  SaveViewPriceGridCustomization

@@ -11,7 +11,6 @@ using Focus.Common;
 using Focus.Common.BL;
 using Focus.Common.DataStructs;
 using Focus.CoreMasters.DataStructs;
-using Focus.Synchronization.DataStructs;
 using Focus.DatabaseFactory;
 using Focus.Transactions.BL;
 using Focus.TranSettings.DataStructs;

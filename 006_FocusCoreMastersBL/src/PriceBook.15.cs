@@ -6,8 +6,6 @@ using Focus.Common.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.CoreMasters.DataStructs;
 using Focus.DatabaseFactory;
-using Focus.Home.BL;
-using Focus.Home.DataStructs;
 using Focus.Common.BL;
 using Focus.TranSettings.DataStructs;
 using System.Data.Common;

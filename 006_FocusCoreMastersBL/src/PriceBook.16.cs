@@ -12,7 +12,6 @@ using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using Focus.DatabaseFactory;
 using Focus.TranSettings.DataStructs;
-using Focus.Pronghorn.BL;
 using Focus.TranSettings.BL;
 using Focus.CoreTransaction.DataStructs;
 

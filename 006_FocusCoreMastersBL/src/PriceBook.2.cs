@@ -12,7 +12,6 @@ using Focus.CoreMasters.DataStructs;
 using Focus.CoreMasters.BL;
 using Focus.Common.BL;
 using Focus.RD.DataStructs;
-using Focus.Pronghorn.BL;
 
 namespace Focus.CoreMasters.BL
 {

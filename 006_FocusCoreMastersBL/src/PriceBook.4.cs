@@ -14,7 +14,6 @@ using Focus.Security.BL;
 using Focus.Transactions.BL;
 using Focus.Pos.DataAccessLayer;
 using Focus.Pos.BusinessObjects;
-using Focus.Home.BL;
 
 namespace Focus.CoreMasters.BL
 {

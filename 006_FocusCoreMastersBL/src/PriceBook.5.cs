@@ -17,7 +17,6 @@ using Focus.Transactions.BL;
 using Focus.TranSettings.BL;
 using Focus.Masters.DataStructs;
 using Focus.Transactions.DataStructs;
-using Focus.Synchronization.DataStructs;
 using Focus.TranSettings.DataStructs;
 
 

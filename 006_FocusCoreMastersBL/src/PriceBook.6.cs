@@ -6,7 +6,6 @@ using System.Linq;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.Common.DataStructs;
 using Focus.Common.BL;
-using Focus.Pronghorn.BL;
 using Focus.Pos.DataAccessLayer;
 using Focus.CoreMasters.DataStructs;
 using System.Text;

@@ -17,7 +17,6 @@ using Focus.Masters.DataStructs;
 using Focus.Masters.BL;
 using Focus.Common.BL;
 using Focus.DatabaseFactory;
-using Focus.Pronghorn.BL;
 
 
 namespace Focus.CoreMasters.BL

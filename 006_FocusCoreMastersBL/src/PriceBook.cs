@@ -14,7 +14,6 @@ using Focus.DatabaseFactory;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.Masters.BL;
 using Focus.TranSettings.BL;
-using Focus.Pronghorn.BL;
 
 namespace Focus.CoreMasters.BL
 {

@@ -15,16 +15,13 @@ using Focus.Transactions.DataStructs;
 using System.Net.NetworkInformation;
 using Focus.Security.DataStructs;
 using Focus.Pos.BusinessObjects;
-using Focus.RD.BL;
 using Focus.RD.DataStructs;
-using Focus.Synchronization.DataStructs;
 using Focus.Transactions.BL;
 using System.Linq;
 using System.Data.Common;
 using System.ServiceModel;
 using System.Security.Cryptography;
 using Focus.CoreTransaction.DataStructs;
-using Focus.Pronghorn.BL;
 
 namespace Focus.CoreMasters.BL
 {

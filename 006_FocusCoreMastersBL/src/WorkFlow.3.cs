@@ -13,12 +13,8 @@ using Focus.TranSettings.DataStructs;
 using Focus.Transactions.BL;
 using Focus.Transactions.DataStructs;
 using Focus.Common.DataStructs;
-using Focus.Pronghorn.BL;
 using Focus.Common.BL;
 using System.Transactions;
-using Focus.Home.DataStructs;
-using Focus.Synchronization.DataStructs;
-using Focus.RD.BL;
 using Focus.RD.DataStructs;
 using Focus.Pos.DataAccessLayer;
 

@@ -9,7 +9,6 @@ using Focus.Masters.BL;
 using Focus.Common.DataStructs;
 using System.Data.Common;
 using Focus.DatabaseFactory;
-using Focus.RD.BL;
 
 
 namespace Focus.CoreMasters.BL
@@ -19,7 +18,7 @@ namespace Focus.CoreMasters.BL
     /// count, packing and cartonization tables. Each method reports failure by returning false,
     /// with the reason in the error string where one is set.
     /// </summary>
-    public class WorkFlow : IWorkFlow
+    public partial class WorkFlow : IWorkFlow
     {
         /// <summary>
         /// Bound on the first call that needs it and then kept for the life of the instance, so

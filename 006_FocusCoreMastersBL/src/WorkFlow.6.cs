@@ -12,7 +12,7 @@ using Focus.CoreTransaction.DataStructs;
 
 namespace Focus.CoreMasters.BL
 {
-    public class WorkFlow: IWorkFlow
+    public partial class WorkFlow: IWorkFlow
     {
         private Database m_db;
 

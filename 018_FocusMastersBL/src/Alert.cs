@@ -9,7 +9,6 @@ using Focus.Common.DataStructs;
 using Focus.CoreTransaction.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.Common;
-using Focus.Pronghorn.BL;
 
 namespace Focus.Masters.BL
 {

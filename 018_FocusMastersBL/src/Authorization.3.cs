@@ -6,7 +6,6 @@ using Focus.Masters.DataStructs.Search;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data;
 using System.Data.Common;
-using Focus.Masters.BL.MasterAccessors;
 using System.Text;
 namespace Focus.Masters.BL
 {

@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using System.Data.Common;
 using Focus.Common.BL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using Focus.Company.BL;
 using System.Collections.Generic;
 using Focus.Masters.DataStructs;
 using System.Linq;

@@ -8,12 +8,10 @@ using Focus.Masters.DataStructs;
 using Focus.CoreMasters.DataStructs;
 using Focus.Common.BL;
 using Focus.Common.DataStructs;
-using Focus.Common.BL.ControlValidation;
 using Focus.DatabaseFactory;
 using System.ServiceModel;
 using Focus.Masters.DataStructs.Resx;
 using Focus.TranSettings.BL;
-using Focus.DataAccess;
 using Focus.Printing;
 
 namespace Focus.Masters.BL

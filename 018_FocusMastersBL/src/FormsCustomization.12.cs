@@ -18,7 +18,6 @@ using Focus.Common.BL;
 using Focus.Common;
 using System.Data.SqlClient;
 using Focus.Masters.DataStructs;
-using Focus.DatabaseFactory.DBMigration;
 using System.Data.Sql;
 using Focus.CoreTransaction.DataStructs;
 using System.ServiceModel;

@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.Common;
 using Focus.DatabaseFactory;
 using Focus.Common.DataStructs;
-using Focus.Migration.BL;
 using Focus.Masters.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 namespace Focus.Masters.BL

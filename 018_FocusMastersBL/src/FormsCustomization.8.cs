@@ -5,7 +5,6 @@ using System.Data.Common;
 using System.Linq;
 using Focus.Common.DataStructs;
 using Focus.Masters.DataStructs;
-using Focus.RD.BL;
 using Focus.TranSettings.BL;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.BL;

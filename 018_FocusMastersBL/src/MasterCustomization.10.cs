@@ -7,7 +7,6 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Collections.Generic;
 using Focus.Masters.DataStructs;
 using Focus.Common;
-using Focus.RD.BL;
 using Focus.Common.DataStructs;
 using Focus.RD.DataStructs;
 using Focus.Transactions.BL;

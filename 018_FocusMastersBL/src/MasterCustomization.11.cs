@@ -7,10 +7,6 @@ using System.Data;
 using System.Collections.Generic;
 using Focus.Masters.DataStructs;
 using Focus.Common.BL;
-using Focus.Common.DT;
-using Focus.Common.STE;
-using Focus.BLFoundation;
-using Focus.Transaction.DataStructs;
 using Focus.DatabaseFactory;
 #endregion
 namespace Focus.Masters.BL

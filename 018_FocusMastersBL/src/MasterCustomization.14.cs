@@ -6,15 +6,11 @@ using System.Data.SqlClient;
 using System.Linq;
 using Focus.Common;
 using Focus.DatabaseFactory;
-using Focus.TranManager.BL;
 using Focus.Common.DataStructs;
 using Focus.Masters.DataStructs;
 using Focus.CoreMasters.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Reflection;
-using Focus.Common.ErrorHandling;
-using Focus.Common.MessageAdapter;
-using Focus.Migration.BL;
 #endregion
 
 namespace Focus.Masters.BL

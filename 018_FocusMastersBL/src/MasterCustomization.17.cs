@@ -6,7 +6,6 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;
 using System.Data;
 using Focus.DatabaseFactory;
-using Focus.Company.BL;
 
 namespace Focus.Masters.BL
 {

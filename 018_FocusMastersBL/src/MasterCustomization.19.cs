@@ -4,7 +4,6 @@ using System.Data.Common;
 using System.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.DatabaseFactory;
-using Focus.Common.Log.BusinessObjects;
 using Focus.Masters.DataStructs;
 using Focus.Common.DataStructs;
 

@@ -11,7 +11,6 @@ using Focus.Masters.DataStructs;
 using Focus.TranSettings.DataStructs;
 using Masters= Focus.Masters.BL;
 using Focus.Company.DataStructs;
-using Focus.Company.BL;
 namespace Focus.Masters.BL
 {
 	public partial class MasterCustomization

@@ -9,15 +9,12 @@ using Focus.Common.DataStructs;
 using Focus.Masters.DataStructs;
 using System.Data.SqlClient;
 using Focus.Transactions.BL;
-using Focus.Company.BL;
 using Focus.Common.BL;
 using Focus.DatabaseFactory;
 using Focus.CoreMasters.DataStructs;
 using Focus.Printing;
-using Focus.RD.BL;
 
 using Focus.Transactions.DataStructs;
-using Focus.Migration.BL;
 using Focus.CoreTransaction.DataStructs;
 using Focus.TranSettings.BL;
 

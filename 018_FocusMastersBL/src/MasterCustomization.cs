@@ -9,7 +9,6 @@ using Focus.Masters.DataStructs;
 using Focus.Common.DataStructs;
 using Focus.DatabaseFactory;
 using Focus.Common.BL;
-using Focus.Pronghorn.BL;
 
 namespace Focus.Masters.BL
 {

@@ -11,12 +11,9 @@ using Focus.DatabaseFactory;
 using Focus.Common.DataStructs;
 using Focus.Common.BL;
 using System.Data.SqlClient;
-using Focus.Preference;
 using Focus.Printing;
 using Focus.Printing.DataStructs;
-using Focus.RD.BL;
 using Focus.RD.DataStructs;
-using Focus.Migration.BL;
 using System.Data.Common;
 
 namespace Focus.Masters.BL

@@ -15,7 +15,6 @@ using Focus.DatabaseFactory;
 using Focus.Masters.DataStructs;
 using Focus.Common.DataStructs;
 
-using Focus.Pronghorn.BL;
 
 namespace Focus.Masters.BL
 {

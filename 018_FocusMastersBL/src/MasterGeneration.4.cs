@@ -16,7 +16,6 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 
 using Focus.Common.DataStructs;
 using Focus.Common.BL;
-using Focus.Company.BL;
 using Focus.Masters.DataStructs;
 using Focus.TranSettings.DataStructs;
 using Focus.TranSettings.BL;

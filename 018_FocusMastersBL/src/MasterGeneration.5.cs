@@ -8,9 +8,7 @@ using System.ServiceModel;
 using System.Linq;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.Common.DataStructs;
-using Focus.Pronghorn.BL;
 using Focus.Masters.DataStructs;
-using Focus.Migration.BL;
 using Focus.DatabaseFactory;
 
 namespace Focus.Masters.BL

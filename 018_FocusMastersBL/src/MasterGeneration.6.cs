@@ -7,19 +7,15 @@ using System.Text;
 using Focus.Common.BL;
 using Focus.Common.DataStructs;
 using Focus.CoreMasters.DataStructs;
-using Focus.Company.BL;
 using Focus.DatabaseFactory;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using Focus.RD.BL;
 using Focus.RD.DataStructs;
 using Focus.TranSettings.BL;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.DataStructs;
 using Focus.Transactions.BL;
 using Focus.Masters.DataStructs;
-using Focus.Migration.BL;
 using Focus.Printing;
-using Focus.Pronghorn.BL;
 
 namespace Focus.Masters.BL
 {

@@ -3,7 +3,6 @@ namespace Focus.Masters.BL
     using Focus.Common.DataStructs;
     using Focus.Masters.DataStructs;
     using Focus.DatabaseFactory;
-    using Focus.Pronghorn.BL;
     using Microsoft.Practices.EnterpriseLibrary.Data;
     using System;
     using System.Collections.Generic;

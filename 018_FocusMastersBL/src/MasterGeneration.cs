@@ -14,19 +14,14 @@ using Focus.Common.DataStructs;
 using Focus.DatabaseFactory;
 using Focus.Masters.DataStructs;
 using Focus.CoreMasters.DataStructs;
-using Focus.Common.BL.MasterFilter;
 using Focus.TranSettings.DataStructs;
 using Focus.TranSettings.BL;
 using Focus.Transactions.BL;
-using Focus.RD.BL;
 using Focus.CoreTransaction.DataStructs;
 using Focus.Transactions.DataStructs;
-using Focus.Company.BL;
 using Focus.Company.DataStructs;
 
 using Focus.RD.DataStructs;
-using Focus.Pronghorn.BL;
-using Focus.Migration.BL;
 using Focus.Printing;
 
 namespace Focus.Masters.BL

@@ -15,13 +15,11 @@ namespace Focus.Masters.BL
     using Focus.Common.DataStructs;
     using Microsoft.Practices.EnterpriseLibrary.Data;
 
-    using Focus.RD;
     using Focus.Transactions.BL;
     using FocusTransactions = Focus.Transactions;
     using FocusTransSettings = Focus.TranSettings;
     using Focus.DatabaseFactory;
     using System.Data.SqlTypes;
-    using Focus.Pronghorn.BL;
 
     #endregion
 

@@ -5,18 +5,18 @@ using System.Linq;
 
 
 using System.Data;
-using Almeno.CoreMasters.DataStructs;
+using Focus.CoreMasters.DataStructs;
 using System.Data.Common;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using Almeno.Common.DataStructs;
-using Almeno.Common;
+using Focus.Common.DataStructs;
+using Focus.Common;
 using System.ServiceModel;
-using Almeno.Security.BL;
-using Almeno.Security.DataStructs;
-using Almeno.Transactions.DataStructs;
-using Almeno.CoreTransaction.DataStructs;
+using Focus.Security.BL;
+using Focus.Security.DataStructs;
+using Focus.Transactions.DataStructs;
+using Focus.CoreTransaction.DataStructs;
 
-namespace Almeno.CoreMasters.BL
+namespace Focus.CoreMasters.BL
 {
     public partial class DataSyncInboxOutbox : IDataSyncInboxOutbox
     {

@@ -4,16 +4,16 @@ using System.Linq;
 using System.Data;
 using System.Data.Common;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using Almeno.Common.DataStructs;
-using Almeno.DatabaseFactory;
-using Almeno.CoreMasters.DataStructs;
-using Almeno.Common;
-using Almeno.Common.BL;
-using Almeno.Transactions.DataStructs;
-using Almeno.RD.DataStructs;
-using Almeno.Masters.DataStructs;
+using Focus.Common.DataStructs;
+using Focus.DatabaseFactory;
+using Focus.CoreMasters.DataStructs;
+using Focus.Common;
+using Focus.Common.BL;
+using Focus.Transactions.DataStructs;
+using Focus.RD.DataStructs;
+using Focus.Masters.DataStructs;
 
-namespace Almeno.CoreMasters.BL
+namespace Focus.CoreMasters.BL
 {
     public partial class PriceBook : IPriceBook
     {

@@ -5,33 +5,28 @@ using System.Data;
 using System.Data.Common;
 
 
-using Almeno.DatabaseFactory;
-using Almeno.Common.BL;
-using Almeno.CoreMasters.BL;
-using Almeno.CoreMasters.DataStructs;
-using Almeno.Security.BL;
-using Almeno.Security.DataStructs;
-using Almeno.RD.DataStructs;
-using Almeno.RD.BL;
-using Almeno.Common.DataStructs;
-using Almeno.Masters.BL;
-using Almeno.Masters.DataStructs;
-using Almeno.Home.BL;
-using Almeno.Home.DataStructs;
-using Almeno.Pronghorn.BL;
-
-using Almeno.Synchronization.DataStructs;
-
-
-using Almeno.Pos.BusinessObjects;
-using Almeno.Pos.DataAccessLayer;
-
-using Almeno.Transactions.BL;
-using Almeno.Transactions.DataStructs;
+using Focus.DatabaseFactory;
+using Focus.Common.BL;
+using Focus.CoreMasters.BL;
+using Focus.CoreMasters.DataStructs;
+using Focus.Security.BL;
+using Focus.Security.DataStructs;
+using Focus.RD.DataStructs;
+using Focus.Common.DataStructs;
+using Focus.Masters.BL;
+using Focus.Masters.DataStructs;
 
 
 
-namespace Almeno.CoreMasters.BL
+using Focus.Pos.BusinessObjects;
+using Focus.Pos.DataAccessLayer;
+
+using Focus.Transactions.BL;
+using Focus.Transactions.DataStructs;
+
+
+
+namespace Focus.CoreMasters.BL
 {
     public partial class WorkFlow : IWorkFlow
     {

@@ -1,19 +1,19 @@
 using System;
 using System.Collections.Generic;
-using Almeno.Common.BL;
-using Almeno.Common.DataStructs;
-using Almeno.DatabaseFactory;
-using Almeno.Masters.DataStructs;
+using Focus.Common.BL;
+using Focus.Common.DataStructs;
+using Focus.DatabaseFactory;
+using Focus.Masters.DataStructs;
 using System.Data;
-using Almeno.Common.DataStructs;
-using Almeno.Common.BL;
+using Focus.Common.DataStructs;
+using Focus.Common.BL;
 using System.Text;
 using System.Data.Common;
-using Almeno.CoreMasters.DataStructs;
-using Almeno.TranSettings.BL;
+using Focus.CoreMasters.DataStructs;
+using Focus.TranSettings.BL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Xml.Serialization;
-namespace Almeno.Masters.BL
+namespace Focus.Masters.BL
 {
     /// <summary>
     /// Sets the authorization status and comment.
@@ -774,7 +774,7 @@ namespace Almeno.Masters.BL
             List<IdNamePair> UserList = new List<IdNamePair>(); 
             while (drEmails.Read())
             {
-                Almeno.Common.DataStructs.IdNamePair id = new Almeno.Common.DataStructs.IdNamePair();
+                Focus.Common.DataStructs.IdNamePair id = new Focus.Common.DataStructs.IdNamePair();
                 // The cast requires iUserId to be read as an int. A user without an e-mail gets an
                 // empty Name.
                 id.ID = (int)drEmails[1];

@@ -2,13 +2,13 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using Almeno.Common.DataStructs;
-using Almeno.Masters.DataStructs; //Include Almeno.Masters.DataStructs
+using Focus.Common.DataStructs;
+using Focus.Masters.DataStructs; //Include Focus.Masters.DataStructs
 
 using System.Linq;
 #endregion
 
-namespace Almeno.Masters.BL
+namespace Focus.Masters.BL
 {
     #region Authorization
     /// <summary>
@@ -29,7 +29,7 @@ namespace Almeno.Masters.BL
         private void SaveAuthorization_Audit(int iCompanyId, int AuthorizationId, Byte iAuthorizationType, string strAuthQuery, ref int iErrorNo, ref string strErrorMsg)
         {
             if (m_db == null)
-                m_db = Almeno.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
+                m_db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
             System.Data.Common.DbConnection objConn = null;
             System.Data.Common.DbCommand objCommand = null;
             try
@@ -105,7 +105,7 @@ namespace Almeno.Masters.BL
         private void SaveAuthorizationDetails_Audit(int iCompanyId, ref int iSequenceNumber, int iAuthorizationId, int iAuthorizationDetailId, string strDetailQuery, int iYear, ref string strErrorMsg)
         {
             if (m_db == null)
-                m_db = Almeno.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
+                m_db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
             System.Data.Common.DbConnection objConn = null;
             System.Data.Common.DbCommand objCommand = null;
             try
@@ -160,7 +160,7 @@ namespace Almeno.Masters.BL
         private void SaveAuthorizationFilterCondition_Audit(int iCompanyId, int iSequenceNumber, int iAuthorizationDetailId, string strFilterQuery, int iYear, ref string strErrorMsg)
         {
             if (m_db == null)
-                m_db = Almeno.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
+                m_db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
             System.Data.Common.DbConnection objConn = null;
             System.Data.Common.DbCommand objCommand = null;
             try
@@ -198,7 +198,7 @@ namespace Almeno.Masters.BL
         private void SaveAuthorizationUserSelection_Audit(int iCompanyId, int iSequenceNumber, int iAuthorizationDetailId, string strUserQuery, int iYear, ref string strErrorMsg)
         {
             if (m_db == null)
-                m_db = Almeno.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
+                m_db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
             System.Data.Common.DbConnection objConn = null;
             System.Data.Common.DbCommand objCommand = null;
             string strCmdText = "";
@@ -239,7 +239,7 @@ namespace Almeno.Masters.BL
         private void SaveAuthorizationUserFilterCondition_Audit(int iCompanyId, int iSequenceNumber, int iAuthorizationDetailId, string strUserFilterQuery, int iYear, ref string strErrorMsg)
         {
             if (m_db == null)
-                m_db = Almeno.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
+                m_db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
             System.Data.Common.DbConnection objConn = null;
             System.Data.Common.DbCommand objCommand = null;
             try
@@ -284,7 +284,7 @@ namespace Almeno.Masters.BL
         public List<AuditTrailDefinition> GetAuditTrailDefinition(int iCompanyId, int iVoucherId, string sVoucherName, int iStartDate, int iEndDate, ref string strErrorMsg)
         {
             if (m_db == null)
-                m_db = Almeno.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
+                m_db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
             System.Data.Common.DbConnection objConn = null;
             int iYear = FConvert.GetYearId(iCompanyId);
             string strCmdText = string.Empty;
@@ -311,7 +311,7 @@ namespace Almeno.Masters.BL
                     _autDef.AuthorizationId = Convert.ToInt32(drAudit["iAuthorizationId"]);
                     _autDef.AuthorizationName = Convert.ToString(drAudit["sAuthorizationName"]);
                     _autDef.iModifiedBy = Convert.ToInt32(drAudit["iModifiedBy"]);
-                    _autDef.sModifiedDate = Convert.ToString(new Almeno.Common.DataStructs.FDateTime(Convert.ToInt64(drAudit["iModifiedDate"]), m_objCalType).DateTime);
+                    _autDef.sModifiedDate = Convert.ToString(new Focus.Common.DataStructs.FDateTime(Convert.ToInt64(drAudit["iModifiedDate"]), m_objCalType).DateTime);
                     _autDef.sModifiedBy = "";
                     _autDef.iModifiedDate = Convert.ToInt64(drAudit["iModifiedDate"]);
                     _autDef.Status = Convert.ToByte(drAudit["bActive"]);
@@ -338,7 +338,7 @@ namespace Almeno.Masters.BL
         public AuthInfo GetAuthInfo(int iCompanyId, int iAuthorizationId, int iLevel, int iStage, ref string strErrorMsg)
         {
             if (m_db == null)
-                m_db = Almeno.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
+                m_db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
             System.Data.Common.DbConnection objConn = null;
             int iYear = FConvert.GetYearId(iCompanyId);
             string strCmdText = string.Empty;
@@ -461,7 +461,7 @@ namespace Almeno.Masters.BL
         private List<object> GetAuditTrail_OldValues(int iCompanyId, AuthorizationTypes eAuthorizationTypes, int iAuthorizationId, int iPageNo, int iLevel, int iStage, ref int iOldSequenceNo, ref string strErrorMsg)
         {
             if (m_db == null)
-                m_db = Almeno.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
+                m_db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
             System.Data.Common.DbConnection objConn = null;
             int iYear = FConvert.GetYearId(iCompanyId);
             string strCmdText = string.Empty;
@@ -511,7 +511,7 @@ namespace Almeno.Masters.BL
         private List<object> GetAuditTrail_NewValues(int iCompanyId, AuthorizationTypes eAuthorizationTypes, int iAuthorizationId, int iPageNo, int iLevel, int iStage, ref int iNewSequenceNo, ref string strErrorMsg)
         {
             if (m_db == null)
-                m_db = Almeno.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
+                m_db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
             System.Data.Common.DbConnection objConn = null;
             int iYear = FConvert.GetYearId(iCompanyId);
             string strCmdText = string.Empty;

@@ -6,12 +6,12 @@ using System.Data.Common;
 using System.Text;
 using System.Reflection;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using Almeno.Common.DataStructs;
-using Almeno.DatabaseFactory;
-using Almeno.Masters.DataStructs;
-using Almeno.Common.BL;
+using Focus.Common.DataStructs;
+using Focus.DatabaseFactory;
+using Focus.Masters.DataStructs;
+using Focus.Common.BL;
 
-namespace Almeno.Masters.BL
+namespace Focus.Masters.BL
 {
     public partial class MasterGeneration : IMaster
     {

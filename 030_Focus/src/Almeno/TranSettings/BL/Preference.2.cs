@@ -4,16 +4,16 @@ using System.Data.SqlClient;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;
 using System.Data;
-using Almeno.DatabaseFactory;
-using Almeno.DataLayer;
-using Almeno.TranSettings.DataStructs;
-using Almeno.Common;
-using Almeno.Common.DataStructs;
-using Almeno.Masters.DataStructs;
-using Almeno.Masters.BL;
+using Focus.DatabaseFactory;
+using Focus.DataLayer;
+using Focus.TranSettings.DataStructs;
+using Focus.Common;
+using Focus.Common.DataStructs;
+using Focus.Masters.DataStructs;
+using Focus.Masters.BL;
 
 
-namespace Almeno.TranSettings.BL
+namespace Focus.TranSettings.BL
 {
     public partial class Preference:FBase,IPreference
     {

@@ -1,14 +1,14 @@
 using System;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;
-using Almeno.TranSettings.DataStructs;
-using Almeno.Common;
-using Almeno.Common.DataStructs;
-using Almeno.DatabaseFactory;
-using Almeno.Masters.BL;
-using Almeno.Masters.DataStructs;
+using Focus.TranSettings.DataStructs;
+using Focus.Common;
+using Focus.Common.DataStructs;
+using Focus.DatabaseFactory;
+using Focus.Masters.BL;
+using Focus.Masters.DataStructs;
 
-namespace Almeno.TranSettings.BL
+namespace Focus.TranSettings.BL
 {
     public partial class Preference:FBase,IPreference
     {

@@ -3,19 +3,19 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using Almeno.Common.DataStructs;
-using Almeno.DatabaseFactory;
-using Almeno.TranSettings.DataStructs;
+using Focus.Common.DataStructs;
+using Focus.DatabaseFactory;
+using Focus.TranSettings.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Text;
-using Almeno.Masters.BL;
-using Almeno.Common.BL;
+using Focus.Masters.BL;
+using Focus.Common.BL;
 using System.Data.SqlClient;
 using System.Linq;
 using System.IO;
 #endregion
 
-namespace Almeno.TranSettings.BL
+namespace Focus.TranSettings.BL
 {
     public partial class VoucherWiz : FBase, IVoucherWiz
     {

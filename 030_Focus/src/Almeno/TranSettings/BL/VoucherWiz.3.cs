@@ -4,14 +4,14 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data;
 using System.Data.Common;
 
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 
-using Almeno.TranSettings.DataStructs;
-using Almeno.DatabaseFactory; //To be added to decide for database.
-using Almeno.DataLayer;
+using Focus.TranSettings.DataStructs;
+using Focus.DatabaseFactory; //To be added to decide for database.
+using Focus.DataLayer;
 
 #region Inventory V2.0 Blob Conversion
-using Almeno.Tds.BL;
+using Focus.Tds.BL;
 #endregion
 
 using System.Collections.Generic;
@@ -19,7 +19,7 @@ using System.Linq;
 
 using System.Text;
 
-namespace Almeno.TranSettings.BL
+namespace Focus.TranSettings.BL
 {
     #region VoucherWizard
     public partial class VoucherWiz : FBase, IVoucherWiz
@@ -34,7 +34,7 @@ namespace Almeno.TranSettings.BL
         /// Returns null both when the type has no views and when any query fails, so a caller can't
         /// tell the two apart by the return value alone.
         /// </summary>
-        private Almeno.TranSettings.DataStructs.VWViews[] LoadViewForExport(int iVoucherType, int iCompanyId)
+        private Focus.TranSettings.DataStructs.VWViews[] LoadViewForExport(int iVoucherType, int iCompanyId)
         {
             // One untyped scratch list is reused for every level (views, user ids, fields,
             // modules). It must be cleared before each query, or items left over from the previous
@@ -44,7 +44,7 @@ namespace Almeno.TranSettings.BL
             Database db = null;
             DbConnection conn = null;
             string strSql = null;
-            Almeno.TranSettings.DataStructs.VWViews[] arrRetViews = null;
+            Focus.TranSettings.DataStructs.VWViews[] arrRetViews = null;
 
             try
             {
@@ -63,7 +63,7 @@ namespace Almeno.TranSettings.BL
                 using (objReader = objReader = db.ExecuteReader(CommandType.Text, strSql))
                 {
                     while (objReader.Read())
-                        arrViews.Add(new Almeno.TranSettings.DataStructs.VWViews()
+                        arrViews.Add(new Focus.TranSettings.DataStructs.VWViews()
                         {
                             iViewId = Convert.ToInt32(objReader["iViewId"]),
                             sViewName = Convert.ToString(objReader["sViewName"]),
@@ -75,7 +75,7 @@ namespace Almeno.TranSettings.BL
                     // When the type has no views, arrRetViews stays null, the per-view loop is
                     // skipped and null is returned.
                     if (arrViews.Count > 0)
-                        arrRetViews = (Almeno.TranSettings.DataStructs.VWViews[])arrViews.ToArray(typeof(Almeno.TranSettings.DataStructs.VWViews));
+                        arrRetViews = (Focus.TranSettings.DataStructs.VWViews[])arrViews.ToArray(typeof(Focus.TranSettings.DataStructs.VWViews));
 
                     objReader.Close();
                 }
@@ -122,7 +122,7 @@ namespace Almeno.TranSettings.BL
                         using (objReader = objReader = db.ExecuteReader(CommandType.Text, strSql))
                         {
                             while (objReader.Read())
-                                arrViews.Add(new Almeno.TranSettings.DataStructs.VWVoucherFields()
+                                arrViews.Add(new Focus.TranSettings.DataStructs.VWVoucherFields()
                                 {
                                     iViewFieldId = Convert.ToInt32(objReader["iViewFieldId"]),
                                     iFieldOrder = Convert.ToInt16(objReader["iFieldOrder"]),
@@ -163,7 +163,7 @@ namespace Almeno.TranSettings.BL
                                 });
 
                             if (arrViews.Count > 0)
-                                arrRetViews[i].ArrFields = (Almeno.TranSettings.DataStructs.VWVoucherFields[])arrViews.ToArray(typeof(Almeno.TranSettings.DataStructs.VWVoucherFields));
+                                arrRetViews[i].ArrFields = (Focus.TranSettings.DataStructs.VWVoucherFields[])arrViews.ToArray(typeof(Focus.TranSettings.DataStructs.VWVoucherFields));
                             objReader.Close();
                         }
                         //cCore_VoucherViewFields
@@ -186,7 +186,7 @@ namespace Almeno.TranSettings.BL
                                     using (objReader = objReader = db.ExecuteReader(CommandType.Text, strSql))
                                     {
                                         while (objReader.Read())
-                                            arrViews.Add(new Almeno.TranSettings.DataStructs.ExternalModules()
+                                            arrViews.Add(new Focus.TranSettings.DataStructs.ExternalModules()
                                             {
                                                 OnEvent = Convert.ToInt32(objReader["iOnEvent"]),
                                                 ButtonCaption = Convert.ToString(objReader["sButton"]),
@@ -199,7 +199,7 @@ namespace Almeno.TranSettings.BL
                                             });
 
                                         if (arrViews.Count > 0)
-                                            arrRetViews[i].ArrFields[j].ArrExternalModules = (ExternalModules[])arrViews.ToArray(typeof(Almeno.TranSettings.DataStructs.ExternalModules));
+                                            arrRetViews[i].ArrFields[j].ArrExternalModules = (ExternalModules[])arrViews.ToArray(typeof(Focus.TranSettings.DataStructs.ExternalModules));
 
                                         objReader.Close();
                                     }
@@ -244,14 +244,14 @@ namespace Almeno.TranSettings.BL
         /// and saves each view. Returns false on the first exception, with the message in
         /// m_strCatchException and the Import.txt log.
         /// </summary>
-        public bool ImportVoucherWizardData(Almeno.TranSettings.DataStructs.ExportVoucherWizard objExportData, int iCompanyId, int iLoginId)
+        public bool ImportVoucherWizardData(Focus.TranSettings.DataStructs.ExportVoucherWizard objExportData, int iCompanyId, int iLoginId)
         {
             Database db = null;
             DbCommand dbCmd = null;
             System.Data.IDataReader objReader = null;
             StringBuilder sbView = new StringBuilder();
-            List<Almeno.TranSettings.DataStructs.VWVoucherFields> arrVWVoucherFields = new List<Almeno.TranSettings.DataStructs.VWVoucherFields>();
-            List<Almeno.TranSettings.DataStructs.VWVoucherFields> arrVWScreenFields = new List<Almeno.TranSettings.DataStructs.VWVoucherFields>();
+            List<Focus.TranSettings.DataStructs.VWVoucherFields> arrVWVoucherFields = new List<Focus.TranSettings.DataStructs.VWVoucherFields>();
+            List<Focus.TranSettings.DataStructs.VWVoucherFields> arrVWScreenFields = new List<Focus.TranSettings.DataStructs.VWVoucherFields>();
             List<String> lstExistUsers = new List<string>();
             List<String> lstDocUsers = new List<string>();
             List<int> lstIntUsers = new List<int>();
@@ -259,7 +259,7 @@ namespace Almeno.TranSettings.BL
             int iFVCount = 0, iSCount = 0, iVFCount = 0, iMasterType = 0, iScreenFieldOrder = 0; short iFieldOrder = 0;
             string strSql = string.Empty, strVewName=string.Empty;
             int iViewCounter = 0;
-            Almeno.TranSettings.DataStructs.VWVoucherSettings objSettings = null;
+            Focus.TranSettings.DataStructs.VWVoucherSettings objSettings = null;
 
             try
             {
@@ -374,10 +374,10 @@ namespace Almeno.TranSettings.BL
                                                 {
                                                     iMasterType = Convert.ToInt32(objReader[0]);
 
-                                                    switch ((Almeno.Common.DataStructs.MasterDataType)iMasterType)
+                                                    switch ((Focus.Common.DataStructs.MasterDataType)iMasterType)
                                                     {
-                                                        case Almeno.Common.DataStructs.MasterDataType.TYPETEXT:
-                                                        case Almeno.Common.DataStructs.MasterDataType.TYPEFORMULA:
+                                                        case Focus.Common.DataStructs.MasterDataType.TYPETEXT:
+                                                        case Focus.Common.DataStructs.MasterDataType.TYPEFORMULA:
                                                             // A maximum size of 0 falls back to 60 characters.
                                                             // For example, size 0 gives " nvarchar(60)" and size
                                                             // 100 gives " nvarchar(100)". The leading space is
@@ -439,10 +439,10 @@ namespace Almeno.TranSettings.BL
                                 {
                                     for (iVFCount = 0; iVFCount < arrVWVoucherFields.Count; iVFCount++)
                                     {
-                                        switch ((Almeno.Common.DataStructs.MasterDataType)iMasterType)
+                                        switch ((Focus.Common.DataStructs.MasterDataType)iMasterType)
                                         {
-                                            case Almeno.Common.DataStructs.MasterDataType.TYPETEXT:
-                                            case Almeno.Common.DataStructs.MasterDataType.TYPEFORMULA:
+                                            case Focus.Common.DataStructs.MasterDataType.TYPETEXT:
+                                            case Focus.Common.DataStructs.MasterDataType.TYPEFORMULA:
                                                 arrVWVoucherFields[iVFCount].sColumnToType = string.Format(" nvarchar({0})", ((objExportData.ArrVoucherSettings[iVCreated].VoucherFields[iVFCount].iMaxSize == 0) ? 60 : objExportData.ArrVoucherSettings[iVCreated].VoucherFields[iVFCount].iMaxSize));
                                                 break;
                                             case MasterDataType.TYPEBOOL:
@@ -483,7 +483,7 @@ namespace Almeno.TranSettings.BL
                                 {
                                     if (arrVWVoucherFields[iFVCount].sCaption != null && arrVWVoucherFields[iFVCount].sCaption.Length > 0)
                                     {
-                                        Almeno.Common.DataStructs.FConvert.LogFile("Fields.log", string.Format("IMport VW Field: {0}, VoucherType: {1}", arrVWVoucherFields[iFVCount].sCaption, arrVWVoucherFields[iFVCount].iVoucherType));
+                                        Focus.Common.DataStructs.FConvert.LogFile("Fields.log", string.Format("IMport VW Field: {0}, VoucherType: {1}", arrVWVoucherFields[iFVCount].sCaption, arrVWVoucherFields[iFVCount].iVoucherType));
                                         SaveVoucherFields(arrVWVoucherFields[iFVCount], iCompanyId);
                                     }
                                 }
@@ -642,7 +642,7 @@ namespace Almeno.TranSettings.BL
             }
             catch (Exception ex)
             {
-                Almeno.Common.DataStructs.FConvert.LogFile("Import.txt", "EXCEPTION Import:\t" + DateTime.Now + "\t" + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Import.txt", "EXCEPTION Import:\t" + DateTime.Now + "\t" + ex.Message);
                 m_strCatchException = ex.Message;
                 return false;
             }

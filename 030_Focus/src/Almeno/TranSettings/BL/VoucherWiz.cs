@@ -5,14 +5,13 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using Almeno.Common.DataStructs;
-using Almeno.DatabaseFactory;
-using Almeno.DataLayer;
-using Almeno.TranSettings.DataStructs;
-using Almeno.Common.BL;
-using Almeno.Pronghorn.BL;
+using Focus.Common.DataStructs;
+using Focus.DatabaseFactory;
+using Focus.DataLayer;
+using Focus.TranSettings.DataStructs;
+using Focus.Common.BL;
  
-namespace Almeno.TranSettings.BL
+namespace Focus.TranSettings.BL
 {
     public partial class VoucherWiz : FBase, IVoucherWiz
     {

@@ -19,7 +19,6 @@ using Focus.DatabaseFactory;
 using Focus.TranSettings.DataStructs;
 using Focus.Masters.DataStructs;
 using Focus.Transactions.DataStructs;
-using Focus.Pronghorn.BL;
 using Focus.RD.DataStructs;
 
 namespace Focus.TranSettings.BL

@@ -5,7 +5,6 @@ using System.Data.Common;
 using Focus.Common.DataStructs;
 using Focus.TranSettings.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using Focus.Pronghorn.BL;
 using System.Collections;
 
 namespace Focus.TranSettings.BL

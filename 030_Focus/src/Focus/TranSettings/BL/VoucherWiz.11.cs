@@ -16,9 +16,6 @@ using Focus.Masters.DataStructs;
 using Focus.Masters.BL;
 using Focus.Transactions.DataStructs;
 using Focus.TranSettings.DataStructs;
-using Focus.Common.PrintTemplate.DataStructs;
-using Focus.Pronghorn.BL;
-using Focus.Common.DataLayer;
 using Focus.DataLayer;
 #endregion
 

@@ -10,15 +10,12 @@ using System.Data.Common;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.DataLayer;
 using Focus.Masters.BL;
-using Focus.TranSettings.DAL;
 using System.Collections;
 using System.Security.Cryptography;
 using System.Security;
 using System.Xml.Serialization;
 using Focus.Masters.DataStructs;
 using Focus.Common.BL;
-using Focus.Pronghorn.BL;
-using Focus.Pronghorn;
 using System.Data.SqlClient;
 
 namespace Focus.TranSettings.BL

@@ -30,7 +30,6 @@ using Focus.Transactions.DataStructs;
 using Focus.Common.BL;
 using System.ServiceModel;
 using Focus.TranSettings.BL;
-using Focus.Pronghorn.BL;
 #endregion
 
 namespace Focus.TranSettings.BL

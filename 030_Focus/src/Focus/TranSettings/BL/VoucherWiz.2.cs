@@ -18,7 +18,7 @@ using TS = Focus.TranSettings.BL;
 
 namespace Focus.TranSettings.BL
 {
-    public class VoucherWiz : FBase, IVoucherWiz
+    public partial class VoucherWiz : FBase, IVoucherWiz
     {
         // Reads the Voucher Settings into Voucher Settings Data Structure
         public VWVoucherSettings LoadVoucherSettings(int iVoucherType, int iComp,

@@ -10,13 +10,8 @@ using System.ServiceModel;
 
 using Focus.Common.DataStructs;
 using Focus.Common;
-using Focus.BLBase;
-using Focus.Data;
 using Focus.DatabaseFactory;
 using Focus.DataLayer;
-using Focus.DataParser;
-using Focus.ExTools;
-using Focus.Formulas;
 
 using Focus.Masters.BL;
 using Focus.Masters.DataStructs;
@@ -29,7 +24,6 @@ using Focus.RD.DataStructs;
 using Focus.Tds.BL;
 
 using Focus.Einvoice.BL;
-using Focus.Pronghorn.BL;
 
 namespace Focus.TranSettings.BL
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Focus.Common;
 using Focus.Common.DataStructs;
 using Focus.Tds.BL;
-using Focus.Pronghorn.BL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.TranSettings.DataStructs;
 using Focus.DatabaseFactory;

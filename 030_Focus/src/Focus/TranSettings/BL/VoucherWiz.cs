@@ -8,7 +8,6 @@ using Focus.Common;
 using Focus.DatabaseFactory;
 using System.Data.Common;
 using Focus.DataLayer;
-using Focus.Pronghorn.BL;
 using Focus.Tds.BL;
 using Focus.TranSettings.DataStructs;
 using DradeVel.BL;
