@@ -1,4 +1,4 @@
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
 using Newtonsoft.Json;
 using System;

@@ -5,8 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Text;
-using Almeno.Common.DataStructs;
-using Almeno.Masters.DataStructs;
+using Focus.Common.DataStructs;
+using Focus.Masters.DataStructs;
 
 #region EInvoice
 

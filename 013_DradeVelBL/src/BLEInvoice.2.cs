@@ -469,15 +469,6 @@ namespace DradeVel.BL
             return gstFields;
         }
 
-        /// <summary>
-        /// Escape a text value for use inside a quoted SQL literal
-        /// </summary>
-        /// <param name="value"></param>
-        /// <returns></returns>
-        private static string SqlText(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
         #endregion "EInvoice"
     }
 }

@@ -16,10 +16,8 @@ using Newtonsoft.Json;
 
 namespace DradeVel.BL
 {
-    public class BLEInvoice
+    public partial class BLEInvoice
     {
-        private BL_General _BLGen = null;
-        private BL_Registry _BLReg = null;
 
         private static string SqlText(string sValue)
         {

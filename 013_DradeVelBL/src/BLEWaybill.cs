@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FControls;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
@@ -226,7 +226,7 @@ namespace DradeVel.BL
                     bPurchase = false;
                     // This lookup may write to sError. That error text is not checked here, and
                     // processing continues with bPurchase left false.
-                    List<IDName> lstTypes = objBLgen.GetVTypesByBaseVType("2560,1280,768,2304,7936,8192", ref sError, 0);
+                    List<IdNamePair> lstTypes = objBLgen.GetVTypesByBaseVType("2560,1280,768,2304,7936,8192", ref sError, 0);
                     if (lstTypes != null)
                     {
                         // Only the first merged row's voucher type is checked, so this assumes all

@@ -20,14 +20,14 @@ namespace DradeVel.BL
         /// <summary>
         /// Builds one waybill per invoice (by invoice number and voucher type) and returns the
         /// start place and state of the first one built. On any exception it logs and returns null.
-        /// When no waybill is built it returns an empty IDName. The caller's list is altered in
+        /// When no waybill is built it returns an empty IdNamePair. The caller's list is altered in
         /// place: dates, vehicle numbers, transport modes and product names are rewritten.
         /// </summary>
-        public IDName GetEWayBillFromPlaceAndStateCode(List<EWayBillExcelJSON> lstEWayBillDataTemp, bool bPurchase, bool bProductName,bool Online,
+        public IdNamePair GetEWayBillFromPlaceAndStateCode(List<EWayBillExcelJSON> lstEWayBillDataTemp, bool bPurchase, bool bProductName,bool Online,
             ref string sError
             )
         {
-            IDName objfirstplace = new IDName();
+            IdNamePair objfirstplace = new IdNamePair();
             try
             {
                 SchemaValidator schemaValidator = new SchemaValidator();

@@ -13,7 +13,7 @@ namespace DradeVel.BL
     using System.Web;
 
 
-	public class BLGSTR1
+	public partial class BLGSTR1
 	{
         BussinessEntities objBE = new BussinessEntities();
         BL_DateTime objBLDt = new BL_DateTime();

@@ -19,12 +19,9 @@ using Focus.Transactions.BL;
 
 namespace DradeVel.BL
 {
-   public class BLGSTR1
+   public partial class BLGSTR1
     {
 
-        BL_Registry objBLReg;
-        BL_General objBLGen;
-        BLPreferences objBLPref;
 
         /// <summary>
         /// Get ATADJ Invoices based on Receipt Period.

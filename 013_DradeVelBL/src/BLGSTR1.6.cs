@@ -41,7 +41,7 @@ namespace DradeVel.BL
                 // and they also get the rate validity check and the product joins and filter. The
                 // same membership test is repeated below and must give the same answer each time,
                 // so the SELECT list, the joins and the GROUP BY stay consistent.
-                List<FControls.IDName> lstVouchersWithGST22A = objBLGen.GetVTypesByBaseVType("1792,6400,2048", ref sReturn, 0);
+                List<IdNamePair> lstVouchersWithGST22A = objBLGen.GetVTypesByBaseVType("1792,6400,2048", ref sReturn, 0);
 
                 StringBuilder sb = new StringBuilder();
 

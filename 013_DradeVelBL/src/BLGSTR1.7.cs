@@ -19,7 +19,7 @@ namespace DradeVel.BL
             DataTable dtSalesRegister = new DataTable();
             try
             {
-                List<IDName> lstSalPurReturn = objBLGen.GetVTypesByBaseVType("1792,6400,2048", ref sErrDescription, 0);
+                List<IdNamePair> lstSalPurReturn = objBLGen.GetVTypesByBaseVType("1792,6400,2048", ref sErrDescription, 0);
 
                 StringBuilder qrySales = new StringBuilder();
 

@@ -3,25 +3,23 @@ using System.Collections.Generic;
 using System.Text;
 using Newtonsoft.Json;
 using DradeVel.DataStructs;
-using Almeno.Common.Data;
-using Almeno.GSTN;
+using Focus.Common.Data;
+using Focus.GSTN;
 using Almeno.PasswordManager;
-using Almeno.Common.DataStructs;
-using Almeno.Common.Extras;
-using Almeno.Common.UI;
+using Focus.Common.DataStructs;
+using Focus.Common.Extras;
+using Focus.Common.UI;
 using System.Data;
 using System.Runtime.InteropServices;
 using System.Xml.Serialization;
-using Almeno.DatabaseFactory;
+using Focus.DatabaseFactory;
 using SearchModuleService.BL;
 
 namespace DradeVel.BL
 {
-    public class BLGSTR1
+    public partial class BLGSTR1
     {
         
-        BL_Registry objBLReg;
-        BLPreferences objBLPref;
 
         #region CDNR-Others
 
@@ -150,7 +148,7 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    Almeno.Common.DataStructs.FConvert.LogFile("Almeno8GSTBL.log", System.DateTime.Now.ToString() + " [BLGSTR1] GetCDNRPaymentInvoicesforExcelUpload - Query Error : " + strErrorMsg);
+                    Focus.Common.DataStructs.FConvert.LogFile("Almeno8GSTBL.log", System.DateTime.Now.ToString() + " [BLGSTR1] GetCDNRPaymentInvoicesforExcelUpload - Query Error : " + strErrorMsg);
                     strError=strErrorMsg;
                     return null;
                 }
@@ -160,7 +158,7 @@ namespace DradeVel.BL
             }
             catch (Exception croEX)
             {
-                Almeno.Common.DataStructs.FConvert.LogFile("Almeno8GSTBL.log", System.DateTime.Now.ToString() + " [BLGSTR1] GetCDNRPaymentInvoicesforExcelUpload : " + croEX.Message.ToString());
+                Focus.Common.DataStructs.FConvert.LogFile("Almeno8GSTBL.log", System.DateTime.Now.ToString() + " [BLGSTR1] GetCDNRPaymentInvoicesforExcelUpload : " + croEX.Message.ToString());
                 strError = strErrorMsg;
                 return null;
 

@@ -11,12 +11,8 @@ using DradeVel.DataStructs;
 
 namespace DradeVel.BL
 {
-    public class BLGSTR1
+    public partial class BLGSTR1
     {
-        BussinessEntities objBE;
-        BL_DateTime objBLDt;
-        BL_Registry objBLReg;
-        BL_General objBLGen;
 
         public List<GSTRReportBody> GetReportBodyData(int iCompId, string sReportName, string sLayoutName, int iLayoutType, ref string strError)
         {

@@ -10,17 +10,17 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using Newtonsoft.Json;
 using System.Data.SqlClient;
 using Newtonsoft.Json.Linq;
-using Almeno.GSTN.API;
+using Focus.GSTN.API;
 using DradeVel.DataStructs;
 using System.Web.UI.WebControls;
 using DradeVel.BL;
-using Almeno.Common.DataStructs;
-using Almeno.CoreMasters.BL;
-using Almeno.Masters.BL;
-using Almeno.Masters.DataStructs;
-using Almeno.Transactions.BL;
+using Focus.Common.DataStructs;
+using Focus.CoreMasters.BL;
+using Focus.Masters.BL;
+using Focus.Masters.DataStructs;
+using Focus.Transactions.BL;
 using ClosedXML.Excel;
-using Almeno.TranSettings.DataStructs;
+using Focus.TranSettings.DataStructs;
 
 
 namespace DradeVel.BL

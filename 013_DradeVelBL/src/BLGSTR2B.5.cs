@@ -1,10 +1,10 @@
-using Almeno.Common.DataStructs;
-using Almeno.DatabaseFactory;
+using Focus.Common.DataStructs;
+using Focus.DatabaseFactory;
 using DradeVel.DataStructs;
 using DradeVel.DataStructs.Import.InputTally;
 using TelsaRix.Schema;
-using Almeno.Masters.BL;
-using Almeno.TranSettings.DataStructs;
+using Focus.Masters.BL;
+using Focus.TranSettings.DataStructs;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -16,7 +16,7 @@ using System.Text;
 
 namespace DradeVel.BL
 {
-    public class BLGSTR2B
+    public partial class BLGSTR2B
     {
 
         /// <summary>

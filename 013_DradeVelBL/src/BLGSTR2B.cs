@@ -102,7 +102,7 @@ namespace DradeVel.BL
                 }
 
                 sFltOption = string.Empty;
-                List<FControls.IDName> lstSalesSectionData = _BLGen.GetVTypesByBaseVType("3328,6144,6912,5632,7424", ref sFltOption, 0);
+                List<IdNamePair> lstSalesSectionData = _BLGen.GetVTypesByBaseVType("3328,6144,6912,5632,7424", ref sFltOption, 0);
                 if (lstSalesSectionData == null)
                 {
                     FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " GSTR2BW : GetGSTR2BData  : " + sFltOption);
@@ -110,7 +110,7 @@ namespace DradeVel.BL
                 }
 
                 sFltOption = string.Empty;
-                List<FControls.IDName> lstPurchaseSectionData = _BLGen.GetVTypesByBaseVType("2560,1280,768,6400,2304,7936,8192", ref sFltOption, 0);
+                List<IdNamePair> lstPurchaseSectionData = _BLGen.GetVTypesByBaseVType("2560,1280,768,6400,2304,7936,8192", ref sFltOption, 0);
                 if (lstPurchaseSectionData == null)
                 {
                     FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " GSTR2BW : GetGSTR2BData : " + sFltOption);
@@ -118,9 +118,9 @@ namespace DradeVel.BL
                 }
 
                 sFltOption = string.Empty;
-                List<FControls.IDName> lstgdnVoucherTypes = _BLGen.GetVTypesByBaseVType("4608,4864", ref sFltOption, 0);
-                List<FControls.IDName> lstCDNVoucherTypes = _BLGen.GetVTypesByBaseVType("3840,4096", ref sFltOption, 0);
-                List<FControls.IDName> lstEcoVoucherTypes = _BLGen.GetVTypesByBaseVType("4864", ref sFltOption, 0);
+                List<IdNamePair> lstgdnVoucherTypes = _BLGen.GetVTypesByBaseVType("4608,4864", ref sFltOption, 0);
+                List<IdNamePair> lstCDNVoucherTypes = _BLGen.GetVTypesByBaseVType("3840,4096", ref sFltOption, 0);
+                List<IdNamePair> lstEcoVoucherTypes = _BLGen.GetVTypesByBaseVType("4864", ref sFltOption, 0);
 
                 // Only voucher types that are purchase-based and not also sales-based are kept.
                 lstMapping = lstMapping.Where(x => (lstSalesSectionData.Where(y => y.ID == x.iVoucherType).Count() <= 0)).Where(x => (lstPurchaseSectionData.Where(y => y.ID == x.iVoucherType).Count() > 0)).ToList();

@@ -7,11 +7,11 @@ using System.Web.UI.WebControls;
 using System.Web.UI;
 using FControls;
 using DradeVel.DataStructs;
-using Almeno.GSTN.API;
+using Focus.GSTN.API;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Almeno.DatabaseFactory;
-using Almeno.Common.DataStructs;
+using Focus.DatabaseFactory;
+using Focus.Common.DataStructs;
 using Almeno.Base;
 using DradeVel.BL;
 
@@ -72,7 +72,7 @@ namespace DradeVel.BL
 
                 StringBuilder sb = new StringBuilder();
 
-                List<IDName> lstIDName = objBLGen.GetVTypesByBaseVType("1792,6400,2048", ref sError, 0);
+                List<IdNamePair> lstIDName = objBLGen.GetVTypesByBaseVType("1792,6400,2048", ref sError, 0);
 
                 if (lstIDName.Where(x => x.ID == iVoucherType).Count() > 0)
                 {

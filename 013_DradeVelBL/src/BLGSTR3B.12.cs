@@ -1,21 +1,21 @@
 using FControls;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
-using Almeno.GSTN;
-using Almeno.GSTN.API;
-using Almeno.GSTN.API.EntityTypes;
-using Almeno.GSTN.Entities;
-using Almeno.GSTN.Json;
-using Almeno.GSTN.JSONHelper;
-using Almeno.GSTN.Schema_B2B;
-using Almeno.GSTN.Schema_B2CS;
-using Almeno.GSTN.Schema_CDN;
-using Almeno.GSTN.Schema_CDNR;
-using Almeno.GSTN.Schema_HSN;
-using Almeno.GSTN.Schema_SUPECOM;
-using Almeno.GSTN.Schema_SUPPLIES;
-using Almeno.GSTN.Schema_TDS;
-using Almeno.GSTN.Schema_TDSA;
+using Focus.GSTN;
+using Focus.GSTN.API;
+using Focus.GSTN.API.EntityTypes;
+using Focus.GSTN.Entities;
+using Focus.GSTN.Json;
+using Focus.GSTN.JSONHelper;
+using Focus.GSTN.Schema_B2B;
+using Focus.GSTN.Schema_B2CS;
+using Focus.GSTN.Schema_CDN;
+using Focus.GSTN.Schema_CDNR;
+using Focus.GSTN.Schema_HSN;
+using Focus.GSTN.Schema_SUPECOM;
+using Focus.GSTN.Schema_SUPPLIES;
+using Focus.GSTN.Schema_TDS;
+using Focus.GSTN.Schema_TDSA;
 using Almeno.JSONSchema.Schema_Exp;
 using Almeno.JSONSchema.Schema_GSTR1;
 using Almeno.JSONSchema.Schema_GSTR2;
@@ -27,9 +27,9 @@ using Almeno.JSONSchema.Schema_Status;
 using Almeno.JSONSchema.Schema_Supecom;
 using Almeno.JSONSchema.Schema_TDSTCS;
 using Almeno.JSONSchema.Schema_TDSTP;
-using Almeno.Transactions.DataStructs;
-using Almeno.TranSettings.BL;
-using Almeno.TranSettings.DataStructs;
+using Focus.Transactions.DataStructs;
+using Focus.TranSettings.BL;
+using Focus.TranSettings.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -85,7 +85,7 @@ namespace DradeVel.BL
         // lst holds voucher types derived from the three listed base types. Membership in it
         // decides between item-level columns and header-level rate derivation throughout the
         // method.
-        List<IDName> lst = objBLGen.GetVTypesByBaseVType("1792,6400,2048", ref strErr);
+        List<IdNamePair> lst = objBLGen.GetVTypesByBaseVType("1792,6400,2048", ref strErr);
 
         if (lst.Where(x => x.ID.Equals(iVoucherType)).Count() > 0)
         {
@@ -955,7 +955,7 @@ namespace DradeVel.BL
         else
         {
           // The log entry uses the method name without the "Old" suffix.
-          Almeno.Common.DataStructs.FConvert.LogFile("Almeno8GSTBL.log", DateTime.Now.ToString() + " [BLGSTR3B] Get3BRule37ReversalToReclaimedCreditNotes - Query Error : " + strErr);
+          Focus.Common.DataStructs.FConvert.LogFile("Almeno8GSTBL.log", DateTime.Now.ToString() + " [BLGSTR3B] Get3BRule37ReversalToReclaimedCreditNotes - Query Error : " + strErr);
           strError = strErr;
           return null;
         }
@@ -964,7 +964,7 @@ namespace DradeVel.BL
       {
         // Any exception is logged, its message is put in strError and the method returns null, so
         // callers must check for null.
-        Almeno.Common.DataStructs.FConvert.LogFile("Almeno8GSTBL.log", DateTime.Now.ToString() + " [BLGSTR3B] Get3BRule37ReversalToReclaimedCreditNotes : " + ex.Message.ToString());
+        Focus.Common.DataStructs.FConvert.LogFile("Almeno8GSTBL.log", DateTime.Now.ToString() + " [BLGSTR3B] Get3BRule37ReversalToReclaimedCreditNotes : " + ex.Message.ToString());
         strError = ex.Message;
         return null;
       }

@@ -71,7 +71,7 @@ namespace DradeVel.BL
                 // Voucher types that derive from these base types take the product-level path,
                 // which reads rates from the mapped field list. All other types read header and
                 // body fields through theader and tbody.
-                List<IDName> lstVoucherNames = objBLGen.GetVTypesByBaseVType("1792,6400,2048", ref sErrDesc);
+                List<IdNamePair> lstVoucherNames = objBLGen.GetVTypesByBaseVType("1792,6400,2048", ref sErrDesc);
                 if (lstVoucherNames.Where(x => x.ID == iVoucherType).Count() > 0)
                 {
                     // This trims the caller's GSTFieldsMapping objects in place, so the change is

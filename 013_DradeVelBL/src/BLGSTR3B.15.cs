@@ -3,16 +3,16 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using FControls;
-using Almeno.Transactions.DataStructs;
-using Almeno.Transactions.BL;
+using Focus.Transactions.DataStructs;
+using Focus.Transactions.BL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using Almeno.Masters.DataStructs;
-using Almeno.Masters.BL;
-using Almeno.CoreMasters.BL;
+using Focus.Masters.DataStructs;
+using Focus.Masters.BL;
+using Focus.CoreMasters.BL;
 using System.IO;
-using Almeno.Common;
+using Focus.Common;
 using DradeVel.DataStructs;
 using iTextSharp.text.pdf;
 using iTextSharp.text;
@@ -22,7 +22,7 @@ using Microsoft.Win32.SafeHandles;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.IO.Compression;
-using Almeno.GSTN.API;
+using Focus.GSTN.API;
 using TelsaRix.Schema;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -127,7 +127,7 @@ namespace DradeVel.BL
                 // shape that reads tax columns through lstVMD mappings, or the shape that reads
                 // the tbody tax fields.
                 String sInvoiceTypes = "1792,6400,2048";
-                List<IDName> lstVTypes = objBLGen.GetVTypesByBaseVType(sInvoiceTypes, ref ErrorString, 0);
+                List<IdNamePair> lstVTypes = objBLGen.GetVTypesByBaseVType(sInvoiceTypes, ref ErrorString, 0);
                 // This branch only resolves mapped column expressions. If the voucher type is not
                 // in the list, every s...Val string stays empty.
                 if (lstVTypes.Where(x => x.ID == iVoucherType).Count() > 0)
@@ -1302,14 +1302,14 @@ namespace DradeVel.BL
                 {
                     // A null DataSet is treated as a query failure. The query layer's message is
                     // logged and passed back, and the result is null.
-                    Almeno.Common.DataStructs.FConvert.LogFile("Almeno8GSTBL.log", DateTime.Now.ToString() + " [BLGSTR3B] Get3BCDNRInvoicesforOutwardSuppliesv17 - Query Error : " + ErrorString);
+                    Focus.Common.DataStructs.FConvert.LogFile("Almeno8GSTBL.log", DateTime.Now.ToString() + " [BLGSTR3B] Get3BCDNRInvoicesforOutwardSuppliesv17 - Query Error : " + ErrorString);
                     strError = ErrorString;
                     return null;
                 }
             }
             catch (Exception ex)
             {
-                Almeno.Common.DataStructs.FConvert.LogFile("Almeno8GSTBL.log", DateTime.Now.ToString() + " [BLGSTR3B] Get3BCDNRInvoicesforOutwardSuppliesv17 : " + ex.Message.ToString());
+                Focus.Common.DataStructs.FConvert.LogFile("Almeno8GSTBL.log", DateTime.Now.ToString() + " [BLGSTR3B] Get3BCDNRInvoicesforOutwardSuppliesv17 : " + ex.Message.ToString());
                 strError = ex.Message;
                 return null;
             }

@@ -1,17 +1,17 @@
 using System.Collections.Generic;
-using Almeno.Conn;
+using Focus.Conn;
 using System;
 using System.Data.SqlClient;
 using System.Data;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
-using Almeno.Common.GlobalRepository;
+using Focus.Common.GlobalRepository;
 using ES2020BL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using Almeno.TranSettings.DataStructs;
+using Focus.TranSettings.DataStructs;
 using System.Text;
-using Almeno.Transactions.BL;
-using Almeno.CoreMasters.BL;
+using Focus.Transactions.BL;
+using Focus.CoreMasters.BL;
 
 namespace DradeVel.BL
 {

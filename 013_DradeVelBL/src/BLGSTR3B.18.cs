@@ -7,17 +7,15 @@ using System.Collections.Generic;
 using System.Windows;
 
 using DradeVel.DataStructs;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using AlmenoNB.GST;
-using Almeno.CoreMasters.BL;
-using Almeno.CoreMasters.DataStructs;
+using Focus.CoreMasters.BL;
+using Focus.CoreMasters.DataStructs;
 
 namespace DradeVel.BL
 {
-    public class BLGSTR3B
+    public partial class BLGSTR3B
     {
-        private BL_Registry objBLReg;
-        private BLPreferences objBLPref;
 
 
         public DataTable Get3BATInvoicesforInwardOutwardSupplies(int iCompId, bool bSubLedger, int iVoucherType, string sBType, List<GSTFieldsMapping> lstVMD, string sSEDate, int iTag, int CurSelId, string sCustFilterQry, string sCondition, int iSec,string sTbljoin, string sColumns,string sColumnsGroupBy, bool bAt, ref string strError)

@@ -66,7 +66,7 @@ namespace DradeVel.BL
                 StringBuilder sbPurRetDebitNotes = new StringBuilder();
                 int iYearID = GetiYearID.iYearID;
 
-                List<IDName> lstVTypes = objBLGen.GetVTypesByBaseVType("1792,6400,2048", ref strErrorMsg, 0);        //vType EQ debitnote and creditnote and Journal
+                List<IdNamePair> lstVTypes = objBLGen.GetVTypesByBaseVType("1792,6400,2048", ref strErrorMsg, 0);        //vType EQ debitnote and creditnote and Journal
                 if (lstVTypes.Where(x => x.ID == iVoucherType).Count() > 0)
                 {
                     lstVMD.ForEach(x =>

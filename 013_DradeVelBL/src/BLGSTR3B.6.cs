@@ -3,7 +3,7 @@ using System.Linq;
 using System.Data;
 using System.Text;
 using System.Collections.Generic;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
 using System.Data.SqlClient;
 
@@ -683,7 +683,7 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    Almeno.Common.DataStructs.FConvert.LogFile("Almeno8GSTBL.log", DateTime.Now.ToString() + " [BLGSTR3B] Get3B180DaysNoPaymentPurchases - Query Error : " + sLabel);
+                    Focus.Common.DataStructs.FConvert.LogFile("Almeno8GSTBL.log", DateTime.Now.ToString() + " [BLGSTR3B] Get3B180DaysNoPaymentPurchases - Query Error : " + sLabel);
                     strError = sLabel;
                     return null;
                 }
@@ -691,7 +691,7 @@ namespace DradeVel.BL
             }
             catch (Exception ex)
             {
-                Almeno.Common.DataStructs.FConvert.LogFile("Almeno8GSTBL.log", DateTime.Now.ToString() + " [BLGSTR3B] Get3B180DaysNoPaymentPurchases - Query Error : " + ex.Message.ToString());
+                Focus.Common.DataStructs.FConvert.LogFile("Almeno8GSTBL.log", DateTime.Now.ToString() + " [BLGSTR3B] Get3B180DaysNoPaymentPurchases - Query Error : " + ex.Message.ToString());
                 strError = ex.Message;
                 return null;
             }

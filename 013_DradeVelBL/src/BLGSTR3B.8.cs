@@ -58,7 +58,7 @@ namespace DradeVel.BL
                 StringBuilder sbErp = new StringBuilder();
                 int iYearId = GetiYearID.iYearID;
 
-                List<FControls.IDName> plstCRDRType = objBLGen.GetVTypesByBaseVType("1792,6400,2048", ref sErrMsg, 0);
+                List<IdNamePair> plstCRDRType = objBLGen.GetVTypesByBaseVType("1792,6400,2048", ref sErrMsg, 0);
 
                 if (plstCRDRType.Where(x => x.ID == iVoucherType).Count() > 0)
                 {

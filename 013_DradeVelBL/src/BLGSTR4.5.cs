@@ -2,12 +2,12 @@ using System;
 using System.Data;
 using System.Text;
 using DradeVel.DataStructs;
-using Almeno.Common.DataStructs;
-using Almeno.DatabaseFactory;
+using Focus.Common.DataStructs;
+using Focus.DatabaseFactory;
 using System.Collections.Generic;
 using FControls;
-using Almeno.Masters.BL;
-using Almeno.Transactions.BL;
+using Focus.Masters.BL;
+using Focus.Transactions.BL;
 using System.Linq;
 
 namespace DradeVel.BL
@@ -34,7 +34,7 @@ namespace DradeVel.BL
                 if (iShipAddIsASeperateMaster > 0)
                     sShippTable = objBLGen.GetMasterTableName(iCompId, iShipAddIsASeperateMaster, ref sErrMsg);
 
-                List<IDName> lstDebitCreditVType = objBLGen.GetVTypesByBaseVType("1792,6400,2048", ref sErrMsg, 0);
+                List<IdNamePair> lstDebitCreditVType = objBLGen.GetVTypesByBaseVType("1792,6400,2048", ref sErrMsg, 0);
 
                 if (lstDebitCreditVType.Where(x => x.ID == iVoucherType).Count() > 0)
                 {

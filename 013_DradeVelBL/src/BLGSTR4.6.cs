@@ -3,27 +3,27 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using DradeVel.DataStructs;
-using Almeno.DatabaseFactory;
+using Focus.DatabaseFactory;
 using System.Data;
-using Almeno.Common.DataStructs;
-using Almeno.Conn;
+using Focus.Common.DataStructs;
+using Focus.Conn;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;
 using FControls;
 using AlmenoConstants;
 using System.Transactions;
 using TelsaRix.Schema;
-using Almeno.GSTN.API;
+using Focus.GSTN.API;
 using System.Security.AccessControl;
-using Almeno.CoreMasters.DataStructs;
-using Almeno.Transactions.DataStructs;
-using Almeno.CoreMasters.BL;
+using Focus.CoreMasters.DataStructs;
+using Focus.Transactions.DataStructs;
+using Focus.CoreMasters.BL;
 using System.Web.Script.Serialization;
 using DradeVel.Nodes;
-using Almeno.Conn.Connection;
+using Focus.Conn.Connection;
 using Newtonsoft.Json;
-using Almeno.Masters;
-using Almeno.Masters.DataStructs;
+using Focus.Masters;
+using Focus.Masters.DataStructs;
 
 namespace DradeVel.BL
 {
@@ -63,7 +63,7 @@ namespace DradeVel.BL
                 if (iShipAddIsASeperateMaster > 0)
                     sShipAddTableName = objBLGen.GetMasterTableName(iCompId, iShipAddIsASeperateMaster, ref strError1);
 
-                List<FControls.IDName> lstBaseTypes = objBLGen.GetVTypesByBaseVType("1792,6400,2048", ref strError1, 0);
+                List<IdNamePair> lstBaseTypes = objBLGen.GetVTypesByBaseVType("1792,6400,2048", ref strError1, 0);
                 // Headers Fields are available only in CN,1792,6400  Debit Note and Credit Note Vouchers
                 if (lstBaseTypes.Where(x => x.ID == iVoucherType).Count() > 0)
                 {

@@ -115,7 +115,7 @@ namespace DradeVel.BL
                 sMsg = string.Empty;
                 // Voucher types in this list get shipping details 0 in every inward query,
                 // whatever the preference says.
-                List<IDName> lstShipAdd = objBLGen.GetVouchersforAccountShippingDetails(iCompId, ref sMsg);
+                List<IdNamePair> lstShipAdd = objBLGen.GetVouchersforAccountShippingDetails(iCompId, ref sMsg);
                 string sSectionName = string.Empty;
                 string sRetrunName = string.Empty;
 
@@ -139,7 +139,7 @@ namespace DradeVel.BL
                 // Voucher types built on these base types count as purchases. A null result ends
                 // the report with an empty list. An empty one leaves only the CN-Purchase and
                 // DN-Purchase mappings in the inward set.
-                List<IDName> lstPurV = objBLGen.GetVTypesByBaseVType("2560,1280,768,6400,2304,7936,8192", ref sMsg, 0);
+                List<IdNamePair> lstPurV = objBLGen.GetVTypesByBaseVType("2560,1280,768,6400,2304,7936,8192", ref sMsg, 0);
                 if (lstPurV == null)
                 {
                     return new List<GST3BITC>();
@@ -157,7 +157,7 @@ namespace DradeVel.BL
 
                 // Notes whose voucher type is not one of these are marked as unregistered-dealer
                 // notes further down.
-                List<IDName> lstCombVoucher = objBLGen.GetVTypesByBaseVType("4608,4864", ref sMsg, 0);
+                List<IdNamePair> lstCombVoucher = objBLGen.GetVTypesByBaseVType("4608,4864", ref sMsg, 0);
 
                 string strTagQryIsGroup = objBLGen.GetMultiEnityTagIsGroup(iCompId, objPref.iTag, iTagSelectedvalue, ref sMsg);
                 // A null tag query means no tag filter at all. An empty string falls back to the

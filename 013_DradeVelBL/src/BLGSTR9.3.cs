@@ -10,7 +10,7 @@ namespace DradeVel.BL
     /// Builds the capital-goods ITC reversal statement as an ordered list of GST3BITC rows. Each
     /// row carries a Reference label that later rows use to look up earlier values.
     /// </summary>
-    public class BLGSTR9
+    public partial class BLGSTR9
     {
         /// <summary>
         /// Returns the rows from T to H in a fixed order. A null input list throws inside the try

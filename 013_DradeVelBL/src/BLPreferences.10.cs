@@ -130,7 +130,7 @@ namespace DradeVel.BL
                     }
                 }
 
-                List<IDName> idNamesTransVType1 = objBLGen.GetVTypesByBaseVType("1792,6400,2048", ref str, 0);
+                List<IdNamePair> idNamesTransVType1 = objBLGen.GetVTypesByBaseVType("1792,6400,2048", ref str, 0);
                 // Base voucher types that are purchase-side credit or debit notes get Type of
                 // Purchase only when the business type is CN-Purchase or DN-Purchase. The CN/DN
                 // section below can queue the same field again, since each check looks only at the
@@ -157,7 +157,7 @@ namespace DradeVel.BL
                     }
                 }
 
-                List<IDName> idNamesTransVTypeDeliveryNote = objBLGen.GetVTypesByBaseVType("3328,6144,6912,5632,1792,7424,2048", ref str, 0);
+                List<IdNamePair> idNamesTransVTypeDeliveryNote = objBLGen.GetVTypesByBaseVType("3328,6144,6912,5632,1792,7424,2048", ref str, 0);
                 // A null result ends the whole method before any collected fields are created,
                 // including fields added by the earlier sections.
                 if (idNamesTransVTypeDeliveryNote == null) return false;
@@ -764,7 +764,7 @@ namespace DradeVel.BL
                     // The tax id field is added only when Id is 1, and its caption comes from Tag.
                     if (objeTIN.Id == 1)
                     {
-                        List<IDName> idNamesTransVType = objBLGen.GetVTypesByBaseVType("3328,6144,6912,5632,1792,7424,4608,4096,3840,2048", ref str, 0);
+                        List<IdNamePair> idNamesTransVType = objBLGen.GetVTypesByBaseVType("3328,6144,6912,5632,1792,7424,4608,4096,3840,2048", ref str, 0);
                         if (idNamesTransVType.Count(x => x.ID == iVType) > 0)
                         {
                             // Punctuation and spaces are removed from the caption to form the

@@ -296,7 +296,7 @@ namespace DradeVel.BL
 			}
 			catch (Exception ex)
 			{
-				Almeno.Common.DataStructs.FConvert.LogFile("Almeno8GSTBL.log", System.DateTime.Now.ToString() + " [BLPreferences] GetDetailsByVTForSI : " + ex.Message);
+				Focus.Common.DataStructs.FConvert.LogFile("Almeno8GSTBL.log", System.DateTime.Now.ToString() + " [BLPreferences] GetDetailsByVTForSI : " + ex.Message);
 				strError = ex.Message;
 				return list;
 			}

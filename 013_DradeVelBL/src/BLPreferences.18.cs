@@ -161,7 +161,7 @@ namespace DradeVel.BL
                     if (dsVouchers.Tables[0].Rows.Count > 0)
                     {
                         sMsg = string.Empty;
-                        List<IDName> alVTypes = objBLGen.GetVTypesByBaseVType("768,1280,2304,2560,7936,8192", ref sMsg, 0);
+                        List<IdNamePair> alVTypes = objBLGen.GetVTypesByBaseVType("768,1280,2304,2560,7936,8192", ref sMsg, 0);
                         if (!string.IsNullOrEmpty(sMsg))
                         {
                             FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] InsertTrigger Purchases : " + sMsg);
@@ -438,7 +438,7 @@ namespace DradeVel.BL
                 
                 #region Purchase and Sales Advance
 
-                List<IDName> alAdvanceVoucher = new List<IDName>();
+                List<IdNamePair> alAdvanceVoucher = new List<IdNamePair>();
 
                 //Purchase Advance and Sales Advance
                 alAdvanceVoucher = objBLGen.GetVTypesByBaseVType("2048,1792", ref sMsg, 0);
@@ -449,7 +449,7 @@ namespace DradeVel.BL
                 }
 
                 //Purchase Return and Sales Return
-                List<IDName> alReturnVoucher = objBLGen.GetVTypesByBaseVType("6400", ref sMsg, 0);
+                List<IdNamePair> alReturnVoucher = objBLGen.GetVTypesByBaseVType("6400", ref sMsg, 0);
                 sMsg = string.Empty;
                 if (!string.IsNullOrEmpty(sMsg))
                 {
@@ -1053,7 +1053,7 @@ namespace DradeVel.BL
                 // fetched on every such call.
                 if (iNOD == 0 || iNOD == 1)
                 {
-                    List<IDName> alAdvTaxVoucher = objBLGen.GetVTypesByBaseVType("3328,5632,7424,6144,6912", ref sMsg, 0);
+                    List<IdNamePair> alAdvTaxVoucher = objBLGen.GetVTypesByBaseVType("3328,5632,7424,6144,6912", ref sMsg, 0);
                     // && binds tighter than ||, so the advance-tax base-type list narrows only the
                     // B2B case. B2C, EXP, CN-Sales, DN-Sales and Advance Tax qualify for any
                     // voucher type once iNOD is 0 or 1.

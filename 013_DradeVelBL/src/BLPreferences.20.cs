@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using DradeVel.DataStructs;
-using Almeno.Common.DataStructs;
-using Almeno.Conn;
+using Focus.Common.DataStructs;
+using Focus.Conn;
 using System.Data;
 using System.Linq;
 namespace DradeVel.BL
@@ -237,14 +237,14 @@ namespace DradeVel.BL
                     {
                         if (sType == "Account")
                         {
-                            Almeno.Masters.DataStructs.MasterAPI stDetails = new Almeno.Masters.DataStructs.MasterAPI();
+                            Focus.Masters.DataStructs.MasterAPI stDetails = new Focus.Masters.DataStructs.MasterAPI();
                             string strError = string.Empty;
                             Output outData = null;
                             if (System.Web.HttpRuntime.AppDomainAppId != null)
                             {
                                 string sTabInfo = string.Empty;
 
-                                Almeno.Masters.BL.MasterGeneration objmasgeneration = new Almeno.Masters.BL.MasterGeneration(iCompId);
+                                Focus.Masters.BL.MasterGeneration objmasgeneration = new Focus.Masters.BL.MasterGeneration(iCompId);
                                 int iObserctivetype =1;
                                 if (iSubLedger > 0)
                                 {
@@ -263,13 +263,13 @@ namespace DradeVel.BL
                             else
                             {
                                 outData = Connection.CallServeRequest(ServiceType.GeneralRequest, MastersMethods.GetMasterAPIData, 1, lstDetails[i].iMasterId, 0, 0, 0, false);
-                                stDetails = (Almeno.Masters.DataStructs.MasterAPI)outData.ReturnData;
+                                stDetails = (Focus.Masters.DataStructs.MasterAPI)outData.ReturnData;
                             }
                             if (stDetails != null)
                             {
-                                Almeno.Masters.DataStructs.MasterField stgst = new Almeno.Masters.DataStructs.MasterField();
+                                Focus.Masters.DataStructs.MasterField stgst = new Focus.Masters.DataStructs.MasterField();
                                 stgst.MasterId = lstDetails[i].iStateCode;
-                                Almeno.Masters.DataStructs.MasterField stct = new Almeno.Masters.DataStructs.MasterField();
+                                Focus.Masters.DataStructs.MasterField stct = new Focus.Masters.DataStructs.MasterField();
                                 stct.MasterId = lstDetails[i].iCountry;
                                 stDetails.Code = lstDetails[i].sCode;
                                 stDetails.HeaderData.MAPIDataRow.AddField("GSTIN", lstDetails[i].GSTIN);
@@ -308,7 +308,7 @@ namespace DradeVel.BL
                         }
                         else if (sType == "Product")
                         {
-                            Almeno.Masters.DataStructs.MasterAPI stDetails = new Almeno.Masters.DataStructs.MasterAPI();
+                            Focus.Masters.DataStructs.MasterAPI stDetails = new Focus.Masters.DataStructs.MasterAPI();
                             string strError = string.Empty;
                             Output outData = null;
                             stDetails.MasterTypeId = 2;
@@ -316,7 +316,7 @@ namespace DradeVel.BL
                             stDetails.UserId = 1;
                             if (System.Web.HttpRuntime.AppDomainAppId != null)
                             {
-                                Almeno.Masters.BL.MasterGeneration objmasgeneration = new Almeno.Masters.BL.MasterGeneration(iCompId);
+                                Focus.Masters.BL.MasterGeneration objmasgeneration = new Focus.Masters.BL.MasterGeneration(iCompId);
                                 string sTabInfo = string.Empty;
 
                                 stDetails = objmasgeneration.GetMasterAPIData(2, lstDetails[i].iMasterId, 1, 0, 0, objmasgeneration.GetTableInfo(2, lstDetails[i].iMasterId, ref sTabInfo), false, ref strError, iCompId);
@@ -324,14 +324,14 @@ namespace DradeVel.BL
                             else
                             {
                                 outData = Connection.CallServeRequest(ServiceType.GeneralRequest, MastersMethods.GetMasterAPIData, 2, lstDetails[i].iMasterId, 0, 0, 0, false);
-                                stDetails = (Almeno.Masters.DataStructs.MasterAPI)outData.ReturnData;
+                                stDetails = (Focus.Masters.DataStructs.MasterAPI)outData.ReturnData;
                             }
                             if (stDetails != null)
                             {
                                 if (GSTDBCreation.bLyte_Version == true)
                                 {
                                     List<IdNamePair> iDNameP = new List<IdNamePair>();
-                                    Almeno.Masters.DataStructs.MasterField stHsn = new Almeno.Masters.DataStructs.MasterField();
+                                    Focus.Masters.DataStructs.MasterField stHsn = new Focus.Masters.DataStructs.MasterField();
                                     int imasterid = objBLGen.GetMasterIdByCode(iCompId, "vmCore_HSNSACCode", lstDetails[i].HSNSAC, ref sErr);
                                     stHsn.MasterId = imasterid;
                                     iDNameP.Add(new IdNamePair(303714, "HSN", stHsn));
@@ -346,7 +346,7 @@ namespace DradeVel.BL
                             }
                             if (System.Web.HttpRuntime.AppDomainAppId != null)
                             {
-                                Almeno.Masters.BL.MasterGeneration objmasgeneration = new Almeno.Masters.BL.MasterGeneration(iCompId);
+                                Focus.Masters.BL.MasterGeneration objmasgeneration = new Focus.Masters.BL.MasterGeneration(iCompId);
                                 string sErr1 = string.Empty;
                                 int iRetId = objmasgeneration.SaveMaster(stDetails, ref sErr1, iCompId, LoginId);
                                 if (!string.IsNullOrEmpty(sErr1))

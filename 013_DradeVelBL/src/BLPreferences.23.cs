@@ -21,9 +21,8 @@ using System.Web;
 
 namespace DradeVel.BL
 {
-    public class BLPreferences
+    public partial class BLPreferences
     {
-        private BL_General objBLGen;
        
 
         #region Reset/Save RCM voucher Data

@@ -1,9 +1,9 @@
-using Almeno.Common.DataStructs;
-using Almeno.Conn;
+using Focus.Common.DataStructs;
+using Focus.Conn;
 using DradeVel.DataStructs;
-using Almeno.Masters.BL;
-using Almeno.Transactions.BL;
-using Almeno.Transactions.DataStructs;
+using Focus.Masters.BL;
+using Focus.Transactions.BL;
+using Focus.Transactions.DataStructs;
 using FControls;
 using System;
 using System.Collections.Generic;
@@ -20,14 +20,12 @@ namespace DradeVel.BL
     /// Every query goes to tables suffixed with the current year id from GetiYearID, so results
     /// always reflect the active year only.
     /// </summary>
-    public class BLPreferences
+    public partial class BLPreferences
     {
         /// <summary>
         /// Neither helper is assigned in this class, so any method that reaches objBLGen or
         /// objBLReg needs them set before it is called, or the call lands in the catch block.
         /// </summary>
-        BL_General objBLGen;
-        BL_Registry objBLReg;
         
         /// <summary>
         /// Returns one entry per body line of the self invoice with number sVoucherNo under the
@@ -482,10 +480,10 @@ namespace DradeVel.BL
         /// "GSTR2" and "Ewaybill", and each name selects its own set of sections. Rows with nature
         /// of document 2 are left out for the returns.
         /// </summary>
-        public List<IDName> GetGSTRVTypes(int iCompId,string sRetrunName, ref string strError)
+        public List<IdNamePair> GetGSTRVTypes(int iCompId,string sRetrunName, ref string strError)
         {
             string sErrMsg, str;
-            List<IDName> objIDNameGst,objReturn;
+            List<IdNamePair> objIDNameGst,objReturn;
             try
             {
                 sErrMsg = string.Empty;
@@ -510,7 +508,7 @@ namespace DradeVel.BL
                     objIDNameGst = objBLGen.DsToList(ds);
                     // A blank entry with ID 0 is added, and sorting by ID puts it first so a list
                     // can offer an empty choice.
-                    objIDNameGst.Add(new IDName { ID = 0, Name = "" });
+                    objIDNameGst.Add(new IdNamePair { ID = 0, Name = "" });
                     objReturn = objIDNameGst.OrderBy(x => x.ID).ToList();
                 }
                 else
@@ -531,10 +529,10 @@ namespace DradeVel.BL
         /// Lists voucher types mapped to any sales, purchase, export, import, advance or note
         /// section, with a blank ID 0 entry first. Reverse Charge (UR Dealer) is not included here.
         /// </summary>
-        public List<IDName> GetVTypesforEntryValidation(int iCompId, ref string strError)
+        public List<IdNamePair> GetVTypesforEntryValidation(int iCompId, ref string strError)
         {
             string sErrMsg, str;
-            List<IDName> objIDNameGst, objReturn;
+            List<IdNamePair> objIDNameGst, objReturn;
             try
             {
                 sErrMsg = string.Empty;
@@ -545,7 +543,7 @@ namespace DradeVel.BL
                 if (ds != null)
                 {
                     objIDNameGst = objBLGen.DsToList(ds);
-                    objIDNameGst.Add(new IDName { ID = 0, Name = "" });
+                    objIDNameGst.Add(new IdNamePair { ID = 0, Name = "" });
                     objReturn = objIDNameGst.OrderBy(x => x.ID).ToList();
                 }
                 else
@@ -566,23 +564,23 @@ namespace DradeVel.BL
         /// A fixed list of base voucher kinds, ids 0 to 10, where 0 is the blank choice. The sort
         /// keeps the ids in ascending order even if entries are added out of order.
         /// </summary>
-        public List<IDName> GetBaseVTypesforEntryValidation(ref string strError)
+        public List<IdNamePair> GetBaseVTypesforEntryValidation(ref string strError)
         {
-            List<IDName> objIDNameGst, objReturn;
+            List<IdNamePair> objIDNameGst, objReturn;
             try
             {
-                objIDNameGst = new List<IDName>();
-                objIDNameGst.Add(new IDName { ID = 0, Name = "" });
-                objIDNameGst.Add(new IDName { ID = 1, Name = "Sales" });
-                objIDNameGst.Add(new IDName { ID = 2, Name = "Purchases" });
-                objIDNameGst.Add(new IDName { ID = 3, Name = "Sales Returns" });
-                objIDNameGst.Add(new IDName { ID = 4, Name = "Purchases Returns" });
-                objIDNameGst.Add(new IDName { ID = 5, Name = "Credit Notes" });
-                objIDNameGst.Add(new IDName { ID = 6, Name = "Debit Notes" });
-                objIDNameGst.Add(new IDName { ID = 7, Name = "Receipts" });
-                objIDNameGst.Add(new IDName { ID = 8, Name = "Payments" });
-                objIDNameGst.Add(new IDName { ID = 9, Name = "Excesses in Stocks" });
-                objIDNameGst.Add(new IDName { ID = 10, Name = "Shortages in Stock" });
+                objIDNameGst = new List<IdNamePair>();
+                objIDNameGst.Add(new IdNamePair { ID = 0, Name = "" });
+                objIDNameGst.Add(new IdNamePair { ID = 1, Name = "Sales" });
+                objIDNameGst.Add(new IdNamePair { ID = 2, Name = "Purchases" });
+                objIDNameGst.Add(new IdNamePair { ID = 3, Name = "Sales Returns" });
+                objIDNameGst.Add(new IdNamePair { ID = 4, Name = "Purchases Returns" });
+                objIDNameGst.Add(new IdNamePair { ID = 5, Name = "Credit Notes" });
+                objIDNameGst.Add(new IdNamePair { ID = 6, Name = "Debit Notes" });
+                objIDNameGst.Add(new IdNamePair { ID = 7, Name = "Receipts" });
+                objIDNameGst.Add(new IdNamePair { ID = 8, Name = "Payments" });
+                objIDNameGst.Add(new IdNamePair { ID = 9, Name = "Excesses in Stocks" });
+                objIDNameGst.Add(new IdNamePair { ID = 10, Name = "Shortages in Stock" });
                 objReturn = objIDNameGst.OrderBy(x => x.ID).ToList();
             }
             catch (Exception ex)

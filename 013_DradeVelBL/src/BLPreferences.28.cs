@@ -11,15 +11,8 @@ using FControls;
 
 namespace DradeVel.BL
 {
-    public class BLPreferences
+    public partial class BLPreferences
     {
-        private BL_General objBLGen;
-        private BL_Registry objBLReg;
-
-        private static string EscapeSql(string sValue)
-        {
-            return sValue == null ? null : sValue.Replace("'", "''");
-        }
 
         public List<GSTFieldsMapping> GetVoucherMappingDatabyRnVtBt(int iCompId, int iVType, string sBType, ref string strError)
         {
@@ -275,16 +268,16 @@ namespace DradeVel.BL
             lstFileds.Add(new IDNameTag { Name = "Dispatch From PIN", Tag = "DispatchFromPIN" });
             return lstFileds;
         }
-        public List<IDName> GetEWayBillMode(ref string strError)
+        public List<IdNamePair> GetEWayBillMode(ref string strError)
         {
-            List<FControls.IDName> lstModes = new List<FControls.IDName>();
+            List<IdNamePair> lstModes = new List<IdNamePair>();
             try
             {
-                lstModes.Add(new IDName { ID = 0, Name = "NA" });
-                lstModes.Add(new IDName { ID = 1, Name = "Road" });
-                lstModes.Add(new IDName { ID = 2, Name = "Rail" });
-                lstModes.Add(new IDName { ID = 3, Name = "Air" });
-                lstModes.Add(new IDName { ID = 4, Name = "Ship" });
+                lstModes.Add(new IdNamePair { ID = 0, Name = "NA" });
+                lstModes.Add(new IdNamePair { ID = 1, Name = "Road" });
+                lstModes.Add(new IdNamePair { ID = 2, Name = "Rail" });
+                lstModes.Add(new IdNamePair { ID = 3, Name = "Air" });
+                lstModes.Add(new IdNamePair { ID = 4, Name = "Ship" });
             }
             catch (Exception ex)
             {
@@ -294,28 +287,28 @@ namespace DradeVel.BL
             }
             return lstModes;
         }
-        public List<IDName> GetEWayBillETransType(ref string strError)
+        public List<IdNamePair> GetEWayBillETransType(ref string strError)
         {
-            List<FControls.IDName> lstModes = new List<FControls.IDName>();
+            List<IdNamePair> lstModes = new List<IdNamePair>();
             try
             {
-                lstModes.Add(new IDName { ID = 0, Name = "NA" });
-                lstModes.Add(new IDName { ID = 1, Name = "OSUP-Outward Supply" });
-                lstModes.Add(new IDName { ID = 2, Name = "OEXP-Outward Export" });
-                lstModes.Add(new IDName { ID = 3, Name = "OJOB-Outward Job Work" });
-                lstModes.Add(new IDName { ID = 4, Name = "OSCD-Outward SKD/ CKD" });
-                lstModes.Add(new IDName { ID = 5, Name = "ORNK-Outward Recipient Not Known" });
-                lstModes.Add(new IDName { ID = 6, Name = "OFOU-Outward For Own Use" });
-                lstModes.Add(new IDName { ID = 7, Name = "OEOF-Outward Exhibitions &Fairs" });
-                lstModes.Add(new IDName { ID = 8, Name = "OLNS-Outward Line Sales" });
-                lstModes.Add(new IDName { ID = 9, Name = "OOTH-Outward Others" });
-                lstModes.Add(new IDName { ID = 10, Name = "ISUP-Inward Supply" });
-                lstModes.Add(new IDName { ID = 11, Name = "IIMP-Inward Import" });
-                lstModes.Add(new IDName { ID = 12, Name = "ISCD-Inward SKD/ CKD" });
-                lstModes.Add(new IDName { ID = 13, Name = "IJWR-Inward Job Work Returns" });
-                lstModes.Add(new IDName { ID = 14, Name = "ISLR-Inward Sales Returns" });
-                lstModes.Add(new IDName { ID = 15, Name = "IEOF-Inward Exhibitions &Fairs" });
-                lstModes.Add(new IDName { ID = 16, Name = "IOTH-Inward Others" });
+                lstModes.Add(new IdNamePair { ID = 0, Name = "NA" });
+                lstModes.Add(new IdNamePair { ID = 1, Name = "OSUP-Outward Supply" });
+                lstModes.Add(new IdNamePair { ID = 2, Name = "OEXP-Outward Export" });
+                lstModes.Add(new IdNamePair { ID = 3, Name = "OJOB-Outward Job Work" });
+                lstModes.Add(new IdNamePair { ID = 4, Name = "OSCD-Outward SKD/ CKD" });
+                lstModes.Add(new IdNamePair { ID = 5, Name = "ORNK-Outward Recipient Not Known" });
+                lstModes.Add(new IdNamePair { ID = 6, Name = "OFOU-Outward For Own Use" });
+                lstModes.Add(new IdNamePair { ID = 7, Name = "OEOF-Outward Exhibitions &Fairs" });
+                lstModes.Add(new IdNamePair { ID = 8, Name = "OLNS-Outward Line Sales" });
+                lstModes.Add(new IdNamePair { ID = 9, Name = "OOTH-Outward Others" });
+                lstModes.Add(new IdNamePair { ID = 10, Name = "ISUP-Inward Supply" });
+                lstModes.Add(new IdNamePair { ID = 11, Name = "IIMP-Inward Import" });
+                lstModes.Add(new IdNamePair { ID = 12, Name = "ISCD-Inward SKD/ CKD" });
+                lstModes.Add(new IdNamePair { ID = 13, Name = "IJWR-Inward Job Work Returns" });
+                lstModes.Add(new IdNamePair { ID = 14, Name = "ISLR-Inward Sales Returns" });
+                lstModes.Add(new IdNamePair { ID = 15, Name = "IEOF-Inward Exhibitions &Fairs" });
+                lstModes.Add(new IdNamePair { ID = 16, Name = "IOTH-Inward Others" });
             }
             catch (Exception ex)
             {
@@ -331,7 +324,7 @@ namespace DradeVel.BL
             try
             {
                 string sError = string.Empty;
-                List<IDName> lstIDNames = objBLGen.GetVTypesByBaseVType("768,6400,3328,1792,1280,6912,7936,8192,6144", ref sError, 0);
+                List<IdNamePair> lstIDNames = objBLGen.GetVTypesByBaseVType("768,6400,3328,1792,1280,6912,7936,8192,6144", ref sError, 0);
                 if (lstIDNames == null)
                 {
                     strError = sError;
@@ -354,7 +347,7 @@ namespace DradeVel.BL
             try
             {
                 string sError = string.Empty;
-                List<IDName> lstIDNames = objBLGen.GetVTypesByBaseVType("768,6400,3328,1792,1280,7424,5632,6912,2304,2560,7936,8192,6144", ref sError, 0);
+                List<IdNamePair> lstIDNames = objBLGen.GetVTypesByBaseVType("768,6400,3328,1792,1280,7424,5632,6912,2304,2560,7936,8192,6144", ref sError, 0);
                 if (lstIDNames == null)
                 {
                     strError = sError;

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using DradeVel.DataStructs;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using System.Data;
-using Almeno.Masters.DataStructs;
-using Almeno.TranSettings.BL;
+using Focus.Masters.DataStructs;
+using Focus.TranSettings.BL;
 using System.Web;
 
 namespace DradeVel.BL

@@ -2,22 +2,22 @@ using System;
 using System.Reflection;
 using System.Collections;
 using System.Data;
-using Almeno.Conn;
-using Almeno.Common.DataStructs;
+using Focus.Conn;
+using Focus.Common.DataStructs;
 using System.Windows;
 using System.Collections.Generic;
 using DradeVel.DataStructs;
 
-using Almeno.Transactions.DataStructs;
-using Almeno.Masters.DataStructs;
-using Almeno.Masters.BL;
+using Focus.Transactions.DataStructs;
+using Focus.Masters.DataStructs;
+using Focus.Masters.BL;
 using System.Windows.Controls;
 using System.Text.RegularExpressions;
-using Almeno.Transactions.BL;
+using Focus.Transactions.BL;
 using System.Linq;
 using Newtonsoft.Json;
 using static DradeVel.BL.BLPreferences;
-using Almeno.CoreMasters.BL;
+using Focus.CoreMasters.BL;
 
 namespace DradeVel.BL
 {
@@ -239,12 +239,12 @@ namespace DradeVel.BL
                                 ItemChk = itmHsnCode.Substring(0, 2);
                                 if (ItemChk == "99")
                                 {
-                                    objPayLoad.ProductType = (Almeno.Masters.DataStructs.ProductType)1;
+                                    objPayLoad.ProductType = (Focus.Masters.DataStructs.ProductType)1;
                                     objPayLoad.HeaderData.MAPIDataRow.AddField("ProductCategory", "4");
                                 }
                                 else
                                 {
-                                    objPayLoad.ProductType = (Almeno.Masters.DataStructs.ProductType)4;
+                                    objPayLoad.ProductType = (Focus.Masters.DataStructs.ProductType)4;
                                     objPayLoad.HeaderData.MAPIDataRow.AddField("iProductType", "4");
                                     objPayLoad.HeaderData.MAPIDataRow.AddField("ProductCategory", "0");
 
@@ -615,7 +615,7 @@ namespace DradeVel.BL
                             objPayLoad.UserId = 1;
                             objPayLoad.Name = pdtCode;
                             objPayLoad.Code = pdtCode;
-                            objPayLoad.ProductType = (Almeno.Masters.DataStructs.ProductType)4;
+                            objPayLoad.ProductType = (Focus.Masters.DataStructs.ProductType)4;
                             objPayLoad.HeaderData.MAPIDataRow.AddField("HSNSAC", Convert.ToString(sHsnCode));
                             // New products from a rate import always get "BAGS" as the base unit
                             // and product type 4, whatever the HSN code is.
@@ -777,7 +777,7 @@ namespace DradeVel.BL
 
                 }
 
-                Almeno.Transactions.BL.Transactions objTrans = new Almeno.Transactions.BL.Transactions();
+                Focus.Transactions.BL.Transactions objTrans = new Focus.Transactions.BL.Transactions();
                 Transaction panel = null;
 
                 VoucherPostStatus rslt = null;

@@ -14,11 +14,6 @@ namespace DradeVel.BL
         /// Doubles every single quote so the value stays inside one quoted SQL literal, e.g. O'Neil
         /// becomes O''Neil. A null value passes through as null.
         /// </summary>
-        private static string EscapeSqlLiteral(string sValue)
-        {
-            return sValue == null ? null : sValue.Replace("'", "''");
-        }
-
         /// <summary>
         /// Lists every field that can be mapped for one voucher type, plus the Core masters. Index
         /// 0 of the result is a blank placeholder row, so callers that bind the list to a picker

@@ -66,8 +66,8 @@ namespace DradeVel.BL
                 int iSAId = 0;
                 int iDrAccount = 0;
                 int iCrAccount = 0;
-                List<IDName> ListVoucherType = objBLGen.GetVTypesByBaseVType("3328,6144,6912,5632,7424,1792,3840,4096,4608,4864,2048", ref sResult, 0);
-                List<IDName> ListVoucherTypeR2 = objBLGen.GetVTypesByBaseVType("2560,1280,768,6400,2304,7936,8192,3840,4096", ref sResult, 0);
+                List<IdNamePair> ListVoucherType = objBLGen.GetVTypesByBaseVType("3328,6144,6912,5632,7424,1792,3840,4096,4608,4864,2048", ref sResult, 0);
+                List<IdNamePair> ListVoucherTypeR2 = objBLGen.GetVTypesByBaseVType("2560,1280,768,6400,2304,7936,8192,3840,4096", ref sResult, 0);
 
                 // GSTR1 is tested first, so a voucher type found in both base lists (3840 and 4096
                 // are in each) maps to GSTR1 unless its section name is one of the excluded GSTR1
@@ -289,7 +289,7 @@ namespace DradeVel.BL
                 // After the override above, iType is 1, 2 or 6.
                 if (iType > 0)
                 {
-                    List<IDName> lstNatureOfDoc = GetNatureOfDocumentListByType(iType, ref sResult);
+                    List<IdNamePair> lstNatureOfDoc = GetNatureOfDocumentListByType(iType, ref sResult);
                     if (lstNatureOfDoc != null)
                     {
                         if (lstNatureOfDoc.Count > 0)
@@ -326,22 +326,22 @@ namespace DradeVel.BL
             int iNatureOfDocType = 0;
             try
             {
-                List<IDName> ListNatureOfDoc = new List<IDName>();
+                List<IdNamePair> ListNatureOfDoc = new List<IdNamePair>();
                 string sResult = string.Empty;
 
                 // A null list stops the method with type 0, which callers read as "no
                 // nature-of-document list".
-                List<IDName> InwardVtyps = objBLGen.GetVTypesByBaseVType("3328,5632,7424,6144,6912", ref sResult, 0);
+                List<IdNamePair> InwardVtyps = objBLGen.GetVTypesByBaseVType("3328,5632,7424,6144,6912", ref sResult, 0);
                 if (InwardVtyps == null)
                 {
                     return 0;
                 }
-                List<IDName> OutwardVtyps = objBLGen.GetVTypesByBaseVType("2560,1280,768,2304,8192,7936", ref sResult, 0);
+                List<IdNamePair> OutwardVtyps = objBLGen.GetVTypesByBaseVType("2560,1280,768,2304,8192,7936", ref sResult, 0);
                 if (OutwardVtyps == null)
                 {
                     return 0;
                 }
-                List<IDName> DeliveryNoteVtyps = objBLGen.GetVTypesByBaseVType("768", ref sResult, 0);
+                List<IdNamePair> DeliveryNoteVtyps = objBLGen.GetVTypesByBaseVType("768", ref sResult, 0);
                 if (OutwardVtyps == null)
                 {
                     return 0;
@@ -367,50 +367,50 @@ namespace DradeVel.BL
             return iNatureOfDocType;
         }
 
-        public List<IDName> GetNatureOfDocumentListByType(int iType, ref string sErrMsg)
+        public List<IdNamePair> GetNatureOfDocumentListByType(int iType, ref string sErrMsg)
         {
             try
             {
-                List<IDName> ListNatureOfDoc = new List<IDName>();
+                List<IdNamePair> ListNatureOfDoc = new List<IdNamePair>();
                 switch (iType)
                 {
                     case 1:
-                        ListNatureOfDoc.Add(new IDName { ID = 0, Name = "" });
-                        ListNatureOfDoc.Add(new IDName { ID = 1, Name= "Outward Supply" });
-                        ListNatureOfDoc.Add(new IDName { ID = 2, Name= "None" });
-                        ListNatureOfDoc.Add(new IDName { ID = 3, Name= "Delivery Notes" });
+                        ListNatureOfDoc.Add(new IdNamePair { ID = 0, Name = "" });
+                        ListNatureOfDoc.Add(new IdNamePair { ID = 1, Name= "Outward Supply" });
+                        ListNatureOfDoc.Add(new IdNamePair { ID = 2, Name= "None" });
+                        ListNatureOfDoc.Add(new IdNamePair { ID = 3, Name= "Delivery Notes" });
                         break;
                     case 2:
-                        ListNatureOfDoc.Add(new IDName { ID = 0, Name = "" });
-                        ListNatureOfDoc.Add(new IDName { ID = 1, Name= "Inward Supply" });
-                        ListNatureOfDoc.Add(new IDName { ID = 2, Name = "None" });
+                        ListNatureOfDoc.Add(new IdNamePair { ID = 0, Name = "" });
+                        ListNatureOfDoc.Add(new IdNamePair { ID = 1, Name= "Inward Supply" });
+                        ListNatureOfDoc.Add(new IdNamePair { ID = 2, Name = "None" });
                         break;
                     case 3:
-                        ListNatureOfDoc.Add(new IDName { ID = 0, Name = "" });
-                        ListNatureOfDoc.Add(new IDName { ID = 1, Name = "Credit Note" });
-                        ListNatureOfDoc.Add(new IDName { ID = 2, Name = "None" });
+                        ListNatureOfDoc.Add(new IdNamePair { ID = 0, Name = "" });
+                        ListNatureOfDoc.Add(new IdNamePair { ID = 1, Name = "Credit Note" });
+                        ListNatureOfDoc.Add(new IdNamePair { ID = 2, Name = "None" });
                         break;
                     case 4:
-                        ListNatureOfDoc.Add(new IDName { ID = 0, Name = "" });
-                        ListNatureOfDoc.Add(new IDName { ID = 1, Name = "Debit Note" });
-                        ListNatureOfDoc.Add(new IDName { ID = 2, Name = "None" });
+                        ListNatureOfDoc.Add(new IdNamePair { ID = 0, Name = "" });
+                        ListNatureOfDoc.Add(new IdNamePair { ID = 1, Name = "Debit Note" });
+                        ListNatureOfDoc.Add(new IdNamePair { ID = 2, Name = "None" });
                         break;
                     // The ISD entry (ID 4) sits before ID 1, so the list order does not follow ID
                     // order.
                     case 5:
-                        ListNatureOfDoc.Add(new IDName { ID = 0, Name = "" });
-                        ListNatureOfDoc.Add(new IDName { ID = 4, Name = "Inward-ISD" });
-                        ListNatureOfDoc.Add(new IDName { ID = 1, Name = "Inward Supply" });
-                        ListNatureOfDoc.Add(new IDName { ID = 2, Name = "None" });
+                        ListNatureOfDoc.Add(new IdNamePair { ID = 0, Name = "" });
+                        ListNatureOfDoc.Add(new IdNamePair { ID = 4, Name = "Inward-ISD" });
+                        ListNatureOfDoc.Add(new IdNamePair { ID = 1, Name = "Inward Supply" });
+                        ListNatureOfDoc.Add(new IdNamePair { ID = 2, Name = "None" });
                         break;
                     // Type 6 has no blank entry, so ISD is the only choice.
                     case 6:
-                        ListNatureOfDoc.Add(new IDName { ID = 4, Name = "Inward-ISD" });
+                        ListNatureOfDoc.Add(new IdNamePair { ID = 4, Name = "Inward-ISD" });
                         break;
                     // An unknown type gets an empty list, not null. Null is returned only when an
                     // exception occurs.
                     default:
-                        ListNatureOfDoc = new List<IDName>();
+                        ListNatureOfDoc = new List<IdNamePair>();
                         break;
                 }
                 return ListNatureOfDoc;

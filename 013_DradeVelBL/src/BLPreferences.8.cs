@@ -48,8 +48,8 @@ namespace DradeVel.BL
                 bool bDocTypeHdr = false;
                 List<ClsVoucherFieldsCreation> lstVFields = new List<ClsVoucherFieldsCreation>();
                 List<ClsVoucherFieldsCreation> lstSFields = new List<ClsVoucherFieldsCreation>();
-                List<IDName> lstSCDN = objBLGen.GetVTypesByBaseVType("1792,2048,6400", ref sVType, 0);
-                List<IDName> lstB2CL = objBLGen.GetVTypesByBaseVType("4096,3840", ref sVType, 0);
+                List<IdNamePair> lstSCDN = objBLGen.GetVTypesByBaseVType("1792,2048,6400", ref sVType, 0);
+                List<IdNamePair> lstB2CL = objBLGen.GetVTypesByBaseVType("4096,3840", ref sVType, 0);
                 // bNRBodyFields is true only when the BL_General.bCrDrbodyFlds switch is on and
                 // this voucher type is in lstB2CL. It decides whether the hidden twins of Reason
                 // For Issuing Note, Inclusive Tax and Place of Supply go into the body with a "b"
@@ -64,8 +64,8 @@ namespace DradeVel.BL
                         }
                     }
                 }
-                List<IDName> lstExportList = objBLGen.GetVTypesByBaseVType("4608", ref sVType, 0);
-                List<IDName> lstImport = objBLGen.GetVTypesByBaseVType("4864", ref sVType, 0);
+                List<IdNamePair> lstExportList = objBLGen.GetVTypesByBaseVType("4608", ref sVType, 0);
+                List<IdNamePair> lstImport = objBLGen.GetVTypesByBaseVType("4864", ref sVType, 0);
                 List<IDNameTag> lstEWB = GetEWayBillFields(ref strError);
                 // This keeps only the requested fields whose names also appear in the e-way bill
                 // field list. It is used only to decide whether EWayBillVoucherFieldsCreation runs
@@ -1466,7 +1466,7 @@ namespace DradeVel.BL
                 }
                 // Type of Purchase and Filed Date go on these purchase-side voucher types, and
                 // also on credit/debit-note types when the business type is a purchase note.
-                List<IDName> lstGVVTypes = objBLGen.GetVTypesByBaseVType("2560,1280,768,6400,2304,7936,8192", ref sVType, 0);
+                List<IdNamePair> lstGVVTypes = objBLGen.GetVTypesByBaseVType("2560,1280,768,6400,2304,7936,8192", ref sVType, 0);
                 if (lstGVVTypes.Where(x => x.ID == iVType).Count() > 0 || ((lstSCDN.Count(x => x.ID == iVType) > 0 || lstB2CL.Count(x => x.ID == iVType) > 0)
                     && (sBtype == "CN-Purchase" || sBtype == "DN-Purchase"))) // For ITC
                 {
@@ -1546,7 +1546,7 @@ namespace DradeVel.BL
                 }
 
                 //Start ================= ORef Fields ==============================
-                List<IDName> lstORefVTypes = objBLGen.GetVTypesByBaseVType("3328,5632,7424,6144,6912", ref sVType, 0);
+                List<IdNamePair> lstORefVTypes = objBLGen.GetVTypesByBaseVType("3328,5632,7424,6144,6912", ref sVType, 0);
                 // Voucher types built on these base types get header Ref.Doc and Ref.Date fields.
                 if (lstORefVTypes.Where(x => x.ID == iVType).Count() > 0) // ORef Fields
                 {

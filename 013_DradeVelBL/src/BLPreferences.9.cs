@@ -7,9 +7,8 @@ using System.Web;
 
 namespace DradeVel.BL
 {
-    public class BLPreferences
+    public partial class BLPreferences
     {
-        BL_General objBLGen;
 
         /// <summary>
         /// Header fields are all saved before screen fields. Failures of single saves are logged

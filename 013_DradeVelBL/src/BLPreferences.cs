@@ -15,7 +15,7 @@ namespace DradeVel.BL
     /// Business-layer preferences for the tax-compliance module. The method shown builds a fixed
     /// country table in code and reads nothing from the database.
     /// </summary>
-    public class BLPreferences
+    public partial class BLPreferences
     {
 
 

@@ -1,7 +1,7 @@
 using System;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
-using Almeno.GSTN.API;
+using Focus.GSTN.API;
 using System.Data;
 using System.Linq;
 using System.Web;

@@ -33,22 +33,22 @@ namespace DradeVel.BL
                     return null;
                 }
 
-                List<FControls.IDName> lstSalV = _BLReturnsDB.GetVTypesByBaseVType(iCompId, "3328,6144,6912,5632,7424", ref dberrorMessage);
+                List<IdNamePair> lstSalV = _BLReturnsDB.GetVTypesByBaseVType(iCompId, "3328,6144,6912,5632,7424", ref dberrorMessage);
                 if (lstSalV == null)
                 {
                     return null;
                 }
 
-                List<FControls.IDName> lstPurV = _BLReturnsDB.GetVTypesByBaseVType(iCompId, "2560,1280,768,6400,2304,7936,8192", ref dberrorMessage);
+                List<IdNamePair> lstPurV = _BLReturnsDB.GetVTypesByBaseVType(iCompId, "2560,1280,768,6400,2304,7936,8192", ref dberrorMessage);
                 if (lstPurV == null)
                 {
                     return null;
                 }
 
-                List<FControls.IDName> lstDBt = _BLReturnsDB.GetVTypesByBaseVType(iCompId, "4608,4864", ref dberrorMessage); // dt
-                List<FControls.IDName> lstCRt = _BLReturnsDB.GetVTypesByBaseVType(iCompId, "3840,4096", ref dberrorMessage);   // cr
+                List<IdNamePair> lstDBt = _BLReturnsDB.GetVTypesByBaseVType(iCompId, "4608,4864", ref dberrorMessage); // dt
+                List<IdNamePair> lstCRt = _BLReturnsDB.GetVTypesByBaseVType(iCompId, "3840,4096", ref dberrorMessage);   // cr
 
-                List<FControls.IDName> lstDNCN = _BLReturnsDB.GetVTypesByBaseVType(iCompId, "4864", ref dberrorMessage);
+                List<IdNamePair> lstDNCN = _BLReturnsDB.GetVTypesByBaseVType(iCompId, "4864", ref dberrorMessage);
                 //mapping
                 lstSD = lstSD.Where(a => !lstSalV.Any(s => s.ID == a.iVoucherType)).ToList();
                 lstSD.ForEach(a =>
@@ -649,7 +649,7 @@ namespace DradeVel.BL
             }
             catch (Exception Ex)
             {
-                Almeno.Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " GSTR2AW GetNotAvailableDatafromFY : " + Ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " GSTR2AW GetNotAvailableDatafromFY : " + Ex.Message);
             }
             return oDNADetails;
         }

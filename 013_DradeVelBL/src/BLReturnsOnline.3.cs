@@ -17,7 +17,7 @@ using System.Reflection;
 
 namespace DradeVel.BL
 {
-    public class BLReturnsOnline
+    public partial class BLReturnsOnline
     {
         private BL_General _BLGen;
         private BL_DateTime _BLDT;

@@ -20,7 +20,7 @@ using Focus.CoreMasters.BL;
 
 namespace DradeVel.BL
 {
-    public class BLReturnsOnline
+    public partial class BLReturnsOnline
     {
         public List<GSTR1Report> ExportToExcelSummary(List<string> lstBusinessType, List<GSTR1Report> lstSummary)
         {

@@ -4,12 +4,12 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Transactions;
 using System.Security.Cryptography;
-using Almeno.Common.DataStructs;
-using Almeno.GSTN.API;
+using Focus.Common.DataStructs;
+using Focus.GSTN.API;
 using DradeVel.DataStructs;
-using Almeno.TranSettings.DataStructs;
+using Focus.TranSettings.DataStructs;
 using System.Collections.Generic;
-using Almeno.TranSettings.BL;
+using Focus.TranSettings.BL;
 
 namespace DradeVel.BL
 {

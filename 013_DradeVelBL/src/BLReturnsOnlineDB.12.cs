@@ -7,10 +7,8 @@ using System.Text;
 
 namespace DradeVel.BL
 {
-    public class BLReturnsOnlineDB
+    public partial class BLReturnsOnlineDB
     {
-        private BL_Registry _BLReg;
-        private BL_General _BLGen;
         #region LiveView
 
         #region GetR3BATADJInvoices

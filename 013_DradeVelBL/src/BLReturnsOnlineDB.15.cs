@@ -45,8 +45,8 @@ namespace DradeVel.BL
                 string sStateCessNonAdvFieldName = string.Empty; bool bAddNewJoin = false;
                 #endregion Variable Declaration - B2B Invoices
                 #region Variable Declaration - CDNR Invoice
-                List<IDName> lstIDName_NAdj = GetVTypesByBaseVType(iCompId, "1792", ref sError);
-                List<IDName> lstIDName_CDNAdj = GetVTypesByBaseVType(iCompId, "1792,6400,2048", ref sError);
+                List<IdNamePair> lstIDName_NAdj = GetVTypesByBaseVType(iCompId, "1792", ref sError);
+                List<IdNamePair> lstIDName_CDNAdj = GetVTypesByBaseVType(iCompId, "1792,6400,2048", ref sError);
                 List<GSTFieldsMapping> lstVoucherMapping = _InvoiceReturns.VoucherMapping;
                 #endregion Variable Declaration - CDNR Invoice
                 #region CDNR

@@ -4,8 +4,8 @@ using System.Linq;
 using System.Text;
 using DradeVel.DataStructs;
 using System.Data;
-using Almeno.Common.DataStructs;
-using Almeno.DatabaseFactory;
+using Focus.Common.DataStructs;
+using Focus.DatabaseFactory;
 
 namespace DradeVel.BL
 {

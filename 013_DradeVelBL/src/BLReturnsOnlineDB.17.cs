@@ -9,7 +9,7 @@ using Focus.CoreMasters.BL;
 
 namespace DradeVel.BL
 {
-    public class BLReturnsOnlineDB
+    public partial class BLReturnsOnlineDB
     {
         #region Local Variables
 
@@ -194,10 +194,10 @@ namespace DradeVel.BL
         /// <summary>
         /// To GET voucher types belonging to the given base voucher types
         /// </summary>
-        public System.Collections.Generic.List< IDName> GetVTypesByBaseVType(int iCompId, string sBaseVTypes, ref string strError)
+        public System.Collections.Generic.List< IdNamePair> GetVTypesByBaseVType(int iCompId, string sBaseVTypes, ref string strError)
         {
             string dbTableName = string.Empty;
-            System.Collections.Generic.List<IDName> lstData = null;
+            System.Collections.Generic.List<IdNamePair> lstData = null;
             try
             {
                 if (sBaseVTypes != null && !Regex.IsMatch(sBaseVTypes, @"^[0-9A-Fa-fxX,\s]*$"))
@@ -214,7 +214,7 @@ namespace DradeVel.BL
                     DataTable dt = dsData.Tables[0];
                     if (dt != null && dt.Rows.Count > 0)
                     {
-                        lstData = _BLGen.ConvertToList<IDName>(dt);
+                        lstData = _BLGen.ConvertToList<IdNamePair>(dt);
                     }
                 }
                 else

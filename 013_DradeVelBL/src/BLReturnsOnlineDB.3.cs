@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Web.Script.Serialization;
 using System.Linq;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
 using FControls;
 
@@ -18,7 +18,7 @@ namespace DradeVel.BL
             try
             {
                 string sVoucherTypes = string.Empty;
-                List<FControls.IDName> lstVType = GetVTypesByBaseVType(iCompId, "1792,6400,2048", ref sVoucherTypes);
+                List<IdNamePair> lstVType = GetVTypesByBaseVType(iCompId, "1792,6400,2048", ref sVoucherTypes);
 
                 int iYear = FConvert.GetYearId(iCompId);
 

@@ -20,7 +20,7 @@ namespace DradeVel.BL
             {
                 string error = string.Empty;
 
-                List<IDName> _VType = GetVTypesByBaseVType(iCompId, "1792,6400,2048", ref error);
+                List<IdNamePair> _VType = GetVTypesByBaseVType(iCompId, "1792,6400,2048", ref error);
 
                 int iYearId = FConvert.GetYearId(iCompId);
 

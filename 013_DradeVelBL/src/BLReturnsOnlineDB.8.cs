@@ -27,7 +27,7 @@ namespace DradeVel.BL
                 #region V.1.6
 
                 string sError = string.Empty;
-                List<IDName> lVType = new List<IDName>();
+                List<IdNamePair> lVType = new List<IdNamePair>();
                 lVType = GetVTypesByBaseVType(iCompId, "1792,6400,2048", ref sError);
 
                 int iFinYearId = FConvert.GetYearId(iCompId);

@@ -20,7 +20,7 @@ namespace DradeVel.BL
             try
             {
                 string strErrMsg = string.Empty;
-                List<IDName> _VTypes = GetVTypesByBaseVType(iCompId, "1792,6400,2048", ref strErrMsg);
+                List<IdNamePair> _VTypes = GetVTypesByBaseVType(iCompId, "1792,6400,2048", ref strErrMsg);
                 int iYear = FConvert.GetYearId(iCompId);
                 string sSelectColumns = string.Empty;
                 string sCalTaxable = string.Empty;

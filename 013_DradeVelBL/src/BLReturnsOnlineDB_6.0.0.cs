@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 
 using DradeVel.DataStructs;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 
 namespace DradeVel.BL
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using FControls;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
 
 namespace DradeVel.BL
@@ -17,11 +17,11 @@ namespace DradeVel.BL
         /// quarters; any other value gives an empty list. Every failure is logged and returns
         /// whatever was collected so far.
         /// </summary>
-        public List<IDName> GetMonthFYLst(int iCompId, int Period, GSTPreferences objPref)
+        public List<IdNamePair> GetMonthFYLst(int iCompId, int Period, GSTPreferences objPref)
         {
             // The list is created before the try block so the catch can return it. The caller gets
             // an empty or partial list rather than null.
-            List<IDName> IDName = new List<IDName>();
+            List<IdNamePair> IdNamePair = new List<IdNamePair>();
             string sErrDesc = string.Empty;
             try
             {
@@ -85,7 +85,7 @@ namespace DradeVel.BL
                 if (Period == 1)
                 {
                     int iCounter = 0;
-                    IDName objIDName;
+                    IdNamePair objIDName;
 
                     // The loop runs until the label just added equals the current month and year.
                     // Both sides use the current culture's month names, so they compare in the
@@ -107,7 +107,7 @@ namespace DradeVel.BL
                             }
                         }
 
-                        objIDName = new IDName();
+                        objIDName = new IdNamePair();
 
                         // The label is built before the month is advanced, so each entry shows the
                         // month that was current at the start of this pass.
@@ -118,7 +118,7 @@ namespace DradeVel.BL
                         objIDName.ID = iCounter;
                         objIDName.Name = iCurrentMonthSelValue;
 
-                        IDName.Add(objIDName);
+                        IdNamePair.Add(objIDName);
 
                         iStartFrom += 1;
 
@@ -140,19 +140,19 @@ namespace DradeVel.BL
                 {
                     // Quarter ids start at 2, so they cannot be confused with the zero-based ids
                     // of the monthly list.
-                    IDName.Add(new IDName() { ID = 2, Name = "Quarter 1" });
-                    IDName.Add(new IDName() { ID = 3, Name = "Quarter 2" });
-                    IDName.Add(new IDName() { ID = 4, Name = "Quarter 3" });
-                    IDName.Add(new IDName() { ID = 5, Name = "Quarter 4" });
+                    IdNamePair.Add(new IdNamePair() { ID = 2, Name = "Quarter 1" });
+                    IdNamePair.Add(new IdNamePair() { ID = 3, Name = "Quarter 2" });
+                    IdNamePair.Add(new IdNamePair() { ID = 4, Name = "Quarter 3" });
+                    IdNamePair.Add(new IdNamePair() { ID = 5, Name = "Quarter 4" });
                 }
 
-                return IDName;
+                return IdNamePair;
             }
             catch (Exception ex)
             {
                 FConvert.LogFile("Almeno8GSTWBL.log", System.DateTime.Now.ToString()+" [BLStatuatoryReturns] GetMonthFYLst : " + ex.Message);
                 sErrDesc = ex.Message;
-                return IDName;
+                return IdNamePair;
             }
 
 

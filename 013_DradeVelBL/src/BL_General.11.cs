@@ -193,15 +193,15 @@ namespace DradeVel.BL
             return IsPostMarch;
 
         }
-        public List<IDName> BindGSTR2BMonth(int iCompId, bool bmonth)
+        public List<IdNamePair> BindGSTR2BMonth(int iCompId, bool bmonth)
         {
             try
             {
                 BLPreferences objBLPref = new BLPreferences();
                 string strMsgErr = string.Empty;
                 BL_Registry objReg = new BL_Registry();
-                List<IDName> listMonth = new List<IDName>();
-                listMonth.Add(new IDName { ID = -1, Name = "" });
+                List<IdNamePair> listMonth = new List<IdNamePair>();
+                listMonth.Add(new IdNamePair { ID = -1, Name = "" });
                 string sMonthVal = string.Empty;
                 string sYear = string.Empty;
                 bool bIs2021 = false;
@@ -246,7 +246,7 @@ namespace DradeVel.BL
                             break;
                         }
                         sMonthVal = DateTimeFormatInfo.CurrentInfo.GetMonthName(Monthid) + ' ' + StrtYr.ToString();
-                        listMonth.Add(new IDName { ID = 0, Name = sMonthVal });
+                        listMonth.Add(new IdNamePair { ID = 0, Name = sMonthVal });
                         if (DateTime.Now.Year <= Convert.ToInt32(StrtYr))
                         {
                             if (DateTime.Now.Month <= Monthid) break;
@@ -272,33 +272,33 @@ namespace DradeVel.BL
                     {
                         while (Tyear < year)
                         {
-                            listMonth.Add(new IDName { ID = 0, Name = "Apr-Jun" + ' ' + Tyear.ToString() }); //Q1
-                            listMonth.Add(new IDName { ID = 0, Name = "Jul-Sep" + ' ' + Tyear.ToString() });
-                            listMonth.Add(new IDName { ID = 0, Name = "Oct-Dec" + ' ' + Tyear.ToString() });
+                            listMonth.Add(new IdNamePair { ID = 0, Name = "Apr-Jun" + ' ' + Tyear.ToString() }); //Q1
+                            listMonth.Add(new IdNamePair { ID = 0, Name = "Jul-Sep" + ' ' + Tyear.ToString() });
+                            listMonth.Add(new IdNamePair { ID = 0, Name = "Oct-Dec" + ' ' + Tyear.ToString() });
                             if (month >= 1)
-                                listMonth.Add(new IDName { ID = 0, Name = "Jan-Mar" + ' ' + (Tyear + 1).ToString() });
+                                listMonth.Add(new IdNamePair { ID = 0, Name = "Jan-Mar" + ' ' + (Tyear + 1).ToString() });
                             Tyear = Tyear + 1;
                         }
                         if (month >= 4)
-                            listMonth.Add(new IDName { ID = 0, Name = "Apr-Jun" + ' ' + year.ToString() }); //Q1
+                            listMonth.Add(new IdNamePair { ID = 0, Name = "Apr-Jun" + ' ' + year.ToString() }); //Q1
                         if (month >= 7)
-                            listMonth.Add(new IDName { ID = 0, Name = "Jul-Sep" + ' ' + year.ToString() });
+                            listMonth.Add(new IdNamePair { ID = 0, Name = "Jul-Sep" + ' ' + year.ToString() });
                         if (month >= 10)
                         {
-                            listMonth.Add(new IDName { ID = 0, Name = "Oct-Dec" + ' ' + year.ToString() });
+                            listMonth.Add(new IdNamePair { ID = 0, Name = "Oct-Dec" + ' ' + year.ToString() });
                         }
                     }
                     else
                     {
                         if (month >= 4)
-                            listMonth.Add(new IDName { ID = 0, Name = "Apr-Jun" + ' ' + Tyear.ToString() });
+                            listMonth.Add(new IdNamePair { ID = 0, Name = "Apr-Jun" + ' ' + Tyear.ToString() });
                         if (month >= 7)
-                            listMonth.Add(new IDName { ID = 0, Name = "Jul-Sep" + ' ' + Tyear.ToString() });
+                            listMonth.Add(new IdNamePair { ID = 0, Name = "Jul-Sep" + ' ' + Tyear.ToString() });
                         if (month >= 10)
                         {
-                            listMonth.Add(new IDName { ID = 0, Name = "Oct-Dec" + ' ' + Tyear.ToString() });
+                            listMonth.Add(new IdNamePair { ID = 0, Name = "Oct-Dec" + ' ' + Tyear.ToString() });
                             if (month >= 1)
-                                listMonth.Add(new IDName { ID = 0, Name = "Jan-Mar" + ' ' + Tyear.ToString() });
+                                listMonth.Add(new IdNamePair { ID = 0, Name = "Jan-Mar" + ' ' + Tyear.ToString() });
                         }
                     }
 
@@ -309,7 +309,7 @@ namespace DradeVel.BL
             catch (Exception ex)
             {
 
-                List<IDName> lstMonths = new List<IDName>();
+                List<IdNamePair> lstMonths = new List<IdNamePair>();
                 FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " BLGeneralW : BindGSTR2BMonth: " + ex.Message);
                 return lstMonths;
             }
@@ -361,9 +361,9 @@ namespace DradeVel.BL
             }
             return string.Empty;
         }
-        public List<IDName> GetMasterIdNameByLinkId(int iCompId,string sAccountType, int iTag)
+        public List<IdNamePair> GetMasterIdNameByLinkId(int iCompId,string sAccountType, int iTag)
         {
-            List<IDName> list = new List<IDName>();
+            List<IdNamePair> list = new List<IdNamePair>();
             try
             {
                 string sMasterTableName = GetMasterTableName(iCompId, iTag, ref error);
@@ -381,7 +381,7 @@ namespace DradeVel.BL
                 {
                     if (dsMasterId.Tables[0].Rows.Count > 0)
                     {
-                        list = this.ConvertToList<IDName>(dsMasterId);                        
+                        list = this.ConvertToList<IdNamePair>(dsMasterId);                        
                     }                   
                 }
                 else

@@ -97,7 +97,7 @@ namespace DradeVel.BL
         /// Returns the voucher types whose base type is in sBaseVTypes. With iCompId 0 the current
         /// year is used; otherwise the year is looked up for that company. Returns null on failure.
         /// </summary>
-        public List<IDName> GetVTypesByBaseVType(string sBaseVTypes, ref string strError, int iCompId = 0)
+        public List<IdNamePair> GetVTypesByBaseVType(string sBaseVTypes, ref string strError, int iCompId = 0)
         {
             try
             {
@@ -119,7 +119,7 @@ namespace DradeVel.BL
                 {
                     // DsToList returns null if any row fails to convert, so callers can get null
                     // even when the query succeeded.
-                    List<IDName> lVouchers = DsToList(ds);
+                    List<IdNamePair> lVouchers = DsToList(ds);
                     return lVouchers;
                 } 
                 else
@@ -140,7 +140,7 @@ namespace DradeVel.BL
         /// Same as GetVTypesByBaseVType, but it matches the exact voucher type ids instead of
         /// masked base types, and it always uses the current year.
         /// </summary>
-        public List<IDName> GetVoucherByVType(string sBaseVTypes, ref string strError)
+        public List<IdNamePair> GetVoucherByVType(string sBaseVTypes, ref string strError)
         {
             try
             {
@@ -148,7 +148,7 @@ namespace DradeVel.BL
                 DataSet ds = objBLreg.GetData(sQuery, ref error,0);
                 if (ds != null)
                 {
-                    List<IDName> lVouchers = DsToList(ds);
+                    List<IdNamePair> lVouchers = DsToList(ds);
                     return lVouchers;
                 }
                 else
@@ -170,14 +170,14 @@ namespace DradeVel.BL
         /// The column order iValue, sMasterName matters because DsToList reads by position. The
         /// third column is ignored.
         /// </summary>
-        public List<IDName> GetFATag(ref string strError)
+        public List<IdNamePair> GetFATag(ref string strError)
         {
             try
             {
                 DataSet ds = objBLreg.GetData("select Pref.iValue iValue,cCore_MasterDef.sMasterName sMasterName,Pref.iFieldId from cCore_PreferenceVal_" + GetiYearID.iYearID.ToString() + " Pref JOIN cCore_MasterDef ON cCore_MasterDef.iMasterTypeId = Pref.iValue JOIN cCore_MasterView ON cCore_MasterView.iMasterId = cCore_MasterDef.iMasterTypeId where iCategory = 0 and iFieldId =0",ref strError,0);
                 if (ds != null)
                 {
-                    List<IDName> lVouchers = DsToList(ds);
+                    List<IdNamePair> lVouchers = DsToList(ds);
                     return lVouchers;
                 }
                 else
@@ -229,15 +229,15 @@ namespace DradeVel.BL
         /// select the id first and the name second. Any conversion failure, such as a null id,
         /// turns the whole result into null. There is no partial list.
         /// </summary>
-        public List<IDName> DsToList(DataSet ds)
+        public List<IdNamePair> DsToList(DataSet ds)
         {
             try
             {
                 // Presizes the list to the row count, because one item is added per row.
-                List<IDName> lVouchers = new List<IDName>(ds.Tables[0].Rows.Count);
+                List<IdNamePair> lVouchers = new List<IdNamePair>(ds.Tables[0].Rows.Count);
                 for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                 {
-                    IDName lVoucher = new IDName()
+                    IdNamePair lVoucher = new IdNamePair()
                     {
                         ID = Convert.ToInt32(ds.Tables[0].Rows[i][0]),
                         Name = Convert.ToString(ds.Tables[0].Rows[i][1])
@@ -548,7 +548,7 @@ namespace DradeVel.BL
         /// Returns every HSN/SAC row, with iType as ID and the code as Name, through DsToList's
         /// positional mapping.
         /// </summary>
-        public List<IDName> GetHSNSACData(int iCompanyId, ref string strError)
+        public List<IdNamePair> GetHSNSACData(int iCompanyId, ref string strError)
         {
             try
             {
@@ -557,7 +557,7 @@ namespace DradeVel.BL
                 DataSet ds = objBLreg.GetData(sQuery, ref error, iCompanyId);
                 if(ds != null)
                 {
-                    List<IDName> lVouchers = DsToList(ds);
+                    List<IdNamePair> lVouchers = DsToList(ds);
                     return lVouchers;
                 }
                 else

@@ -828,9 +828,9 @@ namespace DradeVel.BL
         /// Lists top-level groups (bGroup 1, iTreeId 0) of account types 5, 6 and 7 in iSequence
         /// order. bSubLedger switches the source to sub-ledgers.
         /// </summary>
-        public List<IDName> GetAccountsGrp(ref string sError, bool bSubLedger = false)
+        public List<IdNamePair> GetAccountsGrp(ref string sError, bool bSubLedger = false)
         {
-            List<IDName> listRes = new List<IDName>();
+            List<IdNamePair> listRes = new List<IdNamePair>();
             try
             {
                 string strError = String.Empty;
@@ -850,7 +850,7 @@ namespace DradeVel.BL
                 {
                     for (int iRow = 0; iRow < dt.Rows.Count; iRow++)
                     {
-                        listRes.Add(new IDName
+                        listRes.Add(new IdNamePair
                         {
                             ID = Convert.ToInt32(dt.Rows[iRow]["iMasterId"]),
                             Name = Convert.ToString(dt.Rows[iRow]["sName"])
@@ -876,9 +876,9 @@ namespace DradeVel.BL
         /// Lists active top-level product groups in iSequence order. An empty list means no groups,
         /// while null means an exception.
         /// </summary>
-        public List<IDName> GetProductsGrp(ref string sError)
+        public List<IdNamePair> GetProductsGrp(ref string sError)
         {
-            List<IDName> listRes = new List<IDName>();
+            List<IdNamePair> listRes = new List<IdNamePair>();
             try
             {
                 string strError = String.Empty;
@@ -891,7 +891,7 @@ namespace DradeVel.BL
                 {
                     for (int iRow = 0; iRow < dt.Rows.Count; iRow++)
                     {
-                        listRes.Add(new IDName
+                        listRes.Add(new IdNamePair
                         {
                             ID = Convert.ToInt32(dt.Rows[iRow]["iMasterId"]),
                             Name = Convert.ToString(dt.Rows[iRow]["sName"])

@@ -418,17 +418,17 @@ namespace DradeVel.BL
                         // Each list holds the voucher types derived from the given base types. The
                         // lists are fetched once, before the loop, and decide which checks apply
                         // to each voucher.
-                        List<IDName> lstInv = GetVTypesByBaseVType("4096,3840", ref sErrorMsg, iCompId);
+                        List<IdNamePair> lstInv = GetVTypesByBaseVType("4096,3840", ref sErrorMsg, iCompId);
                         if (lstInv == null) { strError = sErrorMsg; return null; }
-                        List<IDName> lstDNCN = GetVTypesByBaseVType("4608", ref sErrorMsg, iCompId);
+                        List<IdNamePair> lstDNCN = GetVTypesByBaseVType("4608", ref sErrorMsg, iCompId);
                         if (lstDNCN == null) { strError = sErrorMsg; return null; }
-                        List<IDName> lstEXP = GetVTypesByBaseVType("4864", ref sErrorMsg, iCompId);
+                        List<IdNamePair> lstEXP = GetVTypesByBaseVType("4864", ref sErrorMsg, iCompId);
                         if (lstEXP == null) { strError = sErrorMsg; return null; }
-                        List<IDName> lstAdjASS = GetVTypesByBaseVType("6144,6912", ref sErrorMsg, iCompId);
+                        List<IdNamePair> lstAdjASS = GetVTypesByBaseVType("6144,6912", ref sErrorMsg, iCompId);
                         if (lstAdjASS == null) { strError = sErrorMsg; return null; }
-                        List<IDName> lstIMP = GetVTypesByBaseVType("2560,1280,768,2304,7936,8192", ref sErrorMsg, iCompId);
+                        List<IdNamePair> lstIMP = GetVTypesByBaseVType("2560,1280,768,2304,7936,8192", ref sErrorMsg, iCompId);
                         if (lstIMP == null) { strError = sErrorMsg; return null; }
-                        List<IDName> lstAGS = GetVTypesByBaseVType("1792,2048,6400", ref sErrorMsg, iCompId);
+                        List<IdNamePair> lstAGS = GetVTypesByBaseVType("1792,2048,6400", ref sErrorMsg, iCompId);
                         if (lstAGS == null) { strError = sErrorMsg; return null; }
                         int iHeaderDataTableVtypeValue = 0;
                         int iNatureOfDocument = -1;
@@ -539,7 +539,7 @@ namespace DradeVel.BL
                                     //=> Is e-commerce operator is subjected to TCS provision?* -> Yes
                                     if (oEtin.Id == 1)
                                     {
-                                        List<IDName> lstPosting = GetVTypesByBaseVType("3328,6144,6912,5632,1792,7424,4608,4096,3840,2048", ref sErrorMsg, iCompId);
+                                        List<IdNamePair> lstPosting = GetVTypesByBaseVType("3328,6144,6912,5632,1792,7424,4608,4096,3840,2048", ref sErrorMsg, iCompId);
                                         if (lstPosting.Where(x => x.Id == objFS.iVoucherType.ToString()).Count() > 0)
                                         {
                                             //=> Subjected to TCS provision
@@ -570,7 +570,7 @@ namespace DradeVel.BL
 
 
                             // Type of Delivery Note exist in Voucher Master Header Layout
-                            List<IDName> lstAll = GetVTypesByBaseVType("3328,5632,7424,6144,6912", ref sErrorMsg, iCompId);
+                            List<IdNamePair> lstAll = GetVTypesByBaseVType("3328,5632,7424,6144,6912", ref sErrorMsg, iCompId);
                             if (lstAll == null) { strError = sErrorMsg; return null; }
                             if (lstAll.Where(x => x.Id == objFS.iVoucherType.ToString()).Count() > 0)
                             {
@@ -981,7 +981,7 @@ namespace DradeVel.BL
                             sbGSTFields.Append("select '' as GSTMissingFields ");
                             // This uses the same base types as lstIMP but is fetched again for
                             // each voucher.
-                            List<IDName> lstBillVTypes = GetVTypesByBaseVType("2560,1280,768,2304,7936,8192", ref sErrorMsg, iCompId);
+                            List<IdNamePair> lstBillVTypes = GetVTypesByBaseVType("2560,1280,768,2304,7936,8192", ref sErrorMsg, iCompId);
                             if (lstBillVTypes == null) { strError = sErrorMsg; return null; }
                             if (lstBillVTypes.Where(x => x.Id == objFS.iVoucherType.ToString()).Count() > 0)
                             {
@@ -1110,7 +1110,7 @@ namespace DradeVel.BL
 
                             // For credit/debit-type vouchers each mapped column must be a Fraction
                             // body field; other vouchers only need the mapped column to exist.
-                            List<IDName> lstCreditDebit = GetVTypesByBaseVType("4096,3840,4608,4864", ref sErrorMsg, iCompId);
+                            List<IdNamePair> lstCreditDebit = GetVTypesByBaseVType("4096,3840,4608,4864", ref sErrorMsg, iCompId);
                             if (lstCreditDebit == null) { strError = sErrorMsg; return null; }
                             if (lstCreditDebit.Where(x => x.Id == objFS.iVoucherType.ToString()).Count() > 0)
                             {

@@ -54,11 +54,6 @@ namespace DradeVel.BL
         /// Doubles single quotes so the value can sit inside a '...' SQL literal. Null becomes an
         /// empty string.
         /// </summary>
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? string.Empty : value.Replace("'", "''");
-        }
-
         /// <summary>
         /// Wraps the name in brackets and doubles any closing bracket, so the whole name is read as
         /// one identifier.
@@ -167,7 +162,7 @@ namespace DradeVel.BL
 
                 // A null list means the lookup failed. Its error is passed back and the check
                 // reports failure rather than success.
-                List<FControls.IDName> lstVoucherType = GetVTypesByBaseVType("6400,1792,2048,4096,3840,4608,4864", ref strErr, iCompId);
+                List<IdNamePair> lstVoucherType = GetVTypesByBaseVType("6400,1792,2048,4096,3840,4608,4864", ref strErr, iCompId);
                 if (lstVoucherType == null)
                 {
                     strError = strErr;

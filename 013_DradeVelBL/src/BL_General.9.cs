@@ -944,7 +944,7 @@ namespace DradeVel.BL
         /// Unlike the checks that use GetiYearID, this resolves the year from the company id. It
         /// returns an empty list when nothing matches and null on a query failure or exception.
         /// </summary>
-        public List<IDName> GetVouchersforAccountShippingDetails(int iCompId, ref string strError)
+        public List<IdNamePair> GetVouchersforAccountShippingDetails(int iCompId, ref string strError)
         {
             try
             {
@@ -958,7 +958,7 @@ namespace DradeVel.BL
                 DataSet dsInward = objBLreg.GetData(Sqlstr, ref sTable, iCompId);
                 if (dsInward != null)
                 {
-                    List<IDName> lstVouchers = new List<IDName>();
+                    List<IdNamePair> lstVouchers = new List<IdNamePair>();
                     if (dsInward.Tables[0].Rows.Count > 0)
                     {
                         lstVouchers = DsToList(dsInward);

@@ -16,14 +16,14 @@ namespace DradeVel.BL
         /// any error this shows a WPF message box and returns null, so it needs a running WPF
         /// Application with the msgErrorHead resource.
         /// </summary>
-        public List<IDName> DsToLstIDNamePair(DataSet ds)
+        public List<IdNamePair> DsToLstIDNamePair(DataSet ds)
         {
             try
             {
-                List<IDName> Lst = new List<IDName>(ds.Tables[0].Rows.Count);
+                List<IdNamePair> Lst = new List<IdNamePair>(ds.Tables[0].Rows.Count);
                 for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                 {
-                    IDName IDNamePair = new IDName() { ID = Convert.ToInt32(ds.Tables[0].Rows[i][0].ToString()), Name = ds.Tables[0].Rows[i][1].ToString() };
+                    IdNamePair IDNamePair = new IdNamePair() { ID = Convert.ToInt32(ds.Tables[0].Rows[i][0].ToString()), Name = ds.Tables[0].Rows[i][1].ToString() };
                     Lst.Add(IDNamePair);
                 }
                 return Lst;
@@ -258,9 +258,9 @@ namespace DradeVel.BL
         /// A trailing id without a name is dropped, and names cannot contain commas. A non-integer
         /// id makes the method return null, while an empty input returns an empty list.
         /// </summary>
-        public List<IDName> ReturnIDNameFromStrinArray(string strValue)
+        public List<IdNamePair> ReturnIDNameFromStrinArray(string strValue)
         {
-            List<IDName> lstIdName = new List<IDName>();
+            List<IdNamePair> lstIdName = new List<IdNamePair>();
             try
             {
                 if (!String.IsNullOrEmpty(strValue))
@@ -282,7 +282,7 @@ namespace DradeVel.BL
                         // paired with the name before it.
                         if (j % 2 == 1)
                         {
-                            lstIdName.Add(new IDName { ID = idValue, Name = nameValue });
+                            lstIdName.Add(new IdNamePair { ID = idValue, Name = nameValue });
                         }
                     }
                 }
@@ -739,9 +739,9 @@ namespace DradeVel.BL
         /// Uses the year from FConvert.GetYearId for this company rather than GetiYearID, as
         /// IsUpdateStocksEnabled does.
         /// </summary>
-        public List<IDName> GetVoucherNosByVtypeProduct(int iCompanyId, int iVoucherType, int iProductId, ref string strErr)
+        public List<IdNamePair> GetVoucherNosByVtypeProduct(int iCompanyId, int iVoucherType, int iProductId, ref string strErr)
         {
-            List<IDName> lstVoucherNos = new List<IDName>();
+            List<IdNamePair> lstVoucherNos = new List<IdNamePair>();
             try
             {
                 int iYearId = Common.DataStructs.FConvert.GetYearId(iCompanyId);
@@ -763,7 +763,7 @@ namespace DradeVel.BL
                     {
                         for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                         {
-                            lstVoucherNos.Add(new IDName { ID = Convert.ToInt32(ds.Tables[0].Rows[i][1]), Name = Convert.ToString(ds.Tables[0].Rows[i][0]) });
+                            lstVoucherNos.Add(new IdNamePair { ID = Convert.ToInt32(ds.Tables[0].Rows[i][1]), Name = Convert.ToString(ds.Tables[0].Rows[i][0]) });
                         }
                         // A voucher appears once per matching line, so duplicates are collapsed by
                         // number. GroupBy keeps the first-seen order, which preserves the numeric

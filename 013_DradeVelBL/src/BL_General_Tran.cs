@@ -394,9 +394,9 @@ namespace DradeVel.BL
         /// iVoucherType is a comma-separated list of type ids despite its name. The result is null
         /// on an exception and empty when no voucher matches.
         /// </summary>
-        public List<IDName> GetVoucherNosBetweenDates(int iCompId, string iVoucherType, int iFromDate, int iToDate, ref string strError)
+        public List<IdNamePair> GetVoucherNosBetweenDates(int iCompId, string iVoucherType, int iFromDate, int iToDate, ref string strError)
         {
-            List<IDName> lstVouher = new List<IDName>();
+            List<IdNamePair> lstVouher = new List<IdNamePair>();
             try
             {
                 // The data join repeats each voucher once per data row, so the list can hold
@@ -409,7 +409,7 @@ namespace DradeVel.BL
                 {
 
                     foreach (DataRow dr in dsMasterData.Tables[0].Rows)
-                        lstVouher.Add(new IDName() { ID = Convert.ToInt32(dr["iVoucherType"]), Name = Convert.ToString(dr["sVoucherNo"]) });
+                        lstVouher.Add(new IdNamePair() { ID = Convert.ToInt32(dr["iVoucherType"]), Name = Convert.ToString(dr["sVoucherNo"]) });
 
                 }
                 else
@@ -467,9 +467,9 @@ namespace DradeVel.BL
         /// <summary>
         /// the parameter with the voucher types in comma separated format.
         /// </summary>
-        public List<IDName> GetVoucherNosByVoucherTypes(int iCompId, string sVoucherType, ref string strError)
+        public List<IdNamePair> GetVoucherNosByVoucherTypes(int iCompId, string sVoucherType, ref string strError)
         {
-            List<IDName> lstVouher = new List<IDName>();
+            List<IdNamePair> lstVouher = new List<IdNamePair>();
             try
             {
                 // Reads header rows only, so each voucher appears once per header in the current
@@ -482,7 +482,7 @@ namespace DradeVel.BL
                 {
 
                     foreach (DataRow dr in dsMasterData.Tables[0].Rows)
-                        lstVouher.Add(new IDName() { ID = Convert.ToInt32(dr["iVoucherType"]), Name = Convert.ToString(dr["sVoucherNo"]) });
+                        lstVouher.Add(new IdNamePair() { ID = Convert.ToInt32(dr["iVoucherType"]), Name = Convert.ToString(dr["sVoucherNo"]) });
 
                 }
                 else
@@ -581,9 +581,9 @@ namespace DradeVel.BL
         /// Reads alternating id,name pairs. Example: "3,Kerala,7,Goa" gives (3,Kerala) and (7,Goa).
         /// The result is null on a parse error.
         /// </summary>
-        public List<IDName> GetCommaSplitData(string sValue, ref string sError)
+        public List<IdNamePair> GetCommaSplitData(string sValue, ref string sError)
         {
-            List<IDName> lstMasterData = new List<IDName>();
+            List<IdNamePair> lstMasterData = new List<IdNamePair>();
             try
             {
                 string[] Result = sValue.Split(new string[] { "," }, StringSplitOptions.None);
@@ -592,7 +592,7 @@ namespace DradeVel.BL
                 // The loop steps two entries per pass, because of i++ here and in the body.
                 for (int i = 0; i < values.Count(); i++)
                 {
-                    lstMasterData.Add(new IDName { ID = Convert.ToInt32(values[i]), Name = Convert.ToString(values[i + 1]) });
+                    lstMasterData.Add(new IdNamePair { ID = Convert.ToInt32(values[i]), Name = Convert.ToString(values[i + 1]) });
                     i++;
                 }
             }
@@ -730,9 +730,9 @@ namespace DradeVel.BL
         /// <summary>
         /// Returns the below Document Product List
         /// </summary>
-        public List<IDName> GetInvoiceProductsLst(int iCompId, int iVType, string sVNo, int iYearid)
+        public List<IdNamePair> GetInvoiceProductsLst(int iCompId, int iVType, string sVNo, int iYearid)
         {
-            List<IDName> lstInvProducts = new List<IDName>();
+            List<IdNamePair> lstInvProducts = new List<IdNamePair>();
 
             string sError = string.Empty;
             try
@@ -748,7 +748,7 @@ namespace DradeVel.BL
                     {
                         for (int i = 0; i < dsData.Tables[0].Rows.Count; i++)
                         {
-                            IDName inProd = new IDName();
+                            IdNamePair inProd = new IdNamePair();
                             inProd.ID = Convert.ToInt32(dsData.Tables[0].Rows[i]["iMasterId"]);
                             inProd.Name = Convert.ToString(dsData.Tables[0].Rows[i]["sName"]);
                             lstInvProducts.Add(inProd);
@@ -770,7 +770,7 @@ namespace DradeVel.BL
                                 {
                                     for (int i = 0; i < dsData.Tables[0].Rows.Count; i++)
                                     {
-                                        IDName inProd = new IDName();
+                                        IdNamePair inProd = new IdNamePair();
                                         inProd.ID = Convert.ToInt32(dsData.Tables[0].Rows[i]["iMasterId"]);
                                         inProd.Name = Convert.ToString(dsData.Tables[0].Rows[i]["sName"]);
                                         lstInvProducts.Add(inProd);

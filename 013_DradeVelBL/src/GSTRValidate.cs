@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using System.Data;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
 using FControls;
 
@@ -37,7 +37,7 @@ namespace DradeVel.BL
 
             try
             {
-                List<IDName> lstHSNSAC = new List<IDName>();
+                List<IdNamePair> lstHSNSAC = new List<IdNamePair>();
 
                 // Copies only the fields that are checked, so the caller's objects are never
                 // changed. Distinct keeps duplicates unless ValidateProduct defines its own
@@ -71,7 +71,7 @@ namespace DradeVel.BL
                     if (lstHSNSAC == null)
                     {
                         bHSNSACValidate = false;
-                        lstHSNSAC = new List<IDName>();
+                        lstHSNSAC = new List<IdNamePair>();
                     }
                 }
 
