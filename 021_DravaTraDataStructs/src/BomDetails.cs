@@ -4,6 +4,7 @@
 #region Using Directives
 using System;
 using System.Runtime.Serialization;
+using Focus.CoreMasters.DataStructs;
 #endregion
 
 namespace DravaTra.DataStructs

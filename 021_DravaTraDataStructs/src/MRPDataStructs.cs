@@ -586,7 +586,7 @@ namespace DravaTra.DataStructs
         [DataMember]
         public long RecordId { get; set; }
         [DataMember]
-        public Common.DataStructs.Module ModuleType { get; set; }
+        public Focus.Common.DataStructs.Module ModuleType { get; set; }
         [DataMember]
         public string sRemarks { get; set; }
         [DataMember]

@@ -1,6 +1,6 @@
 namespace Focus.Common.DataStructs
 {
-    public enum MessagesToUI
+    public enum Module
     {
 
     }

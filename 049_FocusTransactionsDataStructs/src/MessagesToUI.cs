@@ -1,0 +1,7 @@
+namespace Focus.Transactions.DataStructs
+{
+    public enum MessagesToUI
+    {
+
+    }
+}
