@@ -20,5 +20,14 @@ namespace Focus.Common.DataStructs
             m_lValue = lValue;
             m_eCalType = eCalType;
         }
+
+        /// <summary>
+        /// The stored long; two values compare as the moments do.
+        /// </summary>
+        public long Value
+        {
+            get { return m_lValue; }
+            set { m_lValue = value; }
+        }
     }
 }
