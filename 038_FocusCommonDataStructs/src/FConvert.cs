@@ -3,6 +3,7 @@ using System.Configuration;
 using System.Globalization;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Xml.Serialization;
 
 namespace Focus.Common.DataStructs
 {
@@ -60,14 +61,16 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
-        /// Joins the items of a list kept in one string (column lists, selected rows).
+        /// Joins the items of a list kept in one string (column lists, selected rows, the fields
+        /// of an option row). The same tab as SPLIT_CHAR: callers test a value for SEPARATOR and
+        /// then split it on SPLIT_CHAR, and the option search splits its rows on '\t'.
         /// </summary>
-        public const string SEPARATOR = ",";
+        public const string SEPARATOR = "\t";
 
         /// <summary>
-        /// Splits the values packed into one string (captions, search text).
+        /// Splits the values packed into one string (captions, search text, option rows).
         /// </summary>
-        public const char SPLIT_CHAR = '|';
+        public const char SPLIT_CHAR = '\t';
 
         public static byte[] ObjectToByteArray(object obj)
         {
@@ -113,6 +116,36 @@ namespace Focus.Common.DataStructs
         {
             string strPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, strFileName);
             File.AppendAllText(strPath, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + strMessage + Environment.NewLine);
+        }
+
+        /// <summary>
+        /// The user's favorites, kept in UserFavorites.xml in the user's application data folder;
+        /// null while none were written.
+        /// </summary>
+        public static UserFavorites ReadFavorites()
+        {
+            string strPath = FavoritesPath();
+            if (!File.Exists(strPath))
+                return null;
+            using (FileStream stream = File.OpenRead(strPath))
+            {
+                return (UserFavorites)new XmlSerializer(typeof(UserFavorites)).Deserialize(stream);
+            }
+        }
+
+        public static void WriteFavorites(UserFavorites objFavorites)
+        {
+            string strPath = FavoritesPath();
+            Directory.CreateDirectory(Path.GetDirectoryName(strPath));
+            using (FileStream stream = File.Create(strPath))
+            {
+                new XmlSerializer(typeof(UserFavorites)).Serialize(stream, objFavorites);
+            }
+        }
+
+        private static string FavoritesPath()
+        {
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Focus", "UserFavorites.xml");
         }
 
         /// <summary>
