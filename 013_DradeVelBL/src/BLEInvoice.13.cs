@@ -756,7 +756,7 @@ namespace DradeVel.BL
             {
                 // Errors are logged and reported through strError, and the caller receives null
                 // rather than a partial list.
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLEInvoice] GetEWayBillValuesFromEInvoice : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLEInvoice] GetEWayBillValuesFromEInvoice : " + ex.Message);
                 strError = ex.Message;
                 return null;
             }
@@ -799,7 +799,7 @@ namespace DradeVel.BL
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLEInvoice] GetHeaderIdTransactionIds : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLEInvoice] GetHeaderIdTransactionIds : " + ex.Message);
                 return _IdNameTagList;
             }
             return _IdNameTagList;

@@ -324,7 +324,7 @@ namespace DradeVel.BL
                 //for windows
                 Output _Output = Connection.CallServeRequest(ServiceType.Masters, new object[]
                     {
-                        Common.DataStructs.MastersMethods.GetMasterHeaderBodyFields, iMasterType, false, iCompanyId
+                        Focus.Common.DataStructs.MastersMethods.GetMasterHeaderBodyFields, iMasterType, false, iCompanyId
                     });
                 if (_Output.Message == string.Empty)
                     if (_Output.ReturnData != null)

@@ -1,11 +1,12 @@
 using System;
+using SetLog = TelsaRix.Schema.SetLog;
 using DradeVel.DataStructs;
 using DradeVel.BL;
 using Focus.GSTN.API;
 using Focus.GSTN.API.DataStructs;
 using Focus.Common.DataStructs;
-using Focus.CoreMasters.BL;
 using Focus.Masters.BL.COA;
+using Focus.CoreMasters.BL;
 
 namespace DradeVel.BL
 {

@@ -1052,7 +1052,7 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    Common.DataStructs.FConvert.LogFile(@"Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLGSTR1] GetCDNRInvoicesforOutwardSuppliesv17- Query Error : " + sErrDescription);
+                    Focus.Common.DataStructs.FConvert.LogFile(@"Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLGSTR1] GetCDNRInvoicesforOutwardSuppliesv17- Query Error : " + sErrDescription);
                     strError = sErrDescription;
 
                     return null;
@@ -1062,7 +1062,7 @@ namespace DradeVel.BL
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile(@"Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLGSTR1] GetCDNRInvoicesforOutwardSuppliesv17: " + sErrDescription);
+                Focus.Common.DataStructs.FConvert.LogFile(@"Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLGSTR1] GetCDNRInvoicesforOutwardSuppliesv17: " + sErrDescription);
                 strError = ex.Message;
 
                 return null;

@@ -770,7 +770,7 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    Common.DataStructs.FConvert.LogFile("Almeno8GSTBL.log", System.DateTime.Now.ToString() + " [BLGSTR3B] Get3BRule37ReversalToReclaimedCreditNotes - Query Error : " + sError);
+                    Focus.Common.DataStructs.FConvert.LogFile("Almeno8GSTBL.log", System.DateTime.Now.ToString() + " [BLGSTR3B] Get3BRule37ReversalToReclaimedCreditNotes - Query Error : " + sError);
                     strError = sError;
                     return null;
                 }
@@ -778,7 +778,7 @@ namespace DradeVel.BL
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Almeno8GSTBL.log", System.DateTime.Now.ToString() + " [BLGSTR3B] Get3BRule37ReversalToReclaimedCreditNotes : " + ex.Message.ToString());
+                Focus.Common.DataStructs.FConvert.LogFile("Almeno8GSTBL.log", System.DateTime.Now.ToString() + " [BLGSTR3B] Get3BRule37ReversalToReclaimedCreditNotes : " + ex.Message.ToString());
                 strError = ex.Message;
                 return null;
             }

@@ -81,7 +81,7 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLGSTR3B] Get3BRule37ReversalToReclaimedPurCrNoteBalance - Query Error : " + sError);
+                    Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLGSTR3B] Get3BRule37ReversalToReclaimedPurCrNoteBalance - Query Error : " + sError);
                     return null;
                 }
 
@@ -89,7 +89,7 @@ namespace DradeVel.BL
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLGSTR3B] Get3BRule37ReversalToReclaimedPurCrNoteBalance - Query Error : " + ex.Message.ToString());
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLGSTR3B] Get3BRule37ReversalToReclaimedPurCrNoteBalance - Query Error : " + ex.Message.ToString());
                 return null;
             }
         }

@@ -31,7 +31,7 @@ namespace DradeVel.BL
         /// <summary>
         /// Get 3B purchase invoices not paid within 180 days
         /// </summary>
-        public System.Data.DataTable Get3B180DaysNoPaymentPurchases(int iCompId, bool bSubLedger, DradeVel.DataStructs.GSTPreferences objPref, int iVoucherType, string sBType, List<GST.DataStructs.GSTFieldsMapping> lstVMD, string sSEDate, int iTag, int CurSelId, string sCustFilterQry, string sCondition, int iSec, string sTbljoin, string sColumns, string sColumnsGroupBy, int iShippingDetails, int iShippingAddrSeparateMaster, bool bReportUOM, long iMonthEndDate, long iMonthStartDate, ref string strError, bool bValidateGSTIN = false)
+        public System.Data.DataTable Get3B180DaysNoPaymentPurchases(int iCompId, bool bSubLedger, DradeVel.DataStructs.GSTPreferences objPref, int iVoucherType, string sBType, List<DradeVel.DataStructs.GSTFieldsMapping> lstVMD, string sSEDate, int iTag, int CurSelId, string sCustFilterQry, string sCondition, int iSec, string sTbljoin, string sColumns, string sColumnsGroupBy, int iShippingDetails, int iShippingAddrSeparateMaster, bool bReportUOM, long iMonthEndDate, long iMonthStartDate, ref string strError, bool bValidateGSTIN = false)
         {
             try
             {

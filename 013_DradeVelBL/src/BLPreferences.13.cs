@@ -55,14 +55,14 @@ namespace DradeVel.BL
                 {
                     // On a null DataSet, GetData is expected to leave its message in Query, so
                     // that text is logged and passed back through strError.
-                    Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetSectionsData : GetData - " + Query);
+                    Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetSectionsData : GetData - " + Query);
                     strError = Query;
                     return null;
                 }
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetSectionsData : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetSectionsData : " + ex.Message);
                 strError = ex.Message;
                 return null;
             }
@@ -125,7 +125,7 @@ namespace DradeVel.BL
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetVoucherMappingDatabyVtBt : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetVoucherMappingDatabyVtBt : " + ex.Message);
                 strError = ex.Message;
                 return null;
             }
@@ -181,7 +181,7 @@ namespace DradeVel.BL
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetVoucherMappingDatabyVtBt : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetVoucherMappingDatabyVtBt : " + ex.Message);
                 strError = ex.Message;
                 return null;
             }
@@ -244,7 +244,7 @@ namespace DradeVel.BL
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetVoucherMappingDatabyVtBt : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetVoucherMappingDatabyVtBt : " + ex.Message);
                 strError = ex.Message;
                 return null;
             }
@@ -270,7 +270,7 @@ namespace DradeVel.BL
             try
             {
                 string Query = string.Empty;
-                int iYearId = Common.DataStructs.FConvert.GetYearId(iCompanyId);
+                int iYearId = Focus.Common.DataStructs.FConvert.GetYearId(iCompanyId);
                 string strQry = string.Empty;
                 strQry = "SELECT sd.iSDId,sd.iSId,sd.sParameterName,sd.sFocusFieldName,sd.sColumn,sd.sTableName,sd.sTablePkey,sd.sJoinTableName,sd.sJoinPKey,sd.iHBSFM,sd.bCustField FROM cGST_Sections_" + GetiYearID.iYearID.ToString() + " s join  cGST_Sectiondetails_" + iYearId.ToString() + " sd on s.iSId=sd.iSId WHERE s.iVoucherType=" + iVType.ToString() + " and (s.bEWaybill = 1) and (s.iNatureOfDocument <> 2)";
                 // "CNDNSales" is a combined key, not a section name. It widens the filter to both
@@ -310,7 +310,7 @@ namespace DradeVel.BL
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetVoucherMappingDatabyVtBtEINVEWB : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetVoucherMappingDatabyVtBtEINVEWB : " + ex.Message);
                 strError = ex.Message;
                 return null;
             }
@@ -373,7 +373,7 @@ namespace DradeVel.BL
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetVoucherMappingDataByRetrunName : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetVoucherMappingDataByRetrunName : " + ex.Message);
                 strError = ex.Message;
                 return null;
             }
@@ -421,14 +421,14 @@ namespace DradeVel.BL
                 {
                     // The log tag says GetSectionsData, so log entries from this method and from
                     // the purchase-types method share one label.
-                    Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetSectionsData : GetData - " + Query);
+                    Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetSectionsData : GetData - " + Query);
                     strError = Query;
                     return null;
                 }
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetSectionsData : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetSectionsData : " + ex.Message);
                 strError = ex.Message;
                 return null;
             }
@@ -466,14 +466,14 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetGSTR1ReportSectionsData : GetData - " + Query);
+                    Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetGSTR1ReportSectionsData : GetData - " + Query);
                     strError = Query;
                     return null;
                 }
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetGSTR1ReportSectionsData : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetGSTR1ReportSectionsData : " + ex.Message);
                 strError = ex.Message;
                 return null;
             }
@@ -522,7 +522,7 @@ namespace DradeVel.BL
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetSectionsDataforExcelUpload : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetSectionsDataforExcelUpload : " + ex.Message);
                 strError = ex.Message;
                 return null;
             }
@@ -573,7 +573,7 @@ namespace DradeVel.BL
             {
                 // The log tag names GetSectionsDataforExcelUpload, so failures here are logged
                 // under that method's name.
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetSectionsDataforExcelUpload : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetSectionsDataforExcelUpload : " + ex.Message);
                 strError = ex.Message;
                 return null;
             }
@@ -625,7 +625,7 @@ namespace DradeVel.BL
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetSectionsDataforEwayBill : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetSectionsDataforEwayBill : " + ex.Message);
                 strError = ex.Message;
                 return null;
             }
@@ -671,7 +671,7 @@ namespace DradeVel.BL
             {
                 // This reuses the GetSectionsDataforExcelUpload log tag, so entries from both
                 // upload methods look the same.
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetSectionsDataforExcelUpload : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetSectionsDataforExcelUpload : " + ex.Message);
                 strError = ex.Message;
                 return null;
             }

@@ -1,6 +1,7 @@
 using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
 using System;
+using SetLog = TelsaRix.Schema.SetLog;
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;

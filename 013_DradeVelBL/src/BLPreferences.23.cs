@@ -316,7 +316,7 @@ namespace DradeVel.BL
                                     {
                                         // The desktop path posts through the server call, using
                                         // the LogId stored in the WPF application properties.
-                                        Output odj_Output = Conn.Connection.CallServeRequest(ServiceType.Trans, TransMethods.PostVoucher, Trans, Convert.ToInt32(Application.Current.Properties["LogId"]));
+                                        Output odj_Output = Focus.Conn.Connection.CallServeRequest(ServiceType.Trans, TransMethods.PostVoucher, Trans, Convert.ToInt32(Application.Current.Properties["LogId"]));
                                         if (odj_Output != null)
                                         {
                                             objStatus = odj_Output.ReturnData as VoucherPostStatus;
@@ -459,7 +459,7 @@ namespace DradeVel.BL
                                     }
                                     else
                                     {
-                                        Output odj_Output = Conn.Connection.CallServeRequest(ServiceType.Trans, TransMethods.PostVoucher, Trans, Convert.ToInt32(Application.Current.Properties["LogId"]));
+                                        Output odj_Output = Focus.Conn.Connection.CallServeRequest(ServiceType.Trans, TransMethods.PostVoucher, Trans, Convert.ToInt32(Application.Current.Properties["LogId"]));
                                         if (odj_Output != null)
                                         {
                                             objStatus = odj_Output.ReturnData as VoucherPostStatus;

@@ -388,7 +388,7 @@ namespace DradeVel.BL
                             }
                             else
                             {
-                                var objOutput = Connection.CallServeRequest(ServiceType.Transaction, Common.DataStructs.TransMethods.PostVoucher, objPre, Convert.ToInt32(Application.Current.Properties["LogId"]));
+                                var objOutput = Connection.CallServeRequest(ServiceType.Transaction, Focus.Common.DataStructs.TransMethods.PostVoucher, objPre, Convert.ToInt32(Application.Current.Properties["LogId"]));
                                 if (objOutput != null)
                                 {
                                     objSaveStatus = objOutput.ReturnData as VoucherPostStatus;
@@ -534,7 +534,7 @@ namespace DradeVel.BL
                         }
                         else
                         {
-                            var objOutput = Connection.CallServeRequest(ServiceType.Transaction, Common.DataStructs.TransMethods.PostVoucher, objPre, Convert.ToInt32(Application.Current.Properties["LogId"]));
+                            var objOutput = Connection.CallServeRequest(ServiceType.Transaction, Focus.Common.DataStructs.TransMethods.PostVoucher, objPre, Convert.ToInt32(Application.Current.Properties["LogId"]));
                             if (objOutput != null)
                             {
                                 objSaveStatus = objOutput.ReturnData as VoucherPostStatus;

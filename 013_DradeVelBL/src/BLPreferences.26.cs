@@ -312,7 +312,7 @@ namespace DradeVel.BL
                         {
                             // On the client the post goes through the service call. It uses the
                             // log id kept in the WPF application properties.
-                            Common.DataStructs.Output output = Conn.Connection.CallServeRequest(ServiceType.Transaction, TransMethods.PostVoucher, TrAINfo, Convert.ToInt32(Application.Current.Properties["LogId"]));
+                            Focus.Common.DataStructs.Output output = Focus.Conn.Connection.CallServeRequest(ServiceType.Transaction, TransMethods.PostVoucher, TrAINfo, Convert.ToInt32(Application.Current.Properties["LogId"]));
                             if (output != null)
                                 result = output.ReturnData as Transactions.DataStructs.VoucherPostStatus;
                         }
@@ -346,7 +346,7 @@ namespace DradeVel.BL
                         }
                         else //Client
                         {
-                            Common.DataStructs.Output output = Conn.Connection.CallServeRequest(ServiceType.Transaction, TransMethods.DeleteVoucher, iRCMVType, sSelfInvoicePostedVNo, Convert.ToInt32(Application.Current.Properties["LogId"]));
+                            Focus.Common.DataStructs.Output output = Focus.Conn.Connection.CallServeRequest(ServiceType.Transaction, TransMethods.DeleteVoucher, iRCMVType, sSelfInvoicePostedVNo, Convert.ToInt32(Application.Current.Properties["LogId"]));
                             // The client delete reads ReturnData with no null check on output. A
                             // missing reply therefore ends in the catch and a return of 0.
                             voucherDeleteStatus = output.ReturnData as Transactions.DataStructs.VoucherDeleteStatus;

@@ -6,6 +6,7 @@ using Focus.Transactions.BL;
 using Focus.Transactions.DataStructs;
 using FControls;
 using System;
+using SetLog = TelsaRix.Schema.SetLog;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;

@@ -1,4 +1,5 @@
 using System;
+using SetLog = TelsaRix.Schema.SetLog;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;

@@ -26,7 +26,7 @@ namespace DradeVel.BL
             List<VoucherMapping> objs = new List<VoucherMapping>();
             try
             {
-                int iYearId = Common.DataStructs.FConvert.GetYearId(iCompId);
+                int iYearId = Focus.Common.DataStructs.FConvert.GetYearId(iCompId);
 
                 // Table names carry the year id, so the query depends on the year derived from the
                 // company. The inner join drops sections whose voucher type has no voucher

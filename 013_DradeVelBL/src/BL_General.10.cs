@@ -1,4 +1,5 @@
 using System;
+using SetLog = TelsaRix.Schema.SetLog;
 using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
 using Focus.GSTN.API;

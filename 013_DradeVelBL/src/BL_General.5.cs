@@ -4,8 +4,10 @@ using DradeVel.DataStructs;
 using FControls;
 using DradeVel_Table_Fixing.Bill;
 using System;
+using SetLog = TelsaRix.Schema.SetLog;
 using System.Collections.Generic;
 using System.Data;
+using QRCodeBankData = TelbeDex.QRCodeBankData;
 using System.Text;
 using System.Windows;
 

@@ -2,6 +2,7 @@ using FControls;
 using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
 using System;
+using SetLog = TelsaRix.Schema.SetLog;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;

@@ -1,6 +1,7 @@
 using Focus.Common.DataStructs;
 using FControls;
 using System;
+using SetLog = TelsaRix.Schema.SetLog;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Data;
 using FControls;
+using Focus.Common.DataStructs;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -73,7 +74,7 @@ namespace DradeVel.BL
                 // the catch returns 1.
                 if (!String.IsNullOrEmpty(error))
                 {
-                    Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] get_max_id : GetData - " + error);
+                    Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] get_max_id : GetData - " + error);
                 }
                 DataTable dt = ds.Tables[0];
                 if (dt.Rows.Count > 0)
@@ -94,7 +95,7 @@ namespace DradeVel.BL
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] get_max_id : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] get_max_id : " + ex.Message);
                 return 1;
             }
         }
@@ -129,14 +130,14 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] get_max_id1 : GetData - " + error);
+                    Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] get_max_id1 : GetData - " + error);
                     strError = error;
                     return 0;
                 }
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] get_max_id1 : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] get_max_id1 : " + ex.Message);
                 strError = ex.Message.ToString();
                 return 0;
             }
@@ -203,12 +204,12 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] getFieldId : GetData - " + error);
+                    Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] getFieldId : GetData - " + error);
                 }
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] getFieldId : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] getFieldId : " + ex.Message);
             }
             return iFieldId;
         }
@@ -217,9 +218,9 @@ namespace DradeVel.BL
         /// Name holds the caption and Tag holds the field name. The result is an empty list when
         /// nothing matches or GetData fails, and null only when an exception is thrown.
         /// </summary>
-        public List<GST.DataStructs.IDNameTag> GetFieldsId(int iCompId, int iVoucherType, string sFieldNames, int bHeader)
+        public List<DradeVel.DataStructs.IDNameTag> GetFieldsId(int iCompId, int iVoucherType, string sFieldNames, int bHeader)
         {
-            List<GST.DataStructs.IDNameTag> lstIdNameTag = new List<GST.DataStructs.IDNameTag>();
+            List<DradeVel.DataStructs.IDNameTag> lstIdNameTag = new List<DradeVel.DataStructs.IDNameTag>();
             try
             {
                 // The subquery must yield at most one row, because it is compared with "=". The
@@ -236,19 +237,19 @@ namespace DradeVel.BL
                     {
                         for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                         {
-                            lstIdNameTag.Add(new GST.DataStructs.IDNameTag() { Id = Convert.ToInt32(ds.Tables[0].Rows[i]["iFieldId"]), Name = Convert.ToString(ds.Tables[0].Rows[i]["sCaption"]), Tag = Convert.ToString(ds.Tables[0].Rows[i]["sFieldName"]) });
+                            lstIdNameTag.Add(new DradeVel.DataStructs.IDNameTag() { Id = Convert.ToInt32(ds.Tables[0].Rows[i]["iFieldId"]), Name = Convert.ToString(ds.Tables[0].Rows[i]["sCaption"]), Tag = Convert.ToString(ds.Tables[0].Rows[i]["sFieldName"]) });
                         }
                     }
                 }
                 else
                 {
-                    Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] getFieldId : GetData - " + error);
+                    Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] getFieldId : GetData - " + error);
                 }
                 return lstIdNameTag;
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] getFieldId : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] getFieldId : " + ex.Message);
                 return null;
             }
         }
@@ -290,7 +291,7 @@ namespace DradeVel.BL
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] ReturnIDNameFromStrinArray : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] ReturnIDNameFromStrinArray : " + ex.Message);
                 return null;
             }
         }
@@ -325,7 +326,7 @@ namespace DradeVel.BL
         /// error is logged and sVno keeps whatever value it had by then, so callers should set it
         /// before calling.
         /// </summary>
-        public void GetNextVNo(int iCompId, int m_iVoucherType, ref string sVno, bool bRCMReverseCharge = false, GST.DataStructs.TransVoucherW objTrVoucherW = null, string sVoucherPrifix = "")
+        public void GetNextVNo(int iCompId, int m_iVoucherType, ref string sVno, bool bRCMReverseCharge = false, DradeVel.DataStructs.TransVoucherW objTrVoucherW = null, string sVoucherPrifix = "")
         {
             try
             {
@@ -339,13 +340,13 @@ namespace DradeVel.BL
                         // TagValues carries the same stem to the series numbering call in the
                         // no-prefix branch below. The prefix branch computes its own number and
                         // does not use recordNo.
-                        recordNo.TagValues = new Common.DataStructs.IdNamePair[]{new Common.DataStructs.IdNamePair
+                        recordNo.TagValues = new Focus.Common.DataStructs.IdNamePair[]{new Focus.Common.DataStructs.IdNamePair
                     { ID = 0, Name = "RCM-M-" + sVoucherPrifix, Tag = ("RCM-M-" + sVoucherPrifix) }};
                         sRCMPrefix = "RCM-M-" + sVoucherPrifix;
                     }
                     else
                     {
-                        recordNo.TagValues = new Common.DataStructs.IdNamePair[]{new Common.DataStructs.IdNamePair
+                        recordNo.TagValues = new Focus.Common.DataStructs.IdNamePair[]{new Focus.Common.DataStructs.IdNamePair
                     { ID = 0, Name = "RCM-M-", Tag = "RCM-M-" }};
                         sRCMPrefix = "RCM-M-";
                     }
@@ -354,13 +355,13 @@ namespace DradeVel.BL
                 {
                     if (!string.IsNullOrWhiteSpace(sVoucherPrifix))
                     {
-                        recordNo.TagValues = new Common.DataStructs.IdNamePair[]{new Common.DataStructs.IdNamePair
+                        recordNo.TagValues = new Focus.Common.DataStructs.IdNamePair[]{new Focus.Common.DataStructs.IdNamePair
                     { ID = 0, Name = "RCM-D-" + sVoucherPrifix, Tag = ("RCM-D-" + sVoucherPrifix) }};
                         sRCMPrefix = "RCM-D-" + sVoucherPrifix;
                     }
                     else
                     {
-                        recordNo.TagValues = new Common.DataStructs.IdNamePair[]{new Common.DataStructs.IdNamePair
+                        recordNo.TagValues = new Focus.Common.DataStructs.IdNamePair[]{new Focus.Common.DataStructs.IdNamePair
                     { ID = 0, Name = "RCM-D-", Tag = "RCM-D-" }};
                         sRCMPrefix = "RCM-D-";
                     }
@@ -444,8 +445,8 @@ namespace DradeVel.BL
                     }
                     else
                     {
-                        Common.DataStructs.Output outVoucher = Conn.Connection.CallServeRequest(Common.DataStructs.ServiceType.Transaction,
-                                                                       Common.DataStructs.TransMethods.GetNewVoucherNo, m_iVoucherType, recordNo);
+                        Focus.Common.DataStructs.Output outVoucher = Focus.Conn.Connection.CallServeRequest(Focus.Common.DataStructs.ServiceType.Transaction,
+                                                                       Focus.Common.DataStructs.TransMethods.GetNewVoucherNo, m_iVoucherType, recordNo);
                         // When the server returns no data, sVno keeps the value the caller passed
                         // in.
                         if (outVoucher.ReturnData != null) sVno = outVoucher.ReturnData.ToString();
@@ -482,7 +483,7 @@ namespace DradeVel.BL
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetNextVNo : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetNextVNo : " + ex.Message);
             }
         }
 
@@ -511,7 +512,7 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] IsVoucherNoExists : GetData - " + error);
+                    Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] IsVoucherNoExists : GetData - " + error);
                     strErr = error;
                     return false;
                 }
@@ -519,7 +520,7 @@ namespace DradeVel.BL
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] IsVoucherNoExists : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] IsVoucherNoExists : " + ex.Message);
                 return false;
             }
         }
@@ -534,19 +535,19 @@ namespace DradeVel.BL
             Focus.Transactions.DataStructs.Transaction objloadVoucher = new Focus.Transactions.DataStructs.Transaction();
             try
             {
-                Common.DataStructs.Output objLoadV = Conn.Connection.CallServeRequest(Common.DataStructs.ServiceType.Transaction, Common.DataStructs.TransMethods.LoadVoucher,
+                Focus.Common.DataStructs.Output objLoadV = Focus.Conn.Connection.CallServeRequest(Focus.Common.DataStructs.ServiceType.Transaction, Focus.Common.DataStructs.TransMethods.LoadVoucher,
                  iVType, Convert.ToInt64(iHeaderId), Focus.Transactions.DataStructs.LoadTransactionBy.Id, Conn.GlobalPref.CompId,
                     Convert.ToInt32(System.Windows.Application.Current.Properties["LogId"]));
                 if (objLoadV.Message != null)
                 {
-                    Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] LoadVoucher : " + objLoadV.Message);
+                    Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] LoadVoucher : " + objLoadV.Message);
                 }
                 objloadVoucher = objLoadV.ReturnData != null ? (Focus.Transactions.DataStructs.Transaction)objLoadV.ReturnData : null;
                 return objloadVoucher;
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] LoadVoucher : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] LoadVoucher : " + ex.Message);
                 objloadVoucher = null;
                 return null;
             }
@@ -557,7 +558,7 @@ namespace DradeVel.BL
         /// server request otherwise, where the company id comes from the WPF application
         /// properties. It returns null on any exception.
         /// </summary>
-        public Focus.Transactions.DataStructs.Transaction LoadVoucherByVoucherNo(int iVType, string sPostedVoucherNo, GST.DataStructs.TransVoucherW objTrVoucherW = null)
+        public Focus.Transactions.DataStructs.Transaction LoadVoucherByVoucherNo(int iVType, string sPostedVoucherNo, DradeVel.DataStructs.TransVoucherW objTrVoucherW = null)
         {
             Focus.Transactions.DataStructs.Transaction objloadVoucher = new Focus.Transactions.DataStructs.Transaction();
             try
@@ -569,11 +570,11 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    Common.DataStructs.Output objLoadV = Conn.Connection.CallServeRequest(Common.DataStructs.ServiceType.Transaction, Common.DataStructs.TransMethods.LoadVoucherByVoucherNo,
+                    Focus.Common.DataStructs.Output objLoadV = Focus.Conn.Connection.CallServeRequest(Focus.Common.DataStructs.ServiceType.Transaction, Focus.Common.DataStructs.TransMethods.LoadVoucherByVoucherNo,
                         iVType, sPostedVoucherNo, System.Windows.Application.Current.Properties["CompId"]);
                     if (objLoadV.Message != null)
                     {
-                        Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] LoadVoucherByVoucherNo : " + objLoadV.Message);
+                        Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] LoadVoucherByVoucherNo : " + objLoadV.Message);
                     }
                     // A null ReturnData casts to null. Any other type here throws, and the catch
                     // returns null.
@@ -583,7 +584,7 @@ namespace DradeVel.BL
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] LoadVoucherByVoucherNo : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] LoadVoucherByVoucherNo : " + ex.Message);
                 objloadVoucher = null;
                 return null;
             }
@@ -626,7 +627,7 @@ namespace DradeVel.BL
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetHeaderId : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetHeaderId : " + ex.Message);
                 return 0;
             }
         }
@@ -636,9 +637,9 @@ namespace DradeVel.BL
         /// string. Numbers that are not found are simply missing from the list. GetData errors go
         /// to sError, not to strError, which is set only on an exception.
         /// </summary>
-        public List<GST.DataStructs.IDNameTag> GetVoucherHeaderIds(int iCompId, int iVoucherType, string sVoucherNos, ref string strError)
+        public List<DradeVel.DataStructs.IDNameTag> GetVoucherHeaderIds(int iCompId, int iVoucherType, string sVoucherNos, ref string strError)
         {
-            List<GST.DataStructs.IDNameTag> lstIdNameTag = new List<GST.DataStructs.IDNameTag>();
+            List<DradeVel.DataStructs.IDNameTag> lstIdNameTag = new List<DradeVel.DataStructs.IDNameTag>();
             try
             {
                 string strSQL = "select iVoucherType,sVoucherNo,iHeaderId from tCore_Header_" + GetiYearID.iYearID.ToString() + " where iVoucherType= " + iVoucherType.ToString()
@@ -650,7 +651,7 @@ namespace DradeVel.BL
                     {
                         for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                         {
-                            lstIdNameTag.Add(new GST.DataStructs.IDNameTag() { Id = Convert.ToInt32(ds.Tables[0].Rows[i]["iVoucherType"]), Name = Convert.ToString(ds.Tables[0].Rows[i]["sVoucherNo"]), Tag = Convert.ToString(ds.Tables[0].Rows[i]["iHeaderId"]) });
+                            lstIdNameTag.Add(new DradeVel.DataStructs.IDNameTag() { Id = Convert.ToInt32(ds.Tables[0].Rows[i]["iVoucherType"]), Name = Convert.ToString(ds.Tables[0].Rows[i]["sVoucherNo"]), Tag = Convert.ToString(ds.Tables[0].Rows[i]["iHeaderId"]) });
                         }
                     }
                 }
@@ -658,7 +659,7 @@ namespace DradeVel.BL
             catch (Exception ex)
             {
                 strError = ex.Message;
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BL_General] GetVoucherHeaderIds : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BL_General] GetVoucherHeaderIds : " + ex.Message);
             }
             return lstIdNameTag;
         }
@@ -722,7 +723,7 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] CheckVoucherNoIsExist : GetData - " + error);
+                    Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] CheckVoucherNoIsExist : GetData - " + error);
                     strErr = error;
                     return false;
                 }
@@ -730,7 +731,7 @@ namespace DradeVel.BL
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] CheckVoucherNoIsExist : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] CheckVoucherNoIsExist : " + ex.Message);
                 return false;
             }
         }
@@ -744,7 +745,7 @@ namespace DradeVel.BL
             List<IdNamePair> lstVoucherNos = new List<IdNamePair>();
             try
             {
-                int iYearId = Common.DataStructs.FConvert.GetYearId(iCompanyId);
+                int iYearId = Focus.Common.DataStructs.FConvert.GetYearId(iCompanyId);
                 // The ORDER BY casts sVoucherNo to int, so the query fails for any voucher type
                 // whose numbers are not purely numeric. The error is then logged and an empty list
                 // returned.
@@ -775,13 +776,13 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetVoucherNosByVtypeProduct : GetData - " + error);
+                    Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetVoucherNosByVtypeProduct : GetData - " + error);
                     strErr = error;
                 }
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetVoucherNosByVtypeProduct : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetVoucherNosByVtypeProduct : " + ex.Message);
             }
             return lstVoucherNos;
         }
@@ -815,13 +816,13 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] IsVoucherSuspended : GetData - " + error);
+                    Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] IsVoucherSuspended : GetData - " + error);
                     strErr = error;
                 }
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] IsVoucherSuspended : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] IsVoucherSuspended : " + ex.Message);
             }
             return blnIsSuspended;
         }
@@ -835,7 +836,7 @@ namespace DradeVel.BL
             bool iIsUpdateStocksEnabled = false;
             try
             {
-                int iYearId = Common.DataStructs.FConvert.GetYearId(iCompanyId);
+                int iYearId = Focus.Common.DataStructs.FConvert.GetYearId(iCompanyId);
                 string sQ = "select bUpdateStocks from tCore_Header_" + iYearId.ToString() + " where iVoucherType = "
                                     + iVoucherType.ToString() + " and sVoucherNo='" + (sVoucherNo ?? "").Replace("'", "''") + "'";
                 DataSet ds = objBLreg.GetData(sQ, ref error, iCompanyId);
@@ -851,13 +852,13 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] IsUpdateStocksEnabled : GetData - " + error);
+                    Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] IsUpdateStocksEnabled : GetData - " + error);
                     strErr = error;
                 }
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] IsUpdateStocksEnabled : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] IsUpdateStocksEnabled : " + ex.Message);
             }
             return iIsUpdateStocksEnabled;
         }
@@ -883,13 +884,13 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetPostingVoucherType : GetData " + error);
+                    Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetPostingVoucherType : GetData " + error);
                 }
                 return iPostingVoucherType;
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetPostingVoucherType : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetPostingVoucherType : " + ex.Message);
                 return iPostingVoucherType = 0;
             }
         }
@@ -915,12 +916,12 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetVoucherTypebyAbbr : GetData" + error);
+                    Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetVoucherTypebyAbbr : GetData" + error);
                 }
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetVoucherTypebyAbbr : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetVoucherTypebyAbbr : " + ex.Message);
             }
             return iVoucherType;
         }
@@ -945,12 +946,12 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetVoucherTypebyAbbr : GetData" + error);
+                    Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetVoucherTypebyAbbr : GetData" + error);
                 }
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetVoucherTypebyAbbr : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetVoucherTypebyAbbr : " + ex.Message);
             }
             return strVoucherType;
         }
@@ -977,7 +978,7 @@ namespace DradeVel.BL
             }
             catch(Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetTopProductCategory : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetTopProductCategory : " + ex.Message);
             }
             return sProductCategory;
         }

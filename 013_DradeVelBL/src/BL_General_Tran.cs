@@ -51,7 +51,7 @@ namespace DradeVel.BL
                 // The delete goes through the host service rather than SQL, so its own validations
                 // and side effects apply. The LogId application property identifies the session.
                 // If it is missing, Convert.ToInt32(null) yields 0.
-                object objResponse = Conn.Connection.CallServeRequest(ServiceType.LocalService, TransMethods.VoucherDelete, iVoucherType, sVoucherNo, Convert.ToInt32(Application.Current.Properties["LogId"]));
+                object objResponse = Focus.Conn.Connection.CallServeRequest(ServiceType.LocalService, TransMethods.VoucherDelete, iVoucherType, sVoucherNo, Convert.ToInt32(Application.Current.Properties["LogId"]));
                 // The response is cast to Output, and ReturnData to VoucherDeleteStatus. An
                 // unexpected response shape throws here and is reported through strError as a
                 // failure.

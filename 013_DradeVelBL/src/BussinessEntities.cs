@@ -1,4 +1,5 @@
 using System;
+using SetLog = TelsaRix.Schema.SetLog;
 using System.Windows.Input;
 using System.Text.RegularExpressions;
 using System.Windows.Controls;

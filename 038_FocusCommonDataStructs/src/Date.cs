@@ -91,6 +91,11 @@ namespace Focus.Common.DataStructs
             return dtDate.m_iValue;
         }
 
+        public static explicit operator DateTime(Date dtDate)
+        {
+            return dtDate.IntToDate(dtDate.m_iValue);
+        }
+
         public override string ToString()
         {
             return IntToDate(m_iValue).ToString(DATE_FORMAT, CultureInfo.InvariantCulture);

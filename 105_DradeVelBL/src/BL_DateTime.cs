@@ -1,0 +1,73 @@
+using System;
+using System.Globalization;
+using Focus.Common.DataStructs;
+
+namespace DradeVel.BL
+{
+    /// <summary>
+    /// Dates and times of the GST module as the program stores them: a date packed as
+    /// year * 65536 | month * 256 | day (Date), a time as hour * 65536 | minute * 256 | second.
+    /// Texts are read day first ("dd/MM/yyyy", "dd-MM-yyyy") or as "yyyy-MM-dd".
+    /// </summary>
+    public class BL_DateTime
+    {
+        private static readonly string[] DATE_FORMATS = { "dd/MM/yyyy", "dd-MM-yyyy", "d/M/yyyy", "d-M-yyyy", "yyyy-MM-dd", "dd/MM/yyyy HH:mm:ss", "dd-MM-yyyy HH:mm:ss", "yyyy-MM-dd HH:mm:ss" };
+
+        public int DateToInt(Date dtDate)
+        {
+            return (int)dtDate;
+        }
+
+        public int DateToInt(DateTime dtDate)
+        {
+            return Date.DateToInt(dtDate);
+        }
+
+        public int DateTimeToInt(DateTime dtDate)
+        {
+            return Date.DateToInt(dtDate);
+        }
+
+        public Date StringToDate(string sDate)
+        {
+            DateTime dtDate;
+            if (!DateTime.TryParseExact(sDate.Trim(), DATE_FORMATS, CultureInfo.InvariantCulture, DateTimeStyles.None, out dtDate))
+            {
+                dtDate = DateTime.Parse(sDate);
+            }
+            return new Date(Date.DateToInt(dtDate), CalendarType.Gregorian);
+        }
+
+        public int StringToIntDate(string sDate)
+        {
+            return (int)StringToDate(sDate);
+        }
+
+        public Date IntToDate(int iDate)
+        {
+            return new Date(iDate, CalendarType.Gregorian);
+        }
+
+        public DateTime IntToDateTime(int iDate)
+        {
+            return new Date().IntToDate(iDate);
+        }
+
+        public int GetTodayDate()
+        {
+            return Date.DateToInt(DateTime.Today);
+        }
+
+        /// <summary>
+        /// "HH:mm:ss" (or "HH:mm") as the packed int.
+        /// </summary>
+        public int TimeToInt(string sTime)
+        {
+            string[] sParts = sTime.Split(':');
+            int iHour = Convert.ToInt32(sParts[0]);
+            int iMinute = sParts.Length > 1 ? Convert.ToInt32(sParts[1]) : 0;
+            int iSecond = sParts.Length > 2 ? Convert.ToInt32(sParts[2]) : 0;
+            return (iHour << 16) | (iMinute << 8) | iSecond;
+        }
+    }
+}
