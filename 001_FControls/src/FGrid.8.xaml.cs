@@ -84,6 +84,7 @@ namespace FControls
             Children.Add(scrlViewerCalculate);
 
             popupSearch = new FMovingPanel();
+            popupSearch.Content = new FSearchControl();
             Children.Add(popupSearch);
 
             popUpFilter = new Popup();
@@ -645,7 +646,7 @@ namespace FControls
             {
                 switch (outputType)
                 {
-                    case Output.Print:
+                    case Output.Printer:
                         PrintDialog printDialog = new PrintDialog();
                         bool? print = printDialog.ShowDialog();
 

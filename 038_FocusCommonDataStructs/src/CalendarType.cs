@@ -6,6 +6,7 @@ namespace Focus.Common.DataStructs
     public enum CalendarType
     {
         Gregorian,
-        Default
+        Default,
+        BS
     }
 }
