@@ -185,9 +185,10 @@ namespace Focus.Common.DataStructs
 
         /// <summary>
         /// The classes of the sales side: sales order, quotation, indent, kitchen, delivery and
-        /// sales (the sales list of MappingFilter).
+        /// sales (the sales list of MappingFilter), and 0x0B00, the sales class whose stored
+        /// quantities FTransUtils.ProcessAfterLoading keeps.
         /// </summary>
-        private static readonly int[] SALES_CLASSES = { 0x0D00, 0x0700, 0x1600, 0x0A00, 0x1D00, 0x1800 };
+        private static readonly int[] SALES_CLASSES = { 0x0D00, 0x0700, 0x1600, 0x0A00, 0x1D00, 0x1800, 0x0B00 };
 
         /// <summary>
         /// The classes of the inward side: purchase indent, receipt note, material receipt,

@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using Focus.Common.DataStructs;
+using Focus.Pos.BusinessObjects;
+using Focus.RD.DataStructs;
+using Focus.TranSettings.DataStructs;
+using Focus.Transactions.DataStructs;
+using Xunit;
+
+namespace Focus.Tests.DataStructs
+{
+    public class DataStructsTests
+    {
+        private static Transaction LoadedVoucher(int iVoucherType)
+        {
+            Transaction objTrans = new Transaction();
+            objTrans.Header.VoucherType = iVoucherType;
+            TransBody objBody = new TransBody();
+            objBody.Sales = new TransSales { Quantity = 5, BaseQuantity = 5, AlternateQuantity = 5 };
+            objBody.Amounts[0] = 100;
+            objBody.Amounts[1] = 40;
+            objTrans.BodyData = new[] { objBody };
+            return objTrans;
+        }
+
+        [Fact]
+        public void ProcessAfterLoading_SalesVoucherShowsQuantitiesNegatedAndSlot1Flipped()
+        {
+            // 0x1801: a voucher of the sales class 0x1800.
+            Transaction objTrans = FTransUtils.ProcessAfterLoading(LoadedVoucher(0x1801));
+            Assert.Equal(-5m, objTrans.BodyData[0].Sales.Quantity);
+            Assert.Equal(-5m, objTrans.BodyData[0].Sales.BaseQuantity);
+            Assert.Equal(100m, objTrans.BodyData[0].Amounts[0]);
+            Assert.Equal(-40m, objTrans.BodyData[0].Amounts[1]);
+        }
+
+        [Fact]
+        public void ProcessAfterLoading_InwardAndClass0B00KeepQuantities()
+        {
+            // 0x0901: purchase (inward); 0x0B02: the sales class whose quantities stay.
+            Assert.Equal(5m, FTransUtils.ProcessAfterLoading(LoadedVoucher(0x0901)).BodyData[0].Sales.Quantity);
+            Assert.Equal(5m, FTransUtils.ProcessAfterLoading(LoadedVoucher(0x0B02)).BodyData[0].Sales.Quantity);
+        }
+
+        [Fact]
+        public void VoucherClassIsTheHighByte()
+        {
+            Assert.True(FConvert.IsItSales(0x0D17));
+            Assert.False(FConvert.IsItSales(0x0917));
+            Assert.True(FConvert.IsItInwardVoucher(0x0917));
+        }
+
+        [Fact]
+        public void NewHeaderDefaultsToTodayPacked()
+        {
+            DateTime dtToday = DateTime.Today;
+            Assert.Equal((dtToday.Year << 16) | (dtToday.Month << 8) | dtToday.Day, new TransHeader().Date);
+        }
+
+        [Theory]
+        [InlineData(12.37, 0.05, RoundingType.Normal, 12.35)]
+        [InlineData(12.37, 0.05, RoundingType.RoundUp, 12.40)]
+        [InlineData(12.5, 1, RoundingType.Normal, 13)]
+        [InlineData(12.37, 0, RoundingType.RoundUp, 12.37)]
+        public void RoundOffOfDoubles(double dValue, double dStep, RoundingType eType, double dExpected)
+        {
+            Assert.Equal(dExpected, FConvert.RoundOff(dValue, dStep, eType), 9);
+        }
+
+        [Fact]
+        public void InsertCommaGroupsOnlyWhenAsked()
+        {
+            Assert.Equal("1,234,567.50", RDCommon.InsertComma(1234567.5, 2, true));
+            Assert.Equal("1234567.50", RDCommon.InsertComma(1234567.5, 2, false));
+        }
+
+        [Fact]
+        public void PreferenceNeverSetReadsAsOff()
+        {
+            CurrentData objData = CurrentData.Get();
+            Assert.Equal(0, objData.GetPreferenceValue(PreferenceCategories.DisplayDate, 12345));
+            objData.Preferences[PreferenceCategories.DisplayDate] = new Dictionary<int, int> { { 12345, 1 } };
+            Assert.Equal(1, objData.GetPreferenceValue(PreferenceCategories.DisplayDate, 12345));
+            objData.Preferences.Remove(PreferenceCategories.DisplayDate);
+        }
+
+        [Fact]
+        public void PosObjectSetterRaisesPropertyChanged()
+        {
+            SchemesDiscountDefMem objMember = new SchemesDiscountDefMem();
+            List<string> lstChanged = new List<string>();
+            objMember.PropertyChanged += (s, e) => lstChanged.Add(e.PropertyName);
+            objMember.MemberType = 2;
+            Assert.Equal(new[] { "MemberType" }, lstChanged);
+        }
+    }
+}
