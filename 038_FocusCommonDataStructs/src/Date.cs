@@ -60,6 +60,14 @@ namespace Focus.Common.DataStructs
             return new Date(DateToInt(dtDate), m_eCalType);
         }
 
+        /// <summary>
+        /// Today's date.
+        /// </summary>
+        public Date GetToday(CalendarType eCalType)
+        {
+            return new Date(DateToInt(DateTime.Today), eCalType);
+        }
+
         public DateTime IntToDate(int iDate)
         {
             return new DateTime(iDate >> 16, (iDate >> 8) & 0xFF, iDate & 0xFF);

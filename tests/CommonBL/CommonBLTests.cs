@@ -31,5 +31,28 @@ namespace Focus.Tests.CommonBL
             Assert.Equal(string.Empty, objDrive.UploadFileToGoogleDrive("", "a.pdf", "user"));
             Assert.StartsWith("!", objDrive.UploadFileToGoogleDrive("a.pdf", "a.pdf", "user"));
         }
+
+        [Fact]
+        public void MasterTreeJoinsGoBeforeTheWhereClause()
+        {
+            string strQuery = new Utilities().AddJoins("select a.sName from vmCore_Product a where a.iStatus = 0", "vmCore_Product", 75);
+            Assert.Matches(@"^select a\.sName from vmCore_Product a left join mCore_ProductTreeDetails l1 on a\.iParentId = l1\.iMasterId(?s:.*)left join mCore_ProductTreeDetails l6 on l5\.iParentId = l6\.iMasterId and l6\.iTreeId = 0\s*where a\.iStatus = 0$", strQuery);
+        }
+
+        [Fact]
+        public void FavouritesWithoutUserOrVoucherTypeAreRefused()
+        {
+            Utilities objUtilities = new Utilities();
+            Assert.Equal("Invalid input data", objUtilities.SaveUserFavorite(new UserVoucherFavorite { UserId = 1 }, UserFavoriteType.View, 75));
+            Assert.Equal("Invalid input data", objUtilities.UpdateUserFavorite(new UserVoucherFavorite { VoucherType = 5 }, 75));
+        }
+
+        [Fact]
+        public void CompanyListIsEmptyWithTheReasonWhenTheServerCannotBeReached()
+        {
+            string strError = null;
+            Assert.Empty(new Utilities().GetCompanyIdList(ref strError));
+            Assert.False(string.IsNullOrEmpty(strError));
+        }
     }
 }
