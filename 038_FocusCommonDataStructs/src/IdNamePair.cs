@@ -20,6 +20,12 @@ namespace Focus.Common.DataStructs
             Name = name;
         }
 
+        public IdNamePair(int iD, object tag)
+        {
+            ID = iD;
+            Tag = tag;
+        }
+
         public IdNamePair(int iD, string name, object tag)
         {
             ID = iD;

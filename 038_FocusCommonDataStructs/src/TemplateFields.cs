@@ -10,9 +10,18 @@ namespace Focus.Common.DataStructs
     public class TemplateFields
     {
         [DataMember]
+        public int FieldId { get; set; }
+
+        [DataMember]
         public string Name { get; set; }
 
         [DataMember]
-        public object Values { get; set; }
+        public MasterDataType DataType { get; set; }
+
+        [DataMember]
+        public object[] Values { get; set; }
+
+        [DataMember]
+        public int MasterType { get; set; }
     }
 }
