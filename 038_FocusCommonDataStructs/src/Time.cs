@@ -5,38 +5,49 @@ namespace Focus.Common.DataStructs
 {
     /// <summary>
     /// A time of day as the program stores it: one int packed as hour * 65536 | minute * 256 |
-    /// second (as FConvert.IntToStringTime reads it), so that the ints of two times compare as the
-    /// times do.
+    /// second, so that the ints of two times compare as the times do.
     /// </summary>
     [Serializable, DataContract]
     public class Time
     {
+        [DataMember]
+        private int m_iValue;
+
         public Time(int iHour, int iMinute, int iSecond)
         {
-            Value = (iHour << 16) | (iMinute << 8) | iSecond;
+            m_iValue = (iHour << 16) | (iMinute << 8) | iSecond;
+        }
+
+        public Time(DateTime dtTime)
+            : this(dtTime.Hour, dtTime.Minute, dtTime.Second)
+        {
         }
 
         /// <summary>
         /// The packed int of the time.
         /// </summary>
-        [DataMember]
-        public int Value { get; set; }
+        public int Value
+        {
+            get { return m_iValue; }
+            set { m_iValue = value; }
+        }
 
         /// <summary>
         /// The time now, to the second.
         /// </summary>
         public static Time Now
         {
-            get
-            {
-                DateTime dtNow = DateTime.Now;
-                return new Time(dtNow.Hour, dtNow.Minute, dtNow.Second);
-            }
+            get { return new Time(DateTime.Now); }
         }
 
-        public static explicit operator int(Time objTime)
+        public static DateTime IntToTime(int iTime)
         {
-            return objTime.Value;
+            return DateTime.Today.Add(new TimeSpan(iTime >> 16, (iTime >> 8) & 0xFF, iTime & 0xFF));
+        }
+
+        public static explicit operator int(Time tmTime)
+        {
+            return tmTime.m_iValue;
         }
     }
 }
