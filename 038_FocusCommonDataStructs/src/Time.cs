@@ -23,6 +23,23 @@ namespace Focus.Common.DataStructs
         {
         }
 
+        /// <summary>
+        /// The packed int of the time.
+        /// </summary>
+        public int Value
+        {
+            get { return m_iValue; }
+            set { m_iValue = value; }
+        }
+
+        /// <summary>
+        /// The time now, to the second.
+        /// </summary>
+        public static Time Now
+        {
+            get { return new Time(DateTime.Now); }
+        }
+
         public static DateTime IntToTime(int iTime)
         {
             return DateTime.Today.Add(new TimeSpan(iTime >> 16, (iTime >> 8) & 0xFF, iTime & 0xFF));
