@@ -3,28 +3,28 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Almeno.CoreTransaction.DataStructs;
-using Almeno.Common.DataStructs;
+using Focus.CoreTransaction.DataStructs;
+using Focus.Common.DataStructs;
 using FControls;
-using AlmenoWPFControls;
-using Almeno.Conn;
-using Almeno.CoreTransaction.UI.PrintingUI;
+using FocusWPFControls;
+using Focus.Conn;
+using Focus.CoreTransaction.UI.PrintingUI;
 using System.Windows.Data;
 using System.Globalization;
 using System.ServiceModel;
-using Almeno.Export;
+using Focus.Export;
 
-using Almeno.Pos.Conn;
-using Almeno.Pos.Conn.PosService;
-using Almeno.Pos.BusinessObjects;
+using Focus.Pos.Conn;
+using Focus.Pos.Conn.PosService;
+using Focus.Pos.BusinessObjects;
 
-namespace Almeno.CoreTransaction.UI
+namespace Focus.CoreTransaction.UI
 {
     /// <summary>
     /// Interaction logic for wndEODSummary.xaml
     /// </summary>
 
-    public partial class wndEODSummary : AlmenoWindow
+    public partial class wndEODSummary : FocusWindow
     {
         public bool Saved { get; set; }
         public EOD objEod;
@@ -352,7 +352,7 @@ namespace Almeno.CoreTransaction.UI
                         {
                             // The start and end dates are both today in the configured calendar,
                             // so the exported report covers the current day only.
-                            RD.DataStructs.RepRecord objRepRecord = new RD.DataStructs.RepRecord { RowsPerPage = 30, EndingDate = Common.DataStructs.Date.DateToInt((DateTime)new Common.DataStructs.Date().GetToday(GlobalPref.CalenderType)), StartingDate = Common.DataStructs.Date.DateToInt((DateTime)new Common.DataStructs.Date().GetToday(GlobalPref.CalenderType)), ReportId = Convert.ToUInt32(EODReportId), SourceType = Almeno.RD.DataStructs.DataSourceType.Storedproc };
+                            RD.DataStructs.RepRecord objRepRecord = new RD.DataStructs.RepRecord { RowsPerPage = 30, EndingDate = Common.DataStructs.Date.DateToInt((DateTime)new Common.DataStructs.Date().GetToday(GlobalPref.CalenderType)), StartingDate = Common.DataStructs.Date.DateToInt((DateTime)new Common.DataStructs.Date().GetToday(GlobalPref.CalenderType)), ReportId = Convert.ToUInt32(EODReportId), SourceType = Focus.RD.DataStructs.DataSourceType.Storedproc };
                             RD.UI.ExportData ObjExportData = new RD.UI.ExportData(objRepRecord);
                             var strfName = string.Empty;
                             string[] strReturn = (string[])objOutput.ReturnData;

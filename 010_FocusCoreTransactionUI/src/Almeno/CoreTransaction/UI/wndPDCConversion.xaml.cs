@@ -6,14 +6,14 @@ using System.Data;
 using System.Linq;
 using System.Windows;
 using FControls;
-using Almeno.Common.DataStructs;
-using Almeno.CoreTransaction.DataStructs;
-using Almeno.Masters.DataStructs;
-using Almeno.Masters.UI;
-using Almeno.TranSettings.DataStructs;
-using Almeno.Conn;
+using Focus.Common.DataStructs;
+using Focus.CoreTransaction.DataStructs;
+using Focus.Masters.DataStructs;
+using Focus.Masters.UI;
+using Focus.TranSettings.DataStructs;
+using Focus.Conn;
 
-namespace Almeno.CoreTransaction.UI
+namespace Focus.CoreTransaction.UI
 {
     /// <summary>
     /// Interaction logic for wndPDCConversion.xaml
@@ -52,7 +52,7 @@ namespace Almeno.CoreTransaction.UI
                 grdPDC.Columns[5].ReadOnly = chkReassign.IsChecked == false ? true : false;
                 optBank.Visibility = Visibility.Collapsed;
                 lblBank.Visibility = Visibility.Collapsed;
-                dtDate.Almeno();
+                dtDate.Focus();
                 
             }
 
@@ -638,7 +638,7 @@ namespace Almeno.CoreTransaction.UI
 
         public event OnOkClick OnOkClick;
 
-        private void dtDate_LostAlmeno(object sender, RoutedEventArgs e)
+        private void dtDate_LostFocus(object sender, RoutedEventArgs e)
         {
             // The post date follows the conversion date only while Post On is ticked.
             if(chkPostOn.IsChecked == true)

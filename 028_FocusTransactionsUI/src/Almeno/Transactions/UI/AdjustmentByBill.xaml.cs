@@ -2,11 +2,11 @@ using System;
 using System.Windows;
 using System.Linq;
 using FControls;
-using Almeno.Common.DataStructs;
-using Almeno.Transactions.DataStructs;
+using Focus.Common.DataStructs;
+using Focus.Transactions.DataStructs;
 using System.Windows.Media;
 
-namespace Almeno.Transactions.UI
+namespace Focus.Transactions.UI
 {
     public partial class wndAdjustmentByBill : FPopupWindow
     {

@@ -1,4 +1,4 @@
-namespace Almeno.Transactions.UI
+namespace Focus.Transactions.UI
 {
     using System;
     using System.Collections.Generic;
@@ -8,13 +8,13 @@ namespace Almeno.Transactions.UI
     using System.Windows.Data;
     using System.Windows.Media.Imaging;
 
-    using Almeno.RD.DataStructs;
-    using Almeno.Security.DataStructs;
-    using Almeno.Common.DataStructs;
-    using Almeno.Transactions.DataStructs;
-    using Almeno.TranSettings.DataStructs;
+    using Focus.RD.DataStructs;
+    using Focus.Security.DataStructs;
+    using Focus.Common.DataStructs;
+    using Focus.Transactions.DataStructs;
+    using Focus.TranSettings.DataStructs;
 
-    using Almeno.RD;
+    using Focus.RD;
     using TranSettings.UI;
     using System.Threading.Tasks;
     using FControls;
@@ -723,13 +723,13 @@ namespace Almeno.Transactions.UI
             switch (ItemType)
             {
                 case TreeItemType.Folder:
-                    objImg.UriSource = new Uri("pack://application:,,,/Almeno.Printing.UI;component/Resources/Folder.png");
+                    objImg.UriSource = new Uri("pack://application:,,,/Focus.Printing.UI;component/Resources/Folder.png");
                     break;
                 case TreeItemType.Item:
-                    objImg.UriSource = new Uri("pack://application:,,,/Almeno.Printing.UI;component/Resources/DocumentBlue.png");
+                    objImg.UriSource = new Uri("pack://application:,,,/Focus.Printing.UI;component/Resources/DocumentBlue.png");
                     break;
                 case TreeItemType.Function:
-                    objImg.UriSource = new Uri("pack://application:,,,/Almeno.Printing.UI;component/Resources/Functions.png");
+                    objImg.UriSource = new Uri("pack://application:,,,/Focus.Printing.UI;component/Resources/Functions.png");
                     break;
                 default:
                     break;

@@ -7,10 +7,10 @@ using System.Windows.Shapes;
 using System.Collections.Generic;
 using System.Globalization;
 
-using Almeno.Common.DataStructs;
-using Almeno.Transactions.DataStructs;
+using Focus.Common.DataStructs;
+using Focus.Transactions.DataStructs;
 
-namespace Almeno.Transactions.UI
+namespace Focus.Transactions.UI
 {
     public partial class PostingDetailsPopup : Grid
     {

@@ -1,13 +1,13 @@
-using Almeno.Common.DataStructs;
-using Almeno.TranSettings.DataStructs;
-using Almeno.Transactions.DataStructs;
+using Focus.Common.DataStructs;
+using Focus.TranSettings.DataStructs;
+using Focus.Transactions.DataStructs;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Almeno.Transactions.UI
+namespace Focus.Transactions.UI
 {
     /// <summary>
     /// Interaction logic for wndStockReservation.xaml
@@ -185,7 +185,7 @@ namespace Almeno.Transactions.UI
                         // Object.ToString returns the type name, so this skips entries that are
                         // the plain base type. Only StockReservationList entries carry a stock
                         // list to copy from.
-                        if (arrRes[iIndex1].ToString() != "Almeno.Transactions.DataStructs.Reservations" && ((StockReservationList)arrRes[iIndex1]).StockList.Where(p => p.VoucherNo == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].VoucherNo && p.InvTagId == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].InvTagId && p.FullFillTransId == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].FullFillTransId && p.DocumentId == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].DocumentId).Count() > 0)
+                        if (arrRes[iIndex1].ToString() != "Focus.Transactions.DataStructs.Reservations" && ((StockReservationList)arrRes[iIndex1]).StockList.Where(p => p.VoucherNo == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].VoucherNo && p.InvTagId == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].InvTagId && p.FullFillTransId == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].FullFillTransId && p.DocumentId == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].DocumentId).Count() > 0)
                         {
                             decimal dReserveQty = ((StockReservationList)arrRes[iIndex1]).StockList.Where(p => p.VoucherNo == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].VoucherNo && p.InvTagId == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].InvTagId && p.FullFillTransId == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].FullFillTransId).First().ReserveQty;
                             decimal dReleaseQty = ((StockReservationList)arrRes[iIndex1]).StockList.Where(p => p.VoucherNo == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].VoucherNo && p.InvTagId == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].InvTagId && p.FullFillTransId == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].FullFillTransId).First().ReleasedQty;

@@ -2,12 +2,12 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Almeno.Common;
-using Almeno.Common.UI;
-using Almeno.TranSettings.DataStructs;
+using Focus.Common;
+using Focus.Common.UI;
+using Focus.TranSettings.DataStructs;
 using System.Windows.Controls.Primitives;
 
-namespace Almeno.Transactions.UI
+namespace Focus.Transactions.UI
 {
     public partial class grdSkidDefiniton : Grid
     {
@@ -38,16 +38,16 @@ namespace Almeno.Transactions.UI
                 EnableRePrintChecked(sender, e);
         }
 
-        public delegate void OnTextBoxLostAlmeno(object sender, RoutedEventArgs e);
-        public event OnTextBoxLostAlmeno TextBoxLostAlmeno;
+        public delegate void OnTextBoxLostFocus(object sender, RoutedEventArgs e);
+        public event OnTextBoxLostFocus TextBoxLostFocus;
 
         /// <summary>
         /// The text box, not this panel, is passed on as the sender.
         /// </summary>
-        private void txtPrefix_LostAlmeno(object sender, RoutedEventArgs e)
+        private void txtPrefix_LostFocus(object sender, RoutedEventArgs e)
         {
-            if (TextBoxLostAlmeno != null)
-                TextBoxLostAlmeno(sender, e);
+            if (TextBoxLostFocus != null)
+                TextBoxLostFocus(sender, e);
         }
 
         public delegate void OnTextBoxPreviewTextInput(object sender, TextCompositionEventArgs e);

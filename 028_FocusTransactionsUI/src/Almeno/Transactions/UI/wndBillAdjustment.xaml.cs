@@ -6,13 +6,13 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Threading;
 using FControls;
-using Almeno.Common.Extensions;
-using Almeno.Common.DataStructs;
-using Almeno.Common;
-using Almeno.Transactions.DataStructs;
-using Almeno.Data.Configuration;
+using Focus.Common.Extensions;
+using Focus.Common.DataStructs;
+using Focus.Common;
+using Focus.Transactions.DataStructs;
+using Focus.Data.Configuration;
 
-namespace Almeno.Transactions.UI
+namespace Focus.Transactions.UI
 {
     /// <summary>
     /// Interaction logic for wndBillAdjustment.xaml

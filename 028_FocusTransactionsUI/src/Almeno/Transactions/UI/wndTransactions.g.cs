@@ -3,55 +3,55 @@
 using System;
 using System.Linq;
 
-namespace Almeno.Transactions.UI {
-    public partial class wndTransactions : System.Windows.Controls.Grid, Almeno.Common.DataStructs.ITabMdi, Almeno.Common.DataStructs.ITabClose {
-        private void DisplayHeader(Almeno.Transactions.DataStructs.TransHeader objHeader, Almeno.Common.DataStructs.IdNamePair[] arrHeaderExtra, Almeno.Common.DataStructs.IdNamePair[] arrDocs) {
+namespace Focus.Transactions.UI {
+    public partial class wndTransactions : System.Windows.Controls.Grid, Focus.Common.DataStructs.ITabMdi, Focus.Common.DataStructs.ITabClose {
+        private void DisplayHeader(Focus.Transactions.DataStructs.TransHeader objHeader, Focus.Common.DataStructs.IdNamePair[] arrHeaderExtra, Focus.Common.DataStructs.IdNamePair[] arrDocs) {
             System.Collections.Generic.List<string> lstEmptyFields = new System.Collections.Generic.List<string>();
             for (int i = m_lstHeaderFields[0].FieldId == 2 ? 1 : 0; i < m_lstHeaderFields.Count; i++) {
                 try {
-                    switch ((Almeno.Common.DataStructs.MasterDataType)m_lstHeaderFields[i].DataTypeId) {
-                        case Almeno.Common.DataStructs.MasterDataType.Document:
-                        case Almeno.Common.DataStructs.MasterDataType.Image:
+                    switch ((Focus.Common.DataStructs.MasterDataType)m_lstHeaderFields[i].DataTypeId) {
+                        case Focus.Common.DataStructs.MasterDataType.Document:
+                        case Focus.Common.DataStructs.MasterDataType.Image:
                             if (arrDocs != null && arrDocs.Length > 0) {
-                                Almeno.Common.DataStructs.IdNamePair[] arrSource = arrDocs.Where(x => ((int)(x.Tag as Almeno.Common.DataStructs.IdNamePair).Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                Focus.Common.DataStructs.IdNamePair[] arrSource = arrDocs.Where(x => ((int)(x.Tag as Focus.Common.DataStructs.IdNamePair).Tag == m_lstHeaderFields[i].FieldId)).ToArray();
                                 if (arrSource.Length > 0) {
-                                    (m_lstHeaderFields[i].Control as FControls.FDocumentControl).DocName = (arrSource[0].Tag as Almeno.Common.DataStructs.IdNamePair).Name;
-                                    (m_lstHeaderFields[i].Control as FControls.FDocumentControl).ByteSource = (arrSource[0].Tag as Almeno.Common.DataStructs.IdNamePair).Tag as byte[];
+                                    (m_lstHeaderFields[i].Control as FControls.FDocumentControl).DocName = (arrSource[0].Tag as Focus.Common.DataStructs.IdNamePair).Name;
+                                    (m_lstHeaderFields[i].Control as FControls.FDocumentControl).ByteSource = (arrSource[0].Tag as Focus.Common.DataStructs.IdNamePair).Tag as byte[];
                                 }
                             }
                             break;
-                        case Almeno.Common.DataStructs.MasterDataType.CheckBox:
+                        case Focus.Common.DataStructs.MasterDataType.CheckBox:
                             if (m_lstHeaderFields[i].FieldId == 20)
                                 (m_lstHeaderFields[i].Control as System.Windows.Controls.CheckBox).IsChecked = objHeader.Flags.UpdateInv;
                             else if (m_lstHeaderFields[i].FieldId == 21)
                                 (m_lstHeaderFields[i].Control as System.Windows.Controls.CheckBox).IsChecked = objHeader.Flags.PostCashEntry;
                             else if ((m_lstHeaderFields[i].FieldId & 0x4000000) > 0 && arrHeaderExtra != null && arrHeaderExtra.Length > 0) {
-                                Almeno.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
                                 if (arrSource.Length > 0) {
                                     string strObj = arrSource[0].Tag.ToString();
                                     (m_lstHeaderFields[i].Control as System.Windows.Controls.CheckBox).IsChecked = !string.IsNullOrEmpty(strObj) && (bool)arrSource[0].Tag;
                                 }
                             }
                             break;
-                        case Almeno.Common.DataStructs.MasterDataType.Date:
+                        case Focus.Common.DataStructs.MasterDataType.Date:
                             if (arrHeaderExtra != null && arrHeaderExtra.Length > 0) {
-                                Almeno.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
                                 if (arrSource.Length > 0
                                     && string.IsNullOrEmpty(arrSource[0].Tag.ToString())) {
-                                    int iToday = new Almeno.Common.DataStructs.Date().GetToday(GlobalPref.CalType).Value;
+                                    int iToday = new Focus.Common.DataStructs.Date().GetToday(GlobalPref.CalType).Value;
                                     iToday.ToString();
                                     lstEmptyFields.Add(m_lstHeaderFields[i].Label.Content.ToString());
                                 }
                             }
                             break;
-                        case Almeno.Common.DataStructs.MasterDataType.DateTime:
+                        case Focus.Common.DataStructs.MasterDataType.DateTime:
                             if ((m_lstHeaderFields[i].FieldId & 0x4000000) > 0) {
                                 if (arrHeaderExtra != null && arrHeaderExtra.Length > 0) {
-                                    Almeno.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
                                     if (arrSource.Length > 0) {
                                         string strObj = arrSource[0].Tag.ToString();
                                         if (string.IsNullOrEmpty(strObj)) {
-                                            int iToday = new Almeno.Common.DataStructs.Date().GetToday(GlobalPref.CalType).Value;
+                                            int iToday = new Focus.Common.DataStructs.Date().GetToday(GlobalPref.CalType).Value;
                                             strObj = iToday.ToString();
                                             lstEmptyFields.Add(m_lstHeaderFields[i].Label.Content.ToString());
                                         }
@@ -65,13 +65,13 @@ namespace Almeno.Transactions.UI {
                             }
 
                             break;
-                        case Almeno.Common.DataStructs.MasterDataType.Time:
+                        case Focus.Common.DataStructs.MasterDataType.Time:
                             if ((m_lstHeaderFields[i].FieldId & 0x4000000) > 0 && arrHeaderExtra != null && arrHeaderExtra.Length > 0) {
-                                Almeno.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
                                 if (arrSource.Length > 0) {
                                     string strObj = arrSource[0].Tag.ToString();
                                     if (string.IsNullOrEmpty(strObj)) {
-                                        int iNow = global::Almeno.Common.DataStructs.Time.Now.Value;
+                                        int iNow = global::Focus.Common.DataStructs.Time.Now.Value;
                                         strObj = iNow.ToString();
                                         lstEmptyFields.Add(m_lstHeaderFields[i].Label.Content.ToString());
                                     }
@@ -80,7 +80,7 @@ namespace Almeno.Transactions.UI {
                             }
 
                             break;
-                        case Almeno.Common.DataStructs.MasterDataType.Search:
+                        case Focus.Common.DataStructs.MasterDataType.Search:
                             string filter = (m_lstHeaderFields[i].Control as FControls.FOptionControl).ExtraFilter;
                             if (m_bPasteFromClipboard && m_lstHeaderFields[i].MasterTypeId > 0) {
                                 (m_lstHeaderFields[i].Control as FControls.FOptionControl).ExtraFilter = "a.iStatus not in (1,5)";
@@ -109,7 +109,7 @@ namespace Almeno.Transactions.UI {
                                     || (m_lstHeaderFields[i].Control as FControls.FOptionControl).SelectedID <= 0) {
                                     int iProdTag = 0;
                                     for (int k = m_objTrans.BodyData.Length - 1; k >= 0; k--) {
-                                        if (m_objTrans.BodyData[k].RowType == Almeno.Transactions.DataStructs._RowType.Account) {
+                                        if (m_objTrans.BodyData[k].RowType == Focus.Transactions.DataStructs._RowType.Account) {
                                             iProdTag = m_objTrans.BodyData[k].InvTag;
                                             break;
                                         }
@@ -155,18 +155,18 @@ namespace Almeno.Transactions.UI {
                                         (m_lstHeaderFields[i].Control as FControls.FOptionControl).SelectedID = m_objTrans.BodyData[0].InvTag;
                                     }
                                 } else {
-                                    Almeno.Common.DataStructs.IdNamePair[] arrSource = m_objTrans.BodyData[0].Tags.Where(x => ((int)x.ID == m_lstHeaderFields[i].FieldId)).ToArray();
+                                    Focus.Common.DataStructs.IdNamePair[] arrSource = m_objTrans.BodyData[0].Tags.Where(x => ((int)x.ID == m_lstHeaderFields[i].FieldId)).ToArray();
                                     (m_lstHeaderFields[i].Control as FControls.FOptionControl).SelectedID = arrSource.Length > 0 ? (int)arrSource[0].Tag : 0;
                                 }
                             } else if ((m_lstHeaderFields[i].FieldId & 0x4000000) > 0 && arrHeaderExtra != null && arrHeaderExtra.Length > 0) {
                                 if (m_bPasteFromClipboard) {
-                                    Almeno.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
                                     if (arrSource.Length > 0) {
                                         (m_lstHeaderFields[i].Control as FControls.FOptionControl).SelectedID =
                                             string.IsNullOrEmpty(arrSource[0].Tag.ToString()) ? -1 : Convert.ToInt32(arrSource[0].Tag);
                                     }
                                 } else {
-                                    Almeno.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
                                     if (arrSource.Length > 0) {
                                         string strObj = arrSource[0].Tag.ToString();
                                         if (string.IsNullOrEmpty(strObj)) {
@@ -180,7 +180,7 @@ namespace Almeno.Transactions.UI {
                             optGeneric_SelectedIDChanged(m_lstHeaderFields[i].Control as FControls.FOptionControl, null);
                             optGeneric_Leave(m_lstHeaderFields[i].Control as FControls.FOptionControl, null);
                             break;
-                        case Almeno.Common.DataStructs.MasterDataType.Master:
+                        case Focus.Common.DataStructs.MasterDataType.Master:
                             if (arrHeaderExtra != null && arrHeaderExtra.Length > 0) {
                                 if (m_bLinkLoading || m_bLoading || m_bPasteFromClipboard) {
                                 if (m_lstHeaderFields[i].FilterCriteria != null && m_lstHeaderFields[i].FilterCriteria.Length > 0) {
@@ -188,8 +188,8 @@ namespace Almeno.Transactions.UI {
                                     int _iOperator = m_lstHeaderFields[i].FilterCriteria[0].OperatorID;
                                     strFilter += "=";
                                     if (m_lstHeaderFields[i].FilterCriteria[0].CompareWith == 1) {
-                                        Almeno.Common.DataStructs.IdNamePair[] _arrControl = new Almeno.Common.DataStructs.IdNamePair[1];
-                                        _arrControl[0] = new Almeno.Common.DataStructs.IdNamePair();
+                                        Focus.Common.DataStructs.IdNamePair[] _arrControl = new Focus.Common.DataStructs.IdNamePair[1];
+                                        _arrControl[0] = new Focus.Common.DataStructs.IdNamePair();
                                         _arrControl[0].ID = m_lstHeaderFields[i].FilterCriteria[0].FilterFieldID;
                                         GetFieldValues(ref _arrControl, false, true);
                                         if (_arrControl[0].Tag != null) {
@@ -201,13 +201,13 @@ namespace Almeno.Transactions.UI {
                                 }
 
                                 if (m_bPasteFromClipboard) {
-                                    Almeno.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
                                     if (arrSource.Length > 0) {
                                         (m_lstHeaderFields[i].Control as FControls.FOptionControl).SelectedID =
                                             string.IsNullOrEmpty(arrSource[0].Tag.ToString()) ? -1 : Convert.ToInt32(arrSource[0].Tag);
                                     }
                                 } else {
-                                    Almeno.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
                                     if (arrSource.Length > 0) {
                                         (m_lstHeaderFields[i].Control as FControls.FOptionControl).SelectedID =
                                             string.IsNullOrEmpty(arrSource[0].Tag.ToString()) ? -1 : Convert.ToInt32(arrSource[0].Tag);
@@ -218,19 +218,19 @@ namespace Almeno.Transactions.UI {
                             }
 
                             break;
-                        case Almeno.Common.DataStructs.MasterDataType.Enum:
+                        case Focus.Common.DataStructs.MasterDataType.Enum:
                             if (m_lstHeaderFields[i].FieldId == 31) {
                                 (m_lstHeaderFields[i].Control as FControls.FComboBox).SelectedValue =
                                     m_objTrans.BodyData[0].Sales.Quantity < 0 ? 0 : 1;
                             } else if (arrHeaderExtra != null && arrHeaderExtra.Length > 0) {
                                 if (m_bPasteFromClipboard) {
-                                    Almeno.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
                                     if (arrSource.Length > 0) {
                                         (m_lstHeaderFields[i].Control as FControls.FComboBox).SelectedValue =
                                             string.IsNullOrEmpty(arrSource[0].Tag.ToString()) ? -1 : Convert.ToInt32(arrSource[0].Tag);
                                     }
                                 } else {
-                                    Almeno.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
                                     if (arrSource.Length > 0) {
                                         (m_lstHeaderFields[i].Control as FControls.FComboBox).SelectedValue =
                                             string.IsNullOrEmpty(arrSource[0].Tag.ToString()) ? -1 : Convert.ToInt32(arrSource[0].Tag);
@@ -241,15 +241,15 @@ namespace Almeno.Transactions.UI {
                             }
 
                             break;
-                        case Almeno.Common.DataStructs.MasterDataType.ComboBox:
+                        case Focus.Common.DataStructs.MasterDataType.ComboBox:
                             if (arrHeaderExtra != null && arrHeaderExtra.Length > 0) {
                                 if (m_bPasteFromClipboard) {
-                                    Almeno.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
                                     if (arrSource.Length > 0) {
                                         (m_lstHeaderFields[i].Control as FControls.FComboBox).SelectedValue = arrSource[0].Tag.ToString();
                                     }
                                 } else {
-                                    Almeno.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
                                     if (arrSource.Length > 0) {
                                         if (string.IsNullOrEmpty(arrSource[0].Tag.ToString())) {
                                             (m_lstHeaderFields[i].Control as FControls.FComboBox).SelectedValue = -1;
@@ -274,7 +274,7 @@ namespace Almeno.Transactions.UI {
                                 (m_lstHeaderFields[i].Control as FControls.FTextBox).FText = m_objTrans.Header.ProductionSize.ToString();
                             } else if ((m_lstHeaderFields[i].FieldId & 0x4000000) > 0) {
                                 if (arrHeaderExtra != null && arrHeaderExtra.Length > 0) {
-                                    Almeno.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
                                     if (arrSource.Length > 0) {
                                         if (m_lstHeaderFields[i].FieldBehaviour == 1) {
                                             (m_lstHeaderFields[i].Control as FControls.FPasswordBox).Text = arrSource[0].Tag.ToString();

@@ -10,21 +10,21 @@ using System.Security.Cryptography.X509Certificates;
 
 using FControls;
 
-using Almeno.Printing.UI;
-using Almeno.Masters.UI;
-using Almeno.TranSettings.UI;
-using Almeno.Common.UI;
-using Almeno.Export;
+using Focus.Printing.UI;
+using Focus.Masters.UI;
+using Focus.TranSettings.UI;
+using Focus.Common.UI;
+using Focus.Export;
 
-namespace Almeno.Transactions.UI
+namespace Focus.Transactions.UI
 {
-    using Masters = Almeno.Masters.DataStructs;
-    using Common = Almeno.Common.DataStructs;
-    using Transactions = Almeno.Transactions.DataStructs;
-    using Settings = Almeno.TranSettings.DataStructs;
-    using Security = Almeno.Security.DataStructs;
-    using Reports = Almeno.RD.DataStructs;
-    using MRP = Almeno.MRP.DataStructs;
+    using Masters = Focus.Masters.DataStructs;
+    using Common = Focus.Common.DataStructs;
+    using Transactions = Focus.Transactions.DataStructs;
+    using Settings = Focus.TranSettings.DataStructs;
+    using Security = Focus.Security.DataStructs;
+    using Reports = Focus.RD.DataStructs;
+    using MRP = Focus.MRP.DataStructs;
 
     /// <summary>
     /// Interaction logic for wndTransactions.xaml
@@ -142,7 +142,7 @@ namespace Almeno.Transactions.UI
                 if (m_objTrans.Header.Flags.AlreadyLoaded || m_objTrans.Header.Flags.WMSAllocated)
                 {
                     if (m_objTrans.Header.Flags.AlreadyLoaded)
-                        FMessageBox.Show(GlobalPref.GetResourceValueResx("msgAlreadyLoaded"), GlobalPref.GetResourceValueResx("Almeno9"), MessageBoxButton.OK, MessageBoxImage.Warning);
+                        FMessageBox.Show(GlobalPref.GetResourceValueResx("msgAlreadyLoaded"), GlobalPref.GetResourceValueResx("Focus9"), MessageBoxButton.OK, MessageBoxImage.Warning);
                     rbnTrans.DisableButton("btn_Save");
                     rbnTrans.DisableButton("btn_SaveVersion");
                     rbnTrans.DisableButton("btn_Suspend");

@@ -1,7 +1,7 @@
-namespace Almeno.Transactions.UI.VoucherPopups
+namespace Focus.Transactions.UI.VoucherPopups
 {
-	using Almeno.Pos.BusinessObjects;
-	using Almeno.Transactions.DataStructs;
+	using Focus.Pos.BusinessObjects;
+	using Focus.Transactions.DataStructs;
 	using System;
 	using System.Linq;
 
@@ -32,7 +32,7 @@ namespace Almeno.Transactions.UI.VoucherPopups
 							// A plain Reservations object keeps the default ToString, which
 							// returns its full type name. This check skips those entries, so only
 							// bin-based lists reach the BinReservationList casts below.
-							if (arrRes[i].ToString() != "Almeno.Transactions.DataStructs.Reservations")
+							if (arrRes[i].ToString() != "Focus.Transactions.DataStructs.Reservations")
 							{
 								// The quantities are copied only when an entry in arrRes matches
 								// on every key, including DocumentId. Bins with no match keep
