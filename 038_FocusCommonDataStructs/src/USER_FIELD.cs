@@ -1,26 +1,31 @@
 namespace Focus.Common.DataStructs
 {
+    /// <summary>
+    /// Ids of the user fields of a print template, in bands: 0-5 the current user, 10-14 the next
+    /// authoriser, 20-26 the authorising user, 30-31 creator and modifier
+    /// (TransactionPrintCommon.GetUserSpecificFields).
+    /// </summary>
     public enum USER_FIELD
     {
-        NEXT_USER_NAME,
-        AUTH_USER_NAME,
-        CREATED_SIGNATURE,
-        LOGIN_NAME,
-        MOBILE_NO,
-        PHONE_NO,
-        EMAIL_ID,
-        SIGNATURE,
-        EMPLOYEE_ID,
-        NEXT_MOBILE_NO,
-        NEXT_PHONE_NO,
-        NEXT_EMAIL_ID,
-        NEXT_SIGNATURE,
-        AUTH_MOBILE_NO,
-        AUTH_PHONE_NO,
-        AUTH_EMAIL_ID,
-        AUTH_SIGNATURE,
-        AUTH_BY,
-        AUTH_REMARKS,
-        MODIFIED_SIGNATURE
+        LOGIN_NAME = 0,
+        MOBILE_NO = 1,
+        PHONE_NO = 2,
+        EMAIL_ID = 3,
+        SIGNATURE = 4,
+        EMPLOYEE_ID = 5,
+        NEXT_USER_NAME = 10,
+        NEXT_MOBILE_NO = 11,
+        NEXT_PHONE_NO = 12,
+        NEXT_EMAIL_ID = 13,
+        NEXT_SIGNATURE = 14,
+        AUTH_USER_NAME = 20,
+        AUTH_MOBILE_NO = 21,
+        AUTH_PHONE_NO = 22,
+        AUTH_EMAIL_ID = 23,
+        AUTH_SIGNATURE = 24,
+        AUTH_BY = 25,
+        AUTH_REMARKS = 26,
+        CREATED_SIGNATURE = 30,
+        MODIFIED_SIGNATURE = 31
     }
 }

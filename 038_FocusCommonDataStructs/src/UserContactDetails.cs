@@ -22,7 +22,7 @@ namespace Focus.Common.DataStructs
         public string PhoneNumber { get; set; }
 
         [DataMember]
-        public int EmailId { get; set; }
+        public string EmailId { get; set; }
 
         [DataMember]
         public string Signature { get; set; }
