@@ -68,6 +68,16 @@ namespace Focus.Tests.DataStructs
         }
 
         [Fact]
+        public void AgeingSlabFieldsTakeTheCallersLabels()
+        {
+            IdNamePair[] arrFields = new TransactionPrintCommon().GetMiscFields(new[] { "0-30", "30", "31-60", "60" });
+            Assert.Equal("0-30", Array.Find(arrFields, p => p.ID == 30).Name);
+            Assert.Equal("31-60", Array.Find(arrFields, p => p.ID == 31).Name);
+            Assert.Null(Array.Find(arrFields, p => p.ID == 32));
+            Assert.Equal("> 60", Array.Find(arrFields, p => p.ID == 40).Name);
+        }
+
+        [Fact]
         public void InsertCommaGroupsOnlyWhenAsked()
         {
             Assert.Equal("1,234,567.50", RDCommon.InsertComma(1234567.5, 2, true));
