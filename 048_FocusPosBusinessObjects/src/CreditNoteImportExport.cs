@@ -1,0 +1,10 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Focus.Pos.BusinessObjects
+{
+    [Serializable, DataContract]
+    public class CreditNoteImportExport : ImportExportBase
+    {
+    }
+}
