@@ -7,33 +7,33 @@ namespace Focus.Common.DataStructs
     public class AccountAgeingDetails
     {
         [DataMember]
-        public string Slab1 { get; set; }
+        public decimal Slab1 { get; set; }
 
         [DataMember]
-        public string Slab2 { get; set; }
+        public decimal Slab2 { get; set; }
 
         [DataMember]
-        public string Slab3 { get; set; }
+        public decimal Slab3 { get; set; }
 
         [DataMember]
-        public string Slab4 { get; set; }
+        public decimal Slab4 { get; set; }
 
         [DataMember]
-        public string Slab5 { get; set; }
+        public decimal Slab5 { get; set; }
 
         [DataMember]
-        public string Slab6 { get; set; }
+        public decimal Slab6 { get; set; }
 
         [DataMember]
-        public string Slab7 { get; set; }
+        public decimal Slab7 { get; set; }
 
         [DataMember]
-        public string GreterThanLastSlab { get; set; }
+        public decimal GreterThanLastSlab { get; set; }
 
         [DataMember]
         public string MonthlySlab { get; set; }
 
         [DataMember]
-        public string Balance { get; set; }
+        public decimal Balance { get; set; }
     }
 }
