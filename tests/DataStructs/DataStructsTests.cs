@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using DravaTra.DataStructs;
 using Focus.Common.DataStructs;
 using Focus.Pos.BusinessObjects;
 using Focus.RD.DataStructs;
@@ -75,6 +76,20 @@ namespace Focus.Tests.DataStructs
             Assert.Equal("31-60", Array.Find(arrFields, p => p.ID == 31).Name);
             Assert.Null(Array.Find(arrFields, p => p.ID == 32));
             Assert.Equal("> 60", Array.Find(arrFields, p => p.ID == 40).Name);
+        }
+
+        [Fact]
+        public void AllocationsSortByTheirFirstStart()
+        {
+            Func<long, AllocationData> alloc = lStart =>
+            {
+                AllocationData obj = new AllocationData();
+                obj.arrTimeData.Add(new TimeData { dtStart = new FDateTime(lStart, CalendarType.Gregorian) });
+                return obj;
+            };
+            AllocationData[] arrData = { alloc(300), alloc(100), alloc(200) };
+            Array.Sort(arrData);
+            Assert.Equal(new long[] { 100, 200, 300 }, Array.ConvertAll(arrData, p => p.arrTimeData[0].dtStart.Value));
         }
 
         [Fact]
