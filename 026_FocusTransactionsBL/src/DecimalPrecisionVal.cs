@@ -20,7 +20,7 @@ namespace Focus.Transactions.BL
         /// <returns></returns>
         public static string GetConversionStringValueWithNoOfDecimal(decimal dValue, RoundingType RoundingType)
         {
-            FConvert.RoundOff(dValue, 10, RoundingType).ToString();
+            dValue = FConvert.RoundOff(dValue, 10, RoundingType);
             int i = 10;
             // The "f" format pads or cuts to exactly ten decimals, so 1.5 becomes "1.5000000000".
             return string.Format("{0:f" + i + "}", dValue);
@@ -50,7 +50,7 @@ namespace Focus.Transactions.BL
         /// <returns></returns>
         public static string  GetDecimalStringValueWithNoOfDecimal(decimal dValue, decimal GeneralRoundOff, RoundingType RoundingType, int NoofDecimals)
         {
-            FConvert.RoundOff(dValue, GeneralRoundOff, RoundingType).ToString();
+            dValue = FConvert.RoundOff(dValue, GeneralRoundOff, RoundingType);
             int i = NoofDecimals;
             // The number of decimals comes from the caller, so 1.5 with NoofDecimals 2 gives
             // "1.50".

@@ -136,6 +136,18 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// Rounds an amount to iNumPlaces decimal places (a step of 10 to the power of minus
+        /// iNumPlaces) the way roundingType says.
+        /// </summary>
+        public static decimal RoundOff(decimal dValue, int iNumPlaces, RoundingType roundingType)
+        {
+            decimal dRoundOffTo = 1m;
+            for (int i = 0; i < iNumPlaces; i++)
+                dRoundOffTo /= 10m;
+            return RoundOff(dValue, dRoundOffTo, roundingType);
+        }
+
+        /// <summary>
         /// A time packed as hour * 65536 | minute * 256 | second, shown as "HH:mm".
         /// </summary>
         public static string IntToStringTime(int iTime)
