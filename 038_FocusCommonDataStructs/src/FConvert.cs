@@ -3,6 +3,7 @@ using System.Configuration;
 using System.Globalization;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Xml.Serialization;
 
 namespace Focus.Common.DataStructs
 {
@@ -60,14 +61,16 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
-        /// Joins the items of a list kept in one string (column lists, selected rows).
+        /// Joins the items of a list kept in one string (column lists, selected rows, the fields
+        /// of an option row). The same tab as SPLIT_CHAR: callers test a value for SEPARATOR and
+        /// then split it on SPLIT_CHAR, and the option search splits its rows on '\t'.
         /// </summary>
-        public const string SEPARATOR = ",";
+        public const string SEPARATOR = "\t";
 
         /// <summary>
-        /// Splits the values packed into one string (captions, search text).
+        /// Splits the values packed into one string (captions, search text, option rows).
         /// </summary>
-        public const char SPLIT_CHAR = '|';
+        public const char SPLIT_CHAR = '\t';
 
         public static byte[] ObjectToByteArray(object obj)
         {
@@ -116,6 +119,36 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// The user's favorites, kept in UserFavorites.xml in the user's application data folder;
+        /// null while none were written.
+        /// </summary>
+        public static UserFavorites ReadFavorites()
+        {
+            string strPath = FavoritesPath();
+            if (!File.Exists(strPath))
+                return null;
+            using (FileStream stream = File.OpenRead(strPath))
+            {
+                return (UserFavorites)new XmlSerializer(typeof(UserFavorites)).Deserialize(stream);
+            }
+        }
+
+        public static void WriteFavorites(UserFavorites objFavorites)
+        {
+            string strPath = FavoritesPath();
+            Directory.CreateDirectory(Path.GetDirectoryName(strPath));
+            using (FileStream stream = File.Create(strPath))
+            {
+                new XmlSerializer(typeof(UserFavorites)).Serialize(stream, objFavorites);
+            }
+        }
+
+        private static string FavoritesPath()
+        {
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Focus", "UserFavorites.xml");
+        }
+
+        /// <summary>
         /// Rounds an amount to a multiple of the step dRoundOffTo: up, down, or to the nearest
         /// multiple (Normal and RoundNearest; halves go away from zero). A step of 0 leaves the
         /// amount as it is.
@@ -153,6 +186,60 @@ namespace Focus.Common.DataStructs
         public static string IntToStringTime(int iTime)
         {
             return string.Format("{0:00}:{1:00}", iTime >> 16, (iTime >> 8) & 0xFF);
+        }
+    
+
+        /// <summary>
+        /// The voucher class is the high byte of a voucher type (VoucherType &amp; 0xFF00); the low
+        /// byte numbers the voucher types of one class.
+        /// </summary>
+        private const int VOUCHER_CLASS_MASK = 0xFF00;
+
+        /// <summary>
+        /// The classes of the sales side: sales order, quotation, indent, kitchen, delivery and
+        /// sales (the sales list of MappingFilter).
+        /// </summary>
+        private static readonly int[] SALES_CLASSES = { 0x0D00, 0x0700, 0x1600, 0x0A00, 0x1D00, 0x1800 };
+
+        /// <summary>
+        /// The classes of the inward side: purchase indent, receipt note, material receipt,
+        /// purchase, kitchen and debit note (the purchase list of MappingFilter).
+        /// </summary>
+        private static readonly int[] INWARD_CLASSES = { 0x0300, 0x1900, 0x2000, 0x0900, 0x0A00, 0x0500 };
+
+        /// <summary>
+        /// The classes of stock transfers and of vouchers whose amounts are stored negated. The
+        /// source names no voucher class as either, so none is counted yet.
+        /// </summary>
+        private static readonly int[] TRANSFER_CLASSES = { };
+        private static readonly int[] NEGATIVE_CLASSES = { };
+
+        public static bool IsItSales(int iVoucherType)
+        {
+            return Array.IndexOf(SALES_CLASSES, iVoucherType & VOUCHER_CLASS_MASK) >= 0;
+        }
+
+        public static bool IsItInwardVoucher(int iVoucherType)
+        {
+            return Array.IndexOf(INWARD_CLASSES, iVoucherType & VOUCHER_CLASS_MASK) >= 0;
+        }
+
+        public static bool IsItTransfer(int iVoucherType)
+        {
+            return Array.IndexOf(TRANSFER_CLASSES, iVoucherType & VOUCHER_CLASS_MASK) >= 0;
+        }
+
+        public static bool IsItNegative(int iVoucherType)
+        {
+            return Array.IndexOf(NEGATIVE_CLASSES, iVoucherType & VOUCHER_CLASS_MASK) >= 0;
+        }
+
+        /// <summary>
+        /// RoundOff for amounts held as double.
+        /// </summary>
+        public static double RoundOff(double dValue, double dRoundOffTo, RoundingType eRoundingType)
+        {
+            return (double)RoundOff((decimal)dValue, (decimal)dRoundOffTo, eRoundingType);
         }
     }
 }

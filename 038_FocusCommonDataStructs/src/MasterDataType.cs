@@ -48,6 +48,21 @@ namespace Focus.Common.DataStructs
         Year,
         YesAndNo,
         mdtDateTime,
-        mdtNumeric
+        mdtNumeric,
+        STRING,
+        FREIGHTVALUE,
+        Fixed,
+        INT,
+        Amount,
+        YesNo,
+        ACCOUNT,
+        CalendarDate,
+        External,
+        Image,
+        CalendarTime,
+        INT32,
+        BLOB,
+        Key,
+        CalendarDateTime
     }
 }
