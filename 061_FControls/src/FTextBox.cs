@@ -51,6 +51,15 @@ namespace FControls
         public double MaxValue { get; set; }
         public bool IsMandatory { get; set; }
 
+        /// <summary>
+        /// The entered text as the screens read and set it (the watermark is drawn behind, never in it).
+        /// </summary>
+        public string FText
+        {
+            get { return Text; }
+            set { Text = value; }
+        }
+
         public string WaterMarkText
         {
             get { return m_strWaterMark; }

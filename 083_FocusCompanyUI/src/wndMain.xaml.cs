@@ -26,6 +26,10 @@ namespace Focus.Company.UI
             // 028_FocusTransactionsUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cancel Cheque", () => new Focus.Transactions.UI.wndCancelCheque()),
             new KeyValuePair<string, Func<FrameworkElement>>("Document History", () => new Focus.Transactions.UI.wndDocumentHistory()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Link Document", () => new Focus.Transactions.UI.wndLinkDocument()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Voucher Date Range", () => new Focus.Transactions.UI.wndDateRange()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Voucher Remarks", () => new Focus.Transactions.UI.VoucherPopups.wndRemarks()),
+            new KeyValuePair<string, Func<FrameworkElement>>("BOM Input", () => new Focus.Transactions.UI.VoucherPopups.wndBOMInput()),
             // 010_FocusCoreTransactionUI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),
         };
