@@ -22,6 +22,15 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// The moment packed as the Date int (year * 65536 | month * 256 | day) in the high 32 bits
+        /// and the time (hour * 65536 | minute * 256 | second) in the low 32 bits.
+        /// </summary>
+        public FDateTime(DateTime dtValue, CalendarType eCalType)
+            : this(((long)Date.DateToInt(dtValue) << 32) | (long)((dtValue.Hour << 16) | (dtValue.Minute << 8) | dtValue.Second), eCalType)
+        {
+        }
+
+        /// <summary>
         /// The stored long; two values compare as the moments do.
         /// </summary>
         public long Value
