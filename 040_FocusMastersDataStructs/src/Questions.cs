@@ -1,0 +1,6 @@
+namespace Focus.Masters.DataStructs
+{
+    public class Questions
+    {
+    }
+}
