@@ -1,6 +1,0 @@
-namespace Focus.Masters.DataStructs
-{
-    public class Questions
-    {
-    }
-}
