@@ -4,7 +4,6 @@ using Focus.Common.BL;
 using Focus.Common.DataStructs;
 using Focus.CreditManagement.DataStructs;
 using Focus.DatabaseFactory;
-using Focus.DataExchange;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System;
 using System.Collections.Generic;

@@ -114,8 +114,8 @@ namespace Focus.CreditManagement.BL
                 {
                     iErrorNo = -1;
                     strErrorMsg = objException.ToString();
-                    // If Open or BeginTransaction throws, dbTransaction is still null here.
-                    dbTransaction.Rollback();
+                    if (dbTransaction != null)
+                        dbTransaction.Rollback();
                 }
                 finally
                 {

@@ -7,6 +7,12 @@ namespace Focus.Common.DataStructs
     /// </summary>
     public enum AuditActionType
     {
-        Create
+        Create,
+        /// <summary>Starts an entry: the same as Create (UpdateLog adds the row).</summary>
+        Start = Create,
+        End,
+        /// <summary>Starts an entry as well (the same as Create).</summary>
+        Insert = Create,
+        Save
     }
 }

@@ -15,6 +15,10 @@ namespace Focus.Common.DataStructs
         [DataMember]
         private CalendarType m_eCalType;
 
+        public FDateTime()
+        {
+        }
+
         public FDateTime(long lValue, CalendarType eCalType)
         {
             m_lValue = lValue;
@@ -28,6 +32,15 @@ namespace Focus.Common.DataStructs
         {
             get { return m_lValue; }
             set { m_lValue = value; }
+        }
+
+        /// <summary>
+        /// Now as a stored date-time: today's date (Date) in the high 32 bits, the time of day
+        /// (Time) in the low ones.
+        /// </summary>
+        public long NowLong(CalendarType eCalType)
+        {
+            return ((long)new Date().GetToday(eCalType).Value << 32) | (uint)Time.Now.Value;
         }
     }
 }

@@ -7,5 +7,14 @@ namespace Focus.Common.DataStructs
     /// </summary>
     public enum LogActions
     {
+        CommonActions,
+        View,
+        ViewVouchers,
+        ViewTemplates,
+        DeleteReminder,
+        ProcessStarted,
+        ProcessEnded,
+        FetchContrainerDetails,
+        DeleteGridDetails
     }
 }

@@ -7,5 +7,6 @@ namespace Focus.Common.DataStructs
     /// </summary>
     public enum MenuTypes
     {
+        CreditManagement
     }
 }
