@@ -15,10 +15,23 @@ namespace Focus.Common.DataStructs
         [DataMember]
         private CalendarType m_eCalType;
 
+        public FDateTime()
+        {
+        }
+
         public FDateTime(long lValue, CalendarType eCalType)
         {
             m_lValue = lValue;
             m_eCalType = eCalType;
+        }
+
+        /// <summary>
+        /// The moment packed as the Date int (year * 65536 | month * 256 | day) in the high 32 bits
+        /// and the time (hour * 65536 | minute * 256 | second) in the low 32 bits.
+        /// </summary>
+        public FDateTime(DateTime dtValue, CalendarType eCalType)
+            : this(((long)Date.DateToInt(dtValue) << 32) | (long)((dtValue.Hour << 16) | (dtValue.Minute << 8) | dtValue.Second), eCalType)
+        {
         }
 
         /// <summary>
@@ -28,6 +41,15 @@ namespace Focus.Common.DataStructs
         {
             get { return m_lValue; }
             set { m_lValue = value; }
+        }
+
+        /// <summary>
+        /// Now as a stored date-time: today's date (Date) in the high 32 bits, the time of day
+        /// (Time) in the low ones.
+        /// </summary>
+        public long NowLong(CalendarType eCalType)
+        {
+            return ((long)new Date().GetToday(eCalType).Value << 32) | (uint)Time.Now.Value;
         }
     }
 }
