@@ -73,7 +73,7 @@ namespace FControls
                     catch (Exception ex)
                     {
                         General.TraceError(ex.Message);
-                        AdvaMsgBox.FMessageBox.Show("Id's of datasource should be unique", "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
+                        FMessageBox.Show("Id's of datasource should be unique", "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
                         return;
                     }
 
@@ -84,7 +84,7 @@ namespace FControls
                     catch (Exception ex)
                     {
                         General.TraceError(ex.Message);
-                        AdvaMsgBox.FMessageBox.Show("Field names of datasource should be unique", "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
+                        FMessageBox.Show("Field names of datasource should be unique", "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
                         return;
                     }
 
@@ -92,7 +92,7 @@ namespace FControls
                     {
                         if (m_arrGetDataSource[i].TextboxSettings == null)
                         {
-                            AdvaMsgBox.FMessageBox.Show("You did not provide text box type", "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
+                            FMessageBox.Show("You did not provide text box type", "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
                             m_arrGetDataSource = null;
                             return;
                         }
@@ -101,7 +101,7 @@ namespace FControls
                     {
                         if (m_arrGetDataSource[i].ComboBoxSettings == null)
                         {
-                            AdvaMsgBox.FMessageBox.Show("You did not provide settings for combo box", "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
+                            FMessageBox.Show("You did not provide settings for combo box", "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
                             m_arrGetDataSource = null;
                             return;
                         }
@@ -110,7 +110,7 @@ namespace FControls
                     {
                         if (m_arrGetDataSource[i].OptionControlSettings == null)
                         {
-                            AdvaMsgBox.FMessageBox.Show("You did not provide settings for option control", "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
+                            FMessageBox.Show("You did not provide settings for option control", "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
                             m_arrGetDataSource = null;
                             return;
                         }
@@ -567,7 +567,7 @@ namespace FControls
                     strCompareText = obj.iValue.ToString();
                     return true;
                 }
-                else if (SelectedField.ControlType == FilterClass.FilterControlType.DateControl)
+                else if (SelectedField.ControlType == FilterClass.FilterControlType.DatePicker)
                 {
                     strCompareText = obj.iValue.ToString();
                     return true;
@@ -729,7 +729,7 @@ namespace FControls
                     {
                         AddDefaultFilter(SelectedField, Conjunction, FieldHeader, QueryOperator, QueryCompareWith, QueryCompareValue, Convert.ToInt32(objQuery.CompareValue), null);
                     }
-                    else if (SelectedField.ControlType == FilterClass.FilterControlType.DateControl)
+                    else if (SelectedField.ControlType == FilterClass.FilterControlType.DatePicker)
                     {
                         AddDefaultFilter(SelectedField, Conjunction, FieldHeader, QueryOperator, QueryCompareWith, QueryCompareValue, Convert.ToInt32(objQuery.CompareValue), null);
                     }
@@ -842,7 +842,7 @@ namespace FControls
                         }
                         return true;
                     }
-                    else if (SelectedField.ControlType == FilterClass.FilterControlType.DateControl)
+                    else if (SelectedField.ControlType == FilterClass.FilterControlType.DatePicker)
                     {
                         strCompareValue = new Date(Convert.ToInt32(strValue), GlobalPref.CalType).ToString();
                         return true;
@@ -1787,7 +1787,7 @@ Convert.ToInt32(strComText);
             }
             catch (Exception ex)
             {
-                AdvaMsgBox.FMessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
+                FMessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
             }
         }
         #endregion
@@ -1832,7 +1832,7 @@ Convert.ToInt32(strComText);
             }
             catch (Exception ex)
             {
-                AdvaMsgBox.FMessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
+                FMessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
             }
         }
         #endregion
@@ -1864,7 +1864,7 @@ Convert.ToInt32(strComText);
             }
             catch (Exception ex)
             {
-                AdvaMsgBox.FMessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
+                FMessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
             }
         }
         #endregion

@@ -436,7 +436,7 @@ namespace FControls
                 {
                     AddDefaultFilter(fld, strConjunction, filedname, strOperator, strCompareWith, strCompareValue, Convert.ToInt32(objQuery.CompareValue), null);
                 }
-                else if (fld1.ControlType == FilterControlType.DateControl)
+                else if (fld1.ControlType == FilterControlType.DatePicker)
                 {
                     AddDefaultFilter(fld, strConjunction, filedname, strOperator, strCompareWith, strCompareValue, Convert.ToInt32(objQuery.CompareValue), null);
                 }
@@ -777,7 +777,7 @@ namespace FControls
                     strCompareText = obj.iValue.ToString();
                     return true;
                 }
-                else if (SelectedField.ControlType == FilterControlType.DateControl)
+                else if (SelectedField.ControlType == FilterControlType.DatePicker)
                 {
                     strCompareText = obj.iValue.ToString();
                     return true;
@@ -886,7 +886,7 @@ namespace FControls
                         }
                         return true;
                     }
-                    else if (fld1.ControlType == FilterControlType.DateControl) //Date Control
+                    else if (fld1.ControlType == FilterControlType.DatePicker) //Date Control
                     {
                         strCompareValue = new Date(Convert.ToInt32(strValue), GlobalPref.CalType).ToString();
                         return true;

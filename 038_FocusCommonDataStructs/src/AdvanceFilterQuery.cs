@@ -40,6 +40,6 @@ namespace Focus.Common.DataStructs
         public MasterDataType iValueType { get; set; }
 
         [DataMember]
-        public RowGroupingData TreeData { get; set; }
+        public TreeHierarchyDetails TreeData { get; set; }
     }
 }

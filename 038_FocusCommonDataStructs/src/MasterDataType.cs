@@ -63,6 +63,16 @@ namespace Focus.Common.DataStructs
         INT32,
         BLOB,
         Key,
-        CalendarDateTime
+        CalendarDateTime,
+        Varchar,
+        Float,
+        Double,
+        Percent,
+        Object,
+        Empty,
+        Local,
+        Procedure,
+        DbControl,
+        NewDB
     }
 }

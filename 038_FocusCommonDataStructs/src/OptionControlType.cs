@@ -39,6 +39,12 @@ namespace Focus.Common.DataStructs
         Tooltip,
         Unit,
         VendorMaster,
-        WorkflowObject
+        WorkflowObject,
+        GROUP,
+        User,
+        Location,
+        Regional,
+        POST,
+        DataView
     }
 }

@@ -14,6 +14,11 @@ namespace FControls.CommonService
         {
         }
 
+        public OptionServiceClient(string endpointConfigurationName, string remoteAddress)
+            : base(endpointConfigurationName, remoteAddress)
+        {
+        }
+
         public OptionServiceClient(Binding binding, EndpointAddress remoteAddress)
             : base(binding, remoteAddress)
         {
