@@ -15,6 +15,7 @@ using System.Windows.Interop;
 using System.Reflection;
 using System.ServiceModel;
 using Focus.Common.DataStructs;
+using WelneTor;
 
 namespace FControls
 {

@@ -19,6 +19,11 @@ namespace Focus.Common.DataStructs
         {
         }
 
+        public FDateTime(CalendarType eCalType)
+        {
+            m_eCalType = eCalType;
+        }
+
         public FDateTime(long lValue, CalendarType eCalType)
         {
             m_lValue = lValue;
@@ -50,6 +55,28 @@ namespace Focus.Common.DataStructs
         public long NowLong(CalendarType eCalType)
         {
             return ((long)new Date().GetToday(eCalType).Value << 32) | (uint)Time.Now.Value;
+        }
+
+        /// <summary>
+        /// Now, in the given calendar.
+        /// </summary>
+        public FDateTime NowFDateTime(CalendarType eCalType)
+        {
+            return new FDateTime(NowLong(eCalType), eCalType);
+        }
+
+        /// <summary>
+        /// The moment a stored long (Date int in the high 32 bits, Time int in the low ones) stands for.
+        /// </summary>
+        public DateTime IntToDateTime(long lValue)
+        {
+            int iTime = (int)(lValue & 0xFFFFFFFF);
+            return new Date().IntToDate((int)(lValue >> 32)).Add(new TimeSpan(iTime >> 16, (iTime >> 8) & 0xFF, iTime & 0xFF));
+        }
+
+        public override string ToString()
+        {
+            return IntToDateTime(m_lValue).ToString("dd/MM/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }

@@ -15,5 +15,11 @@ namespace Focus.Common.DataStructs
         /// </summary>
         [DataMember]
         public int NumericSeparator { get; set; }
+
+        /// <summary>
+        /// Status messages are shown in the alert popup rather than in the status bar.
+        /// </summary>
+        [DataMember]
+        public bool IsShowStatusMessageInAlert { get; set; }
     }
 }
