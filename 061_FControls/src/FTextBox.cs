@@ -19,7 +19,9 @@ namespace FControls
         {
             Normal,
             Integer,
-            Decimal
+            Decimal,
+            /// <summary>A number box: takes a number with up to DecimalPrecision decimals, as Decimal does.</summary>
+            NumBox
         }
 
         public enum FCharCasing
