@@ -324,7 +324,7 @@ namespace DradeVel.BL
                 //for windows
                 Output _Output = Connection.CallServeRequest(ServiceType.Masters, new object[]
                     {
-                        Common.DataStructs.MastersMethods.GetMasterHeaderBodyFields, iMasterType, false, iCompanyId
+                        Focus.Common.DataStructs.MastersMethods.GetMasterHeaderBodyFields, iMasterType, false, iCompanyId
                     });
                 if (_Output.Message == string.Empty)
                     if (_Output.ReturnData != null)
@@ -469,15 +469,6 @@ namespace DradeVel.BL
             return gstFields;
         }
 
-        /// <summary>
-        /// Escape a text value for use inside a quoted SQL literal
-        /// </summary>
-        /// <param name="value"></param>
-        /// <returns></returns>
-        private static string SqlText(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
         #endregion "EInvoice"
     }
 }
