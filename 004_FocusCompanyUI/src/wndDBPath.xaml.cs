@@ -37,12 +37,12 @@ namespace Focus.Company.UI
         {
             if (txtDBPath.Text.Trim().Length == 0)
             {
-                FMessageBox.Show(GlobalPref.GetResourceValueResx("AGK_EnterDatabasepath"));
+                FMessageBox.Show(FControls.GlobalPref.GetResourceValueResx("AGK_EnterDatabasepath"));
                 return;
             }
             // The trimmed path is sent; a null response closes the window without touching
             // StrErrorMsg.
-            Output objResp = Connection.CallServeRequest(ServiceType.CompanyMethods, CompanyMethods.CompanyDbPath, txtDBPath.Text.Trim()) as Output;
+            Output objResp = Connection.CallServeRequest(ServiceType.Company, CompanyMethods.CompanyDbPath, txtDBPath.Text.Trim()) as Output;
             if (objResp != null)
             {
                 StrErrorMsg = objResp.Message;

@@ -7,7 +7,6 @@ using System.Windows.Automation.Peers;
 using FControls;
 using Focus.Common.DataStructs;
 using Focus.Company.UI.Utilites;
-using Focus.DataManagement.UI;
 
 namespace Focus.Company.UI
 {

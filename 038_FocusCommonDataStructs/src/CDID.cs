@@ -6,5 +6,10 @@ namespace Focus.Common.DataStructs
     [Serializable, DataContract]
     public class CDID
     {
+        [DataMember]
+        public string CDIDValue { get; set; }
+
+        [DataMember]
+        public Date Expiry { get; set; }
     }
 }

@@ -8,5 +8,8 @@ namespace Focus.Common.DataStructs
     {
         [DataMember]
         public object ReturnData { get; set; }
+
+        [DataMember]
+        public string Message { get; set; }
     }
 }

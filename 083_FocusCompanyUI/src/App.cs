@@ -16,6 +16,7 @@ namespace Focus.Company.UI
             foreach (string strKey in ConfigurationManager.AppSettings)
                 Properties[strKey] = ConfigurationManager.AppSettings[strKey];
             Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("/Focus.Company.UI;component/Messages.xaml", UriKind.Relative) });
+            Resources["Resource"] = new ResourceStrings();
             base.OnStartup(e);
         }
     }
