@@ -19,7 +19,9 @@ namespace FControls
         {
             Normal,
             Integer,
-            Decimal
+            Decimal,
+            /// <summary>A number box: takes a number with up to DecimalPrecision decimals, as Decimal does.</summary>
+            NumBox
         }
 
         public enum FCharCasing
@@ -50,6 +52,15 @@ namespace FControls
         public double MinValue { get; set; }
         public double MaxValue { get; set; }
         public bool IsMandatory { get; set; }
+
+        /// <summary>
+        /// The entered text as the screens read and set it (the watermark is drawn behind, never in it).
+        /// </summary>
+        public string FText
+        {
+            get { return Text; }
+            set { Text = value; }
+        }
 
         public string WaterMarkText
         {
