@@ -16,7 +16,7 @@ namespace Focus.Common.DataStructs
         public int FieldOrder { get; set; }
 
         [DataMember]
-        public int Category { get; set; }
+        public short Category { get; set; }
 
         [DataMember]
         public bool Body { get; set; }

@@ -33,7 +33,8 @@ namespace FControls
         /// <summary>
         /// Builds the grid for the bound source (DataSource/Source, or the array source): the
         /// columns and their editors, one default-height row per record under the header row, the
-        /// cell values, the sizes and the totals, and draws it.
+        /// cell values, the tree order (when a tree column and ParentColumn/ChildColumn are set),
+        /// the sizes and the totals, and draws it.
         /// </summary>
         private void BindDataGrid()
         {
@@ -64,6 +65,12 @@ namespace FControls
                 else if (m_bShowCalculateGrid)
                 {
                     AddNumericTotal();
+                }
+
+                // A tree column with its parent and child columns lays the rows out as a tree.
+                if (m_iTreeColumnIndex > -1 && ParentColumn != null && ChildColumn != null && GridRows > 0)
+                {
+                    FilterTreeData();
                 }
 
                 GetTotalColumnWidth();

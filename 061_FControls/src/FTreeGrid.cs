@@ -1,9 +1,0 @@
-using System.Windows;
-using System.Windows.Controls;
-
-namespace FControls
-{
-    public class FTreeGrid : TreeView
-    {
-    }
-}
