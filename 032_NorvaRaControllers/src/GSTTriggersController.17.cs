@@ -5,7 +5,7 @@ namespace NorvaRa.Controllers
     /// <summary>
     /// Action methods here only return views; no model is passed.
     /// </summary>
-    public class GSTTriggersController : Controller
+    public partial class GSTTriggersController : Controller
     {
         // GET: GSTTriggers
         public ActionResult ReverseChargeExceed()

@@ -1,0 +1,67 @@
+#!/usr/bin/env bash
+# The web part (029's transaction services, 032's GST controllers): builds the site folder and serves it
+# with Mono's FastCGI server behind nginx, both on 127.0.0.1.
+#   ./web.sh start   build the site into $SITE and start both (nginx on 127.0.0.1:$PORT)
+#   ./web.sh stop    stop the two servers that start began
+#   ./web.sh check   start, request a GST controller action, stop; fails unless the action answered
+set -eu
+cd "$(dirname "$0")"
+ROOT=$(pwd)
+SITE=${SITE:-$ROOT/.web/site}
+RUN=${RUN:-$ROOT/.web/run}
+PORT=${PORT:-8014}
+FCGI_PORT=${FCGI_PORT:-9014}
+PKG=${NUGET_PACKAGES:-$HOME/.nuget/packages}
+
+build() {
+  dotnet build 032_NorvaRaControllers/NorvaRa.Controllers.csproj -v q -nologo -clp:ErrorsOnly
+  rm -rf "$SITE" && mkdir -p "$SITE/bin" "$RUN"
+  cp 125_WebSite/Web.config 125_WebSite/Global.asax "$SITE/"
+  cp 032_NorvaRaControllers/bin/Debug/net48/*.dll "$SITE/bin/"
+  cp "$PKG"/microsoft.aspnet.mvc/5.2.6/lib/net45/System.Web.Mvc.dll \
+     "$PKG"/microsoft.aspnet.webpages/3.2.6/lib/net45/System.Web.WebPages*.dll \
+     "$PKG"/microsoft.aspnet.webpages/3.2.6/lib/net45/System.Web.Helpers.dll \
+     "$PKG"/microsoft.aspnet.razor/3.2.6/lib/net45/System.Web.Razor.dll "$SITE/bin/"
+  sed -e "s|@RUN@|$RUN|g" -e "s|@SITE@|$SITE|g" -e "s|@PORT@|$PORT|g" -e "s|@FCGI_PORT@|$FCGI_PORT|g" \
+      125_WebSite/nginx.conf > "$RUN/nginx.conf"
+}
+
+start() {
+  build
+  fastcgi-mono-server4 /applications=/:"$SITE"/ /socket=tcp:127.0.0.1:$FCGI_PORT >"$RUN/fastcgi.log" 2>&1 &
+  echo $! > "$RUN/fastcgi.pid"
+  for _ in $(seq 1 60); do
+    (echo >/dev/tcp/127.0.0.1/$FCGI_PORT) 2>/dev/null && break
+    sleep 1
+  done
+  nginx -p "$RUN" -c "$RUN/nginx.conf"
+  echo "site on http://127.0.0.1:$PORT/ (folder $SITE)"
+}
+
+stop() {
+  [ -f "$RUN/nginx.pid" ] && kill "$(cat "$RUN/nginx.pid")" 2>/dev/null || true
+  [ -f "$RUN/fastcgi.pid" ] && kill "$(cat "$RUN/fastcgi.pid")" 2>/dev/null || true
+  rm -f "$RUN/nginx.pid" "$RUN/fastcgi.pid"
+}
+
+# Requests one URL (bounded) and checks that the answer holds the given text.
+expect() {
+  local body
+  body=$(curl -s --max-time 60 "http://127.0.0.1:$PORT$1" || true)
+  if printf '%s' "$body" | grep -qF "$2"; then echo "ok: $1"; else echo "FAILED: $1"; printf '%s\n' "$body" | head -20; return 1; fi
+}
+
+check() {
+  start
+  trap stop EXIT
+  # GSTTriggersController.ReverseChargeExceed (032) returns its view; the part ships no views, so
+  # MVC answers that the view the action asked for was not found.
+  expect /GSTTriggers/ReverseChargeExceed "~/Views/GSTTriggers/ReverseChargeExceed.cshtml"
+}
+
+case "${1:-start}" in
+  start) start ;;
+  stop) stop ;;
+  check) check ;;
+  *) echo "usage: $0 start|stop|check" >&2; exit 2 ;;
+esac
