@@ -14,7 +14,6 @@ namespace Focus.QC.BL
     using Focus.Common.DataStructs;
     using Focus.Common.Constants;
     using Focus.Common.BL;
-    using Focus.Validation;
     #endregion
 
     public partial class QCSettings

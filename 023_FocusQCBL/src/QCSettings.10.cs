@@ -11,7 +11,7 @@ using System.Data.Common;
 
 namespace Focus.QC.BL
 {
-    public class QCSettings
+    public partial class QCSettings
     {
      
         /// <summary>

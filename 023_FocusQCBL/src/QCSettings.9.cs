@@ -7,8 +7,6 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 
 using Approval = Focus.RD.DataStructs;
 using Focus.QC.DataStructs;
-using Transaction = Focus.QC.DataStructs.QCTransaction;
-using Masters = Focus.QC.DataStructs.QCMasters;
 using Focus.TranSettings.BL;
 using Focus.Common.BL;
 using FocusCommon = Focus.Common.DataStructs;

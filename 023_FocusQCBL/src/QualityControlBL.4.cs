@@ -11,13 +11,10 @@ using Focus.Masters.BL;
 using Focus.CoreTransaction.DataStructs;
 using Focus.Common;
 using Focus.Common.DataStructs;
-using Focus.Common.Utility;
 using Focus.TranSettings.BL;
-using Focus.Common.AdminComp;
 using DravaTra.DataStructs;
 using System.Data.SqlClient;
 using Focus.Masters.DataStructs;
-using Focus.CoreTransaction.DataStructs.Mobile;
 using Focus.RD.DataStructs;
 
 namespace Focus.QC.BL

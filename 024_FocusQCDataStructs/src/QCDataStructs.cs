@@ -806,6 +806,8 @@ namespace Focus.QC.DataStructs
     {
         [DataMember]
         NONE = 0,
+        None = NONE,
+        _NA = NONE,
         [DataMember]
         PIO = 14,
         [DataMember]

@@ -2,15 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using MRP = Almeno.Common.DataStructs;
-using Almeno.DatabaseFactory;
+using Focus.DatabaseFactory;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.SqlClient;
 using System.Data.Common;
-using Almeno.Common.DataStructs;
-using Almeno.QC.DataStructs;
-namespace Almeno.QC.BL
+using Focus.Common.DataStructs;
+using Focus.QC.DataStructs;
+namespace Focus.QC.BL
 {
+    using MRP = Focus.Common.DataStructs;
     public partial class QCSettings
     {
         Database m_objDB;
@@ -135,7 +135,7 @@ namespace Almeno.QC.BL
                 m_Trans = objTrans;
             try
             {
-                List<Almeno.Masters.DataStructs.AuthorizationDetails> lCheckTableCount = GetQualityControlAuthDetails(iCompanyId, objQCScreenType, ref strError, objProductionScreenType);
+                List<Focus.Masters.DataStructs.AuthorizationDetails> lCheckTableCount = GetQualityControlAuthDetails(iCompanyId, objQCScreenType, ref strError, objProductionScreenType);
                 // The approval entry is made only for a saved document, meaning a positive iDocId,
                 // that has at least one active approval level configured for its screen.
                 if ((iDocId > 0) && (lCheckTableCount != null) && (lCheckTableCount.Count() > 0))
@@ -211,7 +211,7 @@ namespace Almeno.QC.BL
         /// Tables are per year, so the year id is used as the table suffix. When no levels exist,
         /// the method returns an empty list and sets strError. It returns null on an exception.
         /// </summary>
-        public List<Almeno.Masters.DataStructs.AuthorizationDetails> GetQualityControlAuthDetails(Int32 iCompanyId, QCScreen DocumentId, ref string strError, ProductionScreen ProductionScreenId)
+        public List<Focus.Masters.DataStructs.AuthorizationDetails> GetQualityControlAuthDetails(Int32 iCompanyId, QCScreen DocumentId, ref string strError, ProductionScreen ProductionScreenId)
         {
             Int32 iQualityControlScreen = 0;
             Int32 iAuthorizationType = 0;
@@ -232,10 +232,10 @@ namespace Almeno.QC.BL
             Int32 iYearId = FConvert.GetYearId(iCompanyId);
             try
             {
-                Almeno.Masters.DataStructs.AuthorizationDetails objAuthorizationDetails = null;
-                List<Almeno.Masters.DataStructs.AuthorizationDetails> lstAuthorizationDetails = new List<Almeno.Masters.DataStructs.AuthorizationDetails>();
-                List<Almeno.Masters.DataStructs.AuthorizationUserSelection> lstAuthorizationUserSelection = null;
-                Almeno.Masters.DataStructs.AuthorizationUserSelection objAuthorizationUserSelection = null;
+                Focus.Masters.DataStructs.AuthorizationDetails objAuthorizationDetails = null;
+                List<Focus.Masters.DataStructs.AuthorizationDetails> lstAuthorizationDetails = new List<Focus.Masters.DataStructs.AuthorizationDetails>();
+                List<Focus.Masters.DataStructs.AuthorizationUserSelection> lstAuthorizationUserSelection = null;
+                Focus.Masters.DataStructs.AuthorizationUserSelection objAuthorizationUserSelection = null;
                 // Ends with "and" because it is put in front of the detail-id predicate in the
                 // WHERE clause.
                 string strOrWhere = " isnull(AUS.bMarkDeleted,0)=0 and ";
@@ -247,7 +247,7 @@ namespace Almeno.QC.BL
                 oCmd = m_objDB.GetSqlStringCommand(strSql);
                 IDataReader reader = m_objDB.ExecuteReader(oCmd);
                 while (reader.Read())
-                { objAuthorizationDetails = new Almeno.Masters.DataStructs.AuthorizationDetails(); objAuthorizationDetails.AuthorizationDetailId = Convert.ToInt32(reader["iAuthorizationDetailId"]); lstAuthorizationDetails.Add(objAuthorizationDetails); }
+                { objAuthorizationDetails = new Focus.Masters.DataStructs.AuthorizationDetails(); objAuthorizationDetails.AuthorizationDetailId = Convert.ToInt32(reader["iAuthorizationDetailId"]); lstAuthorizationDetails.Add(objAuthorizationDetails); }
                 reader.Close();
                 Int32 iAuthorizationDetailId = 0;
                 if (lstAuthorizationDetails?.Count > 0)
@@ -259,7 +259,7 @@ namespace Almeno.QC.BL
                         // result instead of skipping that level.
                         if (iAuthorizationDetailId > 0)
                         {
-                            lstAuthorizationUserSelection = new List<Almeno.Masters.DataStructs.AuthorizationUserSelection>();
+                            lstAuthorizationUserSelection = new List<Focus.Masters.DataStructs.AuthorizationUserSelection>();
                             // Only approvers with a positive user, role or designation id are
                             // loaded.
                             strSql = string.Format(@"SELECT AUS.iAuthorizationDetailId,iAuthorizationUserSelectionId,iUserOrRoleOrDesignationId ,dLimitValue,iLimitOn
@@ -271,7 +271,7 @@ namespace Almeno.QC.BL
                             reader = m_objDB.ExecuteReader(System.Data.CommandType.Text, strSql);
                             while (reader.Read())
                             {
-                                objAuthorizationUserSelection = new Almeno.Masters.DataStructs.AuthorizationUserSelection();
+                                objAuthorizationUserSelection = new Focus.Masters.DataStructs.AuthorizationUserSelection();
                                 objAuthorizationUserSelection.AuthorizationDetailId = Convert.ToInt32(reader["iAuthorizationDetailId"]);
                                 objAuthorizationUserSelection.AuthorizationUserSelectionId = Convert.ToInt32(reader["iAuthorizationUserSelectionId"]);
                                 objAuthorizationUserSelection.UserSelectionFlagId = Convert.ToInt32(reader["iUserSelectionFlag"].ToString());

@@ -1,18 +1,18 @@
 using System;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using Almeno.TranSettings.BL;
-using Almeno.Common.DataStructs;
+using Focus.TranSettings.BL;
+using Focus.Common.DataStructs;
 using DravaTra.DataStructs;
 using System.Collections.Generic;
-using Almeno.QC.DataStructs;
+using Focus.QC.DataStructs;
 using System.Linq;
-using Almeno.Masters.BL;
-using Almeno.Masters.DataStructs;
-using Almeno.RD.DataStructs;
+using Focus.Masters.BL;
+using Focus.Masters.DataStructs;
+using Focus.RD.DataStructs;
 using System.Data;
-using Almeno.Common.BL;
-using Almeno.DatabaseFactory;
-namespace Almeno.QC.BL
+using Focus.Common.BL;
+using Focus.DatabaseFactory;
+namespace Focus.QC.BL
 {
     public partial class QualityControlBL
     {
@@ -127,37 +127,37 @@ namespace Almeno.QC.BL
                     {
                         // Transactional screens use per-company tables, so their names carry the
                         // company suffix; the BOM and test definition tables above are unsuffixed.
-                        sExtraTable = bHeader ? "tQC_RequisitionExtraHeader" + Almeno.Common.DataStructs.FConvert.GetSuffix(iCompanyId) : "tQC_RequisitionExtraBody" + Almeno.Common.DataStructs.FConvert.GetSuffix(iCompanyId);
+                        sExtraTable = bHeader ? "tQC_RequisitionExtraHeader" + Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId) : "tQC_RequisitionExtraBody" + Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId);
                         sExtraTableAlias = bHeader ? "ReqH" : "ReqB";
                         sTransactionIdField = bHeader ? "iReqHeaderId" : "iReqBodyId";
-                        sTransactionTable = bHeader ? "tQC_RequisitionHeader" + Almeno.Common.DataStructs.FConvert.GetSuffix(iCompanyId) : "tQC_RequisitionBody" + Almeno.Common.DataStructs.FConvert.GetSuffix(iCompanyId);
+                        sTransactionTable = bHeader ? "tQC_RequisitionHeader" + Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId) : "tQC_RequisitionBody" + Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId);
                         sTransactionIdType = bHeader ? "int" : "int";
                         break;
                     }
                 case (int)QCScreenId.Sample:
                     {
-                        sExtraTable = bHeader ? "tQC_TestingExtraHeader" + Almeno.Common.DataStructs.FConvert.GetSuffix(iCompanyId) : "tQC_TestingExtraBody" + Almeno.Common.DataStructs.FConvert.GetSuffix(iCompanyId);
+                        sExtraTable = bHeader ? "tQC_TestingExtraHeader" + Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId) : "tQC_TestingExtraBody" + Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId);
                         sExtraTableAlias = bHeader ? "SampleH" : "SampleB";
                         sTransactionIdField = bHeader ? "iTestHeaderId" : "iTestBodyId";
-                        sTransactionTable = bHeader ? "tQC_TestingHeader" + Almeno.Common.DataStructs.FConvert.GetSuffix(iCompanyId) : "tQC_TestingBody" + Almeno.Common.DataStructs.FConvert.GetSuffix(iCompanyId);
+                        sTransactionTable = bHeader ? "tQC_TestingHeader" + Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId) : "tQC_TestingBody" + Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId);
                         sTransactionIdType = bHeader ? "int" : "int";
                         break;
                     }
                 case (int)QCScreenId.TotalTest:
                     {
-                        sExtraTable = bHeader ? "tQC_TotalTestExtraHeader" + Almeno.Common.DataStructs.FConvert.GetSuffix(iCompanyId) : "tQC_TotalTestExtraBody" + Almeno.Common.DataStructs.FConvert.GetSuffix(iCompanyId);
+                        sExtraTable = bHeader ? "tQC_TotalTestExtraHeader" + Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId) : "tQC_TotalTestExtraBody" + Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId);
                         sExtraTableAlias = bHeader ? "TotalH" : "TotalB";
                         sTransactionIdField = bHeader ? "iTotalTestHeaderId" : "iBodyId";
-                        sTransactionTable = bHeader ? "tQC_TotalTestHeader" + Almeno.Common.DataStructs.FConvert.GetSuffix(iCompanyId) : "tQC_TotalTestBody" + Almeno.Common.DataStructs.FConvert.GetSuffix(iCompanyId);
+                        sTransactionTable = bHeader ? "tQC_TotalTestHeader" + Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId) : "tQC_TotalTestBody" + Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId);
                         sTransactionIdType = bHeader ? "bigint" : "bigint";
                         break;
                     }
                 case (int)QCScreenId.QuantityBreakup:
                     {
-                        sExtraTable = bHeader ? "tQC_QuantityBreakupExtraHeader" + Almeno.Common.DataStructs.FConvert.GetSuffix(iCompanyId) : "tQC_QuantityBreakupExtraBody" + Almeno.Common.DataStructs.FConvert.GetSuffix(iCompanyId);
+                        sExtraTable = bHeader ? "tQC_QuantityBreakupExtraHeader" + Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId) : "tQC_QuantityBreakupExtraBody" + Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId);
                         sExtraTableAlias = bHeader ? "QuantH" : "QuantB";
                         sTransactionIdField = bHeader ? "iBreakUpId" : "iBodyId";
-                        sTransactionTable = bHeader ? "tQC_QuantityBreakupHeader" + Almeno.Common.DataStructs.FConvert.GetSuffix(iCompanyId) : "tQC_QuantityBreakupBody" + Almeno.Common.DataStructs.FConvert.GetSuffix(iCompanyId);
+                        sTransactionTable = bHeader ? "tQC_QuantityBreakupHeader" + Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId) : "tQC_QuantityBreakupBody" + Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId);
                         sTransactionIdType = bHeader ? "bigint" : "bigint";
                         break;
                     }
@@ -165,10 +165,10 @@ namespace Almeno.QC.BL
                     {
                         // Modify results has only a header form, so bHeader is ignored here and
                         // the same tables and "id" key are returned for both values.
-                        sExtraTable = "tQC_ModifyResultExtraHeader" + Almeno.Common.DataStructs.FConvert.GetSuffix(iCompanyId);
+                        sExtraTable = "tQC_ModifyResultExtraHeader" + Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId);
                         sExtraTableAlias = "ModifyH";
                         sTransactionIdField = "id";
-                        sTransactionTable = "tQC_ModifyResult" + Almeno.Common.DataStructs.FConvert.GetSuffix(iCompanyId);
+                        sTransactionTable = "tQC_ModifyResult" + Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId);
                         sTransactionIdType = "int";
                         break;
 
@@ -287,7 +287,7 @@ namespace Almeno.QC.BL
             }
             catch (Exception crEx)
             {
-                Almeno.Common.DataStructs.FConvert.LogFile(strLogFile, crEx.Message);
+                Focus.Common.DataStructs.FConvert.LogFile(strLogFile, crEx.Message);
                 return new List<string>();
             }
         }
