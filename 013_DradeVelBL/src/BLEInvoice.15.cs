@@ -1,12 +1,13 @@
 using System;
+using SetLog = TelsaRix.Schema.SetLog;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Text;
-using Almeno.Common.DataStructs;
-using Almeno.Masters.DataStructs;
+using Focus.Common.DataStructs;
+using Focus.Masters.DataStructs;
 
 #region EInvoice
 
