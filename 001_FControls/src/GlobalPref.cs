@@ -1,6 +1,7 @@
 using System;
 using Focus.Common.DataStructs;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using FControls.Conn;
 using System.Windows;
 using System.Windows.Controls;

@@ -7,6 +7,7 @@ namespace Focus.Common.DataStructs
     {
         Gregorian,
         Default,
-        BS
+        BS,
+        GregorianUS
     }
 }

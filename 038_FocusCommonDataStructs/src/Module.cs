@@ -2,6 +2,6 @@ namespace Focus.Common.DataStructs
 {
     public enum Module
     {
-
+        BankFeedImports
     }
 }
