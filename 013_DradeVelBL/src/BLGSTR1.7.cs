@@ -19,7 +19,7 @@ namespace DradeVel.BL
             DataTable dtSalesRegister = new DataTable();
             try
             {
-                List<IDName> lstSalPurReturn = objBLGen.GetVTypesByBaseVType("1792,6400,2048", ref sErrDescription, 0);
+                List<IdNamePair> lstSalPurReturn = objBLGen.GetVTypesByBaseVType("1792,6400,2048", ref sErrDescription, 0);
 
                 StringBuilder qrySales = new StringBuilder();
 
@@ -1052,7 +1052,7 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    Common.DataStructs.FConvert.LogFile(@"Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLGSTR1] GetCDNRInvoicesforOutwardSuppliesv17- Query Error : " + sErrDescription);
+                    Focus.Common.DataStructs.FConvert.LogFile(@"Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLGSTR1] GetCDNRInvoicesforOutwardSuppliesv17- Query Error : " + sErrDescription);
                     strError = sErrDescription;
 
                     return null;
@@ -1062,7 +1062,7 @@ namespace DradeVel.BL
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile(@"Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLGSTR1] GetCDNRInvoicesforOutwardSuppliesv17: " + sErrDescription);
+                Focus.Common.DataStructs.FConvert.LogFile(@"Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLGSTR1] GetCDNRInvoicesforOutwardSuppliesv17: " + sErrDescription);
                 strError = ex.Message;
 
                 return null;
