@@ -8,6 +8,7 @@ namespace Focus.Common.DataStructs
         Gregorian,
         Default,
         BS,
-        Dual
+        Dual,
+        GregorianUS
     }
 }
