@@ -219,7 +219,9 @@ namespace FControls
     public enum ProgressType
     {
         Bar,
-        Circle
+        Circle,
+        Progress,
+        Reindex
     }
 
     public enum LineType

@@ -14,10 +14,8 @@ using System.Windows.Input;
 
 using Focus.Common.DataStructs;
 using Focus.Conn;
-using Focus.Home.DataStructs;
-using Focus.Masters.UI;
+using GlobalPref = Focus.Conn.GlobalPref;
 using Focus.Company.DataStructs;
-using Focus.Organization.DataStructs;
 using Focus.Security.DataStructs;
 
 using System.Data;
@@ -25,11 +23,8 @@ using System.Xml.Serialization;
 using FControls;
 using System.Xml.Linq;
 using Focus.Pos.BusinessObjects;
-using Focus.Pos.Conn;
 
 
-using Focus.Security.UI;
-using Focus.Synchronization.DataStructs;
 using System.Diagnostics.Eventing.Reader;
 namespace Focus.Company.UI
 {

@@ -2,18 +2,11 @@ using FControls;
 using Focus.Common.DataStructs;
 using Focus.Company.DataStructs;
 using Focus.Conn;
+using GlobalPref = Focus.Conn.GlobalPref;
 using Focus.CoreMasters.DataStructs;
-using Focus.CoreMasters.UI;
-using Focus.DataManagement.UI;
-using Focus.Home.DataStructs;
-using Focus.Masters.UI;
 using Focus.Pos.BusinessObjects;
 using Focus.RD.DataStructs;
 using Focus.Security.DataStructs;
-using Focus.Security.UI;
-using Focus.ServerSetting.UI;
-using Focus.Synchronization.DataStructs;
-using Focus.Synchronization.UI;
 using Focus.TranSettings.DataStructs;
 using Microsoft.Win32;
 using System;
@@ -68,7 +61,7 @@ namespace Focus.Company.UI
             objCompanyClose.arrFinMatserTypeId = objcloseCompanyParam.PreserveTagsFA;
             objCompanyClose.arrStockMatserTypeId = objcloseCompanyParam.PreserveTagsInv;
 
-            Output output = Connection.CallServeRequest(ServiceType.CompanyService, new object[]{ CompanyMethods.InsertCompanyClosingData,
+            Output output = Connection.CallServeRequest(ServiceType.Company, new object[]{ CompanyMethods.InsertCompanyClosingData,
                                                                                                     objCompanyClose,GlobalPref.CompId});
             if (!(bool)output.ReturnData)
             {
@@ -100,7 +93,7 @@ namespace Focus.Company.UI
                 {
                     FConvert.LogFile("ClosingLog.txt", "error from FillCompanyClosingDetails -->" + ErrorMsg);
                 }
-                Output output = Connection.CallServeRequest(ServiceType.CoreMasters,
+                Output output = Connection.CallServeRequest(ServiceType.CoreMaster,
                                                                 new object[]{ DbMntMethods.CloseCompany, iNewCompanyID, GlobalPref.CompId, 
                                                                             objCloseCompanyParam, false});
                 ErrorInfo objErrorInfo = (ErrorInfo)output.ReturnData;
@@ -160,7 +153,7 @@ namespace Focus.Company.UI
                     FConvert.LogFile("DuplicateCompany.txt", "Duplicate Company Process end here at :" + DateTime.Now.ToLongTimeString());
                 }
 
-                var outputs = Connection.CallServeRequest(ServiceType.CompanyService,
+                var outputs = Connection.CallServeRequest(ServiceType.Company,
                                                                   new object[]{ CompanyMethods.CreateCompanyfromName,  sCompanyName,
                                                                                   iAccountDate});
                 
@@ -172,7 +165,7 @@ namespace Focus.Company.UI
                 var outputData = (string)outputs.ReturnData;
                                 
                 // Saves all preferences after the company is created from the name.
-                Connection.CallServeRequest(ServiceType.TransSettingService, new object[] { TransMethods.SaveAllPreference, true, false });
+                Connection.CallServeRequest(ServiceType.Master, new object[] { TransMethods.SaveAllPreference, true, false });
                 if (strErrorMsg.Length == 0 && bWriteLog)
                 {
 
@@ -234,7 +227,7 @@ namespace Focus.Company.UI
                         {
                             FConvert.LogFile("DuplicateCompany.txt", "New Company Creation process started at :" + DateTime.Now.ToLongTimeString());
                         }
-                        Output output = Connection.CallServeRequest(ServiceType.CompanyService,
+                        Output output = Connection.CallServeRequest(ServiceType.Company,
                                                                         new object[]{ CompanyMethods.CreateCompany, m_objCompany,  
                                                                                             CurrentData.Instance.DefaultLanguageId, FocusDbType.SQLServer});
                         strErrorMsg = output.Message;
@@ -284,7 +277,7 @@ namespace Focus.Company.UI
                         {
                             FConvert.LogFile("DuplicateCompany.txt", "Create All Database Table And Procedure etc . process started at :" + DateTime.Now.ToLongTimeString());
                         }
-                        Output output = Connection.CallServeRequest(ServiceType.CoreMasters,
+                        Output output = Connection.CallServeRequest(ServiceType.CoreMaster,
                                                                         new object[]{   DbMntMethods.CreateDatabase, m_iDuplicateCompanyId, 
                                                                                         arrOutputs, true, true});
                         strErrorMsg = output.Message;
@@ -326,7 +319,7 @@ namespace Focus.Company.UI
                         // it is sent.
                         string strPwd = "su";
                         string strEncryptedPwd = Encryption.Encrypt(strPwd.ToCharArray());
-                        Output output = Connection.CallServeRequest(ServiceType.SecurityService, new object[] 
+                        Output output = Connection.CallServeRequest(ServiceType.Security, new object[] 
                                                                 { SecurityMethods.UpdateSUDetails, "SU", strEncryptedPwd,GlobalPref.LanguageId, m_iDuplicateCompanyId });
                         // This message is overwritten by the master setting import below, so an SU
                         // update failure alone does not stop the process.
@@ -362,7 +355,7 @@ namespace Focus.Company.UI
                     {
                         FConvert.LogFile("DuplicateCompany.txt", "Import Master Setting Process Started at :" + DateTime.Now.ToLongTimeString());
                     }
-                    Output output = Connection.CallServeRequest(ServiceType.Masters,
+                    Output output = Connection.CallServeRequest(ServiceType.Master,
                                                                     new object[]{ MastersMethods.ImportMstSettinFrmExpCoCodeInNewLanguage,
                                                                                     objCompanyExpSetting.OldCompanyCode, GlobalPref.LanguageId, GlobalPref.UserId,
                                                                                     m_iDuplicateCompanyId, GlobalPref.AlternateLanguageId });
@@ -412,7 +405,7 @@ namespace Focus.Company.UI
                     {
                         FConvert.LogFile("DuplicateCompany.txt", "Import User Data Process Started at :" + DateTime.Now.ToLongTimeString());
                     }
-                    Output output = Connection.CallServeRequest(ServiceType.CompanyService,
+                    Output output = Connection.CallServeRequest(ServiceType.Company,
                                                                     new object[]{  CompanyMethods.ImportUserData, objCompanyExpSetting,
                                                                                         m_iDuplicateCompanyId });
                     strErrorMsg = output.Message;
@@ -445,7 +438,7 @@ namespace Focus.Company.UI
                 // Import Master Data
                 try
                 {
-                    Output output = Connection.CallServeRequest(ServiceType.CompanyService,
+                    Output output = Connection.CallServeRequest(ServiceType.Company,
                                                                     new object[] { CompanyMethods.ImportMasterData, objCompanyExpSetting,
                                                                                         m_iDuplicateCompanyId });
                     strErrorMsg = output.Message;
@@ -543,7 +536,7 @@ namespace Focus.Company.UI
                 // Import Workflow Auth dashboard
                 try
                 {
-                    Output output = Connection.CallServeRequest(ServiceType.CompanyService,
+                    Output output = Connection.CallServeRequest(ServiceType.Company,
                                                                     new object[]{ CompanyMethods.ImportWorkflowAuth, objCompanyExpSetting,
                                                                                         m_iDuplicateCompanyId});
                     strErrorMsg = output.Message;
@@ -644,7 +637,7 @@ namespace Focus.Company.UI
                 {
                     // The archive name alone is passed, not its local path. The same password that
                     // protected the zip goes with it.
-                    iReturnResult = Convert.ToInt32(Connection.CallServeRequest(ServiceType.ExportImportSettings,
+                    iReturnResult = Convert.ToInt32(Connection.CallServeRequest(ServiceType.Master,
                                                                             new object[]{ CoreMastersMethods.ImportSettingsInfo , 
                                                                                           strUrl,System.IO.Path.GetFileName(fileNameWithPath),
                                                                                           iCompanyId, strPassword, iUserId,iLanguageId,eScreen
@@ -699,7 +692,7 @@ namespace Focus.Company.UI
                 strErrorMsg = string.Empty;
                 Output objOutput = new Output();
 
-                objOutput = Connection.CallServeRequest(ServiceType.Masters, new object[] { MastersMethods.GetMastersList, iCompanyId, GlobalPref.LanguageId });
+                objOutput = Connection.CallServeRequest(ServiceType.Master, new object[] { MastersMethods.GetMastersList, iCompanyId, GlobalPref.LanguageId });
 
                 this.arrMasters = (IdNamePair[])objOutput.ReturnData;
                 List<SyncStatus> lstSyncStatus = new List<SyncStatus>();
@@ -722,7 +715,7 @@ namespace Focus.Company.UI
                 MDIEbjMDIERetrieve.LocationId = 0;
                 MDIEbjMDIERetrieve.IsExportFromMaster = true;
 
-                objOutput = Connection.CallServeRequest(ServiceType.Masters, new object[] { MastersMethods.GetMDIExportData, MDIEbjMDIERetrieve, iCompanyId });
+                objOutput = Connection.CallServeRequest(ServiceType.Master, new object[] { MastersMethods.GetMDIExportData, MDIEbjMDIERetrieve, iCompanyId });
 
                 Masters.DataStructs.ReturnMessege objrReturnMessege = (Masters.DataStructs.ReturnMessege)objOutput.ReturnData;
                 // When ReturnData is null, the empty string is returned and bIsDataExists is left
@@ -811,7 +804,7 @@ namespace Focus.Company.UI
             try
             {
                 Output objOutput = new Output();
-                return (CompanyPreferences)Connection.CallServeRequest(ServiceType.TransSettingService,
+                return (CompanyPreferences)Connection.CallServeRequest(ServiceType.Master,
                                             new object[]{ TransMethods.GetCompanyPreferences}).ReturnData;
             }
             catch (System.Exception e)
@@ -830,7 +823,7 @@ namespace Focus.Company.UI
             try
             {
                 Output objOutput = new Output();
-                return (Masters.DataStructs.AuthorizationMasterTrans[])Connection.CallServeRequest(ServiceType.Masters,
+                return (Masters.DataStructs.AuthorizationMasterTrans[])Connection.CallServeRequest(ServiceType.Master,
                                             new object[]{ MastersMethods.GetAll_AuthorizationScreenInfo, 
                                                             2,
                                                             arrVoucherType}).ReturnData;
@@ -849,7 +842,7 @@ namespace Focus.Company.UI
             try
             {
                 Output objOutput = new Output();
-                return (DashBoardDtls[])Connection.CallServeRequest(ServiceType.Dashboard,
+                return (DashBoardDtls[])Connection.CallServeRequest(ServiceType.Home,
                                             new object[]{ HomeMethods.GetDashBoardItemsList,
                                                             GlobalPref.UserId}).ReturnData;
             }
@@ -870,9 +863,9 @@ namespace Focus.Company.UI
                 IdNamePair[] arrIDNamePair = null;
                 // A null id list throws in Select, and the catch shows the message and returns
                 // null.
-                arrIDNamePair = (IdNamePair[])Connection.CallServeRequest(ServiceType.SecurityService,
+                arrIDNamePair = (IdNamePair[])Connection.CallServeRequest(ServiceType.Security,
                                             new object[]{ SecurityMethods.GetProfileIdsByUserId}).ReturnData;
-                return (Profile[])Connection.CallServeRequest(ServiceType.SecurityService,
+                return (Profile[])Connection.CallServeRequest(ServiceType.Security,
                                             new object[]{
                                                             SecurityMethods.GetUserSecurityProfilesByIds,
                                                             arrIDNamePair.Select(p=>p.ID).ToArray()}).ReturnData;
@@ -892,10 +885,10 @@ namespace Focus.Company.UI
             {
                 Output objOutput = new Output();
                 RoleInfo[] arrRoleInfo = null;
-                arrRoleInfo = (RoleInfo[])Connection.CallServeRequest(ServiceType.SecurityService,
+                arrRoleInfo = (RoleInfo[])Connection.CallServeRequest(ServiceType.Security,
                                             new object[]{
                                                             SecurityMethods.GetRoleDetail }).ReturnData;
-                return (ExportRoles)Connection.CallServeRequest(ServiceType.SecurityService,
+                return (ExportRoles)Connection.CallServeRequest(ServiceType.Security,
                                             new object[]{
                                                             SecurityMethods.GetExportRoles,
                                                             arrRoleInfo.Select(p=>p.RoleId).ToArray()}).ReturnData;
@@ -915,10 +908,10 @@ namespace Focus.Company.UI
             {
                 Output objOutput = new Output();
                 IdNamePair[] arrUserInfo = null;
-                arrUserInfo = (IdNamePair[])Connection.CallServeRequest(ServiceType.SecurityService,
+                arrUserInfo = (IdNamePair[])Connection.CallServeRequest(ServiceType.Security,
                                             new object[]{
                                                             SecurityMethods.GetUserDetail }).ReturnData;
-                return (ExportSecurity)Connection.CallServeRequest(ServiceType.SecurityService,
+                return (ExportSecurity)Connection.CallServeRequest(ServiceType.Security,
                                             new object[]{
                                                             SecurityMethods.GetExportUserData,
                                                             arrUserInfo.Select(p=>p.ID).ToArray()}).ReturnData;
@@ -937,7 +930,7 @@ namespace Focus.Company.UI
             try
             {
                 VoucherTypes[] arrVouchersInfo = ((List<VoucherTypes>)
-                                                    Connection.CallServeRequest(ServiceType.CoreMastersService,
+                                                    Connection.CallServeRequest(ServiceType.CoreMaster,
                                                                                     new object[]{ CoreMastersMethods.GetVoucherTypeForDataManagement}).ReturnData).ToArray();
                 List<ExportVoucherSettings> exportVoucher = new List<ExportVoucherSettings>();
                 for (int i = 0; i < arrVouchersInfo.Length; i++)
@@ -951,7 +944,7 @@ namespace Focus.Company.UI
                     exportVoucher.Add(objexportVocSet);
                 }
 
-                ExportVoucherWizard objExportVoucherWizard = (ExportVoucherWizard)Connection.CallServeRequest(ServiceType.TransSettingService,
+                ExportVoucherWizard objExportVoucherWizard = (ExportVoucherWizard)Connection.CallServeRequest(ServiceType.Master,
                                             new object[]{
                                                             TransMethods.GetExportData,
                                                             exportVoucher.ToArray()}).ReturnData;
@@ -982,7 +975,7 @@ namespace Focus.Company.UI
             {
                 if (!string.IsNullOrEmpty(GlobalPref.MasterServer))
                 {
-                    objOutput = Connection.CallServeRequest(ServiceType.Masters, new object[] { MastersMethods.GetMastersList, 0, GlobalPref.LanguageId });
+                    objOutput = Connection.CallServeRequest(ServiceType.Master, new object[] { MastersMethods.GetMastersList, 0, GlobalPref.LanguageId });
                     m_strErrorMsg = objOutput.Message;
 
                     int[] arrExportMstType = ((IdNamePair[])objOutput.ReturnData).Select(p => p.ID).ToArray();
@@ -998,7 +991,7 @@ namespace Focus.Company.UI
                         lstMasterExport.Add(objExportMas);
                     }
 
-                    objOutput = Connection.CallServeRequest(ServiceType.Masters, new object[] { MastersMethods.ExportMasters, 
+                    objOutput = Connection.CallServeRequest(ServiceType.Master, new object[] { MastersMethods.ExportMasters, 
                                                                         GlobalPref.UserId,  lstMasterExport.ToArray(),
                                                                         GlobalPref.LanguageId});
                     m_strErrorMsg = objOutput.Message;
@@ -1009,7 +1002,7 @@ namespace Focus.Company.UI
                 int iLangaugeId = GlobalPref.LanguageId;
 
 
-                objOutput = Connection.CallServeRequest(ServiceType.Masters, new object[] { MastersMethods.ImportMasters, 
+                objOutput = Connection.CallServeRequest(ServiceType.Master, new object[] { MastersMethods.ImportMasters, 
                                                                                 objProductGroupsExport, GlobalPref.UserId, 
                                                                                 GlobalPref.LanguageId, 0 });
                 m_strErrorMsg = objOutput.Message;
@@ -1146,7 +1139,7 @@ namespace Focus.Company.UI
         {
             try
             {
-                Output objOutput = Connection.CallServeRequest(ServiceType.CompanyService,
+                Output objOutput = Connection.CallServeRequest(ServiceType.Company,
                                                                     new object[] { CompanyMethods.DeleteCompany, DuplicateCompanyId });
                 // The service message goes to m_strErrorMsg, not to strErrorMsg. Only an exception
                 // appends to the caller's message.

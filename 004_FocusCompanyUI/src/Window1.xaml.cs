@@ -6,6 +6,7 @@ using System.Windows.Markup;
 using Focus.Company.DataStructs;
 using Focus.Common.DataStructs;
 using Focus.Conn;
+using GlobalPref = Focus.Conn.GlobalPref;
 namespace Focus.Company.UI
 {
     /// <summary>

@@ -9,10 +9,9 @@ using Focus.Common.DataStructs;
 using Focus.TranSettings.DataStructs;
 using Focus.Masters.DataStructs;
 using Focus.Conn;
+using GlobalPref = Focus.Conn.GlobalPref;
 using System.ServiceModel;
 using System.Xml.Linq;
-using Focus.Synchronization.UI;
-using Focus.Organization.DataStructs;
 
 namespace Focus.Company.UI
 {
@@ -31,7 +30,7 @@ namespace Focus.Company.UI
             int iStkId = CurrentData.get().GetPreferenceValue(PreferenceCategories.General, (int)PreferenceTypes.BalanceSheetBasedOn);
             int iFAId = CurrentData.get().GetPreferenceValue(PreferenceCategories.General, (int)PreferenceTypes.ProfitAndLossBasedOn);
 
-            Output output = Connection.CallServeRequest(ServiceType.CompanyService, new object[] { CompanyMethods.wsGetStockAccNonCloseTags, GlobalPref.CompId, iFAId, iStkId, GlobalPref.LanguageId });
+            Output output = Connection.CallServeRequest(ServiceType.Company, new object[] { CompanyMethods.wsGetStockAccNonCloseTags, GlobalPref.CompId, iFAId, iStkId, GlobalPref.LanguageId });
             IdNamePair[] arrNonCloseTags = (IdNamePair[])output.ReturnData;
             lstMaster.Children.Clear();
 
@@ -218,7 +217,7 @@ namespace Focus.Company.UI
 
                 string Url = string.Format("{2}://{0}/{1}/Organization.svc/wsHttpOrganization", objServerDetails.Organization.ServerName, objServerDetails.Organization.VirtualDirectory, objServerDetails.Organization.Binding);
 
-                Output output = Focus.Conn.Connection.CallServeRequest(ServiceType.OrganizationService,
+                Output output = Focus.Conn.Connection.CallServeRequest(ServiceType.OrgGroup,
                          new object[] { OrganizationMethods.wsCheckUserLicenseRegDtls, Url, GlobalPref.OrgRegId, GlobalPref.CompId, GlobalPref.LocationId });
                 SyncOrgRegistration objRegistration = output.ReturnData != null ? (SyncOrgRegistration)output.ReturnData : null;
                 if (objRegistration == null)
@@ -236,7 +235,7 @@ namespace Focus.Company.UI
                 if (IsLatestDtls)
                     return true;
 
-                output = Focus.Conn.Connection.CallServeRequest(ServiceType.SynchServices,
+                output = Focus.Conn.Connection.CallServeRequest(ServiceType.Synchronization,
                                                                     new object[] { SynchronizationMethods.GetImpSchedule });
                 // If GetImpSchedule returns null, the cast gives null and reading objRecurrence
                 // throws. The catch then turns that into false, which blocks closing.
@@ -247,7 +246,7 @@ namespace Focus.Company.UI
                     // example, CompId 5 gives 6.
                     int MaxLocId = GlobalPref.CompId + 1;
 
-                    output = Focus.Conn.Connection.CallServeRequest(ServiceType.SynchServicesRemote,
+                    output = Focus.Conn.Connection.CallServeRequest(ServiceType.Synchronization,
                                                                     new object[] { SynchronizationMethods.UpdateClosing, DestinationURL, Convert.ToInt32(objRegistration.CompanyId), MaxLocId, GlobalPref.LocationId });
 
                     // A positive sync id from the server confirms that it closed. It is stored as
@@ -287,7 +286,7 @@ namespace Focus.Company.UI
             // override it.
             this.chkCarryforwardthestocksbatchwise.IsChecked = (iStkAct == (int)StkAccting.Batch) ? true : false;
 
-            Output op = Connection.CallServeRequest(ServiceType.CompanyService, new object[] { CompanyMethods.wsGetCloseCompanyDetails, objCmn, GlobalPref.CompId });
+            Output op = Connection.CallServeRequest(ServiceType.Company, new object[] { CompanyMethods.wsGetCloseCompanyDetails, objCmn, GlobalPref.CompId });
             CompanyClose objCompanyClosereturn = (CompanyClose)op.ReturnData;
             // Saved settings are applied only when the call returns an object and an empty
             // message.

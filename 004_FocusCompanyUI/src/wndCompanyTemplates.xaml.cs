@@ -7,7 +7,6 @@ using System.Windows.Data;
 using System.Windows.Documents;
 using Focus.Common.DataStructs;
 using System.IO;
-using Focus.CoreMasters.UI;
 using FControls;
 namespace Focus.Company.UI
 {

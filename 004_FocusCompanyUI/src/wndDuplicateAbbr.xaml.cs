@@ -9,6 +9,7 @@ using FControls;
 using Focus.Common;
 using Focus.Common.DataStructs;
 using Focus.Conn;
+using GlobalPref = Focus.Conn.GlobalPref;
 using Focus.CoreMasters.DataStructs;
 using Focus.Masters.DataStructs;
 
@@ -206,10 +207,10 @@ namespace Focus.Company.UI
                 case MigWindowType.DuplicateAbbr:
                     // The request is sent with the codes of all companies in m_lstNew, not only
                     // the rows listed; its response is ignored and the window stays open.
-                    Connection.CallServeRequest(ServiceType.MastersMethods, MastersMethods.DataMigRemDuplicate, m_lstNew.Select(p => p.CompanyCode).ToArray());
+                    Connection.CallServeRequest(ServiceType.Master, MastersMethods.DataMigRemDuplicate, m_lstNew.Select(p => p.CompanyCode).ToArray());
                     break;
                 case MigWindowType.CurrencyCount:
-                    Connection.CallServeRequest(ServiceType.MastersMethods, MastersMethods.DataMigRemDuplicateCurr, m_lstNew.Select(p => p.CompanyCode).ToArray());
+                    Connection.CallServeRequest(ServiceType.Master, MastersMethods.DataMigRemDuplicateCurr, m_lstNew.Select(p => p.CompanyCode).ToArray());
                     break;
             }
         }

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Xml.Serialization;
 using System.IO;
 using System.Windows.Forms;
+using GlobalPref = Focus.Conn.GlobalPref;
 namespace Focus.Company.UI
 {
     /// <summary>

@@ -2,6 +2,7 @@ namespace Focus.Company.UI {
   using System;
   using System.Collections.Generic;
   using Focus.Conn;
+  using GlobalPref = Focus.Conn.GlobalPref;
   using Focus.Common.DataStructs;
   using System.Windows;
   using Focus.Company.DataStructs;
@@ -10,7 +11,6 @@ namespace Focus.Company.UI {
   using FControls;
   using Focus.TranSettings.DataStructs;
   using System.Windows.Threading;
-  using Focus.Pos.Conn.PosService;
   using Focus.Pos.BusinessObjects;
   using System.ServiceModel;
   using System.Resources;
@@ -19,7 +19,6 @@ namespace Focus.Company.UI {
   using System.ComponentModel;
   using System.Windows.Controls;
   using System.Linq;
-  using Focus.CoreMasters.UI;
 	
 	/// <summary>
 	/// Interaction logic for wndLoginScreen.xaml

@@ -7,28 +7,17 @@ using System.Windows.Input;
 using System.Windows.Controls;
 using FControls;
 using Focus.Conn;
+using GlobalPref = Focus.Conn.GlobalPref;
 using Focus.Common.DataStructs;
 using System.Security.AccessControl;
 using System.Net.NetworkInformation;
-using Focus.Common.DataStructs.Localization;
 using System.ComponentModel;
 using System.Windows.Threading;
 using Focus.Company.DataStructs;
-using Focus.Company.UI.Localization;
-using Focus.Masters.UI;
 using System.Security.Cryptography;
-using Focus.Organization.DataStructs;
-using Focus.Pos.Conn;
 using Focus.Pos.BusinessObjects;
 using Focus.TranSettings.DataStructs;
 using Focus.Security.DataStructs;
-using Focus.Masters.DataStructs.Localization;
-using Focus.Common.DataStructs.Basic;
-using Focus.Home.DataStructs.Localization;
-using Focus.Security.UI;
-using Focus.Synchronization.UI;
-using Focus.Synchronization.DataStructs;
-using Focus.CoreMasters.DataStructs.Localization;
 
 
 namespace Focus.Company.UI
@@ -51,7 +40,7 @@ namespace Focus.Company.UI
             Utilities objUtilities = new Utilities();
             FMailMesseges objMessage = new FMailMesseges();
             SMTPSettings objSMTPSetting = new SMTPSettings();
-            object[] objValues = (object[])Connection.CallServeRequest(ServiceType.DataBridge, new object[] { CompanyMethods.GetUserEmailAddress,
+            object[] objValues = (object[])Connection.CallServeRequest(ServiceType.Company, new object[] { CompanyMethods.GetUserEmailAddress,
                                                                                         GeneralMethods.ForgotPassword,                                                                                                                                                                                        
                                                                                         txtUserName.Text.Trim(),
                                                                                         m_iCompanyId
@@ -173,7 +162,7 @@ namespace Focus.Company.UI
             string strDomain = Application.Current.Properties["DomainName"].ToString();
             string strWinuser = Application.Current.Properties["DomainUserName"].ToString();
             int iCompID=FConvert.CompanyIdFromCode(strCode);
-            Output objoutput = Connection.CallServeRequest(ServiceType.DataBridge, new object[] { CompanyMethods.GetUserForDomainUser,
+            Output objoutput = Connection.CallServeRequest(ServiceType.Company, new object[] { CompanyMethods.GetUserForDomainUser,
                                                                                         strDomain,
                                                                                         strWinuser,iCompID
                                                                                       });

@@ -13,21 +13,16 @@ using System.Windows.Media.Effects;
 using System.Windows.Media;
 using Focus.Security.DataStructs;
 using Focus.Common.DataStructs;
-using Focus.Security.UI;
-using Focus.CoreMasters.UI;
 using Focus.CoreMasters.DataStructs;
 using Focus.Conn;
+using GlobalPref = Focus.Conn.GlobalPref;
 using System.IO;
 using System.Security.Cryptography;
 using System.ServiceModel.Description;
 using System.Xml.Serialization;
-using Focus.Masters.UI;
 using Focus.Pos.BusinessObjects;
 using Focus.Company.DataStructs;
 using FControls;
-using Focus.ServerSetting.UI;
-using Focus.DataManagement.UI;
-using Focus.Synchronization.UI;
 
 
 namespace Focus.Company.UI
@@ -221,7 +216,7 @@ namespace Focus.Company.UI
             {
                 // Convert.ToInt32 throws on an empty or non-numeric OTP. The catch below then
                 // shows the message, both in a box and on the OTP label.
-                Focus.Common.DataStructs.Output oOutput = Focus.Conn.Connection.CallServeRequest(ServiceType.SecurityCall, SecurityMethods.ValidateOTP, txtUserName.Text, Convert.ToInt32(txtOTP.Text), m_iCompanyId);
+                Focus.Common.DataStructs.Output oOutput = Focus.Conn.Connection.CallServeRequest(ServiceType.Security, SecurityMethods.ValidateOTP, txtUserName.Text, Convert.ToInt32(txtOTP.Text), m_iCompanyId);
 
                 m_strErrorMsg = oOutput.Message;
 
@@ -380,7 +375,7 @@ namespace Focus.Company.UI
                 if (objRestore.CompanyCode != null && objRestore.CompanyCode.Length > 0 && m_objCompanyList.Where(p => p.Code == objRestore.CompanyCode).Count() <= 0)
                 {
 
-                    CompanyList[] arrList = (CompanyList[])Connection.CallServeRequest(ServiceType.CompanyCall, CompanyMethods.GetRestoredCompanyDetails, objRestore.CompanyCode, true).ReturnData;
+                    CompanyList[] arrList = (CompanyList[])Connection.CallServeRequest(ServiceType.Company, CompanyMethods.GetRestoredCompanyDetails, objRestore.CompanyCode, true).ReturnData;
 
                     LoadCompaniesList(arrList);
                     MakeitEmpty();
@@ -445,7 +440,7 @@ namespace Focus.Company.UI
                     // The migrated company is loaded into the grid and set as the recent company.
                     // All remember options and credentials are cleared so the next sign-in is
                     // entered fresh.
-                    CompanyList[] arrList = (CompanyList[])Connection.CallServeRequest(ServiceType.CompanyCall, CompanyMethods.GetRestoredCompanyDetails, objMigration.objCompany.CompanyCode).ReturnData;
+                    CompanyList[] arrList = (CompanyList[])Connection.CallServeRequest(ServiceType.Company, CompanyMethods.GetRestoredCompanyDetails, objMigration.objCompany.CompanyCode).ReturnData;
 
                     LoadCompaniesList(arrList);
                     if (m_objCompanyList != null && m_objCompanyList.Length > 0)
@@ -492,7 +487,7 @@ namespace Focus.Company.UI
             }
         }
       
-        private List<WorkFlowInfo> getWorkFlowInfo(Focus.Masters.DataStructs.LinkCompany objcomp)
+        private List<WorkFlowInfo> getWorkFlowInfo(Focus.Masters.BL.LinkCompany objcomp)
         {
             List<WorkFlowInfo> lstWorkFlowInfo = new List<WorkFlowInfo>();
 
@@ -509,8 +504,8 @@ namespace Focus.Company.UI
                 for (int iCnt = 0; iCnt < objcomp.Links.Length; iCnt++)
                 {
                     iCounts = 0;
-                    Focus.Masters.DataStructs.Childlink[] arrLinkSearch;
-                    Focus.Masters.DataStructs.Childlink[] arrBaseSearch;
+                    Focus.Masters.BL.Childlink[] arrLinkSearch;
+                    Focus.Masters.BL.Childlink[] arrBaseSearch;
 
                     bool bExit = false;
 
@@ -632,7 +627,7 @@ namespace Focus.Company.UI
             return lstWorkFlowInfo;
         }
 
-        private LinkPath AddLinkPath(Focus.Masters.DataStructs.Childlink objChildlink)
+        private LinkPath AddLinkPath(Focus.Masters.BL.Childlink objChildlink)
         {
             // Each legacy flag set to exactly 1 adds one link field with a fixed field id.
             // Accounts use 4, products 23, and tags 1 to 8 use 100001 to 100008. LinkPathId stays

@@ -13,9 +13,9 @@ using FControls;
 using Focus.Company.DataStructs;
 using Focus.Common.DataStructs;
 using Focus.Conn;
-using Focus.ServerSetting.UI;
-using Focus.Masters.UI;
+using GlobalPref = Focus.Conn.GlobalPref;
 using Focus.Masters.DataStructs;
+using Focus.Masters.BL;
 using Focus.CoreMasters.DataStructs;
 using System.ComponentModel;
 
@@ -204,7 +204,7 @@ namespace Focus.Company.UI
 
             // Sends the password trimmed and encrypted. ReturnData is expected to hold a
             // List<CompanyList>.
-            Output objOutput = Connection.CallServeRequest(ServiceType.CompanyRequests, new object[] { CompanyMethods.GetProtedtedCompanies, txtUserName.Text, Encryption.Encrypt(txtPWD.Password.Trim().ToCharArray()) });
+            Output objOutput = Connection.CallServeRequest(ServiceType.Company, new object[] { CompanyMethods.GetProtedtedCompanies, txtUserName.Text, Encryption.Encrypt(txtPWD.Password.Trim().ToCharArray()) });
 
             string msg = objOutput.Message;
             m_objhiddenCompanieslst = (List<CompanyList>)((object)objOutput.ReturnData);

@@ -8,13 +8,7 @@ using System.Windows.Input;
 using FControls;
 using Focus.Common.DataStructs;
 using Focus.Security.DataStructs;
-using Focus.Organization.DataStructs;
-using Focus.Home.DataStructs;
 using Focus.Company.DataStructs;
-using Focus.DataManagement.UI;
-using Focus.ServerSetting.UI;
-using Focus.Security.UI;
-using Focus.CoreMasters.UI;
 using Focus.CoreMasters.DataStructs;
 using RdDs = Focus.RD.DataStructs;
 using Focus.TranSettings.DataStructs;
@@ -24,11 +18,10 @@ using System.Windows.Markup;
 using Focus.Company.UI;
 
 using Focus.Conn;
+
+using GlobalPref = Focus.Conn.GlobalPref;
 using Focus.Pos.BusinessObjects;
-using Focus.Synchronization.DataStructs;
-using Focus.Synchronization.UI;
 using Focus.Masters.DataStructs;
-using Focus.Masters.UI;
 using System.ServiceModel;
 
 
@@ -461,7 +454,7 @@ namespace Focus.Company.UI
                         // the other user's name.
                         if (objOutletPreferences.OutletGeneralTab.EODAppliesTo == 2)
                         {
-                            Output objOutput1 = Connection.CallServeRequest(ServiceType.Transactions,
+                            Output objOutput1 = Connection.CallServeRequest(ServiceType.Transaction,
                                                               new object[] { CoreTransactionsMethods.GetDayFLUser, m_objAlterLanguageAndPosUser.UserId, optCounter.SelectedID,m_iCompanyId});
                             m_strErrorMsg = objOutput1.Message;
                             string[] arr = (string[])objOutput1.ReturnData;
@@ -475,7 +468,7 @@ namespace Focus.Company.UI
                         // the user is still logged in elsewhere.
                         if (objOutletPreferences.OutletGeneralTab.DontAllowUserOnDeffMach)
                         {
-                            Output outputDeff = Connection.CallServeRequest(ServiceType.Transactions, new object[] { CoreTransactionsMethods.GetUserLogedMachineName,m_objAlterLanguageAndPosUser.UserId,optCounter.SelectedID,m_iCompanyId  });
+                            Output outputDeff = Connection.CallServeRequest(ServiceType.Transaction, new object[] { CoreTransactionsMethods.GetUserLogedMachineName,m_objAlterLanguageAndPosUser.UserId,optCounter.SelectedID,m_iCompanyId  });
                             m_strErrorMsg = outputDeff.Message;
                             string sUserMachName = Convert.ToString(outputDeff.ReturnData);
                             if (sUserMachName.Length > 0)
@@ -733,7 +726,7 @@ namespace Focus.Company.UI
             }
 
             Output objOut;
-            objOut = Connection.CallServeRequest(ServiceType.Masters,
+            objOut = Connection.CallServeRequest(ServiceType.Master,
                           new object[] { MastersMethods.GetExternalModules, 4 });
             m_strErrorMsg = objOut.Message;
             if (m_strErrorMsg.Length > 0)

@@ -12,13 +12,11 @@ using Focus.Common.DataStructs;
 using Focus.Company.DataStructs;
 using FControls;
 using System.ComponentModel;
-using Focus.Masters.UI;
 using Focus.Masters.DataStructs;
 using Focus.Conn;
-using Focus.Security.UI;
+using GlobalPref = Focus.Conn.GlobalPref;
 using Microsoft.Win32;
 using Focus.CoreMasters.DataStructs;
-using Focus.CoreMasters.UI;
 
 namespace Focus.Company.UI
 {
@@ -345,7 +343,7 @@ namespace Focus.Company.UI
             {
                 if (bWriteLog)
                     FConvert.LogFile("CreateCompanyUsingTemplate.txt", "ReIndexing Process start at :" + DateTime.Now.ToLongTimeString());
-                objOutput = Connection.CallServeRequest(ServiceType.Database, DbMntMethods.CreateDBIndexes, (int)ApplicationMode.FullCompany, 0, Focus.Common.DataStructs.FConvert.CompanyIdFromCode(strCompCode));
+                objOutput = Connection.CallServeRequest(ServiceType.DBMnt, DbMntMethods.CreateDBIndexes, (int)ApplicationMode.FullCompany, 0, Focus.Common.DataStructs.FConvert.CompanyIdFromCode(strCompCode));
                 m_strErrorMsg = objOutput.Message;
 
                 if (m_strErrorMsg != null && m_strErrorMsg.Length > 0)
@@ -1125,7 +1123,7 @@ namespace Focus.Company.UI
                 else if (m_bCompanyType == 2)
                 {
                     btnEnableMongo.Visibility = Visibility.Visible;
-                    objOutput = Connection.CallServeRequest(ServiceType.Masters, MastersMethods.GetMongoDbMigrationStatus);
+                    objOutput = Connection.CallServeRequest(ServiceType.Master, MastersMethods.GetMongoDbMigrationStatus);
                     strMsg = objOutput.Message;
                     if (strMsg.Length > 0)
                     {
@@ -1223,7 +1221,7 @@ namespace Focus.Company.UI
             else
             {
                 // A non-zero locking status freezes country and currency and shows lblNote.
-                if (Convert.ToInt32(Connection.CallServeRequest(ServiceType.Transactions, TransMethods.GetLockingStatus).ReturnData) != 0)
+                if (Convert.ToInt32(Connection.CallServeRequest(ServiceType.Transaction, TransMethods.GetLockingStatus).ReturnData) != 0)
                 {
                     cmbDefaultCurrency.IsEnabled = cmbCountry.IsEnabled = false;
                     lblNote.Visibility = System.Windows.Visibility.Visible;
@@ -1604,7 +1602,7 @@ namespace Focus.Company.UI
         /// </summary>
         void WorkerMongoDBMigration_DoWork(object sender, DoWorkEventArgs e)
         {
-            objOutput = Connection.CallServeRequest(ServiceType.Masters, MastersMethods.ConvertImageField);
+            objOutput = Connection.CallServeRequest(ServiceType.Master, MastersMethods.ConvertImageField);
             m_strErrorMsg = objOutput.Message;
             if (m_strErrorMsg.Length > 0)
             {

@@ -13,19 +13,16 @@ using System.Windows.Interop;
 using System.Xml.Serialization;
 using FControls;
 using Focus.Common.DataStructs;
-using Focus.Common.Expressions;
 using Focus.Company;
 using Focus.Company.DataStructs;
 using Focus.Company.UI;
 using Focus.Conn;
+using GlobalPref = Focus.Conn.GlobalPref;
 using Focus.CoreMasters.DataStructs;
-using Focus.CoreMasters.UI;
-using Focus.DataManagement.UI;
-using Focus.ServerSetting.UI;
 using Focus.TranSettings.DataStructs;
 using Microsoft.Win32;
 using Focus.Pos.BusinessObjects;
-using Focus.Pos.Conn.PosService;
+using Focus.CoreTransaction.UI.PosService;
 
 
 namespace Focus.Company.UI
@@ -166,7 +163,7 @@ namespace Focus.Company.UI
                 string CompCode = Convert.ToString(tgvCompanyList.GetText(tgvCompanyList.SelectedRowIndex[0], "Code"));
 
                 m_iCompanyId = GetCompanyId(CompCode);
-                Output objOutput = Connection.CallServeRequest(ServiceType.DbMntMethods, DbMntMethods.IsReindexVersion, m_iCompanyId);
+                Output objOutput = Connection.CallServeRequest(ServiceType.DBMnt, DbMntMethods.IsReindexVersion, m_iCompanyId);
                 m_strErrorMsg = objOutput.Message;
                 return (bool)objOutput.ReturnData;
 
@@ -181,7 +178,7 @@ namespace Focus.Company.UI
         }
         private void objucPGReindex_OnProgressWork(object sender, EventArgs e)
         {
-            Output objOutput = Connection.CallServeRequest(ServiceType.DbMntMethods, DbMntMethods.ReindexProcess, 1, 0, this.m_iCompanyId);
+            Output objOutput = Connection.CallServeRequest(ServiceType.DBMnt, DbMntMethods.ReindexProcess, 1, 0, this.m_iCompanyId);
             objErrorInfo = (ErrorInfo)objOutput.ReturnData;
             if (objErrorInfo == null)
             {
@@ -289,7 +286,7 @@ namespace Focus.Company.UI
         {
             if (sUserName.Length > 0)
             {
-                Output objOutput = Connection.CallServeRequest(ServiceType.CompanyMethods, CompanyMethods.GetAlternateLanguageSetByUser, m_iCompanyId, sUserName, (int)PreferenceCategories.MobilePOS, (int)PreferenceSubCategories.AssignUserUnqueID);
+                Output objOutput = Connection.CallServeRequest(ServiceType.Company, CompanyMethods.GetAlternateLanguageSetByUser, m_iCompanyId, sUserName, (int)PreferenceCategories.MobilePOS, (int)PreferenceSubCategories.AssignUserUnqueID);
                 m_strErrorMsg = objOutput.Message;
                 m_objAlterLanguageAndPosUser = (AlterLanguageAndPosUser)objOutput.ReturnData;
                 bPOSUserChecked = true;
@@ -328,7 +325,7 @@ namespace Focus.Company.UI
                 {
                     string sMacAddress = FConvert.GetMacAddress();
 
-                    IdNamePair t = (IdNamePair)Connection.CallServeRequest(ServiceType.CompanyMethods, CompanyMethods.GetOutletCounterByMacAdd, m_iCompanyId, sMacAddress, m_objAlterLanguageAndPosUser.UserId).ReturnData;
+                    IdNamePair t = (IdNamePair)Connection.CallServeRequest(ServiceType.Company, CompanyMethods.GetOutletCounterByMacAdd, m_iCompanyId, sMacAddress, m_objAlterLanguageAndPosUser.UserId).ReturnData;
                     if (t != null)
                     {
                         optOutlet.SelectedID = t.ID;
@@ -351,7 +348,7 @@ namespace Focus.Company.UI
             {
                 string sMacAddress = FConvert.GetMacAddress();
 
-                IdNamePair t = (IdNamePair)Connection.CallServeRequest(ServiceType.CompanyMethods, CompanyMethods.GetOutletCounterByMacAdd, m_iCompanyId, sMacAddress, m_objAlterLanguageAndPosUser.UserId).ReturnData;
+                IdNamePair t = (IdNamePair)Connection.CallServeRequest(ServiceType.Company, CompanyMethods.GetOutletCounterByMacAdd, m_iCompanyId, sMacAddress, m_objAlterLanguageAndPosUser.UserId).ReturnData;
                 if (t != null)
                 {
                     optOutlet.SelectedID = t.ID;
@@ -484,7 +481,7 @@ namespace Focus.Company.UI
             newWindow.ShowDialog();
             if (newWindow.CompanyCode != null && newWindow.CompanyCode.Length > 0)
             {
-                CompanyList[] arrCompanyList = (CompanyList[])Connection.CallServeRequest(ServiceType.CompanyMethods, CompanyMethods.GetAllCompanies, newWindow.CompanyCode, true, 0).ReturnData;
+                CompanyList[] arrCompanyList = (CompanyList[])Connection.CallServeRequest(ServiceType.Company, CompanyMethods.GetAllCompanies, newWindow.CompanyCode, true, 0).ReturnData;
                 LoadCompaniesList(arrCompanyList);
                 cmbRecentCompanies.SelectedValue = arrCompanyList[0].Code;
                 chkIsDefaultCompany.IsChecked = false;
@@ -557,7 +554,7 @@ namespace Focus.Company.UI
             FMailMesseges objFMessages = new FMailMesseges();
             SMTPSettings objSMTPSettings = new SMTPSettings();
 
-            objReturn = (Object[])Connection.CallServeRequest(ServiceType.CompanyMethods, CompanyMethods.GetPasswordByUserName,
+            objReturn = (Object[])Connection.CallServeRequest(ServiceType.Company, CompanyMethods.GetPasswordByUserName,
                 13,
                 txtUserName.Text.Trim(),
                 m_iCompanyId).ReturnData;

@@ -18,7 +18,6 @@ using Focus.Common.DataStructs;
 
 
 using Focus.Security.DataStructs;
-using Focus.Synchronization.DataStructs;
 
 namespace Focus.Company.UI
 {

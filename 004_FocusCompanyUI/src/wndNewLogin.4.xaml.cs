@@ -10,7 +10,6 @@ using System.Windows.Media;
 using Focus.Conn;
 using Focus.Company.DataStructs;
 using Focus.Company.UI.MIgration;
-using Focus.Masters.UI;
 
 using System.Xml.Serialization;
 using System.Windows.Controls.Primitives;
@@ -18,6 +17,7 @@ using System.ServiceModel;
 using System.Windows.Threading;
 using Focus.Common.DataStructs;
 using Focus.Masters.DataStructs;
+using Focus.Masters.BL;
 using Focus.CoreMasters.DataStructs;
 namespace Focus.Company.UI
 {

@@ -11,17 +11,12 @@ using Focus.Common.Extensions;
 using System.Resources;
 using System.Windows.Threading;
 using Focus.Conn;
+using GlobalPref = Focus.Conn.GlobalPref;
 using Focus.Common.DataStructs;
 using Focus.Common.Constants;
 using Focus.Common;
 using Focus.Company.DataStructs;
-using Focus.ServerSetting.UI;
 using Focus.Masters.DataStructs;
-using Focus.Masters.UI;
-using Focus.Organization.DataStructs;
-using Focus.Messages;
-using Focus.UI.Controls;
-using Focus.Synchronization.DataStructs;
 using FControls;
 
 namespace Focus.Company.UI
@@ -47,7 +42,7 @@ namespace Focus.Company.UI
                 return;
             Output outReturn = null;
             outReturn = Connection.CallServeRequest(
-                (ServiceType)ServiceType.Methods,
+                (ServiceType)ServiceType.Company,
                 (CompanyMethods)CompanyMethods.GetHiddenCompanyList,
                 txtUserName.Text,
                 (Encryption.Encrypt(txtPWD.Password.Trim().ToCharArray()))

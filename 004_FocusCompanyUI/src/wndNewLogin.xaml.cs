@@ -11,12 +11,10 @@ using System.ComponentModel.Design;
 using Focus.Common.DataStructs;
 using Focus.Company.UI;
 using Focus.Company.DataStructs;
-using GlobalPref = Focus.TranSettings.DataStructs.CurrentData;
+using GlobalPref = Focus.Conn.GlobalPref;
 using Focus.Security.DataStructs;
 using FControls;
 using Focus.Common;
-using Focus.Synchronization.DataStructs;
-using Focus.Pos.Conn;
 using Focus.Pos.BusinessObjects;
 
 using System.Security.Principal;
@@ -216,7 +214,7 @@ namespace Focus.Company.UI
 					cmbLanguage.ItemsSource = arrLanguages;
 					cmbLanguage.DisplayMemberPath = "Caption";
                     cmbLanguage.SelectedValuePath = "iLanguageId";
-                    cmbLanguage.SelectedValue = (GlobalPref.get().DefaultLanguageId = (int)(arrLanguages.Where(p => p.bDefault).ToArray()[0].iLanguageId));
+                    cmbLanguage.SelectedValue = (Focus.TranSettings.DataStructs.CurrentData.get().DefaultLanguageId = (int)(arrLanguages.Where(p => p.bDefault).ToArray()[0].iLanguageId));
 					if (!m_bFromAccessLogin)
 						this.OnLanguageChange(Convert.ToInt32(cmbLanguage.SelectedValue));
 
@@ -336,7 +334,7 @@ namespace Focus.Company.UI
                 m_iCompanyId = GetCompanyId(m_SelectCompanyCode);
 				if (cmbLanguage.SelectedValue == null && !SetErrorLabel(GlobalPref.GetResourceValueResx("msgSelecttheLanguage"))) return;
                 m_iLanguageId = Convert.ToInt32(cmbLanguage.SelectedValue);
-                Application.Current.Properties["DefaultLanguageId"] = (GlobalPref.get().DefaultLanguageId = m_iLanguageId);
+                Application.Current.Properties["DefaultLanguageId"] = (Focus.TranSettings.DataStructs.CurrentData.get().DefaultLanguageId = m_iLanguageId);
                 if (arrLanguages.Length > 1)
                 {
                     if (cmbAlterLanguage.SelectedValue == null && !SetErrorLabel(GlobalPref.GetResourceValueResx("msgSelecttheAlternateLanguage"))) return;
@@ -372,7 +370,7 @@ namespace Focus.Company.UI
 						        PreferencesOutletTabMain objPref = GetOutletsTabPreferences(GlobalPref.OutletID);
                                 if (objPref.OutletGeneralTab.EODAppliesTo == 2) // 1 - Outlet , 2 - Counter
                                 {
-                                   Output objOutput1 = Conn.Connection.CallServeRequest(ServiceType.POSBillTransaction, new object[] { CoreTransactionsMethods.CheckDayInUsebyCounter, m_objAlterLanguageAndPosUser.UserId, optCounter.SelectedID,m_iCompanyId });
+                                   Output objOutput1 = Conn.Connection.CallServeRequest(ServiceType.POS, new object[] { CoreTransactionsMethods.CheckDayInUsebyCounter, m_objAlterLanguageAndPosUser.UserId, optCounter.SelectedID,m_iCompanyId });
                                    m_strErrorMsg = objOutput1.Message;
                                    string[] arrSDay = (string[])objOutput1.ReturnData;
                                                if (!Convert.ToBoolean(arrSDay[0]))
@@ -385,7 +383,7 @@ namespace Focus.Company.UI
 
                                 if (objPref.OutletGeneralTab.DontAllowUserOnDeffMach) //Restrict POS user logging onto different machines at the same time
                                {
-                                   Output objOutput2 = Conn.Connection.CallServeRequest(ServiceType.POSBillTransaction, new object[] { CoreTransactionsMethods.IsRestrictPosUserCount, m_objAlterLanguageAndPosUser.UserId, optCounter.SelectedID, m_iCompanyId });
+                                   Output objOutput2 = Conn.Connection.CallServeRequest(ServiceType.POS, new object[] { CoreTransactionsMethods.IsRestrictPosUserCount, m_objAlterLanguageAndPosUser.UserId, optCounter.SelectedID, m_iCompanyId });
                                    m_strErrorMsg = objOutput2.Message;
                                    string strRestrictUser = Convert.ToString(objOutput2.ReturnData);
                                    if (strRestrictUser.Length > 0)
@@ -530,7 +528,7 @@ namespace Focus.Company.UI
             if (cmbAlterLanguage.Visibility == Visibility.Visible)
             {
                 Application.Current.Properties["AlternateLanguageId"] = Convert.ToInt32(cmbAlterLanguage.SelectedValue);
-                GlobalPref.get().AlternateLanguageId = Convert.ToInt32(cmbAlterLanguage.SelectedValue);
+                Focus.TranSettings.DataStructs.CurrentData.get().AlternateLanguageId = Convert.ToInt32(cmbAlterLanguage.SelectedValue);
             }
 
             CompanyStruct objcmpStruct = GetCompanyDetails(m_iCompanyId);
@@ -561,13 +559,13 @@ namespace Focus.Company.UI
             if (Application.Current.Properties["AlternateLanguageId"] == null)
             {
                 Application.Current.Properties["AlternateLanguageId"] = m_iLanguageId;
-                GlobalPref.get().AlternateLanguageId = m_iLanguageId;
+                Focus.TranSettings.DataStructs.CurrentData.get().AlternateLanguageId = m_iLanguageId;
             }
 			
 			if(!ob.HideUnAuthorizedCompany)
                 AddinNewRecentCompanies(ob);
 
-            Output objOutput = Conn.Connection.CallServeRequest(ServiceType.CompanySetting, new object[] { MastersMethods.GetExternalModules, 4 });
+            Output objOutput = Conn.Connection.CallServeRequest(ServiceType.Company, new object[] { MastersMethods.GetExternalModules, 4 });
             m_strErrorMsg = objOutput.Message;
 
             if (m_strErrorMsg.Length > 0)

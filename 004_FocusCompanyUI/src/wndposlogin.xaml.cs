@@ -14,8 +14,7 @@ using System.Linq;
 using Focus.Common.DataStructs;
 using Focus.Pos.BusinessObjects;
 using System.Security.Cryptography;
-using Focus.Security.UI;
-using Focus.CoreMasters.UI.PosService;
+using Focus.CoreTransaction.UI.PosService;
 using System.ServiceModel;
 using Microsoft.Win32;
 
@@ -132,7 +131,7 @@ namespace Focus.Company.UI
             LoginStruct objLogin = new LoginStruct();
             try
             {
-                Output objOutput = (Output)FConnection.CallServeRequest(ServiceType.Secutiry, new object[] { SecurityMethods.ValidateUser, AccessCode, iCompanyID });
+                Output objOutput = (Output)FConnection.CallServeRequest(ServiceType.Security, new object[] { SecurityMethods.ValidateUser, AccessCode, iCompanyID });
                 m_strErrorMsg = objOutput.Message;
 
                 // Any non-empty message from the server is treated as a failed check and is shown
@@ -520,7 +519,7 @@ namespace Focus.Company.UI
                     // EODAppliesTo is 2.
                     if (GetOutletsTabPreferences(iOutletID).OutletGeneralTab.EODAppliesTo == 2)
                     {
-                        Output objOutput = (Output)FConnection.CallServeRequest(ServiceType.Transactions, new object[] { CoreTransactionsMethods.CheckUserBussinessDayClosing, m_objAlterLanguageAndPosUser.UserId, iCounterID, m_iCompanyId });
+                        Output objOutput = (Output)FConnection.CallServeRequest(ServiceType.Transaction, new object[] { CoreTransactionsMethods.CheckUserBussinessDayClosing, m_objAlterLanguageAndPosUser.UserId, iCounterID, m_iCompanyId });
                         m_strErrorMsg = objOutput.Message;
                         string[] arrUser = ((string[])objOutput.ReturnData);
 
@@ -611,7 +610,7 @@ namespace Focus.Company.UI
                 objRetPref = PosClient.GetOutletTabPrefsByOutletID(objReqPrefs);
                 // When the service does not acknowledge success, an empty PreferencesOutletTabMain
                 // is returned instead of null. Null is returned only when the call throws.
-                if (objRetPref.Acknowledge == Focus.CoreMasters.UI.PosService.AcknowledgeType.Success)
+                if (objRetPref.Acknowledge == Focus.CoreTransaction.UI.PosService.AcknowledgeType.Success)
                 {
                     objPrefOutletTab = objRetPref.Preference.PrefOutletTab;
                 }

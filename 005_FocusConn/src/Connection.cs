@@ -187,7 +187,7 @@ namespace Focus.Conn
     /// value changed there, such as SessionId after a re-login, is seen at once. The endpoint
     /// properties return fixed http binding names, never the https variants.
     /// </summary>
-    public static class GlobalPref
+    public static partial class GlobalPref
     {
         /// <summary>
         /// Falls back to the internal session id when no session is stored, or when reading the

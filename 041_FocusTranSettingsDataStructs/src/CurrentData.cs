@@ -17,6 +17,21 @@ namespace Focus.TranSettings.DataStructs
             return m_objCurrent;
         }
 
+        public static CurrentData get()
+        {
+            return m_objCurrent;
+        }
+
+        /// <summary>
+        /// The language chosen at login.
+        /// </summary>
+        public int DefaultLanguageId { get; set; }
+
+        /// <summary>
+        /// The second language the user works in.
+        /// </summary>
+        public int AlternateLanguageId { get; set; }
+
         /// <summary>
         /// The preference values loaded for the company, by category and preference id.
         /// </summary>

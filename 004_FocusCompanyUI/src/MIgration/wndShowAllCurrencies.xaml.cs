@@ -9,11 +9,11 @@ using System.Resources;
 using System.Xml.Serialization;
 
 using Focus.Conn;
+
+using GlobalPref = Focus.Conn.GlobalPref;
 using Focus.Masters.DataStructs;
 using Focus.CoreMasters.DataStructs;
-using Focus.Home.DataStructs;
 using Focus.TranSettings.DataStructs;
-using Focus.Organization.DataStructs;
 using Focus.Security.DataStructs;
 using System.Collections.Generic;
 

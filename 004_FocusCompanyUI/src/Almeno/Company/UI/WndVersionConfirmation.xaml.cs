@@ -1,10 +1,11 @@
-namespace Almeno.Company.UI
+namespace Focus.Company.UI
 {
     #region Namespaces.
-    using Almeno.Company.DataStructs;
-    using Almeno.Common.DataStructs;
-    using Almeno.Common;
-    using Almeno.Conn;
+    using Focus.Company.DataStructs;
+    using Focus.Common.DataStructs;
+    using Focus.Common;
+    using Focus.Conn;
+    using GlobalPref = Focus.Conn.GlobalPref;
     using FControls;
     using System;
     using System.IO;
