@@ -9,6 +9,7 @@ using Focus.Common.DataStructs;
 using Focus.CoreTransaction.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.Common;
+using Focus.Pronghorn.BL;
 
 namespace Focus.Masters.BL
 {

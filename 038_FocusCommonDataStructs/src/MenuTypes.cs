@@ -3,10 +3,21 @@ using System;
 namespace Focus.Common.DataStructs
 {
     /// <summary>
-    /// The module a log entry or menu belongs to.
+    /// The module a log entry, menu or alert belongs to (iModuleId). The given ids are those the
+    /// alerts store (018's Alert, 011's credit alerts); the name of an id is the module's name the
+    /// alert list shows. Ids nothing gives are numbered in order.
     /// </summary>
     public enum MenuTypes
     {
-        CreditManagement
+        CoreMaster = 1,
+        Transactions = 2,
+        ExtraMaster = 10,
+        CreditManagement = 11,
+        MaturedPdc = 15,
+        FixedAsset = 18,
+        MRP = 20,
+        WMS = 23,
+        Budget = 28,
+        ProductionOrder = 29
     }
 }

@@ -1,0 +1,18 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Focus.Common.DataStructs
+{
+    /// <summary>
+    /// A master type's definition as the Pronghorn cache returns it.
+    /// </summary>
+    [Serializable, DataContract]
+    public class MasterDefRec
+    {
+        /// <summary>
+        /// The master's main table (m&lt;Module&gt;_&lt;MasterName&gt;).
+        /// </summary>
+        [DataMember]
+        public string Table { get; set; }
+    }
+}

@@ -1,0 +1,38 @@
+// Plain stand-in for the client of the Pronghorn socket server (the settings and masters cache
+// that the program's services ask before they go to SQL). No such server can be had here.
+using System;
+using Focus.Common.DataStructs;
+
+namespace Focus.Pronghorn.BL
+{
+    /// <summary>
+    /// Client of the Pronghorn socket server. Here no server is configured: USESOCKET is false for
+    /// every company, so callers take their SQL path; the socket calls report that the server is
+    /// not there.
+    /// </summary>
+    public static class ProngHorn
+    {
+        public static bool USESOCKET(int iCompanyId)
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Which caches the server holds for the company: none without a server.
+        /// </summary>
+        public static InitFlags GetSocketFlag(int iCompanyId)
+        {
+            return new InitFlags();
+        }
+
+        public static MasterDefRec LoadMasterDefSocket(int iMasterTypeId, int iCompanyId)
+        {
+            throw NoServer();
+        }
+
+        private static InvalidOperationException NoServer()
+        {
+            return new InvalidOperationException("No Pronghorn server is configured.");
+        }
+    }
+}
