@@ -221,7 +221,8 @@ namespace FControls
         Bar,
         Circle,
         Progress,
-        Reindex
+        Reindex,
+        DotandCircle
     }
 
     public enum LineType

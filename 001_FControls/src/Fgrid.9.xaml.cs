@@ -523,6 +523,7 @@ namespace FControls
         {
             RowHeaderSelect = 0,
             CellSelect = 1,
+            FullRowSelect = 2,
         }
 
         #endregion

@@ -4,11 +4,8 @@ namespace Focus.Common.UI {
     using Microsoft.Win32;
     using FControls;
     using Focus.RD.DataStructs;
-    using Focus.Printing.UI;
     using TranDS = Focus.Transactions.DataStructs;
-    using LedgerDS = Focus.Accounting.DataStructs;
     using MasterDS = Focus.Masters.DataStructs;
-    using StockDS = Focus.Inventory.DataStructs;
     using Focus.Common.DataStructs;
     using Focus.TranSettings.DataStructs;
 

@@ -12,6 +12,7 @@ namespace Focus.Company.UI {
   using Focus.TranSettings.DataStructs;
   using System.Windows.Threading;
   using Focus.Pos.BusinessObjects;
+  using Focus.CoreTransaction.UI.PosService;
   using System.ServiceModel;
   using System.Resources;
   using System.Reflection;

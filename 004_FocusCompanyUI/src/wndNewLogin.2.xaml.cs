@@ -23,6 +23,8 @@ using Focus.TranSettings.DataStructs;
 using Microsoft.Win32;
 using Focus.Pos.BusinessObjects;
 using Focus.CoreTransaction.UI.PosService;
+using Focus.DataManagement.UI;
+using Focus.ServerSetting.UI;
 
 
 namespace Focus.Company.UI
@@ -425,7 +427,7 @@ namespace Focus.Company.UI
 
         int GetMacAddressfromPref()
         {
-            int Mac_Add = Focus.TranSettings.DataStructs.Preference.GetValue(
+            int Mac_Add = global::Focus.TranSettings.DataStructs.Preference.GetValue(
           Application.Current.Properties["Preference"] as TranSettings.DataStructs.CompanyPreferences, TranSettings.DataStructs.PreferenceCategories.MobilePOS,
           (int)PreferenceSubCategories.AssignUserUnqueID); 
 

@@ -236,7 +236,7 @@ namespace Focus.Company.UI
                             txtUserName.Text = newLoginCredentials.UserName;
                             if (newLoginCredentials.RememberPwd.Length > 0)
                             {
-                                txtPWD.Password = Focus.Synchronization.DataStructs.EncryptDecrypt.DecryptString(newLoginCredentials.RememberPwd, "");
+                                txtPWD.Password = global::Focus.Synchronization.DataStructs.EncryptDecrypt.DecryptString(newLoginCredentials.RememberPwd, "");
                             }
                             else
                                 txtPWD.Password = "";
@@ -485,7 +485,7 @@ namespace Focus.Company.UI
             LoginStruct objLoginDtls = new LoginStruct();
             try
             {
-                Output objRec = Focus.Conn.Connection.CallServeRequest(ServiceType.Security, new object[] { SecurityMethods.IsValidUser_, txtUserName.Text    ,Convert.ToInt32(txtOTP.Text),m_iCompanyId });
+                Output objRec = global::Focus.Conn.Connection.CallServeRequest(ServiceType.Security, new object[] { SecurityMethods.IsValidUser_, txtUserName.Text    ,Convert.ToInt32(txtOTP.Text),m_iCompanyId });
                 
                 m_strErrorMsg = objRec.Message;
                 if (m_strErrorMsg != null && m_strErrorMsg.Length > 0)

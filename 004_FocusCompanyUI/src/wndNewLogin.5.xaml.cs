@@ -16,6 +16,7 @@ using Focus.Common.DataStructs;
 using Focus.Common.Constants;
 using Focus.Common;
 using Focus.Company.DataStructs;
+using Focus.ServerSetting.UI;
 using Focus.Masters.DataStructs;
 using FControls;
 

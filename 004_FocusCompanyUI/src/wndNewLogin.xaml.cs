@@ -214,7 +214,7 @@ namespace Focus.Company.UI
 					cmbLanguage.ItemsSource = arrLanguages;
 					cmbLanguage.DisplayMemberPath = "Caption";
                     cmbLanguage.SelectedValuePath = "iLanguageId";
-                    cmbLanguage.SelectedValue = (Focus.TranSettings.DataStructs.CurrentData.get().DefaultLanguageId = (int)(arrLanguages.Where(p => p.bDefault).ToArray()[0].iLanguageId));
+                    cmbLanguage.SelectedValue = (global::Focus.TranSettings.DataStructs.CurrentData.get().DefaultLanguageId = (int)(arrLanguages.Where(p => p.bDefault).ToArray()[0].iLanguageId));
 					if (!m_bFromAccessLogin)
 						this.OnLanguageChange(Convert.ToInt32(cmbLanguage.SelectedValue));
 
@@ -318,7 +318,7 @@ namespace Focus.Company.UI
 
                     if (((FControls.FGrid)tgvCompanyList).DataSource != null)
                     {
-                        int iRowIndex = ((FControls.FGrid)tgvCompanyList).SelectedRowIndex;
+                        int[] iRowIndex = ((FControls.FGrid)tgvCompanyList).SelectedRowIndex;
                     }
                 }
                 else if (!SetErrorLabel(GlobalPref.GetResourceValueResx("msgSelectCompany")))
@@ -334,7 +334,7 @@ namespace Focus.Company.UI
                 m_iCompanyId = GetCompanyId(m_SelectCompanyCode);
 				if (cmbLanguage.SelectedValue == null && !SetErrorLabel(GlobalPref.GetResourceValueResx("msgSelecttheLanguage"))) return;
                 m_iLanguageId = Convert.ToInt32(cmbLanguage.SelectedValue);
-                Application.Current.Properties["DefaultLanguageId"] = (Focus.TranSettings.DataStructs.CurrentData.get().DefaultLanguageId = m_iLanguageId);
+                Application.Current.Properties["DefaultLanguageId"] = (global::Focus.TranSettings.DataStructs.CurrentData.get().DefaultLanguageId = m_iLanguageId);
                 if (arrLanguages.Length > 1)
                 {
                     if (cmbAlterLanguage.SelectedValue == null && !SetErrorLabel(GlobalPref.GetResourceValueResx("msgSelecttheAlternateLanguage"))) return;
@@ -528,7 +528,7 @@ namespace Focus.Company.UI
             if (cmbAlterLanguage.Visibility == Visibility.Visible)
             {
                 Application.Current.Properties["AlternateLanguageId"] = Convert.ToInt32(cmbAlterLanguage.SelectedValue);
-                Focus.TranSettings.DataStructs.CurrentData.get().AlternateLanguageId = Convert.ToInt32(cmbAlterLanguage.SelectedValue);
+                global::Focus.TranSettings.DataStructs.CurrentData.get().AlternateLanguageId = Convert.ToInt32(cmbAlterLanguage.SelectedValue);
             }
 
             CompanyStruct objcmpStruct = GetCompanyDetails(m_iCompanyId);
@@ -559,7 +559,7 @@ namespace Focus.Company.UI
             if (Application.Current.Properties["AlternateLanguageId"] == null)
             {
                 Application.Current.Properties["AlternateLanguageId"] = m_iLanguageId;
-                Focus.TranSettings.DataStructs.CurrentData.get().AlternateLanguageId = m_iLanguageId;
+                global::Focus.TranSettings.DataStructs.CurrentData.get().AlternateLanguageId = m_iLanguageId;
             }
 			
 			if(!ob.HideUnAuthorizedCompany)

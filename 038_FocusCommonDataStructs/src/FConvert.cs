@@ -100,6 +100,21 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// The physical (MAC) address of this machine's first working network card, as twelve
+        /// hex digits; empty when there is none.
+        /// </summary>
+        public static string GetMacAddress()
+        {
+            foreach (System.Net.NetworkInformation.NetworkInterface objCard in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
+            {
+                if (objCard.OperationalStatus == System.Net.NetworkInformation.OperationalStatus.Up
+                    && objCard.NetworkInterfaceType != System.Net.NetworkInformation.NetworkInterfaceType.Loopback)
+                    return objCard.GetPhysicalAddress().ToString();
+            }
+            return string.Empty;
+        }
+
+        /// <summary>
         /// Whether the optional logs are written: the appSettings key "WriteLog" of the program's
         /// config file set to true or 1.
         /// </summary>

@@ -5,6 +5,19 @@ namespace Focus.Common.DataStructs
     /// </summary>
     public enum SecurityMethods
     {
-        ChangeCompanySession
+        ChangeCompanySession,
+        ChangePassword,
+        CheckLogin,
+        GetExportRoles,
+        GetExportUserData,
+        GetProfileIdsByUserId,
+        GetRoleDetail,
+        GetUserDetail,
+        GetUserSecurityProfilesByIds,
+        IsValidUser_,
+        Logoff,
+        UpdateSUDetails,
+        ValidateOTP,
+        ValidateUser
     }
 }

@@ -9,5 +9,16 @@ namespace Focus.Common.DataStructs
     [Serializable, DataContract]
     public class ServSetting
     {
+        /// <summary>
+        /// The server of the master services (company, masters, database maintenance, ...).
+        /// </summary>
+        [DataMember]
+        public ServerDetails MasterServer { get; set; }
+
+        /// <summary>
+        /// The server of the organization (group synchronisation) service.
+        /// </summary>
+        [DataMember]
+        public ServerDetails Organization { get; set; }
     }
 }

@@ -2,6 +2,7 @@ namespace Focus.TranSettings.DataStructs
 {
     public enum PreferenceCategories
     {
-        DisplayDate
+        DisplayDate,
+        MobilePOS
     }
 }

@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Globalization;
+using Focus.Common.DataStructs;
 
 namespace Focus.RD.DataStructs
 {
@@ -14,6 +17,27 @@ namespace Focus.RD.DataStructs
         public static string InsertComma(double dValue, int iDecimals, bool bGroupSeparator)
         {
             return dValue.ToString((bGroupSeparator ? "N" : "F") + iDecimals, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// The formulas to rewrite after the columns were rearranged: one row per column of
+        /// arrColumns that has a formula, with ID the number of places the column moved from its
+        /// place in arrActualColumns (matched by name; 0 when it did not move or is new), Name
+        /// its formula and Tag its name. The column references of a formula move with it.
+        /// </summary>
+        public static IdNamePair[] arrangeFormula(_Column[] arrActualColumns, _Column[] arrColumns)
+        {
+            List<IdNamePair> lstFormulas = new List<IdNamePair>();
+            if (arrColumns == null)
+                return lstFormulas.ToArray();
+            for (int iIndex = 0; iIndex < arrColumns.Length; iIndex++)
+            {
+                if (string.IsNullOrEmpty(arrColumns[iIndex].Formula))
+                    continue;
+                int iOldIndex = arrActualColumns == null ? -1 : Array.FindIndex(arrActualColumns, p => p.ColumnName == arrColumns[iIndex].ColumnName);
+                lstFormulas.Add(new IdNamePair(iOldIndex < 0 ? 0 : iIndex - iOldIndex, arrColumns[iIndex].Formula, arrColumns[iIndex].ColumnName));
+            }
+            return lstFormulas.ToArray();
         }
     }
 }

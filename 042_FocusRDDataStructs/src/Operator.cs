@@ -1,0 +1,6 @@
+namespace Focus.RD.DataStructs
+{
+    public enum Operator
+    {
+    }
+}

@@ -1,0 +1,75 @@
+using System;
+using System.IO;
+using System.Windows;
+using System.Xml.Serialization;
+using Focus.Common.DataStructs;
+using Focus.Conn;
+using GlobalPref = Focus.Conn.GlobalPref;
+
+namespace Focus.Company.UI.MIgration
+{
+    /// <summary>
+    /// Migrates a company of the older program: the older program's company list (its companies
+    /// file, read as companies) shows the companies, and the one picked is migrated by the
+    /// masters service (MastersMethods.MigrateCompany with the company and the folder of the
+    /// file). objCompany is the migrated company.
+    /// </summary>
+    public partial class wndMigration : Window
+    {
+        public wndMigration()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// The company that was migrated.
+        /// </summary>
+        public company objCompany { get; private set; }
+
+        private void btnBrowse_Click(object sender, RoutedEventArgs e)
+        {
+            using (System.Windows.Forms.OpenFileDialog objDialog = new System.Windows.Forms.OpenFileDialog())
+            {
+                objDialog.Filter = "XML (*.xml)|*.xml";
+                if (objDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                    return;
+                lblError.Text = string.Empty;
+                try
+                {
+                    using (StreamReader objReader = new StreamReader(objDialog.FileName))
+                        tvCompanies.ItemsSource = ((companies)new XmlSerializer(typeof(companies)).Deserialize(objReader)).company;
+                    txtCompanyFile.Text = objDialog.FileName;
+                }
+                catch (Exception ex)
+                {
+                    lblError.Text = ex.Message;
+                }
+            }
+        }
+
+        private void btnMigrate_Click(object sender, RoutedEventArgs e)
+        {
+            company objSelected = tvCompanies.SelectedItem as company;
+            if (objSelected == null)
+            {
+                lblError.Text = GlobalPref.GetResourceValueResx("msgSelectCompany");
+                return;
+            }
+            try
+            {
+                Output objOutput = Connection.CallServeRequest(ServiceType.Master, MastersMethods.MigrateCompany, objSelected, Path.GetDirectoryName(txtCompanyFile.Text));
+                if (!string.IsNullOrEmpty(objOutput.Message))
+                {
+                    lblError.Text = objOutput.Message;
+                    return;
+                }
+                objCompany = objSelected;
+                DialogResult = true;
+            }
+            catch (Exception ex)
+            {
+                lblError.Text = ex.Message;
+            }
+        }
+    }
+}
