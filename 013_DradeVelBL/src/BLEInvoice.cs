@@ -9,8 +9,6 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using System.Web.Script.Serialization;
-using static Focus.Common.DataStructs.GeneralDS;
-using static DradeVel.DataStructs.Json;
 
 namespace DradeVel.BL
 {

@@ -5,12 +5,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Transactions;
-using FDataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using DradeVel.API_Gateway;
 using System.Web;
 using FConvert = Focus.Common.DataStructs.FConvert;
-using Focus.WebApiCall;
 using TelsaRix.Schema.Models.EWaybill;
 namespace DradeVel.BL
 {

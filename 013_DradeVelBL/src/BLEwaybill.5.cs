@@ -8,7 +8,6 @@ using FControls;
 using Newtonsoft.Json;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ClosedXML.Excel;
-using FocusConnectionDB;
 using System.Data.SqlClient;
 using TelsaRix.Schema;
 using TelsaRix.Schema.Models.EWaybill;

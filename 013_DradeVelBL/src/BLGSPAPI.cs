@@ -5,7 +5,6 @@ using DradeVel.BL;
 using Focus.GSTN.API;
 using Focus.GSTN.API.DataStructs;
 using Focus.Common.DataStructs;
-using Focus.Masters.BL.COA;
 using Focus.CoreMasters.BL;
 
 namespace DradeVel.BL

@@ -6,7 +6,7 @@ using System.Security.Cryptography;
 using DradeVel.DataStructs;
 using System.Xml.Serialization;
 using System.Xml;
-using SetLog = DradeVel.DataStructs.SetLog;
+using SetLog = TelsaRix.Schema.SetLog;
 using System.Xml.XPath;
 using TelsaRix.Schema.Models.GSTR1;
 using Newtonsoft.Json;

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Web;
 using System.Web.UI;
 using System.Transactions;
-using static DradeVel.BL.BLGST_JSON;
-using static DradeVel.BL.BLCommon;
 using System.Web.UI.WebControls;
 using Newtonsoft.Json;
 using System.Data.Common;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text;
-using Almeno.BL;
 using DradeVel.DataStructs;
 using Newtonsoft.Json;
 using Microsoft.Practices.EnterpriseLibrary.Data;

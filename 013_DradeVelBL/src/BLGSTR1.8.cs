@@ -3,17 +3,12 @@ using System.Collections.Generic;
 using System.Text;
 using Newtonsoft.Json;
 using DradeVel.DataStructs;
-using Focus.Common.Data;
 using Focus.GSTN;
-using Almeno.PasswordManager;
 using Focus.Common.DataStructs;
-using Focus.Common.Extras;
-using Focus.Common.UI;
 using System.Data;
 using System.Runtime.InteropServices;
 using System.Xml.Serialization;
 using Focus.DatabaseFactory;
-using SearchModuleService.BL;
 
 namespace DradeVel.BL
 {

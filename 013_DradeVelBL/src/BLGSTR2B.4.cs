@@ -1,20 +1,15 @@
 using DradeVel.DataStructs;
 using Focus.GSTN.API.Daal;
-using Focus.MasterFactory;
-using Focus.Cache;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.DatabaseFactory;
-using Focus.Administration.DataStructs;
 using Focus.Common;
 using Focus.Common.BL;
-using Focus.Common.Repository;
 using Focus.CoreMasters;
 using Focus.GSTN.API.DataStructs.AuthAccess;
 using Focus.Transactions;
 using System.Web.Script.Serialization;
 using TelsaRix.Schema;
 using Newtonsoft.Json;
-using Focus.Masters.BL.Interfaces;
 
 namespace DradeVel.BL
 {

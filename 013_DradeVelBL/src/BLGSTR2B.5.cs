@@ -1,7 +1,6 @@
 using Focus.Common.DataStructs;
 using Focus.DatabaseFactory;
 using DradeVel.DataStructs;
-using DradeVel.DataStructs.Import.InputTally;
 using TelsaRix.Schema;
 using Focus.Masters.BL;
 using Focus.TranSettings.DataStructs;

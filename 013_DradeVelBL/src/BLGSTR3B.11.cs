@@ -12,7 +12,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Focus.DatabaseFactory;
 using Focus.Common.DataStructs;
-using Almeno.Base;
 using DradeVel.BL;
 
 namespace DradeVel.BL

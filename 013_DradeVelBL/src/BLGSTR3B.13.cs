@@ -6,7 +6,6 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using static Focus.GSTN.API.GSTR3B;
-using DAManager = Focus.DatabaseFactory.DAManager;
 
 namespace DradeVel.BL
 {

@@ -5,8 +5,6 @@ using System.Data.SqlClient;
 using System.Data;
 using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
-using Focus.Common.GlobalRepository;
-using ES2020BL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.TranSettings.DataStructs;
 using System.Text;

@@ -8,7 +8,6 @@ using System.Windows;
 
 using DradeVel.DataStructs;
 using Focus.Common.DataStructs;
-using AlmenoNB.GST;
 using Focus.CoreMasters.BL;
 using Focus.CoreMasters.DataStructs;
 

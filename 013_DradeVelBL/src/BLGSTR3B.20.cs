@@ -11,11 +11,7 @@ using Newtonsoft.Json.Linq;
 using DradeVel.DataStructs;
 using TelsaRix.Schema;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using DradeVel.OperationalAPIs;
-using Focus.CommonBL;
 using Focus.Transactions.DataStructs;
-using static FControls.FGeneral;
-using Focus.CoreBL;
 
 namespace DradeVel.BL
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using DradeVel.DataStructs;
 using Focus.Common.DataStructs;
-using Focus.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;
 using ClosedXML.Excel;

@@ -7,7 +7,6 @@ using System.Linq;
 using Focus.Common.DataStructs;
 using System.Text;
 using System.Windows;
-using Focus.Core.DataStructs;
 using System.Web.Script.Serialization;
 using System.Data.SqlClient;
 using Microsoft.Practices.EnterpriseLibrary.Data;

@@ -1,8 +1,6 @@
 using Focus.Common;
 using Focus.Common.DataStructs;
-using Focus.Data;
 using DradeVel.DataStructs;
-using DradeVel.DataStructs.DradeVelN;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using System;

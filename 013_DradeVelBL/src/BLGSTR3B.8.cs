@@ -7,7 +7,6 @@ using System.Transactions;
 using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
 using System.Data.Common;
-using CF = DradeVel.DataStructs.ClientFunctions;
 
 namespace DradeVel.BL
 {

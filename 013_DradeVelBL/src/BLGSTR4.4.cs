@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Text;
-using FocusDAL = Focus.DatabaseFactory.SQLDataAccess;
 
 using Focus.Common.DataStructs;
 using DradeVel.DataStructs;

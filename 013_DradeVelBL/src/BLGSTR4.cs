@@ -1,6 +1,5 @@
 using Focus.Common.DataStructs;
 using Focus.Conn;
-using Focus.DataAccessLayer;
 using Focus.DatabaseFactory;
 using DradeVel.DataStructs;
 using Focus.GSTN.API;

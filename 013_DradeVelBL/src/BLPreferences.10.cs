@@ -3,13 +3,7 @@ using System.Data.SqlClient;
 using System.Linq;
 using FControls;
 using Focus.Common.DataStructs;
-using Focus.Common.Wpf;
-using Focus.Common.Wpf.Framework;
-using Focus.Common.Wpf.Globals;
-using Focus.Common.Wpf.Utils;
 using Focus.CoreMasters.DataStructs;
-using Focus.Data.Db;
-using Focus.DB;
 using Focus.GSTN.API.Schema;
 using Focus.GSTN.API.Schema.ANX;
 using Focus.GSTN.API.Schema.LOGIN;
@@ -20,22 +14,15 @@ using Focus.GSTN.Response.API.Schema.ANX.Common;
 using Focus.GSTN.Response.API.Schema.IMPG;
 using Focus.GSTN.Response.API.Schema.IMPG.RET;
 using DradeVel.DataStructs;
-using TelsaRix.Schema.SAVE;
 using Focus.Masters.DataStructs;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.DataStructs;
-using Focus.Transactions.DataStructs.Reports;
 using iTextSharp.text;
 using System;
 using Newtonsoft.Json;
-using FInputItemTag = Focus.Data.Misc.FInputItemTag;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows;
-using dgTransaction = Focus.Common.Wpf.Framework.PrimaryDataGrid;
-using dgGrdTransaction = Focus.Common.Wpf.Framework.PrimaryDataGridGrd;
-using dgCashBank = Focus.TranSettings.BL.DataGrids.dgCashBankClass;
-using SupportClass = Focus.Data.Misc.Support;
 
 namespace DradeVel.BL
 {

@@ -10,17 +10,9 @@ using System.Web.Script.Serialization;
 using System.Windows.Media.Effects;
 using System.Windows;
 using DataTable = System.Data.DataTable;
-using LicenseType = Focus.Common.DataStructs.LicenseType;
 
-using ecn.common.classes;
-using OfflineToolDataStructs;
 using DradeVel.DataStructs;
 using Focus.Common.DataStructs;
-using GSTR1;
-using GSTR2A;
-using GSTR2;
-using GSTR3B;
-using GSTR9;
 using ClosedXML.Excel;
 
 namespace DradeVel.BL

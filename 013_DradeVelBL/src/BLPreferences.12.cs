@@ -2,16 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using DradeVel.DataStructs;
-using DradeVel.BL.controls;
 using Focus.Common.DataStructs;
 using System.Data.Common;
 using System.Xml.Serialization;
 using System.Data.SqlClient;
 using System.Linq;
-using Focus.Conn.Tables;
 using Focus.TranSettings.DataStructs;
-using FEDIT;
-using IControls;
 using Focus.DatabaseFactory;
 using System.Windows;
 

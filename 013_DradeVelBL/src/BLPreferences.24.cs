@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Documents;
 using DradeVel.DataStructs;
 using Focus.Transactions.DataStructs;
-using DradeVel.BL.Accessories;
 using Focus.Conn;
 using System.Web;
 using System.Data;

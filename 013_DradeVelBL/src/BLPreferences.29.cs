@@ -7,7 +7,6 @@ using System.Data.SqlClient;
 using System.Web.UI;
 using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
-using Focus.Common.ServerAction.DataAccess;
 
 namespace DradeVel.BL
 {

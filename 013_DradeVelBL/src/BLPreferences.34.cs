@@ -6,23 +6,18 @@ using System.Data;
 using DradeVel.DataStructs;
 using System.Data.SqlClient;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using Focus.Transactions.DataStructs.CustomerOrderProcessing;
 using Focus.Common.DataStructs;
 using Focus.Masters.DataStructs;
 using Focus.Transactions.BL;
 using Focus.Transactions.DataStructs;
-using Focus.Transactions.DataStructs.Retailer;
 using System.Linq;
 using FControls;
-using FeatureStatus = Focus.Transactions.DataStructs.Retailer.FeatureStatus;
 using System.Transactions;
 using Path = System.IO.Path;
 using Focus.TranSettings.BL;
 using ClosedXML.Excel;
-using static DradeVel.BL.BLGSTR7;
 using TelsaRix.Schema;
 using Newtonsoft.Json;
-using FeatureStatusType = Focus.Transactions.DataStructs.Retailer.FeatureStatusType;
 using System.Runtime.Remoting.Metadata.W3cXsd2001;
 
 namespace DradeVel.BL

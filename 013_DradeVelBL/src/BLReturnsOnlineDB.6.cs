@@ -14,9 +14,9 @@ namespace DradeVel.BL
         /// <summary>
         /// Method for GSTR-3B Transactions
         /// </summary>
-        public List<DradeVel.DataStructs.B2BB2CEXPInvoices> GetR3BSalesInvoices(Int32 iCompId, GSTPreferences _Prefrences, GSTInvoiceReturns _InvoiceReturns, ref String strError)
+        public List<TelbeDex.B2BB2CEXPInvoices> GetR3BSalesInvoices(Int32 iCompId, GSTPreferences _Prefrences, GSTInvoiceReturns _InvoiceReturns, ref String strError)
         {
-            List<DradeVel.DataStructs.B2BB2CEXPInvoices> _returns = new List<DradeVel.DataStructs.B2BB2CEXPInvoices>();
+            List<TelbeDex.B2BB2CEXPInvoices> _returns = new List<TelbeDex.B2BB2CEXPInvoices>();
             try
             {
                 Int32 iYearId = FConvert.GetYearId(iCompId);
@@ -164,7 +164,7 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    _returns = new List<DradeVel.DataStructs.B2BB2CEXPInvoices>();
+                    _returns = new List<TelbeDex.B2BB2CEXPInvoices>();
                 }
                 #endregion
 
@@ -817,7 +817,7 @@ namespace DradeVel.BL
                     var dt = dsGSTIN.Tables[0];
                     if (dt != null && dt.Rows.Count > 0)
                     {
-                        _returns = _BLGen.ConvertToList<DradeVel.DataStructs.B2BB2CEXPInvoices>(dt);
+                        _returns = _BLGen.ConvertToList<TelbeDex.B2BB2CEXPInvoices>(dt);
                     }
                 }
                 else

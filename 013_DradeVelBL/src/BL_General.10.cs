@@ -88,7 +88,7 @@ namespace DradeVel.BL
         /// null. Null is returned only when GetData returns null or an exception is thrown, and
         /// then sError holds the reason.
         /// </summary>
-        public DradeVel.DataStructs.MAccount GetAccountMasterDetails(int iMasterId, ref string sError)
+        public TelbeDex.MAccount GetAccountMasterDetails(int iMasterId, ref string sError)
         {
             MAccount o = new MAccount();
             try
@@ -135,7 +135,7 @@ namespace DradeVel.BL
         /// Same mapping and return rules as GetAccountMasterDetails, but read from
         /// vmCore_SubLedger, and with no iStatus filter, so inactive sub-ledgers are returned too.
         /// </summary>
-        public DradeVel.DataStructs.MAccount GetSubLedgerMasterDetails(int iMasterId, ref string sError)
+        public TelbeDex.MAccount GetSubLedgerMasterDetails(int iMasterId, ref string sError)
         {
             MAccount o = new MAccount();
             try

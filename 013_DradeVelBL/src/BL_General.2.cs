@@ -1,6 +1,7 @@
 using FControls;
 using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
+using FieldData = DradeVel.DataStructs.FieldData;
 using System;
 using System.Collections.Generic;
 using System.Data;

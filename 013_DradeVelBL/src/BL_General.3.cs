@@ -410,7 +410,7 @@ namespace DradeVel.BL
                     bool bIGSTVTypeAmtStatus = false;
                     // Checks whether this voucher type derives from base type "4096". Both
                     // branches below read the same flags.
-                    List<IdNamePair> lstIGSTVType = GetVTypesByBaseVType("4096", ref sError, 0);
+                    List<Focus.Common.DataStructs.IdNamePair> lstIGSTVType = GetVTypesByBaseVType("4096", ref sError, 0);
 
                     if (lstIGSTVType.Where(x => x.ID == iVoucherType).Count() > 0)
                     {

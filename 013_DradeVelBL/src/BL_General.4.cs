@@ -1,12 +1,6 @@
 using Focus.Common.DataStructs;
-using Focus.Connect.Infrastructure.Logging;
 using DradeVel.DataStructs;
-using DradeVel.DataStructs.Activity;
-using DradeVel.DataStructs.Reports.EInvoice;
-using DradeVel.DataStructs.Sections;
 using Focus.Transactions.DataStructs;
-using Masters.BL;
-using Masters.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System;
 using System.Collections.Generic;

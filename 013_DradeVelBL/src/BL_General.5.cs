@@ -2,7 +2,6 @@ using Focus.Common;
 using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
 using FControls;
-using DradeVel_Table_Fixing.Bill;
 using System;
 using SetLog = TelsaRix.Schema.SetLog;
 using System.Collections.Generic;

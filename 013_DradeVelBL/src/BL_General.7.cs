@@ -474,7 +474,7 @@ namespace DradeVel.BL
                             // When body-field checking is enabled for invoice-type vouchers, Place
                             // of Supply is expected per line in the body (PlaceofSupplyb in the
                             // data table); otherwise it is expected once in the header.
-                            if (iEnableCrDrBodyFldsQuery > 0 && lstInv.Where(x => x.Id == objFS.iVoucherType.ToString()).Count() > 0)
+                            if (iEnableCrDrBodyFldsQuery > 0 && lstInv.Where(x => x.ID.ToString() == objFS.iVoucherType.ToString()).Count() > 0)
                             {
                                 //Place Of Supply exist in Voucher Master Body Layout
 
@@ -508,10 +508,10 @@ namespace DradeVel.BL
                             }
                             // Is IGST is required in the header only for voucher types outside the
                             // invoice, debit/credit note, export and AGS groups.
-                            if (lstInv.Where(x => x.Id == objFS.iVoucherType.ToString()).Count() <= 0
-                                && lstDNCN.Where(x => x.Id == objFS.iVoucherType.ToString()).Count() <= 0
-                                && lstEXP.Where(x => x.Id == objFS.iVoucherType.ToString()).Count() <= 0
-                                && lstAGS.Where(x => x.Id == objFS.iVoucherType.ToString()).Count() <= 0)
+                            if (lstInv.Where(x => x.ID.ToString() == objFS.iVoucherType.ToString()).Count() <= 0
+                                && lstDNCN.Where(x => x.ID.ToString() == objFS.iVoucherType.ToString()).Count() <= 0
+                                && lstEXP.Where(x => x.ID.ToString() == objFS.iVoucherType.ToString()).Count() <= 0
+                                && lstAGS.Where(x => x.ID.ToString() == objFS.iVoucherType.ToString()).Count() <= 0)
                             {
                                 //IsIGST exist in Voucher Master Header Layout
 
@@ -541,7 +541,7 @@ namespace DradeVel.BL
                                     if (oEtin.Id == 1)
                                     {
                                         List<IdNamePair> lstPosting = GetVTypesByBaseVType("3328,6144,6912,5632,1792,7424,4608,4096,3840,2048", ref sErrorMsg, iCompId);
-                                        if (lstPosting.Where(x => x.Id == objFS.iVoucherType.ToString()).Count() > 0)
+                                        if (lstPosting.Where(x => x.ID.ToString() == objFS.iVoucherType.ToString()).Count() > 0)
                                         {
                                             //=> Subjected to TCS provision
                                             if (!string.IsNullOrEmpty(oEtin.Tag))
@@ -573,7 +573,7 @@ namespace DradeVel.BL
                             // Type of Delivery Note exist in Voucher Master Header Layout
                             List<IdNamePair> lstAll = GetVTypesByBaseVType("3328,5632,7424,6144,6912", ref sErrorMsg, iCompId);
                             if (lstAll == null) { strError = sErrorMsg; return null; }
-                            if (lstAll.Where(x => x.Id == objFS.iVoucherType.ToString()).Count() > 0)
+                            if (lstAll.Where(x => x.ID.ToString() == objFS.iVoucherType.ToString()).Count() > 0)
                             {
                                 // Type of Delivery Note is required only for sections whose nature
                                 // of document is 3 and whose voucher type is in this group.
@@ -636,7 +636,7 @@ namespace DradeVel.BL
 
                             // In shipping mode 2 every non-export voucher must carry the shipping
                             // address and state in its own header.
-                            if (objGSTPreferences.iShippingDetails == 2 && lstEXP.Where(x => x.Id == objFS.iVoucherType.ToString()).Count() <= 0)
+                            if (objGSTPreferences.iShippingDetails == 2 && lstEXP.Where(x => x.ID.ToString() == objFS.iVoucherType.ToString()).Count() <= 0)
                             {
                                 sQuery = "SELECT A.GSTMissingFields FROM ( ";
                                 sQuery += RetValidFldsQryByField("Shipping Address1", sVoucherCaption, objFS.iVoucherType, iYearId, true);
@@ -724,7 +724,7 @@ namespace DradeVel.BL
                                 // sbGSTFields is reused here as a SQL buffer; it is replaced by
                                 // the result of executing the query below.
                                 sbGSTFields = new StringBuilder();
-                                if (iEnableCrDrBodyFldsQuery > 0 && lstInv.Where(x => x.Id == objFS.iVoucherType.ToString()).Count() > 0)
+                                if (iEnableCrDrBodyFldsQuery > 0 && lstInv.Where(x => x.ID.ToString() == objFS.iVoucherType.ToString()).Count() > 0)
                                 {
                                     #region Type of Purchase field exist in Voucher Master Body Layout
                                     sbGSTFields.Append("SELECT A.GSTMissingFields FROM( ");
@@ -778,7 +778,7 @@ namespace DradeVel.BL
                                     sbGSTFields.Append(")T) else ' **Field name [Invoice Value[Field name ''val'']] is missed in edit layout Header field of " + sVoucherName + " voucher.' END AS GSTMissingFields ");
                                     // Inclusive Tax is required only for voucher types outside the
                                     // AGS group.
-                                    if (lstAGS.Where(x => x.Id == objFS.iVoucherType.ToString()).Count() <= 0)
+                                    if (lstAGS.Where(x => x.ID.ToString() == objFS.iVoucherType.ToString()).Count() <= 0)
                                     {
                                         sbGSTFields.Append(" UNION ALL ");
                                         sbGSTFields.Append("SELECT CASE WHEN (SELECT 1 FROM INFORMATION_SCHEMA.COLUMNS WHERE COLUMN_NAME LIKE 'InclusiveTax' and  TABLE_NAME = '" + sHeaderDataTableName + "') = 1 then  ");
@@ -831,7 +831,7 @@ namespace DradeVel.BL
                                                 " VF on V.iVoucherType=VF.iVoucherType join cCore_Fields F on F.iFieldId=VF.iUniqueId where V.iVoucherType = "
                                                 + objFS.iVoucherType + " and VF.sFieldName = 'SupplyNoteType' and bHeader=1 ");
                                         sbGSTFields.Append(")T) else ' **Field name [Supply Note Type] is missed in edit layout Header field of " + sVoucherName + " voucher.' END AS GSTMissingFields ");
-                                        if (lstInv.Where(x => x.Id == objFS.iVoucherType.ToString()).Count() > 0)
+                                        if (lstInv.Where(x => x.ID.ToString() == objFS.iVoucherType.ToString()).Count() > 0)
                                         {
                                             sbGSTFields.Append(" UNION ALL ");
                                             sbGSTFields.Append("SELECT CASE WHEN (SELECT 1 FROM INFORMATION_SCHEMA.COLUMNS WHERE COLUMN_NAME LIKE 'Item' and  TABLE_NAME = '" + sImpRegDataTableName + "') = 1 then ");
@@ -866,7 +866,7 @@ namespace DradeVel.BL
                             // This seed row of '' lets every later block begin with UNION ALL and
                             // keeps the query valid when no block applies.
                             sbGSTFields.Append("select '' as GSTMissingFields");
-                            if (lstEXP.Where(x => x.Id == objFS.iVoucherType.ToString()).Count() > 0)
+                            if (lstEXP.Where(x => x.ID.ToString() == objFS.iVoucherType.ToString()).Count() > 0)
                             {
                                 // Among export-type vouchers, only sections named exactly "Refund
                                 // Voucher" and "Reverse Charge (UR Dealer)" get these extra
@@ -935,7 +935,7 @@ namespace DradeVel.BL
                                 }
                             }
 
-                            if (lstDNCN.Where(x => x.Id == objFS.iVoucherType.ToString()).Count() > 0)
+                            if (lstDNCN.Where(x => x.ID.ToString() == objFS.iVoucherType.ToString()).Count() > 0)
                             {
                                 // Inclusive Tax exist in Voucher Master Header Layout
                                 sbGSTFields.Append(" UNION ALL ");
@@ -984,7 +984,7 @@ namespace DradeVel.BL
                             // each voucher.
                             List<IdNamePair> lstBillVTypes = GetVTypesByBaseVType("2560,1280,768,2304,7936,8192", ref sErrorMsg, iCompId);
                             if (lstBillVTypes == null) { strError = sErrorMsg; return null; }
-                            if (lstBillVTypes.Where(x => x.Id == objFS.iVoucherType.ToString()).Count() > 0)
+                            if (lstBillVTypes.Where(x => x.ID.ToString() == objFS.iVoucherType.ToString()).Count() > 0)
                             {
                                 // IMP sections need the Bill of Entry number, date and value;
                                 // other bill vouchers need Bill No and Bill Date.
@@ -1051,8 +1051,8 @@ namespace DradeVel.BL
 
                             // Type of Purchase is required in the body for import-group vouchers,
                             // and for purchase notes that are not invoice-type vouchers.
-                            if (lstIMP.Where(x => x.Id == objFS.iVoucherType.ToString()).Count() > 0
-                                || (lstInv.Where(x => x.Id == objFS.iVoucherType.ToString()).Count() <= 0 && (sSectionName == "CN-Purchase" || sSectionName == "DN-Purchase")))
+                            if (lstIMP.Where(x => x.ID.ToString() == objFS.iVoucherType.ToString()).Count() > 0
+                                || (lstInv.Where(x => x.ID.ToString() == objFS.iVoucherType.ToString()).Count() <= 0 && (sSectionName == "CN-Purchase" || sSectionName == "DN-Purchase")))
                             {
                                 // Type of Purchase exist in Voucher Master Body Layout
                                 sbGSTFields.Append(" UNION ALL ");
@@ -1113,7 +1113,7 @@ namespace DradeVel.BL
                             // body field; other vouchers only need the mapped column to exist.
                             List<IdNamePair> lstCreditDebit = GetVTypesByBaseVType("4096,3840,4608,4864", ref sErrorMsg, iCompId);
                             if (lstCreditDebit == null) { strError = sErrorMsg; return null; }
-                            if (lstCreditDebit.Where(x => x.Id == objFS.iVoucherType.ToString()).Count() > 0)
+                            if (lstCreditDebit.Where(x => x.ID.ToString() == objFS.iVoucherType.ToString()).Count() > 0)
                             {
                                 #region Credit Debit Sessions
 

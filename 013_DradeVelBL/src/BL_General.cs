@@ -536,7 +536,7 @@ namespace DradeVel.BL
             try
             {
                 Focus.Common.DataStructs.Output objLoadV = Focus.Conn.Connection.CallServeRequest(Focus.Common.DataStructs.ServiceType.Transaction, Focus.Common.DataStructs.TransMethods.LoadVoucher,
-                 iVType, Convert.ToInt64(iHeaderId), Focus.Transactions.DataStructs.LoadTransactionBy.Id, Conn.GlobalPref.CompId,
+                 iVType, Convert.ToInt64(iHeaderId), Focus.Transactions.DataStructs.LoadTransactionBy.Id, Focus.Conn.GlobalPref.CompId,
                     Convert.ToInt32(System.Windows.Application.Current.Properties["LogId"]));
                 if (objLoadV.Message != null)
                 {

@@ -7,7 +7,7 @@ namespace DradeVel.DataStructs
     /// Maps one GST parameter to an accounting field, a table and its key, plus optional account
     /// posting settings.
     /// </summary>
-    public class GSTFieldsMapping
+    public partial class GSTFieldsMapping
     {
         public int iSDId { get; set; } //SDId
         public int iSId { get; set; }

@@ -5,7 +5,7 @@ namespace DradeVel.DataStructs
     /// <summary>
     /// Maps a GST return section to a voucher type and holds that voucher's options.
     /// </summary>
-    public class VoucherMapping
+    public partial class VoucherMapping
     {
         //GSTSections
         public int iSId { get; set; }

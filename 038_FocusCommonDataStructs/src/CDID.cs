@@ -11,5 +11,8 @@ namespace Focus.Common.DataStructs
 
         [DataMember]
         public Date Expiry { get; set; }
+
+        [DataMember]
+        public CDIDRights ModulesRights { get; set; }
     }
 }

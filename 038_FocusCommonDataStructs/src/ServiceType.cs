@@ -23,6 +23,7 @@ namespace Focus.Common.DataStructs
         Scheduler,
         CommonService,
         DataManagement,
-        POS
+        POS,
+        LocalService
     }
 }

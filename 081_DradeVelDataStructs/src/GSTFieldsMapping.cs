@@ -1,0 +1,12 @@
+namespace DradeVel.DataStructs
+{
+    /// <summary>
+    /// The members of GSTFieldsMapping (014) that the GST field check filters on: the mapping's
+    /// order (a negative order is not checked) and the voucher column type (3 is not checked).
+    /// </summary>
+    public partial class GSTFieldsMapping
+    {
+        public int iOrderBy { get; set; }
+        public int iVoucherColumnType { get; set; }
+    }
+}

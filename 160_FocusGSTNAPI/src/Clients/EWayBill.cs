@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Web.Script.Serialization;
+using Focus.GSTN.API.Models.EWayBill;
+
+namespace Focus.GSTN.API.Clients
+{
+    /// <summary>
+    /// The program's client of its GST access point: it asks for access tokens and sends the
+    /// return, e-invoice and e-way bill requests as JSON, and reads the answers. A request that
+    /// cannot be sent or an answer that is not JSON comes back as status 0 with the reason as its
+    /// error.
+    /// </summary>
+    public class EWayBill
+    {
+        private readonly JavaScriptSerializer m_js = new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
+
+        /// <summary>Asks for an access token for the returns, e-invoice or e-way bill calls.</summary>
+        public FASPAccessTokenResponse FocusASP_AccessToken(string sUrl, FASPAccessToken objRequest)
+        {
+            try
+            {
+                return m_js.Deserialize<FASPAccessTokenResponse>(Send("POST", sUrl, m_js.Serialize(objRequest)));
+            }
+            catch (Exception ex)
+            {
+                return new FASPAccessTokenResponse { status = 0, error = Errors(ex) };
+            }
+        }
+
+        /// <summary>Posts a GST return request (save, submit, file, offset, …).</summary>
+        public APIResponse FocusASP_GSTAPI(string sUrl, FASPGSTAPI objRequest)
+        {
+            return Call("POST", sUrl, objRequest);
+        }
+
+        /// <summary>Gets a GST return's data or status; the request travels as the query.</summary>
+        public APIResponse FocusASP_GETGSTAPI(string sUrl, FASPGSTAPI objRequest)
+        {
+            return Call("GET", sUrl, objRequest);
+        }
+
+        /// <summary>Posts an e-invoice or e-way bill request (generate, cancel, details).</summary>
+        public APIResponse FocusASP_EWaybillAPI(string sUrl, FASPEWBAPI objRequest)
+        {
+            return Call("POST", sUrl, objRequest);
+        }
+
+        private APIResponse Call(string sMethod, string sUrl, object objRequest)
+        {
+            try
+            {
+                string sAnswer;
+                if (sMethod == "GET")
+                {
+                    sAnswer = Send("GET", sUrl + Query(objRequest), null);
+                }
+                else
+                {
+                    sAnswer = Send("POST", sUrl, m_js.Serialize(objRequest));
+                }
+                Dictionary<string, object> dictAnswer = m_js.Deserialize<Dictionary<string, object>>(sAnswer);
+                APIResponse objResponse = m_js.Deserialize<APIResponse>(sAnswer);
+                object objData;
+                if (dictAnswer != null && dictAnswer.TryGetValue("data", out objData) && objData is IDictionary<string, object>)
+                {
+                    objResponse.data = new JsonData((IDictionary<string, object>)objData);
+                }
+                return objResponse;
+            }
+            catch (Exception ex)
+            {
+                return new APIResponse { status = 0, error = Errors(ex) };
+            }
+        }
+
+        private string Query(object objRequest)
+        {
+            StringBuilder sbQuery = new StringBuilder();
+            foreach (var prop in objRequest.GetType().GetProperties())
+            {
+                object objValue = prop.GetValue(objRequest, null);
+                if (objValue == null)
+                {
+                    continue;
+                }
+                sbQuery.Append(sbQuery.Length == 0 ? "?" : "&");
+                sbQuery.Append(Uri.EscapeDataString(prop.Name)).Append("=").Append(Uri.EscapeDataString(Convert.ToString(objValue)));
+            }
+            return sbQuery.ToString();
+        }
+
+        private static string Send(string sMethod, string sUrl, string sBody)
+        {
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(sUrl);
+            request.Method = sMethod;
+            request.Accept = "application/json";
+            if (sBody != null)
+            {
+                byte[] bytes = Encoding.UTF8.GetBytes(sBody);
+                request.ContentType = "application/json";
+                request.ContentLength = bytes.Length;
+                using (Stream stream = request.GetRequestStream())
+                {
+                    stream.Write(bytes, 0, bytes.Length);
+                }
+            }
+            HttpWebResponse response;
+            try
+            {
+                response = (HttpWebResponse)request.GetResponse();
+            }
+            catch (WebException ex) when (ex.Response != null)
+            {
+                response = (HttpWebResponse)ex.Response;
+            }
+            using (response)
+            using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
+        private static List<EWBErrorInfo> Errors(Exception ex)
+        {
+            return new List<EWBErrorInfo> { new EWBErrorInfo { code = "CLIENT", desc = ex.Message } };
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Focus.GSTN.API
+{
+    /// <summary>
+    /// The GST network's status of a return request: status_cd "P" processed, "PE" processed
+    /// with errors, "IP" in progress, "ER" error.
+    /// </summary>
+    public class ReturnsGSTStatus
+    {
+        public string status_cd { get; set; }
+    }
+}
