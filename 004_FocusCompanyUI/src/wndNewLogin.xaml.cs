@@ -125,7 +125,7 @@ namespace Focus.Company.UI
             {
                 wndProductRegistration objwndProductRegistration = new wndProductRegistration();
                 objwndProductRegistration.ShowDialog();
-                return true;
+                return false;
             }
             else if ((DateTime)objCDID.Expiry < DateTime.Now.Date)
             {

@@ -9,7 +9,8 @@ namespace Focus.Company.UI
         /// <summary>
         /// Puts the program's settings (the service addresses that Focus.Conn.GlobalPref reads, such
         /// as MasterServer or TransactionServer) into the application properties before the first
-        /// window opens, and the messages the windows look up.
+        /// window opens, the messages the windows look up, and the program's event channel
+        /// (AppEvents) the windows raise their events on.
         /// </summary>
         protected override void OnStartup(StartupEventArgs e)
         {
@@ -17,6 +18,7 @@ namespace Focus.Company.UI
                 Properties[strKey] = ConfigurationManager.AppSettings[strKey];
             Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("/Focus.Company.UI;component/Messages.xaml", UriKind.Relative) });
             Resources["Resource"] = new ResourceStrings();
+            Properties["EventObject"] = new Focus.Common.DataStructs.AppEvents();
             base.OnStartup(e);
         }
     }

@@ -103,8 +103,17 @@ namespace Focus.Company.UI
             objCDID = Application.Current.Properties["CDID"] as CDID;
         }
 
+        /// <summary>
+        /// The product registration is checked first: without a valid registration the window
+        /// closes and the program does not start.
+        /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
+            if (!checkValidDCID())
+            {
+                DialogResult = false;
+                return;
+            }
             dwidth = grdMain.ColumnDefinitions[0].ActualWidth;
             Title = (bool)Application.Current.Properties["OpenComp"] ? GlobalPref.GetResourceValueResx("mnuOpenCompany") : GlobalPref.GetResourceValueResx("lblLogin");
             ShowPosEnableScreen(0);
