@@ -185,7 +185,7 @@ namespace Focus.CreditManagement.BL
                 int SrcCompanyId = 0;
                 int LogId = iCompanyId1;
 
-                recJournal.SaveRJIntermedeateTableDetails(iCompanyId, objrecurringJournalHeaderObj.RJId, SrcCompanyId, LogId, false, false);
+                recJournal.SaveRJIntermedeateTableDetails(iCompanyId, objrecurringJournalHeaderObj.RJDetails[0].RJDetailsId, SrcCompanyId, LogId, false, false);
 
                 #endregion
 

@@ -31,6 +31,14 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// A stored date (Date int) and time (Time int) as one value: the date in the high 32 bits.
+        /// </summary>
+        public FDateTime(int iDate, int iTime, CalendarType eCalType)
+            : this(((long)iDate << 32) | (uint)iTime, eCalType)
+        {
+        }
+
+        /// <summary>
         /// The moment packed as the Date int (year * 65536 | month * 256 | day) in the high 32 bits
         /// and the time (hour * 65536 | minute * 256 | second) in the low 32 bits.
         /// </summary>

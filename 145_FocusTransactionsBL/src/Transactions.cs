@@ -102,8 +102,7 @@ namespace Focus.Transactions.BL
 
         private static int NowTime()
         {
-            DateTime dtNow = DateTime.Now;
-            return (dtNow.Hour << 24) | (dtNow.Minute << 16) | (dtNow.Second << 8);
+            return Time.Now.Value;
         }
 
         #endregion
@@ -112,6 +111,12 @@ namespace Focus.Transactions.BL
 
         public VoucherPostStatus PostVoucher(Transaction objTrans, int iLogId, int iCompId, int iLoginId, ref string strError, bool bPostFromSync = false, bool bSyncServer = false, int iViewId = 0)
         {
+            string strInvalid = ValidateVoucher(objTrans);
+            if (strInvalid != null)
+            {
+                strError = strInvalid;
+                return new VoucherPostStatus();
+            }
             Database objDb = DatabaseWrapper.GetDatabase(iCompId);
             using (DbConnection objCon = objDb.CreateConnection())
             {
