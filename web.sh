@@ -15,9 +15,11 @@ PKG=${NUGET_PACKAGES:-$HOME/.nuget/packages}
 
 build() {
   dotnet build 032_NorvaRaControllers/NorvaRa.Controllers.csproj -v q -nologo -clp:ErrorsOnly
+  dotnet build 029_FocusTransactionsWeb/Focus.Transactions.Web.csproj -v q -nologo -clp:ErrorsOnly
   rm -rf "$SITE" && mkdir -p "$SITE/bin" "$RUN"
-  cp 125_WebSite/Web.config 125_WebSite/Global.asax "$SITE/"
+  cp 125_WebSite/Web.config 125_WebSite/Global.asax 125_WebSite/Transaction.svc 125_WebSite/Transaction.asmx "$SITE/"
   cp 032_NorvaRaControllers/bin/Debug/net48/*.dll "$SITE/bin/"
+  cp -n 029_FocusTransactionsWeb/bin/Debug/net48/*.dll "$SITE/bin/"
   cp "$PKG"/microsoft.aspnet.mvc/5.2.6/lib/net45/System.Web.Mvc.dll \
      "$PKG"/microsoft.aspnet.webpages/3.2.6/lib/net45/System.Web.WebPages*.dll \
      "$PKG"/microsoft.aspnet.webpages/3.2.6/lib/net45/System.Web.Helpers.dll \

@@ -1,8 +1,8 @@
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DravaTra.DataStructs;
-using Almeno.QC.DataStructs;
-using Almeno.Transactions.DataStructs;
-using Almeno.TranSettings.DataStructs;
+using Focus.QC.DataStructs;
+using Focus.Transactions.DataStructs;
+using Focus.TranSettings.DataStructs;
 using StackExchange.Redis;
 using System;
 using System.Collections.Generic;
@@ -11,9 +11,9 @@ using System.Data.SqlClient;
 using System.Reflection;
 using System.ServiceModel;
 using System.Xml;
-using Masters = Almeno.Masters.DataStructs;
+using Masters = Focus.Masters.DataStructs;
 
-namespace Almeno.Transactions.Web
+namespace Focus.Transactions.Web
 {
     public partial class Transaction : ITransaction, ISessionMgmt
     {
@@ -164,21 +164,21 @@ namespace Almeno.Transactions.Web
         private object[] GetRemainingProdQtyProcessWise(int iVT, long iProdOrderId, int iProcessId, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
             objTrans.m_objCalType = GetCalType(strSessionId);
             return objTrans.GetRemainingProdQtyProcessWise(iVT, iProdOrderId, iProcessId, iCompanyId);
         }
 
         private List<IdNamePair> CheckRMAOutwordDateAndVoucherNo(int iBodyId, bool bIsInword, string strSessionId)
         {
-            Almeno.Transactions.BL.VoucherPopups objVoucherPopups = ClassFactory.Instance.CreateVoucherPopupsObject();
+            Focus.Transactions.BL.VoucherPopups objVoucherPopups = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVoucherPopups.m_objCalType = GetCalType(strSessionId);
             return objVoucherPopups.CheckRMAOutwordDateAndVoucherNo(iBodyId, bIsInword, GetCompanyId(strSessionId));
         }
 
         public List<LongIdNamePair> ValidateBatchProcureDate(long[] arrBatchId, int iDocDate, string strSessionId)
         {
-            Almeno.Transactions.BL.VoucherPopups objVoucherPopups = ClassFactory.Instance.CreateVoucherPopupsObject();
+            Focus.Transactions.BL.VoucherPopups objVoucherPopups = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVoucherPopups.m_objCalType = GetCalType(strSessionId);
             return objVoucherPopups.ValidateBatchProcureDate(arrBatchId, iDocDate, GetCompanyId(strSessionId));
         }
@@ -186,7 +186,7 @@ namespace Almeno.Transactions.Web
 
         public bool SaveBatchCustomization(IdNamePair[] arrBatchFields, string strSessionId)
         {
-            Almeno.Transactions.BL.VoucherPopups objVoucherPopups = ClassFactory.Instance.CreateVoucherPopupsObject();
+            Focus.Transactions.BL.VoucherPopups objVoucherPopups = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVoucherPopups.m_objCalType = GetCalType(strSessionId);
             // The 1 selects batch customization, as the trailing note says.
             return objVoucherPopups.SaveBatchCustomization(arrBatchFields, GetCompanyId(strSessionId), 1);// 1: For Batch
@@ -195,14 +195,14 @@ namespace Almeno.Transactions.Web
 
         public IdNamePair[] LoadBatchCustomization(string strSessionId)
         {
-            Almeno.Transactions.BL.VoucherPopups objVoucherPopups = ClassFactory.Instance.CreateVoucherPopupsObject();
+            Focus.Transactions.BL.VoucherPopups objVoucherPopups = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVoucherPopups.m_objCalType = GetCalType(strSessionId);
             return objVoucherPopups.LoadBatchCustomization(GetCompanyId(strSessionId));
         }
 
         public bool[] ValidateProdOrdOnReceipt(long iProdOrder, int iDate, string strSessionId)
         {
-            Almeno.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
             objTrans.m_objCalType = GetCalType(strSessionId);
             return objTrans.ValidateProdOrdOnReceipt(iProdOrder, iDate, GetCompanyId(strSessionId));
         }
@@ -223,7 +223,7 @@ namespace Almeno.Transactions.Web
         public object GetIssuesAlternatesforProduct(long ProdOrderId, int iProcessId, int iMainProductId, int iProductId, decimal dSize, int iDate, int iWarehouseId, int iVarientId, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
             // No calendar type is set on this Transactions object before the call.
             return objTrans.GetIssuesAlternatesforProduct(ProdOrderId, iProcessId, iMainProductId, iProductId, dSize, iDate, iWarehouseId, iVarientId, iCompanyId);
         }
@@ -232,35 +232,35 @@ namespace Almeno.Transactions.Web
         private string GetMaxNoForQCTestDef(string strVoucherNO, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.GetMaxNoForQCTestDef(strVoucherNO, iCompanyId);
         }
 
         private List<TestDefinitionHeader> GetQCTestDefDtls(int iTestDefId, string strDocNO, ref string strMsg, RecordOrder ReCordOrder, int iPageId, ref int iTotal, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.GetTestDefinitionDtls(iTestDefId, strDocNO, ref strMsg, ReCordOrder, iPageId, ref iTotal, iCompanyId);
         }
 
         private int SaveQCTestDefDtls(TestDefinitionHeader objHeader, ref string strMsg, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.SaveQCTestDefDtls(objHeader, ref strMsg, iCompanyId);
         }
 
         private bool DeleteQCTestDefDtls(List<TestDefinitionHeader> lstTestDefinitionHeader, ref string strMsg, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.DeleteQCTestDefDtls(lstTestDefinitionHeader, ref strMsg, iCompanyId);
         }
 
         private bool CheckTestNameExists(string strTestName, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.CheckTestNameExists(strTestName, iCompanyId);
         }
 
@@ -269,7 +269,7 @@ namespace Almeno.Transactions.Web
         private string GetMaxNoForQCRequisition(string strVoucherNO, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.GetMaxNoForQCRequisition(strVoucherNO, iCompanyId);
         }
 
@@ -279,7 +279,7 @@ namespace Almeno.Transactions.Web
         private List<QcRequisitionHeader> QCGetRequisitionDtls(int iRequisitionId, string ReqNo, ref string strMsg, RecordOrder ReCordOrder, int iPageId, ref int iTotal, string strSessionId, int iFinalStatus = -1)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.QCGetRequisitionData(iRequisitionId, ReqNo, ref strMsg, ReCordOrder, iPageId, ref iTotal, iCompanyId, iFinalStatus, 0);
         }
 
@@ -289,42 +289,42 @@ namespace Almeno.Transactions.Web
         private bool SaveRequisionSetting(RequisionSettings objRequisionSettings, int iScreenId, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
             return false;
         }
 
         private RequisionSettings LoadRequisionSetting(int iProductId, int iScreenId, int iVoucherType, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.LoadRequisionSetting(iProductId, iScreenId, iVoucherType, iCompanyId);
         }
 
         private List<IdNamePair> LoadRequisionSettingsBasedOnProduct(int iProductId, int iScreenId, int iVouchertype, string sVoucherNo, long iTransactionId, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
             return objTrans.LoadRequisionSettingsBasedOnProduct(iProductId, iScreenId, iVouchertype, sVoucherNo, iTransactionId, iCompanyId, 0);
         }
 
         private List<IdNamePair> LoadVoucherDataToPrint(int iProductId, int iVouchertype, string sVoucherNo, long iTransactionId, VWVoucherFields[] arrDocFlds, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
             return objTrans.LoadVoucherDataToPrint(iProductId, iVouchertype, sVoucherNo, iTransactionId, arrDocFlds, iCompanyId);
         }
 
         private List<int> LoadQCEnabledVocherTypes(string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
             return objTrans.LoadQCEnabledVocherTypes(iCompanyId);
         }
 
         private RequisitionStatus SaveQcRequisitionData(QcRequisitionHeader objRequisitionData, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
             // The extra arguments are fixed as false, two empty strings and null.
             return objQCObject.SaveQcRequisitionData(objRequisitionData, iCompanyId, false, "", "", null);
         }
@@ -332,7 +332,7 @@ namespace Almeno.Transactions.Web
         private bool DeleteQCRequisitionData(List<QcRequisitionHeader> lstQcRequisitionHeader, ref string strMsg, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.DeleteQCRequisitionData(lstQcRequisitionHeader, ref strMsg, iCompanyId);
         }
 
@@ -340,7 +340,7 @@ namespace Almeno.Transactions.Web
         private List<QCMapTestToProduct> LoadExistingProductsOnTestSelection(int iTestDefId, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.LoadExistingProductsOnTestSelection(iTestDefId, iCompanyId, false);
         }
 
@@ -349,21 +349,21 @@ namespace Almeno.Transactions.Web
         private List<QCMapTestToProduct> LoadGroupProducts(int iProductGroupId, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.LoadGroupProducts(iProductGroupId, iCompanyId, false);
         }
 
         private bool SaveMapTestToProduct(List<QCMapTestToProduct> lstMapDetails, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.SaveMapTestToProduct(lstMapDetails, iCompanyId);
         }
 
         private bool DeleteQCMapProduct(int iMapId, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.DeleteQCMapProduct(iMapId, iCompanyId);
         }
         #endregion
@@ -371,7 +371,7 @@ namespace Almeno.Transactions.Web
         private string GetMaxNoForSampleCheck(string sDocNO, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.GetMaxNoForSampleCheck(sDocNO, iCompanyId);
         }
 
@@ -379,14 +379,14 @@ namespace Almeno.Transactions.Web
             RecordOrder ReCordOrder, int iPageId, ref int iTotalRecords, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
             // The trailing 0 is a fixed argument.
             return objQCObject.GetQCSampleCheckData(iHeaderId, sDocNo, ref strMsg, ReCordOrder, iPageId, ref iTotalRecords, iCompanyId, 0);
         }
         private List<QcSampleCheckBody> GetQcSampleCheckParamData(int TestDefHeaderId, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
             // Zero values are passed for the last two arguments, an int and a decimal 0m.
             return objQCObject.GetQcSampleCheckParamData(TestDefHeaderId, iCompanyId, 0, 0m);
         }
@@ -394,7 +394,7 @@ namespace Almeno.Transactions.Web
         private int SaveQcSampleCheckData(QcSampleCheckHeader objSampleCheckDetails, List<int> lstITestds, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.QC.BL.QCIntegration objQCObject = ClassFactory.Instance.CreateQCIntigrationObject();
+            Focus.QC.BL.QCIntegration objQCObject = ClassFactory.Instance.CreateQCIntigrationObject();
             // Only the bReqSaved flag of the result is kept. It is mapped to an int: 1 when the
             // inspection is saved, 0 when it is not.
             bool bIsReqSaved = objQCObject.SaveQcInspectionData(objSampleCheckDetails, lstITestds, iCompanyId, null, null, null, null, false, null, null, false).bReqSaved;
@@ -406,13 +406,13 @@ namespace Almeno.Transactions.Web
         private bool DeleteQCSampleCheckData(List<IdNamePair> lstQcSampleCheckHeader, ref string strMsg, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.DeleteQCSampleCheckDataByIds(lstQcSampleCheckHeader, ref strMsg, iCompanyId);
         }
         private List<QcRequistionTestStatus> GetQcRequistionTestStatusData(int RequistionId, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.GetQcRequistionTestStatusData(RequistionId, iCompanyId);
         }
         #endregion
@@ -429,12 +429,12 @@ namespace Almeno.Transactions.Web
 
         /// <summary>
         /// Reads the company id from the session stored in Redis under the session id. The internal
-        /// session key "ALMENO_INT_SESSION" bypasses Redis and always maps to company 0. A
+        /// session key "FOCUS_INT_SESSION" bypasses Redis and always maps to company 0. A
         /// missing key raises an InvalidSession fault to the WCF client.
         /// </summary>
         public int GetCompanyId(string strSessionId)
         {
-            if (strSessionId == "ALMENO_INT_SESSION")
+            if (strSessionId == "FOCUS_INT_SESSION")
                 return 0;
             Session objSession;
             IDatabase db = null;
@@ -469,7 +469,7 @@ namespace Almeno.Transactions.Web
 
         /// <summary>
         /// Same session lookup as GetCompanyId, but it has no internal-session shortcut.
-        /// "ALMENO_INT_SESSION" therefore gets the InvalidSession fault unless that key exists in
+        /// "FOCUS_INT_SESSION" therefore gets the InvalidSession fault unless that key exists in
         /// Redis.
         /// </summary>
         public int GetLoginId(string strSessionId)
@@ -631,7 +631,7 @@ namespace Almeno.Transactions.Web
                 SqlConnection MasterConn = new SqlConnection(connBuilder.ConnectionString);
 
                 SqlCommand sqlCmdConn = new SqlCommand(
-                    string.Format("Select Count(*) From SysDatabases Where [Name] = 'Almeno8'", new object[] { }), MasterConn);
+                    string.Format("Select Count(*) From SysDatabases Where [Name] = 'Focus8'", new object[] { }), MasterConn);
                 try
                 {
                     // Only the open is attempted here. A successful login is the whole test, and
@@ -668,9 +668,9 @@ namespace Almeno.Transactions.Web
                 }
 
                 // Row 0 of the "Database" table is assumed to exist. The catalog is always set to
-                // "Almeno8", whatever database the caller meant.
+                // "Focus8", whatever database the caller meant.
                 ds.Tables["Database"].Rows[0]["Data_Source"] = arrDtls[0];
-                ds.Tables["Database"].Rows[0]["Initial_Catalog"] = "Almeno8";
+                ds.Tables["Database"].Rows[0]["Initial_Catalog"] = "Focus8";
                 ds.Tables["Database"].Rows[0]["User_Id"] = arrDtls[1];
                 // The stored password is the encrypted value as received, with "~" put in front of
                 // it.
@@ -692,9 +692,9 @@ namespace Almeno.Transactions.Web
         {
             int iCompanyId = GetCompanyId(strSessionId);
 
-            Almeno.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
             objTrans.m_objCalType = GetCalType(strSessionId);
-            Almeno.TranSettings.BL.VoucherWiz objVW = ClassFactory.Instance.CreateVoucherWizObject();
+            Focus.TranSettings.BL.VoucherWiz objVW = ClassFactory.Instance.CreateVoucherWizObject();
             objVW.m_objCalType = GetCalType(strSessionId);
             objVW.InitializeSocket(iCompanyId);
 
@@ -706,7 +706,7 @@ namespace Almeno.Transactions.Web
         {
             int iCompanyId = GetCompanyId(strSessionId);
 
-            Almeno.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
             objTrans.m_objCalType = GetCalType(strSessionId);
             return objTrans.DisableSocket(iCompanyId);
         }
@@ -716,7 +716,7 @@ namespace Almeno.Transactions.Web
         {
             int iCompanyId = GetCompanyId(strSessionId);
 
-            Almeno.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
             objTrans.m_objCalType = GetCalType(strSessionId);
             return objTrans.EnableSocket(iCompanyId);
         }
@@ -724,7 +724,7 @@ namespace Almeno.Transactions.Web
         private string SaveTransHomeView(TransView objTransView, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
             objTrans.m_objCalType = GetCalType(strSessionId);
             return objTrans.SaveTransHomeView(objTransView, iCompanyId);
         }
@@ -732,7 +732,7 @@ namespace Almeno.Transactions.Web
         private TransView GetTransVoucherDetails(IdNamePair objIdNamePair, int iVoucherType, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
             objTrans.m_objCalType = GetCalType(strSessionId);
             return objTrans.GetTransVoucherDetails(objIdNamePair, iVoucherType, iCompanyId);
         }
@@ -749,7 +749,7 @@ namespace Almeno.Transactions.Web
         private IdNamePair GetSyncVoucherTypes(string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
             objTrans.m_objCalType = GetCalType(strSessionId);
             return objTrans.GetSyncVoucherTypes(iCompanyId);
         }
@@ -757,7 +757,7 @@ namespace Almeno.Transactions.Web
         private void ReSyncVoucher(IdNamePair[] arrVouchers, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
             objTrans.m_objCalType = GetCalType(strSessionId);
             objTrans.ReSyncVoucher(arrVouchers, iCompanyId);
         }
@@ -765,14 +765,14 @@ namespace Almeno.Transactions.Web
         private int GetProductAccount(int iProd, ProdAccountTypes Type, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
             objTrans.m_objCalType = GetCalType(strSessionId);
             return objTrans.GetProductAccount(iProd, Type, iCompanyId);
         }
 
         private IdNamePair[] GetViews(int iVoucherType, string strSessionId)
         {
-            Almeno.Transactions.BL.Transactions TransObj = ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions TransObj = ClassFactory.Instance.CreateTransactionObject();
             int iCompanyId = GetCompanyId(strSessionId);
             TransObj.m_objCalType = GetCalType(strSessionId);
             return TransObj.GetViews(iVoucherType, iCompanyId);
@@ -780,7 +780,7 @@ namespace Almeno.Transactions.Web
 
         private bool DeleteTransVoucherDetails(int iViewId, string strSessionId)
         {
-            Almeno.Transactions.BL.Transactions TransObj = ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions TransObj = ClassFactory.Instance.CreateTransactionObject();
             int iCompanyId = GetCompanyId(strSessionId);
             TransObj.m_objCalType = GetCalType(strSessionId);
             return TransObj.DeleteTransVoucherDetails(iViewId, iCompanyId);
@@ -788,7 +788,7 @@ namespace Almeno.Transactions.Web
 
         private int[] CheckStrings(int[] arrFields, string strValue, int iVoucherType, string strSessionId)
         {
-            Almeno.Transactions.BL.Transactions TransObj = ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions TransObj = ClassFactory.Instance.CreateTransactionObject();
             int iCompanyId = GetCompanyId(strSessionId);
             TransObj.m_objCalType = GetCalType(strSessionId);
             return TransObj.CheckStrings(arrFields, strValue, iVoucherType, iCompanyId);
@@ -797,7 +797,7 @@ namespace Almeno.Transactions.Web
         private GridFieldDetail GetVoucherData(int iCurrentPage, int iRecordsPerPage, int iVoucherType, int iViewID, ref int iTotalRows, int iBaseVT, byte iKeyField, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Almeno.Transactions.BL.Transactions TransObj = ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions TransObj = ClassFactory.Instance.CreateTransactionObject();
             TransObj.m_objCalType = GetCalType(strSessionId);
             return TransObj.GetVoucherData(iCurrentPage, iRecordsPerPage, iVoucherType, iViewID, ref iTotalRows, iBaseVT, iKeyField, iCompanyId);
         }
@@ -807,7 +807,7 @@ namespace Almeno.Transactions.Web
         /// </summary>
         private TranGridField GetViewFieldInfo(int iVoucherType, int iViewID, int iUserId, string strSessionId)
         {
-            Almeno.Transactions.BL.Transactions TransObj = ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions TransObj = ClassFactory.Instance.CreateTransactionObject();
             int iCompanyId = GetCompanyId(strSessionId);
             TransObj.m_objCalType = GetCalType(strSessionId);
             return TransObj.GetViewFieldInfo(iVoucherType, iViewID, iUserId, iCompanyId);
