@@ -2,7 +2,6 @@ using System;
 using Focus.Common.DataStructs;
 using System.Windows;
 using Focus.TranSettings.DataStructs;
-using Focus.Data;
 using Focus.Common;
 using System.Windows.Controls.Primitives;
 using System.Windows.Controls;

@@ -9,14 +9,14 @@ using Focus.CoreTransaction.DataStructs;
 using Focus.Conn;
 using Focus.Common.DataStructs;
 using CommonUI = Focus.Common.DataStructs;
-using FocusWPFControls;
+using FocusWpfControls;
 
 namespace Focus.CoreTransaction.UI
 {
     /// <summary>
     /// Interaction logic for wndCardWiseAmounts.xaml
     /// </summary>
-    public partial class wndCardWiseAmounts : FocusWPFControls.FocusWindow
+    public partial class wndCardWiseAmounts : FocusWpfControls.FocusWindow
     {
         /// <summary>
         /// These hold the constructor arguments and are passed unchanged to the card movement

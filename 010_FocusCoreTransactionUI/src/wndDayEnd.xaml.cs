@@ -18,7 +18,7 @@ using Focus.CoreMasters.DataStructs;
 using Focus.Security.DataStructs;
 using Focus.Transactions.DataStructs;
 using Focus.Transactions.UI;
-using FocusWPFControls;
+using FocusWpfControls;
 using Focus.Pos.Conn.PosService;
 
 namespace Focus.CoreTransaction.UI
@@ -2111,7 +2111,7 @@ namespace Focus.CoreTransaction.UI
                 decimal dExchageRate = 1;
                 wndDenominations wndDeno = new wndDenominations(Convert.ToInt32(denoStruct.CurrencyId), denoStruct.SelectedDenominations, dExchageRate);
 
-                FocusWPFControls.FocusWindow wndDenoWindow = new FocusWPFControls.FocusWindow
+                FocusWpfControls.FocusWindow wndDenoWindow = new FocusWpfControls.FocusWindow
                 {
                     Title = GlobalPref.GetResourceValueResx("lblDenominations") + denoStruct.Currencyname,
                     Content = wndDeno,

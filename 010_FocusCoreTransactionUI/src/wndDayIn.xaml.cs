@@ -15,7 +15,7 @@ using Focus.Pos.Conn.PosService;
 using Focus.Conn;
 using FControls;
 using Focus.Printing.UI;
-using FocusWPFControls;
+using FocusWpfControls;
 
 namespace Focus.CoreTransaction.UI
 {

@@ -44,7 +44,7 @@ namespace Focus.CoreTransaction.UI
                 // raised.
                 if (sender.GetType().Name == "Button")
                 {
-                    ((FocusWPFControls.FocusWindow)this.Parent).Close();
+                    ((FocusWpfControls.FocusWindow)this.Parent).Close();
                 }
                 else
                 {

@@ -16,7 +16,7 @@ namespace Focus.CoreTransaction.UI
     /// <summary>
     /// Interaction logic for wndVoidAdjustment.xaml
     /// </summary>
-    public partial class wndVoidAdjustment : FocusWPFControls.FocusWindow
+    public partial class wndVoidAdjustment : FocusWpfControls.FocusWindow
     {
         CorePro::PreferencesOutletTabMain m_objOutletMain = null;
         CorePro.PreferencesPostingTab m_objPreferencesPostingTab = null;

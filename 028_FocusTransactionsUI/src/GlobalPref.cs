@@ -1,12 +1,9 @@
 using Focus.Common.DataStructs;
 using Focus.Company.DataStructs;
 using Focus.Conn;
-using Focus.Masters.UI.Images;
-using Focus.MRP.UI;
 using Focus.RD.DataStructs;
 using Focus.Transactions.DataStructs;
-using Focus.Transactions.UI.Transactions;
-using FTransitionals;
+using WelneTor;
 using System;
 using System.Collections.Generic;
 using System.Linq;

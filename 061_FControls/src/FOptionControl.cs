@@ -31,6 +31,12 @@ namespace FControls
         /// </summary>
         public event OptionEventHandler Leave;
 
+        /// <summary>
+        /// Raised when the user picks a row (from the list or the search window); setting
+        /// SelectedID in code does not raise it.
+        /// </summary>
+        public event OptionEventHandler SelectedIDChanged;
+
         public ComboBox comboCtrl;
 
         private const int FETCH_LIMIT = 100;
@@ -170,7 +176,10 @@ namespace FControls
             wndSearch.OptVals = GetOptionValues(comboCtrl.Text);
             wndSearch.Owner = Window.GetWindow(this);
             if (wndSearch.ShowDialog() == true)
+            {
                 Select(wndSearch.MasterId);
+                OnSelectedIDChanged();
+            }
         }
 
         /// <summary>
@@ -276,6 +285,12 @@ namespace FControls
             SetText(arrFields != null && arrFields.Length > 1 ? arrFields[1] : string.Empty);
         }
 
+        private void OnSelectedIDChanged()
+        {
+            if (SelectedIDChanged != null)
+                SelectedIDChanged(this, new OptionArgs());
+        }
+
         private void SetText(string strText)
         {
             m_bLoading = true;
@@ -303,6 +318,7 @@ namespace FControls
             if (m_bLoading || objItem == null)
                 return;
             Select(objItem.ID);
+            OnSelectedIDChanged();
         }
 
         private void comboCtrl_PreviewKeyDown(object sender, KeyEventArgs e)

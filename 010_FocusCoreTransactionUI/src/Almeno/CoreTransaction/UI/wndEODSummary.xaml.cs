@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using Focus.CoreTransaction.DataStructs;
 using Focus.Common.DataStructs;
 using FControls;
-using FocusWPFControls;
+using FocusWpfControls;
 using Focus.Conn;
 using Focus.CoreTransaction.UI.PrintingUI;
 using System.Windows.Data;
