@@ -1,7 +1,7 @@
 namespace Focus.Common.DataStructs
 {
     /// <summary>
-    /// The events a screen raises through AppEvents for the main window.
+    /// What happened, as a window tells the program's main window through AppEvents.
     /// </summary>
     public enum AplicationEvents
     {

@@ -3,8 +3,8 @@ using System;
 namespace Focus.Common.DataStructs
 {
     /// <summary>
-    /// The program-wide event object (Application.Current.Properties["EventObject"]): a screen
-    /// raises an application event through it and the main window, which listens, acts on it.
+    /// The program's event channel (kept in the application property "EventObject"): windows
+    /// raise events through OnApplicationEvents, the main window listens to ApplicationEvents.
     /// </summary>
     public class AppEvents
     {
@@ -12,8 +12,9 @@ namespace Focus.Common.DataStructs
 
         public void OnApplicationEvents(ApplicationEventsArgs e)
         {
-            if (ApplicationEvents != null)
-                ApplicationEvents(this, e);
+            EventHandler<ApplicationEventsArgs> handler = ApplicationEvents;
+            if (handler != null)
+                handler(this, e);
         }
     }
 }

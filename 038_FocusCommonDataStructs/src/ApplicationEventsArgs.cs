@@ -3,22 +3,23 @@ using System;
 namespace Focus.Common.DataStructs
 {
     /// <summary>
-    /// An application event and the object it concerns (a transaction to edit, a report input, …).
+    /// An application event and the value that goes with it (the voucher, menu or report).
     /// </summary>
     public class ApplicationEventsArgs : EventArgs
     {
         public ApplicationEventsArgs(AplicationEvents eEvent)
+            : this(eEvent, null)
         {
-            Event = eEvent;
         }
 
-        public ApplicationEventsArgs(AplicationEvents eEvent, object objData)
+        public ApplicationEventsArgs(AplicationEvents eEvent, object objValue)
         {
             Event = eEvent;
-            Data = objData;
+            Value = objValue;
         }
 
         public AplicationEvents Event { get; private set; }
-        public object Data { get; private set; }
+
+        public object Value { get; private set; }
     }
 }
