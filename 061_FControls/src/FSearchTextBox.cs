@@ -5,11 +5,12 @@ using System.Windows.Input;
 namespace FControls
 {
     /// <summary>
-    /// A search box: Enter asks for the search (the Search event) with the text typed.
+    /// A text box that raises Search when Enter is pressed in it.
     /// </summary>
     public class FSearchTextBox : TextBox
     {
-        public static readonly RoutedEvent SearchEvent = EventManager.RegisterRoutedEvent("Search", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(FSearchTextBox));
+        public static readonly RoutedEvent SearchEvent = EventManager.RegisterRoutedEvent(
+            "Search", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(FSearchTextBox));
 
         public event RoutedEventHandler Search
         {
@@ -21,7 +22,10 @@ namespace FControls
         {
             base.OnKeyDown(e);
             if (e.Key == Key.Enter)
+            {
                 RaiseEvent(new RoutedEventArgs(SearchEvent, this));
+                e.Handled = true;
+            }
         }
     }
 }
