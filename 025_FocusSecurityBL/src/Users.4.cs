@@ -13,17 +13,12 @@ using System.Data.Sql;
 using Focus.DatabaseFactory;
 using Focus.DataLayer;
 using Focus.Common.DataStructs;
-using Focus.Common.DataStructs.Filters;
 using Focus.Common.BL;
 using Focus.Security.DataStructs;
-using Focus.Security.DataStructs.AdvSearch;
-using Focus.Security.DataStructs.CRM;
 using Focus.TranSettings.DataStructs;
 using Focus.Session.BL;
-using Focus.Common.BL.Mail;
 using System.Threading;
 using System.Security.Permissions;
-using Focus.Common.DataStructs.BL;
 using Focus.Pos.DataAccessLayer;
 #endregion
 

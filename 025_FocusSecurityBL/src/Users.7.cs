@@ -5,7 +5,6 @@ namespace Focus.Security.BL
     using System.Data.SqlClient;
     using System.Text;
 
-    using Focus.Common;
     using Focus.Common.DataStructs;
     using Focus.Security.DataStructs;
 

@@ -9,6 +9,12 @@ namespace Focus.Common.DataStructs
         Default,
         BS,
         Dual,
-        GregorianUS
+        GregorianUS,
+        PERSIAN,
+        /// <summary>
+        /// Not read yet: the company's calendar is looked up before it is used.
+        /// </summary>
+        UnSpecified,
+        GREGORIAN = Gregorian
     }
 }

@@ -68,6 +68,14 @@ namespace Focus.Common.DataStructs
             return new Date(DateToInt(dtDate), m_eCalType);
         }
 
+        /// <summary>
+        /// The date's moment moved by a time of day.
+        /// </summary>
+        public DateTime Add(TimeSpan tsTime)
+        {
+            return IntToDate(m_iValue).Add(tsTime);
+        }
+
         public DateTime IntToDate(int iDate)
         {
             return new DateTime(iDate >> 16, (iDate >> 8) & 0xFF, iDate & 0xFF);
@@ -84,6 +92,11 @@ namespace Focus.Common.DataStructs
         public static int operator -(Date dtTo, Date dtFrom)
         {
             return (int)(dtTo.IntToDate(dtTo.m_iValue) - dtFrom.IntToDate(dtFrom.m_iValue)).TotalDays;
+        }
+
+        public static implicit operator Date(DateTime dtDate)
+        {
+            return new Date(DateToInt(dtDate), CalendarType.Gregorian);
         }
 
         public static explicit operator int(Date dtDate)

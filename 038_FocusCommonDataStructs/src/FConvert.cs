@@ -83,7 +83,7 @@ namespace Focus.Common.DataStructs
             }
         }
 
-        public static object ByteArrayToObject(byte[] arrBytes)
+        public static object ByteArrayToObject(this byte[] arrBytes)
         {
             if (arrBytes == null || arrBytes.Length == 0)
                 return null;
@@ -91,6 +91,24 @@ namespace Focus.Common.DataStructs
             {
                 return new BinaryFormatter().Deserialize(stream);
             }
+        }
+
+        /// <summary>
+        /// The Redis server that keeps the sessions (host:port): the appSettings key "RedisServer"
+        /// of the program's config file, else this machine's default port.
+        /// </summary>
+        public static string GetRedisServer()
+        {
+            string strServer = ConfigurationManager.AppSettings["RedisServer"];
+            return string.IsNullOrEmpty(strServer) ? "127.0.0.1:6379" : strServer;
+        }
+
+        /// <summary>
+        /// The values joined with commas, as they go into an SQL "in (...)" list.
+        /// </summary>
+        public static string ArrayToCommaSeparated<T>(T[] arrValues)
+        {
+            return string.Join(",", arrValues);
         }
 
         public static bool IsNumeric(string strValue)

@@ -49,6 +49,34 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// The moment the value stands for.
+        /// </summary>
+        public DateTime DateTime
+        {
+            get { return IntToDateTime(m_lValue); }
+        }
+
+        public int Hour
+        {
+            get { return (int)(m_lValue >> 16) & 0xFF; }
+        }
+
+        public int Minutes
+        {
+            get { return (int)(m_lValue >> 8) & 0xFF; }
+        }
+
+        public int Seconds
+        {
+            get { return (int)m_lValue & 0xFF; }
+        }
+
+        public static explicit operator long(FDateTime fdtValue)
+        {
+            return fdtValue.m_lValue;
+        }
+
+        /// <summary>
         /// Now as a stored date-time: today's date (Date) in the high 32 bits, the time of day
         /// (Time) in the low ones.
         /// </summary>

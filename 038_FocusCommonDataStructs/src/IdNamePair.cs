@@ -41,5 +41,8 @@ namespace Focus.Common.DataStructs
 
         [DataMember]
         public object Tag { get; set; }
+
+        [DataMember]
+        public string ExtraInfo { get; set; }
     }
 }

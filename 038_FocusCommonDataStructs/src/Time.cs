@@ -40,6 +40,11 @@ namespace Focus.Common.DataStructs
             get { return new Time(DateTime.Now); }
         }
 
+        public static int TimeToInt(DateTime dtTime)
+        {
+            return new Time(dtTime).Value;
+        }
+
         public static DateTime IntToTime(int iTime)
         {
             return DateTime.Today.Add(new TimeSpan(iTime >> 16, (iTime >> 8) & 0xFF, iTime & 0xFF));

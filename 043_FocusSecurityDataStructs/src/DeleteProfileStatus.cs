@@ -7,5 +7,11 @@ namespace Focus.Security.DataStructs
     /// </summary>
     public enum DeleteProfileStatus
     {
+        Deleted,
+        /// <summary>
+        /// A role still holds the profile.
+        /// </summary>
+        AssignedToRole,
+        DatabaseError
     }
 }

@@ -7,5 +7,11 @@ namespace Focus.Security.DataStructs
     /// </summary>
     public enum DeleteRoleStatus
     {
+        Deleted,
+        /// <summary>
+        /// A user still has the role (as ERP or CRM role).
+        /// </summary>
+        AssignedToUser,
+        DatabaseError
     }
 }

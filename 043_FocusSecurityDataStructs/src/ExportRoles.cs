@@ -9,5 +9,13 @@ namespace Focus.Security.DataStructs
     [Serializable, DataContract]
     public class ExportRoles
     {
+        [DataMember]
+        public Role[] Roles { get; set; }
+
+        /// <summary>
+        /// The password policies the roles have, found again by name where they are imported.
+        /// </summary>
+        [DataMember]
+        public PasswordPolicyData[] PasswordPolicies { get; set; }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.Serialization;
+using Focus.Common.DataStructs;
 
 namespace Focus.Security.DataStructs
 {
@@ -26,5 +27,8 @@ namespace Focus.Security.DataStructs
 
         [DataMember]
         public string DomainName { get; set; }
+
+        [DataMember]
+        public FDateTime LoginTIme { get; set; }
     }
 }

@@ -9,5 +9,10 @@ namespace Focus.Security.DataStructs
     [Serializable, DataContract]
     public class MasterTrees
     {
+        [DataMember]
+        public int MasterTypeId { get; set; }
+
+        [DataMember]
+        public string MasterName { get; set; }
     }
 }

@@ -9,5 +9,16 @@ namespace Focus.Security.DataStructs
     [Serializable, DataContract]
     public class MenuValues
     {
+        [DataMember]
+        public int MenuId { get; set; }
+
+        [DataMember]
+        public string MenuName { get; set; }
+
+        /// <summary>
+        /// The actions the menu offers (mSec_MenuTypeRights of its menu type).
+        /// </summary>
+        [DataMember]
+        public int[] Actions { get; set; }
     }
 }

@@ -11,5 +11,8 @@ namespace Focus.Security.DataStructs
     {
         [DataMember]
         public int RoleId { get; set; }
+
+        [DataMember]
+        public string RoleName { get; set; }
     }
 }

@@ -35,6 +35,11 @@ namespace Focus.DatabaseFactory
             return GetDatabase(iCompanyId, iType, false);
         }
 
+        public static Database GetDatabase(int iCompanyId, AppType eAppType, bool bKeep)
+        {
+            return GetDatabase(iCompanyId, (int)eAppType, bKeep);
+        }
+
         /// <summary>
         /// iType (-1 for none) and bKeep are what the callers pass about themselves; the
         /// connection depends on the company only.

@@ -1,0 +1,10 @@
+namespace Focus.Common.DataStructs
+{
+    /// <summary>
+    /// The application asking for a company database (DatabaseWrapper.GetDatabase's type).
+    /// </summary>
+    public enum AppType
+    {
+        Base
+    }
+}

@@ -1,0 +1,76 @@
+using System;
+using System.Net;
+using System.Net.Mail;
+
+namespace Focus.Common.DataStructs
+{
+    /// <summary>
+    /// Sends mails through the company's SMTP settings and SMS through its gateway URL.
+    /// </summary>
+    public class Utilities
+    {
+        /// <summary>
+        /// Sends the mail from objMessage.FromEmail to every address in TO. The server is
+        /// SMTPAdress at Port, or at SSLPort over SSL when EnableSecureConnection is set; the
+        /// sender's name and password log in when the server requires it (MailServerRequires).
+        /// A mail with IsNonAsync set is sent before the call returns, any other one in the
+        /// background (its outcome is then not known: Sent is true once it is handed over).
+        /// </summary>
+        public SentMessege SendEmail(FMailMesseges objMessage, SMTPSettings objSettings)
+        {
+            SentMessege objSent = new SentMessege { ErrorMessege = string.Empty };
+            try
+            {
+                MailMessage objMail = new MailMessage();
+                objMail.From = new MailAddress(objMessage.FromEmail);
+                foreach (string strTo in objMessage.TO)
+                {
+                    if (!string.IsNullOrEmpty(strTo))
+                        objMail.To.Add(strTo);
+                }
+                objMail.Subject = objMessage.Subject;
+                objMail.Body = objMessage.Messege;
+
+                SmtpClient objClient = new SmtpClient(objSettings.SMTPAdress);
+                objClient.EnableSsl = objSettings.EnableSecureConnection;
+                objClient.Port = objSettings.EnableSecureConnection ? objSettings.SSLPort : objSettings.Port;
+                if (objSettings.MailServerRequires)
+                    objClient.Credentials = new NetworkCredential(objSettings.FromUserName, objSettings.FromPassword);
+
+                if (objMessage.IsNonAsync)
+                    objClient.Send(objMail);
+                else
+                    objClient.SendMailAsync(objMail);
+                objSent.Sent = true;
+            }
+            catch (Exception ex)
+            {
+                objSent.Sent = false;
+                objSent.ErrorMessege = ex.Message;
+            }
+            return objSent;
+        }
+
+        /// <summary>
+        /// Sends strMessage to strMobileNo through the gateway: strUrl with {0} standing for the
+        /// mobile number and {1} for the message (URL-encoded), requested with GET. True when the
+        /// gateway answered.
+        /// </summary>
+        public bool SendSMS(string strUrl, string strMobileNo, string strMessage)
+        {
+            try
+            {
+                using (WebClient objClient = new WebClient())
+                {
+                    objClient.DownloadString(string.Format(strUrl, Uri.EscapeDataString(strMobileNo), Uri.EscapeDataString(strMessage)));
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                FConvert.LogFile("SMS.Log", ex.Message);
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using Focus.Common.DataStructs;
+using Focus.Security.BL;
+using Focus.Security.DataStructs;
+using Xunit;
+
+namespace Focus.Tests.Security
+{
+    public class LoginTests
+    {
+        [Fact]
+        public void DomainLoginWithoutDomainOrMachineIsRefusedBeforeTheDatabase()
+        {
+            bool bLastAttempt = false;
+            int iLoginId = 0;
+            LoginStruct objResult = new Users().LoginFromDomain(" ", "PC1", DateTime.Now, "127.0.0.1", null, ref bLastAttempt, ref iLoginId, 72);
+            Assert.Equal(LoginStatus.DomainException, objResult.Status);
+            Assert.Equal("", objResult.SessionId);
+        }
+
+        [Fact]
+        public void PasswordCipherIsStableSoStoredAndTypedPasswordsCompare()
+        {
+            // The login compares the stored cipher with the cipher of the typed password.
+            string strCipher = Encryption.Encrypt("Secret#1".ToCharArray());
+            Assert.Equal(strCipher, Encryption.Encrypt("Secret#1".ToCharArray()));
+            Assert.NotEqual(strCipher, Encryption.Encrypt("secret#1".ToCharArray()));
+            Assert.Equal("Secret#1", Encryption.Decrypt(strCipher));
+        }
+    }
+}
