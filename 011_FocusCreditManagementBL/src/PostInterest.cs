@@ -52,7 +52,7 @@ namespace Focus.CreditManagement.BL
             SecLog.Source = ActionSrc;
             SecLog.LogId = LogId;
             SecLog.ActionType = AuditActionType.Insert;
-            SecLog.ActionId = (int)LogActions.PostInterestView;
+            SecLog.ActionId = LogActions.PostInterestView;
 
             Utilities objUtilities = new Utilities();
             int iSecLog = objUtilities.UpdateLog(SecLog, iCompanyId, 0, m_objCalType);
@@ -1599,7 +1599,7 @@ select * from tCore_PostInterestDetails_{0} where iAccountId = {1} and iFinanceT
             SecLog.Source = ActionSrc;
             SecLog.LogId = LogId;
             SecLog.ActionType = AuditActionType.Insert;
-            SecLog.ActionId = (int)LogActions.PostInterest;
+            SecLog.ActionId = LogActions.PostInterest;
 
             Utilities objUtilities = new Utilities();
             int iSecLog = objUtilities.UpdateLog(SecLog, iCompanyId, 0, m_objCalType);

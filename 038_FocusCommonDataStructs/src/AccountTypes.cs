@@ -2,6 +2,9 @@ namespace Focus.Common.DataStructs
 {
     public enum AccountTypes
     {
-
+        /// <summary>Customer accounts (mCore_Account.iAccountType 5, the customer filter).</summary>
+        Debtors = 5,
+        /// <summary>Vendor accounts (iAccountType 6, the vendor filter).</summary>
+        Creditors = 6
     }
 }

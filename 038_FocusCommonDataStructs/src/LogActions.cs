@@ -15,6 +15,8 @@ namespace Focus.Common.DataStructs
         ProcessStarted,
         ProcessEnded,
         FetchContrainerDetails,
-        DeleteGridDetails
+        DeleteGridDetails,
+        PostInterestView,
+        PostInterest
     }
 }

@@ -13,6 +13,7 @@ namespace Focus.Common.DataStructs
         Transactions = 2,
         ExtraMaster = 10,
         CreditManagement = 11,
+        Credit_Management = CreditManagement,
         MaturedPdc = 15,
         FixedAsset = 18,
         MRP = 20,

@@ -40,6 +40,14 @@ namespace Focus.Common.DataStructs
             get { return new Time(DateTime.Now); }
         }
 
+        /// <summary>
+        /// The packed int of a moment's time of day.
+        /// </summary>
+        public static int TimeToInt(DateTime dtTime)
+        {
+            return new Time(dtTime).Value;
+        }
+
         public static DateTime IntToTime(int iTime)
         {
             return DateTime.Today.Add(new TimeSpan(iTime >> 16, (iTime >> 8) & 0xFF, iTime & 0xFF));

@@ -17,16 +17,16 @@ namespace Focus.CreditManagement.DataStructs
         public string FinanceCode { get; set; }
 
         [DataMember]
-        public short VoucherTypeId { get; set; }
+        public int VoucherTypeId { get; set; }
 
         [DataMember]
         public bool PostInterest { get; set; }
 
         [DataMember]
-        public short InterestCalculation { get; set; }
+        public int InterestCalculation { get; set; }
 
         [DataMember]
-        public short InterestCalculationMethod { get; set; }
+        public int InterestCalculationMethod { get; set; }
 
         [DataMember]
         public int ApplyFrom { get; set; }

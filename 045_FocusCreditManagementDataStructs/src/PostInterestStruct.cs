@@ -11,6 +11,9 @@ namespace Focus.CreditManagement.DataStructs
     public class PostInterestStruct
     {
         [DataMember]
+        public bool Select { get; set; }
+
+        [DataMember]
         public int PostInterestId { get; set; }
 
         [DataMember]

@@ -12,8 +12,9 @@ namespace Focus.Transactions.BL
 {
     /// <summary>
     /// Saves, loads and deletes vouchers (the business logic behind ITransaction). A voucher is a
-    /// header row (tCore_Header_{year}), its body rows (tCore_Data_{year}: one double entry each,
-    /// Code debited and Book credited with Amounts[0]), the inventory part of a row
+    /// header row (tCore_Header_{year}), its body rows (tCore_Data_{year}: Code debited and Book
+    /// credited with Amounts[0]; a row of one account has Book 0 and a signed amount, debit
+    /// positive), the inventory part of a row
     /// (tCore_Indta_{year}) and its links to base documents (tCore_Links_{year}).
     /// </summary>
     public partial class Transactions : ITransaction
@@ -197,8 +198,8 @@ namespace Focus.Transactions.BL
                 short iSeq = 0;
                 foreach (TransBody objBody in objTrans.BodyData)
                 {
-                    decimal dAmount = objBody.Amounts != null && objBody.Amounts.Length > 0 ? objBody.Amounts[0] : objBody.OrigAmount;
                     decimal dOrig = objBody.OriginalAmounts != null && objBody.OriginalAmounts.Length > 0 ? objBody.OriginalAmounts[0] : objBody.OrigAmount;
+                    decimal dAmount = objBody.Amounts != null && objBody.Amounts.Length > 0 ? objBody.Amounts[0] : dOrig;
                     DataTable dtIds = Table(objDb, objTran, "insert into tCore_Data_" + y + " (iHeaderId, iSequence, iBookNo, iCode, iFaTag, iInvTag, iCurrencyId, fExchangeRate, mAmount1, mAmount2, iDueDate, bSuspendUpdateFA, bSuspendUpdateStocks) output inserted.iBodyId, inserted.iTransactionId values (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11, @p12)",
                         iHeaderId, ++iSeq, objBody.Book, objBody.Code, objBody.FATag, objBody.InvTag, objBody.CurrencyId, objBody.ExchangeRate, dAmount, dOrig, objBody.DueDate,
                         objBody.Flags != null && objBody.Flags.SuspendFA, objBody.Flags != null && objBody.Flags.SuspendInv);
@@ -246,7 +247,8 @@ namespace Focus.Transactions.BL
 
         /// <summary>
         /// Why the voucher can't be posted, or null: it needs a header with a voucher type and a
-        /// date, at least one row, and every row an account on each side or a product.
+        /// date, at least one row, and every row an account (Code; Book may be the accounts book,
+        /// 0, for a row posted to one account with a signed amount) or a product.
         /// </summary>
         public static string ValidateVoucher(Transaction objTrans)
         {
@@ -270,9 +272,9 @@ namespace Focus.Transactions.BL
             {
                 TransBody objBody = objTrans.BodyData[i];
                 bool bProduct = objBody.Sales != null && objBody.Sales.Product > 0;
-                if (!bProduct && (objBody.Code <= 0 || objBody.Book <= 0))
+                if (!bProduct && objBody.Code <= 0)
                 {
-                    return "Row " + (i + 1) + " needs an account on both sides";
+                    return "Row " + (i + 1) + " needs an account";
                 }
             }
             return null;

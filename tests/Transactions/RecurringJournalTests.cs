@@ -44,7 +44,7 @@ namespace Focus.Tests.Transactions
             objTrans.Header.Date = D(2027, 4, 1);
             Assert.False(new Focus.Transactions.BL.Transactions().PostVoucher(objTrans, 0, 0, 1, ref strError).Posted);
             Assert.Contains("no rows", strError);
-            objTrans.BodyData = new[] { new TransBody { Code = 5 } };
+            objTrans.BodyData = new[] { new TransBody { Book = 5 } };
             Assert.Contains("Row 1", Focus.Transactions.BL.Transactions.ValidateVoucher(objTrans));
         }
 

@@ -1,0 +1,22 @@
+namespace Focus.Common.DataStructs
+{
+    /// <summary>
+    /// Voucher type ids (iVoucherType). Given by the source: purchases 768 and sales 3328 (the
+    /// pending-bill voucher types of the reminders), receipts 4608 and payments 4864 (the voucher
+    /// types unadjusted cheques are loaded from), debit note 0x0500 (FConvert's inward classes).
+    /// Credit note and journal are compared with a voucher type's class (VoucherType &amp; 0xFF00),
+    /// so they are class codes; the source gives neither, so they take free ones. DebitNotet is
+    /// PostInterest's spelling.
+    /// </summary>
+    public enum VoucherTypes
+    {
+        Purchases = 768,
+        TaxableSales = 3328,
+        Receipt = 4608,
+        Payment = 4864,
+        DebitNote = 1280,
+        DebitNotet = DebitNote,
+        CreditNote = 0x0600,
+        Journal = 0x1000
+    }
+}
