@@ -40,6 +40,9 @@ namespace Focus.Common.DataStructs
             get { return new Time(DateTime.Now); }
         }
 
+        /// <summary>
+        /// The packed int of a moment's time of day.
+        /// </summary>
         public static int TimeToInt(DateTime dtTime)
         {
             return new Time(dtTime).Value;
