@@ -54,6 +54,43 @@ namespace Focus.Transactions.BL
             return bRoundOff ? Math.Round(dRate, 2, MidpointRounding.AwayFromZero) : dRate;
         }
 
+        /// <summary>
+        /// The product's quantity reserved in the warehouse (0 = all) up to the date: reservations
+        /// less releases (tCore_ReservedStock_{year}), leaving out those of the given row.
+        /// </summary>
+        public decimal GetReservedQty(int iProduct, int iDate, int iWarehouse, int iCompId, int iLoginId, long iTransactionId)
+        {
+            string y = Year(iCompId);
+            return ToDec(Scalar(DatabaseWrapper.GetDatabase(iCompId), null, "select sum(case when R.bReserveOrRelease = 0 then R.fQuantity else -R.fQuantity end) from tCore_ReservedStock_" + y + " R join tCore_Data_" + y + " D on D.iTransactionId = R.iTransactionId join tCore_Header_" + y +
+                " H on H.iHeaderId = D.iHeaderId where R.iProductId = @p0 and H.iDate <= @p1 and (@p2 = 0 or R.iInvTag = @p2) and R.iTransactionId <> @p3 and H.bSuspended = 0", iProduct, iDate, iWarehouse, iTransactionId));
+        }
+
+        /// <summary>
+        /// Records the reservations in the caller's database transaction (a negative quantity
+        /// releases); on a failure iErrorRow is the row that failed and strError its message.
+        /// </summary>
+        public bool SaveStockReservation(Reservations[] arrReservations, int iCompId, ref Database objDb, ref DbTransaction objTran, ref int iErrorRow, ref string strError)
+        {
+            string y = Year(iCompId);
+            objDb = objDb ?? DatabaseWrapper.GetDatabase(iCompId);
+            for (int i = 0; i < arrReservations.Length; i++)
+            {
+                Reservations objRes = arrReservations[i];
+                try
+                {
+                    Execute(objDb, objTran, "insert into tCore_ReservedStock_" + y + " (iTransactionId, iReqTransactionId, iProductId, iInvTag, fQuantity, bReserveOrRelease, iBatchId, iDueDate) values (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7)",
+                        objRes.iTransactionId, objRes.ReqTransactionId, objRes.ProductId, objRes.InvTagId, Math.Abs(objRes.Quantity), objRes.Quantity < 0, objRes.BatchId, objRes.DueDate != null ? objRes.DueDate.Value : 0);
+                }
+                catch (Exception ex)
+                {
+                    iErrorRow = i;
+                    strError = ex.Message;
+                    return false;
+                }
+            }
+            return true;
+        }
+
         public StockData GetStockData(InputStockData objInputDate, int iCompId, int iUserId)
         {
             decimal dQty = 0, dVal = 0, dAlt = 0;

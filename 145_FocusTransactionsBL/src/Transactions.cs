@@ -112,25 +112,54 @@ namespace Focus.Transactions.BL
 
         public VoucherPostStatus PostVoucher(Transaction objTrans, int iLogId, int iCompId, int iLoginId, ref string strError, bool bPostFromSync = false, bool bSyncServer = false, int iViewId = 0)
         {
+            return PostVoucherWithTrans(objTrans, iLogId, iCompId, iLoginId, ref strError, bPostFromSync, bSyncServer, null, null);
+        }
+
+        /// <summary>
+        /// Posts a voucher that comes from the web (or not, bFromWeb) as PostVoucher does.
+        /// </summary>
+        public VoucherPostStatus PostVoucherFromWeb(Transaction objTrans, int iLogId, int iCompId, int iLoginId, ref string strError, bool bPostFromSync, bool bSyncServer, bool bFromWeb, string strSessionId)
+        {
+            if (objTrans != null && objTrans.Header != null)
+            {
+                if (objTrans.Header.Flags == null)
+                {
+                    objTrans.Header.Flags = new VoucherFlags();
+                }
+                objTrans.Header.Flags.FromWeb = bFromWeb;
+            }
+            return PostVoucherWithTrans(objTrans, iLogId, iCompId, iLoginId, ref strError, bPostFromSync, bSyncServer, null, null);
+        }
+
+        /// <summary>
+        /// Posts the voucher inside the caller's database transaction when one is given (nothing is
+        /// committed here then), else in its own, committed when the voucher is posted.
+        /// </summary>
+        public VoucherPostStatus PostVoucherWithTrans(Transaction objTrans, int iLogId, int iCompId, int iLoginId, ref string strError, bool bPostFromSync, bool bSyncServer, Database objDb = null, DbTransaction objTran = null)
+        {
             string strInvalid = ValidateVoucher(objTrans);
             if (strInvalid != null)
             {
                 strError = strInvalid;
                 return new VoucherPostStatus();
             }
-            Database objDb = DatabaseWrapper.GetDatabase(iCompId);
+            if (objTran != null)
+            {
+                return PostInto(objTrans, iLogId, iCompId, iLoginId, ref strError, objDb ?? DatabaseWrapper.GetDatabase(iCompId), objTran);
+            }
+            objDb = objDb ?? DatabaseWrapper.GetDatabase(iCompId);
             using (DbConnection objCon = objDb.CreateConnection())
             {
                 objCon.Open();
-                DbTransaction objTran = objCon.BeginTransaction();
-                VoucherPostStatus objStatus = PostVoucherWithTrans(objTrans, iLogId, iCompId, iLoginId, ref strError, objDb, objTran);
+                DbTransaction objOwnTran = objCon.BeginTransaction();
+                VoucherPostStatus objStatus = PostInto(objTrans, iLogId, iCompId, iLoginId, ref strError, objDb, objOwnTran);
                 if (objStatus.Posted)
                 {
-                    objTran.Commit();
+                    objOwnTran.Commit();
                 }
                 else
                 {
-                    objTran.Rollback();
+                    objOwnTran.Rollback();
                 }
                 if (objStatus.Posted && objTrans.Header.Flags != null && objTrans.Header.Flags.SaveInThread && VoucherSaved != null)
                 {
@@ -146,11 +175,11 @@ namespace Focus.Transactions.BL
         }
 
         /// <summary>
-        /// Posts the voucher inside the caller's database transaction (nothing is committed here).
-        /// A voucher with a header id and Flags.Editing replaces the rows of that voucher; any
-        /// other is saved as new, under its DocNo or, when that is empty, the series' next number.
+        /// Writes the voucher in the given database transaction. A voucher with a header id and
+        /// Flags.Editing replaces the rows of that voucher; any other is saved as new, under its
+        /// DocNo or, when that is empty, the series' next number.
         /// </summary>
-        public VoucherPostStatus PostVoucherWithTrans(Transaction objTrans, int iLogId, int iCompId, int iLoginId, ref string strError, Database objDb, DbTransaction objTran)
+        private VoucherPostStatus PostInto(Transaction objTrans, int iLogId, int iCompId, int iLoginId, ref string strError, Database objDb, DbTransaction objTran)
         {
             VoucherPostStatus objStatus = new VoucherPostStatus();
             string strMsg = ValidateVoucher(objTrans);
