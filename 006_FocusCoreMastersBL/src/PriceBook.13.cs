@@ -17,6 +17,7 @@ using Focus.Transactions.DataStructs;
 using Focus.Transactions.BL;
 using Focus.CoreTransaction.DataStructs;
 using Focus.TranSettings.BL;
+using Focus.Pronghorn.BL;
 
 namespace Focus.CoreMasters.BL
 {

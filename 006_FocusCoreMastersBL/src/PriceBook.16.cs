@@ -14,6 +14,7 @@ using Focus.DatabaseFactory;
 using Focus.TranSettings.DataStructs;
 using Focus.TranSettings.BL;
 using Focus.CoreTransaction.DataStructs;
+using Focus.Pronghorn.BL;
 
 
 namespace Focus.CoreMasters.BL

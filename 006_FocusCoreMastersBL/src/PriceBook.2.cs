@@ -12,6 +12,7 @@ using Focus.CoreMasters.DataStructs;
 using Focus.CoreMasters.BL;
 using Focus.Common.BL;
 using Focus.RD.DataStructs;
+using Focus.Pronghorn.BL;
 
 namespace Focus.CoreMasters.BL
 {

@@ -17,6 +17,7 @@ using Focus.Masters.DataStructs;
 using Focus.Masters.BL;
 using Focus.Common.BL;
 using Focus.DatabaseFactory;
+using Focus.Pronghorn.BL;
 
 
 namespace Focus.CoreMasters.BL

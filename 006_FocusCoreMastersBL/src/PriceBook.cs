@@ -14,6 +14,7 @@ using Focus.DatabaseFactory;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.Masters.BL;
 using Focus.TranSettings.BL;
+using Focus.Pronghorn.BL;
 
 namespace Focus.CoreMasters.BL
 {

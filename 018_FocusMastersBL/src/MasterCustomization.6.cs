@@ -8,6 +8,7 @@ using Focus.Masters.DataStructs;
 using Focus.Common.BL;
 using Focus.Common.DataStructs;
 using Focus.Transactions.BL;
+using Focus.Pronghorn.BL;
 
 namespace Focus.Masters.BL
 {

@@ -10,6 +10,7 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.Common.DataStructs;
 using Focus.Masters.DataStructs;
 using Focus.DatabaseFactory;
+using Focus.Pronghorn.BL;
 
 namespace Focus.Masters.BL
 {

@@ -16,6 +16,7 @@ using Focus.Transactions.DataStructs;
 using Focus.Transactions.BL;
 using Focus.Masters.DataStructs;
 using Focus.Printing;
+using Focus.Pronghorn.BL;
 
 namespace Focus.Masters.BL
 {

@@ -11,6 +11,7 @@ namespace Focus.Masters.BL
     using System.Linq;
     using System.Reflection;
     using System.Text;
+using Focus.Pronghorn.BL;
 
     public partial class MasterGeneration : IMaster
     {

@@ -11,7 +11,6 @@ using Focus.DatabaseFactory; //To be added to decide for database.
 using Focus.DataLayer;
 
 #region Inventory V2.0 Blob Conversion
-using Focus.Tds.BL;
 #endregion
 
 using System.Collections.Generic;

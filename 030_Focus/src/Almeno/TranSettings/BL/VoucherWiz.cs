@@ -10,6 +10,7 @@ using Focus.DatabaseFactory;
 using Focus.DataLayer;
 using Focus.TranSettings.DataStructs;
 using Focus.Common.BL;
+using Focus.Pronghorn.BL;
  
 namespace Focus.TranSettings.BL
 {

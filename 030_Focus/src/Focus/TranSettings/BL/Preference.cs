@@ -6,6 +6,7 @@ using Focus.Common.DataStructs;
 using Focus.TranSettings.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Collections;
+using Focus.Pronghorn.BL;
 
 namespace Focus.TranSettings.BL
 {

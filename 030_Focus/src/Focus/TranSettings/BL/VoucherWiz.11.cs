@@ -17,6 +17,7 @@ using Focus.Masters.BL;
 using Focus.Transactions.DataStructs;
 using Focus.TranSettings.DataStructs;
 using Focus.DataLayer;
+using Focus.Pronghorn.BL;
 #endregion
 
 namespace Focus.TranSettings.BL

@@ -8,6 +8,7 @@ using System.Data.Common;
 using Focus.TranSettings.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.DatabaseFactory;
+using Focus.Pronghorn.BL;
 namespace Focus.TranSettings.BL
 {
     public partial class VoucherWiz : FBase, IVoucherWiz

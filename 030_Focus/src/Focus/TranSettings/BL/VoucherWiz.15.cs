@@ -17,6 +17,7 @@ using System.Xml.Serialization;
 using Focus.Masters.DataStructs;
 using Focus.Common.BL;
 using System.Data.SqlClient;
+using Focus.Pronghorn.BL;
 
 namespace Focus.TranSettings.BL
 {

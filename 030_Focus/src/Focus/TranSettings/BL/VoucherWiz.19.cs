@@ -15,7 +15,6 @@ using System.Data.SqlClient;
 
 
 using Focus.DatabaseFactory;
-using Focus.Einvoice.BL;
 
 
 
@@ -25,11 +24,11 @@ using System.IO.Compression;
 using Focus.TranSettings.DataStructs;
 
 using System.Linq;
-using Focus.Tds.BL;
 using Focus.Transactions.DataStructs;
 using Focus.Common.BL;
 using System.ServiceModel;
 using Focus.TranSettings.BL;
+using Focus.Pronghorn.BL;
 #endregion
 
 namespace Focus.TranSettings.BL

@@ -19,11 +19,9 @@ using Focus.Masters.DataStructs;
 using Focus.Transactions.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.TranSettings.DataStructs;
-using DradeVel.BL;
 using Focus.RD.DataStructs;
-using Focus.Tds.BL;
 
-using Focus.Einvoice.BL;
+using Focus.Pronghorn.BL;
 
 namespace Focus.TranSettings.BL
 {

@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using Focus.Common;
 using Focus.Common.DataStructs;
-using Focus.Tds.BL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.TranSettings.DataStructs;
 using Focus.DatabaseFactory;
 using Focus.Masters.BL;
 using System.Linq;
 using Focus.DataLayer;
+using Focus.Pronghorn.BL;
 
 
 namespace Focus.TranSettings.BL

@@ -8,16 +8,14 @@ using Focus.Common;
 using Focus.DatabaseFactory;
 using System.Data.Common;
 using Focus.DataLayer;
-using Focus.Tds.BL;
 using Focus.TranSettings.DataStructs;
-using DradeVel.BL;
-using Focus.Einvoice.BL;
 using Focus.Masters.DataStructs;
 using Focus.Masters.BL;
 
 using Focus.RD.DataStructs;
 using System.ServiceModel;
 using Focus.Transactions.DataStructs;
+using Focus.Pronghorn.BL;
 
 namespace Focus.TranSettings.BL
 {
