@@ -74,6 +74,14 @@ namespace Focus.Common.DataStructs
             return new Date().IntToDate((int)(lValue >> 32)).Add(new TimeSpan(iTime >> 16, (iTime >> 8) & 0xFF, iTime & 0xFF));
         }
 
+        /// <summary>
+        /// The moment the given hours, minutes and seconds later, in the same calendar.
+        /// </summary>
+        public FDateTime Add(int iHours, int iMinutes, int iSeconds)
+        {
+            return new FDateTime(IntToDateTime(m_lValue).Add(new TimeSpan(iHours, iMinutes, iSeconds)), m_eCalType);
+        }
+
         public override string ToString()
         {
             return IntToDateTime(m_lValue).ToString("dd/MM/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);

@@ -41,5 +41,11 @@ namespace Focus.Common.DataStructs
 
         [DataMember]
         public object Tag { get; set; }
+
+        /// <summary>
+        /// A further text the pair carries (a display text, an example value, …).
+        /// </summary>
+        [DataMember]
+        public string ExtraInfo { get; set; }
     }
 }
