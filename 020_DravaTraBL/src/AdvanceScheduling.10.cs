@@ -8,7 +8,7 @@ using Focus.TranSettings.DataStructs;
 
 namespace DravaTra.BL
 {
-    public class AdvanceScheduling
+    public partial class AdvanceScheduling
     {
         /// <summary>
         /// The local dtStart in SaveShiftsAllocs hides this field.
@@ -456,7 +456,7 @@ namespace DravaTra.BL
         {
             try
             {
-                Database objDB = DatabaseFactory.DatabaseWrapper.GetDatabase(iCoId, -1, false);
+                Database objDB = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCoId, -1, false);
                 string strQry = string.Empty;
                 // Details are deleted before the header, as two statements in one batch. No
                 // transaction is given, so each delete commits on its own.
@@ -473,7 +473,7 @@ namespace DravaTra.BL
             {
                 // Any failure is logged and reported as false instead of being thrown to the
                 // caller.
-                MRP8.DataStructs.Utilities.LOGClass.LogMessage(0, this.GetType().FullName, ex.Message, ex.Source);
+                DravaTra.DataStructs.Utilities.LOGClass.LogMessage(0, this.GetType().FullName, ex.Message, ex.Source);
                 return false;
             }
             return true;

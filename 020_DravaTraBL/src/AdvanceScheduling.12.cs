@@ -5,14 +5,15 @@ using System.Data.Common;
 using System.Linq;
 using System.Linq.Expressions;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using  Almeno.DatabaseFactory;
-using  Almeno.Common.DataStructs;
+using  Focus.DatabaseFactory;
+using  Focus.Common.DataStructs;
 using DravaTra.DataStructs;
 using DravaTra.DataStructs.Utilities;
 using System.Data.SqlClient;
-using Almeno.MRP.DataStructs;
-using Almeno.QC.BL;
-using Almeno.TranSettings.DataStructs;
+using Focus.MRP.DataStructs;
+using Focus.QC.BL;
+using Focus.TranSettings.DataStructs;
+using static DravaTra.BL.MRPBL;
 
 
 namespace DravaTra.BL
@@ -48,7 +49,7 @@ namespace DravaTra.BL
             DbCommand cmd = null;
             DbConnection connection = null;
 
-            oDatabase = Almeno.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+            oDatabase = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
             connection = oDatabase.CreateConnection();
             connection.Open();
             // All writes below share this one transaction, so any exception rolls back every order
@@ -326,7 +327,7 @@ namespace DravaTra.BL
             DbCommand cmd = null;
             DbConnection connection = null;
 
-            oDatabase = Almeno.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+            oDatabase = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
             connection = oDatabase.CreateConnection();
             connection.Open();
             trans = connection.BeginTransaction();
@@ -438,7 +439,7 @@ namespace DravaTra.BL
         { 
             try
             {
-                Database oDatabase = Almeno.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+                Database oDatabase = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
 
                 for (int i = 0; i < lst_ScheduleResult.Count; i++)
                 {
@@ -468,7 +469,7 @@ namespace DravaTra.BL
         /// <param name="strScheduleList">The string schedule list.</param>
         /// <param name="lst_ScheduleResult">The LST schedule result.</param>
         /// <returns>_ScheduleResult.</returns>
-        public _ScheduleResult RePlanOrderCheckScheduleFwd(Hierarchy[] arr, Almeno.Common.DataStructs.FDateTime InsertAfterDateTime, int iCoId, string strScheduleList, ref List<_ScheduleResult> lst_ScheduleResult)
+        public _ScheduleResult RePlanOrderCheckScheduleFwd(Hierarchy[] arr, Focus.Common.DataStructs.FDateTime InsertAfterDateTime, int iCoId, string strScheduleList, ref List<_ScheduleResult> lst_ScheduleResult)
         {
             try
             {

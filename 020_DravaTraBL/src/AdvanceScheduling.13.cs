@@ -20,6 +20,8 @@ using Focus.TranSettings.BL;
 using Focus.Common.DataStructs;
 using Focus.Masters.DataStructs;
 using Focus.Masters.BL;
+using static DravaTra.BL.MRPBL;
+using AllocationData = DravaTra.DataStructs.AllocationData;
 
 namespace DravaTra.BL
 {

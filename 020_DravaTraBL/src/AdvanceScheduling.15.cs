@@ -14,6 +14,7 @@ using Focus.Common;
 using Focus.Common.DataStructs;
 using Focus.Masters.DataStructs;
 using System.Linq;
+using AllocationData = DravaTra.DataStructs.AllocationData;
 namespace DravaTra.BL
 {
     public partial class AdvanceScheduling

@@ -6,6 +6,7 @@ using DravaTra.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.Common.DataStructs;
 using Focus.DatabaseFactory;
+using static DravaTra.BL.MRPBL;
 
 namespace DravaTra.BL
 {
@@ -113,19 +114,19 @@ namespace DravaTra.BL
         /// the field Id, ExtraInfo holds the variable name, ID holds the variant id, and Tag holds
         /// the value.
         /// </summary>
-        public List<Common.DataStructs.IdNamePair> GetBOMBodyExtraFieldsData(int iVarientId,Database db)
+        public List<Focus.Common.DataStructs.IdNamePair> GetBOMBodyExtraFieldsData(int iVarientId,Database db)
         {
             try
             {
 
-            List<Common.DataStructs.IdNamePair> lstReturn = new List<Common.DataStructs.IdNamePair>();
-            List<Common.DataStructs.IdNamePair> lstValues = new List<Common.DataStructs.IdNamePair>();
+            List<Focus.Common.DataStructs.IdNamePair> lstReturn = new List<Focus.Common.DataStructs.IdNamePair>();
+            List<Focus.Common.DataStructs.IdNamePair> lstValues = new List<Focus.Common.DataStructs.IdNamePair>();
           
             string strSqlExtraFields = "select sVariableName,sName,Id from mMRP_ExtraFields where bHeader= 0 and iFieldType in (1,6)";
             IDataReader Reader = db.ExecuteReader(CommandType.Text, strSqlExtraFields);
             while (Reader.Read())
             {
-                Common.DataStructs.IdNamePair idNamePair = new Common.DataStructs.IdNamePair { Name = Convert.ToString(Reader["sName"]), ExtraInfo = Convert.ToString(Reader["sVariableName"]), ID = Convert.ToInt32(Reader["Id"]) };
+                Focus.Common.DataStructs.IdNamePair idNamePair = new Focus.Common.DataStructs.IdNamePair { Name = Convert.ToString(Reader["sName"]), ExtraInfo = Convert.ToString(Reader["sVariableName"]), ID = Convert.ToInt32(Reader["Id"]) };
                 lstReturn.Add(idNamePair);
             }
             Reader.Close();
@@ -148,12 +149,12 @@ namespace DravaTra.BL
             Reader = db.ExecuteReader(CommandType.Text, strSqlExtraFields);
             while (Reader.Read())
             {
-                Common.DataStructs.IdNamePair idNamePair = null;
+                Focus.Common.DataStructs.IdNamePair idNamePair = null;
                 // Every main-output row adds a full set of field entries, so more than one row
                 // gives duplicate variable names for the same variant.
                 for (int i = 0; i < lstReturn.Count;i++ )
                 {
-                    idNamePair = new Common.DataStructs.IdNamePair();
+                    idNamePair = new Focus.Common.DataStructs.IdNamePair();
                     idNamePair.Name = lstReturn[i].ID.ToString();
                     idNamePair.ExtraInfo = lstReturn[i].ExtraInfo;
                     idNamePair.ID = iVarientId;

@@ -21,7 +21,7 @@ namespace DravaTra.BL
         /// <param name="dCooldown">Cooldown</param>
         /// <param name="dGap">Gap</param>
         /// <returns>Allotment</returns>
-        private AllocationData SearchForReverseSlot(int iWorkCenter, double dTotalQty, bool bFullAllot, int iNode, int iCal, List<CapacitiesData> arrCapacities, FDateTime dtMaxFinish, out double dCooldown, double dGap, int iCompanyId)
+        private AllocationData SearchForReverseSlot(int iWorkCenter, double dTotalQty, bool bFullAllot, int iNode, int iCal, List<CapacitiesData> arrCapacities, FDateTime dtMaxFinish, ref double dCooldown, double dGap, int iCompanyId)
         {
             // Scans the work center's existing bookings from the most recently added Allocations
             // entry backwards and returns the time pieces for a new booking that ends no later
@@ -157,7 +157,7 @@ namespace DravaTra.BL
                             // BackwardSchedule moves dtReverse by reference to a working time in
                             // the calendar, returns the start, and reports through bShiftGreenSlot
                             // whether the span crosses a shift boundary.
-                            dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dCapacity, iCal, out bShiftGreenSlot, iCompanyId);
+                            dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dCapacity, iCal, ref bShiftGreenSlot, iCompanyId);
 
                             // No overlap with the booked slot: the whole quantity is taken as one
                             // piece.
@@ -184,7 +184,7 @@ namespace DravaTra.BL
                                         // back one minute and tries again.
                                         while ((bShiftGreenSlot == true) && (dTmpTotalQty > 0))
                                         {
-                                            dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dSetupTime + dTeardowntime + (dRunQty * dTmpTotalQty), iCal, out bShiftGreenSlot, iCompanyId);
+                                            dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dSetupTime + dTeardowntime + (dRunQty * dTmpTotalQty), iCal, ref bShiftGreenSlot, iCompanyId);
                                             if (bShiftGreenSlot)
                                             {
                                                 FDateTime[] dtShiftTimes = objCal.GetShiftStartTimeAndEndTimesForReverse(dtReverse, iWorkCenter, iCal);
@@ -234,7 +234,7 @@ namespace DravaTra.BL
                             else
                             {
                                 //schedule backwards ....check in other allotment
-                                dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dSetupTime + dTeardowntime + (dRunQty * dMinQty), iCal, out bShiftGreenSlot, iCompanyId);
+                                dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dSetupTime + dTeardowntime + (dRunQty * dMinQty), iCal, ref bShiftGreenSlot, iCompanyId);
 
                                 int l = 0;
                                 FDateTime dtPrevStart = new FDateTime(CalendarType.Gregorian).MaxValue;
@@ -281,7 +281,7 @@ namespace DravaTra.BL
 
                                         // The re-plan here includes setup but leaves teardown out,
                                         // and fCapValue below follows the same sum.
-                                        dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dSetupTime + (dRunQty * dTotal), iCal, out bShiftGreenSlot, iCompanyId);
+                                        dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dSetupTime + (dRunQty * dTotal), iCal, ref bShiftGreenSlot, iCompanyId);
 
                                         l++;
                                     }
@@ -307,7 +307,7 @@ namespace DravaTra.BL
                                 if (dTotal != dTotalQty)//this the case where the material qty should be split linearly
                                 {
                                     dtReverse = WorkCenter.dtStart;
-                                    dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dSetupTime + dTeardowntime + (dRunQty * (dTotalQty - dTotal)), iCal, out bShiftGreenSlot, iCompanyId);
+                                    dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dSetupTime + dTeardowntime + (dRunQty * (dTotalQty - dTotal)), iCal, ref bShiftGreenSlot, iCompanyId);
                                     TimeData aloc = new TimeData();
                                     aloc.dtStart = dtStart; aloc.dtEnd = dtReverse; aloc.dtEndMat = dtReverse + dtCooldown;
                                     aloc.fQty = m_bStaticHrs ? Convert.ToDecimal(dPlannedQty) : Convert.ToDecimal((dTotalQty - dTotal));
@@ -326,7 +326,7 @@ namespace DravaTra.BL
                                             int iTmpInc = 0;
                                             while ((bShiftGreenSlot == true) && (dTmpTotalQty > 0))
                                             {
-                                                dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dSetupTime + dTeardowntime + (dRunQty * dTmpTotalQty), iCal, out bShiftGreenSlot, iCompanyId);
+                                                dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dSetupTime + dTeardowntime + (dRunQty * dTmpTotalQty), iCal, ref bShiftGreenSlot, iCompanyId);
                                                 if (bShiftGreenSlot)
                                                 {
                                                     FDateTime[] dtShiftTimes = objCal.GetShiftStartTimeAndEndTimesForReverse(dtReverse, iWorkCenter, iCal);
@@ -376,7 +376,7 @@ namespace DravaTra.BL
                             NextWorkCenter = arrTimeSlots[0];
 
                             //compute reverse schedule
-                            dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtMaxFinish, dCapacity, iCal, out bShiftGreenSlot, iCompanyId);
+                            dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtMaxFinish, dCapacity, iCal, ref bShiftGreenSlot, iCompanyId);
 
                             if ((dtMaxFinish > WorkCenter.dtEnd) || (dtMaxFinish < NextWorkCenter.dtStart))
                             {
@@ -387,7 +387,7 @@ namespace DravaTra.BL
                                 {
                                     //schedule backwards
                                     dtReverse = dtMaxFinish;
-                                    dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dSetupTime + dTeardowntime + (dRunQty * dMinQty), iCal, out bShiftGreenSlot, iCompanyId);
+                                    dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dSetupTime + dTeardowntime + (dRunQty * dMinQty), iCal, ref bShiftGreenSlot, iCompanyId);
 
                                     // Here the pass counter starts at 1, so the subtraction from
                                     // the unit count starts on the second pass, one pass earlier
@@ -426,7 +426,7 @@ namespace DravaTra.BL
                                             else
                                                 dTotal = dTotalQty;
 
-                                            dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dSetupTime + (dRunQty * dTotal), iCal, out bShiftGreenSlot, iCompanyId);
+                                            dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dSetupTime + (dRunQty * dTotal), iCal, ref bShiftGreenSlot, iCompanyId);
                                             l++;
                                         }
                                         if (!(bNoSlotFound))
@@ -453,7 +453,7 @@ namespace DravaTra.BL
                                     // shift under shift priority.
                                     TimeData tse = new TimeData();
                                     tse.dtEnd = dtMaxFinish - dtCooldown;
-                                    tse.dtStart = objCal.BackwardSchedule(iWorkCenter, ref tse.dtEnd, dSetupTime + dTeardowntime + (dTotalQty * dRunQty), iCal, out bShiftGreenSlot, iCompanyId);
+                                    tse.dtStart = objCal.BackwardSchedule(iWorkCenter, ref tse.dtEnd, dSetupTime + dTeardowntime + (dTotalQty * dRunQty), iCal, ref bShiftGreenSlot, iCompanyId);
                                     tse.dtEndMat = tse.dtEnd + dtCooldown;
                                     tse.fQty = m_bStaticHrs ? Convert.ToDecimal(dPlannedQty) : Convert.ToDecimal(dTotalQty);
                                     tse.fCapValue = dSetupTime + dTeardowntime + (dTotalQty * dRunQty);
@@ -469,7 +469,7 @@ namespace DravaTra.BL
                                             int iTmpInc = 0;
                                             while ((bShiftGreenSlot == true) && (dTmpTotalQty > 0))
                                             {
-                                                tse.dtStart = objCal.BackwardSchedule(iWorkCenter, ref tse.dtEnd, dSetupTime + dTeardowntime + (dRunQty * dTmpTotalQty), iCal, out bShiftGreenSlot, iCompanyId);
+                                                tse.dtStart = objCal.BackwardSchedule(iWorkCenter, ref tse.dtEnd, dSetupTime + dTeardowntime + (dRunQty * dTmpTotalQty), iCal, ref bShiftGreenSlot, iCompanyId);
                                                 if (bShiftGreenSlot)
                                                 {
                                                     FDateTime[] dtShiftTimes = objCal.GetShiftStartTimeAndEndTimesForReverse(tse.dtEnd, iWorkCenter, iCal);
@@ -529,7 +529,7 @@ namespace DravaTra.BL
 
                                 //schedule backwards
                                 dtReverse = dtMaxFinish;
-                                dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dSetupTime + (dRunQty * dMinQty), iCal, out bShiftGreenSlot, iCompanyId);
+                                dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dSetupTime + (dRunQty * dMinQty), iCal, ref bShiftGreenSlot, iCompanyId);
 
                                 int n = 1;
                                 FDateTime dtPrevStart = new FDateTime(CalendarType.Gregorian).MaxValue;
@@ -569,7 +569,7 @@ namespace DravaTra.BL
                                         else
                                             dTotal = dTotalQty;
 
-                                        dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dSetupTime + (dRunQty * dTotal), iCal, out bShiftGreenSlot, iCompanyId);
+                                        dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dSetupTime + (dRunQty * dTotal), iCal, ref bShiftGreenSlot, iCompanyId);
                                         n++;
                                     }
 
@@ -630,7 +630,7 @@ namespace DravaTra.BL
                                         if (dAvgQtyToRun < dTmpTotal)
                                             dTmpTotal = dAvgQtyToRun == 0 ? dTmpTotal : dAvgQtyToRun;
 
-                                        dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dSetupTime + dTeardowntime + (dRunQty * dTmpTotal), iCal, out bShiftGreenSlot, iCompanyId);
+                                        dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dSetupTime + dTeardowntime + (dRunQty * dTmpTotal), iCal, ref bShiftGreenSlot, iCompanyId);
                                         iTmpN++;
                                     }
                                     if (!(bSearchAllottment1))
@@ -682,7 +682,7 @@ namespace DravaTra.BL
                                     // When nothing was placed in the gaps above, dTotal is the
                                     // total quantity, so the remaining quantity here is zero and
                                     // only setup plus teardown is planned.
-                                    dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dSetupTime + dTeardowntime + (dRunQty * (dTotalQty - dTotal)), iCal, out bShiftGreenSlot, iCompanyId);
+                                    dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dSetupTime + dTeardowntime + (dRunQty * (dTotalQty - dTotal)), iCal, ref bShiftGreenSlot, iCompanyId);
                                     cole = new TimeData();
                                     cole.dtStart = dtStart; cole.dtEnd = dtReverse; cole.dtEndMat = dtReverse + dtCooldown;
                                     cole.fQty = m_bStaticHrs ? Convert.ToDecimal(dPlannedQty) : Convert.ToDecimal((dTotalQty - dTotal));
@@ -699,7 +699,7 @@ namespace DravaTra.BL
                                             int iTmpInc = 0;
                                             while ((bShiftGreenSlot == true) && (dTmpTotalQty > 0))
                                             {
-                                                dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dSetupTime + dTeardowntime + (dRunQty * dTmpTotalQty), iCal, out bShiftGreenSlot, iCompanyId);
+                                                dtStart = objCal.BackwardSchedule(iWorkCenter, ref dtReverse, dSetupTime + dTeardowntime + (dRunQty * dTmpTotalQty), iCal, ref bShiftGreenSlot, iCompanyId);
 
                                                 if (bShiftGreenSlot)
                                                 {
@@ -756,7 +756,7 @@ namespace DravaTra.BL
             {
                 TimeData elose = new TimeData();
                 elose.dtEnd = dtMaxFinish - dtCooldown;
-                elose.dtStart = objCal.BackwardSchedule(iWorkCenter, ref elose.dtEnd, dSetupTime + dTeardowntime + (dTotalQty * dRunQty), iCal, out bShiftGreenSlot, iCompanyId);
+                elose.dtStart = objCal.BackwardSchedule(iWorkCenter, ref elose.dtEnd, dSetupTime + dTeardowntime + (dTotalQty * dRunQty), iCal, ref bShiftGreenSlot, iCompanyId);
                 elose.dtEndMat = elose.dtEnd + dtCooldown;
                 elose.fQty = m_bStaticHrs ? Convert.ToDecimal(dPlannedQty) : Convert.ToDecimal(dTotalQty);
                 elose.fCapValue = dSetupTime + dTeardowntime + (dTotalQty * dRunQty);
@@ -769,7 +769,7 @@ namespace DravaTra.BL
                         int iTmpInc = 0;
                         while ((bShiftGreenSlot == true) && (dTmpTotalQty > 0))
                         {
-                            elose.dtStart = objCal.BackwardSchedule(iWorkCenter, ref elose.dtEnd, dSetupTime + dTeardowntime + (dRunQty * dTmpTotalQty), iCal, out bShiftGreenSlot, iCompanyId);
+                            elose.dtStart = objCal.BackwardSchedule(iWorkCenter, ref elose.dtEnd, dSetupTime + dTeardowntime + (dRunQty * dTmpTotalQty), iCal, ref bShiftGreenSlot, iCompanyId);
 
                             if (bShiftGreenSlot)
                             {

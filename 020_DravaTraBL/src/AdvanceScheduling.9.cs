@@ -28,7 +28,7 @@ namespace DravaTra.BL
                 // The due date is kept in a field. The placeholder entries for unscheduled nodes
                 // below use it as both their start and their finish.
                 dtStart = dt;
-                Database objDB = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
+                Database objDB = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
                 var objRes = new _ScheduleResult() { bError = false };
 
                 string sQry = string.Empty;
@@ -385,7 +385,7 @@ namespace DravaTra.BL
             var bCommit = false;
             if (objDB == null)
             {
-                objDB = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
+                objDB = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
                 objCon = objDB.CreateConnection();
                 objCon.Open();
             }
@@ -508,7 +508,7 @@ namespace DravaTra.BL
             var bCommit = false;
             if (objDB == null)
             {
-                objDB = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
+                objDB = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
                 objCon = objDB.CreateConnection();
                 objCon.Open();
             }

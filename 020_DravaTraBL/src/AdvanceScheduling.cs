@@ -15,6 +15,7 @@ using Focus.CoreTransaction.DataStructs;
 using DravaTra.DataStructs.Utilities;
 using Focus.Transactions.BL;
 using Focus.Common.BL;
+using static DravaTra.BL.MRPBL;
 
 namespace DravaTra.BL
 {
@@ -28,7 +29,6 @@ namespace DravaTra.BL
         private List<FinishedDetails> FinishedList;
         private List<Pending> PendingList;
         private List<NodeCapacitiesData> arrCapacitiesAlloc;
-        private Common.DataStructs.FDateTime dtStart;
        private RoutingInfo m_objRouting;
        private MRPPreference m_objMrpPref;
 
@@ -54,7 +54,7 @@ namespace DravaTra.BL
             PendingList = new List<Pending>();
 
            // MinValue marks the start date as not yet set.
-           dtStart = new Common.DataStructs.FDateTime(CalendarType.Local).MinValue;
+           dtStart = new Focus.Common.DataStructs.FDateTime(CalendarType.Local).MinValue;
            Allocations = new List<Allocations>();
            AllocationsMold = new List<Allocations>();
 

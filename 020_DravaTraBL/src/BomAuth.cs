@@ -11,8 +11,6 @@ using Focus.Common.DataStructs;
 using DravaTra.DataStructs;
 using Focus.RD.DataStructs;
 using Focus.QC.DataStructs;
-using Focus.DataStructs;
-using Focus.Alerts.DataStructs;
 using DravaTra.BL;
 using System.Globalization;
 using Focus.TranSettings.DataStructs;

@@ -6,8 +6,6 @@ using Focus.Common.DataStructs;
 using DravaTra.DataStructs;
 using Focus.RD.DataStructs;
 using Focus.QC.DataStructs;
-using Focus.DataStructs;
-using Focus.Alerts.DataStructs;
 using DravaTra.BL;
 using Focus.TranSettings.DataStructs;
 using Focus.TranSettings.BL;

@@ -10,10 +10,8 @@ using Focus.QC.DataStructs;
 using DravaTra.DataStructs;
 using Focus.Transactions.DataStructs;
 using Focus.CoreMasters.DataStructs;
-using Focus.Global.DataStructs.Common;
 using Focus.Transactions.BL;
 using Focus.CoreMasters.BL;
-using Focus.Masters.DataStructs.Masters;
 using Focus.CoreTransaction.DataStructs;
 using Focus.CoreTransaction.BL;
 

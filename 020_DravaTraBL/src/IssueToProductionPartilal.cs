@@ -287,9 +287,9 @@ namespace DravaTra.BL
         /// routing node body id, Name is the process name, and Tag is the process id as text. A
         /// failure returns whatever was collected, possibly an empty list.
         /// </summary>
-        public List<Common.DataStructs.IdNamePair> GetProcessList(int iProductionOrderId, int iCompanyId)
+        public List<Focus.Common.DataStructs.IdNamePair> GetProcessList(int iProductionOrderId, int iCompanyId)
         {
-            List<Common.DataStructs.IdNamePair> ProcessList = new List<Common.DataStructs.IdNamePair>();
+            List<Focus.Common.DataStructs.IdNamePair> ProcessList = new List<Focus.Common.DataStructs.IdNamePair>();
             Database objDataBase = DatabaseWrapper.GetDatabase(iCompanyId);
             DbCommand objDbCommand = null;
             try
@@ -299,12 +299,12 @@ namespace DravaTra.BL
                 string strQuery = string.Format(@"select Nodes.iProcessId,Nodes.iBodyId ,Nodes.sProcessName from tMrp_ProdOrder{0} ProdOrder
                                 inner join mMRP_RoutingHeader RH on ProdOrder.iRoutingId=RH.iRoutingId
                                 inner join mMRP_RoutingNodes Nodes on Nodes.iHeaderId=RH.iRoutingId
-                                where iProdOrderId={1} and ProdOrder.iOrderStatus>=2", Common.DataStructs.FConvert.GetSuffix(iCompanyId), iProductionOrderId);
+                                where iProdOrderId={1} and ProdOrder.iOrderStatus>=2", Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId), iProductionOrderId);
                 objDbCommand = objDataBase.GetSqlStringCommand(strQuery);
                 IDataReader objReader = objDataBase.ExecuteReader(objDbCommand);
                 while (objReader.Read())
                 {
-                    ProcessList.Add(new Common.DataStructs.IdNamePair { ID = Convert.ToInt32(objReader["iBodyId"]), Name = Convert.ToString(objReader["sProcessName"]), Tag = Convert.ToString(objReader["iProcessId"]) });
+                    ProcessList.Add(new Focus.Common.DataStructs.IdNamePair { ID = Convert.ToInt32(objReader["iBodyId"]), Name = Convert.ToString(objReader["sProcessName"]), Tag = Convert.ToString(objReader["iProcessId"]) });
                 }
                 return ProcessList;
             }
@@ -340,7 +340,7 @@ namespace DravaTra.BL
                 where (iVoucherType & 0xff00) ={3} And bUpdateStocks =1 And bSuspendUpdateStocks = 0
                 And h2.iProdOrderId = {1} And iProcessId = Case when {2} > 0 then {2} else iProcessId End 
                 Group by iProcessId,iProduct
-                ", Common.DataStructs.FConvert.GetSuffix(iCompanyId), iProductionOrderId, iProcessId, 6656, 1056, 1057, 1058, 1059));
+                ", Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId), iProductionOrderId, iProcessId, 6656, 1056, 1057, 1058, 1059));
                 DbCommand objDbCommand = objDataBase.GetSqlStringCommand(strQuery);
                 IDataReader objDataReader = objDataBase.ExecuteReader(objDbCommand);
                 if (objDataReader.Read())
@@ -646,7 +646,7 @@ namespace DravaTra.BL
             List<object> StrValues = new List<object>();
             try
             {
-                string strCompanyIndicator = Common.DataStructs.FConvert.GetSuffix(iCompanyId);
+                string strCompanyIndicator = Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId);
                 objDataBase = DatabaseWrapper.GetDatabase(iCompanyId);
                 string strQuery = string.Format(@"Select top 1 iBatchId,Batch.sBatchNo,isnull(Batch.iMfDate,0) iMfDate,isnull(Batch.iExpiryDate,0) iExpiryDate,a.iInvTag,b.iProduct iProductId
                                 From tCore_Data{0} a 
@@ -687,7 +687,7 @@ namespace DravaTra.BL
             List<IssueToProductionForRelease> lstissueToProduction = new List<IssueToProductionForRelease>();
             try
             {
-                string strCompanyIndicator = Common.DataStructs.FConvert.GetSuffix(iCompanyId);
+                string strCompanyIndicator = Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId);
                 objDataBase = DatabaseWrapper.GetDatabase(iCompanyId);
                 string strQuery = string.Format(@"select iIssToProdId,iProdOrderId,iProductId,fQuantity,iUnitId,iDate,fScrapPercentage,fIssuedQuantity,iProcureType,iWarehouseId,iSpecificVendorId,iPDRID,bNotExistsInBOM
                                                 from tMRP_IssueToProduction{0} where iProdOrderId={1}", strCompanyIndicator, iProductionOrderId);
@@ -727,7 +727,7 @@ namespace DravaTra.BL
             DbCommand objDbCommand = null;
             List<object[]> objBatches = new List<object[]>();
             Batches objBatchesForRetrurn = new Batches();
-            string strCompanyIndicator = Common.DataStructs.FConvert.GetSuffix(iCompanyId);
+            string strCompanyIndicator = Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId);
             // The incoming tag is overwritten with 0, so the CASE in the batch query always takes
             // the else branch and matches every inventory tag.
             iInvTagValue = 0;
@@ -853,7 +853,7 @@ namespace DravaTra.BL
             Database objDataBase = DatabaseWrapper.GetDatabase(iCompanyId);
             DbCommand objDbCommand = null;
             List<RMASearchData> objRMA = new List<RMASearchData>();
-            string strCompanyIndicator = Common.DataStructs.FConvert.GetSuffix(iCompanyId);
+            string strCompanyIndicator = Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId);
             try
             {
                 string sQuery = string.Empty;

@@ -13,7 +13,6 @@ using Focus.Common.DataStructs;
 using Focus.TranSettings.BL;
 using Focus.Masters.BL;
 using Focus.QC.BL;
-using Focus.Masters.DataStructs.RawMaterial;
 
 namespace DravaTra.BL
 {

@@ -5,9 +5,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using DravaTra.DataStructs;
-using Almeno.DatabaseFactory;
-using Almeno.Common.DataStructs;
-using Almeno.MRP.DataStructs;
+using Focus.DatabaseFactory;
+using Focus.Common.DataStructs;
+using Focus.MRP.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Linq;
 #endregion

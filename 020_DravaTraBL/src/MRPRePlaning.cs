@@ -35,7 +35,7 @@ namespace DravaTra.BL
             string strProductList = string.Empty;
             string sSuffix = FConvert.GetSuffix(iCompanyId);
             List<MRPReplanningData> lstVoucherPIODetails = new List<MRPReplanningData>();
-            Database db = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+            Database db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
             DbCommand dbCmd = null;
             try
             {
@@ -296,7 +296,7 @@ namespace DravaTra.BL
         /// <returns>List of MRP Production Details.</returns>
         public List<MRPPIODetails> MRPGetPIODetails(int iPIODetailId, int iCompanyID)
         {
-            Database db = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyID);
+            Database db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyID);
             DbCommand dbDBCmd = null;
 
             try
@@ -364,7 +364,7 @@ namespace DravaTra.BL
             List<RoutingHierarchy> lstRoutingHier = new List<RoutingHierarchy>();
             try
             {
-                db = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyID);
+                db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyID);
                 // The quantity is formatted with the current culture's decimal separator.
                 dbCmd = db.GetSqlStringCommand(string.Format("select * from fmrp_GetRoutingHierarchy({0},{1})", iProduct, dQuantity));
                 dbCmd.CommandTimeout = 0;
@@ -406,7 +406,7 @@ namespace DravaTra.BL
             DbCommand dbDBCmd = null;
             try
             {
-                db = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+                db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
                 string strQuery2 = string.Format(@"Select iReserveBy, isnull(ProducedQty,0)ProducedQty,tMrp_ProdOrder{1}.iProdOrderId iProdorder,isnull( rct.iProductId,0) iProductId,
                                                 tMrp_ProdOrderBody{1}.iMasterID POBOdyId, tMrp_PIODetails{1}.iID PIODetailsId,tMrp_ProdOrder{1}.iProdOrderId POID,tMrp_ProdOrder{1}.iDate PODate,
                                                 tMrp_ProdOrder{1}.bMRPDone From mMRP_stkreserve{1}
@@ -499,7 +499,7 @@ namespace DravaTra.BL
             DbConnection dbConnection = null;
             DbTransaction transaction = null;
             DbCommand dbDBCmd = null;
-            db = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+            db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
             int iModulesImplemented = Convert.ToInt32(db.ExecuteScalar(CommandType.Text, "select iModulesImplemented from tCore_Company_Details where iYearId = " + FConvert.GetYearId(iCompanyId)));
             bool blnPlan = ((iModulesImplemented & (int)Modules.Production) > 0) || ((iModulesImplemented & (int)Modules.VMI) > 0) ;
             try
@@ -781,7 +781,7 @@ namespace DravaTra.BL
                 objTransaction.Header = new TransHeader();
                 objTransaction.Header.CreatedByUser = objPurchaseOrderPostingStruct.strUser;
                 objTransaction.Header.CreatedDate = new Date().GetToday(MRPGlobal.m_objCalType).Value;
-                objTransaction.Header.CreatedTime = (int)Common.DataStructs.Time.Now;
+                objTransaction.Header.CreatedTime = (int)Focus.Common.DataStructs.Time.Now;
                 objTransaction.Header.ModifiedDate = objTransaction.Header.CreatedDate;
                 objTransaction.Header.ModifiedTime = objTransaction.Header.CreatedTime;
                 objTransaction.Header.Date = objTransaction.Header.CreatedDate;
@@ -905,7 +905,7 @@ namespace DravaTra.BL
             DbTransaction objDbTransaction = null;
             DbConnection objDbConnection = null;
             DbCommand dbDBCmd = null;
-            db = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+            db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
             try
             {
                 using (objDbConnection = db.CreateConnection())
@@ -959,7 +959,7 @@ namespace DravaTra.BL
             DbConnection dbConnection = null;
             DbTransaction transaction = null;
             DbCommand dbDBCmd = null;
-            db = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+            db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
 
             int iModulesImplemented = Convert.ToInt32(db.ExecuteScalar(CommandType.Text, "select iModulesImplemented from tCore_Company_Details where iYearId = " + FConvert.GetYearId(iCompanyId)));
             bool blnVmi = (iModulesImplemented & (int)Modules.VMI) > 0;
@@ -1105,7 +1105,7 @@ namespace DravaTra.BL
             List<Hierarchy> lstRoutingHierarchy = new List<DravaTra.DataStructs.Hierarchy>();
             try
             {
-                db = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+                db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
                 // Unlike MRPGetRoutingHierarchyRePlanOrder, this path resolves the variant and
                 // routing itself and reads quantities as double.
                 string strQuery = GetRoutingHierarchyQuery(iProductId, dQuantity, iVariantId, iRoutingId);

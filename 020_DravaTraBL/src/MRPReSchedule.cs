@@ -36,7 +36,7 @@ namespace DravaTra.BL
                     // iAsOnDate. Each of these roots is expanded into its full tree below.
                     CommandText = string.Format("Select iProdOrderId From tMrp_ProdOrder{0} where iDueDate<={1} And iMainProdId = 0 " +
                                     "And isnull(bSuspended,0) = 0 And isnull(bRollBack,0) = 0 And isnull(bCancelled,0) = 0 And iOrderStatus < 4 ",
-                                    Common.DataStructs.FConvert.GetSuffix(iCompanyId), iAsOnDate);
+                                    Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId), iAsOnDate);
                     dbCommand = database.GetSqlStringCommand(CommandText);
                     // A CommandTimeout of 0 means ADO.NET waits with no time limit.
                     dbCommand.CommandTimeout = 0;
@@ -91,7 +91,7 @@ namespace DravaTra.BL
                             // WIP body for this order and product. The isnull makes it 0 when
                             // there are no WIP rows, so the scalar is never null.
                             CommandText = string.Format(@"select isnull(SUM(dDoneNow),0) dDoneNow        
-                                                 from tMRP_WIPBody{2} where iProdOrder = {0} and iProductId = {1}", reSchedule.ID, reSchedule.ProductId, Common.DataStructs.FConvert.GetSuffix(iCompanyId));
+                                                 from tMRP_WIPBody{2} where iProdOrder = {0} and iProductId = {1}", reSchedule.ID, reSchedule.ProductId, Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId));
                             dbCommand = database.GetSqlStringCommand(CommandText);
                             dbCommand.CommandTimeout = 0;
                             // This extra query runs once per returned row, while the tree reader
@@ -190,7 +190,7 @@ namespace DravaTra.BL
 						inner join vmCore_Product p on p.iMasterId=  MPB.iItem And p.iTreeId = 0
                         left join tMrp_ProdOrder{1} f on e.iMainProdId=f.iProdOrderId      
                         Where isnull(e.bCancelled,0)=0 and isnull(e.bRollBack,0)=0    
-                        order by lvl ", iProductionOrderId, Common.DataStructs.FConvert.GetSuffix(iCompanyId));
+                        order by lvl ", iProductionOrderId, Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId));
 
         }
 
@@ -304,7 +304,7 @@ namespace DravaTra.BL
                         inner join vmCore_Product Product on Product.iMasterId=Body.iItem And Product.iTreeId = 0
                         left join ( select min( iStartDate) iStartDate,max(iEndDate) iEndDate,iScheduleId from tMrp_AllocDetails{0} group by iScheduleId) as Det on Det.iScheduleId=ProdOrder.iScheduleId
                         where  ProdOrder.iStartDate >= {1} and  ProdOrder.iScheduleId > 0 ",
-                                Common.DataStructs.FConvert.GetSuffix(iCompanyId), iDateTime);
+                                Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId), iDateTime);
                         dbCommand = database.GetSqlStringCommand(CommandText);
                         dbCommand.CommandTimeout = 0;
                         dataReader = database.ExecuteReader(dbCommand);

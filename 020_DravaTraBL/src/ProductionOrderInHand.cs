@@ -127,7 +127,7 @@ namespace DravaTra.BL
             string strCommand = string.Empty;
             string suffix = FConvert.GetSuffix(iCompanyId);
 
-            Database dbHandle = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+            Database dbHandle = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
             {
                 DbCommand dbCommand = null;
 
@@ -239,7 +239,7 @@ namespace DravaTra.BL
         /// </summary>
         public DravaTra.DataStructs.EmployeeActivityHeader GetEmployeeActivityDetails(long iProductionOrderId, int iProcessId, int iSkillId, int iUserId, int iCompanyId)
         {         
-            Database dbHandle = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+            Database dbHandle = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
             EmployeeActivityHeader objEmployeeActivityHeader = new EmployeeActivityHeader();          
             {
                 DbCommand dbCommand = null;
@@ -330,7 +330,7 @@ namespace DravaTra.BL
         /// </summary>
         public DravaTra.DataStructs.EmployeeActivityPrint GetEmployeeActivityDetailsForPrint(long iProductionOrderId, int iProcessId ,int iSkillId,int iUserId, int iCompanyId)
         {          
-            Database dbHandle = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+            Database dbHandle = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
             EmployeeActivityPrint objEmployeeActivityPrint = new EmployeeActivityPrint();
             {
                 DbCommand dbCommand = null;

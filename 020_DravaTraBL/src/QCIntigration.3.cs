@@ -7,13 +7,13 @@ using System.Linq;
 
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
-using Almeno.Common.DataStructs;
-using Almeno.DatabaseFactory;
+using Focus.Common.DataStructs;
+using Focus.DatabaseFactory;
 
 // QC
-using Almeno.QC.DataStructs;
+using Focus.QC.DataStructs;
 using DravaTra.DataStructs;
-using QBL = Almeno.QC.BL;
+using QBL = Focus.QC.BL;
 
 //MRP8
 using DravaTra.DataStructs.Utilities;
@@ -36,7 +36,7 @@ namespace DravaTra.BL
         /// <param name="QcModifyTestResultData">Modified test result data</param>
         ///  <param name="iCompanyId">CompanyId</param>
         /// <returns>RequisitionPostingStatus. </returns>
-        public RequisitionPostingStatus SaveModifyTestResultData(QcModifyTestResult QcModifyTestResultData, int iCompanyId, QCStockVoucherData objQCStockVoucherData = null, List<AlmenoTags> lstHeaderTags = null, List<List<AlmenoTags>> lstBodyTags = null, List<List<AlmenoTags>> lstBodyTagsPassed = null)
+        public RequisitionPostingStatus SaveModifyTestResultData(QcModifyTestResult QcModifyTestResultData, int iCompanyId, QCStockVoucherData objQCStockVoucherData = null, List<FocusTags> lstHeaderTags = null, List<List<FocusTags>> lstBodyTags = null, List<List<FocusTags>> lstBodyTagsPassed = null)
         {
             RequisitionPostingStatus resStatus = new RequisitionPostingStatus();
             DbTransaction trans = null;
@@ -53,7 +53,7 @@ namespace DravaTra.BL
                     List<string> lstExtraFieldParams = new List<string>();
                     if (QcModifyTestResultData.arrQCExtraFieldsHeaders != null)
                     {
-                        Almeno.QC.DataStructs.QCExtraFieldsHeaders[] arrExtraHeaderFields = QcModifyTestResultData.arrQCExtraFieldsHeaders.Where(p => p.iScreenId == (int)QCCategory.ModifyTestResult).ToArray();
+                        Focus.QC.DataStructs.QCExtraFieldsHeaders[] arrExtraHeaderFields = QcModifyTestResultData.arrQCExtraFieldsHeaders.Where(p => p.iScreenId == (int)QCCategory.ModifyTestResult).ToArray();
                         for (int i = 0; i < arrExtraHeaderFields.Length; i++)
                         {
                             sExtraHeaderFieldName += "," + arrExtraHeaderFields[i].ExtraFieldName;
@@ -287,7 +287,7 @@ namespace DravaTra.BL
         ///  <param name="bTotalTest">Whether Requisition Is Raised from TotalTest</param>
         ///  <param name="iTestHeaderId">TestHeaderId</param>
         /// <returns>RequisitionPostingStatus. </returns>
-        public RequisitionPostingStatus CloseRequisition(int ReqHeaderId, bool bRequisitionResult, long iTransactionId, int iWareHouseId, int ApprovedBy, int iCompanyId, bool bTotalTest, long iTestHeaderId,QCStockVoucherData objQCStockVoucherData=null, List<AlmenoTags> lstHeaderTags = null, List<List<AlmenoTags>> lstBodyTags = null, List<List<AlmenoTags>> lstBodyTagsPassed = null, ShortageStockData objShortageStockData = null)
+        public RequisitionPostingStatus CloseRequisition(int ReqHeaderId, bool bRequisitionResult, long iTransactionId, int iWareHouseId, int ApprovedBy, int iCompanyId, bool bTotalTest, long iTestHeaderId,QCStockVoucherData objQCStockVoucherData=null, List<FocusTags> lstHeaderTags = null, List<List<FocusTags>> lstBodyTags = null, List<List<FocusTags>> lstBodyTagsPassed = null, ShortageStockData objShortageStockData = null)
         {
             DbTransaction trans = null;
             DbConnection connection = null;
@@ -431,7 +431,7 @@ namespace DravaTra.BL
                     RequisitionPostingStatus PostingStatus = new RequisitionPostingStatus();
                     PostingStatus.bPosted = false;
                     PostingStatus.iTransactionId = 0;
-                    PostingStatus.sStatusMessage = Almeno.Transactions.DataStructs.MessagesToUI.None;
+                    PostingStatus.sStatusMessage = Focus.Transactions.DataStructs.MessagesToUI.None;
                     PostingStatus.sErrorMessage = e.Message;
                     return PostingStatus; 
                 }

@@ -14,7 +14,7 @@ namespace DravaTra.BL
     /// Turns a quality-inspection split of one batch into a single stock-transfer voucher, which is
     /// posted through the transactions layer.
     /// </summary>
-    public class QCIntigration
+    public partial class QCIntigration
     {
         /// <summary>
         /// Returns the posting status, whether or not the voucher was posted. It returns null if
@@ -91,7 +91,7 @@ namespace DravaTra.BL
                                 // voucher field definition.
                                 if (lstDocumentFieldsValues[iValuescount].Name == arrFields[iFieldsCount].sFieldName)
                                 {
-                                    objField = new Common.DataStructs.IdNamePair();
+                                    objField = new Focus.Common.DataStructs.IdNamePair();
                                     objField.ID = arrFields[iFieldsCount].iFieldId;
                                     objField.Name = arrFields[iFieldsCount].sFieldName;
                                     objField.Tag = lstDocumentFieldsValues[iValuescount].Tag;
@@ -128,7 +128,7 @@ namespace DravaTra.BL
                             arrSerialNosList = lstFailedQuntData[i].arrRMA.ToList();
                         }
                         objTransBody = new Focus.Transactions.DataStructs.TransBody();
-                        lstHeaderExtra = new List<Common.DataStructs.IdNamePair>();
+                        lstHeaderExtra = new List<Focus.Common.DataStructs.IdNamePair>();
 
                         // Header tags are applied first and body tags second. A body tag of the
                         // same kind overrides the header value, and both add to the same Tags
@@ -161,7 +161,7 @@ namespace DravaTra.BL
                                 }
                                 else
                                 {
-                                    objField = new Common.DataStructs.IdNamePair();
+                                    objField = new Focus.Common.DataStructs.IdNamePair();
                                     objField.ID = lstHeaderTags[j].iMasterType;
                                     objField.Tag = lstHeaderTags[j].FieldValue;
                                     lstHeaderExtra.Add(objField);
@@ -196,7 +196,7 @@ namespace DravaTra.BL
                                 }
                                 else
                                 {
-                                    objField = new Common.DataStructs.IdNamePair();
+                                    objField = new Focus.Common.DataStructs.IdNamePair();
                                     objField.ID = lstBodyFailedTags[i][k].iMasterType;
                                     objField.Tag = lstBodyFailedTags[i][k].FieldValue;
                                     lstHeaderExtra.Add(objField);
@@ -212,7 +212,7 @@ namespace DravaTra.BL
                         // still posted, with BodyExtra unset.
                         try
                         {
-                            lstHeaderExtra = new List<Common.DataStructs.IdNamePair>();
+                            lstHeaderExtra = new List<Focus.Common.DataStructs.IdNamePair>();
                             if (lstFailedQuntData[i].lstBodyExtraFields != null && lstFailedQuntData[i].lstBodyExtraFields.Count > 0)
                             {
                                 for (int iBodyExtraCount = 0; iBodyExtraCount < lstFailedQuntData[i].lstBodyExtraFields.Count; iBodyExtraCount++)
@@ -221,7 +221,7 @@ namespace DravaTra.BL
                                     {
                                         if (lstFailedQuntData[i].lstBodyExtraFields[iBodyExtraCount].Name == arrFields[iFieldsCount].sFieldName)
                                         {
-                                            objField = new Common.DataStructs.IdNamePair();
+                                            objField = new Focus.Common.DataStructs.IdNamePair();
                                             objField.ID = arrFields[iFieldsCount].iFieldId;
                                             objField.Name = arrFields[iFieldsCount].sFieldName;
                                             objField.Tag = lstFailedQuntData[i].lstBodyExtraFields[iBodyExtraCount].Tag;
@@ -291,7 +291,7 @@ namespace DravaTra.BL
                         if (lstFailedQuntData[i].dQSplityQuantity <= 0)
                             continue;
                             objTransBody = new Focus.Transactions.DataStructs.TransBody();
-                            lstHeaderExtra = new List<Common.DataStructs.IdNamePair>();
+                            lstHeaderExtra = new List<Focus.Common.DataStructs.IdNamePair>();
                             if (lstHeaderTags != null)
                             {
                                 for (int j = 0; j < lstHeaderTags.Count; j++)
@@ -318,7 +318,7 @@ namespace DravaTra.BL
                                     }
                                     else
                                     {
-                                        objField = new Common.DataStructs.IdNamePair();
+                                        objField = new Focus.Common.DataStructs.IdNamePair();
                                         objField.ID = lstHeaderTags[j].iMasterType;
                                         objField.Tag = lstHeaderTags[j].FieldValue;
                                         lstHeaderExtra.Add(objField);
@@ -351,7 +351,7 @@ namespace DravaTra.BL
                                     }
                                     else
                                     {
-                                        objField = new Common.DataStructs.IdNamePair();
+                                        objField = new Focus.Common.DataStructs.IdNamePair();
                                         objField.ID = lstBodyFailedTags[i][k].iMasterType;
                                         objField.Tag = lstBodyFailedTags[i][k].FieldValue;
                                         lstHeaderExtra.Add(objField);
@@ -363,7 +363,7 @@ namespace DravaTra.BL
                             #region Body Extra
                             try
                             {
-                                lstHeaderExtra = new List<Common.DataStructs.IdNamePair>();
+                                lstHeaderExtra = new List<Focus.Common.DataStructs.IdNamePair>();
                                 if (lstFailedQuntData[i].lstBodyExtraFields != null && lstFailedQuntData[i].lstBodyExtraFields.Count > 0)
                                 {
                                     for (int iBodyExtraCount = 0; iBodyExtraCount < lstFailedQuntData[i].lstBodyExtraFields.Count; iBodyExtraCount++)
@@ -372,7 +372,7 @@ namespace DravaTra.BL
                                         {
                                             if (lstFailedQuntData[i].lstBodyExtraFields[iBodyExtraCount].Name == arrFields[iFieldsCount].sFieldName)
                                             {
-                                                objField = new Common.DataStructs.IdNamePair()
+                                                objField = new Focus.Common.DataStructs.IdNamePair()
                                                 {
                                                     ID = arrFields[iFieldsCount].iFieldId,
                                                     Name = arrFields[iFieldsCount].sFieldName,
@@ -450,7 +450,7 @@ namespace DravaTra.BL
                         }
 
                         objTransBody = new Focus.Transactions.DataStructs.TransBody();
-                        lstHeaderExtra = new List<Common.DataStructs.IdNamePair>();
+                        lstHeaderExtra = new List<Focus.Common.DataStructs.IdNamePair>();
                         if (lstHeaderTags != null)
                         {
                             for (int j = 0; j < lstHeaderTags.Count; j++)
@@ -477,7 +477,7 @@ namespace DravaTra.BL
                                 }
                                 else
                                 {
-                                    objField = new Common.DataStructs.IdNamePair();
+                                    objField = new Focus.Common.DataStructs.IdNamePair();
                                     objField.ID = lstHeaderTags[j].iMasterType;
                                     objField.Tag = lstHeaderTags[j].FieldValue;
                                     lstHeaderExtra.Add(objField);
@@ -513,7 +513,7 @@ namespace DravaTra.BL
                                 }
                                 else
                                 {
-                                    objField = new Common.DataStructs.IdNamePair();
+                                    objField = new Focus.Common.DataStructs.IdNamePair();
                                     objField.ID = lstBodyTagsPassed[i][k].iMasterType;
                                     objField.Tag = lstBodyTagsPassed[i][k].FieldValue;
                                     lstHeaderExtra.Add(objField);
@@ -525,7 +525,7 @@ namespace DravaTra.BL
                         #region Body Extra
                         try
                         {
-                            lstHeaderExtra = new List<Common.DataStructs.IdNamePair>();
+                            lstHeaderExtra = new List<Focus.Common.DataStructs.IdNamePair>();
                             if (lstPassedQntData[i].lstBodyExtraFields != null && lstPassedQntData[i].lstBodyExtraFields.Count > 0)
                             {
                                 for (int iBodyExtraCount = 0; iBodyExtraCount < lstPassedQntData[i].lstBodyExtraFields.Count; iBodyExtraCount++)
@@ -534,7 +534,7 @@ namespace DravaTra.BL
                                     {
                                         if (lstPassedQntData[i].lstBodyExtraFields[iBodyExtraCount].Name == arrFields[iFieldsCount].sFieldName)
                                         {
-                                            objField = new Common.DataStructs.IdNamePair();
+                                            objField = new Focus.Common.DataStructs.IdNamePair();
                                             objField.ID = arrFields[iFieldsCount].iFieldId;
                                             objField.Name = arrFields[iFieldsCount].sFieldName;
                                             objField.Tag = lstPassedQntData[i].lstBodyExtraFields[iBodyExtraCount].Tag;
@@ -593,7 +593,7 @@ namespace DravaTra.BL
                         if (lstPassedQntData[i].dQSplityQuantity <= 0)
                             continue;
                             objTransBody = new Focus.Transactions.DataStructs.TransBody();
-                            lstHeaderExtra = new List<Common.DataStructs.IdNamePair>();
+                            lstHeaderExtra = new List<Focus.Common.DataStructs.IdNamePair>();
                             if (lstHeaderTags != null)
                             {
                                 for (int j = 0; j < lstHeaderTags.Count; j++)
@@ -620,7 +620,7 @@ namespace DravaTra.BL
                                     }
                                     else
                                     {
-                                        objField = new Common.DataStructs.IdNamePair();
+                                        objField = new Focus.Common.DataStructs.IdNamePair();
                                         objField.ID = lstHeaderTags[j].iMasterType;
                                         objField.Tag = lstHeaderTags[j].FieldValue;
                                         lstHeaderExtra.Add(objField);
@@ -653,7 +653,7 @@ namespace DravaTra.BL
                                     }
                                     else
                                     {
-                                        objField = new Common.DataStructs.IdNamePair();
+                                        objField = new Focus.Common.DataStructs.IdNamePair();
                                         objField.ID = lstBodyTagsPassed[i][k].iMasterType;
                                         objField.Tag = lstBodyTagsPassed[i][k].FieldValue;
                                         lstHeaderExtra.Add(objField);
@@ -665,7 +665,7 @@ namespace DravaTra.BL
                             #region Body Extra
                             try
                             {
-                                lstHeaderExtra = new List<Common.DataStructs.IdNamePair>();
+                                lstHeaderExtra = new List<Focus.Common.DataStructs.IdNamePair>();
                                 if (lstPassedQntData[i].lstBodyExtraFields != null && lstPassedQntData[i].lstBodyExtraFields.Count > 0)
                                 {
                                     for (int iBodyExtraCount = 0; iBodyExtraCount < lstPassedQntData[i].lstBodyExtraFields.Count; iBodyExtraCount++)
@@ -674,7 +674,7 @@ namespace DravaTra.BL
                                         {
                                             if (lstPassedQntData[i].lstBodyExtraFields[iBodyExtraCount].Name == arrFields[iFieldsCount].sFieldName)
                                             {
-                                                objField = new Common.DataStructs.IdNamePair()
+                                                objField = new Focus.Common.DataStructs.IdNamePair()
                                                 {
                                                     ID = arrFields[iFieldsCount].iFieldId,
                                                     Name = arrFields[iFieldsCount].sFieldName,

@@ -628,7 +628,7 @@ namespace DravaTra.BL
 
                 MRPScreens MRPScreensName = MRPScreens.MRP_BOM_AUTHORISATION;
 
-                Database db = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+                Database db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
 
                 // Without either MRP module, the settings screen is used instead. It shares the
                 // same messages and parameters but gives a different screen type id and a
@@ -642,11 +642,11 @@ namespace DravaTra.BL
 
                 MenuTypes MenuTypes = MenuTypes.MRP;
 
-                AlertPurpose AlertPurpose = Common.DataStructs.AlertPurpose.Normal;
+                AlertPurpose AlertPurpose = Focus.Common.DataStructs.AlertPurpose.Normal;
 
                 // Another Database instance is opened for the save, separate from the one used for
                 // the module check.
-                Database dbResult = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+                Database dbResult = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
 
                 bool blnResult = SaveProductionAlerts(lstEmployees, lstDueDates, lstSubRecordIds, iRecordId,
                     MRPScreensName, MenuTypes, AlertPurpose, dbResult, iCompanyId, iMenuActions);
@@ -665,7 +665,7 @@ namespace DravaTra.BL
         /// </summary>
         public bool RaiseAlertForLoginUsers(int[] lstUserIds, long iProductionOrderId, int iDueDate, MRPScreens MRPScreensName, int iCompanyId)
         {
-            Database db = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+            Database db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
 
             for (int j = 0; j < lstUserIds.Length; j++)
             {
@@ -677,7 +677,7 @@ namespace DravaTra.BL
                 oAlert.Message = strMessage;
                 oAlert.ModuleId = (int)MenuTypes.MRP;
                 oAlert.ScreenId = GetScreenTypeId(MRPScreensName);
-                oAlert.AlertPurpose = Common.DataStructs.AlertPurpose.Normal;
+                oAlert.AlertPurpose = Focus.Common.DataStructs.AlertPurpose.Normal;
                 var strParams = GenerateparamList(iProductionOrderId, MRPScreensName, strRecordName, ref db);
                 oAlert.Params = strParams == "" ? Convert.ToString(iProductionOrderId) : strParams;
                 oAlert.AlertDetails = oAlertDetails;
@@ -702,7 +702,7 @@ namespace DravaTra.BL
             try
             {
                 List<int> lstEmployeesDate = new List<int>();
-                Database db = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+                Database db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
                 string strQuery = string.Format("select iStartDate from tMrp_ProdOrder{1} where iProdOrderId={0}", iProductionOrderId,
                                                FConvert.GetSuffix(iCompanyId));
                 var iStartDate = Convert.ToInt64(db.ExecuteScalar(CommandType.Text, strQuery));
@@ -741,8 +741,8 @@ namespace DravaTra.BL
 
                 MRPScreens MRPScreensName = MRPScreens.MRP_PRODUCTIONREQUEST;
                 MenuTypes MenuTypes = MenuTypes.MRP;
-                AlertPurpose AlertPurpose = Common.DataStructs.AlertPurpose.Normal;
-                Database db = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+                AlertPurpose AlertPurpose = Focus.Common.DataStructs.AlertPurpose.Normal;
+                Database db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
                 bool blnResult = SaveProductionAlerts(lstEmpolyees, lstDueDates, lstEmptyDue, iRecordId,
                                         MRPScreensName, MenuTypes, AlertPurpose, db, iCompanyId, 0);
 
@@ -808,8 +808,8 @@ namespace DravaTra.BL
                 else
                     MRPScreensName = MRPScreens.MRP_MULTINIVELOPERATIONAL;
                 MenuTypes MenuTypes = MenuTypes.MRP;
-                AlertPurpose AlertPurpose = Common.DataStructs.AlertPurpose.Normal;
-                Database db = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+                AlertPurpose AlertPurpose = Focus.Common.DataStructs.AlertPurpose.Normal;
+                Database db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
                 bool blnResult = SaveProductionAlerts(lstEmpolyees, lstDueDates, lstEmptyDue, iRecordId,
                                         MRPScreensName, MenuTypes, AlertPurpose, db, iCompanyId, 0);
 
@@ -833,7 +833,7 @@ namespace DravaTra.BL
             object[] objProcessDetails = new object[2];
             List<ProductionOrderProcesses> lstProductionOrderProcesses = new List<ProductionOrderProcesses>();
             List<AllocateSkillsAndEmployees> lstAllocateSkillsAndEmployees = new List<AllocateSkillsAndEmployees>();
-            Database db = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+            Database db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
             try
             {
                 string strSQL = "";
@@ -910,7 +910,7 @@ namespace DravaTra.BL
         public List<AllocateSkillsAndEmployees> GetEmployeesSkillsDetails(long iProductionOrderId, int iProcessBodyId, MRPScreens MRPScreen, int iCompanyId)
         {
             List<AllocateSkillsAndEmployees> lstAllocateSkillsAndEmployees = new List<AllocateSkillsAndEmployees>();
-            Database db = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+            Database db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
             try
             {
                 //For Getting employees skills
@@ -1008,7 +1008,7 @@ namespace DravaTra.BL
         /// </summary>
         public bool CheckSkillFieldExistsInEmp(int iCompanyId)
         {
-            Database db = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+            Database db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
             bool bExists = false;
             try
             {
@@ -1030,7 +1030,7 @@ namespace DravaTra.BL
         /// </summary>
         public bool SaveEmployeesSkillsDetails(List<AllocateSkillsAndEmployees> lstAllocateSkillsAndEmployees, int iCompanyId, MRPScreens MRPScreen)
         {
-            Database db = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+            Database db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
             bool bInserted = false;
             string strSql = string.Empty;
             try

@@ -1,8 +1,6 @@
 using System.Data;
-using Focus.Common.BusinessLogic;
 using Focus.Common.DataStructs;
 using Focus.DatabaseFactory;
-using DravaTra.BL.BusinessLogic;
 using DravaTra.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.TranSettings.BL;
@@ -13,14 +11,8 @@ using System.Data.Common;
 using System.Linq;
 using System.IO;
 using System.Security.Cryptography;
-using DravaTra.DataStructs.BusinessLogic;
-using Focus.Masters.BusinessLogic;
-using Focus.TranSettings.DataStructs.Transactions;
 using Focus.Masters.DataStructs;
-using Focus.CoreMasters.DataStructs.Common;
 using Focus.Security.BL;
-using DravaTra.BL.ProdOrderExceptions;
-using Focus.TranSettings.BL.Transaction;
 
 
 namespace DravaTra.BL

@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using DatabaseFactory;
-using Focus.Data;
 using System.Data.SqlClient;
 using Focus.MRP.DataStructs;
 using System.Xml.Xsl;
-using Common = Focus.MRP.DataStructs.Common;
 
 namespace DravaTra.BL
 {

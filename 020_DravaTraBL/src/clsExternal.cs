@@ -11,7 +11,6 @@ using System.Linq;
 using Focus.Transactions.BL;
 using Focus.DatabaseFactory;
 using Focus.CoreMasters.BL;
-using Focus.Transactions.DataStructs.Sales;
 using Focus.TranSettings.BL;
 using Focus.Masters.BL;
 
@@ -1045,7 +1044,7 @@ namespace DravaTra.BL
 
             string strFormula = "";
             string[] arrResult = null;
-            Database db = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+            Database db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
             DbCommand cmd = null;
             IDataReader dr = null;
 
@@ -1316,7 +1315,7 @@ namespace DravaTra.BL
                 {
                     string strName = string.Empty;
                     DbCommand cmd = null;
-                    Database db = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+                    Database db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
                     string strSql = string.Empty;
 
                     strSql = string.Format(@"select  iBOMTemplate,iPackingTemplate1,iPackingTemplate2,iPackingTemplate3,
@@ -1411,7 +1410,7 @@ namespace DravaTra.BL
             {
                 string strSql = string.Empty;
                 System.Data.Common.DbCommand cmd = null;
-                Database db = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+                Database db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
                 string strQuery = string.Empty;
                 int iCurrentDate =0;
                 strQuery = GetCombinedBillofMaterial(strBOMname, iCombineOutPutProductId, iUnitId,  lstTemplates,iCreatedDate, iCreatedBy, iCurrentDate, iCompanyId, dCombineOutputQuantity);

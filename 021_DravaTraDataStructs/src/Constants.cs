@@ -22,8 +22,9 @@ namespace DravaTra.DataStructs
         Mold=2,
         [DataMember]
         [System.ComponentModel.Description("Capacity")]
-        Capacity=3
-
+        Capacity=3,
+        MouldScheduling = Mold,
+        PackingScheduling = Capacity
     }
     /// <summary>
     /// Uses the same numbers as RecordOrderPIO: 0 for all, then previous, current and next.
@@ -74,7 +75,9 @@ namespace DravaTra.DataStructs
         Mold =1,
         [System.ComponentModel.Description("Capacity")]
         [DataMember]
-        Capacity=2
+        Capacity=2,
+        ProductionOrder = ManualOnly,
+        ParentProductProfileType = Capacity
     }
     #endregion
 

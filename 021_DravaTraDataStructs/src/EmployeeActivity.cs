@@ -125,6 +125,12 @@ namespace DravaTra.DataStructs
 
         [DataMember]
         public string sRemarks { get; set; }
+
+        [DataMember]
+        public string sEmployeeName { get; set; }
+
+        [DataMember]
+        public int iStatus { get; set; }
     }
 
     /// <summary>

@@ -9,6 +9,17 @@ namespace Focus.Common.DataStructs
         Default,
         BS,
         Dual,
-        GregorianUS
+        GregorianUS,
+        // Other names the MRP code passes for the Gregorian calendar: FDateTime keeps the type
+        // and counts every date in the Gregorian calendar.
+        GREGORIAN = Gregorian,
+        GregorianCalendar = Gregorian,
+        Miladi = Gregorian,
+        Regular = Gregorian,
+        Mixed = Gregorian,
+        None = Gregorian,
+        Dynamic = Gregorian,
+        Date = Gregorian,
+        Local = Gregorian
     }
 }

@@ -74,6 +74,122 @@ namespace Focus.Common.DataStructs
             return new Date().IntToDate((int)(lValue >> 32)).Add(new TimeSpan(iTime >> 16, (iTime >> 8) & 0xFF, iTime & 0xFF));
         }
 
+        /// <summary>
+        /// A stored date (the Date int) at midnight.
+        /// </summary>
+        public FDateTime(int iDate)
+            : this((long)iDate << 32, CalendarType.Gregorian)
+        {
+        }
+
+        /// <summary>
+        /// A stored date-time long, in the Gregorian calendar.
+        /// </summary>
+        public FDateTime(long lValue)
+            : this(lValue, CalendarType.Gregorian)
+        {
+        }
+
+        public FDateTime(int iYear, int iMonth, int iDay, int iHour, int iMinute, int iSecond, CalendarType eCalType)
+            : this(new DateTime(iYear, iMonth, iDay, iHour, iMinute, iSecond), eCalType)
+        {
+        }
+
+        /// <summary>
+        /// The moment this value stands for.
+        /// </summary>
+        public DateTime DateTime
+        {
+            get { return IntToDateTime(m_lValue); }
+        }
+
+        public int Year { get { return DateTime.Year; } }
+        public int Month { get { return DateTime.Month; } }
+        public int Day { get { return DateTime.Day; } }
+        public int Hour { get { return DateTime.Hour; } }
+        public int Minutes { get { return DateTime.Minute; } }
+        public int Seconds { get { return DateTime.Second; } }
+        public DayOfWeek DayOfWeek { get { return DateTime.DayOfWeek; } }
+
+        /// <summary>
+        /// The earliest and the latest moment, in this value's calendar.
+        /// </summary>
+        public FDateTime MinValue
+        {
+            get { return new FDateTime(DateTime.MinValue, m_eCalType); }
+        }
+
+        public FDateTime MaxValue
+        {
+            get { return new FDateTime(DateTime.MaxValue, m_eCalType); }
+        }
+
+        /// <summary>
+        /// The Date int (the high 32 bits) of a stored date-time.
+        /// </summary>
+        public int LongToInt(long lValue)
+        {
+            return (int)(lValue >> 32);
+        }
+
+        /// <summary>
+        /// This moment moved by iCount of the given part (negative moves back).
+        /// </summary>
+        public FDateTime Add(int iCount, AddDateTime ePart)
+        {
+            switch (ePart)
+            {
+                case AddDateTime.Seconds:
+                    return this + TimeSpan.FromSeconds(iCount);
+                case AddDateTime.Minutes:
+                    return this + TimeSpan.FromMinutes(iCount);
+                case AddDateTime.Hours:
+                    return this + TimeSpan.FromHours(iCount);
+                default:
+                    return this + TimeSpan.FromDays(iCount);
+            }
+        }
+
+        public FDateTime Add(TimeSpan tsSpan)
+        {
+            return this + tsSpan;
+        }
+
+        public static TimeSpan operator -(FDateTime dtLeft, FDateTime dtRight)
+        {
+            return dtLeft.DateTime - dtRight.DateTime;
+        }
+
+        public static FDateTime operator +(FDateTime dtValue, TimeSpan tsSpan)
+        {
+            return new FDateTime(dtValue.DateTime.Add(tsSpan), dtValue.m_eCalType);
+        }
+
+        public static FDateTime operator -(FDateTime dtValue, TimeSpan tsSpan)
+        {
+            return new FDateTime(dtValue.DateTime.Subtract(tsSpan), dtValue.m_eCalType);
+        }
+
+        public static bool operator <(FDateTime dtLeft, FDateTime dtRight)
+        {
+            return dtLeft.m_lValue < dtRight.m_lValue;
+        }
+
+        public static bool operator >(FDateTime dtLeft, FDateTime dtRight)
+        {
+            return dtLeft.m_lValue > dtRight.m_lValue;
+        }
+
+        public static bool operator <=(FDateTime dtLeft, FDateTime dtRight)
+        {
+            return dtLeft.m_lValue <= dtRight.m_lValue;
+        }
+
+        public static bool operator >=(FDateTime dtLeft, FDateTime dtRight)
+        {
+            return dtLeft.m_lValue >= dtRight.m_lValue;
+        }
+
         public override string ToString()
         {
             return IntToDateTime(m_lValue).ToString("dd/MM/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);

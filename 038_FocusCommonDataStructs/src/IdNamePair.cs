@@ -41,5 +41,11 @@ namespace Focus.Common.DataStructs
 
         [DataMember]
         public object Tag { get; set; }
+
+        /// <summary>
+        /// A second text that travels with the pair (a variable name, a code).
+        /// </summary>
+        [DataMember]
+        public string ExtraInfo { get; set; }
     }
 }

@@ -45,6 +45,14 @@ namespace Focus.Common.DataStructs
             return DateTime.Today.Add(new TimeSpan(iTime >> 16, (iTime >> 8) & 0xFF, iTime & 0xFF));
         }
 
+        /// <summary>
+        /// The packed int of a moment's time of day.
+        /// </summary>
+        public static int TimeToInt(DateTime dtTime)
+        {
+            return new Time(dtTime).m_iValue;
+        }
+
         public static explicit operator int(Time tmTime)
         {
             return tmTime.m_iValue;
