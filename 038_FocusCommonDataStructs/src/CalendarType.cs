@@ -10,6 +10,11 @@ namespace Focus.Common.DataStructs
         BS,
         Dual,
         GregorianUS,
+        PERSIAN,
+        /// <summary>
+        /// Not read yet: the company's calendar is looked up before it is used.
+        /// </summary>
+        UnSpecified,
         // Other names the MRP code passes for the Gregorian calendar: FDateTime keeps the type
         // and counts every date in the Gregorian calendar.
         GREGORIAN = Gregorian,
