@@ -43,7 +43,7 @@ namespace Focus.Common.DataStructs
         public object Tag { get; set; }
 
         /// <summary>
-        /// A second text that travels with the pair (a variable name, a code).
+        /// A further text the pair carries (a display text, an example value, …).
         /// </summary>
         [DataMember]
         public string ExtraInfo { get; set; }
