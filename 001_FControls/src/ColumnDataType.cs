@@ -16,6 +16,8 @@ namespace FControls
 		Date,
 		Time,
 		DateTime,
-		Long
+		Long,
+		// the name other screens give the same type
+		CheckBox = Boolean
 	}
 }

@@ -221,7 +221,8 @@ namespace FControls
         Bar,
         Circle,
         Progress,
-        Reindex
+        Reindex,
+        WorkWithProgress
     }
 
     public enum LineType

@@ -49,7 +49,8 @@ namespace FControls
         {
             NoImage = -1,
             Success,
-            Error
+            Error,
+            Warning
         };
 
         public FStatusControl()

@@ -18,6 +18,12 @@ namespace FControls
 		ImageText,
 		Object,
 		PopUp,
-		FPasswordBox
+		FPasswordBox,
+		// the names other screens give the same editors
+		Text = TextBox,
+		Numeric = FTextBox,
+		NumericTextBox = FTextBox,
+		MasterCombo = OptionControl,
+		AutoComplete = OptionControl
 	}
 }

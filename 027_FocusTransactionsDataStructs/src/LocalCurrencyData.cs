@@ -7,7 +7,7 @@ namespace Focus.Transactions.DataStructs
     /// Local-currency view of an amount pair; Amounts is expected to hold exactly two entries.
     /// </summary>
     [Serializable, DataContract]
-    public class LocalCurrencyData
+    public class LocalCurrencyData : Focus.Common.DataStructs.LocalCurrency
     {
         // Fields
         private int m_iCurrencyId;

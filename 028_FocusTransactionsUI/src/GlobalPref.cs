@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -116,14 +117,14 @@ namespace Focus.Transactions.UI
         {
             Input objInput = new Input();
             objInput.Params = arrParams;
-            return await Task.Run(() => Connection.ServeRequest(ServiceType.TransactionServices, objInput));
+            return await Task.Run(() => Connection.ServeRequest(ServiceType.Transaction, objInput));
         }
         static public Output CallServeRequest(params Object[] arrParams)
         {
            
                 Input objInput = new Input();
                 objInput.Params = arrParams;
-                return Connection.ServeRequest(ServiceType.TransactionServices, objInput);
+                return Connection.ServeRequest(ServiceType.Transaction, objInput);
         }
 
         static public object CallServeRequestRD(params Object[] arrParams)
@@ -132,27 +133,27 @@ namespace Focus.Transactions.UI
             objInput.Params = arrParams;
             // Only the ReturnData of the report service is returned, so a caller cannot see the
             // rest of the Output.
-            return Connection.ServeRequest(ServiceType.ReportServices, objInput).ReturnData;
+            return Connection.ServeRequest(ServiceType.RDService, objInput).ReturnData;
         }
         static public Output CallServeRequestCommon(params Object[] arrParams)
         {
             Input objInput = new Input();
             objInput.Params = arrParams;
-            return Connection.ServeRequest(ServiceType.CommonServices, objInput);
+            return Connection.ServeRequest(ServiceType.CommonService, objInput);
         }
 
         static public Output CallServeRequestOrganization(params Object[] arrParams)
         {
             Input objInput = new Input();
             objInput.Params = arrParams;
-            return Connection.ServeRequest(ServiceType.OrganizationServices, objInput);
+            return Connection.ServeRequest(ServiceType.OrgGroup, objInput);
         }
 
         static public Output CallServeRequestDB(params Object[] arrParams)
         {
             Input objInput = new Input();
             objInput.Params = arrParams;
-            return Connection.ServeRequest(ServiceType.DB_Services, objInput);
+            return Connection.ServeRequest(ServiceType.DBMnt, objInput);
         }
 
         static public object CallServeRequestMasters(params Object[] arrParams)
@@ -160,7 +161,7 @@ namespace Focus.Transactions.UI
             Input objInput = new Input();
             objInput.Params = arrParams;
             // As with the report service, only ReturnData comes back to the caller.
-            return Connection.ServeRequest(ServiceType.MastersServices, objInput).ReturnData;
+            return Connection.ServeRequest(ServiceType.Master, objInput).ReturnData;
         }
         #endregion
 
@@ -283,7 +284,7 @@ namespace Focus.Transactions.UI
         /// </summary>
         public static void TraceError(string strError)
         {
-            FStatusControl.ImageType errorType = FStatusControl.ImageType.Critical;
+            FStatusControl.ImageType errorType = FStatusControl.ImageType.Error;
             StatusBar.SetMessage(errorType, strError, strError);
         }
 
@@ -1074,7 +1075,7 @@ namespace Focus.Transactions.UI
         /// </summary>
         private static string PrintReservationDetails(Reservations objReservations)
         {
-            if (objReservations.ReserveType == (int)ReservationType.StockReservation)
+            if (objReservations.ReserveType == (int)ReserveType.StockReservation)
             {
                 if ((objReservations as StockReservationList).StockList.Count > 0)
                 {
@@ -1083,7 +1084,7 @@ namespace Focus.Transactions.UI
                     return string.Format("Stock:" + (objReservations as StockReservationList).StockList.Sum(p => p.ReserveQty));
                 }
             }
-            else if (objReservations.ReserveType == (int)ReservationType.BatchReservation)
+            else if (objReservations.ReserveType == (int)ReserveType.BatchReservation)
             {
                 if (objReservations.ReserveByBatch)
                 {

@@ -10,7 +10,6 @@ using Focus.Common.DataStructs;
 using Focus.Common.UI;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.DataStructs;
-using Focus.Masters.UI;
 using System.Windows.Media.Animation;
 using System.Windows.Controls.Primitives;
 namespace Focus.Transactions.UI

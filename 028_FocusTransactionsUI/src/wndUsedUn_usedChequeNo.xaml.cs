@@ -45,13 +45,13 @@ namespace Focus.Transactions.UI
             col = new FControls.ColumnDetails();
             col.HeaderText = "Cheque no";
             col.Width = 100;
-            col.ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left;
+            col.ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left;
             grdMain.Columns.Add(col);
 
             col = new FControls.ColumnDetails();
             col.HeaderText = "Used in Doc no";
             col.Width = 100;
-            col.ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left;
+            col.ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left;
             grdMain.Columns.Add(col);
 
             grdMain.RefreshGrid();
@@ -65,10 +65,10 @@ namespace Focus.Transactions.UI
         /// </summary>
         public void SetDataToGrid()
         {
-            Focus.Common.DataStructs.IdNamePair[] arrIdName;
-            Focus.Common.DataStructs.Output output;
-            output = Focus.Common.GlobalPref.CallServeRequest(Focus.Common.DataStructs.TransMethods.GetAllChequeUsage, AccountId);
-            arrIdName = (Focus.Common.DataStructs.IdNamePair[])output.ReturnData;
+            global::Focus.Common.DataStructs.IdNamePair[] arrIdName;
+            global::Focus.Common.DataStructs.Output output;
+            output = GlobalPref.CallServeRequest(global::Focus.Common.DataStructs.TransMethods.GetAllChequeUsage, AccountId);
+            arrIdName = (global::Focus.Common.DataStructs.IdNamePair[])output.ReturnData;
             int i = 0;
             grdMain.CurrentRowIndex = 0;
             for (int iChequeNo = FromChequeNo; iChequeNo <= ToChequeNo; iChequeNo++)

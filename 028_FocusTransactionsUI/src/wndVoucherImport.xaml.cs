@@ -27,12 +27,12 @@ namespace Focus.Transactions.UI
         /// One entry per DocNo in the input XML, with ID set to the document number and Name to its
         /// voucher type as text.
         /// </summary>
-        System.Collections.Generic.List<Focus.Common.DataStructs.IdNamePair>
-            m_lstIdName = new System.Collections.Generic.List<Focus.Common.DataStructs.IdNamePair>();
+        System.Collections.Generic.List<global::Focus.Common.DataStructs.IdNamePair>
+            m_lstIdName = new System.Collections.Generic.List<global::Focus.Common.DataStructs.IdNamePair>();
         System.Collections.Generic.List<TransactionImport>
             m_lstImport = new System.Collections.Generic.List<TransactionImport>();
 
-        Focus.Common.DataStructs.IdNamePair[] arrIdName;
+        global::Focus.Common.DataStructs.IdNamePair[] arrIdName;
         TransactionImport[] objTransImport;
 
         /// <summary>
@@ -86,10 +86,10 @@ namespace Focus.Transactions.UI
 
             if (cmbVoucherTypes.SelectedItem != null)
             {
-                iVType = (cmbVoucherTypes.SelectedItem as Focus.Common.DataStructs.IdNamePair).ID;
+                iVType = (cmbVoucherTypes.SelectedItem as global::Focus.Common.DataStructs.IdNamePair).ID;
             }
 
-            Focus.Common.DataStructs.IdNamePair[] arrItems =
+            global::Focus.Common.DataStructs.IdNamePair[] arrItems =
                     m_lstIdName.Where(p => p.Name.ToString() == Convert.ToString(iVType)).ToArray();
 
             for (i = 0; i < arrItems.Length; i++)
@@ -126,7 +126,7 @@ namespace Focus.Transactions.UI
 
             if (cmbVoucherTypes.SelectedItem != null)
             {
-                v = (cmbVoucherTypes.SelectedItem as Focus.Common.DataStructs.IdNamePair).ID;
+                v = (cmbVoucherTypes.SelectedItem as global::Focus.Common.DataStructs.IdNamePair).ID;
             }
 
             for (i = 0; i < grdVoucher.GridRows; i++)
@@ -192,7 +192,7 @@ namespace Focus.Transactions.UI
 
             for (int i = 0; i < xNodeList_DocNo.Count; i++)
             {
-                Focus.Common.DataStructs.IdNamePair idName = new Focus.Common.DataStructs.IdNamePair();
+                global::Focus.Common.DataStructs.IdNamePair idName = new global::Focus.Common.DataStructs.IdNamePair();
                 idName.ID = Convert.ToInt32(xNodeList_DocNo[i].InnerText);
                 idName.Name = xNodeList_VType[i].InnerText.ToString();
 
@@ -201,18 +201,18 @@ namespace Focus.Transactions.UI
 
             string[] arrParam = m_lstIdName.Select(p => p.Name).ToArray();
 
-            Focus.Common.DataStructs.Output output =
-                    Focus.Common.GlobalPref.CallServeRequest(Focus.Common.DataStructs.TransMethods.GetDistinctVouchers,
-                    arrParam, Focus.Common.GlobalPref.strSessionId);
+            global::Focus.Common.DataStructs.Output output =
+                    GlobalPref.CallServeRequest(global::Focus.Common.DataStructs.TransMethods.GetDistinctVouchers,
+                    arrParam, GlobalPref.strSessionId);
 
-            arrIdName = (Focus.Common.DataStructs.IdNamePair[])output.ReturnData;
+            arrIdName = (global::Focus.Common.DataStructs.IdNamePair[])output.ReturnData;
 
             cmbVoucherTypes.ItemsSource = arrIdName.Distinct();
             cmbVoucherTypes.DisplayMemberPath = "Name";
             cmbVoucherTypes.SelectedValuePath = "ID";
 
             FControls.GridColumnDetails col = new FControls.GridColumnDetails();
-            col.HeaderText = Focus.Common.GlobalPref.GetResourceValueResx("All");
+            col.HeaderText = GlobalPref.GetResourceValueResx("All");
             col.DataType = FControls.ColumnDataType.CheckBox;
             col.ColumnType = FControls.GridColumnType.CheckBox;
             col.Name = "SelectAll";
@@ -223,7 +223,7 @@ namespace Focus.Transactions.UI
             grdVoucher.AddColumnToGrid(col);
 
             col = new FControls.GridColumnDetails();
-            col.HeaderText = Focus.Common.GlobalPref.GetResourceValueResx("VoucherNo");
+            col.HeaderText = GlobalPref.GetResourceValueResx("VoucherNo");
             col.DataType = FControls.ColumnDataType.Integer;
             col.ReadOnly = true;
             col.Name = "Name";

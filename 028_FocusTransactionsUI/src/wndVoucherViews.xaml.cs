@@ -11,7 +11,7 @@ namespace Focus.Transactions.UI
     /// </summary>
     public partial class wndVoucherViews : FControls.FPopupWindow
     {
-        Focus.Common.DataStructs.IdNamePair[] m_arrViews;
+        global::Focus.Common.DataStructs.IdNamePair[] m_arrViews;
         int m_iViewId;
         long m_iSelectedId;
 
@@ -25,7 +25,7 @@ namespace Focus.Transactions.UI
             get { return m_iSelectedId; }
         }
 
-        public Focus.Common.DataStructs.IdNamePair[] Views
+        public global::Focus.Common.DataStructs.IdNamePair[] Views
         {
             get { return m_arrViews; }
             set { m_arrViews = value; }
@@ -41,7 +41,7 @@ namespace Focus.Transactions.UI
         /// non-empty strExtra becomes the caption of btnRaise, which is shown once a view has a
         /// false Tag.
         /// </summary>
-        public wndVoucherViews(Focus.Common.DataStructs.IdNamePair[] arrList, string strCaption, string strExtra = "")
+        public wndVoucherViews(global::Focus.Common.DataStructs.IdNamePair[] arrList, string strCaption, string strExtra = "")
         {
             m_iViewId = -1;
             InitializeComponent();
@@ -94,10 +94,10 @@ namespace Focus.Transactions.UI
 
             try
             {
-                Focus.Common.DataStructs.Output output =
-                GlobalPref.CallServeRequest(Focus.Common.DataStructs.TransMethods.GetVouchersView, iVoucherType, GlobalPref.iUserId);
+                global::Focus.Common.DataStructs.Output output =
+                GlobalPref.CallServeRequest(global::Focus.Common.DataStructs.TransMethods.GetVouchersView, iVoucherType, GlobalPref.iUserId);
 
-                m_arrViews = (Focus.Common.DataStructs.IdNamePair[])output.ReturnData;
+                m_arrViews = (global::Focus.Common.DataStructs.IdNamePair[])output.ReturnData;
 
                 lstViews.Items.Clear();
                 if (m_arrViews != null)

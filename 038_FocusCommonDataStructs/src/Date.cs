@@ -39,6 +39,16 @@ namespace Focus.Common.DataStructs
             set { m_iValue = value; }
         }
 
+        public int Year
+        {
+            get { return m_iValue >> 16; }
+        }
+
+        public int Month
+        {
+            get { return (m_iValue >> 8) & 0xFF; }
+        }
+
         /// <summary>
         /// Today's date in the given calendar type.
         /// </summary>

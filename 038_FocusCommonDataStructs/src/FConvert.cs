@@ -187,6 +187,41 @@ namespace Focus.Common.DataStructs
         {
             return string.Format("{0:00}:{1:00}", iTime >> 16, (iTime >> 8) & 0xFF);
         }
+
+        /// <summary>
+        /// The table of the company's voucher types (as the option controls list them); the
+        /// names are the same in every language.
+        /// </summary>
+        public static string GetVoucherTable(int iCompanyId, int iLanguageId)
+        {
+            return "cCore_Vouchers_" + GetYearId(iCompanyId);
+        }
+
+        /// <summary>
+        /// Turns a boolean value into the text the print preference asks for: 0 Yes / No,
+        /// 1 True / False, 2 1 / 0, 3 the given captions (true first). Other values stay as they are.
+        /// </summary>
+        public static void PrintBooleanAs(int iPrintAs, ref object oValue, string[] arrCaptions)
+        {
+            if (oValue == null)
+                return;
+            bool bValue;
+            string strValue = Convert.ToString(oValue);
+            if (strValue == "1" || strValue == "0")
+                bValue = strValue == "1";
+            else if (!bool.TryParse(strValue, out bValue))
+                return;
+            switch (iPrintAs)
+            {
+                case 0: oValue = bValue ? "Yes" : "No"; break;
+                case 1: oValue = bValue ? "True" : "False"; break;
+                case 2: oValue = bValue ? "1" : "0"; break;
+                case 3:
+                    if (arrCaptions != null && arrCaptions.Length > 1)
+                        oValue = bValue ? arrCaptions[0] : arrCaptions[1];
+                    break;
+            }
+        }
     
 
         /// <summary>

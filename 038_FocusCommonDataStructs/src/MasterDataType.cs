@@ -73,6 +73,15 @@ namespace Focus.Common.DataStructs
         Local,
         Procedure,
         DbControl,
-        NewDB
+        NewDB,
+        DateType,
+        TimeType,
+        FDateTimeType,
+        MasterListType,
+        StringListType,
+        BooleanType,
+        Int,
+        DecimalNumber,
+        Number
     }
 }

@@ -18,6 +18,11 @@ namespace Focus.Common.DataStructs
             m_iValue = (iHour << 16) | (iMinute << 8) | iSecond;
         }
 
+        public Time(int iTime)
+        {
+            m_iValue = iTime;
+        }
+
         public Time(DateTime dtTime)
             : this(dtTime.Hour, dtTime.Minute, dtTime.Second)
         {
@@ -43,6 +48,11 @@ namespace Focus.Common.DataStructs
         public static DateTime IntToTime(int iTime)
         {
             return DateTime.Today.Add(new TimeSpan(iTime >> 16, (iTime >> 8) & 0xFF, iTime & 0xFF));
+        }
+
+        public override string ToString()
+        {
+            return string.Format("{0:00}:{1:00}:{2:00}", m_iValue >> 16, (m_iValue >> 8) & 0xFF, m_iValue & 0xFF);
         }
 
         public static explicit operator int(Time tmTime)

@@ -22,6 +22,31 @@ namespace Focus.TranSettings.DataStructs
             return m_objCurrent;
         }
 
+        public static CurrentData Instance
+        {
+            get { return m_objCurrent; }
+        }
+
+        /// <summary>
+        /// The signed-in user.
+        /// </summary>
+        public int UserId { get; set; }
+
+        /// <summary>
+        /// The company signed in to.
+        /// </summary>
+        public int CompanyId { get; set; }
+
+        /// <summary>
+        /// The language the user works in.
+        /// </summary>
+        public int LanguageId { get; set; }
+
+        /// <summary>
+        /// The accounting (working) date, packed as a Date int.
+        /// </summary>
+        public int AccountingDate { get; set; }
+
         /// <summary>
         /// The language chosen at login.
         /// </summary>

@@ -2,6 +2,9 @@ namespace Focus.TranSettings.DataStructs
 {
     public enum PreferenceCategories
     {
-        DisplayDate
+        DisplayDate,
+        General_Com_Outlook,
+        ReportDesigns_Common,
+        MRP_TransactionDefaults
     }
 }

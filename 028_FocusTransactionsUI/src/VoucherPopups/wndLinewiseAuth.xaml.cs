@@ -239,7 +239,7 @@ namespace Focus.Transactions.UI.VoucherPopups
                 m_objTrans.Header.ModifiedBy = GlobalPref.iUserId;
                 Connection.CallServeRequest(ServiceType.Transaction, TransMethods.Disapprove, m_objTrans, lstDisApprove.ToArray());
                 m_objTrans.Header.ModifiedBy = iModifiedBy;
-                GlobalPref.StatusBar.SetMessage(FStatusControl.ImageType.Sucess, "Transaction rejected", "");
+                GlobalPref.StatusBar.SetMessage(FStatusControl.ImageType.Success, "Transaction rejected", "");
             }
 
             if (lstStopApprove.Count > 0)
@@ -248,7 +248,7 @@ namespace Focus.Transactions.UI.VoucherPopups
                 m_objTrans.Header.ModifiedBy = GlobalPref.iUserId;
                 Connection.CallServeRequest(ServiceType.Transaction, TransMethods.StopApprove, m_objTrans, lstStopApprove.ToArray());
                 m_objTrans.Header.ModifiedBy = iModifiedBy;
-                GlobalPref.StatusBar.SetMessage(FStatusControl.ImageType.Sucess, "Transaction stopped", "");
+                GlobalPref.StatusBar.SetMessage(FStatusControl.ImageType.Success, "Transaction stopped", "");
             }
 
             // The order is rejections, then stops, then authorizations; each batch is sent only
@@ -294,7 +294,7 @@ namespace Focus.Transactions.UI.VoucherPopups
                 }
                 else
                 {
-                    GlobalPref.StatusBar.SetMessage(FStatusControl.ImageType.Sucess, "Document authorized", "");
+                    GlobalPref.StatusBar.SetMessage(FStatusControl.ImageType.Success, "Document authorized", "");
                 }
 
                 // Elements from index 1 onward are mail recipients, one SendAuthMail call each.

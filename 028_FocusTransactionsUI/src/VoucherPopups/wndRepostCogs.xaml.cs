@@ -64,7 +64,7 @@ namespace Focus.Transactions.UI.VoucherPopups
 
         void M_Thread_OnProgressWork(object sender, EventArgs e)
         {
-            Connection.CallServeRequest(ServiceType.Transactions, new object[] { TransMethods.ReDoCogs, m_iFromDate, m_iToDate });
+            Connection.CallServeRequest(ServiceType.Transaction, new object[] { TransMethods.ReDoCogs, m_iFromDate, m_iToDate });
         }
 
         /// <summary>

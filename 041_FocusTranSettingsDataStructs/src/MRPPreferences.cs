@@ -1,0 +1,10 @@
+namespace Focus.TranSettings.DataStructs
+{
+    /// <summary>
+    /// Preference ids of the production transaction defaults (PreferenceCategories.MRP_TransactionDefaults).
+    /// </summary>
+    public enum MRPPreferences
+    {
+        PrintBatchMfgExpDateAsMonthYear
+    }
+}

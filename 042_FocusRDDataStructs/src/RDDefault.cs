@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using Focus.Common.DataStructs;
+
+namespace Focus.RD.DataStructs
+{
+    /// <summary>
+    /// The built-in report layouts, used where no layout has been saved.
+    /// </summary>
+    public class RDDefault
+    {
+        /// <summary>
+        /// The default columns of a transaction list: the field the documents are identified by
+        /// (the document number, or the link field) and the voucher date; the pending-link status
+        /// also shows the account.
+        /// </summary>
+        public ReportColumn[] GetTransactionColumns(int iVoucherType, int iLinkType, int iLinkField)
+        {
+            List<ReportColumn> lstColumns = new List<ReportColumn>();
+            lstColumns.Add(new ReportColumn(iLinkField, iLinkField == (int)VTFIELDID.VTFIELDID_DOCNO ? "DocNo" : "LinkField", MasterDataType.String, false));
+            lstColumns.Add(new ReportColumn((int)VTFIELDID.VTFIELDID_VOUCHERDATE, "Date", MasterDataType.Date, false));
+            if (iLinkType == (int)LinkType.PendingLinkStatus)
+                lstColumns.Add(new ReportColumn((int)VTFIELDID.VTFIELDID_ACCOUNTNAME, "Account", MasterDataType.String, false));
+            return lstColumns.ToArray();
+        }
+    }
+}
