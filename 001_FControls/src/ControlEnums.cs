@@ -222,7 +222,8 @@ namespace FControls
         Circle,
         Progress,
         Reindex,
-        DotandCircle
+        DotandCircle,
+        WorkWithProgress
     }
 
     public enum LineType

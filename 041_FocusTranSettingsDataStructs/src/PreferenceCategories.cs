@@ -3,6 +3,9 @@ namespace Focus.TranSettings.DataStructs
     public enum PreferenceCategories
     {
         DisplayDate,
+        General_Com_Outlook,
+        ReportDesigns_Common,
+        MRP_TransactionDefaults,
         MobilePOS
     }
 }
