@@ -69,8 +69,8 @@ namespace Focus.CoreTransaction.UI
                     Width = 150,
                     DataPropertyname = "CardAmount",
                     ReadOnly = true,
-                    ColumnType = FControls.GridColumnType.Numeric2_1,
-                    DataType = FControls.ColumnDataType.Number,
+                    ColumnType = FControls.GridColumnType.Numeric,
+                    DataType = FControls.ColumnDataType.Numeric,
                     ColumnAlignment = CommonUI.ColumnAlignment.Center,
                     ShowTotal = true
                 };
@@ -83,8 +83,8 @@ namespace Focus.CoreTransaction.UI
                     Width = 150,
                     DataPropertyname = "Amount",
                     ReadOnly = false,
-                    ColumnType = FControls.GridColumnType.Numeric2_1,
-                    DataType = FControls.ColumnDataType.Number,
+                    ColumnType = FControls.GridColumnType.Numeric,
+                    DataType = FControls.ColumnDataType.Numeric,
                     ColumnAlignment = CommonUI.ColumnAlignment.Center,
                     ShowTotal = true
                 };
@@ -97,8 +97,8 @@ namespace Focus.CoreTransaction.UI
                     Width = 150,
                     DataPropertyname = "DiffAmount",
                     ReadOnly = true,
-                    ColumnType = FControls.GridColumnType.Numeric2_1,
-                    DataType = FControls.ColumnDataType.Number,
+                    ColumnType = FControls.GridColumnType.Numeric,
+                    DataType = FControls.ColumnDataType.Numeric,
                     ColumnAlignment = CommonUI.ColumnAlignment.Center,
                     ShowTotal = true
                 };
@@ -107,7 +107,7 @@ namespace Focus.CoreTransaction.UI
                 // The argument order must match what the service expects for
                 // GetMovementsInCardWise: EOD type, user, outlet, counter, transaction, code,
                 // voucher type.
-                Output objResult = Connection.CallServeRequest(ServiceType.CoreTransactionsService, new Object[] { CoreTransactionsMethods.GetMovementsInCardWise, m_bEODType, GlobalPref.UserId, GlobalPref.OutletID, GlobalPref.CounterID, iOpenTransId, m_iCode ,m_iVocherType});
+                Output objResult = Connection.CallServeRequest(ServiceType.CoreTransaction, new Object[] { CoreTransactionsMethods.GetMovementsInCardWise, m_bEODType, GlobalPref.UserId, GlobalPref.OutletID, GlobalPref.CounterID, iOpenTransId, m_iCode ,m_iVocherType});
                 if (objResult.ReturnData != null)
                 {
                     List<CardWiseAmount> objList = (List<CardWiseAmount>)objResult.ReturnData;

@@ -19,7 +19,7 @@ using Focus.Security.DataStructs;
 using Focus.Transactions.DataStructs;
 using Focus.Transactions.UI;
 using FocusWpfControls;
-using Focus.Pos.Conn.PosService;
+using Focus.CoreTransaction.UI.PosService;
 
 namespace Focus.CoreTransaction.UI
 {
@@ -347,7 +347,7 @@ namespace Focus.CoreTransaction.UI
             {
                 // The open session returned depends on m_bEODType, the day-end user, counter,
                 // outlet and location.
-                Output objOutput = Connection.CallServeRequest(ServiceType.CoreTransService, CoreTransactionsMethods.GetDayInDetailsForDayEnd,
+                Output objOutput = Connection.CallServeRequest(ServiceType.CoreTransaction, CoreTransactionsMethods.GetDayInDetailsForDayEnd,
                     m_bEODType, m_DayEndUserId, GlobalPref.CounterID, Convert.ToInt32(GlobalPref.OutletID), GlobalPref.LocationId, bLocalCurrency);
                 if (objOutput.Message != string.Empty)
                 {
@@ -431,7 +431,7 @@ namespace Focus.CoreTransaction.UI
                         long currentTime = new FDateTime().NowLong(GlobalPref.CalenderType);
                         // Rates are fetched as of the current time, relative to the base currency
                         // found above.
-                        Output objOutput2 = Connection.CallServeRequest(ServiceType.CoreMastersService,
+                        Output objOutput2 = Connection.CallServeRequest(ServiceType.CoreMaster,
                             CoreMastersMethods.GetExchangeRates, m_iBaseCurrency, currentTime);
                         if (objOutput2.Message != string.Empty)
                         {
@@ -546,7 +546,7 @@ namespace Focus.CoreTransaction.UI
             // rows, the list is empty, nothing is posted and true is returned.
             if (lstTransBody != null && lstTransBody.Count > 0)
             {
-                VoucherPostStatus vPostStatus = (VoucherPostStatus)Connection.CallServeRequest(ServiceType.TransactionsService,
+                VoucherPostStatus vPostStatus = (VoucherPostStatus)Connection.CallServeRequest(ServiceType.Transaction,
                                 TransMethods.SaveTransSales, objTransaction, m_DayEndUserId).ReturnData;
                 bRetValue = vPostStatus.Posted;
                 if (vPostStatus.Posted == true)
@@ -577,7 +577,7 @@ namespace Focus.CoreTransaction.UI
                 lstTransBody.Add(FillBodyDetails(objOutletMain.OutletAccountsTab.EODDiffAccnt, objOutletMain.OutletAccountsTab.CashAccnt, dDiffAmt, dDiffAmt));//debit / credit
                 objTransaction.BodyData = lstTransBody.ToArray();
 
-                vPostStatus = (VoucherPostStatus)Connection.CallServeRequest(ServiceType.TransactionsService,
+                vPostStatus = (VoucherPostStatus)Connection.CallServeRequest(ServiceType.Transaction,
                                                 TransMethods.SaveTransSales, objTransaction, m_DayEndUserId).ReturnData;
                 bRetValue = vPostStatus.Posted;
             }
@@ -597,7 +597,7 @@ namespace Focus.CoreTransaction.UI
                         Convert.ToDecimal(lstCardWiseDiffAmt[i].DiffAmount), Convert.ToDecimal(lstCardWiseDiffAmt[i].DiffAmount)));//debit / credit
                     objTransaction.BodyData = lstTransBody.ToArray();
 
-                    vPostStatus = (VoucherPostStatus)Connection.CallServeRequest(ServiceType.TransactionsService,
+                    vPostStatus = (VoucherPostStatus)Connection.CallServeRequest(ServiceType.Transaction,
                                                     TransMethods.SaveTransSales, objTransaction, m_DayEndUserId).ReturnData;
                     bRetValue = vPostStatus.Posted;
                 }
@@ -673,7 +673,7 @@ namespace Focus.CoreTransaction.UI
             objTransaction.BodyData = lstTransBody.ToArray();
 
             // Posting Journal Voucher
-            VoucherPostStatus vPostStatus = (VoucherPostStatus)Connection.CallServeRequest(ServiceType.TransactionsService,
+            VoucherPostStatus vPostStatus = (VoucherPostStatus)Connection.CallServeRequest(ServiceType.Transaction,
                                                 TransMethods.SaveTransSales, objTransaction, m_DayEndUserId).ReturnData;
 
             // A missing status is treated as a failed post.
@@ -793,7 +793,7 @@ namespace Focus.CoreTransaction.UI
                     objDayEndSummary.LocationId = GlobalPref.LocationId;
                     // EODAppliesTo 1 sends false and any other value sends true, the same mapping
                     // as m_bEODType.
-                    Output objOutput = Connection.CallServeRequest(ServiceType.CoreTransService, CoreTransactionsMethods.SaveDayEndInfo,
+                    Output objOutput = Connection.CallServeRequest(ServiceType.CoreTransaction, CoreTransactionsMethods.SaveDayEndInfo,
                         objDayEndSummary, objOutletMain.OutletGeneralTab.EODAppliesTo == 1 ? false: true, m_DayEndUserId, GlobalPref.CounterID);
                     
                     if (objOutput.Message != string.Empty)
@@ -812,7 +812,7 @@ namespace Focus.CoreTransaction.UI
 
                             if (bGenerateOutletTotSalesAtEODToFile == true)
                             {
-                                objOutput = Connection.CallServeRequest(ServiceType.CoreTransService, CoreTransactionsMethods.GetOutletTotSalesAtEODReportValue,
+                                objOutput = Connection.CallServeRequest(ServiceType.CoreTransaction, CoreTransactionsMethods.GetOutletTotSalesAtEODReportValue,
                                         m_DayEndUserId, GlobalPref.LocationId, GlobalPref.OutletID, GlobalPref.CounterID);
 
                                 // A status of -1 with a message means no report data, and it is
@@ -1164,7 +1164,7 @@ namespace Focus.CoreTransaction.UI
                     Account = objOutletMain.OutletAccountsTab.PointsAccount, 
                     Amount = 0});
 
-                Output objOutput = Connection.CallServeRequest(ServiceType.CoreTransService, CoreTransactionsMethods.GetTransactionAmounts, ldDayEndVouchers.ToArray(),
+                Output objOutput = Connection.CallServeRequest(ServiceType.CoreTransaction, CoreTransactionsMethods.GetTransactionAmounts, ldDayEndVouchers.ToArray(),
                                         objOutletMain.OutletGeneralTab.EODAppliesTo == 1 ? false: true, m_DayEndUserId, GlobalPref.CounterID, m_OpeningTransId, GlobalPref.OutletID, m_iFirstCashInId,
                                         Convert.ToInt32(objPreferencesPostingTab.POSVoucher), Convert.ToInt32(objPreferencesPostingTab.PreOrderVoucher), true, Convert.ToInt32(GlobalPref.LocationId));
                 if (objOutput.ReturnData != null)
@@ -1360,7 +1360,7 @@ namespace Focus.CoreTransaction.UI
                         Amount = 0
                     });//PointRedemption
 
-                    Output objOutput = Connection.CallServeRequest(ServiceType.CoreTransService, CoreTransactionsMethods.GetTransactionAmounts, ldDayEndVouchers.ToArray(),
+                    Output objOutput = Connection.CallServeRequest(ServiceType.CoreTransaction, CoreTransactionsMethods.GetTransactionAmounts, ldDayEndVouchers.ToArray(),
                                             objOutletMain.OutletGeneralTab.EODAppliesTo == 1 ? false : true, m_DayEndUserId, GlobalPref.CounterID, m_OpeningTransId, GlobalPref.OutletID,
                                             m_iFirstCashInId, Convert.ToInt32(objPreferencesPostingTab.POSVoucher), Convert.ToInt32(objPreferencesPostingTab.PreOrderVoucher), true, Convert.ToInt32(GlobalPref.LocationId));
                     
@@ -1938,7 +1938,7 @@ namespace Focus.CoreTransaction.UI
 
                         // This runs on every selection of the tab, so the card rows are rebuilt
                         // from the server and any reported amounts typed earlier are replaced.
-                        Output objOutput = Connection.CallServeRequest(ServiceType.CoreTransService, CoreTransactionsMethods.GetCardTransactionAmounts,
+                        Output objOutput = Connection.CallServeRequest(ServiceType.CoreTransaction, CoreTransactionsMethods.GetCardTransactionAmounts,
                                            m_bEODType, m_DayEndUserId, GlobalPref.OutletID, GlobalPref.CounterID, m_OpeningTransId, m_iCode,
                                            m_iVoucherType, iposVoucher, iPreOrderVoucher,Convert.ToInt32(GlobalPref.LocationId));
                         if (objOutput.Message != string.Empty && objOutput.Message.Length > 0)
@@ -2002,7 +2002,7 @@ namespace Focus.CoreTransaction.UI
             try
             {
                 // Returns null when the call fails, after showing the error.
-                arrVouchers = (Focus.TranSettings.DataStructs.VWVoucherFields[])Connection.CallServeRequest(ServiceType.TransactionsService, TransMethods.FetchVouchrFieldsByVouchertype, iVoucherType).ReturnData;
+                arrVouchers = (Focus.TranSettings.DataStructs.VWVoucherFields[])Connection.CallServeRequest(ServiceType.Transaction, TransMethods.FetchVouchrFieldsByVouchertype, iVoucherType).ReturnData;
             }
             catch (Exception ex)
             {
@@ -2182,7 +2182,7 @@ namespace Focus.CoreTransaction.UI
                 // chosen on the screen.
                 int iDate = new Common.DataStructs.Date().GetToday(GlobalPref.CalenderType).Value;
 
-                Output objOutput = Connection.CallServeRequest(ServiceType.TransactionsService, TransMethods.GetStockEntry,
+                Output objOutput = Connection.CallServeRequest(ServiceType.Transaction, TransMethods.GetStockEntry,
                     grdWastageEntry.GetValue(e.RowIndex, e.ColumnIndex), iDate, false, 0, 0L, 0.0M);
                 if (objOutput.ReturnData != null)
                 {

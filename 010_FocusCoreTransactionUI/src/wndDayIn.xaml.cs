@@ -10,11 +10,9 @@ using Focus.Common.DataStructs;
 using Focus.CoreMasters.DataStructs;
 using Focus.CoreTransaction.DataStructs;
 using Focus.Pos.BusinessObjects;
-using Focus.Pos.Conn;
-using Focus.Pos.Conn.PosService;
+using Focus.CoreTransaction.UI.PosService;
 using Focus.Conn;
 using FControls;
-using Focus.Printing.UI;
 using FocusWpfControls;
 
 namespace Focus.CoreTransaction.UI
@@ -188,7 +186,7 @@ namespace Focus.CoreTransaction.UI
                                     // CurrencyId.
                                     var lDate = new FDateTime().NowLong(GlobalPref.CalenderType);
                                     Output oRetDataER = Connection.CallServeRequest(
-                                                    ServiceType.CoreMasters, new object[]{
+                                                    ServiceType.CoreMaster, new object[]{
                                                     CoreMastersMethods.ExchangeRateGet, m_iBaseCurrency, lDate });
                                     if (oRetDataER.Message != string.Empty)
                                     {

@@ -77,7 +77,7 @@ namespace Focus.CoreTransaction.UI
             try
             {
 
-                Output Response = Focus.Conn.Connection.CallServeRequest(ServiceType.CoreTransactions, CoreTransactionsMethods.GetDenominationDetails, m_iCurrencyId);
+                Output Response = global::Focus.Conn.Connection.CallServeRequest(ServiceType.CoreTransaction, CoreTransactionsMethods.GetDenominationDetails, m_iCurrencyId);
                 // Any non-empty server message is treated as failure; the grid is left unbound and
                 // m_TotalAmount keeps its previous value.
                 if (Response.Message != String.Empty)

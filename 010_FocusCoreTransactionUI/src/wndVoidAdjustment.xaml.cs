@@ -8,11 +8,11 @@ using CorePro = global::Focus.Pos.BusinessObjects;
 using MTTran = global::Focus.Transactions.DataStructs;
 using CoreMaster = global::Focus.Masters.DataStructs;
 using Trans = global::Focus.Transactions.DataStructs;
-using Common = global::Focus.Common.DataStructs;
 using Connection = global::Focus.Conn.Connection;
 
 namespace Focus.CoreTransaction.UI
 {
+    using Common = global::Focus.Common.DataStructs;
     /// <summary>
     /// Interaction logic for wndVoidAdjustment.xaml
     /// </summary>
@@ -154,7 +154,7 @@ namespace Focus.CoreTransaction.UI
                 if (MessageBoxResult.OK != FControls.FMessageBox.Show(String.Format("{1} {0}", strText, GlobalPref.GetResourceValueResx("msgPostQ_void").ToString()), GlobalPref.GetResourceValueResx("wndVoidAdjustment").ToString(), MessageBoxButton.OKCancel, MessageBoxImage.Question))
                     return;
                 //get voucher Type
-                int iVouchrTyp = Focus.Pos.UI.PosCommon.GetVoucherType(m_objPreferencesPostingTab.VoidAdjustmentVoucher);
+                int iVouchrTyp = global::Focus.Pos.UI.PosCommon.GetVoucherType(m_objPreferencesPostingTab.VoidAdjustmentVoucher);
                 //check whether Voucher Type is Present
                 if (iVouchrTyp == 0)
                 {
@@ -262,7 +262,7 @@ namespace Focus.CoreTransaction.UI
                 if (m_lstVoidId != null && m_lstVoidId.Count > 0)
                 {
                     //update void transaction
-                    Common.Output DbOutput = Connection.CallServeRequest(Common.ServiceType.PosTransaction, Common.CoreTransactionsMethods.PostVoidTransaction, m_lstVoidId);
+                    Common.Output DbOutput = Connection.CallServeRequest(Common.ServiceType.POS, Common.CoreTransactionsMethods.PostVoidTransaction, m_lstVoidId);
                     // An empty Message means the service call succeeded; every CallServeRequest
                     // result in this window is read this way.
                     if (DbOutput.Message != string.Empty)
@@ -351,7 +351,7 @@ namespace Focus.CoreTransaction.UI
                     return;
                 }
                 //encapsulates Input Data
-                Common.Output DbOutput = Connection.CallServeRequest(Common.ServiceType.PosTransaction, Common.CoreTransactionsMethods.GetVoidTransactions, m_objPreferencesPostingTab.POSVoucher, new Focus.Common.DataStructs.Date(dtpFromDate.Date, GlobalPref.CalenderType).Value, new Focus.Common.DataStructs.Date(dtpToDate.Date, GlobalPref.CalenderType).Value);
+                Common.Output DbOutput = Connection.CallServeRequest(Common.ServiceType.POS, Common.CoreTransactionsMethods.GetVoidTransactions, m_objPreferencesPostingTab.POSVoucher, new Focus.Common.DataStructs.Date(dtpFromDate.Date, GlobalPref.CalenderType).Value, new Focus.Common.DataStructs.Date(dtpToDate.Date, GlobalPref.CalenderType).Value);
 
                 if (DbOutput.Message != string.Empty)
                 {
@@ -382,12 +382,12 @@ namespace Focus.CoreTransaction.UI
 
             //EndPoint Address For Service
             System.ServiceModel.EndpointAddress objEndPoint = new System.ServiceModel.EndpointAddress(GlobalPref.PosEndPoint);
-            Focus.Pos.Conn.PosService.ResponsePreferences RefPrefenNew = new Focus.Pos.Conn.PosService.ResponsePreferences();
-            Focus.Pos.Conn.PosService.RequestPreferences PrefRequest = new Focus.Pos.Conn.PosService.RequestPreferences();
+            PosService.ResponsePreferences RefPrefenNew = new PosService.ResponsePreferences();
+            PosService.RequestPreferences PrefRequest = new PosService.RequestPreferences();
             Focus.Pos.BusinessObjects.PreferencesOutletTabMain objOutMain = new Focus.Pos.BusinessObjects.PreferencesOutletTabMain();
 
             //Calls to Proxy
-            Focus.Pos.Conn.PosService.PosServicesClient objService = new Focus.Pos.Conn.PosService.PosServicesClient("wsHttpPos", objEndPoint);
+            PosService.PosServicesClient objService = new PosService.PosServicesClient("wsHttpPos", objEndPoint);
             //Open Connection
             objService.Open();
             try
@@ -402,7 +402,7 @@ namespace Focus.CoreTransaction.UI
 
                 // Without a Success acknowledgement a new, unfilled PreferencesOutletTabMain is
                 // returned, not null. Null comes only from an exception.
-                if (RefPrefenNew.Acknowledge == Focus.Pos.Conn.PosService.AcknowledgeType.Success)
+                if (RefPrefenNew.Acknowledge == PosService.AcknowledgeType.Success)
                     objOutMain = RefPrefenNew.Preference.PrefOutletTab;
 
                 objService.Close();
@@ -524,9 +524,9 @@ namespace Focus.CoreTransaction.UI
             //Implementing Web Service
             System.ServiceModel.EndpointAddress epAdrs = new System.ServiceModel.EndpointAddress(GlobalPref.PosEndPoint);
 
-            Focus.Pos.Conn.PosService.RequestPreferences objPrefRequest = new Focus.Pos.Conn.PosService.RequestPreferences();
-            Focus.Pos.Conn.PosService.ResponsePreferences objPrefResponse = new Focus.Pos.Conn.PosService.ResponsePreferences();
-            Focus.Pos.Conn.PosService.PosServicesClient objService = new Focus.Pos.Conn.PosService.PosServicesClient("wsHttpPos", epAdrs);
+            PosService.RequestPreferences objPrefRequest = new PosService.RequestPreferences();
+            PosService.ResponsePreferences objPrefResponse = new PosService.ResponsePreferences();
+            PosService.PosServicesClient objService = new PosService.PosServicesClient("wsHttpPos", epAdrs);
             objPrefRequest.AccessToken = string.Empty;
             objPrefRequest.CompanyID = GlobalPref.CompId;
 
@@ -537,7 +537,7 @@ namespace Focus.CoreTransaction.UI
 
                 // As with the outlet preferences, a non-Success reply returns an unfilled object
                 // and only an exception returns null.
-                if (objPrefResponse.Acknowledge == Focus.Pos.Conn.PosService.AcknowledgeType.Success)
+                if (objPrefResponse.Acknowledge == PosService.AcknowledgeType.Success)
                     objPrefTab = objPrefResponse.Preference.PrefPostingTab;
 
                 objService.Close();

@@ -10,7 +10,8 @@ namespace Focus.Company.UI
     /// <summary>
     /// The main window after login: its Screens menu opens the top-level screens of the parts and
     /// hosts each as a tab (one tab per ITabMdi.UniqueTabName; a screen closes its tab through
-    /// CloseInitiated). A screen that is a window of its own opens over the main window.
+    /// CloseInitiated, or by removing its FMDITabItem). A screen that is a window of its own opens
+    /// over the main window.
     /// </summary>
     public partial class wndMain : Window
     {
@@ -45,6 +46,8 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Voucher Views", () => new Focus.Transactions.UI.wndVoucherViews()),
             // 010_FocusCoreTransactionUI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Day In", () => new Focus.CoreTransaction.UI.wndDayIn()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Void Adjustment", () => new Focus.CoreTransaction.UI.wndVoidAdjustment()),
         };
 
         public wndMain()
@@ -80,7 +83,7 @@ namespace Focus.Company.UI
             TabItem objItem = tabScreens.Items.OfType<TabItem>().FirstOrDefault(p => Equals(p.Tag, strName));
             if (objItem == null)
             {
-                objItem = new TabItem { Header = objTab != null ? objTab.Title : strTitle, Content = objScreen, Tag = strName };
+                objItem = new FControls.FMDITabItem { Header = objTab != null ? objTab.Title : strTitle, Content = objScreen, Tag = strName };
                 if (objTab != null)
                     objTab.CloseInitiated += (sender, e) => tabScreens.Items.Remove(objItem);
                 tabScreens.Items.Add(objItem);

@@ -320,7 +320,7 @@ namespace Focus.CoreTransaction.UI
         {
             try
             {
-                Output objOutput = Connection.CallServeRequest(ServiceType.CoreTransactions, new object[] { CoreTransactionsMethods.SavePDCMappingDetails, arrobjPdcDet, GlobalPref.LogId });
+                Output objOutput = Connection.CallServeRequest(ServiceType.CoreTransaction, new object[] { CoreTransactionsMethods.SavePDCMappingDetails, arrobjPdcDet, GlobalPref.LogId });
                 if (objOutput.Status != Status.Success)
                 {
                     FMessageBox.Show(objOutput.Message, strScreenName, MessageBoxButton.OK, MessageBoxImage.Error);
@@ -344,7 +344,7 @@ namespace Focus.CoreTransaction.UI
         {
             try
             {
-                Output objOutput = Connection.CallServeRequest(ServiceType.CoreTransactions, new object[] { CoreTransactionsMethods.GetPDCDetails, m_arrPDCConversionDet, GlobalPref.LanguageId, GlobalPref.LogId });
+                Output objOutput = Connection.CallServeRequest(ServiceType.CoreTransaction, new object[] { CoreTransactionsMethods.GetPDCDetails, m_arrPDCConversionDet, GlobalPref.LanguageId, GlobalPref.LogId });
                 if (objOutput.Status == Status.Success)
                 {
                     if (objOutput.ReturnData != null)

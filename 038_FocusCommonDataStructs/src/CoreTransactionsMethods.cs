@@ -1,0 +1,25 @@
+namespace Focus.Common.DataStructs
+{
+    /// <summary>
+    /// Method codes of the core-transaction and POS services: element 0 of the Input's parameters.
+    /// </summary>
+    public enum CoreTransactionsMethods
+    {
+        CheckDayInUsebyCounter,
+        CheckUserBussinessDayClosing,
+        GetDayFLUser,
+        GetUserLogedMachineName,
+        IsRestrictPosUserCount,
+        DayInGetDetails,
+        DayInSave,
+        GetCardTransactionAmounts,
+        GetDayInDetailsForDayEnd,
+        GetDenominationDetails,
+        GetMovementsInCardWise,
+        GetOutletTotSalesAtEODReportValue,
+        GetTransactionAmounts,
+        GetVoidTransactions,
+        PostVoidTransaction,
+        SaveDayEndInfo
+    }
+}
