@@ -49,6 +49,14 @@ namespace Focus.Tests.Transactions
         }
 
         [Fact]
+        public void CreditLimitIsExceededOnlyByTheAmountPastWhatIsLeft()
+        {
+            Assert.Equal(0m, Focus.Transactions.BL.Transactions.CreditOver(500m, 500m));
+            Assert.Equal(150m, Focus.Transactions.BL.Transactions.CreditOver(350m, 500m));
+            Assert.Equal(500m, Focus.Transactions.BL.Transactions.CreditOver(-0m, 500m));
+        }
+
+        [Fact]
         public void NextVoucherNumberFollowsTheSeriesStem()
         {
             var objSeries = new Focus.TranSettings.DataStructs.SeriesValues { TagValues = new[] { new IdNamePair(0, "RCM-M-"), new IdNamePair(7, "3") } };
