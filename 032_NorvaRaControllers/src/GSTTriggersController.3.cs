@@ -12,7 +12,7 @@ namespace NorvaRa.Controllers
   /// Serves POST lookups of a voucher type's tax field display names; every outcome, including an
   /// exception, is returned as JSON with a success flag.
   /// </summary>
-  public class GSTTriggersController : Controller
+  public partial class GSTTriggersController : Controller
   {
     BLPreferences objBLPreferences;
     BL_General objBLGen;

@@ -115,25 +115,25 @@ namespace NorvaRa.Controllers
                     }
                 }
             }
-            List<IDName> lstReverseChargeNew = new List<IDName>();
+            List<IdNamePair> lstReverseChargeNew = new List<IdNamePair>();
             {
-                lstReverseChargeNew.Add(new IDName() { ID = 0, Name = "" });
-                lstReverseChargeNew.Add(new IDName() { ID = 1, Name = "No" });
-                lstReverseChargeNew.Add(new IDName() { ID = 2, Name = "Yes" });
+                lstReverseChargeNew.Add(new IdNamePair() { ID = 0, Name = "" });
+                lstReverseChargeNew.Add(new IdNamePair() { ID = 1, Name = "No" });
+                lstReverseChargeNew.Add(new IdNamePair() { ID = 2, Name = "Yes" });
             }
 
-            List<IDName> lstNotesType = new List<IDName>();
+            List<IdNamePair> lstNotesType = new List<IdNamePair>();
             {
-                lstNotesType.Add(new IDName() { ID = 0, Name = "" });
-                lstNotesType.Add(new IDName() { ID = 1, Name = "Regular" });
-                lstNotesType.Add(new IDName() { ID = 2, Name = "B2CS" });
-                lstNotesType.Add(new IDName() { ID = 3, Name = "B2CL" });
-                lstNotesType.Add(new IDName() { ID = 4, Name = "EXPWP" });
-                lstNotesType.Add(new IDName() { ID = 5, Name = "EXPWOP" });
-                lstNotesType.Add(new IDName() { ID = 6, Name = "SEWP" });
-                lstNotesType.Add(new IDName() { ID = 7, Name = "SEWOP" });
-                lstNotesType.Add(new IDName() { ID = 8, Name = "DE" });
-                lstNotesType.Add(new IDName() { ID = 9, Name = "IntraState IGST" });
+                lstNotesType.Add(new IdNamePair() { ID = 0, Name = "" });
+                lstNotesType.Add(new IdNamePair() { ID = 1, Name = "Regular" });
+                lstNotesType.Add(new IdNamePair() { ID = 2, Name = "B2CS" });
+                lstNotesType.Add(new IdNamePair() { ID = 3, Name = "B2CL" });
+                lstNotesType.Add(new IdNamePair() { ID = 4, Name = "EXPWP" });
+                lstNotesType.Add(new IdNamePair() { ID = 5, Name = "EXPWOP" });
+                lstNotesType.Add(new IdNamePair() { ID = 6, Name = "SEWP" });
+                lstNotesType.Add(new IdNamePair() { ID = 7, Name = "SEWOP" });
+                lstNotesType.Add(new IdNamePair() { ID = 8, Name = "DE" });
+                lstNotesType.Add(new IdNamePair() { ID = 9, Name = "IntraState IGST" });
                
             }
 
