@@ -9,6 +9,22 @@ namespace Focus.Common.DataStructs
         Default,
         BS,
         Dual,
-        GregorianUS
+        GregorianUS,
+        PERSIAN,
+        /// <summary>
+        /// Not read yet: the company's calendar is looked up before it is used.
+        /// </summary>
+        UnSpecified,
+        // Other names the MRP code passes for the Gregorian calendar: FDateTime keeps the type
+        // and counts every date in the Gregorian calendar.
+        GREGORIAN = Gregorian,
+        GregorianCalendar = Gregorian,
+        Miladi = Gregorian,
+        Regular = Gregorian,
+        Mixed = Gregorian,
+        None = Gregorian,
+        Dynamic = Gregorian,
+        Date = Gregorian,
+        Local = Gregorian
     }
 }

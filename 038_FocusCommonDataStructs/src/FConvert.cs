@@ -83,7 +83,7 @@ namespace Focus.Common.DataStructs
             }
         }
 
-        public static object ByteArrayToObject(byte[] arrBytes)
+        public static object ByteArrayToObject(this byte[] arrBytes)
         {
             if (arrBytes == null || arrBytes.Length == 0)
                 return null;
@@ -91,6 +91,24 @@ namespace Focus.Common.DataStructs
             {
                 return new BinaryFormatter().Deserialize(stream);
             }
+        }
+
+        /// <summary>
+        /// The Redis server that keeps the sessions (host:port): the appSettings key "RedisServer"
+        /// of the program's config file, else this machine's default port.
+        /// </summary>
+        public static string GetRedisServer()
+        {
+            string strServer = ConfigurationManager.AppSettings["RedisServer"];
+            return string.IsNullOrEmpty(strServer) ? "127.0.0.1:6379" : strServer;
+        }
+
+        /// <summary>
+        /// The values joined with commas, as they go into an SQL "in (...)" list.
+        /// </summary>
+        public static string ArrayToCommaSeparated<T>(T[] arrValues)
+        {
+            return string.Join(",", arrValues);
         }
 
         public static bool IsNumeric(string strValue)
@@ -186,6 +204,41 @@ namespace Focus.Common.DataStructs
         public static string IntToStringTime(int iTime)
         {
             return string.Format("{0:00}:{1:00}", iTime >> 16, (iTime >> 8) & 0xFF);
+        }
+
+        /// <summary>
+        /// The table of the company's voucher types (as the option controls list them); the
+        /// names are the same in every language.
+        /// </summary>
+        public static string GetVoucherTable(int iCompanyId, int iLanguageId)
+        {
+            return "cCore_Vouchers_" + GetYearId(iCompanyId);
+        }
+
+        /// <summary>
+        /// Turns a boolean value into the text the print preference asks for: 0 Yes / No,
+        /// 1 True / False, 2 1 / 0, 3 the given captions (true first). Other values stay as they are.
+        /// </summary>
+        public static void PrintBooleanAs(int iPrintAs, ref object oValue, string[] arrCaptions)
+        {
+            if (oValue == null)
+                return;
+            bool bValue;
+            string strValue = Convert.ToString(oValue);
+            if (strValue == "1" || strValue == "0")
+                bValue = strValue == "1";
+            else if (!bool.TryParse(strValue, out bValue))
+                return;
+            switch (iPrintAs)
+            {
+                case 0: oValue = bValue ? "Yes" : "No"; break;
+                case 1: oValue = bValue ? "True" : "False"; break;
+                case 2: oValue = bValue ? "1" : "0"; break;
+                case 3:
+                    if (arrCaptions != null && arrCaptions.Length > 1)
+                        oValue = bValue ? arrCaptions[0] : arrCaptions[1];
+                    break;
+            }
         }
     
 

@@ -18,6 +18,11 @@ namespace Focus.Common.DataStructs
             m_iValue = (iHour << 16) | (iMinute << 8) | iSecond;
         }
 
+        public Time(int iTime)
+        {
+            m_iValue = iTime;
+        }
+
         public Time(DateTime dtTime)
             : this(dtTime.Hour, dtTime.Minute, dtTime.Second)
         {
@@ -40,9 +45,22 @@ namespace Focus.Common.DataStructs
             get { return new Time(DateTime.Now); }
         }
 
+        /// <summary>
+        /// The packed int of a moment's time of day.
+        /// </summary>
+        public static int TimeToInt(DateTime dtTime)
+        {
+            return new Time(dtTime).Value;
+        }
+
         public static DateTime IntToTime(int iTime)
         {
             return DateTime.Today.Add(new TimeSpan(iTime >> 16, (iTime >> 8) & 0xFF, iTime & 0xFF));
+        }
+
+        public override string ToString()
+        {
+            return string.Format("{0:00}:{1:00}:{2:00}", m_iValue >> 16, (m_iValue >> 8) & 0xFF, m_iValue & 0xFF);
         }
 
         public static explicit operator int(Time tmTime)

@@ -12,8 +12,9 @@ namespace Focus.Transactions.BL
 {
     /// <summary>
     /// Saves, loads and deletes vouchers (the business logic behind ITransaction). A voucher is a
-    /// header row (tCore_Header_{year}), its body rows (tCore_Data_{year}: one double entry each,
-    /// Code debited and Book credited with Amounts[0]), the inventory part of a row
+    /// header row (tCore_Header_{year}), its body rows (tCore_Data_{year}: Code debited and Book
+    /// credited with Amounts[0]; a row of one account has Book 0 and a signed amount, debit
+    /// positive), the inventory part of a row
     /// (tCore_Indta_{year}) and its links to base documents (tCore_Links_{year}).
     /// </summary>
     public partial class Transactions : ITransaction
@@ -111,25 +112,54 @@ namespace Focus.Transactions.BL
 
         public VoucherPostStatus PostVoucher(Transaction objTrans, int iLogId, int iCompId, int iLoginId, ref string strError, bool bPostFromSync = false, bool bSyncServer = false, int iViewId = 0)
         {
+            return PostVoucherWithTrans(objTrans, iLogId, iCompId, iLoginId, ref strError, bPostFromSync, bSyncServer, null, null);
+        }
+
+        /// <summary>
+        /// Posts a voucher that comes from the web (or not, bFromWeb) as PostVoucher does.
+        /// </summary>
+        public VoucherPostStatus PostVoucherFromWeb(Transaction objTrans, int iLogId, int iCompId, int iLoginId, ref string strError, bool bPostFromSync, bool bSyncServer, bool bFromWeb, string strSessionId)
+        {
+            if (objTrans != null && objTrans.Header != null)
+            {
+                if (objTrans.Header.Flags == null)
+                {
+                    objTrans.Header.Flags = new VoucherFlags();
+                }
+                objTrans.Header.Flags.FromWeb = bFromWeb;
+            }
+            return PostVoucherWithTrans(objTrans, iLogId, iCompId, iLoginId, ref strError, bPostFromSync, bSyncServer, null, null);
+        }
+
+        /// <summary>
+        /// Posts the voucher inside the caller's database transaction when one is given (nothing is
+        /// committed here then), else in its own, committed when the voucher is posted.
+        /// </summary>
+        public VoucherPostStatus PostVoucherWithTrans(Transaction objTrans, int iLogId, int iCompId, int iLoginId, ref string strError, bool bPostFromSync, bool bSyncServer, Database objDb = null, DbTransaction objTran = null)
+        {
             string strInvalid = ValidateVoucher(objTrans);
             if (strInvalid != null)
             {
                 strError = strInvalid;
                 return new VoucherPostStatus();
             }
-            Database objDb = DatabaseWrapper.GetDatabase(iCompId);
+            if (objTran != null)
+            {
+                return PostInto(objTrans, iLogId, iCompId, iLoginId, ref strError, objDb ?? DatabaseWrapper.GetDatabase(iCompId), objTran);
+            }
+            objDb = objDb ?? DatabaseWrapper.GetDatabase(iCompId);
             using (DbConnection objCon = objDb.CreateConnection())
             {
                 objCon.Open();
-                DbTransaction objTran = objCon.BeginTransaction();
-                VoucherPostStatus objStatus = PostVoucherWithTrans(objTrans, iLogId, iCompId, iLoginId, ref strError, objDb, objTran);
+                DbTransaction objOwnTran = objCon.BeginTransaction();
+                VoucherPostStatus objStatus = PostInto(objTrans, iLogId, iCompId, iLoginId, ref strError, objDb, objOwnTran);
                 if (objStatus.Posted)
                 {
-                    objTran.Commit();
+                    objOwnTran.Commit();
                 }
                 else
                 {
-                    objTran.Rollback();
+                    objOwnTran.Rollback();
                 }
                 if (objStatus.Posted && objTrans.Header.Flags != null && objTrans.Header.Flags.SaveInThread && VoucherSaved != null)
                 {
@@ -145,11 +175,11 @@ namespace Focus.Transactions.BL
         }
 
         /// <summary>
-        /// Posts the voucher inside the caller's database transaction (nothing is committed here).
-        /// A voucher with a header id and Flags.Editing replaces the rows of that voucher; any
-        /// other is saved as new, under its DocNo or, when that is empty, the series' next number.
+        /// Writes the voucher in the given database transaction. A voucher with a header id and
+        /// Flags.Editing replaces the rows of that voucher; any other is saved as new, under its
+        /// DocNo or, when that is empty, the series' next number.
         /// </summary>
-        public VoucherPostStatus PostVoucherWithTrans(Transaction objTrans, int iLogId, int iCompId, int iLoginId, ref string strError, Database objDb, DbTransaction objTran)
+        private VoucherPostStatus PostInto(Transaction objTrans, int iLogId, int iCompId, int iLoginId, ref string strError, Database objDb, DbTransaction objTran)
         {
             VoucherPostStatus objStatus = new VoucherPostStatus();
             string strMsg = ValidateVoucher(objTrans);
@@ -197,8 +227,8 @@ namespace Focus.Transactions.BL
                 short iSeq = 0;
                 foreach (TransBody objBody in objTrans.BodyData)
                 {
-                    decimal dAmount = objBody.Amounts != null && objBody.Amounts.Length > 0 ? objBody.Amounts[0] : objBody.OrigAmount;
                     decimal dOrig = objBody.OriginalAmounts != null && objBody.OriginalAmounts.Length > 0 ? objBody.OriginalAmounts[0] : objBody.OrigAmount;
+                    decimal dAmount = objBody.Amounts != null && objBody.Amounts.Length > 0 ? objBody.Amounts[0] : dOrig;
                     DataTable dtIds = Table(objDb, objTran, "insert into tCore_Data_" + y + " (iHeaderId, iSequence, iBookNo, iCode, iFaTag, iInvTag, iCurrencyId, fExchangeRate, mAmount1, mAmount2, iDueDate, bSuspendUpdateFA, bSuspendUpdateStocks) output inserted.iBodyId, inserted.iTransactionId values (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11, @p12)",
                         iHeaderId, ++iSeq, objBody.Book, objBody.Code, objBody.FATag, objBody.InvTag, objBody.CurrencyId, objBody.ExchangeRate, dAmount, dOrig, objBody.DueDate,
                         objBody.Flags != null && objBody.Flags.SuspendFA, objBody.Flags != null && objBody.Flags.SuspendInv);
@@ -246,7 +276,8 @@ namespace Focus.Transactions.BL
 
         /// <summary>
         /// Why the voucher can't be posted, or null: it needs a header with a voucher type and a
-        /// date, at least one row, and every row an account on each side or a product.
+        /// date, at least one row, and every row an account (Code; Book may be the accounts book,
+        /// 0, for a row posted to one account with a signed amount) or a product.
         /// </summary>
         public static string ValidateVoucher(Transaction objTrans)
         {
@@ -270,9 +301,9 @@ namespace Focus.Transactions.BL
             {
                 TransBody objBody = objTrans.BodyData[i];
                 bool bProduct = objBody.Sales != null && objBody.Sales.Product > 0;
-                if (!bProduct && (objBody.Code <= 0 || objBody.Book <= 0))
+                if (!bProduct && objBody.Code <= 0)
                 {
-                    return "Row " + (i + 1) + " needs an account on both sides";
+                    return "Row " + (i + 1) + " needs an account";
                 }
             }
             return null;
