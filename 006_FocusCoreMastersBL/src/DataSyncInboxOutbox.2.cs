@@ -11,6 +11,7 @@ using System.Linq;
 
 namespace Focus.CoreMasters.BL
 {
+    using Transactions = Focus.CoreMasters.DataStructs.Transactions;
     public partial class DataSyncInboxOutbox : IDataSyncInboxOutbox
     {
         /// <summary>

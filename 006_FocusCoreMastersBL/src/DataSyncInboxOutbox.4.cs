@@ -10,6 +10,7 @@ using Focus.DatabaseFactory;
 
 namespace Focus.CoreMasters.BL
 {
+    using Transactions = Focus.CoreMasters.DataStructs.Transactions;
     public partial class DataSyncInboxOutbox : IDataSyncInboxOutbox
     {
         //1.Send Transaction to Mapped company 

@@ -21,6 +21,7 @@ using Focus.CoreTransaction.DataStructs;
 
 namespace Focus.CoreMasters.BL
 {
+    using Transactions = Focus.CoreMasters.DataStructs.Transactions;
     public partial class DataSyncInboxOutbox : IDataSyncInboxOutbox
     {
         #region Private members

@@ -24,7 +24,6 @@ namespace Focus.CoreMasters.BL
         /// Bound on the first call that needs it and then kept for the life of the instance, so
         /// later calls reuse it whatever company id they pass.
         /// </summary>
-        Database m_db;
 
 
         /// <summary>
