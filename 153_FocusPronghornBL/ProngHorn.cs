@@ -25,7 +25,45 @@ namespace Focus.Pronghorn.BL
             return new InitFlags();
         }
 
+        public static InitFlags GetInitFlags(int iCompanyId)
+        {
+            return new InitFlags();
+        }
+
+        /// <summary>
+        /// Starts the server's caches for the company (the flags set to 2 are not kept).
+        /// </summary>
+        public static void InitializeSocket(int iCompanyId, InitFlags objFlags, ref bool bUpdatedToken, bool bForce = false)
+        {
+            throw NoServer();
+        }
+
+        public static void ReloadSettingsSocket(int iReloadType, int iCompanyId)
+        {
+            throw NoServer();
+        }
+
+        public static int GetPrefValueFromSocket(int iCategory, int iFieldId, int iCompanyId)
+        {
+            throw NoServer();
+        }
+
+        public static void SetPreferenceValueSocket(int iCategory, int iFieldId, int iValue, int iCompanyId)
+        {
+            throw NoServer();
+        }
+
         public static MasterDefRec LoadMasterDefSocket(int iMasterTypeId, int iCompanyId)
+        {
+            throw NoServer();
+        }
+
+        public static void DeleteMaster(int iMasterTypeId, int iMasterId, int iCompanyId)
+        {
+            throw NoServer();
+        }
+
+        public static int[] GetFilterFieldsForLink(int iLinkPathId, int iCompanyId)
         {
             throw NoServer();
         }
