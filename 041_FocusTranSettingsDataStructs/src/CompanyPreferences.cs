@@ -1,0 +1,22 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Focus.TranSettings.DataStructs
+{
+    /// <summary>
+    /// The company's preferences as Preference.LoadPreference reads and SavePreference writes them: the value and text settings grouped by category, and the external modules run on data import.
+    /// </summary>
+    [Serializable, DataContract]
+    public class CompanyPreferences
+    {
+        [DataMember]
+        public PreferenceData[] ArrPreferenceData { get; set; }
+        [DataMember]
+        public ExternalModules[] ArrExternalModules { get; set; }
+        /// <summary>
+        /// The user may open the preferences.
+        /// </summary>
+        [DataMember]
+        public bool IsAccessible { get; set; }
+    }
+}
