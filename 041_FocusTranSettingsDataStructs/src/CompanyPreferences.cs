@@ -4,7 +4,9 @@ using System.Runtime.Serialization;
 namespace Focus.TranSettings.DataStructs
 {
     /// <summary>
-    /// The company's preferences as Preference.LoadPreference reads and SavePreference writes them: the value and text settings grouped by category, and the external modules run on data import.
+    /// The company's preferences as Preference.LoadPreference reads and SavePreference writes them (and
+    /// as loaded at login, Application.Current.Properties["Preference"]): the value and text settings
+    /// grouped by category, and the external modules run on data import.
     /// </summary>
     [Serializable, DataContract]
     public class CompanyPreferences
