@@ -9,6 +9,17 @@ namespace Focus.Common.DataStructs
         CheckUserBussinessDayClosing,
         GetDayFLUser,
         GetUserLogedMachineName,
-        IsRestrictPosUserCount
+        IsRestrictPosUserCount,
+        DayInGetDetails,
+        DayInSave,
+        GetCardTransactionAmounts,
+        GetDayInDetailsForDayEnd,
+        GetDenominationDetails,
+        GetMovementsInCardWise,
+        GetOutletTotSalesAtEODReportValue,
+        GetTransactionAmounts,
+        GetVoidTransactions,
+        PostVoidTransaction,
+        SaveDayEndInfo
     }
 }

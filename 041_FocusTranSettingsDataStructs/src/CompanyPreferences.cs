@@ -1,12 +1,24 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace Focus.TranSettings.DataStructs
 {
     /// <summary>
-    /// The company's preferences as loaded at login (Application.Current.Properties["Preference"]).
+    /// The company's preferences as Preference.LoadPreference reads and SavePreference writes them (and
+    /// as loaded at login, Application.Current.Properties["Preference"]): the value and text settings
+    /// grouped by category, and the external modules run on data import.
     /// </summary>
-    [Serializable]
+    [Serializable, DataContract]
     public class CompanyPreferences
     {
+        [DataMember]
+        public PreferenceData[] ArrPreferenceData { get; set; }
+        [DataMember]
+        public ExternalModules[] ArrExternalModules { get; set; }
+        /// <summary>
+        /// The user may open the preferences.
+        /// </summary>
+        [DataMember]
+        public bool IsAccessible { get; set; }
     }
 }
