@@ -223,7 +223,8 @@ namespace FControls
         Progress,
         Reindex,
         DotandCircle,
-        WorkWithProgress
+        WorkWithProgress,
+        Busy
     }
 
     public enum LineType

@@ -10,7 +10,7 @@ using System.Windows.Data ;
 namespace FControls
 {
     [Serializable]
-    public class GlobalPref
+    public partial class GlobalPref
     {
         #region resource
 

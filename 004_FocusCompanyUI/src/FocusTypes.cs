@@ -20,6 +20,10 @@ namespace Focus.Company.UI
     public static class GeoTools
     {
         /// <summary>
+        /// The geo class of nations (Win32 GEOCLASS_NATION), for GetUserGeoID.
+        /// </summary>
+        public const int GEOCLASS_NATION = 16;
+        /// <summary>
         /// Win32 GetUserGeoID returns the user's geographic location ID for the given geo class.
         /// </summary>
         [System.Runtime.InteropServices.DllImport("kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Unicode, SetLastError = true)]

@@ -17,6 +17,7 @@ using Focus.Conn;
 using GlobalPref = Focus.Conn.GlobalPref;
 using Focus.Company.DataStructs;
 using Focus.Security.DataStructs;
+using Focus.Synchronization.DataStructs;
 
 using System.Data;
 using System.Xml.Serialization;

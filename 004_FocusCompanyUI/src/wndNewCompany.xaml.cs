@@ -13,6 +13,7 @@ using Focus.Company.DataStructs;
 using FControls;
 using System.ComponentModel;
 using Focus.Masters.DataStructs;
+using Focus.Masters.UI;
 using Focus.Conn;
 using GlobalPref = Focus.Conn.GlobalPref;
 using Microsoft.Win32;
@@ -110,7 +111,7 @@ namespace Focus.Company.UI
             // Only the create modes reset the global calendar, so LoadDefaultCurrency preselects
             // Gregorian.
             if (bCompanyType != 2)
-                Application.Current.Properties["CalendarType"] = Focus.Common.DataStructs.CalendarType.Gregorian;
+                Application.Current.Properties["CalendarType"] = global::Focus.Common.DataStructs.CalendarType.Gregorian;
 
             string strTitle = GlobalPref.GetResourceValueResx("ttlNewCompany");
             try
@@ -119,13 +120,13 @@ namespace Focus.Company.UI
             }
             catch (Exception e)
             {
-                Focus.Common.DataStructs.FConvert.LogFile("TargetError.txt", "ex.Message :" + e.Message);
-                Focus.Common.DataStructs.FConvert.LogFile("TargetError.txt", "ex.InnerException :" + e.InnerException.ToString());
-                Focus.Common.DataStructs.FConvert.LogFile("TargetError.txt", "ex.StackTrace :" + e.StackTrace.ToString());
-                Focus.Common.DataStructs.FConvert.LogFile("TargetError.txt", "ex.Source " + e.Source.ToString());
+                global::Focus.Common.DataStructs.FConvert.LogFile("TargetError.txt", "ex.Message :" + e.Message);
+                global::Focus.Common.DataStructs.FConvert.LogFile("TargetError.txt", "ex.InnerException :" + e.InnerException.ToString());
+                global::Focus.Common.DataStructs.FConvert.LogFile("TargetError.txt", "ex.StackTrace :" + e.StackTrace.ToString());
+                global::Focus.Common.DataStructs.FConvert.LogFile("TargetError.txt", "ex.Source " + e.Source.ToString());
             }
 
-            Focus.Common.DataStructs.FConvert.LogFile("TargetError.txt", "D.0.2");
+            global::Focus.Common.DataStructs.FConvert.LogFile("TargetError.txt", "D.0.2");
             if (bCompanyType == 2)
             {
                 cmbCalenderType.IsEnabled = false;
@@ -140,11 +141,11 @@ namespace Focus.Company.UI
             {
                 btnUpdateLanguage.Visibility = System.Windows.Visibility.Collapsed;
 
-                Focus.Common.DataStructs.FConvert.LogFile("TargetError.txt", "D.1" + bCompanyType.ToString());
+                global::Focus.Common.DataStructs.FConvert.LogFile("TargetError.txt", "D.1" + bCompanyType.ToString());
             }
-            Focus.Common.DataStructs.FConvert.LogFile("TargetError.txt", "D.2");
+            global::Focus.Common.DataStructs.FConvert.LogFile("TargetError.txt", "D.2");
             m_bCompanyType = bCompanyType;
-            Focus.Common.DataStructs.FConvert.LogFile("TargetError.txt", "D.3");
+            global::Focus.Common.DataStructs.FConvert.LogFile("TargetError.txt", "D.3");
         }
         #endregion
 
@@ -337,13 +338,13 @@ namespace Focus.Company.UI
 
             RestoredCode = strCompCode;
             objCompany.CompanyCode = strCompCode;
-            Focus.Common.DataStructs.FConvert.LogFile("CreateCompanyUsingTemplate.txt", "Company Code :" + strCompCode);
+            global::Focus.Common.DataStructs.FConvert.LogFile("CreateCompanyUsingTemplate.txt", "Company Code :" + strCompCode);
 
             try
             {
                 if (bWriteLog)
                     FConvert.LogFile("CreateCompanyUsingTemplate.txt", "ReIndexing Process start at :" + DateTime.Now.ToLongTimeString());
-                objOutput = Connection.CallServeRequest(ServiceType.DBMnt, DbMntMethods.CreateDBIndexes, (int)ApplicationMode.FullCompany, 0, Focus.Common.DataStructs.FConvert.CompanyIdFromCode(strCompCode));
+                objOutput = Connection.CallServeRequest(ServiceType.DBMnt, DbMntMethods.CreateDBIndexes, (int)ApplicationMode.FullCompany, 0, global::Focus.Common.DataStructs.FConvert.CompanyIdFromCode(strCompCode));
                 m_strErrorMsg = objOutput.Message;
 
                 if (m_strErrorMsg != null && m_strErrorMsg.Length > 0)
@@ -1005,7 +1006,7 @@ namespace Focus.Company.UI
         private void WorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             if (txtCompanyTemplate.Text.Trim().Length > 0)
-                new CompanyTemplate().ImportSettings(txtCompanyTemplate.Text.Trim(), iCompanyId, (Int32)GlobalPref.UserId, (Int32)GlobalPref.LanguageId, GlobalPref.POSServer, ExportSettingScreens.CompanyStructure, ref m_strErrorMsg);
+                new CompanyTemplate().ImportSettings(txtCompanyTemplate.Text.Trim(), iCompanyId, (Int32)GlobalPref.UserId, (Int32)GlobalPref.LanguageId, GlobalPref.POSServer, ExportSettingScreens.CompanyTemplate, ref m_strErrorMsg);
 
             grdMain.IsEnabled = true;
             tabNewCompany.Opacity = 1;
@@ -1241,10 +1242,10 @@ namespace Focus.Company.UI
             }
             IdNamePair[] arrCalenderType = new IdNamePair[]
             {
-                new IdNamePair(){ID = (int)Focus.Common.DataStructs.CalendarType.Gregorian, Name = GlobalPref.GetResourceValueResx("lblGregorean")},
-                new IdNamePair(){ID = (int)Focus.Common.DataStructs.CalendarType.Hijri, Name = GlobalPref.GetResourceValueResx("lblHijri")},
-                new IdNamePair(){ID = (int)Focus.Common.DataStructs.CalendarType.Shamsi, Name = GlobalPref.GetResourceValueResx("lblShamsi")},
-                new IdNamePair(){ID = (int)Focus.Common.DataStructs.CalendarType.Bikrami, Name = GlobalPref.GetResourceValueResx("lblBikram")}
+                new IdNamePair(){ID = (int)global::Focus.Common.DataStructs.CalendarType.Gregorian, Name = GlobalPref.GetResourceValueResx("lblGregorean")},
+                new IdNamePair(){ID = (int)global::Focus.Common.DataStructs.CalendarType.Hijri, Name = GlobalPref.GetResourceValueResx("lblHijri")},
+                new IdNamePair(){ID = (int)global::Focus.Common.DataStructs.CalendarType.Shamsi, Name = GlobalPref.GetResourceValueResx("lblShamsi")},
+                new IdNamePair(){ID = (int)global::Focus.Common.DataStructs.CalendarType.Bikrami, Name = GlobalPref.GetResourceValueResx("lblBikram")}
             };
             this.cmbCalenderType.ItemsSource = arrCalenderType;
             this.cmbCalenderType.DisplayMemberPath = "Name";
@@ -1256,7 +1257,7 @@ namespace Focus.Company.UI
             this.cmbCalenderType.SelectionChanged -= cmbCalenderType_SelectionChanged;
             // In create mode the constructor has already set CalendarType to Gregorian, so
             // Gregorian is preselected here.
-            this.cmbCalenderType.SelectedValue = Application.Current.Properties["CalendarType"] == null ? (int)Focus.Common.DataStructs.CalendarType.Gregorian : (int)(Focus.Common.DataStructs.CalendarType)Application.Current.Properties["CalendarType"];
+            this.cmbCalenderType.SelectedValue = Application.Current.Properties["CalendarType"] == null ? (int)global::Focus.Common.DataStructs.CalendarType.Gregorian : (int)(global::Focus.Common.DataStructs.CalendarType)Application.Current.Properties["CalendarType"];
             this.cmbCalenderType.SelectionChanged += cmbCalenderType_SelectionChanged;
         }
 

@@ -79,7 +79,7 @@ namespace Focus.Company.UI
                     FConvert.LogFile("TargetError.txt", "D");
                     wndNewCompany objNewCompany = new wndNewCompany(0);
                     FConvert.LogFile("TargetError.txt", "E");
-                    objNewCompany.OnLanguageChange += new LanguageChange(objwndNewCompany_OnLanguageChange);
+                    objNewCompany.OnLanguageChange += new wndNewCompany.LanguageChange(objwndNewCompany_OnLanguageChange);
                     FConvert.LogFile("TargetError.txt", "E.1");
                     objNewCompany.Width = this.Width;
                     objNewCompany.Height = this.Height;

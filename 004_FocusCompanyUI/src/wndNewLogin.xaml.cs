@@ -13,6 +13,7 @@ using Focus.Company.UI;
 using Focus.Company.DataStructs;
 using GlobalPref = Focus.Conn.GlobalPref;
 using Focus.Security.DataStructs;
+using Focus.Synchronization.DataStructs;
 using FControls;
 using Focus.Common;
 using Focus.Pos.BusinessObjects;

@@ -12,6 +12,12 @@ namespace Focus.Common.DataStructs
         [DataMember]
         public Date Expiry { get; set; }
 
+        /// <summary>
+        /// Whether the licence lets a company keep more than one language.
+        /// </summary>
+        [DataMember]
+        public bool IsMultiLingual { get; set; }
+
         [DataMember]
         public CDIDRights ModulesRights { get; set; }
     }

@@ -25,6 +25,11 @@ namespace Focus.Common.DataStructs
         None = Gregorian,
         Dynamic = Gregorian,
         Date = Gregorian,
-        Local = Gregorian
+        Local = Gregorian,
+        // The company window's names: the Bikram Sambat (BS) and Persian solar (Shamsi)
+        // calendars, and the Hijri calendar.
+        Bikrami = BS,
+        Shamsi = PERSIAN,
+        Hijri = UnSpecified + 1
     }
 }

@@ -11,5 +11,11 @@ namespace Focus.Common.DataStructs
 
         [DataMember]
         public string Message { get; set; }
+
+        /// <summary>
+        /// What the call reports besides its result (a flag, a count, or more values).
+        /// </summary>
+        [DataMember]
+        public object Status { get; set; }
     }
 }

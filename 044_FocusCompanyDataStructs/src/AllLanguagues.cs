@@ -20,5 +20,11 @@ namespace Focus.Company.DataStructs
 
         [DataMember]
         public string Caption { get; set; }
+
+        /// <summary>
+        /// The language's culture name ("en-US").
+        /// </summary>
+        [DataMember]
+        public string sLanguageCulture { get; set; }
     }
 }

@@ -169,7 +169,27 @@ namespace FControls
         private void ShowDate()
         {
             if (txtEdit != null)
+            {
                 txtEdit.Text = m_bBlank ? string.Empty : m_dtSelected.ToString(DisplayFormat(), CultureInfo.CurrentCulture);
+                txtEdit.ToolTip = m_bHijriDate && !m_bBlank ? HijriDate(m_dtSelected) : null;
+            }
+        }
+
+        private bool m_bHijriDate;
+
+        /// <summary>
+        /// Whether the date is also shown in the Hijri calendar (as the box's tooltip).
+        /// </summary>
+        public bool IsEnableHijriDate
+        {
+            get { return m_bHijriDate; }
+            set { m_bHijriDate = value; ShowDate(); }
+        }
+
+        private static string HijriDate(DateTime dtDate)
+        {
+            HijriCalendar objHijri = new HijriCalendar();
+            return string.Format("{0:00}/{1:00}/{2:0000}", objHijri.GetDayOfMonth(dtDate), objHijri.GetMonth(dtDate), objHijri.GetYear(dtDate));
         }
 
         private void txtEdit_KeyDown(object sender, KeyEventArgs e)

@@ -55,6 +55,7 @@ namespace Focus.Company.UI
         {
             InitializeComponent();
             Title = Convert.ToString(Application.Current.Properties["CompName"]);
+            Application.Current.Properties["StatusBar"] = ctlStatusBar;
             foreach (KeyValuePair<string, Func<FrameworkElement>> objScreen in m_lstScreens)
             {
                 MenuItem objItem = new MenuItem { Header = objScreen.Key };
