@@ -10,6 +10,7 @@ using System.Linq;
 
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
+using Focus.Common;
 using Focus.Common.DataStructs;
 using Focus.Security.DataStructs;
 using System.Data.SqlClient;

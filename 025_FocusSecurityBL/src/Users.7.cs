@@ -5,6 +5,7 @@ namespace Focus.Security.BL
     using System.Data.SqlClient;
     using System.Text;
 
+    using Focus.Common;
     using Focus.Common.DataStructs;
     using Focus.Security.DataStructs;
 
