@@ -15,6 +15,16 @@ namespace Focus.Common.DataStructs
         /// Not read yet: the company's calendar is looked up before it is used.
         /// </summary>
         UnSpecified,
-        GREGORIAN = Gregorian
+        // Other names the MRP code passes for the Gregorian calendar: FDateTime keeps the type
+        // and counts every date in the Gregorian calendar.
+        GREGORIAN = Gregorian,
+        GregorianCalendar = Gregorian,
+        Miladi = Gregorian,
+        Regular = Gregorian,
+        Mixed = Gregorian,
+        None = Gregorian,
+        Dynamic = Gregorian,
+        Date = Gregorian,
+        Local = Gregorian
     }
 }
