@@ -222,6 +222,7 @@ namespace FControls
         Circle,
         Progress,
         Reindex,
+        DotandCircle,
         WorkWithProgress
     }
 
