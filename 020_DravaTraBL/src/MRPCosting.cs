@@ -46,7 +46,7 @@ namespace DravaTra.BL
         /// <param name="db">Current Database Object</param>
         /// <param name="iJobOrderId">Job OrderId</param>
         /// <returns>Accumulated node cost of the job order</returns>
-        public double ProductCostingNew(CostingReceipt bd, bool bJobOrder, int iJobOrderId, ref Database db, ref DbTransaction Trans, System.Collections.ArrayList arrCost, bool PostReceiptWorkCenterwise, int iWorkcenterId, int iProcessId, ref string strCostIds, List<TotalPlannedDetailsAtThisLevel> lstAlreadyReceivedDetails, ref string strCapCostIds, List<DetailCosting> lstDetailCosting, int iCompanyId, bool bDetailCosting = false)
+        public double ProductCostingNew(Costing bd, bool bJobOrder, int iJobOrderId, ref Database db, ref DbTransaction Trans, System.Collections.ArrayList arrCost, bool PostReceiptWorkCenterwise, int iWorkcenterId, int iProcessId, ref string strCostIds, List<TotalPlannedDetailsAtThisLevel> lstAlreadyReceivedDetails, ref string strCapCostIds, List<DetailCosting> lstDetailCosting, int iCompanyId, bool bDetailCosting = false)
         {
             #region Variable Declarations
 
@@ -1770,7 +1770,7 @@ namespace DravaTra.BL
         /// and unit rate, limited to the process hierarchy of the receipt; then the issues for
         /// those nodes. Job orders read their issues from the batch issue table.
         /// </summary>
-        private string GetNodesQuery(CostingReceipt bd, int iJobOrderId, int iCompanyId)
+        private string GetNodesQuery(Costing bd, int iJobOrderId, int iCompanyId)
         {
             string bodyQuery = string.Empty;      // time consumed and qty in the processes to calculate the rate of labour type           
 

@@ -21,8 +21,6 @@ using Focus.CoreMasters.BL;
 using Focus.QC.DataStructs;
 using System.Data.OleDb;
 using Focus.Common.BL;
-using DravaTra.DataStructs.LooseData;
-using Focus.CoreTransaction.DataStructs.LooseData;
 using Focus.TranSettings.BL;
 #endregion
 

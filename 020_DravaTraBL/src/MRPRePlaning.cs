@@ -5,7 +5,6 @@ using System.Data.SqlClient;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;
 using System.Linq;
-using MRPCmn = DravaTra.DataStructs.MRP2Common;
 using Focus.MRP.DataStructs;
 using Focus.Transactions.BL;
 using DravaTra.DataStructs;

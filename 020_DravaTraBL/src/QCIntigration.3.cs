@@ -245,7 +245,7 @@ namespace DravaTra.BL
         ///  <param name="iCompanyId">CompanyId</param>
         ///  <param name="iMenuActions">MenuActions</param>
         /// <returns>User List(comma seperate). </returns>
-        public string GetUserAccessRightsForSampleCheck(MRPScreens objMRPScreens,int iCompanyId, int iMenuActions = (int)MRPMenuActions.View)
+        public string GetUserAccessRightsForSampleCheck(MRPScreens objMRPScreens,int iCompanyId, int iMenuActions = (int)Actions.VIEW)
         {
             ResourceAlerts objResAlerts = new ResourceAlerts();
             Database pDatabase = DatabaseWrapper.GetDatabase(iCompanyId);
