@@ -46,6 +46,7 @@ namespace Focus.Common.DataStructs
         UpdateCompanyLanguages,
         ValidateUserLogged,
         wsGetCloseCompanyDetails,
-        wsGetStockAccNonCloseTags
+        wsGetStockAccNonCloseTags,
+        UploadFileToServer
     }
 }

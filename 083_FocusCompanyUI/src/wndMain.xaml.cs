@@ -22,6 +22,10 @@ namespace Focus.Company.UI
         /// </summary>
         private static readonly List<KeyValuePair<string, Func<FrameworkElement>>> m_lstScreens = new List<KeyValuePair<string, Func<FrameworkElement>>>
         {
+            // 004_FocusCompanyUI: the open company's details (the company window in edit mode) and
+            // the server's database path; the other company windows open from the login window
+            new KeyValuePair<string, Func<FrameworkElement>>("Company Details", () => new wndNewCompany(2)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Database Path", () => new wndDbPath(string.Empty)),
             // 003_FocusCommonUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
             new KeyValuePair<string, Func<FrameworkElement>>("Rearrange Formula", () => new Focus.Common.UI.wndRearrangeFormula()),
