@@ -25,6 +25,10 @@ namespace Focus.Common.DataStructs
         None = Gregorian,
         Dynamic = Gregorian,
         Date = Gregorian,
-        Local = Gregorian
+        Local = Gregorian,
+        EN = Gregorian,
+        GregorianWithTime = Gregorian,
+        Persian = PERSIAN,
+        FarsiCalendar = PERSIAN
     }
 }

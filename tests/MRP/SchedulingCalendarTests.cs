@@ -15,9 +15,14 @@ namespace Focus.Tests.MRP
 
         static SchedulingCalendar Calendar(params DateTime[] holidays)
         {
+            return Calendar(9, 17, holidays);
+        }
+
+        static SchedulingCalendar Calendar(int iFromHour, int iToHour, params DateTime[] holidays)
+        {
             CalendarStaticMethods.m_lstAllShiftList.Clear();
-            for (byte day = 1; day <= 7; day++)   // 09:00-17:00 every day
-                CalendarStaticMethods.m_lstAllShiftList.Add(new AllShiftList { iCalId = Cal, iDay = day, iShiftId = 1, iFrom = 9 << 16, iTo = 17 << 16 });
+            for (byte day = 1; day <= 7; day++)   // one shift every day
+                CalendarStaticMethods.m_lstAllShiftList.Add(new AllShiftList { iCalId = Cal, iDay = day, iShiftId = 1, iFrom = iFromHour << 16, iTo = iToHour << 16 });
             CalendarStaticMethods.m_lstWorkCenterRestrictions.Clear();
             CalendarStaticMethods.m_lstWorkCenterRestrictions.Add(new WorkCenterRestrictions { iCalId = Cal + 1, iWorkCenterId = WorkCenter });
             CalendarStaticMethods.m_lstWorkWeekRestrictions.Clear();
@@ -50,6 +55,21 @@ namespace Focus.Tests.MRP
             FDateTime dtEnd = new FDateTime(new DateTime(2024, 1, 2, 12, 0, 0), CalendarType.Gregorian);
             bool bSameShift = false;
             Assert.Equal(new DateTime(2024, 1, 1, 10, 0, 0), Calendar().BackwardSchedule(WorkCenter, ref dtEnd, 10, Cal, ref bSameShift, 1).DateTime);
+        }
+
+        [Fact]
+        public void ForwardScheduleRunsThroughAnOvernightShift()
+        {
+            // 22:00-06:00: Monday 23:00 plus 4 h ends Tuesday 03:00 in the same shift.
+            Assert.Equal(new DateTime(2024, 1, 2, 3, 0, 0), Forward(Calendar(22, 6), new DateTime(2024, 1, 1, 23, 0, 0), 4));
+        }
+
+        [Fact]
+        public void AMaintenanceWindowInsideTheRunPushesItsEnd()
+        {
+            SchedulingCalendar cal = Calendar();
+            CalendarStaticMethods.m_lstBreakTimings.Add(new BreakTimings { iWorkcenterId = WorkCenter, dtStart = new DateTime(2024, 1, 1, 12, 0, 0), dtEnd = new DateTime(2024, 1, 1, 13, 0, 0) });
+            Assert.Equal(new DateTime(2024, 1, 1, 15, 0, 0), Forward(cal, new DateTime(2024, 1, 1, 10, 0, 0), 4));
         }
 
         [Fact]
