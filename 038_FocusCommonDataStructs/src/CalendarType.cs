@@ -29,6 +29,11 @@ namespace Focus.Common.DataStructs
         EN = Gregorian,
         GregorianWithTime = Gregorian,
         Persian = PERSIAN,
-        FarsiCalendar = PERSIAN
+        FarsiCalendar = PERSIAN,
+        // The company window's names: the Bikram Sambat (BS) and Persian solar (Shamsi)
+        // calendars, and the Hijri calendar.
+        Bikrami = BS,
+        Shamsi = PERSIAN,
+        Hijri = UnSpecified + 1
     }
 }
