@@ -12,9 +12,6 @@ using System.Transactions;
 using Newtonsoft.Json.Linq;
 using TelsaRix.Schema;
 using Focus.GSTN.API;
-using Focus.GSTN.API.Data;
-using Focus.GSTN.API.Auth;
-using Focus.GSTN.API.EWayBill;
 
 namespace DradeVel.BL
 {

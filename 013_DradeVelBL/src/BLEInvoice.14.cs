@@ -7,7 +7,6 @@ using System.Linq;
 using System.Text;
 using Newtonsoft.Json;
 using Focus.GSTN;
-using GSTN;
 using TelsaRix.Schema;
 using Focus.Transactions.BL;
 using System.Transactions;

@@ -2,7 +2,6 @@ using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
 using TelsaRix.Schema;
 using Focus.GSTN.API;
-using Focus.GSTN.API.EInvoice;
 using Focus.TranSettings.BL;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.BL;

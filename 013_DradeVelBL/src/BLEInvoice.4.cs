@@ -1,6 +1,5 @@
 using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
-using DradeVel.DataStructs.GSTNDataStructs;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Focus.GSTN.API.Models.EWayBill;
-using Focus.GSTN.API.APIHelper;
-using Focus.GSTN.API.GSTR2APIHelper;
 using Focus.GSTN.API;
 using Focus.GSTN.API.Clients;
 using System.Xml;

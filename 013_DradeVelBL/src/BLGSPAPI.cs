@@ -3,7 +3,6 @@ using SetLog = TelsaRix.Schema.SetLog;
 using DradeVel.DataStructs;
 using DradeVel.BL;
 using Focus.GSTN.API;
-using Focus.GSTN.API.DataStructs;
 using Focus.Common.DataStructs;
 using Focus.CoreMasters.BL;
 

@@ -1,6 +1,6 @@
 namespace DradeVel.BL
 {
-    using Common.DataStructs;
+    using Focus.Common.DataStructs;
     using Newtonsoft.Json;
     using DradeVel.DataStructs;
     using Focus.GSTN.API;

@@ -3,7 +3,7 @@ namespace DradeVel.BL
     using System;
     using System.Collections.Generic;
     using System.Data;
-    using Common.DataStructs;
+    using Focus.Common.DataStructs;
     using DradeVel.DataStructs;
     using Focus.TranSettings.BL;
     using System.Linq;

@@ -1,4 +1,5 @@
 using DradeVel.DataStructs;
+using TelsaRix.Schema.Models.GSTR2B;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,11 +1,9 @@
 using DradeVel.DataStructs;
-using Focus.GSTN.API.Daal;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.DatabaseFactory;
 using Focus.Common;
 using Focus.Common.BL;
 using Focus.CoreMasters;
-using Focus.GSTN.API.DataStructs.AuthAccess;
 using Focus.Transactions;
 using System.Web.Script.Serialization;
 using TelsaRix.Schema;

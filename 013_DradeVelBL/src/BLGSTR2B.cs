@@ -1,5 +1,6 @@
 using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
+using TelsaRix.Schema.Models.GSTR2B;
 using System;
 using System.Collections.Generic;
 using System.Data;

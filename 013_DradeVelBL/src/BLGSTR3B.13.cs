@@ -5,7 +5,6 @@ using System;
 using System.Data;
 using System.Linq;
 using System.Text;
-using static Focus.GSTN.API.GSTR3B;
 
 namespace DradeVel.BL
 {

@@ -13,8 +13,6 @@ using Focus.Transactions.DataStructs;
 using Focus.CoreMasters.BL;
 using Focus.TranSettings.BL;
 using System.Windows;
-using Focus.GSTN.API.GSTR3B;
-using Focus.GSTN.API.GSTR2A;
 using Focus.GSTN.API.Models;
 using Newtonsoft.Json;
 using System.Data.SqlClient;

@@ -10,7 +10,6 @@ using System.Windows;
 using System.Web.Script.Serialization;
 using System.Data.SqlClient;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using Focus.GSTN.API.Com;
 
 namespace DradeVel.BL
 {

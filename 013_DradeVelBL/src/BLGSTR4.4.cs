@@ -14,7 +14,6 @@ using System.Web.Script.Serialization;
 using System.Linq;
 using Focus.GSTN.API;
 using System.Data.SqlClient;
-using Focus.GSTN.API.Helper;
 using System.Data.Common;
 
 namespace DradeVel.BL

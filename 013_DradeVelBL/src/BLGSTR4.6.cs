@@ -18,7 +18,6 @@ using Focus.CoreMasters.DataStructs;
 using Focus.Transactions.DataStructs;
 using Focus.CoreMasters.BL;
 using System.Web.Script.Serialization;
-using Focus.Conn.Connection;
 using Newtonsoft.Json;
 using Focus.Masters;
 using Focus.Masters.DataStructs;

@@ -7,9 +7,9 @@ namespace DradeVel.BL
 {
     public partial class BLReturnsOnline
     {
-        public AlmenoDNADetails GetNotAvailableDatafromFY(int iCompId, bool bSubLedger, string sDNAVoucherNos, string sSEDates, GSTPreferences _Preferences, int iMultiEntityMasterId, string sMultiEntityGroupMasterIds, string sDate, InvoiceFilter Filter, string sCustFilterQry, ref string sLgoFile, int iEnableCrDrBodyFldsQuery, int iAggregateTurnover, bool bRecoClosedCompany = false)
+        public FocusDNADetails GetNotAvailableDatafromFY(int iCompId, bool bSubLedger, string sDNAVoucherNos, string sSEDates, GSTPreferences _Preferences, int iMultiEntityMasterId, string sMultiEntityGroupMasterIds, string sDate, InvoiceFilter Filter, string sCustFilterQry, ref string sLgoFile, int iEnableCrDrBodyFldsQuery, int iAggregateTurnover, bool bRecoClosedCompany = false)
         {
-            AlmenoDNADetails oDNADetails = new AlmenoDNADetails();
+            FocusDNADetails oDNADetails = new FocusDNADetails();
             try
             {
                 string dberrorMessage = "";

@@ -13,7 +13,6 @@ using System.Transactions;
 using Focus.Transactions.DataStructs;
 using Focus.Transactions.BL;
 using System.Web;
-using Focus.GSTN.API.DataStructs;
 using Focus.GSTN.API;
 using Newtonsoft.Json.Linq;
 using Focus.CoreMasters.BL;

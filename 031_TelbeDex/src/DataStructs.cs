@@ -237,7 +237,7 @@ namespace TelbeDex
     /// <summary>
     /// State is an int code here. clsMastersData keeps state as a string.
     /// </summary>
-    public class MAccount
+    public partial class MAccount
     {
         public string Name { get; set; }
         public string Code { get; set; }

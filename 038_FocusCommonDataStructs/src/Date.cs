@@ -86,6 +86,27 @@ namespace Focus.Common.DataStructs
             return (int)(dtTo.IntToDate(dtTo.m_iValue) - dtFrom.IntToDate(dtFrom.m_iValue)).TotalDays;
         }
 
+        /// <summary>
+        /// The year, month and day parts of the packed int.
+        /// </summary>
+        public int Year
+        {
+            get { return m_iValue >> 16; }
+        }
+
+        public int Month
+        {
+            get { return (m_iValue >> 8) & 0xff; }
+        }
+
+        /// <summary>
+        /// A packed int as a date (the calendar type left as it is by default).
+        /// </summary>
+        public static implicit operator Date(int iDate)
+        {
+            return new Date { m_iValue = iDate };
+        }
+
         public static explicit operator int(Date dtDate)
         {
             return dtDate.m_iValue;

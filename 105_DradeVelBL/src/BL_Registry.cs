@@ -39,6 +39,31 @@ namespace DradeVel.BL
         }
 
         /// <summary>
+        /// As GetData, with the query's values as parameters (@name, value pairs).
+        /// </summary>
+        public DataSet GetData(string strSQL, ref string strError, int iCompId, params object[] arrNameValues)
+        {
+            try
+            {
+                Database db = GetDatabase(iCompId);
+                using (System.Data.Common.DbCommand cmd = db.GetSqlStringCommand(strSQL))
+                {
+                    for (int i = 0; i + 1 < arrNameValues.Length; i += 2)
+                    {
+                        db.AddInParameter(cmd, (string)arrNameValues[i], arrNameValues[i + 1] is int ? DbType.Int32 : DbType.String, arrNameValues[i + 1]);
+                    }
+                    return db.ExecuteDataSet(cmd);
+                }
+            }
+            catch (Exception ex)
+            {
+                strError = ex.Message;
+                FConvert.LogFile("Almeno8GSTBL.log", DateTime.Now.ToString() + " [BL_Registry] GetData : " + ex.Message);
+                return null;
+            }
+        }
+
+        /// <summary>
         /// As GetData, for the long report queries: the command has no time limit.
         /// </summary>
         public DataSet GetBulkData(string strSQL, ref string strError, int iCompId)

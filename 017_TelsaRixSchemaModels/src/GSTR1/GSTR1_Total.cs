@@ -50,7 +50,7 @@ namespace TelsaRix.Schema.Models.GSTR1
 
         [Required]
         [Display(Name = "version")]
-        [MaxLength(5)]
+        [MaxLength(10)]
         public string version { get; set; }
 
         public List<B2B_Outward> b2b { get; set; }

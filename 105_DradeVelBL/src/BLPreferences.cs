@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using DradeVel.DataStructs;
+using Focus.Common.DataStructs;
+
+namespace DradeVel.BL
+{
+    /// <summary>
+    /// The members of BLPreferences that its callers use and no piece of 013 holds.
+    /// </summary>
+    public partial class BLPreferences
+    {
+        /// <summary>
+        /// The company's GST preferences for the year (cGST_Preferences). A company whose
+        /// preferences were never saved gets an empty one (iCDId 0); a failed query gives null
+        /// with the reason in strError.
+        /// </summary>
+        public GSTPreferences GetPreferencesDetails(int iCompId, int iYearId, ref string strError)
+        {
+            try
+            {
+                DataSet ds = new BL_Registry().GetData("select * from cGST_Preferences where iCompanyId = @iCompanyId and iYearId = @iYearId", ref strError, iCompId,
+                    "@iCompanyId", iCompId, "@iYearId", iYearId);
+                if (ds == null)
+                {
+                    return null;
+                }
+                List<GSTPreferences> lstPref = new BL_General().ConvertToList<GSTPreferences>(ds);
+                return lstPref.Count > 0 ? lstPref[0] : new GSTPreferences();
+            }
+            catch (Exception ex)
+            {
+                FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetPreferencesDetails : " + ex.Message);
+                strError = ex.Message;
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The company's e-invoice settings (cGST_EInvoice). Without e-invoicing set up the
+        /// settings are empty (iEInvoiceId 0); a failed query gives null with the reason in
+        /// strError.
+        /// </summary>
+        public GSTEInvoice GetEInvoiceDetails(int iCompId, ref string strError)
+        {
+            try
+            {
+                DataSet ds = new BL_Registry().GetData("select top 1 * from cGST_EInvoice order by iEInvoiceId", ref strError, iCompId);
+                if (ds == null)
+                {
+                    return null;
+                }
+                List<GSTEInvoice> lstEInvoice = new BL_General().ConvertToList<GSTEInvoice>(ds);
+                return lstEInvoice.Count > 0 ? lstEInvoice[0] : new GSTEInvoice();
+            }
+            catch (Exception ex)
+            {
+                FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetEInvoiceDetails : " + ex.Message);
+                strError = ex.Message;
+                return null;
+            }
+        }
+    }
+}
