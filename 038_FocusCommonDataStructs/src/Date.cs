@@ -68,6 +68,14 @@ namespace Focus.Common.DataStructs
             return new Date(DateToInt(dtDate), m_eCalType);
         }
 
+        /// <summary>
+        /// The date's moment moved by a time of day.
+        /// </summary>
+        public DateTime Add(TimeSpan tsTime)
+        {
+            return IntToDate(m_iValue).Add(tsTime);
+        }
+
         public DateTime IntToDate(int iDate)
         {
             return new DateTime(iDate >> 16, (iDate >> 8) & 0xFF, iDate & 0xFF);
@@ -105,6 +113,11 @@ namespace Focus.Common.DataStructs
         public static implicit operator Date(int iDate)
         {
             return new Date { m_iValue = iDate };
+        }
+
+        public static implicit operator Date(DateTime dtDate)
+        {
+            return new Date(DateToInt(dtDate), CalendarType.Gregorian);
         }
 
         public static explicit operator int(Date dtDate)

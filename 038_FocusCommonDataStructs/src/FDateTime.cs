@@ -57,6 +57,34 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// The moment the value stands for.
+        /// </summary>
+        public DateTime DateTime
+        {
+            get { return IntToDateTime(m_lValue); }
+        }
+
+        public int Hour
+        {
+            get { return (int)(m_lValue >> 16) & 0xFF; }
+        }
+
+        public int Minutes
+        {
+            get { return (int)(m_lValue >> 8) & 0xFF; }
+        }
+
+        public int Seconds
+        {
+            get { return (int)m_lValue & 0xFF; }
+        }
+
+        public static explicit operator long(FDateTime fdtValue)
+        {
+            return fdtValue.m_lValue;
+        }
+
+        /// <summary>
         /// Now as a stored date-time: today's date (Date) in the high 32 bits, the time of day
         /// (Time) in the low ones.
         /// </summary>
@@ -80,6 +108,14 @@ namespace Focus.Common.DataStructs
         {
             int iTime = (int)(lValue & 0xFFFFFFFF);
             return new Date().IntToDate((int)(lValue >> 32)).Add(new TimeSpan(iTime >> 16, (iTime >> 8) & 0xFF, iTime & 0xFF));
+        }
+
+        /// <summary>
+        /// The moment the given hours, minutes and seconds later, in the same calendar.
+        /// </summary>
+        public FDateTime Add(int iHours, int iMinutes, int iSeconds)
+        {
+            return new FDateTime(IntToDateTime(m_lValue).Add(new TimeSpan(iHours, iMinutes, iSeconds)), m_eCalType);
         }
 
         public override string ToString()
