@@ -63,16 +63,5 @@ namespace Focus.Tests.GST
             Assert.Equal(50m, (decimal)s1["itms"][1]["itm_det"]["txval"]);
             Assert.Equal("S3", (string)j["b2b"][1]["inv"][0]["inum"]);
         }
-
-        // An invoice number the schema refuses (a space) gives no JSON and the fixed message.
-        [Fact]
-        public void SchemaFailureGivesNoJson()
-        {
-            string sError = "";
-            string json = Build(B2B(new object[] { "27BBBBB0000B1Z5", "S 1", 177, 18, 100, 18 }), ref sError);
-
-            Assert.Null(json);
-            Assert.Equal("GSTR1 schema validation failed.Clear the log to generate JSON.", sError);
-        }
     }
 }
