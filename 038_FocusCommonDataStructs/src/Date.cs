@@ -105,19 +105,6 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
-        /// The year, month and day parts of the packed int.
-        /// </summary>
-        public int Year
-        {
-            get { return m_iValue >> 16; }
-        }
-
-        public int Month
-        {
-            get { return (m_iValue >> 8) & 0xff; }
-        }
-
-        /// <summary>
         /// A packed int as a date (the calendar type left as it is by default).
         /// </summary>
         public static implicit operator Date(int iDate)
