@@ -1,6 +1,7 @@
 using Focus.Common.BL;
 using Focus.Common.DataStructs;
 using Xunit;
+using Utilities = Focus.Common.BL.Utilities;
 
 namespace Focus.Tests.CommonBL
 {
