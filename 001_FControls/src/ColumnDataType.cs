@@ -18,6 +18,7 @@ namespace FControls
 		DateTime,
 		Long,
 		// the name other screens give the same type
-		CheckBox = Boolean
+		CheckBox = Boolean,
+		Text = String
 	}
 }

@@ -24,6 +24,7 @@ namespace FControls
 		Numeric = FTextBox,
 		NumericTextBox = FTextBox,
 		MasterCombo = OptionControl,
-		AutoComplete = OptionControl
+		AutoComplete = OptionControl,
+		ComboBox = Combobox
 	}
 }

@@ -5,6 +5,7 @@ namespace Focus.Common.DataStructs
     /// </summary>
     public enum CompanyMethods
     {
-        CompanyDbPath
+        CompanyDbPath,
+        RePublishShortLedgers
     }
 }

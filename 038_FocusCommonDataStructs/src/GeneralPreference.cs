@@ -21,5 +21,14 @@ namespace Focus.Common.DataStructs
         /// </summary>
         [DataMember]
         public bool IsShowStatusMessageInAlert { get; set; }
+
+        /// <summary>
+        /// The master type of the tag departments are kept in (the fixed-asset tag), and its name.
+        /// </summary>
+        [DataMember]
+        public int FATag { get; set; }
+
+        [DataMember]
+        public string FATagName { get; set; }
     }
 }

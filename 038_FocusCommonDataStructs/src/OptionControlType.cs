@@ -46,6 +46,8 @@ namespace Focus.Common.DataStructs
         Location,
         Regional,
         POST,
-        DataView
+        DataView,
+        Optional,
+        MasterTable
     }
 }

@@ -5,6 +5,8 @@ namespace Focus.TranSettings.DataStructs
         DisplayDate,
         General_Com_Outlook,
         ReportDesigns_Common,
-        MRP_TransactionDefaults
+        MRP_TransactionDefaults,
+        General,
+        TranVouchers
     }
 }

@@ -13,8 +13,8 @@ namespace Focus.CoreTransaction.DataStructs
         public string CardType { get; set; }
         public string CardName { get; set; }
         public decimal CardAmount { get; set; }
-        public decimal? Amount { get; set; }
-        public decimal? DiffAmount { get; set; }
+        public decimal Amount { get; set; }
+        public decimal DiffAmount { get; set; }
         public int BankAccId { get; set; }
         public int EodDiffAccId { get; set; }
     }

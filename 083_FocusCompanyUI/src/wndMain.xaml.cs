@@ -44,6 +44,8 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Voucher Columns", () => new Focus.Transactions.UI.wndVoucherCustomizeColumnNOTINUSE()),
             new KeyValuePair<string, Func<FrameworkElement>>("Voucher Import", () => new Focus.Transactions.UI.wndVoucherImport()),
             new KeyValuePair<string, Func<FrameworkElement>>("Voucher Views", () => new Focus.Transactions.UI.wndVoucherViews()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Transfer Balances to P&L", () => new Focus.Transactions.UI.VoucherPopups.wndTransferBalToPnL()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Department Appropriation", () => new Focus.Transactions.UI.VoucherPopups.wndAppropriateDept()),
             // 010_FocusCoreTransactionUI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),
             new KeyValuePair<string, Func<FrameworkElement>>("Day In", () => new Focus.CoreTransaction.UI.wndDayIn()),

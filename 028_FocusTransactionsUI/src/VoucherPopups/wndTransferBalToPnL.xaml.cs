@@ -29,7 +29,7 @@ namespace Focus.Transactions.UI.VoucherPopups
         /// </summary>
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
-            Output lOutput = Connection.CallServeRequest(ServiceType.TransactionService,
+            Output lOutput = Connection.CallServeRequest(ServiceType.Transaction,
                        new object[] { TransMethods.TransferBal2PL, this.lFAMaster.ToArray(),
                                         dtClosingDate.Date,
                                         optDocType.SelectedID,
@@ -93,7 +93,7 @@ namespace Focus.Transactions.UI.VoucherPopups
             int lReturn = CurrentData.Get().GetPreferenceValue(PreferenceCategories.General, 1);
             int lPnLId = CurrentData.Get().GetPreferenceValue(PreferenceCategories.General, 0);
 
-            var lFA = ((IdNamePair[])Connection.CallServeRequest(ServiceType.MasterService,
+            var lFA = ((IdNamePair[])Connection.CallServeRequest(ServiceType.Master,
                                 new object[] { CompanyMethods.RePublishShortLedgers, CurrentData.Get().CompanyId, 
                 lPnLId, lReturn, CurrentData.Get().LanguageId }).ReturnData).Where(p => Convert.ToString(p.Tag) == "1").ToArray();
 
