@@ -6,6 +6,7 @@ namespace Focus.TranSettings.DataStructs
         General_Com_Outlook,
         ReportDesigns_Common,
         MRP_TransactionDefaults,
+        MobilePOS,
         General,
         TranVouchers
     }
