@@ -35,14 +35,14 @@ namespace Focus.Tests.CommonBL
         [Fact]
         public void MasterTreeJoinsGoBeforeTheWhereClause()
         {
-            string strQuery = new Utilities().AddJoins("select a.sName from vmCore_Product a where a.iStatus = 0", "vmCore_Product", 75);
+            string strQuery = new Focus.Common.BL.Utilities().AddJoins("select a.sName from vmCore_Product a where a.iStatus = 0", "vmCore_Product", 75);
             Assert.Matches(@"^select a\.sName from vmCore_Product a left join mCore_ProductTreeDetails l1 on a\.iParentId = l1\.iMasterId(?s:.*)left join mCore_ProductTreeDetails l6 on l5\.iParentId = l6\.iMasterId and l6\.iTreeId = 0\s*where a\.iStatus = 0$", strQuery);
         }
 
         [Fact]
         public void FavouritesWithoutUserOrVoucherTypeAreRefused()
         {
-            Utilities objUtilities = new Utilities();
+            Focus.Common.BL.Utilities objUtilities = new Focus.Common.BL.Utilities();
             Assert.Equal("Invalid input data", objUtilities.SaveUserFavorite(new UserVoucherFavorite { UserId = 1 }, UserFavoriteType.View, 75));
             Assert.Equal("Invalid input data", objUtilities.UpdateUserFavorite(new UserVoucherFavorite { VoucherType = 5 }, 75));
         }
@@ -51,7 +51,7 @@ namespace Focus.Tests.CommonBL
         public void CompanyListIsEmptyWithTheReasonWhenTheServerCannotBeReached()
         {
             string strError = null;
-            Assert.Empty(new Utilities().GetCompanyIdList(ref strError));
+            Assert.Empty(new Focus.Common.BL.Utilities().GetCompanyIdList(ref strError));
             Assert.False(string.IsNullOrEmpty(strError));
         }
     }
