@@ -14,6 +14,7 @@ using Focus.CoreMasters.DataStructs;
 using Focus.Pos.BusinessObjects;
 using Focus.CoreTransaction.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
+using Focus.Synchronization.DataStructs;
 using GridHeaderDetails = Focus.Transactions.DataStructs.GridHeaderDetails;
 using Focus.QC.DataStructs;
 

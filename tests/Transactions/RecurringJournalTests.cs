@@ -57,6 +57,17 @@ namespace Focus.Tests.Transactions
         }
 
         [Fact]
+        public void SavedFilterFileReadsBackAndAMissingOneGivesTheError()
+        {
+            var objSync = new Focus.Synchronization.DataStructs.SyncCommon();
+            string strPath = System.IO.Path.GetTempFileName(), strError = "";
+            Assert.True(objSync.WriteToXML(new IdNamePair(7, "Bank"), strPath, ref strError));
+            Assert.Equal("Bank", objSync.XMLDeserializer<IdNamePair>(strPath, ref strError).Name);
+            Assert.Null(objSync.XMLDeserializer<IdNamePair>(strPath + ".none", ref strError));
+            Assert.NotEmpty(strError);
+        }
+
+        [Fact]
         public void NextVoucherNumberFollowsTheSeriesStem()
         {
             var objSeries = new Focus.TranSettings.DataStructs.SeriesValues { TagValues = new[] { new IdNamePair(0, "RCM-M-"), new IdNamePair(7, "3") } };
