@@ -6,6 +6,8 @@ namespace Focus.TranSettings.DataStructs
         General_Com_Outlook,
         ReportDesigns_Common,
         MRP_TransactionDefaults,
-        MobilePOS
+        MobilePOS,
+        General,
+        TranVouchers
     }
 }
