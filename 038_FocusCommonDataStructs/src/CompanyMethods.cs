@@ -47,6 +47,7 @@ namespace Focus.Common.DataStructs
         ValidateUserLogged,
         wsGetCloseCompanyDetails,
         wsGetStockAccNonCloseTags,
+        RePublishShortLedgers,
         UploadFileToServer
     }
 }
