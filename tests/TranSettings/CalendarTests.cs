@@ -52,5 +52,22 @@ namespace Focus.Tests.TranSettings
             Assert.Equal(new[] { "25/12/2026", "25/12/2027", "25/12/2028" },
                 Walk("EndTypeIsEndBy", objRule, D(2026, 1, 1), D(2028, 12, 31)));
         }
+
+        [Fact]
+        public void NthAndLastWeekdayRulesLandOnThatWeekday()
+        {
+            // First Thursday (4) of every month; January 2026 starts on a Thursday.
+            var objMonthly = new CalendarTaskSchedule { RecurrenceType = 2, FrequencyMode = true, SelectionType = 1, DayofTheMonth = 4, MonthEvery = 1, RecurenceEndValue = D(2026, 12, 31) };
+            Assert.Equal(new[] { "01/01/2026", "05/02/2026", "05/03/2026" },
+                Walk("EndTypeIsEndBy", objMonthly, D(2025, 12, 15), D(2026, 3, 31)));
+            // Fourth Thursday of November, yearly.
+            var objYearlyNth = new CalendarTaskSchedule { RecurrenceType = 3, FrequencyMode = true, SelectionType = 4, DayofTheMonth = 4, MonthoftheYear = 11, RecurenceEndValue = D(2030, 12, 31) };
+            Assert.Equal(new[] { "26/11/2026", "25/11/2027", "23/11/2028" },
+                Walk("EndTypeIsEndBy", objYearlyNth, D(2026, 1, 1), D(2028, 12, 31)));
+            // Last Monday (1) of May, yearly.
+            var objYearlyLast = new CalendarTaskSchedule { RecurrenceType = 3, FrequencyMode = true, SelectionType = 5, DayofTheMonth = 1, MonthoftheYear = 5, RecurenceEndValue = D(2030, 12, 31) };
+            Assert.Equal(new[] { "25/05/2026", "31/05/2027", "29/05/2028" },
+                Walk("EndTypeIsEndBy", objYearlyLast, D(2026, 1, 1), D(2028, 12, 31)));
+        }
     }
 }

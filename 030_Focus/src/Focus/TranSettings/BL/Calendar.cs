@@ -1058,11 +1058,11 @@ namespace Focus.TranSettings.BL
                             if (RecurrenceType.SelectionType <= 4)
                             {
                                 dtNextDate = dtNextDate.AddDays(1);
-                                if (GetWeekOfMonth(dtNextDate) > RecurrenceType.SelectionType)
+                                if (dtNextDate.Day > 1 + ((RecurrenceType.DayofTheMonth - (int)new DateTime(dtNextDate.Year, dtNextDate.Month, 1).DayOfWeek + 7) % 7) + (RecurrenceType.SelectionType - 1) * 7)
                                 {
                                     if (dtNextDate.Month != 12)
                                     {
-                                        dtNextDate = new DateTime(dtNextDate.Year, dtNextDate.AddMonths(RecurrenceType.MonthEvery).Month, 1);
+                                        dtNextDate = new DateTime(dtNextDate.Year, dtNextDate.Month, 1).AddMonths(RecurrenceType.MonthEvery);
                                     }
                                     else
                                     {
@@ -1073,15 +1073,16 @@ namespace Focus.TranSettings.BL
                                 {
                                     dtNextDate = new DateTime(dtNextDate.Year, dtNextDate.Month, 1);
                                 }
+                                dtNextDate = dtNextDate.AddDays(-1);
                                 int iWeekDay = (int)dtNextDate.DayOfWeek;
                                 while (RecurrenceType.DayofTheMonth != iWeekDay)
                                 {
                                     dtNextDate = dtNextDate.AddDays(-1);
                                     iWeekDay = (int)dtNextDate.DayOfWeek;
                                 }
-                                // The date is set back to the matching weekday on or before the
-                                // first of the month. Adding SelectionType weeks then lands on the
-                                // nth such weekday.
+                                // The date is set back to the matching weekday before the first of
+                                // the month. Adding SelectionType weeks then lands on the nth such
+                                // weekday.
                                 double iWeekNameDays = RecurrenceType.SelectionType * 7d;
                                 Temp = dtNextDate.AddDays(iWeekNameDays);
                             }
@@ -1089,13 +1090,13 @@ namespace Focus.TranSettings.BL
                             {
                                 DateTime _temp = new DateTime(dtNextDate.Year, dtNextDate.Month, DateTime.DaysInMonth(dtNextDate.Year, dtNextDate.Month));
                                 int iCurDayOfWeek = (int)_temp.DayOfWeek;                         
-                                int iNoOfDaystoSub = 7 - (RecurrenceType.DayofTheMonth - 1) + iCurDayOfWeek;
+                                int iNoOfDaystoSub = (iCurDayOfWeek - RecurrenceType.DayofTheMonth + 7) % 7;
                                 Temp = _temp.AddDays(-iNoOfDaystoSub);
-                                if (_temp < dtNextDate)
+                                if (Temp <= dtNextDate)
                                 {
-                                    _temp = new DateTime(dtNextDate.Year, Temp.AddMonths(RecurrenceType.MonthEvery).Month, DateTime.DaysInMonth(Temp.AddMonths(RecurrenceType.MonthEvery).Year, Temp.AddMonths(RecurrenceType.MonthEvery).Month));
+                                    _temp = new DateTime(Temp.AddMonths(RecurrenceType.MonthEvery).Year, Temp.AddMonths(RecurrenceType.MonthEvery).Month, DateTime.DaysInMonth(Temp.AddMonths(RecurrenceType.MonthEvery).Year, Temp.AddMonths(RecurrenceType.MonthEvery).Month));
                                     iCurDayOfWeek = (int)_temp.DayOfWeek;                                    
-                                    iNoOfDaystoSub = 7 - RecurrenceType.DayofTheMonth + iCurDayOfWeek;
+                                    iNoOfDaystoSub = (iCurDayOfWeek - RecurrenceType.DayofTheMonth + 7) % 7;
                                     Temp = _temp.AddDays(-iNoOfDaystoSub);
                                 }
                             }
@@ -1147,36 +1148,29 @@ namespace Focus.TranSettings.BL
                         {
                             if (RecurrenceType.SelectionType <= 4)
                             {
-                                DateTime _temp;
-                                if (GetWeekOfMonth(dtNextDate) >= RecurrenceType.SelectionType)
-                                {
-                                    _temp = new DateTime(dtNextDate.Year, RecurrenceType.MonthoftheYear, 1);
-                                }
-                                else
-                                {
-                                    _temp = new DateTime(dtNextDate.Year, dtNextDate.Month, 1);
-                                }
+                                DateTime _temp = new DateTime(dtNextDate.Year, RecurrenceType.MonthoftheYear, 1);
                                 int iWeekDayFirstDay = (int)_temp.DayOfWeek;
-                                int iNameOfDay = RecurrenceType.SelectionType * 7 - RecurrenceType.DayofTheMonth + iWeekDayFirstDay;
+                                int iNameOfDay = (RecurrenceType.DayofTheMonth - iWeekDayFirstDay + 7) % 7 + (RecurrenceType.SelectionType - 1) * 7;
                                 Temp = _temp.AddDays(iNameOfDay);
-                                if(dtNextDate<Temp)
-                                    Temp = Temp.AddYears(1);
+                                if (Temp <= dtNextDate)
+                                {
+                                    _temp = _temp.AddYears(1);
+                                    Temp = _temp.AddDays((RecurrenceType.DayofTheMonth - (int)_temp.DayOfWeek + 7) % 7 + (RecurrenceType.SelectionType - 1) * 7);
+                                }
                             }
                             else
                             {
-                                DateTime _temp = new DateTime(dtNextDate.Year, dtNextDate.Month, DateTime.DaysInMonth(dtNextDate.Year, dtNextDate.Month));
+                                DateTime _temp = new DateTime(dtNextDate.Year, RecurrenceType.MonthoftheYear, DateTime.DaysInMonth(dtNextDate.Year, RecurrenceType.MonthoftheYear));
                                 int iCurDayOfWeek = (int)_temp.DayOfWeek;
-                                int iNoOfDaystoSub = 7 - (RecurrenceType.DayofTheMonth - 1) + iCurDayOfWeek;
+                                int iNoOfDaystoSub = (iCurDayOfWeek - RecurrenceType.DayofTheMonth + 7) % 7;
                                 Temp = _temp.AddDays(-iNoOfDaystoSub);
-                                if (_temp < dtNextDate)
+                                if (Temp <= dtNextDate)
                                 {
-                                    _temp = new DateTime(dtNextDate.Year, Temp.AddMonths(RecurrenceType.MonthEvery).Month, DateTime.DaysInMonth(dtNextDate.AddMonths(RecurrenceType.MonthEvery).Year, dtNextDate.AddMonths(RecurrenceType.MonthEvery).Month));
+                                    _temp = new DateTime(dtNextDate.Year + 1, RecurrenceType.MonthoftheYear, DateTime.DaysInMonth(dtNextDate.Year + 1, RecurrenceType.MonthoftheYear));
                                     iCurDayOfWeek = (int)_temp.DayOfWeek;
-                                    iNoOfDaystoSub = 7 - RecurrenceType.DayofTheMonth + iCurDayOfWeek;
+                                    iNoOfDaystoSub = (iCurDayOfWeek - RecurrenceType.DayofTheMonth + 7) % 7;
                                     Temp = _temp.AddDays(-iNoOfDaystoSub);
                                 }
-                                if (dtNextDate < Temp)
-                                    Temp = Temp.AddYears(1);
                             }
 
                         }
