@@ -1,5 +1,6 @@
 using Focus.Common.BL;
 using Focus.Common.DataStructs;
+using Utilities = Focus.Common.BL.Utilities;
 using Xunit;
 
 namespace Focus.Tests.CommonBL
