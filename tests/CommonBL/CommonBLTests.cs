@@ -1,6 +1,5 @@
 using Focus.Common.BL;
 using Focus.Common.DataStructs;
-using Utilities = Focus.Common.BL.Utilities;
 using Xunit;
 
 namespace Focus.Tests.CommonBL
