@@ -104,6 +104,14 @@ namespace Focus.Common.DataStructs
             return (int)(dtTo.IntToDate(dtTo.m_iValue) - dtFrom.IntToDate(dtFrom.m_iValue)).TotalDays;
         }
 
+        /// <summary>
+        /// A packed int as a date (the calendar type left as it is by default).
+        /// </summary>
+        public static implicit operator Date(int iDate)
+        {
+            return new Date { m_iValue = iDate };
+        }
+
         public static implicit operator Date(DateTime dtDate)
         {
             return new Date(DateToInt(dtDate), CalendarType.Gregorian);
