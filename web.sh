@@ -3,7 +3,7 @@
 # with Mono's FastCGI server behind nginx, both on 127.0.0.1.
 #   ./web.sh start   build the site into $SITE and start both (nginx on 127.0.0.1:$PORT)
 #   ./web.sh stop    stop the two servers that start began
-#   ./web.sh check   start, request a GST controller action, stop; fails unless the action answered
+#   ./web.sh check   start, request GST controller actions, stop; fails unless the actions answered
 set -eu
 cd "$(dirname "$0")"
 ROOT=$(pwd)
@@ -46,10 +46,10 @@ stop() {
   rm -f "$RUN/nginx.pid" "$RUN/fastcgi.pid"
 }
 
-# Requests one URL (bounded) and checks that the answer holds the given text.
+# Requests one URL (bounded; POSTs the form data when given) and checks that the answer holds the given text.
 expect() {
   local body
-  body=$(curl -s --max-time 60 "http://127.0.0.1:$PORT$1" || true)
+  body=$(curl -s --max-time 120 ${3:+-d "$3"} "http://127.0.0.1:$PORT$1" || true)
   if printf '%s' "$body" | grep -qF "$2"; then echo "ok: $1"; else echo "FAILED: $1"; printf '%s\n' "$body" | head -20; return 1; fi
 }
 
@@ -59,6 +59,10 @@ check() {
   # GSTTriggersController.ReverseChargeExceed (032) returns its view; the part ships no views, so
   # MVC answers that the view the action asked for was not found.
   expect /GSTTriggers/ReverseChargeExceed "~/Views/GSTTriggers/ReverseChargeExceed.cshtml"
+  # GSTController.GetMonthOrQuarter (032, POST only) lists the GSTR-2B return months through DradeVel.BL's
+  # BL_General.BindGSTR2BMonth; with no SQL Server the company's GST preferences are not found (the BL
+  # logs the error), so the list starts at the first month, August 2021.
+  expect /GST/GetMonthOrQuarter '"Name":"August 2021"' 'iCompId=1&value=Monthly'
 }
 
 case "${1:-start}" in
