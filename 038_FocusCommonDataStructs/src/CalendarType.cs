@@ -26,6 +26,10 @@ namespace Focus.Common.DataStructs
         Dynamic = Gregorian,
         Date = Gregorian,
         Local = Gregorian,
+        EN = Gregorian,
+        GregorianWithTime = Gregorian,
+        Persian = PERSIAN,
+        FarsiCalendar = PERSIAN,
         // The company window's names: the Bikram Sambat (BS) and Persian solar (Shamsi)
         // calendars, and the Hijri calendar.
         Bikrami = BS,
