@@ -188,12 +188,10 @@ namespace Focus.Company.UI
             {
                 wndProductRegistration wndProductRegistration = new wndProductRegistration();
                 wndProductRegistration.ShowDialog();
-                return true;
+                return false;
             }
             else
             {
-                // An expired registration shows the registration window and blocks. A missing
-                // registration shows it too but lets sign-in go on.
                 if ((DateTime)objCDID.Expiry < System.DateTime.Now.Date)
                 {
                     wndProductRegistration objwndProductRegistration = new wndProductRegistration(objCDID.Expiry);
