@@ -3,22 +3,19 @@ using System;
 namespace Focus.Security.DataStructs
 {
     /// <summary>
-    /// The outcome of a login or of one of its checks; OK lets the login go on.
+    /// The outcome of a login or of one of its checks; OK lets the login go on. The parts name
+    /// one outcome in several spellings (the service sets one, the windows read another): those
+    /// spellings share one value.
     /// </summary>
     public enum LoginStatus
     {
         OK,
-        Success,
-        LoginSuccess,
-        LoginSuccessfull,
-        LoggedIn,
         Error,
         PasswordExpired,
         PasswordExpiredAndMustChanged,
         ChangePassword,
         AccountLocked,
         AccountDisabled,
-        Account_disabled,
         LoginDisabled,
         ValidationRequired,
         PrevSessionExists,
@@ -39,7 +36,6 @@ namespace Focus.Security.DataStructs
         OTP_Required,
         OTP_MISMATCH,
         OTP_Expired,
-        OTP_EXPIRED,
         OTPUpdated,
         INVALID_OTP,
         Not_Mapped_Any_Login,
@@ -48,12 +44,9 @@ namespace Focus.Security.DataStructs
         NotAllowedToOutlet,
         Noaccess_on_domain,
         Network_policy_Failed,
-        LoginPasswordInvalid,
         InventoryUsersExceeds,
         FAUsersExceeds,
         ConcurrentUsersExceeds,
-        Invalid_username,
-        Invalid_password,
         InvalidUserNameOrPassword,
         InvalidUserName,
         InvalidPermissions,
@@ -69,6 +62,15 @@ namespace Focus.Security.DataStructs
         Cannot_login_this_day,
         BlockDate,
         Acct_Block_FromDate_ToDate,
-        Account_lock_due_to_invalid_attempt
+        Account_lock_due_to_invalid_attempt,
+        Success = OK,
+        LoginSuccess = OK,
+        LoginSuccessfull = OK,
+        LoggedIn = OK,
+        Account_disabled = AccountDisabled,
+        OTP_EXPIRED = OTP_Expired,
+        LoginPasswordInvalid = InvalidUserNameOrPassword,
+        Invalid_username = InvalidUserName,
+        Invalid_password = InvalidUserNameOrPassword
     }
 }
