@@ -15,6 +15,7 @@ using Focus.Pos.BusinessObjects;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
+using static Focus.DatabaseFactory.ParameterizedSql;
 
 namespace Focus.Transactions.BL
 {

@@ -8,6 +8,7 @@ using Focus.DatabaseFactory;
 using Focus.Pos.BusinessObjects;
 using Focus.Transactions.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
+using static Focus.DatabaseFactory.ParameterizedSql;
 
 namespace Focus.Transactions.BL
 {

@@ -6,6 +6,7 @@ using Focus.Common.DataStructs;
 using Focus.DatabaseFactory;
 using Focus.Transactions.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
+using static Focus.DatabaseFactory.ParameterizedSql;
 
 namespace Focus.Transactions.BL
 {

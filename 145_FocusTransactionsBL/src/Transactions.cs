@@ -7,6 +7,7 @@ using Focus.Common.DataStructs;
 using Focus.DatabaseFactory;
 using Focus.Transactions.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
+using static Focus.DatabaseFactory.ParameterizedSql;
 
 namespace Focus.Transactions.BL
 {
@@ -42,63 +43,6 @@ namespace Focus.Transactions.BL
         private static string Year(int iCompId)
         {
             return FConvert.GetYearId(iCompId).ToString();
-        }
-
-        /// <summary>
-        /// A command of the SQL text whose @p0, @p1 … take the given values.
-        /// </summary>
-        private static DbCommand Cmd(Database objDb, string strSql, params object[] arrValues)
-        {
-            DbCommand objCmd = objDb.GetSqlStringCommand(strSql);
-            for (int i = 0; i < arrValues.Length; i++)
-            {
-                object objValue = arrValues[i] ?? DBNull.Value;
-                objDb.AddInParameter(objCmd, "@p" + i, DbTypeOf(objValue), objValue);
-            }
-            return objCmd;
-        }
-
-        private static DbType DbTypeOf(object objValue)
-        {
-            if (objValue is int || objValue is short || objValue is byte) return DbType.Int32;
-            if (objValue is long) return DbType.Int64;
-            if (objValue is decimal) return DbType.Decimal;
-            if (objValue is double) return DbType.Double;
-            if (objValue is bool) return DbType.Boolean;
-            return DbType.String;
-        }
-
-        private static object Scalar(Database objDb, DbTransaction objTran, string strSql, params object[] arrValues)
-        {
-            DbCommand objCmd = Cmd(objDb, strSql, arrValues);
-            return objTran == null ? objDb.ExecuteScalar(objCmd) : objDb.ExecuteScalar(objCmd, objTran);
-        }
-
-        private static int Execute(Database objDb, DbTransaction objTran, string strSql, params object[] arrValues)
-        {
-            DbCommand objCmd = Cmd(objDb, strSql, arrValues);
-            return objTran == null ? objDb.ExecuteNonQuery(objCmd) : objDb.ExecuteNonQuery(objCmd, objTran);
-        }
-
-        private static DataTable Table(Database objDb, DbTransaction objTran, string strSql, params object[] arrValues)
-        {
-            DataTable dt = new DataTable();
-            DbCommand objCmd = Cmd(objDb, strSql, arrValues);
-            using (IDataReader dr = objTran == null ? objDb.ExecuteReader(objCmd) : objDb.ExecuteReader(objCmd, objTran))
-            {
-                dt.Load(dr);
-            }
-            return dt;
-        }
-
-        private static int ToInt(object objValue)
-        {
-            return objValue == null || objValue == DBNull.Value ? 0 : Convert.ToInt32(objValue);
-        }
-
-        private static decimal ToDec(object objValue)
-        {
-            return objValue == null || objValue == DBNull.Value ? 0 : Convert.ToDecimal(objValue);
         }
 
         private static int NowTime()

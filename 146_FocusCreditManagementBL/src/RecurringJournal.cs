@@ -7,6 +7,7 @@ using Focus.Common.DataStructs;
 using Focus.CreditManagement.DataStructs;
 using Focus.DatabaseFactory;
 using Microsoft.Practices.EnterpriseLibrary.Data;
+using static Focus.DatabaseFactory.ParameterizedSql;
 
 namespace Focus.CreditManagement.BL
 {
@@ -26,48 +27,6 @@ namespace Focus.CreditManagement.BL
         public CalendarType m_objCalType;
 
         #region helpers
-
-        private static DbCommand Cmd(Database objDb, string strSql, params object[] arrValues)
-        {
-            DbCommand objCmd = objDb.GetSqlStringCommand(strSql);
-            for (int i = 0; i < arrValues.Length; i++)
-            {
-                object objValue = arrValues[i] ?? DBNull.Value;
-                DbType eType = objValue is decimal ? DbType.Decimal : objValue is bool ? DbType.Boolean : objValue is long ? DbType.Int64 : objValue is string ? DbType.String : DbType.Int32;
-                objDb.AddInParameter(objCmd, "@p" + i, eType, objValue);
-            }
-            return objCmd;
-        }
-
-        private static object Scalar(Database objDb, DbTransaction objTran, string strSql, params object[] arrValues)
-        {
-            return objTran == null ? objDb.ExecuteScalar(Cmd(objDb, strSql, arrValues)) : objDb.ExecuteScalar(Cmd(objDb, strSql, arrValues), objTran);
-        }
-
-        private static int Execute(Database objDb, DbTransaction objTran, string strSql, params object[] arrValues)
-        {
-            return objTran == null ? objDb.ExecuteNonQuery(Cmd(objDb, strSql, arrValues)) : objDb.ExecuteNonQuery(Cmd(objDb, strSql, arrValues), objTran);
-        }
-
-        private static DataTable Table(Database objDb, string strSql, params object[] arrValues)
-        {
-            DataTable dt = new DataTable();
-            using (IDataReader dr = objDb.ExecuteReader(Cmd(objDb, strSql, arrValues)))
-            {
-                dt.Load(dr);
-            }
-            return dt;
-        }
-
-        private static int ToInt(object objValue)
-        {
-            return objValue == null || objValue == DBNull.Value ? 0 : Convert.ToInt32(objValue);
-        }
-
-        private static decimal ToDec(object objValue)
-        {
-            return objValue == null || objValue == DBNull.Value ? 0 : Convert.ToDecimal(objValue);
-        }
 
         /// <summary>
         /// Runs the work in one database transaction; a failure rolls it back and is reported as
@@ -201,12 +160,12 @@ namespace Focus.CreditManagement.BL
         public RecurringJournalHeader LoadRecurringJournalDetails(int iCompanyId, int iRecurringJournalId)
         {
             Database objDb = DatabaseWrapper.GetDatabase(iCompanyId);
-            DataTable dtHeader = Table(objDb, "select iRJId, sRJCode from mCore_RecurringJournal where iRJId = @p0", iRecurringJournalId);
+            DataTable dtHeader = Table(objDb, null, "select iRJId, sRJCode from mCore_RecurringJournal where iRJId = @p0", iRecurringJournalId);
             if (dtHeader.Rows.Count == 0)
             {
                 return null;
             }
-            DataTable dt = Table(objDb, "select * from mCore_RecurringJournalDetails where iRJId = @p0 order by iRJDetailsId", iRecurringJournalId);
+            DataTable dt = Table(objDb, null, "select * from mCore_RecurringJournalDetails where iRJId = @p0 order by iRJDetailsId", iRecurringJournalId);
             return new RecurringJournalHeader
             {
                 RJId = iRecurringJournalId,
@@ -292,13 +251,13 @@ namespace Focus.CreditManagement.BL
         public CreateTemplate LoadCreateTemplateDetails(int iCompanyId, int iCreateTemplateId)
         {
             Database objDb = DatabaseWrapper.GetDatabase(iCompanyId);
-            DataTable dt = Table(objDb, "select * from mCore_RJTemplate where iTemplateId = @p0", iCreateTemplateId);
+            DataTable dt = Table(objDb, null, "select * from mCore_RJTemplate where iTemplateId = @p0", iCreateTemplateId);
             if (dt.Rows.Count == 0)
             {
                 return null;
             }
             DataRow dr = dt.Rows[0];
-            DataTable dtTags = Table(objDb, "select iRow, iFieldId, iTagType, iFieldValue from mCore_RJTemplateTags where iTemplateId = @p0 order by iRow", iCreateTemplateId);
+            DataTable dtTags = Table(objDb, null, "select iRow, iFieldId, iTagType, iFieldValue from mCore_RJTemplateTags where iTemplateId = @p0 order by iRow", iCreateTemplateId);
             Func<DataRow, CTTags> toTag = t => new CTTags { FieldId = ToInt(t["iFieldId"]), TagType = (byte)ToInt(t["iTagType"]), FieldValue = ToInt(t["iFieldValue"]) };
             return new CreateTemplate
             {
@@ -310,7 +269,7 @@ namespace Focus.CreditManagement.BL
                 ContraAccountId = ToInt(dr["iContraAccountId"]),
                 CTTags = dtTags.Rows.Cast<DataRow>().Where(t => ToInt(t["iRow"]) < 0).Select(toTag).ToList(),
                 CTBodyTags = dtTags.Rows.Cast<DataRow>().Where(t => ToInt(t["iRow"]) >= 0).GroupBy(t => ToInt(t["iRow"])).Select(g => g.Select(toTag).ToArray()).ToList(),
-                CreateTemplateDetails = Table(objDb, "select * from mCore_RJTemplateDetails where iTemplateId = @p0", iCreateTemplateId).Rows.Cast<DataRow>().Select(l => new CreateTemplateDetails
+                CreateTemplateDetails = Table(objDb, null, "select * from mCore_RJTemplateDetails where iTemplateId = @p0", iCreateTemplateId).Rows.Cast<DataRow>().Select(l => new CreateTemplateDetails
                 {
                     AccountId = ToInt(l["iAccountId"]),
                     AccountTagId = ToInt(l["iAccountTagId"]),
@@ -353,7 +312,7 @@ namespace Focus.CreditManagement.BL
             int iErrorNo = 0;
             string strErrorMsg = "";
             Database objDbRead = DatabaseWrapper.GetDatabase(iCompanyId);
-            DataTable dtLines = Table(objDbRead, "select * from mCore_RecurringJournalDetails where iRJDetailsId = @p0", iRJDetailsId);
+            DataTable dtLines = Table(objDbRead, null, "select * from mCore_RecurringJournalDetails where iRJDetailsId = @p0", iRJDetailsId);
             return InTransaction(iCompanyId, ref iErrorNo, ref strErrorMsg, false, (objDb, objTran) =>
             {
                 foreach (DataRow dr in dtLines.Rows)
@@ -410,7 +369,7 @@ namespace Focus.CreditManagement.BL
             int iRows = ToInt(Scalar(objDb, null, "select count(*)" + strWhere, arrArgs.Take(5).ToArray()));
             iTotalPages = (iRows + PAGE_SIZE - 1) / PAGE_SIZE;
             string strPage = bApplyPaging ? " offset @p5 * @p6 rows fetch next @p6 rows only" : "";
-            DataTable dt = Table(objDb, "select P.iPRJHeaderId, P.iRJDetailsId, R.sRJCode, P.iPostingDate, D.iVoucherType, D.iTemplateId, P.mAmount, D.bConfirmBeforePosting, P.bPosted, isnull(P.sVoucherNo, '') sVoucherNo" + strWhere + " order by P.iPostingDate, P.iPRJHeaderId" + strPage, bApplyPaging ? arrArgs : arrArgs.Take(5).ToArray());
+            DataTable dt = Table(objDb, null, "select P.iPRJHeaderId, P.iRJDetailsId, R.sRJCode, P.iPostingDate, D.iVoucherType, D.iTemplateId, P.mAmount, D.bConfirmBeforePosting, P.bPosted, isnull(P.sVoucherNo, '') sVoucherNo" + strWhere + " order by P.iPostingDate, P.iPRJHeaderId" + strPage, bApplyPaging ? arrArgs : arrArgs.Take(5).ToArray());
             return dt.Rows.Cast<DataRow>().Select(dr => new PostRecurringJournal
             {
                 PRJHeaderId = ToInt(dr["iPRJHeaderId"]),
@@ -433,7 +392,7 @@ namespace Focus.CreditManagement.BL
             {
                 return new List<PostRecurringJournalDetails>();
             }
-            DataTable dt = Table(DatabaseWrapper.GetDatabase(iCompanyId), "select L.*, P.iRJDetailsId, P.iPostingDate from tCore_PostRecurringJournalDetails L join tCore_PostRecurringJournal P on P.iPRJHeaderId = L.iPRJHeaderId where L.iPRJHeaderId in (" + string.Join(",", arrIds) + ") order by L.iPRJHeaderId");
+            DataTable dt = Table(DatabaseWrapper.GetDatabase(iCompanyId), null, "select L.*, P.iRJDetailsId, P.iPostingDate from tCore_PostRecurringJournalDetails L join tCore_PostRecurringJournal P on P.iPRJHeaderId = L.iPRJHeaderId where L.iPRJHeaderId in (" + string.Join(",", arrIds) + ") order by L.iPRJHeaderId");
             return dt.Rows.Cast<DataRow>().Select(dr => new PostRecurringJournalDetails
             {
                 PRJHeaderId = ToInt(dr["iPRJHeaderId"]),
