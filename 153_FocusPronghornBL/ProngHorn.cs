@@ -48,6 +48,27 @@ namespace Focus.Pronghorn.BL
             throw NoServer();
         }
 
+        public static int GetPrefValueFromSocket(PreferenceCategory eCategory, int iFieldId, int iCompanyId)
+        {
+            return GetPrefValueFromSocket((int)eCategory, iFieldId, iCompanyId);
+        }
+
+        /// <summary>
+        /// The option-list rows of a master type that match the search text, from the masters cache.
+        /// </summary>
+        public static System.Collections.Generic.List<string> GetSearchMasters(int iMasterTypeId, string strSearch, int iGroupId, int iGroupType, long lAccTypes, bool bFullText, int iUserId, int iCompanyId)
+        {
+            throw NoServer();
+        }
+
+        /// <summary>
+        /// A master's cached record (for the unit master, its base unit).
+        /// </summary>
+        public static MasterInfo GetMasterInfos(int iMasterTypeId, int iMasterId, int iCompanyId)
+        {
+            throw NoServer();
+        }
+
         public static void SetPreferenceValueSocket(int iCategory, int iFieldId, int iValue, int iCompanyId)
         {
             throw NoServer();

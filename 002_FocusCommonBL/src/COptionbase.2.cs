@@ -5,7 +5,6 @@ using System.Data.Common;
 using System.Collections;
 using System.Collections.Generic;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using Focus.DataLayer.MiddleWare.DataAccess;
 using System.Text;
 using Focus.DatabaseFactory;
 

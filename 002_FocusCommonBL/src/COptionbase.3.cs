@@ -7,7 +7,6 @@ using System.Linq;
 using Focus.Common.DataStructs;
 using Focus.Pronghorn.BL;
 using Focus.DatabaseFactory;
-using Focus.Common.DataStructs.SecurityAndAppSetup;
 
 namespace Focus.Common.BL
 {

@@ -26,7 +26,7 @@ namespace Focus.Common.BL
 		{
 			string strYearname = arrstr[0];
 			string strAlias = strYearname + ".pkn_iMasterId";
-			for (ushort i = 0; i < arrstr.Length; i++)
+			for (ushort i = 1; i < arrstr.Length; i++)
 			{
 				StringBuilder JoinTables = new StringBuilder();
 				JoinTables.Append(strYearname);

@@ -20,7 +20,7 @@ namespace Focus.Common.DataStructs
         /// <summary>
         /// The year id held in the last base-36 digit of the company id.
         /// </summary>
-        public static byte GetYearId(int iCompanyId)
+        public static byte GetYearId(this int iCompanyId)
         {
             return (byte)(iCompanyId % CODE_BASE);
         }
@@ -28,9 +28,25 @@ namespace Focus.Common.DataStructs
         /// <summary>
         /// The suffix of the year's tables of the company, for example "_3" for year 3.
         /// </summary>
-        public static string GetSuffix(int iCompanyId)
+        public static string GetSuffix(this int iCompanyId)
         {
             return "_" + GetYearId(iCompanyId);
+        }
+
+        /// <summary>
+        /// True when a piece of text that is put into a query (a table or view, a filter, a field
+        /// list, a search text) carries more than one statement, a comment, or a statement that
+        /// changes data or schema or runs a procedure.
+        /// </summary>
+        public static bool IsSqlInjection(string strText)
+        {
+            if (string.IsNullOrEmpty(strText))
+                return false;
+            if (strText.Contains(";") || strText.Contains("--") || strText.Contains("/*") || strText.Contains("*/"))
+                return true;
+            return System.Text.RegularExpressions.Regex.IsMatch(strText,
+                @"\b(insert\s+into|delete\s+from|update\s+\S+\s+set|(drop|alter|create)\s+(table|view|database|procedure|proc|function|trigger|index|login|user)|truncate\s+table|exec|execute|shutdown|xp_\w+|sp_\w+)\b",
+                System.Text.RegularExpressions.RegexOptions.IgnoreCase);
         }
 
         /// <summary>

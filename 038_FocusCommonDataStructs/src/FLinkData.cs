@@ -20,5 +20,11 @@ namespace Focus.Common.DataStructs
 
         [DataMember]
         public int ParentVoucherType { get; set; }
+
+        [DataMember]
+        public string ParentVoucherNo { get; set; }
+
+        [DataMember]
+        public string ParentVoucherName { get; set; }
     }
 }

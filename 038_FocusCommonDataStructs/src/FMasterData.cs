@@ -23,5 +23,8 @@ namespace Focus.Common.DataStructs
 
         [DataMember]
         public byte Level { get; set; }
+
+        [DataMember]
+        public bool IsCollapse { get; set; }
     }
 }

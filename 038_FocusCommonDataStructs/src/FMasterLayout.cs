@@ -14,5 +14,14 @@ namespace Focus.Common.DataStructs
 
         [DataMember]
         public double ColumnWidth { get; set; }
+
+        [DataMember]
+        public int ColumnId { get; set; }
+
+        [DataMember]
+        public string GroupName { get; set; }
+
+        [DataMember]
+        public int ColumnAlignment { get; set; }
     }
 }

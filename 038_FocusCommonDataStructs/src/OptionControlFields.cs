@@ -14,5 +14,8 @@ namespace Focus.Common.DataStructs
 
         [DataMember]
         public OptionControlColumns[] OptionCntrColumns { get; set; }
+
+        [DataMember]
+        public int Id { get; set; }
     }
 }

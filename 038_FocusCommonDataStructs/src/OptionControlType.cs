@@ -48,6 +48,13 @@ namespace Focus.Common.DataStructs
         POST,
         DataView,
         Optional,
-        MasterTable
+        MasterTable,
+        COMBOBOX,
+        OPTIONCONTROL,
+        InventoryOnly,
+        AccountsOnly,
+        InventoryPopup,
+        AccountsPopup,
+        InventoryMultiple
     }
 }
