@@ -263,6 +263,26 @@ namespace DravaTra.DataStructs
         /// </summary>
         [System.ComponentModel.Description("Purchase Planning")]
         PurchasePlanning = 22,
+
+        // The names the document browser gives the screens above, and the screens it alone names
+        // (their numbers are not in the source: numbered on from the last screen).
+        BILL_OF_MATERIAL = BOM,
+        ROUTING = Routing,
+        PRODUCTION_ORDER = RaiseProductionOrder,
+        QC_TEST_DEFINITION = TestDefinition,
+        REQUISITION_DEFINITION = Requisition,
+        Test_Execution = QCInspection,
+        TotalTesting = TotalCheck,
+        QUANTITY_BREAKUP = QuantityBreakUp,
+        TestExecutionResultMapping = ModifyTestResult,
+        MaintenanceJobDefinition = JobDefinition,
+        MATERIAL_REQUISITION = 23,
+        EXCESS_MATERIAL_IDENT = 24,
+        PROD_QC_REQUISITION = 25,
+        Prod_GRN = 26,
+        REQUEST_GENERATION_QC = 27,
+        QCDispatchToStore = 28,
+        Pre_audit = 29,
     }
     
     /// <summary>
