@@ -133,6 +133,7 @@ namespace Focus.Conn
                         return "wsSchedulerHttp";
                     else
                         return "wsSchedulerHttps";
+                case ServiceType.Option:
                 case ServiceType.CommonService:
                     if (!isHttpsBinding)
                         return "wsHttpCommon";

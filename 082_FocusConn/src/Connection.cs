@@ -72,6 +72,7 @@ namespace Focus.Conn
                 case ServiceType.Transaction: return GlobalPref.TransactionServer;
                 case ServiceType.RDService: return GlobalPref.RDServer;
                 case ServiceType.Scheduler: return GlobalPref.SchedulerServer;
+                case ServiceType.Option:
                 case ServiceType.CommonService: return GlobalPref.CommonServer;
                 case ServiceType.DataManagement: return GlobalPref.DataManagementServer;
                 case ServiceType.POS: return GlobalPref.POSServer;

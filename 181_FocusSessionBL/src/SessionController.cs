@@ -34,6 +34,17 @@ namespace Focus.Session.BL
             return objSession.SessionId;
         }
 
+        /// <summary>
+        /// The session kept under the id, or null when there is none (never started, or ended).
+        /// </summary>
+        public static Common.DataStructs.Session GetSession(string strSessionId)
+        {
+            if (string.IsNullOrEmpty(strSessionId))
+                return null;
+            byte[] arrSession = m_objRedis.Value.GetDatabase().StringGet(strSessionId);
+            return arrSession == null ? null : (Common.DataStructs.Session)FConvert.ByteArrayToObject(arrSession);
+        }
+
         private static string NewToken()
         {
             byte[] arrBytes = new byte[32];

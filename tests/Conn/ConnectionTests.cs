@@ -12,7 +12,7 @@ namespace Focus.Tests.Conn
         [InlineData(ServiceType.FocusAuditTrails, "wsHttpMasterServices", "wsHttpsMasterServices")]
         [InlineData(ServiceType.Security, "wsHttpSecurity", "wsHttpsSecurity")]
         [InlineData(ServiceType.POS, "wsHttpPos", "wsHttpsPos")]
-        [InlineData(ServiceType.Option, "", "")]
+        [InlineData(ServiceType.Option, "wsHttpCommon", "wsHttpsCommon")]
         public void EachServiceTypeGetsItsFamilysHttpOrHttpsBinding(ServiceType type, string strHttp, string strHttps)
         {
             Assert.Equal(strHttp, Connection.GetBindingName(false, type));

@@ -1,0 +1,11 @@
+namespace DravaTra.DataStructs
+{
+    /// <summary>
+    /// Voucher types the MRP module names: the sales order is 3328 (0x0D00), as the masters' link
+    /// mapping lists it.
+    /// </summary>
+    public enum VoucherType
+    {
+        SalesOrder = 3328
+    }
+}
