@@ -41,5 +41,8 @@ namespace Focus.Common.DataStructs
 
         [DataMember]
         public TreeHierarchyDetails TreeData { get; set; }
+
+        [DataMember]
+        public int QueryId { get; set; }
     }
 }

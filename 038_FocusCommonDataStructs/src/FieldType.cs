@@ -4,6 +4,11 @@ namespace Focus.Common.DataStructs
     {
         Screen,
         Layout,
-        Extra
+        Extra,
+        Decimal,
+        Bool,
+        String,
+        DateTime,
+        ListBox
     }
 }

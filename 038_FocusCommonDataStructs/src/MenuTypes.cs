@@ -19,6 +19,7 @@ namespace Focus.Common.DataStructs
         MRP = 20,
         WMS = 23,
         Budget = 28,
-        ProductionOrder = 29
+        ProductionOrder = 29,
+        External = 30
     }
 }

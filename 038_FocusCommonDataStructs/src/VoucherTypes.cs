@@ -17,6 +17,9 @@ namespace Focus.Common.DataStructs
         DebitNote = 1280,
         DebitNotet = DebitNote,
         CreditNote = 0x0600,
-        Journal = 0x1000
+        Journal = 0x1000,
+        DOCUMENT_MASTERS = 2,
+        ACCOUNT_MASTER = 1,
+        PRODUCT_MASTER = 2
     }
 }

@@ -6,5 +6,11 @@ namespace Focus.Masters.DataStructs
     [Serializable, DataContract]
     public class Rules
     {
+
+        [DataMember]
+        public RuleBody[] RuleBody { get; set; }
+
+        [DataMember]
+        public int FieldId { get; set; }
     }
 }

@@ -36,5 +36,8 @@ namespace Focus.TranSettings.DataStructs
         /// </summary>
         [DataMember]
         public bool ToBeDeleted { get; set; }
+
+        [DataMember]
+        public bool ExecuteOnServer { get; set; }
     }
 }

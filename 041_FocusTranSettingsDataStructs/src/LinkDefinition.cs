@@ -1,3 +1,4 @@
+using Focus.Common.DataStructs;
 using System;
 using System.Runtime.Serialization;
 
@@ -11,5 +12,44 @@ namespace Focus.TranSettings.DataStructs
     {
         [DataMember]
         public int LinkId { get; set; }
+
+        [DataMember]
+        public int LoadPendingDoc { get; set; }
+
+        [DataMember]
+        public int LoadField { get; set; }
+
+        [DataMember]
+        public bool RaiseLinkDoc { get; set; }
+
+        [DataMember]
+        public bool LinkCannotExceedBaseValue { get; set; }
+
+        [DataMember]
+        public bool UseLinkForLoading { get; set; }
+
+        [DataMember]
+        public bool LoadBaseDocDtlsAtLinking { get; set; }
+
+        [DataMember]
+        public bool IsLinkOptional { get; set; }
+
+        [DataMember]
+        public bool IsDontSelectPartial { get; set; }
+
+        [DataMember]
+        public bool IsCheckStock { get; set; }
+
+        [DataMember]
+        public bool IsAllowBackDatedLinking { get; set; }
+
+        [DataMember]
+        public bool bConsolidateOnDoc { get; set; }
+
+        [DataMember]
+        public bool bAddToBase { get; set; }
+
+        [DataMember]
+        public IdNamePair[] Mappings { get; set; }
     }
 }

@@ -23,6 +23,11 @@ namespace Focus.TranSettings.DataStructs
         AuthenticationType = Authentication,
         SecureConnection = SecureType,
         SecurePassword = SecurePwd,
-        SMTPRequiresAuthentication = MailServerRequires
+        SMTPRequiresAuthentication = MailServerRequires,
+        SMTPAddress = SMTPAdress,
+        SMTPPort = SMTPSettingsType,
+        EnableSecurity = Authentication,
+        SSLEnabled = EnableSecureConnection,
+        SecureConnectionType = SecureType
     }
 }

@@ -256,5 +256,125 @@ namespace Focus.TranSettings.DataStructs
 
         [DataMember]
         public int iPrevDataTypeId { get; set; }
+
+        [DataMember]
+        public bool bDefault { get; set; }
+
+        [DataMember]
+        public int iViewFieldId { get; set; }
+
+        [DataMember]
+        public int iDisplayControlType { get; set; }
+
+        [DataMember]
+        public int iCalenderType { get; set; }
+
+        [DataMember]
+        public string sToolTip { get; set; }
+
+        [DataMember]
+        public string sBannerText { get; set; }
+
+        [DataMember]
+        public int iRowSpan { get; set; }
+
+        [DataMember]
+        public int iCharacterCasing { get; set; }
+
+        [DataMember]
+        public int iTextAlign { get; set; }
+
+        [DataMember]
+        public byte[] biFont { get; set; }
+
+        [DataMember]
+        public int iBackColor { get; set; }
+
+        [DataMember]
+        public bool bExternalModuleAttached { get; set; }
+
+        [DataMember]
+        public bool bRuleAttached { get; set; }
+
+        [DataMember]
+        public string sMandatoryFields { get; set; }
+
+        [DataMember]
+        public bool bInformationField { get; set; }
+
+        [DataMember]
+        public bool bSpellCheck { get; set; }
+
+        [DataMember]
+        public bool bAuditTrial { get; set; }
+
+        [DataMember]
+        public bool bNotAvailableForReports { get; set; }
+
+        [DataMember]
+        public bool bMergeField { get; set; }
+
+        [DataMember]
+        public bool bMassUpdate { get; set; }
+
+        [DataMember]
+        public bool bCannotBeExported { get; set; }
+
+        [DataMember]
+        public bool bCannotBeImported { get; set; }
+
+        [DataMember]
+        public bool bWordWrap { get; set; }
+
+        [DataMember]
+        public int iScrollBar { get; set; }
+
+        [DataMember]
+        public int iIntervalValue { get; set; }
+
+        [DataMember]
+        public int iUnique { get; set; }
+
+        [DataMember]
+        public string sDataType { get; set; }
+
+        [DataMember]
+        public int iColumnWidth { get; set; }
+
+        [DataMember]
+        public long AccTypes { get; set; }
+
+        [DataMember]
+        public bool bAllowDebitAccount { get; set; }
+
+        [DataMember]
+        public bool bAllowCreditAccount { get; set; }
+
+        [DataMember]
+        public bool bDisplayInBaseCurrency { get; set; }
+
+        [DataMember]
+        public VWVoucherSeries[] IncrementalSeries { get; set; }
+
+        [DataMember]
+        public byte iVoucherFieldType { get; set; }
+
+        [DataMember]
+        public string sAlias { get; set; }
+
+        [DataMember]
+        public int iUniqueId { get; set; }
+
+        [DataMember]
+        public bool bCreateMap { get; set; }
+
+        [DataMember]
+        public int iAltLanguageId { get; set; }
+
+        [DataMember]
+        public string sColumnFromType { get; set; }
+
+        [DataMember]
+        public System.Globalization.DateTimeFormatInfo InfoDateTimeFormat { get; set; }
     }
 }

@@ -13,7 +13,6 @@ using Focus.Common.DataStructs;
 using Focus.DatabaseFactory;
 using Focus.TranSettings.DataStructs;
 using Focus.Common.BL;
-using Focus.Einvoice.BL;
 
 namespace Focus.TranSettings.BL
 {

@@ -11,8 +11,6 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 
 using Focus.Masters.BL;
 using Focus.Common.BL;
-using Focus.Einvoice.BL;
-using Focus.Tds.BL;
 using Focus.DataLayer;
 using Focus.Common.DataStructs;
 using Focus.DatabaseFactory;

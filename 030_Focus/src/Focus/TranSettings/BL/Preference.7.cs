@@ -584,7 +584,7 @@ namespace Focus.TranSettings.BL
                         case MailSettings.SMTPPort:
                             mailSettings.SettingsType = Convert.ToInt32(preferenceReader["iValue"]);
                             break;
-                        case MailSettings.AuthenticationType:
+                        case MailSettings.Port:
                             mailSettings.Port = Convert.ToInt32(preferenceReader["iValue"]);
                             break;
                         case MailSettings.EnableSecurity:

@@ -10,9 +10,6 @@ using Focus.Common.BL;
 using Focus.DatabaseFactory;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.DataStructs;
-using Focus.Tds.BL;
-using DradeVel.BL;
-using Focus.Einvoice.BL;
 using System.Linq;
 using System.Runtime.Serialization;
 

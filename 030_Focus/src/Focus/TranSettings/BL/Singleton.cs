@@ -7,7 +7,6 @@ using Focus.TranSettings.DataStructs;
 using Focus.DatabaseFactory;
 using Focus.Common.DataStructs;
 using Focus.RD.DataStructs;
-using DradeVel.BL;
 
 
 namespace Focus.TranSettings.BL

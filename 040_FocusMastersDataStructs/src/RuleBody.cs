@@ -1,0 +1,18 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Focus.Masters.DataStructs
+{
+    [Serializable, DataContract]
+    /// <summary>
+    /// One branch of a rule: its conditions (all stored under RuleConditionId).
+    /// </summary>
+    public class RuleBody
+    {
+        [DataMember]
+        public int RuleConditionId { get; set; }
+
+        [DataMember]
+        public RuleCondition[] RuleCondition { get; set; }
+    }
+}

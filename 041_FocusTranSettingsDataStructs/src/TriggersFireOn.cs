@@ -1,0 +1,6 @@
+namespace Focus.TranSettings.DataStructs
+{
+    public enum TriggersFireOn
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Focus.TranSettings.DataStructs
+{
+    [Serializable, DataContract]
+    public class VWVoucherPanelRoles
+    {
+    }
+}
