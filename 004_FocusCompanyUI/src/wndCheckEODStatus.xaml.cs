@@ -14,13 +14,13 @@ namespace Focus.Company.UI
     /// </summary>
     public partial class wndCheckEODStatus : FPopupWindow
     {
-        EroorDtls[] m_objEroorDtls;
+        ErrorDetails[] m_objEroorDtls;
 
         /// <summary>
         /// The array must be stored before the columns are built, because binding reads it from the
         /// field.
         /// </summary>
-        public wndCheckEODStatus(EroorDtls[] objEroorDtls)
+        public wndCheckEODStatus(ErrorDetails[] objEroorDtls)
         {
             InitializeComponent();
             m_objEroorDtls = objEroorDtls;

@@ -82,6 +82,10 @@ namespace Focus.Common.DataStructs
         BooleanType,
         Int,
         DecimalNumber,
-        Number
+        Number,
+        DateTimeType,
+        DateTime,
+        Voucher,
+        None
     }
 }

@@ -26,6 +26,12 @@ namespace Focus.Company.UI
             // the server's database path; the other company windows open from the login window
             new KeyValuePair<string, Func<FrameworkElement>>("Company Details", () => new wndNewCompany(2)),
             new KeyValuePair<string, Func<FrameworkElement>>("Database Path", () => new wndDbPath(string.Empty)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Company List", () => new Window1()),
+            new KeyValuePair<string, Func<FrameworkElement>>("EOD Status", () => new wndCheckEODStatus(new Focus.Company.DataStructs.ErrorDetails[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("Migration: Duplicate Abbreviations", () => new wndDuplicateAbbr(MigWindowType.DuplicateAbbr, new List<Focus.Masters.DataStructs.MigrationCompanyList>())),
+            new KeyValuePair<string, Func<FrameworkElement>>("Migration: Currency Count", () => new wndDuplicateAbbr(MigWindowType.CurrencyCount, new List<Focus.Masters.DataStructs.MigrationCompanyList>())),
+            new KeyValuePair<string, Func<FrameworkElement>>("Migration: Currencies", () => new MIgration.wndShowAllCurrencies()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Migration: Default Currencies", () => new MIgration.wndShowAllFocus8Currencies()),
             // 003_FocusCommonUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
             new KeyValuePair<string, Func<FrameworkElement>>("Rearrange Formula", () => new Focus.Common.UI.wndRearrangeFormula()),
