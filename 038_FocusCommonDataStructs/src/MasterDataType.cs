@@ -83,6 +83,10 @@ namespace Focus.Common.DataStructs
         Int,
         DecimalNumber,
         Number,
+        DateTimeType,
+        DateTime,
+        Voucher,
+        None,
         TYPETEXT,
         TYPEFORMULA,
         TYPEBOOL,
@@ -114,7 +118,6 @@ namespace Focus.Common.DataStructs
         FOLDERPATH,
         Bool,
         Grid,
-        DateTime,
         Attachment,
         Photo
     }
