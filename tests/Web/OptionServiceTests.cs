@@ -40,7 +40,7 @@ namespace Focus.Tests.Web
         {
             OptionValues optVals = new OptionValues { optType = OptionControlType.TableOrView, TableView = "vCore_Units", FilterCondition = "1=1; drop table mCore_Product" };
             object objRows = new OptionService().Serve(CommonMethods.GetOptionValueData,
-                new object[] { CommonMethods.GetOptionValueData, optVals, 0, 0, 0 }, new Session { CompanyId = 72 });
+                new object[] { CommonMethods.GetOptionValueData, optVals, 0, 0, 0 }, new global::Focus.Common.DataStructs.Session { CompanyId = 72 });
             Assert.Null(objRows);
         }
     }
