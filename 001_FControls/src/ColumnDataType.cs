@@ -19,6 +19,10 @@ namespace FControls
 		Long,
 		// the name other screens give the same type
 		CheckBox = Boolean,
-		Text = String
+		Text = String,
+		TextType = String,
+		NumericType = Numeric,
+		BooleanType = Boolean,
+		DecimalType = Decimal
 	}
 }

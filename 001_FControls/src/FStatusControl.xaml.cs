@@ -50,7 +50,12 @@ namespace FControls
             NoImage = -1,
             Success,
             Error,
-            Warning
+            Warning,
+            // further kinds the screens pass; they show no image
+            Information,
+            About,
+            Capsule,
+            None = NoImage
         };
 
         public FStatusControl()

@@ -25,6 +25,8 @@ namespace FControls
 		NumericTextBox = FTextBox,
 		MasterCombo = OptionControl,
 		AutoComplete = OptionControl,
-		ComboBox = Combobox
+		ComboBox = Combobox,
+		text = TextBox,
+		Note = TextBox
 	}
 }

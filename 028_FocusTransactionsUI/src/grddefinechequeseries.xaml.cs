@@ -5,7 +5,6 @@ using FControls;
 using System.Windows;
 using System.Windows.Controls;
 using Focus.Common.DataStructs;
-using SpreadsheetGear.Data;
 using Focus.Masters.DataStructs;
 using Focus.TranSettings.DataStructs;
 using System.Data.SqlTypes;

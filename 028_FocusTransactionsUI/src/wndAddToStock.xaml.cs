@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
-using Focus.Common.Tiles;
 using Focus.Masters.DataStructs;
 using Focus.Masters.UI;
 using Focus.Printing.UI;
@@ -14,7 +13,6 @@ using Focus.Security.DataStructs;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.DataStructs;
 using Focus.TranSettings.UI;
-using Focus.Masters.DataSets;
 using Focus.Common.DataStructs;
 using Focus.Common;
 using Focus.Conn;
@@ -47,9 +45,9 @@ namespace Focus.Transactions.UI
         int m_iAmountCol = 0;
         int m_iFieldToPost = 0;
         int m_iVoucherType = 0;
-        List<IDName> m_lstScreenColIndex;
+        List<IdNamePair> m_lstScreenColIndex;
         List<IdValuePair> m_lstTagColIndex;
-        IDName objScreenCol;
+        IdNamePair objScreenCol;
         VWVoucherFields[] m_arrBodyFields;
         Transaction m_objTrans;
         /// <summary>
@@ -62,7 +60,7 @@ namespace Focus.Transactions.UI
         public wndAddToStock()
         {
             InitializeComponent();
-            m_lstScreenColIndex = new List<FControls.IDName>();
+            m_lstScreenColIndex = new List<FControls.IdNamePair>();
             m_lstTagColIndex = new List<IdValuePair>();
             // Starting total shown when no amount is passed; ApplyOnField parses this text, so it
             // must stay numeric.
@@ -75,7 +73,7 @@ namespace Focus.Transactions.UI
         public wndAddToStock(decimal dTotal)
         {
             InitializeComponent();
-            m_lstScreenColIndex = new List<FControls.IDName>();
+            m_lstScreenColIndex = new List<FControls.IdNamePair>();
             m_lstTagColIndex = new List<IdValuePair>();
             // Three decimals, e.g. 1234.5m shows as "1234.500". m_dAmount is not set here, so
             // PostVoucher compares against 0.
@@ -94,7 +92,7 @@ namespace Focus.Transactions.UI
             // Uses the current culture's default format, unlike the f3 format of the decimal
             // constructor.
             txtTot.Text = dAmount.ToString();
-            m_lstScreenColIndex = new List<FControls.IDName>();
+            m_lstScreenColIndex = new List<FControls.IdNamePair>();
             m_lstTagColIndex = new List<IdValuePair>();
         }
 
@@ -522,7 +520,7 @@ namespace Focus.Transactions.UI
                     // index i is stored, and it equals the column index.
                     if ((m_arrBodyFields[i].iFieldId & (int)VTFIELDID.SCREENDATAFIELD) > 0)
                     {
-                        objScreenCol = new IDName();
+                        objScreenCol = new IdNamePair();
                         objScreenCol.ID = i;
                         objScreenCol.Name = m_arrBodyFields[i].sFieldName;
                         m_lstScreenColIndex.Add(objScreenCol);

@@ -2,15 +2,10 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Focus.TranSettings.DataStructs;
-using Focus.RD.BusinessObjects;
 using Focus.RD.DataStructs;
-using Focus.ClientComponents;
 using Focus.Common.DataStructs;
 using Focus.Common.UI;
-using Focus.ApplicationStates;
 using Focus.TranSettings.UI;
-using Focus.Common.IO;
-using Focus.Common.UI.CommonUI;
 using Focus.Transactions.DataStructs;
 
 namespace Focus.Transactions.UI

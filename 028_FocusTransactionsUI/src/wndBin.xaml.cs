@@ -8,7 +8,6 @@ using Focus.Common;
 using System.Data.SqlClient;
 using Focus.MRP.DataStructs;
 using Focus.CoreMasters.DataStructs;
-using Focus.Masters.UI;
 using Focus.Pos.BusinessObjects;
 using Focus.TranSettings.DataStructs;
 using Focus.TranSettings.UI;

@@ -11,6 +11,7 @@ namespace Focus.Transactions.UI
 	using System.Windows;
 	using System.Windows.Controls;
 	using FControls;
+	using WelneTor;
 	using Focus.Common.DataStructs;
 	using Focus.Transactions.DataStructs;
 	

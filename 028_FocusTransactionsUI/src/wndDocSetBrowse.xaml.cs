@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using Focus.Common;
-using Focus.ApplicationStates;
 using Focus.Common.DataStructs;
 using Focus.TranSettings.DataStructs;
 using FControls;

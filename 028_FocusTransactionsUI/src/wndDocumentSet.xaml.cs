@@ -7,7 +7,6 @@ using System.Windows.Documents;
 using System.Windows.Media;
 
 using Focus.Common;
-using Focus.ApplicationStates;
 using Focus.Common.DataStructs;
 using Focus.TranSettings.DataStructs;
 using FControls;

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using FControls;
 using Focus.Transactions.DataStructs;
 using Focus.Common.DataStructs;
-using Focus.Printing.UI;
 
 namespace Focus.Transactions.UI
 {

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using Focus.Common.DataStructs;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.DataStructs;
-using ErrorView = Focus.Common.DataStructs.ErrorView;
 using FControls;
 
 namespace Focus.Transactions.UI
@@ -108,8 +107,8 @@ namespace Focus.Transactions.UI
                     // Only tags with a master type above 2 that show in the transaction or a
                     // report are compared, and Fields must be set by the caller before OK is
                     // pressed.
-                    var FromFields = Fields.Where(p => ((p.iFieldId & (int)Focus.Common.DataStructs.TagOptions.DisplayInTransaction) > 0 || (p.iFieldId & (int)Focus.Common.DataStructs.TagOptions.DisplayInReport) > 0) && p.iMasterTypeId > 2).ToArray();
-                    var ToFields = CurrentVoucherFields.Where(p => ((p.iFieldId & (int)Focus.Common.DataStructs.TagOptions.DisplayInTransaction) > 0 || (p.iFieldId & (int)Focus.Common.DataStructs.TagOptions.DisplayInReport) > 0) && p.iMasterTypeId > 2).ToArray();
+                    var FromFields = Fields.Where(p => ((p.iFieldId & (int)global::Focus.Common.DataStructs.TagOptions.DisplayInTransaction) > 0 || (p.iFieldId & (int)global::Focus.Common.DataStructs.TagOptions.DisplayInReport) > 0) && p.iMasterTypeId > 2).ToArray();
+                    var ToFields = CurrentVoucherFields.Where(p => ((p.iFieldId & (int)global::Focus.Common.DataStructs.TagOptions.DisplayInTransaction) > 0 || (p.iFieldId & (int)global::Focus.Common.DataStructs.TagOptions.DisplayInReport) > 0) && p.iMasterTypeId > 2).ToArray();
 
                     int i1 = 0, i2 = 0;
                     // Every source tag must have a target field of the same master type; otherwise

@@ -5,8 +5,6 @@ using System.Windows.Input;
 using Focus.Common.DataStructs;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.DataStructs;
-using Focus.Transactions.UI.VoucherTypeActions;
-using ErrorView = Focus.Common.DataStructs.ErrorView;
 using FControls;
 
 namespace Focus.Transactions.UI

@@ -30,5 +30,17 @@ namespace Focus.Common.DataStructs
 
         [DataMember]
         public string FATagName { get; set; }
+
+        /// <summary>
+        /// Decimal places quantities are shown with.
+        /// </summary>
+        [DataMember]
+        public int DecimalsInQty { get; set; }
+
+        /// <summary>
+        /// The master type of the inventory tag.
+        /// </summary>
+        [DataMember]
+        public int InvTag { get; set; }
     }
 }

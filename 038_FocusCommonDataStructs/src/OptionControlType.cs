@@ -48,6 +48,7 @@ namespace Focus.Common.DataStructs
         POST,
         DataView,
         Optional,
-        MasterTable
+        MasterTable,
+        LookUp
     }
 }

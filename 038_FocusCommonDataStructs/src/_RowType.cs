@@ -3,6 +3,7 @@ namespace Focus.Common.DataStructs
     public enum _RowType
     {
         Default,
-        AccountSale
+        AccountSale,
+        Product
     }
 }

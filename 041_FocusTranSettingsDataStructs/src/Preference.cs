@@ -1,4 +1,5 @@
 using System.Linq;
+using Focus.Common.DataStructs;
 
 namespace Focus.TranSettings.DataStructs
 {
@@ -20,6 +21,18 @@ namespace Focus.TranSettings.DataStructs
                 return 0;
             PrefFldVal objValue = objData.IdValArray.FirstOrDefault(p => p.FieldId == iFieldId);
             return objValue == null ? 0 : objValue.Value;
+        }
+    
+        /// <summary>
+        /// The name of master type iTagId in the company's list of masters (Id the master type,
+        /// Name its caption); empty when the list or the type is missing.
+        /// </summary>
+        public static string GetTagName(IdNamePair[] arrMasters, int iTagId)
+        {
+            if (arrMasters == null)
+                return string.Empty;
+            IdNamePair objMaster = arrMasters.FirstOrDefault(p => p != null && p.ID == iTagId);
+            return objMaster == null ? string.Empty : objMaster.Name;
         }
     }
 }

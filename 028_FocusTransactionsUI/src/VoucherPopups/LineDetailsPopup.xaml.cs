@@ -4,8 +4,6 @@ using System.Windows.Documents;
 using Focus.Transactions.DataStructs;
 using Focus.Common.DataStructs;
 using Focus.Common.UI;
-using Focus.Transactions.UI.Report;
-using Focus.Common.UI.PaperSet;
 using Focus.Conn;
 
 namespace Focus.Transactions.UI.VoucherPopups

@@ -5,7 +5,6 @@ using System.Windows;
 using FControls;
 using Focus.Common.DataStructs;
 using Focus.MRP.DataStructs;
-using Focus.Transactions.UI.VoucherImports;
 
 namespace Focus.Transactions.UI.VoucherPopups
 {

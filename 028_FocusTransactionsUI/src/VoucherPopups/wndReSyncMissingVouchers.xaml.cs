@@ -7,8 +7,6 @@ using System.Windows.Documents;
 using Focus.Common.DataStructs;
 using Focus.Conn;
 using FControls;
-using Route = Focus.Common.DataStructs.Route;
-using Transitionals.ComponentHost;
 
 namespace Focus.Transactions.UI.VoucherPopups
 {

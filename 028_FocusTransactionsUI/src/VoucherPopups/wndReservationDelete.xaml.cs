@@ -4,8 +4,6 @@ using System.Windows.Controls;
 using Focus.Common.DataStructs;
 using Focus.Conn;
 using FControls;
-using Route = Focus.Common.DataStructs.Route;
-using Transitionals.ComponentHost;
 namespace Focus.Transactions.UI.VoucherPopups
 {
     /// <summary> 
