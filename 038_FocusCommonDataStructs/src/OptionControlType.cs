@@ -49,6 +49,13 @@ namespace Focus.Common.DataStructs
         DataView,
         Optional,
         MasterTable,
+        COMBOBOX,
+        OPTIONCONTROL,
+        InventoryOnly,
+        AccountsOnly,
+        InventoryPopup,
+        AccountsPopup,
+        InventoryMultiple,
         LookUp
     }
 }
