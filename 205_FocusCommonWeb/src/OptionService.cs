@@ -9,7 +9,8 @@ namespace Focus.Common.Web
     /// <summary>
     /// The option service (OptionService.svc, binding wsHttpCommon): the server side of the
     /// client's ServeRequest(ServiceType.Option, …) that the option controls, the advanced search,
-    /// the master tree, the link voucher, the ribbon and the regular-expression window send.
+    /// the master tree, the link voucher, the ribbon and the regular-expression window send, and of
+    /// ServiceType.CommonService (the same service) that the transaction and barcode screens send.
     /// Params decompresses to an Input whose Params is an object array: element 0 is the
     /// CommonMethods code, the rest the positional arguments in the order the controls send them.
     /// Each code is handed to Focus.Common.BL (COptionbase, RibbonCustomization, Regex) for the
@@ -108,6 +109,30 @@ namespace Focus.Common.Web
                     return new Regex().LoadRegexValues(iCompId);
                 case CommonMethods.SaveRegularExp:
                     return new Regex().SaveRegexValues(Compression.Convert((string[][])arrParams[1]), iCompId);
+
+                // AdvanceFilterGrid: a field of one master (master type, master id, field name).
+                case CommonMethods.GetValueFromMasterCache:
+                    return new Filter().GetMasterValue((Int32)arrParams[1], (Int32)arrParams[2], (string)arrParams[3], iCompId);
+
+                // The transaction screen (ServiceType.CommonService, the same service): the rows'
+                // units (unit, product) in the language given.
+                case CommonMethods.GetUnitData:
+                    {
+                        string strDisplayColumn = string.Empty;
+                        return objOption.PrefetchUnits((IdNamePair[])arrParams[1], (Int32)arrParams[2], iCompId, ref strDisplayColumn);
+                    }
+
+                // wndproductlabel, wndPrintBarcode: the barcode templates; the barcodes of
+                // vouchers' rows, and of chosen products.
+                case CommonMethods.GetBarCodeTemplates:
+                case CommonMethods.GetBarcodeTemplates:
+                    return new Filter().LoadBarCode(iCompId);
+                case CommonMethods.GetBarcodeTrans:
+                case CommonMethods.GenerateTransBarCode:
+                case CommonMethods.ShowBarcode:
+                    return new Filter().GetBarcodeTextTrans((Focus.Transactions.DataStructs.Transaction[])arrParams[1], iCompId);
+                case CommonMethods.GenerateProductBarCode:
+                    return new Filter().GetBarcodeText((int[])arrParams[1], iCompId);
 
                 default:
                     return null;
