@@ -375,6 +375,8 @@ namespace Focus.CoreMasters.DataStructs
         public int iBaseUnit { get; set; }
         [DataMember]
         public decimal dConversion { get; set; }
+        [DataMember]
+        public int iValuationMethod { get; set; }
     }
 
     /// <summary>

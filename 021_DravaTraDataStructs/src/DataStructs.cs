@@ -205,6 +205,8 @@ namespace DravaTra.DataStructs
         [DataMember]
         public string sSpecialInstructions { get; set; }
 
+        [DataMember]
+        public List<ProductionPartialReleasedData> lstProductionPartialReleasedData { get; set; }
     }
     /// <summary>
     /// DataContractAttribute is the same attribute as DataContract. The member naming and ordering
@@ -546,6 +548,12 @@ namespace DravaTra.DataStructs
         [DataMember]
         public decimal fVariableQuantity { get; set; }
 
+        [DataMember]
+        public string sVoucherNo { get; set; }
+        [DataMember]
+        public decimal fCurrentReservedQty { get; set; }
+        [DataMember]
+        public string sAllRefOrderNo { get; set; }
     }
     
     public class PreProductionPlan

@@ -124,6 +124,10 @@ namespace DravaTra.DataStructs
         public string sParentProductName { get; set; }
         [DataMember]
         public string sParentProductCode { get; set; }
+        [DataMember]
+        public int iBOMTagId { get; set; }
+        [DataMember]
+        public int iBOMTagValue { get; set; }
     }
     /// <summary>
     ///  Structure to FocusTags 

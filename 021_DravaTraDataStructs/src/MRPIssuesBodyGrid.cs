@@ -123,5 +123,7 @@ namespace DravaTra.DataStructs
         public bool bIntermediate { get; set; }
         [DataMember]
         public int iProcessMasterId { get; set; }
+        [DataMember]
+        public int iProductType { get; set; }
     }
 }

@@ -34,6 +34,31 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// The number that follows a document, batch or serial number: the digits at its end are
+        /// counted on by one, keeping their width ("B009" gives "B010", "B99" gives "B100"); a
+        /// number without digits at its end gets "1" appended. A number whose digits do not fit an
+        /// Int64 gives back the conversion's error text, which callers look for.
+        /// </summary>
+        public static string GetNextNo(string strNo)
+        {
+            try
+            {
+                int iDigitsAt = strNo.Length;
+                while (iDigitsAt > 0 && char.IsDigit(strNo[iDigitsAt - 1]))
+                    iDigitsAt--;
+                string strDigits = strNo.Substring(iDigitsAt);
+                if (strDigits.Length == 0)
+                    return strNo + "1";
+                long lNext = checked(Convert.ToInt64(strDigits) + 1);
+                return strNo.Substring(0, iDigitsAt) + lNext.ToString().PadLeft(strDigits.Length, '0');
+            }
+            catch (Exception ex)
+            {
+                return ex.Message;
+            }
+        }
+
+        /// <summary>
         /// True when a piece of text that is put into a query (a table or view, a filter, a field
         /// list, a search text) carries more than one statement, a comment, or a statement that
         /// changes data or schema or runs a procedure.
