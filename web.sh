@@ -65,6 +65,10 @@ check() {
   # BL_General.BindGSTR2BMonth; with no SQL Server the company's GST preferences are not found (the BL
   # logs the error), so the list starts at the first month, August 2021.
   expect /GST/GetMonthOrQuarter '"Name":"August 2021"' 'iCompId=1&value=Monthly'
+  # GSTTriggersController.GetGetTaxPayerAPIData (032) asks the GST access point (Focus.GSTN.API) whether
+  # credits can be bought online; the access point is not reachable here (status 0), so the account
+  # counts as active without reading the credits.
+  expect /GSTTriggers/GetGetTaxPayerAPIData '"IsaccountActive":true' 'iCompId=1&iFocusCDID=0'
 }
 
 case "${1:-start}" in

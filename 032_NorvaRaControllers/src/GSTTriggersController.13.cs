@@ -17,26 +17,26 @@ namespace NorvaRa.Controllers
         /// </summary>
         public void GSTNoteTaxBindings()
         {
-            var ReverseCharge = new List<FControls.IDName>()
+            var ReverseCharge = new List<IdNamePair>()
             {
-                new FControls.IDName() { ID = 0, Name = "" },
-                new FControls.IDName() { ID = 1, Name = "No" },
-                new FControls.IDName() { ID = 2, Name = "Yes" }
+                new IdNamePair() { ID = 0, Name = "" },
+                new IdNamePair() { ID = 1, Name = "No" },
+                new IdNamePair() { ID = 2, Name = "Yes" }
             };
             ViewBag.ReverseCharge = ReverseCharge;
 
-            var NoteSupplyType = new List<FControls.IDName>()
+            var NoteSupplyType = new List<IdNamePair>()
             {
-                new FControls.IDName() { ID = 0, Name = "" },
-                new FControls.IDName() { ID = 1, Name = "Regular" },
-                new FControls.IDName() { ID = 2, Name = "B2CS" },
-                new FControls.IDName() { ID = 3, Name = "B2CL" },
-                new FControls.IDName() { ID = 4, Name = "EXPWP" },
-                new FControls.IDName() { ID = 5, Name = "EXPWOP" },
-                new FControls.IDName() { ID = 6, Name = "SEWP" },
-                new FControls.IDName() { ID = 7, Name = "SEWOP" },
-                new FControls.IDName() { ID = 8, Name = "DE" },
-                new FControls.IDName() { ID = 9, Name = "IntraState IGST" }
+                new IdNamePair() { ID = 0, Name = "" },
+                new IdNamePair() { ID = 1, Name = "Regular" },
+                new IdNamePair() { ID = 2, Name = "B2CS" },
+                new IdNamePair() { ID = 3, Name = "B2CL" },
+                new IdNamePair() { ID = 4, Name = "EXPWP" },
+                new IdNamePair() { ID = 5, Name = "EXPWOP" },
+                new IdNamePair() { ID = 6, Name = "SEWP" },
+                new IdNamePair() { ID = 7, Name = "SEWOP" },
+                new IdNamePair() { ID = 8, Name = "DE" },
+                new IdNamePair() { ID = 9, Name = "IntraState IGST" }
             };
             ViewBag.NoteSupplyType = NoteSupplyType;
         }
@@ -45,17 +45,17 @@ namespace NorvaRa.Controllers
         /// Unlike the lists above, ID 0 here is a real reason ("Sales Return"), so 0 cannot be read
         /// as "not chosen".
         /// </summary>
-        public List<FControls.IDName> GetResonIssueNotesData()
+        public List<IdNamePair> GetResonIssueNotesData()
         {
-            List<FControls.IDName> ResonIssueNotes = new List<FControls.IDName>()
+            List<IdNamePair> ResonIssueNotes = new List<IdNamePair>()
             {
-               new FControls.IDName() { ID = 0, Name = "Sales Return" },
-               new FControls.IDName() { ID = 1, Name = "Post sale discount" },
-               new FControls.IDName() { ID = 2, Name = "Deficiency in service" },
-               new FControls.IDName() { ID = 3, Name = "Correction in invoice" },
-               new FControls.IDName() { ID = 4, Name = "Change in POS" },
-               new FControls.IDName() { ID = 5, Name = "Finalization of Provisional assessment" },
-               new FControls.IDName() { ID = 6, Name = "Others" }
+               new IdNamePair() { ID = 0, Name = "Sales Return" },
+               new IdNamePair() { ID = 1, Name = "Post sale discount" },
+               new IdNamePair() { ID = 2, Name = "Deficiency in service" },
+               new IdNamePair() { ID = 3, Name = "Correction in invoice" },
+               new IdNamePair() { ID = 4, Name = "Change in POS" },
+               new IdNamePair() { ID = 5, Name = "Finalization of Provisional assessment" },
+               new IdNamePair() { ID = 6, Name = "Others" }
             };
             return ResonIssueNotes;
 
@@ -178,7 +178,7 @@ namespace NorvaRa.Controllers
                 // "4096" and "3840" are the base voucher types whose derived types are searched
                 // for iVoucherType; the posting flags are only set when it is found under one of
                 // them.
-                List<FControls.IDName> CreditVType = objBLGen.GetVTypesByBaseVType("4096", ref error, 0);
+                List<IdNamePair> CreditVType = objBLGen.GetVTypesByBaseVType("4096", ref error, 0);
                 CreditVType = CreditVType.Where(x => x.ID == iVoucherType).ToList();
                 // When a voucher type falls under both base types, the Debit block runs last and
                 // its flags and IsPosted win. Each flag takes the last matching field in
@@ -198,7 +198,7 @@ namespace NorvaRa.Controllers
                             DebitCess = item.bDebitAcctToPost;
                     }
                 }
-                List<FControls.IDName> DebitVType = objBLGen.GetVTypesByBaseVType("3840", ref error, 0);
+                List<IdNamePair> DebitVType = objBLGen.GetVTypesByBaseVType("3840", ref error, 0);
                 DebitVType = DebitVType.Where(x => x.ID == iVoucherType).ToList();
                 if (DebitVType.Count > 0)
                 {
@@ -332,7 +332,7 @@ namespace NorvaRa.Controllers
                     FConvert.LogFile("Focus8GSTWUI.log", DateTime.Now.ToString() + " [GSTTrigger Controller]: GetiDateValue - " + error);
                 }
 
-                List<FControls.IDName> CreditVType = objBLGen.GetVTypesByBaseVType("4096", ref error, 0);
+                List<IdNamePair> CreditVType = objBLGen.GetVTypesByBaseVType("4096", ref error, 0);
                 CreditVType = CreditVType.Where(x => x.ID == iVoucherType).ToList();
                 if (CreditVType.Count > 0)
                 {
@@ -349,7 +349,7 @@ namespace NorvaRa.Controllers
                             DebitCess = item.bDebitAcctToPost;
                     }
                 }
-                List<FControls.IDName> DebitVType = objBLGen.GetVTypesByBaseVType("3840", ref error, 0);
+                List<IdNamePair> DebitVType = objBLGen.GetVTypesByBaseVType("3840", ref error, 0);
                 DebitVType = DebitVType.Where(x => x.ID == iVoucherType).ToList();
                 if (DebitVType.Count > 0)
                 {

@@ -16,7 +16,6 @@ using Focus.GSTN.API.Models.EWayBill;
 using TelsaRix.Schema.Models.EWaybill;
 using Focus.GSTN.API;
 using System.Linq;
-using Focus.GSTN.API.CommonModels;
 namespace NorvaRa.Controllers
 {
     public partial class GSTTriggersController : Controller
@@ -44,7 +43,7 @@ namespace NorvaRa.Controllers
             string sLedger = string.Empty; string sStateCode = string.Empty;
             // This also fills sLedger and sStateCode. sLedger is later passed to every API call
             // for each document.
-            IDName fromPlaceAndState = GetFromPlaceAndStateCode(iCompanyId, iVoucherType, sDocNumber, iBookNo, true, ref sLedger, ref sStateCode);
+            IdNamePair fromPlaceAndState = GetFromPlaceAndStateCode(iCompanyId, iVoucherType, sDocNumber, iBookNo, true, ref sLedger, ref sStateCode);
 
             int ereason = 0;
             switch (iAPI)
@@ -289,13 +288,13 @@ namespace NorvaRa.Controllers
             {
                 string sMultiResults = string.Empty;
                 string ewbNo = string.Empty;
-                var FPS = new IDName();
+                var FPS = new IdNamePair();
                 EwaybillResponse objResult = new EwaybillResponse();
                 foreach (EWayBillExcelJSON _objEwaybill in _lstEwaybills)
                 {
-                    // A fresh IDName is created for each document so the place and state from the
+                    // A fresh IdNamePair is created for each document so the place and state from the
                     // previous row cannot carry over.
-                    FPS = new IDName();
+                    FPS = new IdNamePair();
                     if (_objEwaybill.iTypeOfVoucher == (byte)VoucherTypeList.Sales)
                     {
                         FPS.Name = _objEwaybill.PrefCity;
@@ -495,7 +494,7 @@ namespace NorvaRa.Controllers
         /// Builds the payload for the first header and returns it as JSON. A null or empty return
         /// means failure, with the reason left in sError.
         /// </summary>
-        public string EWayBillAPIJSON(int iCompanyId, int iVoucherType, string sDocNumber, int iBookNo, List<EWayBillHeader> _objEWBHeader, int iAPI, FControls.IDName _FPS, ref string sError)
+        public string EWayBillAPIJSON(int iCompanyId, int iVoucherType, string sDocNumber, int iBookNo, List<EWayBillHeader> _objEWBHeader, int iAPI, IdNamePair _FPS, ref string sError)
         {
             EWayBillHeader objEWBHeader = _objEWBHeader[0];
             string API = string.Empty, sMethod = string.Empty, sJSON = string.Empty;

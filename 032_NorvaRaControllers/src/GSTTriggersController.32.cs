@@ -10,7 +10,7 @@ using System.Web.Mvc;
 
 namespace NorvaRa.Controllers
 {
-    public class GSTTriggersController : Controller
+    public partial class GSTTriggersController : Controller
     {
         private BL_DateTime objBLDate;
         private BL_General objBLGen;

@@ -46,5 +46,11 @@ namespace Focus.GSTN.API
         public static string Focus_eINV_client_Accesstokenurl { get { return Server + "/einvoice/accesstoken"; } }
         public static string Focus_eINV_client_baseurl { get { return Server + "/einvoice"; } }
         public static string Focus_eINV_GSTINDetailsurl { get { return Server + "/einvoice/gstin-details"; } }
+
+        // Customer checks and e-invoice credits
+        public static string Check_TaxpayerURL { get { return Server + "/taxpayer/check"; } }
+        public static string PaymentGatewayURL { get { return Server + "/payment/gateway"; } }
+        public static string EInvoiceDashboardURL { get { return Server + "/einvoice/dashboard"; } }
+        public static string EInvoiceActiveRechargeDetailsURL { get { return Server + "/einvoice/recharge"; } }
     }
 }

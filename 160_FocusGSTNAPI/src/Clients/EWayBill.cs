@@ -49,6 +49,43 @@ namespace Focus.GSTN.API.Clients
             return Call("POST", sUrl, objRequest);
         }
 
+        /// <summary>Asks whether the customer may use the service iCheckEnable names for the GSTIN.</summary>
+        public FResult Check_Taxpayer(string sUrl, CheckTaxpayer objRequest)
+        {
+            return Answer("POST", sUrl, objRequest);
+        }
+
+        /// <summary>Asks whether credits can be bought online (status 1: the recharge is offered).</summary>
+        public FResult checkpaymentgateway()
+        {
+            return Answer("GET", GSTNConstants.PaymentGatewayURL, null);
+        }
+
+        /// <summary>Gets the e-invoice credits of the customer for the GSTIN (all GSTINs when empty).</summary>
+        public FocusDashBoardData GETEInvoiceDashboard(string sUrl, long iCDID, string sGSTIN)
+        {
+            try
+            {
+                return m_js.Deserialize<FocusDashBoardData>(Send("GET", sUrl + "?iCDID=" + iCDID + "&sGSTIN=" + Uri.EscapeDataString(sGSTIN ?? string.Empty), null)) ?? new FocusDashBoardData();
+            }
+            catch (Exception)
+            {
+                return new FocusDashBoardData();
+            }
+        }
+
+        private FResult Answer(string sMethod, string sUrl, object objRequest)
+        {
+            try
+            {
+                return m_js.Deserialize<FResult>(Send(sMethod, sUrl, objRequest == null ? null : m_js.Serialize(objRequest))) ?? new FResult();
+            }
+            catch (Exception ex)
+            {
+                return new FResult { iStatus = 0, sMessage = ex.Message };
+            }
+        }
+
         private APIResponse Call(string sMethod, string sUrl, object objRequest)
         {
             try
