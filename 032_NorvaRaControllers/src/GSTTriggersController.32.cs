@@ -10,10 +10,10 @@ using System.Web.Mvc;
 
 namespace NorvaRa.Controllers
 {
-    public class GSTTriggersController : Controller
+    public partial class GSTTriggersController : Controller
     {
-        private BL_DateTime objBLDate;
-        private BL_General objBLGen;
+        private BL_DateTime objBLDate = new BL_DateTime();
+        private BL_General objBLGen = new BL_General();
 
         public ActionResult GeteInvoiceInfo(int iCompanyId, long iFocusCDID)
         {
