@@ -71,6 +71,13 @@ check() {
   # credits can be bought online; the access point is not reachable here (status 0), so the account
   # counts as active without reading the credits.
   expect /GSTTriggers/GetGetTaxPayerAPIData '"IsaccountActive":true' 'iCompId=1&iFocusCDID=0'
+  # GSTController.ReconciliationSettings (032) draws the reconciliation tolerances of a return as an HTML
+  # table from DradeVel.BL's BLReconciliationSettings; with no SQL Server the settings are not found (the
+  # BL logs the error), so every tolerance shows 0.00.
+  expect /GST/ReconciliationSettings "id='txtTxVal' type='text' class='form-control input-sm gtextbox' value=0.00" 'iCompanyId=1&Name=GSTR2A'
+  # GSTController.GetVoucherPreview (032) compares a voucher with the return's invoice from the
+  # reconciliation kept in the session; a new session holds none.
+  expect /GST/GetVoucherPreview '"Message":"Session expired."' 'InvNo=1&VType=1&GSTIN=&JsonBillNo='
 }
 
 case "${1:-start}" in

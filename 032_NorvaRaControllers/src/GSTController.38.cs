@@ -7,39 +7,22 @@ using System.Web.Mvc;
 using DradeVel.BL;
 using System.Globalization;
 using DradeVel.DataStructs;
-using NorvaRa.Models;
-using DradeVel.DataStructs.GSTR3;
-using DradeVel.DataStructs.GSTR1;
-using DraveFen.API;
-using MasterDal;
+using RecoSettings = TelbeDex.RecoSettings;
 using PagedList;
 using System.Dynamic;
 using System.IO.Compression;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using DradeVel.DataStructs.GSTR2;
-using DradeVel.DataStructs.GSTR2A;
 using QRCoder;
-using DradeVel.DataStructs.GSTR7;
-using DradeVel.DataStructs.GSTR6;
-using GSTW.Models.DataStructs;
 using Newtonsoft.Json.Serialization;
-using DraveFen.Controllers;
 using Focus.Common.DataStructs;
 using Focus.Masters.BL;
-using EWayBill;
-using GSTRConnect;
-using DradeVel.DataStructs.GSTR8;
 using DocumentFormat.OpenXml.Wordprocessing;
 using ClosedXML.Excel;
-using EWayBill.BL;
 using Focus.Transactions.BL;
 using Focus.TranSettings.DataStructs;
-using GSTR3Bvalidation;
 using System.Reflection.Emit;
-using DataAccessLayerGSTR;
 using Microsoft.CSharp.RuntimeBinder;
-using NorvaRa.Images;
 using System.Drawing.Imaging;
 
 namespace NorvaRa.Controllers
@@ -47,7 +30,7 @@ namespace NorvaRa.Controllers
     /// <summary>
     /// Serves the reconciliation screens, returning HTML fragments or JSON for the page to insert.
     /// </summary>
-    public class GSTController : Controller
+    public partial class GSTController : Controller
     {
         #region Reco Settings
 
