@@ -1,0 +1,60 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Web;
+using System.Web.Mvc;
+using System.Web.Routing;
+using DradeVel.DataStructs;
+using NorvaRa.Controllers;
+using Xunit;
+
+namespace Focus.Tests.Web
+{
+    public class GSTControllerTests
+    {
+        private class TestSession : HttpSessionStateBase
+        {
+            private readonly Hashtable m_Values = new Hashtable();
+            public override object this[string name] { get { return m_Values[name]; } set { m_Values[name] = value; } }
+        }
+
+        private class TestContext : HttpContextBase
+        {
+            private readonly HttpSessionStateBase m_Session = new TestSession();
+            public override HttpSessionStateBase Session { get { return m_Session; } }
+        }
+
+        private static object Preview(G2BITC objReco, string sInvNo, string sJsonBillNo, string sProperty)
+        {
+            GSTController objController = new GSTController();
+            objController.ControllerContext = new ControllerContext(new TestContext(), new RouteData(), objController);
+            if (objReco != null)
+            {
+                objController.Session["G2BITCData"] = objReco;
+            }
+            object objData = ((JsonResult)objController.GetVoucherPreview(sInvNo, 5, "", sJsonBillNo)).Data;
+            return objData.GetType().GetProperty(sProperty).GetValue(objData, null);
+        }
+
+        // The reconciliation's voucher preview puts a book voucher beside the return's invoice of
+        // the bill number and business type (a purchase debit note is the return's CDNR credit
+        // note), marking the values that differ; nothing matched or no reconciliation in the
+        // session says so.
+        [Fact]
+        public void VoucherPreviewSetsBookVoucherBesideReturnInvoice()
+        {
+            G2BITC objReco = new G2BITC
+            {
+                FocusData = new List<GSTR2Report> { new GSTR2Report { InvNo = "DN/1", VType = 5, BusinessType = "DN-Purchase", TaxableValue = 100, bTaxableColor = true } },
+                JsonData = new List<GSTR2Report>
+                {
+                    new GSTR2Report { InvNo = "B7", BusinessType = "CDNR", DocType = "D", TaxableValue = 90 },
+                    new GSTR2Report { InvNo = "B7", BusinessType = "CDNR", DocType = "C", TaxableValue = 100 }
+                }
+            };
+            string sRows = (string)Preview(objReco, "DN/1", "B7", "VoucherDetails");
+            Assert.Contains("<tr style=color:red;><td></td><td>Taxable Value</td><td style='text-align:right;'>100.00</td><td style='text-align:right;'>100.00</td></tr>", sRows);
+            Assert.Equal("No data available", Preview(objReco, "DN/1", "B8", "Message"));
+            Assert.Equal("Session expired.", Preview(null, "DN/1", "B7", "Message"));
+        }
+    }
+}
