@@ -3,8 +3,26 @@ using System.Runtime.Serialization;
 
 namespace Focus.Common.DataStructs
 {
+    /// <summary>
+    /// A currency as a voucher converts into it: its id, the rate from the base currency and its
+    /// rounding (mCore_Currency's iNoOfDecimals, fGeneralRoundOff, iRoundingType).
+    /// </summary>
     [Serializable, DataContract]
     public class LocalCurrency
     {
+        [DataMember]
+        public int CurrencyId { get; set; }
+
+        [DataMember]
+        public decimal ExchangeRate { get; set; }
+
+        [DataMember]
+        public decimal GeneralRoundOff { get; set; }
+
+        [DataMember]
+        public int RoundingType { get; set; }
+
+        [DataMember]
+        public int NoofDecimals { get; set; }
     }
 }

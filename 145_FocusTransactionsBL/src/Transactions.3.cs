@@ -138,8 +138,8 @@ namespace Focus.Transactions.BL
                     FATag = objBody.FATag,
                     InvTag = objBody.InvTag,
                     CurrencyId = objDefCurrency != null ? objDefCurrency.CurrencyId : objBody.CurrencyId,
-                    Amounts = new[] { dAmount, dAmount },
-                    OriginalAmounts = new[] { dAmount, dAmount },
+                    Amounts = new[] { dAmount, -dAmount },
+                    OriginalAmounts = new[] { dAmount, -dAmount },
                     OrigAmount = dAmount,
                     MainBodyId = objBody.BodyId
                 });

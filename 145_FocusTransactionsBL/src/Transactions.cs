@@ -400,8 +400,8 @@ namespace Focus.Transactions.BL
                 objBody.CurrencyId = ToInt(dr["iCurrencyId"]);
                 objBody.ExchangeRate = ToDec(dr["fExchangeRate"]);
                 objBody.DueDate = ToInt(dr["iDueDate"]);
-                objBody.Amounts = new decimal[] { ToDec(dr["mAmount1"]), ToDec(dr["mAmount1"]) };
-                objBody.OriginalAmounts = new decimal[] { ToDec(dr["mAmount2"]), ToDec(dr["mAmount2"]) };
+                objBody.Amounts = new decimal[] { ToDec(dr["mAmount1"]), -ToDec(dr["mAmount1"]) };
+                objBody.OriginalAmounts = new decimal[] { ToDec(dr["mAmount2"]), -ToDec(dr["mAmount2"]) };
                 objBody.OrigAmount = ToDec(dr["mAmount2"]);
                 if (dr["iProduct"] != DBNull.Value && ToInt(dr["iProduct"]) > 0)
                 {

@@ -1,7 +1,0 @@
-namespace Focus.Common.DataStructs
-{
-    public enum ReferenceType
-    {
-
-    }
-}

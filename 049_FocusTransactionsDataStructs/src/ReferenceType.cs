@@ -1,0 +1,35 @@
+namespace Focus.Transactions.DataStructs
+{
+    /// <summary>
+    /// A bill-wise reference's type as BillAdjustment.iRefType stores it (0 new reference,
+    /// 1 on account, 2 against a reference, 3 miscellaneous adjustment, 5 advance, as the bill
+    /// adjustment screens compare and set it), and the kinds of new reference a voucher type makes.
+    /// </summary>
+    public enum ReferenceType
+    {
+        New = 0,
+        NewRef = 0,
+        NEW = 0,
+        NewReference = 0,
+        OnAccount = 1,
+        On_Acc_Ref = 1,
+        Against = 2,
+        AgstRef = 2,
+        OldRef = 2,
+        AgainstRef = 2,
+        AgainstReference = 2,
+        MisAdj = 3,
+        MiscAdj = 3,
+        Advance = 5,
+        REFTYPE_NEWREF = 10,
+        REFTYPE_MASTERTAGGROUP,
+        REFTYPE_INSTALLMENT,
+        Instalment,
+        Installments,
+        CombineAsOne,
+        CombineAsNewRef,
+        ByInvoice,
+        ByVoucher,
+        InGrossValue
+    }
+}
