@@ -426,7 +426,7 @@ namespace Focus.Transactions.BL
                 m_TransactionCurrency.NoofDecimals = objDefaultCurrency.NoofDecimals;
                 m_TransactionCurrency.CurrencyId = objBreakupByTag[0].iCurrencyId;
                 m_TransactionCurrency.GeneralRoundOff = objDefaultCurrency.GeneralRoundOff;
-                m_TransactionCurrency.RoundingType = objDefaultCurrency.RoundingType;
+                m_TransactionCurrency.RoundingType = (RoundingType)objDefaultCurrency.RoundingType;
                 m_TransactionCurrency.Symbol = objDefaultCurrency.Symbol;
                 // When the row has no positive conversion rate, the earlier ExchangeRate stays in
                 // place.
@@ -438,7 +438,7 @@ namespace Focus.Transactions.BL
                 m_TransactionCurrency.NoofDecimals = m_objBillFilter.DefaultCurrency.NoofDecimals;
                 m_TransactionCurrency.CurrencyId = m_objBillFilter.DefaultCurrency.CurrencyId;
                 m_TransactionCurrency.GeneralRoundOff = m_objBillFilter.DefaultCurrency.GeneralRoundOff;
-                m_TransactionCurrency.RoundingType = m_objBillFilter.DefaultCurrency.RoundingType;
+                m_TransactionCurrency.RoundingType = (RoundingType)m_objBillFilter.DefaultCurrency.RoundingType;
                 m_TransactionCurrency.Symbol = m_objBillFilter.DefaultCurrency.Symbol;              
                  // A base-currency transaction always converts at 1.
                  m_TransactionCurrency.ExchangeRate=1;

@@ -155,7 +155,7 @@ namespace Focus.Transactions.DataStructs
     /// </summary>
     [Serializable]
     [DataContract]
-    public class BillAdjustment
+    public partial class BillAdjustment
     {
         private int m_iBodyId;
         private int m_iCode;

@@ -5,6 +5,21 @@ namespace Focus.Common.DataStructs
         /// <summary>Customer accounts (mCore_Account.iAccountType 5, the customer filter).</summary>
         Debtors = 5,
         /// <summary>Vendor accounts (iAccountType 6, the vendor filter).</summary>
-        Creditors = 6
+        Creditors = 6,
+        // Sales 2 and purchase 3 as the account filters store them, salesmen 7 as reminders read them; the rest are given by no source: numbered on from 20
+        Sundry_Debtors = Debtors,
+        Sundry_Creditors = Creditors,
+        ACCTYPE_RECEIVABLE = Debtors,
+        ACCTYPE_PAYABLE = Creditors,
+        AccType_Sales = 2,
+        AccType_Purchase = 3,
+        Sundry_Salesmen = 7,
+        Assets = 20,
+        Liability,
+        Liabilities = Liability,
+        Capital,
+        AccType_Expense,
+        ACCTYPE_FIN,
+        All
     }
 }

@@ -34,6 +34,10 @@ namespace Focus.Common.DataStructs
         // calendars, and the Hijri calendar.
         Bikrami = BS,
         Shamsi = PERSIAN,
-        Hijri = UnSpecified + 1
+        Hijri = UnSpecified + 1,
+        AD = Gregorian,
+        CALENDTYPE_GREGORIAN = Gregorian,
+        DateTime = Gregorian,
+        Application = Default
     }
 }

@@ -49,6 +49,11 @@ namespace Focus.Common.DataStructs
             get { return (m_iValue >> 8) & 0xFF; }
         }
 
+        public int Day
+        {
+            get { return m_iValue & 0xFF; }
+        }
+
         /// <summary>
         /// Today's date in the given calendar type.
         /// </summary>

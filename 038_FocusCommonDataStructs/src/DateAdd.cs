@@ -7,6 +7,9 @@ namespace Focus.Common.DataStructs
     {
         Day,
         Month,
-        Year
+        Year,
+        Days = Day,
+        Months = Month,
+        Years = Year
     }
 }

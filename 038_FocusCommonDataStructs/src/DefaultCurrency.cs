@@ -22,5 +22,8 @@ namespace Focus.Common.DataStructs
         /// <summary>A RoundingType value.</summary>
         [DataMember]
         public int RoundingType { get; set; }
+
+        [DataMember]
+        public string Symbol { get; set; }
     }
 }

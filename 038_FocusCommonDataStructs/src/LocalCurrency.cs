@@ -20,9 +20,12 @@ namespace Focus.Common.DataStructs
         public decimal GeneralRoundOff { get; set; }
 
         [DataMember]
-        public int RoundingType { get; set; }
+        public RoundingType RoundingType { get; set; }
 
         [DataMember]
         public int NoofDecimals { get; set; }
+
+        [DataMember]
+        public string Symbol { get; set; }
     }
 }

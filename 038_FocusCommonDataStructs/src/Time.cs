@@ -37,6 +37,21 @@ namespace Focus.Common.DataStructs
             set { m_iValue = value; }
         }
 
+        public int Hours
+        {
+            get { return m_iValue >> 16; }
+        }
+
+        public int Minutes
+        {
+            get { return (m_iValue >> 8) & 0xFF; }
+        }
+
+        public int Seconds
+        {
+            get { return m_iValue & 0xFF; }
+        }
+
         /// <summary>
         /// The time now, to the second.
         /// </summary>

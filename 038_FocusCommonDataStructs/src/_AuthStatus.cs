@@ -2,6 +2,7 @@ namespace Focus.Common.DataStructs
 {
     public enum _AuthStatus
     {
-        Authorized
+        Authorized,
+        Authorised = Authorized
     }
 }

@@ -3,6 +3,8 @@ namespace Focus.Common.DataStructs
     public enum _RowType
     {
         Default,
-        AccountSale
+        AccountSale,
+        Main = Default,
+        Other
     }
 }

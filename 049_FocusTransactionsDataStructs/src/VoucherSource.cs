@@ -2,6 +2,10 @@ namespace Focus.Transactions.DataStructs
 {
     public enum VoucherSource
     {
-
+        // Where a voucher comes from; no source gives the values: numbered in order
+        Manual,
+        Browse,
+        Browse3,
+        Copy
     }
 }

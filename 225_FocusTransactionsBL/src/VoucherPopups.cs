@@ -19,6 +19,14 @@ namespace Focus.Transactions.BL
     /// </summary>
     public partial class VoucherPopups
     {
+        /// <summary>
+        /// Preferences a popup reads by name (no source gives their field ids: numbered in order).
+        /// </summary>
+        public enum Preference
+        {
+            AutoAdjustToZero
+        }
+
         public CalendarType m_objCalType;
 
         /// <summary>Bills are loaded with their BillBaseInfo when set.</summary>
@@ -54,12 +62,13 @@ namespace Focus.Transactions.BL
             if (objDb == null)
                 objDb = DatabaseWrapper.GetDatabase(iCompanyId);
             DefaultCurrency objCurrency = new DefaultCurrency { CurrencyId = iCurrencyId };
-            DataTable dt = Table(objDb, null, "select iNoOfDecimals, fGeneralRoundOff, iRoundingType from mCore_Currency where iCurrencyId = @p0", iCurrencyId);
+            DataTable dt = Table(objDb, null, "select iNoOfDecimals, fGeneralRoundOff, iRoundingType, sSymbol from mCore_Currency where iCurrencyId = @p0", iCurrencyId);
             if (dt.Rows.Count > 0)
             {
                 objCurrency.NoofDecimals = ToInt(dt.Rows[0]["iNoOfDecimals"]);
                 objCurrency.GeneralRoundOff = ToDec(dt.Rows[0]["fGeneralRoundOff"]);
                 objCurrency.RoundingType = ToInt(dt.Rows[0]["iRoundingType"]);
+                objCurrency.Symbol = Convert.ToString(dt.Rows[0]["sSymbol"]);
             }
             return objCurrency;
         }
@@ -69,7 +78,7 @@ namespace Focus.Transactions.BL
         /// for, else the bill's own; its rounding and the rate that turns the bill's currency into
         /// it (fCore_GetCurrencyRate(to, from, date)).
         /// </summary>
-        public LocalCurrency GetLocalCurrencyDetails(int iFATag, int iFATagId, int iLocalCurrencyId, int iCurrencyId, int iInvoiceDate, int iCompanyId)
+        public LocalCurrency GetLocalCurrencyDetails(int iFATag, int iFATagId, int iLocalCurrencyId, int iCurrencyId, long iInvoiceDate, int iCompanyId)
         {
             Database objDb = DatabaseWrapper.GetDatabase(iCompanyId);
             int iLocal = iLocalCurrencyId != 0 ? iLocalCurrencyId : iCurrencyId;
@@ -80,9 +89,16 @@ namespace Focus.Transactions.BL
                 CurrencyId = iLocal,
                 ExchangeRate = dRate == 0 ? 1 : dRate,
                 GeneralRoundOff = objCurrency.GeneralRoundOff,
-                RoundingType = objCurrency.RoundingType,
-                NoofDecimals = objCurrency.NoofDecimals
+                RoundingType = (RoundingType)objCurrency.RoundingType,
+                NoofDecimals = objCurrency.NoofDecimals,
+                Symbol = objCurrency.Symbol
             };
+        }
+
+        /// <summary>A form's preference by name (category: the form, field: the preference).</summary>
+        public int GetPreferenceValue(FormControls.FormName eForm, Preference ePreference, ref Database objDb, byte iYearId, int iCompanyId)
+        {
+            return GetPreferenceValue((int)eForm, (int)ePreference, ref objDb, iYearId, iCompanyId);
         }
 
         #endregion

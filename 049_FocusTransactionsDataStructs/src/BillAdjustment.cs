@@ -1,0 +1,15 @@
+namespace Focus.Transactions.DataStructs
+{
+    public partial class BillAdjustment
+    {
+        /// <summary>
+        /// The reference type of an adjustment row, as iRefType stores it (0 new reference,
+        /// 2 against a reference).
+        /// </summary>
+        public enum AdjType
+        {
+            New = 0,
+            Agst = 2
+        }
+    }
+}
