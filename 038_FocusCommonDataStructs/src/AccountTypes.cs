@@ -6,13 +6,20 @@ namespace Focus.Common.DataStructs
         Debtors = 5,
         /// <summary>Vendor accounts (iAccountType 6, the vendor filter).</summary>
         Creditors = 6,
-        // Sales 2 and purchase 3 as the account filters store them, salesmen 7 as reminders read them; the rest are given by no source: numbered on from 20
+        None = 0,
+        CashOrBank = 1,
+        Sales = 2,
+        Purchase = 3,
+        SundryDebtors = Debtors,
+        SundryCreditors = Creditors,
+        // Other spellings of the above; salesmen 7 as reminders read them; the rest are given by
+        // no source: numbered on from 20
         Sundry_Debtors = Debtors,
         Sundry_Creditors = Creditors,
         ACCTYPE_RECEIVABLE = Debtors,
         ACCTYPE_PAYABLE = Creditors,
-        AccType_Sales = 2,
-        AccType_Purchase = 3,
+        AccType_Sales = Sales,
+        AccType_Purchase = Purchase,
         Sundry_Salesmen = 7,
         Assets = 20,
         Liability,
