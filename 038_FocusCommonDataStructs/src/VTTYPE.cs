@@ -31,6 +31,34 @@ namespace Focus.Common.DataStructs
         OPENING_BALANCE = 0x3A00,
         CONTRA = 0x3B00,
         PRODUCTION = 0x3C00,
-        STOCK_ADJUSTMENT = 0x3D00
+        STOCK_ADJUSTMENT = 0x3D00,
+        // Other names AutoAdjustBills gives the classes above
+        Sales = SALES,
+        Purchase = PURCHASE,
+        SalesReturn = SALES_RETURN,
+        PurchiseReturn = PURCHASE_RETURN,
+        Payment = PAYMENT,
+        PAYMENT_VOUCHER = PAYMENT,
+        RECEIPT_VOUCHER = RECEIPT,
+        JV = JOURNAL,
+        Contra = CONTRA,
+        BRS = BANK_RECONCILE,
+        VTTYPE_INVOICE = SALES,
+        VTTYPE_PURCHASEINVOICE = PURCHASE,
+        QuotationOut = SALES_QUOTATION,
+        QuotationIn = PURCHASE_QUOTATION,
+        // Classes AutoAdjustBills compares with that no source gives a code: placed from 0x4000
+        VTTYPE_CREDITNOTE = 0x4000,
+        VTTYPE_DEBITNOTE = 0x4100,
+        OutwardCreditNote = 0x4200,
+        OutwardDebitNote = 0x4300,
+        VTTYPE_CREDITBILL = 0x4400,
+        VTTYPE_DEBITBILL = 0x4500,
+        BillPassing = 0x4600,
+        BillSettlement = 0x4700,
+        CHEQUE_REVERSAL = 0x4800,
+        Payroll = 0x4900,
+        VOUCHER_BANK = 0x4A00,
+        VOUCHER_CHEQUE = 0x4B00
     }
 }
