@@ -4,6 +4,7 @@ namespace Focus.Common.DataStructs
     {
         Default,
         AccountSale,
+        Product,
         Main = Default,
         Other
     }
