@@ -284,7 +284,7 @@ namespace Focus.Transactions.BL
                 // so the element that moved into slot i is still checked.
                 for (int i = 0; i < m_lstPendingBills.Count; i++)
                 {
-                          if (Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(Math.Abs(m_lstPendingBills[i].mBATDBillCurrency), m_objBillFilter.DefaultCurrency.GeneralRoundOff, m_objBillFilter.DefaultCurrency.RoundingType, m_objBillFilter.DefaultCurrency.NoofDecimals)) == 0)
+                          if (Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(Math.Abs(m_lstPendingBills[i].mBATDBillCurrency), m_objBillFilter.DefaultCurrency.GeneralRoundOff, (RoundingType)m_objBillFilter.DefaultCurrency.RoundingType, m_objBillFilter.DefaultCurrency.NoofDecimals)) == 0)
                     {
   m_lstPendingBills.RemoveAt(i);
 
@@ -296,7 +296,7 @@ namespace Focus.Transactions.BL
                 // bills the first sweep kept.
                 for (int i = 0; i < m_lstPendingBills.Count; i++)
                 {
-                         if (Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(Math.Abs(m_lstPendingBills[i].mBATDBaseCurrency), m_objBillFilter.DefaultCurrency.GeneralRoundOff, m_objBillFilter.DefaultCurrency.RoundingType, m_objBillFilter.DefaultCurrency.NoofDecimals)) == 0)
+                         if (Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(Math.Abs(m_lstPendingBills[i].mBATDBaseCurrency), m_objBillFilter.DefaultCurrency.GeneralRoundOff, (RoundingType)m_objBillFilter.DefaultCurrency.RoundingType, m_objBillFilter.DefaultCurrency.NoofDecimals)) == 0)
                      
                     {
                         m_lstPendingBills.RemoveAt(i);
@@ -328,7 +328,7 @@ namespace Focus.Transactions.BL
                 if (m_arrPendingBills != null)
                 {
                     Date m_date = new Date();
-                    DateTime m_dateTime = m_date.GetToday(CalendarType.DateTime);
+                    DateTime m_dateTime = (DateTime)m_date.GetToday(CalendarType.DateTime);
 
                     // The list is cleared first, so the bills from the array are the only ones
                     // that remain.
