@@ -27,6 +27,8 @@ namespace FControls
 		AutoComplete = OptionControl,
 		ComboBox = Combobox,
 		text = TextBox,
-		Note = TextBox
+		Note = TextBox,
+		Integer = FTextBox,
+		Option = OptionControl
 	}
 }

@@ -355,6 +355,7 @@ namespace Focus.Transactions.UI
                     oFr.SetCellText(iRowStart, iColStart, new Date(GlobalPref.CalType).IntToDate(m_objCurrentRate[rows].EffectiveDate).Date.ToString("d"));
                     oFr.SetCellText(iRowStart++, iColRate, Convert.ToString(m_objCurrentRate[rows].Rate));
                 }
+                oFr.Save();
             }
         }
 

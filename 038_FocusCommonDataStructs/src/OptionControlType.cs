@@ -56,6 +56,7 @@ namespace Focus.Common.DataStructs
         InventoryPopup,
         AccountsPopup,
         InventoryMultiple,
-        LookUp
+        LookUp,
+        Tag
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Focus.Common.DataStructs;
 
 namespace Focus.TranSettings.DataStructs
 {
@@ -60,6 +61,11 @@ namespace Focus.TranSettings.DataStructs
         /// <summary>
         /// The preference values loaded for the company, by category and preference id.
         /// </summary>
+        /// <summary>
+        /// The company's base currency (its decimals fix how rates are entered).
+        /// </summary>
+        public DefaultCurrency Currency { get; set; }
+
         public Dictionary<PreferenceCategories, Dictionary<int, int>> Preferences
         {
             get { return m_dicPreferences; }

@@ -50,6 +50,8 @@ namespace Focus.TranSettings.DataStructs
         GST,
         TDS,
         Miscelleneous,
-        Multi_Currency
+        Multi_Currency,
+        Transaction,
+        TagandTheirMasters
     }
 }
