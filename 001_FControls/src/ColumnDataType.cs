@@ -23,6 +23,7 @@ namespace FControls
 		TextType = String,
 		NumericType = Numeric,
 		BooleanType = Boolean,
-		DecimalType = Decimal
+		DecimalType = Decimal,
+		BooleanData = Boolean
 	}
 }

@@ -29,6 +29,7 @@ namespace FControls
 		text = TextBox,
 		Note = TextBox,
 		Integer = FTextBox,
-		Option = OptionControl
+		Option = OptionControl,
+		Check = CheckBox
 	}
 }

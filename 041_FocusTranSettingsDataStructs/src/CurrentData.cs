@@ -66,6 +66,11 @@ namespace Focus.TranSettings.DataStructs
         /// </summary>
         public DefaultCurrency Currency { get; set; }
 
+        /// <summary>
+        /// The first date of the open accounting year (packed as year·65536+month·256+day).
+        /// </summary>
+        public int StartDate { get; set; }
+
         public Dictionary<PreferenceCategories, Dictionary<int, int>> Preferences
         {
             get { return m_dicPreferences; }

@@ -39,5 +39,54 @@ namespace Focus.RD.DataStructs
             }
             return lstFormulas.ToArray();
         }
+    
+        /// <summary>
+        /// The range of a period around iDate (dates packed as year·65536+month·256+day): Today
+        /// and Daily that day; Weekly the seven days from the last iStartOfWeek (0 Sunday … 6
+        /// Saturday) on or before it; Fortnight the fourteen days ending on it; Monthly, Quarterly
+        /// its calendar month and quarter; HalfYearly and Yearly from the start of its calendar
+        /// half or year to iDate. Custom and Null leave the range as given. Dates are Gregorian
+        /// for every calendar type (no other calendar has a converter here).
+        /// </summary>
+        public static void ApplyDateSetting(DateOptions eOption, CalendarType eCalType, int iDate, int iStartOfWeek, ref int iStartDate, ref int iEndDate)
+        {
+            DateTime dtDate = new DateTime(iDate >> 16, (iDate >> 8) & 0xFF, iDate & 0xFF);
+            DateTime dtStart, dtEnd;
+            switch (eOption)
+            {
+                case DateOptions.Today:
+                case DateOptions.Daily:
+                    dtStart = dtEnd = dtDate;
+                    break;
+                case DateOptions.Weekly:
+                    dtStart = dtDate.AddDays(-(((int)dtDate.DayOfWeek - iStartOfWeek) % 7 + 7) % 7);
+                    dtEnd = dtStart.AddDays(6);
+                    break;
+                case DateOptions.Fortnight:
+                    dtStart = dtDate.AddDays(-13);
+                    dtEnd = dtDate;
+                    break;
+                case DateOptions.Monthly:
+                    dtStart = new DateTime(dtDate.Year, dtDate.Month, 1);
+                    dtEnd = dtStart.AddMonths(1).AddDays(-1);
+                    break;
+                case DateOptions.Quarterly:
+                    dtStart = new DateTime(dtDate.Year, (dtDate.Month - 1) / 3 * 3 + 1, 1);
+                    dtEnd = dtStart.AddMonths(3).AddDays(-1);
+                    break;
+                case DateOptions.HalfYearly:
+                    dtStart = new DateTime(dtDate.Year, dtDate.Month <= 6 ? 1 : 7, 1);
+                    dtEnd = dtDate;
+                    break;
+                case DateOptions.Yearly:
+                    dtStart = new DateTime(dtDate.Year, 1, 1);
+                    dtEnd = dtDate;
+                    break;
+                default:
+                    return;
+            }
+            iStartDate = (dtStart.Year << 16) | (dtStart.Month << 8) | dtStart.Day;
+            iEndDate = (dtEnd.Year << 16) | (dtEnd.Month << 8) | dtEnd.Day;
+        }
     }
 }

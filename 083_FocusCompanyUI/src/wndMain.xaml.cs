@@ -68,6 +68,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Production Cost Adjustments", () => new Focus.Transactions.UI.VoucherPopups.wndProdCostPercentAdjustments()),
             new KeyValuePair<string, Func<FrameworkElement>>("Line Details", () => new Focus.Transactions.UI.VoucherPopups.LineDetailsPopup()),
             new KeyValuePair<string, Func<FrameworkElement>>("Current Rates (Excel import/export)", () => new Focus.Transactions.UI.wndCurrentRate()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Hold / Unhold Stock", () => new Focus.Transactions.UI.VoucherPopups.wndHoldUnholdStock()),
             new KeyValuePair<string, Func<FrameworkElement>>("Stock Allocation", () => new Focus.Transactions.UI.VoucherPopups.wndStockAllocation(new[] { new Focus.Transactions.DataStructs.StockAllocation() { CurrentRow = true } }, 0)),
             // 010_FocusCoreTransactionUI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),

@@ -1,0 +1,11 @@
+namespace Focus.TranSettings.DataStructs
+{
+    /// <summary>
+    /// Preference ids of the General preference category. No source gives the ids: numbered in
+    /// order from 1.
+    /// </summary>
+    public enum GeneralPreferences
+    {
+        G_StartOfWeek = 1
+    }
+}
