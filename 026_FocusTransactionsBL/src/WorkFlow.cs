@@ -11,8 +11,6 @@ using Focus.Transactions.DataStructs;
 using Focus.TranSettings.BL;
 using Focus.TranSettings.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using Masters.DataStructs;
-using Focus.Transactions.DataStructs.WebServices.Request;
 using TranDs = Focus.Transactions.DataStructs;
 using Focus.CreditManagement.BL;
 using Focus.CreditManagement.DataStructs;
