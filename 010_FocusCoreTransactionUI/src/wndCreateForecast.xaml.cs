@@ -1,15 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using Focus.CoreTransaction.BusinessObjects;
-using Focus.Transactions.BusinessObjects;
-using Focus.Security.BusinessObjects;
 using Focus.CoreTransaction.DataStructs;
 using Focus.Transactions.DataStructs;
-using Focus.CoreMasters.BusinessObjects;
 using Focus.CoreMasters.DataStructs;
-using Focus.CoreReports.BusinessObjects;
-using Focus.CoreReports.DataStructs;
 using Focus.Masters.BusinessObjects;
 using Focus.Masters.DataStructs;
 using Focus.Transactions.UI;
@@ -17,7 +11,6 @@ using Focus.Common.UI;
 using Focus.Common.BusinessObjects;
 using Focus.Common.DataStructs;
 
-using FControl;
 
 namespace Focus.CoreTransaction.UI
 {
