@@ -79,6 +79,32 @@ namespace Focus.Pronghorn.BL
             throw NoServer();
         }
 
+        /// <summary>
+        /// The external modules attached at a place of the voucher wizard (iLinkType) to a field.
+        /// </summary>
+        public static ExternalModulesRec[] LoadExternalModule(int iLinkType, int iFieldId, int iCompanyId)
+        {
+            throw NoServer();
+        }
+
+        public static VoucherDef LoadVoucherDefSocket(int iVoucherType, int iCompanyId)
+        {
+            throw NoServer();
+        }
+
+        public static LinkDef LoadLinkDefSocket(int iLinkPathId, int iCompanyId)
+        {
+            throw NoServer();
+        }
+
+        /// <summary>
+        /// The filter conditions of a voucher field.
+        /// </summary>
+        public static System.Collections.Generic.List<FieldFilterConditionRec> LoadFieldFilterCondition(int iFieldId, int iCompanyId)
+        {
+            throw NoServer();
+        }
+
         public static void DeleteMaster(int iMasterTypeId, int iMasterId, int iCompanyId)
         {
             throw NoServer();

@@ -96,6 +96,11 @@ namespace Focus.Common.DataStructs
             return (dtDate.Year << 16) | (dtDate.Month << 8) | dtDate.Day;
         }
 
+        public static int DateToInt(Date dtDate)
+        {
+            return dtDate.Value;
+        }
+
         /// <summary>
         /// The number of days from dtFrom to dtTo.
         /// </summary>

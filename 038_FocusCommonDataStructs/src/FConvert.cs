@@ -326,5 +326,106 @@ namespace Focus.Common.DataStructs
         {
             return (double)RoundOff((decimal)dValue, (decimal)dRoundOffTo, eRoundingType);
         }
+
+        /// <summary>
+        /// The value of the input pair whose ID is iId, as a number; 0 when there is none.
+        /// </summary>
+        public static int GetInputValue(IdValuePair[] arrInput, int iId)
+        {
+            if (arrInput == null)
+                return 0;
+            foreach (IdValuePair objPair in arrInput)
+            {
+                if (objPair != null && objPair.ID == iId)
+                    return objPair.Value == null || objPair.Value == DBNull.Value ? 0 : Convert.ToInt32(objPair.Value);
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// SQL that adds column sColumn of type sType to table sTable when the table does not
+        /// have it yet (NOT NULL when bNotNull).
+        /// </summary>
+        public static string AlterTableToAddColumnQuery(string sTable, string sColumn, string sType, bool bNotNull)
+        {
+            return string.Format("IF COL_LENGTH('{0}', '{1}') IS NULL ALTER TABLE {0} ADD [{1}] {2} {3}", sTable, sColumn, sType, bNotNull ? "NOT NULL" : "NULL");
+        }
+
+        /// <summary>
+        /// The name with every character that is not a letter or a digit replaced by '_', fit
+        /// for menu, object and file names.
+        /// </summary>
+        public static string GetValidName(string sName)
+        {
+            if (string.IsNullOrEmpty(sName))
+                return string.Empty;
+            char[] arrName = sName.ToCharArray();
+            for (int i = 0; i < arrName.Length; i++)
+            {
+                if (!char.IsLetterOrDigit(arrName[i]))
+                    arrName[i] = '_';
+            }
+            return new string(arrName);
+        }
+
+        /// <summary>
+        /// The date as text (Date's own format).
+        /// </summary>
+        public static string ToDateString(DateTime dtDate)
+        {
+            return ((Date)dtDate).ToString();
+        }
+
+        /// <summary>
+        /// The next number of a series: the trailing digits of sNumber plus one, kept at their
+        /// width ("CT0009" gives "CT0010"); a text without trailing digits gets "1" appended.
+        /// </summary>
+        public static string GetNextNo(string sNumber)
+        {
+            sNumber = sNumber ?? string.Empty;
+            int iStart = sNumber.Length;
+            while (iStart > 0 && char.IsDigit(sNumber[iStart - 1]))
+                iStart--;
+            if (iStart == sNumber.Length)
+                return sNumber + "1";
+            string sDigits = sNumber.Substring(iStart);
+            string sNext = (decimal.Parse(sDigits, CultureInfo.InvariantCulture) + 1).ToString(CultureInfo.InvariantCulture);
+            return sNumber.Substring(0, iStart) + sNext.PadLeft(sDigits.Length, '0');
+        }
+
+        /// <summary>
+        /// The round-off step of a number of decimals: 2 gives 0.01, 0 gives 1.
+        /// </summary>
+        public static decimal ConvertRoundOff(int iNoDecimal)
+        {
+            decimal dStep = 1;
+            for (int i = 0; i < iNoDecimal; i++)
+                dStep /= 10;
+            return dStep;
+        }
+
+        /// <summary>
+        /// Whether the voucher type is a warehouse (WMS) voucher, a WMS voucher that updates
+        /// batches, or one whose stock allocation can be released. The source names no voucher
+        /// class as any of these, so none is counted yet (as IsItTransfer).
+        /// </summary>
+        public static bool IsItWMS(int iVoucherType)
+        {
+            return Array.IndexOf(WMS_CLASSES, iVoucherType & VOUCHER_CLASS_MASK) >= 0;
+        }
+
+        public static bool IsItWMSBatch(int iVoucherType)
+        {
+            return Array.IndexOf(WMS_BATCH_CLASSES, iVoucherType & VOUCHER_CLASS_MASK) >= 0;
+        }
+
+        public static bool CanReleaseAllocation(int iVoucherType)
+        {
+            return Array.IndexOf(RELEASE_ALLOCATION_CLASSES, iVoucherType & VOUCHER_CLASS_MASK) >= 0;
+        }
+
+        private static readonly int[] WMS_CLASSES = { };
+        private static readonly int[] WMS_BATCH_CLASSES = { };
+        private static readonly int[] RELEASE_ALLOCATION_CLASSES = { };
     }
 }

@@ -67,5 +67,10 @@ namespace Focus.Common.DataStructs
         {
             return tmTime.m_iValue;
         }
+
+        public static explicit operator Time(int iTime)
+        {
+            return new Time(iTime);
+        }
     }
 }

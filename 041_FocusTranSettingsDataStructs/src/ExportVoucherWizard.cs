@@ -11,6 +11,6 @@ namespace Focus.TranSettings.DataStructs
         public VWVoucherSettings[] ArrVoucherSettings { get; set; }
 
         [DataMember]
-        public VWViews[] ArrVoucherViews { get; set; }
+        public VWVoucherViews[] ArrVoucherViews { get; set; }
     }
 }

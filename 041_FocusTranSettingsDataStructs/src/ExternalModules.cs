@@ -1,3 +1,4 @@
+using Focus.Common.DataStructs;
 using System;
 using System.Runtime.Serialization;
 
@@ -9,6 +10,26 @@ namespace Focus.TranSettings.DataStructs
     [Serializable, DataContract]
     public class ExternalModules
     {
+        public ExternalModules()
+        {
+        }
+
+        /// <summary>
+        /// The module of a record of the Pronghorn cache.
+        /// </summary>
+        public ExternalModules(ExternalModulesRec objRecord)
+        {
+            OnEvent = objRecord.OnEvent;
+            ButtonCaption = objRecord.ButtonCaption;
+            ModuleType = objRecord.ModuleType;
+            ModuleName = objRecord.ModuleName;
+            ClassName = objRecord.ClassName;
+            FunctionName = objRecord.FunctionName;
+            CallingOrder = objRecord.CallingOrder;
+            AvailableIn = objRecord.AvailableIn;
+            ExecuteOnServer = objRecord.ExecuteOnServer;
+        }
+
         [DataMember]
         public int OnEvent { get; set; }
         [DataMember]

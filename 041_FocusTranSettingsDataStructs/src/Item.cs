@@ -6,5 +6,14 @@ namespace Focus.TranSettings.DataStructs
     [Serializable, DataContract]
     public class Item
     {
+
+        [DataMember]
+        public int MasterTypeId { get; set; }
+
+        [DataMember]
+        public string Name { get; set; }
+
+        [DataMember]
+        public string Code { get; set; }
     }
 }

@@ -16,5 +16,32 @@ namespace Focus.TranSettings.DataStructs
 
         [DataMember]
         public IdNamePair[] ProductDepandencyMaster { get; set; }
+
+        [DataMember]
+        public int WorkFlowVoucher { get; set; }
+
+        [DataMember]
+        public int MenuGroupId { get; set; }
+
+        [DataMember]
+        public int AccountFilterMaster { get; set; }
+
+        [DataMember]
+        public string AccountFilterField { get; set; }
+
+        [DataMember]
+        public int ProductFilterMaster { get; set; }
+
+        [DataMember]
+        public string ProductFilterField { get; set; }
+
+        [DataMember]
+        public string Name { get; set; }
+
+        [DataMember]
+        public int AltLanguageId { get; set; }
+
+        [DataMember]
+        public string Alias { get; set; }
     }
 }

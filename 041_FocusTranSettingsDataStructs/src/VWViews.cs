@@ -33,5 +33,8 @@ namespace Focus.TranSettings.DataStructs
 
         [DataMember]
         public bool bNew { get; set; }
+
+        [DataMember]
+        public int VoucherType { get; set; }
     }
 }

@@ -6,5 +6,11 @@ namespace Focus.TranSettings.DataStructs
     [Serializable, DataContract]
     public class VWVoucherPanelUser
     {
+
+        [DataMember]
+        public int PanelId { get; set; }
+
+        [DataMember]
+        public int UserId { get; set; }
     }
 }

@@ -70,7 +70,7 @@ namespace Focus.TranSettings.DataStructs
         public IdNamePair[] NextVouchers { get; set; }
 
         [DataMember]
-        public int IsAuthDefined { get; set; }
+        public bool IsAuthDefined { get; set; }
 
         [DataMember]
         public int RateFormulaBehaviour { get; set; }

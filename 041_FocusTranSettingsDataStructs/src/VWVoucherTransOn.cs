@@ -6,5 +6,14 @@ namespace Focus.TranSettings.DataStructs
     [Serializable, DataContract]
     public class VWVoucherTransOn
     {
+
+        [DataMember]
+        public int iRow { get; set; }
+
+        [DataMember]
+        public int iPanelId { get; set; }
+
+        [DataMember]
+        public int iFilterTransOn { get; set; }
     }
 }

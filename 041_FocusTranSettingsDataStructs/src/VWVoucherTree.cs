@@ -30,5 +30,8 @@ namespace Focus.TranSettings.DataStructs
 
         [DataMember]
         public bool IsPostVAT { get; set; }
+
+        [DataMember]
+        public string BaseVoucher { get; set; }
     }
 }

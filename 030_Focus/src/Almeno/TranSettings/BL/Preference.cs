@@ -66,12 +66,12 @@ namespace Focus.TranSettings.BL
             // unassigned stays null and is still handed to SaveVoucherMasterTags.
             VWVoucherMasters[] objVWVoucherMaster = new VWVoucherMasters[18];
 
-            objVWVoucherMaster[0] = new VWVoucherMasters() { VoucherType = (int)Vouchertype.PreOrderCollectionReceipt, MasterType = (int)Constants.MasterSectionCategory.Account_To_Name };
-            objVWVoucherMaster[1] = new VWVoucherMasters() { VoucherType = (int)Vouchertype.PreOrderCollectionReceipt, MasterType = (int)Constants.MasterSectionCategory.Account_From_Name };
-            objVWVoucherMaster[2] = new VWVoucherMasters() { VoucherType = (int)Vouchertype.PreOrderCollectionReceipt, MasterType = (int)Constants.MasterSectionCategory.Custom_field_from_name };
+            objVWVoucherMaster[0] = new VWVoucherMasters() { VoucherType = (int)Constants.Vouchertype.PreOrderCollectionReceipt, MasterType = (int)Constants.MasterSectionCategory.Account_To_Name };
+            objVWVoucherMaster[1] = new VWVoucherMasters() { VoucherType = (int)Constants.Vouchertype.PreOrderCollectionReceipt, MasterType = (int)Constants.MasterSectionCategory.Account_From_Name };
+            objVWVoucherMaster[2] = new VWVoucherMasters() { VoucherType = (int)Constants.Vouchertype.PreOrderCollectionReceipt, MasterType = (int)Constants.MasterSectionCategory.Custom_field_from_name };
             // This is the only tag placed in the footer. The others keep the default Position of
             // VWVoucherMasters.
-            objVWVoucherMaster[3] = new VWVoucherMasters() { VoucherType = (int)Vouchertype.PreOrderCollectionReceipt, MasterType = (int)MasterType.Account, Position = (byte)Constants.ePosition.Footer };
+            objVWVoucherMaster[3] = new VWVoucherMasters() { VoucherType = (int)Constants.Vouchertype.PreOrderCollectionReceipt, MasterType = (int)MasterType.Account, Position = (byte)Constants.ePosition.Footer };
             objVWVoucherMaster[4] = new VWVoucherMasters() { VoucherType = (int)Constants.Vouchertype.PreOrder, MasterType = (int)Constants.MasterSectionCategory.Account_To_Name };
             objVWVoucherMaster[5] = new VWVoucherMasters() { VoucherType = (int)Constants.Vouchertype.PreOrder, MasterType = (int)Constants.MasterSectionCategory.Account_From_Name };
             objVWVoucherMaster[6] = new VWVoucherMasters() { VoucherType = (int)Constants.Vouchertype.PreOrder, MasterType = (int)Constants.MasterSectionCategory.Custom_field_from_name };
@@ -94,7 +94,7 @@ namespace Focus.TranSettings.BL
             //PreOrderCollectionReceipt
             objVoucherFields[0] = new VWVoucherFields()
             {
-                iVoucherType = (int)Vouchertype.PreOrderCollectionReceipt,
+                iVoucherType = (int)Constants.Vouchertype.PreOrderCollectionReceipt,
                 bBody = false,
                 iFieldOrder = (short)0,
                 bDefault = true,
@@ -111,7 +111,7 @@ namespace Focus.TranSettings.BL
             // sExternalValueMember, here the shift id, in the int column.
             objVoucherFields[1] = new VWVoucherFields()
             {
-                iVoucherType = (int)Vouchertype.PreOrderCollectionReceipt,
+                iVoucherType = (int)Constants.Vouchertype.PreOrderCollectionReceipt,
                 bBody = false,
                 iFieldOrder = (short)1,
                 bDefault = true,
@@ -131,7 +131,7 @@ namespace Focus.TranSettings.BL
             // separate orders within one voucher type.
             objVoucherFields[2] = new VWVoucherFields()
             {
-                iVoucherType = (int)Vouchertype.PreOrderCollectionReceipt,
+                iVoucherType = (int)Constants.Vouchertype.PreOrderCollectionReceipt,
                 bBody = true,
                 iFieldOrder = (short)0,
                 bDefault = true,
@@ -146,7 +146,7 @@ namespace Focus.TranSettings.BL
 
             objVoucherFields[3] = new VWVoucherFields()
             {
-                iVoucherType = (int)Vouchertype.PreOrderCollectionReceipt,
+                iVoucherType = (int)Constants.Vouchertype.PreOrderCollectionReceipt,
                 bBody = true,
                 iFieldOrder = (short)1,
                 bDefault = true,
@@ -161,7 +161,7 @@ namespace Focus.TranSettings.BL
             // VWVoucherFields gives it.
             objVoucherFields[4] = new VWVoucherFields()
             {
-                iVoucherType = (int)Vouchertype.PreOrderCollectionReceipt,
+                iVoucherType = (int)Constants.Vouchertype.PreOrderCollectionReceipt,
                 bBody = false,
                 iFieldOrder = (short)2,
                 sGroupName = "",
@@ -175,7 +175,7 @@ namespace Focus.TranSettings.BL
 
             objVoucherFields[5] = new VWVoucherFields()
             {
-                iVoucherType = (int)Vouchertype.PreOrderCollectionReceipt,
+                iVoucherType = (int)Constants.Vouchertype.PreOrderCollectionReceipt,
                 bBody = false,
                 iFieldOrder = (short)3,
                 sGroupName = "",
@@ -1817,7 +1817,7 @@ namespace Focus.TranSettings.BL
 
             // The table name is built from the company suffix. The only values placed in the SQL
             // are enum integers, so this statement holds no caller text.
-            strSql = "UPDATE cCore_Vouchers" + FConvert.GetSuffix(iComp) + " SET bUpdateFA  = 1 WHERE iVoucherType IN ( " + (int)Vouchertype.PreOrderCollectionReceipt + "," + (int)Constants.Vouchertype.PreOrder + "," + (int)Constants.Vouchertype.RetailReplacementSale + " )";
+            strSql = "UPDATE cCore_Vouchers" + FConvert.GetSuffix(iComp) + " SET bUpdateFA  = 1 WHERE iVoucherType IN ( " + (int)Constants.Vouchertype.PreOrderCollectionReceipt + "," + (int)Constants.Vouchertype.PreOrder + "," + (int)Constants.Vouchertype.RetailReplacementSale + " )";
             try
             {
                 // Objects are created inside the try so a failure here is returned as

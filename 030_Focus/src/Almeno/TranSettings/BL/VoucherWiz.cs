@@ -9,6 +9,7 @@ using Focus.Common.DataStructs;
 using Focus.DatabaseFactory;
 using Focus.DataLayer;
 using Focus.TranSettings.DataStructs;
+using FilterCriteria = Focus.Masters.DataStructs.FilterCriteria;
 using Focus.Common.BL;
 using Focus.Pronghorn.BL;
  

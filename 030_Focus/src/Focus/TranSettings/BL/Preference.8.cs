@@ -10,6 +10,7 @@ using Focus.Common.DataStructs;
 using Focus.Common.BL;
 using Focus.Masters.DataStructs;
 using Focus.TranSettings.DataStructs;
+using Focus.DatabaseFactory;
 using Focus.Masters.BL;
 
 
@@ -278,8 +279,8 @@ namespace Focus.TranSettings.BL
                         #endregion  Fixed Assets
                         #region MRP Feature
                         case PreferenceCategories.MRP:
-                            MRP bMRP = (MRP)arrActions[i].Value;
-                            if (bMRP != MRP.MRPCosting)
+                            DataStructs.MRP bMRP = (DataStructs.MRP)arrActions[i].Value;
+                            if (bMRP != DataStructs.MRP.MRPCosting)
                                 continue;
                             //Add a column MRPCostingPerc to vouchers
                             VoucherWiz objVoucherWiz = new VoucherWiz();

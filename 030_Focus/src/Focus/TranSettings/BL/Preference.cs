@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.Common;
 using Focus.Common.DataStructs;
 using Focus.TranSettings.DataStructs;
+using Focus.DatabaseFactory;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Collections;
 using Focus.Pronghorn.BL;

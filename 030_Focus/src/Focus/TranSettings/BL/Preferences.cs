@@ -68,7 +68,7 @@ namespace Focus.TranSettings.BL
                     return EnumUtils.DescriptionOf((ABCAnalysis)iFieldId);
 
                 case PreferenceCategories.Masters:      // Masters
-                    return EnumUtils.DescriptionOf((Masters)iFieldId);
+                    return EnumUtils.DescriptionOf((DataStructs.Masters)iFieldId);
 
                 case PreferenceCategories.Info:         // Information
                     return EnumUtils.DescriptionOf((Info)iFieldId);
@@ -77,7 +77,7 @@ namespace Focus.TranSettings.BL
                     return EnumUtils.DescriptionOf((Production)iFieldId);
 
                 case PreferenceCategories.MRP:         // MRP
-                    return EnumUtils.DescriptionOf((MRP)iFieldId);
+                    return EnumUtils.DescriptionOf((DataStructs.MRP)iFieldId);
 
                 case PreferenceCategories.QualityControl:         // Quality Control
                     return EnumUtils.DescriptionOf((QualityControl)iFieldId);
@@ -89,7 +89,7 @@ namespace Focus.TranSettings.BL
                     return EnumUtils.DescriptionOf((TemplateDirectories)iFieldId);
 
                 case PreferenceCategories.DataManagment:       // Data Management
-                    return EnumUtils.DescriptionOf((DataManagement)iFieldId);
+                    return EnumUtils.DescriptionOf((DataStructs.DataManagement)iFieldId);
                 
                 case PreferenceCategories.VAT:       // VAT
                     return EnumUtils.DescriptionOf((VAT)iFieldId);
@@ -98,7 +98,7 @@ namespace Focus.TranSettings.BL
                 case PreferenceCategories.TDS:       //TDS
                     return EnumUtils.DescriptionOf((TDS)iFieldId);
                 case PreferenceCategories.POS:       //POS
-                    return EnumUtils.DescriptionOf((POS)iFieldId);
+                    return EnumUtils.DescriptionOf((DataStructs.POS)iFieldId);
                 case PreferenceCategories.AutoIndent:    //AutoIndent
                     return EnumUtils.DescriptionOf((AutoIndent)iFieldId);
                 case PreferenceCategories.RMA:  //RMA

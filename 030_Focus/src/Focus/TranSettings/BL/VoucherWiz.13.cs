@@ -6,6 +6,7 @@ using Focus.Common.DataStructs;
 using Focus.DataLayer;
 using System.Data.Common;
 using Focus.TranSettings.DataStructs;
+using FilterCriteria = Focus.Masters.DataStructs.FilterCriteria;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.DatabaseFactory;
 using Focus.Pronghorn.BL;

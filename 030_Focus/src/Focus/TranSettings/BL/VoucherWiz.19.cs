@@ -22,6 +22,7 @@ using Focus.DatabaseFactory;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.IO.Compression;
 using Focus.TranSettings.DataStructs;
+using FilterCriteria = Focus.Masters.DataStructs.FilterCriteria;
 
 using System.Linq;
 using Focus.Transactions.DataStructs;

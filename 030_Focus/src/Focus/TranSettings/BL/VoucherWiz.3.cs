@@ -328,7 +328,7 @@ namespace Focus.TranSettings.BL
                                         dbBase.ExecuteNonQuery(cmdBase, transBase);
 
                                         int iModulesImplemented = Convert.ToInt32(dbBase.ExecuteScalar(CommandType.Text, $"select iModulesImplemented from tCore_Company_Details with(ReadUnCommitted) where iYearId = {FConvert.GetYearId(iComp)}"));
-                                        if ((iModulesImplemented & (int)Focus.BLBase.Constants.Modules.READYMADE) > 0 || (iModulesImplemented & (int)Focus.BLBase.Constants.Modules.MRP) > 0)
+                                        if ((iModulesImplemented & (int)Constants.Modules.READYMADE) > 0 || (iModulesImplemented & (int)Constants.Modules.MRP) > 0)
                                         {
                                             sSql = FConvert.AlterTableToAddColumnQuery($"tMrp_PIOTags{sSuffix}", string.Format("iTag{0}", voucher.Documents.VoucherMasters[i].MasterType), "int", false);
                                             cmdBase = dbBase.GetSqlStringCommand(sSql);
@@ -730,7 +730,7 @@ namespace Focus.TranSettings.BL
                                             dbBase.ExecuteNonQuery(cmdBase);
 
                                             int iModulesImplemented = Convert.ToInt32(dbBase.ExecuteScalar(CommandType.Text, $"select iModulesImplemented from tCore_Company_Details with(ReadUnCommitted) where iYearId = {FConvert.GetYearId(iComp)}"));
-                                            if ((iModulesImplemented & (int)Focus.BLBase.Constants.Modules.READYMADE) > 0 || (iModulesImplemented & (int)Focus.BLBase.Constants.Modules.MRP) > 0)
+                                            if ((iModulesImplemented & (int)Constants.Modules.READYMADE) > 0 || (iModulesImplemented & (int)Constants.Modules.MRP) > 0)
                                             {
                                                 sSql = FConvert.AlterTableToAddColumnQuery($"tMrp_PIOTags{sSuffix}", string.Format("iTag{0}", voucher.Documents.VoucherMasters[i].MasterType), "int", false);
                                                 cmdBase = dbBase.GetSqlStringCommand(sSql);

@@ -8,6 +8,7 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 
 using Focus.Common.DataStructs;
 using Focus.TranSettings.DataStructs;
+using Focus.DatabaseFactory;
 
 namespace Focus.TranSettings.BL
 {

@@ -4,6 +4,7 @@ using Focus.Common;
 using Focus.Common.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.TranSettings.DataStructs;
+using FilterCriteria = Focus.Masters.DataStructs.FilterCriteria;
 using Focus.DatabaseFactory;
 using Focus.Masters.BL;
 using System.Linq;
@@ -101,7 +102,7 @@ namespace Focus.TranSettings.BL
                 bLocalExchange = Convert.ToBoolean(ProngHorn.GetPrefValueFromSocket(Convert.ToInt32(PreferenceCategories.Miscelleneous), Convert.ToInt32(Miscelleneous.LocalCurrencyExchangeRate), iCompId));
                 iMandatoryTag1 = ProngHorn.GetPrefValueFromSocket(Convert.ToInt32(PreferenceCategories.ARAP), Convert.ToInt32(ARAP.ReceivableTag), iCompId);
                 iMandatoryTag2 = ProngHorn.GetPrefValueFromSocket(Convert.ToInt32(PreferenceCategories.ARAP), Convert.ToInt32(ARAP.PayableTag), iCompId);
-                bProcessWise = Convert.ToBoolean(ProngHorn.GetPrefValueFromSocket(Convert.ToInt32(PreferenceCategories.MRP), Convert.ToInt32(MRP.ProcessWiseIssueReceipt), iCompId));
+                bProcessWise = Convert.ToBoolean(ProngHorn.GetPrefValueFromSocket(Convert.ToInt32(PreferenceCategories.MRP), Convert.ToInt32(DataStructs.MRP.ProcessWiseIssueReceipt), iCompId));
             }
             else
             {
@@ -139,7 +140,7 @@ namespace Focus.TranSettings.BL
                     (int)PreferenceCategories.WMS, (int)WMS.EnableSkid, (int)WMS.SkidNomenclature,
                     (int)PreferenceCategories.Miscelleneous, (int)Miscelleneous.LocalCurrencyExchangeRate,
                     (int)PreferenceCategories.ARAP, (int)ARAP.ReceivableTag, (int)ARAP.PayableTag,
-                    (int)PreferenceCategories.MRP, (int)MRP.ProcessWiseIssueReceipt);
+                    (int)PreferenceCategories.MRP, (int)DataStructs.MRP.ProcessWiseIssueReceipt);
 
                 try
                 {
@@ -220,9 +221,9 @@ namespace Focus.TranSettings.BL
                                 }
                                 break;
                             case PreferenceCategories.MRP:
-                                switch ((MRP)nFieldId)
+                                switch ((DataStructs.MRP)nFieldId)
                                 {
-                                    case MRP.ProcessWiseIssueReceipt: bProcessWise = Convert.ToBoolean(nValue);
+                                    case DataStructs.MRP.ProcessWiseIssueReceipt: bProcessWise = Convert.ToBoolean(nValue);
                                         break;
                                 }
                                 break;

@@ -1,0 +1,10 @@
+namespace Focus.Common.DataStructs
+{
+    /// <summary>
+    /// Voucher type kinds; numbered in order.
+    /// </summary>
+    public enum VoucherType
+    {
+        STOCKTRANSFEROUT
+    }
+}

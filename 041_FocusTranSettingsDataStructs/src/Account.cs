@@ -1,0 +1,10 @@
+namespace Focus.TranSettings.DataStructs
+{
+    /// <summary>
+    /// Preference field ids of the account category; numbered in order.
+    /// </summary>
+    public enum Account
+    {
+        GSTDefinedField
+    }
+}

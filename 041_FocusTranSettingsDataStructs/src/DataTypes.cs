@@ -1,0 +1,11 @@
+namespace Focus.TranSettings.DataStructs
+{
+    /// <summary>
+    /// Data types of information-panel fields; numbered in order.
+    /// </summary>
+    public enum DataTypes
+    {
+        Image,
+        Color
+    }
+}

@@ -1,0 +1,10 @@
+namespace Focus.TranSettings.DataStructs
+{
+    /// <summary>
+    /// Inventory flags of a voucher type (bit flags).
+    /// </summary>
+    public enum InvFlags
+    {
+        AllowDsgnLayouts = 0x1
+    }
+}

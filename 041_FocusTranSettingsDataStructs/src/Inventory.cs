@@ -1,0 +1,13 @@
+namespace Focus.TranSettings.DataStructs
+{
+    /// <summary>
+    /// Preference field ids of the inventory category; no source gives the numbers, numbered in order.
+    /// </summary>
+    public enum Inventory
+    {
+        InputUnits,
+        AltUnits,
+        ShowProductAlias,
+        AverageRateType
+    }
+}

@@ -1,0 +1,10 @@
+namespace Focus.TranSettings.DataStructs
+{
+    /// <summary>
+    /// Tabs of the master screens; numbered in order.
+    /// </summary>
+    public enum MasterTab
+    {
+        Identity
+    }
+}

@@ -1,0 +1,10 @@
+namespace Focus.TranSettings.DataStructs
+{
+    /// <summary>
+    /// Tab categories of the master screens; numbered in order.
+    /// </summary>
+    public enum MasterTabCategory
+    {
+        Accounting
+    }
+}

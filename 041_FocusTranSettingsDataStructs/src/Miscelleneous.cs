@@ -1,0 +1,11 @@
+namespace Focus.TranSettings.DataStructs
+{
+    /// <summary>
+    /// Preference field ids of the miscellaneous category; no source gives the numbers, numbered in order.
+    /// </summary>
+    public enum Miscelleneous
+    {
+        FlowOfLedgersInTranscations,
+        LocalCurrencyExchangeRate
+    }
+}

@@ -1,0 +1,9 @@
+namespace Focus.TranSettings.DataStructs
+{
+    /// <summary>
+    /// Preference field ids of the PDC category (named by the preference field captions); the source names none.
+    /// </summary>
+    public enum PDC
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Focus.TranSettings.DataStructs
+{
+    /// <summary>
+    /// Preference field ids of the PronghornSettings category (named by the preference field captions); the source names none.
+    /// </summary>
+    public enum PronghornSettings
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace Focus.TranSettings.DataStructs
+{
+    /// <summary>
+    /// Preference field ids of the RMA category; no source gives the numbers, numbered in order.
+    /// </summary>
+    public enum RMA
+    {
+        ShowRMAB4,
+        RMASupport,
+        RMAOnAltQty
+    }
+}

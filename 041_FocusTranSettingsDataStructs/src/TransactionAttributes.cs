@@ -1,0 +1,10 @@
+namespace Focus.TranSettings.DataStructs
+{
+    /// <summary>
+    /// Attributes of a transaction; numbered in order.
+    /// </summary>
+    public enum TransactionAttributes
+    {
+        IsUAEVAT
+    }
+}

@@ -1,0 +1,13 @@
+namespace Focus.TranSettings.DataStructs
+{
+    /// <summary>
+    /// Preference field ids of the transaction-settings category; no source gives the numbers, numbered in order.
+    /// </summary>
+    public enum TransactionSettings
+    {
+        DefPriceListLocation,
+        EnableRefDate,
+        UseHdrDefaultAgent,
+        SalesTaxCalcBase
+    }
+}
