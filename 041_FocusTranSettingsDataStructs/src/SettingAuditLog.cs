@@ -11,7 +11,7 @@ namespace Focus.TranSettings.DataStructs
         public int SessionId { get; set; }
 
         [DataMember]
-        public ActionType ActionType { get; set; }
+        public int ActionType { get; set; }
 
         [DataMember]
         public int ModifiedDate { get; set; }
