@@ -27,6 +27,9 @@ namespace FControls
 		AutoComplete = OptionControl,
 		ComboBox = Combobox,
 		text = TextBox,
-		Note = TextBox
+		Note = TextBox,
+		Integer = FTextBox,
+		Option = OptionControl,
+		Check = CheckBox
 	}
 }

@@ -4,6 +4,8 @@ namespace Focus.Common.DataStructs
     {
         Default,
         AccountSale,
-        Product
+        Product,
+        Main = Default,
+        Other
     }
 }

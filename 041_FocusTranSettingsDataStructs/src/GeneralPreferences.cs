@@ -1,10 +1,12 @@
 namespace Focus.TranSettings.DataStructs
 {
     /// <summary>
-    /// Preference field ids of the general category; no source gives the numbers, numbered in order.
+    /// Preference ids of the General preference category. No source gives the ids: numbered in
+    /// order from 1.
     /// </summary>
     public enum GeneralPreferences
     {
+        G_StartOfWeek = 1,
         SalesParty,
         PurchaseParty
     }
