@@ -210,5 +210,64 @@ namespace Focus.Transactions.BL
         }
 
         #endregion
+
+        #region Reservations
+
+        /// <summary>
+        /// What the voucher's rows hold reserved (tCore_ReservedStock_{year}, as Transactions
+        /// records it): per reserving row and requesting row, the quantity reserved less what was
+        /// released, with the product, warehouse and the voucher's number.
+        /// </summary>
+        public ReservedDetails[] GetReservedStock(int iHeaderId, int iCompId)
+        {
+            string y = Year(iCompId);
+            DataTable dt = Table(DatabaseWrapper.GetDatabase(iCompId), null, "select R.iTransactionId, R.iReqTransactionId, R.iProductId, R.iInvTag, H.sVoucherNo," +
+                " sum(case when R.bReserveOrRelease = 0 then R.fQuantity else 0 end) fReserved, sum(case when R.bReserveOrRelease = 0 then R.fQuantity else -R.fQuantity end) fLeft" +
+                " from tCore_ReservedStock_" + y + " R join tCore_Data_" + y + " D on D.iTransactionId = R.iTransactionId join tCore_Header_" + y + " H on H.iHeaderId = D.iHeaderId" +
+                " where D.iHeaderId = @p0 group by R.iTransactionId, R.iReqTransactionId, R.iProductId, R.iInvTag, H.sVoucherNo", iHeaderId);
+            return dt.Rows.Cast<DataRow>().Select(dr => new ReservedDetails
+            {
+                iTransactionId = Convert.ToInt64(dr["iTransactionId"]),
+                ReqTransactionId = Convert.ToInt64(dr["iReqTransactionId"]),
+                ProductId = ToInt(dr["iProductId"]),
+                iInvTagId = ToInt(dr["iInvTag"]),
+                ReferenceNo = Convert.ToString(dr["sVoucherNo"]),
+                OriginalQty = ToDec(dr["fReserved"]),
+                ReservedQty = ToDec(dr["fLeft"]),
+                YearId = FConvert.GetYearId(iCompId)
+            }).ToArray();
+        }
+
+        /// <summary>
+        /// Cancels the reservations the given rows hold: their reservation and release entries go,
+        /// in one database transaction; on a failure nothing is removed and the error comes back.
+        /// </summary>
+        public bool CancelReservation(long[] arrTransactionId, int iCompId, ref int iErrorNo, ref string strErrorMsg)
+        {
+            if (arrTransactionId == null || arrTransactionId.Length == 0)
+                return true;
+            Database objDb = DatabaseWrapper.GetDatabase(iCompId);
+            string strIn = string.Join(", ", Enumerable.Range(0, arrTransactionId.Length).Select(i => "@p" + i));
+            using (System.Data.Common.DbConnection objCon = objDb.CreateConnection())
+            {
+                objCon.Open();
+                System.Data.Common.DbTransaction objTran = objCon.BeginTransaction();
+                try
+                {
+                    Execute(objDb, objTran, "delete from tCore_ReservedStock_" + Year(iCompId) + " where iTransactionId in (" + strIn + ")", arrTransactionId.Cast<object>().ToArray());
+                    objTran.Commit();
+                    return true;
+                }
+                catch (Exception ex)
+                {
+                    objTran.Rollback();
+                    iErrorNo = -1;
+                    strErrorMsg = ex.Message;
+                    return false;
+                }
+            }
+        }
+
+        #endregion
     }
 }
