@@ -36,11 +36,12 @@ namespace Focus.Common.DataStructs
         /// <summary>
         /// The number that follows a document, batch or serial number: the digits at its end are
         /// counted on by one, keeping their width ("B009" gives "B010", "B99" gives "B100"); a
-        /// number without digits at its end gets "1" appended. A number whose digits do not fit an
+        /// number without digits at its end (or none) gets "1" appended. A number whose digits do not fit an
         /// Int64 gives back the conversion's error text, which callers look for.
         /// </summary>
         public static string GetNextNo(string strNo)
         {
+            strNo = strNo ?? string.Empty;
             try
             {
                 int iDigitsAt = strNo.Length;
@@ -399,23 +400,6 @@ namespace Focus.Common.DataStructs
         public static string ToDateString(DateTime dtDate)
         {
             return ((Date)dtDate).ToString();
-        }
-
-        /// <summary>
-        /// The next number of a series: the trailing digits of sNumber plus one, kept at their
-        /// width ("CT0009" gives "CT0010"); a text without trailing digits gets "1" appended.
-        /// </summary>
-        public static string GetNextNo(string sNumber)
-        {
-            sNumber = sNumber ?? string.Empty;
-            int iStart = sNumber.Length;
-            while (iStart > 0 && char.IsDigit(sNumber[iStart - 1]))
-                iStart--;
-            if (iStart == sNumber.Length)
-                return sNumber + "1";
-            string sDigits = sNumber.Substring(iStart);
-            string sNext = (decimal.Parse(sDigits, CultureInfo.InvariantCulture) + 1).ToString(CultureInfo.InvariantCulture);
-            return sNumber.Substring(0, iStart) + sNext.PadLeft(sDigits.Length, '0');
         }
 
         /// <summary>
