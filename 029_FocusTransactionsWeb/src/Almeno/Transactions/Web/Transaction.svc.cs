@@ -15,6 +15,7 @@ using Masters = Focus.Masters.DataStructs;
 
 namespace Focus.Transactions.Web
 {
+    using Session = Focus.Common.DataStructs.Session;
     public partial class Transaction : ITransaction, ISessionMgmt
     {
         public string[] CheckBOMAlreadyExistforProduct(int iProductId, string sSessionId)
