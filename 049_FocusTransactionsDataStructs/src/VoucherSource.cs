@@ -3,6 +3,10 @@ namespace Focus.Transactions.DataStructs
     public enum VoucherSource
     {
         // Where a voucher comes from; no source gives the values: numbered in order
-        Convert
+        Convert,
+        Manual,
+        Browse,
+        Browse3,
+        Copy
     }
 }
