@@ -25,6 +25,9 @@ namespace Focus.Tests.Web
 
         private static object Preview(G2BITC objReco, string sInvNo, string sJsonBillNo, string sProperty)
         {
+            // The page encoder set here keeps HttpUtility from loading the web configuration, which
+            // under Mono would replace the tests' appSettings for the tests that run after.
+            System.Web.Util.HttpEncoder.Current = new System.Web.Util.HttpEncoder();
             GSTController objController = new GSTController();
             objController.ControllerContext = new ControllerContext(new TestContext(), new RouteData(), objController);
             if (objReco != null)
