@@ -6,6 +6,8 @@ namespace Focus.TranSettings.DataStructs
     /// </summary>
     public enum GeneralPreferences
     {
-        G_StartOfWeek = 1
+        G_StartOfWeek = 1,
+        SalesParty,
+        PurchaseParty
     }
 }
