@@ -13,7 +13,6 @@ using Focus.Common.Constants;
 using Focus.Masters.BL;
 using System.Web;
 using Focus.Common;
-using Focus.Common.DataStructs.Mapping;
 
 namespace Focus.Masters.BL
 {

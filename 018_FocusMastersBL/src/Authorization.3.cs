@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Focus.Common.DataStructs;
 using Focus.Masters.DataStructs;
-using Focus.Masters.DataStructs.Search;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data;
 using System.Data.Common;

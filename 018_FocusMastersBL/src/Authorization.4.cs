@@ -4,13 +4,10 @@ using System.Linq;
 using System.Xml.Serialization;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.DatabaseFactory;
-using Focus.Masters.DataStructs.List;
 using Focus.Masters.DataStructs;
 using Focus.Common.DataStructs;
 using Focus.CoreMasters.DataStructs;
-using Focus.Common.DataStructs.LogFile;
 using System.ServiceModel;
-using TranLogFile = Focus.Common.DataStructs.LogFile;
 
 namespace Focus.Masters.BL
 {

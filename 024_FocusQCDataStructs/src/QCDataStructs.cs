@@ -844,7 +844,12 @@ namespace Focus.QC.DataStructs
         [DataMember]
         QuantityBreakUp = 7,
         [DataMember]
-        QCBreakDown =8
+        QCBreakDown =8,
+        // The alert screens QCAlerts raises; no source gives their stored numbers, so they follow on.
+        [DataMember]
+        TestingPending = 9,
+        [DataMember]
+        TotalCheckPending = 10
     }
     /// <summary>
     /// Here TestDefinition = 0 is also default(QCScreenOld), so an unset value reads as
