@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# The web part (029's transaction services, 190's security service, 205's option service, 032's GST controllers): builds the site folder and serves it
+# The web part (029's transaction services, 190's security service, 205's option service, 241's masters services, 032's GST controllers): builds the site folder and serves it
 # with Mono's FastCGI server behind nginx, both on 127.0.0.1.
 #   ./web.sh start   build the site into $SITE and start both (nginx on 127.0.0.1:$PORT)
 #   ./web.sh stop    stop the two servers that start began
@@ -18,12 +18,14 @@ build() {
   dotnet build 029_FocusTransactionsWeb/Focus.Transactions.Web.csproj -v q -nologo -clp:ErrorsOnly
   dotnet build 190_FocusSecurityWeb/Focus.Security.Web.csproj -v q -nologo -clp:ErrorsOnly
   dotnet build 205_FocusCommonWeb/Focus.Common.Web.csproj -v q -nologo -clp:ErrorsOnly
+  dotnet build 241_FocusMastersWeb/Focus.Masters.Web.csproj -v q -nologo -clp:ErrorsOnly
   rm -rf "$SITE" && mkdir -p "$SITE/bin" "$RUN"
-  cp 125_WebSite/Web.config 125_WebSite/Global.asax 125_WebSite/Transaction.svc 125_WebSite/Transaction.asmx 125_WebSite/Security.svc 125_WebSite/OptionService.svc "$SITE/"
+  cp 125_WebSite/Web.config 125_WebSite/Global.asax 125_WebSite/Transaction.svc 125_WebSite/Transaction.asmx 125_WebSite/Security.svc 125_WebSite/OptionService.svc 125_WebSite/MasterServices.svc "$SITE/"
   cp 032_NorvaRaControllers/bin/Debug/net48/*.dll "$SITE/bin/"
   cp -n 029_FocusTransactionsWeb/bin/Debug/net48/*.dll "$SITE/bin/"
   cp -n 190_FocusSecurityWeb/bin/Debug/net48/*.dll "$SITE/bin/"
   cp -n 205_FocusCommonWeb/bin/Debug/net48/*.dll "$SITE/bin/"
+  cp -n 241_FocusMastersWeb/bin/Debug/net48/*.dll "$SITE/bin/"
   cp "$PKG"/microsoft.aspnet.mvc/5.2.6/lib/net45/System.Web.Mvc.dll \
      "$PKG"/microsoft.aspnet.webpages/3.2.6/lib/net45/System.Web.WebPages*.dll \
      "$PKG"/microsoft.aspnet.webpages/3.2.6/lib/net45/System.Web.Helpers.dll \
