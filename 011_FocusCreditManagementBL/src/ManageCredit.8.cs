@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Focus.Common;
-using Focus.Common.Exceptions;
 using Focus.Common.Extensions;
 using System.Data.Common;
 using System.Data;
