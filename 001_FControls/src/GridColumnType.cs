@@ -30,6 +30,7 @@ namespace FControls
 		Note = TextBox,
 		Integer = FTextBox,
 		Option = OptionControl,
-		Check = CheckBox
+		Check = CheckBox,
+		OptionList = OptionControl
 	}
 }

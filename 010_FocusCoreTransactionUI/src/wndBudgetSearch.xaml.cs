@@ -42,7 +42,7 @@ namespace Focus.CoreTransaction.UI
             cmbYear.SelectedValue = 0;
             // A budget tag preference above zero turns on the tag filter; zero or less leaves the
             // tag label and picker hidden.
-            m_iBudgetTagId = Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, TranSettings.DataStructs.PreferenceCategories.Budget, (int)TranSettings.DataStructs.BudgetPref.BudgetTag);
+            m_iBudgetTagId = global::Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, TranSettings.DataStructs.PreferenceCategories.Budget, (int)TranSettings.DataStructs.BudgetPref.BudgetTag);
             if (m_iBudgetTagId > 0)
             {
                 lblTag.Visibility = Visibility.Visible;
@@ -70,7 +70,7 @@ namespace Focus.CoreTransaction.UI
                 // Both fields come from the same combo value: 0 (this year) gives PlanYear 0 and
                 // Year false, 1 (next year) gives PlanYear 1 and Year true.
                 objBudget.Year = Convert.ToBoolean(cmbYear.SelectedValue);
-                lstBudgetList = (List<BudgetSearch>)Connection.CallServeRequest(Focus.Common.DataStructs.ServiceType.CoreTransactionsService, new object[] { Focus.Common.DataStructs.CoreTransactionsMethods.GetBudgetPlanDetails, objBudget }).ReturnData;
+                lstBudgetList = (List<BudgetSearch>)Connection.CallServeRequest(global::Focus.Common.DataStructs.ServiceType.CoreTransaction, new object[] { global::Focus.Common.DataStructs.CoreTransactionsMethods.GetBudgetPlanDetails, objBudget }).ReturnData;
                 grdBudgetPlans.DataSource = lstBudgetList.ToArray();
             }
             catch (Exception ex)
@@ -220,7 +220,7 @@ namespace Focus.CoreTransaction.UI
                 objBudget.Active = chkActive.IsChecked.Value;
                 objBudget.PlanYear = Convert.ToInt32(cmbYear.SelectedValue);
                 objBudget.Year = Convert.ToBoolean(cmbYear.SelectedValue);
-                lstBudgetList = (List<BudgetSearch>)Connection.CallServeRequest(Focus.Common.DataStructs.ServiceType.CoreTransactionsService, new object[] { Focus.Common.DataStructs.CoreTransactionsMethods.GetBudgetPlanDetails, objBudget }).ReturnData;
+                lstBudgetList = (List<BudgetSearch>)Connection.CallServeRequest(global::Focus.Common.DataStructs.ServiceType.CoreTransaction, new object[] { global::Focus.Common.DataStructs.CoreTransactionsMethods.GetBudgetPlanDetails, objBudget }).ReturnData;
                 grdBudgetPlans.DataSource = lstBudgetList.ToArray();
             }
             catch (Exception ex)

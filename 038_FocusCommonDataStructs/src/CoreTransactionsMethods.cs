@@ -20,6 +20,7 @@ namespace Focus.Common.DataStructs
         GetTransactionAmounts,
         GetVoidTransactions,
         PostVoidTransaction,
-        SaveDayEndInfo
+        SaveDayEndInfo,
+        GetBudgetPlanDetails
     }
 }

@@ -52,6 +52,7 @@ namespace Focus.TranSettings.DataStructs
         Miscelleneous,
         Multi_Currency,
         Transaction,
-        TagandTheirMasters
+        TagandTheirMasters,
+        Budget
     }
 }

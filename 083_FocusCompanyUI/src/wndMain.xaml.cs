@@ -76,6 +76,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Void Adjustment", () => new Focus.CoreTransaction.UI.wndVoidAdjustment()),
             new KeyValuePair<string, Func<FrameworkElement>>("Create Forecast", () => new Focus.CoreTransaction.UI.wndCreateForecast()),
             new KeyValuePair<string, Func<FrameworkElement>>("Budget", () => new Focus.CoreTransaction.UI.wndBudget(string.Empty)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Budget Plans", () => new Focus.CoreTransaction.UI.wndBudgetSearch()),
         };
 
         public wndMain()
