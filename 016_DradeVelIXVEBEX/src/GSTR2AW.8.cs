@@ -16,7 +16,7 @@ using System.Windows;
 
 namespace DradeVel.IXVEBEX
 {
-    public class GSTR2AW
+    public partial class GSTR2AW
     {
 
         public GSTR2AW()

@@ -11,7 +11,7 @@ using System.Text.RegularExpressions;
 
 namespace DradeVel.IXVEBEX
 {
-    public class GSTR4OfflineW
+    public partial class GSTR4OfflineW
     {
         #region Update Records for JSON
         /// <summary>

@@ -7,7 +7,7 @@ using System.IO;
 
 namespace DradeVel.IXVEBEX
 {
-    public class GSTR9AW
+    public partial class GSTR9AW
     {
         /// <summary>
         /// Writes the whole GSTR-9A layout onto one sheet and returns the path of the saved .xlsx.

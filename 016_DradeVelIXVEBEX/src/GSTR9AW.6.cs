@@ -7,7 +7,7 @@ using TelsaRix.Schema.Models.GSTR9A;
 
 namespace DradeVel.IXVEBEX
 {
-    public class GSTR9AW
+    public partial class GSTR9AW
     {
         /// <summary>
         /// Builds the annual-return payload from the screen grids. Each grid row's position decides

@@ -6,7 +6,7 @@ using System;
 
 namespace DradeVel.IXVEBEX
 {
-public class GSTR9W
+public partial class GSTR9W
     {
         /// <summary>
         /// Writes the annual return to sFileName as a single-sheet workbook. It returns true when

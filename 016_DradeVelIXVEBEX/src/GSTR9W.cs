@@ -19,7 +19,7 @@ using System.Web.Hosting;
 
 namespace DradeVel.IXVEBEX
 {
-    public class GSTR9W
+    public partial class GSTR9W
     {
         /// <summary>
         /// Builds the fixed row layout of every return table for display before any figures are

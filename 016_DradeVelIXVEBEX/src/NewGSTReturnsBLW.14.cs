@@ -22,7 +22,7 @@ namespace DradeVel.IXVEBEX
     /// anywhere; every table gets fixed labelled rows with zero or empty amounts for the user or
     /// later code to fill.
     /// </summary>
-    public class NewGSTReturnsBLW
+    public partial class NewGSTReturnsBLW
     {
         /// <summary>
         /// Returns one GSTSugamDataList with every lstTbl_* list set, from 3A through 8. If

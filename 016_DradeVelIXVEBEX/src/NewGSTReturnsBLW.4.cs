@@ -9,7 +9,7 @@ using System.Data;
 
 namespace DradeVel.IXVEBEX
 {
-    public class NewGSTReturnsBLW
+    public partial class NewGSTReturnsBLW
     {
         public bool LoadNormalAnnexure1Data(int iCompId, StatuatoryReturns _Statuatoryreturns, ref List<Annexure1Summary> tbl_Summary, ref List<ExclusionData> lstExclusiondata, ref List<Annexure1TableSummary> lstDocWise, ref List<Annexure1TableSummary> lstSupplWise, ref List<Annexure1TableSummary> lstTableSummary, ref List<Annexure1Summary> lstMainSummary, ref string sError)
         {

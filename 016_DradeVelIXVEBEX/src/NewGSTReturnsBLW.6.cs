@@ -21,7 +21,7 @@ namespace DradeVel.IXVEBEX
     /// user's temp folder in "New GSTReturns Upload", and every Excel method writes into a copy of
     /// a template workbook.
     /// </summary>
-    public class NewGSTReturnsBLW
+    public partial class NewGSTReturnsBLW
     {
         public string ExportNormalA1A2Json(List<Annexure1TableSummary> lstTableSummary,string sComapnyName,int iPrefPlaceofSupply,string sGSTIN,
             StatuatoryReturns objReturns, string sForm,ref string strError)

@@ -9,7 +9,7 @@ using Newtonsoft.Json;
 
 namespace DradeVel.IXVEBEX
 {
-    public class NewGSTReturnsBLW
+    public partial class NewGSTReturnsBLW
     {
         /// <summary>
         /// Builds the Annexure 2 data for one company and period. It merges two data sources,

@@ -55,6 +55,8 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),
             new KeyValuePair<string, Func<FrameworkElement>>("Day In", () => new Focus.CoreTransaction.UI.wndDayIn()),
             new KeyValuePair<string, Func<FrameworkElement>>("Void Adjustment", () => new Focus.CoreTransaction.UI.wndVoidAdjustment()),
+            // 015_DradeVelUI (GST)
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: Import e-Invoice File", () => new DradeVel.UI.wndeInvoiceImportFile()),
         };
 
         public wndMain()
