@@ -1,4 +1,4 @@
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using FControls;
@@ -298,10 +298,10 @@ namespace DradeVel.IXVEBEX
         /// Lists the non-empty spreadsheet captions of a mapping. Errors are swallowed, so a
         /// failure looks the same as an empty list.
         /// </summary>
-        public List<Almeno.Common.DataStructs.IdNameTag> Get_ImpExpMappingExcelFields(int iCompanyId, int iMapid)
+        public List<Focus.Common.DataStructs.IdNameTag> Get_ImpExpMappingExcelFields(int iCompanyId, int iMapid)
         {
             string sMasterName = string.Empty;
-            List<Almeno.Common.DataStructs.IdNameTag> lstExcelFields = new List<Almeno.Common.DataStructs.IdNameTag>();
+            List<Focus.Common.DataStructs.IdNameTag> lstExcelFields = new List<Focus.Common.DataStructs.IdNameTag>();
             DataSet dsExcelFields = new DataSet();
             string sQuery = string.Empty;
             try
@@ -315,7 +315,7 @@ namespace DradeVel.IXVEBEX
                     {
                         if (dsExcelFields.Tables[0].Rows.Count > 0)
                         {
-                            lstExcelFields = objBLGen.ConvertToList<Almeno.Common.DataStructs.IdNameTag>(dsExcelFields);
+                            lstExcelFields = objBLGen.ConvertToList<Focus.Common.DataStructs.IdNameTag>(dsExcelFields);
                         }
                     }
                 }
@@ -436,9 +436,9 @@ namespace DradeVel.IXVEBEX
         /// menus that role 1 can reach with action 1 or 295. The list always gains an entry with ID
         /// -1 and an empty name.
         /// </summary>
-        public List<IDName> GetLyteMastersOrTrans(bool rbmaster, int iCompID)
+        public List<IdNamePair> GetLyteMastersOrTrans(bool rbmaster, int iCompID)
         {
-            List<IDName> lstItems = new List<IDName>();
+            List<IdNamePair> lstItems = new List<IdNamePair>();
             string sMasterName = string.Empty;
             int yearID = FConvert.GetYearId(iCompID);
             try
@@ -543,8 +543,8 @@ namespace DradeVel.IXVEBEX
                     // The blank entry with ID -1 serves as a "none selected" choice. Because it is
                     // concatenated and then sorted by ID, it lands first whenever every real ID is
                     // 0 or greater.
-                    List<IDName> empty = new List<IDName>();
-                    empty.Add(new IDName { ID = -1, Name =""});
+                    List<IdNamePair> empty = new List<IdNamePair>();
+                    empty.Add(new IdNamePair { ID = -1, Name =""});
                     lstItems = objBLGen.DsToList(dsItems).ToList();
                     lstItems = lstItems.Concat(empty).ToList();
                     lstItems = lstItems.OrderBy(x => x.ID).ToList();
@@ -565,9 +565,9 @@ namespace DradeVel.IXVEBEX
         /// ID -1 entry placed first. For types other than 0, 1 and 2, dsItems stays null and an
         /// empty list is returned with no blank entry.
         /// </summary>
-        public List<IDName> GetMappedMastersOrTrans(int iMapperType, int iCompID)
+        public List<IdNamePair> GetMappedMastersOrTrans(int iMapperType, int iCompID)
         {
-            List<IDName> lstItems = new List<IDName>();
+            List<IdNamePair> lstItems = new List<IdNamePair>();
             string sMasterName = string.Empty;
             int yearID = FConvert.GetYearId(iCompID);
             try
@@ -600,8 +600,8 @@ namespace DradeVel.IXVEBEX
                
                 if (dsItems != null)
                 {
-                    List<IDName> empty = new List<IDName>();
-                    empty.Add(new IDName { ID = -1, Name = "" });
+                    List<IdNamePair> empty = new List<IdNamePair>();
+                    empty.Add(new IdNamePair { ID = -1, Name = "" });
                    
                     lstItems = objBLGen.DsToList(dsItems).ToList();
                     lstItems = lstItems.Concat(empty).ToList();
@@ -635,12 +635,12 @@ namespace DradeVel.IXVEBEX
                 if (iMapperType == 0)
                 {
                     
-                    Almeno.Masters.DataStructs.FieldProperties[] MasID = null;
+                    Focus.Masters.DataStructs.FieldProperties[] MasID = null;
                     MasID = GetMasterFieldsByiMasterId(iCompID, Convert.ToInt32(iMasterIdOrVoucherType));
                     var i = 0;
                     if (MasID != null)
                     {
-                        foreach (Almeno.Masters.DataStructs.FieldProperties row in MasID)
+                        foreach (Focus.Masters.DataStructs.FieldProperties row in MasID)
                         {
                             // This master field is always excluded from the mappable fields.
                             if (Convert.ToString(row.FieldName) == "iProductionLeadTime")
@@ -693,7 +693,7 @@ namespace DradeVel.IXVEBEX
                 {
                     
                     int ivouchertype = 0;
-                    Almeno.TranSettings.DataStructs.VWVoucherFields[] vouchers = null;
+                    Focus.TranSettings.DataStructs.VWVoucherFields[] vouchers = null;
                     ivouchertype = Convert.ToInt32(iMasterIdOrVoucherType);
                     vouchers = new BLPreferences().GetVoucherFields(iCompID, ivouchertype, ref Error);
                    
@@ -708,7 +708,7 @@ namespace DradeVel.IXVEBEX
                             return objVoucherFields;
                         }
                         int i = 0;
-                        foreach (Almeno.TranSettings.DataStructs.VWVoucherFields row in vouchers)
+                        foreach (Focus.TranSettings.DataStructs.VWVoucherFields row in vouchers)
                         {
                             int iLinkMasterId = 0;
                             int iHBSFM = -1;
@@ -818,16 +818,16 @@ namespace DradeVel.IXVEBEX
             }
         }
 
-        public Almeno.Masters.DataStructs.FieldProperties[] GetMasterFieldsByiMasterId(int iCompId, int iMasterType)
+        public Focus.Masters.DataStructs.FieldProperties[] GetMasterFieldsByiMasterId(int iCompId, int iMasterType)
         {
             string error = string.Empty;
-            Almeno.Masters.DataStructs.FieldProperties[] fields = null;
+            Focus.Masters.DataStructs.FieldProperties[] fields = null;
             // The master field list is fetched only when the code runs inside an ASP.NET
             // application domain; otherwise null is returned, which the caller reports as fields
             // not found.
             if (HttpRuntime.AppDomainAppId != null)
             {
-                Almeno.Masters.BL.MasterGeneration masterGenBl = new Almeno.Masters.BL.MasterGeneration(iCompId);
+                Focus.Masters.BL.MasterGeneration masterGenBl = new Focus.Masters.BL.MasterGeneration(iCompId);
                 fields = masterGenBl.GetMasterHeaderBodyFields(iMasterType, false, iCompId, ref error);
             }
             return fields;

@@ -1,6 +1,5 @@
 using Focus.Common.DataStructs;
 using DradeVel.BL;
-using DradeVel.BL.ExcelOperation;
 using Focus.Transactions.BL;
 using Focus.Transactions.DataStructs;
 using Focus.Transactions.Web;

@@ -2,7 +2,7 @@ using DradeVel.BL;
 using DradeVel.DataStructs;
 using System;
 using System.Collections.Generic;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using System.Web;
 using System.Text.RegularExpressions;
 

@@ -6,12 +6,10 @@ using System.Dynamic;
 using System.Data.SqlClient;
 using System.Transactions;
 using DradeVel.DataStructs;
-using Focus.Data;
 using DradeVel.BL;
 using System.Data.OleDb;
 using TelsaRix.Schema;
 using ClosedXML.Excel;
-using Focus.Common.ExceptionManagement;
 using System.Windows;
 
 namespace DradeVel.IXVEBEX

@@ -5,7 +5,7 @@ using System.Web;
 
 using System.Data;
 using System.Data.SqlClient;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
 
 namespace DradeVel.IXVEBEX

@@ -13,14 +13,12 @@ namespace DradeVel.IXVEBEX
     using DradeVel.BL;
     using DradeVel.DataStructs;
     using TelsaRix.Schema.Models.GSTR4;
-    using TelsaRix.Schema.Util;
     using Focus.Masters.BL;
     using Focus.Masters.DataStructs;
     using Focus.TranSettings.BL;
     using Focus.TranSettings.DataStructs;
     using Focus.Transactions.BL;
     using Focus.Transactions.DataStructs;
-    using GSTR3B.JSON;
     using Newtonsoft.Json;
     using SD = System.Data;
 

@@ -1,7 +1,6 @@
 using System;
 using DradeVel.DataStructs;
 using System.Globalization;
-using DradeVel.BL.GSTR4;
 using DradeVel.DataStructs.GSTR4;
 using TelsaRix.Schema.Models.GSTR9A;
 

@@ -1,7 +1,7 @@
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using ClosedXML.Excel;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using System;
 
 namespace DradeVel.IXVEBEX

@@ -5,7 +5,7 @@ using System.Linq;
 using ClosedXML.Excel;
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using FConvert = Almeno.Common.DataStructs.FConvert;
+using FConvert = Focus.Common.DataStructs.FConvert;
 
 namespace DradeVel.IXVEBEX
 {

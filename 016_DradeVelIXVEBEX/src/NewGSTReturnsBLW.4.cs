@@ -4,7 +4,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using System.Data;
 
 namespace DradeVel.IXVEBEX

@@ -55,6 +55,7 @@ namespace Focus.Common.DataStructs
         AccountsOnly,
         InventoryPopup,
         AccountsPopup,
-        InventoryMultiple
+        InventoryMultiple,
+        LookUp
     }
 }

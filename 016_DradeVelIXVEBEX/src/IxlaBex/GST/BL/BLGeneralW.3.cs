@@ -13,9 +13,9 @@ namespace IxlaBex.GST.BL
 {
     public partial class BLGeneralW
     {        
-        public List<FControls.IDName> BindBusinesstypeinVoucherMapping(int VoucherType)
+        public List<IdNamePair> BindBusinesstypeinVoucherMapping(int VoucherType)
         {
-            List<FControls.IDName> lstBusinesstypeinVoucherMapping = new List<FControls.IDName>();
+            List<IdNamePair> lstBusinesstypeinVoucherMapping = new List<IdNamePair>();
             // BindBusinessTypes fills the list first. When VoucherType is zero or negative,
             // nothing else is added and that list is returned as it is.
             BindBusinessTypes(lstBusinesstypeinVoucherMapping, false);
@@ -26,43 +26,43 @@ namespace IxlaBex.GST.BL
                 iVType = VoucherType;
                 // strValues is passed by ref to every call and is never cleared between them, so
                 // each log line shows whatever the latest call left in it.
-                List<FControls.IDName> lstVTypesSales = objBLGen.GetVTypesByBaseVType("3328,6144,6912,5632,7424", ref strValues, 0);
+                List<IdNamePair> lstVTypesSales = objBLGen.GetVTypesByBaseVType("3328,6144,6912,5632,7424", ref strValues, 0);
                 if (!string.IsNullOrEmpty(strValues))
                 {
                     FConvert.LogFile("VelteLor.log", DateTime.Now.ToString() + " BLGeneralW : Sales" + " - " + strValues);
                 }
-                List<FControls.IDName> lstVTypesSalesReturns = objBLGen.GetVTypesByBaseVType("1792,2048", ref strValues, 0);
+                List<IdNamePair> lstVTypesSalesReturns = objBLGen.GetVTypesByBaseVType("1792,2048", ref strValues, 0);
                 if (!string.IsNullOrEmpty(strValues))
                 {
                     FConvert.LogFile("VelteLor.log", DateTime.Now.ToString() + " BLGeneralW : Sales" + " - " + strValues);
                 }
-                List<FControls.IDName> lstVTypesPurchases = objBLGen.GetVTypesByBaseVType("2560,1280,768,2304,7936,8192", ref strValues, 0);
+                List<IdNamePair> lstVTypesPurchases = objBLGen.GetVTypesByBaseVType("2560,1280,768,2304,7936,8192", ref strValues, 0);
                 if (!string.IsNullOrEmpty(strValues))
                 {
                     FConvert.LogFile("VelteLor.log", DateTime.Now.ToString() + " BLGeneralW : Purchases" + " - " + strValues);
                 }
-                List<FControls.IDName> lstVTypesDebitNotesSales = objBLGen.GetVTypesByBaseVType("6400", ref strValues, 0);
+                List<IdNamePair> lstVTypesDebitNotesSales = objBLGen.GetVTypesByBaseVType("6400", ref strValues, 0);
                 if (!string.IsNullOrEmpty(strValues))
                 {
                     FConvert.LogFile("VelteLor.log", DateTime.Now.ToString() + " BLGeneralW : Sales" + " - " + strValues);
                 }
-                List<FControls.IDName> lstVTypesDebitNotes = objBLGen.GetVTypesByBaseVType("3840", ref strValues, 0);
+                List<IdNamePair> lstVTypesDebitNotes = objBLGen.GetVTypesByBaseVType("3840", ref strValues, 0);
                 if (!string.IsNullOrEmpty(strValues))
                 {
                     FConvert.LogFile("VelteLor.log", DateTime.Now.ToString() + " BLGeneralW : Debit Notes" + " - " + strValues);
                 }
-                List<FControls.IDName> lstVTypesCreditNotes = objBLGen.GetVTypesByBaseVType("4096", ref strValues, 0);
+                List<IdNamePair> lstVTypesCreditNotes = objBLGen.GetVTypesByBaseVType("4096", ref strValues, 0);
                 if (!string.IsNullOrEmpty(strValues))
                 {
                     FConvert.LogFile("VelteLor.log", DateTime.Now.ToString() + " BLGeneralW : Credit Notes" + " - " + strValues);
                 }
 
-                List<FControls.IDName> lstVTypesReceipt = objBLGen.GetVTypesByBaseVType("4608", ref strValues, 0);
+                List<IdNamePair> lstVTypesReceipt = objBLGen.GetVTypesByBaseVType("4608", ref strValues, 0);
                 if (!string.IsNullOrEmpty(strValues))
                 {
                     FConvert.LogFile("VelteLor.log", DateTime.Now.ToString() + " BLGeneralW : Receipts" + " - " + strValues);
                 }
-                List<FControls.IDName> lstVTypesPayment = objBLGen.GetVTypesByBaseVType("4864", ref strValues, 0);
+                List<IdNamePair> lstVTypesPayment = objBLGen.GetVTypesByBaseVType("4864", ref strValues, 0);
                 if (!string.IsNullOrEmpty(strValues))
                 {
                     FConvert.LogFile("VelteLor.log", DateTime.Now.ToString() + " BLGeneralW : Payments" + " - " + strValues);
@@ -75,59 +75,59 @@ namespace IxlaBex.GST.BL
                     // Every group starts with ID 0 and a blank name, which stands for "no business
                     // type". The other IDs number the entries within their group only, so the same
                     // ID means a different name in each group.
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 0, Name = "" });
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 1, Name = "B2B" });
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 2, Name = "B2C" });
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 3, Name = "EXP" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 0, Name = "" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 1, Name = "B2B" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 2, Name = "B2C" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 3, Name = "EXP" });
                 }
                 else if (lstVTypesSalesReturns.Where(x => x.ID == iVType).Count() > 0)
                 {
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 0, Name = "" });
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 1, Name = "CN-Purchase" });
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 2, Name = "CN-Sales" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 0, Name = "" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 1, Name = "CN-Purchase" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 2, Name = "CN-Sales" });
                 }
                 else if (lstVTypesPurchases.Where(x => x.ID == iVType).Count() > 0)
                 {
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 0, Name = "" });
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 1, Name = "B2B" });
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 2, Name = "IMP" });
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 3, Name = "Reverse Charge (UR Dealer)" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 0, Name = "" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 1, Name = "B2B" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 2, Name = "IMP" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 3, Name = "Reverse Charge (UR Dealer)" });
                 }
                 else if (lstVTypesDebitNotesSales.Where(x => x.ID == iVType).Count() > 0)
                 {
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 0, Name = "" });
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 1, Name = "DN-Purchase" });
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 2, Name = "DN-Sales" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 0, Name = "" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 1, Name = "DN-Purchase" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 2, Name = "DN-Sales" });
                 }
                 else if (lstVTypesCreditNotes.Where(x => x.ID == iVType).Count() > 0)
                 {
 
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 0, Name = "" });
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 1, Name = "CN-Purchase" });
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 2, Name = "CN-Sales" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 0, Name = "" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 1, Name = "CN-Purchase" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 2, Name = "CN-Sales" });
                 }
                 else if (lstVTypesDebitNotes.Where(x => x.ID == iVType).Count() > 0)
                 {
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 0, Name = "" });
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 1, Name = "DN-Purchase" });
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 2, Name = "DN-Sales" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 0, Name = "" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 1, Name = "DN-Purchase" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 2, Name = "DN-Sales" });
                 }
                 else if (lstVTypesReceipt.Where(x => x.ID == iVType).Count() > 0)
                 {
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 0, Name = "" });
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 1, Name = "Advance Tax" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 0, Name = "" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 1, Name = "Advance Tax" });
                 }
                 else if (lstVTypesPayment.Where(x => x.ID == iVType).Count() > 0)
                 {
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 0, Name = "" });
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 1, Name = "Refund Voucher" });
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 2, Name = "Reverse Charge (UR Dealer)" });
-                    lstBusinesstypeinVoucherMapping.Add(new FControls.IDName() { ID = 3, Name = "Advance (Reverse Charge Supplies)" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 0, Name = "" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 1, Name = "Refund Voucher" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 2, Name = "Reverse Charge (UR Dealer)" });
+                    lstBusinesstypeinVoucherMapping.Add(new IdNamePair() { ID = 3, Name = "Advance (Reverse Charge Supplies)" });
                 }
             }
             return lstBusinesstypeinVoucherMapping;
         }
-        public List<FControls.IDName> BindTaxPayes(List<FControls.IDName> lstTaxpayers, bool bEdit, bool LyteVersion)
+        public List<IdNamePair> BindTaxPayes(List<IdNamePair> lstTaxpayers, bool bEdit, bool LyteVersion)
         {
             try
             {
@@ -135,24 +135,24 @@ namespace IxlaBex.GST.BL
                 // null.
                 if (bEdit)
                 {
-                    lstTaxpayers = new List<FControls.IDName>();
+                    lstTaxpayers = new List<IdNamePair>();
                     // The IDs follow list order from 0 to 14. Inserting or reordering entries
                     // changes which name each stored ID resolves to.
-                    lstTaxpayers.Add(new FControls.IDName() { ID = 0, Name = "Normal" });
-                    lstTaxpayers.Add(new FControls.IDName() { ID = 1, Name = "Compound Trader" });
-                    lstTaxpayers.Add(new FControls.IDName() { ID = 2, Name = "Casual" });
-                    lstTaxpayers.Add(new FControls.IDName() { ID = 3, Name = "Non-Resident" });
-                    lstTaxpayers.Add(new FControls.IDName() { ID = 4, Name = "Input Service Distributor" });
-                    lstTaxpayers.Add(new FControls.IDName() { ID = 5, Name = "E-Commerce Operator" });
-                    lstTaxpayers.Add(new FControls.IDName() { ID = 6, Name = "Aggregator" });
-                    lstTaxpayers.Add(new FControls.IDName() { ID = 7, Name = "Job-Worker" });
-                    lstTaxpayers.Add(new FControls.IDName() { ID = 8, Name = "SEZ Unit" });
-                    lstTaxpayers.Add(new FControls.IDName() { ID = 9, Name = "UIN Holder" });
-                    lstTaxpayers.Add(new FControls.IDName() { ID = 10, Name = "Exporter / Importer" });
-                    lstTaxpayers.Add(new FControls.IDName() { ID = 11, Name = "Compound MFG" });
-                    lstTaxpayers.Add(new FControls.IDName() { ID = 12, Name = "Compound Restaurant" });
-                    lstTaxpayers.Add(new FControls.IDName() { ID = 13, Name = "Unregistered" });
-                    lstTaxpayers.Add(new FControls.IDName() { ID = 14, Name = "SEZ Developer" });
+                    lstTaxpayers.Add(new IdNamePair() { ID = 0, Name = "Normal" });
+                    lstTaxpayers.Add(new IdNamePair() { ID = 1, Name = "Compound Trader" });
+                    lstTaxpayers.Add(new IdNamePair() { ID = 2, Name = "Casual" });
+                    lstTaxpayers.Add(new IdNamePair() { ID = 3, Name = "Non-Resident" });
+                    lstTaxpayers.Add(new IdNamePair() { ID = 4, Name = "Input Service Distributor" });
+                    lstTaxpayers.Add(new IdNamePair() { ID = 5, Name = "E-Commerce Operator" });
+                    lstTaxpayers.Add(new IdNamePair() { ID = 6, Name = "Aggregator" });
+                    lstTaxpayers.Add(new IdNamePair() { ID = 7, Name = "Job-Worker" });
+                    lstTaxpayers.Add(new IdNamePair() { ID = 8, Name = "SEZ Unit" });
+                    lstTaxpayers.Add(new IdNamePair() { ID = 9, Name = "UIN Holder" });
+                    lstTaxpayers.Add(new IdNamePair() { ID = 10, Name = "Exporter / Importer" });
+                    lstTaxpayers.Add(new IdNamePair() { ID = 11, Name = "Compound MFG" });
+                    lstTaxpayers.Add(new IdNamePair() { ID = 12, Name = "Compound Restaurant" });
+                    lstTaxpayers.Add(new IdNamePair() { ID = 13, Name = "Unregistered" });
+                    lstTaxpayers.Add(new IdNamePair() { ID = 14, Name = "SEZ Developer" });
                 }
             }
             catch (Exception ex)
@@ -187,17 +187,17 @@ namespace IxlaBex.GST.BL
             }
             return lstAccount;
         }
-        public List<FControls.IDName> BusinessType(List<FControls.IDName> lstBtypes)
+        public List<IdNamePair> BusinessType(List<IdNamePair> lstBtypes)
         {
             try
             {
                 // The incoming list is always replaced, so the argument only matters as the return
                 // value's type.
-                lstBtypes = new List<FControls.IDName>();
-                lstBtypes.Add(new FControls.IDName() { ID = 0, Name = "B2B" });
-                lstBtypes.Add(new FControls.IDName() { ID = 1, Name = "B2C" });
-                lstBtypes.Add(new FControls.IDName() { ID = 2, Name = "EXP" });
-                lstBtypes.Add(new FControls.IDName() { ID = 3, Name = "IMP" });
+                lstBtypes = new List<IdNamePair>();
+                lstBtypes.Add(new IdNamePair() { ID = 0, Name = "B2B" });
+                lstBtypes.Add(new IdNamePair() { ID = 1, Name = "B2C" });
+                lstBtypes.Add(new IdNamePair() { ID = 2, Name = "EXP" });
+                lstBtypes.Add(new IdNamePair() { ID = 3, Name = "IMP" });
             }
             catch (Exception ex)
             {
@@ -206,19 +206,19 @@ namespace IxlaBex.GST.BL
             }
             return lstBtypes;
         }
-        public List<FControls.IDName> ProductCategory(List<FControls.IDName> lstBtypes)
+        public List<IdNamePair> ProductCategory(List<IdNamePair> lstBtypes)
         {
             try
             {
                 // As in BusinessType, the argument is replaced by a fresh list. The IDs run from 0
                 // to 5 in list order.
-                lstBtypes = new List<FControls.IDName>();
-                lstBtypes.Add(new FControls.IDName() { ID = 0, Name = "Normal" });
-                lstBtypes.Add(new FControls.IDName() { ID = 1, Name = "Capital Goods" });
-                lstBtypes.Add(new FControls.IDName() { ID = 2, Name = "Exempted" });
-                lstBtypes.Add(new FControls.IDName() { ID = 3, Name = "Non-GST" });
-                lstBtypes.Add(new FControls.IDName() { ID = 4, Name = "Reverse Charge" });
-                lstBtypes.Add(new FControls.IDName() { ID = 5, Name = "Nil" });
+                lstBtypes = new List<IdNamePair>();
+                lstBtypes.Add(new IdNamePair() { ID = 0, Name = "Normal" });
+                lstBtypes.Add(new IdNamePair() { ID = 1, Name = "Capital Goods" });
+                lstBtypes.Add(new IdNamePair() { ID = 2, Name = "Exempted" });
+                lstBtypes.Add(new IdNamePair() { ID = 3, Name = "Non-GST" });
+                lstBtypes.Add(new IdNamePair() { ID = 4, Name = "Reverse Charge" });
+                lstBtypes.Add(new IdNamePair() { ID = 5, Name = "Nil" });
             }
             catch (Exception ex)
             {
@@ -257,9 +257,9 @@ namespace IxlaBex.GST.BL
         }
 
         //GST Units Start
-        public List<FControls.IDName> GetUnitsData(ref string strError)
+        public List<IdNamePair> GetUnitsData(ref string strError)
         {
-            List<FControls.IDName> lstUnits = new List<FControls.IDName>();
+            List<IdNamePair> lstUnits = new List<IdNamePair>();
             string sQuery = string.Empty;
             try
             {
@@ -269,16 +269,16 @@ namespace IxlaBex.GST.BL
                 // Otherwise the list stays empty, and strError carries the message set by GetData.
                 if (ds != null)
                 {
-                    FControls.IDName New = new FControls.IDName();
+                    IdNamePair New = new IdNamePair();
                     New.ID = 0;
                     New.Name = "";
                     lstUnits.Add(New);
                     for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                     {
-                        FControls.IDName IDName = new FControls.IDName();
-                        IDName.ID = Convert.ToInt32(ds.Tables[0].Rows[i]["iUId"]);
-                        IDName.Name = ds.Tables[0].Rows[i]["sName"].ToString();
-                        lstUnits.Add(IDName);
+                        IdNamePair IdNamePair = new IdNamePair();
+                        IdNamePair.ID = Convert.ToInt32(ds.Tables[0].Rows[i]["iUId"]);
+                        IdNamePair.Name = ds.Tables[0].Rows[i]["sName"].ToString();
+                        lstUnits.Add(IdNamePair);
                     }
                 }
                 return lstUnits;
