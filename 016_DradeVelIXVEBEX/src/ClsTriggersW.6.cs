@@ -1,3 +1,4 @@
+using Focus.Common.DataStructs;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -206,7 +207,7 @@ namespace DradeVel.IXVEBEX
                     if (showContent || bSendSmsBtnStatus)
                     {
                         sBType = objEWayBillHeader.BusinessType;
-                        List<FControls.IDName> lstVTypes = new List<FControls.IDName>();
+                        List<IdNamePair> lstVTypes = new List<IdNamePair>();
                         // Voucher types derived from these base types are mapped with an empty
                         // business type; all other types are mapped by the header's business type.
                         lstVTypes = objBLGen.GetVTypesByBaseVType("6400,1792,2048", ref strEtaErrorMessage, 0);

@@ -2,8 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DradeVel.BL.Masters;
-using DradeVel.BL.Transactions;
 using Focus.Common.UI;
 using DradeVel.DataStructs;
 using Focus.Masters.DataStructs;
@@ -27,11 +25,11 @@ namespace DradeVel.IXVEBEX
 {
     public partial class GSTR1W
     {
-        private static ATADJJs[] GenerateATPAYJSONFormat(DradeVel.DataStructs.ATADJInvoices[] invoicesToPrepare)
+        private static ATADJJs[] GenerateATPAYJSONFormat(TelbeDex.ATADJInvoices[] invoicesToPrepare)
         {
             // Groups on the untrimmed place of supply. Values that differ only after the second
             // character stay separate and can end up as two records with the same pos.
-            var GroupInvoices = invoicesToPrepare.GroupBy(z => new { z.PlaceofSupply, z.Rate }).Select(y => new DradeVel.DataStructs.ATADJInvoices
+            var GroupInvoices = invoicesToPrepare.GroupBy(z => new { z.PlaceofSupply, z.Rate }).Select(y => new TelbeDex.ATADJInvoices
             {
                 PlaceofSupply = y.Key.PlaceofSupply.ToString(),
                 Rate = Convert.ToDouble(y.Key.Rate),
@@ -278,7 +276,7 @@ namespace DradeVel.IXVEBEX
                 Cess = y.Cess,
             }).ToArray();
         }
-        private static G2ExcelHSN[] GenerateHSNJSONFormat(DradeVel.DataStructs.B2BB2CEXPInvoices[] invoices)
+        private static G2ExcelHSN[] GenerateHSNJSONFormat(TelbeDex.B2BB2CEXPInvoices[] invoices)
         {
             G2ExcelHSN[] document = null;
             // Only rows whose BusinessType is exactly "B2CS" feed the summary. The comparison is

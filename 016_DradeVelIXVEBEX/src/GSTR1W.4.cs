@@ -11,7 +11,7 @@ using System.IO;
 
 using DradeVel.DataStructs;
 using DradeVel.BL;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using TelsaRix.Schema.Models.GSTR1;
 
 

@@ -9,8 +9,6 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using ClosedXML.Excel;
-using DradeVel.Core;
-using DradeVel.DataStructs.Excel;
 using Focus.Masters.BL;
 using Focus.Transactions.BL;
 using Focus.TranSettings.DataStructs;
@@ -18,18 +16,8 @@ using Focus.TranSettings.BL;
 using Focus.Common.DataStructs;
 using Focus.Transactions.DataStructs;
 using Focus.Masters.DataStructs;
-using Focus.Json.Schema.GSTR1;
-using Focus.Json.Schema.AuthorizationSchema;
-using Focus.Json.Schema.EventsSchema.Events;
-using Focus.Json.Schema.TransactionProcessStatusSchema;
-using Focus.Json.Schema.EWayBillSchema;
-using Focus.RestSharp;
-using DradeVel.DataStructs.GSTR6;
 using static DradeVel.DataStructs.CommonConstants;
-using Focus.Gstn.API;
 using System.Text.RegularExpressions;
-using DradeVel.Utility;
-using DradeVel.DataStructs.XL;
 
 namespace DradeVel.IXVEBEX
 {

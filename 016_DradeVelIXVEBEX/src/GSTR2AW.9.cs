@@ -14,7 +14,6 @@ using Focus.TranSettings.BL;
 
 using Focus.Common.DataStructs;
 using Newtonsoft.Json;
-using DradeVel.DataStructs.GSTR2AData;
 using Newtonsoft.Json.Linq;
 using FControls;
 using Focus.Masters.DataStructs;

@@ -1,9 +1,7 @@
 using DradeVel.DataStructs;
-using Almeno.GSTN.API;
-using Almeno.GSTN.API.Model;
+using Focus.GSTN.API;
 using TelsaRix.Schema.Models;
 using TelsaRix.Schema.Models.GSTR4;
-using TelsaRix.Schema.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +9,7 @@ using System.Text.RegularExpressions;
 
 namespace DradeVel.IXVEBEX
 {
-    public class GSTR4OfflineW
+    public partial class GSTR4OfflineW
     {
         #region Update Records for JSON
         /// <summary>

@@ -1,4 +1,3 @@
-using SOLVEMEXCryptography;
 using Focus.Common.DataStructs;
 using DradeVel.BL;
 using DradeVel.DataStructs;

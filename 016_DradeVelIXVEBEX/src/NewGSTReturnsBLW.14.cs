@@ -3,16 +3,16 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.Script.Serialization;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using Almeno.Masters.BL;
-using Almeno.Masters.DataStructs;
-using Almeno.GSTN;
-using Almeno.GSTN.API;
-using Almeno.Transactions.BL;
-using Almeno.Transactions.DataStructs;
-using Almeno.Transactions.Web;
+using Focus.Masters.BL;
+using Focus.Masters.DataStructs;
+using Focus.GSTN;
+using Focus.GSTN.API;
+using Focus.Transactions.BL;
+using Focus.Transactions.DataStructs;
+using Focus.Transactions.Web;
 using FControls;
 using StackExchange.Redis;
 namespace DradeVel.IXVEBEX
@@ -22,7 +22,7 @@ namespace DradeVel.IXVEBEX
     /// anywhere; every table gets fixed labelled rows with zero or empty amounts for the user or
     /// later code to fill.
     /// </summary>
-    public class NewGSTReturnsBLW
+    public partial class NewGSTReturnsBLW
     {
         /// <summary>
         /// Returns one GSTSugamDataList with every lstTbl_* list set, from 3A through 8. If

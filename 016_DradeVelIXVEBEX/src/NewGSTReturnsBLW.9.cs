@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 
 namespace DradeVel.IXVEBEX
 {

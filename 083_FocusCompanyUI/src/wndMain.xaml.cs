@@ -32,6 +32,8 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Migration: Currency Count", () => new wndDuplicateAbbr(MigWindowType.CurrencyCount, new List<Focus.Masters.DataStructs.MigrationCompanyList>())),
             new KeyValuePair<string, Func<FrameworkElement>>("Migration: Currencies", () => new MIgration.wndShowAllCurrencies()),
             new KeyValuePair<string, Func<FrameworkElement>>("Migration: Default Currencies", () => new MIgration.wndShowAllFocus8Currencies()),
+            // 015_DradeVelUI (GST)
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: Import e-Invoice File", () => new DradeVel.UI.wndeInvoiceImportFile()),
             // 003_FocusCommonUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
             new KeyValuePair<string, Func<FrameworkElement>>("Rearrange Formula", () => new Focus.Common.UI.wndRearrangeFormula()),

@@ -5,18 +5,14 @@ using System.Linq;
 using System.Web;
 using System.Web.Script.Serialization;
 using ClosedXML.Excel;
-using Focus.Com.JSONUtility;
 using Focus.Common.DataStructs;
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using DradeVel.EInvoiceDataStructs;
-using DradeVel.Masters.DataStructs;
 using Focus.GSTN.API;
 using TelsaRix.Schema;
 using Focus.Masters.BL;
 using Focus.Transactions.BL;
 using Focus.Transactions.DataStructs;
-using Focus.Transactions.DataStructsW;
 using Focus.TranSettings.BL;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.Web;
@@ -44,14 +40,14 @@ namespace IxlaBex.GST.BL
             try
             {
                 bool bWritetoFile = objBLPreferences.VouchersChecking(iCompanyId);
-                List<IDName> lstBaseVoucherId = new List<IDName>();
-                List<IDName> lstSalesReturn = new List<IDName>();
-                List<IDName> lstInwardVoucherId = new List<IDName>();
-                List<IDName> lstExportVoucherId = new List<IDName>();
-                List<IDName> lstDebitVoucherId = new List<IDName>();
-                List<IDName> lstCreditVoucherId = new List<IDName>();
-                List<IDName> lstElswhere = new List<IDName>();
-                List<IDName> lstRCM = new List<IDName>();
+                List<IdNamePair> lstBaseVoucherId = new List<IdNamePair>();
+                List<IdNamePair> lstSalesReturn = new List<IdNamePair>();
+                List<IdNamePair> lstInwardVoucherId = new List<IdNamePair>();
+                List<IdNamePair> lstExportVoucherId = new List<IdNamePair>();
+                List<IdNamePair> lstDebitVoucherId = new List<IdNamePair>();
+                List<IdNamePair> lstCreditVoucherId = new List<IdNamePair>();
+                List<IdNamePair> lstElswhere = new List<IdNamePair>();
+                List<IdNamePair> lstRCM = new List<IdNamePair>();
                 string strStatus = string.Empty;
 
                 #region Amendment Fields Creation
@@ -417,9 +413,9 @@ namespace IxlaBex.GST.BL
                 {
                     // These lookups are not null-checked. A failed lookup raises an exception in
                     // the loop below, which the catch block logs.
-                    List<IDName> lstBaseVoucherId = objBLGen.GetVTypesByBaseVType("3328,6144,6912,5632,1792,7424,2048", ref strError, 0);
-                    List<IDName> lstSalesReturn = objBLGen.GetVTypesByBaseVType("2560,1280,768,6400,2304,7936,8192", ref strError, 0);
-                    List<IDName> lstRCM = objBLGen.GetVTypesByBaseVType("4864", ref strError, 0);
+                    List<IdNamePair> lstBaseVoucherId = objBLGen.GetVTypesByBaseVType("3328,6144,6912,5632,1792,7424,2048", ref strError, 0);
+                    List<IdNamePair> lstSalesReturn = objBLGen.GetVTypesByBaseVType("2560,1280,768,6400,2304,7936,8192", ref strError, 0);
+                    List<IdNamePair> lstRCM = objBLGen.GetVTypesByBaseVType("4864", ref strError, 0);
 
                     for (int i = 0; i < lstReindexMapping.Count; i++)
                     {

@@ -5,26 +5,22 @@ using DradeVel.DataStructs;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using TelsaRix.Schema;
-using IxlaBex.GST.DL;
 using System.Data;
 using DradeVel.BL;
 using System.Web;
-using Almeno.Transaction.Web;
-using Almeno.Common.DataStructs;
-using Almeno.Sales.BL;
-using Almeno.TranSettings.DataStructs;
-using Almeno.TranSettings.BL;
+using Focus.Common.DataStructs;
+using Focus.TranSettings.DataStructs;
+using Focus.TranSettings.BL;
 using System.ServiceModel;
 using FControls;
-using Almeno.Masters.BL;
-using Almeno.Transactions.BL;
-using Almeno.GSTN.API;
+using Focus.Masters.BL;
+using Focus.Transactions.BL;
+using Focus.GSTN.API;
 using ClosedXML.Excel;
-using CGSTN = Almeno.GSTN;
-using Almeno.Common.Communication;
+using CGSTN = Focus.GSTN;
 using Formatting = Newtonsoft.Json.Formatting;
-using Transactions = Almeno.Transactions;
-using TInvDtls = Almeno.GSTN.DataStructs.TransactionDetails.InvoiceDetails;
+using Transactions = Focus.Transactions;
+using TInvDtls = Focus.GSTN.DataStructs.TransactionDetails.InvoiceDetails;
 
 namespace IxlaBex.GST.BL
 {
@@ -61,7 +57,7 @@ namespace IxlaBex.GST.BL
                 // Voucher types whose base type is in this fixed list set bBlnPur, which changes
                 // how amount entries are built in the loop below. If the lookup fails, the method
                 // ends with null.
-                List<IDName> lstBaseVouchers = objBLGen.GetVTypesByBaseVType("4096,3840,4608,4864", ref strError, 0);
+                List<IdNamePair> lstBaseVouchers = objBLGen.GetVTypesByBaseVType("4096,3840,4608,4864", ref strError, 0);
                 if (lstBaseVouchers == null)
                 {
                     FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [BLGeneralW] GetGSTInwardFields : " + strError);
