@@ -118,10 +118,10 @@ namespace DradeVel.IXVEBEX
                         sProductErrors += "The Document Date should be less than or equal to current date." + Environment.NewLine;
                     }
 
-                    List<IDName> lstVtypes = new List<IDName>();
-                    List<IDName> lstVtypes2 = new List<IDName>();
-                    List<IDName> lstVtypes3 = new List<IDName>();
-                    List<IDName> lstVtypes4 = new List<IDName>();
+                    List<IdNamePair> lstVtypes = new List<IdNamePair>();
+                    List<IdNamePair> lstVtypes2 = new List<IdNamePair>();
+                    List<IdNamePair> lstVtypes3 = new List<IdNamePair>();
+                    List<IdNamePair> lstVtypes4 = new List<IdNamePair>();
 
                     // Classifies the voucher type into the GSTR1 or GSTR2 group by its base type.
                     // A type in neither group leaves sGSTRType empty, and that skips the
@@ -145,7 +145,7 @@ namespace DradeVel.IXVEBEX
                     bool bIsBillToShipTOEnabled = false;
                     // Voucher types built on these bases take the party address straight from the
                     // account for the PIN check, instead of any shipping-address master.
-                    List<IDName> lstVtypesB2S = objBLGen.GetVTypesByBaseVType("2560,1280,768,2304,7936,8192", ref tempResult, 0);
+                    List<IdNamePair> lstVtypesB2S = objBLGen.GetVTypesByBaseVType("2560,1280,768,2304,7936,8192", ref tempResult, 0);
                     if (lstVtypesB2S != null)
                         if (lstVtypesB2S.Where(x => x.ID == iVoucherType).Count() > 0)
                             bIsBillToShipTOEnabled = true;
@@ -1278,7 +1278,7 @@ namespace DradeVel.IXVEBEX
                             #endregion
 
                             #region TransId GSTN API
-                            IEnumerable<IDName> lstTransporters = new List<IDName>();
+                            IEnumerable<IdNamePair> lstTransporters = new List<IdNamePair>();
                             // The transporter GSTIN status check runs once for each entry in
                             // lstTransporters. Each one found inactive adds an error.
                             if (lstTransporters.Count() > 0)
@@ -1336,7 +1336,7 @@ namespace DradeVel.IXVEBEX
                                                     objEinv.sPassword = objGSTEInv.sPassword;
                                                     objEinv.sGSTIN = objGSTEInv.sGSTIN;
 
-                                                    foreach (IDName p in lstTransporters)
+                                                    foreach (IdNamePair p in lstTransporters)
                                                     {
                                                         bool bEInvAPI_GSTIN_Success = objBLEInvoice.EInvoiceGSTINAPI(objEinv, p.Name, ref objResp, ref tempResult);
                                                         if (bEInvAPI_GSTIN_Success)

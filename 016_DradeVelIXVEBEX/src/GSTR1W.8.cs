@@ -12,7 +12,6 @@ using Focus.GSTN.API;
 using Focus.Transactions.BL;
 using Focus.Masters.BL;
 using Focus.Transactions.DataStructs;
-using FConnect;
 using Focus.Common.DataStructs;
 using System.Security.Cryptography;
 

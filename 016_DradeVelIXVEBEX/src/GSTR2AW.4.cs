@@ -3,7 +3,7 @@ using DradeVel.DataStructs;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using GSTR2 = DradeVel.BL.Models.GSTR2;
 
 namespace DradeVel.IXVEBEX

@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
 using DradeVel.BL;
-using FConverts = Almeno.Common.DataStructs.FConvert;
+using FConverts = Focus.Common.DataStructs.FConvert;
 
 namespace DradeVel.IXVEBEX
 {

@@ -6,10 +6,10 @@ using System.Linq;
 using DradeVel.DataStructs;
 using DradeVel.BL;
 using FControls;
-using Almeno.TranSettings.BL;
-using Almeno.TranSettings.DataStructs;
-using Almeno.Transactions.DataStructs;
-using Almeno.Common.DataStructs;
+using Focus.TranSettings.BL;
+using Focus.TranSettings.DataStructs;
+using Focus.Transactions.DataStructs;
+using Focus.Common.DataStructs;
 namespace DradeVel.IXVEBEX
 {
     public partial class GSTR2AW
@@ -30,9 +30,9 @@ namespace DradeVel.IXVEBEX
         /// <param name="iAggregateTurnover"></param>
         /// <param name="bRecoClosedCompany"></param>
         /// <returns>GSTR2 Not Availabel Details</returns>
-        public AlmenoDNADetails GetNotAvailableDatafromFY(int iCompanyId, string sDNAVoucherNos, string sSEDates, GSTPreferences objPref, string sTagMasterIds, string date, List<GSTR1Filter> lstGST1AFilter, string sCustFilterQry, ref string sLgoFile, int iEnableCrDrBodyFldsQuery, int iAggregateTurnover, bool bRecoClosedCompany = false)
+        public FocusDNADetails GetNotAvailableDatafromFY(int iCompanyId, string sDNAVoucherNos, string sSEDates, GSTPreferences objPref, string sTagMasterIds, string date, List<GSTR1Filter> lstGST1AFilter, string sCustFilterQry, ref string sLgoFile, int iEnableCrDrBodyFldsQuery, int iAggregateTurnover, bool bRecoClosedCompany = false)
         {
-            AlmenoDNADetails objAlmenoDNADetails = new AlmenoDNADetails();
+            FocusDNADetails objAlmenoDNADetails = new FocusDNADetails();
             try
             {
                 #region Declarations
@@ -65,8 +65,8 @@ namespace DradeVel.IXVEBEX
                 string sFinFilterQry = string.Empty;
                 string sBusinessTypesForQry = string.Empty;
                 iVoucherType = 0;
-                List<FControls.IDName> lstSalV = new List<FControls.IDName>();
-                List<FControls.IDName> lstPurV = new List<FControls.IDName>();
+                List<IdNamePair> lstSalV = new List<IdNamePair>();
+                List<IdNamePair> lstPurV = new List<IdNamePair>();
 
                 lstSectionsData = objBLPreferences.GetSectionsDataforGSTR2(iCompanyId, ref strError);
 
@@ -88,8 +88,8 @@ namespace DradeVel.IXVEBEX
                 {
                     return null;
                 }
-                List<FControls.IDName> lstSalVReturns = objBLGen.GetVTypesByBaseVType("4608,4864", ref strError);
-                List<FControls.IDName> lstPurVReturns = objBLGen.GetVTypesByBaseVType("3840,4096", ref strError);
+                List<IdNamePair> lstSalVReturns = objBLGen.GetVTypesByBaseVType("4608,4864", ref strError);
+                List<IdNamePair> lstPurVReturns = objBLGen.GetVTypesByBaseVType("3840,4096", ref strError);
 
                 lstSectionsData = lstSectionsData.Where(p => (p.sSectionName.ToUpper().Contains(GSTR2.B2BSec.Replace(" ", "")) == true)
                 || (p.sSectionName.ToUpper().Contains(GSTR2.CDNSec.Replace(" ", "")) == true)
@@ -1527,7 +1527,7 @@ namespace DradeVel.IXVEBEX
             }
             catch (Exception ex)
             {
-                Almeno.Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " GSTR2AW GetNotAvailableDatafromFY : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " GSTR2AW GetNotAvailableDatafromFY : " + ex.Message);
             }
 
             return objAlmenoDNADetails;

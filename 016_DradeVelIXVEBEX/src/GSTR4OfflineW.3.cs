@@ -4,14 +4,12 @@ using System.Data;
 using System.Dynamic;
 using System.Linq;
 using FControls;
-using Almeno.Common.DataStructs;
-using Almeno.Common.DB;
-using Almeno.DB;
+using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
 using TelsaRix.Schema.Models.GSTR4;
 using ClosedXML.Excel;
 using DradeVel.BL;
-using Almeno.Transactions.Web;
+using Focus.Transactions.Web;
 
 namespace DradeVel.IXVEBEX
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using System.Globalization;
-using Microsoft.Office.Interop.Excel;
 using DradeVel.DataStructs;
 
 namespace DradeVel.IXVEBEX

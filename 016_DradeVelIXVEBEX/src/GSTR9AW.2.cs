@@ -925,7 +925,7 @@ namespace DradeVel.IXVEBEX
             {
                 // Only the message is logged, with a local timestamp. The caller is not told that
                 // the grids may be incomplete.
-                Almeno.Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [GSTR9AW] DataLoadingToGrids :" + ex.Message.ToString());
+                Focus.Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [GSTR9AW] DataLoadingToGrids :" + ex.Message.ToString());
             }
             // Reached on both success and failure. On failure, grids not yet assigned keep their
             // default values.

@@ -3,7 +3,7 @@ using DradeVel.BL;
 using DradeVel.DataStructs;
 using TelsaRix.Schema;
 using TelsaRix.Schema.Models.GSTR9;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 
 namespace DradeVel.IXVEBEX
 {

@@ -1,5 +1,4 @@
-using Almeno.Common.DataStructs;
-using Microsoft.Office.Interop.Excel;
+using Focus.Common.DataStructs;
 using ClosedXML.Excel;
 using DradeVel.DataStructs;
 

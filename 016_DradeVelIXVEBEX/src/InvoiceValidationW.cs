@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DradeVel.DataStructs;
 using System.Data;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 
 namespace DradeVel.IXVEBEX
 {

@@ -7,26 +7,17 @@ using DradeVel.BL;
 using DradeVel.DataStructs;
 
 using Focus.Common.DataStructs;
-using Focus.Common.Datastructs.Statutory;
 using Focus.TranSettings.BL;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.BL;
 using Focus.Transactions.DataStructs;
 using Focus.Masters.BL;
 using Focus.Masters.DataStructs;
-using Focus.Transactions.Web.CommonFiles;
 using Newtonsoft.Json;
-using DradeVel.IXVEBEX.Models;
-using Focus.Transactions.Query;
 using TelsaRix.Schema;
 using static Focus.Common.DataStructs.DGVStateCodes;
 using System.Web;
-using Focus.TranSettings.BL.Statutory;
-using Focus.Common.Datastructs.Accounting;
-using Focus.TranSettings.BL.GST;
 using Focus.GSTN.API;
-using Focus.Transactions.IXVEBEX.Models;
-using Focus.Transactions.Web.CommonFunctions;
 
 namespace DradeVel.IXVEBEX
 {

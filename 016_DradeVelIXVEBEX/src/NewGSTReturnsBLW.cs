@@ -5,7 +5,7 @@ using System.Linq;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using System.Xml.Linq;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 namespace DradeVel.IXVEBEX
 {
     public partial class NewGSTReturnsBLW

@@ -58,42 +58,42 @@ namespace DradeVel.IXVEBEX
                 if (Naturedocval > 0)
                     iDocType = Naturedocval;
 
-                List<IDName> _liSaleVType = objBLGen.GetVTypesByBaseVType("3328,6144,5632,1792,7424,2048", ref strError);
+                List<IdNamePair> _liSaleVType = objBLGen.GetVTypesByBaseVType("3328,6144,5632,1792,7424,2048", ref strError);
                 if (_liSaleVType == null)
                 {
                     FConvert.LogFile("Focus8GSTWBL.log", DateTime.Now.ToString() + " PreferenceVM  : saveVoucherGrid - " + strError);
                     return result;
                 }
 
-                List<IDName> _liPurVType = objBLGen.GetVTypesByBaseVType("2560,1280,768,6400,2304,7936,8192", ref strError);
+                List<IdNamePair> _liPurVType = objBLGen.GetVTypesByBaseVType("2560,1280,768,6400,2304,7936,8192", ref strError);
                 if (_liPurVType == null)
                 {
                     FConvert.LogFile("Focus8GSTWBL.log", DateTime.Now.ToString() + " PreferenceVM  : saveVoucherGrid - " + strError);
                     return result;
                 }
 
-                List<IDName> _liIsdTVType = objBLGen.GetVTypesByBaseVType("3840", ref strError);
+                List<IdNamePair> _liIsdTVType = objBLGen.GetVTypesByBaseVType("3840", ref strError);
                 if (_liIsdTVType == null)
                 {
                     FConvert.LogFile("Focus8GSTWBL.log", DateTime.Now.ToString() + " PreferenceVM  : saveVoucherGrid - " + strError);
                     return result;
                 }
 
-                List<IDName> _liExpVType = objBLGen.GetVTypesByBaseVType("4096", ref strError);
+                List<IdNamePair> _liExpVType = objBLGen.GetVTypesByBaseVType("4096", ref strError);
                 if (_liExpVType == null)
                 {
                     FConvert.LogFile("Focus8GSTWBL.log", DateTime.Now.ToString() + " PreferenceVM : saveVoucherGrid - " + strError);
                     return result;
                 }
 
-                List<IDName> _liImpVType = objBLGen.GetVTypesByBaseVType("4608", ref strError);
+                List<IdNamePair> _liImpVType = objBLGen.GetVTypesByBaseVType("4608", ref strError);
                 if (_liImpVType == null)
                 {
                     FConvert.LogFile("Focus8GSTWBL.log", DateTime.Now.ToString() + " PreferenceVM : saveVoucherGrid - " + strError);
                     return result;
                 }
 
-                List<IDName> _liAdvTVType = objBLGen.GetVTypesByBaseVType("4864", ref strError);
+                List<IdNamePair> _liAdvTVType = objBLGen.GetVTypesByBaseVType("4864", ref strError);
                 if (_liAdvTVType == null)
                 {
                     FConvert.LogFile("Focus8GSTWBL.log", DateTime.Now.ToString() + " PreferenceVM  : saveVoucherGrid - " + strError);
@@ -404,7 +404,7 @@ namespace DradeVel.IXVEBEX
                     return null;
                 }
                 bExport = false;
-                List<IDName> lisVTypes = objBLGen.GetVTypesByBaseVType("4096,3840,4608,4864", ref strError);
+                List<IdNamePair> lisVTypes = objBLGen.GetVTypesByBaseVType("4096,3840,4608,4864", ref strError);
                 if (lisVTypes == null)
                 {
                     FConvert.LogFile("Focus8GSTWBL.log", DateTime.Now.ToString() + " [PreferenceVM] GetGSTOutwardFields : " + strError);
@@ -692,7 +692,7 @@ namespace DradeVel.IXVEBEX
                     return null;
                 }
                 bExport = false;
-                List<IDName> lisVTypes = objBLGen.GetVTypesByBaseVType("4096,3840,4608,4864", ref strError);
+                List<IdNamePair> lisVTypes = objBLGen.GetVTypesByBaseVType("4096,3840,4608,4864", ref strError);
                 if (lisVTypes == null)
                 {
                     FConvert.LogFile("Focus8GSTWBL.log", DateTime.Now.ToString() + " [PreferenceVM] GetGSTInwardFields : " + strError);
@@ -1885,12 +1885,12 @@ namespace DradeVel.IXVEBEX
             }
         }
 
-        public List<FControls.IDName> GetEmailTemplateByVType(int iCompId, int iVoucherType,int iYearId)
+        public List<IdNamePair> GetEmailTemplateByVType(int iCompId, int iVoucherType,int iYearId)
         {
             try
             {
-                List<IDName> lstvsfields = new List<IDName>();
-                lstvsfields.Add(new IDName { ID = 0, Name = "" });
+                List<IdNamePair> lstvsfields = new List<IdNamePair>();
+                lstvsfields.Add(new IdNamePair { ID = 0, Name = "" });
                 string sQuery = string.Empty;
                 sQuery = "SELECT iLayoutId,sLayout,iReportId FROM cCore_InvoiceLayout_" + iYearId + " where iReportId=" + iVoucherType;
 
@@ -1899,7 +1899,7 @@ namespace DradeVel.IXVEBEX
                 {
                     for (int iCnt = 0; iCnt < dsAC.Tables[0].Rows.Count; iCnt++)
                     {
-                        IDName idname = new IDName();
+                        IdNamePair idname = new IdNamePair();
                         DataRow dr = dsAC.Tables[0].Rows[iCnt];
                         idname.ID = Convert.ToInt32(dr["iLayoutId"]);
                         idname.Name = Convert.ToString(dr["sLayout"]);
@@ -1913,16 +1913,16 @@ namespace DradeVel.IXVEBEX
             {
                 FConvert.LogFile("Focus8GSTWBL.log", DateTime.Now.ToString() + " [PreferenceVM] GetEmailTemplateByVType : " + ex.Message);
                 strError = ex.Message;
-                return new List<IDName>();
+                return new List<IdNamePair>();
             }
         }
 
-        public List<FControls.IDName> GetSMSTemplate(int iCompId)
+        public List<IdNamePair> GetSMSTemplate(int iCompId)
         {
             try
             {
-                List<IDName> lstvsfields = new List<IDName>();
-                lstvsfields.Add(new IDName { ID = 0, Name = "" });
+                List<IdNamePair> lstvsfields = new List<IdNamePair>();
+                lstvsfields.Add(new IdNamePair { ID = 0, Name = "" });
                 string sQuery = string.Empty;
                 sQuery = "SELECT  * FROM cCore_MasterCustomTemplate";
 
@@ -1931,7 +1931,7 @@ namespace DradeVel.IXVEBEX
                 {
                     for (int iCnt = 0; iCnt < dsAC.Tables[0].Rows.Count; iCnt++)
                     {
-                        IDName idname = new IDName();
+                        IdNamePair idname = new IdNamePair();
                         DataRow dr = dsAC.Tables[0].Rows[iCnt];
                         idname.ID = Convert.ToInt32(dr["iTemplateId"]);
                         idname.Name = Convert.ToString(dr["sTemplateName"]);
@@ -1944,7 +1944,7 @@ namespace DradeVel.IXVEBEX
             {
                 FConvert.LogFile("Focus8GSTWBL.log", DateTime.Now.ToString() + " [PreferenceVM] GetSMSTemplate : " + ex.Message);
                 strError = ex.Message;
-                return new List<IDName>();
+                return new List<IdNamePair>();
             }
         }
 

@@ -5,18 +5,18 @@ namespace DradeVel.IXVEBEX
     using System.Data;
     using System.Linq;
     using FControls;
-    using Almeno.Common.DataStructs;
+    using Focus.Common.DataStructs;
     using System.Web;
     using Newtonsoft.Json.Linq;
     using Newtonsoft.Json;
     using System.Globalization;
     using System.Data.OleDb;
     using System.Net.NetworkInformation;
-    using DSTran = Almeno.Transactions.DataStructs;
-    using Almeno.Masters.DataStructs;
-    using Almeno.TranSettings.BL;
-    using Almeno.Transactions.BL;
-    using Almeno.Masters.BL;
+    using DSTran = Focus.Transactions.DataStructs;
+    using Focus.Masters.DataStructs;
+    using Focus.TranSettings.BL;
+    using Focus.Transactions.BL;
+    using Focus.Masters.BL;
     using DradeVel.DataStructs;    
     using DradeVel.BL;    
     public class SugamW
@@ -746,9 +746,9 @@ namespace DradeVel.IXVEBEX
         /// an exception is thrown, it is logged and whatever was collected so far is returned, so
         /// callers can get a partial list but never a thrown exception.
         /// </summary>
-        public List<IDName> GetMonthFYLst(int Period, int CompId)
+        public List<IdNamePair> GetMonthFYLst(int Period, int CompId)
         {
-            List<FControls.IDName> lstMonth = new List<IDName>();
+            List<IdNamePair> lstMonth = new List<IdNamePair>();
             string strErrorMsg = string.Empty;
             try
             {
@@ -801,7 +801,7 @@ namespace DradeVel.IXVEBEX
                         // entries.
                         if (!isPreferencePresent && isMark && Mon==4)
                             break;
-                        IDName objIDName = new IDName();
+                        IdNamePair objIDName = new IdNamePair();
                         // The current culture supplies the month name, so labels change with the
                         // server's or thread's culture.
                         sMonthYear = CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(Mon) + "-" + AccYear.ToString();
@@ -824,10 +824,10 @@ namespace DradeVel.IXVEBEX
                 {                    
                     // Quarter IDs run from 2 to 5 rather than 1 to 4, and callers that map the ID
                     // back to a quarter depend on these exact numbers.
-                    lstMonth.Add(new IDName { ID = 2, Name = "Quarter 1" });
-                    lstMonth.Add(new IDName { ID = 3, Name = "Quarter 2" });
-                    lstMonth.Add(new IDName { ID = 4, Name = "Quarter 3" });
-                    lstMonth.Add(new IDName { ID = 5, Name = "Quarter 4" });
+                    lstMonth.Add(new IdNamePair { ID = 2, Name = "Quarter 1" });
+                    lstMonth.Add(new IdNamePair { ID = 3, Name = "Quarter 2" });
+                    lstMonth.Add(new IdNamePair { ID = 4, Name = "Quarter 3" });
+                    lstMonth.Add(new IdNamePair { ID = 5, Name = "Quarter 4" });
                 }
                 return lstMonth;
             }

@@ -99,7 +99,7 @@ namespace IxlaBex.GST.BL
 				// preferences; any other type id passes without a check.
 				if (iTypeId == 104 || iTypeId == 105)
 				{
-					List<IDName> lstSalV = objBLreg.GetVTypesByBaseVType("3328,6144,6912,5632,7424,1792,3840,4096,4608,4864", ref strError, 0);    //Sales Invoice Voucher,Fee Voucher,Sales Service Voucher,R-Sales Voucher, Sales Return Voucher,Project Sales Invoice Voucher,POS Sales Voucher,Sales UR
+					List<IdNamePair> lstSalV = objBLreg.GetVTypesByBaseVType("3328,6144,6912,5632,7424,1792,3840,4096,4608,4864", ref strError, 0);    //Sales Invoice Voucher,Fee Voucher,Sales Service Voucher,R-Sales Voucher, Sales Return Voucher,Project Sales Invoice Voucher,POS Sales Voucher,Sales UR
 					if (lstSalV == null)
 					{
 						FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " BLGeneralW : CheckConditions : GetVTypesByBaseVType - " + strError);
@@ -131,7 +131,7 @@ namespace IxlaBex.GST.BL
 					// purchase filter.
 					lstVoucherMapping = lstVoucherMapping.Where(x => x.sSectionName != "").ToList();
 
-					List<IDName> lstPurV = objBLreg.GetVTypesByBaseVType("2560,1280,768,6400,2304,7936,8192,3840,4096", ref strError, 0);
+					List<IdNamePair> lstPurV = objBLreg.GetVTypesByBaseVType("2560,1280,768,6400,2304,7936,8192,3840,4096", ref strError, 0);
 					if (lstPurV == null)
 					{
 						FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " BLGeneralW : CheckConditions : GetVTypesByBaseVType - " + strError);
@@ -177,12 +177,12 @@ namespace IxlaBex.GST.BL
 		}
 
 
-		public List<IDName> GetCustomerData(bool bSubLedger = false)
+		public List<IdNamePair> GetCustomerData(bool bSubLedger = false)
 		{
-			List<IDName> lstcustomers = new List<IDName>();
+			List<IdNamePair> lstcustomers = new List<IdNamePair>();
 			// A blank entry with ID 0 is always first, so the list is never empty, even after a
 			// failed query.
-			lstcustomers.Add(new IDName { ID = 0, Name = "" });
+			lstcustomers.Add(new IdNamePair { ID = 0, Name = "" });
 			try
 			{
 				string sSqlQuery = string.Empty;
@@ -199,7 +199,7 @@ namespace IxlaBex.GST.BL
 				DataSet ds = objBLreg.GetData(sSqlQuery, ref strError, 0);
 				for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
 				{
-					IDName obj = new IDName();
+					IdNamePair obj = new IdNamePair();
 					obj.ID = Convert.ToInt32(ds.Tables[0].Rows[i]["iMasterId"]);
 					obj.Name = ds.Tables[0].Rows[i]["sName"].ToString();
 					lstcustomers.Add(obj);
@@ -213,16 +213,16 @@ namespace IxlaBex.GST.BL
 			}
 		}
 
-		public List<IDName> GetProductsList()
+		public List<IdNamePair> GetProductsList()
 		{
-			List<IDName> lstproducts = new List<IDName>();
+			List<IdNamePair> lstproducts = new List<IdNamePair>();
 			try
 			{
 
 				DataSet ds = objBLreg.GetData("select iMasterId,sName from vmCore_Product where (iStatus <> 1 and iStatus <> 5) and iTreeId = 0", ref strError, 0);
 				for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
 				{
-					IDName obj = new IDName();
+					IdNamePair obj = new IdNamePair();
 					obj.ID = Convert.ToInt32(ds.Tables[0].Rows[i]["iMasterId"].ToString());
 					obj.Name = ds.Tables[0].Rows[i]["sName"].ToString();
 					lstproducts.Add(obj);
@@ -242,7 +242,7 @@ namespace IxlaBex.GST.BL
 			try
 			{
 				//Delivery Challan,Project Sales Invoice Voucher,Sales Invoice Voucher,POS Return Voucher,Sales Order Voucher,Goods Dispatch Advice Voucher,Sales Return Voucher,POS Sales Voucher,Sales UR
-				List<IDName> lstPurSalRV = objBLGen.GetVTypesByBaseVType("768,6400,3328,1792,1280,6912,7936,8192,6144", ref strError, 0);
+				List<IdNamePair> lstPurSalRV = objBLGen.GetVTypesByBaseVType("768,6400,3328,1792,1280,6912,7936,8192,6144", ref strError, 0);
 				if (lstPurSalRV == null)
 				{
 					return lstvouchertype;
