@@ -6,24 +6,21 @@ using System.Text;
 using System.Data;
 using System.Data.SqlClient;
 using DradeVel.DataStructs;
-using Almeno.Common.DataStructs;
-using Almeno.TranSettings.DataStructs;
-using Almeno.TranSettings.BL;
-using Almeno.Transactions.DataStructs;
+using Focus.Common.DataStructs;
+using Focus.TranSettings.DataStructs;
+using Focus.TranSettings.BL;
+using Focus.Transactions.DataStructs;
 using System.Web.UI;
 using ClosedXML.Excel;
-using Almeno.Transactions.BL;
-using Almeno.Masters.BL;
-using Almeno.Masters.DataStructs;
+using Focus.Transactions.BL;
+using Focus.Masters.BL;
+using Focus.Masters.DataStructs;
 using System.Transactions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
 using System.Security.Policy;
-using Almeno.GSTN.API.Services;
-using Almeno.GSTN.API;
-using Almeno.GSTN.API.Profile;
-using Almeno.GSTN.API.Proxy;
+using Focus.GSTN.API;
 using System.Net.Http;
 
 namespace DradeVel.IXVEBEX

@@ -237,15 +237,15 @@ namespace DradeVel.IXVEBEX
         /// The list passed in is ignored and a new one is built each time. The names must match the
         /// sSectionName values used in the section queries.
         /// </summary>
-        public List<IDName> BusinessType(List<IDName> lstBtypes)
+        public List<IdNamePair> BusinessType(List<IdNamePair> lstBtypes)
         {
             try
             {
-                lstBtypes = new List<IDName>();
-                lstBtypes.Add(new IDName() { ID = 0, Name = "B2B" });
-                lstBtypes.Add(new IDName() { ID = 1, Name = "B2C" });
-                lstBtypes.Add(new IDName() { ID = 2, Name = "EXP" });
-                lstBtypes.Add(new IDName() { ID = 3, Name = "IMP" });
+                lstBtypes = new List<IdNamePair>();
+                lstBtypes.Add(new IdNamePair() { ID = 0, Name = "B2B" });
+                lstBtypes.Add(new IdNamePair() { ID = 1, Name = "B2C" });
+                lstBtypes.Add(new IdNamePair() { ID = 2, Name = "EXP" });
+                lstBtypes.Add(new IdNamePair() { ID = 3, Name = "IMP" });
             }
             catch (Exception ex)
             {

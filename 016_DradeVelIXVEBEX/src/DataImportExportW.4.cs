@@ -1,3 +1,4 @@
+using Focus.Common.DataStructs;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -68,8 +69,8 @@ namespace DradeVel.IXVEBEX
 
                 lstgetnature = LoadSalesPurchaseVouchers(lstSalesPUrcdet);
 
-                List<IDName> lstvoucherToRIVouchers = new List<IDName>();
-                List<IDName> lstPSVouchers = new List<IDName>();
+                List<IdNamePair> lstvoucherToRIVouchers = new List<IdNamePair>();
+                List<IdNamePair> lstPSVouchers = new List<IdNamePair>();
 
                 lstvoucherToRIVouchers = objBLGen.GetVoucherByVType("768", ref strError);
 
@@ -435,7 +436,7 @@ namespace DradeVel.IXVEBEX
             List<VoucherMapping> loadSalPurVouchers = new List<VoucherMapping>();
             try
             {
-                List<IDName> lstPurSalRV = objBLGen.GetVoucherByVType("3328,768", ref strError);
+                List<IdNamePair> lstPurSalRV = objBLGen.GetVoucherByVType("3328,768", ref strError);
                 if (lstPurSalRV == null)
                     return loadSalPurVouchers;
 

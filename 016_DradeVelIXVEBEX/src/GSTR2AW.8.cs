@@ -6,17 +6,15 @@ using System.Dynamic;
 using System.Data.SqlClient;
 using System.Transactions;
 using DradeVel.DataStructs;
-using Focus.Data;
 using DradeVel.BL;
 using System.Data.OleDb;
 using TelsaRix.Schema;
 using ClosedXML.Excel;
-using Focus.Common.ExceptionManagement;
 using System.Windows;
 
 namespace DradeVel.IXVEBEX
 {
-    public class GSTR2AW
+    public partial class GSTR2AW
     {
 
         public GSTR2AW()

@@ -1,8 +1,7 @@
 using ClosedXML.Excel;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using TelsaRix.Schema.R3B;
 using System;
 using System.Web.Script.Serialization;
 

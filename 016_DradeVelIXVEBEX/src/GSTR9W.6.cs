@@ -1,12 +1,12 @@
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using ClosedXML.Excel;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using System;
 
 namespace DradeVel.IXVEBEX
 {
-public class GSTR9W
+public partial class GSTR9W
     {
         /// <summary>
         /// Writes the annual return to sFileName as a single-sheet workbook. It returns true when

@@ -6,7 +6,7 @@ namespace IxlaBex.GST.BL
     using System;
     using System.Collections.Generic;
     using System.Data;
-    using Almeno.Common.DataStructs;
+    using Focus.Common.DataStructs;
     public partial class BLGeneralW
     {
         #region Methods
@@ -422,27 +422,27 @@ namespace IxlaBex.GST.BL
         /// Only when bEdit is true is the list replaced with the fixed business types. Otherwise
         /// the list that was passed in comes back unchanged, including null.
         /// </summary>
-        public List<IDName> BindBusinessTypes(List<IDName> lstBtypes, bool bEdit)
+        public List<IdNamePair> BindBusinessTypes(List<IdNamePair> lstBtypes, bool bEdit)
         {
             try
             {
                 if (bEdit == true)
                 {
-                    lstBtypes = new List<IDName>();
+                    lstBtypes = new List<IdNamePair>();
                     // ID 0 with an empty name is the blank choice at the top of the list. The IDs
                     // from 1 to 11 are fixed codes, and their order here is their display order.
-                    lstBtypes.Add(new IDName() { ID = 0, Name = "" });
-                    lstBtypes.Add(new IDName() { ID = 1, Name = "B2B" });
-                    lstBtypes.Add(new IDName() { ID = 2, Name = "B2C" });
-                    lstBtypes.Add(new IDName() { ID = 3, Name = "EXP" });
-                    lstBtypes.Add(new IDName() { ID = 4, Name = "IMP" });
-                    lstBtypes.Add(new IDName() { ID = 5, Name = "CN-Purchase" });
-                    lstBtypes.Add(new IDName() { ID = 6, Name = "DN-Purchase" });
-                    lstBtypes.Add(new IDName() { ID = 7, Name = "CN-Sales" });
-                    lstBtypes.Add(new IDName() { ID = 8, Name = "DN-Sales" });
-                    lstBtypes.Add(new IDName() { ID = 9, Name = "Advanced Tax" });
-                    lstBtypes.Add(new IDName() { ID = 10, Name = "Reverse Charge (UR Dealer)" });
-                    lstBtypes.Add(new IDName() { ID = 11, Name = "Refund Voucher" });
+                    lstBtypes.Add(new IdNamePair() { ID = 0, Name = "" });
+                    lstBtypes.Add(new IdNamePair() { ID = 1, Name = "B2B" });
+                    lstBtypes.Add(new IdNamePair() { ID = 2, Name = "B2C" });
+                    lstBtypes.Add(new IdNamePair() { ID = 3, Name = "EXP" });
+                    lstBtypes.Add(new IdNamePair() { ID = 4, Name = "IMP" });
+                    lstBtypes.Add(new IdNamePair() { ID = 5, Name = "CN-Purchase" });
+                    lstBtypes.Add(new IdNamePair() { ID = 6, Name = "DN-Purchase" });
+                    lstBtypes.Add(new IdNamePair() { ID = 7, Name = "CN-Sales" });
+                    lstBtypes.Add(new IdNamePair() { ID = 8, Name = "DN-Sales" });
+                    lstBtypes.Add(new IdNamePair() { ID = 9, Name = "Advanced Tax" });
+                    lstBtypes.Add(new IdNamePair() { ID = 10, Name = "Reverse Charge (UR Dealer)" });
+                    lstBtypes.Add(new IdNamePair() { ID = 11, Name = "Refund Voucher" });
                 }
             }
             catch (Exception ex)
@@ -458,20 +458,20 @@ namespace IxlaBex.GST.BL
         /// <summary>
         /// Builds a new list on every call, so callers may change the result freely.
         /// </summary>
-        public List<IDName> BindTypeofPurchase()
+        public List<IdNamePair> BindTypeofPurchase()
         {
-            var lstTypeofpurchase = new List<IDName>();
+            var lstTypeofpurchase = new List<IdNamePair>();
             try
             {
                 // The blank entry uses -1 because 0 already stands for Non Business(T1).
-                lstTypeofpurchase.Add(new IDName() { ID = -1, Name = "" });
-                lstTypeofpurchase.Add(new IDName() { ID = 0, Name = "Non Business(T1)" });
-                lstTypeofpurchase.Add(new IDName() { ID = 1, Name = "Exempt Supply(T2)" });
-                lstTypeofpurchase.Add(new IDName() { ID = 2, Name = "CR not available(T3)" });
-                lstTypeofpurchase.Add(new IDName() { ID = 3, Name = "Taxable Supply(T4)" });
-                lstTypeofpurchase.Add(new IDName() { ID = 4, Name = "CC Non Business" });
-                lstTypeofpurchase.Add(new IDName() { ID = 5, Name = "CC Exempt Supply" });
-                lstTypeofpurchase.Add(new IDName() { ID = 6, Name = "Ineligible Credit Section 17(5)" });
+                lstTypeofpurchase.Add(new IdNamePair() { ID = -1, Name = "" });
+                lstTypeofpurchase.Add(new IdNamePair() { ID = 0, Name = "Non Business(T1)" });
+                lstTypeofpurchase.Add(new IdNamePair() { ID = 1, Name = "Exempt Supply(T2)" });
+                lstTypeofpurchase.Add(new IdNamePair() { ID = 2, Name = "CR not available(T3)" });
+                lstTypeofpurchase.Add(new IdNamePair() { ID = 3, Name = "Taxable Supply(T4)" });
+                lstTypeofpurchase.Add(new IdNamePair() { ID = 4, Name = "CC Non Business" });
+                lstTypeofpurchase.Add(new IdNamePair() { ID = 5, Name = "CC Exempt Supply" });
+                lstTypeofpurchase.Add(new IdNamePair() { ID = 6, Name = "Ineligible Credit Section 17(5)" });
             }
             catch (Exception ex)
             {

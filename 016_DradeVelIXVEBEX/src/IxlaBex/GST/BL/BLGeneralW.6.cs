@@ -22,14 +22,14 @@ namespace IxlaBex.GST.BL
                 bool bVoucherStatus = false;
                 // bVoucherStatus is loaded but not read afterwards.
                 bVoucherStatus = objBLPreferences.VouchersChecking(iCompanyId);
-                List<IDName> lstBVTypes = new List<IDName>();
-                List<IDName> lstDBNVTypes = new List<IDName>();
-                List<IDName> lstCBNVTypes = new List<IDName>();
-                List<IDName> lstSRVTypes = new List<IDName>();
-                List<IDName> lstSAVTypes = new List<IDName>();
-                List<IDName> lstPAVTypes = new List<IDName>();
-                List<IDName> lstJNVTypes = new List<IDName>();
-                List<IDName> lstRNVTypes = new List<IDName>();
+                List<IdNamePair> lstBVTypes = new List<IdNamePair>();
+                List<IdNamePair> lstDBNVTypes = new List<IdNamePair>();
+                List<IdNamePair> lstCBNVTypes = new List<IdNamePair>();
+                List<IdNamePair> lstSRVTypes = new List<IdNamePair>();
+                List<IdNamePair> lstSAVTypes = new List<IdNamePair>();
+                List<IdNamePair> lstPAVTypes = new List<IdNamePair>();
+                List<IdNamePair> lstJNVTypes = new List<IdNamePair>();
+                List<IdNamePair> lstRNVTypes = new List<IdNamePair>();
                 string strErr = string.Empty;
                 // Errors from amendment field creation are logged only; processing continues.
                 objBLPreferences.AmendmentFieldsCreation(iCompanyId, ref strErr);
@@ -441,7 +441,7 @@ namespace IxlaBex.GST.BL
                 }
                 // Ship fields are appended for every type not in the 4864 list; a null list here
                 // throws and is caught, so null is returned.
-                List<IDName> lstVTypes = objBLGen.GetVTypesByBaseVType("4864", ref strError, 0);
+                List<IdNamePair> lstVTypes = objBLGen.GetVTypesByBaseVType("4864", ref strError, 0);
 
                 if (!(lstVTypes.Where(x => x.ID == iVoucherType).Count() > 0))
                 {
