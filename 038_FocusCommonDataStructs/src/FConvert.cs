@@ -88,7 +88,7 @@ namespace Focus.Common.DataStructs
         /// </summary>
         public const char SPLIT_CHAR = '\t';
 
-        public static byte[] ObjectToByteArray(object obj)
+        public static byte[] ObjectToByteArray(this object obj)
         {
             if (obj == null)
                 return null;
@@ -97,6 +97,14 @@ namespace Focus.Common.DataStructs
                 new BinaryFormatter().Serialize(stream, obj);
                 return stream.ToArray();
             }
+        }
+
+        /// <summary>
+        /// The font text is shown in where none is set: Segoe UI 11, regular, black on white.
+        /// </summary>
+        public static FontClass GetDefaultFont()
+        {
+            return new FontClass() { FontFamily = "Segoe UI", FontSize = 11, FontStyle = 0, FontWeight = 0, Background = -1, Foreground = -16777216 };
         }
 
         public static object ByteArrayToObject(this byte[] arrBytes)

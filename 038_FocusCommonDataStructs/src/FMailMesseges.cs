@@ -4,7 +4,8 @@ using System.Runtime.Serialization;
 namespace Focus.Common.DataStructs
 {
     /// <summary>
-    /// A mail to send: sender, receivers, subject and text.
+    /// A mail to send: sender, receivers (to, copy, blind copy), subject and text (HTML or
+    /// plain), attachments.
     /// </summary>
     [Serializable, DataContract]
     public class FMailMesseges
@@ -16,6 +17,12 @@ namespace Focus.Common.DataStructs
         public string[] TO { get; set; }
 
         [DataMember]
+        public string[] CC { get; set; }
+
+        [DataMember]
+        public string[] BCC { get; set; }
+
+        [DataMember]
         public string Subject { get; set; }
 
         [DataMember]
@@ -23,5 +30,11 @@ namespace Focus.Common.DataStructs
 
         [DataMember]
         public bool IsNonAsync { get; set; }
+
+        [DataMember]
+        public bool IsBodyHtml { get; set; }
+
+        [DataMember]
+        public FMailAttachments[] MailAttachments { get; set; }
     }
 }

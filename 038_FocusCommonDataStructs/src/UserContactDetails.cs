@@ -25,7 +25,7 @@ namespace Focus.Common.DataStructs
         public string EmailId { get; set; }
 
         [DataMember]
-        public string Signature { get; set; }
+        public byte[] Signature { get; set; }
 
         [DataMember]
         public int EmployeeId { get; set; }

@@ -20,6 +20,41 @@ namespace Focus.RD.DataStructs
         }
 
         /// <summary>
+        /// The transaction's own values a report column's formula may use after the report's
+        /// columns (c1, c2, …). No source names any; the list is empty.
+        /// </summary>
+        public static readonly FormulaVariables[] tranVariables = new FormulaVariables[0];
+
+        /// <summary>
+        /// The data types a report column of type eDataType may be shown as: a number as any
+        /// number type (Integer, Double, Money), a date as a date or date and time, anything also
+        /// as text (Varchar); id the type, name its description.
+        /// </summary>
+        public static IdNamePair[] SetDataTypeSource(MasterDataType eDataType)
+        {
+            List<MasterDataType> lstTypes = new List<MasterDataType>();
+            if (eDataType == MasterDataType.Integer || eDataType == MasterDataType.Double || eDataType == MasterDataType.Money)
+                lstTypes.AddRange(new[] { MasterDataType.Integer, MasterDataType.Double, MasterDataType.Money });
+            else if (eDataType == MasterDataType.Date || eDataType == MasterDataType.DateTime)
+                lstTypes.AddRange(new[] { MasterDataType.Date, MasterDataType.DateTime });
+            else
+                lstTypes.Add(eDataType);
+            if (!lstTypes.Contains(MasterDataType.Varchar))
+                lstTypes.Add(MasterDataType.Varchar);
+            return lstTypes.ConvertAll(p => new IdNamePair((int)p, EnumUtils.DescriptionOf(p))).ToArray();
+        }
+
+        /// <summary>
+        /// The date separator kept in bits 24-31 of a column's miscellaneous flags, "" when none:
+        /// (47 &lt;&lt; 24) gives "/".
+        /// </summary>
+        public static string GetDateSeparator(int iMisc)
+        {
+            int iSeparator = (iMisc >> 24) & 0xFF;
+            return iSeparator == 0 ? string.Empty : ((char)iSeparator).ToString();
+        }
+
+        /// <summary>
         /// The formulas to rewrite after the columns were rearranged: one row per column of
         /// arrColumns that has a formula, with ID the number of places the column moved from its
         /// place in arrActualColumns (matched by name; 0 when it did not move or is new), Name

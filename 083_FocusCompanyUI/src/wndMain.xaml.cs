@@ -17,7 +17,7 @@ namespace Focus.Company.UI
     {
         /// <summary>
         /// The screens the Screens menu offers, by title. Screens of parts that come into the build
-        /// later (003's search, filter, e-mail, formatting and grid windows; 010, 015, 028) join
+        /// later (010, 015, 028) join
         /// here as one line each, and their project is referenced by Focus.Company.UI.
         /// </summary>
         private static readonly List<KeyValuePair<string, Func<FrameworkElement>>> m_lstScreens = new List<KeyValuePair<string, Func<FrameworkElement>>>
@@ -35,6 +35,14 @@ namespace Focus.Company.UI
             // 003_FocusCommonUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
             new KeyValuePair<string, Func<FrameworkElement>>("Rearrange Formula", () => new Focus.Common.UI.wndRearrangeFormula()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Search", () => new Focus.Common.UI.wndSearch()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Field Search", () => new Focus.Common.UI.FSearchTreeItem()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Report Filter", () => new Focus.Common.UI.wndFilter()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Advanced Filter", () => new Focus.Common.UI.grdReportFilter()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Conditional Formatting", () => new Focus.Common.UI.wndFormatting()),
+            new KeyValuePair<string, Func<FrameworkElement>>("E-mail", () => new Focus.Common.UI.wndEmail()),
+            new KeyValuePair<string, Func<FrameworkElement>>("User List", () => new Focus.Common.UI.grdUserListControl()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Column Properties", () => new Focus.Common.UI.grdCustomize()),
             // 028_FocusTransactionsUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cancel Cheque", () => new Focus.Transactions.UI.wndCancelCheque()),
             new KeyValuePair<string, Func<FrameworkElement>>("Document History", () => new Focus.Transactions.UI.wndDocumentHistory()),

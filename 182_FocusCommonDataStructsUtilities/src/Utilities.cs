@@ -10,7 +10,8 @@ namespace Focus.Common.DataStructs
     public class Utilities
     {
         /// <summary>
-        /// Sends the mail from objMessage.FromEmail to every address in TO. The server is
+        /// Sends the mail from objMessage.FromEmail to every address in TO, with its copies (CC,
+        /// BCC), its body as HTML when IsBodyHtml is set, and its attachments. The server is
         /// SMTPAdress at Port, or at SSLPort over SSL when EnableSecureConnection is set; the
         /// sender's name and password log in when the server requires it (MailServerRequires).
         /// A mail with IsNonAsync set is sent before the call returns, any other one in the
@@ -28,8 +29,16 @@ namespace Focus.Common.DataStructs
                     if (!string.IsNullOrEmpty(strTo))
                         objMail.To.Add(strTo);
                 }
+                AddAddresses(objMail.CC, objMessage.CC);
+                AddAddresses(objMail.Bcc, objMessage.BCC);
                 objMail.Subject = objMessage.Subject;
                 objMail.Body = objMessage.Messege;
+                objMail.IsBodyHtml = objMessage.IsBodyHtml;
+                if (objMessage.MailAttachments != null)
+                {
+                    foreach (FMailAttachments objAttachment in objMessage.MailAttachments)
+                        objMail.Attachments.Add(new Attachment(new System.IO.MemoryStream(objAttachment.Attachment), System.IO.Path.GetFileName(objAttachment.AttachmentName)));
+                }
 
                 SmtpClient objClient = new SmtpClient(objSettings.SMTPAdress);
                 objClient.EnableSsl = objSettings.EnableSecureConnection;
@@ -49,6 +58,20 @@ namespace Focus.Common.DataStructs
                 objSent.ErrorMessege = ex.Message;
             }
             return objSent;
+        }
+
+        /// <summary>
+        /// Adds the addresses that are not empty (a list typed with ';' leaves empty ones).
+        /// </summary>
+        private static void AddAddresses(MailAddressCollection colAddresses, string[] arrAddresses)
+        {
+            if (arrAddresses == null)
+                return;
+            foreach (string strAddress in arrAddresses)
+            {
+                if (!string.IsNullOrEmpty(strAddress))
+                    colAddresses.Add(strAddress);
+            }
         }
 
         /// <summary>

@@ -1,0 +1,45 @@
+using System;
+using Focus.Common.DataStructs;
+
+namespace Focus.RD.DataStructs
+{
+    /// <summary>
+    /// Turns a report's stored values into the text it shows, in the company's calendar.
+    /// </summary>
+    public class RDConversion
+    {
+        private readonly CalendarType m_eCalType;
+
+        public RDConversion(CalendarType eCalType)
+        {
+            m_eCalType = eCalType;
+        }
+
+        /// <summary>
+        /// A packed date (Date.Value) as text in the given format, its parts joined by
+        /// strSeparator ("/" when empty): 1 March 2024 in DDMMYYYY with "-" gives "01-03-2024",
+        /// in DDMMMYYYY "01-Mar-2024". 0 gives "". The column settings' preview passes 0 for the
+        /// last two values, and no caller gives them a meaning; they are not read.
+        /// </summary>
+        public string SetDateFormat(StandardDataFormat eFormat, int iDate, string strSeparator, int iValue1, int iValue2)
+        {
+            if (iDate == 0)
+                return string.Empty;
+            DateTime dtDate = new Date(iDate, m_eCalType).IntToDate(iDate);
+            string strSep = string.IsNullOrEmpty(strSeparator) ? "/" : strSeparator;
+            string strYear = eFormat == StandardDataFormat.DDMMYY || eFormat == StandardDataFormat.MMDDYY ? dtDate.ToString("yy") : dtDate.ToString("yyyy");
+            string strMonth = eFormat == StandardDataFormat.DDMMMYYYY ? dtDate.ToString("MMM", System.Globalization.CultureInfo.InvariantCulture) : dtDate.ToString("MM");
+            string strDay = dtDate.ToString("dd");
+            switch (eFormat)
+            {
+                case StandardDataFormat.MMDDYYYY:
+                case StandardDataFormat.MMDDYY:
+                    return strMonth + strSep + strDay + strSep + strYear;
+                case StandardDataFormat.YYYYMMDD:
+                    return strYear + strSep + strMonth + strSep + strDay;
+                default:
+                    return strDay + strSep + strMonth + strSep + strYear;
+            }
+        }
+    }
+}

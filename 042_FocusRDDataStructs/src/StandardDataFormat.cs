@@ -1,0 +1,16 @@
+namespace Focus.RD.DataStructs
+{
+    /// <summary>
+    /// The date formats a report column can show its dates in (stored in bits 20-23 of the
+    /// column's miscellaneous flags, so at most 16). No source gives them; numbered in order.
+    /// </summary>
+    public enum StandardDataFormat
+    {
+        DDMMYYYY,
+        MMDDYYYY,
+        YYYYMMDD,
+        DDMMMYYYY,
+        DDMMYY,
+        MMDDYY
+    }
+}
