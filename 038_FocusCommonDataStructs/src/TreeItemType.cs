@@ -1,8 +1,8 @@
 namespace Focus.Common.DataStructs
 {
     /// <summary>
-    /// The kind of a node of the field trees (report designer, search): a root or group, a
-    /// field under it, a folder, an item, a function. It picks the node's icon.
+    /// Kind of node a field tree draws (its icon): the root and child nodes of the search tree,
+    /// folders, items and functions of the transaction/print field trees. Used only in memory.
     /// </summary>
     public enum TreeItemType
     {

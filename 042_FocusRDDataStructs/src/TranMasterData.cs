@@ -4,9 +4,9 @@ using System.Runtime.Serialization;
 namespace Focus.RD.DataStructs
 {
     /// <summary>
-    /// A field a report can show or filter on, under the master it belongs to (MasterId 0,
-    /// "Transaction": the voucher's own fields): its field id and caption, the master type it
-    /// links to and its data type (a MasterDataType as int).
+    /// A field of a transaction or of a master as the field trees list it: the master (0 for the
+    /// transaction's own fields) and its name, the field id and caption, the master type a master
+    /// field links to and the field's data type.
     /// </summary>
     [Serializable, DataContract]
     public class TranMasterData
