@@ -224,7 +224,9 @@ namespace FControls
         Reindex,
         DotandCircle,
         WorkWithProgress,
-        Busy
+        Busy,
+        Determinate,
+        Indeterminate
     }
 
     public enum LineType

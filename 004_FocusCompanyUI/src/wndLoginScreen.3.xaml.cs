@@ -14,10 +14,13 @@ using System.Net.NetworkInformation;
 using System.ComponentModel;
 using System.Windows.Threading;
 using Focus.Company.DataStructs;
+using Focus.Masters.UI;
 using System.Security.Cryptography;
 using Focus.Pos.BusinessObjects;
 using Focus.TranSettings.DataStructs;
 using Focus.Security.DataStructs;
+using Focus.Security.UI;
+using Focus.Synchronization.DataStructs;
 
 
 namespace Focus.Company.UI

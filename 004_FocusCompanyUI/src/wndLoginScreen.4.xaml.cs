@@ -13,6 +13,7 @@ using System.Windows.Media.Effects;
 using System.Windows.Media;
 using Focus.Security.DataStructs;
 using Focus.Common.DataStructs;
+using Focus.Security.UI;
 using Focus.CoreMasters.DataStructs;
 using Focus.Conn;
 using GlobalPref = Focus.Conn.GlobalPref;
@@ -20,9 +21,12 @@ using System.IO;
 using System.Security.Cryptography;
 using System.ServiceModel.Description;
 using System.Xml.Serialization;
+using Focus.Masters.UI;
 using Focus.Pos.BusinessObjects;
 using Focus.Company.DataStructs;
 using FControls;
+using Focus.ServerSetting.UI;
+using Focus.DataManagement.UI;
 
 
 namespace Focus.Company.UI
@@ -216,7 +220,7 @@ namespace Focus.Company.UI
             {
                 // Convert.ToInt32 throws on an empty or non-numeric OTP. The catch below then
                 // shows the message, both in a box and on the OTP label.
-                Focus.Common.DataStructs.Output oOutput = Focus.Conn.Connection.CallServeRequest(ServiceType.Security, SecurityMethods.ValidateOTP, txtUserName.Text, Convert.ToInt32(txtOTP.Text), m_iCompanyId);
+                global::Focus.Common.DataStructs.Output oOutput = global::Focus.Conn.Connection.CallServeRequest(ServiceType.Security, SecurityMethods.ValidateOTP, txtUserName.Text, Convert.ToInt32(txtOTP.Text), m_iCompanyId);
 
                 m_strErrorMsg = oOutput.Message;
 
@@ -303,7 +307,7 @@ namespace Focus.Company.UI
                     }
 
                     wndNewCompany objNewCompany = new wndNewCompany(0);
-                    objNewCompany.OnLanguageChange += new LanguageChange(objwndNewCompany_OnLanguageChange);
+                    objNewCompany.OnLanguageChange += new wndNewCompany.LanguageChange(objwndNewCompany_OnLanguageChange);
                     objNewCompany.Width = this.Width;
                     objNewCompany.Height = this.Height + 80;
                     objNewCompany.Owner = this;

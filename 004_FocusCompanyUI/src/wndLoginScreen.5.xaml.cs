@@ -13,6 +13,8 @@ using FControls;
 using Focus.Company.DataStructs;
 using Focus.Common.DataStructs;
 using Focus.Conn;
+using Focus.ServerSetting.UI;
+using Focus.Masters.UI;
 using GlobalPref = Focus.Conn.GlobalPref;
 using Focus.Masters.DataStructs;
 using Focus.Masters.BL;

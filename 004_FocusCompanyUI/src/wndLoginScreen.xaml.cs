@@ -9,6 +9,9 @@ using FControls;
 using Focus.Common.DataStructs;
 using Focus.Security.DataStructs;
 using Focus.Company.DataStructs;
+using Focus.DataManagement.UI;
+using Focus.ServerSetting.UI;
+using Focus.Security.UI;
 using Focus.CoreMasters.DataStructs;
 using RdDs = Focus.RD.DataStructs;
 using Focus.TranSettings.DataStructs;
@@ -21,7 +24,9 @@ using Focus.Conn;
 
 using GlobalPref = Focus.Conn.GlobalPref;
 using Focus.Pos.BusinessObjects;
+using Focus.Synchronization.DataStructs;
 using Focus.Masters.DataStructs;
+using Focus.Masters.UI;
 using System.ServiceModel;
 
 
@@ -388,7 +393,7 @@ namespace Focus.Company.UI
 
                     if (tgvCompanyList.DataSource != null)
                     {
-                        int iRowIndex = tgvCompanyList.SelectedRowIndex;
+                        int[] iRowIndex = tgvCompanyList.SelectedRowIndex;
                     }
                 }
                 else

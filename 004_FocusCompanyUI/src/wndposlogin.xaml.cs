@@ -8,12 +8,14 @@ using System.Windows.Threading;
 using System.Collections.Generic;
 using FControls;
 using FConnection = Focus.Conn.Connection;
+using GlobalPref = Focus.Conn.GlobalPref;
 using Focus.Company.DataStructs;
 using Focus.Security.DataStructs;
 using System.Linq;
 using Focus.Common.DataStructs;
 using Focus.Pos.BusinessObjects;
 using System.Security.Cryptography;
+using Focus.Security.UI;
 using Focus.CoreTransaction.UI.PosService;
 using System.ServiceModel;
 using Microsoft.Win32;
@@ -409,8 +411,8 @@ namespace Focus.Company.UI
                 }
                 // Each chained assignment puts the same language id into both CurrentData and the
                 // application properties.
-                Application.Current.Properties["LanguageId"] = Focus.TranSettings.DataStructs.CurrentData.@get().LanguageId = objUserStatus.iLanguageId;
-                Application.Current.Properties["AlternateLanguageId"] = Focus.TranSettings.DataStructs.CurrentData.@get().AlternateLanguageId = objUserStatus.iAltLanguageId;
+                Application.Current.Properties["LanguageId"] = global::Focus.TranSettings.DataStructs.CurrentData.@get().LanguageId = objUserStatus.iLanguageId;
+                Application.Current.Properties["AlternateLanguageId"] = global::Focus.TranSettings.DataStructs.CurrentData.@get().AlternateLanguageId = objUserStatus.iAltLanguageId;
 
                 objComp = GetCompanyDetails(m_iCompanyId);
                 Application.Current.Properties["OrgRegID"] = objComp.OrganizationId;
@@ -610,7 +612,7 @@ namespace Focus.Company.UI
                 objRetPref = PosClient.GetOutletTabPrefsByOutletID(objReqPrefs);
                 // When the service does not acknowledge success, an empty PreferencesOutletTabMain
                 // is returned instead of null. Null is returned only when the call throws.
-                if (objRetPref.Acknowledge == Focus.CoreTransaction.UI.PosService.AcknowledgeType.Success)
+                if (objRetPref.Acknowledge == global::Focus.CoreTransaction.UI.PosService.AcknowledgeType.Success)
                 {
                     objPrefOutletTab = objRetPref.Preference.PrefOutletTab;
                 }

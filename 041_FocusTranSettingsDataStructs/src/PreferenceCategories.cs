@@ -50,6 +50,7 @@ namespace Focus.TranSettings.DataStructs
         GST,
         TDS,
         Miscelleneous,
-        Multi_Currency
+        Multi_Currency,
+        CompanyUsers
     }
 }

@@ -13,6 +13,12 @@ namespace Focus.Security.DataStructs
         [DataMember]
         public LoginStatus Status { get; set; }
 
+        /// <summary>
+        /// Whether the company keeps its accounts in sub-ledgers, where this login can't sign in.
+        /// </summary>
+        [DataMember]
+        public bool IsSubledgerImplemented { get; set; }
+
         [DataMember]
         public string SessionId { get; set; }
 

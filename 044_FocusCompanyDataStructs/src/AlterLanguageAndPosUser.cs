@@ -18,6 +18,12 @@ namespace Focus.Company.DataStructs
         [DataMember]
         public int UserAlterLanguage { get; set; }
 
+        /// <summary>
+        /// The language the user works in.
+        /// </summary>
+        [DataMember]
+        public int UserLanguage { get; set; }
+
         [DataMember]
         public int PrefValMacAddr { get; set; }
     }

@@ -52,6 +52,12 @@ namespace Focus.Company.DataStructs
         [DataMember]
         public bool IsAccessCodeLogin { get; set; }
 
+        /// <summary>
+        /// The company the program starts with on this machine (one at most).
+        /// </summary>
+        [DataMember]
+        public bool IsStartupDefaultCompany { get; set; }
+
         [DataMember]
         public CalendarType CalenderType { get; set; }
 

@@ -1,13 +1,758 @@
+using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
 using FControls;
+using Focus.Common.DataStructs;
+using Focus.Company.DataStructs;
+using Focus.Conn;
+using Focus.Security.DataStructs;
+using Focus.Synchronization.DataStructs;
+using GlobalPref = Focus.Conn.GlobalPref;
 
 namespace Focus.Company.UI
 {
     /// <summary>
-    /// The login screen's missing piece: its constructors and the change notice it declares.
+    /// The login screen's missing piece: its state, its constructor and the steps its pieces call
+    /// and no piece holds, as the login window (wndNewLogin) takes them. The screen is the login
+    /// the POS access login (wndPOSLogin) opens to pick another company: companies (tree grid and
+    /// recent-companies combo), user name, password, languages, outlet and counter; the product
+    /// registration is checked first; on success it closes with DialogResult true and the chosen
+    /// company in AccessRecentCompanyList.
     /// </summary>
     public partial class wndLoginScreen : FPopupWindow, INotifyPropertyChanged
     {
+        #region Fields
+        private CompanyList[] m_objCompanyList = new CompanyList[0];
+        private List<CompanyList> m_objhiddenCompanieslst;
+        private List<CompanyList> m_objhiddenCompanieslsttemp = new List<CompanyList>();
+        private int m_ComapnyListCount;
+        private Output objOutput;
+        private bool ListRefresh;
+
+        private RecentCompanyWrapper objRecentCompanyWrapper = new RecentCompanyWrapper { RecentCompanyList = new List<RecentCompanyList>(), RecentLoginList = new List<RecentLoginDtls>() };
+        private List<RecentCompanyList> arrRecentCompanyList = new List<RecentCompanyList>();
+        private List<RecentCompanyList> arrRecentCompanyListPersistant = new List<RecentCompanyList>();
+        private RecentCompanyList objCurrentCompny;
+        private AllLanguagues[] arrLanguages = new AllLanguagues[0];
+        private AlterLanguageAndPosUser m_objAlterLanguageAndPosUser;
+
+        private string m_SelectCompanyCode = string.Empty;
+        private string m_SelectCompanyName = string.Empty;
+        private int m_iCompanyId;
+        private int m_iLanguageId;
+        private int iPrevComp;
+        private CalendarType m_objCalType;
+        private string sUserName = string.Empty;
+        private bool bPOSUserChecked;
+        private bool bAllowRem;
+        private bool m_bDontAllowUserOnDeffMach;
+        private bool m_bFromAccessLogin;
+        /// <summary>
+        /// Whether the company's login is the machine's domain user (name and password given by
+        /// the company service, not typed), so nothing is remembered for it.
+        /// </summary>
+        private bool m_IsDomainUser;
+        /// <summary>
+        /// Set once the password has been changed (or the change window closed) in this window.
+        /// </summary>
+        private bool bFlag;
+
+        private string m_strErrorMsg = string.Empty;
+        private string m_strSessionerror = string.Empty;
+        private bool bWriteLog = FConvert.ContainsLog();
+
+        private ErrorInfo objErrorInfo;
+        private bool bReindexed = true;
+        private string strReindexCompleted = string.Empty;
+        private bool bRestore;
+
+        private CDID objCDID;
+
+        /// <summary>
+        /// The company list's column width, and whether the list is folded away (ShowCompanyList).
+        /// </summary>
+        private double dwidth;
+        private bool iscoll;
+        #endregion
+
         public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// Raised when the user picks another language, so that open windows follow it.
+        /// </summary>
+        public event LanguageChange OnLanguageChange;
+
+        /// <summary>
+        /// Whether the sign-in succeeded.
+        /// </summary>
+        public bool Success { get; set; }
+
+        /// <summary>
+        /// Whether the screen is to be shown (false once the sign-in is done).
+        /// </summary>
+        public bool IsShowWindow { get; set; }
+
+        /// <summary>
+        /// The login screen; bOpenCompany: it opens another company in a running session (its
+        /// title and Cancel then keep the session); from the access login (bFromAccessLogin)
+        /// Cancel returns to it instead of ending the program.
+        /// </summary>
+        public wndLoginScreen(bool bOpenCompany, bool bFromAccessLogin)
+        {
+            m_bFromAccessLogin = bFromAccessLogin;
+            InitializeComponent();
+            iPrevComp = Convert.ToInt32(Application.Current.Properties["CompId"]);
+            Application.Current.Properties["OpenComp"] = bOpenCompany;
+            if (Application.Current.Properties["LogOut"] == null)
+                Application.Current.Properties["LogOut"] = false;
+            if (Application.Current.Properties["RecentCompanyWrapper"] == null)
+                Application.Current.Properties["RecentCompanyWrapper"] = wndNewLogin.ReadRecentCompanies();
+            m_objCalType = (CalendarType)Convert.ToByte(Application.Current.Properties["CalendarType"]);
+            objCDID = Application.Current.Properties["CDID"] as CDID;
+            IsShowWindow = true;
+            // From the access login the screen picks the company (OK hands it back in
+            // AccessRecentCompanyList); the access login then signs in to it.
+            if (bFromAccessLogin)
+                btnok.Visibility = Visibility.Visible;
+        }
+
+        /// <summary>
+        /// The product registration is checked first: without a valid registration the screen
+        /// closes and no login happens.
+        /// </summary>
+        private void FPopupWindow_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (!checkValidDCID())
+            {
+                DialogResult = false;
+                return;
+            }
+            dwidth = grdMain.ColumnDefinitions[0].ActualWidth;
+            Title = (bool)Application.Current.Properties["OpenComp"] ? GlobalPref.GetResourceValueResx("mnuOpenCompany") : GlobalPref.GetResourceValueResx("lblLogin");
+            ShowPosEnableScreen(0);
+            CreatingGridColumns();
+            LoadCompaniesList(null);
+            BindDataToCompanyGrid(m_objCompanyList);
+            GetLoginDetailsFromRecentCompnayList();
+            if (objRecentCompanyWrapper.RecentCompanyList.Count > 0)
+            {
+                SetRecentCompanyCombo(objRecentCompanyWrapper.RecentCompanyList[0].CompanyCode);
+                SetRow(objRecentCompanyWrapper.RecentCompanyList[0].CompanyCode);
+            }
+            else if (m_objCompanyList.Length > 0 && m_objCompanyList[0].Code != null)
+                SetDefaultDetails(0);
+            txtUserName.Focus();
+        }
+
+        private void BindDataToCompanyGrid(CompanyList[] arrCompanyList)
+        {
+            try
+            {
+                #region Binding data to grid
+                if (arrCompanyList != null && arrCompanyList.Length > 0)
+                {
+                    tgvCompanyList.Clear();
+                    // The source is cleared before the parent and child keys are set and the new
+                    // array is bound.
+                    tgvCompanyList.DataSource = null;
+                    tgvCompanyList.ParentColumn = "ParentCompanyId";
+                    tgvCompanyList.ChildColumn = "ChildCompanyId";
+                    // Companies are shown in company-code order, whatever order the caller passed.
+                    var lstcompList = arrCompanyList.OrderBy(p => p.Code).ToList();
+                    tgvCompanyList.DataSource = lstcompList.ToArray();
+
+                    if (m_objhiddenCompanieslst != null && m_objhiddenCompanieslst.Count > 0)
+                    {
+                        SetCompListTreeSelected(m_objhiddenCompanieslst[0].Code);
+                    }
+
+                }
+                else
+                {
+                    // With no companies a single blank row is bound, so m_ComapnyListCount becomes
+                    // 1 rather than 0.
+                    arrCompanyList = new CompanyList[1];
+                    arrCompanyList[0] = new CompanyList();
+                    tgvCompanyList.DataSource = arrCompanyList;
+                }
+
+                #endregion
+                tgvCompanyList.RowSelectionMode = FGrid.SelectionMode.FullRowSelect;
+                m_ComapnyListCount = arrCompanyList.Length;
+            }
+            catch (Exception ex)
+            {
+                if (bWriteLog)
+                    SetErrorLabel(ex.Message);
+                FConvert.LogFile("LoginLog.txt", "BindDataToCompanyGrid:" + ex.Message);
+            }
+        }
+
+        private LoginStruct CheckCredentials(string strUserName, string strPwd, string strDomainName, string strMachineName, DateTime dCurrentDate, int iCompanyID)
+        {
+            // If a company is already open, its session is logged off and the SessionId cleared
+            // before checking the new credentials.
+            if ((Boolean)Application.Current.Properties["OpenComp"])
+            {
+                Connection.CallServeRequest(ServiceType.Security, new object[1] { SecurityMethods.Logoff });
+                Application.Current.Properties["SessionId"] = null;
+            }
+            LoginStruct objUserStatus = new LoginStruct();
+            try
+            {
+                // The order of these nine values is the argument order the CheckLogin request
+                // expects. Outlet and counter come from GlobalPref, not from the arguments.
+                var objRetOutput = Connection.CallServeRequest(ServiceType.Security, new object[9] { SecurityMethods.CheckLogin, strUserName, strPwd, strDomainName, strMachineName, dCurrentDate,iCompanyID,GlobalPref.OutletID , GlobalPref.CounterID});
+                m_strErrorMsg = objRetOutput.Message;
+                // A non-empty server message is treated as failure. The label shows it, and a
+                // default LoginStruct is returned instead of the server data.
+                if (m_strErrorMsg != null && m_strErrorMsg.Length > 0)
+                {
+                    lblError.Content = m_strErrorMsg;
+                }
+                else
+                    objUserStatus = (LoginStruct)objRetOutput.ReturnData;
+                return objUserStatus;
+            }
+            catch (Exception ex)
+            {
+
+                MessageBox.Show(ex.Message, "");
+                lblError.Content = ex.Message.ToString();
+                if (bWriteLog)
+                    FConvert.LogFile("LoginLog.txt", "CheckCredentials:" + ex.Message);
+                // On an exception the caller also gets a default LoginStruct, so it cannot tell a
+                // failure from an unset status by the return value alone.
+                return objUserStatus;
+            }
+        }
+
+        /// <summary>
+        /// Probes a path by creating a new file there, writing one byte and deleting it. It returns
+        /// true only when that round trip succeeds inside an existing directory. Any exception,
+        /// including the file already existing under CreateNew, yields false.
+        /// </summary>
+        private static bool CheckDirectoryAccess(string directory)
+        {
+            bool returnValue = false;
+            string tempFile = directory;
+            if (Directory.Exists(directory))
+            {
+
+                try
+                {
+                    using (FileStream fs = new FileStream(tempFile, FileMode.CreateNew, FileAccess.Write))
+                    {
+                        fs.WriteByte(0xff);
+                    }
+                    if (File.Exists(tempFile))
+                    {
+                        File.Delete(tempFile);
+                        returnValue = true;
+                    }
+                }
+                catch (Exception)
+                {
+                    returnValue = false;
+                }
+            }
+            return returnValue;
+        }
+
+        /// <summary>
+        /// Decodes the company code as a base-36 number, reading the last character as the lowest
+        /// digit. Digits map to 0–9 and uppercase A–Z to 10–35, so "1Z" gives 35 + 1×36 = 71. An
+        /// empty code gives 0.
+        /// </summary>
+        public static int GetCompanyId(string sCompCode)
+        {
+            const string alphaNumerics = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ";
+            char[] compCode = sCompCode.ToCharArray();
+            // Reversing the characters makes the loop index equal to the power of 36 for each
+            // character.
+            Array.Reverse(compCode);
+            int result = 0;
+            for (int index = 0; index < compCode.Length; index++)
+            {
+                int val = alphaNumerics.IndexOf(compCode[index]);
+                result += Convert.ToInt32((val) * Math.Pow(36, index));
+            }
+            return result;
+        }
+
+        private void GetLoginDetailsFromRecentCompnayList()
+        {
+
+            objRecentCompanyWrapper = new RecentCompanyWrapper();
+            // The wrapper comes from application properties, so the constructed instance above is
+            // replaced at once.
+            objRecentCompanyWrapper = (RecentCompanyWrapper)Application.Current.Properties["RecentCompanyWrapper"];
+            arrRecentCompanyListPersistant = objRecentCompanyWrapper.RecentCompanyList;
+            if (objRecentCompanyWrapper != null && objRecentCompanyWrapper.RecentCompanyList.Count > 0)
+            {
+                RemoveHiddenCompanyFromRecectlist(objRecentCompanyWrapper);
+            }
+            cmbRecentCompanies.SelectionChanged += cmbRecentCompanies_SelectionChanged;
+            List<RecentCompanyList> _lstCompanyList = new List<RecentCompanyList>();
+            _lstCompanyList = objRecentCompanyWrapper.RecentCompanyList;
+            // On a refresh, or when no companies are available, both recent lists are replaced
+            // with empty ones.
+            if (ListRefresh || m_objCompanyList.Length == 0)
+            {
+                _lstCompanyList = new List<RecentCompanyList>();
+                objRecentCompanyWrapper.RecentCompanyList = _lstCompanyList;
+                objRecentCompanyWrapper.RecentLoginList = new List<RecentLoginDtls>();
+            }
+            // ItemsSource is swapped with the handler detached so the rebinding raises no
+            // recent-company selection change.
+            cmbRecentCompanies.SelectionChanged -= cmbRecentCompanies_SelectionChanged;
+            cmbRecentCompanies.ItemsSource = _lstCompanyList;
+            cmbRecentCompanies.SelectionChanged += cmbRecentCompanies_SelectionChanged;
+            try
+            {
+                IsShowWindow = true;
+            }
+            catch (Exception ex)
+            {
+                m_strErrorMsg = ex.Message.ToString();
+                IsShowWindow = true;
+                if (bWriteLog)
+                    FConvert.LogFile("LoginLog.txt", "GetLoginDetailsFromRecentCompnayList:" + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Returns the first grid row whose Code matches, or -1 when none does.
+        /// </summary>
+        private int GetRowIndexOfSelectedCompany(string strCompanyCode)
+        {
+            int iRowId = -1;
+            for (int iRowIndx = 0; iRowIndx < tgvCompanyList.GridRows; iRowIndx++)
+            {
+                if (strCompanyCode == tgvCompanyList.GetText(iRowIndx, "Code").ToString())
+                {
+                    iRowId = iRowIndx;
+                    break;
+                }
+            }
+            return iRowId;
+        }
+
+        private bool IsValidData()
+        {
+            // The user name is trimmed before the blank check, but the password is not, so a
+            // password of only spaces passes.
+            if (string.IsNullOrEmpty(txtUserName.Text.Trim().ToString()))
+            {
+                lblError.Content = GlobalPref.GetResourceValueResx("msgUserCantBlank");
+                return false;
+            }
+            if (string.IsNullOrEmpty(txtPWD.Password.ToString()))
+            {
+                lblError.Content = GlobalPref.GetResourceValueResx("msgPasswordCantBlank");
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Clears the login fields for another company.
+        /// </summary>
+        private void MakeitEmpty()
+        {
+            txtUserName.Text = string.Empty;
+            txtPWD.Password = string.Empty;
+            chkRememberme.IsChecked = false;
+            chkRemembermyPWD.IsChecked = false;
+            lblError.Content = string.Empty;
+            sUserName = string.Empty;
+        }
+
+        /// <summary>
+        /// With no recent companies: the company of the row becomes the selected company, with
+        /// its languages.
+        /// </summary>
+        private void SetDefaultDetails(int iRowIndex)
+        {
+            object objCode = tgvCompanyList.GetText(iRowIndex, "Code");
+            if (objCode == null)
+                return;
+            tgvCompanyList.SelectedRowIndex = new int[] { iRowIndex };
+            GetCompanyRowSelected(iRowIndex);
+            SetLanguageWiseCompany(objCode.ToString());
+        }
+
+        private void SetLoginRememberDtls(RecentCompanyList recentCompanyList)
+        {
+            chkRememberme.IsChecked = !string.IsNullOrEmpty(recentCompanyList.RememberMe);
+            txtUserName.Text = string.IsNullOrEmpty(recentCompanyList.RememberMe) ? "" : recentCompanyList.RememberMe;
+            chkRemembermyPWD.IsChecked = !string.IsNullOrEmpty(recentCompanyList.RememberPwd);
+            txtPWD.Password = string.IsNullOrEmpty(recentCompanyList.RememberPwd) ? "" : recentCompanyList.RememberPwd;
+        }
+
+        private void SetNewLoginRememberDtls(RecentLoginDtls recentlogindetails)
+        {
+            chkRememberme.IsChecked = !string.IsNullOrEmpty(recentlogindetails.UserName);
+            txtUserName.Text = string.IsNullOrEmpty(recentlogindetails.UserName) ? "" : recentlogindetails.UserName;
+            chkRemembermyPWD.IsChecked = !string.IsNullOrEmpty(recentlogindetails.RememberPwd);
+            txtPWD.Password = string.IsNullOrEmpty(recentlogindetails.RememberPwd) ? "" : EncryptDecrypt.DecryptString(recentlogindetails.RememberPwd, "");
+            cmbAlterLanguage.SelectedValue = recentlogindetails.AlternateLanguageId;
+        }
+
+        /// <summary>
+        /// Shows the company of the code as the selected recent company: that company first, then
+        /// the other recent companies.
+        /// </summary>
+        private void SetRecentCompanyCombo(string strCode)
+        {
+            CompanyList objCompany = m_objCompanyList.FirstOrDefault(p => p.Code == strCode);
+            if (objCompany == null)
+                return;
+            List<RecentCompanyList> lstRecent = new List<RecentCompanyList>();
+            lstRecent.Add(new RecentCompanyList { CompanyCode = objCompany.Code, CompanyName = objCompany.Name, AccountingDate = objCompany.FiscalDate });
+            lstRecent.AddRange(arrRecentCompanyListPersistant.Where(p => p.CompanyCode != strCode));
+            cmbRecentCompanies.SelectionChanged -= cmbRecentCompanies_SelectionChanged;
+            cmbRecentCompanies.ItemsSource = lstRecent;
+            cmbRecentCompanies.SelectedIndex = 0;
+            cmbRecentCompanies.SelectionChanged += cmbRecentCompanies_SelectionChanged;
+            m_SelectCompanyCode = objCompany.Code;
+            m_SelectCompanyName = objCompany.Name;
+        }
+
+        /// <summary>
+        /// Selects the company of the code in the company list and takes over its languages and
+        /// the login remembered for it.
+        /// </summary>
+        private void SetRow(string strCode)
+        {
+            int iRowIndex = GetRowIndexOfSelectedCompany(strCode);
+            if (iRowIndex == -1)
+                return;
+            tgvCompanyList.SelectedRowIndex = new int[] { iRowIndex };
+            m_SelectCompanyCode = strCode;
+            m_SelectCompanyName = Convert.ToString(tgvCompanyList.GetText(iRowIndex, "Name"));
+            Application.Current.Properties["CompId"] = m_iCompanyId = GetCompanyId(strCode);
+            setSelectCompany(strCode, true);
+            GetAllowRemmberSetting(strCode);
+        }
+
+        /// <summary>
+        /// A company clicked in the list: it becomes the selected recent company, with the login
+        /// remembered for it.
+        /// </summary>
+        private void SetUserDetails(string strCode)
+        {
+            int iRowIndex = GetRowIndexOfSelectedCompany(strCode);
+            if (iRowIndex == -1)
+                return;
+            GetCompanyRowSelected(iRowIndex);
+            setSelectCompany(strCode, true);
+        }
+
+        private void SetUserNamePassword(string strCompanyCode, RecentLoginDtls objRecentLoginDetails, RecentCompanyList objRecentCompanyList)
+        {
+            if (objRecentLoginDetails != null)
+            {
+                txtUserName.Text = string.IsNullOrEmpty(objRecentLoginDetails.UserName) ? "" : objRecentLoginDetails.UserName;
+                // The remembered password is stored encrypted and decrypted here. An empty value
+                // means it was not remembered, and that also leaves the checkbox unticked.
+                txtPWD.Password = string.IsNullOrEmpty(objRecentLoginDetails.RememberPwd) ? "" : EncryptDecrypt.DecryptString(objRecentLoginDetails.RememberPwd, "");
+                chkRememberme.IsChecked = !string.IsNullOrEmpty(objRecentLoginDetails.UserName);
+                chkRemembermyPWD.IsChecked = !string.IsNullOrEmpty(objRecentLoginDetails.RememberPwd);
+                if (objRecentCompanyList == null)
+                    chkIsDefaultCompany.IsChecked = false;
+
+            }
+
+        }
+
+        private void ShowCompanyList(bool bOpen)
+        {
+            // bOpen: the list is to be shown; it is left as it is when already open. Otherwise
+            // each call folds or unfolds it.
+            if (bOpen && !iscoll)
+                return;
+            try
+            {
+                tgvCompanyList.Visibility = System.Windows.Visibility.Visible;
+                // When iscoll is true, the list column is opened to dwidth and the window widened
+                // by the same amount. Otherwise both shrink, so each call toggles the state.
+                if (iscoll)
+                {
+                    grdMain.ColumnDefinitions[0].Width = new GridLength((Double)dwidth);
+                    this.Width = this.ActualWidth + dwidth;
+                    CompColumn.Width = new GridLength(24, GridUnitType.Auto);
+                    bdrList.Visibility = System.Windows.Visibility.Collapsed;
+                }
+                else
+                {
+                    grdMain.ColumnDefinitions[0].Width = new GridLength(0.0d);
+                    this.Width = this.ActualWidth - dwidth;
+                    CompColumn.Width = new GridLength(24, GridUnitType.Pixel);
+                    bdrList.Visibility = System.Windows.Visibility.Visible;
+
+                }
+                iscoll = !iscoll;
+                // The window is recentred in the work area after resizing. For example, a work
+                // area 1920 wide at left 0 with an 800-wide window gives Left = 560.
+                this.Left = (SystemParameters.WorkArea.Width - this.Width) / 2 + SystemParameters.WorkArea.Left;
+                this.Top = (SystemParameters.WorkArea.Height - this.Height) / 2 + SystemParameters.WorkArea.Top;
+                this.InvalidateMeasure();
+                this.UpdateLayout();
+
+            }
+            catch (Exception ex)
+            {
+                if (bWriteLog)
+                    FConvert.LogFile("LoginLog.txt", "ShowCompanyList:" + ex.Message);
+            }
+        }
+
+        private void ShowOTPPasswordBox()
+        {
+
+            // The previous OTP and its error are cleared before the OTP panel replaces the sign-in
+            // panel.
+            txtOTP.Text = "";
+            lblOTPError.Content = "";
+            grdUserSignIn.Visibility = System.Windows.Visibility.Collapsed;
+            grdOTP.Visibility = System.Windows.Visibility.Visible;
+        }
+
+        private void ShowPosEnableScreen(int PosUser)
+        {
+            // Outlet and counter pickers appear only for a positive PosUser value.
+            lblCounter.Visibility = optCounter.Visibility = lblOutlet.Visibility = optOutlet.Visibility = PosUser > 0 ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        private LanguageDetails getLanguagesDetails(int iCompanyId)
+        {
+            try
+            {
+                // The request uses GlobalPref.CompId, not iCompanyId. The server message is kept
+                // in m_strErrorMsg for the caller.
+                var objRetOutput = Connection.CallServeRequest(ServiceType.Company, new object[2] { CompanyMethods.GetLanguagesDetailList, GlobalPref.CompId, });
+                m_strErrorMsg = objRetOutput.Message;
+                return (LanguageDetails)objRetOutput.ReturnData;
+            }
+            catch (Exception e)
+            {
+                FMessageBox.Show(e.InnerException.Message, GlobalPref.GetResourceValueResx("msgheadingCompany"), MessageBoxButton.OK, MessageBoxImage.Error);
+                if (bWriteLog)
+                    FConvert.LogFile("LoginLog.txt", "getLanguagesDetails:" + e.Message);
+                // A null return means the request threw. The error has already been shown to the
+                // user.
+                return null;
+            }
+        }
+
+        private void msgLoginStatus(LoginStatus objUserStatus)
+        {
+            // OTP, POS outlet and licence-limit statuses go to lblOTPError, the label on the OTP
+            // panel. All other statuses go to lblError. Any status not listed falls to the
+            // unspecified-error text.
+            switch (objUserStatus)
+            {
+                case LoginStatus.EnterpriseNotDone:
+                    lblError.Content = GlobalPref.GetResourceValueResx("msgEODNotDone");
+                    break;
+                case LoginStatus.SqlLoginFailed:
+                    lblError.Content = GlobalPref.GetResourceValueResx("msgSqlLoginFailed");
+                    break;
+                case LoginStatus.CompanyDBDoesNotExist:
+                    lblError.Content = GlobalPref.GetResourceValueResx("msgInvalidDB");
+                    break;
+                case LoginStatus.CompanyDBAccessFailed:
+                    lblError.Content = GlobalPref.GetResourceValueResx("msgNoDBConnection");
+                    break;
+                case LoginStatus.TableDefinationError:
+                    lblError.Content = GlobalPref.GetResourceValueResx("msgWrongTableDef");
+                    break;
+                case LoginStatus.Invalid_username:
+                    lblError.Content = GlobalPref.GetResourceValueResx("msgUsername_not_found");
+                    break;
+                case LoginStatus.Invalid_password:
+                    lblError.Content = GlobalPref.GetResourceValueResx("msgInvalid_password");
+                    break;
+                case LoginStatus.Account_lock_due_to_invalid_attempt:
+                    lblError.Content = GlobalPref.GetResourceValueResx("msgAcct_lock_due_to_invalid_attempt");
+                    break;
+                case LoginStatus.Restrcited_FromDate_ToDate:
+                    lblError.Content = GlobalPref.GetResourceValueResx("msgRestrcited_FromDate_ToDate");
+                    break;
+                case LoginStatus.Restrcited_FromTime_ToTime:
+                    lblError.Content = GlobalPref.GetResourceValueResx("msgRestrcited_FromTime_ToTime");
+                    break;
+                case LoginStatus.Account_disabled:
+                    lblError.Content = GlobalPref.GetResourceValueResx("msgAccount_disabled");
+                    break;
+                case LoginStatus.Acct_Block_FromDate_ToDate:
+                    lblError.Content = GlobalPref.GetResourceValueResx("msgAcctBlock_FromDate_ToDate");
+                    break;
+                case LoginStatus.Noaccess_on_domain:
+                    lblError.Content = GlobalPref.GetResourceValueResx("msgNoaccess_on_domain");
+                    break;
+                case LoginStatus.Not_Authorized_to_login_from_comp:
+                    lblError.Content = GlobalPref.GetResourceValueResx("msgNotAuthorized_to_login_from_comp");
+                    break;
+                case LoginStatus.Cannot_login_this_time:
+                    lblError.Content = GlobalPref.GetResourceValueResx("msgCannot_login_this_time");
+                    break;
+
+                case LoginStatus.Cannot_login_this_day:
+                    lblError.Content = GlobalPref.GetResourceValueResx("msgCannot_login_this_day");
+                    break;
+                case LoginStatus.Communication_Error:
+                    lblError.Content = GlobalPref.GetResourceValueResx("msgCommunication_Error");
+                    break;
+                case LoginStatus.ConcurrentUsersExceeds:
+                    lblError.Content = GlobalPref.GetResourceValueResx("msgUsersLimitReached");
+                    break;
+                case LoginStatus.Not_Mapped_Any_Login:
+                    lblError.Content = GlobalPref.GetResourceValueResx("msgUser_is_not_mapped_to_any_Login");
+                    break;
+                case LoginStatus.PasswordExpired:
+                    lblError.Content = GlobalPref.GetResourceValueResx("msgPasswordExpired");
+                    break;
+                case LoginStatus.OTP_Expired:
+                    lblOTPError.Content = GlobalPref.GetResourceValueResx("msgOTPExpired");
+                    break;
+                case LoginStatus.Network_policy_Failed:
+                    lblOTPError.Content = GlobalPref.GetResourceValueResx("msgNetworkPolicyFailed");
+                    break;
+                case LoginStatus.NotPosManager:
+                    lblOTPError.Content = GlobalPref.GetResourceValueResx("msgNotPosManager");
+                    break;
+                case LoginStatus.NotAllowedToOutlet:
+                    lblOTPError.Content = GlobalPref.GetResourceValueResx("msgNoAccess,");
+                    break;
+                case LoginStatus.OTP_Required:
+                    lblOTPError.Content = GlobalPref.GetResourceValueResx("msgAskforOTP");
+                    break;
+                case LoginStatus.FAUsersExceeds:
+                    lblOTPError.Content = GlobalPref.GetResourceValueResx("msgFAUsersLimitReached");
+                    break;
+                case LoginStatus.InventoryUsersExceeds:
+                    lblOTPError.Content = GlobalPref.GetResourceValueResx("msgInvUsersLimitReached");
+                    break;
+
+                case LoginStatus.OTP_Requirement:
+                    lblOTPError.Content = GlobalPref.GetResourceValueResx("msgOTPrequirement");
+                    break;
+                case LoginStatus.DayInNotDoneByAnyUser:
+                    lblError.Content = GlobalPref.GetResourceValueResx("msgDayInNotDoneByAnyUser");
+                    break;
+                default:
+                    lblError.Content = GlobalPref.GetResourceValueResx("msgUnspecifiederror");
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// A remembered POS login: outlet and counter as remembered (the counters of the outlet
+        /// for the user), languages and password.
+        /// </summary>
+        private void setPosDetails(RecentLoginDtls objLogin)
+        {
+            ShowPosEnableScreen(m_objAlterLanguageAndPosUser != null ? m_objAlterLanguageAndPosUser.PosUser : 0);
+            SetNewLoginRememberDtls(objLogin);
+            if (m_objAlterLanguageAndPosUser == null)
+                return;
+            optOutlet.Filter = "iUser=" + m_objAlterLanguageAndPosUser.UserId;
+            optOutlet.SelectedID = objLogin.OutletId;
+            optCounter.Filter = string.Format("iOutlet={0} and iUser={1}", optOutlet.SelectedID, m_objAlterLanguageAndPosUser.UserId);
+            optCounter.SelectedID = objLogin.CounterId;
+        }
+
+        /// <summary>
+        /// Drops recent companies and recent logins whose company code is no longer in
+        /// m_objCompanyList.
+        /// </summary>
+        private void RemoveHiddenCompanyFromRecectlist(RecentCompanyWrapper obj)
+        {
+            for (int i = 0; i < obj.RecentCompanyList.Count; i++)
+            {
+                if (m_objCompanyList.Where(p => p.Code == obj.RecentCompanyList[i].CompanyCode).Count() == 0)
+                {
+                    obj.RecentCompanyList.Remove(obj.RecentCompanyList[i]);
+                    // After a removal the next item shifts into index i, so i is stepped back to
+                    // test that slot again.
+                    i--;
+                }
+            }
+            for (int i = 0; i < obj.RecentLoginList.Count; i++)
+            {
+                if (m_objCompanyList.Where(p => p.Code == obj.RecentLoginList[i].CompanyCode).Count() == 0)
+                {
+                    obj.RecentLoginList.Remove(obj.RecentLoginList[i]);
+                    i--;
+                }
+            }
+        }
+
+        private void CreatingGridColumns()
+        {
+            // Columns are cleared first so calling this again does not add duplicate columns.
+            tgvCompanyList.Columns.Clear();
+            try
+            {
+                GridColumnDetails objDt = new GridColumnDetails();
+
+                objDt.HeaderText = GlobalPref.GetResourceValueResx("AGK_ParentID");
+                // The hidden parent and child id columns carry the keys that BindDataToCompanyGrid
+                // names as ParentColumn and ChildColumn to build the tree.
+                objDt.DataPropertyname = "ParentCompanyId";
+                objDt.DataType = ColumnDataType.Decimal;
+                objDt.Hidden = true;
+                tgvCompanyList.AddColumnToGrid(objDt);
+
+                objDt = new GridColumnDetails();
+                objDt.HeaderText = GlobalPref.GetResourceValueResx("AGK_Child");
+                objDt.DataPropertyname = "ChildCompanyId";
+                objDt.DataType = ColumnDataType.Decimal;
+                objDt.Hidden = true;
+                tgvCompanyList.AddColumnToGrid(objDt);
+
+                objDt = new GridColumnDetails();
+                objDt.HeaderText = GlobalPref.GetResourceValueResx("lblName");
+                objDt.ReadOnly = true;
+                objDt.DataPropertyname = "Name";
+                // The tree lines and expanders are drawn on the Name column.
+                objDt.TreeStructure = true;
+                objDt.Width = 265;
+                tgvCompanyList.AddColumnToGrid(objDt);
+
+                objDt = new GridColumnDetails();
+                objDt.HeaderText = GlobalPref.GetResourceValueResx("lblCompanyCode");
+                objDt.DataPropertyname = "Code";
+                objDt.ReadOnly = true;
+                tgvCompanyList.AddColumnToGrid(objDt);
+
+                objDt = new GridColumnDetails();
+                objDt.HeaderText = GlobalPref.GetResourceValueResx("ghFiscalDate");
+                objDt.ColumnType = GridColumnType.Date;
+                objDt.DataPropertyname = "CalendarDate";
+                objDt.ReadOnly = true;
+                tgvCompanyList.AddColumnToGrid(objDt);
+
+                tgvCompanyList.RowHeaderVisible = true;
+                tgvCompanyList.CellSelection = false;
+                tgvCompanyList.DataBind();
+            }
+            catch (Exception ex)
+            {
+                lblError.Content = ex.Message.ToString();
+            }
+        }
+
+        private void btnOpenCompanyList_Click(object sender, RoutedEventArgs e)
+        {
+            ShowCompanyList(false);
+        }
     }
 }

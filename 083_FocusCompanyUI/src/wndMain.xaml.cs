@@ -11,7 +11,7 @@ namespace Focus.Company.UI
     /// The main window after login: its Screens menu opens the top-level screens of the parts and
     /// hosts each as a tab (one tab per ITabMdi.UniqueTabName; a screen closes its tab through
     /// CloseInitiated, or by removing its FMDITabItem). A screen that is a window of its own opens
-    /// over the main window.
+    /// over the main window as a dialog.
     /// </summary>
     public partial class wndMain : Window
     {
@@ -26,7 +26,9 @@ namespace Focus.Company.UI
             // the server's database path; the other company windows open from the login window
             new KeyValuePair<string, Func<FrameworkElement>>("Company Details", () => new wndNewCompany(2)),
             new KeyValuePair<string, Func<FrameworkElement>>("Database Path", () => new wndDbPath(string.Empty)),
+            new KeyValuePair<string, Func<FrameworkElement>>("POS Login", () => new wndPOSLogin(RecentCompanies())),
             new KeyValuePair<string, Func<FrameworkElement>>("Company List", () => new Window1()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Download Patch", () => new wndVersionConfirmation("Download the latest patch of the program?")),
             new KeyValuePair<string, Func<FrameworkElement>>("EOD Status", () => new wndCheckEODStatus(new Focus.Company.DataStructs.ErrorDetails[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Migration: Duplicate Abbreviations", () => new wndDuplicateAbbr(MigWindowType.DuplicateAbbr, new List<Focus.Masters.DataStructs.MigrationCompanyList>())),
             new KeyValuePair<string, Func<FrameworkElement>>("Migration: Currency Count", () => new wndDuplicateAbbr(MigWindowType.CurrencyCount, new List<Focus.Masters.DataStructs.MigrationCompanyList>())),
@@ -81,6 +83,15 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Void Adjustment", () => new Focus.CoreTransaction.UI.wndVoidAdjustment()),
         };
 
+        /// <summary>
+        /// The recent companies of this machine, as the login window read them.
+        /// </summary>
+        private static List<Focus.Company.DataStructs.RecentCompanyList> RecentCompanies()
+        {
+            Focus.Company.DataStructs.RecentCompanyWrapper objWrapper = Application.Current.Properties["RecentCompanyWrapper"] as Focus.Company.DataStructs.RecentCompanyWrapper;
+            return objWrapper != null && objWrapper.RecentCompanyList != null ? objWrapper.RecentCompanyList : new List<Focus.Company.DataStructs.RecentCompanyList>();
+        }
+
         public wndMain()
         {
             InitializeComponent();
@@ -105,8 +116,9 @@ namespace Focus.Company.UI
             Window objWindow = objScreen as Window;
             if (objWindow != null)
             {
+                // As a dialog: the popups end by setting their DialogResult.
                 objWindow.Owner = this;
-                objWindow.Show();
+                objWindow.ShowDialog();
                 return;
             }
 

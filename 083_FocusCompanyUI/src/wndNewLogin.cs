@@ -136,7 +136,7 @@ namespace Focus.Company.UI
         /// writes them (ERPXML/FRecentCompanies.xml beside the program); empty lists when there
         /// are none or the file can't be read.
         /// </summary>
-        private static RecentCompanyWrapper ReadRecentCompanies()
+        internal static RecentCompanyWrapper ReadRecentCompanies()
         {
             RecentCompanyWrapper objWrapper = null;
             try

@@ -148,7 +148,7 @@ namespace Focus.Company.UI
                             if (tol > 0)
                             {
                                 decimal Percet = (Convert.ToDecimal(Current) / Convert.ToDecimal(tol)) * 100;
-                                objucPatchDownload.updateProgress(Convert.ToInt32(Percet));
+                                objucPatchDownload.UpdateProgress(Convert.ToInt32(Percet));
                             }
                         }
                     }
@@ -275,7 +275,7 @@ namespace Focus.Company.UI
                             if (tol > 0)
                             {
                                 decimal Percet = (Convert.ToDecimal(Current) / Convert.ToDecimal(tol)) * 100;
-                                objucFilehDownload.updateProgress(Convert.ToInt32(Percet));
+                                objucFilehDownload.UpdateProgress(Convert.ToInt32(Percet));
                             }
                         }
                     }
