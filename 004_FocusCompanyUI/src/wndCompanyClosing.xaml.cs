@@ -12,6 +12,7 @@ using Focus.Conn;
 using GlobalPref = Focus.Conn.GlobalPref;
 using System.ServiceModel;
 using System.Xml.Linq;
+using Focus.Organization.DataStructs;
 
 namespace Focus.Company.UI
 {
@@ -213,11 +214,11 @@ namespace Focus.Company.UI
 
                 ServSetting objServerDetails = null;
 
-                objServerDetails = new ServerSettingDetails().GetServerSettingDtls();
+                objServerDetails = new ServerSetting.UI.ServerSettingDetails().GetServerSettingDtls();
 
                 string Url = string.Format("{2}://{0}/{1}/Organization.svc/wsHttpOrganization", objServerDetails.Organization.ServerName, objServerDetails.Organization.VirtualDirectory, objServerDetails.Organization.Binding);
 
-                Output output = Focus.Conn.Connection.CallServeRequest(ServiceType.OrgGroup,
+                Output output = global::Focus.Conn.Connection.CallServeRequest(ServiceType.OrgGroup,
                          new object[] { OrganizationMethods.wsCheckUserLicenseRegDtls, Url, GlobalPref.OrgRegId, GlobalPref.CompId, GlobalPref.LocationId });
                 SyncOrgRegistration objRegistration = output.ReturnData != null ? (SyncOrgRegistration)output.ReturnData : null;
                 if (objRegistration == null)
@@ -235,7 +236,7 @@ namespace Focus.Company.UI
                 if (IsLatestDtls)
                     return true;
 
-                output = Focus.Conn.Connection.CallServeRequest(ServiceType.Synchronization,
+                output = global::Focus.Conn.Connection.CallServeRequest(ServiceType.Synchronization,
                                                                     new object[] { SynchronizationMethods.GetImpSchedule });
                 // If GetImpSchedule returns null, the cast gives null and reading objRecurrence
                 // throws. The catch then turns that into false, which blocks closing.
@@ -246,7 +247,7 @@ namespace Focus.Company.UI
                     // example, CompId 5 gives 6.
                     int MaxLocId = GlobalPref.CompId + 1;
 
-                    output = Focus.Conn.Connection.CallServeRequest(ServiceType.Synchronization,
+                    output = global::Focus.Conn.Connection.CallServeRequest(ServiceType.Synchronization,
                                                                     new object[] { SynchronizationMethods.UpdateClosing, DestinationURL, Convert.ToInt32(objRegistration.CompanyId), MaxLocId, GlobalPref.LocationId });
 
                     // A positive sync id from the server confirms that it closed. It is stored as
@@ -272,7 +273,7 @@ namespace Focus.Company.UI
             CompanyClose objCmn = new CompanyClose();
 
             // Language ids 1 and 2 get a right-to-left layout.
-            if (Common.DataStructs.GlobalPref.LanguageId == 1 || Common.DataStructs.GlobalPref.LanguageId == 2)
+            if (GlobalPref.LanguageId == 1 || GlobalPref.LanguageId == 2)
             {
                 this.FlowDirection = FlowDirection.RightToLeft;
             }

@@ -51,6 +51,7 @@ namespace Focus.TranSettings.DataStructs
         TDS,
         Miscelleneous,
         Multi_Currency,
-        CompanyUsers
+        CompanyUsers,
+        Stock
     }
 }

@@ -27,6 +27,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Company Details", () => new wndNewCompany(2)),
             new KeyValuePair<string, Func<FrameworkElement>>("Database Path", () => new wndDbPath(string.Empty)),
             new KeyValuePair<string, Func<FrameworkElement>>("POS Login", () => new wndPOSLogin(RecentCompanies())),
+            new KeyValuePair<string, Func<FrameworkElement>>("Company Closing", () => new wndCompanyClosing()),
             new KeyValuePair<string, Func<FrameworkElement>>("Company List", () => new Window1()),
             new KeyValuePair<string, Func<FrameworkElement>>("Download Patch", () => new wndVersionConfirmation("Download the latest patch of the program?")),
             new KeyValuePair<string, Func<FrameworkElement>>("EOD Status", () => new wndCheckEODStatus(new Focus.Company.DataStructs.ErrorDetails[0])),

@@ -1,0 +1,14 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Focus.RD.DataStructs
+{
+    /// <summary>
+    /// A print layout (report design) as the report service lists it (RDMethods.GetReportLayouts)
+    /// and the settings export writes it. Its members come with the callers that read them.
+    /// </summary>
+    [Serializable, DataContract]
+    public class LayoutInformation
+    {
+    }
+}
