@@ -11,6 +11,22 @@ namespace Focus.Common.DataStructs
         Sales = 2,
         Purchase = 3,
         SundryDebtors = Debtors,
-        SundryCreditors = Creditors
+        SundryCreditors = Creditors,
+        // Other spellings of the above; salesmen 7 as reminders read them; the rest are given by
+        // no source: numbered on from 20
+        Sundry_Debtors = Debtors,
+        Sundry_Creditors = Creditors,
+        ACCTYPE_RECEIVABLE = Debtors,
+        ACCTYPE_PAYABLE = Creditors,
+        AccType_Sales = Sales,
+        AccType_Purchase = Purchase,
+        Sundry_Salesmen = 7,
+        Assets = 20,
+        Liability,
+        Liabilities = Liability,
+        Capital,
+        AccType_Expense,
+        ACCTYPE_FIN,
+        All
     }
 }
