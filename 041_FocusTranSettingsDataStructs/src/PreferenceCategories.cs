@@ -51,6 +51,8 @@ namespace Focus.TranSettings.DataStructs
         TDS,
         Miscelleneous,
         Multi_Currency,
+        Transaction,
+        TagandTheirMasters,
         CompanyUsers,
         Stock
     }
