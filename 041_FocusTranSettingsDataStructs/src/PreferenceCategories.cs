@@ -53,6 +53,7 @@ namespace Focus.TranSettings.DataStructs
         Multi_Currency,
         Transaction,
         TagandTheirMasters,
+        Budget,
         CompanyUsers,
         Stock
     }
