@@ -39,147 +39,147 @@ namespace DradeVel.IXVEBEX
             // -1 means "not found" and is never a valid code, since every list starts at 0 or 1.
             int iFieldValue = -1;
 
-            List<IDName> lstAccountType = new List<IDName>();
+            List<IdNamePair> lstAccountType = new List<IdNamePair>();
             if (sFieldName == "iAccountType")
             {
-                lstAccountType.Add(new IDName { ID = 1, Name = "Cash" });
-                lstAccountType.Add(new IDName { ID = 2, Name = "Bank" });
-                lstAccountType.Add(new IDName { ID = 3, Name = "Sales" });
-                lstAccountType.Add(new IDName { ID = 4, Name = "Purchases" });
-                lstAccountType.Add(new IDName { ID = 5, Name = "Customer" });
-                lstAccountType.Add(new IDName { ID = 6, Name = "Vendor" });
-                lstAccountType.Add(new IDName { ID = 7, Name = "Customer/Vendor" });
-                lstAccountType.Add(new IDName { ID = 8, Name = "Assets" });
-                lstAccountType.Add(new IDName { ID = 9, Name = "Liabilities" });
-                lstAccountType.Add(new IDName { ID = 10, Name = "Income" });
-                lstAccountType.Add(new IDName { ID = 11, Name = "Expenses" });
-                lstAccountType.Add(new IDName { ID = 12, Name = "Petty cash expenses" });
-                lstAccountType.Add(new IDName { ID = 13, Name = "Travel & Entertainment  expenses" });
-                lstAccountType.Add(new IDName { ID = 14, Name = "Selling expenses" });
-                lstAccountType.Add(new IDName { ID = 15, Name = "Manufacturing expenses" });
-                lstAccountType.Add(new IDName { ID = 16, Name = "TDS" });
-                lstAccountType.Add(new IDName { ID = 17, Name = "Taxes payable" });
-                lstAccountType.Add(new IDName { ID = 18, Name = "General & Administration" });
-                lstAccountType.Add(new IDName { ID = 19, Name = "Depreciation & Amortization" });
-                lstAccountType.Add(new IDName { ID = 20, Name = "Other expenses" });
-                lstAccountType.Add(new IDName { ID = 21, Name = "Control" });
-                lstAccountType.Add(new IDName { ID = 22, Name = "Cost" });
-                lstAccountType.Add(new IDName { ID = 23, Name = "Treasury  stock" });
-                lstAccountType.Add(new IDName { ID = 24, Name = "Short term investments" });
-                lstAccountType.Add(new IDName { ID = 25, Name = "Revenues not producing working capital" });
-                lstAccountType.Add(new IDName { ID = 26, Name = "Sinking fund payable" });
-                lstAccountType.Add(new IDName { ID = 27, Name = "Sales returns & discounts" });
-                lstAccountType.Add(new IDName { ID = 28, Name = "Property plant & Equipment" });
-                lstAccountType.Add(new IDName { ID = 29, Name = "Project operation expense" });
-                lstAccountType.Add(new IDName { ID = 30, Name = "Preferred dividends" });
-                lstAccountType.Add(new IDName { ID = 31, Name = "Prospect" });
-                lstAccountType.Add(new IDName { ID = 32, Name = "Inventory" });
-                lstAccountType.Add(new IDName { ID = 33, Name = "Fixed Assets" });
-                lstAccountType.Add(new IDName { ID = 34, Name = "Trading Account" });
-                lstAccountType.Add(new IDName { ID = 35, Name = "Cash/Petty Cash Account" });
-                lstAccountType.Add(new IDName { ID = 36, Name = "Employee" });
-                lstAccountType.Add(new IDName { ID = 37, Name = "Assets/Liabilities" });
-                lstAccountType.Add(new IDName { ID = 38, Name = "Income / Expense" });
-                lstAccountType.Add(new IDName { ID = 39, Name = "Trust Receipt Account" });
+                lstAccountType.Add(new IdNamePair { ID = 1, Name = "Cash" });
+                lstAccountType.Add(new IdNamePair { ID = 2, Name = "Bank" });
+                lstAccountType.Add(new IdNamePair { ID = 3, Name = "Sales" });
+                lstAccountType.Add(new IdNamePair { ID = 4, Name = "Purchases" });
+                lstAccountType.Add(new IdNamePair { ID = 5, Name = "Customer" });
+                lstAccountType.Add(new IdNamePair { ID = 6, Name = "Vendor" });
+                lstAccountType.Add(new IdNamePair { ID = 7, Name = "Customer/Vendor" });
+                lstAccountType.Add(new IdNamePair { ID = 8, Name = "Assets" });
+                lstAccountType.Add(new IdNamePair { ID = 9, Name = "Liabilities" });
+                lstAccountType.Add(new IdNamePair { ID = 10, Name = "Income" });
+                lstAccountType.Add(new IdNamePair { ID = 11, Name = "Expenses" });
+                lstAccountType.Add(new IdNamePair { ID = 12, Name = "Petty cash expenses" });
+                lstAccountType.Add(new IdNamePair { ID = 13, Name = "Travel & Entertainment  expenses" });
+                lstAccountType.Add(new IdNamePair { ID = 14, Name = "Selling expenses" });
+                lstAccountType.Add(new IdNamePair { ID = 15, Name = "Manufacturing expenses" });
+                lstAccountType.Add(new IdNamePair { ID = 16, Name = "TDS" });
+                lstAccountType.Add(new IdNamePair { ID = 17, Name = "Taxes payable" });
+                lstAccountType.Add(new IdNamePair { ID = 18, Name = "General & Administration" });
+                lstAccountType.Add(new IdNamePair { ID = 19, Name = "Depreciation & Amortization" });
+                lstAccountType.Add(new IdNamePair { ID = 20, Name = "Other expenses" });
+                lstAccountType.Add(new IdNamePair { ID = 21, Name = "Control" });
+                lstAccountType.Add(new IdNamePair { ID = 22, Name = "Cost" });
+                lstAccountType.Add(new IdNamePair { ID = 23, Name = "Treasury  stock" });
+                lstAccountType.Add(new IdNamePair { ID = 24, Name = "Short term investments" });
+                lstAccountType.Add(new IdNamePair { ID = 25, Name = "Revenues not producing working capital" });
+                lstAccountType.Add(new IdNamePair { ID = 26, Name = "Sinking fund payable" });
+                lstAccountType.Add(new IdNamePair { ID = 27, Name = "Sales returns & discounts" });
+                lstAccountType.Add(new IdNamePair { ID = 28, Name = "Property plant & Equipment" });
+                lstAccountType.Add(new IdNamePair { ID = 29, Name = "Project operation expense" });
+                lstAccountType.Add(new IdNamePair { ID = 30, Name = "Preferred dividends" });
+                lstAccountType.Add(new IdNamePair { ID = 31, Name = "Prospect" });
+                lstAccountType.Add(new IdNamePair { ID = 32, Name = "Inventory" });
+                lstAccountType.Add(new IdNamePair { ID = 33, Name = "Fixed Assets" });
+                lstAccountType.Add(new IdNamePair { ID = 34, Name = "Trading Account" });
+                lstAccountType.Add(new IdNamePair { ID = 35, Name = "Cash/Petty Cash Account" });
+                lstAccountType.Add(new IdNamePair { ID = 36, Name = "Employee" });
+                lstAccountType.Add(new IdNamePair { ID = 37, Name = "Assets/Liabilities" });
+                lstAccountType.Add(new IdNamePair { ID = 38, Name = "Income / Expense" });
+                lstAccountType.Add(new IdNamePair { ID = 39, Name = "Trust Receipt Account" });
             }
 
             else if (sFieldName == "TypeofTaxpayers")
             {
-                lstAccountType.Add(new IDName { ID = 0, Name = "Normal" });
-                lstAccountType.Add(new IDName { ID = 1, Name = "Compound Trader" });
-                lstAccountType.Add(new IDName { ID = 2, Name = "Casual" });
-                lstAccountType.Add(new IDName { ID = 3, Name = "Non-Res" });
-                lstAccountType.Add(new IDName { ID = 4, Name = "ISD" });
-                lstAccountType.Add(new IDName { ID = 5, Name = "ECom Oper" });
-                lstAccountType.Add(new IDName { ID = 6, Name = "Aggregator" });
-                lstAccountType.Add(new IDName { ID = 7, Name = "Job-Work" });
-                lstAccountType.Add(new IDName { ID = 8, Name = "SEZ" });
-                lstAccountType.Add(new IDName { ID = 9, Name = "UIN Holder" });
-                lstAccountType.Add(new IDName { ID = 10, Name = "Exporter/Importer" });
-                lstAccountType.Add(new IDName { ID = 11, Name = "Compound MFG" });
-                lstAccountType.Add(new IDName { ID = 12, Name = "Compound Restaurant" });
-                lstAccountType.Add(new IDName { ID = 13, Name = "Unregistered" });
+                lstAccountType.Add(new IdNamePair { ID = 0, Name = "Normal" });
+                lstAccountType.Add(new IdNamePair { ID = 1, Name = "Compound Trader" });
+                lstAccountType.Add(new IdNamePair { ID = 2, Name = "Casual" });
+                lstAccountType.Add(new IdNamePair { ID = 3, Name = "Non-Res" });
+                lstAccountType.Add(new IdNamePair { ID = 4, Name = "ISD" });
+                lstAccountType.Add(new IdNamePair { ID = 5, Name = "ECom Oper" });
+                lstAccountType.Add(new IdNamePair { ID = 6, Name = "Aggregator" });
+                lstAccountType.Add(new IdNamePair { ID = 7, Name = "Job-Work" });
+                lstAccountType.Add(new IdNamePair { ID = 8, Name = "SEZ" });
+                lstAccountType.Add(new IdNamePair { ID = 9, Name = "UIN Holder" });
+                lstAccountType.Add(new IdNamePair { ID = 10, Name = "Exporter/Importer" });
+                lstAccountType.Add(new IdNamePair { ID = 11, Name = "Compound MFG" });
+                lstAccountType.Add(new IdNamePair { ID = 12, Name = "Compound Restaurant" });
+                lstAccountType.Add(new IdNamePair { ID = 13, Name = "Unregistered" });
             }
             else if (sFieldName == "iProductType")
             {
-                lstAccountType.Add(new IDName { ID = 1, Name = "Service" });
-                lstAccountType.Add(new IDName { ID = 2, Name = "Raw material" });
-                lstAccountType.Add(new IDName { ID = 3, Name = "Intermediate product" });
-                lstAccountType.Add(new IDName { ID = 4, Name = "Finished goods" });
+                lstAccountType.Add(new IdNamePair { ID = 1, Name = "Service" });
+                lstAccountType.Add(new IdNamePair { ID = 2, Name = "Raw material" });
+                lstAccountType.Add(new IdNamePair { ID = 3, Name = "Intermediate product" });
+                lstAccountType.Add(new IdNamePair { ID = 4, Name = "Finished goods" });
             }
             else if (sFieldName == "iValuationMethod")
             {
-                lstAccountType.Add(new IDName { ID = 1, Name = "Weighted Avg" });
-                lstAccountType.Add(new IDName { ID = 2, Name = "Monthly weighted Avg" });
-                lstAccountType.Add(new IDName { ID = 3, Name = "FIFO" });
-                lstAccountType.Add(new IDName { ID = 4, Name = "LIFO" });
-                lstAccountType.Add(new IDName { ID = 5, Name = "FIFO (Consider Transaction time)" });
-                lstAccountType.Add(new IDName { ID = 6, Name = "Standard" });
-                lstAccountType.Add(new IDName { ID = 7, Name = "Batch Rate" });
+                lstAccountType.Add(new IdNamePair { ID = 1, Name = "Weighted Avg" });
+                lstAccountType.Add(new IdNamePair { ID = 2, Name = "Monthly weighted Avg" });
+                lstAccountType.Add(new IdNamePair { ID = 3, Name = "FIFO" });
+                lstAccountType.Add(new IdNamePair { ID = 4, Name = "LIFO" });
+                lstAccountType.Add(new IdNamePair { ID = 5, Name = "FIFO (Consider Transaction time)" });
+                lstAccountType.Add(new IdNamePair { ID = 6, Name = "Standard" });
+                lstAccountType.Add(new IdNamePair { ID = 7, Name = "Batch Rate" });
             }
             else if (sFieldName == "ProductCategory")
             {
-                lstAccountType.Add(new IDName { ID = 0, Name = "Normal" });
-                lstAccountType.Add(new IDName { ID = 1, Name = "Capital Goods" });
-                lstAccountType.Add(new IDName { ID = 2, Name = "Exempted" });
-                lstAccountType.Add(new IDName { ID = 3, Name = "Non-GST" });
-                lstAccountType.Add(new IDName { ID = 4, Name = "Reverse Charge" });
-                lstAccountType.Add(new IDName { ID = 5, Name = "Nil" });
+                lstAccountType.Add(new IdNamePair { ID = 0, Name = "Normal" });
+                lstAccountType.Add(new IdNamePair { ID = 1, Name = "Capital Goods" });
+                lstAccountType.Add(new IdNamePair { ID = 2, Name = "Exempted" });
+                lstAccountType.Add(new IdNamePair { ID = 3, Name = "Non-GST" });
+                lstAccountType.Add(new IdNamePair { ID = 4, Name = "Reverse Charge" });
+                lstAccountType.Add(new IdNamePair { ID = 5, Name = "Nil" });
             }
             else if (sFieldName == "TypeofPurchase")
             {
-                lstAccountType.Add(new IDName { ID = 0, Name = "For Other than Business (T1)" });
-                lstAccountType.Add(new IDName { ID = 1, Name = "For Exempt  Supply (T2)" });
-                lstAccountType.Add(new IDName { ID = 2, Name = "For Credit not available (T3)" });
-                lstAccountType.Add(new IDName { ID = 3, Name = "For Taxable Supply (T4)" });
-                lstAccountType.Add(new IDName { ID = 4, Name = "For Common Credit - Non Business" });
-                lstAccountType.Add(new IDName { ID = 5, Name = "For Common Credit - Exempt Supply" });
-                lstAccountType.Add(new IDName { ID = 6, Name = "For Ineligible Credit Section 17(5)" });
+                lstAccountType.Add(new IdNamePair { ID = 0, Name = "For Other than Business (T1)" });
+                lstAccountType.Add(new IdNamePair { ID = 1, Name = "For Exempt  Supply (T2)" });
+                lstAccountType.Add(new IdNamePair { ID = 2, Name = "For Credit not available (T3)" });
+                lstAccountType.Add(new IdNamePair { ID = 3, Name = "For Taxable Supply (T4)" });
+                lstAccountType.Add(new IdNamePair { ID = 4, Name = "For Common Credit - Non Business" });
+                lstAccountType.Add(new IdNamePair { ID = 5, Name = "For Common Credit - Exempt Supply" });
+                lstAccountType.Add(new IdNamePair { ID = 6, Name = "For Ineligible Credit Section 17(5)" });
             }
             else if (sFieldName == "IsIGST" || sFieldName == "InclusiveTax" || sFieldName == "OtherCharges")
             {
                 // These three fields share one No/Yes list, so "yes" gives 1 for any of them.
-                lstAccountType.Add(new IDName { ID = 0, Name = "No" });
-                lstAccountType.Add(new IDName { ID = 1, Name = "Yes" });
+                lstAccountType.Add(new IdNamePair { ID = 0, Name = "No" });
+                lstAccountType.Add(new IdNamePair { ID = 1, Name = "Yes" });
             }
             else if (sFieldName == "ClaimRefund")
             {
-                lstAccountType.Add(new IDName { ID = 0, Name = "NA" });
-                lstAccountType.Add(new IDName { ID = 1, Name = "No" });
-                lstAccountType.Add(new IDName { ID = 2, Name = "Yes" });
+                lstAccountType.Add(new IdNamePair { ID = 0, Name = "NA" });
+                lstAccountType.Add(new IdNamePair { ID = 1, Name = "No" });
+                lstAccountType.Add(new IdNamePair { ID = 2, Name = "Yes" });
             }
             else if (sFieldName == "ReasonForIssuingNote")
             {
-                lstAccountType.Add(new IDName { ID = 0, Name = "Sales Return" });
-                lstAccountType.Add(new IDName { ID = 1, Name = "Post sale discount" });
-                lstAccountType.Add(new IDName { ID = 2, Name = "Deficiency in service" });
-                lstAccountType.Add(new IDName { ID = 3, Name = "Correction in invoice" });
-                lstAccountType.Add(new IDName { ID = 4, Name = "Change in POS" });
-                lstAccountType.Add(new IDName { ID = 5, Name = "Finalization of Provisional assessment" });
-                lstAccountType.Add(new IDName { ID = 6, Name = "Others" });
+                lstAccountType.Add(new IdNamePair { ID = 0, Name = "Sales Return" });
+                lstAccountType.Add(new IdNamePair { ID = 1, Name = "Post sale discount" });
+                lstAccountType.Add(new IdNamePair { ID = 2, Name = "Deficiency in service" });
+                lstAccountType.Add(new IdNamePair { ID = 3, Name = "Correction in invoice" });
+                lstAccountType.Add(new IdNamePair { ID = 4, Name = "Change in POS" });
+                lstAccountType.Add(new IdNamePair { ID = 5, Name = "Finalization of Provisional assessment" });
+                lstAccountType.Add(new IdNamePair { ID = 6, Name = "Others" });
             }
             else if (sFieldName == "ex_tp")
             {
-                lstAccountType.Add(new IDName { ID = 0, Name = "WPAY" });
-                lstAccountType.Add(new IDName { ID = 1, Name = "WOPAY" });
-                lstAccountType.Add(new IDName { ID = 2, Name = "SEWP" });
-                lstAccountType.Add(new IDName { ID = 3, Name = "SEWOP" });
-                lstAccountType.Add(new IDName { ID = 4, Name = "DE" });
+                lstAccountType.Add(new IdNamePair { ID = 0, Name = "WPAY" });
+                lstAccountType.Add(new IdNamePair { ID = 1, Name = "WOPAY" });
+                lstAccountType.Add(new IdNamePair { ID = 2, Name = "SEWP" });
+                lstAccountType.Add(new IdNamePair { ID = 3, Name = "SEWOP" });
+                lstAccountType.Add(new IdNamePair { ID = 4, Name = "DE" });
             }
             else if (sFieldName == "SupplyNoteType")
             {
                 // The empty name at 0 lets a blank cell resolve to 0, because the input is trimmed
                 // before matching.
-                lstAccountType.Add(new IDName { ID = 0, Name = "" });
-                lstAccountType.Add(new IDName { ID = 1, Name = "Regular" });
-                lstAccountType.Add(new IDName { ID = 2, Name = "B2CS" });
-                lstAccountType.Add(new IDName { ID = 3, Name = "B2CL" });
-                lstAccountType.Add(new IDName { ID = 4, Name = "EXPWP" });
-                lstAccountType.Add(new IDName { ID = 5, Name = "EXPWOP" });
-                lstAccountType.Add(new IDName { ID = 6, Name = "SEWP" });
-                lstAccountType.Add(new IDName { ID = 7, Name = "SEWOP" });
-                lstAccountType.Add(new IDName { ID = 8, Name = "DE" });
-                lstAccountType.Add(new IDName { ID = 9, Name = "IntraState IGST" });
+                lstAccountType.Add(new IdNamePair { ID = 0, Name = "" });
+                lstAccountType.Add(new IdNamePair { ID = 1, Name = "Regular" });
+                lstAccountType.Add(new IdNamePair { ID = 2, Name = "B2CS" });
+                lstAccountType.Add(new IdNamePair { ID = 3, Name = "B2CL" });
+                lstAccountType.Add(new IdNamePair { ID = 4, Name = "EXPWP" });
+                lstAccountType.Add(new IdNamePair { ID = 5, Name = "EXPWOP" });
+                lstAccountType.Add(new IdNamePair { ID = 6, Name = "SEWP" });
+                lstAccountType.Add(new IdNamePair { ID = 7, Name = "SEWOP" });
+                lstAccountType.Add(new IdNamePair { ID = 8, Name = "DE" });
+                lstAccountType.Add(new IdNamePair { ID = 9, Name = "IntraState IGST" });
             }
 
             // Match is case-insensitive and ignores surrounding spaces in the input only, so "

@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using System.Collections.Generic;
 using DradeVel.DataStructs;
 using DradeVel.BL;
-using DradeVel.BL.Models.GSTR2;
 
 namespace DradeVel.IXVEBEX
 {

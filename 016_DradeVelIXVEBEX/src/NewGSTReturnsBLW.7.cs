@@ -2,14 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using Newtonsoft.Json;
 
 namespace DradeVel.IXVEBEX
 {
-    public class NewGSTReturnsBLW
+    public partial class NewGSTReturnsBLW
     {
         /// <summary>
         /// Builds the Annexure 2 data for one company and period. It merges two data sources,

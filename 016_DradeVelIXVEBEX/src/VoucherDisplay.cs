@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using DradeVel.DataStructs;
 using DradeVel.BL;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 
 namespace DradeVel.IXVEBEX
 {

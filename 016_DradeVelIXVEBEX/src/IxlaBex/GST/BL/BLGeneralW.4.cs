@@ -144,9 +144,9 @@ namespace IxlaBex.GST.BL
         /// Lists active, non-group cities at tree id 0 as id/name pairs. Status values 1 and 5 are
         /// excluded. On any error the cities gathered so far are returned.
         /// </summary>
-        public List<IDName> GetCity()
+        public List<IdNamePair> GetCity()
         {
-            List<IDName> objCities = new List<IDName>();
+            List<IdNamePair> objCities = new List<IdNamePair>();
 
             try
             {
@@ -157,7 +157,7 @@ namespace IxlaBex.GST.BL
 
                 for (int i = 0; i < dsCityName.Tables[0].Rows.Count; i++)
                 {
-                    IDName objCity = new IDName();
+                    IdNamePair objCity = new IdNamePair();
                     objCity.ID = Convert.ToInt32(dsCityName.Tables[0].Rows[i]["iMasterId"]);
                     objCity.Name = dsCityName.Tables[0].Rows[i]["sName"].ToString();
                     objCities.Add(objCity);
@@ -228,9 +228,9 @@ namespace IxlaBex.GST.BL
         /// Otherwise only the current accounting year is listed. Errors are logged and whatever
         /// list was built so far is returned.
         /// </summary>
-        public List<IDName> BindcmbYear(int iCompId)
+        public List<IdNamePair> BindcmbYear(int iCompId)
         {
-            List<IDName> arYear = new List<IDName>();
+            List<IdNamePair> arYear = new List<IdNamePair>();
             try
             {
                 BL_Registry objBLReg = new BL_Registry();
@@ -277,7 +277,7 @@ namespace IxlaBex.GST.BL
 
                 }
               
-                List<IDName> objYear = new List<IDName>();
+                List<IdNamePair> objYear = new List<IdNamePair>();
                 // If objPref is null here, this line throws and an empty list is returned.
                 string strCurrentAccountingYear = objPref.sAccountingYear;
                 
@@ -319,11 +319,11 @@ namespace IxlaBex.GST.BL
                     else
                     {
                         // IDs count from 1; here the single entry takes ID 1.
-                        objYear.Add(new IDName { ID = 1, Name = strCurrentAccountingYear });
+                        objYear.Add(new IdNamePair { ID = 1, Name = strCurrentAccountingYear });
                     }
                     for (int i = 0; i < objYear1.Count; i++)
                     {
-                        objYear.Add(new IDName { ID = i + 1, Name = objYear1[i] });
+                        objYear.Add(new IdNamePair { ID = i + 1, Name = objYear1[i] });
                     }
                     arYear = objYear;
                 }
@@ -340,52 +340,52 @@ namespace IxlaBex.GST.BL
         /// lists; any other screen gets an empty list. IDs are fixed per screen and are not always
         /// contiguous (screen 2 skips 6, 11 and 12), so callers must match on ID, not on position.
         /// </summary>
-        public List<IDName> BindTableName(int iscreen)
+        public List<IdNamePair> BindTableName(int iscreen)
         {
-            List<IDName> objTableName = new List<IDName>();
+            List<IdNamePair> objTableName = new List<IdNamePair>();
             try
             {
                 if (iscreen == 2)
                 {
-                    objTableName.Add(new IDName { ID = 1, Name = "3A- Supplies to unregistered persons/consumers (B2C)" });
-                    objTableName.Add(new IDName { ID = 2, Name = "3B- Supplies to registered persons (B2B)" });
-                    objTableName.Add(new IDName { ID = 3, Name = "3C & 3D- Exports with/without payment of tax (EXP)" });
-                    objTableName.Add(new IDName { ID = 4, Name = "3E & 3F- Supplies to SEZ with/without payment of tax (SEZ)" });
-                    objTableName.Add(new IDName { ID = 5, Name = "3G- Deemed exports (DE)" });
-                    objTableName.Add(new IDName { ID = 7, Name = "3H- Inward supplies attracting reverse charge (RCM)" });
-                    objTableName.Add(new IDName { ID = 8, Name = "3I- Import of Services (IMPS)" });
-                    objTableName.Add(new IDName { ID = 9, Name = "3J- Import of Goods (IMPG)" });
-                    objTableName.Add(new IDName { ID = 10, Name = "3K- Import of goods from SEZ units/developers (IMPG SEZ)" });
-                    objTableName.Add(new IDName { ID = 13, Name = "4- Supplies made through e-commerce operators" });
-                    objTableName.Add(new IDName { ID = 14, Name = "3B. Amendment regular- registered persons (B2BA)" });
-                    objTableName.Add(new IDName { ID = 15, Name = "3BA. Amendment (others)- registered persons (B2BAO)" });
-                    objTableName.Add(new IDName { ID = 16, Name = "3EA & 3FA. Amendment- Supplies to SEZ with/without Payment of Tax (SEZA)" });
-                    objTableName.Add(new IDName { ID = 17, Name = "3E&3G. Amendment- Deemed exports (DEA)" });
+                    objTableName.Add(new IdNamePair { ID = 1, Name = "3A- Supplies to unregistered persons/consumers (B2C)" });
+                    objTableName.Add(new IdNamePair { ID = 2, Name = "3B- Supplies to registered persons (B2B)" });
+                    objTableName.Add(new IdNamePair { ID = 3, Name = "3C & 3D- Exports with/without payment of tax (EXP)" });
+                    objTableName.Add(new IdNamePair { ID = 4, Name = "3E & 3F- Supplies to SEZ with/without payment of tax (SEZ)" });
+                    objTableName.Add(new IdNamePair { ID = 5, Name = "3G- Deemed exports (DE)" });
+                    objTableName.Add(new IdNamePair { ID = 7, Name = "3H- Inward supplies attracting reverse charge (RCM)" });
+                    objTableName.Add(new IdNamePair { ID = 8, Name = "3I- Import of Services (IMPS)" });
+                    objTableName.Add(new IdNamePair { ID = 9, Name = "3J- Import of Goods (IMPG)" });
+                    objTableName.Add(new IdNamePair { ID = 10, Name = "3K- Import of goods from SEZ units/developers (IMPG SEZ)" });
+                    objTableName.Add(new IdNamePair { ID = 13, Name = "4- Supplies made through e-commerce operators" });
+                    objTableName.Add(new IdNamePair { ID = 14, Name = "3B. Amendment regular- registered persons (B2BA)" });
+                    objTableName.Add(new IdNamePair { ID = 15, Name = "3BA. Amendment (others)- registered persons (B2BAO)" });
+                    objTableName.Add(new IdNamePair { ID = 16, Name = "3EA & 3FA. Amendment- Supplies to SEZ with/without Payment of Tax (SEZA)" });
+                    objTableName.Add(new IdNamePair { ID = 17, Name = "3E&3G. Amendment- Deemed exports (DEA)" });
                 }
                 else if (iscreen == 3)
                 {
-                    objTableName.Add(new IDName { ID = 1, Name = "3A - (3B) - Supplies from registered persons (B2B) - (From table 3B of ANX-1)" });
-                    objTableName.Add(new IDName { ID = 2, Name = "3A-(3E)-SEZ Supplies with payment (SEZWP) - (From table 3k of ANX-1)" });
-                    objTableName.Add(new IDName { ID = 3, Name = "3A-(3F)-SEZ Supplies without payment (SEZWOP) -  (From table 3k of ANX-1)" });
-                    objTableName.Add(new IDName { ID = 4, Name = "3A - (3G) - Deemed exports (DE) - (From table 3G of ANX-1)" });
+                    objTableName.Add(new IdNamePair { ID = 1, Name = "3A - (3B) - Supplies from registered persons (B2B) - (From table 3B of ANX-1)" });
+                    objTableName.Add(new IdNamePair { ID = 2, Name = "3A-(3E)-SEZ Supplies with payment (SEZWP) - (From table 3k of ANX-1)" });
+                    objTableName.Add(new IdNamePair { ID = 3, Name = "3A-(3F)-SEZ Supplies without payment (SEZWOP) -  (From table 3k of ANX-1)" });
+                    objTableName.Add(new IdNamePair { ID = 4, Name = "3A - (3G) - Deemed exports (DE) - (From table 3G of ANX-1)" });
                 }
                 else if (iscreen == 5)
                 {
                     // Screens 5 and 8 start with an empty entry at ID 0.
-                    objTableName.Add(new IDName { ID = 0, Name = "" });
-                    objTableName.Add(new IDName { ID = 1, Name = "3A- Supplies to unregistered persons/consumers (B2C)" });
-                    objTableName.Add(new IDName { ID = 2, Name = "3B- Supplies to registered persons (B2B) (other than those attracting reverse charge)(including edit/amendment))" });
-                    objTableName.Add(new IDName { ID = 3, Name = "3H- Inward supplies attracting reverse charge (RCM)" });
+                    objTableName.Add(new IdNamePair { ID = 0, Name = "" });
+                    objTableName.Add(new IdNamePair { ID = 1, Name = "3A- Supplies to unregistered persons/consumers (B2C)" });
+                    objTableName.Add(new IdNamePair { ID = 2, Name = "3B- Supplies to registered persons (B2B) (other than those attracting reverse charge)(including edit/amendment))" });
+                    objTableName.Add(new IdNamePair { ID = 3, Name = "3H- Inward supplies attracting reverse charge (RCM)" });
                 }
                 else if (iscreen == 8)
                 {
-                    objTableName.Add(new IDName { ID = 0, Name = "" });
-                    objTableName.Add(new IDName { ID = 1, Name = "3A- Supplies to unregistered persons/consumers (B2C)" });
-                    objTableName.Add(new IDName { ID = 2, Name = "3H- Inward supplies attracting reverse charge (RCM)" });
+                    objTableName.Add(new IdNamePair { ID = 0, Name = "" });
+                    objTableName.Add(new IdNamePair { ID = 1, Name = "3A- Supplies to unregistered persons/consumers (B2C)" });
+                    objTableName.Add(new IdNamePair { ID = 2, Name = "3H- Inward supplies attracting reverse charge (RCM)" });
                 }
                 else if (iscreen == 9 || iscreen == 6)
                 {
-                    objTableName.Add(new IDName { ID = 1, Name = "3A - (3B) - Inward Supplies from registered persons (B2B) - (Other than supplies attracting Reverse Charge))" });
+                    objTableName.Add(new IdNamePair { ID = 1, Name = "3A - (3B) - Inward Supplies from registered persons (B2B) - (Other than supplies attracting Reverse Charge))" });
                 }
 
 
@@ -403,9 +403,9 @@ namespace IxlaBex.GST.BL
         /// year, only months up to the current month are listed. Month names follow the current
         /// culture.
         /// </summary>
-        public List<IDName> BindMonth(bool bQarter, int iYear)
+        public List<IdNamePair> BindMonth(bool bQarter, int iYear)
         {
-            List<IDName> arMonth = new List<IDName>();
+            List<IdNamePair> arMonth = new List<IdNamePair>();
             try
             {
                 List<string> objMonth = new List<string>();
@@ -480,7 +480,7 @@ namespace IxlaBex.GST.BL
                 }
                 for (int j = 0; j < objMonth.Count; j++)
                 {
-                    arMonth.Add(new IDName { ID = j + 1, Name = objMonth[j] });
+                    arMonth.Add(new IdNamePair { ID = j + 1, Name = objMonth[j] });
                 }
             }
             catch (Exception eX)

@@ -71,7 +71,7 @@ namespace IxlaBex.GST.BL
                 // These are the voucher types built on the listed base types. If iVoucherType is
                 // one of them, it is treated as physical stock or goods receipt, which changes how
                 // the amount rows below are built.
-                List<FControls.IDName> lstIDName = objBLGen.GetVTypesByBaseVType("4096,3840,4608,4864", ref strError, 0);
+                List<IdNamePair> lstIDName = objBLGen.GetVTypesByBaseVType("4096,3840,4608,4864", ref strError, 0);
                 if (lstIDName == null)
                 {
                     Focus.Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [BLGeneralW] GetGSTInwardFields : " + strError);
