@@ -112,6 +112,12 @@ namespace Focus.Transactions.BL
             return LoadBillAdjustmentsInternal(objFilter, FConvert.GetYearId(iCompId), ref objDb, 0, iCompId, iLoginId);
         }
 
+        /// <summary>The pending bills of a customer, of every date and currency, for its credit profile (ageing).</summary>
+        public BillAdjustment[] LoadBillAdjustmentForCreditManagement(int iCustomerId, int iCompId, int iLoginId)
+        {
+            return LoadBillAdjustments(new BillFilter { iCustomerId = iCustomerId }, iCompId, iLoginId);
+        }
+
         /// <summary>
         /// The references of the filter's account that are not settled: each reference's new or
         /// on-account row (its voucher, date, due date, currency and original amounts) with what is
