@@ -53,6 +53,8 @@ namespace Focus.TranSettings.DataStructs
         Multi_Currency,
         Transaction,
         TagandTheirMasters,
-        Budget
+        Budget,
+        CompanyUsers,
+        Stock
     }
 }

@@ -11,13 +11,13 @@ namespace Focus.Company.UI
     /// The main window after login: its Screens menu opens the top-level screens of the parts and
     /// hosts each as a tab (one tab per ITabMdi.UniqueTabName; a screen closes its tab through
     /// CloseInitiated, or by removing its FMDITabItem). A screen that is a window of its own opens
-    /// over the main window.
+    /// over the main window as a dialog.
     /// </summary>
     public partial class wndMain : Window
     {
         /// <summary>
         /// The screens the Screens menu offers, by title. Screens of parts that come into the build
-        /// later (003's search, filter, e-mail, formatting and grid windows; 010, 015, 028) join
+        /// later (010, 015, 028) join
         /// here as one line each, and their project is referenced by Focus.Company.UI.
         /// </summary>
         private static readonly List<KeyValuePair<string, Func<FrameworkElement>>> m_lstScreens = new List<KeyValuePair<string, Func<FrameworkElement>>>
@@ -26,7 +26,10 @@ namespace Focus.Company.UI
             // the server's database path; the other company windows open from the login window
             new KeyValuePair<string, Func<FrameworkElement>>("Company Details", () => new wndNewCompany(2)),
             new KeyValuePair<string, Func<FrameworkElement>>("Database Path", () => new wndDbPath(string.Empty)),
+            new KeyValuePair<string, Func<FrameworkElement>>("POS Login", () => new wndPOSLogin(RecentCompanies())),
+            new KeyValuePair<string, Func<FrameworkElement>>("Company Closing", () => new wndCompanyClosing()),
             new KeyValuePair<string, Func<FrameworkElement>>("Company List", () => new Window1()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Download Patch", () => new wndVersionConfirmation("Download the latest patch of the program?")),
             new KeyValuePair<string, Func<FrameworkElement>>("EOD Status", () => new wndCheckEODStatus(new Focus.Company.DataStructs.ErrorDetails[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Migration: Duplicate Abbreviations", () => new wndDuplicateAbbr(MigWindowType.DuplicateAbbr, new List<Focus.Masters.DataStructs.MigrationCompanyList>())),
             new KeyValuePair<string, Func<FrameworkElement>>("Migration: Currency Count", () => new wndDuplicateAbbr(MigWindowType.CurrencyCount, new List<Focus.Masters.DataStructs.MigrationCompanyList>())),
@@ -37,6 +40,14 @@ namespace Focus.Company.UI
             // 003_FocusCommonUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
             new KeyValuePair<string, Func<FrameworkElement>>("Rearrange Formula", () => new Focus.Common.UI.wndRearrangeFormula()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Search", () => new Focus.Common.UI.wndSearch()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Field Search", () => new Focus.Common.UI.FSearchTreeItem()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Report Filter", () => new Focus.Common.UI.wndFilter()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Advanced Filter", () => new Focus.Common.UI.grdReportFilter()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Conditional Formatting", () => new Focus.Common.UI.wndFormatting()),
+            new KeyValuePair<string, Func<FrameworkElement>>("E-mail", () => new Focus.Common.UI.wndEmail()),
+            new KeyValuePair<string, Func<FrameworkElement>>("User List", () => new Focus.Common.UI.grdUserListControl()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Column Properties", () => new Focus.Common.UI.grdCustomize()),
             // 028_FocusTransactionsUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cancel Cheque", () => new Focus.Transactions.UI.wndCancelCheque()),
             new KeyValuePair<string, Func<FrameworkElement>>("Document History", () => new Focus.Transactions.UI.wndDocumentHistory()),
@@ -81,6 +92,15 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Budget Plans", () => new Focus.CoreTransaction.UI.wndBudgetSearch()),
         };
 
+        /// <summary>
+        /// The recent companies of this machine, as the login window read them.
+        /// </summary>
+        private static List<Focus.Company.DataStructs.RecentCompanyList> RecentCompanies()
+        {
+            Focus.Company.DataStructs.RecentCompanyWrapper objWrapper = Application.Current.Properties["RecentCompanyWrapper"] as Focus.Company.DataStructs.RecentCompanyWrapper;
+            return objWrapper != null && objWrapper.RecentCompanyList != null ? objWrapper.RecentCompanyList : new List<Focus.Company.DataStructs.RecentCompanyList>();
+        }
+
         public wndMain()
         {
             InitializeComponent();
@@ -105,8 +125,9 @@ namespace Focus.Company.UI
             Window objWindow = objScreen as Window;
             if (objWindow != null)
             {
+                // As a dialog: the popups end by setting their DialogResult.
                 objWindow.Owner = this;
-                objWindow.Show();
+                objWindow.ShowDialog();
                 return;
             }
 
