@@ -9,9 +9,10 @@ fi
 dotnet build Focus.sln -v q -nologo -clp:ErrorsOnly
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 set +e
-MONO_IOMAP=all mono "$runner" tests/bin/Debug/net48/Focus.Tests.dll -noshadow | tee /tmp/focus-tests.log
+log=$(mktemp)
+MONO_IOMAP=all mono "$runner" tests/bin/Debug/net48/Focus.Tests.dll -noshadow | tee "$log"
 rc=${PIPESTATUS[0]}
 set -e
 awk '/Total: /{for(i=1;i<=NF;i++){gsub(",","",$(i+1)); if($i=="Total:")t=$(i+1); if($i=="Failed:")f=$(i+1); if($i=="Errors:")e=$(i+1); if($i=="Skipped:")s=$(i+1)}}
-     END{printf "%d passed, %d failed\n", t-f-s, f+e}' /tmp/focus-tests.log
+     END{printf "%d passed, %d failed\n", t-f-s, f+e}' "$log"
 exit $rc

@@ -8,6 +8,14 @@ namespace Focus.Tests.Security
 {
     public class LoginTests
     {
+        static LoginTests()
+        {
+            // Under Mono a WCF host or HttpUtility in another test can swap in the web configuration,
+            // which lacks the tests' RedisServer; Users' session store must not abort for the missing server.
+            if (System.Configuration.ConfigurationManager.AppSettings["RedisServer"] == null)
+                System.Configuration.ConfigurationManager.AppSettings["RedisServer"] = "127.0.0.1:6379,abortConnect=false,connectTimeout=5000";
+        }
+
         [Fact]
         public void DomainLoginWithoutDomainOrMachineIsRefusedBeforeTheDatabase()
         {
