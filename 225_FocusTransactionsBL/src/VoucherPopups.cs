@@ -32,11 +32,6 @@ namespace Focus.Transactions.BL
         /// <summary>Bills are loaded with their BillBaseInfo when set.</summary>
         public bool m_bBillBaseInfo;
 
-        private static string Year(int iCompId)
-        {
-            return FConvert.GetYearId(iCompId).ToString();
-        }
-
         #region Preferences, masters and currencies
 
         /// <summary>
@@ -132,9 +127,9 @@ namespace Focus.Transactions.BL
                 objDb = DatabaseWrapper.GetDatabase(iCompId);
             string y = iYearId.ToString();
             string strSql = "select R.iRef, R.iBodyId, R.iRefType, R.iDueDate, R.mAmount, R.mBaseAmount, H.sVoucherNo, H.iDate, H.iHeaderId, D.iCurrencyId, D.fExchangeRate, D.iFaTag," +
-                " P.mPending, P.mPendingBase from tCore_Refrn_" + y + " R join tCore_Data_" + y + " D on D.iBodyId = R.iBodyId join tCore_Header_" + y + " H on H.iHeaderId = D.iHeaderId" +
-                " join (select R2.iRef, sum(R2.mAmount) mPending, sum(R2.mBaseAmount) mPendingBase from tCore_Refrn_" + y + " R2 join tCore_Data_" + y + " D2 on D2.iBodyId = R2.iBodyId" +
-                " join tCore_Header_" + y + " H2 on H2.iHeaderId = D2.iHeaderId where R2.iCode = @p0 and H2.iHeaderId <> @p1 and H2.bSuspended = 0 and H2.bCancelled = 0 group by R2.iRef) P on P.iRef = R.iRef" +
+                " P.mPending, P.mPendingBase from tCore_Refrn" + y + " R join tCore_Data" + y + " D on D.iBodyId = R.iBodyId join tCore_Header" + y + " H on H.iHeaderId = D.iHeaderId" +
+                " join (select R2.iRef, sum(R2.mAmount) mPending, sum(R2.mBaseAmount) mPendingBase from tCore_Refrn" + y + " R2 join tCore_Data" + y + " D2 on D2.iBodyId = R2.iBodyId" +
+                " join tCore_Header" + y + " H2 on H2.iHeaderId = D2.iHeaderId where R2.iCode = @p0 and H2.iHeaderId <> @p1 and H2.bSuspended = 0 and H2.bCancelled = 0 group by R2.iRef) P on P.iRef = R.iRef" +
                 " where R.iCode = @p0 and R.iRefType <= 1 and P.mPending <> 0 and H.iHeaderId <> @p1 and H.bSuspended = 0 and H.bCancelled = 0" +
                 " and (@p2 = 0 or H.iDate <= @p2) and (@p3 = 0 or D.iCurrencyId = @p3) and (@p4 = 0 or R.iRef = @p4) and (@p5 = 0 or R.iBodyId = @p5)" +
                 " order by R.iDueDate, H.iDate, R.iRef";
@@ -184,14 +179,14 @@ namespace Focus.Transactions.BL
         {
             if (arrRef == null || arrRef.Length == 0)
                 return new AdjustedVouchers[0];
-            string y = Year(iCompId);
+            string y = FConvert.GetSuffix(iCompId);
             object[] arrValues = new object[arrRef.Length + 1];
             arrValues[0] = iHeaderId;
             for (int i = 0; i < arrRef.Length; i++)
                 arrValues[i + 1] = arrRef[i];
             string strIn = string.Join(", ", Enumerable.Range(1, arrRef.Length).Select(i => "@p" + i));
             DataTable dt = Table(DatabaseWrapper.GetDatabase(iCompId), null, "select R.iRef, H.iHeaderId, H.sVoucherNo, sum(R.mAmount) mAmount, sum(R.mBaseAmount) mBaseAmount, sum(isnull(R.mExchangeDiff, 0)) mExchangeDiff" +
-                " from tCore_Refrn_" + y + " R join tCore_Data_" + y + " D on D.iBodyId = R.iBodyId join tCore_Header_" + y + " H on H.iHeaderId = D.iHeaderId" +
+                " from tCore_Refrn" + y + " R join tCore_Data" + y + " D on D.iBodyId = R.iBodyId join tCore_Header" + y + " H on H.iHeaderId = D.iHeaderId" +
                 " where R.iRefType = 2 and H.iHeaderId <> @p0 and H.bCancelled = 0 and R.iRef in (" + strIn + ") group by R.iRef, H.iHeaderId, H.sVoucherNo", arrValues);
             return dt.Rows.Cast<DataRow>().Select(dr => new AdjustedVouchers
             {
@@ -210,9 +205,9 @@ namespace Focus.Transactions.BL
         /// </summary>
         public int CheckMinimumInstallments(int iBodyId, int iCompanyId)
         {
-            string y = Year(iCompanyId);
-            return ToInt(Scalar(DatabaseWrapper.GetDatabase(iCompanyId), null, "select count(distinct R.iRef) from tCore_Refrn_" + y + " R where R.iBodyId = @p0 and R.iRefType = 0" +
-                " and exists (select 1 from tCore_Refrn_" + y + " A where A.iRef = R.iRef and A.iRefType = 2)", iBodyId));
+            string y = FConvert.GetSuffix(iCompanyId);
+            return ToInt(Scalar(DatabaseWrapper.GetDatabase(iCompanyId), null, "select count(distinct R.iRef) from tCore_Refrn" + y + " R where R.iBodyId = @p0 and R.iRefType = 0" +
+                " and exists (select 1 from tCore_Refrn" + y + " A where A.iRef = R.iRef and A.iRefType = 2)", iBodyId));
         }
 
         #endregion
@@ -226,10 +221,10 @@ namespace Focus.Transactions.BL
         /// </summary>
         public ReservedDetails[] GetReservedStock(int iHeaderId, int iCompId)
         {
-            string y = Year(iCompId);
+            string y = FConvert.GetSuffix(iCompId);
             DataTable dt = Table(DatabaseWrapper.GetDatabase(iCompId), null, "select R.iTransactionId, R.iReqTransactionId, R.iProductId, R.iInvTag, H.sVoucherNo," +
                 " sum(case when R.bReserveOrRelease = 0 then R.fQuantity else 0 end) fReserved, sum(case when R.bReserveOrRelease = 0 then R.fQuantity else -R.fQuantity end) fLeft" +
-                " from tCore_ReservedStock_" + y + " R join tCore_Data_" + y + " D on D.iTransactionId = R.iTransactionId join tCore_Header_" + y + " H on H.iHeaderId = D.iHeaderId" +
+                " from tCore_ReservedStock" + y + " R join tCore_Data" + y + " D on D.iTransactionId = R.iTransactionId join tCore_Header" + y + " H on H.iHeaderId = D.iHeaderId" +
                 " where D.iHeaderId = @p0 group by R.iTransactionId, R.iReqTransactionId, R.iProductId, R.iInvTag, H.sVoucherNo", iHeaderId);
             return dt.Rows.Cast<DataRow>().Select(dr => new ReservedDetails
             {
@@ -260,7 +255,7 @@ namespace Focus.Transactions.BL
                 System.Data.Common.DbTransaction objTran = objCon.BeginTransaction();
                 try
                 {
-                    Execute(objDb, objTran, "delete from tCore_ReservedStock_" + Year(iCompId) + " where iTransactionId in (" + strIn + ")", arrTransactionId.Cast<object>().ToArray());
+                    Execute(objDb, objTran, "delete from tCore_ReservedStock" + FConvert.GetSuffix(iCompId) + " where iTransactionId in (" + strIn + ")", arrTransactionId.Cast<object>().ToArray());
                     objTran.Commit();
                     return true;
                 }
