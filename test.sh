@@ -10,7 +10,9 @@ dotnet build Focus.sln -v q -nologo -clp:ErrorsOnly
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 set +e
 log=$(mktemp)
-MONO_IOMAP=all mono "$runner" tests/bin/Debug/net48/Focus.Tests.dll -noshadow | tee "$log"
+# One test class at a time: Mono loads configuration sections without a lock, so two classes
+# reading one (the serializers, WCF) at once can fail each other.
+MONO_IOMAP=all mono "$runner" tests/bin/Debug/net48/Focus.Tests.dll -noshadow -parallel none | tee "$log"
 rc=${PIPESTATUS[0]}
 set -e
 awk '/Total: /{for(i=1;i<=NF;i++){gsub(",","",$(i+1)); if($i=="Total:")t=$(i+1); if($i=="Failed:")f=$(i+1); if($i=="Errors:")e=$(i+1); if($i=="Skipped:")s=$(i+1)}}
