@@ -4,6 +4,7 @@ using System.Text;
 using Focus.TranSettings.DataStructs;
 using Focus.Common.DataStructs;
 using Focus.Masters.DataStructs;
+using ExternalModules = Focus.TranSettings.DataStructs.ExternalModules;
 
 namespace Focus.Transactions.DataStructs
 {

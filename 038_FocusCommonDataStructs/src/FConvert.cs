@@ -34,6 +34,14 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// The date as the database stores it (Date.DateToInt: year, month and day in one int).
+        /// </summary>
+        public static int DateToInt(this DateTime dtDate)
+        {
+            return Date.DateToInt(dtDate);
+        }
+
+        /// <summary>
         /// The number that follows a document, batch or serial number: the digits at its end are
         /// counted on by one, keeping their width ("B009" gives "B010", "B99" gives "B100"); a
         /// number without digits at its end (or none) gets "1" appended. A number whose digits do not fit an

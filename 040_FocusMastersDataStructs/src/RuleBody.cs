@@ -14,5 +14,17 @@ namespace Focus.Masters.DataStructs
 
         [DataMember]
         public RuleCondition[] RuleCondition { get; set; }
+
+
+        [DataMember]
+        public string AlertMessage { get; set; }
+
+        [DataMember]
+        public string GeneralMessage { get; set; }
+
+        [DataMember]
+        public byte MessageType { get; set; }
+
+
     }
 }

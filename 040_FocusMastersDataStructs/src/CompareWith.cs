@@ -1,0 +1,14 @@
+namespace Focus.Masters.DataStructs
+{
+    /// <summary>
+    /// What a rule condition or formatting value is compared with (iCompareWith, iValueType).
+    /// The rules' screens store Focus.Common.DataStructs.CompareWith's numbers in the same
+    /// columns, so this enum keeps them.
+    /// </summary>
+    public enum CompareWith
+    {
+        Value = Focus.Common.DataStructs.CompareWith.Value,
+        Formula = Focus.Common.DataStructs.CompareWith.Formula,
+        Field = Focus.Common.DataStructs.CompareWith.Field
+    }
+}
