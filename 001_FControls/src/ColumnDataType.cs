@@ -24,6 +24,8 @@ namespace FControls
 		NumericType = Numeric,
 		BooleanType = Boolean,
 		DecimalType = Decimal,
-		BooleanData = Boolean
+		BooleanData = Boolean,
+		Int = Integer,
+		Int32 = Integer
 	}
 }

@@ -23,7 +23,14 @@ namespace FControls
             TimePicker,
             CheckBox,
             FComboBox,
-            TreeComboBox
+            TreeComboBox,
+            // the names other screens give the same inputs
+            Option = OptionControl,
+            Textbox = TextBox,
+            Checkbox = CheckBox,
+            DateD = DatePicker,
+            TimeTime = TimePicker,
+            Combo = ComboBox
         }
 
         public class DatePickerDet

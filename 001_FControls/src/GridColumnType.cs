@@ -31,6 +31,7 @@ namespace FControls
 		Integer = FTextBox,
 		Option = OptionControl,
 		Check = CheckBox,
-		OptionList = OptionControl
+		OptionList = OptionControl,
+		NormalText = TextBox
 	}
 }

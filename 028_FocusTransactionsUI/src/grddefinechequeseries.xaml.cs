@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using Focus.Common.DataStructs;
 using Focus.Masters.DataStructs;
 using Focus.TranSettings.DataStructs;
+using WelneTor;
 using System.Data.SqlTypes;
 
 namespace Focus.Transactions.UI

@@ -226,8 +226,8 @@ namespace Focus.Transactions.UI
 
                     // Unlike the edit dialog, every tag with a positive master type is checked
                     // here, not just those above 2.
-                    var FromFields = FromFieldmaster.Where(p => ((p.iFieldId & (int)Focus.Common.DataStructs.TagOptions.DisplayInTransaction) > 0 || (p.iFieldId & (int)Focus.Common.DataStructs.TagOptions.DisplayInReport) > 0) && p.iMasterTypeId > 0).ToArray();
-                    var ToFields = ToFieldmaster.Where(p => ((p.iFieldId & (int)Focus.Common.DataStructs.TagOptions.DisplayInTransaction) > 0 || (p.iFieldId & (int)Focus.Common.DataStructs.TagOptions.DisplayInReport) > 0) && p.iMasterTypeId > 0).ToArray();
+                    var FromFields = FromFieldmaster.Where(p => ((p.iFieldId & (int)global::Focus.Common.DataStructs.TagOptions.DisplayInTransaction) > 0 || (p.iFieldId & (int)global::Focus.Common.DataStructs.TagOptions.DisplayInReport) > 0) && p.iMasterTypeId > 0).ToArray();
+                    var ToFields = ToFieldmaster.Where(p => ((p.iFieldId & (int)global::Focus.Common.DataStructs.TagOptions.DisplayInTransaction) > 0 || (p.iFieldId & (int)global::Focus.Common.DataStructs.TagOptions.DisplayInReport) > 0) && p.iMasterTypeId > 0).ToArray();
                     
                     for (i1 = 0; i1 < FromFields.Length; i1++)
                     {

@@ -391,13 +391,21 @@ namespace Focus.Common.DataStructs
         /// </summary>
         public static string GetValidName(string sName)
         {
+            return GetValidName(sName, '_');
+        }
+
+        /// <summary>
+        /// The name with every character that is not a letter or a digit replaced by cReplace.
+        /// </summary>
+        public static string GetValidName(string sName, char cReplace)
+        {
             if (string.IsNullOrEmpty(sName))
                 return string.Empty;
             char[] arrName = sName.ToCharArray();
             for (int i = 0; i < arrName.Length; i++)
             {
                 if (!char.IsLetterOrDigit(arrName[i]))
-                    arrName[i] = '_';
+                    arrName[i] = cReplace;
             }
             return new string(arrName);
         }

@@ -119,6 +119,12 @@ namespace Focus.Common.DataStructs
         Bool,
         Grid,
         Attachment,
-        Photo
+        Photo,
+        AlphaNumeric,
+        Checkbox,
+        LookUp,
+        VoucherTypeBasedOn,
+        Quantity,
+        Index
     }
 }

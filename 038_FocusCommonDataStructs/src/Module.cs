@@ -2,6 +2,8 @@ namespace Focus.Common.DataStructs
 {
     public enum Module
     {
-        BankFeedImports
+        BankFeedImports,
+        Voucher,
+        Transactions
     }
 }

@@ -57,6 +57,8 @@ namespace Focus.Common.DataStructs
         AccountsPopup,
         InventoryMultiple,
         LookUp,
-        Tag
+        Tag,
+        radioMasterList,
+        MasterOption
     }
 }

@@ -7,6 +7,7 @@ namespace Focus.Common.DataStructs
     public enum SynchronizationMethods
     {
         GetImpSchedule,
-        UpdateClosing
+        UpdateClosing,
+        GetScheduleDetails
     }
 }

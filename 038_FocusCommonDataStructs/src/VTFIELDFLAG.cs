@@ -32,6 +32,10 @@ namespace Focus.Common.DataStructs
         HEADER_IN_BODY = 0x00010000,
         VALUE_IN_BODY = 0x00020000,
         VALUE_IN_HEADER = 0x00040000,
-        ARAP_BEHAVIOUR_MASTER = 0x00080000
+        ARAP_BEHAVIOUR_MASTER = 0x00080000,
+        // the flags of a body (document row) field and of a reference-document field: no source
+        // gives them; two bits below the ones above
+        DOCROWFLAG = 0x00004000,
+        REFDOCFLAG = 0x00008000
     }
 }

@@ -5,6 +5,8 @@ namespace Focus.Common.DataStructs
     /// </summary>
     public enum VoucherType
     {
-        STOCKTRANSFEROUT
+        STOCKTRANSFEROUT,
+        // receipts, as VoucherTypes numbers them
+        Receipt = VoucherTypes.Receipt
     }
 }

@@ -21,7 +21,10 @@ namespace FControls
             Integer,
             Decimal,
             /// <summary>A number box: takes a number with up to DecimalPrecision decimals, as Decimal does.</summary>
-            NumBox
+            NumBox,
+            // the names other screens give the same kinds: any text; digits only
+            NORMAL = Normal,
+            NUMONLY = Integer
         }
 
         public enum FCharCasing

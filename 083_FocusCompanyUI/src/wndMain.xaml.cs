@@ -83,6 +83,11 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Current Rates (Excel import/export)", () => new Focus.Transactions.UI.wndCurrentRate()),
             new KeyValuePair<string, Func<FrameworkElement>>("Hold / Unhold Stock", () => new Focus.Transactions.UI.VoucherPopups.wndHoldUnholdStock()),
             new KeyValuePair<string, Func<FrameworkElement>>("Stock Allocation", () => new Focus.Transactions.UI.VoucherPopups.wndStockAllocation(new[] { new Focus.Transactions.DataStructs.StockAllocation() { CurrentRow = true } }, 0)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Cheque Series (grid)", () => new Focus.Transactions.UI.grdDefineChequeSeries()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Unadjusted Cheque (new)", () => new Focus.Transactions.UI.wndUnadjustChequeNew()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Batch Extra Fields", () => new Focus.Transactions.UI.wndBatchExtra()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Document Advanced Filter", () => new Focus.Transactions.UI.wndDocAdvanceFilter()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Release Reservation", () => new Focus.Transactions.UI.VoucherPopups.wndReservationDelete()),
             // 010_FocusCoreTransactionUI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),
             new KeyValuePair<string, Func<FrameworkElement>>("Day In", () => new Focus.CoreTransaction.UI.wndDayIn()),

@@ -49,7 +49,7 @@ namespace Focus.Transactions.UI.VoucherPopups
                                                  MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                 {
                     Output objOutput = new Output();
-                    objOutput = Connection.CallServeRequest(ServiceType.Transactions, TransMethods.DeleteReservationDate, dtStartDate.Date);
+                    objOutput = Connection.CallServeRequest(ServiceType.Transaction, TransMethods.DeleteReservationDate, dtStartDate.Date);
                     // Status is read as a number where anything above zero means failure. A Status
                     // that does not convert to Int16 throws and is shown by the catch below.
                     if (Convert.ToInt16(objOutput.Status) > 0)

@@ -1,0 +1,13 @@
+namespace Focus.Common.DataStructs
+{
+    /// <summary>
+    /// The methods of the scheduler service (ServiceType.Scheduler), the first parameter of its
+    /// requests: register a task (module, id, assembly, method, parameters, schedule, company,
+    /// first run) or deactivate it (module, id, company).
+    /// </summary>
+    public enum SchedulerMethods
+    {
+        RegisterTaskSchedule,
+        DeActivateTaskSchedule
+    }
+}
