@@ -10,9 +10,7 @@ using Focus.Common.BL;
 using Focus.Common.DataStructs;
 using Focus.DatabaseFactory;
 using System.ServiceModel;
-using Focus.Masters.DataStructs.Resx;
 using Focus.TranSettings.BL;
-using Focus.Printing;
 
 namespace Focus.Masters.BL
 {

@@ -12,7 +12,6 @@ using Focus.Masters.DataStructs;
 using Focus.TranSettings;
 using Focus.TranSettings.BL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using Focus.Transactions.BL;
 using System.Linq;
 using Focus.Common.BL;
 using Focus.Common;

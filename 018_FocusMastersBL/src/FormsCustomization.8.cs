@@ -7,7 +7,6 @@ using Focus.Common.DataStructs;
 using Focus.Masters.DataStructs;
 using Focus.TranSettings.BL;
 using Focus.TranSettings.DataStructs;
-using Focus.Transactions.BL;
 using Focus.Transactions.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.CoreMasters.DataStructs;
@@ -19,7 +18,6 @@ namespace Focus.Masters.BL
     {
         #region Variable Declaration
 
-        private FormDetail[] arrAllFormDetails;
         #endregion
 
         #region Form Views

@@ -15,7 +15,6 @@ namespace Focus.Masters.BL
     using Focus.Common.DataStructs;
     using Microsoft.Practices.EnterpriseLibrary.Data;
 
-    using Focus.Transactions.BL;
     using FocusTransactions = Focus.Transactions;
     using FocusTransSettings = Focus.TranSettings;
     using Focus.DatabaseFactory;

@@ -9,7 +9,6 @@ using System.Xml.Serialization;
 using System.Reflection;
 using Focus.Common.DataStructs;
 using Focus.CoreMasters.DataStructs;
-using Focus.Transactions.BL;
 using Focus.Transactions.DataStructs;
 using Focus.Masters.DataStructs;
 

@@ -15,7 +15,6 @@ using Focus.DatabaseFactory;
 using Focus.CoreTransaction.DataStructs;
 
 using Focus.CoreMasters.DataStructs;
-using Focus.Transactions.BL;
 
 namespace Focus.Masters.BL
 {

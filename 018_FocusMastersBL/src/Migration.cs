@@ -6,7 +6,6 @@ using Focus.Masters.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;
 using Focus.Transactions.DataStructs;
-using Focus.Transactions.BL;
 using Focus.DatabaseFactory;
 using System.Reflection;
 using System.Text.RegularExpressions;

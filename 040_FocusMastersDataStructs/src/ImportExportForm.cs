@@ -1,0 +1,17 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+using Focus.Common.DataStructs;
+
+namespace Focus.Masters.DataStructs
+{
+    [Serializable, DataContract]
+    public class ImportExportForm
+    {
+        [DataMember]
+        public FormDetail[] Forms { get; set; }
+
+        [DataMember]
+        public FormViewDetails[] Views { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+using Focus.Common.DataStructs;
+
+namespace Focus.Masters.DataStructs
+{
+    [Serializable, DataContract]
+    public class UserProfileProperties
+    {
+    }
+}
