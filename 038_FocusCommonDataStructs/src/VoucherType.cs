@@ -10,7 +10,8 @@ namespace Focus.Common.DataStructs
         Sales = VTTYPE.SALES,
         Purchase = VTTYPE.PURCHASE,
         SalesReturn = VTTYPE.SALES_RETURN,
-        Receipt = VTTYPE.RECEIPT,
-        ManualJournal = VTTYPE.JOURNAL
+        ManualJournal = VTTYPE.JOURNAL,
+        // receipts, as VoucherTypes numbers them
+        Receipt = VoucherTypes.Receipt
     }
 }
