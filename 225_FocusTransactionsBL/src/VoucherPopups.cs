@@ -125,7 +125,7 @@ namespace Focus.Transactions.BL
         {
             if (objDb == null)
                 objDb = DatabaseWrapper.GetDatabase(iCompId);
-            string y = iYearId.ToString();
+            string y = "_" + iYearId;
             string strSql = "select R.iRef, R.iBodyId, R.iRefType, R.iDueDate, R.mAmount, R.mBaseAmount, H.sVoucherNo, H.iDate, H.iHeaderId, D.iCurrencyId, D.fExchangeRate, D.iFaTag," +
                 " P.mPending, P.mPendingBase from tCore_Refrn" + y + " R join tCore_Data" + y + " D on D.iBodyId = R.iBodyId join tCore_Header" + y + " H on H.iHeaderId = D.iHeaderId" +
                 " join (select R2.iRef, sum(R2.mAmount) mPending, sum(R2.mBaseAmount) mPendingBase from tCore_Refrn" + y + " R2 join tCore_Data" + y + " D2 on D2.iBodyId = R2.iBodyId" +
