@@ -9,7 +9,6 @@ using Focus.Masters.DataStructs;
 using Focus.Common;
 using Focus.Common.DataStructs;
 using Focus.RD.DataStructs;
-using Focus.Transactions.BL;
 using Focus.Common.BL;
 
 namespace Focus.Masters.BL

@@ -5,8 +5,6 @@ namespace Focus.Masters.BL
     using System.Data.Common;
     using Common.BL;
     using Common.DataStructs;
-    using RD.BL;
-    using Transactions.BL;
     using Focus.Masters.DataStructs;
     using Focus.DatabaseFactory;
 

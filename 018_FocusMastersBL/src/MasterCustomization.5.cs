@@ -8,11 +8,9 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.Common.DataStructs;
 using Focus.Masters.DataStructs;
 using System.Data.SqlClient;
-using Focus.Transactions.BL;
 using Focus.Common.BL;
 using Focus.DatabaseFactory;
 using Focus.CoreMasters.DataStructs;
-using Focus.Printing;
 
 using Focus.Transactions.DataStructs;
 using Focus.CoreTransaction.DataStructs;
@@ -28,7 +26,7 @@ namespace Focus.Masters.BL
         /// The first date is the later of the company accounting date and whichever is earlier of
         /// the account's creation date and its first qualifying voucher date.
         /// </summary>
-        private int GetNoOfMonths(Int32 iCompanyId, int AccountId, int Firstvouchertype, int Secvouchertype)
+        private int GetNoOfMonths(Int32 iCompanyId, int AccountId, int Firstvouchertype, int Secvouchertype = 0)
         {
             if (m_db == null)
             {

@@ -7,7 +7,6 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.Masters.DataStructs;
 using Focus.Common.BL;
 using Focus.Common.DataStructs;
-using Focus.Transactions.BL;
 using Focus.Pronghorn.BL;
 
 namespace Focus.Masters.BL

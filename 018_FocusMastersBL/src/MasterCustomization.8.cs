@@ -578,7 +578,7 @@ namespace Focus.Masters.BL
                         objRuleCond.OperatorId = Convert.ToInt32(dr["iOperatorId"]);
                         // The stored integers are cast straight to the enums, so an unknown value
                         // passes through unchecked.
-                        objRuleCond.CompareWith = (CompareWith)Convert.ToInt32(dr["iCompareWith"]);
+                        objRuleCond.CompareWith = (Masters.DataStructs.CompareWith)Convert.ToInt32(dr["iCompareWith"]);
                         objRuleCond.LinkID = Convert.ToInt32(dr["iLinkId"]);
                         objRuleCond.Value = dr["sValue"].ToString();
                         objRuleCond.CompareFieldName = dr["sMandatoryFld"].ToString();

@@ -11,8 +11,6 @@ using Focus.DatabaseFactory;
 using Focus.Common.DataStructs;
 using Focus.Common.BL;
 using System.Data.SqlClient;
-using Focus.Printing;
-using Focus.Printing.DataStructs;
 using Focus.RD.DataStructs;
 using System.Data.Common;
 

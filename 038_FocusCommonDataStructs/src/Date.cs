@@ -127,7 +127,8 @@ namespace Focus.Common.DataStructs
             return new Date(DateToInt(dtDate), CalendarType.Gregorian);
         }
 
-        public static explicit operator int(Date dtDate)
+        // implicit: 018's info panels pass a Date where the stored int is taken
+        public static implicit operator int(Date dtDate)
         {
             return dtDate.m_iValue;
         }

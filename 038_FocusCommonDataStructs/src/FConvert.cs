@@ -362,6 +362,15 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// An amount held as double, to two places (halves away from zero), as the info panels
+        /// show it.
+        /// </summary>
+        public static double RoundOff(double dValue)
+        {
+            return Math.Round(dValue, 2, MidpointRounding.AwayFromZero);
+        }
+
+        /// <summary>
         /// RoundOff for amounts held as double.
         /// </summary>
         public static double RoundOff(double dValue, double dRoundOffTo, RoundingType eRoundingType)

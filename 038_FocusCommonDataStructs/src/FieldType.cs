@@ -9,6 +9,8 @@ namespace Focus.Common.DataStructs
         Bool,
         String,
         DateTime,
-        ListBox
+        ListBox,
+        // a field's auto-increment behaviour, as FieldBehaviour.Increment (018) numbers it
+        Increment = 1
     }
 }

@@ -125,6 +125,7 @@ namespace Focus.Common.DataStructs
         LookUp,
         VoucherTypeBasedOn,
         Quantity,
-        Index
+        Index,
+        Hyperlink
     }
 }

@@ -60,5 +60,9 @@ namespace Focus.Masters.DataStructs
         [DataMember]
         public InfoPanelFields[] FieldsColumns { get; set; }
 
+    
+
+        [DataMember]
+        public VariableDtls[] VariableColumns { get; set; }
     }
 }

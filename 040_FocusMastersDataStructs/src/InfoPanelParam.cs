@@ -43,5 +43,9 @@ namespace Focus.Masters.DataStructs
         [DataMember]
         public int TagId { get; set; }
 
+    
+
+        [DataMember]
+        public VariableDtls[] VariableColumns { get; set; }
     }
 }

@@ -26,5 +26,12 @@ namespace Focus.Masters.DataStructs
         public byte MessageType { get; set; }
 
 
+    
+
+        [DataMember]
+        public RuleAlertBody[] RuleAlertBody { get; set; }
+
+        [DataMember]
+        public RuleFormatting[] RuleFormatting { get; set; }
     }
 }

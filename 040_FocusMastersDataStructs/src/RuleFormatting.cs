@@ -9,7 +9,7 @@ namespace Focus.Masters.DataStructs
     public class RuleFormatting
     {
         [DataMember]
-        public byte Alignment { get; set; }
+        public int Alignment { get; set; }
 
         [DataMember]
         public string BackColor { get; set; }
@@ -21,7 +21,7 @@ namespace Focus.Masters.DataStructs
         public string Caption { get; set; }
 
         [DataMember]
-        public byte CharacterCasing { get; set; }
+        public int CharacterCasing { get; set; }
 
         [DataMember]
         public int DataTypeId { get; set; }
@@ -61,5 +61,18 @@ namespace Focus.Masters.DataStructs
 
         [DataMember]
         public string Value { get; set; }
+    
+
+        [DataMember]
+        public CompareWith ValueType { get; set; }
+
+        [DataMember]
+        public int OldLinkID { get; set; }
+
+        [DataMember]
+        public int OldFieldId { get; set; }
+
+        [DataMember]
+        public int RuleCondtionId { get; set; }
     }
 }

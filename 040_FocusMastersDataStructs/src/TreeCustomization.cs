@@ -25,5 +25,12 @@ namespace Focus.Masters.DataStructs
 
         [DataMember]
         public int Width { get; set; }
+    
+
+        [DataMember]
+        public int iFieldId { get; set; }
+
+        [DataMember]
+        public bool IsChecked { get; set; }
     }
 }
