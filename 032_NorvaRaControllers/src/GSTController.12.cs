@@ -6,12 +6,10 @@ using System.Web.Mvc;
 using System.Data;
 using System.Security.Cryptography;
 using System.Web.SessionState;
-using DotNet.Highcharts.Helpers;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using Focus.Common.DataStructs;
 using FControls;             // Namespace for FControls
-using DradeVel.Filters;
 using Newtonsoft.Json;
 
 using DradeVel.UI;

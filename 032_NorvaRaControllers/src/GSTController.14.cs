@@ -1,7 +1,6 @@
 using Focus.Common.DataStructs;
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using JSONSchemaReader;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -12,11 +11,8 @@ using System.Web.Mvc;
 using System.Web.Security;
 using DradeVel.UI;
 using NorvaRa.Models;
-using NorvaRa.Models.DynamicPDF;
 using DocumentFormat.OpenXml.Spreadsheet;
 using DradeVel;
-using DradeVel.Models;
-using NorvaRa.Models.DynamicExcel;
 using System.Web.Hosting;
 using PagedList;
 
@@ -49,7 +45,7 @@ namespace NorvaRa.Controllers
                 // Matched by display name, not id. Businesstype[0] is read later without a count
                 // check, so a name that is not offered for this voucher type ends up in the catch
                 // block.
-                List<FControls.IDName> Businesstype = (from x in lst
+                List<IDName> Businesstype = (from x in lst
                                                        where x.Name == sBusinessText
                                                        select x).ToList();
                 string sMasterStorage = VoucherValues[3];
@@ -62,7 +58,7 @@ namespace NorvaRa.Controllers
                 bool bCall = false;
                 // Both this list and the Purchase list below hold voucher types whose base type is
                 // one of the listed codes.
-                List<FControls.IDName> ForPurchasegetData = objBLGen.GetVTypesByBaseVType("768,1280,2304,2560,7936,8192", ref strError, CompId);
+                List<IDName> ForPurchasegetData = objBLGen.GetVTypesByBaseVType("768,1280,2304,2560,7936,8192", ref strError, CompId);
                 if (ForPurchasegetData != null)
                 {
                     // GSTIN validation is enabled for these voucher types only when exactly one of
@@ -110,29 +106,29 @@ namespace NorvaRa.Controllers
                 // When this count is 1, the block below that fills sectionslist and the
                 // Customervendor/Voucher flags is skipped.
                 int iSectionsCount = objBLPreferences.GetSectionsCount(CompId, Convert.ToInt32(iVouchertype), Convert.ToString(sBusinessText), ref strError);
-                List<FControls.IDName> SaleVoucher = objBLGen.GetVTypesByBaseVType("3328,6144,6912,5632,1792,7424,2048", ref strError, CompId);
+                List<IDName> SaleVoucher = objBLGen.GetVTypesByBaseVType("3328,6144,6912,5632,1792,7424,2048", ref strError, CompId);
                 // strError is passed by ref and never cleared here. An error from an earlier call
                 // is therefore logged again after each later call.
                 if (!string.IsNullOrWhiteSpace(strError))
                 {
                     FConvert.LogFile("Focus8GSTWUI.log", DateTime.Now.ToString() + " [Controller] CreateColumnsForVoucherFieldsMappingFGrid : Sales - " + strError);
                 }
-                List<FControls.IDName> Purchase = objBLGen.GetVTypesByBaseVType("2560,1280,768,6400,2304,7936,8192", ref strError, CompId);
+                List<IDName> Purchase = objBLGen.GetVTypesByBaseVType("2560,1280,768,6400,2304,7936,8192", ref strError, CompId);
                 if (!string.IsNullOrWhiteSpace(strError))
                 {
                     FConvert.LogFile("Focus8GSTWUI.log", DateTime.Now.ToString() + " [Controller] CreateColumnsForVoucherFieldsMappingFGrid : Purchases - " + strError);
                 }
-                List<FControls.IDName> DNvouchers = objBLGen.GetVTypesByBaseVType("3840", ref strError, CompId);
+                List<IDName> DNvouchers = objBLGen.GetVTypesByBaseVType("3840", ref strError, CompId);
                 if (!string.IsNullOrWhiteSpace(strError))
                 {
                     FConvert.LogFile("Focus8GSTWUI.log", DateTime.Now.ToString() + " [Controller] CreateColumnsForVoucherFieldsMappingFGrid : Debit Notes - " + strError);
                 }
-                List<FControls.IDName> CNvouchers = objBLGen.GetVTypesByBaseVType("4096", ref strError, CompId);
+                List<IDName> CNvouchers = objBLGen.GetVTypesByBaseVType("4096", ref strError, CompId);
                 if (!string.IsNullOrWhiteSpace(strError))
                 {
                     FConvert.LogFile("Focus8GSTWUI.log", DateTime.Now.ToString() + " [Controller] CreateColumnsForVoucherFieldsMappingFGrid : Credit Notes - " + strError);
                 }
-                List<FControls.IDName> Receipts = objBLGen.GetVTypesByBaseVType("4608", ref strError, CompId);
+                List<IDName> Receipts = objBLGen.GetVTypesByBaseVType("4608", ref strError, CompId);
                 if (!string.IsNullOrWhiteSpace(strError))
                 {
                     FConvert.LogFile("Focus8WGSTWUI.log", DateTime.Now.ToString() + " [Controller] CreateColumnsForVoucherFieldsMappingFGrid : Receipts - " + strError);
@@ -297,7 +293,7 @@ namespace NorvaRa.Controllers
                     FConvert.LogFile("Focus8GSTWUI.log", DateTime.Now.ToString() + " [Controller] BindVoucherMappingFGrid : GetGSTFields - " + strError);
                 }
                 List<IDNameTag> FldsShppingatVoclevel = objPrefVMW.ShippingAtVoucherLevel(CompId);
-                List<FControls.IDName> PettyCash = objBLGen.GetVTypesByBaseVType("4864", ref strError, CompId);
+                List<IDName> PettyCash = objBLGen.GetVTypesByBaseVType("4864", ref strError, CompId);
                 // Shipping fields at voucher level are appended for every voucher type except
                 // petty cash. If the field list is null, Concat throws and the request ends in the
                 // catch block.

@@ -46,11 +46,11 @@ namespace NorvaRa.Controllers
         }
 
         [HttpGet]
-        public List<DradeVel.DataStructs.GSTR1Filter> GSTRFilterdata(int iCompId, DradeVel.DataStructs.GSTR1Filter objfilter)
+        public List<TelbeDex.GSTR1Filter> GSTRFilterdata(int iCompId, TelbeDex.GSTR1Filter objfilter)
         {
             try
             {
-                List<DradeVel.DataStructs.GSTR1Filter> lstGSTR1Filter = new List<DradeVel.DataStructs.GSTR1Filter>();
+                List<TelbeDex.GSTR1Filter> lstGSTR1Filter = new List<TelbeDex.GSTR1Filter>();
                 if (objfilter.TagVal > 0 || objfilter.Customer > 0 || objfilter.Product > 0 || !String.IsNullOrWhiteSpace(objfilter.BusinessType) || !String.IsNullOrWhiteSpace(objfilter.GSTIN) || !String.IsNullOrWhiteSpace(objfilter.HSNSACCode) || objfilter.VoucherType > 0 || objfilter.iTypeofPurchase > -1)
                     lstGSTR1Filter.Add(objfilter);
 

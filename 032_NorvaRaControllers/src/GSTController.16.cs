@@ -1,27 +1,18 @@
 using DotNet.Highcharts;
 using FControls;
 using Focus.Common.DataStructs;
-using Focus.Common.KeyValueInterface;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using DradeVel.IXVEBEX;
-using DradeVel.IXVEBEX.Interface;
-using Focus.GSTR1;
-using Focus.GSTSatus;
 using Focus.Masters.BL;
-using Focus.Masters.BL.Interface;
 using Focus.Masters.DataStructs;
 using Focus.TranSettings.BL;
-using Focus.TranSettings.BL.Interface;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.DataStructs;
-using IxlaBex.Authentication;
 using IxlaBex.GST.BL;
-using IxlaBex.GSTR3B;
 using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using ProductDataModel;
 using PagedList;
 using System;
 using System.Collections.Generic;
@@ -30,14 +21,11 @@ using System.Web;
 using System.Web.Mvc;
 using System.Data.SqlClient;
 using Focus.GSTN.API;
-using Focus.GSTN.API.Return_3B;
 using System.IO.Compression;
 using Newtonsoft.Json.Schema;
-using Focus.GSTN.API.Return_R1;
 using QRCoder;
 using Newtonsoft.Json.Converters;
 using BarcodeLib;
-using static FControls.FSelfieCapture;
 
 namespace NorvaRa.Controllers
 {

@@ -11,7 +11,6 @@ using ClosedXML.Excel;
 using System.IO.Compression;
 using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
-using DradeVel.HelpW;
 using DradeVel.UI;
 using DradeVel.BL;
 using DradeVel.IXVEBEX;
@@ -21,7 +20,6 @@ using Focus.Masters.BL;
 using Focus.TranSettings.DataStructs;
 using Focus.TranSettings.BL;
 using NorvaRa.Models;
-using DradeVel.API;
 using Newtonsoft.Json;
 using Focus.GSTN.API;
 

@@ -9,7 +9,6 @@ using DradeVel.BL;
 using DradeVel.UI;
 using Newtonsoft.Json;
 using DradeVel.DataStructs;
-using TelsaRix.Schema.Models.B2B;
 using System.IO;
 using Newtonsoft.Json.Linq;
 using DradeVel.Help;
@@ -17,20 +16,14 @@ using System.Web.SessionState;
 using System.Text;
 using System.Linq;
 using System.ComponentModel.Design;
-using TelsaRix.Schema.Models.RootSchemaObj;
 using System.Security.Cryptography.X509Certificates;
 using System.Runtime.CompilerServices;
-using TelsaRix.Schema.Models.GSTReturnSummary;
 using TelsaRix.Schema.Models.GSTR1;
 using System.Threading;
-using TelsaRix.Schema.Models.ITCSummary;
-using TelsaRix.Schema.Models.GSTR6;
 using System.Data.SqlTypes;
 using TelsaRix.Schema.Models.GSTR9;
 using TelsaRix.Schema.Models.GSTR3B;
 using TelsaRix.Schema.Models.GSTR4;
-using TelsaRix.Schema.Models.GSTR7;
-using TelsaRix.Schema.Models.GSTR8;
 using DocumentFormat.OpenXml.Wordprocessing;
 
 namespace NorvaRa.Controllers

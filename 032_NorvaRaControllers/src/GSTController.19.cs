@@ -4,7 +4,6 @@ namespace NorvaRa.Controllers
     using Focus.TranSettings.DataStructs;
     using DradeVel.DataStructs;
     using DradeVel.IXVEBEX;
-    using NorvaRa.Gstn3Changes;
     using NorvaRa.Models;
     using System;
     using System.Collections.Generic;
@@ -13,13 +12,7 @@ namespace NorvaRa.Controllers
     using System.Linq;
     using System.Web;
     using System.Web.Mvc;
-    using static DradeVel.DataStructs.GSTMasterSetupValidation;
     using Focus.GSTN.API;
-    using Focus.GSTN.BEX;
-    using static Focus.Masters.DataStructs.Masters;
-    using static DradeVel.DataStructs.GSTModule;
-    using static Focus.TranSettings.DataStructs.Transettings;
-    using NorvaRa.Services;
     using System.Security.Cryptography;
     public partial class GSTController : Controller
     {

@@ -2,18 +2,12 @@ using ClosedXML.Excel;
 using Focus.Common.DataStructs;
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using DradeVel.DataStructs.GSTR3B.Request;
-using DradeVel.DataStructs.GSTR3B.Response;
 using DradeVel.UI;
 using DradeVel.IXVEBEX;
 using Focus.GSTN.API;
 using Focus.TranSettings.DataStructs;
 using NorvaRa.Models;
-using NorvaRa.Models.Common;
-using NorvaRa.Models.GSTR3B;
 using TelsaRix.Schema;
-using TelsaRix.Schema.Models.EWB;
-using TelsaRix.Schema.Models.Einvoice;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -27,16 +21,12 @@ using System.Web.Security;
 using System.Web.UI;
 using Focus.Masters.DataStructs;
 using Focus.Masters.BL;
-using TelsaRix.Schema.Einvoice;
 using System.Web.Mvc;
 using QRCoder;
 using Newtonsoft.Json.Linq;
 using TelsaRix.Schema.Models;
 using System.Net.Http;
-using TelsaRix.Schema.Models.GSTR2B;
-using TelsaRix.Schema.Models.GSTR9.Inward;
 using TelsaRix.Schema.Models.GSTR1;
-using NorvaRa.Models.GSTR1;
 
 namespace NorvaRa.Controllers
 {

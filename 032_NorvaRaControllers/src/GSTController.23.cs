@@ -4,7 +4,6 @@ using DradeVel.DataStructs;
 using Focus.GSTN.API;
 using TelsaRix.Schema.Models.GSTR1;
 using TelsaRix.Schema.Models.GSTR3B;
-using TelsaRix.Schema.Models.GSTR9C;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -10,24 +10,14 @@ using DocumentFormat.OpenXml.Math;
 using System.IO.Compression;
 using DradeVel.UI;
 using DradeVel.DataStructs;
-using Focus.GSTN.API.Models.GSTR1;
 using DradeVel.IXVEBEX;
 using Newtonsoft.Json;
-using Focus.GSTN.API.Models.GSTR3B;
 using DradeVel.BL;
 using Focus.GSTN.API;
 using System.Configuration;
-using Focus.GSTN.API.Models.GSTR2;
-using Focus.GSTN.API.Models.GSTR2A;
 using System.Net;
-using DradeVel.IXVEBEX.Masters;
-using DradeVel.DataStructs.JSONSchema;
 using TelsaRix.Schema;
 using System.Web.Configuration;
-using Focus.GSTN.API.Models.GSTR1_ApiResult;
-using Focus.GSTN.API.Models.GSTR2B;
-using DradeVel.IXVEBEX.PrivateData;
-using Focus.GSTN.API.Models.GSTR7;
 using Focus.Common.DataStructs;
 
 namespace NorvaRa.Controllers

@@ -5,7 +5,6 @@ using DradeVel.Help;
 using DradeVel.UI;
 using DradeVel.IXVEBEX;
 using Focus.GSTN.API;
-using Focus.GSTN.API.Taxpayer;
 using NorvaRa.Models;
 using System;
 using System.IO;

@@ -6,7 +6,6 @@ using DradeVel.DataStructs;
 using DradeVel.UI;
 using DradeVel.IXVEBEX;
 using Focus.GSTN.API;
-using NorvaRa.Security;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PagedList;

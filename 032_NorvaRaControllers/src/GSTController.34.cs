@@ -19,7 +19,6 @@ using Focus.Common.DataStructs;
 using FControls;
 using System.Data.SqlTypes;
 using System.IO.Compression;
-using TelsaRix.Schema.Models.GSTR2;
 using Focus.GSTN.API;
 
 namespace NorvaRa.Controllers

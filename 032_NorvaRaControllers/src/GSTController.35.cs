@@ -1,7 +1,4 @@
 using DotNet.Highcharts;
-using DotNet.Highcharts.Enums;
-using DotNet.Highcharts.Helpers;
-using DotNet.Highcharts.Options;
 using FControls;
 using Focus.Common.DataStructs;
 using DradeVel.BL;

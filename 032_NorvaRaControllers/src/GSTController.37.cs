@@ -20,8 +20,6 @@ using Focus.GSTN.API;
 using Focus.GSTN.API.Models;
 using Focus.Common.DataStructs;
 using Newtonsoft.Json;
-using Size = DradeVel.DataStructs.Size;
-using TelsaRix.Schema.Models.GSTR2B;
 
 namespace NorvaRa.Controllers
 {

@@ -7,7 +7,6 @@ using System.Web.Mvc;
 using DradeVel.BL;
 using System.Globalization;
 using DradeVel.DataStructs;
-using RecoSettings = TelbeDex.RecoSettings;
 using PagedList;
 using System.Dynamic;
 using System.IO.Compression;

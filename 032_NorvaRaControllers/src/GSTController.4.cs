@@ -10,10 +10,7 @@ using System.Data.SqlClient;
 using DradeVel.BL;
 using DradeVel.UI;
 using DradeVel.DataStructs;
-using DradeVel.UIHelp;
 using IxlaBex.GST.BL;
-using static NorvaRa.Controllers.TransactionsController;
-using static NorvaRa.Models.HighChartModel;
 using DradeVel.IXVEBEX;
 using DotNet.Highcharts;
 

@@ -8,7 +8,6 @@ using System.Web.Mvc;
 using ClosedXML.Excel;
 using Focus.Common.DataStructs;
 using DradeVel.BL;
-using GSTR1Filter = TelbeDex.GSTR1Filter;
 using DradeVel.DataStructs;
 using Focus.TranSettings.BL;
 using Focus.TranSettings.DataStructs;

@@ -8,7 +8,6 @@ using DradeVel.DataStructs;
 using Focus.Common.DataStructs;
 using DradeVel.IXVEBEX;
 using IxlaBex.GST.BL;
-using NorvaRa.HelpClasses;
 
 namespace NorvaRa.Controllers
 {

@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Web.Mvc;
-using IxlaBex;
-using IxlaBex.General;
-using IxlaBex.GST;
 
 using System.Web.UI.WebControls;
 
 using System.Web.UI;
-using IxlaBex.Masters;
 using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
 using DradeVel.BL;
@@ -17,7 +13,6 @@ using Newtonsoft.Json;
 using Focus.GSTN.API;
 using DradeVel.Help;
 using BarcodeLib;
-using Focus.GSTN.API.Models.Authenticate;
 using Focus.GSTN.API.Models.EWayBill;
 using System.Drawing.Imaging;
 
@@ -397,7 +392,7 @@ namespace NorvaRa.Controllers
             // This stays null when rbvalue is empty or is neither "Account" nor "Product", so the
             // client receives JSON null, not an empty array. A null rbvalue passes the empty check
             // and also falls through to null.
-            List<FControls.IDName> lstDisplaydata=null; 
+            List<IDName> lstDisplaydata=null; 
             if (rbvalue != "")
             {
                 if (rbvalue=="Account")
@@ -429,7 +424,7 @@ namespace NorvaRa.Controllers
         /// </summary>
         public JsonResult GetCustomerAndProductsLst(string rbvalue, int iSubLedger)
         {
-            List<FControls.IDName> lstDisplaydata = null;
+            List<IDName> lstDisplaydata = null;
             // An empty or unrecognized rbvalue returns JSON null.
             if (rbvalue != "")
             {

@@ -9,12 +9,8 @@ namespace NorvaRa.Controllers
 {
     public partial class GSTController : Controller
     {
-        private DradeVel.BL.BLPreferences objBLPreferences;
-        private IxlaBex.GST.BL.BLGeneralW objBlWGen;
 
-        private GSTPreferences objPref;
 
-        string strError;
 
         //
         // GET: /GST/

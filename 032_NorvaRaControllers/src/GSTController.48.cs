@@ -12,7 +12,6 @@ using FControls;
 using DradeVel.UI;
 using DotNet.Highcharts;
 using DradeVel.Help;
-using Focus.GSTN.API.GSTN;
 using Focus.GSTN.API;
 using Newtonsoft.Json;
 using TelsaRix.Schema;

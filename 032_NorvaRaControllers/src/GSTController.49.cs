@@ -1,7 +1,6 @@
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using Focus.GSTN.API;
-using IxlaBex;
 using IxlaBex.GST.BL;
 using Newtonsoft.Json;
 using System;

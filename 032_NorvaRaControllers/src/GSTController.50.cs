@@ -13,23 +13,18 @@ using TelsaRix.Schema.Models.GSTR3B;
 using DradeVel.DataStructs;
 using System.Security.Cryptography;
 using Focus.GSTN.API;
-using Focus.GSTN.API.Models.GSTR2B;
 using DradeVel.BL;
 using DradeVel.IXVEBEX;
-using DradeVel.UI.Models.HSN;
-using DradeVel.UI.Models;
 using Focus.Common.DataStructs;
 using System.Dynamic;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Converters;
-using DradeVel.IXVEBEX.Properties;
 using BarcodeLib;
 using System.Drawing;
 using ClosedXML.Excel;
 using DocumentFormat.OpenXml.Office2013.Word;
-using System.Web.Optimization;
 
 namespace NorvaRa.Controllers
 {

@@ -5,7 +5,6 @@ using System.Web;
 using System.Web.Mvc;
 using DradeVel.BL;
 using DradeVel.IXVEBEX;
-using DradeVel.BL.Interafce;
 using DradeVel.DataStructs;
 using Focus.Common.DataStructs;
 using System.Web.UI;

@@ -11,7 +11,6 @@ using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using System.Web;
 using System.Web.Mvc;
-using System.Web.Optimization;
 using System.Web.Script.Serialization;
 using Focus.Common.DataStructs;
 using TelsaRix.Schema;
@@ -20,10 +19,7 @@ using DocumentFormat.OpenXml;
 using System.Data.OleDb;
 using System.IO.Compression;
 using IxlaBex.GST.BL;
-using DradeVel.DataStructs.Transactions;
-using DradeVel.BL.Transactions;
 using Newtonsoft.Json.Linq;
-using IxlaBex.GST.IXVEBEX;
 
 namespace NorvaRa.Controllers
 {

@@ -18,7 +18,6 @@ using Focus.TranSettings.BL;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.BL;
 using Focus.Transactions.DataStructs;
-using NorvaRa.Commen;
 using Newtonsoft.Json;
 using PagedList;
 using QRCoder;

@@ -1,12 +1,9 @@
 #region "NameSpaces"
 using FControls;
 using Focus.Common.DataStructs;
-using Focus.Data;
-using Focus.Data.WorkFlow;
 using DradeVel;
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using NorvaRa.GST;
 using IxlaBex.GST.BL;
 using System;
 using System.Collections.Generic;

@@ -15,7 +15,6 @@ using DradeVel.UI;
 using Focus.Common.BL;
 using System.IO.Compression;
 using PagedList;
-using DradeVel.IXVEBEX.EE;
 using DradeVel.Help;
 
 namespace NorvaRa.Controllers

@@ -3,7 +3,6 @@ using Focus.Common.DataStructs;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using DradeVel.IXVEBEX;
-using DradeVel.IXVEBEX.GSTNAPI;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -10,14 +10,8 @@ using System.Web;
 using System.Web.Mvc;
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using DradeVel.DataStructs.GSTR3B;
-using DradeVel.DataStructs.GSTR9;
-using DradeVel.DataStructs.GSTR9A;
-using DradeVel.GSTN.API.Authorization.Request;
 using DradeVel.IXVEBEX;
 using Newtonsoft.Json;
-using DradeVel.DataStructs.VendorFileUpload;
-using DradeVel.DataStructs.Email;
 using DradeVel.Help;
 
 

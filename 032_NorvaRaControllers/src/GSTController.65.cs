@@ -1,7 +1,5 @@
 using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
-using NorvaRa.App_Start;
-using NorvaRa.legacy_code;
 using IxlaBex.GST.BL;
 using System;
 using System.Collections.Generic;

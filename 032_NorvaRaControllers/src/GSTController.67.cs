@@ -10,16 +10,15 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Script.Serialization;
 
 namespace NorvaRa.Controllers
 {
-    public class GSTController : Controller
+    public partial class GSTController : Controller
     {
-        BLPreferences objBLPreferences;
-        string strError;
 
         #region Activate Tag DropDown Change
         [HttpPost]

@@ -247,7 +247,7 @@ namespace NorvaRa.Controllers
 
                 GSTPreferences objGSTPreferences = objBLPreferences.GetPreferencesDetails(iCompId, DradeVel.BL.GetiYearID.iYearID, ref strError);
 
-                List<FControls.IDName> lstIDNames;
+                List<IDName> lstIDNames;
 
                 lstIDNames = objBLPreferences.GetVTypesforEntryValidation(iCompId, ref strError);
 

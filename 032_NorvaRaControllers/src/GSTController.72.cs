@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using System.Dynamic;
 using System.Web;
 using System.Web.Mvc;
-using System.Web.Optimization;
 using System.Runtime;
 using System.Web.Script.Serialization;
 

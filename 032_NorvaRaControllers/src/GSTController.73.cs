@@ -10,23 +10,14 @@ using System.Data;
 using Focus.Common.DataStructs;
 using Newtonsoft.Json;
 using System.Web.Script.Serialization;
-using NorvaRa.DataStructs;
-using NorvaRa.HelperClasses;
 using System.Data.SqlClient;
 using ClosedXML;
 using ClosedXML.Excel;
 using DocumentFormat.OpenXml.Office2013.Word;
 using System.Xml.Serialization;
-using Focus.Common.CommonConversion;
 
 // GST loging
-using NorvaRaUI.HelperClasses;
-using HelperSettings = Focus.Common.DataStructs.HelperSettings;
-using Resources = DradeVel.UI.App_GlobalResources.Resources;
-using Masters = Focus.Masters.BL.MastersManagement;
 using FocusTranBL = Focus.Transactions.BL;
-using FocusApp = DradeVel.UI.App_GlobalResources.Resources;
-using DradeVel.IXVEBEX.GSTN;
 
 namespace NorvaRa.Controllers
 {

@@ -1,6 +1,5 @@
 using DradeVel.DataStructs;
 using DradeVel.IXVEBEX;
-using TelsaRix.Schema.Models.GSTR2;
 using System;
 using System.Collections.Generic;
 using System.IO;

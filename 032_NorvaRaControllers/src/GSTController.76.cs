@@ -11,8 +11,6 @@ using NorvaRa.Models;
 using Newtonsoft.Json;
 using DradeVel.Help;
 using Focus.Common.DataStructs;
-using Focus.GSTN.API.BL;
-using Focus.GSTN.API.DataStructs;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using DocumentFormat.OpenXml.Drawing;
@@ -22,10 +20,7 @@ using System.Security.Cryptography;
 using DotNet.Highcharts;
 using DradeVel.UI;
 using FControls;
-using DotNet.Highcharts.Options;
-using DotNet.Highcharts.Helpers;
 using System.Net.Mail;
-using DotNet.Highcharts.Enums;
 
 namespace NorvaRa.Controllers
 {

@@ -3,62 +3,37 @@ using ClosedXML.Excel;
 using Focus.Common.DataStructs;
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using DradeVel.DataStructs.MISReport;
-using DradeVel.DataStructs.ViewModels;
-using DradeVel.DataStructs.ViewModels.MISReport;
 using DradeVel.UI;
 using DradeVel.IXVEBEX;
 using Focus.GSTN.API;
 using Focus.GSTN.API.Clients;
 using Focus.GSTN.API.Models.EWayBill;
-using Focus.GSTN.Utility;
 using Focus.Masters.BL;
 using Focus.Masters.DataStructs;
 using Focus.Transactions.BL;
 using Focus.Transactions.DataStructs;
 using Focus.TranSettings.BL;
 using Focus.TranSettings.DataStructs;
-using NorvaRa.UIModels;
-using NorvaRa.ViewModels;
-using NorvaRa.Utilities;
 using NorvaRa.Models;
 using QRCoder;
 using System;
 using System.Collections.Generic;
 using System.Web.Mvc;
-using DradeVel.DataStructs.E_InvoiceViewModel;
 using System.Security.AccessControl;
 using PagedList;
 using System.IO.Compression;
 using Newtonsoft.Json;
-using TelsaRix.Schema.Utility;
-using NorvaRa.ViewModels.MISReport;
-using NorvaRa.ViewModels.ReportFormat;
-using DradeVel.DataStructs.HSNReport;
-using NorvaRa.UIModels.MasterModel;
-using Focus.Masters.BL.TranFormats;
 using _GSTN = Focus.GSTN.API.GSTNConstants;
-using Focus.Core.Common.DataStructs;
-using NorvaRa.ViewModels.Report;
 using DocumentFormat.OpenXml.Presentation;
-using NorvaRa.ViewModels.Common;
 using System.Runtime.CompilerServices;
 using System.Diagnostics.Eventing.Reader;
-using DradeVel.DataStructs.FAO;
-using Focus.Transactions.DataStructs.FixedAssets;
-using Focus.Masters.DataStructs.FixedAssets;
-using DradeVel.DataStructs.Messaging;
-using NorvaRa.ViewModels.ExtractExcel;
 using FC = Focus.Common.DataStructs.FConvert;
-using FG = DradeVel.DataStructs.FGST;
-using FD = DradeVel.DataStructs.FDateTime;
 
 namespace NorvaRa.Controllers
 {
-    public class GSTController : Controller
+    public partial class GSTController : Controller
     {
         #region Declartion
-        DradeVel.BL.BL_General objBLGen;
         #endregion
         public ActionResult GetCashLedgerAPIData(int iCompId, long iFocusCDID, string tagname, int iDeptTag,string fromdt, string todt, int Output)
         {

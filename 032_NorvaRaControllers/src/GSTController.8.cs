@@ -6,7 +6,6 @@ using System;
 using System.Net;
 using System.Web;
 using System.Web.Mvc;
-using System.Web.Helpers;
 using DradeVel.UI;
 using Newtonsoft.Json;
 

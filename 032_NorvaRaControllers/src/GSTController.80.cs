@@ -12,13 +12,7 @@ namespace NorvaRa.Controllers
 {
     public partial class GSTController : Controller
     {
-        BLPreferences objBLPreferences = new BLPreferences();
-        BL_General objBLGen = new BL_General();
-        BLGeneralW objBlWGen = new BLGeneralW();
 
-        GSTPreferences objPref;
-        public bool bValreNix_Version = false;
-        string strError = string.Empty;
         #region  Returnliabilities
 
         [HttpGet]

@@ -13,19 +13,16 @@ using DradeVel.DataStructs;
 using DradeVel.BL;
 using DradeVel.IXVEBEX;
 using System.Web.Mvc;
-using NorvaRa.Common;
 using Focus.Masters.BL;
 using Focus.Masters.DataStructs;
 using Focus.Common;
 using DradeVel.UI;
 using System.Collections.Generic;
-using Focus.Transactions.SqlBL;
 using Focus.GSTN.API.Models;
 using Focus.GSTN.API.Models.EWayBill;
 using Focus.GSTN.API.Clients;
 using Focus.GSTN.API;
 using Newtonsoft.Json;
-using static DradeVel.DataStructs.ReportDS;
 
 namespace NorvaRa.Controllers
 {

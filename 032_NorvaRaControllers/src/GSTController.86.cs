@@ -17,18 +17,12 @@ namespace NorvaRa.Controllers
     using Focus.Masters.DataStructs;
     using System.Web.UI;
     using PagedList;
-    using DradeVel.IXVEBEX.DataStructs;
     using Focus.Masters.BL;
-    using Focus.GSTN.IXVEBEX;
     using Focus.Common.DataStructs;
     #endregion
-    public class GSTController : Controller
+    public partial class GSTController : Controller
     {
-        private BLPreferences objBLPreferences;
-        private BL_General objBLGen;
         private BLGSTR1 objBLG1;
-        private GSTPreferences objPref;
-        private string strError;
 
         private int iPrefPlaceofSupply;
         private string sPrefGSTIN;

@@ -1,13 +1,10 @@
 using Focus.Common.DataStructs;
 using DradeVel.BL;
-using DradeVel.CommonConstants;
 using DradeVel.DataStructs;
-using DradeVel.DataStructs.Labels;
 using DradeVel.UI;
 using DradeVel.IXVEBEX;
 using Focus.GSTN.API;
 using Focus.GSTN.API.Models;
-using NorvaRa.Filters;
 using NorvaRa.Models;
 using IxlaBex.GST.BL;
 using Newtonsoft.Json.Linq;
@@ -109,7 +106,7 @@ namespace NorvaRa.Controllers
                 ViewBag.lbtmultientity = "Multientity";
             }
 
-            List<FControls.IDName> voucher = objBLPreferences.GetGSTRVTypes(iCompId, "GSTR2", ref strError);
+            List<IDName> voucher = objBLPreferences.GetGSTRVTypes(iCompId, "GSTR2", ref strError);
             // This sort runs before the null check below, so a null result from GetGSTRVTypes
             // would throw here rather than skip the block.
             voucher = voucher.OrderBy(x => x.Name).ToList();

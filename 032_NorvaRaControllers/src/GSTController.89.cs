@@ -8,7 +8,6 @@ using DradeVel.DataStructs;
 using Focus.Common.DataStructs;
 using DradeVel.Help;
 using System.Data;
-using DradeVel.UI.Models;
 using Focus.Masters.BL;
 using Focus.Masters.DataStructs;
 using ClosedXML.Excel;
@@ -19,7 +18,6 @@ using QRCoder;
 using System.IO.Compression;
 using DradeVel.BL;
 using DradeVel.IXVEBEX;
-using DradeVel.UI.Classes;
 using FControls;
 namespace NorvaRa.Controllers
 {

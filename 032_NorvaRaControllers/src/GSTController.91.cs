@@ -25,23 +25,14 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using Focus.GSTN.API;
 using static Focus.GSTN.API.GSTNConstants;
-using DradeVel.Utilities;
-using DradeVel.ApiDataStructs;
 using DataTable = System.Data.DataTable;
 using JToken = Newtonsoft.Json.Linq.JToken;
-using QueryString = Focus.TranSettings.DataStructs.QueryString;
 using DocumentFormat.OpenXml.VariantTypes;
 using System.IO.Compression;
-using TelsaRix.Schema.Models.GSTR2B;
-using TelsaRix.Schema.Models.GSTR2B.Models;
 using QRCoder;
 using BarcodeLib;
-using TelsaRix.Schema.Models.GSTR10;
-using TelsaRix.Schema.Models.GSTR10.Models;
 using TelsaRix.Schema.Models.GSTR3B;
 using TelsaRix.Schema.Models.GSTR9;
-using TelsaRix.Schema.Models.GSTR9C;
-using TelsaRix.Schema.Models.HSNRateWiseSummary;
 
 namespace NorvaRa.Controllers
 {

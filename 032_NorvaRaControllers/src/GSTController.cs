@@ -1,16 +1,11 @@
-using DradeVel.Common;
 using DradeVel.DataStructs;
-using DradeVel.DataStructs.GSTR2AReconciliation;
-using DradeVel.DataStructs.GSTR2Reconciliation;
 using DradeVel.UI;
-using NorvaRa.Filters;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Web;
 using System.Web.Mvc;
-using DradeVel.DataStructs.EINVOICE;
 
 namespace NorvaRa.Controllers
 {

@@ -67,7 +67,7 @@ namespace NorvaRa.Controllers
                 {
                     sGSTTaxs += "<td><input type='text' id='txtCess0' class='form-control input-sm gtextbox decimal' style='text-align:right; height: 23px;' /></td>";
                     sGSTTaxs += "<td style='min-width:200px; max-width:200px;height:28px;'><select id='ddTypeofPurchase0' class='form-control' style='height:25px;' onblur = \"focusinaddtaxslabrow(this)\">";
-                    foreach (FControls.IDName dr in lstTypeofPurchase)
+                    foreach (IDName dr in lstTypeofPurchase)
                     {
                         if (dr.ID == 3)
                         {
@@ -382,7 +382,7 @@ namespace NorvaRa.Controllers
                             if (bResonIssueNote) // Purchase tax splits
                             {
                                 sGSTTaxs += "<td style='min-width:115px;height:28px;'><select id='ddResonIssueNote" + Count + "' class='form-control' style='height:25px;'>";
-                                foreach (FControls.IDName dr in lstResonIssueNote)
+                                foreach (IDName dr in lstResonIssueNote)
                                 {
                                     if (dr.ID == LstTaxes[i].iResonIssNoteb)
                                     {
@@ -395,7 +395,7 @@ namespace NorvaRa.Controllers
                                 }
                                 sGSTTaxs += "</select></td>";
                                 sGSTTaxs += "<td style='min-width:200px; max-width:200px;height:28px;'><select id='ddTypeofPurchase" + Count + "' class='form-control' style='height:25px;'>";
-                                foreach (FControls.IDName dr in lstTypeofPurchase)
+                                foreach (IDName dr in lstTypeofPurchase)
                                 {
                                     if (dr.ID == iTypeofPurchase)
                                     {
@@ -412,7 +412,7 @@ namespace NorvaRa.Controllers
                             else
                             {
                                 sGSTTaxs += "<td style='min-width:115px;height:28px;'><select id='ddResonIssueNote" + Count + "' class='form-control' style='height:25px;'>";
-                                foreach (FControls.IDName dr in lstResonIssueNote)
+                                foreach (IDName dr in lstResonIssueNote)
                                 {
                                     if (dr.ID == LstTaxes[i].iResonIssNoteb)
                                     {
@@ -745,7 +745,7 @@ namespace NorvaRa.Controllers
                                     sGSTTaxs += "<td style='min-width:200px; max-width:200px;height:28px;' hidden><select id='ddCNUnits" + Count + "' class='form-control' style='height:25px;' >";
                                 }
 
-                                foreach (FControls.IDName dr in lstClosingUnits)
+                                foreach (IDName dr in lstClosingUnits)
                                 {
                                     if (dr.ID == LstTaxes[i].iCDUnits)
                                     {
@@ -761,7 +761,7 @@ namespace NorvaRa.Controllers
                                 if (bResonIssueNote) // Purchase tax splits
                                 {
                                     sGSTTaxs += "<td style='min-width:200px; max-width:200px;height:28px;'><select id='ddTypeofPurchase" + Count + "' class='form-control' style='height:25px;'>";
-                                    foreach (FControls.IDName dr in lstTypeofPurchase)
+                                    foreach (IDName dr in lstTypeofPurchase)
                                     {
                                         if (dr.ID == iTypeofPurchase)
                                         {

@@ -13,7 +13,6 @@ using Focus.Common.DataStructs;
 using Date = Focus.Common.DataStructs.Date;
 using FControls;
 using Focus.GSTN.API;
-using static NorvaRa.Library.JSONLibrary;
 using DradeVel.UI;
 using DradeVel.IXVEBEX;
 

@@ -16,20 +16,13 @@ using DradeVel.DataStructs;
 using System.Transactions;
 using Focus.Masters.DataStructs;
 using NorvaRa.Models;
-using NorvaRa.Utilities;
 using Newtonsoft.Json;
-using static clsResult;
 using Microsoft.Win32;
-using NorvaRa.QRCodeHelper;
 using QRCoder;
 using Focus.Transactions.BL;
 using static DradeVel.BL.BLEInvoice;
 using ClosedXML.Excel;
 using DataTable = System.Data.DataTable;
-using IndianCulture = DradeVel.BL.HelperConversion.IndianCulture;
-using DradeVel.BL.HelperConversion;
-using DradeVel.BL.Models.Triggers.Treatment;
-using DradeVel.BL.Models;
 
 namespace NorvaRa.Controllers
 {

@@ -14,7 +14,6 @@ using DradeVel.DataStructs;
 using Focus.TranSettings.BL;
 using Focus.TranSettings.DataStructs;
 using FControls;
-using VouchersSelectedData = Focus.Common.DataStructs.VouchersSelectedData;
 
 namespace NorvaRa.Controllers
 {
@@ -36,9 +35,9 @@ namespace NorvaRa.Controllers
             BLPreferences objBLPref = new BLPreferences();
             List<VoucherMapping> objVoucherMapping = new List<VoucherMapping>();
             BL_General objGeneral = new BL_General();
-            List<Focus.Common.DataStructs.IdNamePair> objVoucherIdName = null;
+            List<Focus.Common.DataStructs.IDName> objVoucherIdName = null;
             List<FCoreMaster> objCoreMaster = new List<FCoreMaster>();
-            List<Focus.Common.DataStructs.IdNamePair> listTagNames = new List<Focus.Common.DataStructs.IdNamePair>();
+            List<Focus.Common.DataStructs.IDName> listTagNames = new List<Focus.Common.DataStructs.IDName>();
             BL_Registry objRegistry = new BL_Registry();
             #endregion
             try
@@ -81,7 +80,7 @@ namespace NorvaRa.Controllers
 
                     #region Get Voucher Names
                     if (objVoucherIdName == null)
-                        objVoucherIdName = new List<Focus.Common.DataStructs.IdNamePair>();
+                        objVoucherIdName = new List<Focus.Common.DataStructs.IDName>();
 
                     #region GetDetails
                     objPref = objBLPreferences.GetPreferencesDetails(iCompanyId, iTagValue, ref error);
@@ -128,7 +127,7 @@ namespace NorvaRa.Controllers
                             default:
                                 var l = data.ToList().Where(x => x.sFieldName == sMasterfieldName &&
                                     x.iFieldId == item.iFieldId).ToList();
-                                Focus.Common.DataStructs.IdNamePair objVouc = new Focus.Common.DataStructs.IdNamePair();
+                                Focus.Common.DataStructs.IDName objVouc = new Focus.Common.DataStructs.IDName();
                                 {
                                     objVouc.Name = l[0].sFieldName;
                                     objVouc.Tag = l[0].FieldValue;
@@ -141,7 +140,7 @@ namespace NorvaRa.Controllers
 
                     if (objVoucherIdName.Count > 0)
                     {
-                        foreach (Focus.Common.DataStructs.IdNamePair objVtype in objVoucherIdName)
+                        foreach (Focus.Common.DataStructs.IDName objVtype in objVoucherIdName)
                         {
                             if (objCoreMaster.ToList().Where(x => x.sCaption == objVtype.Name).ToList().Count() > 0)
                             {
@@ -328,9 +327,9 @@ namespace NorvaRa.Controllers
                                     }
                                     else
                                     {
-                                        List<FControls.IDName> lstProduct = new List<FControls.IDName>();
-                                        List<FControls.IDName> lstBook = new List<FControls.IDName>();
-                                        List<FControls.IDName> lstGross = new List<FControls.IDName>();
+                                        List<IDName> lstProduct = new List<IDName>();
+                                        List<IDName> lstBook = new List<IDName>();
+                                        List<IDName> lstGross = new List<IDName>();
                                         string strField = string.Empty;
                                         if (Convert.ToInt32(strVType[0].Tag) == 0)
                                         {
@@ -349,12 +348,12 @@ namespace NorvaRa.Controllers
                                                 List<MetaDataRows> rows = row1.Where(x => x.sFieldName == "Product" || x.sFieldName == "Item").ToList();
                                                 if (rows.Count > 0)
                                                 {
-                                                    lstProduct.Add(new FControls.IDName
+                                                    lstProduct.Add(new IDName
                                                     {
                                                         ID = count + 1,
                                                         Name = Convert.ToString(rows[0].FieldValue)
                                                     });
-                                                    lstBook.Add(new FControls.IDName
+                                                    lstBook.Add(new IDName
                                                     {
                                                         ID = count + 1,
                                                         Name = Convert.ToString(iBookNo)
@@ -368,7 +367,7 @@ namespace NorvaRa.Controllers
                                                     { }
                                                     if (convRow > 0)
                                                     {
-                                                        lstGross.Add(new FControls.IDName
+                                                        lstGross.Add(new IDName
                                                         {
                                                             ID = count + 1,
                                                             Name = Convert.ToString(rows[0].FieldValue)
@@ -387,7 +386,7 @@ namespace NorvaRa.Controllers
                                                 List<MetaDataRows> rows = row1.Where(x => x.sFieldName == "Account").ToList();
                                                 if (rows.Count > 0)
                                                 {
-                                                    lstBook.Add(new FControls.IDName
+                                                    lstBook.Add(new IDName
                                                     {
                                                         ID = count + 1,
                                                         Name = Convert.ToString(rows[0].FieldValue)
@@ -396,7 +395,7 @@ namespace NorvaRa.Controllers
                                                 rows = row1.Where(x => x.sFieldName == "Product" || x.sFieldName == "Item").ToList();
                                                 if (rows.Count > 0)
                                                 {
-                                                    lstProduct.Add(new FControls.IDName
+                                                    lstProduct.Add(new IDName
                                                     {
                                                         ID = count + 1,
                                                         Name = Convert.ToString(rows[0].FieldValue)
@@ -410,7 +409,7 @@ namespace NorvaRa.Controllers
                                                     { }
                                                     if (convRow > 0)
                                                     {
-                                                        lstGross.Add(new FControls.IDName
+                                                        lstGross.Add(new IDName
                                                         {
                                                             ID = count + 1,
                                                             Name = Convert.ToString(rows[0].FieldValue)

@@ -1,14 +1,11 @@
 using Focus.Common;
 using Focus.Common.DataStructs;
-using Focus.Common.MultiEntity;
-using Focus.Common.MultiEntity.DataStructs;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using DradeVel.Help;
 using DradeVel.UI;
 using DradeVel.IXVEBEX;
 using Focus.GSTN.API;
-using Focus.GSTN.API.DataStructs;
 using NorvaRa.Models;
 using Newtonsoft.Json;
 using System;
@@ -16,7 +13,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
-using static DradeVel.UI.ClsTaxCalculations;
 
 namespace NorvaRa.Controllers
 {

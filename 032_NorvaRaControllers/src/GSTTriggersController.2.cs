@@ -2673,12 +2673,12 @@ namespace NorvaRa.Controllers
 
                                                     if (!string.IsNullOrWhiteSpace(objeinv.sUserName) && !string.IsNullOrWhiteSpace(objeinv.sPassword) && !string.IsNullOrWhiteSpace(objeinv.sGSTIN))
                                                     {
-                                                        List<FControls.IDName> lstGSTIN = new List<FControls.IDName>();
+                                                        List<IDName> lstGSTIN = new List<IDName>();
                                                         if (!string.IsNullOrWhiteSpace(objaccount.GSTIN))
                                                         {
                                                             if (objBussinessEntities.IsValidGSTIN(objaccount.GSTIN.Trim()) || objBussinessEntities.IsValidUIN(objaccount.GSTIN.Trim()))
                                                             {
-                                                                FControls.IDName objBuyerGSTIN = new FControls.IDName();
+                                                                IDName objBuyerGSTIN = new IDName();
                                                                 objBuyerGSTIN.ID = 2;
                                                                 objBuyerGSTIN.Name = objaccount.GSTIN;
                                                                 lstGSTIN.Add(objBuyerGSTIN);
@@ -2697,7 +2697,7 @@ namespace NorvaRa.Controllers
                                                             objEINV.sUserName = objeinv.sUserName;
                                                             objEINV.sPassword = objeinv.sPassword;
                                                             objEINV.sGSTIN = objeinv.sGSTIN;
-                                                            foreach (FControls.IDName item in lstGSTIN)
+                                                            foreach (IDName item in lstGSTIN)
                                                             {
                                                                 Boolean bAPP = objBLEInvoice.EInvoiceGSTINAPI(objEINV, item.Name, ref objGSTIN, ref sValidation);
                                                                 if (bAPP && objGSTIN != null)

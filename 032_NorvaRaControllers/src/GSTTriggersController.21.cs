@@ -11,7 +11,6 @@ using System.Data;
 using System.Linq;
 using System.Web.Mvc;
 using System.Web.UI;
-using IDName = FControls.IDName;
 
 namespace NorvaRa.Controllers
 {
@@ -29,9 +28,9 @@ namespace NorvaRa.Controllers
  List<VoucherMapping> _Data = new List<VoucherMapping>();
  BL_General objBLGeneral = new BL_General();
  BL_Registry objBL_Registry = new BL_Registry();
- List<IdNamePair> idNamePairs = null;
+ List<IDName> idNamePairs = null;
  List<FCoreMaster> lstFCoreMasters = new List<FCoreMaster>();
- List<IdNamePair> lstAccWis = new List<IdNamePair>();
+ List<IDName> lstAccWis = new List<IDName>();
  var settings = new JsonSerializerSettings
  {
  NullValueHandling = NullValueHandling.Ignore
@@ -65,7 +64,7 @@ namespace NorvaRa.Controllers
  lstFCoreMasters = objBLGen.GetFConfigureMasters();
  if (idNamePairs == null)
  {
- idNamePairs = new List<IdNamePair>();
+ idNamePairs = new List<IDName>();
  }
  List<MetaDataHeader> _AllAutoComplete = Headersdata.MetaDataHeader.Where(x => x.iDataTypeId == 12).ToList();
  foreach (MetaDataHeader items in _AllAutoComplete)
@@ -74,7 +73,7 @@ namespace NorvaRa.Controllers
  {
  List<Header> _MV = AdditionalData.Where(x => x.sFieldName == items.sFieldName && x.iFieldId == items.iFieldId).ToList();
  {
- IdNamePair idNamePair = new IdNamePair();
+ IDName idNamePair = new IDName();
  idNamePair.Name = _MV[0].sFieldName;
  idNamePair.Tag = _MV[0].FieldValue;
  idNamePairs.Add(idNamePair);

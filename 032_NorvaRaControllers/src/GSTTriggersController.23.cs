@@ -9,20 +9,13 @@ using System.Web.UI.WebControls;
 using System.Data.SqlClient;
 using System.Data;
 using DotNet.Highcharts;
-using DotNet.Highcharts.Helpers;
-using DotNet.Highcharts.Options;
 using System.Web.Routing;
-using DotNet.Highcharts.Enums;
-using SqlConnectionExtensions;
 using System.Diagnostics;
 using Newtonsoft.Json;
 
 using DradeVel.IXVEBEX;
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using DradeVel.DataStructs.Constants;
-using DradeVel.DataStructs.Common;
-using DradeVel.DataStructs.StoredProcedures;
 using DradeVel.UI;
 using Focus.Common.DataStructs;
 using TelsaRix.Schema;
@@ -34,12 +27,9 @@ using Focus.TranSettings.DataStructs;
 using Focus.TranSettings.BL;
 using ClosedXML.Excel;
 using DocumentFormat.OpenXml.Drawing;
-using DradeVel.UIWeb.Controllers;
 using ClosedXML.Excel.Drawings;
 using QRCoder;
 using DradeVel.Help;
-using DradeVel.DataStructs.JsonGenMultiDimensionalArray;
-using Focus.Common.CommonFunctions;
 
 namespace NorvaRa.Controllers
 {

@@ -1,7 +1,5 @@
 namespace NorvaRa.Controllers {
     using DotNet.Highcharts;
-    using DotNet.Highcharts.Helpers;
-    using DotNet.Highcharts.Options;
     using FControls;
     using Focus.Common.DataStructs;
     using DradeVel.BL;
@@ -19,9 +17,6 @@ namespace NorvaRa.Controllers {
     using System.Web.Mvc;
 
     public partial class GSTTriggersController : Controller {
-        BLPreferences objBLPreferences;
-        BL_General objBLGen;
-        GSTPreferences objPref;
 
         private IDName GetFromPlaceAndStateCode(int iCompanyId, int iVoucherType, string sDocNumber, int iBookNo, bool bOnline, ref string PrefGSTIN, ref string strErrMsg) {
             IDName match = new IDName();

@@ -1,10 +1,7 @@
-using Focus.BL.CPA;
 using Focus.Common.DataStructs;
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using DradeVel.UI.Models;
 using DradeVel.IXVEBEX;
-using DradeVel.IXVEBEX.WebApi;
 using System;
 using System.Data;
 using System.Drawing;
@@ -12,39 +9,22 @@ using System.IO;
 using System.Web;
 using System.Web.Mvc;
 using DataTable = System.Data.DataTable;
-using GSTR2B = Focus.GSTN.API.Models.GSTR2B;
 using GSTN = Focus.GSTN.API.Models;
 using DradeVel.UI;
 using Focus.GSTN.API.Models.EWayBill;
 using BarcodeLib;
 using SysImg = System.Drawing.Imaging;
-using Focus.BL.MemberProfile;
-using DradeVel.IXVEBEX.WebApi.Public.ClarityParser.Models;
-using DradeVel.IXVEBEX.NIC.EWayBill;
-using DradeVel.IXVEBEX.WebApi.Real.EWayBill;
 using QRCoder;
 using DradeVel.Help;
 using Focus.Transactions.DataStructs;
 using System.Globalization;
 using System.Security.Cryptography;
-using DradeVel.IXVEBEX.WebApi.Real.GSTR2B;
-using DradeVel.IXVEBEX.WebApi.ASPTaxProfessional;
-using DradeVel.IXVEBEX.WebApi.NICE_InvSys;
-using DradeVel.IXVEBEX.WebApi.ModelBridge.EWayBill;
-using DradeVel.IXVEBEX.WebApi.ModelBridge.GSTR2B;
-using DradeVel.IXVEBEX.WebApi.QRCode;
-using Focus.GSTN.API.Models.ErrorItems;
-using Focus.GSTN.API.Models.TDS;
-using TelsaRix.Schema.Interface;
 using TelsaRix.Schema.Models;
 using TelsaRix.Schema.Models.EInvoice;
-using NorvaRa.Controllers.GSTUI;
-using DradeVel.IXVEBEX.WebApi.Real.QRCode;
 using ClosedXML.Excel;
-using DradeVel.UI.Utilities;
 
 namespace NorvaRa.Controllers {
-    public class GSTTriggersController : Controller {
+    public partial class GSTTriggersController : Controller {
         /// <summary>
         /// Builds the HTML print for a permit. A non-blank Mode gives the full e-Way Bill layout
         /// with Part-B and the QR code; a blank or whitespace Mode gives the shorter Part-A slip

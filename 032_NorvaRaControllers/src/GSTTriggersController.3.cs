@@ -14,8 +14,6 @@ namespace NorvaRa.Controllers
   /// </summary>
   public partial class GSTTriggersController : Controller
   {
-    BLPreferences objBLPreferences;
-    BL_General objBLGen;
     #region AjaxCallsToBind DropDowns
     [HttpPost]
     public JsonResult GetVoucherMappingRateFields(int iCompanyId, int iVoucherType)

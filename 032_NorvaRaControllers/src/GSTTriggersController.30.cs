@@ -20,10 +20,6 @@ namespace NorvaRa.Controllers
 {
     public partial class GSTTriggersController : Controller
     {
-        BLPreferences objBLPreferences = new BLPreferences();
-        BL_DateTime objBLDate = new BL_DateTime();
-        BL_General objBLGen = new BL_General();
-        GSTPreferences objPref = new GSTPreferences();
 
         #region --> EWaybill api's
 

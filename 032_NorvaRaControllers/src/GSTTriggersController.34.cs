@@ -3,11 +3,8 @@ using DradeVel.BL;
 using DradeVel.DataStructs;
 using DradeVel.IXVEBEX;
 using Focus.GSTN.API.Models.EWayBill;
-using Focus.GSTN.API.Models.GST;
 using TelsaRix.Schema;
 using TelsaRix.Schema.Models.EInvoice;
-using TelsaRix.Schema.Models.EWayBill;
-using TelsaRix.Schema.Models.GST;
 using NorvaRa.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -673,10 +670,10 @@ namespace NorvaRa.Controllers
 
                                 eInvGetGSTINDetails strGSTINDetails = new eInvGetGSTINDetails();
                                 sError = string.Empty;
-                                List<FControls.IDName> lstGSTIN = new List<FControls.IDName>();
+                                List<IDName> lstGSTIN = new List<IDName>();
                                 if (!string.IsNullOrWhiteSpace(objEInvoiceAPI.sGSTIN))
                                 {
-                                    if (objBL.IsValidGSTIN(objEInvoiceAPI.sGSTIN.Trim())) { lstGSTIN.Add(new FControls.IDName() { ID = (int)Types.DestinationGstin, Name = objEInvoiceAPI.sGSTIN }); }
+                                    if (objBL.IsValidGSTIN(objEInvoiceAPI.sGSTIN.Trim())) { lstGSTIN.Add(new IDName() { ID = (int)Types.DestinationGstin, Name = objEInvoiceAPI.sGSTIN }); }
                                 }
 
                                 if (lstGSTIN.Count > 0)
@@ -735,28 +732,28 @@ namespace NorvaRa.Controllers
                                             PrintEWB objEWayprint = new PrintEWB();
                                             EWBResponse objEWB = emrData.EWBResponse;
 
-                                            List<FControls.IDName> TransSupplyType;
-                                            List<FControls.IDName> Document;
-                                            List<FControls.IDName> TransportMode = new List<FControls.IDName>();
-                                            TransportMode.Add(new FControls.IDName() { ID = 1, Name = "Supply" }); ;
-                                            TransportMode.Add(new FControls.IDName() { ID = 2, Name = "Import" }); ;
-                                            TransportMode.Add(new FControls.IDName() { ID = 3, Name = "Export" }); ;
-                                            TransportMode.Add(new FControls.IDName() { ID = 4, Name = "Job Work" }); ;
-                                            TransportMode.Add(new FControls.IDName() { ID = 5, Name = "For Own Use" }); ;
-                                            TransportMode.Add(new FControls.IDName() { ID = 6, Name = "Job work Returns" }); ;
-                                            TransportMode.Add(new FControls.IDName() { ID = 7, Name = "Sales Return" }); ;
-                                            TransportMode.Add(new FControls.IDName() { ID = 8, Name = "Others" }); ;
-                                            TransportMode.Add(new FControls.IDName() { ID = 9, Name = "SKD/CKD/Lots" }); ;
-                                            TransportMode.Add(new FControls.IDName() { ID = 10, Name = "Line Sales" }); ;
-                                            TransportMode.Add(new FControls.IDName() { ID = 11, Name = "Recipient  Not Known" }); ;
-                                            TransportMode.Add(new FControls.IDName() { ID = 12, Name = "Exhibition or Fairs" }); ;
+                                            List<IDName> TransSupplyType;
+                                            List<IDName> Document;
+                                            List<IDName> TransportMode = new List<IDName>();
+                                            TransportMode.Add(new IDName() { ID = 1, Name = "Supply" }); ;
+                                            TransportMode.Add(new IDName() { ID = 2, Name = "Import" }); ;
+                                            TransportMode.Add(new IDName() { ID = 3, Name = "Export" }); ;
+                                            TransportMode.Add(new IDName() { ID = 4, Name = "Job Work" }); ;
+                                            TransportMode.Add(new IDName() { ID = 5, Name = "For Own Use" }); ;
+                                            TransportMode.Add(new IDName() { ID = 6, Name = "Job work Returns" }); ;
+                                            TransportMode.Add(new IDName() { ID = 7, Name = "Sales Return" }); ;
+                                            TransportMode.Add(new IDName() { ID = 8, Name = "Others" }); ;
+                                            TransportMode.Add(new IDName() { ID = 9, Name = "SKD/CKD/Lots" }); ;
+                                            TransportMode.Add(new IDName() { ID = 10, Name = "Line Sales" }); ;
+                                            TransportMode.Add(new IDName() { ID = 11, Name = "Recipient  Not Known" }); ;
+                                            TransportMode.Add(new IDName() { ID = 12, Name = "Exhibition or Fairs" }); ;
                                             TransSupplyType = TransportMode;
-                                            TransportMode = new List<FControls.IDName>();
-                                            TransportMode.Add(new FControls.IDName() { ID = 1, Name = "Road" }); ;
-                                            TransportMode.Add(new FControls.IDName() { ID = 2, Name = "	Rail" }); ;
-                                            TransportMode.Add(new FControls.IDName() { ID = 3, Name = "	Air" }); ;
-                                            TransportMode.Add(new FControls.IDName() { ID = 4, Name = "	Ship" }); ;
-                                            TransportMode.Add(new FControls.IDName() { ID = 5, Name = "	inTransit" }); ;
+                                            TransportMode = new List<IDName>();
+                                            TransportMode.Add(new IDName() { ID = 1, Name = "Road" }); ;
+                                            TransportMode.Add(new IDName() { ID = 2, Name = "	Rail" }); ;
+                                            TransportMode.Add(new IDName() { ID = 3, Name = "	Air" }); ;
+                                            TransportMode.Add(new IDName() { ID = 4, Name = "	Ship" }); ;
+                                            TransportMode.Add(new IDName() { ID = 5, Name = "	inTransit" }); ;
                                             Document = TransportMode;
                                             //Generated_By,GSTIN_of_Supplier
                                             string Generated_By = string.Empty;

@@ -8,24 +8,19 @@ using TelsaRix.Schema;
 using Focus.TranSettings.BL;
 using Focus.Masters.BL;
 using Focus.Transactions.BL;
-using GSTNAPI.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Web;
 using System.Web.Mvc;
 using Newtonsoft.Json.Converters;
-using DradeVel.BL.GSTN.IncomingInvoice;
 using Newtonsoft.Json.Serialization;
 using System.IO;
 
 namespace NorvaRa.Controllers
 {
-    public class GSTTriggersController : Controller
+    public partial class GSTTriggersController : Controller
     {
-        BLPreferences objBLPreferences;
-        BL_General objBLGen;
-        GSTPreferences objPref;
 
 
         public EInvoiceAPICallResponse EWayBillAPICall(int iCompanyId, int eWayBillAPIType, string eWayBillAPI)

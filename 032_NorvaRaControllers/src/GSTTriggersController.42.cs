@@ -13,11 +13,8 @@ using System.Web.Mvc;
 
 namespace NorvaRa.Controllers
 {
-    public class GSTTriggersController : Controller
+    public partial class GSTTriggersController : Controller
     {
-        private BLPreferences objBLPreferences;
-        private BL_General objBLGen;
-        private GSTPreferences objPref;
         [HttpPost]
         [ValidateInput(false)]
         public ActionResult QRCodeforB2C(string objVoucher)

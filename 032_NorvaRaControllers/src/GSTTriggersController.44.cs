@@ -12,11 +12,8 @@ using Focus.TranSettings.DataStructs;
 
 namespace NorvaRa.Controllers
 {
-    public class GSTTriggersController : Controller
+    public partial class GSTTriggersController : Controller
     {
-        BL_General objBLGen;
-        ClsTriggersW objTriggers;
-        IxlaBex.GST.BL.BLGeneralW objBlWGen;
 
         public ActionResult AlertView(string ErrorMsg, string Ewaybill, bool bHomePage = false)
         {

@@ -2,11 +2,8 @@ using DocumentFormat.OpenXml.Presentation;
 using Focus.Common.DataStructs;
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using DradeVel.ErrDesc;
 using DradeVel.IXVEBEX;
 using Focus.GSTN.API;
-using Focus.GSTN.Validator;
-using NorvaRa.Common;
 using IxlaBex.GST.BL;
 using Newtonsoft.Json.Linq;
 using QRCoder;
@@ -33,7 +30,7 @@ namespace NorvaRa.Controllers
         DradeVel.DataStructs.GSTPreferences objPref = new DradeVel.DataStructs.GSTPreferences();
         DradeVel.BL.BLEWaybill objBLEWaybill = new DradeVel.BL.BLEWaybill();
         DradeVel.IXVEBEX.NorvaRaebAutoDownload objFGWAD = new DradeVel.IXVEBEX.NorvaRaebAutoDownload();
-        List<FControls.IDName> lst = new List<FControls.IDName>();
+        List<IDName> lst = new List<IDName>();
         public class PatchVersions
         {
             public string NorvaRa;

@@ -2,9 +2,7 @@
 using System;
 using System.Web.Mvc;
 using System.Collections.Generic;
-using DradeVel.DataStructs.Masters;
 using DradeVel.DataStructs;
-using DradeVel.DataStructs.Transactions;
 using DradeVel.BL;
 using DradeVel.IXVEBEX;
 using Newtonsoft.Json;

@@ -7,8 +7,6 @@ using DradeVel.DataStructs;
 using DradeVel.IXVEBEX;
 using FControls;
 using IxlaBex.GST.BL;
-using IxlaBex.Transactions.BL;
-using IxlaBex.Masters.BL;
 using DradeVel.Help;
 using Focus.Transactions.DataStructs;
 using Focus.GSTN.API;

@@ -8,15 +8,10 @@ using System.Web.Mvc;
 using DradeVel.BL;
 using DradeVel.IXVEBEX;
 using DradeVel.DataStructs;
-using GSTService = Focus.GSTN.API.Service;
-using Focus.GSTN.API.Helper;
-using DradeVel.DataStructs.GSTR2;
 using DradeVel.Help;
 using Newtonsoft.Json.Linq;
 using Focus.Common;
-using DradeVel.DataStructs.GSTR1;
 using Focus.Common.DataStructs;
-using DradeVel.SerDes;
 
 #endregion
 
@@ -39,7 +34,7 @@ namespace NorvaRa.Controllers
 
 
             List<CLsCreditNotesBT> LstPurchasemapdCrNote = GetVouchersmappingDebitNotes(iCompanyId, iVoucherType, out sException);
-            List<FControls.IDName> LstTypeofPurchase = GetTypeofPurchase();
+            List<IDName> LstTypeofPurchase = GetTypeofPurchase();
             List<DradeVel.DataStructs.clsAccount> lstAccounts = objBlWGen.GetStates();
             List<DradeVel.DataStructs.ItemUnit> LstItems = objBlWGen.GetProductsNotinGroup();
             if (LstPurchasemapdCrNote.Count > 0)
@@ -68,7 +63,7 @@ namespace NorvaRa.Controllers
                     sHTML += "<td><input type='text' id='txtCess0' class='form-control input-sm gtextbox decimal' style='text-align:right; height: 23px;' /></td>";
                     sHTML += "<td style='min-width:200px; max-width:200px;height:28px;'><select id='ddTypeofPurchase0' class='form-control' style='height:25px;' onblur = \"focusinaddtaxslabrow(this)\">";
 
-                    foreach (FControls.IDName Type in LstTypeofPurchase)
+                    foreach (IDName Type in LstTypeofPurchase)
                     {
                         if (Type.ID == 3)
                         {
@@ -93,7 +88,7 @@ namespace NorvaRa.Controllers
                 {
                     Int32 tr1 = 0;
                     List<AccountTopost> AccountNames = objBlWGen.GetAccountPost(iCompanyId);
-                    List<FControls.IDName> ListResIssLst = GetResonIssueNotesData();
+                    List<IDName> ListResIssLst = GetResonIssueNotesData();
 
                     if (LstTaxes.Count() > 0)
                     {
@@ -110,7 +105,7 @@ namespace NorvaRa.Controllers
                             if (InclusiveOrNot == 1)
                             {
                                 List<DradeVel.DataStructs.AccountToPost> LstAccList = objBLGen.GetBodyFieldsPostAccounts(iVoucherType, out sException);
-                                List<FControls.IDName> LstVType = objBLGen.GetVTypesByBaseVType("4096", out sException, iCompanyId);
+                                List<IDName> LstVType = objBLGen.GetVTypesByBaseVType("4096", out sException, iCompanyId);
                                 LstVType = LstVType.Where(x => x.ID == iVoucherType).ToList();
                                 if (LstVType.Count > 0)
                                 {
@@ -286,7 +281,7 @@ namespace NorvaRa.Controllers
                                 string sVoucherType = LstTaxes[i].sInvoiceNob.Substring(0, LstTaxes[i].sInvoiceNob.IndexOf(":"));
                                 string sInvoiceNo = LstTaxes[i].sInvoiceNob.Substring(LstTaxes[i].sInvoiceNob.IndexOf(":") + 1);
                                 int ivouchertype = objTriggers.GetVoucherTypebyAbbr(sVoucherType, iCompanyId);
-                                List<FControls.IDName> ListofItems = new List<FControls.IDName>();
+                                List<IDName> ListofItems = new List<IDName>();
                                 ListofItems = objBLGen.GetInvoiceProductsLst(iCompanyId, ivouchertype, sInvoiceNo, IyearId);
                                 if (ListofItems.Count() > 0)
                                 {
@@ -347,7 +342,7 @@ namespace NorvaRa.Controllers
                             if (boolDebitEntryCrDr)
                             {
                                 sHTML += "<td style='min-width:115px;height:28px;'><select id='ddResonIssueNote" + tr1 + "' class='form-control' style='height:25px;'>";
-                                foreach (FControls.IDName Typiss in ListResIssLst)
+                                foreach (IDName Typiss in ListResIssLst)
                                 {
                                     if (Typiss.ID == LstTaxes[i].iResonIssNoteb)
                                     {
@@ -362,7 +357,7 @@ namespace NorvaRa.Controllers
 
                                 sHTML += "<td style='min-width:200px; max-width:200px;height:28px;'><select id='ddTypeofPurchase" + tr1 + "' class='form-control' style='height:25px;'>";
 
-                                foreach (FControls.IDName Type in LstTypeofPurchase)
+                                foreach (IDName Type in LstTypeofPurchase)
                                 {
                                     if (Type.ID == TypeofPurchase)
                                     {
@@ -378,7 +373,7 @@ namespace NorvaRa.Controllers
                             else
                             {
                                 sHTML += "<td style='min-width:115px;height:28px;'><select id='ddResonIssueNote" + tr1 + "' class='form-control' style='height:25px;'>";
-                                foreach (FControls.IDName Typiss in ListResIssLst)
+                                foreach (IDName Typiss in ListResIssLst)
                                 {
                                     if (Typiss.ID == LstTaxes[i].iResonIssNoteb)
                                     {
@@ -412,7 +407,7 @@ namespace NorvaRa.Controllers
                         if (InclusiveOrNot == 1)
                         {
                             List<DradeVel.DataStructs.AccountToPost> LstAccList = objBLGen.GetBodyFieldsPostAccounts(iVoucherType, out sException);
-                            List<FControls.IDName> LstVType = objBLGen.GetVTypesByBaseVType("4096", out sException, iCompanyId);
+                            List<IDName> LstVType = objBLGen.GetVTypesByBaseVType("4096", out sException, iCompanyId);
                             LstVType = LstVType.Where(x => x.ID == iVoucherType).ToList();
                             if (LstVType.Count > 0)
                             {
@@ -602,7 +597,7 @@ namespace NorvaRa.Controllers
                             sHTML += "<td><input type='text' id='txtCess" + i + "' class='form-control input-sm gtextbox decimal' style='text-align:right; height: 23px;' value=" + CessAmount + " /></td>";
                             sHTML += "<td style='min-width:200px; max-width:200px;height:28px;'><select id='ddTypeofPurchase" + i + "' class='form-control' style='height:25px;' onblur = \"focusinaddtaxslabrow(this)\">";
 
-                            foreach (FControls.IDName Type in LstTypeofPurchase)
+                            foreach (IDName Type in LstTypeofPurchase)
                             {
                                 if (Type.ID == TypeofPurchase)
                                 {

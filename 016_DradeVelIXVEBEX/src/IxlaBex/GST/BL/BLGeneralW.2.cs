@@ -7,6 +7,7 @@ namespace IxlaBex.GST.BL
     using System.Collections.Generic;
     using System.Data;
     using Focus.Common.DataStructs;
+    using VoucherType = DradeVel.DataStructs.VoucherType;
     public partial class BLGeneralW
     {
         #region Methods

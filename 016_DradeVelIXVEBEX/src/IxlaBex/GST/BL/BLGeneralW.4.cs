@@ -17,6 +17,8 @@ using System.ServiceModel;
 using FControls;
 using StackExchange.Redis;
 using Focus.Transactions.Web;
+using Transaction = Focus.Transactions.Web.Transaction;
+using SetLog = TelsaRix.Schema.SetLog;
 
 namespace IxlaBex.GST.BL
 {

@@ -20,7 +20,6 @@ using ClosedXML.Excel;
 using CGSTN = Focus.GSTN;
 using Formatting = Newtonsoft.Json.Formatting;
 using Transactions = Focus.Transactions;
-using TInvDtls = Focus.GSTN.DataStructs.TransactionDetails.InvoiceDetails;
 
 namespace IxlaBex.GST.BL
 {
@@ -76,86 +75,86 @@ namespace IxlaBex.GST.BL
                 // for these sections.
                 if (sSectionName == "B2B" || sSectionName == "B2BUR" || sSectionName == "Refund Voucher" || sSectionName == "Reverse Charge (UR Dealer)")
                 {
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "ctin", sAlmenoFieldName = "GSTIN", sColumn = "GSTIN", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5, bCustField = true });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "ctin", sFocusFieldName = "GSTIN", sColumn = "GSTIN", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5, bCustField = true });
                     lstOutput = lstOutput.Concat(RetInvFields()).ToList();
                     lstOutput = lstOutput.Concat(RetItemsFields()).ToList();
                     // oinum and oidt are listed with no source table or column, so this mapping
                     // gives them no voucher data.
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "oinum", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "oidt", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "oinum", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "oidt", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
                 }
                 else if (sSectionName == "B2C")
                 {
                     // B2C uses the names Mnstate_cd and Mncname instead of state_cd and cname, and
                     // unlike B2CL it gets no oinum or oidt entries.
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "Mnstate_cd", sAlmenoFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "Mncname", sAlmenoFieldName = "Customer/Vendor", sColumn = "sName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "Mnstate_cd", sFocusFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "Mncname", sFocusFieldName = "Customer/Vendor", sColumn = "sName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
                     lstOutput = lstOutput.Concat(RetInvFields()).ToList();
                     lstOutput = lstOutput.Concat(RetItemsFields()).ToList();
                 }
                 else if (sSectionName == "B2CL")
                 {
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "state_cd", sAlmenoFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "cname", sAlmenoFieldName = "Customer/Vendor", sColumn = "sName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "state_cd", sFocusFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "cname", sFocusFieldName = "Customer/Vendor", sColumn = "sName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
                     lstOutput = lstOutput.Concat(RetInvFields()).ToList();
                     lstOutput = lstOutput.Concat(RetItemsFields()).ToList();
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "oinum", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "oidt", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "oinum", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "oidt", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
                 }
                 else if (sSectionName == "B2CS")
                 {
                     // B2CS takes no invoice fields, only item fields, placed between its own fixed
                     // entries.
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "flag", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "chksum", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "sply_ty", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "state_cd", sAlmenoFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "ty", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "hsn_sc", sAlmenoFieldName = "HSN/SAC", sColumn = "HSNSAC", sTableName = "vmCore_Product", sTablePkey = "iMasterId", sJoinTableName = "tCore_Indta_", sJoinPKey = "iProduct", iHBSFM = 5 });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "flag", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "chksum", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "sply_ty", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "state_cd", sFocusFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "ty", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "hsn_sc", sFocusFieldName = "HSN/SAC", sColumn = "HSNSAC", sTableName = "vmCore_Product", sTablePkey = "iMasterId", sJoinTableName = "tCore_Indta_", sJoinPKey = "iProduct", iHBSFM = 5 });
                     lstOutput = lstOutput.Concat(RetItemsFields()).ToList();
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "prs", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "od_num", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "od_dt", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "etin", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "pos", sAlmenoFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "typ", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "omon", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "oty", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "ohsn_sc", sAlmenoFieldName = "Original HSN/SAC", sColumn = "HSNSAC", sTableName = "vmCore_Product", sTablePkey = "iMasterId", sJoinTableName = "tCore_Indta_", sJoinPKey = "iProduct", iHBSFM = 5 });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "osupst_cd", sAlmenoFieldName = "Original State", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "prs", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "od_num", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "od_dt", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "etin", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "pos", sFocusFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "typ", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "omon", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "oty", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "ohsn_sc", sFocusFieldName = "Original HSN/SAC", sColumn = "HSNSAC", sTableName = "vmCore_Product", sTablePkey = "iMasterId", sJoinTableName = "tCore_Indta_", sJoinPKey = "iProduct", iHBSFM = 5 });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "osupst_cd", sFocusFieldName = "Original State", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
                 }
                 else if (sSectionName == "CN-Purchase" || sSectionName == "DN-Purchase" || sSectionName == "CN-Sales" || sSectionName == "DN-Sales" || sSectionName == "Refund Voucher")
                 {
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "ctin", sAlmenoFieldName = "GSTIN", sColumn = "GSTIN", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5, bCustField = true });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "cfs", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5, bCustField = true });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "flag", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "chksum", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "ntty", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "nt_num", sAlmenoFieldName = "VNo", sColumn = "sVoucherNo", sTableName = "tCore_Header_", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "nt_dt", sAlmenoFieldName = "VDate", sColumn = "iDate", sTableName = "tCore_Header_", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "rchrg", sAlmenoFieldName = "Reverse Charge", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "val", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "pos", sAlmenoFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "num", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "etin", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "ont_num", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "ont_dt", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "inum", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "idt", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "ctin", sFocusFieldName = "GSTIN", sColumn = "GSTIN", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5, bCustField = true });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "cfs", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5, bCustField = true });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "flag", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "chksum", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "ntty", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "nt_num", sFocusFieldName = "VNo", sColumn = "sVoucherNo", sTableName = "tCore_Header_", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "nt_dt", sFocusFieldName = "VDate", sColumn = "iDate", sTableName = "tCore_Header_", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "rchrg", sFocusFieldName = "Reverse Charge", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "val", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "pos", sFocusFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "num", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "etin", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "ont_num", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "ont_dt", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "inum", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "idt", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
                 }
                 else if (sSectionName == "CDNURSal")
                 {
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "flag", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "chksum", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "mon", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "cname", sAlmenoFieldName = "Customer/Vendor", sColumn = "sName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "state_cd", sAlmenoFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "ntty", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "rsn", sAlmenoFieldName = "Narration", sColumn = "sNarration", sTableName = "tCore_HeaderData-_", sTablePkey = "iHeaderId", sJoinTableName = "tCore_Data_", sJoinPKey = "iHeaderId", iHBSFM = 1, bCustField = true });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "val", sAlmenoFieldName = "Inv Value", sColumn = "mAmount2", sTableName = "tCore_Data_", sTablePkey = "iBodyId", sJoinTableName = "tCore_Header_", sJoinPKey = "iHeaderId", iHBSFM = 1, bCustField = true });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "etin", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "omon", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "ocname", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "flag", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "chksum", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "mon", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "cname", sFocusFieldName = "Customer/Vendor", sColumn = "sName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "state_cd", sFocusFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "ntty", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "rsn", sFocusFieldName = "Narration", sColumn = "sNarration", sTableName = "tCore_HeaderData-_", sTablePkey = "iHeaderId", sJoinTableName = "tCore_Data_", sJoinPKey = "iHeaderId", iHBSFM = 1, bCustField = true });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "val", sFocusFieldName = "Inv Value", sColumn = "mAmount2", sTableName = "tCore_Data_", sTablePkey = "iBodyId", sJoinTableName = "tCore_Header_", sJoinPKey = "iHeaderId", iHBSFM = 1, bCustField = true });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "etin", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "omon", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "ocname", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
                 }
                 else if (sSectionName == "EXP")
                 {
@@ -165,43 +164,43 @@ namespace IxlaBex.GST.BL
                     // RetItemsFields or from the loop below stays.
                     lstOutput = lstOutput.Where(x => x.sParameterName != "pos" && x.sParameterName != "rchrg" && x.sParameterName != "etin").ToList();
                     lstOutput = lstOutput.Concat(RetItemsFields()).ToList();
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "oinum", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "oidt", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "oinum", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "oidt", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
                 }
                 else if (sSectionName == "Advance Tax")
                 {
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "flag", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "chksum", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "typ", sAlmenoFieldName = "Business Types", sColumn = "BusinessTypes", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data_", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "cpty", sAlmenoFieldName = "GSTIN", sColumn = "GSTIN", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data_", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "state_cd", sAlmenoFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "pos", sAlmenoFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "doc_num", sAlmenoFieldName = "VNo", sColumn = "sVoucherNo", sTableName = "tCore_Header_", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "doc_dt", sAlmenoFieldName = "VDate", sColumn = "iDate", sTableName = "tCore_Header_", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "ad_amt", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "flag", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "chksum", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "typ", sFocusFieldName = "Business Types", sColumn = "BusinessTypes", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data_", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "cpty", sFocusFieldName = "GSTIN", sColumn = "GSTIN", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data_", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "state_cd", sFocusFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "pos", sFocusFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "doc_num", sFocusFieldName = "VNo", sColumn = "sVoucherNo", sTableName = "tCore_Header_", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "doc_dt", sFocusFieldName = "VDate", sColumn = "iDate", sTableName = "tCore_Header_", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "ad_amt", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
                     lstOutput = lstOutput.Concat(RetItemsFields()).ToList();
                     // This removes every "num" entry collected so far, which here means those from
                     // RetItemsFields. Entries added after this line, including those from the
                     // voucher loop, are not filtered.
                     lstOutput = lstOutput.Where(x => x.sParameterName != "num").ToList();
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "ocpty", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "odoc_num", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "odoc_dt", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "omon", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "ocpty", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "odoc_num", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "odoc_dt", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "omon", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
                 }
                 else if (sSectionName == "Tax Paid")
                 {
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "flag", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "chksum", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "typ", sAlmenoFieldName = "Business Types", sColumn = "BusinessTypes", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data_", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "cpty", sAlmenoFieldName = "GSTIN", sColumn = "GSTIN", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data_", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "state_cd", sAlmenoFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "inum", sAlmenoFieldName = "VNo", sColumn = "sVoucherNo", sTableName = "tCore_Header_", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "idt", sAlmenoFieldName = "VDate", sColumn = "iDate", sTableName = "tCore_Header_", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "doc_num", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "doc_dt", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "pos", sAlmenoFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
-                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "ad_amt", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "flag", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "chksum", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "typ", sFocusFieldName = "Business Types", sColumn = "BusinessTypes", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data_", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "cpty", sFocusFieldName = "GSTIN", sColumn = "GSTIN", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data_", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "state_cd", sFocusFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "inum", sFocusFieldName = "VNo", sColumn = "sVoucherNo", sTableName = "tCore_Header_", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "idt", sFocusFieldName = "VDate", sColumn = "iDate", sTableName = "tCore_Header_", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "doc_num", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "doc_dt", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "pos", sFocusFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
+                    lstOutput.Add(new GSTFieldsMapping() { sParameterName = "ad_amt", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
                     lstOutput = lstOutput.Concat(RetItemsFields()).ToList();
                     // Same filter as in Advance Tax: only entries present at this point lose
                     // "num".
@@ -222,7 +221,7 @@ namespace IxlaBex.GST.BL
                 for (int i = 0; i < lstGFM.Count; i++)
                 {
                     // Getting Mapping Fields Values
-                    lstTemp = lstVFields.Where(x => x.sAlmenoFieldName == lstGFM[i].sAlmenoFieldName).ToList();
+                    lstTemp = lstVFields.Where(x => x.sFocusFieldName == lstGFM[i].sFocusFieldName).ToList();
 
                     switch (lstGFM[i].sParameterName)
                     {
@@ -316,7 +315,7 @@ namespace IxlaBex.GST.BL
                                 // The rate entry gets "Inp" appended to the field name, while the
                                 // amount entry below keeps the plain name, so the two entries
                                 // carry different field names.
-                                lstOutput.Add(new GSTFieldsMapping() { sParameterName = lstGFM[i].sParameterName, sAlmenoFieldName = lstTemp[0].sAlmenoFieldName + "Inp", sColumn = lstTemp[0].sColumn, sTableName = lstTemp[0].sTableName, sTablePkey = lstTemp[0].sTablePkey, sJoinTableName = lstTemp[0].sJoinTableName, sJoinPKey = lstTemp[0].sJoinPKey, iDrAccount = lstGFM[i].iDrAccount, iCrAccount = lstGFM[i].iCrAccount, iHBSFM = iHBSFM, bCustField = true });
+                                lstOutput.Add(new GSTFieldsMapping() { sParameterName = lstGFM[i].sParameterName, sFocusFieldName = lstTemp[0].sFocusFieldName + "Inp", sColumn = lstTemp[0].sColumn, sTableName = lstTemp[0].sTableName, sTablePkey = lstTemp[0].sTablePkey, sJoinTableName = lstTemp[0].sJoinTableName, sJoinPKey = lstTemp[0].sJoinPKey, iDrAccount = lstGFM[i].iDrAccount, iCrAccount = lstGFM[i].iCrAccount, iHBSFM = iHBSFM, bCustField = true });
                                 sELgColumn = lstTemp[0].sColumn;
                                 // The amount column name comes from the rate column name by
                                 // replacing "mInput" with "mVal", so a rate column named mInput3
@@ -329,14 +328,14 @@ namespace IxlaBex.GST.BL
                             {
                                 // An unmatched txval becomes a placeholder with empty source
                                 // columns and zero debit and credit accounts.
-                                lstOutput.Add(new GSTFieldsMapping() { sParameterName = lstGFM[i].sParameterName, sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iDrAccount = 0, iCrAccount = 0, iHBSFM = iHBSFM, bCustField = true });
+                                lstOutput.Add(new GSTFieldsMapping() { sParameterName = lstGFM[i].sParameterName, sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iDrAccount = 0, iCrAccount = 0, iHBSFM = iHBSFM, bCustField = true });
                             }
                             // For voucher types in the bBlnPur set, a matched label always gets an
                             // amount entry, with iHBSFM fixed at 3. For other types, the amount
                             // entry takes the voucher field's own iHBSFM and is added only when an
                             // amount name was set, so txval gets a rate entry but no amount entry.
                             if (bBlnPur && lstTemp.Count > 0)
-                                lstOutput.Add(new GSTFieldsMapping() { sParameterName = sLocalCustame, sAlmenoFieldName = lstTemp[0].sAlmenoFieldName, sColumn = sELgColumn, sTableName = lstTemp[0].sTableName, sTablePkey = lstTemp[0].sTablePkey, sJoinTableName = lstTemp[0].sJoinTableName, sJoinPKey = lstTemp[0].sJoinPKey, iHBSFM = 3, bCustField = true });
+                                lstOutput.Add(new GSTFieldsMapping() { sParameterName = sLocalCustame, sFocusFieldName = lstTemp[0].sFocusFieldName, sColumn = sELgColumn, sTableName = lstTemp[0].sTableName, sTablePkey = lstTemp[0].sTablePkey, sJoinTableName = lstTemp[0].sJoinTableName, sJoinPKey = lstTemp[0].sJoinPKey, iHBSFM = 3, bCustField = true });
                             else
                             {
                                 if (lstTemp.Count() > 0)
@@ -344,7 +343,7 @@ namespace IxlaBex.GST.BL
                                     if (!string.IsNullOrEmpty(sLocalCustame))
                                     {
                                         iHBSFM = lstTemp[0].iHBSFM;
-                                        lstOutput.Add(new GSTFieldsMapping() { sParameterName = sLocalCustame, sAlmenoFieldName = lstTemp[0].sAlmenoFieldName, sColumn = sELgColumn, sTableName = lstTemp[0].sTableName, sTablePkey = lstTemp[0].sTablePkey, sJoinTableName = lstTemp[0].sJoinTableName, sJoinPKey = lstTemp[0].sJoinPKey, iHBSFM = iHBSFM, bCustField = true });
+                                        lstOutput.Add(new GSTFieldsMapping() { sParameterName = sLocalCustame, sFocusFieldName = lstTemp[0].sFocusFieldName, sColumn = sELgColumn, sTableName = lstTemp[0].sTableName, sTablePkey = lstTemp[0].sTablePkey, sJoinTableName = lstTemp[0].sJoinTableName, sJoinPKey = lstTemp[0].sJoinPKey, iHBSFM = iHBSFM, bCustField = true });
                                     }
                                 }
                             }
@@ -357,7 +356,7 @@ namespace IxlaBex.GST.BL
                         // value.
                         if (lstTemp.Count > 0)
                         {
-                            lstOutput.Add(new GSTFieldsMapping() { sParameterName = lstGFM[i].sParameterName, sAlmenoFieldName = lstTemp[0].sAlmenoFieldName, sColumn = lstTemp[0].sColumn, sTableName = lstTemp[0].sTableName, sTablePkey = lstTemp[0].sTablePkey, sJoinTableName = lstTemp[0].sJoinTableName, sJoinPKey = lstTemp[0].sJoinPKey, iHBSFM = 1 });
+                            lstOutput.Add(new GSTFieldsMapping() { sParameterName = lstGFM[i].sParameterName, sFocusFieldName = lstTemp[0].sFocusFieldName, sColumn = lstTemp[0].sColumn, sTableName = lstTemp[0].sTableName, sTablePkey = lstTemp[0].sTablePkey, sJoinTableName = lstTemp[0].sJoinTableName, sJoinPKey = lstTemp[0].sJoinPKey, iHBSFM = 1 });
                         }
                     }
                 }
