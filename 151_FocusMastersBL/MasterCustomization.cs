@@ -29,9 +29,17 @@ namespace Focus.Masters.BL
                 m_db = DatabaseWrapper.GetDatabase(iCompanyId);
             }
             string strTabName = (strName ?? "").Length == 0 ? (strCaption ?? "").Trim().Replace(' ', '_') : strName;
-            if (CheckTabExist(strTabName, iMasterId))
+            try
             {
-                strErrorMsg = "Tab already exist";
+                if (CheckTabExist(strTabName, iMasterId))
+                {
+                    strErrorMsg = "Tab already exist";
+                    return 0;
+                }
+            }
+            catch (Exception ex)
+            {
+                strErrorMsg = ex.Message;
                 return 0;
             }
             int iNewTabId = CreateMasterTabNew(strCaption, strTabName, strAlias ?? "", (TabType)iTabType, iFieldMasterID,
@@ -74,8 +82,9 @@ namespace Focus.Masters.BL
         /// <summary>
         /// Saves an extra field of a master in one transaction: a field whose table is not known
         /// yet (TableId 0) first gets its tab's table, then the field, its increment parts,
-        /// captions, rules and external modules are saved (SaveField). Returns the field id, 0
-        /// with strErrorMsg set when the save failed.
+        /// captions, rules and external modules are saved (SaveField). Returns 1 when saved (the
+        /// saved ids are written back into objAddField), 0 with strErrorMsg set when not, as the
+        /// callers test it.
         /// </summary>
         public int SaveExtraField(AddField objAddField, ref string strErrorMsg, int iCompanyId, bool SavefromIE = false)
         {
@@ -120,7 +129,7 @@ namespace Focus.Masters.BL
                     if (m_dbCon.State != ConnectionState.Closed) m_dbCon.Close();
                 }
             }
-            return objAddField.FieldsDetails.FieldId;
+            return 1;
         }
 
         /// <summary>

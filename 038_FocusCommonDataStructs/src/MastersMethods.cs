@@ -18,6 +18,12 @@ namespace Focus.Common.DataStructs
         ImportMasters,
         ImportMstSettinFrmExpCoCodeInNewLanguage,
         ImportSettingsInfo,
-        MigrateCompany
+        MigrateCompany,
+        // 013's GST preferences: the GST fields of the shipping-address, GST tag and e-commerce
+        // masters, and one extra field (018's MasterCustomization)
+        GSTFieldCreationShippingAddress,
+        GSTFieldCreationGSTTag,
+        GSTFieldCreationECom,
+        SaveExtraField
     }
 }
