@@ -26,6 +26,9 @@ namespace FControls
 		DecimalType = Decimal,
 		BooleanData = Boolean,
 		Int = Integer,
-		Int32 = Integer
+		Int32 = Integer,
+		Number = Numeric,
+		TextBox = String,
+		Currency = Decimal
 	}
 }

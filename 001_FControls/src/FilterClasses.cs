@@ -30,7 +30,11 @@ namespace FControls
             Checkbox = CheckBox,
             DateD = DatePicker,
             TimeTime = TimePicker,
-            Combo = ComboBox
+            Combo = ComboBox,
+            DateTimePicker = DatePicker,
+            Combobox = ComboBox,
+            Date = DatePicker,
+            DateTime = DatePicker
         }
 
         public class DatePickerDet

@@ -32,6 +32,12 @@ namespace FControls
 		Option = OptionControl,
 		Check = CheckBox,
 		OptionList = OptionControl,
-		NormalText = TextBox
+		NormalText = TextBox,
+		Native = TextBox,
+		AmountBox = FTextBox,
+		FOptionControl = OptionControl,
+		FOptionControlOpenMasterWindow = OptionControl,
+		Label = TextBox,
+		WPFControl = Object
 	}
 }

@@ -246,7 +246,7 @@ namespace Focus.CoreTransaction.UI
                 objGridCustomization.ScreenTypeId = (Int32)m_objScreenTypeId;
                 objGridCustomization.GridCustomization = arrGridCustomization;
                 Output outputResult = new Output();
-                outputResult = Connection.CallServeRequest(ServiceType.CoreTransactions, CoreTransactionsMethods.SaveGridCustomization, objGridCustomization);
+                outputResult = Connection.CallServeRequest(ServiceType.CoreTransaction, CoreTransactionsMethods.SaveGridCustomization, objGridCustomization);
                 string strReturnMessage = string.Empty;
                 strReturnMessage = Convert.ToString(outputResult.ReturnData);
                 // Any non-blank text returned by the service is treated as a failure message and
@@ -338,7 +338,7 @@ namespace Focus.CoreTransaction.UI
             string ColumnNames = string.Empty;
             // Start falls back to the accounting date when its picker is unchecked. End is sent as
             // 0 when its picker is unchecked.
-            objOutput = Connection.CallServeRequest(ServiceType.CoreTransactions, CoreTransactionsMethods.GetBankDepositData,
+            objOutput = Connection.CallServeRequest(ServiceType.CoreTransaction, CoreTransactionsMethods.GetBankDepositData,
                 Convert.ToInt32(opcUndepositedAc.SelectedID), dtpStartDate.IsChecked ? dtpStartDate.Date : GlobalPref.AccountingDate,
                 dtpEndingDate.IsChecked ? dtpEndingDate.Date : 0, GlobalPref.LanguageId);
             lstBanDepositDtls = (List<BankDeposit>)objOutput.ReturnData;
@@ -418,7 +418,7 @@ namespace Focus.CoreTransaction.UI
                 }
                 Output objOutput = new Output();
                 string ColumnNames = string.Empty;
-                objOutput=Connection.CallServeRequest(ServiceType.CoreTransactions,CoreTransactionsMethods.SaveBankDeposit,lstBankDeposit.ToArray());
+                objOutput=Connection.CallServeRequest(ServiceType.CoreTransaction,CoreTransactionsMethods.SaveBankDeposit,lstBankDeposit.ToArray());
 
                 // An empty message from the service means the deposit was saved.
                 if (objOutput.Message.ToString() != "")

@@ -93,7 +93,7 @@ namespace Focus.CoreTransaction.UI
                 VWVoucherFields[] vTDetailsDelete = null;
                 bool bChecked = false;
 
-                Output returnObject = Connection.CallServeRequest(ServiceType.DataAccess, new object[] { TransMethods.GetVTDetailsField, VTTYPE.VTBanking, GlobalPref.CompId, 0 });
+                Output returnObject = Connection.CallServeRequest(ServiceType.Transaction, new object[] { TransMethods.GetVTDetailsField, VTTYPE.VTBanking, GlobalPref.CompId, 0 });
                 if (returnObject.Message != null)
                 {
                     FMessageBox.Show(returnObject.Message);
@@ -107,7 +107,7 @@ namespace Focus.CoreTransaction.UI
                     // below.
                     vTDetailsAdd = vTDetailsAdd.Where(p => (p.iFieldId & 16777216) > 0 || (p.iFieldId & 33554432) > 0 || (p.iFieldId & 67108864) > 0 || (p.iFieldId & 134217728) > 0).ToList();
 
-                    returnObject = Connection.CallServeRequest(ServiceType.DataAccess, new object[] { TransMethods.GetVTDetailsField, VTTYPE.VTContra, GlobalPref.CompId, 0 });
+                    returnObject = Connection.CallServeRequest(ServiceType.Transaction, new object[] { TransMethods.GetVTDetailsField, VTTYPE.VTContra, GlobalPref.CompId, 0 });
                     if (returnObject.Message != null)
                     {
                         FMessageBox.Show(returnObject.Message);

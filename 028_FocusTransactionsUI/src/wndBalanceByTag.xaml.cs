@@ -7,6 +7,7 @@ using Focus.Common.DataStructs;
 using Focus.Common.UI;
 using Focus.TranSettings.UI;
 using Focus.Transactions.DataStructs;
+using FControls;
 
 namespace Focus.Transactions.UI
 {

@@ -366,7 +366,7 @@ namespace Focus.Transactions.UI
                                 objDataFields.ControlType = FilterClass.FilterControlType.Option;
                                 objDataFields.OptionControlSettings = new FilterClass.OptionControlDet();
                                 objDataFields.OptionControlSettings.OptionType =
-                                 Focus.Common.DataStructs.OptionControlType.ByMasterType;
+                                 global::Focus.Common.DataStructs.OptionControlType.ByMasterType;
                                 objDataFields.OptionControlSettings.MasterTypeId = objMasterInfo.MasterType;
                                 objDataFields.MasterDataType = Common.DataStructs.MasterDataType.MasterType;
                                 break;

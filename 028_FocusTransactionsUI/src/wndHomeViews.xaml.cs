@@ -11,7 +11,7 @@ using Focus.Transactions.DataStructs;
 using Focus.RD.DataStructs;
 using Focus.TranSettings.DataStructs;
 using FControls;
-using FControls.FilterClass;
+using static FControls.FilterClass;
 
 namespace Focus.Transactions.UI
 {

@@ -4,6 +4,8 @@ namespace Focus.Common.DataStructs
     {
         Left,
         Center,
-        Right
+        Right,
+        // the name other screens give the same alignment
+        RIGHT = Right
     }
 }

@@ -21,6 +21,9 @@ namespace Focus.Common.DataStructs
         GetVoidTransactions,
         PostVoidTransaction,
         SaveDayEndInfo,
-        GetBudgetPlanDetails
+        GetBudgetPlanDetails,
+        SaveGridCustomization,
+        GetBankDepositData,
+        SaveBankDeposit
     }
 }

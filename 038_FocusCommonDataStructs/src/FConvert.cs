@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Globalization;
 using System.IO;
@@ -383,6 +384,36 @@ namespace Focus.Common.DataStructs
         public static string AlterTableToAddColumnQuery(string sTable, string sColumn, string sType, bool bNotNull)
         {
             return string.Format("IF COL_LENGTH('{0}', '{1}') IS NULL ALTER TABLE {0} ADD [{1}] {2} {3}", sTable, sColumn, sType, bNotNull ? "NOT NULL" : "NULL");
+        }
+
+        /// <summary>
+        /// The week days chosen for a weekly schedule (seven 1/0 flags, Monday first) packed as
+        /// bits, Monday the lowest: Monday and Wednesday give 5.
+        /// </summary>
+        public static int DaysToValues(int[] arrDayFlags)
+        {
+            int iValue = 0;
+            for (int i = 0; i < arrDayFlags.Length; i++)
+            {
+                if (arrDayFlags[i] != 0)
+                    iValue |= 1 << i;
+            }
+            return iValue;
+        }
+
+        /// <summary>
+        /// The week days packed by DaysToValues, as day indexes from 0 (Monday) to 6 (Sunday):
+        /// 5 gives { 0, 2 }.
+        /// </summary>
+        public static int[] ValuesToDays(int iValue)
+        {
+            List<int> lstDays = new List<int>();
+            for (int i = 0; i < 7; i++)
+            {
+                if ((iValue & (1 << i)) != 0)
+                    lstDays.Add(i);
+            }
+            return lstDays.ToArray();
         }
 
         /// <summary>

@@ -158,6 +158,22 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// The Date int of a stored date-time (as LongToInt).
+        /// </summary>
+        public int IntToDate(long lValue)
+        {
+            return LongToInt(lValue);
+        }
+
+        /// <summary>
+        /// The Time int (the low 32 bits) of a stored date-time.
+        /// </summary>
+        public int IntToTime(long lValue)
+        {
+            return (int)(lValue & 0xFFFFFFFF);
+        }
+
+        /// <summary>
         /// This moment moved by iCount of the given part (negative moves back).
         /// </summary>
         public FDateTime Add(int iCount, AddDateTime ePart)

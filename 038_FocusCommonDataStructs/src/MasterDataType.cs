@@ -125,6 +125,12 @@ namespace Focus.Common.DataStructs
         LookUp,
         VoucherTypeBasedOn,
         Quantity,
-        Index
+        Index,
+        OptionList,
+        EditText,
+        ComboBox,
+        MasterType,
+        Select,
+        ImageCombo
     }
 }

@@ -59,6 +59,11 @@ namespace Focus.Common.DataStructs
         LookUp,
         Tag,
         radioMasterList,
-        MasterOption
+        MasterOption,
+        FMasterListBox,
+        ComboItem,
+        Windows,
+        Select,
+        ByMasterType
     }
 }

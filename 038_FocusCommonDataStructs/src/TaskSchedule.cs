@@ -36,6 +36,12 @@ namespace Focus.Common.DataStructs
         [DataMember]
         public long RecurrenceEndValue { get; set; }
 
+        /// <summary>
+        /// Monthly/yearly: true on a day number (StartEvery) of the month, false on a week day.
+        /// </summary>
+        [DataMember]
+        public bool FrequencyMode { get; set; }
+
         [DataMember]
         public int StartEvery { get; set; }
 

@@ -59,6 +59,9 @@ namespace Focus.Common.DataStructs
         CHEQUE_REVERSAL = 0x4800,
         Payroll = 0x4900,
         VOUCHER_BANK = 0x4A00,
-        VOUCHER_CHEQUE = 0x4B00
+        VOUCHER_CHEQUE = 0x4B00,
+        // the names the PDC screens give: the bank vouchers and the contra class
+        VTBanking = VOUCHER_BANK,
+        VTContra = CONTRA
     }
 }

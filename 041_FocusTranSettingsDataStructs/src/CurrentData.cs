@@ -71,6 +71,17 @@ namespace Focus.TranSettings.DataStructs
         /// </summary>
         public int StartDate { get; set; }
 
+        /// <summary>
+        /// The caption of the inventory tag (the master stock is kept by), empty when the company
+        /// keeps no stock by tag.
+        /// </summary>
+        public string InvTagName { get; set; }
+
+        /// <summary>
+        /// The decimals a report column shows numbers with.
+        /// </summary>
+        public int DecimalInColumn { get; set; }
+
         public Dictionary<PreferenceCategories, Dictionary<int, int>> Preferences
         {
             get { return m_dicPreferences; }

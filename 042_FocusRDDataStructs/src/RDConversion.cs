@@ -16,6 +16,27 @@ namespace Focus.RD.DataStructs
         }
 
         /// <summary>
+        /// The preferences the conversions follow (digit grouping).
+        /// </summary>
+        public RDPreferenceData RDPreferenceData { get; set; }
+
+        /// <summary>
+        /// A number (as text) as a report cell shows it: rounded to the format's decimals, its
+        /// digits grouped with commas when the format inserts commas and the preferences allow
+        /// separators (1234567.891 with 2 decimals: "1,234,567.89"). Text that is not a number
+        /// comes back as it is.
+        /// </summary>
+        public string ApplyNumericProperties(StaticTextClass objFormat, Sign eSign, string strValue)
+        {
+            decimal dValue;
+            if (!decimal.TryParse(strValue, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out dValue))
+                return strValue;
+            bool bGroup = objFormat.InsertComma && (RDPreferenceData == null || RDPreferenceData.IsNumericSeparator);
+            string strFormat = (bGroup ? "#,0" : "0") + (objFormat.DecimalInColumn > 0 ? "." + new string('0', objFormat.DecimalInColumn) : string.Empty);
+            return Math.Round(dValue, objFormat.DecimalInColumn, MidpointRounding.AwayFromZero).ToString(strFormat, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
         /// A packed date (Date.Value) as text in the given format, its parts joined by
         /// strSeparator ("/" when empty): 1 March 2024 in DDMMYYYY with "-" gives "01-03-2024",
         /// in DDMMMYYYY "01-Mar-2024". 0 gives "". The column settings' preview passes 0 for the

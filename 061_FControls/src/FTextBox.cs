@@ -24,7 +24,9 @@ namespace FControls
             NumBox,
             // the names other screens give the same kinds: any text; digits only
             NORMAL = Normal,
-            NUMONLY = Integer
+            NUMONLY = Integer,
+            DecimalOnly = Decimal,
+            String = Normal
         }
 
         public enum FCharCasing

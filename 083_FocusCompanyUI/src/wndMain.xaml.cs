@@ -88,6 +88,10 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Batch Extra Fields", () => new Focus.Transactions.UI.wndBatchExtra()),
             new KeyValuePair<string, Func<FrameworkElement>>("Document Advanced Filter", () => new Focus.Transactions.UI.wndDocAdvanceFilter()),
             new KeyValuePair<string, Func<FrameworkElement>>("Release Reservation", () => new Focus.Transactions.UI.VoucherPopups.wndReservationDelete()),
+            new KeyValuePair<string, Func<FrameworkElement>>("EDI Schedule", () => new Focus.Transactions.UI.wndEDISchedule()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Home Views", () => new Focus.Transactions.UI.wndHomeView()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Document Set", () => new Focus.Transactions.UI.wndDocumentSet()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Balance by Tag", () => new Focus.Transactions.UI.wndBalanceByTag()),
             // 010_FocusCoreTransactionUI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),
             new KeyValuePair<string, Func<FrameworkElement>>("Day In", () => new Focus.CoreTransaction.UI.wndDayIn()),
@@ -95,6 +99,8 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Create Forecast", () => new Focus.CoreTransaction.UI.wndCreateForecast()),
             new KeyValuePair<string, Func<FrameworkElement>>("Budget", () => new Focus.CoreTransaction.UI.wndBudget(string.Empty)),
             new KeyValuePair<string, Func<FrameworkElement>>("Budget Plans", () => new Focus.CoreTransaction.UI.wndBudgetSearch()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Bank Reconciliation Filter", () => new Focus.CoreTransaction.UI.wndBRSFilter(new Focus.Common.DataStructs.AdvanceFilterQuery[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("PDC Grid Customization", () => new Focus.CoreTransaction.UI.wndPDCGridCustomization(new System.Collections.ObjectModel.ObservableCollection<Focus.CoreTransaction.DataStructs.GridFields>())),
         };
 
         /// <summary>

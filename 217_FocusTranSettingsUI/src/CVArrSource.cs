@@ -23,5 +23,20 @@ namespace Focus.TranSettings.UI
 
             return arrFields.Select(p => new IdNamePair(p.iFieldId, p.sCaption, new TranMasterInfo() { DataType = p.iDataTypeId, MasterType = p.iMasterTypeId })).ToArray();
         }
+
+        /// <summary>
+        /// The fields of a voucher type for the home views' filters: as GetDocFields, each marked
+        /// as a body or a header field.
+        /// </summary>
+        public IdNamePair[] GetDocFieldsForHome(int iVoucherType)
+        {
+            Input objInput = new Input();
+            objInput.Params = new object[] { TransMethods.GetDocFields, iVoucherType };
+            VWVoucherFields[] arrFields = Connection.ServeRequest(ServiceType.Transaction, objInput).ReturnData as VWVoucherFields[];
+            if (arrFields == null)
+                return new IdNamePair[0];
+
+            return arrFields.Select(p => new IdNamePair(p.iFieldId, p.sCaption, new TranMasterInfo() { DataType = p.iDataTypeId, MasterType = p.iMasterTypeId, IsBodyField = p.bBody })).ToArray();
+        }
     }
 }
