@@ -131,6 +131,7 @@ namespace Focus.Common.DataStructs
         ComboBox,
         MasterType,
         Select,
-        ImageCombo
+        ImageCombo,
+        Hyperlink
     }
 }
