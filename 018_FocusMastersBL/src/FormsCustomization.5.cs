@@ -209,7 +209,7 @@ namespace Focus.Masters.BL
                             FieldName = ruleCondReader["sCaption"].ToString(),
                             FieldDBName = ruleCondReader["DbFieldName"].ToString(),
                             OperatorId = Convert.ToInt32(ruleCondReader["iOperatorId"]),
-                            CompareWith = (Masters.DataStructs.CompareWith)Convert.ToInt32(ruleCondReader["iCompareWith"]),
+                            CompareWith = (Common.DataStructs.CompareWith)Convert.ToInt32(ruleCondReader["iCompareWith"]),
                             LinkID = Convert.ToInt32(ruleCondReader["iLinkId"]),
                             Value = ruleCondReader["sValue"].ToString(),
                             CompareFieldName = ruleCondReader["sMandatoryFld"].ToString(),
@@ -312,7 +312,7 @@ namespace Focus.Masters.BL
                             Hidden = Convert.ToBoolean(ruleFormatReader["bHidden"]),
                             Enabled = !Convert.ToBoolean(ruleFormatReader["bEnable"]),
                             Spellcheck = Convert.ToBoolean(ruleFormatReader["bSpelcheck"]),
-                            ValueType = (Masters.DataStructs.CompareWith)Convert.ToInt32(ruleFormatReader["iValueType"]),
+                            ValueType = (Common.DataStructs.CompareWith)Convert.ToInt32(ruleFormatReader["iValueType"]),
                             LinkID = Convert.ToInt32(ruleFormatReader["iLinkId"]),
                             Value = sDisplayValue == string.Empty ?  Convert.ToString(ruleFormatReader["sValue"]) :  sDisplayValue,
                             Caption = Convert.ToString(ruleFormatReader["sFormatCaption"]),
@@ -331,7 +331,7 @@ namespace Focus.Masters.BL
                         {
                             // An empty value for a master-type field with CompareWith.Value
                             // becomes "0,", which keeps the "id,name" shape with id 0 and no name.
-                            if (String.IsNullOrEmpty(tempRuleFormat.Value) && tempRuleFormat.ValueType == DataStructs.CompareWith.Value)
+                            if (String.IsNullOrEmpty(tempRuleFormat.Value) && tempRuleFormat.ValueType == Common.DataStructs.CompareWith.Value)
                             {
                                 tempRuleFormat.Value = "0,";
                             }

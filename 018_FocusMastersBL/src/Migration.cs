@@ -10,6 +10,7 @@ using Focus.DatabaseFactory;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Linq;
+using DisplayControl = Focus.TranSettings.DataStructs.DisplayControl;
 
 
 

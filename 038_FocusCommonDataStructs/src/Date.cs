@@ -30,6 +30,12 @@ namespace Focus.Common.DataStructs
             m_eCalType = eCalType;
         }
 
+        public Date(int iYear, int iMonth, int iDay, CalendarType eCalType)
+        {
+            m_iValue = (iYear << 16) | (iMonth << 8) | iDay;
+            m_eCalType = eCalType;
+        }
+
         /// <summary>
         /// The packed int of the date.
         /// </summary>
@@ -112,6 +118,16 @@ namespace Focus.Common.DataStructs
         public static int operator -(Date dtTo, Date dtFrom)
         {
             return (int)(dtTo.IntToDate(dtTo.m_iValue) - dtFrom.IntToDate(dtFrom.m_iValue)).TotalDays;
+        }
+
+        public static bool operator <(Date dtLeft, Date dtRight)
+        {
+            return dtLeft.m_iValue < dtRight.m_iValue;
+        }
+
+        public static bool operator >(Date dtLeft, Date dtRight)
+        {
+            return dtLeft.m_iValue > dtRight.m_iValue;
         }
 
         /// <summary>

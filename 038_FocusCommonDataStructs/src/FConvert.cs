@@ -403,6 +403,15 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// The text of an exported attribute as it was: characters XML cannot hold are written as
+        /// _xHHHH_ escapes (XmlConvert's encoding), which are decoded here.
+        /// </summary>
+        public static string GetStringFromXMLCompatableString(string strValue)
+        {
+            return System.Xml.XmlConvert.DecodeName(strValue);
+        }
+
+        /// <summary>
         /// The date as text (Date's own format).
         /// </summary>
         public static string ToDateString(DateTime dtDate)

@@ -119,6 +119,15 @@ namespace Focus.Common.DataStructs
         Bool,
         Grid,
         Attachment,
-        Photo
+        Photo,
+        // The extra-field types the migration gives fields of the older program.
+        FreeText,
+        RealControl,
+        Calculative,
+        ListOfValues,
+        CompanyLinkFieldLov,
+        LogicalFlag,
+        Gradation,
+        VoucherType
     }
 }

@@ -39,5 +39,11 @@ namespace Focus.Masters.DataStructs
         public byte FrequencyId { get; set; }
         [DataMember]
         public bool MarkDeleted { get; set; }
+
+        [DataMember]
+        public string UserName { get; set; }
+
+        [DataMember]
+        public string RoleName { get; set; }
     }
 }

@@ -54,5 +54,29 @@ namespace Focus.Masters.DataStructs
 
         [DataMember]
         public int MaxSize { get; set; }
+
+        [DataMember]
+        public string Alias { get; set; }
+
+        [DataMember]
+        public int InputStyle { get; set; }
+
+        [DataMember]
+        public bool Hidden { get; set; }
+
+        [DataMember]
+        public bool Mandatory { get; set; }
+
+        [DataMember]
+        public bool Multiline { get; set; }
+
+        [DataMember]
+        public bool ReadOnly { get; set; }
+
+        [DataMember]
+        public bool StdNarration { get; set; }
+
+        [DataMember]
+        public bool Unique { get; set; }
     }
 }

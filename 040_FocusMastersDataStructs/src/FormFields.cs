@@ -66,7 +66,7 @@ namespace Focus.Masters.DataStructs
         public int FieldId { get; set; }
 
         [DataMember]
-        public FieldMap[] FieldMap { get; set; }
+        public FormsExMapping[] FieldMap { get; set; }
 
         [DataMember]
         public string FieldName { get; set; }

@@ -22,5 +22,8 @@ namespace Focus.Masters.DataStructs
 
         [DataMember]
         public int TabType { get; set; }
+
+        [DataMember]
+        public FormTables[] Tables { get; set; }
     }
 }

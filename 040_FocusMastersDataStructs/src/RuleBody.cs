@@ -14,5 +14,20 @@ namespace Focus.Masters.DataStructs
 
         [DataMember]
         public RuleCondition[] RuleCondition { get; set; }
+
+        [DataMember]
+        public string AlertMessage { get; set; }
+
+        [DataMember]
+        public string GeneralMessage { get; set; }
+
+        [DataMember]
+        public byte MessageType { get; set; }
+
+        [DataMember]
+        public RuleAlertBody[] RuleAlertBody { get; set; }
+
+        [DataMember]
+        public RuleFormatting[] RuleFormatting { get; set; }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.Serialization;
+using Focus.Common.DataStructs;
 
 namespace Focus.Masters.DataStructs
 {
@@ -9,5 +10,46 @@ namespace Focus.Masters.DataStructs
     /// </summary>
     public class RuleCondition
     {
+        [DataMember]
+        public int Sequence { get; set; }
+
+        [DataMember]
+        public string OpenBrackets { get; set; }
+
+        [DataMember]
+        public int FieldId { get; set; }
+
+        [DataMember]
+        public string FieldName { get; set; }
+
+        [DataMember]
+        public string FieldDBName { get; set; }
+
+        [DataMember]
+        public string FieldIdName { get; set; }
+
+        [DataMember]
+        public int LinkID { get; set; }
+
+        [DataMember]
+        public string LinkIdFieldName { get; set; }
+
+        [DataMember]
+        public int OperatorId { get; set; }
+
+        [DataMember]
+        public CompareWith CompareWith { get; set; }
+
+        [DataMember]
+        public string CompareFieldName { get; set; }
+
+        [DataMember]
+        public string Value { get; set; }
+
+        [DataMember]
+        public string CloseBrackets { get; set; }
+
+        [DataMember]
+        public ConjunctionType Conjunction { get; set; }
     }
 }

@@ -61,5 +61,8 @@ namespace Focus.Masters.DataStructs
 
         [DataMember]
         public string Value { get; set; }
+
+        [DataMember]
+        public CompareWith ValueType { get; set; }
     }
 }

@@ -12,5 +12,44 @@ namespace Focus.Masters.DataStructs
 
         [DataMember]
         public int FieldId { get; set; }
+
+        [DataMember]
+        public int RuleId { get; set; }
+
+        [DataMember]
+        public string RuleName { get; set; }
+
+        [DataMember]
+        public int LinkType { get; set; }
+
+        [DataMember]
+        public bool IsRuleActive { get; set; }
+
+        [DataMember]
+        public bool Load { get; set; }
+
+        [DataMember]
+        public bool NewRecord { get; set; }
+
+        [DataMember]
+        public bool Edit { get; set; }
+
+        [DataMember]
+        public bool BeforeSave { get; set; }
+
+        [DataMember]
+        public bool BeforeDelete { get; set; }
+
+        [DataMember]
+        public bool onEnter { get; set; }
+
+        [DataMember]
+        public bool onLeave { get; set; }
+
+        [DataMember]
+        public bool CreateGroup { get; set; }
+
+        [DataMember]
+        public bool DoNotCheckCondition { get; set; }
     }
 }
