@@ -120,6 +120,12 @@ namespace Focus.Common.DataStructs
         Grid,
         Attachment,
         Photo,
+        AlphaNumeric,
+        Checkbox,
+        LookUp,
+        VoucherTypeBasedOn,
+        Quantity,
+        Index,
         // The extra-field types the migration gives fields of the older program.
         FreeText,
         RealControl,
