@@ -1,12 +1,11 @@
 namespace Focus.Masters.DataStructs
 {
     /// <summary>
-    /// How a rule's condition joins the one before it (iConjunction); numbered in order, no source
-    /// gives the numbers.
+    /// How a rule condition joins the one before it (cCore_RulesConditionsDetails.iConjunction).
+    /// No source gives the number.
     /// </summary>
     public enum ConjunctionType
     {
-        And,
-        Or
+        And = 0
     }
 }

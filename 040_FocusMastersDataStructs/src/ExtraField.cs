@@ -55,11 +55,9 @@ namespace Focus.Masters.DataStructs
         [DataMember]
         public int MaxSize { get; set; }
 
-        [DataMember]
-        public string Alias { get; set; }
 
         [DataMember]
-        public int InputStyle { get; set; }
+        public string Alias { get; set; }
 
         [DataMember]
         public bool Hidden { get; set; }
@@ -75,6 +73,9 @@ namespace Focus.Masters.DataStructs
 
         [DataMember]
         public bool StdNarration { get; set; }
+
+        [DataMember]
+        public int InputStyle { get; set; }
 
         [DataMember]
         public bool Unique { get; set; }

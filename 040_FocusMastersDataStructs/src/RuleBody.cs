@@ -15,6 +15,7 @@ namespace Focus.Masters.DataStructs
         [DataMember]
         public RuleCondition[] RuleCondition { get; set; }
 
+
         [DataMember]
         public string AlertMessage { get; set; }
 
