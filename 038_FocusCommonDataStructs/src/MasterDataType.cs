@@ -126,6 +126,7 @@ namespace Focus.Common.DataStructs
         VoucherTypeBasedOn,
         Quantity,
         Index,
+        Hyperlink,
         // The extra-field types the migration gives fields of the older program.
         FreeText,
         RealControl,

@@ -25,6 +25,9 @@ namespace Focus.Masters.DataStructs
         [DataMember]
         public byte MessageType { get; set; }
 
+
+    
+
         [DataMember]
         public RuleAlertBody[] RuleAlertBody { get; set; }
 
