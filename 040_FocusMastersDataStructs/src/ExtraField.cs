@@ -73,5 +73,11 @@ namespace Focus.Masters.DataStructs
 
         [DataMember]
         public bool StdNarration { get; set; }
+
+        [DataMember]
+        public int InputStyle { get; set; }
+
+        [DataMember]
+        public bool Unique { get; set; }
     }
 }
