@@ -24,6 +24,6 @@ namespace Focus.Masters.DataStructs
         public string TableName { get; set; }
 
         [DataMember]
-        public int TableType { get; set; }
+        public FormTableType TableType { get; set; }
     }
 }

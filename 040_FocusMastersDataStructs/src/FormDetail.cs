@@ -6,14 +6,8 @@ using Focus.Common.DataStructs;
 namespace Focus.Masters.DataStructs
 {
     [Serializable, DataContract]
-    public class FormDetail
+    public class FormDetail : Form
     {
-        [DataMember]
-        public bool AllowRevision { get; set; }
-
-        [DataMember]
-        public bool AllowSave { get; set; }
-
         [DataMember]
         public string Caption { get; set; }
 
@@ -30,28 +24,10 @@ namespace Focus.Masters.DataStructs
         public int FormMenuId { get; set; }
 
         [DataMember]
-        public string FormName { get; set; }
-
-        [DataMember]
         public int FormTypeId { get; set; }
 
         [DataMember]
         public FormViewDetails[] FormViews { get; set; }
-
-        [DataMember]
-        public string HTML { get; set; }
-
-        [DataMember]
-        public bool IsDefault { get; set; }
-
-        [DataMember]
-        public int MenuUnder { get; set; }
-
-        [DataMember]
-        public string Module { get; set; }
-
-        [DataMember]
-        public bool OpenFromMenu { get; set; }
 
         [DataMember]
         public Rules[] Rules { get; set; }
@@ -63,9 +39,12 @@ namespace Focus.Masters.DataStructs
         public List<Triggers> Triggers { get; set; }
 
         [DataMember]
-        public string VariableName { get; set; }
+        public int ViewId { get; set; }
 
         [DataMember]
-        public int ViewId { get; set; }
+        public FormLanguageDtls[] LanguageDtls { get; set; }
+
+        [DataMember]
+        public UniqueConstraints[] UniqueConstraints { get; set; }
     }
 }

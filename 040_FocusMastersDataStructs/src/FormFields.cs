@@ -181,5 +181,11 @@ namespace Focus.Masters.DataStructs
 
         [DataMember]
         public string sFormula { get; set; }
+
+        [DataMember]
+        public FieldIncrement[] FieldIncrement { get; set; }
+
+        [DataMember]
+        public FormLanguageDtls[] LanguageDtls { get; set; }
     }
 }

@@ -22,5 +22,8 @@ namespace Focus.Masters.DataStructs
 
         [DataMember]
         public FormTableType TableType { get; set; }
+
+        [DataMember]
+        public FormFields[] Fields { get; set; }
     }
 }

@@ -25,5 +25,8 @@ namespace Focus.Masters.DataStructs
 
         [DataMember]
         public FormTables[] Tables { get; set; }
+
+        [DataMember]
+        public FormLanguageDtls[] LanguageDtls { get; set; }
     }
 }
