@@ -161,8 +161,7 @@ namespace NorvaRa.Controllers
                             sSGSTText = Convert.ToDecimal(lstRCMPurPmtVoucherData[i].SGST).ToString("F02", CultureInfo.InvariantCulture);
                         }
                         sTable += "<tr>";
-                        // count is not changed inside this loop, so every row shows the same
-                        // number.
+                        // Rows are numbered from 1, as in BindVouchersData.
                         sTable += "<td>" + count + "</td>";
                         sTable += "<td hidden>" + lstRCMPurPmtVoucherData[i].iVoucherType + "</td>";
                         sTable += "<td hidden>" + lstRCMPurPmtVoucherData[i].iTagValue + "</td>";
@@ -182,6 +181,7 @@ namespace NorvaRa.Controllers
                         sTable += "<td style=\"text-align: right;\">" + HttpUtility.HtmlEncode(lstRCMPurPmtVoucherData[i].sRemarks) + "</td>";
                         sTable += "<td hidden style=\"text-align: right;\">" + lstRCMPurPmtVoucherData[i].iSubLedger + "</td>";
                         sTable += "</tr>";
+                        count++;
                     }
                 }
             }

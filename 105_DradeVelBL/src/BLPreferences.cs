@@ -61,5 +61,47 @@ namespace DradeVel.BL
                 return null;
             }
         }
+
+        /// <summary>
+        /// The company's provisional assessment orders (cGST_ProvAsst), those of one order number
+        /// when sOrderNo is given. The callers ask for kind 1 (every order, to pick one by id); no
+        /// other kind is known. A failed query gives an empty list with the reason in strError.
+        /// </summary>
+        public List<ProvAsst> GetProvAsst(int iCompId, string sOrderNo, int iType, ref string strError)
+        {
+            try
+            {
+                DataSet ds = new BL_Registry().GetData("select * from cGST_ProvAsst where @sOrderNo = '' or sOrderNo = @sOrderNo order by iPAId", ref strError, iCompId,
+                    "@sOrderNo", sOrderNo ?? string.Empty);
+                return ds == null ? new List<ProvAsst>() : new BL_General().ConvertToList<ProvAsst>(ds);
+            }
+            catch (Exception ex)
+            {
+                FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetProvAsst : " + ex.Message);
+                strError = ex.Message;
+                return new List<ProvAsst>();
+            }
+        }
+
+        /// <summary>
+        /// The products a provisional assessment order covers (cGST_ProvAsstProducts), with their
+        /// names from the product master, each marked as checked. The callers ask for kind 1; no
+        /// other kind is known. A failed query gives an empty list with the reason in strError.
+        /// </summary>
+        public List<ProvAsstProducts> GetProvAsstProducts(int iCompId, int iPAId, int iType, ref string strError)
+        {
+            try
+            {
+                DataSet ds = new BL_Registry().GetData("select pap.iPId, pap.iMasterId, pap.iPAId, product.sName, cast(1 as bit) IsChecked from cGST_ProvAsstProducts pap " +
+                    "left join mCore_Product product on product.iMasterId = pap.iMasterId where pap.iPAId = @iPAId order by pap.iPId", ref strError, iCompId, "@iPAId", iPAId);
+                return ds == null ? new List<ProvAsstProducts>() : new BL_General().ConvertToList<ProvAsstProducts>(ds);
+            }
+            catch (Exception ex)
+            {
+                FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetProvAsstProducts : " + ex.Message);
+                strError = ex.Message;
+                return new List<ProvAsstProducts>();
+            }
+        }
     }
 }

@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.Web.Mvc;
+using DradeVel.BL;
+using DradeVel.DataStructs;
 using NorvaRa.Controllers;
 using Xunit;
 
@@ -14,6 +18,26 @@ namespace Focus.Tests.Web
         {
             JsonResult objResult = (JsonResult)new GSTTriggersController().GetGetTaxPayerAPIData(1, 42);
             Assert.Equal(true, objResult.Data.GetType().GetProperty("IsaccountActive").GetValue(objResult.Data, null));
+        }
+
+        // The RCM screen's read-only rows: one numbered row a voucher, the bill date day-first,
+        // amounts with two decimals, and the 12.5% slab's halves shown as 0.125.
+        [Fact]
+        public void RCMVoucherRowsNumberedWithSlabRates()
+        {
+            System.Web.Util.HttpEncoder.Current = new System.Web.Util.HttpEncoder();
+            int iBillDate = new BL_DateTime().DateToInt(new DateTime(2024, 4, 15));
+            string sRows = new GSTTriggersController().BindCurrentVouchersData(new List<ClsRMCVoucherData>
+            {
+                new ClsRMCVoucherData { sVNO = "P/1", iBillDate = iBillDate, Amount = 1234.5m, CGST = 0.125m, SGST = 0.125m },
+                new ClsRMCVoucherData { sVNO = "P/2", iBillDate = iBillDate, Amount = 10m, CGST = 9m, SGST = 9m }
+            });
+            Assert.StartsWith("<tr><td>1</td>", sRows);
+            Assert.Contains("</tr><tr><td>2</td>", sRows);
+            Assert.Contains("15/04/2024", sRows);
+            Assert.Contains(">1234.50<", sRows);
+            Assert.Contains(">0.125</td><td style=\"text-align: right;\">0.125<", sRows);
+            Assert.Contains(">9.00</td><td style=\"text-align: right;\">9.00<", sRows);
         }
     }
 }
