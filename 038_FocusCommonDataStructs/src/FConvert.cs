@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Globalization;
 using System.IO;
@@ -403,6 +404,36 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// The week days chosen for a weekly schedule (seven 1/0 flags, Monday first) packed as
+        /// bits, Monday the lowest: Monday and Wednesday give 5.
+        /// </summary>
+        public static int DaysToValues(int[] arrDayFlags)
+        {
+            int iValue = 0;
+            for (int i = 0; i < arrDayFlags.Length; i++)
+            {
+                if (arrDayFlags[i] != 0)
+                    iValue |= 1 << i;
+            }
+            return iValue;
+        }
+
+        /// <summary>
+        /// The week days packed by DaysToValues, as day indexes from 0 (Monday) to 6 (Sunday):
+        /// 5 gives { 0, 2 }.
+        /// </summary>
+        public static int[] ValuesToDays(int iValue)
+        {
+            List<int> lstDays = new List<int>();
+            for (int i = 0; i < 7; i++)
+            {
+                if ((iValue & (1 << i)) != 0)
+                    lstDays.Add(i);
+            }
+            return lstDays.ToArray();
+        }
+
+        /// <summary>
         /// The name with every character that is not a letter or a digit replaced by '_', fit
         /// for menu, object and file names.
         /// </summary>
@@ -425,6 +456,15 @@ namespace Focus.Common.DataStructs
                     arrName[i] = cReplace;
             }
             return new string(arrName);
+        }
+
+        /// <summary>
+        /// The text of an exported attribute as it was: characters XML cannot hold are written as
+        /// _xHHHH_ escapes (XmlConvert's encoding), which are decoded here.
+        /// </summary>
+        public static string GetStringFromXMLCompatableString(string strValue)
+        {
+            return System.Xml.XmlConvert.DecodeName(strValue);
         }
 
         /// <summary>

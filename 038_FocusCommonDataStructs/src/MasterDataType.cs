@@ -126,6 +126,21 @@ namespace Focus.Common.DataStructs
         VoucherTypeBasedOn,
         Quantity,
         Index,
-        Hyperlink
+        OptionList,
+        EditText,
+        ComboBox,
+        MasterType,
+        Select,
+        ImageCombo,
+        Hyperlink,
+        // The extra-field types the migration gives fields of the older program.
+        FreeText,
+        RealControl,
+        Calculative,
+        ListOfValues,
+        CompanyLinkFieldLov,
+        LogicalFlag,
+        Gradation,
+        VoucherType
     }
 }
