@@ -33,6 +33,18 @@ namespace Focus.Common.DataStructs
             Tag = tag;
         }
 
+        /// <summary>
+        /// A pair with a further text (ExtraInfo): the settings cache's masters give their name,
+        /// caption (tag) and module this way.
+        /// </summary>
+        public IdNamePair(int iD, string name, object tag, string extraInfo)
+        {
+            ID = iD;
+            Name = name;
+            Tag = tag;
+            ExtraInfo = extraInfo;
+        }
+
         [DataMember]
         public int ID { get; set; }
 

@@ -1,13 +1,15 @@
 namespace Focus.TranSettings.DataStructs
 {
     /// <summary>
-    /// Where an external module is attached in the voucher wizard; numbered in order.
+    /// Where an external module is attached in the voucher wizard (cCore_ExternalModule.iLinkType):
+    /// the voucher itself 5, a screen field 6, a layout (voucher) field 7, a view field 8, as the
+    /// wizard's queries write these numbers.
     /// </summary>
     public enum ModuleLinksType
     {
-        VOUCHERWIZDETAIL,
-        VOUCHERWIZSCREENFIELD,
-        VOUCHERWIZLAYOUTFIELD,
-        VOUCHERWIZ
+        VOUCHERWIZDETAIL = 8,
+        VOUCHERWIZSCREENFIELD = 6,
+        VOUCHERWIZLAYOUTFIELD = 7,
+        VOUCHERWIZ = 5
     }
 }

@@ -34,5 +34,58 @@ namespace Focus.TranSettings.DataStructs
             IdNamePair objMaster = arrMasters.FirstOrDefault(p => p != null && p.ID == iTagId);
             return objMaster == null ? string.Empty : objMaster.Name;
         }
+
+        /// <summary>
+        /// The text of preference iFieldId of the category; empty when the preferences, the
+        /// category or the text are missing.
+        /// </summary>
+        public static string GetText(CompanyPreferences objPreferences, PreferenceCategories eCategory, int iFieldId)
+        {
+            PrefFldText objText = GetTexts(objPreferences, eCategory).FirstOrDefault(p => p.FieldId == iFieldId);
+            return objText == null || objText.Text == null ? string.Empty : objText.Text;
+        }
+
+        /// <summary>
+        /// The values of the category's preferences from iStartId on, in the order of their ids.
+        /// </summary>
+        public static int[] GetValueArray(CompanyPreferences objPreferences, PreferenceCategories eCategory, int iStartId)
+        {
+            PreferenceData objData = GetCategory(objPreferences, eCategory);
+            if (objData == null || objData.IdValArray == null)
+                return new int[0];
+            return objData.IdValArray.Where(p => p.FieldId >= iStartId).OrderBy(p => p.FieldId).Select(p => p.Value).ToArray();
+        }
+
+        /// <summary>
+        /// The texts of the category's preferences iStartId to iEndId, one a field id (empty where
+        /// none is stored); an iEndId below iStartId (-1) takes the stored texts from iStartId on,
+        /// in the order of their ids.
+        /// </summary>
+        public static string[] GetPreferenceTexts(CompanyPreferences objPreferences, PreferenceCategories eCategory, int iStartId, int iEndId)
+        {
+            PrefFldText[] arrTexts = GetTexts(objPreferences, eCategory);
+            if (iEndId < iStartId)
+                return arrTexts.Where(p => p.FieldId >= iStartId).OrderBy(p => p.FieldId).Select(p => p.Text ?? string.Empty).ToArray();
+            string[] arrResult = new string[iEndId - iStartId + 1];
+            for (int i = 0; i < arrResult.Length; i++)
+            {
+                PrefFldText objText = arrTexts.FirstOrDefault(p => p.FieldId == iStartId + i);
+                arrResult[i] = objText == null || objText.Text == null ? string.Empty : objText.Text;
+            }
+            return arrResult;
+        }
+
+        private static PreferenceData GetCategory(CompanyPreferences objPreferences, PreferenceCategories eCategory)
+        {
+            if (objPreferences == null || objPreferences.ArrPreferenceData == null)
+                return null;
+            return objPreferences.ArrPreferenceData.FirstOrDefault(p => p != null && p.TagId == (int)eCategory);
+        }
+
+        private static PrefFldText[] GetTexts(CompanyPreferences objPreferences, PreferenceCategories eCategory)
+        {
+            PreferenceData objData = GetCategory(objPreferences, eCategory);
+            return objData == null || objData.IdTextArray == null ? new PrefFldText[0] : objData.IdTextArray.Where(p => p != null).ToArray();
+        }
     }
 }

@@ -55,6 +55,7 @@ namespace Focus.TranSettings.DataStructs
         TagandTheirMasters,
         Budget,
         CompanyUsers,
-        Stock
+        Stock,
+        Bank_Reconcilation
     }
 }

@@ -8,6 +8,11 @@ namespace Focus.RD.DataStructs
     {
         Block,
         Link,
-        PendingLinkStatus
+        PendingLinkStatus,
+        /// <summary>
+        /// A voucher's own external modules (cCore_ExternalModule.iLinkType 5, as the voucher wizard
+        /// deletes them before writing them again).
+        /// </summary>
+        TRANSACTION = 5
     }
 }

@@ -9,6 +9,7 @@ namespace Focus.RD.DataStructs
         None = -1,
         Equal = 0,
         NotEqual = 1,
+        NotEqualTo = NotEqual,
         LessThan = 2,
         GreaterThan = 3,
         LessThanOrEqual = 4,
