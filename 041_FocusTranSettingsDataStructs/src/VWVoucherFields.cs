@@ -189,7 +189,7 @@ namespace Focus.TranSettings.DataStructs
         public bool bMandatory { get; set; }
 
         [DataMember]
-        public int iFieldOrder { get; set; }
+        public short iFieldOrder { get; set; }
 
         [DataMember]
         public int iDebitAccount { get; set; }

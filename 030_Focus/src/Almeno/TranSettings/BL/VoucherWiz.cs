@@ -529,7 +529,7 @@ namespace Focus.TranSettings.BL
                             gridCustomizationDetails.FieldName = dataReader["sFieldName"].ToString();
                             gridCustomizationDetails.FieldCaption = dataReader["sFieldCaption"].ToString();
                             gridCustomizationDetails.Position = Convert.ToByte(dataReader["iPosition"]);
-                            gridCustomizationDetails.Position = Convert.ToByte(dataReader["iWidth"]);
+                            gridCustomizationDetails.Width = Convert.ToInt32(dataReader["iWidth"]);
 
                             gridCustomizationDetailList.Add(gridCustomizationDetails);
                         }

@@ -560,7 +560,7 @@ namespace Focus.TranSettings.BL
                     try
                     {
                         CreateFooterDataView(database, iComp);
-                        CreateBodyScreenDataView(database, iComp);
+                        CreateScreenDataView(database, iComp);
                     }
                     catch (Exception exp)
                     {
