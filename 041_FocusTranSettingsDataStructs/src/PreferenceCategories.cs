@@ -56,6 +56,7 @@ namespace Focus.TranSettings.DataStructs
         Budget,
         CompanyUsers,
         Stock,
+        Dates,
         Bank_Reconcilation
     }
 }
