@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Linq;
+using System.Text;
 using Focus.Common.DataStructs;
 using Focus.DatabaseFactory;
 using Focus.Masters.DataStructs;
@@ -11,7 +13,7 @@ namespace Focus.Masters.BL
     /// <summary>
     /// Members of the master customisation that its pieces (018) and their callers use and no
     /// piece holds: saving a tab and an extra field, the master's info panels, the rebuild of a
-    /// master's internal views and the GST setup's log.
+    /// master's internal views, an alert template's message and the GST setup's log.
     /// </summary>
     public partial class MasterCustomization
     {
@@ -222,6 +224,74 @@ namespace Focus.Masters.BL
             {
                 if (dbCmd != null && dbCmd.Connection != null && dbCmd.Connection.State == ConnectionState.Open)
                     dbCmd.Connection.Close();
+            }
+        }
+
+        /// <summary>
+        /// A message template's text (cCore_MasterCustomTemplate) with its fields filled from the
+        /// caller's groups: each &lt;&lt;Group.Field&gt;&gt; (or &lt;&lt;Group.Field.n&gt;&gt; for the
+        /// n-th value) takes the field's value, as print layouts are filled (Utilities.GenerateTemplate);
+        /// a name no group holds becomes empty. Empty with strErrorMsg set when the template can't be read.
+        /// </summary>
+        public string GetTemplateMessage(int iTemplateId, HeaderGroup[] arrHeaderGroup, int iUserId, int iCompanyId, ref string strErrorMsg)
+        {
+            if (m_db == null)
+            {
+                m_db = DatabaseWrapper.GetDatabase(iCompanyId);
+            }
+            string strText;
+            DbCommand dbCmd = null;
+            try
+            {
+                dbCmd = m_db.GetSqlStringCommand("select sTemplateText from cCore_MasterCustomTemplate With (ReadUncommitted) where iTemplateId=@iTemplateId");
+                m_db.AddInParameter(dbCmd, "@iTemplateId", DbType.Int32, iTemplateId);
+                strText = Convert.ToString(m_db.ExecuteScalar(dbCmd));
+            }
+            catch (Exception ex)
+            {
+                strErrorMsg = ex.Message;
+                return string.Empty;
+            }
+            finally
+            {
+                if (dbCmd != null && dbCmd.Connection != null && dbCmd.Connection.State == ConnectionState.Open)
+                    dbCmd.Connection.Close();
+            }
+            return FillTemplate(strText, arrHeaderGroup);
+        }
+
+        /// <summary>
+        /// Replaces each &lt;&lt;Group.Field[.n]&gt;&gt; of the text by that field's value (the n-th, or
+        /// the first) from the groups.
+        /// </summary>
+        internal static string FillTemplate(string strText, HeaderGroup[] arrHeaderGroup)
+        {
+            StringBuilder sbText = new StringBuilder();
+            int iStart = 0;
+            while (true)
+            {
+                int iOpen = strText.IndexOf("<<", iStart, StringComparison.Ordinal);
+                int iClose = iOpen < 0 ? -1 : strText.IndexOf(">>", iOpen + 2, StringComparison.Ordinal);
+                if (iClose < 0)
+                {
+                    sbText.Append(strText, iStart, strText.Length - iStart);
+                    return sbText.ToString();
+                }
+                sbText.Append(strText, iStart, iOpen - iStart);
+                string[] arrName = strText.Substring(iOpen + 2, iClose - iOpen - 2).Split('.');
+                string strValue = string.Empty;
+                if (arrName.Length >= 2 && arrHeaderGroup != null)
+                {
+                    HeaderGroup objGroup = arrHeaderGroup.FirstOrDefault(p => p != null && p.GroupName == arrName[0]);
+                    TemplateFields objField = objGroup == null || objGroup.Fields == null ? null : objGroup.Fields.FirstOrDefault(p => p != null && p.Name == arrName[1]);
+                    int iIndex;
+                    if (arrName.Length < 3 || !int.TryParse(arrName[2], out iIndex))
+                        iIndex = 0;
+                    if (objField != null && objField.Values != null && iIndex >= 0 && iIndex < objField.Values.Length)
+                        strValue = Convert.ToString(objField.Values[iIndex]);
+                }
+                sbText.Append(strValue);
+                iStart = iClose + 2;
             }
         }
 

@@ -46,5 +46,13 @@ namespace Focus.Tests.Masters
             Assert.NotEqual(string.Empty, strError);
             Assert.Equal(0, iTabId);
         }
+
+        [Fact]
+        public void TemplateMessageIsEmptyWithTheErrorWithoutTheDatabase()
+        {
+            string strError = string.Empty;
+            Assert.Equal(string.Empty, new MasterCustomization().GetTemplateMessage(3, new Focus.Common.DataStructs.HeaderGroup[0], 1, 72, ref strError));
+            Assert.NotEqual(string.Empty, strError);
+        }
     }
 }
