@@ -13,9 +13,7 @@ using Focus.RD.DataStructs;
 using Focus.TranSettings.BL;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.DataStructs;
-using Focus.Transactions.BL;
 using Focus.Masters.DataStructs;
-using Focus.Printing;
 using Focus.Pronghorn.BL;
 
 namespace Focus.Masters.BL

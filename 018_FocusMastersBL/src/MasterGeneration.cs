@@ -16,13 +16,11 @@ using Focus.Masters.DataStructs;
 using Focus.CoreMasters.DataStructs;
 using Focus.TranSettings.DataStructs;
 using Focus.TranSettings.BL;
-using Focus.Transactions.BL;
 using Focus.CoreTransaction.DataStructs;
 using Focus.Transactions.DataStructs;
 using Focus.Company.DataStructs;
 
 using Focus.RD.DataStructs;
-using Focus.Printing;
 
 namespace Focus.Masters.BL
 {

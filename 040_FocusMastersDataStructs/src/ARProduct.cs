@@ -1,0 +1,14 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Focus.Masters.DataStructs
+{
+    /// <summary>
+    /// The product whose alternate and related products are read.
+    /// </summary>
+    [Serializable, DataContract]
+    public class ARProduct
+    {
+
+    }
+}
