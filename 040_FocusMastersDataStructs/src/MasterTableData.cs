@@ -19,7 +19,7 @@ namespace Focus.Masters.DataStructs
         public bool Default { get; set; }
 
         [DataMember]
-        public FieldProperties[] FieldProperties { get; set; }
+        public FieldInfo[] FieldProperties { get; set; }
 
         [DataMember]
         public MasterFormData[] FormData { get; set; }
