@@ -1,0 +1,24 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Focus.Masters.DataStructs
+{
+    /// <summary>
+    /// The masters customization exported or imported: the master types, their views, their authorization flows and the other masters.
+    /// </summary>
+    [Serializable, DataContract]
+    public class MasterImportExportData
+    {
+        [DataMember]
+        public Master[] Masters { get; set; }
+
+        [DataMember]
+        public MasterViewDetails[] Views { get; set; }
+
+        [DataMember]
+        public AuthorizationDetails[] AuthorizationDetails { get; set; }
+
+        [DataMember]
+        public OtherMaster[] OtherMaster { get; set; }
+    }
+}
