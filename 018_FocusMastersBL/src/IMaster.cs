@@ -98,9 +98,9 @@ namespace Focus.Masters.BL
 
         Focus.Masters.DataStructs.ReturnMessege SaveTranferAccount(Focus.Masters.DataStructs.AccountTransfer objAccountTransfer, int iCompanyId);
 
-        bool SaveDeptAppropriation(Focus.Masters.DataStructs.DeptAppropriation[] arrDeptApp, int iAcctId, int iCompId);
+        bool SaveDeptAppropriation(Focus.Transactions.DataStructs.DeptAppropriation[] arrDeptApp, int iAcctId, int iCompId);
 
-        Focus.Masters.DataStructs.DeptAppropriation[] LoadDeptAppropriation(int iAccountId, int iCompId);
+        Focus.Transactions.DataStructs.DeptAppropriation[] LoadDeptAppropriation(int iAccountId, int iCompId);
 
         Focus.Masters.DataStructs.ReturnMessege SaveAcctBudgets(Focus.Masters.DataStructs.Budgets objBudgets, int iCompId);
 
