@@ -32,7 +32,7 @@ namespace Focus.Transactions.UI
 
             // The layout list is limited to this report ID so it matches the ReportID given to the
             // designer in CallWindow.
-            m_grdCartonGen.optLayoutName.TableView = "cCore_InvoiceLayout" + FConvert.GetSuffix(CurrentData.CompanyId);
+            m_grdCartonGen.optLayoutName.TableView = "cCore_InvoiceLayout" + FConvert.GetSuffix(CurrentData.Get().CompanyId);
             m_grdCartonGen.optLayoutName.Filter = " iReportId = " + m_iReportId;
 
             // These controls stay disabled until a carton with a start number is chosen in

@@ -9,6 +9,12 @@ namespace Focus.Common.DataStructs
     [Serializable, DataContract]
     public class HeaderGroup
     {
+        /// <summary>
+        /// The group's kind as the layouts number it (the voucher header 2).
+        /// </summary>
+        [DataMember]
+        public int MasterId { get; set; }
+
         [DataMember]
         public string GroupName { get; set; }
 

@@ -9,6 +9,16 @@ namespace Focus.RD.DataStructs
     [Serializable, DataContract]
     public class ComboData
     {
+        public ComboData()
+        {
+        }
+
+        public ComboData(int iID, string strName)
+        {
+            ID = iID;
+            Name = strName;
+        }
+
         [DataMember]
         public int ID { get; set; }
 

@@ -92,6 +92,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Home Views", () => new Focus.Transactions.UI.wndHomeView()),
             new KeyValuePair<string, Func<FrameworkElement>>("Document Set", () => new Focus.Transactions.UI.wndDocumentSet()),
             new KeyValuePair<string, Func<FrameworkElement>>("Balance by Tag", () => new Focus.Transactions.UI.wndBalanceByTag()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Carton RFID Labels", () => new Focus.Transactions.UI.wndCartonRFIDGenerator()),
             // 010_FocusCoreTransactionUI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),
             new KeyValuePair<string, Func<FrameworkElement>>("Day In", () => new Focus.CoreTransaction.UI.wndDayIn()),
