@@ -132,6 +132,15 @@ namespace Focus.Common.DataStructs
         MasterType,
         Select,
         ImageCombo,
-        Hyperlink
+        Hyperlink,
+        // The extra-field types the migration gives fields of the older program.
+        FreeText,
+        RealControl,
+        Calculative,
+        ListOfValues,
+        CompanyLinkFieldLov,
+        LogicalFlag,
+        Gradation,
+        VoucherType
     }
 }
