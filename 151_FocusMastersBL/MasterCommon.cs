@@ -100,5 +100,37 @@ namespace Focus.Masters.BL
             }
             return strValue;
         }
+
+        /// <summary>
+        /// Rebuilds the price books' views (vCore_SellingPriceBook, vCore_BuyingPriceBook) after
+        /// the price books' tag changed (the Tags preference What): each price book row with its
+        /// book's name and state and the name of its tag (iTagId) in the tag master's table. The
+        /// message is left in strError when it fails.
+        /// </summary>
+        public void CreatePriceBookView(int iCompanyId, ref string strError)
+        {
+            try
+            {
+                Database objDb = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
+                DbCommand dbCmd = objDb.GetSqlStringCommand(string.Format("select iValue from cCore_PreferenceVal{0} With (ReadUncommitted) where iCategory = @iCategory and iFieldId = @iFieldId", FConvert.GetSuffix(iCompanyId)));
+                objDb.AddInParameter(dbCmd, "@iCategory", DbType.Int32, (int)Focus.TranSettings.DataStructs.PreferenceCategories.Tags);
+                objDb.AddInParameter(dbCmd, "@iFieldId", DbType.Int32, (int)Focus.TranSettings.DataStructs.Tags.What);
+                int iTagType = Convert.ToInt32(objDb.ExecuteScalar(dbCmd));
+                string sTagTable = iTagType > 0 ? GetMasterNameByMasterTypeId(iTagType, iCompanyId, ref strError) : string.Empty;
+                foreach (string sBook in new string[] { "Selling", "Buying" })
+                {
+                    string sView = string.Format("vCore_{0}PriceBook", sBook);
+                    objDb.ExecuteNonQuery(CommandType.Text, string.Format("IF OBJECT_ID(N'{0}', N'V') IS NOT NULL DROP VIEW {0}", sView));
+                    objDb.ExecuteNonQuery(CommandType.Text, string.Format(@"CREATE VIEW {0} AS SELECT d.*, h.sPriceBookName, h.bActive, {2} sTagName
+                        FROM mCore_{1}PriceBookDetails d JOIN mCore_{1}PriceBookHeader h ON h.iPriceBookId = d.iPriceBookId {3}",
+                        sView, sBook, string.IsNullOrEmpty(sTagTable) ? "''" : "t.sName",
+                        string.IsNullOrEmpty(sTagTable) ? string.Empty : string.Format("LEFT JOIN {0} t ON t.iMasterId = d.iTagId", sTagTable)));
+                }
+            }
+            catch (Exception ex)
+            {
+                strError = ex.Message;
+            }
+        }
     }
 }

@@ -122,7 +122,7 @@ namespace Focus.Masters.BL
                         // For auto authorization, a row whose conjunction is
                         // EXCEPT_AN_OPEN_BRACKET is saved with field 0. This writes into the
                         // caller's array element, so the caller sees the change too.
-                        if (AuthorizationType == (int)Focus.Masters.DataStructs.MastersEnum.AuthorisationFlowType.AutoAuthorization)
+                        if (AuthorizationType == (int)Focus.Common.DataStructs.MastersEnum.AuthorisationFlowType.AutoAuthorization)
                         {
                             if (arrRuleCondition[i].Conjunction == (byte)LogicalRelationalType.EXCEPT_AN_OPEN_BRACKET) arrRuleCondition[i].FieldId = 0;
                         }

@@ -13,6 +13,14 @@ namespace Focus.Common.DataStructs
         End,
         /// <summary>Starts an entry as well (the same as Create).</summary>
         Insert = Create,
-        Save
+        Save,
+        /// <summary>The authorization's audit: an entry starts (as Create) and exits (as End).</summary>
+        Log_Entry = Create,
+        Log_Exit = End,
+        /// <summary>A screen opened (Access), a record viewed, a failed action, an audit-trail action; numbered on.</summary>
+        Access = Save + 1,
+        View,
+        Error,
+        AuditActionLog
     }
 }

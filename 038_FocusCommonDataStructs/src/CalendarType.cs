@@ -38,6 +38,8 @@ namespace Focus.Common.DataStructs
         AD = Gregorian,
         CALENDTYPE_GREGORIAN = Gregorian,
         DateTime = Gregorian,
-        Application = Default
+        Application = Default,
+        /// <summary>The calendar the authorization escalation's scheduler counts in (Gregorian).</summary>
+        MultiFocus = Gregorian
     }
 }

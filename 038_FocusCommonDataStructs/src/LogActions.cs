@@ -17,6 +17,13 @@ namespace Focus.Common.DataStructs
         FetchContrainerDetails,
         DeleteGridDetails,
         PostInterestView,
-        PostInterest
+        PostInterest,
+        // The authorization screens' actions (018's Authorization): numbered on, no source gives them.
+        Add,
+        kctbtnEdit,
+        kctbtnDelete,
+        AuthUpdate,
+        RejectUpdate,
+        StopUpdate
     }
 }

@@ -14,5 +14,15 @@ namespace Focus.Common.DataStructs
             Account = 1,
             ItemMaster = 2
         }
+
+        /// <summary>
+        /// How an authorization flow approves (018's Authorization): by users, or on its own by
+        /// rule (auto authorization). No source gives the numbers.
+        /// </summary>
+        public enum AuthorisationFlowType
+        {
+            Manual,
+            AutoAuthorization
+        }
     }
 }

@@ -20,6 +20,10 @@ namespace Focus.Common.DataStructs
         WMS = 23,
         Budget = 28,
         ProductionOrder = 29,
-        External = 30
+        External = 30,
+        /// <summary>The masters module (the id the alerts store for the core masters).</summary>
+        Masters = CoreMaster,
+        /// <summary>The authorization screens' module; numbered on, no source gives it.</summary>
+        Authorization = External + 1
     }
 }

@@ -13,6 +13,16 @@ namespace Focus.Common.DataStructs
         andBelow,
         Owner,
         andOwner,
-        andOwnerandBelow
+        andOwnerandBelow,
+        // Whom a master authorization tells when a level approves or rejects (018's Authorization):
+        // no one (as None), the level below the current one, all levels below it, the first
+        // level, the creator, or those together; numbered on, no source gives them.
+        NoNotification = None,
+        BelowCurrentLevel = andOwnerandBelow + 1,
+        AllAboveCurrentLevel,
+        FirstLevel,
+        Transacter,
+        BelowCurrentLevel_And_Transacter,
+        FirstLevel_And_Transacter
     }
 }

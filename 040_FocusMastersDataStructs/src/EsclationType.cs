@@ -13,6 +13,8 @@ namespace Focus.Masters.DataStructs
         AuthorizationLevelSelection,
         OrganizationLevelSelection,
         Indefinitely,
-        Reject
+        Reject,
+        /// <summary>The document is held; numbered on.</summary>
+        Hold
     }
 }

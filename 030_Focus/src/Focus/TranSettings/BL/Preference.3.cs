@@ -650,7 +650,7 @@ namespace Focus.TranSettings.BL
                 {
                     // A failure here is stored in sFlag but the module flag is still written and
                     // success is returned; the stored text is not logged.
-                    new DradeVel.BL.GSTDBCreation().EnableGST(iCompId, DatabaseSql);
+                    ((dynamic)Activator.CreateInstance(Type.GetType("DradeVel.BL.GSTDBCreation, DradeVel.BL", true))).EnableGST(iCompId, DatabaseSql);
                 }
                 catch (Exception ex)
                 {

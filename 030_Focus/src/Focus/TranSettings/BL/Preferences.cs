@@ -5,6 +5,7 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Collections.Generic;
 
 using Focus.TranSettings.DataStructs;
+using ExternalModules = Focus.TranSettings.DataStructs.ExternalModules;
 using Focus.Common.DataStructs;
 using Focus.Common.BL;
 using Focus.DatabaseFactory;
@@ -397,7 +398,7 @@ namespace Focus.TranSettings.BL
                     objExtraFields.DataTypeId = (int)DataType.EntityText;
                     objExtraFields.DisplayControlId = 0;
                     objExtraFields.MaxSize = 30; 
-                    objMasterCust.CreateExtraField(objExtraFields, out sResult, iCompId);
+                    objMasterCust.CreateExtraField(objExtraFields, ref sResult, iCompId);
 
                     objExtraFields = new ExtraField();
                     objExtraFields.MasterTypeId = iMasterTypeId;
@@ -407,7 +408,7 @@ namespace Focus.TranSettings.BL
                     objExtraFields.DataTypeId = (int)DataType.EntityText;
                     objExtraFields.DisplayControlId = 0;
                     objExtraFields.MaxSize = 30; 
-                    objMasterCust.CreateExtraField(objExtraFields, out sResult, iCompId);
+                    objMasterCust.CreateExtraField(objExtraFields, ref sResult, iCompId);
 
                     objExtraFields = new ExtraField();
                     objExtraFields.MasterTypeId = iMasterTypeId;
@@ -417,7 +418,7 @@ namespace Focus.TranSettings.BL
                     objExtraFields.DataTypeId = (int)DataType.EntityText;
                     objExtraFields.DisplayControlId = 0;
                     objExtraFields.MaxSize = 30; 
-                    objMasterCust.CreateExtraField(objExtraFields, out sResult, iCompId);
+                    objMasterCust.CreateExtraField(objExtraFields, ref sResult, iCompId);
 
                     objExtraFields = new ExtraField();
                     objExtraFields.MasterTypeId = iMasterTypeId;
@@ -427,7 +428,7 @@ namespace Focus.TranSettings.BL
                     objExtraFields.DataTypeId = (int)DataType.EntityText;
                     objExtraFields.DisplayControlId = 0;
                     objExtraFields.MaxSize = 30; 
-                    objMasterCust.CreateExtraField(objExtraFields, out sResult, iCompId);
+                    objMasterCust.CreateExtraField(objExtraFields, ref sResult, iCompId);
 
                     objExtraFields = new ExtraField();
                     objExtraFields.MasterTypeId = iMasterTypeId;
@@ -437,7 +438,7 @@ namespace Focus.TranSettings.BL
                     objExtraFields.DataTypeId = (int)DataType.EntityText;
                     objExtraFields.DisplayControlId = 0;
                     objExtraFields.MaxSize = 30; 
-                    objMasterCust.CreateExtraField(objExtraFields, out sResult, iCompId);
+                    objMasterCust.CreateExtraField(objExtraFields, ref sResult, iCompId);
 
                     objExtraFields = new ExtraField();
                     objExtraFields.MasterTypeId = iMasterTypeId;
@@ -447,7 +448,7 @@ namespace Focus.TranSettings.BL
                     objExtraFields.DataTypeId = (int)DataType.EntityText;
                     objExtraFields.DisplayControlId = 0;
                     objExtraFields.MaxSize = 30;
-                    objMasterCust.CreateExtraField(objExtraFields, out sResult, iCompId);
+                    objMasterCust.CreateExtraField(objExtraFields, ref sResult, iCompId);
 
                     objExtraFields = new ExtraField();
                     objExtraFields.MasterTypeId = iMasterTypeId;
@@ -457,7 +458,7 @@ namespace Focus.TranSettings.BL
                     objExtraFields.DataTypeId = (int)DataType.EntityText;
                     objExtraFields.DisplayControlId = 0;
                     objExtraFields.MaxSize = 30; 
-                    objMasterCust.CreateExtraField(objExtraFields, out sResult, iCompId);
+                    objMasterCust.CreateExtraField(objExtraFields, ref sResult, iCompId);
 
                     objExtraFields = new ExtraField();
                     objExtraFields.MasterTypeId = iMasterTypeId;
@@ -467,7 +468,7 @@ namespace Focus.TranSettings.BL
                     objExtraFields.DataTypeId = (int)DataType.EntityText;
                     objExtraFields.DisplayControlId = 0;
                     objExtraFields.MaxSize = 30;
-                    objMasterCust.CreateExtraField(objExtraFields, out sResult, iCompId);
+                    objMasterCust.CreateExtraField(objExtraFields, ref sResult, iCompId);
 
                     objExtraFields = new ExtraField();
                     objExtraFields.MasterTypeId = iMasterTypeId;
@@ -477,7 +478,7 @@ namespace Focus.TranSettings.BL
                     objExtraFields.DataTypeId = (int)DataType.EntityText;
                     objExtraFields.DisplayControlId = 0;
                     objExtraFields.MaxSize = 30; 
-                    objMasterCust.CreateExtraField(objExtraFields, out sResult, iCompId);
+                    objMasterCust.CreateExtraField(objExtraFields, ref sResult, iCompId);
 
                     objExtraFields = new ExtraField();
                     objExtraFields.MasterTypeId = iMasterTypeId;
@@ -487,7 +488,7 @@ namespace Focus.TranSettings.BL
                     objExtraFields.DataTypeId = (int)DataType.EntityText;
                     objExtraFields.DisplayControlId = 0;
                     objExtraFields.MaxSize = 30; 
-                    objMasterCust.CreateExtraField(objExtraFields, out sResult, iCompId);
+                    objMasterCust.CreateExtraField(objExtraFields, ref sResult, iCompId);
 
                     objExtraFields = new ExtraField();
                     objExtraFields.MasterTypeId = iMasterTypeId;
@@ -503,7 +504,7 @@ namespace Focus.TranSettings.BL
                     objExtraFields.MandatoryFields = "iMasterId, sName";
                     objExtraFields.DisplayControlId = 4;
                     objExtraFields.MaxSize = 30; 
-                    objMasterCust.CreateExtraField(objExtraFields, out sResult, iCompId);
+                    objMasterCust.CreateExtraField(objExtraFields, ref sResult, iCompId);
 
                     // To add the field on Tax Table
                     objExtraFields = new ExtraField();
@@ -519,7 +520,7 @@ namespace Focus.TranSettings.BL
                     objExtraFields.DisplayControlId = 4;
                     objExtraFields.TableType = true;
                     objExtraFields.MaxSize = 30; 
-                    objMasterCust.CreateExtraField(objExtraFields, out sResult, iCompId);
+                    objMasterCust.CreateExtraField(objExtraFields, ref sResult, iCompId);
 
                     objExtraFields = new ExtraField();
                     objExtraFields.MasterTypeId = (int)MasterTypes.StockItemMaster;
@@ -532,7 +533,7 @@ namespace Focus.TranSettings.BL
                     // and 3 means FZ Services.
                     objExtraFields.DefaultValue = "0,Taxable,1,Zero,2,Exempted,3,FZ Services";
                     objExtraFields.TableType = true;
-                    objMasterCust.CreateExtraField(objExtraFields, out sResult, iCompId);
+                    objMasterCust.CreateExtraField(objExtraFields, ref sResult, iCompId);
 
                 }
             }
@@ -590,7 +591,7 @@ namespace Focus.TranSettings.BL
             objExtraFields.ValueMember = "iCurrencyId";
             objExtraFields.DisplayControlId = 4;
             // Returns whatever CreateExtraField reports; the result text is discarded.
-            return objMasterCust.CreateExtraField(objExtraFields, out sResult, iCompId);
+            return objMasterCust.CreateExtraField(objExtraFields, ref sResult, iCompId);
         }
         public bool PrintLayoutTagchange(int iTagId, int iCompId)
         {
@@ -611,7 +612,7 @@ namespace Focus.TranSettings.BL
             objExtraFields.TabCaption = "General";
             objExtraFields.DataTypeId = (int)DataType.YesNo;
             objExtraFields.DisplayControlId = (int)DisplayControl.Checkbox;
-            return objMasterCust.CreateExtraField(objExtraFields, out sResult, iCompId);
+            return objMasterCust.CreateExtraField(objExtraFields, ref sResult, iCompId);
         }
 
         private void CreateExpiryDaysField(int iCompId)
@@ -627,7 +628,7 @@ namespace Focus.TranSettings.BL
             // The result is ignored, so a failure to create the field is not reported to the
             // caller.
             objExFields.DataTypeId = (int)DataType.NumericInteger;
-            objMasterCust.CreateExtraField(objExFields, out strResult, iCompId);
+            objMasterCust.CreateExtraField(objExFields, ref strResult, iCompId);
         }
 
         #endregion

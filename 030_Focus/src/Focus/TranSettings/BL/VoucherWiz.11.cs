@@ -16,6 +16,7 @@ using Focus.Masters.DataStructs;
 using Focus.Masters.BL;
 using Focus.Transactions.DataStructs;
 using Focus.TranSettings.DataStructs;
+using ExternalModules = Focus.TranSettings.DataStructs.ExternalModules;
 using Focus.DataLayer;
 using Focus.Pronghorn.BL;
 #endregion

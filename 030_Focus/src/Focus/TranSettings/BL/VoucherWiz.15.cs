@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using Focus.Common.DataStructs;
 using Focus.TranSettings.DataStructs;
+using ExternalModules = Focus.TranSettings.DataStructs.ExternalModules;
 
 using System.Data;
 using System.Data.Common;

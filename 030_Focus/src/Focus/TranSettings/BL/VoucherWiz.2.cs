@@ -6,6 +6,7 @@ using System.Data.Common;
 using Microsoft.Win32;
 using Focus.Common.DataStructs;
 using Focus.TranSettings.DataStructs;
+using ExternalModules = Focus.TranSettings.DataStructs.ExternalModules;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.DataLayer;
 using P = Focus.Pronghorn.BL;
