@@ -1460,7 +1460,7 @@ namespace DradeVel.IXVEBEX
                             AddField ObjAF = new AddField();
                             if (lstMasterFieldsCreation[i].MasterFields[j].iDataTypeId == 12)
                             {
-                                ObjAF.FieldsDetails = new Masters.DataStructs.Fields
+                                ObjAF.FieldsDetails = new Focus.Masters.DataStructs.Fields
                                 {
                                     DataTypeId = lstMasterFieldsCreation[i].MasterFields[j].iDataTypeId,
                                     FieldCaption = lstMasterFieldsCreation[i].MasterFields[j].sFieldCaption,
@@ -1478,7 +1478,7 @@ namespace DradeVel.IXVEBEX
                             }
                             else
                             {
-                                ObjAF.FieldsDetails = new Masters.DataStructs.Fields
+                                ObjAF.FieldsDetails = new Focus.Masters.DataStructs.Fields
                                 {
                                     DataTypeId = lstMasterFieldsCreation[i].MasterFields[j].iDataTypeId,
                                     FieldCaption = lstMasterFieldsCreation[i].MasterFields[j].sFieldCaption,
