@@ -18,12 +18,9 @@ namespace NorvaRa.Controllers
   public partial class GSTController : Controller
   {
     #region Global Variable Declaration
-    BLPreferences objBLPreferences = new BLPreferences();
-    BL_General objBLGen = new BL_General();
     BLGeneralW objBlWGen = new BLGeneralW();
     GSTPreferences objPref = new GSTPreferences();
     public bool bValreNix_Version = false;
-    string strError = string.Empty;
     #endregion
 
     #region Report-Others than liability

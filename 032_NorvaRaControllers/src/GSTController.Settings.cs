@@ -6,7 +6,6 @@ using DradeVel.UI;
 using Focus.Masters.BL;
 using Focus.TranSettings.BL;
 using Focus.TranSettings.DataStructs;
-using NorvaRa.Helper;
 using NorvaRa.Models;
 using Newtonsoft.Json.Linq;
 using System;
@@ -41,7 +40,7 @@ namespace NorvaRa.Controllers
                 if (iTypeid != 0)
                 {
                     string strSQL = "select iMenuId from mCore_Menu where iTypeId=" + iTypeid;
-                    DataSet ds2 = BL_GST2CRM_Auth.GetData(strSQL, out strError, CompId);
+                    DataSet ds2 = BL_GST2CRM_Auth.GetData(strSQL, ref strError, CompId);
                     if (ds2 != null)
                     {
                         if (ds2.Tables[0].Rows.Count > 0)
@@ -62,49 +61,49 @@ namespace NorvaRa.Controllers
                     SQL = "INSERT INTO mSec_ProfileDetails (iProfileId,iMenuId,iActionId) VALUES(1," + iMenuid + ",1)";
                     // iStatus is overwritten by each call and never checked, so a failed insert
                     // does not stop the later ones.
-                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, out strError, CompId);
+                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, ref strError, CompId);
 
                     SQL = "INSERT INTO mSec_ProfileDetails (iProfileId,iMenuId,iActionId) VALUES(1," + iMenuid + ",2)";
-                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, out strError, CompId);
+                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, ref strError, CompId);
 
                     SQL = "INSERT INTO mSec_ProfileDetails (iProfileId,iMenuId,iActionId) VALUES(1," + iMenuid + ",3)";
-                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, out strError, CompId);
+                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, ref strError, CompId);
 
                     SQL = "INSERT INTO mSec_ProfileDetails (iProfileId,iMenuId,iActionId) VALUES(1," + iMenuid + ",4)";
-                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, out strError, CompId);
+                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, ref strError, CompId);
 
                     SQL = "INSERT INTO mSec_ProfileDetails (iProfileId,iMenuId,iActionId) VALUES(1," + iMenuid + ",5)";
-                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, out strError, CompId);
+                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, ref strError, CompId);
 
                     SQL = "INSERT INTO mSec_ProfileDetails (iProfileId,iMenuId,iActionId) VALUES(1," + iMenuid + ",6)";
-                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, out strError, CompId);
+                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, ref strError, CompId);
 
                     SQL = "INSERT INTO mSec_ProfileDetails (iProfileId,iMenuId,iActionId) VALUES(1," + iMenuid + ",58)";
-                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, out strError, CompId);
+                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, ref strError, CompId);
 
                     SQL = "INSERT INTO mSec_ProfileDetails (iProfileId,iMenuId,iActionId) VALUES(1," + iMenuid + ",59)";
-                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, out strError, CompId);
+                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, ref strError, CompId);
 
                     SQL = "INSERT INTO mSec_ProfileDetails (iProfileId,iMenuId,iActionId) VALUES(1," + iMenuid + ",61)";
-                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, out strError, CompId);
+                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, ref strError, CompId);
 
                     SQL = "INSERT INTO mSec_ProfileDetails (iProfileId,iMenuId,iActionId) VALUES(1," + iMenuid + ",62)";
-                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, out strError, CompId);
+                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, ref strError, CompId);
 
                     SQL = "INSERT INTO mSec_ProfileDetails (iProfileId,iMenuId,iActionId) VALUES(1," + iMenuid + ",63)";
-                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, out strError, CompId);
+                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, ref strError, CompId);
 
                     SQL = "INSERT INTO mSec_ProfileDetails (iProfileId,iMenuId,iActionId) VALUES(1," + iMenuid + ",68)";
-                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, out strError, CompId);
+                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, ref strError, CompId);
 
                     SQL = "INSERT INTO mSec_ProfileDetails (iProfileId,iMenuId,iActionId) VALUES(1," + iMenuid + ",69)";
-                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, out strError, CompId);
+                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, ref strError, CompId);
 
                     SQL = "INSERT INTO mSec_ProfileDetails (iProfileId,iMenuId,iActionId) VALUES(1," + iMenuid + ",10117)";
-                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, out strError, CompId);
+                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, ref strError, CompId);
 
                     SQL = "INSERT INTO mSec_ProfileDetails (iProfileId,iMenuId,iActionId) VALUES(1," + iMenuid + ",10118)";
-                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, out strError, CompId);
+                    iStatus = BL_GST2CRM_Auth.GetExecute(SQL, ref strError, CompId);
                 }
 
             }
@@ -145,7 +144,7 @@ namespace NorvaRa.Controllers
                 // The company code is looked up with iCompId minus the year id, so iCompId is
                 // expected to include the year part.
                 sGSTINNo = FConvert.CompanyCodeFromId(iCompId - iYearId);
-                GSTPreferences objPref = objBLPreferences.GetPreferencesDetails(iCompId, iYearId, out strPrefError);
+                GSTPreferences objPref = objBLPreferences.GetPreferencesDetails(iCompId, iYearId, ref strPrefError);
                 // Without the session flag the page is treated as Focusweb, the same as when the
                 // flag is false, and only Focusweb sets isFocusX.
                 if (Session["bValreNix_Version"] != null)

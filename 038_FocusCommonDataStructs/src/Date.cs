@@ -158,5 +158,13 @@ namespace Focus.Common.DataStructs
         {
             return IntToDate(m_iValue).ToString(DATE_FORMAT, CultureInfo.InvariantCulture);
         }
+
+        /// <summary>
+        /// The date in the given format (e.g. "dd/MM/yyyy"), culture-independent as ToString().
+        /// </summary>
+        public string ToString(string sFormat)
+        {
+            return IntToDate(m_iValue).ToString(sFormat, CultureInfo.InvariantCulture);
+        }
     }
 }

@@ -1,0 +1,77 @@
+using System.Collections.Generic;
+using System.Web.Mvc;
+using DotNet.Highcharts;
+using DradeVel.BL;
+using DotNet.Highcharts.Options;
+
+namespace NorvaRa.Controllers
+{
+    /// <summary>
+    /// The members of GSTController that its pieces use and no piece in the build holds: the
+    /// common BL fields and the e-invoice dashboard's charts (the same figures the desktop
+    /// dashboard draws).
+    /// </summary>
+    public partial class GSTController : Controller
+    {
+        // The controller's GST preferences and general BL objects and its last error text, which
+        // most pieces use (piece 82 declared them, as pieces 46/67/78/80/86 did without the
+        // initialisers; they compile once, here, while those pieces wait).
+        BLPreferences objBLPreferences = new BLPreferences();
+        BL_General objBLGen = new BL_General();
+        string strError = string.Empty;
+
+        /// <summary>
+        /// E-invoices generated today, this month and in the current financial year, as columns
+        /// in that order.
+        /// </summary>
+        private Highcharts EinvoiceGeneratedDashlet(int iToday, int iThisMonth, int iCurrentFY)
+        {
+            return PeriodColumns("EinvoiceGeneratedDashlet", "Generated", iToday, iThisMonth, iCurrentFY);
+        }
+
+        /// <summary>
+        /// E-invoices cancelled today, this month and in the current financial year.
+        /// </summary>
+        private Highcharts EinvoiceCancelledDashlet(int iToday, int iThisMonth, int iCurrentFY)
+        {
+            return PeriodColumns("EinvoiceCancelledDashlet", "Cancelled", iToday, iThisMonth, iCurrentFY);
+        }
+
+        /// <summary>
+        /// The consumption of the current and the last financial year as a pie: e-invoices and
+        /// e-way bills generated (named with the access point's label) and cancellations; counts
+        /// of zero or less are left out, so a pie with no counts has no slices.
+        /// </summary>
+        private Highcharts EinvoiceConsumedYearly(int iLYEinvGen, int iLYEWBGen, int iLYCancel, int iCYEinvGen, int iCYEWBGen, int iCYCancel, string sGeneratedLabel)
+        {
+            List<object> lstSlices = new List<object>();
+            AddSlice(lstSlices, "Current FY Einv " + sGeneratedLabel, iCYEinvGen);
+            AddSlice(lstSlices, "Current FY EWB " + sGeneratedLabel, iCYEWBGen);
+            AddSlice(lstSlices, "Current FY Cancelled", iCYCancel);
+            AddSlice(lstSlices, "Last Year Einv " + sGeneratedLabel, iLYEinvGen);
+            AddSlice(lstSlices, "Last Year EWB " + sGeneratedLabel, iLYEWBGen);
+            AddSlice(lstSlices, "Last Year Cancelled", iLYCancel);
+            return new Highcharts("EinvoiceConsumedYearly")
+                .InitChart(new Chart { Type = "pie" })
+                .SetTitle(new Title { Text = "e-Invoice/EWB consumption" })
+                .SetSeries(new Series { Name = "Count", Data = lstSlices.ToArray() });
+        }
+
+        private static Highcharts PeriodColumns(string sName, string sSeries, int iToday, int iThisMonth, int iCurrentFY)
+        {
+            return new Highcharts(sName)
+                .InitChart(new Chart { Type = "column" })
+                .SetTitle(new Title { Text = "e-Invoice " + sSeries })
+                .SetXAxis(new XAxis { Categories = new[] { "Today", "This month", "Current FY" } })
+                .SetSeries(new Series { Name = sSeries, Data = new object[] { iToday, iThisMonth, iCurrentFY } });
+        }
+
+        private static void AddSlice(List<object> lstSlices, string sName, int iCount)
+        {
+            if (iCount > 0)
+            {
+                lstSlices.Add(new object[] { sName, iCount });
+            }
+        }
+    }
+}
