@@ -80,6 +80,9 @@ check() {
   # GSTController.GetVoucherPreview (032) compares a voucher with the return's invoice from the
   # reconciliation kept in the session; a new session holds none.
   expect /GST/GetVoucherPreview '"Message":"Session expired."' 'InvNo=1&VType=1&GSTIN=&JsonBillNo='
+  # GSTController.Dashboard (032) asks the GST access point for the e-invoice credits (not reachable here: no
+  # charts) and returns its view with them; the part ships no views, so MVC reports the view it looked for.
+  expect '/GST/Dashboard?iCompId=1&iFocusCDID=5' "~/Views/GST/Dashboard.cshtml"
   # GSTTriggersController.BindCurrentVouchersData (032) draws the RCM vouchers posted to it as the read-only
   # rows of the RCM screen, numbered from 1, the bill date (packed year/month/day) day-first.
   expect /GSTTriggers/BindCurrentVouchersData '<tr><td>2</td>' 'lstRCMPurPmtVoucherData[0].sVNO=P1&lstRCMPurPmtVoucherData[0].iBillDate=132645903&lstRCMPurPmtVoucherData[1].sVNO=P2&lstRCMPurPmtVoucherData[1].iBillDate=132645903'
