@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Xml.Serialization;
 using Focus.Common.DataStructs;
 using Focus.Conn;
+using Focus.Masters.DataStructs;
 using GlobalPref = Focus.Conn.GlobalPref;
 
 namespace Focus.Company.UI.MIgration
@@ -12,7 +15,8 @@ namespace Focus.Company.UI.MIgration
     /// Migrates a company of the older program: the older program's company list (its companies
     /// file, read as companies) shows the companies, and the one picked is migrated by the
     /// masters service (MastersMethods.MigrateCompany with the company and the folder of the
-    /// file). objCompany is the migrated company.
+    /// file; the company goes as the masters' MigrationCompanyList). objCompany is the migrated
+    /// company.
     /// </summary>
     public partial class wndMigration : Window
     {
@@ -57,7 +61,10 @@ namespace Focus.Company.UI.MIgration
             }
             try
             {
-                Output objOutput = Connection.CallServeRequest(ServiceType.Master, MastersMethods.MigrateCompany, objSelected, Path.GetDirectoryName(txtCompanyFile.Text));
+                // The folder ends with its separator: the migration names the files exported beside
+                // the companies file (UserDetails.xml, SettingToXML.xml) by appending them.
+                Output objOutput = Connection.CallServeRequest(ServiceType.Master, MastersMethods.MigrateCompany, ToMigrationCompany(objSelected),
+                    Path.GetDirectoryName(txtCompanyFile.Text) + Path.DirectorySeparatorChar);
                 if (!string.IsNullOrEmpty(objOutput.Message))
                 {
                     lblError.Text = objOutput.Message;
@@ -70,6 +77,25 @@ namespace Focus.Company.UI.MIgration
             {
                 lblError.Text = ex.Message;
             }
+        }
+
+        /// <summary>
+        /// The company of the companies file as the migration takes it: its code, accounting date,
+        /// first day of the week, currencies by name and its tag names as the masters to create
+        /// (the name also its alias).
+        /// </summary>
+        internal static MigrationCompanyList ToMigrationCompany(company objCompany)
+        {
+            return new MigrationCompanyList
+            {
+                CompanyCode = objCompany.CompanyCode,
+                CalType = CalendarType.Gregorian,
+                AccountingDate = objCompany.AccountingDate,
+                iDayOfWeek = (short)objCompany.WeekStartsOn,
+                Currencies = (objCompany.Currencies ?? new Currency[0]).Select(p => p.Name).ToArray(),
+                MasterName = (objCompany.TagNames?.TabNames ?? new List<string>()).Select((p, i) => new IdNamePair(i, p, "")).ToArray(),
+                bMaintainInForeign = objCompany.bMaintainInForeign
+            };
         }
     }
 }
