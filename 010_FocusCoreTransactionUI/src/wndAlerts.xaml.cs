@@ -57,7 +57,7 @@ namespace Focus.CoreTransaction.UI
             try
             {
                 List<OnScreenAlerts> lstAlerts = new List<OnScreenAlerts>();
-                Output res = (Output)Conn.Connection.CallServeRequest(ServiceType.Masters ,new object[] { MastersMethods.GetAlerts, Convert.ToInt32(GlobalPref.UserId), Convert.ToInt32(GlobalPref.CompId) });
+                Output res = (Output)Conn.Connection.CallServeRequest(ServiceType.Master,new object[] { MastersMethods.GetAlerts, Convert.ToInt32(GlobalPref.UserId), Convert.ToInt32(GlobalPref.CompId) });
                 if (res != null)
                 {
                     lstAlerts = (List<OnScreenAlerts>)res.ReturnData;
@@ -99,7 +99,7 @@ namespace Focus.CoreTransaction.UI
                 {
                     iAlertId = ((OnScreenAlerts)lstAlert.SelectedItem).AlertId;
 
-                    if ((bool)Connection.CallServeRequest(ServiceType.Masters ,new object[] { MastersMethods.SetSnoozeTime, lSnoozeDate, iAlertId, Convert.ToInt32(GlobalPref.UserId)
+                    if ((bool)Connection.CallServeRequest(ServiceType.Master,new object[] { MastersMethods.SetSnoozeTime, lSnoozeDate, iAlertId, Convert.ToInt32(GlobalPref.UserId)
                                                                                             , AlertStatus.Read }).ReturnData)
                     {
 

@@ -79,7 +79,7 @@ namespace Focus.CoreTransaction.UI
             try
             {
                 List<OnScreenAlerts> lstAlert = new List<OnScreenAlerts>();
-                Output res = (Output)Conn.Connection.CallServeRequest(ServiceType.Masters ,new object[] { MastersMethods.GetAlerts, Convert.ToInt32(GlobalPref.UserId), Convert.ToInt32(GlobalPref.CompId), Convert.ToInt32(GlobalPref.LanguageId) });
+                Output res = (Output)Conn.Connection.CallServeRequest(ServiceType.Master,new object[] { MastersMethods.GetAlerts, Convert.ToInt32(GlobalPref.UserId), Convert.ToInt32(GlobalPref.CompId), Convert.ToInt32(GlobalPref.LanguageId) });
                 if (res != null)
                 {
                     lstAlert = (List<OnScreenAlerts>)res.ReturnData;
@@ -247,7 +247,7 @@ namespace Focus.CoreTransaction.UI
                     {
                         // An informational alert is only marked read. The click handler is not
                         // raised and no screen opens.
-                        Connection.CallServeRequest(ServiceType.Masters, new object[] { MastersMethods.SetAlertStatus, AlertStatus.Read, Convert.ToInt32(GlobalPref.UserId), objAlert.AlertId });
+                        Connection.CallServeRequest(ServiceType.Master, new object[] { MastersMethods.SetAlertStatus, AlertStatus.Read, Convert.ToInt32(GlobalPref.UserId), objAlert.AlertId });
                         GetAlerts(true);
                         return;
                     }
@@ -306,7 +306,7 @@ namespace Focus.CoreTransaction.UI
 
                     if (((OnScreenAlerts)((TreeView)sender).SelectedItem).Status == 4)
                     {
-                        Connection.CallServeRequest(ServiceType.Masters, new object[] { MastersMethods.SetAlertStatus, AlertStatus.Unread, Convert.ToInt32(GlobalPref.UserId), m_iAlertId });
+                        Connection.CallServeRequest(ServiceType.Master, new object[] { MastersMethods.SetAlertStatus, AlertStatus.Unread, Convert.ToInt32(GlobalPref.UserId), m_iAlertId });
                         GetAlerts(true);
                         
 

@@ -18,6 +18,9 @@ namespace Focus.Common.DataStructs
         ImportMasters,
         ImportMstSettinFrmExpCoCodeInNewLanguage,
         ImportSettingsInfo,
-        MigrateCompany
+        MigrateCompany,
+        GetAlerts,
+        SetAlertStatus,
+        SetSnoozeTime
     }
 }

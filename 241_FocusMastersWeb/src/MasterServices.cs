@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ServiceModel;
 using Focus.Common.DataStructs;
 using Focus.CoreMasters.BL;
@@ -21,7 +22,7 @@ namespace Focus.Masters.Web
         {
             Input input = (Input)Compression.DeConvert(Params);
             Object[] arrParams = (Object[])input.Params;
-            if (!(arrParams[0] is CoreMastersMethods))
+            if (!(arrParams[0] is CoreMastersMethods) && !(arrParams[0] is MastersMethods))
                 return null;
 
             Common.DataStructs.Session objSession = SessionController.GetSession(strSessionId);
@@ -30,6 +31,9 @@ namespace Focus.Masters.Web
 
             int iErrorNo = 0;
             string strErrorMsg = string.Empty;
+            if (arrParams[0] is MastersMethods)
+                return ServeMasters(arrParams, objSession);
+
             switch ((CoreMastersMethods)arrParams[0])
             {
                 // wndDayIn, wndDayEnd: the base currency and a date (packed date-time); the rates
@@ -44,6 +48,33 @@ namespace Focus.Masters.Web
                     break;
             }
             return null;
+        }
+
+        /// <summary>
+        /// The masters codes that have their class here, handed to Focus.Masters.BL: the user's
+        /// on-screen alerts (user, company, language: the alerts in ReturnData, grouped by module
+        /// in Status), an alert marked read/unread (status, user, alert), an alert snoozed until a
+        /// date-time (snooze, alert, user, status: true when saved). Other codes answer null.
+        /// </summary>
+        private static Param ServeMasters(Object[] arrParams, Common.DataStructs.Session objSession)
+        {
+            Focus.Masters.BL.Alert objAlert = new Focus.Masters.BL.Alert();
+            switch ((MastersMethods)arrParams[0])
+            {
+                case MastersMethods.GetAlerts:
+                    List<Focus.CoreTransaction.DataStructs.AlertModules> lstModules = new List<Focus.CoreTransaction.DataStructs.AlertModules>();
+                    List<Focus.CoreTransaction.DataStructs.OnScreenAlerts> lstAlerts = objAlert.GetAlerts((Int32)arrParams[1], objSession.CompanyId, (Int32)arrParams[3], ref lstModules);
+                    return Compression.Convert(new Output { ReturnData = lstAlerts, Status = lstModules, Message = string.Empty });
+
+                case MastersMethods.SetAlertStatus:
+                    return Compression.Convert(new Output { ReturnData = objAlert.UpdateAlertStatus((AlertStatus)arrParams[1], (Int32)arrParams[2], (Int32)arrParams[3], objSession.CompanyId), Message = string.Empty });
+
+                case MastersMethods.SetSnoozeTime:
+                    return Compression.Convert(new Output { ReturnData = objAlert.UpdateAlertSnooze(Convert.ToInt64(arrParams[1]), (Int32)arrParams[2], (Int32)arrParams[3], (AlertStatus)arrParams[4], objSession.CompanyId), Message = string.Empty });
+
+                default:
+                    return null;
+            }
         }
     }
 }

@@ -1,0 +1,14 @@
+namespace Focus.Common.DataStructs
+{
+    /// <summary>
+    /// The program's modules as alerts name the module they come from (ModuleId): a report's
+    /// alert opens no screen, a transaction's or printing's alert opens its voucher. No source
+    /// gives the numbers; numbered in order from 1.
+    /// </summary>
+    public enum ModuleList
+    {
+        Reports = 1,
+        Transaction,
+        Printing
+    }
+}
