@@ -19,6 +19,9 @@ namespace Focus.Common.DataStructs
         ImportMstSettinFrmExpCoCodeInNewLanguage,
         ImportSettingsInfo,
         MigrateCompany,
+        GetAlerts,
+        SetAlertStatus,
+        SetSnoozeTime,
         // 013's GST preferences: the GST fields of the shipping-address, GST tag and e-commerce
         // masters, and one extra field (018's MasterCustomization)
         GSTFieldCreationShippingAddress,

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ServiceModel;
 using Focus.Common.DataStructs;
 using Focus.CoreMasters.BL;
@@ -34,7 +35,8 @@ namespace Focus.Masters.Web
             int iErrorNo = 0;
             string strErrorMsg = string.Empty;
             if (arrParams[0] is MastersMethods)
-                return ServeMasters((MastersMethods)arrParams[0], arrParams, objSession.CompanyId);
+                return ServeMasters(arrParams, objSession);
+
             switch ((CoreMastersMethods)arrParams[0])
             {
                 // wndDayIn, wndDayEnd: the base currency and a date (packed date-time); the rates
@@ -52,10 +54,45 @@ namespace Focus.Masters.Web
         }
 
         /// <summary>
-        /// 013's GST preferences: the master type (or tag) whose GST fields are to be made, or the
-        /// extra field to save. An empty Message is success; an extra field answers 1 when saved.
+        /// The masters codes that have their class here, handed to Focus.Masters.BL: the user's
+        /// on-screen alerts (user, company, language: the alerts in ReturnData, grouped by module
+        /// in Status), an alert marked read/unread (status, user, alert), an alert snoozed until a
+        /// date-time (snooze, alert, user, status: true when saved). Other codes answer null.
         /// </summary>
-        private static Param ServeMasters(MastersMethods eMethod, Object[] arrParams, int iCompanyId)
+        private static Param ServeMasters(Object[] arrParams, Common.DataStructs.Session objSession)
+        {
+            Focus.Masters.BL.Alert objAlert = new Focus.Masters.BL.Alert();
+            switch ((MastersMethods)arrParams[0])
+            {
+                case MastersMethods.GetAlerts:
+                    List<Focus.CoreTransaction.DataStructs.AlertModules> lstModules = new List<Focus.CoreTransaction.DataStructs.AlertModules>();
+                    List<Focus.CoreTransaction.DataStructs.OnScreenAlerts> lstAlerts = objAlert.GetAlerts((Int32)arrParams[1], objSession.CompanyId, (Int32)arrParams[3], ref lstModules);
+                    return Compression.Convert(new Output { ReturnData = lstAlerts, Status = lstModules, Message = string.Empty });
+
+                case MastersMethods.SetAlertStatus:
+                    return Compression.Convert(new Output { ReturnData = objAlert.UpdateAlertStatus((AlertStatus)arrParams[1], (Int32)arrParams[2], (Int32)arrParams[3], objSession.CompanyId), Message = string.Empty });
+
+                case MastersMethods.SetSnoozeTime:
+                    return Compression.Convert(new Output { ReturnData = objAlert.UpdateAlertSnooze(Convert.ToInt64(arrParams[1]), (Int32)arrParams[2], (Int32)arrParams[3], (AlertStatus)arrParams[4], objSession.CompanyId), Message = string.Empty });
+
+                // 013's GST preferences: the master type (or tag) whose GST fields are to be made,
+                // or the extra field to save (1 when saved); an empty Message is success.
+                case MastersMethods.GSTFieldCreationShippingAddress:
+                case MastersMethods.GSTFieldCreationGSTTag:
+                case MastersMethods.GSTFieldCreationECom:
+                case MastersMethods.SaveExtraField:
+                    return ServeMasterCustomization((MastersMethods)arrParams[0], arrParams, objSession.CompanyId);
+
+                default:
+                    return null;
+            }
+        }
+
+
+        /// <summary>
+        /// The GST preferences' masters codes, handed to MasterCustomization.
+        /// </summary>
+        private static Param ServeMasterCustomization(MastersMethods eMethod, Object[] arrParams, int iCompanyId)
         {
             string strErrorMsg = string.Empty;
             MasterCustomization objMasterCustomization = new MasterCustomization();
@@ -71,11 +108,9 @@ namespace Focus.Masters.Web
                 case MastersMethods.GSTFieldCreationECom:
                     objResult = objMasterCustomization.GSTFieldCreationECom(Convert.ToInt32(arrParams[1]), ref strErrorMsg, iCompanyId);
                     break;
-                case MastersMethods.SaveExtraField:
+                default:
                     objResult = objMasterCustomization.SaveExtraField((AddField)arrParams[1], ref strErrorMsg, iCompanyId, false);
                     break;
-                default:
-                    return null;
             }
             return Compression.Convert(new Output { ReturnData = objResult, Message = strErrorMsg ?? string.Empty, Status = string.IsNullOrEmpty(strErrorMsg) });
         }
