@@ -16,6 +16,18 @@ namespace Focus.CoreTransaction.DataStructs
         PhoneOrdering = 4,
         WebOrdering = 5,
         TableOrdering = 6,
-        FoodCourtOrdering = 7
+        FoodCourtOrdering = 7,
+        // The order kinds the POS printer configuration lists: the restaurant's take-away, tables
+        // and home delivery and online ordering are the kinds above; the others take the next
+        // numbers (no source gives them)
+        RESTOTAKEAWAY = Takeaway,
+        RESTOTABLES = TableOrdering,
+        RESTOHOMEDELIVERY = Homedelivery,
+        ONLINEORDERING = WebOrdering,
+        POSORDER = 8,
+        POSBILL,
+        RESTODELIVERYCOLLECTION,
+        AGGREGATORS,
+        ACCOUNTORDER
     }
 }

@@ -144,7 +144,7 @@ namespace Focus.CoreTransaction.UI
                 // The service returns a dictionary keyed by number. Key 1 holds the
                 // PrinterConfigHeader with the rows and the consolidate flag, key 2 holds the flat
                 // menu list, and key 3 holds the templates.
-                Output op = Connection.CallServeRequest(ServiceType.TransactionUiService, CoreTransactionsMethods.GetAllPrinterConfigurations);
+                Output op = Connection.CallServeRequest(ServiceType.CoreTransaction, CoreTransactionsMethods.GetAllPrinterConfigurations);
 
                 if (op.Message != string.Empty)
                 {
@@ -379,7 +379,7 @@ namespace Focus.CoreTransaction.UI
 
                 // Deleted record IDs are sent as one comma-separated string, for example "4,9". If
                 // none were recorded, the string is empty.
-                Output op = Connection.CallServeRequest(ServiceType.TransactionUiService, CoreTransactionsMethods.SetPrinterConfig,
+                Output op = Connection.CallServeRequest(ServiceType.CoreTransaction, CoreTransactionsMethods.SetPrinterConfig,
                                                         PrintConfgigHeader, string.Join(",", m_lstDeltedRecords.Select(p => p.ToString()).ToArray()));
                 if (op.Message != string.Empty)
                 {
@@ -783,7 +783,7 @@ namespace Focus.CoreTransaction.UI
                     {
                         // This call deletes on the server at once, without waiting for Save, and
                         // its result is not checked.
-                        Connection.CallServeRequest(ServiceType.TransactionUiService, CoreTransactionsMethods.DeletePrinterConfig,
+                        Connection.CallServeRequest(ServiceType.CoreTransaction, CoreTransactionsMethods.DeletePrinterConfig,
                                                         objSelectedItem.PrinterConfigId);
                     }
 

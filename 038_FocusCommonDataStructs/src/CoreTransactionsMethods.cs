@@ -24,6 +24,9 @@ namespace Focus.Common.DataStructs
         GetBudgetPlanDetails,
         SaveGridCustomization,
         GetBankDepositData,
-        SaveBankDeposit
+        SaveBankDeposit,
+        GetAllPrinterConfigurations,
+        SetPrinterConfig,
+        DeletePrinterConfig
     }
 }

@@ -102,6 +102,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Budget Plans", () => new Focus.CoreTransaction.UI.wndBudgetSearch()),
             new KeyValuePair<string, Func<FrameworkElement>>("Alerts", () => new Focus.CoreTransaction.UI.wndAlert()),
             new KeyValuePair<string, Func<FrameworkElement>>("Alerts List", () => new Focus.CoreTransaction.UI.wndAlerts()),
+            new KeyValuePair<string, Func<FrameworkElement>>("POS Printer Configuration", () => new Focus.CoreTransaction.UI.wndPrinterConfiguration()),
             new KeyValuePair<string, Func<FrameworkElement>>("Bank Reconciliation Filter", () => new Focus.CoreTransaction.UI.wndBRSFilter(new Focus.Common.DataStructs.AdvanceFilterQuery[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("PDC Grid Customization", () => new Focus.CoreTransaction.UI.wndPDCGridCustomization(new System.Collections.ObjectModel.ObservableCollection<Focus.CoreTransaction.DataStructs.GridFields>())),
         };
