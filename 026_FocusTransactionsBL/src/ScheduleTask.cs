@@ -246,7 +246,7 @@ namespace Focus.Transactions.BL
                 objTask = GetCurrentTask(out iIndex);
                 if (objTask != null)
                 {
-                    TimeSpanType eEndType = objTask.RecurrenceType.RecurrenceEndType;
+                    TimeSpanType eEndType = (TimeSpanType)objTask.RecurrenceType.RecurrenceEndType;
 
                 }
                 // objTask is used here without a null check, so a task missing from the list makes

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Text;
 using System.Reflection;
 
 namespace Focus.Common.DataStructs
@@ -33,6 +35,79 @@ namespace Focus.Common.DataStructs
             catch (Exception ex)
             {
                 FConvert.LogFile("ExternalModule.txt", "DynamicDllFunctionInvoke: " + strDllName + " " + strMethodName + ": " + ex.Message);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The task that fires next: each task's next run is its last run plus one step of its
+        /// recurrence (Frequency hours, days, weeks, months or years; at least one), or its start
+        /// when it has not run yet; tasks that end by a date already past at that run are left
+        /// out. Returns { module, id, milliseconds from dtNow to the run (negative when overdue),
+        /// the run as FDateTime's value, company }, null when no task is due.
+        /// </summary>
+        public object[] GetTimeDuration(FDateTime dtNow, Task[] arrTasks)
+        {
+            object[] arrNext = null;
+            long lNext = long.MaxValue;
+            foreach (Task objTask in arrTasks ?? new Task[0])
+            {
+                TaskSchedule objSchedule = objTask.RecurrenceType;
+                if (objSchedule == null)
+                    continue;
+                DateTime dtRun = objTask.LastFired != null && objTask.LastFired.Value > 0
+                    ? NextRun(objTask.LastFired.DateTime, objSchedule) : new FDateTime(objSchedule.RecurrenceFromDate, CalendarType.Gregorian).DateTime;
+                long lRun = new FDateTime(dtRun, CalendarType.Gregorian).Value;
+                if (objSchedule.RecurrenceEndType == 1 && lRun > objSchedule.RecurrenceEndValue)
+                    continue;
+                if (lRun < lNext)
+                {
+                    lNext = lRun;
+                    arrNext = new object[] { objTask.Module, objTask.Id, (dtRun - dtNow.DateTime).TotalMilliseconds, lRun, objTask.CompanyId };
+                }
+            }
+            return arrNext;
+        }
+
+        /// <summary>The run after dtLast: one step of the schedule's recurrence.</summary>
+        public static DateTime NextRun(DateTime dtLast, TaskSchedule objSchedule)
+        {
+            int iEvery = Math.Max(objSchedule.Frequency, 1);
+            switch (objSchedule.RecurrenceType)
+            {
+                case RecurrenceType.Hourly: return dtLast.AddHours(iEvery);
+                case RecurrenceType.Daily: return dtLast.AddDays(iEvery);
+                case RecurrenceType.Weekly: return dtLast.AddDays(7 * iEvery);
+                case RecurrenceType.Monthly: return dtLast.AddMonths(iEvery);
+                default: return dtLast.AddYears(iEvery);
+            }
+        }
+
+        /// <summary>
+        /// Calls strMethodName of the web service at strURL (SOAP 1.1, the service contract
+        /// strContract in the default namespace http://tempuri.org/), each parameter as an element
+        /// p0, p1, … of the call; the reply's text comes back, null when the call failed (logged
+        /// in ExternalModule.txt).
+        /// </summary>
+        public object DynamicProxyFunctionInvoke(string strURL, string strContract, string strMethodName, object[] arrParams)
+        {
+            try
+            {
+                StringBuilder sbBody = new StringBuilder();
+                for (int i = 0; arrParams != null && i < arrParams.Length; i++)
+                    sbBody.AppendFormat("<p{0}>{1}</p{0}>", i, System.Security.SecurityElement.Escape(Convert.ToString(arrParams[i])));
+                string strEnvelope = "<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body><" + strMethodName + " xmlns=\"http://tempuri.org/\">" +
+                    sbBody + "</" + strMethodName + "></s:Body></s:Envelope>";
+                using (WebClient objClient = new WebClient())
+                {
+                    objClient.Headers[HttpRequestHeader.ContentType] = "text/xml; charset=utf-8";
+                    objClient.Headers["SOAPAction"] = "\"http://tempuri.org/" + strContract + "/" + strMethodName + "\"";
+                    return objClient.UploadString(strURL, strEnvelope);
+                }
+            }
+            catch (Exception ex)
+            {
+                FConvert.LogFile("ExternalModule.txt", "DynamicProxyFunctionInvoke: " + strURL + " " + strMethodName + ": " + ex.Message);
                 return null;
             }
         }
