@@ -126,6 +126,12 @@ namespace Focus.Common.DataStructs
         VoucherTypeBasedOn,
         Quantity,
         Index,
+        OptionList,
+        EditText,
+        ComboBox,
+        MasterType,
+        Select,
+        ImageCombo,
         Hyperlink
     }
 }
