@@ -21,11 +21,8 @@ namespace Focus.CreditManagement.BL
     /// <summary>
     /// This class contains methods pertinent to Reminders
     /// </summary>
-    public class AddReminder : IAddReminder
+    public partial class AddReminder : IAddReminder
     {
-        #region Data Members
-        public CalendarType m_objCalType;
-        #endregion
 
         #region Private Members
         private Database m_objDB = null;

@@ -17,8 +17,6 @@ namespace Focus.CreditManagement.BL
         public CalendarType m_objCalType;
         #endregion
 
-        Database m_objDB;
-
         public bool saveAddReminder(int iCompanyId, int LogId, ActionSource ActionSrc
             , Reminders objReminder, RemindersConsolidated objRmdrConsldDetails
             , ref int iErrorNo, ref string strErrorMsg)
