@@ -56,6 +56,7 @@ namespace Focus.TranSettings.DataStructs
         Budget,
         CompanyUsers,
         Stock,
-        Dates
+        Dates,
+        Bank_Reconcilation
     }
 }
