@@ -462,7 +462,7 @@ namespace Focus.Masters.BL
                     if (objUserRights[irole].ID == MasterTypeId)
                     {
                         bExclude = objUserRights[irole].Exclude;
-                        strMasterAccess = objUserRights[irole].Tag;
+                        strMasterAccess = Convert.ToString(objUserRights[irole].Tag);
                         
                     }
                 }

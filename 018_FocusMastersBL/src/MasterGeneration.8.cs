@@ -17,6 +17,7 @@ using Focus.TranSettings.DataStructs;
 using Focus.CoreTransaction.DataStructs;
 using Focus.Common.BL;
 using Focus.CoreMasters.DataStructs;
+using CompareWith = Focus.Masters.DataStructs.CompareWith;
 #endregion
 namespace Focus.Masters.BL
 {

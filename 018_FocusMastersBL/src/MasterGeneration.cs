@@ -21,6 +21,7 @@ using Focus.Transactions.DataStructs;
 using Focus.Company.DataStructs;
 
 using Focus.RD.DataStructs;
+using ExternalModules = Focus.Masters.DataStructs.ExternalModules;
 
 namespace Focus.Masters.BL
 {
