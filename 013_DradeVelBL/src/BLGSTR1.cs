@@ -640,9 +640,9 @@ namespace DradeVel.BL
             try
             {
                 int ret = 2;
-                if (string.IsNullOrEmpty(sGSTIN) & bMandatory)
+                if (string.IsNullOrEmpty(sGSTIN))
                 {
-                    return 0;
+                    return bMandatory ? 0 : ret;
                 }
                 else if (!objBE.IsValidGSTIN(sGSTIN))
                 {

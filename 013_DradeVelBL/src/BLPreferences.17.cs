@@ -69,7 +69,7 @@ namespace DradeVel.BL
 							list2 = (from x in list2
 							group x by new
 							{
-								sAlmenoFieldName = x.sAlmenoFieldName,
+								sFocusFieldName = x.sFocusFieldName,
 								sColumn = x.sColumn,
 								sTableName = x.sTableName
 							} into y
@@ -83,7 +83,7 @@ namespace DradeVel.BL
 								"Taxable ValueInp"
 							};
 							list2 = (from y in list2
-							where lstFlds.Any((string x) => x == y.sAlmenoFieldName)
+							where lstFlds.Any((string x) => x == y.sFocusFieldName)
 							select y).ToList();
 							List<string> list3 = new List<string>
 							{
@@ -105,9 +105,9 @@ namespace DradeVel.BL
 								// when the prior year has no input mapping for it, so the query
 								// always gets all five names; a mapping found with an empty column
 								// adds nothing.
-								if (0 < list2.Where((GSTFieldsMapping x) => x.sAlmenoFieldName == item2 + "Inp").Count())
+								if (0 < list2.Where((GSTFieldsMapping x) => x.sFocusFieldName == item2 + "Inp").Count())
 								{
-									string item = list2.Where((GSTFieldsMapping x) => x.sAlmenoFieldName == item2 + "Inp").ToList()[0].sColumn;
+									string item = list2.Where((GSTFieldsMapping x) => x.sFocusFieldName == item2 + "Inp").ToList()[0].sColumn;
 									if (!string.IsNullOrEmpty(item))
 									{
 										lstScreenFlds.Add(new GSTFieldsMapping

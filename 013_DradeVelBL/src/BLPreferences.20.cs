@@ -531,17 +531,17 @@ namespace DradeVel.BL
                         {
                             if (Convert.ToString(iData1.Tables[0].Rows[i]["sParameterName"]) == "crt")
                             {
-                                sColumnQry = Convert.ToString(iData1.Tables[0].Rows[i]["sAlmenoFieldName"]) ?? "";
+                                sColumnQry = Convert.ToString(iData1.Tables[0].Rows[i]["sFocusFieldName"]) ?? "";
                                 sColumnQry = sColumnQry + "," + Convert.ToString(iData1.Tables[0].Rows[i]["sColumn"]);
                             }
                             if (Convert.ToString(iData1.Tables[0].Rows[i]["sParameterName"]) == "srt")
                             {
-                                sColumnQry = sColumnQry + "^" + Convert.ToString(iData1.Tables[0].Rows[i]["sAlmenoFieldName"]);
+                                sColumnQry = sColumnQry + "^" + Convert.ToString(iData1.Tables[0].Rows[i]["sFocusFieldName"]);
                                 sColumnQry = sColumnQry + "," + Convert.ToString(iData1.Tables[0].Rows[i]["sColumn"]);
                             }
                             if (Convert.ToString(iData1.Tables[0].Rows[i]["sParameterName"]) == "irt")
                             {
-                                sColumnQry = sColumnQry + "^" + Convert.ToString(iData1.Tables[0].Rows[i]["sAlmenoFieldName"]);
+                                sColumnQry = sColumnQry + "^" + Convert.ToString(iData1.Tables[0].Rows[i]["sFocusFieldName"]);
                                 sColumnQry = sColumnQry + "," + Convert.ToString(iData1.Tables[0].Rows[i]["sColumn"]);
                                 break;
                             }

@@ -122,7 +122,7 @@ namespace DradeVel.BL
             }
         }
         /// <summary>
-        /// Select sparameterName and sAlmenoFieldName from preference section RMC
+        /// Select sparameterName and sFocusFieldName from preference section RMC
         /// </summary>
         public List<IDNameTag> GetRMCSectionDetailsRateColumns(int iCompId, int iVoucherType, ref string strError)
         {
@@ -134,7 +134,7 @@ namespace DradeVel.BL
                 string strError1 = string.Empty;
                 string sQry = string.Empty;
                 int iYearID = GetiYearID.iYearID;
-                sQry = "select sParameterName,sAlmenoFieldName from cGST_Sections_" + iYearID.ToString() + " s Join cGST_Sectiondetails_" + iYearID.ToString() + " sd on s.iSId=sd.iSId";
+                sQry = "select sParameterName,sFocusFieldName from cGST_Sections_" + iYearID.ToString() + " s Join cGST_Sectiondetails_" + iYearID.ToString() + " sd on s.iSId=sd.iSId";
                 // Amount parameters are left out here, so only rate and taxable-value mappings are
                 // listed.
                 sQry = sQry + " where s.iVoucherType=" + iVoucherType.ToString() + " and (sd.sParameterName = 'crt' OR sd.sParameterName = 'srt' OR sd.sParameterName = 'irt' OR sd.sParameterName = 'txval')";
@@ -148,7 +148,7 @@ namespace DradeVel.BL
                             IDNameTag rateColumn = new IDNameTag();
                             DataRow dr = dsSectionDetails.Tables[0].Rows[j];
                             rateColumn.Name = Convert.ToString(dr["sParameterName"]);
-                            rateColumn.Tag = Convert.ToString(dr["sAlmenoFieldName"]);
+                            rateColumn.Tag = Convert.ToString(dr["sFocusFieldName"]);
                             lRateColumns.Add(rateColumn);
                         }
                     }
@@ -196,15 +196,15 @@ namespace DradeVel.BL
                         {
                             if (Convert.ToString(dsSectionDetails.Tables[0].Rows[i]["sParameterName"]) == "camt")
                             {
-                                // Here the field name comes from sAlmenoFieldName instead of a
+                                // Here the field name comes from sFocusFieldName instead of a
                                 // fixed label.
-                                sColumnQry = Convert.ToString(dsSectionDetails.Tables[0].Rows[i]["sAlmenoFieldName"]) ?? "";
+                                sColumnQry = Convert.ToString(dsSectionDetails.Tables[0].Rows[i]["sFocusFieldName"]) ?? "";
                                 sColumnQry = sColumnQry + "," + Convert.ToString(dsSectionDetails.Tables[0].Rows[i]["sColumn"]);
                             }
 
                             if (Convert.ToString(dsSectionDetails.Tables[0].Rows[i]["sParameterName"]) == "samt")
                             {
-                                sColumnQry = sColumnQry + "^" + Convert.ToString(dsSectionDetails.Tables[0].Rows[i]["sAlmenoFieldName"]);
+                                sColumnQry = sColumnQry + "^" + Convert.ToString(dsSectionDetails.Tables[0].Rows[i]["sFocusFieldName"]);
                                 sColumnQry = sColumnQry + "," + Convert.ToString(dsSectionDetails.Tables[0].Rows[i]["sColumn"]);
                                 // The loop stops at the first samt row, so any camt row that comes
                                 // after it is never read.

@@ -146,7 +146,7 @@ namespace DradeVel.BL
 
                     // Parameter names are trimmed before the exact string comparisons below. Stray
                     // spaces in the configuration would otherwise hide a mapping.
-                    lstVouFldMapping.ForEach(x => { x.sAlmenoFieldName = x.sAlmenoFieldName.Trim(); x.sParameterName = x.sParameterName.Trim(); });
+                    lstVouFldMapping.ForEach(x => { x.sFocusFieldName = x.sFocusFieldName.Trim(); x.sParameterName = x.sParameterName.Trim(); });
 
                     List<GSTFieldsMapping> lstCfs = lstVouFldMapping.Where(x => x.sParameterName == "crt" || x.sParameterName == "srt").ToList();
                     List<GSTFieldsMapping> lstCSTFs = lstVouFldMapping.Where(x => x.sParameterName == "irt").ToList();

@@ -61,7 +61,7 @@ namespace DradeVel.BL
                 sb.AppendFormat(" FROM (", YearId);
                 sb.AppendFormat("SELECT (tCore_Refrn_{0}.iRef&0x7fffffff) iRef,cCore_Vouchers_{0}.sName VName,tCore_Header_{0}.iVoucherType VType,tCore_Header_{0}.sVoucherNo VoucherNo ,", YearId);
 
-                if (_InvoiceReturns.bAlmenoOnlineReport)
+                if (_InvoiceReturns.bFocusOnlineReport)
                 {
                     sb.AppendFormat(" (CONVERT(VARCHAR(10), dbo.fGST_IntToDate(tCore_Header_{0}.iDate), 105)) InvDate,", YearId);
                 }

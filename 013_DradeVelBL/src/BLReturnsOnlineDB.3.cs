@@ -253,7 +253,7 @@ namespace DradeVel.BL
                 sbBuilder.AppendFormat(" FROM ( ");
                 sbBuilder.AppendFormat(" select tCore_Header_{0}.iHeaderId,cCore_Vouchers_{0}.sName VName,tCore_Header_{0}.iVoucherType VType,tCore_Header_{0}.sVoucherNo InvNo,bookac.sName CustomerVendor,bookac.sCode CustomerVendorCode,vAcct.sName SalesPurAccount,", iYear);
 
-                if (!_InvoiceReturns.bAlmenoOnlineReport)
+                if (!_InvoiceReturns.bFocusOnlineReport)
                 {
                     sbBuilder.AppendFormat(" dbo.fGST_GetDate(tCore_Header_{0}.iDate) InvDate,", iYear);
                 }

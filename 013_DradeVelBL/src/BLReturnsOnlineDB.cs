@@ -277,7 +277,7 @@ namespace DradeVel.BL
 
                 strBuilder.AppendFormat("'" + (_InvoiceReturns.sBusinessType ?? "").Replace("'", "''") + "' Document,ISNULL(bookac.TypeofTaxpayers, 0) TypeofTaxpayers,");
 
-                if (!_InvoiceReturns.bAlmenoOnlineReport)
+                if (!_InvoiceReturns.bFocusOnlineReport)
                 {
                     strBuilder.AppendFormat(" dbo.fGST_GetDate(tCore_Header_{0}.iDate) InvDate,", iYearId);
                 }
@@ -739,7 +739,7 @@ namespace DradeVel.BL
                 strBuilder.AppendFormat("case when (ISNULL(theader.RefDate,0) <> 0) then UPPER(datename(month,  dbo.fGST_IntToDate(theader.RefDate))) else '' end as OriginalMonthName,case when (ISNULL(theader.RefDate,0) <> 0) then FORMAT(CONVERT(date,dbo.fGST_IntToDate(theader.RefDate), 105),'MM') else '' end as OriginalMonth,");
                 strBuilder.AppendFormat("CASE WHEN (ISNULL(theader.RefDate,0) <> 0) THEN (CASE WHEN (((ISNULL(tCore_Header_{0}.iDate, 0)) > (ISNULL(theader.RefDate,0))) AND ((ISNULL(FORMAT(CONVERT(date,dbo.fGST_IntToDate(tCore_Header_{0}.iDate), 105),'MM'),0)) <> (ISNULL(FORMAT(CONVERT(date,dbo.fGST_IntToDate(theader.RefDate), 105),'MM'),0))))  THEN 1 ELSE 0 END) ELSE 0 END AS AmendedDocDiffMonth,", iYearId);
 
-                if (!_InvoiceReturns.bAlmenoOnlineReport)
+                if (!_InvoiceReturns.bFocusOnlineReport)
                 {
                     strBuilder.AppendFormat(" dbo.fGST_GetDate(theader.RefDate) OriginalInvDate,");
                 }

@@ -75,7 +75,7 @@ namespace DradeVel.BL
                 {
                     sb1.AppendFormat("tCore_Data_{0}.iFaTag MultiEntity,", yearId);
                 }
-                if (!_InvoiceReturns.bAlmenoOnlineReport)
+                if (!_InvoiceReturns.bFocusOnlineReport)
                 {
                     sb1.AppendFormat(" dbo.fGST_GetDate(tCore_Header_{0}.iDate) InvDate,", yearId);
                 }

@@ -408,7 +408,7 @@ namespace DradeVel.UI
                                         iResult = objBLReg.GetExecute(sQry, ref sError, iCompId);
 
                                         sError = string.Empty;
-                                        sQry = @"DECLARE @SQLString NVARCHAR(MAX) Declare @iLastYear int Declare @iCurrentYear int set @iLastYear = " + iLastyear + " set @iCurrentYear= " + iCurrentYear + " Set @SQLString ='INSERT INTO cGST_Sectiondetails_'+ cast(@iCurrentYear as varchar(3)) + '(iSDId,iSId,sParameterName,sAlmenoFieldName,sColumn,sTableName,sTablePkey,sJoinTableName,sJoinPKey,iHBSFM,bCustField) SELECT iSDId,iSId,sParameterName,sAlmenoFieldName,sColumn,sTableName,sTablePkey,sJoinTableName,sJoinPKey,iHBSFM,bCustField FROM cGST_Sectiondetails_'+ cast(@iLastYear as varchar(3))+'' EXEC(@SQLString)";
+                                        sQry = @"DECLARE @SQLString NVARCHAR(MAX) Declare @iLastYear int Declare @iCurrentYear int set @iLastYear = " + iLastyear + " set @iCurrentYear= " + iCurrentYear + " Set @SQLString ='INSERT INTO cGST_Sectiondetails_'+ cast(@iCurrentYear as varchar(3)) + '(iSDId,iSId,sParameterName,sFocusFieldName,sColumn,sTableName,sTablePkey,sJoinTableName,sJoinPKey,iHBSFM,bCustField) SELECT iSDId,iSId,sParameterName,sFocusFieldName,sColumn,sTableName,sTablePkey,sJoinTableName,sJoinPKey,iHBSFM,bCustField FROM cGST_Sectiondetails_'+ cast(@iLastYear as varchar(3))+'' EXEC(@SQLString)";
                                         iResult = objBLReg.GetExecute(sQry, ref sError, iCompId);
 
                                         sError = string.Empty;

@@ -436,7 +436,7 @@ namespace DradeVel.UI
 
                         // Duplicate mappings for the same field, column and table are collapsed
                         // before filtering to the four rate parameters.
-                        lstFieldMapping = lstFieldMapping.GroupBy(x => new {x.sAlmenoFieldName, x.sColumn, x.sTableName }).Select(y => y.First()).ToList();
+                        lstFieldMapping = lstFieldMapping.GroupBy(x => new {x.sFocusFieldName, x.sColumn, x.sTableName }).Select(y => y.First()).ToList();
                         lstFieldMapping = lstFieldMapping.Where(x => x.sParameterName == "crt" || x.sParameterName == "srt" || x.sParameterName == "irt" || x.sParameterName == "csrt").ToList();//Ticket #555572
                         // All four rate parameters must be present. Any [0] below throws if one is
                         // missing even though the count is above 3.

@@ -32,8 +32,8 @@ namespace DradeVel.UI
                 }
                 int RIndex = e.RowIndex;
                 int CIndex = e.ColumnIndex;
-                int Columns = Convert.ToInt32(((FGrid)sender).GetValue(RIndex, "sAlmenoFieldName"));
-                if (e.ColumnName == "sAlmenoFieldName")
+                int Columns = Convert.ToInt32(((FGrid)sender).GetValue(RIndex, "sFocusFieldName"));
+                if (e.ColumnName == "sFocusFieldName")
                 {
                     // Parameter names are compared case-insensitively against this list, so
                     // "approx km" matches "Approx KM".
@@ -42,35 +42,35 @@ namespace DradeVel.UI
                     // cleared.
                     if (String.IsNullOrEmpty(Convert.ToString(fgVoucherFieldsMapping.GetText(RIndex, "sParameterName"))))
                     {
-                        fgVoucherFieldsMapping.SetCellText(RIndex, "sAlmenoFieldName", "");
+                        fgVoucherFieldsMapping.SetCellText(RIndex, "sFocusFieldName", "");
                     }
-                    else if (strEWayFileds.Contains(Convert.ToString(fgVoucherFieldsMapping.GetText(RIndex, "sParameterName")), StringComparer.OrdinalIgnoreCase) && chkEWayBill.IsChecked.Value == false && !String.IsNullOrEmpty(Convert.ToString(fgVoucherFieldsMapping.GetText(RIndex, "sAlmenoFieldName"))))
+                    else if (strEWayFileds.Contains(Convert.ToString(fgVoucherFieldsMapping.GetText(RIndex, "sParameterName")), StringComparer.OrdinalIgnoreCase) && chkEWayBill.IsChecked.Value == false && !String.IsNullOrEmpty(Convert.ToString(fgVoucherFieldsMapping.GetText(RIndex, "sFocusFieldName"))))
                     {
                         // Raised before the message box so that the one CellLeave call following
                         // the warning is skipped by the check at the top.
                         bmsg = true;
                         FMessageBox.Show("Select E-Way bill before mapping this field.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Hand);
-                        fgVoucherFieldsMapping.SetCellText(RIndex, "sAlmenoFieldName", "");
+                        fgVoucherFieldsMapping.SetCellText(RIndex, "sFocusFieldName", "");
                         return;
                     }
                     string[] strStateFileds = { "Ship To State", "Dispatch From State" };
                     // State parameters are checked only while E-Way bill is ticked and a field is
                     // chosen; with E-Way bill off, the branch above has already cleared them.
-                    if (strStateFileds.Contains(Convert.ToString(fgVoucherFieldsMapping.GetText(RIndex, "sParameterName")), StringComparer.OrdinalIgnoreCase) && chkEWayBill.IsChecked.Value == true && !String.IsNullOrEmpty(Convert.ToString(fgVoucherFieldsMapping.GetText(RIndex, "sAlmenoFieldName"))))
+                    if (strStateFileds.Contains(Convert.ToString(fgVoucherFieldsMapping.GetText(RIndex, "sParameterName")), StringComparer.OrdinalIgnoreCase) && chkEWayBill.IsChecked.Value == true && !String.IsNullOrEmpty(Convert.ToString(fgVoucherFieldsMapping.GetText(RIndex, "sFocusFieldName"))))
                     {
                         int Controls = 0;
                         // A caption with no match in lstVoucherFields leaves Controls at 0, so an
                         // unknown field is rejected like any field whose iDataTypeId is not 12.
-                        if (lstVoucherFields.Where(x => x.sCaption == Convert.ToString(fgVoucherFieldsMapping.GetText(RIndex, "sAlmenoFieldName"))).Count() > 0)
+                        if (lstVoucherFields.Where(x => x.sCaption == Convert.ToString(fgVoucherFieldsMapping.GetText(RIndex, "sFocusFieldName"))).Count() > 0)
                         {
-                            Controls = lstVoucherFields.Where(x => x.sCaption == Convert.ToString(fgVoucherFieldsMapping.GetText(RIndex, "sAlmenoFieldName"))).ToList()[0].iDataTypeId;
+                            Controls = lstVoucherFields.Where(x => x.sCaption == Convert.ToString(fgVoucherFieldsMapping.GetText(RIndex, "sFocusFieldName"))).ToList()[0].iDataTypeId;
                         }
                         // Only a field with iDataTypeId 12 is accepted for the two state
                         // parameters; any other value clears the mapping.
                         if (Controls != 12)
                         {
                             FMessageBox.Show("Almeno field must be selection field.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Hand);
-                            fgVoucherFieldsMapping.SetCellText(RIndex, "sAlmenoFieldName", "");
+                            fgVoucherFieldsMapping.SetCellText(RIndex, "sFocusFieldName", "");
                             return;
                         }
                     }

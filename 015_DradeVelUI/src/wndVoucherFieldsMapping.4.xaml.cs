@@ -305,17 +305,17 @@ namespace DradeVel.UI
                                                         // A row is sent when its accounts differ from the
                                                         // stored field with that caption, or when it has any
                                                         // account set. The field id is looked up by
-                                                        // sAlmenoFieldName, and [0] throws if no field has
+                                                        // sFocusFieldName, and [0] throws if no field has
                                                         // that caption. That exception is caught by the
                                                         // inner catch, which shows it and then lets the loop
                                                         // go on to the next section.
                                                         if (lstAccFields.Where(x => x.sCaption == lstScrAcctFields[i].sParameterName && (x.iDebitAccount != lstScrAcctFields[i].iDrAccount || x.iCreditAccount != lstScrAcctFields[i].iCrAccount)).Count() > 0)
                                                         {
-                                                            lstVouchFields.Add(new ClsVoucherFields() { bPostToAccount = 1, iFieldId = lstAccFields.Where(x => x.sCaption == lstScrAcctFields[i].sAlmenoFieldName).ToList()[0].iFieldId, sCaption = lstScrAcctFields[i].sParameterName, iDebitAccount = lstScrAcctFields[i].iDrAccount, iCreditAccount = lstScrAcctFields[i].iCrAccount });
+                                                            lstVouchFields.Add(new ClsVoucherFields() { bPostToAccount = 1, iFieldId = lstAccFields.Where(x => x.sCaption == lstScrAcctFields[i].sFocusFieldName).ToList()[0].iFieldId, sCaption = lstScrAcctFields[i].sParameterName, iDebitAccount = lstScrAcctFields[i].iDrAccount, iCreditAccount = lstScrAcctFields[i].iCrAccount });
                                                         }
                                                         else if (lstScrAcctFields[i].iDrAccount > 0 || lstScrAcctFields[i].iCrAccount > 0)
                                                         {
-                                                            lstVouchFields.Add(new ClsVoucherFields() { bPostToAccount = 1, iFieldId = lstAccFields.Where(x => x.sCaption == lstScrAcctFields[i].sAlmenoFieldName).ToList()[0].iFieldId, sCaption = lstScrAcctFields[i].sParameterName, iDebitAccount = lstScrAcctFields[i].iDrAccount, iCreditAccount = lstScrAcctFields[i].iCrAccount });
+                                                            lstVouchFields.Add(new ClsVoucherFields() { bPostToAccount = 1, iFieldId = lstAccFields.Where(x => x.sCaption == lstScrAcctFields[i].sFocusFieldName).ToList()[0].iFieldId, sCaption = lstScrAcctFields[i].sParameterName, iDebitAccount = lstScrAcctFields[i].iDrAccount, iCreditAccount = lstScrAcctFields[i].iCrAccount });
                                                         }
                                                     }
                                                 }

@@ -65,98 +65,98 @@ namespace DradeVel.UI
                     // Entries with empty table and column carry only a return parameter name with
                     // no voucher source, so the export has a slot for it that is never filled from
                     // the voucher.
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "ctin", sAlmenoFieldName = "GSTIN", sColumn = "GSTIN", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5, bCustField = true });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "ctin", sFocusFieldName = "GSTIN", sColumn = "GSTIN", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5, bCustField = true });
                     // The order of Concat calls fixes the order of fields in the result, which is
                     // the order they are later shown and exported in.
                     lstGSTFields = lstGSTFields.Concat(RetInvFields()).ToList();
                     lstGSTFields = lstGSTFields.Concat(RetItemsFields()).ToList();
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "oinum", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "oidt", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "oinum", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "oidt", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
                 }
                 else if (sSectionName == "B2C")
                 {
                     // The "Mn" prefix sets these names apart from the plain state_cd and cname
                     // used in B2CL, so the two sections never share a parameter name.
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "Mnstate_cd", sAlmenoFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "Mncname", sAlmenoFieldName = "Customer/Vendor", sColumn = "sName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "Mnstate_cd", sFocusFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "Mncname", sFocusFieldName = "Customer/Vendor", sColumn = "sName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
                     lstGSTFields = lstGSTFields.Concat(RetInvFields()).ToList();
                     lstGSTFields = lstGSTFields.Concat(RetItemsFields()).ToList();
                 }
                 else if (sSectionName == "B2CL")
                 {
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "state_cd", sAlmenoFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "cname", sAlmenoFieldName = "Customer/Vendor", sColumn = "sName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "state_cd", sFocusFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "cname", sFocusFieldName = "Customer/Vendor", sColumn = "sName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
                     lstGSTFields = lstGSTFields.Concat(RetInvFields()).ToList();
                     lstGSTFields = lstGSTFields.Concat(RetItemsFields()).ToList();
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "oinum", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "oidt", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "oinum", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "oidt", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
                 }
                 else if (sSectionName == "B2CS")
                 {
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "flag", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "chksum", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "sply_ty", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "state_cd", sAlmenoFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "ty", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "flag", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "chksum", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "sply_ty", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "state_cd", sFocusFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "ty", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
                     // HSN/SAC comes from the product master through the item rows, so it is
                     // resolved per line and not per voucher.
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "hsn_sc", sAlmenoFieldName = "HSN/SAC", sColumn = "HSNSAC", sTableName = "vmCore_Product", sTablePkey = "iMasterId", sJoinTableName = "tCore_Indta_", sJoinPKey = "iProduct", iHBSFM = 5 });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "hsn_sc", sFocusFieldName = "HSN/SAC", sColumn = "HSNSAC", sTableName = "vmCore_Product", sTablePkey = "iMasterId", sJoinTableName = "tCore_Indta_", sJoinPKey = "iProduct", iHBSFM = 5 });
                     lstGSTFields = lstGSTFields.Concat(RetItemsFields()).ToList();
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "prs", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "od_num", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "od_dt", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "etin", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "prs", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "od_num", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "od_dt", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "etin", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
                     // This pos entry has no iHBSFM, unlike the other State Code entries, so it
                     // keeps the type's default.
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "pos", sAlmenoFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "typ", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "omon", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "oty", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "pos", sFocusFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "typ", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "omon", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "oty", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
                     // Fields prefixed with "o" hold the original values of an amended entry; here
                     // they reuse the same product and account columns as the current values.
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "ohsn_sc", sAlmenoFieldName = "Original HSN/SAC", sColumn = "HSNSAC", sTableName = "vmCore_Product", sTablePkey = "iMasterId", sJoinTableName = "tCore_Indta_", sJoinPKey = "iProduct", iHBSFM = 5 });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "osupst_cd", sAlmenoFieldName = "Original State", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "ohsn_sc", sFocusFieldName = "Original HSN/SAC", sColumn = "HSNSAC", sTableName = "vmCore_Product", sTablePkey = "iMasterId", sJoinTableName = "tCore_Indta_", sJoinPKey = "iProduct", iHBSFM = 5 });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "osupst_cd", sFocusFieldName = "Original State", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
                 }
                 else if (sSectionName == "CN-Purchase" || sSectionName == "DN-Purchase" || sSectionName == "CN-Sales" || sSectionName == "DN-Sales" || sSectionName == "Refund Voucher")
                 {
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "ctin", sAlmenoFieldName = "GSTIN", sColumn = "GSTIN", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5, bCustField = true });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "cfs", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5, bCustField = true });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "flag", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "chksum", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "ntty", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "ctin", sFocusFieldName = "GSTIN", sColumn = "GSTIN", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5, bCustField = true });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "cfs", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5, bCustField = true });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "flag", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "chksum", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "ntty", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
                     // Note number and date come from the voucher header itself, so the note's own
                     // voucher number serves as the note number.
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "nt_num", sAlmenoFieldName = "VNo", sColumn = "sVoucherNo", sTableName = "tCore_Header_", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "nt_dt", sAlmenoFieldName = "VDate", sColumn = "iDate", sTableName = "tCore_Header_", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "nt_num", sFocusFieldName = "VNo", sColumn = "sVoucherNo", sTableName = "tCore_Header_", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "nt_dt", sFocusFieldName = "VDate", sColumn = "iDate", sTableName = "tCore_Header_", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
                     // rchrg carries a display name but no column, so it appears in the mapping
                     // without a source.
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "rchrg", sAlmenoFieldName = "Reverse Charge", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "val", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "pos", sAlmenoFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "num", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "etin", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "ont_num", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "ont_dt", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "inum", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "idt", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "rchrg", sFocusFieldName = "Reverse Charge", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "val", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "pos", sFocusFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "num", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "etin", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "ont_num", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "ont_dt", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "inum", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "idt", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
                 }
                 else if (sSectionName == "CDNURSal")
                 {
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "flag", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "chksum", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "mon", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "cname", sAlmenoFieldName = "Customer/Vendor", sColumn = "sName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "state_cd", sAlmenoFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "ntty", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "flag", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "chksum", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "mon", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "cname", sFocusFieldName = "Customer/Vendor", sColumn = "sName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "state_cd", sFocusFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "ntty", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
                     // Narration from the header data is sent as the note reason; the sNarration
                     // case in the switch below maps a lstGFM entry to the same rsn name, so both
                     // can appear.
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "rsn", sAlmenoFieldName = "Narration", sColumn = "sNarration", sTableName = "tCore_HeaderData-_", sTablePkey = "iHeaderId", sJoinTableName = "tCore_Data_", sJoinPKey = "iHeaderId", iHBSFM = 1, bCustField = true });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "rsn", sFocusFieldName = "Narration", sColumn = "sNarration", sTableName = "tCore_HeaderData-_", sTablePkey = "iHeaderId", sJoinTableName = "tCore_Data_", sJoinPKey = "iHeaderId", iHBSFM = 1, bCustField = true });
                     // The note value is read from a body-row amount column joined to the header.
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "val", sAlmenoFieldName = "Inv Value", sColumn = "mAmount2", sTableName = "tCore_Data_", sTablePkey = "iBodyId", sJoinTableName = "tCore_Header_", sJoinPKey = "iHeaderId", iHBSFM = 1, bCustField = true });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "etin", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "omon", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "ocname", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "val", sFocusFieldName = "Inv Value", sColumn = "mAmount2", sTableName = "tCore_Data_", sTablePkey = "iBodyId", sJoinTableName = "tCore_Header_", sJoinPKey = "iHeaderId", iHBSFM = 1, bCustField = true });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "etin", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "omon", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "ocname", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
                 }
                 else if (sSectionName == "EXP")
                 {
@@ -166,46 +166,46 @@ namespace DradeVel.UI
                     lstGSTFields = lstGSTFields.Concat(RetInvFields()).ToList();
                     lstGSTFields = lstGSTFields.Where(x => x.sParameterName != "pos" && x.sParameterName != "rchrg" && x.sParameterName != "etin").ToList();
                     lstGSTFields = lstGSTFields.Concat(RetItemsFields()).ToList();
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "oinum", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "oidt", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "oinum", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "oidt", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
                 }
                 else if (sSectionName == "Advance Tax")
                 {
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "flag", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "chksum", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "flag", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "chksum", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
                     // Business type and GSTIN of the party are read through the book account on
                     // each data row.
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "typ", sAlmenoFieldName = "Business Types", sColumn = "BusinessTypes", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data_", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "cpty", sAlmenoFieldName = "GSTIN", sColumn = "GSTIN", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data_", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "state_cd", sAlmenoFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "pos", sAlmenoFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "doc_num", sAlmenoFieldName = "VNo", sColumn = "sVoucherNo", sTableName = "tCore_Header_", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "doc_dt", sAlmenoFieldName = "VDate", sColumn = "iDate", sTableName = "tCore_Header_", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "ad_amt", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "typ", sFocusFieldName = "Business Types", sColumn = "BusinessTypes", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data_", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "cpty", sFocusFieldName = "GSTIN", sColumn = "GSTIN", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data_", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "state_cd", sFocusFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "pos", sFocusFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "doc_num", sFocusFieldName = "VNo", sColumn = "sVoucherNo", sTableName = "tCore_Header_", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "doc_dt", sFocusFieldName = "VDate", sColumn = "iDate", sTableName = "tCore_Header_", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "ad_amt", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
                     lstGSTFields = lstGSTFields.Concat(RetItemsFields()).ToList();
                     // The item fields carry a row number that this section does not use; removing
                     // it after the Concat drops every entry named "num" in the list so far.
                     lstGSTFields = lstGSTFields.Where(x => x.sParameterName != "num").ToList();
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "ocpty", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "odoc_num", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "odoc_dt", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "omon", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "ocpty", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "odoc_num", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "odoc_dt", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "omon", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
                 }
                 else if (sSectionName == "Tax Paid")
                 {
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "flag", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "chksum", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "typ", sAlmenoFieldName = "Business Types", sColumn = "BusinessTypes", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data_", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "cpty", sAlmenoFieldName = "GSTIN", sColumn = "GSTIN", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data_", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "state_cd", sAlmenoFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "inum", sAlmenoFieldName = "VNo", sColumn = "sVoucherNo", sTableName = "tCore_Header_", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "idt", sAlmenoFieldName = "VDate", sColumn = "iDate", sTableName = "tCore_Header_", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "flag", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "chksum", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "typ", sFocusFieldName = "Business Types", sColumn = "BusinessTypes", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data_", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "cpty", sFocusFieldName = "GSTIN", sColumn = "GSTIN", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "tCore_Data_", sJoinPKey = "iBookNo", iHBSFM = 5, bCustField = true });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "state_cd", sFocusFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "inum", sFocusFieldName = "VNo", sColumn = "sVoucherNo", sTableName = "tCore_Header_", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "idt", sFocusFieldName = "VDate", sColumn = "iDate", sTableName = "tCore_Header_", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
                     // doc_num and doc_dt are flagged as custom header fields but have no column,
                     // so they are left for the user to map.
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "doc_num", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "doc_dt", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "pos", sAlmenoFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
-                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "ad_amt", sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "doc_num", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "doc_dt", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iHBSFM = 1, bCustField = true });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "pos", sFocusFieldName = "State Code", sColumn = "StateName", sTableName = "vmCore_Account", sTablePkey = "iMasterId", sJoinTableName = "", sJoinPKey = "", iHBSFM = 5 });
+                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = "ad_amt", sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "" });
                     lstGSTFields = lstGSTFields.Concat(RetItemsFields()).ToList();
                     lstGSTFields = lstGSTFields.Where(x => x.sParameterName != "num").ToList();
                 }
@@ -220,7 +220,7 @@ namespace DradeVel.UI
                 {
                     // Matching is by display name taken before the rename, and only the first
                     // match is used; later duplicates in the company fields are ignored.
-                    lstcommonFields = lstCompFields.Where(x => x.sAlmenoFieldName == lstGFM[i].sAlmenoFieldName).ToList();
+                    lstcommonFields = lstCompFields.Where(x => x.sFocusFieldName == lstGFM[i].sFocusFieldName).ToList();
                     // Display names, with and without spaces, become the short parameter names the
                     // return uses; names not listed keep their value.
                     switch (lstGFM[i].sParameterName)
@@ -338,7 +338,7 @@ namespace DradeVel.UI
                                 // The "Inp" suffix on the display name keeps the rate entry
                                 // distinct from the amount entry added next, which carries the
                                 // same company field under its plain name.
-                                lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = lstGFM[i].sParameterName, sAlmenoFieldName = lstcommonFields[0].sAlmenoFieldName + "Inp", sColumn = lstcommonFields[0].sColumn, sTableName = lstcommonFields[0].sTableName, sTablePkey = lstcommonFields[0].sTablePkey, sJoinTableName = lstcommonFields[0].sJoinTableName, sJoinPKey = lstcommonFields[0].sJoinPKey, iDrAccount = lstGFM[i].iDrAccount, iCrAccount = lstGFM[i].iCrAccount, iHBSFM = iHBSFM, bCustField = true });
+                                lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = lstGFM[i].sParameterName, sFocusFieldName = lstcommonFields[0].sFocusFieldName + "Inp", sColumn = lstcommonFields[0].sColumn, sTableName = lstcommonFields[0].sTableName, sTablePkey = lstcommonFields[0].sTablePkey, sJoinTableName = lstcommonFields[0].sJoinTableName, sJoinPKey = lstcommonFields[0].sJoinPKey, iDrAccount = lstGFM[i].iDrAccount, iCrAccount = lstGFM[i].iCrAccount, iHBSFM = iHBSFM, bCustField = true });
                                 sColumn = lstcommonFields[0].sColumn;
                                 // The amount entry reads the same column with "mInput" replaced by
                                 // "mVal", for example mInput3 becomes mVal3; a column without
@@ -347,13 +347,13 @@ namespace DradeVel.UI
                             }
                             else
                             {
-                                lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = lstGFM[i].sParameterName, sAlmenoFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iDrAccount = 0, iCrAccount = 0, iHBSFM = iHBSFM, bCustField = true });
+                                lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = lstGFM[i].sParameterName, sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iDrAccount = 0, iCrAccount = 0, iHBSFM = iHBSFM, bCustField = true });
                             }
                             // For reverse charge the amount entry is added even when no amount
                             // name was set, so a field like txval gets a second entry with an
                             // empty parameter name.
                             if (bReverseCharge && lstcommonFields.Count > 0)
-                                lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = sTaxColumn, sAlmenoFieldName = lstcommonFields[0].sAlmenoFieldName, sColumn = sColumn, sTableName = lstcommonFields[0].sTableName, sTablePkey = lstcommonFields[0].sTablePkey, sJoinTableName = lstcommonFields[0].sJoinTableName, sJoinPKey = lstcommonFields[0].sJoinPKey, iHBSFM = 3, bCustField = true });
+                                lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = sTaxColumn, sFocusFieldName = lstcommonFields[0].sFocusFieldName, sColumn = sColumn, sTableName = lstcommonFields[0].sTableName, sTablePkey = lstcommonFields[0].sTablePkey, sJoinTableName = lstcommonFields[0].sJoinTableName, sJoinPKey = lstcommonFields[0].sJoinPKey, iHBSFM = 3, bCustField = true });
                             else
                             {
                                 // Outside reverse charge an amount entry is added only when the
@@ -361,7 +361,7 @@ namespace DradeVel.UI
                                 if (lstcommonFields.Count() > 0 && !string.IsNullOrEmpty(sTaxColumn))
                                 {
                                     iHBSFM = lstcommonFields[0].iHBSFM;
-                                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = sTaxColumn, sAlmenoFieldName = lstcommonFields[0].sAlmenoFieldName, sColumn = sColumn, sTableName = lstcommonFields[0].sTableName, sTablePkey = lstcommonFields[0].sTablePkey, sJoinTableName = lstcommonFields[0].sJoinTableName, sJoinPKey = lstcommonFields[0].sJoinPKey, iHBSFM = iHBSFM, bCustField = true });
+                                    lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = sTaxColumn, sFocusFieldName = lstcommonFields[0].sFocusFieldName, sColumn = sColumn, sTableName = lstcommonFields[0].sTableName, sTablePkey = lstcommonFields[0].sTablePkey, sJoinTableName = lstcommonFields[0].sJoinTableName, sJoinPKey = lstcommonFields[0].sJoinPKey, iHBSFM = iHBSFM, bCustField = true });
                                 }
                             }
 
@@ -373,7 +373,7 @@ namespace DradeVel.UI
                         {
                             // Plain fields are always taken as header-level (1), whatever the
                             // company field says.
-                            lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = lstGFM[i].sParameterName, sAlmenoFieldName = lstcommonFields[0].sAlmenoFieldName, sColumn = lstcommonFields[0].sColumn, sTableName = lstcommonFields[0].sTableName, sTablePkey = lstcommonFields[0].sTablePkey, sJoinTableName = lstcommonFields[0].sJoinTableName, sJoinPKey = lstcommonFields[0].sJoinPKey, iHBSFM = 1 });
+                            lstGSTFields.Add(new GSTFieldsMapping() { sParameterName = lstGFM[i].sParameterName, sFocusFieldName = lstcommonFields[0].sFocusFieldName, sColumn = lstcommonFields[0].sColumn, sTableName = lstcommonFields[0].sTableName, sTablePkey = lstcommonFields[0].sTablePkey, sJoinTableName = lstcommonFields[0].sJoinTableName, sJoinPKey = lstcommonFields[0].sJoinPKey, iHBSFM = 1 });
                         }
                     }
                 }

@@ -25,44 +25,44 @@ namespace DradeVel.IXVEBEX
                 string sIGST = string.Empty, sCess = string.Empty, sTaxableValue = string.Empty,
                     sColSFSGST = string.Empty, sColSSGST = string.Empty;
                 string sAppend = string.Empty;
-                lstVMD.ForEach(x => { x.sAlmenoFieldName = x.sAlmenoFieldName.Trim(); });
-                var lstCGSTSGSTInp = lstVMD.Where(x => x.sAlmenoFieldName == "CGSTInp" || x.sAlmenoFieldName == "SGSTInp").ToList();
-                var lstIGSTInp = lstVMD.Where(x => x.sAlmenoFieldName == "IGSTInp").ToList();
-                var lstCessInp = lstVMD.Where(x => x.sAlmenoFieldName == "CessInp").ToList();
-                var lstTaxValInp = lstVMD.Where(x => x.sAlmenoFieldName == "Taxable ValueInp").ToList();
+                lstVMD.ForEach(x => { x.sFocusFieldName = x.sFocusFieldName.Trim(); });
+                var lstCGSTSGSTInp = lstVMD.Where(x => x.sFocusFieldName == "CGSTInp" || x.sFocusFieldName == "SGSTInp").ToList();
+                var lstIGSTInp = lstVMD.Where(x => x.sFocusFieldName == "IGSTInp").ToList();
+                var lstCessInp = lstVMD.Where(x => x.sFocusFieldName == "CessInp").ToList();
+                var lstTaxValInp = lstVMD.Where(x => x.sFocusFieldName == "Taxable ValueInp").ToList();
 
                 if (lstIGSTInp.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty(lstIGSTInp.Where(x => x.sAlmenoFieldName == "IGSTInp").ToList()[0].sColumn))
+                    if (!string.IsNullOrEmpty(lstIGSTInp.Where(x => x.sFocusFieldName == "IGSTInp").ToList()[0].sColumn))
                     {
-                        sIGST = lstIGSTInp.Where(x => x.sAlmenoFieldName == "IGSTInp").ToList()[0].sTableName + iYearId + "." + lstIGSTInp.Where(x => x.sAlmenoFieldName == "IGSTInp").ToList()[0].sColumn;
+                        sIGST = lstIGSTInp.Where(x => x.sFocusFieldName == "IGSTInp").ToList()[0].sTableName + iYearId + "." + lstIGSTInp.Where(x => x.sFocusFieldName == "IGSTInp").ToList()[0].sColumn;
                     }
                 }
 
                 if (lstCessInp.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty(lstCessInp.Where(x => x.sAlmenoFieldName == "CessInp").ToList()[0].sColumn))
+                    if (!string.IsNullOrEmpty(lstCessInp.Where(x => x.sFocusFieldName == "CessInp").ToList()[0].sColumn))
                     {
-                        sCess = lstCessInp.Where(x => x.sAlmenoFieldName == "CessInp").ToList()[0].sTableName + iYearId + "." + lstCessInp.Where(x => x.sAlmenoFieldName == "CessInp").ToList()[0].sColumn;
+                        sCess = lstCessInp.Where(x => x.sFocusFieldName == "CessInp").ToList()[0].sTableName + iYearId + "." + lstCessInp.Where(x => x.sFocusFieldName == "CessInp").ToList()[0].sColumn;
                     }
                 }
 
                 if (lstTaxValInp.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty(lstTaxValInp.Where(x => x.sAlmenoFieldName == "Taxable ValueInp").ToList()[0].sColumn))
+                    if (!string.IsNullOrEmpty(lstTaxValInp.Where(x => x.sFocusFieldName == "Taxable ValueInp").ToList()[0].sColumn))
                     {
-                        sTaxableValue = lstTaxValInp.Where(x => x.sAlmenoFieldName == "Taxable ValueInp").ToList()[0].sTableName + iYearId + "." + lstTaxValInp.Where(x => x.sAlmenoFieldName == "Taxable ValueInp").ToList()[0].sColumn;
+                        sTaxableValue = lstTaxValInp.Where(x => x.sFocusFieldName == "Taxable ValueInp").ToList()[0].sTableName + iYearId + "." + lstTaxValInp.Where(x => x.sFocusFieldName == "Taxable ValueInp").ToList()[0].sColumn;
                     }
                 }
                 if (lstCGSTSGSTInp.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty(lstCGSTSGSTInp.Where(x => x.sAlmenoFieldName == "CGSTInp").ToList()[0].sColumn))
+                    if (!string.IsNullOrEmpty(lstCGSTSGSTInp.Where(x => x.sFocusFieldName == "CGSTInp").ToList()[0].sColumn))
                     {
-                        sColSFSGST = lstCGSTSGSTInp.Where(x => x.sAlmenoFieldName == "CGSTInp").ToList()[0].sTableName + iYearId + "." + lstCGSTSGSTInp.Where(x => x.sAlmenoFieldName == "CGSTInp").ToList()[0].sColumn;
+                        sColSFSGST = lstCGSTSGSTInp.Where(x => x.sFocusFieldName == "CGSTInp").ToList()[0].sTableName + iYearId + "." + lstCGSTSGSTInp.Where(x => x.sFocusFieldName == "CGSTInp").ToList()[0].sColumn;
                     }
-                    if (!string.IsNullOrEmpty(lstCGSTSGSTInp.Where(x => x.sAlmenoFieldName == "SGSTInp").ToList()[0].sColumn))
+                    if (!string.IsNullOrEmpty(lstCGSTSGSTInp.Where(x => x.sFocusFieldName == "SGSTInp").ToList()[0].sColumn))
                     {
-                        sColSSGST = lstCGSTSGSTInp.Where(x => x.sAlmenoFieldName == "SGSTInp").ToList()[0].sTableName + iYearId + "." + lstCGSTSGSTInp.Where(x => x.sAlmenoFieldName == "SGSTInp").ToList()[0].sColumn;
+                        sColSSGST = lstCGSTSGSTInp.Where(x => x.sFocusFieldName == "SGSTInp").ToList()[0].sTableName + iYearId + "." + lstCGSTSGSTInp.Where(x => x.sFocusFieldName == "SGSTInp").ToList()[0].sColumn;
                     }
                 }
 

@@ -28,35 +28,35 @@ namespace DradeVel.IXVEBEX
 
                 lstVMD.ForEach(delegate (GSTFieldsMapping x)
                 {
-                    x.sAlmenoFieldName = x.sAlmenoFieldName.Trim();
+                    x.sFocusFieldName = x.sFocusFieldName.Trim();
                 });
-                var lstCGST = lstVMD.Where(x => x.sAlmenoFieldName == "CGST" || x.sAlmenoFieldName == "SGST").ToList();
-                var lstIGST = lstVMD.Where(x => x.sAlmenoFieldName == "IGST").ToList();
-                var lstCGSTInp = lstVMD.Where(x => x.sAlmenoFieldName == "CGSTInp" || x.sAlmenoFieldName == "SGSTInp").ToList();
-                var lstIGSTInp = lstVMD.Where(x => x.sAlmenoFieldName == "IGSTInp").ToList();
-                var lstCess = lstVMD.Where(x => x.sAlmenoFieldName == "CessInp").ToList();
-                var lstTXB = lstVMD.Where(x => x.sAlmenoFieldName == "Taxable ValueInp").ToList();
+                var lstCGST = lstVMD.Where(x => x.sFocusFieldName == "CGST" || x.sFocusFieldName == "SGST").ToList();
+                var lstIGST = lstVMD.Where(x => x.sFocusFieldName == "IGST").ToList();
+                var lstCGSTInp = lstVMD.Where(x => x.sFocusFieldName == "CGSTInp" || x.sFocusFieldName == "SGSTInp").ToList();
+                var lstIGSTInp = lstVMD.Where(x => x.sFocusFieldName == "IGSTInp").ToList();
+                var lstCess = lstVMD.Where(x => x.sFocusFieldName == "CessInp").ToList();
+                var lstTXB = lstVMD.Where(x => x.sFocusFieldName == "Taxable ValueInp").ToList();
                 if (lstCGSTInp.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty((lstVMD.Where(x => x.sAlmenoFieldName == "CGSTInp").ToList())[0].sColumn))
-                        InpCGST = (lstVMD.Where(x => x.sAlmenoFieldName == "CGSTInp").ToList())[0].sTableName + iYearId + "." + (lstVMD.Where(x => x.sAlmenoFieldName == "CGSTInp").ToList())[0].sColumn;
-                    if (!string.IsNullOrEmpty((lstVMD.Where(x => x.sAlmenoFieldName == "CGSTInp").ToList())[0].sColumn))
-                        InpSGST = (lstVMD.Where(x => x.sAlmenoFieldName == "SGSTInp").ToList())[0].sTableName + iYearId + "." + (lstVMD.Where(x => x.sAlmenoFieldName == "SGSTInp").ToList())[0].sColumn;
+                    if (!string.IsNullOrEmpty((lstVMD.Where(x => x.sFocusFieldName == "CGSTInp").ToList())[0].sColumn))
+                        InpCGST = (lstVMD.Where(x => x.sFocusFieldName == "CGSTInp").ToList())[0].sTableName + iYearId + "." + (lstVMD.Where(x => x.sFocusFieldName == "CGSTInp").ToList())[0].sColumn;
+                    if (!string.IsNullOrEmpty((lstVMD.Where(x => x.sFocusFieldName == "CGSTInp").ToList())[0].sColumn))
+                        InpSGST = (lstVMD.Where(x => x.sFocusFieldName == "SGSTInp").ToList())[0].sTableName + iYearId + "." + (lstVMD.Where(x => x.sFocusFieldName == "SGSTInp").ToList())[0].sColumn;
                 }
                 if (lstIGSTInp.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty((lstVMD.Where(x => x.sAlmenoFieldName == "IGSTInp").ToList())[0].sColumn))
-                        InpIGST = (lstVMD.Where(x => x.sAlmenoFieldName == "IGSTInp").ToList())[0].sTableName + iYearId + "." + (lstVMD.Where(x => x.sAlmenoFieldName == "IGSTInp").ToList())[0].sColumn;
+                    if (!string.IsNullOrEmpty((lstVMD.Where(x => x.sFocusFieldName == "IGSTInp").ToList())[0].sColumn))
+                        InpIGST = (lstVMD.Where(x => x.sFocusFieldName == "IGSTInp").ToList())[0].sTableName + iYearId + "." + (lstVMD.Where(x => x.sFocusFieldName == "IGSTInp").ToList())[0].sColumn;
                 }
                 if (lstCess.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty((lstVMD.Where(x => x.sAlmenoFieldName == "CessInp").ToList())[0].sColumn))
-                        InpCess = (lstVMD.Where(x => x.sAlmenoFieldName == "CessInp").ToList())[0].sTableName + iYearId + "." + (lstVMD.Where(x => x.sAlmenoFieldName == "CessInp").ToList())[0].sColumn;
+                    if (!string.IsNullOrEmpty((lstVMD.Where(x => x.sFocusFieldName == "CessInp").ToList())[0].sColumn))
+                        InpCess = (lstVMD.Where(x => x.sFocusFieldName == "CessInp").ToList())[0].sTableName + iYearId + "." + (lstVMD.Where(x => x.sFocusFieldName == "CessInp").ToList())[0].sColumn;
                 }
                 if (lstTXB.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty((lstVMD.Where(x => x.sAlmenoFieldName == "Taxable ValueInp").ToList())[0].sColumn))
-                        InpTaxableValue = (lstVMD.Where(x => x.sAlmenoFieldName == "Taxable ValueInp").ToList())[0].sTableName + iYearId + "." + (lstVMD.Where(x => x.sAlmenoFieldName == "Taxable ValueInp").ToList())[0].sColumn;
+                    if (!string.IsNullOrEmpty((lstVMD.Where(x => x.sFocusFieldName == "Taxable ValueInp").ToList())[0].sColumn))
+                        InpTaxableValue = (lstVMD.Where(x => x.sFocusFieldName == "Taxable ValueInp").ToList())[0].sTableName + iYearId + "." + (lstVMD.Where(x => x.sFocusFieldName == "Taxable ValueInp").ToList())[0].sColumn;
                 }
 
                 qryBld.AppendFormat("SELECT DISTINCT cCore_Vouchers_{0}.sName VName,tCore_Header_{0}.iVoucherType VType,tCore_Header_{0}.sVoucherNo PurchaseID,", iYearId);

@@ -475,7 +475,7 @@ namespace TelbeDex
     /// <summary>
     /// One row of the main GSTR-1 grid. Select holds the row's check state.
     /// </summary>
-    public class MainGSTR1Report
+    public partial class MainGSTR1Report
     {
         public bool Select { get; set; }
         public int VoucherType { get; set; }

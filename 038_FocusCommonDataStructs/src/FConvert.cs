@@ -193,12 +193,13 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
-        /// Appends a dated line to the log file beside the program.
+        /// Appends a dated line to the log file beside the program (true once written).
         /// </summary>
-        public static void LogFile(string strFileName, string strMessage)
+        public static bool LogFile(string strFileName, string strMessage)
         {
             string strPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, strFileName);
             File.AppendAllText(strPath, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + strMessage + Environment.NewLine);
+            return true;
         }
 
         /// <summary>

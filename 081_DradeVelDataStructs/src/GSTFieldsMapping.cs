@@ -8,5 +8,11 @@ namespace DradeVel.DataStructs
     {
         public int iOrderBy { get; set; }
         public int iVoucherColumnType { get; set; }
+        // the field's name in the voucher, its dictionary key (GRB.TOTAL, BILLNO, …), and the
+        // section and return it is mapped for (cGST_Sections_ sSectionName, sRetrunName)
+        public string sFieldName { get; set; }
+        public string sDictDesc { get; set; }
+        public string sSectionName { get; set; }
+        public string sRetrunName { get; set; }
     }
 }

@@ -61,5 +61,27 @@ namespace DradeVel.BL
                 return null;
             }
         }
-    }
+    
+        /// <summary>
+        /// Whether the GST returns are filed online: the returns API is switched on for the
+        /// program (GSTNConstants.GSTReturnsAPIEnable). When it is off the return queries keep
+        /// only the vouchers not yet filed (GST status 0 or 6).
+        /// </summary>
+        public bool IsReturnsEnabled(int iCompId, ref string strError)
+        {
+            return Focus.GSTN.API.GSTNConstants.GSTReturnsAPIEnable;
+        }
+
+        // BLPreferences.22 (pending: it needs VoucherWiz) declares objBLGen and objBLReg; until it
+        // comes in they stand here (these two lines go when it does). No piece sets them: the
+        // constructor below does.
+        private BL_General objBLGen;
+        private BL_Registry objBLReg;
+
+        public BLPreferences()
+        {
+            objBLGen = new BL_General();
+            objBLReg = new BL_Registry();
+        }
+}
 }

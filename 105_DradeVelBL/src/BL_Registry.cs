@@ -50,7 +50,7 @@ namespace DradeVel.BL
                 {
                     for (int i = 0; i + 1 < arrNameValues.Length; i += 2)
                     {
-                        db.AddInParameter(cmd, (string)arrNameValues[i], arrNameValues[i + 1] is int ? DbType.Int32 : DbType.String, arrNameValues[i + 1]);
+                        db.AddInParameter(cmd, (string)arrNameValues[i], arrNameValues[i + 1] is int ? DbType.Int32 : arrNameValues[i + 1] is long ? DbType.Int64 : DbType.String, arrNameValues[i + 1]);
                     }
                     return db.ExecuteDataSet(cmd);
                 }
@@ -120,5 +120,15 @@ namespace DradeVel.BL
                 return 0;
             }
         }
-    }
+    
+        /// <summary>
+        /// The B2C report query of a period with many records (the preference's record count
+        /// over 10,000): as GetBulkData, the command has no time limit. The period (sSEDate) and
+        /// year are already part of the query text.
+        /// </summary>
+        public DataSet GetB2CData(string strSQL, ref string strError, int iCompId, string sSEDate, int iYearId)
+        {
+            return GetBulkData(strSQL, ref strError, iCompId);
+        }
+}
 }

@@ -1,4 +1,7 @@
+using System;
 using System.Configuration;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace Focus.GSTN.API
 {
@@ -52,5 +55,48 @@ namespace Focus.GSTN.API
         public static string PaymentGatewayURL { get { return Server + "/payment/gateway"; } }
         public static string EInvoiceDashboardURL { get { return Server + "/einvoice/dashboard"; } }
         public static string EInvoiceActiveRechargeDetailsURL { get { return Server + "/einvoice/recharge"; } }
-    }
+    
+        // Switches of the program's GST features (appSettings "true"/"false"; off when unset)
+        /// <summary>The GST returns are filed online through the access point (setting GSTReturnsAPIEnable).</summary>
+        public static bool GSTReturnsAPIEnable { get { return Setting("GSTReturnsAPIEnable", "false").ToLower() == "true"; } }
+        /// <summary>Each generated return JSON is logged to cGST_JsonGenerationTracking (setting JSONTrackingEnable).</summary>
+        public static bool JSONTrackingEnable { get { return Setting("JSONTrackingEnable", "false").ToLower() == "true"; } }
+
+        /// <summary>The session's application key (the 256-bit AES key of the GST network's session), once one is made or read back.</summary>
+        public static byte[] appKey;
+
+        /// <summary>A new random application key for a GST network session; it is kept in appKey.</summary>
+        public static byte[] GetAppKeyBytes()
+        {
+            byte[] arrKey = new byte[32];
+            using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
+            {
+                rng.GetBytes(arrKey);
+            }
+            appKey = arrKey;
+            return arrKey;
+        }
+
+        /// <summary>Bytes as hexadecimal text (two digits a byte), as the session's key is stored.</summary>
+        public static string ByteArrayToString(byte[] arrBytes)
+        {
+            StringBuilder sb = new StringBuilder(arrBytes.Length * 2);
+            foreach (byte b in arrBytes)
+            {
+                sb.Append(b.ToString("x2"));
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>Hexadecimal text back to its bytes.</summary>
+        public static byte[] StringToByteArray(string sHex)
+        {
+            byte[] arrBytes = new byte[sHex.Length / 2];
+            for (int i = 0; i < arrBytes.Length; i++)
+            {
+                arrBytes[i] = Convert.ToByte(sHex.Substring(i * 2, 2), 16);
+            }
+            return arrBytes;
+        }
+}
 }

@@ -1,0 +1,35 @@
+using System.Data;
+using DradeVel.BL;
+using Xunit;
+
+namespace Focus.Tests.GST
+{
+    public class GSTR1ValidationTests
+    {
+        // The GSTR-1 report's voucher rows checked before the return is built: a B2B invoice
+        // needs a valid GSTIN, elsewhere the GSTIN is optional but must be valid when given.
+        [Fact]
+        public void B2BNeedsAValidGstinOthersOnlyWhenGiven()
+        {
+            var dt = new DataTable();
+            foreach (string c in "VType,VNo,VDate,GSTIN,CustomerVendor,SalesAccountPurAccount,BusinessTypes,PlaceofSupply,ReverseCharge".Split(','))
+                dt.Columns.Add(c);
+            foreach (string c in "InvValue,TaxableValue,CGST,SGST,IGST,Cess".Split(','))
+                dt.Columns.Add(c, typeof(decimal));
+            dt.Columns.Add("iVoucherType", typeof(int));
+            dt.Columns.Add("iHeaderId", typeof(int));
+            object[] Row(string no, string gstin, string bt) => new object[] { "Sales", no, "01-01-2000", gstin, "C", "S", bt, "29", "N", 118, 100, 9, 9, 0, 0, 6144, 1 };
+            dt.Rows.Add(Row("1", "", "B2B"));
+            dt.Rows.Add(Row("2", "27ABCDE1234F1Z", "B2CS"));
+            dt.Rows.Add(Row("3", "", "B2CS"));
+            dt.Rows.Add(Row("4", "27ABCDE1234F1Z5", "B2CS"));
+
+            string sErr = "";
+            var bl = new BLGSTR1();
+            var rows = bl.ValidateGSTR1Data(0, bl.GetGSTR1ReportData(dt, ref sErr), ref sErr);
+
+            Assert.Equal("B2B", rows[0].BusinessType);
+            Assert.Equal(new[] { "0", "0", "1", "1" }, rows.ConvertAll(r => r.Status).ToArray());
+        }
+    }
+}
