@@ -59,7 +59,7 @@ namespace DradeVel.BL
 
             try
             {
-                int iYearId = (GetiYearID).iYearID;
+                int iYearId = GetiYearID.iYearID;
 
                 string strQuery = "EXEC [pGST_SalesPurchaseData] @iCompoundTaxPayer = " + iCompoundingTaxpayer + ",@iReportType = " + iReportType + ", @iYearId = " + iYearId +
                     ", @iVType = " + objVMapping.iVType + ", @iVoucherType = " + objVMapping.iVoucherType + ", @sBusinessType = '" + EscapeSqlLiteral(objVMapping.sSectionName) + "', @iBusinessTypeFrom = " + Convert.ToInt32(objVMapping.bBTypeselection) +
@@ -95,7 +95,7 @@ namespace DradeVel.BL
 
             try
             {
-                int iYearId = (GetiYearID).iYearID;
+                int iYearId = GetiYearID.iYearID;
                 int iCrDrItem = 0;
                 int iCrDrOtherCharges = 0;
                 
@@ -149,7 +149,7 @@ namespace DradeVel.BL
                     return dtbl;
                 }
 
-                int iYearId = (GetiYearID).iYearID;
+                int iYearId = GetiYearID.iYearID;
 
                 string strQuery = "EXEC [pGST_GetReceiptsPaymentsData] @iReportType = " + iReportType + ", @iYearId = " + iYearId +
                     ", @iVType = " + objVMapping.iVType + ", @iVoucherType = " + objVMapping.iVoucherType + ", @sBusinessType = '" + EscapeSqlLiteral(objVMapping.sSectionName) + "', @iBusinessTypeFrom = " + Convert.ToInt32(objVMapping.bBTypeselection) +
@@ -185,7 +185,7 @@ namespace DradeVel.BL
 
             try
             {
-                int iYearId = (GetiYearID).iYearID;
+                int iYearId = GetiYearID.iYearID;
 
                 string strQuery = "EXEC [pGST_HSNSalesPurchaseReturnsData] @iReportType = " + iReportType + ", @iYearId = " + iYearId +
                     ", @iVType = " + objVMapping.iVType + ", @iVoucherType = " + objVMapping.iVoucherType + ", @sBusinessType = '" + EscapeSqlLiteral(objVMapping.sSectionName) + "', @iBusinessTypeFrom = " + Convert.ToInt32(objVMapping.bBTypeselection) +
@@ -221,7 +221,7 @@ namespace DradeVel.BL
 
             try
             {
-                int iYearId = (GetiYearID).iYearID;
+                int iYearId = GetiYearID.iYearID;
 
                 string strQuery = "EXEC [pGST_GetPurchasePaymentAdjData] @iReportType = " + iReportType + ", @iYearId = " + iYearId +
                     ", @iVType = " + objVMapping.iVType + ", @iVoucherType = " + objVMapping.iVoucherType + ", @sBusinessType = '" + EscapeSqlLiteral(objVMapping.sSectionName) + "', @iBusinessTypeFrom = " + Convert.ToInt32(objVMapping.bBTypeselection) +
@@ -258,7 +258,7 @@ namespace DradeVel.BL
 
             try
             {
-                int iYearId = (GetiYearID).iYearID;
+                int iYearId = GetiYearID.iYearID;
 
                 string strQuery = "EXEC [pGST_GetPurPmtAdjCrDrReturnsData] @iReportType = " + iReportType + ", @iYearId = " + iYearId +
                     ", @iVType = " + objVMapping.iVType + ", @iVoucherType = " + objVMapping.iVoucherType + ", @sBusinessType = '" + EscapeSqlLiteral(objVMapping.sSectionName) + "', @iBusinessTypeFrom = " + Convert.ToInt32(objVMapping.bBTypeselection) +
@@ -298,7 +298,7 @@ namespace DradeVel.BL
             {
                 System.Text.StringBuilder strQry1 = new System.Text.StringBuilder();
 
-                int iYearId = (GetiYearID).iYearID;
+                int iYearId = GetiYearID.iYearID;
 
                 int iRCMVT = objBLGen.GetVoucherTypebyAbbr(iCompId, "RCM");
                 if (iRCMVT > 0)
