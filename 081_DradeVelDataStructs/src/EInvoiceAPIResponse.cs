@@ -5,5 +5,9 @@ namespace DradeVel.DataStructs
     /// </summary>
     public class EInvoiceAPIResponse
     {
+        // the portal's remarks (APIResponse.InfoDtls as text) and the days left on the
+        // subscription (the access token's dRemainingDays)
+        public string InfoDtl { get; set; }
+        public double dRemainingDays { get; set; }
     }
 }

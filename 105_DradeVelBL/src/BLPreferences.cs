@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections;
 using System.Data;
 using DradeVel.DataStructs;
 using Focus.Common.DataStructs;
@@ -125,5 +126,28 @@ namespace DradeVel.BL
                 return new List<ProvAsstProducts>();
             }
         }
-    }
+    
+        /// <summary>
+        /// The body of the program's REST requests and answers (vouchers posted, suspended or
+        /// deleted through the API): the rows sent (data), and the answer's result (1 done) and
+        /// message.
+        /// </summary>
+        public class HashData
+        {
+            public List<Hashtable> data { get; set; }
+            public int result { get; set; }
+            public string message { get; set; }
+        }
+
+        /// <summary>
+        /// The voucher types mapped for e-invoicing (cGST_EInvoiceSections_ of the year) with
+        /// their names; null with the reason in strError when the query fails.
+        /// </summary>
+        public List<EInvoice> GetEInvoiceMappingDetails(int iCompId, ref string strError)
+        {
+            int iYearId = GetiYearID.iYearID;
+            DataSet ds = objBLReg.GetData(string.Format("select s.iEInvoiceSId, s.iVoucherType, v.sName sVoucherName from cGST_EInvoiceSections_{0} s JOIN cCore_Vouchers_{0} v ON v.iVoucherType = s.iVoucherType", iYearId), ref strError, iCompId);
+            return ds == null ? null : objBLGen.ConvertToList<EInvoice>(ds);
+        }
+}
 }

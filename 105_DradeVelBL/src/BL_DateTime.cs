@@ -69,5 +69,14 @@ namespace DradeVel.BL
             int iSecond = sParts.Length > 2 ? Convert.ToInt32(sParts[2]) : 0;
             return (iHour << 16) | (iMinute << 8) | iSecond;
         }
-    }
+    
+        /// <summary>
+        /// A stored date-time (seconds since 1 January 1970, as UpdateDatabase.DateTimeToInt
+        /// writes it and the e-invoice data carries it) as a DateTime.
+        /// </summary>
+        public DateTime GetDatetime(long lSeconds)
+        {
+            return new DateTime(1970, 1, 1).AddSeconds(lSeconds);
+        }
+}
 }

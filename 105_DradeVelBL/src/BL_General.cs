@@ -77,5 +77,53 @@ namespace DradeVel.BL
                 "@ExpiryTime_Minutes", sess.iExpiryTimeMinutes, "@iExpiryDateTime", sess.iExpiryDateTime, "@iDateTimeofLastAccess", sess.iDateTimeofLastAccess);
             return ds == null ? 0 : 1;
         }
+
+        /// <summary>
+        /// How many of the GST PIN codes (cGST_Pincodes) are the PIN in the state: above 0 when
+        /// the PIN belongs to the state.
+        /// </summary>
+        public int GetPincode_fromState(string sStateName, string sPincode)
+        {
+            string strError = string.Empty;
+            int iPincode = 0;
+            int.TryParse(sPincode, out iPincode);
+            DataSet ds = new BL_Registry().GetData("select count(*) from cGST_Pincodes where iPincode = @iPincode and sStatename = @sStatename", ref strError, 0,
+                "@iPincode", iPincode, "@sStatename", sStateName ?? "");
+            return ds == null || ds.Tables[0].Rows.Count == 0 ? 0 : Convert.ToInt32(ds.Tables[0].Rows[0][0]);
+        }
+
+        /// <summary>
+        /// The state a PIN code belongs to (cGST_Pincodes); empty when the PIN is not listed.
+        /// </summary>
+        public string GetState_fromPin(int iPincode)
+        {
+            string strError = string.Empty;
+            DataSet ds = new BL_Registry().GetData("select top 1 sStatename from cGST_Pincodes where iPincode = @iPincode", ref strError, 0, "@iPincode", iPincode);
+            return ds == null || ds.Tables[0].Rows.Count == 0 ? string.Empty : Convert.ToString(ds.Tables[0].Rows[0][0]);
+        }
+
+        /// <summary>
+        /// The name of the state master with the TIN (the reverse of GetStateTINFromName); empty
+        /// when none.
+        /// </summary>
+        public string GetStatename(int iTIN)
+        {
+            string strError = string.Empty;
+            DataSet ds = new BL_Registry().GetData("select sName from vmCore_State where TIN = @TIN and iMasterid != 0 and (iStatus <> 1 and iStatus <> 5)", ref strError, 0, "@TIN", iTIN);
+            return ds == null || ds.Tables[0].Rows.Count == 0 ? string.Empty : Convert.ToString(ds.Tables[0].Rows[0][0]);
+        }
+
+        /// <summary>
+        /// The export type (header field ex_tp, see ETCExportType) of a voucher; empty when the
+        /// voucher or the field is missing, with the reason in strError.
+        /// </summary>
+        public string GetExportTypeValue(int iVoucherType, string sDocumentNo, ref string strError)
+        {
+            int iYearId = GetiYearID.iYearID;
+            DataSet ds = new BL_Registry().GetData(string.Format("select theader.ex_tp from tCore_Header_{0} h JOIN tCore_HeaderData{1}_{0} theader ON theader.iHeaderId = h.iHeaderId"
+                + " where h.iVoucherType = @iVoucherType and h.sVoucherNo = @sVoucherNo", iYearId, iVoucherType), ref strError, 0,
+                "@iVoucherType", iVoucherType, "@sVoucherNo", sDocumentNo ?? "");
+            return ds == null || ds.Tables[0].Rows.Count == 0 ? string.Empty : Convert.ToString(ds.Tables[0].Rows[0][0]);
+        }
 }
 }

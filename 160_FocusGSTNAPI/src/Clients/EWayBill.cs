@@ -49,6 +49,30 @@ namespace Focus.GSTN.API.Clients
             return Call("POST", sUrl, objRequest);
         }
 
+        /// <summary>Asks the e-invoice portal for a customer GSTIN's details.</summary>
+        public APIResponse FocusEINVGSTIN_Response(string sUrl, FGSTINREQUEST objRequest)
+        {
+            return Call("POST", sUrl, objRequest);
+        }
+
+        /// <summary>Asks the e-invoice portal for an e-invoice by its IRN.</summary>
+        public APIResponse FocusGetIRNDetails_Response(string sUrl, IRNDetailsREQUEST objRequest)
+        {
+            return Call("POST", sUrl, objRequest);
+        }
+
+        /// <summary>Asks the e-invoice portal for the e-way bill of an IRN.</summary>
+        public APIResponse FocusGetEWBDetailsByIRN_Response(string sUrl, IRNDetailsREQUEST objRequest)
+        {
+            return Call("POST", sUrl, objRequest);
+        }
+
+        /// <summary>Asks the e-way bill portal for an e-way bill by its number.</summary>
+        public APIResponse FocusGetEWBDetailsByEWB_Response(string sUrl, EWBDetailsREQUEST objRequest)
+        {
+            return Call("POST", sUrl, objRequest);
+        }
+
         /// <summary>Asks whether the customer may use the service iCheckEnable names for the GSTIN.</summary>
         public FResult Check_Taxpayer(string sUrl, CheckTaxpayer objRequest)
         {

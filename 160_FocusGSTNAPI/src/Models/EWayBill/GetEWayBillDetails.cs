@@ -1,0 +1,9 @@
+namespace Focus.GSTN.API.Models.EWayBill
+{
+    /// <summary>
+    /// The details of an e-way bill by its number as the portal gives them (the answer's data). Its members come with the callers that read them.
+    /// </summary>
+    public class GetEWayBillDetails
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Focus.GSTN.API.Models.EWayBill
+{
+    /// <summary>
+    /// The e-way bill of an IRN as the e-invoice portal gives it (the answer's data). Its members come with the callers that read them.
+    /// </summary>
+    public class eInvEwaybillStatus
+    {
+    }
+}
