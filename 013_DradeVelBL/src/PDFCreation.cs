@@ -45,8 +45,8 @@ namespace DradeVel.BL
                 PdfWriter writer = PdfWriter.GetInstance(doc, new FileStream(spath, FileMode.Create));
                 doc.Open();
 
-                Font minorHeadBold = FontFactory.GetFont("Arial", 8, Font.BOLD, BaseColor.BLACK);
-                Font minorHeadNormal = FontFactory.GetFont("Arial", 8, Font.NORMAL, BaseColor.BLACK);
+                Font minorHeadBold = FontFactory.GetFont("Arial", 8, Font.BOLD, BaseColor.Black);
+                Font minorHeadNormal = FontFactory.GetFont("Arial", 8, Font.NORMAL, BaseColor.Black);
 
                 try 
                 {
@@ -87,8 +87,8 @@ namespace DradeVel.BL
         /// </summary>
         private static void PDFContent(Document docbody, PdfWriter writer, List<GSTRFields> lstFocus, List<GSTRFields> lstGST, string sTitle, string sCustomer, string sCompanyName, bool bDetailedView)
         {
-            Font minorHeadBold = FontFactory.GetFont("Arial", 8, Font.BOLD, BaseColor.BLACK);
-            Font minorHeadNormal = FontFactory.GetFont("Arial", 8, Font.NORMAL, BaseColor.BLACK);
+            Font minorHeadBold = FontFactory.GetFont("Arial", 8, Font.BOLD, BaseColor.Black);
+            Font minorHeadNormal = FontFactory.GetFont("Arial", 8, Font.NORMAL, BaseColor.Black);
 
             //Table Header Content 
 
@@ -596,8 +596,8 @@ namespace DradeVel.BL
         {
             try
             {
-                Font minorHeadBold = FontFactory.GetFont("Arial", 8, Font.BOLD, BaseColor.BLACK);
-                Font minorHeadNormal = FontFactory.GetFont("Arial", 8, Font.NORMAL, BaseColor.BLACK);
+                Font minorHeadBold = FontFactory.GetFont("Arial", 8, Font.BOLD, BaseColor.Black);
+                Font minorHeadNormal = FontFactory.GetFont("Arial", 8, Font.NORMAL, BaseColor.Black);
 
                 PdfPTable tableLayoutMain = new PdfPTable(3);
                 tableLayoutMain.LockedWidth = true;
@@ -678,8 +678,8 @@ namespace DradeVel.BL
         {
             try
             {
-                Font minorHeadBold = FontFactory.GetFont("Arial", 8, Font.BOLD, BaseColor.BLACK);
-                Font minorHeadNormal = FontFactory.GetFont("Arial", 8, Font.NORMAL, BaseColor.BLACK);
+                Font minorHeadBold = FontFactory.GetFont("Arial", 8, Font.BOLD, BaseColor.Black);
+                Font minorHeadNormal = FontFactory.GetFont("Arial", 8, Font.NORMAL, BaseColor.Black);
 
                 PdfPTable tableLayoutMain = new PdfPTable(3);
                 tableLayoutMain.LockedWidth = true;
@@ -773,7 +773,7 @@ namespace DradeVel.BL
         /// </summary>
         private static void AddCellToHeader(PdfPTable tableLayout, string cellText)
         {
-            tableLayout.AddCell(new PdfPCell(new Phrase(cellText, new Font(FontFactory.GetFont("Arial", 8, Font.BOLD, BaseColor.BLACK)))) { HorizontalAlignment = 1, Padding = 4, Border = 15, BorderWidthTop = 0.5f, BorderWidthBottom = 0.5f, BorderWidthLeft = 0.2f, BorderWidthRight = 0.2f });
+            tableLayout.AddCell(new PdfPCell(new Phrase(cellText, new Font(FontFactory.GetFont("Arial", 8, Font.BOLD, BaseColor.Black)))) { HorizontalAlignment = 1, Padding = 4, Border = 15, BorderWidthTop = 0.5f, BorderWidthBottom = 0.5f, BorderWidthLeft = 0.2f, BorderWidthRight = 0.2f });
         }
         /// <summary>
         /// Right-aligned body cell. When bcolor is set the text is red; GSTR2B uses this to mark
@@ -826,7 +826,7 @@ namespace DradeVel.BL
             try
             {
                 byte[] bytes = System.IO.File.ReadAllBytes(sPath ?? "");
-                iTextSharp.text.Font minorHeadNormal1 = iTextSharp.text.FontFactory.GetFont("Arial", 6, iTextSharp.text.BaseColor.BLACK);
+                iTextSharp.text.Font minorHeadNormal1 = iTextSharp.text.FontFactory.GetFont("Arial", 6, iTextSharp.text.BaseColor.Black);
                 using (MemoryStream stream = new MemoryStream())
                 {
                     iTextSharp.text.pdf.PdfReader reader = new iTextSharp.text.pdf.PdfReader(bytes);
@@ -877,8 +877,8 @@ namespace DradeVel.BL
                 PdfWriter writer = PdfWriter.GetInstance(doc, new FileStream(spath, FileMode.Create));
                 doc.Open();
 
-                Font minorHeadBold = FontFactory.GetFont("Arial", 8, Font.BOLD, BaseColor.BLACK);
-                Font minorHeadNormal = FontFactory.GetFont("Arial", 8, Font.NORMAL, BaseColor.BLACK);
+                Font minorHeadBold = FontFactory.GetFont("Arial", 8, Font.BOLD, BaseColor.Black);
+                Font minorHeadNormal = FontFactory.GetFont("Arial", 8, Font.NORMAL, BaseColor.Black);
 
                 try 
                 {
@@ -913,8 +913,8 @@ namespace DradeVel.BL
         /// </summary>
         private static void GSTR2BPDFContent(bool UnReconcile, Document docbody, PdfWriter writer, GSTR2BNotify lstFocus, string sCompanyName, string SellerGSTIN, string Month)
         {
-            Font minorHeadBold = FontFactory.GetFont("Arial", 8, Font.BOLD, BaseColor.BLACK);
-            Font minorHeadNormal = FontFactory.GetFont("Arial", 8, Font.NORMAL, BaseColor.BLACK);
+            Font minorHeadBold = FontFactory.GetFont("Arial", 8, Font.BOLD, BaseColor.Black);
+            Font minorHeadNormal = FontFactory.GetFont("Arial", 8, Font.NORMAL, BaseColor.Black);
 
             //Table Header Content 
 
@@ -1265,15 +1265,15 @@ namespace DradeVel.BL
 
             #endregion
 
-                PdfPTable tableA = new PdfPTable(1);
-                tableA.LockedWidth = true;
-                tableA.SpacingBefore = 5;
-                tableA.SpacingAfter = 5;
-                tableA.DefaultCell.Phrase = new Phrase { Font = minorHeadNormal };
-                tableA.TotalWidth = 570;
+                PdfPTable tableFooterA = new PdfPTable(1);
+                tableFooterA.LockedWidth = true;
+                tableFooterA.SpacingBefore = 5;
+                tableFooterA.SpacingAfter = 5;
+                tableFooterA.DefaultCell.Phrase = new Phrase { Font = minorHeadNormal };
+                tableFooterA.TotalWidth = 570;
                 float[] widthA = new float[] { 570 };
-                tableA.SetWidths(widthA);
-                tableA.HorizontalAlignment = 0;
+                tableFooterA.SetWidths(widthA);
+                tableFooterA.HorizontalAlignment = 0;
 
 
                 PdfPTable tableLay3 = new PdfPTable(1);
@@ -1291,11 +1291,11 @@ namespace DradeVel.BL
                 PDFCellContentFormat(tableLay3, "Generated by Focus Landatix on " + System.DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss"), 0, 0, 3, 0, 0, 0);
 
 
-                tableA.AddCell(new PdfPCell(tableLay3) { Border = 0 });
+                tableFooterA.AddCell(new PdfPCell(tableLay3) { Border = 0 });
 
                 // As in the letter report, the footer is drawn at a fixed spot 100 points above
                 // the bottom of the current page, not after the last table.
-                tableA.WriteSelectedRows(0, -1, 20, 65 + 35, writer.DirectContent);
+                tableFooterA.WriteSelectedRows(0, -1, 20, 65 + 35, writer.DirectContent);
 
         }
     }
