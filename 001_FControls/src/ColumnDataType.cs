@@ -29,6 +29,7 @@ namespace FControls
 		Int32 = Integer,
 		Number = Numeric,
 		TextBox = String,
-		Currency = Decimal
+		Currency = Decimal,
+		Amount = Decimal
 	}
 }

@@ -374,20 +374,20 @@ namespace DradeVel.UI
                 #region --- Acceptable Limit ---
                 // The GSTR2B tolerance is limited to the whole numbers 0 to 10, plus "select" (ID
                 // -1) for no choice.
-                List<IDName> lstFilter = new List<IDName>()
+                List<IdNamePair> lstFilter = new List<IdNamePair>()
                 {
-                    new IDName{ ID = -1, Name="select"},
-                    new IDName{ ID = 0, Name="0"},
-                    new IDName{ ID = 1, Name="1"},
-                    new IDName{ ID = 2, Name="2"},
-                    new IDName{ ID = 3, Name="3"},
-                    new IDName{ ID = 4, Name="4"},
-                    new IDName{ ID = 5, Name="5"},
-                    new IDName{ ID = 6, Name="6"},
-                    new IDName{ ID = 7, Name="7"},
-                    new IDName{ ID = 8, Name="8"},
-                    new IDName{ ID = 9, Name="9"},
-                    new IDName{ ID = 10, Name="10"}
+                    new IdNamePair{ ID = -1, Name="select"},
+                    new IdNamePair{ ID = 0, Name="0"},
+                    new IdNamePair{ ID = 1, Name="1"},
+                    new IdNamePair{ ID = 2, Name="2"},
+                    new IdNamePair{ ID = 3, Name="3"},
+                    new IdNamePair{ ID = 4, Name="4"},
+                    new IdNamePair{ ID = 5, Name="5"},
+                    new IdNamePair{ ID = 6, Name="6"},
+                    new IdNamePair{ ID = 7, Name="7"},
+                    new IdNamePair{ ID = 8, Name="8"},
+                    new IdNamePair{ ID = 9, Name="9"},
+                    new IdNamePair{ ID = 10, Name="10"}
                 };
 
                 GridColumnDetails cmb = new GridColumnDetails()
