@@ -37,6 +37,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Migration: Default Currencies", () => new MIgration.wndShowAllFocus8Currencies()),
             // 015_DradeVelUI (GST)
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Import e-Invoice File", () => new DradeVel.UI.wndeInvoiceImportFile()),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: Reconciliation Settings", () => new DradeVel.UI.wndReconciliationSettings(0)),
             // 003_FocusCommonUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
             new KeyValuePair<string, Func<FrameworkElement>>("Rearrange Formula", () => new Focus.Common.UI.wndRearrangeFormula()),
@@ -102,6 +103,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Budget Plans", () => new Focus.CoreTransaction.UI.wndBudgetSearch()),
             new KeyValuePair<string, Func<FrameworkElement>>("Alerts", () => new Focus.CoreTransaction.UI.wndAlert()),
             new KeyValuePair<string, Func<FrameworkElement>>("Alerts List", () => new Focus.CoreTransaction.UI.wndAlerts()),
+            new KeyValuePair<string, Func<FrameworkElement>>("POS Printer Configuration", () => new Focus.CoreTransaction.UI.wndPrinterConfiguration()),
             new KeyValuePair<string, Func<FrameworkElement>>("Bank Reconciliation Filter", () => new Focus.CoreTransaction.UI.wndBRSFilter(new Focus.Common.DataStructs.AdvanceFilterQuery[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("PDC Grid Customization", () => new Focus.CoreTransaction.UI.wndPDCGridCustomization(new System.Collections.ObjectModel.ObservableCollection<Focus.CoreTransaction.DataStructs.GridFields>())),
         };
