@@ -383,7 +383,7 @@ namespace DradeVel.BL
 
                 // Without the SupplyNoteType header field the query below would fail, so the
                 // method returns an empty string instead.
-                if (!_BLGen.CheckVoucherHdrBodyFlds(iCompanyId, iVoucherType, "SupplyNoteType", InfoType.Header, ref sError))
+                if (!_BLGen.CheckVoucherHdrBodyFlds(iCompanyId, iVoucherType, "SupplyNoteType", 1, ref sError))
                 {
                     FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLEInvoice] GetCreditDebitNoteData : Header Supply Note Type field not created");
                     return "";

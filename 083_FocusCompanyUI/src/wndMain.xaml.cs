@@ -38,6 +38,7 @@ namespace Focus.Company.UI
             // 015_DradeVelUI (GST)
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Import e-Invoice File", () => new DradeVel.UI.wndeInvoiceImportFile()),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Reconciliation Settings", () => new DradeVel.UI.wndReconciliationSettings(0)),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: e-Invoice Dashboard", () => new DradeVel.UI.wndeInvoiceDashboard(string.Empty)),
             // 003_FocusCommonUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
             new KeyValuePair<string, Func<FrameworkElement>>("Rearrange Formula", () => new Focus.Common.UI.wndRearrangeFormula()),

@@ -55,6 +55,7 @@ namespace Focus.GSTN.API
         public static string PaymentGatewayURL { get { return Server + "/payment/gateway"; } }
         public static string EInvoiceDashboardURL { get { return Server + "/einvoice/dashboard"; } }
         public static string EInvoiceActiveRechargeDetailsURL { get { return Server + "/einvoice/recharge"; } }
+        public static string RechargePageURL { get { return Server + "/payment/recharge"; } }
     
         // Switches of the program's GST features (appSettings "true"/"false"; off when unset)
         /// <summary>The GST returns are filed online through the access point (setting GSTReturnsAPIEnable).</summary>

@@ -85,6 +85,12 @@ namespace Focus.GSTN.API.Clients
             return Answer("GET", GSTNConstants.PaymentGatewayURL, null);
         }
 
+        /// <summary>The access point's page where the customer buys credits for the company, opened in the browser; sSource names the program asking.</summary>
+        public string RechargeURLGeneration(long iCDID, string sCompanyCode, string sSource)
+        {
+            return GSTNConstants.RechargePageURL + "?iCDID=" + iCDID + "&sCompanyCode=" + Uri.EscapeDataString(sCompanyCode ?? string.Empty) + "&sSource=" + Uri.EscapeDataString(sSource ?? string.Empty);
+        }
+
         /// <summary>Gets the e-invoice credits of the customer for the GSTIN (all GSTINs when empty).</summary>
         public FocusDashBoardData GETEInvoiceDashboard(string sUrl, long iCDID, string sGSTIN)
         {
