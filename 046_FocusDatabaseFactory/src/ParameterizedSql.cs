@@ -56,6 +56,30 @@ namespace Focus.DatabaseFactory
             return dt;
         }
 
+        /// <summary>
+        /// Runs the work in one transaction of a new connection: committed when the work ends,
+        /// rolled back when it throws. Empty on success, else the error.
+        /// </summary>
+        public static string InTransaction(Database objDb, Action<DbTransaction> work)
+        {
+            using (DbConnection objCon = objDb.CreateConnection())
+            {
+                objCon.Open();
+                DbTransaction objTran = objCon.BeginTransaction();
+                try
+                {
+                    work(objTran);
+                    objTran.Commit();
+                    return "";
+                }
+                catch (Exception ex)
+                {
+                    objTran.Rollback();
+                    return ex.Message;
+                }
+            }
+        }
+
         public static int ToInt(object objValue)
         {
             return objValue == null || objValue == DBNull.Value ? 0 : Convert.ToInt32(objValue);

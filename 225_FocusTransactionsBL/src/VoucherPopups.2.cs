@@ -160,24 +160,12 @@ namespace Focus.Transactions.BL
         public bool SaveDeptAppropriation(DeptAppropriation[] arrDeptApp, int iAccountId, int iCompId)
         {
             Database objDb = DatabaseWrapper.GetDatabase(iCompId);
-            using (System.Data.Common.DbConnection objCon = objDb.CreateConnection())
+            return InTransaction(objDb, objTran =>
             {
-                objCon.Open();
-                System.Data.Common.DbTransaction objTran = objCon.BeginTransaction();
-                try
-                {
-                    Execute(objDb, objTran, "delete from mCore_DeptAppropriation where iAccountId = @p0", iAccountId);
-                    foreach (DeptAppropriation objApp in arrDeptApp ?? new DeptAppropriation[0])
-                        Execute(objDb, objTran, "insert into mCore_DeptAppropriation (iAccountId, iDeptId, fValue) values (@p0, @p1, @p2)", iAccountId, objApp.DeptId, objApp.Value);
-                    objTran.Commit();
-                    return true;
-                }
-                catch
-                {
-                    objTran.Rollback();
-                    return false;
-                }
-            }
+                Execute(objDb, objTran, "delete from mCore_DeptAppropriation where iAccountId = @p0", iAccountId);
+                foreach (DeptAppropriation objApp in arrDeptApp ?? new DeptAppropriation[0])
+                    Execute(objDb, objTran, "insert into mCore_DeptAppropriation (iAccountId, iDeptId, fValue) values (@p0, @p1, @p2)", iAccountId, objApp.DeptId, objApp.Value);
+            }) == "";
         }
 
         /// <summary>The account's split over departments; on a failure one row with department -1 (the window shows the error).</summary>
@@ -202,27 +190,15 @@ namespace Focus.Transactions.BL
         {
             string y = FConvert.GetSuffix(iCompId);
             Database objDb = DatabaseWrapper.GetDatabase(iCompId);
-            using (System.Data.Common.DbConnection objCon = objDb.CreateConnection())
+            return InTransaction(objDb, objTran =>
             {
-                objCon.Open();
-                System.Data.Common.DbTransaction objTran = objCon.BeginTransaction();
-                try
-                {
-                    Execute(objDb, objTran, "delete from tCore_GridCustomizationDetails" + y + " where iCustomizationId in (select iCustomizationId from tCore_GridCustomizationHeader" + y + " where iScreenId = @p0 and iGridId = @p1)", GCHdata.ScreenId, GCHdata.GridId);
-                    Execute(objDb, objTran, "delete from tCore_GridCustomizationHeader" + y + " where iScreenId = @p0 and iGridId = @p1", GCHdata.ScreenId, GCHdata.GridId);
-                    int iId = ToInt(Scalar(objDb, objTran, "insert into tCore_GridCustomizationHeader" + y + " (iScreenId, sScreenName, iGridId) output inserted.iCustomizationId values (@p0, @p1, @p2)", GCHdata.ScreenId, GCHdata.ScreenName ?? "", GCHdata.GridId));
-                    foreach (GridCustomizationDetails objField in GCHdata.CustomizationDetails ?? new GridCustomizationDetails[0])
-                        Execute(objDb, objTran, "insert into tCore_GridCustomizationDetails" + y + " (iCustomizationId, iFieldId, sFieldName, sFieldCaption, iAlignment, iPosition, iWidth, bHidden) values (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7)",
-                            iId, objField.FieldId, objField.FieldName ?? "", objField.FieldCaption ?? "", objField.Alignment, objField.Position, objField.Width, objField.IsHidden);
-                    objTran.Commit();
-                    return "";
-                }
-                catch (Exception ex)
-                {
-                    objTran.Rollback();
-                    return ex.Message;
-                }
-            }
+                Execute(objDb, objTran, "delete from tCore_GridCustomizationDetails" + y + " where iCustomizationId in (select iCustomizationId from tCore_GridCustomizationHeader" + y + " where iScreenId = @p0 and iGridId = @p1)", GCHdata.ScreenId, GCHdata.GridId);
+                Execute(objDb, objTran, "delete from tCore_GridCustomizationHeader" + y + " where iScreenId = @p0 and iGridId = @p1", GCHdata.ScreenId, GCHdata.GridId);
+                int iId = ToInt(Scalar(objDb, objTran, "insert into tCore_GridCustomizationHeader" + y + " (iScreenId, sScreenName, iGridId) output inserted.iCustomizationId values (@p0, @p1, @p2)", GCHdata.ScreenId, GCHdata.ScreenName ?? "", GCHdata.GridId));
+                foreach (GridCustomizationDetails objField in GCHdata.CustomizationDetails ?? new GridCustomizationDetails[0])
+                    Execute(objDb, objTran, "insert into tCore_GridCustomizationDetails" + y + " (iCustomizationId, iFieldId, sFieldName, sFieldCaption, iAlignment, iPosition, iWidth, bHidden) values (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7)",
+                        iId, objField.FieldId, objField.FieldName ?? "", objField.FieldCaption ?? "", objField.Alignment, objField.Position, objField.Width, objField.IsHidden);
+            });
         }
 
         /// <summary>The voucher type's saved grid layout, its columns in their order; null when none was saved.</summary>
@@ -305,27 +281,15 @@ namespace Focus.Transactions.BL
         {
             string y = FConvert.GetSuffix(iCompId);
             Database objDb = DatabaseWrapper.GetDatabase(iCompId);
-            using (System.Data.Common.DbConnection objCon = objDb.CreateConnection())
+            return InTransaction(objDb, objTran =>
             {
-                objCon.Open();
-                System.Data.Common.DbTransaction objTran = objCon.BeginTransaction();
-                try
+                for (int i = 0; i < iBouncedChequeBodyId.Length; i++)
                 {
-                    for (int i = 0; i < iBouncedChequeBodyId.Length; i++)
-                    {
-                        int iFrom = bBounce ? iBouncedChequeBodyId[i] : iNewBodyId[i];
-                        int iTo = bBounce ? iNewBodyId[i] : iBouncedChequeBodyId[i];
-                        Execute(objDb, objTran, "update tCore_Refrn" + y + " set iBodyId = @p1 where iBodyId = @p0 and iRefType = 2", iFrom, iTo);
-                    }
-                    objTran.Commit();
-                    return "";
+                    int iFrom = bBounce ? iBouncedChequeBodyId[i] : iNewBodyId[i];
+                    int iTo = bBounce ? iNewBodyId[i] : iBouncedChequeBodyId[i];
+                    Execute(objDb, objTran, "update tCore_Refrn" + y + " set iBodyId = @p1 where iBodyId = @p0 and iRefType = 2", iFrom, iTo);
                 }
-                catch (Exception ex)
-                {
-                    objTran.Rollback();
-                    return ex.Message;
-                }
-            }
+            });
         }
 
         #endregion

@@ -105,24 +105,12 @@ namespace Focus.Transactions.BL
         public bool SaveBatchCustomization(IdNamePair[] arrBatchFields, int iCompId, int iType)
         {
             Database objDb = DatabaseWrapper.GetDatabase(iCompId);
-            using (System.Data.Common.DbConnection objCon = objDb.CreateConnection())
+            return InTransaction(objDb, objTran =>
             {
-                objCon.Open();
-                System.Data.Common.DbTransaction objTran = objCon.BeginTransaction();
-                try
-                {
-                    Execute(objDb, objTran, "delete from cCore_BatchCustomization where iType = @p0", iType);
-                    for (int i = 0; arrBatchFields != null && i < arrBatchFields.Length; i++)
-                        Execute(objDb, objTran, "insert into cCore_BatchCustomization (iType, iFieldId, sCaption, iPosition) values (@p0, @p1, @p2, @p3)", iType, arrBatchFields[i].ID, arrBatchFields[i].Name ?? "", i);
-                    objTran.Commit();
-                    return true;
-                }
-                catch
-                {
-                    objTran.Rollback();
-                    return false;
-                }
-            }
+                Execute(objDb, objTran, "delete from cCore_BatchCustomization where iType = @p0", iType);
+                for (int i = 0; arrBatchFields != null && i < arrBatchFields.Length; i++)
+                    Execute(objDb, objTran, "insert into cCore_BatchCustomization (iType, iFieldId, sCaption, iPosition) values (@p0, @p1, @p2, @p3)", iType, arrBatchFields[i].ID, arrBatchFields[i].Name ?? "", i);
+            }) == "";
         }
 
         /// <summary>The batch popup's fields in their order (see SaveBatchCustomization).</summary>

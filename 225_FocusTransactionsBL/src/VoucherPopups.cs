@@ -249,24 +249,15 @@ namespace Focus.Transactions.BL
                 return true;
             Database objDb = DatabaseWrapper.GetDatabase(iCompId);
             string strIn = string.Join(", ", Enumerable.Range(0, arrTransactionId.Length).Select(i => "@p" + i));
-            using (System.Data.Common.DbConnection objCon = objDb.CreateConnection())
+            string strError = InTransaction(objDb, objTran =>
             {
-                objCon.Open();
-                System.Data.Common.DbTransaction objTran = objCon.BeginTransaction();
-                try
-                {
-                    Execute(objDb, objTran, "delete from tCore_ReservedStock" + FConvert.GetSuffix(iCompId) + " where iTransactionId in (" + strIn + ")", arrTransactionId.Cast<object>().ToArray());
-                    objTran.Commit();
-                    return true;
-                }
-                catch (Exception ex)
-                {
-                    objTran.Rollback();
-                    iErrorNo = -1;
-                    strErrorMsg = ex.Message;
-                    return false;
-                }
-            }
+                Execute(objDb, objTran, "delete from tCore_ReservedStock" + FConvert.GetSuffix(iCompId) + " where iTransactionId in (" + strIn + ")", arrTransactionId.Cast<object>().ToArray());
+            });
+            if (strError == "")
+                return true;
+            iErrorNo = -1;
+            strErrorMsg = strError;
+            return false;
         }
 
         #endregion
