@@ -13,7 +13,6 @@ using FControls;
 using Focus.GSTN.API;
 using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
-using DradeVel.Help;
 using Newtonsoft.Json;
 using TelsaRix.Schema;
 using System.Windows.Markup;

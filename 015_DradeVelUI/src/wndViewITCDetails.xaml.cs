@@ -7,7 +7,6 @@ using DradeVel.DataStructs;
 #region Class Library Reference
 using Focus.Common;
 using Focus.Common.DataStructs;
-using DradeVel.Help;
 
 using FControls;
 #endregion
@@ -76,7 +75,7 @@ namespace DradeVel.UI
                 newColumn.DataPropertyname = "sParticulars";
                 newColumn.Name = "sParticulars";
                 newColumn.ColumnType = FControls.GridColumnType.TextBox;
-                newColumn.ColumnAlignment = Common.DataStructs.ColumnAlignment.Left;
+                newColumn.ColumnAlignment = ColumnAlignment.Left;
                 newColumn.DataType = ColumnDataType.String;
                 newColumn.ReadOnly = true;
                 newColumn.Width = 335;
@@ -87,7 +86,7 @@ namespace DradeVel.UI
                 newColumn.DataPropertyname = "sReference";
                 newColumn.Name = "sReference";
                 newColumn.ColumnType = FControls.GridColumnType.TextBox;
-                newColumn.ColumnAlignment = Common.DataStructs.ColumnAlignment.Left;
+                newColumn.ColumnAlignment = ColumnAlignment.Left;
                 newColumn.DataType = ColumnDataType.String;
                 newColumn.ReadOnly = true;
                 newColumn.Width = 150;
@@ -98,7 +97,7 @@ namespace DradeVel.UI
                 newColumn.DataPropertyname = "dTaxableValue";
                 newColumn.Name = "dTaxableValue";
                 newColumn.ColumnType = FControls.GridColumnType.TextBox;
-                newColumn.ColumnAlignment = Common.DataStructs.ColumnAlignment.Center;
+                newColumn.ColumnAlignment = ColumnAlignment.Center;
                 newColumn.DataType = ColumnDataType.Decimal;
                 newColumn.ReadOnly = true;
                 newColumn.Width = 100;
@@ -109,7 +108,7 @@ namespace DradeVel.UI
                 newColumn.DataPropertyname = "dIGST";
                 newColumn.Name = "dIGST";
                 newColumn.ColumnType = FControls.GridColumnType.TextBox;
-                newColumn.ColumnAlignment = Common.DataStructs.ColumnAlignment.Center;
+                newColumn.ColumnAlignment = ColumnAlignment.Center;
                 newColumn.DataType = ColumnDataType.Decimal;
                 newColumn.ReadOnly = true;
                 newColumn.Width = 100;
@@ -120,7 +119,7 @@ namespace DradeVel.UI
                 newColumn.DataPropertyname = "dCGST";
                 newColumn.Name = "dCGST";
                 newColumn.ColumnType = FControls.GridColumnType.TextBox;
-                newColumn.ColumnAlignment = Common.DataStructs.ColumnAlignment.Center;
+                newColumn.ColumnAlignment = ColumnAlignment.Center;
                 newColumn.DataType = ColumnDataType.Decimal;
                 newColumn.Width = 100;
                 newColumn.ReadOnly = true;
@@ -131,7 +130,7 @@ namespace DradeVel.UI
                 newColumn.DataPropertyname = "dSGST";
                 newColumn.Name = "dSGST";
                 newColumn.ColumnType = FControls.GridColumnType.TextBox;
-                newColumn.ColumnAlignment = Common.DataStructs.ColumnAlignment.Center;
+                newColumn.ColumnAlignment = ColumnAlignment.Center;
                 newColumn.DataType = ColumnDataType.Decimal;
                 newColumn.Width = 100;
                 newColumn.ReadOnly = true;
