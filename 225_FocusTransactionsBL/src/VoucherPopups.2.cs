@@ -310,9 +310,9 @@ namespace Focus.Transactions.BL
             List<object> lstValues = new List<object> { iBaseVoucherType, iDate, iLinkId, iTransactionId, bCalledFromGetVou ? 1 : 0 };
             string strFilter = "";
             if (iHeaderIds != null && iHeaderIds.Length > 0)
-                strFilter += " and H.iHeaderId in (" + string.Join(", ", iHeaderIds.Select((id, i) => { lstValues.Add(id); return "@p" + (lstValues.Count - 1); })) + ")";
+                strFilter += " and H.iHeaderId in (" + InList(iHeaderIds.Cast<object>(), lstValues) + ")";
             if (arrIdNamepair != null && arrIdNamepair.Length > 0)
-                strFilter += " and D.iCode in (" + string.Join(", ", arrIdNamepair.Select(p => { lstValues.Add(p.ID); return "@p" + (lstValues.Count - 1); })) + ")";
+                strFilter += " and D.iCode in (" + InList(arrIdNamepair.Select(p => (object)p.ID), lstValues) + ")";
             string strValue = iLinkField == 0 ? "isnull(I.fQuantity, 0)" : "D.mAmount1";
             string strTaken = "from tCore_Links" + y + " L join tCore_Data" + y + " LD on LD.iTransactionId = L.iTransactionId join tCore_Header" + y + " LH on LH.iHeaderId = LD.iHeaderId where L.iRefId = D.iTransactionId and L.iLinkId = @p2 and L.iTransactionId <> @p3 and LH.bCancelled = 0";
             DataTable dt = Table(DatabaseWrapper.GetDatabase(iCompId), null, "select D.iTransactionId, H.iDate, H.sVoucherNo, " + strValue + " fValue," +
