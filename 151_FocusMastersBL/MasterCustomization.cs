@@ -13,7 +13,8 @@ namespace Focus.Masters.BL
     /// <summary>
     /// Members of the master customisation that its pieces (018) and their callers use and no
     /// piece holds: saving a tab and an extra field, the master's info panels, the rebuild of a
-    /// master's internal views, an alert template's message and the GST setup's log.
+    /// master's internal views, an alert template's message and the fields it is filled from, and
+    /// the GST setup's log.
     /// </summary>
     public partial class MasterCustomization
     {
@@ -258,6 +259,79 @@ namespace Focus.Masters.BL
                     dbCmd.Connection.Close();
             }
             return FillTemplate(strText, arrHeaderGroup);
+        }
+
+        /// <summary>
+        /// The groups a message template's fields take their values from for one record of a
+        /// master type (see GetTextFields). Null with strErrorMsg set when the template or the
+        /// record can't be read.
+        /// </summary>
+        public HeaderGroup[] GetTemplateFields(int iTemplateId, int iMasterTypeId, int iMasterId, int iUserId, int iCompanyId, ref string strErrorMsg)
+        {
+            if (m_db == null)
+            {
+                m_db = DatabaseWrapper.GetDatabase(iCompanyId);
+            }
+            try
+            {
+                DbCommand dbCmd = m_db.GetSqlStringCommand("select sTemplateText from cCore_MasterCustomTemplate With (ReadUncommitted) where iTemplateId=@iTemplateId");
+                m_db.AddInParameter(dbCmd, "@iTemplateId", DbType.Int32, iTemplateId);
+                return GetTextFields(Convert.ToString(m_db.ExecuteScalar(dbCmd)), iMasterTypeId, iMasterId, iCompanyId, ref strErrorMsg);
+            }
+            catch (Exception ex)
+            {
+                strErrorMsg = ex.Message;
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The groups a text's &lt;&lt;Group.Field&gt;&gt; placeholders take their values from for one
+        /// record of a master type: one group per group name the text names, holding the named
+        /// fields that are columns of the master's table, each with that record's value (none
+        /// when the record is not there).
+        /// </summary>
+        internal HeaderGroup[] GetTextFields(string strText, int iMasterTypeId, int iMasterId, int iCompanyId, ref string strErrorMsg)
+        {
+            if (m_db == null)
+            {
+                m_db = DatabaseWrapper.GetDatabase(iCompanyId);
+            }
+            string strTable = new MasterCommon(iCompanyId).GetMasterNameByMasterTypeId(iMasterTypeId, iCompanyId, ref strErrorMsg);
+            Dictionary<string, object> dicRecord = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+            DbCommand dbCmd = m_db.GetSqlStringCommand("select * from " + strTable + " With (ReadUncommitted) where iMasterId=@iMasterId");
+            m_db.AddInParameter(dbCmd, "@iMasterId", DbType.Int32, iMasterId);
+            using (IDataReader drRecord = m_db.ExecuteReader(dbCmd))
+            {
+                if (drRecord.Read())
+                {
+                    for (int i = 0; i < drRecord.FieldCount; i++)
+                        dicRecord[drRecord.GetName(i)] = drRecord.IsDBNull(i) ? null : drRecord.GetValue(i);
+                }
+            }
+            List<HeaderGroup> lstGroups = new List<HeaderGroup>();
+            int iStart = 0;
+            while (strText != null)
+            {
+                int iOpen = strText.IndexOf("<<", iStart, StringComparison.Ordinal);
+                int iClose = iOpen < 0 ? -1 : strText.IndexOf(">>", iOpen + 2, StringComparison.Ordinal);
+                if (iClose < 0)
+                    break;
+                iStart = iClose + 2;
+                string[] arrName = strText.Substring(iOpen + 2, iClose - iOpen - 2).Split('.');
+                object objValue;
+                if (arrName.Length < 2 || !dicRecord.TryGetValue(arrName[1], out objValue))
+                    continue;
+                HeaderGroup objGroup = lstGroups.FirstOrDefault(p => p.GroupName == arrName[0]);
+                if (objGroup == null)
+                {
+                    objGroup = new HeaderGroup { MasterId = iMasterTypeId, GroupName = arrName[0], Fields = new TemplateFields[0] };
+                    lstGroups.Add(objGroup);
+                }
+                if (!objGroup.Fields.Any(p => p.Name == arrName[1]))
+                    objGroup.Fields = objGroup.Fields.Concat(new[] { new TemplateFields { Name = arrName[1], MasterType = iMasterTypeId, Values = new[] { objValue } } }).ToArray();
+            }
+            return lstGroups.ToArray();
         }
 
         /// <summary>

@@ -507,6 +507,63 @@ namespace Focus.Common.DataStructs
             return Array.IndexOf(RELEASE_ALLOCATION_CLASSES, iVoucherType & VOUCHER_CLASS_MASK) >= 0;
         }
 
+        private static readonly string[] FILTER_CONJUNCTIONS = { "WHERE", "WHERE(", "AND", "AND(", ") AND", ") AND (", "OR", "OR (", ") OR", ") OR (", ")" };
+        private static readonly string[] FILTER_OPERATORS = { "=", "<>", "<", ">", "<=", ">=", "=''", "<>''", "LIKE", "NOT LIKE", "LIKE" };
+        private static readonly MasterDataType[] FILTER_TEXT_TYPES = { MasterDataType.String, MasterDataType.STRING, MasterDataType.Text, MasterDataType.TYPETEXT,
+            MasterDataType.VARCHAR, MasterDataType.Varchar, MasterDataType.TEXTAREA, MasterDataType.BIGSTRING, MasterDataType.EMAIL, MasterDataType.PHONE,
+            MasterDataType.URL, MasterDataType.AlphaNumeric, MasterDataType.EditText };
+
+        /// <summary>
+        /// The SQL condition ("WHERE …") of stored filter conditions (an authorization level's, a
+        /// user's limit), in the ids the advanced filter saves them with (FControls' FilterCommon):
+        /// conjunction 0 WHERE, 1 WHERE(, 2 AND, 3 AND(, 4 ) AND, 5 ) AND (, 6 OR, 7 OR (, 8 ) OR,
+        /// 9 ) OR (, 10 ); operator 0 =, 1 &lt;&gt;, 2 &lt;, 3 &gt;, 4 &lt;=, 5 &gt;=, 6 is blank, 7 is not
+        /// blank, 8 begins with, 9 does not begin with, 10 contains. Name is the column. A text
+        /// field compared with a value takes it quoted (N'…', quotes doubled); any other field
+        /// takes it as a number (0 when it is none); compared with another field or a formula
+        /// (CompareWith other than Value) the stored expression stands as it is. Empty for none.
+        /// </summary>
+        public static string GetFilterString(AdvanceFilterQuery[] arrFilter)
+        {
+            if (arrFilter == null || arrFilter.Length == 0)
+                return string.Empty;
+            System.Text.StringBuilder sbFilter = new System.Text.StringBuilder();
+            foreach (AdvanceFilterQuery objFilter in arrFilter)
+            {
+                if (objFilter == null)
+                    continue;
+                sbFilter.Append(FILTER_CONJUNCTIONS[objFilter.Conjunction]).Append(' ');
+                if (objFilter.Conjunction == 10)
+                    continue;
+                if (objFilter.Operator == 6 || objFilter.Operator == 7)
+                {
+                    string strCompare = objFilter.Operator == 6 ? "=" : "<>";
+                    sbFilter.AppendFormat("(ISNULL({0}, '') {1} '' OR LEN(LTRIM(RTRIM({0}))) {1} 0) ", objFilter.Name, strCompare);
+                    continue;
+                }
+                string strValue = objFilter.CompareValue ?? string.Empty;
+                bool bText = Array.IndexOf(FILTER_TEXT_TYPES, objFilter.iValueType) >= 0;
+                sbFilter.Append(objFilter.Operator == 10 ? "LOWER(" + objFilter.Name + ")" : objFilter.Name).Append(' ');
+                sbFilter.Append(FILTER_OPERATORS[objFilter.Operator]).Append(' ');
+                if (objFilter.CompareWith != (int)CompareWith.Value)
+                    sbFilter.Append(strValue);
+                else if (!bText)
+                {
+                    decimal dValue;
+                    decimal.TryParse(strValue, NumberStyles.Number, CultureInfo.InvariantCulture, out dValue);
+                    sbFilter.Append(dValue.ToString(CultureInfo.InvariantCulture));
+                }
+                else if (objFilter.Operator == 8 || objFilter.Operator == 9)
+                    sbFilter.Append("N'").Append(strValue.Replace("'", "''")).Append("%'");
+                else if (objFilter.Operator == 10)
+                    sbFilter.Append("LOWER(N'%").Append(strValue.Replace("'", "''")).Append("%')");
+                else
+                    sbFilter.Append("N'").Append(strValue.Replace("'", "''")).Append("'");
+                sbFilter.Append(' ');
+            }
+            return sbFilter.ToString();
+        }
+
         private static readonly int[] WMS_CLASSES = { };
         private static readonly int[] WMS_BATCH_CLASSES = { };
         private static readonly int[] RELEASE_ALLOCATION_CLASSES = { };

@@ -141,6 +141,8 @@ namespace Focus.Common.DataStructs
         CompanyLinkFieldLov,
         LogicalFlag,
         Gradation,
-        VoucherType
+        VoucherType,
+        // A list field (a combo of fixed values), as the authorization flow's conditions name it.
+        SELECT
     }
 }

@@ -69,6 +69,23 @@ namespace Focus.Common.DataStructs
             return arrNext;
         }
 
+        /// <summary>
+        /// When a schedule next runs after dtNow (FDateTime's value): its start when that is still
+        /// ahead, else the first step of its recurrence after dtNow. 0 when it has ended: after
+        /// RecurrenceEndValue runs (iRunsDone of them made) or past the date RecurrenceEndValue.
+        /// </summary>
+        public long GetTimeDuration(FDateTime dtNow, TaskSchedule objSchedule, int iRunsDone)
+        {
+            DateTime dtRun = objSchedule.RecurrenceFromDate > 0 ? new FDateTime(objSchedule.RecurrenceFromDate, CalendarType.Gregorian).DateTime : dtNow.DateTime;
+            while (dtRun <= dtNow.DateTime)
+                dtRun = NextRun(dtRun, objSchedule);
+            long lRun = new FDateTime(dtRun, CalendarType.Gregorian).Value;
+            if ((objSchedule.RecurrenceEndType == 0 && iRunsDone >= objSchedule.RecurrenceEndValue)
+                || (objSchedule.RecurrenceEndType == (byte)RecurrenceEndType.EndBy && lRun > objSchedule.RecurrenceEndValue))
+                return 0;
+            return lRun;
+        }
+
         /// <summary>The run after dtLast: one step of the schedule's recurrence.</summary>
         public static DateTime NextRun(DateTime dtLast, TaskSchedule objSchedule)
         {

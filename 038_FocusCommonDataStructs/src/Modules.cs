@@ -1,0 +1,15 @@
+namespace Focus.Common.DataStructs
+{
+    /// <summary>
+    /// The program's modules as an alert (AlertStruct.ModuleId) or a scheduled task (Task.Module,
+    /// tCore_Scheduler.iModuleId) names them. The masters module is the id the alerts store for
+    /// the core masters (MenuTypes.Masters); its service, which the scheduler calls back
+    /// (Authorization.UpdateEsclation), has the module's id, as the credit-management service's
+    /// alerts carry that module's id.
+    /// </summary>
+    public enum Modules
+    {
+        Masters = (int)MenuTypes.Masters,
+        MasterServices = Masters
+    }
+}
