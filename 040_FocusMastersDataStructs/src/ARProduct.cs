@@ -9,6 +9,7 @@ namespace Focus.Masters.DataStructs
     [Serializable, DataContract]
     public class ARProduct
     {
-
+        [DataMember]
+        public int ProductId { get; set; }
     }
 }

@@ -4,11 +4,14 @@ using System.Runtime.Serialization;
 namespace Focus.Masters.DataStructs
 {
     /// <summary>
-    /// Accounts moved to another account.
+    /// Accounts whose postings are moved to another account.
     /// </summary>
     [Serializable, DataContract]
     public class AccountTransfer
     {
-
+        [DataMember]
+        public int[] FromAccountIds { get; set; }
+        [DataMember]
+        public int ToAccountId { get; set; }
     }
 }

@@ -9,5 +9,13 @@ namespace Focus.Masters.DataStructs
     [Serializable, DataContract]
     public class MasterTreeData
     {
+        [DataMember]
+        public int MasterId { get; set; }
+        [DataMember]
+        public int ParentId { get; set; }
+        [DataMember]
+        public string Name { get; set; }
+        [DataMember]
+        public string Code { get; set; }
     }
 }
