@@ -110,6 +110,14 @@ namespace Focus.Pronghorn.BL
             throw NoServer();
         }
 
+        /// <summary>
+        /// Puts a saved master into the server's masters cache (new) or refreshes the one it holds.
+        /// </summary>
+        public static void AddUpdateMaster(int iMasterTypeId, int iMasterId, string strName, string strCode, int iParentId, bool bIsNew, double dCreditLimit, int iCompanyId)
+        {
+            throw NoServer();
+        }
+
         public static int[] GetFilterFieldsForLink(int iLinkPathId, int iCompanyId)
         {
             throw NoServer();

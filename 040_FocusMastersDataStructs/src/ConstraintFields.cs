@@ -33,5 +33,11 @@ namespace Focus.Masters.DataStructs
 
         [DataMember]
         public int OldFieldId { get; set; }
+
+        /// <summary>
+        /// The value the record being saved holds in this field, which no other record may hold.
+        /// </summary>
+        [DataMember]
+        public string Value { get; set; }
     }
 }

@@ -9,6 +9,19 @@ namespace Focus.Masters.DataStructs
     [Serializable, DataContract]
     public class MAPIRules
     {
+        [DataMember]
+        public int RuleId { get; set; }
 
+        [DataMember]
+        public string RuleName { get; set; }
+
+        [DataMember]
+        public bool NewRecord { get; set; }
+
+        [DataMember]
+        public bool Edit { get; set; }
+
+        [DataMember]
+        public bool BeforeSave { get; set; }
     }
 }

@@ -10,6 +10,9 @@ namespace Focus.Masters.DataStructs
     public class MAPITable
     {
         [DataMember]
+        public string TableName { get; set; }
+
+        [DataMember]
         public bool TableType { get; set; }
 
         [DataMember]
