@@ -261,6 +261,107 @@ namespace Focus.Masters.BL
         }
 
         /// <summary>
+        /// The fields an SMS template names (cCore_TemplateFields), each without values; the caller
+        /// puts its own fields with their values ahead of them. bNewMessage tells a message being
+        /// sent for the first time from one sent again: the fields are the template's either way.
+        /// </summary>
+        public TemplateFields[] GetSMSTemplateFields(int iTemplateId, int iUserId, int iCompanyId, bool bNewMessage, ref string strErrorMsg)
+        {
+            if (m_db == null)
+            {
+                m_db = DatabaseWrapper.GetDatabase(iCompanyId);
+            }
+            List<TemplateFields> lstFields = new List<TemplateFields>();
+            DbCommand dbCmd = null;
+            try
+            {
+                dbCmd = m_db.GetSqlStringCommand("select sFieldName from cCore_TemplateFields With (ReadUncommitted) where iTemplateId=@iTemplateId");
+                m_db.AddInParameter(dbCmd, "@iTemplateId", DbType.Int32, iTemplateId);
+                using (IDataReader reader = m_db.ExecuteReader(dbCmd))
+                {
+                    while (reader.Read())
+                    {
+                        lstFields.Add(new TemplateFields { Name = Convert.ToString(reader[0]) });
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                strErrorMsg = ex.Message;
+            }
+            finally
+            {
+                if (dbCmd != null && dbCmd.Connection != null && dbCmd.Connection.State == ConnectionState.Open)
+                    dbCmd.Connection.Close();
+            }
+            return lstFields.ToArray();
+        }
+
+        /// <summary>
+        /// An SMS template's text with its fields filled from the given list: each
+        /// &lt;&lt;Field&gt;&gt; or &lt;&lt;Group.Field[.n]&gt;&gt; takes the value of the first field of
+        /// that name in the list (so fields put ahead of the template's win).
+        /// </summary>
+        public string GetSMSTemplateMessage(int iTemplateId, TemplateFields[] arrFields, int iUserId, int iCompanyId, ref string strErrorMsg)
+        {
+            if (m_db == null)
+            {
+                m_db = DatabaseWrapper.GetDatabase(iCompanyId);
+            }
+            string strText;
+            DbCommand dbCmd = null;
+            try
+            {
+                dbCmd = m_db.GetSqlStringCommand("select sTemplateText from cCore_MasterCustomTemplate With (ReadUncommitted) where iTemplateId=@iTemplateId");
+                m_db.AddInParameter(dbCmd, "@iTemplateId", DbType.Int32, iTemplateId);
+                strText = Convert.ToString(m_db.ExecuteScalar(dbCmd));
+            }
+            catch (Exception ex)
+            {
+                strErrorMsg = ex.Message;
+                return string.Empty;
+            }
+            finally
+            {
+                if (dbCmd != null && dbCmd.Connection != null && dbCmd.Connection.State == ConnectionState.Open)
+                    dbCmd.Connection.Close();
+            }
+            return FillSMSTemplate(strText, arrFields);
+        }
+
+        /// <summary>
+        /// Replaces each &lt;&lt;[Group.]Field[.n]&gt;&gt; of the text by the value (the n-th, or the
+        /// first) of the first field of that name.
+        /// </summary>
+        internal static string FillSMSTemplate(string strText, TemplateFields[] arrFields)
+        {
+            StringBuilder sbText = new StringBuilder();
+            int iStart = 0;
+            while (true)
+            {
+                int iOpen = strText.IndexOf("<<", iStart, StringComparison.Ordinal);
+                int iClose = iOpen < 0 ? -1 : strText.IndexOf(">>", iOpen + 2, StringComparison.Ordinal);
+                if (iClose < 0)
+                {
+                    sbText.Append(strText, iStart, strText.Length - iStart);
+                    return sbText.ToString();
+                }
+                sbText.Append(strText, iStart, iOpen - iStart);
+                string[] arrName = strText.Substring(iOpen + 2, iClose - iOpen - 2).Split('.');
+                int iIndex;
+                string strName = arrName[0];
+                if (arrName.Length > 1 && !int.TryParse(arrName[1], out iIndex))
+                    strName = arrName[1];
+                if (!int.TryParse(arrName[arrName.Length - 1], out iIndex) || arrName.Length == 1)
+                    iIndex = 0;
+                TemplateFields objField = arrFields == null ? null : arrFields.FirstOrDefault(p => p != null && p.Name == strName);
+                if (objField != null && objField.Values != null && iIndex >= 0 && iIndex < objField.Values.Length)
+                    sbText.Append(Convert.ToString(objField.Values[iIndex]));
+                iStart = iClose + 2;
+            }
+        }
+
+        /// <summary>
         /// Replaces each &lt;&lt;Group.Field[.n]&gt;&gt; of the text by that field's value (the n-th, or
         /// the first) from the groups.
         /// </summary>

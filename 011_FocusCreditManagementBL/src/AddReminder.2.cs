@@ -369,7 +369,7 @@ namespace Focus.CreditManagement.BL
 
                     objMostDelayedBill.Status = iStatus;
 
-                    int iLastInsertedId = SaveAutoReminder(iCompanyId, objReminders, lstRmdrCons, lstPendingBills, iStatus, out iDelaySum, out sTempMessage);
+                    int iLastInsertedId = SaveAutoReminder(iCompanyId, objReminders, lstRmdrCons, lstPendingBills, iStatus, ref iDelaySum, ref sTempMessage);
 
                     // A failed save skips sending for this account but the loop carries on with
                     // the next account.
@@ -397,13 +397,13 @@ namespace Focus.CreditManagement.BL
                         // Send Email
                         if (objRTDs.EmailTemplateId > 0)
                         {
-                            IsEmailSuccess = FormEmailTemplateAndSendEmail(iCompanyId, iLastInsertedId, objMostDelayedBill.AccountId, objRTDs.EmailTemplateId, sEmail, out iDelaySum, out sTempMessage, objSMTP);
+                            IsEmailSuccess = FormEmailTemplateAndSendEmail(iCompanyId, iLastInsertedId, objMostDelayedBill.AccountId, objRTDs.EmailTemplateId, sEmail, ref iDelaySum, ref sTempMessage, objSMTP);
                         }
 
                         // Send SMS
                         if (objRTDs.SMSTemplateId > 0)
                         {
-                            IsSMSSuccess = FormSMSMessageAndSendSMS(iCompanyId, iLastInsertedId, objMostDelayedBill.AccountId, objRTDs.SMSTemplateId, iCreatedBy, out iDelaySum, out sTempMessage);
+                            IsSMSSuccess = FormSMSMessageAndSendSMS(iCompanyId, iLastInsertedId, objMostDelayedBill.AccountId, objRTDs.SMSTemplateId, iCreatedBy, ref iDelaySum, ref sTempMessage);
                         }
 
                         // A success on either channel counts as sent and marks the saved reminder

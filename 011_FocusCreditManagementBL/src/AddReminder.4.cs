@@ -1,4 +1,5 @@
 #region NameSpaces
+extern alias DataStructsUtilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,6 +15,7 @@ using System.Globalization;
 using Focus.Masters.DataStructs;
 using Focus.Masters.BL;
 using System.Net.Mail;
+using Utilities = DataStructsUtilities::Focus.Common.DataStructs.Utilities;
 #endregion
 
 namespace Focus.CreditManagement.BL

@@ -367,7 +367,7 @@ namespace Focus.CreditManagement.BL
             {
                 // Factor accounts always match along with the requested account type. An id of 0
                 // or less leaves account type unfiltered.
-                accTypecondition = string.Format("and AC.iAccountTypeId in ({0},{1})", iAccountTypeId, (int)AccountType.Factor);
+                accTypecondition = string.Format("and AC.iAccountTypeId in ({0},{1})", iAccountTypeId, (int)AccountTypes.Factor);
             }            
             try
             {

@@ -27,6 +27,10 @@ namespace Focus.Common.DataStructs
         Capital,
         AccType_Expense,
         ACCTYPE_FIN,
-        All
+        All,
+        /// <summary>Factor accounts, which the reminder lists take with every account type; numbered on.</summary>
+        Factor,
+        /// <summary>The customers (011's reminders compare it beside SundryDebtors).</summary>
+        Customer = Debtors
     }
 }

@@ -21,6 +21,9 @@ namespace Focus.Common.DataStructs
         Access = Save + 1,
         View,
         Error,
-        AuditActionLog
+        AuditActionLog,
+        /// <summary>011's reminders: an entry starts (as Create) and is completed (as End).</summary>
+        Add = Create,
+        Update = End
     }
 }

@@ -90,6 +90,14 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// The date moved by iCount days.
+        /// </summary>
+        public Date Add(int iCount)
+        {
+            return Add(iCount, DateAdd.Day);
+        }
+
+        /// <summary>
         /// The date's moment moved by a time of day.
         /// </summary>
         public DateTime Add(TimeSpan tsTime)

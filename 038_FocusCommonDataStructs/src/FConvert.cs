@@ -202,6 +202,18 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// Whether the program's registry key (HKEY_LOCAL_MACHINE\Software\Focus, as the POS login
+        /// keeps it) holds a value of that name, e.g. "writequery" to log the queries.
+        /// </summary>
+        public static bool ContainsRegValue(string strName)
+        {
+            using (Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Focus", false))
+            {
+                return regKey != null && regKey.GetValue(strName) != null;
+            }
+        }
+
+        /// <summary>
         /// Appends a dated line to the log file beside the program (true once written).
         /// </summary>
         public static bool LogFile(string strFileName, string strMessage)

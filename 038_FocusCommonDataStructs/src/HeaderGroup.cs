@@ -9,6 +9,16 @@ namespace Focus.Common.DataStructs
     [Serializable, DataContract]
     public class HeaderGroup
     {
+        public HeaderGroup()
+        {
+        }
+
+        public HeaderGroup(string strGroupName, TemplateFields[] arrFields)
+        {
+            GroupName = strGroupName;
+            Fields = arrFields;
+        }
+
         /// <summary>
         /// The group's kind as the layouts number it (the voucher header 2).
         /// </summary>

@@ -24,6 +24,10 @@ namespace Focus.Common.DataStructs
         kctbtnDelete,
         AuthUpdate,
         RejectUpdate,
-        StopUpdate
+        StopUpdate,
+        // 011's reminders: no action (the entry's start or end only), a deletion, a view's end; numbered on.
+        None,
+        Delete,
+        ViewEnd
     }
 }

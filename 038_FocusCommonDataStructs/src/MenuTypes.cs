@@ -24,6 +24,8 @@ namespace Focus.Common.DataStructs
         /// <summary>The masters module (the id the alerts store for the core masters).</summary>
         Masters = CoreMaster,
         /// <summary>The authorization screens' module; numbered on, no source gives it.</summary>
-        Authorization = External + 1
+        Authorization = External + 1,
+        /// <summary>011's reminder letters; numbered on, no source gives it.</summary>
+        ReminderLetters
     }
 }

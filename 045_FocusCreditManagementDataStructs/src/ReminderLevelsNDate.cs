@@ -20,5 +20,9 @@ namespace Focus.CreditManagement.DataStructs
 
         [DataMember]
         public decimal MinAmount { get; set; }
+
+        /// <summary>Above 0 while the level may still be sent (the account-wise run keeps those).</summary>
+        [DataMember]
+        public int Status { get; set; }
     }
 }

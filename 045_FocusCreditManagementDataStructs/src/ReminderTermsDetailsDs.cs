@@ -10,6 +10,10 @@ namespace Focus.CreditManagement.DataStructs
     [Serializable, DataContract]
     public class ReminderTermsDetailsDs
     {
+        /// <summary>The reminder term the level belongs to (iReminderTermId).</summary>
+        [DataMember]
+        public int ReminderId { get; set; }
+
         [DataMember]
         public int ReminderDetailId { get; set; }
 

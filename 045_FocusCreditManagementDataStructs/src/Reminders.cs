@@ -19,7 +19,7 @@ namespace Focus.CreditManagement.DataStructs
         public int SequenceNo { get; set; }
 
         [DataMember]
-        public int SentDate { get; set; }
+        public long SentDate { get; set; }
 
         [DataMember]
         public int LocationId { get; set; }

@@ -10,6 +10,12 @@ namespace Focus.CreditManagement.DataStructs
     public class RemindersConsolidated
     {
         [DataMember]
+        public int ReminderConsId { get; set; }
+
+        [DataMember]
+        public int ReminderId { get; set; }
+
+        [DataMember]
         public int AccountId { get; set; }
 
         [DataMember]
