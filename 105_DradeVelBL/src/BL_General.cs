@@ -125,5 +125,40 @@ namespace DradeVel.BL
                 "@iVoucherType", iVoucherType, "@sVoucherNo", sDocumentNo ?? "");
             return ds == null || ds.Tables[0].Rows.Count == 0 ? string.Empty : Convert.ToString(ds.Tables[0].Rows[0][0]);
         }
+        /// <summary>
+        /// The e-way bill kind of a voucher type (see Vouchertype) from its class (iVoucherType &amp; 0xff00),
+        /// as the GST queries group the classes: sales 3328/5632/6144/6912/7424 give 1, purchases
+        /// 768/1280/2304/2560/7936/8192 give 2, sales returns 1792/2048 give 3 and purchase returns
+        /// 6400 give 4; any other class gives 0.
+        /// </summary>
+        public int GetTypeOfVoucher(int iVoucherType, ref string sError)
+        {
+            switch (iVoucherType & 0xff00)
+            {
+                case 3328: case 5632: case 6144: case 6912: case 7424:
+                    return (int)Vouchertype.Sales;
+                case 768: case 1280: case 2304: case 2560: case 7936: case 8192:
+                    return (int)Vouchertype.Purchase;
+                case 1792: case 2048:
+                    return (int)Vouchertype.Delincment;
+                case 6400:
+                    return (int)Vouchertype.PurchaseReturn;
+                default:
+                    return 0;
+            }
+        }
+
+        /// <summary>
+        /// An address line for the e-way bill: letters, digits, white space and the marks
+        /// , . / - # &amp; ( ) kept, every other character dropped; null stays null.
+        /// </summary>
+        public string RemoveSpecialCharsfromAddress(string sAddress)
+        {
+            if (sAddress == null)
+            {
+                return null;
+            }
+            return new string(sAddress.Where(c => char.IsLetterOrDigit(c) || char.IsWhiteSpace(c) || ",./-#&()".IndexOf(c) >= 0).ToArray());
+        }
 }
 }

@@ -73,6 +73,24 @@ namespace Focus.GSTN.API.Clients
             return Call("POST", sUrl, objRequest);
         }
 
+        /// <summary>
+        /// Gets the e-way bill portal's error list for the GSTIN's session (its token, session key and
+        /// application key as hexadecimal text); an empty list when it cannot be had.
+        /// </summary>
+        public List<ErrorList> GetErrorList(string gstin, string authtoken, string sek, byte[] appkbyte = null)
+        {
+            try
+            {
+                string sQuery = "?gstin=" + Uri.EscapeDataString(gstin ?? string.Empty) + "&authtoken=" + Uri.EscapeDataString(authtoken ?? string.Empty)
+                    + "&sek=" + Uri.EscapeDataString(sek ?? string.Empty) + "&appkey=" + (appkbyte == null ? string.Empty : GSTNConstants.ByteArrayToString(appkbyte));
+                return m_js.Deserialize<List<ErrorList>>(Send("GET", GSTNConstants.Focusclient_baseurl + "/errorlist" + sQuery, null)) ?? new List<ErrorList>();
+            }
+            catch (Exception)
+            {
+                return new List<ErrorList>();
+            }
+        }
+
         /// <summary>Asks whether the customer may use the service iCheckEnable names for the GSTIN.</summary>
         public FResult Check_Taxpayer(string sUrl, CheckTaxpayer objRequest)
         {
