@@ -15,7 +15,7 @@ namespace Focus.Tests.DradeVelBL
                 InvNo = sInvNo, VType = iVType, InvDate = "01-04-2024", TransDate = "", TransactionTypeCode = 1, SupplyTypeAbbr = "O", DocTypeAbbr = "INV", SubTypeCode = 1,
                 PrefGSTIN = "29AAACA1234A1Z5", PrefAddress1 = "No. 5, Main Rd; Block*A", PrefAddress2 = "", PrefPIN = "560001", PrefStateCode = 29,
                 CustGSTIN = "33AAACB1234B1Z5", CustAddress1 = "Cust St", CustAddress2 = "", CustPIN = "600001", CustStateCode = 33, CustVenStateCode = 33, VouPlaceofSupplyCode = "33",
-                Product = "Wheat", HSN = "1001", Units = "KGS", Quantity = 1, IGST = 5.00m, TaxableValue = dTaxable, IGSTAmount = dTaxable * 0.05m
+                Product = "Wheat", HSN = "1001", Units = "KGS", Quantity = 1, IGST = 5.00m, CGST = 0.00m, SGST = 0.00m, Cess = 0.00m, TaxableValue = dTaxable, IGSTAmount = dTaxable * 0.05m
             };
         }
 
