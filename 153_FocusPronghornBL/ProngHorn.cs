@@ -105,6 +105,22 @@ namespace Focus.Pronghorn.BL
             throw NoServer();
         }
 
+        /// <summary>
+        /// A master and the masters under it in a tree (iIsReport 1: the report's hierarchy).
+        /// </summary>
+        public static Focus.Masters.DataStructs.MasterIdAndParentId[] GetMasterHierarchy(int iMasterTypeId, int iMasterId, int iTreeId, int iIsReport, int iCompanyId)
+        {
+            throw NoServer();
+        }
+
+        /// <summary>
+        /// The groups of a tree that hold leaves of one account type (iTypeId), with those groups.
+        /// </summary>
+        public static GroupLeafRec[] GetAllGroupsWithLeafsOfACertainType(int iMasterTypeId, int iTypeId, int iTreeId, int iCompanyId)
+        {
+            throw NoServer();
+        }
+
         public static void DeleteMaster(int iMasterTypeId, int iMasterId, int iCompanyId)
         {
             throw NoServer();

@@ -21,6 +21,11 @@ namespace Focus.Common.DataStructs
         Access = Save + 1,
         View,
         Error,
-        AuditActionLog
+        AuditActionLog,
+        /// <summary>The masters' entries: a delete (RawData) or API save (Update) starts an entry
+        /// (as Create), OtherSuccess closes it (as End).</summary>
+        RawData = Create,
+        Update = Create,
+        OtherSuccess = End
     }
 }

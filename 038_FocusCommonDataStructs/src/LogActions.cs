@@ -24,6 +24,9 @@ namespace Focus.Common.DataStructs
         kctbtnDelete,
         AuthUpdate,
         RejectUpdate,
-        StopUpdate
+        StopUpdate,
+        // The masters' delete and API save (MasterGeneration): numbered on.
+        Delete,
+        ImportMaster
     }
 }

@@ -141,6 +141,22 @@ namespace Focus.Common.DataStructs
         CompanyLinkFieldLov,
         LogicalFlag,
         Gradation,
-        VoucherType
+        VoucherType,
+        // The master fields' property data types MasterGeneration maps onto DbTypes (GetDataType)
+        // and treats as binary (the two OLE types); numbered on.
+        Counter,
+        Combo,
+        MSFlexGrid,
+        Links,
+        MasterId,
+        ControlMasterId,
+        ServerDate,
+        OLEDocumentViewer,
+        OLEWindowsMessenger,
+        MasterImage,
+        MasterTypeImage,
+        Text128,
+        Number0,
+        TextSmallDate
     }
 }

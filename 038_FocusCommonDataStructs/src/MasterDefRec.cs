@@ -14,5 +14,11 @@ namespace Focus.Common.DataStructs
         /// </summary>
         [DataMember]
         public string Table { get; set; }
+
+        /// <summary>
+        /// Whether the master is searched by its search fields (the quick create's search type).
+        /// </summary>
+        [DataMember]
+        public bool SearchBy { get; set; }
     }
 }

@@ -15,6 +15,13 @@ namespace Focus.Common.DataStructs
         Member,
         Debtor,
         Inventory,
-        QCReason
+        QCReason,
+        // MasterGeneration's names: the account and item masters, and the unit, bin and fixed-asset
+        // masters with the ids MasterTypes gives them (unit 11, bin 12 as the stock screens store them).
+        BaseAccount = Account,
+        Item = Product,
+        Unit = MasterTypes.Unit,
+        Bin = MasterTypes.Bins,
+        FixedAsset = MasterTypes.FixedAssetMaster
     }
 }

@@ -8,6 +8,10 @@ namespace Focus.Common.DataStructs
     public enum MasterTypeId
     {
         AccountGroup,
-        ProductGroup
+        ProductGroup,
+        /// <summary>The ingredient and allergen masters (their labels print by field); no source
+        /// gives their master type ids: numbered on after MasterTypes.</summary>
+        Ingredient = MasterTypes.BizPartner + 1,
+        Allergen
     }
 }

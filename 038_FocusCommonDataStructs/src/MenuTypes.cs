@@ -23,6 +23,10 @@ namespace Focus.Common.DataStructs
         External = 30,
         /// <summary>The masters module (the id the alerts store for the core masters).</summary>
         Masters = CoreMaster,
+        Master = CoreMaster,
+        /// <summary>The accounts' credit-limit module: its alerts are stored under the credit
+        /// management module (11, 011's credit-limit alerts).</summary>
+        Accounts = CreditManagement,
         /// <summary>The authorization screens' module; numbered on, no source gives it.</summary>
         Authorization = External + 1
     }

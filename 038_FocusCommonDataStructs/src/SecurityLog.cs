@@ -41,5 +41,9 @@ namespace Focus.Common.DataStructs
 
         [DataMember]
         public string StringVal { get; set; }
+
+        /// <summary>The outcome text of the action (the masters' delete: its error or "Record Deleted").</summary>
+        [DataMember]
+        public string Message { get; set; }
     }
 }

@@ -62,6 +62,8 @@ namespace Focus.Common.DataStructs
         VOUCHER_CHEQUE = 0x4B00,
         // the names the PDC screens give: the bank vouchers and the contra class
         VTBanking = VOUCHER_BANK,
-        VTContra = CONTRA
+        VTContra = CONTRA,
+        // the name the masters' back-track gives the stock-transfer class
+        VT_STOCKTRANSFER = STOCK_TRANSFER
     }
 }

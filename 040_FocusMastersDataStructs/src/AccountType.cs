@@ -1,17 +1,21 @@
 namespace Focus.Masters.DataStructs
 {
     /// <summary>
-    /// Account types; numbered in order.
+    /// Account types (mCore_Account.iAccountType), with the ids the master import lists for them
+    /// (cash 1, bank 2, sales 3, customer 5, vendor 6, customer/vendor 7, liabilities 9, income 10,
+    /// expenses 11, taxes payable 17); debtors are the customer accounts.
     /// </summary>
     public enum AccountType
     {
-        Sales,
-        Debtors,
-        Cash,
-        Bank,
-        OtherLiability,
-        IndirectExpenses,
-        IndirectIncome,
-        DutiesAndTaxes
+        Cash = 1,
+        Bank = 2,
+        Sales = 3,
+        Customer = 5,
+        Both = 7,
+        Debtors = Customer,
+        OtherLiability = 9,
+        IndirectIncome = 10,
+        IndirectExpenses = 11,
+        DutiesAndTaxes = 17
     }
 }

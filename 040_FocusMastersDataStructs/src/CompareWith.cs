@@ -9,6 +9,11 @@ namespace Focus.Masters.DataStructs
     {
         Value = Focus.Common.DataStructs.CompareWith.Value,
         Formula = Focus.Common.DataStructs.CompareWith.Formula,
-        Field = Focus.Common.DataStructs.CompareWith.Field
+        Field = Focus.Common.DataStructs.CompareWith.Field,
+        // The masters' view conditions (cCore_ViewConditions.iCompareWith): a static value, another
+        // field (the authorization's "2") or a variable (its "3"; sValue holds the variable name).
+        StaticValue = Value,
+        AnotherField = Field,
+        Variable = 3
     }
 }

@@ -58,5 +58,9 @@ namespace Focus.Masters.DataStructs
 
         [DataMember]
         public int OldFieldId { get; set; }
+
+        /// <summary>The variable a condition compares with (CompareWith.Variable).</summary>
+        [DataMember]
+        public string VariableName { get; set; }
     }
 }

@@ -6,6 +6,7 @@ namespace Focus.TranSettings.DataStructs
     public enum Miscelleneous
     {
         FlowOfLedgersInTranscations,
-        LocalCurrencyExchangeRate
+        LocalCurrencyExchangeRate,
+        AllowCustomerPortal
     }
 }

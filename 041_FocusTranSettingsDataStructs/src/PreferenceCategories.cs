@@ -57,6 +57,8 @@ namespace Focus.TranSettings.DataStructs
         CompanyUsers,
         Stock,
         Dates,
-        Bank_Reconcilation
+        Bank_Reconcilation,
+        /// <summary>The numeric settings (field 0: the number of decimals the master lists show).</summary>
+        Numerics
     }
 }

@@ -1,0 +1,11 @@
+namespace Focus.Common.DataStructs
+{
+    /// <summary>
+    /// The screen (iScreenId) an alert or menu entry belongs to within its module.
+    /// </summary>
+    public enum MenuParent
+    {
+        /// <summary>The credit-limit definition of accounts (011 stores its alerts under screen 14).</summary>
+        CreditLimitAccounts = 14
+    }
+}
