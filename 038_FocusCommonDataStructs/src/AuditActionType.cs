@@ -22,8 +22,12 @@ namespace Focus.Common.DataStructs
         View,
         Error,
         AuditActionLog,
-        /// <summary>011's reminders: an entry starts (as Create) and is completed (as End).</summary>
-        Add = Create,
-        Update = End
+        /// <summary>The masters' entries: a delete (RawData) or API save (Update) starts an entry
+        /// (as Create), OtherSuccess closes it (as End).</summary>
+        RawData = Create,
+        Update = Create,
+        OtherSuccess = End,
+        /// <summary>011's reminders start an entry with Add (as Create); their closing Update is the masters' one above.</summary>
+        Add = Create
     }
 }

@@ -25,9 +25,11 @@ namespace Focus.Common.DataStructs
         AuthUpdate,
         RejectUpdate,
         StopUpdate,
-        // 011's reminders: no action (the entry's start or end only), a deletion, a view's end; numbered on.
-        None,
+        // The masters' delete and API save (MasterGeneration): numbered on.
         Delete,
+        ImportMaster,
+        // 011's reminders: no action (the entry's start or end only), a view's end; numbered on.
+        None,
         ViewEnd
     }
 }
