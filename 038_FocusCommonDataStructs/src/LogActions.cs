@@ -24,6 +24,12 @@ namespace Focus.Common.DataStructs
         kctbtnDelete,
         AuthUpdate,
         RejectUpdate,
-        StopUpdate
+        StopUpdate,
+        // The masters' delete and API save (MasterGeneration): numbered on.
+        Delete,
+        ImportMaster,
+        // 011's reminders: no action (the entry's start or end only), a view's end; numbered on.
+        None,
+        ViewEnd
     }
 }
