@@ -105,7 +105,31 @@ namespace Focus.Pronghorn.BL
             throw NoServer();
         }
 
+        /// <summary>
+        /// A master and the masters under it in a tree (iIsReport 1: the report's hierarchy).
+        /// </summary>
+        public static Focus.Masters.DataStructs.MasterIdAndParentId[] GetMasterHierarchy(int iMasterTypeId, int iMasterId, int iTreeId, int iIsReport, int iCompanyId)
+        {
+            throw NoServer();
+        }
+
+        /// <summary>
+        /// The groups of a tree that hold leaves of one account type (iTypeId), with those groups.
+        /// </summary>
+        public static GroupLeafRec[] GetAllGroupsWithLeafsOfACertainType(int iMasterTypeId, int iTypeId, int iTreeId, int iCompanyId)
+        {
+            throw NoServer();
+        }
+
         public static void DeleteMaster(int iMasterTypeId, int iMasterId, int iCompanyId)
+        {
+            throw NoServer();
+        }
+
+        /// <summary>
+        /// Puts a saved master into the server's masters cache (new) or refreshes the one it holds.
+        /// </summary>
+        public static void AddUpdateMaster(int iMasterTypeId, int iMasterId, string strName, string strCode, int iParentId, bool bIsNew, double dCreditLimit, int iCompanyId)
         {
             throw NoServer();
         }

@@ -21,6 +21,13 @@ namespace Focus.Common.DataStructs
         Access = Save + 1,
         View,
         Error,
-        AuditActionLog
+        AuditActionLog,
+        /// <summary>The masters' entries: a delete (RawData) or API save (Update) starts an entry
+        /// (as Create), OtherSuccess closes it (as End).</summary>
+        RawData = Create,
+        Update = Create,
+        OtherSuccess = End,
+        /// <summary>011's reminders start an entry with Add (as Create); their closing Update is the masters' one above.</summary>
+        Add = Create
     }
 }

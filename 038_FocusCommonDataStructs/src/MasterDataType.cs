@@ -142,7 +142,26 @@ namespace Focus.Common.DataStructs
         LogicalFlag,
         Gradation,
         VoucherType,
+<<<<<<< HEAD
         // A list field (a combo of fixed values), as the authorization flow's conditions name it.
         SELECT
+=======
+        // The master fields' property data types MasterGeneration maps onto DbTypes (GetDataType)
+        // and treats as binary (the two OLE types); numbered on.
+        Counter,
+        Combo,
+        MSFlexGrid,
+        Links,
+        MasterId,
+        ControlMasterId,
+        ServerDate,
+        OLEDocumentViewer,
+        OLEWindowsMessenger,
+        MasterImage,
+        MasterTypeImage,
+        Text128,
+        Number0,
+        TextSmallDate
+>>>>>>> main
     }
 }
