@@ -142,10 +142,6 @@ namespace Focus.Common.DataStructs
         LogicalFlag,
         Gradation,
         VoucherType,
-<<<<<<< HEAD
-        // A list field (a combo of fixed values), as the authorization flow's conditions name it.
-        SELECT
-=======
         // The master fields' property data types MasterGeneration maps onto DbTypes (GetDataType)
         // and treats as binary (the two OLE types); numbered on.
         Counter,
@@ -161,7 +157,8 @@ namespace Focus.Common.DataStructs
         MasterTypeImage,
         Text128,
         Number0,
-        TextSmallDate
->>>>>>> main
+        TextSmallDate,
+        // A list field (a combo of fixed values), as the authorization flow's conditions name it.
+        SELECT
     }
 }
