@@ -38,6 +38,7 @@ namespace FControls
 		FOptionControl = OptionControl,
 		FOptionControlOpenMasterWindow = OptionControl,
 		Label = TextBox,
-		WPFControl = Object
+		WPFControl = Object,
+		TextBlock = TextBox
 	}
 }

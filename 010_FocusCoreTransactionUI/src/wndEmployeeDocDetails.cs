@@ -126,11 +126,11 @@ namespace Focus.CoreTransaction.UI
             // uses the two-argument form.
             if (isNewScreen == true)
             {
-                output = Connection.CallServeRequest(ServiceType.CoreTransactions, CoreTransactionsMethods.GetEmployeeDocDetails, m_iEmpId, isNewScreen);
+                output = Connection.CallServeRequest(ServiceType.CoreTransaction, CoreTransactionsMethods.GetEmployeeDocDetails, m_iEmpId, isNewScreen);
             }
             else
             {
-                output = Connection.CallServeRequest(ServiceType.CoreTransactions, CoreTransactionsMethods.GetEmployeeDocDetails, m_iEmpId);
+                output = Connection.CallServeRequest(ServiceType.CoreTransaction, CoreTransactionsMethods.GetEmployeeDocDetails, m_iEmpId);
             }
             
             // Direct cast: a ReturnData of another type throws here, and this method has no catch.

@@ -1,5 +1,4 @@
 using Focus.Common.DataStructs;
-using Focus.Common.Utility;
 using Focus.Conn;
 using Focus.CoreMasters.DataStructs;
 using Focus.CoreTransaction.DataStructs;
@@ -159,7 +158,7 @@ namespace Focus.CoreTransaction.UI
             Output objOutput = new Output();
             // The request is an object array holding, in order, the method id, the request struct
             // and the language id. ScreenTypeId is set to 0 just above.
-            objOutput = Connection.CallServeRequest(ServiceType.CoreTransaction, new object[] { Focus.Common.DataStructs.CoreTransactionsMethods.BRSGetColumnNames,allBRSFields, GlobalPref.LanguageId });
+            objOutput = Connection.CallServeRequest(ServiceType.CoreTransaction, new object[] { global::Focus.Common.DataStructs.CoreTransactionsMethods.BRSGetColumnNames,allBRSFields, GlobalPref.LanguageId });
             // The direct cast requires ReturnData to be a GridCustomization array. Any other type
             // throws InvalidCastException here.
             m_arrAllFields = (Focus.CoreTransaction.DataStructs.GridCustomization[])objOutput.ReturnData;
@@ -357,7 +356,7 @@ namespace Focus.CoreTransaction.UI
                 Output objOut = new Output();
                 Focus.CoreTransaction.DataStructs.BankReconciliationDtls objBankReconc;
 
-                objBankReconc = (Focus.CoreTransaction.DataStructs.BankReconciliationDtls)Connection.CallServeRequest(ServiceType.CoreTransaction, new object[] { Focus.Common.DataStructs.CoreTransactionsMethods.BRSGet, obj, GlobalPref.LanguageId }).ReturnData;
+                objBankReconc = (Focus.CoreTransaction.DataStructs.BankReconciliationDtls)Connection.CallServeRequest(ServiceType.CoreTransaction, new object[] { global::Focus.Common.DataStructs.CoreTransactionsMethods.BRSGet, obj, GlobalPref.LanguageId }).ReturnData;
                 // A null, empty or whitespace-only error message counts as success.
                 if (objBankReconc.ErrorMessege != null)
                 {
@@ -475,7 +474,7 @@ namespace Focus.CoreTransaction.UI
                             {
                                 Output objOutput = new Output();
                                 // Unlike the other calls, this request carries no language id.
-                                objOutput = (Output)Connection.CallServeRequest(ServiceType.CoreTransaction, new object[] { Focus.Common.DataStructs.CoreTransactionsMethods.BRSPost, objBankReconc });
+                                objOutput = (Output)Connection.CallServeRequest(ServiceType.CoreTransaction, new object[] { global::Focus.Common.DataStructs.CoreTransactionsMethods.BRSPost, objBankReconc });
 
                                 string strErrorMessage = string.Empty;
                                 // Convert.ToString turns a null ReturnData into an empty string,

@@ -27,6 +27,10 @@ namespace Focus.Common.DataStructs
         SaveBankDeposit,
         GetAllPrinterConfigurations,
         SetPrinterConfig,
-        DeletePrinterConfig
+        DeletePrinterConfig,
+        GetEmployeeDocDetails,
+        BRSGetColumnNames,
+        BRSGet,
+        BRSPost
     }
 }
