@@ -26,6 +26,8 @@ namespace Focus.Common.DataStructs
         /// (as Create), OtherSuccess closes it (as End).</summary>
         RawData = Create,
         Update = Create,
-        OtherSuccess = End
+        OtherSuccess = End,
+        /// <summary>011's reminders start an entry with Add (as Create); their closing Update is the masters' one above.</summary>
+        Add = Create
     }
 }
