@@ -83,6 +83,12 @@ check() {
   # GSTController.Dashboard (032) asks the GST access point for the e-invoice credits (not reachable here: no
   # charts) and returns its view with them; the part ships no views, so MVC reports the view it looked for.
   expect '/GST/Dashboard?iCompId=1&iFocusCDID=5' "~/Views/GST/Dashboard.cshtml"
+  # GSTController.AboutGST (032) reads the company's GST preferences (with no SQL Server the BL logs the
+  # error) and the version of the site's DradeVel.UI.dll, and returns its view; the part ships no views.
+  expect '/GST/AboutGST?iCompId=1' "~/Views/GST/AboutGST.cshtml"
+  # GSTTriggersController.GenerateOnlinePrint (032) draws the e-way bill posted to it as HTML: with a
+  # mode of transport the full bill with its QR code, the bill number also as a Code128 barcode.
+  expect /GSTTriggers/GenerateOnlinePrint "<strong style='font-size: 16px;'>e-Way Bill</strong>" 'EWay_Bill_no=331001234567&Mode=Road&Entered_By=29AAACE1234F1Z5&EWay_Bill_Date=01/04/2026&HSNCode=998'
   # GSTTriggersController.BindCurrentVouchersData (032) draws the RCM vouchers posted to it as the read-only
   # rows of the RCM screen, numbered from 1, the bill date (packed year/month/day) day-first.
   expect /GSTTriggers/BindCurrentVouchersData '<tr><td>2</td>' 'lstRCMPurPmtVoucherData[0].sVNO=P1&lstRCMPurPmtVoucherData[0].iBillDate=132645903&lstRCMPurPmtVoucherData[1].sVNO=P2&lstRCMPurPmtVoucherData[1].iBillDate=132645903'

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Web.Mvc;
 using DotNet.Highcharts;
 using DradeVel.BL;
+using DradeVel.DataStructs;
 using DotNet.Highcharts.Options;
 
 namespace NorvaRa.Controllers
@@ -15,10 +16,15 @@ namespace NorvaRa.Controllers
     {
         // The controller's GST preferences and general BL objects and its last error text, which
         // most pieces use (piece 82 declared them, as pieces 46/67/78/80/86 did without the
-        // initialisers; they compile once, here, while those pieces wait).
+        // initialisers; they compile once, here, while those pieces wait; objPref likewise).
         BLPreferences objBLPreferences = new BLPreferences();
         BL_General objBLGen = new BL_General();
         string strError = string.Empty;
+        GSTPreferences objPref = new GSTPreferences();
+
+        // The GSTWriteLog setting (1: the pieces log the paths they look at), as the pieces that
+        // read it into a local do; 0 when the site does not set it.
+        int iWritelogValue = System.Convert.ToInt32(System.Configuration.ConfigurationManager.AppSettings["GSTWriteLog"]);
 
         /// <summary>
         /// E-invoices generated today, this month and in the current financial year, as columns

@@ -39,5 +39,26 @@ namespace Focus.Tests.Web
             Assert.Contains(">0.125</td><td style=\"text-align: right;\">0.125<", sRows);
             Assert.Contains(">9.00</td><td style=\"text-align: right;\">9.00<", sRows);
         }
+    
+
+        // The e-way bill print: with a mode of transport the full bill (QR code, Valid Until row,
+        // Part-B); with none the Part-A slip without them; an HSN code shorter than four digits
+        // is shown with a leading 0.
+        [Fact]
+        public void EWayBillPrintFullBillOrPartASlip()
+        {
+            System.Web.Util.HttpEncoder.Current = new System.Web.Util.HttpEncoder();
+            var objPrint = new Focus.GSTN.API.Models.EWayBill.PrintEWB { EWay_Bill_no = "331001234567", Entered_By = "U1", EWay_Bill_Date = "D1", HSNCode = "998", Mode = "Road" };
+            string sBill = new GSTTriggersController().GenerateOnlinePrint(objPrint);
+            Assert.Contains(">e-Way Bill<", sBill);
+            Assert.Contains("Valid Until:", sBill);
+            Assert.Contains("<strong>Part-B</strong>", sBill);
+            Assert.Contains("<strong>0998</strong>", sBill);
+            objPrint.Mode = " ";
+            string sSlip = new GSTTriggersController().GenerateOnlinePrint(objPrint);
+            Assert.Contains("Part - A Slip", sSlip);
+            Assert.DoesNotContain("Valid Until:", sSlip);
+            Assert.DoesNotContain("Part-B", sSlip);
+        }
     }
 }
