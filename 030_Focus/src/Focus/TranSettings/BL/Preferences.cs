@@ -6,6 +6,7 @@ using System.Collections.Generic;
 
 using Focus.TranSettings.DataStructs;
 using ExternalModules = Focus.TranSettings.DataStructs.ExternalModules;
+using Budgets = Focus.TranSettings.DataStructs.Budgets;
 using Focus.Common.DataStructs;
 using Focus.Common.BL;
 using Focus.DatabaseFactory;
@@ -597,7 +598,7 @@ namespace Focus.TranSettings.BL
         {
             string sResult = "";
             MasterCustomization objMasterCust = new MasterCustomization();
-            return objMasterCust.UpdateMasterWithPrintLayoutGrid(out sResult, iCompId, iTagId);
+            return objMasterCust.UpdateMasterWithPrintLayoutGrid(ref sResult, iCompId, iTagId);
 
         }
 
