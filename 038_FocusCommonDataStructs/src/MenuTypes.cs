@@ -28,6 +28,8 @@ namespace Focus.Common.DataStructs
         /// management module (11, 011's credit-limit alerts).</summary>
         Accounts = CreditManagement,
         /// <summary>The authorization screens' module; numbered on, no source gives it.</summary>
-        Authorization = External + 1
+        Authorization = External + 1,
+        /// <summary>011's reminder letters; numbered on, no source gives it.</summary>
+        ReminderLetters
     }
 }
