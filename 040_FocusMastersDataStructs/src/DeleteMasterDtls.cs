@@ -9,6 +9,15 @@ namespace Focus.Masters.DataStructs
     [Serializable, DataContract]
     public class DeleteMasterDtls
     {
+        /// <summary>The type of the master that uses it (0 for a scheme).</summary>
+        [DataMember]
+        public int MasterTypeId { get; set; }
 
+        [DataMember]
+        public int MasterId { get; set; }
+
+        /// <summary>The using master's table, or the scheme table.</summary>
+        [DataMember]
+        public string MasterName { get; set; }
     }
 }
