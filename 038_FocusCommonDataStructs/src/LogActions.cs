@@ -27,6 +27,9 @@ namespace Focus.Common.DataStructs
         StopUpdate,
         // The masters' delete and API save (MasterGeneration): numbered on.
         Delete,
-        ImportMaster
+        ImportMaster,
+        // 011's reminders: no action (the entry's start or end only), a view's end; numbered on.
+        None,
+        ViewEnd
     }
 }
