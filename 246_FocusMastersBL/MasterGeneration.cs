@@ -192,7 +192,7 @@ namespace Focus.Masters.BL
                             TableName = Convert.ToString(dr["sTableName"]),
                             IsMainTable = Convert.ToBoolean(dr["bMainTable"]),
                             TableType = Convert.ToBoolean(dr["bTableType"]),
-                            Value = objValue == null ? "" : Convert.ToString(ToDbValue(objValue.Tag) == DBNull.Value ? "" : ToDbValue(objValue.Tag))
+                            Value = objValue == null ? "" : ConstraintText(objValue.Tag)
                         };
                     }).ToArray()
                 }).ToArray();
@@ -202,6 +202,20 @@ namespace Focus.Masters.BL
                 strError = ex.Message;
                 return null;
             }
+        }
+
+        /// <summary>
+        /// A value as the unique check compares it with the stored one converted to text (a flag
+        /// as 1 or 0, a picked master by its id).
+        /// </summary>
+        private static string ConstraintText(object objValue)
+        {
+            object objData = ToDbValue(objValue);
+            if (objData == DBNull.Value)
+                return "";
+            if (objData is bool)
+                return (bool)objData ? "1" : "0";
+            return Convert.ToString(objData, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -301,7 +315,8 @@ namespace Focus.Masters.BL
         /// Checks each unique constraint on the main and header tables against the live records
         /// of the master type other than iMasterId. The first constraint whose values another
         /// record holds sets Exist and names its fields in FieldName; a failed query sets ErrorMessege.
-        /// Constraints on body tables are per row and are left to the body save.
+        /// A constraint whose values are all blank is not checked (blank is no value to clash);
+        /// constraints on body tables are per row and are left to the body save.
         /// </summary>
         UniqueConstraintsReturnMessege CheckUniqueContraints(int iTreeId, UniqueConstraints[] arrUniqueConstraints, int iMasterId, int iMasterTypeId, int iCompanyId)
         {
@@ -315,7 +330,8 @@ namespace Focus.Masters.BL
                 string strMain = Convert.ToString(PSql.Scalar(m_db, null, "select 'm'+sModule+'_'+sMasterName from cCore_MasterDef With (ReadUncommitted) where iMasterTypeId=@p0", iMasterTypeId));
                 foreach (UniqueConstraints objConstraint in arrUniqueConstraints)
                 {
-                    if (objConstraint == null || objConstraint.ConstraintFields == null || objConstraint.ConstraintFields.Length == 0 || objConstraint.ConstraintFields.Any(f => f.TableType))
+                    if (objConstraint == null || objConstraint.ConstraintFields == null || objConstraint.ConstraintFields.Length == 0 || objConstraint.ConstraintFields.Any(f => f.TableType)
+                        || objConstraint.ConstraintFields.All(f => string.IsNullOrEmpty(f.Value)))
                         continue;
                     StringBuilder sbSql = new StringBuilder(string.Format("select top 1 M.iMasterId from {0} M With (ReadUncommitted)", QuoteTableName(strMain)));
                     StringBuilder sbWhere = new StringBuilder(" where M.iStatus<5 and M.iMasterId>0 and M.iMasterId<>@p0");
@@ -859,7 +875,7 @@ namespace Focus.Masters.BL
         #region Auto numbering
 
         /// <summary>
-        /// The new record's numbered (increment behaviour) fields that the screen left empty, which
+        /// The new record's numbered (increment behaviour) fields that the screen sends empty, which
         /// the save fills; none for an edited record. Null with the error in strID when they can't be read.
         /// </summary>
         FieldProperties[] CheckIncrementOnSave(MasterDataInfo objMasterDataInfo, int iMasterId, ref string strID, int iCompanyId)
@@ -877,7 +893,8 @@ namespace Focus.Masters.BL
                     FieldId = Convert.ToInt32(dr["iFieldId"]),
                     FieldName = Convert.ToString(dr["sFieldName"]),
                     TableName = Convert.ToString(dr["sTableName"])
-                }).Where(f => Convert.ToString(FormValue(objMasterDataInfo, f.TableName, f.FieldName)).Trim().Length == 0).ToArray();
+                }).Where(f => objMasterDataInfo.MasterData.Any(t => string.Equals(t.TableName, f.TableName, StringComparison.OrdinalIgnoreCase) && t.FieldProperties.Any(p => p.FieldName == f.FieldName))
+                    && Convert.ToString(FormValue(objMasterDataInfo, f.TableName, f.FieldName)).Trim().Length == 0).ToArray();
             }
             catch (Exception ex)
             {
