@@ -575,12 +575,23 @@ namespace Focus.Masters.BL
         /// <summary>
         /// Inserts the screen's record into the default main table (piece 4's InsertMainTableAttributes
         /// with the record's own name and code under its parent) and returns its id by ref;
-        /// the error, empty on success.
+        /// the error, empty on success. The record keeps the group and attribute flags it is sent
+        /// with: InsertMainTableAttributes marks its rows as attribute products while attributes
+        /// are given, which only the copies made from them are.
         /// </summary>
         string InsertMainTableData(int iMasterDataLoop, MasterDataInfo objMasterDataInfo, ref int iMasterId)
         {
             ReadNameAndCode(objMasterDataInfo.MasterData[iMasterDataLoop]);
-            return InsertMainTableAttributes(iMasterDataLoop, objMasterDataInfo, objMasterDataInfo.MasterTreeInfo.ParentId, m_strName, m_strCode, ref iMasterId);
+            ProdAttributeDtls[] arrAttributes = objMasterDataInfo.ProdAttributes;
+            objMasterDataInfo.ProdAttributes = null;
+            try
+            {
+                return InsertMainTableAttributes(iMasterDataLoop, objMasterDataInfo, objMasterDataInfo.MasterTreeInfo.ParentId, m_strName, m_strCode, ref iMasterId);
+            }
+            finally
+            {
+                objMasterDataInfo.ProdAttributes = arrAttributes;
+            }
         }
 
         /// <summary>
