@@ -471,6 +471,71 @@ namespace Focus.Masters.BL
         }
 
         /// <summary>
+        /// Whether a master table is its master's main table (cCore_MasterTables.bMainTable),
+        /// which takes no extra field whatever its name or type.
+        /// </summary>
+        private bool IsTableTypeIsMain(int iTableId, string strFieldName, int iDataTypeId)
+        {
+            DbCommand dbCmd = m_db.GetSqlStringCommand("select isnull(bMainTable, 0) from cCore_MasterTables With (ReadUncommitted) where iTableId=@iTableId");
+            m_db.AddInParameter(dbCmd, "@iTableId", DbType.Int32, iTableId);
+            return Convert.ToBoolean(m_db.ExecuteScalar(dbCmd));
+        }
+
+        /// <summary>
+        /// Saves an extra field into a master table (SaveField, the master-field procedure that
+        /// also adds the column) and gives the column's SQL type in strDatatype; iNull,
+        /// strNoOfBytesRequired and bGridCreated stay as given (no grid table is made here).
+        /// </summary>
+        private bool InsertExtraFieldNew(Fields objField, int iTableId, ref int iNull, ref string strNoOfBytesRequired, ref string strDatatype, ref bool bGridCreated, ref string strErrorMsg)
+        {
+            strDatatype = GetDatatypeName((MasterDataType)objField.DataTypeId, objField.MaxSize);
+            AddField objAddField = new AddField { TableId = iTableId, FieldsDetails = objField };
+            return SaveField(ref objAddField, ref strErrorMsg, 0, false);
+        }
+
+        /// <summary>
+        /// The SQL column type of a field of a data type: text of its size (nvarchar(max) when
+        /// it has none), whole numbers int, other numbers decimal, yes/no bit, pictures and files
+        /// varbinary(max), dates and times int (the program keeps them as numbers).
+        /// </summary>
+        private string GetDatatypeName(MasterDataType eDataType, int iMaxSize)
+        {
+            switch (eDataType)
+            {
+                case MasterDataType.Integer:
+                case MasterDataType.INTEGER:
+                case MasterDataType.INT:
+                case MasterDataType.Int:
+                case MasterDataType.Date:
+                case MasterDataType.DATE:
+                case MasterDataType.Time:
+                case MasterDataType.TIME:
+                case MasterDataType.Master:
+                    return "int";
+                case MasterDataType.Decimal:
+                case MasterDataType.DECIMAL:
+                case MasterDataType.Numeric:
+                case MasterDataType.Money:
+                case MasterDataType.Amount:
+                case MasterDataType.Quantity:
+                    return "decimal(18, 4)";
+                case MasterDataType.Boolean:
+                case MasterDataType.BOOLEAN:
+                case MasterDataType.Bool:
+                case MasterDataType.Checkbox:
+                    return "bit";
+                case MasterDataType.Image:
+                case MasterDataType.IMAGE:
+                case MasterDataType.BLOB:
+                case MasterDataType.Attachment:
+                case MasterDataType.Photo:
+                    return "varbinary(max)";
+                default:
+                    return iMaxSize > 0 && iMaxSize <= 4000 ? "nvarchar(" + iMaxSize + ")" : "nvarchar(max)";
+            }
+        }
+
+        /// <summary>
         /// The GST setup's log (EnableGST and the GST field creations write each step's message).
         /// </summary>
         private void GSTErrorLogWriting(string strErrorMsg)

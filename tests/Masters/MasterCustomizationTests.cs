@@ -54,5 +54,13 @@ namespace Focus.Tests.Masters
             Assert.Equal(string.Empty, new MasterCustomization().GetTemplateMessage(3, new Focus.Common.DataStructs.HeaderGroup[0], 1, 72, ref strError));
             Assert.NotEqual(string.Empty, strError);
         }
+
+        [Fact]
+        public void AdministratorSignInIsRefusedWhenTheProgramsDatabaseCantBeReached()
+        {
+            string strError = string.Empty;
+            Assert.False(new MasterCustomization().AdminAuthentication("admin", "focus", true, ref strError));
+            Assert.NotEqual(string.Empty, strError);
+        }
     }
 }
