@@ -157,6 +157,8 @@ namespace Focus.Common.DataStructs
         MasterTypeImage,
         Text128,
         Number0,
-        TextSmallDate
+        TextSmallDate,
+        // A list field (a combo of fixed values), as the authorization flow's conditions name it.
+        SELECT
     }
 }
