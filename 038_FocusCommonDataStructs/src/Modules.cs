@@ -10,6 +10,10 @@ namespace Focus.Common.DataStructs
     public enum Modules
     {
         Masters = (int)MenuTypes.Masters,
-        MasterServices = Masters
+        MasterServices = Masters,
+        // Modules implemented in a company: bits of tCore_Company_Details.iModulesImplemented
+        // (the voucher wizard's tag columns).
+        MFGImplemented = 0x1,
+        PIImplemented = 0x2
     }
 }
