@@ -33,7 +33,7 @@ namespace Focus.CreditManagement.BL
                 objSecurityLog.ActionType = AuditActionType.Insert;
                 objSecurityLog.ModuleId = MenuTypes.LetterOfCredit;
                 objSecurityLog.RecordId = iVoucherId;
-                objSecurityLog.ScreenId = (int)TranScreens.LetterOfCredit;
+                objSecurityLog.ScreenId = (int)Screens.LetterOfCredit;
                 objSecurityLog.LogId = iAuditLogId;
                 objSecurityLog.Source = iAuditSource;
                 // The first audit entry is written before anything is checked, so a delete refused

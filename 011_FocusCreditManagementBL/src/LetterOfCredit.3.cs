@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.CreditManagement.DataStructs;
 using Focus.Common;
-using Focus.Common.Operations;
 using Focus.Common.DataStructs;
 using Focus.Transactions.BL;
 using Focus.Transactions.DataStructs;

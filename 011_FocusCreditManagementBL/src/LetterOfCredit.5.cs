@@ -8,7 +8,6 @@ using System.Linq;
 using System.Data;
 using System.Data.Common;
 using Focus.Common.DataStructs;
-using Focus.DatabaseFactory.DataStructs;
 using Focus.CreditManagement.DataStructs;
 namespace Focus.CreditManagement.BL
 {

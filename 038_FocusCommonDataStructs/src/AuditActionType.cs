@@ -28,6 +28,11 @@ namespace Focus.Common.DataStructs
         Update = Create,
         OtherSuccess = End,
         /// <summary>011's reminders start an entry with Add (as Create); their closing Update is the masters' one above.</summary>
-        Add = Create
+        Add = Create,
+        /// <summary>011's letters of credit: a view starts an entry (Information, ColumnDataViewInFocusApplication,
+        /// as Create) and DataView closes it (as End).</summary>
+        Information = Create,
+        ColumnDataViewInFocusApplication = Create,
+        DataView = End
     }
 }

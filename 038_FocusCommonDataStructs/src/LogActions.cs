@@ -30,6 +30,8 @@ namespace Focus.Common.DataStructs
         ImportMaster,
         // 011's reminders: no action (the entry's start or end only), a view's end; numbered on.
         None,
-        ViewEnd
+        ViewEnd,
+        // 011's letters of credit: a record or list viewed; numbered on.
+        ViewList
     }
 }

@@ -30,6 +30,10 @@ namespace Focus.Common.DataStructs
         /// <summary>The authorization screens' module; numbered on, no source gives it.</summary>
         Authorization = External + 1,
         /// <summary>011's reminder letters; numbered on, no source gives it.</summary>
-        ReminderLetters
+        ReminderLetters,
+        /// <summary>011's letters of credit; numbered on.</summary>
+        LetterOfCredit,
+        /// <summary>The credit screens' module (the letters-of-credit lists): credit management.</summary>
+        Credit = CreditManagement
     }
 }

@@ -18,6 +18,10 @@ namespace Focus.Common.DataStructs
         [DataMember]
         public bool bEdited { get; set; }
 
+        /// <summary>Whether the deleted records are asked for (with bNew and bEdited).</summary>
+        [DataMember]
+        public bool bDeleted { get; set; }
+
         [DataMember]
         public int[] iFailedIds { get; set; }
 

@@ -13,7 +13,7 @@ namespace Focus.Common.DataStructs
         public int iLocationId { get; set; }
 
         [DataMember]
-        public int iMaxId { get; set; }
+        public long iMaxId { get; set; }
 
         [DataMember]
         public long iLastSentDateTime { get; set; }

@@ -5,5 +5,8 @@ namespace Focus.TranSettings.DataStructs
     /// </summary>
     public enum LetterOfCredit
     {
+        /// <summary>The voucher types of the LC's margin and release receipts; numbered in order.</summary>
+        MarginReceiptType,
+        ReleaseReceiptType
     }
 }

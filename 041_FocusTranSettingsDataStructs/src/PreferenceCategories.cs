@@ -59,6 +59,9 @@ namespace Focus.TranSettings.DataStructs
         Dates,
         Bank_Reconcilation,
         /// <summary>The numeric settings (field 0: the number of decimals the master lists show).</summary>
-        Numerics
+        Numerics,
+        /// <summary>The letters of credit read field 0 of these as the company's number of decimals; numbered on.</summary>
+        CompanyDecimalFormat,
+        Charges
     }
 }

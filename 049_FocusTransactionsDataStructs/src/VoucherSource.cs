@@ -7,6 +7,8 @@ namespace Focus.Transactions.DataStructs
         Manual,
         Browse,
         Browse3,
-        Copy
+        Copy,
+        /// <summary>Posted by the letters of credit (011).</summary>
+        LC
     }
 }
