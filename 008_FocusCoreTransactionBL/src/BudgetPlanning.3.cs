@@ -11,7 +11,6 @@ using Focus.Common.DataStructs;
 using Focus.CoreTransaction.DataStructs;
 using Focus.Masters.BL;
 using Focus.Masters.DataStructs;
-using Focus.Printing;
 using Focus.Transactions.DataStructs;
 using Focus.TranSettings.BL;
 using Focus.TranSettings.DataStructs;

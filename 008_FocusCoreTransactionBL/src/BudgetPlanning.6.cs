@@ -7,7 +7,6 @@ using System.Data.SqlClient;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.CoreTransaction.DataStructs;
 using Focus.RD.DataStructs;
-using Focus.RD.BL;
 using Focus.Common.DataStructs;
 using System.Linq;
 using Focus.TranSettings.DataStructs;

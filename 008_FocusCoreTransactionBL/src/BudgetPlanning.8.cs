@@ -10,9 +10,7 @@ namespace Focus.CoreTransaction.BL
     using Focus.CoreTransaction.DataStructs;
     using Focus.DatabaseFactory;
     using System.Data.Common;
-    using Focus.Transactions.DataStructs.Constants;
     using System.Linq;
-    using Focus.Common.DataStructs.ErrorTypes;
     using System.Text;
 
     #endregion Namespaces.

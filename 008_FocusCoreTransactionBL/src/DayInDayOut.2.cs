@@ -11,7 +11,6 @@ using Focus.Masters.BL;
 using Focus.CoreMasters.BL;
 using Focus.Transactions.DataStructs;
 using Focus.Masters.DataStructs;
-using Focus.Printing;
 using System.ServiceModel;
 using Focus.Transactions.BL;
 

@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Data.Common;
-using Focus.Printing;
 using Focus.DatabaseFactory;
 using System.Xml.Serialization;
-using Microsoft.Practices.EnterpriseLibrary.Common;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using Focus.RD.BL;
 using Focus.RD.DataStructs;
 
 using Focus.Common;
@@ -18,15 +15,13 @@ using Focus.TranSettings.BL;
 using Focus.TranSettings.DataStructs;
 
 using Focus.CoreTransaction.DataStructs;
-using Focus.Printing.DataStructs;
 using Focus.Common.DataStructs;
 
 using Focus.Transactions.BL;
 namespace Focus.CoreTransaction.BL
 {
-    public class DayInDayOut : IDayInDayOut
+    public partial class DayInDayOut : IDayInDayOut
     {
-        private Database m_Db;
 
         /// <summary>
         /// Returns each footer field name with its total for one counter, voucher type and location

@@ -2,23 +2,18 @@ using System;
 using System.Collections.Generic;
 using Focus.CoreTransaction.DataStructs;
 using Focus.Common.BL;
-using Focus.CoreTransaction.DataStructs.VersionTwo;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data;
 using System.Data.Common;
 using Focus.Transactions.BL;
 using Focus.Common.DataStructs;
-using Focus.RD.BL;
 using Focus.RD.DataStructs;
 using Focus.DatabaseFactory;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.DataStructs;
 using Focus.Masters.DataStructs;
-using Focus.Masters.DataStructs.VersionTwo;
-using Focus.Masters.BL.VersionTwo;
 using Focus.CoreMasters.BL;
 using Focus.TranSettings.BL;
-using Focus.TranSettings.BL.VersionTwo;
 
 namespace Focus.CoreTransaction.BL
 {

@@ -7,7 +7,6 @@ using System.Data.Common;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.Common.DataStructs;
 using Focus.RD.DataStructs;
-using Focus.RD.BL;
 using Focus.TranSettings.DataStructs;
 using Focus.CoreTransaction.DataStructs;
 

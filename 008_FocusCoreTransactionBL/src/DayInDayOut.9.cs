@@ -7,7 +7,6 @@ using System.ServiceModel;
 
 using Focus.Common.BL;
 using Focus.Common.DataStructs;
-using Focus.RD.BL;
 using Focus.Transactions.BL;
 using Focus.Masters.BL;
 using Focus.Masters.DataStructs;

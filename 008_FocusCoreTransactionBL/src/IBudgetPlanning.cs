@@ -24,7 +24,7 @@ namespace Focus.CoreTransaction.BL
         /// iErrorNo is ref so a false result can carry an error code back to the caller.
         /// </summary>
         [OperationContract]
-        bool SaveBudgetPlan(BudgetPlan objBudgetPlan, ref int iErrorNo, int iAccountingDate, short iCalId, int iCompanyId);
+        bool SaveBudgetPlan(BudgetPlan objBudgetPlan, ref int iErrorNo, int iAccountingDate, short iCalId, ref string StrErrorMessage, int iCompanyId);
 
         [OperationContract]
         bool DeleteBudgetPlan(int iBudgetPlanId, int iCompanyId);

@@ -212,7 +212,7 @@ namespace Focus.CreditManagement.BL
                 string strGetMaxId = string.Format(@"select max(iLetterOfCreditId) MaxId from mCore_LetterOfCredit With (ReadUncommitted)");
                 object objMaxVoucherId = objDB.ExecuteScalar(CommandType.Text, strGetMaxId.ToString());
                 iCurrentMaxVoucherId = objMaxVoucherId != null && objMaxVoucherId != DBNull.Value ? Convert.ToInt64(objMaxVoucherId) : 0;
-                objSync.arrSyncStatusDetails = new SyncStatusDetails[1] {new SyncStatusDetails{iMaxId=iCurrentMaxVoucherId,
+                objSync.arrSyncStatusDetails = new SyncStatusDetails[1] {new SyncStatusDetails{iMaxId=(int)iCurrentMaxVoucherId,
                                                                                    bStatus=false
                                                                                   }};
             }

@@ -13,7 +13,7 @@ namespace Focus.Common.DataStructs
         public int iLocationId { get; set; }
 
         [DataMember]
-        public long iMaxId { get; set; }
+        public int iMaxId { get; set; }
 
         [DataMember]
         public long iLastSentDateTime { get; set; }

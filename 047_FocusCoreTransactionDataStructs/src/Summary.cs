@@ -1,0 +1,6 @@
+namespace Focus.CoreTransaction.DataStructs
+{
+    public class Summary
+    {
+    }
+}
