@@ -42,7 +42,7 @@ namespace Focus.CoreTransaction.BL
                 {
                     string strSql = string.Format("select iValue from cCore_PreferenceVal_{0} where iCategory ={1} and iFieldId ={2};",
                       FConvert.GetYearId(iCompanyId), Convert.ToInt32(PreferenceCategories.AccountConfiguration),
-                     Convert.ToInt32(Budgets.BudgetOption));
+                     Convert.ToInt32(Focus.TranSettings.DataStructs.Budgets.BudgetOption));
                     // iBudgetTagVal is the master type id set as the budget option in preferences.
                     // A NULL or missing result converts to 0, which means no tag master is
                     // configured.

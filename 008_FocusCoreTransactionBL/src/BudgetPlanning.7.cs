@@ -108,7 +108,7 @@ namespace Focus.CoreTransaction.BL
                 objDB = DatabaseWrapper.GetDatabase(iCompanyId, -1, false); //Database
                 string sqlString = string.Format("select iValue from cCore_PreferenceVal_{0} where iCategory ={1} and iFieldId ={2};", FConvert.GetYearId(iCompanyId),
                                                                   Convert.ToInt32(PreferenceCategories.Finance),
-                                                                  Convert.ToInt32(Budgets.BudgetFrequency));
+                                                                  Convert.ToInt32(Focus.TranSettings.DataStructs.Budgets.BudgetFrequency));
                 DbCommand objCmd = objDB.GetSqlStringCommand(sqlString);
                 int iResource = Convert.ToInt32(objDB.ExecuteScalar(objCmd));
                 // Preference value 1 selects the latest monthly row on or before iDate. Value 2
@@ -181,7 +181,7 @@ namespace Focus.CoreTransaction.BL
                     // This counts whole months from the start of the previous accounting year to
                     // today minus one year. LESTDate then points the same number of months into
                     // that year, giving the cut-off date for the latest monthly budget row.
-                    int _MonthsPassed = SqlMethods.DateDiffMonth(new Date().GetToday(m_objCalType).Add(-1, DateAdd.YEAR), new Date(yearStartsAt, m_objCalType));
+                    int _MonthsPassed = SqlMethods.DateDiffMonth((DateTime)new Date().GetToday(m_objCalType).Add(-1, DateAdd.YEAR), (DateTime)new Date(yearStartsAt, m_objCalType));
                     Date LESTDate = new Date(yearStartsAt, m_objCalType).Add(_MonthsPassed, DateAdd.MONTH);
 
                     string SQL = string.Format(@"Select Top 1 mValue from tCore_BudgetRevision inner join 
@@ -254,7 +254,7 @@ namespace Focus.CoreTransaction.BL
                             StartDate = new Date(iAccountingDate, m_objCalType);
                     }
 
-                    DateTime LstStartDate = dtAcctDate.Add(1, DateAdd.YEAR);
+                    DateTime LstStartDate = (DateTime)dtAcctDate.Add(1, DateAdd.YEAR);
                     string strAct_Date = string.Empty;
                     iSelectedYear = iYear == 0 ? Convert.ToInt16(FConvert.GetYearId(iCompanyId) - 1) : FConvert.GetYearId(iCompanyId);
                     switch (iMethodType)
@@ -334,7 +334,7 @@ namespace Focus.CoreTransaction.BL
                             }
 
                             StartDate = dtAcctDate;
-                            if (dtAcctDate != LstStartDate)
+                            if ((DateTime)dtAcctDate != LstStartDate)
                             {
                                 while (dtAcctDate < LstStartDate)
                                     dtAcctDate.Add(1, DateAdd.DAY);
@@ -370,7 +370,7 @@ namespace Focus.CoreTransaction.BL
                             }
 
                             StartDate = dtAcctDate;
-                            if (dtAcctDate != LstStartDate)
+                            if ((DateTime)dtAcctDate != LstStartDate)
                             {
                                 while (dtAcctDate < LstStartDate)
                                     dtAcctDate.Add(1, DateAdd.DAY);

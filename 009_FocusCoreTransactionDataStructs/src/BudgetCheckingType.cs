@@ -9,6 +9,14 @@ namespace Focus.CoreTransaction.DataStructs
         PreCommitted,
         Committed,
         Spent,
-        Return
+        Return,
+        // 008's budget planning names them so
+        PreCommittedBudget = PreCommitted,
+        CommittedBudget = Committed,
+        SpentBudget = Spent,
+        ReturnBudget = Return,
+        // checking on the committed budget, and on committed and spent together; numbered on
+        OnCommitted,
+        OncommitedSpent
     }
 }

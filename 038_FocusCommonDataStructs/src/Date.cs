@@ -128,6 +128,14 @@ namespace Focus.Common.DataStructs
             return (int)(dtTo.IntToDate(dtTo.m_iValue) - dtFrom.IntToDate(dtFrom.m_iValue)).TotalDays;
         }
 
+        /// <summary>
+        /// The number of the month's last day (28 to 31).
+        /// </summary>
+        public int LastDayOfMonth()
+        {
+            return DateTime.DaysInMonth(Year, Month);
+        }
+
         public static bool operator <(Date dtLeft, Date dtRight)
         {
             return dtLeft.m_iValue < dtRight.m_iValue;

@@ -10,6 +10,9 @@ namespace Focus.Common.DataStructs
         Year,
         Days = Day,
         Months = Month,
-        Years = Year
+        Years = Year,
+        DAY = Day,
+        MONTH = Month,
+        YEAR = Year
     }
 }

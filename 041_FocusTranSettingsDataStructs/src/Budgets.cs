@@ -5,5 +5,14 @@ namespace Focus.TranSettings.DataStructs
     /// </summary>
     public enum Budgets
     {
+        /// <summary>008's budget planning: the document book, the option, the type, the strict transaction flow,
+        /// the exception flag and the frequency of budgets; numbered in order.</summary>
+        DOCBOOK,
+        BudgetOption,
+        BudgetsType,
+        StrictTransFlow,
+        ExceptionFlag,
+        BudgetFlag,
+        BudgetFrequency
     }
 }

@@ -62,6 +62,13 @@ namespace Focus.TranSettings.DataStructs
         Numerics,
         /// <summary>The letters of credit read field 0 of these as the company's number of decimals; numbered on.</summary>
         CompanyDecimalFormat,
-        Charges
+        Charges,
+        /// <summary>The tag preferences as the SQL of 006 reads them: category 0, field 0 the accounting tag, 1 the inventory tag.</summary>
+        TAGS = 0,
+        /// <summary>008's budget planning and day-end read these; no source gives their ids: numbered on from Charges.</summary>
+        BUDGETS = Charges + 1,
+        AccountConfiguration,
+        TransactionSettings,
+        Finance
     }
 }

@@ -14,6 +14,10 @@ namespace Focus.TranSettings.DataStructs
         InvTagForGS,
         FATag,
         SalesRateTag,
-        PurchaseRateTag
+        PurchaseRateTag,
+        /// <summary>Fields of PreferenceCategories.TAGS (category 0): 0 the accounting tag, 1 the inventory tag, as 006's SQL reads them.</summary>
+        ACCOUNTING = 0,
+        INVENTORY = 1,
+        IVTag = INVENTORY
     }
 }

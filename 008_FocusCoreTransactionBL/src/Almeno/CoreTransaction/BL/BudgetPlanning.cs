@@ -1,18 +1,17 @@
 using System;
 using System.Data;
 using System.Data.Common;
-using Almeno.Printing;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using Almeno.DatabaseFactory;
-using Almeno.Common.DataStructs;
-using Almeno.Masters.DataStructs;
-using Almeno.CoreMasters.DataStructs;
-using Almeno.CoreTransaction.DataStructs;
-using Almeno.Transactions.DataStructs;
+using Focus.DatabaseFactory;
+using Focus.Common.DataStructs;
+using Focus.Masters.DataStructs;
+using Focus.CoreMasters.DataStructs;
+using Focus.CoreTransaction.DataStructs;
+using Focus.Transactions.DataStructs;
 
 
 
-namespace Almeno.CoreTransaction.BL
+namespace Focus.CoreTransaction.BL
 {
     public partial class BudgetPlanning : IBudgetPlanning
     {

@@ -1,6 +1,0 @@
-namespace Focus.CoreTransaction.DataStructs
-{
-    public class EOD
-    {
-    }
-}
