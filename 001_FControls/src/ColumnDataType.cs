@@ -30,6 +30,9 @@ namespace FControls
 		Number = Numeric,
 		TextBox = String,
 		Currency = Decimal,
-		Amount = Decimal
+		Amount = Decimal,
+		NUMERIC = Numeric,
+		_String = String,
+		_Integer = Integer
 	}
 }

@@ -39,6 +39,8 @@ namespace FControls
 		FOptionControlOpenMasterWindow = OptionControl,
 		Label = TextBox,
 		WPFControl = Object,
-		TextBlock = TextBox
+		TextBlock = TextBox,
+		Textbox = TextBox,
+		AutoFillTextBox = OptionControl
 	}
 }

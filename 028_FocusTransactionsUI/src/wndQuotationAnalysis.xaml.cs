@@ -21,7 +21,7 @@ namespace Focus.Transactions.UI
             CreateGridColumns();
             // Voucher types are looked up for the current company and language, so the list
             // follows the signed-in context.
-            ocVoucherType.TableView = Focus.Common.DataStructs.FConvert.GetVoucherTable(TranSettings.DataStructs.CurrentData.get().CompanyId, TranSettings.DataStructs.CurrentData.get().LanguageId);
+            ocVoucherType.TableView = global::Focus.Common.DataStructs.FConvert.GetVoucherTable(TranSettings.DataStructs.CurrentData.get().CompanyId, TranSettings.DataStructs.CurrentData.get().LanguageId);
             if (bQType)
             {
                 // Both branches build the same filter: iVoucherType is masked with the first

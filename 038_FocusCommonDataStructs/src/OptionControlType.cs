@@ -64,6 +64,8 @@ namespace Focus.Common.DataStructs
         ComboItem,
         Windows,
         Select,
-        ByMasterType
+        ByMasterType,
+        // a master look-up that lets the user add a new master
+        Addable
     }
 }

@@ -95,6 +95,9 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Document Set", () => new Focus.Transactions.UI.wndDocumentSet()),
             new KeyValuePair<string, Func<FrameworkElement>>("Balance by Tag", () => new Focus.Transactions.UI.wndBalanceByTag()),
             new KeyValuePair<string, Func<FrameworkElement>>("Carton RFID Labels", () => new Focus.Transactions.UI.wndCartonRFIDGenerator()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Quotation Analysis", () => new Focus.Transactions.UI.wndQuotationAnalysis()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Department Appropriation (accounts)", () => new Focus.Transactions.UI.wndDepartmentAppropriation()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Department-wise Budget Appropriation", () => new Focus.Transactions.UI.wndDepartmentWiseBudgetAppropriation()),
             // 010_FocusCoreTransactionUI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),
             new KeyValuePair<string, Func<FrameworkElement>>("Day In", () => new Focus.CoreTransaction.UI.wndDayIn()),
