@@ -1475,5 +1475,61 @@ namespace Focus.Masters.BL
         }
 
         #endregion
+
+        #region Masters from another company
+
+        /// <summary>
+        /// Copies the records of every master type of this company from the older company's
+        /// database (on the same server) into its tables: for each table of a master (its main,
+        /// Language and TreeDetails tables and the tables of its tabs) that both databases hold,
+        /// the columns both have, for the masters this company does not have yet; all in one
+        /// transaction. False with the message when it fails.
+        /// </summary>
+        public bool ImportMastersData(ref string strErrorMsg, int iCompanyId, string strOldDatabase)
+        {
+            try
+            {
+                EnsureGenerationDb(iCompanyId);
+                string strOldDb = QuoteTableName(strOldDatabase);
+                List<string> lstTables = new List<string>();
+                foreach (DataRow dr in ParameterizedSql.Table(m_db, null, "select iMasterTypeId, sModule, sMasterName from cCore_MasterDef With (ReadUncommitted) order by iMasterTypeId").Rows)
+                {
+                    string strMain = string.Format("m{0}_{1}", dr["sModule"], dr["sMasterName"]);
+                    lstTables.AddRange(new[] { strMain, strMain + "Language", strMain + "TreeDetails" });
+                    lstTables.AddRange(ParameterizedSql.Table(m_db, null, @"select T.sTableName from cCore_MasterTables T With (ReadUncommitted)
+                            join cCore_MasterTabs Tab With (ReadUncommitted) on Tab.iTabId = T.iTabId where Tab.iMasterId = @p0", Convert.ToInt32(dr["iMasterTypeId"]))
+                        .Rows.Cast<DataRow>().Select(r => Convert.ToString(r["sTableName"])));
+                }
+                strErrorMsg = ParameterizedSql.InTransaction(m_db, objTran =>
+                {
+                    foreach (string strTable in lstTables.Distinct(StringComparer.OrdinalIgnoreCase))
+                    {
+                        string strOldTable = strOldDb + ".dbo." + QuoteTableName(strTable);
+                        List<string> lstColumns = ParameterizedSql.Table(m_db, objTran, string.Format(@"select N.name from sys.columns N
+                                join {0}.sys.columns O on O.name = N.name and O.object_id = object_id(@p1)
+                                where N.object_id = object_id(@p0) and N.is_computed = 0", strOldDb), strTable, strOldTable)
+                            .Rows.Cast<DataRow>().Select(r => Convert.ToString(r["name"])).ToList();
+                        if (!lstColumns.Contains("iMasterId"))
+                        {
+                            continue;
+                        }
+                        string strColumns = string.Join(",", lstColumns.Select(c => QuoteColumnName(c)).ToArray());
+                        bool bIdentity = Convert.ToInt32(ParameterizedSql.Scalar(m_db, objTran, "select count(*) from sys.identity_columns where object_id = object_id(@p0)", strTable)) > 0;
+                        ParameterizedSql.Execute(m_db, objTran, string.Format(@"{3}insert into {0} ({2}) select {2} from {1} O where not exists (select 1 from {0} N where N.iMasterId = O.iMasterId){4}",
+                            QuoteTableName(strTable), strOldTable, strColumns,
+                            bIdentity ? "set identity_insert " + QuoteTableName(strTable) + " on; " : "",
+                            bIdentity ? "; set identity_insert " + QuoteTableName(strTable) + " off" : ""));
+                    }
+                });
+            }
+            catch (Exception ex)
+            {
+                LogGenerationError("ImportMastersData", ex);
+                strErrorMsg = ex.Message;
+            }
+            return strErrorMsg.Length == 0;
+        }
+
+        #endregion
     }
 }
