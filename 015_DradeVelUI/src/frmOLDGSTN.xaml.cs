@@ -86,7 +86,7 @@ namespace DradeVel.UI
             {
                 // The state code box takes the first mandatory value of the selected row before
                 // the id is checked.
-                this.ftxtoldStateCode.Text = foldState.MandatoryVals[0].ToString();
+                this.ftxtoldStateCode.Text = ((string[])foldState.MandatoryValues)[0].ToString();
 
                 // Only state id 25 is accepted; any other choice is reset to 0, which fires this
                 // handler again and clears the code box.

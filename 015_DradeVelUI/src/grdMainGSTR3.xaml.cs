@@ -103,7 +103,7 @@ namespace DradeVel.UI
             catch (Exception ex)
             {
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Hand);
-                Common.DataStructs.FConvert.LogFile("Focus8GST.log", DateTime.Now.ToString() + " grdMainGSTR3 : " + ex.Message.ToString());
+                FConvert.LogFile("Focus8GST.log", DateTime.Now.ToString() + " grdMainGSTR3 : " + ex.Message.ToString());
             }
         }
 
@@ -152,7 +152,7 @@ namespace DradeVel.UI
             catch (Exception ex)
             {
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Hand);
-                Common.DataStructs.FConvert.LogFile("Focus8GST.log", DateTime.Now.ToString() + " RBTabGSTR3_OnClick() : " + ex.Message.ToString());
+                FConvert.LogFile("Focus8GST.log", DateTime.Now.ToString() + " RBTabGSTR3_OnClick() : " + ex.Message.ToString());
             }
         }
 
@@ -184,7 +184,7 @@ namespace DradeVel.UI
             catch (Exception ex)
             {
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Hand);
-                Common.DataStructs.FConvert.LogFile("Focus8GST.log", DateTime.Now.ToString() + " InitializeRibbon : " + ex.Message.ToString());
+                FConvert.LogFile("Focus8GST.log", DateTime.Now.ToString() + " InitializeRibbon : " + ex.Message.ToString());
             }
         }
 
@@ -281,7 +281,7 @@ namespace DradeVel.UI
             catch (Exception ex)
             {
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Hand);
-                Common.DataStructs.FConvert.LogFile("Focus8GST.log", DateTime.Now.ToString() + " BindcmbMonth : " + ex.Message.ToString());
+                FConvert.LogFile("Focus8GST.log", DateTime.Now.ToString() + " BindcmbMonth : " + ex.Message.ToString());
             }
         }
 
@@ -534,7 +534,7 @@ namespace DradeVel.UI
             catch (Exception ex)
             {
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Hand);
-                Common.DataStructs.FConvert.LogFile("Focus8GST.log", DateTime.Now.ToString() + " CreateColumnsForFgrid1 : " + ex.Message.ToString());
+                FConvert.LogFile("Focus8GST.log", DateTime.Now.ToString() + " CreateColumnsForFgrid1 : " + ex.Message.ToString());
             }
         }
 
@@ -728,7 +728,7 @@ namespace DradeVel.UI
             catch (Exception ex)
             {
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Hand);
-                Common.DataStructs.FConvert.LogFile("Focus8GST.log", DateTime.Now.ToString() + " CreateColumnsForFgrid1 : " + ex.Message.ToString());
+                FConvert.LogFile("Focus8GST.log", DateTime.Now.ToString() + " CreateColumnsForFgrid1 : " + ex.Message.ToString());
             }
         }
         /// <summary>
@@ -888,7 +888,7 @@ namespace DradeVel.UI
             catch (Exception ex)
             {
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Hand);
-                Common.DataStructs.FConvert.LogFile("Focus8GST.log", DateTime.Now.ToString() + " CreateColumnsForFgrid1 : " + ex.Message.ToString());
+                FConvert.LogFile("Focus8GST.log", DateTime.Now.ToString() + " CreateColumnsForFgrid1 : " + ex.Message.ToString());
             }
         }
         /// <summary>
@@ -1016,7 +1016,7 @@ namespace DradeVel.UI
             catch (Exception ex)
             {
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Hand);
-                Common.DataStructs.FConvert.LogFile("Focus8GST.log", DateTime.Now.ToString() + " CreateColumnsForFgrid4 : " + ex.Message.ToString());
+                FConvert.LogFile("Focus8GST.log", DateTime.Now.ToString() + " CreateColumnsForFgrid4 : " + ex.Message.ToString());
             }
         }
 
@@ -1135,7 +1135,7 @@ namespace DradeVel.UI
             catch (Exception ex)
             {
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Hand);
-                Common.DataStructs.FConvert.LogFile("Focus8GST.log", DateTime.Now.ToString() + " ExportToExcel : " + ex.Message.ToString());
+                FConvert.LogFile("Focus8GST.log", DateTime.Now.ToString() + " ExportToExcel : " + ex.Message.ToString());
             }
         }
 

@@ -211,7 +211,7 @@ namespace DradeVel.UI
             catch (Exception EX)
             {
                 FMessageBox.Show(EX.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndGSTR1Summary] wndGSTR1Summary : " + EX.Message.ToString());
+                global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndGSTR1Summary] wndGSTR1Summary : " + EX.Message.ToString());
             }
         }
 
@@ -497,7 +497,7 @@ namespace DradeVel.UI
             catch (Exception EX)
             {
                 FMessageBox.Show(EX.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndGSTR1Summary] btnSubmit_Click() : " + EX.Message.ToString());
+                global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndGSTR1Summary] btnSubmit_Click() : " + EX.Message.ToString());
             }
 
         }
@@ -605,7 +605,7 @@ namespace DradeVel.UI
             catch (Exception EX)
             {
                 FMessageBox.Show(EX.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndGSTR1Summary] FGVCreation1to5 : " + EX.Message.ToString());
+                global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndGSTR1Summary] FGVCreation1to5 : " + EX.Message.ToString());
             }
         }
 
@@ -675,7 +675,7 @@ namespace DradeVel.UI
             catch (Exception EX)
             {
                 FMessageBox.Show(EX.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndGSTR1Summary] BindSummaryData() : " + EX.Message.ToString());
+                global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndGSTR1Summary] BindSummaryData() : " + EX.Message.ToString());
             }
         }
 
@@ -726,7 +726,7 @@ namespace DradeVel.UI
             catch (Exception EX)
             {
                 FMessageBox.Show(EX.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndGSTR1Summary] BindSummaryData() : " + EX.Message.ToString());
+                global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndGSTR1Summary] BindSummaryData() : " + EX.Message.ToString());
             }
         }
     }

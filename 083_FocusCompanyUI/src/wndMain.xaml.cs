@@ -39,6 +39,8 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Import e-Invoice File", () => new DradeVel.UI.wndeInvoiceImportFile()),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Reconciliation Settings", () => new DradeVel.UI.wndReconciliationSettings(0)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: e-Invoice Dashboard", () => new DradeVel.UI.wndeInvoiceDashboard(string.Empty)),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-3", () => new DradeVel.UI.grdMainGSTR3(new int[0], string.Empty)),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: Customize GSTR-1 Report", () => new DradeVel.UI.wndCustomizeReport()),
             // 003_FocusCommonUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
             new KeyValuePair<string, Func<FrameworkElement>>("Rearrange Formula", () => new Focus.Common.UI.wndRearrangeFormula()),

@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using Focus.Common.DataStructs;
 
 namespace DradeVel.BL
@@ -39,6 +40,26 @@ namespace DradeVel.BL
             {
                 strError = ex.Message;
                 FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGSTR2] GetG2SelfInvoicesQry : " + ex.Message);
+                return string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// The e-mail address of the customer/vendor account of the name and GSTIN (sEMail of the
+        /// account master); empty when there is none, with a failure's reason in strError.
+        /// </summary>
+        public string GetCustomerEmailId(int iCompId, string sAccountName, string sGSTIN, ref string strError)
+        {
+            try
+            {
+                DataSet ds = new BL_Registry().GetData("SELECT TOP 1 ISNULL(sEMail, '') FROM vmCore_Account WHERE sName = @sName AND ISNULL(GSTIN, '') = @GSTIN",
+                    ref strError, iCompId, "@sName", sAccountName ?? string.Empty, "@GSTIN", sGSTIN ?? string.Empty);
+                return ds == null || ds.Tables[0].Rows.Count == 0 ? string.Empty : Convert.ToString(ds.Tables[0].Rows[0][0]);
+            }
+            catch (Exception ex)
+            {
+                strError = ex.Message;
+                FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGSTR2] GetCustomerEmailId : " + ex.Message);
                 return string.Empty;
             }
         }

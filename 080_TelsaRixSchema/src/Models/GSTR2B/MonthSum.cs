@@ -1,0 +1,10 @@
+namespace TelsaRix.Schema.Models.GSTR2B
+{
+    /// <summary>
+    /// The GSTR-2B summary of one month of a quarter.
+    /// </summary>
+    public class MonthSum
+    {
+        public Itcsumm itcsumm { get; set; }
+    }
+}

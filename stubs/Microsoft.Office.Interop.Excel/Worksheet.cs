@@ -1,0 +1,60 @@
+// Stand-in for Excel's COM automation: a worksheet (its cells, ranges of cells, used range).
+using System.Collections.Generic;
+
+namespace Microsoft.Office.Interop.Excel
+{
+    public class Worksheet
+    {
+        private readonly Dictionary<long, Range> m_dicCells = new Dictionary<long, Range>();
+
+        public Worksheet()
+        {
+            Cells = new CellIndexer(this);
+            Range = new RangeIndexer();
+            UsedRange = new Range();
+        }
+
+        public CellIndexer Cells { get; private set; }
+        public RangeIndexer Range { get; private set; }
+        public Range UsedRange { get; private set; }
+
+        /// <summary>The cell at row and column (both from 1); assigning a cell sets its value.</summary>
+        public class CellIndexer
+        {
+            private readonly Worksheet m_objSheet;
+
+            internal CellIndexer(Worksheet objSheet)
+            {
+                m_objSheet = objSheet;
+            }
+
+            public dynamic this[int iRow, int iColumn]
+            {
+                get
+                {
+                    long lKey = ((long)iRow << 32) | (uint)iColumn;
+                    Range objCell;
+                    if (!m_objSheet.m_dicCells.TryGetValue(lKey, out objCell))
+                    {
+                        objCell = new Range();
+                        m_objSheet.m_dicCells[lKey] = objCell;
+                    }
+                    return objCell;
+                }
+                set
+                {
+                    ((Range)this[iRow, iColumn]).Value2 = value;
+                }
+            }
+        }
+
+        /// <summary>The range between two cells.</summary>
+        public class RangeIndexer
+        {
+            public Range this[object Cell1, object Cell2]
+            {
+                get { return new Range(); }
+            }
+        }
+    }
+}
