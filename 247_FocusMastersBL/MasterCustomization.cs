@@ -1,10 +1,7 @@
 using System;
 using System.Data;
 using System.Data.Common;
-using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Xml.Serialization;
 using Focus.Common.DataStructs;
 using Focus.DatabaseFactory;
 using Focus.Masters.DataStructs;
@@ -15,8 +12,8 @@ namespace Focus.Masters.BL
     /// <summary>
     /// Members of the master customisation that the settings (030: preferences, voucher wizard)
     /// call and no piece holds: creating a master type, deleting a rule, relinking the masters'
-    /// tag fields after a tag preference changed, the item master's QC fields, the sub-ledger
-    /// master and the credit-limit tab of the account master.
+    /// tag fields after a tag preference changed, the item master's QC fields and the account
+    /// master's credit-limit tab (the sub-ledger master's import is in MasterCustomization.2.cs).
     /// </summary>
     public partial class MasterCustomization
     {
@@ -215,35 +212,6 @@ namespace Focus.Masters.BL
                 return false;
             }
             return true;
-        }
-
-        /// <summary>
-        /// Imports the sub-ledger master (its definition in XMLFiles/SubLedger.xml beside the
-        /// assembly) as the master import does.
-        /// </summary>
-        public bool ImportSubLedgerMaster(int iCompanyId, ref string strErrorMsg, bool bIsFromReindex)
-        {
-            try
-            {
-                if (m_db == null)
-                {
-                    m_db = DatabaseWrapper.GetDatabase(iCompanyId);
-                }
-                string strPath = new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath;
-                strPath = Path.Combine(Path.GetDirectoryName(strPath), "XMLFiles", "SubLedger.xml");
-                MasterImportExportData objData;
-                using (StreamReader objReader = new StreamReader(strPath))
-                {
-                    objData = (MasterImportExportData)new XmlSerializer(typeof(MasterImportExportData)).Deserialize(objReader);
-                }
-                ImportComplateMasters(objData, 1, 0, 0, iCompanyId, 0, ref strErrorMsg, bIsFromReindex);
-                return strErrorMsg.Length == 0;
-            }
-            catch (Exception ex)
-            {
-                strErrorMsg = ex.Message;
-                return false;
-            }
         }
 
         /// <summary>
