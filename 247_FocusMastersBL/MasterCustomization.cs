@@ -12,8 +12,8 @@ namespace Focus.Masters.BL
     /// <summary>
     /// Members of the master customisation that the settings (030: preferences, voucher wizard)
     /// call and no piece holds: creating a master type, deleting a rule, relinking the masters'
-    /// tag fields after a tag preference changed, the item master's QC fields and the account
-    /// master's credit-limit tab (the sub-ledger master's import is in MasterCustomization.2.cs).
+    /// tag fields after a tag preference changed, the item master's QC fields, the sub-ledger
+    /// master and the credit-limit tab of the account master.
     /// </summary>
     public partial class MasterCustomization
     {
@@ -212,6 +212,34 @@ namespace Focus.Masters.BL
                 return false;
             }
             return true;
+        }
+
+        /// <summary>
+        /// Creates the sub-ledger master (mCore_SubLedger, whose credit limits 011's credit
+        /// management reads when the sub-ledger is on) through SaveMaster, in the menu group of the
+        /// account master, after it. An existing one is left as it is. The flag is passed as false
+        /// by its caller and read by nothing.
+        /// </summary>
+        public bool ImportSubLedgerMaster(int iCompanyId, ref string strErrorMsg, bool bIsFromReindex)
+        {
+            try
+            {
+                if (m_db == null)
+                {
+                    m_db = DatabaseWrapper.GetDatabase(iCompanyId);
+                }
+                DataTable dtMenu = ParameterizedSql.Table(m_db, null, "select top 1 iMenuGroupId, iMenuIndex from mCore_Menu where iType = 0 and iTypeId = @p0", (int)MasterType.Account);
+                int iMenuUnder = dtMenu.Rows.Count > 0 ? Convert.ToInt32(dtMenu.Rows[0]["iMenuGroupId"]) : 0;
+                int iMenuIndex = dtMenu.Rows.Count > 0 ? Convert.ToInt32(dtMenu.Rows[0]["iMenuIndex"]) + 1 : 0;
+                bool bIsExist = false;
+                SaveMaster(new MasterDef { MasterName = "SubLedger", Module = "Core", Caption = "Sub Ledger", Alias = "Sub Ledger", IsDefault = true }, iMenuUnder, iMenuIndex, ref bIsExist, iCompanyId, ref strErrorMsg);
+                return strErrorMsg.Length == 0;
+            }
+            catch (Exception ex)
+            {
+                strErrorMsg = ex.Message;
+                return false;
+            }
         }
 
         /// <summary>
