@@ -6,5 +6,9 @@ namespace DradeVel.DataStructs
     public class EWBResponse
     {
         public string cancelDate { get; set; }
+        public string EwbNo { get; set; }
+        public string EwbDt { get; set; }
+        public string EwbValidTill { get; set; }
+        public string Distance { get; set; }
     }
 }

@@ -5,5 +5,8 @@ namespace Focus.GSTN.API.Models.EWayBill
     /// </summary>
     public class GetEWayBillDetails
     {
+        // the e-way bill's number and its status on the portal ("ACT" active)
+        public string ewbNo { get; set; }
+        public string status { get; set; }
     }
 }

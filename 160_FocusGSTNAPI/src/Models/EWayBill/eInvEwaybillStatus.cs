@@ -5,5 +5,7 @@ namespace Focus.GSTN.API.Models.EWayBill
     /// </summary>
     public class eInvEwaybillStatus
     {
+        // the e-way bill's status on the portal ("ACT" active)
+        public string Status { get; set; }
     }
 }

@@ -6,5 +6,11 @@ namespace Focus.GSTN.API.Models.EWayBill
     public class eInvGetGSTINDetails
     {
         public string DtDReg { get; set; }
+
+        // the GSTIN's status ("ACT" active, "SUS" suspended, "CNL", "INA", "PRO"), taxpayer type
+        // ("REG", "SEZ", "SED", …) and block status ("B" blocked, "U" unblocked)
+        public string Status { get; set; }
+        public string TxpType { get; set; }
+        public string BlkStatus { get; set; }
     }
 }

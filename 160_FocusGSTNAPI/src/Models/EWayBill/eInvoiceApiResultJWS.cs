@@ -5,5 +5,7 @@ namespace Focus.GSTN.API.Models.EWayBill
     /// </summary>
     public class eInvoiceApiResultJWS
     {
+        // the e-invoice's status on the portal ("ACT" active)
+        public string Status { get; set; }
     }
 }
