@@ -588,7 +588,7 @@ namespace Focus.Masters.BL
                     if (strID.Length > 0)
                     {
                         m_Trans.Rollback();
-                        objRetMsg.ErrorMessege = strError;
+                        objRetMsg.ErrorMessege = strID;
                         objRetMsg.Save = false;
                         return objRetMsg;
                     }
