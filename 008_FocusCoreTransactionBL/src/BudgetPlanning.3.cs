@@ -11,7 +11,6 @@ using Focus.Common.DataStructs;
 using Focus.CoreTransaction.DataStructs;
 using Focus.Masters.BL;
 using Focus.Masters.DataStructs;
-using Focus.Printing;
 using Focus.Transactions.DataStructs;
 using Focus.TranSettings.BL;
 using Focus.TranSettings.DataStructs;
@@ -43,7 +42,7 @@ namespace Focus.CoreTransaction.BL
                 {
                     string strSql = string.Format("select iValue from cCore_PreferenceVal_{0} where iCategory ={1} and iFieldId ={2};",
                       FConvert.GetYearId(iCompanyId), Convert.ToInt32(PreferenceCategories.AccountConfiguration),
-                     Convert.ToInt32(Budgets.BudgetOption));
+                     Convert.ToInt32(Focus.TranSettings.DataStructs.Budgets.BudgetOption));
                     // iBudgetTagVal is the master type id set as the budget option in preferences.
                     // A NULL or missing result converts to 0, which means no tag master is
                     // configured.
