@@ -1,10 +1,7 @@
 using System;
 using System.Data;
 using System.Data.Common;
-using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Xml.Serialization;
 using Focus.Common.DataStructs;
 using Focus.DatabaseFactory;
 using Focus.Masters.DataStructs;
@@ -218,8 +215,10 @@ namespace Focus.Masters.BL
         }
 
         /// <summary>
-        /// Imports the sub-ledger master (its definition in XMLFiles/SubLedger.xml beside the
-        /// assembly) as the master import does.
+        /// Creates the sub-ledger master (mCore_SubLedger, whose credit limits 011's credit
+        /// management reads when the sub-ledger is on) through SaveMaster, in the menu group of the
+        /// account master, after it. An existing one is left as it is. The flag is passed as false
+        /// by its caller and read by nothing.
         /// </summary>
         public bool ImportSubLedgerMaster(int iCompanyId, ref string strErrorMsg, bool bIsFromReindex)
         {
@@ -229,14 +228,11 @@ namespace Focus.Masters.BL
                 {
                     m_db = DatabaseWrapper.GetDatabase(iCompanyId);
                 }
-                string strPath = new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath;
-                strPath = Path.Combine(Path.GetDirectoryName(strPath), "XMLFiles", "SubLedger.xml");
-                MasterImportExportData objData;
-                using (StreamReader objReader = new StreamReader(strPath))
-                {
-                    objData = (MasterImportExportData)new XmlSerializer(typeof(MasterImportExportData)).Deserialize(objReader);
-                }
-                ImportComplateMasters(objData, 1, 0, 0, iCompanyId, 0, ref strErrorMsg, bIsFromReindex);
+                DataTable dtMenu = ParameterizedSql.Table(m_db, null, "select top 1 iMenuGroupId, iMenuIndex from mCore_Menu where iType = 0 and iTypeId = @p0", (int)MasterType.Account);
+                int iMenuUnder = dtMenu.Rows.Count > 0 ? Convert.ToInt32(dtMenu.Rows[0]["iMenuGroupId"]) : 0;
+                int iMenuIndex = dtMenu.Rows.Count > 0 ? Convert.ToInt32(dtMenu.Rows[0]["iMenuIndex"]) + 1 : 0;
+                bool bIsExist = false;
+                SaveMaster(new MasterDef { MasterName = "SubLedger", Module = "Core", Caption = "Sub Ledger", Alias = "Sub Ledger", IsDefault = true }, iMenuUnder, iMenuIndex, ref bIsExist, iCompanyId, ref strErrorMsg);
                 return strErrorMsg.Length == 0;
             }
             catch (Exception ex)
