@@ -55,7 +55,8 @@ namespace FControls
             Information,
             About,
             Capsule,
-            None = NoImage
+            None = NoImage,
+            Failed = Error
         };
 
         public FStatusControl()

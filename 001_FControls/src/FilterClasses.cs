@@ -34,7 +34,12 @@ namespace FControls
             DateTimePicker = DatePicker,
             Combobox = ComboBox,
             Date = DatePicker,
-            DateTime = DatePicker
+            DateTime = DatePicker,
+            CTLTextBox = TextBox,
+            CTLCheckBox = CheckBox,
+            CTLDateTimePicker = DatePicker,
+            CTLTimePicker = TimePicker,
+            CTlLookUpAddEdit = OptionControl
         }
 
         public class DatePickerDet

@@ -41,6 +41,9 @@ namespace FControls
 		WPFControl = Object,
 		TextBlock = TextBox,
 		Textbox = TextBox,
-		AutoFillTextBox = OptionControl
+		AutoFillTextBox = OptionControl,
+		None = TextBox,
+		Control = OptionControl,
+		ReadOnlyNumeric = FTextBox
 	}
 }

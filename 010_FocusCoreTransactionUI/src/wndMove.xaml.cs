@@ -326,7 +326,7 @@ namespace Focus.CoreTransaction.UI
                     return;
                 }
 
-                opResult = Conn.Connection.CallServeRequest(ServiceType.CoreTransactions, new object[] { CoreTransactionsMethods.SaveMovehdr, lstMove, GlobalPref.CompId, GlobalPref.UserId });
+                opResult = Conn.Connection.CallServeRequest(ServiceType.CoreTransaction, new object[] { CoreTransactionsMethods.SaveMovehdr, lstMove, GlobalPref.CompId, GlobalPref.UserId });
                 // A status of 2 with a non-empty message is reported as an error using the server
                 // text. "Moved Successfully." appears only when the status is not 2 and the
                 // message is non-empty. An empty message falls to the last branch, which shows an
@@ -415,7 +415,7 @@ namespace Focus.CoreTransaction.UI
             {
                 Focus.CoreTransaction.DataStructs.Move pop = new Focus.CoreTransaction.DataStructs.Move();
                 pop.iFromLocationId = ocFromLocation.SelectedID;
-                Output opResult = Conn.Connection.CallServeRequest(ServiceType.CoreTransactions, new object[] { CoreTransactionsMethods.GetMoveDetails, pop, GlobalPref.CompId });
+                Output opResult = Conn.Connection.CallServeRequest(ServiceType.CoreTransaction, new object[] { CoreTransactionsMethods.GetMoveDetails, pop, GlobalPref.CompId });
 
                 // When ReturnData is null, the arrays from the previous load are kept, and SetData
                 // rebuilds from them.

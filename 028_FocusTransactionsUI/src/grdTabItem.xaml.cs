@@ -437,7 +437,7 @@ namespace Focus.Transactions.UI
         }
         private void cmbTranSet_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            (this.Parent as FocusWPFControls.MDITabItem).Header = (cmbTranSet.SelectedItem as VWVoucherTree).VoucherName;
+            (this.Parent as FocusWpfControls.MDITabItem).Header = (cmbTranSet.SelectedItem as VWVoucherTree).VoucherName;
             IdNamePair[] arrFields = null;
             int voucherType = Convert.ToInt32((cmbTranSet.SelectedItem as VWVoucherTree).VoucherType);
             // Voucher type 0 or below gets no fields, so LoadVoucherFields receives null and the
@@ -843,7 +843,7 @@ namespace Focus.Transactions.UI
             cmbTranSet.SelectedValue = objTransetData.TransactionSet;
             // Filter must not be null here, or ToArray throws.
             advfilter.AdvanceFilterQuery = objTransetData.Filter.ToArray();
-            (this.Parent as FocusWPFControls.MDITabItem).Header = (cmbTranSet.SelectedItem as VWVoucherTree).VoucherName;
+            (this.Parent as FocusWpfControls.MDITabItem).Header = (cmbTranSet.SelectedItem as VWVoucherTree).VoucherName;
             objReplist = objTransetData.DivisionWiseData.ToList();
             // The loop runs over division numbers 2 to 7, matching the section grid Tags in the
             // XAML.

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using FControls;
-using FocusWPFControls;
+using FocusWpfControls;
 using Focus.TranSettings.DataStructs;
 using Focus.Common.DataStructs;
 using Focus.Common;

@@ -31,6 +31,8 @@ namespace Focus.Common.DataStructs
         GetEmployeeDocDetails,
         BRSGetColumnNames,
         BRSGet,
-        BRSPost
+        BRSPost,
+        GetMoveDetails,
+        SaveMovehdr
     }
 }

@@ -3,6 +3,12 @@ namespace Focus.Common.DataStructs
     public enum DivisionType
     {
         Normal,
-        Ledger
+        Ledger,
+        // an EDI template's sections (wndEDI, grdTabItem); no source gives their numbers
+        ReportHeader,
+        ReportFooter,
+        Body,
+        BodyFooter,
+        BodyAmounts
     }
 }

@@ -159,6 +159,11 @@ namespace Focus.Common.DataStructs
         Number0,
         TextSmallDate,
         // A list field (a combo of fixed values), as the authorization flow's conditions name it.
-        SELECT
+        SELECT,
+        // further kinds 010/028's screens compare with (no source gives their numbers)
+        TotalQty,
+        OtherMaster,
+        Long,
+        DecimalPoint
     }
 }

@@ -16,6 +16,7 @@ namespace Focus.Common.DataStructs
         Debtor,
         Inventory,
         QCReason,
+        SupplierMaster,
         // MasterGeneration's names: the account and item masters, and the unit, bin and fixed-asset
         // masters with the ids MasterTypes gives them (unit 11, bin 12 as the stock screens store them).
         BaseAccount = Account,

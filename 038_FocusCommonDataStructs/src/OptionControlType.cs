@@ -66,6 +66,8 @@ namespace Focus.Common.DataStructs
         Select,
         ByMasterType,
         // a master look-up that lets the user add a new master
-        Addable
+        Addable,
+        // a plain look-up list with no extra columns
+        Simple
     }
 }

@@ -26,7 +26,9 @@ namespace FControls
             NORMAL = Normal,
             NUMONLY = Integer,
             DecimalOnly = Decimal,
-            String = Normal
+            String = Normal,
+            Text = Normal,
+            Numeric = Decimal
         }
 
         public enum FCharCasing

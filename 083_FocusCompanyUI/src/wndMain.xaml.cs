@@ -100,6 +100,8 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Quotation Analysis", () => new Focus.Transactions.UI.wndQuotationAnalysis()),
             new KeyValuePair<string, Func<FrameworkElement>>("Department Appropriation (accounts)", () => new Focus.Transactions.UI.wndDepartmentAppropriation()),
             new KeyValuePair<string, Func<FrameworkElement>>("Department-wise Budget Appropriation", () => new Focus.Transactions.UI.wndDepartmentWiseBudgetAppropriation()),
+            new KeyValuePair<string, Func<FrameworkElement>>("EDI Template", () => new Focus.Transactions.UI.wndEDI()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Transform", () => new Focus.Transactions.UI.wndTransform()),
             // 010_FocusCoreTransactionUI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),
             new KeyValuePair<string, Func<FrameworkElement>>("Day In", () => new Focus.CoreTransaction.UI.wndDayIn()),
@@ -116,6 +118,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Default Filter", () => new Focus.CoreTransaction.UI.wndCustomiseDefaultFilter()),
             new KeyValuePair<string, Func<FrameworkElement>>("Customer Reconciliation", () => new Focus.CoreTransaction.UI.wndCustReconciliation()),
             new KeyValuePair<string, Func<FrameworkElement>>("Employee Documents", () => new Focus.CoreTransaction.UI.wndEmployeeDocDetails(new int[0], 0)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Stock Move", () => new Focus.CoreTransaction.UI.wndMove()),
         };
 
         /// <summary>

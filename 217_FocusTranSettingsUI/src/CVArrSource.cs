@@ -13,6 +13,11 @@ namespace Focus.TranSettings.UI
     /// </summary>
     public class CVArrSource
     {
+        /// <summary>
+        /// The voucher type's settings the settings tabs show and edit.
+        /// </summary>
+        public VWVoucherSettings m_VoucherSettings;
+
         public IdNamePair[] GetDocFields(int iVoucherType)
         {
             Input objInput = new Input();
