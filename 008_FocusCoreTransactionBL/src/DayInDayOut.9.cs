@@ -101,8 +101,8 @@ namespace Focus.CoreTransaction.BL
 
                     // MfgDate and ExpiryDate are read as strings and parsed with the same calendar
                     // type as the header date.
-                    _objBatchNo.MfgDate = new Common.DataStructs.Date((string)lstConsolidatedPosting[i].MfgDate, m_objCalType);
-                    _objBatchNo.ExpDate = new Common.DataStructs.Date((string)lstConsolidatedPosting[i].ExpiryDate, m_objCalType);
+                    _objBatchNo.MfgDate = new Common.DataStructs.Date(lstConsolidatedPosting[i].MfgDate, m_objCalType);
+                    _objBatchNo.ExpDate = new Common.DataStructs.Date(lstConsolidatedPosting[i].ExpiryDate, m_objCalType);
 
                     _objBatchNo.BatchRate = lstConsolidatedPosting[i].fRate;
                     _objBatchNo.Value1 = lstConsolidatedPosting[i].fValue1;

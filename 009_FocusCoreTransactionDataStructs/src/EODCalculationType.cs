@@ -54,5 +54,26 @@ namespace Focus.CoreTransaction.DataStructs
         /// </summary>
         [EnumMember]
         PointsRedemption,
+        // The takings kinds 008's day-end switches over, with the values its comments give (cash sales 0 …
+        // patient advance by receipt 19); non-inventory counter sales and returns, commented 11 and 12, take
+        // 20 and 21 as CashIn and CashOut above hold 11 and 12.
+        Cash_Sales = 0,
+        Credit_Sales = 1,
+        Credit_Coupon = 2,
+        Card = 3,
+        CardBank = 4,
+        Cheque = 5,
+        Manual_Discount = 6,
+        Gift_Voucher = 7,
+        CheckOut = 10,
+        CreditToCashSales = 13,
+        NonInventoryPatientAdvance = 14,
+        PatientAdvanceRefund = 15,
+        DiscountCoupons = 16,
+        TotalChange = 17,
+        SaleReturn = 18,
+        PatientAdvanceReceiptBased = 19,
+        NonInventoryCounterSales = 20,
+        NonInventoryReturn = 21,
     }
 }

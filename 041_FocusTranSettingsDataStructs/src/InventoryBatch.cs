@@ -11,6 +11,8 @@ namespace Focus.TranSettings.DataStructs
         CaptureMfgDate,
         ShowBatchRate,
         BatchRateCaption1,
-        BatchRateCaption2
+        BatchRateCaption2,
+        /// <summary>008's day-end names the batch setting so.</summary>
+        EnableBatchNo = EnableBatch
     }
 }

@@ -7,6 +7,8 @@ namespace Focus.TranSettings.DataStructs
     {
         FlowOfLedgersInTranscations,
         LocalCurrencyExchangeRate,
-        AllowCustomerPortal
+        AllowCustomerPortal,
+        /// <summary>How the local currency is noted (008's day-out); numbered on.</summary>
+        LocalCurrencyNotation
     }
 }

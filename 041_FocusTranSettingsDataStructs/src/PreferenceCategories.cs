@@ -69,6 +69,10 @@ namespace Focus.TranSettings.DataStructs
         BUDGETS = Charges + 1,
         AccountConfiguration,
         TransactionSettings,
-        Finance
+        Finance,
+        /// <summary>008's day-end: the end-of-day and the common settings (numbered on), the miscellaneous ones.</summary>
+        EOD,
+        Common,
+        MISCELLENOUS = Miscellaneous
     }
 }

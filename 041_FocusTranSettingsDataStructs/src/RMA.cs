@@ -7,6 +7,8 @@ namespace Focus.TranSettings.DataStructs
     {
         ShowRMAB4,
         RMASupport,
-        RMAOnAltQty
+        RMAOnAltQty,
+        /// <summary>008's day-end asks whether RMA is on: the RMA support setting.</summary>
+        Activate = RMASupport
     }
 }

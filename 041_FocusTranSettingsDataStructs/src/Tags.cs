@@ -18,6 +18,12 @@ namespace Focus.TranSettings.DataStructs
         /// <summary>Fields of PreferenceCategories.TAGS (category 0): 0 the accounting tag, 1 the inventory tag, as 006's SQL reads them.</summary>
         ACCOUNTING = 0,
         INVENTORY = 1,
-        IVTag = INVENTORY
+        IVTag = INVENTORY,
+        /// <summary>008's day-end: the product and currency tags, the payment module and how sales returns are
+        /// counted at day-end; numbered on from PurchaseRateTag.</summary>
+        Product = PurchaseRateTag + 1,
+        Currency,
+        PaymentModule,
+        EOD_Calculate_SalesReturn_based_on
     }
 }

@@ -27,5 +27,22 @@ namespace Focus.CoreTransaction.DataStructs
         public decimal ClosingCashBal { get; set; }
         public short DayOut { get; set; }
         public DenominationStruct[] CurrencyDetails { get; set; }
+
+        // As the day-out reads it back (008's DayInDayOut): the day-end's id and closing voucher, the
+        // day's bill range, invoices, quantity, discount, order types, void and complimentary values, and
+        // the footer fields' totals (Name the field, Tag a one-element double[] with the amount).
+        public int EODId { get; set; }
+        public long ClosingTransId { get; set; }
+        public string StartBillNo { get; set; }
+        public string EndBillNo { get; set; }
+        public int TotalNoOfInvoice { get; set; }
+        public decimal TotalQtySold { get; set; }
+        public decimal TotalDiscount { get; set; }
+        public decimal DineIn { get; set; }
+        public decimal TakeAway { get; set; }
+        public decimal HomeDelivery { get; set; }
+        public decimal VoidItemVal { get; set; }
+        public decimal CompItemVal { get; set; }
+        public System.Collections.Generic.List<Focus.Common.DataStructs.IdNamePair> lstFooterDetails { get; set; }
     }
 }

@@ -24,6 +24,8 @@ namespace Focus.CoreTransaction.DataStructs
         public int CurrencyId { get; set; }
         public string DCode { get; set; }
         public decimal DenominationValue { get; set; }
+        /// <summary>The cashier's remark on the count (saved with the day-in/day-out denominations).</summary>
+        public string Remarks { get; set; }
         public string Currencyname { get; set; }
         public bool IsBaseCurrency { get; set; }
         public Focus.Common.DataStructs.IdNamePair[] SelectedDenominations { get; set; }
