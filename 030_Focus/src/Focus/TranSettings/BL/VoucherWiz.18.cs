@@ -21,7 +21,6 @@ using Focus.Masters.BL;
 using Focus.Transactions.DataStructs;
 using Focus.DatabaseFactory;
 using Focus.Masters.DataStructs;
-using Modules = Focus.TranSettings.DataStructs.Modules;
 
 #endregion
 
