@@ -7,6 +7,7 @@ using System.Text;
 using Focus.Common.DataStructs;
 using Focus.DatabaseFactory;
 using Focus.Masters.DataStructs;
+using Microsoft.Practices.EnterpriseLibrary.Data;
 
 namespace Focus.Masters.BL
 {
@@ -533,6 +534,97 @@ namespace Focus.Masters.BL
                 default:
                     return iMaxSize > 0 && iMaxSize <= 4000 ? "nvarchar(" + iMaxSize + ")" : "nvarchar(max)";
             }
+        }
+
+        /// <summary>
+        /// One external module of an imported master or field (pCore_SaveExternalModule, in the
+        /// import's transaction), at the position iModuleId among the link's modules; the ones
+        /// imported before it are kept. False with the procedure's message when it is refused.
+        /// </summary>
+        private bool AddExternalModuleIE(ExternalModules objModule, int iModuleId, int iLinkTypeId, byte iLinkType, ref string strErrorMsg)
+        {
+            try
+            {
+                DbCommand dbCmd = m_db.GetStoredProcCommand("pCore_SaveExternalModule");
+                m_db.AddInParameter(dbCmd, "@iModuleId", DbType.Int32, iModuleId);
+                m_db.AddInParameter(dbCmd, "@iOnEvent", DbType.Int32, objModule.OnEvent);
+                m_db.AddInParameter(dbCmd, "@sButton", DbType.String, objModule.ButtonCaption);
+                m_db.AddInParameter(dbCmd, "@iModuleType", DbType.Byte, objModule.ModuleType);
+                m_db.AddInParameter(dbCmd, "@sModuleName", DbType.String, objModule.ModuleName);
+                m_db.AddInParameter(dbCmd, "@sClassName", DbType.String, objModule.ClassName);
+                m_db.AddInParameter(dbCmd, "@sFunctionName", DbType.String, objModule.FunctionName);
+                m_db.AddInParameter(dbCmd, "@iCallingOrder", DbType.Byte, objModule.CallingOrder);
+                m_db.AddInParameter(dbCmd, "@iLinkTypeId", DbType.Int32, iLinkTypeId);
+                m_db.AddInParameter(dbCmd, "@iLinkType", DbType.Byte, iLinkType);
+                m_db.AddInParameter(dbCmd, "@iAvailableIn", DbType.Byte, objModule.AvailableIn);
+                m_db.AddInParameter(dbCmd, "@iExModType", DbType.Byte, (byte)objModule.ExModType);
+                m_db.AddInParameter(dbCmd, "@iExecuteOnServer", DbType.Boolean, objModule.ExecuteOnServer);
+                dbCmd.Parameters.Add(AddOutParameter("@iErrorNo", DbType.Int32, 0, ParameterDirection.InputOutput));
+                dbCmd.Parameters.Add(AddOutParameter("@sErrorMsg", DbType.String, "", ParameterDirection.InputOutput));
+                m_db.ExecuteNonQuery(dbCmd, m_Trans);
+                if (Convert.ToInt32(m_db.GetParameterValue(dbCmd, "@iErrorNo")) > 0)
+                {
+                    strErrorMsg = m_db.GetParameterValue(dbCmd, "@sErrorMsg").ToString();
+                    return false;
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                strErrorMsg += Environment.NewLine + ex.Message;
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// The unique constraints of an imported master, saved once its fields carry their new
+        /// ids (AddUniqueConstraints); a failure leaves its message in strErrorMsg.
+        /// </summary>
+        private void AddUniqueConstraintsIE(UniqueConstraints[] arrUniqueConstraints, int iMasterTypeId, ref string strErrorMsg)
+        {
+            if (arrUniqueConstraints != null && arrUniqueConstraints.Length > 0)
+                AddUniqueConstraints(arrUniqueConstraints, iMasterTypeId, ref strErrorMsg);
+        }
+
+        /// <summary>
+        /// The master types of a company (cCore_MasterDef): id and name. Null with the message
+        /// when they can't be read.
+        /// </summary>
+        private IdNamePair[] GetMastersIdName(int iCompanyId, int iLanguageId, ref string strErrorMsg)
+        {
+            try
+            {
+                Database objDb = DatabaseWrapper.GetDatabase(iCompanyId);
+                List<IdNamePair> lstMasters = new List<IdNamePair>();
+                using (IDataReader drMasters = objDb.ExecuteReader(CommandType.Text, "select iMasterTypeId, sMasterName from cCore_MasterDef With (ReadUncommitted) order by iMasterTypeId"))
+                {
+                    while (drMasters.Read())
+                        lstMasters.Add(new IdNamePair { ID = Convert.ToInt32(drMasters["iMasterTypeId"]), Name = Convert.ToString(drMasters["sMasterName"]) });
+                }
+                return lstMasters.ToArray();
+            }
+            catch (Exception ex)
+            {
+                strErrorMsg = ex.Message;
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Every master type's customisation (GetMasterCustomizationDtls) as the import compares
+        /// it with the imported masters; a type that can't be read is left out with its message.
+        /// </summary>
+        private Master[] GetAllMastersCustomization(int iUserID, ref string strErrorMsg, int iLanguageId, int iAltLanguageId, int iCompanyId, ExModType? objExModType)
+        {
+            List<Master> lstMasters = new List<Master>();
+            IdNamePair[] arrMasterTypes = GetMastersIdName(iCompanyId, iLanguageId, ref strErrorMsg) ?? new IdNamePair[0];
+            foreach (IdNamePair objMasterType in arrMasterTypes)
+            {
+                Master objMaster = GetMasterCustomizationDtls(iUserID, objMasterType.ID, iCompanyId, iLanguageId, iAltLanguageId, ref strErrorMsg, objExModType ?? ExModType.None);
+                if (objMaster != null)
+                    lstMasters.Add(objMaster);
+            }
+            return lstMasters.ToArray();
         }
 
         /// <summary>
