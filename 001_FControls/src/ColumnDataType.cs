@@ -30,6 +30,16 @@ namespace FControls
 		Number = Numeric,
 		TextBox = String,
 		Currency = Decimal,
-		Amount = Decimal
+		Amount = Decimal,
+		StringType = String,
+		STRING = String,
+		ColumnStringType = String,
+		Character = String,
+		Both = String,
+		IntType = Integer,
+		INTEGER = Integer,
+		DoubleType = Double,
+		DECIMAL = Decimal,
+		ColumnDecimalType = Decimal
 	}
 }

@@ -39,6 +39,11 @@ namespace FControls
 		FOptionControlOpenMasterWindow = OptionControl,
 		Label = TextBox,
 		WPFControl = Object,
-		TextBlock = TextBox
+		TextBlock = TextBox,
+		Textbox = TextBox,
+		Amount = FTextBox,
+		Float = FTextBox,
+		Control = Object,
+		ComboBoxEditable = Combobox
 	}
 }

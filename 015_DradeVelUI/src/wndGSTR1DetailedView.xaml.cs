@@ -9,7 +9,7 @@ using System.Windows.Input;
 using DradeVel.UI;
 using FControls;
 using DradeVel.BL;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 
 using System.Data.Common;
 using System.Runtime.ConstrainedExecution;

@@ -6,6 +6,8 @@ namespace Focus.Common.DataStructs
         Center,
         Right,
         // the name other screens give the same alignment
-        RIGHT = Right
+        RIGHT = Right,
+        ALIGN_RIGHT = Right,
+        ALIGN_CENTER = Center
     }
 }
