@@ -40,6 +40,9 @@ namespace FControls
 		INTEGER = Integer,
 		DoubleType = Double,
 		DECIMAL = Decimal,
-		ColumnDecimalType = Decimal
+		ColumnDecimalType = Decimal,
+		NUMERIC = Numeric,
+		_String = String,
+		_Integer = Integer
 	}
 }

@@ -44,6 +44,7 @@ namespace FControls
 		Amount = FTextBox,
 		Float = FTextBox,
 		Control = Object,
-		ComboBoxEditable = Combobox
+		ComboBoxEditable = Combobox,
+		AutoFillTextBox = OptionControl
 	}
 }
