@@ -43,8 +43,10 @@ namespace FControls
 		Textbox = TextBox,
 		Amount = FTextBox,
 		Float = FTextBox,
-		Control = Object,
 		ComboBoxEditable = Combobox,
-		AutoFillTextBox = OptionControl
+		AutoFillTextBox = OptionControl,
+		None = TextBox,
+		Control = OptionControl,
+		ReadOnlyNumeric = FTextBox
 	}
 }
