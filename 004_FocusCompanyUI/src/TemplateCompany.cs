@@ -8,6 +8,8 @@ using Focus.Pos.BusinessObjects;
 using Focus.RD.DataStructs;
 using Focus.Security.DataStructs;
 using Focus.TranSettings.DataStructs;
+using Focus.ServerSetting.UI;
+using VoucherTypes = Focus.CoreMasters.DataStructs.VoucherTypes;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -487,7 +489,7 @@ namespace Focus.Company.UI
                                                                                          iUserId,
                                                                                          iLanguageId,
                                                                                          sPOSServer,
-                                                                                         CoreMasters.DataStructs.ExportSettingScreens.Template,                                                                                         
+                                                                                         CoreMasters.DataStructs.ExportSettingScreens.CompanyTemplate,                                                                                         
                                                                                          ref strErrorMsg);
                 // Any status other than Failed or Exception clears the message, so text reported
                 // alongside Success or VersionMismatch is dropped.
@@ -606,7 +608,7 @@ namespace Focus.Company.UI
                     ZipHelper objZipHelper = new ZipHelper();
                     objZipHelper.AddFilesToZip(fileNameWithPath, strFileName, "*.*", true, strPassword);
                 }
-                else if (eScreen == CoreMasters.DataStructs.ExportSettingScreens.Template && System.IO.Path.GetExtension(strFileName) == ".ftl")
+                else if (eScreen == CoreMasters.DataStructs.ExportSettingScreens.CompanyTemplate && System.IO.Path.GetExtension(strFileName) == ".ftl")
                 {
                     // For a Template whose name ends in .ftl, strFileName is a bare file name
                     // under the Templates folder next to the running assembly. The file is renamed

@@ -15,6 +15,8 @@ namespace Focus.CoreMasters.DataStructs
         [EnumMember]
         CompanyTemplate = 1,
         [EnumMember]
-        SyncSettings=2
+        SyncSettings=2,
+        [EnumMember]
+        MasterSetting = 3
     }
 }

@@ -9,5 +9,10 @@ namespace Focus.CoreMasters.DataStructs
         Success,
         Partial,
         Failure,
+        // the template import (TemplateCompany) reads a failure as Failed, the server's -1/-3/0
+        // codes as Exception and its 2 as VersionMismatch
+        Failed = Failure,
+        Exception = 4,
+        VersionMismatch = 5,
     }
 }

@@ -11,6 +11,7 @@ namespace Focus.Common.DataStructs
         GetVoucherTypeForDataManagement,
         ImportSettingsInfo,
         ItemRates,
-        getCustomerDiscLimitDets
+        getCustomerDiscLimitDets,
+        ExportSettingsInfo
     }
 }

@@ -16,6 +16,12 @@ namespace Focus.Company.DataStructs
         public int iClosingDate { get; set; }
 
         [DataMember]
+        public int iYearId { get; set; }
+
+        [DataMember]
+        public bool? bCFrwdUnReconcileVouchers { get; set; }
+
+        [DataMember]
         public bool? bCFrwStockAgeOnWtAvg { get; set; }
 
         [DataMember]

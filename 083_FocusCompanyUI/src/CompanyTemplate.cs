@@ -64,6 +64,36 @@ namespace Focus.Company.UI
         }
 
         /// <summary>
+        /// A template of the company iCompanyId's settings for a duplicate of it: the masters
+        /// service exports them (CoreMastersMethods.ExportSettingsInfo, with the POS server and the
+        /// description) as an archive, kept as a .ftl file in the Templates folder beside the
+        /// program. Returns the file's name; on a failure "" and the message in strErrorMsg.
+        /// </summary>
+        public string CreateTemplateForDuplicateCompany(string strPOSServer, int iCompanyId, string strDescription, ref string strErrorMsg)
+        {
+            try
+            {
+                Output objOutput = Connection.CallServeRequest(ServiceType.Master, CoreMastersMethods.ExportSettingsInfo, iCompanyId, strPOSServer, strDescription);
+                byte[] arrTemplate = objOutput.ReturnData as byte[];
+                if (!string.IsNullOrEmpty(objOutput.Message) || arrTemplate == null)
+                {
+                    strErrorMsg = string.IsNullOrEmpty(objOutput.Message) ? GlobalPref.GetResourceValueResx("msgTemplateNotCreated") : objOutput.Message;
+                    return "";
+                }
+                string strFolder = Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "Templates");
+                Directory.CreateDirectory(strFolder);
+                string strName = string.Format("Duplicate_{0}_{1:yyyyMMddHHmmss}.ftl", iCompanyId, DateTime.Now);
+                File.WriteAllBytes(Path.Combine(strFolder, strName), arrTemplate);
+                return strName;
+            }
+            catch (Exception ex)
+            {
+                strErrorMsg = ex.Message;
+                return "";
+            }
+        }
+
+        /// <summary>
         /// Imports the settings of the template strFileName (a file of the Templates folder, or a
         /// path) into the company: the file goes to the server (FilesUploadDownload) and the
         /// masters service imports it (MastersMethods.ImportSettingsInfo) for the user and

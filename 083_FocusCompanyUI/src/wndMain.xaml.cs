@@ -156,7 +156,9 @@ namespace Focus.Company.UI
             {
                 // As a dialog: the popups end by setting their DialogResult.
                 objWindow.Owner = this;
-                objWindow.ShowDialog();
+                // the closing window's OK hands its options on to the closing request
+                if (objWindow.ShowDialog() == true && objWindow is wndCompanyClosing)
+                    CloseCompany(((wndCompanyClosing)objWindow).CloseCompanyParam);
                 return;
             }
 
@@ -171,6 +173,18 @@ namespace Focus.Company.UI
                 tabScreens.Items.Add(objItem);
             }
             tabScreens.SelectedItem = objItem;
+        }
+
+        /// <summary>
+        /// Closes the year of the open company with the closing window's options
+        /// (TemplateCompany.CompanyClosing); a message of the service is shown.
+        /// </summary>
+        private void CloseCompany(Focus.Company.DataStructs.CloseCompanyParam objParam)
+        {
+            string strError = string.Empty;
+            new TemplateCompany().CompanyClosing(objParam, ref strError);
+            if (!string.IsNullOrEmpty(strError))
+                FControls.FMessageBox.Show(strError, Title, MessageBoxButton.OK, MessageBoxImage.Error);
         }
     }
 }
