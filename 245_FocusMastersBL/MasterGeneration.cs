@@ -219,6 +219,46 @@ namespace Focus.Masters.BL
             return dbParam;
         }
 
+        /// <summary>
+        /// A master as the Pronghorn masters cache takes it (sName, sCode, its parent in the given
+        /// tree as iParentId, fCreditLimit where the master table has it, else 0); empty and the
+        /// error in strError when it can't be read.
+        /// </summary>
+        public Dictionary<string, string> GetRecordForPronghorn(int iCompanyId, int iMasterId, int iMasterTypeId, int iTreeId, ref string strError)
+        {
+            Dictionary<string, string> dicRecord = new Dictionary<string, string>();
+            try
+            {
+                if (m_db == null)
+                {
+                    m_db = DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
+                }
+                string strTable = GetMasterName(iMasterTypeId, iCompanyId, ref strError);
+                if (strTable.Length == 0)
+                {
+                    return dicRecord;
+                }
+                string strSql = string.Format(@"select M.sName, M.sCode, isnull(T.iParentId,0) iParentId, {1} fCreditLimit
+                    from {0} M {2} left join {0}TreeDetails T With (ReadUncommitted) on T.iMasterId = M.iMasterId and T.iTreeId = @p1
+                    where M.iMasterId = @p0",
+                    strTable, ParameterizedSql.ToInt(ParameterizedSql.Scalar(m_db, null, "select case when col_length(@p0, 'fCreditLimit') is null then 0 else 1 end", strTable)) == 1 ? "isnull(M.fCreditLimit,0)" : "0",
+                    NonReadUncommited(0, strTable));
+                DataTable dt = ParameterizedSql.Table(m_db, null, strSql, iMasterId, iTreeId);
+                if (dt.Rows.Count > 0)
+                {
+                    foreach (DataColumn dc in dt.Columns)
+                    {
+                        dicRecord[dc.ColumnName] = Convert.ToString(dt.Rows[0][dc]);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                strError = ex.Message;
+            }
+            return dicRecord;
+        }
+
         #endregion
 
         #region Delete checks
