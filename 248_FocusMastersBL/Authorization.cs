@@ -460,6 +460,41 @@ namespace Focus.Masters.BL
             return lstSelection;
         }
 
+        /// <summary>
+        /// The authorization flows of a master import, each saved as a new flow of this company
+        /// (SaveAuthorizationFlow, with the flow's, its levels', their users' and escalations'
+        /// ids cleared). It stops at the first flow refused: iAuthModuleID is then that flow's
+        /// document (the master type), strErrorMsg the reason.
+        /// </summary>
+        public void ImportAuthorizationFlow(AuthorizationMasterTrans[] arrFlows, int iCompanyId, ref int iAuthModuleID, ref string strErrorMsg)
+        {
+            foreach (AuthorizationMasterTrans objFlow in arrFlows.Where(p => p != null))
+            {
+                objFlow.AuthorizationId = 0;
+                foreach (AuthorizationDetails objDetail in objFlow.AuthorizationDetails ?? new AuthorizationDetails[0])
+                {
+                    objDetail.AuthorizationDetailId = 0;
+                    foreach (AuthorizationUserSelection objSelection in objDetail.ListAuthorizationUserSelection ?? new List<AuthorizationUserSelection>())
+                    {
+                        objSelection.AuthorizationUserSelectionId = 0;
+                        objSelection.AuthorizationDetailId = 0;
+                    }
+                    foreach (AuthorizationEscalation objEscalation in objDetail.ListAuthorizationEscalation ?? new List<AuthorizationEscalation>())
+                    {
+                        objEscalation.AuthorizationEscalationId = 0;
+                        objEscalation.AuthorizationDetailId = 0;
+                    }
+                }
+                int iErrorNo = 0;
+                SaveAuthorizationFlow(iCompanyId, objFlow, ref iErrorNo, ref strErrorMsg);
+                if (!string.IsNullOrEmpty(strErrorMsg))
+                {
+                    iAuthModuleID = objFlow.DocumentId;
+                    return;
+                }
+            }
+        }
+
         /// <summary>The name a one-value query gives for an id.</summary>
         private string GetName(string strQuery, int iId)
         {

@@ -15,8 +15,11 @@ namespace Focus.Masters.DataStructs
         [DataMember]
         public MasterViewDetails[] Views { get; set; }
 
+        /// <summary>
+        /// The master types' authorization flows (each with its levels), as the import saves them.
+        /// </summary>
         [DataMember]
-        public AuthorizationDetails[] AuthorizationDetails { get; set; }
+        public AuthorizationMasterTrans[] AuthorizationDetails { get; set; }
 
         [DataMember]
         public OtherMaster[] OtherMaster { get; set; }
