@@ -1,0 +1,25 @@
+namespace DradeVel.DataStructs
+{
+    /// <summary>
+    /// An ANX-1 B2B row: a document's line per HSN and rate with the recipient.
+    /// </summary>
+    public class ANX1ExcelB2BInvoices
+    {
+        public string GSTIN { get; set; }
+        public string LegalName { get; set; }
+        public string DocType { get; set; }
+        public string DocNo { get; set; }
+        public string DocDate { get; set; }
+        public double DocValue { get; set; }
+        public string PlaceofSupply { get; set; }
+        public string DiffTaxRate { get; set; }
+        public string IsIGST { get; set; }
+        public string HSNCode { get; set; }
+        public double Rate { get; set; }
+        public double TaxableValue { get; set; }
+        public double IGST { get; set; }
+        public double CGST { get; set; }
+        public double SGST { get; set; }
+        public double Cess { get; set; }
+    }
+}

@@ -1,0 +1,35 @@
+namespace DradeVel.DataStructs
+{
+    /// <summary>
+    /// A document line of the new GST return's annexure (pGST_NGR_GetANX1Data, read by column name): its
+    /// business type (NRBusinessType: B2C, B2B, EXP, SEZ, DE, RCM, IMPS, IMPG, IMPGSEZ, ECOM, …), the document,
+    /// the counterparty, place of supply, HSN, rate and amounts as the procedure gives them (text).
+    /// </summary>
+    public class Annexure1TableSummary
+    {
+        public string SNO { get; set; }
+        public string NRBusinessType { get; set; }
+        public string GSTIN { get; set; }
+        public string DocumentType { get; set; }
+        public string DocumentNumber { get; set; }
+        public string Documentdate { get; set; }
+        public string InvoiceValue { get; set; }
+        public string PlaceofSupply { get; set; }
+        public string IGSTAct { get; set; }
+        public string HSN { get; set; }
+        public string Rate { get; set; }
+        public string TaxableValue { get; set; }
+        public string Integratedtax { get; set; }
+        public string Centraltax { get; set; }
+        public string StateUTtax { get; set; }
+        public string Cess { get; set; }
+        public string ExportType { get; set; }
+        public string PortCode { get; set; }
+        public string ShippingBillNumber { get; set; }
+        public string ShippingBilldate { get; set; }
+        public string BillNumber { get; set; }
+        public string Billofentrydate { get; set; }
+        public string Billofentryvalue { get; set; }
+        public string EcommerceGSTIN { get; set; }
+    }
+}
