@@ -37,7 +37,7 @@ namespace Focus.Transactions.UI
             InitializeComponent();
             // The layout table name carries the company suffix, so each company sees only its own
             // layouts.
-            m_grdSkidDefinition.optLayoutName.TableView = string.Format("cCore_InvoiceLayout{0}", Focus.Common.DataStructs.FConvert.GetSuffix(Focus.TranSettings.DataStructs.CurrentData.Get().CompanyId));
+            m_grdSkidDefinition.optLayoutName.TableView = string.Format("cCore_InvoiceLayout{0}", global::Focus.Common.DataStructs.FConvert.GetSuffix(global::Focus.TranSettings.DataStructs.CurrentData.Get().CompanyId));
             m_grdSkidDefinition.optLayoutName.Filter = string.Format(" iReportId = {0}", m_iReportId);
             LoadPrefixMaxCount();
             m_grdSkidDefinition.btnRePrint.IsEnabled = false;
@@ -55,7 +55,7 @@ namespace Focus.Transactions.UI
             }
             m_grdSkidDefinition.txtPrefix.IsEnabled = false;
             // Any palletizing mode other than Skid is shown as Pallet.
-            if (Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, Focus.TranSettings.DataStructs.PreferenceCategories.PosConfiguration, (int)PosConfiguration.PalletizingMode) == (int)TrnConfig_PalletOrSkid.Skid)
+            if (global::Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, global::Focus.TranSettings.DataStructs.PreferenceCategories.PosConfiguration, (int)PosConfiguration.PalletizingMode) == (int)TrnConfig_PalletOrSkid.Skid)
             {
                 strSkid = "Skid";
             }
@@ -335,7 +335,7 @@ namespace Focus.Transactions.UI
             _arrFields = new List<TemplateFields>();
             // Reset to false once the field is built, as below.
             GlobalPref.IsDontConvertField = true;
-            Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, Focus.TranSettings.DataStructs.PreferenceCategories.PosConfiguration, (int)PosConfiguration.PalletizingMode);
+            global::Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, global::Focus.TranSettings.DataStructs.PreferenceCategories.PosConfiguration, (int)PosConfiguration.PalletizingMode);
             string sSkidText = string.Empty;
             sSkidText = strSkid + " Number";
 

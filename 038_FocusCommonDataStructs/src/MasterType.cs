@@ -23,6 +23,10 @@ namespace Focus.Common.DataStructs
         Item = Product,
         Unit = MasterTypes.Unit,
         Bin = MasterTypes.Bins,
-        FixedAsset = MasterTypes.FixedAssetMaster
+        FixedAsset = MasterTypes.FixedAssetMaster,
+        // 028's skid labels: the entry types whose prefixes number the skids, and the logo a
+        // label's image field shows; numbered on.
+        EntryType,
+        TableLogo
     }
 }

@@ -4,6 +4,8 @@ namespace Focus.Common.DataStructs
     {
         BankFeedImports,
         Voucher,
-        Transactions
+        Transactions,
+        // the invoice designer opened for a transaction's labels (028's wndSkidDefinition)
+        Transaction
     }
 }

@@ -14,6 +14,9 @@ namespace Focus.Common.DataStructs
         // Modules implemented in a company: bits of tCore_Company_Details.iModulesImplemented
         // (the voucher wizard's tag columns).
         MFGImplemented = 0x1,
-        PIImplemented = 0x2
+        PIImplemented = 0x2,
+        // the core masters bit (028's wndSkidDefinition: starting numbers of entry types); no source
+        // gives the bit
+        CoreMasters = 0x4
     }
 }

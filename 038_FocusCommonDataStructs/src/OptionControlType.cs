@@ -68,6 +68,8 @@ namespace Focus.Common.DataStructs
         // a master look-up that lets the user add a new master
         Addable,
         // a plain look-up list with no extra columns
-        Simple
+        Simple,
+        // a look-up of one master type's masters by its MasterTypeId (028's wndSkidDefinition)
+        StandardOption
     }
 }

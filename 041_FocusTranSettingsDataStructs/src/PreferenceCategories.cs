@@ -73,6 +73,8 @@ namespace Focus.TranSettings.DataStructs
         /// <summary>008's day-end: the end-of-day and the common settings (numbered on), the miscellaneous ones.</summary>
         EOD,
         Common,
+        /// <summary>The POS configuration (028's skid labels read its palletizing mode); numbered on.</summary>
+        PosConfiguration,
         MISCELLENOUS = Miscellaneous
     }
 }
