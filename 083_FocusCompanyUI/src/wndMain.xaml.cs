@@ -102,6 +102,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Department-wise Budget Appropriation", () => new Focus.Transactions.UI.wndDepartmentWiseBudgetAppropriation()),
             new KeyValuePair<string, Func<FrameworkElement>>("EDI Template", () => new Focus.Transactions.UI.wndEDI()),
             new KeyValuePair<string, Func<FrameworkElement>>("Transform", () => new Focus.Transactions.UI.wndTransform()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Skid Definition", () => new Focus.Transactions.UI.wndSkidDefinition()),
             // 010_FocusCoreTransactionUI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),
             new KeyValuePair<string, Func<FrameworkElement>>("Day In", () => new Focus.CoreTransaction.UI.wndDayIn()),
@@ -156,7 +157,9 @@ namespace Focus.Company.UI
             {
                 // As a dialog: the popups end by setting their DialogResult.
                 objWindow.Owner = this;
-                objWindow.ShowDialog();
+                // the closing window's OK hands its options on to the closing request
+                if (objWindow.ShowDialog() == true && objWindow is wndCompanyClosing)
+                    CloseCompany(((wndCompanyClosing)objWindow).CloseCompanyParam);
                 return;
             }
 
@@ -171,6 +174,18 @@ namespace Focus.Company.UI
                 tabScreens.Items.Add(objItem);
             }
             tabScreens.SelectedItem = objItem;
+        }
+
+        /// <summary>
+        /// Closes the year of the open company with the closing window's options
+        /// (TemplateCompany.CompanyClosing); a message of the service is shown.
+        /// </summary>
+        private void CloseCompany(Focus.Company.DataStructs.CloseCompanyParam objParam)
+        {
+            string strError = string.Empty;
+            new TemplateCompany().CompanyClosing(objParam, ref strError);
+            if (!string.IsNullOrEmpty(strError))
+                FControls.FMessageBox.Show(strError, Title, MessageBoxButton.OK, MessageBoxImage.Error);
         }
     }
 }
