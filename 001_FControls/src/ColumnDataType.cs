@@ -43,6 +43,7 @@ namespace FControls
 		ColumnDecimalType = Decimal,
 		NUMERIC = Numeric,
 		_String = String,
-		_Integer = Integer
+		_Integer = Integer,
+		Other = Object
 	}
 }

@@ -47,6 +47,7 @@ namespace FControls
 		AutoFillTextBox = OptionControl,
 		None = TextBox,
 		Control = OptionControl,
-		ReadOnlyNumeric = FTextBox
+		ReadOnlyNumeric = FTextBox,
+		CellList = OptionControl
 	}
 }

@@ -48,7 +48,7 @@ namespace Focus.Transactions.UI
             m_trAccount.ShowSelectView = Visibility.Collapsed;
             m_trAccount.ShowBookmarks = Visibility.Collapsed;
             m_trAccount.VisibleSelectAllButtons = true;
-            m_trAccount.MasterTypeId = (int)Focus.Common.DataStructs.MasterType.Account;
+            m_trAccount.MasterTypeId = (int)global::Focus.Common.DataStructs.MasterType.Account;
             m_trAccount.VerticalAlignment = VerticalAlignment.Stretch;
             m_trAccount.HorizontalAlignment = HorizontalAlignment.Stretch;
 

@@ -27,6 +27,14 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// The member's caption (028's grdAdjustExchange lists the account types by it).
+        /// </summary>
+        public static string Description(this Enum eValue)
+        {
+            return DescriptionOf(eValue);
+        }
+
+        /// <summary>
         /// The member's Description attribute, its name when it has none.
         /// </summary>
         public static string DescriptionOf(Enum eValue)

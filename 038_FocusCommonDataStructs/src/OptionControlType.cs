@@ -70,6 +70,8 @@ namespace Focus.Common.DataStructs
         // a plain look-up list with no extra columns
         Simple,
         // a look-up of one master type's masters by its MasterTypeId (028's wndSkidDefinition)
-        StandardOption
+        StandardOption,
+        // a look-up of the master types themselves (cCore_MasterDef), 028's grdAdjustExchange
+        MasterType
     }
 }

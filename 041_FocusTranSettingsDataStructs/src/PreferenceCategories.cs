@@ -75,6 +75,9 @@ namespace Focus.TranSettings.DataStructs
         Common,
         /// <summary>The POS configuration (028's skid labels read its palletizing mode); numbered on.</summary>
         PosConfiguration,
+        /// <summary>028's exchange adjustment: the forex gain/loss accounts and the multi-currency switch; numbered on.</summary>
+        Accounting,
+        Exchange,
         MISCELLENOUS = Miscellaneous
     }
 }

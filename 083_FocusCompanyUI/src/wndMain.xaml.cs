@@ -103,6 +103,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("EDI Template", () => new Focus.Transactions.UI.wndEDI()),
             new KeyValuePair<string, Func<FrameworkElement>>("Transform", () => new Focus.Transactions.UI.wndTransform()),
             new KeyValuePair<string, Func<FrameworkElement>>("Skid Definition", () => new Focus.Transactions.UI.wndSkidDefinition()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Adjust Exchange", () => new Focus.Transactions.UI.grdAdjustExchange()),
             // 010_FocusCoreTransactionUI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),
             new KeyValuePair<string, Func<FrameworkElement>>("Day In", () => new Focus.CoreTransaction.UI.wndDayIn()),
