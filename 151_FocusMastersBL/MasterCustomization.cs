@@ -263,6 +263,35 @@ namespace Focus.Masters.BL
         }
 
         /// <summary>
+        /// Saves a message template (cCore_MasterCustomTemplate) and the fields its body names
+        /// (cCore_TemplateFields), the default fields after the template's own: a new one when its
+        /// ID is 0, else it replaces the stored one. The template's id, 0 with the error when not saved.
+        /// </summary>
+        public Int32 SaveCustomTemplate(SMSTemplates objSMSTemplates, string[] arrDefaultFields, int iCompanyId, ref string strErrorMsg)
+        {
+            if (m_db == null)
+            {
+                m_db = DatabaseWrapper.GetDatabase(iCompanyId);
+            }
+            int iTemplateId = objSMSTemplates.ID;
+            strErrorMsg = ParameterizedSql.InTransaction(m_db, objTran =>
+            {
+                if (iTemplateId == 0)
+                    iTemplateId = ParameterizedSql.ToInt(ParameterizedSql.Scalar(m_db, objTran, "insert into cCore_MasterCustomTemplate (sTemplateName,sTemplateText,iType,iTemplateScreen) values (@p0,@p1,@p2,@p3); select SCOPE_IDENTITY()",
+                        objSMSTemplates.Name, objSMSTemplates.Body, (int)objSMSTemplates.Type, (int)objSMSTemplates.ScreenID));
+                else
+                {
+                    ParameterizedSql.Execute(m_db, objTran, "update cCore_MasterCustomTemplate set sTemplateName=@p0,sTemplateText=@p1,iType=@p2,iTemplateScreen=@p3 where iTemplateId=@p4",
+                        objSMSTemplates.Name, objSMSTemplates.Body, (int)objSMSTemplates.Type, (int)objSMSTemplates.ScreenID, iTemplateId);
+                    ParameterizedSql.Execute(m_db, objTran, "delete from cCore_TemplateFields where iTemplateId=@p0", iTemplateId);
+                }
+                foreach (string strField in (objSMSTemplates.BodyFields ?? new string[0]).Concat(arrDefaultFields ?? new string[0]))
+                    ParameterizedSql.Execute(m_db, objTran, "insert into cCore_TemplateFields (iTemplateId,sFieldName) values (@p0,@p1)", iTemplateId, strField);
+            });
+            return string.IsNullOrEmpty(strErrorMsg) ? iTemplateId : 0;
+        }
+
+        /// <summary>
         /// The fields an SMS template names (cCore_TemplateFields), each without values; the caller
         /// puts its own fields with their values ahead of them. bNewMessage tells a message being
         /// sent for the first time from one sent again: the fields are the template's either way.

@@ -43,7 +43,7 @@ namespace Focus.Masters.BL
         /// The master type's main table ('m'+sModule+'_'+sMasterName); "" and the error in
         /// strError when it can't be read.
         /// </summary>
-        private string GetMasterName(int iMasterTypeId, int iCompanyId, ref string strError)
+        internal string GetMasterName(int iMasterTypeId, int iCompanyId, ref string strError)
         {
             try
             {

@@ -17,7 +17,8 @@ namespace Focus.Masters.Web
     /// ServiceType), the rest the positional arguments in the order the windows send them. The
     /// company is the session's. The core-masters codes that have their class here are handed to
     /// Focus.CoreMasters.BL, the masters codes of the GST preferences to Focus.Masters.BL's
-    /// MasterCustomization; other codes answer null, as the transaction service does.
+    /// MasterCustomization, those of the company migration to its Migration; other codes answer
+    /// null, as the transaction service does.
     /// </summary>
     public class MasterServices : IMasterServices
     {
@@ -82,6 +83,22 @@ namespace Focus.Masters.Web
                 case MastersMethods.GSTFieldCreationECom:
                 case MastersMethods.SaveExtraField:
                     return ServeMasterCustomization((MastersMethods)arrParams[0], arrParams, objSession.CompanyId);
+
+                // wndMigration: the company of the older program picked and the folder of its
+                // companies file, migrated into the session's company; wndDuplicateAbbr: the
+                // companies' codes whose data is corrected before. An error comes back as the
+                // Message.
+                case MastersMethods.MigrateCompany:
+                case MastersMethods.DataMigRemDuplicate:
+                case MastersMethods.DataMigRemDuplicateCurr:
+                    string strErrorMsg = string.Empty;
+                    if ((MastersMethods)arrParams[0] == MastersMethods.MigrateCompany)
+                        new Focus.Masters.BL.Migration().MigrateF7Data((MigrationCompanyList)arrParams[1], (string)arrParams[2], objSession.CompanyId, ref strErrorMsg);
+                    else if ((MastersMethods)arrParams[0] == MastersMethods.DataMigRemDuplicate)
+                        new Focus.Masters.BL.Migration().CorrectDuplicateAbbr((string[])arrParams[1], ref strErrorMsg);
+                    else
+                        new Focus.Masters.BL.Migration().CorrectWrongCurrency((string[])arrParams[1], ref strErrorMsg);
+                    return Compression.Convert(new Output { Message = strErrorMsg ?? string.Empty, Status = string.IsNullOrEmpty(strErrorMsg) });
 
                 default:
                     return null;
