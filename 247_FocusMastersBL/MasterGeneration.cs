@@ -1280,7 +1280,43 @@ namespace Focus.Masters.BL
             }
         }
 
-        private void WriteMasterXml(XmlWriter objWriter, int iMasterTypeId, int iFromId)
+        /// <summary>
+        /// The masters another module's export refers to (a price book's, a letter of credit's):
+        /// for each sync status the records of its master type whose ids it lists (iFailedIds),
+        /// as the masters XML ImportDataFrmXMLToDB reads back; the XML comes back in Value.
+        /// </summary>
+        public ReturnMessege ExportMastersDataForOtherModules(MDIERetrieve objMDIERetrieve, int iCompanyId)
+        {
+            try
+            {
+                EnsureGenerationDb(iCompanyId);
+                StringBuilder sbXml = new StringBuilder();
+                XmlWriterSettings objSettings = new XmlWriterSettings { OmitXmlDeclaration = true };
+                using (XmlWriter objWriter = XmlWriter.Create(sbXml, objSettings))
+                {
+                    objWriter.WriteStartElement("Masters");
+                    objWriter.WriteAttributeString("IsExportFromMaster", objMDIERetrieve.IsExportFromMaster.ToString());
+                    foreach (SyncStatus objStatus in objMDIERetrieve.SyncStatus ?? new SyncStatus[0])
+                    {
+                        if (objStatus.iFailedIds != null && objStatus.iFailedIds.Length > 0)
+                        {
+                            WriteMasterXml(objWriter, objStatus.iDocumentType, 0, objStatus.iFailedIds);
+                        }
+                    }
+                    objWriter.WriteEndElement();
+                }
+                ReturnMessege objReturnMessege = GenerationResult("", 0);
+                objReturnMessege.Value = sbXml.ToString();
+                return objReturnMessege;
+            }
+            catch (Exception ex)
+            {
+                LogGenerationError("ExportMastersDataForOtherModules", ex);
+                return GenerationResult(ex.Message, 0);
+            }
+        }
+
+        private void WriteMasterXml(XmlWriter objWriter, int iMasterTypeId, int iFromId, int[] arrMasterIds = null)
         {
             DataTable dtDef = ParameterizedSql.Table(m_db, null, "select sMasterName, sModule, isnull(bSearchBy,0) bSearchBy from cCore_MasterDef With (ReadUncommitted) where iMasterTypeId = @p0", iMasterTypeId);
             if (dtDef.Rows.Count == 0)
@@ -1329,6 +1365,10 @@ namespace Focus.Masters.BL
             foreach (DataRow drId in dtIds.Rows)
             {
                 int iMasterId = Convert.ToInt32(drId["iMasterId"]);
+                if (arrMasterIds != null && Array.IndexOf(arrMasterIds, iMasterId) < 0)
+                {
+                    continue;
+                }
                 objWriter.WriteStartElement("Record");
                 foreach (string strTable in lstTables)
                 {
