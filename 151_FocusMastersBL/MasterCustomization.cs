@@ -237,29 +237,8 @@ namespace Focus.Masters.BL
         /// </summary>
         public string GetTemplateMessage(int iTemplateId, HeaderGroup[] arrHeaderGroup, int iUserId, int iCompanyId, ref string strErrorMsg)
         {
-            if (m_db == null)
-            {
-                m_db = DatabaseWrapper.GetDatabase(iCompanyId);
-            }
-            string strText;
-            DbCommand dbCmd = null;
-            try
-            {
-                dbCmd = m_db.GetSqlStringCommand("select sTemplateText from cCore_MasterCustomTemplate With (ReadUncommitted) where iTemplateId=@iTemplateId");
-                m_db.AddInParameter(dbCmd, "@iTemplateId", DbType.Int32, iTemplateId);
-                strText = Convert.ToString(m_db.ExecuteScalar(dbCmd));
-            }
-            catch (Exception ex)
-            {
-                strErrorMsg = ex.Message;
-                return string.Empty;
-            }
-            finally
-            {
-                if (dbCmd != null && dbCmd.Connection != null && dbCmd.Connection.State == ConnectionState.Open)
-                    dbCmd.Connection.Close();
-            }
-            return FillTemplate(strText, arrHeaderGroup);
+            string strText = ReadTemplateText(iTemplateId, iCompanyId, ref strErrorMsg);
+            return strText == null ? string.Empty : FillTemplate(strText, arrHeaderGroup);
         }
 
         /// <summary>
@@ -335,29 +314,8 @@ namespace Focus.Masters.BL
         /// </summary>
         public string GetSMSTemplateMessage(int iTemplateId, TemplateFields[] arrFields, int iUserId, int iCompanyId, ref string strErrorMsg)
         {
-            if (m_db == null)
-            {
-                m_db = DatabaseWrapper.GetDatabase(iCompanyId);
-            }
-            string strText;
-            DbCommand dbCmd = null;
-            try
-            {
-                dbCmd = m_db.GetSqlStringCommand("select sTemplateText from cCore_MasterCustomTemplate With (ReadUncommitted) where iTemplateId=@iTemplateId");
-                m_db.AddInParameter(dbCmd, "@iTemplateId", DbType.Int32, iTemplateId);
-                strText = Convert.ToString(m_db.ExecuteScalar(dbCmd));
-            }
-            catch (Exception ex)
-            {
-                strErrorMsg = ex.Message;
-                return string.Empty;
-            }
-            finally
-            {
-                if (dbCmd != null && dbCmd.Connection != null && dbCmd.Connection.State == ConnectionState.Open)
-                    dbCmd.Connection.Close();
-            }
-            return FillSMSTemplate(strText, arrFields);
+            string strText = ReadTemplateText(iTemplateId, iCompanyId, ref strErrorMsg);
+            return strText == null ? string.Empty : FillSMSTemplate(strText, arrFields);
         }
 
         /// <summary>
@@ -399,20 +357,46 @@ namespace Focus.Masters.BL
         /// </summary>
         public HeaderGroup[] GetTemplateFields(int iTemplateId, int iMasterTypeId, int iMasterId, int iUserId, int iCompanyId, ref string strErrorMsg)
         {
-            if (m_db == null)
-            {
-                m_db = DatabaseWrapper.GetDatabase(iCompanyId);
-            }
+            string strText = ReadTemplateText(iTemplateId, iCompanyId, ref strErrorMsg);
+            if (strText == null)
+                return null;
             try
             {
-                DbCommand dbCmd = m_db.GetSqlStringCommand("select sTemplateText from cCore_MasterCustomTemplate With (ReadUncommitted) where iTemplateId=@iTemplateId");
-                m_db.AddInParameter(dbCmd, "@iTemplateId", DbType.Int32, iTemplateId);
-                return GetTextFields(Convert.ToString(m_db.ExecuteScalar(dbCmd)), iMasterTypeId, iMasterId, iCompanyId, ref strErrorMsg);
+                return GetTextFields(strText, iMasterTypeId, iMasterId, iCompanyId, ref strErrorMsg);
             }
             catch (Exception ex)
             {
                 strErrorMsg = ex.Message;
                 return null;
+            }
+        }
+
+        /// <summary>
+        /// A message template's text (cCore_MasterCustomTemplate); null with strErrorMsg set when it
+        /// can't be read.
+        /// </summary>
+        private string ReadTemplateText(int iTemplateId, int iCompanyId, ref string strErrorMsg)
+        {
+            if (m_db == null)
+            {
+                m_db = DatabaseWrapper.GetDatabase(iCompanyId);
+            }
+            DbCommand dbCmd = null;
+            try
+            {
+                dbCmd = m_db.GetSqlStringCommand("select sTemplateText from cCore_MasterCustomTemplate With (ReadUncommitted) where iTemplateId=@iTemplateId");
+                m_db.AddInParameter(dbCmd, "@iTemplateId", DbType.Int32, iTemplateId);
+                return Convert.ToString(m_db.ExecuteScalar(dbCmd));
+            }
+            catch (Exception ex)
+            {
+                strErrorMsg = ex.Message;
+                return null;
+            }
+            finally
+            {
+                if (dbCmd != null && dbCmd.Connection != null && dbCmd.Connection.State == ConnectionState.Open)
+                    dbCmd.Connection.Close();
             }
         }
 
