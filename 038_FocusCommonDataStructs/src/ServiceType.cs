@@ -24,6 +24,9 @@ namespace Focus.Common.DataStructs
         CommonService,
         DataManagement,
         POS,
-        LocalService
+        LocalService,
+        GST,
+        Masters,
+        TranSettings
     }
 }
