@@ -203,11 +203,13 @@ namespace Focus.TranSettings.BL
         /// <summary>
         /// Adds a field to a voucher from code (module set-ups: restaurant, MRP, WMS, gate pass…):
         /// the same save as the wizard's (SaveVoucherFields), which leaves a field of that name
-        /// already on the voucher as it is.
+        /// already on the voucher as it is. Gives the failed save's message, empty when it saved.
         /// </summary>
-        public int SaveVoucherExtraFields(VWVoucherFields objField, int iComp)
+        public string SaveVoucherExtraFields(VWVoucherFields objField, int iComp)
         {
-            return SaveVoucherFields(objField, iComp);
+            m_strCatchException = string.Empty;
+            SaveVoucherFields(objField, iComp);
+            return m_strCatchException ?? string.Empty;
         }
 
         /// <summary>

@@ -103,7 +103,7 @@ namespace DradeVel.BL
                     }
                     string sSQL = sResult.ToString();
 
-                    DataSet ds = objBLReg.GetData(sSQL, out sTable, iCompId);
+                    DataSet ds = objBLReg.GetData(sSQL, ref sTable, iCompId);
 
                     if (ds != null)
                     {
@@ -168,7 +168,7 @@ namespace DradeVel.BL
                 // type, so all custom types built on one base share a value. For example, 4872 &
                 // 0xff00 = 4864. UNION (not UNION ALL) drops duplicate rows across both halves.
                 string strSql3 = "SELECT distinct s.iVoucherType,v.sName,CASE WHEN (s.iVoucherType&0xff00 = 4864) THEN 1 ELSE 0 END as PurPmtType FROM cGST_Sections_" + GetiYearID.iYearID.ToString() + " s JOIN cCore_Vouchers_" + GetiYearID.iYearID.ToString() + " v on v.iVoucherType = s.iVoucherType WHERE s.sSectionName = 'Reverse Charge (UR Dealer)' AND s.iVoucherType&0xff00 in (768,1280,2304,2560,7936,8192,4864) AND (s.iNatureOfDocument <> 2) UNION SELECT distinct iVoucherType,sName,2 as PurPmtType FROM cCore_Vouchers_" + GetiYearID.iYearID.ToString() + " WHERE sAbbr = 'RCM'";
-                DataSet ds = objBLReg.GetData(strSql3, out strErrMsg, iCompId);
+                DataSet ds = objBLReg.GetData(strSql3, ref strErrMsg, iCompId);
                 // A null DataSet from GetData throws here and ends in the catch block, which
                 // returns whatever was collected with sErrMsg set.
                 if (ds.Tables[0].Rows.Count > 0)
@@ -215,11 +215,11 @@ namespace DradeVel.BL
                                     + " INSERT INTO cCore_ExternalModule(iOnEvent, sButton, iModuleType, sModuleName, sClassName, sFunctionName, iCallingOrder, iLinkTypeId, iLinkType, iAvailableIn, iExecuteOnServer) VALUES(3, '', 3, 'NorvaRa/Scripts/Triggers/RCMExceed.js', '', 'RCMExceedPost', @iCallingOrder, " + iVType + ", 5,0, 0) END";
                     // iSaved is overwritten by each insert, so only the last insert's result is
                     // checked below.
-                    iSaved = objBLReg.GetExecute(strCreate, out strErrMsg, iCompId);
+                    iSaved = objBLReg.GetExecute(strCreate, ref strErrMsg, iCompId);
                     strCreate = "IF NOT EXISTS(select * from cCore_ExternalModule where sModuleName = 'NorvaRa/Scripts/Triggers/ReverseChargeDelete.js' and iModuleType=3 and iLinkTypeId=" + iVType + ") BEGIN" +
                                    " DECLARE @iCallingOrder int SELECT @iCallingOrder = ISNULL(max(iCallingOrder) + 1, 1) from cCore_ExternalModule where iLinkTypeId=" + iVType + ""
                                     + " INSERT INTO cCore_ExternalModule(iOnEvent, sButton, iModuleType, sModuleName, sClassName, sFunctionName, iCallingOrder, iLinkTypeId, iLinkType,iAvailableIn, iExecuteOnServer) VALUES(5, '', 3, 'NorvaRa/Scripts/Triggers/ReverseChargeDelete.js', '', 'RCMDelete', @iCallingOrder, " + iVType + ", 5, 0, 0) END";
-                    iSaved = objBLReg.GetExecute(strCreate, out strErrMsg, iCompId);
+                    iSaved = objBLReg.GetExecute(strCreate, ref strErrMsg, iCompId);
 
                 }
                 else
@@ -228,11 +228,11 @@ namespace DradeVel.BL
                     strCreate = "IF NOT EXISTS(select * from cCore_ExternalModule where sFunctionName = 'ReverseChargeExceed' and iLinkTypeId=" + iVType + ") BEGIN" +
                                    " DECLARE @iCallingOrder int SELECT @iCallingOrder = ISNULL(max(iCallingOrder) + 1, 1) from cCore_ExternalModule where iLinkTypeId=" + iVType + ""
                                     + " INSERT INTO cCore_ExternalModule(iOnEvent, sButton, iModuleType, sModuleName, sClassName, sFunctionName, iCallingOrder, iLinkTypeId, iLinkType, iExecuteOnServer) VALUES(3, '', 0, 'DradeVel.UI.dll', 'ClsDradeVel', 'ReverseChargeExceed', @iCallingOrder, " + iVType + ", 5, 0) END";
-                    iSaved = objBLReg.GetExecute(strCreate, out strErrMsg, iCompId);
+                    iSaved = objBLReg.GetExecute(strCreate, ref strErrMsg, iCompId);
                     strCreate = "IF NOT EXISTS(select * from cCore_ExternalModule where sFunctionName = 'ReverseChargeDelete' and iLinkTypeId=" + iVType + ") BEGIN" +
                                    " DECLARE @iCallingOrder int SELECT @iCallingOrder = ISNULL(max(iCallingOrder) + 1, 1) from cCore_ExternalModule where iLinkTypeId=" + iVType + ""
                                     + " INSERT INTO cCore_ExternalModule(iOnEvent, sButton, iModuleType, sModuleName, sClassName, sFunctionName, iCallingOrder, iLinkTypeId, iLinkType, iExecuteOnServer) VALUES(5, '', 0, 'DradeVel.UI.dll', 'ClsDradeVel', 'ReverseChargeDelete', @iCallingOrder, " + iVType + ", 5, 0) END";
-                    iSaved = objBLReg.GetExecute(strCreate, out strErrMsg, iCompId);
+                    iSaved = objBLReg.GetExecute(strCreate, ref strErrMsg, iCompId);
                 }
 
 
@@ -245,7 +245,7 @@ namespace DradeVel.BL
                     FConvert.LogFile("Almeno8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] IsTriggerRCM : " + strErrMsg);
                 }
                 string str = "update cCore_Vouchers_" + iYearId.ToString() + " set bDetailedPosting = 1 where iVoucherType = " + iVType + "";
-                iSaved = objBLReg.GetExecute(str, out strErrMsg, iCompId);
+                iSaved = objBLReg.GetExecute(str, ref strErrMsg, iCompId);
                 return iSaved;
             }
             catch (Exception ex)
@@ -266,7 +266,7 @@ namespace DradeVel.BL
             {
                 string strErrMsg = string.Empty;
                 string str = "update cCore_Vouchers_" + iYearId.ToString() + " set bDetailedPosting = 1 where iVoucherType = " + iVType + "";
-                iSaved = objBLReg.GetExecute(str, out strErrMsg, iCompId);
+                iSaved = objBLReg.GetExecute(str, ref strErrMsg, iCompId);
                 return iSaved;
             }
             catch (Exception ex)
@@ -291,7 +291,7 @@ namespace DradeVel.BL
                 // does not count.
                 string str = "select  CASE WHEN COUNT(1) > 0 THEN 1 ELSE 0 END AS  Vouchers from cGST_Sections_" + iYearId.ToString() +
                     " s   Join cGST_Sectiondetails_" + iYearId.ToString() + " sd on s.iSId = sd.iSId Join cCore_Vouchers_" + iYearId.ToString() + " v on v.iVoucherType = s.iVoucherType where v.iVoucherType&0xff00 in (768) and v.iVoucherType =" + iVType.ToString() + "  and sSectionName = 'Reverse Charge (UR Dealer)'";
-                DataSet ds = objBLReg.GetData(str, out strErrMsg, iCompId);
+                DataSet ds = objBLReg.GetData(str, ref strErrMsg, iCompId);
                 if (ds != null)
                 {
                     if (ds.Tables[0].Rows.Count > 0)
@@ -323,7 +323,7 @@ namespace DradeVel.BL
                 string strSql = string.Empty;
 
                 strSql = "SELECT CASE WHEN (bRCMcalculate = 1 OR bRCMMonthlycalculate = 1) THEN 1 ELSE 0 END as bRCMcalculate FROM cGST_Preferences WHERE iCompanyId=" + iCompId + " and iYearId=" + iYearId;
-                DataSet ds = objBLReg.GetData(strSql, out sErrMsg, iCompId);
+                DataSet ds = objBLReg.GetData(strSql, ref sErrMsg, iCompId);
                 if (ds != null)
                 {
                     // A missing preferences row makes Rows[0] throw, and the catch block returns
@@ -368,12 +368,12 @@ namespace DradeVel.BL
                             // properties.
                             if (HttpRuntime.AppDomainAppId != null)
                             {
-                                Transactions.BL.Transactions objBLTrans = new Transactions.BL.Transactions();
+                                Focus.Transactions.BL.Transactions objBLTrans = new Focus.Transactions.BL.Transactions();
                                 iTranResult = objBLTrans.DeleteVoucher(iRCMVType, Convert.ToString(lstRCMVoucherNos[i]), objTrVoucherW.iLogId, objTrVoucherW.iCompId, objTrVoucherW.iLoginId);
                             }
                             else
                             {
-                                Output objOut = Connection.CallServeRequest(ServiceType.Transactions, TransMethods.DeleteVoucher, iRCMVType, Convert.ToString(lstRCMVoucherNos[i]), (Convert.ToInt32(Application.Current.Properties["LogId"])));
+                                Output objOut = Connection.CallServeRequest(ServiceType.Transaction, TransMethods.DeleteVoucher, iRCMVType, Convert.ToString(lstRCMVoucherNos[i]), (Convert.ToInt32(Application.Current.Properties["LogId"])));
                                 iTranResult = objOut.ReturnData as VoucherDeleteStatus;
                             }
                             if (iTranResult != null)
@@ -402,7 +402,7 @@ namespace DradeVel.BL
             try
             {
                 string strErrMsg = string.Empty;
-                string sRetTable = objBLGen.GetMasterTableName(iCompId, iTag, out strErrMsg);
+                string sRetTable = objBLGen.GetMasterTableName(iCompId, iTag, ref strErrMsg);
                 int bGroup = 0;
                 string sVoucherPrx = string.Empty;
                 string sGSTIN = string.Empty;
@@ -412,7 +412,7 @@ namespace DradeVel.BL
                 while (bGroup == 0)
                 {
                     string strSql = "select ISNULL(GSTIN,'') GSTIN,ISNULL(iParentId,0) iParentId,bGroup from " + sRetTable + " where iMasterId = " + iMasterId.ToString() + "";
-                    DataSet ds = objBLReg.GetData(strSql, out strErrMsg, iCompId);
+                    DataSet ds = objBLReg.GetData(strSql, ref strErrMsg, iCompId);
                     if (ds != null)
                     {
                         if (ds.Tables[0].Rows.Count > 0)
@@ -447,7 +447,7 @@ namespace DradeVel.BL
                 if (iMasterId != 0)
                 {
                     string strSql = "select ISNULL(Voucherprefix,'') VoucherPrx,sName from " + sRetTable + " where iMasterId = " + iMasterId.ToString() + "";
-                    DataSet ds = objBLReg.GetData(strSql, out strErrMsg, iCompId);
+                    DataSet ds = objBLReg.GetData(strSql, ref strErrMsg, iCompId);
                     if (ds != null)
                     {
                         if (ds.Tables[0].Rows.Count > 0)
@@ -503,7 +503,7 @@ namespace DradeVel.BL
                 }
 
                 // Any other name leaves the SQL empty, so GetData is called with an empty query.
-                DataSet ds = objBLReg.GetData(str, out sErrMsg, iCompId);
+                DataSet ds = objBLReg.GetData(str, ref sErrMsg, iCompId);
                 if (ds != null)
                 {
                     objIDNameGst = objBLGen.DsToList(ds);
@@ -540,7 +540,7 @@ namespace DradeVel.BL
                 str = string.Empty;
                 str = "select DISTINCT s.iVoucherType VoucherType,v.sName from cGST_Sections_" + GetiYearID.iYearID.ToString() + " s JOIN cCore_Vouchers_" + GetiYearID.iYearID.ToString() + " v on v.iVoucherType = s.iVoucherType WHERE (s.sSectionName IN ('B2B','B2C', 'EXP', 'IMP', 'Refund Voucher', 'Advance Tax', 'Advance (Reverse Charge Supplies)', 'CN-Sales', 'DN-Sales', 'CN-Purchase', 'DN-Purchase')) and (s.iNatureOfDocument <> 2) order by v.sName";
 
-                DataSet ds = objBLReg.GetData(str, out sErrMsg, iCompId);
+                DataSet ds = objBLReg.GetData(str, ref sErrMsg, iCompId);
                 if (ds != null)
                 {
                     objIDNameGst = objBLGen.DsToList(ds);
@@ -609,7 +609,7 @@ namespace DradeVel.BL
                                 "where s.sSectionName IN ('B2B', 'B2C', 'EXP', 'IMP', 'Reverse Charge (UR Dealer)') " +
                                 "and(iNatureOfDocument <> 2) and s.iVoucherType =" + iVoucherType + " ";
 
-                DataSet ds = objBLReg.GetData(strSql, out sErrMsg, iCompId);
+                DataSet ds = objBLReg.GetData(strSql, ref sErrMsg, iCompId);
                 if (ds != null)
                 {
                     for (int i = 0; i < ds.Tables[0].Rows.Count; i++)

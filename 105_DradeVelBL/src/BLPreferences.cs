@@ -73,12 +73,7 @@ namespace DradeVel.BL
             return Focus.GSTN.API.GSTNConstants.GSTReturnsAPIEnable;
         }
 
-        // BLPreferences.22 (pending: it needs VoucherWiz) declares objBLGen and objBLReg; until it
-        // comes in they stand here (these two lines go when it does). No piece sets them: the
-        // constructor below does.
-        private BL_General objBLGen;
-        private BL_Registry objBLReg;
-
+        // BLPreferences.22 declares objBLGen and objBLReg; no piece sets them: this constructor does.
         public BLPreferences()
         {
             objBLGen = new BL_General();
