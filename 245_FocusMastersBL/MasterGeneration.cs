@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using Focus.Common.DataStructs;
 using Focus.DatabaseFactory;
@@ -177,7 +176,7 @@ namespace Focus.Masters.BL
         /// </summary>
         private string GetCommaSeperatedStringFromIntArray(int[] arrIds)
         {
-            return arrIds == null ? "" : string.Join(",", arrIds);
+            return GetSelectedRowsValues(arrIds);
         }
 
         /// <summary>
@@ -718,7 +717,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                FConvert.LogFile(strImportLogBC, string.Format("Master -Log:\t{0}\t METHOD:{1} \t  Message-:{2}", DateTime.Now, MethodBase.GetCurrentMethod().Name, "Errro: " + ex.ToString()));
+                LogSaveStep("SaveHeaderAuditTrial", ex);
                 return ex.Message;
             }
         }

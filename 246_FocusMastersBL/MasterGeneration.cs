@@ -325,9 +325,14 @@ namespace Focus.Masters.BL
                 return objRet;
             try
             {
-                if (m_db == null)
-                    m_db = DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
-                string strMain = Convert.ToString(PSql.Scalar(m_db, null, "select 'm'+sModule+'_'+sMasterName from cCore_MasterDef With (ReadUncommitted) where iMasterTypeId=@p0", iMasterTypeId));
+                string strError = "";
+                string strMain = GetMasterName(iMasterTypeId, iCompanyId, ref strError);
+                if (strError.Length > 0)
+                {
+                    objRet.ErrorMessege = strError;
+                    objRet.Save = false;
+                    return objRet;
+                }
                 foreach (UniqueConstraints objConstraint in arrUniqueConstraints)
                 {
                     if (objConstraint == null || objConstraint.ConstraintFields == null || objConstraint.ConstraintFields.Length == 0 || objConstraint.ConstraintFields.Any(f => f.TableType)

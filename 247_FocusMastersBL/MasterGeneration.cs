@@ -39,11 +39,6 @@ namespace Focus.Masters.BL
             }
         }
 
-        private void LogGenerationError(string strMethod, Exception ex)
-        {
-            FConvert.LogFile(strImportLogBC, string.Format("Master -Log:\t{0}\t METHOD:{1} \t  Message-:{2}", DateTime.Now, strMethod, "Errro: " + ex.ToString()));
-        }
-
         private static string TreeDetailsTable(string strModule, string strMasterName)
         {
             return QuoteTableName(string.Format("m{0}_{1}TreeDetails", strModule, strMasterName));
@@ -114,7 +109,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("GetMastersViews", ex);
+                LogSaveStep("GetMastersViews", ex);
                 strErrorMsg = ex.Message;
             }
             return lstViews.ToArray();
@@ -165,7 +160,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("GetMasterListData", ex);
+                LogSaveStep("GetMasterListData", ex);
                 objScreen.ErrorMessege = ex.Message;
             }
             return objScreen;
@@ -243,7 +238,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("GetMasterDataTable", ex);
+                LogSaveStep("GetMasterDataTable", ex);
             }
             return objMasterDataInfo;
         }
@@ -286,7 +281,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("GetMasterValues", ex);
+                LogSaveStep("GetMasterValues", ex);
                 objMasterValues.ErrorMessege = ex.Message;
             }
             return objMasterValues;
@@ -313,7 +308,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("GetMasterVariableValue", ex);
+                LogSaveStep("GetMasterVariableValue", ex);
                 objReturnMessege = GenerationResult(ex.Message, iMasterId);
             }
             return objReturnMessege;
@@ -359,7 +354,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("CreateTree", ex);
+                LogSaveStep("CreateTree", ex);
                 return GenerationResult(ex.Message, 0);
             }
         }
@@ -387,7 +382,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("DeleteTree", ex);
+                LogSaveStep("DeleteTree", ex);
                 return GenerationResult(ex.Message, iTreeId);
             }
         }
@@ -409,7 +404,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("GetCompareTree", ex);
+                LogSaveStep("GetCompareTree", ex);
                 objCompareTree.ErrorMessege = ex.Message;
             }
             return objCompareTree;
@@ -449,7 +444,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("ChangeTreeParent", ex);
+                LogSaveStep("ChangeTreeParent", ex);
                 return GenerationResult(ex.Message, iParentId);
             }
         }
@@ -474,7 +469,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("ChangeTreeParentCompare", ex);
+                LogSaveStep("ChangeTreeParentCompare", ex);
                 return GenerationResult(ex.Message, iTreeId);
             }
         }
@@ -532,7 +527,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("ChangeSelectedRowsSequence", ex);
+                LogSaveStep("ChangeSelectedRowsSequence", ex);
                 return GenerationResult(ex.Message, iDropId);
             }
         }
@@ -558,7 +553,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("ChangeSequence", ex);
+                LogSaveStep("ChangeSequence", ex);
                 return GenerationResult(ex.Message, iMovedId);
             }
         }
@@ -594,7 +589,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("SaveMasterSorting", ex);
+                LogSaveStep("SaveMasterSorting", ex);
                 return GenerationResult(ex.Message, objSortingMaster.ParentId);
             }
         }
@@ -638,7 +633,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("MassUpdate", ex);
+                LogSaveStep("MassUpdate", ex);
                 return GenerationResult(ex.Message, 0);
             }
         }
@@ -670,7 +665,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("GetAuditTrial", ex);
+                LogSaveStep("GetAuditTrial", ex);
             }
             return lstAudit.ToArray();
         }
@@ -717,7 +712,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("GetIncremetalValue", ex);
+                LogSaveStep("GetIncremetalValue", ex);
                 return GenerationResult(ex.Message, objSaveFieldIncrement.FieldId);
             }
         }
@@ -829,7 +824,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("SaveQuickCreate", ex);
+                LogSaveStep("SaveQuickCreate", ex);
                 return GenerationResult(ex.Message, 0);
             }
         }
@@ -867,7 +862,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("GetMasterProperties", ex);
+                LogSaveStep("GetMasterProperties", ex);
                 objProperty.ErrorMessege = ex.Message;
             }
             return objProperty;
@@ -900,7 +895,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("SaveMasterTypeOrProperty", ex);
+                LogSaveStep("SaveMasterTypeOrProperty", ex);
                 return GenerationResult(ex.Message, 0);
             }
         }
@@ -940,7 +935,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("LoadDeptAppropriation", ex);
+                LogSaveStep("LoadDeptAppropriation", ex);
                 return new DeptAppropriation[0];
             }
         }
@@ -968,7 +963,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("SaveAcctBudgets", ex);
+                LogSaveStep("SaveAcctBudgets", ex);
                 return GenerationResult(ex.Message, objBudgets.MasterId);
             }
         }
@@ -991,7 +986,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("GetBugdet", ex);
+                LogSaveStep("GetBugdet", ex);
                 objBudgets.ErrorMessege = ex.Message;
             }
             return objBudgets;
@@ -1022,7 +1017,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("GetCreditManagementDtls", ex);
+                LogSaveStep("GetCreditManagementDtls", ex);
                 objCredit.ErrorMessege = ex.Message;
             }
             return objCredit;
@@ -1059,7 +1054,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("SaveTranferAccount", ex);
+                LogSaveStep("SaveTranferAccount", ex);
                 return GenerationResult(ex.Message, objAccountTransfer.ToAccountId);
             }
         }
@@ -1107,7 +1102,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("GetAcctBackTrack", ex);
+                LogSaveStep("GetAcctBackTrack", ex);
                 objReturnMessege = GenerationResult(ex.Message, objBackTrackSaving.SelectedRowId);
             }
             return objReturnMessege;
@@ -1136,7 +1131,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("CheckbinCapacityforProduct", ex);
+                LogSaveStep("CheckbinCapacityforProduct", ex);
                 strErrorMessege = ex.Message;
                 return false;
             }
@@ -1170,7 +1165,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("GetAttributes", ex);
+                LogSaveStep("GetAttributes", ex);
                 strErrorMessege = ex.Message;
                 return new ProdAttributeDtls[0];
             }
@@ -1193,7 +1188,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("GetARProduct", ex);
+                LogSaveStep("GetARProduct", ex);
                 objAR.ErrorMessege = ex.Message;
             }
             return objAR;
@@ -1225,7 +1220,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("SaveARProduct", ex);
+                LogSaveStep("SaveARProduct", ex);
                 return GenerationResult(ex.Message, objAlternateRelatedProduct.ProductId);
             }
         }
@@ -1275,7 +1270,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("ExportMasterDataToXML", ex);
+                LogSaveStep("ExportMasterDataToXML", ex);
                 return GenerationResult(ex.Message, 0);
             }
         }
@@ -1311,7 +1306,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("ExportMastersDataForOtherModules", ex);
+                LogSaveStep("ExportMastersDataForOtherModules", ex);
                 return GenerationResult(ex.Message, 0);
             }
         }
@@ -1440,7 +1435,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("ImportDataFrmXMLToDB", ex);
+                LogSaveStep("ImportDataFrmXMLToDB", ex);
                 return GenerationResult(ex.Message, 0);
             }
         }
@@ -1564,7 +1559,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception ex)
             {
-                LogGenerationError("ImportMastersData", ex);
+                LogSaveStep("ImportMastersData", ex);
                 strErrorMsg = ex.Message;
             }
             return strErrorMsg.Length == 0;
