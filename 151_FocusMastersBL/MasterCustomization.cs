@@ -277,34 +277,7 @@ namespace Focus.Masters.BL
         /// </summary>
         public TemplateFields[] GetSMSTemplateFields(int iTemplateId, int iUserId, int iCompanyId, bool bNewMessage, ref string strErrorMsg)
         {
-            if (m_db == null)
-            {
-                m_db = DatabaseWrapper.GetDatabase(iCompanyId);
-            }
-            List<TemplateFields> lstFields = new List<TemplateFields>();
-            DbCommand dbCmd = null;
-            try
-            {
-                dbCmd = m_db.GetSqlStringCommand("select sFieldName from cCore_TemplateFields With (ReadUncommitted) where iTemplateId=@iTemplateId");
-                m_db.AddInParameter(dbCmd, "@iTemplateId", DbType.Int32, iTemplateId);
-                using (IDataReader reader = m_db.ExecuteReader(dbCmd))
-                {
-                    while (reader.Read())
-                    {
-                        lstFields.Add(new TemplateFields { Name = Convert.ToString(reader[0]) });
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                strErrorMsg = ex.Message;
-            }
-            finally
-            {
-                if (dbCmd != null && dbCmd.Connection != null && dbCmd.Connection.State == ConnectionState.Open)
-                    dbCmd.Connection.Close();
-            }
-            return lstFields.ToArray();
+            return new Authorization().GetSMSTemplateFields(iTemplateId, iCompanyId, ref strErrorMsg).Select(s => new TemplateFields { Name = s }).ToArray();
         }
 
         /// <summary>

@@ -100,6 +100,9 @@ namespace Focus.Masters.BL
                     iAuthNodeId = objDetail.AuthorizationDetailId;
                     int iAuthId = InsertMasterAuth(objDetail.AuthorizationDetailId, iMasterTypeId, iMasterId, ref Trans, ref strError);
                     List<AuthorizationUserSelection> lstSelection = objDetail.ListAuthorizationUserSelection ?? new List<AuthorizationUserSelection>();
+                    // The level's alert text and mail settings are the same for every selection: read once.
+                    string strMessage = null;
+                    SMTPSettings objSMTPSettings = null;
                     foreach (AuthorizationUserSelection objSelection in lstSelection)
                     {
                         int iUserOrRoleId = objSelection.UserSelectionFlagId == (int)UserSelectionFlag.USER ? objSelection.UserId
@@ -109,13 +112,17 @@ namespace Focus.Masters.BL
                         List<IdNamePair> lstUsers = GetSelectionUsers(objSelection.UserSelectionFlagId, iUserOrRoleId, FConvert.GetYearId(iCompanyId));
                         if (objDetail.ReceivedAlertTemplateId > 0)
                         {
-                            HeaderGroup[] arrGroups = objMasterCustomization.GetTemplateFields(objDetail.ReceivedAlertTemplateId, iMasterTypeId, iMasterId, objSelection.UserId, iCompanyId, ref strError);
-                            string strMessage = objMasterCustomization.GetTemplateMessage(objDetail.ReceivedAlertTemplateId, arrGroups, objSelection.UserId, iCompanyId, ref strError);
+                            if (strMessage == null)
+                            {
+                                HeaderGroup[] arrGroups = objMasterCustomization.GetTemplateFields(objDetail.ReceivedAlertTemplateId, iMasterTypeId, iMasterId, objSelection.UserId, iCompanyId, ref strError);
+                                strMessage = objMasterCustomization.GetTemplateMessage(objDetail.ReceivedAlertTemplateId, arrGroups, objSelection.UserId, iCompanyId, ref strError);
+                            }
                             SendAlerts(strMessage, lstUsers, 0, AlertPurpose.AuthorizationReceived);
                         }
                         if (objDetail.Received && (objDetail.ReceivedEmailTemplateId > 0 || objDetail.ReceivedEmailHeaderTemplateId > 0))
                         {
-                            SMTPSettings objSMTPSettings = new Preference().LoadMailSettings(iCompanyId);
+                            if (objSMTPSettings == null)
+                                objSMTPSettings = new Preference().LoadMailSettings(iCompanyId);
                             SendEmailOfSpecificTempleteOnAuth(objDetail.ReceivedEmailHeaderTemplateId, objDetail.ReceivedEmailTemplateId, iMasterId, objSelection.UserId,
                                 lstUsers, objSMTPSettings, ref strError);
                         }
