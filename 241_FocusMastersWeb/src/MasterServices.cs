@@ -91,20 +91,34 @@ namespace Focus.Masters.Web
                 case MastersMethods.MigrateCompany:
                 case MastersMethods.DataMigRemDuplicate:
                 case MastersMethods.DataMigRemDuplicateCurr:
-                    string strErrorMsg = string.Empty;
-                    if ((MastersMethods)arrParams[0] == MastersMethods.MigrateCompany)
-                        new Focus.Masters.BL.Migration().MigrateF7Data((MigrationCompanyList)arrParams[1], (string)arrParams[2], objSession.CompanyId, ref strErrorMsg);
-                    else if ((MastersMethods)arrParams[0] == MastersMethods.DataMigRemDuplicate)
-                        new Focus.Masters.BL.Migration().CorrectDuplicateAbbr((string[])arrParams[1], ref strErrorMsg);
-                    else
-                        new Focus.Masters.BL.Migration().CorrectWrongCurrency((string[])arrParams[1], ref strErrorMsg);
-                    return Compression.Convert(new Output { Message = strErrorMsg ?? string.Empty, Status = string.IsNullOrEmpty(strErrorMsg) });
+                    return ServeMigration((MastersMethods)arrParams[0], arrParams, objSession.CompanyId);
 
                 default:
                     return null;
             }
         }
 
+        /// <summary>
+        /// The company migration's masters codes, handed to Migration.
+        /// </summary>
+        private static Param ServeMigration(MastersMethods eMethod, Object[] arrParams, int iCompanyId)
+        {
+            string strErrorMsg = string.Empty;
+            Focus.Masters.BL.Migration objMigration = new Focus.Masters.BL.Migration();
+            switch (eMethod)
+            {
+                case MastersMethods.MigrateCompany:
+                    objMigration.MigrateF7Data((MigrationCompanyList)arrParams[1], (string)arrParams[2], iCompanyId, ref strErrorMsg);
+                    break;
+                case MastersMethods.DataMigRemDuplicate:
+                    objMigration.CorrectDuplicateAbbr((string[])arrParams[1], ref strErrorMsg);
+                    break;
+                default:
+                    objMigration.CorrectWrongCurrency((string[])arrParams[1], ref strErrorMsg);
+                    break;
+            }
+            return Compression.Convert(new Output { Message = strErrorMsg ?? string.Empty, Status = string.IsNullOrEmpty(strErrorMsg) });
+        }
 
         /// <summary>
         /// The GST preferences' masters codes, handed to MasterCustomization.
