@@ -42,7 +42,7 @@ namespace DradeVel.BL
         {
             return ConvertToList<T>(ds.Tables[0]);
         }
-    
+
         /// <summary>
         /// The GST network's return period (fp/rtnprd, "MMyyyy") of a month text as the screens
         /// give it: "April 2024", "Apr2024" or a quarter "Apr-Jun 2024" (its last month). The
@@ -160,5 +160,5 @@ namespace DradeVel.BL
             }
             return new string(sAddress.Where(c => char.IsLetterOrDigit(c) || char.IsWhiteSpace(c) || ",./-#&()".IndexOf(c) >= 0).ToArray());
         }
-}
+    }
 }
