@@ -1,3 +1,4 @@
+extern alias DataStructsUtilities;
 namespace Focus.CreditManagement.BL
 {
     using System;
@@ -20,6 +21,7 @@ namespace Focus.CreditManagement.BL
     using CM = Masters.DataStructs.CreditLimit;
     using CreditLimits = Masters.DataStructs.CreditLimits;
     using User = Masters.DataStructs.User;
+    using Utilities = DataStructsUtilities::Focus.Common.DataStructs.Utilities;
 
     /// <summary>
     /// Implementation of IManageCredit

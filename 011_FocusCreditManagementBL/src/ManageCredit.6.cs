@@ -15,6 +15,7 @@ using Focus.Common.DataStructs;
 using Focus.Masters.DataStructs;
 using Focus.Transactions.DataStructs;
 using Focus.TranSettings.DataStructs;
+using Focus.CreditManagement.DataStructs;
 using System.Linq;
 using Focus.DatabaseFactory;
 

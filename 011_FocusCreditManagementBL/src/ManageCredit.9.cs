@@ -66,7 +66,7 @@ namespace Focus.CreditManagement.BL
 
                 for (int i = 0; i < lstCreditLimit.Count; i++)
                 {
-                    FlowId = lstCreditLimit[i].CreditLimitAuthFlowId;
+                    FlowId = (short)lstCreditLimit[i].CreditLimitAuthFlowId;
                     // A new pair is made for each credit limit, so every match adds a separate
                     // entry, and one list can hold several levels, one per item.
                     objIdName = new IdNamePair();

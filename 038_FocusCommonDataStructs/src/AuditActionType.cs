@@ -33,6 +33,12 @@ namespace Focus.Common.DataStructs
         /// as Create) and DataView closes it (as End).</summary>
         Information = Create,
         ColumnDataViewInFocusApplication = Create,
-        DataView = End
+        DataView = End,
+        /// <summary>011's credit management: a delete starts an entry (as Create); a success, a selection
+        /// or an edit closes one (as End).</summary>
+        Delete = Create,
+        Success = End,
+        Select = End,
+        Edit = End
     }
 }

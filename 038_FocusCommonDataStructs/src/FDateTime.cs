@@ -131,6 +131,11 @@ namespace Focus.Common.DataStructs
         {
         }
 
+        public FDateTime(int iYear, int iMonth, int iDay, CalendarType eCalType)
+            : this(iYear, iMonth, iDay, 0, 0, 0, eCalType)
+        {
+        }
+
         public int Year { get { return DateTime.Year; } }
         public int Month { get { return DateTime.Month; } }
         public int Day { get { return DateTime.Day; } }

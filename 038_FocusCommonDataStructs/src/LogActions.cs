@@ -32,6 +32,15 @@ namespace Focus.Common.DataStructs
         None,
         ViewEnd,
         // 011's letters of credit: a record or list viewed; numbered on.
-        ViewList
+        ViewList,
+        // 011's credit management: the outstandings reviewed, payment terms viewed and updated, the
+        // credit limit by category opened, the credit profile screen opened; Unknown for the
+        // approval of a request. Numbered on.
+        AccountWiseOutstandingsReviewed,
+        PaymentTermsView,
+        Updating,
+        OpenCreditLimitByCategory,
+        CreditProfileScreenAccess,
+        Unknown
     }
 }

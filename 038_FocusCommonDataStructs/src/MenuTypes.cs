@@ -34,6 +34,13 @@ namespace Focus.Common.DataStructs
         /// <summary>011's letters of credit; numbered on.</summary>
         LetterOfCredit,
         /// <summary>The credit screens' module (the letters-of-credit lists): credit management.</summary>
-        Credit = CreditManagement
+        Credit = CreditManagement,
+        /// <summary>011's other spelling of the credit management module.</summary>
+        CreditManagemet = CreditManagement,
+        /// <summary>011's credit-limit screens: credit management.</summary>
+        CreditLimit = CreditManagement,
+        /// <summary>011's payment terms' and credit approvals' modules; numbered on, no source gives them.</summary>
+        Inventory_Agriculture = LetterOfCredit + 1,
+        Accounting
     }
 }

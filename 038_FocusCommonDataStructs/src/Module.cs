@@ -6,6 +6,8 @@ namespace Focus.Common.DataStructs
         Voucher,
         Transactions,
         // the invoice designer opened for a transaction's labels (028's wndSkidDefinition)
-        Transaction
+        Transaction,
+        // the credit-management service that raises 011's credit-limit approval alerts
+        CreditManagementService
     }
 }

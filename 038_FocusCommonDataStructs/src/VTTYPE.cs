@@ -64,6 +64,13 @@ namespace Focus.Common.DataStructs
         VTBanking = VOUCHER_BANK,
         VTContra = CONTRA,
         // the name the masters' back-track gives the stock-transfer class
-        VT_STOCKTRANSFER = STOCK_TRANSFER
+        VT_STOCKTRANSFER = STOCK_TRANSFER,
+        // the names 011's credit profile gives the receipts, payments, sales/purchase invoices and orders
+        Receipts = RECEIPT,
+        Payments = PAYMENT,
+        SalesInvoice = SALES,
+        PurchaseInvoice = PURCHASE,
+        SalesOrder = SALES_ORDER,
+        PurchaseOrder = PURCHASE_ORDER
     }
 }

@@ -20,6 +20,10 @@ namespace Focus.Common.DataStructs
         Journal = 0x1000,
         DOCUMENT_MASTERS = 2,
         ACCOUNT_MASTER = 1,
-        PRODUCT_MASTER = 2
+        PRODUCT_MASTER = 2,
+        // 011's last-sale query compares classes: the sales class (TaxableSales') and the retail-sale
+        // class, which no source gives: a free class code.
+        rSale = TaxableSales,
+        rRetailSale = 0x0E00
     }
 }

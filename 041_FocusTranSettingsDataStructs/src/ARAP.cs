@@ -6,6 +6,12 @@ namespace Focus.TranSettings.DataStructs
     public enum ARAP
     {
         ReceivableTag,
-        PayableTag
+        PayableTag,
+        // 011's credit limits: the account's limits used, the limits by FA tag, approval by FA tag,
+        // and whether an approved change is permanent; numbered on.
+        UseAccountCreditLimits,
+        UseFATagsForCreditLimits,
+        CREDITLIMITAPPROVEDBYFATAGWISE,
+        CREDITLIMITCHANGEPERMANENT
     }
 }

@@ -78,6 +78,11 @@ namespace Focus.TranSettings.DataStructs
         /// <summary>028's exchange adjustment: the forex gain/loss accounts and the multi-currency switch; numbered on.</summary>
         Accounting,
         Exchange,
-        MISCELLENOUS = Miscellaneous
+        MISCELLENOUS = Miscellaneous,
+        /// <summary>011's credit management: the general settings (the round-off), the GL account and the
+        /// sales preferences; numbered on from Exchange.</summary>
+        GeneralSettings = Exchange + 1,
+        GLAccountSettings,
+        SalesPreferences
     }
 }

@@ -7,6 +7,8 @@ namespace Focus.CreditManagement.DataStructs
     public enum Screens
     {
         LetterOfCredit = 2,
-        LCUtilization
+        LCUtilization,
+        /// <summary>011's credit-limit request (a request deleted); numbered on.</summary>
+        Credit_limit_Request
     }
 }
