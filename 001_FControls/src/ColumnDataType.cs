@@ -44,6 +44,8 @@ namespace FControls
 		NUMERIC = Numeric,
 		_String = String,
 		_Integer = Integer,
-		Other = Object
+		Other = Object,
+		NumericDecimalTextBox = Decimal,
+		IntergerTextBox = Integer
 	}
 }

@@ -39,7 +39,9 @@ namespace FControls
             CTLCheckBox = CheckBox,
             CTLDateTimePicker = DatePicker,
             CTLTimePicker = TimePicker,
-            CTlLookUpAddEdit = OptionControl
+            CTlLookUpAddEdit = OptionControl,
+            DatePickerEX = DatePicker,
+            OptionInt = OptionControl
         }
 
         public class DatePickerDet

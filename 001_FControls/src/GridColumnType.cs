@@ -48,6 +48,10 @@ namespace FControls
 		None = TextBox,
 		Control = OptionControl,
 		ReadOnlyNumeric = FTextBox,
-		CellList = OptionControl
+		CellList = OptionControl,
+		Browse = OptionControl,
+		TextArea = TextBox,
+		DatePicker = Date,
+		RadioButton = CheckBox
 	}
 }

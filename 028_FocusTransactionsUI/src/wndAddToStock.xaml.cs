@@ -60,7 +60,7 @@ namespace Focus.Transactions.UI
         public wndAddToStock()
         {
             InitializeComponent();
-            m_lstScreenColIndex = new List<FControls.IdNamePair>();
+            m_lstScreenColIndex = new List<IdNamePair>();
             m_lstTagColIndex = new List<IdValuePair>();
             // Starting total shown when no amount is passed; ApplyOnField parses this text, so it
             // must stay numeric.
@@ -73,7 +73,7 @@ namespace Focus.Transactions.UI
         public wndAddToStock(decimal dTotal)
         {
             InitializeComponent();
-            m_lstScreenColIndex = new List<FControls.IdNamePair>();
+            m_lstScreenColIndex = new List<IdNamePair>();
             m_lstTagColIndex = new List<IdValuePair>();
             // Three decimals, e.g. 1234.5m shows as "1234.500". m_dAmount is not set here, so
             // PostVoucher compares against 0.
@@ -92,7 +92,7 @@ namespace Focus.Transactions.UI
             // Uses the current culture's default format, unlike the f3 format of the decimal
             // constructor.
             txtTot.Text = dAmount.ToString();
-            m_lstScreenColIndex = new List<FControls.IdNamePair>();
+            m_lstScreenColIndex = new List<IdNamePair>();
             m_lstTagColIndex = new List<IdValuePair>();
         }
 

@@ -164,6 +164,17 @@ namespace Focus.Common.DataStructs
         TotalQty,
         OtherMaster,
         Long,
-        DecimalPoint
+        DecimalPoint,
+        // the voucher field types 028's stock and copy screens switch on (no source gives their
+        // numbers): a master tag, a multi-line list, a free text area, a look-up, radio buttons,
+        // a drop-down of id/name pairs, a set of check boxes, a product
+        TagType,
+        MultiLine,
+        eAtForm,
+        Option,
+        RadioButtons,
+        DropDownList,
+        CheckBoxes,
+        Product
     }
 }

@@ -72,6 +72,11 @@ namespace Focus.Common.DataStructs
         // a look-up of one master type's masters by its MasterTypeId (028's wndSkidDefinition)
         StandardOption,
         // a look-up of the master types themselves (cCore_MasterDef), 028's grdAdjustExchange
-        MasterType
+        MasterType,
+        // 028's voucher screens: a look-up list searched as the user types, with (SearchComboGrid)
+        // or without a drop-down; a master look-up by MasterTypeId (Inbuilt)
+        SearchComboGrid,
+        SearchGrid,
+        Inbuilt
     }
 }

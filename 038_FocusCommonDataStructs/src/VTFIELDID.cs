@@ -199,6 +199,23 @@ namespace Focus.Common.DataStructs
         VTFLD_LATESTDESIREDCOMPLETIONDATE = 472,
         VTFLD_FROMTIME = 473,
         VTFLD_TOTIME = 474,
-        VTFLD_TAXRULE = 475
+        VTFLD_TAXRULE = 475,
+        // the names 028's stock and copy screens give (the same field under another name, else
+        // numbered on); a screen-data field carries the SCREENDATAFIELD bit in its id
+        UNIT = Unit,
+        ITEM = PRODUCT,
+        BATCH = BATCHNO,
+        GROSS_AMOUNT = GROSS,
+        BOOKMASTER = BOOK,
+        DEBIT = DRAMOUNT,
+        TODEBIT = DRAMOUNT,
+        CREDIT = CRAMOUNT,
+        TOCREDIT = CRAMOUNT,
+        BALANCEDEBITCREDIT = 476,
+        TIME = 477,
+        GODOWN = 478,
+        LOTNO = 479,
+        SCREENDATAFIELD = 0x10000,
+        SCREEN_FIELD = SCREENDATAFIELD
     }
 }

@@ -6,6 +6,9 @@ namespace Focus.Common.DataStructs
         AccountSale,
         Product,
         Main = Default,
-        Other
+        Other,
+        // the names 028's stock screens give: an ordinary row, a remarks (text only) row
+        Normal = Default,
+        Remarks
     }
 }

@@ -78,6 +78,14 @@ namespace Focus.TranSettings.DataStructs
         public string InvTagName { get; set; }
 
         /// <summary>
+        /// The master types of the company's fixed-asset tag and inventory tag (the masters a
+        /// voucher row's FATag and InvTag name), 0 when the company keeps none.
+        /// </summary>
+        public int FATag { get; set; }
+
+        public int InvTag { get; set; }
+
+        /// <summary>
         /// The decimals a report column shows numbers with.
         /// </summary>
         public int DecimalInColumn { get; set; }

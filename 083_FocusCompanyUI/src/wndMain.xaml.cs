@@ -104,6 +104,8 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Transform", () => new Focus.Transactions.UI.wndTransform()),
             new KeyValuePair<string, Func<FrameworkElement>>("Skid Definition", () => new Focus.Transactions.UI.wndSkidDefinition()),
             new KeyValuePair<string, Func<FrameworkElement>>("Adjust Exchange", () => new Focus.Transactions.UI.grdAdjustExchange()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Add to Stock", () => new Focus.Transactions.UI.wndAddToStock()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Find and Load", () => new Focus.Transactions.UI.wndFindAndLoad()),
             // 010_FocusCoreTransactionUI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),
             new KeyValuePair<string, Func<FrameworkElement>>("Day In", () => new Focus.CoreTransaction.UI.wndDayIn()),
