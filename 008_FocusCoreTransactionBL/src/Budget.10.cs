@@ -6,6 +6,7 @@ namespace Focus.CoreTransaction.BL
     using Focus.DatabaseFactory;
     using Focus.Masters.DataStructs;
     using Focus.TranSettings.DataStructs;
+    using Budgets = Focus.TranSettings.DataStructs.Budgets;
     using Microsoft.Practices.EnterpriseLibrary.Data;
     using System;
     using System.Collections.Generic;

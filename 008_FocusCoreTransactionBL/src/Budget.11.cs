@@ -20,6 +20,7 @@ using Focus.RD.BL;
 using Focus.RD.DataStructs;
 using Focus.TranSettings.BL;
 using Focus.TranSettings.DataStructs;
+using Budgets = Focus.TranSettings.DataStructs.Budgets;
 using Focus.Transactions.BL;
 using Focus.Transactions.DataStructs;
 

@@ -8,9 +8,7 @@ using Focus.Common;
 using Focus.Transactions.DataStructs;
 using Focus.Common.DataStructs;
 using System.Data.SqlClient;
-using Focus.Common.FXEngine;
 using Focus.Masters.DataStructs;
-using Focus.ExceptionLog;
 
 
 namespace Focus.CoreTransaction.BL

@@ -15,6 +15,7 @@ using Focus.CoreMasters.DataStructs;
 using Focus.Masters.DataStructs;
 using Focus.Masters.BL;
 using Focus.TranSettings.DataStructs;
+using Budgets = Focus.TranSettings.DataStructs.Budgets;
 using Focus.CoreTransaction.DataStructs;
 
 #endregion

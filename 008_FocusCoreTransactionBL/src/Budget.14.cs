@@ -17,6 +17,7 @@ using Focus.Transactions.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.CoreTransaction.DataStructs;
 using Focus.TranSettings.DataStructs;
+using Budgets = Focus.TranSettings.DataStructs.Budgets;
 using Focus.TranSettings.BL;
 using System.Data.Common;
 

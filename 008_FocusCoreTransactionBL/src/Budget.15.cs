@@ -146,7 +146,7 @@ namespace Focus.CoreTransaction.BL
                     // The approval level is resolved from the first detail id only. The same
                     // notification settings are then used for every row.
                     AuthorizationLevel authorizationLevel = this.GetAuthorizationIdBySequenceNo(iSeqNos[0], iUserId, iStatus, iCompanyId, ref Trans, ref strError, iBudgetType);
-                    Masters.AuthorizationDetails authorizationDetail = objAuthorization.GetAuthorizationDetailsById(authorizationLevel.iAuthId, iCompanyId,  ref strError, true);
+                    Masters::AuthorizationDetails authorizationDetail = objAuthorization.GetAuthorizationDetailsById(authorizationLevel.iAuthId, iCompanyId,  ref strError, true);
                     if (authorizationDetail == null) 
                     {
                         return false;

@@ -5,6 +5,7 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.Common.DataStructs;
 using System.Data;
 using Focus.CoreTransaction.DataStructs;
+using Budgets = Focus.TranSettings.DataStructs.Budgets;
 using Focus.CoreMasters.BL;
 
 namespace Focus.CoreTransaction.BL
@@ -182,7 +183,7 @@ namespace Focus.CoreTransaction.BL
                                                     where iModuleId = {1} and iRecordId = {0}
 
                                                       update tCore_BudgetAuthUser set iStatus = 1, iAuthDate = {3}, iAuthTime = {4} where iAuthId in (Select iAuthId from tCore_BudgetAuth where iDetailId = {0}) and iStatus = 0"
-                                                      , objBudgetAuth.DetailId, Convert.ToInt32(Transactions.Budget), AutorizList[i].iAuthId, new Date().GetToday(m_objCalType).Value, Time.Now.Value);
+                                                      , objBudgetAuth.DetailId, Convert.ToInt32(ControlType.Budget), AutorizList[i].iAuthId, new Date().GetToday(m_objCalType).Value, Time.Now.Value);
                             m_objDB.ExecuteNonQuery(Trans, CommandType.Text, strQuery);
 
                         }

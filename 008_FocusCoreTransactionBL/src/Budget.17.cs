@@ -242,7 +242,7 @@ namespace Focus.CoreTransaction.BL
                 // The role id is looked up for iRoleOrUserId rather than iUserId, so the role
                 // match below is keyed on that id.
                 int iRoleId = Cmn.GetRoleId(iRoleOrUserId);
-                Alert objAlert = new Alert();
+                Focus.Masters.BL.Alert objAlert = new Focus.Masters.BL.Alert();
                 DbCommand objCmd = null;
                 string strSql = string.Format(@"select bRole from tCore_BudgetAuthUser
                     join tCore_BudgetAuth on tCore_BudgetAuth.iAuthId =  tCore_BudgetAuthUser.iAuthId
@@ -459,7 +459,7 @@ namespace Focus.CoreTransaction.BL
             univeralParams.Add(objBudgetAuth.DetailId);
 
 
-            Alert objAlert = new Alert();
+            Focus.Masters.BL.Alert objAlert = new Focus.Masters.BL.Alert();
             AlertStruct objAlertStruct = new AlertStruct();
             objAlertStruct.Message = strMessage;
             objAlertStruct.ModuleId = (int)ControlType.Budget;

@@ -20,6 +20,8 @@ namespace Focus.CoreTransaction.BL
     using Focus.Printing;
 
     using Focus.TranSettings.DataStructs;
+    using Budgets = Focus.TranSettings.DataStructs.Budgets;
+    using Preference = Focus.TranSettings.BL.Preference;
     using Focus.TranSettings.BL;
     using System.Data.Common;
     using Focus.CoreTransaction.DataStructs;
@@ -126,7 +128,7 @@ namespace Focus.CoreTransaction.BL
                             // windows are checked against the current clock time.
                             long lCreatedDate = Convert.ToInt64(m_objDB.ExecuteScalar(CommandType.Text, strQuery));
 
-                            FDateTime objCreatedDate = new FDateTime(m_objCalType).IntToDateTime(lCreatedDate);
+                            DateTime objCreatedDate = new FDateTime(m_objCalType).IntToDateTime(lCreatedDate);
 
                             long lStartDate = 0, lEndDate = 0;
                             int iCurrentDate = 0;

@@ -1,3 +1,4 @@
+extern alias DataStructsUtilities;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -19,6 +20,7 @@ using Focus.CoreMasters.DataStructs;
 using Focus.Printing.VoucherPrint;
 using Focus.TranSettings.DataStructs;
 using Focus.Printing;
+using Utilities = DataStructsUtilities::Focus.Common.DataStructs.Utilities;
 
 namespace Focus.CoreTransaction.BL
 {

@@ -14,6 +14,7 @@ using System.ServiceModel;
 using Focus.Common;
 using Focus.CoreMasters.DataStructs;
 using Focus.TranSettings.DataStructs;
+using Budgets = Focus.TranSettings.DataStructs.Budgets;
 using Focus.TranSettings.BL;
 using Focus.Masters.BL;
 using Focus.Common.BL;
@@ -103,7 +104,7 @@ namespace Focus.CoreTransaction.BL
                         // of all of those plans combined with the rows being saved. Otherwise it
                         // runs over the incoming rows only. Any row returned by the check fails
                         // the save.
-                        List<int> iRowsOfBudgetProduct = BudgetRowDetailsProductValidation(lstDetailsCheckCombination?.Count > 0 ? lstDetailsCheckCombination : objDefineBudgetRevision.lstBudgetDetails, ref strErrorMsg);
+                        List<string> iRowsOfBudgetProduct = BudgetRowDetailsProductValidation(lstDetailsCheckCombination?.Count > 0 ? lstDetailsCheckCombination : objDefineBudgetRevision.lstBudgetDetails, ref strErrorMsg);
                         if (iRowsOfBudgetProduct?.Count > 0)
                         {
                             strErrorMsg = "same combination of tags and account column in grid was found having no product selected ";

@@ -6,27 +6,23 @@ using System.Data;
 using System.Data.SqlClient;
 using Converter = Focus.Common.DataStructs.FConvert;
 using System.Data.Common;
-using Focus.Common.Web.UI;
 using Focus.Common.DataStructs;
-using Focus.Common.Store;
 using Focus.CoreTransaction.DataStructs;
 using Focus.Common.BL;
-using Focus.Common.Exceptions;
 using Focus.Common;
 using Focus.TranSettings.DataStructs;
+using Budgets = Focus.TranSettings.DataStructs.Budgets;
 using Focus.TranSettings.BL;
 using Focus.RD.BL;
 using Focus.RD.DataStructs;
 using Focus.Transactions.BL;
 using Focus.Masters.DataStructs;
 using Focus.CoreMasters.DataStructs;
-using Focus.TranSettings.WebService.Data;
 using Focus.Masters.BL;
 using Focus.CoreMasters.BL;
 using Focus.DatabaseFactory;
 using Focus.Printing;
 using Converted = Focus.Common.DataStructs.FConvert;
-using Searches = Focus.Common.Search;
 namespace Focus.CoreTransaction.BL
 {
     /// <summary>

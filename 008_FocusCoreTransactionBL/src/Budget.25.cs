@@ -10,7 +10,6 @@ namespace Focus.CoreTransaction.BL
 {
     using Focus.Common;
     using Focus.Common.BL;
-    using Focus.Common.Data;
     using Focus.Common.DataStructs;
     using Focus.CoreMasters.DataStructs;
     using Focus.CoreTransaction.DataStructs;
@@ -30,7 +29,7 @@ namespace Focus.CoreTransaction.BL
         /// <summary>
         /// This is used to append Revise Budget Details in grid for EDIT mode
         /// </summary>
-        public List<ReviseBudgetViewGridDetails> GetAddEditBudgetBodyDetailsForAppend(int iCompanyId, int RevisionId, int iTag1, int iTag2, CoreTransaction.DataStructs.ReviseBudgetType objrevisetype, ref string strError, int iUserId, int iTag3 = 0, int iAccount = 0, int iProduct = 0)
+        public List<ReviseBudgetViewGridDetails> GetAddEditBudgetBodyDetailsForAppend(int iCompanyId, int RevisionId, int iTag1, int iTag2, Focus.CoreTransaction.DataStructs.ReviseBudgetType objrevisetype, ref string strError, int iUserId, int iTag3 = 0, int iAccount = 0, int iProduct = 0)
         {
             if (m_objDB == null)
             {
@@ -180,7 +179,7 @@ namespace Focus.CoreTransaction.BL
         /// Returns one total row per revision for the home screen, filtered by revision type and
         /// budget validity range, with an optional single budget id.
         /// </summary>
-        public List<ReviseBudgetHomeScreen> LoadReviseBudgetHomeScreen(int BudgetId, BudgetFilter objBudgetFilter, int iCompanyId, CoreTransaction.DataStructs.ReviseBudgetType objreviseType, int ValidFrom,int validTo, ref string strError)
+        public List<ReviseBudgetHomeScreen> LoadReviseBudgetHomeScreen(int BudgetId, BudgetFilter objBudgetFilter, int iCompanyId, Focus.CoreTransaction.DataStructs.ReviseBudgetType objreviseType, int ValidFrom,int validTo, ref string strError)
         {
             if (m_objDB == null)
             {
@@ -221,7 +220,7 @@ namespace Focus.CoreTransaction.BL
                 {
                     objBudgetFilter.EndDate = new Date().GetToday(m_objCalType).Value;
                 }
-                if (objreviseType == CoreTransaction.DataStructs.ReviseBudgetType.StandardBudget)
+                if (objreviseType == Focus.CoreTransaction.DataStructs.ReviseBudgetType.StandardBudget)
                 {
                     strResultQuery = string.Format(@"select b.iBudgetId,Rbd.iReviseId,b.sPlanName,Rb.iReviseNo,u.sLoginName,rb.iCreatedDate,sum(Rbd.fQuantity) as TotalQuantity,sum(Rbd.fValue) as TotalValue from mCore_Budget b 
                           inner join mCore_Budget_Revisions bd on bd.iBudgetId=b.iBudgetId 
@@ -232,7 +231,7 @@ namespace Focus.CoreTransaction.BL
                           where Rb.iType=0 and b.iValidFrom={0} and b.iValidTo ={1} and Rbd.iStatus<>5 and Rb.iCreatedDate Between {2} And {3} 
  ", ValidFrom, validTo, objBudgetFilter.Date, objBudgetFilter.EndDate);
                 }
-                else if (objreviseType == CoreTransaction.DataStructs.ReviseBudgetType.ReduceBudget)
+                else if (objreviseType == Focus.CoreTransaction.DataStructs.ReviseBudgetType.ReduceBudget)
                 {
                     // Reduce revisions add up positive and negative amounts apart from each other.
                     // For values of +50 and -20, TotalValue is 50 and TotalReducedValue is -20.
@@ -247,7 +246,7 @@ namespace Focus.CoreTransaction.BL
                          Where Rb.iType=1 and B.iValidFrom={0} and B.iValidTo ={1} and Rbd.iStatus<>5 and Rb.iCreatedDate Between {2} And {3} 
 ", ValidFrom, validTo, objBudgetFilter.Date, objBudgetFilter.EndDate);
                 }
-                else if (objreviseType == CoreTransaction.DataStructs.ReviseBudgetType.AddBudgetType)
+                else if (objreviseType == Focus.CoreTransaction.DataStructs.ReviseBudgetType.AddBudgetType)
                 {
                     // Add revisions count only detail rows linked to a main confirmed line
                     // (iMainBudgetConfirmId > 0).
@@ -283,7 +282,7 @@ Where Rb.iType=2  and B.iValidFrom={0} and B.iValidTo ={1} and Rbd.iStatus<>5 an
                     objrevisehomescreen.Value = Convert.ToDecimal(implementedRoles["TotalValue"]);
                     // Only the reduce query returns the reduced columns, so they are read for that
                     // type alone.
-                    if (objreviseType == CoreTransaction.DataStructs.ReviseBudgetType.ReduceBudget)
+                    if (objreviseType == Focus.CoreTransaction.DataStructs.ReviseBudgetType.ReduceBudget)
                     {
                         objrevisehomescreen.ReduceQuantity = Convert.ToDecimal(implementedRoles["TotalReducedQuantity"]);
                         objrevisehomescreen.ReduceValue = Convert.ToDecimal(implementedRoles["TotalReducedValue"]);

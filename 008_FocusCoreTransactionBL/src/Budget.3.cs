@@ -2,7 +2,6 @@ namespace Focus.CoreTransaction.BL
 {
     using Focus.Common.BL;
     using Focus.Common.DataStructs;
-    using Focus.Common.DataStructs.Resource;
     using Focus.CoreMasters.DataStructs;
     using Focus.CoreTransaction.BL;
     using Focus.CoreTransaction.DataStructs;
@@ -11,12 +10,11 @@ namespace Focus.CoreTransaction.BL
     using Focus.Printing;
     using Focus.RD.BL;
     using Focus.RD.DataStructs;
-    using Focus.RD.DataStructs.Collections;
     using Focus.Transactions.BL;
     using Focus.Transactions.DataStructs;
-    using Focus.Transactions.DataStructs.Collections;
     using Focus.TranSettings.BL;
     using Focus.TranSettings.DataStructs;    
+    using Budgets = Focus.TranSettings.DataStructs.Budgets;
     using Microsoft.Practices.EnterpriseLibrary.Data;
     using System;
     using System.Collections;

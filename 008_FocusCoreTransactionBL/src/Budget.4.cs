@@ -197,7 +197,7 @@ namespace Focus.CoreTransaction.BL
                                             }
                                          // The validation runs before any detail is inserted, so a
                                          // rejected grid leaves no detail rows for this revision.
-                                         List<BudgetDetails>   lstInvalidRows = BudgetRowDetailsProductValidation(lstCombinedRows?.Count>0? lstCombinedRows : objDefineBudget.lstDefineBudgetRevision[i].lstBudgetDetails,ref  strErrorMsg);
+                                         List<string>   lstInvalidRows = BudgetRowDetailsProductValidation(lstCombinedRows?.Count>0? lstCombinedRows : objDefineBudget.lstDefineBudgetRevision[i].lstBudgetDetails,ref  strErrorMsg);
                                             if (lstInvalidRows?.Count > 0)
                                             {
                                                 strErrorMsg = "same combination of tags and account column in grid was found having no product selected ";

@@ -17,22 +17,14 @@ namespace Focus.CoreTransaction.BL
     /// Business logic for saving a budget plan's revisions, their detail rows and period splits. It
     /// uses one connection and one transaction, held in fields for the length of a save.
     /// </summary>
-    public class Budget : IBudget
+    public partial class Budget : IBudget
     {
         #region Private Variables
 
-        private Database m_objDB;
 
-        public CalendarType m_objCalType;
-        private DbTransaction m_Trans;
-        private DbConnection m_dbCon;
-        public int iLogId;
-        public ActionSource iActionSource;
         #endregion
 
         #region Update Define Budget
-        private Common.BL.Utilities objUtilities;
-        private Focus.Common.DataStructs.SecurityLog objSecurityLog;
 
         /// <summary>
         /// Saves every revision in objDefineBudget.lstDefineBudgetRevision for one plan. It returns

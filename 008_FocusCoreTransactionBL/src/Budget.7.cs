@@ -10,6 +10,7 @@ using System.Data.Common;
 
 using Focus.CoreTransaction.DataStructs;
 using Focus.TranSettings.DataStructs;
+using Budgets = Focus.TranSettings.DataStructs.Budgets;
 
 using Focus.DatabaseFactory;
 using Focus.Common.DataStructs;
@@ -18,7 +19,6 @@ using System.Transactions;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using Focus.Printing;
-using Focus.Printing.DataStructs;
 
 #endregion
 namespace Focus.CoreTransaction.BL

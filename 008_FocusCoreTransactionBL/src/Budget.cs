@@ -11,10 +11,8 @@ using Focus.TranSettings.DataStructs;
 using Focus.TranSettings.BL;
 using Focus.Common.BL;
 using Focus.Transactions.DataStructs;
-using Focus.TranSettings.Generic;
 using Focus.RD.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using PetaPoco;
 using Focus.Printing;
 using System.IO.Compression;
 using Focus.Transactions.BL;
@@ -26,7 +24,7 @@ namespace Focus.CoreTransaction.BL
     /// <summary>
     /// This class implements IBudget
     /// </summary>
-    public class Budget : IBudget
+    public partial class Budget : IBudget
     {
         private Database m_objDB;
         private bool bBudgetType;

@@ -8,7 +8,6 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 
 using Focus.DatabaseFactory;
 using Focus.Common.DataStructs;
-using Focus.Common.DataStructs.Misc;
 
 using Focus.TranSettings.BL;
 using Focus.TranSettings.DataStructs;
@@ -25,7 +24,6 @@ using Focus.Common;
 
 using Focus.Printing;
 using System.ServiceModel;
-using Focus.Common.Operation;
 using Focus.CoreMasters.DataStructs;
 #endregion
 

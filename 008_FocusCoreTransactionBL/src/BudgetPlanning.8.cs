@@ -59,8 +59,8 @@ namespace Focus.CoreTransaction.BL
             }
             IDataReader dr;
             DbConnection objcnn = null;
-            List<Budget> lstBudgets = null;
-            Budget newBudget = null;
+            List<DataStructs.Budget> lstBudgets = null;
+            DataStructs.Budget newBudget = null;
             SplitVals newSplitVals = null;
             List<int> lstIntDates = null;
             List<decimal> lstSplitedValues = null;
@@ -91,7 +91,7 @@ namespace Focus.CoreTransaction.BL
                     // stay the same as those in GetAccIds(bool ...).
                     for (int iType = 0; iType < tempgen.Length; iType++)
                     {
-                        lstBudgets = new List<Budget>();
+                        lstBudgets = new List<DataStructs.Budget>();
                         StringBuilder sb = new StringBuilder();
                         if (iType == 0)
                         {
@@ -114,7 +114,7 @@ namespace Focus.CoreTransaction.BL
                         dr = objDB.ExecuteReader(CommandType.Text, sb.ToString());
                         while (dr.Read())
                         {
-                            newBudget = new Budget();
+                            newBudget = new DataStructs.Budget();
                             // Convert.ToInt32 and Convert.ToDecimal throw on DBNull. A null party,
                             // dep or budN makes the whole migration roll back through the catch.
                             newBudget.AccountId = Convert.ToInt32(dr["party"]);
@@ -274,8 +274,8 @@ namespace Focus.CoreTransaction.BL
             }
             IDataReader dr;
             DbConnection objcnn = null;
-            List<Budget> lstBudgets = null;
-            Budget newBudget = null;
+            List<DataStructs.Budget> lstBudgets = null;
+            DataStructs.Budget newBudget = null;
             SplitVals newSplitVals = null;
             List<int> lstIntDates = null;
             List<decimal> lstSplitedValues = null;
@@ -298,7 +298,7 @@ namespace Focus.CoreTransaction.BL
                     // Two passes over the two account-type lists, as in MigrateBudgetDetails.
                     for (int iType = 0; iType < tempgen.Length; iType++)
                     {
-                        lstBudgets = new List<Budget>();
+                        lstBudgets = new List<DataStructs.Budget>();
                         StringBuilder sb = new StringBuilder();
                         if (iType == 0)
                         {
@@ -319,7 +319,7 @@ namespace Focus.CoreTransaction.BL
                         dr = objDB.ExecuteReader(CommandType.Text, sb.ToString());
                         while (dr.Read())
                         {
-                            newBudget = new Budget();
+                            newBudget = new DataStructs.Budget();
                             newBudget.AccountId = Convert.ToInt32(dr["party"]);
                             newBudget.BudgetTag = Convert.ToInt32(dr["dep"]);
                             newBudget.BudgetValue = Convert.ToDecimal(dr["bud0"]);

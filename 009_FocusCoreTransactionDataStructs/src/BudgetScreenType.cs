@@ -6,6 +6,14 @@ namespace Focus.CoreTransaction.DataStructs
     public enum BudgetScreenType
     {
         Define,
-        Revise
+        Revise,
+        // 008's Budget: its other screens; numbered on.
+        AddEditReviseBudget,
+        AddReduceBudget,
+        AppendBudget,
+        ByAccount,
+        DefineBudget = Define,
+        TransferBudget = Revise + 5,
+        ViewReviseBudget
     }
 }

@@ -9,5 +9,8 @@ namespace Focus.CoreTransaction.DataStructs
         HalfYearly,
         Quarterly,
         Monthly,
+        // 008's Budget: a budget not split (Normal, numbered on) and the quarter-wise split (Quarterly).
+        Normal = Monthly + 1,
+        QuarterWise = Quarterly
     }
 }

@@ -21,6 +21,11 @@ namespace Focus.CoreTransaction.DataStructs
         [Description("Balance Budget")]
         BalanceBudget,
         [Description("Return Budget")]
-        ReturnBudget
-     }
+        ReturnBudget,
+        // 008's Budget's other names of the sets above, and the budget analysis (numbered on).
+        Spent = SpentBudget,
+        Committed = CommittedBudget,
+        PreCommitted = PreCommittedBudget,
+        BudgetAnaylysis = ReturnBudget + 1
+    }
    }

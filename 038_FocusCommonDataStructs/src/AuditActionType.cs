@@ -39,6 +39,17 @@ namespace Focus.Common.DataStructs
         Delete = Create,
         Success = End,
         Select = End,
-        Edit = End
+        Edit = End,
+        // 008's budgets: an attempt, an open, a fetch or a log starts an entry (as Create); a control, a
+        // record fetched, a view or a response closes one (as End); None as Create.
+        Attempt = Create,
+        Open = Create,
+        Fetch = Create,
+        Log = Create,
+        None = Create,
+        Control = End,
+        FetchRecord = End,
+        _View = End,
+        _Response = End
     }
 }

@@ -40,6 +40,8 @@ namespace Focus.Common.DataStructs
         DateTime = Gregorian,
         Application = Default,
         /// <summary>The calendar the authorization escalation's scheduler counts in (Gregorian).</summary>
-        MultiFocus = Gregorian
+        MultiFocus = Gregorian,
+        // The print object's calendar (008's budget mails): Gregorian.
+        English = Gregorian
     }
 }

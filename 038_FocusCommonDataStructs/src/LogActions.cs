@@ -41,6 +41,17 @@ namespace Focus.Common.DataStructs
         Updating,
         OpenCreditLimitByCategory,
         CreditProfileScreenAccess,
-        Unknown
+        Unknown,
+        // 008's budgets; numbered on.
+        Authorization,
+        DefineBudgetRevision,
+        DefineBudgetSaveDefineBudget,
+        Export,
+        GET_BUDGET_APPROVE_DETAILS,
+        InitialLoad,
+        List,
+        OpenPreview,
+        Rejection,
+        ViewRecord
     }
 }

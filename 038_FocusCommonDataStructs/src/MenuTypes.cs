@@ -41,6 +41,15 @@ namespace Focus.Common.DataStructs
         CreditLimit = CreditManagement,
         /// <summary>011's payment terms' and credit approvals' modules; numbered on, no source gives them.</summary>
         Inventory_Agriculture = LetterOfCredit + 1,
-        Accounting
+        Accounting,
+        // 008's budgets: its screens' modules are the budget module (28); the transactions ones are 2.
+        BUDGET = Budget,
+        BD = Budget,
+        BudgetTransaction = Budget,
+        DefineBudget = Budget,
+        TransferBudget = Budget,
+        CoreTransaction = Transactions,
+        CoreTransactions = Transactions,
+        Transaction = Transactions
     }
 }

@@ -23,6 +23,14 @@ namespace Focus.Common.DataStructs
         FirstLevel,
         Transacter,
         BelowCurrentLevel_And_Transacter,
-        FirstLevel_And_Transacter
+        FirstLevel_And_Transacter,
+        // 008's budget authorization: whom a level's alert goes to (no one as None, the level before, the
+        // user's own level, a given level, the creator, the users to post to); numbered on.
+        NONE = None,
+        PREVIOUSLEVEL = FirstLevel_And_Transacter + 1,
+        SELFLEVEL,
+        SPECIFICLEVEL,
+        USERWHOCREATEDQUOTE,
+        PostToUsers
     }
 }

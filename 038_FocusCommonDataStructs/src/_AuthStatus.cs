@@ -3,6 +3,13 @@ namespace Focus.Common.DataStructs
     public enum _AuthStatus
     {
         Authorized,
-        Authorised = Authorized
+        Authorised = Authorized,
+        // 008's budget rows (iStatus): pending, rejected, stopped; approved as authorized, none as pending;
+        // no source gives the numbers: numbered on.
+        Pending = Authorized + 1,
+        Rejected,
+        Stopped,
+        Approved = Authorized,
+        None = Pending
     }
 }

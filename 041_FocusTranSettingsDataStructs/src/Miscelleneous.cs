@@ -9,6 +9,11 @@ namespace Focus.TranSettings.DataStructs
         LocalCurrencyExchangeRate,
         AllowCustomerPortal,
         /// <summary>How the local currency is noted (008's day-out); numbered on.</summary>
-        LocalCurrencyNotation
+        LocalCurrencyNotation,
+        // 008's budget mails: the attachments' file format and the default currency (numbered on); the
+        // numeric separator is field 12 as Budget's comment gives it.
+        FileFormat,
+        DefaultCurrencyId,
+        NumericSeparator = 12
     }
 }

@@ -83,6 +83,16 @@ namespace Focus.TranSettings.DataStructs
         /// sales preferences; numbered on from Exchange.</summary>
         GeneralSettings = Exchange + 1,
         GLAccountSettings,
-        SalesPreferences
+        SalesPreferences,
+        // 008's budgets: the categories its preference reads name; no source gives the ids: numbered on.
+        TransactionPurchase = SalesPreferences + 1,
+        Todolists,
+        BudgetParameters,
+        BudgetMaster,
+        Accounts,
+        Financials,
+        CoreTransactions,
+        Calendar,
+        BudgetingCategory
     }
 }

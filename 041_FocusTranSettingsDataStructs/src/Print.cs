@@ -5,5 +5,8 @@ namespace Focus.TranSettings.DataStructs
     /// </summary>
     public enum Print
     {
+        // 008's budget mails: how zero values and booleans print; numbered in order.
+        Print_PrintZeroValueAsNumeric,
+        Print_PrintBooleanAs
     }
 }

@@ -11,6 +11,8 @@ namespace Focus.RD.DataStructs
         YYYYMMDD,
         DDMMMYYYY,
         DDMMYY,
-        MMDDYY
+        MMDDYY,
+        // 008's budget history: the date as the database keeps it; numbered on.
+        Database
     }
 }
