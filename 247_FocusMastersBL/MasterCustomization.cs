@@ -13,7 +13,7 @@ namespace Focus.Masters.BL
     /// Members of the master customisation that the settings (030: preferences, voucher wizard)
     /// call and no piece holds: creating a master type, deleting a rule, relinking the masters'
     /// tag fields after a tag preference changed, the item master's QC fields, the sub-ledger
-    /// master and the credit-limit tab of the account master.
+    /// master (through the masters import) and the credit-limit tab of the account master.
     /// </summary>
     public partial class MasterCustomization
     {
@@ -40,28 +40,10 @@ namespace Focus.Masters.BL
                     bIsExist = true;
                     return 0;
                 }
-                string strTable = string.Format("m{0}_{1}", strModule, strMasterName);
-                string strCaption = objMasterDef.Caption ?? strMasterName;
                 int iMasterTypeId = 0;
                 strErrorMsg = ParameterizedSql.InTransaction(m_db, objTran =>
                 {
-                    iMasterTypeId = Convert.ToInt32(ParameterizedSql.Scalar(m_db, objTran, "select isnull(max(iMasterTypeId),0) + 1 from cCore_MasterDef"));
-                    ParameterizedSql.Execute(m_db, objTran, "insert into cCore_MasterDef (iMasterTypeId, sMasterName, sModule, bDefault, bAllowRevision, bSearchBy) values (@p0, @p1, @p2, @p3, @p4, @p5)",
-                        iMasterTypeId, strMasterName, strModule, objMasterDef.IsDefault, objMasterDef.AllowRivisions, objMasterDef.SearchBy);
-                    ParameterizedSql.Execute(m_db, objTran, "insert into cCore_MasterLanguage (iLinkId, iLinkTypeId, iLanguageId, sCaption) values (@p0, 0, 0, @p1)",
-                        iMasterTypeId, string.IsNullOrEmpty(objMasterDef.Alias) ? strCaption : objMasterDef.Alias);
-                    ParameterizedSql.Execute(m_db, objTran, "insert into cCore_MasterView (iMasterId, sCaption, bDefault) values (@p0, @p1, 1)", iMasterTypeId, strCaption);
-                    int iMenuId = Convert.ToInt32(ParameterizedSql.Scalar(m_db, objTran, "select isnull(max(iMenuId),0) + 1 from mCore_Menu"));
-                    ParameterizedSql.Execute(m_db, objTran, "insert into mCore_Menu (iMenuId, sMenuName, sMenuText, iMenuIndex, iMenuGroupId, iType, iTypeId, bGroup) values (@p0, @p1, @p2, @p3, @p4, 0, @p5, 0)",
-                        iMenuId, "mnu" + strMasterName, strCaption, iMenuIndex, iMenuUnder, iMasterTypeId);
-                    ParameterizedSql.Execute(m_db, objTran, "insert into cCore_MenuLanguages (iMenuId, iLanguageId, sCaption) values (@p0, 0, @p1)", iMenuId, strCaption);
-                    ParameterizedSql.Execute(m_db, objTran, @"declare @Query nvarchar(max)
-                            set @Query = 'create table ' + QUOTENAME(@p0) + ' (iMasterId int NOT NULL constraint ' + QUOTENAME('PK_' + @p0) + ' primary key, sName nvarchar(100) NULL, sCode nvarchar(50) NULL, bGroup bit NOT NULL default 0, iStatus int NOT NULL default 0, bDoNotRestrict bit NULL)
-                                insert into ' + QUOTENAME(@p0) + ' (iMasterId, sName, sCode) values (0, '''', '''')
-                                create table ' + QUOTENAME(@p0 + 'Language') + ' (iMasterId int NOT NULL, iLanguageId int NOT NULL, sName nvarchar(100) NULL, constraint ' + QUOTENAME('PK_' + @p0 + 'Language') + ' primary key (iMasterId, iLanguageId))
-                                create table ' + QUOTENAME(@p0 + 'TreeDetails') + ' (iMasterId int NOT NULL, iParentId int NULL, iTreeId int NOT NULL, iSequence int NOT NULL default 0, constraint ' + QUOTENAME('PK_' + @p0 + 'TreeDetails') + ' primary key (iMasterId, iTreeId))
-                                insert into ' + QUOTENAME(@p0 + 'TreeDetails') + ' (iMasterId, iParentId, iTreeId, iSequence) values (0, null, 0, 0)'
-                            exec (@Query)", strTable);
+                    iMasterTypeId = InsertMasterDef(objMasterDef, iMenuUnder, iMenuIndex, objTran);
                 });
                 if (strErrorMsg.Length > 0)
                 {
@@ -84,6 +66,38 @@ namespace Focus.Masters.BL
                 strErrorMsg = ex.Message;
                 return 0;
             }
+        }
+
+        /// <summary>
+        /// Writes a new master type in the caller's transaction: its definition (cCore_MasterDef),
+        /// caption/alias, default view, menu entry, and its m{Module}_{Name}, Language and
+        /// TreeDetails tables with the root row. Gives the new master type id. (SaveMaster and the
+        /// masters import, MasterCustomization.12's CreateAllMasters, create master types through it.)
+        /// </summary>
+        private int InsertMasterDef(MasterDef objMasterDef, int iMenuUnder, int iMenuIndex, DbTransaction objTran)
+        {
+            string strMasterName = (objMasterDef.MasterName ?? "").Replace(" ", "");
+            string strModule = objMasterDef.Module ?? "Core";
+            string strTable = string.Format("m{0}_{1}", strModule, strMasterName);
+            string strCaption = objMasterDef.Caption ?? strMasterName;
+            int iMasterTypeId = Convert.ToInt32(ParameterizedSql.Scalar(m_db, objTran, "select isnull(max(iMasterTypeId),0) + 1 from cCore_MasterDef"));
+            ParameterizedSql.Execute(m_db, objTran, "insert into cCore_MasterDef (iMasterTypeId, sMasterName, sModule, bDefault, bAllowRevision, bSearchBy) values (@p0, @p1, @p2, @p3, @p4, @p5)",
+                iMasterTypeId, strMasterName, strModule, objMasterDef.IsDefault, objMasterDef.AllowRivisions, objMasterDef.SearchBy);
+            ParameterizedSql.Execute(m_db, objTran, "insert into cCore_MasterLanguage (iLinkId, iLinkTypeId, iLanguageId, sCaption) values (@p0, 0, 0, @p1)",
+                iMasterTypeId, string.IsNullOrEmpty(objMasterDef.Alias) ? strCaption : objMasterDef.Alias);
+            ParameterizedSql.Execute(m_db, objTran, "insert into cCore_MasterView (iMasterId, sCaption, bDefault) values (@p0, @p1, 1)", iMasterTypeId, strCaption);
+            int iMenuId = Convert.ToInt32(ParameterizedSql.Scalar(m_db, objTran, "select isnull(max(iMenuId),0) + 1 from mCore_Menu"));
+            ParameterizedSql.Execute(m_db, objTran, "insert into mCore_Menu (iMenuId, sMenuName, sMenuText, iMenuIndex, iMenuGroupId, iType, iTypeId, bGroup) values (@p0, @p1, @p2, @p3, @p4, 0, @p5, 0)",
+                iMenuId, "mnu" + strMasterName, strCaption, iMenuIndex, iMenuUnder, iMasterTypeId);
+            ParameterizedSql.Execute(m_db, objTran, "insert into cCore_MenuLanguages (iMenuId, iLanguageId, sCaption) values (@p0, 0, @p1)", iMenuId, strCaption);
+            ParameterizedSql.Execute(m_db, objTran, @"declare @Query nvarchar(max)
+                    set @Query = 'create table ' + QUOTENAME(@p0) + ' (iMasterId int NOT NULL constraint ' + QUOTENAME('PK_' + @p0) + ' primary key, sName nvarchar(100) NULL, sCode nvarchar(50) NULL, bGroup bit NOT NULL default 0, iStatus int NOT NULL default 0, bDoNotRestrict bit NULL)
+                        insert into ' + QUOTENAME(@p0) + ' (iMasterId, sName, sCode) values (0, '''', '''')
+                        create table ' + QUOTENAME(@p0 + 'Language') + ' (iMasterId int NOT NULL, iLanguageId int NOT NULL, sName nvarchar(100) NULL, constraint ' + QUOTENAME('PK_' + @p0 + 'Language') + ' primary key (iMasterId, iLanguageId))
+                        create table ' + QUOTENAME(@p0 + 'TreeDetails') + ' (iMasterId int NOT NULL, iParentId int NULL, iTreeId int NOT NULL, iSequence int NOT NULL default 0, constraint ' + QUOTENAME('PK_' + @p0 + 'TreeDetails') + ' primary key (iMasterId, iTreeId))
+                        insert into ' + QUOTENAME(@p0 + 'TreeDetails') + ' (iMasterId, iParentId, iTreeId, iSequence) values (0, null, 0, 0)'
+                    exec (@Query)", strTable);
+            return iMasterTypeId;
         }
 
         /// <summary>
@@ -215,10 +229,11 @@ namespace Focus.Masters.BL
         }
 
         /// <summary>
-        /// Creates the sub-ledger master (mCore_SubLedger, whose credit limits 011's credit
-        /// management reads when the sub-ledger is on) through SaveMaster, in the menu group of the
-        /// account master, after it. An existing one is left as it is. The flag is passed as false
-        /// by its caller and read by nothing.
+        /// Imports the sub-ledger master (mCore_SubLedger, whose credit limits 011's credit
+        /// management reads when the sub-ledger is on) through the masters import
+        /// (ImportComplateMasters, with the caller's re-index flag): a master of its own with the
+        /// General tab and its header table, in the menu group of the account master. An existing
+        /// one is kept (the import maps onto it). Then its internal views are built.
         /// </summary>
         public bool ImportSubLedgerMaster(int iCompanyId, ref string strErrorMsg, bool bIsFromReindex)
         {
@@ -228,12 +243,24 @@ namespace Focus.Masters.BL
                 {
                     m_db = DatabaseWrapper.GetDatabase(iCompanyId);
                 }
-                DataTable dtMenu = ParameterizedSql.Table(m_db, null, "select top 1 iMenuGroupId, iMenuIndex from mCore_Menu where iType = 0 and iTypeId = @p0", (int)MasterType.Account);
-                int iMenuUnder = dtMenu.Rows.Count > 0 ? Convert.ToInt32(dtMenu.Rows[0]["iMenuGroupId"]) : 0;
-                int iMenuIndex = dtMenu.Rows.Count > 0 ? Convert.ToInt32(dtMenu.Rows[0]["iMenuIndex"]) + 1 : 0;
-                bool bIsExist = false;
-                SaveMaster(new MasterDef { MasterName = "SubLedger", Module = "Core", Caption = "Sub Ledger", Alias = "Sub Ledger", IsDefault = true }, iMenuUnder, iMenuIndex, ref bIsExist, iCompanyId, ref strErrorMsg);
-                return strErrorMsg.Length == 0;
+                int iMenuUnder = ParameterizedSql.ToInt(ParameterizedSql.Scalar(m_db, null, "select top 1 iMenuGroupId from mCore_Menu where iType = 0 and iTypeId = @p0", (int)MasterType.Account));
+                Master objSubLedger = new Master
+                {
+                    MasterName = "SubLedger",
+                    Module = "Core",
+                    Caption = "Sub Ledger",
+                    Alias = "Sub Ledger",
+                    IsDefault = true,
+                    MenuUnder = iMenuUnder,
+                    Tabs = new[] { new Tabs { TabName = "General", TabCaption = "General", Tables = new[] { new Tables { IsDefault = true, TableType = false, Fields = new Fields[0] } } } }
+                };
+                MasterImportExportData objData = new MasterImportExportData { Masters = new[] { objSubLedger } };
+                if (ImportComplateMasters(objData, 1, 0, 0, iCompanyId, 0, ref strErrorMsg, bIsFromReindex) == 0)
+                {
+                    return false;
+                }
+                m_Trans = null;
+                return ExecutingCreateInternalViews(objSubLedger.MasterTypeId, iCompanyId, ref strErrorMsg);
             }
             catch (Exception ex)
             {

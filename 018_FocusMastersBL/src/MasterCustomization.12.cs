@@ -398,7 +398,7 @@ namespace Focus.Masters.BL
         /// <param name="iLanguageId"></param>
         /// <param name="iAltLanguageId"></param>
         /// <returns></returns>
-        public int ImportComplateMasters(MasterImportExportData objMasterImportExportData, int iUserID, int iLanguageId, int iAltLanguageId,int iCompanyId,int OldCompanyID, ref string strErrorMsg,bool IsFromReindex)
+        public int ImportComplateMasters(MasterImportExportData objMasterImportExportData, int iUserID, int iLanguageId, int iAltLanguageId,int iCompanyId,int OldCompanyID, ref string strErrorMsg,bool IsFromReindex = false)
         {
             try
             {
