@@ -34,6 +34,18 @@ namespace Focus.Common.DataStructs
             return "_" + GetYearId(iCompanyId);
         }
 
+        private static readonly Random m_objRandom = new Random();
+
+        /// <summary>
+        /// A random number from iMin to iMax (both included), as the printers prefix their temp
+        /// files with.
+        /// </summary>
+        public static int RandomNumber(int iMin, int iMax)
+        {
+            lock (m_objRandom)
+                return m_objRandom.Next(iMin, iMax + 1);
+        }
+
         /// <summary>
         /// The date as the database stores it (Date.DateToInt: year, month and day in one int).
         /// </summary>

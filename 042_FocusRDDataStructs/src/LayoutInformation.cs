@@ -10,5 +10,16 @@ namespace Focus.RD.DataStructs
     [Serializable, DataContract]
     public class LayoutInformation
     {
+        /// <summary>
+        /// The layout's id (iLayoutId of cCore_InvoiceLayout).
+        /// </summary>
+        [DataMember]
+        public int LayoutId { get; set; }
+
+        /// <summary>
+        /// The layout itself: its name, report and design.
+        /// </summary>
+        [DataMember]
+        public _Reports Layout { get; set; }
     }
 }

@@ -1,0 +1,39 @@
+using System;
+using System.Data;
+using Focus.Common.DataStructs;
+using Focus.DatabaseFactory;
+using Focus.RD.DataStructs;
+using static Focus.DatabaseFactory.ParameterizedSql;
+
+namespace Focus.RD.BL
+{
+    /// <summary>
+    /// The print layouts (invoice layouts) a company keeps in cCore_InvoiceLayout of its year:
+    /// iLayoutId, its name sLayout, the report (voucher type or template kind) iReportId it
+    /// belongs to and its html sHtml.
+    /// </summary>
+    public class InvoiceLayout
+    {
+        /// <summary>
+        /// The layout to print with, by its id; null when the company has no such layout.
+        /// </summary>
+        public LayoutInformation LoadPrintingInvoice(int iLayoutId, int iCompanyId)
+        {
+            DataTable dt = Table(DatabaseWrapper.GetDatabase(iCompanyId), null,
+                string.Format("select iLayoutId, sLayout, iReportId, sHtml from cCore_InvoiceLayout{0} where iLayoutId = @p0", FConvert.GetSuffix(iCompanyId)), iLayoutId);
+            if (dt.Rows.Count == 0)
+                return null;
+            DataRow dr = dt.Rows[0];
+            return new LayoutInformation
+            {
+                LayoutId = ToInt(dr["iLayoutId"]),
+                Layout = new _Reports
+                {
+                    Name = Convert.ToString(dr["sLayout"]),
+                    ReportId = ToInt(dr["iReportId"]),
+                    Html = dr["sHtml"] == DBNull.Value ? string.Empty : Convert.ToString(dr["sHtml"])
+                }
+            };
+        }
+    }
+}
