@@ -17,6 +17,9 @@ namespace Focus.CoreMasters.DataStructs
         [DataMember]
         Group,
         [DataMember]
-        GroupCheckInEndZeroCustomer
+        GroupCheckInEndZeroCustomer,
+        // 008's StockReconciliation: the purchase price a product is valued at; numbered on.
+        [DataMember]
+        PurchasePrice = GroupCheckInEndZeroCustomer + 1
     }
 }

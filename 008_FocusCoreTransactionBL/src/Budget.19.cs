@@ -229,7 +229,7 @@ namespace Focus.CoreTransaction.BL
                     Int32 iSelectedBudgetDetailId = objBudgetAuth.DetailId;
                     // History is looked up by revision id and detail id, and BudgetType picks
                     // between new and revised plans. It is fetched again for each recipient.
-                    List<ApprovalHistory> lstApprovalHistory = GetApprovalHistory(iSlectedRevisionId, iSelectedBudgetDetailId, iCompanyId, objBudgetAuth.BudgetType);
+                    RD.DataStructs.ApprovalHistoryDetail[] lstApprovalHistory = GetApprovalHistory(iSlectedRevisionId, iSelectedBudgetDetailId, iCompanyId, objBudgetAuth.BudgetType);
                     objPrint.ApprovalHistoryData = lstApprovalHistory;
                     objPrint.PrintVoucher();
                     Int32 iCurrentImgPage = objPrint.CurrentImagePage;

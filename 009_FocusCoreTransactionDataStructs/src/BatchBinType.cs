@@ -8,6 +8,12 @@ namespace Focus.CoreTransaction.DataStructs
         None,
         Batch,
         Bin,
-        BatchBin
+        BatchBin,
+        // 008's StockReconciliation's names (the batch/bin preference's kinds), and the current balance
+        // shown with its receipts and issues (numbered on).
+        MultipleBatch = Batch,
+        MultipleBin = Bin,
+        BatchWithBin = BatchBin,
+        ShowCurrentBalance
     }  
 }

@@ -8,6 +8,8 @@ namespace Focus.CoreTransaction.DataStructs
         Manual,
         Import,
         FocusVoucher,
-        StockTake
+        StockTake,
+        // 008's StockReconciliation's name of a reconciliation from a voucher.
+        Voucher = FocusVoucher
     }
 }

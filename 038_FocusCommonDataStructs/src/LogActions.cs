@@ -52,6 +52,9 @@ namespace Focus.Common.DataStructs
         List,
         OpenPreview,
         Rejection,
-        ViewRecord
+        ViewRecord,
+        // 008's stock reconciliation; numbered on.
+        GetStockDetails,
+        PostStockReconciliation
     }
 }

@@ -175,6 +175,8 @@ namespace Focus.Common.DataStructs
         RadioButtons,
         DropDownList,
         CheckBoxes,
-        Product
+        Product,
+        // 008's stock reconciliation: a voucher field holding an FA tag (a master tag field).
+        FATag = TagType
     }
 }

@@ -27,6 +27,9 @@ namespace Focus.Common.DataStructs
         // 028's skid labels: the entry types whose prefixes number the skids, and the logo a
         // label's image field shows; numbered on.
         EntryType,
-        TableLogo
+        TableLogo,
+        // 008's stock reconciliation: the FA tags are the masters whose type id is above this one;
+        // numbered on past 006's Organization.
+        FATagGroup = TableLogo + 2
     }
 }

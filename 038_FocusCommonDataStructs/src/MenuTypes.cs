@@ -50,6 +50,8 @@ namespace Focus.Common.DataStructs
         TransferBudget = Budget,
         CoreTransaction = Transactions,
         CoreTransactions = Transactions,
-        Transaction = Transactions
+        Transaction = Transactions,
+        // 008's stock reconciliation's module; numbered on.
+        Stock = Accounting + 1
     }
 }

@@ -71,6 +71,8 @@ namespace Focus.Common.DataStructs
         SalesInvoice = SALES,
         PurchaseInvoice = PURCHASE,
         SalesOrder = SALES_ORDER,
-        PurchaseOrder = PURCHASE_ORDER
+        PurchaseOrder = PURCHASE_ORDER,
+        // 008's stock reconciliation compares the stock journal class; no source gives a code: free class.
+        StockJournal = 0x4E00
     }
 }

@@ -93,6 +93,8 @@ namespace Focus.TranSettings.DataStructs
         Financials,
         CoreTransactions,
         Calendar,
-        BudgetingCategory
+        BudgetingCategory,
+        // 008's StockReconciliation: the rounding category (the batch/bin setting); numbered on.
+        Rounding = BudgetingCategory + 1
     }
 }

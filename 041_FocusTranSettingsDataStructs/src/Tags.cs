@@ -24,6 +24,9 @@ namespace Focus.TranSettings.DataStructs
         Product = PurchaseRateTag + 1,
         Currency,
         PaymentModule,
-        EOD_Calculate_SalesReturn_based_on
+        EOD_Calculate_SalesReturn_based_on,
+        // 008's StockReconciliation: how batches and bins are kept (the rounding category's field); numbered
+        // on past 006's price-book fields.
+        BatchBin = EOD_Calculate_SalesReturn_based_on + 3
     }
 }
