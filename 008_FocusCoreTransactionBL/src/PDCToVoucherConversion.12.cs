@@ -14,7 +14,6 @@ namespace Focus.CoreTransaction.BL
     #region Framework
     using CDataStructs = Focus.Common.DataStructs;
     using CommonMasters = Focus.CoreMasters.DataStructs;
-    using CBO = Focus.CoreMasters.DataStructs.ForBussinessObjects;
     using Common = Focus.Common.BL;
     using Focus.DatabaseFactory;
     using Focus.CoreTransaction.DataStructs;
@@ -24,7 +23,6 @@ namespace Focus.CoreTransaction.BL
     #endregion
 
     #region Reports
-    using DS_Rep = Focus.CoreTransaction.DataStructs.Report;
     #endregion
 
     #region Transactions

@@ -12,19 +12,16 @@ using Focus.Common.DataStructs;
 using Focus.CoreMasters.BL;
 using Focus.CoreMasters.DataStructs;
 using Focus.CoreTransaction.DataStructs;
-using Focus.CoreTransaction.DataStructs.Interface;
 using Focus.DatabaseFactory;
 using Focus.Masters.BL;
 using Focus.Masters.DataStructs;
 using Focus.Printing;
-using Focus.Printing.Reports;
 using Focus.RD.BL;
 using Focus.RD.DataStructs;
 using Focus.Transactions.BL;
 using Focus.Transactions.DataStructs;
 using Focus.TranSettings.BL;
 using Focus.TranSettings.DataStructs;
-using Focus.TranSettings.DataStructs.Interface;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 #endregion

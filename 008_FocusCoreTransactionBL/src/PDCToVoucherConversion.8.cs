@@ -16,16 +16,11 @@ using Focus.Common.DataStructs;
 using Focus.Common.BL;
 using Focus.CoreMasters.BL;
 using Focus.Masters.BL;
-using Focus.Printing.Data;
-using Focus.Printing.BL;
 
-using miscDS = Focus.CoreTransaction.DataStructs.MiscDS;
+using miscDS = Focus.CoreTransaction.DataStructs;
 using franchiseDS = Focus.TranSettings.DataStructs;
 using transDS = Focus.Transactions.DataStructs;
 using coreMastersDS = Focus.CoreMasters.DataStructs;
-using voucherTopLevel = Focus.Transactions.DataStructs.VoucherTopLevel.MainClass;
-using coreHeaderDS = Focus.CoreTransaction.DataStructs.CoreHeader;
-using coreDataDS = Focus.CoreTransaction.DataStructs.CoreData;
 using Focus.TranSettings.BL;
 using Focus.Masters.DataStructs;
 
@@ -34,7 +29,7 @@ namespace Focus.CoreTransaction.BL
     /// <summary>
     /// Summary description for PDC2Vouchers.
     /// </summary>
-    public class PDCToVoucherConversion : IPDCToVoucherConversion
+    public partial class PDCToVoucherConversion : IPDCToVoucherConversion
     {
         /// <summary>
         /// Getting PDC Customize Fields 

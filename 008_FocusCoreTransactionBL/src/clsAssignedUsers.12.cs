@@ -533,13 +533,13 @@ namespace Focus.CoreTransaction.BL
         /// Fills the Data of each entry using its own types, status and allocated flag, along with
         /// the shared user, company, bin and date filter.
         /// </summary>
-        public CoreTransaction.DataStructs.VoucherInf[] GetVouchersCountsWithStatus(CoreTransaction.DataStructs.VoucherInf[] arrVoucherInf, int iUserId, int iCompanyId, int iBinId, bool bConsiderTodayDate, ref string strErrorMsg)
+        public Focus.CoreTransaction.DataStructs.VoucherInf[] GetVouchersCountsWithStatus(Focus.CoreTransaction.DataStructs.VoucherInf[] arrVoucherInf, int iUserId, int iCompanyId, int iBinId, bool bConsiderTodayDate, ref string strErrorMsg)
         {
             try
             {
                 FConvert.LogFile("GetVouchersCountsWithStatus.txt", "GetVouchersCountsWithStatus Entered : " + System.DateTime.Now.ToString());
                 // This is the same array that was passed in, so it is changed in place.
-                CoreTransaction.DataStructs.VoucherInf[] vouchInf = arrVoucherInf;
+                Focus.CoreTransaction.DataStructs.VoucherInf[] vouchInf = arrVoucherInf;
                 for (int i = 0; i < arrVoucherInf.Count(); i++)
                 {
                     // A failing entry sets Data to null and overwrites strErrorMsg, but the loop

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using Focus.Common;
 using Focus.Common.DataStructs;
-using Focus.Common.Utilities;
 using System.Data;
 using System.Data.Common;
 using Microsoft.Practices.EnterpriseLibrary.Data;

@@ -19,7 +19,7 @@ using Focus.Printing;
 
 namespace Focus.CoreTransaction.BL
 {
-    public partial class clsAssignedUsers :Common.BL.iAllocatedUsers
+    public partial class clsAssignedUsers :iAllocatedUsers
     {
         private long GetLinkIdForVoucherType(int iCurrentVoucherType)
         {

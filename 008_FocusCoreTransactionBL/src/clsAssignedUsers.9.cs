@@ -14,11 +14,8 @@ using Focus.Masters.DataStructs;
 using Focus.Masters.BL;
 using Focus.CoreTransaction.BL;
 using Focus.CoreTransaction.DataStructs;
-using Focus.CoreTransaction.BL.TransactionHelpers;
 using Focus.CoreMasters.DataStructs;
 using Focus.TranSettings.DataStructs;
-using Focus.CommonReports.DataStructs;
-using Focus.CommonReports.BL;
 using System.Transactions;
 using Focus.TranSettings.BL;
 #endregion Imports

@@ -10,12 +10,9 @@ using Focus.DatabaseFactory;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data;
 using System.ServiceModel;
-using Focus.Common.Logging;
-using Focus.Common.DataValidation;
 using System.Data.SqlClient;
 using Focus.CoreTransaction.DataStructs;
 using Focus.Common;
-using Focus.Common.BusinessLogic;
 #endregion
 namespace Focus.CoreTransaction.BL
 {
@@ -23,7 +20,7 @@ namespace Focus.CoreTransaction.BL
     /// Stores document-to-user assignments and the assignment grid layout; each save method opens
     /// its own connection and runs all of its writes in one transaction.
     /// </summary>
-    public class clsAssignedUsers:iAllocatedUsers
+    public partial class clsAssignedUsers:iAllocatedUsers
     {
         #region class variables
 

@@ -137,37 +137,46 @@ namespace Focus.Transactions.BL
             List<BillAdjustment> lstBills = new List<BillAdjustment>();
             foreach (DataRow dr in dt.Rows)
             {
-                decimal dPending = ToDec(dr["mPending"]);
-                decimal dPendingBase = ToDec(dr["mPendingBase"]);
-                decimal dRate = dPending != 0 ? dPendingBase / dPending : ToDec(dr["fExchangeRate"]);
-                BillAdjustment objBill = new BillAdjustment
-                {
-                    iRef = Convert.ToInt64(dr["iRef"]),
-                    iBodyId = ToInt(dr["iBodyId"]),
-                    iRefType = (byte)ToInt(dr["iRefType"]),
-                    sReference = Convert.ToString(dr["sVoucherNo"]),
-                    sBillNo = Convert.ToString(dr["sVoucherNo"]),
-                    dDueDate = ToInt(dr["iDueDate"]),
-                    dDocDate = ToInt(dr["iDate"]),
-                    iCode = objFilter.iCustomerId,
-                    iAccount = objFilter.iCustomerId,
-                    iTag = ToInt(dr["iFaTag"]),
-                    iCurrencyId = ToInt(dr["iCurrencyId"]),
-                    iMasterTypeId = objFilter.iMasterTypeId,
-                    mBATDBillCurrency = dPending,
-                    mBATDBaseCurrency = dPendingBase,
-                    mBATDConversionRate = dRate,
-                    mNativeCurrency = dPending,
-                    mNativeExchangeRate = dRate,
-                    OriginalAmountTC = ToDec(dr["mAmount"]),
-                    OriginalAmount = ToDec(dr["mBaseAmount"]),
-                    NegetiveAmount = dPendingBase < 0,
-                    iYearId = iYearId,
-                    iFlag = objFilter.iFlag
-                };
-                lstBills.Add(objBill);
+                lstBills.Add(ToBill(dr, objFilter, objFilter.iCustomerId, iYearId));
             }
             return lstBills.ToArray();
+        }
+
+        /// <summary>
+        /// A pending reference row (its new or on-account row and what is left of it) as a bill of
+        /// the account iAccount.
+        /// </summary>
+        private static BillAdjustment ToBill(DataRow dr, BillFilter objFilter, int iAccount, byte iYearId)
+        {
+            decimal dPending = ToDec(dr["mPending"]);
+            decimal dPendingBase = ToDec(dr["mPendingBase"]);
+            decimal dRate = dPending != 0 ? dPendingBase / dPending : ToDec(dr["fExchangeRate"]);
+            BillAdjustment objBill = new BillAdjustment
+            {
+                iRef = Convert.ToInt64(dr["iRef"]),
+                iBodyId = ToInt(dr["iBodyId"]),
+                iRefType = (byte)ToInt(dr["iRefType"]),
+                sReference = Convert.ToString(dr["sVoucherNo"]),
+                sBillNo = Convert.ToString(dr["sVoucherNo"]),
+                dDueDate = ToInt(dr["iDueDate"]),
+                dDocDate = ToInt(dr["iDate"]),
+                iCode = iAccount,
+                iAccount = iAccount,
+                iTag = ToInt(dr["iFaTag"]),
+                iCurrencyId = ToInt(dr["iCurrencyId"]),
+                iMasterTypeId = objFilter.iMasterTypeId,
+                mBATDBillCurrency = dPending,
+                mBATDBaseCurrency = dPendingBase,
+                mBATDConversionRate = dRate,
+                mNativeCurrency = dPending,
+                mNativeExchangeRate = dRate,
+                OriginalAmountTC = ToDec(dr["mAmount"]),
+                OriginalAmount = ToDec(dr["mBaseAmount"]),
+                NegetiveAmount = dPendingBase < 0,
+                iYearId = iYearId,
+                iFlag = objFilter.iFlag
+            };
+            return objBill;
         }
 
         /// <summary>

@@ -3,12 +3,12 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient ;
-using Almeno.DatabaseFactory;
+using Focus.DatabaseFactory;
 using  Microsoft.Practices.EnterpriseLibrary.Data ;
-using Almeno.CoreTransaction.DataStructs;
-using Almeno.Common.DataStructs;
+using Focus.CoreTransaction.DataStructs;
+using Focus.Common.DataStructs;
 
-namespace Almeno.CoreTransaction.BL
+namespace Focus.CoreTransaction.BL
 {
     public partial class clsAssignedUsers: iAllocatedUsers
     {
