@@ -9,24 +9,24 @@ namespace Focus.Masters.DataStructs
     public class FormInfo
     {
         [DataMember]
-        public string DeletedRules { get; set; }
+        public int[] DeletedRules { get; set; }
 
         [DataMember]
-        public string DeletedUniqueConstraints { get; set; }
+        public int[] DeletedUniqueConstraints { get; set; }
 
         [DataMember]
-        public string ExternalModule { get; set; }
+        public FormsExternalModule[] ExternalModule { get; set; }
 
         [DataMember]
         public int FormID { get; set; }
 
         [DataMember]
-        public string Rules { get; set; }
+        public Rules[] Rules { get; set; }
 
         [DataMember]
-        public int TabsOrder { get; set; }
+        public TabsOrder[] TabsOrder { get; set; }
 
         [DataMember]
-        public string UniqueConstraints { get; set; }
+        public UniqueConstraints[] UniqueConstraints { get; set; }
     }
 }
