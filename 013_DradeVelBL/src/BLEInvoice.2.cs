@@ -328,7 +328,7 @@ namespace DradeVel.BL
                     });
                 if (_Output.Message == string.Empty)
                     if (_Output.ReturnData != null)
-                        fldProperty = (Masters.DataStructs.FieldProperties[])_Output.ReturnData;
+                        fldProperty = (Focus.Masters.DataStructs.FieldProperties[])_Output.ReturnData;
             }
 
             if (fldProperty != null)

@@ -1,4 +1,5 @@
 using DradeVel.DataStructs;
+using Focus.Common.DataStructs;
 using System;
 using System.Collections.Generic;
 using System.Linq;

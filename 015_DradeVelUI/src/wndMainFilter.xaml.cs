@@ -265,7 +265,7 @@ namespace DradeVel.UI
         {
             try
             {
-                List<IDName> lstTypes = objBLPref.GetGSTRVTypes(iCompId, sReturnsName, ref sError);
+                List<IdNamePair> lstTypes = objBLPref.GetGSTRVTypes(iCompId, sReturnsName, ref sError);
                 if (lstTypes != null)
                 {
                     // Items are sorted by name before binding so the list order does not depend on
@@ -298,17 +298,17 @@ namespace DradeVel.UI
         {
             try
             {
-                List<IDName> lstTypes = new List<IDName>();
+                List<IdNamePair> lstTypes = new List<IdNamePair>();
                 // ID -1 with an empty name gives the user a way back to no purchase type, and it
                 // is also the value OK stores when nothing is selected.
-                lstTypes.Add(new IDName() { ID = -1, Name = "" });
-                lstTypes.Add(new IDName() { ID = 0, Name = "Non Business(T1)" });
-                lstTypes.Add(new IDName() { ID = 1, Name = "Exempt Supply(T2)" });
-                lstTypes.Add(new IDName() { ID = 2, Name = "CR not available(T3)" });
-                lstTypes.Add(new IDName() { ID = 3, Name = "Taxable Supply(T4)" });
-                lstTypes.Add(new IDName() { ID = 4, Name = "CC Non Business" });
-                lstTypes.Add(new IDName() { ID = 5, Name = "CC Exempt Supply" });
-                lstTypes.Add(new IDName() { ID = 6, Name = "Ineligible Credit Section 17(5)" });
+                lstTypes.Add(new IdNamePair() { ID = -1, Name = "" });
+                lstTypes.Add(new IdNamePair() { ID = 0, Name = "Non Business(T1)" });
+                lstTypes.Add(new IdNamePair() { ID = 1, Name = "Exempt Supply(T2)" });
+                lstTypes.Add(new IdNamePair() { ID = 2, Name = "CR not available(T3)" });
+                lstTypes.Add(new IdNamePair() { ID = 3, Name = "Taxable Supply(T4)" });
+                lstTypes.Add(new IdNamePair() { ID = 4, Name = "CC Non Business" });
+                lstTypes.Add(new IdNamePair() { ID = 5, Name = "CC Exempt Supply" });
+                lstTypes.Add(new IdNamePair() { ID = 6, Name = "Ineligible Credit Section 17(5)" });
 
                 cmbTypeofPurchase.ItemsSource = lstTypes;
                 cmbTypeofPurchase.DisplayMemberPath = "Name";

@@ -462,7 +462,7 @@ namespace TelbeDex
     /// <summary>
     /// Report filter. Month is numeric and sMonth is its display text; set both together.
     /// </summary>
-    public class GSTR1Filter
+    public partial class GSTR1Filter
     {
         public int Month { get; set; }
         public string sMonth { get; set; }

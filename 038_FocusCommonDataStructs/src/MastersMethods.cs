@@ -27,6 +27,8 @@ namespace Focus.Common.DataStructs
         GSTFieldCreationShippingAddress,
         GSTFieldCreationGSTTag,
         GSTFieldCreationECom,
-        SaveExtraField
+        SaveExtraField,
+        // the master fields (header and body) of a master type, as 013's e-invoice settings ask the masters service
+        GetMasterHeaderBodyFields
     }
 }

@@ -1,0 +1,8 @@
+// Stand-in for Excel's COM automation: horizontal alignments (Excel's values).
+namespace Microsoft.Office.Interop.Excel
+{
+    public enum XlHAlign
+    {
+        xlHAlignCenter = -4108
+    }
+}
