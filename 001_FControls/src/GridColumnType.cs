@@ -52,6 +52,8 @@ namespace FControls
 		Browse = OptionControl,
 		TextArea = TextBox,
 		DatePicker = Date,
-		RadioButton = CheckBox
+		RadioButton = CheckBox,
+		TextBoxColumn = TextBox,
+		CheckBoxColumn = CheckBox
 	}
 }

@@ -10,6 +10,10 @@ namespace Focus.CoreTransaction.DataStructs
         Hold,
         Completed,
         ReAllocated,
-        Deleted
+        Deleted,
+        // a document being worked on and one done, as 010's allocation screen reports them to the
+        // service; numbered on (no source gives them)
+        Process,
+        Success
     }
 }

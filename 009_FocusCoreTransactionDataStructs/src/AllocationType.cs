@@ -19,7 +19,22 @@ namespace Focus.CoreTransaction.DataStructs
         MoveConf,
         DispatchConf,
         CycleCountRequest,
-        DisposalRequest
+        DisposalRequest,
+        // the sales, purchase, production and stock-transfer allocations 010's allocation
+        // screens (and 008's clsAssignedUsers) tell apart; numbered on (no source gives them)
+        Inward,
+        Outward,
+        OutwardPickList,
+        Sales,
+        Sales_Request_Order,
+        IssueAllocation,
+        PreOrder,
+        PickListAllocation,
+        Indent,
+        WorkOrderAllocation,
+        WorkOrderIssueAllocation,
+        WorkOrderInwardAllocation,
+        TransferAllocation
     }
 
    /// <summary>

@@ -33,6 +33,16 @@ namespace Focus.Common.DataStructs
         BRSGet,
         BRSPost,
         GetMoveDetails,
-        SaveMovehdr
+        SaveMovehdr,
+        // 010's allocation screens (008's clsAssignedUsers does the work)
+        SetSelectedColumns,
+        SaveAssignedUsers,
+        GetAssignedUsers,
+        SetAllocationStatus,
+        GetAssignedCount,
+        GetAssignedProgress,
+        SaveAssignedStatus,
+        LoadSummaryGet,
+        GetAllBRSFields
     }
 }

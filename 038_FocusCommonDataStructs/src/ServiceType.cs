@@ -27,6 +27,9 @@ namespace Focus.Common.DataStructs
         LocalService,
         GST,
         Masters,
-        TranSettings
+        TranSettings,
+        // the names 010's allocation screens give the core-transaction and transaction services
+        CoreTransactions = CoreTransaction,
+        TransactionRequest = Transaction
     }
 }

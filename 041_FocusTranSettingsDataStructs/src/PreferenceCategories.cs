@@ -78,6 +78,9 @@ namespace Focus.TranSettings.DataStructs
         /// <summary>028's exchange adjustment: the forex gain/loss accounts and the multi-currency switch; numbered on.</summary>
         Accounting,
         Exchange,
+        /// <summary>010's allocation screens: the sales settings (field 1 lets outward documents be allocated to users) and the purchase-order allocation (field 1 its action type); numbered on.</summary>
+        Sales_Related,
+        POAllocation,
         MISCELLENOUS = Miscellaneous
     }
 }

@@ -42,5 +42,11 @@ namespace Focus.CoreTransaction.DataStructs
 
         [DataMember]
         public decimal Vol { get; set; }
+
+        /// <summary>
+        /// Ticked in the load summary grid: the user whose documents the details window opens.
+        /// </summary>
+        [DataMember]
+        public bool Select { get; set; }
     }
 }
