@@ -78,9 +78,15 @@ namespace Focus.TranSettings.DataStructs
         /// <summary>028's exchange adjustment: the forex gain/loss accounts and the multi-currency switch; numbered on.</summary>
         Accounting,
         Exchange,
-        /// <summary>010's allocation screens: the sales settings (field 1 lets outward documents be allocated to users) and the purchase-order allocation (field 1 its action type); numbered on.</summary>
-        Sales_Related,
-        POAllocation,
-        MISCELLENOUS = Miscellaneous
+        MISCELLENOUS = Miscellaneous,
+        /// <summary>011's credit management: the general settings (the round-off), the GL account and the
+        /// sales preferences; numbered on from Exchange.</summary>
+        GeneralSettings = Exchange + 1,
+        GLAccountSettings,
+        SalesPreferences,
+        /// <summary>010's allocation screens: the sales settings (field 1 lets outward documents be allocated to users: another name
+        /// of SalesPreferences) and the purchase-order allocation (field 1 its action type; numbered on).</summary>
+        Sales_Related = SalesPreferences,
+        POAllocation = SalesPreferences + 1
     }
 }
