@@ -83,6 +83,10 @@ namespace Focus.TranSettings.DataStructs
         /// sales preferences; numbered on from Exchange.</summary>
         GeneralSettings = Exchange + 1,
         GLAccountSettings,
-        SalesPreferences
+        SalesPreferences,
+        /// <summary>010's allocation screens: the sales settings (field 1 lets outward documents be allocated to users: another name
+        /// of SalesPreferences) and the purchase-order allocation (field 1 its action type; numbered on).</summary>
+        Sales_Related = SalesPreferences,
+        POAllocation = SalesPreferences + 1
     }
 }
