@@ -84,8 +84,12 @@ namespace Focus.TranSettings.DataStructs
         GeneralSettings = Exchange + 1,
         GLAccountSettings,
         SalesPreferences,
+        /// <summary>010's allocation screens: the sales settings (field 1 lets outward documents be allocated to users: another name
+        /// of SalesPreferences) and the purchase-order allocation (field 1 its action type; numbered on).</summary>
+        Sales_Related = SalesPreferences,
+        POAllocation = SalesPreferences + 1,
         // 008's budgets: the categories its preference reads name; no source gives the ids: numbered on.
-        TransactionPurchase = SalesPreferences + 1,
+        TransactionPurchase = POAllocation + 1,
         Todolists,
         BudgetParameters,
         BudgetMaster,

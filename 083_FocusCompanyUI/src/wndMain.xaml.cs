@@ -41,6 +41,8 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("GST: e-Invoice Dashboard", () => new DradeVel.UI.wndeInvoiceDashboard(string.Empty)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-3", () => new DradeVel.UI.grdMainGSTR3(new int[0], string.Empty)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Customize GSTR-1 Report", () => new DradeVel.UI.wndCustomizeReport()),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-1A", () => new DradeVel.UI.grdMainGSTR1A(new int[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2", () => new DradeVel.UI.grdMainGSTR2()),
             // 003_FocusCommonUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
             new KeyValuePair<string, Func<FrameworkElement>>("Rearrange Formula", () => new Focus.Common.UI.wndRearrangeFormula()),
@@ -123,6 +125,11 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Customer Reconciliation", () => new Focus.CoreTransaction.UI.wndCustReconciliation()),
             new KeyValuePair<string, Func<FrameworkElement>>("Employee Documents", () => new Focus.CoreTransaction.UI.wndEmployeeDocDetails(new int[0], 0)),
             new KeyValuePair<string, Func<FrameworkElement>>("Stock Move", () => new Focus.CoreTransaction.UI.wndMove()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Assigned Users (outward)", () => new Focus.CoreTransaction.UI.wndAssignedUsers(global::Focus.CoreTransaction.DataStructs.AllocationType.Outward, new int[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("Allocation Filter", () => new Focus.CoreTransaction.UI.wndFilter(global::Focus.CoreTransaction.DataStructs.AllocationType.IssueAllocation)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Allocation Grid Customization", () => new Focus.CoreTransaction.UI.wndGridCustomize(new Focus.CoreTransaction.DataStructs.GridCustomization[0], global::Focus.CoreTransaction.DataStructs.AllocationType.IssueAllocation)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Load Summary", () => new Focus.CoreTransaction.UI.wndLoadSummary(new int[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("Bank Deposit", () => new Focus.CoreTransaction.UI.wndBankDeposit(global::Focus.CoreTransaction.DataStructs.ScreenTypeId.BankDeposit)),
         };
 
         /// <summary>
