@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Runtime.Serialization;
 using Focus.Transactions.BL;
 using Focus.Transactions.DataStructs;
 using Xunit;
@@ -21,7 +22,8 @@ namespace Focus.Tests.TransactionsBL
         [Fact]
         public void FifoSettlesOlderBillsOfTheTagFirstAndTheLastInPart()
         {
-            AutoAdjustBills objAdjust = new AutoAdjustBills();
+            // The FIFO pass reads only the bills, the breakup and the amount: the object is taken without a voucher.
+            AutoAdjustBills objAdjust = (AutoAdjustBills)FormatterServices.GetUninitializedObject(typeof(AutoAdjustBills));
             BillAdjustment[] arrBills = { Bill(1, 1000), Bill(2, 300), Bill(1, 800), Bill(1, 200) };
             Set(objAdjust, "m_arrPendingBills", arrBills);
             Set(objAdjust, "m_arrBreakupByTag", new[] { new BillAdjustment { iTag = 1, mBATDBaseCurrency = -1500 } });
