@@ -21,21 +21,6 @@ namespace Focus.Masters.BL
     /// </summary>
     public partial class MasterGeneration : IMaster
     {
-        /// <summary>
-        /// A field that takes an incremental (auto-number) value on save: where it stands and the
-        /// value it is given (CheckIncrementOnSave, RefillIncrementValue).
-        /// </summary>
-        private class FieldProperties
-        {
-            public int FieldId { get; set; }
-
-            public string FieldName { get; set; }
-
-            public string TableName { get; set; }
-
-            public string Value { get; set; }
-        }
-
         #region Master definition
 
         /// <summary>

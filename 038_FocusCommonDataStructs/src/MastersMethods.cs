@@ -27,6 +27,11 @@ namespace Focus.Common.DataStructs
         GSTFieldCreationShippingAddress,
         GSTFieldCreationGSTTag,
         GSTFieldCreationECom,
-        SaveExtraField
+        SaveExtraField,
+        // the master fields (header and body) of a master type, as 013's e-invoice settings ask the masters service
+        GetMasterHeaderBodyFields,
+        // a master record saved through MasterGeneration's API save (013's GST preferences: SaveMaster; 015's GSTIN state: Save)
+        SaveMaster,
+        Save
     }
 }

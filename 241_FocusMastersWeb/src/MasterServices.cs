@@ -16,9 +16,10 @@ namespace Focus.Masters.Web
     /// to an Input whose Params is an object array: element 0 the method code (its enum tells the
     /// ServiceType), the rest the positional arguments in the order the windows send them. The
     /// company is the session's. The core-masters codes that have their class here are handed to
-    /// Focus.CoreMasters.BL, the masters codes of the GST preferences to Focus.Masters.BL's
-    /// MasterCustomization, those of the company migration to its Migration; other codes answer
-    /// null, as the transaction service does.
+    /// Focus.CoreMasters.BL, the masters codes of the GST preferences and the masters
+    /// export/import to Focus.Masters.BL's MasterCustomization, the master fields, list and API
+    /// save to its MasterGeneration, those of the company migration to its Migration; other codes
+    /// answer null, as the transaction service does.
     /// </summary>
     public class MasterServices : IMasterServices
     {
@@ -82,7 +83,21 @@ namespace Focus.Masters.Web
                 case MastersMethods.GSTFieldCreationGSTTag:
                 case MastersMethods.GSTFieldCreationECom:
                 case MastersMethods.SaveExtraField:
+                // 004's template company: the chosen masters' customisation exported (user, the
+                // exports, language) and imported (the data, user, language, older company)
+                case MastersMethods.ExportMasters:
+                case MastersMethods.ImportMasters:
                     return ServeMasterCustomization((MastersMethods)arrParams[0], arrParams, objSession.CompanyId);
+
+                // 013's e-invoice settings: a master type's header and body fields (master type,
+                // header only); 013's GST preferences and 015's GSTIN state load: a master record
+                // saved (the MasterAPI record; the saved id, the error as the Message); 004's
+                // template company: the company's master types.
+                case MastersMethods.GetMasterHeaderBodyFields:
+                case MastersMethods.SaveMaster:
+                case MastersMethods.Save:
+                case MastersMethods.GetMastersList:
+                    return ServeMasterGeneration((MastersMethods)arrParams[0], arrParams, objSession);
 
                 // wndMigration: the company of the older program picked and the folder of its
                 // companies file, migrated into the session's company; wndDuplicateAbbr: the
@@ -139,8 +154,39 @@ namespace Focus.Masters.Web
                 case MastersMethods.GSTFieldCreationECom:
                     objResult = objMasterCustomization.GSTFieldCreationECom(Convert.ToInt32(arrParams[1]), ref strErrorMsg, iCompanyId);
                     break;
+                case MastersMethods.ExportMasters:
+                    objResult = objMasterCustomization.GetMastersExport(Convert.ToInt32(arrParams[1]), (MasterExport[])arrParams[2], Convert.ToInt32(arrParams[3]), iCompanyId, ref strErrorMsg);
+                    break;
+                case MastersMethods.ImportMasters:
+                    objResult = objMasterCustomization.ImportComplateMasters((MasterImportExportData)arrParams[1], Convert.ToInt32(arrParams[2]), Convert.ToInt32(arrParams[3]), Convert.ToInt32(arrParams[3]),
+                        iCompanyId, Convert.ToInt32(arrParams[4]), ref strErrorMsg);
+                    break;
                 default:
                     objResult = objMasterCustomization.SaveExtraField((AddField)arrParams[1], ref strErrorMsg, iCompanyId, false);
+                    break;
+            }
+            return Compression.Convert(new Output { ReturnData = objResult, Message = strErrorMsg ?? string.Empty, Status = string.IsNullOrEmpty(strErrorMsg) });
+        }
+
+        /// <summary>
+        /// The masters codes handed to MasterGeneration (the session's company; a save is made as
+        /// the session's user).
+        /// </summary>
+        private static Param ServeMasterGeneration(MastersMethods eMethod, Object[] arrParams, Common.DataStructs.Session objSession)
+        {
+            string strErrorMsg = string.Empty;
+            MasterGeneration objMasterGeneration = new MasterGeneration();
+            object objResult;
+            switch (eMethod)
+            {
+                case MastersMethods.GetMasterHeaderBodyFields:
+                    objResult = objMasterGeneration.GetMasterHeaderBodyFields(Convert.ToInt32(arrParams[1]), Convert.ToBoolean(arrParams[2]), objSession.CompanyId, ref strErrorMsg);
+                    break;
+                case MastersMethods.GetMastersList:
+                    objResult = objMasterGeneration.GetAllMastersList(objSession.CompanyId, ref strErrorMsg).ToArray();
+                    break;
+                default:
+                    objResult = objMasterGeneration.SaveMaster((MasterAPI)arrParams[1], ref strErrorMsg, objSession.CompanyId, objSession.LoginId);
                     break;
             }
             return Compression.Convert(new Output { ReturnData = objResult, Message = strErrorMsg ?? string.Empty, Status = string.IsNullOrEmpty(strErrorMsg) });
