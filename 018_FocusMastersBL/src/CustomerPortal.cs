@@ -1,3 +1,4 @@
+extern alias MailUtilities;
 using System;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.SqlClient;
@@ -1597,7 +1598,7 @@ namespace Focus.Masters.BL
             }
 
             objMailSettings.SendAsBody = true;
-            Focus.Common.DataStructs.Utilities objUtilities = new Focus.Common.DataStructs.Utilities();
+            MailUtilities::Focus.Common.DataStructs.Utilities objUtilities = new MailUtilities::Focus.Common.DataStructs.Utilities();
             objSentMessege = objUtilities.SendEmail(new Focus.Common.DataStructs.FMailMesseges()
             {
                 IsBodyHtml = true,
@@ -1631,7 +1632,7 @@ namespace Focus.Masters.BL
                     }
                     Focus.TranSettings.BL.Preference objPref = new Focus.TranSettings.BL.Preference();
                     Focus.Common.DataStructs.SMTPSettings objMailSettings = objPref.LoadMailSettings(iCompanyId);
-                    Focus.Common.DataStructs.Utilities objUtilities = new Common.DataStructs.Utilities();
+                    MailUtilities::Focus.Common.DataStructs.Utilities objUtilities = new MailUtilities::Focus.Common.DataStructs.Utilities();
                     Focus.Common.DataStructs.SentMessege objSentMessege = new Common.DataStructs.SentMessege();
 
 
@@ -1712,7 +1713,7 @@ namespace Focus.Masters.BL
                 string.Format("select iModulesImplemented from tCore_Company_Details with(ReadUnCommitted) where iYearId = {0}",
                     Common.DataStructs.FConvert.GetYearId(iCompId))));
 
-            bool bIsSubLedger = (iImpFlag & (int)Common.DataStructs.ModulesImplemented.SubLedger) > 0;
+            bool bIsSubLedger = (iImpFlag & (int)Common.DataStructs.ImplementedModules.SubLedger) > 0;
 
             lstModulesImplemented.Add(new Common.DataStructs.IdNamePair() { ID = iCompId, Tag = bIsSubLedger });
             return bIsSubLedger;
@@ -1900,7 +1901,7 @@ namespace Focus.Masters.BL
                      }
                      Focus.TranSettings.BL.Preference objPref = new Focus.TranSettings.BL.Preference();
                      Focus.Common.DataStructs.SMTPSettings objMailSettings = objPref.LoadMailSettings(iCompanyId);
-                     Focus.Common.DataStructs.Utilities objUtilities = new Common.DataStructs.Utilities();
+                     MailUtilities::Focus.Common.DataStructs.Utilities objUtilities = new MailUtilities::Focus.Common.DataStructs.Utilities();
                      Focus.Common.DataStructs.SentMessege objSentMessege = new Common.DataStructs.SentMessege();
 
                      

@@ -10,6 +10,8 @@ namespace Focus.Common.DataStructs
     public enum ImplementedModules
     {
         None = 0,
-        AccountsReceivables = 1
+        AccountsReceivables = 1,
+        // 018's customer portal's name of the same bit (its IsSubLedger reads it as 011's does)
+        SubLedger = AccountsReceivables
     }
 }

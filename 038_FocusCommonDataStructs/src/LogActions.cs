@@ -41,6 +41,10 @@ namespace Focus.Common.DataStructs
         Updating,
         OpenCreditLimitByCategory,
         CreditProfileScreenAccess,
-        Unknown
+        Unknown,
+        // 018's customer portal administration: the screen's entry and the customers' details
+        // saved; numbered on.
+        CustomerAdmin,
+        InsertDetails
     }
 }

@@ -175,6 +175,18 @@ namespace Focus.Common.DataStructs
         RadioButtons,
         DropDownList,
         CheckBoxes,
-        Product
+        Product,
+        // 018's customer portal: its spellings of the blob, image and 32-bit kinds, and the
+        // field kinds it maps to database types (numbered on, no source gives them)
+        Blob = BLOB,
+        ImageType = Image,
+        Int32 = INT32,
+        Byte = Product + 1,
+        Short,
+        Word,
+        Int64,
+        AutoNumber,
+        Invalid,
+        Memo
     }
 }

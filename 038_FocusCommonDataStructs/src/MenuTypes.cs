@@ -41,6 +41,8 @@ namespace Focus.Common.DataStructs
         CreditLimit = CreditManagement,
         /// <summary>011's payment terms' and credit approvals' modules; numbered on, no source gives them.</summary>
         Inventory_Agriculture = LetterOfCredit + 1,
-        Accounting
+        Accounting,
+        /// <summary>018's customer portal administration; numbered on, no source gives it.</summary>
+        CustomerAdmin
     }
 }

@@ -17,6 +17,9 @@ namespace Focus.Common.DataStructs
         PIImplemented = 0x2,
         // the core masters bit (028's wndSkidDefinition: starting numbers of entry types); no source
         // gives the bit
-        CoreMasters = 0x4
+        CoreMasters = 0x4,
+        // the storer master (WMS) whose groups the customer portal filters its storers by: its
+        // master type id
+        Storer = MasterTypes.Storer
     }
 }

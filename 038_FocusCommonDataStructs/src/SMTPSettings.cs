@@ -44,5 +44,11 @@ namespace Focus.Common.DataStructs
 
         [DataMember]
         public bool EnableSecureConnection { get; set; }
+
+        /// <summary>
+        /// The mail's image attachments (the printed pages) are shown in its body as well.
+        /// </summary>
+        [DataMember]
+        public bool SendAsBody { get; set; }
     }
 }

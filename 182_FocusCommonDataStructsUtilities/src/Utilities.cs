@@ -38,6 +38,8 @@ namespace Focus.Common.DataStructs
                 {
                     foreach (FMailAttachments objAttachment in objMessage.MailAttachments)
                         objMail.Attachments.Add(new Attachment(new System.IO.MemoryStream(objAttachment.Attachment), System.IO.Path.GetFileName(objAttachment.AttachmentName)));
+                    if (objSettings.SendAsBody && objMessage.IsBodyHtml)
+                        AddImagesToBody(objMail);
                 }
 
                 SmtpClient objClient = new SmtpClient(objSettings.SMTPAdress);
@@ -58,6 +60,22 @@ namespace Focus.Common.DataStructs
                 objSent.ErrorMessege = ex.Message;
             }
             return objSent;
+        }
+
+        /// <summary>
+        /// SendAsBody: the html body followed by the image attachments (png, jpg, gif, bmp) shown
+        /// in it, each by its attachment's content id.
+        /// </summary>
+        private static void AddImagesToBody(MailMessage objMail)
+        {
+            string[] arrImages = { ".png", ".jpg", ".jpeg", ".gif", ".bmp" };
+            foreach (Attachment objAttachment in objMail.Attachments)
+            {
+                if (Array.IndexOf(arrImages, System.IO.Path.GetExtension(objAttachment.Name).ToLowerInvariant()) < 0)
+                    continue;
+                objAttachment.ContentId = Guid.NewGuid().ToString("N");
+                objMail.Body += string.Format("<br/><img src=\"cid:{0}\" alt=\"{1}\"/>", objAttachment.ContentId, System.Net.WebUtility.HtmlEncode(objAttachment.Name));
+            }
         }
 
         /// <summary>
