@@ -42,6 +42,8 @@ namespace Focus.Common.DataStructs
         /// <summary>011's payment terms' and credit approvals' modules; numbered on, no source gives them.</summary>
         Inventory_Agriculture = LetterOfCredit + 1,
         Accounting,
+        /// <summary>018's customer portal administration; numbered on, no source gives it.</summary>
+        CustomerAdmin,
         // 008's budgets: its screens' modules are the budget module (28); the transactions ones are 2.
         BUDGET = Budget,
         BD = Budget,
@@ -52,6 +54,6 @@ namespace Focus.Common.DataStructs
         CoreTransactions = Transactions,
         Transaction = Transactions,
         // 008's stock reconciliation's module; numbered on.
-        Stock = Accounting + 1
+        Stock = CustomerAdmin + 1
     }
 }

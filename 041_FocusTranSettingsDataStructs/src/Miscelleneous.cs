@@ -14,6 +14,11 @@ namespace Focus.TranSettings.DataStructs
         // numeric separator is field 12 as Budget's comment gives it.
         FileFormat,
         DefaultCurrencyId,
-        NumericSeparator = 12
+        NumericSeparator = 12,
+        // 018's customer portal: the same preferences under its names, and whether the portal takes
+        // the customers' e-mail from the company master (numbered on)
+        IniialFileFormat = FileFormat,
+        CurrencySymbol = DefaultCurrencyId,
+        StorePortalEmailinCompanyMaster = NumericSeparator + 1
     }
 }

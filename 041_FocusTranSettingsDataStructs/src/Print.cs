@@ -7,6 +7,9 @@ namespace Focus.TranSettings.DataStructs
     {
         // 008's budget mails: how zero values and booleans print; numbered in order.
         Print_PrintZeroValueAsNumeric,
-        Print_PrintBooleanAs
+        Print_PrintBooleanAs,
+        // 018's customer portal's names of the same two
+        Zeroqty_print = Print_PrintZeroValueAsNumeric,
+        Print_Type = Print_PrintBooleanAs
     }
 }
