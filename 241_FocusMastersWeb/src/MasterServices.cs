@@ -87,6 +87,9 @@ namespace Focus.Masters.Web
                 // exports, language) and imported (the data, user, language, older company)
                 case MastersMethods.ExportMasters:
                 case MastersMethods.ImportMasters:
+                // 004's duplicate company: the older company's masters (its code) copied into the
+                // new company (language, user, the new company, alternate language; true when done)
+                case MastersMethods.ImportMstSettinFrmExpCoCodeInNewLanguage:
                     return ServeMasterCustomization((MastersMethods)arrParams[0], arrParams, objSession.CompanyId);
 
                 // 013's e-invoice settings: a master type's header and body fields (master type,
@@ -160,6 +163,10 @@ namespace Focus.Masters.Web
                 case MastersMethods.ImportMasters:
                     objResult = objMasterCustomization.ImportComplateMasters((MasterImportExportData)arrParams[1], Convert.ToInt32(arrParams[2]), Convert.ToInt32(arrParams[3]), Convert.ToInt32(arrParams[3]),
                         iCompanyId, Convert.ToInt32(arrParams[4]), ref strErrorMsg);
+                    break;
+                case MastersMethods.ImportMstSettinFrmExpCoCodeInNewLanguage:
+                    objResult = objMasterCustomization.ImportMastersFromOtherCompany((string)arrParams[1], Convert.ToInt32(arrParams[4]), Convert.ToInt32(arrParams[2]),
+                        Convert.ToInt32(arrParams[5]), Convert.ToInt32(arrParams[3]), ref strErrorMsg);
                     break;
                 default:
                     objResult = objMasterCustomization.SaveExtraField((AddField)arrParams[1], ref strErrorMsg, iCompanyId, false);
