@@ -200,7 +200,7 @@ namespace Focus.Masters.BL
 
                                                 if (objMasterMaster.AuthorizationDetails[i].ReceivedEmailTemplateId > 0)
                                                 {
-                                                    Preference obj = new Preference();
+                                                    Focus.TranSettings.BL.Preference obj = new Focus.TranSettings.BL.Preference();
                                                     SMTPSettings objMailSettings = obj.LoadMailSettings(m_iCompanyId);
 
                                                     //3. Send email

@@ -78,7 +78,7 @@ namespace Focus.Common.DataStructs
             return string.Format("{0:00}:{1:00}:{2:00}", m_iValue >> 16, (m_iValue >> 8) & 0xFF, m_iValue & 0xFF);
         }
 
-        public static explicit operator int(Time tmTime)
+        public static implicit operator int(Time tmTime)
         {
             return tmTime.m_iValue;
         }

@@ -58,5 +58,14 @@ namespace Focus.Masters.DataStructs
 
         [DataMember]
         public int UserId { get; set; }
+
+        [DataMember]
+        public MAPIHeaderData HeaderData { get; set; }
+
+        [DataMember]
+        public MAPIBodyData BodyData { get; set; }
+
+        [DataMember]
+        public MAPIHeaderData FooterData { get; set; }
     }
 }

@@ -15,6 +15,9 @@ namespace Focus.Masters.DataStructs
         public bool MainTable { get; set; }
 
         [DataMember]
-        public FormTableType TableType { get; set; }
+        public string TableName { get; set; }
+
+        [DataMember]
+        public Enums.FormTableType TableType { get; set; }
     }
 }

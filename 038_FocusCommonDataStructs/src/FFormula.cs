@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using Focus.Common.DataStructs;
 
-namespace FControls
+namespace Focus.Common.DataStructs
 {
     /// <summary>
     /// Works out a formula of numbers and variables with + - * / and brackets. A variable is the
