@@ -283,6 +283,15 @@ namespace DravaTra.DataStructs
         REQUEST_GENERATION_QC = 27,
         QCDispatchToStore = 28,
         Pre_audit = 29,
+        // 023's QC settings' names: the test definition, requisition and testing screens above by
+        // the tables they read; the quality feedback, grade upgrade and alert screens, which no
+        // code gives a table or number, numbered on.
+        QcSetting = TestDefinition,
+        RequisitionForQC = Requisition,
+        TestingForQC = QCInspection,
+        QualityFeedback = 30,
+        QualityGradeUpgrade = 31,
+        QualityAlert = 32,
     }
     
     /// <summary>

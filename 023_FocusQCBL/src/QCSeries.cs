@@ -19,9 +19,9 @@ using Focus.QC.BL;
 
 namespace Focus.QC.BL
 {
-    public class QCSeries
+    public partial class QCSeries
     {
-        string strLogFile = string.Format("QualityControl{0:d2}{1:d2}{2:d2}.txt", DateTime.Now.Day, DateTime.Now.Month, DateTime.Now.Year);
+        string strLogFile = string.Format("QualityControl{0:d2}{1:d2}{2:d2}.txt", System.DateTime.Now.Day, System.DateTime.Now.Month, System.DateTime.Now.Year);
 
         #region Document Number Series
 

@@ -85,7 +85,7 @@ public partial class QCSettings
                         break;
 
                     //Testing Header
-                    case QCScreen.Testing:
+                    case QCScreen.Requisition:
                         q = @"select iReqHeaderId  as documentId,sRequisitionNo as documentNo,iDate as date,iQualityControlScreenTypeId,dQtyAvailable as quantity,tCore_QualityControlAuth.iAuthId,iAuthNodeId,mSec_Users.iUserId,sUserName 
                                                     from tQC_RequisitionHeader_0 with (readuncommitted)
                                                     JOIN [tCore_QualityControlAuth] ON [tCore_QualityControlAuth].iDocumentId=tQC_RequisitionHeader_0.iReqHeaderId and [tCore_QualityControlAuth].iQualityControlScreenTypeId=3

@@ -11,6 +11,7 @@ using Focus.QC.DataStructs;
 using Focus.Masters.BL;
 using System.Collections.Generic;
 using Focus.Masters.DataStructs;
+using FControls;
 namespace Focus.QC.BL
 {
     public partial class QCSettings

@@ -123,7 +123,7 @@ namespace Focus.QC.BL
 
                         // Only voucher fields marked bShowInAlert are added, and only those that
                         // have a matching entry in lstVoucherExtraFields.
-                        var objRequistionSettings = LoadRequisionSetting(requisitionData.ProductId, (int)VoucherType.Requisition,requisitionData.DocType,iCompanyId);
+                        var objRequistionSettings = LoadRequisionSetting(requisitionData.ProductId, (int)DravaTra.DataStructs.VoucherType.Requisition,requisitionData.DocType,iCompanyId);
                         List<RequisionSettingDetails> lstAlertsToShowFields = objRequistionSettings.lstVoucherSettings.Where(p => p.bShowInAlert).ToList();
                         if (lstAlertsToShowFields != null && lstAlertsToShowFields.Count > 0 && lstVoucherExtraFields != null)
                         {

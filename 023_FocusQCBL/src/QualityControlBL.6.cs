@@ -13,6 +13,7 @@ using Focus.Common.BL;
 using Focus.QC.BL;
 using Focus.Common;
 using Focus.Common.DataStructs;
+using Focus.TranSettings.DataStructs;
 using Focus.DatabaseFactory;
 using System.Xml.Serialization;
 

@@ -815,7 +815,32 @@ namespace Focus.QC.DataStructs
         [DataMember]
         Routing = 21,
         [DataMember]
-        ProductionOrder = 8
+        ProductionOrder = 8,
+        // 023's other names for these screens, as its queries join them: the quality-control
+        // side (tCore_QualityControlAuth rather than tCore_ProductionAuth) is NONE;
+        // StationBOM has no table in the code and no source number: numbered on.
+        NA = NONE,
+        QualityControl = NONE,
+        QC = NONE,
+        PlanningInputOutput = PIO,
+        ProductionIssue = PIO,
+        ProductionIndent = PIO,
+        ProductionMPP = PIO,
+        PIOProduction = PIO,
+        ProcessIssueOrder = PIO,
+        Bom = BOM,
+        BillofMaterial = BOM,
+        BomHeader = BOM,
+        ProductionBOM = BOM,
+        ProductionProcessBom = BOM,
+        ProductionRouting = Routing,
+        RoutingDefinition = Routing,
+        RoutingHeader = Routing,
+        Order = ProductionOrder,
+        PO = ProductionOrder,
+        Prodn = ProductionOrder,
+        ProductionMaterial = ProductionOrder,
+        StationBOM = Routing + 1
     }
 
     /// <summary>
@@ -849,7 +874,55 @@ namespace Focus.QC.DataStructs
         [DataMember]
         TestingPending = 9,
         [DataMember]
-        TotalCheckPending = 10
+        TotalCheckPending = 10,
+        // 023's other names for the screens above, each by the document table its queries read
+        // for it (tCore_QualityControlAuth.iQualityControlScreenTypeId 1, 3, 4, 5, 6, 7 as they
+        // join it); the goods-receipt, return and on-spot/production QC screens, which no code
+        // joins to a table, have no source number: numbered on.
+        Quality_Control = TestDefinition,
+        FingerTesting = TestDefinition,
+        CategorywiseTestheader = TestDefinition,
+        QualityControlTemplate = TestDefinition,
+        Quality_Requisition = Requisition,
+        FingerNo = Requisition,
+        SamplingMethod = Requisition,
+        RequisitionHeader = Requisition,
+        RequestForInformation = Requisition,
+        EOITestResult = Requisition,
+        QVisualTestReport = Requisition,
+        QualityReqNote = Requisition,
+        Quality_Testing = SampleCheck,
+        Testing = SampleCheck,
+        GeneralTesting = SampleCheck,
+        SamplingTesting = SampleCheck,
+        TestDetermination = SampleCheck,
+        TestResults = SampleCheck,
+        QC_Inspection = SampleCheck,
+        FinalTestresult = SampleCheck,
+        QVisualTestResult = SampleCheck,
+        Quality_Modify = ModifyTestResult,
+        ModifyResult = ModifyTestResult,
+        ModifyResults = ModifyTestResult,
+        Decision = ModifyTestResult,
+        TestResultModification = ModifyTestResult,
+        QualityControlFQC2 = ModifyTestResult,
+        Quality_Total_Test = TotalCheck,
+        TotalTest = TotalCheck,
+        TotalTesting = TotalCheck,
+        TotalInspection = TotalCheck,
+        TotalTestResult = TotalCheck,
+        TotalPieces = TotalCheck,
+        TotalReport = TotalCheck,
+        Quality_Breakup = QuantityBreakUp,
+        QuantityBreakup = QuantityBreakUp,
+        Breakup = QuantityBreakUp,
+        BreakUp = QuantityBreakUp,
+        FingerNoBreakup = QuantityBreakUp,
+        QC_Inspection_Details = QuantityBreakUp,
+        Goods_Receipt_QC = TotalCheckPending + 1,
+        Return_to_GRN,
+        On_Spot_QC,
+        Production_QC
     }
     /// <summary>
     /// Here TestDefinition = 0 is also default(QCScreenOld), so an unset value reads as
@@ -956,7 +1029,20 @@ namespace Focus.QC.DataStructs
         All = 0,
         Previous = 1,
         Current = 2,
-        Next = 3
+        Next = 3,
+        // The browse steps 023's loads name (each load its own pair: one to the older record,
+        // one to the newer), a single-record load (Equal, LastRec) and the list; no source gives
+        // their numbers: numbered on, in the order the code names them.
+        First,
+        Last,
+        Preview,
+        Equal,
+        NEXT,
+        PREV,
+        List,
+        NextRecInBrowse,
+        FirstRecInBrowse,
+        LastRec
     }
 
     /// <summary>

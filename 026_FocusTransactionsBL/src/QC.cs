@@ -191,7 +191,7 @@ namespace Focus.Transactions.BL
                                                     // constructor, while the other voucher-date cases
                                                     // use IntToDate. The day is appended without
                                                     // padding, so day 5 gives "5", not "05".
-                                                    DateTime dtdate = new Date(intVoucherDate, CalendarType.Gregorian);
+                                                    DateTime dtdate = (DateTime)new Date(intVoucherDate, CalendarType.Gregorian);
                                                     int dayOfDate = Convert.ToDateTime(dtdate).Day;
                                                     if (dayOfDate.ToString().Length < arrQCnumberSeries[i].NoOFChatacter + arrQCnumberSeries[i].StartingChatacter)
                                                     {

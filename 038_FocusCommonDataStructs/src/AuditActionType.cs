@@ -33,6 +33,9 @@ namespace Focus.Common.DataStructs
         /// as Create) and DataView closes it (as End).</summary>
         Information = Create,
         ColumnDataViewInFocusApplication = Create,
-        DataView = End
+        DataView = End,
+        /// <summary>023's approval list: an entry starts a log (as Create), a selection closes one (as End).</summary>
+        Entry = Create,
+        Select = End
     }
 }

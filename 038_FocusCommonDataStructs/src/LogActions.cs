@@ -32,6 +32,8 @@ namespace Focus.Common.DataStructs
         None,
         ViewEnd,
         // 011's letters of credit: a record or list viewed; numbered on.
-        ViewList
+        ViewList,
+        // 023's screen-wise approval details viewed; numbered on
+        GetScreenWiseApproveDetails
     }
 }

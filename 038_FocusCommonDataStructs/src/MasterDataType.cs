@@ -164,6 +164,8 @@ namespace Focus.Common.DataStructs
         TotalQty,
         OtherMaster,
         Long,
-        DecimalPoint
+        DecimalPoint,
+        // 023's QC authorization fields that are matched neither as a date nor as a number
+        Other
     }
 }

@@ -34,6 +34,14 @@ namespace Focus.Common.DataStructs
         /// <summary>011's letters of credit; numbered on.</summary>
         LetterOfCredit,
         /// <summary>The credit screens' module (the letters-of-credit lists): credit management.</summary>
-        Credit = CreditManagement
+        Credit = CreditManagement,
+        /// <summary>023's quality control module (25, as its alert queries and alert-status
+        /// updates write it; production is the MRP module, 20); its authorization screens are
+        /// these modules too, as the choice of the authorization user table reads them.</summary>
+        QualityControl = 25,
+        QC = QualityControl,
+        QualityControlAuthorization = QualityControl,
+        Production = MRP,
+        Production_AuthorizationScreen = Production
     }
 }

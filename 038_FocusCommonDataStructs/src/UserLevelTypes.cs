@@ -23,6 +23,15 @@ namespace Focus.Common.DataStructs
         FirstLevel,
         Transacter,
         BelowCurrentLevel_And_Transacter,
-        FirstLevel_And_Transacter
+        FirstLevel_And_Transacter,
+        // Whom a QC authorization tells (023's QCSettings): no one, the previous level, all
+        // previous levels and the creator, the current level, the creator, the first level and
+        // the creator; numbered on, no source gives them.
+        NotAssigned,
+        PreviousLevel,
+        AllPreviousLevelsExceptUser,
+        CurrentLevel,
+        User,
+        AllLevels
     }
 }

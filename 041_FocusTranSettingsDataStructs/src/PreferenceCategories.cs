@@ -43,6 +43,7 @@ namespace Focus.TranSettings.DataStructs
         Info,
         Prouction,
         QualityControl,
+        QC = QualityControl,
         FixedAssets,
         TempDirectories,
         DataManagment,

@@ -42,6 +42,13 @@ namespace Focus.RD.DataStructs
         /// in DDMMMYYYY "01-Mar-2024". 0 gives "". The column settings' preview passes 0 for the
         /// last two values, and no caller gives them a meaning; they are not read.
         /// </summary>
+        /// <summary>
+        /// A packed date as text in the given format, its parts joined by "/".
+        /// </summary>
+        public string SetDateFormat(StandardDataFormat eFormat, int iDate)
+        {
+            return SetDateFormat(eFormat, iDate, string.Empty, 0, 0);
+        }
         public string SetDateFormat(StandardDataFormat eFormat, int iDate, string strSeparator, int iValue1, int iValue2)
         {
             if (iDate == 0)

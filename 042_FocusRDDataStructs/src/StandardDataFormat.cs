@@ -11,6 +11,8 @@ namespace Focus.RD.DataStructs
         YYYYMMDD,
         DDMMMYYYY,
         DDMMYY,
-        MMDDYY
+        MMDDYY,
+        // the date as the approval history shows it (023); numbered on
+        OBJECT_DETAILS
     }
 }

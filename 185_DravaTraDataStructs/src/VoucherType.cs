@@ -6,6 +6,8 @@ namespace DravaTra.DataStructs
     /// </summary>
     public enum VoucherType
     {
-        SalesOrder = 3328
+        SalesOrder = 3328,
+        // the requisition's field settings are kept under its MRP screen (11), as 023's requisition alert reads them
+        Requisition = MRPScreens.Requisition
     }
 }
