@@ -34,8 +34,13 @@ namespace Focus.Common.DataStructs
         Information = Create,
         ColumnDataViewInFocusApplication = Create,
         DataView = End,
-        /// <summary>023's approval list: an entry starts a log (as Create), a selection closes one (as End).</summary>
-        Entry = Create,
-        Select = End
+        /// <summary>011's credit management: a delete starts an entry (as Create); a success, a selection
+        /// or an edit closes one (as End).</summary>
+        Delete = Create,
+        Success = End,
+        Select = End,
+        Edit = End,
+        /// <summary>023's approval list: an entry starts a log (as Create).</summary>
+        Entry = Create
     }
 }

@@ -35,6 +35,13 @@ namespace Focus.Common.DataStructs
         LetterOfCredit,
         /// <summary>The credit screens' module (the letters-of-credit lists): credit management.</summary>
         Credit = CreditManagement,
+        /// <summary>011's other spelling of the credit management module.</summary>
+        CreditManagemet = CreditManagement,
+        /// <summary>011's credit-limit screens: credit management.</summary>
+        CreditLimit = CreditManagement,
+        /// <summary>011's payment terms' and credit approvals' modules; numbered on, no source gives them.</summary>
+        Inventory_Agriculture = LetterOfCredit + 1,
+        Accounting,
         /// <summary>023's quality control module (25, as its alert queries and alert-status
         /// updates write it; production is the MRP module, 20); its authorization screens are
         /// these modules too, as the choice of the authorization user table reads them.</summary>
