@@ -14,6 +14,7 @@ using Focus.Masters.DataStructs;
 using Focus.CoreTransaction.DataStructs;
 using DravaTra.DataStructs.Utilities;
 using Focus.Transactions.BL;
+using GeneralMethods = DravaTra.DataStructs.GeneralMethods;
 using Focus.Common.BL;
 using static DravaTra.BL.MRPBL;
 

@@ -457,7 +457,7 @@ namespace DravaTra.BL
                             // today.
                             int iPostingDocDate = ((MinDueDate - MaxSaftyLeadTime) > PostingDate ? (MinDueDate - MaxSaftyLeadTime) : PostingDate);
 
-                            Transactions.DataStructs.VoucherPostStatus SavedVoucherInfo = PostingToFocus8New(lstPostingData.ToArray(), iPostingDocDate, iVoucherType, objFocusTags, iFATag, iInvTag, iLogId, iLoginId, iCompanyId,arrHeaderDocFields, lstMRPData[R].arrDocBodyFields);
+                            Focus.Transactions.DataStructs.VoucherPostStatus SavedVoucherInfo = PostingToFocus8New(lstPostingData.ToArray(), iPostingDocDate, iVoucherType, objFocusTags, iFATag, iInvTag, iLogId, iLoginId, iCompanyId,arrHeaderDocFields, lstMRPData[R].arrDocBodyFields);
                             if (SavedVoucherInfo != null)
                             {
                                 objMRPDataTemp.sOrderID = System.Convert.ToString(SavedVoucherInfo.VoucherNo);
@@ -631,7 +631,7 @@ namespace DravaTra.BL
                                             }
                                         }
 
-                                        Transactions.DataStructs.VoucherPostStatus SavedVoucherInfo = PostingToFocus8New(lstPostingData.ToArray(), iPostingDocDate, iVoucherType, objFocusTags, iFATag, iInvTag, iLogId, iLoginId, iCompanyId, arrHeaderDocFields, lstMRPData[K].arrDocBodyFields);
+                                        Focus.Transactions.DataStructs.VoucherPostStatus SavedVoucherInfo = PostingToFocus8New(lstPostingData.ToArray(), iPostingDocDate, iVoucherType, objFocusTags, iFATag, iInvTag, iLogId, iLoginId, iCompanyId, arrHeaderDocFields, lstMRPData[K].arrDocBodyFields);
                                         if (SavedVoucherInfo != null)
                                         {
                                             for (int R = 0; R < lstTempData.Count; R++)
@@ -948,7 +948,7 @@ namespace DravaTra.BL
                 {
                     if (lstMRPData[R].sOrderID != null && lstMRPData[R].sOrderID != string.Empty)
                     {
-                        Transactions.DataStructs.VoucherDeleteStatus DeleteInfo = objTransacSave.DeleteVoucher(iVoucherType, lstMRPData[R].sOrderID, iLogId, iCompanyId, iLoginId);
+                        Focus.Transactions.DataStructs.VoucherDeleteStatus DeleteInfo = objTransacSave.DeleteVoucher(iVoucherType, lstMRPData[R].sOrderID, iLogId, iCompanyId, iLoginId);
                     }
 
                 }
@@ -985,8 +985,8 @@ namespace DravaTra.BL
             List<IdNamePair> lstTagValues = new List<IdNamePair>();
             string strFieldName = string.Empty;
 
-            TranSettings.BL.VoucherWiz objMasterPref = new TranSettings.BL.VoucherWiz();
-            TranSettings.DataStructs.VWVoucherFields[] arrDocFields1 = objMasterPref.GetDocFields(iVoucherType, iCompanyId, iLogId, 0);
+            Focus.TranSettings.BL.VoucherWiz objMasterPref = new Focus.TranSettings.BL.VoucherWiz();
+            Focus.TranSettings.DataStructs.VWVoucherFields[] arrDocFields1 = objMasterPref.GetDocFields(iVoucherType, iCompanyId, iLogId, 0);
 
             // Header extra fields are named from the voucher's field definitions. An id not found
             // there gets an empty name, and a null value is sent as "".

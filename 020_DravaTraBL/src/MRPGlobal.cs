@@ -18,6 +18,8 @@ using Focus.Masters.BL;
 using Focus.CoreMasters.BL;
 using Focus.CoreMasters.DataStructs;
 using Focus.TranSettings.DataStructs;
+using VoucherType = DravaTra.DataStructs.VoucherType;
+using Inventory = DravaTra.DataStructs.Inventory;
 
 #endregion
 

@@ -8,6 +8,7 @@ using Focus.DatabaseFactory;
 using Focus.Transactions.DataStructs;
 using Focus.Common.DataStructs;
 using Focus.Transactions.BL;
+using Transactions = Focus.Transactions.BL.Transactions;
 using Focus.Common.BL;
 using Focus.QC.DataStructs;
 using Focus.Security.BL;
@@ -44,7 +45,7 @@ namespace DravaTra.BL
                 Transaction trans = new Transaction();
                 trans.Header = new TransHeader();
                 trans.Header.CreatedByUser = objShortageStockData.strUser;
-                trans.Header.CreatedDate = new Date().GetToday(global::MRPGlobal.m_objCalType).Value;
+                trans.Header.CreatedDate = new Date().GetToday(MRPGlobal.m_objCalType).Value;
                 trans.Header.CreatedTime = (int)Time.Now;
                 trans.Header.ModifiedDate = trans.Header.CreatedDate;
                 trans.Header.ModifiedTime = trans.Header.CreatedTime;

@@ -729,7 +729,7 @@ namespace DravaTra.BL
                 objTransactions.bInfPresent = true;
                 // The body order is outflows first, then inflows: rejected outflows, accepted
                 // outflows, rejected inflows, then accepted inflows.
-                List<Focus.Transactions.DataStructs.TransBody> lstTransBody=new List<Transactions.DataStructs.TransBody>();
+                List<Focus.Transactions.DataStructs.TransBody> lstTransBody=new List<Focus.Transactions.DataStructs.TransBody>();
                 lstTransBody.AddRange(lstPassedTransBody);
                 lstTransBody.AddRange(lstFailedTransBody);
                 objTransaction.BodyData = lstTransBody.ToArray();

@@ -546,10 +546,10 @@ namespace DravaTra.BL
                 string sField = string.Empty;
 
                 //get all headertag fields for the voucher
-                TranSettings.BL.VoucherWiz vw = new TranSettings.BL.VoucherWiz();
+                Focus.TranSettings.BL.VoucherWiz vw = new Focus.TranSettings.BL.VoucherWiz();
                 // Field definitions of the voucher type, used to turn screen field ids into field
                 // names.
-                TranSettings.DataStructs.VWVoucherFields[] fields = vw.GetDocFields(objRPOPostingDetails.iPostingVoucherType,
+                Focus.TranSettings.DataStructs.VWVoucherFields[] fields = vw.GetDocFields(objRPOPostingDetails.iPostingVoucherType,
                     iCompanyId, iLogId, 0);
 
                 //set header tags values from the screen fields

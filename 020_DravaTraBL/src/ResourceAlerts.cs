@@ -69,7 +69,7 @@ namespace DravaTra.BL
                         oAlert.AlertDetails = oAlertDetails;
                         string strError = string.Empty;
                         int iAlertId = 0;
-                        objAlert.SaveAlert(oAlert, out iAlertId, out strError, iCompanyId);
+                        objAlert.SaveAlert(oAlert, ref iAlertId, ref strError, iCompanyId);
                     }
                 }
             }
@@ -684,7 +684,7 @@ namespace DravaTra.BL
                 string strError = string.Empty;
                 int iAlertId = 0;
                 Alert objAlert = new Alert();
-                objAlert.SaveAlert(oAlert, out iAlertId, out strError, iCompanyId);
+                objAlert.SaveAlert(oAlert, ref iAlertId, ref strError, iCompanyId);
             }
 
 

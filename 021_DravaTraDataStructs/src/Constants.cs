@@ -292,6 +292,23 @@ namespace DravaTra.DataStructs
         QualityFeedback = 30,
         QualityGradeUpgrade = 31,
         QualityAlert = 32,
+        // The resource alerts' names: no screen (as None), the routing screen above, and the
+        // screens they alone name, numbered on.
+        MRPNone = None,
+        MRP_ROUTING = Routing,
+        MRPRESOURCEASSESMENT = 33,
+        MRP_BOM_AUTHORISATION = 34,
+        MRPPRODUCTIONPLANNING = 35,
+        MRP_PRODUCTIONREQUEST = 36,
+        MRPOPERATIONCONSUMPTION = 37,
+        MRP_PRODUCTIONORDER = 38,
+        MRP_MULTINIVELOPERATIONAL = 39,
+        MRP_MRP_SETTINGS = 40,
+        MRPASSESTALLOCTION = 41,
+        MRPLABOURALLOCTION = 42,
+        MRPTOOLALLOCTION = 43,
+        MRPMATERIALAVAILABILITY = 44,
+        MRPCAPACITYAVAILABILITY = 45,
     }
     
     /// <summary>

@@ -17,6 +17,12 @@ namespace Focus.Common.DataStructs
         PIImplemented = 0x2,
         // the core masters bit (028's wndSkidDefinition: starting numbers of entry types); no source
         // gives the bit
-        CoreMasters = 0x4
+        CoreMasters = 0x4,
+        // 020's MRP bits: MRP is the bit the voucher settings test (0x10); production planning and
+        // vendor-managed inventory are not in the source: bits after the MRP ones 020 uses
+        // (DravaTra.DataStructs.CompanyDetails, IntegrationSettingsKey).
+        Mrp = 0x10,
+        Production = 0x200,
+        VMI = 0x400
     }
 }
