@@ -42,6 +42,10 @@ namespace Focus.Common.DataStructs
         OpenCreditLimitByCategory,
         CreditProfileScreenAccess,
         Unknown,
+        // 018's customer portal administration: the screen's entry and the customers' details
+        // saved; numbered on.
+        CustomerAdmin,
+        InsertDetails,
         // 023's screen-wise approval details viewed; numbered on
         GetScreenWiseApproveDetails
     }
