@@ -46,6 +46,7 @@ namespace FControls
 		_Integer = Integer,
 		Other = Object,
 		NumericDecimalTextBox = Decimal,
-		IntergerTextBox = Integer
+		IntergerTextBox = Integer,
+		None = String
 	}
 }

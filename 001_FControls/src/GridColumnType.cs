@@ -54,6 +54,8 @@ namespace FControls
 		DatePicker = Date,
 		RadioButton = CheckBox,
 		TextBoxColumn = TextBox,
-		CheckBoxColumn = CheckBox
+		CheckBoxColumn = CheckBox,
+		DateTime = Date,
+		Number = FTextBox
 	}
 }

@@ -14,6 +14,10 @@ namespace Focus.CoreTransaction.DataStructs
         // a document being worked on and one done, as 010's allocation screen reports them to the
         // service; numbered on (no source gives them)
         Process,
-        Success
+        Success,
+        // 010's quantity-wise allocation asks the pending work in no particular status
+        // (Default) and the documents in progress
+        Default,
+        Inprogress
     }
 }

@@ -34,7 +34,17 @@ namespace Focus.CoreTransaction.DataStructs
         WorkOrderAllocation,
         WorkOrderIssueAllocation,
         WorkOrderInwardAllocation,
-        TransferAllocation
+        TransferAllocation,
+        // the warehouse and production allocations of 010's quantity-wise allocation
+        Gate,
+        CWP,
+        CWPControl,
+        PLD,
+        QCControl,
+        MachinePacking,
+        IPD,
+        BreakingControl,
+        BinChange
     }
 
    /// <summary>

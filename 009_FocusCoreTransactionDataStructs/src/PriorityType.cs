@@ -7,6 +7,8 @@ namespace Focus.CoreTransaction.DataStructs
     {
         Low = 1,
         Normal = 2,
-        High = 3
+        High = 3,
+        // 010's quantity-wise allocation lists Normal, Moderate, High; no source gives its number
+        Moderate = 4
     }
 }

@@ -12,8 +12,8 @@ using System.Linq;
 using Focus.Common;
 using FControls;
 using Focus.TranSettings.DataStructs;
+using Focus.Masters.DataStructs;
 using Focus.Common.Extensions;
-using Focus.Master.Library;
 
 namespace Focus.CoreTransaction.UI
 {
@@ -110,10 +110,10 @@ namespace Focus.CoreTransaction.UI
             SetGroupIdVisibility();
             // The number of decimals is used both to round displayed line quantities and as the
             // precision of the quantity grid. It must therefore be read before CreateQtyWiseGrid.
-            iNoOfDecimals = Convert.ToInt32(Preference.GetValue((CompanyPreferences)Application.Current.Properties["Preference"], PreferenceCategories.General, GeneralPreferences.NoOfDecimals));
+            iNoOfDecimals = Convert.ToInt32(Preference.GetValue((CompanyPreferences)Application.Current.Properties["Preference"], PreferenceCategories.General, (int)GeneralPreferences.NoOfDecimals));
             CreateQtyWiseGrid();
             // Save is enabled only if LoadActions grants the Save action.
-            btnSave.IsEnabled = LoadActions(Focus.Common.DataStructs.MenuActions.Save);
+            btnSave.IsEnabled = LoadActions(global::Focus.Common.DataStructs.MenuActions.Save);
         }
 
         /// <summary>
@@ -1883,7 +1883,7 @@ namespace Focus.CoreTransaction.UI
                     int.TryParse(iBinto[0], out iBinToId);
 
                     (sender as FGrid).GetOptionControl(6).Filter = string.Format(" a.iMasterId in (select iMasterId from dbo.fn_GetEmpIdsforBin_{2}({0},0)) \r\n" +
-                                                            " and a.iMasterId in (select iMasterId from dbo.fn_GetEmpIdsforBin_{2}({1},1))", iBinFromId, iBinToId, Focus.Common.DataStructs.FConvert.GetYearId(GlobalPref.CompId));
+                                                            " and a.iMasterId in (select iMasterId from dbo.fn_GetEmpIdsforBin_{2}({1},1))", iBinFromId, iBinToId, global::Focus.Common.DataStructs.FConvert.GetYearId(GlobalPref.CompId));
 
 
                 }
@@ -1900,12 +1900,12 @@ namespace Focus.CoreTransaction.UI
                     if (AUT == AllocationType.CWP)
                     {
                         oc.Filter = string.Format(" a.iMasterId in (select iMasterId from dbo.fn_GetEmpIdsforBin_{2}({0},1)) \r\n" +
-                                                            " and a.iMasterId in (select iMasterId from dbo.fn_GetEmpIdsforBin_{2}({1},0)) ", iBin, iBinTo, Focus.Common.DataStructs.FConvert.GetYearId(GlobalPref.CompId));
+                                                            " and a.iMasterId in (select iMasterId from dbo.fn_GetEmpIdsforBin_{2}({1},0)) ", iBin, iBinTo, global::Focus.Common.DataStructs.FConvert.GetYearId(GlobalPref.CompId));
                     }
                     else
                     {
                         oc.Filter = string.Format(" a.iMasterId in (select iMasterId from dbo.fn_GetEmpIdsforBin_{2}({0},0)) \r\n" +
-                                                            " and a.iMasterId in (select iMasterId from dbo.fn_GetEmpIdsforBin_{2}({1},1))", iBin, iBinTo, Focus.Common.DataStructs.FConvert.GetYearId(GlobalPref.CompId));
+                                                            " and a.iMasterId in (select iMasterId from dbo.fn_GetEmpIdsforBin_{2}({1},1))", iBin, iBinTo, global::Focus.Common.DataStructs.FConvert.GetYearId(GlobalPref.CompId));
                     }
                 }
                 else if (e.ColumnName == "AllocatedUserId" && AUT == AllocationType.Gate)
@@ -1917,7 +1917,7 @@ namespace Focus.CoreTransaction.UI
                     if (cmbAssigned.IsSelected == true)
                     { oc = (sender as FGrid).GetOptionControl(6); }
                     else { oc = (sender as FGrid).GetOptionControl(6); }
-                    oc.Filter = string.Format(" a.iMasterId in (select iMasterId from dbo.fn_GetEmpIdsforGate({0})) ", iGateID, Focus.Common.DataStructs.FConvert.GetYearId(GlobalPref.CompId));
+                    oc.Filter = string.Format(" a.iMasterId in (select iMasterId from dbo.fn_GetEmpIdsforGate({0})) ", iGateID, global::Focus.Common.DataStructs.FConvert.GetYearId(GlobalPref.CompId));
                 }
             }
             catch (Exception er)
@@ -2011,7 +2011,7 @@ namespace Focus.CoreTransaction.UI
                     else { oc = (sender as FGrid).GetOptionControl(5); }
                     // SelectedID is set to -2 before the new filter is applied.
                     oc.SelectedID = -2;
-                    oc.Filter = string.Format(" a.iMasterId in (select iMasterId from dbo.fn_GetEmpIdsforGate({0})) ", iGateID, Focus.Common.DataStructs.FConvert.GetYearId(GlobalPref.CompId));
+                    oc.Filter = string.Format(" a.iMasterId in (select iMasterId from dbo.fn_GetEmpIdsforGate({0})) ", iGateID, global::Focus.Common.DataStructs.FConvert.GetYearId(GlobalPref.CompId));
                 }
             }
             catch (Exception er)
@@ -2320,7 +2320,7 @@ namespace Focus.CoreTransaction.UI
                 int.TryParse(iBinto[0], out iBinToId);
 
                 (sender as FGrid).GetOptionControl(1).Filter = string.Format(" a.iMasterId in (select iMasterId from dbo.fn_GetEmpIdsforBin_{2}({0},0)) \r\n" +
-                                                        " and a.iMasterId in (select iMasterId from dbo.fn_GetEmpIdsforBin_{2}({1},1))", iBinFromId, iBinToId, Focus.Common.DataStructs.FConvert.GetYearId(GlobalPref.CompId));
+                                                        " and a.iMasterId in (select iMasterId from dbo.fn_GetEmpIdsforBin_{2}({1},1))", iBinFromId, iBinToId, global::Focus.Common.DataStructs.FConvert.GetYearId(GlobalPref.CompId));
 
 
             }
@@ -2332,12 +2332,12 @@ namespace Focus.CoreTransaction.UI
                 if (AUT == AllocationType.CWP)
                 {
                     oc.Filter = string.Format(" a.iMasterId in (select iMasterId from dbo.fn_GetEmpIdsforBin_{2}({0},1)) \r\n" +
-                                                        " and a.iMasterId in (select iMasterId from dbo.fn_GetEmpIdsforBin_{2}({1},0)) ", iBin, iBinTo, Focus.Common.DataStructs.FConvert.GetYearId(GlobalPref.CompId));
+                                                        " and a.iMasterId in (select iMasterId from dbo.fn_GetEmpIdsforBin_{2}({1},0)) ", iBin, iBinTo, global::Focus.Common.DataStructs.FConvert.GetYearId(GlobalPref.CompId));
                 }
                 else
                 {
                     oc.Filter = string.Format(" a.iMasterId in (select iMasterId from dbo.fn_GetEmpIdsforBin_{2}({0},0)) \r\n" +
-                                                        " and a.iMasterId in (select iMasterId from dbo.fn_GetEmpIdsforBin_{2}({1},1))", iBin, iBinTo, Focus.Common.DataStructs.FConvert.GetYearId(GlobalPref.CompId));
+                                                        " and a.iMasterId in (select iMasterId from dbo.fn_GetEmpIdsforBin_{2}({1},1))", iBin, iBinTo, global::Focus.Common.DataStructs.FConvert.GetYearId(GlobalPref.CompId));
                 }
             }
             else if (e.ColumnName == "AllocatedUserId" && AUT == AllocationType.Gate)
@@ -2347,7 +2347,7 @@ namespace Focus.CoreTransaction.UI
                 if (cmbAssigned.IsSelected == true)
                 { oc = (sender as FGrid).GetOptionControl(1); }
                 else { oc = (sender as FGrid).GetOptionControl(1); }
-                oc.Filter = string.Format(" a.iMasterId in (select iMasterId from dbo.fn_GetEmpIdsforGate({0})) ", iGateID, Focus.Common.DataStructs.FConvert.GetYearId(GlobalPref.CompId));
+                oc.Filter = string.Format(" a.iMasterId in (select iMasterId from dbo.fn_GetEmpIdsforGate({0})) ", iGateID, global::Focus.Common.DataStructs.FConvert.GetYearId(GlobalPref.CompId));
             }
         }
 

@@ -43,6 +43,17 @@ namespace Focus.Common.DataStructs
         GetAssignedProgress,
         SaveAssignedStatus,
         LoadSummaryGet,
-        GetAllBRSFields
+        GetAllBRSFields,
+        // 010's quantity-wise allocation
+        GetPendingWork,
+        SetAssignedUsersCustomization,
+        GetAllocationLines,
+        SetAllocationProgress,
+        RemoveAllocationProgress,
+        RemoveAllocation,
+        GetProgress,
+        GetPending,
+        GetAllocationsQtyData,
+        GetAllocationTypeList
     }
 }

@@ -175,6 +175,10 @@ namespace Focus.Common.DataStructs
         RadioButtons,
         DropDownList,
         CheckBoxes,
-        Product
+        Product,
+        // the master columns 010's quantity-wise allocation shows: parent, name, code
+        ParentId,
+        MasterName,
+        MasterCode
     }
 }

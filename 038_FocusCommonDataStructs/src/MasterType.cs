@@ -27,6 +27,9 @@ namespace Focus.Common.DataStructs
         // 028's skid labels: the entry types whose prefixes number the skids, and the logo a
         // label's image field shows; numbered on.
         EntryType,
-        TableLogo
+        TableLogo,
+        // 010's quantity-wise allocation: every master type, the general masters; numbered on
+        All,
+        GeneralMaster
     }
 }

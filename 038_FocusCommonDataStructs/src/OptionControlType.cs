@@ -77,6 +77,8 @@ namespace Focus.Common.DataStructs
         // or without a drop-down; a master look-up by MasterTypeId (Inbuilt)
         SearchComboGrid,
         SearchGrid,
-        Inbuilt
+        Inbuilt,
+        // 010's quantity-wise allocation: a master look-up searched as the user types
+        OptionControlSearchMaster
     }
 }

@@ -12,6 +12,18 @@ namespace Focus.Common.DataStructs
         SalesReturn = VTTYPE.SALES_RETURN,
         ManualJournal = VTTYPE.JOURNAL,
         // receipts, as VoucherTypes numbers them
-        Receipt = VoucherTypes.Receipt
+        Receipt = VoucherTypes.Receipt,
+        // the warehouse and production documents 010's quantity-wise allocation asks the pending
+        // work of (gate entry, CWP, PLD and its transfer, QC, machine packing, IPD, the CWP and
+        // breaking controls); no source gives their numbers: numbered on
+        GateEntry,
+        CWP,
+        PLD,
+        PLDTRF,
+        QC,
+        MachinePacking,
+        IPD,
+        CWPControl,
+        BreakingControl
     }
 }

@@ -16,6 +16,10 @@ namespace Focus.Masters.DataStructs
         OtherLiability = 9,
         IndirectIncome = 10,
         IndirectExpenses = 11,
-        DutiesAndTaxes = 17
+        DutiesAndTaxes = 17,
+        // 010's quantity-wise allocation: the vendor accounts (6, as the import lists them) and
+        // the other cash purchase accounts (no source gives their id: 18)
+        Vendor = 6,
+        OtherCashPurchase = 18
     }
 }

@@ -8,6 +8,8 @@ namespace Focus.TranSettings.DataStructs
     {
         G_StartOfWeek = 1,
         SalesParty,
-        PurchaseParty
+        PurchaseParty,
+        // the decimals quantities are shown with (010's quantity-wise allocation)
+        NoOfDecimals
     }
 }

@@ -127,6 +127,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Allocation Filter", () => new Focus.CoreTransaction.UI.wndFilter(global::Focus.CoreTransaction.DataStructs.AllocationType.IssueAllocation)),
             new KeyValuePair<string, Func<FrameworkElement>>("Allocation Grid Customization", () => new Focus.CoreTransaction.UI.wndGridCustomize(new Focus.CoreTransaction.DataStructs.GridCustomization[0], global::Focus.CoreTransaction.DataStructs.AllocationType.IssueAllocation)),
             new KeyValuePair<string, Func<FrameworkElement>>("Load Summary", () => new Focus.CoreTransaction.UI.wndLoadSummary(new int[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("Assigned Users (quantity-wise)", () => new Focus.CoreTransaction.UI.wndAssignedUsersQuantitywise(global::Focus.CoreTransaction.DataStructs.AllocationType.IssueAllocation, new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Bank Deposit", () => new Focus.CoreTransaction.UI.wndBankDeposit(global::Focus.CoreTransaction.DataStructs.ScreenTypeId.BankDeposit)),
         };
 

@@ -1,0 +1,16 @@
+namespace Focus.Common.DataStructs
+{
+    /// <summary>
+    /// The actions a menu grants a user (the ids in a screen's action rights): full access, save,
+    /// the print designer and its modify right, and the print right of the Tally-style layouts. No
+    /// source gives their numbers: numbered in order.
+    /// </summary>
+    public enum MenuActions
+    {
+        FULL_ACCESS,
+        Save,
+        PRINT_DESIGNER,
+        DESIGN_MODIFY,
+        TALLY_PRIME
+    }
+}
