@@ -176,6 +176,18 @@ namespace Focus.Common.DataStructs
         DropDownList,
         CheckBoxes,
         Product,
+        // 018's customer portal: its spellings of the blob, image and 32-bit kinds, and the
+        // field kinds it maps to database types (numbered on, no source gives them)
+        Blob = BLOB,
+        ImageType = Image,
+        Int32 = INT32,
+        Byte = Product + 1,
+        Short,
+        Word,
+        Int64,
+        AutoNumber,
+        Invalid,
+        Memo,
         // the master columns 010's quantity-wise allocation shows: parent, name, code
         ParentId,
         MasterName,
