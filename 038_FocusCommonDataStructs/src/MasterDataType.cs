@@ -188,6 +188,10 @@ namespace Focus.Common.DataStructs
         AutoNumber,
         Invalid,
         Memo,
+        // the master columns 010's quantity-wise allocation shows: parent, name, code
+        ParentId,
+        MasterName,
+        MasterCode,
         // 023's QC authorization fields that are matched neither as a date nor as a number
         Other
     }
