@@ -187,6 +187,10 @@ namespace Focus.Common.DataStructs
         Int64,
         AutoNumber,
         Invalid,
-        Memo
+        Memo,
+        // the master columns 010's quantity-wise allocation shows: parent, name, code
+        ParentId,
+        MasterName,
+        MasterCode
     }
 }
