@@ -39,6 +39,8 @@ namespace Focus.Common.DataStructs
         Delete = Create,
         Success = End,
         Select = End,
-        Edit = End
+        Edit = End,
+        /// <summary>023's approval list: an entry starts a log (as Create).</summary>
+        Entry = Create
     }
 }

@@ -45,6 +45,8 @@ namespace Focus.Common.DataStructs
         // 018's customer portal administration: the screen's entry and the customers' details
         // saved; numbered on.
         CustomerAdmin,
-        InsertDetails
+        InsertDetails,
+        // 023's screen-wise approval details viewed; numbered on
+        GetScreenWiseApproveDetails
     }
 }
