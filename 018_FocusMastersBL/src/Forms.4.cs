@@ -53,7 +53,7 @@ namespace Focus.Masters.BL
                 {
                     m_db = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
                 }
-                Authorization objAuthorization = new Authorization();
+                Authorization objAuthorization = new Authorization { m_iLevel = m_iLevel };
                 AuthorizationMasterTrans objMasterMaster = new AuthorizationMasterTrans();
 
                 //6.is the auth_type_id for the masters
@@ -200,7 +200,7 @@ namespace Focus.Masters.BL
 
                                                 if (objMasterMaster.AuthorizationDetails[i].ReceivedEmailTemplateId > 0)
                                                 {
-                                                    Preference obj = new Preference();
+                                                    Focus.TranSettings.BL.Preference obj = new Focus.TranSettings.BL.Preference();
                                                     SMTPSettings objMailSettings = obj.LoadMailSettings(m_iCompanyId);
 
                                                     //3. Send email
