@@ -40,6 +40,8 @@ namespace Focus.Common.DataStructs
         Success = End,
         Select = End,
         Edit = End,
+        /// <summary>023's approval list: an entry starts a log (as Create).</summary>
+        Entry = Create,
         // 008's budgets: an attempt, an open, a fetch or a log starts an entry (as Create); a control, a
         // record fetched, a view or a response closes one (as End); None as Create.
         Attempt = Create,

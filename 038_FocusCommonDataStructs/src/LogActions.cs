@@ -46,6 +46,8 @@ namespace Focus.Common.DataStructs
         // saved; numbered on.
         CustomerAdmin,
         InsertDetails,
+        // 023's screen-wise approval details viewed; numbered on
+        GetScreenWiseApproveDetails,
         // 008's budgets; numbered on.
         Authorization,
         DefineBudgetRevision,

@@ -28,8 +28,11 @@ namespace Focus.Common.DataStructs
         // label's image field shows; numbered on.
         EntryType,
         TableLogo,
+        // 010's quantity-wise allocation: every master type, the general masters; numbered on
+        All,
+        GeneralMaster,
         // 008's stock reconciliation: the FA tags are the masters whose type id is above this one;
         // numbered on past 006's Organization.
-        FATagGroup = TableLogo + 2
+        FATagGroup = GeneralMaster + 2
     }
 }

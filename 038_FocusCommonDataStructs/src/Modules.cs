@@ -20,6 +20,12 @@ namespace Focus.Common.DataStructs
         CoreMasters = 0x4,
         // the storer master (WMS) whose groups the customer portal filters its storers by: its
         // master type id
-        Storer = MasterTypes.Storer
+        Storer = MasterTypes.Storer,
+        // 020's MRP bits: MRP is the bit the voucher settings test (0x10); production planning and
+        // vendor-managed inventory are not in the source: bits after the MRP ones 020 uses
+        // (DravaTra.DataStructs.CompanyDetails, IntegrationSettingsKey).
+        Mrp = 0x10,
+        Production = 0x200,
+        VMI = 0x400
     }
 }

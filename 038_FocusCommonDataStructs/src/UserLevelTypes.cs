@@ -24,10 +24,19 @@ namespace Focus.Common.DataStructs
         Transacter,
         BelowCurrentLevel_And_Transacter,
         FirstLevel_And_Transacter,
+        // Whom a QC authorization tells (023's QCSettings): no one, the previous level, all
+        // previous levels and the creator, the current level, the creator, the first level and
+        // the creator; numbered on, no source gives them.
+        NotAssigned,
+        PreviousLevel,
+        AllPreviousLevelsExceptUser,
+        CurrentLevel,
+        User,
+        AllLevels,
         // 008's budget authorization: whom a level's alert goes to (no one as None, the level before, the
         // user's own level, a given level, the creator, the users to post to); numbered on.
         NONE = None,
-        PREVIOUSLEVEL = FirstLevel_And_Transacter + 1,
+        PREVIOUSLEVEL = AllLevels + 1,
         SELFLEVEL,
         SPECIFICLEVEL,
         USERWHOCREATEDQUOTE,

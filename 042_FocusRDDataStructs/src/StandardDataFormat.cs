@@ -12,6 +12,8 @@ namespace Focus.RD.DataStructs
         DDMMMYYYY,
         DDMMYY,
         MMDDYY,
+        // the date as the approval history shows it (023); numbered on
+        OBJECT_DETAILS,
         // 008's budget history: the date as the database keeps it; numbered on.
         Database
     }
