@@ -7,6 +7,7 @@ using Focus.Common;
 using Focus.TranSettings.DataStructs;
 using System.Data.SqlClient;
 using Focus.TranSettings.BL;
+using Preference = Focus.TranSettings.BL.Preference;
 using Focus.Transactions.BL;
 using Focus.Transactions.DataStructs;
 using Focus.RD.BL;

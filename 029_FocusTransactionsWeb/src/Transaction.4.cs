@@ -53,7 +53,7 @@ namespace Focus.Transactions.Web
                         Output UDBCOutput = new Output();
                         message = string.Empty;
                         // This call takes no session id. Only ReturnData is sent back.
-                        UDBCOutput.ReturnData = UpdateDBConfiguration((string[])((Object[])input.Params)[1], out message);
+                        UDBCOutput.ReturnData = UpdateDBConfiguration((string[])((Object[])input.Params)[1], ref message);
                         return Compression.Convert(UDBCOutput);
 
                     #endregion
@@ -115,7 +115,7 @@ namespace Focus.Transactions.Web
                         // A one-element array serves as the out target. Its value is returned in
                         // Status.
                         int[] intsFound = new int[1];
-                        Object[][] objData = GetTranHomeData((TranHomeFilterData)((Object[])input.Params)[1], out intsFound[0], strSessionId);
+                        Object[][] objData = GetTranHomeData((TranHomeFilterData)((Object[])input.Params)[1], ref intsFound[0], strSessionId);
 
 
                         return Compression.Convert(new Output { ReturnData = objData, Status = intsFound[0] });
@@ -166,7 +166,7 @@ namespace Focus.Transactions.Web
                         VWVoucherTriggers[] voucherTriggerSettings = ((object[])input.Params).Length > 3 ? (VWVoucherTriggers[])((object[])input.Params)[3] : null;
                         VoucherPostStatus voucherPostStatus =
                             PostVoucher((Transactions.DataStructs.Transaction)((Object[])input.Params)[1],
-                                       (Int32)((Object[])input.Params)[2], voucherTriggerSettings, false, strSessionId, out strKey);
+                                       (Int32)((Object[])input.Params)[2], voucherTriggerSettings, false, strSessionId, ref strKey);
                         if(headerIdByID>0)
                         {
                             // After a successful post of an existing voucher, it is released from
@@ -183,7 +183,7 @@ namespace Focus.Transactions.Web
                         VWVoucherTriggers[] voucherTriggerSettings1 = ((object[])input.Params).Length > 3 ? (VWVoucherTriggers[])((object[])input.Params)[3] : null;
                         VoucherPostStatus status =
                         PostVoucher((Transactions.DataStructs.Transaction)((Object[])input.Params)[1],
-                                    (Int32)((Object[])input.Params)[2], voucherTriggerSettings1, true, strSessionId, out strMsg);
+                                    (Int32)((Object[])input.Params)[2], voucherTriggerSettings1, true, strSessionId, ref strMsg);
                         return Compression.Convert(new Output { ReturnData = status, Message = strMsg });
                         
                     case TransMethods.LoadVoucher:
@@ -649,7 +649,7 @@ namespace Focus.Transactions.Web
 
                     case TransMethods.AdjustNewReferences:
                         string strAlert = "";
-                        int intResult = AdjustNewReferences((NewReferences)((Object[])input.Params)[1], out strAlert, strSessionId);
+                        int intResult = AdjustNewReferences((NewReferences)((Object[])input.Params)[1], ref strAlert, strSessionId);
                         return Compression.Convert(new Output { ReturnData = intResult, Message = strAlert });
 
                     case TransMethods.LoadBillAdjustments:
@@ -761,7 +761,7 @@ namespace Focus.Transactions.Web
                                                                  (Int32)((Object[])input.Params)[4],
                                                                  (Int32)((Object[])input.Params)[5],
                                                                  (Int32)((Object[])input.Params)[6],
-                                                                 (Int32)((Object[])input.Params)[7], out ErrMsg,
+                                                                 (Int32)((Object[])input.Params)[7], ref ErrMsg,
                                                                  (SyncStatus[])((Object[])input.Params)[8],
                                                                  (Int32)((Object[])input.Params)[9],
                                                                  (Int32)((Object[])input.Params)[10],
@@ -780,7 +780,7 @@ namespace Focus.Transactions.Web
                                                                  (Int32)((Object[])input.Params)[4],
                                                                  (Int32)((Object[])input.Params)[5],
                                                                  (Int32)((Object[])input.Params)[6],
-                                                                 (Int32)((Object[])input.Params)[7], out ErrMsg1,
+                                                                 (Int32)((Object[])input.Params)[7], ref ErrMsg1,
                                                                  (SyncStatus[])((Object[])input.Params)[8],
                                                                  (String)((Object[])input.Params)[9],
                                                                  (String)((Object[])input.Params)[10],
@@ -800,7 +800,7 @@ namespace Focus.Transactions.Web
                                                                  (Int32)((Object[])input.Params)[5],
                                                                  (Int32)((Object[])input.Params)[6],
                                                                  (Int32)((Object[])input.Params)[7],
-                                                                 (Int32)((Object[])input.Params)[8], out errMessage,
+                                                                 (Int32)((Object[])input.Params)[8], ref errMessage,
                                                                  (SyncStatus[])((Object[])input.Params)[9],
                                                                  (Int32)((Object[])input.Params)[10],
                                                                  (Int32)((Object[])input.Params)[11],
@@ -824,7 +824,7 @@ namespace Focus.Transactions.Web
                         // beside the import status.
                         var voucherImportStatus3 = ImportTransactions((String)((Object[])input.Params)[1],
                                                                      (MasterIDs[])((Object[])input.Params)[2],
-                                                                     out arMasterIdCollections,
+                                                                     ref arMasterIdCollections,
                                                                      (VoucherImportType)((Object[])input.Params)[3],
                                                                      strSessionId,
                                                                      (Int32)((Object[])input.Params)[4],
@@ -841,7 +841,7 @@ namespace Focus.Transactions.Web
                         // collections also go back in Status.
                         var voucherImportStatu = ImportTrans((String)((Object[])input.Params)[1],
                                                                      (MasterIDs[])((Object[])input.Params)[2],
-                                                                     out eInvoiceMasterIdCollections,
+                                                                     ref eInvoiceMasterIdCollections,
                                                                      (VoucherImportType)((Object[])input.Params)[3],
                                                                      (Int32)((Object[])input.Params)[4],
                                                                      (Int32)((Object[])input.Params)[5],
@@ -936,7 +936,7 @@ namespace Focus.Transactions.Web
 
                     case TransMethods.GetHirePurchaseSale:
                         int isCheck = 0; string strHPMsg = string.Empty;
-                        HPData hpArray = GetHirePurchaseSale((Int32)((Object[])input.Params)[1], strSessionId, out isCheck, out strHPMsg);
+                        HPData hpArray = GetHirePurchaseSale((Int32)((Object[])input.Params)[1], strSessionId, ref isCheck, ref strHPMsg);
                         return Compression.Convert(new Output { ReturnData = hpArray, Message = strHPMsg, Status = isCheck });
 
                     #region Preferences
@@ -1021,7 +1021,7 @@ namespace Focus.Transactions.Web
 
                     case TransMethods.SaveVoucherScreenFields:
                         int intScreenId = 0;
-                        int intSaveVSF = SaveVoucherScreenFields((VWVoucherFields)((Object[])input.Params)[1], out intScreenId, strSessionId);
+                        int intSaveVSF = SaveVoucherScreenFields((VWVoucherFields)((Object[])input.Params)[1], ref intScreenId, strSessionId);
                         return Compression.Convert(new Output { ReturnData = intSaveVSF });
 
                     case TransMethods.SaveVoucherFields:
@@ -1381,7 +1381,7 @@ namespace Focus.Transactions.Web
                                 (int)((Object[])input.Params)[6],
                                 (int)((Object[])input.Params)[7],
                                 (ResCallType)((Object[])input.Params)[8],
-                                out resStatus, out strResMessage, strSessionId)
+                                ref resStatus, ref strResMessage, strSessionId)
                                 ,
                             Message = strResMessage,
                             Status = resStatus
@@ -1392,7 +1392,7 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output()
                         {
                             ReturnData = GetProductDetailsForReserveStock((Reservations[])((Object[])input.Params)[1],
-                                out stockReservationStatus, out stockReservationMessage, strSessionId)
+                                ref stockReservationStatus, ref stockReservationMessage, strSessionId)
                             ,
                             Message = stockReservationMessage,
                             Status = stockReservationStatus
@@ -1402,7 +1402,7 @@ namespace Focus.Transactions.Web
                         string deleteMessage = "";
                         return Compression.Convert(new Output()
                         {
-                            ReturnData = DeleteReservationWithDate((int)((Object[])input.Params)[1], out deleteReservationStatus, out deleteMessage, strSessionId)
+                            ReturnData = DeleteReservationWithDate((int)((Object[])input.Params)[1], ref deleteReservationStatus, ref deleteMessage, strSessionId)
                             ,
                             Message = deleteMessage,
                             Status = deleteReservationStatus
@@ -1416,7 +1416,7 @@ namespace Focus.Transactions.Web
                         {
                             ReturnData = GetStockAllocation((StockAllocation)((Object[])input.Params)[1],
                                                                             (int)((Object[])input.Params)[2],
-                                                                            out resErrorStatus, out strErrorMessage, strSessionId)
+                                                                            ref resErrorStatus, ref strErrorMessage, strSessionId)
                                 ,
                             Message = strErrorMessage,
                             Status = resErrorStatus
@@ -1432,7 +1432,7 @@ namespace Focus.Transactions.Web
                                 (bool?)((Object[])input.Params)[3],
                                 (bool)((Object[])input.Params)[4],
                                 (int)((Object[])input.Params)[5],
-                                out resInwardStatus, out strInwResMessage, strSessionId)
+                                ref resInwardStatus, ref strInwResMessage, strSessionId)
                                 ,
                             Message = strInwResMessage,
                             Status = resInwardStatus
@@ -1443,8 +1443,8 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output()
                         {
                             ReturnData = CancelReservation((Int64[])((Object[])input.Params)[1],
-                                out intStatus,
-                                out strCancelMessage, strSessionId)
+                                ref intStatus,
+                                ref strCancelMessage, strSessionId)
                                 ,
                             Message = strCancelMessage,
                             Status = intStatus
@@ -1584,7 +1584,7 @@ namespace Focus.Transactions.Web
                         string strServerSettingsMessage = "";
                         // No session id is passed. The out message is not returned, and the client
                         // receives an empty Output.
-                        UpdateServerSettings((ServSetting)((Object[])input.Params)[1], out strServerSettingsMessage);
+                        UpdateServerSettings((ServSetting)((Object[])input.Params)[1], ref strServerSettingsMessage);
                         return Compression.Convert(new Output());
 
                     case TransMethods.GetFilterVoucherTypeId:
@@ -1670,7 +1670,7 @@ namespace Focus.Transactions.Web
                     case TransMethods.DeleteProductionOrder:
                         Output objDeleteProductionOrder = new Output();
                         string strDeleteProductionOrder = string.Empty;
-                        objDeleteProductionOrder.ReturnData = DeleteProductionOrder((string[])((Object[])input.Params)[1], out strDeleteProductionOrder, strSessionId);
+                        objDeleteProductionOrder.ReturnData = DeleteProductionOrder((string[])((Object[])input.Params)[1], ref strDeleteProductionOrder, strSessionId);
                         objDeleteProductionOrder.Message = strDeleteProductionOrder;
                         return Compression.Convert(objDeleteProductionOrder);
 
@@ -1767,7 +1767,7 @@ namespace Focus.Transactions.Web
                                                                  (Int32)((Object[])input.Params)[9],
                                                                  (String)((Object[])input.Params)[10],
                                                                  (String)((Object[])input.Params)[11],
-                                                                 (Int64)((Object[])input.Params)[12], out strExportPOMessage, strSessionId);
+                                                                 (Int64)((Object[])input.Params)[12], ref strExportPOMessage, strSessionId);
                         return Compression.Convert(new Output { Message = strExportPOMessage, ReturnData = exportPOStatus });
 
                     case TransMethods.ImportProductionOrder:
@@ -1775,7 +1775,7 @@ namespace Focus.Transactions.Web
                         List<MasterIdCollection> lstImportPOMasterIds = new List<MasterIdCollection>();
                         int intImportPOCount = 0;
                         SyncStatus importPOStatus = ImportProductionOrder(strSessionId, (Boolean)((Object[])input.Params)[1], (String)((Object[])input.Params)[2],
-                                                                          ref lstImportPOMasterIds, out intImportPOCount, out strImportPOMessage);
+                                                                          ref lstImportPOMasterIds, ref intImportPOCount, ref strImportPOMessage);
                         return Compression.Convert(new Output { Message = strImportPOMessage, ReturnData = importPOStatus });
 
                     case TransMethods.SaveDocumentSet:
@@ -2207,7 +2207,7 @@ namespace Focus.Transactions.Web
                         // Index 5 seeds the record count passed by ref. The count the call leaves
                         // there comes back in Status, next to the message from the out argument.
                         int intQCTestDefRecords = (Int32)((Object[])input.Params)[5];
-                        objQCTestDefDtls.ReturnData = GetQCTestDefDtls((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], out strQCTestDefMessage,
+                        objQCTestDefDtls.ReturnData = GetQCTestDefDtls((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], ref strQCTestDefMessage,
                                                                        (RecordOrder)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], ref intQCTestDefRecords, strSessionId);
                         objQCTestDefDtls.Message = strQCTestDefMessage;
                         objQCTestDefDtls.Status = intQCTestDefRecords;
@@ -2216,14 +2216,14 @@ namespace Focus.Transactions.Web
                     case TransMethods.SaveQCTestDefDtls:
                         Output objSaveQCTestDef = new Output();
                         string strSaveQCTestDefMessage = string.Empty;
-                        objSaveQCTestDef.ReturnData = SaveQCTestDefDtls((TestDefinitionHeader)((Object[])input.Params)[1], out strSaveQCTestDefMessage, strSessionId);
+                        objSaveQCTestDef.ReturnData = SaveQCTestDefDtls((TestDefinitionHeader)((Object[])input.Params)[1], ref strSaveQCTestDefMessage, strSessionId);
                         objSaveQCTestDef.Message = strSaveQCTestDefMessage;
                         return Compression.Convert(objSaveQCTestDef);
 
                     case TransMethods.DeleteQCTestDefDtls:
                         Output objDeleteQCTestDef = new Output();
                         string strDeleteQCTestDefMessage = string.Empty;
-                        objDeleteQCTestDef.ReturnData = DeleteQCTestDefDtls((List<TestDefinitionHeader>)((Object[])input.Params)[1], out strDeleteQCTestDefMessage, strSessionId);
+                        objDeleteQCTestDef.ReturnData = DeleteQCTestDefDtls((List<TestDefinitionHeader>)((Object[])input.Params)[1], ref strDeleteQCTestDefMessage, strSessionId);
                         objDeleteQCTestDef.Message = strDeleteQCTestDefMessage;
                         return Compression.Convert(objDeleteQCTestDef);
 
@@ -2239,7 +2239,7 @@ namespace Focus.Transactions.Web
                         // Same paging pattern as GetQCTestDefDtls, with one extra Int32 at index 6
                         // passed after the session id.
                         int intQCRequisitionRecords = (Int32)((Object[])input.Params)[5];
-                        objQCRequisitionDtls.ReturnData = QCGetRequisitionDtls((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], out strQCRequisitionMessage,
+                        objQCRequisitionDtls.ReturnData = QCGetRequisitionDtls((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], ref strQCRequisitionMessage,
                                                                                (RecordOrder)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], ref intQCRequisitionRecords,
                                                                                strSessionId, (Int32)((Object[])input.Params)[6]);
                         objQCRequisitionDtls.Message = strQCRequisitionMessage;
@@ -2252,7 +2252,7 @@ namespace Focus.Transactions.Web
                     case TransMethods.DeleteQCRequisitionData:
                         Output objDeleteQCRequisition = new Output();
                         string strDeleteQCRequisitionMessage = string.Empty;
-                        objDeleteQCRequisition.ReturnData = DeleteQCRequisitionData((List<QcRequisitionHeader>)((Object[])input.Params)[1], out strDeleteQCRequisitionMessage, strSessionId);
+                        objDeleteQCRequisition.ReturnData = DeleteQCRequisitionData((List<QcRequisitionHeader>)((Object[])input.Params)[1], ref strDeleteQCRequisitionMessage, strSessionId);
                         objDeleteQCRequisition.Message = strDeleteQCRequisitionMessage;
                         return Compression.Convert(objDeleteQCRequisition);
 
@@ -2300,7 +2300,7 @@ namespace Focus.Transactions.Web
                         // Index 5 seeds the by-ref record count, and its final value is returned
                         // in Status.
                         int intQCSampleCheckRecords = (Int32)((Object[])input.Params)[5];
-                        objQCSampleCheck.ReturnData = GetQCSampleCheckData((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], out strQCSampleCheckMessage,
+                        objQCSampleCheck.ReturnData = GetQCSampleCheckData((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], ref strQCSampleCheckMessage,
                                                                            (RecordOrder)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], ref intQCSampleCheckRecords, strSessionId);
                         objQCSampleCheck.Message = strQCSampleCheckMessage;
                         objQCSampleCheck.Status = intQCSampleCheckRecords;
@@ -2315,7 +2315,7 @@ namespace Focus.Transactions.Web
                     case TransMethods.DeleteQCSampleCheckData:
                         Output objDeleteQCSampleCheck = new Output();
                         string strDeleteQCSampleCheckMessage = string.Empty;
-                        objDeleteQCSampleCheck.ReturnData = DeleteQCSampleCheckData((List<IdNamePair>)((Object[])input.Params)[1], out strDeleteQCSampleCheckMessage, strSessionId);
+                        objDeleteQCSampleCheck.ReturnData = DeleteQCSampleCheckData((List<IdNamePair>)((Object[])input.Params)[1], ref strDeleteQCSampleCheckMessage, strSessionId);
                         objDeleteQCSampleCheck.Message = strDeleteQCSampleCheckMessage;
                         return Compression.Convert(objDeleteQCSampleCheck);
 
@@ -2427,7 +2427,7 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output
                         {
                             ReturnData = MRPRaisePurchaseOrder((List<MRPPurchaseOrder>)((Object[])input.Params)[1], (List<MRPStockReservation>)((Object[])input.Params)[2],
-                                                               (List<MRPIssueToProduction>)((Object[])input.Params)[3], ref blnPOStatus, out strPOMessage, ref intPOCount, strSessionId),
+                                                               (List<MRPIssueToProduction>)((Object[])input.Params)[3], ref blnPOStatus, ref strPOMessage, ref intPOCount, strSessionId),
                             Status = blnPOStatus,
                             Message = strPOMessage
                         });
@@ -2508,7 +2508,7 @@ namespace Focus.Transactions.Web
                         // Index 3 seeds the by-ref record count, and its final value goes back in
                         // Status. Indices 4 and 5 are a Boolean and an Int32.
                         int intLandingRecords = (Int32)((Object[])input.Params)[3];
-                        objProductionOrderLanding.ReturnData = GetProductionOrderLanding((Int32)((Object[])input.Params)[1], out strLandingMessage, (Int32)((Object[])input.Params)[2],
+                        objProductionOrderLanding.ReturnData = GetProductionOrderLanding((Int32)((Object[])input.Params)[1], ref strLandingMessage, (Int32)((Object[])input.Params)[2],
                                                                                          ref intLandingRecords, (Boolean)((Object[])input.Params)[4], (Int32)((Object[])input.Params)[5], strSessionId);
                         objProductionOrderLanding.Message = strLandingMessage;
                         objProductionOrderLanding.Status = intLandingRecords;
@@ -2520,7 +2520,7 @@ namespace Focus.Transactions.Web
                         // Same layout as GetProductionOrderLanding: index 3 seeds the by-ref count
                         // that is returned in Status.
                         int intLandingAllRecords = (Int32)((Object[])input.Params)[3];
-                        objLandingAllRecords.ReturnData = GetProductionOrderLandingAllRecords((Int32)((Object[])input.Params)[1], out strLandingAllMessage, (Int32)((Object[])input.Params)[2],
+                        objLandingAllRecords.ReturnData = GetProductionOrderLandingAllRecords((Int32)((Object[])input.Params)[1], ref strLandingAllMessage, (Int32)((Object[])input.Params)[2],
                                                                                               ref intLandingAllRecords, (Boolean)((Object[])input.Params)[4], (Int32)((Object[])input.Params)[5], strSessionId);
                         objLandingAllRecords.Message = strLandingAllMessage;
                         objLandingAllRecords.Status = intLandingAllRecords;
@@ -2568,7 +2568,7 @@ namespace Focus.Transactions.Web
                     case TransMethods.DeleteMRPProductionOrder:
                         Output objDeleteMRPProductionOrder = new Output();
                         string strDeleteMRPProductionOrder = string.Empty;
-                        objDeleteMRPProductionOrder.ReturnData = DeleteMRPProductionOrder((Int64[])((Object[])input.Params)[1], out strDeleteMRPProductionOrder, strSessionId);
+                        objDeleteMRPProductionOrder.ReturnData = DeleteMRPProductionOrder((Int64[])((Object[])input.Params)[1], ref strDeleteMRPProductionOrder, strSessionId);
                         // Trailing commas are stripped from the message, for example "12,13,"
                         // becomes "12,13".
                         objDeleteMRPProductionOrder.Message = strDeleteMRPProductionOrder.TrimEnd(',');
@@ -2601,7 +2601,7 @@ namespace Focus.Transactions.Web
                         {
                             blnBOMDetailsFlag = (Boolean)((Object[])input.Params)[6];
                         }
-                        objBOMDetails.ReturnData = GetBOMDetails((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], out strBOMDetailsMessage,
+                        objBOMDetails.ReturnData = GetBOMDetails((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], ref strBOMDetailsMessage,
                                                                  (RecordOrderBom)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], ref intBOMDetailsRecords,
                                                                  strSessionId, blnBOMDetailsFlag);
                         objBOMDetails.Message = strBOMDetailsMessage;
@@ -2614,7 +2614,7 @@ namespace Focus.Transactions.Web
                         // Index 5 seeds the by-ref record count returned in Status. Index 6 must
                         // be present here, because it is read without a length check.
                         int intPIODetailsRecords = (Int32)((Object[])input.Params)[5];
-                        objPIODetails.ReturnData = GetPIODetails((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], out strPIODetailsMessage,
+                        objPIODetails.ReturnData = GetPIODetails((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], ref strPIODetailsMessage,
                                                                  (RecordOrderPIO)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], (Boolean)((Object[])input.Params)[6],
                                                                  ref intPIODetailsRecords, strSessionId);
                         objPIODetails.Message = strPIODetailsMessage;
@@ -2632,7 +2632,7 @@ namespace Focus.Transactions.Web
 
                     case TransMethods.DeleteMRPPIO:
                         string strDeleteMRPPIO = string.Empty;
-                        return Compression.Convert(new Output { ReturnData = DeleteMRPPIO((Int32[])((Object[])input.Params)[1], out strDeleteMRPPIO, strSessionId), Message = strDeleteMRPPIO });
+                        return Compression.Convert(new Output { ReturnData = DeleteMRPPIO((Int32[])((Object[])input.Params)[1], ref strDeleteMRPPIO, strSessionId), Message = strDeleteMRPPIO });
 
                     case TransMethods.GetFocusTags:
                         Output objFocusTags = new Output();
@@ -2648,7 +2648,7 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetPIOPlannedStatus:
                         Output objPIOPlannedStatus = new Output();
                         decimal decPlannedQty = default(decimal);
-                        objPIOPlannedStatus.ReturnData = GetPIOPlannedStatus((Int32)((Object[])input.Params)[1], out decPlannedQty, strSessionId);
+                        objPIOPlannedStatus.ReturnData = GetPIOPlannedStatus((Int32)((Object[])input.Params)[1], ref decPlannedQty, strSessionId);
                         // The planned quantity from the out argument is returned in Status.
                         objPIOPlannedStatus.Status = decPlannedQty;
                         return Compression.Convert(objPIOPlannedStatus);
@@ -2664,7 +2664,7 @@ namespace Focus.Transactions.Web
                         Output objSaveRouting = new Output();
                         int intRoutingStatus = 0;
                         string strRoutingMessage = string.Empty;
-                        objSaveRouting.ReturnData = SaveRouting((RoutingHeader)((Object[])input.Params)[1], out intRoutingStatus, out strRoutingMessage,
+                        objSaveRouting.ReturnData = SaveRouting((RoutingHeader)((Object[])input.Params)[1], ref intRoutingStatus, ref strRoutingMessage,
                                                                 (Boolean)((Object[])input.Params)[2], strSessionId);
                         objSaveRouting.Status = intRoutingStatus;
                         objSaveRouting.Message = strRoutingMessage;
@@ -2673,7 +2673,7 @@ namespace Focus.Transactions.Web
                     case TransMethods.ScheduleTheHierarchy:
                         Output objScheduleHierarchy = new Output();
                         string strScheduleMessage = string.Empty;
-                        objScheduleHierarchy.ReturnData = ScheduleTheHierarchy((Hierarchy[])((Object[])input.Params)[1], (FDateTime)((Object[])input.Params)[2], out strScheduleMessage,
+                        objScheduleHierarchy.ReturnData = ScheduleTheHierarchy((Hierarchy[])((Object[])input.Params)[1], (FDateTime)((Object[])input.Params)[2], ref strScheduleMessage,
                                                                                (Boolean)((Object[])input.Params)[3], strSessionId);
                         objScheduleHierarchy.Message = strScheduleMessage;
                         return Compression.Convert(objScheduleHierarchy);
@@ -2699,7 +2699,7 @@ namespace Focus.Transactions.Web
                         Output objUpdateRouting = new Output();
                         int intUpdateRoutingStatus = 0;
                         string strUpdateRoutingMessage = string.Empty;
-                        objUpdateRouting.ReturnData = UpdateRouting((RoutingHeader)((Object[])input.Params)[1], out intUpdateRoutingStatus, strSessionId);
+                        objUpdateRouting.ReturnData = UpdateRouting((RoutingHeader)((Object[])input.Params)[1], ref intUpdateRoutingStatus, strSessionId);
                         objUpdateRouting.Message = strUpdateRoutingMessage;
                         return Compression.Convert(objUpdateRouting);
 
@@ -2750,7 +2750,7 @@ namespace Focus.Transactions.Web
                     case TransMethods.SaveBomProcessData:
                         Output obSaveBomProcessData = new Output();
                         int intSaveBomProcessData = 0;
-                        obSaveBomProcessData.ReturnData = SaveBomProcessData((BOMProcess)((Object[])input.Params)[1], out intSaveBomProcessData, strSessionId, (Int32)((Object[])input.Params)[2]);
+                        obSaveBomProcessData.ReturnData = SaveBomProcessData((BOMProcess)((Object[])input.Params)[1], ref intSaveBomProcessData, strSessionId, (Int32)((Object[])input.Params)[2]);
                         return Compression.Convert(obSaveBomProcessData);
 
                     case TransMethods.GetBomProcessData:
@@ -2762,7 +2762,7 @@ namespace Focus.Transactions.Web
                     case TransMethods.DeleteBOMProcess:
                         Output obDeleteBOMProcess = new Output();
                         string strDeleteBOMProcess = string.Empty;
-                        obDeleteBOMProcess.ReturnData = DeleteBOMProcess((Int32)((Object[])input.Params)[1], out strDeleteBOMProcess, strSessionId);
+                        obDeleteBOMProcess.ReturnData = DeleteBOMProcess((Int32)((Object[])input.Params)[1], ref strDeleteBOMProcess, strSessionId);
                         obDeleteBOMProcess.Message = strDeleteBOMProcess;
                         return Compression.Convert(obDeleteBOMProcess);
 
@@ -2775,7 +2775,7 @@ namespace Focus.Transactions.Web
                             // Index 2 seeds refFieldIds only to satisfy the cast; the out argument
                             // overwrites it. The reply is a two-item object array: the method
                             // result first and the field ids second.
-                            obLoadBomExtraFieldData.ReturnData = new object[] { LoadBomExtraFieldData((Int32)((Object[])input.Params)[1], out refFieldIds, strSessionId), refFieldIds };
+                            obLoadBomExtraFieldData.ReturnData = new object[] { LoadBomExtraFieldData((Int32)((Object[])input.Params)[1], ref refFieldIds, strSessionId), refFieldIds };
                             return Compression.Convert(obLoadBomExtraFieldData);
                         }
                     case TransMethods.LoadBom:
@@ -2786,8 +2786,8 @@ namespace Focus.Transactions.Web
                         // Index 4 seeds the BOM id passed by ref. The id left after saving, which
                         // may be newly assigned, is returned in Status.
                         int intBomId = (Int32)((Object[])input.Params)[4];
-                        objSaveBom.ReturnData = SaveBom((SaveNewBomHeader[])((Object[])input.Params)[1], (SaveBomBody[])((Object[])input.Params)[2],
-                            (SaveVariantDetails[])((Object[])input.Params)[3], ref intBomId, (string)((Object[])input.Params)[5], (ExtraFieldsHeadersPrepared[])((Object[])input.Params)[6], strSessionId);
+                        objSaveBom.ReturnData = SaveBom((CoreMasters.DataStructs.SaveNewBomHeader[])((Object[])input.Params)[1], (CoreMasters.DataStructs.SaveBomBody[])((Object[])input.Params)[2],
+                            (CoreMasters.DataStructs.SaveVariantDetails[])((Object[])input.Params)[3], ref intBomId, (string)((Object[])input.Params)[5], (CoreMasters.DataStructs.ExtraFieldsHeadersPrepared[])((Object[])input.Params)[6], strSessionId);
                         objSaveBom.Status = intBomId;
                         return Compression.Convert(objSaveBom);
                     case TransMethods.SaveBOMFromXL:
@@ -2795,7 +2795,7 @@ namespace Focus.Transactions.Web
                         Output objxleSaveBOMFromXL = new Output();
                         int intCode = 0;
                         string strXlErrorMessage = "";
-                        objxleSaveBOMFromXL.ReturnData = SaveBOMFromXL((List<BOMXL>)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2],(Int32)((Object[])input.Params)[3], strSessionId);
+                        objxleSaveBOMFromXL.ReturnData = SaveBOMFromXL((List<CoreMasters.DataStructs.BOMXL>)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2],(Int32)((Object[])input.Params)[3], strSessionId);
                         objxleSaveBOMFromXL.Message = strXlErrorMessage;
                         objxleSaveBOMFromXL.Status = intCode;
                         return Compression.Convert(objxleSaveBOMFromXL);
@@ -2813,7 +2813,7 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output
                         {
                             ReturnData = DeleteBom((Int32)((Object[])input.Params)[1], (string)((Object[])input.Params)[2],
-                                                       (string)((Object[])input.Params)[3], (bool)((Object[])input.Params)[4], strSessionId, (Int32)((Object[])input.Params)[5], (Int32)((Object[])input.Params)[6], (Int64)((Object[])input.Params)[7], out strDeleteBomMessage)
+                                                       (string)((Object[])input.Params)[3], (bool)((Object[])input.Params)[4], strSessionId, (Int32)((Object[])input.Params)[5], (Int32)((Object[])input.Params)[6], (Int64)((Object[])input.Params)[7], ref strDeleteBomMessage)
                                    ,
                             Message = strDeleteBomMessage
                         });
@@ -2877,7 +2877,7 @@ namespace Focus.Transactions.Web
                             objmrpCancelPO.ReturnData = CancelMRPPO((MRPPurchaseOrderPostingStructReplan)((Object[])input.Params)[1],
                                                               (int)((Object[])input.Params)[2], (int)((Object[])input.Params)[3],
                                                               (decimal)((Object[])input.Params)[4], (int)((Object[])input.Params)[5],
-                                                              out strCancelPOMessage, out poCancelStatus, (int)((Object[])input.Params)[6], strSessionId);
+                                                              ref strCancelPOMessage, ref poCancelStatus, (int)((Object[])input.Params)[6], strSessionId);
                             objmrpCancelPO.Message = strCancelPOMessage;
                             objmrpCancelPO.Status = poCancelStatus;
                             return Compression.Convert(objmrpCancelPO);
@@ -2889,7 +2889,7 @@ namespace Focus.Transactions.Web
                             string strAdjustMessage = "";
                             objmrpAdjustClosePO.ReturnData = AdjustCloseMRPPO(Convert.ToInt64(((Object[])input.Params)[1]), (int)((Object[])input.Params)[2],
                                                                     (decimal)((Object[])input.Params)[3], (int)((Object[])input.Params)[4],
-                                                                    (MRPPurchaseOrderPostingStructReplan)((Object[])input.Params)[5], out strAdjustMessage, strSessionId);
+                                                                    (MRPPurchaseOrderPostingStructReplan)((Object[])input.Params)[5], ref strAdjustMessage, strSessionId);
                             objmrpAdjustClosePO.Message = strAdjustMessage;
                             return Compression.Convert(objmrpAdjustClosePO);
                         }

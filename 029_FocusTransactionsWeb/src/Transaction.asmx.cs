@@ -6,6 +6,7 @@ using Focus.Transactions.BL;
 using Focus.Transactions.DataStructs;
 using Focus.TranSettings.BL;
 using Focus.TranSettings.DataStructs;
+using Preference = Focus.TranSettings.BL.Preference;
 
 namespace Focus.Transactions.Web
 {

@@ -17,6 +17,7 @@ using Focus.Transactions.DataStructs;
 // Business layer (called to retrieve data from database)
 // MRP objects
 using DravaTra.BL;
+using MRPProcess = DravaTra.BL.MRPProcess;
 // QC object
 using Focus.QC.BL;
 // TranSettings object
@@ -645,8 +646,8 @@ namespace Focus.Transactions.Web
         /// The BOM ID comes back through BomId. The calculation type is set from the session before
         /// saving.
         /// </summary>
-        public int SaveBom(SaveNewBomHeader[] arrSaveNewBomHeader, SaveBomBody[] arrSaveBomBody, SaveVariantDetails[] arrSaveVariantDetails
-            , ref int BomId, string strBomItemIds, ExtraFieldsHeadersPrepared[] arrHeaderExtraFieldsData, string sSessionId)
+        public int SaveBom(CoreMasters.DataStructs.SaveNewBomHeader[] arrSaveNewBomHeader, CoreMasters.DataStructs.SaveBomBody[] arrSaveBomBody, CoreMasters.DataStructs.SaveVariantDetails[] arrSaveVariantDetails
+            , ref int BomId, string strBomItemIds, CoreMasters.DataStructs.ExtraFieldsHeadersPrepared[] arrHeaderExtraFieldsData, string sSessionId)
         {
             int iCompanyId = GetCompanyId(sSessionId);
             BOMDefinition objBOModels = new BOMDefinition();
@@ -659,7 +660,7 @@ namespace Focus.Transactions.Web
         /// Unlike the other BOMDefinition calls, no calculation type is set here. The user and
         /// language come from the caller.
         /// </summary>
-        public List<BOMXLStatus> SaveBOMFromXL(List<BOMXL> lstBOMXLData, int iUserId, int ilanguageId, string strSessionId)
+        public List<CoreMasters.DataStructs.BOMXLStatus> SaveBOMFromXL(List<CoreMasters.DataStructs.BOMXL> lstBOMXLData, int iUserId, int ilanguageId, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
             BOMDefinition objBOModels = new BOMDefinition();
@@ -694,7 +695,7 @@ namespace Focus.Transactions.Web
             return (objBOModels.GetExplodeBOM(iProductID, iVariantID, dQty, dActualQty, iLevel, iParentId, iChildId, iCompanyID));
         }
 
-        private BOMExplodedDataFirstLevel[] GetBOMExplodedDataAtFirstLevel(int iProductId, int iVarientId, decimal dQuantity, string sSessionId)
+        private CoreMasters.DataStructs.BOMExplodedDataFirstLevel[] GetBOMExplodedDataAtFirstLevel(int iProductId, int iVarientId, decimal dQuantity, string sSessionId)
         {
             int iCompanyId = GetCompanyId(sSessionId);
             BOMDefinition objBOModels = new BOMDefinition();

@@ -33,7 +33,7 @@ namespace Focus.Transactions.Web
             // The business object carries the calendar type and company id as fields, so both are
             // set before the call. Each request builds a fresh object, so nothing carries over
             // between sessions.
-            Focus.Transactions.BL.Transactions objCls = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objCls = ClassFactory.Instance.CreateTransactionObject();
             objCls.m_objCalType = GetCalType(strSessionId);
             objCls.m_iCompId = iCompId;
             // The company id is set on the object above and is also passed again here as an
@@ -51,7 +51,7 @@ namespace Focus.Transactions.Web
         {
             int iCompId = GetCompanyId(strSessionId);
             // No calendar type is set on this object, unlike the other transaction calls.
-            return Focus.Common.ClassFactory.Instance.CreateTransactionObject().LoadMasterFieldValue(oInput, iCompId);
+            return ClassFactory.Instance.CreateTransactionObject().LoadMasterFieldValue(oInput, iCompId);
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace Focus.Transactions.Web
         {
             int iCompId = GetCompanyId(strSessionId);
             // The voucher-wizard object gets only the company id. No calendar type is set.
-            return Focus.Common.ClassFactory.Instance.CreateVoucherWizObject().GetMasterTreeValue(iMasterTypeId, iMasterId, strTabName, bForFilter, iCompId);
+            return ClassFactory.Instance.CreateVoucherWizObject().GetMasterTreeValue(iMasterTypeId, iMasterId, strTabName, bForFilter, iCompId);
         }
 
         #endregion
@@ -86,7 +86,7 @@ namespace Focus.Transactions.Web
             int iCompId = GetCompanyId(strSessionId);
             // No calendar type is set. The next number depends only on the voucher type, party,
             // field and company.
-            return Focus.Common.ClassFactory.Instance.CreateTransactionObject().GetNextNumberForField(iVoucherType, iParty, strFieldName, bHeader, iCompId);
+            return ClassFactory.Instance.CreateTransactionObject().GetNextNumberForField(iVoucherType, iParty, strFieldName, bHeader, iCompId);
         }
 
         #endregion
@@ -105,7 +105,7 @@ namespace Focus.Transactions.Web
         private bool SaveDeptAppropriation(DeptAppropriation[] arrDeptApp, int iAccountId, string strSession)
         {
             int iCompId = GetCompanyId(strSession);
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             // The calendar type is set from the session before the popup object is used. The same
             // pattern repeats in each popup wrapper below.
             objVchPops.m_objCalType = GetCalType(strSession);
@@ -121,7 +121,7 @@ namespace Focus.Transactions.Web
         private DeptAppropriation[] LoadDeptAppropriation(int iAccountId, string strSession)
         {
             int iCompId = GetCompanyId(strSession);
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSession);
             return (objVchPops.LoadDeptAppropriation(iAccountId, iCompId));
         }
@@ -139,7 +139,7 @@ namespace Focus.Transactions.Web
         private string SaveGridCustomization(GridCustomizationHeader GCHdata, string strSessionId)
         {
             int iCompId = GetCompanyId(strSessionId);
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
             return (objVchPops.SaveGridCustomization(GCHdata, iCompId));
         }
@@ -151,7 +151,7 @@ namespace Focus.Transactions.Web
         private GridCustomizationHeader LoadGridCustomization(int iVoucherType, string strSessionId)
         {
             int iCompId = GetCompanyId(strSessionId);
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
             return (objVchPops.LoadGridCustomization(iVoucherType, iCompId));
         }
@@ -170,7 +170,7 @@ namespace Focus.Transactions.Web
         {
             string strErrorMessage = String.Empty;
             int iCompId = GetCompanyId(strSessionId);
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
 
             // The error message filled in by the business layer is not returned. Callers see only
@@ -188,7 +188,7 @@ namespace Focus.Transactions.Web
         private string CallBouncedChequeAdjustments(int[] iBouncedChequeBodyId, int[] iNewBodyId, bool bBounced, string strSessionId)
         {
             int iCompId = GetCompanyId(strSessionId);
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
             return (objVchPops.CallBouncedChequeAdjustments(iBouncedChequeBodyId, iNewBodyId, iCompId, bBounced));
         }
@@ -204,7 +204,7 @@ namespace Focus.Transactions.Web
         private Focus.Transactions.DataStructs.Batches LoadBatchWiseData(BatchParameters objBatchParams, string strSessionId)
         {
             int iCompId = GetCompanyId(strSessionId);
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
             // The company id is looked up from the session a second time here instead of reusing
             // iCompId. Both reads use the same session id.
@@ -229,7 +229,7 @@ namespace Focus.Transactions.Web
         private int[] CheckRMAExist(bool bRMANumberCantBeUsed, bool bRMANumberUniqueAcrossAllItems, string[] arrRma, int iProductId, int iBodyId, 
            int InvTagId, string sOtherRowsBodyId, string strSessionId)
         {
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
 
             // Unlike most methods here, the company id is resolved inline at the call instead of
@@ -250,7 +250,7 @@ namespace Focus.Transactions.Web
         /// <param name="strSessionId">Session ID</param>
         private RMASearchData[] GetRMASearchData(int iProductId, int iInvTagId, int iBodyId, long iReserveTransId, string sOtherRowsBodyId, long iBatchTransactionId, int iVoucherDate, string strSessionId)
         {
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
             // The final argument is always 0 from this entry point.
             return objVchPops.GetRMASearchData(iProductId, iInvTagId, iBodyId, iReserveTransId, sOtherRowsBodyId, iBatchTransactionId, iVoucherDate, GetCompanyId(strSessionId), 0);
@@ -261,7 +261,7 @@ namespace Focus.Transactions.Web
         /// <param name="strSessionId">Session ID</param>
         private GridHeaderDetails[] GetRMAColumns(string strSessionId)
         {
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
             return objVchPops.GetRMAColumns(GetCompanyId(strSessionId));
         }
@@ -277,7 +277,7 @@ namespace Focus.Transactions.Web
         private int AdjustNewReferences(NewReferences objNewReferences, ref string strErrorMessage, string strSessionId)
         {
             int iCompId = GetCompanyId(strSessionId);
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
             // strErrorMessage flows back to the caller by reference. The integer result comes
             // straight from the business layer.
@@ -296,7 +296,7 @@ namespace Focus.Transactions.Web
         {
             int iCompId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
             // The login id is passed along with the company. The business layer may use it to
             // scope the bills returned.
@@ -353,7 +353,7 @@ namespace Focus.Transactions.Web
         {
             int iCompId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
             // iCustomerId is accepted but not passed on. The lookup uses only the voucher numbers,
             // header ids, company and login.
@@ -367,7 +367,7 @@ namespace Focus.Transactions.Web
         public int CheckMinimumInstallments(int iBodyId, string strSessionId)
         {
             int iCompId = GetCompanyId(strSessionId);
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
             return objVchPops.CheckMinimumInstallments(iBodyId, iCompId);
         }
@@ -380,7 +380,7 @@ namespace Focus.Transactions.Web
         public bool CanChangeCurrency(int iId, bool bCurrInHeader, string strSessionId)
         {
             int iCompId = GetCompanyId(strSessionId);
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
             return objVchPops.CanChangeCurrency(iId, bCurrInHeader, iCompId);
         }
@@ -393,7 +393,7 @@ namespace Focus.Transactions.Web
         private Focus.Transactions.DataStructs.AdjustedVouchers[] GetAdjustedVouchers(long[] iRefId, int iBodyId, string strSessionId)
         {
             int iCompId = GetCompanyId(strSessionId);
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
             return objVchPops.GetAdjustedVouchers(iRefId, iBodyId, iCompId);
         }
@@ -405,7 +405,7 @@ namespace Focus.Transactions.Web
         public bool CanbeSuspended(string strBodyIds, string strSessionId)
         {
             int iCompId = GetCompanyId(strSessionId);
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
             return objVchPops.CanbeSuspended(strBodyIds, iCompId);
         }
@@ -423,7 +423,7 @@ namespace Focus.Transactions.Web
         {
             int iCompId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId); 
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
             // Both the company and the login from the session scope the returned adjustments.
             return objVchPops.LoadBillAdjustmentForCreditManagement(iCustomerId, iCompId, iLoginId);
@@ -445,7 +445,7 @@ namespace Focus.Transactions.Web
         {
             int iCompId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId); 
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
 
             // The invoice number string may hold several numbers; the doc comment says they are
@@ -460,7 +460,7 @@ namespace Focus.Transactions.Web
         private IdNamePair[] GetAccountNames(int[] arrAccountIds, string strSessionId)
         {
             int iCompId = GetCompanyId(strSessionId);
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
 
             return objVchPops.GetAccountNames(arrAccountIds, iCompId);
@@ -473,7 +473,7 @@ namespace Focus.Transactions.Web
         public string GetCustomerName(int iCustomerId, string strSessionId)
         {
             int iCompId = GetCompanyId(strSessionId);
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
 
             return objVchPops.GetCustomerName(iCustomerId, iCompId);
@@ -486,7 +486,7 @@ namespace Focus.Transactions.Web
         private decimal GetRefrenceBalanceAmount(int iHeaderId, string strSessionId)
         {
             int iCompId = GetCompanyId(strSessionId);
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
 
             return objVchPops.GetRefrenceBalanceAmount(iHeaderId, iCompId);
@@ -499,7 +499,7 @@ namespace Focus.Transactions.Web
         private int[] GetOtherWarehouse(int[] arrBodyIds, string strSessionId)
         {
             int iCompId = GetCompanyId(strSessionId);
-            Focus.Transactions.BL.Transactions objTran = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTran = ClassFactory.Instance.CreateTransactionObject();
             objTran.m_objCalType = GetCalType(strSessionId);
 
             return objTran.GetOtherWarehouse(arrBodyIds, iCompId);
@@ -508,7 +508,7 @@ namespace Focus.Transactions.Web
         private IdNamePair[] GetAdjustedBillsNos(int iHeaderId, bool bAmount, string strSessionId)
         {
             int iCompId = GetCompanyId(strSessionId);
-            Focus.Transactions.BL.Transactions objTran = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTran = ClassFactory.Instance.CreateTransactionObject();
             objTran.m_objCalType = GetCalType(strSessionId);
 
             return objTran.GetAdjustedBillsNos(iHeaderId, bAmount, iCompId);
@@ -526,7 +526,7 @@ namespace Focus.Transactions.Web
         {
             int iCompId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
-            Focus.Transactions.BL.Transactions objTran = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTran = ClassFactory.Instance.CreateTransactionObject();
             objTran.m_objCalType = GetCalType(strSessionId);
 
             return objTran.GetAlternateItems(iItem, iDate, iInvTag, iLanguageId, iLoginId, iCompId);
@@ -540,7 +540,7 @@ namespace Focus.Transactions.Web
         {
             int iCompId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
-            Focus.Transactions.BL.Transactions objTran = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTran = ClassFactory.Instance.CreateTransactionObject();
             objTran.m_objCalType = GetCalType(strSessionId);
 
             return objTran.GetOngoingRepost(iLoginId, iCompId);
@@ -554,7 +554,7 @@ namespace Focus.Transactions.Web
         {
             int iCompId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
-            Focus.Transactions.BL.Transactions objTran = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTran = ClassFactory.Instance.CreateTransactionObject();
             objTran.m_objCalType = GetCalType(strSessionId);
 
             // The login id is resolved but only the company is passed.
@@ -573,7 +573,7 @@ namespace Focus.Transactions.Web
         {
             int iCompId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
-            Focus.Transactions.BL.Transactions objTran = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTran = ClassFactory.Instance.CreateTransactionObject();
             objTran.m_objCalType = GetCalType(strSessionId);
 
             return objTran.CanReservedStockBeMoved(iWH1, iBin1, arrSkid1, iCompId, iLoginId);
@@ -587,7 +587,7 @@ namespace Focus.Transactions.Web
         {
             int iCompId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
-            Focus.Transactions.BL.Transactions objTran = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTran = ClassFactory.Instance.CreateTransactionObject();
             objTran.m_objCalType = GetCalType(strSessionId);
 
             // The login id is resolved but not passed on.
@@ -608,7 +608,7 @@ namespace Focus.Transactions.Web
         {
             int iCompId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
-            Focus.Transactions.BL.Transactions objTran = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTran = ClassFactory.Instance.CreateTransactionObject();
             objTran.m_objCalType = GetCalType(strSessionId);
 
             // Nothing is returned; the move is applied in the business layer for this company and
@@ -622,7 +622,7 @@ namespace Focus.Transactions.Web
         private TaxRates[] LoadTaxRates(string strSessionId)
         {
             int iCompId = GetCompanyId(strSessionId);
-            Focus.Transactions.BL.Transactions objTran = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTran = ClassFactory.Instance.CreateTransactionObject();
             objTran.m_objCalType = GetCalType(strSessionId);
 
             return objTran.LoadTaxRates(iCompId);
@@ -644,7 +644,7 @@ namespace Focus.Transactions.Web
          IdNamePair[] arrIdNamePair, int[] iHeaderIds, bool bCalledFromGetVou, long iTransactionId, string strSessionId)
         {
             int iCompId = GetCompanyId(strSessionId);
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
 
             // The company id comes before the transaction id in this call, unlike the parameter
@@ -661,7 +661,7 @@ namespace Focus.Transactions.Web
         private Focus.Transactions.DataStructs.Links GetExhaustedLinkData(long iTransactionId, int iLinkId, string strSessionId)
         {
             int iCompId = GetCompanyId(strSessionId);
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
 
             return objVchPops.GetExhaustedLinkData(iTransactionId, iLinkId, iCompId);
@@ -675,7 +675,7 @@ namespace Focus.Transactions.Web
         private Focus.Transactions.DataStructs.Links[] GetAllLinkData(int iLinkId, string strSessionId)
         {
             int iCompId = GetCompanyId(strSessionId);
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
 
             return objVchPops.GetAllLinkData(iLinkId, iCompId);
@@ -691,7 +691,7 @@ namespace Focus.Transactions.Web
         {
             int iCompId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
 
             // The login id is passed so the business layer knows who changed the link status,
@@ -710,7 +710,7 @@ namespace Focus.Transactions.Web
         private Focus.Transactions.DataStructs.Links[] GetLinkData(int iBaseVoucherType, int iLinkVoucherType, string sVoucherNo, int iLinkField, int iDate, string strSessionId)
         {
             int iCompId = GetCompanyId(strSessionId);
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
 
             return objVchPops.GetLinkData(iBaseVoucherType, iLinkVoucherType, sVoucherNo, iLinkField, iDate, iCompId);
@@ -727,7 +727,7 @@ namespace Focus.Transactions.Web
         private Focus.Transactions.DataStructs.DetailedPendingLink[] LoadDetailedLinkData(int iBaseVoucherType, int iVoucherType, int iDate, byte iLinkField, int[] arrHeaderIds, string strSessionId)
         {
             int iCompId = GetCompanyId(strSessionId);
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
 
             return objVchPops.LoadDetailedLinkData(iBaseVoucherType, iVoucherType, iDate, iLinkField, arrHeaderIds, iCompId);
@@ -745,7 +745,7 @@ namespace Focus.Transactions.Web
         /// <param name="strSessionId">Session ID</param>
         private bool CheckForValidRMA(int iProductId, int iInvTagId, string strRma, int iDate, int iBodyId, long iBatchId, string strSessionId)
         {
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
             return objVchPops.CheckForValidRMA(iProductId, iInvTagId, strRma, iDate, iBodyId, iBatchId, GetCompanyId(strSessionId));
         }
@@ -761,7 +761,7 @@ namespace Focus.Transactions.Web
         /// <param name="strSessionId">Session ID</param>
         private bool[] CheckForValidRMA(int iProductId, int iInvTagId, string[] arrRma, int iDate, int iBodyId, long iBatchId, string strSessionId)
         {
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
 
             List<bool> arrRet = new List<bool>();
@@ -791,7 +791,7 @@ namespace Focus.Transactions.Web
         /// <param name="strSessionId">Session ID</param>
         public bool CheckForValidBatch(int iBodyId, int iProductId, int iInvTagId, int iVoucherDate, long iBatchId, decimal dBatchQuantity, string sBatchNo, string strSessionId)
         {
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
 
             // The company is resolved inline. The result is returned unchanged.
@@ -812,7 +812,7 @@ namespace Focus.Transactions.Web
         /// <returns>List of Object arrays which get typed cast while use</returns>
         public List<object[]> GetBatchDetails(int iProductId, int iInvTagId, int iVoucherDate, string sBatchNo, int iBin, string strSessionId, int iVoucherType = 0, string sVoucherNo = "")
         {
-            VoucherPopups objVchPops = Focus.Common.ClassFactory.Instance.CreateVoucherPopupsObject();
+            VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
             // A bin of zero or less is sent as null rather than as a one-element array, so the
             // business layer receives no bin filter in that case. Only a positive bin narrows the
@@ -832,7 +832,7 @@ namespace Focus.Transactions.Web
         {  
             int iCompId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
-            Focus.Transactions.BL.Transactions objClss = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objClss = ClassFactory.Instance.CreateTransactionObject();
             objClss.m_objCalType = GetCalType(strSessionId);
 
             return objClss.GetProfit(iProduct, iInvTag, iFATag, iDate, iCompId, iLoginId);
@@ -853,7 +853,7 @@ namespace Focus.Transactions.Web
             // The result array is sized to the input, so arrRet[i] is always the profit for
             // arrProduct[i]. A null product array throws before any lookup happens.
             decimal[] arrRet = new decimal[arrProduct.Length];
-            Focus.Transactions.BL.Transactions objClss = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objClss = ClassFactory.Instance.CreateTransactionObject();
             objClss.m_objCalType = GetCalType(strSessionId);
 
             for (int i = 0; i < arrProduct.Length; i++)
@@ -885,7 +885,7 @@ namespace Focus.Transactions.Web
         {
             int iCompId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
-            Focus.Transactions.BL.Transactions objTran = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTran = ClassFactory.Instance.CreateTransactionObject();
             objTran.m_objCalType= GetCalType(strSessionId);
             // strErrorMsg is passed by reference, so export errors come back to the caller in it
             // alongside the returned sync statuses.
@@ -912,7 +912,7 @@ namespace Focus.Transactions.Web
         {
             // This overload takes the company and login directly instead of from a session. It
             // also never sets the calendar type on the business object, unlike ExportTrans.
-            Focus.Transactions.BL.Transactions objTran = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTran = ClassFactory.Instance.CreateTransactionObject();
 
             return objTran.ExportTransactions(arrFilterCondition, iStartDate, iStartTime, iEndDate, iEndTime, iSourceLocId, iDestinationLocId, ref strErrorMsg, arrSyncStatus, iCompanyId, iLoginId, sLocationCode, strExportPath, iLastSentDate);
         }
@@ -926,7 +926,7 @@ namespace Focus.Transactions.Web
         {
             int iCompId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
-            Focus.Transactions.BL.Transactions objTran = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTran = ClassFactory.Instance.CreateTransactionObject();
             objTran.m_objCalType = GetCalType(strSessionId);
 
             // The login id is resolved but only the company is passed.
@@ -942,7 +942,7 @@ namespace Focus.Transactions.Web
         private string ExportTransVoucherData(int[] arrHeaderIDs, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.Transactions.BL.Transactions objBLTransactions = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objBLTransactions = ClassFactory.Instance.CreateTransactionObject();
             objBLTransactions.m_objCalType = GetCalType(strSessionId);
 
             // Only header ids and the company reach the business layer. No login is passed.
@@ -973,7 +973,7 @@ namespace Focus.Transactions.Web
         {
             // This overload takes the company and login directly and sets no calendar type. The
             // session-based ImportTransactions below sets it before importing.
-            Focus.Transactions.BL.Transactions objTran = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTran = ClassFactory.Instance.CreateTransactionObject();
 
             // arrMasterIdColl is passed by reference, so any replacement made during import
             // reaches the caller.
@@ -999,7 +999,7 @@ namespace Focus.Transactions.Web
         {
             int iCompanyId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
-            Focus.Transactions.BL.Transactions objTran = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTran = ClassFactory.Instance.CreateTransactionObject();
             objTran.m_objCalType = GetCalType(strSessionId);
 
             // Same import as ImportTrans, but here the company, login and calendar type are taken
@@ -1016,7 +1016,7 @@ namespace Focus.Transactions.Web
         private Focus.Transactions.DataStructs.TransBody[] GetBodyData(long[] arrTransId,int iVoucherType,  string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.Transactions.BL.Transactions objTran = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTran = ClassFactory.Instance.CreateTransactionObject();
             objTran.m_objCalType = GetCalType(strSessionId);
 
             return objTran.GetBodyData(arrTransId, iVoucherType, iCompanyId);
@@ -1030,7 +1030,7 @@ namespace Focus.Transactions.Web
         private Focus.Transactions.DataStructs.TransBody[] GetBodyDataByBatchId(long[] arrBatchId, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.Transactions.BL.Transactions objTran = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTran = ClassFactory.Instance.CreateTransactionObject();
             objTran.m_objCalType = GetCalType(strSessionId);
 
             return objTran.GetBodyDataByBatchId(arrBatchId, iCompanyId);
@@ -1044,7 +1044,7 @@ namespace Focus.Transactions.Web
         private Focus.Transactions.DataStructs.TransBody[] GetTransBodyData(Focus.Transactions.DataStructs.TranFilterData obj, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.Transactions.BL.Transactions objTran = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTran = ClassFactory.Instance.CreateTransactionObject();
             objTran.m_objCalType = GetCalType(strSessionId);
 
             return objTran.GetTransBodyData(obj, iCompanyId);
@@ -1055,7 +1055,7 @@ namespace Focus.Transactions.Web
         {
             int iCompanyId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
-            Focus.Transactions.BL.Transactions objTran = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTran = ClassFactory.Instance.CreateTransactionObject();
             objTran.m_objCalType = GetCalType(strSessionId);
 
             // All three ref values are filled in by the business layer and seen by the caller. The
@@ -1067,7 +1067,7 @@ namespace Focus.Transactions.Web
         {
             int iCompanyId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
-            Focus.Transactions.BL.Transactions objTran = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTran = ClassFactory.Instance.CreateTransactionObject();
             objTran.m_objCalType = GetCalType(strSessionId);
 
             // The second argument is passed as a fixed 0, so this lookup never filters on that
@@ -1087,7 +1087,7 @@ namespace Focus.Transactions.Web
         private decimal GetBudgetValue(int iDate, int iProduct, int iAccount, int iTagId, int iTag1Id, int iTag2Id, int iDatasetType, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.Transactions.BL.Transactions objTran = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTran = ClassFactory.Instance.CreateTransactionObject();
             objTran.m_objCalType = GetCalType(strSessionId);
 
             // The three tag ids and the dataset type are passed straight through. The company is
@@ -1115,7 +1115,7 @@ namespace Focus.Transactions.Web
         {
             int iCompanyId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
-            Focus.Transactions.BL.Transactions objTran = Focus.Common.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTran = ClassFactory.Instance.CreateTransactionObject();
             objTran.m_objCalType = GetCalType(strSessionId);
 
             // Passing true for the round-off flag means the stock figures here are always fetched

@@ -21,7 +21,7 @@ namespace Focus.Transactions.Web
             int iCompanyId = GetCompanyId(strSession);
             int iLoginId   = GetLoginId(strSession);
 
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject();
             objTransactions.m_objCalType = GetCalType(strSession);
             objTransactions.IncrementEmailCount(iVoucherType, strVoucherNo, iHeaderId, iLoginId, strEmailId, iDate, iTime, iCompanyId);
         }
@@ -31,7 +31,7 @@ namespace Focus.Transactions.Web
             int iCompanyId = GetCompanyId(strSession);
             int iLoginId   = GetLoginId(strSession);
 
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject();
             objTransactions.m_objCalType = GetCalType(strSession);
             objTransactions.IncrementPrintEmailCount(iVoucherType, strVoucherNo, iHeaderId, iLoginId, strEmailId, iDate, iTime, iCompanyId);
         }
@@ -41,7 +41,7 @@ namespace Focus.Transactions.Web
             int iCompanyId = this.GetCompanyId(strSession);
             int iLoginId = this.GetLoginId(strSession);
 
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject();
             objTransactions.m_objCalType = GetCalType(strSession);
             return objTransactions.LoadEmailSent(iHeaderId, iCompanyId);
         }
@@ -57,7 +57,7 @@ namespace Focus.Transactions.Web
             int iLoginId   = GetLoginId(strSessionId);
             int iLogId   = GetLogId(strSessionId);
 
-            Focus.Transactions.BL.VoucherPopups objPopups = Focus.Transactions.BL.ClassFactory.Instance.CreateVoucherPopupsObject();
+            Focus.Transactions.BL.VoucherPopups objPopups = ClassFactory.Instance.CreateVoucherPopupsObject();
             objPopups.m_objCalType = GetCalType(strSessionId);
             return objPopups.OpenCloseLink(arrTransIds, bClosing, iDate, iTime, iCompanyId, iLoginId, iLogId);
         }
@@ -67,11 +67,11 @@ namespace Focus.Transactions.Web
 
         #region Authorize
 
-        private DataStructs.IdNamePair[] GetNextAuthUsers(int iHeaderId, string strSessionId)
+        private Common.DataStructs.IdNamePair[] GetNextAuthUsers(int iHeaderId, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
 
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject();
             objTransactions.m_objCalType = GetCalType(strSessionId);
             return objTransactions.GetNextAuthUsers(iHeaderId, iCompanyId);
         }
@@ -86,7 +86,7 @@ namespace Focus.Transactions.Web
             int iCompanyId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
 
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject();
             objTransactions.m_objCalType = GetCalType(strSessionId);
             return objTransactions.GetOrderRate(iVoucherType, iVendor, iItem, iCompanyId, iLoginId);
         }
@@ -100,7 +100,7 @@ namespace Focus.Transactions.Web
         {
             int iCompanyId = GetCompanyId(strSessionId);
 
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject();
             objTransactions.m_objCalType = GetCalType(strSessionId);
             return objTransactions.GetRemainingProdQty(iVT, iProdOrderId, iCompanyId);
         }
@@ -113,7 +113,7 @@ namespace Focus.Transactions.Web
         {
             int iCompanyId = GetCompanyId(strSessionId);
             
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject();
             objTransactions.m_objCalType = GetCalType(strSessionId);
             return objTransactions.GetNextChequeNo(iBookNo, iCompanyId);
         }
@@ -122,7 +122,7 @@ namespace Focus.Transactions.Web
         {
             int iCompanyId = GetCompanyId(strSessionId);
 
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject();
             objTransactions.m_objCalType = GetCalType(strSessionId);
             return objTransactions.GetNextChequeNoSeries(iBookNo, 0, iCompanyId);
         }
@@ -131,7 +131,7 @@ namespace Focus.Transactions.Web
         {
             int iCompanyId = GetCompanyId(strSessionId);
             
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject();
             objTransactions.m_objCalType = GetCalType(strSessionId);
             return objTransactions.IsChequeValid(iHeaderId, strCheque, iBookNo, iCompanyId);
         }
@@ -145,7 +145,7 @@ namespace Focus.Transactions.Web
             string strError = string.Empty;
             int iCompanyId = GetCompanyId(strSessionId);
             
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject();
             objTransactions.m_objCalType = GetCalType(strSessionId);
             return objTransactions.GetSqlFnValue(objTrans, iFnNo, iRowIndex, bAll, iCompanyId, ref strError);
         }
@@ -155,7 +155,7 @@ namespace Focus.Transactions.Web
             string strError = string.Empty;
             int iCompanyId = GetCompanyId(strSessionId);
             
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject();
             objTransactions.m_objCalType = GetCalType(strSessionId);
             return objTransactions.GetSqlFnValueString(objTrans, iFnNo, iRowIndex, iCompanyId, ref strError);
         }
@@ -169,7 +169,7 @@ namespace Focus.Transactions.Web
             int iCompanyId = GetCompanyId(strSessionId);
             int iLoginId   = GetLoginId(strSessionId);
             
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject();
             objTransactions.m_objCalType = GetCalType(strSessionId);
             short iTotalPage = 0;
             Focus.Common.DataStructs.OptionFlds[] arrDisplayFields = null;
@@ -184,7 +184,7 @@ namespace Focus.Transactions.Web
             int iCompanyId = GetCompanyId(strSessionId);
             int iLoginId   = GetLoginId(strSessionId);
             
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject();
             objTransactions.m_objCalType = GetCalType(strSessionId);
             return objTransactions.GetUnitsData(iItemId, iBaseUnitId, iPageNo, strSearchString, iLoginId, iCompanyId, ref arrDispFields, ref strError);
         }
@@ -194,7 +194,7 @@ namespace Focus.Transactions.Web
             int iCompanyId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
             
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject();
             objTransactions.m_objCalType = GetCalType(strSessionId);
 
             return objTransactions.GetMastersData(strTableName, strPrimaryField, strDisplayField,strFilter,
@@ -211,7 +211,7 @@ namespace Focus.Transactions.Web
         {
             int iCompanyId = GetCompanyId(strSessionId);
 
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject();
             objTransactions.m_objCalType = GetCalType(strSessionId);
             return objTransactions.GetAlertDetail(iHeaderId, iCompanyId);
         }
@@ -244,7 +244,7 @@ namespace Focus.Transactions.Web
         {
             int iCompanyId = GetCompanyId(sSession);
 
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject();
             objTransactions.m_objCalType = GetCalType(sSession);
             return objTransactions.GetLevelWiseMasters(iMasterTypeId, arrMasters, arrLevels, iCompanyId);
         }
@@ -257,7 +257,7 @@ namespace Focus.Transactions.Web
         {
             int iCompanyId = GetCompanyId(sSession); 
 
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject();
             objTransactions.m_objCalType = GetCalType(sSession);
             return objTransactions.LoadLinkMasterFields(iBaseVoucher, iLinkVoucher, iCompanyId);
         }
@@ -269,7 +269,7 @@ namespace Focus.Transactions.Web
         {
             int iCompanyId = GetCompanyId(strSessionId);
 
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject();
             objTransactions.m_objCalType = GetCalType(strSessionId);
             return objTransactions.UpdateTransactionStatus(objStatus, objValue, IsBody, iCompanyId);
         }
@@ -281,7 +281,7 @@ namespace Focus.Transactions.Web
         {
             int iCompanyId = GetCompanyId(strSessionId);
 
-            Focus.TranSettings.BL.VoucherWiz objVwiz = Focus.TranSettings.BL.ClassFactory.Instance.CreateVoucherWizObject();
+            Focus.TranSettings.BL.VoucherWiz objVwiz = ClassFactory.Instance.CreateVoucherWizObject();
             objVwiz.m_objCalType = GetCalType(strSessionId);
             return objVwiz.GetDependantMasters(arrMasterId, iCompanyId);
         }
@@ -293,7 +293,7 @@ namespace Focus.Transactions.Web
         {
             int iCompanyId = GetCompanyId(strSessionId);
 
-            Focus.Transactions.BL.VoucherPopups objPopups = Focus.Transactions.BL.ClassFactory.Instance.CreateVoucherPopupsObject();
+            Focus.Transactions.BL.VoucherPopups objPopups = ClassFactory.Instance.CreateVoucherPopupsObject();
             objPopups.m_objCalType = GetCalType(strSessionId);
             return objPopups.GetLocalCurrencyDetails(iFATag, iFATagId, iPrefLocalCurrencyId, iTransactionCurrencyId, iDate, iCompanyId);
         }
@@ -305,7 +305,7 @@ namespace Focus.Transactions.Web
         {
             int iCompanyId = GetCompanyId(strSessionId);
 
-            Focus.Transactions.BL.VoucherPopups objPopups = Focus.Transactions.BL.ClassFactory.Instance.CreateVoucherPopupsObject();
+            Focus.Transactions.BL.VoucherPopups objPopups = ClassFactory.Instance.CreateVoucherPopupsObject();
             objPopups.m_objCalType = GetCalType(strSessionId);
             return objPopups.GetCurrencyDetails(iCurrencyId, iCompanyId);
         }
@@ -319,7 +319,7 @@ namespace Focus.Transactions.Web
             int iCompanyId = GetCompanyId(strSessionId);
             int iLoginId   = GetLoginId(strSessionId);
 
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject();
             objTransactions.bInfPresent = IsLicensePresent(strSessionId);
             objTransactions.m_objCalType = GetCalType(strSessionId);
             return objTransactions.TransBalancesToPnL(arrTagsToPreserve, iClosingDate, iVoucherType, iLogId, iLoginId, iCompanyId);
@@ -333,7 +333,7 @@ namespace Focus.Transactions.Web
             int iCompanyId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
 
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject(); 
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject(); 
             objTransactions.m_objCalType = GetCalType(strSessionId);
             return objTransactions.RePostCogs(iStartDate, iEndDate, iLoginId, iCompanyId);
         }
@@ -351,7 +351,7 @@ namespace Focus.Transactions.Web
             int iCompanyId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
 
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject();
             objTransactions.m_objCalType = GetCalType(strSessionId);
             return objTransactions.MarkConverted(arrTransIds, iLoginId, iCompanyId);
         }
@@ -364,7 +364,7 @@ namespace Focus.Transactions.Web
             int iCompanyId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
 
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject();
             objTransactions.m_objCalType = GetCalType(strSessionId);
             return objTransactions.GetVoucherCountsByAcc(iAcc, iCompanyId, iLoginId);
         }
@@ -376,7 +376,7 @@ namespace Focus.Transactions.Web
             int iCompanyId = GetCompanyId(strSessionId);
             int iLoginId   = GetLoginId(strSessionId);
 
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject();
             objTransactions.m_objCalType = GetCalType(strSessionId);
             return objTransactions.CheckStock(objTrans, iRow, iCompanyId, null, false);
         }
@@ -389,7 +389,7 @@ namespace Focus.Transactions.Web
         {
             int iCompanyId = GetCompanyId(strSessionId);
 
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject();
             return objTransactions.CheckIfProcurementIsDoneForPO(iProdOrderId, iCompanyId);
         }
 
@@ -400,7 +400,7 @@ namespace Focus.Transactions.Web
             int iCompanyId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
 
-            Focus.TranSettings.BL.VoucherWiz objVwiz = Focus.TranSettings.BL.ClassFactory.Instance.CreateVoucherWizObject();
+            Focus.TranSettings.BL.VoucherWiz objVwiz = ClassFactory.Instance.CreateVoucherWizObject();
             objVwiz.m_objCalType = GetCalType(strSessionId);
             return objVwiz.GetAllDocFields(iCompanyId, iLoginId, iLanguageId);
         }
@@ -410,7 +410,7 @@ namespace Focus.Transactions.Web
             int iCompanyId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
 
-            Focus.TranSettings.BL.VoucherWiz objVwiz = Focus.TranSettings.BL.ClassFactory.Instance.CreateVoucherWizObject();
+            Focus.TranSettings.BL.VoucherWiz objVwiz = ClassFactory.Instance.CreateVoucherWizObject();
             objVwiz.m_objCalType = GetCalType(strSessionId);
             return objVwiz.GetAllVoucherSettings(iCompanyId, iLoginId);
         }
@@ -421,7 +421,7 @@ namespace Focus.Transactions.Web
         {
             int iCompanyId = GetCompanyId(strSessionId);
             
-            Focus.TranSettings.BL.Preference objPreference = Focus.TranSettings.BL.ClassFactory.Instance.CreatePreferenceObject();
+            Focus.TranSettings.BL.Preference objPreference = ClassFactory.Instance.CreatePreferenceObject();
             objPreference.m_objCalType = GetCalType(strSessionId);
             return objPreference.SkidIdExists(strSkidId, iCompanyId);
         }
@@ -433,7 +433,7 @@ namespace Focus.Transactions.Web
             int iCompanyId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
             
-            Focus.Transactions.BL.Transactions objTransactions = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTransactions = ClassFactory.Instance.CreateTransactionObject();
             objTransactions.m_objCalType = GetCalType(strSessionId);
             return objTransactions.GetRFIDData(strRFID, iCompanyId);
         }
@@ -444,7 +444,7 @@ namespace Focus.Transactions.Web
         {
             int iCompanyId = GetCompanyId(strSessionId);
 
-            Focus.TranSettings.BL.Preference objPreference = Focus.TranSettings.BL.ClassFactory.Instance.CreatePreferenceObject();
+            Focus.TranSettings.BL.Preference objPreference = ClassFactory.Instance.CreatePreferenceObject();
             objPreference.m_objCalType = GetCalType(strSessionId);
             return objPreference.SaveBatchCodeGeneration(arrBatchCode, iCompanyId);
         }
@@ -453,7 +453,7 @@ namespace Focus.Transactions.Web
         {
             int iCompanyId = GetCompanyId(strSessionId);
 
-            Focus.TranSettings.BL.Preference objPreference = Focus.TranSettings.BL.ClassFactory.Instance.CreatePreferenceObject();
+            Focus.TranSettings.BL.Preference objPreference = ClassFactory.Instance.CreatePreferenceObject();
             objPreference.m_objCalType = GetCalType(strSessionId);
             return objPreference.LoadBatchCodeGeneration(iCompanyId);
         }
@@ -531,7 +531,7 @@ namespace Focus.Transactions.Web
             Common.DataStructs.Input objInput = (Common.DataStructs.Input)Common.DataStructs.Compression.DeConvert(Params);            
             Common.DataStructs.TransMethods iMethods = (Common.DataStructs.TransMethods)((object[])objInput.Params)[0];
 
-            Focus.Transactions.BL.Transactions objTrans = Focus.Transactions.BL.ClassFactory.Instance.CreateTransactionObject();
+            Focus.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
             try
             {
 
