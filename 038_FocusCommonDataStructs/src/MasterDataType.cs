@@ -187,6 +187,12 @@ namespace Focus.Common.DataStructs
         Int64,
         AutoNumber,
         Invalid,
-        Memo
+        Memo,
+        // the master columns 010's quantity-wise allocation shows: parent, name, code
+        ParentId,
+        MasterName,
+        MasterCode,
+        // 023's QC authorization fields that are matched neither as a date nor as a number
+        Other
     }
 }

@@ -43,6 +43,14 @@ namespace Focus.Common.DataStructs
         Inventory_Agriculture = LetterOfCredit + 1,
         Accounting,
         /// <summary>018's customer portal administration; numbered on, no source gives it.</summary>
-        CustomerAdmin
+        CustomerAdmin,
+        /// <summary>023's quality control module (25, as its alert queries and alert-status
+        /// updates write it; production is the MRP module, 20); its authorization screens are
+        /// these modules too, as the choice of the authorization user table reads them.</summary>
+        QualityControl = 25,
+        QC = QualityControl,
+        QualityControlAuthorization = QualityControl,
+        Production = MRP,
+        Production_AuthorizationScreen = Production
     }
 }
