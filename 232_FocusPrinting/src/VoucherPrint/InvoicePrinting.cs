@@ -70,6 +70,12 @@ namespace Focus.Printing.VoucherPrint
         public byte[] CompanyLogo { get; set; }
 
         /// <summary>
+        /// The approval history printed with the document (008's budget mails hand it the levels'
+        /// approvals); nothing here prints it yet.
+        /// </summary>
+        public Focus.RD.DataStructs.ApprovalHistoryDetail[] ApprovalHistoryData { get; set; }
+
+        /// <summary>
         /// The number of page images the last print wrote.
         /// </summary>
         public int CurrentImagePage { get; protected set; }
