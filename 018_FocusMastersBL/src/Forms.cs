@@ -48,7 +48,7 @@ namespace Focus.Masters.BL
         public Forms(int iCompanyId)
         {
 
-            strCompCode = Focus.Common.DataStructs.FConvert.CompanyCodeFromId(m_iCompanyId);
+            strCompCode = Focus.Common.DataStructs.FConvert.CompanyCodeFromId(m_iCompanyId = iCompanyId);
         }
         string strImportLogBC = "FormLogBC.txt";
         string striFormIds = "";
