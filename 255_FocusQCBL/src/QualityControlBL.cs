@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Linq;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.Common.DataStructs;
 using Focus.DatabaseFactory;
@@ -11,6 +12,15 @@ namespace Focus.QC.BL
 {
     public partial class QualityControlBL
     {
+        /// <summary>
+        /// Deletes the listed test definitions as <see cref="DeleteQCTestDefDtlsById"/> does, by
+        /// their ids (a definition in use stops the run, named by its test name).
+        /// </summary>
+        public bool DeleteQCTestDefDtls(List<TestDefinitionHeader> lstTestDefinitionHeader, ref string strMsg, int iCompanyId)
+        {
+            return DeleteQCTestDefDtlsById(lstTestDefinitionHeader.Select(p => new IdNamePair { ID = p.TestDefHeaderId, Name = p.TestName }).ToList(), ref strMsg, iCompanyId);
+        }
+
         /// <summary>
         /// Saves a QC requisition: its header (new, or the stored one updated by id), its tests
         /// (one body row each; a new row takes its sequence from the product's test mapping when
