@@ -47,6 +47,9 @@ namespace FControls
 		Other = Object,
 		NumericDecimalTextBox = Decimal,
 		IntergerTextBox = Integer,
-		None = String
+		None = String,
+		NumericTextBox = Decimal,
+		Quantity = Decimal,
+		Percentage = Decimal
 	}
 }

@@ -56,6 +56,10 @@ namespace FControls
 		TextBoxColumn = TextBox,
 		CheckBoxColumn = CheckBox,
 		DateTime = Date,
-		Number = FTextBox
+		Number = FTextBox,
+		UnboundNumeric = FTextBox,
+		OptionsType = OptionControl,
+		NumericUpDown = SpinControl,
+		OptionField = OptionControl
 	}
 }

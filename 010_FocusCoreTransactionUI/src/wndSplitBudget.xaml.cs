@@ -10,7 +10,6 @@ namespace Focus.CoreTransaction.UI
     using Focus.Common;
     using Focus.Common.DataStructs;
 
-    using AstTreeInfo;
 
     using FControls;
 
@@ -18,7 +17,6 @@ namespace Focus.CoreTransaction.UI
 
     using Transactions.UI;
 
-    using Transactions.UI.AppBarComponents;
     using Focus.CoreTransaction.DataStructs;
     using System.Data.Linq.SqlClient;
     using System.Linq;
@@ -67,7 +65,7 @@ namespace Focus.CoreTransaction.UI
             // returns replaces it and drives the weekly column headers.
             iWeekStartsFrom = Preferences.GetValue((CompanyPreferences)Application.Current.Properties["Preference"], PreferenceCategories.HomeLedger, (int)HomePreference.Week_Start_From);
             Output objOut = new Output();
-            objOut = Focus.Conn.Connection.CallServeRequest(ServiceType.CoreTransaction, new object[]{CoreTransactionsMethods.DefaultSettingsMethods,iWeekStartsFrom});
+            objOut = global::Focus.Conn.Connection.CallServeRequest(ServiceType.CoreTransaction, new object[]{CoreTransactionsMethods.DefaultSettingsMethods,iWeekStartsFrom});
             iWeekStartsFrom = Convert.ToInt16(objOut.ReturnData);
             objBudget = obj;
             arrObjArrayDataSource = new object[obj.Length][];
@@ -937,7 +935,7 @@ namespace Focus.CoreTransaction.UI
                 iType = iSplitType;
                 Output objOut = new Output();
 
-                lst =(List<decimal>) Focus.Conn.Connection.CallServeRequest(ServiceType.CoreTransaction, new object[]{CoreTransactionsMethods.GetCalculatedBudgetplan,iMasterId, m_iBudgetTagId,
+                lst =(List<decimal>) global::Focus.Conn.Connection.CallServeRequest(ServiceType.CoreTransaction, new object[]{CoreTransactionsMethods.GetCalculatedBudgetplan,iMasterId, m_iBudgetTagId,
                     iSplitType, Convert.ToInt16(cmbMethod.SelectedValue),
                     new Date(date.Year,date.Month,date.Day,GlobalPref.CalenderType).Value , Version,iWeekStartsFrom,IsNextYear }).ReturnData;
 

@@ -1,5 +1,4 @@
 using Focus.CoreTransaction.DataStructs;
-using Focus.Common.TransactionsManager;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -78,7 +77,7 @@ namespace Focus.CoreTransaction.UI
             // Reads the master type used for asset tags from the transaction preferences. It
             // drives the tag column header, the tag picker's master type and the id sent with
             // search and save.
-            m_iTagId = Preference.GetValue(GlobalPref.Preferences, Focus.TranSettings.DataStructs.PreferenceCategories.TranPreferences, (int)TranPreferences.FATagName);
+            m_iTagId = Preference.GetValue(GlobalPref.Preferences, global::Focus.TranSettings.DataStructs.PreferenceCategories.TranPreferences, (int)TranPreferences.FATagName);
 
             if (((IdNamePair[])Application.Current.Properties["Masters"]).Where(p => p.ID == m_iTagId).Count() > 0)
             {

@@ -54,6 +54,16 @@ namespace Focus.Common.DataStructs
         GetProgress,
         GetPending,
         GetAllocationsQtyData,
-        GetAllocationTypeList
+        GetAllocationTypeList,
+        // 010's budget split, stock allocation of inwards and cheque discounting
+        DefaultSettingsMethods,
+        GetCalculatedBudgetplan,
+        GetVoucher,
+        AllocateStock,
+        FillReallocation,
+        getAvailableBankDiscountLimits,
+        SaveChequeDiscountingPostings,
+        GetChequeDiscountingDetails,
+        SaveCashDisbursementGridCutomization
     }
 }

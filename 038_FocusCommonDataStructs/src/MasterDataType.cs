@@ -191,6 +191,11 @@ namespace Focus.Common.DataStructs
         // the master columns 010's quantity-wise allocation shows: parent, name, code
         ParentId,
         MasterName,
-        MasterCode
+        MasterCode,
+        // the field kinds 010's cheque discounting grid tells apart; numbered on
+        Message,
+        Rate,
+        Unit,
+        Guid
     }
 }

@@ -11,6 +11,9 @@ namespace Focus.Common.DataStructs
         Save,
         PRINT_DESIGNER,
         DESIGN_MODIFY,
-        TALLY_PRIME
+        TALLY_PRIME,
+        // 010's budget plan and stock allocation
+        SaveBudgetPlan,
+        Post
     }
 }

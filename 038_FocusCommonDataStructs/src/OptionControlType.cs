@@ -79,6 +79,11 @@ namespace Focus.Common.DataStructs
         SearchGrid,
         Inbuilt,
         // 010's quantity-wise allocation: a master look-up searched as the user types
-        OptionControlSearchMaster
+        OptionControlSearchMaster,
+        // 010's stock allocation and cheque discounting: a look-up on a view, the master types
+        // (another name), the current financial year's look-up
+        View,
+        Mastertype = MasterType,
+        CurrentFinancialYear
     }
 }

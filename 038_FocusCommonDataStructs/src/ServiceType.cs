@@ -30,6 +30,7 @@ namespace Focus.Common.DataStructs
         TranSettings,
         // the names 010's allocation screens give the core-transaction and transaction services
         CoreTransactions = CoreTransaction,
-        TransactionRequest = Transaction
+        TransactionRequest = Transaction,
+        CoreMasters = CoreMaster
     }
 }

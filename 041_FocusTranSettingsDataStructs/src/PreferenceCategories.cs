@@ -87,6 +87,11 @@ namespace Focus.TranSettings.DataStructs
         /// <summary>010's allocation screens: the sales settings (field 1 lets outward documents be allocated to users: another name
         /// of SalesPreferences) and the purchase-order allocation (field 1 its action type; numbered on).</summary>
         Sales_Related = SalesPreferences,
-        POAllocation = SalesPreferences + 1
+        POAllocation = SalesPreferences + 1,
+        /// <summary>010's budget split (the home ledger: the first day of the week), stock allocation (the
+        /// transaction preferences: the fixed-asset tag) and cheque discounting; numbered on.</summary>
+        HomeLedger,
+        TranPreferences,
+        ChequeDiscounting
     }
 }

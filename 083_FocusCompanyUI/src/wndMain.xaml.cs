@@ -131,6 +131,9 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Load Summary", () => new Focus.CoreTransaction.UI.wndLoadSummary(new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Assigned Users (quantity-wise)", () => new Focus.CoreTransaction.UI.wndAssignedUsersQuantitywise(global::Focus.CoreTransaction.DataStructs.AllocationType.IssueAllocation, new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Bank Deposit", () => new Focus.CoreTransaction.UI.wndBankDeposit(global::Focus.CoreTransaction.DataStructs.ScreenTypeId.BankDeposit)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Cheque Discounting", () => new Focus.CoreTransaction.UI.wndChequeDiscounting()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Stock Allocation of Inwards", () => new Focus.CoreTransaction.UI.wndStockAllocationInwards(new int[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("Split Budget", () => new Focus.CoreTransaction.UI.wndSplitBudget(new Focus.CoreTransaction.DataStructs.BudgetPlanningDetails[0], false, 0, new int[0], 0)),
         };
 
         /// <summary>
