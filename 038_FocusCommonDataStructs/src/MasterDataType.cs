@@ -192,6 +192,8 @@ namespace Focus.Common.DataStructs
         ParentId,
         MasterName,
         MasterCode,
+        // 023's QC authorization fields that are matched neither as a date nor as a number
+        Other,
         // the field kinds 010's cheque discounting grid tells apart; numbered on
         Message,
         Rate,
