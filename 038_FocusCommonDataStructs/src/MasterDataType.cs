@@ -193,6 +193,11 @@ namespace Focus.Common.DataStructs
         MasterName,
         MasterCode,
         // 023's QC authorization fields that are matched neither as a date nor as a number
-        Other
+        Other,
+        // the field kinds 010's cheque discounting grid tells apart; numbered on
+        Message,
+        Rate,
+        Unit,
+        Guid
     }
 }
