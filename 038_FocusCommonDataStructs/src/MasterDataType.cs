@@ -194,6 +194,11 @@ namespace Focus.Common.DataStructs
         MasterCode,
         // 023's QC authorization fields that are matched neither as a date nor as a number
         Other,
+        // the field kinds 010's cheque discounting grid tells apart; numbered on
+        Message,
+        Rate,
+        Unit,
+        Guid,
         // 008's stock reconciliation: a voucher field holding an FA tag (a master tag field).
         FATag = TagType
     }

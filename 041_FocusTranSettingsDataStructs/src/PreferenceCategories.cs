@@ -89,8 +89,13 @@ namespace Focus.TranSettings.DataStructs
         /// of SalesPreferences) and the purchase-order allocation (field 1 its action type; numbered on).</summary>
         Sales_Related = SalesPreferences,
         POAllocation = SalesPreferences + 1,
+        /// <summary>010's budget split (the home ledger: the first day of the week), stock allocation (the
+        /// transaction preferences: the fixed-asset tag) and cheque discounting; numbered on.</summary>
+        HomeLedger,
+        TranPreferences,
+        ChequeDiscounting,
         // 008's budgets: the categories its preference reads name; no source gives the ids: numbered on.
-        TransactionPurchase = POAllocation + 1,
+        TransactionPurchase = ChequeDiscounting + 1,
         Todolists,
         BudgetParameters,
         BudgetMaster,
