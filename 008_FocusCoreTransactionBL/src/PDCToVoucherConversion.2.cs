@@ -16,6 +16,7 @@ using Focus.DatabaseFactory;
 using Focus.Masters.BL;
 using Focus.Masters.DataStructs;
 using Focus.Printing;
+using Focus.Printing.Reports;
 using Focus.RD.BL;
 using Focus.RD.DataStructs;
 using Focus.Transactions.BL;
