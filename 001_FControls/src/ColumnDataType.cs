@@ -50,6 +50,8 @@ namespace FControls
 		None = String,
 		NumericTextBox = Decimal,
 		Quantity = Decimal,
-		Percentage = Decimal
+		Percentage = Decimal,
+		FInteger = Integer,
+		FDouble = Double
 	}
 }

@@ -9,6 +9,22 @@ namespace Focus.TranSettings.DataStructs
     public static class Preference
     {
         /// <summary>
+        /// Preference ids of the RMA category (028's RMA serial numbers): quantities on the
+        /// alternate unit, a number that can't be issued again, numbers unique across items, the
+        /// voucher number as the serials' prefix on inward, the number asked before the quantity,
+        /// numeric numbers only. No source gives the ids: numbered from 1.
+        /// </summary>
+        public enum RMA
+        {
+            RMABasedOnAlternateQuantity = 1,
+            RMANumberCantBeResend,
+            RMANumberUniqueAcrossAllItems,
+            PrefixVoucherNoToSerialNoInInward,
+            InputRMANoBeforeQuantity,
+            RMAAlwaysNumeric
+        }
+
+        /// <summary>
         /// The value of preference iFieldId of the category (the preference data whose TagId is
         /// the category); 0 when the preferences, the category or the preference are missing.
         /// </summary>

@@ -28,7 +28,8 @@ namespace FControls
             DecimalOnly = Decimal,
             String = Normal,
             Text = Normal,
-            Numeric = Decimal
+            Numeric = Decimal,
+            General = Normal
         }
 
         public enum FCharCasing
