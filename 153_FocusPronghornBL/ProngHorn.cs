@@ -69,6 +69,16 @@ namespace Focus.Pronghorn.BL
             throw NoServer();
         }
 
+        /// <summary>
+        /// A price book rate of the product for the party, tag, date, currency, unit and quantity,
+        /// from the price books cache.
+        /// </summary>
+        public static decimal GetPriceBookVal(int iProductId, int iCustomerId, int iTag, int iDate, int iCurrency, int iUnit, bool bPriceBookType,
+            int iValue, decimal dQty, bool bCheckQty, bool bClipRate, bool bCheckDate, bool bCheckCurrency, string sPBAbbr, int iCompanyId)
+        {
+            throw NoServer();
+        }
+
         public static void SetPreferenceValueSocket(int iCategory, int iFieldId, int iValue, int iCompanyId)
         {
             throw NoServer();

@@ -240,6 +240,15 @@ namespace Focus.Masters.BL
         }
 
         /// <summary>
+        /// The users a level's user selection names (its flag as UserType, the user or role id),
+        /// each with its e-mail as Name, on the database the authorization was read from.
+        /// </summary>
+        public List<IdNamePair> GetUserList(UserType eUserType, int iUserOrRoleId, int iYearId)
+        {
+            return GetSelectionUsers((int)eUserType, iUserOrRoleId, iYearId);
+        }
+
+        /// <summary>
         /// The users a level's selection names, each with its e-mail as Name: the user itself, or
         /// the users of the role in the company's year. A designation names no user here.
         /// </summary>

@@ -566,7 +566,7 @@ namespace Focus.CoreMasters.BL
 
             if (objmAuthorizationMasterTrans.AuthorizationDetails[m_iApplicableLevel].ReceivedEmailTemplateId > 0)
             {
-                SMTPSettings objSMTP = new Preference().LoadMailSettings(iCompanyId);
+                SMTPSettings objSMTP = new Focus.TranSettings.BL.Preference().LoadMailSettings(iCompanyId);
 
                 SendEmailOfSpecificTemplete(iCompanyId, objPriceBookAuth, objmAuthorizationMasterTrans.AuthorizationDetails[m_iApplicableLevel].ReceivedEmailTemplateId, objmAuthorizationMasterTrans.AuthorizationDetails[m_iApplicableLevel].ListAuthorizationUserSelection[iUserLoop].UserId, lstUserList, objSMTP, ref strError, iInvTag);
             }

@@ -1,3 +1,5 @@
+extern alias MailUtilities;
+
 using System.Collections.Generic;
 using System.Data;
 using Focus.Masters.DataStructs;
@@ -43,7 +45,7 @@ namespace Focus.CoreMasters.BL
         {
             int iErrorNo=0;
             HeaderGroup[] objHeaderGroup = GetPricebookFieldsWithData(iCompanyId,objPriceBookAuth,iInvTag,ref iErrorNo,ref strError).ToArray();
-            Focus.Common.DataStructs.Utilities objUtilities = new Focus.Common.DataStructs.Utilities();
+            MailUtilities::Focus.Common.DataStructs.Utilities objUtilities = new MailUtilities::Focus.Common.DataStructs.Utilities();
 
             Focus.Common.BL.Utilities objUtility = new Focus.Common.BL.Utilities();
             String strMessage = objUtility.GenerateTemplate(iTemplateId, objHeaderGroup, iCompanyId);
@@ -110,7 +112,7 @@ namespace Focus.CoreMasters.BL
         /// </summary>
         private void SendEmail( SMTPSettings objMailSettings, string strMessage, List<IdNamePair> lstUserIds)
         {
-            Focus.Common.DataStructs.Utilities objUtilities = new Focus.Common.DataStructs.Utilities();
+            MailUtilities::Focus.Common.DataStructs.Utilities objUtilities = new MailUtilities::Focus.Common.DataStructs.Utilities();
             for (int i = 0; i < lstUserIds.Count; i++)
             {
                 FMailMesseges mail = new FMailMesseges();

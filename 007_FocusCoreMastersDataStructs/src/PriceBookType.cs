@@ -6,6 +6,11 @@ namespace Focus.CoreMasters.DataStructs
     public enum PriceBookType
     {
         Buyer,
-        Seller
+        Seller,
+        // The price book code's other names for the two books: buying is the buyer's book, selling the seller's.
+        Buying = Buyer,
+        BUYING = Buyer,
+        BUYERPRICEBOOK = Buyer,
+        Selling = Seller,
     }
 }

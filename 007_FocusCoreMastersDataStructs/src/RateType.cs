@@ -17,6 +17,11 @@ namespace Focus.CoreMasters.DataStructs
         [DataMember]
         Group,
         [DataMember]
-        GroupCheckInEndZeroCustomer
+        GroupCheckInEndZeroCustomer,
+        // GetRates' names: the product's own rate, the customer's immediate parent's, the rate by group, and by group with the group check.
+        ProductWise = Default,
+        ParentWise = ImmediateGroup,
+        ClipRate = Group,
+        ParentGroupWise = GroupCheckInEndZeroCustomer,
     }
 }

@@ -6,6 +6,7 @@ namespace Focus.CoreMasters.DataStructs
     public enum SearchBy
     {
         Name,
-        Code
+        Code,
+        ProductName = Name,
     }
 }

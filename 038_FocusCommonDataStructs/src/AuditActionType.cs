@@ -33,6 +33,13 @@ namespace Focus.Common.DataStructs
         /// as Create) and DataView closes it (as End).</summary>
         Information = Create,
         ColumnDataViewInFocusApplication = Create,
-        DataView = End
+        DataView = End,
+        // The price books' entries (006's PriceBook): a log's start and end as Start/End, its outcomes as Save/Error.
+        StartWriting = Start,
+        Finish = End,
+        Success = Save,
+        Read = View,
+        Successful_Attempt = Save,
+        UnSuccessful_Attempt = Error,
     }
 }

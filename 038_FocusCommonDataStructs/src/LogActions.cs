@@ -32,6 +32,16 @@ namespace Focus.Common.DataStructs
         None,
         ViewEnd,
         // 011's letters of credit: a record or list viewed; numbered on.
-        ViewList
+        ViewList,
+        // The price books' actions (006's PriceBook): numbered on.
+        Save,
+        Update,
+        Select,
+        Export,
+        Approve,
+        Reject,
+        Clarification,
+        SYNC_DATA,
+        MANUAL_IMPORT,
     }
 }

@@ -27,6 +27,8 @@ namespace Focus.Common.DataStructs
         // 028's skid labels: the entry types whose prefixes number the skids, and the logo a
         // label's image field shows; numbered on.
         EntryType,
-        TableLogo
+        TableLogo,
+        // 006's PriceBook: an organization (an account of the vendor or customer tag); numbered on.
+        Organization = TableLogo + 1,
     }
 }

@@ -34,6 +34,14 @@ namespace Focus.Common.DataStructs
         /// <summary>011's letters of credit; numbered on.</summary>
         LetterOfCredit,
         /// <summary>The credit screens' module (the letters-of-credit lists): credit management.</summary>
-        Credit = CreditManagement
+        Credit = CreditManagement,
+        // The price books' modules (006's PriceBook): masters and transactions; the two books numbered on.
+        CoreMasters = CoreMaster,
+        MASTER = CoreMaster,
+        CORE = CoreMaster,
+        PriceBook = CoreMaster,
+        Tran = Transactions,
+        BuyingPriceBook = Credit + 1,
+        SellingPriceBook,
     }
 }

@@ -23,6 +23,13 @@ namespace Focus.Common.DataStructs
         FirstLevel,
         Transacter,
         BelowCurrentLevel_And_Transacter,
-        FirstLevel_And_Transacter
+        FirstLevel_And_Transacter,
+        // Whom a price book authorization level names (006's PriceBookAuthorization): the users named
+        // one by one (as None: a user selection's flag 0 is a user, as 018's Authorization stores it),
+        // the previous level, all previous levels, the first level; numbered on.
+        Explicit = None,
+        PreviousLevel = FirstLevel_And_Transacter + 1,
+        PreviousLevels,
+        SameLevel,
     }
 }

@@ -78,6 +78,8 @@ namespace Focus.TranSettings.DataStructs
         /// <summary>028's exchange adjustment: the forex gain/loss accounts and the multi-currency switch; numbered on.</summary>
         Accounting,
         Exchange,
-        MISCELLENOUS = Miscellaneous
+        MISCELLENOUS = Miscellaneous,
+        // 006's PriceBook: the transactions' preferences (as TranVouchers).
+        TransactionsPreferences = TranVouchers,
     }
 }

@@ -24,6 +24,11 @@ namespace Focus.TranSettings.DataStructs
         Product = PurchaseRateTag + 1,
         Currency,
         PaymentModule,
-        EOD_Calculate_SalesReturn_based_on
+        EOD_Calculate_SalesReturn_based_on,
+        // The price books' preference fields (006's PriceBook): the inventory tag as InvTag; the rest numbered on.
+        Tag = InvTag,
+        InventoryTag = InvTag,
+        AG = EOD_Calculate_SalesReturn_based_on + 1,
+        UsePriceBookandDis,
     }
 }

@@ -30,6 +30,8 @@ namespace Focus.Transactions.DataStructs
         CombineAsNewRef,
         ByInvoice,
         ByVoucher,
-        InGrossValue
+        InGrossValue,
+        // 006's PriceBook: the tags' preference category (as PreferenceCategories.Tags, 0).
+        Tag = 0,
     }
 }

@@ -16,8 +16,8 @@ namespace Focus.Masters.Web
     /// to an Input whose Params is an object array: element 0 the method code (its enum tells the
     /// ServiceType), the rest the positional arguments in the order the windows send them. The
     /// company is the session's. The core-masters codes that have their class here are handed to
-    /// Focus.CoreMasters.BL, the masters codes of the GST preferences to Focus.Masters.BL's
-    /// MasterCustomization, those of the company migration to its Migration; other codes answer
+    /// Focus.CoreMasters.BL (the exchange rates, the price book rates), the masters codes of the
+    /// GST preferences to Focus.Masters.BL's MasterCustomization, those of the company migration to its Migration; other codes answer
     /// null, as the transaction service does.
     /// </summary>
     public class MasterServices : IMasterServices
@@ -47,6 +47,15 @@ namespace Focus.Masters.Web
                     ExchangeRateBody[] arrRates = new ExchangeRateDefinition().GetExchangeRateDetails(objSession.CompanyId, (Int32)arrParams[1],
                         Convert.ToInt64(arrParams[2]), ref iErrorNo, ref strErrorMsg);
                     return Compression.Convert(new Output { ReturnData = arrRates, Message = strErrorMsg ?? string.Empty, Status = iErrorNo == 0 });
+
+                // wndTransactions' rate variables (salrt/purrt…): customer, product, tag, date,
+                // currency, unit, quantity, the rate columns, buying or selling, the rate type and
+                // the price book's abbreviation; the price book rates of those columns come back.
+                case CoreMastersMethods.ItemRates:
+                    decimal[] arrItemRates = new PriceBook().GetRates((Int32)arrParams[1], (Int32)arrParams[2], (Int32)arrParams[3], (Int32)arrParams[4],
+                        (Int32)arrParams[5], (Int32)arrParams[6], Convert.ToDecimal(arrParams[7]), (int[])arrParams[8], (bool)arrParams[9], ref strErrorMsg,
+                        objSession.CompanyId, (RateType)arrParams[10], (string)arrParams[11]);
+                    return Compression.Convert(new Output { ReturnData = arrItemRates, Message = strErrorMsg ?? string.Empty, Status = string.IsNullOrEmpty(strErrorMsg) });
 
                 default:
                     break;

@@ -1,0 +1,40 @@
+namespace Focus.Common
+{
+    /// <summary>
+    /// Preference field ids (cCore_PreferenceVal's iFieldId) by the category they stand in.
+    /// </summary>
+    public static class Preferences
+    {
+        /// <summary>
+        /// The site settings' tag of a price book line's party: 5 read for buying books, 4 for
+        /// selling books, as PriceBook's export reads them (the import names them the other way
+        /// round).
+        /// </summary>
+        public const int DefaultSalesTag = 5;
+        public const int DefaultPurchaseTag = 4;
+
+        /// <summary>
+        /// The common settings' date formats of the buying and selling price book alerts;
+        /// numbered on, no source gives them.
+        /// </summary>
+        public const int BDateFormat = 6;
+        public const int SDateFormat = 7;
+
+        /// <summary>
+        /// The Pronghorn settings (category 37): whether the socket is used, and each cache it
+        /// holds; numbered from 1, no source gives them.
+        /// </summary>
+        public enum PronghornSocketFlags
+        {
+            UseSocket = 1,
+            BatchesEnabled,
+            TransLinksEnabled,
+            MastersEnabled,
+            PreferenceEnabled,
+            PricebooksEnabled,
+            ReservationsEnabled,
+            InvBalancesEnabled,
+            VoucherWizardEnabled
+        }
+    }
+}
