@@ -4,10 +4,13 @@ namespace Focus.TranSettings.DataStructs
 {
     /// <summary>
     /// Bits of tCore_Company_Details.iModulesImplemented that _company.isModuleImplemented tests.
-    /// No caller names a module yet, so it holds no members.
     /// </summary>
     [Flags]
     public enum ModulesImplemented
     {
+        // The warehouse management module (WorkFlow's WMS set-up tests 512).
+        Wms = 0x200,
+        isWms = Wms,
+        CoreWMS = Wms
     }
 }
