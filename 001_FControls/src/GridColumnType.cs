@@ -48,6 +48,12 @@ namespace FControls
 		None = TextBox,
 		Control = OptionControl,
 		ReadOnlyNumeric = FTextBox,
-		CellList = OptionControl
+		CellList = OptionControl,
+		Browse = OptionControl,
+		TextArea = TextBox,
+		DatePicker = Date,
+		RadioButton = CheckBox,
+		TextBoxColumn = TextBox,
+		CheckBoxColumn = CheckBox
 	}
 }

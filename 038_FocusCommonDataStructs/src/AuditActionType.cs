@@ -34,6 +34,7 @@ namespace Focus.Common.DataStructs
         Information = Create,
         ColumnDataViewInFocusApplication = Create,
         DataView = End,
+<<<<<<< HEAD
         // The price books' entries (006's PriceBook): a log's start and end as Start/End, its outcomes as Save/Error.
         StartWriting = Start,
         Finish = End,
@@ -41,5 +42,13 @@ namespace Focus.Common.DataStructs
         Read = View,
         Successful_Attempt = Save,
         UnSuccessful_Attempt = Error,
+=======
+        /// <summary>011's credit management: a delete starts an entry (as Create); a success, a selection
+        /// or an edit closes one (as End).</summary>
+        Delete = Create,
+        Success = End,
+        Select = End,
+        Edit = End
+>>>>>>> main
     }
 }

@@ -35,13 +35,20 @@ namespace Focus.Common.DataStructs
         LetterOfCredit,
         /// <summary>The credit screens' module (the letters-of-credit lists): credit management.</summary>
         Credit = CreditManagement,
+        /// <summary>011's other spelling of the credit management module.</summary>
+        CreditManagemet = CreditManagement,
+        /// <summary>011's credit-limit screens: credit management.</summary>
+        CreditLimit = CreditManagement,
+        /// <summary>011's payment terms' and credit approvals' modules; numbered on, no source gives them.</summary>
+        Inventory_Agriculture = LetterOfCredit + 1,
+        Accounting,
         // The price books' modules (006's PriceBook): masters and transactions; the two books numbered on.
         CoreMasters = CoreMaster,
         MASTER = CoreMaster,
         CORE = CoreMaster,
         PriceBook = CoreMaster,
         Tran = Transactions,
-        BuyingPriceBook = Credit + 1,
+        BuyingPriceBook = Accounting + 1,
         SellingPriceBook,
     }
 }

@@ -79,6 +79,15 @@ namespace Focus.TranSettings.DataStructs
         Accounting,
         Exchange,
         MISCELLENOUS = Miscellaneous,
+        /// <summary>011's credit management: the general settings (the round-off), the GL account and the
+        /// sales preferences; numbered on from Exchange.</summary>
+        GeneralSettings = Exchange + 1,
+        GLAccountSettings,
+        SalesPreferences,
+        /// <summary>010's allocation screens: the sales settings (field 1 lets outward documents be allocated to users: another name
+        /// of SalesPreferences) and the purchase-order allocation (field 1 its action type; numbered on).</summary>
+        Sales_Related = SalesPreferences,
+        POAllocation = SalesPreferences + 1,
         // 006's PriceBook: the transactions' preferences (as TranVouchers).
         TransactionsPreferences = TranVouchers,
     }
