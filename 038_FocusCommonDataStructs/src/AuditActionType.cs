@@ -34,21 +34,17 @@ namespace Focus.Common.DataStructs
         Information = Create,
         ColumnDataViewInFocusApplication = Create,
         DataView = End,
-<<<<<<< HEAD
-        // The price books' entries (006's PriceBook): a log's start and end as Start/End, its outcomes as Save/Error.
-        StartWriting = Start,
-        Finish = End,
-        Success = Save,
-        Read = View,
-        Successful_Attempt = Save,
-        UnSuccessful_Attempt = Error,
-=======
         /// <summary>011's credit management: a delete starts an entry (as Create); a success, a selection
         /// or an edit closes one (as End).</summary>
         Delete = Create,
         Success = End,
         Select = End,
-        Edit = End
->>>>>>> main
+        Edit = End,
+        // The price books' entries (006's PriceBook): a log's start and end as Start/End, its outcomes as Save/Error (Success, as 011 has it, closes an entry).
+        StartWriting = Start,
+        Finish = End,
+        Read = View,
+        Successful_Attempt = Save,
+        UnSuccessful_Attempt = Error,
     }
 }

@@ -33,7 +33,15 @@ namespace Focus.Common.DataStructs
         ViewEnd,
         // 011's letters of credit: a record or list viewed; numbered on.
         ViewList,
-<<<<<<< HEAD
+        // 011's credit management: the outstandings reviewed, payment terms viewed and updated, the
+        // credit limit by category opened, the credit profile screen opened; Unknown for the
+        // approval of a request. Numbered on.
+        AccountWiseOutstandingsReviewed,
+        PaymentTermsView,
+        Updating,
+        OpenCreditLimitByCategory,
+        CreditProfileScreenAccess,
+        Unknown,
         // The price books' actions (006's PriceBook): numbered on.
         Save,
         Update,
@@ -44,16 +52,5 @@ namespace Focus.Common.DataStructs
         Clarification,
         SYNC_DATA,
         MANUAL_IMPORT,
-=======
-        // 011's credit management: the outstandings reviewed, payment terms viewed and updated, the
-        // credit limit by category opened, the credit profile screen opened; Unknown for the
-        // approval of a request. Numbered on.
-        AccountWiseOutstandingsReviewed,
-        PaymentTermsView,
-        Updating,
-        OpenCreditLimitByCategory,
-        CreditProfileScreenAccess,
-        Unknown
->>>>>>> main
     }
 }
