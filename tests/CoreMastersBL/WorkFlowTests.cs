@@ -1,0 +1,43 @@
+using System.Linq;
+using System.Reflection;
+using Focus.CoreMasters.BL;
+using Focus.CoreMasters.DataStructs;
+using Xunit;
+
+namespace Focus.Tests.CoreMastersBL
+{
+    // A workflow's save numbers its documents by level before writing them (no server needed).
+    public class WorkFlowTests
+    {
+        private static LinkPath Path(int iFrom, int iTo)
+        {
+            return new LinkPath { FVoucher = iFrom, TVoucher = iTo };
+        }
+
+        [Fact]
+        public void NodesAreNumberedByTheLevelTheyAreLastReachedAt()
+        {
+            // Quote (1) -> order (2) -> invoice (3), and quote -> invoice directly; a stand-alone
+            // receipt (9) is a level-1 document too.
+            WorkFlowInfo objFlow = new WorkFlowInfo
+            {
+                LinkInfo = new[] { 1, 2, 3, 9 }.Select(v => new LinkNodes { VoucherType = v }).ToArray(),
+                LinkPath = new[] { Path(1, 2), Path(2, 3), Path(1, 3) }
+            };
+            typeof(WorkFlow).GetMethod("UpdateSequence", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new WorkFlow(), new object[] { objFlow });
+            Assert.Equal(new[] { 1, 2, 3, 1 }, objFlow.LinkInfo.Select(p => p.NodeSeq).ToArray());
+        }
+
+        [Fact]
+        public void OnlyTheFirstNodeOfAVoucherTypeIsNumbered()
+        {
+            WorkFlowInfo objFlow = new WorkFlowInfo
+            {
+                LinkInfo = new[] { 5, 5, 6 }.Select(v => new LinkNodes { VoucherType = v }).ToArray(),
+                LinkPath = new[] { Path(5, 6) }
+            };
+            typeof(WorkFlow).GetMethod("UpdateSequence", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new WorkFlow(), new object[] { objFlow });
+            Assert.Equal(new[] { 1, 0, 2 }, objFlow.LinkInfo.Select(p => p.NodeSeq).ToArray());
+        }
+    }
+}
