@@ -42,6 +42,10 @@ namespace Focus.Common.DataStructs
         OpenCreditLimitByCategory,
         CreditProfileScreenAccess,
         Unknown,
+        // 018's customer portal administration: the screen's entry and the customers' details
+        // saved; numbered on.
+        CustomerAdmin,
+        InsertDetails,
         // The price books' actions (006's PriceBook): numbered on.
         Save,
         Update,

@@ -42,13 +42,15 @@ namespace Focus.Common.DataStructs
         /// <summary>011's payment terms' and credit approvals' modules; numbered on, no source gives them.</summary>
         Inventory_Agriculture = LetterOfCredit + 1,
         Accounting,
+        /// <summary>018's customer portal administration; numbered on, no source gives it.</summary>
+        CustomerAdmin,
         // The price books' modules (006's PriceBook): masters and transactions; the two books numbered on.
         CoreMasters = CoreMaster,
         MASTER = CoreMaster,
         CORE = CoreMaster,
         PriceBook = CoreMaster,
         Tran = Transactions,
-        BuyingPriceBook = Accounting + 1,
+        BuyingPriceBook = CustomerAdmin + 1,
         SellingPriceBook,
     }
 }
