@@ -29,6 +29,9 @@ namespace Focus.Common.DataStructs
         GSTFieldCreationECom,
         SaveExtraField,
         // the master fields (header and body) of a master type, as 013's e-invoice settings ask the masters service
-        GetMasterHeaderBodyFields
+        GetMasterHeaderBodyFields,
+        // a master record saved through MasterGeneration's API save (013's GST preferences: SaveMaster; 015's GSTIN state: Save)
+        SaveMaster,
+        Save
     }
 }
