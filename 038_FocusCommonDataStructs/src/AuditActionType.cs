@@ -40,6 +40,8 @@ namespace Focus.Common.DataStructs
         Success = End,
         Select = End,
         Edit = End,
+        /// <summary>023's approval list: an entry starts a log (as Create).</summary>
+        Entry = Create,
         // The price books' entries (006's PriceBook): a log's start and end as Start/End, its outcomes as Save/Error (Success, as 011 has it, closes an entry).
         StartWriting = Start,
         Finish = End,

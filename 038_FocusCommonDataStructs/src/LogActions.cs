@@ -46,6 +46,8 @@ namespace Focus.Common.DataStructs
         // saved; numbered on.
         CustomerAdmin,
         InsertDetails,
+        // 023's screen-wise approval details viewed; numbered on
+        GetScreenWiseApproveDetails,
         // The price books' actions (006's PriceBook): numbered on.
         Save,
         Update,

@@ -28,7 +28,10 @@ namespace Focus.Common.DataStructs
         // label's image field shows; numbered on.
         EntryType,
         TableLogo,
+        // 010's quantity-wise allocation: every master type, the general masters; numbered on
+        All,
+        GeneralMaster,
         // 006's PriceBook: an organization (an account of the vendor or customer tag); numbered on.
-        Organization = TableLogo + 1,
+        Organization = GeneralMaster + 1,
     }
 }

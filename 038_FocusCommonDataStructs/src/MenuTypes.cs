@@ -44,6 +44,14 @@ namespace Focus.Common.DataStructs
         Accounting,
         /// <summary>018's customer portal administration; numbered on, no source gives it.</summary>
         CustomerAdmin,
+        /// <summary>023's quality control module (25, as its alert queries and alert-status
+        /// updates write it; production is the MRP module, 20); its authorization screens are
+        /// these modules too, as the choice of the authorization user table reads them.</summary>
+        QualityControl = 25,
+        QC = QualityControl,
+        QualityControlAuthorization = QualityControl,
+        Production = MRP,
+        Production_AuthorizationScreen = Production,
         // The price books' modules (006's PriceBook): masters and transactions; the two books numbered on.
         CoreMasters = CoreMaster,
         MASTER = CoreMaster,

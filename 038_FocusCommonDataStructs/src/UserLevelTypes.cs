@@ -24,12 +24,21 @@ namespace Focus.Common.DataStructs
         Transacter,
         BelowCurrentLevel_And_Transacter,
         FirstLevel_And_Transacter,
+        // Whom a QC authorization tells (023's QCSettings): no one, the previous level, all
+        // previous levels and the creator, the current level, the creator, the first level and
+        // the creator; numbered on, no source gives them.
+        NotAssigned,
+        PreviousLevel,
+        AllPreviousLevelsExceptUser,
+        CurrentLevel,
+        User,
+        AllLevels,
         // Whom a price book authorization level names (006's PriceBookAuthorization): the users named
         // one by one (as None: a user selection's flag 0 is a user, as 018's Authorization stores it),
-        // the previous level, all previous levels, the first level; numbered on.
+        // the previous level (as 023's PreviousLevel above), all previous levels, the first level;
+        // numbered on.
         Explicit = None,
-        PreviousLevel = FirstLevel_And_Transacter + 1,
-        PreviousLevels,
+        PreviousLevels = AllLevels + 1,
         SameLevel,
     }
 }
