@@ -89,6 +89,11 @@ namespace Focus.TranSettings.DataStructs
         /// of SalesPreferences) and the purchase-order allocation (field 1 its action type; numbered on).</summary>
         Sales_Related = SalesPreferences,
         POAllocation = SalesPreferences + 1,
+        /// <summary>010's budget split (the home ledger: the first day of the week), stock allocation (the
+        /// transaction preferences: the fixed-asset tag) and cheque discounting; numbered on.</summary>
+        HomeLedger,
+        TranPreferences,
+        ChequeDiscounting,
         // 006's PriceBook: the transactions' preferences (as TranVouchers).
         TransactionsPreferences = TranVouchers,
     }
