@@ -32,6 +32,13 @@ namespace Focus.Common.DataStructs
         AllPreviousLevelsExceptUser,
         CurrentLevel,
         User,
-        AllLevels
+        AllLevels,
+        // Whom a price book authorization level names (006's PriceBookAuthorization): the users named
+        // one by one (as None: a user selection's flag 0 is a user, as 018's Authorization stores it),
+        // the previous level (as 023's PreviousLevel above), all previous levels, the first level;
+        // numbered on.
+        Explicit = None,
+        PreviousLevels = AllLevels + 1,
+        SameLevel,
     }
 }
