@@ -18,6 +18,11 @@ namespace Focus.CoreMasters.DataStructs
         Group,
         [DataMember]
         GroupCheckInEndZeroCustomer,
+        // GetRates' names: the product's own rate, the customer's immediate parent's, the rate by group, and by group with the group check.
+        ProductWise = Default,
+        ParentWise = ImmediateGroup,
+        ClipRate = Group,
+        ParentGroupWise = GroupCheckInEndZeroCustomer,
         // 008's StockReconciliation: the purchase price a product is valued at; numbered on.
         [DataMember]
         PurchasePrice = GroupCheckInEndZeroCustomer + 1

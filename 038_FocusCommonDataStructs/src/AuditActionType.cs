@@ -42,6 +42,12 @@ namespace Focus.Common.DataStructs
         Edit = End,
         /// <summary>023's approval list: an entry starts a log (as Create).</summary>
         Entry = Create,
+        // The price books' entries (006's PriceBook): a log's start and end as Start/End, its outcomes as Save/Error (Success, as 011 has it, closes an entry).
+        StartWriting = Start,
+        Finish = End,
+        Read = View,
+        Successful_Attempt = Save,
+        UnSuccessful_Attempt = Error,
         // 008's budgets: an attempt, an open, a fetch or a log starts an entry (as Create); a control, a
         // record fetched, a view or a response closes one (as End); None as Create.
         Attempt = Create,

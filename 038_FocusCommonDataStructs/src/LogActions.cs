@@ -48,6 +48,16 @@ namespace Focus.Common.DataStructs
         InsertDetails,
         // 023's screen-wise approval details viewed; numbered on
         GetScreenWiseApproveDetails,
+        // The price books' actions (006's PriceBook): numbered on.
+        Save,
+        Update,
+        Select,
+        Export,
+        Approve,
+        Reject,
+        Clarification,
+        SYNC_DATA,
+        MANUAL_IMPORT,
         // 008's budgets; numbered on.
         Authorization,
         DefineBudgetRevision,

@@ -31,6 +31,8 @@ namespace Focus.Common.DataStructs
         // 010's quantity-wise allocation: every master type, the general masters; numbered on
         All,
         GeneralMaster,
+        // 006's PriceBook: an organization (an account of the vendor or customer tag); numbered on.
+        Organization = GeneralMaster + 1,
         // 008's stock reconciliation: the FA tags are the masters whose type id is above this one;
         // numbered on past 006's Organization.
         FATagGroup = GeneralMaster + 2

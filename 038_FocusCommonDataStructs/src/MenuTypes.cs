@@ -52,6 +52,14 @@ namespace Focus.Common.DataStructs
         QualityControlAuthorization = QualityControl,
         Production = MRP,
         Production_AuthorizationScreen = Production,
+        // The price books' modules (006's PriceBook): masters and transactions; the two books numbered on.
+        CoreMasters = CoreMaster,
+        MASTER = CoreMaster,
+        CORE = CoreMaster,
+        PriceBook = CoreMaster,
+        Tran = Transactions,
+        BuyingPriceBook = CustomerAdmin + 1,
+        SellingPriceBook,
         // 008's budgets: its screens' modules are the budget module (28); the transactions ones are 2.
         BUDGET = Budget,
         BD = Budget,
@@ -62,6 +70,6 @@ namespace Focus.Common.DataStructs
         CoreTransactions = Transactions,
         Transaction = Transactions,
         // 008's stock reconciliation's module; numbered on.
-        Stock = CustomerAdmin + 1
+        Stock = SellingPriceBook + 1
     }
 }

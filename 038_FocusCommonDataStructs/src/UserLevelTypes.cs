@@ -33,10 +33,17 @@ namespace Focus.Common.DataStructs
         CurrentLevel,
         User,
         AllLevels,
+        // Whom a price book authorization level names (006's PriceBookAuthorization): the users named
+        // one by one (as None: a user selection's flag 0 is a user, as 018's Authorization stores it),
+        // the previous level (as 023's PreviousLevel above), all previous levels, the first level;
+        // numbered on.
+        Explicit = None,
+        PreviousLevels = AllLevels + 1,
+        SameLevel,
         // 008's budget authorization: whom a level's alert goes to (no one as None, the level before, the
         // user's own level, a given level, the creator, the users to post to); numbered on.
         NONE = None,
-        PREVIOUSLEVEL = AllLevels + 1,
+        PREVIOUSLEVEL = SameLevel + 1,
         SELFLEVEL,
         SPECIFICLEVEL,
         USERWHOCREATEDQUOTE,

@@ -94,6 +94,8 @@ namespace Focus.TranSettings.DataStructs
         HomeLedger,
         TranPreferences,
         ChequeDiscounting,
+        // 006's PriceBook: the transactions' preferences (as TranVouchers).
+        TransactionsPreferences = TranVouchers,
         // 008's budgets: the categories its preference reads name; no source gives the ids: numbered on.
         TransactionPurchase = ChequeDiscounting + 1,
         Todolists,

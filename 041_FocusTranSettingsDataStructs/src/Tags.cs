@@ -25,6 +25,11 @@ namespace Focus.TranSettings.DataStructs
         Currency,
         PaymentModule,
         EOD_Calculate_SalesReturn_based_on,
+        // The price books' preference fields (006's PriceBook): the inventory tag as InvTag; the rest numbered on.
+        Tag = InvTag,
+        InventoryTag = InvTag,
+        AG = EOD_Calculate_SalesReturn_based_on + 1,
+        UsePriceBookandDis,
         // 008's StockReconciliation: how batches and bins are kept (the rounding category's field); numbered
         // on past 006's price-book fields.
         BatchBin = EOD_Calculate_SalesReturn_based_on + 3
