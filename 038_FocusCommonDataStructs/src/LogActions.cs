@@ -62,7 +62,6 @@ namespace Focus.Common.DataStructs
         Authorization,
         DefineBudgetRevision,
         DefineBudgetSaveDefineBudget,
-        Export,
         GET_BUDGET_APPROVE_DETAILS,
         InitialLoad,
         List,
