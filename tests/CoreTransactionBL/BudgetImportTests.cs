@@ -1,6 +1,7 @@
 using Focus.CoreTransaction.BL;
 using Focus.CoreTransaction.DataStructs;
 using Xunit;
+using Budget = Focus.CoreTransaction.BL.Budget;
 
 namespace Focus.Tests.CoreTransactionBL
 {
