@@ -594,7 +594,7 @@ namespace DravaTra.BL
             // An InvTag of -1 is mapped to 0 and a date of 0 to today's date in the company
             // calendar before asking the price book; the bool after the voucher-type array selects
             // buying (true) or selling (false) rates.
-            decimal[] Rate = objBL.GetRates(iAccountId, iProductId, (invTagId == -1 ? 0 : invTagId), (iDate == 0 ? (new Date().GetToday(GetCalType(iCompanyId)).Value) : iDate), iDefaultCurrency, iUnit, 0, new int[] { iValue }, true, ref strError, iCompanyId);
+            decimal[] Rate = objBL.GetRates(iAccountId, iProductId, (invTagId == -1 ? 0 : invTagId), (iDate == 0 ? (new Date().GetToday(GetCalType(iCompanyId)).Value) : iDate), iDefaultCurrency, iUnit, 0, new int[] { iValue }, true, ref strError, iCompanyId, RateType.Default);
             return Rate;
 
         }
@@ -604,7 +604,7 @@ namespace DravaTra.BL
         public decimal[] GetSellingRate(int iAccountId, int iProductId, int invTagId, int iDate, int iDefaultCurrency, int iUnit, ref string strError, int iValue, int iCompanyId)
         {
             PriceBook objBL = new PriceBook();
-            decimal[] Rate = objBL.GetRates(iAccountId, iProductId, (invTagId == -1 ? 0 : invTagId), (iDate == 0 ? (new Date().GetToday(GetCalType(iCompanyId)).Value) : iDate), iDefaultCurrency, iUnit, 0, new int[] { iValue }, false, ref strError, iCompanyId);
+            decimal[] Rate = objBL.GetRates(iAccountId, iProductId, (invTagId == -1 ? 0 : invTagId), (iDate == 0 ? (new Date().GetToday(GetCalType(iCompanyId)).Value) : iDate), iDefaultCurrency, iUnit, 0, new int[] { iValue }, false, ref strError, iCompanyId, RateType.Default);
 
             return Rate;
 

@@ -11,7 +11,6 @@ using Focus.QC.DataStructs;
 using Focus.Masters.BL;
 using System.Collections.Generic;
 using Focus.Masters.DataStructs;
-using FControls;
 namespace Focus.QC.BL
 {
     public partial class QCSettings

@@ -150,6 +150,10 @@ namespace Focus.QC.BL
                     db.ExecuteNonQuery(cmd, Trans);
                 }
 
+                string strError = string.Empty;
+                if (!new QCSettings().SaveQualityControlAuthorization(iCompanyId, QCScreen.TestDefinition, objHeader.TestDefHeaderId, objHeader.DocNo, ref strError, Trans) && !string.IsNullOrEmpty(strError))
+                    throw new Exception(strError);
+
                 Trans.Commit();
                 Trans = null;
                 return objHeader.TestDefHeaderId;

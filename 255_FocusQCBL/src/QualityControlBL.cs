@@ -24,7 +24,7 @@ namespace Focus.QC.BL
         /// <summary>
         /// Saves a QC requisition: its header (new, or the stored one updated by id), its tests
         /// (one body row each; a new row takes its sequence from the product's test mapping when
-        /// none is given), and raises one alert per test for the
+        /// none is given), puts it into QC approval, and raises one alert per test for the
         /// employee it is allotted to (screen 4 for a sample test, 6 for a total test; record: the
         /// body id). With bOwnTransaction it opens the company database and its own transaction and
         /// commits or rolls back; otherwise it runs on the caller's db and Trans and leaves that
@@ -138,6 +138,10 @@ namespace Focus.QC.BL
 
                 objStatus.RequisitionId = RequisitionData.ReqHeaderId;
                 objStatus.RequisitionNo = RequisitionData.RequisitionNo;
+
+                string strError = string.Empty;
+                if (!new QCSettings().SaveQualityControlAuthorization(iCompanyId, QCScreen.Requisition, RequisitionData.ReqHeaderId, RequisitionData.RequisitionNo, ref strError, Trans) && !string.IsNullOrEmpty(strError))
+                    throw new Exception(strError);
 
                 if (bOwnTransaction)
                 {
