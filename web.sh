@@ -91,6 +91,10 @@ check() {
   expect /GSTTriggers/GenerateOnlinePrint "<strong style='font-size: 16px;'>e-Way Bill</strong>" 'EWay_Bill_no=331001234567&Mode=Road&Entered_By=29AAACE1234F1Z5&EWay_Bill_Date=01/04/2026&HSNCode=998'
   # GSTTriggersController.BindCurrentVouchersData (032) draws the RCM vouchers posted to it as the read-only
   # rows of the RCM screen, numbered from 1, the bill date (packed year/month/day) day-first.
+  # GSTController.GetMasterfields (032) lists the master fields of a voucher field for the e-invoice mapping
+  # through DradeVel.BL's BLEInvoice.GetVoucherFields; with no SQL Server only the fixed fields stand (the
+  # BL logs the error), so master 5 is none of the voucher's fields and the answer is an empty text.
+  expect '/GST/GetMasterfields?iCompId=1&iVoucherType=1&iMasterId=5' '""'
   expect /GSTTriggers/BindCurrentVouchersData '<tr><td>2</td>' 'lstRCMPurPmtVoucherData[0].sVNO=P1&lstRCMPurPmtVoucherData[0].iBillDate=132645903&lstRCMPurPmtVoucherData[1].sVNO=P2&lstRCMPurPmtVoucherData[1].iBillDate=132645903'
 }
 

@@ -22,6 +22,10 @@ namespace NorvaRa.Controllers
         string strError = string.Empty;
         GSTPreferences objPref = new GSTPreferences();
 
+        // The e-invoice BL that pieces 10, 28 and 29 read the voucher fields, e-invoice vouchers
+        // and sections through (no piece declares it).
+        BLEInvoice _BLEInvoice = new BLEInvoice();
+
         // The GSTWriteLog setting (1: the pieces log the paths they look at), as the pieces that
         // read it into a local do; 0 when the site does not set it.
         int iWritelogValue = System.Convert.ToInt32(System.Configuration.ConfigurationManager.AppSettings["GSTWriteLog"]);

@@ -59,5 +59,14 @@ namespace Focus.Tests.Web
             Assert.Equal("No data available", Preview(objReco, "DN/1", "B8", "Message"));
             Assert.Equal("Session expired.", Preview(null, "DN/1", "B7", "Message"));
         }
+
+        // The e-invoice mapping's master fields: a master id that is none of the voucher type's
+        // fields (no company database answers here, so only the fixed fields stand) gives an
+        // empty text, not an object.
+        [Fact]
+        public void MasterFieldsOfUnknownMasterAreEmpty()
+        {
+            Assert.Equal("", ((JsonResult)new GSTController().GetMasterfields(1, 1, 5)).Data);
+        }
     }
 }
