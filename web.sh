@@ -95,6 +95,10 @@ check() {
   # through DradeVel.BL's BLEInvoice.GetVoucherFields; with no SQL Server only the fixed fields stand (the
   # BL logs the error), so master 5 is none of the voucher's fields and the answer is an empty text.
   expect '/GST/GetMasterfields?iCompId=1&iVoucherType=1&iMasterId=5' '""'
+  # GSTTriggersController.GetVoucherMappingRateFields (032) reads the tax rate captions of a voucher's GST
+  # mapping only for a company with GST preferences (DradeVel.BL's BL_General.IsPreferencesExists); with no
+  # SQL Server none are found (the BL logs the error), so the answer is success false.
+  expect /GSTTriggers/GetVoucherMappingRateFields '{"success":false}' 'iCompanyId=1&iVoucherType=1'
   expect /GSTTriggers/BindCurrentVouchersData '<tr><td>2</td>' 'lstRCMPurPmtVoucherData[0].sVNO=P1&lstRCMPurPmtVoucherData[0].iBillDate=132645903&lstRCMPurPmtVoucherData[1].sVNO=P2&lstRCMPurPmtVoucherData[1].iBillDate=132645903'
 }
 

@@ -60,5 +60,14 @@ namespace Focus.Tests.Web
             Assert.DoesNotContain("Valid Until:", sSlip);
             Assert.DoesNotContain("Part-B", sSlip);
         }
+
+        // The voucher mapping's tax rate captions are read only for a company with GST preferences;
+        // without them (no company database answers here) the answer is success false.
+        [Fact]
+        public void RateFieldsNeedGSTPreferences()
+        {
+            object objData = new GSTTriggersController().GetVoucherMappingRateFields(1, 1).Data;
+            Assert.Equal(false, objData.GetType().GetProperty("success").GetValue(objData, null));
+        }
     }
 }
