@@ -31,6 +31,15 @@ namespace Focus.Common.DataStructs
             }
         }
 
+        /// <summary>
+        /// The packed object as its own type (029's release of production orders unpacks its
+        /// posting so).
+        /// </summary>
+        public static T DeConvert<T>(Param objParam)
+        {
+            return (T)DeConvert(objParam);
+        }
+
         public static IEnumerable<T> DeConvertToArray<T>(Param objParam)
         {
             return (T[])DeConvert(objParam);

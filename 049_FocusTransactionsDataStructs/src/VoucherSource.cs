@@ -9,6 +9,10 @@ namespace Focus.Transactions.DataStructs
         Browse3,
         Copy,
         /// <summary>Posted by the letters of credit (011).</summary>
-        LC
+        LC,
+        /// <summary>029's transaction service: vouchers suspended through its API, and the audit
+        /// entries of the vouchers it saves; numbered on.</summary>
+        API,
+        WCFTRANSWEB
     }
 }
