@@ -47,6 +47,16 @@ namespace Focus.Common.DataStructs
         CustomerAdmin,
         InsertDetails,
         // 023's screen-wise approval details viewed; numbered on
-        GetScreenWiseApproveDetails
+        GetScreenWiseApproveDetails,
+        // The price books' actions (006's PriceBook): numbered on.
+        Save,
+        Update,
+        Select,
+        Export,
+        Approve,
+        Reject,
+        Clarification,
+        SYNC_DATA,
+        MANUAL_IMPORT,
     }
 }
