@@ -41,6 +41,12 @@ namespace Focus.Common.DataStructs
         Select = End,
         Edit = End,
         /// <summary>023's approval list: an entry starts a log (as Create).</summary>
-        Entry = Create
+        Entry = Create,
+        // The price books' entries (006's PriceBook): a log's start and end as Start/End, its outcomes as Save/Error (Success, as 011 has it, closes an entry).
+        StartWriting = Start,
+        Finish = End,
+        Read = View,
+        Successful_Attempt = Save,
+        UnSuccessful_Attempt = Error,
     }
 }

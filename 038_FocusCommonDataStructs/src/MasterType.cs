@@ -30,6 +30,8 @@ namespace Focus.Common.DataStructs
         TableLogo,
         // 010's quantity-wise allocation: every master type, the general masters; numbered on
         All,
-        GeneralMaster
+        GeneralMaster,
+        // 006's PriceBook: an organization (an account of the vendor or customer tag); numbered on.
+        Organization = GeneralMaster + 1,
     }
 }

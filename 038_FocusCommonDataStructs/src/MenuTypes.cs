@@ -51,6 +51,14 @@ namespace Focus.Common.DataStructs
         QC = QualityControl,
         QualityControlAuthorization = QualityControl,
         Production = MRP,
-        Production_AuthorizationScreen = Production
+        Production_AuthorizationScreen = Production,
+        // The price books' modules (006's PriceBook): masters and transactions; the two books numbered on.
+        CoreMasters = CoreMaster,
+        MASTER = CoreMaster,
+        CORE = CoreMaster,
+        PriceBook = CoreMaster,
+        Tran = Transactions,
+        BuyingPriceBook = CustomerAdmin + 1,
+        SellingPriceBook,
     }
 }

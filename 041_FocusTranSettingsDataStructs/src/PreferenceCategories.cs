@@ -93,6 +93,8 @@ namespace Focus.TranSettings.DataStructs
         /// transaction preferences: the fixed-asset tag) and cheque discounting; numbered on.</summary>
         HomeLedger,
         TranPreferences,
-        ChequeDiscounting
+        ChequeDiscounting,
+        // 006's PriceBook: the transactions' preferences (as TranVouchers).
+        TransactionsPreferences = TranVouchers,
     }
 }
