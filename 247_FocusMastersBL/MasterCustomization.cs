@@ -117,21 +117,11 @@ namespace Focus.Masters.BL
                 {
                     m_dbCon.Open();
                     m_Trans = m_dbCon.BeginTransaction(IsolationLevel.ReadUncommitted);
-                    DataTable dtConditions = ParameterizedSql.Table(m_db, m_Trans, "select iRuleConditionId from cCore_RulesConditions where iRuleId = @p0", iRuleId);
-                    foreach (DataRow dr in dtConditions.Rows)
+                    if (DeleteRuleUnderTrans(iRuleId, ref strErrorMsg) == 0)
                     {
-                        DbCommand dbcmd = m_db.GetStoredProcCommand("pCore_DeleteRuleCondition");
-                        m_db.AddInParameter(dbcmd, "@iRuleConditionId", DbType.Int32, Convert.ToInt32(dr["iRuleConditionId"]));
-                        dbcmd.Parameters.Add(AddOutParameter("@iErrorNo", DbType.Int32, 0, ParameterDirection.InputOutput));
-                        m_db.ExecuteNonQuery(dbcmd, m_Trans);
-                        if (Convert.ToInt32(m_db.GetParameterValue(dbcmd, "@iErrorNo")) > 0)
-                        {
-                            strErrorMsg = "While Deleting Rule Conditions \n ";
-                            m_Trans.Rollback();
-                            return 0;
-                        }
+                        m_Trans.Rollback();
+                        return 0;
                     }
-                    ParameterizedSql.Execute(m_db, m_Trans, "delete from cCore_Rules where iRuleId = @p0", iRuleId);
                     m_Trans.Commit();
                     return 1;
                 }
@@ -148,6 +138,30 @@ namespace Focus.Masters.BL
                         m_dbCon.Close();
                 }
             }
+        }
+
+        /// <summary>
+        /// A rule's conditions (pCore_DeleteRuleCondition) and the rule deleted under m_Trans, which
+        /// the caller commits or rolls back. 1 when deleted, 0 with strErrorMsg when a condition
+        /// is not.
+        /// </summary>
+        private int DeleteRuleUnderTrans(int iRuleId, ref string strErrorMsg)
+        {
+            DataTable dtConditions = ParameterizedSql.Table(m_db, m_Trans, "select iRuleConditionId from cCore_RulesConditions where iRuleId = @p0", iRuleId);
+            foreach (DataRow dr in dtConditions.Rows)
+            {
+                DbCommand dbcmd = m_db.GetStoredProcCommand("pCore_DeleteRuleCondition");
+                m_db.AddInParameter(dbcmd, "@iRuleConditionId", DbType.Int32, Convert.ToInt32(dr["iRuleConditionId"]));
+                dbcmd.Parameters.Add(AddOutParameter("@iErrorNo", DbType.Int32, 0, ParameterDirection.InputOutput));
+                m_db.ExecuteNonQuery(dbcmd, m_Trans);
+                if (Convert.ToInt32(m_db.GetParameterValue(dbcmd, "@iErrorNo")) > 0)
+                {
+                    strErrorMsg = "While Deleting Rule Conditions \n ";
+                    return 0;
+                }
+            }
+            ParameterizedSql.Execute(m_db, m_Trans, "delete from cCore_Rules where iRuleId = @p0", iRuleId);
+            return 1;
         }
 
         /// <summary>

@@ -109,7 +109,7 @@ namespace Focus.Masters.BL
                             : objSelection.UserSelectionFlagId == (int)UserSelectionFlag.ROLE ? objSelection.RoleId : objSelection.DesignationId;
                         InsertMasterAuthUsers(iAuthId, objSelection.UserSelectionFlagId != (int)UserSelectionFlag.USER, iUserOrRoleId, ref Trans, ref strError);
 
-                        List<IdNamePair> lstUsers = GetSelectionUsers(objSelection.UserSelectionFlagId, iUserOrRoleId, FConvert.GetYearId(iCompanyId));
+                        List<IdNamePair> lstUsers = GetSelectionUsers(m_db, objSelection.UserSelectionFlagId, iUserOrRoleId, FConvert.GetYearId(iCompanyId));
                         if (objDetail.ReceivedAlertTemplateId > 0)
                         {
                             if (strMessage == null)
@@ -245,14 +245,15 @@ namespace Focus.Masters.BL
         /// </summary>
         public List<IdNamePair> GetUserList(UserType eUserType, int iUserOrRoleId, int iYearId)
         {
-            return GetSelectionUsers((int)eUserType, iUserOrRoleId, iYearId);
+            return GetSelectionUsers(m_db, (int)eUserType, iUserOrRoleId, iYearId);
         }
 
         /// <summary>
         /// The users a level's selection names, each with its e-mail as Name: the user itself, or
-        /// the users of the role in the company's year. A designation names no user here.
+        /// the users of the role in the company's year. A designation names no user here. The
+        /// custom forms' authorization (Forms) reads its users through it too.
         /// </summary>
-        private List<IdNamePair> GetSelectionUsers(int iUserSelectionFlag, int iUserOrRoleId, int iYearId)
+        internal static List<IdNamePair> GetSelectionUsers(Database m_db, int iUserSelectionFlag, int iUserOrRoleId, int iYearId)
         {
             List<IdNamePair> lstUsers = new List<IdNamePair>();
             DbCommand dbCmd;
@@ -288,6 +289,16 @@ namespace Focus.Masters.BL
         /// </summary>
         private void SendAlerts(string strMessage, List<IdNamePair> lstUserIds, int iUserSelectionFlag, AlertPurpose eAlertPurpose)
         {
+            SaveAlert(strMessage, lstUserIds, iUserSelectionFlag, eAlertPurpose, (int)Modules.Masters, m_iMasterTypeId, m_iNewlyCreatedMasterId, m_objCalType, m_iCompanyId, "Authorization.txt");
+        }
+
+        /// <summary>
+        /// Saves one alert of the module and screen given, the record as its parameter, with one
+        /// detail per user (the masters' and the custom forms' authorization alerts). A failure is
+        /// logged to strLogFile and does not stop the authorization.
+        /// </summary>
+        internal static void SaveAlert(string strMessage, List<IdNamePair> lstUserIds, int iUserSelectionFlag, AlertPurpose eAlertPurpose, int iModuleId, int iScreenId, int iRecordId, CalendarType objCalType, int iCompanyId, string strLogFile)
+        {
             try
             {
                 AlertDetailsStruct[] arrAlertDetails = new AlertDetailsStruct[lstUserIds.Count];
@@ -295,26 +306,26 @@ namespace Focus.Masters.BL
                 {
                     arrAlertDetails[i] = new AlertDetailsStruct();
                     arrAlertDetails[i].UserId = lstUserIds[i].ID;
-                    arrAlertDetails[i].DateTime = new FDateTime().NowLong(m_objCalType);
+                    arrAlertDetails[i].DateTime = new FDateTime().NowLong(objCalType);
                     arrAlertDetails[i].iUserSelectionFlag = iUserSelectionFlag;
-                    arrAlertDetails[i].RecordId = m_iNewlyCreatedMasterId;
+                    arrAlertDetails[i].RecordId = iRecordId;
                 }
                 AlertStruct objAlertStruct = new AlertStruct();
                 objAlertStruct.Message = strMessage;
-                objAlertStruct.ModuleId = (int)Modules.Masters;
-                objAlertStruct.ScreenId = m_iMasterTypeId;
+                objAlertStruct.ModuleId = iModuleId;
+                objAlertStruct.ScreenId = iScreenId;
                 objAlertStruct.AlertPurpose = eAlertPurpose;
-                objAlertStruct.Params = m_iNewlyCreatedMasterId;
+                objAlertStruct.Params = iRecordId;
                 objAlertStruct.AlertDetails = arrAlertDetails;
                 int iAlertId = 0;
                 string strError = string.Empty;
-                new Alert().SaveAlert(objAlertStruct, ref iAlertId, ref strError, m_iCompanyId);
+                new Alert().SaveAlert(objAlertStruct, ref iAlertId, ref strError, iCompanyId);
                 if (strError.Length > 0)
-                    FConvert.LogFile("Authorization.txt", "SendAlerts: " + strError);
+                    FConvert.LogFile(strLogFile, "SendAlerts: " + strError);
             }
             catch (Exception ex)
             {
-                FConvert.LogFile("Authorization.txt", "SendAlerts: " + ex.Message);
+                FConvert.LogFile(strLogFile, "SendAlerts: " + ex.Message);
             }
         }
 

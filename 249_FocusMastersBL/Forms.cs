@@ -673,18 +673,7 @@ update tCore_FormAuth set iStatus=0 where iAuthNodeId=@p0 and iFormTypeId=@p1 an
         /// </summary>
         private List<IdNamePair> GetUserList(UserType eUserType, int iUserOrRoleId, int iYearId)
         {
-            List<IdNamePair> lstUsers = new List<IdNamePair>();
-            DataTable dt;
-            if ((int)eUserType == (int)UserSelectionFlag.USER)
-                dt = ParameterizedSql.Table(m_db, null, "select iUserId, isnull(sEmail, '') sEmail from mSec_Users With (ReadUncommitted) where iUserId=@p0", iUserOrRoleId);
-            else if ((int)eUserType == (int)UserSelectionFlag.ROLE)
-                dt = ParameterizedSql.Table(m_db, null, @"select U.iUserId, isnull(U.sEmail, '') sEmail from mSec_Users U With (ReadUncommitted)
-join mSec_Users_Roles R With (ReadUncommitted) on R.iUserId = U.iUserId where R.iYearId=@p1 and R.iERPRole=@p0", iUserOrRoleId, iYearId);
-            else
-                return lstUsers;
-            foreach (DataRow dr in dt.Rows)
-                lstUsers.Add(new IdNamePair { ID = Convert.ToInt32(dr["iUserId"]), Name = Convert.ToString(dr["sEmail"]) });
-            return lstUsers;
+            return Authorization.GetSelectionUsers(m_db, (int)eUserType, iUserOrRoleId, iYearId);
         }
 
         /// <summary>
@@ -694,32 +683,7 @@ join mSec_Users_Roles R With (ReadUncommitted) on R.iUserId = U.iUserId where R.
         /// </summary>
         private void SendAlerts(string strMessage, List<IdNamePair> lstUserIds, int iUserSelectionFlag, AlertPurpose eAlertPurpose)
         {
-            try
-            {
-                AlertDetailsStruct[] arrAlertDetails = lstUserIds.Select(u => new AlertDetailsStruct
-                {
-                    UserId = u.ID,
-                    DateTime = new FDateTime().NowLong(m_objCalType),
-                    iUserSelectionFlag = iUserSelectionFlag,
-                    RecordId = m_iNewlyCreatedFormId
-                }).ToArray();
-                AlertStruct objAlertStruct = new AlertStruct();
-                objAlertStruct.Message = strMessage;
-                objAlertStruct.ModuleId = (int)MenuTypes.External; // custom forms' menu entries are of type 30
-                objAlertStruct.ScreenId = m_iFormTypeId;
-                objAlertStruct.AlertPurpose = eAlertPurpose;
-                objAlertStruct.Params = m_iNewlyCreatedFormId;
-                objAlertStruct.AlertDetails = arrAlertDetails;
-                int iAlertId = 0;
-                string strError = string.Empty;
-                new Alert().SaveAlert(objAlertStruct, ref iAlertId, ref strError, m_iCompanyId);
-                if (strError.Length > 0)
-                    FConvert.LogFile("FormsLogBC.txt", "SendAlerts: " + strError);
-            }
-            catch (Exception ex)
-            {
-                FConvert.LogFile("FormsLogBC.txt", "SendAlerts: " + ex.Message);
-            }
+            Authorization.SaveAlert(strMessage, lstUserIds, iUserSelectionFlag, eAlertPurpose, (int)MenuTypes.External, m_iFormTypeId, m_iNewlyCreatedFormId, m_objCalType, m_iCompanyId, "FormsLogBC.txt"); // custom forms' menu entries are of type 30
         }
 
         /// <summary>

@@ -482,29 +482,7 @@ end", iLinkTypeId, iLinkId, objCaption.Key, objCaption.Value ?? "");
         /// </summary>
         private int DeleteRuleWhileUpdating(int iRuleId, int iCompanyId, ref string strErrorMsg)
         {
-            try
-            {
-                DataTable dtConditions = ParameterizedSql.Table(m_db, m_Trans, "select iRuleConditionId from cCore_RulesConditions where iRuleId = @p0", iRuleId);
-                foreach (DataRow dr in dtConditions.Rows)
-                {
-                    DbCommand dbcmd = m_db.GetStoredProcCommand("pCore_DeleteRuleCondition");
-                    m_db.AddInParameter(dbcmd, "@iRuleConditionId", DbType.Int32, Convert.ToInt32(dr["iRuleConditionId"]));
-                    dbcmd.Parameters.Add(AddOutParameter("@iErrorNo", DbType.Int32, 0, ParameterDirection.InputOutput));
-                    m_db.ExecuteNonQuery(dbcmd, m_Trans);
-                    if (Convert.ToInt32(m_db.GetParameterValue(dbcmd, "@iErrorNo")) > 0)
-                    {
-                        strErrorMsg = "While Deleting Rule Conditions \n ";
-                        return 0;
-                    }
-                }
-                ParameterizedSql.Execute(m_db, m_Trans, "delete from cCore_Rules where iRuleId = @p0", iRuleId);
-                return 1;
-            }
-            catch (Exception ex)
-            {
-                strErrorMsg = ex.Message;
-                return 0;
-            }
+            return new MasterCustomization().DeleteRule(m_db, m_Trans, iRuleId, ref strErrorMsg);
         }
 
         /// <summary>

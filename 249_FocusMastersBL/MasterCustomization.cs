@@ -1,3 +1,4 @@
+using System;
 using System.Data.Common;
 using Focus.Masters.DataStructs;
 using Microsoft.Practices.EnterpriseLibrary.Data;
@@ -16,6 +17,25 @@ namespace Focus.Masters.BL
             m_db = objDb;
             m_Trans = objTrans;
             return AddRules(arrRules, iLinkTypeId, ref strErrorMsg, bIsFromImport, iTypeId);
+        }
+
+        /// <summary>
+        /// A rule deleted (DeleteRule's steps) on another class's database and transaction, which
+        /// the caller commits or rolls back. 1 when deleted, 0 with strErrorMsg when not.
+        /// </summary>
+        internal int DeleteRule(Database objDb, DbTransaction objTrans, int iRuleId, ref string strErrorMsg)
+        {
+            m_db = objDb;
+            m_Trans = objTrans;
+            try
+            {
+                return DeleteRuleUnderTrans(iRuleId, ref strErrorMsg);
+            }
+            catch (Exception ex)
+            {
+                strErrorMsg = ex.Message;
+                return 0;
+            }
         }
     }
 }
