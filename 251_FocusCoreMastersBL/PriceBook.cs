@@ -95,17 +95,51 @@ namespace Focus.CoreMasters.BL
             m_objDB.AddInParameter(cmd, "@bEditedFrom", DbType.Boolean, bEditedFrom);
             m_objDB.AddInParameter(cmd, "@iCustomizeDisplay", DbType.Int16, iCustomizeDisplay);
             m_objDB.AddInParameter(cmd, "@sAbbr", DbType.String, sAbbr);
+            return ExecuteHeaderSave(cmd, trans, "SavePriceBookHeader", ref iErrorNo, ref strErrorMsg);
+        }
+
+        /// <summary>
+        /// Runs a header save returning the book's id; on an error logs it under strMethod and
+        /// returns 0 with the error set.
+        /// </summary>
+        private int ExecuteHeaderSave(DbCommand cmd, DbTransaction trans, string strMethod, ref int iErrorNo, ref string strErrorMsg)
+        {
             try
             {
                 return Convert.ToInt32(ExecuteScalar(cmd, trans));
             }
             catch (Exception ex)
             {
-                FConvert.LogFile("PriceBookLog.txt", string.Format("SavePriceBookHeader : {0} : {1} : {2}", DateTime.Now, ex.Message, ""));
+                FConvert.LogFile("PriceBookLog.txt", string.Format(strMethod + " : {0} : {1} : {2}", DateTime.Now, ex.Message, ""));
                 iErrorNo = (int)PriceBookValidations.GeneralError;
                 strErrorMsg = ex.Message;
                 return 0;
             }
+        }
+
+        /// <summary>
+        /// Inserts a line at iSequenceNumber, created and modified now at iLocationId by iUserId,
+        /// unless a live line of its key is in the book: iSequenceNumber when written, else 0.
+        /// </summary>
+        private int InsertPriceBookDetailIfNew(DbTransaction trans, int iPriceBookId, int iSequenceNumber, PriceBookDetails objDet, bool bFlag,
+            int iLocationId, int iUserId)
+        {
+            DbCommand cmd = m_objDB.GetSqlStringCommand(string.Format(
+                @"IF NOT EXISTS(SELECT iPriceBookId FROM {0} WHERE iPriceBookId = @iPriceBookId AND iProductId = @iProductId AND {1} = @iAccountId
+                    AND iTagId = @iTagId AND iCurrency = @iCurrency AND iStartDate = @iStartDate AND iEndDate = @iEndDate AND fMinQty = @fMinQty
+                    AND fMaxQty = @fMaxQty AND iUnit = @iUnit AND bMarkDeleted = 0)
+                  BEGIN
+                    INSERT INTO {0}(iSequenceNumber, iPriceBookId, " + DETAIL_COLUMNS + @", iLocationId, bEditedFrom, iCreatedDate, iModifiedDate,
+                    bMarkDeleted, iSyncReceivedDate, iEditingLocation, iCreatedBy, iModifiedBy)
+                    VALUES(@iSequenceNumber, @iPriceBookId, " + DETAIL_VALUES + @", @iLocationId, 0, {2}, {2}, 0, 0, @iLocationId, @iUserId, @iUserId);
+                    SELECT @iSequenceNumber
+                  END", DetailsTable(bFlag), AccountColumn(bFlag), NOW));
+            m_objDB.AddInParameter(cmd, "@iSequenceNumber", DbType.Int32, iSequenceNumber);
+            m_objDB.AddInParameter(cmd, "@iPriceBookId", DbType.Int32, iPriceBookId);
+            AddDetailParameters(cmd, objDet);
+            m_objDB.AddInParameter(cmd, "@iLocationId", DbType.Int32, iLocationId);
+            m_objDB.AddInParameter(cmd, "@iUserId", DbType.Int32, iUserId);
+            return Convert.ToInt32(ExecuteScalar(cmd, trans));
         }
 
         /// <summary>
@@ -378,22 +412,7 @@ namespace Focus.CoreMasters.BL
                     objNew.UnitId = objDet_FindUpdate.UnitId > 0 ? objDet_FindUpdate.UnitId : objPBDet.UnitId;
                     objNew.Val0 = dNewRate;
 
-                    DbCommand cmd = m_objDB.GetSqlStringCommand(string.Format(
-                        @"IF NOT EXISTS(SELECT iPriceBookId FROM {0} WHERE iPriceBookId = @iPriceBookId AND iProductId = @iProductId AND {1} = @iAccountId
-                            AND iTagId = @iTagId AND iCurrency = @iCurrency AND iStartDate = @iStartDate AND iEndDate = @iEndDate AND fMinQty = @fMinQty
-                            AND fMaxQty = @fMaxQty AND iUnit = @iUnit AND bMarkDeleted = 0)
-                          BEGIN
-                            INSERT INTO {0}(iSequenceNumber, iPriceBookId, " + DETAIL_COLUMNS + @", iLocationId, bEditedFrom, iCreatedDate, iModifiedDate,
-                            bMarkDeleted, iSyncReceivedDate, iEditingLocation, iCreatedBy, iModifiedBy)
-                            VALUES(@iSequenceNumber, @iPriceBookId, " + DETAIL_VALUES + @", @iLocationId, 0, {2}, {2}, 0, 0, @iLocationId, @iUserId, @iUserId);
-                            SELECT @iSequenceNumber
-                          END", DetailsTable(bFlag), AccountColumn(bFlag), NOW));
-                    m_objDB.AddInParameter(cmd, "@iSequenceNumber", DbType.Int32, iMaxSequenceNumber + 1);
-                    m_objDB.AddInParameter(cmd, "@iPriceBookId", DbType.Int32, iPriceBookId);
-                    AddDetailParameters(cmd, objNew);
-                    m_objDB.AddInParameter(cmd, "@iLocationId", DbType.Int32, iEntryLocationId);
-                    m_objDB.AddInParameter(cmd, "@iUserId", DbType.Int32, iUserId);
-                    int iNewInsertedSeqNo = Convert.ToInt32(m_objDB.ExecuteScalar(cmd, dbTransaction));
+                    int iNewInsertedSeqNo = InsertPriceBookDetailIfNew(dbTransaction, iPriceBookId, iMaxSequenceNumber + 1, objNew, bFlag, iEntryLocationId, iUserId);
                     if (iNewInsertedSeqNo == iMaxSequenceNumber + 1)
                     {
                         iMaxSequenceNumber = iNewInsertedSeqNo;
@@ -452,17 +471,7 @@ namespace Focus.CoreMasters.BL
             m_objDB.AddInParameter(cmd, "@bMarkDeleted", DbType.Boolean, bMarkDeleted);
             m_objDB.AddInParameter(cmd, "@iEditingLocation", DbType.Int32, iEditingLocation);
             m_objDB.AddInParameter(cmd, "@sAbbr", DbType.String, string.IsNullOrEmpty(sAbbr) ? sPriceBookName : sAbbr);
-            try
-            {
-                return Convert.ToInt32(ExecuteScalar(cmd, trans));
-            }
-            catch (Exception ex)
-            {
-                FConvert.LogFile("PriceBookLog.txt", string.Format("SavePriceBookHeader_Import : {0} : {1} : {2}", DateTime.Now, ex.Message, ""));
-                iErrorNo = (int)PriceBookValidations.GeneralError;
-                strErrorMsg = ex.Message;
-                return 0;
-            }
+            return ExecuteHeaderSave(cmd, trans, "SavePriceBookHeader_Import", ref iErrorNo, ref strErrorMsg);
         }
 
         /// <summary>
@@ -528,17 +537,7 @@ namespace Focus.CoreMasters.BL
             m_objDB.AddInParameter(cmd, "@bActive", DbType.Boolean, bActive);
             m_objDB.AddInParameter(cmd, "@iLocationId", DbType.Int32, iLocationId);
             m_objDB.AddInParameter(cmd, "@iCustomizeDisplay", DbType.Int16, iCustomizeDisplay);
-            try
-            {
-                return Convert.ToInt32(ExecuteScalar(cmd, trans));
-            }
-            catch (Exception ex)
-            {
-                FConvert.LogFile("PriceBookLog.txt", string.Format("SavePriceBookHeader_ManualImport : {0} : {1} : {2}", DateTime.Now, ex.Message, ""));
-                iErrorNo = (int)PriceBookValidations.GeneralError;
-                strErrorMsg = ex.Message;
-                return 0;
-            }
+            return ExecuteHeaderSave(cmd, trans, "SavePriceBookHeader_ManualImport", ref iErrorNo, ref strErrorMsg);
         }
 
         /// <summary>
@@ -553,22 +552,7 @@ namespace Focus.CoreMasters.BL
             {
                 if (objDet.MarkDeleted)
                     continue;
-                DbCommand cmd = m_objDB.GetSqlStringCommand(string.Format(
-                    @"IF NOT EXISTS(SELECT iPriceBookId FROM {0} WHERE iPriceBookId = @iPriceBookId AND iProductId = @iProductId AND {1} = @iAccountId
-                        AND iTagId = @iTagId AND iCurrency = @iCurrency AND iStartDate = @iStartDate AND iEndDate = @iEndDate AND fMinQty = @fMinQty
-                        AND fMaxQty = @fMaxQty AND iUnit = @iUnit AND bMarkDeleted = 0)
-                      BEGIN
-                        INSERT INTO {0}(iSequenceNumber, iPriceBookId, " + DETAIL_COLUMNS + @", iLocationId, bEditedFrom, iCreatedDate, iModifiedDate,
-                        bMarkDeleted, iSyncReceivedDate, iEditingLocation, iCreatedBy, iModifiedBy)
-                        VALUES(@iSequenceNumber, @iPriceBookId, " + DETAIL_VALUES + @", @iLocationId, 0, {2}, {2}, 0, 0, @iLocationId, @iCreatedBy, @iCreatedBy);
-                        SELECT @iSequenceNumber
-                      END", DetailsTable(bFlag), AccountColumn(bFlag), NOW));
-                m_objDB.AddInParameter(cmd, "@iSequenceNumber", DbType.Int32, iMaxSequenceNumber + 1);
-                m_objDB.AddInParameter(cmd, "@iPriceBookId", DbType.Int32, iPriceBookId);
-                AddDetailParameters(cmd, objDet);
-                m_objDB.AddInParameter(cmd, "@iLocationId", DbType.Int32, objDet.LocatoinId);
-                m_objDB.AddInParameter(cmd, "@iCreatedBy", DbType.Int32, objDet.CreatedBy);
-                if (Convert.ToInt32(ExecuteScalar(cmd, trans)) == iMaxSequenceNumber + 1)
+                if (InsertPriceBookDetailIfNew(trans, iPriceBookId, iMaxSequenceNumber + 1, objDet, bFlag, objDet.LocatoinId, objDet.CreatedBy) == iMaxSequenceNumber + 1)
                     iMaxSequenceNumber++;
             }
         }

@@ -40,42 +40,25 @@ namespace Focus.CoreMasters.BL
         /// </summary>
         public WFReturnMessege SaveWorkFlow(WorkFlowInfo workflow, int iCompanyId)
         {
-            WFReturnMessege objMsg = new WFReturnMessege();
-            int iYearId = FConvert.GetYearId(iCompanyId);
-            m_db = DatabaseWrapper.GetDatabase(iCompanyId);
-            using (DbConnection con = m_db.CreateConnection())
+            WFReturnMessege objMsg = RunInTransaction(iCompanyId, new WFReturnMessege(), (iYearId, trans) =>
             {
-                con.Open();
-                DbTransaction trans = con.BeginTransaction();
-                try
-                {
-                    DbCommand cmd = m_db.GetSqlStringCommand(string.Format("SELECT COUNT(*) FROM mCore_WorkFlow_{0} WHERE sName = @sName", iYearId));
-                    m_db.AddInParameter(cmd, "@sName", DbType.String, workflow.WorkFlowName ?? string.Empty);
-                    if (Convert.ToInt32(m_db.ExecuteScalar(cmd, trans)) > 0)
-                    {
-                        trans.Rollback();
-                        objMsg.ErrorMessege = "Workflow name already exists";
-                        return objMsg;
-                    }
-                    cmd = m_db.GetSqlStringCommand(string.Format(
-                        @"DECLARE @iWorkFlowId INT = (SELECT ISNULL(MAX(iWorkFlowId), 0) + 1 FROM mCore_WorkFlow_{0})
-                          INSERT INTO mCore_WorkFlow_{0}(iWorkFlowId, sName) VALUES(@iWorkFlowId, @sName)
-                          SELECT @iWorkFlowId", iYearId));
-                    m_db.AddInParameter(cmd, "@sName", DbType.String, workflow.WorkFlowName ?? string.Empty);
-                    workflow.WorkFlowId = Convert.ToInt32(m_db.ExecuteScalar(cmd, trans));
+                DbCommand cmd = m_db.GetSqlStringCommand(string.Format("SELECT COUNT(*) FROM mCore_WorkFlow_{0} WHERE sName = @sName", iYearId));
+                m_db.AddInParameter(cmd, "@sName", DbType.String, workflow.WorkFlowName ?? string.Empty);
+                if (Convert.ToInt32(m_db.ExecuteScalar(cmd, trans)) > 0)
+                    return "Workflow name already exists";
+                cmd = m_db.GetSqlStringCommand(string.Format(
+                    @"DECLARE @iWorkFlowId INT = (SELECT ISNULL(MAX(iWorkFlowId), 0) + 1 FROM mCore_WorkFlow_{0})
+                      INSERT INTO mCore_WorkFlow_{0}(iWorkFlowId, sName) VALUES(@iWorkFlowId, @sName)
+                      SELECT @iWorkFlowId", iYearId));
+                m_db.AddInParameter(cmd, "@sName", DbType.String, workflow.WorkFlowName ?? string.Empty);
+                workflow.WorkFlowId = Convert.ToInt32(m_db.ExecuteScalar(cmd, trans));
 
-                    SaveNodesAndPaths(workflow, iYearId, trans);
-                    CreateLinkViews(iYearId, trans);
-                    trans.Commit();
-                    objMsg.ID = workflow.WorkFlowId;
-                    objMsg.Saved = true;
-                }
-                catch (Exception ex)
-                {
-                    trans.Rollback();
-                    objMsg.ErrorMessege = ex.Message;
-                }
-            }
+                SaveNodesAndPaths(workflow, iYearId, trans);
+                CreateLinkViews(iYearId, trans);
+                return null;
+            });
+            if (objMsg.Saved)
+                objMsg.ID = workflow.WorkFlowId;
             return objMsg;
         }
 
@@ -86,48 +69,31 @@ namespace Focus.CoreMasters.BL
         /// </summary>
         public WFReturnMessege UpdateWorkFlow(WorkFlowInfo wf, List<int> lstPreLinkId, List<int> lstPreNodeId, int iCompanyId)
         {
-            WFReturnMessege objMsg = new WFReturnMessege();
-            int iYearId = FConvert.GetYearId(iCompanyId);
-            m_db = DatabaseWrapper.GetDatabase(iCompanyId);
-            using (DbConnection con = m_db.CreateConnection())
+            WFReturnMessege objMsg = RunInTransaction(iCompanyId, new WFReturnMessege(), (iYearId, trans) =>
             {
-                con.Open();
-                DbTransaction trans = con.BeginTransaction();
-                try
-                {
-                    DbCommand cmd = m_db.GetSqlStringCommand(string.Format("SELECT COUNT(*) FROM mCore_WorkFlow_{0} WHERE sName = @sName AND iWorkFlowId <> @iWorkFlowId", iYearId));
-                    m_db.AddInParameter(cmd, "@sName", DbType.String, wf.WorkFlowName ?? string.Empty);
-                    m_db.AddInParameter(cmd, "@iWorkFlowId", DbType.Int32, wf.WorkFlowId);
-                    if (Convert.ToInt32(m_db.ExecuteScalar(cmd, trans)) > 0)
-                    {
-                        trans.Rollback();
-                        objMsg.ErrorMessege = "Workflow name already exists";
-                        return objMsg;
-                    }
-                    cmd = m_db.GetSqlStringCommand(string.Format("UPDATE mCore_WorkFlow_{0} SET sName = @sName WHERE iWorkFlowId = @iWorkFlowId", iYearId));
-                    m_db.AddInParameter(cmd, "@sName", DbType.String, wf.WorkFlowName ?? string.Empty);
-                    m_db.AddInParameter(cmd, "@iWorkFlowId", DbType.Int32, wf.WorkFlowId);
-                    m_db.ExecuteNonQuery(cmd, trans);
+                DbCommand cmd = m_db.GetSqlStringCommand(string.Format("SELECT COUNT(*) FROM mCore_WorkFlow_{0} WHERE sName = @sName AND iWorkFlowId <> @iWorkFlowId", iYearId));
+                m_db.AddInParameter(cmd, "@sName", DbType.String, wf.WorkFlowName ?? string.Empty);
+                m_db.AddInParameter(cmd, "@iWorkFlowId", DbType.Int32, wf.WorkFlowId);
+                if (Convert.ToInt32(m_db.ExecuteScalar(cmd, trans)) > 0)
+                    return "Workflow name already exists";
+                cmd = m_db.GetSqlStringCommand(string.Format("UPDATE mCore_WorkFlow_{0} SET sName = @sName WHERE iWorkFlowId = @iWorkFlowId", iYearId));
+                m_db.AddInParameter(cmd, "@sName", DbType.String, wf.WorkFlowName ?? string.Empty);
+                m_db.AddInParameter(cmd, "@iWorkFlowId", DbType.Int32, wf.WorkFlowId);
+                m_db.ExecuteNonQuery(cmd, trans);
 
-                    DeletePaths(iYearId, lstPreLinkId ?? new List<int>(), trans);
-                    foreach (int iNodeId in lstPreNodeId ?? new List<int>())
-                    {
-                        cmd = m_db.GetSqlStringCommand(string.Format("DELETE FROM mCore_LinkNodes_{0} WHERE iLinkId = @iLinkId", iYearId));
-                        m_db.AddInParameter(cmd, "@iLinkId", DbType.Int32, iNodeId);
-                        m_db.ExecuteNonQuery(cmd, trans);
-                    }
-                    SaveNodesAndPaths(wf, iYearId, trans);
-                    CreateLinkViews(iYearId, trans);
-                    trans.Commit();
-                    objMsg.ID = wf.WorkFlowId;
-                    objMsg.Saved = true;
-                }
-                catch (Exception ex)
+                DeletePaths(iYearId, lstPreLinkId ?? new List<int>(), trans);
+                foreach (int iNodeId in lstPreNodeId ?? new List<int>())
                 {
-                    trans.Rollback();
-                    objMsg.ErrorMessege = ex.Message;
+                    cmd = m_db.GetSqlStringCommand(string.Format("DELETE FROM mCore_LinkNodes_{0} WHERE iLinkId = @iLinkId", iYearId));
+                    m_db.AddInParameter(cmd, "@iLinkId", DbType.Int32, iNodeId);
+                    m_db.ExecuteNonQuery(cmd, trans);
                 }
-            }
+                SaveNodesAndPaths(wf, iYearId, trans);
+                CreateLinkViews(iYearId, trans);
+                return null;
+            });
+            if (objMsg.Saved)
+                objMsg.ID = wf.WorkFlowId;
             return objMsg;
         }
 
@@ -137,7 +103,34 @@ namespace Focus.CoreMasters.BL
         /// </summary>
         public WFReturnMessege DeleteWorkFlow(int iWorkFlowId, int iCompanyId)
         {
-            WFReturnMessege objMsg = new WFReturnMessege { ID = iWorkFlowId };
+            return RunInTransaction(iCompanyId, new WFReturnMessege { ID = iWorkFlowId }, (iYearId, trans) =>
+            {
+                DbCommand cmd = m_db.GetSqlStringCommand(string.Format(
+                    @"SELECT COUNT(*) FROM tCore_Links_{0} WHERE iLinkId IN (SELECT iLinkPathId FROM mCore_LinkPath_{0} WHERE iWorkFlowId = @iWorkFlowId)", iYearId));
+                m_db.AddInParameter(cmd, "@iWorkFlowId", DbType.Int32, iWorkFlowId);
+                if (Convert.ToInt32(m_db.ExecuteScalar(cmd, trans)) > 0)
+                    return "Documents are linked through this workflow";
+                cmd = m_db.GetSqlStringCommand(string.Format(
+                    @"DECLARE @Paths TABLE(iLinkPathId INT, iFromLinkId INT, iToLinkId INT)
+                      INSERT INTO @Paths SELECT iLinkPathId, iFromLinkId, iToLinkId FROM mCore_LinkPath_{0} WHERE iWorkFlowId = @iWorkFlowId
+                      DELETE FROM mCore_MapLinkFields_{0} WHERE iLinkPathId IN (SELECT iLinkPathId FROM @Paths)
+                      DELETE FROM mCore_LinkFields_{0} WHERE iLinkPathId IN (SELECT iLinkPathId FROM @Paths)
+                      DELETE FROM mCore_LinkPath_{0} WHERE iWorkFlowId = @iWorkFlowId
+                      DELETE FROM mCore_LinkNodes_{0} WHERE iLinkId IN (SELECT iFromLinkId FROM @Paths UNION SELECT iToLinkId FROM @Paths)
+                      DELETE FROM mCore_WorkFlow_{0} WHERE iWorkFlowId = @iWorkFlowId", iYearId));
+                m_db.AddInParameter(cmd, "@iWorkFlowId", DbType.Int32, iWorkFlowId);
+                m_db.ExecuteNonQuery(cmd, trans);
+                return null;
+            });
+        }
+
+        /// <summary>
+        /// Runs fnWork (given the company's year and the transaction) in one transaction of the
+        /// company's database: committed and Saved when it returns null; rolled back with its
+        /// message as ErrorMessege when it returns one (a refusal), or with the error's message.
+        /// </summary>
+        private WFReturnMessege RunInTransaction(int iCompanyId, WFReturnMessege objMsg, Func<int, DbTransaction, string> fnWork)
+        {
             int iYearId = FConvert.GetYearId(iCompanyId);
             m_db = DatabaseWrapper.GetDatabase(iCompanyId);
             using (DbConnection con = m_db.CreateConnection())
@@ -146,25 +139,13 @@ namespace Focus.CoreMasters.BL
                 DbTransaction trans = con.BeginTransaction();
                 try
                 {
-                    DbCommand cmd = m_db.GetSqlStringCommand(string.Format(
-                        @"SELECT COUNT(*) FROM tCore_Links_{0} WHERE iLinkId IN (SELECT iLinkPathId FROM mCore_LinkPath_{0} WHERE iWorkFlowId = @iWorkFlowId)", iYearId));
-                    m_db.AddInParameter(cmd, "@iWorkFlowId", DbType.Int32, iWorkFlowId);
-                    if (Convert.ToInt32(m_db.ExecuteScalar(cmd, trans)) > 0)
+                    string strRefusal = fnWork(iYearId, trans);
+                    if (strRefusal != null)
                     {
                         trans.Rollback();
-                        objMsg.ErrorMessege = "Documents are linked through this workflow";
+                        objMsg.ErrorMessege = strRefusal;
                         return objMsg;
                     }
-                    cmd = m_db.GetSqlStringCommand(string.Format(
-                        @"DECLARE @Paths TABLE(iLinkPathId INT, iFromLinkId INT, iToLinkId INT)
-                          INSERT INTO @Paths SELECT iLinkPathId, iFromLinkId, iToLinkId FROM mCore_LinkPath_{0} WHERE iWorkFlowId = @iWorkFlowId
-                          DELETE FROM mCore_MapLinkFields_{0} WHERE iLinkPathId IN (SELECT iLinkPathId FROM @Paths)
-                          DELETE FROM mCore_LinkFields_{0} WHERE iLinkPathId IN (SELECT iLinkPathId FROM @Paths)
-                          DELETE FROM mCore_LinkPath_{0} WHERE iWorkFlowId = @iWorkFlowId
-                          DELETE FROM mCore_LinkNodes_{0} WHERE iLinkId IN (SELECT iFromLinkId FROM @Paths UNION SELECT iToLinkId FROM @Paths)
-                          DELETE FROM mCore_WorkFlow_{0} WHERE iWorkFlowId = @iWorkFlowId", iYearId));
-                    m_db.AddInParameter(cmd, "@iWorkFlowId", DbType.Int32, iWorkFlowId);
-                    m_db.ExecuteNonQuery(cmd, trans);
                     trans.Commit();
                     objMsg.Saved = true;
                 }
