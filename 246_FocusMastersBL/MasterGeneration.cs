@@ -565,7 +565,7 @@ namespace Focus.Masters.BL
         /// A value as the API sends it, as it is stored: a picked master (IdNamePair) by its id,
         /// null as DBNull.
         /// </summary>
-        private static object ToDbValue(object objValue)
+        internal static object ToDbValue(object objValue)
         {
             if (objValue == null)
                 return DBNull.Value;

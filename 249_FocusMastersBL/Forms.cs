@@ -113,18 +113,6 @@ where TB.iFormId = @p0 order by T.iTableId, FF.iFieldOrder, FF.iFieldId", iFormT
         #region Record save
 
         /// <summary>
-        /// A value as the API sends it, as it is stored: a picked item (IdNamePair) by its id,
-        /// null as DBNull.
-        /// </summary>
-        private static object ToDbValue(object objValue)
-        {
-            if (objValue == null)
-                return DBNull.Value;
-            IdNamePair objPair = objValue as IdNamePair;
-            return objPair != null ? (object)objPair.ID : objValue;
-        }
-
-        /// <summary>
         /// The sent fields a table holds (by name, any case), the given names left out; each as
         /// its column name and value.
         /// </summary>
@@ -140,14 +128,9 @@ where TB.iFormId = @p0 order by T.iTableId, FF.iFieldOrder, FF.iFieldId", iFormT
                     continue;
                 if (lstRow.Any(p => string.Equals(p.Key, objField.Name, StringComparison.OrdinalIgnoreCase)))
                     continue;
-                lstRow.Add(new KeyValuePair<string, object>(objField.Name, ToDbValue(objField.Tag)));
+                lstRow.Add(new KeyValuePair<string, object>(objField.Name, MasterGeneration.ToDbValue(objField.Tag)));
             }
             return lstRow;
-        }
-
-        private static string QuoteColumnName(string strColumn)
-        {
-            return "[" + strColumn.Replace("]", "]]") + "]";
         }
 
         /// <summary>
@@ -159,7 +142,7 @@ where TB.iFormId = @p0 order by T.iTableId, FF.iFieldOrder, FF.iFieldId", iFormT
             string strSql = lstRow.Count == 0
                 ? string.Format("insert into {0} default values", QuoteTableName(strTableName))
                 : string.Format("insert into {0} ({1}) values ({2})", QuoteTableName(strTableName),
-                    string.Join(",", lstRow.Select(p => QuoteColumnName(p.Key))), string.Join(",", lstRow.Select((p, i) => "@p" + i)));
+                    string.Join(",", lstRow.Select(p => QuoteTableName(p.Key))), string.Join(",", lstRow.Select((p, i) => "@p" + i)));
             if (bIdentity)
                 return ParameterizedSql.ToInt(ParameterizedSql.Scalar(m_db, m_Trans, strSql + " select cast(scope_identity() as int)", lstRow.Select(p => p.Value).ToArray()));
             ParameterizedSql.Execute(m_db, m_Trans, strSql, lstRow.Select(p => p.Value).ToArray());
@@ -176,7 +159,7 @@ where TB.iFormId = @p0 order by T.iTableId, FF.iFieldOrder, FF.iFieldId", iFormT
             List<object> lstParams = lstRow.Select(p => p.Value).ToList();
             lstParams.Add(iFormId);
             return ParameterizedSql.Execute(m_db, m_Trans, string.Format("update {0} set {1} where iFormId=@p{2}", QuoteTableName(strTableName),
-                string.Join(",", lstRow.Select((p, i) => QuoteColumnName(p.Key) + "=@p" + i)), lstRow.Count), lstParams.ToArray());
+                string.Join(",", lstRow.Select((p, i) => QuoteTableName(p.Key) + "=@p" + i)), lstRow.Count), lstParams.ToArray());
         }
 
         /// <summary>
@@ -254,7 +237,7 @@ and c.name in (select name from sys.columns where object_id = object_id(@p1))", 
                     continue;
                 if (iRevisionId == 0)
                     iRevisionId = ParameterizedSql.ToInt(ParameterizedSql.Scalar(m_db, m_Trans, string.Format("select isnull(max(iRevisionId),0)+1 from {0} where iFormId=@p0", QuoteTableName(strRevision)), iFormId));
-                string strColumns = string.Join(",", dtColumns.Rows.Cast<DataRow>().Select(r => QuoteColumnName(Convert.ToString(r[0]))));
+                string strColumns = string.Join(",", dtColumns.Rows.Cast<DataRow>().Select(r => QuoteTableName(Convert.ToString(r[0]))));
                 ParameterizedSql.Execute(m_db, m_Trans, string.Format("insert into {0} ({1}, iRevisionId) select {1}, @p1 from {2} where iFormId=@p0",
                     QuoteTableName(strRevision), strColumns, QuoteTableName(objTable.TableName)), iFormId, iRevisionId);
             }
@@ -350,7 +333,7 @@ where UC.iFormTypeId = @p0 and T.iTableType = 0 order by UC.iConstraintId", objF
                             FieldId = Convert.ToInt32(r["iFieldId"]),
                             FieldName = Convert.ToString(r["sFieldName"]),
                             TableName = Convert.ToString(r["sTableName"]),
-                            Value = objValue == null || objValue.Tag == null ? "" : Convert.ToString(ToDbValue(objValue.Tag))
+                            Value = objValue == null || objValue.Tag == null ? "" : Convert.ToString(MasterGeneration.ToDbValue(objValue.Tag))
                         };
                     }).ToArray()
                 }).ToArray();
@@ -390,7 +373,7 @@ where UC.iFormTypeId = @p0 and T.iTableType = 0 order by UC.iConstraintId", objF
                     foreach (ConstraintFields objField in objConstraint.ConstraintFields)
                     {
                         int iTable = lstTables.FindIndex(t => string.Equals(t, objField.TableName, StringComparison.OrdinalIgnoreCase));
-                        lstConditions.Add(string.Format("{0}.{1} = @p{2}", iTable < 0 ? "M" : "T" + iTable, QuoteColumnName(objField.FieldName), lstParams.Count));
+                        lstConditions.Add(string.Format("{0}.{1} = @p{2}", iTable < 0 ? "M" : "T" + iTable, QuoteTableName(objField.FieldName), lstParams.Count));
                         lstParams.Add(objField.Value ?? "");
                     }
                     int iCount = ParameterizedSql.ToInt(ParameterizedSql.Scalar(m_db, null, string.Format("select count(*) from {0} where M.iFormId <> @p0 and isnull(M.iStatus,0) < 5 and {1}",
@@ -444,7 +427,7 @@ where M.iModuleId = @p0 and M.iFormFieldId = 0 and M.iTypeId = @p1 and TT.iTable
                     IdNamePair objField = objFormAPI.HeaderData.MAPIDataRow.GetField(Convert.ToString(dr["sSourceField"]));
                     if (objField == null)
                         continue;
-                    objValue = ToDbValue(objField.Tag);
+                    objValue = MasterGeneration.ToDbValue(objField.Tag);
                 }
                 else
                 {
