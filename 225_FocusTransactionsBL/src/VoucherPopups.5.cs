@@ -26,33 +26,22 @@ namespace Focus.Transactions.BL
             byte iYearId = (byte)FConvert.GetYearId(iCompId);
             string y = "_" + iYearId;
             Database objDb = DatabaseWrapper.GetDatabase(iCompId);
-            List<object> lstValues = new List<object>();
-            List<string> lstHeaders = new List<string>();
-            List<string> lstNumbers = new List<string>();
+            List<object> lstHeaders = new List<object>();
+            List<object> lstNumbers = new List<object>();
             int iCount = Math.Max(iHeaderId == null ? 0 : iHeaderId.Length, strPendingVoucherNos == null ? 0 : strPendingVoucherNos.Length);
             for (int i = 0; i < iCount; i++)
             {
                 if (iHeaderId != null && i < iHeaderId.Length && iHeaderId[i] > 0)
-                {
-                    lstHeaders.Add("@p" + lstValues.Count);
-                    lstValues.Add(iHeaderId[i]);
-                }
+                    lstHeaders.Add(iHeaderId[i]);
                 else if (strPendingVoucherNos != null && i < strPendingVoucherNos.Length)
-                {
-                    lstNumbers.Add("@p" + lstValues.Count);
-                    lstValues.Add(strPendingVoucherNos[i] ?? "");
-                }
+                    lstNumbers.Add(strPendingVoucherNos[i] ?? "");
             }
-            if (lstValues.Count == 0)
+            if (lstHeaders.Count + lstNumbers.Count == 0)
                 return new BillAdjustment[0];
-            string strWhere = string.Join(" or ", new[] { lstHeaders.Count > 0 ? "H.iHeaderId in (" + string.Join(", ", lstHeaders) + ")" : null,
-                lstNumbers.Count > 0 ? "H.sVoucherNo in (" + string.Join(", ", lstNumbers) + ")" : null }.Where(p => p != null));
-            string strSql = "select R.iRef, R.iBodyId, R.iRefType, R.iDueDate, R.iCode, R.mAmount, R.mBaseAmount, H.sVoucherNo, H.iDate, H.iHeaderId, D.iCurrencyId, D.fExchangeRate, D.iFaTag," +
-                " P.mPending, P.mPendingBase from tCore_Refrn" + y + " R join tCore_Data" + y + " D on D.iBodyId = R.iBodyId join tCore_Header" + y + " H on H.iHeaderId = D.iHeaderId" +
-                " join (select R2.iRef, sum(R2.mAmount) mPending, sum(R2.mBaseAmount) mPendingBase from tCore_Refrn" + y + " R2 join tCore_Data" + y + " D2 on D2.iBodyId = R2.iBodyId" +
-                " join tCore_Header" + y + " H2 on H2.iHeaderId = D2.iHeaderId where H2.bSuspended = 0 and H2.bCancelled = 0 group by R2.iRef) P on P.iRef = R.iRef" +
-                " where R.iRefType <= 1 and P.mPending <> 0 and H.bSuspended = 0 and H.bCancelled = 0 and (" + strWhere + ")" +
-                " order by R.iDueDate, H.iDate, R.iRef";
+            List<object> lstValues = new List<object>();
+            string strWhere = string.Join(" or ", new[] { lstHeaders.Count > 0 ? "H.iHeaderId in (" + InList(lstHeaders, lstValues) + ")" : null,
+                lstNumbers.Count > 0 ? "H.sVoucherNo in (" + InList(lstNumbers, lstValues) + ")" : null }.Where(p => p != null));
+            string strSql = PendingReferencesSql(y, "", "(" + strWhere + ")");
             DataTable dt = Table(objDb, null, strSql, lstValues.ToArray());
             BillFilter objFilter = new BillFilter();
             return dt.Rows.Cast<DataRow>().Select(dr => ToBill(dr, objFilter, ToInt(dr["iCode"]), iYearId)).ToArray();

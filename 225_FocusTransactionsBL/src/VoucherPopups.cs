@@ -126,13 +126,8 @@ namespace Focus.Transactions.BL
             if (objDb == null)
                 objDb = DatabaseWrapper.GetDatabase(iCompId);
             string y = "_" + iYearId;
-            string strSql = "select R.iRef, R.iBodyId, R.iRefType, R.iDueDate, R.mAmount, R.mBaseAmount, H.sVoucherNo, H.iDate, H.iHeaderId, D.iCurrencyId, D.fExchangeRate, D.iFaTag," +
-                " P.mPending, P.mPendingBase from tCore_Refrn" + y + " R join tCore_Data" + y + " D on D.iBodyId = R.iBodyId join tCore_Header" + y + " H on H.iHeaderId = D.iHeaderId" +
-                " join (select R2.iRef, sum(R2.mAmount) mPending, sum(R2.mBaseAmount) mPendingBase from tCore_Refrn" + y + " R2 join tCore_Data" + y + " D2 on D2.iBodyId = R2.iBodyId" +
-                " join tCore_Header" + y + " H2 on H2.iHeaderId = D2.iHeaderId where R2.iCode = @p0 and H2.iHeaderId <> @p1 and H2.bSuspended = 0 and H2.bCancelled = 0 group by R2.iRef) P on P.iRef = R.iRef" +
-                " where R.iCode = @p0 and R.iRefType <= 1 and P.mPending <> 0 and H.iHeaderId <> @p1 and H.bSuspended = 0 and H.bCancelled = 0" +
-                " and (@p2 = 0 or H.iDate <= @p2) and (@p3 = 0 or D.iCurrencyId = @p3) and (@p4 = 0 or R.iRef = @p4) and (@p5 = 0 or R.iBodyId = @p5)" +
-                " order by R.iDueDate, H.iDate, R.iRef";
+            string strSql = PendingReferencesSql(y, "R2.iCode = @p0 and H2.iHeaderId <> @p1 and ", "R.iCode = @p0 and H.iHeaderId <> @p1" +
+                " and (@p2 = 0 or H.iDate <= @p2) and (@p3 = 0 or D.iCurrencyId = @p3) and (@p4 = 0 or R.iRef = @p4) and (@p5 = 0 or R.iBodyId = @p5)");
             DataTable dt = Table(objDb, null, strSql, objFilter.iCustomerId, objFilter.iHeaderId, objFilter.iDate, objFilter.FilterOnCurrencyId, iReference, objFilter.bHeaderId ? 0 : objFilter.iBodyId);
             List<BillAdjustment> lstBills = new List<BillAdjustment>();
             foreach (DataRow dr in dt.Rows)
@@ -140,6 +135,21 @@ namespace Focus.Transactions.BL
                 lstBills.Add(ToBill(dr, objFilter, objFilter.iCustomerId, iYearId));
             }
             return lstBills.ToArray();
+        }
+
+        /// <summary>
+        /// The references not settled (new or on-account rows of live vouchers with something left
+        /// once every live row against them is added), oldest due first: strPendingWhere ("... and ")
+        /// narrows the rows added, strWhere the references.
+        /// </summary>
+        private static string PendingReferencesSql(string y, string strPendingWhere, string strWhere)
+        {
+            return "select R.iRef, R.iBodyId, R.iRefType, R.iDueDate, R.iCode, R.mAmount, R.mBaseAmount, H.sVoucherNo, H.iDate, H.iHeaderId, D.iCurrencyId, D.fExchangeRate, D.iFaTag," +
+                " P.mPending, P.mPendingBase from tCore_Refrn" + y + " R join tCore_Data" + y + " D on D.iBodyId = R.iBodyId join tCore_Header" + y + " H on H.iHeaderId = D.iHeaderId" +
+                " join (select R2.iRef, sum(R2.mAmount) mPending, sum(R2.mBaseAmount) mPendingBase from tCore_Refrn" + y + " R2 join tCore_Data" + y + " D2 on D2.iBodyId = R2.iBodyId" +
+                " join tCore_Header" + y + " H2 on H2.iHeaderId = D2.iHeaderId where " + strPendingWhere + "H2.bSuspended = 0 and H2.bCancelled = 0 group by R2.iRef) P on P.iRef = R.iRef" +
+                " where R.iRefType <= 1 and P.mPending <> 0 and H.bSuspended = 0 and H.bCancelled = 0 and " + strWhere +
+                " order by R.iDueDate, H.iDate, R.iRef";
         }
 
         /// <summary>
