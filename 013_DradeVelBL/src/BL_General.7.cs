@@ -439,7 +439,7 @@ namespace DradeVel.BL
                         string sHeaderDataTableName = string.Empty;
                         string sImpRegDataTableName = string.Empty;
                         string sIndtaBodyScreenDataTableName = string.Empty;
-                        List<GSTFieldsMapping> lstGSTFields = new List<GSTFieldsMapping>();
+                        List<IDNameTag> lstGSTFields = new List<IDNameTag>();
                         BLPreferences clsBLPrefs = new BLPreferences();
 
                         #region Check section voucher types and Check Valid fields
@@ -1101,7 +1101,7 @@ namespace DradeVel.BL
 
                             // Only mappings whose field name also appears in the section's GST
                             // field list are kept.
-                            gstVtypeVbtypeData = gstVtypeVbtypeData.Where(data => lstGSTFields.Any(data2 => data2.sFocusFieldName == data.sFocusFieldName)).ToList();
+                            gstVtypeVbtypeData = gstVtypeVbtypeData.Where(data => lstGSTFields.Any(data2 => data2.Name == data.sFocusFieldName)).ToList();
                             // Mappings with a negative order, an empty column or column type 3 are
                             // not validated.
                             gstVtypeVbtypeData = gstVtypeVbtypeData.Where(x => x.iOrderBy > -1 && x.sColumn != "" && x.iVoucherColumnType != 3).ToList();

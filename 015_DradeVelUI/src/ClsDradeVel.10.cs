@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using FControls;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.DataStructs;
-using Focus.Common.DataStructs.TranSettings;
 using System.Windows;
 using DradeVel.DataStructs;
 using Focus.Common.DataStructs;
@@ -21,11 +20,8 @@ using System.IO.Compression;
 
 namespace DradeVel.UI
 {
-    public class ClsDradeVel
+    public partial class ClsDradeVel
     {
-        BLPreferences objBLPref = new BLPreferences();
-        BL_General objBLGen = new BL_General();
-        string sError = string.Empty;
         /// <summary>
         /// Fills the place of supply, the item, and the central, state, integrated and cess tax on
         /// the refund row at iRowindex. The values come from the single advance receipt that the

@@ -7,7 +7,6 @@ using System.Data;
 using System.Linq;
 using DradeVel.DataStructs;
 using DradeVel.BL;
-using Focus.Com.BL;
 using Focus.GSTN;
 using Focus.GSTN.API;
 using Focus.Common.DataStructs;
@@ -16,14 +15,10 @@ using Focus.Conn;
 using Focus.Transactions.DataStructs;
 using DradeVel.UI;
 using TelsaRix.Schema;
-using TelsaRix.Schema.GSTR1;
 
-using DataAccess;
 using Newtonsoft.Json;
 using Microsoft.Win32.SafeHandles;
 using System.Security.Authentication;
-using Focus.Company.BL;
-using Focus.Transactions.Forms;
 
 namespace DradeVel.UI
 {

@@ -5,12 +5,6 @@ using FControls;
 using Focus.Common.DataStructs;
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using DradeVel.UI.Reports;
-using DradeVel.UI.GSTR;
-using Focus.Transactions.UI.Books;
-using Focus.Transactions.UI.Books.BranchLocations;
-using Focus.Company.UI;
-using Focus.Transactions.UI.Books.Ledgers;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.DataStructs;
 

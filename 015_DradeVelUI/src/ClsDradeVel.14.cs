@@ -18,7 +18,7 @@ namespace DradeVel.UI
         /// from validation errors, failed section lookups, a declined or failed reset, or an
         /// exception, and the exception's message is also shown to the user.
         /// </summary>
-        public bool ReverseChargeDelete(Transactions.DataStructs.Transaction objTrans, TranSettings.DataStructs.VWVoucherSettings objSettings, Int32 iFieldId, String strFieldName, int iRowindex)
+        public bool ReverseChargeDelete(Focus.Transactions.DataStructs.Transaction objTrans, Focus.TranSettings.DataStructs.VWVoucherSettings objSettings, Int32 iFieldId, String strFieldName, int iRowindex)
         {
             bool bRes = false;
             bool bRCMMonthlyDataCal = false;
@@ -59,7 +59,7 @@ namespace DradeVel.UI
                         return true;
                     }
 
-                    Transactions.DataStructs.TransBody[] arrTransBody = objTrans.BodyData;
+                    Focus.Transactions.DataStructs.TransBody[] arrTransBody = objTrans.BodyData;
                     int iVoucherType = objTrans.Header.VoucherType;
                     string sCurVNO = objTrans.Header.DocNo;
                     int iTransDate = objTrans.Header.Date;
@@ -479,7 +479,7 @@ namespace DradeVel.UI
                                                 if (iLedVtype > 0 && !string.IsNullOrEmpty(sAddedVnos))
                                                 {
                                                     Common.DataStructs.Output op = Conn.Connection.CallServeRequest(Common.DataStructs.ServiceType.TransactionService, Common.DataStructs.TransMethods.DeleteVouchers, iLedVtype, sAddedVnos, Convert.ToInt32(System.Windows.Application.Current.Properties["LogId"]));
-                                                    Transactions.DataStructs.VoucherDeleteStatus resDelete = op.ReturnData as Transactions.DataStructs.VoucherDeleteStatus;
+                                                    Focus.Transactions.DataStructs.VoucherDeleteStatus resDelete = op.ReturnData as Focus.Transactions.DataStructs.VoucherDeleteStatus;
                                                     // A failed delete of the self-invoice is logged but
                                                     // still returns true, so the user's voucher delete
                                                     // is not blocked by it.
@@ -520,7 +520,7 @@ namespace DradeVel.UI
                                                         if (iLedVtype > 0 && !string.IsNullOrEmpty(sAddedVnos))
                                                         {
                                                             Common.DataStructs.Output op = Conn.Connection.CallServeRequest(Common.DataStructs.ServiceType.TransactionService, Common.DataStructs.TransMethods.DeleteVouchers, iLedVtype, sAddedVnos, Convert.ToInt32(System.Windows.Application.Current.Properties["LogId"]));
-                                                            Transactions.DataStructs.VoucherDeleteStatus resDelete = op.ReturnData as Transactions.DataStructs.VoucherDeleteStatus;
+                                                            Focus.Transactions.DataStructs.VoucherDeleteStatus resDelete = op.ReturnData as Focus.Transactions.DataStructs.VoucherDeleteStatus;
                                                             if (resDelete.Deleted)
                                                             {
                                                                 Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [URDealerPurchase] ReverseChargeDelete :  Self Invoices data updated successfully.");

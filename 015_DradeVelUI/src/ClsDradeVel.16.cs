@@ -10,8 +10,6 @@ using System.Web.UI.HtmlControls;
 using System.Data;
 using System.Windows;
 using Focus.Common.DataStructs;
-using Focus.Common.BasicFunctions;
-using Focus.Common.UIFunctions;
 using Focus.Common.Constants;
 using DradeVel.BL;
 using DradeVel.DataStructs;

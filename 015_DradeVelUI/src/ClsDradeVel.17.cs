@@ -6,19 +6,15 @@ using System.Windows.Markup;
 using FControls;
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using Almeno.Transactions.DataStructs;
-using Almeno.Common.DataStructs;
+using Focus.Transactions.DataStructs;
+using Focus.Common.DataStructs;
 using System.Web.Script.Serialization;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using GSTNXClientApi;
 using System.Windows.Threading;
-using Almeno.GSTN.API;
-using Almeno.GSTN.API.GENERATEEWAYBILL;
-using Almeno.GSTN.API.GetEWayBillDetails;
+using Focus.GSTN.API;
 using System.Data.SqlClient;
 using System.Windows.Controls.DataVisualization.Charting;
-using DradeVel.DataStructs.GetEWayBillData;
 
 namespace DradeVel.UI
 {
@@ -30,7 +26,7 @@ namespace DradeVel.UI
         /// GSTIN, a payment voucher is suspended, or any exception is thrown; sErrMsg then carries
         /// the reason, except for the suspended case and exceptions, which leave it unchanged.
         /// </summary>
-        public List<ClsRMCVoucherData> GetCurrentVoucherData(Almeno.Transactions.DataStructs.Transaction objTransact, bool bMultipleEntity, ref string sErrMsg)
+        public List<ClsRMCVoucherData> GetCurrentVoucherData(Focus.Transactions.DataStructs.Transaction objTransact, bool bMultipleEntity, ref string sErrMsg)
         {
             List<ClsRMCVoucherData> lstTransactionData = new List<ClsRMCVoucherData>();
             ClsRMCVoucherData objVoucherData = new ClsRMCVoucherData();
@@ -46,7 +42,7 @@ namespace DradeVel.UI
                 string snarration = string.Empty;
 
 
-                Almeno.Transactions.DataStructs.TransBody[] transBody = objTransact.BodyData;
+                Focus.Transactions.DataStructs.TransBody[] transBody = objTransact.BodyData;
                 int nDoctype = objTransact.Header.VoucherType;
                 string sInvoicetype = objBLPref.GetVoucherTypeName(nCompId, nDoctype);
                 int nBookNo = 0;

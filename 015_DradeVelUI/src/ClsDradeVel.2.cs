@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows;
 using DradeVel.DataStructs;
 using DradeVel.BL;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using System.IO.Compression;
 using System.Security.Cryptography;
 using Newtonsoft.Json;

@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Media.Animation;
 using Microsoft.Win32;
@@ -67,7 +67,7 @@ namespace DradeVel.UI
             }
             catch(Exception ex)
             {
-                Almeno.Common.DataStructs.FConvert.LogFile("Almeno8GSTBL.log", DateTime.Now.ToString() + " [ClsDradeVel] EInvoiceViewsAlter : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Almeno8GSTBL.log", DateTime.Now.ToString() + " [ClsDradeVel] EInvoiceViewsAlter : " + ex.Message);
                 sError = ex.Message;
                 return false;
             }

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Windows;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using FJSchema = TelsaRix.Schema;

@@ -11,11 +11,9 @@ using System.Windows.Forms;
 
 namespace DradeVel.UI
 {
-    public class ClsDradeVel
+    public partial class ClsDradeVel
     {
         #region variable declaration
-        BL_Registry objBLReg;
-        string sError;
         #endregion variable declaration
 
 

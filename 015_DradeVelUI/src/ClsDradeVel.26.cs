@@ -1,5 +1,4 @@
 using FControls;
-using Focus.Company.UI;
 using Focus.Common.DataStructs;
 using Focus.Conn;
 using Focus.GSTN.API;

@@ -10,11 +10,11 @@ using System.Data;
 using System.Web;
 using TelsaRix.Schema;
 using System.Data.SqlClient;
-using Almeno.Transactions.UI;
-using Almeno.Masters.DataStructs;
-using Almeno.Common.DataStructs;
-using Almeno.Transactions.DataStructs;
-using Almeno.TranSettings.DataStructs;
+using Focus.Transactions.UI;
+using Focus.Masters.DataStructs;
+using Focus.Common.DataStructs;
+using Focus.Transactions.DataStructs;
+using Focus.TranSettings.DataStructs;
 using FControls;
 namespace DradeVel.UI
 {
@@ -675,7 +675,7 @@ namespace DradeVel.UI
             string CheckTaxpayerURL = GSTN.API.GSTNConstants.Check_TaxpayerURL;
             objTaxpayerParams.iCheckEnable = (int)FrameWorkEnums.BackgroundTask.BackgroundTaskSalesInvEdit;
             //to check if taxpayer is available or not
-            Almeno.GSTN.API.Models.EWayBill.FResult objFResultClient = objCheckClient.Check_Taxpayer(CheckTaxpayerURL, objTaxpayerParams);
+            Focus.GSTN.API.Models.EWayBill.FResult objFResultClient = objCheckClient.Check_Taxpayer(CheckTaxpayerURL, objTaxpayerParams);
             // A status of 0 or -1 from the taxpayer check clears the GSTIN, so the dashboard is
             // queried by the CDID alone.
             if (objFResultClient.iStatus == -1 || objFResultClient.iStatus == 0)

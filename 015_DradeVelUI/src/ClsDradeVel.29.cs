@@ -18,7 +18,6 @@ using DradeVel.UI;
 using System.Net;
 using System.Security;
 using System.Reflection;
-using Focus.GSTN.API.GenericClass;
 using System.IO.Compression;
 using DradeVel.Help;
 using System.Web.Script.Serialization;

@@ -18,7 +18,7 @@ namespace DradeVel.UI
         /// voucher was handled or deliberately skipped, and false on some missing field setups or
         /// on an exception.
         /// </summary>
-        public bool PostAdvanceTax(Transactions.DataStructs.Transaction objTrans, VWVoucherSettings objSettings, int iFieldId, string strFieldName, int iRowindex)
+        public bool PostAdvanceTax(Focus.Transactions.DataStructs.Transaction objTrans, VWVoucherSettings objSettings, int iFieldId, string strFieldName, int iRowindex)
         {
             bool bHavetax = false;
             try
@@ -117,7 +117,7 @@ namespace DradeVel.UI
                         string sRotrandom = string.Empty;
                         for (int i = 0; i < iRows; i++)
                         {
-                            if (objTrans.BodyData[i].RowType == Transactions.DataStructs._RowType.AccLedger)
+                            if (objTrans.BodyData[i].RowType == Focus.Transactions.DataStructs._RowType.AccLedger)
                             {
                                 iBodyCount++;
                                 iBillbybillid = objTrans.BodyData[i].Code;
@@ -497,7 +497,7 @@ namespace DradeVel.UI
 
                                 for (int iRow = 0; iRow < iRows; iRow++)
                                 {
-                                    if (objTrans.BodyData[iRow].RowType == Transactions.DataStructs._RowType.AccLedger)
+                                    if (objTrans.BodyData[iRow].RowType == Focus.Transactions.DataStructs._RowType.AccLedger)
                                     {
                                         // The flag is reset per row so each entry in lstadjamount
                                         // says whether that row had any New or Against reference.
@@ -691,7 +691,7 @@ namespace DradeVel.UI
                                         // The body array is replaced outright. Everything needed
                                         // from the old rows is read from lstBodyOld and
                                         // arrBodyExtraold, which were captured before this line.
-                                        objTrans.BodyData = new Transactions.DataStructs.TransBody[iNewRowCount];
+                                        objTrans.BodyData = new Focus.Transactions.DataStructs.TransBody[iNewRowCount];
                                         int iBodyRow = 0;
                                         //To assign the tax authority Values
                                         for (int j = 0; j < AdvanceTaxDetails.Count; j++)
@@ -758,7 +758,7 @@ namespace DradeVel.UI
                                             {
                                                 #region Advance Datail Posting
 
-                                                objTrans.BodyData[iBodyRow] = new Transactions.DataStructs.TransBody();
+                                                objTrans.BodyData[iBodyRow] = new Focus.Transactions.DataStructs.TransBody();
                                                 objTrans.BodyData[iBodyRow].Book = dCurrencyCategory;
                                                 objTrans.BodyData[iBodyRow].FATag = lstBodyOld[0].FATag;
                                                 objTrans.BodyData[iBodyRow].InvTag = lstBodyOld[0].InvTag;
@@ -874,7 +874,7 @@ namespace DradeVel.UI
                                                     objTrans.BodyData[iBodyRow].OriginalAmounts[1] = -dAdvanceAmount;
                                                     // Row 0 is always the advance row here, since
                                                     // bAdvanceRow needs iBodyRow to be zero.
-                                                    objTrans.BodyData[0].BillwiseData = new Transactions.DataStructs.BillAdjustment[1];
+                                                    objTrans.BodyData[0].BillwiseData = new Focus.Transactions.DataStructs.BillAdjustment[1];
                                                     objTrans.BodyData[0].BillwiseData[0] = (((lstBodyOld[0].BillwiseData).Where(x => x.iRefType == (byte)Transactions.DataStructs._ReferenceType.Advance)).ToList())[0];
                                                     iBodyRow++;
                                                 }
@@ -889,8 +889,8 @@ namespace DradeVel.UI
                                             // amount. Other bill attributes are copied from the
                                             // first old row's first bill entry, so that row must
                                             // have at least one bill entry.
-                                            objTrans.BodyData[iBodyRow].BillwiseData = new Transactions.DataStructs.BillAdjustment[1];
-                                            objTrans.BodyData[iBodyRow].BillwiseData[0] = new Transactions.DataStructs.BillAdjustment();
+                                            objTrans.BodyData[iBodyRow].BillwiseData = new Focus.Transactions.DataStructs.BillAdjustment[1];
+                                            objTrans.BodyData[iBodyRow].BillwiseData[0] = new Focus.Transactions.DataStructs.BillAdjustment();
                                             objTrans.BodyData[iBodyRow].BillwiseData[0].BillBaseInfo = lstBodyOld[0].BillwiseData[0].BillBaseInfo;
                                             objTrans.BodyData[iBodyRow].BillwiseData[0].CurrentRow = lstBodyOld[0].BillwiseData[0].CurrentRow;
                                             objTrans.BodyData[iBodyRow].BillwiseData[0].MaintainInInviceCurrency = lstBodyOld[0].BillwiseData[0].MaintainInInviceCurrency;

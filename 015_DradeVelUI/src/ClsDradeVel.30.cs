@@ -1,16 +1,15 @@
-using Almeno.Common.DataStructs;
-using Almeno.GSTN.API;
-using Almeno.GSTN.API.Clients;
+using Focus.Common.DataStructs;
+using Focus.GSTN.API;
+using Focus.GSTN.API.Clients;
 using DradeVel.DataStructs;
 using DradeVel.BL;
-using Almeno.Masters.DataStructs;
+using Focus.Masters.DataStructs;
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using DradeVel.DataStructs.GSTR;
 using System.Windows;
-using Almeno.Transactions.UI;
-using Almeno.Conn;
+using Focus.Transactions.UI;
+using Focus.Conn;
 
 namespace DradeVel.UI
 {
@@ -109,7 +108,7 @@ namespace DradeVel.UI
 
                                 #region EWaybillAPICredentialsCheck
 
-                                Almeno.GSTN.API.Models.EWayBill.CheckTaxpayer objck = new Almeno.GSTN.API.Models.EWayBill.CheckTaxpayer();
+                                Focus.GSTN.API.Models.EWayBill.CheckTaxpayer objck = new Focus.GSTN.API.Models.EWayBill.CheckTaxpayer();
                                 objck.iCDIDNo = iCDID;
                                 string sURL = GSTNConstants.Check_TaxpayerURL;
 
@@ -166,7 +165,7 @@ namespace DradeVel.UI
                                         objck.iCheckEnable = 3;
                                         objck.sGSTINNo = objGSTEInv.sGSTIN;
 
-                                        Almeno.GSTN.API.Models.EWayBill.FResult result1 = objEWAPI.Check_Taxpayer(sURL, objck);
+                                        Focus.GSTN.API.Models.EWayBill.FResult result1 = objEWAPI.Check_Taxpayer(sURL, objck);
                                         // A failed e-invoice taxpayer check is only logged, with
                                         // no message, and control falls through to the e-waybill
                                         // credentials below as a second route.
@@ -180,7 +179,7 @@ namespace DradeVel.UI
 
                                             #region FASP_AccessToken
 
-                                            Almeno.GSTN.API.Models.EWayBill.FASPAccessToken objtk1 = new Almeno.GSTN.API.Models.EWayBill.FASPAccessToken();
+                                            Focus.GSTN.API.Models.EWayBill.FASPAccessToken objtk1 = new Focus.GSTN.API.Models.EWayBill.FASPAccessToken();
                                             // The e-invoice route uses its own client id, secret
                                             // and token URL. The e-waybill route below uses a
                                             // different set, so the two token calls are not
@@ -199,7 +198,7 @@ namespace DradeVel.UI
 
                                             string sAuthenURL = GSTNConstants.Almeno_eINV_client_Accesstokenurl;
 
-                                            Almeno.GSTN.API.Models.EWayBill.FASPAccessTokenResponse objtoken = objEWAPI.AlmenoASP_AccessToken(sAuthenURL, objtk1);
+                                            Focus.GSTN.API.Models.EWayBill.FASPAccessTokenResponse objtoken = objEWAPI.AlmenoASP_AccessToken(sAuthenURL, objtk1);
                                             if (objtoken != null)
                                             {
                                                 if (objtoken.status == 1)
@@ -212,7 +211,7 @@ namespace DradeVel.UI
                                                     {
                                                         #region AlmenoEInvoiceGSTINDetails
 
-                                                        Almeno.GSTN.API.Models.EWayBill.FGSTINREQUEST objSearchGST = new Almeno.GSTN.API.Models.EWayBill.FGSTINREQUEST();
+                                                        Focus.GSTN.API.Models.EWayBill.FGSTINREQUEST objSearchGST = new Focus.GSTN.API.Models.EWayBill.FGSTINREQUEST();
 
                                                         objSearchGST.accesstoken = AuthToken;
                                                         objSearchGST.custgstin = sGSTIN;
@@ -225,7 +224,7 @@ namespace DradeVel.UI
 
                                                         sAuthenURL = GSTNConstants.Almeno_eINV_GSTINDetailsurl;
 
-                                                        Almeno.GSTN.API.Models.EWayBill.APIResponse row = objEWAPI.AlmenoEINVGSTIN_Response(sAuthenURL, objSearchGST);
+                                                        Focus.GSTN.API.Models.EWayBill.APIResponse row = objEWAPI.AlmenoEINVGSTIN_Response(sAuthenURL, objSearchGST);
 
                                                         if (row.status == 1)
                                                         {
@@ -236,7 +235,7 @@ namespace DradeVel.UI
                                                                 // e-invoice GSTIN details. The field names here use
                                                                 // Pascal case (TradeName, AddrPncd), unlike the
                                                                 // e-waybill model below.
-                                                                Almeno.GSTN.API.Models.EWayBill.eInvGetGSTINDetails objeInv = JsonConvert.DeserializeObject<Almeno.GSTN.API.Models.EWayBill.eInvGetGSTINDetails>(Convert.ToString(row.data));
+                                                                Focus.GSTN.API.Models.EWayBill.eInvGetGSTINDetails objeInv = JsonConvert.DeserializeObject<Focus.GSTN.API.Models.EWayBill.eInvGetGSTINDetails>(Convert.ToString(row.data));
                                                                 strDisplayInformation.Add("The details of the GSTIN " + objeInv.Gstin + " provided by you are given below: " + System.Environment.NewLine);
                                                                 // The four address parts are always joined with
                                                                 // commas, so empty parts still leave their commas in
@@ -321,8 +320,8 @@ namespace DradeVel.UI
                                                                 // only logged. No message is shown, and the method
                                                                 // then returns true at the end of the e-invoice
                                                                 // branch.
-                                                                List<Almeno.GSTN.API.Models.EWayBill.EWBErrorInfo> lstError = row.error;
-                                                                foreach (Almeno.GSTN.API.Models.EWayBill.EWBErrorInfo objError in lstError)
+                                                                List<Focus.GSTN.API.Models.EWayBill.EWBErrorInfo> lstError = row.error;
+                                                                foreach (Focus.GSTN.API.Models.EWayBill.EWBErrorInfo objError in lstError)
                                                                 {
                                                                     FConvert.LogFile("Almeno8GSTUI.log", DateTime.Now.ToString() + " Error Code: " + objError.code + " and Message: " + objError.desc);
                                                                 }
@@ -332,8 +331,8 @@ namespace DradeVel.UI
                                                         {
                                                             if (row.error != null)
                                                             {
-                                                                List<Almeno.GSTN.API.Models.EWayBill.EWBErrorInfo> lstError = row.error;
-                                                                foreach (Almeno.GSTN.API.Models.EWayBill.EWBErrorInfo objError in lstError)
+                                                                List<Focus.GSTN.API.Models.EWayBill.EWBErrorInfo> lstError = row.error;
+                                                                foreach (Focus.GSTN.API.Models.EWayBill.EWBErrorInfo objError in lstError)
                                                                 {
                                                                     FConvert.LogFile("Almeno8GSTUI.log", DateTime.Now.ToString() + " Error Code: " + objError.code + " and Message: " + objError.desc);
                                                                 }
@@ -402,7 +401,7 @@ namespace DradeVel.UI
                                     objck.iCheckEnable = 2;
                                     objck.sGSTINNo = objGSTPref.sGSTIN;
 
-                                    Almeno.GSTN.API.Models.EWayBill.FResult result = objEWAPI.Check_Taxpayer(sURL, objck);
+                                    Focus.GSTN.API.Models.EWayBill.FResult result = objEWAPI.Check_Taxpayer(sURL, objck);
                                     // Unlike the e-invoice route, a failed check here is shown to
                                     // the user, and the method stops.
                                     if (result.iStatus == -1 || result.iStatus == 0)
@@ -415,7 +414,7 @@ namespace DradeVel.UI
                                     {
                                         #region FASP_AccessToken
 
-                                        Almeno.GSTN.API.Models.EWayBill.FASPAccessToken objtk = new Almeno.GSTN.API.Models.EWayBill.FASPAccessToken();
+                                        Focus.GSTN.API.Models.EWayBill.FASPAccessToken objtk = new Focus.GSTN.API.Models.EWayBill.FASPAccessToken();
                                         objtk.clientid = GSTNConstants.Focusclient_id;
                                         objtk.clientsecret = GSTNConstants.Focusclient_secret;
                                         objtk.username = objEwb.UserName;
@@ -427,7 +426,7 @@ namespace DradeVel.UI
 
                                         string sAuthenURL = GSTNConstants.Focusclient_Accesstokenurl;
 
-                                        Almeno.GSTN.API.Models.EWayBill.FASPAccessTokenResponse objtoken = objEWAPI.AlmenoASP_AccessToken(sAuthenURL, objtk);
+                                        Focus.GSTN.API.Models.EWayBill.FASPAccessTokenResponse objtoken = objEWAPI.AlmenoASP_AccessToken(sAuthenURL, objtk);
                                         if (objtoken != null)
                                         {
                                             if (objtoken.status == 1)
@@ -438,14 +437,14 @@ namespace DradeVel.UI
                                                 {
                                                     #region DradeVelINDetails
 
-                                                    Almeno.GSTN.API.Models.EWayBill.FGSTINREQUEST objSearchGST = new Almeno.GSTN.API.Models.EWayBill.FGSTINREQUEST();
+                                                    Focus.GSTN.API.Models.EWayBill.FGSTINREQUEST objSearchGST = new Focus.GSTN.API.Models.EWayBill.FGSTINREQUEST();
                                                     objSearchGST.accesstoken = AuthToken;
                                                     objSearchGST.custgstin = sGSTIN;
                                                     objSearchGST.taxpayerip = BLEWaybill.Getpublicip();
 
                                                     sAuthenURL = GSTNConstants.Almeno_EWB_GSTINDetailsurl;
 
-                                                    Almeno.GSTN.API.Models.EWayBill.APIResponse row = objEWAPI.DradeVelIN_Response(sAuthenURL, objSearchGST);
+                                                    Focus.GSTN.API.Models.EWayBill.APIResponse row = objEWAPI.DradeVelIN_Response(sAuthenURL, objSearchGST);
 
                                                     if (row.status == 1)
                                                     {
@@ -457,7 +456,7 @@ namespace DradeVel.UI
                                                             // field names use camel case (tradeName, pinCode),
                                                             // unlike the e-invoice model.
                                                             string sResult = JsonConvert.SerializeObject(row.data);
-                                                            Almeno.GSTN.API.Models.EWayBill.GetGSTINDetails objeInv = JsonConvert.DeserializeObject<Almeno.GSTN.API.Models.EWayBill.GetGSTINDetails>(sResult);
+                                                            Focus.GSTN.API.Models.EWayBill.GetGSTINDetails objeInv = JsonConvert.DeserializeObject<Focus.GSTN.API.Models.EWayBill.GetGSTINDetails>(sResult);
                                                             strDisplayInformation.Add("The details of the GSTIN " + objeInv.gstin + " provided by you are given below: " + System.Environment.NewLine);
                                                             strDisplayInformation.Add("Trade Name : " + objeInv.tradeName + System.Environment.NewLine + "Legal Name : " + objeInv.legalName + System.Environment.NewLine + "Address1 : " + objeInv.address1 + System.Environment.NewLine + "Address2 : " + objeInv.address2 + System.Environment.NewLine + "PIN Code : " + objeInv.pinCode + System.Environment.NewLine + "Taxpayer Type : " + objeInv.txpType);
 
@@ -477,8 +476,8 @@ namespace DradeVel.UI
                                                         }
                                                         else if (row.error != null)
                                                         {
-                                                            List<Almeno.GSTN.API.Models.EWayBill.EWBErrorInfo> lstError = row.error;
-                                                            foreach (Almeno.GSTN.API.Models.EWayBill.EWBErrorInfo objError in lstError)
+                                                            List<Focus.GSTN.API.Models.EWayBill.EWBErrorInfo> lstError = row.error;
+                                                            foreach (Focus.GSTN.API.Models.EWayBill.EWBErrorInfo objError in lstError)
                                                             {
                                                                 FConvert.LogFile("Almeno8GSTUI.log", DateTime.Now.ToString() + " Error Code: " + objError.code + " and Message: " + objError.desc);
                                                             }
@@ -488,8 +487,8 @@ namespace DradeVel.UI
                                                     {
                                                         if (row.error != null)
                                                         {
-                                                            List<Almeno.GSTN.API.Models.EWayBill.EWBErrorInfo> lstError = row.error;
-                                                            foreach (Almeno.GSTN.API.Models.EWayBill.EWBErrorInfo objError in lstError)
+                                                            List<Focus.GSTN.API.Models.EWayBill.EWBErrorInfo> lstError = row.error;
+                                                            foreach (Focus.GSTN.API.Models.EWayBill.EWBErrorInfo objError in lstError)
                                                             {
                                                                 FConvert.LogFile("Almeno8GSTUI.log", DateTime.Now.ToString() + " Error Code: " + objError.code + " and Message: " + objError.desc);
                                                             }

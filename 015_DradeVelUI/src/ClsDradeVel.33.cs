@@ -9,15 +9,11 @@ using FTran = Focus.Transactions.DataStructs;
 using FTranSetting = Focus.TranSettings.DataStructs;
 using FSchemaGSTNR2 = TelsaRix.Schema.Models.GSTR2B;
 using FSchemaGSTNR1 = TelsaRix.Schema.Models.GSTR1;
-using FSchemaGSTR1A = TelsaRix.Schema.Models.GSTR1_A;
 using eInvoiceschema = TelsaRix.Schema.Models.EInvoice;
-using FSchemaGSTNR3B = TelsaRix.Schema.Models.GSTR_3B;
-using FSchemaITC04 = TelsaRix.Schema.Models.ITC04;
 using FSchemaGSTE2WayBill = TelsaRix.Schema.Models.EInvoice;
 using FBL = DradeVel.BL;
 using FGSTNAPI = Focus.GSTN.API;
 using FGSTNApiModel = Focus.GSTN.API.Models.EWayBill;
-using FGSTNApiEInvModel = Focus.GSTN.API.Models.EInvoice;
 using System.Linq;
 using Newtonsoft.Json;
 

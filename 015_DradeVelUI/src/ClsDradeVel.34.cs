@@ -1,16 +1,7 @@
 using Focus.Common.DataStructs;
 using DradeVel.BL;
 using Focus.GSTN.API;
-using Focus.GSTN.API.Auth.Request;
-using Focus.GSTN.API.EWayBill.Enum;
-using Focus.GSTN.API.EWayBill.Request;
-using Focus.GSTN.API.EWayBill.Response;
-using Focus.GSTN.API.Models.EInvoice;
 using Focus.GSTN.API.Models.EWayBill;
-using Focus.GSTN.API.EWayBill.Response.Common;
-using Focus.GSTN.API.Auth;
-using Focus.GSTN.API.Transactions;
-using Focus.GSTN.API.Transactions.Response;
 using FControls;
 using Newtonsoft.Json;
 using System;

@@ -1,6 +1,6 @@
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.BL;
-using Almeno.GSTN.API.Models.EWayBill;
+using Focus.GSTN.API.Models.EWayBill;
 using System;
 using System.Drawing;
 using System.Drawing.Printing;

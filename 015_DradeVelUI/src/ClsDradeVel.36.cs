@@ -12,13 +12,8 @@ using System.Windows;
 
 namespace DradeVel.UI
 {
-    public class ClsDradeVel
+    public partial class ClsDradeVel
     {
-        BLPreferences objBLPref;
-        BL_General objBLGen;
-        BL_DateTime objBLDate;
-        BussinessEntities objBE;
-        string sError;
 
         /// <summary>
         /// Builds a UPI payment URI plus seller and invoice details for a B2C voucher and stores it

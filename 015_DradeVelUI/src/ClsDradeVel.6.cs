@@ -15,7 +15,7 @@ namespace DradeVel.UI
         /// <summary>
         /// To Calculate Credit/Debit Notes Tax
         /// </summary>
-        private bool PostCreditDebitNotesTaxBody(Transactions.DataStructs.Transaction objTrans, TranSettings.DataStructs.VWVoucherSettings objSettings, int iFieldId, string strFieldName, int iRowindex, int iCDTax)
+        private bool PostCreditDebitNotesTaxBody(Focus.Transactions.DataStructs.Transaction objTrans, Focus.TranSettings.DataStructs.VWVoucherSettings objSettings, int iFieldId, string strFieldName, int iRowindex, int iCDTax)
         {
             try
             {
@@ -28,7 +28,7 @@ namespace DradeVel.UI
                 List<ClsNotesTaxRates> lstCalNotesTaxDetails = new List<ClsNotesTaxRates>();
                 iCompId = Convert.ToInt32(Application.Current.Properties["CompId"]);
                 iVoucherTypeId = objTrans.Header.VoucherType;
-                iPrefType = TranSettings.DataStructs.CurrentData.Get().GetPreferenceValue(TranSettings.DataStructs.PreferenceCategories.Invoice, 10);
+                iPrefType = Focus.TranSettings.DataStructs.CurrentData.Get().GetPreferenceValue(Focus.TranSettings.DataStructs.PreferenceCategories.Invoice, 10);
                 
                 bEdit = objTrans.Header.Flags.Editing;
 
@@ -436,8 +436,8 @@ namespace DradeVel.UI
                                     // The body is rebuilt with one row per dialog entry, so the
                                     // row count can grow or shrink compared with the original
                                     // body.
-                                    Transactions.DataStructs.TransBody[] objBody = new Transactions.DataStructs.TransBody[lstCalNotesTaxDetails.Count];
-                                    Transactions.DataStructs.TransBody[] objBodyTemp = objTrans.BodyData.ToArray<Transactions.DataStructs.TransBody>();
+                                    Focus.Transactions.DataStructs.TransBody[] objBody = new Focus.Transactions.DataStructs.TransBody[lstCalNotesTaxDetails.Count];
+                                    Focus.Transactions.DataStructs.TransBody[] objBodyTemp = objTrans.BodyData.ToArray<Transactions.DataStructs.TransBody>();
                                     for (int i = 0; i < lstCalNotesTaxDetails.Count; i++)
                                     {
                                         // Amounts are rounded to 2 places unless CGST and SGST are

@@ -8,10 +8,10 @@ namespace DradeVel.UI
     using System.Linq;
     using FControls;
     using DradeVel.BL;
-    using Almeno.Common.DataStructs;
+    using Focus.Common.DataStructs;
     using DradeVel.DataStructs;
-    using Almeno.Transactions.DataStructs;
-    using Almeno.TranSettings.DataStructs;
+    using Focus.Transactions.DataStructs;
+    using Focus.TranSettings.DataStructs;
     using DradeVel.Help;
     using System.Reflection;
     using System.Collections.Generic;

@@ -23,11 +23,8 @@ namespace DradeVel.UI
     /// Entry point for the tax-return UI: it builds grids, checks mappings and schema before use,
     /// stores the patch version and company code, and sets off the file-update batch.
     /// </summary>
-    public class ClsDradeVel
+    public partial class ClsDradeVel
     {
-        private DradeVel.BL.BLPreferences objBLPref;
-        private DradeVel.BL.BL_Registry objBLReg;       
-        string sError;
 
         public grdNewGSTReturns NewReturns()
         {

@@ -144,5 +144,31 @@ namespace DradeVel.BL
             DataSet ds = objBLReg.GetData(string.Format("select s.iEInvoiceSId, s.iVoucherType, v.sName sVoucherName from cGST_EInvoiceSections_{0} s JOIN cCore_Vouchers_{0} v ON v.iVoucherType = s.iVoucherType", iYearId), ref strError, iCompId);
             return ds == null ? null : objBLGen.ConvertToList<EInvoice>(ds);
         }
+
+        /// <summary>
+        /// The GST fields of a return section's voucher mapping: each field's name in the voucher
+        /// (Name) with the parameter the return reads it by (Tag): the taxable value and the tax
+        /// rates and amounts that every section's mapping is read by (txval, crt, srt, irt, csrt,
+        /// the cess and state cess, discount, other charges and round off). The callers add the
+        /// section's own fields (shipping, original invoice, bill of a reverse-charge purchase)
+        /// themselves. A new list each call, as the callers add to it.
+        /// </summary>
+        public List<IDNameTag> GetGSTFields(int iCompId, string sSectionName, int iVoucherType, ref string strError)
+        {
+            return new List<IDNameTag>
+            {
+                new IDNameTag { Name = "Taxable Value", Tag = "txval" },
+                new IDNameTag { Name = "CGST", Tag = "crt" },
+                new IDNameTag { Name = "SGST", Tag = "srt" },
+                new IDNameTag { Name = "IGST", Tag = "irt" },
+                new IDNameTag { Name = "Cess", Tag = "csrt" },
+                new IDNameTag { Name = "Cess Non-Advol", Tag = "CesNonAdVal" },
+                new IDNameTag { Name = "State Cess Rate", Tag = "StateCes" },
+                new IDNameTag { Name = "State Cess Non-Advol", Tag = "StateCesNonAdvlAmt" },
+                new IDNameTag { Name = "Discount", Tag = "Discount" },
+                new IDNameTag { Name = "Other Charges", Tag = "OtherCharges" },
+                new IDNameTag { Name = "Round Off", Tag = "roundoff" }
+            };
+        }
 }
 }
