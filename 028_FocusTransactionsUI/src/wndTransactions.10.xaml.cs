@@ -18,7 +18,6 @@ namespace Focus.Transactions.UI
 	using Focus.Masters.DataStructs;
 	using Focus.TranSettings.UI;
 	using Focus.Printing.UI;
-	using Focus.Pos.UI;
 	using Focus.Export;
     using Focus.CoreMasters.DataStructs;
 	using Focus.Synchronization.DataStructs;

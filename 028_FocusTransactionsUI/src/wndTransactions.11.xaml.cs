@@ -1,4 +1,5 @@
 using System;
+using Task = System.Threading.Tasks.Task;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -18,7 +19,6 @@ using FControls;
 using Focus.Masters.DataStructs;
 using Focus.Security.DataStructs;
 using Focus.MRP.DataStructs;
-using Focus.MRP.UI;
 using Focus.Printing.UI;
 using Focus.RD.DataStructs;
 using Focus.Conn;

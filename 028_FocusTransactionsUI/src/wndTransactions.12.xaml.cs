@@ -1,4 +1,5 @@
 using System;
+using Task = System.Threading.Tasks.Task;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -9,26 +10,21 @@ using System.Windows.Documents;
 using System.Windows.Markup;
 using System.Data;
 using System.Text;
-using FocusAnalytics;
 using Microsoft.Win32; 
 using Forms = System.Windows.Forms;
 using FControls;
 using Focus.Conn;
-using Focus.SqlConn;
 using Focus.Common.DataStructs;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.DataStructs;
 using Focus.CoreMasters.DataStructs;
 using Focus.Masters.DataStructs;
 using Focus.Printing.UI;
-using Focus.Printing.UI.Properties;
-using Focus.Printing.BusinessObjects;
 using Focus.Pos.BusinessObjects;
 using Focus.RD.DataStructs;
 using Focus.Company.DataStructs;
 using Focus.Security.DataStructs;
 using Focus.MRP.DataStructs;
-using Focus.MRP.UI;
 
 namespace Focus.Transactions.UI
 {

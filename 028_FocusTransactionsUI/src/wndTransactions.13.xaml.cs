@@ -7,20 +7,17 @@ using System.Windows.Controls;
 using FControls;
 using Focus.Common.DataStructs;
 using Focus.Transactions.DataStructs;
+using FieldProperties = Focus.Transactions.DataStructs.FieldProperties;
 using Focus.Masters.DataStructs;
-using GlobalPref = global::Focus.Common.GlobalPref;
-using PrintVouchers = global::Focus.Printing.UI.PrintVouchers;
+using GlobalPref = global::Focus.Transactions.UI.GlobalPref;
 using Focus.Masters;
 using Focus.Masters.UI;
 using System.Windows.Media.Imaging;
 using Focus.Conn;
 using Focus.Synchronization;
-using Focus.Inventory;
 using Focus.Transactions;
 using System.Windows.Markup;
-using GUIHelp = global::Focus.Common.UI.GUIHelp;
 using Focus.Common;
-using Focus.Accounts;
 
 namespace Focus.Transactions.UI
 {

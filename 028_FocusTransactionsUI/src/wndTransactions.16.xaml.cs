@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using _Interop = System;
 using System.Windows.Threading;
-using Transitionals.ExportToExcel;
 using System.Windows.Controls.Primitives;
 namespace Focus.Transactions.UI
 {

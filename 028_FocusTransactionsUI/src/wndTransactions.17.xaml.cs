@@ -13,7 +13,6 @@ using System.Resources;
 
 using Microsoft.Win32;
 
-using FocusDataEntryForms;
 using Focus.Common.DataStructs;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.DataStructs;
@@ -24,7 +23,6 @@ using Focus.CoreMasters.DataStructs;
 using System.Xml.Serialization;
 using System.Security.Cryptography;
 using Focus.Masters.DataStructs;
-using Focus.Pos.Bo;
 using Focus.Synchronization.DataStructs;
 using System.Windows.Threading;
 

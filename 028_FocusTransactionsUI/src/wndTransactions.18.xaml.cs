@@ -1,4 +1,5 @@
 using System;
+using Task = System.Threading.Tasks.Task;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
@@ -12,7 +13,6 @@ using Focus.Company.DataStructs;
 using Focus.Conn;
 using Focus.CoreMasters.DataStructs;
 using Focus.MRP.DataStructs;
-using Focus.MRP.UI;
 using Focus.Export;
 using Focus.RD.DataStructs;
 using Focus.Security.DataStructs;
@@ -20,7 +20,6 @@ using Focus.Transactions.DataStructs;
 using Focus.TranSettings.DataStructs;
 using Focus.TranSettings.UI;
 using Focus.Masters.UI;
-using Focus.Pos.UI;
 
 
 using FControls;

@@ -13,7 +13,6 @@ using System.Data;
 
 using System.Linq;
 
-using Microsoft.Office.Interop.Excel;
 
 using System.Xml.Serialization;
 

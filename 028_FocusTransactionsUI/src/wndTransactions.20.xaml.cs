@@ -6,9 +6,7 @@ namespace Focus.Transactions.UI {
     using Focus.Masters.DataStructs;
     using Focus.Masters.UI;
     using Focus.MRP.DataStructs;
-    using Focus.MRP.UI;
     using Focus.Pos.BusinessObjects;
-    using Focus.Pos.UI;
     using Focus.Printing.UI;
     using Focus.RD.DataStructs;
     using Focus.Security.DataStructs;

@@ -23,7 +23,6 @@ using Focus.Export;
 using Focus.Masters.DataStructs;
 using Focus.Masters.UI;
 using Focus.Pos.BusinessObjects;
-using Focus.Pos.UI;
 using Focus.Printing.UI;
 using Focus.RD.DataStructs;
 using Focus.Security.DataStructs;

@@ -9,7 +9,6 @@ using Focus.Common.DataStructs;
 using FControls;
 using Focus.Transactions.DataStructs;
 using Focus.TranSettings.DataStructs;
-using Focus.Transactions.UI.Reports;
 using Focus.Transactions.UI.VoucherPopups;
 using Focus.Common.UI;
 

@@ -10,33 +10,15 @@ using System.Linq;
 using FControls;
 using Focus.Common;
 using Focus.Common.DataStructs;
-using Focus.Common.GridHandler;
-using Focus.Common.Extended;
-using Focus.Common.Stock.Extended;
-using Focus.Common.Extented.RamCache;
-using Focus.Common.HashTables;
-using Focus.Compatibility;
-using Focus.Data;
-using Focus.Data.Loader;
-using Focus.Data.Setups.UITable;
-using Focus.Data.Settings;
-using Focus.Data.Settings.Rules;
-using Focus.Data.Settings.Rules.PayrollRules;
-using Focus.Data.Settings.Rules.Table;
-using Focus.Data.UserApplication;
-using Focus.Data.Utility;
-using Focus.DataStructs;
 using Focus.CoreMasters.DataStructs;
 using Focus.Masters.DataStructs;
 using Focus.Masters.UI;
-using Focus.Masters.UI.Types;
 using Focus.Security;
 using Focus.Security.DataStructs;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.DataStructs;
 using Focus.Transactions.UI.VoucherPopups;
 using Focus.MRP.DataStructs;
-using Focus.MRP.UI;
 
 namespace Focus.Transactions.UI
 {

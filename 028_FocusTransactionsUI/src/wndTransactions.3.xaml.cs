@@ -15,7 +15,6 @@ using System.Threading;
 using Timer = System.Timers.Timer;
 using Focus.Export;
 using Focus.TranSettings.UI;
-using Focus.Pos.UI;
 using Focus.Masters.DataStructs;
 using System.Windows.Interop;
 

@@ -1,4 +1,5 @@
 using System;
+using Task = System.Threading.Tasks.Task;
 using System.Linq;
 using System.Data;
 using System.Windows;
@@ -9,35 +10,18 @@ using System.Windows.Controls;
 using FControls;
 
 using Focus.Common;
-using Focus.Common.Custom;
 using Focus.Common.DataStructs;
-using Focus.Common.Ledger.Services;
-using Focus.Common.Vouchers.Services;
-using Focus.Common.Vouchers.BusinessObjects;
 using Focus.Common.UI;
 
-using Focus.Data;
-using Focus.Data.Utils;
-using Focus.Data.ErpParser;
-using Focus.Conn.Connection;
+using static Focus.Conn.Connection;
 
-using Focus.Data.Settings;
-using Focus.Data.TranMasters;
-using Focus.Data.SettingsMasters;
 using Focus.TranSettings.DataStructs;
 
-using Focus.Inventory.BusinessObjects;
-using Focus.UserMasters.DataStructs;
-using Focus.GeneralMasters.DataStructs;
-using Focus.SettingsMasters.DataStructs;
 
 using Focus.Transactions.DataStructs;
-using Focus.Transactions.DataStructs.Clinical;
-using Focus.Transactions.DataStructs.Inventory;
 
 using Focus.Masters.UI;
 using Focus.RD.DataStructs;
-using Focus.Transactions.UI.Clinical;
 
 using Transitionals;
 using Transitionals.Controls;

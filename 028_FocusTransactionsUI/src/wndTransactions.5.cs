@@ -1,40 +1,32 @@
 using System;
+using Task = System.Threading.Tasks.Task;
 using System.Collections.Generic;
 using System.Data;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using Focus.Common;
 using Focus.Common.DataStructs;
-using Focus.Common.ExpressionParsers;
 using Focus.Common.UI;
 using Focus.Conn;
 using Focus.Masters.DataStructs;
 using Focus.Masters.UI;
-using Focus.Printing.DataStructs;
 using Focus.Printing.UI;
-using Focus.Pos.BusinessObjects.AccountingTenders;
 using Focus.RD.DataStructs;
 using Focus.Security.DataStructs;
-using Focus.SyncSystem.DataStructs;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.DataStructs;
 using Focus.Transactions.UI;
-using Focus.Pos.BusinessObjects.LedgerPosting;
 using FControls;
 using System.Threading.Tasks;
 using System.Linq;
 using System.Windows;
-using Focus.Printing.UI.Parsers.Default;
 using System.Windows.Input;
 using System.Xml.Serialization;
 using Microsoft.Win32;
-using Focus.CoreDatasets;
 using System.Net.NetworkInformation;
 using System.Runtime.CompilerServices;
 using System.Windows.Interop;
-using Focus.Pos.BusinessObjects.CustomizeScreen;
 using Focus.TranSettings.UI;
-using Focus.Transactions.View.Dynamic;
 
 namespace Focus.Transactions.UI
 {

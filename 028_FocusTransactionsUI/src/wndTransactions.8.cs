@@ -1,4 +1,5 @@
 using System;
+using Task = System.Threading.Tasks.Task;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

@@ -11,7 +11,6 @@ using System.Linq;
 using System.Windows.Media.Effects;
 using System.Windows.Threading;
 using System.Xml.XPath;
-using Focus.Pos.UI;
 using Focus.Common;
 using Focus.Common.DataStructs;
 using Focus.Common.UI;

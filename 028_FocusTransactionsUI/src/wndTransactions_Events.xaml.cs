@@ -1,4 +1,5 @@
 using System;
+using Task = System.Threading.Tasks.Task;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -8,11 +9,9 @@ using System.Windows.Input;
 using System.Data;
 using Focus.Common.DataStructs;
 using Focus.Transactions.DataStructs;
-using Focus.Common.Menus;
 using System.Security;
 using FControls;
 using Focus.Common.UI;
-using Focus.Common.Masters;
 using Focus.Masters.DataStructs;
 using Focus.Printing.UI;
 using Focus.Masters.UI;
