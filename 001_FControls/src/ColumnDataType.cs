@@ -52,6 +52,8 @@ namespace FControls
 		Quantity = Decimal,
 		Percentage = Decimal,
 		FInteger = Integer,
-		FDouble = Double
+		FDouble = Double,
+		// the voucher entry screen's names; no source gives their numbers: numbered on
+		Int64 = 47,
 	}
 }

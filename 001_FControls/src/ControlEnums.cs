@@ -22,7 +22,9 @@ namespace FControls
     {
         Short,
         Long,
-        Custom
+        Custom,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        MonthYearDay = 3,
     }
    
 
@@ -123,7 +125,12 @@ namespace FControls
         Rejected,
         Stopped,
         Partial,
-        Draft
+        Draft,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        Authorized = 8,
+        New = 9,
+        Normal = 10,
+        PartialRejected = 11,
     }
 
     [Serializable]

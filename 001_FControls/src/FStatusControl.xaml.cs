@@ -56,7 +56,10 @@ namespace FControls
             About,
             Capsule,
             None = NoImage,
-            Failed = Error
+            Failed = Error,
+            // the voucher entry screen's names; no source gives their numbers: numbered on
+            Normal = 9,
+            none = 10,
         };
 
         public FStatusControl()

@@ -60,6 +60,20 @@ namespace FControls
 		UnboundNumeric = FTextBox,
 		OptionsType = OptionControl,
 		NumericUpDown = SpinControl,
-		OptionField = OptionControl
+		OptionField = OptionControl,
+		// the voucher entry screen's names; no source gives their numbers: numbered on
+		CheckControl = 55,
+		CheckTextControl = 56,
+		Decimal = 57,
+		Filter = 58,
+		Formula = 59,
+		LookUp = 60,
+		NameFilter = 61,
+		Percentage = 62,
+		PlusMinusTextBox = 63,
+		TextEdit = 64,
+		TextEdit_DialogButton = 65,
+		Value = 66,
+		Word_Wrap = 67,
 	}
 }

@@ -25,6 +25,8 @@ namespace Focus.CoreMasters.DataStructs
         ParentGroupWise = GroupCheckInEndZeroCustomer,
         // 008's StockReconciliation: the purchase price a product is valued at; numbered on.
         [DataMember]
-        PurchasePrice = GroupCheckInEndZeroCustomer + 1
+        PurchasePrice = GroupCheckInEndZeroCustomer + 1,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        Rate = 9,
     }
 }

@@ -31,6 +31,33 @@ namespace Focus.Common.DataStructs
         /// <summary>Factor accounts, which the reminder lists take with every account type; numbered on.</summary>
         Factor,
         /// <summary>The customers (011's reminders compare it beside SundryDebtors).</summary>
-        Customer = Debtors
+        Customer = Debtors,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        AccountPayable = 45,
+        AccountReceivable = 46,
+        Aggregator = 47,
+        Bank = 48,
+        Cash = 49,
+        Credit = 50,
+        CreditCard = 51,
+        Customers = 52,
+        Debtor = 53,
+        DutyTaxes = 54,
+        EXPENDITURE = 55,
+        Employee = 56,
+        FixedAssets = 57,
+        INCOME = 58,
+        LiabilitiesClrg = 59,
+        OtherChart = 60,
+        OtherInternal = 61,
+        PDC = 62,
+        Receivables = 63,
+        Staff = 64,
+        Stock_In_Hand = 65,
+        Supplier = 66,
+        Suppliers = 67,
+        UNREALISEDGAIN = 68,
+        UNREALISEDLOSS = 69,
+        Vendor = 70,
     }
 }

@@ -7,6 +7,9 @@ namespace Focus.Common.DataStructs
         Discount,
         CashPayment,
         OTHEREXP,
-        VatTaxDiscount
+        VatTaxDiscount,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        Adjust = 5,
+        AdjustDiscount = 6,
     }
 }

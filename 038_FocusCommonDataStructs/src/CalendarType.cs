@@ -42,6 +42,9 @@ namespace Focus.Common.DataStructs
         /// <summary>The calendar the authorization escalation's scheduler counts in (Gregorian).</summary>
         MultiFocus = Gregorian,
         // The print object's calendar (008's budget mails): Gregorian.
-        English = Gregorian
+        English = Gregorian,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        Miti = 29,
+        Nepali = 30,
     }
 }

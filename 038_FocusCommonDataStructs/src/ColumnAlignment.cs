@@ -8,6 +8,8 @@ namespace Focus.Common.DataStructs
         // the name other screens give the same alignment
         RIGHT = Right,
         ALIGN_RIGHT = Right,
-        ALIGN_CENTER = Center
+        ALIGN_CENTER = Center,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        right = 6,
     }
 }

@@ -13,6 +13,8 @@ namespace Focus.Common.DataStructs
         Years = Year,
         DAY = Day,
         MONTH = Month,
-        YEAR = Year
+        YEAR = Year,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        DayOfYear = 9,
     }
 }

@@ -35,6 +35,8 @@ namespace Focus.Common.DataStructs
         Organization = GeneralMaster + 1,
         // 008's stock reconciliation: the FA tags are the masters whose type id is above this one;
         // numbered on past 006's Organization.
-        FATagGroup = GeneralMaster + 2
+        FATagGroup = GeneralMaster + 2,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        ItemType = 25,
     }
 }

@@ -26,6 +26,10 @@ namespace Focus.Common.DataStructs
         // (DravaTra.DataStructs.CompanyDetails, IntegrationSettingsKey).
         Mrp = 0x10,
         Production = 0x200,
-        VMI = 0x400
+        VMI = 0x400,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        CRM = 0x00000008,
+        PTS = 0x00000020,
+        PUR = 0x00000040,
     }
 }

@@ -84,6 +84,12 @@ namespace Focus.Common.DataStructs
         // (another name), the current financial year's look-up
         View,
         Mastertype = MasterType,
-        CurrentFinancialYear
+        CurrentFinancialYear,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        Control = 74,
+        INV_TEXT_COMBOWITHDIALOG = 75,
+        INV_TEXT_COMBOWITHDIALOG2 = 76,
+        InsCode = 77,
+        MultiSelect = 78,
     }
 }

@@ -36,6 +36,12 @@ namespace Focus.Common.DataStructs
         // the flags of a body (document row) field and of a reference-document field: no source
         // gives them; two bits below the ones above
         DOCROWFLAG = 0x00004000,
-        REFDOCFLAG = 0x00008000
+        REFDOCFLAG = 0x00008000,
+        // the voucher entry screen's field flags; no source gives them: free bits below the ones above
+        FLAG_COLLADGER = 0x00000100,
+        FLAG_MASTER = 0x00000200,
+        FLAG_REFNO = 0x00000400,
+        FLAG_REFTYPE = 0x00000800,
+        FLAG_SYSTEM = 0x00001000,
     }
 }

@@ -10,6 +10,11 @@ namespace Focus.Common.DataStructs
     {
         Voucher = VTTYPE.DOC,
         SalesOrder = VTTYPE.SALES_ORDER,
-        RecurringInvoice = 0x4E00
+        RecurringInvoice = 0x4E00,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        ClassMask = 19972,
+        ProductionOrder = 19973,
+        ProductionReceiving = 19974,
+        Records = 19975,
     }
 }

@@ -24,6 +24,28 @@ namespace Focus.Common.DataStructs
         // 011's last-sale query compares classes: the sales class (TaxableSales') and the retail-sale
         // class, which no source gives: a free class code.
         rSale = TaxableSales,
-        rRetailSale = 0x0E00
+        rRetailSale = 0x0E00,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        AnonymousConsumptionIssue = 4878,
+        AnonymousProductionIssue = 4879,
+        AnonymousProductionReceipt = 4880,
+        AnonymousRawMaterialsReturn = 4881,
+        AnonymousReceiptFromProcess = 4882,
+        CNOTE = 4883,
+        Contra = 4884,
+        ContractorConsumptionIssue = 4885,
+        ContractorProductionReceipt = 4886,
+        ContractorReceiptFromProcess = 4887,
+        JournalOrder = 4888,
+        PackingMerge = 4889,
+        PackingMergeCF = 4890,
+        PackingMergeCFOut = 4891,
+        PackingMergeOut = 4892,
+        PackingSplitCFIn = 4893,
+        PackingSplitIn = 4894,
+        PurchaseInvoice = 4895,
+        PurchaseOrder = 4896,
+        SalesInvoice = 4897,
+        SalesOrder = 4898,
     }
 }

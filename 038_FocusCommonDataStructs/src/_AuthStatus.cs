@@ -10,6 +10,10 @@ namespace Focus.Common.DataStructs
         Rejected,
         Stopped,
         Approved = Authorized,
-        None = Pending
+        None = Pending,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        Authentic = 7,
+        Cancelled = 8,
+        SuspendAtFA = 9,
     }
 }

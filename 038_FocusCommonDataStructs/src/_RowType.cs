@@ -9,6 +9,26 @@ namespace Focus.Common.DataStructs
         Other,
         // the names 028's stock screens give: an ordinary row, a remarks (text only) row
         Normal = Default,
-        Remarks
+        Remarks,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        AC = 7,
+        Account = 8,
+        BillWise = 9,
+        Body = Default,
+        Data = 11,
+        Details = 12,
+        FA = 13,
+        FlowDown = 14,
+        FromPreserved = 15,
+        Item = 16,
+        New = 17,
+        Nominal = 18,
+        Post = 19,
+        PostingDetails = 20,
+        Saleable = 21,
+        SalesJournal = 22,
+        TermFlying = 23,
+        Total = 24,
+        TransferToPnL = 25,
     }
 }

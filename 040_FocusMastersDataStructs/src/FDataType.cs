@@ -22,6 +22,8 @@ namespace Focus.Masters.DataStructs
         LargeDecimal = 11,
         Email = 13,
         DateTime2 = 16,
-        DateTimeOffset = 17
+        DateTimeOffset = 17,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        AccountBook = 33,
     }
 }

@@ -6,6 +6,10 @@ namespace Focus.TranSettings.DataStructs
     public enum DataTypes
     {
         Image,
-        Color
+        Color,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        GridDecimal = 2,
+        MasterSelection = 3,
+        Tag = 4,
     }
 }

@@ -5,6 +5,9 @@ namespace Focus.TranSettings.DataStructs
     /// </summary>
     public enum ExtraFieldType
     {
-        Int
+        Int,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        ExtraInfo = 1,
+        System = 2,
     }
 }

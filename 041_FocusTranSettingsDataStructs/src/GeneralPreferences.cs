@@ -10,6 +10,9 @@ namespace Focus.TranSettings.DataStructs
         SalesParty,
         PurchaseParty,
         // the decimals quantities are shown with (010's quantity-wise allocation)
-        NoOfDecimals
+        NoOfDecimals,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        DiscountMasterType1 = 6,
+        DiscountMasterType2 = 7,
     }
 }

@@ -5,6 +5,8 @@ namespace Focus.TranSettings.DataStructs
     /// </summary>
     public enum MRPPreferences
     {
-        PrintBatchMfgExpDateAsMonthYear
+        PrintBatchMfgExpDateAsMonthYear,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        AlternateStockTagAllocation = 1,
     }
 }

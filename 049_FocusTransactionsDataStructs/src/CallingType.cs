@@ -17,6 +17,9 @@ namespace Focus.Transactions.DataStructs
         External,
         Others,
         AllMethods,
-        CALLTYPE_CALLCK
+        CALLTYPE_CALLCK,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        Advance = 13,
+        VoucherSave = 14,
     }
 }

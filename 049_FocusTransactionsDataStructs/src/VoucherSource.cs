@@ -13,6 +13,19 @@ namespace Focus.Transactions.DataStructs
         /// <summary>029's transaction service: vouchers suspended through its API, and the audit
         /// entries of the vouchers it saves; numbered on.</summary>
         API,
-        WCFTRANSWEB
+        WCFTRANSWEB,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        ChequeReturnExpense = 8,
+        Desktop = 9,
+        ExportVoucher = 10,
+        ImportVoucher = 11,
+        LCVoucher = 12,
+        MobileVoucher = 13,
+        PurchaseFooterVoucher = 14,
+        RecurringVoucher = 15,
+        ReversalJV = 16,
+        ReversingJournal = 17,
+        TriggeredVoucher = 18,
+        Web = 19,
     }
 }
