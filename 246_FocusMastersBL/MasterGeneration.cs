@@ -562,13 +562,15 @@ namespace Focus.Masters.BL
         }
 
         /// <summary>
-        /// A value as the API sends it, as it is stored: a picked master (IdNamePair) by its id,
-        /// null as DBNull.
+        /// A value as the API sends it, as it is stored: a picked master (IdNamePair, or the
+        /// MasterField a master-link field is sent as) by its id, null as DBNull.
         /// </summary>
         internal static object ToDbValue(object objValue)
         {
             if (objValue == null)
                 return DBNull.Value;
+            if (objValue is MasterField)
+                return ((MasterField)objValue).MasterId;
             IdNamePair objPair = objValue as IdNamePair;
             return objPair != null ? (object)objPair.ID : objValue;
         }

@@ -98,6 +98,8 @@ namespace Focus.Conn
                 case ServiceType.TaxSettings:
                 case ServiceType.AuditTrails:
                 case ServiceType.FocusAuditTrails:
+                case ServiceType.Masters:
+                case ServiceType.GeneralRequest:
                     if (!isHttpsBinding)
                         return "wsHttpMasterServices";
                     else

@@ -32,6 +32,9 @@ namespace Focus.Common.DataStructs
         GetMasterHeaderBodyFields,
         // a master record saved through MasterGeneration's API save (013's GST preferences: SaveMaster; 015's GSTIN state: Save)
         SaveMaster,
-        Save
+        Save,
+        // a master record read through MasterGeneration's API read (013's GST preferences: master
+        // type, master id, language, alternate language, tree, with product attributes)
+        GetMasterAPIData
     }
 }

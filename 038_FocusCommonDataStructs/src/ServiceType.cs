@@ -28,6 +28,9 @@ namespace Focus.Common.DataStructs
         GST,
         Masters,
         TranSettings,
+        // 013's GST preferences read and save masters through the master API under this type
+        // (MastersMethods.GetMasterAPIData, SaveMaster): the masters service answers it
+        GeneralRequest,
         // the names 010's allocation screens give the core-transaction and transaction services
         CoreTransactions = CoreTransaction,
         TransactionRequest = Transaction,

@@ -34,6 +34,17 @@ namespace Focus.Masters.DataStructs
         }
 
         /// <summary>
+        /// Sets the value of each given field (its Name the field name, its Tag the value).
+        /// </summary>
+        public void AddField(List<IdNamePair> lstFields)
+        {
+            foreach (IdNamePair objField in lstFields)
+            {
+                AddField(objField.Name, objField.Tag);
+            }
+        }
+
+        /// <summary>
         /// The field of that name (case-insensitive), or null.
         /// </summary>
         public IdNamePair GetField(string strFieldName)

@@ -18,7 +18,7 @@ namespace Focus.Masters.Web
     /// company is the session's. The core-masters codes that have their class here are handed to
     /// Focus.CoreMasters.BL (the exchange rates, the price book rates), the masters codes of the
     /// GST preferences and the masters export/import to Focus.Masters.BL's MasterCustomization,
-    /// the master fields, list and API save to its MasterGeneration, those of the company
+    /// the master fields, list and API read and save to its MasterGeneration, those of the company
     /// migration to its Migration; other codes answer null, as the transaction service does.
     /// </summary>
     public class MasterServices : IMasterServices
@@ -109,6 +109,10 @@ namespace Focus.Masters.Web
                 case MastersMethods.SaveMaster:
                 case MastersMethods.Save:
                 case MastersMethods.GetMastersList:
+                // 013's GST preferences: a master record read for the API save (master type,
+                // master id, language, alternate language, tree, with product attributes; the
+                // MasterAPI record, the error as the Message)
+                case MastersMethods.GetMasterAPIData:
                     return ServeMasterGeneration((MastersMethods)arrParams[0], arrParams, objSession);
 
                 // wndMigration: the company of the older program picked and the folder of its
@@ -200,6 +204,10 @@ namespace Focus.Masters.Web
                     break;
                 case MastersMethods.GetMastersList:
                     objResult = objMasterGeneration.GetAllMastersList(objSession.CompanyId, ref strErrorMsg).ToArray();
+                    break;
+                case MastersMethods.GetMasterAPIData:
+                    objResult = objMasterGeneration.GetMasterAPIData(Convert.ToInt32(arrParams[1]), Convert.ToInt32(arrParams[2]), Convert.ToInt32(arrParams[3]), Convert.ToInt32(arrParams[4]), Convert.ToInt32(arrParams[5]),
+                        new MasterGeneration(objSession.CompanyId).GetTableInfo(Convert.ToInt32(arrParams[1]), Convert.ToInt32(arrParams[2]), ref strErrorMsg), Convert.ToBoolean(arrParams[6]), ref strErrorMsg, objSession.CompanyId);
                     break;
                 default:
                     objResult = objMasterGeneration.SaveMaster((MasterAPI)arrParams[1], ref strErrorMsg, objSession.CompanyId, objSession.LoginId);
