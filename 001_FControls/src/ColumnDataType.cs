@@ -53,6 +53,7 @@ namespace FControls
 		Percentage = Decimal,
 		FInteger = Integer,
 		FDouble = Double,
+		Error = Boolean,
 		// the voucher entry screen's names; no source gives their numbers: numbered on
 		Int64 = 47,
 	}

@@ -72,7 +72,9 @@ namespace FControls
         TextAboveImage,
         ImageBeforeText,
         TextBeforeImage,
-        None
+        None,
+        // the name the GST screens give an image button without a caption beside it
+        ImageOnly = Overlay
     }
 
     /// <summary>

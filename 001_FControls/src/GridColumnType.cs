@@ -61,6 +61,7 @@ namespace FControls
 		OptionsType = OptionControl,
 		NumericUpDown = SpinControl,
 		OptionField = OptionControl,
+		TextColumn = TextBox,
 		// the voucher entry screen's names; no source gives their numbers: numbered on
 		CheckControl = 55,
 		CheckTextControl = 56,

@@ -1304,7 +1304,7 @@ namespace DradeVel.UI
                     // The month or quarter list is fetched again for the current option, and the
                     // selection is cleared so the user must pick again. btnOk_Click enforces that
                     // pick.
-                    List<IDName> lstMon_FY = objSR.GetMonthFYLst(iCompId,
+                    List<IdNamePair> lstMon_FY = objSR.GetMonthFYLst(iCompId,
                         Convert.ToInt32(cmbDateoption.SelectedValue == null ? 0 : cmbDateoption.SelectedValue), objPref);
                     cmbMQY.ItemsSource = lstMon_FY;
                     cmbMQY.DisplayMemberPath = "Name";
@@ -1340,7 +1340,7 @@ namespace DradeVel.UI
 
                 int year = objBLGen.GetAccountingYear(iCompId);
                 Date dt = objBLDateTime.IntToDate(year);
-                var selectedItem = ((IEnumerable<IDName>)cmbMQY.ItemsSource).Where(x => x.ID == iOption).ToList();
+                var selectedItem = ((IEnumerable<IdNamePair>)cmbMQY.ItemsSource).Where(x => x.ID == iOption).ToList();
                 string[] FromTodate = selectedItem[0].Name.Split('-');
                 string month = objBLGen.GetMonthNum(FromTodate[0].ToLower().Substring(0, 3));
                 DateTime fromDate = (DateTime)objBLDateTime.StringToDate("01-" + month + "-" + FromTodate[1]);

@@ -8,7 +8,7 @@ using FControls;
 
 using DradeVel.DataStructs;
 using DradeVel.BL;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 
 namespace DradeVel.UI
 {

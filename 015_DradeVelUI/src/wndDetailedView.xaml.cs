@@ -116,7 +116,7 @@ namespace DradeVel.UI
             catch (Exception oEx)
             {
                 FMessageBox.Show(oEx.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndDetailedView] RBTabDetailedView_OnClick : " + oEx.Message.ToString());
+                FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndDetailedView] RBTabDetailedView_OnClick : " + oEx.Message.ToString());
             }
         }
 
@@ -141,7 +141,7 @@ namespace DradeVel.UI
             catch (Exception oEx)
             {
                 FMessageBox.Show(oEx.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndDetailedView] InitializeRibbon : " + oEx.Message.ToString());
+                FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndDetailedView] InitializeRibbon : " + oEx.Message.ToString());
             }
         }
 
@@ -210,7 +210,7 @@ namespace DradeVel.UI
             catch (Exception e)
             {
                 FMessageBox.Show(e.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndDetailedView] CreateReportColumnsforDataGridView : " + e.Message.ToString());
+                FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndDetailedView] CreateReportColumnsforDataGridView : " + e.Message.ToString());
             }
         }
 
@@ -253,7 +253,7 @@ namespace DradeVel.UI
             catch (Exception oEx)
             {
                 FMessageBox.Show(oEx.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndDetailedView] BindData : " + oEx.Message);
+                FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndDetailedView] BindData : " + oEx.Message);
             }
         }
 
@@ -302,7 +302,7 @@ namespace DradeVel.UI
             catch (Exception ex)
             {
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndDetailedView] BindDGVDetialdView : " + ex.Message);
+                FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndDetailedView] BindDGVDetialdView : " + ex.Message);
             }
 
         }
@@ -512,7 +512,7 @@ namespace DradeVel.UI
                                     else
                                     {
                                         new OverrideCursor(Cursors.Arrow);
-                                        Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndDetailedView] GeneratePDF : " + sError.ToString());
+                                        FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndDetailedView] GeneratePDF : " + sError.ToString());
                                     }
                                 }
                                 new OverrideCursor(Cursors.Arrow);
@@ -521,14 +521,14 @@ namespace DradeVel.UI
                             {
                                 new OverrideCursor(Cursors.Arrow);
                                 FMessageBox.Show("Mail cannot be sent as there is no Email address available for selected vendor.", "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                                Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdMainGSTR2A] btnDNAAccountsNotify_Click : Mail cannot be sent as there is/are no Email addresse(s) available for selected vendor(s).");
+                                FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdMainGSTR2A] btnDNAAccountsNotify_Click : Mail cannot be sent as there is/are no Email addresse(s) available for selected vendor(s).");
                             }
                         }
                         else
                         {
                             new OverrideCursor(Cursors.Arrow);
                             FMessageBox.Show("Vendor is not available for selected voucher.", "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                            Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdMainGSTR2A] btnDNAAccountsNotify_Click : Vendor is not available for selected voucher.");
+                            FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdMainGSTR2A] btnDNAAccountsNotify_Click : Vendor is not available for selected voucher.");
                             return;
                         }
                 }
@@ -570,7 +570,7 @@ namespace DradeVel.UI
                             else
                             {
                                 new OverrideCursor(Cursors.Arrow);
-                                Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndDetailedView] GeneratePDF : " + this.sError.ToString());
+                                FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndDetailedView] GeneratePDF : " + this.sError.ToString());
                             }
                         }
                     }
@@ -579,7 +579,7 @@ namespace DradeVel.UI
             catch (Exception ex)
             {
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndDetailedView] SendNotify : " + ex.Message.ToString());
+                FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndDetailedView] SendNotify : " + ex.Message.ToString());
             }
         }
         #endregion

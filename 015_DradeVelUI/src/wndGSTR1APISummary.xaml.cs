@@ -23,16 +23,16 @@ namespace DradeVel.UI
     public partial class wndGSTR1APISummary : FControls.FPopupWindow
     {
         public bool bSubmit = false;
-        JSON.Schema.Models.GSTR1.Summary_Outward _GSTSummary = new JSON.Schema.Models.GSTR1.Summary_Outward();
+        TelsaRix.Schema.Models.GSTR1.Summary_Outward _GSTSummary = new TelsaRix.Schema.Models.GSTR1.Summary_Outward();
         public String finaljson = string.Empty;
-        List<JSON.Schema.Models.GSTR1.APISummary> _ExcelAPISummary = new List<JSON.Schema.Models.GSTR1.APISummary>();
+        List<TelsaRix.Schema.Models.GSTR1.APISummary> _ExcelAPISummary = new List<TelsaRix.Schema.Models.GSTR1.APISummary>();
         string sReturnPeriod = string.Empty;
 
         /// <summary>
         /// Columns are created before the fill. Export starts disabled until the summary turns out
         /// to have section data.
         /// </summary>
-        public wndGSTR1APISummary(JSON.Schema.Models.GSTR1.Summary_Outward _OutwardSummary)
+        public wndGSTR1APISummary(TelsaRix.Schema.Models.GSTR1.Summary_Outward _OutwardSummary)
         {
             InitializeComponent();
 
@@ -191,13 +191,13 @@ namespace DradeVel.UI
         /// Turns the received section totals into exactly 20 fixed rows, numbered 1 to 20. A
         /// section that is missing gets a row of zeros. Row 11 is only a heading.
         /// </summary>
-        private void FillSummaryAPIData(JSON.Schema.Models.GSTR1.Summary_Outward _OutwardSummary)
+        private void FillSummaryAPIData(TelsaRix.Schema.Models.GSTR1.Summary_Outward _OutwardSummary)
         {
             try
             {
                 using (new OverrideCursor(Cursors.Wait))
                 {
-                    List<JSON.Schema.Models.GSTR1.APISummary> lstAPISummary = new List<JSON.Schema.Models.GSTR1.APISummary>();
+                    List<TelsaRix.Schema.Models.GSTR1.APISummary> lstAPISummary = new List<TelsaRix.Schema.Models.GSTR1.APISummary>();
 
                     // When the summary has no sections at all, the same 20 labels are shown with
                     // zeros, _GSTSummary is not replaced, and Excel export stays disabled.
@@ -232,7 +232,7 @@ namespace DradeVel.UI
                         var secSumB2B = _OutwardSummary.sec_sum.Where(x => x.sec_nm == "B2B").SingleOrDefault();
                         if (secSumB2B != null)
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 1,
                                 Particulars = "4A, 4B, 4C, 6B, 6C - B2B Invoices",
@@ -248,7 +248,7 @@ namespace DradeVel.UI
                         }
                         else
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 1,
                                 Particulars = "4A, 4B, 4C, 6B, 6C - B2B Invoices",
@@ -267,7 +267,7 @@ namespace DradeVel.UI
                         var secSumB2C = _OutwardSummary.sec_sum.Where(x => x.sec_nm == "B2CL").SingleOrDefault();
                         if (secSumB2C != null)
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 2,
                                 Particulars = "5A, 5B - B2C (Large) Invoices",
@@ -283,7 +283,7 @@ namespace DradeVel.UI
                         }
                         else
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 2,
                                 Particulars = "5A, 5B - B2C (Large) Invoices",
@@ -302,7 +302,7 @@ namespace DradeVel.UI
                         var secSumCDNR = _OutwardSummary.sec_sum.Where(x => x.sec_nm == "CDNR").SingleOrDefault();
                         if (secSumCDNR != null)
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 3,
                                 Particulars = "9B - Credit / Debit Notes (Registered)",
@@ -318,7 +318,7 @@ namespace DradeVel.UI
                         }
                         else
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 3,
                                 Particulars = "9B - Credit / Debit Notes (Registered)",
@@ -337,7 +337,7 @@ namespace DradeVel.UI
                         var secSumCDNUR = _OutwardSummary.sec_sum.Where(x => x.sec_nm == "CDNUR").SingleOrDefault();
                         if (secSumCDNUR != null)
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 4,
                                 Particulars = "9B - Credit / Debit Notes (Unregistered)",
@@ -353,7 +353,7 @@ namespace DradeVel.UI
                         }
                         else
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 4,
                                 Particulars = "9B - Credit / Debit Notes (Unregistered)",
@@ -372,7 +372,7 @@ namespace DradeVel.UI
                         var secSumEXP = _OutwardSummary.sec_sum.Where(x => x.sec_nm == "EXP").SingleOrDefault();
                         if (secSumEXP != null)
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 5,
                                 Particulars = "6A - Exports Invoices",
@@ -388,7 +388,7 @@ namespace DradeVel.UI
                         }
                         else
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 5,
                                 Particulars = "6A - Exports Invoices",
@@ -407,7 +407,7 @@ namespace DradeVel.UI
                         var secSumB2BA = _OutwardSummary.sec_sum.Where(x => x.sec_nm == "B2BA").SingleOrDefault();
                         if (secSumB2BA != null)
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 6,
                                 Particulars = "9A - Amended B2B Invoices",
@@ -423,7 +423,7 @@ namespace DradeVel.UI
                         }
                         else
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 6,
                                 Particulars = "9A - Amended B2B Invoices",
@@ -442,7 +442,7 @@ namespace DradeVel.UI
                         var secSumB2CLA = _OutwardSummary.sec_sum.Where(x => x.sec_nm == "B2CLA").SingleOrDefault();
                         if (secSumB2CLA != null)
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 7,
                                 Particulars = "9A - Amended B2C ( Large ) Invoices",
@@ -458,7 +458,7 @@ namespace DradeVel.UI
                         }
                         else
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 7,
                                 Particulars = "9A - Amended B2C ( Large ) Invoices",
@@ -477,7 +477,7 @@ namespace DradeVel.UI
                         var secSumEXPA = _OutwardSummary.sec_sum.Where(x => x.sec_nm == "EXPA").SingleOrDefault();
                         if (secSumEXPA != null)
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 8,
                                 Particulars = "9A - Amended Exports Invoices",
@@ -493,7 +493,7 @@ namespace DradeVel.UI
                         }
                         else
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 8,
                                 Particulars = "9A - Amended Exports Invoices",
@@ -512,7 +512,7 @@ namespace DradeVel.UI
                         var secSumCDNRA = _OutwardSummary.sec_sum.Where(x => x.sec_nm == "CDNRA").SingleOrDefault();
                         if (secSumCDNRA != null)
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 9,
                                 Particulars = "9C - Amended Credit/Debit Notes (Registered)",
@@ -528,7 +528,7 @@ namespace DradeVel.UI
                         }
                         else
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 9,
                                 Particulars = "9C - Amended Credit/Debit Notes (Registered)",
@@ -547,7 +547,7 @@ namespace DradeVel.UI
                         var secSumCDNURA = _OutwardSummary.sec_sum.Where(x => x.sec_nm == "CDNURA").SingleOrDefault();
                         if (secSumCDNURA != null)
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 10,
                                 Particulars = "9C - Amended Credit/Debit Notes (Unregistered)",
@@ -563,7 +563,7 @@ namespace DradeVel.UI
                         }
                         else
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 10,
                                 Particulars = "9C - Amended Credit/Debit Notes (Unregistered)",
@@ -580,7 +580,7 @@ namespace DradeVel.UI
 
                         //11 To show Column “GSTR-1 - Other Details”
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 11,
                                 Particulars = "GSTR-1 - Other Details",
@@ -599,7 +599,7 @@ namespace DradeVel.UI
                         var secSumB2CS = _OutwardSummary.sec_sum.Where(x => x.sec_nm == "B2CS").SingleOrDefault();
                         if (secSumB2CS != null)
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 12,
                                 Particulars = "7 - B2C (Others)",
@@ -615,7 +615,7 @@ namespace DradeVel.UI
                         }
                         else
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 12,
                                 Particulars = "7 - B2C (Others)",
@@ -634,7 +634,7 @@ namespace DradeVel.UI
                         var secSumNIL = _OutwardSummary.sec_sum.Where(x => x.sec_nm == "NIL").SingleOrDefault();
                         if (secSumNIL != null)
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 13,
                                 Particulars = "8A, 8B, 8C, 8D - Nil Rated Supplies",
@@ -650,7 +650,7 @@ namespace DradeVel.UI
                         }
                         else
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 13,
                                 Particulars = "8A, 8B, 8C, 8D - Nil Rated Supplies",
@@ -669,7 +669,7 @@ namespace DradeVel.UI
                         var secSumB2CSA = _OutwardSummary.sec_sum.Where(x => x.sec_nm == "B2CSA").SingleOrDefault();
                         if (secSumB2CSA != null)
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 14,
                                 Particulars = "10 - Amended B2C(Others)",
@@ -685,7 +685,7 @@ namespace DradeVel.UI
                         }
                         else
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 14,
                                 Particulars = "10 - Amended B2C(Others)",
@@ -704,7 +704,7 @@ namespace DradeVel.UI
                         var secSumAT = _OutwardSummary.sec_sum.Where(x => x.sec_nm == "AT").SingleOrDefault();
                         if (secSumAT != null)
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 15,
                                 Particulars = "11A(1), 11A(2) - Tax Liability (Advances Received)",
@@ -720,7 +720,7 @@ namespace DradeVel.UI
                         }
                         else
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 15,
                                 Particulars = "11A(1), 11A(2) - Tax Liability (Advances Received)",
@@ -739,7 +739,7 @@ namespace DradeVel.UI
                         var secSumATA = _OutwardSummary.sec_sum.Where(x => x.sec_nm == "ATA").SingleOrDefault();
                         if (secSumATA != null)
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 16,
                                 Particulars = "11A - Amended Tax Liability (Advance Received)",
@@ -755,7 +755,7 @@ namespace DradeVel.UI
                         }
                         else
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 16,
                                 Particulars = "11A - Amended Tax Liability (Advance Received)",
@@ -774,7 +774,7 @@ namespace DradeVel.UI
                         var secSumTXPD = _OutwardSummary.sec_sum.Where(x => x.sec_nm == "TXPD").SingleOrDefault();
                         if (secSumTXPD != null)
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 17,
                                 Particulars = "11B(1), 11B(2) - Adjustment of Advances",
@@ -790,7 +790,7 @@ namespace DradeVel.UI
                         }
                         else
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 17,
                                 Particulars = "11B(1), 11B(2) - Adjustment of Advances",
@@ -809,7 +809,7 @@ namespace DradeVel.UI
                         var secSumTXPDA = _OutwardSummary.sec_sum.Where(x => x.sec_nm == "TXPDA").SingleOrDefault();
                         if (secSumTXPDA != null)
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 18,
                                 Particulars = "11B - Amendment of Adjustment of Advances",
@@ -825,7 +825,7 @@ namespace DradeVel.UI
                         }
                         else
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 18,
                                 Particulars = "11B - Amendment of Adjustment of Advances",
@@ -844,7 +844,7 @@ namespace DradeVel.UI
                         var secSumHSN = _OutwardSummary.sec_sum.Where(x => x.sec_nm == "HSN").SingleOrDefault();
                         if (secSumHSN != null)
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 19,
                                 Particulars = "12 - HSN-wise summary of outward supplies",
@@ -860,7 +860,7 @@ namespace DradeVel.UI
                         }
                         else
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 19,
                                 Particulars = "12 - HSN-wise summary of outward supplies",
@@ -879,7 +879,7 @@ namespace DradeVel.UI
                         var secSumDOC_ISSUE = _OutwardSummary.sec_sum.Where(x => x.sec_nm == "DOC_ISSUE").SingleOrDefault();
                         if (secSumDOC_ISSUE != null)
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 20,
                                 Particulars = "13 - Documents Issued",
@@ -895,7 +895,7 @@ namespace DradeVel.UI
                         }
                         else
                         {
-                            lstAPISummary.Add(new JSON.Schema.Models.GSTR1.APISummary()
+                            lstAPISummary.Add(new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 20,
                                 Particulars = "13 - Documents Issued",
@@ -915,9 +915,9 @@ namespace DradeVel.UI
                     }
                     else
                     {
-                        lstAPISummary = new List<JSON.Schema.Models.GSTR1.APISummary>()
+                        lstAPISummary = new List<TelsaRix.Schema.Models.GSTR1.APISummary>()
                         {
-                            new JSON.Schema.Models.GSTR1.APISummary()
+                            new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 1,
                                 Particulars = "4A, 4B, 4C, 6B, 6C - B2B Invoices",
@@ -930,7 +930,7 @@ namespace DradeVel.UI
                                 TotalTaxValue = 0,
                                 TotalValue = 0
                             },
-                            new JSON.Schema.Models.GSTR1.APISummary()
+                            new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 2,
                                 Particulars = "5A, 5B - B2C (Large) Invoices",
@@ -943,7 +943,7 @@ namespace DradeVel.UI
                                 TotalTaxValue = 0,
                                 TotalValue = 0
                             },
-                            new JSON.Schema.Models.GSTR1.APISummary()
+                            new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 3,
                                 Particulars = "9B - Credit / Debit Notes (Registered)",
@@ -956,7 +956,7 @@ namespace DradeVel.UI
                                 TotalTaxValue = 0,
                                 TotalValue = 0
                             },
-                            new JSON.Schema.Models.GSTR1.APISummary()
+                            new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 4,
                                 Particulars = "9B - Credit / Debit Notes (Unregistered)",
@@ -969,7 +969,7 @@ namespace DradeVel.UI
                                 TotalTaxValue = 0,
                                 TotalValue = 0
                             },
-                            new JSON.Schema.Models.GSTR1.APISummary()
+                            new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 5,
                                 Particulars = "6A - Exports Invoices",
@@ -982,7 +982,7 @@ namespace DradeVel.UI
                                 TotalTaxValue = 0,
                                 TotalValue = 0
                             },
-                            new JSON.Schema.Models.GSTR1.APISummary()
+                            new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 6,
                                 Particulars = "9A - Amended B2B Invoices",
@@ -995,7 +995,7 @@ namespace DradeVel.UI
                                 TotalTaxValue = 0,
                                 TotalValue = 0
                             },
-                            new JSON.Schema.Models.GSTR1.APISummary()
+                            new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 7,
                                 Particulars = "9A - Amended B2C ( Large ) Invoices",
@@ -1008,7 +1008,7 @@ namespace DradeVel.UI
                                 TotalTaxValue = 0,
                                 TotalValue = 0
                             },
-                            new JSON.Schema.Models.GSTR1.APISummary()
+                            new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 8,
                                 Particulars = "9A - Amended Exports Invoices",
@@ -1021,7 +1021,7 @@ namespace DradeVel.UI
                                 TotalTaxValue = 0,
                                 TotalValue = 0
                             },
-                            new JSON.Schema.Models.GSTR1.APISummary()
+                            new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 9,
                                 Particulars = "9C - Amended Credit/Debit Notes (Registered)",
@@ -1034,7 +1034,7 @@ namespace DradeVel.UI
                                 TotalTaxValue = 0,
                                 TotalValue = 0
                             },
-                            new JSON.Schema.Models.GSTR1.APISummary()
+                            new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 10,
                                 Particulars = "9C - Amended Credit/Debit Notes (Unregistered)",
@@ -1047,7 +1047,7 @@ namespace DradeVel.UI
                                 TotalTaxValue = 0,
                                 TotalValue = 0
                             },
-                            new JSON.Schema.Models.GSTR1.APISummary()
+                            new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 11,
                                 Particulars = "GSTR-1 - Other Details",
@@ -1060,7 +1060,7 @@ namespace DradeVel.UI
                                 TotalTaxValue = 0,
                                 TotalValue = 0
                             },
-                            new JSON.Schema.Models.GSTR1.APISummary()
+                            new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 12,
                                 Particulars = "7 - B2C (Others)",
@@ -1073,7 +1073,7 @@ namespace DradeVel.UI
                                 TotalTaxValue = 0,
                                 TotalValue = 0
                             },
-                            new JSON.Schema.Models.GSTR1.APISummary()
+                            new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 13,
                                 Particulars = "8A, 8B, 8C, 8D - Nil Rated Supplies",
@@ -1086,7 +1086,7 @@ namespace DradeVel.UI
                                 TotalTaxValue = 0,
                                 TotalValue = 0
                             },
-                            new JSON.Schema.Models.GSTR1.APISummary()
+                            new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 14,
                                 Particulars = "10 - Amended B2C(Others)",
@@ -1099,7 +1099,7 @@ namespace DradeVel.UI
                                 TotalTaxValue = 0,
                                 TotalValue = 0
                             },
-                            new JSON.Schema.Models.GSTR1.APISummary()
+                            new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 15,
                                 Particulars = "11A(1), 11A(2) - Tax Liability (Advances Received)",
@@ -1112,7 +1112,7 @@ namespace DradeVel.UI
                                 TotalTaxValue = 0,
                                 TotalValue = 0
                             },
-                            new JSON.Schema.Models.GSTR1.APISummary()
+                            new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 16,
                                 Particulars = "11A - Amended Tax Liability (Advance Received)",
@@ -1125,7 +1125,7 @@ namespace DradeVel.UI
                                 TotalTaxValue = 0,
                                 TotalValue = 0
                             },
-                            new JSON.Schema.Models.GSTR1.APISummary()
+                            new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 17,
                                 Particulars = "11B(1), 11B(2) - Adjustment of Advances",
@@ -1138,7 +1138,7 @@ namespace DradeVel.UI
                                 TotalTaxValue = 0,
                                 TotalValue = 0
                             },
-                            new JSON.Schema.Models.GSTR1.APISummary()
+                            new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 18,
                                 Particulars = "11B - Amendment of Adjustment of Advances",
@@ -1151,7 +1151,7 @@ namespace DradeVel.UI
                                 TotalTaxValue = 0,
                                 TotalValue = 0
                             },
-                            new JSON.Schema.Models.GSTR1.APISummary()
+                            new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 19,
                                 Particulars = "12 - HSN-wise summary of outward supplies",
@@ -1164,7 +1164,7 @@ namespace DradeVel.UI
                                 TotalTaxValue = 0,
                                 TotalValue = 0
                             },
-                            new JSON.Schema.Models.GSTR1.APISummary()
+                            new TelsaRix.Schema.Models.GSTR1.APISummary()
                             {
                                 SlNo = 20,
                                 Particulars = "13 - Documents Issued",
@@ -1199,7 +1199,7 @@ namespace DradeVel.UI
         /// Rebuilds the grid columns and writes one row per summary entry. The grid itself is reset
         /// before each fill.
         /// </summary>
-        private bool BindSummaryData(List<JSON.Schema.Models.GSTR1.APISummary> lstAPISummary)
+        private bool BindSummaryData(List<TelsaRix.Schema.Models.GSTR1.APISummary> lstAPISummary)
         {
             try
             {
@@ -1289,7 +1289,7 @@ namespace DradeVel.UI
         /// Writes the summary to a new visible Excel workbook. Rows 1 and 2 hold the title and
         /// period, row 5 holds the headers, and data starts at row 6.
         /// </summary>
-        private void ExportToExcel(List<JSON.Schema.Models.GSTR1.APISummary> _APISummary, string sReturnPeriod)
+        private void ExportToExcel(List<TelsaRix.Schema.Models.GSTR1.APISummary> _APISummary, string sReturnPeriod)
         {
             try
             {
@@ -1513,8 +1513,8 @@ namespace DradeVel.UI
                 // leaves submit doing nothing.
                 if (_GSTSummary.sec_sum != null)
                 {
-                    JSON.Schema.Models.GSTR1.File_Summary _FSummary = new JSON.Schema.Models.GSTR1.File_Summary();
-                    List<JSON.Schema.Models.GSTR1.Section_Summary> lstSecSummay = new List<JSON.Schema.Models.GSTR1.Section_Summary>();
+                    TelsaRix.Schema.Models.GSTR1.File_Summary _FSummary = new TelsaRix.Schema.Models.GSTR1.File_Summary();
+                    List<TelsaRix.Schema.Models.GSTR1.Section_Summary> lstSecSummay = new List<TelsaRix.Schema.Models.GSTR1.Section_Summary>();
 
                     _FSummary.gstin = _GSTSummary.gstin;
                     _FSummary.ret_period = _GSTSummary.ret_period;
@@ -1524,7 +1524,7 @@ namespace DradeVel.UI
                     _FSummary.chksum = _GSTSummary.chksum;
 
                     //Step 1
-                    List<JSON.Schema.Models.GSTR1.SecSum> lstB2B = _GSTSummary.sec_sum.Where(x => x.sec_nm == "B2B" || x.sec_nm == "B2BA" || x.sec_nm == "CDNR" || x.sec_nm == "CDNRA").ToList();
+                    List<TelsaRix.Schema.Models.GSTR1.SecSum> lstB2B = _GSTSummary.sec_sum.Where(x => x.sec_nm == "B2B" || x.sec_nm == "B2BA" || x.sec_nm == "CDNR" || x.sec_nm == "CDNRA").ToList();
                     if (lstB2B != null && lstB2B.Count > 0)
                     {
                         foreach (var ad in lstB2B)
@@ -1532,7 +1532,7 @@ namespace DradeVel.UI
                             var secsum = ad;
                             if (secsum != null)
                             {
-                                JSON.Schema.Models.GSTR1.Section_Summary _ss = new JSON.Schema.Models.GSTR1.Section_Summary();
+                                TelsaRix.Schema.Models.GSTR1.Section_Summary _ss = new TelsaRix.Schema.Models.GSTR1.Section_Summary();
                                 _ss.sec_nm = secsum.sec_nm;
                                 _ss.chksum = secsum.chksum;
                                 _ss.ttl_rec = Convert.ToInt32(secsum.ttl_rec);
@@ -1548,10 +1548,10 @@ namespace DradeVel.UI
                                 // JSON, because null values are ignored when serializing.
                                 if (secsum.cpty_sum != null)
                                 {
-                                    List<JSON.Schema.Models.GSTR1.CounterParty_Summary> cpty_sum = new List<JSON.Schema.Models.GSTR1.CounterParty_Summary>();
+                                    List<TelsaRix.Schema.Models.GSTR1.CounterParty_Summary> cpty_sum = new List<TelsaRix.Schema.Models.GSTR1.CounterParty_Summary>();
                                     foreach (var sec in secsum.cpty_sum)
                                     {
-                                        cpty_sum.Add(new JSON.Schema.Models.GSTR1.CounterParty_Summary()
+                                        cpty_sum.Add(new TelsaRix.Schema.Models.GSTR1.CounterParty_Summary()
                                         {
                                             ctin = sec.ctin,
                                             chksum = sec.chksum,
@@ -1573,7 +1573,7 @@ namespace DradeVel.UI
                     }
 
                     //Step2
-                    List<JSON.Schema.Models.GSTR1.SecSum> lstB2CL = _GSTSummary.sec_sum.Where(x => x.sec_nm == "B2CL" || x.sec_nm == "B2CLA" || x.sec_nm == "CDNUR" || x.sec_nm == "CDNURA").ToList();
+                    List<TelsaRix.Schema.Models.GSTR1.SecSum> lstB2CL = _GSTSummary.sec_sum.Where(x => x.sec_nm == "B2CL" || x.sec_nm == "B2CLA" || x.sec_nm == "CDNUR" || x.sec_nm == "CDNURA").ToList();
                     if (lstB2CL != null && lstB2CL.Count > 0)
                     {
                         foreach (var list in lstB2CL)
@@ -1581,7 +1581,7 @@ namespace DradeVel.UI
                             var secsum = list;
                             if (secsum != null)
                             {
-                                JSON.Schema.Models.GSTR1.Section_Summary _ss = new JSON.Schema.Models.GSTR1.Section_Summary();
+                                TelsaRix.Schema.Models.GSTR1.Section_Summary _ss = new TelsaRix.Schema.Models.GSTR1.Section_Summary();
                                 _ss.sec_nm = secsum.sec_nm;
                                 _ss.chksum = secsum.chksum;
                                 _ss.ttl_rec = Convert.ToInt32(secsum.ttl_rec);
@@ -1600,10 +1600,10 @@ namespace DradeVel.UI
 
                                 if (secsum.cpty_sum != null)
                                 {
-                                    List<JSON.Schema.Models.GSTR1.CounterParty_Summary> cpty_sum = new List<JSON.Schema.Models.GSTR1.CounterParty_Summary>();
+                                    List<TelsaRix.Schema.Models.GSTR1.CounterParty_Summary> cpty_sum = new List<TelsaRix.Schema.Models.GSTR1.CounterParty_Summary>();
                                     foreach (var sec in secsum.cpty_sum)
                                     {
-                                        cpty_sum.Add(new JSON.Schema.Models.GSTR1.CounterParty_Summary()
+                                        cpty_sum.Add(new TelsaRix.Schema.Models.GSTR1.CounterParty_Summary()
                                         {
                                             state_cd = sec.state_cd,
                                             chksum = sec.chksum,
@@ -1626,7 +1626,7 @@ namespace DradeVel.UI
                     }
 
                     //Step 3
-                    List<JSON.Schema.Models.GSTR1.SecSum> lstATTXPD = _GSTSummary.sec_sum.Where(x => x.sec_nm == "TXPD" || x.sec_nm == "TXPDA" || x.sec_nm == "AT" || x.sec_nm == "ATA" || x.sec_nm == "HSN").ToList();
+                    List<TelsaRix.Schema.Models.GSTR1.SecSum> lstATTXPD = _GSTSummary.sec_sum.Where(x => x.sec_nm == "TXPD" || x.sec_nm == "TXPDA" || x.sec_nm == "AT" || x.sec_nm == "ATA" || x.sec_nm == "HSN").ToList();
                     if (lstATTXPD != null && lstATTXPD.Count > 0)
                     {
                         foreach (var li in lstATTXPD)
@@ -1634,7 +1634,7 @@ namespace DradeVel.UI
                             var secsum = li;
                             if (secsum != null)
                             {
-                                JSON.Schema.Models.GSTR1.Section_Summary _ss = new JSON.Schema.Models.GSTR1.Section_Summary();
+                                TelsaRix.Schema.Models.GSTR1.Section_Summary _ss = new TelsaRix.Schema.Models.GSTR1.Section_Summary();
                                 _ss.sec_nm = secsum.sec_nm;
                                 _ss.chksum = secsum.chksum;
                                 _ss.ttl_rec = Convert.ToInt32(secsum.ttl_rec);
@@ -1651,7 +1651,7 @@ namespace DradeVel.UI
                     }
 
                     //Step 4
-                    List<JSON.Schema.Models.GSTR1.SecSum> lstB2CS = _GSTSummary.sec_sum.Where(x => x.sec_nm == "B2CS" || x.sec_nm == "B2CSA").ToList();
+                    List<TelsaRix.Schema.Models.GSTR1.SecSum> lstB2CS = _GSTSummary.sec_sum.Where(x => x.sec_nm == "B2CS" || x.sec_nm == "B2CSA").ToList();
                     if (lstB2CS != null && lstB2CS.Count > 0)
                     {
                         foreach (var le in lstB2CS)
@@ -1659,7 +1659,7 @@ namespace DradeVel.UI
                             var secsum = le;
                             if (secsum != null)
                             {
-                                JSON.Schema.Models.GSTR1.Section_Summary _ss = new JSON.Schema.Models.GSTR1.Section_Summary();
+                                TelsaRix.Schema.Models.GSTR1.Section_Summary _ss = new TelsaRix.Schema.Models.GSTR1.Section_Summary();
                                 _ss.sec_nm = secsum.sec_nm;
                                 _ss.chksum = secsum.chksum;
                                 _ss.ttl_rec = Convert.ToInt32(secsum.ttl_rec);
@@ -1676,7 +1676,7 @@ namespace DradeVel.UI
                     }
 
                     //Step 5
-                    List<JSON.Schema.Models.GSTR1.SecSum> lstEXP = _GSTSummary.sec_sum.Where(x => x.sec_nm == "EXP" || x.sec_nm == "EXPA").ToList();
+                    List<TelsaRix.Schema.Models.GSTR1.SecSum> lstEXP = _GSTSummary.sec_sum.Where(x => x.sec_nm == "EXP" || x.sec_nm == "EXPA").ToList();
                     if (lstEXP != null && lstEXP.Count > 0)
                     {
                         foreach (var lf in lstEXP)
@@ -1684,7 +1684,7 @@ namespace DradeVel.UI
                             var secsum = lf;
                             if (secsum != null)
                             {
-                                JSON.Schema.Models.GSTR1.Section_Summary _ss = new JSON.Schema.Models.GSTR1.Section_Summary();
+                                TelsaRix.Schema.Models.GSTR1.Section_Summary _ss = new TelsaRix.Schema.Models.GSTR1.Section_Summary();
                                 _ss.sec_nm = secsum.sec_nm;
                                 _ss.chksum = secsum.chksum;
                                 _ss.ttl_rec = Convert.ToInt32(secsum.ttl_rec);
@@ -1706,7 +1706,7 @@ namespace DradeVel.UI
                     }
 
                     //Step 6
-                    List<JSON.Schema.Models.GSTR1.SecSum> lstNIL = _GSTSummary.sec_sum.Where(x => x.sec_nm == "NIL").ToList();
+                    List<TelsaRix.Schema.Models.GSTR1.SecSum> lstNIL = _GSTSummary.sec_sum.Where(x => x.sec_nm == "NIL").ToList();
                     if (lstNIL != null && lstNIL.Count > 0)
                     {
                         foreach (var lg in lstNIL)
@@ -1714,7 +1714,7 @@ namespace DradeVel.UI
                             var secsum = lg;
                             if (secsum != null)
                             {
-                                JSON.Schema.Models.GSTR1.Section_Summary _ss = new JSON.Schema.Models.GSTR1.Section_Summary();
+                                TelsaRix.Schema.Models.GSTR1.Section_Summary _ss = new TelsaRix.Schema.Models.GSTR1.Section_Summary();
                                 _ss.sec_nm = secsum.sec_nm;
                                 _ss.chksum = secsum.chksum;
                                 _ss.ttl_rec = Convert.ToInt32(secsum.ttl_rec);
@@ -1728,7 +1728,7 @@ namespace DradeVel.UI
                     }
 
                     //Step 7
-                    List<JSON.Schema.Models.GSTR1.SecSum> lstDOCISSUE = _GSTSummary.sec_sum.Where(x => x.sec_nm == "DOC_ISSUE").ToList();
+                    List<TelsaRix.Schema.Models.GSTR1.SecSum> lstDOCISSUE = _GSTSummary.sec_sum.Where(x => x.sec_nm == "DOC_ISSUE").ToList();
                     if (lstDOCISSUE != null && lstDOCISSUE.Count > 0)
                     {
                         foreach (var lh in lstDOCISSUE)
@@ -1736,7 +1736,7 @@ namespace DradeVel.UI
                             var secsum = lh;
                             if (secsum != null)
                             {
-                                JSON.Schema.Models.GSTR1.Section_Summary _ss = new JSON.Schema.Models.GSTR1.Section_Summary();
+                                TelsaRix.Schema.Models.GSTR1.Section_Summary _ss = new TelsaRix.Schema.Models.GSTR1.Section_Summary();
                                 _ss.sec_nm = secsum.sec_nm;
                                 _ss.chksum = secsum.chksum;
                                 _ss.ttl_rec = Convert.ToInt32(secsum.ttl_rec);

@@ -9,7 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
 using Microsoft.Win32;
 using System.ComponentModel;

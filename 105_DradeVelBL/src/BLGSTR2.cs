@@ -63,5 +63,21 @@ namespace DradeVel.BL
                 return string.Empty;
             }
         }
+
+        /// <summary>
+        /// Mails the GSTR-2 reconciliation list written as a PDF (sAttachmentPath) to a vendor
+        /// (sEmail): the company and the list (its grid's title) name the mail, and it goes out as
+        /// the program's other GST mails do (BLEInvoice.SendEInvoiceEmail). False when it could
+        /// not be sent, with the reason in strError.
+        /// </summary>
+        public bool SendingEmail(string sAttachmentPath, string sEmail, string sCompanyName, string sGridName, ref string strError)
+        {
+            string sSubject = "GSTR-2 " + sGridName + " invoices - " + sCompanyName;
+            string sBody = "Dear Sir/Madam,<br/><br/>Please find attached the " + sGridName + " invoices of GSTR-2 from " + sCompanyName + ".<br/><br/>Regards,<br/>" + sCompanyName;
+            if (new BLEInvoice().SendEInvoiceEmail(sEmail, sSubject, sBody, sAttachmentPath) == 1)
+                return true;
+            strError = "The mail could not be sent to " + sEmail + ".";
+            return false;
+        }
     }
 }

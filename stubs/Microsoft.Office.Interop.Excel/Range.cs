@@ -11,6 +11,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public object Value2 { get; set; }
         public object FormulaR1C1 { get; set; }
+        public object NumberFormat { get; set; }
         public object HorizontalAlignment { get; set; }
         public object VerticalAlignment { get; set; }
         public Interior Interior { get; private set; }

@@ -12,11 +12,13 @@ namespace Microsoft.Office.Interop.Excel
             Cells = new CellIndexer(this);
             Range = new RangeIndexer();
             UsedRange = new Range();
+            Columns = new ColumnIndexer();
         }
 
         public CellIndexer Cells { get; private set; }
         public RangeIndexer Range { get; private set; }
         public Range UsedRange { get; private set; }
+        public ColumnIndexer Columns { get; private set; }
 
         /// <summary>The cell at row and column (both from 1); assigning a cell sets its value.</summary>
         public class CellIndexer
@@ -44,6 +46,26 @@ namespace Microsoft.Office.Interop.Excel
                 set
                 {
                     ((Range)this[iRow, iColumn]).Value2 = value;
+                }
+            }
+        }
+
+        /// <summary>A whole column (from 1); the same column gives the same range.</summary>
+        public class ColumnIndexer
+        {
+            private readonly Dictionary<int, Range> m_dicColumns = new Dictionary<int, Range>();
+
+            public Range this[int iColumn]
+            {
+                get
+                {
+                    Range objColumn;
+                    if (!m_dicColumns.TryGetValue(iColumn, out objColumn))
+                    {
+                        objColumn = new Range();
+                        m_dicColumns[iColumn] = objColumn;
+                    }
+                    return objColumn;
                 }
             }
         }

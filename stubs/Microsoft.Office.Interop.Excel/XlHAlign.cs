@@ -3,6 +3,8 @@ namespace Microsoft.Office.Interop.Excel
 {
     public enum XlHAlign
     {
-        xlHAlignCenter = -4108
+        xlHAlignCenter = -4108,
+        xlHAlignLeft = -4131,
+        xlHAlignRight = -4152
     }
 }

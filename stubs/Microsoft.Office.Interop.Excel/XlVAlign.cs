@@ -3,6 +3,7 @@ namespace Microsoft.Office.Interop.Excel
 {
     public enum XlVAlign
     {
-        xlVAlignTop = -4160
+        xlVAlignTop = -4160,
+        xlVAlignCenter = -4108
     }
 }
