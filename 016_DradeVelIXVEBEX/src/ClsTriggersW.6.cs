@@ -16,7 +16,7 @@ namespace DradeVel.IXVEBEX
         /// <summary>
         /// Generate Sms Message And It Will Check Ewaybill Conditions
         /// </summary>
-        public List<DradeVel.DataStructs.EWayBillBody> GenerateEWayBillData(bool bFocusVersion,int iCompanyId, int iHeaderId, string sVoucherNo,int iVoucherType,  int iFATag, int iVoucherDate, int iBook, string [] sArrProducts, ref DradeVel.DataStructs.EWayBillHeader objEWayBillHeader, List<DradeVel.DataStructs.EWayBillTaxes> lstTaxesTemp, ref string sReferencemsg, List<Common.DataStructs.IdNamePair> lstMasterTags, ref string Conformationmsg, ref bool SmsBtn, List<DradeVel.DataStructs.Header> templstHeaderInfo)
+        public List<DradeVel.DataStructs.EWayBillBody> GenerateEWayBillData(bool bFocusVersion,int iCompanyId, int iHeaderId, string sVoucherNo,int iVoucherType,  int iFATag, int iVoucherDate, int iBook, string [] sArrProducts, ref DradeVel.DataStructs.EWayBillHeader objEWayBillHeader, List<TelbeDex.EWayBillTaxes> lstTaxesTemp, ref string sReferencemsg, List<Focus.Common.DataStructs.IdNamePair> lstMasterTags, ref string Conformationmsg, ref bool SmsBtn, List<DradeVel.DataStructs.Header> templstHeaderInfo)
         {
             // The method returns this list, empty, on most early exits and on any exception; it
             // returns null only when no e-way bill setup is found for the company.
@@ -83,7 +83,7 @@ namespace DradeVel.IXVEBEX
                         // returns null silently.
                         if (!string.IsNullOrEmpty(strEtaErrorMessage))
                         {
-                            Common.DataStructs.FConvert.LogFile("EwayBill.log", System.DateTime.Now.ToString() + " ClsTriggersW:GenerateEwayBillData : " + strEtaErrorMessage);
+                            Focus.Common.DataStructs.FConvert.LogFile("EwayBill.log", System.DateTime.Now.ToString() + " ClsTriggersW:GenerateEwayBillData : " + strEtaErrorMessage);
                         }
                         return null;
                     }
@@ -241,7 +241,7 @@ namespace DradeVel.IXVEBEX
                                 // with a log entry.
                                 if (lstDataMap.Where(x => x.sParameterName == "eTransType").ToList().Count <= 0)
                                 {
-                                    Common.DataStructs.FConvert.LogFile("EwayBill.log", System.DateTime.Now.ToString() + " GenerateEwayBillData : E-Way bill Voucher fields are not mapped.");
+                                    Focus.Common.DataStructs.FConvert.LogFile("EwayBill.log", System.DateTime.Now.ToString() + " GenerateEwayBillData : E-Way bill Voucher fields are not mapped.");
                                     return lstEWayEntryDetails;
                                 }
                             }
@@ -297,7 +297,7 @@ namespace DradeVel.IXVEBEX
                                     }
                                 }
                             }
-                            List<DradeVel.DataStructs.EWayBillTaxes> lstTax = new List<DradeVel.DataStructs.EWayBillTaxes>();
+                            List<TelbeDex.EWayBillTaxes> lstTax = new List<DradeVel.DataStructs.EWayBillTaxes>();
 
                             // Allowed total GST rates in percent. IGST must match one of them; for
                             // intra-state lines the sum CGST + SGST must, so 9 + 9 = 18 passes.
@@ -344,7 +344,7 @@ namespace DradeVel.IXVEBEX
                                 {
                                     if (!lstTaxRate.Contains(Convert.ToDouble(dTmpIGST)))
                                     {
-                                        Common.DataStructs.FConvert.LogFile("Focus8GSTWEWayBill.log", System.DateTime.Now.ToString() + " [ClsTriggersW] GenerateEwayBillData :Line No: " + (iLineNo + 1) + " has invalid tax rate(s).");
+                                        Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTWEWayBill.log", System.DateTime.Now.ToString() + " [ClsTriggersW] GenerateEwayBillData :Line No: " + (iLineNo + 1) + " has invalid tax rate(s).");
                                         return lstEWayEntryDetails;
                                     }
                                 }
@@ -354,12 +354,12 @@ namespace DradeVel.IXVEBEX
                                     // SGST, for example 9 and 9, never 12 and 6.
                                     if (dTmpCGST != dTmpSGST)
                                     {
-                                        Common.DataStructs.FConvert.LogFile("Focus8GSTWEWayBill.log", System.DateTime.Now.ToString() + " [ClsTriggersW] GenerateEwayBillData :Line No: " + (iLineNo + 1) + " has CGST and SGST are different tax rates.");
+                                        Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTWEWayBill.log", System.DateTime.Now.ToString() + " [ClsTriggersW] GenerateEwayBillData :Line No: " + (iLineNo + 1) + " has CGST and SGST are different tax rates.");
                                         return lstEWayEntryDetails;
                                     }
                                     if (!lstTaxRate.Contains(Convert.ToDouble(dTmpCGST) + Convert.ToDouble(dTmpSGST)))
                                     {
-                                        Common.DataStructs.FConvert.LogFile("Focus8GSTWEWayBill.log", System.DateTime.Now.ToString() + " [ClsTriggersW] GenerateEwayBillData :Line No: " + (iLineNo + 1) + " has invalid tax rate(s).");
+                                        Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTWEWayBill.log", System.DateTime.Now.ToString() + " [ClsTriggersW] GenerateEwayBillData :Line No: " + (iLineNo + 1) + " has invalid tax rate(s).");
                                         return lstEWayEntryDetails;
                                     }
 
@@ -572,7 +572,7 @@ namespace DradeVel.IXVEBEX
             {
                 // Any exception is logged and swallowed, and whatever list has been built so far
                 // is returned.
-                Common.DataStructs.FConvert.LogFile("Focus8GSTWEWayBill.log", System.DateTime.Now.ToString() + " [ClsTriggersW] GenerateEWayBillData : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTWEWayBill.log", System.DateTime.Now.ToString() + " [ClsTriggersW] GenerateEWayBillData : " + ex.Message);
                 return lstEWayEntryDetails;
             }
         }

@@ -16,7 +16,7 @@ namespace DradeVel.IXVEBEX
         {
             try
             {
-                string sCompanyCode = Common.DataStructs.FConvert.CompanyCodeFromId(iCompId);
+                string sCompanyCode = Focus.Common.DataStructs.FConvert.CompanyCodeFromId(iCompId);
                 string strError = string.Empty;
                 // Quotes are doubled so the company code stays inside the SQL string literal.
                 string strSql = "Select iTag,iStateName,iShipAddIsASeperateMaster,bTaxRatesPopup from cGST_Preferences where sCompanyCode='" + (sCompanyCode ?? "").Replace("'", "''") + "'";
@@ -50,7 +50,7 @@ namespace DradeVel.IXVEBEX
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTWBL.log", System.DateTime.Now.ToString() + " [BLGeneral] GetPlaceofSupply : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTWBL.log", System.DateTime.Now.ToString() + " [BLGeneral] GetPlaceofSupply : " + ex.Message);
                 return 0;
             }
         }
@@ -63,7 +63,7 @@ namespace DradeVel.IXVEBEX
             try
             {
                 string strError = string.Empty;
-                string sCompanyCode = Common.DataStructs.FConvert.CompanyCodeFromId(iCompId);
+                string sCompanyCode = Focus.Common.DataStructs.FConvert.CompanyCodeFromId(iCompId);
                 int iShippingDetails = 0;
                 DataSet ds = objBLreg.GetData("select iShippingDetails,bShipMasterValidateGSTIN from cGST_Preferences where sCompanyCode='" + (sCompanyCode ?? "").Replace("'", "''") + "'", ref strError, iCompId);
                 if (ds != null)
@@ -80,7 +80,7 @@ namespace DradeVel.IXVEBEX
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTWBL.log", System.DateTime.Now.ToString() + " [BLGeneral] GetShippingDetails : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTWBL.log", System.DateTime.Now.ToString() + " [BLGeneral] GetShippingDetails : " + ex.Message);
                 return 0;
             }
         }
@@ -108,7 +108,7 @@ namespace DradeVel.IXVEBEX
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTWBL.log", System.DateTime.Now.ToString() + " [BLGeneral] GetAccountMasterStateCode : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTWBL.log", System.DateTime.Now.ToString() + " [BLGeneral] GetAccountMasterStateCode : " + ex.Message);
                 return "";
             }
         }
@@ -135,7 +135,7 @@ namespace DradeVel.IXVEBEX
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTWBL.log", System.DateTime.Now.ToString() + " [BLGeneral] GetSubLedgerMasterStateCode : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTWBL.log", System.DateTime.Now.ToString() + " [BLGeneral] GetSubLedgerMasterStateCode : " + ex.Message);
                 return "";
             }
         }
@@ -162,7 +162,7 @@ namespace DradeVel.IXVEBEX
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTWBL.log", System.DateTime.Now.ToString() + " [BLGeneral] GetPOSStateCode : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTWBL.log", System.DateTime.Now.ToString() + " [BLGeneral] GetPOSStateCode : " + ex.Message);
                 return 0;
             }
         }
@@ -171,7 +171,7 @@ namespace DradeVel.IXVEBEX
             try
             {
                 string strError = string.Empty; int iMasterTypeId = 0;
-                int iyearID = Common.DataStructs.FConvert.GetYearId(iCompId);
+                int iyearID = Focus.Common.DataStructs.FConvert.GetYearId(iCompId);
                 // The preference table has one copy per year, so the current year id is part of
                 // its name. The join keeps only values that are defined master types.
                 DataSet ds = objBLreg.GetData("select Pref.iValue from cCore_PreferenceVal_" + iyearID.ToString() + " Pref JOIN cCore_MasterDef ON cCore_MasterDef.iMasterTypeId = Pref.iValue where iCategory = 0 and iFieldId IN (1)", ref strError, iCompId);
@@ -188,7 +188,7 @@ namespace DradeVel.IXVEBEX
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTWBL.log", System.DateTime.Now.ToString() + " [BLGeneral] GetShippingDetails : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTWBL.log", System.DateTime.Now.ToString() + " [BLGeneral] GetShippingDetails : " + ex.Message);
                 return 0;
             }
         }
@@ -208,7 +208,7 @@ namespace DradeVel.IXVEBEX
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", System.DateTime.Now.ToString() + " [ClsTriggersW] GetStateCodefromMultipleEntity : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", System.DateTime.Now.ToString() + " [ClsTriggersW] GetStateCodefromMultipleEntity : " + ex.Message);
                 return sStateCode;
             }
         }
@@ -238,7 +238,7 @@ namespace DradeVel.IXVEBEX
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTWBL.log", System.DateTime.Now.ToString() + " [BLGeneral] GetMasterTableName : " + strError);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTWBL.log", System.DateTime.Now.ToString() + " [BLGeneral] GetMasterTableName : " + strError);
                 sError = ex.Message;
             }
             return sTblName;
@@ -269,7 +269,7 @@ namespace DradeVel.IXVEBEX
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTWBL.log", System.DateTime.Now.ToString() + " [BLGeneral] GetMasterTableName : " + strError);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTWBL.log", System.DateTime.Now.ToString() + " [BLGeneral] GetMasterTableName : " + strError);
                 sError = ex.Message;
             }
             return sTblName;
@@ -297,7 +297,7 @@ namespace DradeVel.IXVEBEX
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", System.DateTime.Now.ToString() + " [BLGeneral] GetMultipleEntityStateCode : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", System.DateTime.Now.ToString() + " [BLGeneral] GetMultipleEntityStateCode : " + ex.Message);
             }
             // 0 covers three cases: no matching row, a failed read and an exception.
             return 0;
@@ -338,7 +338,7 @@ namespace DradeVel.IXVEBEX
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", System.DateTime.Now.ToString() + " [ClsTriggersW] GetVouchersmappingNotes : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", System.DateTime.Now.ToString() + " [ClsTriggersW] GetVouchersmappingNotes : " + ex.Message);
                 strError = ex.Message;
                 lst = null;
                 return null;
@@ -404,7 +404,7 @@ namespace DradeVel.IXVEBEX
                                 List<DradeVel.DataStructs.GSTFieldsMapping> lstFields = objBLPreferences.GetCloseDBVoucherMappingDatabyRnVtBt(iCompanyId, ibCustomise, iVtype, sBType, ref sError);
                                 if (lstFields == null)
                                 {
-                                    Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", System.DateTime.Now.ToString() + " [ClsTriggersW] GetDetailsByVTForSI  - " + sError);
+                                    Focus.Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", System.DateTime.Now.ToString() + " [ClsTriggersW] GetDetailsByVTForSI  - " + sError);
                                 }
                                 //Need Distinct                        
                                 lstFields = lstFields.GroupBy(x => new { x.sFocusFieldName , x.sColumn, x.sTableName }).Select(y => y.First()).ToList<DradeVel.DataStructs.GSTFieldsMapping>();
@@ -434,12 +434,12 @@ namespace DradeVel.IXVEBEX
                                         // that type is missing from the list.
                                         if (!string.IsNullOrEmpty(sColumn))
                                         {
-                                            lstScreenFlds.Add(new GST.DataStructs.GSTFieldsMapping() { sColumn = sColumn, sParameterName = item });
+                                            lstScreenFlds.Add(new DradeVel.DataStructs.GSTFieldsMapping() { sColumn = sColumn, sParameterName = item });
                                         }
                                     }
                                     else
                                     {
-                                        lstScreenFlds.Add(new GST.DataStructs.GSTFieldsMapping() { sColumn = "", sParameterName = item });
+                                        lstScreenFlds.Add(new DradeVel.DataStructs.GSTFieldsMapping() { sColumn = "", sParameterName = item });
                                     }
                                 }
                             }
@@ -604,7 +604,7 @@ namespace DradeVel.IXVEBEX
             }
             catch (System.Exception exc)
             {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTWBL.log", System.DateTime.Now.ToString() + " [BLPreferences] GetDetailsByVTForSI : " + exc.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTWBL.log", System.DateTime.Now.ToString() + " [BLPreferences] GetDetailsByVTForSI : " + exc.Message);
                 strError = exc.Message;
             }
             return lst;

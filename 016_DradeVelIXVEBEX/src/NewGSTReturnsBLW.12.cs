@@ -15,7 +15,6 @@ using Focus.Masters.BL;
 using Focus.Masters.DataStructs;
 using Newtonsoft.Json;
 using TelsaRix.Schema;
-using static Focus.Common.DataStructs.DGVStateCodes;
 using System.Web;
 using Focus.GSTN.API;
 

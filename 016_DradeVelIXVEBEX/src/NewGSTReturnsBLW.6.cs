@@ -101,7 +101,7 @@ namespace DradeVel.IXVEBEX
                 {
                     // On an empty list the returned path is empty and strError explains why.
                     strError = "No data found to export.";
-                    Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [NewGSTReturnsBLW] : ExportJson : " + strError);
+                    Focus.Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [NewGSTReturnsBLW] : ExportJson : " + strError);
                     return sFilePath;
 
                 }
@@ -112,7 +112,7 @@ namespace DradeVel.IXVEBEX
             catch (Exception ex)
             {
                 strError = ex.Message;
-                Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [NewGSTReturnsBLW] : ExportJson : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [NewGSTReturnsBLW] : ExportJson : " + ex.Message);
                 return string.Empty;
             }
         }
@@ -147,7 +147,7 @@ namespace DradeVel.IXVEBEX
                 else
                 {
                     strError = "No data found to export.";
-                    Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [NewGSTReturnsBLW] : ExportPMTJson : " + strError);
+                    Focus.Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [NewGSTReturnsBLW] : ExportPMTJson : " + strError);
                     return sFilePath;
 
                 }
@@ -155,7 +155,7 @@ namespace DradeVel.IXVEBEX
             catch (Exception ex)
             {
                 strError = ex.Message;
-                Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [NewGSTReturnsBLW] : ExportPMTJson : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [NewGSTReturnsBLW] : ExportPMTJson : " + ex.Message);
                 return string.Empty;
             }
         }
@@ -192,7 +192,7 @@ namespace DradeVel.IXVEBEX
                 else
                 {
                     strError = "No data found to export.";
-                    Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [NewGSTReturnsBLW] : ExportNormalRET1Json : " + strError);
+                    Focus.Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [NewGSTReturnsBLW] : ExportNormalRET1Json : " + strError);
                     return sFilePath;
 
                 }
@@ -200,7 +200,7 @@ namespace DradeVel.IXVEBEX
             catch (Exception ex)
             {
                 strError = ex.Message;
-                Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [NewGSTReturnsBLW] : ExportNormalRET1Json : " + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [NewGSTReturnsBLW] : ExportNormalRET1Json : " + ex.Message);
                 return string.Empty;
             }
         }

@@ -6,6 +6,7 @@ using Focus.Common.DataStructs;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using Newtonsoft.Json;
+using SetLog = TelsaRix.Schema.SetLog;
 
 namespace DradeVel.IXVEBEX
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using DradeVel.BL;
+using SetLog = TelsaRix.Schema.SetLog;
 
 namespace DradeVel.IXVEBEX
 {

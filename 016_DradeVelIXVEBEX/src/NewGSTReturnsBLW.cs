@@ -6,6 +6,7 @@ using DradeVel.BL;
 using DradeVel.DataStructs;
 using System.Xml.Linq;
 using Focus.Common.DataStructs;
+using SetLog = TelsaRix.Schema.SetLog;
 namespace DradeVel.IXVEBEX
 {
     public partial class NewGSTReturnsBLW

@@ -3,7 +3,9 @@ namespace DradeVel.DataStructs
     /// <summary>
     /// A document line of the new GST return's annexure (pGST_NGR_GetANX1Data, read by column name): its
     /// business type (NRBusinessType: B2C, B2B, EXP, SEZ, DE, RCM, IMPS, IMPG, IMPGSEZ, ECOM, …), the document,
-    /// the counterparty, place of supply, HSN, rate and amounts as the procedure gives them (text).
+    /// the counterparty, place of supply, HSN, rate and amounts as the procedure gives them (text); the voucher type and nature of document
+    /// (4 is left out of the purchase lists), the original/revised counterparty of amendments, and the
+    /// per-document totals the summary grids of 016's NewGSTReturnsBLW group them into.
     /// </summary>
     public class Annexure1TableSummary
     {
@@ -31,5 +33,27 @@ namespace DradeVel.DataStructs
         public string Billofentrydate { get; set; }
         public string Billofentryvalue { get; set; }
         public string EcommerceGSTIN { get; set; }
+        public string VoucherType { get; set; }
+        public int iNatureOfDocument { get; set; }
+        public string CustomerVendorCode { get; set; }
+        public string Customervendor { get; set; }
+        public string Customervendorname { get; set; }
+        public string GSTINPAN { get; set; }
+        public string RecipientGSTINUIN { get; set; }
+        public string RecipientGSTINPAN { get; set; }
+        public string OriginalCustomervendor { get; set; }
+        public string OriginalCustomervendorname { get; set; }
+        public string OriginalGSTIN { get; set; }
+        public string OriginalRecipientGSTINUIN { get; set; }
+        public string RevisedCustomervendor { get; set; }
+        public string RevisedCustomervendorname { get; set; }
+        public string RevisedGSTIN { get; set; }
+        public string NoofInvoices { get; set; }
+        public string TotalInvoicevalue { get; set; }
+        public string Totaltaxablevalue { get; set; }
+        public string TotalIntegratedtax { get; set; }
+        public string TotalCentraltax { get; set; }
+        public string TotalStateUTtax { get; set; }
+        public string TotalCess { get; set; }
     }
 }

@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Web;
+using System.Web.SessionState;
+using DradeVel.DataStructs;
+using DradeVel.IXVEBEX;
+using Xunit;
+
+namespace Focus.Tests.GST
+{
+    public class NewGSTReturnsSummaryTests
+    {
+        // The ANX-1 supplier-wise grid (NewGSTReturnsBLW.GetTableSummaryData): the rows of the chosen
+        // supply type kept in the session, one row per party with its amounts summed (blank as 0),
+        // e-commerce rows left out, numbered from 1.
+        [Fact]
+        public void SupplierWiseRowsOfOnePartyAreSummedAndNumbered()
+        {
+            HttpContext ctx = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(new StringWriter()));
+            SessionStateUtility.AddHttpSessionStateToContext(ctx, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
+                new HttpStaticObjectsCollection(), 10, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            HttpContext.Current = ctx;
+            ctx.Session["SupplierWiseDate"] = new List<Annexure1TableSummary>
+            {
+                new Annexure1TableSummary { NRBusinessType = "SalB2B", GSTIN = "29AAAAA0000A1Z5", NoofInvoices = "2", TotalInvoicevalue = "100.50", Totaltaxablevalue = "90" },
+                new Annexure1TableSummary { NRBusinessType = "SalB2B", GSTIN = "29AAAAA0000A1Z5", NoofInvoices = "", TotalInvoicevalue = "20", Totaltaxablevalue = "" },
+                new Annexure1TableSummary { NRBusinessType = "SalB2B", GSTIN = "27BBBBB0000B1Z5", NoofInvoices = "1", TotalInvoicevalue = "5" },
+                new Annexure1TableSummary { NRBusinessType = "SalB2B", GSTIN = "27BBBBB0000B1Z5", EcommerceGSTIN = "07CCCCC0000C1Z5", NoofInvoices = "9" },
+                new Annexure1TableSummary { NRBusinessType = "B2C", NoofInvoices = "4" }
+            };
+
+            List<Annexure1TableSummary> lst = new NewGSTReturnsBLW().GetTableSummaryData(0, 2, 1);
+
+            Assert.Equal(2, lst.Count);
+            Assert.Equal(new[] { "1", "29AAAAA0000A1Z5", "2", "120.50", "90" }, new[] { lst[0].SNO, lst[0].GSTIN, lst[0].NoofInvoices, lst[0].TotalInvoicevalue, lst[0].Totaltaxablevalue });
+            Assert.Equal(new[] { "2", "27BBBBB0000B1Z5", "1" }, new[] { lst[1].SNO, lst[1].GSTIN, lst[1].NoofInvoices });
+        }
+    }
+}
