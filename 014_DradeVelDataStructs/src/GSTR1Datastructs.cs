@@ -46,6 +46,8 @@ namespace DradeVel.DataStructs
     /// </summary>
     public class CDNRCDNURInvoices
     {
+        // "C" a credit note, "D" a debit note (as the returns read them)
+        public string NoteType { get; set; }
         public int MultiEntity { get; set; }
         public int iDate { get; set; }
         public int RefAdjVType { get; set; }

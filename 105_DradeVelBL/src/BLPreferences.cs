@@ -80,6 +80,9 @@ namespace DradeVel.BL
             objBLReg = new BL_Registry();
         }
 
+        // The date conversions the pieces (.20, .24, .25) read through objBLDate, which no piece declares.
+        private BL_DateTime objBLDate = new BL_DateTime();
+
         /// <summary>
         /// The company's provisional assessment orders (cGST_ProvAsst), those of one order number
         /// when sOrderNo is given. The callers ask for kind 1 (every order, to pick one by id); no

@@ -2,10 +2,16 @@ namespace DradeVel.BL
 {
     /// <summary>
     /// The constructor of BLReturnsOnline: BLReturnsOnline.3 declares its helpers _BLGen and _BLDT
-    /// and reads them, and no piece sets them.
+    /// and reads them, and no piece sets them. The helpers BLReturnsOnline.2 reads and no piece
+    /// declares: the GST preferences (_BLPref), the returns' database reads (_BLReturnsDB) and the
+    /// GSTIN and voucher-number checks (_BEntities).
     /// </summary>
     public partial class BLReturnsOnline
     {
+        private BLPreferences _BLPref = new BLPreferences();
+        private BLReturnsOnlineDB _BLReturnsDB = new BLReturnsOnlineDB();
+        private BussinessEntities _BEntities = new BussinessEntities();
+
         public BLReturnsOnline()
         {
             _BLGen = new BL_General();
