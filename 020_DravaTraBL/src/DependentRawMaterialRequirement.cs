@@ -963,7 +963,7 @@ namespace DravaTra.BL
         /// This builds one voucher from the posting lines and posts it. It returns the post status
         /// only when Posted is true, and null otherwise.
         /// </summary>
-        private VoucherPostStatus PostingToFocus8New(Focus8PostingBody[] arrFocus8PostingBody, int iTempDocdate, int iVoucherType, FocusTagStruct objFocusTags, int iFATag, int iInvTag, int iLogId, int iLoginId, int iCompanyId, DocFields[] arrDocFields = null, List<DocFields>[] arrDocBodyFields=null)
+        internal VoucherPostStatus PostingToFocus8New(Focus8PostingBody[] arrFocus8PostingBody, int iTempDocdate, int iVoucherType, FocusTagStruct objFocusTags, int iFATag, int iInvTag, int iLogId, int iLoginId, int iCompanyId, DocFields[] arrDocFields = null, List<DocFields>[] arrDocBodyFields=null)
         {
             Focus.Transactions.BL.Transactions objTransactions = new Focus.Transactions.BL.Transactions();
             Transaction objTransaction = new Transaction();

@@ -358,8 +358,8 @@ namespace DravaTra.BL
                                 {
                                     // Source document type 0 maps to PO. The INT/SO choice is made
                                     // from the order's iDocumentType, not the source row's.
-                                    iReservation.ResDocType = lstOrders[iOrderCount].lstTransQty[i].iDocumentType == 0 ? Focus.Transactions.DataStructs.ResDocType.PO :
-                                                              lstOrders[iOrderCount].iDocumentType == 1 ? Focus.Transactions.DataStructs.ResDocType.INT : Focus.Transactions.DataStructs.ResDocType.SO;
+                                    iReservation.ResDocType = lstOrders[iOrderCount].lstTransQty[i].iDocumentType == 0 ? Focus.Common.DataStructs.ResDocType.PO :
+                                                              lstOrders[iOrderCount].iDocumentType == 1 ? Focus.Common.DataStructs.ResDocType.INT : Focus.Common.DataStructs.ResDocType.SO;
 
                                     bool bSaveStkRes = obj.SaveStockReservation(new Focus.Transactions.DataStructs.Reservations[] { iReservation },
                                                                                 iCompanyId,
@@ -367,13 +367,13 @@ namespace DravaTra.BL
                                 }
                                 else
                                 {
-                                    iReservation.ResDocType = Focus.Transactions.DataStructs.ResDocType.PDR;
+                                    iReservation.ResDocType = Focus.Common.DataStructs.ResDocType.PDR;
 
                                     bool bSaveStkRes = false;
                                     List<IdNamepair> lstDocumentTranLink = new List<IdNamepair>();
                                     // This check always passes, because ResDocType was set to PDR
                                     // on the line above.
-                                    if (iReservation.ResDocType == Focus.Transactions.DataStructs.ResDocType.PDR)
+                                    if (iReservation.ResDocType == Focus.Common.DataStructs.ResDocType.PDR)
                                         bSaveStkRes = SavePDRStockReservationLink(iReservation, iCompanyId, ref database,
                                                                                   ref trans, ref iWarehouseId, ref sLocation,
                                                                                   ref lstDocumentTranLink);

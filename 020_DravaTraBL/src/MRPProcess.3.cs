@@ -509,7 +509,7 @@ namespace DravaTra.BL
                 // if nothing is found.
                 objStockReserve.GetStock(lstStockStruct[i].iProductId, lstStockStruct[i].iDate, ref dQuantity,
                        ref dStockRate, false, lstStockStruct[i].iWareHouseId, lstStockStruct[i].iDepId,
-                       ref dBaseRate, 0, 0, lstStockStruct[i].iBatchId, iCompanyId, lstStockStruct[i].iUseId, null, true);
+                       ref dBaseRate, 0, 0, lstStockStruct[i].iBatchId, iCompanyId, lstStockStruct[i].iUseId, null, true, false);
                 // Reserved quantity is looked up by product, date, warehouse and use only, with no
                 // department or batch filter, so it can exceed stock that is filtered by batch.
                 decimal dReserved = objStockReserve.GetReservedQty(lstStockStruct[i].iProductId, lstStockStruct[i].iDate, lstStockStruct[i].iWareHouseId, iCompanyId, lstStockStruct[i].iUseId, 0);

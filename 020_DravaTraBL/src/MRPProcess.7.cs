@@ -195,7 +195,7 @@ namespace DravaTra.BL
             if (db == null)
                 db = DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
 
-            List<Focus.RD.DataStructs.FieldData> lstRecords = new List<Focus.RD.DataStructs.FieldData>();
+            List<Focus.Common.DataStructs.FieldData> lstRecords = new List<Focus.Common.DataStructs.FieldData>();
             Focus.Common.BL.COptionbase objCOptionbase = new Focus.Common.BL.COptionbase();
 
             // The role right codes 1, 3, 5 and 7 are checked together in one call.
@@ -210,7 +210,7 @@ namespace DravaTra.BL
                     // user is treated as unrestricted.
                     if (lstDefaultTypeRights[i].ID == iMasterTypeId)
                     {
-                        return lstDefaultTypeRights[i].Tag;
+                        return Convert.ToString(lstDefaultTypeRights[i].Tag);
                     }
                 }
             }
@@ -503,7 +503,7 @@ namespace DravaTra.BL
                                     Focus.Transactions.DataStructs.StockReservationDetails stkItem = new Focus.Transactions.DataStructs.StockReservationDetails();
                                     stkItem.DocumentId = lstAdjustOrders[i].lstTransQty[j].iTransactionID;
                                     stkItem.IsReserveOrRelease = false;
-                                    stkItem.ReserveQty = lstAdjustOrders[i].lstTransQty[j].iQty;
+                                    stkItem.ReserveQty = Convert.ToDecimal(lstAdjustOrders[i].lstTransQty[j].iQty);
                                     stkItem.FullFillTransId = 0;
                                     stkItem.InvTagId = 0;
                                     ((Focus.Transactions.DataStructs.StockReservationList)r).StockList.Add(stkItem);

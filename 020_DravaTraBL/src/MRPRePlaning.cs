@@ -82,7 +82,7 @@ namespace DravaTra.BL
                 // users see everything.
                 if (iUserId > 1)
                 {
-                    List<Focus.RD.DataStructs.FieldData> masterTags = new List<Focus.RD.DataStructs.FieldData>();
+                    List<Focus.Common.DataStructs.FieldData> masterTags = new List<Focus.Common.DataStructs.FieldData>();
                     Focus.Common.BL.COptionbase masterTagOption = new Focus.Common.BL.COptionbase();
                     List<Focus.Common.DataStructs.MasterRights> _MasterRights = masterTagOption.CheckRoleMasters(iUserId, "1,3,5,7", ref masterTags, db, iCompanyId);
 

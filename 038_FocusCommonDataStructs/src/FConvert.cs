@@ -27,6 +27,15 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// The year id a transaction id carries in its bits 56 to 62, as the voucher screen reads
+        /// it for the body display (0x0300000000000005 is year 3).
+        /// </summary>
+        public static int GetYearIdFromTransactionId(long lTransactionId)
+        {
+            return (int)((lTransactionId & 0x7F00000000000000) >> 56);
+        }
+
+        /// <summary>
         /// The suffix of the year's tables of the company, for example "_3" for year 3.
         /// </summary>
         public static string GetSuffix(this int iCompanyId)
