@@ -12,7 +12,6 @@ using FocusWpfControls;
 using Microsoft.Win32;
 using Focus.RD.DataStructs;
 using Focus.Printing.UI;
-using Focus.RD.UI;
 using System.Data.OleDb;
 using Focus.Export;
 using Focus.CoreMasters.DataStructs;
@@ -81,8 +80,8 @@ namespace Focus.CoreTransaction.UI
             strTagName = strName;
             // Both preferences are read once here. They later decide whether a yearly row gets the
             // 64-slot split or a single dated value.
-            m_iCheckBudget = Preference.GetValue(GlobalPref.Preferences, Focus.TranSettings.DataStructs.PreferenceCategories.BudgetPlanTagFilters, (int)PropBudgetPlanFilters.BudgetControl);
-            m_iCheckBudgetGroup = Preference.GetValue(GlobalPref.Preferences, Focus.TranSettings.DataStructs.PreferenceCategories.BudgetPlanTagFilters, (int)PropBudgetPlanFilters.BudgetPlanTypeDefault);
+            m_iCheckBudget = Preference.GetValue(GlobalPref.Preferences, global::Focus.TranSettings.DataStructs.PreferenceCategories.BudgetPlanTagFilters, (int)PropBudgetPlanFilters.BudgetControl);
+            m_iCheckBudgetGroup = Preference.GetValue(GlobalPref.Preferences, global::Focus.TranSettings.DataStructs.PreferenceCategories.BudgetPlanTagFilters, (int)PropBudgetPlanFilters.BudgetPlanTypeDefault);
 
         }
         #endregion
@@ -105,14 +104,14 @@ namespace Focus.CoreTransaction.UI
                 {
                     // The tag preference key depends on the screen flag. First() throws if no
                     // master has this ID, and the Loaded handler catches that.
-                    iInvTagId = Preference.GetValue(GlobalPref.Preferences, Focus.TranSettings.DataStructs.PreferenceCategories.BudgetPlanTag, (int)PropBudgetPlanFilters.MONCostCenterBudgetPlan);
+                    iInvTagId = Preference.GetValue(GlobalPref.Preferences, global::Focus.TranSettings.DataStructs.PreferenceCategories.BudgetPlanTag, (int)PropBudgetPlanFilters.MONCostCenterBudgetPlan);
                     if (iInvTagId > 0)
                         if (GlobalPref.Master != null)
                             strInvTagName = GlobalPref.Master.Where(p => p.ID == iInvTagId).Select(p => p.Name).First();
                 }
                 else
                 {
-                    iInvTagId = Preference.GetValue(GlobalPref.Preferences, Focus.TranSettings.DataStructs.PreferenceCategories.BudgetPlanTag, (int)PropBudgetPlanFilters.MONGLBudgetPlanTag);
+                    iInvTagId = Preference.GetValue(GlobalPref.Preferences, global::Focus.TranSettings.DataStructs.PreferenceCategories.BudgetPlanTag, (int)PropBudgetPlanFilters.MONGLBudgetPlanTag);
                     if (iInvTagId > 0)
                         if (GlobalPref.Master != null)
                             strInvTagName = GlobalPref.Master.Where(p => p.ID == iInvTagId).Select(p => p.Name).First();
@@ -633,7 +632,7 @@ namespace Focus.CoreTransaction.UI
             decimal  amountTotal = Amount / 52;
             Date[i] = next;
             value[i] = amountTotal;
-            next = Focus.Common.DataStructs.Date.DateToInt(nextDay.Date);
+            next = global::Focus.Common.DataStructs.Date.DateToInt(nextDay.Date);
             i++;
             // Weekly entries step by 7 days until one year past the start, capped at 54 slots. 52
             // or 53 weeks are usual, but each still gets Amount / 52, so the sum can exceed the

@@ -64,6 +64,8 @@ namespace Focus.Common.DataStructs
         getAvailableBankDiscountLimits,
         SaveChequeDiscountingPostings,
         GetChequeDiscountingDetails,
-        SaveCashDisbursementGridCutomization
+        SaveCashDisbursementGridCutomization,
+        // 010's budget planning import
+        InsertImportBudgetPlanning
     }
 }

@@ -14,6 +14,8 @@ namespace Focus.Common.DataStructs
         TALLY_PRIME,
         // 010's budget plan and stock allocation
         SaveBudgetPlan,
-        Post
+        Post,
+        // 010's budget creation
+        CreateBudget
     }
 }

@@ -107,6 +107,11 @@ namespace Focus.TranSettings.DataStructs
         Calendar,
         BudgetingCategory,
         // 008's StockReconciliation: the rounding category (the batch/bin setting); numbered on.
-        Rounding = BudgetingCategory + 1
+        Rounding = BudgetingCategory + 1,
+        // 010's budget planning import: the budget plan's tag filters and tags, the inventory
+        // transactions (the first day of the week); numbered on.
+        BudgetPlanTagFilters,
+        BudgetPlanTag,
+        InventoryTransaction
     }
 }

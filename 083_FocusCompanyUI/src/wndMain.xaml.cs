@@ -135,6 +135,8 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Cheque Discounting", () => new Focus.CoreTransaction.UI.wndChequeDiscounting()),
             new KeyValuePair<string, Func<FrameworkElement>>("Stock Allocation of Inwards", () => new Focus.CoreTransaction.UI.wndStockAllocationInwards(new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Split Budget", () => new Focus.CoreTransaction.UI.wndSplitBudget(new Focus.CoreTransaction.DataStructs.BudgetPlanningDetails[0], false, 0, new int[0], 0)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Create Budget", () => new Focus.CoreTransaction.UI.wndCreateBudget(new int[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("Budget Planning Import", () => new Focus.CoreTransaction.UI.wndBudgetPlanningImport(new Focus.CoreTransaction.DataStructs.BudgetPlan { BRevision = new[] { new Focus.CoreTransaction.DataStructs.BudgetRevision() } }, false, string.Empty)),
         };
 
         /// <summary>

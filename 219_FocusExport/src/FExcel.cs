@@ -66,5 +66,13 @@ namespace Focus.Export
         {
             m_objBook.SaveAs(m_strPath);
         }
+
+        /// <summary>
+        /// Ends the work on the workbook (it is read whole when opened; nothing is written).
+        /// </summary>
+        public void Close()
+        {
+            m_objBook.Dispose();
+        }
     }
 }
