@@ -114,9 +114,9 @@ namespace Focus.Transactions.Web
         {
             return new DravaTra.BL.BomAuth();
         }
-          public MRP8.BL.PlanIndependentOrder CreatePIOObject()
+          public DravaTra.BL.PlanIndependentOrder CreatePIOObject()
         {
-            return new MRP8.BL.PlanIndependentOrder();
+            return new DravaTra.BL.PlanIndependentOrder();
         }
         public DravaTra.BL.MRPGlobal CreateMRPGlobalObject()
         {

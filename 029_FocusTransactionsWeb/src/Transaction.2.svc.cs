@@ -518,7 +518,7 @@ namespace Focus.Transactions.Web
                 // The main product is set to 0, so the series is looked up for this product on its
                 // own and not as part of a larger product.
                 objMRPOrdersToRaise.iMainProdId = 0;
-                MRP8.BL.MRPProcess objMRP = new MRP8.BL.MRPProcess();
+                DravaTra.BL.MRPProcess objMRP = new DravaTra.BL.MRPProcess();
                 String sOrderNo = "";
                 // sOrderNo is a ref argument. Its value is not read afterwards; only the returned
                 // series is used as the new number.

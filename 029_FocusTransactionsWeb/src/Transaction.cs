@@ -30,10 +30,7 @@ using Focus.Common.BL;
 using System.Runtime.Serialization.Formatters.Binary;
 using Focus.Pos.BusinessObjects;
 using Focus.Masters.DataStructs;
-using Focus.QC.BL.QC;
 using Focus.Transactions.BL;
-using Focus.Transactions.BL.BL.Common;
-using Focus.Transactions.DataStructs.SignalR;
 
 
 namespace Focus.Transactions.Web

@@ -81,6 +81,8 @@ namespace Focus.Transactions.BL
         /// </summary>
         public VoucherPostStatus PostVoucherWithTrans(Transaction objTrans, int iLogId, int iCompId, int iLoginId, ref string strError, bool bPostFromSync, bool bSyncServer, Database objDb = null, DbTransaction objTran = null)
         {
+            m_iCompId = iCompId;
+            m_iLogId = iLogId;
             string strInvalid = ValidateVoucher(objTrans);
             if (strInvalid != null)
             {

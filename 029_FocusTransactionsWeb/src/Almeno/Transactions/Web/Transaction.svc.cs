@@ -95,7 +95,7 @@ namespace Focus.Transactions.Web
         {
             int iLoginId = GetLoginId(strSessionId);
             int iCompanyId = GetCompanyId(strSessionId);
-            MRP8.BL.MRPRePlaning objMRPRePlaning = ClassFactory.Instance.CreateMRPRePlaningObject();
+            DravaTra.BL.MRPRePlaning objMRPRePlaning = ClassFactory.Instance.CreateMRPRePlaningObject();
             return objMRPRePlaning.CancelPO(objPurchaseOrderPostingStruct, iPOId, iProductId, dProducedQty, iOptionType, ref sError, ref objStatus, iLoginId, iCompanyId);
         }
 
@@ -103,7 +103,7 @@ namespace Focus.Transactions.Web
         {
             int iCompanyId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
-            MRP8.BL.MRPRePlaning objMRPRePlaning = ClassFactory.Instance.CreateMRPRePlaningObject();
+            DravaTra.BL.MRPRePlaning objMRPRePlaning = ClassFactory.Instance.CreateMRPRePlaningObject();
             // The trailing 0 is passed as a fixed value to AdjustCloseMRPPO.
             return objMRPRePlaning.AdjustCloseMRPPO(iPOId, iProductId, dProducedQty, iOptionType, objPurchaseOrderPostingStruct, ref strMessage, iLoginId, iCompanyId,0);
 
@@ -112,14 +112,14 @@ namespace Focus.Transactions.Web
         public bool SaveRoutingTemplate(RoutingHeader objRoutingHeader, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            MRP8.BL.Routing objRouting = ClassFactory.Instance.CreateRoutingObject();
+            DravaTra.BL.Routing objRouting = ClassFactory.Instance.CreateRoutingObject();
             return objRouting.SaveRoutingTemplate(objRoutingHeader, iCompanyId);
         }
 
         public bool DeleteRoutingTemplate(int iTemplateId, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            MRP8.BL.Routing objRouting = ClassFactory.Instance.CreateRoutingObject();
+            DravaTra.BL.Routing objRouting = ClassFactory.Instance.CreateRoutingObject();
             return objRouting.DeleteRoutingTemplate(iTemplateId, iCompanyId);
         }
 
@@ -130,14 +130,14 @@ namespace Focus.Transactions.Web
             // including null, is what the caller receives.
             RoutingHeader objRoutingHeader = new RoutingHeader();
             int iCompanyId = GetCompanyId(strSessionId);
-            MRP8.BL.Routing objRouting = ClassFactory.Instance.CreateRoutingObject();
+            DravaTra.BL.Routing objRouting = ClassFactory.Instance.CreateRoutingObject();
             objRoutingHeader = objRouting.GetTemplateData(iTemplateId, iCompanyId);
             return objRoutingHeader;
         }
         public bool CheckIsBomUsed(int iBomId, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            MRP8.BL.BomAuthorization objBomAuth = ClassFactory.Instance.CreateBomAuthObject();
+            DravaTra.BL.BomAuth objBomAuth = ClassFactory.Instance.CreateBomAuthObject();
             return objBomAuth.CheckIsBomUsed(iBomId, iCompanyId);
         }
 
@@ -233,35 +233,35 @@ namespace Focus.Transactions.Web
         private string GetMaxNoForQCTestDef(string strVoucherNO, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QualityControlBL objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.GetMaxNoForQCTestDef(strVoucherNO, iCompanyId);
         }
 
         private List<TestDefinitionHeader> GetQCTestDefDtls(int iTestDefId, string strDocNO, ref string strMsg, RecordOrder ReCordOrder, int iPageId, ref int iTotal, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QualityControlBL objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.GetTestDefinitionDtls(iTestDefId, strDocNO, ref strMsg, ReCordOrder, iPageId, ref iTotal, iCompanyId);
         }
 
         private int SaveQCTestDefDtls(TestDefinitionHeader objHeader, ref string strMsg, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QualityControlBL objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.SaveQCTestDefDtls(objHeader, ref strMsg, iCompanyId);
         }
 
         private bool DeleteQCTestDefDtls(List<TestDefinitionHeader> lstTestDefinitionHeader, ref string strMsg, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QualityControlBL objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.DeleteQCTestDefDtls(lstTestDefinitionHeader, ref strMsg, iCompanyId);
         }
 
         private bool CheckTestNameExists(string strTestName, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QualityControlBL objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.CheckTestNameExists(strTestName, iCompanyId);
         }
 
@@ -270,7 +270,7 @@ namespace Focus.Transactions.Web
         private string GetMaxNoForQCRequisition(string strVoucherNO, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QualityControlBL objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.GetMaxNoForQCRequisition(strVoucherNO, iCompanyId);
         }
 
@@ -280,7 +280,7 @@ namespace Focus.Transactions.Web
         private List<QcRequisitionHeader> QCGetRequisitionDtls(int iRequisitionId, string ReqNo, ref string strMsg, RecordOrder ReCordOrder, int iPageId, ref int iTotal, string strSessionId, int iFinalStatus = -1)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QualityControlBL objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.QCGetRequisitionData(iRequisitionId, ReqNo, ref strMsg, ReCordOrder, iPageId, ref iTotal, iCompanyId, iFinalStatus, 0);
         }
 
@@ -290,14 +290,14 @@ namespace Focus.Transactions.Web
         private bool SaveRequisionSetting(RequisionSettings objRequisionSettings, int iScreenId, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QualityControlBL objQCObject = ClassFactory.Instance.CreateQCObject();
             return false;
         }
 
         private RequisionSettings LoadRequisionSetting(int iProductId, int iScreenId, int iVoucherType, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QualityControlBL objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.LoadRequisionSetting(iProductId, iScreenId, iVoucherType, iCompanyId);
         }
 
@@ -325,7 +325,7 @@ namespace Focus.Transactions.Web
         private RequisitionStatus SaveQcRequisitionData(QcRequisitionHeader objRequisitionData, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QualityControlBL objQCObject = ClassFactory.Instance.CreateQCObject();
             // The extra arguments are fixed as false, two empty strings and null.
             return objQCObject.SaveQcRequisitionData(objRequisitionData, iCompanyId, false, "", "", null);
         }
@@ -333,7 +333,7 @@ namespace Focus.Transactions.Web
         private bool DeleteQCRequisitionData(List<QcRequisitionHeader> lstQcRequisitionHeader, ref string strMsg, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QualityControlBL objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.DeleteQCRequisitionData(lstQcRequisitionHeader, ref strMsg, iCompanyId);
         }
 
@@ -341,7 +341,7 @@ namespace Focus.Transactions.Web
         private List<QCMapTestToProduct> LoadExistingProductsOnTestSelection(int iTestDefId, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QualityControlBL objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.LoadExistingProductsOnTestSelection(iTestDefId, iCompanyId, false);
         }
 
@@ -350,21 +350,21 @@ namespace Focus.Transactions.Web
         private List<QCMapTestToProduct> LoadGroupProducts(int iProductGroupId, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QualityControlBL objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.LoadGroupProducts(iProductGroupId, iCompanyId, false);
         }
 
         private bool SaveMapTestToProduct(List<QCMapTestToProduct> lstMapDetails, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QualityControlBL objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.SaveMapTestToProduct(lstMapDetails, iCompanyId);
         }
 
         private bool DeleteQCMapProduct(int iMapId, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QualityControlBL objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.DeleteQCMapProduct(iMapId, iCompanyId);
         }
         #endregion
@@ -372,7 +372,7 @@ namespace Focus.Transactions.Web
         private string GetMaxNoForSampleCheck(string sDocNO, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QualityControlBL objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.GetMaxNoForSampleCheck(sDocNO, iCompanyId);
         }
 
@@ -380,14 +380,14 @@ namespace Focus.Transactions.Web
             RecordOrder ReCordOrder, int iPageId, ref int iTotalRecords, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QualityControlBL objQCObject = ClassFactory.Instance.CreateQCObject();
             // The trailing 0 is a fixed argument.
             return objQCObject.GetQCSampleCheckData(iHeaderId, sDocNo, ref strMsg, ReCordOrder, iPageId, ref iTotalRecords, iCompanyId, 0);
         }
         private List<QcSampleCheckBody> GetQcSampleCheckParamData(int TestDefHeaderId, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QualityControlBL objQCObject = ClassFactory.Instance.CreateQCObject();
             // Zero values are passed for the last two arguments, an int and a decimal 0m.
             return objQCObject.GetQcSampleCheckParamData(TestDefHeaderId, iCompanyId, 0, 0m);
         }
@@ -407,13 +407,13 @@ namespace Focus.Transactions.Web
         private bool DeleteQCSampleCheckData(List<IdNamePair> lstQcSampleCheckHeader, ref string strMsg, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QualityControlBL objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.DeleteQCSampleCheckDataByIds(lstQcSampleCheckHeader, ref strMsg, iCompanyId);
         }
         private List<QcRequistionTestStatus> GetQcRequistionTestStatusData(int RequistionId, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.QC.BL.QC objQCObject = ClassFactory.Instance.CreateQCObject();
+            Focus.QC.BL.QualityControlBL objQCObject = ClassFactory.Instance.CreateQCObject();
             return objQCObject.GetQcRequistionTestStatusData(RequistionId, iCompanyId);
         }
         #endregion
