@@ -1,5 +1,4 @@
 using Focus.Common.DataStructs;
-using Focus.Transactions.BL;
 using Focus.Transactions.DataStructs;
 using Xunit;
 
@@ -21,7 +20,7 @@ namespace Focus.Tests.TransactionsBL
             TransBody objRow1 = new TransBody { BodyExtra = new[] { new IdNamePair(9, "40", 40m) } };
             TransBody objRow2 = new TransBody { BodyExtra = new[] { new IdNamePair(9, "250", 250m) } };
             objTrans.BodyData = new[] { objRow1, objRow2 };
-            Transactions objBL = new Transactions();
+            Focus.Transactions.BL.Transactions objBL = new Focus.Transactions.BL.Transactions();
             // header equal; a row above 100 (numbers compared as numbers: "40" > "100" as text); no row below 10
             bool[] arrMet = objBL.GetConditions(objTrans, new[] { Cond(5, 0, "north", 0), Cond(9, 2, "100", 0), Cond(9, 3, "10", 0) }, 1, false);
             Assert.Equal(new[] { true, true, false, false }, arrMet);
