@@ -107,6 +107,47 @@ namespace Focus.TranSettings.DataStructs
         Calendar,
         BudgetingCategory,
         // 008's StockReconciliation: the rounding category (the batch/bin setting); numbered on.
-        Rounding = BudgetingCategory + 1
+        Rounding = BudgetingCategory + 1,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        AlternateUnit = 91,
+        Brand = 92,
+        BudgetManagement = 93,
+        BusinessRules = 94,
+        Cogs = 95,
+        CompanyOperations = 96,
+        Currency = 97,
+        DefaultVoucherParams = 98,
+        Documents = 99,
+        Exclude = 100,
+        GeneralLedger = 101,
+        Int_Financial = 102,
+        InventoryVoucher = 103,
+        InvoiceTaxInformation = 104,
+        Invoicing = 105,
+        ItemLevelFilter = 106,
+        Manufacturing = 107,
+        Master = 108,
+        Options = 109,
+        PLBoxTransactions = 110,
+        PackMaterial = 111,
+        Production = 112,
+        ProductionPrefs = 113,
+        Registers = 114,
+        SalesSelection = 115,
+        Schemes = 116,
+        TermFlyings = 117,
+        TransGeneral = 118,
+        Transactions = 119,
+        Transfers = 120,
+        VOUCHERSETTINGS = 121,
+        Voucher = 122,
+        Vouchering = 123,
+        Vouchers = 124,
+        WPMS = 125,
+        // 010's budget planning import: the budget plan's tag filters and tags, the inventory
+        // transactions (the first day of the week); numbered on.
+        BudgetPlanTagFilters,
+        BudgetPlanTag,
+        InventoryTransaction
     }
 }
