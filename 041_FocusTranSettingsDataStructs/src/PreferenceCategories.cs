@@ -144,5 +144,10 @@ namespace Focus.TranSettings.DataStructs
         Vouchering = 123,
         Vouchers = 124,
         WPMS = 125,
+        // 010's budget planning import: the budget plan's tag filters and tags, the inventory
+        // transactions (the first day of the week); numbered on.
+        BudgetPlanTagFilters,
+        BudgetPlanTag,
+        InventoryTransaction
     }
 }
