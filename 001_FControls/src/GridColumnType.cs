@@ -62,6 +62,8 @@ namespace FControls
 		NumericUpDown = SpinControl,
 		OptionField = OptionControl,
 		TextColumn = TextBox,
+		OptionControlCell = OptionControl,
+		NumericEditableCell = FTextBox,
 		// the voucher entry screen's names; no source gives their numbers: numbered on
 		CheckControl = 55,
 		CheckTextControl = 56,

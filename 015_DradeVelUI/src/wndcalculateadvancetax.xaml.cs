@@ -8,23 +8,15 @@ using DradeVel.DataStructs;
 using Focus.GSTN.API;
 using System.ComponentModel;
 using System.Data;
-using DradeVel.UI.Constants;
 using DradeVel.BL;
-using DradeVel.BL.GSTR2;
-using DradeVel.BL.GSTR1;
 using System.Windows.Threading;
 using System.Web.Script.Serialization;
 using System.Web.UI.WebControls;
-using GSTNConnector;
-using DradeVel.BL.Core;
-using DradeVel.BL.AT_ITC;
 using System.Globalization;
-using DradeVel.BL.Core.Transactions;
 using Focus.Common.DataStructs;
 using Font = System.Drawing.Font;
 using Point = System.Windows.Point;
 using Microsoft.Win32;
-using DradeVel.BL.Update_Portal;
 using System.Windows.Documents;
 namespace DradeVel.UI
 {

@@ -85,6 +85,8 @@ namespace Focus.Common.DataStructs
         View,
         Mastertype = MasterType,
         CurrentFinancialYear,
+        // 015's advance-tax window: a look-up on a table or view (its name, filter, display and key columns)
+        Basic = TableOrView,
         // the voucher entry screen's names; no source gives their numbers: numbered on
         Control = 74,
         INV_TEXT_COMBOWITHDIALOG = 75,
