@@ -1,6 +1,7 @@
 namespace Focus.Transactions.UI
 {
 	using System;
+	using CompareWith = Focus.Common.DataStructs.CompareWith;
 	using System.Collections.Generic;
 	using System.Linq;
 	using System.Windows.Controls;

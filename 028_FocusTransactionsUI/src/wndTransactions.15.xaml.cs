@@ -1,4 +1,5 @@
 using System;
+using FieldProperties = Focus.Transactions.DataStructs.FieldProperties;
 using System.Data;
 using System.Linq;
 using System.Drawing;

@@ -1,4 +1,5 @@
 using System;
+using DataType = Focus.Common.DataStructs.DataType;
 using Task = System.Threading.Tasks.Task;
 using System.Collections.Generic;
 using System.Linq;

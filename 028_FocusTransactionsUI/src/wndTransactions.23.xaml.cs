@@ -1,4 +1,5 @@
 using System;
+using FieldProperties = Focus.Transactions.DataStructs.FieldProperties;
 using Task = System.Threading.Tasks.Task;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,6 @@
 using System;
+using FieldProperties = Focus.Transactions.DataStructs.FieldProperties;
+using DataType = Focus.Common.DataStructs.DataType;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;

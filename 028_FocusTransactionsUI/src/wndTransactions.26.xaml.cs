@@ -1,4 +1,5 @@
 using System;
+using FieldProperties = Focus.Transactions.DataStructs.FieldProperties;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

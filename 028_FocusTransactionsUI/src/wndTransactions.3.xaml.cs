@@ -1,4 +1,5 @@
 using System;
+using DataType = Focus.Common.DataStructs.DataType;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

@@ -604,7 +604,7 @@ namespace Focus.Transactions.UI
                                                                                         (m_lstHeaderFields[i].Control as FOptionControl).SelectedID = (m_lstHeaderFields[i].Control as FOptionControl).HomeId;
                                                                                     if (fieldName.Contains("Payment to Suppliers"))
                                                                                     {
-                                                                                        System.Windows.Markup.IComponentConnector mMainPage = (App.Current.MainWindow as ControlContainer);
+                                                                                        System.Windows.Markup.IComponentConnector mMainPage = (Application.Current.MainWindow as ControlContainer);
                                                                                         dynamic dLib = mMainPage as dynamic;
                                                                                         dLib.RefType = "V";
                                                                                         if (mMainPage != null)

@@ -1,5 +1,6 @@
 #define DEBUG
 using System;
+using FieldProperties = Focus.Transactions.DataStructs.FieldProperties;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

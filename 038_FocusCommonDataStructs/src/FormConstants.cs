@@ -1,0 +1,10 @@
+namespace Focus.Common.DataStructs
+{
+    /// <summary>
+    /// FormConstants: the names 028's voucher entry screen uses; no source gives their numbers: numbered in name order.
+    /// </summary>
+    public enum FormConstants
+    {
+        MULTIPLEMASTERSLTEXT = 1,
+    }
+}

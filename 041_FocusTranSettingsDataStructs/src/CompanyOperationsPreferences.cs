@@ -1,0 +1,10 @@
+namespace Focus.TranSettings.DataStructs
+{
+    /// <summary>
+    /// CompanyOperationsPreferences: the names 028's voucher entry screen uses; no source gives their numbers: numbered in name order.
+    /// </summary>
+    public enum CompanyOperationsPreferences
+    {
+        PickCreditDaysFromAccuntMaster = 1,
+    }
+}
