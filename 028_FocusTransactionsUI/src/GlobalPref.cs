@@ -18,7 +18,7 @@ using Focus.TranSettings.DataStructs;
 
 namespace Focus.Transactions.UI
 {
-    public class GlobalPref
+    public partial class GlobalPref
     {
 
         #region Variables

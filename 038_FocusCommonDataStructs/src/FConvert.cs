@@ -591,5 +591,72 @@ namespace Focus.Common.DataStructs
         private static readonly int[] WMS_CLASSES = { };
         private static readonly int[] WMS_BATCH_CLASSES = { };
         private static readonly int[] RELEASE_ALLOCATION_CLASSES = { };
+
+        /// <summary>
+        /// The number before a document, batch or serial number (GetNextNo's reverse): the digits at
+        /// its end are counted down by one, keeping their width ("B010" gives "B009"); a number
+        /// without digits at its end, or whose digits are all zero, is given back as it is.
+        /// </summary>
+        public static string GetPrevNo(string strNo)
+        {
+            strNo = strNo ?? string.Empty;
+            int iDigitsAt = strNo.Length;
+            while (iDigitsAt > 0 && char.IsDigit(strNo[iDigitsAt - 1]))
+                iDigitsAt--;
+            string strDigits = strNo.Substring(iDigitsAt);
+            long lNo;
+            if (strDigits.Length == 0 || !long.TryParse(strDigits, out lNo) || lNo == 0)
+                return strNo;
+            return strNo.Substring(0, iDigitsAt) + (lNo - 1).ToString().PadLeft(strDigits.Length, '0');
+        }
+
+        /// <summary>
+        /// Whether the voucher type is a sales or purchase order, a production voucher, or a WMS
+        /// voucher that confirms (VTTYPE's classes; the source names no WMS class, so none is
+        /// counted yet, as IsItWMS).
+        /// </summary>
+        public static bool IsItOrder(int iVoucherType)
+        {
+            int iClass = iVoucherType & VOUCHER_CLASS_MASK;
+            return iClass == (int)VTTYPE.SALES_ORDER || iClass == (int)VTTYPE.PURCHASE_ORDER;
+        }
+
+        public static bool IsItProduction(int iVoucherType)
+        {
+            return (iVoucherType & VOUCHER_CLASS_MASK) == (int)VTTYPE.PRODUCTION;
+        }
+
+        public static bool IsItWMSConfirm(int iVoucherType)
+        {
+            return Array.IndexOf(WMS_CONFIRM_CLASSES, iVoucherType & VOUCHER_CLASS_MASK) >= 0;
+        }
+
+        private static readonly int[] WMS_CONFIRM_CLASSES = { };
+
+        /// <summary>
+        /// The numbers of a comma-separated list ("3,5,8"); blank entries are skipped.
+        /// </summary>
+        public static int[] CommaSeparatedToArray(string strValues)
+        {
+            List<int> lstValues = new List<int>();
+            foreach (string strValue in (strValues ?? string.Empty).Split(','))
+            {
+                if (strValue.Trim().Length > 0)
+                    lstValues.Add(Convert.ToInt32(strValue.Trim()));
+            }
+            return lstValues.ToArray();
+        }
+
+        /// <summary>
+        /// The value of that name under the program's registry key (as ContainsRegValue), null when
+        /// the key or the value is missing.
+        /// </summary>
+        public static object GetRegistryValue(string strName)
+        {
+            using (Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Focus", false))
+            {
+                return regKey == null ? null : regKey.GetValue(strName);
+            }
+        }
     }
 }

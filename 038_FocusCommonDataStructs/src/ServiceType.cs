@@ -34,6 +34,16 @@ namespace Focus.Common.DataStructs
         // the names 010's allocation screens give the core-transaction and transaction services
         CoreTransactions = CoreTransaction,
         TransactionRequest = Transaction,
-        CoreMasters = CoreMaster
+        CoreMasters = CoreMaster,
+        // the names 028's voucher entry screen gives the transaction service (it sends them
+        // TransMethods), and the service that runs a query for an external module, which no
+        // part answers
+        Transactions = Transaction,
+        TransactionsServer = Transaction,
+        TranSales = Transaction,
+        General = Transaction,
+        TransportType = Transaction,
+        Simple = Transaction,
+        ExternalCall = GeneralRequest + 1
     }
 }

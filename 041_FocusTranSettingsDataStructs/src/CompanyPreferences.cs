@@ -11,6 +11,14 @@ namespace Focus.TranSettings.DataStructs
     [Serializable, DataContract]
     public class CompanyPreferences
     {
+        /// <summary>
+        /// The value of preference iFieldId of the category (Preference.GetValue on these preferences).
+        /// </summary>
+        public int GetValue(PreferenceCategories eCategory, int iFieldId)
+        {
+            return Preference.GetValue(this, eCategory, iFieldId);
+        }
+
         [DataMember]
         public PreferenceData[] ArrPreferenceData { get; set; }
         [DataMember]
