@@ -1,5 +1,8 @@
+using System;
+using System.Collections.Generic;
 using Focus.Common.DataStructs;
 using Focus.Transactions.DataStructs;
+using FieldProperties = Focus.Transactions.DataStructs.FieldProperties;
 
 namespace Focus.Transactions.UI
 {
@@ -8,6 +11,45 @@ namespace Focus.Transactions.UI
     /// </summary>
     public partial class wndTransactions
     {
+        #region Declarations no piece holds
+
+        /// <summary>
+        /// The ids the summary bar shows a body total under (the gross column's).
+        /// </summary>
+        private enum enumBodyCol
+        {
+            Gross = 1
+        }
+
+        /// <summary>
+        /// Set to switch the row-by-row auto save off whatever the voucher says.
+        /// </summary>
+        private const bool NOAUTOSAVE = false;
+
+        // when the save began: the posting times logged are measured from it
+        private DateTime dtStart;
+        // the set whose rows are being deleted, -1 for none
+        private int m_iDeleteSetId = -1;
+        // the last body row the auto save saved, -1 for none
+        private int m_iLastSaveIndex = -1;
+        private bool m_bAutoSave;
+        private int m_iBaseCurrency;
+        private bool bIncludeSet;
+        // the triggers whose SMS is still to be sent
+        private List<int> m_lstSms = new List<int>();
+        private short m_iAccountCol = -1;
+        private decimal m_dExchangeRoundOff;
+        private bool bcValidation;
+        private int static_RowCount;
+        private List<FieldProperties> m_lstLayoutCols = new List<FieldProperties>();
+        // the body row id a zoom into another document came back from
+        private int m_iZoombackId;
+        private int m_iGSTRegId;
+        // the choices of a string combo column (its default value, comma-separated)
+        private string[] m_ComboList;
+
+        #endregion
+
         public wndTransactions()
         {
             InitializeComponent();

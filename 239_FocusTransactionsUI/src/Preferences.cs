@@ -1,0 +1,15 @@
+namespace Focus.Transactions.UI
+{
+    /// <summary>
+    /// Preferences: the names 028's voucher entry screen uses; no source gives their numbers: numbered in name order.
+    /// </summary>
+    public enum Preferences
+    {
+        ComponentsMergeItem = 1,
+        CostOfSaleComputationConsiderLandingCost = 2,
+        MaterialsConsumptionMergeItem = 3,
+        OpenVchrForEditing = 4,
+        PostCogsForDocsWithDontAffectStock = 5,
+        ViewTransferPostings = 6,
+    }
+}
