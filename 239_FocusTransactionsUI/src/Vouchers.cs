@@ -1,4 +1,4 @@
-namespace Focus.Common.DataStructs
+namespace Focus.Transactions.UI
 {
     /// <summary>
     /// Vouchers: the names 028's voucher entry screen uses; no source gives their numbers: numbered in name order.
