@@ -55,5 +55,8 @@ namespace FControls
 		FDouble = Double,
 		// the voucher entry screen's names; no source gives their numbers: numbered on
 		Int64 = 47,
+		// 028's bins popup: a tick column, and a column holding an array of numbers (the bin's products)
+		CheckBoxType = Boolean,
+		NumericArrayType = Object,
 	}
 }

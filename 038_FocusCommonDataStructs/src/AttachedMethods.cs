@@ -10,7 +10,7 @@ namespace Focus.Common.DataStructs
         /// <summary>
         /// The amount with exactly iDecimals decimals, for example 12.5 with 2 gives "12.50".
         /// </summary>
-        public static string AddDecimalInColumn(decimal dValue, int iDecimals)
+        public static string AddDecimalInColumn(this decimal dValue, int iDecimals)
         {
             return dValue.ToString("F" + iDecimals, CultureInfo.InvariantCulture);
         }

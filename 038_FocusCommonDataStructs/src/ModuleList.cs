@@ -9,6 +9,11 @@ namespace Focus.Common.DataStructs
     {
         Reports = 1,
         Transaction,
-        Printing
+        Printing,
+        // 028's bins popup tests these as bits of the company's modules (ModulesImplemented): the
+        // warehouse management module (ModulesImplemented.Wms) and its third-party logistics
+        // kind (a free bit, no source gives it)
+        WMS = 0x200,
+        WMSTWOPL = 0x1000
     }
 }

@@ -91,5 +91,7 @@ namespace Focus.Common.DataStructs
         INV_TEXT_COMBOWITHDIALOG2 = 76,
         InsCode = 77,
         MultiSelect = 78,
+        // 028's bins popup: the product category look-up (the masters of the category's master type)
+        ProductCategory = StandardOption,
     }
 }

@@ -148,6 +148,11 @@ namespace Focus.TranSettings.DataStructs
         // transactions (the first day of the week); numbered on.
         BudgetPlanTagFilters,
         BudgetPlanTag,
-        InventoryTransaction
+        InventoryTransaction,
+        // 028's bins popup (the bin preferences) and inward reservation (the general preferences:
+        // the inventory tag; the reservation options); numbered on.
+        Others,
+        GeneralPreferences,
+        ResOptions
     }
 }

@@ -109,6 +109,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Add to Stock", () => new Focus.Transactions.UI.wndAddToStock()),
             new KeyValuePair<string, Func<FrameworkElement>>("Find and Load", () => new Focus.Transactions.UI.wndFindAndLoad()),
             new KeyValuePair<string, Func<FrameworkElement>>("RMA Serial Numbers", () => new Focus.Transactions.UI.wndRMA(true, 0, 1, string.Empty, 0, string.Empty, 0, 0)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Bins (allocation)", () => new Focus.Transactions.UI.wndBinsPopup(new Focus.Transactions.DataStructs.BinPopupInput())),
             // 010_FocusCoreTransactionUI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),
             new KeyValuePair<string, Func<FrameworkElement>>("Day In", () => new Focus.CoreTransaction.UI.wndDayIn()),

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Controls;
 using Focus.Common.DataStructs;
 using FControls;
-using Transactions.UI;
 using Focus.Transactions.DataStructs;
 using Focus.TranSettings.DataStructs;
 using Focus.Conn;
