@@ -361,7 +361,7 @@ namespace DradeVel.IXVEBEX
                                 // Without a tag, the seller's state name comes from the state code
                                 // in the preferences. It is checked against the seller PIN later,
                                 // once a party PIN is valid.
-                                sExpImpPointPinStatename = objBLGen.GetStatenamefromTIN(Convert.ToInt32(objPref.sStateCode));
+                                sExpImpPointPinStatename = objBLGen.GetStatename(Convert.ToInt32(objPref.sStateCode));
                             }
                         }
                         else

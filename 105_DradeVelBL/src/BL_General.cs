@@ -160,5 +160,82 @@ namespace DradeVel.BL
             }
             return new string(sAddress.Where(c => char.IsLetterOrDigit(c) || char.IsWhiteSpace(c) || ",./-#&()".IndexOf(c) >= 0).ToArray());
         }
+
+        /// <summary>
+        /// The name of the state master with the id; empty when none.
+        /// </summary>
+        public string GetStatenameFromMasterID(int iMasterId)
+        {
+            string strError = string.Empty;
+            DataSet ds = new BL_Registry().GetData("select sName from vmCore_State where iMasterId = @iMasterId", ref strError, 0, "@iMasterId", iMasterId);
+            return ds == null || ds.Tables[0].Rows.Count == 0 ? string.Empty : Convert.ToString(ds.Tables[0].Rows[0][0]);
+        }
+
+        /// <summary>
+        /// The online e-way bill credentials (cGST_EWBCredentials) of a multi-entity tag master
+        /// (iTag the tag's master type): the master's own row, else the nearest group above it that
+        /// has one, as the screens ask for credentials "of the selected master or group". With a
+        /// row, bOnlineEwaybill_Tagwise is on (the bill goes online with the tag's user); with none
+        /// it is off. Null when a query fails (the reason in sError).
+        /// </summary>
+        public GSTEWayBill GetEWayBillTagCredentials(int iCompId, int iTag, int iTagMasterId, ref string sError)
+        {
+            BL_Registry objReg = new BL_Registry();
+            string sMasterTableName = GetMasterTableName(iCompId, iTag, ref sError);
+            int iMasterId = iTagMasterId;
+            while (iMasterId > 0)
+            {
+                DataSet ds = objReg.GetData("select iTagMasterId, sEWBUserName, sEWBPassword, ISNULL(sGSTIN, '') sGSTIN from cGST_EWBCredentials where iTagMasterId = @iTagMasterId",
+                    ref sError, iCompId, "@iTagMasterId", iMasterId);
+                if (ds == null)
+                {
+                    return null;
+                }
+                if (ds.Tables[0].Rows.Count > 0)
+                {
+                    DataRow row = ds.Tables[0].Rows[0];
+                    return new GSTEWayBill
+                    {
+                        iTagMasterId = Convert.ToInt32(row["iTagMasterId"]),
+                        UserName = Convert.ToString(row["sEWBUserName"]),
+                        Password = Convert.ToString(row["sEWBPassword"]),
+                        sGSTIN = Convert.ToString(row["sGSTIN"]),
+                        bOnlineEwaybill_Tagwise = true
+                    };
+                }
+                if (string.IsNullOrEmpty(sMasterTableName))
+                {
+                    break;
+                }
+                DataSet dsParent = objReg.GetData("select ISNULL(iParentId, 0) from " + sMasterTableName + " where iMasterId = @iMasterId", ref sError, iCompId, "@iMasterId", iMasterId);
+                if (dsParent == null)
+                {
+                    return null;
+                }
+                iMasterId = dsParent.Tables[0].Rows.Count == 0 ? 0 : Convert.ToInt32(dsParent.Tables[0].Rows[0][0]);
+            }
+            return new GSTEWayBill { bOnlineEwaybill_Tagwise = false };
+        }
+
+        /// <summary>
+        /// The e-invoice credentials (cGST_EInvoiceCredentials) kept for a multi-entity tag with the
+        /// GSTIN. With none (or when the query fails, the reason in sError) the answer carries
+        /// iTagMasterId 0, which the callers read as "no tag credentials".
+        /// </summary>
+        public GSTEInvoice GetEInvoiceTagCredentialsByGSTIN(int iCompId, string sGSTIN, ref string sError)
+        {
+            GSTEInvoice objEInvoice = new GSTEInvoice();
+            DataSet ds = new BL_Registry().GetData("select iTagMasterId, sUserName, sPassword, ISNULL(sGSTIN, '') sGSTIN from cGST_EInvoiceCredentials where sGSTIN = @sGSTIN",
+                ref sError, iCompId, "@sGSTIN", sGSTIN ?? "");
+            if (ds != null && ds.Tables[0].Rows.Count > 0)
+            {
+                DataRow row = ds.Tables[0].Rows[0];
+                objEInvoice.iTagMasterId = Convert.ToInt32(row["iTagMasterId"]);
+                objEInvoice.sUserName = Convert.ToString(row["sUserName"]);
+                objEInvoice.sPassword = Convert.ToString(row["sPassword"]);
+                objEInvoice.sGSTIN = Convert.ToString(row["sGSTIN"]);
+            }
+            return objEInvoice;
+        }
     }
 }
