@@ -297,7 +297,7 @@ namespace DradeVel.IXVEBEX
                                     }
                                 }
                             }
-                            List<TelbeDex.EWayBillTaxes> lstTax = new List<DradeVel.DataStructs.EWayBillTaxes>();
+                            List<TelbeDex.EWayBillTaxes> lstTax = new List<TelbeDex.EWayBillTaxes>();
 
                             // Allowed total GST rates in percent. IGST must match one of them; for
                             // intra-state lines the sum CGST + SGST must, so 9 + 9 = 18 passes.
@@ -366,7 +366,7 @@ namespace DradeVel.IXVEBEX
                                 }
                                 // TaxableAmount is stored gross, as taxable value plus all tax
                                 // amounts: 1000 + 90 + 90 gives 1180.
-                                lstTax.Add(new DradeVel.DataStructs.EWayBillTaxes { CGST = dTmpCGST, SGST = dTmpSGST, IGST = dTmpIGST, Cess = dCess, TaxableValue = dTaxableValue, CGSTAmount = dTmpCGST1, SGSTAmount = dTmpSGST1, IGSTAmount = dTmpIGST1, CessAmount = dCess1, TaxableAmount = (dTaxableValue + dTmpCGST1 + dTmpSGST1 + dTmpIGST1 + dCess1) });
+                                lstTax.Add(new TelbeDex.EWayBillTaxes { CGST = dTmpCGST, SGST = dTmpSGST, IGST = dTmpIGST, Cess = dCess, TaxableValue = dTaxableValue, CGSTAmount = dTmpCGST1, SGSTAmount = dTmpSGST1, IGSTAmount = dTmpIGST1, CessAmount = dCess1, TaxableAmount = (dTaxableValue + dTmpCGST1 + dTmpSGST1 + dTmpIGST1 + dCess1) });
                             }
                             if (lstTax.Count > 0)
                             {

@@ -11,6 +11,7 @@ using DradeVel.BL;
 using Focus.Common.DataStructs;
 using IxlaBex.GST.BL;
 using System.IO.Compression;
+using SetLog = TelsaRix.Schema.SetLog;
 
 namespace DradeVel.IXVEBEX
 {

@@ -1,6 +1,5 @@
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using NorvaRa.Helper;
 using IxlaBex.GST.BL;
 using Newtonsoft.Json;
 using System;

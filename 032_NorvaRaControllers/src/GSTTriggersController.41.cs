@@ -8,7 +8,6 @@ using DradeVel.DataStructs;
 using DradeVel.Help;
 using DradeVel.UI;
 using DradeVel.IXVEBEX;
-using NorvaRa.Helper;
 using DotNet.Highcharts;
 using Focus.Common.DataStructs;
 using ClosedXML;
