@@ -35,6 +35,10 @@ namespace Focus.Common.DataStructs
         Save,
         // a master record read through MasterGeneration's API read (013's GST preferences: master
         // type, master id, language, alternate language, tree, with product attributes)
-        GetMasterAPIData
+        GetMasterAPIData,
+        // 013's e-way bill settings: the GST fields of the master type the tag names; a master
+        // record (MasterAPI) saved as SaveMaster saves it
+        MasterExtraFieldsCreation,
+        SaveMasterFromJSON
     }
 }

@@ -80,6 +80,34 @@ namespace DradeVel.BL
             objBLReg = new BL_Registry();
         }
 
+        /// <summary>
+        /// The GST integration details (cGST_Integration: contact, address, city) of the
+        /// company's GST preferences for the current year, else the common ones (iCDId 0), as the
+        /// e-invoice query joins them. None gives empty details; a failed query gives null with
+        /// the reason in strError.
+        /// </summary>
+        public GSTIntegration GetIntegrationDetails(int iCompId, ref string strError)
+        {
+            try
+            {
+                DataSet ds = new BL_Registry().GetData(@"select top 1 I.* from cGST_Integration I
+                    where I.iCDId = 0 or I.iCDId in (select P.iCDId from cGST_Preferences P where P.iCompanyId = @iCompanyId and P.iYearId = @iYearId)
+                    order by I.iCDId desc", ref strError, iCompId, "@iCompanyId", iCompId, "@iYearId", FConvert.GetYearId(iCompId));
+                if (ds == null)
+                {
+                    return null;
+                }
+                List<GSTIntegration> lstIntegration = new BL_General().ConvertToList<GSTIntegration>(ds);
+                return lstIntegration.Count > 0 ? lstIntegration[0] : new GSTIntegration();
+            }
+            catch (Exception ex)
+            {
+                FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] GetIntegrationDetails : " + ex.Message);
+                strError = ex.Message;
+                return null;
+            }
+        }
+
         // The date conversions the pieces (.20, .24, .25) read through objBLDate, which no piece declares.
         private BL_DateTime objBLDate = new BL_DateTime();
 

@@ -44,6 +44,25 @@ namespace DradeVel.BL
         }
 
         /// <summary>
+        /// The list as a table, the reverse of ConvertToList: a column for each public readable
+        /// property of T (its type without Nullable), a row for each item (null as DBNull).
+        /// </summary>
+        public DataTable ToDataTable<T>(List<T> lstItems)
+        {
+            DataTable dt = new DataTable(typeof(T).Name);
+            var properties = typeof(T).GetProperties().Where(p => p.CanRead && p.GetIndexParameters().Length == 0).ToArray();
+            foreach (var pro in properties)
+            {
+                dt.Columns.Add(pro.Name, Nullable.GetUnderlyingType(pro.PropertyType) ?? pro.PropertyType);
+            }
+            foreach (T item in lstItems)
+            {
+                dt.Rows.Add(properties.Select(p => p.GetValue(item, null) ?? DBNull.Value).ToArray());
+            }
+            return dt;
+        }
+
+        /// <summary>
         /// The GST network's return period (fp/rtnprd, "MMyyyy") of a month text as the screens
         /// give it: "April 2024", "Apr2024" or a quarter "Apr-Jun 2024" (its last month). The
         /// year is the last four characters.

@@ -90,6 +90,7 @@ namespace Focus.Masters.Web
                 // or the extra field to save (1 when saved); an empty Message is success.
                 case MastersMethods.GSTFieldCreationShippingAddress:
                 case MastersMethods.GSTFieldCreationGSTTag:
+                case MastersMethods.MasterExtraFieldsCreation:
                 case MastersMethods.GSTFieldCreationECom:
                 case MastersMethods.SaveExtraField:
                 // 004's template company: the chosen masters' customisation exported (user, the
@@ -107,6 +108,7 @@ namespace Focus.Masters.Web
                 // template company: the company's master types.
                 case MastersMethods.GetMasterHeaderBodyFields:
                 case MastersMethods.SaveMaster:
+                case MastersMethods.SaveMasterFromJSON:
                 case MastersMethods.Save:
                 case MastersMethods.GetMastersList:
                 // 013's GST preferences: a master record read for the API save (master type,
@@ -165,6 +167,7 @@ namespace Focus.Masters.Web
                     objResult = objMasterCustomization.GSTFieldCreationShippingAddress(Convert.ToInt32(arrParams[1]), ref strErrorMsg, iCompanyId);
                     break;
                 case MastersMethods.GSTFieldCreationGSTTag:
+                case MastersMethods.MasterExtraFieldsCreation:
                     objResult = objMasterCustomization.GSTFaTagFieldsCreation(Convert.ToInt32(arrParams[1]), ref strErrorMsg, iCompanyId);
                     break;
                 case MastersMethods.GSTFieldCreationECom:
