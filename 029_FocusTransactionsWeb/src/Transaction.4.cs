@@ -100,8 +100,8 @@ namespace Focus.Transactions.Web
                                                                                 (Int32)((Object[])input.Params)[2],
                                                                                 (Int32)((Object[])input.Params)[3],
                                                                                 (Int32)((Object[])input.Params)[4],
-                                                                                 out isFound, (Int32)((Object[])input.Params)[6],
-                                                                                isBackAllowed: (Byte)((Object[])input.Params)[7], strSessionId: strSessionId);
+                                                                                 ref isFound, (Int32)((Object[])input.Params)[6],
+                                                                                iKeyField: (Byte)((Object[])input.Params)[7], strSessionId: strSessionId);
                         return Compression.Convert(new Output { ReturnData = gridFieldDetail, Status = isFound });
 
                     case TransMethods.GetViewFieldInfo:
@@ -1522,11 +1522,11 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetFieldName:
                         // Convert.ToInt64 lets index 1 arrive as either a boxed int or a boxed
                         // long.
-                        string[][] strFielsId = GetFieldName(Convert.ToInt64(((Object[])input.Params)[1]), (int)((Object[])input.Params)[2], (int)((Object[])input.Params)[3], strSessionId);
+                        var strFielsId = GetFieldName(Convert.ToInt64(((Object[])input.Params)[1]), (int)((Object[])input.Params)[2], (int)((Object[])input.Params)[3], strSessionId);
                         return Compression.Convert(new Output { ReturnData = strFielsId });
 
                     case TransMethods.GetMasterId:
-                        TransactionMasterMapValues[] FieldToMasterMaps = GetMasterId((string[])((Object[])input.Params)[1], (int)((Object[])input.Params)[2], (Boolean)((Object[])input.Params)[3], (Boolean)((Object[])input.Params)[4], strSessionId);
+                        var FieldToMasterMaps = GetMasterId((string[])((Object[])input.Params)[1], (int)((Object[])input.Params)[2], (Boolean)((Object[])input.Params)[3], (Boolean)((Object[])input.Params)[4], strSessionId);
                         return Compression.Convert(new Output { ReturnData = FieldToMasterMaps });
 
                     case TransMethods.GetCurrencyId:
@@ -1543,15 +1543,15 @@ namespace Focus.Transactions.Web
 
 
                     case TransMethods.GetAccountDetails:
-                        TransBody transBody = GetAccountDetails((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId);
+                        var transBody = GetAccountDetails((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId);
                         return Compression.Convert(new Output { ReturnData = transBody });
 
                     case TransMethods.LoadInvoicesFromReturns:
-                        int[] voucherId_s = LoadInvoicesFromReturns((string)((Object[])input.Params)[1], (Boolean)((Object[])input.Params)[2], strSessionId);
+                        var voucherId_s = LoadInvoicesFromReturns((string)((Object[])input.Params)[1], (Boolean)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = voucherId_s });
 
                     case TransMethods.GetAccountNames:
-                        string accnames = GetAccountNames((int[])((Object[])input.Params)[1], strSessionId);
+                        var accnames = GetAccountNames((int[])((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = accnames });
 
                     case TransMethods.GetCustomerName:
@@ -1563,7 +1563,7 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output { ReturnData = amount });
 
                     case TransMethods.GetInfoPanelDetails:
-                        VWInfoPanels[] objInfoPanels = GetInfoPanelDetails((int)((Object[])input.Params)[1], strSessionId);
+                        var objInfoPanels = GetInfoPanelDetails((int)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = objInfoPanels });
 
                     case TransMethods.GetVariableValue:
@@ -1573,7 +1573,7 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output { ReturnData = objValues });
 
                     case TransMethods.GetCOGSDetails:
-                        COGSDetails objCOGSCostItems = GetCOGSDetails(
+                        var objCOGSCostItems = GetCOGSDetails(
                             (Transactions.DataStructs.Transaction)((Object[])input.Params)[1], (Focus.Common.DataStructs.AverageRateType)((Object[])input.Params)[2],
                             (Int32)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], (Focus.Common.DataStructs.DefaultCurrency)((Object[])input.Params)[5], strSessionId);
                         return Compression.Convert(new Output { ReturnData = objCOGSCostItems });

@@ -18,6 +18,7 @@ using Focus.Transactions.DataStructs;
 // MRP objects
 using DravaTra.BL;
 using MRPProcess = DravaTra.BL.MRPProcess;
+using MRPRefreshRates = Focus.Transactions.BL.Transactions;
 // QC object
 using Focus.QC.BL;
 // TranSettings object

@@ -747,7 +747,7 @@ namespace Focus.Transactions.Web
         {
             VoucherPopups objVchPops = ClassFactory.Instance.CreateVoucherPopupsObject();
             objVchPops.m_objCalType = GetCalType(strSessionId);
-            return objVchPops.CheckForValidRMA(iProductId, iInvTagId, strRma, iDate, iBodyId, iBatchId, GetCompanyId(strSessionId));
+            return objVchPops.CheckForValidRMA(iProductId, iInvTagId, new[] { strRma }, iDate, iBodyId, iBatchId, null, GetCompanyId(strSessionId));
         }
         /// <summary>
         /// This method Check for Duplicate Transaction while batchmanagement
@@ -772,7 +772,7 @@ namespace Focus.Transactions.Web
             {
                 // The company id is resolved from the session once per element, not once for the
                 // whole batch.
-                arrRet.Add(objVchPops.CheckForValidRMA(iProductId, iInvTagId, arrRma[i], iDate, iBodyId, iBatchId, GetCompanyId(strSessionId)));
+                arrRet.Add(objVchPops.CheckForValidRMA(iProductId, iInvTagId, new[] { arrRma[i] }, iDate, iBodyId, iBatchId, null, GetCompanyId(strSessionId)));
             }
 
             return arrRet.ToArray();

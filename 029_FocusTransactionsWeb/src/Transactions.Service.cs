@@ -307,7 +307,8 @@ namespace Focus.Transactions.Web
 
             Focus.Transactions.BL.VoucherPopups objPopups = ClassFactory.Instance.CreateVoucherPopupsObject();
             objPopups.m_objCalType = GetCalType(strSessionId);
-            return objPopups.GetCurrencyDetails(iCurrencyId, iCompanyId);
+            Database objDb = null;
+            return objPopups.GetCurrencyDetails(iCurrencyId, ref objDb, iCompanyId);
         }
 
         #endregion

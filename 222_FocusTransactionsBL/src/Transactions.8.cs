@@ -200,5 +200,29 @@ namespace Focus.Transactions.BL
             bInfPresent = true;
             return PostVoucher(objTrans, iLogId, iCompanyId, iLoginId, ref strError);
         }
+
+        private int[] HeaderIdsOf(int iVoucherType, string[] arrVoucherNos, int iCompId)
+        {
+            Database objDb = DatabaseWrapper.GetDatabase(iCompId);
+            return (arrVoucherNos ?? new string[0]).Select(strNo => ToInt(Scalar(objDb, null, "select isnull(max(iHeaderId), 0) from tCore_Header_" + Year(iCompId) + " where iVoucherType = @p0 and sVoucherNo = @p1", iVoucherType, strNo ?? ""))).Where(i => i > 0).ToArray();
+        }
+
+        /// <summary>Authorises the vouchers given by number (see AuthorizeVouchers by header id).</summary>
+        public IdNamePair AuthorizeVouchers(int iVoucherType, string[] arrVoucherNos, int iLoginId, int iCompId, string strSessionId)
+        {
+            return AuthorizeVouchers(iVoucherType, HeaderIdsOf(iVoucherType, arrVoucherNos, iCompId), "", iLoginId, iCompId, strSessionId);
+        }
+
+        /// <summary>Rejects the vouchers given by number.</summary>
+        public void RejectVouchers(int iVoucherType, string[] arrVoucherNos, int iLoginId, int iCompId, string strSessionId)
+        {
+            RejectVouchers(iVoucherType, HeaderIdsOf(iVoucherType, arrVoucherNos, iCompId), "", iLoginId, iCompId, strSessionId);
+        }
+
+        /// <summary>Stops the vouchers given by number.</summary>
+        public void StopVouchers(int iVoucherType, string[] arrVoucherNos, int iLoginId, int iCompId, string strSessionId)
+        {
+            StopVouchers(iVoucherType, HeaderIdsOf(iVoucherType, arrVoucherNos, iCompId), iLoginId, iCompId, strSessionId);
+        }
     }
 }

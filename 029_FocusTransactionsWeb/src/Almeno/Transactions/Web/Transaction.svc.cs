@@ -395,7 +395,7 @@ namespace Focus.Transactions.Web
         private int SaveQcSampleCheckData(QcSampleCheckHeader objSampleCheckDetails, List<int> lstITestds, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            Focus.QC.BL.QCIntegration objQCObject = ClassFactory.Instance.CreateQCIntigrationObject();
+            DravaTra.BL.QCIntigration objQCObject = ClassFactory.Instance.CreateQCIntigrationObject();
             // Only the bReqSaved flag of the result is kept. It is mapped to an int: 1 when the
             // inspection is saved, 0 when it is not.
             bool bIsReqSaved = objQCObject.SaveQcInspectionData(objSampleCheckDetails, lstITestds, iCompanyId, null, null, null, null, false, null, null, false).bReqSaved;
