@@ -9,6 +9,17 @@ namespace DradeVel.DataStructs
   /// </summary>
   public  class B2BIMPRCMInvoices
     {
+        // BLGSTR2B's rows: the voucher type (VDocTag, iVoucherType), place of supply and state code,
+        // the document kind; the lines a failed check returns (products without their settings, invoices
+        // with negative amounts)
+        public int VDocTag { get; set; }
+        public int iVoucherType { get; set; }
+        public string PlcSpl { get; set; }
+        public string StateCode { get; set; }
+        public string DocumentType { get; set; }
+        public string DocType2 { get; set; }
+        public System.Collections.Generic.List<ValidateProduct> ConfigUpdatename { get; set; }
+        public System.Collections.Generic.List<B2BIMPRCMInvoices> InvNofromConfig { get; set; }
         public int iDate { get; set; }
         public int iHeaderId { get; set; }
         public int VType { get; set; }

@@ -46,6 +46,14 @@ namespace DradeVel.DataStructs
     /// </summary>
     public class CDNRCDNURInvoices
     {
+        // BLGSTR2B's rows: the voucher type (VDocTag, iVoucherType), place of supply and state code,
+        // IGST charged (1), the document kind
+        public int VDocTag { get; set; }
+        public int iVoucherType { get; set; }
+        public string PlcSpl { get; set; }
+        public string StateCode { get; set; }
+        public int IsIGST { get; set; }
+        public string DocumentType { get; set; }
         // "C" a credit note, "D" a debit note (as the returns read them)
         public string NoteType { get; set; }
         public int MultiEntity { get; set; }

@@ -76,6 +76,16 @@ namespace DradeVel.DataStructs
     /// </summary>
     public class GSTR2Report
     {
+        // BLGSTR2B's rows: the statement section (B2B, CDNR, ECO, ISD, …), the document kind, the
+        // state id, place of supply and state code, the product and its HSN, IGST charged (1)
+        public string ReportType { get; set; }
+        public string DocType2 { get; set; }
+        public int iState { get; set; }
+        public string GSTState { get; set; }
+        public string StateCode { get; set; }
+        public string Product { get; set; }
+        public string HSN { get; set; }
+        public int IsIGST { get; set; }
         // Common
         public int SlNo { get; set; }
         public string GSTIN { get; set; }
@@ -362,6 +372,8 @@ namespace DradeVel.DataStructs
     /// </summary>
     public class G2BITCData
     {
+        // the statement section the ITC line sums (B2B, Amendments, ECO, ISD, …), as BLGSTR2B filters it
+        public string ReportType { get; set; }
         public bool bITCAvbl { get; set; }
         public string SlNo { get; set; }
         public int iId { get; set; }
@@ -632,6 +644,14 @@ namespace DradeVel.DataStructs
 
     public class ValidateProduct
     {
+        // BLGSTR2B's product check of a document line: category and type, HSN, invoice, units, product
+        public int iCategory { get; set; }
+        public int iType { get; set; }
+        public string sHSN { get; set; }
+        public string sInvNo { get; set; }
+        public string sUnit { get; set; }
+        public string sFUnit { get; set; }
+        public string sProduct { get; set; }
         public int iMasterId { get; set; }
         public string Name { get; set; }
         public string HSN { get; set; }

@@ -14,5 +14,8 @@ namespace DradeVel.DataStructs
         public string sDictDesc { get; set; }
         public string sSectionName { get; set; }
         public string sRetrunName { get; set; }
+        // the bill fields' names (Bill_No, …) and the voucher type, as BLGSTR2B reads the purchase mappings
+        public string sName { get; set; }
+        public int iVoucherType { get; set; }
     }
 }
