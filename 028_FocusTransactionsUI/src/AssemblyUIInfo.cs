@@ -63,7 +63,13 @@ public enum LinkField : byte {
     Gross,
     Net,
     Quantity,
-    NA
+    NA,
+    // the voucher entry screen's names; no source gives their numbers: numbered on
+    AlternateQuantity = 5,
+    OriginalAmount = 6,
+    OriginalGross = 7,
+    OriginalValue = 8,
+    Value = 9,
 }
 
 public enum SearchType {

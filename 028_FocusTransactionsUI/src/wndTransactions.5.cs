@@ -209,7 +209,7 @@ namespace Focus.Transactions.UI
                                     {
                                         int iInvTag1 = GetTagValue(iStartRow + iBodyCount, GlobalPref.Pref.InvTag, true);
                                         iInvTag1 = iInvTag1 > 0 ? iInvTag1 : arrBodyData[iBodyCount].InvTag;
-                                        Focus.Common.DataStructs.ServiceReturn srTemp =
+                                        Focus.Common.DataStructs.Output srTemp =
                                             Connection.CallServeRequest(ServiceType.TranSales, TransMethods.GetStock,
                                         arrBodyData[iBodyCount].Sales.Product, dtDate.Date, iInvTag1, Convert.ToInt64(0), Convert.ToInt64(0));
                                         decimal dStock = (decimal)srTemp.ReturnData;

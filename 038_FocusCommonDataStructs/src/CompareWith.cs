@@ -14,6 +14,9 @@ namespace Focus.Common.DataStructs
         DATE_RANGE,
         CONTROL,
         FIELD,
-        VALUE
+        VALUE,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        None = 13,
+        Variable = 14,
     }
 }

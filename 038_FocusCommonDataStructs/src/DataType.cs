@@ -14,6 +14,11 @@ namespace Focus.Common.DataStructs
         String,
         Date,
         Master,
-        Amount
+        Amount,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        FATags = 10,
+        InvTags = 11,
+        Number = 12,
+        Option = 13,
     }
 }

@@ -1,10 +1,14 @@
 namespace Focus.Common.DataStructs
 {
     /// <summary>
-    /// InventoryOptions: the names 028's voucher entry screen uses; no source gives their numbers: bits in name order.
+    /// InventoryOptions: bits of a voucher's inventory flags (Inventory.InventoryFlag) 028's voucher
+    /// entry screen tests; no source gives them: bits in name order.
     /// </summary>
-    public enum InventoryOptions
+    [System.Flags]
+    public enum InventoryOptions : ulong
     {
-        ShowStockWithMultiHeaders = 0x00000001,
+        ProductAttributes = 0x00000001,
+        Product_Barcode = 0x00000002,
+        ShowStockWithMultiHeaders = 0x00000004,
     }
 }

@@ -35,6 +35,9 @@ namespace Focus.Common.DataStructs
         Save,
         // a master record read through MasterGeneration's API read (013's GST preferences: master
         // type, master id, language, alternate language, tree, with product attributes)
-        GetMasterAPIData
+        GetMasterAPIData,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        IItemValuation = 25,
+        MasterVariable = 26,
     }
 }

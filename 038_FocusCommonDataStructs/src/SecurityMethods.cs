@@ -18,6 +18,8 @@ namespace Focus.Common.DataStructs
         Logoff,
         UpdateSUDetails,
         ValidateOTP,
-        ValidateUser
+        ValidateUser,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        GetUserName = 14,
     }
 }

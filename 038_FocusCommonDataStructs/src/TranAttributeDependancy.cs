@@ -7,5 +7,8 @@ namespace Focus.Common.DataStructs
     {
         Account = 1,
         Product = 2,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        ActionCode = 5,
+        SalesType = 6,
     }
 }

@@ -29,14 +29,21 @@ namespace FControls
             String = Normal,
             Text = Normal,
             Numeric = Decimal,
-            General = Normal
+            General = Normal,
+            // the voucher entry screen's names; no source gives their numbers: numbered on
+            NumericWithTextBox = 11,
+            Percentage = 12,
+            TextBox = 13,
         }
 
         public enum FCharCasing
         {
             Normal,
             Proper,
-            sentence
+            sentence,
+            // the voucher entry screen's names; no source gives their numbers: numbered on
+            FirstCapital = 3,
+            WordsCapital = 4,
         }
 
         private string m_strWaterMark;

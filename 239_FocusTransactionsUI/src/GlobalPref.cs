@@ -18,6 +18,15 @@ namespace Focus.Transactions.UI
         }
 
         /// <summary>
+        /// The table a field id's flag bits name: a body (tam_Body) or header narration
+        /// (tam_Narration) field of the voucher's own tables, the narration kept with the body tag's
+        /// data (tdtd_Narration). No source gives them: VTFIELDFLAG's custom-field bits (guessed).
+        /// </summary>
+        public const int tam_Body = (int)Focus.Common.DataStructs.VTFIELDFLAG.VTFLD_CUSTOM;
+        public const int tam_Narration = (int)Focus.Common.DataStructs.VTFIELDFLAG.VTFLD_HEADER_CUSTOM;
+        public const int tdtd_Narration = (int)Focus.Common.DataStructs.VTFIELDFLAG.VTFLD_HEADER_SCR_CUSTOM;
+
+        /// <summary>
         /// The caption of the screen's message boxes: the main window's title.
         /// </summary>
         public static string MessageCaption
