@@ -165,6 +165,14 @@ namespace Focus.Common.DataStructs
             return dtDate.m_iValue;
         }
 
+        /// <summary>
+        /// The date as a .NET DateTime (as the explicit conversion).
+        /// </summary>
+        public DateTime DotNetDate
+        {
+            get { return IntToDate(m_iValue); }
+        }
+
         public static explicit operator DateTime(Date dtDate)
         {
             return dtDate.IntToDate(dtDate.m_iValue);
