@@ -36,8 +36,12 @@ namespace Focus.Common.DataStructs
         // a master record read through MasterGeneration's API read (013's GST preferences: master
         // type, master id, language, alternate language, tree, with product attributes)
         GetMasterAPIData,
+        // 013's e-way bill settings: the GST fields of the master type the tag names; a master
+        // record (MasterAPI) saved as SaveMaster saves it
+        MasterExtraFieldsCreation,
+        SaveMasterFromJSON,
         // the voucher entry screen's names; no source gives their numbers: numbered on
-        IItemValuation = 25,
-        MasterVariable = 26,
+        IItemValuation,
+        MasterVariable
     }
 }
