@@ -99,6 +99,10 @@ check() {
   # mapping only for a company with GST preferences (DradeVel.BL's BL_General.IsPreferencesExists); with no
   # SQL Server none are found (the BL logs the error), so the answer is success false.
   expect /GSTTriggers/GetVoucherMappingRateFields '{"success":false}' 'iCompanyId=1&iVoucherType=1'
+  # GSTController.GetQueraterFromYear (032) lists a year's return quarters through 016's
+  # BLGeneralW.BindQuarterChange (made with the controller from the session's company); 2017, the
+  # first GST year, has only the quarters from July.
+  expect '/GST/GetQueraterFromYear?sYear=2017' '"Text":"Jul-Sep"'
   expect /GSTTriggers/BindCurrentVouchersData '<tr><td>2</td>' 'lstRCMPurPmtVoucherData[0].sVNO=P1&lstRCMPurPmtVoucherData[0].iBillDate=132645903&lstRCMPurPmtVoucherData[1].sVNO=P2&lstRCMPurPmtVoucherData[1].iBillDate=132645903'
 }
 

@@ -16,11 +16,12 @@ namespace NorvaRa.Controllers
     {
         // The controller's GST preferences and general BL objects and its last error text, which
         // most pieces use (piece 82 declared them, as pieces 46/67/78/80/86 did without the
-        // initialisers; they compile once, here, while those pieces wait; objPref likewise).
+        // initialisers; they compile once, here, while those pieces wait; objPref and 82's objBlWGen likewise).
         BLPreferences objBLPreferences = new BLPreferences();
         BL_General objBLGen = new BL_General();
         string strError = string.Empty;
         GSTPreferences objPref = new GSTPreferences();
+        IxlaBex.GST.BL.BLGeneralW objBlWGen = new IxlaBex.GST.BL.BLGeneralW();
 
         // The e-invoice BL that pieces 10, 28 and 29 read the voucher fields, e-invoice vouchers
         // and sections through (no piece declares it).

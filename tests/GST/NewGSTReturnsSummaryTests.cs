@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Web;
-using System.Web.SessionState;
 using DradeVel.DataStructs;
 using DradeVel.IXVEBEX;
 using Xunit;
@@ -16,10 +14,7 @@ namespace Focus.Tests.GST
         [Fact]
         public void SupplierWiseRowsOfOnePartyAreSummedAndNumbered()
         {
-            HttpContext ctx = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(new StringWriter()));
-            SessionStateUtility.AddHttpSessionStateToContext(ctx, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
-                new HttpStaticObjectsCollection(), 10, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
-            HttpContext.Current = ctx;
+            HttpContext ctx = Focus.Tests.Web.WebSession.Start();
             ctx.Session["SupplierWiseDate"] = new List<Annexure1TableSummary>
             {
                 new Annexure1TableSummary { NRBusinessType = "SalB2B", GSTIN = "29AAAAA0000A1Z5", NoofInvoices = "2", TotalInvoicevalue = "100.50", Totaltaxablevalue = "90" },

@@ -11,6 +11,11 @@ namespace Focus.Tests.Web
 {
     public class GSTControllerTests
     {
+        public GSTControllerTests()
+        {
+            WebSession.Start();
+        }
+
         private class TestSession : HttpSessionStateBase
         {
             private readonly Hashtable m_Values = new Hashtable();

@@ -10,6 +10,11 @@ namespace Focus.Tests.Web
 {
     public class GSTTriggersControllerTests
     {
+        public GSTTriggersControllerTests()
+        {
+            WebSession.Start();
+        }
+
         // The e-invoice account check asks the GST access point whether credits can be bought
         // online; when the access point does not say yes (here it can't be reached, or its
         // stand-in refuses) the account counts as active and the credits are not read.
