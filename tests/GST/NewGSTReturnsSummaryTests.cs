@@ -25,6 +25,7 @@ namespace Focus.Tests.GST
             };
 
             List<Annexure1TableSummary> lst = new NewGSTReturnsBLW().GetTableSummaryData(0, 2, 1);
+            Focus.Tests.Web.WebSession.End();
 
             Assert.Equal(2, lst.Count);
             Assert.Equal(new[] { "1", "29AAAAA0000A1Z5", "2", "120.50", "90" }, new[] { lst[0].SNO, lst[0].GSTIN, lst[0].NoofInvoices, lst[0].TotalInvoicevalue, lst[0].Totaltaxablevalue });

@@ -11,11 +11,6 @@ namespace Focus.Tests.Web
 {
     public class GSTControllerTests
     {
-        public GSTControllerTests()
-        {
-            WebSession.Start();
-        }
-
         private class TestSession : HttpSessionStateBase
         {
             private readonly Hashtable m_Values = new Hashtable();
@@ -33,7 +28,7 @@ namespace Focus.Tests.Web
             // The page encoder set here keeps HttpUtility from loading the web configuration, which
             // under Mono would replace the tests' appSettings for the tests that run after.
             System.Web.Util.HttpEncoder.Current = new System.Web.Util.HttpEncoder();
-            GSTController objController = new GSTController();
+            GSTController objController = WebSession.Make(() => new GSTController());
             objController.ControllerContext = new ControllerContext(new TestContext(), new RouteData(), objController);
             if (objReco != null)
             {
@@ -71,7 +66,7 @@ namespace Focus.Tests.Web
         [Fact]
         public void MasterFieldsOfUnknownMasterAreEmpty()
         {
-            Assert.Equal("", ((JsonResult)new GSTController().GetMasterfields(1, 1, 5)).Data);
+            Assert.Equal("", ((JsonResult)WebSession.Make(() => new GSTController()).GetMasterfields(1, 1, 5)).Data);
         }
     }
 }

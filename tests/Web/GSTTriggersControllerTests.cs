@@ -10,18 +10,13 @@ namespace Focus.Tests.Web
 {
     public class GSTTriggersControllerTests
     {
-        public GSTTriggersControllerTests()
-        {
-            WebSession.Start();
-        }
-
         // The e-invoice account check asks the GST access point whether credits can be bought
         // online; when the access point does not say yes (here it can't be reached, or its
         // stand-in refuses) the account counts as active and the credits are not read.
         [Fact]
         public void EInvoiceAccountActiveWhenAccessPointRefuses()
         {
-            JsonResult objResult = (JsonResult)new GSTTriggersController().GetGetTaxPayerAPIData(1, 42);
+            JsonResult objResult = (JsonResult)WebSession.Make(() => new GSTTriggersController()).GetGetTaxPayerAPIData(1, 42);
             Assert.Equal(true, objResult.Data.GetType().GetProperty("IsaccountActive").GetValue(objResult.Data, null));
         }
 
@@ -32,7 +27,7 @@ namespace Focus.Tests.Web
         {
             System.Web.Util.HttpEncoder.Current = new System.Web.Util.HttpEncoder();
             int iBillDate = new BL_DateTime().DateToInt(new DateTime(2024, 4, 15));
-            string sRows = new GSTTriggersController().BindCurrentVouchersData(new List<ClsRMCVoucherData>
+            string sRows = WebSession.Make(() => new GSTTriggersController()).BindCurrentVouchersData(new List<ClsRMCVoucherData>
             {
                 new ClsRMCVoucherData { sVNO = "P/1", iBillDate = iBillDate, Amount = 1234.5m, CGST = 0.125m, SGST = 0.125m },
                 new ClsRMCVoucherData { sVNO = "P/2", iBillDate = iBillDate, Amount = 10m, CGST = 9m, SGST = 9m }
@@ -54,13 +49,13 @@ namespace Focus.Tests.Web
         {
             System.Web.Util.HttpEncoder.Current = new System.Web.Util.HttpEncoder();
             var objPrint = new Focus.GSTN.API.Models.EWayBill.PrintEWB { EWay_Bill_no = "331001234567", Entered_By = "U1", EWay_Bill_Date = "D1", HSNCode = "998", Mode = "Road" };
-            string sBill = new GSTTriggersController().GenerateOnlinePrint(objPrint);
+            string sBill = WebSession.Make(() => new GSTTriggersController()).GenerateOnlinePrint(objPrint);
             Assert.Contains(">e-Way Bill<", sBill);
             Assert.Contains("Valid Until:", sBill);
             Assert.Contains("<strong>Part-B</strong>", sBill);
             Assert.Contains("<strong>0998</strong>", sBill);
             objPrint.Mode = " ";
-            string sSlip = new GSTTriggersController().GenerateOnlinePrint(objPrint);
+            string sSlip = WebSession.Make(() => new GSTTriggersController()).GenerateOnlinePrint(objPrint);
             Assert.Contains("Part - A Slip", sSlip);
             Assert.DoesNotContain("Valid Until:", sSlip);
             Assert.DoesNotContain("Part-B", sSlip);
@@ -71,7 +66,7 @@ namespace Focus.Tests.Web
         [Fact]
         public void RateFieldsNeedGSTPreferences()
         {
-            object objData = new GSTTriggersController().GetVoucherMappingRateFields(1, 1).Data;
+            object objData = WebSession.Make(() => new GSTTriggersController()).GetVoucherMappingRateFields(1, 1).Data;
             Assert.Equal(false, objData.GetType().GetProperty("success").GetValue(objData, null));
         }
     }

@@ -1,4 +1,7 @@
+using System;
+using System.Configuration;
 using System.IO;
+using System.Reflection;
 using System.Web;
 using System.Web.SessionState;
 
@@ -6,16 +9,39 @@ namespace Focus.Tests.Web
 {
     /// <summary>
     /// A request with an empty session as the site gives one: the controllers' BL objects
-    /// (016's BLGeneralW) read the session's company while they are made.
+    /// (016's BLGeneralW) read the session's company while they are made. Under Mono making a
+    /// request hands the configuration to the (missing) web configuration, so the tests' own is put
+    /// back; the request stands only while the object is made (Make) or the test runs (Start, End).
     /// </summary>
     internal static class WebSession
     {
+        public static T Make<T>(Func<T> make)
+        {
+            Start();
+            try
+            {
+                return make();
+            }
+            finally
+            {
+                End();
+            }
+        }
+
+        public static void End()
+        {
+            HttpContext.Current = null;
+        }
+
         public static HttpContext Start()
         {
+            FieldInfo objConfig = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+            object objTestsConfig = objConfig.GetValue(null);
             HttpContext ctx = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(new StringWriter()));
             SessionStateUtility.AddHttpSessionStateToContext(ctx, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 10, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             HttpContext.Current = ctx;
+            objConfig.SetValue(null, objTestsConfig);
             return ctx;
         }
     }
