@@ -193,6 +193,272 @@ namespace DravaTra.BL
             return db.ExecuteDataSet(cmd).Tables[0].Rows.Cast<DataRow>().Select(r => r.ItemArray.Select(Convert.ToString).ToArray()).ToList();
         }
 
+        /// <summary>
+        /// Saves a BOM in one transaction: the header (new when BomId is 0, with the header
+        /// columns of arrHeaderExtraFieldsData), its variants (new ones get their ids; the first
+        /// new variant takes the lines with no variant), its lines (new or rewritten in place, with
+        /// their extra body columns), and removes the lines listed in strBomItemIds. 1 when saved
+        /// (BomId the BOM's id), 0 when not.
+        /// </summary>
+        public int SaveBom(SaveNewBomHeader[] arrSaveNewBomHeader, SaveBomBody[] arrSaveBomBody, SaveVariantDetails[] arrSaveVariantDetails, ref int BomId, string strBomItemIds,
+            ExtraFieldsHeadersPrepared[] arrHeaderExtraFieldsData, int iCompanyId)
+        {
+            Database db = DatabaseWrapper.GetDatabase(iCompanyId);
+            using (DbConnection con = db.CreateConnection())
+            {
+                con.Open();
+                DbTransaction tran = con.BeginTransaction();
+                try
+                {
+                    SaveNewBomHeader h = arrSaveNewBomHeader[0];
+                    long lNow = new FDateTime().NowLong(m_objCalType);
+                    DbCommand cmd = db.GetSqlStringCommand(h.BomId == 0
+                        ? @"insert into mMRP_BomHeader (sName,sCode,sDescription,iType,iVersion,iStatus,iCreatedBy,iCreatedDate,iModifiedBy,iModifiedDate)
+                            values (@sName,@sCode,@sDescription,@iType,@iVersion,0,@iUser,@lNow,@iUser,@lNow) select cast(scope_identity() as int)"
+                        : @"update mMRP_BomHeader set sName=@sName,sCode=@sCode,sDescription=@sDescription,iType=@iType,iVersion=@iVersion,iModifiedBy=@iUser,iModifiedDate=@lNow
+                            where iBomId=@iBomId select @iBomId");
+                    db.AddInParameter(cmd, "@sName", DbType.String, h.Name ?? string.Empty);
+                    db.AddInParameter(cmd, "@sCode", DbType.String, h.Code ?? string.Empty);
+                    db.AddInParameter(cmd, "@sDescription", DbType.String, h.Description ?? string.Empty);
+                    db.AddInParameter(cmd, "@iType", DbType.Int32, h.iType);
+                    db.AddInParameter(cmd, "@iVersion", DbType.Int32, h.bVersion ? h.Version + 1 : h.Version);
+                    db.AddInParameter(cmd, "@iUser", DbType.Int32, h.BomId == 0 ? h.CreatedBy : h.ModifiedBy);
+                    db.AddInParameter(cmd, "@lNow", DbType.Int64, lNow);
+                    db.AddInParameter(cmd, "@iBomId", DbType.Int32, h.BomId);
+                    int iBomId = Convert.ToInt32(db.ExecuteScalar(cmd, tran));
+                    foreach (ExtraFieldsHeadersPrepared objExtra in arrHeaderExtraFieldsData ?? new ExtraFieldsHeadersPrepared[0])
+                        SetColumn(db, tran, "mMRP_BomHeader", objExtra.ExtraFieldName, objExtra.ExtraFieldValue, "iBomId", iBomId);
+
+                    int iFirstNewVariant = 0;
+                    foreach (SaveVariantDetails v in arrSaveVariantDetails ?? new SaveVariantDetails[0])
+                    {
+                        cmd = db.GetSqlStringCommand(v.VariantId == 0
+                            ? "insert into mMRP_BomVariantHeader (iBomId,sName,bDefault,iStatus) values (@iBomId,@sName,@bDefault,@iStatus) select cast(scope_identity() as int)"
+                            : "update mMRP_BomVariantHeader set sName=@sName,bDefault=@bDefault,iStatus=@iStatus where iVariantId=@iVariantId select @iVariantId");
+                        db.AddInParameter(cmd, "@iBomId", DbType.Int32, iBomId);
+                        db.AddInParameter(cmd, "@sName", DbType.String, v.VariantName ?? string.Empty);
+                        db.AddInParameter(cmd, "@bDefault", DbType.Boolean, v.Default != 0);
+                        db.AddInParameter(cmd, "@iStatus", DbType.Int16, v.Status);
+                        db.AddInParameter(cmd, "@iVariantId", DbType.Int32, v.VariantId);
+                        int iVariantId = Convert.ToInt32(db.ExecuteScalar(cmd, tran));
+                        if (v.VariantId == 0 && iFirstNewVariant == 0)
+                            iFirstNewVariant = iVariantId;
+                        v.VariantId = iVariantId;
+                    }
+
+                    foreach (string sId in SplitColumns(strBomItemIds))
+                    {
+                        cmd = db.GetSqlStringCommand("delete from mMRP_BomBody where iBomBodyId=@iBomBodyId");
+                        db.AddInParameter(cmd, "@iBomBodyId", DbType.Int32, Convert.ToInt32(sId));
+                        db.ExecuteNonQuery(cmd, tran);
+                    }
+                    for (int i = 0; arrSaveBomBody != null && i < arrSaveBomBody.Length; i++)
+                    {
+                        SaveBomBody b = arrSaveBomBody[i];
+                        cmd = db.GetSqlStringCommand(b.BOMBodyId == 0
+                            ? @"insert into mMRP_BomBody (iVariantId,iProductId,fQty,fRate,iUnit,dScrapPerc,dTrailScrapPerc,iScrapType,bInput,bMainOutput,iAlternateOf,bDoNotIncludeInCosting,iRowIndex)
+                                values (@iVariantId,@iProductId,@fQty,@fRate,@iUnit,@dScrapPerc,@dTrailScrapPerc,@iScrapType,@bInput,@bMainOutput,@iAlternateOf,@bDoNotIncludeInCosting,@iRowIndex)
+                                select cast(scope_identity() as int)"
+                            : @"update mMRP_BomBody set iVariantId=@iVariantId,iProductId=@iProductId,fQty=@fQty,fRate=@fRate,iUnit=@iUnit,dScrapPerc=@dScrapPerc,dTrailScrapPerc=@dTrailScrapPerc,
+                                iScrapType=@iScrapType,bInput=@bInput,bMainOutput=@bMainOutput,iAlternateOf=@iAlternateOf,bDoNotIncludeInCosting=@bDoNotIncludeInCosting,iRowIndex=@iRowIndex
+                                where iBomBodyId=@iBomBodyId select @iBomBodyId");
+                        db.AddInParameter(cmd, "@iVariantId", DbType.Int32, b.VariantId == 0 ? iFirstNewVariant : b.VariantId);
+                        db.AddInParameter(cmd, "@iProductId", DbType.Int32, b.ProductId);
+                        db.AddInParameter(cmd, "@fQty", DbType.Decimal, b.Quantity);
+                        db.AddInParameter(cmd, "@fRate", DbType.Decimal, b.Rate);
+                        db.AddInParameter(cmd, "@iUnit", DbType.Int32, b.Unit);
+                        db.AddInParameter(cmd, "@dScrapPerc", DbType.Decimal, b.dScrap);
+                        db.AddInParameter(cmd, "@dTrailScrapPerc", DbType.Decimal, b.TrailScrapPerc);
+                        db.AddInParameter(cmd, "@iScrapType", DbType.Int32, b.ScrapType);
+                        db.AddInParameter(cmd, "@bInput", DbType.Boolean, b.bInput != 0);
+                        db.AddInParameter(cmd, "@bMainOutput", DbType.Boolean, b.IsMainOutPut != 0);
+                        db.AddInParameter(cmd, "@iAlternateOf", DbType.Int32, b.AlternateOf);
+                        db.AddInParameter(cmd, "@bDoNotIncludeInCosting", DbType.Boolean, b.DonotIncludeInCosting != 0);
+                        db.AddInParameter(cmd, "@iRowIndex", DbType.Int32, b.TabIndex);
+                        db.AddInParameter(cmd, "@iBomBodyId", DbType.Int32, b.BOMBodyId);
+                        int iBodyId = Convert.ToInt32(db.ExecuteScalar(cmd, tran));
+                        foreach (BomBodyExraNameValue objExtra in b.arrBomBodyExraNameValue ?? new BomBodyExraNameValue[0])
+                            SetColumn(db, tran, "mMRP_BomBody", objExtra.BodyFieldName, objExtra.BodyFieldValue, "iBomBodyId", iBodyId);
+                    }
+                    tran.Commit();
+                    BomId = iBomId;
+                    return 1;
+                }
+                catch (Exception ex)
+                {
+                    tran.Rollback();
+                    FConvert.LogFile(strLogFile, ex.Message);
+                    return 0;
+                }
+            }
+        }
+
+        private static void SetColumn(Database db, DbTransaction tran, string sTable, string sColumn, object objValue, string sKey, int iKey)
+        {
+            DbCommand cmd = db.GetSqlStringCommand(string.Format("update {0} set [{1}]=@objValue where {2}=@iKey", sTable, sColumn.Replace("]", "]]"), sKey));
+            db.AddInParameter(cmd, "@objValue", DbType.Object, objValue ?? DBNull.Value);
+            db.AddInParameter(cmd, "@iKey", DbType.Int32, iKey);
+            db.ExecuteNonQuery(cmd, tran);
+        }
+
+        /// <summary>
+        /// Deletes a BOM (or, with bDeleteVariant, only the variants listed in strVariantIds) with
+        /// their lines, and the lines listed in strBomItemIds, in one transaction. Refused, with
+        /// the message, while a production order uses a variant that would go.
+        /// </summary>
+        public bool DeleteBom(int BomId, string strVariantIds, string strBomItemIds, bool bDeleteVariant, int iCompanyId, int iEditingLocation, int iModifiedBy, long iModifiedDate, ref string strErrMessage)
+        {
+            Database db = DatabaseWrapper.GetDatabase(iCompanyId);
+            List<int> lstVariants = bDeleteVariant ? SplitColumns(strVariantIds).Select(v => Convert.ToInt32(v)).ToList()
+                : db.ExecuteDataSet(Command(db, "select iVariantId from mMRP_BomVariantHeader where iBomId=@iBomId", BomId)).Tables[0].Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r[0])).ToList();
+            using (DbConnection con = db.CreateConnection())
+            {
+                con.Open();
+                DbTransaction tran = con.BeginTransaction();
+                try
+                {
+                    foreach (int iVariantId in lstVariants)
+                    {
+                        DbCommand cmdUsed = Command(db, string.Format("select count(*) from tMrp_ProdOrder{0} where iVaraintId=@iId", FConvert.GetSuffix(iCompanyId)), iVariantId);
+                        if (Convert.ToInt32(db.ExecuteScalar(cmdUsed, tran)) > 0)
+                        {
+                            tran.Rollback();
+                            strErrMessage = "BOM is used in production orders";
+                            return false;
+                        }
+                        db.ExecuteNonQuery(Command(db, "delete from mMRP_BomBody where iVariantId=@iId delete from mMRP_BomVariantHeader where iVariantId=@iId", iVariantId), tran);
+                    }
+                    foreach (string sId in SplitColumns(strBomItemIds))
+                        db.ExecuteNonQuery(Command(db, "delete from mMRP_BomBody where iBomBodyId=@iId", Convert.ToInt32(sId)), tran);
+                    if (!bDeleteVariant)
+                        db.ExecuteNonQuery(Command(db, "delete from mMRP_BomHeader where iBomId=@iId", BomId), tran);
+                    tran.Commit();
+                    return true;
+                }
+                catch (Exception ex)
+                {
+                    tran.Rollback();
+                    strErrMessage = ex.Message;
+                    FConvert.LogFile(strLogFile, ex.Message);
+                    return false;
+                }
+            }
+        }
+
+        private static DbCommand Command(Database db, string sSql, int iId)
+        {
+            DbCommand cmd = db.GetSqlStringCommand(sSql);
+            db.AddInParameter(cmd, sSql.Contains("@iBomId") ? "@iBomId" : "@iId", DbType.Int32, iId);
+            return cmd;
+        }
+
+        /// <summary>
+        /// The BOM exploded through every level: one row per input (level, parent row, own row,
+        /// product, variant of the product's own BOM (0 when it has none), quantity for dQty of
+        /// the parent, actual quantity for dActualQty), the inputs of an input with a BOM
+        /// following it one level down. iParentId and iChildId give the numbering of the rows.
+        /// </summary>
+        public object[][] GetExplodeBOM(int iProductID, int iVariantID, decimal dQty, decimal dActualQty, int iLevel, int iParentId, int iChildId, int iCompanyId)
+        {
+            List<object[]> lstRows = new List<object[]>();
+            Explode(iVariantID, iProductID, dQty, dActualQty, iLevel, iParentId, ref iChildId, iCompanyId, lstRows, new HashSet<int>());
+            return lstRows.ToArray();
+        }
+
+        private void Explode(int iVariantId, int iProductId, decimal dQty, decimal dActualQty, int iLevel, int iParentId, ref int iRow, int iCompanyId, List<object[]> lstRows, HashSet<int> setPath)
+        {
+            if (iVariantId <= 0 || !setPath.Add(iVariantId))
+                return;
+            BOMExplodedDataFirstLevel[] arrLines = GetBOMExplodedDataAtFirstLevel(iProductId, iVariantId, dQty, iCompanyId);
+            BOMExplodedDataFirstLevel[] arrActual = GetBOMExplodedDataAtFirstLevel(iProductId, iVariantId, dActualQty, iCompanyId);
+            Routing objRouting = new Routing();
+            for (int i = 0; i < arrLines.Length; i++)
+            {
+                int iOwnRow = ++iRow;
+                int iChildVariant = objRouting.GetVatientIdFromProduct(arrLines[i].ProductId, iCompanyId);
+                lstRows.Add(new object[] { iLevel, iParentId, iOwnRow, arrLines[i].ProductId, iChildVariant, arrLines[i].Quantity, arrActual[i].Quantity, arrLines[i].Unit });
+                Explode(iChildVariant, arrLines[i].ProductId, arrLines[i].Quantity, arrActual[i].Quantity, iLevel + 1, iOwnRow, ref iRow, iCompanyId, lstRows, setPath);
+            }
+            setPath.Remove(iVariantId);
+        }
+
+        /// <summary>
+        /// The average (stock) rate of each product in the warehouse on iDate (today when 0): ID
+        /// the product, Tag the rate.
+        /// </summary>
+        public IdNamePair[] GetAverageRateForBOM(int[] arrProductId, int iWarehouseId, int iDate, int iCompanyId)
+        {
+            Focus.Transactions.BL.Transactions objTrans = new Focus.Transactions.BL.Transactions();
+            int iOnDate = iDate > 0 ? iDate : new Date().GetToday(m_objCalType == CalendarType.None ? MRPGlobal.GetCalType(iCompanyId) : m_objCalType).Value;
+            return (arrProductId ?? new int[0]).Select(iProduct =>
+            {
+                decimal dQty = 0, dVal = 0, dAlt = 0;
+                decimal dRate = objTrans.GetStock(iProduct, iOnDate, ref dQty, ref dVal, true, iWarehouseId, 0, ref dAlt, 0, 0, 0, iCompanyId, 0, null, false, false);
+                return new IdNamePair { ID = iProduct, Tag = dRate };
+            }).ToArray();
+        }
+
+        /// <summary>
+        /// A BOM as tables for export: its header, variants and lines (with product code, name and
+        /// unit); with iHierarchy above 0 the lines' own BOMs follow down to that many levels.
+        /// </summary>
+        public DataSet BOMExportToExcel(int iHierarchy, int iBOMId, int iCompanyId, bool bWithIds)
+        {
+            DataSet ds = BomTables(new[] { iBOMId }, 0, bWithIds, iCompanyId);
+            if (iHierarchy > 0)
+            {
+                int[] arrChildBoms = ds.Tables[2].Rows.Cast<DataRow>().Where(r => Convert.ToBoolean(r["bInput"]))
+                    .Select(r => GetBomIdFromVariantId(new Routing().GetVatientIdFromProduct(Convert.ToInt32(r["iProductId"]), iCompanyId), iCompanyId))
+                    .Where(i => i > 0 && i != iBOMId).Distinct().ToArray();
+                foreach (int iChild in arrChildBoms)
+                {
+                    DataSet dsChild = BOMExportToExcel(iHierarchy - 1, iChild, iCompanyId, bWithIds);
+                    for (int t = 0; t < ds.Tables.Count; t++)
+                        ds.Tables[t].Merge(dsChild.Tables[t]);
+                }
+            }
+            return ds;
+        }
+
+        /// <summary>
+        /// The listed BOMs (all when none are listed) as tables for export, as BOMExportToExcel
+        /// gives one.
+        /// </summary>
+        public DataSet BOMAllExportToExcel(int iCompanyId, int[] arrBOMIds, bool bWithIds)
+        {
+            if (arrBOMIds == null || arrBOMIds.Length == 0)
+                arrBOMIds = DatabaseWrapper.GetDatabase(iCompanyId).ExecuteDataSet(CommandType.Text, "select iBomId from mMRP_BomHeader").Tables[0].Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r[0])).ToArray();
+            return BomTables(arrBOMIds, 0, bWithIds, iCompanyId);
+        }
+
+        /// <summary>
+        /// A BOM's header, the variant to print (all with bFullBom) and its lines, for printing.
+        /// </summary>
+        public DataSet BOMPrintingData(int iBomId, int iVariantId, bool bFullBom, int iCompanyId)
+        {
+            return BomTables(new[] { iBomId }, bFullBom ? 0 : iVariantId, true, iCompanyId);
+        }
+
+        private static DataSet BomTables(int[] arrBomIds, int iVariantId, bool bWithIds, int iCompanyId)
+        {
+            Database db = DatabaseWrapper.GetDatabase(iCompanyId);
+            string sBoms = string.Join(",", arrBomIds.Select(i => i.ToString()));
+            DbCommand cmd = db.GetSqlStringCommand(string.Format(@"select * from mMRP_BomHeader where iBomId in ({0})
+                select * from mMRP_BomVariantHeader where iBomId in ({0}) and (@iVariantId=0 or iVariantId=@iVariantId)
+                select VH.iBomId,B.*,P.sCode sProductCode,P.sName sProductName,U.sName sUnit from mMRP_BomBody B
+                inner join mMRP_BomVariantHeader VH on VH.iVariantId=B.iVariantId
+                inner join vmCore_Product P on P.iMasterId=B.iProductId and P.iTreeId=0 left join mCore_Units U on U.iMasterId=B.iUnit
+                where VH.iBomId in ({0}) and (@iVariantId=0 or B.iVariantId=@iVariantId) order by B.iVariantId,B.iRowIndex", sBoms));
+            db.AddInParameter(cmd, "@iVariantId", DbType.Int32, iVariantId);
+            DataSet ds = db.ExecuteDataSet(cmd);
+            ds.Tables[0].TableName = "BOM Header";
+            ds.Tables[1].TableName = "BOM Variants";
+            ds.Tables[2].TableName = "BOM Body";
+            if (!bWithIds)
+                ds.Tables[2].Columns.Remove("iBomBodyId");
+            return ds;
+        }
+
         private static int ToInt(object o) { return o == DBNull.Value ? 0 : Convert.ToInt32(o); }
 
         private static long ToLong(object o) { return o == DBNull.Value ? 0 : Convert.ToInt64(o); }
