@@ -17,6 +17,7 @@ namespace Focus.CoreTransaction.BL
     using Common = Focus.Common.BL;
     using Focus.DatabaseFactory;
     using Focus.CoreTransaction.DataStructs;
+    using Focus.Common.DataStructs;
     using Microsoft.Practices.EnterpriseLibrary.Data;
     using Focus.TranSettings.BL;
     using TSISettings = Focus.TranSettings.DataStructs;
@@ -91,8 +92,8 @@ namespace Focus.CoreTransaction.BL
                 string sFYearExt = CDataStructs.FConvert.GetYearId(Converts.ToInt32(iCompanyId)).ToString();
 
                 #region SP variable set
-                itsmfnInvAccountField = Converts.ToInt32(TSISettings.PreferenceTypes.InventoryAccountField);
-                itsmfnPdcField = Converts.ToInt32(TSISettings.PreferenceTypes.PostDatedChequeField);
+                itsmfnInvAccountField = Converts.ToInt32(CDataStructs.PreferenceTypes.InventoryAccountField);
+                itsmfnPdcField = Converts.ToInt32(CDataStructs.PreferenceTypes.PostDatedChequeField);
 
                 // ExecuteScalar returns null when no preference row exists, and
                 // Convert.ToInt32(null) yields 0, so a missing setting becomes account id 0 rather
@@ -114,7 +115,7 @@ namespace Focus.CoreTransaction.BL
                 // The voucher type id used for the posted discounting and margin vouchers. It also
                 // decides the body layout below.
                 sSql = string.Format("select iValue from cCore_PreferenceVal_{0} with (ReadUncommitted) where iCategory ={1} and iFieldId ={2};",
-                sFYearExt, Converts.ToInt32(TSISettings.PreferenceCategories.PDC), Focus.CoreTransaction.DataStructs.PDC.PDC_PDC);
+                sFYearExt, Converts.ToInt32(TSISettings.PreferenceCategories.PDC), (int)TSISettings.PDC.PDC_PDC);
                 int iPDC = Converts.ToInt32(m_objDB.ExecuteScalar(CommandType.Text, sSql));
                 #endregion
 

@@ -139,11 +139,11 @@ namespace Focus.CoreTransaction.BL
                     }
                     arrCostCenterField = arrVFieldsList.Where(p => p.iMasterTypeId > Convert.ToInt32(MasterClasses.Group) && p.iVoucherFieldType == (VoucherFieldTypes.BasicHeader)).ToList();
                     arrVFieldsList = arrVFieldsList.Where(p => (p.iFieldId & (Convert.ToInt32(ReportRefLevel.Level3) | Convert.ToInt32(ReportRefLevel.Level2) | Convert.ToInt32(ReportRefLevel.Level1) |
-                        Convert.ToInt32(ReportRefLevel.LabelLevel))) > 0 && p.iDataTypeId != DataTypes.Image).ToList();
+                        Convert.ToInt32(ReportRefLevel.LabelLevel))) > 0 && p.iDataTypeId != (byte)DataTypes.Image).ToList();
 
                     arrExtraBodyFieldsList = arrExtraHeaderFieldsList.Where(p => p.iMasterTypeId > Convert.ToInt32(MasterClasses.Group) && p.iVoucherFieldType == (VoucherFieldTypes.BasicHeader)).ToList();
                     arrExtraHeaderFieldsList = arrExtraHeaderFieldsList.Where(p => (p.iFieldId & (Convert.ToInt32(ReportRefLevel.Level3) | Convert.ToInt32(ReportRefLevel.Level2) | Convert.ToInt32(ReportRefLevel.Level1) |
-                        Convert.ToInt32(ReportRefLevel.LabelLevel))) > 0 && p.iDataTypeId != DataTypes.Image).ToList();
+                        Convert.ToInt32(ReportRefLevel.LabelLevel))) > 0 && p.iDataTypeId != (byte)DataTypes.Image).ToList();
                     // string values to create new Header and Bodies
                     StringBuilder sbTagFields = new StringBuilder();
                     StringBuilder sbUnPostedTagFields = new StringBuilder();

@@ -64,15 +64,16 @@ namespace Focus.CoreTransaction.BL
                     for (int i = 0; i < arrSelectedPDCDetails.Count(); i++)
                        pdcDetails.Where(p => p.HeaderId == arrSelectedPDCDetails[i].HeaderId).ToList().ForEach(p => p.ConvertedVoucherType = arrSelectedPDCDetails[i].ConvertedVoucherType);
                     arrSelectedPDCDetails = pdcDetails;
-                    // With Validate set, cheques maturing after the post date only produce the -4
-                    // prompt, and conversion continues. Without it, those cheques are silently
-                    // filtered out.
+                    // With Validate set, cheques maturing after the post date stop the run with the
+                    // -4 question (the screen asks and resends without Validate). Without it, those
+                    // cheques are silently filtered out.
                     if (objPDCParams.Validate)
                     {
                         if (arrSelectedPDCDetails.Where(c => DateTimeProvider.GetDate(_ScriptPaths.getSingledate, c.MaturityDate) > DateTimeProvider.GetDate(_ScriptPaths.getSingledate, objPDCParams.PostOnDate)).Count() > 0)
                         {
                             iErrorNo = -4;
                             strErrorMsg = "Few of the selected vouchers has maturity date greate than posting date.Do u want to proceed Posting of remaining vouchers ?";
+                            return lstSuccessPDCs;
                         }
                     }
                     else
@@ -82,8 +83,6 @@ namespace Focus.CoreTransaction.BL
 
                     }
                 }
-                // The error code is reset here, so a -4 prompt set above is overwritten before
-                // returning.
                 iErrorNo = 0;
                 m_objDB = DatabaseWrapper.GetDatabase(iCompanyId, _ModuleIndex.X_RootCode, false);
                 m_Connection = m_objDB.CreateConnection();

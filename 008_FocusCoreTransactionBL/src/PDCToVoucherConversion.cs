@@ -32,10 +32,10 @@ namespace Focus.CoreTransaction.BL
                 {
                     objUtilities = new Utilities();
                     objSecurityLog = new SecurityLog();
-                    objSecurityLog.ActionId = (Int32)LogActions.PDCToVoucherConversion;
+                    objSecurityLog.ActionId = LogActions.PDCToVoucherConversion;
                     objSecurityLog.ActionType = AuditActionType.View;
                     objSecurityLog.LogId = iLogId;
-                    objSecurityLog.ModuleId = (Int32)MenuTypes.Accounts;
+                    objSecurityLog.ModuleId = MenuTypes.Accounts;
                     objSecurityLog.RecordId = 0;
                     objSecurityLog.ScreenId = 0;
                     // The returned record id is passed back in when logging success, so both log
@@ -121,10 +121,10 @@ namespace Focus.CoreTransaction.BL
                 if (bAuditLog == true)
                 {
                     objSecurityLog = new SecurityLog();
-                    objSecurityLog.ActionId = (Int32)LogActions.PDCToVoucherConversion;
+                    objSecurityLog.ActionId = LogActions.PDCToVoucherConversion;
                     objSecurityLog.ActionType = AuditActionType.ViewSuccess;
                     objSecurityLog.LogId = iLogId;
-                    objSecurityLog.ModuleId = (Int32)MenuTypes.Accounts;
+                    objSecurityLog.ModuleId = MenuTypes.Accounts;
                     objSecurityLog.RecordId = 0;
                     objSecurityLog.ScreenId = 0;
                     objSecurityLog.Source = iAuditSource;

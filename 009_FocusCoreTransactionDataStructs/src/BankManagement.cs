@@ -674,6 +674,17 @@ namespace Focus.CoreTransaction.DataStructs
         public string BankText { get; set; }
         [DataMember]
         public PDCGridCustomization[] PDCGridCustomization { get; set; }
+        // the conversion set-up of one PDC that 008's ConvertPDC looks up by the cheque's header id:
+        // the voucher type it converts into, whether its cheque number is reassigned, and the
+        // name of its PDC number field (none set: 0, false, null)
+        [DataMember]
+        public int PDCId { get; set; }
+        [DataMember]
+        public int Valueint { get; set; }
+        [DataMember]
+        public bool IsChqReassigned { get; set; }
+        [DataMember]
+        public string PDCRefFieldNo { get; set; }
     }
     #endregion //PDCToVoucherConversion
 

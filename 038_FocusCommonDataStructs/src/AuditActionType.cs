@@ -58,6 +58,10 @@ namespace Focus.Common.DataStructs
         Control = End,
         FetchRecord = End,
         _View = End,
-        _Response = End
+        _Response = End,
+        // 008's PDC conversion: the screen entered starts an entry, its exit or a view closes one.
+        Enter = Create,
+        Exit = End,
+        ViewSuccess = End
     }
 }

@@ -64,6 +64,14 @@ namespace Focus.Common.DataStructs
         getAvailableBankDiscountLimits,
         SaveChequeDiscountingPostings,
         GetChequeDiscountingDetails,
-        SaveCashDisbursementGridCutomization
+        SaveCashDisbursementGridCutomization,
+        // 010's PDC conversion screens (008's PDCToVoucherConversion does the work): the PDC
+        // documents' mapping read and saved, the cheques listed and converted, the grid's columns
+        GetPDCDetails,
+        SavePDCMappingDetails,
+        LoadPDCPostFields,
+        PostPDCDetails,
+        GetPDCGridCustomization,
+        SavePDCGridCustomization
     }
 }

@@ -70,6 +70,13 @@ namespace Focus.Common.DataStructs
         ViewRecord,
         // 008's stock reconciliation; numbered on.
         GetStockDetails,
-        PostStockReconciliation
+        PostStockReconciliation,
+        // 008's PDC conversion; numbered on.
+        PDCToVoucherConversion,
+        History,
+        General,
+        Create,
+        VocuherPost,
+        VoucherPostFinish
     }
 }

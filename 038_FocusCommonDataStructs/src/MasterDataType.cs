@@ -200,6 +200,8 @@ namespace Focus.Common.DataStructs
         Unit,
         Guid,
         // 008's stock reconciliation: a voucher field holding an FA tag (a master tag field).
-        FATag = TagType
+        FATag = TagType,
+        // 008's PDC discounting: a formula list field (the tags it copies); numbered on.
+        FormulaList = Guid + 1
     }
 }

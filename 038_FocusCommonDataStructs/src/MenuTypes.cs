@@ -70,6 +70,12 @@ namespace Focus.Common.DataStructs
         CoreTransactions = Transactions,
         Transaction = Transactions,
         // 008's stock reconciliation's module; numbered on.
-        Stock = SellingPriceBook + 1
+        Stock = SellingPriceBook + 1,
+        // 008's PDC conversion: its screen's module (the matured PDCs), the financial and voucher-entry
+        // modules (accounting, transactions); payroll numbered on.
+        PDCToVoucherConversion = MaturedPdc,
+        Financial = Accounting,
+        VoucherEntry = Transactions,
+        Payroll = Stock + 1
     }
 }

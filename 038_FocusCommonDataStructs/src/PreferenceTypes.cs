@@ -9,6 +9,11 @@ namespace Focus.Common.DataStructs
     {
         BalanceSheetBasedOn,
         ProfitAndLossBasedOn,
-        StockAccounting
+        StockAccounting,
+        // 008's PDC conversion: the account settings' category and the posting accounts' inventory
+        // and post-dated cheque fields; no source gives them: numbered on.
+        Accounts_Settings,
+        InventoryAccountField,
+        PostDatedChequeField
     }
 }

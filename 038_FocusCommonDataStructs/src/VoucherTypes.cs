@@ -24,6 +24,10 @@ namespace Focus.Common.DataStructs
         // 011's last-sale query compares classes: the sales class (TaxableSales') and the retail-sale
         // class, which no source gives: a free class code.
         rSale = TaxableSales,
-        rRetailSale = 0x0E00
+        rRetailSale = 0x0E00,
+        // 008's PDC conversion: the credit (credit-note) class it lists receipts as, and the
+        // post-dated receipt class, which no source gives: a free class past VTTYPE's.
+        Credit = CreditNote,
+        PDR = 0x5100
     }
 }

@@ -9,6 +9,8 @@ namespace Focus.Common.DataStructs
         Other,
         // the names 028's stock screens give: an ordinary row, a remarks (text only) row
         Normal = Default,
-        Remarks
+        Remarks,
+        // 008's PDC conversion: an inventory row (a product row)
+        InvTransaction = Product
     }
 }

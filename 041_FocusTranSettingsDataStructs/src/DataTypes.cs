@@ -6,6 +6,14 @@ namespace Focus.TranSettings.DataStructs
     public enum DataTypes
     {
         Image,
-        Color
+        Color,
+        // 008's PDC conversion: the field kinds it formats (text, long text, time, date, integer) and
+        // the decimal kind of the fields it creates; no source gives the ids: numbered on.
+        String,
+        LargeString,
+        Time,
+        Date,
+        Integer,
+        Float
     }
 }

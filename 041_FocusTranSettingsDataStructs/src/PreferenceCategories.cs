@@ -107,6 +107,17 @@ namespace Focus.TranSettings.DataStructs
         Calendar,
         BudgetingCategory,
         // 008's StockReconciliation: the rounding category (the batch/bin setting); numbered on.
-        Rounding = BudgetingCategory + 1
+        Rounding = BudgetingCategory + 1,
+        // 008's PDC conversion: cheque discounting (as ChequeDiscounting), printing (as Print), the
+        // account filter tags (the tags category); the others numbered on.
+        CashChequeDiscounting = ChequeDiscounting,
+        Printing = Print,
+        VoucherPrinting = Print,
+        AccountFilterTags = Tags,
+        PersonalPreferences = Rounding + 1,
+        Finance_PostingAccounts,
+        DefaultVoucherSettings,
+        CompanySetup,
+        ArticleSetUp
     }
 }

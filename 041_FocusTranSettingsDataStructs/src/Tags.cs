@@ -32,6 +32,9 @@ namespace Focus.TranSettings.DataStructs
         UsePriceBookandDis,
         // 008's StockReconciliation: how batches and bins are kept (the rounding category's field); numbered
         // on past 006's price-book fields.
-        BatchBin = EOD_Calculate_SalesReturn_based_on + 3
+        BatchBin = EOD_Calculate_SalesReturn_based_on + 3,
+        // 008's cheque discounting: the customer account and sales person tags; numbered on.
+        CustomerAccount,
+        SalesPerson
     }
 }

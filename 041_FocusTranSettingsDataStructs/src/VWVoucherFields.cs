@@ -376,5 +376,36 @@ namespace Focus.TranSettings.DataStructs
 
         [DataMember]
         public System.Globalization.DateTimeFormatInfo InfoDateTimeFormat { get; set; }
+
+        // 008's PDC conversion: whether the field goes into the narration (such fields are left
+        // out of the PDC list), and the field as its form fields read it: the name, the id
+        // without its level bits, and where it stands by those bits (1 header extra 0x04000000,
+        // 2 body extra 0x01000000, 3 the body's second extra 0x08000000, else 0).
+        [DataMember]
+        public bool bAllowInNarration { get; set; }
+
+        public string FieldName
+        {
+            get { return sFieldName; }
+        }
+
+        public int VoucherFieldsId
+        {
+            get { return iFieldId & 0x00FFFFFF; }
+        }
+
+        public int Type
+        {
+            get
+            {
+                if ((iFieldId & 0x04000000) > 0)
+                    return 1;
+                if ((iFieldId & 0x01000000) > 0)
+                    return 2;
+                if ((iFieldId & 0x08000000) > 0)
+                    return 3;
+                return 0;
+            }
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Runtime.Serialization;
 
 namespace Focus.CoreTransaction.DataStructs
@@ -106,5 +107,25 @@ namespace Focus.CoreTransaction.DataStructs
 
         [DataMember]
         public Property[] Properties { get; set; }
+
+        /// <summary>
+        /// The cheque's PDC number: its voucher number.
+        /// </summary>
+        public string PDCNo
+        {
+            get { return VoucherNo; }
+        }
+
+        /// <summary>
+        /// The cheque number: the row's sChequeNo column, or null when it has none.
+        /// </summary>
+        public string sCheqNo
+        {
+            get
+            {
+                Property objCheque = Properties == null ? null : Properties.FirstOrDefault(p => p.FieldName == "sChequeNo");
+                return objCheque == null ? null : Convert.ToString(objCheque.Value);
+            }
+        }
     }
 }

@@ -33,5 +33,21 @@ namespace Focus.CoreTransaction.DataStructs
 
         [DataMember]
         public int Width { get; set; }
+
+        /// <summary>
+        /// The field the column is read from (FieldName).
+        /// </summary>
+        public string Field
+        {
+            get { return FieldName; }
+        }
+
+        /// <summary>
+        /// The column's caption part (name, field, width): the property itself.
+        /// </summary>
+        public Property PropCaption
+        {
+            get { return this; }
+        }
     }
 }

@@ -13,6 +13,8 @@ namespace Focus.Transactions.DataStructs
         /// <summary>029's transaction service: vouchers suspended through its API, and the audit
         /// entries of the vouchers it saves; numbered on.</summary>
         API,
-        WCFTRANSWEB
+        WCFTRANSWEB,
+        // 008's PDC conversion: a voucher converted from a post-dated cheque
+        PDC
     }
 }

@@ -21,13 +21,13 @@ namespace Focus.Masters.Web
     /// the master fields, list and API save to its MasterGeneration, those of the company
     /// migration to its Migration; other codes answer null, as the transaction service does.
     /// </summary>
-    public class MasterServices : IMasterServices
+    public partial class MasterServices : IMasterServices
     {
         public Param ServeRequest(Param Params, string strSessionId)
         {
             Input input = (Input)Compression.DeConvert(Params);
             Object[] arrParams = (Object[])input.Params;
-            if (!(arrParams[0] is CoreMastersMethods) && !(arrParams[0] is MastersMethods))
+            if (!(arrParams[0] is CoreMastersMethods) && !(arrParams[0] is MastersMethods) && !(arrParams[0] is CoreTransactionsMethods))
                 return null;
 
             Common.DataStructs.Session objSession = SessionController.GetSession(strSessionId);
@@ -38,6 +38,8 @@ namespace Focus.Masters.Web
             string strErrorMsg = string.Empty;
             if (arrParams[0] is MastersMethods)
                 return ServeMasters(arrParams, objSession);
+            if (arrParams[0] is CoreTransactionsMethods)
+                return ServeCoreTransactions(arrParams, objSession);
 
             switch ((CoreMastersMethods)arrParams[0])
             {
