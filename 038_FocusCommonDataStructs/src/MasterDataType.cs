@@ -201,7 +201,40 @@ namespace Focus.Common.DataStructs
         Guid,
         // 008's stock reconciliation: a voucher field holding an FA tag (a master tag field).
         FATag = TagType,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        ACCOUNT_OBSOLETE = 185,
+        Array = 186,
+        AutoComplete = 187,
+        BUTTON = 188,
+        BoolType = 189,
+        ByteType = 190,
+        CHECKBOX = 191,
+        COMBO = 192,
+        CharType = 193,
+        CharWrap = 194,
+        CheckBox = 195,
+        Combobox = 196,
+        DecType = 197,
+        Document = 198,
+        DoubleType = 199,
+        FOCUS_ID = 200,
+        FOCUS_SYSTEM = 201,
+        IntType = 202,
+        LARGEIMAGE = 203,
+        LINK = 204,
+        LINK1 = 205,
+        LINK2 = 206,
+        Label = 207,
+        LedgerFilter = 208,
+        MICROIMAGE = 209,
+        Parameter = 210,
+        StringType = 211,
+        TextMulti = 212,
+        USER = 213,
+        YESNO = 214,
+        YESNOCOMBO = 215,
+        varchar = 216,
         // 008's PDC discounting: a formula list field (the tags it copies); numbered on.
-        FormulaList = Guid + 1
+        FormulaList = varchar + 1
     }
 }
