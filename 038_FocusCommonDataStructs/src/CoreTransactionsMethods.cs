@@ -65,6 +65,8 @@ namespace Focus.Common.DataStructs
         SaveChequeDiscountingPostings,
         GetChequeDiscountingDetails,
         SaveCashDisbursementGridCutomization,
+        // 010's budget planning import
+        InsertImportBudgetPlanning,
         // 010's PDC conversion screens (008's PDCToVoucherConversion does the work): the PDC
         // documents' mapping read and saved, the cheques listed and converted, the grid's columns
         GetPDCDetails,

@@ -144,13 +144,18 @@ namespace Focus.TranSettings.DataStructs
         Vouchering = 123,
         Vouchers = 124,
         WPMS = 125,
+        // 010's budget planning import: the budget plan's tag filters and tags, the inventory
+        // transactions (the first day of the week); numbered on.
+        BudgetPlanTagFilters,
+        BudgetPlanTag,
+        InventoryTransaction,
         // 008's PDC conversion: cheque discounting (as ChequeDiscounting), printing (as Print), the
         // account filter tags (the tags category); the others numbered on.
         CashChequeDiscounting = ChequeDiscounting,
         Printing = Print,
         VoucherPrinting = Print,
         AccountFilterTags = Tags,
-        PersonalPreferences = WPMS + 1,
+        PersonalPreferences = InventoryTransaction + 1,
         Finance_PostingAccounts,
         DefaultVoucherSettings,
         CompanySetup,
