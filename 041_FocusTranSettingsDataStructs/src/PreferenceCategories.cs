@@ -149,13 +149,18 @@ namespace Focus.TranSettings.DataStructs
         BudgetPlanTagFilters,
         BudgetPlanTag,
         InventoryTransaction,
+        // 028's bins popup (the bin preferences) and inward reservation (the general preferences:
+        // the inventory tag; the reservation options); numbered on.
+        Others,
+        GeneralPreferences,
+        ResOptions,
         // 008's PDC conversion: cheque discounting (as ChequeDiscounting), printing (as Print), the
         // account filter tags (the tags category); the others numbered on.
         CashChequeDiscounting = ChequeDiscounting,
         Printing = Print,
         VoucherPrinting = Print,
         AccountFilterTags = Tags,
-        PersonalPreferences = InventoryTransaction + 1,
+        PersonalPreferences = ResOptions + 1,
         Finance_PostingAccounts,
         DefaultVoucherSettings,
         CompanySetup,
