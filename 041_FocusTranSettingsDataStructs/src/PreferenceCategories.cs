@@ -153,6 +153,17 @@ namespace Focus.TranSettings.DataStructs
         // the inventory tag; the reservation options); numbered on.
         Others,
         GeneralPreferences,
-        ResOptions
+        ResOptions,
+        // 008's PDC conversion: cheque discounting (as ChequeDiscounting), printing (as Print), the
+        // account filter tags (the tags category); the others numbered on.
+        CashChequeDiscounting = ChequeDiscounting,
+        Printing = Print,
+        VoucherPrinting = Print,
+        AccountFilterTags = Tags,
+        PersonalPreferences = ResOptions + 1,
+        Finance_PostingAccounts,
+        DefaultVoucherSettings,
+        CompanySetup,
+        ArticleSetUp
     }
 }
