@@ -39,6 +39,9 @@ namespace Focus.Common.DataStructs
         // 013's e-way bill settings: the GST fields of the master type the tag names; a master
         // record (MasterAPI) saved as SaveMaster saves it
         MasterExtraFieldsCreation,
-        SaveMasterFromJSON
+        SaveMasterFromJSON,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        IItemValuation,
+        MasterVariable
     }
 }

@@ -30,5 +30,7 @@ namespace Focus.Common.DataStructs
         TermFlying = 23,
         Total = 24,
         TransferToPnL = 25,
+        // 008's PDC conversion: an inventory row (a product row)
+        InvTransaction = Product
     }
 }
