@@ -87,6 +87,9 @@ namespace Focus.Masters.DataStructs
         public int ProductMake { get; set; }
 
         [DataMember]
+        public ProductType ProductType { get; set; }
+
+        [DataMember]
         public bool CreateDiffAssetsForEachQty { get; set; }
 
         [DataMember]

@@ -166,6 +166,102 @@ namespace DradeVel.BL
         }
 
         /// <summary>
+        /// A price book line as the REST price book import takes it (the e-way bill rate import
+        /// and 032's price import post it): the product (ProductId__Id), the rate columns
+        /// Val0–Val13 (the GST rates in Val2–Val4), dates and flags, all as text.
+        /// </summary>
+        public class PriceBody
+        {
+            public string ProductId__Id { get; set; }
+            public string StartDate { get; set; }
+            public string EndDate { get; set; }
+            public string Rate { get; set; }
+            public string Val0 { get; set; }
+            public string Val1 { get; set; }
+            public string Val2 { get; set; }
+            public string Val3 { get; set; }
+            public string Val4 { get; set; }
+            public string Val5 { get; set; }
+            public string Val6 { get; set; }
+            public string Val7 { get; set; }
+            public string Val8 { get; set; }
+            public string Val9 { get; set; }
+            public string Val10 { get; set; }
+            public string Val11 { get; set; }
+            public string Val12 { get; set; }
+            public string Val13 { get; set; }
+            public string AuthStatus { get; set; }
+            public string CreatedBy { get; set; }
+            public string ModifiedBy { get; set; }
+            public string EditedFromDetails { get; set; }
+            public string MarkDeletedDetails { get; set; }
+            public string SyncReceivedDateDetails { get; set; }
+            public string EditingLocation { get; set; }
+        }
+
+        /// <summary>
+        /// The price book's header as the REST price book import takes it: its name and
+        /// abbreviation, active flag and the record flags, as text.
+        /// </summary>
+        public class PriceHeader
+        {
+            public string PriceBookName { get; set; }
+            public string Abbrevtion { get; set; }
+            public string bActive { get; set; }
+            public string EditedFrom { get; set; }
+            public string MarkDeleted { get; set; }
+            public string SyncReceivedDate { get; set; }
+            public string EditingLocation { get; set; }
+        }
+
+        /// <summary>
+        /// One price book of the REST import: its header and lines.
+        /// </summary>
+        public class Datum
+        {
+            public PriceHeader Header { get; set; }
+            public List<PriceBody> Body { get; set; }
+        }
+
+        /// <summary>
+        /// The REST price book import's body: the price books in data.
+        /// </summary>
+        public class RootObject
+        {
+            public List<Datum> data { get; set; }
+        }
+
+        /// <summary>
+        /// Deletes a voucher mapping (a GST section of the year, cGST_Sections_, with its field
+        /// and account mappings) in one transaction. The sections deleted (1), 0 when there was
+        /// none or the delete failed (the reason in strError).
+        /// </summary>
+        public int DeleteVoucherMappingData(int iCompId, string sMapId, ref string strError)
+        {
+            try
+            {
+                DataSet ds = new BL_Registry().GetData(string.Format(@"set xact_abort on
+                    begin tran
+                    delete from cGST_Sectiondetails_{0} where iSId = @iSId
+                    delete from cGST_SectionAccountdetails_{0} where iSId = @iSId
+                    delete from cGST_Sections_{0} where iSId = @iSId
+                    select @@ROWCOUNT iDeleted
+                    commit tran", FConvert.GetYearId(iCompId)), ref strError, iCompId, "@iSId", Convert.ToInt32(sMapId));
+                if (ds == null || ds.Tables.Count == 0 || ds.Tables[0].Rows.Count == 0)
+                {
+                    return 0;
+                }
+                return Convert.ToInt32(ds.Tables[0].Rows[0]["iDeleted"]);
+            }
+            catch (Exception ex)
+            {
+                FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] DeleteVoucherMappingData : " + ex.Message);
+                strError = ex.Message;
+                return 0;
+            }
+        }
+
+        /// <summary>
         /// The voucher types mapped for e-invoicing (cGST_EInvoiceSections_ of the year) with
         /// their names; null with the reason in strError when the query fails.
         /// </summary>
