@@ -39,6 +39,9 @@ namespace Focus.Common.DataStructs
         // 013's e-way bill settings: the GST fields of the master type the tag names; a master
         // record (MasterAPI) saved as SaveMaster saves it
         MasterExtraFieldsCreation,
-        SaveMasterFromJSON
+        SaveMasterFromJSON,
+        // 015's GSTIN state load reads an account through it with GetMasterAPIData's arguments
+        // (master type, master id, language, alternate language, tree, attributes)
+        Master = GetMasterAPIData
     }
 }

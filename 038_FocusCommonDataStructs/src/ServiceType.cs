@@ -44,6 +44,8 @@ namespace Focus.Common.DataStructs
         General = Transaction,
         TransportType = Transaction,
         Simple = Transaction,
-        ExternalCall = GeneralRequest + 1
+        ExternalCall = GeneralRequest + 1,
+        // the name 015's GSTIN state load gives the masters service (it sends it MastersMethods)
+        MasterN = Masters
     }
 }
