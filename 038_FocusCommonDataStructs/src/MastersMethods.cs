@@ -40,6 +40,9 @@ namespace Focus.Common.DataStructs
         // record (MasterAPI) saved as SaveMaster saves it
         MasterExtraFieldsCreation,
         SaveMasterFromJSON,
+        // the voucher entry screen's names; no source gives their numbers: numbered on
+        IItemValuation,
+        MasterVariable,
         // 015's GSTIN state load reads an account through it with GetMasterAPIData's arguments
         // (master type, master id, language, alternate language, tree, attributes)
         Master = GetMasterAPIData
