@@ -8,5 +8,9 @@ namespace Focus.Common.DataStructs
         NO = 1,
         YES = 2,
         YES_BODY = 3,
+        // 028's inward reservation: the inventory tag does not apply to the voucher (NO), or it is
+        // assigned in its header (YES); a tag per row (YES_BODY) applies but is not assigned
+        DoNotApply = NO,
+        InvTagAssigned = YES,
     }
 }

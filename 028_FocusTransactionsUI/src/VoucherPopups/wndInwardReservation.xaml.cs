@@ -51,7 +51,7 @@ namespace Focus.Transactions.UI.VoucherPopups
             bPopUpLoad = true;
             // The inventory tag number comes from the general preferences. It is sent to the
             // server with every reload and used below to find the tag's display name.
-            iInvTag = Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.GeneralPreferences, Preferences.GeneralPreferences.InvTagNo);
+            iInvTag = global::Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.GeneralPreferences, Preferences.GeneralPreferences.InvTagNo);
 
             // Only this preference decides whether the Reserve By Batch column of the product grid
             // is visible. bAllowExpBatches is not read here.
@@ -1129,7 +1129,7 @@ namespace Focus.Transactions.UI.VoucherPopups
         {
 
             // This preference sets the number of decimal places allowed in a reserve quantity.
-            int val = Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.ResOptions, Preferences.ResOptions.ReserveQtyExcludingDecPoint);
+            int val = global::Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.ResOptions, Preferences.ResOptions.ReserveQtyExcludingDecPoint);
             bool isValid = true;
             // A minus sign is accepted only as the first character, when the box is empty.
             if (e.Text.Equals("-"))
