@@ -293,6 +293,51 @@ namespace DravaTra.BL
             }
         }
 
+        /// <summary>
+        /// Saves BOMs read from a spreadsheet through SaveBom, one status each: a new BOM (no id)
+        /// is refused when its code exists; its variants are the named ones (ids as given, the
+        /// first the default when bDefault), or one "Default" variant; a BOM saved again has its
+        /// lines replaced by the sheet's.
+        /// </summary>
+        public List<BOMXLStatus> SaveBOMFromXL(List<BOMXL> lstBOMXLData, int iUserId, int iLanguageId, int iCompanyId)
+        {
+            List<BOMXLStatus> lstStatus = new List<BOMXLStatus>();
+            Database db = DatabaseWrapper.GetDatabase(iCompanyId);
+            foreach (BOMXL x in lstBOMXLData ?? new List<BOMXL>())
+            {
+                BOMXLStatus objStatus = new BOMXLStatus { bNewBOM = x.iBomId == 0, BOMCOde = x.strCode };
+                lstStatus.Add(objStatus);
+                if (x.iBomId == 0 && CheckBOMCodeExistsOrNot(x.strCode, iCompanyId))
+                {
+                    objStatus.strErrorMessage = "BOM code already exists";
+                    continue;
+                }
+                SaveNewBomHeader[] arrHeader = { new SaveNewBomHeader { BomId = x.iBomId, Name = x.strName, Code = x.strCode, Description = x.strDesc, iType = x.iType, CreatedBy = iUserId, ModifiedBy = iUserId } };
+                string[] arrNames = x.Variants != null && x.Variants.Length > 0 ? x.Variants : new[] { "Default" };
+                SaveVariantDetails[] arrVariants = arrNames.Select((sName, k) => new SaveVariantDetails
+                {
+                    VariantName = sName,
+                    VariantId = x.iVariantIds != null && k < x.iVariantIds.Length ? x.iVariantIds[k] : 0,
+                    Default = k == 0 && (x.bDefault || x.Variants == null || x.Variants.Length == 0) ? 1 : 0
+                }).ToArray();
+                SaveBomBody[] arrBody = (x.arrBodyFlds ?? new BOMBodyXL[0]).Select((b, k) => new SaveBomBody
+                {
+                    ProductId = b.iProduct, Quantity = Convert.ToDecimal(b.dQty), Rate = Convert.ToDecimal(b.dRate), Unit = b.iUnit,
+                    dScrap = Convert.ToDecimal(b.dScrapPerc), TrailScrapPerc = Convert.ToDecimal(b.dTrailScrapPerc), ScrapType = b.iScrapType,
+                    bInput = b.bInput ? 1 : 0, IsMainOutPut = b.bMainOutput ? 1 : 0, AlternateOf = b.iAlternateOf, VariantId = b.iVariantId, TabIndex = k
+                }).ToArray();
+                string strOldLines = string.Empty;
+                if (x.iBomId > 0)
+                    strOldLines = string.Join(",", db.ExecuteDataSet(Command(db, "select B.iBomBodyId from mMRP_BomBody B inner join mMRP_BomVariantHeader VH on VH.iVariantId=B.iVariantId where VH.iBomId=@iBomId", x.iBomId))
+                        .Tables[0].Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])));
+                int iBomId = x.iBomId;
+                objStatus.bSucceed = SaveBom(arrHeader, arrBody, arrVariants, ref iBomId, strOldLines, null, iCompanyId) == 1;
+                if (!objStatus.bSucceed)
+                    objStatus.strErrorMessage = "BOM is not saved";
+            }
+            return lstStatus;
+        }
+
         private static void SetColumn(Database db, DbTransaction tran, string sTable, string sColumn, object objValue, string sKey, int iKey)
         {
             DbCommand cmd = db.GetSqlStringCommand(string.Format("update {0} set [{1}]=@objValue where {2}=@iKey", sTable, sColumn.Replace("]", "]]"), sKey));
