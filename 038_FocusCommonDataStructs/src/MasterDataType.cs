@@ -234,5 +234,7 @@ namespace Focus.Common.DataStructs
         YESNO = 214,
         YESNOCOMBO = 215,
         varchar = 216,
+        // 008's PDC discounting: a formula list field (the tags it copies); numbered on.
+        FormulaList = varchar + 1
     }
 }

@@ -27,5 +27,7 @@ namespace Focus.Transactions.DataStructs
         ReversingJournal = 17,
         TriggeredVoucher = 18,
         Web = 19,
+        // 008's PDC conversion: a voucher converted from a post-dated cheque
+        PDC = Web + 1
     }
 }
