@@ -42,6 +42,9 @@ namespace Focus.Common.DataStructs
         SaveMasterFromJSON,
         // the voucher entry screen's names; no source gives their numbers: numbered on
         IItemValuation,
-        MasterVariable
+        MasterVariable,
+        // 015's GSTIN state load reads an account through it with GetMasterAPIData's arguments
+        // (master type, master id, language, alternate language, tree, attributes)
+        Master = GetMasterAPIData
     }
 }
