@@ -45,6 +45,60 @@ namespace Focus.TranSettings.BL
         }
 
         /// <summary>
+        /// Saves the reports a voucher type opens from its master fields (cCore_VoucherReports: the
+        /// master type, the field, the report and its two filters), in place of the type's saved
+        /// ones. Empty on success, else the error.
+        /// </summary>
+        public string SaveVoucherReport(VoucherReport[] arrVWReport, int iVoucherType, int iComp)
+        {
+            Database db = DatabaseWrapper.GetDatabase(iComp);
+            using (DbConnection con = db.CreateConnection())
+            {
+                con.Open();
+                DbTransaction trans = con.BeginTransaction();
+                try
+                {
+                    DbCommand cmd = db.GetSqlStringCommand(string.Format("DELETE FROM cCore_VoucherReports{0} WHERE iVoucherType = @iVoucherType", GetSuffix(iComp)));
+                    db.AddInParameter(cmd, "@iVoucherType", DbType.Int32, iVoucherType);
+                    db.ExecuteNonQuery(cmd, trans);
+                    foreach (VoucherReport objReport in arrVWReport ?? new VoucherReport[0])
+                    {
+                        cmd = db.GetSqlStringCommand(string.Format("INSERT INTO cCore_VoucherReports{0} (iVoucherType, iMasterId, iFieldId, iReportId, iFilter1, iFilter2) VALUES (@iVoucherType, @iMasterId, @iFieldId, @iReportId, @iFilter1, @iFilter2)", GetSuffix(iComp)));
+                        db.AddInParameter(cmd, "@iVoucherType", DbType.Int32, iVoucherType);
+                        db.AddInParameter(cmd, "@iMasterId", DbType.Int32, objReport.iMasterId);
+                        db.AddInParameter(cmd, "@iFieldId", DbType.Int32, objReport.iFieldId);
+                        db.AddInParameter(cmd, "@iReportId", DbType.Int32, objReport.iReportId);
+                        db.AddInParameter(cmd, "@iFilter1", DbType.Int32, objReport.iFilter1);
+                        db.AddInParameter(cmd, "@iFilter2", DbType.Int32, objReport.iFilter2);
+                        db.ExecuteNonQuery(cmd, trans);
+                    }
+                    trans.Commit();
+                    return string.Empty;
+                }
+                catch (Exception ex)
+                {
+                    trans.Rollback();
+                    return ex.Message;
+                }
+            }
+        }
+
+        /// <summary>The reports the voucher type opens from its master fields (see SaveVoucherReport).</summary>
+        public VoucherReport[] LoadVoucherReport(int iVoucherType, int iComp)
+        {
+            List<VoucherReport> lstReports = new List<VoucherReport>();
+            Database db = DatabaseWrapper.GetDatabase(iComp);
+            DbCommand cmd = db.GetSqlStringCommand(string.Format("SELECT iMasterId, iFieldId, iReportId, iFilter1, iFilter2 FROM cCore_VoucherReports{0} with (ReadUncommitted) WHERE iVoucherType = @iVoucherType", GetSuffix(iComp)));
+            db.AddInParameter(cmd, "@iVoucherType", DbType.Int32, iVoucherType);
+            using (IDataReader dr = db.ExecuteReader(cmd))
+            {
+                while (dr.Read())
+                    lstReports.Add(new VoucherReport { iMasterId = Convert.ToInt32(dr["iMasterId"]), iFieldId = Convert.ToInt32(dr["iFieldId"]), iReportId = Convert.ToInt32(dr["iReportId"]), iFilter1 = Convert.ToInt32(dr["iFilter1"]), iFilter2 = Convert.ToInt32(dr["iFilter2"]) });
+            }
+            return lstReports.ToArray();
+        }
+
+        /// <summary>
         /// Deletes a rule of a voucher (with its conditions) through the masters' rules.
         /// </summary>
         public int DeleteVoucherRule(int iRuleId, int iComp)

@@ -38,7 +38,7 @@ namespace Focus.Transactions.BL
             return new PIOData
             {
                 DocNo = Convert.ToString(dr["sDocNo"]), Date = ToInt(dr["iDate"]), InvTag = ToInt(dr["iInvTag"]), RaisePOonPIR = Convert.ToBoolean(dr["bRaisePOonPIR"]), RaiseIssuetoProductionandReceiptfromProduction = Convert.ToBoolean(dr["bRaiseIssueReceipt"]),
-                POIDetails = Table(objDb, null, "select iProductId, fQuantity, iUnit, fQuantityInBase, iProductOrderId from tMrp_PIODetails" + s + " where iPIOId = @p0", ToInt(dr["iPIOId"])).Rows.Cast<DataRow>()
+                POIDetails = Table(objDb, null, "select iProductId, fQuantity, iUnit, fQuantityInBase, iProdOrderId from tMrp_PIODetails" + s + " where iPIOId = @p0", ToInt(dr["iPIOId"])).Rows.Cast<DataRow>()
                     .Select(d => new PIODetail { ProductId = ToInt(d[0]), Quantity = Convert.ToDouble(d[1]), Unit = ToInt(d[2]), QuantityInBase = Convert.ToDouble(d[3]), ProductOrderId = ToInt(d[4]) }).ToArray()
             };
         }
@@ -73,7 +73,7 @@ namespace Focus.Transactions.BL
                 }
                 foreach (PIODetail objRow in objPIO.POIDetails ?? new PIODetail[0])
                 {
-                    Execute(objDb, t, "insert into tMrp_PIODetails" + s + " (iPIOId, iProductId, fQuantity, iUnit, fQuantityInBase, iProductOrderId) values (@p0, @p1, @p2, @p3, @p4, @p5)", iId, objRow.ProductId, objRow.Quantity, objRow.Unit, objRow.QuantityInBase, objRow.ProductOrderId);
+                    Execute(objDb, t, "insert into tMrp_PIODetails" + s + " (iPIOId, iProductId, fQuantity, iUnit, fQuantityInBase, iProdOrderId) values (@p0, @p1, @p2, @p3, @p4, @p5)", iId, objRow.ProductId, objRow.Quantity, objRow.Unit, objRow.QuantityInBase, objRow.ProductOrderId);
                 }
             });
         }
@@ -83,7 +83,7 @@ namespace Focus.Transactions.BL
         {
             Database objDb = DatabaseWrapper.GetDatabase(iCompanyId);
             string s = Sfx(iCompanyId);
-            if (ToInt(Scalar(objDb, null, "select count(*) from tMrp_PIODetails" + s + " D join tMrp_PIO" + s + " P on P.iPIOId = D.iPIOId where P.sDocNo = @p0 and D.iProductOrderId > 0", strProdId ?? "")) > 0)
+            if (ToInt(Scalar(objDb, null, "select count(*) from tMrp_PIODetails" + s + " D join tMrp_PIO" + s + " P on P.iPIOId = D.iPIOId where P.sDocNo = @p0 and D.iProdOrderId > 0", strProdId ?? "")) > 0)
             {
                 return "Production orders were raised for " + strProdId;
             }

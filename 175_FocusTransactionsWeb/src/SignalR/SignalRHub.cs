@@ -10,7 +10,7 @@ namespace Focus.Transactions.Web.SignalR
     /// </summary>
     public class SignalRHub
     {
-        public void MethodOfServerPassingObject(string strSessionId, Transaction objTrans, VoucherPostStatus objStatus)
+        public void MethodOfServerPassingObject(string strSessionId, Focus.Transactions.DataStructs.Transaction objTrans, VoucherPostStatus objStatus)
         {
             FConvert.LogFile("SignalR.log", strSessionId + " : " + (objStatus == null ? "" : objStatus.VoucherNo + (objStatus.Posted ? " posted" : " not posted")));
         }
