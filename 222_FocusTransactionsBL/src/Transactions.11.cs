@@ -67,19 +67,20 @@ namespace Focus.Transactions.BL
             }
         }
 
-        private DataTable BinStock(Database objDb, string strWhere, params object[] arrValues)
+        private DataTable BinStock(Database objDb, int iCompId, string strWhere, params object[] arrValues)
         {
+            string y = Year(iCompId);
             return Table(objDb, null, "select S.iBinId, B.sName sBinName, isnull(W.sName, '') sWarehouse, S.iProductId, isnull(P.sName, '') sProduct, isnull(S.iSkidId, 0) iSkidId, isnull(K.sSkidNo, '') sSkidNo, isnull(S.iBatchId, 0) iBatchId, isnull(T.sBatchNo, '') sBatchNo, isnull(T.iMfDate, 0) iMfDate, isnull(T.iExpiryDate, 0) iExpiryDate, sum(S.fQuantity) fQty," +
-                " isnull((select sum(case when R.bReserveOrRelease = 0 then R.fQuantity else -R.fQuantity end) from tCore_ReservedStock_" + Year(0) + " R where R.iProductId = S.iProductId and R.iInvTag = B.iWarehouseId), 0) fReserved from tCore_BinStock S join tCore_Bins_" + Year(0) +
-                " B on B.iBinId = S.iBinId left join mCore_Warehouse W on W.iMasterId = B.iWarehouseId left join mCore_Product P on P.iMasterId = S.iProductId left join tCore_Skid_" + Year(0) + " K on K.iId = S.iSkidId left join tCore_Batch_" + Year(0) +
-                " T on T.iBatchId = S.iBatchId and T.iBodyId = (select min(T2.iBodyId) from tCore_Batch_" + Year(0) + " T2 where T2.iBatchId = T.iBatchId) where " + strWhere +
+                " isnull((select sum(case when R.bReserveOrRelease = 0 then R.fQuantity else -R.fQuantity end) from tCore_ReservedStock_" + y + " R where R.iProductId = S.iProductId and R.iInvTag = B.iWarehouseId), 0) fReserved from tCore_BinStock S join tCore_Bins_" + y +
+                " B on B.iBinId = S.iBinId left join mCore_Warehouse W on W.iMasterId = B.iWarehouseId left join mCore_Product P on P.iMasterId = S.iProductId left join tCore_Skid_" + y + " K on K.iId = S.iSkidId left join tCore_Batch_" + y +
+                " T on T.iBatchId = S.iBatchId and T.iBodyId = (select min(T2.iBodyId) from tCore_Batch_" + y + " T2 where T2.iBatchId = T.iBatchId) where " + strWhere +
                 " group by S.iBinId, B.sName, W.sName, S.iProductId, P.sName, S.iSkidId, K.sSkidNo, S.iBatchId, T.sBatchNo, T.iMfDate, T.iExpiryDate, B.iWarehouseId", arrValues);
         }
 
         /// <summary>The product's stock and reserved stock in all bins, bin by bin (only bins holding it unless chkZeroBalance).</summary>
         public WMSItemDetail GetWMSItemDetail(int iProductId, int iCompanyId, bool chkZeroBalance)
         {
-            DataTable dt = BinStock(DatabaseWrapper.GetDatabase(iCompanyId), "S.iProductId = @p0", iProductId);
+            DataTable dt = BinStock(DatabaseWrapper.GetDatabase(iCompanyId), iCompanyId, "S.iProductId = @p0", iProductId);
             WMSBinProductDetail[] arrBins = dt.Rows.Cast<DataRow>().Where(dr => chkZeroBalance || ToDec(dr["fQty"]) != 0).Select(dr => new WMSBinProductDetail
             {
                 BinId = ToInt(dr["iBinId"]), BinName = Convert.ToString(dr["sBinName"]), WarehouseName = Convert.ToString(dr["sWarehouse"]), SkidId = ToInt(dr["iSkidId"]), SkidName = Convert.ToString(dr["sSkidNo"]),
@@ -91,7 +92,7 @@ namespace Focus.Transactions.BL
         /// <summary>A bin's stock, skid by skid with the products on each.</summary>
         public WMSBinDetail GetWMSBinDetail(int iLocationId, int iCompanyId)
         {
-            DataTable dt = BinStock(DatabaseWrapper.GetDatabase(iCompanyId), "S.iBinId = @p0", iLocationId);
+            DataTable dt = BinStock(DatabaseWrapper.GetDatabase(iCompanyId), iCompanyId, "S.iBinId = @p0", iLocationId);
             WMSBinDetail objBin = new WMSBinDetail { BinId = iLocationId };
             if (dt.Rows.Count > 0)
             {
@@ -119,7 +120,7 @@ namespace Focus.Transactions.BL
         /// <summary>A skid's stock, product by product, and where it stands.</summary>
         public WMSSkidDetail GetWMSSkidDetail(int iSkidtId, int iCompanyId)
         {
-            DataTable dt = BinStock(DatabaseWrapper.GetDatabase(iCompanyId), "S.iSkidId = @p0", iSkidtId);
+            DataTable dt = BinStock(DatabaseWrapper.GetDatabase(iCompanyId), iCompanyId, "S.iSkidId = @p0", iSkidtId);
             WMSSkidDetail objSkid = new WMSSkidDetail { SkidId = iSkidtId, ProductDetails = dt.Rows.Cast<DataRow>().Select(SkidProduct).ToArray() };
             if (dt.Rows.Count > 0)
             {
