@@ -47,5 +47,9 @@ namespace Focus.Common.DataStructs
         PurchaseOrder = 4896,
         SalesInvoice = 4897,
         SalesOrder = 4898,
+        // 008's PDC conversion: the credit (credit-note) class it lists receipts as, and the
+        // post-dated receipt class, which no source gives: a free class past VTTYPE's.
+        Credit = CreditNote,
+        PDR = 0x5100
     }
 }
