@@ -228,10 +228,7 @@ namespace Focus.Common.DataStructs
         /// </summary>
         public static bool ContainsRegValue(string strName)
         {
-            using (Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Focus", false))
-            {
-                return regKey != null && regKey.GetValue(strName) != null;
-            }
+            return GetRegistryValue(strName) != null;
         }
 
         /// <summary>
@@ -657,8 +654,8 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
-        /// The value of that name under the program's registry key (as ContainsRegValue), null when
-        /// the key or the value is missing.
+        /// The value of that name under the program's registry key (HKEY_LOCAL_MACHINE\Software\Focus),
+        /// null when the key or the value is missing.
         /// </summary>
         public static object GetRegistryValue(string strName)
         {
