@@ -33,15 +33,23 @@ namespace Focus.Tests.Web
             HttpContext.Current = null;
         }
 
-        public static HttpContext Start()
+        // Mono hands the configuration over once, when the first request is made: done here, once,
+        // so that tests running side by side never read the web configuration or put it back
+        static WebSession()
         {
             FieldInfo objConfig = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
             object objTestsConfig = objConfig.GetValue(null);
+            Start();
+            End();
+            objConfig.SetValue(null, objTestsConfig);
+        }
+
+        public static HttpContext Start()
+        {
             HttpContext ctx = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(new StringWriter()));
             SessionStateUtility.AddHttpSessionStateToContext(ctx, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 10, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             HttpContext.Current = ctx;
-            objConfig.SetValue(null, objTestsConfig);
             return ctx;
         }
     }
