@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Linq;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 namespace Focus.DatabaseFactory
@@ -78,6 +80,12 @@ namespace Focus.DatabaseFactory
                     return ex.Message;
                 }
             }
+        }
+
+        /// <summary>"@pN, …" for the values, which are appended to lstValues.</summary>
+        public static string InList(IEnumerable<object> arrIds, List<object> lstValues)
+        {
+            return string.Join(", ", arrIds.Select(o => { lstValues.Add(o); return "@p" + (lstValues.Count - 1); }));
         }
 
         public static int ToInt(object objValue)

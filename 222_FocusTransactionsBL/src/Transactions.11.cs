@@ -48,7 +48,7 @@ namespace Focus.Transactions.BL
             {
                 string y = Year(iCompanyId);
                 List<object> lstValues = new List<object>();
-                string strIn = string.Join(",", (arrTransId ?? new long[0]).Select(t => { lstValues.Add(t); return "@p" + (lstValues.Count - 1); }));
+                string strIn = ParameterizedSql.InList((arrTransId ?? new long[0]).Cast<object>(), lstValues);
                 if (strIn.Length == 0)
                 {
                     return new List<BinsQuantity>();

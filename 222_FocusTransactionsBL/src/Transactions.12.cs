@@ -274,10 +274,16 @@ namespace Focus.Transactions.BL
             return GetProductionOrderDataForRecieptProcessWise(iProductionOrder, 0, dSize, objProdPreferences, iCompanyId);
         }
 
+        /// <summary>The quantity of the order's main product.</summary>
+        private static decimal OrderedQuantity(Database objDb, long iProdOrderId, int iCompanyId)
+        {
+            return ToDec(Scalar(objDb, null, "select isnull(sum(fQuantity), 0) from tMrp_ProdOrderBody" + Sfx(iCompanyId) + " where iProdOrderId = @p0 and bMainProduct = 1", iProdOrderId));
+        }
+
         /// <summary>The cost shares of the order's outputs (of one process, 0 all): the receipt's shares for the order's full quantity.</summary>
         public List<ProdOutPutCostingPerData> GetCostPercentageForOutPutProducts(long iProductionOrder, int iProcessId, int iCompanyId)
         {
-            decimal dQty = ToDec(Scalar(DatabaseWrapper.GetDatabase(iCompanyId), null, "select isnull(sum(fQuantity), 0) from tMrp_ProdOrderBody" + Sfx(iCompanyId) + " where iProdOrderId = @p0 and bMainProduct = 1", iProductionOrder));
+            decimal dQty = OrderedQuantity(DatabaseWrapper.GetDatabase(iCompanyId), iProductionOrder, iCompanyId);
             return (List<ProdOutPutCostingPerData>)GetProductionOrderDataForRecieptProcessWise(iProductionOrder, iProcessId, dQty, null, iCompanyId)[1];
         }
 
@@ -289,7 +295,7 @@ namespace Focus.Transactions.BL
         {
             Database objDb = DatabaseWrapper.GetDatabase(iCompanyId);
             string s = Sfx(iCompanyId), y = Year(iCompanyId);
-            decimal dOrdered = ToDec(Scalar(objDb, null, "select isnull(sum(fQuantity), 0) from tMrp_ProdOrderBody" + s + " where iProdOrderId = @p0 and bMainProduct = 1", iProdOrderId));
+            decimal dOrdered = OrderedQuantity(objDb, iProdOrderId, iCompanyId);
             decimal dDone = ToDec(Scalar(objDb, null, "select isnull(sum(I.fQuantityInBase), 0) from tCore_Header_2" + s + " H2 join tCore_Header_" + y + " H on H.iHeaderId = H2.iHeaderId join tCore_Data_" + y + " D on D.iHeaderId = H.iHeaderId join tCore_Indta_" + y +
                 " I on I.iBodyId = D.iBodyId where H2.iProdOrderId = @p0 and (@p1 = 0 or H.iVoucherType = @p1) and (@p2 = 0 or H2.iProcessId = @p2) and H.bCancelled = 0", iProdOrderId, iVT, iProcessId));
             return new object[] { dOrdered, dDone, dOrdered - dDone };
@@ -298,7 +304,7 @@ namespace Focus.Transactions.BL
         /// <summary>The raw materials still to issue to the order on the date: the issue lines for what is left of its size.</summary>
         public TransBody[] GetRemainingToIssue(int iProdOrderId, int iDate, int iLoginId, int iCompanyId)
         {
-            decimal dSize = ToDec(Scalar(DatabaseWrapper.GetDatabase(iCompanyId), null, "select isnull(sum(fQuantity), 0) from tMrp_ProdOrderBody" + Sfx(iCompanyId) + " where iProdOrderId = @p0 and bMainProduct = 1", iProdOrderId));
+            decimal dSize = OrderedQuantity(DatabaseWrapper.GetDatabase(iCompanyId), iProdOrderId, iCompanyId);
             return GetProductionOrderDataForIssue(iProdOrderId, dSize, null, false, iCompanyId).arrTransBody;
         }
 

@@ -108,7 +108,7 @@ namespace Focus.Transactions.BL
             }
             string y = Year(iCompanyId);
             List<object> lstValues = new List<object>();
-            string strIn = string.Join(",", arrBatchId.Select(b => { lstValues.Add(b); return "@p" + (lstValues.Count - 1); }));
+            string strIn = ParameterizedSql.InList(arrBatchId.Cast<object>(), lstValues);
             long[] arrBodyIds = Table(DatabaseWrapper.GetDatabase(iCompanyId), null, "select distinct I.iBodyId from tCore_Indta_" + y + " I where I.iBatchId in (" + strIn + ")", lstValues.ToArray())
                 .Rows.Cast<DataRow>().Select(dr => Convert.ToInt64(dr[0])).ToArray();
             return arrBodyIds.Length == 0 ? new TransBody[0] : GetBodyData(arrBodyIds, 0, iCompanyId);

@@ -18,12 +18,6 @@ namespace Focus.Transactions.BL
     /// </summary>
     public partial class VoucherPopups
     {
-        /// <summary>"@pN, …" for the values, which are appended to lstValues.</summary>
-        private static string InList(IEnumerable<object> arrIds, List<object> lstValues)
-        {
-            return string.Join(", ", arrIds.Select(o => { lstValues.Add(o); return "@p" + (lstValues.Count - 1); }));
-        }
-
         /// <summary>The account's name (mCore_Account); empty when there is none.</summary>
         public string GetCustomerName(int iCustomerId, int iCompId)
         {
