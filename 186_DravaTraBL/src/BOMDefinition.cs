@@ -8,6 +8,7 @@ using Focus.Common.DataStructs;
 using Focus.CoreMasters.DataStructs;
 using Focus.DatabaseFactory;
 using BomDetails = DravaTra.DataStructs.BomDetails;
+using static Focus.DatabaseFactory.ParameterizedSql;
 
 namespace DravaTra.BL
 {
@@ -147,6 +148,14 @@ namespace DravaTra.BL
         /// </summary>
         public BOMExplodedDataFirstLevel[] GetBOMExplodedDataAtFirstLevel(int iProductId, int iVarientId, decimal dQuantity, int iCompanyId)
         {
+            return FirstLevelFor(FirstLevelLines(iProductId, iVarientId, iCompanyId), dQuantity);
+        }
+
+        /// <summary>
+        /// The main output's quantity (table 0) and the input lines (table 1) of the variant.
+        /// </summary>
+        private static DataSet FirstLevelLines(int iProductId, int iVarientId, int iCompanyId)
+        {
             Database db = DatabaseWrapper.GetDatabase(iCompanyId);
             DbCommand cmd = db.GetSqlStringCommand(@"select isnull((select top 1 fQty from mMRP_BomBody where iVariantId=@iVariantId and bInput=0
                 and (iProductId=@iProductId or bMainOutput=1) order by case when iProductId=@iProductId then 0 else 1 end),1)
@@ -156,7 +165,11 @@ namespace DravaTra.BL
                 where B.iVariantId=@iVariantId and B.bInput=1 order by B.iRowIndex");
             db.AddInParameter(cmd, "@iVariantId", DbType.Int32, iVarientId);
             db.AddInParameter(cmd, "@iProductId", DbType.Int32, iProductId);
-            DataSet ds = db.ExecuteDataSet(cmd);
+            return db.ExecuteDataSet(cmd);
+        }
+
+        private static BOMExplodedDataFirstLevel[] FirstLevelFor(DataSet ds, decimal dQuantity)
+        {
             decimal dOutputQty = Convert.ToDecimal(ds.Tables[0].Rows[0][0]);
             List<BOMExplodedDataFirstLevel> lstLines = new List<BOMExplodedDataFirstLevel>();
             foreach (DataRow r in ds.Tables[1].Rows)
@@ -328,8 +341,8 @@ namespace DravaTra.BL
                 }).ToArray();
                 string strOldLines = string.Empty;
                 if (x.iBomId > 0)
-                    strOldLines = string.Join(",", db.ExecuteDataSet(Command(db, "select B.iBomBodyId from mMRP_BomBody B inner join mMRP_BomVariantHeader VH on VH.iVariantId=B.iVariantId where VH.iBomId=@iBomId", x.iBomId))
-                        .Tables[0].Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])));
+                    strOldLines = string.Join(",", Table(db, null, "select B.iBomBodyId from mMRP_BomBody B inner join mMRP_BomVariantHeader VH on VH.iVariantId=B.iVariantId where VH.iBomId=@p0", x.iBomId)
+                        .Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])));
                 int iBomId = x.iBomId;
                 objStatus.bSucceed = SaveBom(arrHeader, arrBody, arrVariants, ref iBomId, strOldLines, null, iCompanyId) == 1;
                 if (!objStatus.bSucceed)
@@ -355,7 +368,7 @@ namespace DravaTra.BL
         {
             Database db = DatabaseWrapper.GetDatabase(iCompanyId);
             List<int> lstVariants = bDeleteVariant ? SplitColumns(strVariantIds).Select(v => Convert.ToInt32(v)).ToList()
-                : db.ExecuteDataSet(Command(db, "select iVariantId from mMRP_BomVariantHeader where iBomId=@iBomId", BomId)).Tables[0].Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r[0])).ToList();
+                : Table(db, null, "select iVariantId from mMRP_BomVariantHeader where iBomId=@p0", BomId).Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r[0])).ToList();
             using (DbConnection con = db.CreateConnection())
             {
                 con.Open();
@@ -364,19 +377,18 @@ namespace DravaTra.BL
                 {
                     foreach (int iVariantId in lstVariants)
                     {
-                        DbCommand cmdUsed = Command(db, string.Format("select count(*) from tMrp_ProdOrder{0} where iVaraintId=@iId", FConvert.GetSuffix(iCompanyId)), iVariantId);
-                        if (Convert.ToInt32(db.ExecuteScalar(cmdUsed, tran)) > 0)
+                        if (Convert.ToInt32(Scalar(db, tran, string.Format("select count(*) from tMrp_ProdOrder{0} where iVaraintId=@p0", FConvert.GetSuffix(iCompanyId)), iVariantId)) > 0)
                         {
                             tran.Rollback();
                             strErrMessage = "BOM is used in production orders";
                             return false;
                         }
-                        db.ExecuteNonQuery(Command(db, "delete from mMRP_BomBody where iVariantId=@iId delete from mMRP_BomVariantHeader where iVariantId=@iId", iVariantId), tran);
+                        Execute(db, tran, "delete from mMRP_BomBody where iVariantId=@p0 delete from mMRP_BomVariantHeader where iVariantId=@p0", iVariantId);
                     }
                     foreach (string sId in SplitColumns(strBomItemIds))
-                        db.ExecuteNonQuery(Command(db, "delete from mMRP_BomBody where iBomBodyId=@iId", Convert.ToInt32(sId)), tran);
+                        Execute(db, tran, "delete from mMRP_BomBody where iBomBodyId=@p0", Convert.ToInt32(sId));
                     if (!bDeleteVariant)
-                        db.ExecuteNonQuery(Command(db, "delete from mMRP_BomHeader where iBomId=@iId", BomId), tran);
+                        Execute(db, tran, "delete from mMRP_BomHeader where iBomId=@p0", BomId);
                     tran.Commit();
                     return true;
                 }
@@ -388,13 +400,6 @@ namespace DravaTra.BL
                     return false;
                 }
             }
-        }
-
-        private static DbCommand Command(Database db, string sSql, int iId)
-        {
-            DbCommand cmd = db.GetSqlStringCommand(sSql);
-            db.AddInParameter(cmd, sSql.Contains("@iBomId") ? "@iBomId" : "@iId", DbType.Int32, iId);
-            return cmd;
         }
 
         /// <summary>
@@ -414,8 +419,9 @@ namespace DravaTra.BL
         {
             if (iVariantId <= 0 || !setPath.Add(iVariantId))
                 return;
-            BOMExplodedDataFirstLevel[] arrLines = GetBOMExplodedDataAtFirstLevel(iProductId, iVariantId, dQty, iCompanyId);
-            BOMExplodedDataFirstLevel[] arrActual = GetBOMExplodedDataAtFirstLevel(iProductId, iVariantId, dActualQty, iCompanyId);
+            DataSet dsLines = FirstLevelLines(iProductId, iVariantId, iCompanyId);
+            BOMExplodedDataFirstLevel[] arrLines = FirstLevelFor(dsLines, dQty);
+            BOMExplodedDataFirstLevel[] arrActual = FirstLevelFor(dsLines, dActualQty);
             Routing objRouting = new Routing();
             for (int i = 0; i < arrLines.Length; i++)
             {
@@ -503,8 +509,6 @@ namespace DravaTra.BL
                 ds.Tables[2].Columns.Remove("iBomBodyId");
             return ds;
         }
-
-        private static int ToInt(object o) { return o == DBNull.Value ? 0 : Convert.ToInt32(o); }
 
         private static long ToLong(object o) { return o == DBNull.Value ? 0 : Convert.ToInt64(o); }
     }

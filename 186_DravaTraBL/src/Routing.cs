@@ -6,6 +6,7 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.Common.DataStructs;
 using Focus.DatabaseFactory;
 using DravaTra.DataStructs;
+using static Focus.DatabaseFactory.ParameterizedSql;
 
 namespace DravaTra.BL
 {
@@ -409,9 +410,5 @@ namespace DravaTra.BL
                 return null;
             }
         }
-
-        private static int ToInt(object o) { return o == DBNull.Value ? 0 : Convert.ToInt32(o); }
-
-        private static decimal ToDec(object o) { return o == DBNull.Value ? 0 : Convert.ToDecimal(o); }
     }
 }
