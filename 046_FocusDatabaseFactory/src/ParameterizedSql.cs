@@ -32,6 +32,7 @@ namespace Focus.DatabaseFactory
             if (objValue is decimal) return DbType.Decimal;
             if (objValue is double) return DbType.Double;
             if (objValue is bool) return DbType.Boolean;
+            if (objValue is byte[]) return DbType.Binary;
             return DbType.String;
         }
 

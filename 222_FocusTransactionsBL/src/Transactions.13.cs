@@ -119,7 +119,7 @@ namespace Focus.Transactions.BL
                 }
                 if (objHeader.biDocument != null)
                 {
-                    DbCommandWithBinary(objDb, t, "update tMrp_Forecast" + s + " set biDocument = @p1 where iForecastId = @p0", iId, objHeader.biDocument);
+                    Execute(objDb, t, "update tMrp_Forecast" + s + " set biDocument = @p1 where iForecastId = @p0", iId, objHeader.biDocument);
                 }
                 foreach (ForecastBody objRow in objHeader.lstData ?? new List<ForecastBody>())
                 {
@@ -127,14 +127,6 @@ namespace Focus.Transactions.BL
                 }
             });
             return strError == "" ? iId : 0;
-        }
-
-        private static void DbCommandWithBinary(Database objDb, System.Data.Common.DbTransaction objTran, string strSql, int iId, byte[] arrData)
-        {
-            System.Data.Common.DbCommand objCmd = objDb.GetSqlStringCommand(strSql);
-            objDb.AddInParameter(objCmd, "@p0", DbType.Int32, iId);
-            objDb.AddInParameter(objCmd, "@p1", DbType.Binary, arrData);
-            objDb.ExecuteNonQuery(objCmd, objTran);
         }
 
         /// <summary>A forecast with its rows, by number (null when there is none).</summary>
