@@ -12,8 +12,6 @@ using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
 using DradeVel.BL;
 using FControls;
-using FocusKeyHelper;
-using FocusConnection;
 
 namespace DradeVel.UI
 {

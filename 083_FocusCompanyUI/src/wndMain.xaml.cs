@@ -46,6 +46,8 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Statutory Returns", () => new DradeVel.UI.grdStatuatoryReturns(new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Import Returns File", () => new DradeVel.UI.wndImportFile(string.Empty, string.Empty, string.Empty, 1)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-1 Online Summary", () => new DradeVel.UI.wndGSTR1APISummary(new TelsaRix.Schema.Models.GSTR1.Summary_Outward())),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: e-Invoice Fields Mapping", () => new DradeVel.UI.wndEInvoiceFieldsMapping(true, new string[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: Duplicate Workflow", () => new DradeVel.UI.wndDuplicateWorkflow()),
             // 003_FocusCommonUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
             new KeyValuePair<string, Func<FrameworkElement>>("Rearrange Formula", () => new Focus.Common.UI.wndRearrangeFormula()),
