@@ -583,7 +583,7 @@ namespace Focus.Transactions.UI
             lstDetail.Add(new IdNamePair(2, iTags));
             lstDetail.Add(new IdNamePair(3, iCurrencyIDs));
             // The reply's ID picks which lookup list its Tag fills; unknown IDs are ignored.
-            lstReturn = (List<IdNamePair>)GlobalPref.CallServeRequest(new object[] { TransMethods.FetchAdjustmentData, lstDetail, m_iAgainstRefMasterTypeId }).ReturnData;
+            lstReturn = (List<IdNamePair>)GlobalPref.CallServeRequest(new object[] { TransMethods.PreFetchData, lstDetail, m_iAgainstRefMasterTypeId }).ReturnData;
             for (int i = 0; i < lstReturn.Count; i++)
             {
                 if (lstReturn[i].ID == 0)
