@@ -235,7 +235,9 @@ namespace FControls
         WorkWithProgress,
         Busy,
         Determinate,
-        Indeterminate
+        Indeterminate,
+        // the name the links screen gives the circle
+        Circular = Circle
     }
 
     public enum LineType

@@ -786,9 +786,9 @@ namespace Focus.Transactions.UI
             //get the data from report
             ReportMatrix objReportMatrix = null;
             RDConversion objConversion = new RDConversion(GlobalPref.CalType);
-            RDPreferenceData objPrefData = new RDPreferenceData((byte)CurrentData.Current.GetPreferenceValue(Focus.TranSettings.DataStructs.PreferenceCategories.Transaction, ExchangeRatePreferenceId),
-                                                                            Convert.ToBoolean(CurrentData.Current.GetPreferenceValue(Focus.TranSettings.DataStructs.PreferenceCategories.Transaction, RoundPreferenceId)),
-                                                                            Convert.ToBoolean(CurrentData.Current.GetPreferenceValue(Focus.TranSettings.DataStructs.PreferenceCategories.Printing, CompactPreferenceId)));
+            RDPreferenceData objPrefData = new RDPreferenceData((byte)CurrentData.Current.GetPreferenceValue(global::Focus.TranSettings.DataStructs.PreferenceCategories.Transaction, ExchangeRatePreferenceId),
+                                                                            Convert.ToBoolean(CurrentData.Current.GetPreferenceValue(global::Focus.TranSettings.DataStructs.PreferenceCategories.Transaction, RoundPreferenceId)),
+                                                                            Convert.ToBoolean(CurrentData.Current.GetPreferenceValue(global::Focus.TranSettings.DataStructs.PreferenceCategories.Printing, CompactPreferenceId)));
 
             //remove paging
             m_objRec.CurrentPage = 0;
@@ -1051,9 +1051,9 @@ namespace Focus.Transactions.UI
             {
                 Input objInput = new Input();
                 objInput.Params = new object[2];
-                objInput.Params[0] = RDMethods.EndReport;
-                objInput.Params[1] = m_objRec.UniqueId;
-                Connection.ServeRequest(ServiceType.Focus, objInput);
+                ((object[])objInput.Params)[0] = RDMethods.EndReport;
+                ((object[])objInput.Params)[1] = m_objRec.UniqueId;
+                Connection.ServeRequest(ServiceType.RDService, objInput);
             }
             catch (Exception ex)
             {

@@ -9,6 +9,7 @@ namespace Focus.Common.DataStructs
         RIGHT = Right,
         ALIGN_RIGHT = Right,
         ALIGN_CENTER = Center,
+        Centre = Center,
         // the voucher entry screen's names; no source gives their numbers: numbered on
         right = 6,
     }

@@ -32,6 +32,9 @@ namespace Focus.Common.DataStructs
         Schema,
         ServedComboDataArray,
         Tables,
-        UserContactDetails
+        UserContactDetails,
+        // the links screen's layout window saves a layout (report, sub report, layout, kind,
+        // the layout, user; answers the layout id); no service answers it yet
+        SaveReportLayout
     }
 }

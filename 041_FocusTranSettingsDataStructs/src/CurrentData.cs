@@ -28,6 +28,12 @@ namespace Focus.TranSettings.DataStructs
             get { return m_objCurrent; }
         }
 
+        // the name the links and copy-document screens give the same instance
+        public static CurrentData Current
+        {
+            get { return m_objCurrent; }
+        }
+
         /// <summary>
         /// The signed-in user.
         /// </summary>

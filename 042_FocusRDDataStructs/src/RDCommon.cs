@@ -123,5 +123,52 @@ namespace Focus.RD.DataStructs
             iStartDate = (dtStart.Year << 16) | (dtStart.Month << 8) | dtStart.Day;
             iEndDate = (dtEnd.Year << 16) | (dtEnd.Month << 8) | dtEnd.Day;
         }
-    }
+    
+        /// <summary>
+        /// Whether a report cell matches a search text under the operator: as numbers when both
+        /// read as numbers, else as text ignoring case (blank: null or empty text).
+        /// </summary>
+        public static bool CompareValues(object objValue, string strSearch, Operator eOperator)
+        {
+            string strValue = objValue == null ? string.Empty : Convert.ToString(objValue, CultureInfo.InvariantCulture);
+            strSearch = strSearch ?? string.Empty;
+            switch (eOperator)
+            {
+                case Operator.IsBlank:
+                    return strValue.Trim().Length == 0;
+                case Operator.IsNotBlank:
+                    return strValue.Trim().Length > 0;
+                case Operator.BeginWith:
+                    return strValue.StartsWith(strSearch, StringComparison.OrdinalIgnoreCase);
+                case Operator.DoesNotBeginWith:
+                    return !strValue.StartsWith(strSearch, StringComparison.OrdinalIgnoreCase);
+                case Operator.Contains:
+                    return strValue.IndexOf(strSearch, StringComparison.OrdinalIgnoreCase) >= 0;
+            }
+            decimal dValue, dSearch;
+            int iCompare;
+            if (decimal.TryParse(strValue, NumberStyles.Any, CultureInfo.InvariantCulture, out dValue)
+                && decimal.TryParse(strSearch, NumberStyles.Any, CultureInfo.InvariantCulture, out dSearch))
+                iCompare = dValue.CompareTo(dSearch);
+            else
+                iCompare = string.Compare(strValue, strSearch, StringComparison.OrdinalIgnoreCase);
+            switch (eOperator)
+            {
+                case Operator.Equal:
+                    return iCompare == 0;
+                case Operator.NotEqual:
+                    return iCompare != 0;
+                case Operator.LessThan:
+                    return iCompare < 0;
+                case Operator.GreaterThan:
+                    return iCompare > 0;
+                case Operator.LessThanOrEqual:
+                    return iCompare <= 0;
+                case Operator.GreaterThanOrEqual:
+                    return iCompare >= 0;
+                default:
+                    return false;
+            }
+        }
+}
 }

@@ -69,5 +69,58 @@ namespace Focus.RD.DataStructs
                     return strDay + strSep + strMonth + strSep + strYear;
             }
         }
-    }
+    
+        /// <summary>
+        /// A report cell's value as a layout column shows it. Numbers: divided by 1000 (bit 11 of
+        /// the column's Miscelleneous), sign reversed (bit 8), rounded to the column's decimals
+        /// (bits 0-2 of its ColumnAlignment) and, with bit 6 (insert commas) and the preferences'
+        /// separators, grouped. Date columns: the packed date in the column's date format (bits
+        /// 20-23) joined by its separator (bits 24-31). Other values come back as they are.
+        /// </summary>
+        public object ApplySettingOnData(object objValue, _Column objColumn)
+        {
+            if (objValue == null || objColumn == null)
+                return objValue;
+            if (objColumn.DataTypeId == MasterDataType.Date)
+            {
+                int iDate;
+                if (!int.TryParse(Convert.ToString(objValue), out iDate))
+                    return objValue;
+                return SetDateFormat((StandardDataFormat)((objColumn.Miscelleneous >> 20) & 0xF), iDate, RDCommon.GetDateSeparator(objColumn.Miscelleneous), 0, 0);
+            }
+            if (!(objValue is decimal || objValue is double || objValue is float || objValue is int || objValue is long || objValue is short || objValue is byte))
+                return objValue;
+            decimal dValue = Convert.ToDecimal(objValue);
+            if ((objColumn.Miscelleneous & (1 << 11)) != 0)
+                dValue = dValue / 1000;
+            if ((objColumn.Miscelleneous & (1 << 8)) != 0)
+                dValue = -dValue;
+            StaticTextClass objFormat = new StaticTextClass();
+            objFormat.DecimalInColumn = (byte)(objColumn.ColumnAlignment & 0x7);
+            objFormat.InsertComma = (objColumn.Miscelleneous & (1 << 6)) != 0;
+            return ApplyNumericProperties(objFormat, default(Sign), dValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>
+        /// A report page laid out by the request's saved layout: cell i + 1 of each row (cell 0
+        /// holds the row's own data) shown as layout column i sets it (ApplySettingOnData).
+        /// Rows keep their order and count.
+        /// </summary>
+        public ReportMatrix ApplyCustomization(ReportMatrix objMatrix, RepRecord objRecord, RDPreferenceData objPrefData)
+        {
+            RDPreferenceData = objPrefData;
+            if (objMatrix == null || objMatrix.ColumnData == null || objRecord == null || objRecord.ReportCustomize == null
+                || objRecord.ReportCustomize.Layout == null || objRecord.ReportCustomize.Layout.Columns == null)
+                return objMatrix;
+            _Column[] arrColumns = objRecord.ReportCustomize.Layout.Columns;
+            foreach (LineData objLine in objMatrix.ColumnData)
+            {
+                if (objLine == null || objLine.CellData == null)
+                    continue;
+                for (int iColumn = 0; iColumn < arrColumns.Length && iColumn + 1 < objLine.CellData.Length; iColumn++)
+                    objLine.CellData[iColumn + 1] = ApplySettingOnData(objLine.CellData[iColumn + 1], arrColumns[iColumn]);
+            }
+            return objMatrix;
+        }
+}
 }

@@ -22,5 +22,14 @@ namespace Focus.RD.DataStructs
                 lstColumns.Add(new ReportColumn((int)VTFIELDID.VTFIELDID_ACCOUNTNAME, "Account", MasterDataType.String, false));
             return lstColumns.ToArray();
         }
-    }
+    
+        /// <summary>
+        /// Whether a report's columns offer sorting: the reports of a voucher type (a report id
+        /// above 0) do, on text and number columns alike.
+        /// </summary>
+        public bool IsSortableReport(uint iReportId, bool bIsNumber)
+        {
+            return iReportId > 0;
+        }
+}
 }

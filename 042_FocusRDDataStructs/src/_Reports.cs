@@ -22,5 +22,10 @@ namespace Focus.RD.DataStructs
         /// The layout's html design (sHtml), empty when none is saved.
         /// </summary>
         public string Html { get; set; }
+
+        /// <summary>
+        /// The layout's columns and sub report.
+        /// </summary>
+        public _ReportLayout Layout { get; set; }
     }
 }
