@@ -561,7 +561,8 @@ namespace Focus.CoreTransaction.BL
                 {
                     // Any failure rolls back, returns false, and puts the full exception text in
                     // strErrorMsg rather than throwing.
-                    m_Trans.Rollback();
+                    if (m_Trans != null)
+                        m_Trans.Rollback();
                     strErrorMsg = ex.ToString();
                     return false;
                 }

@@ -497,7 +497,7 @@ namespace Focus.CoreTransaction.BL
                     int iUserType = Convert.ToInt32(objDB.ExecuteScalar(CommandType.Text, str));
                     if (iUserType > 0)
                     {
-                        List<Focus.RD.DataStructs.FieldData> lstfields = new List<Focus.RD.DataStructs.FieldData>();
+                        List<Focus.Common.DataStructs.FieldData> lstfields = new List<Focus.Common.DataStructs.FieldData>();
                         PDCToVoucherConversion clspdcvou = new PDCToVoucherConversion();
                         List<IdNamePair> lstIds = clspdcvou.CheckRoleMasters(iUserType, "1,3,5,7", ref lstfields, objDB, iCompanyId);
                         if (lstIds != null && lstIds.Count > 0)

@@ -174,7 +174,7 @@ namespace Focus.CoreTransaction.BL
                     objAllocationDataFilter.iAccountId = 0;
                     objAllocationDataFilter.iProductId = 0;
                     var dsAllocationDetails = GetAllocationLineWiseDetails(objAutoAllocationMobileSave.Vouchertype, iheaderId,
-                    false, eAllocationType, false, objAllocationDataFilter, objAutoAllocationMobileSave.CompanyId, strErrorMsg);
+                    false, eAllocationType, false, objAllocationDataFilter, objAutoAllocationMobileSave.CompanyId, strErrorMsg, 0);
                     // Only the first returned table is inspected. An empty result is reported as
                     // nothing to allocate rather than as an error.
                     if (dsAllocationDetails[0].DataArray == null || dsAllocationDetails[0].DataArray.Count() <= 0)
@@ -234,7 +234,7 @@ namespace Focus.CoreTransaction.BL
                     FConvert.LogFile("SaveAutoAllocationMobile.txt", "Before SaveAllocateUsersDetailsNew  " + " voucher type: " + objAutoAllocationMobileSave.Vouchertype + " voucher number: " + objAutoAllocationMobileSave.sVoucherNo + " Employee Id: " + objAutoAllocationMobileSave.EmployeeId + " priority: " + objAutoAllocationMobileSave.Priority + " Group Pick Id: " + objAutoAllocationMobileSave.GroupPickId);
                     // The false flag is passed through unchanged to the save. Any negative result
                     // is returned to the caller as is.
-                    int isave = SaveAllocateUsersDetailsNew(objAutoAllocationMobileSave.CompanyId, lstAssignedUsers, lstAllocateUsersLinewise, eAllocationType, false, ref strErrorMsg);
+                    int isave = SaveAllocateUsersDetailsNew(objAutoAllocationMobileSave.CompanyId, lstAssignedUsers, lstAllocateUsersLinewise, eAllocationType, false, ref strErrorMsg, iLoginId);
                     if (isave < 0)
                     {
                         return isave;
@@ -424,7 +424,8 @@ namespace Focus.CoreTransaction.BL
                 }
                 catch (Exception ex)
                 {
-                    m_Trans.Rollback();
+                    if (m_Trans != null)
+                        m_Trans.Rollback();
                     strErrorMsg = ex.ToString();
                     return -1;
                 }

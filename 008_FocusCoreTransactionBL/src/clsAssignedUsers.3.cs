@@ -514,7 +514,8 @@ namespace Focus.CoreTransaction.BL
                 {
                     // Any failure undoes every update from this call, not only the failing
                     // voucher.
-                    m_Trans.Rollback();
+                    if (m_Trans != null)
+                        m_Trans.Rollback();
                     strErrorMsg = ex.ToString();
                     return -1;
                 }

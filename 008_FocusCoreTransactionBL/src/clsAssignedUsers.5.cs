@@ -352,7 +352,8 @@ namespace Focus.CoreTransaction.BL
                 }
                 catch (Exception ex)
                 {
-                    m_Trans.Rollback();
+                    if (m_Trans != null)
+                        m_Trans.Rollback();
                     strErrorMsg = ex.ToString();
                     return -1;
                 }
@@ -573,7 +574,8 @@ namespace Focus.CoreTransaction.BL
                 }
                 catch (Exception ex)
                 {
-                    m_Trans.Rollback();
+                    if (m_Trans != null)
+                        m_Trans.Rollback();
                     strErrorMsg = ex.ToString();
                     return -1;
                 }

@@ -84,7 +84,8 @@ namespace Focus.CoreTransaction.BL
                 }
                 catch (Exception ex)
                 {
-                    m_Trans.Rollback();
+                    if (m_Trans != null)
+                        m_Trans.Rollback();
                     strErrorMsg = ex.ToString();
                     return -1;
                 }
@@ -158,7 +159,8 @@ namespace Focus.CoreTransaction.BL
                 }
                 catch (Exception ex)
                 {
-                    m_Trans.Rollback();
+                    if (m_Trans != null)
+                        m_Trans.Rollback();
                     strErrorMsg = ex.ToString();
                     return -1;
                 }

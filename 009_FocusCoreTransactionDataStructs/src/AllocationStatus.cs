@@ -18,6 +18,8 @@ namespace Focus.CoreTransaction.DataStructs
         // 010's quantity-wise allocation asks the pending work in no particular status
         // (Default) and the documents in progress
         Default,
-        Inprogress
+        Inprogress,
+        // the mobile lists' finished documents (008's clsAssignedUsers); numbered on
+        COMPLETED
     }
 }

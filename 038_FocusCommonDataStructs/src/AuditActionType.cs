@@ -62,6 +62,11 @@ namespace Focus.Common.DataStructs
         // 008's PDC conversion: the screen entered starts an entry, its exit or a view closes one.
         Enter = Create,
         Exit = End,
-        ViewSuccess = End
+        ViewSuccess = End,
+        // 008's allocations: a save per document starts an entry (as Create) and its success closes
+        // it (as End); a view left without saving closes one (as End).
+        UpdateByUserAssigned = Create,
+        Successful = End,
+        ActionWithoutSaving = End
     }
 }

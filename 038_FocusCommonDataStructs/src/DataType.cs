@@ -20,5 +20,8 @@ namespace Focus.Common.DataStructs
         InvTags = 11,
         Number = 12,
         Option = 13,
+        // 008's allocation grids quote these kinds of extra fields as text; numbered on
+        Char = 14,
+        DateTime = 15,
     }
 }

@@ -77,6 +77,9 @@ namespace Focus.Common.DataStructs
         General,
         Create,
         VocuherPost,
-        VoucherPostFinish
+        VoucherPostFinish,
+        // 008's allocations: a deletion (Modify) and a screen viewed; numbered on.
+        Modify,
+        ViewScreen
     }
 }

@@ -76,6 +76,8 @@ namespace Focus.Common.DataStructs
         PDCToVoucherConversion = MaturedPdc,
         Financial = Accounting,
         VoucherEntry = Transactions,
-        Payroll = Stock + 1
+        Payroll = Stock + 1,
+        // 008's allocation deletes: the employees' common module; numbered on.
+        EMPCommon
     }
 }

@@ -24,6 +24,11 @@ namespace Focus.Common.DataStructs
         MachinePacking,
         IPD,
         CWPControl,
-        BreakingControl
+        BreakingControl,
+        // the documents 008's allocation screens read the fields of (purchase indent, formulation
+        // requirement, stock requisition); numbered on
+        PurchaseIndent,
+        Formulation,
+        StockRequisition
     }
 }

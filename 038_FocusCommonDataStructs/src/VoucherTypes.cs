@@ -50,6 +50,19 @@ namespace Focus.Common.DataStructs
         // 008's PDC conversion: the credit (credit-note) class it lists receipts as, and the
         // post-dated receipt class, which no source gives: a free class past VTTYPE's.
         Credit = CreditNote,
-        PDR = 0x5100
+        PDR = 0x5100,
+        // 008's warehouse allocations (clsAssignedUsers) compare voucher classes: the material receipt
+        // (receiving, the receipt voucher type 8960 its gate-in reads), the put-away (12032 as its
+        // put-away screen reads), the material consumption (picking: the pick list's 11008) and the
+        // bin transfer (the move, 9984) as the source gives them; the replenishment (request),
+        // rework and QC clearance classes: no source, free class codes
+        Material_Receipt = 8960,
+        Put_Away = 12032,
+        Material_Consumption = 11008,
+        BinTransfer = 9984,
+        Replenish = 0x5500,
+        ReplinishMentRequest = Replenish,
+        Rework = 0x5600,
+        QCClearance = 0x5700
     }
 }

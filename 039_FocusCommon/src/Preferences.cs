@@ -21,6 +21,16 @@ namespace Focus.Common
         public const int SDateFormat = 7;
 
         /// <summary>
+        /// The inventory category's stock reservation fields (PreferencesCategory.Inventory): the
+        /// reservation level (StockReservationType) and, at product level, whether reservations go
+        /// by batch, bin and RMA number (008's clsAssignedUsers); numbered on, no source gives them.
+        /// </summary>
+        public const int StockReservation = 8;
+        public const int ReserveByBatch = 9;
+        public const int ReserveByBin = 10;
+        public const int ReserveByRMA = 11;
+
+        /// <summary>
         /// The Pronghorn settings (category 37): whether the socket is used, and each cache it
         /// holds; numbered from 1, no source gives them.
         /// </summary>

@@ -164,6 +164,16 @@ namespace Focus.TranSettings.DataStructs
         Finance_PostingAccounts,
         DefaultVoucherSettings,
         CompanySetup,
-        ArticleSetUp
+        ArticleSetUp,
+        // 008's allocations (clsAssignedUsers): the vendor/customer settings, the formulation
+        // requirement, the inventory's default tags and parameters, the quantity (decimals), the
+        // pool-stock preference and the transfer settings; no source gives the ids: numbered on.
+        VendorCustomer,
+        FormulationRequirement,
+        Inventory_DefaultTags,
+        InventoryParams,
+        Quantity,
+        Preference,
+        TransfersSettings
     }
 }

@@ -35,6 +35,9 @@ namespace Focus.TranSettings.DataStructs
         BatchBin = EOD_Calculate_SalesReturn_based_on + 3,
         // 008's cheque discounting: the customer account and sales person tags; numbered on.
         CustomerAccount,
-        SalesPerson
+        SalesPerson,
+        // 008's mobile allocation counts: the default inventory tag of the mobile operations' vouchers
+        // (a field of PreferenceCategories.Inventory_DefaultTags); numbered on.
+        DefaultTagForInventoryVouchers_For_Mobile_Operations
     }
 }

@@ -39,5 +39,16 @@ namespace Focus.CoreTransaction.DataStructs
 
         [DataMember]
         public int iToLocationId { get; set; }
+
+        // the moved line (from) and where it goes (to), and the document, as
+        // clsAssignedUsers.SaveMoveDetails writes them to cCore_Move and allocates the move
+        [DataMember]
+        public long iFromTransId { get; set; }
+
+        [DataMember]
+        public long iToTransId { get; set; }
+
+        [DataMember]
+        public int iHeaderId { get; set; }
     }
 }

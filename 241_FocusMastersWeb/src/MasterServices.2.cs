@@ -15,7 +15,8 @@ namespace Focus.Masters.Web
         /// <summary>
         /// 010's PDC conversion and cheque discounting, handed to PDCToVoucherConversion. The
         /// parameters follow the code in the order the windows send them (the log id last, not
-        /// used here); an error comes back as the Message. Other codes answer null.
+        /// used here); an error comes back as the Message. Other codes go to the allocations
+        /// (MasterServices.3.cs).
         /// </summary>
         private static Param ServeCoreTransactions(Object[] arrParams, Common.DataStructs.Session objSession)
         {
@@ -79,7 +80,7 @@ namespace Focus.Masters.Web
                     return Compression.Convert(new Output { ReturnData = bPosted && iErrorNo >= 0, Message = strErrorMsg ?? string.Empty, Status = iErrorNo });
 
                 default:
-                    return null;
+                    return ServeAllocations(arrParams, objSession);
             }
         }
     }

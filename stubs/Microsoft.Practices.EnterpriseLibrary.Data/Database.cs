@@ -197,6 +197,14 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             }
         }
 
+        /// <summary>
+        /// A command held as IDbCommand (one this database made): read as ExecuteReader(DbCommand).
+        /// </summary>
+        public IDataReader ExecuteReader(IDbCommand command)
+        {
+            return ExecuteReader((DbCommand)command);
+        }
+
         public IDataReader ExecuteReader(DbCommand command, DbTransaction transaction)
         {
             PrepareCommand(command, transaction);

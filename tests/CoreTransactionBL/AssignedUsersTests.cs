@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using Focus.CoreTransaction.BL;
+using Focus.CoreTransaction.DataStructs;
+using Xunit;
+
+namespace Focus.Tests.CoreTransactionBL
+{
+    // No SQL Server runs here: the allocation screen's save (what the service's SaveAssignedUsers
+    // answers) when the company database can't be opened: -1 and the error, where it rolled back a
+    // transaction never begun and threw a NullReferenceException.
+    public class AssignedUsersTests
+    {
+        [Fact]
+        public void SaveReportsTheFailureWhenTheDatabaseCannotBeOpened()
+        {
+            string strError = string.Empty;
+            List<AllocationData> lstDocs = new List<AllocationData> { new AllocationData { HeaderId = 5, UserId = 2 } };
+            Assert.Equal(-1, new clsAssignedUsers().SaveAllocateUsersDetails(72, lstDocs, AllocationType.PickList, ref strError, 1));
+            Assert.NotEmpty(strError);
+        }
+    }
+}
