@@ -510,6 +510,59 @@ namespace DravaTra.BL
             return ds;
         }
 
+        /// <summary>
+        /// The extra fields defined for a BOM screen (mMRP_ExtraFields of the screen, as the QC
+        /// screens read theirs), numbered from 0 in group order; a blank default is '' for text
+        /// and date fields (types 0 and 8) and '0' for the others outside 0–8. arrMasterList is
+        /// not filled.
+        /// </summary>
+        public DravaTra.DataStructs.ExtraFieldsData[] LoadBomExtraFieldData(int iScreenId, ref IdNamePair[] arrMasterList, int iCompanyId)
+        {
+            Database db = DatabaseWrapper.GetDatabase(iCompanyId);
+            DataTable dt = Table(db, null, @"select (-1 + row_number() over(order by sGroup,Id)) RowId,Id,bHeader,sName,iFieldType,iFieldSize,iScreenId,
+                case when (iFieldType=0 or iFieldType=8) and (sDefValue is null or sDefValue='') then ''
+                when (iFieldType<0 or iFieldType>8) and (sDefValue is null or sDefValue='') then '0' else sDefValue end sDefValue,
+                sValues,sFormula,iMasterId,IsMandatory,isnull(sCaption,'') Caption,sVariableName,isnull(bMappingQCStockTransfer,0) bMappingQCStockTransfer,
+                isnull(bVoucherHeader,-1) bVoucherHeader,sGroup from mMRP_ExtraFields where iScreenId=@p0", iScreenId);
+            return dt.Rows.Cast<DataRow>().Select(r => new DravaTra.DataStructs.ExtraFieldsData
+            {
+                RowId = Convert.ToInt32(r["RowId"]),
+                FieldId = Convert.ToInt32(r["Id"]),
+                RecordId = Convert.ToInt32(r["Id"]),
+                FieldName = Convert.ToString(r["sName"]),
+                FieldType = Convert.ToByte(r["iFieldType"]),
+                FieldSize = ToInt(r["iFieldSize"]),
+                IsHeader = Convert.ToBoolean(r["bHeader"]),
+                Formula = Convert.ToString(r["sFormula"]),
+                MasterId = ToInt(r["iMasterId"]),
+                ScreenId = Convert.ToInt32(r["iScreenId"]),
+                StringValues = Convert.ToString(r["sValues"]),
+                DefValue = Convert.ToString(r["sDefValue"]),
+                IsMandatory = r["IsMandatory"] != DBNull.Value && Convert.ToBoolean(r["IsMandatory"]),
+                Caption = Convert.ToString(r["Caption"]),
+                VariableName = Convert.ToString(r["sVariableName"]),
+                bMappingQCStockTransfer = Convert.ToBoolean(r["bMappingQCStockTransfer"]),
+                bVoucherHeader = Convert.ToInt32(r["bVoucherHeader"]),
+                Group = Convert.ToString(r["sGroup"])
+            }).ToArray();
+        }
+
+        /// <summary>
+        /// Deletes the BOMs of the list (each through DeleteBom: the whole BOM when ID2 is 0, else
+        /// only the variant ID2); those it keeps come back, Name telling why.
+        /// </summary>
+        public List<DualIdNamePair> DeleteMultipleBom(List<DualIdNamePair> lstBomList, int iCompanyId, int iEditingLocation, int iModifiedBy, long iModifiedDate)
+        {
+            List<DualIdNamePair> lstKept = new List<DualIdNamePair>();
+            foreach (DualIdNamePair objBom in lstBomList ?? new List<DualIdNamePair>())
+            {
+                string strError = string.Empty;
+                if (!DeleteBom(objBom.ID, objBom.ID2 > 0 ? objBom.ID2.ToString() : string.Empty, string.Empty, objBom.ID2 > 0, iCompanyId, iEditingLocation, iModifiedBy, iModifiedDate, ref strError))
+                    lstKept.Add(new DualIdNamePair { ID = objBom.ID, ID2 = objBom.ID2, Name = strError });
+            }
+            return lstKept;
+        }
+
         private static long ToLong(object o) { return o == DBNull.Value ? 0 : Convert.ToInt64(o); }
     }
 }

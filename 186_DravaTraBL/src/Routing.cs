@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Linq;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Focus.Common.DataStructs;
 using Focus.DatabaseFactory;
@@ -409,6 +410,131 @@ namespace DravaTra.BL
                 WriteLog(ex);
                 return null;
             }
+        }
+    
+
+        /// <summary>
+        /// Rewrites a routing in place (the routing screen's update): header, nodes and paths.
+        /// </summary>
+        public bool UpdateRouting(RoutingHeader objRoutingHeader, ref int iNewRoutingId, int iCompanyId)
+        {
+            return UpdateRouting(objRoutingHeader, ref iNewRoutingId, iCompanyId, null);
+        }
+
+        /// <summary>
+        /// Saves the process flow of a BOM: a routing of the BOM marked bBOMProcess, its code the
+        /// process code, one node per process on the process work centre with its inputs (the
+        /// quantity of each BOM input the process takes) and outputs (main output as type 0, its
+        /// share of the cost in sValue), and the paths between processes. New when iHeaderId is 0
+        /// (iNewHeaderId gets its id), else rewritten in place. A flow set as default takes the
+        /// default from the BOM's other routings. iUserId is not kept (the routing tables have no
+        /// user column). False when it fails (logged).
+        /// </summary>
+        public bool SaveBomProcess(BOMProcess objBomProcess, ref int iNewHeaderId, int iCompanyId, int iUserId)
+        {
+            Database db = DatabaseWrapper.GetDatabase(iCompanyId);
+            int iHeaderId = objBomProcess.iHeaderId;
+            string strError = InTransaction(db, tran =>
+            {
+                if (objBomProcess.bSetAsDefault)
+                    Execute(db, tran, "update mMRP_RoutingHeader set bSetAsDefault=0 where iBomId=@p0", objBomProcess.iBomId);
+                if (iHeaderId > 0)
+                    Execute(db, tran, @"update mMRP_RoutingHeader set sCode=@p1,iBomId=@p2,bSetAsDefault=@p3 where iRoutingId=@p0
+                        delete mMRP_RoutingBOMProduct where iBodyId in (select iBodyId from mMRP_RoutingNodes where iHeaderId=@p0)
+                        delete mMRP_RoutingOutput where iBodyId in (select iBodyId from mMRP_RoutingNodes where iHeaderId=@p0)
+                        delete mMRP_RoutingNodes where iHeaderId=@p0
+                        delete mMRP_RoutingPath where iHeaderId=@p0", iHeaderId, objBomProcess.sProcessCode ?? string.Empty, objBomProcess.iBomId, objBomProcess.bSetAsDefault);
+                else
+                    iHeaderId = ToInt(Scalar(db, tran, @"insert into mMRP_RoutingHeader (sCode,sDesc,iBomId,bSetAsDefault,fFromLotSize,fToLotSize,iChangeNo,iChange,sChangeDesc,iAuditId,
+                        sDocumentName,bActive,fSize,fQtyPlan,iVersion,bMRP,bTemplate,iValidFrom,iValidTo,bBOMProcess)
+                        values (@p0,'',@p1,@p2,0,0,0,0,'',0,'',1,0,0,0,0,0,0,0,1) select cast(scope_identity() as int)",
+                        objBomProcess.sProcessCode ?? string.Empty, objBomProcess.iBomId, objBomProcess.bSetAsDefault));
+                foreach (BOMProcessData p in objBomProcess.lstProcessData ?? new List<BOMProcessData>())
+                {
+                    int iBodyId = ToInt(Scalar(db, tran, @"insert into mMRP_RoutingNodes (iHeaderId,sProcessName,sDesc,iWorkCenterId,iNodeSeq,iProcessId)
+                        values (@p0,@p1,'',@p2,@p3,@p4) select cast(scope_identity() as int)",
+                        iHeaderId, p.sProcessName ?? string.Empty, objBomProcess.iProcessWorkCenter, p.iProcessSeq, p.iProcessId));
+                    foreach (BOMInputProcessData i in p.arrBOMInputProcessData ?? new BOMInputProcessData[0])
+                        Execute(db, tran, @"insert into mMRP_RoutingBOMProduct (iBodyId,iProductId,fQuantity,fTrailQuantity,bRoundOffToNextNumber,iScrapType,iBaseProcessId)
+                            values (@p0,@p1,@p2,0,0,0,@p3)", iBodyId, i.iProductId, i.dProcessQuantity, p.iProcessId);
+                    foreach (BOMOutputProcessData o in p.arrBOMOutputProcessData ?? new BOMOutputProcessData[0])
+                        Execute(db, tran, @"insert into mMRP_RoutingOutput (iBodyId,iProductId,fQuantity,fTrailQuantity,iType,bInventory,iCostingType,sValue,bUpdateProductionQty,iCostingOptions,iProcessId)
+                            values (@p0,@p1,@p2,@p3,@p4,1,@p5,@p6,0,0,@p7)", iBodyId, o.iProductId, o.dQuantity, o.dTotalTrailQuantity, o.bMainOutput ? 0 : 1,
+                            o.iCostingType, o.dCostPercentage.ToString(System.Globalization.CultureInfo.InvariantCulture), p.iProcessId);
+                }
+                foreach (BOMProcessPath path in objBomProcess.lstProcessPath ?? new List<BOMProcessPath>())
+                    Execute(db, tran, "insert into mMRP_RoutingPath (iHeaderId,iFrom,iTo,fQtyAfter) values (@p0,@p1,@p2,@p3)", iHeaderId, path.iFrom, path.iTo, path.dQtyAfter);
+            });
+            if (strError != string.Empty)
+            {
+                m_strError = strError;
+                FConvert.LogFile(strLogFile, strError);
+                return false;
+            }
+            iNewHeaderId = iHeaderId;
+            return true;
+        }
+
+        /// <summary>
+        /// Loads the process flow of a BOM (the routing iHeaderId, or the BOM's when it is 0):
+        /// header, processes in sequence with their inputs and outputs, the process work centre
+        /// and the paths. iLanguageId is not needed (the names come from the masters). Null when
+        /// the BOM has none or it fails (logged).
+        /// </summary>
+        public BOMProcess GetBomProcessData(int iHeaderId, int iBomId, int iLanguageId, int iCompanyId)
+        {
+            try
+            {
+                Database db = DatabaseWrapper.GetDatabase(iCompanyId);
+                if (iHeaderId > 0)
+                    iBomId = ToInt(Scalar(db, null, "select iBomId from mMRP_RoutingHeader where iRoutingId=@p0", iHeaderId));
+                BOMProcessPrint objPrint = GetBomProcessDataForPrint(iHeaderId, iBomId, iCompanyId);
+                if (objPrint == null)
+                    return null;
+                foreach (BOMProcessData p in objPrint.lstProcessData)
+                {
+                    p.arrBOMInputProcessData = objPrint.lstBOMInputProcessData.Where(i => i.iNodeId == p.iNodeId).ToArray();
+                    p.arrBOMOutputProcessData = objPrint.lstBOMOutputProcessData.Where(o => o.iNodeId == p.iNodeId).ToArray();
+                }
+                return new BOMProcess
+                {
+                    iHeaderId = objPrint.iHeaderId,
+                    sProcessCode = objPrint.sProcessCode,
+                    iBomId = objPrint.iBomId,
+                    bSetAsDefault = objPrint.bSetAsDefault,
+                    iProcessWorkCenter = ToInt(Scalar(db, null, "select top 1 iWorkCenterId from mMRP_RoutingNodes where iHeaderId=@p0 order by iNodeSeq", objPrint.iHeaderId)),
+                    lstProcessData = objPrint.lstProcessData,
+                    lstProcessPath = Table(db, null, "select iHeaderId,iFrom,iTo,fQtyAfter from mMRP_RoutingPath where iHeaderId=@p0", objPrint.iHeaderId).Rows.Cast<DataRow>()
+                        .Select(r => new BOMProcessPath { iHeaderId = objPrint.iHeaderId, iFrom = ToInt(r["iFrom"]), iTo = ToInt(r["iTo"]), dQtyAfter = ToDec(r["fQtyAfter"]) }).ToList()
+                };
+            }
+            catch (Exception ex)
+            {
+                WriteLog(ex);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Deletes the process flow of a BOM with its processes and paths; refused (strError) while
+        /// a production order uses it.
+        /// </summary>
+        public bool DeleteBOMProcess(int iHeaderId, ref string strError, int iCompanyId)
+        {
+            Database db = DatabaseWrapper.GetDatabase(iCompanyId);
+            if (ToInt(Scalar(db, null, string.Format("select count(*) from tMrp_ProdOrder{0} where iRoutingId=@p0", FConvert.GetSuffix(iCompanyId)), iHeaderId)) > 0)
+            {
+                strError = "BOM process is used in production orders";
+                return false;
+            }
+            strError = InTransaction(db, tran => Execute(db, tran, @"delete mMRP_RoutingBOMProduct where iBodyId in (select iBodyId from mMRP_RoutingNodes where iHeaderId=@p0)
+                delete mMRP_RoutingOutput where iBodyId in (select iBodyId from mMRP_RoutingNodes where iHeaderId=@p0)
+                delete mMRP_RoutingNodes where iHeaderId=@p0
+                delete mMRP_RoutingPath where iHeaderId=@p0
+                delete mMRP_RoutingHeader where iRoutingId=@p0 and bBOMProcess=1", iHeaderId));
+            if (strError != string.Empty)
+                FConvert.LogFile(strLogFile, strError);
+            return strError == string.Empty;
         }
     }
 }
