@@ -62,7 +62,7 @@ namespace DradeVel.BL
 							List<GSTFieldsMapping> list2 = GetCloseDBVoucherMappingDatabyRnVtBt(iCompId, iYearID, iVtype, sBType, ref text);
 							if (list2 == null)
 							{
-								 DradeVel.BL.SetLog.Log("DradeVelUI", System.DateTime.Now.ToString() + " PostReturnsValues - " + text);
+								 TelsaRix.Schema.SetLog.Log("DradeVelUI", System.DateTime.Now.ToString() + " PostReturnsValues - " + text);
 							}
 							// Keeps the first mapping for each field, column and table, so a field
 							// mapped twice to the same column yields one screen field.

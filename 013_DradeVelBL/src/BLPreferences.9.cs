@@ -15,7 +15,7 @@ namespace DradeVel.BL
         /// inside each save call. Any exception stops the remaining saves and is logged here, not
         /// thrown.
         /// </summary>
-        private void Focus8FieldCreation(string sGroup, List<ClsVoucherFieldsCreation> lstVoucherFlds, List<ClsVoucherFieldsCreation> lstVoucherScreenFlds)
+        private void Focus8FieldCreation(string sGroup, List<ClsVoucherFieldsCreation> lstVoucherFlds, List<ClsVoucherFieldsCreation> lstVoucherScreenFlds = null)
         {
             try
             {

@@ -31,6 +31,8 @@ namespace Focus.Common.DataStructs
         Total = 24,
         TransferToPnL = 25,
         // 008's PDC conversion: an inventory row (a product row)
-        InvTransaction = Product
+        InvTransaction = Product,
+        // 013's BLPreferences.23 keeps only the ordinary rows of a voucher it reposts
+        normalItem = Normal
     }
 }
