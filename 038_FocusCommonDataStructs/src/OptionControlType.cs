@@ -95,5 +95,8 @@ namespace Focus.Common.DataStructs
         MultiSelect = 78,
         // 028's bins popup: the product category look-up (the masters of the category's master type)
         ProductCategory = StandardOption,
+        // 015's unregistered-dealer purchase grid: a master look-up searched as the user types, keyed
+        // by the master's id (another name)
+        AutoSuggestWithKey = OptionControlSearchMaster,
     }
 }

@@ -48,6 +48,9 @@ namespace Focus.Common.DataStructs
         Trans = Transaction,
         ExternalCall = GeneralRequest + 1,
         // the name 015's GSTIN state load gives the masters service (it sends it MastersMethods)
-        MasterN = Masters
+        MasterN = Masters,
+        // the name 015's unregistered-dealer purchase gives the transaction service (it sends it
+        // TransMethods.DeleteTransactions)
+        TransM = Transaction
     }
 }

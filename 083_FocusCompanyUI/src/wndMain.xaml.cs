@@ -48,6 +48,8 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-1 Online Summary", () => new DradeVel.UI.wndGSTR1APISummary(new TelsaRix.Schema.Models.GSTR1.Summary_Outward())),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: e-Invoice Fields Mapping", () => new DradeVel.UI.wndEInvoiceFieldsMapping(true, new string[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Duplicate Workflow", () => new DradeVel.UI.wndDuplicateWorkflow()),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-1 Generated Preview", () => new DradeVel.UI.wndGeneratedPreview(false, null, null, null, null, null)),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: Unregistered Dealer Purchases", () => new DradeVel.UI.wndURDealerPurchase(new List<DradeVel.DataStructs.ClsRMCVoucherData>(), 0, string.Empty, false, false, false, 0, false, string.Empty, new List<DradeVel.DataStructs.ValidateProduct>(), 0, string.Empty)),
             // 003_FocusCommonUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
             new KeyValuePair<string, Func<FrameworkElement>>("Rearrange Formula", () => new Focus.Common.UI.wndRearrangeFormula()),
