@@ -29,12 +29,12 @@ namespace NorvaRa.Controllers
             string sMasterTable = string.Empty;
             string sMasterName = string.Empty;
             MultiEntity objmulti = new MultiEntity();
-            objPref = objBLPreferences.GetPreferencesDetails(iCompanyId, GetiYearID.iYearID, out strError);
+            objPref = objBLPreferences.GetPreferencesDetails(iCompanyId, GetiYearID.iYearID, ref strError);
 
             if (objPref.iCDId > 0 && objPref.iTag > 0)
             {
                 int yearid = GetiYearID.iYearID;
-                List<TagDetails> objTagDetails = objBLPreferences.GetViewTagsData(iCompanyId, objPref.iTag, out strError);
+                List<TagDetails> objTagDetails = objBLPreferences.GetViewTagsData(iCompanyId, objPref.iTag, ref strError);
                 if (objPref.iTag > 0)
                 {
                     ViewBag.Multientity = "Show";
@@ -82,12 +82,12 @@ namespace NorvaRa.Controllers
             string sMasterTable = string.Empty;
             string sMasterName = string.Empty;
             MultiEntity objmulti = new MultiEntity();
-            objPref = objBLPreferences.GetPreferencesDetails(iCompanyId, GetiYearID.iYearID, out strError);
+            objPref = objBLPreferences.GetPreferencesDetails(iCompanyId, GetiYearID.iYearID, ref strError);
 
             if (objPref.iCDId > 0 && objPref.iTag > 0)
             {
                 int yearid = GetiYearID.iYearID;
-                List<TagDetails> objTagDetails = objBLPreferences.GetViewTagsData(iCompanyId, objPref.iTag, out strError);
+                List<TagDetails> objTagDetails = objBLPreferences.GetViewTagsData(iCompanyId, objPref.iTag, ref strError);
                 if (objPref.iTag > 0)
                 {
                     ViewBag.Multientity = "Show";
@@ -202,12 +202,12 @@ namespace NorvaRa.Controllers
             string sMasterTable = string.Empty;
             string sMasterName = string.Empty;
             MultiEntity objmulti = new MultiEntity();
-            objPref = objBLPreferences.GetPreferencesDetails(iCompanyId, GetiYearID.iYearID, out strError);
+            objPref = objBLPreferences.GetPreferencesDetails(iCompanyId, GetiYearID.iYearID, ref strError);
 
             if (objPref.iCDId > 0 && objPref.iTag > 0)
             {
                 int yearid = GetiYearID.iYearID;
-                List<TagDetails> objTagDetails = objBLPreferences.GetViewTagsData(iCompanyId, objPref.iTag, out strError);
+                List<TagDetails> objTagDetails = objBLPreferences.GetViewTagsData(iCompanyId, objPref.iTag, ref strError);
                 if (objPref.iTag > 0)
                 {
                     ViewBag.Multientity = "Show";
@@ -263,7 +263,7 @@ namespace NorvaRa.Controllers
             {
                 success = true;
                 message = "Deleted successfully.";
-                List<ReturnsCredentials> list = objBLPreferences.GetReturnsCredentials(iCompanyId, iTagMasterId, out strError);
+                List<ReturnsCredentials> list = objBLPreferences.GetReturnsCredentials(iCompanyId, iTagMasterId, ref strError);
                 tablehtml = GetMultiReturnsGrid(iCompanyId, list);
                 
             }
@@ -290,7 +290,7 @@ namespace NorvaRa.Controllers
             {
                 success = true;
                 message = "Deleted successfully.";
-                List<GSTEWayBill> list = objBLPreferences.GetMETagEWBMastersData(iCompanyId, out strError);
+                List<GSTEWayBill> list = objBLPreferences.GetMETagEWBMastersData(iCompanyId, ref strError);
                 tablehtml = GetMultiEWBGrid(iCompanyId, list);
                 if (string.IsNullOrWhiteSpace(tablehtml))
                 {
@@ -364,9 +364,9 @@ namespace NorvaRa.Controllers
             try
             {
                 int yearId = FConvert.GetYearId(iCompId);
-                objPref = objBLPreferences.GetPreferencesDetails(iCompId, yearId, out strError);
-                int iNatureOfDocumentType = objBLPreferences.GetNatureOfDocumentType(VoucherType, out strError);
-                List<VoucherMapping> list = objBLPreferences.GetSectionsDataByVoucherType(iCompId, VoucherType, out strError);
+                objPref = objBLPreferences.GetPreferencesDetails(iCompId, yearId, ref strError);
+                int iNatureOfDocumentType = objBLPreferences.GetNatureOfDocumentType(VoucherType, ref strError);
+                List<VoucherMapping> list = objBLPreferences.GetSectionsDataByVoucherType(iCompId, VoucherType, ref strError);
 
                 if(list.Count > 0)
                 {
@@ -392,7 +392,7 @@ namespace NorvaRa.Controllers
                 }
                 if (iNatureOfDocumentType > 0)
                 {
-                    natureOfDocument = objBLPreferences.GetNatureOfDocumentListByType(iNatureOfDocumentType, out strError);
+                    natureOfDocument = objBLPreferences.GetNatureOfDocumentListByType(iNatureOfDocumentType, ref strError);
                 }
                 else
                 {

@@ -55,7 +55,7 @@ namespace NorvaRa.Controllers
                 iPrefPlaceofSupply = -1;
                 iMultiTag = -1;
 
-                objPref = objBLPreferences.GetPreferencesDetails(CompanyId, Convert.ToInt32(GetiYearID.iYearID), out strError);
+                objPref = objBLPreferences.GetPreferencesDetails(CompanyId, Convert.ToInt32(GetiYearID.iYearID), ref strError);
 
                 List<GSTR1Filter> lstGSTR1Filter = GSTRFilterdata(CompanyId, objfilter);
 
@@ -70,7 +70,7 @@ namespace NorvaRa.Controllers
                 if (objPref.iTag > 0)
                 {
                     //Get Tag Name.
-                    List<TagDetails> objtag = objBLPreferences.GetTagsData(CompanyId, objPref.iTag, out strError);
+                    List<TagDetails> objtag = objBLPreferences.GetTagsData(CompanyId, objPref.iTag, ref strError);
                     if (objtag != null)
                     {
                         if (objtag.Count() > 0)
@@ -96,7 +96,7 @@ namespace NorvaRa.Controllers
                                     {
                                         decimal fAggregateTurnOverLFY = decimal.Zero,
                                         fAggregateTurnOverAprJun = decimal.Zero;
-                                        objPref.iTypeofTaxPayer = objBLGen.GetMETagTypeofTaxpayersGSTIN(CompanyId, Convert.ToInt32(objPref.iTag), iMultiTag, out sMultiTagGSTIN, out strError, out fAggregateTurnOverLFY, out fAggregateTurnOverAprJun);
+                                        objPref.iTypeofTaxPayer = objBLGen.GetMETagTypeofTaxpayersGSTIN(CompanyId, Convert.ToInt32(objPref.iTag), iMultiTag, ref sMultiTagGSTIN, ref strError, ref fAggregateTurnOverLFY, ref fAggregateTurnOverAprJun);
                                         // Last-year aggregate turnover is required for the
                                         // selected tag. Zero or a negative value stops the request
                                         // before any portal call is made.
@@ -110,7 +110,7 @@ namespace NorvaRa.Controllers
                                         // When the Daman-Diu flag is 1, the old-GSTIN lookup is
                                         // skipped and the state comes out as 0, so the
                                         // current-GSTIN branch below is taken.
-                                        string sPrefOLDGSTIN = iIsDamanDiuState == 1 ? "" : objBLGen.GetMETagOLDGSTINState(CompanyId, Convert.ToInt32(objPref.iTag), iMultiTag, out iPrefPlaceOfSupply, out strError);
+                                        string sPrefOLDGSTIN = iIsDamanDiuState == 1 ? "" : objBLGen.GetMETagOLDGSTINState(CompanyId, Convert.ToInt32(objPref.iTag), iMultiTag, ref iPrefPlaceOfSupply, ref strError);
 
                                         // State code 25 with the flag 0 uses the tag's old GSTIN
                                         // and that state. Every other case uses the tag's current
@@ -135,7 +135,7 @@ namespace NorvaRa.Controllers
                                             }
                                             else
                                             {
-                                                iPrefPlaceofSupply = objBLGen.GetMultiEnityTagStateIsGroup(CompanyId, Convert.ToInt32(objPref.iTag), iMultiTag, out bIsMultitag_GroupByTag, out strError);
+                                                iPrefPlaceofSupply = objBLGen.GetMultiEnityTagStateIsGroup(CompanyId, Convert.ToInt32(objPref.iTag), iMultiTag, ref bIsMultitag_GroupByTag, ref strError);
 
                                                 sPrefGSTIN = sMultiTagGSTIN;
                                             }
@@ -164,7 +164,7 @@ namespace NorvaRa.Controllers
 
                             // When the tag has no group value, the tag id itself is used as its
                             // text.
-                            sMultiEntityTag_IsGroup = objBLGen.GetMultiEnityTagIsGroup(CompanyId, Convert.ToInt32(objPref.iTag), iMultiTag, out strError);
+                            sMultiEntityTag_IsGroup = objBLGen.GetMultiEnityTagIsGroup(CompanyId, Convert.ToInt32(objPref.iTag), iMultiTag, ref strError);
                             if (string.IsNullOrWhiteSpace(sMultiEntityTag_IsGroup))
                             {
                                 sMultiEntityTag_IsGroup = iMultiTag.ToString();
@@ -241,7 +241,7 @@ namespace NorvaRa.Controllers
                     string strSavedAccessToken = string.Empty;
                     // A false result means the token lookup itself failed, which is different from
                     // finding no saved token.
-                    bool bValidAccessToken = objBLGen.GSTReturnsAPIAccessToken(apipostobj, out strSavedAccessToken, out strError);
+                    bool bValidAccessToken = objBLGen.GSTReturnsAPIAccessToken(apipostobj, ref strSavedAccessToken, ref strError);
 
                     if (bValidAccessToken)
                     {
@@ -283,7 +283,7 @@ namespace NorvaRa.Controllers
                                     strError = string.Empty;
                                     // The leading 1 is passed as the first argument to
                                     // GSTGETReturnsAPI.
-                                    bool bOutput = objBLGen.GSTGETReturnsAPI(1, apipostobj, out sMessage, out objReturnsStatusInfo, out strError);
+                                    bool bOutput = objBLGen.GSTGETReturnsAPI(1, apipostobj, ref sMessage, ref objReturnsStatusInfo, ref strError);
                                     if (bOutput)
                                     {
                                         if (objReturnsStatusInfo.response != null)

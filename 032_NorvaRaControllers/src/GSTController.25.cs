@@ -247,7 +247,7 @@ namespace NorvaRa.Controllers
                                     }
 
                                     decimal fTOLFY = 0.0M, fAggregateTurnOverAprJun = 0.0M;
-                                    objPref.iTypeofTaxPayer = objBLGen.GetMETagTypeofTaxpayersGSTIN(CompanyId, objPref.iTag, iMultiTag, out sGSTIN1, ref strError, out fTOLFY, out fAggregateTurnOverAprJun);
+                                    objPref.iTypeofTaxPayer = objBLGen.GetMETagTypeofTaxpayersGSTIN(CompanyId, objPref.iTag, iMultiTag, ref sGSTIN1, ref strError, ref fTOLFY, ref fAggregateTurnOverAprJun);
                                     // Filing is refused for the tag unless last year's aggregate
                                     // turnover is positive.
                                     if (fTOLFY <= 0)
@@ -260,7 +260,7 @@ namespace NorvaRa.Controllers
                                     // When iDamanDadra is 1 the old-GSTIN lookup is skipped, so
                                     // sOLDGSTIN1 stays empty and iOldGST stays 0. The branch below
                                     // then takes the current GSTIN path.
-                                    string sOLDGSTIN1 = iDamanDadra == 1 ? "" : objBLGen.GetMETagOLDGSTINState(CompanyId, objPref.iTag, iMultiTag, out iOldGST, out strError);
+                                    string sOLDGSTIN1 = iDamanDadra == 1 ? "" : objBLGen.GetMETagOLDGSTINState(CompanyId, objPref.iTag, iMultiTag, ref iOldGST, ref strError);
                                     // The old GSTIN and its state code replace the current ones
                                     // only when iDamanDadra is 0 and the tag's old state code is
                                     // exactly 25. In every other case the tag's current GSTIN and
@@ -280,7 +280,7 @@ namespace NorvaRa.Controllers
                                         {
                                             return Json(new { bFlag = false, msg = "Selected tag(" + sMeTag + ") in filter GSTIN can not be empty.", path = "" });
                                         }
-                                        iPrefPlaceofSupply = objBLGen.GetMultiEnityTagStateIsGroup(CompanyId, objPref.iTag, iMultiTag, out bIsGroup, ref strError);
+                                        iPrefPlaceofSupply = objBLGen.GetMultiEnityTagStateIsGroup(CompanyId, objPref.iTag, iMultiTag, ref bIsGroup, ref strError);
                                         sPrefGSTIN = sGSTIN1;
                                     }
 
@@ -305,7 +305,7 @@ namespace NorvaRa.Controllers
 
                             // When the tag has no group value, the tag id itself, as text, is
                             // passed on as sBL.
-                            sBL = objBLGen.GetMultiEnityTagIsGroup(CompanyId, objPref.iTag, iMultiTag, out strError);
+                            sBL = objBLGen.GetMultiEnityTagIsGroup(CompanyId, objPref.iTag, iMultiTag, ref strError);
                             if (string.IsNullOrWhiteSpace(sBL))
                             {
                                 sBL = iMultiTag.ToString();
@@ -500,7 +500,7 @@ namespace NorvaRa.Controllers
                                         string strRes = string.Empty;
                                         ReturnsStatusInfo result = new ReturnsStatusInfo();
 
-                                        bool APIdata1 = objBLGen.GSTReturnsAPI(1, objRP, out strRes, out result, out strError);
+                                        bool APIdata1 = objBLGen.GSTReturnsAPI(1, objRP, ref strRes, ref result, ref strError);
                                         if (APIdata1)
                                         {
                                             if (result != null)
@@ -516,7 +516,7 @@ namespace NorvaRa.Controllers
                                                     string sResultDesc = string.Empty;
                                                     // The filing status is recorded only for form type
                                                     // 1.
-                                                    objRFL.SaveReturnsFilingStatus(CompanyId, iFormType, lstData, out sResultDesc);
+                                                    objRFL.SaveReturnsFilingStatus(CompanyId, iFormType, lstData, ref sResultDesc);
 
                                                     return Json(new { bFlag = true, msg = "Data is successfully processed." });
                                                 }
@@ -622,7 +622,7 @@ namespace NorvaRa.Controllers
 
                                         // The first argument to GSTReturnsAPI matches the form
                                         // type being saved, here 3.
-                                        bool APIdata1 = objBLGen.GSTReturnsAPI(3, objRP, out strRes, out result, out strError);
+                                        bool APIdata1 = objBLGen.GSTReturnsAPI(3, objRP, ref strRes, ref result, ref strError);
                                         if (APIdata1)
                                         {
                                             if (result != null)
@@ -732,7 +732,7 @@ namespace NorvaRa.Controllers
 
                                         // The first argument to GSTReturnsAPI matches the form
                                         // type being saved, here 4.
-                                        bool APIdata1 = objBLGen.GSTReturnsAPI(4, objRP, out strRes, out result, out strError);
+                                        bool APIdata1 = objBLGen.GSTReturnsAPI(4, objRP, ref strRes, ref result, ref strError);
                                         if (APIdata1)
                                         {
                                             if (result != null)

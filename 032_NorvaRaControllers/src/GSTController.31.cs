@@ -91,7 +91,7 @@ public partial class GSTController : Controller
                                 }
                                 decimal fAOT = 0;
                                 decimal fTAOT = 0;
-                                sPreGSTinO = objBLGen.GetMultiEnityTagGSTINIsGroup(CompanyId, objPref.iTag, iMultiTag, out bgGrp, out fAOT, out fTAOT, out strError);
+                                sPreGSTinO = objBLGen.GetMultiEnityTagGSTINIsGroup(CompanyId, objPref.iTag, iMultiTag, ref bgGrp, ref fAOT, ref fTAOT, ref strError);
                                 // A tag with no last-year aggregate turnover is rejected before
                                 // any data is loaded.
                                 if (fAOT <= 0)
@@ -103,7 +103,7 @@ public partial class GSTController : Controller
                                  strError = string.Empty;
                                  // In Daman/Diu mode the old GSTIN is skipped, so iPOSO stays 0
                                  // and the tag's current GSTIN branch below is used.
-                                 string sGSTINO = DamanDiuFlag == 1 ? "" : objBLGen.GetMETagOLDGSTINState(CompanyId, objPref.iTag, iMultiTag, out iPOSO, out strError);
+                                 string sGSTINO = DamanDiuFlag == 1 ? "" : objBLGen.GetMETagOLDGSTINState(CompanyId, objPref.iTag, iMultiTag, ref iPOSO, ref strError);
 
                                 // The old GSTIN and its state are only used when the tag's old
                                 // place of supply is 25.
@@ -123,7 +123,7 @@ public partial class GSTController : Controller
                                         return Json(new { valid = false, msg = "Selected tag (" + TagName + ") in filter GSTIN can not be empty." });
                                       
                                     }
-                                    iPrefPlaceofSupply = objBLGen.GetMultiEnityTagStateIsGroup(CompanyId, objPref.iTag, iMultiTag, out bgGrp, out strError);
+                                    iPrefPlaceofSupply = objBLGen.GetMultiEnityTagStateIsGroup(CompanyId, objPref.iTag, iMultiTag, ref bgGrp, ref strError);
                                     sPrefGSTIN = sPreGSTinO;
                                 }
 
@@ -137,8 +137,8 @@ public partial class GSTController : Controller
                             {
                                 return null;
                             }
-                            sMultiCompanyName = objBLGen.GetMultiEnityTagGSTINIsGroupCmpName(CompanyId, objPref.iTag, iMultiTag, out strError);
-                            consigness = objBLGen.GetMultiEnityTagIsGroup(CompanyId, objPref.iTag, iMultiTag, out strError);
+                            sMultiCompanyName = objBLGen.GetMultiEnityTagGSTINIsGroupCmpName(CompanyId, objPref.iTag, iMultiTag, ref strError);
+                            consigness = objBLGen.GetMultiEnityTagIsGroup(CompanyId, objPref.iTag, iMultiTag, ref strError);
                             // When the tag has no consignee list, the single selected tag value is
                             // used as the filter.
                             if (string.IsNullOrWhiteSpace(consigness))
@@ -251,12 +251,12 @@ public partial class GSTController : Controller
                 }
                 else
                 {
-                    sDateQ = objBLG1.GetSEDatesQry(sDate.Replace(" ", ""), out iFrDamanDiu, out iFrTDSTCS);
+                    sDateQ = objBLG1.GetSEDatesQry(sDate.Replace(" ", ""), ref iFrDamanDiu, ref iFrTDSTCS);
                 }
 
                 // The required-field check runs before any loading. Any text it returns lists the
                 // missing fields, which are logged to a temp-folder file whose path is shown.
-                StringBuilder strCntDamanDiu = objBLGen.CheckGSTFieldsValid(CompanyId, out strError, iFrDamanDiu);
+                StringBuilder strCntDamanDiu = objBLGen.CheckGSTFieldsValid(CompanyId, ref strError, iFrDamanDiu);
 
                 if (strCntDamanDiu != null)
                 {

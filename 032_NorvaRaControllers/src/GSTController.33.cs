@@ -56,7 +56,7 @@ namespace NorvaRa.Controllers
                 string sBLDateQry;
                 // Spaces are stripped from the period before the start and end days are derived
                 // from it.
-                sBLDateQry = objBLG1.GetSEDatesQry(sDate.Replace(" ", ""), out iStartDay, out iEndDay);
+                sBLDateQry = objBLG1.GetSEDatesQry(sDate.Replace(" ", ""), ref iStartDay, ref iEndDay);
                 // This reloads the GSTR-2 data and refreshes the shared lstB2BJSON through its out
                 // parameter; objData itself is not used afterwards.
                 G2OnlineData objData = objW.FillGSTR2Data(iCompanyId, false, sBLDateQry, objPref, lstB2B, lstCDNR, sB2BCRHash, sDate, lstGSTRFilters, sCustFilterQry, out lstB2BJSON, out sJSON, iStartDay, iEndDay, null);
@@ -119,11 +119,11 @@ namespace NorvaRa.Controllers
                 iMultiTag = 0;
 
                 DradeVel.IXVEBEX.GSTR1OfflineW objW = new DradeVel.IXVEBEX.GSTR1OfflineW();
-                objPref = objBLPreferences.GetPreferencesDetails(CompanyId, GetiYearID.iYearID, out strError);
+                objPref = objBLPreferences.GetPreferencesDetails(CompanyId, GetiYearID.iYearID, ref strError);
                 List<GSTR1Filter> lstGSTRFilters = GSTRFilterdata(CompanyId, objfilter);
                 if (objPref.iTag > 0)
                 {
-                    List<TagDetails> lstTagDetails = objBLPreferences.GetTagsData(CompanyId, objPref.iTag, out strError);
+                    List<TagDetails> lstTagDetails = objBLPreferences.GetTagsData(CompanyId, objPref.iTag, ref strError);
                     if (lstTagDetails != null)
                     {
                         if (lstTagDetails.Count() > 0)
@@ -147,14 +147,14 @@ namespace NorvaRa.Controllers
 
                                     decimal decLYAmt = 0;
                                     decimal decGAprToJun = 0;
-                                    objPref.iTypeofTaxPayer = objBLGen.GetMETagTypeofTaxpayersGSTIN(CompanyId, objPref.iTag, iMultiTag, out sGSTIN, out strError, out decLYAmt, out decGAprToJun);
+                                    objPref.iTypeofTaxPayer = objBLGen.GetMETagTypeofTaxpayersGSTIN(CompanyId, objPref.iTag, iMultiTag, ref sGSTIN, ref strError, ref decLYAmt, ref decGAprToJun);
                                     if (string.IsNullOrWhiteSpace(sGSTIN))
                                     {
                                         return Json(new { Success = false, Message = "Selected tag(" + sTagName + ") in filter GSTIN can not be empty.", SMessage = "" });
                                     }
                                     objPref.fAggregateTurnOverLFY = decLYAmt;
                                     objPref.fAggregateTurnOverAprJun = decGAprToJun;
-                                    iPrefPlaceofSupply = objBLGen.GetMultiEnityTagStateIsGroup(CompanyId, objPref.iTag, iMultiTag, out IsStateGrp, out strError);
+                                    iPrefPlaceofSupply = objBLGen.GetMultiEnityTagStateIsGroup(CompanyId, objPref.iTag, iMultiTag, ref IsStateGrp, ref strError);
 
                                 }
                                 else
@@ -170,14 +170,14 @@ namespace NorvaRa.Controllers
                                 return Json(new { Success = false, Message = "", SMessage = "" });
                             }
                             sPrefGSTIN = sGSTIN;
-                            sMultiCompanyIds = objBLGen.GetMultiEnityTagIsGroup(CompanyId, objPref.iTag, iMultiTag, out strError);
+                            sMultiCompanyIds = objBLGen.GetMultiEnityTagIsGroup(CompanyId, objPref.iTag, iMultiTag, ref strError);
                             // When the tag is not a group, the entity list falls back to the
                             // single selected tag id.
                             if (string.IsNullOrWhiteSpace(sMultiCompanyIds))
                             {
                                 sMultiCompanyIds = iMultiTag.ToString();
                             }
-                            sEntName = objBLGen.GetMultiEnityTagGSTINIsGroupCmpName(CompanyId, objPref.iTag, iMultiTag, out strError);
+                            sEntName = objBLGen.GetMultiEnityTagGSTINIsGroupCmpName(CompanyId, objPref.iTag, iMultiTag, ref strError);
                         }
                     }
                     else
@@ -228,7 +228,7 @@ namespace NorvaRa.Controllers
                     objPayload.sCompanyCode = FConvert.CompanyCodeFromId(CompanyId);
                     objPayload.apiaction = "OTPREQUEST";
                     string sResponseData = string.Empty;
-                    bool isSaved = objBLGen.GSTReturnsAPIAccessToken(objPayload, out sResponseData, out strError);
+                    bool isSaved = objBLGen.GSTReturnsAPIAccessToken(objPayload, ref sResponseData, ref strError);
                     if (isSaved)
                     {
                         if (string.IsNullOrWhiteSpace(sResponseData))

@@ -59,7 +59,7 @@ namespace NorvaRa.Controllers
                     decimal fAggregateTurnOverLFY = 0;
                     decimal fAggregateTurnOverAprJun = 0;
 
-                    sTagGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, objPref.iTag, Multientitytag, out IsGroup, out fAggregateTurnOverLFY, out fAggregateTurnOverAprJun, ref strError);
+                    sTagGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, objPref.iTag, Multientitytag, ref IsGroup, ref fAggregateTurnOverLFY, ref fAggregateTurnOverAprJun, ref strError);
                     // Turnover is checked before either GSTIN. A zero or negative last-year
                     // turnover stops the export even when the GSTIN is filled.
                     if (fAggregateTurnOverLFY <= 0)
@@ -69,7 +69,7 @@ namespace NorvaRa.Controllers
                     }
                     int IsOldState = 0;
                     strError = string.Empty;
-                    string OldGSTIN = iDamanDiuFlag == 1 ? "" : objBLGen.GetMETagOLDGSTINState(iCompId, objPref.iTag, Multientitytag, out IsOldState, out strError);
+                    string OldGSTIN = iDamanDiuFlag == 1 ? "" : objBLGen.GetMETagOLDGSTINState(iCompId, objPref.iTag, Multientitytag, ref IsOldState, ref strError);
                     // Old state and GSTIN are used only when the DamanDiu flag for the period is 0
                     // and the tag's old state is 25. When the flag is 1 the old-GSTIN lookup is
                     // skipped, so IsOldState stays 0 and the current tag GSTIN and state apply.
@@ -90,7 +90,7 @@ namespace NorvaRa.Controllers
                             ViewBag.GSTINMessage = "Selected tag (" + sMultyEntiyTag + ") GSTIN can not be empty.";
                             return Json(new { Status = 0, message = "Selected tag (" + sMultyEntiyTag + ") GSTIN can not be empty." });
                         }
-                        iPrefPlaceofSupply = objBLGen.GetMultiEnityTagStateIsGroup(iCompId, objPref.iTag, Multientitytag, out IsGroup, out strError);
+                        iPrefPlaceofSupply = objBLGen.GetMultiEnityTagStateIsGroup(iCompId, objPref.iTag, Multientitytag, ref IsGroup, ref strError);
                         sPrefGSTIN = sTagGSTIN;
                     }
 
@@ -204,14 +204,14 @@ namespace NorvaRa.Controllers
                 int EndDate = 0;
                 // StartDate and EndDate come back as out values. StartDate is used by the field
                 // check, and both go to the export call.
-                string StartEndDate = objBLG1.GetSEDatesQry(sdate.Replace(" ", ""), out StartDate, out EndDate);
+                string StartEndDate = objBLG1.GetSEDatesQry(sdate.Replace(" ", ""), ref StartDate, ref EndDate);
 
                 // Check GSTMissingFileds in Focus
 
                 System.Text.StringBuilder sb;
                 // Missing GST master fields stop the export before any data is built. The reply is
                 // Status 1 with the path of the missing-fields log.
-                sb = objBLGen.CheckGSTFieldsValid(iCompId, out strError, StartDate);
+                sb = objBLGen.CheckGSTFieldsValid(iCompId, ref strError, StartDate);
                 if (sb != null)
                 {
                     string sGSTMissingFields = "";

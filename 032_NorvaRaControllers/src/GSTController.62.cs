@@ -148,7 +148,7 @@ namespace NorvaRa.Controllers
                             bool bIsGroup = false;
                             decimal TO = 0, STO = 0;
                             int multiEntityItemTagId = foptMultyEntiyTag;
-                            ssPrefGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyid, objPref.iTag, multiEntityItemTagId, out bIsGroup, out TO, out STO, ref strMsg);
+                            ssPrefGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyid, objPref.iTag, multiEntityItemTagId, ref bIsGroup, ref TO, ref STO, ref strMsg);
                             if (string.IsNullOrWhiteSpace(ssPrefGSTIN))
                             {
                                 string strMesg = tbName + " Selected tag (" + tbName + ") GSTIN can not be empty.";
@@ -233,7 +233,7 @@ namespace NorvaRa.Controllers
                         bool bIsGroup = false;
                         decimal TO = 0, STO = 0;
                         int multiEntityItemTagId = foptMultyEntiyTag;
-                        ssPrefGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyid, objPref.iTag, multiEntityItemTagId, out bIsGroup, out TO, out STO, ref strMasterName);
+                        ssPrefGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyid, objPref.iTag, multiEntityItemTagId, ref bIsGroup, ref TO, ref STO, ref strMasterName);
                         // When the tag GSTIN is empty, the export still continues with an empty
                         // GSTIN.
                         if (string.IsNullOrWhiteSpace(ssPrefGSTIN))

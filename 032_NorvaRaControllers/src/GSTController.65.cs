@@ -393,7 +393,7 @@ namespace NorvaRa.Controllers
             GST.BL_Registry BlRgistry = new GST.BL_Registry();
             Session["CompanyId"] = iCompanyId;
             string upQryLogo = "update mcore_company set pLogo=null";
-            int retLogo = BlRgistry.GetExecute(upQryLogo, out strError, iCompanyId);
+            int retLogo = BlRgistry.GetExecute(upQryLogo, ref strError, iCompanyId);
             if (retLogo > 0)
             {
                 return Json(new GSTC.Two<bool, string>(true, "Logo Deleted Successfully"));

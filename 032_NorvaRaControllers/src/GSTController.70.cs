@@ -20,7 +20,7 @@ namespace NorvaRa.Controllers
 
             int yearid = FConvert.GetYearId(Convert.ToInt32(Session["CompanyId"]));
 
-            objPref = objBLPreferences.GetPreferencesDetails(Convert.ToInt32(Session["CompanyId"]), yearid, out strError);
+            objPref = objBLPreferences.GetPreferencesDetails(Convert.ToInt32(Session["CompanyId"]), yearid, ref strError);
 
             StatuatoryReturns objSta = new StatuatoryReturns();
             BL_DateTime objbl = new BL_DateTime();
@@ -90,9 +90,9 @@ namespace NorvaRa.Controllers
                 bool bIsGroup = false;
                 decimal decTotalValue = 0, decTotalTax = 0;
 
-                sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objPref.iTag, objSta.iTag, out bIsGroup, out decTotalValue, out decTotalTax, out strError);
+                sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objPref.iTag, objSta.iTag, ref bIsGroup, ref decTotalValue, ref decTotalTax, ref strError);
                 objPref.sGSTIN = sGSTIN;
-                iPrefPOSCode = objBLGen.GetMultiEnityTagStateIsGroup(iCompanyId, objPref.iTag, objSta.iTag, out bIsGroup, out strError);
+                iPrefPOSCode = objBLGen.GetMultiEnityTagStateIsGroup(iCompanyId, objPref.iTag, objSta.iTag, ref bIsGroup, ref strError);
 
                 if (string.IsNullOrWhiteSpace(sGSTIN))
                 {
@@ -121,7 +121,7 @@ namespace NorvaRa.Controllers
                 ViewBag.Heading = "Sugam ANX-1";
                 ViewBag.Screen = Convert.ToString(screen);
                 ViewBag.TableNames = objBlWGen.BindTableName(5);
-                newGstBlw.LoadSugamAnnexure1Data(iCompanyId, objSta, out lstSugamAnnexure1, out lstExclData, out ltsDocWise, out lstDateWis, out lstTableSummary,out lstNormalReturn, out strError);
+                newGstBlw.LoadSugamAnnexure1Data(iCompanyId, objSta, ref lstSugamAnnexure1, ref lstExclData, ref ltsDocWise, ref lstDateWis, ref lstTableSummary,ref lstNormalReturn, ref strError);
                 objTableList.ExclusionData = lstExclData;
                 objTableList.SugamAnex1 = lstSugamAnnexure1;
                 Session["SupplierWiseDate"] = lstDateWis;
@@ -132,7 +132,7 @@ namespace NorvaRa.Controllers
             {
                 ViewBag.TableNames = objBlWGen.BindTableName(6);
                 ViewBag.Screen = Convert.ToString(screen);
-                var oSugamAnnexure2 = newGstBlw.LoadSahajSugamAnnexure2Data(iCompanyId, 8, objSta, out lstSugamAnnexure1, out lstExclData, out ltsDocWise, out lstDateWis, out lstTableSummary, out strError);
+                var oSugamAnnexure2 = newGstBlw.LoadSahajSugamAnnexure2Data(iCompanyId, 8, objSta, ref lstSugamAnnexure1, ref lstExclData, ref ltsDocWise, ref lstDateWis, ref lstTableSummary, ref strError);
                 objTableList.SugamAnex2 = oSugamAnnexure2;
                 objTableList.ExclusionData = lstExclData;
                 Session["SupplierWiseDate"] = lstDateWis;

@@ -36,7 +36,7 @@ namespace NorvaRa.Controllers
             //CompanyId value will be passed when user find a link from secondary website
             Session["CompanyId"] = iCompanyId;
             int iYearId = FConvert.GetYearId(Convert.ToInt32(Session["CompanyId"]));
-            objPref = objBLPreferences.GetPreferencesDetails(Convert.ToInt32(Session["CompanyId"]), iYearId, out strError);
+            objPref = objBLPreferences.GetPreferencesDetails(Convert.ToInt32(Session["CompanyId"]), iYearId, ref strError);
 
             //To save the seleccted value in session for opening the sub tabs
             StatuatoryReturns objRetSes = new StatuatoryReturns();
@@ -115,10 +115,10 @@ namespace NorvaRa.Controllers
                             iCompanyId,
                             objPref.iTag,
                             objRetSes.iTag,
-                            out tagGSTINIsGroup,
-                            out tagGSTINGroupTurnOver,
-                            out tagGSTINGroupMax,
-                            out strError);
+                            ref tagGSTINIsGroup,
+                            ref tagGSTINGroupTurnOver,
+                            ref tagGSTINGroupMax,
+                            ref strError);
 
                 objPref.sGSTIN = sGSTIN;
 
@@ -126,8 +126,8 @@ namespace NorvaRa.Controllers
                             iCompanyId,
                             objPref.iTag,
                             objRetSes.iTag,
-                            out tagGSTINIsGroup,
-                            out strError);
+                            ref tagGSTINIsGroup,
+                            ref strError);
 
                 if (string.IsNullOrWhiteSpace(sGSTIN))
                 {
@@ -151,7 +151,7 @@ namespace NorvaRa.Controllers
                 ViewBag.Heading = "SAHAJ (Return-2)";
                 ViewBag.Screen = Convert.ToString(screen);
 
-                GSTSahajDataList objSahajData = objBLW.LoadSahajData(iCompanyId, objRetSes, out strError);
+                GSTSahajDataList objSahajData = objBLW.LoadSahajData(iCompanyId, objRetSes, ref strError);
                 model.NormalRet2 = objSahajData;
 
             }
@@ -162,8 +162,8 @@ namespace NorvaRa.Controllers
                 ViewBag.TableNames = objBlWGen.BindTableName((int)GSTMenuData.SahajAnnexure1);
 
                 objBLW.LoadSahajAnnexure1Data(iCompanyId, objRetSes,
-                                            out lstAnnexure1Summary, out lstExclusionData, out lstTableSummary,
-                                            out lstSupplierWiseDate, out lstDocumentWiseDate, out lstMainSummary, out strError);
+                                            ref lstAnnexure1Summary, ref lstExclusionData, ref lstTableSummary,
+                                            ref lstSupplierWiseDate, ref lstDocumentWiseDate, ref lstMainSummary, ref strError);
 
                 model.ExclusionData = lstExclusionData;
                 model.SahajAnex1 = lstAnnexure1Summary;
@@ -178,8 +178,8 @@ namespace NorvaRa.Controllers
                 ViewBag.TableNames = objBlWGen.BindTableName((int)GSTMenuData.SahajAnnexure2);
                 ViewBag.Screen = Convert.ToString(screen);
                 List<Annexure1Summary> lstAnnexSummary = objBLW.LoadSahajSugamAnnexure2Data(iCompanyId, 5, objRetSes,
-                            out lstAnnexure1Summary, out lstExclusionData, out lstTableSummary,
-                            out lstSupplierWiseDate, out lstDocumentWiseDate, out strError);
+                            ref lstAnnexure1Summary, ref lstExclusionData, ref lstTableSummary,
+                            ref lstSupplierWiseDate, ref lstDocumentWiseDate, ref strError);
 
                 model.SahajAnex2 = lstAnnexSummary;
                 model.ExclusionData = lstExclusionData;

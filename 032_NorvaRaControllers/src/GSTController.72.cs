@@ -31,7 +31,7 @@ namespace NorvaRa.Controllers
             ViewBag.Version = "web";
             Session["CompanyId"] = iCompanyId;
             var iYearId = FConvert.GetYearId(Convert.ToInt32(Session["CompanyId"]));
-            objPref = objBLPreferences.GetPreferencesDetails(Convert.ToInt32(Session["CompanyId"]), iYearId, out strError);
+            objPref = objBLPreferences.GetPreferencesDetails(Convert.ToInt32(Session["CompanyId"]), iYearId, ref strError);
             StatuatoryReturns objGetGSTNdata = new StatuatoryReturns();
             BL_DateTime objBLDateTime = new BL_DateTime();
 
@@ -111,9 +111,9 @@ namespace NorvaRa.Controllers
             {
                 bool bIsStateConsolidated = false;
                 decimal dTDSRate = 0, dTCSRate = 0;
-                sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objPref.iTag, objGetGSTNdata.iTag, out bIsStateConsolidated, out dTDSRate, out dTCSRate, out strError);
+                sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objPref.iTag, objGetGSTNdata.iTag, ref bIsStateConsolidated, ref dTDSRate, ref dTCSRate, ref strError);
                 objPref.sGSTIN = sGSTIN;
-                iPrefPOSCode = objBLGen.GetMultiEnityTagStateIsGroup(iCompanyId, objPref.iTag, objGetGSTNdata.iTag, out bIsStateConsolidated, out strError);
+                iPrefPOSCode = objBLGen.GetMultiEnityTagStateIsGroup(iCompanyId, objPref.iTag, objGetGSTNdata.iTag, ref bIsStateConsolidated, ref strError);
                 if (string.IsNullOrWhiteSpace(sGSTIN))
                 {
                     FConvert.LogFile("Focus8GSTWUI.log", DateTime.Now.ToString() + " [GSTController] : NormalForm : Selected tag (" + objGetGSTNdata.sTagName + ") GSTIN can not be empty.");
@@ -144,7 +144,7 @@ namespace NorvaRa.Controllers
                 ViewBag.Heading = "Normal Annexure-1";
                 ViewBag.Screen = Convert.ToString(screen);
                 ViewBag.TableNames = objBlWGen.BindTableName(2);
-                bool bAnx = objGetGSTNdataBL.LoadNormalAnnexure1Data(iCompanyId, objGetGSTNdata, out _lsAnnex1Table1, out _lsExclusion, out _lsDocWise, out _lsSuppWise, out _lsTablSumm, out _lsAnnex1MainSumm, out strError);
+                bool bAnx = objGetGSTNdataBL.LoadNormalAnnexure1Data(iCompanyId, objGetGSTNdata, ref _lsAnnex1Table1, ref _lsExclusion, ref _lsDocWise, ref _lsSuppWise, ref _lsTablSumm, ref _lsAnnex1MainSumm, ref strError);
                 LoginInfo.ExclusionData = _lsExclusion;
                 LoginInfo.Anex1 = _lsAnnex1Table1;
                 Session["SupplierWiseDate"] = _lsSuppWise;
@@ -156,7 +156,7 @@ namespace NorvaRa.Controllers
             {
                 ViewBag.TableNames = objBlWGen.BindTableName(3);
                 ViewBag.Screen = Convert.ToString(screen);
-                List<Annexure1Summary> lsAnnex2 = objGetGSTNdataBL.LoadNormalAnnexure2Data(iCompanyId, objGetGSTNdata, out _lsAnnex1Table1, out _lsExclusion, out _lsDocWise, out _lsSuppWise, out _lsTablSumm, out strError);
+                List<Annexure1Summary> lsAnnex2 = objGetGSTNdataBL.LoadNormalAnnexure2Data(iCompanyId, objGetGSTNdata, ref _lsAnnex1Table1, ref _lsExclusion, ref _lsDocWise, ref _lsSuppWise, ref _lsTablSumm, ref strError);
                 LoginInfo.Anex2 = lsAnnex2;
                 LoginInfo.ExclusionData = _lsExclusion;
                 Session["SupplierWiseDate"] = _lsSuppWise;
@@ -185,7 +185,7 @@ namespace NorvaRa.Controllers
                 if (screen == 2 || screen == 3)
                 {
                     string tbltype = (screen == 2) ? "Anx1" : "Anx2";
-                    filePath = objGetGSTNdataBL.ExportExcel(_lsTablSumm, sCompName, iPrefPlaceofSupply, sGSTIN, objGetGSTNdata, tbltype, out strError);
+                    filePath = objGetGSTNdataBL.ExportExcel(_lsTablSumm, sCompName, iPrefPlaceofSupply, sGSTIN, objGetGSTNdata, tbltype, ref strError);
                 }
                 return Json(new { status = 0, filepath = filePath, strError });
             }
@@ -193,16 +193,16 @@ namespace NorvaRa.Controllers
             {
                 if (screen == 1)
                 {
-                    filePath = objGetGSTNdataBL.ExportNormalRET1Json(_lsNormalReport, sGSTIN, objGetGSTNdata, out strError);
+                    filePath = objGetGSTNdataBL.ExportNormalRET1Json(_lsNormalReport, sGSTIN, objGetGSTNdata, ref strError);
                 }
                 else if (screen == 2 || screen == 3)
                 {
                     string tbltype = (screen == 2) ? "Anx1" : "Anx2";
-                    filePath = objGetGSTNdataBL.ExportNormalA1A2Json(_lsTablSumm, sCompName, iPrefPlaceofSupply, sGSTIN, objGetGSTNdata, tbltype, out strError);
+                    filePath = objGetGSTNdataBL.ExportNormalA1A2Json(_lsTablSumm, sCompName, iPrefPlaceofSupply, sGSTIN, objGetGSTNdata, tbltype, ref strError);
                 }
                 else if (screen == 10)
                 {
-                    filePath = objGetGSTNdataBL.ExportNormalPMTJson(_lsPMTTbl3, sGSTIN, objGetGSTNdata, out strError);
+                    filePath = objGetGSTNdataBL.ExportNormalPMTJson(_lsPMTTbl3, sGSTIN, objGetGSTNdata, ref strError);
                 }
                 return Json(new { status = 0, filepath = filePath, strError });
             }

@@ -56,7 +56,7 @@ namespace NorvaRa.Controllers
                     return Json(new { success = false, message = "Error in GetReturnliabilitiesAPIData" });
 
                 }
-                bool res = new BLPreferences().GetReturnsCredentials(iCompId, iDeptTag, out gstin, out uid, out statecode, out err);
+                bool res = new BLPreferences().GetReturnsCredentials(iCompId, iDeptTag, ref gstin, ref uid, ref statecode, ref err);
 
                 if (res)
                 {
@@ -74,7 +74,7 @@ namespace NorvaRa.Controllers
                     err = string.Empty;
 
                     string actoken = string.Empty;
-                    bool gd = objBLGen.GSTReturnsAPIAccessToken(defData, out actoken, out err);
+                    bool gd = objBLGen.GSTReturnsAPIAccessToken(defData, ref actoken, ref err);
                     if (gd)
                     {
                         // A successful lookup with a blank token tells the client to collect an
@@ -146,7 +146,7 @@ namespace NorvaRa.Controllers
             {
                 // This reads objPref.iTag before objPref is reloaded below, so it uses whatever
                 // objPref held before this request.
-                List<ReturnsCredentials> data = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, out strError);
+                List<ReturnsCredentials> data = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError);
                 if (data.Count > 0)
                 {
                     API = "Enable";
@@ -154,7 +154,7 @@ namespace NorvaRa.Controllers
             }
             ViewBag.EnableAPI = API;
 
-            objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, out strError);
+            objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
             if (objPref.iTag > 0)
             {
                 ViewBag.Multientity = "Show";
@@ -179,7 +179,7 @@ namespace NorvaRa.Controllers
                 ViewBag.SubLedger = "Sub Ledger";
                 // The territory master's own name replaces the "Sub Ledger" label only when it is
                 // non-blank and different.
-                string TrgName = objBLTrgD.GetMasterName(iCompId, (int)eTriggers.TerritoryM, out strError);
+                string TrgName = objBLTrgD.GetMasterName(iCompId, (int)eTriggers.TerritoryM, ref strError);
                 if (!string.IsNullOrWhiteSpace(TrgName) && TrgName != "Sub Ledger")
                     ViewBag.SubLedger = TrgName;
             }
@@ -188,7 +188,7 @@ namespace NorvaRa.Controllers
             // entity list is never empty.
             if (objPref.iCDId > 0 && objPref.iTag > 0)
             {
-                List<TagDetails> tgList = objBLPreferences.GetTagsData(iCompId, objPref.iTag, out strError);
+                List<TagDetails> tgList = objBLPreferences.GetTagsData(iCompId, objPref.iTag, ref strError);
                 if (tgList != null)
                 {
                     if (tgList.Count() > 0)

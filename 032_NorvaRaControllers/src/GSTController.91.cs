@@ -75,7 +75,7 @@ namespace NorvaRa.Controllers
                 sEnableAPI = "Disable";
             else
             {
-                List<ReturnsCredentials> ReturnsCredentials = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, out sError);
+                List<ReturnsCredentials> ReturnsCredentials = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref sError);
                 if (ReturnsCredentials.Count > 0)
                 {
                     sEnableAPI = "Enable";
@@ -88,7 +88,7 @@ namespace NorvaRa.Controllers
             int iYearId = FConvert.GetYearId(iCompId);
             // Preferences are reloaded for the current year here. Lines above this one use objPref
             // as it stood before the reload.
-            objPref = objBLPreferences.GetPreferencesDetails(iCompId, iYearId, out sError);
+            objPref = objBLPreferences.GetPreferencesDetails(iCompId, iYearId, ref sError);
             try
             {
                 string sPreferenceTags = string.Empty;
@@ -97,7 +97,7 @@ namespace NorvaRa.Controllers
                 int iDatewiseFlag = objBLGen.GetDamanDiuFlag(sDate.Replace(" ", ""));
                 if (objPref.iTag > 0)
                 {
-                    List<TagDetails> objTagDetails = objBLPreferences.GetTagsData(iCompId, objPref.iTag, out sError);
+                    List<TagDetails> objTagDetails = objBLPreferences.GetTagsData(iCompId, objPref.iTag, ref sError);
                     if (objTagDetails != null)
                     {
                         if (objTagDetails.Count() > 0)
@@ -119,7 +119,7 @@ namespace NorvaRa.Controllers
                                 else
                                 {
                                     decimal dAggregateTurnOverLFY = 0, dAggregateTurnOverAprJun = 0;
-                                    sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, objPref.iTag, iMultiTag, out IsGrp, out dAggregateTurnOverLFY, out dAggregateTurnOverAprJun, out sError);
+                                    sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, objPref.iTag, iMultiTag, ref IsGrp, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref sError);
                                     // Aggregate turnover for the last financial year must be
                                     // positive for a tagged unit. Otherwise the request stops with
                                     // a message.
@@ -131,7 +131,7 @@ namespace NorvaRa.Controllers
                                     // The old GSTIN is fetched only when the flag is not 1. That
                                     // fetch also fills iStateId, which the Daman and Diu check
                                     // below relies on.
-                                    string sOldGSTIN = iDatewiseFlag == 1 ? "" : objBLGen.GetMETagOLDGSTINState(iCompId, objPref.iTag, iMultiTag, out iStateId, out sError);
+                                    string sOldGSTIN = iDatewiseFlag == 1 ? "" : objBLGen.GetMETagOLDGSTINState(iCompId, objPref.iTag, iMultiTag, ref iStateId, ref sError);
                                     if (iDatewiseFlag == 0)
                                     {
                                         // For state 25 with flag 0, the old GSTIN and state take
@@ -161,7 +161,7 @@ namespace NorvaRa.Controllers
                                             else
                                             {
                                                 sPrefGSTIN = sGSTIN;
-                                                iPrefPlaceofSupply = objBLGen.GetMultiEnityTagStateIsGroup(iCompId, objPref.iTag, iMultiTag, out IsGrp, out sError);
+                                                iPrefPlaceofSupply = objBLGen.GetMultiEnityTagStateIsGroup(iCompId, objPref.iTag, iMultiTag, ref IsGrp, ref sError);
                                                 if (iPrefPlaceofSupply <= 0)
                                                 {
                                                     return Json(new { result = true, Message = "Selected tag (" + sTagName + ") State Name can not be empty.", data = sDate });
@@ -178,7 +178,7 @@ namespace NorvaRa.Controllers
                                         else
                                         {
                                             sPrefGSTIN = sGSTIN;
-                                            iPrefPlaceofSupply = objBLGen.GetMultiEnityTagStateIsGroup(iCompId, objPref.iTag, iMultiTag, out IsGrp, out sError);
+                                            iPrefPlaceofSupply = objBLGen.GetMultiEnityTagStateIsGroup(iCompId, objPref.iTag, iMultiTag, ref IsGrp, ref sError);
                                             if (iPrefPlaceofSupply <= 0)
                                             {
                                                 return Json(new { result = true, Message = "Selected tag (" + sTagName + ") State Name can not be empty.", data = sDate });
@@ -192,8 +192,8 @@ namespace NorvaRa.Controllers
                                     objPref.fAggregateTurnOverAprJun = dAggregateTurnOverAprJun;
                                 }
                             }
-                            sMultiCompanyName = objBLGen.GetMultiEnityTagGSTINIsGroupCmpName(iCompId, objPref.iTag, iMultiTag, out sError);
-                            sPreferenceTags = objBLGen.GetMultiEnityTagIsGroup(iCompId, objPref.iTag, iMultiTag, out sError);
+                            sMultiCompanyName = objBLGen.GetMultiEnityTagGSTINIsGroupCmpName(iCompId, objPref.iTag, iMultiTag, ref sError);
+                            sPreferenceTags = objBLGen.GetMultiEnityTagIsGroup(iCompId, objPref.iTag, iMultiTag, ref sError);
                             // With no group tags, the single selected tag id is used as the group
                             // list.
                             if (string.IsNullOrWhiteSpace(sPreferenceTags))
@@ -232,7 +232,7 @@ namespace NorvaRa.Controllers
                 // The date string has its spaces removed before parsing. The same call also
                 // returns the credit and debit body-field query flag and the aggregate turnover
                 // flag passed in the filter.
-                string sStartEndDate = objBLG1.GetSEDatesQry(sDate.Replace(" ", ""), out iEnableCrDrBodyFldsQuery, out iAggregateTurnover);
+                string sStartEndDate = objBLG1.GetSEDatesQry(sDate.Replace(" ", ""), ref iEnableCrDrBodyFldsQuery, ref iAggregateTurnover);
 
                 // When return filing by filed date is chosen and the lookup gives a message, an
                 // empty model with every list set is shown. The grid view is then never handed

@@ -12,8 +12,6 @@ namespace NorvaRa.Controllers
 {
     public partial class GSTTriggersController : Controller
     {
-        private BL_DateTime objBLDate = new BL_DateTime();
-        private BL_General objBLGen = new BL_General();
 
         public ActionResult GeteInvoiceInfo(int iCompanyId, long iFocusCDID)
         {

@@ -37,7 +37,7 @@ namespace NorvaRa.Controllers
             //Getting VoucherType
             string sQuery = "select v.sName,h.iHeaderId,h.iVoucherType,h.sVoucherNo from tCore_Header_" + iYearId + " h join tCore_Data_" + iYearId + " d on h.iHeaderId = d.iHeaderId join cCore_vouchers_" + iYearId +
                 " v on h.iVoucherType = v.iVoucherType where h.iVoucherType = " + iVoucherType + " and d.iType = 0 and h.iHeaderId = " + arrHeaderId + "";
-            DataSet dsVoucherType = objBL.GetData(sQuery, out sRetMessage, CompID);
+            DataSet dsVoucherType = objBL.GetData(sQuery, ref sRetMessage, CompID);
             if (dsVoucherType != null)
             {
                 if (dsVoucherType.Tables[0].Rows.Count > 0)
@@ -45,13 +45,13 @@ namespace NorvaRa.Controllers
                     sVoucherNo = Convert.ToString(dsVoucherType.Tables[0].Rows[0]["sVoucherNo"]);
                 }
             }
-            objPref = objBLPreferences.GetPreferencesDetails(CompID, iYearId, out sRetMessage);
-            List<DradeVel.DataStructs.EInvoice> lstEInvoice = objBLPref.GetEInvoiceMappingDetails(CompID, out sRetMessage);
+            objPref = objBLPreferences.GetPreferencesDetails(CompID, iYearId, ref sRetMessage);
+            List<DradeVel.DataStructs.EInvoice> lstEInvoice = objBLPref.GetEInvoiceMappingDetails(CompID, ref sRetMessage);
             if (lstEInvoice.Where(x => x.iVoucherType == iVoucherType).Count() <= 0)
             {
                 return Json(new { status = 3, data = "" }, JsonRequestBehavior.AllowGet);
             }
-            GSTEInvoice gSTEInv = objBLPreferences.GetEInvoiceDetails(CompID, out sRetMessage);
+            GSTEInvoice gSTEInv = objBLPreferences.GetEInvoiceDetails(CompID, ref sRetMessage);
             if (gSTEInv.iEInvoiceId <= 0)
             {
                 return Json(new { status = 3, data = "" }, JsonRequestBehavior.AllowGet);
@@ -60,7 +60,7 @@ namespace NorvaRa.Controllers
             #region Multi Entity
             if (objPref.iTag > 0)
             {
-                List<IdNameTag> lstEntity = objBLGen.GetMastersInfo(CompID, out sRetMessage);
+                List<IdNameTag> lstEntity = objBLGen.GetMastersInfo(CompID, ref sRetMessage);
                 if (lstEntity == null)
                 {
                     lstEntity = new List<IdNameTag>();
@@ -69,10 +69,10 @@ namespace NorvaRa.Controllers
                 bool bIsGroupTag = false;
                 decimal dTagSeqFrom = 0;
                 decimal dTagSeqTo = 0;
-                string sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(CompID, objPref.iTag, iTagId, out bIsGroupTag, out dTagSeqFrom, out dTagSeqTo, out sRetMessage);
+                string sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(CompID, objPref.iTag, iTagId, ref bIsGroupTag, ref dTagSeqFrom, ref dTagSeqTo, ref sRetMessage);
 
                 sRetMessage = string.Empty;
-                GSTEInvoice gSTEInvoice = objBLGen.GetEInvoiceTagCredentialsByGSTIN(CompID, sGSTIN, out sRetMessage);
+                GSTEInvoice gSTEInvoice = objBLGen.GetEInvoiceTagCredentialsByGSTIN(CompID, sGSTIN, ref sRetMessage);
                 if (gSTEInvoice.iTagMasterId > 0)
                 {
                     gSTEInv.sUserName = gSTEInvoice.sUserName;
@@ -90,7 +90,7 @@ namespace NorvaRa.Controllers
             }
             #endregion
 
-            DradeVel.DataStructs.GenEInvoiceData genEInv = objBLEInvoice.GetGenEInvoiceData(CompID, iVoucherType, sVoucherNo, out sRetMessage);
+            DradeVel.DataStructs.GenEInvoiceData genEInv = objBLEInvoice.GetGenEInvoiceData(CompID, iVoucherType, sVoucherNo, ref sRetMessage);
             if (genEInv.iId > 0 && genEInv.iStatus == 1)
             {
                 string sEInvAckDt = genEInv.sEInvAckDt;
@@ -111,7 +111,7 @@ namespace NorvaRa.Controllers
                     string jSonBody = Newtonsoft.Json.JsonConvert.SerializeObject(sData);
 
                     //Get eWaybill no for cancel eWaybill
-                    string ewbNo = objBLGeneral.GetEWaybillNoData(CompID, iVoucherType, sVoucherNo, arrHeaderId, out sRetMessage);
+                    string ewbNo = objBLGeneral.GetEWaybillNoData(CompID, iVoucherType, sVoucherNo, arrHeaderId, ref sRetMessage);
                     if (!string.IsNullOrWhiteSpace(ewbNo))
                     {
                         CancelEWaybillData objEWayBill;
@@ -194,7 +194,7 @@ namespace NorvaRa.Controllers
             //Getting VoucherType
             string sQuery = "select v.sName,h.iHeaderId,h.iVoucherType,h.sVoucherNo from tCore_Header_" + iYearId + " h join tCore_Data_" + iYearId + " d on h.iHeaderId = d.iHeaderId join cCore_vouchers_" + iYearId +
                 " v on h.iVoucherType = v.iVoucherType where h.iVoucherType = " + iVoucherType + " and d.iType = 0 and h.iHeaderId = " + arrHeaderId + "";
-            DataSet dsVoucherType = objBL.GetData(sQuery, out sRetMessage, CompID);
+            DataSet dsVoucherType = objBL.GetData(sQuery, ref sRetMessage, CompID);
             if (dsVoucherType != null)
             {
                 if (dsVoucherType.Tables[0].Rows.Count > 0)
@@ -202,11 +202,11 @@ namespace NorvaRa.Controllers
                     sVoucherNo = Convert.ToString(dsVoucherType.Tables[0].Rows[0]["sVoucherNo"]);
                 }
             }
-            objPref = objBLPreferences.GetPreferencesDetails(CompID, iYearId, out sRetMessage);
-            GSTEInvoice gSTEInv = objBLPreferences.GetEInvoiceDetails(CompID, out sRetMessage);
+            objPref = objBLPreferences.GetPreferencesDetails(CompID, iYearId, ref sRetMessage);
+            GSTEInvoice gSTEInv = objBLPreferences.GetEInvoiceDetails(CompID, ref sRetMessage);
             if (gSTEInv.iEInvoiceId > 0)
             {
-                List<DradeVel.DataStructs.EInvoice> lstEInvoice = objBLPref.GetEInvoiceMappingDetails(CompID, out sRetMessage);
+                List<DradeVel.DataStructs.EInvoice> lstEInvoice = objBLPref.GetEInvoiceMappingDetails(CompID, ref sRetMessage);
                 if (lstEInvoice.Where(x => x.iVoucherType == iVoucherType).Count() > 0)
                 {
                     return Json(new { status = 3, data = "" }, JsonRequestBehavior.AllowGet);
@@ -215,7 +215,7 @@ namespace NorvaRa.Controllers
             string sGSTIN = string.Empty;
             if (objPref.iTag > 0)
             {
-                List<IdNameTag> lstEntity = objBLGen.GetMastersInfo(CompID, out sRetMessage);
+                List<IdNameTag> lstEntity = objBLGen.GetMastersInfo(CompID, ref sRetMessage);
                 if (lstEntity == null)
                 {
                     lstEntity = new List<IdNameTag>();
@@ -224,13 +224,13 @@ namespace NorvaRa.Controllers
                 bool bIsGroupTag = false;
                 decimal dTagSeqFrom = 0;
                 decimal dTagSeqTo = 0;
-                sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(CompID, objPref.iTag, iTagId, out bIsGroupTag, out dTagSeqFrom, out dTagSeqTo, out sRetMessage);
+                sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(CompID, objPref.iTag, iTagId, ref bIsGroupTag, ref dTagSeqFrom, ref dTagSeqTo, ref sRetMessage);
             }
             else
             {
                 sGSTIN = objPref.sGSTIN;
             }
-            DradeVel.DataStructs.GenEInvoiceData genEInv = objBLEInvoice.GetGenEInvoiceData(CompID, iVoucherType, sVoucherNo, out sRetMessage);
+            DradeVel.DataStructs.GenEInvoiceData genEInv = objBLEInvoice.GetGenEInvoiceData(CompID, iVoucherType, sVoucherNo, ref sRetMessage);
             if (genEInv.iId > 0 && genEInv.iEWayBillStatus == 1 && genEInv.iGenType == 1)
             {
                 string sEWayBillCancel = string.Empty;
@@ -243,7 +243,7 @@ namespace NorvaRa.Controllers
                     string sTime = cDate.ToString("HH:mm:ss");
                     DateTime dtCurrentDate = Convert.ToDateTime(sCurrDateNText + " " + sTime);
 
-                    string ewbNo = objBLGeneral.GetEWaybillNoData(CompID, iVoucherType, sVoucherNo, arrHeaderId, out sRetMessage);
+                    string ewbNo = objBLGeneral.GetEWaybillNoData(CompID, iVoucherType, sVoucherNo, arrHeaderId, ref sRetMessage);
                     if (!string.IsNullOrWhiteSpace(ewbNo))
                     {
                         CancelEWaybillData objEWayBill;

@@ -76,7 +76,7 @@ namespace NorvaRa.Controllers
                                     string Username = string.Empty, Password = string.Empty, GSTIN = string.Empty;
                                     if (!string.IsNullOrWhiteSpace(eInvoiceAPIHeader.sGSTIN))
                                     {
-                                        GSTEWayBill gSTEWayBill = objBLPreferences.GetEWayBill(iCompanyId, out errorMsg);
+                                        GSTEWayBill gSTEWayBill = objBLPreferences.GetEWayBill(iCompanyId, ref errorMsg);
                                         if (gSTEWayBill != null && gSTEWayBill.iEWId > 0)
                                         {
                                             // Credentials are filled only when iSendMsgType is 2.
@@ -120,7 +120,7 @@ namespace NorvaRa.Controllers
                                         eInvoiceAPIHeader.sUserName = Username;
                                         eInvoiceAPIHeader.sPassword = Password;
                                         eInvoiceAPIHeader.sGSTIN = GSTIN;
-                                        bSaveEx = objBLEInvoice.EInvoiceEWayBillCancelAPI(eInvoiceAPIHeader, sBody, out _EwaybillResponse, out errorMsg);
+                                        bSaveEx = objBLEInvoice.EInvoiceEWayBillCancelAPI(eInvoiceAPIHeader, sBody, ref _EwaybillResponse, ref errorMsg);
                                         if (bSaveEx)
                                         {
                                             _GenEInvoiceData.sEWayBillCancelDate = string.IsNullOrWhiteSpace(_EwaybillResponse.cancelDate) ? "" : _EwaybillResponse.cancelDate;
@@ -131,7 +131,7 @@ namespace NorvaRa.Controllers
                                             // The save and the extra-field updates below overwrite
                                             // errorMsg, and their outcomes do not change iStatus
                                             // or msg.
-                                            objBLEInvoice.SaveGenEInvoiceData(iCompanyId, _GenEInvoiceData, out errorMsg);
+                                            objBLEInvoice.SaveGenEInvoiceData(iCompanyId, _GenEInvoiceData, ref errorMsg);
 
                                             _EWayBillAPIResponse = new EWBResponse()
                                             {
@@ -141,8 +141,8 @@ namespace NorvaRa.Controllers
                                             // Cancellation is recorded on the voucher as reason
                                             // "7" plus the portal's cancel date, which may be null
                                             // here even though the saved record uses "".
-                                            objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EWBReason", "7", out errorMsg);
-                                            objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EWBCancelDt", _EwaybillResponse.cancelDate, out errorMsg);
+                                            objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EWBReason", "7", ref errorMsg);
+                                            objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EWBCancelDt", _EwaybillResponse.cancelDate, ref errorMsg);
                                         }
                                         else
                                         {
@@ -156,7 +156,7 @@ namespace NorvaRa.Controllers
                                         // the e-invoice API, and status_from reports which side
                                         // answered.
                                         status_from = 0;
-                                        bSaveEx = objBLEInvoice.EInvoiceAPI(eInvoiceAPIHeader, sBody, out _EInvoiceAPIResponseCAN, out errorMsg, out status_from);
+                                        bSaveEx = objBLEInvoice.EInvoiceAPI(eInvoiceAPIHeader, sBody, ref _EInvoiceAPIResponseCAN, ref errorMsg, ref status_from);
                                         if (bSaveEx)
                                         {
                                             _GenEInvoiceData.sEWayBillCancelDate = string.IsNullOrWhiteSpace(_EInvoiceAPIResponseCAN.CancelDate) ? "" : _EInvoiceAPIResponseCAN.CancelDate;
@@ -164,15 +164,15 @@ namespace NorvaRa.Controllers
                                             iStatus = 1;
                                             msg = "e-Waybill No [" + _EInvoiceAPIResponseCAN.ewayBillNo + "] is cancelled on the respective Portal";
                                             errorMsg = string.Empty;
-                                            objBLEInvoice.SaveGenEInvoiceData(iCompanyId, _GenEInvoiceData, out errorMsg);
+                                            objBLEInvoice.SaveGenEInvoiceData(iCompanyId, _GenEInvoiceData, ref errorMsg);
 
                                             _EWayBillAPIResponse = new EWBResponse()
                                             {
                                                 cancelDate = string.IsNullOrWhiteSpace(_EInvoiceAPIResponseCAN.CancelDate) ? "" : _EInvoiceAPIResponseCAN.CancelDate
                                             };
                                             errorMsg = string.Empty;
-                                            objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EWBReason", "7", out errorMsg);
-                                            objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EWBCancelDt", _EInvoiceAPIResponseCAN.CancelDate, out errorMsg);
+                                            objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EWBReason", "7", ref errorMsg);
+                                            objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EWBCancelDt", _EInvoiceAPIResponseCAN.CancelDate, ref errorMsg);
                                         }
                                         else
                                         {
@@ -186,7 +186,7 @@ namespace NorvaRa.Controllers
                                 {
                                     errorMsg = string.Empty;
                                     status_from = 0;
-                                    bool bSave = objBLEInvoice.EInvoiceAPI(eInvoiceAPIHeader, sBody, out _EInvoiceAPIResponseCAN, out errorMsg, out status_from);
+                                    bool bSave = objBLEInvoice.EInvoiceAPI(eInvoiceAPIHeader, sBody, ref _EInvoiceAPIResponseCAN, ref errorMsg, ref status_from);
                                     if (bSave)
                                     {
                                         iStatus = 1;
@@ -203,23 +203,23 @@ namespace NorvaRa.Controllers
                                             _GenEInvoiceData.iEWayBillStatus = 0;
                                         }
                                         errorMsg = string.Empty;
-                                        objBLEInvoice.SaveGenEInvoiceData(iCompanyId, _GenEInvoiceData, out errorMsg);
+                                        objBLEInvoice.SaveGenEInvoiceData(iCompanyId, _GenEInvoiceData, ref errorMsg);
                                         // Clears the IRN, QR code and acknowledgement fields on
                                         // the voucher and records reason "2" with the cancel date.
                                         // The stored GenEInvoiceData keeps its IRN, with iStatus
                                         // set to 0.
-                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "IRNNumber", "", out errorMsg);
-                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "QRCode", "", out errorMsg);
-                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "AckNo", "", out errorMsg);
-                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "AckDt", "", out errorMsg);
-                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EINVReason", "2", out errorMsg);
-                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EINVCancelDt", _GenEInvoiceData.sEInvCancelDate, out errorMsg);
+                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "IRNNumber", "", ref errorMsg);
+                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "QRCode", "", ref errorMsg);
+                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "AckNo", "", ref errorMsg);
+                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "AckDt", "", ref errorMsg);
+                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EINVReason", "2", ref errorMsg);
+                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EINVCancelDt", _GenEInvoiceData.sEInvCancelDate, ref errorMsg);
 
                                         // This sets _EInvoiceAPICallResponse, but the object is
                                         // replaced again at the end of the try block.
                                         if (eInvoiceAPIType == 2)
                                         {
-                                            objBLEInvoice.UpdateEInvoiceStatus(iCompanyId, _GenEInvoiceData.iId, 2, out errorMsg);
+                                            objBLEInvoice.UpdateEInvoiceStatus(iCompanyId, _GenEInvoiceData.iId, 2, ref errorMsg);
                                             _EInvoiceAPICallResponse = new EInvoiceAPICallResponse()
                                             {
                                                 iStatus = 1,
@@ -228,7 +228,7 @@ namespace NorvaRa.Controllers
                                         }
                                         else if (eInvoiceAPIType == 3)
                                         {
-                                            objBLEInvoice.UpdateEInvoiceStatus(iCompanyId, _GenEInvoiceData.iId, 3, out errorMsg);
+                                            objBLEInvoice.UpdateEInvoiceStatus(iCompanyId, _GenEInvoiceData.iId, 3, ref errorMsg);
                                             _EInvoiceAPICallResponse = new EInvoiceAPICallResponse()
                                             {
                                                 iStatus = 1,
@@ -248,7 +248,7 @@ namespace NorvaRa.Controllers
                                 EInvoiceAPIResponse _EInvoiceAPIResponse2 = new EInvoiceAPIResponse();
                                 errorMsg = string.Empty;
                                 status_from = 0;
-                                bSave = objBLEInvoice.EInvoiceAPI(eInvoiceAPIHeader, sBody, out _EInvoiceAPIResponse2, out errorMsg, out status_from);
+                                bSave = objBLEInvoice.EInvoiceAPI(eInvoiceAPIHeader, sBody, ref _EInvoiceAPIResponse2, ref errorMsg, ref status_from);
                                 _EInvoiceAPIResponse = _EInvoiceAPIResponse2;
                                 if (bSave)
                                 {
@@ -299,7 +299,7 @@ namespace NorvaRa.Controllers
                                         {
                                             // When no stored record exists, every e-way bill field
                                             // is set to "" and the status to 0.
-                                            GenEInvoiceData _EGenEInvoiceData = objBLEInvoice.GetGenEInvoiceData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, out errorMsg);
+                                            GenEInvoiceData _EGenEInvoiceData = objBLEInvoice.GetGenEInvoiceData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, ref errorMsg);
                                             if (_EGenEInvoiceData != null)
                                             {
                                                 _lGenEInvoiceData.sEWayBillNo = string.IsNullOrWhiteSpace(_EGenEInvoiceData.sEWayBillNo) ? "" : _EGenEInvoiceData.sEWayBillNo;
@@ -319,17 +319,17 @@ namespace NorvaRa.Controllers
                                             _lGenEInvoiceData.iGenType = 2;
                                         }
                                         errorMsg = string.Empty;
-                                        objBLEInvoice.SaveGenEInvoiceData(iCompanyId, _lGenEInvoiceData, out errorMsg);
+                                        objBLEInvoice.SaveGenEInvoiceData(iCompanyId, _lGenEInvoiceData, ref errorMsg);
                                         errorMsg = string.Empty;
                                         // These three values are only set on this successful
                                         // generation path. Every other path returns them empty.
                                         Irn = _EInvoiceAPIResponse2.Irn;
                                         signed = _EInvoiceAPIResponse2.SignedInvoice;
                                         ack = _EInvoiceAPIResponse2.AckNo;
-                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "IRNNumber", _EInvoiceAPIResponse2.Irn, out errorMsg);
-                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "QRCode", signedQRCode, out errorMsg);
-                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "AckNo", _EInvoiceAPIResponse2.AckNo, out errorMsg);
-                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "AckDt", _EInvoiceAPIResponse2.AckDt, out errorMsg);
+                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "IRNNumber", _EInvoiceAPIResponse2.Irn, ref errorMsg);
+                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "QRCode", signedQRCode, ref errorMsg);
+                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "AckNo", _EInvoiceAPIResponse2.AckNo, ref errorMsg);
+                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "AckDt", _EInvoiceAPIResponse2.AckDt, ref errorMsg);
 
                                         // E-way bill fields on the voucher are written only when
                                         // the caller asked for one and the portal returned both a
@@ -339,16 +339,16 @@ namespace NorvaRa.Controllers
                                         {
                                             if (!string.IsNullOrWhiteSpace(_EInvoiceAPIResponse2.EwbNo) && !string.IsNullOrWhiteSpace(_EInvoiceAPIResponse2.EwbDt))
                                             {
-                                                objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EWaybillNo", _EInvoiceAPIResponse2.EwbNo, out errorMsg);
-                                                objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EWBGenDt", _EInvoiceAPIResponse2.EwbDt, out errorMsg);
+                                                objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EWaybillNo", _EInvoiceAPIResponse2.EwbNo, ref errorMsg);
+                                                objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EWBGenDt", _EInvoiceAPIResponse2.EwbDt, ref errorMsg);
                                                 if (!string.IsNullOrWhiteSpace(_EInvoiceAPIResponse2.EwbValidTill))
-                                                    objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EWBValiduptoDt", _EInvoiceAPIResponse2.EwbValidTill, out errorMsg);
+                                                    objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EWBValiduptoDt", _EInvoiceAPIResponse2.EwbValidTill, ref errorMsg);
                                                 // A fresh e-way bill resets reason to "0", clears
                                                 // the trip sheet number and sets remaining distance
                                                 // to "0".
-                                                objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EWBReason", "0", out errorMsg);
-                                                objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "TripsheetNo", "", out errorMsg);
-                                                objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "RemaingDistance", "0", out errorMsg);
+                                                objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EWBReason", "0", ref errorMsg);
+                                                objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "TripsheetNo", "", ref errorMsg);
+                                                objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "RemaingDistance", "0", ref errorMsg);
                                                 string approxKM = string.Empty;
                                                 bool breakMsgIteration = false;
                                                 if (!string.IsNullOrWhiteSpace(_EInvoiceAPIResponse2.Remarks))
@@ -367,7 +367,7 @@ namespace NorvaRa.Controllers
                                                             breakMsgIteration = true;
                                                             string[] SplitWord = _EInvoiceAPIResponse2.Remarks.Split(':');
                                                             approxKM = SplitWord[1].Replace("KM", "").Replace(" ", "");
-                                                            objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "ApproxKM", approxKM, out errorMsg);
+                                                            objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "ApproxKM", approxKM, ref errorMsg);
                                                         }
                                                         catch (Exception ex)
                                                         {
@@ -397,7 +397,7 @@ namespace NorvaRa.Controllers
                                                                     string desc = DeserializeData.Where(x => x.Desc.Contains("Pin-Pin calc distance")).ToList()[0].Desc;
                                                                     string[] SplitWord = desc.Split(':');
                                                                     approxKM = SplitWord[1].Replace("KM", "").Replace(" ", "");
-                                                                    objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "ApproxKM", approxKM, out errorMsg);
+                                                                    objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "ApproxKM", approxKM, ref errorMsg);
                                                                 }
                                                             }
                                                         }
@@ -458,7 +458,7 @@ namespace NorvaRa.Controllers
                                 EInvoiceAPIResponse _EInvoiceAPIResponse2 = new EInvoiceAPIResponse();
                                 errorMsg = string.Empty;
                                 status_from = 0;
-                                bSave = objBLEInvoice.EInvoiceAPI(eInvoiceAPIHeader, sBody, out _EInvoiceAPIResponse2, out errorMsg, out status_from);
+                                bSave = objBLEInvoice.EInvoiceAPI(eInvoiceAPIHeader, sBody, ref _EInvoiceAPIResponse2, ref errorMsg, ref status_from);
                                 _EInvoiceAPIResponse = _EInvoiceAPIResponse2;
                                 if (bSave)
                                 {
@@ -477,15 +477,15 @@ namespace NorvaRa.Controllers
                                         _GenEInvoiceData.iEWayBillStatus = 1;
 
                                         errorMsg = string.Empty;
-                                        objBLEInvoice.SaveGenEInvoiceData(iCompanyId, _GenEInvoiceData, out errorMsg);
+                                        objBLEInvoice.SaveGenEInvoiceData(iCompanyId, _GenEInvoiceData, ref errorMsg);
 
-                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EWaybillNo", _EInvoiceAPIResponse2.EwbNo, out errorMsg);
-                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EWBGenDt", _EInvoiceAPIResponse2.EwbDt, out errorMsg);
+                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EWaybillNo", _EInvoiceAPIResponse2.EwbNo, ref errorMsg);
+                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EWBGenDt", _EInvoiceAPIResponse2.EwbDt, ref errorMsg);
                                         if (!string.IsNullOrWhiteSpace(_EInvoiceAPIResponse2.EwbValidTill))
-                                            objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EWBValiduptoDt", _EInvoiceAPIResponse2.EwbValidTill, out errorMsg);
-                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EWBReason", "0", out errorMsg);
-                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "TripsheetNo", "", out errorMsg);
-                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "RemaingDistance", "0", out errorMsg);
+                                            objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EWBValiduptoDt", _EInvoiceAPIResponse2.EwbValidTill, ref errorMsg);
+                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "EWBReason", "0", ref errorMsg);
+                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "TripsheetNo", "", ref errorMsg);
+                                        objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "RemaingDistance", "0", ref errorMsg);
                                         string approxKM = string.Empty;
                                         bool breakMsgIteration = false;
                                         if (!string.IsNullOrWhiteSpace(_EInvoiceAPIResponse2.Remarks))
@@ -499,7 +499,7 @@ namespace NorvaRa.Controllers
                                                     breakMsgIteration = true;
                                                     string[] SplitWord = _EInvoiceAPIResponse2.Remarks.Split(':');
                                                     approxKM = SplitWord[1].Replace("KM", "").Replace(" ", "");
-                                                    objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "ApproxKM", approxKM, out errorMsg);
+                                                    objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "ApproxKM", approxKM, ref errorMsg);
                                                 }
                                                 catch (Exception ex)
                                                 {
@@ -522,7 +522,7 @@ namespace NorvaRa.Controllers
                                                             string desc = DeserializeData.Where(x => x.Desc.Contains("Pin-Pin calc distance")).ToList()[0].Desc;
                                                             string[] SplitWord = desc.Split(':');
                                                             approxKM = SplitWord[1].Replace("KM", "").Replace(" ", "");
-                                                            objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "ApproxKM", approxKM, out errorMsg);
+                                                            objBLGen.UpdateExtraFieldData(iCompanyId, eInvoiceAPIHeader.iVoucherType, eInvoiceAPIHeader.sVoucherNo, "ApproxKM", approxKM, ref errorMsg);
                                                         }
                                                     }
                                                 }

@@ -33,7 +33,7 @@ namespace NorvaRa.Controllers
             int IyearId = FConvert.GetYearId(iCompanyId);
 
 
-            List<CLsCreditNotesBT> LstPurchasemapdCrNote = GetVouchersmappingDebitNotes(iCompanyId, iVoucherType, out sException);
+            List<CLsCreditNotesBT> LstPurchasemapdCrNote = GetVouchersmappingDebitNotes(iCompanyId, iVoucherType, ref sException);
             List<IDName> LstTypeofPurchase = GetTypeofPurchase();
             List<DradeVel.DataStructs.clsAccount> lstAccounts = objBlWGen.GetStates();
             List<DradeVel.DataStructs.ItemUnit> LstItems = objBlWGen.GetProductsNotinGroup();
@@ -104,8 +104,8 @@ namespace NorvaRa.Controllers
                             dTotTax = IGSTAmount + CGSTAmount + SGSTAmount + CessAmount;
                             if (InclusiveOrNot == 1)
                             {
-                                List<DradeVel.DataStructs.AccountToPost> LstAccList = objBLGen.GetBodyFieldsPostAccounts(iVoucherType, out sException);
-                                List<IDName> LstVType = objBLGen.GetVTypesByBaseVType("4096", out sException, iCompanyId);
+                                List<DradeVel.DataStructs.AccountToPost> LstAccList = objBLGen.GetBodyFieldsPostAccounts(iVoucherType, ref sException);
+                                List<IDName> LstVType = objBLGen.GetVTypesByBaseVType("4096", ref sException, iCompanyId);
                                 LstVType = LstVType.Where(x => x.ID == iVoucherType).ToList();
                                 if (LstVType.Count > 0)
                                 {
@@ -133,7 +133,7 @@ namespace NorvaRa.Controllers
                                         }
                                     }
                                 }
-                                LstVType = objBLGen.GetVTypesByBaseVType("3840", out sException, iCompanyId);
+                                LstVType = objBLGen.GetVTypesByBaseVType("3840", ref sException, iCompanyId);
                                 LstVType = LstVType.Where(x => x.ID == iVoucherType).ToList();
                                 if (LstVType.Count > 0)
                                 {
@@ -406,8 +406,8 @@ namespace NorvaRa.Controllers
                         dTotTax = IGSTAmount + CGSTAmount + SGSTAmount + CessAmount;
                         if (InclusiveOrNot == 1)
                         {
-                            List<DradeVel.DataStructs.AccountToPost> LstAccList = objBLGen.GetBodyFieldsPostAccounts(iVoucherType, out sException);
-                            List<IDName> LstVType = objBLGen.GetVTypesByBaseVType("4096", out sException, iCompanyId);
+                            List<DradeVel.DataStructs.AccountToPost> LstAccList = objBLGen.GetBodyFieldsPostAccounts(iVoucherType, ref sException);
+                            List<IDName> LstVType = objBLGen.GetVTypesByBaseVType("4096", ref sException, iCompanyId);
                             LstVType = LstVType.Where(x => x.ID == iVoucherType).ToList();
                             if (LstVType.Count > 0)
                             {
@@ -435,7 +435,7 @@ namespace NorvaRa.Controllers
                                     }
                                 }
                             }
-                            LstVType = objBLGen.GetVTypesByBaseVType("3840", out sException, iCompanyId);
+                            LstVType = objBLGen.GetVTypesByBaseVType("3840", ref sException, iCompanyId);
                             LstVType = LstVType.Where(x => x.ID == iVoucherType).ToList();
                             if (LstVType.Count > 0)
                             {

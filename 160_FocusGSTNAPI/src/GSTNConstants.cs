@@ -36,6 +36,7 @@ namespace Focus.GSTN.API
         public static string DradeVel_client_secret { get { return Setting("DradeVel_client_secret", string.Empty); } }
         public static string DradeVel_client_Accesstokenurl { get { return Server + "/returns/accesstoken"; } }
         public static string DradeVel_client_baseurl { get { return Server + "/returns"; } }
+        public static string DradeVel_client_ledgersurl { get { return Server + "/returns/ledgers"; } }
 
         // E-way bill
         public static string Focusclient_id { get { return Setting("Focusclient_id", string.Empty); } }

@@ -20,8 +20,11 @@ namespace NorvaRa.Controllers
         BLPreferences objBLPreferences = new BLPreferences();
         BL_General objBLGen = new BL_General();
         string strError = string.Empty;
-        GSTPreferences objPref = new GSTPreferences();
-        IxlaBex.GST.BL.BLGeneralW objBlWGen = new IxlaBex.GST.BL.BLGeneralW();
+
+        // The customer filter's query that GSTRFilterdata (piece 15) builds from the filter's tag
+        // and the GSTR-1 pieces (17, 18, 20, 33, 52, …) pass on to the returns' queries; no piece
+        // declares it.
+        string sCustFilterQry = string.Empty;
 
         // The e-invoice BL that pieces 10, 28 and 29 read the voucher fields, e-invoice vouchers
         // and sections through (no piece declares it).
@@ -30,6 +33,21 @@ namespace NorvaRa.Controllers
         // The GSTWriteLog setting (1: the pieces log the paths they look at), as the pieces that
         // read it into a local do; 0 when the site does not set it.
         int iWritelogValue = System.Convert.ToInt32(System.Configuration.ConfigurationManager.AppSettings["GSTWriteLog"]);
+
+        /// <summary>
+        /// Writes a step of a return's work to the company's GST transaction log of the day (the
+        /// GSTTransactionLog setting 1; unset is 0, no log), as GSTTriggersController's WriteToFile
+        /// does for the triggers: pieces 17, 31, 47 and 61 call it and no piece of GSTController holds it.
+        /// </summary>
+        private void WriteToFile(string sText, int iCompanyId)
+        {
+            if (System.Convert.ToInt32(System.Configuration.ConfigurationManager.AppSettings["GSTTransactionLog"]) == 1)
+            {
+                string strCompCode = iCompanyId > 0 ? Focus.Common.DataStructs.FConvert.CompanyCodeFromId(iCompanyId) : string.Empty;
+                Focus.Common.DataStructs.FConvert.LogFile(strCompCode + "GSTTransactionLog" + System.DateTime.Now.ToString("ddMMyyyy") + ".txt",
+                    sText + " - " + System.DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss.fff"));
+            }
+        }
 
         /// <summary>
         /// E-invoices generated today, this month and in the current financial year, as columns

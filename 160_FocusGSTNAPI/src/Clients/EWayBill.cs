@@ -134,7 +134,7 @@ namespace Focus.GSTN.API.Clients
             }
         }
 
-        private APIResponse Call(string sMethod, string sUrl, object objRequest)
+        internal APIResponse Call(string sMethod, string sUrl, object objRequest)
         {
             try
             {

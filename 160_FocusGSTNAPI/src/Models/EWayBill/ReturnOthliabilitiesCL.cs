@@ -1,0 +1,10 @@
+namespace Focus.GSTN.API.Models.EWayBill
+{
+    /// <summary>
+    /// The other than return-related liabilities of a period (action NRTN), as the returns client (Clients.ReturnsAPI) reads it; its callers only hand it to the
+    /// page that shows it.
+    /// </summary>
+    public class ReturnOthliabilitiesCL
+    {
+    }
+}
