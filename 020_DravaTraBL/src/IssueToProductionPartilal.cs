@@ -1681,10 +1681,11 @@ namespace DravaTra.BL
                         objDB.AddInParameter(objDBCommand, "@sBatch", DbType.String, arrIssues[iCtr].sBatch ?? "");
                         objDB.ExecuteNonQuery(objDBCommand, objDBTransaction);
 
-                        strSqlText = string.Format("insert into mExt_ProductionOrderSaving (iProductionOrderId,iProcessId,bFromIssues) values({0},{1},{2})", arrIssues[iCtr].iProductionOrderId, arrIssues[iCtr].iProductId, true);
+                        strSqlText = string.Format("insert into mExt_ProductionOrderSaving (iProductionOrderId,iProcessId,bFromIssues) values({0},{1},{2})", arrIssues[iCtr].iProductionOrderId, arrIssues[iCtr].iProductId, 1);
                         objDBCommand = objDB.GetSqlStringCommand(strSqlText);
                         objDB.ExecuteNonQuery(objDBCommand, objDBTransaction);
                     }
+                    objDBTransaction.Commit();
                 }
                 catch (Exception ex)
                 {
@@ -1824,6 +1825,7 @@ namespace DravaTra.BL
                         objDBCommand = objDB.GetSqlStringCommand(strSqlText);
                         objDB.ExecuteNonQuery(objDBCommand, objDBTransaction);
                     }
+                    objDBTransaction.Commit();
                 }
                 catch (Exception ex)
                 {
