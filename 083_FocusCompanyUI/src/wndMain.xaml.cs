@@ -46,6 +46,8 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Statutory Returns", () => new DradeVel.UI.grdStatuatoryReturns(new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Import Returns File", () => new DradeVel.UI.wndImportFile(string.Empty, string.Empty, string.Empty, 1)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-1 Online Summary", () => new DradeVel.UI.wndGSTR1APISummary(new TelsaRix.Schema.Models.GSTR1.Summary_Outward())),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: e-Invoice Fields Mapping", () => new DradeVel.UI.wndEInvoiceFieldsMapping(true, new string[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: Duplicate Workflow", () => new DradeVel.UI.wndDuplicateWorkflow()),
             // 003_FocusCommonUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
             new KeyValuePair<string, Func<FrameworkElement>>("Rearrange Formula", () => new Focus.Common.UI.wndRearrangeFormula()),
@@ -113,6 +115,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Find and Load", () => new Focus.Transactions.UI.wndFindAndLoad()),
             new KeyValuePair<string, Func<FrameworkElement>>("RMA Serial Numbers", () => new Focus.Transactions.UI.wndRMA(true, 0, 1, string.Empty, 0, string.Empty, 0, 0)),
             new KeyValuePair<string, Func<FrameworkElement>>("Bins (allocation)", () => new Focus.Transactions.UI.wndBinsPopup(new Focus.Transactions.DataStructs.BinPopupInput())),
+            new KeyValuePair<string, Func<FrameworkElement>>("Links (pending documents)", () => new Focus.Transactions.UI.wndLinks()),
             new KeyValuePair<string, Func<FrameworkElement>>("Inward Reservation", () => new Focus.Transactions.UI.VoucherPopups.wndInwardReservation(new[] { new Focus.Transactions.DataStructs.Reservations() }, new Focus.Transactions.DataStructs.ResPrefVWSettings(), global::Focus.Common.DataStructs.InvTagInVoucher.DoNotApply, 0, true, 0, false)),
             // 010_FocusCoreTransactionUI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),
