@@ -178,7 +178,7 @@ namespace DradeVel.BL
                     // A mapping is inward when its voucher type is a purchase type or its section
                     // is CN-Purchase or DN-Purchase. Only inward mappings stay in lstSD after
                     // this.
-                    if ((lstPurV.Where(data1 => data1.iMasterID == item.iVoucherType).Count() > 0) || (item.sSectionName == "CN-Purchase" || item.sSectionName == "DN-Purchase"))
+                    if ((lstPurV.Where(data1 => data1.ID == item.iVoucherType).Count() > 0) || (item.sSectionName == "CN-Purchase" || item.sSectionName == "DN-Purchase"))
                     {
                         item.sRetrunName = "Inward";
                     }
@@ -387,7 +387,7 @@ namespace DradeVel.BL
                         // shipping details 0. Other voucher types pass the preference value on.
                         // The header/body flag always comes from the preference.
                         iHeader_BodyTransfer = objPref.iShipAddIsASeperateMaster;
-                        if (lstShipAdd.Where(data => data.iMasterID == iVoucherType).Count() > 0)
+                        if (lstShipAdd.Where(data => data.ID == iVoucherType).Count() > 0)
                         {
                             iEcom_Compliance = 0;
                         }
@@ -1832,7 +1832,7 @@ namespace DradeVel.BL
                                 // line, so the B2CL test and the value checks below see one value
                                 // per invoice. This grouping runs after the zero-rate adjustment
                                 // above, so the first line's adjusted value is the one copied.
-                                List<B2BB2CEXPInvoices> lstB2CGroup = lstB2CSales.GroupBy(data => new { data.InvNo, data.iVType, data.iPlaceofSupply }).Select(g => g.First()).ToList();
+                                List<B2BB2CEXPInvoices> lstB2CGroup = lstB2CSales.GroupBy(data => new { data.InvNo, data.VType, data.iPlaceofSupply }).Select(g => g.First()).ToList();
                                 foreach (var itemGroup in lstB2CGroup)
                                 {
                                     bool bB2CL = false;
@@ -1845,7 +1845,7 @@ namespace DradeVel.BL
                                     {
                                         bB2CL = true;
                                     }
-                                    List<B2BB2CEXPInvoices> lstSameInvoice = lstB2CSales.Where(data => data.InvNo == itemGroup.InvNo && data.iVType == itemGroup.iVType && data.iPlaceofSupply == itemGroup.iPlaceofSupply).ToList();
+                                    List<B2BB2CEXPInvoices> lstSameInvoice = lstB2CSales.Where(data => data.InvNo == itemGroup.InvNo && data.VType == itemGroup.VType && data.iPlaceofSupply == itemGroup.iPlaceofSupply).ToList();
                                     foreach (var item in lstSameInvoice)
                                     {
                                         if (bB2CL)
@@ -2272,7 +2272,7 @@ namespace DradeVel.BL
                         // Notes whose voucher type is not one of the combined types are marked
                         // B2BUR with ValidGSTIN 1 and PurType 1, so the missing-GSTIN check never
                         // fails them. Their AdjInvNo is lowercased.
-                        lstCDNRInvo = lstTempCDNRInv.Where(data => lstCombVoucher.Exists(data1 => data1.iMasterID == data.iVoucherType) == false).ToList();
+                        lstCDNRInvo = lstTempCDNRInv.Where(data => lstCombVoucher.Exists(data1 => data1.ID == data.iVoucherType) == false).ToList();
                         lstTempCDNRInv = lstTempCDNRInv.Except(lstCDNRInvo).ToList();
                         if (lstCDNRInvo.Count > 0)
                         {
@@ -2629,7 +2629,7 @@ namespace DradeVel.BL
                                 // With InvoiceRoundOff set, note values are rounded to whole units
                                 // using Math.Round's default to-even rule: 1250.5 gives 1250 and
                                 // 1251.5 gives 1252.
-                                if (DradeVel.DataStructs.GSTReportConstants.InvoiceRoundOff)
+                                if (TelbeDex.GSTReportConstants.InvoiceRoundOff)
                                 {
                                     lstCDNRInv.ForEach(data => data.InvValue = Math.Round(data.InvValue, 0));
                                 }

@@ -460,6 +460,9 @@ namespace DradeVel.DataStructs
     public class VoucherDocs
     {
         public int VoucherType { get; set; }
+        // the voucher type's name and invoice number the annual return (BLGSTR9.2) keeps for its check
+        public string VName { get; set; }
+        public string InvNo { get; set; }
         public string VoucherNo { get; set; }
         public string NatureofDocument { get; set; }
         public int iStatus { get; set; }

@@ -268,6 +268,8 @@ namespace DradeVel.DataStructs
     public class SelectedData
     {
         public int VType { get; set; }
+        // the voucher type's name, as the annual return (BLGSTR9.2) lists the invoices it takes
+        public string VName { get; set; }
         public string InvNo { get; set; }
         public string InvDate { get; set; }
         public string GSTIN { get; set; }

@@ -7,5 +7,8 @@ namespace DradeVel.DataStructs
     public partial class VoucherMapping
     {
         public int iMappingType { get; set; }
+        // the type of taxpayer a B2B section is mapped for (the account's TypeofTaxpayers, as the
+        // annual return compares it with its rows')
+        public int iTypeofTaxpayers { get; set; }
     }
 }
