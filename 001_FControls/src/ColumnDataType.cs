@@ -59,5 +59,8 @@ namespace FControls
 		// 028's bins popup: a tick column, and a column holding an array of numbers (the bin's products)
 		CheckBoxType = Boolean,
 		NumericArrayType = Object,
+		// 028's copy-document screen: any value, and an amount not below zero; numbered on
+		Others = Object,
+		MoneyPositive = 48,
 	}
 }

@@ -41,7 +41,12 @@ namespace FControls
             CTLTimePicker = TimePicker,
             CTlLookUpAddEdit = OptionControl,
             DatePickerEX = DatePicker,
-            OptionInt = OptionControl
+            OptionInt = OptionControl,
+            // the names 028's copy-document screen gives the same inputs
+            FTextBox = TextBox,
+            FDateTime = DatePicker,
+            FOptionControl = OptionControl,
+            FCheckBox = CheckBox
         }
 
         public class DatePickerDet

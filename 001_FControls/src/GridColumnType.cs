@@ -78,5 +78,8 @@ namespace FControls
 		TextEdit_DialogButton = 65,
 		Value = 66,
 		Word_Wrap = 67,
+		// the names 028's copy-document screen gives the look-up and drop-down columns
+		Lookup = OptionControl,
+		DropDown = Combobox,
 	}
 }

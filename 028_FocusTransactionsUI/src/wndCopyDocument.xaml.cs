@@ -20,6 +20,7 @@ using Focus.Masters.DataStructs;
 using Focus.Masters.UI;
 using Focus.Common.UI;
 using Focus.Common;
+using CompareWith = Focus.Common.DataStructs.CompareWith;
 
 namespace Focus.Transactions.UI
 {
@@ -529,9 +530,9 @@ namespace Focus.Transactions.UI
             {
                 Input objInput = new Input();
                 objInput.Params = new object[2];
-                objInput.Params[0] = RDMethods.EndReport;
-                objInput.Params[1] = m_objRec.UniqueId;
-                Connection.ServeRequest(ServiceType.Report, objInput);
+                ((object[])objInput.Params)[0] = RDMethods.EndReport;
+                ((object[])objInput.Params)[1] = m_objRec.UniqueId;
+                Connection.ServeRequest(ServiceType.RDService, objInput);
             }
             catch (Exception ex)
             {

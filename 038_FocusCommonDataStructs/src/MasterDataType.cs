@@ -235,6 +235,11 @@ namespace Focus.Common.DataStructs
         YESNOCOMBO = 215,
         varchar = 216,
         // 008's PDC discounting: a formula list field (the tags it copies); numbered on.
-        FormulaList = varchar + 1
+        FormulaList = varchar + 1,
+        // 028's copy-document screen: a look-up field (LookUp) and a drop-down list under its
+        // names; the look-up panel field is numbered on
+        OptionControl = LookUp,
+        Dropdown = DropDownList,
+        OptionPanel = FormulaList + 1
     }
 }

@@ -8,6 +8,8 @@ namespace Focus.Common.DataStructs
         // the invoice designer opened for a transaction's labels (028's wndSkidDefinition)
         Transaction,
         // the credit-management service that raises 011's credit-limit approval alerts
-        CreditManagementService
+        CreditManagementService,
+        // the masters module, under which 028's copy-document screen asks for a voucher list
+        Masters
     }
 }

@@ -95,5 +95,9 @@ namespace Focus.Common.DataStructs
         MultiSelect = 78,
         // 028's bins popup: the product category look-up (the masters of the category's master type)
         ProductCategory = StandardOption,
+        // 028's copy-document screen: the look-up shown as a panel and the pick list loaded at
+        // once; numbered on
+        LookupPanel = 79,
+        PreloadPickList = 80,
     }
 }

@@ -303,5 +303,29 @@ namespace Focus.Common.DataStructs
         VTF_RESERVATION = 65824,
         WAREHOUSE = 65825,
         XRATE = 65826,
+        // 028's copy-document screen's names of the fields above; the fields it names that no
+        // source gives are numbered on, and FLD_NET (a bit its net-amount fields carry) takes a
+        // free bit above SCREENDATAFIELD
+        FLD_UNIT = Unit,
+        FLD_CURRENCY = Currency,
+        FLD_VOUCHERNO = DocNo,
+        FLD_RATE = RATE,
+        FLD_QTY = QUANTITY,
+        FLD_PRODUCT = Product,
+        FLD_CODE = Account,
+        FLD_BOOK = Book,
+        FLD_INVTAG = InvTag,
+        FLD_GROSSAMT = GROSS,
+        FLD_DEBIT = DRAMOUNT,
+        FLD_CREDIT = CRAMOUNT,
+        FLD_AMOUNT = AMOUNT,
+        FLD_BATCH = BATCHNO,
+        FLD_DESC = 480,
+        FLD_QTYINBASE = 481,
+        FLD_FOREIGNAMOUNT = 482,
+        FLD_EXCISEACID = 483,
+        FLD_VOUCHERTYPEV = 484,
+        FLD_BODY_VOUCHERNO = 485,
+        FLD_NET = 0x40000,
     }
 }

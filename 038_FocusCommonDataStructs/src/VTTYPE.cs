@@ -127,5 +127,24 @@ namespace Focus.Common.DataStructs
         VT_POST_CUSTOMER_RECEIPT = 0x5200,
         VT_PURCHASE_RETURN = 0x5300,
         VT_SALES_RETURN = 0x5400,
+        // 028's copy-document screen: the class mask and the classes under the names it gives them;
+        // booking and the delivery-challan/return classes have no source code: free classes
+        BITWISE_VOUCHERTYPE = DOC,
+        SALESORDER = SALES_ORDER,
+        QUOTATION = SALES_QUOTATION,
+        PURC_ORDER = PURCHASE_ORDER,
+        SALESRETURN = SALES_RETURN,
+        PURCHASERETURN = PURCHASE_RETURN,
+        CREDITNOTE = CreditNote,
+        ADJUSTMENT = STOCK_ADJUSTMENT,
+        DELINVOICE = DELIVERY_NOTE,
+        STOCKTRANSFER = STOCK_TRANSFER,
+        BOOKING = 0x5C00,
+        III_DELIVERYCHALLAN = 0x5D00,
+        III_PURC_RETURN = 0x5E00,
+        III_SALESRETURN = 0x5F00,
+        IV_DELIVERYCHALLAN_RETURN = 0x6000,
+        IV_PURC_RETURN = 0x6100,
+        IV_SALESRETURN = 0x6200,
     }
 }

@@ -174,6 +174,9 @@ namespace Focus.TranSettings.DataStructs
         InventoryParams,
         Quantity,
         Preference,
-        TransfersSettings
+        TransfersSettings,
+        // the report preferences 028's copy-document screen reads (PreferenceCategoriesReport);
+        // numbered on
+        Report
     }
 }

@@ -48,6 +48,24 @@ namespace Focus.RD.DataStructs
         /// The date separator kept in bits 24-31 of a column's miscellaneous flags, "" when none:
         /// (47 &lt;&lt; 24) gives "/".
         /// </summary>
+        /// <summary>
+        /// Whether the flag's bit is set in a layout column's Miscelleneous value (as 003's column
+        /// settings panel packs it).
+        /// </summary>
+        public static bool GetMiscValue(this int iMisc, MiscFields eField)
+        {
+            return (iMisc & (1 << (int)eField)) != 0;
+        }
+
+        /// <summary>
+        /// The alignment index of a layout column's packed ColumnAlignment (bits 3-4: 0 left,
+        /// 1 centre, 2 right).
+        /// </summary>
+        public static int GetAlignment(this int iAlignment)
+        {
+            return (iAlignment >> 3) & 0x3;
+        }
+
         public static string GetDateSeparator(int iMisc)
         {
             int iSeparator = (iMisc >> 24) & 0xFF;

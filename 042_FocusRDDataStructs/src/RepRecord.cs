@@ -82,5 +82,11 @@ namespace Focus.RD.DataStructs
 
         [DataMember]
         public string DateFormat { get; set; }
+
+        /// <summary>
+        /// True for a summary (one row a document), as the copy-document screen's list asks.
+        /// </summary>
+        [DataMember]
+        public bool IsSummary { get; set; }
     }
 }

@@ -15,6 +15,18 @@ namespace Focus.RD.DataStructs
         [DataMember]
         public int FieldId { get; set; }
 
+        /// <summary>
+        /// The advanced filter's row the condition came from.
+        /// </summary>
+        [DataMember]
+        public int FilterId { get; set; }
+
+        /// <summary>
+        /// The name of an extra field the condition is on.
+        /// </summary>
+        [DataMember]
+        public string sExtraFieldName { get; set; }
+
         [DataMember]
         public int SubParentId { get; set; }
 

@@ -34,6 +34,8 @@ namespace FControls
             NumericWithTextBox = 11,
             Percentage = 12,
             TextBox = 13,
+            // the copy-document screen's number box
+            Numbers = Decimal,
         }
 
         public enum FCharCasing

@@ -122,6 +122,19 @@ namespace FControls
             }
         }
 
+        /// <summary>
+        /// The height of a row (22 until the grid sets one).
+        /// </summary>
+        public double Row_Height
+        {
+            get { return double.IsNaN(m_dgView.RowHeight) || m_dgView.RowHeight <= 0 ? 22 : m_dgView.RowHeight; }
+        }
+
+        /// <summary>
+        /// The current column (the copy-document screen sets it before each cell it fills).
+        /// </summary>
+        public int CurrentColumnIndex { get; set; }
+
         public int CurrentRowIndex
         {
             get { return m_iCurrentRow; }
