@@ -3,7 +3,7 @@
 # with Mono's FastCGI server behind nginx, both on 127.0.0.1.
 #   ./web.sh start   build the site into $SITE and start both (nginx on 127.0.0.1:$PORT)
 #   ./web.sh stop    stop the two servers that start began
-#   ./web.sh check   start, request GST controller actions, stop; fails unless the actions answered
+#   ./web.sh check   start, request GST controller actions and the transaction service, stop; fails unless they answered
 set -eu
 cd "$(dirname "$0")"
 ROOT=$(pwd)
@@ -59,6 +59,23 @@ expect() {
   if printf '%s' "$body" | grep -qF "$2"; then echo "ok: $1"; else echo "FAILED: $1"; printf '%s\n' "$body" | head -20; return 1; fi
 }
 
+# Sends one request to a WCF service's ServeRequest (…/X.svc/<endpoint>, SOAP 1.2 with WS-Addressing, as
+# Focus.Conn's client sends it under the contract's name): the Input (the method code and arguments, a C#
+# expression) packed as Focus.Common.DataStructs' Compression packs it, by Mono's C# shell with the site's own
+# assembly; the Output answered is unpacked the same way as "Status=<status> Message=<message>", which must hold
+# the given text.
+serve() {
+  local ns=Focus.Common.DataStructs cs="csharp -r:$SITE/bin/Focus.Common.DataStructs.dll" data body answer
+  data=$($cs -e "System.Console.Write(System.Convert.ToBase64String($ns.Compression.Convert(new $ns.Input { Params = new object[] { $3 } }).Data));")
+  body=$(curl -s --max-time 120 -H 'Content-Type: application/soap+xml; charset=utf-8' --data-binary @- "http://127.0.0.1:$PORT$1" <<EOF || true
+<s:Envelope xmlns:s="http://www.w3.org/2003/05/soap-envelope" xmlns:a="http://www.w3.org/2005/08/addressing"><s:Header><a:Action s:mustUnderstand="1">http://tempuri.org/$2/ServeRequest</a:Action><a:MessageID>urn:uuid:$(cat /proc/sys/kernel/random/uuid)</a:MessageID><a:ReplyTo><a:Address>http://www.w3.org/2005/08/addressing/anonymous</a:Address></a:ReplyTo><a:To s:mustUnderstand="1">http://127.0.0.1:$PORT$1</a:To></s:Header><s:Body><ServeRequest xmlns="http://tempuri.org/"><Params xmlns:d="http://schemas.datacontract.org/2004/07/$ns"><d:Data>$data</d:Data></Params><strSessionId></strSessionId></ServeRequest></s:Body></s:Envelope>
+EOF
+)
+  answer=$(printf '%s' "$body" | grep -o 'Data>[A-Za-z0-9+/=]*<' | head -1 | sed 's/^Data>//; s/<$//')
+  [ -n "$answer" ] && answer=$($cs -e "var o = ($ns.Output)$ns.Compression.DeConvert(new $ns.Param { Data = System.Convert.FromBase64String(\"$answer\") }); System.Console.Write(\"Status=\" + o.Status + \" Message=\" + o.Message);")
+  if printf '%s' "$answer" | grep -qF "$4"; then echo "ok: $1 ($3)"; else echo "FAILED: $1 ($3)"; printf '%s\n' "$body" | head -c 2000; echo; return 1; fi
+}
+
 check() {
   start
   trap stop EXIT
@@ -103,6 +120,9 @@ check() {
   # BLGeneralW.BindQuarterChange (made with the controller from the session's company); 2017, the
   # first GST year, has only the quarters from July.
   expect '/GST/GetQueraterFromYear?sYear=2017' '"Text":"Jul-Sep"'
+  # Transaction.ServeRequest (029, the WCF transaction service the WPF client calls) answers TestConnection
+  # without a session: an Output with Status true.
+  serve /Transaction.svc/wsHttpTrans ITransaction Focus.Common.DataStructs.TransMethods.TestConnection 'Status=True'
   expect /GSTTriggers/BindCurrentVouchersData '<tr><td>2</td>' 'lstRCMPurPmtVoucherData[0].sVNO=P1&lstRCMPurPmtVoucherData[0].iBillDate=132645903&lstRCMPurPmtVoucherData[1].sVNO=P2&lstRCMPurPmtVoucherData[1].iBillDate=132645903'
 }
 

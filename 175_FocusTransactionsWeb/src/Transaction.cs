@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Focus.Common.DataStructs;
 using StackExchange.Redis;
@@ -9,11 +10,15 @@ namespace Focus.Transactions.Web
     /// the session store (Redis, the server the RedisServer setting names), in which the sessions
     /// are kept under their ids (the pieces' session look-ups and 016's BLGeneralW read it), and
     /// the per-company caches the pieces share across requests, one IdNamePair per entry whose ID
-    /// is the company id. The pieces themselves (029's src) wait in the project's pending list.
+    /// is the company id.
     /// </summary>
     public partial class Transaction
     {
-        public static ConnectionMultiplexer redis = ConnectionMultiplexer.Connect(FConvert.GetRedisServer());
+        // Connected on the first session look-up (as 181's SessionController does), so that the
+        // calls that need no session (TestConnection) are served without the session store.
+        private static readonly Lazy<ConnectionMultiplexer> m_objRedis = new Lazy<ConnectionMultiplexer>(() => ConnectionMultiplexer.Connect(FConvert.GetRedisServer()));
+
+        public static ConnectionMultiplexer redis { get { return m_objRedis.Value; } }
 
         /// <summary>
         /// The vouchers open for editing: Tag the List&lt;int&gt; of the company's loaded header ids.

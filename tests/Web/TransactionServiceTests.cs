@@ -26,5 +26,15 @@ namespace Focus.Tests.Web
             Assert.Equal(typeof(InvalidSessionException), objServer.Faults.Single().DetailType);
             Assert.Equal(objClient.Faults.Single().DetailType, objServer.Faults.Single().DetailType);
         }
+
+        // ServeRequest unpacks the client's Input (method code first) and answers the connection
+        // test without a session (nor the session store); a code it does not serve gets no answer.
+        [Fact]
+        public void ServeRequestAnswersConnectionTestWithoutSession()
+        {
+            Output objAnswer = (Output)Compression.DeConvert(new Transaction().ServeRequest(Compression.Convert(new Input { Params = new object[] { TransMethods.TestConnection } }), ""));
+            Assert.Equal(true, objAnswer.Status);
+            Assert.Null(new Transaction().ServeRequest(Compression.Convert(new Input { Params = new object[] { TransMethods.FetchAdjustmentData } }), ""));
+        }
     }
 }
