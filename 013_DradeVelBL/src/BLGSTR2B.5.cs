@@ -190,7 +190,7 @@ namespace DradeVel.BL
                                             x.Action,
                                             x.IsSPERet,
                                             x.IsSalRet
-                                        },
+                                        }).Select(
                                         (y) => new GSTR2Report
                                         {
                                             VType = y.Key.VType,
@@ -321,7 +321,7 @@ namespace DradeVel.BL
                     if (validation.Where(y => string.IsNullOrEmpty(y.ProductCode) || string.IsNullOrEmpty(y.FUnits) || string.IsNullOrEmpty(y.ProdCategory)).Count() > 0)
                     {
                         var MastervalidatingList = validation.Where(y => string.IsNullOrEmpty(y.ProductCode) || string.IsNullOrEmpty(y.FUnits) || string.IsNullOrEmpty(y.ProdCategory)).GroupBy(
-                                a => new { a.Name, a.HSN, a.ProductCode, a.Units, a.FUnits, a.ProdCategory, a.IsServc },
+                                a => new { a.Name, a.HSN, a.ProductCode, a.Units, a.FUnits, a.ProdCategory, a.IsServc }).Select(
                                 (a) => new ValidateProduct
                                 {
                                     Name = a.Key.Name,
@@ -350,7 +350,7 @@ namespace DradeVel.BL
                     if (Documentlinesvalidation.Where(x => x.InvValue < 0 || (x.CGST + x.SGST) < 0 || x.IGST < 0).Count() > 0)
                     {
                         var lstvalidate = Documentlinesvalidation.Where(x => x.InvValue < 0 || (x.CGST + x.SGST) < 0 || x.IGST < 0).GroupBy(
-                                x => new { x.InvNo, },
+                                x => new { x.InvNo, }).Select(
                                 (y) => new B2BIMPRCMInvoices
                                 {
                                     InvNo = y.Key.InvNo,
@@ -414,7 +414,7 @@ namespace DradeVel.BL
                                         x.ProdType,
                                         x.FiledDate,
                                         x.MonthYear
-                                    },
+                                    }).Select(
                                     (y) => new B2BIMPRCMInvoices
                                     {
                                         VType = y.Key.VType,
@@ -478,7 +478,7 @@ namespace DradeVel.BL
                     }).ToList();
 
                     var invoiceList = reportData.GroupBy(
-                                    x => new { x.ReturnPeriod, x.InvNo, x.DocType, x.InvDate, x.GSTIN, x.CustomerVendor, x.InvValue, x.iRevChrg, x.iITCAvbl, x.BusinessType, x.OriginalInvNo, x.OriginalInvDate, x.OriginalDocType, x.ISDOriginalDocType, x.ISDOriginalInvNo, x.ISDOriginalInvDate, x.IMPRefDt, x.IMPRecDt, x.PortCode, x.IMPIsamd, x.ITCReason },
+                                    x => new { x.ReturnPeriod, x.InvNo, x.DocType, x.InvDate, x.GSTIN, x.CustomerVendor, x.InvValue, x.iRevChrg, x.iITCAvbl, x.BusinessType, x.OriginalInvNo, x.OriginalInvDate, x.OriginalDocType, x.ISDOriginalDocType, x.ISDOriginalInvNo, x.ISDOriginalInvDate, x.IMPRefDt, x.IMPRecDt, x.PortCode, x.IMPIsamd, x.ITCReason }).Select(
                                     (y) => new GSTR2Report
                                     {
                                         ReturnPeriod = y.Key.ReturnPeriod,

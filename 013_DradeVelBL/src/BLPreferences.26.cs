@@ -304,7 +304,7 @@ namespace DradeVel.BL
                         // objTrVoucherW must be supplied on that path.
                         if (System.Web.HttpRuntime.AppDomainAppId != null) //Server
                         {
-                            Transactions.BL.Transactions objBL = new Transactions.BL.Transactions();
+                            Focus.Transactions.BL.Transactions objBL = new Focus.Transactions.BL.Transactions();
                             objBL.bInfPresent = true;
                             result = objBL.PostVoucher(TrAINfo, objTrVoucherW.iLogId, objTrVoucherW.iCompId, objTrVoucherW.iLoginId, ref sMsg, false, false, 0);
                         }
@@ -314,7 +314,7 @@ namespace DradeVel.BL
                             // log id kept in the WPF application properties.
                             Focus.Common.DataStructs.Output output = Focus.Conn.Connection.CallServeRequest(ServiceType.Transaction, TransMethods.PostVoucher, TrAINfo, Convert.ToInt32(Application.Current.Properties["LogId"]));
                             if (output != null)
-                                result = output.ReturnData as Transactions.DataStructs.VoucherPostStatus;
+                                result = output.ReturnData as Focus.Transactions.DataStructs.VoucherPostStatus;
                         }
                         // If no status comes back, iVNo stays 0 and nothing is logged.
                         if (result != null)
@@ -340,7 +340,7 @@ namespace DradeVel.BL
                         VoucherDeleteStatus voucherDeleteStatus = null;
                         if (System.Web.HttpRuntime.AppDomainAppId != null) //Server
                         {
-                            Transactions.BL.Transactions transactions = new Transactions.BL.Transactions();
+                            Focus.Transactions.BL.Transactions transactions = new Focus.Transactions.BL.Transactions();
                             // Deletion uses the self-invoice voucher number as given, not sCurVNO.
                             voucherDeleteStatus = transactions.DeleteVoucher(iRCMVType, sSelfInvoicePostedVNo, objTrVoucherW.iLogId, objTrVoucherW.iCompId, objTrVoucherW.iLoginId);
                         }
@@ -349,7 +349,7 @@ namespace DradeVel.BL
                             Focus.Common.DataStructs.Output output = Focus.Conn.Connection.CallServeRequest(ServiceType.Transaction, TransMethods.DeleteVoucher, iRCMVType, sSelfInvoicePostedVNo, Convert.ToInt32(Application.Current.Properties["LogId"]));
                             // The client delete reads ReturnData with no null check on output. A
                             // missing reply therefore ends in the catch and a return of 0.
-                            voucherDeleteStatus = output.ReturnData as Transactions.DataStructs.VoucherDeleteStatus;
+                            voucherDeleteStatus = output.ReturnData as Focus.Transactions.DataStructs.VoucherDeleteStatus;
                         }
                         if (voucherDeleteStatus.Deleted == true)
                         {

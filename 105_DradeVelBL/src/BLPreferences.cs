@@ -265,6 +265,25 @@ namespace DradeVel.BL
         /// The voucher types mapped for e-invoicing (cGST_EInvoiceSections_ of the year) with
         /// their names; null with the reason in strError when the query fails.
         /// </summary>
+        /// <summary>
+        /// BLPreferences.18: whether the voucher type's GST section has the e-way bill on (bEWaybill of
+        /// the year's cGST_Sections_, as BL_General.IsEWayBillEnabled reads it, on this company).
+        /// </summary>
+        public bool IsEwaybillEnable(int iCompId, int iVType, ref string strError)
+        {
+            int iYearId = GetiYearID.iYearID;
+            DataSet ds = objBLReg.GetData(string.Format("SELECT s.bEWaybill FROM cGST_Sections_{0} s JOIN cCore_Vouchers_{0} vt ON vt.iVoucherType = s.iVoucherType WHERE s.iVoucherType = @iVoucherType AND s.bEWaybill = 1", iYearId), ref strError, iCompId, "@iVoucherType", iVType);
+            return ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0 && Convert.ToBoolean(ds.Tables[0].Rows[0]["bEWaybill"]);
+        }
+
+        /// <summary>
+        /// BLPreferences.18: whether the e-invoice is on for the voucher type (BLEWaybill.IsEInvoiceEnabled).
+        /// </summary>
+        public bool IsEInvoiceEnable(int iCompId, int iVType, ref string strError)
+        {
+            return new BLEWaybill().IsEInvoiceEnabled(iCompId, iVType, ref strError);
+        }
+
         public List<EInvoice> GetEInvoiceMappingDetails(int iCompId, ref string strError)
         {
             int iYearId = GetiYearID.iYearID;
