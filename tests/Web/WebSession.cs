@@ -33,9 +33,11 @@ namespace Focus.Tests.Web
             HttpContext.Current = null;
         }
 
-        // Mono hands the configuration over once, when the first request is made: done here, once,
-        // so that tests running side by side never read the web configuration or put it back
-        static WebSession()
+        // Mono hands the configuration over once, when anything first reaches its HTTP runtime (a
+        // request, HttpUtility, the hosting environment): done here, when the tests are loaded, so that no
+        // test runs before it and reads the web configuration or puts it back for good
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void HandConfigurationBack()
         {
             FieldInfo objConfig = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
             object objTestsConfig = objConfig.GetValue(null);
@@ -52,5 +54,14 @@ namespace Focus.Tests.Web
             HttpContext.Current = ctx;
             return ctx;
         }
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>The compiler's module initializer mark, which .NET Framework 4.8 lacks.</summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
     }
 }
