@@ -15,7 +15,7 @@ namespace Focus.Masters.Web
     {
         /// <summary>
         /// The parameters follow the code in the order the windows send them; an error comes back
-        /// as the Message. Codes with no allocation work answer null.
+        /// as the Message. Other codes go to the budget planning (MasterServices.4.cs).
         /// </summary>
         private static Param ServeAllocations(Object[] arrParams, Common.DataStructs.Session objSession)
         {
@@ -147,7 +147,7 @@ namespace Focus.Masters.Web
                     return Compression.Convert(new Output { ReturnData = iUpdated, Message = strErrorMsg ?? string.Empty, Status = iUpdated });
 
                 default:
-                    return null;
+                    return ServeBudgetPlanning(arrParams, objSession);
             }
         }
     }

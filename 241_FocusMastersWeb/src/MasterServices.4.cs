@@ -1,0 +1,57 @@
+using System;
+using Focus.Common.DataStructs;
+using Focus.CoreTransaction.BL;
+using Focus.CoreTransaction.DataStructs;
+
+namespace Focus.Masters.Web
+{
+    /// <summary>
+    /// The core-transaction codes of 010's budget planning screens (wndBudgetSearch,
+    /// wndSplitBudget, wndBudgetPlanningImport), handed to BudgetPlanning for the session's
+    /// company.
+    /// </summary>
+    public partial class MasterServices
+    {
+        /// <summary>
+        /// The parameters follow the code in the order the windows send them. Other codes answer
+        /// null.
+        /// </summary>
+        private static Param ServeBudgetPlanning(Object[] arrParams, Common.DataStructs.Session objSession)
+        {
+            int iCompanyId = objSession.CompanyId;
+            int iErrorNo = 0;
+            string strErrorMsg = string.Empty;
+            BudgetPlanning objPlanning = new BudgetPlanning();
+            switch ((CoreTransactionsMethods)arrParams[0])
+            {
+                // wndBudgetSearch: the plans that match the search (plan, revision, active, year).
+                case CoreTransactionsMethods.GetBudgetPlanDetails:
+                    var lstPlans = objPlanning.SearchBudgetDetails(iCompanyId, (BudgetSearch)arrParams[1], ref iErrorNo, ref strErrorMsg);
+                    return Compression.Convert(new Output { ReturnData = lstPlans, Message = strErrorMsg ?? string.Empty, Status = iErrorNo });
+
+                // wndSplitBudget: the first day of the week of the calendar the preference names,
+                // and the amounts a budget is split into (account, budget tag, split, method,
+                // date, revision, week start, next year or this).
+                case CoreTransactionsMethods.DefaultSettingsMethods:
+                    return Compression.Convert(new Output { ReturnData = objPlanning.GetDayOfWeek(Convert.ToInt32(arrParams[1]), iCompanyId), Message = string.Empty });
+
+                case CoreTransactionsMethods.GetCalculatedBudgetplan:
+                    var lstAmounts = objPlanning.GetValuesForSplitCreateBudget(Convert.ToInt32(arrParams[1]), Convert.ToInt32(arrParams[2]), Convert.ToInt16(arrParams[3]),
+                        Convert.ToInt16(arrParams[4]), Convert.ToInt32(arrParams[5]), Convert.ToInt16(arrParams[6]), Convert.ToInt32(arrParams[7]), Convert.ToInt16(arrParams[8]), iCompanyId);
+                    return Compression.Convert(new Output { ReturnData = lstAmounts, Message = string.Empty });
+
+                // wndBudgetPlanningImport: the plan read from the spreadsheet saved (plan, last
+                // accounting date, week start). Status 0 when saved; a budget tag not found
+                // (SaveBudgetPlan's 4) is InvalidBudgetPlanTag, any other failure CheckBudgetPlan,
+                // the name at fault as the Message; ReturnData whether it was saved.
+                case CoreTransactionsMethods.InsertImportBudgetPlanning:
+                    bool bSaved = objPlanning.SaveBudgetPlan((BudgetPlan)arrParams[1], ref iErrorNo, Convert.ToInt32(arrParams[2]), Convert.ToInt16(arrParams[3]), ref strErrorMsg, iCompanyId);
+                    int iStatus = bSaved ? (int)OutputStatus.SuccessfulOperation : iErrorNo == 4 ? (int)COPAAccounts.InvalidBudgetPlanTag : (int)COPAAccounts.CheckBudgetPlan;
+                    return Compression.Convert(new Output { ReturnData = bSaved, Message = strErrorMsg ?? string.Empty, Status = iStatus });
+
+                default:
+                    return null;
+            }
+        }
+    }
+}
