@@ -18,6 +18,7 @@ using Focus.Common.DataStructs;
 using Focus.Transactions.BL;
 using Focus.Transactions.DataStructs;
 using Focus.CoreTransaction.DataStructs;
+using Focus.Synchronization.DataStructs;
 
 namespace Focus.CoreMasters.BL
 {
@@ -120,7 +121,7 @@ namespace Focus.CoreMasters.BL
             // mapping. On the sales path they stay false.
             bool bVoucherMapping = false; bool bIsnonInventoryMapping = false;
             Transaction objMapTransaction = new Transaction();
-            HeaderData objHeaderData = objSrcTransaction.Header;
+            TransHeader objHeaderData = objSrcTransaction.Header;
             List<TransBody> lstMapTransactionBodyData = new List<TransBody>();
             objMapTransaction.AuthData = objSrcTransaction.AuthData;
             objMapTransaction.HeaderDocs = objSrcTransaction.HeaderDocs;
@@ -164,7 +165,7 @@ namespace Focus.CoreMasters.BL
                 {
                     iErrorNo = 0;
 
-                    if (!MappingAccProdDetails(0, iToCompanyId, objMappingData, objSrcTransaction.BodyData.ToList(), ref lstMapTransactionBodyData, objSrcTransaction.Header.VoucherType, objMapTransaction.Header.VoucherType, ref iErrorNo))
+                    if (!MappingAccProdDetails(0, iToCompanyId, objMappingData, objSrcTransaction.BodyData.ToList(), ref lstMapTransactionBodyData, objSrcTransaction.Header.VoucherType, objMapTransaction.Header.VoucherType, ref iErrorNo, true, 0, iLanguageId, 0))
                     {
                         // The helper reports -9 when a unit mapping is missing. Any other failure
                         // becomes the generic -3.
@@ -183,7 +184,7 @@ namespace Focus.CoreMasters.BL
                 }
                 else
                 {
-                    if (!MappingAccountForNonInventoryVchrs(0, iToCompanyId, objMappingData, objSrcTransaction, ref objMapTransaction, ref lstMapTransactionBodyData, ref iErrorNo, ref strErrorMsg, ref bIsnonInventoryMapping, ref bVoucherMapping))
+                    if (!MappingAccountForNonInventoryVchrs(0, iToCompanyId, objMappingData, objSrcTransaction, ref objMapTransaction, ref lstMapTransactionBodyData, ref iErrorNo, ref strErrorMsg, ref bIsnonInventoryMapping, ref bVoucherMapping, 0, iLanguageId, 0))
                     {
                         return null;
                     }
@@ -191,7 +192,7 @@ namespace Focus.CoreMasters.BL
              
                 objMapTransaction.BodyData = lstMapTransactionBodyData.ToArray();
                 bool bTagMandatory = false;
-                if (!MappingTagDetails(objMappingData, objSrcTransaction, ref objMapTransaction, iToCompanyId, ref bTagMandatory, iLanguageId))
+                if (!MappingTagDetails(objMappingData, objSrcTransaction, ref objMapTransaction, iToCompanyId, ref bTagMandatory, iLanguageId, 0))
                 {
                     strErrorMsg = "msgIONoTagMap";
                     iErrorNo = -4;

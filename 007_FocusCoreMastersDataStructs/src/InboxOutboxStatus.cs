@@ -32,6 +32,40 @@ namespace Focus.CoreMasters.DataStructs
         [EnumMember]
         DeleteRejected,
         [EnumMember]
-        VoucherDeleted
+        VoucherDeleted,
+        // 006's DataSyncInboxOutbox: the statuses its inbox/outbox rows are read and set in (a
+        // voucher changed since sent, resolved, modified, to be reposted, downloaded, failed,
+        // pending, held, rejected, unconfirmed, processed, incomplete, to post); no source gives
+        // the numbers: numbered on. SENT and the rejected ones are the statuses above under the
+        // names its other pieces give them.
+        [EnumMember]
+        Dirty,
+        [EnumMember]
+        Resolved,
+        [EnumMember]
+        Modified,
+        [EnumMember]
+        RepostingRequired,
+        [EnumMember]
+        Downloaded,
+        [EnumMember]
+        InboxOutboxError,
+        [EnumMember]
+        Pending,
+        [EnumMember]
+        Held,
+        [EnumMember]
+        Rejected,
+        [EnumMember]
+        UNCONFIRMED,
+        [EnumMember]
+        PROCESSED,
+        [EnumMember]
+        INCOMPLETE,
+        [EnumMember]
+        POST,
+        SENT = Sent,
+        RejectedInbox = InboxRejected,
+        RejectedOutbox = OutboxRejected
     }
 }

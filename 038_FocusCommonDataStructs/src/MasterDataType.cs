@@ -235,6 +235,8 @@ namespace Focus.Common.DataStructs
         YESNOCOMBO = 215,
         varchar = 216,
         // 008's PDC discounting: a formula list field (the tags it copies); numbered on.
-        FormulaList = varchar + 1
+        FormulaList = varchar + 1,
+        // 006's inter-company tag mapping: a voucher field holding a tag (a master tag field).
+        Tags = TagType
     }
 }

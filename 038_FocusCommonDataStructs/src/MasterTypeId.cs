@@ -12,6 +12,9 @@ namespace Focus.Common.DataStructs
         /// <summary>The ingredient and allergen masters (their labels print by field); no source
         /// gives their master type ids: numbered on after MasterTypes.</summary>
         Ingredient = MasterTypes.BizPartner + 1,
-        Allergen
+        Allergen,
+        /// <summary>006's inter-company mapping creates and maps products and units (their master types).</summary>
+        Product = MasterTypes.Product,
+        Units = MasterTypes.Unit
     }
 }

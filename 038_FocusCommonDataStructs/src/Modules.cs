@@ -31,5 +31,8 @@ namespace Focus.Common.DataStructs
         CRM = 0x00000008,
         PTS = 0x00000020,
         PUR = 0x00000040,
+        // the POS vouchers' module the inter-company alerts name (006's DataSyncInboxOutbox); no
+        // source gives its id: numbered on
+        PosVoucher = PUR + 1,
     }
 }

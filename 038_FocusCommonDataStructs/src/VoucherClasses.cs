@@ -16,5 +16,16 @@ namespace Focus.Common.DataStructs
         ProductionOrder = 19973,
         ProductionReceiving = 19974,
         Records = 19975,
+        // 006's inter-company posting (DataSyncInboxOutbox) compares a voucher type's class
+        // (ClassTypes, the high byte it also masks with 65280) with the credit and debit note and
+        // journal classes its own group constants give (0x1700, 0x1C00, 0x0E00); the journal's
+        // approval, reversing and auto-reversing classes: no source, free class codes
+        ClassTypes = 0xFF00,
+        Credit = 0x1700,
+        Debit = 0x1C00,
+        Journal = 0x0E00,
+        JApproval = 0x5900,
+        JReversing = 0x5A00,
+        JAutoReversing = 0x5B00,
     }
 }

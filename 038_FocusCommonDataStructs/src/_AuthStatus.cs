@@ -15,5 +15,8 @@ namespace Focus.Common.DataStructs
         Authentic = 7,
         Cancelled = 8,
         SuspendAtFA = 9,
+        // 006's inter-company postings: a line authorized (as Authorized) or not yet (as Pending)
+        Auth = Authorized,
+        UnAuthorise = Pending,
     }
 }

@@ -38,6 +38,10 @@ namespace Focus.TranSettings.DataStructs
         SalesPerson,
         // 008's mobile allocation counts: the default inventory tag of the mobile operations' vouchers
         // (a field of PreferenceCategories.Inventory_DefaultTags); numbered on.
-        DefaultTagForInventoryVouchers_For_Mobile_Operations
+        DefaultTagForInventoryVouchers_For_Mobile_Operations,
+        // 006's outbox: whether a user's actions and the vouchers listed are restricted to the
+        // user's tag; numbered on.
+        RestrictUserAction,
+        RestrictTags
     }
 }

@@ -68,7 +68,7 @@ namespace Focus.CoreMasters.BL
                             case SalesCreditNoteGroup:
                                 // Reversing swaps the debit and credit positions. For example,
                                 // [100, -100] becomes [-100, 100].
-                                Amounts = Amounts.Reverse().ToArray();
+                                Amounts = Amounts.AsEnumerable().Reverse().ToArray();
                                 break;
                             default:
                                 break;
@@ -84,7 +84,7 @@ namespace Focus.CoreMasters.BL
                             case CreditMemoGroup:
                                 // This is the mirror of the CreditMemoGroup to
                                 // SalesCreditNoteGroup case. Both swap the two sides.
-                                Amounts = Amounts.Reverse().ToArray();
+                                Amounts = Amounts.AsEnumerable().Reverse().ToArray();
                                 break;
                             default:
                                 break;
