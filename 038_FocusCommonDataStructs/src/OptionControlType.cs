@@ -99,5 +99,8 @@ namespace Focus.Common.DataStructs
         // once; numbered on
         LookupPanel = 79,
         PreloadPickList = 80,
+        // 015's unregistered-dealer purchase grid: a master look-up searched as the user types, keyed
+        // by the master's id (another name)
+        AutoSuggestWithKey = OptionControlSearchMaster,
     }
 }
