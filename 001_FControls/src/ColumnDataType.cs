@@ -62,5 +62,11 @@ namespace FControls
 		// 028's copy-document screen: any value, and an amount not below zero; numbered on
 		Others = Object,
 		MoneyPositive = 48,
+		// 015's GSTR-2 missing-masters window: its tick column
+		BOOLEAN = Boolean,
+		// 015's credit/debit note windows: the inclusive-tax tick, the invoice number, the amounts
+		BoolType = Boolean,
+		Char = String,
+		Float = Decimal,
 	}
 }

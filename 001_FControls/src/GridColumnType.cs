@@ -81,5 +81,11 @@ namespace FControls
 		// the names 028's copy-document screen gives the look-up and drop-down columns
 		Lookup = OptionControl,
 		DropDown = Combobox,
+		// 015's credit/debit note windows: the account and product look-ups on a view, the invoice
+		// date (a packed date, picked or typed in its mask)
+		Custom = OptionControl,
+		LOV = OptionControl,
+		DateTimePicker = Date,
+		MaskedTextbox = Date,
 	}
 }

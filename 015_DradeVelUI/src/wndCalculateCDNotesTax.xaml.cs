@@ -9,6 +9,7 @@ using DradeVel.BL;
 using FControls;
 using System.Data;
 using FConvert = Focus.Common.DataStructs.FConvert;
+using Common = Focus.Common;
 
 namespace DradeVel.UI
 {
@@ -25,7 +26,7 @@ namespace DradeVel.UI
         BussinessEntities objBE = new BussinessEntities();
         public string sResult = string.Empty;
         public List<ClsNotesTaxRates> lstCalNotesTaxDetails = new List<ClsNotesTaxRates>();
-        public List<IDName> lstProducts = new List<IDName>();
+        public List<Focus.Common.DataStructs.IdNamePair> lstProducts = new List<Focus.Common.DataStructs.IdNamePair>();
         string sBusinessType = string.Empty;
 
         bool VEditing = false;
@@ -793,7 +794,7 @@ namespace DradeVel.UI
                                 // into the row.
                                 if (iBookNo != lstCalNotesTax[0].iBook)
                                 {
-                                    lstProducts = new List<IDName>();
+                                    lstProducts = new List<Focus.Common.DataStructs.IdNamePair>();
                                     // Column index 2 is the Item column, because it is the third
                                     // column added in CreateColumnsForFgridNotesTaxRates. Changing
                                     // the column order would break every ChangeSource(2, ...)
@@ -878,7 +879,7 @@ namespace DradeVel.UI
 							// false. The row is cleared and the line is logged either way.
 							if (!objBLGen.IsInvNoValidate())
 							{
-                                lstProducts = new List<IDName>();
+                                lstProducts = new List<Focus.Common.DataStructs.IdNamePair>();
                                 fgNotestax.ChangeSource(2, [.. lstProducts], "", "", "Name", "ID");
 								FMessageBox.Show("Invoice Number is not available in Focus.", "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Information);
 							}

@@ -15,6 +15,7 @@ using System.Data.SqlClient;
 using System.Globalization;
 using Focus.Common.DataStructs;
 using Microsoft.Win32;
+using Typeofpurchase = DradeVel.DataStructs.TypeOfPurchase;
 
 namespace DradeVel.UI
 {
@@ -174,7 +175,7 @@ namespace DradeVel.UI
             catch (Exception ex)
             {
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndCalculateNotesTax] fgNotestax_CellLeave : " + ex.Message.ToString());
+                global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndCalculateNotesTax] fgNotestax_CellLeave : " + ex.Message.ToString());
             }
         }
 
@@ -360,7 +361,7 @@ namespace DradeVel.UI
             catch (Exception ex)
             {
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndCalculateNotesTax] btnPost_Click : " + ex.Message.ToString());
+                global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndCalculateNotesTax] btnPost_Click : " + ex.Message.ToString());
             }
         }
 
@@ -411,7 +412,7 @@ namespace DradeVel.UI
                     Name = "iAccount",
                     DataType = ColumnDataType.Int,
                     ColumnType = GridColumnType.OptionControl,
-                    OptType = Focus.Common.DataStructs.OptionControlType.TableWiseOptionControl,
+                    OptType = global::Focus.Common.DataStructs.OptionControlType.TableWiseOptionControl,
                     TableView = string.Format("vmCore_Account", iCompId),
                     Filter = string.Format("(iStatus <> 1 and iStatus <> 5) and bGroup=0 and iTreeId = 0"),
                     DisplayColumn = "sName",
@@ -441,7 +442,7 @@ namespace DradeVel.UI
                     Name = "iProductCodeName",
                     DataType = ColumnDataType.Int,
                     ColumnType = GridColumnType.OptionControl,
-                    OptType = Focus.Common.DataStructs.OptionControlType.TableWiseOptionControl,
+                    OptType = global::Focus.Common.DataStructs.OptionControlType.TableWiseOptionControl,
                     TableView = string.Format("vmCore_Product", iCompId),
                     Filter = string.Format("(iStatus <> 1 and iStatus <> 5) and bGroup=0 and iTreeId = 0"),
                     DisplayColumn = "sName",
@@ -542,7 +543,7 @@ namespace DradeVel.UI
                     Name = "iCDUnits",
                     DataType = ColumnDataType.Int,
                     ColumnType = GridColumnType.OptionControl,
-                    OptType = Focus.Common.DataStructs.OptionControlType.TableWiseOptionControl,
+                    OptType = global::Focus.Common.DataStructs.OptionControlType.TableWiseOptionControl,
                     TableView = string.Format("mGST_FUnits"),
                     Filter = "",
                     DisplayColumn = "sName",
@@ -633,7 +634,7 @@ namespace DradeVel.UI
             catch (Exception ex)
             {
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndCalculateNotesTax] CreateColumnsForFgridNotesTaxRates : " + ex.Message.ToString());
+                global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndCalculateNotesTax] CreateColumnsForFgridNotesTaxRates : " + ex.Message.ToString());
             }
         }
         /// <summary>
@@ -848,7 +849,7 @@ namespace DradeVel.UI
             catch (Exception ex)
             {
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndCalculateNotesTax] BindFGVTax() : " + ex.Message.ToString());
+                global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndCalculateNotesTax] BindFGVTax() : " + ex.Message.ToString());
             }
         }
 
@@ -879,7 +880,7 @@ namespace DradeVel.UI
                     string strAbbrevation = string.Empty;
                     string strVoucherNo = string.Empty;
                     string strRetString = strInvoiceNo;
-                    List<IDName> lstIdName = new List<IDName>();
+                    List<IdNamePair> lstIdName = new List<IdNamePair>();
 
                     if (strRetString.Contains(":"))
                     {
@@ -904,13 +905,13 @@ namespace DradeVel.UI
                         {
                             FMessageBox.Show(sError, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Information);
                             AllClear(e.RowIndex);
-                            Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndCalculateNotesTax] txtInvNo_LostFocus : " + sError.ToString());
+                            global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndCalculateNotesTax] txtInvNo_LostFocus : " + sError.ToString());
                             return false;
                         }
                         if (beRetval <= 0)
                         {
                             AllClear(e.RowIndex);
-                            Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndCalculateNotesTax] txtInvNo_LostFocus : Invoice Number is not available in Ledgerwise");
+                            global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndCalculateNotesTax] txtInvNo_LostFocus : Invoice Number is not available in Ledgerwise");
                             if (bInvNoValidate == false)
                             {
                                 FMessageBox.Show("Invoice Number is not available in Ledgerwise.", "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Information);
@@ -1180,7 +1181,7 @@ namespace DradeVel.UI
                         }
                         AllClear(e.RowIndex);
 
-                        Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndCalculateNotesTax] txtInvNo_LostFocus : Invoice Number you have to enter is not corect format. Please enter like Abbrevation:voucherNo.");
+                        global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndCalculateNotesTax] txtInvNo_LostFocus : Invoice Number you have to enter is not corect format. Please enter like Abbrevation:voucherNo.");
                         return false;
                     }
                 }
@@ -1189,7 +1190,7 @@ namespace DradeVel.UI
             catch (Exception ex)
             {
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndCalculateNotesTax] GetValidatedInvoiceNo() : " + ex.Message.ToString());
+                global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndCalculateNotesTax] GetValidatedInvoiceNo() : " + ex.Message.ToString());
             }
             return false;
         }
@@ -1334,7 +1335,7 @@ namespace DradeVel.UI
             catch (Exception ex)
             {
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndCalculateNotesTax] InvalidTaxRatesLog() : " + ex.Message.ToString());
+                global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndCalculateNotesTax] InvalidTaxRatesLog() : " + ex.Message.ToString());
                 return null;
             }
         }

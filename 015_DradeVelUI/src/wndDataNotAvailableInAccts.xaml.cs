@@ -526,7 +526,7 @@ namespace DradeVel.UI
                     }
                 }
                 // Called after the other ticks are cleared.
-                fgDataNotAvailableInAccts.Almeno();
+                fgDataNotAvailableInAccts.Focus();
             }
             catch (Exception ex)
             {

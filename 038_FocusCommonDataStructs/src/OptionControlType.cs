@@ -102,5 +102,10 @@ namespace Focus.Common.DataStructs
         // 015's unregistered-dealer purchase grid: a master look-up searched as the user types, keyed
         // by the master's id (another name)
         AutoSuggestWithKey = OptionControlSearchMaster,
+        // 015's note-tax windows: the product and account look-ups on their views (filter and
+        // columns given), the look-ups on a named table
+        ItemMaster = TableOrView,
+        Account = TableOrView,
+        TableWiseOptionControl = TableOrView,
     }
 }
