@@ -103,6 +103,20 @@ check() {
   # BLGeneralW.BindQuarterChange (made with the controller from the session's company); 2017, the
   # first GST year, has only the quarters from July.
   expect '/GST/GetQueraterFromYear?sYear=2017' '"Text":"Jul-Sep"'
+  # GSTTriggersController.ValidateReturnsData (032, piece 45) checks a credit/debit note's return fields for a
+  # company with GST preferences; with no SQL Server none are found (the BL logs the error), so the answer
+  # (a one-value tuple, 230's ff<>) carries no message.
+  expect /GSTTriggers/ValidateReturnsData '{"Item1":""}' 'CompID=1&bFocusVersion=true&iVoucherType=1&DocNo=1&iDate=1&sInvNo=&iInvDate=0&dInvValue=0'
+  # GSTController.SaveReturnsVoucherType (032, piece 15) saves the returns voucher types through DradeVel.BL's
+  # BLPreferences.SaveReturnsVoucherType; with no company database the save fails and the answer (230's t<,>)
+  # is false with the BL's reason.
+  expect /GST/SaveReturnsVoucherType '{"Item1":false,"Item2":"' 'iCompId=1&lstVT[0].iVoucherTypeId=1&lstVT[0].iVType=2'
+  # GSTController.GetCreditLedgerAPIData (032, piece 79) reads the returns credentials (DradeVel.BL's
+  # BLPreferences.GetReturnsCredentials) before it asks the GST access point for the credit ledger; with no
+  # company database there are none and the page answers the BL's reason. Without a program id
+  # (iFocusCDID 0) the blocked-balance page (piece 84) refuses before it reads anything.
+  expect /GST/GetCreditLedgerAPIData '{"success":false,"errormessage":"' 'iCompId=1&iFocusCDID=5&tagname=&iDeptTag=0&fromdt=01/04/2024&todt=30/04/2024&Output=0'
+  expect /GST/GetReturnBlockedbalanceAPIData '"message":"Error in GetReturnliabilitiesAPIData"' 'iCompId=1&iFocusCDID=0&tagname=&iDeptTag=0&fromdt=01/04/2024&todt=30/04/2024&Output=0'
   expect /GSTTriggers/BindCurrentVouchersData '<tr><td>2</td>' 'lstRCMPurPmtVoucherData[0].sVNO=P1&lstRCMPurPmtVoucherData[0].iBillDate=132645903&lstRCMPurPmtVoucherData[1].sVNO=P2&lstRCMPurPmtVoucherData[1].iBillDate=132645903'
 }
 

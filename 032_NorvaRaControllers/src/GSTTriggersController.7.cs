@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
+using SetLog = TelsaRix.Schema.SetLog;
 
 namespace NorvaRa.Controllers
 {

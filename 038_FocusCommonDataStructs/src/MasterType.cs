@@ -38,5 +38,9 @@ namespace Focus.Common.DataStructs
         FATagGroup = GeneralMaster + 2,
         // the voucher entry screen's names; no source gives their numbers: numbered on
         ItemType = 25,
+        // 032's GST pages: the sub-ledger master (50, as MaintainBy and the pages that ask
+        // GetMasterName for 50 give it), whose own name they show in place of "Sub Ledger".
+        SubLedger = 50,
+        Delivery_Address = SubLedger,
     }
 }

@@ -20,6 +20,18 @@ namespace Focus.Tests.Web
             Assert.Equal(true, objResult.Data.GetType().GetProperty("IsaccountActive").GetValue(objResult.Data, null));
         }
 
+        // A credit/debit note's return fields: the missing ones named (one "is", several "are
+        // mandatory"), and an invoice dated after the note refused.
+        [Fact]
+        public void NoteReturnFieldsNamedWhenMissing()
+        {
+            GSTTriggersController objController = WebSession.Make(() => new GSTTriggersController());
+            Assert.Equal("Invoice No is mandatory", objController.GetCNDNReturnsLog(5, " ", 4, 10m));
+            Assert.Equal("Invoice date,Invoice Value are mandatory", objController.GetCNDNReturnsLog(5, "I1", 0, 0m));
+            Assert.Equal("Invoice date should always be less than or equal to Document date.", objController.GetCNDNReturnsLog(4, "I1", 5, 10m));
+            Assert.Equal("", objController.GetCNDNReturnsLog(5, "I1", 5, 10m));
+        }
+
         // The RCM screen's read-only rows: one numbered row a voucher, the bill date day-first,
         // amounts with two decimals, and the 12.5% slab's halves shown as 0.125.
         [Fact]
