@@ -236,6 +236,8 @@ namespace Focus.Common.DataStructs
         varchar = 216,
         // 008's PDC discounting: a formula list field (the tags it copies); numbered on.
         FormulaList = varchar + 1,
+        // 006's inter-company tag mapping: a voucher field holding a tag (a master tag field).
+        Tags = TagType,
         // 028's copy-document screen: a look-up field (LookUp) and a drop-down list under its
         // names; the look-up panel field is numbered on
         OptionControl = LookUp,
