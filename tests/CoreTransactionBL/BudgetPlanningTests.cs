@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using Focus.Common.DataStructs;
 using Focus.CoreTransaction.BL;
 using Xunit;
@@ -24,6 +26,20 @@ namespace Focus.Tests.CoreTransactionBL
             Assert.Equal(new[] { D(2026, 4, 1), D(2026, 4, 6), D(2026, 4, 13) }, lstWeeks.GetRange(0, 3));
             Assert.Equal(new[] { D(2027, 3, 29), D(2027, 4, 1) }, lstWeeks.GetRange(lstWeeks.Count - 2, 2));
             Assert.Empty(objPlanning.SplitDates("None", D(2026, 4, 1), 1));
+        }
+
+        // Month amounts go to the weeks by the day: each spread evenly over its own month's days.
+        [Fact]
+        public void MonthAmountsSpreadIntoTheWeeksDayByDay()
+        {
+            BudgetPlanning objPlanning = new BudgetPlanning();
+            List<int> lstWeeks = objPlanning.SplitDates("Monthly", D(2026, 4, 1), 1);
+            List<decimal> lstMonths = new[] { 300m, 620m }.Concat(Enumerable.Repeat(0m, 10)).ToList();
+            object[] args = { lstMonths, objPlanning.SplitDates("Weekly", D(2026, 4, 1), 1), 2, D(2026, 4, 1), (short)1, lstWeeks };
+            var lstValues = (List<decimal>)typeof(BudgetPlanning).GetMethod("SplitValues", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(objPlanning, args);
+            Assert.Equal(new[] { 50m, 70m, 70m, 70m, 100m, 140m }, lstValues.Take(6));
+            Assert.Equal(lstWeeks.Count, lstValues.Count);
+            Assert.Equal(920m, lstValues.Sum());
         }
     }
 }
