@@ -1083,7 +1083,7 @@ namespace FControls
         /// </summary>
         /// <param name="iGrRowIndex"></param>
         /// <returns></returns>
-        private double GetRowHeight(int iGrRowIndex)
+        public double GetRowHeight(int iGrRowIndex)
         {
             double dRowHeight = 0;
             try

@@ -156,7 +156,7 @@ namespace FControls
             private int iGCid = -1;
             private string strColName = string.Empty;
 
-            public CellEnterEventArgs(int iRowId, int iColumnId, UIElement objUIElement, string strCol, bool bRdOnly)
+            public CellEnterEventArgs(int iRowId, int iColumnId, UIElement objUIElement, string strCol, bool bRdOnly = false)
             {
                 iGRid = iRowId;
                 iGCid = iColumnId;

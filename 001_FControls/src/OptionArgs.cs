@@ -3,7 +3,7 @@ using System;
 namespace FControls
 {
     [Serializable()]
-    public class OptionArgs : EventArgs
+    public class OptionArgs : System.Windows.RoutedEventArgs
     {
         public OptionArgs()
         {

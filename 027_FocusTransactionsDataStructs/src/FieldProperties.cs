@@ -14,7 +14,7 @@ namespace Focus.Transactions.DataStructs
     /// its default.
     /// </summary>
     [Serializable()]
-    public class FieldProperties
+    public partial class FieldProperties
     {
         private int iDataTypeId;
         private int iColMap;

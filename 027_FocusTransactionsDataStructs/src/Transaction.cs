@@ -11,7 +11,7 @@ namespace Focus.Transactions.DataStructs
     /// contract.
     /// </summary>
     [Serializable, DataContract]
-    public class Transaction
+    public partial class Transaction
     { 
         // Fields
         private AuthData[] m_arrAuthData;

@@ -69,7 +69,7 @@ namespace Focus.Transactions.UI {
             // The product-type filter applies only to sales-type documents with Options preference
             // 11 set to 1. It is never applied to delivery notes, transfers, packlist documents,
             // packing slips or borrowed inward slips. Otherwise the filter stays empty.
-            if (((m_bSalesType == true) && (global::Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, global::Focus.TranSettings.DataStructs.PreferenceCategories.Options, 11) == 1) && (mVoucherType != global::Focus.Common.DataStructs.VTTYPE.DeliveryNote) && (global::Focus.Common.DataStructs.FConvert.IsItTransfer(m_iVoucherType) == false) && (mVoucherType != VTTYPE.PacklistDocument) && m_iVoucherType != VTDOCTYPE.PackingSlip && m_iVoucherType != VTDOCTYPE.BorrowedInwardSlip)) {
+            if (((m_bSalesType == true) && (global::Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, global::Focus.TranSettings.DataStructs.PreferenceCategories.Options, 11) == 1) && (mVoucherType != global::Focus.Common.DataStructs.VTTYPE.DeliveryNote) && (global::Focus.Common.DataStructs.FConvert.IsItTransfer(m_iVoucherType) == false) && (mVoucherType != VTTYPE.PacklistDocument) && m_iVoucherType != (int)VTDOCTYPE.PackingSlip && m_iVoucherType != (int)VTDOCTYPE.BorrowedInwardSlip)) {
                 // Both branches allow product types 1, 3 and 5. Issue-style vouchers in the list
                 // add type 2, and all other vouchers add type 4. The filter is given to both the
                 // Product and the SalesType master columns.

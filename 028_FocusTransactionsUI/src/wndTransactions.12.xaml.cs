@@ -42,7 +42,7 @@ namespace Focus.Transactions.UI
         /// may also change header, footer, tag and bin fields. Quantities come back sign-adjusted
         /// for display, so a row's sign in the grid is not the sign held in the source array.
         /// </summary>
-        private async Task DisplayBodyData(TransBody[] arrBody, int iRow, bool bInwardsDoc, CallingDisplayFrom objCallingDisplayFrom, LinkField iLinkField, int iLinkId = 0)
+        private async Task DisplayBodyData(TransBody[] arrBody, int iRow, bool bInwardsDoc, CallingDisplayFrom objCallingDisplayFrom, LinkField iLinkField = 0, int iLinkId = 0)
         {
             try
             {

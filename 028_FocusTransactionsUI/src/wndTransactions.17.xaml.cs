@@ -577,10 +577,10 @@ namespace Focus.Transactions.UI
                             // Each job carries only the authorization IDs whose Tag matches this
                             // escalation's detail ID. The Tag cast to int throws if any Tag is not
                             // a boxed int.
-                            global::Focus.Conn.Connection.CallServeRequest(Focus.Common.DataStructs.ServiceType.SchedulerProxy, new object[]{Focus.Common.DataStructs.SchedulerMethods.QueueJob,
+                            global::Focus.Conn.Connection.CallServeRequest(global::Focus.Common.DataStructs.ServiceType.SchedulerProxy, new object[]{global::Focus.Common.DataStructs.SchedulerMethods.QueueJob,
                             2,0,"Focus.Transactions.BL.dll",
                             "Transactions.EscalateAuthorization",new object[]{objStat.Escalations.lstAuthIds.Where(p=>((int)p.Tag == objStat.Escalations.lstEscalate[i].AuthorizationDetailId)).ToArray(),objStat.Escalations.lstEscalate[i],GlobalPref.iCompId},
-                            objStat.Escalations.lstSchedules[i],Focus.TranSettings.DataStructs.CurrentData.get().CompanyId,new FDateTime().NowFDateTime(GlobalPref.CalType),0});
+                            objStat.Escalations.lstSchedules[i],global::Focus.TranSettings.DataStructs.CurrentData.get().CompanyId,new FDateTime().NowFDateTime(GlobalPref.CalType),0});
                         }
                     }
 

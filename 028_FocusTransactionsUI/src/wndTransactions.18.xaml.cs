@@ -522,7 +522,7 @@ namespace Focus.Transactions.UI
         /// <param name="dNet">Net field of the summary</param>
         /// <param name="iRowIndex">Row of the grid that was recalculated</param>
         /// <remarks></remarks>
-        private void SetSummaryInfo(decimal dNet, int iRowIndex, bool bLoading = false)
+        private void SetSummaryInfo(decimal dNet = 0, int iRowIndex = -1, bool bLoading = false)
         {
             // If a row has free qty, then we need to force a recalculation of entire transaction. Can't do it here as it will 
             // cause infinite function calls. So, leave it to the caller.

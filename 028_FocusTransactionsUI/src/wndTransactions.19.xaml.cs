@@ -92,7 +92,7 @@ namespace Focus.Transactions.UI
                 }
                 // This reads the current values of the filter fields from this voucher into each
                 // entry's Tag.
-                GetFieldValues(ref arrFilter, includeRef: false, isSave: false);
+                GetFieldValues(ref arrFilter, true, true);
                 for (int i = 0; i < arrFilter.Length; i++)
                 {
                     // A filter field that already holds a non-empty value is dropped from the
@@ -144,7 +144,7 @@ namespace Focus.Transactions.UI
         /// voucher-number field, and the absolute value is the base voucher type. A positive value
         /// is the base voucher type for a row-level pick.
         /// </summary>
-        private async System.Threading.Tasks.Task LoadPendingLinks(int iLinkId, int iBaseVoucher, byte iKeyField, Focus.Common.DataStructs.IdNamePair[] arrFields, Focus.TranSettings.DataStructs.LinkDefinition objLinkDef, string strVoucherNo, bool bAddToBase = false)
+        private async System.Threading.Tasks.Task LoadPendingLinks(int iLinkId = 0, int iBaseVoucher = 0, byte iKeyField = 0, Focus.Common.DataStructs.IdNamePair[] arrFields = null, Focus.TranSettings.DataStructs.LinkDefinition objLinkDef = null, string strVoucherNo = null, bool bAddToBase = false)
         {
             bool bCtrlL = (iBaseVoucher == 0);
             bool bCalledFromHeader = (iBaseVoucher < 0);
@@ -248,7 +248,7 @@ namespace Focus.Transactions.UI
                 objLinkDef = lstLinkDefs[iIndex2].LinkDefn;
                 // isSave: true here, unlike the agreement checks. The result reports whether every
                 // link field was filled in.
-                bool bFieldValues = GetFieldValues(ref arrFields, includeRef: false, isSave: true);
+                bool bFieldValues = GetFieldValues(ref arrFields, false, true);
                 // A link marked IsDontSelectPartial refuses to open while any link field is still
                 // empty.
                 if (objLinkDef.IsDontSelectPartial && !bFieldValues)
@@ -477,7 +477,7 @@ namespace Focus.Transactions.UI
                     {
                         arrFilter[i] = new Focus.Common.DataStructs.IdNamePair { ID = lstFilterFields[i] };
                     }
-                    GetFieldValues(ref arrFilter, includeRef: false, isSave: false);
+                    GetFieldValues(ref arrFilter, true, true);
                     for (int i = 0; i < arrFilter.Length; i++)
                     {
                         if (arrFilter[i].Tag != null && Convert.ToString(arrFilter[i].Tag).Length > 0)
@@ -515,7 +515,7 @@ namespace Focus.Transactions.UI
                 m_bDontApplyScheme = true;
                 // A negative base voucher tells DisplayPendingData the rows came from Ctrl+L or
                 // the header path.
-                await DisplayPendingData(arrBodyData, arrVoucherNos, arrPendingVals, arrRefIds, arrTolerance, bCtrlL, bCtrlL || bCalledFromHeader ? -iBaseVoucher : iBaseVoucher, iKeyField, objLinkDef, applyScheme: false);
+                await DisplayPendingData(arrBodyData, arrVoucherNos, arrPendingVals, arrRefIds, arrTolerance, bCtrlL, bCtrlL || bCalledFromHeader ? -iBaseVoucher : iBaseVoucher, iKeyField, objLinkDef, false);
                 m_bDontApplyScheme = false;
                 await RemoveSchemes();
                 await ApplyScheme();
@@ -525,7 +525,7 @@ namespace Focus.Transactions.UI
             // returned.
             if ((bCtrlL || bCalledFromHeader) && arrTransIds != null)
             {
-                SetSummaryInfo(iIndex: -1, decAdjustValue: 0, bApplyAfterDisplay: false);
+                SetSummaryInfo(0, -1, false);
 
             }
         }

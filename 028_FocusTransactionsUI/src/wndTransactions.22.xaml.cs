@@ -44,7 +44,7 @@ namespace Focus.Transactions.UI
         /// assume a numeric type. Unknown variables, and most missing or failing lookups, yield 0
         /// rather than an error.
         /// </summary>
-        private object GetVariableValue(VariablePar objVar, int iRowIndex, object objTag)
+        private object GetVariableValue(VariablePar objVar, int iRowIndex, object objTag = null)
         {
             // An empty variable name counts as zero, so a blank formula operand does not stop
             // evaluation.
@@ -231,7 +231,7 @@ namespace Focus.Transactions.UI
                             for (int j = 0; j < m_objTrans.BodyData[iStructIndex].Sales.ScreenData.Length; j++)
                             {
                                 if ((m_objTrans.BodyData[iStructIndex].Sales.ScreenData[j].FieldId & 0xFFFFFF) ==
-                                    ((FieldProperties)(grdBody.Columns[m_lstScreenColIndex[i]].Tag)).FieldId & 0xFFFFFF)
+                                    (((FieldProperties)(grdBody.Columns[m_lstScreenColIndex[i]].Tag)).FieldId & 0xFFFFFF))
                                 {
                                     return Convert.ToDouble(m_objTrans.BodyData[iStructIndex].Sales.ScreenData[j].Value) * iSign;
                                 }
@@ -269,7 +269,7 @@ namespace Focus.Transactions.UI
                             for (; iIndex < m_objTrans.BodyData[iRowIndex].Sales.ScreenData.Length; iIndex++)
                             {
                                 if ((m_objTrans.BodyData[iRowIndex].Sales.ScreenData[iIndex].FieldId & 0xFFFFFF) ==
-                                    ((FieldProperties)(grdBody.Columns[m_lstScreenColIndex[iField]].Tag)).FieldId & 0xFFFFFF)
+                                    (((FieldProperties)(grdBody.Columns[m_lstScreenColIndex[iField]].Tag)).FieldId & 0xFFFFFF))
                                 {
                                     break;
                                 }

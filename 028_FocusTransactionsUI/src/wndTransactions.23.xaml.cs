@@ -739,14 +739,14 @@ namespace Focus.Transactions.UI
                     mr = m_objGrid.CurrentCellMasterRow(grdBody.CurrentCellInfo.RowIndex);
                     Show_F2(fp, mr);
                 }
-                else if (m_lstOpenBillPop.Contains(grdBody.CurrentCellInfo.RowIndex) && grdBody.CurrentCellInfo.Column.ID == (long)m_iAccountCol && (key == Key.Down || key == Key.Up) &&
+                else if (m_lstOpenBillPop.Contains(grdBody.CurrentCellInfo.RowIndex) && grdBody.CurrentCellInfo.ColumnIndex == (long)m_iAccountCol && (key == Key.Down || key == Key.Up) &&
                     Convert.ToInt32(grdBody.GetValue(grdBody.CurrentCellInfo.RowIndex, (int)m_iAccountCol)) > 0)
                 {
                     IdNamePair[] arrBillData = m_lstBillwiseData.Where(p => p.ID == grdBody.CurrentCellInfo.RowIndex).ToArray();
                     BillAdjustments.Instance.BillingVoucherData = GlobalPref.CloneObject(m_objTrans.Header);
                     Header = (Transaction)GlobalPref.CloneObject(m_objTrans);
                     DataTable objDTbl = BillAdjustments.Instance.InstantiatePopup(this.ScreenParent, PopupLocation.Bottom, true,
-                    m_lstBillwiseData.Where(p => p.ID != grdBody.CurrentCellInfo.RowIndex).ToArray(), arrBillData, m_iVoucherType == VoucherTypes.Receipt || m_iVoucherType == VoucherTypes.DebitNote,
+                    m_lstBillwiseData.Where(p => p.ID != grdBody.CurrentCellInfo.RowIndex).ToArray(), arrBillData, m_iVoucherType == (int)VoucherTypes.Receipt || m_iVoucherType == (int)VoucherTypes.DebitNote,
                     GlobalPref.Pref.ManualBillParent);
                     if (objDTbl != null && arrBillData != null && arrBillData.Length > 0)
                     {
@@ -784,7 +784,7 @@ namespace Focus.Transactions.UI
                 {
                     // In multi-log vouchers other than CNOTE, saving is blocked while manage
                     // services is on. The same guard is used for Ctrl+S, Ctrl+P and Ctrl+E.
-                    if ((chkManageServices.IsChecked.GetValueOrDefault()) && m_iVoucherType != VoucherTypes.CNOTE)
+                    if ((chkManageServices.IsChecked.GetValueOrDefault()) && m_iVoucherType != (int)VoucherTypes.CNOTE)
                     {
                         MessageBox.Show(GlobalPref.GetResourceValueResx("MsgWhileManageServicesEnterInService"), Application.Current.MainWindow.Title, MessageBoxButton.OK);
                         return;
@@ -797,8 +797,8 @@ namespace Focus.Transactions.UI
                     SaveTransactionOnClick(false);
                 // After Enter, the packing merge and split voucher types, or a voucher with manage
                 // services on, are redisplayed instead of starting a new voucher.
-                if (!chkManageServices.IsChecked.GetValueOrDefault() && m_iVoucherType != VoucherTypes.PackingMerge && m_iVoucherType != VoucherTypes.PackingMergeOut && m_iVoucherType != VoucherTypes.PackingSplitIn
-                    && m_iVoucherType != VoucherTypes.PackingMergeCF && m_iVoucherType != VoucherTypes.PackingMergeCFOut && m_iVoucherType != VoucherTypes.PackingSplitCFIn)
+                if (!chkManageServices.IsChecked.GetValueOrDefault() && m_iVoucherType != (int)VoucherTypes.PackingMerge && m_iVoucherType != (int)VoucherTypes.PackingMergeOut && m_iVoucherType != (int)VoucherTypes.PackingSplitIn
+                    && m_iVoucherType != (int)VoucherTypes.PackingMergeCF && m_iVoucherType != (int)VoucherTypes.PackingMergeCFOut && m_iVoucherType != (int)VoucherTypes.PackingSplitCFIn)
                 { btnNew_Click(null, null); }
                 else
                 {
@@ -813,7 +813,7 @@ namespace Focus.Transactions.UI
                 //Save Staus
                 if (m_iVoucherType.IsMultiLog())
                 {
-                    if ((chkManageServices.IsChecked.GetValueOrDefault()) && m_iVoucherType != VoucherTypes.CNOTE)
+                    if ((chkManageServices.IsChecked.GetValueOrDefault()) && m_iVoucherType != (int)VoucherTypes.CNOTE)
                     {
                         MessageBox.Show(GlobalPref.GetResourceValueResx("MsgWhileManageServicesEnterInService"), Application.Current.MainWindow.Title, MessageBoxButton.OK);
                         return;
@@ -835,7 +835,7 @@ namespace Focus.Transactions.UI
             {
                 if (m_iVoucherType.IsMultiLog())
                 {
-                    if ((chkManageServices.IsChecked.GetValueOrDefault()) && m_iVoucherType != VoucherTypes.CNOTE)
+                    if ((chkManageServices.IsChecked.GetValueOrDefault()) && m_iVoucherType != (int)VoucherTypes.CNOTE)
                     {
                         MessageBox.Show(GlobalPref.GetResourceValueResx("MsgWhileManageServicesEnterInService"), Application.Current.MainWindow.Title, MessageBoxButton.OK);
                         return;
@@ -861,7 +861,7 @@ namespace Focus.Transactions.UI
             {
                 if (m_iVoucherType.IsMultiLog())
                 {
-                    if ((chkManageServices.IsChecked.GetValueOrDefault()) && m_iVoucherType != VoucherTypes.CNOTE)
+                    if ((chkManageServices.IsChecked.GetValueOrDefault()) && m_iVoucherType != (int)VoucherTypes.CNOTE)
                     {
                         MessageBox.Show(GlobalPref.GetResourceValueResx("MsgWhileManageServicesEnterInService"), Application.Current.MainWindow.Title, MessageBoxButton.OK);
                         return;
@@ -881,7 +881,7 @@ namespace Focus.Transactions.UI
                 e.Handled = true;
             }
             else if (key == Key.Back && (Keyboard.Modifiers & ModifierKeys.Alt) > 0 && grdPrinting.Visibility == Visibility.Visible &&
-                m_iVoucherType != VoucherTypes.Journal && m_iVoucherType != VoucherTypes.Payment && m_iVoucherType != VoucherTypes.Receipt && m_iVoucherType != VoucherTypes.Contra)
+                m_iVoucherType != (int)VoucherTypes.Journal && m_iVoucherType != (int)VoucherTypes.Payment && m_iVoucherType != (int)VoucherTypes.Receipt && m_iVoucherType != (int)VoucherTypes.Contra)
             {
                 btnCCPSettings_Click(null, null);
             }
@@ -940,7 +940,7 @@ namespace Focus.Transactions.UI
         /// state is restored around the redisplay. Focus then returns to the previous row, on the
         /// quantity or amount column or a later one.
         /// </summary>
-        private async Task ProcessAfterExternalModule(bool bReset, bool bFromHeader = false)
+        private async Task ProcessAfterExternalModule(bool bReset = false, bool bFromHeader = false)
         {
             bool bOldStat = m_bDirty;
             if (bReset)

@@ -660,7 +660,7 @@ namespace Focus.Transactions.UI
                                     if (m_iHeaderLocExchangeIndex > 0 && iIDVal > 0 && optControl.SelectedID > 0)
                                     {
                                         Output objOut = GlobalPref.CallServeRequest(TransMethods.GetExchangeRate,
-                                            GetTagValue(0, GlobalPref.Pref.FATag), iIDVal, (int)GlobalPref.Preferences.GetValue(PreferenceCategories.General, (int)GeneralPref.HomeCurrency), dtDate.Date, Focus.Common.DataStructs.Time.Now.Value);
+                                            GetTagValue(0, GlobalPref.Pref.FATag), iIDVal, (int)GlobalPref.Preferences.GetValue(PreferenceCategories.General, (int)GeneralPref.HomeCurrency), dtDate.Date, global::Focus.Common.DataStructs.Time.Now.Value);
                                         if (objOut != null)
                                         {
                                             decimal decTemp = Convert.ToDecimal(objOut.ReturnData);

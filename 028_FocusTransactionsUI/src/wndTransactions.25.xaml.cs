@@ -79,13 +79,13 @@ namespace Focus.Transactions.UI
 
                 // These field ids open their own editors, so nothing is done at this first gate.
                 // They still fall through to the checks below.
-                if (objField.FieldId == (int)Focus.Common.DataStructs.VTFIELDID.BATCHEDITOR
-                    || objField.FieldId == (int)Focus.Common.DataStructs.VTFIELDID.BINEDITOR
-                    || objField.FieldId == (int)Focus.Common.DataStructs.VTFIELDID.BOMEDITOR
-                    || objField.FieldId == (int)Focus.Common.DataStructs.VTFIELDID.BINSEDITOR
-                    || objField.FieldId == (int)Focus.Common.DataStructs.VTFIELDID.BIN2EDITOR
-                    || objField.FieldId == (int)Focus.Common.DataStructs.VTFIELDID.BROWSEBILLWISE
-                    || objField.FieldId == (int)Focus.Common.DataStructs.VTFIELDID.RESERVE)
+                if (objField.FieldId == (int)global::Focus.Common.DataStructs.VTFIELDID.BATCHEDITOR
+                    || objField.FieldId == (int)global::Focus.Common.DataStructs.VTFIELDID.BINEDITOR
+                    || objField.FieldId == (int)global::Focus.Common.DataStructs.VTFIELDID.BOMEDITOR
+                    || objField.FieldId == (int)global::Focus.Common.DataStructs.VTFIELDID.BINSEDITOR
+                    || objField.FieldId == (int)global::Focus.Common.DataStructs.VTFIELDID.BIN2EDITOR
+                    || objField.FieldId == (int)global::Focus.Common.DataStructs.VTFIELDID.BROWSEBILLWISE
+                    || objField.FieldId == (int)global::Focus.Common.DataStructs.VTFIELDID.RESERVE)
                 {
                     //if one of the above fieldids then do nothing here. Further editors will be opened
                 }

@@ -716,7 +716,7 @@ namespace Focus.Transactions.UI
                     }
                     
                     IdNamePair CloseLink = (IdNamePair)GlobalPref.CallServeRequest(TransMethods.CloseLink, 
-                        arLinks.ToArray(), true, new Date().GetToday(GlobalPref.CalType).Value, Focus.Common.DataStructs.Time.Now.Value).ReturnData;
+                        arLinks.ToArray(), true, new Date().GetToday(GlobalPref.CalType).Value, global::Focus.Common.DataStructs.Time.Now.Value).ReturnData;
                     // The server returns success in Name as a numeric string, for example "1" for
                     // closed, and the new link status in Tag.
                     if (Convert.ToBoolean(Convert.ToInt16(CloseLink.Name)))
@@ -769,7 +769,7 @@ namespace Focus.Transactions.UI
                         // are appended to the body rather than replacing existing ones.
                         if (FConvert.IsItInwardVoucher(m_iVoucherType) == false || ((m_iVoucherType & 0xFF00) == 0x0700) || ((m_iVoucherType & 0xFF00) == 0x0800))
                         {
-                            arTB = (TransBody[])GlobalPref.CallServeRequest(TransMethods.GetCostOfSale, m_objTrans, (AverageRateType)(byte)Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.Cogs, Preferences.CostOfSaleComputationConsiderLandingCost), m_objVoucherSettings.Inventory.CostOfIssueAccount, m_objVoucherSettings.Inventory.SalesPurchaseAccount, GlobalPref.DefaultCurrency).ReturnData;
+                            arTB = (TransBody[])GlobalPref.CallServeRequest(TransMethods.GetCostOfSale, m_objTrans, (AverageRateType)(byte)global::Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.Cogs, Preferences.CostOfSaleComputationConsiderLandingCost), m_objVoucherSettings.Inventory.CostOfIssueAccount, m_objVoucherSettings.Inventory.SalesPurchaseAccount, GlobalPref.DefaultCurrency).ReturnData;
 
                             if (arTB != null && arTB.Length > 0)
                             {

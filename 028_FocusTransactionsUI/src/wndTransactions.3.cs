@@ -252,7 +252,7 @@ namespace Focus.Transactions.UI
                         if (m_lstBookTypes[i] == AccountTypes.Customer || m_lstBookTypes[i] == AccountTypes.Vendor || m_lstBookTypes[i] == AccountTypes.Employee
                          || m_lstCodeTypes[i] == AccountTypes.Customer || m_lstCodeTypes[i] == AccountTypes.Vendor || m_lstCodeTypes[i] == AccountTypes.Employee)
                         {
-                            if (m_lstBillwiseData.Where(p => p.ColData == iRow).ToArray().Length == 0)
+                            if (m_lstBillwiseData.Where(p => p.ID == iRow).ToArray().Length == 0)
                             {
                                 FMessageBox.Show(GlobalPref.GetResourceValueResx("msgAdjustBills"), GlobalPref.GetResourceValueResx("Error"), MessageBoxButton.OK, MessageBoxImage.Stop);
                                 bErr = true;
@@ -296,7 +296,7 @@ namespace Focus.Transactions.UI
                                 else
                                     dAdjAmt = Math.Abs(m_objTrans.BodyData[i].OriginalAmounts[0]);
 
-                                idNamePairs = m_lstBillwiseData.Where(p => p.ColData == iRow).ToArray();
+                                idNamePairs = m_lstBillwiseData.Where(p => p.ID == iRow).ToArray();
                                 if (idNamePairs.Length > 0)
                                 {
                                     // Signs are ignored, so an adjustment of -500 matches a row
@@ -390,7 +390,7 @@ namespace Focus.Transactions.UI
                         bool bItemBatch = false;
                         // A product found in m_lstNoBatches with a true Tag needs no batch, and
                         // the mfg and expiry checks are skipped for it as well.
-                        _IdNamePair[] pairs = m_lstNoBatches.Where(p => p.ColData == m_objTrans.BodyData[i].Sales.Product).ToArray();
+                        _IdNamePair[] pairs = m_lstNoBatches.Where(p => p.ID == i).ToArray();
                         if (pairs.Length > 0)
                         {
                             if (!Convert.ToBoolean(pairs[0].Tag))
@@ -417,7 +417,7 @@ namespace Focus.Transactions.UI
                             {
                                 int iMfg = 0;
 
-                                var mfgPair = m_lstNoMfg.Where(p => p.ColData == m_objTrans.BodyData[i].Sales.Product).ToArray();
+                                var mfgPair = m_lstNoMfg.Where(p => p.ID == i).ToArray();
                                 if (mfgPair.Length > 0 && Convert.ToBoolean(mfgPair[0].Tag))
                                     iMfg = 1;
                                 // A manufacturing date of zero means it was not entered. Products
@@ -439,7 +439,7 @@ namespace Focus.Transactions.UI
                                 // A non-zero MaterialAutoCreate preference makes expiry optional
                                 // for every product, as does a true Tag in m_lstNoExpiry.
                                 int iExp = TLPref.GetValue(GlobalPref.Preferences, PreferenceCategories.PackMaterial, PackMaterialPreferences.MaterialAutoCreate);
-                                var expPair = m_lstNoExpiry.Where(p => p.ColData == m_objTrans.BodyData[i].Sales.Product).ToArray();
+                                var expPair = m_lstNoExpiry.Where(p => p.ID == i).ToArray();
                                 if (expPair.Length > 0 && Convert.ToBoolean(expPair[0].Tag))
                                     iExp = 1;
                                 if (m_objTrans.BodyData[i].Sales.BatchNo.ExpDate.Value == 0 && iExp == 0)
@@ -479,14 +479,14 @@ namespace Focus.Transactions.UI
                     if (m_iBinsCol > 0 && !grdBody.Columns[m_iBinsCol].Hidden)
                     {
                         bBinsNotGiven = false;
-                        _IdNamePair[] pairs = m_lstNoBins.Where(p => p.ColData == m_objTrans.BodyData[i].Sales.Product).ToArray(), whPairs;
+                        _IdNamePair[] pairs = m_lstNoBins.Where(p => p.ID == i).ToArray(), whPairs;
                         bool bApplyWHBinCheck = true;
                         // The warehouse exemption list is used only when it is not empty and its
                         // count is at least the row index. Otherwise the single m_bNoWHBin flag
                         // decides.
                         if (m_lstNoWHBins.Count > 0 && m_lstNoWHBins.Count >= i)
                         {
-                            whPairs = m_lstNoWHBins.Where(p => p.ColData == m_objTrans.BodyData[i].Sales.Warehouse).ToArray();
+                            whPairs = m_lstNoWHBins.Where(p => p.ID == i).ToArray();
                             if(whPairs.Length > 0 && (bool)whPairs[0].Tag)
                                 bApplyWHBinCheck = false;
                         }
@@ -513,7 +513,7 @@ namespace Focus.Transactions.UI
                         // Here a missing bin list fails the row, but an empty list does not.
                         if (bBinsNotGiven)
                         {
-                            whPairs = m_lstNoWHBins.Where(p => p.ColData == m_objTrans.BodyData[i].Sales.Warehouse).ToArray();
+                            whPairs = m_lstNoWHBins.Where(p => p.ID == i).ToArray();
                             if (whPairs.Length > 0)
                             {
                                 if (!Convert.ToBoolean(whPairs[0].Tag) && m_objTrans.BodyData[i].Sales.BinsData == null)
@@ -539,11 +539,11 @@ namespace Focus.Transactions.UI
                     }
                     if (m_iBins2Col > 0 && !grdBody.Columns[m_iBins2Col].Hidden)
                     {
-                        _IdNamePair[] pairs = m_lstNoBins.Where(p => p.ColData == m_objTrans.BodyData[i].Sales.Product).ToArray();
+                        _IdNamePair[] pairs = m_lstNoBins.Where(p => p.ID == i).ToArray();
                         bool bApplyWHBinCheck = true;
                         if (m_lstNoWH2Bins.Count > 0 && m_lstNoWH2Bins.Count >= i)
                         {
-                            var whPairs = m_lstNoWH2Bins.Where(p => p.ColData == m_objTrans.BodyData[i].Sales.Warehouse2).ToArray();
+                            var whPairs = m_lstNoWH2Bins.Where(p => p.ID == i).ToArray();
                             if (whPairs.Length > 0 && (bool)whPairs[0].Tag)
                                 bApplyWHBinCheck = false;
                         }
@@ -556,7 +556,7 @@ namespace Focus.Transactions.UI
                         {
                             // The second bin set must have an entry for this row's second
                             // warehouse whose Tag is not a boxed int 0.
-                            if (m_lstBins2.Where(p => p.ColData == m_objTrans.BodyData[i].Sales.Warehouse2 && p.Tag.Equals(0) == false).ToArray().Length == 0)
+                            if (m_lstBins2.Where(p => p.ID == i && p.Tag.Equals(0) == false).ToArray().Length == 0)
                             {
                                 bErr = true;
                                 if (lstErrCols.Where(p => p == grdBody.Columns[m_iBins2Col].HeaderText).ToList().Count == 0)
@@ -589,7 +589,7 @@ namespace Focus.Transactions.UI
                     }
                     if (m_iRMACol > 0 && !grdBody.Columns[m_iRMACol].Hidden)
                     {
-                        _IdNamePair[] pairs = m_lstNoRma.Where(p => p.ColData == m_objTrans.BodyData[i].Sales.Product).ToArray();
+                        _IdNamePair[] pairs = m_lstNoRma.Where(p => p.ID == i).ToArray();
                         if (pairs.Length > 0 && !Convert.ToBoolean(pairs[0].Tag))
                         {
                             if (m_objTrans.BodyData[i].Sales.RMANos == null)

@@ -34,7 +34,7 @@ namespace Focus.Transactions.UI
         private void CreateHeaderControls()
         {
             DateTime DefaultDate = new FDateTime().NowFDateTime(CalendarType.Gregorian);
-            int defaultlongdate = new FDateTime().NowLong(CalendarType.Gregorian);
+            int defaultlongdate = (int)new FDateTime().NowLong(CalendarType.Gregorian);
 
             VWVoucherFields[] arrHeaderFields = null;
             List<string> lstGroups = null;

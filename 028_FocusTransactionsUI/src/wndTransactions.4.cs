@@ -26,7 +26,6 @@ using Focus.RD.DataStructs;
 using Transitionals;
 using Transitionals.Controls;
 
-using static Focus.Transactions.UI.ScreenHelper;
 
 
 namespace Focus.Transactions.UI

@@ -1,6 +1,6 @@
 using System;
 using FieldProperties = Focus.Transactions.DataStructs.FieldProperties;
-using CompareWith = Focus.Common.DataStructs.CompareWith;
+using CompareWith = Focus.Masters.DataStructs.CompareWith;
 using System.Threading;
 using System.Xml.Serialization;
 using System.Linq;

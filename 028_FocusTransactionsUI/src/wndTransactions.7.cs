@@ -109,7 +109,7 @@ namespace Focus.Transactions.UI
             // Hooks registered for the entered-but-unchanged event run on every entry.
             // Post-processing runs only when the hook call returns true.
             if (this.m_bExternalModules && (m_lstHeaderFields[iIndex].ExternalModules != null) && (m_lstHeaderFields[iIndex].ExternalModules.Length != 0)
-                && m_lstHeaderFields[iIndex].ExternalModules.Where(p => p.OnEvent == FTransactionExternalModules.EntredAndNotChanged).ToArray().Length != 0)
+                && m_lstHeaderFields[iIndex].ExternalModules.Where(p => p.OnEvent == (int)FTransactionExternalModules.EntredAndNotChanged).ToArray().Length != 0)
             {
                 if (this.CallExternalModuleOnField(FieldExternalModuleEvents.EntredAndNotChanged, m_lstHeaderFields[iIndex].FieldId, m_lstHeaderFields[iIndex].FieldName))
                 {
@@ -255,7 +255,7 @@ namespace Focus.Transactions.UI
                 // Exit hooks are suppressed while loading, so programmatic fills do not trigger
                 // them.
                 if (this.m_bExternalModules && (this.m_bLoading == false) && (m_lstHeaderFields[iIndex].ExternalModules != null) && (m_lstHeaderFields[iIndex].ExternalModules.Length != 0)
-                    && m_lstHeaderFields[iIndex].ExternalModules.Where(p => p.OnEvent == FTransactionExternalModules.Exited).ToArray().Length != 0)
+                    && m_lstHeaderFields[iIndex].ExternalModules.Where(p => p.OnEvent == (int)FTransactionExternalModules.Exited).ToArray().Length != 0)
                 {
                     if (this.CallExternalModuleOnField(FieldExternalModuleEvents.Exited, m_lstHeaderFields[iIndex].FieldId, m_lstHeaderFields[iIndex].FieldName))
                     {
@@ -310,7 +310,7 @@ namespace Focus.Transactions.UI
             #region External Modules
 
             if (this.m_bExternalModules && (m_lstHeaderFields[iIndex].ExternalModules != null) && (m_lstHeaderFields[iIndex].ExternalModules.Length != 0)
-                && m_lstHeaderFields[iIndex].ExternalModules.Where(p => p.OnEvent == FTransactionExternalModules.EntredAndNotChanged).ToArray().Length != 0)
+                && m_lstHeaderFields[iIndex].ExternalModules.Where(p => p.OnEvent == (int)FTransactionExternalModules.EntredAndNotChanged).ToArray().Length != 0)
             {
                 if (this.CallExternalModuleOnField(FieldExternalModuleEvents.EntredAndNotChanged, m_lstHeaderFields[iIndex].FieldId, m_lstHeaderFields[iIndex].FieldName))
                 {
@@ -449,7 +449,7 @@ namespace Focus.Transactions.UI
             #region External Modules
 
             if (this.m_bExternalModules && (this.m_bLoading == false) && (m_lstHeaderFields[iIndex].ExternalModules != null) && (m_lstHeaderFields[iIndex].ExternalModules.Length != 0)
-                && m_lstHeaderFields[iIndex].ExternalModules.Where(p => p.OnEvent == FTransactionExternalModules.Exited).ToArray().Length != 0)
+                && m_lstHeaderFields[iIndex].ExternalModules.Where(p => p.OnEvent == (int)FTransactionExternalModules.Exited).ToArray().Length != 0)
             {
                 if (this.CallExternalModuleOnField(FieldExternalModuleEvents.Exited, m_lstHeaderFields[iIndex].FieldId, m_lstHeaderFields[iIndex].FieldName))
                 {
@@ -488,7 +488,7 @@ namespace Focus.Transactions.UI
             }
 
             if (this.m_bExternalModules && (m_lstHeaderFields[iIndex].ExternalModules != null) && (m_lstHeaderFields[iIndex].ExternalModules.Length != 0)
-                && m_lstHeaderFields[iIndex].ExternalModules.Where(p => p.OnEvent == FTransactionExternalModules.EntredAndNotChanged).ToArray().Length != 0)
+                && m_lstHeaderFields[iIndex].ExternalModules.Where(p => p.OnEvent == (int)FTransactionExternalModules.EntredAndNotChanged).ToArray().Length != 0)
             {
                 if (this.CallExternalModuleOnField(FieldExternalModuleEvents.EntredAndNotChanged, m_lstHeaderFields[iIndex].FieldId, m_lstHeaderFields[iIndex].FieldName))
                 {
@@ -533,7 +533,7 @@ namespace Focus.Transactions.UI
 
 
             if (this.m_bExternalModules && (this.m_bLoading == false) && (m_lstHeaderFields[iIndex].ExternalModules != null) && (m_lstHeaderFields[iIndex].ExternalModules.Length != 0)
-                && m_lstHeaderFields[iIndex].ExternalModules.Where(p => p.OnEvent == FTransactionExternalModules.Exited).ToArray().Length != 0)
+                && m_lstHeaderFields[iIndex].ExternalModules.Where(p => p.OnEvent == (int)FTransactionExternalModules.Exited).ToArray().Length != 0)
             {
                 if (this.CallExternalModuleOnField(FieldExternalModuleEvents.Exited, m_lstHeaderFields[iIndex].FieldId, m_lstHeaderFields[iIndex].FieldName))
                 {

@@ -95,7 +95,7 @@ namespace Focus.Transactions.UI
 			else if( iARTag == GlobalPref.Pref.FATag && m_objTrans.BodyData[ iBodyIndex ].FATag > 0 )
 				bInvoiceApplicable = true;
 			else if( m_objTrans.BodyData[ iBodyIndex ].Tags != null )
-				bInvoiceApplicable = m_objTrans.BodyData[ iBodyIndex ].Tags.Where( X => X.Tag == iARTag ).ToArray().Length > 0;
+				bInvoiceApplicable = m_objTrans.BodyData[ iBodyIndex ].Tags.Where( X => X.ID == iARTag ).ToArray().Length > 0;
 			else
 				bInvoiceApplicable = false;
 
@@ -105,7 +105,7 @@ namespace Focus.Transactions.UI
 			else if( iAPTag == GlobalPref.Pref.FATag && m_objTrans.BodyData[ iBodyIndex ].FATag > 0 )
 				bAccountApplicable = true;
 			else if( m_objTrans.BodyData[ iBodyIndex ].Tags != null )
-				bAccountApplicable = m_objTrans.BodyData[ iBodyIndex ].Tags.Where( X => X.Tag == iAPTag ).ToArray().Length > 0;
+				bAccountApplicable = m_objTrans.BodyData[ iBodyIndex ].Tags.Where( X => X.ID == iAPTag ).ToArray().Length > 0;
 			else
 				bAccountApplicable = true;
 
@@ -174,7 +174,7 @@ namespace Focus.Transactions.UI
 							else if (iARTag == GlobalPref.Pref.InvTag)
 								objBill.iARTag = m_objTrans.BodyData[iCounter].InvTag;
 							else
-								objBill.iARTag = (Int32)(m_objTrans.BodyData[iCounter].Tags.Where(X => X.Tag == iARTag).ToArray())[0].Tag;
+								objBill.iARTag = (Int32)(m_objTrans.BodyData[iCounter].Tags.Where(X => X.ID == iARTag).ToArray())[0].Tag;
 						}
 
 						if (bAccountApplicable)
@@ -184,7 +184,7 @@ namespace Focus.Transactions.UI
 							else if (iAPTag == GlobalPref.Pref.InvTag)
 								objBill.iAPTag = m_objTrans.BodyData[iCounter].InvTag;
 							else
-								objBill.iAPTag = (Int32)(m_objTrans.BodyData[iCounter].Tags.Where(X => X.Tag == iAPTag).ToArray())[0].Tag;
+								objBill.iAPTag = (Int32)(m_objTrans.BodyData[iCounter].Tags.Where(X => X.ID == iAPTag).ToArray())[0].Tag;
 						}
 						
 						objBill.iBodyId = m_objTrans.BodyData[iCounter].BodyId;
@@ -369,7 +369,7 @@ namespace Focus.Transactions.UI
 
 							if( res == MessageBoxResult.Yes )
 							{
-								dtpResult = Focus.Conn.Connection.CallServeRequest( ServiceType.Transactions, new object[] { TransMethods.AddVoucherHeaderDetail, new VWVoucherFields() { bBody = true, iDataTypeId = ( byte )DataTypes.GridDecimal, sFieldName = "fExchRateDiff", sCaption = "Exchange Diff", iNoDecimal = 4, bReadOnly = true, iVoucherType = m_iVoucherType, sColumnToType = "decimal(18,7)" }, true } );
+								dtpResult = global::Focus.Conn.Connection.CallServeRequest( ServiceType.Transactions, new object[] { TransMethods.AddVoucherHeaderDetail, new VWVoucherFields() { bBody = true, iDataTypeId = ( byte )DataTypes.GridDecimal, sFieldName = "fExchRateDiff", sCaption = "Exchange Diff", iNoDecimal = 4, bReadOnly = true, iVoucherType = m_iVoucherType, sColumnToType = "decimal(18,7)" }, true } );
 
 								if( System.Convert.ToUInt32( dtpResult.ReturnData ) > 0 )
 								{
@@ -434,7 +434,7 @@ namespace Focus.Transactions.UI
 
 								if( res == MessageBoxResult.Yes )
 								{
-									dtpResult = Focus.Conn.Connection.CallServeRequest( ServiceType.Transactions, new object[] { TransMethods.AddVoucherHeaderDetail, new VWVoucherFields() { bBody = true, iDataTypeId = ( byte )DataTypes.GridDecimal, sFieldName = "fLocalExchRateDiff", sCaption = "Local Exchange Diff", iNoDecimal = 4, bReadOnly = true, iVoucherType = m_iVoucherType, sColumnToType = "decimal(18,7)" }, true } );
+									dtpResult = global::Focus.Conn.Connection.CallServeRequest( ServiceType.Transactions, new object[] { TransMethods.AddVoucherHeaderDetail, new VWVoucherFields() { bBody = true, iDataTypeId = ( byte )DataTypes.GridDecimal, sFieldName = "fLocalExchRateDiff", sCaption = "Local Exchange Diff", iNoDecimal = 4, bReadOnly = true, iVoucherType = m_iVoucherType, sColumnToType = "decimal(18,7)" }, true } );
 
 									if( System.Convert.ToUInt32( dtpResult.ReturnData ) > 0 )
 									{
@@ -753,7 +753,7 @@ namespace Focus.Transactions.UI
 
 								if( res == MessageBoxResult.Yes )
 								{
-									dtpResult = Focus.Conn.Connection.CallServeRequest( ServiceType.Transactions, new object[] { TransMethods.AddVoucherHeaderDetail, new VWVoucherFields() { bBody = true, iDataTypeId = ( byte )DataTypes.GridDecimal, sFieldName = "fDiscount", sCaption = "Discount", iNoDecimal = 4, bReadOnly = true, iVoucherType = m_iVoucherType, sColumnToType = "decimal(18,7)" }, true } );
+									dtpResult = global::Focus.Conn.Connection.CallServeRequest( ServiceType.Transactions, new object[] { TransMethods.AddVoucherHeaderDetail, new VWVoucherFields() { bBody = true, iDataTypeId = ( byte )DataTypes.GridDecimal, sFieldName = "fDiscount", sCaption = "Discount", iNoDecimal = 4, bReadOnly = true, iVoucherType = m_iVoucherType, sColumnToType = "decimal(18,7)" }, true } );
 
 									if( System.Convert.ToUInt32( dtpResult.ReturnData ) > 0 )
 									{

@@ -476,7 +476,7 @@ namespace Focus.Transactions.UI
 		/// than iRow moves down by iLength. Example: iRow 3 and iLength 2 turn ID 5 into 7, while
 		/// ID 3 stays.
 		/// </summary>
-		private void IncrementIndices(int iRow, int iLength, int iListId)
+		private void IncrementIndices(int iRow, int iLength, int iListId = 0)
 		{
 			// Any new row-linked list must be added here too, or its entries will point at the
 			// wrong rows after an insert.

@@ -154,7 +154,7 @@ namespace Focus.Transactions.UI
                 // The ids are sent as creator then editor, and the reply is read in that order:
                 // element 0 is the creator, element 1 the editor.
                 lstServerData.Add(
-                    Focus.Conn.Connection.CallServeRequestAsync(ServiceType.Security,
+                    global::Focus.Conn.Connection.CallServeRequestAsync(ServiceType.Security,
                         new object[]
                         {
                             SecurityMethods.GetUserName,

@@ -58,6 +58,7 @@ namespace Focus.Common.DataStructs
         public int Day
         {
             get { return m_iValue & 0xFF; }
+            set { m_iValue = (m_iValue & ~0xFF) | (value & 0xFF); }
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace Focus.Common.DataStructs
 
         /// <summary>A RoundingType value.</summary>
         [DataMember]
-        public int RoundingType { get; set; }
+        public byte RoundingType { get; set; }
 
         [DataMember]
         public string Symbol { get; set; }

@@ -304,6 +304,23 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// Rounds a value to iNumPlaces decimal places the normal way (halves away from zero).
+        /// </summary>
+        public static decimal RoundOff(decimal dValue, int iNumPlaces)
+        {
+            return RoundOff(dValue, iNumPlaces, RoundingType.Normal);
+        }
+
+        /// <summary>
+        /// A string's whole number (0 when it is empty or no number).
+        /// </summary>
+        public static int toInt(this string strValue)
+        {
+            int iValue;
+            return int.TryParse(strValue, out iValue) ? iValue : 0;
+        }
+
+        /// <summary>
         /// A time packed as hour * 65536 | minute * 256 | second, shown as "HH:mm".
         /// </summary>
         public static string IntToStringTime(int iTime)

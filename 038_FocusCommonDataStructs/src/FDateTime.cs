@@ -79,6 +79,11 @@ namespace Focus.Common.DataStructs
             get { return (int)m_lValue & 0xFF; }
         }
 
+        public static implicit operator DateTime(FDateTime fdtValue)
+        {
+            return fdtValue.DateTime;
+        }
+
         public static explicit operator long(FDateTime fdtValue)
         {
             return fdtValue.m_lValue;

@@ -1,10 +1,14 @@
 namespace Focus.Common.DataStructs
 {
     /// <summary>
-    /// FormConstants: the names 028's voucher entry screen uses; no source gives their numbers: numbered in name order.
+    /// Texts the voucher forms recognise in their settings.
     /// </summary>
-    public enum FormConstants
+    public static class FormConstants
     {
-        MULTIPLEMASTERSLTEXT = 1,
+        /// <summary>
+        /// The ending of a dependency master's name that names a multiple-master list (its masters
+        /// are fetched as a list, as the account dependencies ending in "__" are).
+        /// </summary>
+        public const string MULTIPLEMASTERSLTEXT = "__";
     }
 }

@@ -35,12 +35,18 @@ namespace Focus.Common.DataStructs
         /// Decimal places quantities are shown with.
         /// </summary>
         [DataMember]
-        public int DecimalsInQty { get; set; }
+        public byte DecimalsInQty { get; set; }
 
         /// <summary>
         /// The master type of the inventory tag.
         /// </summary>
         [DataMember]
         public int InvTag { get; set; }
+
+        /// <summary>
+        /// How batches are handled in vouchers.
+        /// </summary>
+        [DataMember]
+        public BatchOptions BatchOptions { get; set; } = new BatchOptions();
     }
 }

@@ -14,6 +14,8 @@ namespace Focus.Masters.DataStructs
         // field (the authorization's "2") or a variable (its "3"; sValue holds the variable name).
         StaticValue = Value,
         AnotherField = Field,
-        Variable = 3
+        Variable = 3,
+        // a rule formatting that sets no value (the voucher entry screen's)
+        None = Focus.Common.DataStructs.CompareWith.None
     }
 }

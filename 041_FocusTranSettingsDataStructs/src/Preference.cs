@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Focus.Common.DataStructs;
 
@@ -39,6 +40,14 @@ namespace Focus.TranSettings.DataStructs
             return objValue == null ? 0 : objValue.Value;
         }
     
+        /// <summary>
+        /// The value of the preference a field-id enum member names (its number is the field id).
+        /// </summary>
+        public static int GetValue(CompanyPreferences objPreferences, PreferenceCategories eCategory, Enum eFieldId)
+        {
+            return GetValue(objPreferences, eCategory, Convert.ToInt32(eFieldId));
+        }
+
         /// <summary>
         /// The name of master type iTagId in the company's list of masters (Id the master type,
         /// Name its caption); empty when the list or the type is missing.

@@ -279,7 +279,7 @@ namespace Focus.TranSettings.DataStructs
         public int iRowSpan { get; set; }
 
         [DataMember]
-        public int iCharacterCasing { get; set; }
+        public byte iCharacterCasing { get; set; }
 
         [DataMember]
         public int iTextAlign { get; set; }

@@ -21,6 +21,23 @@ namespace FControls
     {
         public delegate void MasterEditEventHandler(object sender, MasterEditEventArgs e);
 
+        public delegate void MasterReportEventHandler(object sender, MasterEditEventArgs e);
+
+        /// <summary>
+        /// How a field shows its value: NumericWithText takes the value as plain text (the field
+        /// behaviour number the text box's NumericWithTextBox has).
+        /// </summary>
+        public enum FOptionControlType
+        {
+            Normal = 0,
+            NumericWithText = 11,
+        }
+
+        /// <summary>
+        /// Raised when Ctrl+F3 asks for the report of the selected master.
+        /// </summary>
+        public event MasterReportEventHandler MasterReportOpening;
+
         /// <summary>
         /// Raised when F3 asks to edit the selected master.
         /// </summary>
@@ -44,6 +61,7 @@ namespace FControls
         private int m_iSelectedId;
         private long m_lSelectedId;
         private bool m_bLoading;
+        private System.Windows.Media.Brush m_brBorder;
 
         public FOptionControl()
         {
@@ -77,6 +95,52 @@ namespace FControls
         public bool IsBarCodeMode { get; set; }
         public bool IsFGridColumn { get; set; }
         public bool LoadColumns { get; set; }
+
+        /// <summary>
+        /// A condition added to Filter for the rows offered (e.g. "a.iMasterId in (1,2)").
+        /// </summary>
+        public string ExtraFilter { get; set; }
+
+        /// <summary>
+        /// The group whose members are offered (0: any).
+        /// </summary>
+        public int GroupId { get; set; }
+
+        /// <summary>
+        /// The groups whose members are offered (null: any).
+        /// </summary>
+        public int[] Groups { get; set; }
+
+        /// <summary>
+        /// The value the look-up's rows depend on (the product of a unit look-up, the tag of a
+        /// tag look-up).
+        /// </summary>
+        public int Param { get; set; }
+
+        /// <summary>
+        /// The default unit of the product in Param (a unit look-up).
+        /// </summary>
+        public int UnitId { get; set; }
+
+        /// <summary>
+        /// The id is kept as a long (SelectedIdLong).
+        /// </summary>
+        public bool UseLong { get; set; }
+
+        /// <summary>
+        /// A box left empty shows a red border.
+        /// </summary>
+        public bool IsMandatory { get; set; }
+
+        /// <summary>
+        /// Text typed and left without choosing a row selects the row of exactly that name.
+        /// </summary>
+        public bool SelectExactMatch { get; set; }
+
+        /// <summary>
+        /// The id selected before the current one.
+        /// </summary>
+        public int LastSelectedID { get; private set; }
 
         /// <summary>
         /// Set by the grid when a key typed in the cell opened the control, so the key starts the text.
@@ -162,6 +226,26 @@ namespace FControls
             ShowRows(m_dicRows.Values);
         }
 
+        /// <summary>
+        /// Opens the search window on the given text, offering the rows of the look-up narrowed by
+        /// the extra condition (null: none) too.
+        /// </summary>
+        public void OpenSearch(string strSearch, string strExtraFilter)
+        {
+            comboCtrl.Text = strSearch ?? string.Empty;
+            string strFilter = ExtraFilter;
+            if (!string.IsNullOrEmpty(strExtraFilter))
+                ExtraFilter = string.IsNullOrEmpty(strFilter) ? strExtraFilter : strFilter + " and " + strExtraFilter;
+            try
+            {
+                ShowSearch();
+            }
+            finally
+            {
+                ExtraFilter = strFilter;
+            }
+        }
+
         public void Focus1()
         {
             comboCtrl.Focus();
@@ -226,6 +310,15 @@ namespace FControls
             objValues.PrimaryFieldName = PrimaryColumn;
             objValues.DisplayFieldName = DisplayColumn;
             objValues.MasterName = MasterName;
+            objValues.FilterCondition = Filter;
+            objValues.ExtraFilter = ExtraFilter;
+            objValues.GroupId = GroupId;
+            objValues.Groups = Groups;
+            objValues.Param = Param;
+            objValues.IncludeGroups = IncludeGroups;
+            objValues.ShowInactive = ShowInactive;
+            objValues.AccTypes = AccTypes;
+            objValues.CheckClosing = CheckClosing;
             objValues.SearchOn = strSearch;
             objValues.Limit = FETCH_LIMIT;
             objValues.OptFields = new OptionFlds[] { new OptionFlds("sName", "Name"), new OptionFlds("sCode", "Code"), new OptionFlds("sAlias", "Alias") };
@@ -267,6 +360,8 @@ namespace FControls
         /// </summary>
         private void Select(int iId)
         {
+            if (iId != m_iSelectedId)
+                LastSelectedID = m_iSelectedId;
             m_iSelectedId = iId;
             m_lSelectedId = iId;
             if (iId == 0)
@@ -328,6 +423,12 @@ namespace FControls
                 ShowSearch();
                 e.Handled = true;
             }
+            else if (e.Key == Key.F3 && (Keyboard.Modifiers & ModifierKeys.Control) > 0)
+            {
+                if (MasterReportOpening != null)
+                    MasterReportOpening(this, new MasterEditEventArgs(MasterTypeId, m_iSelectedId, comboCtrl.Text));
+                e.Handled = true;
+            }
             else if (e.Key == Key.F3 && MasterEditing != null)
             {
                 MasterEditing(this, new MasterEditEventArgs(MasterTypeId, m_iSelectedId, comboCtrl.Text));
@@ -339,8 +440,20 @@ namespace FControls
         {
             if (IsKeyboardFocusWithin)
                 return;
-            // Text typed without choosing a row keeps the last selection's name.
             string[] arrFields;
+            if (SelectExactMatch && m_iSelectedId == 0 && comboCtrl.Text.Trim().Length > 0)
+            {
+                string[][] arrMatches = m_dicRows.Values.Where(p => p.Length > 1 && string.Equals(p[1], comboCtrl.Text.Trim(), StringComparison.OrdinalIgnoreCase)).ToArray();
+                if (arrMatches.Length == 1)
+                {
+                    Select(Convert.ToInt32(arrMatches[0][0]));
+                    OnSelectedIDChanged();
+                }
+            }
+            if (m_brBorder == null)
+                m_brBorder = BorderBrush;
+            BorderBrush = IsMandatory && m_iSelectedId == 0 && m_lSelectedId == 0 ? System.Windows.Media.Brushes.Red : m_brBorder;
+            // Text typed without choosing a row keeps the last selection's name.
             if (m_iSelectedId != 0 && m_dicRows.TryGetValue(m_iSelectedId, out arrFields) && arrFields.Length > 1)
                 SetText(arrFields[1]);
             if (Leave != null)

@@ -1,4 +1,6 @@
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 
 namespace FControls
 {
@@ -7,11 +9,56 @@ namespace FControls
     /// </summary>
     public class FPasswordBox : UserControl
     {
+        /// <summary>
+        /// How a field shows its value: NumericWithText takes the value as plain text (the field
+        /// behaviour number the text box's NumericWithTextBox has).
+        /// </summary>
+        public enum AppPwdType
+        {
+            Normal = 0,
+            NumericWithText = 11,
+        }
+
         private readonly PasswordBox m_pwdBox = new PasswordBox();
+        private readonly Grid m_grd = new Grid();
+        private readonly TextBlock m_tbWaterMark = new TextBlock { Foreground = Brushes.Gray, Margin = new Thickness(4, 0, 0, 0), IsHitTestVisible = false, VerticalAlignment = VerticalAlignment.Center };
+        private Brush m_brBorder;
 
         public FPasswordBox()
         {
-            Content = m_pwdBox;
+            m_grd.Children.Add(m_pwdBox);
+            m_grd.Children.Add(m_tbWaterMark);
+            Content = m_grd;
+            m_pwdBox.PasswordChanged += (s, e) => ShowWaterMark();
+            m_pwdBox.GotFocus += (s, e) => ShowWaterMark();
+            m_pwdBox.LostFocus += (s, e) =>
+            {
+                if (m_brBorder == null)
+                    m_brBorder = m_pwdBox.BorderBrush;
+                m_pwdBox.BorderBrush = IsMandatory && m_pwdBox.Password.Length == 0 ? Brushes.Red : m_brBorder;
+                ShowWaterMark();
+            };
+            ShowWaterMark();
+        }
+
+        /// <summary>
+        /// A box left empty shows a red border.
+        /// </summary>
+        public bool IsMandatory { get; set; }
+
+        /// <summary>
+        /// The hint shown while the box is empty and not focused.
+        /// </summary>
+        public string WaterMarkText
+        {
+            get { return m_tbWaterMark.Text; }
+            set { m_tbWaterMark.Text = value; ShowWaterMark(); }
+        }
+
+        private void ShowWaterMark()
+        {
+            m_tbWaterMark.Visibility = string.IsNullOrEmpty(m_tbWaterMark.Text) || m_pwdBox.Password.Length > 0 || m_pwdBox.IsKeyboardFocused
+                ? Visibility.Collapsed : Visibility.Visible;
         }
 
         public string Text

@@ -9,5 +9,21 @@ namespace FControls
         {
             SetMessage(bImage, strSummary, string.Empty);
         }
+
+        /// <summary>
+        /// Shows a message with no image (a progress note).
+        /// </summary>
+        public void SetMessage(string strSummary)
+        {
+            SetMessage(ImageType.NoImage, strSummary, string.Empty);
+        }
+
+        /// <summary>
+        /// Clears the message.
+        /// </summary>
+        public void SetMessage()
+        {
+            SetMessage(ImageType.NoImage, string.Empty, string.Empty);
+        }
     }
 }

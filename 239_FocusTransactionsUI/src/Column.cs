@@ -1,10 +1,11 @@
 namespace Focus.Transactions.UI
 {
     /// <summary>
-    /// Column: the names 028's voucher entry screen uses; no source gives their numbers: numbered in name order.
+    /// Column: the mandatory columns (extra values of a look-up's rows) the voucher entry screen reads
+    /// by name; no source gives the names: the products' flag as the others are named.
     /// </summary>
-    public enum Column
+    public static class Column
     {
-        DontMaintainBin = 1,
+        public const string DontMaintainBin = "bDontMaintainBin";
     }
 }

@@ -10,8 +10,8 @@ namespace Focus.Transactions.UI {
             for (int i = m_lstHeaderFields[0].FieldId == 2 ? 1 : 0; i < m_lstHeaderFields.Count; i++) {
                 try {
                     switch ((Focus.Common.DataStructs.MasterDataType)m_lstHeaderFields[i].DataTypeId) {
-                        case Focus.Common.DataStructs.MasterDataType.Document:
-                        case Focus.Common.DataStructs.MasterDataType.Image:
+                        case global::Focus.Common.DataStructs.MasterDataType.Document:
+                        case global::Focus.Common.DataStructs.MasterDataType.Image:
                             if (arrDocs != null && arrDocs.Length > 0) {
                                 Focus.Common.DataStructs.IdNamePair[] arrSource = arrDocs.Where(x => ((int)(x.Tag as Focus.Common.DataStructs.IdNamePair).Tag == m_lstHeaderFields[i].FieldId)).ToArray();
                                 if (arrSource.Length > 0) {
@@ -20,7 +20,7 @@ namespace Focus.Transactions.UI {
                                 }
                             }
                             break;
-                        case Focus.Common.DataStructs.MasterDataType.CheckBox:
+                        case global::Focus.Common.DataStructs.MasterDataType.CheckBox:
                             if (m_lstHeaderFields[i].FieldId == 20)
                                 (m_lstHeaderFields[i].Control as System.Windows.Controls.CheckBox).IsChecked = objHeader.Flags.UpdateInv;
                             else if (m_lstHeaderFields[i].FieldId == 21)
@@ -33,7 +33,7 @@ namespace Focus.Transactions.UI {
                                 }
                             }
                             break;
-                        case Focus.Common.DataStructs.MasterDataType.Date:
+                        case global::Focus.Common.DataStructs.MasterDataType.Date:
                             if (arrHeaderExtra != null && arrHeaderExtra.Length > 0) {
                                 Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
                                 if (arrSource.Length > 0
@@ -44,7 +44,7 @@ namespace Focus.Transactions.UI {
                                 }
                             }
                             break;
-                        case Focus.Common.DataStructs.MasterDataType.DateTime:
+                        case global::Focus.Common.DataStructs.MasterDataType.DateTime:
                             if ((m_lstHeaderFields[i].FieldId & 0x4000000) > 0) {
                                 if (arrHeaderExtra != null && arrHeaderExtra.Length > 0) {
                                     Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
@@ -65,7 +65,7 @@ namespace Focus.Transactions.UI {
                             }
 
                             break;
-                        case Focus.Common.DataStructs.MasterDataType.Time:
+                        case global::Focus.Common.DataStructs.MasterDataType.Time:
                             if ((m_lstHeaderFields[i].FieldId & 0x4000000) > 0 && arrHeaderExtra != null && arrHeaderExtra.Length > 0) {
                                 Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
                                 if (arrSource.Length > 0) {
@@ -80,7 +80,7 @@ namespace Focus.Transactions.UI {
                             }
 
                             break;
-                        case Focus.Common.DataStructs.MasterDataType.Search:
+                        case global::Focus.Common.DataStructs.MasterDataType.Search:
                             string filter = (m_lstHeaderFields[i].Control as FControls.FOptionControl).ExtraFilter;
                             if (m_bPasteFromClipboard && m_lstHeaderFields[i].MasterTypeId > 0) {
                                 (m_lstHeaderFields[i].Control as FControls.FOptionControl).ExtraFilter = "a.iStatus not in (1,5)";
@@ -109,7 +109,7 @@ namespace Focus.Transactions.UI {
                                     || (m_lstHeaderFields[i].Control as FControls.FOptionControl).SelectedID <= 0) {
                                     int iProdTag = 0;
                                     for (int k = m_objTrans.BodyData.Length - 1; k >= 0; k--) {
-                                        if (m_objTrans.BodyData[k].RowType == Focus.Transactions.DataStructs._RowType.Account) {
+                                        if (m_objTrans.BodyData[k].RowType == global::Focus.Transactions.DataStructs._RowType.Account) {
                                             iProdTag = m_objTrans.BodyData[k].InvTag;
                                             break;
                                         }
@@ -180,7 +180,7 @@ namespace Focus.Transactions.UI {
                             optGeneric_SelectedIDChanged(m_lstHeaderFields[i].Control as FControls.FOptionControl, null);
                             optGeneric_Leave(m_lstHeaderFields[i].Control as FControls.FOptionControl, null);
                             break;
-                        case Focus.Common.DataStructs.MasterDataType.Master:
+                        case global::Focus.Common.DataStructs.MasterDataType.Master:
                             if (arrHeaderExtra != null && arrHeaderExtra.Length > 0) {
                                 if (m_bLinkLoading || m_bLoading || m_bPasteFromClipboard) {
                                 if (m_lstHeaderFields[i].FilterCriteria != null && m_lstHeaderFields[i].FilterCriteria.Length > 0) {
@@ -218,7 +218,7 @@ namespace Focus.Transactions.UI {
                             }
 
                             break;
-                        case Focus.Common.DataStructs.MasterDataType.Enum:
+                        case global::Focus.Common.DataStructs.MasterDataType.Enum:
                             if (m_lstHeaderFields[i].FieldId == 31) {
                                 (m_lstHeaderFields[i].Control as FControls.FComboBox).SelectedValue =
                                     m_objTrans.BodyData[0].Sales.Quantity < 0 ? 0 : 1;
@@ -241,7 +241,7 @@ namespace Focus.Transactions.UI {
                             }
 
                             break;
-                        case Focus.Common.DataStructs.MasterDataType.ComboBox:
+                        case global::Focus.Common.DataStructs.MasterDataType.ComboBox:
                             if (arrHeaderExtra != null && arrHeaderExtra.Length > 0) {
                                 if (m_bPasteFromClipboard) {
                                     Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
