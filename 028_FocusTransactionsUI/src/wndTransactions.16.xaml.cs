@@ -220,7 +220,7 @@ namespace Focus.Transactions.UI
         /// Rounds the absolute value and then restores the sign, so negative amounts round the same
         /// way as positive ones. Returns the input unchanged when ROUNDOFF is off.
         /// </summary>
-        private decimal RoundOff(decimal dAmt, decimal dGeneralRoundOff, byte iRoundingType)
+        private decimal RoundOff(decimal dAmt, decimal dGeneralRoundOff, int iRoundingType)
         {
             if (!ROUNDOFF) return dAmt;
 
@@ -233,7 +233,7 @@ namespace Focus.Transactions.UI
         /// <summary>
         /// Same as RoundOff but always rounds, whatever the ROUNDOFF setting.
         /// </summary>
-        private decimal FRoundOff(decimal dAmt, decimal dGeneralRoundOff, byte iRoundingType)
+        private decimal FRoundOff(decimal dAmt, decimal dGeneralRoundOff, int iRoundingType)
         {
             int iSign = (dAmt < 0) ? -1 : 1;
             dAmt = FConvert.RoundOff(Math.Abs(dAmt), dGeneralRoundOff, (RoundingType)iRoundingType);

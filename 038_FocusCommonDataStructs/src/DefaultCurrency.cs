@@ -21,7 +21,7 @@ namespace Focus.Common.DataStructs
 
         /// <summary>A RoundingType value.</summary>
         [DataMember]
-        public byte RoundingType { get; set; }
+        public int RoundingType { get; set; }
 
         [DataMember]
         public string Symbol { get; set; }
