@@ -102,7 +102,7 @@ namespace Focus.Transactions.UI
                     { continue; }
 
                     // Only columns whose filter points at the changed field are cleared.
-                    if (objFP.FilterCriteria.Where(iFilter => iFilter.TargetId == iFieldId).ToArray().Length <= 0)
+                    if (objFP.FilterCriteria.Where(iFilter => iFilter.FilterFieldID == iFieldId).ToArray().Length <= 0)
                     { continue; }
 
                     // Go only to passed index, if it is specific row or from beginning to last edit row

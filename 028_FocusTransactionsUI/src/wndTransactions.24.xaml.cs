@@ -288,7 +288,7 @@ namespace Focus.Transactions.UI
                     m_objVoucherSettings.Documents.VoucherMasters[0].ArrDependentMaster != null)
                     {
                         // oVWVM is computed but nothing below reads it.
-                        VWVoucherMasters[] oVWVM = m_objVoucherSettings.Documents.VoucherMasters.Where(p => p.CodeId == objProp.MasterTypeId).ToArray<VWVoucherMasters>();
+                        VWVoucherMasters[] oVWVM = m_objVoucherSettings.Documents.VoucherMasters.Where(p => p.MasterType == objProp.MasterTypeId).ToArray<VWVoucherMasters>();
                         // Dependency rules are read from the first voucher master only, keyed by
                         // this field's id.
                         IdNamePair[] arrTemp = m_objVoucherSettings.Documents.VoucherMasters[0].ArrDependentMaster.Where(p => p.ID == objProp.FieldId).ToArray<IdNamePair>();

@@ -158,7 +158,7 @@ namespace Focus.Transactions.UI
 
                 if (m_bView && objField.MasterTypeId > 0 && bIsChanged)
                 {
-                    InfoColumns[] iPanelColumns = m_lstInfoColumns.Where(p => p.ID == e.ColumnIndex).ToArray();
+                    InfoColumns[] iPanelColumns = m_lstInfoColumns.Where(p => p.ColId == e.ColumnIndex).ToArray();
                     if (iPanelColumns.Length != 0)
                     {
                         // In journals, the info fields between this account column and the other

@@ -254,7 +254,7 @@ namespace Focus.Transactions.UI
 				{
 					// The narration field id is tagged as a body-tag field when the header has a
 					// dtd_narrationtag field, and as a master field otherwise.
-					IdNamePair[] objNarration = { new IdNamePair { ID = ( m_lstHeaderFields.Where( X => X.Name.ToLower().Equals( "dtd_narrationtag" ) ).ToArray().Length > 0 ) ? m_objVoucherSettings.Misc.NarrationFieldId | GlobalPref.tdtd_Narration : m_objVoucherSettings.Misc.NarrationFieldId | GlobalPref.tam_Narration } };
+					IdNamePair[] objNarration = { new IdNamePair { ID = ( m_lstHeaderFields.Where( X => X.FieldName.ToLower().Equals( "dtd_narrationtag" ) ).ToArray().Length > 0 ) ? m_objVoucherSettings.Misc.NarrationFieldId | GlobalPref.tdtd_Narration : m_objVoucherSettings.Misc.NarrationFieldId | GlobalPref.tam_Narration } };
 					GetFieldValues( ref objNarration, false, false);
 
 					if( objNarration[ 0 ].Tag != null )
@@ -269,7 +269,7 @@ namespace Focus.Transactions.UI
 				// adjustment can keep amounts in the changed rate.
 				if( iBodyId > 0 && m_lstLoadedData.Count > 0 )
 				{
-					LoadedData[] objLData = m_lstLoadedData.Where( X => X.Body == iBodyId ).ToArray();
+					LoadedData[] objLData = m_lstLoadedData.Where( X => X.BodyId == iBodyId ).ToArray();
 
 					if( objLData.Length != 0 )
 						bIsMaintainInExchangeRateChange = objLData[ 0 ].ExchRate != m_objTrans.BodyData[ iBodyIndex ].ExchangeRate;

@@ -56,7 +56,7 @@ namespace Focus.Transactions.UI
             {
                 if (m_lstLoadedData.Count > 0)
                 {
-                    LoadedData[] arrLoaded = m_lstLoadedData.Where(p => p.Srl_No == iBodyId).ToArray<LoadedData>();
+                    LoadedData[] arrLoaded = m_lstLoadedData.Where(p => p.BodyId == iBodyId).ToArray<LoadedData>();
                     if (arrLoaded.Length > 0)
                     {
                         iLoadedTranId = arrLoaded[0].transactionId;
@@ -439,7 +439,7 @@ namespace Focus.Transactions.UI
                 long iLoadedTranId = 0;
                 if (iBodyId > 0)
                 {
-                    LoadedData[] arrLoaded = m_lstLoadedData.Where(p => p.Srl_No == iBodyId).ToArray<LoadedData>();
+                    LoadedData[] arrLoaded = m_lstLoadedData.Where(p => p.BodyId == iBodyId).ToArray<LoadedData>();
                     if (arrLoaded.Length > 0)
                     {
                         iLoadedTranId = arrLoaded[0].transactionId;
