@@ -237,7 +237,9 @@ namespace FControls
         Determinate,
         Indeterminate,
         // the name the links screen gives the circle
-        Circular = Circle
+        Circular = Circle,
+        // the name the pending-link status gives the bar
+        Normal = Bar
     }
 
     public enum LineType

@@ -309,7 +309,7 @@ namespace Focus.Transactions.UI
             // nothing.
             if (opPendingLink.SelectedID > 0)
             {
-                m_iBaseVoucher = Convert.ToInt32(opPendingLink.MandatoryValues[0]);
+                m_iBaseVoucher = Convert.ToInt32(((object[])opPendingLink.MandatoryValues)[0]);
                 m_iLinkId = opPendingLink.SelectedID;
                 // Changing the link drops any previous select-all state and row selection, since
                 // indexes refer to the old list.
@@ -345,7 +345,7 @@ namespace Focus.Transactions.UI
         private void btnFilter_Click(object sender, RoutedEventArgs e)
         {
 
-            m_iBaseVoucher = Convert.ToInt32(opPendingLink.MandatoryValues[0]);
+            m_iBaseVoucher = Convert.ToInt32(((object[])opPendingLink.MandatoryValues)[0]);
             IdNamePair[] objDocs = new CVArrSource().GetDocFieldsForHome(m_iBaseVoucher);
             wndFilter objFilter = new wndFilter();
             // Saving filters is hidden here; filters live only in m_arrReportFilter for this

@@ -48,6 +48,8 @@ namespace Focus.Common.DataStructs
         Trans = Transaction,
         ExternalCall = GeneralRequest + 1,
         // the name 015's GSTIN state load gives the masters service (it sends it MastersMethods)
-        MasterN = Masters
+        MasterN = Masters,
+        // the name 028's pending-link status gives the report service (it sends it RDMethods)
+        ReportServer = RDService
     }
 }

@@ -177,6 +177,10 @@ namespace Focus.TranSettings.DataStructs
         TransfersSettings,
         // the report preferences 028's copy-document screen reads (PreferenceCategoriesReport);
         // numbered on
-        Report
+        Report,
+        // the reporting and display preferences 028's pending-link status reads
+        // (ReportingPreferences, DisplayPreferences); numbered on
+        Reporting,
+        Display
     }
 }
