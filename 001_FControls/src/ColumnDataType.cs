@@ -62,5 +62,7 @@ namespace FControls
 		// 028's copy-document screen: any value, and an amount not below zero; numbered on
 		Others = Object,
 		MoneyPositive = 48,
+		// 010's PDC conversion's name of the yes/no cells
+		Bool = Boolean,
 	}
 }

@@ -81,5 +81,7 @@ namespace FControls
 		// the names 028's copy-document screen gives the look-up and drop-down columns
 		Lookup = OptionControl,
 		DropDown = Combobox,
+		// 010's PDC conversion's hidden key columns
+		Custom = TextBox,
 	}
 }

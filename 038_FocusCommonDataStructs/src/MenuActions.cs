@@ -16,6 +16,8 @@ namespace Focus.Common.DataStructs
         SaveBudgetPlan,
         Post,
         // 010's budget creation
-        CreateBudget
+        CreateBudget,
+        // 010's PDC conversion: the management right its OK needs
+        Management
     }
 }

@@ -99,5 +99,8 @@ namespace Focus.Common.DataStructs
         // once; numbered on
         LookupPanel = 79,
         PreloadPickList = 80,
+        // 010's PDC conversion: a look-up of the documents (cCore_Vouchers) of a voucher type;
+        // numbered on
+        Voucher = 81,
     }
 }

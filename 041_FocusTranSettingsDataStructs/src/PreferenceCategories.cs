@@ -181,6 +181,9 @@ namespace Focus.TranSettings.DataStructs
         // the reporting and display preferences 028's pending-link status reads
         // (ReportingPreferences, DisplayPreferences); numbered on
         Reporting,
-        Display
+        Display,
+        // 010's PDC conversion reads the reverse posting from the voucher posting preferences;
+        // numbered on
+        VoucherPosting
     }
 }

@@ -131,6 +131,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("POS Printer Configuration", () => new Focus.CoreTransaction.UI.wndPrinterConfiguration()),
             new KeyValuePair<string, Func<FrameworkElement>>("Bank Reconciliation Filter", () => new Focus.CoreTransaction.UI.wndBRSFilter(new Focus.Common.DataStructs.AdvanceFilterQuery[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("PDC Grid Customization", () => new Focus.CoreTransaction.UI.wndPDCGridCustomization(new System.Collections.ObjectModel.ObservableCollection<Focus.CoreTransaction.DataStructs.GridFields>())),
+            new KeyValuePair<string, Func<FrameworkElement>>("PDC Conversion", () => new Focus.CoreTransaction.UI.wndPDCConversion(new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Auto Adjust Bills", () => new Focus.CoreTransaction.UI.wndAutoAdjust()),
             new KeyValuePair<string, Func<FrameworkElement>>("Default Filter", () => new Focus.CoreTransaction.UI.wndCustomiseDefaultFilter()),
             new KeyValuePair<string, Func<FrameworkElement>>("Customer Reconciliation", () => new Focus.CoreTransaction.UI.wndCustReconciliation()),

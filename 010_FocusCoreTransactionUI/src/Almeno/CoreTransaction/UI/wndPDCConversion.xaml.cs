@@ -321,7 +321,7 @@ namespace Focus.CoreTransaction.UI
             try
             {
                 Output objOutput = Connection.CallServeRequest(ServiceType.CoreTransaction, new object[] { CoreTransactionsMethods.SavePDCMappingDetails, arrobjPdcDet, GlobalPref.LogId });
-                if (objOutput.Status != Status.Success)
+                if (!Convert.ToBoolean(objOutput.Status))
                 {
                     FMessageBox.Show(objOutput.Message, strScreenName, MessageBoxButton.OK, MessageBoxImage.Error);
                 }
@@ -345,7 +345,7 @@ namespace Focus.CoreTransaction.UI
             try
             {
                 Output objOutput = Connection.CallServeRequest(ServiceType.CoreTransaction, new object[] { CoreTransactionsMethods.GetPDCDetails, m_arrPDCConversionDet, GlobalPref.LanguageId, GlobalPref.LogId });
-                if (objOutput.Status == Status.Success)
+                if (Convert.ToBoolean(objOutput.Status))
                 {
                     if (objOutput.ReturnData != null)
                     {
@@ -545,7 +545,7 @@ namespace Focus.CoreTransaction.UI
                 if (e.ColumnName == "ConvertedDocument")
                 {
                     var optSource = e.Control as FOptionControl;
-                    string strValue = grdPDC.GetText(e.RowIndex, e.ColumnIndex);
+                    string strValue = Convert.ToString(grdPDC.GetText(e.RowIndex, e.ColumnIndex));
 
                     // This filter must match the high-byte rule checked in grdPDC_CellLeave, so
                     // the picker offers only targets that will pass that check. Column 1 is the
