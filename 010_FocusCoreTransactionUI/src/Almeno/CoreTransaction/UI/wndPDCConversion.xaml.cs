@@ -478,7 +478,7 @@ namespace Focus.CoreTransaction.UI
                      ColumnType = GridColumnType.Option,
                      OptType = OptionControlType.Master,
                      DataType = ColumnDataType.Numeric,
-                     MasterTypeId = (int)Masters.DataStructs.Masters.Account,
+                     MasterTypeId = (int)global::Focus.Common.DataStructs.MasterType.Account,
                      Filter = " a.iAccountType=2 ",
                      PrimaryColumn = "iMasterId",
                      DisplayColumn = "sName",
