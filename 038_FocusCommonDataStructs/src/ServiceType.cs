@@ -50,6 +50,9 @@ namespace Focus.Common.DataStructs
         // the name 015's GSTIN state load gives the masters service (it sends it MastersMethods)
         MasterN = Masters,
         // the name 028's pending-link status gives the report service (it sends it RDMethods)
-        ReportServer = RDService
+        ReportServer = RDService,
+        // the name 015's unregistered-dealer purchase gives the transaction service (it sends it
+        // TransMethods.DeleteTransactions)
+        TransM = Transaction
     }
 }
