@@ -99,6 +99,9 @@ namespace Focus.Common.DataStructs
         // once; numbered on
         LookupPanel = 79,
         PreloadPickList = 80,
+        // 010's PDC conversion: a look-up of the documents (cCore_Vouchers) of a voucher type;
+        // numbered on
+        Voucher = 81,
         // 015's unregistered-dealer purchase grid: a master look-up searched as the user types, keyed
         // by the master's id (another name)
         AutoSuggestWithKey = OptionControlSearchMaster,

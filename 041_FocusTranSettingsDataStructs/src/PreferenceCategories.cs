@@ -177,6 +177,13 @@ namespace Focus.TranSettings.DataStructs
         TransfersSettings,
         // the report preferences 028's copy-document screen reads (PreferenceCategoriesReport);
         // numbered on
-        Report
+        Report,
+        // the reporting and display preferences 028's pending-link status reads
+        // (ReportingPreferences, DisplayPreferences); numbered on
+        Reporting,
+        Display,
+        // 010's PDC conversion reads the reverse posting from the voucher posting preferences;
+        // numbered on
+        VoucherPosting
     }
 }
