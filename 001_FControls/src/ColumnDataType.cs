@@ -68,5 +68,7 @@ namespace FControls
 		BoolType = Boolean,
 		Char = String,
 		Float = Decimal,
+		// 010's PDC conversion's name of the yes/no cells
+		Bool = Boolean,
 	}
 }

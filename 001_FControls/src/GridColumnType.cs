@@ -81,11 +81,12 @@ namespace FControls
 		// the names 028's copy-document screen gives the look-up and drop-down columns
 		Lookup = OptionControl,
 		DropDown = Combobox,
-		// 015's credit/debit note windows: the account and product look-ups on a view, the invoice
-		// date (a packed date, picked or typed in its mask)
-		Custom = OptionControl,
+		// 015's credit/debit note windows: the product look-up on a view, the invoice date (a packed
+		// date, picked or typed in its mask); their account column's Custom is 010's below
 		LOV = OptionControl,
 		DateTimePicker = Date,
 		MaskedTextbox = Date,
+		// 010's PDC conversion's hidden key columns
+		Custom = TextBox,
 	}
 }

@@ -288,7 +288,7 @@ namespace Focus.Transactions.UI
                     m_objVoucherSettings.Documents.VoucherMasters[0].ArrDependentMaster != null)
                     {
                         // oVWVM is computed but nothing below reads it.
-                        VWVoucherMasters[] oVWVM = m_objVoucherSettings.Documents.VoucherMasters.Where(p => p.CodeId == objProp.MasterTypeId).ToArray<VWVoucherMasters>();
+                        VWVoucherMasters[] oVWVM = m_objVoucherSettings.Documents.VoucherMasters.Where(p => p.MasterType == objProp.MasterTypeId).ToArray<VWVoucherMasters>();
                         // Dependency rules are read from the first voucher master only, keyed by
                         // this field's id.
                         IdNamePair[] arrTemp = m_objVoucherSettings.Documents.VoucherMasters[0].ArrDependentMaster.Where(p => p.ID == objProp.FieldId).ToArray<IdNamePair>();
@@ -660,7 +660,7 @@ namespace Focus.Transactions.UI
                                     if (m_iHeaderLocExchangeIndex > 0 && iIDVal > 0 && optControl.SelectedID > 0)
                                     {
                                         Output objOut = GlobalPref.CallServeRequest(TransMethods.GetExchangeRate,
-                                            GetTagValue(0, GlobalPref.Pref.FATag), iIDVal, (int)GlobalPref.Preferences.GetValue(PreferenceCategories.General, (int)GeneralPref.HomeCurrency), dtDate.Date, Focus.Common.DataStructs.Time.Now.Value);
+                                            GetTagValue(0, GlobalPref.Pref.FATag), iIDVal, (int)GlobalPref.Preferences.GetValue(PreferenceCategories.General, (int)GeneralPref.HomeCurrency), dtDate.Date, global::Focus.Common.DataStructs.Time.Now.Value);
                                         if (objOut != null)
                                         {
                                             decimal decTemp = Convert.ToDecimal(objOut.ReturnData);

@@ -79,13 +79,13 @@ namespace Focus.Transactions.UI
 
                 // These field ids open their own editors, so nothing is done at this first gate.
                 // They still fall through to the checks below.
-                if (objField.FieldId == (int)Focus.Common.DataStructs.VTFIELDID.BATCHEDITOR
-                    || objField.FieldId == (int)Focus.Common.DataStructs.VTFIELDID.BINEDITOR
-                    || objField.FieldId == (int)Focus.Common.DataStructs.VTFIELDID.BOMEDITOR
-                    || objField.FieldId == (int)Focus.Common.DataStructs.VTFIELDID.BINSEDITOR
-                    || objField.FieldId == (int)Focus.Common.DataStructs.VTFIELDID.BIN2EDITOR
-                    || objField.FieldId == (int)Focus.Common.DataStructs.VTFIELDID.BROWSEBILLWISE
-                    || objField.FieldId == (int)Focus.Common.DataStructs.VTFIELDID.RESERVE)
+                if (objField.FieldId == (int)global::Focus.Common.DataStructs.VTFIELDID.BATCHEDITOR
+                    || objField.FieldId == (int)global::Focus.Common.DataStructs.VTFIELDID.BINEDITOR
+                    || objField.FieldId == (int)global::Focus.Common.DataStructs.VTFIELDID.BOMEDITOR
+                    || objField.FieldId == (int)global::Focus.Common.DataStructs.VTFIELDID.BINSEDITOR
+                    || objField.FieldId == (int)global::Focus.Common.DataStructs.VTFIELDID.BIN2EDITOR
+                    || objField.FieldId == (int)global::Focus.Common.DataStructs.VTFIELDID.BROWSEBILLWISE
+                    || objField.FieldId == (int)global::Focus.Common.DataStructs.VTFIELDID.RESERVE)
                 {
                     //if one of the above fieldids then do nothing here. Further editors will be opened
                 }
@@ -158,7 +158,7 @@ namespace Focus.Transactions.UI
 
                 if (m_bView && objField.MasterTypeId > 0 && bIsChanged)
                 {
-                    InfoColumns[] iPanelColumns = m_lstInfoColumns.Where(p => p.ID == e.ColumnIndex).ToArray();
+                    InfoColumns[] iPanelColumns = m_lstInfoColumns.Where(p => p.ColId == e.ColumnIndex).ToArray();
                     if (iPanelColumns.Length != 0)
                     {
                         // In journals, the info fields between this account column and the other

@@ -49,6 +49,8 @@ namespace Focus.Common.DataStructs
         ExternalCall = GeneralRequest + 1,
         // the name 015's GSTIN state load gives the masters service (it sends it MastersMethods)
         MasterN = Masters,
+        // the name 028's pending-link status gives the report service (it sends it RDMethods)
+        ReportServer = RDService,
         // the name 015's unregistered-dealer purchase gives the transaction service (it sends it
         // TransMethods.DeleteTransactions)
         TransM = Transaction
