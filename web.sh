@@ -137,6 +137,9 @@ check() {
   # Transaction.ServeRequest (029, the WCF transaction service the WPF client calls) answers TestConnection
   # without a session: an Output with Status true.
   serve /Transaction.svc/wsHttpTrans ITransaction Focus.Common.DataStructs.TransMethods.TestConnection 'Status=True'
+  # GSTTriggersController.ReferenceJSON (032, piece 5) totals a voucher's reference lines posted to it: new and
+  # against-bill references (types 0, 1) add up their bill amounts, an advance (type 2) gives its amount.
+  expect /GSTTriggers/ReferenceJSON '"decBATD":14.5,"isBATD":true,"isAAID":true,"decAAID":7' 'strReference=[{"iRefType":0,"mBATDBaseCurrency":10.5},{"iRefType":1,"mBATDBaseCurrency":4},{"iRefType":2,"mAAIDBaseCurrency":7}]'
   expect /GSTTriggers/BindCurrentVouchersData '<tr><td>2</td>' 'lstRCMPurPmtVoucherData[0].sVNO=P1&lstRCMPurPmtVoucherData[0].iBillDate=132645903&lstRCMPurPmtVoucherData[1].sVNO=P2&lstRCMPurPmtVoucherData[1].iBillDate=132645903'
 }
 

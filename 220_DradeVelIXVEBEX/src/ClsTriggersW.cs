@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using DradeVel.BL;
+using Focus.Common.DataStructs;
 
 namespace DradeVel.IXVEBEX
 {
@@ -15,5 +17,18 @@ namespace DradeVel.IXVEBEX
         BL_General objBLGen = new BL_General();
         BussinessEntities objBE = new BussinessEntities();
         string strError = "";
+        /// <summary>
+        /// The e-way bill supply types and transport modes for the e-way bill page (032's
+        /// GSTTriggersController piece 24 asks the triggers for them): BLPreferences' lists.
+        /// </summary>
+        public List<IdNamePair> GetEWayBillETransType(ref string strError)
+        {
+            return objBLPreferences.GetEWayBillETransType(ref strError);
+        }
+
+        public List<IdNamePair> GetEWayBillMode(ref string strError)
+        {
+            return objBLPreferences.GetEWayBillMode(ref strError);
+        }
     }
 }

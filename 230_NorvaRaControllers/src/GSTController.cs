@@ -26,6 +26,16 @@ namespace NorvaRa.Controllers
         // declares it.
         string sCustFilterQry = string.Empty;
 
+        // Fields the pieces read and no piece declares: the web preferences' view model (pieces 4, 6,
+        // 10, 13, 14), the id/name list the voucher-mapping and account pages fill (7, 14, 44), the
+        // provisional assessment being edited and its id (6, 7; nothing sets the id, so it stays 0),
+        // the e-invoice vouchers read for the page (6, 28).
+        DradeVel.IXVEBEX.PreferenceVM objPrefVMW = new DradeVel.IXVEBEX.PreferenceVM();
+        List<IDName> lst = new List<IDName>();
+        int iPublicPAId = 0;
+        ProvAsst objProvAsstEditData;
+        List<VoucherMapping> lstEInvoiceVouchers;
+
         // The e-invoice BL that pieces 10, 28 and 29 read the voucher fields, e-invoice vouchers
         // and sections through (no piece declares it).
         BLEInvoice _BLEInvoice = new BLEInvoice();
