@@ -119,6 +119,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Bins (allocation)", () => new Focus.Transactions.UI.wndBinsPopup(new Focus.Transactions.DataStructs.BinPopupInput())),
             new KeyValuePair<string, Func<FrameworkElement>>("Links (pending documents)", () => new Focus.Transactions.UI.wndLinks()),
             new KeyValuePair<string, Func<FrameworkElement>>("Copy Document", () => new Focus.Transactions.UI.wndCopyDocument(0, false)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Pending Link Status", () => new Focus.Transactions.UI.wndPendingLinkStatus()),
             new KeyValuePair<string, Func<FrameworkElement>>("Inward Reservation", () => new Focus.Transactions.UI.VoucherPopups.wndInwardReservation(new[] { new Focus.Transactions.DataStructs.Reservations() }, new Focus.Transactions.DataStructs.ResPrefVWSettings(), global::Focus.Common.DataStructs.InvTagInVoucher.DoNotApply, 0, true, 0, false)),
             // 010_FocusCoreTransactionUI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),
@@ -132,6 +133,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("POS Printer Configuration", () => new Focus.CoreTransaction.UI.wndPrinterConfiguration()),
             new KeyValuePair<string, Func<FrameworkElement>>("Bank Reconciliation Filter", () => new Focus.CoreTransaction.UI.wndBRSFilter(new Focus.Common.DataStructs.AdvanceFilterQuery[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("PDC Grid Customization", () => new Focus.CoreTransaction.UI.wndPDCGridCustomization(new System.Collections.ObjectModel.ObservableCollection<Focus.CoreTransaction.DataStructs.GridFields>())),
+            new KeyValuePair<string, Func<FrameworkElement>>("PDC Conversion", () => new Focus.CoreTransaction.UI.wndPDCConversion(new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Auto Adjust Bills", () => new Focus.CoreTransaction.UI.wndAutoAdjust()),
             new KeyValuePair<string, Func<FrameworkElement>>("Default Filter", () => new Focus.CoreTransaction.UI.wndCustomiseDefaultFilter()),
             new KeyValuePair<string, Func<FrameworkElement>>("Customer Reconciliation", () => new Focus.CoreTransaction.UI.wndCustReconciliation()),
