@@ -244,26 +244,11 @@ namespace DravaTra.BL
             DependentRawMaterialRequirement objPosting = new DependentRawMaterialRequirement();
             for (int i = 0; lstPurchaseOrder != null && i < lstPurchaseOrder.Count; i++)
             {
-                MRPPurchaseOrder objPO = lstPurchaseOrder[i];
-                Focus8PostingBody objBody = new Focus8PostingBody
-                {
-                    iBook = objPO.iVendorID,
-                    iProductId = objPO.iProductID,
-                    iUnitId = objPO.iUnitId,
-                    dQuantity = Convert.ToDecimal(objPO.dQuantity),
-                    dRate = Convert.ToDecimal(objPO.dBuyingRate),
-                    iDueDate = objPO.iDueDate,
-                    Tags = arrTags != null && i < arrTags.Length ? arrTags[i] : null,
-                    ExtraTags = objPO.arrDocBodyFields
-                };
-                VoucherPostStatus objStatus = objPosting.PostingToFocus8New(new Focus8PostingBody[] { objBody }, objPO.iDate, objPO.VoucherType, new FocusTagStruct(),
-                    iFaTag, iInvTag, iLogId, iLoginId, iCompanyId, arrDocFields, objPO.arrDocBodyFields);
-                if (objStatus == null)
+                if (PostPurchaseOrder(objPosting, lstPurchaseOrder[i], arrTags != null && i < arrTags.Length ? arrTags[i] : null, iFaTag, iInvTag, iLogId, iLoginId, iCompanyId, arrDocFields) == null)
                 {
                     strErrorMessage = "Purchase order is not posted";
                     return false;
                 }
-                objPO.sVoucherNo = objStatus.VoucherNo;
             }
             if (lstAdjustOrders != null && lstAdjustOrders.Count > 0 && !SaveStockReservatonFgDirect(lstAdjustOrders, iCompanyId))
             {
@@ -614,24 +599,12 @@ namespace DravaTra.BL
             List<string> lstVoucherNos = new List<string>();
             foreach (MRPPurchaseOrder objPO in lstPurchaseOrder)
             {
-                Focus8PostingBody objBody = new Focus8PostingBody
-                {
-                    iBook = objPO.iVendorID,
-                    iProductId = objPO.iProductID,
-                    iUnitId = objPO.iUnitId,
-                    dQuantity = Convert.ToDecimal(objPO.dQuantity),
-                    dRate = Convert.ToDecimal(objPO.dBuyingRate),
-                    iDueDate = objPO.iDueDate,
-                    ExtraTags = objPO.arrDocBodyFields
-                };
-                VoucherPostStatus objStatus = objPosting.PostingToFocus8New(new Focus8PostingBody[] { objBody }, objPO.iDate, objPO.VoucherType, new FocusTagStruct(),
-                    0, 0, iLogId, iUserId, iCompanyId, null, objPO.arrDocBodyFields);
+                VoucherPostStatus objStatus = PostPurchaseOrder(objPosting, objPO, null, 0, 0, iLogId, iUserId, iCompanyId, null);
                 if (objStatus == null)
                 {
                     strVoucherNO = string.Join(",", lstVoucherNos);
                     return -1;
                 }
-                objPO.sVoucherNo = objStatus.VoucherNo;
                 lstVoucherNos.Add(objStatus.VoucherNo);
                 if (objStatus.TransIds != null && objStatus.TransIds.Length > 0)
                     lTransId = objStatus.TransIds[0];
@@ -660,6 +633,32 @@ namespace DravaTra.BL
             }
             bIsDRRaised = true;
             return lTransId;
+        }
+
+        /// <summary>
+        /// Posts one MRP purchase order as a purchase voucher of its voucher type (vendor, date,
+        /// product, quantity, rate, due date and body fields; lstTags its tags); the order takes
+        /// the voucher number. Null when it is not posted.
+        /// </summary>
+        private static VoucherPostStatus PostPurchaseOrder(DependentRawMaterialRequirement objPosting, MRPPurchaseOrder objPO, List<FocusTags> lstTags,
+            int iFaTag, int iInvTag, int iLogId, int iUserId, int iCompanyId, DocFields[] arrDocFields)
+        {
+            Focus8PostingBody objBody = new Focus8PostingBody
+            {
+                iBook = objPO.iVendorID,
+                iProductId = objPO.iProductID,
+                iUnitId = objPO.iUnitId,
+                dQuantity = Convert.ToDecimal(objPO.dQuantity),
+                dRate = Convert.ToDecimal(objPO.dBuyingRate),
+                iDueDate = objPO.iDueDate,
+                Tags = lstTags,
+                ExtraTags = objPO.arrDocBodyFields
+            };
+            VoucherPostStatus objStatus = objPosting.PostingToFocus8New(new Focus8PostingBody[] { objBody }, objPO.iDate, objPO.VoucherType, new FocusTagStruct(),
+                iFaTag, iInvTag, iLogId, iUserId, iCompanyId, arrDocFields, objPO.arrDocBodyFields);
+            if (objStatus != null)
+                objPO.sVoucherNo = objStatus.VoucherNo;
+            return objStatus;
         }
 
         /// <summary>

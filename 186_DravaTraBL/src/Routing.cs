@@ -422,6 +422,14 @@ namespace DravaTra.BL
         }
 
         /// <summary>
+        /// Clears the processes (with their inputs and outputs) and paths of the process flow @p0.
+        /// </summary>
+        private const string BomProcessBodyDelete = @"delete mMRP_RoutingBOMProduct where iBodyId in (select iBodyId from mMRP_RoutingNodes where iHeaderId=@p0)
+                delete mMRP_RoutingOutput where iBodyId in (select iBodyId from mMRP_RoutingNodes where iHeaderId=@p0)
+                delete mMRP_RoutingNodes where iHeaderId=@p0
+                delete mMRP_RoutingPath where iHeaderId=@p0";
+
+        /// <summary>
         /// Saves the process flow of a BOM: a routing of the BOM marked bBOMProcess, its code the
         /// process code, one node per process on the process work centre with its inputs (the
         /// quantity of each BOM input the process takes) and outputs (main output as type 0, its
@@ -440,10 +448,7 @@ namespace DravaTra.BL
                     Execute(db, tran, "update mMRP_RoutingHeader set bSetAsDefault=0 where iBomId=@p0", objBomProcess.iBomId);
                 if (iHeaderId > 0)
                     Execute(db, tran, @"update mMRP_RoutingHeader set sCode=@p1,iBomId=@p2,bSetAsDefault=@p3 where iRoutingId=@p0
-                        delete mMRP_RoutingBOMProduct where iBodyId in (select iBodyId from mMRP_RoutingNodes where iHeaderId=@p0)
-                        delete mMRP_RoutingOutput where iBodyId in (select iBodyId from mMRP_RoutingNodes where iHeaderId=@p0)
-                        delete mMRP_RoutingNodes where iHeaderId=@p0
-                        delete mMRP_RoutingPath where iHeaderId=@p0", iHeaderId, objBomProcess.sProcessCode ?? string.Empty, objBomProcess.iBomId, objBomProcess.bSetAsDefault);
+                        " + BomProcessBodyDelete, iHeaderId, objBomProcess.sProcessCode ?? string.Empty, objBomProcess.iBomId, objBomProcess.bSetAsDefault);
                 else
                     iHeaderId = ToInt(Scalar(db, tran, @"insert into mMRP_RoutingHeader (sCode,sDesc,iBomId,bSetAsDefault,fFromLotSize,fToLotSize,iChangeNo,iChange,sChangeDesc,iAuditId,
                         sDocumentName,bActive,fSize,fQtyPlan,iVersion,bMRP,bTemplate,iValidFrom,iValidTo,bBOMProcess)
@@ -527,10 +532,7 @@ namespace DravaTra.BL
                 strError = "BOM process is used in production orders";
                 return false;
             }
-            strError = InTransaction(db, tran => Execute(db, tran, @"delete mMRP_RoutingBOMProduct where iBodyId in (select iBodyId from mMRP_RoutingNodes where iHeaderId=@p0)
-                delete mMRP_RoutingOutput where iBodyId in (select iBodyId from mMRP_RoutingNodes where iHeaderId=@p0)
-                delete mMRP_RoutingNodes where iHeaderId=@p0
-                delete mMRP_RoutingPath where iHeaderId=@p0
+            strError = InTransaction(db, tran => Execute(db, tran, BomProcessBodyDelete + @"
                 delete mMRP_RoutingHeader where iRoutingId=@p0 and bBOMProcess=1", iHeaderId));
             if (strError != string.Empty)
                 FConvert.LogFile(strLogFile, strError);
