@@ -16,12 +16,15 @@ namespace DradeVel.UI
         /// </summary>
         public void ExportDataTableIntoExcel(DataTable dtData, string sFileName, string sSheetName, bool bNewFile, int iRowOffset, int iColumnOffset)
         {
-            XLWorkbook objBook = new XLWorkbook();
+            XLWorkbook objBook;
             if (!bNewFile && File.Exists(sFileName))
             {
-                objBook.Dispose();
                 using (FileStream objIn = File.OpenRead(sFileName))
                     objBook = new XLWorkbook(objIn);
+            }
+            else
+            {
+                objBook = new XLWorkbook();
             }
             using (objBook)
             {
