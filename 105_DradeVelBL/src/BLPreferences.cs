@@ -262,10 +262,6 @@ namespace DradeVel.BL
         }
 
         /// <summary>
-        /// The voucher types mapped for e-invoicing (cGST_EInvoiceSections_ of the year) with
-        /// their names; null with the reason in strError when the query fails.
-        /// </summary>
-        /// <summary>
         /// BLPreferences.18: whether the voucher type's GST section has the e-way bill on (bEWaybill of
         /// the year's cGST_Sections_, as BL_General.IsEWayBillEnabled reads it, on this company).
         /// </summary>
@@ -284,6 +280,10 @@ namespace DradeVel.BL
             return new BLEWaybill().IsEInvoiceEnabled(iCompId, iVType, ref strError);
         }
 
+        /// <summary>
+        /// The voucher types mapped for e-invoicing (cGST_EInvoiceSections_ of the year) with
+        /// their names; null with the reason in strError when the query fails.
+        /// </summary>
         public List<EInvoice> GetEInvoiceMappingDetails(int iCompId, ref string strError)
         {
             int iYearId = GetiYearID.iYearID;
