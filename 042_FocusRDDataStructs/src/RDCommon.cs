@@ -45,10 +45,6 @@ namespace Focus.RD.DataStructs
         }
 
         /// <summary>
-        /// The date separator kept in bits 24-31 of a column's miscellaneous flags, "" when none:
-        /// (47 &lt;&lt; 24) gives "/".
-        /// </summary>
-        /// <summary>
         /// Whether the flag's bit is set in a layout column's Miscelleneous value (as 003's column
         /// settings panel packs it).
         /// </summary>
@@ -66,6 +62,10 @@ namespace Focus.RD.DataStructs
             return (iAlignment >> 3) & 0x3;
         }
 
+        /// <summary>
+        /// The date separator kept in bits 24-31 of a column's miscellaneous flags, "" when none:
+        /// (47 &lt;&lt; 24) gives "/".
+        /// </summary>
         public static string GetDateSeparator(int iMisc)
         {
             int iSeparator = (iMisc >> 24) & 0xFF;

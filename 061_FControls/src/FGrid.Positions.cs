@@ -65,10 +65,7 @@ namespace FControls
         /// </summary>
         public double GetRowPosition(int iRowIndex)
         {
-            double dTop = 0;
-            for (int iRow = 0; iRow <= iRowIndex; iRow++)
-                dTop += m_arrRowHeight[iRow];
-            return dTop - m_dScrVert;
+            return GetRowHeight(iRowIndex + 1) - m_dScrVert;
         }
     }
 }
