@@ -290,7 +290,7 @@ namespace DradeVel.BL
                 // row carries the same counts. No mapped detail for iCvtype gives an empty list,
                 // and the caller must handle that, not a zero count.
                 strQry = "select TOP 1 s.iVoucherType,s.iSId,s.bEWaybill,(select COUNT(sd.sParameterName) from cGST_Sections_" + GetiYearID.iYearID.ToString() + " s JOIN cGST_Sectiondetails_" + GetiYearID.iYearID.ToString() + " sd ON sd.iSId = s.iSId where s.iVoucherType =  " + iCvtype.ToString() + " and sd.sParameterName = 'ShipToState') iTransTypeFldCount,"
-                    + "(select COUNT(sd.sParameterName) from cGST_Sections_" + GetiYearID.iYearID.ToString() + " s JOIN cGST_Sectiondetails_" + GetiYearID.iYearID.ToString() + " sd ON sd.iSId = s.iSId where s.iVoucherType = 3328 and sd.sParameterName = 'DispatchFromState') iTransTypeFldDFCount"
+                    + "(select COUNT(sd.sParameterName) from cGST_Sections_" + GetiYearID.iYearID.ToString() + " s JOIN cGST_Sectiondetails_" + GetiYearID.iYearID.ToString() + " sd ON sd.iSId = s.iSId where s.iVoucherType = " + iCvtype.ToString() + " and sd.sParameterName = 'DispatchFromState') iTransTypeFldDFCount"
                     + " from cGST_Sections_" + GetiYearID.iYearID.ToString() + " s JOIN cGST_Sectiondetails_" + GetiYearID.iYearID.ToString() + " sd ON sd.iSId = s.iSId where s.iVoucherType =  " + iCvtype.ToString();
 
 

@@ -46,8 +46,8 @@ namespace DradeVel.IXVEBEX
 
             try
             {
-                // sbLedgerDetails is spliced into the inner SELECT list as "{0} ". It is empty in
-                // the typed-voucher branches, so it adds nothing there.
+                // sbLedgerDetails is spliced into the inner SELECT list as "{0} ": in the
+                // typed-voucher branches it takes the tax columns built below.
                 StringBuilder sbLedgerDetails = new StringBuilder();
                 // Each s...Field ends up holding an alias-qualified column such as "TBD.Col" or
                 // "TFT.Col", or stays empty when that parameter is not mapped. Later code tests
@@ -709,6 +709,7 @@ namespace DradeVel.IXVEBEX
                         sValField = sValField + ",d.mAmount2,mCurrency.fExchangeRate";
                     }
 
+                    sbLedgerDetails.Append(sbQuery.ToString()); sbQuery.Clear();
                     // Checks whether this voucher type's header-data table for the year has a
                     // PlaceofSupply column. If it does, the query joins THD and reads
                     // PlaceofSupply and IsIGST from it. If it does not, both are reported as 0.

@@ -622,7 +622,7 @@ namespace NorvaRa.Controllers
                     if (objBLGen.IsPreferencesExists(iCompanyId))
                     {
                         if (objBLGen.IsVoucherMapped(iVoucherType, ref Message))
-                        { Message = objBLPreferences.TransTypeFieldsCheck(iTransType, iVoucherType, iBook, iSubLedger, iExportType, 0); }
+                        { Message = objBLPreferences.TransTypeFieldsCheck(iCompanyId, iTransType, iVoucherType, iBook, iSubLedger, iExportType); }
                         else
                             return Json(new { Message = "Voucher does not mapped in preferences level." }, JsonRequestBehavior.AllowGet);
                     }
