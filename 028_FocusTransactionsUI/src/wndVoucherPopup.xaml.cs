@@ -8,6 +8,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 namespace Focus.Transactions.UI
 {
     public partial class wndVoucherPopup
@@ -29,7 +30,7 @@ namespace Focus.Transactions.UI
         /// The local objTrans hides the field, so this document window never touches the field used
         /// by the linking constructor.
         /// </summary>
-        public async Task LoadDocAsync(int iVoucherType, long iId, LoadTransactionBy objLoadBy, int[] arrActionId)
+        public async Task LoadDocAsync(int iVoucherType, long iId, LoadTransactionBy objLoadBy = LoadTransactionBy.HeaderId, int[] arrActionId = null)
         {
             wndTransactions objTrans = new wndTransactions();
             await objTrans.ShowDocAsync(iVoucherType, iId, objLoadBy);
