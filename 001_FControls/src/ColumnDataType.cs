@@ -70,5 +70,15 @@ namespace FControls
 		Float = Decimal,
 		// 010's PDC conversion's name of the yes/no cells
 		Bool = Boolean,
+		// 028's hire-purchase sale: its names of the date, amount, whole-number and date-time
+		// columns; a short whole number has none: numbered on
+		NumericDate = Date,
+		NumericFloat = Decimal,
+		NumericInt = Integer,
+		NumericLong = Long,
+		NumericDouble = Double,
+		NumericByte = Byte,
+		DateTimeType = DateTime,
+		NumericShort = 49,
 	}
 }

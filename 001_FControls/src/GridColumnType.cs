@@ -88,5 +88,10 @@ namespace FControls
 		MaskedTextbox = Date,
 		// 010's PDC conversion's hidden key columns
 		Custom = TextBox,
+		// 028's hire-purchase sale: its look-up, date, time and multi-line text columns
+		Comboxbox = Combobox,
+		DateType = Date,
+		TimType = Time,
+		MultilineEdit = TextBox,
 	}
 }

@@ -82,38 +82,38 @@ namespace Focus.Transactions.UI
 
       private void LoadPrefrences()
         {
-            m_iCashReceipt = Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.Transactions, (int)Preferences.TransactionPreferences.CashReceiptType);
+            m_iCashReceipt = global::Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.Transactions, (int)global::Focus.Common.Preferences.TransactionPreferences.CashReceiptType);
             var lstData = new List<IdNamePair>
                               {
                                   new IdNamePair {ID = 0, Name = GlobalPref.GetResourceValueResx("Select")}
                               };
             if (m_iCashReceipt > 0)
                 lstData.Add(new IdNamePair { ID = (int)PaymentMethod.Cash, Name = GlobalPref.GetResourceValueResx("Cash") });
-            m_iChequeReceipt = Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.Transactions, (int)Preferences.TransactionPreferences.ChequeReceiptType);
+            m_iChequeReceipt = global::Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.Transactions, (int)global::Focus.Common.Preferences.TransactionPreferences.ChequeReceiptType);
             if (m_iChequeReceipt > 0)
                 lstData.Add(new IdNamePair { ID = (int)PaymentMethod.Cheque, Name = GlobalPref.GetResourceValueResx("Cheque") });
-            m_iCardReceipt = Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.Transactions, (int)Preferences.TransactionPreferences.CardType);
+            m_iCardReceipt = global::Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.Transactions, (int)global::Focus.Common.Preferences.TransactionPreferences.CardType);
             if (m_iCardReceipt > 0)
                 lstData.Add(new IdNamePair { ID = (int)PaymentMethod.Card, Name = GlobalPref.GetResourceValueResx("Card") });
-            m_iGifCouponReceipt = Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.Transactions, (int)Preferences.TransactionPreferences.GiftCouponReceiptType);
+            m_iGifCouponReceipt = global::Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.Transactions, (int)global::Focus.Common.Preferences.TransactionPreferences.GiftCouponReceiptType);
             // Gift coupons and gift cards are offered only when both a receipt document and an
             // account are configured, because those accounts become the record's book.
             if (m_iGifCouponReceipt > 0)
             {
 
-                m_iGiftCouponAccount = Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.Transactions, (int)Preferences.TransactionPreferences.GiftCouponAccount);
+                m_iGiftCouponAccount = global::Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.Transactions, (int)global::Focus.Common.Preferences.TransactionPreferences.GiftCouponAccount);
                 if (m_iGiftCouponAccount > 0)
                     lstData.Add(new IdNamePair { ID = (int)PaymentMethod.GiftCoupon, Name = GlobalPref.GetResourceValueResx("GiftCoupon") });
             }
-            m_iGiftCardReceipt = Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.Transactions, (int)Preferences.TransactionPreferences.GitCardType);
+            m_iGiftCardReceipt = global::Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.Transactions, (int)global::Focus.Common.Preferences.TransactionPreferences.GitCardType);
             if (m_iGiftCardReceipt > 0)
             {
-                m_iGiftCardAccount = Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.Transactions, (int)Preferences.TransactionPreferences.GiftCardAccount);
+                m_iGiftCardAccount = global::Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.Transactions, (int)global::Focus.Common.Preferences.TransactionPreferences.GiftCardAccount);
                 if (m_iGiftCardAccount > 0)
                     lstData.Add(new IdNamePair { ID = (int)PaymentMethod.GiftCard, Name = GlobalPref.GetResourceValueResx("GiftCard") });
             }
             //...........Load the base currency preference
-            m_iBaseCurrency = Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.AccountingPolicy, (int)Preferences.AccountingPolicyPreferences.BaseCurrency);
+            m_iBaseCurrency = global::Focus.TranSettings.DataStructs.Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.AccountingPolicy, (int)global::Focus.Common.Preferences.AccountingPolicyPreferences.BaseCurrency);
             // The combo is repopulated with its handler detached so that choosing the "Select"
             // entry does not fetch fields; only modes whose receipt document (and, for gifts,
             // whose account) is set above zero are listed.

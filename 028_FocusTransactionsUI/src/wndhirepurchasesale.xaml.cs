@@ -2734,11 +2734,11 @@ namespace Focus.Transactions.UI
                         m_arrEFVWVoucherFields[i].iFieldId != (int)VTFIELDID.Voucher &&
                         m_arrEFVWVoucherFields[i].iFieldId != (int)VTFIELDID.Amount &&
                         m_arrEFVWVoucherFields[i].iFieldId != (int)VTFIELDID.Account &&
-                        m_arrEFVWVoucherFields[i].iFieldId != (int)VTFILEDID.Date &&
+                        m_arrEFVWVoucherFields[i].iFieldId != (int)VTFIELDID.Date &&
                         m_arrEFVWVoucherFields[i].iFieldId != (int)VTFIELDID.Reference &&
                         m_arrEFVWVoucherFields[i].iFieldId != (int)VTFIELDID.CostCentre &&
-                        m_arrEFVWVoucherFields[i].iFieldId != (int)VTFILEDID.Narration &&
-                        m_arrEFVWVoucherFields[i].iFieldId != (int)VTFILEDID.ExchangeRate &&
+                        m_arrEFVWVoucherFields[i].iFieldId != (int)VTFIELDID.Narration &&
+                        m_arrEFVWVoucherFields[i].iFieldId != (int)VTFIELDID.ExchangeRate &&
                         m_arrEFVWVoucherFields[i].iFieldId != (int)VTFIELDID.DueDate &&
                         m_arrEFVWVoucherFields[i].iFieldId != (int)VTFIELDID.InvoiceNumber &&
                         !m_arrEFVWVoucherFields[i].bHidden)
@@ -3077,13 +3077,13 @@ namespace Focus.Transactions.UI
                     if (arrEFVWVoucherFields[i].iFieldId != (int)VTFIELDID.Voucher &&
                     arrEFVWVoucherFields[i].iFieldId != (int)VTFIELDID.Amount &&
                     arrEFVWVoucherFields[i].iFieldId != (int)VTFIELDID.Account &&
-                    arrEFVWVoucherFields[i].iFieldId != (int)VTFILEDID.Date &&
+                    arrEFVWVoucherFields[i].iFieldId != (int)VTFIELDID.Date &&
                     arrEFVWVoucherFields[i].iFieldId != (int)VTFIELDID.Reference &&
                     arrEFVWVoucherFields[i].iFieldId != (int)VTFIELDID.CostCentre &&
                     arrEFVWVoucherFields[i].iFieldId != (int)VTFIELDID.Batch &&
                     arrEFVWVoucherFields[i].iFieldId != (int)VTFIELDID.VoucherType &&
                     arrEFVWVoucherFields[i].iFieldId != (int)VTFIELDID.PickAmount &&
-                    arrEFVWVoucherFields[i].iFieldId != (int)VTFILEDID.Useraccount &&
+                    arrEFVWVoucherFields[i].iFieldId != (int)VTFIELDID.Useraccount &&
                     arrEFVWVoucherFields[i].iFieldId != (int)VTFIELDID.DueDate &&
                     !arrEFVWVoucherFields[i].bHidden)
                     {
@@ -3246,11 +3246,11 @@ namespace Focus.Transactions.UI
                                 }
                                 if (arrEFVWVoucherFields[i].iFieldId != (int)VTFIELDID.VoucherType)
                                 {
-                                    if (arrEFVWVoucherFields[i].iFieldId == (int)VTFILEDID.Narration)
+                                    if (arrEFVWVoucherFields[i].iFieldId == (int)VTFIELDID.Narration)
                                     {
                                         objColdetails.ColumnType = GridColumnType.MultilineEdit;
                                     }
-                                    else if (arrEFVWVoucherFields[i].iFieldId == (int)VTFILEDID.ExchangeRate)
+                                    else if (arrEFVWVoucherFields[i].iFieldId == (int)VTFIELDID.ExchangeRate)
                                     {
                                         objColdetails.ColumnType = GridColumnType.MultilineEdit;
                                     }

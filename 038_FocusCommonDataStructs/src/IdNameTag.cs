@@ -25,5 +25,11 @@ namespace Focus.Common.DataStructs
 
         [DataMember]
         public object Tag { get; set; }
+
+        /// <summary>
+        /// The voucher field (VWVoucherFields) the value was read from, as 028's hire-purchase
+        /// screens keep it beside a control's or grid column's value; not sent.
+        /// </summary>
+        public object VWVoucherFields { get; set; }
     }
 }

@@ -242,6 +242,20 @@ namespace Focus.Common.DataStructs
         // names; the look-up panel field is numbered on
         OptionControl = LookUp,
         Dropdown = DropDownList,
-        OptionPanel = FormulaList + 1
+        OptionPanel = FormulaList + 1,
+        // 028's hire-purchase sale (wndHirePurchaseSale, ucHirePurchaseCtrl): its names of the
+        // voucher field kinds it builds controls for: a tick, a date, a master look-up, a
+        // drop-down, a drop-down of the listed values, a yes/no drop-down, a time, a whole number
+        CheckBoxType = CheckBox,
+        DateDataType = Date,
+        OptionType = LookUp,
+        OptionBoxLeaf = LookUp,
+        ComboDataType = ComboBox,
+        CombBox = ComboBox,
+        OptionComboType = SELECT,
+        BooleanCombobox = YESNOCOMBO,
+        TimeDataType = Time,
+        TimePicker = Time,
+        NumericData = Integer,
     }
 }

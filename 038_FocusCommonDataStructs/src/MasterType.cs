@@ -42,5 +42,8 @@ namespace Focus.Common.DataStructs
         // GetMasterName for 50 give it), whose own name they show in place of "Sub Ledger".
         SubLedger = 50,
         Delivery_Address = SubLedger,
+        // 028's hire-purchase sale: no master type; a field whose master type is above it is a
+        // master look-up
+        Default = TVAT,
     }
 }

@@ -110,5 +110,10 @@ namespace Focus.Common.DataStructs
         ItemMaster = TableOrView,
         Account = TableOrView,
         TableWiseOptionControl = TableOrView,
+        // 028's hire-purchase sale: a master look-up by MasterTypeId (Inbuilt, also named Core)
+        // and a look-up on a table or view (TableView, PrimaryColumn, DisplayColumn given)
+        MasterSelectionControl = Inbuilt,
+        Core = Inbuilt,
+        OtherSelectionControl = TableOrView,
     }
 }

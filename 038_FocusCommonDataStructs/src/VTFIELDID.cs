@@ -327,5 +327,29 @@ namespace Focus.Common.DataStructs
         FLD_VOUCHERTYPEV = 484,
         FLD_BODY_VOUCHERNO = 485,
         FLD_NET = 0x40000,
+        // 028's hire-purchase sale: the voucher number, reference, narration and exchange rate
+        // fields under its names, the currency, letter of credit, payment terms and batch
+        // fields; the cost centre, invoice number, pick-amount and cash/bank-transaction ticks,
+        // currency amount, document type and user account fields are numbered on; the system-field and
+        // voucher-type marks it tests a field id against take free bits (no source gives them)
+        Voucher = DocNo,
+        Reference = VTFIELDID_USERREFERENCE,
+        Narration = VTFIELDID_NARRATION,
+        ExchangeRate = VTFIELDID_EXCHANGERATE,
+        CurrencyName = Currency,
+        LetterofCredit = LC,
+        LetterOfCreditNo = LC,
+        PaymentTerms = PAYMENTTERM,
+        PaymentTermName = PAYMENTTERM,
+        Batch = BatchNo,
+        CostCentre = 486,
+        InvoiceNumber = 487,
+        PickAmount = 488,
+        CashBankTransction = 489,
+        CurrencyAmount = 490,
+        DocType = 491,
+        SystemFields = 0x100000,
+        VoucherType = 0x200000,
+        Useraccount = 492,
     }
 }

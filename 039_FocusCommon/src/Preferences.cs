@@ -46,5 +46,30 @@ namespace Focus.Common
             InvBalancesEnabled,
             VoucherWizardEnabled
         }
+
+        /// <summary>
+        /// The transaction category's receipt documents and accounts a hire-purchase down payment
+        /// is posted through (028's ucHirePurchaseCtrl: each mode is offered only when its
+        /// document, and for gifts its account, is set); numbered from 1, no source gives them.
+        /// </summary>
+        public enum TransactionPreferences
+        {
+            CashReceiptType = 1,
+            ChequeReceiptType,
+            CardType,
+            GiftCouponReceiptType,
+            GiftCouponAccount,
+            GitCardType,
+            GiftCardAccount
+        }
+
+        /// <summary>
+        /// The accounting policy category's base currency (the currency the exchange rates are
+        /// kept against); numbered from 1, no source gives it.
+        /// </summary>
+        public enum AccountingPolicyPreferences
+        {
+            BaseCurrency = 1
+        }
     }
 }

@@ -184,6 +184,12 @@ namespace Focus.TranSettings.DataStructs
         Display,
         // 010's PDC conversion reads the reverse posting from the voucher posting preferences;
         // numbered on
-        VoucherPosting
+        VoucherPosting,
+        // 028's hire-purchase sale reads its receipt documents from the hire-purchase settings,
+        // the asset register from the fixed-asset settings, the base currency from the
+        // accounting settings (other names)
+        HirePurchase = HP,
+        AssetPurchase = FixedAssets,
+        AccountingPolicy = Accounting,
     }
 }

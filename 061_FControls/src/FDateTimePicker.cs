@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using System.Windows.Media;
 using Focus.Common.DataStructs;
 
 namespace FControls
@@ -35,7 +36,7 @@ namespace FControls
 
             m_chkSelect = new CheckBox { VerticalAlignment = VerticalAlignment.Center, Visibility = Visibility.Collapsed, IsChecked = true };
             txtEdit = new TextBox { VerticalContentAlignment = VerticalAlignment.Center };
-            txtEdit.LostFocus += (s, e) => RefreshDate();
+            txtEdit.LostFocus += (s, e) => { RefreshDate(); ShowMandatory(); };
             txtEdit.KeyDown += txtEdit_KeyDown;
             Button btnDrop = new Button { Content = "...", Width = 18, Focusable = false };
             btnDrop.Click += (s, e) => m_popCalendar.IsOpen = !m_popCalendar.IsOpen;
@@ -76,6 +77,20 @@ namespace FControls
         {
             get { return m_bBlank; }
             set { m_bBlank = value; ShowDate(); }
+        }
+
+        /// <summary>
+        /// A box left without a date shows a red border.
+        /// </summary>
+        public bool IsMandatory { get; set; }
+
+        private Brush m_brBorder;
+
+        private void ShowMandatory()
+        {
+            if (m_brBorder == null)
+                m_brBorder = txtEdit.BorderBrush;
+            txtEdit.BorderBrush = IsMandatory && m_bBlank ? Brushes.Red : m_brBorder;
         }
 
         public bool ShowCheckBox

@@ -36,6 +36,8 @@ namespace FControls
             TextBox = 13,
             // the copy-document screen's number box
             Numbers = Decimal,
+            // 028's hire-purchase extra fields: a whole number
+            Int = Integer,
         }
 
         public enum FCharCasing
