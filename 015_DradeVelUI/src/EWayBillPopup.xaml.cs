@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using DradeVel.DataStructs;
+using enmShippingDtls = DradeVel.DataStructs.ShippingDetails;
 using System.Data;
 using Focus.Common.DataStructs;
 using Focus.GSTN.API;

@@ -13,18 +13,14 @@ using Microsoft.Win32;
 
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using Focus.GSTN.API.Models.IRN;
 using TelsaRix.Schema;
 using Focus.GSTN.API.Models.EWayBill;
-using Focus.GSTN.API.Classes;
 using Image = System.Drawing.Image;
 
 namespace DradeVel.UI
 {
     public partial class wndEWayBillPopup : FPopupWindow
     {
-        private PrintEWB PrintObj;
-        private bool bprint = false;
         /// <summary>
         /// PrintPage handler for the permit slip. A non-empty Mode prints the full e-Way Bill with
         /// QR code, validity dates and a Part-B vehicle table; an empty or whitespace Mode prints

@@ -3,22 +3,21 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Linq;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using FControls;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using System.Windows.Input;
-using Almeno.Transactions.UI;
-using Almeno.Masters.UI;
+using Focus.Transactions.UI;
+using Focus.Masters.UI;
 using System.Data;
 using System.Data.SqlClient;
 using System.IO;
-using DradeVel.TransSettings;
-using Almeno.TranSettings.DataStructs;
-using Almeno.Conn;
+using Focus.TranSettings.DataStructs;
+using Focus.Conn;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement.Window;
 using static System.Windows.Window;
-using Almeno.Transactions.DataStructs;
+using Focus.Transactions.DataStructs;
 using Newtonsoft.Json;
 
 namespace DradeVel.UI
@@ -39,7 +38,7 @@ namespace DradeVel.UI
             {
                 sError = string.Empty;
                 // The list is bound even when empty; in that case seTransType is left unchanged.
-                List<IDName> eTransLst = objBLPref.GetEWayBillETransType(ref sError);
+                List<IdNamePair> eTransLst = objBLPref.GetEWayBillETransType(ref sError);
                 if (eTransLst.Count > 0)
                 {
                     objEWBHeader.seTransType = eTransLst.Where(x => x.ID == objEWBHeader.eTransType).ToList()[0].Name;

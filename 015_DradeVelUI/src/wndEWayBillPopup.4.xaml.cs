@@ -8,11 +8,9 @@ using FControls;
 using Focus.Common.DataStructs;
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using Focus.GSTN.API.Models.EWay;
 using Focus.GSTN.API.Models.EWayBill;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WebControls;
 
 namespace DradeVel.UI
 {
@@ -150,7 +148,7 @@ namespace DradeVel.UI
                                 string sBRPath = sPath + "\\BRcode_" + response.ewayBillNo + "_" + DateTime.Now.ToString("HHmmss") + ".png";
                                 // QR text has the form "billNo/GSTIN/billDate".
                                 string QRTxt = response.ewayBillNo + "/" + objEWBHeader.PrefGSTIN + "/" + response.ewayBillDate;
-                                int b = Focus.GSTN.API.Clients.QRcode.GenerateQRCode(QRTxt, sQRPath, 5);
+                                int b = global::Focus.GSTN.API.Clients.QRcode.GenerateQRCode(QRTxt, sQRPath, 5);
                                 // A return value of 1 means the image was written. Otherwise the
                                 // path stays unset, and the page is printed without that image.
                                 if (b == 1)

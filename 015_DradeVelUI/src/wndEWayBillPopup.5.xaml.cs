@@ -16,7 +16,6 @@ using TelsaRix.Schema;
 using TelsaRix.Schema.Models.EWaybill;
 using Focus.GSTN.API.Models.EWayBill;
 using Newtonsoft.Json.Serialization;
-using Focus.Preferences.DataStructs;
 
 namespace DradeVel.UI
 {
@@ -127,7 +126,7 @@ namespace DradeVel.UI
                 // header fields.
                 if (!string.IsNullOrEmpty(ftxtTripsheetNo.Text))
                 {
-                    DataTable dt = objBLPref.GetTripsheetEWayBillData(iCompId, objEWBHeader.InvoiceType, objEWBHeader.BusinessType, ftxtTripsheetNo.Text, objPref, out sError, _EWayBillCred.iExpImpPointPIN);
+                    DataTable dt = objBLPref.GetTripsheetEWayBillData(iCompId, objEWBHeader.InvoiceType, objEWBHeader.BusinessType, ftxtTripsheetNo.Text, objPref, ref sError, _EWayBillCred.iExpImpPointPIN);
                     if (dt != null)
                     {
                         if (dt.Rows.Count > 0)
@@ -148,7 +147,7 @@ namespace DradeVel.UI
                 }
                 else
                 {
-                    IDName objfromPlaceAndState = this.GetFromPlaceAndStateCode(false);
+                    var objfromPlaceAndState = this.GetFromPlaceAndStateCode(false);
                     lstJson.Add(new EWayBillExcelJSON()
                     {
                         VType = objEWBHeader.InvoiceType,
@@ -445,7 +444,7 @@ namespace DradeVel.UI
                             if (UpdatePartBObj != null)
                             {
                                 sError = string.Empty;
-                                List<string> errMessages = schemaValidators.ValidateOnline_UpdatePartB(UpdatePartBObj, out sError);
+                                List<string> errMessages = schemaValidators.ValidateOnline_UpdatePartB(UpdatePartBObj, ref sError);
                                 if (errMessages != null && errMessages.Count > 0)
                                 {
                                     string errMsg = ":: schema validation errors ::" + Environment.NewLine;
@@ -549,7 +548,7 @@ namespace DradeVel.UI
                         }
                         else if (rbnExtendValidity.IsChecked == true)
                         {
-                            IDName objfromPlaceAndState = this.GetFromPlaceAndStateCode(false);
+                            var objfromPlaceAndState = this.GetFromPlaceAndStateCode(false);
                             ExtendValidity objextendValidity = new ExtendValidity();
                             objextendValidity.ewbNo = Convert.ToString(obj.EWayBillNo);
                             objextendValidity.vehicleNo = obj.VehicleNo;
@@ -613,7 +612,7 @@ namespace DradeVel.UI
                             if (objextendValidity != null)
                             {
                                 sError = string.Empty;
-                                List<string> errMessages = schemaValidators.ValidateOnline_ExtendValidity(objextendValidity, out sError);
+                                List<string> errMessages = schemaValidators.ValidateOnline_ExtendValidity(objextendValidity, ref sError);
                                 if (errMessages != null && errMessages.Count > 0)
                                 {
                                     string errMsg = ":: schema validation errors ::" + Environment.NewLine;
@@ -688,7 +687,7 @@ namespace DradeVel.UI
                                 // the first.
                                 sMessage = sMessage.Replace(" ", "").Replace("-", "").Replace("EWayBill", "");
                                 string senewaybillfilename = "eWaybill_" + sMessage + "_" + objEWBHeader.DocumentNo + "_" + DateTime.Now.ToString("HHmmss");
-                                senewaybillfilename = objBLGen.GetLegalFileName(senewaybillfilename, out sError);
+                                senewaybillfilename = objBLGen.GetLegalFileName(senewaybillfilename, ref sError);
                                 // When no legal file name comes back, no file is written, but the
                                 // success message below is still shown.
                                 if (!string.IsNullOrEmpty(senewaybillfilename))
@@ -720,7 +719,7 @@ namespace DradeVel.UI
                                 sError = string.Empty;
                                 blnIsValid = objBLEWaybill.EWaybillAPI(iHeader, obj.VType, obj.InvNo, objPref.sCompanyCode, obj.PrefGSTIN, _EWayBillCred.UserName,
                                     _EWayBillCred.Password, sJSON, sAction, sRemarks, sReasonCode, sRemDistance, sVehType, false,
-                                    out objEWayBillResponse, out sError);
+                                    ref objEWayBillResponse, ref sError);
                             }
 
                             // A failed submission is recorded and the loop goes on to the next
@@ -785,7 +784,7 @@ namespace DradeVel.UI
                 {
                     // Only the exception message is logged, without the stack trace, under the
                     // handler's name.
-                    Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndEWayBillPopup] btnOk_Click : " + ex.Message);
+                    global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndEWayBillPopup] btnOk_Click : " + ex.Message);
                 }
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Hand);
             }

@@ -64,7 +64,7 @@ namespace DradeVel.UI
                             // The QR payload is the permit number, the preferred GSTIN and the
                             // generated date, joined with "/", as in "NUMBER/GSTIN/DATE".
                             String strQrdata = lstValues[0].EWayBillNo + "/" + objEWBHeader.PrefGSTIN + "/" + lstValues[0].EWBGenDt;
-                            int iRetqr = Focus.GSTN.API.Clients.QRcode.GenerateQRCode(strQrdata, s_path_qr, 5);
+                            int iRetqr = global::Focus.GSTN.API.Clients.QRcode.GenerateQRCode(strQrdata, s_path_qr, 5);
                             // The image is drawn only when the generator returns 1. Any other
                             // result leaves the top right empty and printing goes on.
                             if (iRetqr == 1)
@@ -686,7 +686,7 @@ namespace DradeVel.UI
                 // the user, and HasMorePages keeps its default of false, so the print job ends.
                 using (new OverrideCursor(Cursors.Arrow))
                 {
-                    Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndEWayBillPopup] prntEwaybillDocument_PrintPage : " + ex.Message);
+                    global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndEWayBillPopup] prntEwaybillDocument_PrintPage : " + ex.Message);
                 }
                 FControls.FMessageBox.Show(ex.Message, "Focus8GST", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
                 return;

@@ -12,8 +12,6 @@ using System.Runtime.InteropServices;
 
 #region Focus namespaces
 
-using DradeVelMisc;
-using DradeVelN;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using FControls;

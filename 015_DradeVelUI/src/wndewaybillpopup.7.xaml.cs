@@ -28,11 +28,11 @@ namespace DradeVel.UI
         /// Rebuilds the JSON rows for the current document and derives the origin place and state
         /// code from them. Errors are shown to the user rather than thrown.
         /// </summary>
-        FControls.IDName GetFromPlaceAndStateCode(Boolean bOnline = false)
+        IdNamePair GetFromPlaceAndStateCode(Boolean bOnline = false)
         {
-            // Starts as an empty IDName rather than null, so callers get a non-null value on the
+            // Starts as an empty IdNamePair rather than null, so callers get a non-null value on the
             // no-row, log and exception paths. The lookup call below may still return null.
-            IDName objFromStateAndPlaceCode = new IDName();
+            IdNamePair objFromStateAndPlaceCode = new IdNamePair();
 
             try
             {

@@ -1,0 +1,14 @@
+namespace DradeVel.DataStructs
+{
+    /// <summary>
+    /// An e-way bill's transaction type, as the voucher's header stores it and the e-way bill popup
+    /// lists it: regular (1), bill to–ship to (2), bill from–dispatch from (3), both (4).
+    /// </summary>
+    public enum EWBTransType
+    {
+        regular = 1,
+        shipToBillTo = 2,
+        billFromDispatchFrom = 3,
+        billToShipToBilFromDispFrom = 4
+    }
+}
