@@ -20,7 +20,7 @@ build() {
   dotnet build 205_FocusCommonWeb/Focus.Common.Web.csproj -v q -nologo -clp:ErrorsOnly
   dotnet build 241_FocusMastersWeb/Focus.Masters.Web.csproj -v q -nologo -clp:ErrorsOnly
   rm -rf "$SITE" && mkdir -p "$SITE/bin" "$RUN"
-  cp 125_WebSite/Web.config 125_WebSite/Global.asax 125_WebSite/Transaction.svc 125_WebSite/Transaction.asmx 125_WebSite/Security.svc 125_WebSite/OptionService.svc 125_WebSite/MasterServices.svc "$SITE/"
+  cp 125_WebSite/Web.config 125_WebSite/Global.asax 125_WebSite/Transaction.svc 125_WebSite/Transaction.asmx 125_WebSite/Security.svc 125_WebSite/OptionService.svc 125_WebSite/MasterServices.svc 125_WebSite/PosService.svc 125_WebSite/Scheduler.svc "$SITE/"
   cp 032_NorvaRaControllers/bin/Debug/net48/*.dll "$SITE/bin/"
   cp -n 029_FocusTransactionsWeb/bin/Debug/net48/*.dll "$SITE/bin/"
   cp -n 190_FocusSecurityWeb/bin/Debug/net48/*.dll "$SITE/bin/"

@@ -294,11 +294,11 @@ namespace DravaTra.BL
                                     tmData = arrCapData.arrTimeData[l];
                                     // Counts as a clash when this slot starts inside the other
                                     // slot, using a half-open interval, or ends inside it, using a
-                                    // closed interval. Example: 10:00–11:00 against 11:00–12:00
-                                    // clashes because the end equals the other start, while
-                                    // 11:00–12:00 against 10:00–11:00 does not. A slot that fully
-                                    // contains the other slot is not caught.
-                                    if ((tmData.dtStart >= tmDataLoop.dtStart && tmData.dtStart < tmDataLoop.dtEnd) || (tmData.dtEnd >= tmDataLoop.dtStart && tmData.dtEnd <= tmDataLoop.dtEnd))
+                                    // closed interval, or holds it whole. Example: 10:00–11:00
+                                    // against 11:00–12:00 clashes because the end equals the other
+                                    // start, while 11:00–12:00 against 10:00–11:00 does not.
+                                    if ((tmData.dtStart >= tmDataLoop.dtStart && tmData.dtStart < tmDataLoop.dtEnd) || (tmData.dtEnd >= tmDataLoop.dtStart && tmData.dtEnd <= tmDataLoop.dtEnd)
+                                        || (tmData.dtStart <= tmDataLoop.dtStart && tmData.dtEnd >= tmDataLoop.dtEnd))
                                         return false;
                                 }
                             }

@@ -486,12 +486,14 @@ namespace DravaTra.BL
                             for (int m = 0; m < AllocationsMold[k].Data[l].arrTimeData.Count; m++)
                             {
                                 // This uses the same overlap test as the slot search: a booking
-                                // that starts or ends inside a slot is a clash, and one clash
-                                // makes the whole result false.
+                                // that starts or ends inside a slot, or holds it whole, is a
+                                // clash, and one clash makes the whole result false.
                                 if ((AllocationsMold[k].Data[l].arrTimeData[m].dtStart >= tmpTimeDataList[j].dtStart
                                     && AllocationsMold[k].Data[l].arrTimeData[m].dtStart < tmpTimeDataList[j].dtEnd)
                                     || ((AllocationsMold[k].Data[l].arrTimeData[m].dtEnd > tmpTimeDataList[j].dtStart
-                                    && AllocationsMold[k].Data[l].arrTimeData[m].dtEnd <= tmpTimeDataList[j].dtEnd)))
+                                    && AllocationsMold[k].Data[l].arrTimeData[m].dtEnd <= tmpTimeDataList[j].dtEnd))
+                                    || (AllocationsMold[k].Data[l].arrTimeData[m].dtStart <= tmpTimeDataList[j].dtStart
+                                    && AllocationsMold[k].Data[l].arrTimeData[m].dtEnd >= tmpTimeDataList[j].dtEnd))
                                 {
                                     return false;
                                 }

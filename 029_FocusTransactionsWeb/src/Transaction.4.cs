@@ -176,6 +176,13 @@ namespace Focus.Transactions.Web
 
                             return Compression.Convert(new Output { ReturnData = voucherPostStatus, Message = strKey });
 
+                    // wndVoidAdjustment's credit note or journal (the voucher, the user): posted
+                    // as PostVoucher posts it, by the session's login under its log id.
+                    case TransMethods.PostTransaction:
+                        string strPostMsg = "";
+                        VoucherPostStatus postStatus = PostVoucher((Transactions.DataStructs.Transaction)((Object[])input.Params)[1], 0, null, false, strSessionId, ref strPostMsg);
+                        return Compression.Convert(new Output { ReturnData = postStatus, Message = strPostMsg });
+
                     case TransMethods.ImportPostVoucher:
                         string strMsg = "";
                         // This is the same call as PostVoucher except that the import flag is true

@@ -197,6 +197,22 @@ namespace Focus.Transactions.BL
                         }
                     }
                 }
+                // A new voucher of a type with QC on raises a QC requisition for each product line
+                // in the voucher's transaction; one that fails fails the save (QC_Inspection_Error).
+                if (!bEdit && LoadQCEnabledVocherTypes(iCompId).Contains(objHeader.VoucherType))
+                {
+                    QC objQC = new QC();
+                    for (int i = 0; i < objTrans.BodyData.Length; i++)
+                    {
+                        TransBody objLine = objTrans.BodyData[i];
+                        if (objLine.Sales != null && objLine.Sales.Product > 0 && !objQC.SaveRequistionOnVoucherSave(objHeader.VoucherType, objHeader.DocNo, objLine.TransactionId,
+                            objLine.Sales.Product, Convert.ToDecimal(objLine.Sales.Quantity), iDate, objDb, objTran, iCompId, objTrans.BodyData, objHeader, i).bResult)
+                        {
+                            objStatus.Messages = new[] { MessagesToUI.QC_Inspection_Error };
+                            return objStatus;
+                        }
+                    }
+                }
                 objHeader.HeaderId = iHeaderId;
                 objStatus.Posted = true;
                 objStatus.HeaderId = iHeaderId;

@@ -13,8 +13,8 @@ namespace Focus.Masters.Web
     public partial class MasterServices
     {
         /// <summary>
-        /// The parameters follow the code in the order the windows send them. Other codes answer
-        /// null.
+        /// The parameters follow the code in the order the windows send them. Other codes go to the
+        /// POS codes (MasterServices.5.cs).
         /// </summary>
         private static Param ServeBudgetPlanning(Object[] arrParams, Common.DataStructs.Session objSession)
         {
@@ -50,7 +50,7 @@ namespace Focus.Masters.Web
                     return Compression.Convert(new Output { ReturnData = bSaved, Message = strErrorMsg ?? string.Empty, Status = iStatus });
 
                 default:
-                    return null;
+                    return ServePos(arrParams, objSession);
             }
         }
     }

@@ -27,7 +27,8 @@ namespace Focus.Masters.Web
         {
             Input input = (Input)Compression.DeConvert(Params);
             Object[] arrParams = (Object[])input.Params;
-            if (!(arrParams[0] is CoreMastersMethods) && !(arrParams[0] is MastersMethods) && !(arrParams[0] is CoreTransactionsMethods))
+            if (!(arrParams[0] is CoreMastersMethods) && !(arrParams[0] is MastersMethods) && !(arrParams[0] is CoreTransactionsMethods) && !(arrParams[0] is SchedulerMethods)
+                && !(arrParams[0] is SynchronizationMethods))
                 return null;
 
             Common.DataStructs.Session objSession = SessionController.GetSession(strSessionId);
@@ -40,6 +41,8 @@ namespace Focus.Masters.Web
                 return ServeMasters(arrParams, objSession);
             if (arrParams[0] is CoreTransactionsMethods)
                 return ServeCoreTransactions(arrParams, objSession);
+            if (arrParams[0] is SchedulerMethods || arrParams[0] is SynchronizationMethods)
+                return ServeScheduler(arrParams, objSession);
 
             switch ((CoreMastersMethods)arrParams[0])
             {

@@ -16,6 +16,16 @@ namespace Focus.Tests.Web
             public ServiceHost Open(Uri objBase) { return CreateServiceHost(typeof(MasterServices), new[] { objBase }); }
         }
 
+        private class PosFactory : PosServiceHostFactory
+        {
+            public ServiceHost Open(Uri objBase) { return CreateServiceHost(typeof(MasterServices), new[] { objBase }); }
+        }
+
+        private class SchedulerFactory : SchedulerHostFactory
+        {
+            public ServiceHost Open(Uri objBase) { return CreateServiceHost(typeof(MasterServices), new[] { objBase }); }
+        }
+
         // The day-in/day-end windows' exchange-rate request (ServiceType.CoreMaster:
         // …/MasterServices.svc/<binding>, IServeRequest under the masters services' contract
         // name) finds the endpoint and operation the host opens. (The rates themselves need SQL
@@ -23,13 +33,28 @@ namespace Focus.Tests.Web
         [Fact]
         public void ClientCoreMasterRequestReachesServiceEndpointAndOperation()
         {
-            ServiceEndpoint objEndpoint = new HostFactory().Open(new Uri("http://127.0.0.1/MasterServices.svc")).Description.Endpoints[0];
-            Assert.Equal("http://127.0.0.1/MasterServices.svc/" + Connection.GetBindingName(false, ServiceType.CoreMaster), objEndpoint.Address.Uri.ToString());
-            Assert.Equal(Connection.GetContractName(ServiceType.CoreMaster), objEndpoint.Contract.Name);
+            AssertReaches(new HostFactory().Open(new Uri("http://127.0.0.1/MasterServices.svc")), "MasterServices.svc", ServiceType.CoreMaster);
+        }
+
+        // The void adjustment and login windows' POS requests (…/PosService.svc) and the
+        // reservation delete's scheduler requests (…/Scheduler.svc, 026's IScheduler) reach the
+        // same class. (Their jobs need SQL Server: followed through the code.)
+        [Fact]
+        public void ClientPosAndSchedulerRequestsReachServiceEndpointAndOperation()
+        {
+            AssertReaches(new PosFactory().Open(new Uri("http://127.0.0.1/PosService.svc")), "PosService.svc", ServiceType.POS);
+            AssertReaches(new SchedulerFactory().Open(new Uri("http://127.0.0.1/Scheduler.svc")), "Scheduler.svc", ServiceType.Scheduler);
+        }
+
+        private static void AssertReaches(ServiceHost objHost, string strSvc, ServiceType eType)
+        {
+            ServiceEndpoint objEndpoint = objHost.Description.Endpoints[0];
+            Assert.Equal("http://127.0.0.1/" + strSvc + "/" + Connection.GetBindingName(false, eType), objEndpoint.Address.Uri.ToString());
+            Assert.Equal(Connection.GetContractName(eType), objEndpoint.Contract.Name);
 
             Message objRequest = Message.CreateMessage(MessageVersion.Soap12WSAddressing10,
                 ContractDescription.GetContract(typeof(IServeRequest)).Operations.Find("ServeRequest").Messages[0].Action);
-            new ContractNameBehavior(Connection.GetContractName(ServiceType.CoreMaster)).BeforeSendRequest(ref objRequest, null);
+            new ContractNameBehavior(Connection.GetContractName(eType)).BeforeSendRequest(ref objRequest, null);
             Assert.Equal(objEndpoint.Contract.Operations.Find("ServeRequest").Messages[0].Action, objRequest.Headers.Action);
         }
     }

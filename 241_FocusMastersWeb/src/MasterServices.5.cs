@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using Focus.Common.DataStructs;
+using Focus.CoreTransaction.BL;
+using Focus.CoreTransaction.DataStructs;
+
+namespace Focus.Masters.Web
+{
+    /// <summary>
+    /// The POS codes: 010's day-in, denominations, printer configuration and void adjustment
+    /// screens, 004's login checks of the counter (ServiceType.POS, which PosService.svc opens on
+    /// this class), and 010's stock allocation of inwards, handed to Focus.CoreTransaction.BL for
+    /// the session's company.
+    /// </summary>
+    public partial class MasterServices : IPosService
+    {
+        /// <summary>
+        /// The parameters follow the code in the order the windows send them; an error comes back
+        /// as the Message. Other codes answer null.
+        /// </summary>
+        private static Param ServePos(Object[] arrParams, Common.DataStructs.Session objSession)
+        {
+            int iCompanyId = objSession.CompanyId;
+            int iErrorNo = 0;
+            string strErrorMsg = string.Empty;
+            switch ((CoreTransactionsMethods)arrParams[0])
+            {
+                // wndDayIn: the opening balance and voucher of the day (user-wise, user, counter,
+                // outlet, location); the day-in saved (day-in, user-wise, user, counter, the
+                // opening balance kept, location): its id, 0 when not saved.
+                case CoreTransactionsMethods.DayInGetDetails:
+                    DayInStruct objDayIn = new DayInDayOut().GetOpeningBalAndVoucher(Convert.ToBoolean(arrParams[1]), Convert.ToInt32(arrParams[2]), Convert.ToInt32(arrParams[3]),
+                        Convert.ToInt32(arrParams[4]), iCompanyId, Convert.ToInt32(arrParams[5]), ref strErrorMsg);
+                    return Compression.Convert(new Output { ReturnData = objDayIn, Message = strErrorMsg ?? string.Empty });
+
+                case CoreTransactionsMethods.DayInSave:
+                    int iDayInId = new DayInDayOut().SaveDayIn((DayInStruct)arrParams[1], Convert.ToBoolean(arrParams[2]), Convert.ToInt32(arrParams[3]), Convert.ToInt32(arrParams[4]),
+                        Convert.ToDecimal(arrParams[5]), ref strErrorMsg, ref iErrorNo, iCompanyId, Convert.ToInt32(arrParams[6]));
+                    return Compression.Convert(new Output { ReturnData = iDayInId, Message = strErrorMsg ?? string.Empty, Status = iErrorNo });
+
+                // wndDenominations: the currency's denominations.
+                case CoreTransactionsMethods.GetDenominationDetails:
+                    List<DenominationStruct> lstDenominations = new DayInDayOut().GetDenominalDetByCurrency(Convert.ToInt32(arrParams[1]), iCompanyId, ref strErrorMsg);
+                    return Compression.Convert(new Output { ReturnData = lstDenominations, Message = strErrorMsg ?? string.Empty });
+
+                // 004's login (user, counter, company): who did the day-in on the counter (the
+                // day out flag and the user), and the machine the POS user is logged in on.
+                case CoreTransactionsMethods.CheckDayInUsebyCounter:
+                    return Compression.Convert(new Output { ReturnData = new DayInDayOut().GetUserEODStatus(Convert.ToInt32(arrParams[1]), Convert.ToInt32(arrParams[2]), iCompanyId), Message = string.Empty });
+
+                case CoreTransactionsMethods.IsRestrictPosUserCount:
+                    return Compression.Convert(new Output { ReturnData = new DayInDayOut().RestrictPosUserToLoginOnAnotherCounter(Convert.ToInt32(arrParams[1]), Convert.ToInt32(arrParams[2]), iCompanyId), Message = string.Empty });
+
+                // wndPrinterConfiguration: the configurations, templates and menus; the header
+                // saved with the ids deleted ("4,9"); one row deleted.
+                case CoreTransactionsMethods.GetAllPrinterConfigurations:
+                    Dictionary<int, object> dicConfig = new POSPrinterConfiguration().GetPosPrinterConfiguration(ref strErrorMsg, iCompanyId);
+                    return Compression.Convert(new Output { ReturnData = dicConfig, Message = strErrorMsg ?? string.Empty });
+
+                case CoreTransactionsMethods.SetPrinterConfig:
+                    bool bSaved = new POSPrinterConfiguration().SavePosPrinterConfiguration((PrinterConfigHeader)arrParams[1], Convert.ToString(arrParams[2]), ref strErrorMsg, iCompanyId);
+                    return Compression.Convert(new Output { ReturnData = bSaved, Message = strErrorMsg ?? string.Empty });
+
+                case CoreTransactionsMethods.DeletePrinterConfig:
+                    bool bDeleted = new POSPrinterConfiguration().DeletePosPrinterConfiguration(Convert.ToInt32(arrParams[1]), ref strErrorMsg, iCompanyId);
+                    return Compression.Convert(new Output { ReturnData = bDeleted, Message = strErrorMsg ?? string.Empty });
+
+                // wndVoidAdjustment: the void lines of the POS voucher between two dates; the
+                // lines adjusted marked checked.
+                case CoreTransactionsMethods.GetVoidTransactions:
+                    List<VoidAdjustment> lstVoid = new POSVoidAdjustments().GetVoidAdjustmentItems(Convert.ToInt32(arrParams[1]), Convert.ToInt32(arrParams[2]), Convert.ToInt32(arrParams[3]),
+                        ref strErrorMsg, iCompanyId);
+                    return Compression.Convert(new Output { ReturnData = lstVoid, Message = strErrorMsg ?? string.Empty });
+
+                case CoreTransactionsMethods.PostVoidTransaction:
+                    bool bChecked = new POSVoidAdjustments().UpdatetVoidAdjustmentVoucherStatus((List<long>)arrParams[1], ref strErrorMsg, iCompanyId);
+                    return Compression.Convert(new Output { ReturnData = bChecked, Message = strErrorMsg ?? string.Empty });
+
+                // wndStockAllocationInwards: the inward voucher types; the lines of the search
+                // (filters, tag, voucher types, allocated/unallocated/all); the allocations saved
+                // (lines, tag): true with no message when saved.
+                case CoreTransactionsMethods.GetVoucher:
+                    List<int> lstVoucherTypes = new CoreTransaction.BL.CoreTransaction().InwardVoucherTypes(iCompanyId, ref strErrorMsg);
+                    return Compression.Convert(new Output { ReturnData = lstVoucherTypes, Message = strErrorMsg ?? string.Empty });
+
+                case CoreTransactionsMethods.FillReallocation:
+                    List<Reallocation> lstLines = new CoreTransaction.BL.CoreTransaction().SearchReallocation(iCompanyId, (List<IdNamePair>)arrParams[1], Convert.ToInt32(arrParams[2]),
+                        Convert.ToString(arrParams[3]), Convert.ToInt32(arrParams[4]), ref strErrorMsg);
+                    return Compression.Convert(new Output { ReturnData = lstLines, Message = strErrorMsg ?? string.Empty });
+
+                case CoreTransactionsMethods.AllocateStock:
+                    bool bAllocated = new CoreTransaction.BL.CoreTransaction().UpdateReallocation(iCompanyId, (List<Reallocation>)arrParams[1], Convert.ToInt32(arrParams[2]), ref strErrorMsg);
+                    return Compression.Convert(new Output { ReturnData = bAllocated, Message = strErrorMsg ?? string.Empty });
+
+                default:
+                    return null;
+            }
+        }
+    }
+}
