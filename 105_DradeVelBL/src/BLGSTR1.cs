@@ -68,5 +68,14 @@ namespace DradeVel.BL
                 return null;
             }
         }
+
+        /// <summary>
+        /// The GSTR-1 upload's log (BL_General's return upload log, titled GSTR1), opened when
+        /// bOPen is set.
+        /// </summary>
+        public void GSTR1UploadLogOpen(string sMessage, string sFileName, bool bOPen)
+        {
+            new BL_General().GSTRUploadLogOpen("GSTR1", sMessage, sFileName, bOPen);
+        }
     }
 }

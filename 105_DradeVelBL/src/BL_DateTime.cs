@@ -78,5 +78,15 @@ namespace DradeVel.BL
         {
             return new DateTime(1970, 1, 1).AddSeconds(lSeconds);
         }
+
+        /// <summary>
+        /// A date as the number the GST screens compare date ranges by: (year - 1950) * 416 +
+        /// 32 * month + day, as their getLongFocusDateQuery numbers a day, month and year (ordered
+        /// as the dates are).
+        /// </summary>
+        public long getLongFocusDate(DateTime dtDate)
+        {
+            return (dtDate.Year - 1950) * 416L + 32 * dtDate.Month + dtDate.Day;
+        }
 }
 }
