@@ -1,7 +1,6 @@
 using System;
 using DradeVel.DataStructs;
 using System.Globalization;
-using DradeVel.DataStructs.GSTR4;
 using TelsaRix.Schema.Models.GSTR9A;
 
 namespace DradeVel.IXVEBEX
