@@ -20,6 +20,7 @@ using Focus.Transactions.DataStructs;
 using Focus.Transactions.UI;
 using FocusWpfControls;
 using Focus.CoreTransaction.UI.PosService;
+using VoucherDetails = Focus.CoreTransaction.DataStructs.VoucherDetails;
 
 namespace Focus.CoreTransaction.UI
 {
@@ -30,16 +31,16 @@ namespace Focus.CoreTransaction.UI
         /// The inventory and FA tag preferences are compared in PostWastageVoucher to choose the FA
         /// tag.
         /// </summary>
-        int m_iInvTagId = Convert.ToInt32(Focus.TranSettings.DataStructs.Preference.GetValue(
-                                    GlobalPref.Preferences, Focus.TranSettings.DataStructs.PreferenceCategories.Transactions, (int)Common.DataStructs.Controls.TransactionPreferences.InventoryTags));
-        int m_iFATagId = Convert.ToInt32(Focus.TranSettings.DataStructs.Preference.GetValue(
-                                    GlobalPref.Preferences, Focus.TranSettings.DataStructs.PreferenceCategories.Transactions, (int)Common.DataStructs.Controls.TransactionPreferences.FATags));
+        int m_iInvTagId = Convert.ToInt32(global::Focus.TranSettings.DataStructs.Preference.GetValue(
+                                    GlobalPref.Preferences, global::Focus.TranSettings.DataStructs.PreferenceCategories.Transactions, (int)Common.DataStructs.Controls.TransactionPreferences.InventoryTags));
+        int m_iFATagId = Convert.ToInt32(global::Focus.TranSettings.DataStructs.Preference.GetValue(
+                                    GlobalPref.Preferences, global::Focus.TranSettings.DataStructs.PreferenceCategories.Transactions, (int)Common.DataStructs.Controls.TransactionPreferences.FATags));
         /// <summary>
         /// When true, posted lines carry the local currency id and rate, and their amounts are
         /// multiplied by that rate.
         /// </summary>
-        bool bLocalCurrency = Convert.ToBoolean(Focus.TranSettings.DataStructs.Preference.GetValue(
-            GlobalPref.Preferences, Focus.TranSettings.DataStructs.PreferenceCategories.MasterPOS, (int)Common.DataStructs.Controls.PreferencesMiscOthersTabMain.TransactionCurrency));
+        bool bLocalCurrency = Convert.ToBoolean(global::Focus.TranSettings.DataStructs.Preference.GetValue(
+            GlobalPref.Preferences, global::Focus.TranSettings.DataStructs.PreferenceCategories.MasterPOS, (int)Common.DataStructs.Controls.PreferencesMiscOthersTabMain.TransactionCurrency));
         private string strCSVFilePath = string.Empty;
         decimal m_iOpenCashBal = 0;
         decimal m_CompSalesVal = 0;
@@ -848,7 +849,7 @@ namespace Focus.CoreTransaction.UI
                                                 EndingDate = Common.DataStructs.Date.DateToInt(new Common.DataStructs.Date().GetToday(GlobalPref.CalenderType)),
                                                 StartingDate = Common.DataStructs.Date.DateToInt(new Common.DataStructs.Date().GetToday(GlobalPref.CalenderType)),
                                                 ReportId = Convert.ToUInt32(EODReportId),
-                                                SourceType = Focus.RD.DataStructs.DataSourceType.RdToExcel,
+                                                SourceType = global::Focus.RD.DataStructs.DataSourceType.RdToExcel,
                                             };
                                             Focus.RD.UI.ExportData obj = new Focus.RD.UI.ExportData(objRec);
 
@@ -1552,8 +1553,8 @@ namespace Focus.CoreTransaction.UI
             List<IdNamePair> tags = new List<IdNamePair>();
             // The FA tag preference is read afresh on every call. When it is set to the outlet
             // field, the outlet id is used as FA tag; otherwise the outlet's account tag is used.
-            if (Convert.ToInt32(Focus.TranSettings.DataStructs.Preference.GetValue(
-                                        GlobalPref.Preferences, Focus.TranSettings.DataStructs.PreferenceCategories.Transactions, (int)Common.DataStructs.Controls.TransactionPreferences.FATags)) == (int)Common.DataStructs.SaleFields.Outlet)
+            if (Convert.ToInt32(global::Focus.TranSettings.DataStructs.Preference.GetValue(
+                                        GlobalPref.Preferences, global::Focus.TranSettings.DataStructs.PreferenceCategories.Transactions, (int)Common.DataStructs.Controls.TransactionPreferences.FATags)) == (int)Common.DataStructs.SaleFields.Outlet)
             {
                 objTranBody.FATag = GlobalPref.OutletID;
             }

@@ -74,6 +74,9 @@ namespace Focus.Common.DataStructs
         LoadPDCPostFields,
         PostPDCDetails,
         GetPDCGridCustomization,
-        SavePDCGridCustomization
+        SavePDCGridCustomization,
+        // 010's EOD summary: the day end's save and the outlet's total sales file of the day
+        DayEndInsert,
+        getEODExcelReportBytes,
     }
 }

@@ -115,5 +115,8 @@ namespace Focus.Common.DataStructs
         MasterSelectionControl = Inbuilt,
         Core = Inbuilt,
         OtherSelectionControl = TableOrView,
+        // 010's day end: the product look-up of its stock and wastage grids (a master look-up by
+        // MasterTypeId)
+        Product = Inbuilt,
     }
 }

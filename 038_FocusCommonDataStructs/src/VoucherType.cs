@@ -29,6 +29,10 @@ namespace Focus.Common.DataStructs
         // requirement, stock requisition); numbered on
         PurchaseIndent,
         Formulation,
-        StockRequisition
+        StockRequisition,
+        // 010's day end posts its differences through the voucher its EOD preference names:
+        // a journal or a credit note (VoucherTypes' classes)
+        JournalVoucherOnPosting = VoucherTypes.Journal,
+        CreditNoteVoucher = VoucherTypes.CreditNote,
     }
 }

@@ -191,5 +191,7 @@ namespace Focus.TranSettings.DataStructs
         HirePurchase = HP,
         AssetPurchase = FixedAssets,
         AccountingPolicy = Accounting,
+        // 010's day end reads the POS masters' miscellaneous preferences (another name)
+        MasterPOS = POS,
     }
 }

@@ -9,5 +9,9 @@ namespace Focus.RD.DataStructs
         SQLServer,
         SPReport,
         SummaryVoucher,
+        // 010's day end and EOD summary: a stored-procedure report (another name), and a report
+        // read for a spreadsheet export; numbered on
+        Storedproc = SPReport,
+        RdToExcel = SummaryVoucher + 1,
     }
 }

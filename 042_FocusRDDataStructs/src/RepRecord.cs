@@ -74,6 +74,15 @@ namespace Focus.RD.DataStructs
         [DataMember]
         public int RowsPerPage { get; set; }
 
+        /// <summary>
+        /// The period the report covers (packed dates), as 010's day end asks for today's sales.
+        /// </summary>
+        [DataMember]
+        public int StartingDate { get; set; }
+
+        [DataMember]
+        public int EndingDate { get; set; }
+
         [DataMember]
         public bool IsSelectAll { get; set; }
 

@@ -55,5 +55,23 @@ namespace Focus.CoreTransaction.DataStructs
         public StockEntryStruct[] StockEntry { get; set; }
         public WastageEntryStruct[] WastageEntry { get; set; }
         public List<Summary> lstSummary { get; set; }
+        // the day-in it closes (010's day end copies them from the DayInStruct it read), the
+        // day's further takings, the reported discount-voucher amount, the footer fields and the
+        // cash changed per currency it prints and saves
+        public string VoucherRefNo { get; set; }
+        public int StartDate { get; set; }
+        public int StartTime { get; set; }
+        public string StartBillNo { get; set; }
+        public string EndBillNo { get; set; }
+        public int LastCashInId { get; set; }
+        public decimal OpeningBalance { get; set; }
+        public decimal DineIn { get; set; }
+        public decimal PreOrderCashSales { get; set; }
+        public decimal NetSales { get; set; }
+        public decimal CashChange { get; set; }
+        public decimal CreditNoteRedemption { get; set; }
+        public decimal DVReptAmt { get; set; }
+        public List<Focus.Common.DataStructs.IdNamePair> lstFooterDetails { get; set; }
+        public List<CurrencyWiseStruct> lstCurrencyWiseStruct { get; set; }
     }
 }

@@ -8,14 +8,12 @@ using Focus.Common.DataStructs;
 using FControls;
 using FocusWpfControls;
 using Focus.Conn;
-using Focus.CoreTransaction.UI.PrintingUI;
 using System.Windows.Data;
 using System.Globalization;
 using System.ServiceModel;
 using Focus.Export;
 
-using Focus.Pos.Conn;
-using Focus.Pos.Conn.PosService;
+using Focus.CoreTransaction.UI.PosService;
 using Focus.Pos.BusinessObjects;
 
 namespace Focus.CoreTransaction.UI
@@ -352,7 +350,7 @@ namespace Focus.CoreTransaction.UI
                         {
                             // The start and end dates are both today in the configured calendar,
                             // so the exported report covers the current day only.
-                            RD.DataStructs.RepRecord objRepRecord = new RD.DataStructs.RepRecord { RowsPerPage = 30, EndingDate = Common.DataStructs.Date.DateToInt((DateTime)new Common.DataStructs.Date().GetToday(GlobalPref.CalenderType)), StartingDate = Common.DataStructs.Date.DateToInt((DateTime)new Common.DataStructs.Date().GetToday(GlobalPref.CalenderType)), ReportId = Convert.ToUInt32(EODReportId), SourceType = Focus.RD.DataStructs.DataSourceType.Storedproc };
+                            RD.DataStructs.RepRecord objRepRecord = new RD.DataStructs.RepRecord { RowsPerPage = 30, EndingDate = Common.DataStructs.Date.DateToInt((DateTime)new Common.DataStructs.Date().GetToday(GlobalPref.CalenderType)), StartingDate = Common.DataStructs.Date.DateToInt((DateTime)new Common.DataStructs.Date().GetToday(GlobalPref.CalenderType)), ReportId = Convert.ToUInt32(EODReportId), SourceType = global::Focus.RD.DataStructs.DataSourceType.Storedproc };
                             RD.UI.ExportData ObjExportData = new RD.UI.ExportData(objRepRecord);
                             var strfName = string.Empty;
                             string[] strReturn = (string[])objOutput.ReturnData;
