@@ -128,7 +128,7 @@ namespace Focus.Company.UI
             // 010_FocusCoreTransactionUI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),
             new KeyValuePair<string, Func<FrameworkElement>>("Day In", () => new Focus.CoreTransaction.UI.wndDayIn()),
-            new KeyValuePair<string, Func<FrameworkElement>>("Day End", () => new Focus.CoreTransaction.UI.wndDayEnd(false, Focus.CoreTransaction.UI.GlobalPref.OutletID, Focus.CoreTransaction.UI.GlobalPref.CounterID, Focus.CoreTransaction.UI.GlobalPref.UserId)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Day End", () => new Focus.CoreTransaction.UI.wndDayEnd(false, global::Focus.CoreTransaction.UI.GlobalPref.OutletID, global::Focus.CoreTransaction.UI.GlobalPref.CounterID, global::Focus.CoreTransaction.UI.GlobalPref.UserId)),
             new KeyValuePair<string, Func<FrameworkElement>>("Void Adjustment", () => new Focus.CoreTransaction.UI.wndVoidAdjustment()),
             new KeyValuePair<string, Func<FrameworkElement>>("Create Forecast", () => new Focus.CoreTransaction.UI.wndCreateForecast()),
             new KeyValuePair<string, Func<FrameworkElement>>("Budget", () => new Focus.CoreTransaction.UI.wndBudget(string.Empty)),
