@@ -30,6 +30,10 @@ namespace Focus.Transactions.Web
             // The decoded Input must carry an object array in Params, or the casts in every case
             // fail.
             Input input = (Input)Compression.DeConvert(Params);
+            // 004's POS logins send their counter checks as core-transaction codes
+            // (Transaction.CounterChecks.cs).
+            if (((Object[])input.Params)[0] is CoreTransactionsMethods)
+                return ServeCounterChecks((Object[])input.Params);
             // Unboxing to the enum works when element 0 is the enum itself or a boxed value of its
             // underlying type.
             TransMethods method = (TransMethods)((Object[])input.Params)[0];
@@ -176,9 +180,11 @@ namespace Focus.Transactions.Web
 
                             return Compression.Convert(new Output { ReturnData = voucherPostStatus, Message = strKey });
 
-                    // wndVoidAdjustment's credit note or journal (the voucher, the user): posted
-                    // as PostVoucher posts it, by the session's login under its log id.
+                    // wndVoidAdjustment's credit note or journal and wndDayEnd's sales vouchers (the
+                    // voucher, the user): posted as PostVoucher posts it, by the session's login
+                    // under its log id.
                     case TransMethods.PostTransaction:
+                    case TransMethods.SaveTransSales:
                         string strPostMsg = "";
                         VoucherPostStatus postStatus = PostVoucher((Transactions.DataStructs.Transaction)((Object[])input.Params)[1], 0, null, false, strSessionId, ref strPostMsg);
                         return Compression.Convert(new Output { ReturnData = postStatus, Message = strPostMsg });
@@ -473,6 +479,8 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output { ReturnData = rate });
 
                     case TransMethods.GetStock:
+                    // wndDayEnd's wastage entry asks the stock of a product in the same form.
+                    case TransMethods.GetStockEntry:
                         // The three quantities start at zero. They are filled by ref and copied
                         // into the returned StockData, with the method result in Internal.
                         decimal decQuantity = default(decimal);

@@ -7,13 +7,26 @@ using Focus.CoreTransaction.DataStructs;
 namespace Focus.Masters.Web
 {
     /// <summary>
-    /// The POS codes: 010's day-in, denominations, printer configuration and void adjustment
+    /// The POS codes: 010's day-in and day-end, denominations, printer configuration and void adjustment
     /// screens, 004's login checks of the counter (ServiceType.POS, which PosService.svc opens on
     /// this class), and 010's stock allocation of inwards, handed to Focus.CoreTransaction.BL for
     /// the session's company.
     /// </summary>
     public partial class MasterServices : IPosService
     {
+        /// <summary>
+        /// 004's login (user, counter, company): whether the counter is free of another user's
+        /// open day (the day out flag and that user), and the other counter the POS user still
+        /// has an open day on.
+        /// </summary>
+        private static Param ServeLoginChecks(Object[] arrParams)
+        {
+            int iUserId = Convert.ToInt32(arrParams[1]), iCounterId = Convert.ToInt32(arrParams[2]), iCompanyId = Convert.ToInt32(arrParams[3]);
+            if ((CoreTransactionsMethods)arrParams[0] == CoreTransactionsMethods.CheckDayInUsebyCounter)
+                return Compression.Convert(new Output { ReturnData = new DayInDayOut().GetUserEODStatus(iUserId, iCounterId, iCompanyId), Message = string.Empty });
+            return Compression.Convert(new Output { ReturnData = new DayInDayOut().RestrictPosUserToLoginOnAnotherCounter(iUserId, iCounterId, iCompanyId), Message = string.Empty });
+        }
+
         /// <summary>
         /// The parameters follow the code in the order the windows send them; an error comes back
         /// as the Message. Other codes answer null.
@@ -38,18 +51,45 @@ namespace Focus.Masters.Web
                         Convert.ToDecimal(arrParams[5]), ref strErrorMsg, ref iErrorNo, iCompanyId, Convert.ToInt32(arrParams[6]));
                     return Compression.Convert(new Output { ReturnData = iDayInId, Message = strErrorMsg ?? string.Empty, Status = iErrorNo });
 
+                // wndDayEnd: the open day (user-wise, user, counter, outlet, location; the local
+                // currency flag it sends last is not one the look-up takes), the takings by kind
+                // (the day's vouchers, user-wise, user, counter, opening transaction, outlet,
+                // first cash-in, POS and pre-order voucher types, card-wise, location), the card
+                // amounts (user-wise, user, outlet, counter, opening transaction, code, voucher
+                // type, POS and pre-order voucher types, location), the day-end saved (summary,
+                // user-wise, user, counter: true when saved) and the outlet's sales fields for the
+                // mall report (user, location, outlet, counter; Status -1 with no data).
+                case CoreTransactionsMethods.GetDayInDetailsForDayEnd:
+                    DayInStruct objDayOut = new DayInDayOut().GetDayOutDetails(Convert.ToBoolean(arrParams[1]), Convert.ToInt32(arrParams[2]), Convert.ToInt32(arrParams[3]),
+                        Convert.ToInt32(arrParams[4]), iCompanyId, Convert.ToInt32(arrParams[5]));
+                    return Compression.Convert(new Output { ReturnData = objDayOut, Message = string.Empty });
+
+                case CoreTransactionsMethods.GetTransactionAmounts:
+                    VoucherDetails[] arrTakings = new DayInDayOut().GetPOSVoucherAmount((VoucherDetails[])arrParams[1], Convert.ToBoolean(arrParams[2]), Convert.ToInt32(arrParams[3]),
+                        Convert.ToInt32(arrParams[4]), Convert.ToInt64(arrParams[5]), Convert.ToInt32(arrParams[6]), Convert.ToInt32(arrParams[7]), Convert.ToInt32(arrParams[8]),
+                        Convert.ToInt32(arrParams[9]), Convert.ToBoolean(arrParams[10]), iCompanyId, Convert.ToInt32(arrParams[11]), ref strErrorMsg);
+                    return Compression.Convert(new Output { ReturnData = arrTakings, Message = strErrorMsg ?? string.Empty });
+
+                case CoreTransactionsMethods.GetCardTransactionAmounts:
+                    List<CardWiseAmount> lstCards = new DayInDayOut().GetCardWiseAmounts(Convert.ToBoolean(arrParams[1]), Convert.ToInt32(arrParams[2]), Convert.ToInt32(arrParams[3]),
+                        Convert.ToInt32(arrParams[4]), Convert.ToInt64(arrParams[5]), Convert.ToInt32(arrParams[6]), Convert.ToInt32(arrParams[7]), Convert.ToInt32(arrParams[8]),
+                        Convert.ToInt32(arrParams[9]), iCompanyId, ref strErrorMsg, Convert.ToInt32(arrParams[10]));
+                    return Compression.Convert(new Output { ReturnData = lstCards, Message = strErrorMsg ?? string.Empty });
+
+                case CoreTransactionsMethods.SaveDayEndInfo:
+                    bool bDayOut = new DayInDayOut().SaveDayOut((EOD)arrParams[1], Convert.ToBoolean(arrParams[2]), Convert.ToInt32(arrParams[3]), Convert.ToInt32(arrParams[4]),
+                        ref strErrorMsg, ref iErrorNo, iCompanyId);
+                    return Compression.Convert(new Output { ReturnData = bDayOut, Message = strErrorMsg ?? string.Empty, Status = iErrorNo });
+
+                case CoreTransactionsMethods.GetOutletTotSalesAtEODReportValue:
+                    string[] arrFields = new DayInDayOut().GetSalesNetAmtWithoutGST(Convert.ToInt32(arrParams[1]), Convert.ToInt32(arrParams[2]), Convert.ToInt32(arrParams[3]),
+                        Convert.ToInt32(arrParams[4]), iCompanyId, ref strErrorMsg, ref iErrorNo);
+                    return Compression.Convert(new Output { ReturnData = arrFields, Message = strErrorMsg ?? string.Empty, Status = iErrorNo });
+
                 // wndDenominations: the currency's denominations.
                 case CoreTransactionsMethods.GetDenominationDetails:
                     List<DenominationStruct> lstDenominations = new DayInDayOut().GetDenominalDetByCurrency(Convert.ToInt32(arrParams[1]), iCompanyId, ref strErrorMsg);
                     return Compression.Convert(new Output { ReturnData = lstDenominations, Message = strErrorMsg ?? string.Empty });
-
-                // 004's login (user, counter, company): who did the day-in on the counter (the
-                // day out flag and the user), and the machine the POS user is logged in on.
-                case CoreTransactionsMethods.CheckDayInUsebyCounter:
-                    return Compression.Convert(new Output { ReturnData = new DayInDayOut().GetUserEODStatus(Convert.ToInt32(arrParams[1]), Convert.ToInt32(arrParams[2]), iCompanyId), Message = string.Empty });
-
-                case CoreTransactionsMethods.IsRestrictPosUserCount:
-                    return Compression.Convert(new Output { ReturnData = new DayInDayOut().RestrictPosUserToLoginOnAnotherCounter(Convert.ToInt32(arrParams[1]), Convert.ToInt32(arrParams[2]), iCompanyId), Message = string.Empty });
 
                 // wndPrinterConfiguration: the configurations, templates and menus; the header
                 // saved with the ids deleted ("4,9"); one row deleted.

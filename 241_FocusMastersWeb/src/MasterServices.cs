@@ -31,6 +31,11 @@ namespace Focus.Masters.Web
                 && !(arrParams[0] is SynchronizationMethods))
                 return null;
 
+            // 004's login checks of the counter run before there is a session: they name the company.
+            if (arrParams[0] is CoreTransactionsMethods && ((CoreTransactionsMethods)arrParams[0] == CoreTransactionsMethods.CheckDayInUsebyCounter
+                || (CoreTransactionsMethods)arrParams[0] == CoreTransactionsMethods.IsRestrictPosUserCount))
+                return ServeLoginChecks(arrParams);
+
             Common.DataStructs.Session objSession = SessionController.GetSession(strSessionId);
             if (objSession == null)
                 throw new FaultException<InvalidSessionException>(new InvalidSessionException("Invalid Session"), new FaultReason("Invalid Session"));
