@@ -10,6 +10,8 @@ namespace Focus.Common.DataStructs
         // the credit-management service that raises 011's credit-limit approval alerts
         CreditManagementService,
         // the masters module, under which 028's copy-document screen asks for a voucher list
-        Masters
+        Masters,
+        // 028's info-panel report asks a voucher type's report under this name: the voucher module
+        VoucherType = Voucher
     }
 }

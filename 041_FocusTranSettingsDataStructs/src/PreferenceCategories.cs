@@ -184,6 +184,8 @@ namespace Focus.TranSettings.DataStructs
         Display,
         // 010's PDC conversion reads the reverse posting from the voucher posting preferences;
         // numbered on
-        VoucherPosting
+        VoucherPosting,
+        /// <summary>028's info-panel report reads its font size and valuation preference here; numbered on.</summary>
+        Retail
     }
 }

@@ -123,6 +123,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Links (pending documents)", () => new Focus.Transactions.UI.wndLinks()),
             new KeyValuePair<string, Func<FrameworkElement>>("Copy Document", () => new Focus.Transactions.UI.wndCopyDocument(0, false)),
             new KeyValuePair<string, Func<FrameworkElement>>("Pending Link Status", () => new Focus.Transactions.UI.wndPendingLinkStatus()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Info Panel Report", () => new Focus.Transactions.UI.grdInfoPanelReport()),
             new KeyValuePair<string, Func<FrameworkElement>>("Inward Reservation", () => new Focus.Transactions.UI.VoucherPopups.wndInwardReservation(new[] { new Focus.Transactions.DataStructs.Reservations() }, new Focus.Transactions.DataStructs.ResPrefVWSettings(), global::Focus.Common.DataStructs.InvTagInVoucher.DoNotApply, 0, true, 0, false)),
             // 010_FocusCoreTransactionUI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),

@@ -11,5 +11,9 @@ namespace Focus.Transactions.UI
         OpenVchrForEditing = 4,
         PostCogsForDocsWithDontAffectStock = 5,
         ViewTransferPostings = 6,
+        // the report preferences 028's info-panel report reads (PreferenceCategories.Retail and Common); numbered on
+        FontSize = 7,
+        Ledgernotinvaluationreport = 8,
+        RunTotal = 9,
     }
 }
