@@ -186,6 +186,12 @@ namespace Focus.TranSettings.DataStructs
         // numbered on
         VoucherPosting,
         /// <summary>028's info-panel report reads its font size and valuation preference here; numbered on.</summary>
-        Retail
+        Retail,
+        // 028's hire-purchase sale reads its receipt documents from the hire-purchase settings,
+        // the asset register from the fixed-asset settings, the base currency from the
+        // accounting settings (other names)
+        HirePurchase = HP,
+        AssetPurchase = FixedAssets,
+        AccountingPolicy = Accounting,
     }
 }
