@@ -185,6 +185,8 @@ namespace Focus.TranSettings.DataStructs
         // 010's PDC conversion reads the reverse posting from the voucher posting preferences;
         // numbered on
         VoucherPosting,
+        /// <summary>028's info-panel report reads its font size and valuation preference here; numbered on.</summary>
+        Retail,
         // 028's hire-purchase sale reads its receipt documents from the hire-purchase settings,
         // the asset register from the fixed-asset settings, the base currency from the
         // accounting settings (other names)
