@@ -93,5 +93,7 @@ namespace FControls
 		DateType = Date,
 		TimType = Time,
 		MultilineEdit = TextBox,
+		// 010's assigned-users control: the rows' tick column
+		CheckBoxSelector = CheckBox,
 	}
 }

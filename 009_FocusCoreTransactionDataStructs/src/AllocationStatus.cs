@@ -20,6 +20,10 @@ namespace Focus.CoreTransaction.DataStructs
         Default,
         Inprogress,
         // the mobile lists' finished documents (008's clsAssignedUsers); numbered on
-        COMPLETED
+        COMPLETED,
+        // 010's assigned-users control: a document fully assigned and one assigned only in part;
+        // numbered on
+        FullyAssigned,
+        IncompleteAssignment
     }
 }

@@ -131,7 +131,15 @@ namespace Focus.CoreTransaction.DataStructs
         Count,
         Picklist,
         Replenishment,
-        PackingSlip
+        PackingSlip,
+        // 010's assigned-users control (wndAssignedUsersNew) tells these allocations apart too;
+        // numbered on, no source gives them
+        SalesInvoice,
+        Supervision,
+        QualityAssurance,
+        ReplenishmentManual,
+        Mergebin,
+        IMSalesOrder
     }
 
    /// <summary>

@@ -9,6 +9,8 @@ namespace Focus.CoreTransaction.DataStructs
         Normal = 2,
         High = 3,
         // 010's quantity-wise allocation lists Normal, Moderate, High; no source gives its number
-        Moderate = 4
+        Moderate = 4,
+        // 010's assigned-users control's name of the middle priority
+        Medium = Moderate
     }
 }

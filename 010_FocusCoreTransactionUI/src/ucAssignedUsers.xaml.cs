@@ -4,6 +4,7 @@ namespace Focus.CoreTransaction.UI
     using Focus.Conn;
     using Focus.CoreMasters.DataStructs;
     using Focus.CoreTransaction.DataStructs;
+    using Focus.Masters.DataStructs;
     using FControls;
     using System;
     using System.Collections.Generic;

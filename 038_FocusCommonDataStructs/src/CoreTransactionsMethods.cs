@@ -78,5 +78,15 @@ namespace Focus.Common.DataStructs
         // 010's EOD summary: the day end's save and the outlet's total sales file of the day
         DayEndInsert,
         getEODExcelReportBytes,
+        // 010's assigned-users control (wndAssignedUsersNew): the users' lists, details and
+        // line-wise allocations, their deletion, the load summary and the allocation progress
+        GetAssignedUsersDetails,
+        GetAssignedUsersLinewise,
+        DeleteAssignedUsers,
+        ExecuteLoadSummary,
+        GetLoadSummary,
+        GetAllocationProgress,
+        SaveAllocationProgress,
+        GetVouchersCountwithAllocProgress,
     }
 }

@@ -257,5 +257,7 @@ namespace Focus.Common.DataStructs
         TimeDataType = Time,
         TimePicker = Time,
         NumericData = Integer,
+        // 010's assigned-users control: a date and time (24-hour clock) column
+        DateTime24 = DateTime,
     }
 }

@@ -45,5 +45,9 @@ namespace Focus.Common.DataStructs
         // 028's hire-purchase sale: no master type; a field whose master type is above it is a
         // master look-up
         Default = TVAT,
+        // 010's assigned-users control: the sales men and the gates masters it looks up;
+        // numbered on
+        SalesMan = 51,
+        Gate = 52,
     }
 }

@@ -118,5 +118,7 @@ namespace Focus.Common.DataStructs
         // 010's day end: the product look-up of its stock and wastage grids (a master look-up by
         // MasterTypeId)
         Product = Inbuilt,
+        // 010's assigned-users control: a master look-up by MasterTypeId (another name)
+        MasterControl = Inbuilt,
     }
 }

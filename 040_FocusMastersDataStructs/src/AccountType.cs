@@ -20,6 +20,10 @@ namespace Focus.Masters.DataStructs
         // 010's quantity-wise allocation: the vendor accounts (6, as the import lists them) and
         // the other cash purchase accounts (no source gives their id: 18)
         Vendor = 6,
-        OtherCashPurchase = 18
+        OtherCashPurchase = 18,
+        // 010's assigned-users control's names of the vendor, customer and sales accounts
+        Sundry_Creditors = Vendor,
+        Sundry_Debtors = Customer,
+        Sales_Account = Sales
     }
 }

@@ -146,6 +146,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Employee Documents", () => new Focus.CoreTransaction.UI.wndEmployeeDocDetails(new int[0], 0)),
             new KeyValuePair<string, Func<FrameworkElement>>("Stock Move", () => new Focus.CoreTransaction.UI.wndMove()),
             new KeyValuePair<string, Func<FrameworkElement>>("Assigned Users (outward)", () => new Focus.CoreTransaction.UI.wndAssignedUsers(global::Focus.CoreTransaction.DataStructs.AllocationType.Outward, new int[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("Assigned Users (documents and lines)", () => new Focus.CoreTransaction.UI.wndAssignedUsersNew(global::Focus.CoreTransaction.DataStructs.AllocationType.Picking, new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Allocation Filter", () => new Focus.CoreTransaction.UI.wndFilter(global::Focus.CoreTransaction.DataStructs.AllocationType.IssueAllocation)),
             new KeyValuePair<string, Func<FrameworkElement>>("Allocation Grid Customization", () => new Focus.CoreTransaction.UI.wndGridCustomize(new Focus.CoreTransaction.DataStructs.GridCustomization[0], global::Focus.CoreTransaction.DataStructs.AllocationType.IssueAllocation)),
             new KeyValuePair<string, Func<FrameworkElement>>("Load Summary", () => new Focus.CoreTransaction.UI.wndLoadSummary(new int[0])),
