@@ -8,7 +8,7 @@ namespace Focus.Transactions.DataStructs
     /// constructor.
     /// </summary>
     [Serializable, DataContract]
-    public class DataLink
+    public partial class DataLink
     {
         // Fields
         private long m_iBaseTransactionId;

@@ -472,7 +472,7 @@ namespace Focus.Transactions.DataStructs
     /// </summary>
     [Serializable]
     [DataContract]
-    public class LoadedData
+    public partial class LoadedData
     {
         /// <summary>
         /// The data contract serializes these fields only through the properties below. The

@@ -9,7 +9,7 @@ namespace Focus.Transactions.DataStructs
     /// so edits to the copy do not reach the source.
     /// </summary>
     [Serializable, DataContract]
-    public class TransBody
+    public partial class TransBody
     {
         private BodyFlags m_objFlags;
 

@@ -1748,7 +1748,7 @@ namespace Focus.Transactions.UI
                             // For the field coded "tgr", the original amounts and derived base
                             // amounts are not recomputed. Only the existing base amounts are
                             // rounded.
-                            if (m_lstFooterFields[i].Code != "tgr")
+                            if (m_lstFooterFields[i].VariableName != "tgr")
                             {
                                 lstBody[k].OriginalAmounts[0] =
                             RoundOff(lstBody[k].OriginalAmounts[0], m_dGeneralRoundOff, m_iRoundingType);

@@ -1,4 +1,5 @@
 using System;
+using ReturnData = Focus.Common.DataStructs.Output;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -524,10 +525,10 @@ namespace Focus.Transactions.UI
                 {
                     // A trigger message is shown only when it maps to non-empty text. If only
                     // TriggerDocSuspended is set, strMsg stays empty and nothing is shown.
-                    if (objStat.TriggerDocSuspended || objStat.TriggerMessage != TriggerToUIMessages.TG_NONE)
+                    if (objStat.TriggerDocSuspended || objStat.TriggerMessage != MessagesToUI.None)
                     {
                         String strMsg = "";
-                        if (objStat.TriggerMessage != TriggerToUIMessages.TG_NONE)
+                        if (objStat.TriggerMessage != MessagesToUI.None)
                         {
                             strMsg = GetMessageString(objStat.TriggerMessage);
                         }

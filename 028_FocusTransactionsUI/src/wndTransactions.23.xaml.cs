@@ -757,9 +757,9 @@ namespace Focus.Transactions.UI
                             { continue; }
 
                             BillAdjustment objAdjustment = (BillAdjustment)arrBillAdj[0].Tag;
-                            if (Convert.ToInt32(r["RefId"]) == objAdjustment.EntryNo)
+                            if (Convert.ToInt32(r["RefId"]) == objAdjustment.iRef)
                             {
-                                objAdjustment.dAmount = Convert.ToDecimal(r["AdjAmount"]);
+                                objAdjustment.mNativeCurrency = Convert.ToDecimal(r["AdjAmount"]);
                                 grdBody.SetCellText(grdBody.CurrentCellInfo.RowIndex, (int)m_iBillwiseCol, objAdjustment.sReference, true);
                                 arrBillAdj[0].Name = objAdjustment.sReference;
                                 arrBillAdj[0].Tag = objAdjustment;

@@ -299,7 +299,7 @@ namespace Focus.Transactions.UI
                             {
                                 if (!m_bLoading && m_iMaxReleaseCol > 0 && m_objTrans.Header.Flags.Editing)
                                 {
-                                    var arrLinks = m_lstLinks.Where(p => p.ID == m_objCurrentTransaction.LinkRowIndex).ToArray();
+                                    var arrLinks = m_lstLinks.Where(p => p.ID == e.RowIndex).ToArray();
                                     int iLinkMasterId = 0;
                                     if (arrLinks.Length != 0)
                                     {

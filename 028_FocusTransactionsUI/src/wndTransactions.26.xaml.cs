@@ -798,7 +798,7 @@ namespace Focus.Transactions.UI
 
                         BA.AdjustBill(lstBillAdjust.ToArray(), m_arrBillAdjusted, m_objTrans.Header.Flags.PostCashEntry ? CallingType.Advance : (CallingType)m_objVoucherSettings.Misc.ARAPBillAdj, (ReferenceType)m_objVoucherSettings.Misc.ARAPOptions, m_objTrans.Header.Date, m_objTrans.Header.CreatedTime, m_bSalesType,
                                     bIsDR ? m_objTrans.BodyData[0].Book : m_objTrans.BodyData[0].Code, m_objTrans.Header.HeaderId, (m_objVoucherSettings.Inventory.InventoryFlag & 0x0000001000) != 0,
-                                    (lstBillAdjust[0].mBAIDInvoiceCurrency > 0), trackObj.AllowOnAccount, m_objTrans.Header.DocNo, m_objTrans.BodyData[0].FATag, (VTTYPE)(m_iVoucherType & 0xFF00), eTags, false, strNarration, "", m_dGeneralRoundOff, m_iRoundingType);
+                                    (lstBillAdjust[0].mBAIDInvoiceCurrency > 0), trackObj.AllowOnAccount, m_objTrans.Header.DocNo, m_objTrans.BodyData[0].FATag, (VTTYPE)(m_iVoucherType & 0xFF00), eTags, false, strNarration, "", (double)m_dGeneralRoundOff, m_iRoundingType);
                     }
                 }
                 e.Handled = true;

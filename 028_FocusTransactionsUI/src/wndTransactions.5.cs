@@ -568,7 +568,7 @@ namespace Focus.Transactions.UI
                     #region Populate Header Fields According to Link
                     for (int iFieldCount = 0; iFieldCount < m_lstHeaderFields.Count; iFieldCount++)
                     {
-                        if (m_lstHeaderFields[iFieldCount].FieldId == (int)Masters.DataStructs.Fields.Book)
+                        if (m_lstHeaderFields[iFieldCount].FieldId == (int)Fields.Book)
                         {
                             // The source book is applied only to a header that has no book yet,
                             // and only when this link's column mapping includes book or book type.
@@ -634,7 +634,7 @@ namespace Focus.Transactions.UI
                                 }
                             }
                         }
-                        else if (m_lstHeaderFields[iFieldCount].FieldId == (int)Masters.DataStructs.Fields.Code)
+                        else if (m_lstHeaderFields[iFieldCount].FieldId == (int)Fields.Code)
                         {
                             // Code is copied only into an empty header; a header that already has
                             // a party is left unchanged.
@@ -646,7 +646,7 @@ namespace Focus.Transactions.UI
 
                             }
                         }
-                        else if (m_lstHeaderFields[iFieldCount].FieldId == (int)Masters.DataStructs.Fields.Currency)
+                        else if (m_lstHeaderFields[iFieldCount].FieldId == (int)Fields.Currency)
                         {
                             if (arrBodyData[0].CurrencyId > 0 && (m_lstHeaderFields[iFieldCount].Control as FOptionControl).SelectedID <= 0)
                             {
@@ -711,7 +711,7 @@ namespace Focus.Transactions.UI
                             if (m_dExchangeRate != 0)
                                 arrBodyData[0].ExchangeRate = m_dExchangeRate;
                         }
-                        else if (m_lstHeaderFields[iFieldCount].FieldId == (int)Masters.DataStructs.Fields.Local_Exchg_Rate)
+                        else if (m_lstHeaderFields[iFieldCount].FieldId == (int)Fields.Local_Exchg_Rate)
                         {
                             FTextBox ftbControl = (m_lstHeaderFields[iFieldCount].Control as FTextBox);
                             ftbControl.FText = arrBodyData[0].LocalExchangeRate.ToString();

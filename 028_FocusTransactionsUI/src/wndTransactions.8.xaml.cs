@@ -224,7 +224,7 @@ namespace Focus.Transactions.UI
                 objBinQty[0].BinName = BinName;
                 // The whole base quantity goes into the single receiving-floor bin.
                 objBinQty[0].Quantity = dBaseQuantity;
-                objBinQty[0].AllocTag = GetTagValue(iRowIndex, _PrefTags.AllocationTAG);
+                objBinQty[0].AllocTag = GetTagValue(iRowIndex, (int)_PrefTags.AllocationTAG);
                 objBinQty[0].BatchId = iBatchId;
                 objBinQty[0].BodyId = Convert.ToInt32(grdBody.GetText(iRowIndex, 0));
 
@@ -239,7 +239,7 @@ namespace Focus.Transactions.UI
                     objWndBinPopup = new wndBinsPopup(GetBinpopupObject(!bReceipt/* bDontAssignBins */ && m_bInwardsDoc, iItem, 0, dBaseQuantity, null,
                       objRemainingBin, strBatch, iInvTag, iTransactionId, new int[] { iExceptionGroup }, m_bSourceSingleSelectionInBin,
                        iUnit, dItemCapcity, iBatchId, (m_iVoucherType & 0xFF00),
-                        null, GetTagValue(iRowIndex, _PrefTags.AllocationTAG), totalSplitQty, budgetId, iVTrackingId, sUnit, dConvF));
+                        null, GetTagValue(iRowIndex, (int)_PrefTags.AllocationTAG), totalSplitQty, budgetId, iVTrackingId, sUnit, dConvF));
                 }
                 else
                 {
@@ -248,7 +248,7 @@ namespace Focus.Transactions.UI
                          new int[] { iExceptionGroup }, m_bSourceSingleSelectionInBin, iUnit, dItemCapcity, iBatchId,
                          (m_iVoucherType & 0xFF00),
                          null,
-                         GetTagValue(iRowIndex, _PrefTags.AllocationTAG), totalSplitQty, budgetId, iVTrackingId, sUnit, dConvF));
+                         GetTagValue(iRowIndex, (int)_PrefTags.AllocationTAG), totalSplitQty, budgetId, iVTrackingId, sUnit, dConvF));
                 }
 
                 if (bAutoAllocate)

@@ -25,5 +25,10 @@ namespace Focus.Common.DataStructs
 
         [DataMember]
         public string Symbol { get; set; }
+
+        /// <summary>The factor the voucher entry scales base amounts by before rounding them to it
+        /// (1: amounts as they are).</summary>
+        [DataMember]
+        public decimal Multiplier { get; set; } = 1m;
     }
 }

@@ -681,5 +681,45 @@ namespace Focus.Common.DataStructs
                 return regKey == null ? null : regKey.GetValue(strName);
             }
         }
+
+        /// <summary>
+        /// A rule condition's comparison as the formula writes it (== != &lt; &gt; &lt;= &gt;=).
+        /// </summary>
+        public static string GetRuleOperator(RuleOperators eOperator)
+        {
+            switch (eOperator)
+            {
+                case RuleOperators.NotEqual: return "!=";
+                case RuleOperators.LessThan: return "<";
+                case RuleOperators.GreaterThan: return ">";
+                case RuleOperators.LessThanOrEqual: return "<=";
+                case RuleOperators.GreaterThanOrEqual: return ">=";
+                default: return "==";
+            }
+        }
+
+        /// <summary>
+        /// The master type a formula variable reads a field of: a master's variable is written
+        /// "m&lt;master type id&gt;.&lt;field&gt;" (no source gives the form); 0 for any other variable.
+        /// </summary>
+        public static int GetMasterTypeIdFromVariable(string strVariable)
+        {
+            if (string.IsNullOrEmpty(strVariable))
+                return 0;
+            int iDot = strVariable.IndexOf('.');
+            int iMasterType;
+            if (iDot > 1 && char.ToLower(strVariable[0]) == 'm' && int.TryParse(strVariable.Substring(1, iDot - 1), out iMasterType))
+                return iMasterType;
+            return 0;
+        }
+
+        /// <summary>
+        /// A batch's quantity (in the base unit) in the row's unit: divided by the row's
+        /// conversion factor (base quantity per unit; 0 as 1) and rounded to iDecimals places.
+        /// </summary>
+        public static decimal BatchRoundOff(decimal dBaseQty, decimal dFactor, int iDecimals)
+        {
+            return RoundOff(dBaseQty / (dFactor == 0m ? 1m : dFactor), iDecimals);
+        }
     }
 }

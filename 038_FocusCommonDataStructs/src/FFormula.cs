@@ -57,6 +57,43 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// A rule's condition whose operands are text ("a==b&&c!=d"): each comparison compares its
+        /// two sides as numbers when both are numbers, else as text ignoring case; the conditions
+        /// are joined left to right by && and ||. Gives "1" or "0".
+        /// </summary>
+        public string StringExpressionEvalution(string strExpression)
+        {
+            string[] arrOps = { "==", "!=", "<=", ">=", "<", ">" };
+            bool bResult = true;
+            string strJoin = "&&";
+            foreach (string strPart in System.Text.RegularExpressions.Regex.Split(strExpression, "(&&|\\|\\|)"))
+            {
+                if (strPart == "&&" || strPart == "||")
+                {
+                    strJoin = strPart;
+                    continue;
+                }
+                string strCond = strPart.Replace("(", "").Replace(")", "");
+                bool bCond = false;
+                foreach (string strOp in arrOps)
+                {
+                    int iAt = strCond.IndexOf(strOp, StringComparison.Ordinal);
+                    if (iAt < 0)
+                        continue;
+                    string strLeft = strCond.Substring(0, iAt).Trim(), strRight = strCond.Substring(iAt + strOp.Length).Trim();
+                    double dLeft, dRight;
+                    int iCompare = double.TryParse(strLeft, NumberStyles.Any, CultureInfo.InvariantCulture, out dLeft) && double.TryParse(strRight, NumberStyles.Any, CultureInfo.InvariantCulture, out dRight)
+                        ? dLeft.CompareTo(dRight) : string.Compare(strLeft, strRight, StringComparison.OrdinalIgnoreCase);
+                    bCond = strOp == "==" ? iCompare == 0 : strOp == "!=" ? iCompare != 0 : strOp == "<=" ? iCompare <= 0
+                        : strOp == ">=" ? iCompare >= 0 : strOp == "<" ? iCompare < 0 : iCompare > 0;
+                    break;
+                }
+                bResult = strJoin == "&&" ? bResult && bCond : bResult || bCond;
+            }
+            return bResult ? "1" : "0";
+        }
+
+        /// <summary>
         /// The variables of a formula, in the order they stand; with bDistinct each name once.
         /// </summary>
         public string[] GetVariables(string strFormula, bool bDistinct = false)

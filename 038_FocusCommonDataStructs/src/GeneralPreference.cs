@@ -48,5 +48,18 @@ namespace Focus.Common.DataStructs
         /// </summary>
         [DataMember]
         public BatchOptions BatchOptions { get; set; } = new BatchOptions();
+
+        /// <summary>
+        /// The expense account the non-recoverable part of a proportionate input VAT goes to (the
+        /// voucher entry's local VAT preference).
+        /// </summary>
+        [DataMember]
+        public int ProportionateExpenseAccount { get; set; }
+
+        /// <summary>
+        /// Bills picked by hand in the bill-wise popup take their parent's reference.
+        /// </summary>
+        [DataMember]
+        public bool ManualBillParent { get; set; }
     }
 }

@@ -59,5 +59,12 @@ namespace Focus.Common.DataStructs
         /// </summary>
         [DataMember]
         public string ExtraInfo { get; set; }
+
+        /// <summary>
+        /// The kind of master a pair of the masters list stands for (the FA tag, the inventory
+        /// tag, …): the voucher entry finds the tags' names by it.
+        /// </summary>
+        [DataMember]
+        public DataType DataType { get; set; }
     }
 }

@@ -10,6 +10,12 @@ namespace Focus.Common.DataStructs
     [Serializable, DataContract]
     public class LocalCurrency
     {
+        /// <summary>
+        /// The general-ledger preference EnableLocalCurrency's value that keeps the local currency
+        /// in place of the base currency; no source gives the number.
+        /// </summary>
+        public const int InPlaceLocal = 2;
+
         [DataMember]
         public int CurrencyId { get; set; }
 

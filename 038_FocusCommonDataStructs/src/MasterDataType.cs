@@ -242,6 +242,10 @@ namespace Focus.Common.DataStructs
         // names; the look-up panel field is numbered on
         OptionControl = LookUp,
         Dropdown = DropDownList,
-        OptionPanel = FormulaList + 1
+        OptionPanel = FormulaList + 1,
+        // 028's voucher entry header: a search box over a master (its option control's extra
+        // filter) and a field of fixed choices; numbered on, no source gives them
+        Search = OptionPanel + 1,
+        Enum = OptionPanel + 2
     }
 }

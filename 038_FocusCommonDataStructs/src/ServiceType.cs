@@ -53,6 +53,8 @@ namespace Focus.Common.DataStructs
         ReportServer = RDService,
         // the name 015's unregistered-dealer purchase gives the transaction service (it sends it
         // TransMethods.DeleteTransactions)
-        TransM = Transaction
+        TransM = Transaction,
+        // the name 028's voucher entry gives the scheduler service when it queues an escalation job
+        SchedulerProxy = Scheduler
     }
 }

@@ -721,6 +721,12 @@ namespace Focus.Common.DataStructs
         get_TransVouchView,
         get_VoucherSetting,
         loadBomDetails,
-        set_CreateFieldInsert
+        set_CreateFieldInsert,
+        // 028's voucher entry: raise a cheque's return, print the rows' barcode labels, process an
+        // invoice's GST return data, print through the printing service; no service answers them yet
+        RaiseChequeReturn,
+        PrintBarcode,
+        ProcessGSTR,
+        PrintThroughService
     }
 }

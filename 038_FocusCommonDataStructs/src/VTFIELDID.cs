@@ -204,7 +204,8 @@ namespace Focus.Common.DataStructs
         // numbered on); a screen-data field carries the SCREENDATAFIELD bit in its id
         UNIT = Unit,
         ITEM = PRODUCT,
-        BATCH = BATCHNO,
+        // the batch picker column; the voucher entry tells it from the batch number (BATCHNO)
+        BATCH = VTFLD_BATCH,
         GROSS_AMOUNT = GROSS,
         BOOKMASTER = BOOK,
         DEBIT = DRAMOUNT,
@@ -303,6 +304,12 @@ namespace Focus.Common.DataStructs
         VTF_RESERVATION = 65824,
         WAREHOUSE = 65825,
         XRATE = 65826,
+        // the voucher entry's editor columns beside BINSEDITOR (batches, bins, BOM, second bins);
+        // numbered on, no source gives them
+        BATCHEDITOR = 65827,
+        BINEDITOR = 65828,
+        BOMEDITOR = 65829,
+        BIN2EDITOR = 65830,
         // 028's copy-document screen's names of the fields above; the fields it names that no
         // source gives are numbered on, and FLD_NET (a bit its net-amount fields carry) takes a
         // free bit above SCREENDATAFIELD

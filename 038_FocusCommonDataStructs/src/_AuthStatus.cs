@@ -18,5 +18,7 @@ namespace Focus.Common.DataStructs
         // 006's inter-company postings: a line authorized (as Authorized) or not yet (as Pending)
         Auth = Authorized,
         UnAuthorise = Pending,
+        // 028's posting details: a row put on hold (left out of the postings shown); numbered on
+        Hold = 10,
     }
 }

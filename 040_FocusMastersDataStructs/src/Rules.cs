@@ -6,6 +6,16 @@ namespace Focus.Masters.DataStructs
     [Serializable, DataContract]
     public class Rules
     {
+        /// <summary>
+        /// What a rule body's message does (RuleBody.MessageType): tells, asks to go on, or stops
+        /// the save; no source gives the numbers.
+        /// </summary>
+        public enum MessageAction : byte
+        {
+            Intimation = 1,
+            Conformation = 2,
+            StopSaving = 3
+        }
 
         [DataMember]
         public RuleBody[] RuleBody { get; set; }

@@ -11,5 +11,11 @@ namespace Focus.Transactions.DataStructs
             New = 0,
             Agst = 2
         }
+
+        /// <summary>
+        /// The kind of reference an adjusted bill is (on account, on advance account): the
+        /// voucher entry takes the adjusted amount back when one is.
+        /// </summary>
+        public Focus.Common.DataStructs.ReferenceDetailsKind iKind { get; set; }
     }
 }

@@ -35,6 +35,15 @@ namespace Focus.Transactions.UI
         }
 
         /// <summary>
+        /// The local (VAT) preferences the voucher entry reads: kept with the company's general
+        /// preferences.
+        /// </summary>
+        public static Focus.Common.DataStructs.GeneralPreference LocalPref
+        {
+            get { return Pref; }
+        }
+
+        /// <summary>
         /// The value of preference iFieldId of the category in the company's preferences.
         /// </summary>
         public static int GetValue(CompanyPreferences objPreferences, PreferenceCategories eCategory, int iFieldId)

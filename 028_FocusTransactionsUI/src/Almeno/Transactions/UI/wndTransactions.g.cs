@@ -109,7 +109,7 @@ namespace Focus.Transactions.UI {
                                     || (m_lstHeaderFields[i].Control as FControls.FOptionControl).SelectedID <= 0) {
                                     int iProdTag = 0;
                                     for (int k = m_objTrans.BodyData.Length - 1; k >= 0; k--) {
-                                        if (m_objTrans.BodyData[k].RowType == global::Focus.Transactions.DataStructs._RowType.Account) {
+                                        if (m_objTrans.BodyData[k].RowType == global::Focus.Common.DataStructs._RowType.Account) {
                                             iProdTag = m_objTrans.BodyData[k].InvTag;
                                             break;
                                         }
