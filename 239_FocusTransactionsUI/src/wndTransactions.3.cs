@@ -50,7 +50,6 @@ namespace Focus.Transactions.UI
         {
             m_iVoucherType = iVoucherType;
             m_frmParent = frmParent;
-            m_objGrid = new VoucherGridMasters(grdBody);
         }
 
         #region Toolbar

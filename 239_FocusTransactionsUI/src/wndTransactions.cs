@@ -53,6 +53,37 @@ namespace Focus.Transactions.UI
         public wndTransactions()
         {
             InitializeComponent();
+            m_objTrans = new Transaction();
+            m_objGrid = new VoucherGridMasters(grdBody);
+        }
+
+        /// <summary>
+        /// A screen that shows the transaction given (a document the voucher popup opens whole).
+        /// </summary>
+        public wndTransactions(Transaction objTrans) : this()
+        {
+            m_objTrans = objTrans;
+            m_iVoucherType = objTrans.Header.VoucherType;
+        }
+
+        /// <summary>
+        /// The voucher type the screen enters.
+        /// </summary>
+        public int VoucherType
+        {
+            get { return m_iVoucherType; }
+            set { m_iVoucherType = value; }
+        }
+
+        /// <summary>
+        /// Loads a document of the voucher type by its id (as objLoadBy reads it) before the screen
+        /// is shown: the screen shows it when it loads.
+        /// </summary>
+        public async System.Threading.Tasks.Task ShowDocAsync(int iVoucherType, long iId, LoadTransactionBy objLoadBy)
+        {
+            if (iVoucherType != 0)
+                m_iVoucherType = iVoucherType;
+            m_objTrans = await General.LoadVoucherByIdAsync(m_iVoucherType, iId, objLoadBy, 0) ?? new Transaction();
         }
 
         #region ITabMdi Members
