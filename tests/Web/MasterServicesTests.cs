@@ -46,6 +46,18 @@ namespace Focus.Tests.Web
             AssertReaches(new SchedulerFactory().Open(new Uri("http://127.0.0.1/Scheduler.svc")), "Scheduler.svc", ServiceType.Scheduler);
         }
 
+        // The login window's counter check comes before there is a session: it is answered for
+        // the company it names, not refused as an invalid session (with no SQL Server here the
+        // look-up finds nothing).
+        [Fact]
+        public void LoginCounterCheckIsAnsweredWithoutASession()
+        {
+            Param objReply = new MasterServices().ServeRequest(Compression.Convert(new Input { Params = new object[] { CoreTransactionsMethods.CheckDayInUsebyCounter, 1, 2, 75 } }), string.Empty);
+            Output objOutput = (Output)Compression.DeConvert(objReply);
+            Assert.Null(objOutput.ReturnData);
+            Assert.Equal(string.Empty, objOutput.Message);
+        }
+
         private static void AssertReaches(ServiceHost objHost, string strSvc, ServiceType eType)
         {
             ServiceEndpoint objEndpoint = objHost.Description.Endpoints[0];
