@@ -66,8 +66,8 @@ namespace Focus.Common.DataStructs
         /// <summary>
         /// The number that follows a document, batch or serial number: the digits at its end are
         /// counted on by one, keeping their width ("B009" gives "B010", "B99" gives "B100"); a
-        /// number without digits at its end (or none) gets "1" appended. A number whose digits do not fit an
-        /// Int64 gives back the conversion's error text, which callers look for.
+        /// number without digits at its end (or none) gets "1" appended. A number whose digits, or the next
+        /// number, do not fit an Int64 gives back the conversion's error text, which callers look for.
         /// </summary>
         public static string GetNextNo(string strNo)
         {
@@ -80,7 +80,7 @@ namespace Focus.Common.DataStructs
                 string strDigits = strNo.Substring(iDigitsAt);
                 if (strDigits.Length == 0)
                     return strNo + "1";
-                long lNext = checked(Convert.ToInt64(strDigits) + 1);
+                long lNext = Convert.ToInt64((decimal)Convert.ToInt64(strDigits) + 1);
                 return strNo.Substring(0, iDigitsAt) + lNext.ToString().PadLeft(strDigits.Length, '0');
             }
             catch (Exception ex)

@@ -51,6 +51,7 @@ namespace Focus.Tests.MRP
         [InlineData("PLAN", "PLAN1")]
         [InlineData("", "1")]
         [InlineData("R99999999999999999999", "Value was either too large or too small for an Int64.")]
+        [InlineData("R9223372036854775807", "Value was either too large or too small for an Int64.")]
         public void TheNextNumberCountsOnInTheDigitsWidth(string strLast, string strNext)
         {
             Assert.Equal(strNext, FConvert.GetNextNo(strLast));
