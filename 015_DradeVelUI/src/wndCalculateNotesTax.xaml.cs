@@ -721,7 +721,7 @@ namespace DradeVel.UI
             string sInvNo = string.Empty;
             string sInvNo1 = string.Empty;
             List<ClsReturnsTax> objRates;
-            List<IDName> lstProductsDetails = new List<IDName>();
+            List<IdNamePair> lstProductsDetails = new List<IdNamePair>();
             bool result = false;
 
             try
@@ -740,7 +740,7 @@ namespace DradeVel.UI
 
                     if (sBusinessType == "CN-Purchase" || sBusinessType == "DN-Purchase")
                     {
-                        lstProductsDetails = new List<IDName>();
+                        lstProductsDetails = new List<IdNamePair>();
 
                         sAbbr = string.Empty;
                         sInvNo = string.Empty;

@@ -52,6 +52,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Unregistered Dealer Purchases", () => new DradeVel.UI.wndURDealerPurchase(new List<DradeVel.DataStructs.ClsRMCVoucherData>(), 0, string.Empty, false, false, false, 0, false, string.Empty, new List<DradeVel.DataStructs.ValidateProduct>(), 0, string.Empty)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Credit/Debit Note Taxes", () => new DradeVel.UI.wndCalculateCDNotesTax(new List<DradeVel.DataStructs.ClsNotesTaxRates>(), "CN-Sales", 0, false)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Credit/Debit Note Taxes (e-Invoice)", () => new DradeVel.UI.wndCalculateCDNotesTaxNew(new DradeVel.DataStructs.GSTPreferences(), new List<DradeVel.DataStructs.ClsNotesTaxRates>(), "CN-Sales", 0, false, 0)),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: Credit/Debit Note Taxes (sales/purchase notes)", () => new DradeVel.UI.wndCalculateNotesTax(new List<DradeVel.DataStructs.ClsNotesTaxRates> { new DradeVel.DataStructs.ClsNotesTaxRates() }, false, "CN-Sales", 0, false, 0, false)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2 Data Not Available in Accounts", () => new DradeVel.UI.wndDataNotAvailableInAccts(new List<DradeVel.DataStructs.GSTRDNAFields>())),
             // 003_FocusCommonUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
