@@ -97,6 +97,15 @@ namespace Focus.GSTN.API.Clients
             return Answer("POST", sUrl, objRequest);
         }
 
+        /// <summary>
+        /// Asks whether the customer's credits still cover the company's GSTIN before a bulk
+        /// e-invoice/e-way bill generation (an error with a message when they run low).
+        /// </summary>
+        public FResult TaxPayerAPIValidate(TaxpayerValidate objRequest)
+        {
+            return Answer("POST", GSTNConstants.TaxpayerValidateURL, objRequest);
+        }
+
         /// <summary>Asks whether credits can be bought online (status 1: the recharge is offered).</summary>
         public FResult checkpaymentgateway()
         {
