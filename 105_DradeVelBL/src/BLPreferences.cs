@@ -292,6 +292,19 @@ namespace DradeVel.BL
         }
 
         /// <summary>
+        /// The bulk e-invoice screen's voucher types: each voucher type mapped for e-invoicing
+        /// once, with its name and its kind iVType from the voucher class, numbered as the
+        /// e-invoice voucher mapping numbers it (1 sales, 2 purchases, 3 sales returns, 4 purchase
+        /// returns, 5 credit note, 6 debit note, 7 receipt, 8 payment, 9 and 10 the other classes
+        /// that mapping names, 0 any other); null with the reason in strError when the query fails.
+        /// </summary>
+        public List<EInvoice> GetBulkEInvoiceMappingDetails(int iCompId, ref string strError)
+        {
+            DataSet ds = objBLReg.GetData(string.Format("select distinct s.iVoucherType, v.sName sVoucherName, CASE WHEN (s.iVoucherType&0xff00 IN (3328,5632,6144,6912,7424)) THEN 1 WHEN (s.iVoucherType&0xff00 IN (768,1280,2304,2560,7936,8192)) THEN 2 WHEN (s.iVoucherType&0xff00 = 1792) THEN 3 WHEN (s.iVoucherType&0xff00 = 6400) THEN 4 WHEN (s.iVoucherType&0xff00 = 4096) THEN 5 WHEN (s.iVoucherType&0xff00 = 3840) THEN 6 WHEN (s.iVoucherType&0xff00 = 4608) THEN 7 WHEN (s.iVoucherType&0xff00 = 4864) THEN 8 WHEN (s.iVoucherType&0xff00 = 2048) THEN 9 WHEN (s.iVoucherType&0xff00 = 5376) THEN 10 ELSE 0 END iVType from cGST_EInvoiceSections_{0} s JOIN cCore_Vouchers_{0} v ON v.iVoucherType = s.iVoucherType", GetiYearID.iYearID), ref strError, iCompId);
+            return ds == null ? null : objBLGen.ConvertToList<EInvoice>(ds);
+        }
+
+        /// <summary>
         /// The GST fields of a return section's voucher mapping: each field's name in the voucher
         /// (Name) with the parameter the return reads it by (Tag): the taxable value and the tax
         /// rates and amounts that every section's mapping is read by (txval, crt, srt, irt, csrt,
