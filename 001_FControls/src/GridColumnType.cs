@@ -93,5 +93,8 @@ namespace FControls
 		DateType = Date,
 		TimType = Time,
 		MultilineEdit = TextBox,
+		// 015's voucher fields mapping: its field drop-downs and its account look-ups on a view
+		Combo = Combobox,
+		OptCode = OptionControl,
 	}
 }

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using FControls;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 
@@ -94,7 +94,7 @@ namespace DradeVel.UI
             {
                 // Clearing the choices first means a type that matches no group, or no selection
                 // at all, leaves the combo empty instead of showing the previous type's options.
-                BindBusinessTypes(new List<IDName>(), false);
+                BindBusinessTypes(new List<IdNamePair>(), false);
                 int iVType = -1;
                 if (foptVoucherType.SelectedID > 0)
                 {
@@ -113,7 +113,7 @@ namespace DradeVel.UI
                             // no nature-of-document list is built for the refused type.
                             foptVoucherType.SelectedID = 0;
                             fcboBusinessType.SelectedIndex = 0;
-                            foptVoucherType.Almeno1();
+                            foptVoucherType.Focus1();
                             return;
                         }
                     }
@@ -124,53 +124,53 @@ namespace DradeVel.UI
                     // Each call shares sError, so a message logged after a later call may have
                     // been left by an earlier one. Every call's error text is only logged, and the
                     // list is still used.
-                    List<IDName> lstSales = objBLGen.GetVTypesByBaseVType("3328,6144,6912,5632,7424", ref sError, 0);
+                    List<IdNamePair> lstSales = objBLGen.GetVTypesByBaseVType("3328,6144,6912,5632,7424", ref sError, 0);
                     if (!String.IsNullOrEmpty(sError))
                         FConvert.LogFile("Almeno8GSTUI.log", System.DateTime.Now.ToString() + " [wndVoucherFieldsMapping] CreateColumnsForVoucherFieldsMappingFGrid : Sales - " + sError);
 
-                    List<IDName> lstCN_Sales = objBLGen.GetVTypesByBaseVType("1792,2048", ref sError, 0);
+                    List<IdNamePair> lstCN_Sales = objBLGen.GetVTypesByBaseVType("1792,2048", ref sError, 0);
                     if (!String.IsNullOrEmpty(sError))
                         FConvert.LogFile("Almeno8GSTUI.log", System.DateTime.Now.ToString() + " [wndVoucherFieldsMapping] CreateColumnsForVoucherFieldsMappingFGrid : Sales - " + sError);
 
-                    List<IDName> lstPurchase = objBLGen.GetVTypesByBaseVType("2560,1280,2304,7936,8192", ref sError, 0); ;
+                    List<IdNamePair> lstPurchase = objBLGen.GetVTypesByBaseVType("2560,1280,2304,7936,8192", ref sError, 0); ;
                     if (!String.IsNullOrEmpty(sError))
                         FConvert.LogFile("Almeno8GSTUI.log", System.DateTime.Now.ToString() + " [wndVoucherFieldsMapping] CreateColumnsForVoucherFieldsMappingFGrid : Purchases - " + sError);
 
-                    List<IDName> lstCN_Purchase = objBLGen.GetVTypesByBaseVType("768", ref sError, 0);
+                    List<IdNamePair> lstCN_Purchase = objBLGen.GetVTypesByBaseVType("768", ref sError, 0);
                     if (!String.IsNullOrEmpty(sError))
                         FConvert.LogFile("Almeno8GSTUI.log", System.DateTime.Now.ToString() + " [wndVoucherFieldsMapping] CreateColumnsForVoucherFieldsMappingFGrid : Purchases - " + sError);
 
-                    List<IDName> lstDN_Sales = objBLGen.GetVTypesByBaseVType("6400", ref sError, 0);
+                    List<IdNamePair> lstDN_Sales = objBLGen.GetVTypesByBaseVType("6400", ref sError, 0);
                     if (!String.IsNullOrEmpty(sError))
                         FConvert.LogFile("Almeno8GSTUI.log", System.DateTime.Now.ToString() + " [wndVoucherFieldsMapping] CreateColumnsForVoucherFieldsMappingFGrid : Sales - " + sError);
 
-                    List<IDName> lstDN_Purchase = objBLGen.GetVTypesByBaseVType("3840", ref sError, 0);
+                    List<IdNamePair> lstDN_Purchase = objBLGen.GetVTypesByBaseVType("3840", ref sError, 0);
                     if (!String.IsNullOrEmpty(sError))
                         FConvert.LogFile("Almeno8GSTUI.log", System.DateTime.Now.ToString() + " [wndVoucherFieldsMapping] CreateColumnsForVoucherFieldsMappingFGrid : Debit Notes - " + sError);
 
-                    List<IDName> lstCN_Y = objBLGen.GetVTypesByBaseVType("4096", ref sError, 0);
+                    List<IdNamePair> lstCN_Y = objBLGen.GetVTypesByBaseVType("4096", ref sError, 0);
                     if (!String.IsNullOrEmpty(sError))
                         FConvert.LogFile("Almeno8GSTUI.log", System.DateTime.Now.ToString() + " [wndVoucherFieldsMapping] CreateColumnsForVoucherFieldsMappingFGrid : Credit Notes - " + sError);
 
-                    List<IDName> lstReceipts = objBLGen.GetVTypesByBaseVType("4608", ref sError, 0);
+                    List<IdNamePair> lstReceipts = objBLGen.GetVTypesByBaseVType("4608", ref sError, 0);
                     if (!String.IsNullOrEmpty(sError))
                         FConvert.LogFile("Almeno8GSTUI.log", System.DateTime.Now.ToString() + " [wndVoucherFieldsMapping] CreateColumnsForVoucherFieldsMappingFGrid : Receipts - " + sError);
 
-                    List<IDName> lstPayments = objBLGen.GetVTypesByBaseVType("4864", ref sError, 0);
+                    List<IdNamePair> lstPayments = objBLGen.GetVTypesByBaseVType("4864", ref sError, 0);
                     if (!String.IsNullOrEmpty(sError))
                         FConvert.LogFile("Almeno8GSTUI.log", System.DateTime.Now.ToString() + " [wndVoucherFieldsMapping] CreateColumnsForVoucherFieldsMappingFGrid : Payments - " + sError);
 
-                    List<IDName> lstDocType = new List<IDName>();
+                    List<IdNamePair> lstDocType = new List<IdNamePair>();
                     // The groups are tested in this order and the first match wins. If one type
                     // sits in two groups, the earlier group's choices are shown.
                     if (lstSales.Where(x => x.ID == iVType).Count() > 0)
                     {
                         // Every list starts with an empty entry at ID 0, so the combo can show no
                         // business type.
-                        lstDocType.Add(new IDName { ID = 0, Name = "" });
-                        lstDocType.Add(new IDName { ID = 1, Name = "B2B" });
-                        lstDocType.Add(new IDName { ID = 2, Name = "B2C" });
-                        lstDocType.Add(new IDName { ID = 3, Name = "EXP" });
+                        lstDocType.Add(new IdNamePair { ID = 0, Name = "" });
+                        lstDocType.Add(new IdNamePair { ID = 1, Name = "B2B" });
+                        lstDocType.Add(new IdNamePair { ID = 2, Name = "B2C" });
+                        lstDocType.Add(new IdNamePair { ID = 3, Name = "EXP" });
 
                       // Every branch passes false, so the nature-of-document controls stay hidden
                       // until a business type is chosen.
@@ -178,67 +178,67 @@ namespace DradeVel.UI
                     }
                     else if (lstCN_Sales.Where(x => x.ID == iVType).Count() > 0)
                     {
-                        lstDocType.Add(new IDName { ID = 0, Name = "" });
-                        lstDocType.Add(new IDName { ID = 1, Name = "CN-Purchase" });
-                        lstDocType.Add(new IDName { ID = 2, Name = "CN-Sales" });
+                        lstDocType.Add(new IdNamePair { ID = 0, Name = "" });
+                        lstDocType.Add(new IdNamePair { ID = 1, Name = "CN-Purchase" });
+                        lstDocType.Add(new IdNamePair { ID = 2, Name = "CN-Sales" });
 
                       BindBusinessTypes(lstDocType, false);
                     }
                     else if (lstPurchase.Where(x => x.ID == iVType).Count() > 0)
                     {
-                        lstDocType.Add(new IDName { ID = 0, Name = "" });
-                        lstDocType.Add(new IDName { ID = 1, Name = "B2B" });
-                        lstDocType.Add(new IDName { ID = 2, Name = "IMP" });
-                        lstDocType.Add(new IDName { ID = 3, Name = "Reverse Charge (UR Dealer)" });
+                        lstDocType.Add(new IdNamePair { ID = 0, Name = "" });
+                        lstDocType.Add(new IdNamePair { ID = 1, Name = "B2B" });
+                        lstDocType.Add(new IdNamePair { ID = 2, Name = "IMP" });
+                        lstDocType.Add(new IdNamePair { ID = 3, Name = "Reverse Charge (UR Dealer)" });
 
                       BindBusinessTypes(lstDocType, false);
                     }
                     else if (lstCN_Purchase.Where(x => x.ID == iVType).Count() > 0)
                     {
-                        lstDocType.Add(new IDName { ID = 0, Name = "" });
-                        lstDocType.Add(new IDName { ID = 1, Name = "B2B" });
-                        lstDocType.Add(new IDName { ID = 2, Name = "IMP" });
-                        lstDocType.Add(new IDName { ID = 3, Name = "Reverse Charge (UR Dealer)" });
+                        lstDocType.Add(new IdNamePair { ID = 0, Name = "" });
+                        lstDocType.Add(new IdNamePair { ID = 1, Name = "B2B" });
+                        lstDocType.Add(new IdNamePair { ID = 2, Name = "IMP" });
+                        lstDocType.Add(new IdNamePair { ID = 3, Name = "Reverse Charge (UR Dealer)" });
 
                       BindBusinessTypes(lstDocType, false);
                     }
                     else if (lstDN_Sales.Where(x => x.ID == iVType).Count() > 0)
                     {
-                        lstDocType.Add(new IDName { ID = 0, Name = "" });
-                        lstDocType.Add(new IDName { ID = 1, Name = "DN-Purchase" });
-                        lstDocType.Add(new IDName { ID = 2, Name = "DN-Sales" });
+                        lstDocType.Add(new IdNamePair { ID = 0, Name = "" });
+                        lstDocType.Add(new IdNamePair { ID = 1, Name = "DN-Purchase" });
+                        lstDocType.Add(new IdNamePair { ID = 2, Name = "DN-Sales" });
 
                       BindBusinessTypes(lstDocType, false);
                     }
                     else if (lstCN_Y.Where(x => x.ID == iVType).Count() > 0)
                     {
-                        lstDocType.Add(new IDName { ID = 0, Name = "" });
-                        lstDocType.Add(new IDName { ID = 1, Name = "CN-Purchase" });
-                        lstDocType.Add(new IDName { ID = 2, Name = "CN-Sales" });
+                        lstDocType.Add(new IdNamePair { ID = 0, Name = "" });
+                        lstDocType.Add(new IdNamePair { ID = 1, Name = "CN-Purchase" });
+                        lstDocType.Add(new IdNamePair { ID = 2, Name = "CN-Sales" });
 
                       BindBusinessTypes(lstDocType, false);
                     }
                     else if (lstDN_Purchase.Where(x => x.ID == iVType).Count() > 0)
                     {
-                        lstDocType.Add(new IDName { ID = 0, Name = "" });
-                        lstDocType.Add(new IDName { ID = 1, Name = "DN-Purchase" });
-                        lstDocType.Add(new IDName { ID = 2, Name = "DN-Sales" });
+                        lstDocType.Add(new IdNamePair { ID = 0, Name = "" });
+                        lstDocType.Add(new IdNamePair { ID = 1, Name = "DN-Purchase" });
+                        lstDocType.Add(new IdNamePair { ID = 2, Name = "DN-Sales" });
 
                       BindBusinessTypes(lstDocType, false);
                     }
                     else if (lstReceipts.Where(x => x.ID == iVType).Count() > 0)
                     {
-                        lstDocType.Add(new IDName { ID = 0, Name = "" });
-                        lstDocType.Add(new IDName { ID = 1, Name = "Advance Tax" });
+                        lstDocType.Add(new IdNamePair { ID = 0, Name = "" });
+                        lstDocType.Add(new IdNamePair { ID = 1, Name = "Advance Tax" });
 
                       BindBusinessTypes(lstDocType, false);
                     }
                     else if (lstPayments.Where(x => x.ID == iVType).Count() > 0)
                     {
-                        lstDocType.Add(new IDName { ID = 0, Name = "" });
-                        lstDocType.Add(new IDName { ID = 1, Name = "Refund Voucher" });
-                        lstDocType.Add(new IDName { ID = 2, Name = "Reverse Charge (UR Dealer)" });
-                        lstDocType.Add(new IDName { ID = 3, Name = "Advance (Reverse Charge Supplies)" });
+                        lstDocType.Add(new IdNamePair { ID = 0, Name = "" });
+                        lstDocType.Add(new IdNamePair { ID = 1, Name = "Refund Voucher" });
+                        lstDocType.Add(new IdNamePair { ID = 2, Name = "Reverse Charge (UR Dealer)" });
+                        lstDocType.Add(new IdNamePair { ID = 3, Name = "Advance (Reverse Charge Supplies)" });
 
                       BindBusinessTypes(lstDocType, false);
                     }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using FControls;
+using IdNamePair = Focus.Common.DataStructs.IdNamePair;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 
@@ -18,7 +19,7 @@ namespace DradeVel.UI {
         /// <returns>true/false</returns>
         public bool ReindexVoucherMapping() {
             List<VoucherMapping> lstVoucherMappings = null;
-            List<IDName> lstSalesVTypes = null, lstPurchaseVTypes = null, lstChargesVTypes = null;
+            List<IdNamePair> lstSalesVTypes = null, lstPurchaseVTypes = null, lstChargesVTypes = null;
             int iVType = 0; string sSectionName = string.Empty;
             int iSelectedBType = -1;
             bool bExFldDiffTab = false, bBTypeselection = false, bEWayBill = false, bValidateGSTIN = false;
@@ -154,7 +155,7 @@ namespace DradeVel.UI {
                     }
                 }
             } catch (Exception ex) {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndVoucherFieldsMapping] ReindexVoucherMapping : " + ex.Message);
+                global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndVoucherFieldsMapping] ReindexVoucherMapping : " + ex.Message);
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
                 // Any exception is logged and shown to the user. The caller gets false rather than
                 // the exception.
@@ -209,7 +210,7 @@ namespace DradeVel.UI {
                     lstGSTMandatoryFields.Add(new GSTFieldsMapping() { sParameterName = "rchrg", sFocusFieldName = "Reverse Charge", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", bCustField = true });
                 }
             } catch (Exception ex) {
-                Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndVoucherFieldsMapping] GSTMandatoryFields : " + ex.Message);
+                global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndVoucherFieldsMapping] GSTMandatoryFields : " + ex.Message);
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
                 return null;
             }

@@ -9,11 +9,7 @@ using FControls;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using Focus.Common.DataStructs;
-using Focus.GSTN.API.API;
 using Newtonsoft.Json;
-using DradeVel.UI.Resources;
-using Focus.GSTN.API.DataStructs;
-using DradeVel.DataStructs.Modals;
 
 namespace DradeVel.UI
 {
@@ -103,7 +99,7 @@ namespace DradeVel.UI
                 // mapping of this type triggers it. lstSalesTypes is fetched here but never read.
                 if (fcboBusinessType.Text == "Reverse Charge (UR Dealer)")
                 {
-                    List<IDName> lstSalesTypes = objBLGen.GetVTypesByBaseVType(foptVoucherType.SelectedID.ToString(), ref sError);
+                    List<IdNamePair> lstSalesTypes = objBLGen.GetVTypesByBaseVType(foptVoucherType.SelectedID.ToString(), ref sError);
                     if (lstOldBusinessType.Where(x => x.iVoucherType == Convert.ToInt32(foptVoucherType.SelectedID)).Count() > 0)
                     {
                         FMessageBox.Show(foptVoucherType.Text + " already mapped with either B2B or IMP.", "BeldaVik", MessageBoxButton.OK, MessageBoxImage.Error);

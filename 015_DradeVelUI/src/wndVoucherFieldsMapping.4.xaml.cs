@@ -8,8 +8,8 @@ using System.Data;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using System.Windows.Controls.Primitives;
-using Almeno.Common.DataStructs;
-using Almeno.Transactions.DataStructs;
+using Focus.Common.DataStructs;
+using Focus.Transactions.DataStructs;
 using System.Windows.Controls;
 
 namespace DradeVel.UI
@@ -49,7 +49,7 @@ namespace DradeVel.UI
                     {
                         iVtType = 1;
                     }
-                    var allBaseVTypes = new List<IDName>();
+                    var allBaseVTypes = new List<IdNamePair>();
                     var lstExportVType = objBLGen.GetVTypesByBaseVType("3840", ref sError);
                     allBaseVTypes.AddRange(lstExportVType);
                     lstExportVType = objBLGen.GetVTypesByBaseVType("4096", ref sError);

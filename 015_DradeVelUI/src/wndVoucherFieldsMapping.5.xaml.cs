@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using DradeVel.DataStructs;
 using DradeVel.BL;
 using FControls;
+using IdNamePair = Focus.Common.DataStructs.IdNamePair;
 
 using FConvert = Focus.Common.DataStructs.FConvert;
 
@@ -32,7 +33,7 @@ namespace DradeVel.UI
                 // Holds the account check level: 0 means no voucher type is chosen, 1 means the
                 // normal check, and 2 means debit and credit accounts are checked on the tax rows.
                 int bCheckAccts = 0;
-                List<IDName> lstvTypes = null;
+                List<IdNamePair> lstvTypes = null;
                 bool bScreenFlds = true;
 
                 #region Mandatory Need Fields
@@ -60,8 +61,8 @@ namespace DradeVel.UI
 
                     // Collects every voucher type derived from these four base types. The selected
                     // type is then checked against this list.
-                    List<IDName> lstVTypesInvntory = new List<IDName>();
-                    List<IDName> lstvTypes1 = objBLGen.GetVTypesByBaseVType("3840", ref sError);
+                    List<IdNamePair> lstVTypesInvntory = new List<IdNamePair>();
+                    List<IdNamePair> lstvTypes1 = objBLGen.GetVTypesByBaseVType("3840", ref sError);
                     lstVTypesInvntory.AddRange(lstvTypes1);
                     lstvTypes1 = objBLGen.GetVTypesByBaseVType("4096", ref sError);
                     lstVTypesInvntory.AddRange(lstvTypes1);
@@ -127,7 +128,7 @@ namespace DradeVel.UI
                         }
 
                         // Voucher types under these base types receive the extra "CVType" field.
-                        List<IDName> lstvTypes3 = objBLGen.GetVTypesByBaseVType("1792,2048,6400", ref sError);
+                        List<IdNamePair> lstvTypes3 = objBLGen.GetVTypesByBaseVType("1792,2048,6400", ref sError);
                         sError = string.Empty;
                         if (!string.IsNullOrEmpty(sError))
                         {
@@ -206,7 +207,7 @@ namespace DradeVel.UI
 
                             if (objIN.Id == 1)
                             {
-                                List<IDName> lstvTypes2 = objBLGen.GetVTypesByBaseVType("3328,6144,6912,5632,1792,7424,4608,4096,3840,2048", ref sError);
+                                List<IdNamePair> lstvTypes2 = objBLGen.GetVTypesByBaseVType("3328,6144,6912,5632,1792,7424,4608,4096,3840,2048", ref sError);
                                 if (!string.IsNullOrEmpty(sError))
                                 {
                                     FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndVoucherFieldsMapping] btnCreateAutoMap_Click Fields Creation : objIN.Id Sal/Dnt/Cnt - " + sError);
@@ -231,7 +232,7 @@ namespace DradeVel.UI
                         lstFields.Add(new IDNameTag { Name = "Ref Doc", Tag = "RefDoc" });
                         lstFields.Add(new IDNameTag { Name = "Ref Date", Tag = "RefDate" });
 
-                        List<IDName> lstvTypes4 = objBLGen.GetVTypesByBaseVType("3328,5632,7424,6144,6912", ref sError);
+                        List<IdNamePair> lstvTypes4 = objBLGen.GetVTypesByBaseVType("3328,5632,7424,6144,6912", ref sError);
                         sError = string.Empty;
                         if (!string.IsNullOrEmpty(sError))
                         {
@@ -559,27 +560,27 @@ namespace DradeVel.UI
         /// fixed list. Selection and display both use Name, so callers compare on Text and on
         /// index.
         /// </summary>
-        public void BindBusinessTypes(List<IDName> lstBtypes, bool bEdit)
+        public void BindBusinessTypes(List<IdNamePair> lstBtypes, bool bEdit)
         {
             try
             {
                 if (bEdit)
                 {
-                    lstBtypes = new List<IDName>();
+                    lstBtypes = new List<IdNamePair>();
                     // The empty item at index 0 is what validation treats as "not selected".
-                    lstBtypes.Add(new IDName { ID = 0, Name = "" });
-                    lstBtypes.Add(new IDName { ID = 1, Name = "B2B" });
-                    lstBtypes.Add(new IDName { ID = 2, Name = "B2C" });
-                    lstBtypes.Add(new IDName { ID = 3, Name = "EXP" });
-                    lstBtypes.Add(new IDName { ID = 4, Name = "IMP" });
-                    lstBtypes.Add(new IDName { ID = 5, Name = "CN-Purchase" });
-                    lstBtypes.Add(new IDName { ID = 6, Name = "DN-Purchase" });
-                    lstBtypes.Add(new IDName { ID = 7, Name = "CN-Sales" });
-                    lstBtypes.Add(new IDName { ID = 8, Name = "DN-Sales" });
-                    lstBtypes.Add(new IDName { ID = 9, Name = "Advance Tax" });
-                    lstBtypes.Add(new IDName { ID = 10, Name = "Reverse Charge (UR Dealer)" });
-                    lstBtypes.Add(new IDName { ID = 11, Name = "Refund Voucher" });
-                    lstBtypes.Add(new IDName { ID = 12, Name = "Advance (Reverse Charge Supplies)" });
+                    lstBtypes.Add(new IdNamePair { ID = 0, Name = "" });
+                    lstBtypes.Add(new IdNamePair { ID = 1, Name = "B2B" });
+                    lstBtypes.Add(new IdNamePair { ID = 2, Name = "B2C" });
+                    lstBtypes.Add(new IdNamePair { ID = 3, Name = "EXP" });
+                    lstBtypes.Add(new IdNamePair { ID = 4, Name = "IMP" });
+                    lstBtypes.Add(new IdNamePair { ID = 5, Name = "CN-Purchase" });
+                    lstBtypes.Add(new IdNamePair { ID = 6, Name = "DN-Purchase" });
+                    lstBtypes.Add(new IdNamePair { ID = 7, Name = "CN-Sales" });
+                    lstBtypes.Add(new IdNamePair { ID = 8, Name = "DN-Sales" });
+                    lstBtypes.Add(new IdNamePair { ID = 9, Name = "Advance Tax" });
+                    lstBtypes.Add(new IdNamePair { ID = 10, Name = "Reverse Charge (UR Dealer)" });
+                    lstBtypes.Add(new IdNamePair { ID = 11, Name = "Refund Voucher" });
+                    lstBtypes.Add(new IdNamePair { ID = 12, Name = "Advance (Reverse Charge Supplies)" });
                 }
 
                 fcboBusinessType.ItemsSource = lstBtypes;

@@ -40,7 +40,7 @@ namespace DradeVel.UI
             bool bNOD = false;
             try
             {
-                List<IDName> lstVTypes = objBLGen.GetVTypesByBaseVType("6144,6912", ref sError, 0);
+                List<IdNamePair> lstVTypes = objBLGen.GetVTypesByBaseVType("6144,6912", ref sError, 0);
                 // A lookup error is only logged; the list is still used, so a null list falls to
                 // the catch below.
                 if (!string.IsNullOrEmpty(sError))

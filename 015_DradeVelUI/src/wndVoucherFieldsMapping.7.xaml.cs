@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using FControls;
-using Almeno.Common.DataStructs;
-using Almeno.GSTN.API;
+using Focus.Common.DataStructs;
+using Focus.GSTN.API;
 using System.Windows.Resources;
 using DradeVel.BL;
 using DradeVel.DataStructs;
@@ -43,7 +43,7 @@ namespace DradeVel.UI
                 // The voucher type counts as reverse charge when it belongs to one of the base
                 // types in this comma-separated list, and that decides whether a tax-amount entry
                 // is added even when no amount column was derived.
-                List<IDName> lstReverseChargeVTypes = objBLGen.GetVTypesByBaseVType("4096,3840,4608,4864", ref sError);
+                List<IdNamePair> lstReverseChargeVTypes = objBLGen.GetVTypesByBaseVType("4096,3840,4608,4864", ref sError);
                 if (lstReverseChargeVTypes == null)
                 {
                     FConvert.LogFile("Almeno8GSTUI.log", DateTime.Now.ToString() + " [wndVoucherFieldsMapping] GetGSTInwardFields : " + sError);

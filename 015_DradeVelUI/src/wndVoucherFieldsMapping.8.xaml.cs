@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using FControls;
+using IdNamePair = Focus.Common.DataStructs.IdNamePair;
 using System.Windows.Controls;
 using DradeVel.DataStructs;
 using DradeVel.BL;
@@ -76,17 +77,17 @@ namespace DradeVel.UI
                 List<GSTFieldsMapping> lstCustomFields = objBLPref.GetVoucherFieldsByVoucherType_(iCompId, iVoucherType, ref sError);
                 if (lstCustomFields == null)
                 {
-                    Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndVoucherFieldsMapping] GetGSTInwardFields : " + sError);
+                    global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndVoucherFieldsMapping] GetGSTInwardFields : " + sError);
                     FMessageBox.Show(@sError, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
                     return null;
                 }
                 bool blnCompVouType = false;
                 // Voucher types derived from the listed base types. Membership decides below how
                 // the amount row for each tax field is built.
-                List<IDName> lstCompVouTypes = objBLGen.GetVTypesByBaseVType("4096,3840,4608,4864", ref sError, 0);
+                List<IdNamePair> lstCompVouTypes = objBLGen.GetVTypesByBaseVType("4096,3840,4608,4864", ref sError, 0);
                 if (lstCompVouTypes == null)
                 {
-                    Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndVoucherFieldsMapping] GetGSTInwardFields : " + sError);
+                    global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndVoucherFieldsMapping] GetGSTInwardFields : " + sError);
                     FMessageBox.Show(@sError, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
                     return null;
                 }
@@ -455,7 +456,7 @@ namespace DradeVel.UI
             {
                 // Any exception, including one from the lookups, is logged and shown, and then
                 // ends with null, like the lookup failures above.
-                Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndVoucherFieldsMapping] GetGSTInwardFields : " + ex.Message);
+                global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndVoucherFieldsMapping] GetGSTInwardFields : " + ex.Message);
                 FMessageBox.Show(@ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
                 return null;
             }            

@@ -73,7 +73,7 @@ namespace DradeVel.UI
                     FMessageBox.Show(sError, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
                     return null;
                 }
-                List<FControls.IDName> lstBaseVTypes = objBLGen.GetVTypesByBaseVType("4864", ref sError, 0);
+                List<IdNamePair> lstBaseVTypes = objBLGen.GetVTypesByBaseVType("4864", ref sError, 0);
                 // The shipping fields are appended for every voucher type except those returned
                 // for base list "4864".
                 if (lstBaseVTypes.Where(x => x.ID == iVoucherType).Count() <= 0)
@@ -139,15 +139,15 @@ namespace DradeVel.UI
         /// </summary>
         public bool SaveSectionDetails(int iCvtype)
         {
-            List<FControls.IDName> lstSVType = new List<FControls.IDName>();
-            List<FControls.IDName> lstPVType = new List<FControls.IDName>();
+            List<IdNamePair> lstSVType = new List<IdNamePair>();
+            List<IdNamePair> lstPVType = new List<IdNamePair>();
 
-            List<FControls.IDName> lstDebitNoteVTypes = new List<FControls.IDName>();
-            List<FControls.IDName> lstCreditNoteVTypes = new List<FControls.IDName>();
-            List<FControls.IDName> lstExportInvoiceVTypes = new List<FControls.IDName>();
-            List<FControls.IDName> lstErectationVTypes = new List<FControls.IDName>();
-            List<FControls.IDName> lstProvInvVType = new List<FControls.IDName>();
-            List<FControls.IDName> lstRPInvVType = new List<FControls.IDName>();
+            List<IdNamePair> lstDebitNoteVTypes = new List<IdNamePair>();
+            List<IdNamePair> lstCreditNoteVTypes = new List<IdNamePair>();
+            List<IdNamePair> lstExportInvoiceVTypes = new List<IdNamePair>();
+            List<IdNamePair> lstErectationVTypes = new List<IdNamePair>();
+            List<IdNamePair> lstProvInvVType = new List<IdNamePair>();
+            List<IdNamePair> lstRPInvVType = new List<IdNamePair>();
             try
             {
 

@@ -1,6 +1,5 @@
 using Focus.Common.DataStructs;
 using DradeVel.BL;
-using DradeVel.BL.GSTN;
 using DradeVel.DataStructs;
 using FControls;
 using System;
@@ -81,7 +80,7 @@ namespace DradeVel.UI
                 {
                     foptVoucherType.TableView = string.Format("cCore_Vouchers_{0}", FConvert.GetYearId(iCompId));
 
-                    BindBusinessTypes(new List<FControls.IDName>(), true);
+                    BindBusinessTypes(new List<IdNamePair>(), true);
                     CreateColumnsForVoucherFieldsMappingFGrid(0, "", true);
                     ShippingAtVoucherLevel();
 
@@ -159,7 +158,7 @@ namespace DradeVel.UI
 
                             // validate ISD Purchase "GSTIN / UIN of Recipient"
                             bool bVisible = false;
-                            List<IDName> lstVchTypes = objBLGen.GetVTypesByBaseVType("768,1280,2304,2560,7936,8192", ref sError);
+                            List<IdNamePair> lstVchTypes = objBLGen.GetVTypesByBaseVType("768,1280,2304,2560,7936,8192", ref sError);
                             if (lstVchTypes != null)
                             {
                                 if (lstVchTypes.Where(x => x.ID == Convert.ToInt32(sValueSplit[1])).Count() > 0)
@@ -270,7 +269,7 @@ namespace DradeVel.UI
 
                     // If the voucher type list cannot be read, the error is shown and the whole
                     // window is closed, not just this section.
-                    List<IDName> lstVchTypes = objBLGen.GetVTypesByBaseVType("768,6400,3328,1792,1280,6912,7936,8192,6144", ref sError);
+                    List<IdNamePair> lstVchTypes = objBLGen.GetVTypesByBaseVType("768,6400,3328,1792,1280,6912,7936,8192,6144", ref sError);
                     if (lstVchTypes == null)
                     {
                         FControls.FMessageBox.Show(sError, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Hand);
@@ -368,7 +367,7 @@ namespace DradeVel.UI
                 string sCaption = string.Empty;
                 double WidthOfCol = 205;
                 windowGSTFieldsMapping.Width = 735;
-                List<IDName> lstVchType_BillOfSupply = objBLGen.GetVTypesByBaseVType("3328,6144,6912,5632,1792,7424,2048", ref sError);
+                List<IdNamePair> lstVchType_BillOfSupply = objBLGen.GetVTypesByBaseVType("3328,6144,6912,5632,1792,7424,2048", ref sError);
                 // sError is shared by every lookup in this method and is not reset between calls.
                 // A message from an earlier lookup can therefore be logged again under a later
                 // heading.
@@ -377,30 +376,30 @@ namespace DradeVel.UI
                     FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndVoucherFieldsMapping] CreateColumnsForVoucherFieldsMappingFGrid : Sales - " + sError);
                 }
 
-                List<IDName> lstVchType_BillOfSuppler = objBLGen.GetVTypesByBaseVType("2560,1280,768,6400,2304,7936,8192", ref sError);
+                List<IdNamePair> lstVchType_BillOfSuppler = objBLGen.GetVTypesByBaseVType("2560,1280,768,6400,2304,7936,8192", ref sError);
                 if (!string.IsNullOrEmpty(sError))
                 {
                     FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndVoucherFieldsMapping] CreateColumnsForVoucherFieldsMappingFGrid : Purchases - " + sError);
                 }
-                List<IDName> lstVchType_DebitNote = objBLGen.GetVTypesByBaseVType("3840", ref sError);
+                List<IdNamePair> lstVchType_DebitNote = objBLGen.GetVTypesByBaseVType("3840", ref sError);
                 if (!string.IsNullOrEmpty(sError))
                 {
                     FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndVoucherFieldsMapping] CreateColumnsForVoucherFieldsMappingFGrid : Debit Notes - " + sError);
                 }
 
-                List<IDName> lstVchType_CreditNote = objBLGen.GetVTypesByBaseVType("4096", ref sError);
+                List<IdNamePair> lstVchType_CreditNote = objBLGen.GetVTypesByBaseVType("4096", ref sError);
                 if (!string.IsNullOrEmpty(sError))
                 {
                     FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndVoucherFieldsMapping] CreateColumnsForVoucherFieldsMappingFGrid : Credit Notes - " + sError);
                 }
 
-                List<IDName> lstVchType_Receipts = objBLGen.GetVTypesByBaseVType("4608", ref sError);
+                List<IdNamePair> lstVchType_Receipts = objBLGen.GetVTypesByBaseVType("4608", ref sError);
                 if (!string.IsNullOrEmpty(sError))
                 {
                     FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndVoucherFieldsMapping] CreateColumnsForVoucherFieldsMappingFGrid : Receipts - " + sError);
                 }
 
-                List<IDName> lstGSTFields = new List<IDName>();
+                List<IdNamePair> lstGSTFields = new List<IdNamePair>();
                 List<IDNameTag> lstGSTFieldNames = objBLPref.GetGSTFields(iCompId, sBtype, iVoucherType, ref sError);
                 if (lstGSTFieldNames == null)
                 {
@@ -415,7 +414,7 @@ namespace DradeVel.UI
 
                 }
 
-                List<IDName> lstWithOut_Inv_No = objBLGen.GetVTypesByBaseVType("4864", ref sError);
+                List<IdNamePair> lstWithOut_Inv_No = objBLGen.GetVTypesByBaseVType("4864", ref sError);
                 if(lstWithOut_Inv_No.Where(x=>x.ID==iVoucherType).Count() >0)
                 { 
 

@@ -118,5 +118,7 @@ namespace Focus.Common.DataStructs
         // 010's day end: the product look-up of its stock and wastage grids (a master look-up by
         // MasterTypeId)
         Product = Inbuilt,
+        // 015's voucher fields mapping: its account look-ups on a named view
+        Text = TableOrView,
     }
 }

@@ -53,6 +53,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Credit/Debit Note Taxes", () => new DradeVel.UI.wndCalculateCDNotesTax(new List<DradeVel.DataStructs.ClsNotesTaxRates>(), "CN-Sales", 0, false)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Credit/Debit Note Taxes (e-Invoice)", () => new DradeVel.UI.wndCalculateCDNotesTaxNew(new DradeVel.DataStructs.GSTPreferences(), new List<DradeVel.DataStructs.ClsNotesTaxRates>(), "CN-Sales", 0, false, 0)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Credit/Debit Note Taxes (sales/purchase notes)", () => new DradeVel.UI.wndCalculateNotesTax(new List<DradeVel.DataStructs.ClsNotesTaxRates> { new DradeVel.DataStructs.ClsNotesTaxRates() }, false, "CN-Sales", 0, false, 0, false)),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: Voucher Fields Mapping", () => new DradeVel.UI.wndVoucherFieldsMapping(true, new string[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2 Data Not Available in Accounts", () => new DradeVel.UI.wndDataNotAvailableInAccts(new List<DradeVel.DataStructs.GSTRDNAFields>())),
             // 003_FocusCommonUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
