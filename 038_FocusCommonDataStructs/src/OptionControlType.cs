@@ -120,5 +120,7 @@ namespace Focus.Common.DataStructs
         Product = Inbuilt,
         // 015's voucher fields mapping: its account look-ups on a named view
         Text = TableOrView,
+        // 010's assigned-users control: a master look-up by MasterTypeId (another name)
+        MasterControl = Inbuilt,
     }
 }
