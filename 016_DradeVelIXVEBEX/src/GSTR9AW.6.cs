@@ -739,7 +739,7 @@ namespace DradeVel.IXVEBEX
         {
                 // Only the exception message goes to the log, with a local timestamp. The caller
                 // gets null and has to treat it as a failed build.
-                Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [GSTR9AW] PrepareJSONData :" + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [GSTR9AW] PrepareJSONData :" + ex.Message);
                 return null;
             }
         }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using DradeVel.BL;
 using DradeVel.DataStructs;
+using Microsoft.Office.Interop.Excel;
 using Focus.Common.DataStructs;
 using System.Linq;
 using Newtonsoft.Json;

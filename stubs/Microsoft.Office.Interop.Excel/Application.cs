@@ -13,5 +13,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public Workbooks Workbooks { get; private set; }
         public bool Visible { get; set; }
+        public int ODBCTimeout { get; set; }
+        public bool Interactive { get; set; }
     }
 }

@@ -22,6 +22,16 @@ namespace Microsoft.Office.Interop.Excel
             get { return this; }
         }
 
+        public Range EntireRow
+        {
+            get { return this; }
+        }
+
+        public object Insert(object Shift, object CopyOrigin)
+        {
+            return null;
+        }
+
         public object Merge()
         {
             return null;

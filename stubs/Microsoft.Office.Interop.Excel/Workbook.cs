@@ -1,17 +1,25 @@
 // Stand-in for Excel's COM automation: a workbook of an Excel that can't be started here.
-using System.Collections.Generic;
-
 namespace Microsoft.Office.Interop.Excel
 {
-    public class Workbook
+    public class Workbook : _Workbook
     {
         public Workbook()
         {
-            Sheets = new Dictionary<string, Worksheet> { { "Sheet1", new Worksheet() } };
-            ActiveSheet = Sheets["Sheet1"];
+            Sheets = new Sheets();
+            ActiveSheet = new Worksheet();
+            Sheets.Add("Sheet1", ActiveSheet);
         }
 
-        public Dictionary<string, Worksheet> Sheets { get; private set; }
+        public Sheets Sheets { get; private set; }
         public Worksheet ActiveSheet { get; private set; }
+
+        public void SaveAs(object Filename, object FileFormat, object Password, object WriteResPassword, object ReadOnlyRecommended, object CreateBackup, XlSaveAsAccessMode AccessMode, object ConflictResolution, object AddToMru, object TextCodepage, object TextVisualLayout, object Local)
+        {
+            throw new System.Runtime.InteropServices.COMException("Excel is not installed on this machine.");
+        }
+
+        public void Close(object SaveChanges, object Filename, object RouteWorkbook)
+        {
+        }
     }
 }

@@ -7,5 +7,10 @@ namespace Microsoft.Office.Interop.Excel
         {
             return new Workbook();
         }
+
+        public Workbook Open(string Filename, object UpdateLinks = null, object ReadOnly = null, object Format = null, object Password = null, object WriteResPassword = null, object IgnoreReadOnlyRecommended = null, object Origin = null, object Delimiter = null, object Editable = null, object Notify = null, object Converter = null, object AddToMru = null, object Local = null, object CorruptLoad = null)
+        {
+            throw new System.Runtime.InteropServices.COMException("Excel is not installed on this machine.");
+        }
     }
 }

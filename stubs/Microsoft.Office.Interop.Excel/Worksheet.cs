@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Microsoft.Office.Interop.Excel
 {
-    public class Worksheet
+    public class Worksheet : _Worksheet
     {
         private readonly Dictionary<long, Range> m_dicCells = new Dictionary<long, Range>();
 
@@ -19,6 +19,11 @@ namespace Microsoft.Office.Interop.Excel
         public RangeIndexer Range { get; private set; }
         public Range UsedRange { get; private set; }
         public ColumnIndexer Columns { get; private set; }
+
+        public Range get_Range(object Cell1, object Cell2)
+        {
+            return Range[Cell1, Cell2];
+        }
 
         /// <summary>The cell at row and column (both from 1); assigning a cell sets its value.</summary>
         public class CellIndexer

@@ -1,0 +1,90 @@
+using Focus.Common.DataStructs;
+using System;
+using System.IO;
+using System.Web;
+using TelsaRix.Schema.Models.GSTR9;
+
+namespace DradeVel.BL
+{
+    /// <summary>
+    /// The GSTR-9 upload file and its log (016's GSTR9W/GSTR9AW and 015's GSTR-9 screen call
+    /// them; no piece holds them), as BLGSTR4's UploadGSTR4JsonData and GSTR2AW's upload log.
+    /// </summary>
+    public partial class BLGSTR9
+    {
+        /// <summary>
+        /// The annual return as its upload JSON, checked against the GSTR-9 schema: gives the
+        /// JSON (also when the check fails), null when it could not be built. When the check
+        /// fails strError says so and, on the web site, sSchemaLogPath is the check's log.
+        /// </summary>
+        public string UploadGSTR9JsonData(Save_GSTR9 objGSTR9, ref string sSchemaLogPath, ref string strError)
+        {
+            try
+            {
+                strError = string.Empty;
+                TelsaRix.Schema.SchemaValidator objVal = new TelsaRix.Schema.SchemaValidator();
+                TelsaRix.Schema.SchemaResponse objSValResponse = objVal.ValidateGSTR9Schema(objGSTR9, ref strError);
+                string sJsonValue = objSValResponse.json;
+                if (objSValResponse.result == false)
+                {
+                    if (HttpRuntime.AppDomainAppId != null)
+                    {
+                        sSchemaLogPath = objSValResponse.logfilepath;
+                    }
+                    if (!string.IsNullOrEmpty(strError))
+                    {
+                        FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [UploadGSTR9JsonData] ValidateGSTR9Schema Error : " + strError);
+                    }
+                    strError = "GSTR9 schema validation failed.Clear the log to generate JSON.";
+                }
+                return sJsonValue;
+            }
+            catch (Exception ex)
+            {
+                FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGSTR9] UploadGSTR9JsonData : " + ex.Message);
+                strError = ex.Message;
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Appends the content to the day's GSTR-9 upload log (a folder per day under the temp
+        /// folder's "GSTR9 UploadLog") and gives the log's full path.
+        /// </summary>
+        public string GSTR9UploadLog(string content, string sFileName)
+        {
+            string sLogFolder = Path.Combine(Path.GetTempPath(), "GSTR9 UploadLog", DateTime.Now.ToString("dd-MM-yyyy"));
+            if (!Directory.Exists(sLogFolder))
+            {
+                Directory.CreateDirectory(sLogFolder);
+            }
+            string sLogPath = Path.Combine(sLogFolder, sFileName);
+            string sStamp = DateTime.Now.ToShortDateString() + "-" + DateTime.Now.ToShortTimeString() + " [GSTR9 Upload] ";
+            using (StreamWriter w = new StreamWriter(sLogPath, true))
+            {
+                w.WriteLine(sStamp + content.Replace(Environment.NewLine, Environment.NewLine + sStamp));
+            }
+            return sLogPath;
+        }
+
+        /// <summary>
+        /// Appends the content to the day's GSTR-9A upload log (a folder per day under the temp
+        /// folder's "GSTR9A UploadLog") and gives the log's full path.
+        /// </summary>
+        public string GSTR9AUploadLog(string content, string sFileName)
+        {
+            string sLogFolder = Path.Combine(Path.GetTempPath(), "GSTR9A UploadLog", DateTime.Now.ToString("dd-MM-yyyy"));
+            if (!Directory.Exists(sLogFolder))
+            {
+                Directory.CreateDirectory(sLogFolder);
+            }
+            string sLogPath = Path.Combine(sLogFolder, sFileName);
+            string sStamp = DateTime.Now.ToShortDateString() + "-" + DateTime.Now.ToShortTimeString() + " [GSTR9A Upload] ";
+            using (StreamWriter w = new StreamWriter(sLogPath, true))
+            {
+                w.WriteLine(sStamp + content.Replace(Environment.NewLine, Environment.NewLine + sStamp));
+            }
+            return sLogPath;
+        }
+    }
+}
