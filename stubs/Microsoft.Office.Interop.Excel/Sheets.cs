@@ -12,7 +12,7 @@ namespace Microsoft.Office.Interop.Excel
             m_lstSheets.Add(new KeyValuePair<string, Worksheet>(sName, objSheet));
         }
 
-        public object this[object Index]
+        public Worksheet this[object Index]
         {
             get
             {
