@@ -66,8 +66,8 @@ namespace Focus.Common.DataStructs
         /// <summary>
         /// The number that follows a document, batch or serial number: the digits at its end are
         /// counted on by one, keeping their width ("B009" gives "B010", "B99" gives "B100"); a
-        /// number without digits at its end (or none) gets "1" appended. A number whose digits do not fit an
-        /// Int64 gives back the conversion's error text, which callers look for.
+        /// number without digits at its end (or none) gets "1" appended. A number whose digits, or the next
+        /// number, do not fit an Int64 gives back the conversion's error text, which callers look for.
         /// </summary>
         public static string GetNextNo(string strNo)
         {
@@ -80,7 +80,7 @@ namespace Focus.Common.DataStructs
                 string strDigits = strNo.Substring(iDigitsAt);
                 if (strDigits.Length == 0)
                     return strNo + "1";
-                long lNext = checked(Convert.ToInt64(strDigits) + 1);
+                long lNext = Convert.ToInt64((decimal)Convert.ToInt64(strDigits) + 1);
                 return strNo.Substring(0, iDigitsAt) + lNext.ToString().PadLeft(strDigits.Length, '0');
             }
             catch (Exception ex)
@@ -680,6 +680,46 @@ namespace Focus.Common.DataStructs
             {
                 return regKey == null ? null : regKey.GetValue(strName);
             }
+        }
+
+        /// <summary>
+        /// A rule condition's comparison as the formula writes it (== != &lt; &gt; &lt;= &gt;=).
+        /// </summary>
+        public static string GetRuleOperator(RuleOperators eOperator)
+        {
+            switch (eOperator)
+            {
+                case RuleOperators.NotEqual: return "!=";
+                case RuleOperators.LessThan: return "<";
+                case RuleOperators.GreaterThan: return ">";
+                case RuleOperators.LessThanOrEqual: return "<=";
+                case RuleOperators.GreaterThanOrEqual: return ">=";
+                default: return "==";
+            }
+        }
+
+        /// <summary>
+        /// The master type a formula variable reads a field of: a master's variable is written
+        /// "m&lt;master type id&gt;.&lt;field&gt;" (no source gives the form); 0 for any other variable.
+        /// </summary>
+        public static int GetMasterTypeIdFromVariable(string strVariable)
+        {
+            if (string.IsNullOrEmpty(strVariable))
+                return 0;
+            int iDot = strVariable.IndexOf('.');
+            int iMasterType;
+            if (iDot > 1 && char.ToLower(strVariable[0]) == 'm' && int.TryParse(strVariable.Substring(1, iDot - 1), out iMasterType))
+                return iMasterType;
+            return 0;
+        }
+
+        /// <summary>
+        /// A batch's quantity (in the base unit) in the row's unit: divided by the row's
+        /// conversion factor (base quantity per unit; 0 as 1) and rounded to iDecimals places.
+        /// </summary>
+        public static decimal BatchRoundOff(decimal dBaseQty, decimal dFactor, int iDecimals)
+        {
+            return RoundOff(dBaseQty / (dFactor == 0m ? 1m : dFactor), iDecimals);
         }
     }
 }
