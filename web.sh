@@ -141,6 +141,20 @@ check() {
   # against-bill references (types 0, 1) add up their bill amounts, an advance (type 2) gives its amount.
   expect /GSTTriggers/ReferenceJSON '"decBATD":14.5,"isBATD":true,"isAAID":true,"decAAID":7' 'strReference=[{"iRefType":0,"mBATDBaseCurrency":10.5},{"iRefType":1,"mBATDBaseCurrency":4},{"iRefType":2,"mAAIDBaseCurrency":7}]'
   expect /GSTTriggers/BindCurrentVouchersData '<tr><td>2</td>' 'lstRCMPurPmtVoucherData[0].sVNO=P1&lstRCMPurPmtVoucherData[0].iBillDate=132645903&lstRCMPurPmtVoucherData[1].sVNO=P2&lstRCMPurPmtVoucherData[1].iBillDate=132645903'
+  # GSTTriggersController.IsPlaceofSupply (032, piece 14) checks a voucher's place of supply against the
+  # company's GST preferences (016's ClsTriggersW.GetPlaceofSupply); with no SQL Server there are none.
+  expect '/GSTTriggers/IsPlaceofSupply?iCompId=1&iCustVendId=1&iFATag=0&iInvTag=0&iPOS=1&iVoucherType=1&iShippingTagMasterid=0&iState=1' '"ErrorMsg":"No data available in Preferences"'
+  # GSTTriggersController.PostRctPmtsTaxReload (032, piece 14), the advance receipt's tax rows: without GST
+  # preferences it answers no rows and "Stop".
+  expect /GSTTriggers/PostRctPmtsTaxReload '"ird":[],"states":[],"products":[],"err":"Stop"' 'bFocusVersion=true&iCompanyId=1&iVoucherType=1&InvoiceNo=1&iVDate=1&bAdvRec=true'
+  # GSTTriggersController.PostRefundPaymentsTax (032, piece 16): a refund voucher with no data posts nothing.
+  expect /GSTTriggers/PostRefundPaymentsTax '{"Item1":"success","Item2":""}' 'objVoucher='
+  # GSTTriggersController.EInvoiceAPIW (032, piece 35) and EWayBillAPIW (pieces 36/37), the e-invoice and
+  # e-way bill portal calls: with no API kind (0) nothing is sent and the status is 0.
+  expect /GSTTriggers/EInvoiceAPIW '{"status":0,"data":"' 'iCompanyId=1&eInvoiceAPIType=0&eInvoiceAPI=&eWaybillAPI='
+  expect /GSTTriggers/EWayBillAPIW '{"Item1":0,"Item2":""}' 'CompID=1&eWayBillAPIType=0&eWayBillAPI='
+  # GSTTriggersController.EInvoiceView (032, piece 37) returns its view; the part ships no views.
+  expect '/GSTTriggers/EInvoiceView?status=1&message=done' "~/Views/GSTTriggers/EInvoiceView.cshtml"
 }
 
 case "${1:-start}" in

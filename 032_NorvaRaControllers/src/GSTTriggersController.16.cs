@@ -23,6 +23,7 @@ using Focus.Transactions.BL;
 using static DradeVel.BL.BLEInvoice;
 using ClosedXML.Excel;
 using DataTable = System.Data.DataTable;
+using Header = DradeVel.DataStructs.Header;
 
 namespace NorvaRa.Controllers
 {

@@ -65,7 +65,7 @@ namespace NorvaRa.Controllers
                 {
                     lstEntity = new List<IdNameTag>();
                 }
-                int iTagId = objBLGen.GetFATagByVoucherNo(iVoucherType, sVoucherNo, out sRetMessage);
+                int iTagId = objBLGen.GetFATagByVoucherNo(iVoucherType, sVoucherNo, ref sRetMessage);
                 bool bIsGroupTag = false;
                 decimal dTagSeqFrom = 0;
                 decimal dTagSeqTo = 0;
@@ -220,7 +220,7 @@ namespace NorvaRa.Controllers
                 {
                     lstEntity = new List<IdNameTag>();
                 }
-                int iTagId = objBLGen.GetFATagByVoucherNo(iVoucherType, sVoucherNo, out sRetMessage);
+                int iTagId = objBLGen.GetFATagByVoucherNo(iVoucherType, sVoucherNo, ref sRetMessage);
                 bool bIsGroupTag = false;
                 decimal dTagSeqFrom = 0;
                 decimal dTagSeqTo = 0;

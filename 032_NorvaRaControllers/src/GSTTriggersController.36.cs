@@ -92,7 +92,7 @@ namespace NorvaRa.Controllers
                                                 {
                                                     if (!string.IsNullOrEmpty(eInvoiceAPIHeader.sGSTIN))
                                                     {
-                                                        GSTEWayBill gSTEWayBillTag = objBLGen.GetEWayBillTagCredentialsByGSTIN(eInvoiceAPIHeader.sGSTIN, out errorMsg);
+                                                        GSTEWayBill gSTEWayBillTag = objBLGen.GetEWayBillTagCredentialsByGSTIN(eInvoiceAPIHeader.sGSTIN, ref errorMsg);
                                                         if (gSTEWayBillTag != null)
                                                         {
                                                             Username = gSTEWayBillTag.UserName;
