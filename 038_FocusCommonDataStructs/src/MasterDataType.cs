@@ -243,6 +243,10 @@ namespace Focus.Common.DataStructs
         OptionControl = LookUp,
         Dropdown = DropDownList,
         OptionPanel = FormulaList + 1,
+        // 028's voucher entry header: a search box over a master (its option control's extra
+        // filter) and a field of fixed choices; numbered on, no source gives them
+        Search = OptionPanel + 1,
+        Enum = OptionPanel + 2,
         // 028's hire-purchase sale (wndHirePurchaseSale, ucHirePurchaseCtrl): its names of the
         // voucher field kinds it builds controls for: a tick, a date, a master look-up, a
         // drop-down, a drop-down of the listed values, a yes/no drop-down, a time, a whole number
@@ -257,5 +261,7 @@ namespace Focus.Common.DataStructs
         TimeDataType = Time,
         TimePicker = Time,
         NumericData = Integer,
+        // 010's assigned-users control: a date and time (24-hour clock) column
+        DateTime24 = DateTime,
     }
 }
