@@ -7,7 +7,7 @@ using Focus.RD.DataStructs;
 
 namespace Focus.Transactions.DataStructs
 {
-    public class TransactionPrintCommon
+    public partial class TransactionPrintCommon
     {
         /// <summary>
         /// Ids are grouped by range: 0-5 current user, 10-14 next authoriser, 20-26 authorising

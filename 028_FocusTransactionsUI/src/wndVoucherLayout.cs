@@ -12,7 +12,11 @@ using Focus.TranSettings.UI;
 using Focus.Transactions.DataStructs;
 using Microsoft.Win32;
 using FControls;
-using Focus.TranSettings.UI.BackWindow;
+using InvoiceFunction = Focus.RD.DataStructs.AggregateFunction;
+using DOC = Focus.Common.DataStructs.VTFIELDID;
+using VOUCHER_TYPE = Focus.Common.DataStructs.VTTYPE;
+using DisplayPreference = Focus.TranSettings.DataStructs.DisplayPreferences;
+using EmailsPreference = Focus.TranSettings.DataStructs.MailSettings;
 using Focus.Export;
 
 
@@ -2837,11 +2841,11 @@ namespace Focus.Transactions.UI
             TemplateFields objField = null;
             List<TemplateFields> lstTemplateFields = null;
             List<HeaderGroup> lstHeaderGrp = null;
-            Focus.Masters.DataStructs.CompanyExtraField[] arrExtraField = null;
+            global::Focus.Masters.DataStructs.CompanyExtraField[] arrExtraField = null;
 
             lstHeaderGrp = new List<HeaderGroup>();
 
-            arrExtraField = (Focus.Masters.DataStructs.CompanyExtraField[])GlobalPref.CallServeRequestMasters(MastersMethods.CompanyExtraFields);
+            arrExtraField = (global::Focus.Masters.DataStructs.CompanyExtraField[])GlobalPref.CallServeRequestMasters(MastersMethods.CompanyExtraFields);
             if (arrExtraField != null && arrExtraField.Length > 0)
             {
                 objHeaderGroup = new HeaderGroup();

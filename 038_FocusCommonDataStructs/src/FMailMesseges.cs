@@ -36,5 +36,11 @@ namespace Focus.Common.DataStructs
 
         [DataMember]
         public FMailAttachments[] MailAttachments { get; set; }
+
+        /// <summary>
+        /// The sending company's name (028's voucher print sets it on the mails it sends).
+        /// </summary>
+        [DataMember]
+        public string CompanyInfo { get; set; }
     }
 }

@@ -257,5 +257,9 @@ namespace Focus.Common.DataStructs
         TimeDataType = Time,
         TimePicker = Time,
         NumericData = Integer,
+        // 028's voucher print: a selection-list field and a file-upload field (printed as
+        // attachments with images); numbered on
+        SelectionList = OptionPanel + 3,
+        FileUpload = OptionPanel + 4,
     }
 }

@@ -45,5 +45,7 @@ namespace Focus.Common.DataStructs
         // 028's hire-purchase sale: no master type; a field whose master type is above it is a
         // master look-up
         Default = TVAT,
+        // 028's voucher print: the product category (product filter) master; numbered on
+        PctFilter = 51,
     }
 }

@@ -45,6 +45,8 @@ namespace Focus.Common.DataStructs
         MasterVariable,
         // 015's GSTIN state load reads an account through it with GetMasterAPIData's arguments
         // (master type, master id, language, alternate language, tree, attributes)
-        Master = GetMasterAPIData
+        Master = GetMasterAPIData,
+        // 028's voucher print: the company's extra fields (logo and the others); numbered on
+        CompanyExtraFields = MasterVariable + 1
     }
 }

@@ -12,6 +12,8 @@ namespace Focus.Common.DataStructs
         // the masters module, under which 028's copy-document screen asks for a voucher list
         Masters,
         // 028's info-panel report asks a voucher type's report under this name: the voucher module
-        VoucherType = Voucher
+        VoucherType = Voucher,
+        // the module 028's voucher print loads a layout under
+        Vouchers = Voucher
     }
 }

@@ -43,5 +43,7 @@ namespace Focus.Common.DataStructs
         FLAG_REFNO = 0x00000400,
         FLAG_REFTYPE = 0x00000800,
         FLAG_SYSTEM = 0x00001000,
+        // 028's voucher print: a field id carrying a value (not a master) field; a free bit
+        VALUE = 0x00002000,
     }
 }

@@ -351,5 +351,32 @@ namespace Focus.Common.DataStructs
         SystemFields = 0x100000,
         VoucherType = 0x200000,
         Useraccount = 492,
+        // 028's voucher print (its DOC): the net, account, manufacturing date and credit days under
+        // its names; the creator, the second account and book, the particulars, the base and
+        // source documents, the skid/bins, the set date, the revision, the opening balance, the
+        // bills tag and the authorisation status/date fields are numbered on (no source gives them)
+        NET = FLD_NET,
+        ACCOUNT = Account,
+        MANUFACTURINGDATE = MFGDATE,
+        CREDITPERIOD = CREDITDAYS,
+        CREATEDBY = 493,
+        CREATEDBYNAME = 494,
+        MODIFIEDBYNAME = 495,
+        ACCOUNT2 = 496,
+        BOOK2 = 497,
+        PARTICULARS = 498,
+        FROMDOCNO = 499,
+        BASETRANO = 500,
+        BINSKID = 501,
+        BINSKIDNO = 502,
+        BINS = 503,
+        VOUCHERNET = 504,
+        SETDATE = 505,
+        SALESALE = 506,
+        REVISIONNO = 507,
+        OPENBAL = 508,
+        BILLSTAG = 509,
+        AUTHORIZESTATUS = 510,
+        AUTHORIZEDATE = 511,
     }
 }

@@ -146,5 +146,12 @@ namespace Focus.Common.DataStructs
         IV_DELIVERYCHALLAN_RETURN = 0x6000,
         IV_PURC_RETURN = 0x6100,
         IV_SALESRETURN = 0x6200,
+        // 028's voucher print (its VOUCHER_TYPE): the purchase-order class under its name; the
+        // repacking (inward, outward) and work-in-progress classes take free class codes
+        PURCHASEORDER = PURCHASE_ORDER,
+        Repacking = 0x6300,
+        RepackingInward = 0x6400,
+        RepackingOutward = 0x6500,
+        WIP = 0x6600,
     }
 }

@@ -18,5 +18,7 @@ namespace Focus.Common.DataStructs
         // 006's inter-company postings: a line authorized (as Authorized) or not yet (as Pending)
         Auth = Authorized,
         UnAuthorise = Pending,
+        // 028's voucher print: a deleted line (its suspended net is left out); numbered on
+        Deleted = 10,
     }
 }

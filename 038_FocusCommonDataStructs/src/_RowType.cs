@@ -33,6 +33,8 @@ namespace Focus.Common.DataStructs
         // 008's PDC conversion: an inventory row (a product row)
         InvTransaction = Product,
         // 013's BLPreferences.23 keeps only the ordinary rows of a voucher it reposts
-        normalItem = Normal
+        normalItem = Normal,
+        // 028's voucher print: a heading row (its net still prints); numbered on
+        Header = 27
     }
 }

@@ -13,6 +13,8 @@ namespace Focus.TranSettings.DataStructs
 
         private readonly Dictionary<PreferenceCategories, Dictionary<int, int>> m_dicPreferences = new Dictionary<PreferenceCategories, Dictionary<int, int>>();
 
+        private readonly Dictionary<PreferenceCategories, Dictionary<int, string>> m_dicPreferenceTexts = new Dictionary<PreferenceCategories, Dictionary<int, string>>();
+
         public static CurrentData Get()
         {
             return m_objCurrent;
@@ -114,5 +116,57 @@ namespace Focus.TranSettings.DataStructs
             }
             return 0;
         }
+
+        /// <summary>
+        /// The text preferences of the company (the mail sender, the ageing slabs, …), by category
+        /// and preference id.
+        /// </summary>
+        public Dictionary<PreferenceCategories, Dictionary<int, string>> PreferenceTexts
+        {
+            get { return m_dicPreferenceTexts; }
+        }
+
+        /// <summary>
+        /// The text of a preference; empty when it was never set.
+        /// </summary>
+        public string GetPreferenceText(PreferenceCategories eCategory, int iPreferenceId)
+        {
+            Dictionary<int, string> dicTexts;
+            string strText;
+            if (m_dicPreferenceTexts.TryGetValue(eCategory, out dicTexts) && dicTexts.TryGetValue(iPreferenceId, out strText))
+            {
+                return strText;
+            }
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// The texts of the preferences iFromId to iToId of a category, in id order.
+        /// </summary>
+        public string[] GetPreferenceTextsUptoIds(PreferenceCategories eCategory, int iFromId, int iToId)
+        {
+            List<string> lstTexts = new List<string>();
+            for (int iId = iFromId; iId <= iToId; iId++)
+            {
+                lstTexts.Add(GetPreferenceText(eCategory, iId));
+            }
+            return lstTexts.ToArray();
+        }
+
+        /// <summary>
+        /// The user's mail senders (the address in Name, its password in Tag), asked of the
+        /// transaction service once a session.
+        /// </summary>
+        public IdNamePair[] DefaultEmails { get; set; }
+
+        /// <summary>
+        /// The open company's name.
+        /// </summary>
+        public string CompanyName { get; set; }
+
+        /// <summary>
+        /// The company's masters (id and name).
+        /// </summary>
+        public IdNamePair[] Masters { get; set; }
     }
 }

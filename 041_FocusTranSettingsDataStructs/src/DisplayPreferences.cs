@@ -7,5 +7,10 @@ namespace Focus.TranSettings.DataStructs
     public enum DisplayPreferences
     {
         UseLocalDate,
+        // 028's voucher print: mail the printed document as page images, their image format,
+        // numbers with group separators; numbered on
+        SendXPSAsImage,
+        ImageFormat,
+        ShowGroupSeparator,
     }
 }

@@ -14,5 +14,7 @@ namespace Focus.TranSettings.DataStructs
         // the voucher entry screen's names; no source gives their numbers: numbered on
         DiscountMasterType1 = 6,
         DiscountMasterType2 = 7,
+        // the value of a preference that is switched on (028's voucher print compares with it)
+        Enable = 1,
     }
 }

@@ -28,6 +28,9 @@ namespace Focus.TranSettings.DataStructs
         SMTPPort = SMTPSettingsType,
         EnableSecurity = Authentication,
         SSLEnabled = EnableSecureConnection,
-        SecureConnectionType = SecureType
+        SecureConnectionType = SecureType,
+        // the sender and its password as 028's voucher print names them
+        From = FromUserName,
+        Pass = FromPassword
     }
 }

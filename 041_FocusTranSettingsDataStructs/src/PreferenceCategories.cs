@@ -193,5 +193,9 @@ namespace Focus.TranSettings.DataStructs
         HirePurchase = HP,
         AssetPurchase = FixedAssets,
         AccountingPolicy = Accounting,
+        // 028's voucher print reads the mail settings and the report (ageing) preferences under
+        // these names
+        Emails = MailSettings,
+        Reports = Report,
     }
 }

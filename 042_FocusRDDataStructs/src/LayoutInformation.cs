@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.Serialization;
+using Focus.Common.DataStructs;
 
 namespace Focus.RD.DataStructs
 {
@@ -21,5 +22,38 @@ namespace Focus.RD.DataStructs
         /// </summary>
         [DataMember]
         public _Reports Layout { get; set; }
+
+        /// <summary>
+        /// The layout's pages with their controls (the voucher print reads the first).
+        /// </summary>
+        [DataMember]
+        public LayoutPage[] Pages { get; set; }
+
+        /// <summary>
+        /// The voucher's attached documents (by field id) printed with it.
+        /// </summary>
+        [DataMember]
+        public IdNamePair[] AttachDocuments { get; set; }
+
+        /// <summary>
+        /// The copies each print makes (0: one).
+        /// </summary>
+        [DataMember]
+        public int NoOfCopies { get; set; }
+
+        /// <summary>
+        /// A suspended voucher prints its net without the suspended amount.
+        /// </summary>
+        [DataMember]
+        public bool IsSuspendNet { get; set; }
+
+        /// <summary>
+        /// How a POS row's modifiers print, and whether their quantity is left out.
+        /// </summary>
+        [DataMember]
+        public ModifierPrintOption ModifierOption { get; set; }
+
+        [DataMember]
+        public bool IsDonotPrintQuantityforModifiers { get; set; }
     }
 }

@@ -20,6 +20,14 @@ namespace Focus.RD.DataStructs
         }
 
         /// <summary>
+        /// As above for a decimal amount (028's voucher print passes its amounts as decimals).
+        /// </summary>
+        public static string InsertComma(decimal decValue, int iDecimals, bool bGroupSeparator)
+        {
+            return decValue.ToString((bGroupSeparator ? "N" : "F") + iDecimals, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
         /// The transaction's own values a report column's formula may use after the report's
         /// columns (c1, c2, …). No source names any; the list is empty.
         /// </summary>

@@ -11,6 +11,8 @@ namespace Focus.Printing.UI
         PrintDirect,
         SilentPrint,
         SilentPrintFromCode,
-        PRINT_BARCODE
+        PRINT_BARCODE,
+        // 028's voucher print: print without the printer dialog
+        PrintOnly = PrintDirect
     }
 }

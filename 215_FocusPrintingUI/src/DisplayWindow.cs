@@ -9,6 +9,7 @@ namespace Focus.Printing.UI
         Screen,
         WPFWindow,
         PREVIEW,
-        FlashCom
+        FlashCom,
+        Preview = PREVIEW
     }
 }

@@ -1,9 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Packaging;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using System.Windows.Xps;
+using System.Windows.Xps.Packaging;
 using Focus.Common.DataStructs;
 using Focus.RD.DataStructs;
 using Focus.Transactions.DataStructs;
@@ -72,16 +78,74 @@ namespace Focus.Printing.UI
         public bool IsEnableSpooling { get; set; }
 
         /// <summary>
+        /// The body's fields to print, in groups as HeaderGroups (printed after them).
+        /// </summary>
+        public List<HeaderGroup> BodyGroups { get; set; }
+
+        /// <summary>
+        /// The voucher print's arrangement of the body (grouped rows, the fields of each grouped
+        /// body by its control, the rows that are not the default ones and the group starts, the
+        /// external module's data, the ageing values, the approval history, the document's
+        /// attachment fields and attached documents (their paths in Name)); carried for the layout.
+        /// </summary>
+        public IdNamePair[] GroupedData { get; set; }
+
+        public List<IdValuePair> BodyGroupData { get; set; }
+
+        public List<int> NonDefaultRow { get; set; }
+
+        public List<int> GroupingRow { get; set; }
+
+        public object[,] ExternalModuleData { get; set; }
+
+        public IdNamePair[] MiscellaneousValue { get; set; }
+
+        public ApprovalHistoryDetail[] ApprovalHistoryData { get; set; }
+
+        public List<IdNamePair> AttachmentFields { get; set; }
+
+        public List<IdNamePair> AttachedDocumentData { get; set; }
+
+        /// <summary>
+        /// The items under an item set are hidden (their rows merged ahead).
+        /// </summary>
+        public bool IsAppliedHIUS { get; set; }
+
+        /// <summary>
+        /// The voucher is suspended.
+        /// </summary>
+        public bool IsSuspended { get; set; }
+
+        /// <summary>
+        /// The printer the print actions use (empty: the one chosen in the printer dialog, which
+        /// is kept here for the next print when IsContinousPrint is set).
+        /// </summary>
+        public string PrinterName { get; set; }
+
+        public bool IsContinousPrint { get; set; }
+
+        /// <summary>
+        /// The print actions write a PDF file (PDFFileName, else PrintDocFileName) instead of
+        /// printing.
+        /// </summary>
+        public bool IsPrintToPdf { get; set; }
+
+        public string PrintDocFileName { get; set; }
+
+        public string PDFFileName { get; set; }
+
+        /// <summary>
         /// Fetches the chosen layout of the report (RDMethods.GetLayout: report id, layout id) from
         /// the report service when bLoad is set and a layout is chosen.
         /// </summary>
-        public void LoadLayout(bool bLoad, bool bDesign = false)
+        public LayoutInformation LoadLayout(bool bLoad, bool bDesign = false)
         {
-            if (!bLoad || Layout == null || Layout.ID <= 0)
-                return;
+            if (Layout == null || Layout.ID <= 0)
+                return null;
             Input objInput = new Input();
             objInput.Params = new object[] { RDMethods.GetLayout, Convert.ToUInt32(ReportID), Layout.ID };
             LayoutData = global::Focus.Conn.Connection.ServeRequest(ServiceType.RDService, objInput).ReturnData as _Reports;
+            return new LayoutInformation { LayoutId = Layout.ID, Layout = LayoutData };
         }
 
         /// <summary>
@@ -95,9 +159,20 @@ namespace Focus.Printing.UI
                 ShowDialog();
                 return;
             }
-            PrintDialog objDialog = new PrintDialog();
-            if (eEvent == ClickEvent.Print && objDialog.ShowDialog() != true)
+            if (IsPrintToPdf)
+            {
+                PrintByAttachingDocuments(!string.IsNullOrEmpty(PDFFileName) ? PDFFileName : PrintDocFileName);
                 return;
+            }
+            PrintDialog objDialog = new PrintDialog();
+            if (!string.IsNullOrEmpty(PrinterName))
+                objDialog.PrintQueue = new System.Printing.PrintQueue(new System.Printing.LocalPrintServer(), PrinterName);
+            if (eEvent == ClickEvent.Print && (!IsContinousPrint || string.IsNullOrEmpty(PrinterName)))
+            {
+                if (objDialog.ShowDialog() != true)
+                    return;
+                PrinterName = objDialog.PrintQueue.FullName;
+            }
             FlowDocument objDocument = BuildDocument();
             objDocument.PageWidth = objDialog.PrintableAreaWidth;
             objDocument.ColumnWidth = objDialog.PrintableAreaWidth;
@@ -111,7 +186,7 @@ namespace Focus.Printing.UI
         private FlowDocument BuildDocument()
         {
             FlowDocument objDocument = new FlowDocument();
-            List<TemplateFields> lstFields = (HeaderGroups ?? new List<HeaderGroup>()).Where(p => p.Fields != null).SelectMany(p => p.Fields).ToList();
+            List<TemplateFields> lstFields = (HeaderGroups ?? new List<HeaderGroup>()).Concat(BodyGroups ?? new List<HeaderGroup>()).Where(p => p.Fields != null).SelectMany(p => p.Fields).ToList();
             int iLabels = lstFields.Count == 0 ? 0 : lstFields.Max(p => p.Values != null ? p.Values.Length : 0);
             for (int i = 0; i < iLabels; i++)
             {
@@ -130,6 +205,126 @@ namespace Focus.Printing.UI
                 }
             }
             return objDocument;
+        }
+
+        /// <summary>
+        /// Writes the document as an XPS file.
+        /// </summary>
+        public void SaveXPS(string strFileName)
+        {
+            using (XpsDocument objXps = new XpsDocument(strFileName, FileAccess.Write))
+            {
+                XpsDocument.CreateXpsDocumentWriter(objXps).Write(((IDocumentPaginatorSource)BuildDocument()).DocumentPaginator);
+            }
+        }
+
+        /// <summary>
+        /// Saves each page of an XPS file as a JPEG image (strImageFileName followed by the page
+        /// number from 1, ".jpeg"); returns the number of pages.
+        /// </summary>
+        public int SaveXPSToImage(string strXpsFileName, string strImageFileName)
+        {
+            using (XpsDocument objXps = new XpsDocument(strXpsFileName, FileAccess.Read))
+            {
+                DocumentPaginator objPaginator = objXps.GetFixedDocumentSequence().DocumentPaginator;
+                return SavePages(objPaginator, iPage => string.Format("{0}{1}.jpeg", strImageFileName, iPage), new JpegBitmapEncoder());
+            }
+        }
+
+        /// <summary>
+        /// Saves each page of the document as an image (strImageFileName, "_", the page number from
+        /// 1, "." and the extension, whose name picks the format); returns the number of pages.
+        /// </summary>
+        public int SaveLayoutAsImage(string strImageFileName, string strExtension)
+        {
+            return SavePages(((IDocumentPaginatorSource)BuildDocument()).DocumentPaginator,
+                iPage => string.Format("{0}_{1}.{2}", strImageFileName, iPage, strExtension), NewEncoder(strExtension));
+        }
+
+        /// <summary>
+        /// Writes the document as a PDF file, one page image a page, followed by the pages of the
+        /// attached documents that are PDF files (AttachedDocumentData, their paths in Name).
+        /// </summary>
+        public void PrintByAttachingDocuments(string strFileName)
+        {
+            string strImages = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            int iPages = SavePages(((IDocumentPaginatorSource)BuildDocument()).DocumentPaginator, iPage => string.Format("{0}_{1}.png", strImages, iPage), new PngBitmapEncoder());
+            List<string> lstPdfs = new List<string>();
+            string strPagesPdf = strImages + ".pdf";
+            using (FileStream objStream = new FileStream(strPagesPdf, FileMode.Create))
+            {
+                iTextSharp.text.Document objPdf = new iTextSharp.text.Document(iTextSharp.text.PageSize.A4, 0, 0, 0, 0);
+                iTextSharp.text.pdf.PdfWriter.GetInstance(objPdf, objStream);
+                objPdf.Open();
+                for (int iPage = 1; iPage <= iPages; iPage++)
+                {
+                    iTextSharp.text.Image objImage = iTextSharp.text.Image.GetInstance(File.ReadAllBytes(string.Format("{0}_{1}.png", strImages, iPage)));
+                    objImage.ScaleToFit(iTextSharp.text.PageSize.A4.Width, iTextSharp.text.PageSize.A4.Height);
+                    objPdf.NewPage();
+                    objPdf.Add(objImage);
+                }
+                objPdf.Close();
+            }
+            lstPdfs.Add(strPagesPdf);
+            if (AttachedDocumentData != null)
+                lstPdfs.AddRange(AttachedDocumentData.Where(p => !string.IsNullOrEmpty(p.Name) && p.Name.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase) && File.Exists(p.Name)).Select(p => p.Name));
+            MergePDFFiles(strFileName, lstPdfs.ToArray());
+        }
+
+        /// <summary>
+        /// Writes the pages of the PDF files, in order, into one PDF file.
+        /// </summary>
+        public void MergePDFFiles(string strFileName, string[] arrFiles)
+        {
+            using (FileStream objStream = new FileStream(strFileName, FileMode.Create))
+            {
+                iTextSharp.text.Document objPdf = new iTextSharp.text.Document();
+                iTextSharp.text.pdf.PdfCopy objCopy = new iTextSharp.text.pdf.PdfCopy(objPdf, objStream);
+                objPdf.Open();
+                foreach (string strFile in arrFiles)
+                {
+                    iTextSharp.text.pdf.PdfReader objReader = new iTextSharp.text.pdf.PdfReader(strFile);
+                    for (int iPage = 1; iPage <= objReader.NumberOfPages; iPage++)
+                        objCopy.AddPage(objCopy.GetImportedPage(objReader, iPage));
+                    objReader.Close();
+                }
+                objPdf.Close();
+            }
+        }
+
+        private static int SavePages(DocumentPaginator objPaginator, Func<int, string> fnFileName, BitmapEncoder objPrototype)
+        {
+            objPaginator.ComputePageCount();
+            for (int iPage = 0; iPage < objPaginator.PageCount; iPage++)
+            {
+                DocumentPage objPage = objPaginator.GetPage(iPage);
+                RenderTargetBitmap objBitmap = new RenderTargetBitmap((int)objPage.Size.Width, (int)objPage.Size.Height, 96, 96, PixelFormats.Pbgra32);
+                objBitmap.Render(objPage.Visual);
+                BitmapEncoder objEncoder = (BitmapEncoder)Activator.CreateInstance(objPrototype.GetType());
+                objEncoder.Frames.Add(BitmapFrame.Create(objBitmap));
+                using (FileStream objStream = new FileStream(fnFileName(iPage + 1), FileMode.Create))
+                    objEncoder.Save(objStream);
+            }
+            return objPaginator.PageCount;
+        }
+
+        private static BitmapEncoder NewEncoder(string strExtension)
+        {
+            switch ((strExtension ?? string.Empty).ToLowerInvariant())
+            {
+                case "jpg":
+                case "jpeg":
+                    return new JpegBitmapEncoder();
+                case "bmp":
+                    return new BmpBitmapEncoder();
+                case "gif":
+                    return new GifBitmapEncoder();
+                case "tif":
+                case "tiff":
+                    return new TiffBitmapEncoder();
+                default:
+                    return new PngBitmapEncoder();
+            }
         }
     }
 }

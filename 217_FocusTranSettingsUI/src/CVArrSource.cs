@@ -30,6 +30,15 @@ namespace Focus.TranSettings.UI
         }
 
         /// <summary>
+        /// The fields of a voucher type, each marked as a body or a header field when bMarkBody is
+        /// set (the voucher print tells its header fields from its body fields by it).
+        /// </summary>
+        public IdNamePair[] GetDocFields(int iVoucherType, bool bMarkBody)
+        {
+            return bMarkBody ? GetDocFieldsForHome(iVoucherType) : GetDocFields(iVoucherType);
+        }
+
+        /// <summary>
         /// The fields of a voucher type for the home views' filters: as GetDocFields, each marked
         /// as a body or a header field.
         /// </summary>

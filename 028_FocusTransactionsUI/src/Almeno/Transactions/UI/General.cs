@@ -19,7 +19,7 @@ namespace Focus.Transactions.UI
     using System.Threading.Tasks;
     using FControls;
 
-    public class General : Window
+    public partial class General : Window
     {
         #region Custom methods
 
@@ -64,7 +64,7 @@ namespace Focus.Transactions.UI
         /// Unlike LoadVoucher there is no flag to skip the unload; any previous header id above
         /// zero is always unloaded first.
         /// </summary>
-        public static Transaction LoadVoucherById(int iVoucherType, long iId, LoadTransactionBy objType, int iPrevHeaderId = -1)
+        public static Transaction LoadVoucherById(int iVoucherType, long iId, LoadTransactionBy objType = LoadTransactionBy.HeaderId, int iPrevHeaderId = -1)
         {
             if (iPrevHeaderId > 0)
             {
