@@ -197,5 +197,7 @@ namespace Focus.TranSettings.DataStructs
         // these names
         Emails = MailSettings,
         Reports = Report,
+        // 010's day end reads the POS masters' miscellaneous preferences (another name)
+        MasterPOS = POS,
     }
 }
