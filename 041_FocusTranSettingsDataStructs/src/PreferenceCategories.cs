@@ -193,6 +193,10 @@ namespace Focus.TranSettings.DataStructs
         HirePurchase = HP,
         AssetPurchase = FixedAssets,
         AccountingPolicy = Accounting,
+        // 028's voucher print reads the mail settings and the report (ageing) preferences under
+        // these names
+        Emails = MailSettings,
+        Reports = Report,
         // 010's day end reads the POS masters' miscellaneous preferences (another name)
         MasterPOS = POS,
     }
