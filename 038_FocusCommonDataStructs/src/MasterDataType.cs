@@ -263,5 +263,9 @@ namespace Focus.Common.DataStructs
         NumericData = Integer,
         // 010's assigned-users control: a date and time (24-hour clock) column
         DateTime24 = DateTime,
+        // 028's voucher print: a selection-list field and a file-upload field (printed as
+        // attachments with images); numbered on
+        SelectionList = OptionPanel + 3,
+        FileUpload = OptionPanel + 4,
     }
 }

@@ -35,6 +35,8 @@ namespace Focus.Common.DataStructs
         // 013's BLPreferences.23 keeps only the ordinary rows of a voucher it reposts
         normalItem = Normal,
         // 028's posting details: a debit/credit posting row; numbered on
-        DrCr = 26
+        DrCr = 26,
+        // 028's voucher print: a heading row (its net still prints); numbered on
+        Header = 27
     }
 }
