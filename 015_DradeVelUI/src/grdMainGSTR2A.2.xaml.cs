@@ -7,17 +7,17 @@ using System.Windows.Documents;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using FControls;
-using Almeno.Transactions.DataStructs;
-using Almeno.Transactions.UI;
-using Almeno.Common.DataStructs;
+using Focus.Transactions.DataStructs;
+using Focus.Transactions.UI;
+using Focus.Common.DataStructs;
 using System.Windows.Controls.DataVisualization.Charting;
 using Microsoft.Win32;
-using Almeno.TranSettings.DataStructs;
+using Focus.TranSettings.DataStructs;
 using System.Windows.Controls.DataVisualization;
 using System.Web;
-using Almeno.GSTN.API;
+using Focus.GSTN.API;
 using Newtonsoft.Json.Linq;
-using Almeno.Conn;
+using Focus.Conn;
 
 
 namespace DradeVel.UI

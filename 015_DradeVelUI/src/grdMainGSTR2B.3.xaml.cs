@@ -1,8 +1,6 @@
 namespace DradeVel.UI
 {
     using FControls;
-    using Focus8BL;
-    using PrjPublications;
     using System;
     using System.Collections.Generic;
     using System.Data;

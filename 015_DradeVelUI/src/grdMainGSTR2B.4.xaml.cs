@@ -1,10 +1,5 @@
-using Focus.Company.App;
 using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
-using DradeVel.JSONParser;
-using DradeVel.Reports;
-using DradeVel.SqlUtil;
-using DradeVel.UI.CommonClasses;
 using Focus.GSTN.API;
 using FControls;
 using System;

@@ -15,13 +15,8 @@ using Newtonsoft.Json;
 
 using FControls;
 
-using Focus.BLL.GST;
 using DradeVel.DataStructs;
 using DradeVel.UI;
-using Focus.BLL;
-using Focus.BLL.Controls;
-using DradeVel.GSTNAPI;
-using DradeVel.GSTNAPI.EWB;
 using TelsaRix.Schema;
 using TelsaRix.Schema.Models;
 using TelsaRix.Schema.Models.GSTR1;

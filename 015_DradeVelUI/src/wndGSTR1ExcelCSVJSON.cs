@@ -1,13 +1,13 @@
 using System;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.BL;
-using Almeno.Transactions.DataStructs;
+using Focus.Transactions.DataStructs;
 using System.Windows;
 using DradeVel.DataStructs;
 using System.Data;
 using FControls;
 using System.Web.Security;
-using Almeno.Masters.DataStructs;
+using Focus.Masters.DataStructs;
 using System.Windows.Controls;
 using System.Linq;
 using System.ComponentModel.Design;
@@ -16,8 +16,7 @@ using System.Collections.Concurrent;
 using System.Data.SqlClient;
 using System.Globalization;
 using DradeVel.Help;
-using Almeno.GSTN.API;
-using MIS_Helper;
+using Focus.GSTN.API;
 using Excel = Microsoft.Office.Interop.Excel;
 
 namespace DradeVel.UI

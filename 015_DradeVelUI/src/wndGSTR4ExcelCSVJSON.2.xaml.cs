@@ -12,12 +12,10 @@ using System.Runtime.CompilerServices;
 using System.Globalization;
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using Almeno.GSTN;
-using Almeno.GSTN.UI;
+using Focus.GSTN;
 using Microsoft.Office.Interop.Excel;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Styles = Microsoft.Office.Interop.Excel.Styles;
 using Application = Microsoft.Office.Interop.Excel.Application;
 using DataTable = System.Data.DataTable;
 
