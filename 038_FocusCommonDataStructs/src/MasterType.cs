@@ -49,5 +49,7 @@ namespace Focus.Common.DataStructs
         // numbered on
         SalesMan = 51,
         Gate = 52,
+        // 028's voucher print: the product category (product filter) master; numbered on
+        PctFilter = 53,
     }
 }

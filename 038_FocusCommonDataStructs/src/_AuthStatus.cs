@@ -20,5 +20,7 @@ namespace Focus.Common.DataStructs
         UnAuthorise = Pending,
         // 028's posting details: a row put on hold (left out of the postings shown); numbered on
         Hold = 10,
+        // 028's voucher print: a deleted line (its suspended net is left out); numbered on
+        Deleted = 11,
     }
 }

@@ -53,6 +53,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Credit/Debit Note Taxes", () => new DradeVel.UI.wndCalculateCDNotesTax(new List<DradeVel.DataStructs.ClsNotesTaxRates>(), "CN-Sales", 0, false)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Credit/Debit Note Taxes (e-Invoice)", () => new DradeVel.UI.wndCalculateCDNotesTaxNew(new DradeVel.DataStructs.GSTPreferences(), new List<DradeVel.DataStructs.ClsNotesTaxRates>(), "CN-Sales", 0, false, 0)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Credit/Debit Note Taxes (sales/purchase notes)", () => new DradeVel.UI.wndCalculateNotesTax(new List<DradeVel.DataStructs.ClsNotesTaxRates> { new DradeVel.DataStructs.ClsNotesTaxRates() }, false, "CN-Sales", 0, false, 0, false)),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: Voucher Fields Mapping", () => new DradeVel.UI.wndVoucherFieldsMapping(true, new string[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2 Data Not Available in Accounts", () => new DradeVel.UI.wndDataNotAvailableInAccts(new List<DradeVel.DataStructs.GSTRDNAFields>())),
             // 003_FocusCommonUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
@@ -125,6 +126,8 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Copy Document", () => new Focus.Transactions.UI.wndCopyDocument(0, false)),
             new KeyValuePair<string, Func<FrameworkElement>>("Pending Link Status", () => new Focus.Transactions.UI.wndPendingLinkStatus()),
             new KeyValuePair<string, Func<FrameworkElement>>("Info Panel Report", () => new Focus.Transactions.UI.grdInfoPanelReport()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Print Voucher", () => new Focus.Transactions.UI.wndVoucherLayout()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Line-wise Authorization", () => new Focus.Transactions.UI.VoucherPopups.wndLinewiseAuth(new FControls.FGrid { ArrayDataSource = new object[0][] }, 0, new Focus.Transactions.DataStructs.Transaction(), new Focus.Transactions.DataStructs.AuthData[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Inward Reservation", () => new Focus.Transactions.UI.VoucherPopups.wndInwardReservation(new[] { new Focus.Transactions.DataStructs.Reservations() }, new Focus.Transactions.DataStructs.ResPrefVWSettings(), global::Focus.Common.DataStructs.InvTagInVoucher.DoNotApply, 0, true, 0, false)),
             new KeyValuePair<string, Func<FrameworkElement>>("Hire Purchase Sale", () => new Focus.Transactions.UI.wndHirePurchaseSale()),
             // 010_FocusCoreTransactionUI
