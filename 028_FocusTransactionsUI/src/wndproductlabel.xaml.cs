@@ -11,6 +11,7 @@ using Focus.Masters.UI;
 using Focus.Common.DataStructs;
 using Focus.TranSettings.DataStructs;
 using Focus.RD.DataStructs;
+using Focus.Printing.UI;
 
 namespace Focus.Transactions.UI
 {
@@ -362,7 +363,7 @@ namespace Focus.Transactions.UI
             objwndRptTempSetting.HeaderGroups = this.GetVoucherFields();
             objwndRptTempSetting.TotalLabels = arrLabels;
             objwndRptTempSetting.TotalLabel = iTotalLabel;
-            objwndRptTempSetting.ExecuteClickEvent(Focus.Printing.UI.ClickEvent.Print);
+            objwndRptTempSetting.ExecuteClickEvent(global::Focus.Printing.UI.ClickEvent.Print);
         }
 
         /// <summary>

@@ -127,6 +127,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Pending Link Status", () => new Focus.Transactions.UI.wndPendingLinkStatus()),
             new KeyValuePair<string, Func<FrameworkElement>>("Info Panel Report", () => new Focus.Transactions.UI.grdInfoPanelReport()),
             new KeyValuePair<string, Func<FrameworkElement>>("Print Voucher", () => new Focus.Transactions.UI.wndVoucherLayout()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Product Labels", () => new Focus.Transactions.UI.wndProductLabel()),
             new KeyValuePair<string, Func<FrameworkElement>>("Line-wise Authorization", () => new Focus.Transactions.UI.VoucherPopups.wndLinewiseAuth(new FControls.FGrid { ArrayDataSource = new object[0][] }, 0, new Focus.Transactions.DataStructs.Transaction(), new Focus.Transactions.DataStructs.AuthData[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Inward Reservation", () => new Focus.Transactions.UI.VoucherPopups.wndInwardReservation(new[] { new Focus.Transactions.DataStructs.Reservations() }, new Focus.Transactions.DataStructs.ResPrefVWSettings(), global::Focus.Common.DataStructs.InvTagInVoucher.DoNotApply, 0, true, 0, false)),
             new KeyValuePair<string, Func<FrameworkElement>>("Hire Purchase Sale", () => new Focus.Transactions.UI.wndHirePurchaseSale()),
