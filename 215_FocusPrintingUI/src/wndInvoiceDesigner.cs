@@ -136,7 +136,8 @@ namespace Focus.Printing.UI
 
         /// <summary>
         /// Fetches the chosen layout of the report (RDMethods.GetLayout: report id, layout id) from
-        /// the report service when bLoad is set and a layout is chosen.
+        /// the report service when a layout is chosen, and gives it with its id (null when none
+        /// is chosen).
         /// </summary>
         public LayoutInformation LoadLayout(bool bLoad, bool bDesign = false)
         {
@@ -227,7 +228,7 @@ namespace Focus.Printing.UI
             using (XpsDocument objXps = new XpsDocument(strXpsFileName, FileAccess.Read))
             {
                 DocumentPaginator objPaginator = objXps.GetFixedDocumentSequence().DocumentPaginator;
-                return SavePages(objPaginator, iPage => string.Format("{0}{1}.jpeg", strImageFileName, iPage), new JpegBitmapEncoder());
+                return SavePages(objPaginator, iPage => string.Format("{0}{1}.jpeg", strImageFileName, iPage), () => new JpegBitmapEncoder());
             }
         }
 
@@ -238,7 +239,7 @@ namespace Focus.Printing.UI
         public int SaveLayoutAsImage(string strImageFileName, string strExtension)
         {
             return SavePages(((IDocumentPaginatorSource)BuildDocument()).DocumentPaginator,
-                iPage => string.Format("{0}_{1}.{2}", strImageFileName, iPage, strExtension), NewEncoder(strExtension));
+                iPage => string.Format("{0}_{1}.{2}", strImageFileName, iPage, strExtension), () => NewEncoder(strExtension));
         }
 
         /// <summary>
@@ -248,7 +249,7 @@ namespace Focus.Printing.UI
         public void PrintByAttachingDocuments(string strFileName)
         {
             string strImages = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            int iPages = SavePages(((IDocumentPaginatorSource)BuildDocument()).DocumentPaginator, iPage => string.Format("{0}_{1}.png", strImages, iPage), new PngBitmapEncoder());
+            int iPages = SavePages(((IDocumentPaginatorSource)BuildDocument()).DocumentPaginator, iPage => string.Format("{0}_{1}.png", strImages, iPage), () => new PngBitmapEncoder());
             List<string> lstPdfs = new List<string>();
             string strPagesPdf = strImages + ".pdf";
             using (FileStream objStream = new FileStream(strPagesPdf, FileMode.Create))
@@ -292,7 +293,7 @@ namespace Focus.Printing.UI
             }
         }
 
-        private static int SavePages(DocumentPaginator objPaginator, Func<int, string> fnFileName, BitmapEncoder objPrototype)
+        private static int SavePages(DocumentPaginator objPaginator, Func<int, string> fnFileName, Func<BitmapEncoder> fnEncoder)
         {
             objPaginator.ComputePageCount();
             for (int iPage = 0; iPage < objPaginator.PageCount; iPage++)
@@ -300,7 +301,7 @@ namespace Focus.Printing.UI
                 DocumentPage objPage = objPaginator.GetPage(iPage);
                 RenderTargetBitmap objBitmap = new RenderTargetBitmap((int)objPage.Size.Width, (int)objPage.Size.Height, 96, 96, PixelFormats.Pbgra32);
                 objBitmap.Render(objPage.Visual);
-                BitmapEncoder objEncoder = (BitmapEncoder)Activator.CreateInstance(objPrototype.GetType());
+                BitmapEncoder objEncoder = fnEncoder();
                 objEncoder.Frames.Add(BitmapFrame.Create(objBitmap));
                 using (FileStream objStream = new FileStream(fnFileName(iPage + 1), FileMode.Create))
                     objEncoder.Save(objStream);
