@@ -54,7 +54,7 @@ namespace Focus.CoreTransaction.UI
                 foreach (PropertyInfo objProperty in objPart.GetType().GetProperties())
                 {
                     object objValue = objProperty.GetValue(objPart, null);
-                    if (objValue == null || objValue is IEnumerable && !(objValue is string) || objValue.Equals(Activator.CreateInstance(objValue.GetType())) && objValue.GetType().IsValueType)
+                    if (objValue == null || objValue is IEnumerable && !(objValue is string) || objValue.GetType().IsValueType && objValue.Equals(Activator.CreateInstance(objValue.GetType())))
                         continue;
                     objDocument.Blocks.Add(new Paragraph(new Run(objProperty.Name + ": " + Convert.ToString(objValue))) { Margin = new Thickness(0) });
                 }
