@@ -37,15 +37,7 @@ namespace DradeVel.BL
             {
                 return null;
             }
-            DataRow row = ds.Tables[0].Rows[0];
-            return new GSTEWayBill
-            {
-                iTagMasterId = Convert.ToInt32(row["iTagMasterId"]),
-                UserName = Convert.ToString(row["sEWBUserName"]),
-                Password = Convert.ToString(row["sEWBPassword"]),
-                sGSTIN = Convert.ToString(row["sGSTIN"]),
-                bOnlineEwaybill_Tagwise = true
-            };
+            return EWayBillTagCredentials(ds.Tables[0].Rows[0]);
         }
 
         /// <summary>

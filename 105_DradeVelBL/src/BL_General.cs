@@ -212,15 +212,7 @@ namespace DradeVel.BL
                 }
                 if (ds.Tables[0].Rows.Count > 0)
                 {
-                    DataRow row = ds.Tables[0].Rows[0];
-                    return new GSTEWayBill
-                    {
-                        iTagMasterId = Convert.ToInt32(row["iTagMasterId"]),
-                        UserName = Convert.ToString(row["sEWBUserName"]),
-                        Password = Convert.ToString(row["sEWBPassword"]),
-                        sGSTIN = Convert.ToString(row["sGSTIN"]),
-                        bOnlineEwaybill_Tagwise = true
-                    };
+                    return EWayBillTagCredentials(ds.Tables[0].Rows[0]);
                 }
                 if (string.IsNullOrEmpty(sMasterTableName))
                 {
@@ -234,6 +226,20 @@ namespace DradeVel.BL
                 iMasterId = dsParent.Tables[0].Rows.Count == 0 ? 0 : Convert.ToInt32(dsParent.Tables[0].Rows[0][0]);
             }
             return new GSTEWayBill { bOnlineEwaybill_Tagwise = false };
+        }
+
+        // A cGST_EWBCredentials row (tag master, user, password, GSTIN) as the tag's online e-way
+        // bill credentials, bOnlineEwaybill_Tagwise on.
+        private static GSTEWayBill EWayBillTagCredentials(DataRow row)
+        {
+            return new GSTEWayBill
+            {
+                iTagMasterId = Convert.ToInt32(row["iTagMasterId"]),
+                UserName = Convert.ToString(row["sEWBUserName"]),
+                Password = Convert.ToString(row["sEWBPassword"]),
+                sGSTIN = Convert.ToString(row["sGSTIN"]),
+                bOnlineEwaybill_Tagwise = true
+            };
         }
 
         /// <summary>

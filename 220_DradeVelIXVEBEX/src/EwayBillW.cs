@@ -118,30 +118,7 @@ namespace DradeVel.IXVEBEX
                                     // or not numeric leaves iPin at 0, and 0 is then looked up
                                     // like any other PIN.
                                     if (int.TryParse(custPin, out iPin)) { }
-                                    string sPinState = string.Empty;
-                                    // 999999 is never looked up by PIN. It is mapped straight to
-                                    // state code 99 and that state's name.
-                                    if (iPin != 999999)
-                                    {
-                                        BLPreferences objBLPref = new BLPreferences();
-                                        sPinState = objBLGen.GetState_fromPin(iPin);
-                                        // If the PIN lookup returns nothing, CustStateCode and
-                                        // CustState keep the values loaded with the row.
-                                        if (!string.IsNullOrWhiteSpace(sPinState))
-                                        {
-                                            int iStateTempValue = objBLGen.GetStateTINFromName(sPinState);
-                                            string sStateName = objBLGen.GetStatename(iStateTempValue);
-                                            lstInvEWayBillData.ForEach(x => { x.CustStateCode = iStateTempValue; x.CustState = sStateName; });
-                                        }
-                                    }
-                                    else
-                                    {
-                                        sPinState = objBLGen.GetStatename(99);
-                                        if (!string.IsNullOrWhiteSpace(sPinState))
-                                        {
-                                            lstInvEWayBillData.ForEach(x => { x.CustStateCode = 99; x.CustState = sPinState; });
-                                        }
-                                    }
+                                    SetCustStateFromPin(lstInvEWayBillData, iPin);
                                     // Once set, this flag stops the address blocks below from
                                     // overwriting CustPIN with the buyer PIN. The PIN that decided
                                     // the state then stays on the row.
@@ -193,26 +170,7 @@ namespace DradeVel.IXVEBEX
                                                 }
                                                 int iPin = 0;
                                                 if (int.TryParse(sShippingPin, out iPin)) { }
-                                                string sPinState = string.Empty;
-                                                if (iPin != 999999)
-                                                {
-                                                    BLPreferences objBLPref = new BLPreferences();
-                                                    sPinState = objBLGen.GetState_fromPin(iPin);
-                                                    if (!string.IsNullOrWhiteSpace(sPinState))
-                                                    {
-                                                        int iStateTempValue = objBLGen.GetStateTINFromName(sPinState);
-                                                        string sStateName = objBLGen.GetStatename(iStateTempValue);
-                                                        lstInvEWayBillData.ForEach(x => { x.CustStateCode = iStateTempValue; x.CustState = sStateName; });
-                                                    }
-                                                }
-                                                else
-                                                {
-                                                    sPinState = objBLGen.GetStatename(99);
-                                                    if (!string.IsNullOrWhiteSpace(sPinState))
-                                                    {
-                                                        lstInvEWayBillData.ForEach(x => { x.CustStateCode = 99; x.CustState = sPinState; });
-                                                    }
-                                                }
+                                                SetCustStateFromPin(lstInvEWayBillData, iPin);
                                             }
                                         }
                                     }
@@ -422,21 +380,7 @@ namespace DradeVel.IXVEBEX
                         // rows.
                         foreach (EWayBillExcelJSON rItem in lstInvEWayBillData)
                         {
-                            string sTransDate = string.Empty;
-                            // A transport date of 0 or less falls back to today's date, formatted
-                            // dd/MM/yyyy.
-                            if (item.iTransDate > 0)
-                            {
-                                sTransDate = Convert.ToDateTime(objDt.IntToDateTime(item.iTransDate)).ToString("dd/MM/yyyy");
-                            }
-                            else
-                            {
-                                sTransDate = DateTime.Now.ToString("dd/MM/yyyy");
-                            }
-                            rItem.VehicleNo = item.VehicleNo;
-                            rItem.TransDocNo = item.TransDocNo;
-                            rItem.TransDate = sTransDate;
-                            rItem.EWayBillNo = item.EWayBillNo;
+                            SetTransportDetails(rItem, item);
                             // Codes 2, 3 and 4 read the ship-to and dispatch-from values from the
                             // first row of the invoice. Those were set by the loop above, so these
                             // two loops must keep this order. Only the Actual fields are set here;
@@ -524,6 +468,57 @@ namespace DradeVel.IXVEBEX
                 FConvert.LogFile("Focus8GSTWBL.log", DateTime.Now.ToString() + " [EwayBillW] GenerateEWBJSON : " + ex.Message);
             }
             return sDataToAppend;
+        }
+
+        /// <summary>
+        /// Stamps the transport details typed on the page for an invoice (vehicle, transport
+        /// document number and date, e-way bill number) onto one of its bill rows. A transport
+        /// date of 0 or less falls back to today's date; the date is formatted dd/MM/yyyy.
+        /// </summary>
+        private void SetTransportDetails(EWayBillExcelJSON rItem, EWayBillExcelJSON item)
+        {
+            string sTransDate = string.Empty;
+            if (item.iTransDate > 0)
+            {
+                sTransDate = Convert.ToDateTime(objDt.IntToDateTime(item.iTransDate)).ToString("dd/MM/yyyy");
+            }
+            else
+            {
+                sTransDate = DateTime.Now.ToString("dd/MM/yyyy");
+            }
+            rItem.VehicleNo = item.VehicleNo;
+            rItem.TransDocNo = item.TransDocNo;
+            rItem.TransDate = sTransDate;
+            rItem.EWayBillNo = item.EWayBillNo;
+        }
+
+        /// <summary>
+        /// Sets the customer state of an invoice's bill rows from a PIN. 999999 is never looked up
+        /// by PIN: it is mapped straight to state code 99 and that state's name. If the PIN lookup
+        /// (or the name of state 99) gives nothing, CustStateCode and CustState keep the values
+        /// loaded with the rows.
+        /// </summary>
+        private void SetCustStateFromPin(List<EWayBillExcelJSON> lstInvEWayBillData, int iPin)
+        {
+            string sPinState = string.Empty;
+            if (iPin != 999999)
+            {
+                sPinState = objBLGen.GetState_fromPin(iPin);
+                if (!string.IsNullOrWhiteSpace(sPinState))
+                {
+                    int iStateTempValue = objBLGen.GetStateTINFromName(sPinState);
+                    string sStateName = objBLGen.GetStatename(iStateTempValue);
+                    lstInvEWayBillData.ForEach(x => { x.CustStateCode = iStateTempValue; x.CustState = sStateName; });
+                }
+            }
+            else
+            {
+                sPinState = objBLGen.GetStatename(99);
+                if (!string.IsNullOrWhiteSpace(sPinState))
+                {
+                    lstInvEWayBillData.ForEach(x => { x.CustStateCode = 99; x.CustState = sPinState; });
+                }
+            }
         }
 
         /// <summary>
@@ -620,19 +615,7 @@ namespace DradeVel.IXVEBEX
                             List<EWayBillExcelJSON> lstEWBResponse = lstEWayBillExcelJSONData.Where(x => x.VType == objEWaybill.VType && x.InvNo == objEWaybill.InvNo).ToList();
                             foreach (EWayBillExcelJSON objRes in lstEWBResponse)
                             {
-                                string sTransDate = string.Empty;
-                                if (objEWaybill.iTransDate > 0)
-                                {
-                                    sTransDate = Convert.ToDateTime(objDt.IntToDateTime(objEWaybill.iTransDate)).ToString("dd/MM/yyyy");
-                                }
-                                else
-                                {
-                                    sTransDate = System.DateTime.Now.ToString("dd/MM/yyyy");
-                                }
-                                objRes.VehicleNo = objEWaybill.VehicleNo;
-                                objRes.TransDocNo = objEWaybill.TransDocNo;
-                                objRes.TransDate = sTransDate;
-                                objRes.EWayBillNo = objEWaybill.EWayBillNo;
+                                SetTransportDetails(objRes, objEWaybill);
                             }
                             lstEWBResponseJSON = lstEWBResponseJSON.Concat(lstEWBResponse).ToList();
                         }

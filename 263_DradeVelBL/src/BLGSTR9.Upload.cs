@@ -53,18 +53,7 @@ namespace DradeVel.BL
         /// </summary>
         public string GSTR9UploadLog(string content, string sFileName)
         {
-            string sLogFolder = Path.Combine(Path.GetTempPath(), "GSTR9 UploadLog", DateTime.Now.ToString("dd-MM-yyyy"));
-            if (!Directory.Exists(sLogFolder))
-            {
-                Directory.CreateDirectory(sLogFolder);
-            }
-            string sLogPath = Path.Combine(sLogFolder, sFileName);
-            string sStamp = DateTime.Now.ToShortDateString() + "-" + DateTime.Now.ToShortTimeString() + " [GSTR9 Upload] ";
-            using (StreamWriter w = new StreamWriter(sLogPath, true))
-            {
-                w.WriteLine(sStamp + content.Replace(Environment.NewLine, Environment.NewLine + sStamp));
-            }
-            return sLogPath;
+            return UploadLog("GSTR9", content, sFileName);
         }
 
         /// <summary>
@@ -73,13 +62,20 @@ namespace DradeVel.BL
         /// </summary>
         public string GSTR9AUploadLog(string content, string sFileName)
         {
-            string sLogFolder = Path.Combine(Path.GetTempPath(), "GSTR9A UploadLog", DateTime.Now.ToString("dd-MM-yyyy"));
+            return UploadLog("GSTR9A", content, sFileName);
+        }
+
+        // Appends the content, every line stamped with the time and "[<sReturn> Upload]", to the
+        // file in the day's folder under the temp folder's "<sReturn> UploadLog"; gives its path.
+        private static string UploadLog(string sReturn, string content, string sFileName)
+        {
+            string sLogFolder = Path.Combine(Path.GetTempPath(), sReturn + " UploadLog", DateTime.Now.ToString("dd-MM-yyyy"));
             if (!Directory.Exists(sLogFolder))
             {
                 Directory.CreateDirectory(sLogFolder);
             }
             string sLogPath = Path.Combine(sLogFolder, sFileName);
-            string sStamp = DateTime.Now.ToShortDateString() + "-" + DateTime.Now.ToShortTimeString() + " [GSTR9A Upload] ";
+            string sStamp = DateTime.Now.ToShortDateString() + "-" + DateTime.Now.ToShortTimeString() + " [" + sReturn + " Upload] ";
             using (StreamWriter w = new StreamWriter(sLogPath, true))
             {
                 w.WriteLine(sStamp + content.Replace(Environment.NewLine, Environment.NewLine + sStamp));
