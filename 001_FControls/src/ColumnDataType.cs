@@ -80,5 +80,23 @@ namespace FControls
 		NumericByte = Byte,
 		DateTimeType = DateTime,
 		NumericShort = 49,
+		// 028's bill adjustment: its names of the text, number, amount, whole-number, tick and
+		// multi-line columns (other names)
+		DecimalColumn = Decimal,
+		NumericColumn = Numeric,
+		TextColumn = String,
+		IntegerColumn = Integer,
+		IntegerType = Integer,
+		DoubleColumn = Double,
+		Bit = Boolean,
+		CheckStateColumn = Boolean,
+		LargeInt = Long,
+		MultiLineText = String,
+		Nvarchar = String,
+		Short = NumericShort,
+		ttInt = Integer,
+		ttLong = Long,
+		ttNumeric = Numeric,
+		ttSmallInt = NumericShort,
 	}
 }

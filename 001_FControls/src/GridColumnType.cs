@@ -98,5 +98,20 @@ namespace FControls
 		OptCode = OptionControl,
 		// 010's assigned-users control: the rows' tick column
 		CheckBoxSelector = CheckBox,
+		// 028's bill adjustment: its names of the text, amount, tick, date, look-up and button
+		// cells (other names)
+		AlphaNumericTextBox = TextBox,
+		Checkbox = CheckBox,
+		DateRange = Date,
+		Default = TextBox,
+		Formatted = TextBox,
+		MoneyTextBox = FTextBox,
+		NVOptBox = OptionControl,
+		NarrationButton = PopUp,
+		NoEdit = TextBox,
+		RDate = Date,
+		String = TextBox,
+		TextBoxButton = PopUp,
+		TextBoxWithOption = OptionControl,
 	}
 }

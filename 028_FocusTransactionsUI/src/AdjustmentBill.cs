@@ -300,7 +300,7 @@ namespace Focus.Transactions.UI
             {
                 // The server path passes CallingType but not strCustomer or bHideSave, since those
                 // are only used by the window.
-                Output objOutput = GlobalPref.CallServeRequest(TransMethods.Adjustbill, m_iInvoiceDate, objBreakupByTag, objAdjustedReferences, ReferenceType,
+                Output objOutput = GlobalPref.CallServeRequest(TransMethods.AutoAdjustBills, m_iInvoiceDate, objBreakupByTag, objAdjustedReferences, ReferenceType,
                         bInvType, m_iCustomerId, m_bPositiveAmount, iHeaderId, iInvoiceDate, iFATagId, iVTType, iAccountTypes, CallingType,
                         m_sNarration, dGeneralRoundOff, iRoundingType,bExchRateChanged);
 

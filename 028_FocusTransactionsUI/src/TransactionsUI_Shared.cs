@@ -349,7 +349,7 @@ namespace Focus.Transactions.UI
     /// These are helpers that round or format amounts to the default currency's settings, or to
     /// explicitly passed settings.
     /// </summary>
-    public static class DecimalPrecisionVal
+    public static partial class DecimalPrecisionVal
     {
         public static string GetConversionStringValueWithNoOfDecimal(decimal dValue)
         {

@@ -3,29 +3,20 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using Focus.Masters;
-using Focus.Data;
 using Focus.Common;
 using Focus.Common.DataStructs;
 using Focus.MRP;
 using Focus.Transactions.DataStructs;
 using Focus.TranSettings.DataStructs;
 using Focus.Security;
-using Focus.Exceptions;
 using Focus.Masters.BusinessObjects;
-using Focus.Transactions.BusinessObjects;
-using Focus.TranSettings.BusinessObjects;
-using Focus.Data.DataAccessObjects;
-using Focus.Licence;
 using Focus.Security.DataStructs;
-using Focus.TranSettings.DataAccessObjects;
 using FControls;
 using Focus.RD.DataStructs;
 using Focus.MRP.DataStructs;
 using Focus.Transactions.UI;
 using Focus.Masters.UI;
 using Focus.Common.UI;
-using Focus.Transactions.BusinessObjects.Interfaces;
-using Focus.Masters.BusinessObjects.Interfaces;
 
 namespace Focus.Transactions.UI
 {

@@ -13,29 +13,19 @@ using System.Windows.Forms;
 using Focus.CoreMasters.DataStructs;
 using System.Windows.Controls.Primitives;
 using Focus.Transactions.DataStructs;
-using Focus.TranSettings.BusinessObjects;
 using Focus.TranSettings.UI;
 using Focus.Common;
 using Focus.Common.DataStructs;
-using Focus.Common.ExceptionLogging;
 
-using Focus.Transactions.BusinessObjects;
-using Focus.Security.BusinessObjects;
 using Focus.Common.UI;
 using Focus.Security.DataStructs;
-using Focus.Company.BusinessObjects;
-using Focus.Inventory.DataStructs;
-using Focus.CoreMasters.BusinessObjects;
 using Transitionals;
-using DbLogic;
 using Focus.Pos.UI;
 using Focus.Pos.BusinessObjects;
 using Focus.Printing.UI;
-using Focus.TranSettings.DAO;
 using Focus.Masters.DataStructs;
 using Focus.Transactions.UI;
 using Focus.MRP.DataStructs;
-using Transitionals.TransactionObjects;
 
 
 #endregion

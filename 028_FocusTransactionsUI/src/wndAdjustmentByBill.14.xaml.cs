@@ -9,8 +9,6 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using Focus.Common.DataStructs;
 using Focus.Transactions.DataStructs;
-using Focus.Common.Serialisation;
-using Focus.Common.ConnectionInfo;
 using Focus.Common;
 
 namespace Focus.Transactions.UI

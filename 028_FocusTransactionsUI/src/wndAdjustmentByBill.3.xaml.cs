@@ -3,7 +3,6 @@ using FControls;
 using Focus.Common;
 using Focus.Common.DataStructs;
 using Focus.Transactions.DataStructs;
-using Reports;
 using Focus.Transactions.UI;
 using Focus.CoreMasters.DataStructs;
 using System.Data;

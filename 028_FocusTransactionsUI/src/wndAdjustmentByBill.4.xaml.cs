@@ -3,7 +3,6 @@ using System.Windows;
 using Focus.Transactions.DataStructs;
 using FControls;
 using Focus.Common.DataStructs;
-using Focus.MRP.UI;
 using Transitionals;
 using System.Windows.Controls;
 using Focus.RD.DataStructs;
@@ -50,7 +49,7 @@ namespace Focus.Transactions.UI
 
                              )<0)
                         {
-                            FMessageBox.Show(Focus.Common.GlobalPref.GetResourceValueResx("msgTotalAdjustmentAmountCannotBeGreaterThanAvailableAdjustmentAmount"),this.Title, MessageBoxButton.OK, MessageBoxImage.Warning);                          
+                            FMessageBox.Show(GlobalPref.GetResourceValueResx("msgTotalAdjustmentAmountCannotBeGreaterThanAvailableAdjustmentAmount"),this.Title, MessageBoxButton.OK, MessageBoxImage.Warning);                          
                             // OK stays disabled after a failed check. Whatever re-enables it must
                             // run the checks again.
                             btnOk.IsEnabled = false;
@@ -61,7 +60,7 @@ namespace Focus.Transactions.UI
                         // rounding.
                         if ((m_objReferenceType == ReferenceType.Installment) && (Convert.ToDecimal(txtNewref.Text) != Convert.ToDecimal(fgInstallment.GetTotal("mBATDBaseCurrency"))))
                         {
-                            FMessageBox.Show(Focus.Common.GlobalPref.GetResourceValueResx("msgTotalInstallmentsAmountCannotBeDifferentFromNewReferenceAmount"), this.Title, MessageBoxButton.OK, MessageBoxImage.Warning);
+                            FMessageBox.Show(GlobalPref.GetResourceValueResx("msgTotalInstallmentsAmountCannotBeDifferentFromNewReferenceAmount"), this.Title, MessageBoxButton.OK, MessageBoxImage.Warning);
                             btnOk.IsEnabled = false;
                             return false;
                         }
@@ -78,7 +77,7 @@ namespace Focus.Transactions.UI
                             Convert.ToDecimal
 
                             (
-                                DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal
+                                DecimalPrecisionVal.GetDecimalValueWithNoOfDecimal
                                 (
                                     Convert.ToDecimal(fgAdjustment.GetTotal("mNativeCurrency")),
                                      m_TransactionCurrency.GeneralRoundOff,
@@ -90,7 +89,7 @@ namespace Focus.Transactions.UI
                                 Convert.ToDecimal(txtNewrefTranCurr.Text == string.Empty ? "0" : txtNewrefTranCurr.Text)
                             ) < 0) 
                         {
-                            FMessageBox.Show(Focus.Common.GlobalPref.GetResourceValueResx("msgTotalAdjustmentAmountCannotBeGreaterThanAvailableAdjustmentAmount"), this.Title, MessageBoxButton.OK, MessageBoxImage.Warning);
+                            FMessageBox.Show(GlobalPref.GetResourceValueResx("msgTotalAdjustmentAmountCannotBeGreaterThanAvailableAdjustmentAmount"), this.Title, MessageBoxButton.OK, MessageBoxImage.Warning);
                             btnOk.IsEnabled = false;
                             return false;
                         }
@@ -100,7 +99,7 @@ namespace Focus.Transactions.UI
                         // only beyond that precision pass.
                         if ((m_objReferenceType == ReferenceType.Installment) && DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(Convert.ToDecimal(txtNewrefTranCurr.Text), m_TransactionCurrency.GeneralRoundOff,(RoundingType) m_TransactionCurrency.RoundingType, m_TransactionCurrency.NoofDecimals) != DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(Convert.ToDecimal(fgInstallment.GetTotal("mBATDBillCurrency")),m_TransactionCurrency.GeneralRoundOff,(RoundingType) m_TransactionCurrency.RoundingType, m_TransactionCurrency.NoofDecimals))
                         {
-                            FMessageBox.Show(Focus.Common.GlobalPref.GetResourceValueResx("msgTotalInstallmentsAmountCannotBeDifferentFromNewReferenceAmount"), this.Title, MessageBoxButton.OK, MessageBoxImage.Warning);
+                            FMessageBox.Show(GlobalPref.GetResourceValueResx("msgTotalInstallmentsAmountCannotBeDifferentFromNewReferenceAmount"), this.Title, MessageBoxButton.OK, MessageBoxImage.Warning);
                             btnOk.IsEnabled = false;
                             return false;
                         }

@@ -2,25 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using Focus.Data.Masters;
-using Focus.Data.DataComponent;
-using Focus.Data.Configuration;
 using System.Windows.Controls;
 using FControls;
 using System.Windows.Documents;
 using System.Windows.Shapes;
-using Focus.Data;
-using Focus.Data.Validations;
-using Focus.Data.Utilities;
 using System.Data;
 using Focus.Common;
-using Focus.Data.Exceptions;
-using Focus.Common.Collections;
 using Focus.Common.Constants;
 using Focus.Transactions.DataStructs;
 using Focus.Common.DataStructs;
-using Focus.Pos.DataStructs;
-using Focus.RD.Masters.DataStructs;
 
 
 namespace Focus.Transactions.UI

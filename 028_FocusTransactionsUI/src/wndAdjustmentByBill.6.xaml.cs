@@ -6,25 +6,14 @@ using System.Windows.Controls;
 using System.ComponentModel;            // for BackgroundWorker
 
 
-using FA.Interfaces;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.DataStructs;
 using FControls;
 using Focus.Masters.DataStructs;
-using Focus.Transactions.DataStructs.TransactionDataObjects;
-using Focus.Transactions.DataStructs.ReferenceIdentifierObjects;
-using Focus.Transactions.Common;
 using Focus.Masters.BusinessObjects;
 using Focus.RD.DataStructs;
-using Focus.Transactions.DataStructs.EnumDataStructs;
-using Focus.Transactions.BusinessObjects;
-using Focus.Transactions.UI.BillWiseAdjustment;
-using FA.DataInterface;
-using Focus.TranSettings.BusinessObjects;
 using Focus.Common.DataStructs;
-using Focus.TranSettings.DataInterface;
 using Focus.Export;
-using Focus.Transactions.DataInterface;
 namespace Focus.Transactions.UI
 {
     /// <summary>

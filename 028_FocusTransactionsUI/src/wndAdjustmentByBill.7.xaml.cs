@@ -12,25 +12,16 @@ using System.Windows.Media.Effects;
 using Focus.Common;
 using Focus.Common.DataStructs;
 using Focus.Common.UI;
-using Focus.Common.UI.Helper;
-using Focus.CoreMasters.BusinessObjects;
 using Focus.CoreMasters.DataStructs;
 using Focus.Export;
-using Focus.FControls;
-using Focus.MRP.BusinessObjects;
+using FControls;
 using Focus.MRP.DataStructs;
 using Focus.Pos.BusinessObjects;
-using Focus.Pos.DataStructs;
 using Focus.Printing.UI;
-using Focus.RD.BusinessObjects;
 using Focus.RD.DataStructs;
-using Focus.Security.BusinessObjects;
 using Focus.Security.DataStructs;
-using Focus.TranSettings.BusinessObjects;
 using Focus.TranSettings.DataStructs;
-using Focus.Transactions.BusinessObjects;
 using Focus.Transactions.DataStructs;
-using Focus.UI;
 using Transitionals;
 
 namespace Focus.Transactions.UI

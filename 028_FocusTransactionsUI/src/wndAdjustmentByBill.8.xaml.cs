@@ -10,7 +10,6 @@ using Focus.Export;
 using Focus.Common.DataStructs;
 using Focus.Common.Constants;
 using Focus.Transactions.DataStructs;
-using Focus.Components.UI;
 using Focus.TranSettings.DataStructs;
 
 namespace Focus.Transactions.UI

@@ -406,7 +406,7 @@ namespace Focus.Transactions.UI
                 m_TransactionCurrency.NoofDecimals = ((DefaultCurrency)bRes.ReturnData).NoofDecimals;
                 m_TransactionCurrency.CurrencyId = objBreakupByTag[0].iCurrencyId;
                 m_TransactionCurrency.GeneralRoundOff = (decimal)m_dGeneralRoundOff;
-                m_TransactionCurrency.RoundingType = m_iRoundingType;
+                m_TransactionCurrency.RoundingType = (RoundingType)m_iRoundingType;
                 m_TransactionCurrency.Symbol = ((DefaultCurrency)bRes.ReturnData).Symbol;
                 txtNewrefTranCurr.DecimalPrecision = m_TransactionCurrency.NoofDecimals;
                 txtOnAccountTranCurr.DecimalPrecision = m_TransactionCurrency.NoofDecimals;

@@ -5,7 +5,6 @@ using Focus.Common.DataStructs;
 using Focus.Transactions.DataStructs;
 using Focus.TranSettings.DataStructs;
 using FControls;
-using ReportDefinition = Focus.Masters.DataStructs.ReportDefinition;
 using Transitionals;
 using System.Windows.Controls;
 using System;

@@ -11,7 +11,6 @@ using Focus.TranSettings.DataStructs;
 using Focus.RD.DataStructs;
 using Focus.Security.DataStructs;
 using Focus.Masters.DataStructs;
-using Focus.Common.UI.InputScopeDefinitions;
 using Focus.MRP.DataStructs;
 using Focus.CoreMasters.DataStructs;
 
@@ -258,7 +257,7 @@ namespace Focus.Transactions.UI
                 k.Name = "OriginalAmount";
                 k.ShowTotal = true;
                 k.Hidden = false;
-                k.Precision = Focus.RD.DataStructs.DecimalPrecisionVal.GetDecimalPrescison();
+                k.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 // This test is not the exact negation of the one that hides the currency columns.
                 // When invoice currency is not maintained but base-currency-only is off, this
                 // column still gets the group header while the columns next to it are hidden.
@@ -275,7 +274,7 @@ namespace Focus.Transactions.UI
                 l.ColumnType = GridColumnType.TextBox;
                 l.ReadOnly = true;
                 l.Name = "mBATDBillCurrency";
-                l.Precision = Focus.RD.DataStructs.DecimalPrecisionVal.GetDecimalPrescison();
+                l.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 if (m_bBaseCurrencyOnly || !bMaintainInInvoiceCurrency)
                     l.Hidden = true;
                 else
@@ -301,7 +300,7 @@ namespace Focus.Transactions.UI
                 m3.ReadOnly = true;
                 m3.Name = "mBATDBaseCurrency";
                 m3.ShowTotal = true;
-                m3.Precision = Focus.RD.DataStructs.DecimalPrecisionVal.GetDecimalPrescison();
+                m3.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 if (!m_bBaseCurrencyOnly || bMaintainInInvoiceCurrency)
                     m3.GroupHeader = GlobalPref.GetResourceValueResx("colBillAmountonTransactionDate");
 
@@ -374,7 +373,7 @@ namespace Focus.Transactions.UI
                 {
                     mBATDLocalCurrencyName.Hidden = true;
                 }
-                mBATDLocalCurrencyName.Precision = Focus.RD.DataStructs.DecimalPrecisionVal.GetDecimalPrescison();
+                mBATDLocalCurrencyName.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 mBATDLocalCurrencyName.GroupHeader = GlobalPref.GetResourceValueResx("colBillAmountonTransactionDate");
                 dClueSize += 150;
                 fgAdjustment.AddColumnToGrid(mBATDLocalCurrencyName);
@@ -408,7 +407,7 @@ namespace Focus.Transactions.UI
                 m5.ReadOnly = true;
                 m5.ShowTotal = true;
                 m5.Name = "mBAIDInvoiceCurrency";
-                m5.Precision = Focus.RD.DataStructs.DecimalPrecisionVal.GetDecimalPrescison();
+                m5.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 if (m_bBaseCurrencyOnly || !bMaintainInInvoiceCurrency)
                     m5.Hidden = true;
                 else
@@ -458,7 +457,7 @@ namespace Focus.Transactions.UI
                 {
                     mBAIDLocalCurrencyName.Hidden = true;
                 }
-                mBAIDLocalCurrencyName.Precision = Focus.RD.DataStructs.DecimalPrecisionVal.GetDecimalPrescison();
+                mBAIDLocalCurrencyName.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 dClueSize += 150;
                 mBAIDLocalCurrencyName.GroupHeader = GlobalPref.GetResourceValueResx("colBillAmountonInvoiceDate");
                 fgAdjustment.AddColumnToGrid(mBAIDLocalCurrencyName);
@@ -476,7 +475,7 @@ namespace Focus.Transactions.UI
                 n.ColumnType = GridColumnType.TextBox;
                 n.ReadOnly = false;
                 n.ShowTotal = true;
-                n.Precision = Focus.RD.DataStructs.DecimalPrecisionVal.GetDecimalPrescison();
+                n.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 n.Name = "mAAIDBaseCurrency";
                 // cboAdjustBills works as a switch. Index 1 hides the adjustment columns (n, o,
                 // mAAIDLocalCurrency), and index 0 hides the advance columns (o1, p,
@@ -498,7 +497,7 @@ namespace Focus.Transactions.UI
                 o.ReadOnly = true;
                 o.ShowTotal = false;
                 o.Name = "mAAIDInvoiceCurrency";
-                o.Precision = Focus.RD.DataStructs.DecimalPrecisionVal.GetDecimalPrescison();
+                o.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 if (!m_bBaseCurrencyOnly || bMaintainInInvoiceCurrency)
                     o.GroupHeader = GlobalPref.GetResourceValueResx("colAdjustmentAmount");
                 // The invoice-currency adjustment needs both checks. The adjust mode must not be
@@ -531,7 +530,7 @@ namespace Focus.Transactions.UI
                 {
                     mAAIDLocalCurrencyName.Hidden = true;
                 }
-                mAAIDLocalCurrencyName.Precision = Focus.RD.DataStructs.DecimalPrecisionVal.GetDecimalPrescison();
+                mAAIDLocalCurrencyName.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 // A later assignment here overrides the local-currency visibility set above. On
                 // index 1 the column is hidden even when local currency is on.
                 if (cboAdjustBills.SelectedIndex == 1)
@@ -554,7 +553,7 @@ namespace Focus.Transactions.UI
                 o1.ColumnType = GridColumnType.TextBox;
                 o1.ReadOnly = false;
                 o1.ShowTotal = true;
-                o1.Precision = Focus.RD.DataStructs.DecimalPrecisionVal.GetDecimalPrescison();
+                o1.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 o1.Name = "mAAdIDBaseCurrency";
                 if (cboAdjustBills.SelectedIndex == 0)
                     o1.Hidden = true;
@@ -573,7 +572,7 @@ namespace Focus.Transactions.UI
                 p.ReadOnly = true;
                 p.Name = "mAAdIDInvoiceCurrency";
                 p.ShowTotal = false;
-                p.Precision = Focus.RD.DataStructs.DecimalPrecisionVal.GetDecimalPrescison();
+                p.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 if (cboAdjustBills.SelectedIndex == 0)
                     p.Hidden = true;
                 else
@@ -594,7 +593,7 @@ namespace Focus.Transactions.UI
                 mAAdIDInvoiceCurrencyName.ReadOnly = true;
                 mAAdIDInvoiceCurrencyName.Name = "mAAdIDLocalCurrency";
                 mAAdIDInvoiceCurrencyName.ShowTotal = true;
-                mAAdIDInvoiceCurrencyName.Precision = Focus.RD.DataStructs.DecimalPrecisionVal.GetDecimalPrescison();
+                mAAdIDInvoiceCurrencyName.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 if (bUseLocalCurrency == true && m_iFATagId > 0)
                 {
                     if (cboAdjustBills.SelectedIndex == 0)
@@ -632,7 +631,7 @@ namespace Focus.Transactions.UI
                 m.ReadOnly = true;
                 m.Name = "mExchangeDifference";
                 m.ShowTotal = true;
-                m.Precision = Focus.RD.DataStructs.DecimalPrecisionVal.GetDecimalPrescison();
+                m.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 if (m_bBaseCurrencyOnly || !bMaintainInInvoiceCurrency)
                     m.Hidden = true;
                 else
@@ -651,7 +650,7 @@ namespace Focus.Transactions.UI
                 mLocalExchangeDiff.ReadOnly = true;
                 mLocalExchangeDiff.Name = "mLocalExchangeDiff";
                 mLocalExchangeDiff.ShowTotal = true;
-                mLocalExchangeDiff.Precision = Focus.RD.DataStructs.DecimalPrecisionVal.GetDecimalPrescison();
+                mLocalExchangeDiff.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 if (bUseLocalCurrency == true && m_iFATagId > 0)
                 {
                     mLocalExchangeDiff.Hidden = false;

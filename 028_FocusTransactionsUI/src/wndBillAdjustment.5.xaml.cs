@@ -8,11 +8,8 @@ using Focus.Common;
 using Focus.Common.DataStructs;
 using Focus.Common.UI;
 using Focus.Masters.DataStructs;
-using Focus.Transactions.BusinessObjects;
 using Focus.Transactions.DataStructs;
 using Focus.Transactions.UI;
-using Focus.Common.GlobalVars.DataStructs;
-using Focus.Transactions.ResourceReferences;
 
 namespace Focus.Transactions.UI
 {
@@ -160,7 +157,7 @@ namespace Focus.Transactions.UI
                 col17new.DataPropertyname = "iProduct";
                 col17new.OptType = OptionControlType.comboboxEditable;
                 col17new.DataType = FControls.ColumnDataType.Integer;
-                col17new.MasterTypeId = (int)Focus.Common.DataStructs.MasterType.Product;
+                col17new.MasterTypeId = (int)global::Focus.Common.DataStructs.MasterType.Product;
                 col17new.Name = "iProduct";
                 col17new.Width = 90;
                 col17new.ReadOnly = true;

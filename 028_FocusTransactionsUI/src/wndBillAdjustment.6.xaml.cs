@@ -538,7 +538,7 @@ namespace Focus.Transactions.UI
                 mBillCurrencyColumn.ReadOnly = true;
                 mBillCurrencyColumn.Name = "mBATDBillCurrency";
                 mBillCurrencyColumn.Hidden = true;
-                mBillCurrencyColumn.Precision = Focus.Common.DecimalPrecisionVal.GetDecimalPrescison();
+                mBillCurrencyColumn.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 if (!m_bBaseCurrencyOnly || bMaintainInInvoiceCurrency == true)
                 {
                     mBillCurrencyColumn.Hidden = false;
@@ -557,7 +557,7 @@ namespace Focus.Transactions.UI
                 mBaseCurrencyColumn.Name = "mBATDBaseCurrency";
                 mBaseCurrencyColumn.Hidden = false;
                 mBaseCurrencyColumn.ShowTotal = true;
-                mBaseCurrencyColumn.Precision = Focus.Common.DecimalPrecisionVal.GetDecimalPrescison();
+                mBaseCurrencyColumn.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 if (!m_bBaseCurrencyOnly || bMaintainInInvoiceCurrency == true)
                 {
                     mBaseCurrencyColumn.GroupHeader = GlobalPref.GetResourceValueResx("colInstallmentAmount");
@@ -614,7 +614,7 @@ namespace Focus.Transactions.UI
                 {
                     mBATDLocalCurrencyColumn.Hidden = true;
                 }
-                mBATDLocalCurrencyColumn.Precision = Focus.Common.DecimalPrecisionVal.GetDecimalPrescison();
+                mBATDLocalCurrencyColumn.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 mBATDLocalCurrencyColumn.GroupHeader = GlobalPref.GetResourceValueResx("colInstallmentAmount");
                 fgInstallment.AddColumnToGrid(mBATDLocalCurrencyColumn);
                 FControls.GridColumnDetails mConvRateColumn = new FControls.GridColumnDetails();
@@ -638,7 +638,7 @@ namespace Focus.Transactions.UI
                 mInvoiceCurrencyColumn.ShowTotal = true;
                 mInvoiceCurrencyColumn.Name = "mBAIDInvoiceCurrency";
                 mInvoiceCurrencyColumn.Hidden = true;
-                mInvoiceCurrencyColumn.Precision = Focus.Common.DecimalPrecisionVal.GetDecimalPrescison();
+                mInvoiceCurrencyColumn.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 fgInstallment.AddColumnToGrid(mInvoiceCurrencyColumn);
 
                 // The adjustment and exchange difference columns are added but hidden. This keeps
@@ -652,7 +652,7 @@ namespace Focus.Transactions.UI
                 mAAIDBaseCurrencyColumn.ShowTotal = true;
                 mAAIDBaseCurrencyColumn.Name = "mAAIDBaseCurrency";
                 mAAIDBaseCurrencyColumn.Hidden = true;
-                mAAIDBaseCurrencyColumn.Precision = Focus.Common.DecimalPrecisionVal.GetDecimalPrescison();
+                mAAIDBaseCurrencyColumn.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 fgInstallment.AddColumnToGrid(mAAIDBaseCurrencyColumn);
                 FControls.GridColumnDetails mAAIDInvoiceCurrencyColumn = new FControls.GridColumnDetails();
                 mAAIDInvoiceCurrencyColumn.DataType = FControls.ColumnDataType.Float;
@@ -663,7 +663,7 @@ namespace Focus.Transactions.UI
                 mAAIDInvoiceCurrencyColumn.ReadOnly = true;
                 mAAIDInvoiceCurrencyColumn.ShowTotal = false;
                 mAAIDInvoiceCurrencyColumn.Name = "mAAIDInvoiceCurrency";
-                mAAIDInvoiceCurrencyColumn.Precision = Focus.Common.DecimalPrecisionVal.GetDecimalPrescison();
+                mAAIDInvoiceCurrencyColumn.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 mAAIDInvoiceCurrencyColumn.Hidden = true;
                 fgInstallment.AddColumnToGrid(mAAIDInvoiceCurrencyColumn);
                 FControls.GridColumnDetails mAAdIDBaseCurrencyColumn = new FControls.GridColumnDetails();
@@ -673,7 +673,7 @@ namespace Focus.Transactions.UI
                 mAAdIDBaseCurrencyColumn.ColumnType = FControls.GridColumnType.MoneyTextBox;
                 mAAdIDBaseCurrencyColumn.ReadOnly = false;
                 mAAdIDBaseCurrencyColumn.ShowTotal = false;
-                mAAdIDBaseCurrencyColumn.Precision = Focus.Common.DecimalPrecisionVal.GetDecimalPrescison();
+                mAAdIDBaseCurrencyColumn.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 mAAdIDBaseCurrencyColumn.Name = "mAAdIDBaseCurrency";
                 mAAdIDBaseCurrencyColumn.Hidden = true;
                 fgInstallment.AddColumnToGrid(mAAdIDBaseCurrencyColumn);
@@ -687,7 +687,7 @@ namespace Focus.Transactions.UI
                 mAAdIDInvoiceCurrencyColumn.Name = "mAAdIDInvoiceCurrency";
                 mAAdIDInvoiceCurrencyColumn.ShowTotal = false;
                 mAAdIDInvoiceCurrencyColumn.Hidden = true;
-                mAAdIDInvoiceCurrencyColumn.Precision = Focus.Common.DecimalPrecisionVal.GetDecimalPrescison();
+                mAAdIDInvoiceCurrencyColumn.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 fgInstallment.AddColumnToGrid(mAAdIDInvoiceCurrencyColumn);
 
                 FControls.GridColumnDetails mExchangeDifferenceColumn = new FControls.GridColumnDetails();
@@ -700,7 +700,7 @@ namespace Focus.Transactions.UI
                 mExchangeDifferenceColumn.Name = "mExchangeDifference";
                 mExchangeDifferenceColumn.ShowTotal = false;
                 mExchangeDifferenceColumn.Hidden = true;
-                mExchangeDifferenceColumn.Precision = Focus.Common.DecimalPrecisionVal.GetDecimalPrescison();
+                mExchangeDifferenceColumn.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 fgInstallment.AddColumnToGrid(mExchangeDifferenceColumn);
                 FControls.GridColumnDetails sNarrationColumn = new FControls.GridColumnDetails();
                 sNarrationColumn.DataType = FControls.ColumnDataType.Float;
@@ -730,7 +730,7 @@ namespace Focus.Transactions.UI
                 mOriginalamntColumn.Name = "OriginalAmount";
                 mOriginalamntColumn.ShowTotal = true;
                 mOriginalamntColumn.Hidden = true;
-                mOriginalamntColumn.Precision = Focus.Common.DecimalPrecisionVal.GetDecimalPrescison();
+                mOriginalamntColumn.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 fgInstallment.AddColumnToGrid(mOriginalamntColumn);
 
                 // The cell-leave handler is attached here, together with the columns it reads.

@@ -9,10 +9,8 @@ using Focus.Common.DataStructs;
 using Focus.Common;
 using Focus.Masters.DataStructs;
 using System.Windows.Baml2006;
-using Focus.MDI;
 using Focus.TranSettings.DataStructs;
 using System.Windows.Documents;
-using SObj = Focus.Common.DataStructs.SObjects;
 using Focus.Common.UI;
 using FWC = FocusWpfControls;
 

@@ -192,7 +192,7 @@ namespace Focus.Transactions.UI
                 // user is warned and the mAAIDBaseCurrency column is cleared on every row.
                 if (Convert.ToDecimal(fgAdjustment.GetTotal("mAAdIDBaseCurrency")) > Convert.ToDecimal(txtNewref.Text == string.Empty ? "0" : txtNewref.Text))
                 {
-                    FControls.FMessageBox.Show(Focus.Common.GlobalPref.GetResourceValueResx("msgTotalAdvanceAdjustmentAmountCannotBeMoreThanNewReferenceAmount"), base.Title, System.Windows.MessageBoxButton.OK, MessageBoxImage.Hand);
+                    FControls.FMessageBox.Show(GlobalPref.GetResourceValueResx("msgTotalAdvanceAdjustmentAmountCannotBeMoreThanNewReferenceAmount"), base.Title, System.Windows.MessageBoxButton.OK, MessageBoxImage.Hand);
                     for (int mrowIndex = 0; mrowIndex < fgAdjustment.GridRows; mrowIndex++)
                     {
                         fgAdjustment.SetCellText(mrowIndex, "mAAIDBaseCurrency", 0);
@@ -282,7 +282,7 @@ namespace Focus.Transactions.UI
                 // lower entry is restored to the Tag value after a warning.
                 if (Convert.ToDecimal(txtNewref.Tag) > Convert.ToDecimal(txtNewref.Text))
                 {
-                    FControls.FMessageBox.Show(Focus.Common.GlobalPref.GetResourceValueResx("msgTotalAdjustmentAmountCannotBeLessThanAlreadyAdjustmentAmount"), base.Title, System.Windows.MessageBoxButton.OK, MessageBoxImage.Hand);
+                    FControls.FMessageBox.Show(GlobalPref.GetResourceValueResx("msgTotalAdjustmentAmountCannotBeLessThanAlreadyAdjustmentAmount"), base.Title, System.Windows.MessageBoxButton.OK, MessageBoxImage.Hand);
                     txtNewref.Text = DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(Convert.ToDecimal(txtNewref.Tag));
                 }
 
@@ -352,7 +352,7 @@ namespace Focus.Transactions.UI
                 // the already-adjusted amount kept in Tag.
                 if (Convert.ToDecimal(txtOnAccount.Tag) > Convert.ToDecimal(txtOnAccount.Text))
                 {
-                    FControls.FMessageBox.Show(Focus.Common.GlobalPref.GetResourceValueResx("msgTotalAdjustmentAmountCannotBeLessThanAlreadyAdjustmentAmount"), base.Title, System.Windows.MessageBoxButton.OK, MessageBoxImage.Hand);
+                    FControls.FMessageBox.Show(GlobalPref.GetResourceValueResx("msgTotalAdjustmentAmountCannotBeLessThanAlreadyAdjustmentAmount"), base.Title, System.Windows.MessageBoxButton.OK, MessageBoxImage.Hand);
                     txtOnAccount.Text = DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(Convert.ToDecimal(txtOnAccount.Tag));
                 }
 
@@ -363,7 +363,7 @@ namespace Focus.Transactions.UI
                     // leftover by PickOnAccount.
                     if (Convert.ToDecimal(tbAmountToAdjustInBaseCurrencyValue.Text) - Convert.ToDecimal(fgAdjustment.GetTotal("mAAIDBaseCurrency")) - Convert.ToDecimal(txtNewref.Text == string.Empty ? "0" : txtNewref.Text) - Convert.ToDecimal(txtOnAccount.Text) < 0)
                     {
-                        FControls.FMessageBox.Show(Focus.Common.GlobalPref.GetResourceValueResx("msgTotalAdjustmentAmountCannotBeGreaterThanAvailableAdjustmentAmount"), base.Title, System.Windows.MessageBoxButton.OK, MessageBoxImage.Hand);
+                        FControls.FMessageBox.Show(GlobalPref.GetResourceValueResx("msgTotalAdjustmentAmountCannotBeGreaterThanAvailableAdjustmentAmount"), base.Title, System.Windows.MessageBoxButton.OK, MessageBoxImage.Hand);
                         txtOnAccount.Text = "0";
                         PickOnAccount();
                     }

@@ -16,10 +16,6 @@ namespace Focus.Transactions.UI
         #endregion
 
         #region load
-        private void Window_Loaded(object sender, RoutedEventArgs e)
-        {
-
-        }
 
         #endregion load
 
@@ -28,64 +24,11 @@ namespace Focus.Transactions.UI
         
         #endregion Button Click Events
 
-        private void btnSelectAll_Click(object sender, RoutedEventArgs e)
-        {
-
-        }
-
-        private void btnPickAmount_Click(object sender, RoutedEventArgs e)
-        {
-
-        }
-
-        private void btnAdjustFIFO_Click(object sender, RoutedEventArgs e)
-        {
-        }
-
-        private void cboShowBills_LostFocus(object sender, RoutedEventArgs e)
-        {
-
-        }
-
-        private void cboAdjustBills_LostFocus(object sender, RoutedEventArgs e)
-        {
-        }
-
-        private void cmbRecFrequency_LostFocus(object sender, RoutedEventArgs e)
-        {
-            
-        }
-
-        private void tbNewRefAmountAdjValue_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
-        {
-        }
-
-        private void txtNewref_LostFocus(object sender, RoutedEventArgs e)
-        {
-        }
-
-        private void txtNewref_GotFocus(object sender, RoutedEventArgs e)
-        {
-        }        
-
-        private void txtOnAccount_LostFocus(object sender, RoutedEventArgs e)
-        {
-        }
-
-        private void txtOnAccount_GotFocus(object sender, RoutedEventArgs e)
-        {
-
-        }
-
         private void fgAdjustment_CellEnter(int Row, string ColumnName, string TreeColumn = "")
         {
         }
 
         #region instalment
-
-        private void txtNoInstallment_LostFocus(object sender, RoutedEventArgs e)
-        {
-        }
         /// <summary>
         /// Each installment falls on the due date's day in a later month. When that month is
         /// shorter, the day is clamped to its last day, so a due date of 31 Jan gives 31 Jan, 28 or

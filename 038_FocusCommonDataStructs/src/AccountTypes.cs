@@ -59,5 +59,14 @@ namespace Focus.Common.DataStructs
         UNREALISEDGAIN = 68,
         UNREALISEDLOSS = 69,
         Vendor = 70,
+        // 028's bill adjustment: the receivable and payable accounts (the debtors and creditors),
+        // and the kinds a voucher's adjustment is asked for (both, others, with the AR or the AP
+        // tag); no source gives these numbers: numbered on
+        Receivable = Debtors,
+        Payable = Creditors,
+        Both = 71,
+        Others = 72,
+        WithARAP = 73,
+        WithAPAR = 74,
     }
 }

@@ -12,5 +12,8 @@ namespace Focus.Common.DataStructs
         Centre = Center,
         // the voucher entry screen's names; no source gives their numbers: numbered on
         right = 6,
+        // 028's bill adjustment's names (other names)
+        AlignRight = Right,
+        MiddleCenter = Center,
     }
 }

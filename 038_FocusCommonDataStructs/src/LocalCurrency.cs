@@ -33,5 +33,21 @@ namespace Focus.Common.DataStructs
 
         [DataMember]
         public string Symbol { get; set; }
+
+        /// <summary>
+        /// The currency as a DefaultCurrency (028's bill adjustment reads a voucher's currency's
+        /// rounding through one): the same id, round-off, rounding, decimals and symbol.
+        /// </summary>
+        public static explicit operator DefaultCurrency(LocalCurrency objCurrency)
+        {
+            return new DefaultCurrency
+            {
+                CurrencyId = objCurrency.CurrencyId,
+                GeneralRoundOff = objCurrency.GeneralRoundOff,
+                RoundingType = (int)objCurrency.RoundingType,
+                NoofDecimals = objCurrency.NoofDecimals,
+                Symbol = objCurrency.Symbol
+            };
+        }
     }
 }

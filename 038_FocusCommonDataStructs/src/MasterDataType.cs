@@ -267,5 +267,7 @@ namespace Focus.Common.DataStructs
         // attachments with images); numbered on
         SelectionList = OptionPanel + 3,
         FileUpload = OptionPanel + 4,
+        // 028's bill adjustment's name of the date column (another name)
+        fpDateTimePicker = Date,
     }
 }

@@ -122,5 +122,14 @@ namespace Focus.Common.DataStructs
         Text = TableOrView,
         // 010's assigned-users control: a master look-up by MasterTypeId (another name)
         MasterControl = Inbuilt,
+        // 028's bill adjustment: its names of the master, all-masters, database, option-control
+        // and combo look-ups (other names)
+        AllMasters = Masters,
+        CMB_DB_OPTION = DB,
+        MASTER = Master,
+        ReadOnlyCombo = Combo,
+        comboboxEditable = Combo,
+        optControl = OPTIONCONTROL,
+        seloptControl = OPTIONCONTROL,
     }
 }

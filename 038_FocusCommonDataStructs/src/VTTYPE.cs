@@ -153,5 +153,23 @@ namespace Focus.Common.DataStructs
         RepackingInward = 0x6400,
         RepackingOutward = 0x6500,
         WIP = 0x6600,
+        // 028's bill adjustment: other names of the classes above (invoices, delivery challan,
+        // returns, credit/debit notes, VAT sales); the on-account receipts/payments, expense
+        // claims, CST sales, VAT debit credit notes and currency notes take free class codes
+        PURCHASEINVOICE = PURCHASE,
+        SALESINVOICE = SALES,
+        DELIVERY_CHALAN = DeliveryChallan,
+        SALESVAT = SalesVat,
+        VTYPE_CREDITVOUCHER = CreditNote,
+        VTYPE_DEBITVOUCHER = DebitNote,
+        VTYPE_SALES_RETURN = SALES_RETURN,
+        VTYPE_PURCHASE_RETURN = PURCHASE_RETURN,
+        ReceiptOnAccount = 0x6700,
+        PaymentOnAccount = 0x6800,
+        ExpenseClaim = 0x6900,
+        ExpenseClaimReturn = 0x6A00,
+        SALESCST = 0x6B00,
+        CreditNoteVATDr = 0x6C00,
+        VTYPE_CURRENCYNOTE = 0x6D00,
     }
 }

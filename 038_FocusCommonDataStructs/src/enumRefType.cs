@@ -7,6 +7,11 @@ namespace Focus.Common.DataStructs
     /// </summary>
     public enum enumRefType
     {
-        CrossRef = 2
+        CrossRef = 2,
+        // 028's bill adjustment: a new reference (0) and the on-account row (1, which the window
+        // also writes as NONE: a row with no reference)
+        NEWREF = 0,
+        ONACCOUNT = 1,
+        NONE = 1,
     }
 }

@@ -7,5 +7,10 @@ namespace Focus.TranSettings.DataStructs
     {
         SchemeTag = 1,
         Stock_Deviation = 2,
+        // 028's bill adjustment: the base currency, the use of a local currency for fixed assets
+        // and the local currency, as 026's AutoAdjustBills reads them (fields 10, 18, 24)
+        BaseCurrency = 10,
+        UseLocalCurrencyForFixedAssets = 18,
+        LocalCurrency = 24,
     }
 }

@@ -199,5 +199,14 @@ namespace Focus.TranSettings.DataStructs
         Reports = Report,
         // 010's day end reads the POS masters' miscellaneous preferences (another name)
         MasterPOS = POS,
+        // 028's bill adjustment: the new-reference settings, the references, the global and the
+        // general transaction settings, the departments and the transfer accounts; no source
+        // gives their ids: numbered on from free ids
+        New_Reference_Setting = 201,
+        References = 202,
+        TransGlobal = 203,
+        Transactions_General = 204,
+        Departments = 205,
+        TransferAccountSettings = 206,
     }
 }

@@ -21,5 +21,10 @@ namespace Focus.Transactions.DataStructs
         // the voucher entry screen's names; no source gives their numbers: numbered on
         Advance = 13,
         VoucherSave = 14,
+        // 028's bill adjustment: the window shown (Frontend), the pick of the amount left (all
+        // bills or the filtered ones); numbered on
+        Frontend = 15,
+        Pick = 16,
+        Pick_Filtered = 17,
     }
 }

@@ -33,5 +33,29 @@ namespace Focus.Transactions.DataStructs
         InGrossValue,
         // 006's PriceBook: the tags' preference category (as PreferenceCategories.Tags, 0).
         Tag = 0,
+        // 028's bill adjustment: an installment reference (REFTYPE_INSTALLMENT, as a bill's ref
+        // type and as the window's mode), and the window's other modes (the voucher's ARAP
+        // options); no source gives their numbers: numbered on
+        Installment = REFTYPE_INSTALLMENT,
+        Instalments = Instalment,
+        None = 20,
+        Bill,
+        BreakupBy,
+        ByBreakUpTag,
+        ByHeader,
+        ByInstallments,
+        EXISTING,
+        IL,
+        InstRef,
+        InstallmentName,
+        NewInstallments,
+        NonTrackable,
+        OnInstallments,
+        Reference,
+        TagAgainstReference,
+        AGAINSTBILLNOBREAKUP,
+        AGAINSTBILLNORMAL,
+        BILLAGAINSTINSTALLMENTS,
+        AccountsOnly,
     }
 }

@@ -10,7 +10,6 @@ using Focus.Common.Extensions;
 using Focus.Common.DataStructs;
 using Focus.Common;
 using Focus.Transactions.DataStructs;
-using Focus.Data.Configuration;
 
 namespace Focus.Transactions.UI
 {
