@@ -43,7 +43,7 @@ namespace DradeVel.IXVEBEX
                             ProdCategory = y.Key.ProdCategory
                         }).ToList();
 
-                        List<string> sErr = objGSTValidate.GSTRValidateProduct(ProductList, ref sError);
+                        List<string> sErr = objGSTValidate.GSTRValidateProduct(ProductList, ref sError, 0);
 
                         if (sErr != null)
                         {
