@@ -6,7 +6,8 @@ namespace Focus.GSTN.API.Models.EWayBill
     public class EwaybillResponse
     {
         // the e-way bill's number, date and validity; on cancellation the cancel date; a
-        // consolidated bill's (trip sheet's) number and date; the vehicle update's date
+        // consolidated bill's (trip sheet's) number and date; the vehicle update's date; on
+        // rejection the reject date
         public string ewayBillNo { get; set; }
         public string ewayBillDate { get; set; }
         public string validUpto { get; set; }
@@ -15,5 +16,6 @@ namespace Focus.GSTN.API.Models.EWayBill
         public string cEwbDate { get; set; }
         public string tripSheetNo { get; set; }
         public string vehUpdDate { get; set; }
+        public string ewbRejectedDate { get; set; }
     }
 }
