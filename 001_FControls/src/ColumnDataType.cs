@@ -80,5 +80,8 @@ namespace FControls
 		NumericByte = Byte,
 		DateTimeType = DateTime,
 		NumericShort = 49,
+		// 028's barcode print: its tick and text columns
+		BOOL = Boolean,
+		ALPHA_NUMERIC = String,
 	}
 }

@@ -98,5 +98,10 @@ namespace FControls
 		OptCode = OptionControl,
 		// 010's assigned-users control: the rows' tick column
 		CheckBoxSelector = CheckBox,
+		// 028's barcode print: its tick column (the only one it makes a data column, read back as
+		// "True"), its product look-up and its plain quantity column
+		Data = CheckBox,
+		Master = OptionControl,
+		Default = TextBox,
 	}
 }

@@ -9,5 +9,17 @@ namespace Focus.Common.DataStructs
     [Serializable, DataContract]
     public class DefualtVoucherView
     {
+        [DataMember]
+        public int CompanyId { get; set; }
+
+        [DataMember]
+        public int UserId { get; set; }
+
+        [DataMember]
+        public int VoucherType { get; set; }
+
+        /// <summary>The barcode label layout last printed with (028's wndPrintBarcode).</summary>
+        [DataMember]
+        public int PrintBarcodeLayoutId { get; set; }
     }
 }

@@ -267,5 +267,10 @@ namespace Focus.Common.DataStructs
         // attachments with images); numbered on
         SelectionList = OptionPanel + 3,
         FileUpload = OptionPanel + 4,
+        // 028's barcode print: its number and text fields, and the short text fields that look up a
+        // master (the unit and item; told apart from the other text fields): numbered on
+        NUMERIC = Numeric,
+        ALPHA_NUMERIC = String,
+        SMALL_TEXTBOX = OptionPanel + 5,
     }
 }

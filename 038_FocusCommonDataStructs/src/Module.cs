@@ -14,6 +14,9 @@ namespace Focus.Common.DataStructs
         // 028's info-panel report asks a voucher type's report under this name: the voucher module
         VoucherType = Voucher,
         // the module 028's voucher print loads a layout under
-        Vouchers = Voucher
+        Vouchers = Voucher,
+        // 028's barcode print: the module its label layouts are kept under, as the product labels
+        // (wndproductlabel) keep theirs
+        INVOICE = Transactions
     }
 }

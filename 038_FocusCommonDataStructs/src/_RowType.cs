@@ -37,6 +37,8 @@ namespace Focus.Common.DataStructs
         // 028's posting details: a debit/credit posting row; numbered on
         DrCr = 26,
         // 028's voucher print: a heading row (its net still prints); numbered on
-        Header = 27
+        Header = 27,
+        // 028's barcode print: an item row
+        ITEM = Item
     }
 }

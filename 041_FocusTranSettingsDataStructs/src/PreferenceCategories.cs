@@ -199,5 +199,7 @@ namespace Focus.TranSettings.DataStructs
         Reports = Report,
         // 010's day end reads the POS masters' miscellaneous preferences (another name)
         MasterPOS = POS,
+        // 028's barcode print: the quantity's decimals (field 0)
+        QTY_ROUND = Quantity,
     }
 }

@@ -31,5 +31,22 @@ namespace Focus.RD.DataStructs
         {
             return iReportId > 0;
         }
+
+        /// <summary>
+        /// Takes the designer rights (PRINT_DESIGNER, DESIGN_MODIFY) out of a user's actions when
+        /// the licence (the CDID) grants no print/export; without a licence none are kept.
+        /// </summary>
+        public void CheckInvoiceDesignerPermission(CDID objCDID, ref int[] arrActions)
+        {
+            if (objCDID != null && objCDID.ModulesRights != null && objCDID.ModulesRights.FARights != null && objCDID.ModulesRights.FARights.PrintExport)
+                return;
+            List<int> lstActions = new List<int>();
+            foreach (int iAction in arrActions)
+            {
+                if (iAction != (int)MenuActions.PRINT_DESIGNER && iAction != (int)MenuActions.DESIGN_MODIFY)
+                    lstActions.Add(iAction);
+            }
+            arrActions = lstActions.ToArray();
+        }
 }
 }

@@ -131,6 +131,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Line-wise Authorization", () => new Focus.Transactions.UI.VoucherPopups.wndLinewiseAuth(new FControls.FGrid { ArrayDataSource = new object[0][] }, 0, new Focus.Transactions.DataStructs.Transaction(), new Focus.Transactions.DataStructs.AuthData[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Inward Reservation", () => new Focus.Transactions.UI.VoucherPopups.wndInwardReservation(new[] { new Focus.Transactions.DataStructs.Reservations() }, new Focus.Transactions.DataStructs.ResPrefVWSettings(), global::Focus.Common.DataStructs.InvTagInVoucher.DoNotApply, 0, true, 0, false)),
             new KeyValuePair<string, Func<FrameworkElement>>("Hire Purchase Sale", () => new Focus.Transactions.UI.wndHirePurchaseSale()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Print Barcode", () => new Focus.Transactions.UI.wndPrintBarcode(new int[0])),
             // 010_FocusCoreTransactionUI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),
             new KeyValuePair<string, Func<FrameworkElement>>("Day In", () => new Focus.CoreTransaction.UI.wndDayIn()),
