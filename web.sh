@@ -155,6 +155,13 @@ check() {
   expect /GSTTriggers/EWayBillAPIW '{"Item1":0,"Item2":""}' 'CompID=1&eWayBillAPIType=0&eWayBillAPI='
   # GSTTriggersController.EInvoiceView (032, piece 37) returns its view; the part ships no views.
   expect '/GSTTriggers/EInvoiceView?status=1&message=done' "~/Views/GSTTriggers/EInvoiceView.cshtml"
+  # GSTController.DeleteClientServerTriggers (032, piece 8) asks DradeVel.BL's UpdateDatabase.TriggersCount
+  # whether the company holds the other host's GST triggers; with no company database there are none.
+  expect /GST/DeleteClientServerTriggers '{"Success":false}' 'CompanyId=1'
+  # GSTController.DeleteEInvCredentials (032, piece 12) deletes a tag master's e-invoice credentials through
+  # DradeVel.BL's BLPreferences.DeleteEInvoiceCredentials; with no company database the delete fails and the
+  # answer carries the BL's reason and no grid.
+  expect /GST/DeleteEInvCredentials '{"status":false,"message":"' 'iCompanyId=1&iTagMasterId=3'
 }
 
 case "${1:-start}" in

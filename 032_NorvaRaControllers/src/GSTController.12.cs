@@ -146,12 +146,12 @@ namespace NorvaRa.Controllers
             bool success = false;
             string message = string.Empty;
             string tablehtml = string.Empty;
-            int iResult = objBLPreferences.DeleteEInvoiceCredentials(iCompanyId, iTagMasterId,out strError);
+            int iResult = objBLPreferences.DeleteEInvoiceCredentials(iCompanyId, iTagMasterId, ref strError);
             if (iResult > -1)
             {
                 success = true;
                 message = "Deleted successfully.";
-                List<GSTEInvoice> list = objBLPreferences.GetMETagEInvMastersData(iCompanyId, out strError);
+                List<GSTEInvoice> list = objBLPreferences.GetMETagEInvMastersData(iCompanyId, ref strError);
                 tablehtml = GetMultiEINVGrid(iCompanyId, list);
                 if (string.IsNullOrWhiteSpace(tablehtml))
                 {
@@ -175,7 +175,7 @@ namespace NorvaRa.Controllers
         {
             bool success = false;
             string message = string.Empty;
-            int iResult = objBLPreferences.ReseteInvoice(iCompanyId,out strError);
+            int iResult = objBLPreferences.ReseteInvoice(iCompanyId, ref strError);
             return Json(new
             {
                 status = success,
@@ -258,7 +258,7 @@ namespace NorvaRa.Controllers
             bool success = false;
             string message = string.Empty;
             string tablehtml = string.Empty;
-            int iResult = objBLPreferences.DeleteReturnsCredentials(iCompanyId, iTagMasterId, out strError);
+            int iResult = objBLPreferences.DeleteReturnsCredentials(iCompanyId, iTagMasterId, ref strError);
             if (iResult > -1)
             {
                 success = true;
@@ -285,7 +285,7 @@ namespace NorvaRa.Controllers
             bool success = false;
             string message = string.Empty;
             string tablehtml = string.Empty;
-            int iResult = objBLPreferences.DeleteEWaybillCredentials(iCompanyId, iTagMasterId, out strError);
+            int iResult = objBLPreferences.DeleteEWaybillCredentials(iCompanyId, iTagMasterId, ref strError);
             if (iResult > -1)
             {
                 success = true;
@@ -316,7 +316,7 @@ namespace NorvaRa.Controllers
             string message = string.Empty;
             string tablehtml = string.Empty;
             BLPreferences objBLPreferences = new BLPreferences();
-            objBLPreferences.UpdatePreference(iCompanyId, iCDId, "iTheme",(object) iThemeid, out strError);
+            objBLPreferences.UpdatePreference(iCompanyId, iCDId, "iTheme",(object) iThemeid, ref strError);
             return Json(new
             {
                 status = success,

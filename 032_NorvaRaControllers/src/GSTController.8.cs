@@ -26,7 +26,7 @@ namespace NorvaRa.Controllers
                     if (vcode.iProductVersion == 0)
                     {
                         DradeVel.DataStructs.EnableLytepreferences l_EnableLyteJareSetup = new DradeVel.DataStructs.EnableLytepreferences();
-                        l_EnableLyteJareSetup = objBLPreferences.GETLytePreferences(CompId, YearId, out iReturn);
+                        l_EnableLyteJareSetup = objBLPreferences.GETLytePreferences(CompId, YearId, ref iReturn);
                         if (iReturn > 0)
                         {
                             ViewBag.EnableLytePref = l_EnableLyteJareSetup;
@@ -43,7 +43,7 @@ namespace NorvaRa.Controllers
                     else
                     {
                         DradeVel.DataStructs.EnableLytepreferences l_EnableLyteJareSetup = new DradeVel.DataStructs.EnableLytepreferences();
-                        l_EnableLyteJareSetup = objBLPreferences.GETLytePreferences(CompId, YearId, out iReturn);
+                        l_EnableLyteJareSetup = objBLPreferences.GETLytePreferences(CompId, YearId, ref iReturn);
                         if (iReturn > 0)
                         {
                             ViewBag.EnableLytePref = l_EnableLyteJareSetup;

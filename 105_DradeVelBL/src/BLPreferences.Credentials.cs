@@ -23,30 +23,30 @@ namespace DradeVel.BL
         /// Deletes the e-invoice credentials of a tag master: the rows deleted, -1 when the
         /// delete fails (the reason in strError).
         /// </summary>
-        public int DeleteEInvoiceCredentials(int iCompId, int iTagMasterId, out string strError)
+        public int DeleteEInvoiceCredentials(int iCompId, int iTagMasterId, ref string strError)
         {
-            return DeleteTagCredentials(iCompId, "cGST_EInvoiceCredentials", iTagMasterId, out strError);
+            return DeleteTagCredentials(iCompId, "cGST_EInvoiceCredentials", iTagMasterId, ref strError);
         }
 
         /// <summary>
         /// Deletes the online e-way bill credentials of a tag master (cGST_EWBCredentials), as
         /// DeleteEInvoiceCredentials.
         /// </summary>
-        public int DeleteEWaybillCredentials(int iCompId, int iTagMasterId, out string strError)
+        public int DeleteEWaybillCredentials(int iCompId, int iTagMasterId, ref string strError)
         {
-            return DeleteTagCredentials(iCompId, "cGST_EWBCredentials", iTagMasterId, out strError);
+            return DeleteTagCredentials(iCompId, "cGST_EWBCredentials", iTagMasterId, ref strError);
         }
 
         /// <summary>
         /// Deletes the returns credentials of a tag master (cGST_ReturnsCredentials, as
         /// GetReturnsCredentials reads them), as DeleteEInvoiceCredentials.
         /// </summary>
-        public int DeleteReturnsCredentials(int iCompId, int iTagMasterId, out string strError)
+        public int DeleteReturnsCredentials(int iCompId, int iTagMasterId, ref string strError)
         {
-            return DeleteTagCredentials(iCompId, "cGST_ReturnsCredentials", iTagMasterId, out strError);
+            return DeleteTagCredentials(iCompId, "cGST_ReturnsCredentials", iTagMasterId, ref strError);
         }
 
-        private int DeleteTagCredentials(int iCompId, string sTable, int iTagMasterId, out string strError)
+        private int DeleteTagCredentials(int iCompId, string sTable, int iTagMasterId, ref string strError)
         {
             strError = string.Empty;
             DataSet ds = new BL_Registry().GetData("delete from " + sTable + " where iTagMasterId = @iTagMasterId select @@ROWCOUNT", ref strError, iCompId, "@iTagMasterId", iTagMasterId);
@@ -58,7 +58,7 @@ namespace DradeVel.BL
         /// (cGST_EInvoice) are deleted, so GetEInvoiceDetails reads them as not set up
         /// (iEInvoiceId 0). The rows deleted, -1 when the delete fails.
         /// </summary>
-        public int ReseteInvoice(int iCompId, out string strError)
+        public int ReseteInvoice(int iCompId, ref string strError)
         {
             strError = string.Empty;
             DataSet ds = new BL_Registry().GetData("delete from cGST_EInvoice select @@ROWCOUNT", ref strError, iCompId);
@@ -69,7 +69,7 @@ namespace DradeVel.BL
         /// Sets one column of the company's preferences row (cGST_Preferences, iCDId) to the
         /// value, as a parameter: the rows updated, -1 when the update fails.
         /// </summary>
-        public int UpdatePreference(int iCompId, int iCDId, string sColumn, object oValue, out string strError)
+        public int UpdatePreference(int iCompId, int iCDId, string sColumn, object oValue, ref string strError)
         {
             strError = string.Empty;
             DataSet ds = new BL_Registry().GetData("update cGST_Preferences set [" + sColumn.Replace("]", "]]") + "] = @oValue where iCDId = @iCDId select @@ROWCOUNT", ref strError, iCompId, "@oValue", oValue, "@iCDId", iCDId);

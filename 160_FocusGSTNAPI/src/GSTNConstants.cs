@@ -54,6 +54,7 @@ namespace Focus.GSTN.API
         // Customer checks and e-invoice credits
         public static string Check_TaxpayerURL { get { return Server + "/taxpayer/check"; } }
         public static string TaxpayerValidateURL { get { return Server + "/taxpayer/validate"; } }
+        public static string Post_TaxpayerCompanyDetailsURL { get { return Server + "/taxpayer/company"; } }
         public static string PaymentGatewayURL { get { return Server + "/payment/gateway"; } }
         public static string EInvoiceDashboardURL { get { return Server + "/einvoice/dashboard"; } }
         public static string EInvoiceActiveRechargeDetailsURL { get { return Server + "/einvoice/recharge"; } }

@@ -106,6 +106,15 @@ namespace Focus.GSTN.API.Clients
             return Answer("POST", GSTNConstants.TaxpayerValidateURL, objRequest);
         }
 
+        /// <summary>
+        /// Registers (or updates) the company's or a multi-entity master's details with the access
+        /// point for the customer (the preferences' save): status 1 when kept, else the reason.
+        /// </summary>
+        public FResult Post_CompanyDetails(string sUrl, TaxPayer_Company_Details objRequest)
+        {
+            return Answer("POST", sUrl, objRequest);
+        }
+
         /// <summary>Asks whether credits can be bought online (status 1: the recharge is offered).</summary>
         public FResult checkpaymentgateway()
         {
