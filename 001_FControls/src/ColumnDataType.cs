@@ -98,5 +98,8 @@ namespace FControls
 		ttLong = Long,
 		ttNumeric = Numeric,
 		ttSmallInt = NumericShort,
+		// 028's barcode print: its tick and text columns
+		BOOL = Boolean,
+		ALPHA_NUMERIC = String,
 	}
 }

@@ -208,5 +208,7 @@ namespace Focus.TranSettings.DataStructs
         Transactions_General = 204,
         Departments = 205,
         TransferAccountSettings = 206,
+        // 028's barcode print: the quantity's decimals (field 0)
+        QTY_ROUND = Quantity,
     }
 }
