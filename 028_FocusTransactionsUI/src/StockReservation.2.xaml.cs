@@ -19,10 +19,6 @@ namespace Focus.Transactions.UI
     public partial class wndStockReservation : FControls.FPopupWindow
     {
         #region Global
-        Reservations[] arrReservations = null;
-        Reservations[] arrRes = null;
-        Reservations[] arrProductWiseResDetail = null;
-        Reservations[] m_Reservations = null;
         public Reservations[] StockReservationDetails
         {
             get { return m_Reservations; }

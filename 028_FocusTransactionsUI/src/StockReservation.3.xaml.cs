@@ -7,6 +7,7 @@ using System.Windows.Controls.Primitives;
 using Focus.Transactions.DataStructs;
 using Focus.Masters.DataStructs;
 using FocusControls = FControls;
+using ReservationType = Focus.Common.DataStructs.ReserveType;
 
 namespace Focus.Transactions.UI
 {

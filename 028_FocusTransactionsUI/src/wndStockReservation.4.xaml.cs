@@ -10,11 +10,7 @@ namespace Focus.Transactions.UI
     using Focus.Conn;
     using FControls;
     using Transitionals;
-    using Transitionals.ReusableComponents;
-    using Transitionals.Utilities;
-    using TransTypes = Focus.Common.DataStructs.TransTypes;
     using TransMethods = Focus.Common.DataStructs.TransMethods;
-    using ItemStatus = Focus.Common.DataStructs.ItemStatus;
     using Focus.Transactions.DataStructs;
     using Focus.CoreMasters.DataStructs;
     using Focus.Masters.DataStructs;

@@ -7,8 +7,6 @@ using System.Windows.Controls;
 
 using FControls;
 
-using Global = Focus.Common.Constants.Global;
-using Transactions = Focus.Transactions.DataStructs;
 using Res = Focus.Transactions.DataStructs.Reservations;
 using stockReservation = Focus.Transactions.DataStructs.StockReservationDetails;
 using binReservation = Focus.Transactions.DataStructs.BinReservationDetails;
@@ -18,6 +16,7 @@ using batchReservation = Focus.Transactions.DataStructs.BatchWiseReservationDeta
 
 namespace Focus.Transactions.UI
 {
+    using Transactions = Focus.Transactions.DataStructs;
     /// <summary>
     /// Interaction logic for StockReservation.xaml
     /// </summary>

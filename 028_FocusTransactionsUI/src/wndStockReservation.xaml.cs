@@ -1,32 +1,18 @@
-using FClearLog;
 
 using FControls;
-using Focus.App.Contracts.Mrp;
 using Focus.Common;
-using Focus.Common.Error;
-using Focus.Common.ExtensionMethods.System;
-using Focus.Common.Extn;
 using Focus.Common.UI;
-using Focus.Company.Contracts.ViewContracts;
-using Focus.Consts;
-using Focus.Contracts;
 using Focus.CoreMasters.DataStructs;
-using Focus.CoreMasters.Views;
 using Focus.Export;
 using Focus.Masters.DataStructs;
 using Focus.Masters.UI;
 using Focus.Printing.UI;
 using Focus.RD.DataStructs;
-using Focus.Resources;
 using Focus.Security.DataStructs;
-using Focus.Security.Views;
 using Focus.Synchronization.DataStructs;
-using Focus.Synchronization.Views;
 using Focus.Transactions.DataStructs;
-using Focus.Transactions.UI.HelperWindow;
 using Focus.TranSettings.DataStructs;
 using Focus.TranSettings.UI;
-using Focus.UIConstants;
 
 using System;
 using System.Data;

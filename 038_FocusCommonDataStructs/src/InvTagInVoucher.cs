@@ -12,5 +12,10 @@ namespace Focus.Common.DataStructs
         // assigned in its header (YES); a tag per row (YES_BODY) applies but is not assigned
         DoNotApply = NO,
         InvTagAssigned = YES,
+        // 028's reservation popups: the tag assigned in the voucher's header (Yes, InvVch), and a
+        // full tagging (Full, numbered on), which the reservation takes as Yes
+        Yes = YES,
+        InvVch = YES,
+        Full = 4,
     }
 }

@@ -8,5 +8,8 @@ namespace Focus.Common.DataStructs
         AllowShortFall = 0x00000001,
         DonotAllowDuplicateItems = 0x00000002,
         SubjectToInspection = 0x00000004,
+        // 028's reservation (as InventoryTaggingFlags): expired batches may be used with a warning;
+        // the next bit
+        WarnOnUsingExpiredBatch = 0x00000008,
     }
 }

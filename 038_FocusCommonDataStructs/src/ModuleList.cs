@@ -14,6 +14,8 @@ namespace Focus.Common.DataStructs
         // warehouse management module (ModulesImplemented.Wms) and its third-party logistics
         // kind (a free bit, no source gives it)
         WMS = 0x200,
-        WMSTWOPL = 0x1000
+        WMSTWOPL = 0x1000,
+        // 028's reservation (as ModulePacks) names the third-party logistics bit so
+        THREEPL = WMSTWOPL
     }
 }

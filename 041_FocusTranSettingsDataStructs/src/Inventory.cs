@@ -8,6 +8,8 @@ namespace Focus.TranSettings.DataStructs
         InputUnits,
         AltUnits,
         ShowProductAlias,
-        AverageRateType
+        AverageRateType,
+        // 028's stock reservation popup: the inventory tag's master type; numbered on
+        InvTag
     }
 }

@@ -199,5 +199,11 @@ namespace Focus.TranSettings.DataStructs
         Reports = Report,
         // 010's day end reads the POS masters' miscellaneous preferences (another name)
         MasterPOS = POS,
+        // 028's reservation reads the batch expiry settings from the batch category, the inventory
+        // tag from the tag category (field 1, as 006's SQL reads it) and the quantity decimals
+        // from the product dimensions (numbered on)
+        INV_BATCH = InventoryBatch,
+        DOCUMENTS = TAGS,
+        PRODUCT_DIMENSIONS = Retail + 1,
     }
 }

@@ -8,6 +8,9 @@ namespace Focus.TranSettings.DataStructs
         DefPriceListLocation,
         EnableRefDate,
         UseHdrDefaultAgent,
-        SalesTaxCalcBase
+        SalesTaxCalcBase,
+        // 028's stock reservation popup: show the due-date column, the quantity decimals; numbered on
+        ResShowExpQty,
+        DecimalPrecesion
     }
 }

@@ -2,10 +2,7 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using Focus.Transactions.DataStructs;
-using Focus.Transactions.UI.Properties;
 using System.Windows;
-using FocusWpfControls.ClustomControls;
-using Focus.Printing.UI.PrintView;
 namespace Focus.Transactions.UI.VoucherPopups
 {
     public partial class Reservation

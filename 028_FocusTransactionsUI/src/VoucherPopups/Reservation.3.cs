@@ -5,20 +5,12 @@ using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Threading;
 using Focus.Common.DataStructs;
-using Focus.Common.UI.ViewModel;
-using Focus.ContextDataStructs;
 using Focus.Common;
-using Focus.Common.CommNames;
-using Focus.Common.UI.UI_Class;
-using FocusWPF;
 using Focus.Transactions.DataStructs;
-using Focus.UserSettings.DataStructs;
-using Focus.Common.ProvMasters;
 using Focus.Security.DataStructs;
 using Focus.Masters.DataStructs;
-using Focus.Common.UI.Interface;
 using Focus.TranSettings.DataStructs;
-using Focus.Common.BusinessObjects.Transactions;
+using ReservationType = Focus.Common.DataStructs.ReserveType;
 
 namespace Focus.Transactions.UI.VoucherPopups
 {

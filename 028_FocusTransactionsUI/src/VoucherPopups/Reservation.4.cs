@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Focus.Transactions.UI.VoucherPopups;
 using Focus.Transactions.DataStructs;
-using ControlUI;
 
 namespace Focus.Transactions.UI.VoucherPopups
 {

@@ -2,9 +2,6 @@
 
 using Focus.Common;
 using Focus.Common.Constants;
-using Focus.DataLibrary;
-using Focus.DataSettings;
-using Focus.DataStructs;
 using Focus.Transactions.DataStructs;
 using FControls;
 using System;
@@ -16,8 +13,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Serialization;
-using Focus.Transactions.UI.Helpers;
 using System.Windows.Threading;
+using ReservationTypes = Focus.Common.DataStructs.ReserveType;
 
 #endregion
 

@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Focus.Transactions.UI.BusinessObjects;
-using BusinessLogics.FocusUI;
 using TranDataStructs = Focus.Transactions.DataStructs;
+using ReserveRelease = Focus.Common.DataStructs.ReserveType;
 
 namespace Focus.Transactions.UI.VoucherPopups
 {

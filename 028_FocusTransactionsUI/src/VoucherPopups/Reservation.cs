@@ -3,14 +3,13 @@ using System.Data;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using AccordianClass;
 using Focus.Common.DataStructs;
 using Focus.Common.UI;
 using Focus.Conn;
 using Focus.Transactions.DataStructs;
 using Focus.TranSettings.DataStructs;
-using Focus.Common.Utilities;
-using Focus.Transactions.Utils;
+using ModulePacks = Focus.Common.DataStructs.ModuleList;
+using InventoryTaggingFlags = Focus.Common.DataStructs.InventoryFlags;
 
 namespace Focus.Transactions.UI.VoucherPopups
 {

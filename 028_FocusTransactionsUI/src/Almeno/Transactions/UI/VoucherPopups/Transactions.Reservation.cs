@@ -4,6 +4,7 @@ namespace Focus.Transactions.UI.VoucherPopups
 	using Focus.Transactions.DataStructs;
 	using System;
 	using System.Linq;
+	using ReservationType = Focus.Common.DataStructs.ReserveType;
 
 	/// <summary>
 	/// Partial class of <see cref="Reservation"/>.
