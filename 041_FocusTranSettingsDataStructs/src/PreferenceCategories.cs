@@ -199,11 +199,13 @@ namespace Focus.TranSettings.DataStructs
         Reports = Report,
         // 010's day end reads the POS masters' miscellaneous preferences (another name)
         MasterPOS = POS,
+        // 028's barcode print: the quantity's decimals (field 0)
+        QTY_ROUND = Quantity,
         // 028's reservation reads the batch expiry settings from the batch category, the inventory
         // tag from the tag category (field 1, as 006's SQL reads it) and the quantity decimals
-        // from the product dimensions (numbered on)
+        // from the quantity category (field 0, as the barcode print reads them)
         INV_BATCH = InventoryBatch,
         DOCUMENTS = TAGS,
-        PRODUCT_DIMENSIONS = Retail + 1,
+        PRODUCT_DIMENSIONS = Quantity,
     }
 }

@@ -1,8 +1,9 @@
 namespace Focus.TranSettings.DataStructs
 {
     /// <summary>
-    /// Product dimension preference field ids (PreferenceCategories.PRODUCT_DIMENSIONS): the
-    /// quantity's number of decimals 028's reservation reads; no source gives the number.
+    /// Quantity preference field ids as 028's reservation names them
+    /// (PreferenceCategories.PRODUCT_DIMENSIONS, the quantity category): field 0 the quantity's
+    /// number of decimals, as 028's barcode print reads it.
     /// </summary>
     public enum ProductPreferences
     {
