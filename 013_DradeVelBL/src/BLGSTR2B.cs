@@ -707,10 +707,11 @@ namespace DradeVel.BL
                     {
                         lstData = _BLGen.ConvertToList<B2BIMPRCMInvoices>(dtITCSummaryData);
 
-                        // Enum.Parse throws if ProdCategory is not a ProductCategory name. The
-                        // catch below would then end the whole method with only the defaults
-                        // filled in.
-                        lstNonExemptedProducts = lstNonExemptedProducts.Concat(lstData.Select(x => new ValidateProduct { iType = x.ProdType.ToD(), iCategory = (int)Enum.Parse(typeof(ProductCategory), x.ProdCategory), sHSN = x.HSN, sInvNo = x.InvNo, sUnit = x.Units, sFUnit = x.FUnits, sProduct = x.Product }).ToList()).ToList();
+                        // ProdCategory is the query's name ("Capital Goods", "Non-GST", ...),
+                        // parsed without its spaces and hyphens. Enum.Parse throws for an empty
+                        // name (a category the queries do not name); the catch below would then
+                        // end the whole method with only the defaults filled in.
+                        lstNonExemptedProducts = lstNonExemptedProducts.Concat(lstData.Select(x => new ValidateProduct { iType = x.ProdType.ToD(), iCategory = (int)Enum.Parse(typeof(ProductCategory), x.ProdCategory.Replace(" ", "").Replace("-", "")), sHSN = x.HSN, sInvNo = x.InvNo, sUnit = x.Units, sFUnit = x.FUnits, sProduct = x.Product }).ToList()).ToList();
 
                         lstDataFiltered = lstData.Where(x => x.InvNo != "999999999999" || x.InvNo != "Totals").ToList();
 
@@ -976,7 +977,7 @@ namespace DradeVel.BL
                     {
                         lstRcmData = _BLGen.ConvertToList<B2BIMPRCMInvoices>(dtITCSummaryRCM);
 
-                        lstNonExemptedProducts = lstNonExemptedProducts.Concat(lstRcmData.Select(x => new ValidateProduct { iType = x.ProdType.ToD(), iCategory = (int)Enum.Parse(typeof(ProductCategory), x.ProdCategory), sHSN = x.HSN, sInvNo = x.InvNo, sUnit = x.Units, sFUnit = x.FUnits, sProduct = x.Product }).ToList()).ToList();
+                        lstNonExemptedProducts = lstNonExemptedProducts.Concat(lstRcmData.Select(x => new ValidateProduct { iType = x.ProdType.ToD(), iCategory = (int)Enum.Parse(typeof(ProductCategory), x.ProdCategory.Replace(" ", "").Replace("-", "")), sHSN = x.HSN, sInvNo = x.InvNo, sUnit = x.Units, sFUnit = x.FUnits, sProduct = x.Product }).ToList()).ToList();
 
                         if (lstRcmData.Count > 0)
                         {
@@ -1137,7 +1138,7 @@ namespace DradeVel.BL
 
                         if (lstData1.Count > 0)
                         {
-                            lstNonExemptedProducts = lstNonExemptedProducts.Concat(lstData1.Where(x => x.Product != null).Select(x => new ValidateProduct { iType = x.ProdType.ToD(), iCategory = (int)Enum.Parse(typeof(ProductCategory), x.ProdCategory), sHSN = x.HSN, sInvNo = x.InvNo, sUnit = x.Units, sFUnit = x.FUnits, sProduct = x.Product }).ToList()).ToList();
+                            lstNonExemptedProducts = lstNonExemptedProducts.Concat(lstData1.Where(x => x.Product != null).Select(x => new ValidateProduct { iType = x.ProdType.ToD(), iCategory = (int)Enum.Parse(typeof(ProductCategory), x.ProdCategory.Replace(" ", "").Replace("-", "")), sHSN = x.HSN, sInvNo = x.InvNo, sUnit = x.Units, sFUnit = x.FUnits, sProduct = x.Product }).ToList()).ToList();
 
                             if (lstData1.Count > 0)
                             {
@@ -1326,7 +1327,7 @@ namespace DradeVel.BL
 
                         if (lstData22.Count > 0)
                         {
-                            lstNonExemptedProducts = lstNonExemptedProducts.Concat(lstData22.Where(x => x.Product != null).Select(x => new ValidateProduct { iType = x.ProdType.ToD(), iCategory = (int)Enum.Parse(typeof(ProductCategory), x.ProdCategory), sHSN = x.HSN, sInvNo = x.InvNo, sUnit = x.Units, sFUnit = x.FUnits, sProduct = x.Product }).ToList()).ToList();
+                            lstNonExemptedProducts = lstNonExemptedProducts.Concat(lstData22.Where(x => x.Product != null).Select(x => new ValidateProduct { iType = x.ProdType.ToD(), iCategory = (int)Enum.Parse(typeof(ProductCategory), x.ProdCategory.Replace(" ", "").Replace("-", "")), sHSN = x.HSN, sInvNo = x.InvNo, sUnit = x.Units, sFUnit = x.FUnits, sProduct = x.Product }).ToList()).ToList();
 
                             string smycmpterr = string.Empty;
                             string s101mycmpterr = string.Empty;
