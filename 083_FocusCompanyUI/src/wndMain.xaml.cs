@@ -55,6 +55,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Credit/Debit Note Taxes (sales/purchase notes)", () => new DradeVel.UI.wndCalculateNotesTax(new List<DradeVel.DataStructs.ClsNotesTaxRates> { new DradeVel.DataStructs.ClsNotesTaxRates() }, false, "CN-Sales", 0, false, 0, false)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Voucher Fields Mapping", () => new DradeVel.UI.wndVoucherFieldsMapping(true, new string[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2 Data Not Available in Accounts", () => new DradeVel.UI.wndDataNotAvailableInAccts(new List<DradeVel.DataStructs.GSTRDNAFields>())),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: e-Way Bill", () => new DradeVel.UI.wndEWayBillPopup(new DradeVel.DataStructs.GSTPreferences(), new DradeVel.DataStructs.GSTEWayBill(), new DradeVel.DataStructs.EWayBillHeader(), new List<DradeVel.DataStructs.EWayBillBody>(), false)),
             // 003_FocusCommonUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
             new KeyValuePair<string, Func<FrameworkElement>>("Rearrange Formula", () => new Focus.Common.UI.wndRearrangeFormula()),
@@ -131,12 +132,14 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Line-wise Authorization", () => new Focus.Transactions.UI.VoucherPopups.wndLinewiseAuth(new FControls.FGrid { ArrayDataSource = new object[0][] }, 0, new Focus.Transactions.DataStructs.Transaction(), new Focus.Transactions.DataStructs.AuthData[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Inward Reservation", () => new Focus.Transactions.UI.VoucherPopups.wndInwardReservation(new[] { new Focus.Transactions.DataStructs.Reservations() }, new Focus.Transactions.DataStructs.ResPrefVWSettings(), global::Focus.Common.DataStructs.InvTagInVoucher.DoNotApply, 0, true, 0, false)),
             new KeyValuePair<string, Func<FrameworkElement>>("Hire Purchase Sale", () => new Focus.Transactions.UI.wndHirePurchaseSale()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Print Barcode", () => new Focus.Transactions.UI.wndPrintBarcode(new int[0])),
             // 010_FocusCoreTransactionUI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),
             new KeyValuePair<string, Func<FrameworkElement>>("Day In", () => new Focus.CoreTransaction.UI.wndDayIn()),
             new KeyValuePair<string, Func<FrameworkElement>>("Day End", () => new Focus.CoreTransaction.UI.wndDayEnd(false, global::Focus.CoreTransaction.UI.GlobalPref.OutletID, global::Focus.CoreTransaction.UI.GlobalPref.CounterID, global::Focus.CoreTransaction.UI.GlobalPref.UserId)),
             new KeyValuePair<string, Func<FrameworkElement>>("Void Adjustment", () => new Focus.CoreTransaction.UI.wndVoidAdjustment()),
             new KeyValuePair<string, Func<FrameworkElement>>("Create Forecast", () => new Focus.CoreTransaction.UI.wndCreateForecast()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Sales Forecasting", () => new Focus.CoreTransaction.UI.wndSalesForecasting()),
             new KeyValuePair<string, Func<FrameworkElement>>("Budget", () => new Focus.CoreTransaction.UI.wndBudget(string.Empty)),
             new KeyValuePair<string, Func<FrameworkElement>>("Budget Plans", () => new Focus.CoreTransaction.UI.wndBudgetSearch()),
             new KeyValuePair<string, Func<FrameworkElement>>("Alerts", () => new Focus.CoreTransaction.UI.wndAlert()),
