@@ -98,5 +98,8 @@ namespace FControls
 		OptCode = OptionControl,
 		// 010's assigned-users control: the rows' tick column
 		CheckBoxSelector = CheckBox,
+		// 010's stock reconciliation: its text columns and its product/unit look-ups
+		Editable = TextBox,
+		Product = OptionControl,
 	}
 }

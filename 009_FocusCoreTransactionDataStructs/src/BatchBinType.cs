@@ -14,6 +14,9 @@ namespace Focus.CoreTransaction.DataStructs
         MultipleBatch = Batch,
         MultipleBin = Bin,
         BatchWithBin = BatchBin,
-        ShowCurrentBalance
+        ShowCurrentBalance,
+        // 010's stock reconciliation's names of by batch and by bin both ticked
+        BatchAndBin = BatchBin,
+        BatchOrBin = BatchBin
     }  
 }

@@ -10,6 +10,10 @@ namespace Focus.CoreTransaction.DataStructs
         FocusVoucher,
         StockTake,
         // 008's StockReconciliation's name of a reconciliation from a voucher.
-        Voucher = FocusVoucher
+        Voucher = FocusVoucher,
+        // 010's stock reconciliation: physical stock (by bins) against the books, then posted;
+        // numbered on
+        PhysicalStockVsFocusAndPost,
+        PhysicalBinStockVsFocusAndPost
     }
 }

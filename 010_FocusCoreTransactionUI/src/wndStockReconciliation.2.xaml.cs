@@ -612,7 +612,7 @@ namespace Focus.CoreTransaction.UI
                         ResetPublicVariables();
                     }
                 }
-                else if (output.Status != Status.Success)
+                else if (!Convert.ToBoolean(output.Status))
                 {
                     grdStockReconciliation.DataSource = (object[])new StockReconciliationDetails[1] { new StockReconciliationDetails() };
                     FMessageBox.Show(output.Message, GlobalPref.GetResourceValueResx("msgErrorHead").ToString(),

@@ -14,9 +14,6 @@ using Focus.Transactions.DataStructs;
 using Focus.Conn;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.UI;
-using Focus.Transactions.UI.TransBodyControls;
-using Focus.Transactions.UI.BatchBinControl;
-using Focus.Transactions.UI.BatchBinControl.DataStructs;
 
 namespace Focus.CoreTransaction.UI
 {

@@ -12,7 +12,6 @@ using Focus.Conn;
 using Focus.CoreMasters.DataStructs;
 using Focus.CoreTransaction.DataStructs;
 using Focus.Masters.UI;
-using Focus.Print;
 
 #region Excel and XML References
 

@@ -84,7 +84,7 @@ namespace Focus.CoreTransaction.UI
                         }
 
 
-                        lstStockReconDet = (List<StockReconciliationDetails>)Connection.CallServeRequest(Focus.Common.DataStructs.ServiceType.CoreTransactions,
+                        lstStockReconDet = (List<StockReconciliationDetails>)Connection.CallServeRequest(global::Focus.Common.DataStructs.ServiceType.CoreTransactions,
                             CoreTransactionsMethods.GetPhysicalStockDetailsForExport, strFilter, null, arrStockDet, iUserid, objBatchBinType, iPageNo,
                             iResetpaging, chkShowZero.IsChecked, strIProduct, m_bSelectAllForExport).ReturnData;
 
@@ -206,7 +206,7 @@ namespace Focus.CoreTransaction.UI
                 int i = 2;
                 // Decimal places come from the company amount-rounding preference, for example 2
                 // turns 12.345 into 12.35 for quantities and "N2" for the money columns.
-                int iVal = Convert.ToInt32(Preference.GetValue((CompanyPreferences)System.Windows.Application.Current.Properties["Preference"], Focus.TranSettings.DataStructs.PreferenceCategories.AmountRounding, 0));
+                int iVal = Convert.ToInt32(Preference.GetValue((CompanyPreferences)System.Windows.Application.Current.Properties["Preference"], global::Focus.TranSettings.DataStructs.PreferenceCategories.AmountRounding, 0));
 
                 foreach (StockReconciliationDetails oStockRecDet in arrStockRecDet)
                 {
@@ -443,7 +443,7 @@ namespace Focus.CoreTransaction.UI
                         objStockPostDetails.DateFilter = strIProduct;
                     }
                 }
-                Output objOutput = Connection.CallServeRequest(Focus.Common.DataStructs.ServiceType.CoreTransactions, CoreTransactionsMethods.PostPhysicalStock,
+                Output objOutput = Connection.CallServeRequest(global::Focus.Common.DataStructs.ServiceType.CoreTransactions, CoreTransactionsMethods.PostPhysicalStock,
                     arrStockRecDet, objStockPostDetails);
                 int iVchid = (int)objOutput.ReturnData; 
                 // Success needs both a return value of 1 and an empty message. A value of 1 with a

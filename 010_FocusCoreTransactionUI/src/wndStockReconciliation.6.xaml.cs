@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Focus.CoreTransaction.DataStructs;
 using Focus.Common.DataStructs;
-using Focus.Masters.DataStructs.SlaveObjects;
 using Focus.Export;
 using FControls;
 using Focus.Masters.DataStructs;

@@ -16,8 +16,6 @@ using Focus.CoreTransaction.UI;
 using Focus.Transactions.UI;
 using Focus.Transactions.DataStructs;
 using Focus.CoreMasters.DataStructs;
-using Focus.CoreMasters.DataStructs.ProductDS;
-using Focus.CoreMasters.DataStructs.ClassificationsDs;
 using Focus.TranSettings.DataStructs;
 using Focus.Masters.DataStructs;
 using Focus.CoreTransaction.DataStructs;

@@ -88,5 +88,18 @@ namespace Focus.Common.DataStructs
         GetAllocationProgress,
         SaveAllocationProgress,
         GetVouchersCountwithAllocProgress,
+        // 010's stock reconciliation: the stock listed (a page, the company's, by bins), the
+        // differences from a file or a voucher, the physical stock and the differences posted,
+        // a product's base units per unit, the physical stock for export; numbered on
+        GetStockDetailsBetween,
+        CalculateStockDiffByFocusPaged,
+        StockDifferenceByBins,
+        LoadCompanyStock,
+        GetStockDifferenceUsingFile,
+        GetStockDifferenceUsingFocusVoucher,
+        PostReconcileStock,
+        PostPhysicalStock,
+        GetFQuantity,
+        GetPhysicalStockDetailsForExport,
     }
 }

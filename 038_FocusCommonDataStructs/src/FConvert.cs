@@ -721,5 +721,22 @@ namespace Focus.Common.DataStructs
         {
             return RoundOff(dBaseQty / (dFactor == 0m ? 1m : dFactor), iDecimals);
         }
+
+        /// <summary>
+        /// The Excel registered on the machine: the version in its current program id
+        /// (Excel.Application\CurVer, "Excel.Application.14" for 2010); none registered is
+        /// OfficeOpenSource.
+        /// </summary>
+        public static Office GetInstalledOfficeVersion()
+        {
+            using (Microsoft.Win32.RegistryKey objKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(@"Excel.Application\CurVer"))
+            {
+                string strProgId = objKey == null ? null : Convert.ToString(objKey.GetValue(string.Empty));
+                int iVersion;
+                if (string.IsNullOrEmpty(strProgId) || !int.TryParse(strProgId.Substring(strProgId.LastIndexOf('.') + 1), out iVersion))
+                    return Office.OfficeOpenSource;
+                return iVersion <= 14 ? Office.Office2010 : Office.Office2013;
+            }
+        }
     }
 }

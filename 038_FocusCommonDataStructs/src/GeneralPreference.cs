@@ -44,6 +44,12 @@ namespace Focus.Common.DataStructs
         public int InvTag { get; set; }
 
         /// <summary>
+        /// The inventory tag's name (empty when there is none), as FATagName is the fixed-asset tag's.
+        /// </summary>
+        [DataMember]
+        public string InvTagName { get; set; }
+
+        /// <summary>
         /// How batches are handled in vouchers.
         /// </summary>
         [DataMember]

@@ -47,6 +47,10 @@ namespace Focus.Common.DataStructs
         // (master type, master id, language, alternate language, tree, attributes)
         Master = GetMasterAPIData,
         // 028's voucher print: the company's extra fields (logo and the others); numbered on
-        CompanyExtraFields = MasterVariable + 1
+        CompanyExtraFields = MasterVariable + 1,
+        // 010's stock reconciliation: a master's id by its name or code (table given), a master
+        // of a master type by one field (code or name); numbered on
+        GetExistingMasterIdBN,
+        SearchMasterIdBySingleField
     }
 }

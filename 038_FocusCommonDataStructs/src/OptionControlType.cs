@@ -122,5 +122,9 @@ namespace Focus.Common.DataStructs
         Text = TableOrView,
         // 010's assigned-users control: a master look-up by MasterTypeId (another name)
         MasterControl = Inbuilt,
+        // 010's stock reconciliation: a look-up on a table or view (TableOrViewName, PrimaryColumn
+        // given), and a master's name by MasterTypeId (another name)
+        FocusLookup = TableOrView,
+        DropDown = Inbuilt,
     }
 }

@@ -55,6 +55,10 @@ namespace Focus.Common.DataStructs
         // TransMethods.DeleteTransactions)
         TransM = Transaction,
         // the name 028's voucher entry gives the scheduler service when it queues an escalation job
-        SchedulerProxy = Scheduler
+        SchedulerProxy = Scheduler,
+        // the names 010's stock reconciliation gives the core-transaction service (it sends it
+        // CoreTransactionsMethods)
+        CoreTransactionsService = CoreTransaction,
+        TP_TRANSACTION_CONFIG = CoreTransaction
     }
 }

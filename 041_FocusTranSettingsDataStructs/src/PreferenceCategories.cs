@@ -187,6 +187,10 @@ namespace Focus.TranSettings.DataStructs
         VoucherPosting,
         /// <summary>028's info-panel report reads its font size and valuation preference here; numbered on.</summary>
         Retail,
+        // 010's stock reconciliation reads the product masters' tag preferences here; numbered on
+        ProductMaster,
+        // 010's stock reconciliation reads the amount rounding's decimals here (another name)
+        AmountRounding = Rounding,
         // 028's hire-purchase sale reads its receipt documents from the hire-purchase settings,
         // the asset register from the fixed-asset settings, the base currency from the
         // accounting settings (other names)

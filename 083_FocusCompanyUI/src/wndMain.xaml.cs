@@ -138,6 +138,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Void Adjustment", () => new Focus.CoreTransaction.UI.wndVoidAdjustment()),
             new KeyValuePair<string, Func<FrameworkElement>>("Create Forecast", () => new Focus.CoreTransaction.UI.wndCreateForecast()),
             new KeyValuePair<string, Func<FrameworkElement>>("Sales Forecasting", () => new Focus.CoreTransaction.UI.wndSalesForecasting()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Stock Reconciliation", () => new Focus.CoreTransaction.UI.wndStockReconciliation(new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Budget", () => new Focus.CoreTransaction.UI.wndBudget(string.Empty)),
             new KeyValuePair<string, Func<FrameworkElement>>("Budget Plans", () => new Focus.CoreTransaction.UI.wndBudgetSearch()),
             new KeyValuePair<string, Func<FrameworkElement>>("Alerts", () => new Focus.CoreTransaction.UI.wndAlert()),

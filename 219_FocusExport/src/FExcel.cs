@@ -13,7 +13,7 @@ namespace Focus.Export
     {
         private readonly string m_strPath;
         private readonly XLWorkbook m_objBook;
-        private readonly IXLWorksheet m_objSheet;
+        private IXLWorksheet m_objSheet;
 
         public FExcel(string strPath)
         {
@@ -65,6 +65,33 @@ namespace Focus.Export
         public void Save()
         {
             m_objBook.SaveAs(m_strPath);
+        }
+
+        /// <summary>
+        /// Writes the workbook to strPath.
+        /// </summary>
+        public void Save(string strPath)
+        {
+            m_objBook.SaveAs(strPath);
+        }
+
+        /// <summary>
+        /// The names of the workbook's sheets in their order (the open workbook's; strPath names it).
+        /// </summary>
+        public string[] SheetsName(string strPath)
+        {
+            string[] arrNames = new string[m_objBook.Worksheets.Count];
+            for (int i = 0; i < arrNames.Length; i++)
+                arrNames[i] = m_objBook.Worksheet(i + 1).Name;
+            return arrNames;
+        }
+
+        /// <summary>
+        /// Makes the sheet at iSheet (numbered from 1) the one cells are read from and written to.
+        /// </summary>
+        public void SelectWorkSheet(int iSheet)
+        {
+            m_objSheet = m_objBook.Worksheet(iSheet);
         }
 
         /// <summary>
