@@ -101,5 +101,10 @@ namespace FControls
 		// 010's stock reconciliation: its text columns and its product/unit look-ups
 		Editable = TextBox,
 		Product = OptionControl,
+		// 028's barcode print: its tick column (the only one it makes a data column, read back as
+		// "True"), its product look-up and its plain quantity column
+		Data = CheckBox,
+		Master = OptionControl,
+		Default = TextBox,
 	}
 }
