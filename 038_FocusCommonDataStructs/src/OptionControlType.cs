@@ -131,5 +131,9 @@ namespace Focus.Common.DataStructs
         comboboxEditable = Combo,
         optControl = OPTIONCONTROL,
         seloptControl = OPTIONCONTROL,
+        // 010's stock reconciliation: a look-up on a table or view (TableOrViewName, PrimaryColumn
+        // given), and a master's name by MasterTypeId (another name)
+        FocusLookup = TableOrView,
+        DropDown = Inbuilt,
     }
 }
