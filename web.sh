@@ -162,6 +162,15 @@ check() {
   # DradeVel.BL's BLPreferences.DeleteEInvoiceCredentials; with no company database the delete fails and the
   # answer carries the BL's reason and no grid.
   expect /GST/DeleteEInvCredentials '{"status":false,"message":"' 'iCompanyId=1&iTagMasterId=3'
+  # GSTController.SaveMastersData (032, piece 43) adds HSN/SAC, port and PIN codes through DradeVel.BL's
+  # BLPreferences.SaveAddUpdateMastersData; a PIN that is not six digits is refused before anything is saved.
+  expect /GST/SaveMastersData '"Item6":"Enter a valid PIN code."' 'iCompId=1&LoginId=1&_UpdateExternalMaster.bPinCode=true&_UpdateExternalMaster.iPincode=56001&_UpdateExternalMaster.sState=Goa'
+  # GSTController.GenerateOnlinePrint (032, piece 58) draws the e-way bill posted to it as HTML with its QR code.
+  expect /GST/GenerateOnlinePrint "<img style='width:115px;' src='data:image/png;base64," 'EWay_Bill_no=331001234567&Mode=Road&Entered_By=29AAACE1234F1Z5&EWay_Bill_Date=01/04/2026'
+  # GSTTriggersController.GenerateEWB (032, piece 28) builds a document's e-way bill (016's
+  # ClsTriggersW.GetJsonFilePath) and sends it online; with no company database the document's e-invoice
+  # data is not read and the action reports its own error.
+  expect /GSTTriggers/GenerateEWB '{"valError":"An error occured while Generating EWay Bill..","status":1}' 'iCompanyId=1&iVoucherType=3328&sDocNumber=1&iBookNo=0&iSubLedger=0'
 }
 
 case "${1:-start}" in

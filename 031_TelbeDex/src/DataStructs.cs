@@ -251,7 +251,7 @@ namespace TelbeDex
     /// Row ties the product's rates to a grid position, and MasterId ties them to the product
     /// master.
     /// </summary>
-    public class MProduct
+    public partial class MProduct
     {
         public int Row { get; set; }
         public int MasterId { get; set; }

@@ -1,6 +1,7 @@
 namespace NorvaRa.Controllers {
     using DotNet.Highcharts;
     using FControls;
+    using IDName = Focus.Common.DataStructs.IdNamePair;
     using Focus.Common.DataStructs;
     using DradeVel.BL;
     using DradeVel.DataStructs;

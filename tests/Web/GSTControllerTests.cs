@@ -68,5 +68,23 @@ namespace Focus.Tests.Web
         {
             Assert.Equal("", ((JsonResult)WebSession.Make(() => new GSTController()).GetMasterfields(1, 1, 5)).Data);
         }
+
+        // The update-masters save: a PIN that is not six digits, or given without its state, and an
+        // empty HSN/SAC code are refused with the reason before anything is saved; kinds not ticked
+        // answer nothing.
+        [Fact]
+        public void MastersSaveRefusesInvalidCodes()
+        {
+            GSTController objController = WebSession.Make(() => new GSTController());
+            UpdateExternalMaster objMaster = new UpdateExternalMaster { bPinCode = true, iPincode = 56001, sState = "Karnataka", bHSNSAC = true, sHSNSAC = " " };
+            bm<bool, bool, bool, string, string, string> objAnswer = (bm<bool, bool, bool, string, string, string>)((JsonResult)objController.SaveMastersData(1, 1, objMaster)).Data;
+            Assert.False(objAnswer.Item1);
+            Assert.Equal("Enter a valid HSN/SAC code.", objAnswer.Item4);
+            Assert.Null(objAnswer.Item5);
+            Assert.Equal("Enter a valid PIN code.", objAnswer.Item6);
+            objMaster = new UpdateExternalMaster { bPinCode = true, iPincode = 560001 };
+            objAnswer = (bm<bool, bool, bool, string, string, string>)((JsonResult)objController.SaveMastersData(1, 1, objMaster)).Data;
+            Assert.Equal("Enter a valid PIN code.", objAnswer.Item6);
+        }
     }
 }
