@@ -321,6 +321,14 @@ namespace Focus.Common.DataStructs
         }
 
         /// <summary>
+        /// A string's whole number (another name of toInt, as 028's wndBillAdjustment calls it).
+        /// </summary>
+        public static int ToInt32(this string strValue)
+        {
+            return strValue.toInt();
+        }
+
+        /// <summary>
         /// A time packed as hour * 65536 | minute * 256 | second, shown as "HH:mm".
         /// </summary>
         public static string IntToStringTime(int iTime)

@@ -120,6 +120,15 @@ namespace FControls
             }
         }
 
+        /// <summary>
+        /// The date (another name of SelectedDate, as 028's wndBillAdjustment reads it).
+        /// </summary>
+        public DateTime Value
+        {
+            get { return SelectedDate; }
+            set { SelectedDate = value; }
+        }
+
         public DateTime SelectedDate
         {
             get { return m_dtSelected; }

@@ -391,5 +391,51 @@ namespace FControls
             }
         }
         #endregion
+
+        #region The older grid calls (028's wndBillAdjustment)
+        /// <summary>
+        /// The rows counted as the older grid counts them: with its header as row 0, so one more
+        /// than GridRows.
+        /// </summary>
+        public int Rows
+        {
+            get { return GridRows + 1; }
+        }
+
+        /// <summary>
+        /// The row count with the header row (see Rows): setting it sets GridRows to one less.
+        /// </summary>
+        public int MaxRows
+        {
+            get { return GridRows + 1; }
+            set { GridRows = value - 1; }
+        }
+
+        /// <summary>
+        /// A cell set by the older grid's row number (row 1 is the first data row).
+        /// </summary>
+        public void SetCellValue(int iRow, int iColumn, object objValue)
+        {
+            SetCellText(iRow - 1, iColumn, objValue);
+        }
+
+        /// <summary>
+        /// The values cleared from the older grid's row iFromRow on (0 or 1: every row, as Clear).
+        /// </summary>
+        public void Clear(int iFromRow)
+        {
+            if (iFromRow <= 1)
+            {
+                Clear();
+                return;
+            }
+            for (int iRow = iFromRow; iRow < Rows; iRow++)
+            {
+                for (int iCol = 0; iCol < Columns.Count; iCol++)
+                    SetCellText(iRow - 1, iCol, null, false);
+            }
+            InvalidateVisual();
+        }
+        #endregion
     }
 }
