@@ -59,6 +59,9 @@ namespace FControls
 		// 028's bins popup: a tick column, and a column holding an array of numbers (the bin's products)
 		CheckBoxType = Boolean,
 		NumericArrayType = Object,
+		// 010's budget planning: its tick and text columns
+		CheckBoxColumn = Boolean,
+		TextBoxColumn = String,
 		// 028's copy-document screen: any value, and an amount not below zero; numbered on
 		Others = Object,
 		MoneyPositive = 48,

@@ -60,6 +60,9 @@ namespace FControls
             // the voucher entry screen's names; no source gives their numbers: numbered on
             Normal = 9,
             none = 10,
+            // 010's budget planning's names
+            ERROR = Error,
+            INFORMATION = Information,
         };
 
         public FStatusControl()

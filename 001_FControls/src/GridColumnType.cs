@@ -101,6 +101,8 @@ namespace FControls
 		// 010's stock reconciliation: its text columns and its product/unit look-ups
 		Editable = TextBox,
 		Product = OptionControl,
+		// 010's budget planning: its amount columns
+		DigitColumn = FTextBox,
 		// 028's barcode print: its tick column (the only one it makes a data column, read back as
 		// "True"), its product look-up and its plain quantity column
 		Data = CheckBox,

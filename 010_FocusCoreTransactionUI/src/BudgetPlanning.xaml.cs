@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Focus.Data.Helper;
 using FControls;
 using System.Linq;
 using Focus.Common;
@@ -9,7 +8,6 @@ using Focus.Common.DataStructs;
 using Focus.CoreTransaction.DataStructs;
 using Focus.Security.DataStructs;
 using System.Collections.Generic;
-using FocusControl.Wpf.View;
 using Focus.Conn;
 namespace Focus.CoreTransaction.UI
 {

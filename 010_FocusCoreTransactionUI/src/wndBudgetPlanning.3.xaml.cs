@@ -271,7 +271,7 @@ namespace Focus.CoreTransaction.UI
                 // passed with the plan so the server can place the dates.
                 var ID = Convert.ToInt16(Preference.GetValue((CompanyPreferences)(Application.Current.Properties["Preference"]), PreferenceCategories.Other, (int)OtherPreferences.YearBeginsFrom));
                 var Month = Convert.ToInt16(cmbYear.SelectedValue) == 0 ? GlobalPref.AccountingDate : new Date( GlobalPref.AccountingDate , GlobalPref.CalenderType).Add(1, DateAdd.Year).Value;
-                Output objOutPut = Conn.Connection.CallServeRequest(ServiceType.Transaction,
+                Output objOutPut = Conn.Connection.CallServeRequest(ServiceType.CoreTransaction,
                                                   new object[] { CoreTransactionsMethods.SaveBudgetPlan, objBudgetPlan,Convert.ToInt32(Month) , ID});
                 // Status -1 means another revision is active, so the active box is cleared; the
                 // save result below is still evaluated.

@@ -1,16 +1,13 @@
 using System;
 using System.Linq;
 using FocusEnums;
-using Focus.Masters.DataAccess;
 using Focus.Masters.DataStructs;
-using Focus.CoreTransaction.BusinessLogic;
 using Focus.CoreTransaction.DataStructs;
 using Focus.Export;
 using Controls = System.Windows.Controls;
 using System.Windows;
 using Focus.Printing.UI;
 using Focus.Conn;
-using Focus.CoreMasters.BusinessLogic;
 using FControls;
 
 namespace Focus.CoreTransaction.UI

@@ -12,7 +12,6 @@ using System.Management;
 using Focus.CoreTransaction.DataStructs;
 using System.Windows.Threading;
 using Microsoft.Win32;
-using Focus.CoreScreenOperations.UI;
 using Focus.Printing.UI;
 
 namespace Focus.CoreTransaction.UI

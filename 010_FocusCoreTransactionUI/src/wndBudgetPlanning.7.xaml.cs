@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using FControls;
-using Focus.CoreTransaction.LogWriter;
 using Focus.Common.DataStructs;
 using Focus.Transactions.DataStructs;
 using Focus.Common;

@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Focus.Common;
 using Focus.CoreTransaction.DataStructs;
-using Focus.CoreTransaction.Conn;
 using Focus.Security.DataStructs;
 using System.Data;
 using Focus.Common.DataStructs;

@@ -101,5 +101,14 @@ namespace Focus.Common.DataStructs
         PostPhysicalStock,
         GetFQuantity,
         GetPhysicalStockDetailsForExport,
+        // 010's budget planning: a revision's lines, the plan's accounts, a plan read, saved,
+        // deleted, a revision's values deleted, an account's balance summed; numbered on
+        GETBUDGETPLANNING,
+        GetExistingBudgetPlanning,
+        GetBudgetPlan,
+        SaveBudgetPlan,
+        DELETEBUDGETPLAN,
+        DeleteBudgetValueByRevision,
+        GetSumOfAccountBalance,
     }
 }

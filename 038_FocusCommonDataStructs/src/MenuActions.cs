@@ -18,6 +18,14 @@ namespace Focus.Common.DataStructs
         // 010's budget creation
         CreateBudget,
         // 010's PDC conversion: the management right its OK needs
-        Management
+        Management,
+        // 010's budget planning: the rights its buttons need; numbered on
+        BUDGETPLANNING_GET,
+        BUDGETPLANNING_SAVE,
+        BUDGETPLANNING_DELETE,
+        BUDGETPLANNING_SPLIT,
+        BUDGETPLANNING_CREATE_NEW_REVISION,
+        BUDGETPLANNING_COPY_COLUMN,
+        BUDGETPLANNING_ACTIVE
     }
 }

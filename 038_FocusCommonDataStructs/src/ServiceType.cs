@@ -59,6 +59,11 @@ namespace Focus.Common.DataStructs
         // the names 010's stock reconciliation gives the core-transaction service (it sends it
         // CoreTransactionsMethods)
         CoreTransactionsService = CoreTransaction,
-        TP_TRANSACTION_CONFIG = CoreTransaction
+        TP_TRANSACTION_CONFIG = CoreTransaction,
+        // the names 010's budget planning gives it (it sends them CoreTransactionsMethods)
+        CORETRANSACTION = CoreTransaction,
+        CoreTransactionService = CoreTransaction,
+        TRAN = CoreTransaction,
+        TModule = CoreTransaction
     }
 }

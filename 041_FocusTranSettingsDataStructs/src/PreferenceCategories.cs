@@ -191,6 +191,10 @@ namespace Focus.TranSettings.DataStructs
         ProductMaster,
         // 010's stock reconciliation reads the amount rounding's decimals here (another name)
         AmountRounding = Rounding,
+        // 010's budget planning reads the account groups its report sums (numbered on) and the
+        // other preferences (another name)
+        AccountGroup = ProductMaster + 1,
+        Other = Others,
         // 028's hire-purchase sale reads its receipt documents from the hire-purchase settings,
         // the asset register from the fixed-asset settings, the base currency from the
         // accounting settings (other names)

@@ -7,7 +7,7 @@ namespace Focus.Masters.Web
 {
     /// <summary>
     /// The core-transaction codes of 010's budget planning screens (wndBudgetSearch,
-    /// wndSplitBudget, wndBudgetPlanningImport), handed to BudgetPlanning for the session's
+    /// wndSplitBudget, wndBudgetPlanningImport, wndBudgetPlanning), handed to BudgetPlanning for the session's
     /// company.
     /// </summary>
     public partial class MasterServices
@@ -48,6 +48,38 @@ namespace Focus.Masters.Web
                     bool bSaved = objPlanning.SaveBudgetPlan((BudgetPlan)arrParams[1], ref iErrorNo, Convert.ToInt32(arrParams[2]), Convert.ToInt16(arrParams[3]), ref strErrorMsg, iCompanyId);
                     int iStatus = bSaved ? (int)OutputStatus.SuccessfulOperation : iErrorNo == 4 ? (int)COPAAccounts.InvalidBudgetPlanTag : (int)COPAAccounts.CheckBudgetPlan;
                     return Compression.Convert(new Output { ReturnData = bSaved, Message = strErrorMsg ?? string.Empty, Status = iStatus });
+
+                // wndBudgetPlanning: a revision's lines (revision, balance sheet report, the account
+                // groups, the year's start date, budget tag). The screen sends no next-year flag
+                // (the look-up's last argument): this year's lines.
+                case CoreTransactionsMethods.GETBUDGETPLANNING:
+                    var lstRevisionLines = objPlanning.GetBudgetDetailByRevisionId(Convert.ToInt32(arrParams[1]), Convert.ToBoolean(arrParams[2]), (int[])arrParams[3],
+                        Convert.ToInt32(arrParams[4]), Convert.ToInt32(arrParams[5]), iCompanyId, false);
+                    return Compression.Convert(new Output { ReturnData = lstRevisionLines, Message = string.Empty });
+
+                // the accounts of a new plan (the account groups, report, budget tag, tag id)
+                case CoreTransactionsMethods.GetExistingBudgetPlanning:
+                    var lstAccounts = objPlanning.LoadBudgetPlanningDetails((int[])arrParams[1], iCompanyId, Convert.ToInt16(arrParams[2]), Convert.ToInt32(arrParams[3]), Convert.ToInt32(arrParams[4]));
+                    return Compression.Convert(new Output { ReturnData = lstAccounts, Message = string.Empty });
+
+                // a plan with its revisions (plan, the account groups, the year's start date)
+                case CoreTransactionsMethods.GetBudgetPlan:
+                    return Compression.Convert(new Output { ReturnData = objPlanning.GetBudgetPlanDetails(Convert.ToInt32(arrParams[1]), (int[])arrParams[2], Convert.ToInt32(arrParams[3]), iCompanyId), Message = string.Empty });
+
+                // the plan saved (plan, the year's start date, week start): whether it was saved;
+                // Status -1 when another revision of its tag and year is active
+                case CoreTransactionsMethods.SaveBudgetPlan:
+                    bool bPlanSaved = objPlanning.SaveBudgetPlan((BudgetPlan)arrParams[1], ref iErrorNo, Convert.ToInt32(arrParams[2]), Convert.ToInt16(arrParams[3]), ref strErrorMsg, iCompanyId);
+                    return Compression.Convert(new Output { ReturnData = bPlanSaved, Message = strErrorMsg ?? string.Empty, Status = iErrorNo });
+
+                // the plan deleted (plan); a revision's values deleted (plan, revision; the company
+                // and query it also sends are the session's and the class's own)
+                case CoreTransactionsMethods.DELETEBUDGETPLAN:
+                    return Compression.Convert(new Output { ReturnData = objPlanning.DeleteBudgetPlan(Convert.ToInt32(arrParams[1]), iCompanyId), Message = string.Empty });
+
+                case CoreTransactionsMethods.DeleteBudgetValueByRevision:
+                    bool bDeleted = objPlanning.DeleteBudgetPlanByRevisionId(Convert.ToInt32(arrParams[1]), Convert.ToInt32(arrParams[2]), iCompanyId, ref strErrorMsg);
+                    return Compression.Convert(new Output { ReturnData = bDeleted, Message = strErrorMsg ?? string.Empty });
 
                 default:
                     return ServePos(arrParams, objSession);

@@ -1,0 +1,12 @@
+namespace FocusEnums
+{
+    /// <summary>
+    /// The account group preference (PreferenceCategories.AccountGroup) naming the asset group 010's
+    /// budget planning sums for its net figure. No source gives the number: the groups numbered in
+    /// the order the screen keeps them (income, expense, assets, liability).
+    /// </summary>
+    public enum Assets
+    {
+        AssetsId = 2
+    }
+}
