@@ -207,7 +207,22 @@ namespace Focus.TranSettings.DataStructs
         Reports = Report,
         // 010's day end reads the POS masters' miscellaneous preferences (another name)
         MasterPOS = POS,
+        // 028's bill adjustment: the new-reference settings, the references, the global and the
+        // general transaction settings, the departments and the transfer accounts; no source
+        // gives their ids: numbered on from free ids
+        New_Reference_Setting = 201,
+        References = 202,
+        TransGlobal = 203,
+        Transactions_General = 204,
+        Departments = 205,
+        TransferAccountSettings = 206,
         // 028's barcode print: the quantity's decimals (field 0)
         QTY_ROUND = Quantity,
+        // 028's reservation reads the batch expiry settings from the batch category, the inventory
+        // tag from the tag category (field 1, as 006's SQL reads it) and the quantity decimals
+        // from the quantity category (field 0, as the barcode print reads them)
+        INV_BATCH = InventoryBatch,
+        DOCUMENTS = TAGS,
+        PRODUCT_DIMENSIONS = Quantity,
     }
 }
