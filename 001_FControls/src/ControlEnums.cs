@@ -74,7 +74,9 @@ namespace FControls
         TextBeforeImage,
         None,
         // the name the GST screens give an image button without a caption beside it
-        ImageOnly = Overlay
+        ImageOnly = Overlay,
+        // 015's bulk e-invoice ribbon: the caption and then the image, in its name's order
+        TextImage = TextBeforeImage
     }
 
     /// <summary>

@@ -64,6 +64,8 @@ namespace FControls
 		TextColumn = TextBox,
 		OptionControlCell = OptionControl,
 		NumericEditableCell = FTextBox,
+		// 015's bulk e-invoice screen: its plain (read-only) columns
+		Normal = TextBox,
 		// the voucher entry screen's names; no source gives their numbers: numbered on
 		CheckControl = 55,
 		CheckTextControl = 56,

@@ -21,6 +21,7 @@ using System.Drawing;
 using System.Windows.Controls;
 using static DradeVel.DataStructs.GSTJSONS;
 using TaxpayerValidate = Focus.GSTN.API.Models.EWayBill.TaxpayerValidate;
+using SetLog = TelsaRix.Schema.SetLog;
 
 namespace DradeVel.UI
 {
@@ -100,7 +101,7 @@ namespace DradeVel.UI
 
                             // EWBEnabled is 1 only when the voucher's VType appears in
                             // lstEWBVTypes. Otherwise it is 0.
-                            if (lstEWBVTypes.Where(x => x.ID == lsteInvoiceData[i].VType).Count() > 0)
+                            if (lstEWBVTypes.Where(x => x.Id == lsteInvoiceData[i].VType).Count() > 0)
                             {
                                 fgBulkEInvoice.SetCellText(i, "EWBEnabled", 1);
                             }
@@ -339,7 +340,7 @@ namespace DradeVel.UI
                                                     // This call also returns group, amount, recharge
                                                     // price and CDID values through out parameters. Of
                                                     // these, only the GSTIN is used in this handler.
-                                                    sGSTINS = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, objPref.iTag, iMultyEntiyTagCode, out bIsGroup, out dAmount, out dReychagePrice,out sMultyCDIDOrGST);
+                                                    sGSTINS = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, objPref.iTag, iMultyEntiyTagCode, ref bIsGroup, ref dAmount, ref dReychagePrice,ref sMultyCDIDOrGST);
                                                 }
                                             }
                                             else
@@ -505,7 +506,7 @@ namespace DradeVel.UI
 
                                         // The number of successful cancellations comes back
                                         // through iSuccessCnt.
-                                        CancelEInvoiceEWayBill(lstBulkInvoiceData, out iSuccessCnt);
+                                        CancelEInvoiceEWayBill(lstBulkInvoiceData, ref iSuccessCnt);
 
                                         //Clear grid
                                         if (iSuccessCnt > 0)
@@ -649,7 +650,7 @@ namespace DradeVel.UI
                                             int iEINVEWBHSNCount = 0;
                                             // Also returns the HSN line count, which is stored
                                             // with each print entry.
-                                            string sJSON = _BLEInvoice.GetPrintEwayBillJSON(iCompId, objEInvdata.VoucherType, objEInvdata.VoucherNo, sSPLYTY, objPref, out iEINVEWBHSNCount);
+                                            string sJSON = _BLEInvoice.GetPrintEwayBillJSON(iCompId, objEInvdata.VoucherType, objEInvdata.VoucherNo, sSPLYTY, objPref, ref iEINVEWBHSNCount);
 
                                             // A voucher whose print JSON comes back empty is left
                                             // out of the print run.

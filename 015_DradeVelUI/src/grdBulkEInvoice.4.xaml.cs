@@ -1,16 +1,10 @@
-using FalconResources;
-using Microsoft.Reporting.WinForms;
 using FControls;
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using DradeVel.DataType;
 using System;
-using DradeVel.UI.Common;
 using Focus.Masters.DataStructs;
-using Focus.GSTN;
 using System.Windows;
 using Focus.Common.DataStructs;
-using ProgressReport;
 using Focus.GSTN.API;
 using Focus.GSTN.API.Models.EWayBill;
 using Focus.GSTN.API.Clients;

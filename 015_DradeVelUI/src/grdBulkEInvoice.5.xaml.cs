@@ -14,7 +14,6 @@ using System.Web.Script.Serialization;
 using System.Windows;
 using System.Windows.Controls;
 using static DradeVel.DataStructs.Enumeration;
-using static DradeVel.UI.Common.AddLedger;
 using MessageBox = FControls.FMessageBox;
 
 namespace DradeVel.UI

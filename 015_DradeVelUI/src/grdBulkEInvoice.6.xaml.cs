@@ -10,9 +10,9 @@ using Focus.Transactions.UI;
 using DradeVel.DataStructs;
 using DradeVel.BL;
 using Newtonsoft.Json;
-using Focus.Company.UI;
 using Focus.Conn;
 using System.Windows.Forms;
+using SetLog = TelsaRix.Schema.SetLog;
 
 namespace DradeVel.UI
 {

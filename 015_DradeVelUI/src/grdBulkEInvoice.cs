@@ -9,6 +9,7 @@ using Focus.GSTN.API.Models.EWayBill;
 using FControls;
 using Image = System.Drawing.Image;
 using FontStyle = System.Drawing.FontStyle;
+using SetLog = TelsaRix.Schema.SetLog;
 
 namespace DradeVel.UI
 {

@@ -1,10 +1,8 @@
 using FControls;
 using Focus;
 using Focus.Common.DataStructs;
-using Focus.Connectivity;
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using DradeVel.DataStructs.GSTN.EWayBill;
 using DradeVel.Help;
 using Focus.GSTN.API;
 using Focus.GSTN.API.Clients;
@@ -19,6 +17,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.DataVisualization.Charting;
+using SetLog = TelsaRix.Schema.SetLog;
 
 namespace DradeVel.UI
 {
@@ -32,11 +31,11 @@ namespace DradeVel.UI
         /// fields. It returns null when parsing or any later step throws, so callers must handle a
         /// null result.
         /// </summary>
-        public GSTN.API.Models.EWayBill.PrintEWB GetPrintEWayBillObject(EInvoiceEWayBillPrint _EINVEWBPrint)
+        public global::Focus.GSTN.API.Models.EWayBill.PrintEWB GetPrintEWayBillObject(EInvoiceEWayBillPrint _EINVEWBPrint)
         {
             try
             {
-                PrintObj = new GSTN.API.Models.EWayBill.PrintEWB();
+                PrintObj = new global::Focus.GSTN.API.Models.EWayBill.PrintEWB();
                 JObject GeneratedList = JObject.Parse(_EINVEWBPrint.sEWBJSON);
 
                 if (GeneratedList != null)
@@ -281,7 +280,7 @@ namespace DradeVel.UI
             catch (Exception exp)
             {
                 FMessageBox.Show(exp.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdBulkEInvoice] SelectUnselectAllInGrid : " + exp.Message);
+                global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdBulkEInvoice] SelectUnselectAllInGrid : " + exp.Message);
             }
         }
     }

@@ -108,7 +108,7 @@ namespace Focus.Common.DataStructs
         /// <summary>
         /// The three-character company code of a company id, for example 100 gives "02S".
         /// </summary>
-        public static string CompanyCodeFromId(int iCompanyId)
+        public static string CompanyCodeFromId(this int iCompanyId)
         {
             char[] arrCode = new char[3];
             for (int i = arrCode.Length - 1; i >= 0; i--)
