@@ -59,6 +59,9 @@ namespace FControls
 		// 028's bins popup: a tick column, and a column holding an array of numbers (the bin's products)
 		CheckBoxType = Boolean,
 		NumericArrayType = Object,
+		// 010's budget planning: its tick and text columns
+		CheckBoxColumn = Boolean,
+		TextBoxColumn = String,
 		// 028's copy-document screen: any value, and an amount not below zero; numbered on
 		Others = Object,
 		MoneyPositive = 48,
@@ -80,6 +83,24 @@ namespace FControls
 		NumericByte = Byte,
 		DateTimeType = DateTime,
 		NumericShort = 49,
+		// 028's bill adjustment: its names of the text, number, amount, whole-number, tick and
+		// multi-line columns (other names)
+		DecimalColumn = Decimal,
+		NumericColumn = Numeric,
+		TextColumn = String,
+		IntegerColumn = Integer,
+		IntegerType = Integer,
+		DoubleColumn = Double,
+		Bit = Boolean,
+		CheckStateColumn = Boolean,
+		LargeInt = Long,
+		MultiLineText = String,
+		Nvarchar = String,
+		Short = NumericShort,
+		ttInt = Integer,
+		ttLong = Long,
+		ttNumeric = Numeric,
+		ttSmallInt = NumericShort,
 		// 028's barcode print: its tick and text columns
 		BOOL = Boolean,
 		ALPHA_NUMERIC = String,

@@ -100,13 +100,29 @@ namespace FControls
 		OptCode = OptionControl,
 		// 010's assigned-users control: the rows' tick column
 		CheckBoxSelector = CheckBox,
+		// 028's bill adjustment: its names of the text, amount, tick, date, look-up and button
+		// cells (other names)
+		AlphaNumericTextBox = TextBox,
+		Checkbox = CheckBox,
+		DateRange = Date,
+		Default = TextBox,
+		Formatted = TextBox,
+		MoneyTextBox = FTextBox,
+		NVOptBox = OptionControl,
+		NarrationButton = PopUp,
+		NoEdit = TextBox,
+		RDate = Date,
+		String = TextBox,
+		TextBoxButton = PopUp,
+		TextBoxWithOption = OptionControl,
 		// 010's stock reconciliation: its text columns and its product/unit look-ups
 		Editable = TextBox,
 		Product = OptionControl,
+		// 010's budget planning: its amount columns
+		DigitColumn = FTextBox,
 		// 028's barcode print: its tick column (the only one it makes a data column, read back as
 		// "True"), its product look-up and its plain quantity column
 		Data = CheckBox,
 		Master = OptionControl,
-		Default = TextBox,
 	}
 }

@@ -191,6 +191,10 @@ namespace Focus.TranSettings.DataStructs
         ProductMaster,
         // 010's stock reconciliation reads the amount rounding's decimals here (another name)
         AmountRounding = Rounding,
+        // 010's budget planning reads the account groups its report sums (numbered on) and the
+        // other preferences (another name)
+        AccountGroup = ProductMaster + 1,
+        Other = Others,
         // 028's hire-purchase sale reads its receipt documents from the hire-purchase settings,
         // the asset register from the fixed-asset settings, the base currency from the
         // accounting settings (other names)
@@ -203,6 +207,15 @@ namespace Focus.TranSettings.DataStructs
         Reports = Report,
         // 010's day end reads the POS masters' miscellaneous preferences (another name)
         MasterPOS = POS,
+        // 028's bill adjustment: the new-reference settings, the references, the global and the
+        // general transaction settings, the departments and the transfer accounts; no source
+        // gives their ids: numbered on from free ids
+        New_Reference_Setting = 201,
+        References = 202,
+        TransGlobal = 203,
+        Transactions_General = 204,
+        Departments = 205,
+        TransferAccountSettings = 206,
         // 028's barcode print: the quantity's decimals (field 0)
         QTY_ROUND = Quantity,
         // 028's reservation reads the batch expiry settings from the batch category, the inventory
