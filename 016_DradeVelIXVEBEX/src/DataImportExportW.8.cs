@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Web;
+using FieldProperties = Focus.Masters.DataStructs.FieldProperties;
 
 namespace DradeVel.IXVEBEX
 {

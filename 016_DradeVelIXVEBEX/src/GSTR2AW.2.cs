@@ -5,6 +5,7 @@ using Newtonsoft.Json;
 using System.Collections.Generic;
 using DradeVel.DataStructs;
 using DradeVel.BL;
+using TelsaRix.Schema.Models.GSTR2;
 
 namespace DradeVel.IXVEBEX
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using Focus.Common.DataStructs;
-using GSTR2 = DradeVel.BL.Models.GSTR2;
+using GSTR2 = TelsaRix.Schema.Models.GSTR2;
 
 namespace DradeVel.IXVEBEX
 {

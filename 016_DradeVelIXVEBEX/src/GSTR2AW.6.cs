@@ -469,7 +469,7 @@ namespace DradeVel.IXVEBEX
                                         // lstErrorMsg is filled here but never returned or shown
                                         // to the caller.
                                         lstErrorMsg.Add("Mail cannot be sent as there is no Email address available for selected vendor : (" + sCustomerVendor + ")." + Environment.NewLine);
-                                        DradeVel.BL.SetLog.Log("NorvaRaBL", DateTime.Now.ToString() + " btnDNAANotify_Click() : Email is not exist for selected GSTIN Vendor.");
+                                        TelsaRix.Schema.SetLog.Log("NorvaRaBL", DateTime.Now.ToString() + " btnDNAANotify_Click() : Email is not exist for selected GSTIN Vendor.");
                                         return sErrorMsg = "Email is not exist for selected GSTIN Vendor.";
                                     }
                                 }

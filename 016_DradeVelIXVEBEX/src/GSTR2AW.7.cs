@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using Focus.Common.DataStructs;
 using System.Web;
 using System.Text.RegularExpressions;
+using SetLog = TelsaRix.Schema.SetLog;
 
 namespace DradeVel.IXVEBEX
 {

@@ -109,7 +109,7 @@ namespace DradeVel.IXVEBEX
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [GSTR9AW] ExportToJSON :" + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [GSTR9AW] ExportToJSON :" + ex.Message);
 
                 return ex.Message;
             }
@@ -145,7 +145,7 @@ namespace DradeVel.IXVEBEX
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [GSTR9AW] CreateJSON :" + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [GSTR9AW] CreateJSON :" + ex.Message);
 
                 return ex.Message;
             }

@@ -200,7 +200,7 @@ namespace DradeVel.IXVEBEX
                     // The failure is reported both through strError and the shared log file. The
                     // return value becomes false.
                     strError = ex.Message.ToString();
-                    Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [GSTR9AW] UploadDataToExcelTemplate :" + ex.Message.ToString());
+                    Focus.Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [GSTR9AW] UploadDataToExcelTemplate :" + ex.Message.ToString());
                     IsSuccess = false;
                 }
                 finally
@@ -266,7 +266,7 @@ namespace DradeVel.IXVEBEX
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [GSTR9AW] ExportToExcelMonthly :" + ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [GSTR9AW] ExportToExcelMonthly :" + ex.Message);
                 return ex.Message;
             }
             return strFile;
@@ -320,7 +320,7 @@ namespace DradeVel.IXVEBEX
             }
             catch (Exception ex)
             {
-                Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [GSTR9AW] ExportToExcelMonthlyExcelTemplate :" + ex.Message.ToString());
+                Focus.Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [GSTR9AW] ExportToExcelMonthlyExcelTemplate :" + ex.Message.ToString());
                 // On any exception the method returns an empty string, and the message goes only
                 // to the log.
                 return sExFileName;

@@ -22,22 +22,8 @@ namespace DradeVel.BL
             try
             {
                 strError = string.Empty;
-                TelsaRix.Schema.SchemaValidator objVal = new TelsaRix.Schema.SchemaValidator();
-                TelsaRix.Schema.SchemaResponse objSValResponse = objVal.ValidateGSTR9Schema(objGSTR9, ref strError);
-                string sJsonValue = objSValResponse.json;
-                if (objSValResponse.result == false)
-                {
-                    if (HttpRuntime.AppDomainAppId != null)
-                    {
-                        sSchemaLogPath = objSValResponse.logfilepath;
-                    }
-                    if (!string.IsNullOrEmpty(strError))
-                    {
-                        FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [UploadGSTR9JsonData] ValidateGSTR9Schema Error : " + strError);
-                    }
-                    strError = "GSTR9 schema validation failed.Clear the log to generate JSON.";
-                }
-                return sJsonValue;
+                TelsaRix.Schema.SchemaResponse objSValResponse = new TelsaRix.Schema.SchemaValidator().ValidateGSTR9Schema(objGSTR9, ref strError);
+                return SchemaCheckedJson("GSTR9", objSValResponse, ref sSchemaLogPath, ref strError);
             }
             catch (Exception ex)
             {
@@ -45,6 +31,45 @@ namespace DradeVel.BL
                 strError = ex.Message;
                 return null;
             }
+        }
+
+        /// <summary>
+        /// The GSTR-9A annual return as its upload JSON, checked against the GSTR-9A schema, as
+        /// UploadGSTR9JsonData gives the GSTR-9's (016's GSTR9AW.5 calls it).
+        /// </summary>
+        public string UploadGSTR9AJsonData(TelsaRix.Schema.Models.GSTR9A.Save_GSTR9A objGSTR9A, ref string sSchemaLogPath, ref string strError)
+        {
+            try
+            {
+                strError = string.Empty;
+                TelsaRix.Schema.SchemaResponse objSValResponse = new TelsaRix.Schema.SchemaValidator().ValidateGSTR9ASchema(objGSTR9A, ref strError);
+                return SchemaCheckedJson("GSTR9A", objSValResponse, ref sSchemaLogPath, ref strError);
+            }
+            catch (Exception ex)
+            {
+                FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGSTR9] UploadGSTR9AJsonData : " + ex.Message);
+                strError = ex.Message;
+                return null;
+            }
+        }
+
+        // The checked JSON of a return (sReturn names it); a failed check is logged and told in
+        // strError, and on the web site sSchemaLogPath is the check's log.
+        private static string SchemaCheckedJson(string sReturn, TelsaRix.Schema.SchemaResponse objSValResponse, ref string sSchemaLogPath, ref string strError)
+        {
+            if (objSValResponse.result == false)
+            {
+                if (HttpRuntime.AppDomainAppId != null)
+                {
+                    sSchemaLogPath = objSValResponse.logfilepath;
+                }
+                if (!string.IsNullOrEmpty(strError))
+                {
+                    FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [Upload" + sReturn + "JsonData] Validate" + sReturn + "Schema Error : " + strError);
+                }
+                strError = sReturn + " schema validation failed.Clear the log to generate JSON.";
+            }
+            return objSValResponse.json;
         }
 
         /// <summary>

@@ -1,0 +1,26 @@
+namespace TelsaRix.Schema.Models.GSTR2
+{
+    /// <summary>
+    /// A GSTR-2 credit/debit note line from an unregistered supplier (cdnur): the note, the invoice it
+    /// adjusts, one row per note and rate.
+    /// </summary>
+    public class CDNURG2Js
+    {
+        public string ntty { get; set; }
+        public string nt_num { get; set; }
+        public string nt_dt { get; set; }
+        public string rsn { get; set; }
+        public string p_gst { get; set; }
+        public string inum { get; set; }
+        public string idt { get; set; }
+        public string inv_typ { get; set; }
+        public decimal val { get; set; }
+        public decimal rt { get; set; }
+        public decimal txval { get; set; }
+        public decimal iamt { get; set; }
+        public decimal camt { get; set; }
+        public decimal samt { get; set; }
+        public decimal csamt { get; set; }
+        public string elg { get; set; }
+    }
+}

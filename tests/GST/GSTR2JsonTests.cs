@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using System.Linq;
+using DradeVel.BL;
+using DradeVel.DataStructs;
+using DradeVel.IXVEBEX;
+using Newtonsoft.Json.Linq;
+using TelsaRix.Schema.Models.GSTR2;
+using Xunit;
+
+namespace Focus.Tests.GST
+{
+    public class GSTR2JsonTests
+    {
+        // The GSTR-2 upload JSON from the screens' section rows (GSTR2AW's tables): invoices
+        // nested under their supplier, rate lines numbered per invoice, amounts to two decimals,
+        // the period from the month, empty sections left out, nil supplies by supply type.
+        [Fact]
+        public void RowsNestPerSupplierAndInvoiceAndEmptySectionsAreLeftOut()
+        {
+            List<B2BG2Js> b2b = new List<B2BG2Js>
+            {
+                new B2BG2Js { ctin = "29AAACA1234A1Z5", inum = "P1", idt = "01-04-2024", val = 1180m, pos = "29", rchrg = "N", inv_typ = "R", rt = 5, txval = 400m, camt = 10.004m, samt = 10m, elg = "ip" },
+                new B2BG2Js { ctin = "29AAACA1234A1Z5", inum = "P1", idt = "01-04-2024", val = 1180m, pos = "29", rchrg = "N", inv_typ = "R", rt = 18, txval = 600m, camt = 54m, samt = 54m, elg = "ip" },
+                new B2BG2Js { ctin = "29AAACA1234A1Z5", inum = "P2", idt = "02-04-2024", val = 100m, pos = "29", rchrg = "N", inv_typ = "R", rt = 0, txval = 100m, elg = "no" }
+            };
+            List<NILG2Js> nil = new List<NILG2Js> { new NILG2Js { sply_ty = "INTR", nilsply = 5m }, new NILG2Js { sply_ty = "INTRA", exptdsply = 7m } };
+            string sError = string.Empty;
+
+            string sJson = new BLGSTR2().UploadGSTR2JsonData(new GSTPreferences(), "April 2024", 29, "29AAACB1234B1Z5", GSTR2AW.ToDataTable(b2b), GSTR2AW.ToDataTable(new List<B2BG2Js>()),
+                null, null, null, null, null, null, null, GSTR2AW.ToDataTable(nil), ref sError);
+
+            JObject json = JObject.Parse(sJson);
+            Assert.Equal("042024", (string)json["fp"]);
+            JArray inv = (JArray)json["b2b"].Single()["inv"];
+            Assert.Equal(2, inv.Count);
+            Assert.Equal(new[] { 1, 2 }, new[] { (int)inv[0]["itms"][0]["num"], (int)inv[0]["itms"][1]["num"] });
+            Assert.Equal(10.00m, (decimal)inv[0]["itms"][0]["itm_det"]["camt"]);
+            Assert.Equal("no", (string)inv[1]["itms"][0]["itc"]["elg"]);
+            Assert.Null(json["b2bur"]);
+            Assert.Equal(5m, (decimal)json["nil_supplies"]["inter"]["nilsply"]);
+            Assert.Equal(7m, (decimal)json["nil_supplies"]["intra"]["exptdsply"]);
+        }
+    }
+}
