@@ -205,5 +205,11 @@ namespace Focus.TranSettings.DataStructs
         MasterPOS = POS,
         // 028's barcode print: the quantity's decimals (field 0)
         QTY_ROUND = Quantity,
+        // 028's reservation reads the batch expiry settings from the batch category, the inventory
+        // tag from the tag category (field 1, as 006's SQL reads it) and the quantity decimals
+        // from the quantity category (field 0, as the barcode print reads them)
+        INV_BATCH = InventoryBatch,
+        DOCUMENTS = TAGS,
+        PRODUCT_DIMENSIONS = Quantity,
     }
 }
