@@ -25,7 +25,7 @@ namespace DradeVel.IXVEBEX
         /// message is logged and null is returned, so callers must check for null before using the
         /// result.
         /// </summary>
-        private GSTR1Reco PrepareGSTNRecoData(JSON.Schema.Models.GSTR1.GSTR1_Total _RecoGSTR1Data, List<GSTR1Filter> lstGST1AFilter)
+        private GSTR1Reco PrepareGSTNRecoData(TelsaRix.Schema.Models.GSTR1.GSTR1_Total _RecoGSTR1Data, List<GSTR1Filter> lstGST1AFilter)
         {
             GSTR1Reco _reco = new GSTR1Reco();
             // This one string is passed by ref to all five conversion calls in turn. Whatever one
