@@ -1382,6 +1382,10 @@ namespace Focus.Transactions.Web
 
                     case TransMethods.GetLastBatchUsed:
                         return Compression.Convert(new Output { ReturnData = GetLastBatchUsed((int)((Object[])input.Params)[1], (int)((Object[])input.Params)[2], strSessionId) });
+                    // 028's stock reservation popup (GetReservationEntry) and reservation after an
+                    // authorization difference (ReservStock) send these same parameters
+                    case TransMethods.GetReservationEntry:
+                    case TransMethods.ReservStock:
                     case TransMethods.GetReservationDetails:
                         int resStatus = 0;
                         // Index 4 is a nullable bool, so the client may send null there.
@@ -1401,6 +1405,8 @@ namespace Focus.Transactions.Web
                             Message = strResMessage,
                             Status = resStatus
                         });
+                    // 028's reservation asks a row's reserve type with its lines (GetReservationType)
+                    case TransMethods.GetReservationType:
                     case TransMethods.GetProductDetailsForReserveStock:
                         int stockReservationStatus = 0;
                         string stockReservationMessage = "";

@@ -68,6 +68,13 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("User List", () => new Focus.Common.UI.grdUserListControl()),
             new KeyValuePair<string, Func<FrameworkElement>>("Column Properties", () => new Focus.Common.UI.grdCustomize()),
             // 028_FocusTransactionsUI
+            // the voucher entry (a tab per voucher type: wndTransactionHome hosts wndTransactions), for
+            // the voucher types the source gives
+            new KeyValuePair<string, Func<FrameworkElement>>("Voucher Entry: Purchases", () => new Focus.Transactions.UI.wndTransactionHome((int)VoucherTypes.Purchases)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Voucher Entry: Sales", () => new Focus.Transactions.UI.wndTransactionHome((int)VoucherTypes.TaxableSales)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Voucher Entry: Receipts", () => new Focus.Transactions.UI.wndTransactionHome((int)VoucherTypes.Receipt)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Voucher Entry: Payments", () => new Focus.Transactions.UI.wndTransactionHome((int)VoucherTypes.Payment)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Voucher Entry: Debit Note", () => new Focus.Transactions.UI.wndTransactionHome((int)VoucherTypes.DebitNote)),
             new KeyValuePair<string, Func<FrameworkElement>>("Cancel Cheque", () => new Focus.Transactions.UI.wndCancelCheque()),
             new KeyValuePair<string, Func<FrameworkElement>>("Document History", () => new Focus.Transactions.UI.wndDocumentHistory()),
             new KeyValuePair<string, Func<FrameworkElement>>("Link Document", () => new Focus.Transactions.UI.wndLinkDocument()),
