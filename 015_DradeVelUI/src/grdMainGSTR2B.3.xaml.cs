@@ -1,5 +1,6 @@
 namespace DradeVel.UI
 {
+    using DradeVel.DataStructs;
     using FControls;
     using System;
     using System.Collections.Generic;

@@ -17,7 +17,6 @@ using Path = System.IO.Path;
 using System.ComponentModel;
 using Button = System.Windows.Controls.Button;
 using TelsaRix.Schema.Models.GSTR2B;
-using OverrideCursor = DradeVel.BL.OverrideCursor;
 using DataGridCell = System.Windows.Controls.DataGridCell;
 
 namespace DradeVel.UI

@@ -1,8 +1,10 @@
 using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
+using ClosedXML.Excel;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 
 namespace DradeVel.BL
@@ -361,6 +363,159 @@ namespace DradeVel.BL
             }
             _BLGen.GSTRUploadLog("GSTR2B Report", sTransactionsLog, sLogFileName);
             return AppDomain.CurrentDomain.BaseDirectory.ToString() + "DradeVelLog" + "\\" + sLogFileName;
+        }
+        /// <summary>
+        /// The name the GSTR-2B report prints for the GSTIN it runs for: with a multi-entity tag
+        /// set in the GST preferences, the company name of the tag's master (iMultiTag), else the
+        /// preferences' company name, as the GSTR-2A and new-returns screens take it. An empty tag
+        /// name gives an empty string.
+        /// </summary>
+        public string GetGSTINCompanyName(int iCompanyId, int iMultiTag)
+        {
+            string sCompanyName = string.Empty;
+            try
+            {
+                string sError = string.Empty;
+                GSTPreferences objPref = _BLPref.GetPreferencesDetails(iCompanyId, FConvert.GetYearId(iCompanyId), ref sError);
+                if (objPref == null)
+                {
+                    FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " GSTR2B : GetGSTINCompanyName : " + sError);
+                    return sCompanyName;
+                }
+                if (objPref.iCDId > 0 && objPref.iTag > -1)
+                {
+                    bool bGroup = false;
+                    sCompanyName = _BLGen.GetMultiEnityTagCompanyName(iCompanyId, objPref.iTag, iMultiTag, ref bGroup, ref sError);
+                    return string.IsNullOrEmpty(sCompanyName) ? string.Empty : sCompanyName;
+                }
+                return objPref.sCompanyName;
+            }
+            catch (Exception ex)
+            {
+                FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " GSTR2B : GetGSTINCompanyName : " + ex.Message);
+                return sCompanyName;
+            }
+        }
+
+        /// <summary>
+        /// The GSTR-2B reconciliation exported into a copy of the report template (sTemplatePath)
+        /// saved as sFilePath: the first sheet gets the heading (company, GSTIN, period and year)
+        /// and the ITC summary rows, available then not available (heading, book and statement
+        /// IGST/CGST/SGST/cess; for a quarter the three months' rows follow under their month);
+        /// each result list goes to the sheet of the screen's tab name (Matched, Partial Matched,
+        /// Probable Matched, Mismatched, Not Available in Accounts, Available in Accounts, Others),
+        /// made when the template has none, under its column headings after the sheet's used rows.
+        /// False with the reason in sMessage when the copy or the workbook fails.
+        /// </summary>
+        public bool UploadDataToExcelTemplate(string sDateOption, string sTemplatePath, string sFilePath, G2BITC objG2B, string sCompanyName, string sGSTIN, string sYear, string sPeriodName, ref string sMessage)
+        {
+            try
+            {
+                if (objG2B == null)
+                {
+                    sMessage = "No GSTR2B data to export.";
+                    return false;
+                }
+                File.Copy(sTemplatePath, sFilePath, true);
+                using (XLWorkbook objWorkbook = new XLWorkbook(sFilePath))
+                {
+                    IXLWorksheet objSummary = objWorkbook.Worksheets.Count > 0 ? objWorkbook.Worksheet(1) : objWorkbook.Worksheets.Add("ITC Summary");
+                    int iRow = NextExcelRow(objSummary);
+                    objSummary.Cell(iRow, 1).Value = sCompanyName;
+                    objSummary.Cell(iRow + 1, 1).Value = "GSTIN : " + sGSTIN;
+                    objSummary.Cell(iRow + 2, 1).Value = sDateOption + " : " + sPeriodName + " " + sYear;
+                    iRow += 4;
+                    iRow = WriteITCRows(objSummary, iRow, "ITC Available", objG2B.G2BITCAvailable);
+                    iRow = WriteITCRows(objSummary, iRow, "ITC Not Available", objG2B.G2BITCNotAvailable);
+                    if (sDateOption == "Quarterly")
+                    {
+                        iRow = WriteITCRows(objSummary, iRow, "Month 1 - ITC Available", objG2B.G2BM1ITCAvailable);
+                        iRow = WriteITCRows(objSummary, iRow, "Month 1 - ITC Not Available", objG2B.G2BM1ITCNotAvailable);
+                        iRow = WriteITCRows(objSummary, iRow, "Month 2 - ITC Available", objG2B.G2BM2ITCAvailable);
+                        iRow = WriteITCRows(objSummary, iRow, "Month 2 - ITC Not Available", objG2B.G2BM2ITCNotAvailable);
+                        iRow = WriteITCRows(objSummary, iRow, "Month 3 - ITC Available", objG2B.G2BM3ITCAvailable);
+                        WriteITCRows(objSummary, iRow, "Month 3 - ITC Not Available", objG2B.G2BM3ITCNotAvailable);
+                    }
+
+                    WriteRecoRows(objWorkbook, "Matched", objG2B.MatchedData);
+                    WriteRecoRows(objWorkbook, "Partial Matched", objG2B.PartialMatchedData);
+                    WriteRecoRows(objWorkbook, "Probable Matched", objG2B.ProbableMatchedData);
+                    WriteRecoRows(objWorkbook, "Mismatched", objG2B.MismatchedData);
+                    WriteRecoRows(objWorkbook, "Not Available in Accounts", objG2B.NotAvailableAcctsData);
+                    WriteRecoRows(objWorkbook, "Available in Accounts", objG2B.AvailableAcctsData);
+                    WriteRecoRows(objWorkbook, "Others", objG2B.OthersData);
+                    objWorkbook.Save();
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                sMessage = ex.Message;
+                FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " GSTR2B : UploadDataToExcelTemplate : " + ex.Message);
+                return false;
+            }
+        }
+
+        private int NextExcelRow(IXLWorksheet objSheet)
+        {
+            IXLRow objLast = objSheet.LastRowUsed();
+            return objLast == null ? 1 : objLast.RowNumber() + 2;
+        }
+
+        private int WriteITCRows(IXLWorksheet objSheet, int iRow, string sTitle, List<G2BITCData> lstRows)
+        {
+            if (lstRows == null || lstRows.Count <= 0)
+            {
+                return iRow;
+            }
+            objSheet.Cell(iRow, 1).Value = sTitle;
+            string[] arrHeads = { "Sl No", "Heading", "IGST (Accounts)", "IGST (GSTR2B)", "CGST (Accounts)", "CGST (GSTR2B)", "SGST (Accounts)", "SGST (GSTR2B)", "Cess (Accounts)", "Cess (GSTR2B)" };
+            for (int c = 0; c < arrHeads.Length; c++)
+            {
+                objSheet.Cell(iRow + 1, c + 1).Value = arrHeads[c];
+            }
+            iRow += 2;
+            foreach (G2BITCData objRow in lstRows)
+            {
+                objSheet.Cell(iRow, 1).Value = objRow.SlNo;
+                objSheet.Cell(iRow, 2).Value = objRow.Heading;
+                decimal[] arrAmounts = { objRow.AcctsIGST, objRow.JSONIGST, objRow.AcctsCGST, objRow.JSONCGST, objRow.AcctsSGST, objRow.JSONSGST, objRow.AcctsCess, objRow.JSONCess };
+                for (int c = 0; c < arrAmounts.Length; c++)
+                {
+                    objSheet.Cell(iRow, c + 3).Value = arrAmounts[c];
+                }
+                iRow++;
+            }
+            return iRow + 1;
+        }
+
+        private void WriteRecoRows(XLWorkbook objWorkbook, string sSheetName, List<GSTR2Report> lstRows)
+        {
+            IXLWorksheet objSheet;
+            if (!objWorkbook.TryGetWorksheet(sSheetName, out objSheet))
+            {
+                objSheet = objWorkbook.Worksheets.Add(sSheetName);
+            }
+            int iRow = NextExcelRow(objSheet);
+            string[] arrHeads = { "GSTIN", "Supplier", "Voucher No", "Voucher Date", "Bill No", "Bill Date", "GSTR2B Bill No", "Invoice Value", "Taxable Value", "IGST", "CGST", "SGST", "Cess", "Reverse Charge", "ITC Available", "Reason" };
+            for (int c = 0; c < arrHeads.Length; c++)
+            {
+                objSheet.Cell(iRow, c + 1).Value = arrHeads[c];
+            }
+            if (lstRows == null)
+            {
+                return;
+            }
+            foreach (GSTR2Report objRow in lstRows)
+            {
+                iRow++;
+                object[] arrValues = { objRow.GSTIN, objRow.CustomerVendor, objRow.InvNo, objRow.InvDate, objRow.BillNo, objRow.BillDate, objRow.JsonBillNo, objRow.InvValue, objRow.TaxableValue,
+                    objRow.IGST, objRow.CGST, objRow.SGST, objRow.Cess, objRow.iRevChrg == 1 ? "Y" : "N", objRow.iITCAvbl == 1 ? "Y" : "N", objRow.MismatchReason ?? objRow.ITCReason };
+                for (int c = 0; c < arrValues.Length; c++)
+                {
+                    objSheet.Cell(iRow, c + 1).Value = arrValues[c];
+                }
+            }
         }
     }
 }
