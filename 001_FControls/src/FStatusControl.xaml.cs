@@ -63,6 +63,9 @@ namespace FControls
             // 010's budget planning's names
             ERROR = Error,
             INFORMATION = Information,
+            // 010's budget plan's names
+            Info = Information,
+            Failure = Error,
         };
 
         public FStatusControl()

@@ -10,10 +10,8 @@ using System.Data.OleDb;
  
 using Imaging = System.Drawing.Imaging;
 using System.Net.Mail;
-using FocusWpfControls.Common;
 
 using Focus.Common.DataStructs;
-using PritaVan.UI;
 using Focus.Common;
 using Focus.Conn;
 using Focus.CoreTransaction.DataStructs;
@@ -290,7 +288,7 @@ namespace Focus.CoreTransaction.UI
 
                 objBudgetPlan.BRevision = objBudgetRevision;
 
-                Int16 iCompanyCurrencyId = Convert.ToInt16(Focus.TranSettings.DataStructs.Preference.GetValue((CompanyPreferences)System.Windows.Application.Current.Properties["Preference"], PreferenceCategories.Finance, 9));
+                Int16 iCompanyCurrencyId = Convert.ToInt16(global::Focus.TranSettings.DataStructs.Preference.GetValue((CompanyPreferences)System.Windows.Application.Current.Properties["Preference"], PreferenceCategories.Finance, 9));
                 // This uses the same rule as the per-row BudgetDate: the accounting date, or that
                 // date plus one year when cmbYear is not 0.
                 int iBudgetDate = Convert.ToInt16(cmbYear.SelectedValue) == 0 ? GlobalPref.AccountingDate : new Date(GlobalPref.AccountingDate, GlobalPref.CalenderType).Add(1, DateAdd.Year).Value;

@@ -1,6 +1,5 @@
 using Focus.Common;
 using Focus.Common.DataStructs;
-using Focus.Controls.DataGridView;
 using Focus.Conn;
 using Focus.CoreTransaction.DataStructs;
 using Focus.CoreTransaction.UI;

@@ -15,9 +15,6 @@ using Focus.Masters.BusinessObjects;
 using Focus.Masters.DataStructs;
 using FControls;
 
-using ITransSettingsBO = Focus.TranSettings.BusinessObjects.ITransSettingsBO;
-using TransSettingsDetails = Focus.TranSettings.DataStructs.TransSettingsDetails;
-using AccGrpDetails = Focus.CoreMasters.DataStructs.AccGrpDetails;
 using Focus.CoreMasters.DataStructs;
 using Focus.Masters.UI;
 

@@ -10,7 +10,6 @@ using FControls;
 using Focus.CoreTransaction.DataStructs;
 using Focus.Security.DataStructs;
 using Focus.Common.DataStructs;
-using Masters.UI;
 using System.Windows.Threading;
 using MessageBox = System.Windows.MessageBox;
 using System.Windows.Controls.Primitives;
@@ -52,7 +51,7 @@ namespace Focus.CoreTransaction.UI
                     objReportRowHeader.TreeData = new ReportTreeInfo();
                     objReportRowHeader.TreeData.IsGroup = lstBudgetDetails[i].IsGroup;
                     objReportRowHeader.TreeData.GroupLevel = lstBudgetDetails[i].Level;
-                    objReportRowHeader.RowType = objReportRowHeader.TreeData.IsGroup ? Focus.Common.DataStructs.ReportRowType.Group : Focus.Common.DataStructs.ReportRowType.Data;
+                    objReportRowHeader.RowType = objReportRowHeader.TreeData.IsGroup ? global::Focus.Common.DataStructs.ReportRowType.Group : global::Focus.Common.DataStructs.ReportRowType.Data;
                     // Column 0 holds the tree header. Its IsGroup and GroupLevel control the
                     // indent and grouping, and RowType follows IsGroup.
                     fgrdBudget.SetCellText(i, 0, objReportRowHeader);

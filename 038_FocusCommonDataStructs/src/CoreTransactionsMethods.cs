@@ -110,5 +110,13 @@ namespace Focus.Common.DataStructs
         DELETEBUDGETPLAN,
         DeleteBudgetValueByRevision,
         GetSumOfAccountBalance,
+        // 010's budget plan: a revision's data, the plan's accounts, a plan's revision count,
+        // a plan deleted, a budget deleted, a plan's codes; numbered on
+        GetRevisionData,
+        GetBudgetAccountDetails,
+        GetBRevisionCount,
+        DeleteBudgetPlan,
+        DeleteBudget,
+        BugetPlan,
     }
 }

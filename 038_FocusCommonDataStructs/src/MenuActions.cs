@@ -26,6 +26,14 @@ namespace Focus.Common.DataStructs
         BUDGETPLANNING_SPLIT,
         BUDGETPLANNING_CREATE_NEW_REVISION,
         BUDGETPLANNING_COPY_COLUMN,
-        BUDGETPLANNING_ACTIVE
+        BUDGETPLANNING_ACTIVE,
+        // 010's budget plan: the rights its buttons need; numbered on
+        BudgetPlan_GetBudgetDetails,
+        BudgetPlan_Save,
+        BudgetPlan_DeleteBudget,
+        BudgetPlan_Split,
+        BudgetPlan_CreateNewRevision,
+        BudgetPlan_CreateBudget,
+        BudgetPlan_ia
     }
 }

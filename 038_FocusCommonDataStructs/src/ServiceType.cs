@@ -64,6 +64,9 @@ namespace Focus.Common.DataStructs
         CORETRANSACTION = CoreTransaction,
         CoreTransactionService = CoreTransaction,
         TRAN = CoreTransaction,
-        TModule = CoreTransaction
+        TModule = CoreTransaction,
+        // the names 010's budget plan gives it (it sends them CoreTransactionsMethods)
+        CoreTransactionsMethod = CoreTransaction,
+        Coretransaction = CoreTransaction
     }
 }

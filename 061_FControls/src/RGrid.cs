@@ -71,6 +71,7 @@ namespace FControls
         private int[] m_arrSelectedRows = new int[0];
         private int m_iCurrentRow = -1;
         private bool m_bSyncing;
+        private int m_iRowsPerPage = -1;
 
         public RGrid()
         {
@@ -168,12 +169,16 @@ namespace FControls
         }
 
         /// <summary>
-        /// How many rows a page shows (Page Up / Page Down move by it).
+        /// How many rows a page shows (Page Up / Page Down move by it): the number set (010's
+        /// budget plan sets its row count), else as many as the grid's height holds.
         /// </summary>
         public int RowsPerPage
         {
+            set { m_iRowsPerPage = value; }
             get
             {
+                if (m_iRowsPerPage >= 0)
+                    return m_iRowsPerPage;
                 double dRowHeight = double.IsNaN(m_dgView.RowHeight) || m_dgView.RowHeight <= 0 ? 22 : m_dgView.RowHeight;
                 return (int)(Math.Max(0, m_dgView.ActualHeight - dRowHeight) / dRowHeight);
             }
@@ -186,6 +191,10 @@ namespace FControls
         public bool ShowTotal { get; set; }
         public bool ShowExpandCollapsed { get; set; }
         public bool ShowTreeEffect { get; set; }
+        // 010's budget plan's settings of the row actions and the column filter
+        public bool ShowActions { get; set; }
+        public bool ShowEditActions { get; set; }
+        public bool EnableColumnFilter { get; set; }
         #endregion
 
         #region Methods
@@ -285,6 +294,22 @@ namespace FControls
         }
 
         /// <summary>
+        /// Shows the rows again (the columns as they are).
+        /// </summary>
+        public void RefreshGridRows()
+        {
+            List<GridRow> lstRows = new List<GridRow>();
+            for (int i = 0; i < GridRows; i++)
+                lstRows.Add(new GridRow(this, i));
+            if (ShowTotal && GridRows > 0)
+                lstRows.Add(new GridRow(this, -1));
+            m_bSyncing = true;
+            m_dgView.ItemsSource = lstRows;
+            m_bSyncing = false;
+            SyncSelection();
+        }
+
+        /// <summary>
         /// Shows the columns and rows again.
         /// </summary>
         public void RefreshGrid()
@@ -301,15 +326,7 @@ namespace FControls
                 col.Visibility = objColumn.Hidden ? Visibility.Collapsed : Visibility.Visible;
                 m_dgView.Columns.Add(col);
             }
-            List<GridRow> lstRows = new List<GridRow>();
-            for (int i = 0; i < GridRows; i++)
-                lstRows.Add(new GridRow(this, i));
-            if (ShowTotal && GridRows > 0)
-                lstRows.Add(new GridRow(this, -1));
-            m_bSyncing = true;
-            m_dgView.ItemsSource = lstRows;
-            m_bSyncing = false;
-            SyncSelection();
+            RefreshGridRows();
         }
 
         private PropertyInfo GetProperty(object objRow, int iColumnIndex)

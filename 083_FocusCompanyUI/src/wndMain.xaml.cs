@@ -144,6 +144,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Budget", () => new Focus.CoreTransaction.UI.wndBudget(string.Empty)),
             new KeyValuePair<string, Func<FrameworkElement>>("Budget Plans", () => new Focus.CoreTransaction.UI.wndBudgetSearch()),
             new KeyValuePair<string, Func<FrameworkElement>>("Budget Planning", () => new Focus.CoreTransaction.UI.wndBudgetPlanning(new int[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("Budget Plan", () => new Focus.CoreTransaction.UI.wndBudgetPlan(new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Alerts", () => new Focus.CoreTransaction.UI.wndAlert()),
             new KeyValuePair<string, Func<FrameworkElement>>("Alerts List", () => new Focus.CoreTransaction.UI.wndAlerts()),
             new KeyValuePair<string, Func<FrameworkElement>>("POS Printer Configuration", () => new Focus.CoreTransaction.UI.wndPrinterConfiguration()),
