@@ -56,6 +56,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Voucher Fields Mapping", () => new DradeVel.UI.wndVoucherFieldsMapping(true, new string[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2 Data Not Available in Accounts", () => new DradeVel.UI.wndDataNotAvailableInAccts(new List<DradeVel.DataStructs.GSTRDNAFields>())),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: e-Way Bill", () => new DradeVel.UI.wndEWayBillPopup(new DradeVel.DataStructs.GSTPreferences(), new DradeVel.DataStructs.GSTEWayBill(), new DradeVel.DataStructs.EWayBillHeader(), new List<DradeVel.DataStructs.EWayBillBody>(), false)),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: Bulk e-Invoice", () => new DradeVel.UI.grdBulkEInvoice(new int[0], string.Empty)),
             // 003_FocusCommonUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
             new KeyValuePair<string, Func<FrameworkElement>>("Rearrange Formula", () => new Focus.Common.UI.wndRearrangeFormula()),
@@ -68,6 +69,13 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("User List", () => new Focus.Common.UI.grdUserListControl()),
             new KeyValuePair<string, Func<FrameworkElement>>("Column Properties", () => new Focus.Common.UI.grdCustomize()),
             // 028_FocusTransactionsUI
+            // the voucher entry (a tab per voucher type: wndTransactionHome hosts wndTransactions), for
+            // the voucher types the source gives
+            new KeyValuePair<string, Func<FrameworkElement>>("Voucher Entry: Purchases", () => new Focus.Transactions.UI.wndTransactionHome((int)VoucherTypes.Purchases)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Voucher Entry: Sales", () => new Focus.Transactions.UI.wndTransactionHome((int)VoucherTypes.TaxableSales)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Voucher Entry: Receipts", () => new Focus.Transactions.UI.wndTransactionHome((int)VoucherTypes.Receipt)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Voucher Entry: Payments", () => new Focus.Transactions.UI.wndTransactionHome((int)VoucherTypes.Payment)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Voucher Entry: Debit Note", () => new Focus.Transactions.UI.wndTransactionHome((int)VoucherTypes.DebitNote)),
             new KeyValuePair<string, Func<FrameworkElement>>("Cancel Cheque", () => new Focus.Transactions.UI.wndCancelCheque()),
             new KeyValuePair<string, Func<FrameworkElement>>("Document History", () => new Focus.Transactions.UI.wndDocumentHistory()),
             new KeyValuePair<string, Func<FrameworkElement>>("Link Document", () => new Focus.Transactions.UI.wndLinkDocument()),
