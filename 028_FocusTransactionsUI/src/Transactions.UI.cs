@@ -1,18 +1,14 @@
 namespace Focus.Transactions.UI {
     using FControls;
     using Focus.Common;
-    using Focus.Common.Converters;
     using Focus.Common.DataStructs;
     using Focus.Common.UI;
-    using Focus.Common.UI.Controls;
-    using Focus.Common.UI.Helpers;
     using Focus.Company.DataStructs;
     using Focus.CoreMasters.DataStructs;
     using Focus.Export;
     using Focus.Masters.DataStructs;
     using Focus.Masters.UI;
     using Focus.MRP.DataStructs;
-    using Focus.MRP.UI;
     using Focus.Pos.BusinessObjects;
     using Focus.Pos.UI;
     using Focus.Printing.UI;
@@ -32,6 +28,7 @@ namespace Focus.Transactions.UI {
     using System.Windows.Controls.Primitives;
     using System.Windows.Forms;
     using System.Windows.Markup;
+    using ReservationType = Focus.Common.DataStructs.ReserveType;
 
     public partial class wndStockReservation : FPopupWindow, IComponentConnector {
 
