@@ -171,6 +171,9 @@ check() {
   # ClsTriggersW.GetJsonFilePath) and sends it online; with no company database the document's e-invoice
   # data is not read and the action reports its own error.
   expect /GSTTriggers/GenerateEWB '{"valError":"An error occured while Generating EWay Bill..","status":1}' 'iCompanyId=1&iVoucherType=3328&sDocNumber=1&iBookNo=0&iSubLedger=0'
+  # GSTTriggersController.AuthEWBEInvPopupdata (032, piece 41) checks a voucher's e-invoice/e-way bill data
+  # posted from the voucher screen before the popup opens; with no voucher posted it answers success false.
+  expect /GSTTriggers/AuthEWBEInvPopupdata '{"success":false,"Errmsg":""}' 'objVoucher='
 }
 
 case "${1:-start}" in

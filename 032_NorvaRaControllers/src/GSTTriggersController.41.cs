@@ -76,9 +76,9 @@ namespace NorvaRa.Controllers
                             ltClassName = new List<IdNameTag>();
                         }
                         string sSubLedgerMasterName = string.Empty;
-                        if (ltClassName.Where(x => x.ID == (int)Mastertypes.SubLedger).Count() > 0)
+                        if (ltClassName.Where(x => x.ID == (int)MasterType.SubLedger).Count() > 0)
                         {
-                            sSubLedgerMasterName = ltClassName.Where(x => x.ID == (int)Mastertypes.SubLedger).ToList()[0].Name;
+                            sSubLedgerMasterName = ltClassName.Where(x => x.ID == (int)MasterType.SubLedger).ToList()[0].Name;
                         }
                         if (lstHeader.Where(x => x.sFieldName == sSubLedgerMasterName).Count() > 0)
                         { sSubLedgerId = Convert.ToString(lstHeader.Where(x => x.sFieldName == sSubLedgerMasterName).ToList()[0].FieldValue); }
@@ -103,7 +103,7 @@ namespace NorvaRa.Controllers
                         List<IdNamePair> lstMasterList = new List<IdNamePair>();
 
                         lstMainMasters = objBLGen.GetFConfigureMasters();
-                        List<MetaDataHeader> lstMetaHeader = objheader.MetaDataHeader.Where(x => x.iDataTypeId == (int)DataTypes.Master).ToList();
+                        List<MetaDataHeader> lstMetaHeader = objheader.MetaDataHeader.Where(x => x.iDataTypeId == (int)DataType.Master).ToList();
 
                         foreach (MetaDataHeader item in lstMetaHeader)
                         {
