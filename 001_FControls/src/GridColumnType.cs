@@ -64,6 +64,8 @@ namespace FControls
 		TextColumn = TextBox,
 		OptionControlCell = OptionControl,
 		NumericEditableCell = FTextBox,
+		// 015's bulk e-invoice screen: its plain (read-only) columns
+		Normal = TextBox,
 		// the voucher entry screen's names; no source gives their numbers: numbered on
 		CheckControl = 55,
 		CheckTextControl = 56,
@@ -116,6 +118,8 @@ namespace FControls
 		// 010's stock reconciliation: its text columns and its product/unit look-ups
 		Editable = TextBox,
 		Product = OptionControl,
+		// 010's budget planning: its amount columns
+		DigitColumn = FTextBox,
 		// 028's barcode print: its tick column (the only one it makes a data column, read back as
 		// "True"), its product look-up and its plain quantity column
 		Data = CheckBox,
