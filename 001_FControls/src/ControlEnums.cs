@@ -239,7 +239,11 @@ namespace FControls
         // the name the links screen gives the circle
         Circular = Circle,
         // the name the pending-link status gives the bar
-        Normal = Bar
+        Normal = Bar,
+        // 010's check of references and bank reconciliation: a busy indicator while loading, and
+        // the bar shown with its progress
+        Loading = Busy,
+        DisplayWithProgress = Bar
     }
 
     public enum LineType

@@ -60,6 +60,12 @@ namespace FControls
             // the voucher entry screen's names; no source gives their numbers: numbered on
             Normal = 9,
             none = 10,
+            // 010's bank reconciliation and PDC screens: other names
+            Sucess = Success,
+            Ok = Success,
+            StatusSuccess = Success,
+            StatusError = Error,
+            StatusInformation = Information,
         };
 
         public FStatusControl()

@@ -103,5 +103,9 @@ namespace FControls
 		Data = CheckBox,
 		Master = OptionControl,
 		Default = TextBox,
+		// 010's PDC and bank reconciliation grids: their date and look-up columns
+		DateColumn = Date,
+		OptionColumn = OptionControl,
+		OptionsPicker = OptionControl,
 	}
 }

@@ -9,6 +9,17 @@ namespace Focus.CoreTransaction.DataStructs
         BankReconcilationImport,
         CustomerReconcilation,
         BankDeposit = 5,
-        OnlineBRS = 6
+        OnlineBRS = 6,
+        // 010's bank reconciliations (wndBRS, wndbankreconciliation_new, wndBRSImport): the bank
+        // and the customer/vendor (PDC) reconciliations and the statement import under their names
+        frmBankReconciliation = BankReconcilation,
+        BankReconciliation = BankReconcilation,
+        frmCustomerVendorReconciliation = CustomerReconcilation,
+        PDCReconciliation = CustomerReconcilation,
+        BRS = BankReconcilationImport,
+        // 010's PDC voucher details (the conversion of PDC vouchers and its grid screen); no source
+        // gives their numbers: numbered on
+        ConversionOfPdcVouchers = 7,
+        PDCScreen = 8
     }
 }

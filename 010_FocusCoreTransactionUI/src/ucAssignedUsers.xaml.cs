@@ -2029,7 +2029,7 @@ namespace Focus.CoreTransaction.UI
                         return;
                     }
 
-                    Output objOutPut = Connection.CallServeRequest(ServiceType.CoreTransactions, new object[] { CoreTransactionsMethods.DeleteAssignedUsers, lstData, lstLW, GlobalPref.CompId });
+                    Output objOutPut = Connection.CallServeRequest(ServiceType.CoreTransactions, new object[] { CoreTransactionsMethods.DeleteAssignedUsers, lstData, lstLW, GlobalPref.CompId, AUT });
 
                     int iChkDetailExist = 0;
                     iChkDetailExist = Convert.ToInt32(objOutPut.Status);

@@ -10,7 +10,6 @@ using System.Windows.Media;
 using Focus.CoreTransaction.DataStructs;
 using Focus.Common.DataStructs;
 using Focus.Security.DataStructs;
-using Focus.Export.Excel;
 using FControls;
 using Focus.Synchronization.DataStructs;
 using System.IO;
@@ -693,21 +692,21 @@ namespace Focus.CoreTransaction.UI
 
                 case 1://This Month
                     DateTime dtStartDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
-                    iStartDate = Focus.Common.DataStructs.Date.DateToInt(dtStartDate);
+                    iStartDate = global::Focus.Common.DataStructs.Date.DateToInt(dtStartDate);
                     // The last day of the month is the first day of the next month less one, so a
                     // 30-day month runs from the 1st to the 30th.
-                    iEndDate = Focus.Common.DataStructs.Date.DateToInt(dtStartDate.AddMonths(1).AddDays(-1));
+                    iEndDate = global::Focus.Common.DataStructs.Date.DateToInt(dtStartDate.AddMonths(1).AddDays(-1));
                     break;
                 case 2://Today
-                    iStartDate = iEndDate = Focus.Common.DataStructs.Date.DateToInt(DateTime.Now);
+                    iStartDate = iEndDate = global::Focus.Common.DataStructs.Date.DateToInt(DateTime.Now);
                     break;
                 case 3://This week
                     DateTime now = DateTime.Now;
                     // DayOfWeek counts Sunday as 0, so weeks run Sunday to Saturday. From a
                     // Wednesday, 3 days back gives Sunday, and 6 days on gives Saturday.
                     now = now.AddDays(-(int)now.DayOfWeek);
-                    iStartDate = Focus.Common.DataStructs.Date.DateToInt(now);
-                    iEndDate = Focus.Common.DataStructs.Date.DateToInt(now.AddDays(6));
+                    iStartDate = global::Focus.Common.DataStructs.Date.DateToInt(now);
+                    iEndDate = global::Focus.Common.DataStructs.Date.DateToInt(now.AddDays(6));
                     break;
             }
         }
@@ -1343,7 +1342,7 @@ namespace Focus.CoreTransaction.UI
                 if (objDetailedMenuPermission.ActionId != null)
                 {
                     FPopupWindow wc = new FPopupWindow();
-                    Focus.Transactions.UI.wndTransactions wt = new Focus.Transactions.UI.wndTransactions(objFTransaction);
+                    global::Focus.Transactions.UI.wndTransactions wt = new global::Focus.Transactions.UI.wndTransactions(objFTransaction);
                     ((ContentControl)wc).Content = wt;
                     ((Window)wc).ShowDialog();
                 }
@@ -1372,7 +1371,7 @@ namespace Focus.CoreTransaction.UI
                 if (objDetailedMenuPermission.ActionId != null)
                 {
                     FPopupWindow wc = new FPopupWindow();
-                    Focus.Transactions.UI.wndTransactions wt = new Focus.Transactions.UI.wndTransactions(objFTransaction);
+                    global::Focus.Transactions.UI.wndTransactions wt = new global::Focus.Transactions.UI.wndTransactions(objFTransaction);
                     ((ContentControl)wc).Content = wt;
                     ((Window)wc).ShowDialog();
                 }

@@ -715,7 +715,7 @@ namespace Focus.CoreTransaction.UI
                             Convert.ToString((clsFExcel.GetCellText(i, Convert.ToInt32(m_ArrIdentifier[4].IdentifierId))).ToString()) == "" &&
                             Convert.ToString((clsFExcel.GetCellText(i, Convert.ToInt32(m_ArrIdentifier[2].IdentifierId))).ToString()) == "")
                             break;
-                        objBankData.IsSelect = false;
+                        objBankData.IsSelected = false;
                         objBankData.ChequeNo = Convert.ToString(clsFExcel.GetCellText(i, Convert.ToInt16(m_ArrIdentifier[0].IdentifierId)));
                         if ((clsFExcel.GetCellText(i, Convert.ToInt16(m_ArrIdentifier[1].IdentifierId))).ToString() != string.Empty)
                         {
@@ -1852,7 +1852,7 @@ namespace Focus.CoreTransaction.UI
                     textileBody.Code = 0;
                     lstBody.Add(textileBody);
                     objTransaction.BodyData = lstBody.ToArray();
-                    Window wnd = new wndVoucherPopUp(objTransaction);
+                    Window wnd = new wndVoucherPopup(objTransaction);
                     wnd.ShowDialog();
                     // The list is reloaded only when the voucher window returns false.
                     if (wnd.DialogResult == false)

@@ -122,7 +122,7 @@ namespace Focus.CoreTransaction.UI
              {
                var val=  (from p in arrHeaderTags select new IdNamePair{ ID=p.iFieldId, Name=p.sFieldName,Tag = string.Empty}).ToList<IdNamePair>();
 
-               Focus.Transactions.DataStructs.Transaction objTransaction = new Focus.Transactions.DataStructs.Transaction();
+               global::Focus.Transactions.DataStructs.Transaction objTransaction = new global::Focus.Transactions.DataStructs.Transaction();
 
                // Passes the selected voucher's ID as the header's VoucherType.
                objTransaction.Header = GetTransHeader(optVouchers.SelectedID);
@@ -162,11 +162,11 @@ namespace Focus.CoreTransaction.UI
          /// Returns null on failure after showing the error, and the caller assigns that null
          /// header without checking.
          /// </summary>
-         private Focus.Transactions.DataStructs.TransHeader GetTransHeader(int iVoucherType)
+         private global::Focus.Transactions.DataStructs.TransHeader GetTransHeader(int iVoucherType)
          {
              try
              {
-                 return new Focus.Transactions.DataStructs.TransHeader()
+                 return new global::Focus.Transactions.DataStructs.TransHeader()
                  {
 
                      CreatedByUser = GlobalPref.UserName,

@@ -995,7 +995,7 @@ namespace Focus.CoreTransaction.UI
                 objFilterFields.OptionControlSettings.Filter = "iAccountType in (5,6,7)";
                 objFilterFields.OptionControlSettings.DisplayColumn = "sName";
                 objFilterFields.OptionControlSettings.PrimaryColumn = "iMasterId";
-                objFilterFields.OptionControlSettings.OptionType = Focus.Common.DataStructs.OptionControlType.Prefix;
+                objFilterFields.OptionControlSettings.OptionType = global::Focus.Common.DataStructs.OptionControlType.Prefix;
                 objFieldArray[2] = objFilterFields;
                 objFilterFields = new FControls.FilterClass.DynamicFilterFields();
                 objFilterFields.Id = 3;
@@ -1008,7 +1008,7 @@ namespace Focus.CoreTransaction.UI
                 objFilterFields.OptionControlSettings.Filter = "iAccountType in (1,2)";
                 objFilterFields.OptionControlSettings.DisplayColumn = "sName";
                 objFilterFields.OptionControlSettings.PrimaryColumn = "iMasterId";
-                objFilterFields.OptionControlSettings.OptionType = Focus.Common.DataStructs.OptionControlType.Prefix;
+                objFilterFields.OptionControlSettings.OptionType = global::Focus.Common.DataStructs.OptionControlType.Prefix;
                 objFieldArray[3] = objFilterFields;
                 strAdvFilter.FilterDataSource = objFieldArray;
 

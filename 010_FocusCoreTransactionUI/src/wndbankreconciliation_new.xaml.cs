@@ -1264,7 +1264,7 @@ namespace Focus.CoreTransaction.UI
             {
                 string sErrMsg = string.Empty;
 
-                Focus.Synchronization.DataStructs.SyncCommon objSyncCommon = new Focus.Synchronization.DataStructs.SyncCommon();
+                global::Focus.Synchronization.DataStructs.SyncCommon objSyncCommon = new global::Focus.Synchronization.DataStructs.SyncCommon();
 
                 BRSFilterFields objBRSFilter = new BRSFilterFields();
 
@@ -1297,7 +1297,7 @@ namespace Focus.CoreTransaction.UI
                 BRSFilterFields objBRSFilter = new BRSFilterFields();
                 string sErrMsg = string.Empty;
 
-                Focus.Synchronization.DataStructs.SyncCommon objSyncCommon = new Focus.Synchronization.DataStructs.SyncCommon();
+                global::Focus.Synchronization.DataStructs.SyncCommon objSyncCommon = new global::Focus.Synchronization.DataStructs.SyncCommon();
                 objBRSFilter = objSyncCommon.XMLDeserializer<BRSFilterFields>(System.IO.Path.GetTempPath() + "BRSFilterFields_" + GlobalPref.CompId + ".xml", ref sErrMsg);
                 if (objBRSFilter != null)
                 {

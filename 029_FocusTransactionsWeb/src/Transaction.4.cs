@@ -2153,6 +2153,8 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetEmailIds:
                         return Compression.Convert(new Output { ReturnData = GetEmailIds((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId) });
 
+                    // 028's voucher print asks the mail senders under the name DefaultEmails
+                    case TransMethods.DefaultEmails:
                     case TransMethods.GetDefaultEmails:
                         return Compression.Convert(new Output { ReturnData = GetDefaultEmails((Int32)((Object[])input.Params)[1], strSessionId) });
 

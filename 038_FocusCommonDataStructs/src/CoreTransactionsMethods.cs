@@ -88,5 +88,26 @@ namespace Focus.Common.DataStructs
         GetAllocationProgress,
         SaveAllocationProgress,
         GetVouchersCountwithAllocProgress,
+        // 010's bank reconciliations (wndBRS, wndbankreconciliation_new), the bank statement import
+        // (wndBRSImport), the check of references and the PDC voucher details; no service answers
+        // them (008's IBankReconciliation has no implementation in any part)
+        GetBRS,
+        PostBRS,
+        SaveBRS,
+        Update_BankReconciliationDueDate,
+        GetAccDateFromCCode,
+        CheckBRSUser,
+        CreateBRSUser,
+        GetBRSVoucherTypes,
+        SaveCustFields,
+        GetBRSGridColumns,
+        GetBRSDetails,
+        ChequeNumberUpdate,
+        PostBRSDetails,
+        CheckReferences,
+        GetPDCVoucherDetails,
+        GetPDCGridCustomizationFields,
+        GetActualVTType,
+        SaveImportingPDCVouchers,
     }
 }

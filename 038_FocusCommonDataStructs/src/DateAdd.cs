@@ -16,5 +16,8 @@ namespace Focus.Common.DataStructs
         YEAR = Year,
         // the voucher entry screen's names; no source gives their numbers: numbered on
         DayOfYear = 9,
+        // 010's bank reconciliation: other names
+        MonthPart = Month,
+        DayPart = Day,
     }
 }

@@ -272,5 +272,7 @@ namespace Focus.Common.DataStructs
         NUMERIC = Numeric,
         ALPHA_NUMERIC = String,
         SMALL_TEXTBOX = OptionPanel + 5,
+        // 010's PDC voucher details: its big-number filter fields
+        BigInt = Int64,
     }
 }

@@ -18,6 +18,18 @@ namespace Focus.Common.DataStructs
         // 010's budget creation
         CreateBudget,
         // 010's PDC conversion: the management right its OK needs
-        Management
+        Management,
+        // 010's bank reconciliations, statement import and their grids: load, customize the
+        // columns, trace a row, view the missing entries, post to a voucher, edit
+        GetData,
+        GridCustomization,
+        BackTrack,
+        Customize,
+        TraceRow,
+        Edit,
+        LOAD,
+        POST_TO_VOUCHER,
+        ACCOMP_VIEW_MISSINGENTRIES,
+        ACCOMP_VIEW_CUSTOMIZECOLUMNS
     }
 }

@@ -122,5 +122,12 @@ namespace Focus.Common.DataStructs
         Text = TableOrView,
         // 010's assigned-users control: a master look-up by MasterTypeId (another name)
         MasterControl = Inbuilt,
+        // 010's PDC and bank reconciliation screens: an account look-up by MasterTypeId with a
+        // filter, and look-ups of the vouchers table (TableView)
+        Filter = Inbuilt,
+        SingleTable = TableOrView,
+        Vouchers_Transtype_DayBook = TableOrView,
+        // 010's PDC voucher details: its customer and bank filters (account look-ups by MasterTypeId)
+        Prefix = Inbuilt,
     }
 }

@@ -153,5 +153,10 @@ namespace Focus.Common.DataStructs
         RepackingInward = 0x6400,
         RepackingOutward = 0x6500,
         WIP = 0x6600,
+        // 010's missing entries and PDC voucher details: the general (all classes) voucher fields,
+        // the PDC and cheque discounting classes; free class codes, no source gives them
+        VTGENERAL = 0x6700,
+        PDC = 0x6800,
+        CHEQUEDISCOUNTING = 0x6900,
     }
 }

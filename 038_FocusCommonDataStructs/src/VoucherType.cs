@@ -34,5 +34,7 @@ namespace Focus.Common.DataStructs
         // a journal or a credit note (VoucherTypes' classes)
         JournalVoucherOnPosting = VoucherTypes.Journal,
         CreditNoteVoucher = VoucherTypes.CreditNote,
+        // 010's PDC voucher details: the journal class a converted voucher type is compared with
+        JournalVoucher = VoucherTypes.Journal,
     }
 }

@@ -109,6 +109,13 @@ namespace Focus.CoreTransaction.DataStructs
         public Property[] Properties { get; set; }
 
         /// <summary>
+        /// The values of the grid's extra (customized) columns, carried along with the cheque
+        /// (010's PDC voucher details copy them from row to row).
+        /// </summary>
+        [DataMember]
+        public object[] ExtraColumns { get; set; }
+
+        /// <summary>
         /// The cheque's PDC number: its voucher number.
         /// </summary>
         public string PDCNo

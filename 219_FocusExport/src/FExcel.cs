@@ -13,7 +13,7 @@ namespace Focus.Export
     {
         private readonly string m_strPath;
         private readonly XLWorkbook m_objBook;
-        private readonly IXLWorksheet m_objSheet;
+        private IXLWorksheet m_objSheet;
 
         public FExcel(string strPath)
         {
@@ -60,6 +60,14 @@ namespace Focus.Export
             IXLCell objLast = m_objSheet.LastCellUsed();
             iRows = objLast == null ? 0 : Math.Max(0, objLast.Address.RowNumber - iStartRow + 1);
             iCols = objLast == null ? 0 : Math.Max(0, m_objSheet.LastColumnUsed().ColumnNumber() - iStartCol + 1);
+        }
+
+        /// <summary>
+        /// Reads and writes the workbook's sheet iSheet (numbered from 1) from now on.
+        /// </summary>
+        public void SelectWorkSheet(int iSheet)
+        {
+            m_objSheet = m_objBook.Worksheet(iSheet);
         }
 
         public void Save()

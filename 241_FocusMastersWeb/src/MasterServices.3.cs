@@ -29,6 +29,7 @@ namespace Focus.Masters.Web
                 // rows a page, page, type, assigned or not); the columns come with the first row.
                 // AssignedUsersQuantitywise: a page by lines (page, type, assigned or not, with the
                 // columns, filter, carton-wise).
+                case CoreTransactionsMethods.GetAssignedUsersDetails:
                 case CoreTransactionsMethods.GetAssignedUsers:
                     AssignedUsers[] arrDocs;
                     if (arrParams[1] == null)
@@ -65,6 +66,7 @@ namespace Focus.Masters.Web
                 // a document's lines (voucher type, document, assigned or not, type, with the
                 // columns, filter) and one line's allocated quantities (the quantity, user, status
                 // of each).
+                case CoreTransactionsMethods.GetAssignedUsersLinewise:
                 case CoreTransactionsMethods.GetAllocationLines:
                     List<AllocationLineWise> lstLines = objAllocation.GetAllocationLineWise(Convert.ToInt32(arrParams[1]), Convert.ToInt32(arrParams[2]), Convert.ToBoolean(arrParams[3]),
                         (AllocationType)arrParams[4], Convert.ToBoolean(arrParams[5]), (AllocationDataFilter)arrParams[6], iCompanyId, ref strErrorMsg, Convert.ToInt32(arrParams[8]));
@@ -142,9 +144,39 @@ namespace Focus.Masters.Web
                         (AllocationStatus)arrParams[5], Convert.ToBoolean(arrParams[6]), Convert.ToInt32(arrParams[7]), iCompanyId, ref strErrorMsg, Convert.ToInt32(arrParams[9]));
                     return Compression.Convert(new Output { ReturnData = arrPage, Message = strErrorMsg ?? string.Empty, Status = string.IsNullOrEmpty(strErrorMsg) });
 
+                case CoreTransactionsMethods.SaveAllocationProgress:
                 case CoreTransactionsMethods.SaveAssignedStatus:
                     int iUpdated = objAllocation.UpdateAllocateUser((List<AllocationProgress>)arrParams[1], (AllocationType)arrParams[2], Convert.ToInt32(arrParams[3]), ref strErrorMsg, iCompanyId);
                     return Compression.Convert(new Output { ReturnData = iUpdated, Message = strErrorMsg ?? string.Empty, Status = iUpdated });
+
+                // wndAssignedUsersNew (ucAssignedUsers): the deletion of allocations (documents, lines,
+                // type); ReturnData 0 when deleted. Its pages by lines and a document's lines are
+                // GetAssignedUsers' and GetAllocationLines' requests under other names.
+                case CoreTransactionsMethods.DeleteAssignedUsers:
+                    int iDeleted = objAllocation.DeleteAllocateUserDetails((List<AllocationData>)arrParams[1], (List<AllocationLineWise>)arrParams[2], iCompanyId, ref iErrorNo, ref strErrorMsg,
+                        (AllocationType)arrParams[4]);
+                    return Compression.Convert(new Output { ReturnData = iDeleted, Message = strErrorMsg ?? string.Empty, Status = iDeleted });
+
+                // its test button: the pending documents with their progress (as GetPendingWork,
+                // without bin, document or today's filter), the counts of voucher types (types,
+                // status, assigned or not, user, today only) and a document's allocated lines
+                // (voucher type, number, document, user, status); the documents' progress saved is
+                // SaveAssignedStatus' request.
+                case CoreTransactionsMethods.GetVouchersCountwithAllocProgress:
+                    MobileVoucherList objProgressList = objAllocation.GetMobileVoucherList(Convert.ToInt32(arrParams[1]), Convert.ToInt32(arrParams[2]), Convert.ToInt32(arrParams[3]),
+                        Convert.ToInt32(arrParams[4]), Convert.ToInt32(arrParams[5]), (AllocationStatus)arrParams[6], Convert.ToBoolean(arrParams[7]), Convert.ToInt32(arrParams[8]),
+                        iCompanyId, ref strErrorMsg, Convert.ToInt32(arrParams[10]), 0, 0, false);
+                    return Compression.Convert(new Output { ReturnData = objProgressList, Message = strErrorMsg ?? string.Empty, Status = string.IsNullOrEmpty(strErrorMsg) });
+
+                case CoreTransactionsMethods.GetLoadSummary:
+                    object[][] arrTypeCounts = objAllocation.GetVouchersCounts((int[])arrParams[1], (AllocationStatus)arrParams[2], Convert.ToBoolean(arrParams[3]), Convert.ToInt32(arrParams[4]),
+                        iCompanyId, 0, Convert.ToBoolean(arrParams[6]), ref strErrorMsg);
+                    return Compression.Convert(new Output { ReturnData = arrTypeCounts, Message = strErrorMsg ?? string.Empty, Status = string.IsNullOrEmpty(strErrorMsg) });
+
+                case CoreTransactionsMethods.GetAllocationProgress:
+                    List<AllocatedLine> lstProgress = objAllocation.GetAllocatedLines(Convert.ToInt32(arrParams[1]), Convert.ToString(arrParams[2]), Convert.ToInt32(arrParams[3]),
+                        Convert.ToInt32(arrParams[4]), (AllocationStatus)arrParams[5], iCompanyId, string.Empty, true, ref strErrorMsg);
+                    return Compression.Convert(new Output { ReturnData = lstProgress, Message = strErrorMsg ?? string.Empty, Status = string.IsNullOrEmpty(strErrorMsg) });
 
                 default:
                     return ServeBudgetPlanning(arrParams, objSession);
