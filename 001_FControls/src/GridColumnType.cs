@@ -98,6 +98,9 @@ namespace FControls
 		OptCode = OptionControl,
 		// 010's assigned-users control: the rows' tick column
 		CheckBoxSelector = CheckBox,
+		// 010's stock reconciliation: its text columns and its product/unit look-ups
+		Editable = TextBox,
+		Product = OptionControl,
 		// 028's barcode print: its tick column (the only one it makes a data column, read back as
 		// "True"), its product look-up and its plain quantity column
 		Data = CheckBox,

@@ -122,6 +122,10 @@ namespace Focus.Common.DataStructs
         Text = TableOrView,
         // 010's assigned-users control: a master look-up by MasterTypeId (another name)
         MasterControl = Inbuilt,
+        // 010's stock reconciliation: a look-up on a table or view (TableOrViewName, PrimaryColumn
+        // given), and a master's name by MasterTypeId (another name)
+        FocusLookup = TableOrView,
+        DropDown = Inbuilt,
         // 010's PDC and bank reconciliation screens: an account look-up by MasterTypeId with a
         // filter, and look-ups of the vouchers table (TableView)
         Filter = Inbuilt,

@@ -187,6 +187,10 @@ namespace Focus.TranSettings.DataStructs
         VoucherPosting,
         /// <summary>028's info-panel report reads its font size and valuation preference here; numbered on.</summary>
         Retail,
+        // 010's stock reconciliation reads the product masters' tag preferences here; numbered on
+        ProductMaster,
+        // 010's stock reconciliation reads the amount rounding's decimals here (another name)
+        AmountRounding = Rounding,
         // 028's hire-purchase sale reads its receipt documents from the hire-purchase settings,
         // the asset register from the fixed-asset settings, the base currency from the
         // accounting settings (other names)
@@ -201,5 +205,11 @@ namespace Focus.TranSettings.DataStructs
         MasterPOS = POS,
         // 028's barcode print: the quantity's decimals (field 0)
         QTY_ROUND = Quantity,
+        // 028's reservation reads the batch expiry settings from the batch category, the inventory
+        // tag from the tag category (field 1, as 006's SQL reads it) and the quantity decimals
+        // from the quantity category (field 0, as the barcode print reads them)
+        INV_BATCH = InventoryBatch,
+        DOCUMENTS = TAGS,
+        PRODUCT_DIMENSIONS = Quantity,
     }
 }

@@ -62,17 +62,36 @@ namespace Focus.Export
             iCols = objLast == null ? 0 : Math.Max(0, m_objSheet.LastColumnUsed().ColumnNumber() - iStartCol + 1);
         }
 
+        public void Save()
+        {
+            m_objBook.SaveAs(m_strPath);
+        }
+
         /// <summary>
-        /// Reads and writes the workbook's sheet iSheet (numbered from 1) from now on.
+        /// Writes the workbook to strPath.
+        /// </summary>
+        public void Save(string strPath)
+        {
+            m_objBook.SaveAs(strPath);
+        }
+
+        /// <summary>
+        /// The names of the workbook's sheets in their order (the open workbook's; strPath names it).
+        /// </summary>
+        public string[] SheetsName(string strPath)
+        {
+            string[] arrNames = new string[m_objBook.Worksheets.Count];
+            for (int i = 0; i < arrNames.Length; i++)
+                arrNames[i] = m_objBook.Worksheet(i + 1).Name;
+            return arrNames;
+        }
+
+        /// <summary>
+        /// Makes the sheet at iSheet (numbered from 1) the one cells are read from and written to.
         /// </summary>
         public void SelectWorkSheet(int iSheet)
         {
             m_objSheet = m_objBook.Worksheet(iSheet);
-        }
-
-        public void Save()
-        {
-            m_objBook.SaveAs(m_strPath);
         }
 
         /// <summary>
