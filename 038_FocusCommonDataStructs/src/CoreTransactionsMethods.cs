@@ -101,6 +101,15 @@ namespace Focus.Common.DataStructs
         PostPhysicalStock,
         GetFQuantity,
         GetPhysicalStockDetailsForExport,
+        // 010's budget planning: a revision's lines, the plan's accounts, a plan read, saved,
+        // deleted, a revision's values deleted, an account's balance summed; numbered on
+        GETBUDGETPLANNING,
+        GetExistingBudgetPlanning,
+        GetBudgetPlan,
+        SaveBudgetPlan,
+        DELETEBUDGETPLAN,
+        DeleteBudgetValueByRevision,
+        GetSumOfAccountBalance,
         // 010's bank reconciliations (wndBRS, wndbankreconciliation_new), the bank statement import
         // (wndBRSImport), the check of references and the PDC voucher details; no service answers
         // them (008's IBankReconciliation has no implementation in any part)

@@ -19,6 +19,14 @@ namespace Focus.Common.DataStructs
         CreateBudget,
         // 010's PDC conversion: the management right its OK needs
         Management,
+        // 010's budget planning: the rights its buttons need; numbered on
+        BUDGETPLANNING_GET,
+        BUDGETPLANNING_SAVE,
+        BUDGETPLANNING_DELETE,
+        BUDGETPLANNING_SPLIT,
+        BUDGETPLANNING_CREATE_NEW_REVISION,
+        BUDGETPLANNING_COPY_COLUMN,
+        BUDGETPLANNING_ACTIVE,
         // 010's bank reconciliations, statement import and their grids: load, customize the
         // columns, trace a row, view the missing entries, post to a voucher, edit
         GetData,
