@@ -173,6 +173,14 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Stock Allocation of Inwards", () => new Focus.CoreTransaction.UI.wndStockAllocationInwards(new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Split Budget", () => new Focus.CoreTransaction.UI.wndSplitBudget(new Focus.CoreTransaction.DataStructs.BudgetPlanningDetails[0], false, 0, new int[0], 0)),
             new KeyValuePair<string, Func<FrameworkElement>>("Create Budget", () => new Focus.CoreTransaction.UI.wndCreateBudget(new int[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("PDC Voucher Details", () => new Focus.CoreTransaction.UI.wndPDCVoucherDetails(new int[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("PDC Voucher Details (grid)", () => new Focus.CoreTransaction.UI.wndPDCVoucherDetailsGrid(new int[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("Bank Statement Import", () => new Focus.CoreTransaction.UI.wndBRSImport(new int[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("Missing Entries", () => new Focus.CoreTransaction.UI.wndMissingEntries(new Focus.Common.DataStructs.BankData[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("Check References", () => new Focus.CoreTransaction.UI.wndCheckReferences(new int[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("Bank Reconciliation (BRS)", () => new Focus.CoreTransaction.UI.wndBRS(global::Focus.CoreTransaction.DataStructs.ScreenTypeId.frmBankReconciliation, new int[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("Bank Reconciliation", () => new Focus.CoreTransaction.UI.wndBankReconciliation(global::Focus.CoreTransaction.DataStructs.ScreenTypeId.BankReconciliation, new int[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("PDC Reconciliation", () => new Focus.CoreTransaction.UI.wndBankReconciliation(global::Focus.CoreTransaction.DataStructs.ScreenTypeId.PDCReconciliation, new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Budget Planning Import", () => new Focus.CoreTransaction.UI.wndBudgetPlanningImport(new Focus.CoreTransaction.DataStructs.BudgetPlan { BRevision = new[] { new Focus.CoreTransaction.DataStructs.BudgetRevision() } }, false, string.Empty)),
         };
 

@@ -314,20 +314,14 @@ namespace Focus.Transactions.UI
         }
 
         /// <summary>
-        /// Prints the barcode labels of the voucher's products: one label per unit of each row's
-        /// quantity, through the transaction service's label print.
+        /// Prints the barcode labels of the voucher's products: the barcode print window
+        /// (wndPrintBarcode) opens on the voucher shown, its layouts those of this voucher type.
         /// </summary>
-        private async Task PrintBarcode()
+        private Task PrintBarcode()
         {
-            if (!FillData(true, false, -1, true))
-                return;
-            List<IdNamePair> lstLabels = new List<IdNamePair>();
-            foreach (TransBody objBody in m_objTrans.BodyData.Where(p => p.Sales != null && p.Sales.Product > 0))
-                lstLabels.Add(new IdNamePair(objBody.Sales.Product, Convert.ToString(Math.Ceiling(Math.Abs(objBody.Sales.Quantity))), objBody.Sales.BatchNo));
-            if (lstLabels.Count == 0)
-                return;
-            await GlobalPref.CallServeRequestAsync(TransMethods.PrintBarcode, m_iVoucherType, lstLabels.ToArray());
-            GlobalPref.StatusBar.SetMessage(FStatusControl.ImageType.Success, GlobalPref.GetResourceValueResx("PrintBarcode"));
+            if (FillData(true, false, -1, true))
+                new wndPrintBarcode(m_arrSecurityRights) { VoucherType = m_iVoucherType, TransactionData = m_objTrans }.ShowDialog();
+            return Task.FromResult(0);
         }
 
         /// <summary>
