@@ -110,6 +110,14 @@ namespace Focus.Common.DataStructs
         DELETEBUDGETPLAN,
         DeleteBudgetValueByRevision,
         GetSumOfAccountBalance,
+        // 010's budget plan: a revision's data, the plan's accounts, a plan's revision count,
+        // a plan deleted, a budget deleted, a plan's codes; numbered on
+        GetRevisionData,
+        GetBudgetAccountDetails,
+        GetBRevisionCount,
+        DeleteBudgetPlan,
+        DeleteBudget,
+        BugetPlan,
         // 010's bank reconciliations (wndBRS, wndbankreconciliation_new), the bank statement import
         // (wndBRSImport), the check of references and the PDC voucher details; no service answers
         // them (008's IBankReconciliation has no implementation in any part)

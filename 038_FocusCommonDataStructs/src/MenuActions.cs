@@ -27,6 +27,14 @@ namespace Focus.Common.DataStructs
         BUDGETPLANNING_CREATE_NEW_REVISION,
         BUDGETPLANNING_COPY_COLUMN,
         BUDGETPLANNING_ACTIVE,
+        // 010's budget plan: the rights its buttons need; numbered on
+        BudgetPlan_GetBudgetDetails,
+        BudgetPlan_Save,
+        BudgetPlan_DeleteBudget,
+        BudgetPlan_Split,
+        BudgetPlan_CreateNewRevision,
+        BudgetPlan_CreateBudget,
+        BudgetPlan_ia,
         // 010's bank reconciliations, statement import and their grids: load, customize the
         // columns, trace a row, view the missing entries, post to a voucher, edit
         GetData,
