@@ -174,6 +174,16 @@ check() {
   # GSTTriggersController.AuthEWBEInvPopupdata (032, piece 41) checks a voucher's e-invoice/e-way bill data
   # posted from the voucher screen before the popup opens; with no voucher posted it answers success false.
   expect /GSTTriggers/AuthEWBEInvPopupdata '{"success":false,"Errmsg":""}' 'objVoucher='
+  # GSTController.RemoveLogo (032, piece 65) clears the company's logo through DradeVel.BL's BL_Registry.GetExecute;
+  # with no company database nothing is updated and the answer (230's GSTC.Two) is false with the reason.
+  expect /GST/RemoveLogo '{"Item1":false,"Item2":"' 'iCompanyId=1'
+  # GSTTriggersController.RCMExceed (032, piece 18), the RCM self-invoice check of a saved voucher: with no
+  # voucher posted it answers result 1 with the error it met.
+  expect /GSTTriggers/RCMExceed '{"result":1,"msg":"' 'objVoucher=&bEditing=false'
+  # GSTController.EwayBillAPIPosting (032, piece 60), the e-way bill grid's portal requests (consolidated
+  # bills through 160's ConsolidateEWayBill/RegenConsolEWB): it first reads the GSTWriteLog setting, which
+  # this site does not set, and answers the error it met with aaa 1.
+  expect /GST/EwayBillAPIPosting '"aaa":1}' 'CompanyId=1&FromDate=&Todate=&ChkProductName=false&iBtnType=0&iTagVal=0'
 }
 
 case "${1:-start}" in

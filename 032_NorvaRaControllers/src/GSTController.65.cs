@@ -35,10 +35,10 @@ namespace NorvaRa.Controllers
                     #region
                     client.Headers.Add("fsessionid", SessionId);
                     int tCheck = 0;
-                    var lyte = objBLPreferences.GETLytePreferences(iCompanyId, nyear_id, out tCheck);
+                    var lyte = objBLPreferences.GETLytePreferences(iCompanyId, nyear_id, ref tCheck);
                     var voucherTypeIds = objBlWGen.GetTotalList_Vouchers();
                     int tagMasterId = 0;
-                    tagMasterId = objBLPreferences.MasterCreation(iCompanyId, SessionId, baseUri, sTagname, out strError);
+                    tagMasterId = objBLPreferences.MasterCreation(iCompanyId, SessionId, baseUri, sTagname, ref strError);
 
                     #region AccountingTag Activate
                     string tagDocsListUrl1 = baseUri + "/utility/savepreferences/help";
@@ -139,7 +139,7 @@ namespace NorvaRa.Controllers
                                 {
                                     if (lyte.sTagname != sTagname)
                                     {
-                                        tagMasterId = objBLPreferences.MasterCreation(iCompanyId, SessionId, baseUri, lyte.sTagname, out strError);
+                                        tagMasterId = objBLPreferences.MasterCreation(iCompanyId, SessionId, baseUri, lyte.sTagname, ref strError);
                                         if (tagMasterId > 0)
                                         {
                                             #region Removing Tag
@@ -213,7 +213,7 @@ namespace NorvaRa.Controllers
                                 }
                                 if (sTagname != "")
                                 {
-                                    tagMasterId = objBLPreferences.MasterCreation(iCompanyId, SessionId, baseUri, sTagname, out strError);
+                                    tagMasterId = objBLPreferences.MasterCreation(iCompanyId, SessionId, baseUri, sTagname, ref strError);
                                     if (tagMasterId > 0)
                                     {
                                         #region CreatingTag/UpdatingTag
@@ -281,7 +281,7 @@ namespace NorvaRa.Controllers
                             {
                                 if (lyte.sTagname != "")
                                 {
-                                    tagMasterId = objBLPreferences.MasterCreation(iCompanyId, SessionId, baseUri, lyte.sTagname, out strError);
+                                    tagMasterId = objBLPreferences.MasterCreation(iCompanyId, SessionId, baseUri, lyte.sTagname, ref strError);
                                     if (tagMasterId > 0)
                                     {
                                         #region RemovingTag

@@ -35,9 +35,9 @@ namespace NorvaRa.Controllers
             BLPreferences objBLPref = new BLPreferences();
             List<VoucherMapping> objVoucherMapping = new List<VoucherMapping>();
             BL_General objGeneral = new BL_General();
-            List<Focus.Common.DataStructs.IDName> objVoucherIdName = null;
+            List<Focus.Common.DataStructs.IdNamePair> objVoucherIdName = null;
             List<FCoreMaster> objCoreMaster = new List<FCoreMaster>();
-            List<Focus.Common.DataStructs.IDName> listTagNames = new List<Focus.Common.DataStructs.IDName>();
+            List<Focus.Common.DataStructs.IdNamePair> listTagNames = new List<Focus.Common.DataStructs.IdNamePair>();
             BL_Registry objRegistry = new BL_Registry();
             #endregion
             try
@@ -80,7 +80,7 @@ namespace NorvaRa.Controllers
 
                     #region Get Voucher Names
                     if (objVoucherIdName == null)
-                        objVoucherIdName = new List<Focus.Common.DataStructs.IDName>();
+                        objVoucherIdName = new List<Focus.Common.DataStructs.IdNamePair>();
 
                     #region GetDetails
                     objPref = objBLPreferences.GetPreferencesDetails(iCompanyId, iTagValue, ref error);
@@ -127,7 +127,7 @@ namespace NorvaRa.Controllers
                             default:
                                 var l = data.ToList().Where(x => x.sFieldName == sMasterfieldName &&
                                     x.iFieldId == item.iFieldId).ToList();
-                                Focus.Common.DataStructs.IDName objVouc = new Focus.Common.DataStructs.IDName();
+                                Focus.Common.DataStructs.IdNamePair objVouc = new Focus.Common.DataStructs.IdNamePair();
                                 {
                                     objVouc.Name = l[0].sFieldName;
                                     objVouc.Tag = l[0].FieldValue;
@@ -140,7 +140,7 @@ namespace NorvaRa.Controllers
 
                     if (objVoucherIdName.Count > 0)
                     {
-                        foreach (Focus.Common.DataStructs.IDName objVtype in objVoucherIdName)
+                        foreach (Focus.Common.DataStructs.IdNamePair objVtype in objVoucherIdName)
                         {
                             if (objCoreMaster.ToList().Where(x => x.sCaption == objVtype.Name).ToList().Count() > 0)
                             {
