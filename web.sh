@@ -178,8 +178,8 @@ check() {
   # with no company database nothing is updated and the answer (230's GSTC.Two) is false with the reason.
   expect /GST/RemoveLogo '{"Item1":false,"Item2":"' 'iCompanyId=1'
   # GSTTriggersController.RCMExceed (032, piece 18), the RCM self-invoice check of a saved voucher: with no
-  # voucher posted it answers result 1 with the error it met.
-  expect /GSTTriggers/RCMExceed '{"result":1,"msg":"' 'objVoucher=&bEditing=false'
+  # voucher posted nothing is checked and it answers Result 0.
+  expect /GSTTriggers/RCMExceed '{"Result":0,"msg":""}' 'objVoucher=&bEditing=false'
   # GSTController.EwayBillAPIPosting (032, piece 60), the e-way bill grid's portal requests (consolidated
   # bills through 160's ConsolidateEWayBill/RegenConsolEWB): it first reads the GSTWriteLog setting, which
   # this site does not set, and answers the error it met with aaa 1.
