@@ -124,5 +124,9 @@ namespace FControls
 		// "True"), its product look-up and its plain quantity column
 		Data = CheckBox,
 		Master = OptionControl,
+		// 010's PDC and bank reconciliation grids: their date and look-up columns
+		DateColumn = Date,
+		OptionColumn = OptionControl,
+		OptionsPicker = OptionControl,
 	}
 }

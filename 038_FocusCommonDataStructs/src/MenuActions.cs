@@ -34,6 +34,18 @@ namespace Focus.Common.DataStructs
         BudgetPlan_Split,
         BudgetPlan_CreateNewRevision,
         BudgetPlan_CreateBudget,
-        BudgetPlan_ia
+        BudgetPlan_ia,
+        // 010's bank reconciliations, statement import and their grids: load, customize the
+        // columns, trace a row, view the missing entries, post to a voucher, edit
+        GetData,
+        GridCustomization,
+        BackTrack,
+        Customize,
+        TraceRow,
+        Edit,
+        LOAD,
+        POST_TO_VOUCHER,
+        ACCOMP_VIEW_MISSINGENTRIES,
+        ACCOMP_VIEW_CUSTOMIZECOLUMNS
     }
 }

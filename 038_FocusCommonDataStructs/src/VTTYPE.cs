@@ -171,5 +171,10 @@ namespace Focus.Common.DataStructs
         SALESCST = 0x6B00,
         CreditNoteVATDr = 0x6C00,
         VTYPE_CURRENCYNOTE = 0x6D00,
+        // 010's missing entries and PDC voucher details: the general (all classes) voucher fields,
+        // the PDC and cheque discounting classes; free class codes, no source gives them
+        VTGENERAL = 0x6E00,
+        PDC = 0x6F00,
+        CHEQUEDISCOUNTING = 0x7000,
     }
 }
