@@ -66,6 +66,12 @@ namespace FControls
             // 010's budget plan's names
             Info = Information,
             Failure = Error,
+            // 010's bank reconciliation and PDC screens: other names
+            Sucess = Success,
+            Ok = Success,
+            StatusSuccess = Success,
+            StatusError = Error,
+            StatusInformation = Information,
         };
 
         public FStatusControl()

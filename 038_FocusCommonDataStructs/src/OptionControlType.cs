@@ -135,5 +135,12 @@ namespace Focus.Common.DataStructs
         // given), and a master's name by MasterTypeId (another name)
         FocusLookup = TableOrView,
         DropDown = Inbuilt,
+        // 010's PDC and bank reconciliation screens: an account look-up by MasterTypeId with a
+        // filter, and look-ups of the vouchers table (TableView)
+        Filter = Inbuilt,
+        SingleTable = TableOrView,
+        Vouchers_Transtype_DayBook = TableOrView,
+        // 010's PDC voucher details: its customer and bank filters (account look-ups by MasterTypeId)
+        Prefix = Inbuilt,
     }
 }
