@@ -1,4 +1,3 @@
-using System;
 using System.Data;
 using DradeVel.DataStructs;
 
@@ -15,40 +14,9 @@ namespace DradeVel.BL
         /// </summary>
         public GSTEInvoice GetEInvoiceTagCredentials(int iCompId, int iTag, int iTagMasterId, ref string sError)
         {
-            BL_Registry objReg = new BL_Registry();
-            string sMasterTableName = GetMasterTableName(iCompId, iTag, ref sError);
-            int iMasterId = iTagMasterId;
-            while (iMasterId > 0)
-            {
-                DataSet ds = objReg.GetData("select iTagMasterId, sUserName, sPassword, ISNULL(sGSTIN, '') sGSTIN from cGST_EInvoiceCredentials where iTagMasterId = @iTagMasterId",
-                    ref sError, iCompId, "@iTagMasterId", iMasterId);
-                if (ds == null)
-                {
-                    break;
-                }
-                if (ds.Tables[0].Rows.Count > 0)
-                {
-                    DataRow row = ds.Tables[0].Rows[0];
-                    return new GSTEInvoice
-                    {
-                        iTagMasterId = Convert.ToInt32(row["iTagMasterId"]),
-                        sUserName = Convert.ToString(row["sUserName"]),
-                        sPassword = Convert.ToString(row["sPassword"]),
-                        sGSTIN = Convert.ToString(row["sGSTIN"])
-                    };
-                }
-                if (string.IsNullOrEmpty(sMasterTableName))
-                {
-                    break;
-                }
-                DataSet dsParent = objReg.GetData("select ISNULL(iParentId, 0) from " + sMasterTableName + " where iMasterId = @iMasterId", ref sError, iCompId, "@iMasterId", iMasterId);
-                if (dsParent == null)
-                {
-                    break;
-                }
-                iMasterId = dsParent.Tables[0].Rows.Count == 0 ? 0 : Convert.ToInt32(dsParent.Tables[0].Rows[0][0]);
-            }
-            return new GSTEInvoice();
+            bool bFailed;
+            DataRow row = TagCredentialsRow(iCompId, iTag, iTagMasterId, "select iTagMasterId, sUserName, sPassword, ISNULL(sGSTIN, '') sGSTIN from cGST_EInvoiceCredentials where iTagMasterId = @iTagMasterId", ref sError, out bFailed);
+            return row == null ? new GSTEInvoice() : EInvoiceTagCredentials(row);
         }
     }
 }

@@ -199,20 +199,35 @@ namespace DradeVel.BL
         /// </summary>
         public GSTEWayBill GetEWayBillTagCredentials(int iCompId, int iTag, int iTagMasterId, ref string sError)
         {
+            bool bFailed;
+            DataRow row = TagCredentialsRow(iCompId, iTag, iTagMasterId, "select iTagMasterId, sEWBUserName, sEWBPassword, ISNULL(sGSTIN, '') sGSTIN from cGST_EWBCredentials where iTagMasterId = @iTagMasterId", ref sError, out bFailed);
+            if (bFailed)
+            {
+                return null;
+            }
+            return row == null ? new GSTEWayBill { bOnlineEwaybill_Tagwise = false } : EWayBillTagCredentials(row);
+        }
+
+        // The credentials row (sQuery, one tag master's row of a credentials table by
+        // @iTagMasterId) of the tag master or of the nearest group above it (iTag the tag's master
+        // type) that has one; null when none has. bFailed when a query fails (the reason in sError).
+        private DataRow TagCredentialsRow(int iCompId, int iTag, int iTagMasterId, string sQuery, ref string sError, out bool bFailed)
+        {
+            bFailed = false;
             BL_Registry objReg = new BL_Registry();
             string sMasterTableName = GetMasterTableName(iCompId, iTag, ref sError);
             int iMasterId = iTagMasterId;
             while (iMasterId > 0)
             {
-                DataSet ds = objReg.GetData("select iTagMasterId, sEWBUserName, sEWBPassword, ISNULL(sGSTIN, '') sGSTIN from cGST_EWBCredentials where iTagMasterId = @iTagMasterId",
-                    ref sError, iCompId, "@iTagMasterId", iMasterId);
+                DataSet ds = objReg.GetData(sQuery, ref sError, iCompId, "@iTagMasterId", iMasterId);
                 if (ds == null)
                 {
+                    bFailed = true;
                     return null;
                 }
                 if (ds.Tables[0].Rows.Count > 0)
                 {
-                    return EWayBillTagCredentials(ds.Tables[0].Rows[0]);
+                    return ds.Tables[0].Rows[0];
                 }
                 if (string.IsNullOrEmpty(sMasterTableName))
                 {
@@ -221,11 +236,12 @@ namespace DradeVel.BL
                 DataSet dsParent = objReg.GetData("select ISNULL(iParentId, 0) from " + sMasterTableName + " where iMasterId = @iMasterId", ref sError, iCompId, "@iMasterId", iMasterId);
                 if (dsParent == null)
                 {
+                    bFailed = true;
                     return null;
                 }
                 iMasterId = dsParent.Tables[0].Rows.Count == 0 ? 0 : Convert.ToInt32(dsParent.Tables[0].Rows[0][0]);
             }
-            return new GSTEWayBill { bOnlineEwaybill_Tagwise = false };
+            return null;
         }
 
         // A cGST_EWBCredentials row (tag master, user, password, GSTIN) as the tag's online e-way
@@ -249,18 +265,22 @@ namespace DradeVel.BL
         /// </summary>
         public GSTEInvoice GetEInvoiceTagCredentialsByGSTIN(int iCompId, string sGSTIN, ref string sError)
         {
-            GSTEInvoice objEInvoice = new GSTEInvoice();
             DataSet ds = new BL_Registry().GetData("select iTagMasterId, sUserName, sPassword, ISNULL(sGSTIN, '') sGSTIN from cGST_EInvoiceCredentials where sGSTIN = @sGSTIN",
                 ref sError, iCompId, "@sGSTIN", sGSTIN ?? "");
-            if (ds != null && ds.Tables[0].Rows.Count > 0)
+            return ds != null && ds.Tables[0].Rows.Count > 0 ? EInvoiceTagCredentials(ds.Tables[0].Rows[0]) : new GSTEInvoice();
+        }
+
+        // A cGST_EInvoiceCredentials row (tag master, user, password, GSTIN) as the tag's e-invoice
+        // credentials.
+        private static GSTEInvoice EInvoiceTagCredentials(DataRow row)
+        {
+            return new GSTEInvoice
             {
-                DataRow row = ds.Tables[0].Rows[0];
-                objEInvoice.iTagMasterId = Convert.ToInt32(row["iTagMasterId"]);
-                objEInvoice.sUserName = Convert.ToString(row["sUserName"]);
-                objEInvoice.sPassword = Convert.ToString(row["sPassword"]);
-                objEInvoice.sGSTIN = Convert.ToString(row["sGSTIN"]);
-            }
-            return objEInvoice;
+                iTagMasterId = Convert.ToInt32(row["iTagMasterId"]),
+                sUserName = Convert.ToString(row["sUserName"]),
+                sPassword = Convert.ToString(row["sPassword"]),
+                sGSTIN = Convert.ToString(row["sGSTIN"])
+            };
         }
     }
 }
