@@ -2,7 +2,6 @@ using FControls;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using TelsaRix.Schema;
-using TelsaRix.Schema.Classes;
 using System.IO.Compression;
 using System.Windows;
 using System.Windows.Controls;

@@ -54,7 +54,7 @@ namespace DradeVel.UI
                 // see false.
                 retVal = false;
                 FControls.FMessageBox.Show(ex.Message, "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Hand);
-                global::Almeno.Common.DataStructs.FConvert.LogFile("Almeno8GSTUI.log", DateTime.Now.ToString() + " [grdMainGSTR2A] BindDataToGSTR2ReportGrids : " + ex.Message);
+                global::Focus.Common.DataStructs.FConvert.LogFile("Almeno8GSTUI.log", DateTime.Now.ToString() + " [grdMainGSTR2A] BindDataToGSTR2ReportGrids : " + ex.Message);
             }
             return retVal;
 

@@ -1,7 +1,6 @@
 using DradeVel.BL;
 using FControls;
 using DradeVel.DataStructs;
-using DradeVel.UI.Lang;
 using Focus.Common.DataStructs;
 using System;
 using System.Collections.Generic;
@@ -15,12 +14,7 @@ using System.Web;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using DradeVel.DataStructs.Helpers;
-using DradeVel.UI.GST.WPF.FileConvert.GSTR3;
-using DradeVel.DataStructs.ClassExtensions;
 using Newtonsoft.Json;
-using DradeVel.UI.GST.WPF.GSP;
-using DradeVel.UI.Mapping.CustomMapping;
 
 namespace DradeVel.UI
 {

@@ -15,6 +15,7 @@ using Focus.Transactions.DataStructs;
 using Newtonsoft.Json.Linq;
 using System.Windows.Documents;
 using Newtonsoft.Json;
+using SetLog = TelsaRix.Schema.SetLog;
 
 namespace DradeVel.UI
 {

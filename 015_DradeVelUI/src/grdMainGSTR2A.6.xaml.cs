@@ -16,8 +16,6 @@ using DradeVel.UI;
 using System.Windows.Media.Animation;
 using Formatting = Newtonsoft.Json.Formatting;
 using Newtonsoft.Json;
-using Focus.GSTN.API.Requests;
-using Focus.GSTN.API.Responses;
 using Application = System.Windows.Forms.Application;
 
 

@@ -25,7 +25,6 @@ namespace DradeVel.UI
     using System.IO.Compression;
     using Newtonsoft.Json;
     using TelsaRix.Schema.Models;
-    using TelsaRix.Schema.Root;
 
     #endregion
 

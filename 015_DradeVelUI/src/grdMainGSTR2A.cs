@@ -19,6 +19,9 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using System.Data.OleDb;
+using B2B_Inward = TelsaRix.Schema.Models.GSTR2A.B2B_Inward;
+using CDN_Inward = TelsaRix.Schema.Models.GSTR2A.CDN_Inward;
+using ReturnsCredentials = TelbeDex.ReturnsCredentials;
 
 namespace DradeVel.UI
 {

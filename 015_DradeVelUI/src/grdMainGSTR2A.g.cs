@@ -1,7 +1,6 @@
 #pragma checksum "..\..\grdMainGSTR2A.xaml" "{406ea660-64cf-4c82-b6f0-42d48172a799}" "E7D3431024DC614BC5A4907DD44EB94C"
 
 using FControls;
-using FITTOOLS;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,7 +28,7 @@ namespace DradeVel.UI {
         private void ExportToExcel(FControls.FGrid FGridView, string sName) {
             try {
                 if (FGridView != null) {
-                    using (new DradeVel.BL.OverrideCursor(Cursors.Wait)) {
+                    using (new OverrideCursor(Cursors.Wait)) {
                         System.Data.DataTable dt = new System.Data.DataTable();
                         bool f = false;
                         if (FGridView != fgMatchedData && FGridView != fgMismatchedData) {
@@ -146,7 +145,7 @@ namespace DradeVel.UI {
                 }
             } catch (System.Exception ex) {
                 FControls.FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdMainGSTR2A] ExportToExcel : " + ex.Message);
+                global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdMainGSTR2A] ExportToExcel : " + ex.Message);
             }
         }
     }

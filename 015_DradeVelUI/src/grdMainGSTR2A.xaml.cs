@@ -13,6 +13,7 @@ using Focus.GSTN.API;
 using Focus.Common.DataStructs;
 using Focus.Transactions.UI;
 using FControls;
+using SetLog = TelsaRix.Schema.SetLog;
 
 namespace DradeVel.UI
 {

@@ -1,0 +1,8 @@
+namespace DradeVel.UI
+{
+    /// <summary>
+    /// The grouping key the GST return screens build from a row (VoucherNo, VType):
+    /// two keys are equal when every member is, so GroupBy/Distinct gather the rows that agree on all of them.
+    /// </summary>
+    public sealed record aa<TVoucherNo, TVType>(TVoucherNo VoucherNo, TVType VType);
+}
