@@ -139,7 +139,17 @@ namespace Focus.CoreTransaction.DataStructs
         QualityAssurance,
         ReplenishmentManual,
         Mergebin,
-        IMSalesOrder
+        IMSalesOrder,
+        // 010's entry window (FWindow) opens the assigned-users screens for these; numbered on, no
+        // source gives them
+        UserOutlet,
+        StockToActualUser,
+        UserDelegate,
+        UserOutletDelegate,
+        Customer,
+        UserSalesMan,
+        UserCashCounter,
+        ProductMRP
     }
 
    /// <summary>

@@ -20,6 +20,10 @@ namespace Focus.CoreTransaction.DataStructs
         // 010's PDC voucher details (the conversion of PDC vouchers and its grid screen); no source
         // gives their numbers: numbered on
         ConversionOfPdcVouchers = 7,
-        PDCScreen = 8
+        PDCScreen = 8,
+        // 010's entry window (FWindow): the bank reconciliation screen as cheque clearance and the
+        // bank deposit; no source gives their numbers: numbered on
+        ChequeClearance = 9,
+        VoucherEntryBankDeposit = 10
     }
 }

@@ -1,4 +1,3 @@
-using Focus.CoreTransaction.Receipts.UI;
 using Focus.Common.DataStructs;
 using Focus.CoreTransaction.BusinessObjects;
 using Focus.CoreTransaction.DataStructs;

@@ -114,7 +114,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Unadjusted Cheque (new)", () => new Focus.Transactions.UI.wndUnadjustChequeNew()),
             new KeyValuePair<string, Func<FrameworkElement>>("Batch Extra Fields", () => new Focus.Transactions.UI.wndBatchExtra()),
             new KeyValuePair<string, Func<FrameworkElement>>("Document Advanced Filter", () => new Focus.Transactions.UI.wndDocAdvanceFilter()),
-            new KeyValuePair<string, Func<FrameworkElement>>("Release Reservation", () => new Focus.Transactions.UI.VoucherPopups.wndReservationDelete()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Release Reservation", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.DeleteReservationVoucher)),
             new KeyValuePair<string, Func<FrameworkElement>>("EDI Schedule", () => new Focus.Transactions.UI.wndEDISchedule()),
             new KeyValuePair<string, Func<FrameworkElement>>("Home Views", () => new Focus.Transactions.UI.wndHomeView()),
             new KeyValuePair<string, Func<FrameworkElement>>("Document Set", () => new Focus.Transactions.UI.wndDocumentSet()),
@@ -145,48 +145,71 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Bill Adjustment", () => new Focus.Transactions.UI.wndBillAdjustment()),
             // 010_FocusCoreTransactionUI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),
-            new KeyValuePair<string, Func<FrameworkElement>>("Day In", () => new Focus.CoreTransaction.UI.wndDayIn()),
-            new KeyValuePair<string, Func<FrameworkElement>>("Day End", () => new Focus.CoreTransaction.UI.wndDayEnd(false, global::Focus.CoreTransaction.UI.GlobalPref.OutletID, global::Focus.CoreTransaction.UI.GlobalPref.CounterID, global::Focus.CoreTransaction.UI.GlobalPref.UserId)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Day In", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.DayIn)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Day End", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.DayEnd)),
             new KeyValuePair<string, Func<FrameworkElement>>("Void Adjustment", () => new Focus.CoreTransaction.UI.wndVoidAdjustment()),
             new KeyValuePair<string, Func<FrameworkElement>>("Create Forecast", () => new Focus.CoreTransaction.UI.wndCreateForecast()),
             new KeyValuePair<string, Func<FrameworkElement>>("Sales Forecasting", () => new Focus.CoreTransaction.UI.wndSalesForecasting()),
-            new KeyValuePair<string, Func<FrameworkElement>>("Stock Reconciliation", () => new Focus.CoreTransaction.UI.wndStockReconciliation(new int[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("Stock Reconciliation", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.StockReconciliation)),
             new KeyValuePair<string, Func<FrameworkElement>>("Budget", () => new Focus.CoreTransaction.UI.wndBudget(string.Empty)),
             new KeyValuePair<string, Func<FrameworkElement>>("Budget Plans", () => new Focus.CoreTransaction.UI.wndBudgetSearch()),
             new KeyValuePair<string, Func<FrameworkElement>>("Budget Planning", () => new Focus.CoreTransaction.UI.wndBudgetPlanning(new int[0])),
-            new KeyValuePair<string, Func<FrameworkElement>>("Budget Plan", () => new Focus.CoreTransaction.UI.wndBudgetPlan(new int[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("Budget Plan", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.BudgetPlan)),
             new KeyValuePair<string, Func<FrameworkElement>>("Alerts", () => new Focus.CoreTransaction.UI.wndAlert()),
             new KeyValuePair<string, Func<FrameworkElement>>("Alerts List", () => new Focus.CoreTransaction.UI.wndAlerts()),
-            new KeyValuePair<string, Func<FrameworkElement>>("POS Printer Configuration", () => new Focus.CoreTransaction.UI.wndPrinterConfiguration()),
+            new KeyValuePair<string, Func<FrameworkElement>>("POS Printer Configuration", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.PrinterConfiguration)),
             new KeyValuePair<string, Func<FrameworkElement>>("Bank Reconciliation Filter", () => new Focus.CoreTransaction.UI.wndBRSFilter(new Focus.Common.DataStructs.AdvanceFilterQuery[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("PDC Grid Customization", () => new Focus.CoreTransaction.UI.wndPDCGridCustomization(new System.Collections.ObjectModel.ObservableCollection<Focus.CoreTransaction.DataStructs.GridFields>())),
-            new KeyValuePair<string, Func<FrameworkElement>>("PDC Conversion", () => new Focus.CoreTransaction.UI.wndPDCConversion(new int[0])),
-            new KeyValuePair<string, Func<FrameworkElement>>("Auto Adjust Bills", () => new Focus.CoreTransaction.UI.wndAutoAdjust()),
+            new KeyValuePair<string, Func<FrameworkElement>>("PDC Conversion", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.PDCConversion)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Auto Adjust Bills", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.AutoAdjust)),
             new KeyValuePair<string, Func<FrameworkElement>>("Default Filter", () => new Focus.CoreTransaction.UI.wndCustomiseDefaultFilter()),
             new KeyValuePair<string, Func<FrameworkElement>>("Customer Reconciliation", () => new Focus.CoreTransaction.UI.wndCustReconciliation()),
             new KeyValuePair<string, Func<FrameworkElement>>("Employee Documents", () => new Focus.CoreTransaction.UI.wndEmployeeDocDetails(new int[0], 0)),
-            new KeyValuePair<string, Func<FrameworkElement>>("Stock Move", () => new Focus.CoreTransaction.UI.wndMove()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Stock Move", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.MoveScreen)),
             new KeyValuePair<string, Func<FrameworkElement>>("Assigned Users (outward)", () => new Focus.CoreTransaction.UI.wndAssignedUsers(global::Focus.CoreTransaction.DataStructs.AllocationType.Outward, new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Assigned Users (documents and lines)", () => new Focus.CoreTransaction.UI.wndAssignedUsersNew(global::Focus.CoreTransaction.DataStructs.AllocationType.Picking, new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Allocation Filter", () => new Focus.CoreTransaction.UI.wndFilter(global::Focus.CoreTransaction.DataStructs.AllocationType.IssueAllocation)),
             new KeyValuePair<string, Func<FrameworkElement>>("Allocation Grid Customization", () => new Focus.CoreTransaction.UI.wndGridCustomize(new Focus.CoreTransaction.DataStructs.GridCustomization[0], global::Focus.CoreTransaction.DataStructs.AllocationType.IssueAllocation)),
             new KeyValuePair<string, Func<FrameworkElement>>("Load Summary", () => new Focus.CoreTransaction.UI.wndLoadSummary(new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Assigned Users (quantity-wise)", () => new Focus.CoreTransaction.UI.wndAssignedUsersQuantitywise(global::Focus.CoreTransaction.DataStructs.AllocationType.IssueAllocation, new int[0])),
-            new KeyValuePair<string, Func<FrameworkElement>>("Bank Deposit", () => new Focus.CoreTransaction.UI.wndBankDeposit(global::Focus.CoreTransaction.DataStructs.ScreenTypeId.BankDeposit)),
-            new KeyValuePair<string, Func<FrameworkElement>>("Cheque Discounting", () => new Focus.CoreTransaction.UI.wndChequeDiscounting()),
-            new KeyValuePair<string, Func<FrameworkElement>>("Stock Allocation of Inwards", () => new Focus.CoreTransaction.UI.wndStockAllocationInwards(new int[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("Bank Deposit", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.BankDeposit)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Cheque Discounting", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.ChequeDiscounting)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Stock Allocation of Inwards", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.StockAllocationInwards)),
             new KeyValuePair<string, Func<FrameworkElement>>("Split Budget", () => new Focus.CoreTransaction.UI.wndSplitBudget(new Focus.CoreTransaction.DataStructs.BudgetPlanningDetails[0], false, 0, new int[0], 0)),
             new KeyValuePair<string, Func<FrameworkElement>>("Create Budget", () => new Focus.CoreTransaction.UI.wndCreateBudget(new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("PDC Voucher Details", () => new Focus.CoreTransaction.UI.wndPDCVoucherDetails(new int[0])),
-            new KeyValuePair<string, Func<FrameworkElement>>("PDC Voucher Details (grid)", () => new Focus.CoreTransaction.UI.wndPDCVoucherDetailsGrid(new int[0])),
-            new KeyValuePair<string, Func<FrameworkElement>>("Bank Statement Import", () => new Focus.CoreTransaction.UI.wndBRSImport(new int[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("PDC Voucher Details (grid)", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.PDCVoucherDetailsGrid)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Bank Statement Import", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.BRSImport)),
             new KeyValuePair<string, Func<FrameworkElement>>("Missing Entries", () => new Focus.CoreTransaction.UI.wndMissingEntries(new Focus.Common.DataStructs.BankData[0])),
-            new KeyValuePair<string, Func<FrameworkElement>>("Check References", () => new Focus.CoreTransaction.UI.wndCheckReferences(new int[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("Check References", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.CheckDisputeReferences)),
             new KeyValuePair<string, Func<FrameworkElement>>("Bank Reconciliation (BRS)", () => new Focus.CoreTransaction.UI.wndBRS(global::Focus.CoreTransaction.DataStructs.ScreenTypeId.frmBankReconciliation, new int[0])),
-            new KeyValuePair<string, Func<FrameworkElement>>("Bank Reconciliation", () => new Focus.CoreTransaction.UI.wndBankReconciliation(global::Focus.CoreTransaction.DataStructs.ScreenTypeId.BankReconciliation, new int[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("Bank Reconciliation", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.BankReconciliation)),
             new KeyValuePair<string, Func<FrameworkElement>>("PDC Reconciliation", () => new Focus.CoreTransaction.UI.wndBankReconciliation(global::Focus.CoreTransaction.DataStructs.ScreenTypeId.PDCReconciliation, new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Budget Planning Import", () => new Focus.CoreTransaction.UI.wndBudgetPlanningImport(new Focus.CoreTransaction.DataStructs.BudgetPlan { BRevision = new[] { new Focus.CoreTransaction.DataStructs.BudgetRevision() } }, false, string.Empty)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Cheque Clearance", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.ChequeClearance)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Assign Users (outlets)", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.AssignUsers)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Allocate Stock (users)", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.AllocteStock)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Assign Delegates", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.AssignDelegates)),
+            new KeyValuePair<string, Func<FrameworkElement>>("User Delegates (outlets)", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.UserDelegates)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Salesmen (customers)", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.SalesMens)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Stock by Product (outlets)", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.AllStockProduct)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Allocate Stock by Product (users)", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.AllocateStockProduct)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Stock by Product (salesmen)", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.UserSalesMensStockProduct)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Stock by Product (delegates)", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.UserDelegatesstockProduct)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Stock by Product (outlet delegates)", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.UserMngrDelegatesstockProduct)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Stock by Product (customers)", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.SalesMensStockProduct)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Stock by Product (cash counters)", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.UserCashCountersStockProduct)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Product MRP", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.ProductMRP)),
         };
+
+        /// <summary>
+        /// A screen of 010's entry window (FWindow.Open: the screen its type id picks); null when
+        /// the screen declines to open (its bShowScreen).
+        /// </summary>
+        private static FrameworkElement CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes eType)
+        {
+            return new global::Focus.CoreTransaction.UI.FWindow().Open(0, (int)eType, string.Empty, new int[0]) as FrameworkElement;
+        }
 
         /// <summary>
         /// The recent companies of this machine, as the login window read them.
@@ -218,6 +241,9 @@ namespace Focus.Company.UI
         /// </summary>
         public void OpenScreen(FrameworkElement objScreen, string strTitle)
         {
+            // an entry window's screen that declined to open
+            if (objScreen == null)
+                return;
             Window objWindow = objScreen as Window;
             if (objWindow != null)
             {
