@@ -128,5 +128,12 @@ namespace FControls
 		DateColumn = Date,
 		OptionColumn = OptionControl,
 		OptionsPicker = OptionControl,
+		// 015's GST preferences: the credentials grids' password, tag look-up and validate-button cells
+		// (other names)
+		TextBoxPassword = FPasswordBox,
+		Password = FPasswordBox,
+		OptionType = OptionControl,
+		Autocompletion = OptionControl,
+		Button = PopUp,
 	}
 }

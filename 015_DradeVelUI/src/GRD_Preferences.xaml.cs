@@ -14,7 +14,8 @@ using System.Diagnostics;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
+using Common = Focus.Common;
 
 
 
@@ -64,7 +65,7 @@ namespace DradeVel.UI
                         // With too many rows checked, every check is cleared and the user starts
                         // the selection again.
                         ResetFGridCheckBoxCheckedRows("Selection", fgEInvoiceVMapping);
-                        fgEInvoiceVMapping.Almeno();
+                        fgEInvoiceVMapping.Focus();
                     }
                     else
                     {
@@ -83,14 +84,14 @@ namespace DradeVel.UI
                             // stale selection.
                             ResetFGridCheckBoxCheckedRows("Selection", fgEInvoiceVMapping);
                             BindDGVEInvMapping();
-                            fgEInvoiceVMapping.Almeno();
+                            fgEInvoiceVMapping.Focus();
                         }
                     }
                 }
                 else
                 {
                     FControls.FMessageBox.Show("No data found.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Asterisk);
-                    fgEInvoiceVMapping.Almeno();
+                    fgEInvoiceVMapping.Focus();
                 }
             }
             catch (Exception ex)
@@ -109,7 +110,7 @@ namespace DradeVel.UI
                     List<string> lstMapEInv = GetMapEInvList("Selection", "iEInvoiceSId", "iVoucherType", fgEInvoiceVMapping);
                     if (lstMapEInv.Count > 0)
                     {
-                        FControls.FDtlsMessgebox oMBox = new FControls.FDtlsMessgebox();
+                        FDtlsMessgebox oMBox = new FDtlsMessgebox();
                         oMBox.AddOption("Ok", "It will delete the selected Row");
                         oMBox.AddOption("Cancel", "Return to screen");
                         oMBox.Show("e-Invoice Mapping deletion warning!", " Would you like to delete the selected Row.", " Else Select Cancel", false, true);
@@ -167,13 +168,13 @@ namespace DradeVel.UI
                     else
                     {
                         FControls.FMessageBox.Show("Check atleast one checkbox to delete.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Hand);
-                        fgEInvoiceVMapping.Almeno();
+                        fgEInvoiceVMapping.Focus();
                     }
                 }
                 else
                 {
                     FControls.FMessageBox.Show("No data found.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Asterisk);
-                    fgEInvoiceVMapping.Almeno();
+                    fgEInvoiceVMapping.Focus();
                 }
             }
             catch (Exception ex)
@@ -207,7 +208,7 @@ namespace DradeVel.UI
             return lstMapEInv;
         }
 
-        private void foptEInvDisSeparateMaster_LostAlmeno(object sender, RoutedEventArgs e)
+        private void foptEInvDisSeparateMaster_LostFocus(object sender, RoutedEventArgs e)
         {
             // The duplicate check only runs when both the shipping address and the e-Invoice
             // dispatch location use a separate master with a real selection. A SelectedID of 0
@@ -220,7 +221,7 @@ namespace DradeVel.UI
                     // Clearing to 0 forces a different dispatch master to be picked. The shipping
                     // selection is kept.
                     foptEInvDisSeparateMaster.SelectedID = 0;
-                    foptEInvDisSeparateMaster.Almeno1();
+                    foptEInvDisSeparateMaster.Focus1();
                 }
             }
         }
@@ -233,7 +234,7 @@ namespace DradeVel.UI
                 // index is used below.
                 if (fgEInvMultiEntity.SelectedRowIndex != null)
                 {
-                    FControls.FDtlsMessgebox oMBox = new FControls.FDtlsMessgebox();
+                    FDtlsMessgebox oMBox = new FDtlsMessgebox();
                     oMBox.AddOption("Ok", "It will delete the selected credentials");
                     oMBox.AddOption("Cancel", "Return to screen");
                     oMBox.Show("e-Invoice deletion warning! ", "Would you like to delete the selected credentials", " Else Select Cancel", false, true);
@@ -421,7 +422,7 @@ namespace DradeVel.UI
                 fgReturnsMultiEntity.GridRows = 12;
 
                 fgReturnsMultiEntity.DataBind();
-                fgReturnsMultiEntity.Almeno();
+                fgReturnsMultiEntity.Focus();
                 // Cell-leave handling fills GSTIN and the validate button from the chosen master.
                 fgReturnsMultiEntity.CellLeave += FgReturnsMultiEntity_CellLeave;
             }
@@ -462,7 +463,7 @@ namespace DradeVel.UI
                             fgReturnsMultiEntity.SetCellText(iRowIndex, iColIndex, "", true);
                             fgReturnsMultiEntity.SetCellText(iRowIndex, "sGSTIN", "");
                             fgReturnsMultiEntity.SetCellText(iRowIndex, "ValidateReturns", "");
-                            fgReturnsMultiEntity.Almeno();
+                            fgReturnsMultiEntity.Focus();
 
                         }
                     }
@@ -492,7 +493,7 @@ namespace DradeVel.UI
                                 fgReturnsMultiEntity.SetCellText(iRowIndex, "sMETagId", 0);
                                 fgReturnsMultiEntity.SetCellText(iRowIndex, "sGSTIN", "");
                                 fgReturnsMultiEntity.SetCellText(iRowIndex, "ValidateReturns", "");
-                                fgReturnsMultiEntity.Almeno();
+                                fgReturnsMultiEntity.Focus();
                             }
                         }
                         else
@@ -517,7 +518,7 @@ namespace DradeVel.UI
         {
             try
             {
-                using (DradeVel.BL.OverrideCursor oLoad = new DradeVel.BL.OverrideCursor(Cursors.Wait))
+                using (OverrideCursor oLoad = new OverrideCursor(Cursors.Wait))
                 {
                     CreateReturnsCredentialsFGridColumns();
                     // A null result means the call failed and sError holds the reason. An empty
@@ -566,7 +567,7 @@ namespace DradeVel.UI
             {
                 if (fgReturnsMultiEntity.SelectedRowIndex != null)
                 {
-                    FControls.FDtlsMessgebox oMBox = new FControls.FDtlsMessgebox();
+                    FDtlsMessgebox oMBox = new FDtlsMessgebox();
                     oMBox.AddOption("Ok", "It will delete the selected credentials");
                     oMBox.AddOption("Cancel", "Return to screen");
                     oMBox.Show("Returns deletion warning! ", "Would you like to delete the selected credentials", " Else Select Cancel", false, true);
@@ -621,7 +622,7 @@ namespace DradeVel.UI
             {
                 if (!string.IsNullOrWhiteSpace(ftxtReturnsUsername.Text))
                 {
-                    using (DradeVel.BL.OverrideCursor oLoad = new DradeVel.BL.OverrideCursor(Cursors.Wait))
+                    using (OverrideCursor oLoad = new OverrideCursor(Cursors.Wait))
                     {
                         // The trimmed username is written back so the box shows the same value
                         // that is validated and saved.
@@ -633,7 +634,7 @@ namespace DradeVel.UI
                         FileVersionInfo oVersionInfo = FileVersionInfo.GetVersionInfo(oAssembly.Location);
                         string sVersion = oVersionInfo.FileVersion;
                         SaveTaxpayerdetails(sCompanyCode, sVersion);
-                        DradeVel.DataStructs.ReturnsCredentials oCredentials = new DradeVel.DataStructs.ReturnsCredentials();
+                        TelbeDex.ReturnsCredentials oCredentials = new TelbeDex.ReturnsCredentials();
                         // Tag master id 0 marks the single-company credentials. Delete addresses
                         // the same record with company id and tag 0.
                         oCredentials.iTagMasterId = 0;
@@ -691,7 +692,7 @@ namespace DradeVel.UI
                 // Delete does nothing while the username box is blank.
                 if (!string.IsNullOrWhiteSpace(ftxtReturnsUsername.Text))
                 {
-                    using (DradeVel.BL.OverrideCursor oLoad = new DradeVel.BL.OverrideCursor(Cursors.Wait))
+                    using (OverrideCursor oLoad = new OverrideCursor(Cursors.Wait))
                     {
                         if (FControls.FMessageBox.Show("Are you sure you want to delete?", "Almeno8GST", MessageBoxButton.YesNo, MessageBoxImage.Asterisk) == MessageBoxResult.Yes)
                         {

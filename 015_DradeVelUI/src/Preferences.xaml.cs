@@ -7,21 +7,12 @@ using System.Windows.Controls;
 using System.Windows.Media;
 
 using FControls;
-using Focus8GSTUI.Focus8G_ST.Entity;
-using Focus8G_ST.Reports;
 using Newtonsoft.Json.Linq;
 using Focus.GSTN.API;
-using DradeVel.DataStructs.GSTR5A;
 using DradeVel.DataStructs;
 using DradeVel.BL;
 using Focus.Common.DataStructs;
-using Focus8GSTUI.Focus8G_ST.Navigation;
 using Microsoft.Win32;
-using DradeVel.DataStructs.GSTR2B;
-using Focus.UI;
-using DradeVel.BE;
-using DradeVel.DataStructs.GSTR3B.EInvoice;
-using DradeVel.DataStructs.GSTR3B.JsonClasses;
 
 
 namespace DradeVel.UI
@@ -53,7 +44,7 @@ namespace DradeVel.UI
                     HeaderText = "Select",
                     DataPropertyname = "Selection",
                     Name = "Selection",
-                    ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left,
+                    ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left,
                     ColumnType = GridColumnType.CheckBox,
                     DataType = ColumnDataType.Bool,
                     Width = 40
@@ -69,7 +60,7 @@ namespace DradeVel.UI
                     DataPropertyname = "iSId",
                     Name = "iSId",
                     ColumnType = GridColumnType.None,
-                    ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left,
+                    ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left,
                     ReadOnly = true,
                     Hidden = true,
                     DataType = ColumnDataType.Int,
@@ -86,7 +77,7 @@ namespace DradeVel.UI
                     Name = "iVoucherType",
                     DataType = ColumnDataType.Int,
                     ColumnType = GridColumnType.OptionControl,
-                    OptType = Focus.Common.DataStructs.OptionControlType.OptionBox,
+                    OptType = global::Focus.Common.DataStructs.OptionControlType.OptionBox,
                     TableView = string.Format("cCore_Vouchers_{0}", BL.GetiYearID.iYearID),
                     Filter = string.Format("(iVoucherType&0xff00) IN (768,1280,2560,6400,2304,7936,8192,3328,1792,5632,3840,7424,4096,4608,4864,6144,6912,2048)"),
                     DisplayColumn = "sName",
@@ -103,7 +94,7 @@ namespace DradeVel.UI
                     DataPropertyname = "sSectionName",
                     Name = "sSectionName",
                     ColumnType = GridColumnType.None,
-                    ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left,
+                    ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left,
                     DataType = ColumnDataType.String,
                     ReadOnly = true,
                     Width = 180
@@ -118,7 +109,7 @@ namespace DradeVel.UI
                     DataPropertyname = "sNatureofDocument",
                     Name = "sNatureofDocument",
                     ColumnType = GridColumnType.None,
-                    ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left,
+                    ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left,
                     DataType = ColumnDataType.String,
                     ReadOnly = true,
                     Width = 130
@@ -134,7 +125,7 @@ namespace DradeVel.UI
                     DataPropertyname = "sRetrunName",
                     Name = "sRetrunName",
                     ColumnType = GridColumnType.None,
-                    ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left,
+                    ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left,
                     DataType = ColumnDataType.String,
                     ReadOnly = true,
                     Hidden = true,
@@ -150,7 +141,7 @@ namespace DradeVel.UI
                     DataPropertyname = "bBTypeselection",
                     Name = "bBTypeselection",
                     ColumnType = GridColumnType.None,
-                    ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left,
+                    ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left,
                     DataType = ColumnDataType.String,
                     ReadOnly = true,
                     Hidden = true,
@@ -166,7 +157,7 @@ namespace DradeVel.UI
                     DataPropertyname = "bCreateExtrafieldsIndiffTab",
                     Name = "bCreateExtrafieldsIndiffTab",
                     ColumnType = GridColumnType.None,
-                    ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left,
+                    ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left,
                     ReadOnly = true,
                     DataType = ColumnDataType.String,
                     Hidden = true,
@@ -182,7 +173,7 @@ namespace DradeVel.UI
                     DataPropertyname = "iDCType",
                     Name = "iDCType",
                     ColumnType = GridColumnType.None,
-                    ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left,
+                    ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left,
                     ReadOnly = true,
                     Hidden = true,
                     DataType = ColumnDataType.Int,
@@ -197,7 +188,7 @@ namespace DradeVel.UI
                     DataPropertyname = "bValidateGSTIN",
                     Name = "bValidateGSTIN",
                     ColumnType = GridColumnType.None,
-                    ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left,
+                    ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left,
                     ReadOnly = true,
                     DataType = ColumnDataType.String,
                     Hidden = true,
@@ -213,7 +204,7 @@ namespace DradeVel.UI
                     DataPropertyname = "bEWayBill",
                     Name = "bEWayBill",
                     ColumnType = GridColumnType.None,
-                    ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left,
+                    ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left,
                     ReadOnly = true,
                     DataType = ColumnDataType.String,
                     Hidden = true,
@@ -272,7 +263,7 @@ namespace DradeVel.UI
                 column.Name = "Select";
                 column.ColumnType = GridColumnType.CheckBox;
                 column.DataType = ColumnDataType.Bool;
-                column.ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Center;
+                column.ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Center;
                 column.Hidden = false;
                 column.Width = 35;
 
@@ -288,7 +279,7 @@ namespace DradeVel.UI
                     DataPropertyname = "iPAId",
                     Name = "iPAId",
                     ColumnType = GridColumnType.None,
-                    ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left,
+                    ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left,
                     ReadOnly = false,
                     Hidden = true,
                     DataType = ColumnDataType.String,
@@ -305,7 +296,7 @@ namespace DradeVel.UI
                     DataPropertyname = "iCDId",
                     Name = "iCDId",
                     ColumnType = GridColumnType.None,
-                    ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left,
+                    ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left,
                     ReadOnly = false,
                     Hidden = true,
                     DataType = ColumnDataType.String,
@@ -323,7 +314,7 @@ namespace DradeVel.UI
                     DataPropertyname = "bProvAsst",
                     Name = "bProvAsst",
                     ColumnType = GridColumnType.None,
-                    ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left,
+                    ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left,
                     ReadOnly = false,
                     Hidden = true,
                     DataType = ColumnDataType.String,
@@ -340,7 +331,7 @@ namespace DradeVel.UI
                     DataPropertyname = "sOrderNo",
                     Name = "sOrderNo",
                     ColumnType = GridColumnType.None,
-                    ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left,
+                    ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left,
                     DataType = ColumnDataType.String,
                     ReadOnly = true,
                     Width = 150
@@ -358,7 +349,7 @@ namespace DradeVel.UI
                     DataPropertyname = "iOrderDate",
                     Name = "iOrderDate",
                     ColumnType = GridColumnType.None,
-                    ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left,
+                    ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left,
                     DataType = ColumnDataType.String,
                     ReadOnly = true,
                     Width = 150
@@ -375,7 +366,7 @@ namespace DradeVel.UI
                     DataPropertyname = "iProvAsstWef",
                     Name = "iProvAsstWef",
                     ColumnType = GridColumnType.None,
-                    ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left,
+                    ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left,
                     DataType = ColumnDataType.String,
                     ReadOnly = true,
                     Width = 130
@@ -393,7 +384,7 @@ namespace DradeVel.UI
                     DataPropertyname = "iProvAsstWet",
                     Name = "iProvAsstWet",
                     ColumnType = GridColumnType.None,
-                    ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left,
+                    ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left,
                     DataType = ColumnDataType.String,
                     ReadOnly = true,
                     Width = 130
@@ -411,7 +402,7 @@ namespace DradeVel.UI
                     DataPropertyname = "iExtProvAsstWef",
                     Name = "iExtProvAsstWef",
                     ColumnType = GridColumnType.None,
-                    ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left,
+                    ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left,
                     DataType = ColumnDataType.String,
                     ReadOnly = true,
                     Width = 150
@@ -429,7 +420,7 @@ namespace DradeVel.UI
                     DataPropertyname = "iExtProvAsstWet",
                     Name = "iExtProvAsstWet",
                     ColumnType = GridColumnType.None,
-                    ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left,
+                    ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left,
                     DataType = ColumnDataType.String,
                     ReadOnly = true,
                     Width = 150
@@ -447,7 +438,7 @@ namespace DradeVel.UI
                     DataPropertyname = "bExtendProvAsst",
                     Name = "bExtendProvAsst",
                     ColumnType = GridColumnType.None,
-                    ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left,
+                    ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left,
                     DataType = ColumnDataType.String,
                     ReadOnly = true,
                     Hidden = true,
@@ -506,7 +497,7 @@ namespace DradeVel.UI
                     DataPropertyname = "iCDId",
                     Name = "iCDId",
                     ColumnType = GridColumnType.None,
-                    ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left,
+                    ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left,
                     ReadOnly = false,
                     Hidden = true,
                     DataType = ColumnDataType.String,
@@ -525,7 +516,7 @@ namespace DradeVel.UI
                     DataPropertyname = "iITCId",
                     Name = "iITCId",
                     ColumnType = GridColumnType.None,
-                    ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left,
+                    ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left,
                     ReadOnly = false,
                     Hidden = true,
                     DataType = ColumnDataType.String,
@@ -543,7 +534,7 @@ namespace DradeVel.UI
                     DataPropertyname = "Wefdt",
                     Name = "Wefdt",
                     ColumnType = GridColumnType.Date,
-                    ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Left,
+                    ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Left,
                     DataType = ColumnDataType.Int,
                     Width = 180
                 };
@@ -558,7 +549,7 @@ namespace DradeVel.UI
                     DataPropertyname = "fPerofTax",
                     Name = "fPerofTax",
                     ColumnType = GridColumnType.None,
-                    ColumnAlignment = Focus.Common.DataStructs.ColumnAlignment.Right,
+                    ColumnAlignment = global::Focus.Common.DataStructs.ColumnAlignment.Right,
                     DataType = ColumnDataType.Double,
                     Width = 180
                 };
@@ -694,7 +685,7 @@ namespace DradeVel.UI
             {
                 // A multi-entity company needs at least one accounting tag. With none, the box is
                 // unticked again and nothing else changes.
-                List<IDName> oIDName = objBLGen.GetFATag(ref sError);
+                List<IdNamePair> oIDName = objBLGen.GetFATag(ref sError);
                 if (oIDName.Count >= 1)
                 {
                     foptMultiEntity.IsEnabled = true;
@@ -791,7 +782,7 @@ namespace DradeVel.UI
                 // The state code is taken from the first mandatory value of the selected option,
                 // so the option's mandatory columns must keep the code in position 0. Casting to
                 // string[] throws if that value is shaped differently.
-                ftxtCompStateCode.Text = ((string[])foptState.MandatoryVals)[0].ToString();
+                ftxtCompStateCode.Text = ((string[])foptState.MandatoryValues)[0].ToString();
 
                 //Duiu validation
                 if (!string.IsNullOrWhiteSpace(ftxtCompStateCode.Text))

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Controls;
 using System.Windows;
 using FControls;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 
@@ -67,7 +67,7 @@ namespace DradeVel.UI
                 if (chkMultiEntity.IsChecked.Value && foptMultiEntity.SelectedID <= 0)
                 {
                     FMessageBox.Show("Multiple Entity selection is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                    foptMultiEntity.Almeno1();
+                    foptMultiEntity.Focus1();
                     return IsValid = false;
                 }
                 // ISD and multi-entity exempt the company, bank, payment and signing checks below.
@@ -78,7 +78,7 @@ namespace DradeVel.UI
                     if (string.IsNullOrEmpty(ftxtISDGSTIN.Text))
                     {
                         FMessageBox.Show("GSTIN of ISD is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                        ftxtISDGSTIN.Almeno();
+                        ftxtISDGSTIN.Focus();
                         return IsValid = false;
                     }
                 }
@@ -92,38 +92,38 @@ namespace DradeVel.UI
                     if (string.IsNullOrEmpty(ftxtCompName.Text))
                     {
                         FMessageBox.Show("Name is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                        ftxtCompName.Almeno();
+                        ftxtCompName.Focus();
                         return IsValid = false;
                     }
                     if (string.IsNullOrEmpty(ftxtLegalName.Text))
                     {
                         FMessageBox.Show("Legal Name is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                        ftxtLegalName.Almeno();
+                        ftxtLegalName.Focus();
                         return IsValid = false;
                     }
                     if (string.IsNullOrEmpty(ftxtCompGSTIN.Text))
                     {
                         FMessageBox.Show("GSTIN is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                        ftxtCompGSTIN.Almeno();
+                        ftxtCompGSTIN.Focus();
                         return IsValid = false;
                     }
 
                     if (foptState.SelectedID <= 0)
                     {
                         FMessageBox.Show("State Name selection is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                        foptState.Almeno1();
+                        foptState.Focus1();
                         return IsValid = false;
                     }
                     if (string.IsNullOrEmpty(ftxtCompPIN.Text))
                     {
                         FMessageBox.Show("Company PIN is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                        ftxtCompPIN.Almeno();
+                        ftxtCompPIN.Focus();
                         return IsValid = false;
                     }
                     if (string.IsNullOrEmpty(ftxtCompPAN.Text))
                     {
                         FMessageBox.Show("Company PAN is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                        ftxtCompPAN.Almeno();
+                        ftxtCompPAN.Focus();
                         return IsValid = false;
                     }
                     // SelectedIndex is -1 when nothing is chosen. The drop-down is opened so the
@@ -131,26 +131,26 @@ namespace DradeVel.UI
                     if (fcboTaxPayersType.SelectedIndex < 0)
                     {
                         FMessageBox.Show("Type of Taxpayer is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                        fcboTaxPayersType.Almeno();
+                        fcboTaxPayersType.Focus();
                         fcboTaxPayersType.IsDropDownOpen = true;
                         return IsValid = false;
                     }
                     if (string.IsNullOrEmpty(ftxtCompBankName.Text))
                     {
                         FMessageBox.Show("Name of the Bank is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                        ftxtCompBankName.Almeno();
+                        ftxtCompBankName.Focus();
                         return IsValid = false;
                     }
                     if (string.IsNullOrEmpty(ftxtCompBankBranch.Text))
                     {
                         FMessageBox.Show("Branch is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                        ftxtCompBankBranch.Almeno();
+                        ftxtCompBankBranch.Focus();
                         return IsValid = false;
                     }
                     if (string.IsNullOrEmpty(ftxtCompBankAcctNo.Text))
                     {
                         FMessageBox.Show("Account No is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                        ftxtCompBankAcctNo.Almeno();
+                        ftxtCompBankAcctNo.Focus();
                         return IsValid = false;
                     }
                     // With the B2C QR code on, the IFSC and UPI ID are required. With it off, the
@@ -161,13 +161,13 @@ namespace DradeVel.UI
                         if (string.IsNullOrEmpty(ftxtBranchIFSC.Text))
                         {
                             FMessageBox.Show("Branch IFSC is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                            ftxtBranchIFSC.Almeno();
+                            ftxtBranchIFSC.Focus();
                             return IsValid = false;
                         }
                         if (string.IsNullOrEmpty(ftxtUPIID.Text))
                         {
                             FMessageBox.Show("UPI ID is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                            ftxtUPIID.Almeno();
+                            ftxtUPIID.Focus();
                             return IsValid = false;
                         }
                     }
@@ -179,7 +179,7 @@ namespace DradeVel.UI
                         {
                             tabIntegration.IsSelected = true;
                             FMessageBox.Show("Mobile No is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                            ftxtInMobileNo.Almeno();
+                            ftxtInMobileNo.Focus();
                             return IsValid = false;
                         }
 
@@ -187,14 +187,14 @@ namespace DradeVel.UI
                         {
                             tabIntegration.IsSelected = true;
                             FMessageBox.Show("City is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                            foptCity.Almeno1();
+                            foptCity.Focus1();
                             return IsValid = false;
                         }
                         if (string.IsNullOrEmpty(ftxtInEmail.Text))
                         {
                             tabIntegration.IsSelected = true;
                             FMessageBox.Show("Email is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                            ftxtInEmail.Almeno();
+                            ftxtInEmail.Focus();
                             return IsValid = false;
                         }
                     }
@@ -204,13 +204,13 @@ namespace DradeVel.UI
                     if ((!rbShipAddrAccountsMaster.IsChecked.Value && !rbShipAddrSeparateMaster.IsChecked.Value && !rbShipAddrVoucherLevel.IsChecked.Value))
                     {
                         FMessageBox.Show("At least one Shipping address selection is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                        gbShippingDetails.Almeno();
+                        gbShippingDetails.Focus();
                         return IsValid = false;
                     }
                     if (rbShipAddrSeparateMaster.IsChecked.Value && foptShipAddrSeparateMaster.SelectedID <= 0)
                     {
                         FMessageBox.Show("Shipping address is a separate master selection is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                        foptShipAddrSeparateMaster.Almeno1();
+                        foptShipAddrSeparateMaster.Focus1();
                         return IsValid = false;
                     }
                     // Signing checks run only when the loaded business object reports ISD off.
@@ -222,7 +222,7 @@ namespace DradeVel.UI
                             if (string.IsNullOrEmpty(ftxtPAN.Text))
                             {
                                 FMessageBox.Show("PAN is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                                ftxtPAN.Almeno();
+                                ftxtPAN.Focus();
                                 return IsValid = false;
                             }
                             // A PAN that is present is still checked for format, so the check for
@@ -230,7 +230,7 @@ namespace DradeVel.UI
                             if (!objBE.IsValidPAN(ftxtPAN.Text))
                             {
                                 FMessageBox.Show("Invalid PAN.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                                ftxtPAN.Almeno();
+                                ftxtPAN.Focus();
                                 return IsValid = false;
                             }
 
@@ -240,7 +240,7 @@ namespace DradeVel.UI
                             if (string.IsNullOrEmpty(ftxtAadharNumber.Text))
                             {
                                 FMessageBox.Show("Aadhar Number is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                                ftxtAadharNumber.Almeno();
+                                ftxtAadharNumber.Focus();
                                 return IsValid = false;
                             }
                             // Only the length is checked here: exactly 12 characters. The content
@@ -248,7 +248,7 @@ namespace DradeVel.UI
                             if (ftxtAadharNumber.Text.Length != 12)
                             {
                                 FMessageBox.Show("Invalid Aadhar Number.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                                ftxtAadharNumber.Almeno();
+                                ftxtAadharNumber.Focus();
                                 return IsValid = false;
                             }
                         }
@@ -272,7 +272,7 @@ namespace DradeVel.UI
                     {
                         tabeInvoice.IsSelected = true;
                         FMessageBox.Show("e-Invoice Dispatch details from separate master selection is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                        foptEInvDisSeparateMaster.Almeno1();
+                        foptEInvDisSeparateMaster.Focus1();
                         return IsValid = false;
                     }
                     if (!chkMultiEntity.IsChecked.Value)
@@ -281,14 +281,14 @@ namespace DradeVel.UI
                         {
                             tabeInvoice.IsSelected = true;
                             FMessageBox.Show("e-Invoice User Name is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                            ftxteInvUsername.Almeno();
+                            ftxteInvUsername.Focus();
                             return IsValid = false;
                         }
                         if (string.IsNullOrWhiteSpace(ftxteInvPassword.Text))
                         {
                             tabeInvoice.IsSelected = true;
                             FMessageBox.Show("e-Invoice Password is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                            ftxteInvPassword.Almeno();
+                            ftxteInvPassword.Focus();
                             return IsValid = false;
                         }
                         // This address lives on the integration tab, not the e-invoice tab, even
@@ -297,7 +297,7 @@ namespace DradeVel.UI
                         {
                             tabIntegration.IsSelected = true;
                             FMessageBox.Show("Address1 is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                            ftxtInAddress.Almeno();
+                            ftxtInAddress.Focus();
                             return IsValid = false;
                         }
                     }
@@ -308,21 +308,21 @@ namespace DradeVel.UI
                 {
                     tabMiscellaneous.IsSelected = true;
                     FMessageBox.Show("Atlest one row is mandatory in ITC on Capital Goods  grid.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                    fgEligibleCapitalGoodsTaxes.Almeno();
+                    fgEligibleCapitalGoodsTaxes.Focus();
                     return IsValid = false;
                 }
                 if (rbECommSeparateMaster.IsChecked.Value && foptECommSeparateMaster.SelectedID <= 0)
                 {
                     tabMiscellaneous.IsSelected = true;
                     FMessageBox.Show("E-Commerce Operator as a separate master selection is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                    foptECommSeparateMaster.Almeno1();
+                    foptECommSeparateMaster.Focus1();
                     return IsValid = false;
                 }
                 if (rbeTINExtraField.IsChecked.Value && string.IsNullOrEmpty(ftxteTINExtraField.Text))
                 {
                     tabMiscellaneous.IsSelected = true;
                     FMessageBox.Show("eTIN as extra field is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                    ftxteTINExtraField.Almeno();
+                    ftxteTINExtraField.Focus();
                     return IsValid = false;
                 }
 
@@ -332,21 +332,21 @@ namespace DradeVel.UI
                 {
                     tabeWayBill.IsSelected = true;
                     FMessageBox.Show("Mobile Number is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                    ftxteWayBillMobileNo.Almeno();
+                    ftxteWayBillMobileNo.Focus();
                     return IsValid = false;
                 }
                 if (!chkMultiEntity.IsChecked.Value && rbeWayBillOnline.IsChecked.Value && (string.IsNullOrEmpty(ftxteWayBillUsername.Text)))
                 {
                     tabeWayBill.IsSelected = true;
                     FMessageBox.Show("UserName is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                    ftxteWayBillUsername.Almeno();
+                    ftxteWayBillUsername.Focus();
                     return IsValid = false;
                 }
                 if (!chkMultiEntity.IsChecked.Value && rbeWayBillOnline.IsChecked.Value && (string.IsNullOrEmpty(ftxteWayBillPassword.Text)))
                 {
                     tabeWayBill.IsSelected = true;
                     FMessageBox.Show("Password is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                    ftxteWayBillPassword.Almeno();
+                    ftxteWayBillPassword.Focus();
                     return IsValid = false;
                 }
             }

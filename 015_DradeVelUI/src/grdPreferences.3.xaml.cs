@@ -9,6 +9,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using FControls;
 using Focus.Common.DataStructs;
+using Common = Focus.Common;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using Focus.GSTN.API.Clients;
@@ -1503,7 +1504,7 @@ namespace DradeVel.UI
                                     }
 
 
-                                    List<IDName> lstSal = objBLGen.GetVTypesByBaseVType("3328,6144,6912,5632,1792,4096,3840,7424,2048", ref sError, 0);
+                                    List<IdNamePair> lstSal = objBLGen.GetVTypesByBaseVType("3328,6144,6912,5632,1792,4096,3840,7424,2048", ref sError, 0);
                                     if (!string.IsNullOrEmpty(sError))
                                         Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdPreferences] SavePreferencesDetails : GetVTypesByBaseVType Sales -  " + sError);
 

@@ -16,7 +16,7 @@ using MessageBox = System.Windows.MessageBox;
 using Newtonsoft.Json;
 using Focus.GSTN.API;
 using Newtonsoft.Json.Linq;
-using Focus.GSTN;
+using GSTN = Focus.GSTN;
 using Focus.Transactions.UI;
 using Color = System.Windows.Media.Color;
 
@@ -127,7 +127,7 @@ namespace DradeVel.UI
                             chkMultiEntity.IsChecked = true;
                             foptMultiEntity.IsEnabled = false;
                             foptMultiEntity.SelectedID = objPref.iTag;
-                            List<IDName> lsttag = objBLGen.GetFATag(ref sError);
+                            List<IdNamePair> lsttag = objBLGen.GetFATag(ref sError);
                             // If exactly one tag master exists, its name is used. Otherwise the
                             // name shown in the tag picker is used.
                             if (lsttag.Count == 1)

@@ -201,7 +201,7 @@ namespace DradeVel.UI
                 // When the first mandatory value of the selected product is "True", the selection
                 // is expanded into its child products through GetGroupProducts. Otherwise the
                 // single selected product is added.
-                if (((string[])foptProduct.MandatoryVals)[0].Equals("True"))
+                if (((string[])foptProduct.MandatoryValues)[0].Equals("True"))
                 {
                     lstChildProducts = objBLPref.GetGroupProducts(iCompId, foptProduct.SelectedID, ref sError);
                     if (lstChildProducts.Count > 0)
@@ -800,7 +800,7 @@ namespace DradeVel.UI
             {
                 // ShowDialog blocks until the mapping window closes, so the grid is reloaded only
                 // afterwards and shows any changes made there.
-                wndVoucherFieldsMapping wnd = new wndVoucherFieldsMapping(true);
+                wndVoucherFieldsMapping wnd = new wndVoucherFieldsMapping(true, new string[0]);
                 wnd.ShowDialog();
                 BindVoucherMappingFGrid();
             }

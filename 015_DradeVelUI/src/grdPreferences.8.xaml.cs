@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using DradeVel.BL;
-using DradeVel.BL.Helpers;
 using DradeVel.DataStructs;
 using Focus.Common.DataStructs;
 using FControls;
@@ -11,7 +10,6 @@ using System.Windows.Controls;
 using System.Reflection;
 using System.Data;
 using System.Diagnostics;
-using DradeVel.BL.Administrator;
 using System.Windows.Media;
 using System.Web.Script.Serialization;
 using System.Linq;
@@ -20,7 +18,6 @@ using Newtonsoft.Json;
 using Focus.GSTN.API.Models.EWayBill;
 using Focus.GSTN.API;
 using Focus.GSTN.API.Clients;
-using Focus.GSTN.API.Models.Base;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 
@@ -146,7 +143,7 @@ namespace DradeVel.UI
                     if (lstGSTEWayBillValidate.Count > 0)
                     {
                         List<GSTEWayBill> lstGSTEWayBillTemp = new List<GSTEWayBill>();
-                        string sCompanyCode = Focus.Common.DataStructs.FConvert.CompanyCodeFromId(this.iCompId);
+                        string sCompanyCode = global::Focus.Common.DataStructs.FConvert.CompanyCodeFromId(this.iCompId);
                         EWayBill objEWayBillAlready = new EWayBill();
                         string sCDID = objBLGen.GETFocus_CDID(false);
                         // An empty CDID is sent as 0 rather than failing the conversion.

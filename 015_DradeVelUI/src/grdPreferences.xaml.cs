@@ -1,5 +1,6 @@
 using FControls;
 using Newtonsoft.Json;
+using GST = DradeVel;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -66,12 +67,12 @@ namespace DradeVel.UI
         List<DradeVel.DataStructs.IDNameTag> lstEInvMastersData = new List<DradeVel.DataStructs.IDNameTag>();
 
         //Storing GSTR Online Masters List
-        List<DradeVel.DataStructs.ReturnsCredentials> lstGSTROnlineMastersData = new List<DradeVel.DataStructs.ReturnsCredentials>();
+        List<TelbeDex.ReturnsCredentials> lstGSTROnlineMastersData = new List<TelbeDex.ReturnsCredentials>();
 
         //For changing existing credentials mapping while changing in credentials
         List<DradeVel.DataStructs.GSTEWayBill> lstEWBOnlineExistsData = new List<DradeVel.DataStructs.GSTEWayBill>();
         List<DradeVel.DataStructs.GSTEInvoice> lstEInvOnlineExistsData = new List<DradeVel.DataStructs.GSTEInvoice>();
-        List<DradeVel.DataStructs.ReturnsCredentials> lstReturnsOnlineExistsData = new List<DradeVel.DataStructs.ReturnsCredentials>();
+        List<TelbeDex.ReturnsCredentials> lstReturnsOnlineExistsData = new List<TelbeDex.ReturnsCredentials>();
 
         //System Preferences - EInvoice
         DradeVel.DataStructs.GSTEInvoice objEInvoice = new DradeVel.DataStructs.GSTEInvoice();
@@ -98,16 +99,16 @@ namespace DradeVel.UI
 
                 // The wait cursor covers the whole setup; each logging call inside swaps in an
                 // arrow cursor for its own duration.
-                using (new DradeVel.BL.OverrideCursor(Cursors.Wait))
+                using (new OverrideCursor(Cursors.Wait))
                 {
                     //State Tag Creation
                     objBLPref.StateTagCreation(iCompId, Convert.ToInt32(Application.Current.Properties["LogId"]), ref sError);
                     // A state-tag error is only logged; setup goes on to the country tags.
                     if (!string.IsNullOrEmpty(sError))
                     {
-                        using (new DradeVel.BL.OverrideCursor(Cursors.Arrow))
+                        using (new OverrideCursor(Cursors.Arrow))
                         {
-                            Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdPreferences] grdPreferences : StateTagCreation -  " + sError);
+                            global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdPreferences] grdPreferences : StateTagCreation -  " + sError);
                         }
                     }
 
@@ -138,7 +139,7 @@ namespace DradeVel.UI
                                         stringurl = "http://" + serverName + "/Focus8API/List/Company";
                                 }
                                 else
-                                    Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdPreferences] grdPreferences : " + AppDomain.CurrentDomain.BaseDirectory.ToString() + " -> ERPXML -> ServerSettings.xml file not found.");
+                                    global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdPreferences] grdPreferences : " + AppDomain.CurrentDomain.BaseDirectory.ToString() + " -> ERPXML -> ServerSettings.xml file not found.");
 
                                 if (!string.IsNullOrWhiteSpace(stringurl))
                                 {
@@ -179,9 +180,9 @@ namespace DradeVel.UI
                                                     FControls.FMessageBox.Show("Focus8API.msi service is unavailable in your server.", "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
                                                 else
                                                 {
-                                                    using (new DradeVel.BL.OverrideCursor(Cursors.Arrow))
+                                                    using (new OverrideCursor(Cursors.Arrow))
                                                     {
-                                                        Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() +
+                                                        global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() +
                                                         " [grdPreferences] grdPreferences : ExpImpPointTagCreation -  " + sError);
                                                     }
                                                 }
@@ -199,7 +200,7 @@ namespace DradeVel.UI
                                 // This handles only WebException from the list call. Other
                                 // exceptions, such as a JSON parse failure, go to the outer catch
                                 // and are only logged.
-                                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [Controller] 8API WebException :" + w.Message + "   " + w.InnerException);
+                                global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [Controller] 8API WebException :" + w.Message + "   " + w.InnerException);
 
                                 // Response is null when no HTTP reply came back (for example DNS
                                 // or timeout), so that case falls to the generic message.
@@ -220,7 +221,7 @@ namespace DradeVel.UI
                     }
                     catch (Exception ex)
                     {
-                        Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [Controller] 8API List-Company :" + ex.Message.ToString());
+                        global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [Controller] 8API List-Company :" + ex.Message.ToString());
                     }
 
                     //Option Control For Product
@@ -271,7 +272,7 @@ namespace DradeVel.UI
                     }
 
                     // The Returns tab is shown only when the returns API flag is on.
-                    if (Focus.GSTN.API.GSTNConstants.GSTReturnsAPIEnable == true)
+                    if (global::Focus.GSTN.API.GSTNConstants.GSTReturnsAPIEnable == true)
                         tabReturns.Visibility = Visibility.Visible;
                     else
                         tabReturns.Visibility = Visibility.Collapsed;
@@ -344,7 +345,7 @@ namespace DradeVel.UI
             catch (Exception ex)
             {
                 // Any setup failure is logged and also shown to the user.
-                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdPreferences] grdPreferences : " + ex.Message);
+                global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdPreferences] grdPreferences : " + ex.Message);
                 FControls.FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }

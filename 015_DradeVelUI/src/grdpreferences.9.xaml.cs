@@ -12,14 +12,14 @@ using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Input;
 
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using Almeno.GSTN.API;
-using Almeno.GSTN.API.Clients;
-using Almeno.GSTN.API.Helpers;
-using Almeno.GSTN.API.Models.EWayBill;
+using Focus.GSTN.API;
+using Focus.GSTN.API.Clients;
+using Focus.GSTN.API.Models.EWayBill;
 using FControls;
+using ReturnsCredentials = TelbeDex.ReturnsCredentials;
 
 namespace DradeVel.UI
 {
@@ -72,7 +72,7 @@ namespace DradeVel.UI
                         }
                     }
 
-                    string sCDIDNo = objBLGen.GETAlmeno_CDID(false);
+                    string sCDIDNo = objBLGen.GETFocus_CDID(false);
                     // An empty CDID becomes 0. A non-numeric one throws and is caught below.
                     int iCDIDNo = string.IsNullOrEmpty(sCDIDNo) ? 0 : Convert.ToInt32(sCDIDNo);
 
@@ -142,7 +142,7 @@ namespace DradeVel.UI
                 // including on return or exception.
                 using (new OverrideCursor(Cursors.Wait))
                 {
-                    string sCDIDNo = objBLGen.GETAlmeno_CDID(false);
+                    string sCDIDNo = objBLGen.GETFocus_CDID(false);
                     int iCDIDNo = string.IsNullOrEmpty(sCDIDNo) ? 0 : Convert.ToInt32(sCDIDNo);
                     EWayBill _client = new EWayBill();
                     CheckTaxpayer _checkTaxPayer = new CheckTaxpayer();
@@ -194,7 +194,7 @@ namespace DradeVel.UI
 
                     // Validate Provided Credentials...
                     ReturnsAPIPayload objReturnsAPIPayload = new ReturnsAPIPayload();
-                    objReturnsAPIPayload.iAlmenoCDID = iCDIDNo;
+                    objReturnsAPIPayload.iFocusCDID = iCDIDNo;
                     objReturnsAPIPayload.sCompanyCode = sCompanyCode;
                     objReturnsAPIPayload.userid = _ReturnsCredentials.sGSTUserName;
                     objReturnsAPIPayload.gstin = _ReturnsCredentials.sGSTIN;
@@ -369,7 +369,7 @@ namespace DradeVel.UI
                 EWayBill client = new EWayBill();
                 TaxPayer_Company_Details objTaxPayer = new TaxPayer_Company_Details();
 
-                objTaxPayer.iAlmeno_CDID = iGSTCDID;
+                objTaxPayer.iFocus_CDID = iGSTCDID;
                 objTaxPayer.sCompanyCode = sCompanyCode;
 
                 // Tag fields are fetched and copied only for a positive tag id. Otherwise only the
@@ -434,7 +434,7 @@ namespace DradeVel.UI
                 // The post runs only when a GSTIN was resolved and the CDID is positive. An empty
                 // CDID string becomes 0 earlier, which suppresses the post.
                 if (!string.IsNullOrEmpty(objTaxPayer.sGSTINNo)
-                    && objTaxPayer.iAlmeno_CDID > 0)
+                    && objTaxPayer.iFocus_CDID > 0)
                 {
                     string url = GSTNConstants.Post_TaxpayerCompanyDetailsURL;
                     var response = client.Post_CompanyDetails(url, objTaxPayer);

@@ -3,7 +3,7 @@ namespace TelbeDex
     /// <summary>
     /// Returns portal login for one tag master; the enable status is kept as text.
     /// </summary>
-    public class ReturnsCredentials
+    public partial class ReturnsCredentials
     {
         public int iTagMasterId { get; set; }
         public string sGSTUserName { get; set; }

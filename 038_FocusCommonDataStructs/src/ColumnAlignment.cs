@@ -15,5 +15,7 @@ namespace Focus.Common.DataStructs
         // 028's bill adjustment's names (other names)
         AlignRight = Right,
         MiddleCenter = Center,
+        // 015's GST preferences' name of the left alignment
+        Near = Left,
     }
 }

@@ -142,5 +142,9 @@ namespace Focus.Common.DataStructs
         Vouchers_Transtype_DayBook = TableOrView,
         // 010's PDC voucher details: its customer and bank filters (account look-ups by MasterTypeId)
         Prefix = Inbuilt,
+        // 015's GST preferences: look-ups on a named table or view (TableView, Filter, DisplayColumn,
+        // PrimaryColumn given; other names)
+        GeneralType = TableOrView,
+        FTagControl = TableOrView,
     }
 }
