@@ -146,5 +146,6 @@ namespace Focus.Common.DataStructs
         // PrimaryColumn given; other names)
         GeneralType = TableOrView,
         FTagControl = TableOrView,
+        OptionBox = TableOrView,
     }
 }
