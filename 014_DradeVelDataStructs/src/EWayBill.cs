@@ -5,7 +5,7 @@ namespace DradeVel.DataStructs
     /// item, tax, transport and permit-status fields, so header values repeat on every row of the
     /// same voucher.
     /// </summary>
-    public class EWayBillExcelJSON
+    public partial class EWayBillExcelJSON
     {  
 
        

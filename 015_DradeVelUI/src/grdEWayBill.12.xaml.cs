@@ -525,7 +525,7 @@ namespace DradeVel.UI
             {
                 using (new OverrideCursor(Cursors.Arrow))
                 {
-                    Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdEWayBill] : Ewaybill_JSON -  " + ex.Message);
+                    global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdEWayBill] : Ewaybill_JSON -  " + ex.Message);
                 }
             }
             return sJsonString;

@@ -276,7 +276,7 @@ namespace DradeVel.UI
                 // Any failure while building columns is written to Focus8GSTUI.log with a
                 // timestamp and shown to the user. It is not rethrown, so the grid can be left
                 // with only some of its columns.
-                Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndVoucherFieldsMapping] CreateColumnsForVoucherFieldsMappingFGrid : " + ex.Message);
+                FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [wndVoucherFieldsMapping] CreateColumnsForVoucherFieldsMappingFGrid : " + ex.Message);
                 FControls.FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
@@ -331,7 +331,7 @@ namespace DradeVel.UI
                 // Here the message box is shown before the log entry is written. Both carry only
                 // ex.Message, not the stack trace.
                 FControls.FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdEWayBill] FgBulkEWayBill_CellEnter : " + ex.Message);
+                FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdEWayBill] FgBulkEWayBill_CellEnter : " + ex.Message);
             }
         }
     }

@@ -486,7 +486,7 @@ namespace DradeVel.UI
                         + "/" + (dtToday.Month.ToString().Length == 1 ? "0" + dtToday.Month.ToString() : dtToday.Month.ToString())
                         + "/" + dtToday.Year.ToString();
 
-            dtToday = objDt.StringToDate(sSelected);
+            dtToday = (DateTime)objDt.StringToDate(sSelected);
 
             // Only the text before the first space is used, so any time part is ignored. The input
             // must contain a date with three parts, otherwise indexing datecomp throws.
@@ -505,7 +505,7 @@ namespace DradeVel.UI
                 check = (datecomp[2].Length == 1 ? "0" + datecomp[2] : datecomp[2]) + "/" + (datecomp[1].Length == 1 ? "0" + datecomp[1] : datecomp[1]) + "/" + datecomp[0];
             }
 
-            DateTime dtDate = objDt.StringToDate(check);
+            DateTime dtDate = (DateTime)objDt.StringToDate(check);
             // A positive Compare result means today is later, so a bill valid until today is still
             // counted as valid.
             if (DateTime.Compare(dtToday, dtDate) > 0)

@@ -7,7 +7,7 @@ using System.Windows.Input;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using System.Globalization;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using System.Linq;
 using Newtonsoft.Json;
 using System.Dynamic;
@@ -43,7 +43,7 @@ namespace DradeVel.UI
                             // This list does not depend on i, yet it is fetched again for every
                             // item. When the item's VType is among the returned IDs, the place of
                             // supply comes from PrefStateName instead of CustState.
-                            List<IDName> lstTypes = objBLGen.GetVTypesByBaseVType("2560,1280,768,2304,7936,8192", ref sErrorMsg, 0);
+                            List<IdNamePair> lstTypes = objBLGen.GetVTypesByBaseVType("2560,1280,768,2304,7936,8192", ref sErrorMsg, 0);
 
                             if (lstTypes != null)
                             {

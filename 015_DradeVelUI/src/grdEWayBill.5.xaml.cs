@@ -14,16 +14,12 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Microsoft.Win32;
 using System.Data.OleDb;
-using FocusConn;
 using System.Drawing.Printing;
 using System.Windows.Forms;
 using System.Windows.Media.Effects;
-using Focus.GSTN.API.DataStructs;
-using IT.Masters.DataStructs;
 using TelsaRix.Schema;
 using Newtonsoft.Json.Linq;
 using System.Timers;
-using DradeVelR3BConn;
 using Cursors = System.Windows.Input.Cursors;
 
 namespace DradeVel.UI

@@ -38,7 +38,7 @@ namespace DradeVel.UI
 
                 string sErrMsg = string.Empty;
 
-                List<IDName> lstEWayBillVouchers = new List<IDName>();
+                List<IdNamePair> lstEWayBillVouchers = new List<IdNamePair>();
 
                 DataTable dtVchData = new DataTable();
                 bool bValue = false;
@@ -73,8 +73,8 @@ namespace DradeVel.UI
                     if (fcboVoucherType.SelectedIndex > 0)
                     {
                         lstEWayBillVouchers = (from voc in lstEWayBillVouchers
-                                               where voc.sName.ToUpper() == fcboVoucherType.Text.ToUpper()
-                                               select voc).ToList<IDName>();
+                                               where voc.Name.ToUpper() == fcboVoucherType.Text.ToUpper()
+                                               select voc).ToList<IdNamePair>();
                     }
                     List<VoucherMapping> lstAllSections = this.objBLPref.GetSectionsDataforEwayBill(this.iCompId, ref sErrMsg);
                     // A null section list marks a failure, and sErrMsg carries the reason. An
@@ -87,9 +87,9 @@ namespace DradeVel.UI
                     }
                     // These voucher type ids are always left out of e-way bill gathering, whatever
                     // the combo selection.
-                    List<IDName> lstEWayBillV = (from vouchers in lstEWayBillVouchers
+                    List<IdNamePair> lstEWayBillV = (from vouchers in lstEWayBillVouchers
                                                  where vouchers.ID != 1792 && vouchers.ID != 65536 && vouchers.ID != 1024 && vouchers.ID != 2048 && vouchers.ID != 4096 && vouchers.ID != 32768
-                                                 select vouchers).ToList<IDName>();
+                                                 select vouchers).ToList<IdNamePair>();
                     if (lstEWayBillV.Count > 0)
                     {
                         int iIndex = 0;
@@ -100,7 +100,7 @@ namespace DradeVel.UI
                             // section name below is read with [0] and would throw on an empty
                             // result.
                             if ((from voucher in lstAllSections
-                                 where voucher.lvouchertype == iVoucherType
+                                 where voucher.iVoucherType == iVoucherType
                                  select voucher).Count<VoucherMapping>() > 0)
                             {
 
@@ -120,16 +120,16 @@ namespace DradeVel.UI
 
                                         List<EInvoice> lstEInvMappingMaster = objBLPref.GetEInvoiceMappingDetails(this.iCompId, ref sErrMsg);
                                         if ((from eINV in lstEInvMappingMaster
-                                             where eINV.iEInvoiceId == iVoucherType
+                                             where eINV.iVoucherType == iVoucherType
                                              select eINV).Count() > 0)
                                         {
                                             List<VoucherMapping> lstInvoiceVouchers = objBLEInv.GetEInvoiceVouchers(this.iCompId, ref sErrMsg);
                                             if ((from eInv in lstInvoiceVouchers
-                                                 where eInv.iEInvoiceId == iVoucherType
+                                                 where eInv.iVoucherType == iVoucherType
                                                  select eInv).Count() > 0)
                                             {
                                                 VoucherMapping vchMapping = (from eInv in lstInvoiceVouchers
-                                                                             where eInv.iEInvoiceId == iVoucherType
+                                                                             where eInv.iVoucherType == iVoucherType
                                                                              select eInv).ToList()[0];
                                                 // E-invoice values are not used for vouchers with
                                                 // iVType 2 or for the purchase credit/debit note
@@ -171,13 +171,13 @@ namespace DradeVel.UI
                                 }
 
                                 string sSectionName = (from section in lstAllSections
-                                                       where section.lvouchertype == iVoucherType
+                                                       where section.iVoucherType == iVoucherType
                                                        select section).ToList()[0].sSectionName;
 
                                 bool b1Link = false;
                                 // Voucher types whose base type is one of these get b1Link = true
                                 // in the data query. A null result leaves it false.
-                                List<IDName> lstVTypes = this.objBLGen.GetVTypesByBaseVType("2560,1280,768,2304,7936,8192", ref sErrMsg, 0);
+                                List<IdNamePair> lstVTypes = this.objBLGen.GetVTypesByBaseVType("2560,1280,768,2304,7936,8192", ref sErrMsg, 0);
                                 if (lstVTypes != null && (from vType in lstVTypes
                                                           where vType.ID == iVoucherType
                                                           select vType).Count() > 0)

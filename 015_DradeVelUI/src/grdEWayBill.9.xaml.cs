@@ -14,7 +14,6 @@ using DradeVel.DataStructs;
 using DradeVel.BL;
 using DradeVel.Help;
 using Focus.Common.DataStructs;
-using ScrnCtrl = FControls.FScreenControl;
 
 namespace DradeVel.UI
 {

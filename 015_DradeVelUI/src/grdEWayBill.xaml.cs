@@ -23,7 +23,7 @@ namespace DradeVel.UI
         GSTPreferences objPref = new GSTPreferences();
         BL_General objBLGen = new BL_General();
         BL_DateTime objDt = new BL_DateTime();
-        List<IDName> lstEWayBillVouchers = new List<IDName>();
+        List<IdNamePair> lstEWayBillVouchers = new List<IdNamePair>();
         List<EWayBillExcelJSON> lstEWayBillExcelJSONData = new List<EWayBillExcelJSON>();
         List<EWayBillExcelJSON> lstUpdateGridData = new List<EWayBillExcelJSON>();
         BLEWaybill objBLEWaybill = new BLEWaybill();

@@ -16,7 +16,6 @@ using Cursors = System.Windows.Input.Cursors;
 using Focus.GSTN.API.Models.EWayBill;
 using Newtonsoft.Json;
 using TelsaRix.Schema.Models.EWaybill;
-using Focus.GSTN.API.Models.Authorization;
 using TelsaRix.Schema;
 using Focus.Common.DataStructs;
 

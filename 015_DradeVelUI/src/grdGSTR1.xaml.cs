@@ -1,4 +1,4 @@
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using FControls;
 using System;
 using DradeVel.BL;
@@ -9,11 +9,11 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Linq;
-using Merge = Almeno.Common.DataStructs;
-using Masters = Almeno.Masters.DataStructs;
+using Merge = Focus.Common.DataStructs;
+using Masters = Focus.Masters.DataStructs;
 using System.Globalization;
 using System.IO.Compression;
-using Almeno.GSTN.API.Clients;
+using Focus.GSTN.API.Clients;
 
 namespace DradeVel.UI
 {
@@ -301,7 +301,7 @@ namespace DradeVel.UI
                     // date being changed, so the two end up equal; almeno is then sent back to
                     // the To date control.
                     fdtpFromDate.Date = todate;
-                    fdtpToDate.Almeno();
+                    fdtpToDate.Focus();
                 }
             }
         }

@@ -33,5 +33,14 @@ namespace Focus.GSTN.API.Clients
                 return 0;
             }
         }
+
+        /// <summary>
+        /// The consolidated e-way bill's QR code (its number, transporter and date), written as
+        /// GenerateQRCode writes a bill's.
+        /// </summary>
+        public static int GenerateConsolidateQRCode(string sText, string sPath, int iPixelsPerModule)
+        {
+            return GenerateQRCode(sText, sPath, iPixelsPerModule);
+        }
     }
 }
