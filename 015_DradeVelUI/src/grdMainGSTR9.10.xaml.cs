@@ -9,11 +9,6 @@ using System.Windows.Controls;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using DradeVel.UI;
-using DradeVel.GSTR2B;
-using DradeVel.GSTR3;
-using DradeVel.GSTR4;
-using DradeVel.ACKJSON;
-using DradeVel.UI.Recon;
 using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -431,7 +426,7 @@ namespace DradeVel.UI
                 FMessageBox.Show(ex.Message, "BeldaVik", MessageBoxButton.OK, MessageBoxImage.Hand);
                 // The log line holds the local time, the class name, this handler's name and the
                 // exception message. The stack trace is not written.
-                Focus.Common.DataStructs.FConvert.LogFile("BeldaVikUI.log", DateTime.Now.ToString() + " [grdMainGSTR9] " + "DgPTII4_CellEditEnding : " + ex.Message + "");
+                global::Focus.Common.DataStructs.FConvert.LogFile("BeldaVikUI.log", DateTime.Now.ToString() + " [grdMainGSTR9] " + "DgPTII4_CellEditEnding : " + ex.Message + "");
             }
         }
 

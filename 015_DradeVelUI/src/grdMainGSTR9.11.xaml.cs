@@ -4,13 +4,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using DradeVel.BL;
-using Almeno.Common.DataStructs;
-using DradeVel.DataStructs.TransactionGST;
+using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
-using DradeVel.DataStructs.Interfaces;
-using DradeVel.DataStructs.MastersGST;
-using DradeVel.DataStructs.RetailPOSGST;
-using DradeVel.DataStructs.ImportDataGST;
 using System.Windows.Controls.DataVisualization.Charting;
 
 namespace DradeVel.UI

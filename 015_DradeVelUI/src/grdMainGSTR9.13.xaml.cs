@@ -4,19 +4,10 @@ namespace DradeVel.UI
   using System.Web.UI;
   using System.Windows;
   using System.Windows.Controls;
-  using Almeno.Conn;
+  using Focus.Conn;
   using DradeVel.BL;
   using DradeVel.DataStructs;
-  using DradeVel.DataStructs.MasterService;
-  using DradeVel.DataStructs.Reconciliation;
-  using DradeVel.DataStructs.Resources;
-  using DradeVel.DataStructs.Transactions;
-  using DradeVel.DataStructs.TranSetting;
-  using DradeVel.UI.Help.Masters;
-  using DradeVel.UI.Help.Reconcillation;
-  using DradeVel.UI.Help.Transactions;
-  using Almeno.GSTN.API;
-  using AlmenoConnect.Desktop;
+  using Focus.GSTN.API;
 
 
   /// <summary>

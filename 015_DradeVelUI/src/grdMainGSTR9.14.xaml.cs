@@ -13,8 +13,8 @@ using DradeVel.DataStructs;
 using DradeVel.BL;
 using System.Security.Cryptography;
 using System.Linq;
-using Almeno.Common.DataStructs;
-using Almeno.GSTN.API;
+using Focus.Common.DataStructs;
+using Focus.GSTN.API;
 using System.Globalization;
 using FControls;
 

@@ -1,4 +1,4 @@
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using System.IO.Compression;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
@@ -9,7 +9,7 @@ using System.Windows.Threading;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using DradeVel.Help;
-using Almeno.GSTN.API;
+using Focus.GSTN.API;
 using Newtonsoft.Json;
 using System.Data.OleDb;
 

@@ -1,15 +1,9 @@
-using DradeVel.Blue.Helper;
 using DradeVel.DataStructs;
-using Almeno.Transactions.DataStructs;
-using Almeno.Transactions.DataStructs.mappers;
-using GST_ViewModel;
-using Masters.DataStructs;
+using Focus.Transactions.DataStructs;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.DataVisualization.Charting.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
-using static DradeVel.DataStructs.Annexure1Table;
 using System.Web;
 using Newtonsoft.Json;
 namespace DradeVel.UI

@@ -7,6 +7,7 @@ using System.Windows.Media;
 
 using FControls;
 using Focus.Common.DataStructs;
+using DataGridNumericColumn = DradeVel.UI.grdStatuatoryReturns.DataGridNumericColumn;
 
 namespace DradeVel.UI
 {

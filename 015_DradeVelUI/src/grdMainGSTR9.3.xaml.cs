@@ -1,7 +1,7 @@
 #region NameSpaces
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using Almeno.GSTN.API;
+using Focus.GSTN.API;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -133,7 +133,7 @@ namespace DradeVel.UI
                 FControls.FMessageBox.Show(ex.Message, "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
                 // The log line carries the text "[wndGSTR1Summary] BindSummaryData()", not this
                 // method's name, so search for that text when tracing errors from this screen.
-                Common.DataStructs.FConvert.LogFile("Almeno8GSTUI.log", DateTime.Now.ToString() + " [wndGSTR1Summary] BindSummaryData() : " + ex.Message.ToString());
+                global::Focus.Common.DataStructs.FConvert.LogFile("Almeno8GSTUI.log", DateTime.Now.ToString() + " [wndGSTR1Summary] BindSummaryData() : " + ex.Message.ToString());
             }
         }
     }

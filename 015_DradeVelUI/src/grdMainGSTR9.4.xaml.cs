@@ -1,6 +1,5 @@
 using FControls;
 using Focus.GSTN;
-using DradeVel.UI.WebBrowser;
 using System;
 using System.Collections.Generic;
 using System.Data;

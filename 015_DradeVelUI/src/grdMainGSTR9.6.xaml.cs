@@ -11,12 +11,9 @@ using FControls;
 using System.Threading;
 using System.IO;
 using Microsoft.Office.Interop.Excel;
-using Exenum = DradeVel.DataStructs.GSTREnum;
 using System.Diagnostics;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Global = DradeVel.UI.GSTGlobal;
-using BLGlobal = DradeVel.BL.GSTGlobal;
 
 namespace DradeVel.UI
 {

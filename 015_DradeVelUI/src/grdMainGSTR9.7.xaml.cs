@@ -14,14 +14,11 @@ using System.IO;
 using System.Windows.Forms;
 using FControls;
 using System.Diagnostics;
-using UnhandledExceptionManager;
 using Newtonsoft.Json;
 using System.Data.SqlClient;
 using System.Windows.Media.Animation;
 using Newtonsoft.Json.Linq;
-using Almeno.GSTN.API;
-using Almeno.Encrypt;
-using Post = DradeVel.DataStructs.Posting;
+using Focus.GSTN.API;
 using System.IO.Compression;
 
 namespace DradeVel.UI

@@ -42,14 +42,14 @@ namespace DradeVel.UI
             try
             {
                 RBTabGSTR9.DisableButton("btnJSON");
-                using (new BL.OverrideCursor(System.Windows.Input.Cursors.Wait))
+                using (new OverrideCursor(System.Windows.Input.Cursors.Wait))
                 {
                     // Spaces and hyphens become underscores so the period text can be used in the
                     // file name.
                     string sPeriod = fcboYear.Text.Replace(" ", "_").Replace("-", "_");
                     sError = string.Empty;
                     string sJSONFileName = string.Empty;
-                    string sJSON = CreateJSON(out sJSONFileName, out sError);
+                    string sJSON = CreateJSON(ref sJSONFileName, ref sError);
                     if (!string.IsNullOrWhiteSpace(sJSON))
                     {
                         string sGSTR1Dir = AppDomain.CurrentDomain.BaseDirectory.ToString() + "GSTR9 Upload";
@@ -83,7 +83,7 @@ namespace DradeVel.UI
                                 string ACCOUNT_ID = objBLGen.GETFocus_CDID(false).ToString();
                                 // The value after ACCOUNT_ID is 0 on success here and 1 in the
                                 // failure branch, where the CreateJSON error text is passed too.
-                                int Err = new BL_General().SaveJsonGenerationTracking(ReturnPeriod, objPref.iCompanyId, sPrefGSTIN, sLegalNameCompanyName, 9, 5, ACCOUNT_ID, 0, 0, foptMultyEntiyTag.SelectedID, "", GSTVersion, 0, out sError);
+                                int Err = new BL_General().SaveJsonGenerationTracking(ReturnPeriod, objPref.iCompanyId, sPrefGSTIN, sLegalNameCompanyName, 9, 5, ACCOUNT_ID, 0, 0, foptMultyEntiyTag.SelectedID, "", GSTVersion, 0, ref sError);
                             }
                         }
 
@@ -102,7 +102,7 @@ namespace DradeVel.UI
                                 string ACCOUNT_ID = objBLGen.GETFocus_CDID(false).ToString();
                                 // sError is passed in as the message and also receives the
                                 // tracking call's own error as output.
-                                int Err = new BL_General().SaveJsonGenerationTracking(ReturnPeriod, objPref.iCompanyId, sPrefGSTIN, sLegalNameCompanyName, 9, 5, ACCOUNT_ID, 1, 0, foptMultyEntiyTag.SelectedID, sError, GSTVersion, 0, out sError);
+                                int Err = new BL_General().SaveJsonGenerationTracking(ReturnPeriod, objPref.iCompanyId, sPrefGSTIN, sLegalNameCompanyName, 9, 5, ACCOUNT_ID, 1, 0, foptMultyEntiyTag.SelectedID, sError, GSTVersion, 0, ref sError);
                             }
                         }
                     }
@@ -112,11 +112,11 @@ namespace DradeVel.UI
             {
                 // The arrow cursor is forced while the error box is shown, since the wait cursor
                 // may still be active.
-                using (new BL.OverrideCursor(System.Windows.Input.Cursors.Arrow))
+                using (new OverrideCursor(System.Windows.Input.Cursors.Arrow))
                 {
                     FMessageBox.Show(e.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
-                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdMainGSTR9] GenerateJSON : " + e.Message);
+                global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdMainGSTR9] GenerateJSON : " + e.Message);
             }
         }
     }

@@ -3,6 +3,7 @@ using Focus.Common.DataStructs;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using TelsaRix.Schema.Models.GSTR9;
+using Taxes = TelsaRix.Schema.Models.GSTR9.Taxes;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

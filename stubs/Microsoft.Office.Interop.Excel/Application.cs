@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 
 namespace Microsoft.Office.Interop.Excel
 {
-    public class Application
+    public class Application : _Application
     {
         public Application()
         {

@@ -27,7 +27,7 @@ namespace Microsoft.Office.Interop.Excel
             get { return this; }
         }
 
-        public object Insert(object Shift, object CopyOrigin)
+        public object Insert(object Shift, object CopyOrigin = null)
         {
             return null;
         }

@@ -78,7 +78,7 @@ namespace Microsoft.Office.Interop.Excel
         /// <summary>The range between two cells.</summary>
         public class RangeIndexer
         {
-            public Range this[object Cell1, object Cell2]
+            public Range this[object Cell1, object Cell2 = null]
             {
                 get { return new Range(); }
             }
