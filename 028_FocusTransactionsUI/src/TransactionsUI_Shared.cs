@@ -75,8 +75,8 @@ namespace Focus.Transactions.UI
                 chkPrintCompanyName.Visibility = Visibility.Visible;
             }
 
-            var lstMasters = (TranSettings.DataStructs.CurrentData.Masters);
-            var masterType = (TranSet.CurrentData.GetPreferenceValue(TranSet.PreferenceCategories.Transactions, (int)TranSet.TransactionPref.MasterType));
+            var lstMasters = (TranSettings.DataStructs.CurrentData.Get().Masters);
+            var masterType = (TranSet.CurrentData.Get().GetPreferenceValue(TranSet.PreferenceCategories.Transactions, (int)TranSet.TransactionPref.MasterType));
 
             // No break, so if several masters share the id, the last match's name is shown.
             for (int i = 0; i < lstMasters.Length; i++)
@@ -89,7 +89,7 @@ namespace Focus.Transactions.UI
             optAcType.MasterTypeId = masterType;
             optLayout.PrimaryColumn = "iLayoutId";
             optLayout.DisplayColumn = "sLayout";
-            optLayout.TableView = "cCore_InvoiceLayout" + FConvert.GetSuffix(TranSet.CurrentData.CompanyId);
+            optLayout.TableView = "cCore_InvoiceLayout" + FConvert.GetSuffix(TranSet.CurrentData.Get().CompanyId);
             optLayout.SelectedIDChanged += new OptionEventHandler(optLayout_SelectedIDChanged);
 
             cmbStatesName.ItemsSource = Common.DataStructs.EnumUtils.GetEnumMembers(RD.IndianState.TamilNadu, true);
@@ -101,7 +101,7 @@ namespace Focus.Transactions.UI
             if (cmbStatesName.Items.Count > 0)
                 cmbStatesName.SelectedIndex = 0;
 
-            string[] arrEntries = TranSet.CurrentData.GetPreferenceTexts(TranSet.PreferenceCategories.VATText, (int)TranSet.VATTextPref.VATReturnText, -1);
+            string[] arrEntries = TranSet.CurrentData.Get().GetPreferenceTexts(TranSet.PreferenceCategories.VATText, (int)TranSet.VATTextPref.VATReturnText, -1);
 
             GetVATSalesPurchase(arrEntries);
             // The period defaults to the first day of the current month. The end date is left as
@@ -265,7 +265,7 @@ namespace Focus.Transactions.UI
             List<TemplateFields> lstFields = null;
 
             lstFields = new List<TemplateFields>();
-            arrFields = EnumUtils.GetEnumMembers(objField, true);
+            arrFields = EnumUtils.GetEnumMembers((Enum)objField, true);
             for (iIndex = 0; iIndex < arrFields.Length; iIndex++)
             {
                 objFields = new TemplateFields();
@@ -373,19 +373,19 @@ namespace Focus.Transactions.UI
 
         public static string GetDecimalStringValueWithNoOfDecimal(decimal dValue)
         {
-            string value = FConvert.RoundOff(Convert.ToDouble(dValue), GlobalPref.DefaultCurrency.GeneralRoundOff,(RoundingType) GlobalPref.DefaultCurrency.RoundingType).ToString();
+            dValue = Convert.ToDecimal(FConvert.RoundOff(Convert.ToDouble(dValue), (double)GlobalPref.DefaultCurrency.GeneralRoundOff,(RoundingType) GlobalPref.DefaultCurrency.RoundingType));
             int DecimalPoint = GlobalPref.DefaultCurrency.NoofDecimals;
             // With NoofDecimals = 2 the format is "{0:f2}", so 12.3456 prints as "12.35".
             return string.Format("{0:f" + DecimalPoint.ToString() + "}",dValue);
         }
         public static decimal GetDecimalValueWithNoOfDecimal(decimal dValue)
         {
-            string value = FConvert.RoundOff(Convert.ToDouble(dValue), GlobalPref.DefaultCurrency.GeneralRoundOff,
+            string value = FConvert.RoundOff(Convert.ToDouble(dValue), (double)GlobalPref.DefaultCurrency.GeneralRoundOff,
                 (RoundingType)GlobalPref.DefaultCurrency.RoundingType).ToString();
 
             // Same as the string version, but returns the value rounded by GeneralRoundOff and
             // RoundingType as a decimal.
-            return Convert.ToDecimal(FConvert.RoundOff(Convert.ToDouble(dValue), GlobalPref.DefaultCurrency.GeneralRoundOff, (RoundingType)GlobalPref.DefaultCurrency.RoundingType));
+            return Convert.ToDecimal(FConvert.RoundOff(Convert.ToDouble(dValue), (double)GlobalPref.DefaultCurrency.GeneralRoundOff, (RoundingType)GlobalPref.DefaultCurrency.RoundingType));
 
         }
 
@@ -414,7 +414,7 @@ namespace Focus.Transactions.UI
         {
             // This overload takes the rounding settings as arguments, so it can format for a
             // currency other than the default one.
-            string value = FConvert.RoundOff(Convert.ToDouble(dValue), GeneralRoundOff, RoundingType).ToString();
+            dValue = Convert.ToDecimal(FConvert.RoundOff(Convert.ToDouble(dValue), GeneralRoundOff, RoundingType));
             int DecimalPoint = NoofDecimals;
             return string.Format("{0:f" + DecimalPoint.ToString() + "}", dValue);
         }

@@ -13,6 +13,11 @@ namespace Focus.Common.DataStructs
         {
         }
 
+        public HeaderGroup(string strGroupName)
+        {
+            GroupName = strGroupName;
+        }
+
         public HeaderGroup(string strGroupName, TemplateFields[] arrFields)
         {
             GroupName = strGroupName;

@@ -142,5 +142,7 @@ namespace Focus.Common.DataStructs
         Vouchers_Transtype_DayBook = TableOrView,
         // 010's PDC voucher details: its customer and bank filters (account look-ups by MasterTypeId)
         Prefix = Inbuilt,
+        // 028's VAT return screen: the accounts of the master type it is given (MasterTypeId)
+        TransactionMasterPrint = Inbuilt,
     }
 }

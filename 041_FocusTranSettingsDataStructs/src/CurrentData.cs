@@ -154,6 +154,18 @@ namespace Focus.TranSettings.DataStructs
         }
 
         /// <summary>
+        /// The texts of the preferences iFromId to iToId of a category, one an id (empty where
+        /// none is set); an iToId below iFromId (-1) runs to the category's last text.
+        /// </summary>
+        public string[] GetPreferenceTexts(PreferenceCategories eCategory, int iFromId, int iToId)
+        {
+            Dictionary<int, string> dicTexts;
+            if (iToId < iFromId)
+                iToId = m_dicPreferenceTexts.TryGetValue(eCategory, out dicTexts) && dicTexts.Count > 0 ? System.Linq.Enumerable.Max(dicTexts.Keys) : iFromId - 1;
+            return GetPreferenceTextsUptoIds(eCategory, iFromId, iToId);
+        }
+
+        /// <summary>
         /// The user's mail senders (the address in Name, its password in Tag), asked of the
         /// transaction service once a session.
         /// </summary>

@@ -224,5 +224,7 @@ namespace Focus.TranSettings.DataStructs
         INV_BATCH = InventoryBatch,
         DOCUMENTS = TAGS,
         PRODUCT_DIMENSIONS = Quantity,
+        // 028's VAT return screen reads its sales/purchase field texts from the VAT category
+        VATText = VAT,
     }
 }

@@ -7,5 +7,7 @@ namespace Focus.TranSettings.DataStructs
     {
         CalculateDueDays = 1,
         PickDueDaysFrom = 2,
+        // the master type 028's VAT return screen lists the accounts of; numbered on
+        MasterType = 3,
     }
 }

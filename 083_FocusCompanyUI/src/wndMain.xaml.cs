@@ -143,6 +143,8 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Print Barcode", () => new Focus.Transactions.UI.wndPrintBarcode(new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Adjustment by Bill", () => new Focus.Transactions.UI.wndAdjustmentByBill()),
             new KeyValuePair<string, Func<FrameworkElement>>("Bill Adjustment", () => new Focus.Transactions.UI.wndBillAdjustment()),
+            new KeyValuePair<string, Func<FrameworkElement>>("VAT Return", () => new Focus.Transactions.UI.grdVATInput()),
+            new KeyValuePair<string, Func<FrameworkElement>>("VAT Control Return (CST)", () => new Focus.Transactions.UI.grdVATInput(true)),
             // 010_FocusCoreTransactionUI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),
             new KeyValuePair<string, Func<FrameworkElement>>("Day In", () => new Focus.CoreTransaction.UI.wndDayIn()),

@@ -184,7 +184,7 @@ namespace Focus.Printing.UI
         /// One block per label: the label's value of every field, under the field's name; label i
         /// repeats TotalLabels[i] times.
         /// </summary>
-        private FlowDocument BuildDocument()
+        internal FlowDocument BuildDocument()
         {
             FlowDocument objDocument = new FlowDocument();
             List<TemplateFields> lstFields = (HeaderGroups ?? new List<HeaderGroup>()).Concat(BodyGroups ?? new List<HeaderGroup>()).Where(p => p.Fields != null).SelectMany(p => p.Fields).ToList();

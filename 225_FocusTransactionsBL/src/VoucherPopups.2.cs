@@ -409,11 +409,12 @@ namespace Focus.Transactions.BL
         #region Reservations
 
         /// <summary>
-        /// What can be reserved for each requested line: the product's stock on the date in the
-        /// line's warehouse (or iInvTag when bFilterOnInvTag is true; every warehouse when it is
-        /// false; the line's own when null) less what other rows hold reserved, up to the quantity
-        /// asked (rounded to the quantity decimals); lines with nothing to reserve are left out.
-        /// With bFilterOnDueDate only lines due by the date are taken.
+        /// What can be reserved for each requested line, in the order asked (the popup pairs its
+        /// lines with the reply by position): the product's stock on the date in the line's
+        /// warehouse (or iInvTag when bFilterOnInvTag is true; every warehouse when it is false;
+        /// the line's own when null) less what other rows hold reserved, up to the quantity asked
+        /// (rounded to the quantity decimals), as the list the popup reads for the line's reserve
+        /// type (ReservationReply). With bFilterOnDueDate lines due after the date get nothing.
         /// </summary>
         public List<Reservations> GetReservationDetails(Reservations[] objReservations, ResPrefVWSettings objResPrefVWSettings, int iInvTag, bool? bFilterOnInvTag, bool bFilterOnDueDate, int iCompId, int iHeaderId, int iDate, ResCallType objResCallType, ref int iErrorNo, ref string strErrorMsg)
         {
@@ -425,16 +426,14 @@ namespace Focus.Transactions.BL
                 int iDecimals = objResPrefVWSettings == null ? 4 : objResPrefVWSettings.DecimalQuantity;
                 foreach (Reservations objLine in objReservations ?? new Reservations[0])
                 {
-                    if (bFilterOnDueDate && objLine.DueDate != null && objLine.DueDate.Value > iDate)
-                        continue;
                     int iWarehouse = bFilterOnInvTag == true ? iInvTag : bFilterOnInvTag == false ? 0 : objLine.InvTagId;
-                    decimal dQty = 0, dVal = 0, dAlt = 0;
-                    objTransactions.GetStock(objLine.ProductId, iDate, ref dQty, ref dVal, false, iWarehouse, 0, ref dAlt, 0, 0, objLine.BatchId, iCompId, 0, objDb, false, false);
-                    decimal dFree = dQty - objTransactions.GetReservedQty(objLine.ProductId, iDate, iWarehouse, iCompId, 0, objLine.iTransactionId);
-                    decimal dReserve = Math.Round(Math.Min(objLine.Quantity, dFree), iDecimals, MidpointRounding.AwayFromZero);
-                    if (dReserve <= 0)
-                        continue;
-                    lstResult.Add(new Reservations(objLine) { Quantity = dReserve, InvTagId = iWarehouse == 0 ? objLine.InvTagId : iWarehouse });
+                    decimal dQty = 0, dVal = 0, dAlt = 0, dReserved = 0;
+                    if (!(bFilterOnDueDate && objLine.DueDate != null && objLine.DueDate.Value > iDate))
+                    {
+                        objTransactions.GetStock(objLine.ProductId, iDate, ref dQty, ref dVal, false, iWarehouse, 0, ref dAlt, 0, 0, objLine.BatchId, iCompId, 0, objDb, false, false);
+                        dReserved = objTransactions.GetReservedQty(objLine.ProductId, iDate, iWarehouse, iCompId, 0, objLine.iTransactionId);
+                    }
+                    lstResult.Add(ReservationReply(objLine, iWarehouse == 0 ? objLine.InvTagId : iWarehouse, dQty, dReserved, iDecimals));
                 }
             }
             catch (Exception ex)
@@ -443,6 +442,43 @@ namespace Focus.Transactions.BL
                 strErrorMsg = ex.Message;
             }
             return lstResult;
+        }
+
+        /// <summary>
+        /// A requested line (all of it, its selection too) as the list the reservation popup casts
+        /// it to: reserve type 2 a stock list; type 3 by bin a bin list (with batch, the bin-batch
+        /// rows of a batch list), by batch alone a batch list, else an RMA list. The warehouse's
+        /// row holds its stock, what others reserved and what is left (the balance the popup
+        /// allocates from); the line's quantity becomes what can be reserved. Nothing left gives an
+        /// empty list; the RMA serials are not worked out here (an empty list).
+        /// </summary>
+        private static Reservations ReservationReply(Reservations objLine, int iInvTag, decimal dStock, decimal dReserved, int iDecimals)
+        {
+            decimal dFree = dStock - dReserved;
+            Reservations objReply;
+            if (objLine.ReserveType == 2)
+                objReply = new StockReservationList { StockList = new List<StockReservationDetails>() };
+            else if (objLine.ReserveType == 3 && objLine.ReserveByBin && !objLine.ReserveByBatch)
+                objReply = new BinReservationList { BinList = new List<BinReservationDetails>() };
+            else if (objLine.ReserveType == 3 && objLine.ReserveByBatch && (objLine.ReserveByBin || !objLine.ReserveByRMA))
+                objReply = new BatchReservationList { BatchList = new List<BatchWiseReservationDetails>() };
+            else if (objLine.ReserveType == 3)
+                objReply = new RMAReservationList { RMAList = new List<RMAWiseReservationDetails>() };
+            else
+                objReply = new Reservations();
+            foreach (System.Reflection.PropertyInfo objProperty in typeof(Reservations).GetProperties())
+                objProperty.SetValue(objReply, objProperty.GetValue(objLine, null), null);
+            objReply.InvTagId = iInvTag;
+            objReply.Quantity = Math.Max(0, Math.Round(Math.Min(objLine.Quantity, dFree), iDecimals, MidpointRounding.AwayFromZero));
+            if (objReply.Quantity <= 0)
+                return objReply;
+            if (objReply is StockReservationList)
+                ((StockReservationList)objReply).StockList.Add(new StockReservationDetails { ProductId = objLine.ProductId, InvTagId = iInvTag, InvTagName = objLine.InvTagName, PhysicalQty = dStock, ReservedQty = dReserved, AvailablePhysicalQty = dFree, AvailableForReserveQty = dFree, ActualAvailableQty = dFree, BalanceQty = dFree });
+            else if (objReply is BinReservationList)
+                ((BinReservationList)objReply).BinList.Add(new BinReservationDetails { InvTagId = iInvTag, InvTagName = objLine.InvTagName, BinQty = dStock, ReservedQty = dReserved, AvailableBinQty = dFree, AvailableForReserveQty = dFree, ActualAvailableQty = dFree, BalanceQty = dFree });
+            else if (objReply is BatchReservationList)
+                ((BatchReservationList)objReply).BatchList.Add(new BatchWiseReservationDetails { InvTagId = iInvTag, InvTagName = objLine.InvTagName, BatchId = objLine.BatchId, BatchNo = objLine.BatchNo, BatchQty = dStock, ReservedQty = dReserved, AvailableForReserveQty = dFree, ActualAvailableQty = dFree, BalanceQty = dFree });
+            return objReply;
         }
 
         #endregion

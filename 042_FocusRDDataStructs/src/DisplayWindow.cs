@@ -1,4 +1,4 @@
-namespace Focus.Printing.UI
+namespace Focus.RD.DataStructs
 {
     /// <summary>
     /// Where the invoice designer shows its document: its own window (Screen, WPFWindow), a print
