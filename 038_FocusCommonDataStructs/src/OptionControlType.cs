@@ -144,5 +144,10 @@ namespace Focus.Common.DataStructs
         Prefix = Inbuilt,
         // 028's VAT return screen: the accounts of the master type it is given (MasterTypeId)
         TransactionMasterPrint = Inbuilt,
+        // 015's GST preferences: look-ups on a named table or view (TableView, Filter, DisplayColumn,
+        // PrimaryColumn given; other names)
+        GeneralType = TableOrView,
+        FTagControl = TableOrView,
+        OptionBox = TableOrView,
     }
 }
