@@ -34,7 +34,7 @@ namespace DradeVel.BL
 
         /// <summary>
         /// The port codes (the export/import ports) from the workbook Port Codes.xlsx, into
-        /// cGST_PortCodes: no source names the table, and no query of the module reads it yet.
+        /// cGST_PortCodes (no source names the table), which BL_General.IsPortCodeExists reads.
         /// </summary>
         public void Savedata_FromPortcodeExcel(int iCompId)
         {
