@@ -184,6 +184,13 @@ check() {
   # bills through 160's ConsolidateEWayBill/RegenConsolEWB): it first reads the GSTWriteLog setting, which
   # this site does not set, and answers the error it met with aaa 1.
   expect /GST/EwayBillAPIPosting '"aaa":1}' 'CompanyId=1&FromDate=&Todate=&ChkProductName=false&iBtnType=0&iTagVal=0'
+  # GSTController.Savevoucher (032, piece 13) checks a voucher type's GST section against the sections mapped
+  # (DradeVel.BL's BLPreferences.GetSectionsData) before it saves the mapping; with no company database there
+  # are none to check and the action answers its own error.
+  expect /GST/Savevoucher '{"Error":"Error"}' 'CompId=1&VoucherType=3328&txtvoucher=Sales&BusinessType=B2B&Businesstypeval=1&NatureOfDoc=1&rbBusinessTypefromVoucher=0&chkExFldDiffTab=false&chkEwayBill=false&chkValidatePurGSTIN=false&rbBTVoucherfields=false&rbBTCV=false'
+  # GSTTriggersController.CheckGSTInvoice (032, piece 2), the GST checks of a voucher before it is saved: a
+  # voucher posted without the program's id (iFocusCDID 0, not the lite version) is refused before any check.
+  expect /GSTTriggers/CheckGSTInvoice '{"data":"failure","msg":"Error in CheckGSTInvoice"}' 'iFocusCDID=0&bHomePage=false&bEditing=false&bSuspend=false&objVoucher={"data":{"header":[{"CompanyId":1,"iVoucherType":3328},{"sFieldName":"DocNo","FieldValue":"1"},{"sFieldName":"Date","FieldValue":"1"}]}}'
 }
 
 case "${1:-start}" in
