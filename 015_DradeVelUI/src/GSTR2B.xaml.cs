@@ -14,6 +14,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Markup;
+using ReturnsCredentials = TelbeDex.ReturnsCredentials;
 
 namespace DradeVel.UI
 {
@@ -109,7 +110,7 @@ namespace DradeVel.UI
             cmbDateOption.ItemsSource = lstDates;
             cmbDateOption.SelectedIndex = 0;
 
-            List<FControls.IDName> lstMonth = objBLGen.BindGSTR2BMonth(iCompId, true);
+            List<IdNamePair> lstMonth = objBLGen.BindGSTR2BMonth(iCompId, true);
             cmbMonth.ItemsSource = lstMonth; cmbMonth.DisplayMemberPath = "Name";
             // No month is preselected; the user has to choose one.
             cmbMonth.SelectedIndex = -1;

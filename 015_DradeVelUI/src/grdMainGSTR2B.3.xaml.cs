@@ -342,7 +342,7 @@ namespace DradeVel.UI
                 // Reports the failure to the user and appends it to the log with a timestamp.
                 // Sheets written before the failure remain in the open workbook.
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Hand);
-                global::DradeVel.BL.SetLog.Log("DradeVelUI", DateTime.Now.ToString() + 
+                global::TelsaRix.Schema.SetLog.Log("DradeVelUI", DateTime.Now.ToString() + 
                     " ExportSummaryDataToExcel : " + ex.Message.ToString());
             }
         }

@@ -380,7 +380,7 @@ namespace DradeVel.UI
         {
             try
             {
-                List<IDName>lstVType = objBLPref.GetGSTRVTypes(iCompId, "GSTR2", ref sError);
+                List<IdNamePair>lstVType = objBLPref.GetGSTRVTypes(iCompId, "GSTR2", ref sError);
                 if (lstVType != null)
                 {
                     lstVType = lstVType.OrderBy(x => x.Name).ToList();

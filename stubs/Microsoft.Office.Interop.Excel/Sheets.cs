@@ -12,6 +12,14 @@ namespace Microsoft.Office.Interop.Excel
             m_lstSheets.Add(new KeyValuePair<string, Worksheet>(sName, objSheet));
         }
 
+        /// <summary>A new sheet named "Sheet" and its number, as Excel names it; where it goes is not kept.</summary>
+        public Worksheet Add(object Before, object After, object Count, object Type)
+        {
+            Worksheet objSheet = new Worksheet();
+            Add("Sheet" + (m_lstSheets.Count + 1), objSheet);
+            return objSheet;
+        }
+
         public Worksheet this[object Index]
         {
             get

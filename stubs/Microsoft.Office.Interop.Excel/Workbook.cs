@@ -11,6 +11,8 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         public Sheets Sheets { get; private set; }
+        /// <summary>The same sheets (Excel gives both names).</summary>
+        public Sheets Worksheets { get { return Sheets; } }
         public Worksheet ActiveSheet { get; private set; }
 
         public void SaveAs(object Filename, object FileFormat, object Password, object WriteResPassword, object ReadOnlyRecommended, object CreateBackup, XlSaveAsAccessMode AccessMode, object ConflictResolution, object AddToMru, object TextCodepage, object TextVisualLayout, object Local)

@@ -19,6 +19,7 @@ namespace Microsoft.Office.Interop.Excel
         public RangeIndexer Range { get; private set; }
         public Range UsedRange { get; private set; }
         public ColumnIndexer Columns { get; private set; }
+        public string Name { get; set; }
 
         public Range get_Range(object Cell1, object Cell2)
         {
