@@ -146,6 +146,8 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Bill Adjustment", () => new Focus.Transactions.UI.wndBillAdjustment()),
             new KeyValuePair<string, Func<FrameworkElement>>("VAT Return", () => new Focus.Transactions.UI.grdVATInput()),
             new KeyValuePair<string, Func<FrameworkElement>>("VAT Control Return (CST)", () => new Focus.Transactions.UI.grdVATInput(true)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Free Items", () => new Focus.Transactions.UI.VoucherPopups.wndFreeItem(new List<string>(), 0, 1)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Body Popup", () => new Focus.Transactions.UI.wndBodyPopup()),
             // 010_FocusCoreTransactionUI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),
             new KeyValuePair<string, Func<FrameworkElement>>("Day In", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.DayIn)),
