@@ -7,5 +7,6 @@ namespace Focus.GSTN.API
     public class ReturnsGSTStatus
     {
         public string status_cd { get; set; }
+        public string ack_num { get; set; }
     }
 }
