@@ -2,11 +2,7 @@ using System;
 using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Media.Effects;
 using DradeVel.DataStructs;
-using DradeVel.BL.GSTR1;
 using System.Windows;
-using DradeVel.DataStructs.Help;
-using static DradeVel.DataStructs.CommonConstants;
-using static DradeVel.BL.GSTN.GSTNDownloadAndSaveSummaryDetailsBL;
 using Microsoft.Win32;
 
 namespace DradeVel.UI

@@ -9,7 +9,6 @@ using FControls;
 
 using DradeVel.Help;
 using DradeVel.DataStructs;
-using static DradeVel.UI.grdMain;
 using static System.Windows.Forms.LinkLabel;
 using Newtonsoft.Json;
 using System.Windows.Controls.DataVisualization.Charting;
@@ -20,7 +19,6 @@ using DataFormats = System.Windows.Forms.DataFormats;
 
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using static DradeVel.UI.GSTR2Report;
 using Newtonsoft.Json.Schema;
 using Newtonsoft.Json.Linq;
 

@@ -2,16 +2,11 @@ using System;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
-using Focus.ApplicationFramework;
-using Focus.Client.Controls;
 using BLApp = DradeVel.BL;
 using BL = DradeVel.BL;
 using UIApp = DradeVel.UI;
 using GSTN = Focus.GSTN.API;
-using DataSetDefTableAdapters;
-using AST = DradeVel.Assets;
 using GstnTPAPI = Focus.GSTN.API;
-using MstScripts = DradeVel.DataStructs.Masters;
 using IMAGE = System.Windows.Controls.Image;
 using DradeVel.DataStructs;
 using System.Collections.Generic;
@@ -19,13 +14,10 @@ using System.Linq;
 using System.Windows.Input;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using Focus.Json.Schema;
 using DradeVel.UI;
 using TelsaRix.Schema.Models.GSTR1;
 using TelsaRix.Schema;
 using System.IO.Compression;
-using GenerateJSON;
-using DradeVel.HelpScreen;
 
 
 

@@ -536,11 +536,11 @@ namespace DradeVel.UI {
                 return x.ProdCategory == "Exempted" || x.ProdCategory == "Non-GST" || x.ProdCategory == "Nil";
             }
             
-            internal DradeVel.DataStructs.B2BB2CEXPInvoices ToExemptInvoice(DradeVel.DataStructs.CDNRCDNURInvoices x)
+            internal TelbeDex.B2BB2CEXPInvoices ToExemptInvoice(DradeVel.DataStructs.CDNRCDNURInvoices x)
             {
                 // Exempt-category rows are carried with every tax set to zero, whatever tax the
                 // source row held.
-                return new DradeVel.DataStructs.B2BB2CEXPInvoices() { VType = x.VType, InvNo = x.InvNo, Document = x.Document, iPlaceofSupply = x.iPlaceofSupply, CViState = x.CViState, GSTIN = x.GSTIN, TaxableValue = x.TaxableValue, IGST = 0d, CGST = 0d, SGST = 0d, Cess = 0d, ProdCategory = x.ProdCategory };
+                return new TelbeDex.B2BB2CEXPInvoices() { VType = x.VType, InvNo = x.InvNo, Document = x.Document, iPlaceofSupply = x.iPlaceofSupply, CViState = x.CViState, GSTIN = x.GSTIN, TaxableValue = x.TaxableValue, IGST = 0d, CGST = 0d, SGST = 0d, Cess = 0d, ProdCategory = x.ProdCategory };
             }
             
             internal bool IsTaxableCategoryForCdnr(DradeVel.DataStructs.CDNRCDNURInvoices x)

@@ -6,11 +6,10 @@ using System.Windows;
 using System.Data;
 using System.Web.UI;
 using System.Windows.Controls.Primitives;
-using Almeno.UI;
 using FControls;
 using Almeno.Transactions.DataStructs;
-using Almeno.Masters.DataStructs;
-using Almeno.Common.DataStructs;
+using Focus.Masters.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
 namespace DradeVel.UI
 {

@@ -1,5 +1,5 @@
 using FControls;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
 using TelsaRix.Schema.Models.GSTR1;
 using System;
@@ -20,7 +20,7 @@ namespace DradeVel.UI
         /// Reconciles the accounts data for one return against the portal data section by section:
         /// B2B, B2CL, EXP, CDNR and then CDNUR. Each row ends up in exactly one of four lists:
         /// matched, mismatched, missing in the portal, or missing in the accounts. Per-field
-        /// differences for mismatched invoices are appended to lstAlmenoDiff, which this method
+        /// differences for mismatched invoices are appended to lstFocusDiff, which this method
         /// never clears, so earlier runs stay in it unless the caller empties it. The method
         /// returns the result of the binding step, or false if the portal data could not be
         /// prepared, nothing was found to bind, or an exception occurred.
@@ -241,7 +241,7 @@ namespace DradeVel.UI
                                         // invoice.
                                         if (lstGFFocustemp[j].VType != dblocVType || lstGFFocustemp[j].InvNo != dblocInvNo || lstGFFocustemp[j].GSTIN != PrvGSTIN)
                                         {
-                                            lstAlmenoDiff.Add(new GSTDataDiff
+                                            lstFocusDiff.Add(new GSTDataDiff
                                             {
                                                 VType = dblocVType,
                                                 InvNo = dblocInvNo,
@@ -325,7 +325,7 @@ namespace DradeVel.UI
                                     // single row (j = 0 = Count - 1), this is the only emit.
                                     if ((lstGFFocustemp.Count - 1) == j)
                                     {
-                                        lstAlmenoDiff.Add(new GSTDataDiff
+                                        lstFocusDiff.Add(new GSTDataDiff
                                         {
                                             VType = lstGFFocustemp[j].VType,
                                             InvNo = lstGFFocustemp[j].InvNo,
@@ -434,7 +434,7 @@ namespace DradeVel.UI
                                 // Each mismatched invoice takes its amounts, Flag and CFS from the
                                 // portal totals. After this, the mismatched list shows portal
                                 // figures rather than accounts figures, and the differing fields
-                                // are recorded only in lstAlmenoDiff.
+                                // are recorded only in lstFocusDiff.
                                 foreach (var first in dembinvGroupbyFFtemp)
                                 {
                                     var dembinvGroupbyFFdembfil = lstmismatch.Where(x => x.InvNo == first.InvNo && x.GSTIN == first.GSTIN).ToList();
@@ -639,7 +639,7 @@ namespace DradeVel.UI
                                     {
                                         if (lstGFFocustemp[j].VType != dblocVType || lstGFFocustemp[j].InvNo != dblocInvNo)
                                         {
-                                            lstAlmenoDiff.Add(new GSTDataDiff
+                                            lstFocusDiff.Add(new GSTDataDiff
                                             {
                                                 VType = dblocVType,
                                                 InvNo = dblocInvNo,
@@ -718,7 +718,7 @@ namespace DradeVel.UI
                                     // the loop never reaches.
                                     if ((lstGFFocustemp.Count - 1) == j)
                                     {
-                                        lstAlmenoDiff.Add(new GSTDataDiff
+                                        lstFocusDiff.Add(new GSTDataDiff
                                         {
                                             VType = lstGFFocustemp[j].VType,
                                             InvNo = lstGFFocustemp[j].InvNo,
@@ -1012,7 +1012,7 @@ namespace DradeVel.UI
                                         // or exp_typ.
                                         if (lstGFFocustemp[j].VType != dblocVType || lstGFFocustemp[j].InvNo != dblocInvNo || lstGFFocustemp[j].exp_typ != Prvexp_typ)
                                         {
-                                            lstAlmenoDiff.Add(new GSTDataDiff
+                                            lstFocusDiff.Add(new GSTDataDiff
                                             {
                                                 VType = dblocVType,
                                                 InvNo = dblocInvNo,
@@ -1091,7 +1091,7 @@ namespace DradeVel.UI
                                     // Emits the last export invoice.
                                     if ((lstGFFocustemp.Count - 1) == j)
                                     {
-                                        lstAlmenoDiff.Add(new GSTDataDiff
+                                        lstFocusDiff.Add(new GSTDataDiff
                                         {
                                             VType = lstGFFocustemp[j].VType,
                                             InvNo = lstGFFocustemp[j].InvNo,
@@ -1385,7 +1385,7 @@ namespace DradeVel.UI
                                         // Note boundary: a change in VType, InvNo or GSTIN.
                                         if (lstGFFocustemp[j].VType != dblocVType || lstGFFocustemp[j].InvNo != dblocInvNo || lstGFFocustemp[j].GSTIN != PrvGSTIN)
                                         {
-                                            lstAlmenoDiff.Add(new GSTDataDiff
+                                            lstFocusDiff.Add(new GSTDataDiff
                                             {
                                                 VType = dblocVType,
                                                 InvNo = dblocInvNo,
@@ -1463,7 +1463,7 @@ namespace DradeVel.UI
                                     // Emits the last note.
                                     if ((lstGFFocustemp.Count - 1) == j)
                                     {
-                                        lstAlmenoDiff.Add(new GSTDataDiff
+                                        lstFocusDiff.Add(new GSTDataDiff
                                         {
                                             VType = lstGFFocustemp[j].VType,
                                             InvNo = lstGFFocustemp[j].InvNo,
@@ -1754,7 +1754,7 @@ namespace DradeVel.UI
                                         // Note boundary: a change in VType, InvNo or Document.
                                         if (lstGFFocustemp[j].VType != dblocVType || lstGFFocustemp[j].InvNo != dblocInvNo || lstGFFocustemp[j].Document != PrvDocument)
                                         {
-                                            lstAlmenoDiff.Add(new GSTDataDiff
+                                            lstFocusDiff.Add(new GSTDataDiff
                                             {
                                                 VType = dblocVType,
                                                 InvNo = dblocInvNo,
@@ -1832,7 +1832,7 @@ namespace DradeVel.UI
                                     // Emits the last unregistered note.
                                     if ((lstGFFocustemp.Count - 1) == j)
                                     {
-                                        lstAlmenoDiff.Add(new GSTDataDiff
+                                        lstFocusDiff.Add(new GSTDataDiff
                                         {
                                             VType = lstGFFocustemp[j].VType,
                                             InvNo = lstGFFocustemp[j].InvNo,
@@ -2178,7 +2178,7 @@ namespace DradeVel.UI
             catch (Exception ex)
             {
                 // Any exception is shown to the user and written to the log file, and the method
-                // returns false. Diff entries added before the failure stay in lstAlmenoDiff.
+                // returns false. Diff entries added before the failure stay in lstFocusDiff.
                 FMessageBox.Show(ex.Message, "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Hand);
                 FConvert.LogFile("Almeno8GSTUI.log", DateTime.Now.ToString() + " [grdMainGSTR1] GSTR1RecoData : " + ex.Message);
                 return false;

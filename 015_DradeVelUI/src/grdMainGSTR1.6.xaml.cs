@@ -2,11 +2,10 @@ using System.Windows;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Globalization;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using System;
 using System.Reflection;
 using System.Data;
-using FControls = global::FControls;
 using DradeVel.BL;
 using Microsoft.Win32;
 using DradeVel.DataStructs;
@@ -17,7 +16,7 @@ using System.Windows.Threading;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using Almeno.GSTN.API;
+using Focus.GSTN.API;
 using DradeVel.Help;
 
 namespace DradeVel.UI
@@ -59,7 +58,7 @@ namespace DradeVel.UI
                             iHeaderId = objBLGen.GetHeaderId(iCompId, iVno, sInvNo);
                         if (iVno > 0 && iHeaderId > 0)
                         {
-                            Almeno.Transactions.UI.wndVoucherPopup pop = new Almeno.Transactions.UI.wndVoucherPopup();
+                            Focus.Transactions.UI.wndVoucherPopup pop = new Focus.Transactions.UI.wndVoucherPopup();
                             return;
                         }
                         else
@@ -685,7 +684,7 @@ namespace DradeVel.UI
         {
             if (!string.IsNullOrEmpty(sTransactionsLog))
             {
-                FControls.FDtlsMessgebox objDtlsMsgBox = new FControls.FDtlsMessgebox();
+                FDtlsMessgebox objDtlsMsgBox = new FDtlsMessgebox();
                 objDtlsMsgBox.AddOption("Ok", "It will open upload log");
                 objDtlsMsgBox.AddOption("Cancel", "Return to screen");
                 objDtlsMsgBox.Show("GSTR1 Report Log", " Some transactions are not valid to Export. Do you want to check the log?",
@@ -749,7 +748,7 @@ namespace DradeVel.UI
                 // The timer is started before the report build so that ticks can run while the
                 // grids are being filled.
                 timer.Start();
-                bool bStatus = AlmenoDataToGSTR1ReportGrid(sTagMasterIds, sSEDateQry, FromSEDate, ToSEDate, bExcludeCopyEInvoice, false);
+                bool bStatus = FocusDataToGSTR1ReportGrid(sTagMasterIds, sSEDateQry, FromSEDate, ToSEDate, bExcludeCopyEInvoice, false);
             }));
         }
         /// <summary>

@@ -35,50 +35,6 @@ namespace DradeVel.UI
     /// </summary>
     public partial class grdMainGSTR1 : Grid
     {
-        internal grdMainGSTR1 GSTR1;
-        internal Grid grdRibbon;
-        internal FTabRibbon RBTabGSTR1;
-        internal Label lblMultyentity;
-        internal FOptionControl foptMultyEntiyTag;
-        internal CheckBox chkQuarterly;
-        internal Label lblAsonMonth;
-        internal FComboBox cmbMonths;
-        internal CheckBox ChkExcludeEInvoiceData;
-        internal Expander expSalesMetrics;
-        internal Label lblUnSyncedMismatchedInv;
-        internal FTextBox txtUnSyncedMismatchedInv;
-        internal Label lblSyncedMatchedInv;
-        internal FTextBox txtSyncedMatchedInv;
-        internal Label lblReverseChargeInv;
-        internal FTextBox txtReverseChargeInv;
-        internal Label lblNotAvailableAcctsInv;
-        internal FTextBox txtNotAvailableAcctsInv;
-        internal Label lblAvailableAcctsInv;
-        internal FTextBox txtAvailableAcctsInv;
-        internal Label lblMismatchedCustomers;
-        internal FTextBox txtMismatchedCustomers;
-        internal StackPanel spLoading;
-        internal FProgressBar fpbLoading;
-        internal FGrid fgSalesMetrics;
-        internal TabControl tcTotalData;
-        internal TabItem tabUnsynced;
-        internal FGrid fgUnsyncedData;
-        internal TabItem tabSyncedData;
-        internal FGrid fgSyncedData;
-        internal TabItem tabNotAvailableAccts;
-        internal FGrid fgNotAvailableAcctsData;
-        internal TabItem tabAvailableAccts;
-        internal FGrid fgAvailableAcctsData;
-        internal TabItem tabSummaryData;
-        internal CheckBox chkUnsynched;
-        internal CheckBox chkAvailableAccts;
-        internal CheckBox chkNotAvailableAccts;
-        internal Button btnSummaryOk;
-        internal FGrid fgSummaryData;
-        internal Button btnSummaryExcel;
-        internal Label lblStausMsg;
-        internal ProgressBar pbStatus;
-        internal Label lblStausPercent;
 
         /// <summary>
         /// Read once when the screen is built. Convert.ToInt32 gives 0 if the property is missing,
@@ -128,8 +84,8 @@ namespace DradeVel.UI
         List<DradeVel.DataStructs.GSTR1Report> lstGSTR1DtlSum = new List<DradeVel.DataStructs.GSTR1Report>();
 
         //Focus Data
-        List<DradeVel.DataStructs.B2BB2CEXPInvoices> lstB2BUploadJs = new List<DradeVel.DataStructs.B2BB2CEXPInvoices>();
-        List<DradeVel.DataStructs.B2BB2CEXPInvoices> lstB2CLUploadJs = new List<DradeVel.DataStructs.B2BB2CEXPInvoices>();
+        List<TelbeDex.B2BB2CEXPInvoices> lstB2BUploadJs = new List<TelbeDex.B2BB2CEXPInvoices>();
+        List<TelbeDex.B2BB2CEXPInvoices> lstB2CLUploadJs = new List<TelbeDex.B2BB2CEXPInvoices>();
         List<DradeVel.DataStructs.CDNRCDNURInvoices> lstCDNURUploadJsB2CL = new List<DradeVel.DataStructs.CDNRCDNURInvoices>();
         List<DradeVel.DataStructs.CDNRCDNURInvoices> lstCDNURUploadJsB2CS = new List<DradeVel.DataStructs.CDNRCDNURInvoices>();
         List<B2CSJs> lstB2CSUploadJs = new List<B2CSJs>();
@@ -140,8 +96,8 @@ namespace DradeVel.UI
         List<VoucherMapping> lstPurReverseChargeURDealer = new List<VoucherMapping>();
         List<VoucherMapping> lstDeliveryNotes = new List<VoucherMapping>();
         List<G2OnlineHSN> lstHSNSalReturnsTempJs = new List<G2OnlineHSN>();
-        List<DradeVel.DataStructs.B2BB2CEXPInvoices> lstHSNTempJs = new List<B2BB2CEXPInvoices>();
-        List<DradeVel.DataStructs.B2BB2CEXPInvoices> lstExempInvoicesJs = new List<B2BB2CEXPInvoices>();
+        List<TelbeDex.B2BB2CEXPInvoices> lstHSNTempJs = new List<B2BB2CEXPInvoices>();
+        List<TelbeDex.B2BB2CEXPInvoices> lstExempInvoicesJs = new List<B2BB2CEXPInvoices>();
         List<DradeVel.DataStructs.VoucherDocs> lstVoucherDocsJs = new List<VoucherDocs>();
 
         //for Purchase All
@@ -161,9 +117,9 @@ namespace DradeVel.UI
         List<GridB2CSInvoices> lstSyncB2CSData = new List<GridB2CSInvoices>();
 
         //Focus Data Summary
-        List<DradeVel.DataStructs.B2BB2CEXPInvoices> lstFocusB2BJs = new List<B2BB2CEXPInvoices>();
-        List<DradeVel.DataStructs.B2BB2CEXPInvoices> lstFocusB2CLJs = new List<B2BB2CEXPInvoices>();
-        List<DradeVel.DataStructs.B2BB2CEXPInvoices> lstFocusEXPJs = new List<B2BB2CEXPInvoices>();
+        List<TelbeDex.B2BB2CEXPInvoices> lstFocusB2BJs = new List<B2BB2CEXPInvoices>();
+        List<TelbeDex.B2BB2CEXPInvoices> lstFocusB2CLJs = new List<B2BB2CEXPInvoices>();
+        List<TelbeDex.B2BB2CEXPInvoices> lstFocusEXPJs = new List<B2BB2CEXPInvoices>();
         List<DradeVel.DataStructs.CDNRCDNURInvoices> lstFocusCDNRJs = new List<CDNRCDNURInvoices>();
         List<DradeVel.DataStructs.CDNRCDNURInvoices> lstFocusCDNURJs = new List<CDNRCDNURInvoices>();
         List<GSTR1Report> lstFocusRecoDtlView = new List<GSTR1Report>();

@@ -12,6 +12,7 @@ using System.Data.Odbc;
 using System.Text;
 using Focus.Common.DataStructs;
 using Focus.GSTN.API;
+using SetLog = TelsaRix.Schema.SetLog;
 
 namespace DradeVel.UI
 {
@@ -316,7 +317,7 @@ namespace DradeVel.UI
                         FControls.FMessageBox.Show("Select atleast one chekbox in grid.", "Focus8GST", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
                         return;
                     }
-                    FControls.FDtlsMessgebox objMessgeBox = new FControls.FDtlsMessgebox();
+                    FDtlsMessgebox objMessgeBox = new FDtlsMessgebox();
                     objMessgeBox.AddOption("Ok", "It will export to Excel");
                     objMessgeBox.AddOption("Cancel", "Return to screen");
                     objMessgeBox.Show("GSTR1 Excel Upload", " Do you want to export data to the Excel?", " Else Select Cancel", false, true);

@@ -17,7 +17,6 @@ using Focus.GSTN.API;
 using System.Web.Script.Serialization;
 using TelsaRix.Schema;
 using System.Web;
-using Focus.Company.UI;
 using Microsoft.Win32.SafeHandles;
 using System.Windows.Interop;
 using Newtonsoft.Json.Linq;
@@ -30,22 +29,22 @@ namespace DradeVel.UI
 {
     public partial class grdMainGSTR1 : Grid
     {
-        private GSTR1Reco PrepareGSTNRecoData(JSON.Schema.Models.GSTR1.GSTR1_Total _RecoGSTR1Data)
+        private GSTR1Reco PrepareGSTNRecoData(TelsaRix.Schema.Models.GSTR1.GSTR1_Total _RecoGSTR1Data)
         {
             // The result holds one grouped list for each category: b2b, b2cl, exp, cdnr and cdnur.
             GSTR1Reco objReco = new GSTR1Reco();
-            List<JSON.Schema.Models.GSTR1.B2B_Outward> lstB2B;
-            List<JSON.Schema.Models.GSTR1.B2CL_Outward> lstB2Cl;
-            List<JSON.Schema.Models.GSTR1.EXP_Outward> lstexp;
-            List<JSON.Schema.Models.GSTR1.CDNR_Outward> lstcdnr;
-            List<JSON.Schema.Models.GSTR1.CDNUR_Outward> lstcdnur;
+            List<TelsaRix.Schema.Models.GSTR1.B2B_Outward> lstB2B;
+            List<TelsaRix.Schema.Models.GSTR1.B2CL_Outward> lstB2Cl;
+            List<TelsaRix.Schema.Models.GSTR1.EXP_Outward> lstexp;
+            List<TelsaRix.Schema.Models.GSTR1.CDNR_Outward> lstcdnr;
+            List<TelsaRix.Schema.Models.GSTR1.CDNUR_Outward> lstcdnur;
             try
             {
-                lstB2B = new List<JSON.Schema.Models.GSTR1.B2B_Outward>();
-                lstB2Cl = new List<JSON.Schema.Models.GSTR1.B2CL_Outward>();
-                lstexp = new List<JSON.Schema.Models.GSTR1.EXP_Outward>();
-                lstcdnr = new List<JSON.Schema.Models.GSTR1.CDNR_Outward>();
-                lstcdnur = new List<JSON.Schema.Models.GSTR1.CDNUR_Outward>();
+                lstB2B = new List<TelsaRix.Schema.Models.GSTR1.B2B_Outward>();
+                lstB2Cl = new List<TelsaRix.Schema.Models.GSTR1.B2CL_Outward>();
+                lstexp = new List<TelsaRix.Schema.Models.GSTR1.EXP_Outward>();
+                lstcdnr = new List<TelsaRix.Schema.Models.GSTR1.CDNR_Outward>();
+                lstcdnur = new List<TelsaRix.Schema.Models.GSTR1.CDNUR_Outward>();
                 string sBusinessType=string.Empty;
                 string sGSTIN=string.Empty;
                 // Only the first filter entry is read, and any further entries are ignored. An
@@ -127,7 +126,7 @@ namespace DradeVel.UI
                 }
                 // The conversion is skipped when the list is empty, so objBLG1 is only called with
                 // at least one invoice.
-                List<JSON.Schema.Models.GSTR1.B2BJs> lstb2bJs = new List<JSON.Schema.Models.GSTR1.B2BJs>();
+                List<TelsaRix.Schema.Models.GSTR1.B2BJs> lstb2bJs = new List<TelsaRix.Schema.Models.GSTR1.B2BJs>();
                 if (lstB2B != null && lstB2B.Count > 0)
                 {
 
@@ -236,7 +235,7 @@ namespace DradeVel.UI
                 {
                     objReco.b2b = new List<GSTR1Report>();
                 }
-                List<JSON.Schema.Models.GSTR1.B2CLJs> lstb2clJs = new List<JSON.Schema.Models.GSTR1.B2CLJs>();
+                List<TelsaRix.Schema.Models.GSTR1.B2CLJs> lstb2clJs = new List<TelsaRix.Schema.Models.GSTR1.B2CLJs>();
                 if (lstB2Cl != null && lstB2Cl.Count > 0)
                 {
                     lstb2clJs = objBLG1.GetAPIGSTR1B2CLinvoices(lstB2Cl, ref sError);
@@ -328,7 +327,7 @@ namespace DradeVel.UI
                 {
                     objReco.b2cl = new List<GSTR1Report>();
                 }
-                List<JSON.Schema.Models.GSTR1.EXPJs> lstexpJs = new List<JSON.Schema.Models.GSTR1.EXPJs>();
+                List<TelsaRix.Schema.Models.GSTR1.EXPJs> lstexpJs = new List<TelsaRix.Schema.Models.GSTR1.EXPJs>();
                 if (lstexp != null && lstexp.Count > 0)
                 {
                     lstexpJs = objBLG1.GetAPIGSTR1EXPinvoices(lstexp, ref sError);
@@ -424,7 +423,7 @@ namespace DradeVel.UI
                 {
                     objReco.exp = new List<GSTR1Report>();
                 }
-                List<JSON.Schema.Models.GSTR1.CDNRJs> lstcdnrJs = new List<JSON.Schema.Models.GSTR1.CDNRJs>();
+                List<TelsaRix.Schema.Models.GSTR1.CDNRJs> lstcdnrJs = new List<TelsaRix.Schema.Models.GSTR1.CDNRJs>();
                 if (lstcdnr != null && lstcdnr.Count > 0)
                 {
                     lstcdnrJs = objBLG1.GetAPIGSTR1CDNRinvoices(lstcdnr, ref sError);
@@ -521,7 +520,7 @@ namespace DradeVel.UI
                 {
                     objReco.cdnr = new List<GSTR1Report>();
                 }
-                List<JSON.Schema.Models.GSTR1.CDNURJs> lstcdnurJs = new List<JSON.Schema.Models.GSTR1.CDNURJs>();
+                List<TelsaRix.Schema.Models.GSTR1.CDNURJs> lstcdnurJs = new List<TelsaRix.Schema.Models.GSTR1.CDNURJs>();
                 if (lstcdnur != null && lstcdnur.Count > 0)
                 {
                     lstcdnurJs = objBLG1.GetAPIGSTR1CDNURinvoices(lstcdnur, ref sError);

@@ -229,7 +229,7 @@ namespace DradeVel.UI
             catch (Exception Ex)
             {
                 FMessageBox.Show(Ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdMainGSTR1] ExportSummaryDataToExcel : " + Ex.Message);
+                global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdMainGSTR1] ExportSummaryDataToExcel : " + Ex.Message);
             }
         }
 

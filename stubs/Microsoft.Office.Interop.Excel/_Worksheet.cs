@@ -5,6 +5,7 @@ namespace Microsoft.Office.Interop.Excel
     {
         Worksheet.CellIndexer Cells { get; }
         Worksheet.RangeIndexer Range { get; }
+        Range UsedRange { get; }
         Range get_Range(object Cell1, object Cell2);
     }
 }
