@@ -76,7 +76,9 @@ namespace FControls
         // the name the GST screens give an image button without a caption beside it
         ImageOnly = Overlay,
         // 015's bulk e-invoice ribbon: the caption and then the image, in its name's order
-        TextImage = TextBeforeImage
+        TextImage = TextBeforeImage,
+        // 015's new GST returns ribbon: the caption under its image
+        TextUnderImage = ImageAboveText
     }
 
     /// <summary>

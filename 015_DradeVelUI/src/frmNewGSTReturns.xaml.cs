@@ -7,6 +7,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using GSTDataStructs = DradeVel.DataStructs;
+using Common = Focus.Common;
+using SetLog = TelsaRix.Schema.SetLog;
 
 namespace DradeVel.UI
 {

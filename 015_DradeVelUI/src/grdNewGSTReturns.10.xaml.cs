@@ -1,7 +1,5 @@
 using DradeVel.BL;
-using DradeVel.BL.APIs;
 using DradeVel.DataStructs;
-using FocusHelp;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -13,6 +13,7 @@ using System.Web.Script.Serialization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Common = Focus.Common;
 
 namespace DradeVel.UI
 {

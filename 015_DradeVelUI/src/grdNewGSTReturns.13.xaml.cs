@@ -2,17 +2,7 @@ using FControls;
 using Focus.Common.DataStructs;
 using DradeVel.BL;
 using DradeVel.DataStructs;
-using DradeVel.UI.ComputationMode;
-using DradeVel.UI.EInvoice;
-using DradeVel.UI.GSTR20B;
-using DradeVel.UI.SupplementaryReports.OverSeasReports;
-using DradeVel.UI.SupplementaryReports.Taxpayee;
-using DradeVel.UI.WebViews;
-using DradeVel.UI.Reportutilities;
-using DradeVel.UI.Settings;
 using Focus.GSTN.API;
-using Focus.GSTN.API.Auth;
-using Focus.Transactions.UI.ExportToExcel;
 using TelsaRix.Schema;
 using Newtonsoft.Json;
 using System;
@@ -441,7 +431,7 @@ namespace DradeVel.UI
                 // Any exception is shown to the user and written to the log with the method name,
                 // and the method then falls through to return false.
                 FControls.FMessageBox.Show(ex.Message, "Focus8GST", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
-                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", System.DateTime.Now.ToString() + " [grdNewGSTReturns] " + "LoadSahajSugamAnnexure1Data() : " + ex.Message.ToString());
+                global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", System.DateTime.Now.ToString() + " [grdNewGSTReturns] " + "LoadSahajSugamAnnexure1Data() : " + ex.Message.ToString());
             }
             return false;
         }

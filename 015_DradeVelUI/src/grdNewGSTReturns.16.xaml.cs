@@ -6,9 +6,7 @@ using DradeVel.DataStructs;
 using FControls;
 using DradeVel.BL;
 using System.Windows.Documents;
-using DradeVel.Windows;
-using DradeVel.UserControls;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 
 namespace DradeVel.UI
 {

@@ -8,7 +8,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using FControls;
 using DradeVel.DataStructs;
-using FC = Almeno.Common.DataStructs.FConvert;
+using FC = Focus.Common.DataStructs.FConvert;
 
 namespace DradeVel.UI
 {

@@ -11,7 +11,6 @@ using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
 using DradeVel.BL;
 using Focus.Transactions.UI;
-using EControls = FControls.ExtendedControls;
 using FControls;
 using Focus.GSTN.API;
 using System.IO.Compression;

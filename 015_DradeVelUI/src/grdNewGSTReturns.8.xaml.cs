@@ -1,4 +1,4 @@
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
 using Microsoft.Win32;
 using Newtonsoft.Json;
@@ -10,10 +10,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Almeno.GSTN.API;
+using Focus.GSTN.API;
 using Newtonsoft.Json.Linq;
 using System.Dynamic;
-using Almeno.TranSettings.DataStructs;
+using Focus.TranSettings.DataStructs;
 
 namespace DradeVel.UI
 {

@@ -557,7 +557,7 @@ namespace DradeVel.UI
                                 else
                                 {
                                     FControls.FMessageBox.Show(errmsg, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Information);
-                                    Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", System.DateTime.Now.ToString() + " [grdNewGSTReturns] ExportToExcel : " + errmsg);
+                                    global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", System.DateTime.Now.ToString() + " [grdNewGSTReturns] ExportToExcel : " + errmsg);
                                 }
                             }
                             else
@@ -565,13 +565,13 @@ namespace DradeVel.UI
                                 // This message names V1.xlsx, while the file actually checked is
                                 // "Ret1_PurchaseRegister_Template V1.0.xlsx".
                                 FControls.FMessageBox.Show("New GSTReturns Upload template file (Ret1_PurchaseRegister_Template V1.xlsx) does not exists in GST Template folder", "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Information);
-                                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", System.DateTime.Now.ToString() + " [grdNewGSTReturns] ExportToExcel : New GSTReturns Upload template file (Ret1_PurchaseRegister_Template V1.xlsx) does not exists in GST Template folder");
+                                global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", System.DateTime.Now.ToString() + " [grdNewGSTReturns] ExportToExcel : New GSTReturns Upload template file (Ret1_PurchaseRegister_Template V1.xlsx) does not exists in GST Template folder");
                             }
                         }
                         else
                         {
                             FControls.FMessageBox.Show("GST Template folder does not exists in focus folder.", "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Information);
-                            Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", System.DateTime.Now.ToString() + " [grdNewGSTReturns] ExportToExcel : GST Template folder does not exists in focus folder.");
+                            global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", System.DateTime.Now.ToString() + " [grdNewGSTReturns] ExportToExcel : GST Template folder does not exists in focus folder.");
                         }
                     }
                     // On the purchase path, a missing template or folder leaves isExported false,
@@ -587,7 +587,7 @@ namespace DradeVel.UI
             catch (Exception ex)
             { 
                 FControls.FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", System.DateTime.Now.ToString() + " [grdNewGSTReturns] ExportToExcel : " + ex.Message.ToString());
+                global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", System.DateTime.Now.ToString() + " [grdNewGSTReturns] ExportToExcel : " + ex.Message.ToString());
                 return false;
             }
         }

@@ -30,10 +30,12 @@ namespace DradeVel.DataStructs
         public string ShippingBillNumber { get; set; }
         public string ShippingBilldate { get; set; }
         public string BillNumber { get; set; }
+        public string Billdate { get; set; }
+        public string Billofentrynumber { get; set; }
         public string Billofentrydate { get; set; }
         public string Billofentryvalue { get; set; }
         public string EcommerceGSTIN { get; set; }
-        public string VoucherType { get; set; }
+        public int VoucherType { get; set; }
         public int iNatureOfDocument { get; set; }
         public string CustomerVendorCode { get; set; }
         public string Customervendor { get; set; }
@@ -48,6 +50,14 @@ namespace DradeVel.DataStructs
         public string RevisedCustomervendor { get; set; }
         public string RevisedCustomervendorname { get; set; }
         public string RevisedGSTIN { get; set; }
+        public string OriginalDocumentNumber { get; set; }
+        public string OriginalDocumentdate { get; set; }
+        public string OriginalDocumenttype { get; set; }
+        public string OriginalInvoicevalue { get; set; }
+        public string RevisedDocumentNumber { get; set; }
+        public string RevisedDocumentdate { get; set; }
+        public string RevisedDocumenttype { get; set; }
+        public string RevisedInvoicevalue { get; set; }
         public string NoofInvoices { get; set; }
         public string TotalInvoicevalue { get; set; }
         public string Totaltaxablevalue { get; set; }

@@ -44,6 +44,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-1A", () => new DradeVel.UI.grdMainGSTR1A(new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2", () => new DradeVel.UI.grdMainGSTR2()),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Statutory Returns", () => new DradeVel.UI.grdStatuatoryReturns(new int[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: New GST Returns", () => new DradeVel.UI.grdNewGSTReturns(new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Import Returns File", () => new DradeVel.UI.wndImportFile(string.Empty, string.Empty, string.Empty, 1)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-1 Online Summary", () => new DradeVel.UI.wndGSTR1APISummary(new TelsaRix.Schema.Models.GSTR1.Summary_Outward())),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: e-Invoice Fields Mapping", () => new DradeVel.UI.wndEInvoiceFieldsMapping(true, new string[0])),

@@ -15,5 +15,6 @@ namespace Microsoft.Office.Interop.Excel
         public bool Visible { get; set; }
         public int ODBCTimeout { get; set; }
         public bool Interactive { get; set; }
+        public bool DisplayAlerts { get; set; }
     }
 }

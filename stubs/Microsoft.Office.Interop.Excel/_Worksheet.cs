@@ -4,6 +4,7 @@ namespace Microsoft.Office.Interop.Excel
     public interface _Worksheet
     {
         Worksheet.CellIndexer Cells { get; }
+        Worksheet.RangeIndexer Range { get; }
         Range get_Range(object Cell1, object Cell2);
     }
 }
