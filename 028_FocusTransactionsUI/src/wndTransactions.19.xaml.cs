@@ -427,7 +427,7 @@ namespace Focus.Transactions.UI
                 // −1. Row-level picks always pass the current row.
                 wndLinks wnd = new wndLinks(iLinkId, iBaseVoucher, m_iVoucherType, Convert.ToInt32(iKeyField), dtDate.Date, arrFields, bCtrlL, lstToDisplay, bCtrlL ? IsFocusInGrid() ? grdBody.CurrentRowIndex : -1 : grdBody.CurrentRowIndex, m_objTrans.Header.Flags.Suspended, lInitialID, (m_objVoucherSettings.Misc.MiscFlag & (ulong)global::Focus.Common.DataStructs.VoucherSetMisc.ApplyFilterStockCategory) != 0, bAddToBase);
                 // Customising the links window needs the LinkSettings right.
-                wnd.CanCustomize = m_arrSecurityRights.Where(p => p == (int)global::Focus.Common.DataStructs.SecurityRights.LinkSettings).ToArray().Length == 0 ? false : true;
+                wnd.CanCustomize = m_arrSecurityRights.Where(p => p == (int)global::FControls.SecurityRights.LinkSettings).ToArray().Length == 0 ? false : true;
                 wnd.ShowDialog();
                 // This is marked as modified even when the user cancels the window.
                 m_bLinkModified = true;

@@ -71,24 +71,25 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Column Properties", () => new Focus.Common.UI.grdCustomize()),
             // 028_FocusTransactionsUI
             // the voucher entry (a tab per voucher type: wndTransactionHome hosts wndTransactions), for
-            // the voucher types the source gives
-            new KeyValuePair<string, Func<FrameworkElement>>("Voucher Entry: Purchases", () => new Focus.Transactions.UI.wndTransactionHome((int)VoucherTypes.Purchases)),
-            new KeyValuePair<string, Func<FrameworkElement>>("Voucher Entry: Sales", () => new Focus.Transactions.UI.wndTransactionHome((int)VoucherTypes.TaxableSales)),
-            new KeyValuePair<string, Func<FrameworkElement>>("Voucher Entry: Receipts", () => new Focus.Transactions.UI.wndTransactionHome((int)VoucherTypes.Receipt)),
-            new KeyValuePair<string, Func<FrameworkElement>>("Voucher Entry: Payments", () => new Focus.Transactions.UI.wndTransactionHome((int)VoucherTypes.Payment)),
-            new KeyValuePair<string, Func<FrameworkElement>>("Voucher Entry: Debit Note", () => new Focus.Transactions.UI.wndTransactionHome((int)VoucherTypes.DebitNote)),
+            // the voucher types the source gives, and the utility screens by the menu ids of the
+            // module's entry window (FVWindow)
+            new KeyValuePair<string, Func<FrameworkElement>>("Voucher Entry: Purchases", () => TransactionScreen((int)VoucherTypes.Purchases, "Voucher Entry: Purchases")),
+            new KeyValuePair<string, Func<FrameworkElement>>("Voucher Entry: Sales", () => TransactionScreen((int)VoucherTypes.TaxableSales, "Voucher Entry: Sales")),
+            new KeyValuePair<string, Func<FrameworkElement>>("Voucher Entry: Receipts", () => TransactionScreen((int)VoucherTypes.Receipt, "Voucher Entry: Receipts")),
+            new KeyValuePair<string, Func<FrameworkElement>>("Voucher Entry: Payments", () => TransactionScreen((int)VoucherTypes.Payment, "Voucher Entry: Payments")),
+            new KeyValuePair<string, Func<FrameworkElement>>("Voucher Entry: Debit Note", () => TransactionScreen((int)VoucherTypes.DebitNote, "Voucher Entry: Debit Note")),
             new KeyValuePair<string, Func<FrameworkElement>>("Cancel Cheque", () => new Focus.Transactions.UI.wndCancelCheque()),
             new KeyValuePair<string, Func<FrameworkElement>>("Document History", () => new Focus.Transactions.UI.wndDocumentHistory()),
             new KeyValuePair<string, Func<FrameworkElement>>("Link Document", () => new Focus.Transactions.UI.wndLinkDocument()),
             new KeyValuePair<string, Func<FrameworkElement>>("Voucher Date Range", () => new Focus.Transactions.UI.wndDateRange()),
             new KeyValuePair<string, Func<FrameworkElement>>("Voucher Remarks", () => new Focus.Transactions.UI.VoucherPopups.wndRemarks()),
             new KeyValuePair<string, Func<FrameworkElement>>("BOM Input", () => new Focus.Transactions.UI.VoucherPopups.wndBOMInput()),
-            new KeyValuePair<string, Func<FrameworkElement>>("Repost Vouchers", () => new Focus.Transactions.UI.VoucherPopups.wndRePostVouchers()),
-            new KeyValuePair<string, Func<FrameworkElement>>("Repost COGS", () => new Focus.Transactions.UI.VoucherPopups.wndRepostCogs()),
-            new KeyValuePair<string, Func<FrameworkElement>>("Erase All", () => new Focus.Transactions.UI.VoucherPopups.wndEraseAll(new int[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("Repost Vouchers", () => TransactionScreen(1, "Repost Vouchers")),
+            new KeyValuePair<string, Func<FrameworkElement>>("Repost COGS", () => TransactionScreen(8, "Repost COGS")),
+            new KeyValuePair<string, Func<FrameworkElement>>("Erase All", () => TransactionScreen(2, "Erase All")),
             new KeyValuePair<string, Func<FrameworkElement>>("Search RMA", () => new Focus.Transactions.UI.VoucherPopups.wndSearchRMA()),
             new KeyValuePair<string, Func<FrameworkElement>>("Alternate Item", () => new Focus.Transactions.UI.VoucherPopups.wndAlternateItem()),
-            new KeyValuePair<string, Func<FrameworkElement>>("Document Order", () => new Focus.Transactions.UI.wndDocumentOrder()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Document Order", () => TransactionScreen(4, "Document Order")),
             new KeyValuePair<string, Func<FrameworkElement>>("Voucher History", () => new Focus.Transactions.UI.wndDocHistory()),
             new KeyValuePair<string, Func<FrameworkElement>>("E-mails Sent", () => new Focus.Transactions.UI.wndEmailSent()),
             new KeyValuePair<string, Func<FrameworkElement>>("Link Filter", () => new Focus.Transactions.UI.wndLinkFilter()),
@@ -96,20 +97,20 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Voucher Columns", () => new Focus.Transactions.UI.wndVoucherCustomizeColumnNOTINUSE()),
             new KeyValuePair<string, Func<FrameworkElement>>("Voucher Import", () => new Focus.Transactions.UI.wndVoucherImport()),
             new KeyValuePair<string, Func<FrameworkElement>>("Voucher Views", () => new Focus.Transactions.UI.wndVoucherViews()),
-            new KeyValuePair<string, Func<FrameworkElement>>("Transfer Balances to P&L", () => new Focus.Transactions.UI.VoucherPopups.wndTransferBalToPnL()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Transfer Balances to P&L", () => TransactionScreen(7, "Transfer Balances to P&L")),
             new KeyValuePair<string, Func<FrameworkElement>>("Department Appropriation", () => new Focus.Transactions.UI.VoucherPopups.wndAppropriateDept()),
-            new KeyValuePair<string, Func<FrameworkElement>>("Cancel Cheque Numbers", () => new Focus.Transactions.UI.grdCancelCheque()),
-            new KeyValuePair<string, Func<FrameworkElement>>("Define Cheque Series", () => new Focus.Transactions.UI.wndDefineChequeSeries()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Cancel Cheque Numbers", () => TransactionScreen(109, "Cancel Cheque Numbers")),
+            new KeyValuePair<string, Func<FrameworkElement>>("Define Cheque Series", () => TransactionScreen(108, "Define Cheque Series")),
             new KeyValuePair<string, Func<FrameworkElement>>("Unadjusted Cheque", () => new Focus.Transactions.UI.wndUnadjustChequeEdit()),
             new KeyValuePair<string, Func<FrameworkElement>>("Detail Authorization", () => new Focus.Transactions.UI.wndDetailAuthorization()),
             new KeyValuePair<string, Func<FrameworkElement>>("Document Set Browse", () => new Focus.Transactions.UI.wndDocSetBrowse()),
             new KeyValuePair<string, Func<FrameworkElement>>("Bins", () => new Focus.Transactions.UI.wndBin()),
             new KeyValuePair<string, Func<FrameworkElement>>("Row Details", () => new Focus.Transactions.UI.wndTranRowDetails()),
-            new KeyValuePair<string, Func<FrameworkElement>>("Re-sync Missing Vouchers", () => new Focus.Transactions.UI.VoucherPopups.wndReSyncMissingVouchers()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Re-sync Missing Vouchers", () => TransactionScreen(3, "Re-sync Missing Vouchers")),
             new KeyValuePair<string, Func<FrameworkElement>>("Production Cost Adjustments", () => new Focus.Transactions.UI.VoucherPopups.wndProdCostPercentAdjustments()),
             new KeyValuePair<string, Func<FrameworkElement>>("Line Details", () => new Focus.Transactions.UI.VoucherPopups.LineDetailsPopup()),
-            new KeyValuePair<string, Func<FrameworkElement>>("Current Rates (Excel import/export)", () => new Focus.Transactions.UI.wndCurrentRate()),
-            new KeyValuePair<string, Func<FrameworkElement>>("Hold / Unhold Stock", () => new Focus.Transactions.UI.VoucherPopups.wndHoldUnholdStock()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Current Rates (Excel import/export)", () => TransactionScreen(160, "Current Rates (Excel import/export)")),
+            new KeyValuePair<string, Func<FrameworkElement>>("Hold / Unhold Stock", () => TransactionScreen(164, "Hold / Unhold Stock")),
             new KeyValuePair<string, Func<FrameworkElement>>("Stock Allocation", () => new Focus.Transactions.UI.VoucherPopups.wndStockAllocation(new[] { new Focus.Transactions.DataStructs.StockAllocation() { CurrentRow = true } }, 0)),
             new KeyValuePair<string, Func<FrameworkElement>>("Cheque Series (grid)", () => new Focus.Transactions.UI.grdDefineChequeSeries()),
             new KeyValuePair<string, Func<FrameworkElement>>("Unadjusted Cheque (new)", () => new Focus.Transactions.UI.wndUnadjustChequeNew()),
@@ -120,30 +121,32 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Home Views", () => new Focus.Transactions.UI.wndHomeView()),
             new KeyValuePair<string, Func<FrameworkElement>>("Document Set", () => new Focus.Transactions.UI.wndDocumentSet()),
             new KeyValuePair<string, Func<FrameworkElement>>("Balance by Tag", () => new Focus.Transactions.UI.wndBalanceByTag()),
-            new KeyValuePair<string, Func<FrameworkElement>>("Carton RFID Labels", () => new Focus.Transactions.UI.wndCartonRFIDGenerator()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Carton RFID Labels", () => TransactionScreen(163, "Carton RFID Labels")),
             new KeyValuePair<string, Func<FrameworkElement>>("Quotation Analysis", () => new Focus.Transactions.UI.wndQuotationAnalysis()),
             new KeyValuePair<string, Func<FrameworkElement>>("Department Appropriation (accounts)", () => new Focus.Transactions.UI.wndDepartmentAppropriation()),
             new KeyValuePair<string, Func<FrameworkElement>>("Department-wise Budget Appropriation", () => new Focus.Transactions.UI.wndDepartmentWiseBudgetAppropriation()),
-            new KeyValuePair<string, Func<FrameworkElement>>("EDI Template", () => new Focus.Transactions.UI.wndEDI()),
+            new KeyValuePair<string, Func<FrameworkElement>>("EDI Template", () => TransactionScreen(9, "EDI Template")),
             new KeyValuePair<string, Func<FrameworkElement>>("Transform", () => new Focus.Transactions.UI.wndTransform()),
-            new KeyValuePair<string, Func<FrameworkElement>>("Skid Definition", () => new Focus.Transactions.UI.wndSkidDefinition()),
-            new KeyValuePair<string, Func<FrameworkElement>>("Adjust Exchange", () => new Focus.Transactions.UI.grdAdjustExchange()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Skid Definition", () => TransactionScreen(147, "Skid Definition")),
+            new KeyValuePair<string, Func<FrameworkElement>>("Adjust Exchange", () => TransactionScreen(6, "Adjust Exchange")),
             new KeyValuePair<string, Func<FrameworkElement>>("Add to Stock", () => new Focus.Transactions.UI.wndAddToStock()),
             new KeyValuePair<string, Func<FrameworkElement>>("Find and Load", () => new Focus.Transactions.UI.wndFindAndLoad()),
             new KeyValuePair<string, Func<FrameworkElement>>("RMA Serial Numbers", () => new Focus.Transactions.UI.wndRMA(true, 0, 1, string.Empty, 0, string.Empty, 0, 0)),
             new KeyValuePair<string, Func<FrameworkElement>>("Bins (allocation)", () => new Focus.Transactions.UI.wndBinsPopup(new Focus.Transactions.DataStructs.BinPopupInput())),
             new KeyValuePair<string, Func<FrameworkElement>>("Links (pending documents)", () => new Focus.Transactions.UI.wndLinks()),
             new KeyValuePair<string, Func<FrameworkElement>>("Copy Document", () => new Focus.Transactions.UI.wndCopyDocument(0, false)),
-            new KeyValuePair<string, Func<FrameworkElement>>("Pending Link Status", () => new Focus.Transactions.UI.wndPendingLinkStatus()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Pending Link Status", () => TransactionScreen(215, "Pending Link Status")),
             new KeyValuePair<string, Func<FrameworkElement>>("Info Panel Report", () => new Focus.Transactions.UI.grdInfoPanelReport()),
             new KeyValuePair<string, Func<FrameworkElement>>("Print Voucher", () => new Focus.Transactions.UI.wndVoucherLayout()),
-            new KeyValuePair<string, Func<FrameworkElement>>("Product Labels", () => new Focus.Transactions.UI.wndProductLabel()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Product Labels", () => TransactionScreen(144, "Product Labels")),
             new KeyValuePair<string, Func<FrameworkElement>>("Line-wise Authorization", () => new Focus.Transactions.UI.VoucherPopups.wndLinewiseAuth(new FControls.FGrid { ArrayDataSource = new object[0][] }, 0, new Focus.Transactions.DataStructs.Transaction(), new Focus.Transactions.DataStructs.AuthData[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Inward Reservation", () => new Focus.Transactions.UI.VoucherPopups.wndInwardReservation(new[] { new Focus.Transactions.DataStructs.Reservations() }, new Focus.Transactions.DataStructs.ResPrefVWSettings(), global::Focus.Common.DataStructs.InvTagInVoucher.DoNotApply, 0, true, 0, false)),
             new KeyValuePair<string, Func<FrameworkElement>>("Hire Purchase Sale", () => new Focus.Transactions.UI.wndHirePurchaseSale()),
             new KeyValuePair<string, Func<FrameworkElement>>("Print Barcode", () => new Focus.Transactions.UI.wndPrintBarcode(new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Adjustment by Bill", () => new Focus.Transactions.UI.wndAdjustmentByBill()),
             new KeyValuePair<string, Func<FrameworkElement>>("Bill Adjustment", () => new Focus.Transactions.UI.wndBillAdjustment()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Generate EDI", () => TransactionScreen(149, "Generate EDI")),
+            new KeyValuePair<string, Func<FrameworkElement>>("Manual Audit Log", () => TransactionScreen(230, "Manual Audit Log")),
             // 010_FocusCoreTransactionUI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),
             new KeyValuePair<string, Func<FrameworkElement>>("Day In", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.DayIn)),
@@ -156,7 +159,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Budget Plans", () => new Focus.CoreTransaction.UI.wndBudgetSearch()),
             new KeyValuePair<string, Func<FrameworkElement>>("Budget Planning", () => new Focus.CoreTransaction.UI.wndBudgetPlanning(new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Budget Plan", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.BudgetPlan)),
-            new KeyValuePair<string, Func<FrameworkElement>>("Alerts", () => new Focus.CoreTransaction.UI.wndAlert()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Alerts", () => { var objAlert = new Focus.CoreTransaction.UI.wndAlert(); objAlert.OnAlertClick += OpenAlert; return objAlert; }),
             new KeyValuePair<string, Func<FrameworkElement>>("Alerts List", () => new Focus.CoreTransaction.UI.wndAlerts()),
             new KeyValuePair<string, Func<FrameworkElement>>("POS Printer Configuration", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.PrinterConfiguration)),
             new KeyValuePair<string, Func<FrameworkElement>>("Bank Reconciliation Filter", () => new Focus.CoreTransaction.UI.wndBRSFilter(new Focus.Common.DataStructs.AdvanceFilterQuery[0])),
@@ -202,6 +205,30 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Stock by Product (cash counters)", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.UserCashCountersStockProduct)),
             new KeyValuePair<string, Func<FrameworkElement>>("Product MRP", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.ProductMRP)),
         };
+
+        /// <summary>
+        /// A screen of 028's entry window (FVWindow.Open: the voucher entry of a voucher type, else
+        /// the screen its menu id picks); null for a menu id that opens nothing.
+        /// </summary>
+        private static FrameworkElement TransactionScreen(int iVoucherType, string strMenuName)
+        {
+            return new global::Focus.Transactions.UI.FVWindow().Open(iVoucherType, strMenuName, new int[0]) as FrameworkElement;
+        }
+
+        /// <summary>
+        /// An alert picked in the alerts panel (its transaction id and purpose): a voucher alert
+        /// opens through 028's entry window (FVWindow.OpenAlert: the document, else the voucher
+        /// type's list), on the main window.
+        /// </summary>
+        private static async void OpenAlert(int iModule, int iScreenId, object oParam)
+        {
+            if (iModule != (int)ModuleList.Transaction)
+                return;
+            FrameworkElement objScreen = await new global::Focus.Transactions.UI.FVWindow().OpenAlert(iModule, iScreenId, string.Empty, new int[0], oParam) as FrameworkElement;
+            wndMain objMain = Application.Current.Windows.OfType<wndMain>().FirstOrDefault();
+            if (objMain != null)
+                objMain.OpenScreen(objScreen, string.Empty);
+        }
 
         /// <summary>
         /// A screen of 010's entry window (FWindow.Open: the screen its type id picks); null when

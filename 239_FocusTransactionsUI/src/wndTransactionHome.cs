@@ -10,7 +10,7 @@ namespace Focus.Transactions.UI
     /// details). Reloading puts a fresh screen of the same type in (after the voucher settings
     /// changed); closing asks the tab to close.
     /// </summary>
-    public class wndTransactionHome : Grid, ITabMdi
+    public partial class wndTransactionHome : Grid, ITabMdi
     {
         private readonly int m_iVoucherType;
         private readonly Grid m_grdScreen = new Grid();
@@ -49,6 +49,8 @@ namespace Focus.Transactions.UI
             string strDocNo = bKeepVoucher && m_objScreen != null ? m_objScreen.txtDocNo.Text : null;
             m_grdScreen.Children.Clear();
             m_objScreen = new wndTransactions(m_iVoucherType, this);
+            if (m_arrActionArray != null)
+                m_objScreen.SecurityRights = m_arrActionArray;
             m_objScreen.CloseInitiated += (sender, e) => { if (!bSettingsChanged && CloseInitiated != null) CloseInitiated(this, e); };
             m_grdScreen.Children.Add(m_objScreen);
             if (!string.IsNullOrEmpty(strDocNo))
