@@ -145,6 +145,10 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Print Barcode", () => new Focus.Transactions.UI.wndPrintBarcode(new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Adjustment by Bill", () => new Focus.Transactions.UI.wndAdjustmentByBill()),
             new KeyValuePair<string, Func<FrameworkElement>>("Bill Adjustment", () => new Focus.Transactions.UI.wndBillAdjustment()),
+            new KeyValuePair<string, Func<FrameworkElement>>("VAT Return", () => TransactionScreen(213, "VAT Return")),
+            new KeyValuePair<string, Func<FrameworkElement>>("VAT Control Return (CST)", () => TransactionScreen(214, "VAT Control Return (CST)")),
+            new KeyValuePair<string, Func<FrameworkElement>>("Free Items", () => new Focus.Transactions.UI.VoucherPopups.wndFreeItem(new List<string>(), 0, 1)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Body Popup", () => new Focus.Transactions.UI.wndBodyPopup()),
             new KeyValuePair<string, Func<FrameworkElement>>("Generate EDI", () => TransactionScreen(149, "Generate EDI")),
             new KeyValuePair<string, Func<FrameworkElement>>("Manual Audit Log", () => TransactionScreen(230, "Manual Audit Log")),
             // 010_FocusCoreTransactionUI
