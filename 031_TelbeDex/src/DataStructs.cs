@@ -337,7 +337,7 @@ namespace TelbeDex
     /// Entry-side values behind a B2C QR code. Each footer amount has its own int switch, as in
     /// ClsNotesTaxRates.
     /// </summary>
-    public class B2CQRcodeEntryData
+    public partial class B2CQRcodeEntryData
     {
         public decimal InvValue { get; set; }
         public decimal dTaxableValue { get; set; }

@@ -709,7 +709,7 @@ namespace NorvaRa.Controllers
                                 Stopwatch sw = new Stopwatch();
                                 sw.Start();
 
-                                var emrData = EInvoiceAPICall(iCompanyId, (int)EInvoiceAPIgenEWaybill.IRN, sAPIJSON, 0, EData: EWBData);
+                                var emrData = EInvoiceAPICall(iCompanyId, (int)EInvoiceAPIgenEWaybill.IRN, sAPIJSON, 0, _EwbDtls: EWBData);
                                 Session["status_from"] = emrData.status_from;
                                 TimeSpan ts = sw.Elapsed;
                                 string sElapsedTime = String.Format("API execution time for INVOICE URL is {0:00}:{1:00}:{2:00}.{3}", ts.Hours, ts.Minutes, ts.Seconds, ts.Milliseconds);

@@ -9,6 +9,7 @@ using DradeVel.DataStructs;
 using FControls;
 using Focus.Common.DataStructs;
 using Newtonsoft.Json;
+using SetLog = TelsaRix.Schema.SetLog;
 
 namespace NorvaRa.Controllers
 {

@@ -3,7 +3,7 @@ namespace DradeVel.DataStructs
     /// <summary>
     /// The product master's GST category (vmCore_Product.ProductCategory), numbered as the GST
     /// queries turn it into the ProdCategory names: 0 Normal, 1 Capital Goods, 2 Exempted,
-    /// 3 Non-GST, 4 Reverse Charge, 5 Nil (the names without spaces and hyphens).
+    /// 3 Non-GST, 4 Reverse Charge (also RCM, as 032 names it), 5 Nil (the names without spaces and hyphens).
     /// </summary>
     public enum ProductCategory
     {
@@ -12,6 +12,7 @@ namespace DradeVel.DataStructs
         Exempted = 2,
         NonGST = 3,
         ReverseCharge = 4,
-        Nil = 5
+        Nil = 5,
+        RCM = ReverseCharge
     }
 }

@@ -59,6 +59,11 @@ namespace Focus.GSTN.API
         public static string EInvoiceDashboardURL { get { return Server + "/einvoice/dashboard"; } }
         public static string EInvoiceActiveRechargeDetailsURL { get { return Server + "/einvoice/recharge"; } }
         public static string RechargePageURL { get { return Server + "/payment/recharge"; } }
+
+        // The web part's patch (its update check): the published versions (a JSON object, PatchVersions) and the
+        // thin client's setup it offers, kept with the access point
+        public static string GST_PatchVersionweb { get { return Server + "/patch/versions"; } }
+        public static string GST_ThinClient_Setup { get { return Server + "/patch/thinclient"; } }
     
         // Switches of the program's GST features (appSettings "true"/"false"; off when unset)
         /// <summary>The GST returns are filed online through the access point (setting GSTReturnsAPIEnable).</summary>

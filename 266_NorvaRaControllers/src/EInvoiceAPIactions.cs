@@ -1,0 +1,10 @@
+namespace NorvaRa.Controllers
+{
+    /// <summary>
+    /// The e-invoice access point's actions, sent by name (sAPIaction).
+    /// </summary>
+    public enum EInvoiceAPIactions
+    {
+        EWAYBILL
+    }
+}
