@@ -191,6 +191,28 @@ check() {
   # GSTTriggersController.CheckGSTInvoice (032, piece 2), the GST checks of a voucher before it is saved: a
   # voucher posted without the program's id (iFocusCDID 0, not the lite version) is refused before any check.
   expect /GSTTriggers/CheckGSTInvoice '{"data":"failure","msg":"Error in CheckGSTInvoice"}' 'iFocusCDID=0&bHomePage=false&bEditing=false&bSuspend=false&objVoucher={"data":{"header":[{"CompanyId":1,"iVoucherType":3328},{"sFieldName":"DocNo","FieldValue":"1"},{"sFieldName":"Date","FieldValue":"1"}]}}'
+  # GSTController.EwbCheckValidity (032, piece 57) checks an e-way bill's valid-upto date (day/month/year, or
+  # year-month-day before a time) against today's date.
+  expect /GST/EwbCheckValidity '{"certficateExpiry":false,"strErrorMessage":"Selected E-Way bill validity period is expired."}' 'Validupto=2020-1-5 10:00:00'
+  # GSTTriggersController.LoginCall (032, base piece) offers the web part's patch when the published version
+  # (GSTNConstants.GST_PatchVersionweb, on the access point) is newer; the access point is not reachable here, so
+  # no update is offered.
+  expect /GSTTriggers/LoginCall '{"Item1":false,"Item2":"","Item3":""}' 'iCompId=1&sessionid=x'
+  # GSTTriggersController.IsIGSTPOSDataNew (032, base piece), a voucher's IGST/place-of-supply check: with no
+  # company database the company has no GST preferences (BL_General.IsPreferencesExists) and nothing is checked.
+  expect /GSTTriggers/IsIGSTPOSDataNew '{"Item1":0,"Item2":-1,"Item3":""}' 'iCompanyId=1&iVoucherType=3328&iMultiTagVal=0&iPOS=1&iBook=1&iShippingTagMasterid=0&iStateName=1&iGSTINState=1&iDocDate=1&iSubLedger=0'
+  # GSTTriggersController.PostReturnsValues (032, piece 6), a note's returns values: the sales invoice class 3328
+  # is a sales voucher (iVType 1, BL_General.GetTypeOfVoucher); with no voucher posted there are no rows.
+  expect /GSTTriggers/PostReturnsValues '{"lstDetails":[],"sInvNo":"","iInvDate":0,"dInvValue":0,"PostId":0,"iVType":1,' 'CompID=1&iVoucherType=3328&iPOS=1&sInvNo=&iInvDate=0&dInvValue=0&iMultiTagVal=0&iBook=0&objVoucher='
+  # GSTTriggersController.ReverseChargeDelete (032, piece 21), the RCM self-invoice of a deleted voucher: a voucher
+  # posted without its body rows and field list fails, and the action answers the error it met (Status 1).
+  expect /GSTTriggers/ReverseChargeDelete '{"Status":1,"Msg":"' 'objVoucher={"data":{"header":[{"CompanyId":1,"iVoucherType":3328},{"sFieldName":"DocNo","FieldValue":"1"},{"sFieldName":"Date","FieldValue":"1"}]}}'
+  # GSTTriggersController.GenerateEInvoice (032, piece 33), GenerateEWayBillByIRN (piece 34) and QRCodeforB2C
+  # (piece 42) read the company's GST preferences first; with no company database there are none and nothing is
+  # generated (status 0; the QR code's answer 1 with no message).
+  expect /GSTTriggers/GenerateEInvoice '{"Item1":0,"Item2":""}' 'InvType=0&objVoucher={"data":{"header":[{"CompanyId":1,"iVoucherType":3328},{"sFieldName":"DocNo","FieldValue":"1"},{"sFieldName":"Date","FieldValue":"1"}]}}'
+  expect /GSTTriggers/GenerateEWayBillByIRN '{"status":0,"message":""}' 'objVoucher={"data":{"header":[{"CompanyId":1,"iVoucherType":3328},{"sFieldName":"DocNo","FieldValue":"1"},{"sFieldName":"Date","FieldValue":"1"}]}}'
+  expect /GSTTriggers/QRCodeforB2C '{"Item1":1,"Item2":""}' 'objVoucher={"data":{"header":[{"CompanyId":1,"iVoucherType":3328},{"sFieldName":"DocNo","FieldValue":"1"},{"sFieldName":"Date","FieldValue":"1"}]}}'
 }
 
 case "${1:-start}" in

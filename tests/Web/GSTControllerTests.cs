@@ -86,5 +86,21 @@ namespace Focus.Tests.Web
             objAnswer = (bm<bool, bool, bool, string, string, string>)((JsonResult)objController.SaveMastersData(1, 1, objMaster)).Data;
             Assert.Equal("Enter a valid PIN code.", objAnswer.Item6);
         }
+
+        // An e-way bill's validity: expired only when today is after its valid-upto day (day/month/year,
+        // or year-month-day before a time); a blank date passes.
+        [Fact]
+        public void EWayBillValidityExpiresAfterValidUptoDay()
+        {
+            GSTController objController = WebSession.Make(() => new GSTController());
+            System.Func<string, object> Valid = sDate =>
+            {
+                object objData = ((JsonResult)objController.EwbCheckValidity(sDate)).Data;
+                return objData.GetType().GetProperty("certficateExpiry").GetValue(objData, null);
+            };
+            Assert.Equal(false, Valid("2020-1-5 10:00:00"));
+            Assert.Equal(true, Valid(System.DateTime.Now.ToString("d/M/yyyy", System.Globalization.CultureInfo.InvariantCulture)));
+            Assert.Equal(true, Valid(" "));
+        }
     }
 }
