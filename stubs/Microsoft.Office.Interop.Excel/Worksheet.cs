@@ -19,6 +19,7 @@ namespace Microsoft.Office.Interop.Excel
         public RangeIndexer Range { get; private set; }
         public Range UsedRange { get; private set; }
         public ColumnIndexer Columns { get; private set; }
+        public string Name { get; set; }
 
         public Range get_Range(object Cell1, object Cell2)
         {
@@ -78,7 +79,7 @@ namespace Microsoft.Office.Interop.Excel
         /// <summary>The range between two cells.</summary>
         public class RangeIndexer
         {
-            public Range this[object Cell1, object Cell2]
+            public Range this[object Cell1, object Cell2 = null]
             {
                 get { return new Range(); }
             }
