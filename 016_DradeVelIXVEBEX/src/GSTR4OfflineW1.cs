@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using System.Globalization;
+using Microsoft.Office.Interop.Excel;
 using DradeVel.DataStructs;
 
 namespace DradeVel.IXVEBEX
