@@ -156,6 +156,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Item Panel Customization", () => new Focus.CoreTransaction.UI.wndItemPanelCustomization()),
             new KeyValuePair<string, Func<FrameworkElement>>("Day In", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.DayIn)),
             new KeyValuePair<string, Func<FrameworkElement>>("Day End", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.DayEnd)),
+            new KeyValuePair<string, Func<FrameworkElement>>("Card-wise Amounts", () => new Focus.CoreTransaction.UI.wndCardWiseAmounts(0, true, 0, 0)),
             new KeyValuePair<string, Func<FrameworkElement>>("Void Adjustment", () => new Focus.CoreTransaction.UI.wndVoidAdjustment()),
             new KeyValuePair<string, Func<FrameworkElement>>("Create Forecast", () => new Focus.CoreTransaction.UI.wndCreateForecast()),
             new KeyValuePair<string, Func<FrameworkElement>>("Sales Forecasting", () => new Focus.CoreTransaction.UI.wndSalesForecasting()),
