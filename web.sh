@@ -213,6 +213,12 @@ check() {
   expect /GSTTriggers/GenerateEInvoice '{"Item1":0,"Item2":""}' 'InvType=0&objVoucher={"data":{"header":[{"CompanyId":1,"iVoucherType":3328},{"sFieldName":"DocNo","FieldValue":"1"},{"sFieldName":"Date","FieldValue":"1"}]}}'
   expect /GSTTriggers/GenerateEWayBillByIRN '{"status":0,"message":""}' 'objVoucher={"data":{"header":[{"CompanyId":1,"iVoucherType":3328},{"sFieldName":"DocNo","FieldValue":"1"},{"sFieldName":"Date","FieldValue":"1"}]}}'
   expect /GSTTriggers/QRCodeforB2C '{"Item1":1,"Item2":""}' 'objVoucher={"data":{"header":[{"CompanyId":1,"iVoucherType":3328},{"sFieldName":"DocNo","FieldValue":"1"},{"sFieldName":"Date","FieldValue":"1"}]}}'
+  # GSTTriggersController.Get_GSTINDetails (032, piece 43) validates an account's GSTIN with the portal only for a
+  # customer or vendor (BL_General.IsCustomerVendor); with no company database it is neither and nothing is asked.
+  expect /GSTTriggers/Get_GSTINDetails '{"status":1,"msg":"","data":""}' 'MasterTypeId=1&iMasteridG=1&SName=&ICompId=1&sCDID=&GSTIN=29AAACE1234F1Z5&sCode=A1'
+  # GSTTriggersController._GSTINPopup (032, piece 43) reads the portal's GSTIN details (160's GetGSTINDetails) for
+  # its partial view; the part ships no views, so MVC reports the view it looked for.
+  expect '/GSTTriggers/_GSTINPopup?itype=0&GSTINDetails=%7B%7D' "~/Views/GSTTriggers/_GSTINPopup.cshtml"
 }
 
 case "${1:-start}" in

@@ -15,6 +15,7 @@ using DradeVel.Help;
 using BarcodeLib;
 using Focus.GSTN.API.Models.EWayBill;
 using System.Drawing.Imaging;
+using SetLog = TelsaRix.Schema.SetLog;
 
 namespace NorvaRa.Controllers
 {

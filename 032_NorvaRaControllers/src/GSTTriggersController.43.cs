@@ -9,6 +9,7 @@ using Newtonsoft.Json;
 using DradeVel.DataStructs;
 using Focus.Common.DataStructs;
 using Focus.GSTN.API.Models.EWayBill;
+using SetLog = TelsaRix.Schema.SetLog;
 
 namespace NorvaRa.Controllers
 {

@@ -31,6 +31,12 @@ namespace Focus.GSTN.API
             get { return Setting("GSTNPublicIP", "127.0.0.1"); }
         }
 
+        /// <summary>The taxpayer's address as the requests send it (publicip).</summary>
+        public static string Getpublicip()
+        {
+            return publicip;
+        }
+
         // GST returns (GSTR-1/3B/9/9A save, submit, file; GSTR-1/2A/3B get)
         public static string DradeVel_client_id { get { return Setting("DradeVel_client_id", string.Empty); } }
         public static string DradeVel_client_secret { get { return Setting("DradeVel_client_secret", string.Empty); } }
@@ -50,6 +56,7 @@ namespace Focus.GSTN.API
         public static string Focus_eINV_client_Accesstokenurl { get { return Server + "/einvoice/accesstoken"; } }
         public static string Focus_eINV_client_baseurl { get { return Server + "/einvoice"; } }
         public static string Focus_eINV_GSTINDetailsurl { get { return Server + "/einvoice/gstin-details"; } }
+        public static string Focus_EWB_GSTINDetailsurl { get { return Server + "/ewaybill/gstin-details"; } }
 
         // Customer checks and e-invoice credits
         public static string Check_TaxpayerURL { get { return Server + "/taxpayer/check"; } }

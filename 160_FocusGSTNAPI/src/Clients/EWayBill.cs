@@ -55,6 +55,12 @@ namespace Focus.GSTN.API.Clients
             return Call("POST", sUrl, objRequest);
         }
 
+        /// <summary>Asks the e-way bill portal for a customer GSTIN's details.</summary>
+        public APIResponse DradeVelIN_Response(string sUrl, FGSTINREQUEST objRequest)
+        {
+            return Call("POST", sUrl, objRequest);
+        }
+
         /// <summary>Asks the e-invoice portal for an e-invoice by its IRN.</summary>
         public APIResponse FocusGetIRNDetails_Response(string sUrl, IRNDetailsREQUEST objRequest)
         {
