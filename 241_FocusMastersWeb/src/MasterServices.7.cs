@@ -15,7 +15,7 @@ namespace Focus.Masters.Web
     {
         /// <summary>
         /// The parameters follow the code in the order the screen sends them; an error comes back
-        /// as the Message, Status true when there is none. Other codes answer null.
+        /// as the Message, Status true when there is none. Other codes go on to the bank reconciliation's.
         /// </summary>
         private static Param ServeStockReconciliation(Object[] arrParams, Common.DataStructs.Session objSession)
         {
@@ -78,7 +78,7 @@ namespace Focus.Masters.Web
                     break;
 
                 default:
-                    return null;
+                    return ServeBankReconciliation(arrParams, objSession);
             }
             return Compression.Convert(new Output { ReturnData = objResult, Message = strErrorMsg ?? string.Empty, Status = string.IsNullOrEmpty(strErrorMsg) });
         }
