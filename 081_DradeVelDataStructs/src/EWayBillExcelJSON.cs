@@ -3,14 +3,15 @@ namespace DradeVel.DataStructs
     /// <summary>
     /// The members of EWayBillExcelJSON (014) that the e-way bill screen's Display step groups the
     /// rows by: a document is one (iGroupId, docNo), its lines are merged on the header fields below.
-    /// The e-way bill query (BLPreferences.GetEWayBillExcelJSONData) gives no column of these names,
-    /// so rows read from it keep the defaults.
+    /// The e-way bill query (BLPreferences.GetEWayBillExcelJSONData) gives the document as VType,
+    /// InvNo and InvDate, which the screen's other steps match documents on: iGroupId, docNo and
+    /// docDate read those; it gives no column of the other names, so they keep their defaults.
     /// </summary>
     public partial class EWayBillExcelJSON
     {
-        public int iGroupId { get; set; }
-        public string docNo { get; set; }
-        public string docDate { get; set; }
+        public int iGroupId { get { return VType; } }
+        public string docNo { get { return InvNo; } }
+        public string docDate { get { return InvDate; } }
         public decimal OtherValue { get; set; }
         public string SubSupplyType { get; set; }
         public string GSTIN { get; set; }
