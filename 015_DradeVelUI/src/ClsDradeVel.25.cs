@@ -12,6 +12,7 @@ using MessageBox = FControls.FMessageBox;
 using Focus.Common.DataStructs;
 using Focus.Transactions.DataStructs;
 using Focus.TranSettings.DataStructs;
+using IDName = Focus.Common.DataStructs.IdNamePair;
 
 namespace DradeVel.UI
 {

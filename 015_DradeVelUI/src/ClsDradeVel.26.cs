@@ -27,6 +27,7 @@ using MessageBox = System.Windows.MessageBox;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Transaction = Focus.Transactions.DataStructs.Transaction;
+using IDName = Focus.Common.DataStructs.IdNamePair;
 
 namespace DradeVel.UI
 {

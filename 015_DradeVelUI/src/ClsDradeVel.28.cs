@@ -656,8 +656,8 @@ namespace DradeVel.UI
         /// <returns> 0(Success),1(Fail)</returns>
         private int GetGetTaxPayerAPIData(int CompanyId)
         {
-            GSTN.API.Clients.EWayBill objEWBBL = new GSTN.API.Clients.EWayBill();
-            string URL = GSTN.API.GSTNConstants.EInvoiceDashboardURL;
+            Focus.GSTN.API.Clients.EWayBill objEWBBL = new Focus.GSTN.API.Clients.EWayBill();
+            string URL = Focus.GSTN.API.GSTNConstants.EInvoiceDashboardURL;
             string GSTIN = string.Empty;
             string CDID = objBLGen.GETAlmeno_CDID(false);
             long iCDID = 0;
@@ -668,11 +668,11 @@ namespace DradeVel.UI
             // The GSTIN is looked up by the company id minus the year id, as returned by
             // FConvert.GetYearId.
             GSTIN = FConvert.CompanyCodeFromId(CompanyId - iYearID);
-            GSTN.API.Clients.EWayBill objCheckClient = new GSTN.API.Clients.EWayBill();
-            GSTN.API.Models.EWayBill.CheckTaxpayer objTaxpayerParams = new GSTN.API.Models.EWayBill.CheckTaxpayer();
+            Focus.GSTN.API.Clients.EWayBill objCheckClient = new Focus.GSTN.API.Clients.EWayBill();
+            Focus.GSTN.API.Models.EWayBill.CheckTaxpayer objTaxpayerParams = new Focus.GSTN.API.Models.EWayBill.CheckTaxpayer();
             objTaxpayerParams.iCDIDNo = iCDID;
             objTaxpayerParams.sGSTINNo = GSTIN;
-            string CheckTaxpayerURL = GSTN.API.GSTNConstants.Check_TaxpayerURL;
+            string CheckTaxpayerURL = Focus.GSTN.API.GSTNConstants.Check_TaxpayerURL;
             objTaxpayerParams.iCheckEnable = (int)FrameWorkEnums.BackgroundTask.BackgroundTaskSalesInvEdit;
             //to check if taxpayer is available or not
             Focus.GSTN.API.Models.EWayBill.FResult objFResultClient = objCheckClient.Check_Taxpayer(CheckTaxpayerURL, objTaxpayerParams);
@@ -683,7 +683,7 @@ namespace DradeVel.UI
                 GSTIN = string.Empty;
             }
             #endregion Read GSTIN data from
-            GSTN.API.Models.EWayBill.AlmenoDashBoardData response = objEWBBL.GETEInvoiceDashboard(URL, iCDID, GSTIN);
+            Focus.GSTN.API.Models.EWayBill.AlmenoDashBoardData response = objEWBBL.GETEInvoiceDashboard(URL, iCDID, GSTIN);
             if (response.data != null)
             {
                 try

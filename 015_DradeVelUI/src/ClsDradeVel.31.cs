@@ -61,7 +61,7 @@ namespace DradeVel.UI
                     sTranGSTIN = string.Empty;
                     objAccDtls = null;
 
-                    objSetting = objBLPref.GetPreferencesDetails(iCompanyId, iYearID, out sError);
+                    objSetting = objBLPref.GetPreferencesDetails(iCompanyId, iYearID, ref sError);
 
                     if (objSetting != null)
                     {
@@ -74,7 +74,7 @@ namespace DradeVel.UI
 
                         var objBLFill = new BLReturnsFiling();
 
-                        int iFilingStat = objBLFill.GetReturnsFilingStatus(iCompanyId, iVouTypeId, sDocNo, out sError);
+                        int iFilingStat = objBLFill.GetReturnsFilingStatus(iCompanyId, iVouTypeId, sDocNo, ref sError);
 
                         // Filing status 3 blocks any change to the voucher, before any other check
                         // runs.
@@ -87,20 +87,20 @@ namespace DradeVel.UI
                         var objBLEInvoice = new BLEInvoice();
                         GSTEInvoice objEInvoice = new GSTEInvoice();
                         List<EInvoiceMapping> lstEInvoice_Mapping = new List<EInvoiceMapping>();
-                        List<EInvoice> lstEInvoiceVoucherMapping = objBLPref.GetEInvoiceMappingDetails(iCompanyId, out sError);
+                        List<EInvoice> lstEInvoiceVoucherMapping = objBLPref.GetEInvoiceMappingDetails(iCompanyId, ref sError);
 
                         // The e-invoice checks run only when this voucher type is in the e-invoice
                         // mapping. Otherwise bTran_Exists stays false.
                         if (lstEInvoiceVoucherMapping.Where(x => x.iVoucherType == iVouTypeId).Count() > 0)
                         {
-                            objEInvoice = objBLPref.GetEInvoiceDetails(iCompanyId, out sError);
+                            objEInvoice = objBLPref.GetEInvoiceDetails(iCompanyId, ref sError);
                             if (!(objEInvoice.iEInvoiceId > 0))
                             {
                                 bTran_Exists = false;
                             }
                             else
                             {
-                                List<VoucherMapping> lstVouMapping = objBLEInvoice.GetEInvoiceVouchers(iCompanyId, out sError);
+                                List<VoucherMapping> lstVouMapping = objBLEInvoice.GetEInvoiceVouchers(iCompanyId, ref sError);
                                 if (lstVouMapping.Where(x => x.iVoucherType == iVouTypeId).Count() > 0)
                                 {
                                     // The view name is built from the voucher type and the year
@@ -109,7 +109,7 @@ namespace DradeVel.UI
                                     // blocked until the voucher is remapped.
                                     string sViewName = "vGST_EInvoice" + iVouTypeId.ToString() + "_" + iYearID.ToString();
 
-                                    if (!objBLEInvoice.IsEInvoiceViewExists(iCompanyId, sViewName, out sError))
+                                    if (!objBLEInvoice.IsEInvoiceViewExists(iCompanyId, sViewName, ref sError))
                                     {
                                         FControls.FMessageBox.Show("Please remap voucher in GST Preferences", "GST Invoice log", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
                                         return false;
@@ -167,13 +167,13 @@ namespace DradeVel.UI
                                         }
 
                                         string sCondition = "AND (iBDSIPRE = " + 7 + ")";
-                                        lstEInvoice_Mapping = objBLEInvoice.GetEInvoiceSectionDetails(iCompanyId, iVouTypeId, sCondition, out sError);
+                                        lstEInvoice_Mapping = objBLEInvoice.GetEInvoiceSectionDetails(iCompanyId, iVouTypeId, sCondition, ref sError);
 
                                         // IRN state matters only when an existing voucher is being
                                         // re-saved. A new voucher has no generated record.
                                         if (objTrans.Header.Flags.Editing)
                                         {
-                                            GenEInvoiceData objExistingIRNData = objBLEInvoice.GetGenEInvoiceData(iCompanyId, iVouTypeId, sDocNo, out sError);
+                                            GenEInvoiceData objExistingIRNData = objBLEInvoice.GetGenEInvoiceData(iCompanyId, iVouTypeId, sDocNo, ref sError);
 
                                             // iStatus 1, 2 and 3 select three separate branches,
                                             // and each needs iGenType > 1. Any other combination
@@ -274,10 +274,10 @@ namespace DradeVel.UI
                                                                     // fields and to the in-memory HeaderExtra. This
                                                                     // keeps the save that follows from overwriting them
                                                                     // with the empty values on screen.
-                                                                    objBLGen.UpdateExtraFieldData(iCompanyId, iVouTypeId, sDocNo, "IRNNumber", objExistingIRNData.sEInvIRN, out sError);
-                                                                    objBLGen.UpdateExtraFieldData(iCompanyId, iVouTypeId, sDocNo, "QRCode", objExistingIRNData.sEInvSignedQRCode, out sError);
-                                                                    objBLGen.UpdateExtraFieldData(iCompanyId, iVouTypeId, sDocNo, "AckNo", objExistingIRNData.sEInvAckNo, out sError);
-                                                                    objBLGen.UpdateExtraFieldData(iCompanyId, iVouTypeId, sDocNo, "AckDt", objExistingIRNData.sEInvAckDt, out sError);
+                                                                    objBLGen.UpdateExtraFieldData(iCompanyId, iVouTypeId, sDocNo, "IRNNumber", objExistingIRNData.sEInvIRN, ref sError);
+                                                                    objBLGen.UpdateExtraFieldData(iCompanyId, iVouTypeId, sDocNo, "QRCode", objExistingIRNData.sEInvSignedQRCode, ref sError);
+                                                                    objBLGen.UpdateExtraFieldData(iCompanyId, iVouTypeId, sDocNo, "AckNo", objExistingIRNData.sEInvAckNo, ref sError);
+                                                                    objBLGen.UpdateExtraFieldData(iCompanyId, iVouTypeId, sDocNo, "AckDt", objExistingIRNData.sEInvAckDt, ref sError);
 
                                                                     if (lstEInvHeaderFlds.Where(y => y.Tag == "IRNNumber").ToList().Count() > 0)
                                                                     {
@@ -324,9 +324,9 @@ namespace DradeVel.UI
                                                                     // one falls back to an empty string.
                                                                     if (!string.IsNullOrWhiteSpace(objExistingIRNData.sEWayBillNo))
                                                                     {
-                                                                        objBLGen.UpdateExtraFieldData(iCompanyId, iVouTypeId, sDocNo, "EWaybillNo", string.IsNullOrWhiteSpace(objExistingIRNData.sEWayBillNo) ? "" : objExistingIRNData.sEWayBillNo, out sError);
-                                                                        objBLGen.UpdateExtraFieldData(iCompanyId, iVouTypeId, sDocNo, "EWBGenDt", string.IsNullOrWhiteSpace(objExistingIRNData.sEWayBillGenDt) ? "" : objExistingIRNData.sEWayBillGenDt, out sError);
-                                                                        objBLGen.UpdateExtraFieldData(iCompanyId, iVouTypeId, sDocNo, "EWBValiduptoDt", string.IsNullOrWhiteSpace(objExistingIRNData.sEWayBillValiduptoDt) ? "" : objExistingIRNData.sEWayBillValiduptoDt, out sError);
+                                                                        objBLGen.UpdateExtraFieldData(iCompanyId, iVouTypeId, sDocNo, "EWaybillNo", string.IsNullOrWhiteSpace(objExistingIRNData.sEWayBillNo) ? "" : objExistingIRNData.sEWayBillNo, ref sError);
+                                                                        objBLGen.UpdateExtraFieldData(iCompanyId, iVouTypeId, sDocNo, "EWBGenDt", string.IsNullOrWhiteSpace(objExistingIRNData.sEWayBillGenDt) ? "" : objExistingIRNData.sEWayBillGenDt, ref sError);
+                                                                        objBLGen.UpdateExtraFieldData(iCompanyId, iVouTypeId, sDocNo, "EWBValiduptoDt", string.IsNullOrWhiteSpace(objExistingIRNData.sEWayBillValiduptoDt) ? "" : objExistingIRNData.sEWayBillValiduptoDt, ref sError);
 
                                                                         if (lstEInvHeaderFlds.Where(y => y.Tag == "EWaybillNo").ToList().Count() > 0)
                                                                         {
@@ -364,7 +364,7 @@ namespace DradeVel.UI
                                                                 // true further down without running the validations.
                                                                 if (!objTrans.Header.Flags.Suspended)
                                                                 {
-                                                                    FControls.FDtlsMessgebox FUI = new FControls.FDtlsMessgebox();
+                                                                    FDtlsMessgebox FUI = new FDtlsMessgebox();
                                                                     FUI.AddOption("Yes", "It will continue");
                                                                     FUI.AddOption("No", "Return to screen");
                                                                     FUI.Show("Focus-eInvoice", "IRN already generated for this Invoice. You will be required to make changes in GST Portal manually. Do you want to save changes in Focus?", " Else Select No", false, true);
@@ -385,7 +385,7 @@ namespace DradeVel.UI
                                                 {
                                                     if (!objTrans.Header.Flags.Suspended)
                                                     {
-                                                        FControls.FDtlsMessgebox FUI = new FControls.FDtlsMessgebox();
+                                                        FDtlsMessgebox FUI = new FDtlsMessgebox();
                                                         FUI.AddOption("Yes", "It will continue");
                                                         FUI.AddOption("No", "Return to screen");
                                                         FUI.Show("Focus-eInvoice", "IRN already generated for this Invoice. You will be required to make changes in GST Portal manually. Do you want to save changes in Focus?", " Else Select No", false, true);
@@ -418,8 +418,8 @@ namespace DradeVel.UI
                                                 // replaced.
                                                 if (string.IsNullOrWhiteSpace(sOldCancelDate))
                                                 {
-                                                    objBLGen.UpdateExtraFieldData(iCompanyId, iVouTypeId, sDocNo, "EINVReason", "2", out sError);
-                                                    objBLGen.UpdateExtraFieldData(iCompanyId, iVouTypeId, sDocNo, "EINVCancelDt", objExistingIRNData.sEInvCancelDate, out sError);
+                                                    objBLGen.UpdateExtraFieldData(iCompanyId, iVouTypeId, sDocNo, "EINVReason", "2", ref sError);
+                                                    objBLGen.UpdateExtraFieldData(iCompanyId, iVouTypeId, sDocNo, "EINVCancelDt", objExistingIRNData.sEInvCancelDate, ref sError);
 
                                                     if (lstEInvHeaderFlds.Where(y => y.Tag == "EINVReason").ToList().Count() > 0)
                                                     {
@@ -461,8 +461,8 @@ namespace DradeVel.UI
 
                                                     if (string.IsNullOrWhiteSpace(sOldCancelDate1))
                                                     {
-                                                        objBLGen.UpdateExtraFieldData(iCompanyId, iVouTypeId, sDocNo, "EWBReason", "7", out sError);
-                                                        objBLGen.UpdateExtraFieldData(iCompanyId, iVouTypeId, sDocNo, "EWBCancelDt", objExistingIRNData.sEWayBillCancelDate, out sError);
+                                                        objBLGen.UpdateExtraFieldData(iCompanyId, iVouTypeId, sDocNo, "EWBReason", "7", ref sError);
+                                                        objBLGen.UpdateExtraFieldData(iCompanyId, iVouTypeId, sDocNo, "EWBCancelDt", objExistingIRNData.sEWayBillCancelDate, ref sError);
 
                                                         if (lstEInvHeaderFlds.Where(y => y.Tag == "EWBReason").ToList().Count() > 0)
                                                         {
@@ -550,7 +550,7 @@ namespace DradeVel.UI
                             {
                                 string sMasterTag = string.Empty;
                                 string sTag_MasterTable = string.Empty;
-                                sTag_MasterTable = objBLGen.GetMasterTableName(iCompanyId, objSetting.iTag, out sError);
+                                sTag_MasterTable = objBLGen.GetMasterTableName(iCompanyId, objSetting.iTag, ref sError);
                                 string sTagName = sTag_MasterTable.Substring(sTag_MasterTable.LastIndexOf("_") + 1);
                                 int iMETagId = 0;
 
@@ -562,8 +562,8 @@ namespace DradeVel.UI
                                     {
                                         Decimal decTDSLmt = 0;
                                         Decimal decTCSLmt = 0;
-                                        iMETagId = objBLGen.GetMETagTypeofTaxpayersGSTIN(iCompanyId, objSetting.iTag, itranNarrIdx, out sMasterTag, out sError, out decTDSLmt, out decTCSLmt);
-                                        iTaxpayerType = objBLGen.GetMultiEnityTagTypeOfTaxpayer(iCompanyId, objSetting.iTag, itranNarrIdx, out sError);
+                                        iMETagId = objBLGen.GetMETagTypeofTaxpayersGSTIN(iCompanyId, objSetting.iTag, itranNarrIdx, ref sMasterTag, ref sError, ref decTDSLmt, ref decTCSLmt);
+                                        iTaxpayerType = objBLGen.GetMultiEnityTagTypeOfTaxpayer(iCompanyId, objSetting.iTag, itranNarrIdx, ref sError);
 
                                         // The last-year turnover returned here is stored in
                                         // fAggregateTurnOverLFY and later passed to the product
@@ -574,7 +574,7 @@ namespace DradeVel.UI
                                         }
 
                                         objSetting.fAggregateTurnOverLFY = decTDSLmt;
-                                        iStateMasterId = objBLGen.GetMEPOSMasterId(iCompanyId, objSetting.iTag, itranNarrIdx, out sError);
+                                        iStateMasterId = objBLGen.GetMEPOSMasterId(iCompanyId, objSetting.iTag, itranNarrIdx, ref sError);
                                     }
                                 }
                                 else
@@ -641,7 +641,7 @@ namespace DradeVel.UI
                                 }
                             }
 
-                            lstMapping = objBLPref.GetSectionsDataforInvoiceValidation(iCompanyId, out sError);
+                            lstMapping = objBLPref.GetSectionsDataforInvoiceValidation(iCompanyId, ref sError);
 
                             if (lstMapping != null)
                             {
@@ -665,7 +665,7 @@ namespace DradeVel.UI
                                     if (objSetting.iShippingDetails == (int)Shippingmaster_Consts.Yes && objSetting.bShipMasterValidateGSTIN)
                                     {
                                         int itagId = objSetting.iShipAddIsASeperateMaster;
-                                        string stagMasterTable = objBLGen.GetMasterTableName(iCompanyId, itagId, out sError);
+                                        string stagMasterTable = objBLGen.GetMasterTableName(iCompanyId, itagId, ref sError);
                                         sSegment = stagMasterTable.Substring(stagMasterTable.LastIndexOf("_") + 1);
 
                                         // If the shipping master is the inventory tag, its value
@@ -688,7 +688,7 @@ namespace DradeVel.UI
                                             }
                                         }
 
-                                        string sdefaultFldValue = objBLGen.GetMasterTagFieldValue(iCompanyId, itagId, iFkeyId, "sCode", out sError);
+                                        string sdefaultFldValue = objBLGen.GetMasterTagFieldValue(iCompanyId, itagId, iFkeyId, "sCode", ref sError);
 
                                         // A shipping entry coded "NA" turns substitution off, so
                                         // the account's own GSTIN is validated.
@@ -727,19 +727,19 @@ namespace DradeVel.UI
                                             // A business type of 0 from the voucher setup means
                                             // the section name may come from the voucher's
                                             // BusinessTypes header field, when that field exists.
-                                            int iBusinessType = objBLPref.GetBusinessTypeFrom(iCompanyId, iVouTypeId, out sError);
+                                            int iBusinessType = objBLPref.GetBusinessTypeFrom(iCompanyId, iVouTypeId, ref sError);
                                             if (iBusinessType == 0)
                                             {
                                                 if (objBLGen.CheckVoucherHdrBodyFlds(iCompanyId, iVouTypeId, "BusinessTypes", (int)FieldType.Header, out sError))
                                                 {
-                                                    string strTransBusinessType = objBLGen.GetBusinessType(iVouTypeId, iVouheaderId, out sError);
+                                                    string strTransBusinessType = objBLGen.GetBusinessType(iVouTypeId, iVouheaderId, ref sError);
                                                     if (!string.IsNullOrEmpty(strTransBusinessType))
                                                     {
                                                         sSectionName = strTransBusinessType;
                                                     }
                                                 }
                                             }
-                                            objGSTFieldMapping = objBLPref.GetVoucherMappingDatabyVtBt(iVouTypeId, sSectionName, string.Empty, out sError, 0);
+                                            objGSTFieldMapping = objBLPref.GetVoucherMappingDatabyVtBt(iVouTypeId, sSectionName, string.Empty, ref sError, 0);
 
                                             if (iVoucherSecMappingCount > 1)
                                             {
@@ -748,7 +748,7 @@ namespace DradeVel.UI
                                                 // the row rate columns can be found.
                                                 if (sSectionName == "IMP")
                                                 {
-                                                    List<GSTFieldsMapping> objGSTFieldMapping_B2B = objBLPref.GetVoucherMappingDatabyVtBt(iVouTypeId, "B2B", string.Empty, out sError, 0);
+                                                    List<GSTFieldsMapping> objGSTFieldMapping_B2B = objBLPref.GetVoucherMappingDatabyVtBt(iVouTypeId, "B2B", string.Empty, ref sError, 0);
                                                     objGSTFieldMapping_B2B = objGSTFieldMapping_B2B.Where(x => x.sParameterName == "crt" || x.sParameterName == "srt").ToList();
                                                     objGSTFieldMapping = objGSTFieldMapping.Concat(objGSTFieldMapping_B2B).ToList();
                                                 }
@@ -756,7 +756,7 @@ namespace DradeVel.UI
                                         }
                                         else
                                         {
-                                            objGSTFieldMapping = objBLPref.GetVoucherMappingDatabyVtBt(iVouTypeId, string.Empty, string.Empty, out sError, 0);
+                                            objGSTFieldMapping = objBLPref.GetVoucherMappingDatabyVtBt(iVouTypeId, string.Empty, string.Empty, ref sError, 0);
                                         }
 
                                         if (objGSTFieldMapping.Count > 0)
@@ -813,7 +813,7 @@ namespace DradeVel.UI
 
                                     if (bTran_Exists)
                                     {
-                                        List<string> lstDocType = objBLEInvoice.GetEInvoiceDocType(iCompanyId, sDocNo, out sError);
+                                        List<string> lstDocType = objBLEInvoice.GetEInvoiceDocType(iCompanyId, sDocNo, ref sError);
 
                                         if (lstDocType != null && lstDocType.Count > 0)
                                         {
@@ -965,7 +965,7 @@ namespace DradeVel.UI
                                             int iTranBookId = objTrans.BodyData[0].Book;
                                             if (iTranBookId > 0)
                                             {
-                                                objAccDtls = objBLGeneral.GetAccountMasterDetails(iTranBookId, out sError);
+                                                objAccDtls = objBLGeneral.GetAccountMasterDetails(iTranBookId, ref sError);
                                                 string sAccountLbl = "in Account Master";
 
                                                 // On purchase-side B2B and purchase notes with a
@@ -1624,7 +1624,7 @@ namespace DradeVel.UI
                                                 // as iExptType.
                                                 iExptType = isAccCustomer_GSTIN_Exp;
 
-                                                objAccDtls = objBLGeneral.GetAccountMasterDetails(isAccCustomer_GSTIN_Exp, out sError);
+                                                objAccDtls = objBLGeneral.GetAccountMasterDetails(isAccCustomer_GSTIN_Exp, ref sError);
 
                                                 string sAccountLbl = "in Account Master";
                                                 if (lstvoucherssections[0].iVType != 1 && lstvoucherssections[0].iVType != 3 && lstvoucherssections[0].bValidateGSTINfromVoucher && (lstvoucherssections[0].sSectionName.ToString() == "CN-Purchase" || lstvoucherssections[0].sSectionName.ToString() == "DN-Purchase" || lstvoucherssections[0].sSectionName.ToString() == "B2B"))
@@ -2062,7 +2062,7 @@ namespace DradeVel.UI
                                                             // record with iGenType > 1 cannot be reused.
                                                             if (sSectionName == "B2C")
                                                             {
-                                                                GenEInvoiceData objEInvoiceData = objBLEInvoice.GetGenEInvoiceData(iCompanyId, iVouTypeId, sDocNo, out sError);
+                                                                GenEInvoiceData objEInvoiceData = objBLEInvoice.GetGenEInvoiceData(iCompanyId, iVouTypeId, sDocNo, ref sError);
 
                                                                 if (objEInvoiceData.iId > 0 && objEInvoiceData.iGenType > 1)
                                                                 {
@@ -2121,10 +2121,10 @@ namespace DradeVel.UI
                                                         Decimal decTDSLmt = 0, decTCSLmt = 0;
                                                         // With a multi-entity tag, the e-invoice credentials
                                                         // are looked up by the tag's GSTIN.
-                                                        string sTaggstin = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objSetting.iTag, itranNarrIdx, out bIsGroup, out decTDSLmt, out decTCSLmt, out sError);
+                                                        string sTaggstin = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objSetting.iTag, itranNarrIdx, ref bIsGroup, ref decTDSLmt, ref decTCSLmt, ref sError);
 
                                                         sError = string.Empty;
-                                                        EInvoice objEInvoice_GSTIN = objBLGen.GetEInvoiceTagCredentialsByGSTIN(iCompanyId, sTaggstin, out sError);
+                                                        EInvoice objEInvoice_GSTIN = objBLGen.GetEInvoiceTagCredentialsByGSTIN(iCompanyId, sTaggstin, ref sError);
 
                                                         // With no e-invoice credentials for the tag GSTIN,
                                                         // the voucher is saved at once, skipping the
@@ -2186,7 +2186,7 @@ namespace DradeVel.UI
                                                             {
                                                                 // If the portal call fails, no result is recorded
                                                                 // and the voucher is not blocked on this check.
-                                                                bool blnresult = objBLEInvoice.EInvoiceGSTINAPI(objEinvoicecanceldata, itemGSTIN.Name, out objeInvResponse, out sError);
+                                                                bool blnresult = objBLEInvoice.EInvoiceGSTINAPI(objEinvoicecanceldata, itemGSTIN.Name, ref objeInvResponse, ref sError);
 
                                                                 if (blnresult)
                                                                 {
@@ -2355,7 +2355,7 @@ namespace DradeVel.UI
                                                         if (!string.IsNullOrWhiteSpace(objEInvCntCodeMapping.sColumn))
                                                         {
                                                             int iTempMaster = 0; int iMasterCol_Id = 0;
-                                                            int iCountryMasterId = objBLGen.GetMasterTypeId(iCompanyId, "Country", "Core", out sError);
+                                                            int iCountryMasterId = objBLGen.GetMasterTypeId(iCompanyId, "Country", "Core", ref sError);
 
                                                             // The country can come from an account master field
                                                             // or a tag on the row (IDMaster), or from a voucher
@@ -2369,7 +2369,7 @@ namespace DradeVel.UI
                                                                         // For the account master, the country id is read
                                                                         // from the account's mapped column. The code column
                                                                         // is then switched to Alpha2Code.
-                                                                        string sCurrencyMasterID = objBLGen.GetMasterTagFieldValue(iCompanyId, iTempMaster, objTrans.BodyData[0].Book, objEInvCntCodeMapping.sMasterColumn, out sError);
+                                                                        string sCurrencyMasterID = objBLGen.GetMasterTagFieldValue(iCompanyId, iTempMaster, objTrans.BodyData[0].Book, objEInvCntCodeMapping.sMasterColumn, ref sError);
 
                                                                         if (int.TryParse(sCurrencyMasterID, out iMasterCol_Id))
                                                                         {
@@ -2400,7 +2400,7 @@ namespace DradeVel.UI
                                                                 }
                                                                 else
                                                                 {
-                                                                    strColumnValue = objBLGen.GetMasterTagFieldValue(iCompanyId, iCountryMasterId, iMasterCol_Id, objEInvCntCodeMapping.sMasterColumn, out sError);
+                                                                    strColumnValue = objBLGen.GetMasterTagFieldValue(iCompanyId, iCountryMasterId, iMasterCol_Id, objEInvCntCodeMapping.sMasterColumn, ref sError);
                                                                     strMasterLabel = objEInvCntCodeMapping.sFocusMasterFieldName;
                                                                 }
                                                             }
@@ -2437,7 +2437,7 @@ namespace DradeVel.UI
                                                                                     }
                                                                                     else
                                                                                     {
-                                                                                        strColumnValue = objBLGen.GetMasterTagFieldValue(iCompanyId, iCountryMasterId, iMasterCol_Id, "Alpha2Code", out sError);
+                                                                                        strColumnValue = objBLGen.GetMasterTagFieldValue(iCompanyId, iCountryMasterId, iMasterCol_Id, "Alpha2Code", ref sError);
                                                                                     }
                                                                                 }
                                                                             }
@@ -2773,7 +2773,7 @@ namespace DradeVel.UI
                                         string strMasterID = string.Join(",", lstMasterId);
                                         if (!string.IsNullOrEmpty(strMasterID))
                                         {
-                                            List<ValidateProduct> GetProductDetails = objBLGen.GetProductData(strMasterID, out sError);  //Products indicator
+                                            List<ValidateProduct> GetProductDetails = objBLGen.GetProductData(strMasterID, ref sError);  //Products indicator
 
                                             if (bTran_Exists)
                                             {
@@ -2806,7 +2806,7 @@ namespace DradeVel.UI
                                                 iRateValue = (int)budgetValid_ratesSlab.budget28;
                                             }
                                             sError = string.Empty;
-                                            List<string> lstArray = objInvoiceValidation.ProductValidation(strMasterID, out sError, iRateValue, objSetting.fAggregateTurnOverLFY, bTran_Exists, iCompanyId);
+                                            List<string> lstArray = objInvoiceValidation.ProductValidation(strMasterID, ref sError, iRateValue, objSetting.fAggregateTurnOverLFY, bTran_Exists, iCompanyId);
 
                                             if (lstArray.Count > 0)
                                             {
@@ -3025,7 +3025,7 @@ namespace DradeVel.UI
                                     string strTime = "GSTInvoiceEntry_" + System.DateTime.Now.ToString("ddMMyyyy") + ".log";
                                     var objBLGSTR1 = new BLGSTR1();
 
-                                    FControls.FDtlsMessgebox FUI = new FControls.FDtlsMessgebox();
+                                    FDtlsMessgebox FUI = new FDtlsMessgebox();
                                     FUI.AddOption("Ok", "It will open Invoice log");
                                     FUI.AddOption("Cancel", "Return to screen");
                                     FUI.Show("GST Invoice log", " Invoice Entry is not valid. Do you want to check the log?", " Else Select Cancel", false, true);
@@ -3074,7 +3074,7 @@ namespace DradeVel.UI
                                         {
                                             var sErrorMsg = fresultval.sMessage;
 
-                                            FControls.FDtlsMessgebox GUI = new FControls.FDtlsMessgebox();
+                                            FDtlsMessgebox GUI = new FDtlsMessgebox();
                                             GUI.AddOption("Recharge", "It will redirect to recharge page");
                                             GUI.AddOption("Continue", "It will continue");
                                             GUI.Show("Focus-eInvoice", sErrorMsg, "", false, true);

@@ -152,7 +152,7 @@ namespace DradeVel.UI
                                     // and lets the delete proceed. "No" stops it.
                                     if (days > 0) {
                                         strCancelReason = "IRN was generated before 24 hours. Do you want to continue in Focus?";
-                                        FControls.FDtlsMessgebox objFMsg3 = new FControls.FDtlsMessgebox();
+                                        FDtlsMessgebox objFMsg3 = new FDtlsMessgebox();
                                         objFMsg3.AddOption("Yes", "It will continue");
                                         objFMsg3.AddOption("No", "Return to Focus");
                                         objFMsg3.Show("DradeVel", strCancelReason, " Else Select No", false, true);
@@ -176,7 +176,7 @@ namespace DradeVel.UI
                                     {
                                         strCancelReason = "e-Invoice and e-Waybill will be cancelled on respective portal. Do you want to continue in Focus?";
                                     }
-                                    FD.FDtlsMessgebox objFMsg = new FD.FDtlsMessgebox();
+                                    FDtlsMessgebox objFMsg = new FDtlsMessgebox();
                                     objFMsg.AddOption("Yes", "It will continue");
                                     objFMsg.AddOption("No", "Return to Focus");
                                     objFMsg.Show("DradeVel", strCancelReason, " Else Select No", false, true);
@@ -450,7 +450,7 @@ namespace DradeVel.UI
                                             strLoggname = "e-Invoice Portal";
                                         }
 
-                                        FGSTBL.SetLog.Log("eInvoice", DateTime.Now.ToString() + " EInvoiceDelete : " + strCancelReason);
+                                        TelsaRix.Schema.SetLog.Log("eInvoice", DateTime.Now.ToString() + " EInvoiceDelete : " + strCancelReason);
 
                                         FD.FMessageBox.Show(strCancelReason, strLoggname, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
                                         // A failed IRN cancel is logged and shown, but still
@@ -583,7 +583,7 @@ namespace DradeVel.UI
                                         if (days > 0)
                                         {
                                             strCancelReason = "e-Way Bill cannot be cancelled as it was generated before 24 hours. Do you want to continue in Focus?";
-                                            FControls.FDtlsMessgebox objFMsg3 = new FControls.FDtlsMessgebox();
+                                            FDtlsMessgebox objFMsg3 = new FDtlsMessgebox();
                                             objFMsg3.AddOption("Yes", "It will continue");
                                             objFMsg3.AddOption("No", "Return to Focus");
                                             objFMsg3.Show("DradeVel", strCancelReason, " Else Select No", false, true);
@@ -597,7 +597,7 @@ namespace DradeVel.UI
                                             }
                                         }
                                         strCancelReason = "E-Way Bill will be cancelled on e-Way Bill Portal. Do you want to continue in Focus?";
-                                        FD.FDtlsMessgebox objFMsg = new FD.FDtlsMessgebox();
+                                        FDtlsMessgebox objFMsg = new FDtlsMessgebox();
                                         objFMsg.AddOption("Yes", "It will continue");
                                         objFMsg.AddOption("No", "Return to Focus");
                                         objFMsg.Show("DradeVel", strCancelReason, " Else Select No", false, true);

@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using System.Windows;
+using SetLog = TelsaRix.Schema.SetLog;
 
 namespace DradeVel.UI
 {

@@ -61,7 +61,7 @@ namespace DradeVel.UI
                 FControls.FMessageBox.Show(Ex.Message, "BeldaVik", MessageBoxButton.OK, MessageBoxImage.Error);
                 // The log tag reads "PostNotesTax", not the method name, so search for that text
                 // when tracing credit-note failures.
-                Common.DataStructs.FConvert.LogFile("BeldaVikUI.log", DateTime.Now.ToString() + " [ClsDradeVel] " + "PostNotesTax : " + Ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("BeldaVikUI.log", DateTime.Now.ToString() + " [ClsDradeVel] " + "PostNotesTax : " + Ex.Message);
                 return false;
             }
         }
@@ -93,7 +93,7 @@ namespace DradeVel.UI
             catch (Exception Ex)
             {
                 FControls.FMessageBox.Show(Ex.Message, "BeldaVik", MessageBoxButton.OK, MessageBoxImage.Error);
-                Common.DataStructs.FConvert.LogFile("BeldaVikUI.log", DateTime.Now.ToString() + " [ClsDradeVel] " + "PostDNotesTax : " + Ex.Message);
+                Focus.Common.DataStructs.FConvert.LogFile("BeldaVikUI.log", DateTime.Now.ToString() + " [ClsDradeVel] " + "PostDNotesTax : " + Ex.Message);
                 return false;
             }
         }

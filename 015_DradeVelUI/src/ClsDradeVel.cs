@@ -16,6 +16,8 @@ using System.Diagnostics;
 using System.Web.Script.Serialization;
 using System.Net.Security;
 using DradeVel.UI;
+using IDName = Focus.Common.DataStructs.IdNamePair;
+using SetLog = TelsaRix.Schema.SetLog;
 
 namespace DradeVel.UI
 {

@@ -63,6 +63,8 @@ namespace Focus.GSTN.API
         // The web part's patch (its update check): the published versions (a JSON object, PatchVersions) and the
         // thin client's setup it offers, kept with the access point
         public static string GST_PatchVersionweb { get { return Server + "/patch/versions"; } }
+        // The desktop GST module's patch (ClsDradeVel.GetCloudPatchVersionInfo): its published versions (Focus7Below, Focus8)
+        public static string GST_PatchVersionFocus7_Focus9 { get { return Server + "/patch/versions/client"; } }
         public static string GST_ThinClient_Setup { get { return Server + "/patch/thinclient"; } }
     
         // Switches of the program's GST features (appSettings "true"/"false"; off when unset)
