@@ -219,6 +219,9 @@ check() {
   # GSTTriggersController._GSTINPopup (032, piece 43) reads the portal's GSTIN details (160's GetGSTINDetails) for
   # its partial view; the part ships no views, so MVC reports the view it looked for.
   expect '/GSTTriggers/_GSTINPopup?itype=0&GSTINDetails=%7B%7D' "~/Views/GSTTriggers/_GSTINPopup.cshtml"
+  # GSTTriggersController.EInvoiceImport (032, piece 38) reads an uploaded e-invoice (its signed invoice through
+  # 160's EncryptDecrypt.Decode) into a voucher's items; a request with no file is refused.
+  expect /GSTTriggers/EInvoiceImport '{"result":false,"message":"Selected file not exist."}' 'iCompId=1&iVoucherType=3328'
 }
 
 case "${1:-start}" in

@@ -264,7 +264,7 @@ namespace TelbeDex
     /// Item figures for an e-invoice. AssAmt is kept as its own field and is not worked out from
     /// Qty and UnitPrice in this class.
     /// </summary>
-    public class EItems
+    public partial class EItems
     {
         public int iMasterId { get; set; }
         public decimal Qty { get; set; }

@@ -41,6 +41,7 @@ namespace DradeVel.DataStructs
         public string Customervendor { get; set; }
         public string Customervendorname { get; set; }
         public string GSTINPAN { get; set; }
+        public string GSTINUIN { get; set; }
         public string RecipientGSTINUIN { get; set; }
         public string RecipientGSTINPAN { get; set; }
         public string OriginalCustomervendor { get; set; }
