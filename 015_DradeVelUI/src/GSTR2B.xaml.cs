@@ -14,7 +14,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Markup;
-using ReturnsCredentials = TelbeDex.ReturnsCredentials;
 
 namespace DradeVel.UI
 {

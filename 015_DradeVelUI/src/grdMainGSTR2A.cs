@@ -21,7 +21,6 @@ using System.Windows.Threading;
 using System.Data.OleDb;
 using B2B_Inward = TelsaRix.Schema.Models.GSTR2A.B2B_Inward;
 using CDN_Inward = TelsaRix.Schema.Models.GSTR2A.CDN_Inward;
-using ReturnsCredentials = TelbeDex.ReturnsCredentials;
 
 namespace DradeVel.UI
 {
