@@ -9,6 +9,9 @@ namespace DradeVel.DataStructs
     public enum EInvoiceStatus
     {
         EBCanceled = 2,
-        Cancelled = 3
+        Cancelled = 3,
+        // the names ClsDradeVel's e-invoice steps give them
+        GENERATE = 1,
+        CANCEL = Cancelled
     }
 }
