@@ -40,6 +40,14 @@ namespace Focus.Masters.Web
                     strErrorMsg = objBRS.UpdateChequeNumber((ChequeNumber)arrParams[1], objSession.CompanyId);
                     break;
 
+                // wndBankReconciliation's base company's (or, closed, the next company's)
+                // accounting date by its code: 013's look-up of the code's earliest year
+                case CoreTransactionsMethods.GetAccDateFromCCode:
+                    int iAccountingDate = 0;
+                    new DradeVel.BL.BL_General().IsOpenEndedCompany((string)arrParams[1], ref iAccountingDate);
+                    objResult = iAccountingDate;
+                    break;
+
                 default:
                     return null;
             }
