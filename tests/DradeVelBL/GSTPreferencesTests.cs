@@ -1,0 +1,22 @@
+using System.Linq;
+using DradeVel.BL;
+using Xunit;
+
+namespace Focus.Tests.DradeVelBL
+{
+    public class GSTPreferencesTests
+    {
+        // The preferences' voucher mapping grid shows each mapping's nature of document by its id
+        // in the list of the voucher's kind: the ISD entry (id 4) comes first in the inward list
+        // (kind 5) and is the only entry of kind 6, which an ISD mapping of any other kind reads.
+        [Fact]
+        public void NatureOfDocumentNamesAreFoundById()
+        {
+            string sError = "";
+            BLPreferences objPref = new BLPreferences();
+            Assert.Equal(new[] { 0, 4, 1, 2 }, objPref.GetNatureOfDocumentListByType(5, ref sError).Select(x => x.ID));
+            Assert.Equal("Inward-ISD", objPref.GetNatureOfDocumentListByType(6, ref sError).Single(x => x.ID == 4).Name);
+            Assert.Equal("Delivery Notes", objPref.GetNatureOfDocumentListByType(1, ref sError).Single(x => x.ID == 3).Name);
+        }
+    }
+}
