@@ -8,8 +8,8 @@ namespace DradeVel.BL
 {
     /// <summary>
     /// The e-invoice settings the GST preferences save (cGST_EInvoice, cGST_EInvoiceCredentials
-    /// as ClsDradeVel makes them), the e-invoice voucher mappings they check and delete
-    /// (cGST_EInvoiceSections_ of the year with their details) and the dashboard's menu.
+    /// as ClsDradeVel makes them), the e-invoice voucher mappings they check
+    /// (cGST_EInvoiceSections_ of the year) and the dashboard's menu.
     /// </summary>
     public partial class BLPreferences
     {
@@ -79,37 +79,6 @@ namespace DradeVel.BL
             string strError = string.Empty;
             DataSet ds = new BL_Registry().GetData(string.Format("select top 1 iEInvoiceSId from cGST_EInvoiceSections_{0}", GetiYearID.iYearID), ref strError, iCompId);
             return ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0;
-        }
-
-        /// <summary>
-        /// Deletes the e-invoice voucher mappings whose ids are given, comma-separated ("12,15"),
-        /// with their field mappings (cGST_EInvoiceSectiondetails_ of the year). The mappings
-        /// deleted; 0 when none was or the delete failed (the reason in strError).
-        /// </summary>
-        public int DeleteEInvoiceMappingData(int iCompId, string sEInvoiceSIds, ref string strError)
-        {
-            try
-            {
-                List<object> lstParams = new List<object>();
-                string sIds = IdParameters(sEInvoiceSIds, "@iEInvoiceSId", lstParams);
-                DataSet ds = new BL_Registry().GetData(string.Format(@"set xact_abort on
-                    begin tran
-                    delete from cGST_EInvoiceSectiondetails_{0} where iEInvoiceSId in ({1})
-                    delete from cGST_EInvoiceSections_{0} where iEInvoiceSId in ({1})
-                    select @@ROWCOUNT iDeleted
-                    commit tran", GetiYearID.iYearID, sIds), ref strError, iCompId, lstParams.ToArray());
-                if (ds == null || ds.Tables.Count == 0 || ds.Tables[0].Rows.Count == 0)
-                {
-                    return 0;
-                }
-                return Convert.ToInt32(ds.Tables[0].Rows[0]["iDeleted"]);
-            }
-            catch (Exception ex)
-            {
-                FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] DeleteEInvoiceMappingData : " + ex.Message);
-                strError = ex.Message;
-                return 0;
-            }
         }
     }
 }

@@ -10,20 +10,11 @@ namespace DradeVel.BL
 {
     /// <summary>
     /// The parts of the GST preferences that are kept beside cGST_Preferences: the eligible ITC on
-    /// capital goods (cGST_ITConCapitalGoods), the integration contact (cGST_Integration), the
-    /// returns credentials (cGST_ReturnsCredentials) and the voucher mappings listed.
+    /// capital goods (cGST_ITConCapitalGoods), the integration contact (cGST_Integration) and
+    /// the returns credentials (cGST_ReturnsCredentials).
     /// </summary>
     public partial class BLPreferences
     {
-        /// <summary>
-        /// The voucher mappings (the GST sections of the year), as GetSectionsData reads them; the
-        /// callers ask for every voucher type (0) of the full version (false).
-        /// </summary>
-        public List<VoucherMapping> GetVoucherMappingData(int iCompId, int iVoucherType, bool bLyteVersion, ref string strError)
-        {
-            return iVoucherType > 0 ? GetSectionsDataByVoucherType(iCompId, iVoucherType, ref strError) : GetSectionsData(iCompId, ref strError);
-        }
-
         /// <summary>
         /// The eligible ITC on capital goods of the company's preferences for the current year:
         /// each rate with the date it applies from. Null with the reason in strError when the query
