@@ -21,5 +21,7 @@ namespace Focus.Common.DataStructs
         ValidateUser,
         // the voucher entry screen's names; no source gives their numbers: numbered on
         GetUserName = 14,
+        // the main window's load of the user's menu rights (Users.LoadMenus): numbered on
+        LoadMenus,
     }
 }

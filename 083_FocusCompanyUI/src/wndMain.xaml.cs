@@ -259,6 +259,8 @@ namespace Focus.Company.UI
             InitializeComponent();
             Title = Convert.ToString(Application.Current.Properties["CompName"]);
             Application.Current.Properties["StatusBar"] = ctlStatusBar;
+            // the user's menu rights, which the voucher, PDC and bank screens read from "Menu"
+            Application.Current.Properties["Menu"] = LoadMenus();
             foreach (KeyValuePair<string, Func<FrameworkElement>> objScreen in m_lstScreens)
             {
                 MenuItem objItem = new MenuItem { Header = objScreen.Key };
@@ -267,6 +269,16 @@ namespace Focus.Company.UI
                 objItem.Click += (sender, e) => OpenScreen(fnCreate(), strTitle);
                 mnuScreens.Items.Add(objItem);
             }
+        }
+
+        /// <summary>
+        /// The signed-in user's menu rights from the Security service (Users.LoadMenus).
+        /// </summary>
+        private static Focus.Security.DataStructs.DetailedMenuPermission[] LoadMenus()
+        {
+            Output objOutput = global::Focus.Conn.Connection.CallServeRequest(ServiceType.Security, SecurityMethods.LoadMenus,
+                Convert.ToInt32(Application.Current.Properties["UserId"]), FControls.GlobalPref.LanguageId, Convert.ToInt32(Application.Current.Properties["CompId"]));
+            return objOutput == null ? null : objOutput.ReturnData as Focus.Security.DataStructs.DetailedMenuPermission[];
         }
 
         /// <summary>

@@ -63,6 +63,10 @@ namespace Focus.Security.Web
                             (Int32)arrParams[5], (Int32)arrParams[6])
                     });
 
+                // wndMain: user, language, company; the user's menu rights.
+                case SecurityMethods.LoadMenus:
+                    return Compression.Convert(new Output { ReturnData = objUsers.LoadMenus((Int32)arrParams[1], (Int32)arrParams[2], (Int32)arrParams[3]) });
+
                 default:
                     break;
             }
