@@ -1719,6 +1719,7 @@ namespace Focus.Transactions.Web
                         string strBomName = GetBomName((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = strBomName });
 
+                    case TransMethods.GetIssueDocData:
                     case TransMethods.GetProductionOrderDataForIssue:
                         // Conversions through Convert let the client send any numeric type for the
                         // id and quantity. The list at index 3 is a direct cast.
@@ -1726,12 +1727,14 @@ namespace Focus.Transactions.Web
                                                                                         (List<IdNamePair>)((Object[])input.Params)[3], Convert.ToBoolean(((Object[])input.Params)[4]), strSessionId);
                         return Compression.Convert(new Output { ReturnData = issueData });
 
+                    case TransMethods.GetPartialIssueDocData:
                     case TransMethods.GetProductionOrderDataForIssueProcessWise:
                         ProductionReturnData issueDataProcessWise = GetProductionOrderDataForIssueProcessWise(Convert.ToInt64(((Object[])input.Params)[1]), Convert.ToInt32(((Object[])input.Params)[2]),
                                                                                         Convert.ToDecimal(((Object[])input.Params)[3]), (List<IdNamePair>)((Object[])input.Params)[4],
                                                                                         Convert.ToBoolean(((Object[])input.Params)[5]), strSessionId);
                         return Compression.Convert(new Output { ReturnData = issueDataProcessWise });
 
+                    case TransMethods.FetchProdOutPutCostingData:
                     case TransMethods.GetCostPercentageForOutPutProducts:
                         List<ProdOutPutCostingPerData> costPercentages = GetCostPercentageForOutPutProducts(Convert.ToInt64(((Object[])input.Params)[1]), Convert.ToInt32(((Object[])input.Params)[2]), strSessionId);
                         return Compression.Convert(new Output { ReturnData = costPercentages });

@@ -477,13 +477,13 @@ namespace Focus.Transactions.Web
         public List<RaiseProdOrder> GetProductionOrderLanding(int iStatus, ref string strErrorMsg, int PageId, ref int iTotalRecords, bool bfromReleaseProdOrder, int iUserId, string strSessionId)
         {
             int iCompanyID = GetCompanyId(strSessionId);
-            return ClassFactory.Instance.CreateRaisePOObject().GetProductionOrderLanding(iStatus, ref strErrorMsg, PageId, ref iTotalRecords, bfromReleaseProdOrder, iUserId, iCompanyID);
+            return ClassFactory.Instance.CreateRaisePOObject().GetProductionOrderLanding(iStatus, ref strErrorMsg, PageId, ref iTotalRecords, false, iUserId, iCompanyID, bfromReleaseProdOrder);
         }
 
         public List<RaiseProdOrder> GetProductionOrderLandingAllRecords(int iStatus, ref string strErrorMsg, int PageId, ref int iTotalRecords, bool bfromReleaseProdOrder, int iUserId, string strSessionId)
         {
             int iCompanyID = GetCompanyId(strSessionId);
-            return ClassFactory.Instance.CreateRaisePOObject().GetProductionOrderLandingAllRecords(iStatus, ref strErrorMsg, PageId, ref iTotalRecords, bfromReleaseProdOrder, iUserId, iCompanyID);
+            return ClassFactory.Instance.CreateRaisePOObject().GetProductionOrderLandingAllRecords(iStatus, ref strErrorMsg, PageId, ref iTotalRecords, false, iUserId, iCompanyID, bfromReleaseProdOrder);
 
         }
 
