@@ -1624,6 +1624,7 @@ namespace Focus.Transactions.Web
                         ReSyncVoucher((IdNamePair[])((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output());
 
+                    case TransMethods.GetProdAccount:
                     case TransMethods.GetProductAccount:
                         int intProductAccount = GetProductAccount((Int32)((Object[])input.Params)[1], (ProdAccountTypes)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = intProductAccount });
