@@ -222,6 +222,9 @@ check() {
   # GSTTriggersController.EInvoiceImport (032, piece 38) reads an uploaded e-invoice (its signed invoice through
   # 160's EncryptDecrypt.Decode) into a voucher's items; a request with no file is refused.
   expect /GSTTriggers/EInvoiceImport '{"result":false,"message":"Selected file not exist."}' 'iCompId=1&iVoucherType=3328'
+  # GSTController.RCMSelfInvoiceCreation (032, piece 9) creates the RCM self-invoices of the voucher types mapped
+  # for RCM (BLPreferences.GetRCMVouchersSections); with no company database none are mapped and it says so.
+  expect /GST/RCMSelfInvoiceCreation '"Message":"RCM vouchers are not mapped, first map the RCM vouchers."' 'iCompanyId=1&bRCMMonthly=false'
 }
 
 case "${1:-start}" in

@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using System.Web.Mvc;
+using DradeVel.BL;
+using DradeVel.DataStructs;
+
+namespace NorvaRa.Controllers
+{
+    /// <summary>
+    /// The members of GSTController that piece 9 (provisional assessment, RCM self-invoices) uses
+    /// and no piece holds.
+    /// </summary>
+    public partial class GSTController : Controller
+    {
+        // The products of the provisional assessment being edited (piece 9 fills it and hands it
+        // to the view).
+        List<ProvAsstProducts> objprodutlist;
+
+        // The customer's CDID that piece 10's preferences save hands back (SavePreferencesDetails'
+        // ref argument); piece 9 stores it with a provisional assessment. 0 until a save sets it.
+        int iCDID = 0;
+
+        /// <summary>
+        /// Writes a GSTR-1/RCM log to the log file of that name (the GST log folder, as the
+        /// other returns' upload logs) and returns its path.
+        /// </summary>
+        public string GSTR1UploadLog(string content, string sFileName)
+        {
+            new BL_General().GSTRUploadLog("GSTR1 Upload", content, sFileName);
+            return System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "DradeVelLog" + "\\" + sFileName;
+        }
+    }
+}
