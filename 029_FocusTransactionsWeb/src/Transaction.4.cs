@@ -155,10 +155,21 @@ namespace Focus.Transactions.Web
                         EraseAll((Boolean)((Object[])input.Params)[1], (Boolean)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output());
 
+                    // 028's repost-vouchers popup
+                    case TransMethods.RePostRange:
                     case TransMethods.RePostVouchers:
                         string strMessage = string.Empty;
                         return Compression.Convert(new Output { ReturnData = RePostVouchers((RePostData)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId), Message = strMessage });
 
+                    // the voucher saves of 028 (SaveVoucher, NewTrans, SaveTransaction,
+                    // SaveTrnsactionData), 013 (VoucherPost) and 015 (SaveTransactions): voucher,
+                    // log id[, triggers]
+                    case TransMethods.SaveVoucher:
+                    case TransMethods.NewTrans:
+                    case TransMethods.SaveTransaction:
+                    case TransMethods.SaveTrnsactionData:
+                    case TransMethods.VoucherPost:
+                    case TransMethods.SaveTransactions:
                     case TransMethods.PostVoucher:
                         string strKey = "";
                         // The header id is read from the incoming transaction before posting. The
@@ -189,6 +200,9 @@ namespace Focus.Transactions.Web
                         VoucherPostStatus postStatus = PostVoucher((Transactions.DataStructs.Transaction)((Object[])input.Params)[1], 0, null, false, strSessionId, ref strPostMsg);
                         return Compression.Convert(new Output { ReturnData = postStatus, Message = strPostMsg });
 
+                    // 028's voucher entry saves a new version as NewTransVersion (voucher, log id,
+                    // triggers): posted with the version flag
+                    case TransMethods.NewTransVersion:
                     case TransMethods.ImportPostVoucher:
                         string strMsg = "";
                         // This is the same call as PostVoucher except that the import flag is true
@@ -296,6 +310,8 @@ namespace Focus.Transactions.Web
 
                     // Parameter layout: 1 is an Int32, 2 is a boxed Int64 (a boxed int fails the
                     // cast), and 3 is a LoadTransactionBy.
+                    // 028's General.LoadVoucherById sends GetVoucherDataById in this form
+                    case TransMethods.GetVoucherDataById:
                     case TransMethods.LoadVoucherById:
                         int intCompanyIdByID = 0;
                         // Index 4 is the company id. It is read only when the array has more than
@@ -401,6 +417,7 @@ namespace Focus.Transactions.Web
                                           strSessionId);
                         return Compression.Convert(new Output { ReturnData = vdsById });
 
+                    case TransMethods.DeletedChequeSeriesDetailsByAccountId:
                     case TransMethods.DeleteChequeSeries:
 
                         Boolean isDeleted = DeleteChequeSeries((Int32)((Object[])input.Params)[1], strSessionId);
@@ -410,10 +427,13 @@ namespace Focus.Transactions.Web
                         IdNamePair[] dtChequeDetails = LoadChequeDetails((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = dtChequeDetails });
 
+                    case TransMethods.SetChequeSeriesDetailsByAccountId:
                     case TransMethods.SaveChequeSeries:
                         Boolean isSaved = SaveChequeSeries((ChequeSeriesDefinition)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = isSaved });
 
+                    // 028's cheque series definition: …ByAccountId
+                    case TransMethods.GetChequeSeriesDetailsByAccountId:
                     case TransMethods.GetChequeSeriesDetails:
                         ChequeSeriesDefinition objchequeSeriesDefinition =
                             GetChequeSeriesDetails((Int32)((Object[])input.Params)[1], strSessionId);
@@ -426,6 +446,8 @@ namespace Focus.Transactions.Web
                         Int32 seriesCount = CheckSeriesNumber((String)((Object[])input.Params)[1], Convert.ToInt32(((Object[])input.Params)[2]), strSessionId);
                         return Compression.Convert(new Output { ReturnData = seriesCount });
 
+                    // 028's cancel-cheque screen
+                    case TransMethods.SaveCancelCheque:
                     case TransMethods.SaveCancelledCheque:
 
                         Boolean isSavedCheque = SaveCancelledCheque((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], strSessionId);
@@ -600,6 +622,8 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(objoutput2);
 
 
+                    // 028's voucher formulas (accbal) ask an account's balance as AccountBalance
+                    case TransMethods.AccountBalance:
                     case TransMethods.GetAccountBalance:
                         decimal balance = GetAccountBalance((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2],
                                                             (Int32)((Object[])input.Params)[3],
@@ -655,6 +679,8 @@ namespace Focus.Transactions.Web
 
                         return Compression.Convert(new Output { ReturnData = isSaved1 });
 
+                    // 028's department appropriation popup
+                    case TransMethods.GetDeptAppropriationInfo:
                     case TransMethods.LoadDeptAppropriation:
 
                         DeptAppropriation[] items =
@@ -709,6 +735,8 @@ namespace Focus.Transactions.Web
                         bool canChangeCurrency = CanChangeCurrency((int)((Object[])input.Params)[1], (bool)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = canChangeCurrency });
 
+                    // 028's adjustment by bill asks the adjusted vouchers as GetAdjVouchers
+                    case TransMethods.GetAdjVouchers:
                     case TransMethods.GetAdjustedVouchers:
 
                         AdjustedVouchers[] vouchers = GetAdjustedVouchers((Int64[])((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId);
@@ -738,6 +766,8 @@ namespace Focus.Transactions.Web
                         GridCustomizationHeader objLoadGridCustomize = LoadGridCustomization((int)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = objLoadGridCustomize });
 
+                    // 028's unadjusted-cheque window
+                    case TransMethods.GetUnadjustChequeList:
                     case TransMethods.LoadUnadjustChequeData:
 
                         UnadjustCheque[] objUnadjustCheque = LoadUnadjustChequeData((int)((Object[])input.Params)[1],
@@ -876,6 +906,8 @@ namespace Focus.Transactions.Web
                         string strSettingsAuditLogReport = SettingsAuditLogDetails((SettingAuditLog)((Object[])input.Params)[1], (IdNamePair[])((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = strSettingsAuditLogReport });
 
+                    // 028's bins popup
+                    case TransMethods.GetBinsDetails:
                     case TransMethods.LoadBinDetails:
                         BinsData binsData = LoadBinDetails((BinsParam)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = binsData });
@@ -908,6 +940,8 @@ namespace Focus.Transactions.Web
 
                     #region DocHistory
 
+                    // 028's document history window
+                    case TransMethods.GetTransactionHistory:
                     case TransMethods.LoadDocHistory:
                         int intLoadDocument = 0;
                         // The load-document value defaults to 0 when index 3 is absent.
@@ -1239,6 +1273,8 @@ namespace Focus.Transactions.Web
                             ReturnData = LoadSkidNumber(strSessionId, Convert.ToBoolean(((Object[])input.Params)[1]))
                         });
 
+                    // 028's carton RFID generator: GetCartonPrefix, CreateCarton
+                    case TransMethods.GetCartonPrefix:
                     case TransMethods.LoadCartonRFIDPrefix:
                         return Compression.Convert(new Output
                         {
@@ -1246,12 +1282,15 @@ namespace Focus.Transactions.Web
                         });
 
                     // Convert.ToString turns a null at index 2 into an empty string.
+                    case TransMethods.CreateCarton:
                     case TransMethods.SaveCartonRFID:
                         return Compression.Convert(new Output
                         {
                             ReturnData = SaveCartonRFID(Convert.ToInt32(((Object[])input.Params)[1]), Convert.ToString(((Object[])input.Params)[2]), strSessionId)
                         });
 
+                    // 028's voucher layout asks the letter-of-credit rows as GetLCTerms
+                    case TransMethods.GetLCTerms:
                     case TransMethods.GetLCDetails:
                         return Compression.Convert(new Output
                         {
@@ -1276,18 +1315,24 @@ namespace Focus.Transactions.Web
                             ReturnData = GetVoucherLinkId(Convert.ToInt32(((object[])input.Params)[1]), Convert.ToInt32(((object[])input.Params)[2]), strSessionId)
                         });
 
+                    case TransMethods.SaveCurrentRateMaster:
                     case TransMethods.SaveCurrentRateDetails:
                         return Compression.Convert(new Output { ReturnData = SaveCurrentRateDetails((CurrentRate)((Object[])input.Params)[1], strSessionId) });
 
+                    case TransMethods.ImportCurRate:
                     case TransMethods.SaveAllProductRateDetails:
                         return Compression.Convert(new Output { ReturnData = SaveAllProductRateDetails((CurrentRate[])((Object[])input.Params)[1], strSessionId) });
 
                     case TransMethods.LoadLinksData:
                         return Compression.Convert(new Output { ReturnData = LoadLinksData((DataLinkInput)((Object[])input.Params)[1], strSessionId) });
 
+                    // 028's current rate window: GetCurrentRateMaster, SaveCurrentRateMaster,
+                    // EditCurrentRateMaster, ImportCurRate
+                    case TransMethods.GetCurrentRateMaster:
                     case TransMethods.GetCurrentRateDetails:
                         return Compression.Convert(new Output { ReturnData = GetCurrentRateDetails((Int32)((Object[])input.Params)[1], strSessionId) });
 
+                    case TransMethods.EditCurrentRateMaster:
                     case TransMethods.EditCurrentRateDetails:
                         return Compression.Convert(new Output { ReturnData = EditCurrentRateDetails((CurrentRate)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId) });
 
@@ -1300,9 +1345,11 @@ namespace Focus.Transactions.Web
                     case TransMethods.DeleteCurrentRateDetails:
                         return Compression.Convert(new Output { ReturnData = DeleteCurrentRateDetails((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId) });
 
+                    case TransMethods.SAVE_EDITEMPLATEDATA:
                     case TransMethods.SaveEDIData:
                         return Compression.Convert(new Output { ReturnData = SaveEDIData((EDIData)((Object[])input.Params)[1], strSessionId) });
 
+                    case TransMethods.DELETE_EDITEMPLATEDATA:
                     case TransMethods.DeleteEDIData:
                         return Compression.Convert(new Output { ReturnData = DeleteEDIData((Int32)((Object[])input.Params)[1], strSessionId) });
 
@@ -1310,9 +1357,12 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output 
                         { ReturnData = LaodEDIVoucherHeaders((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId) });
 
+                    // 028's EDI window: GET_EDITEMPLATES, GET_EDITEMPLATEDATA, SAVE_EDITEMPLATEDATA, DELETE_EDITEMPLATEDATA
+                    case TransMethods.GET_EDITEMPLATES:
                     case TransMethods.LoadEDITemplates:
                         return Compression.Convert(new Output { ReturnData = LoadEDITemplates(strSessionId) });
 
+                    case TransMethods.GET_EDITEMPLATEDATA:
                     case TransMethods.LoadEDIData:
                         return Compression.Convert(new Output { ReturnData = LoadEDIData((Int32)((Object[])input.Params)[1], strSessionId) });
 
@@ -1458,6 +1508,8 @@ namespace Focus.Transactions.Web
                             Message = strInwResMessage,
                             Status = resInwardStatus
                         });
+                    // 028's inward reservation cancels its lines as CancelReservations_112
+                    case TransMethods.CancelReservations_112:
                     case TransMethods.CancelReservation:
                         int intStatus = 0;
                         string strCancelMessage = "";
@@ -1518,16 +1570,24 @@ namespace Focus.Transactions.Web
                         }
                         return Compression.Convert(new Output { ReturnData = isSavedVoucher });
 
+                    // 028's voucher entry (VoucherAuthorize, RejectAuthorize, StopAuthorization) and
+                    // line-wise authorisation (Authorize, Disapprove, StopApprove)
+                    case TransMethods.VoucherAuthorize:
+                    case TransMethods.Authorize:
                     case TransMethods.AuthorizeVoucher:
                         IdNamePair[] transAuthorize = AuthorizeVoucher((Transactions.DataStructs.Transaction)((Object[])input.Params)[1],
                                                          (AuthData[])((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = transAuthorize });
 
+                    case TransMethods.RejectAuthorize:
+                    case TransMethods.Disapprove:
                     case TransMethods.RejectVoucher:
                         RejectVoucher((Transactions.DataStructs.Transaction)((Object[])input.Params)[1], (AuthData[])((Object[])input.Params)[2],
                                      strSessionId);
                         return Compression.Convert(new Output());
 
+                    case TransMethods.StopAuthorization:
+                    case TransMethods.StopApprove:
                     case TransMethods.StopVoucher:
                         StopVoucher((Transactions.DataStructs.Transaction)((Object[])input.Params)[1],
                                      (AuthData[])((Object[])input.Params)[2], strSessionId);
@@ -1620,6 +1680,8 @@ namespace Focus.Transactions.Web
                         IdNamePair syncVoucherTypes = GetSyncVoucherTypes(strSessionId);
                         return Compression.Convert(new Output { ReturnData = syncVoucherTypes });
 
+                    // 028's resync-missing-vouchers popup
+                    case TransMethods.ReSyncMissingVoucher:
                     case TransMethods.ReSyncVoucher:
                         ReSyncVoucher((IdNamePair[])((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output());
@@ -1803,18 +1865,23 @@ namespace Focus.Transactions.Web
                                                                           ref lstImportPOMasterIds, ref intImportPOCount, ref strImportPOMessage);
                         return Compression.Convert(new Output { Message = strImportPOMessage, ReturnData = importPOStatus });
 
+                    case TransMethods.SaveDocSetData:
                     case TransMethods.SaveDocumentSet:
                         string strSaveDocumentSet = SaveDocumentSet((DocumentSetHeader)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = strSaveDocumentSet });
 
+                    case TransMethods.GetDocumentSet:
                     case TransMethods.LoadDocumentSet:
                         DocumentSetHeader documentSet = LoadDocumentSet((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = documentSet });
 
+                    case TransMethods.GetDocSetList:
                     case TransMethods.LoadAllDocumentSet:
                         IdNamePair[] allDocumentSets = LoadAllDocumentSet((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = allDocumentSets });
 
+                    // 028's document set window: DeleteDocSet, GetDocumentSet, GetDocSetList, SaveDocSetData
+                    case TransMethods.DeleteDocSet:
                     case TransMethods.DeleteDocumentSet:
                         string strDeleteDocumentSet = DeleteDocumentSet((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = strDeleteDocumentSet });
@@ -1894,9 +1961,13 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetSetsDetails:
                         return Compression.Convert(new Output { ReturnData = GetSetsDetails((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], strSessionId) });
 
+                    // 028's voucher layout counts prints and mails as UpdatePrintCount/UpdateEmailCount
+                    // (the company id after them is not read)
+                    case TransMethods.UpdatePrintCount:
                     case TransMethods.IncrementPrintCount:
                         return Compression.Convert(new Output { ReturnData = IncrementPrintCount((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId) });
 
+                    case TransMethods.UpdateEmailCount:
                     case TransMethods.IncrementEmailCount:
                         Output objEmailCount = new Output();
                         IncrementEmailCount((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3],
@@ -1909,6 +1980,8 @@ namespace Focus.Transactions.Web
                                                  (String)((Object[])input.Params)[4], (Int32)((Object[])input.Params)[5], (Int32)((Object[])input.Params)[6], strSessionId);
                         return Compression.Convert(objPrintEmailCount);
 
+                    // 028's e-mail history window
+                    case TransMethods.GetEmailSentHistory:
                     case TransMethods.LoadEmailsSent:
                         return Compression.Convert(new Output { ReturnData = LoadEmailsSent((Int32)((Object[])input.Params)[1], strSessionId) });
 
@@ -2006,9 +2079,13 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetCurrencyDetails:
                         return Compression.Convert(new Output { ReturnData = GetCurrencyDetails((Int32)((Object[])input.Params)[1], strSessionId) });
 
+                    // 028's transfer-balances-to-P&L popup
+                    case TransMethods.TransferBal2PL:
                     case TransMethods.TransBalancesToPnL:
                         return Compression.Convert(new Output { ReturnData = TransBalancesToPnL((Int32[])((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], strSessionId) });
 
+                    // 028's repost-COGS popup
+                    case TransMethods.ReDoCogs:
                     case TransMethods.RepostCogs:
                         return Compression.Convert(new Output { ReturnData = RepostCogs((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId) });
 
@@ -2106,6 +2183,8 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetLinkTransactionId:
                         return Compression.Convert(new Output { ReturnData = GetLinkTransactionId((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int64)((Object[])input.Params)[3], strSessionId) });
 
+                    // 028's voucher loads (General.LoadVoucher…) unload the previous voucher as UnLoadVoucher
+                    case TransMethods.UnLoadVoucher:
                     case TransMethods.UnloadVoucher:
                         Output objUnloadVoucher = new Output();
                         int intUnloadCompanyId = 0;
@@ -2151,9 +2230,12 @@ namespace Focus.Transactions.Web
                     case TransMethods.SaveHoldStock:
                         return Compression.Convert(new Output { ReturnData = SaveHoldStock((HoldStock[])((Object[])input.Params)[1], strSessionId) });
 
+                    // 028's hold/unhold stock popup: GetHoldStock, UpdateHoldStock
+                    case TransMethods.GetHoldStock:
                     case TransMethods.LoadHoldStock:
                         return Compression.Convert(new Output { ReturnData = LoadHoldStock((HoldStockInput)((Object[])input.Params)[1], strSessionId) });
 
+                    case TransMethods.UpdateHoldStock:
                     case TransMethods.UpdateHoldStatus:
                         return Compression.Convert(new Output { ReturnData = UpdateHoldStatus((IdNamePair[])((Object[])input.Params)[1], strSessionId) });
 
@@ -3006,12 +3088,17 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output { ReturnData = GetIssuesAlternatesforProduct((Int64)((Object[])input.Params)[1], (int)((Object[])input.Params)[2], (int)((Object[])input.Params)[3], (int)((Object[])input.Params)[4],
                             (Decimal)((Object[])input.Params)[5], (int)((Object[])input.Params)[6], (int)((Object[])input.Params)[7], (int)((Object[])input.Params)[8], strSessionId) });
 
+                    // 028's document order window: SaveDocOrder and FetchDocOrder (its log id after the list is not read)
+                    case TransMethods.SaveDocOrder:
                     case TransMethods.SaveDocumentOrder:
                         return Compression.Convert(new Output { ReturnData = SaveDocumentOrder((List<IdValuePair>)((Object[])input.Params)[1], strSessionId) });
 
+                    case TransMethods.FetchDocOrder:
                     case TransMethods.LoadDocumentOrder:
                         return Compression.Convert(new Output { ReturnData = LoadDocumentOrder(strSessionId) });
 
+                    // 028's voucher entry's line details
+                    case TransMethods.GetLineDetails:
                     case TransMethods.GetLineinfo:
                         return Compression.Convert(new Output { ReturnData = GetLineinfo((Int64)((Object[])input.Params)[1], strSessionId) });
 
