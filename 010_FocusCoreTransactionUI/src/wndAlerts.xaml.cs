@@ -132,9 +132,7 @@ namespace Focus.CoreTransaction.UI
                     object oParam = objAlert.Params;
                     if (OnAlertClick != null)
                     {
-                        // Unlike wndAlert, only the alert's Params is passed, not an object array
-                        // with purpose and id.
-                        OnAlertClick(iModule, iScreenId, oParam);
+                        OnAlertClick(iModule, iScreenId, new object[] { oParam, objAlert.Purpose, iAlertId });
                     }
 
                     Application.Current.Properties["iAlertId"] = iAlertId;

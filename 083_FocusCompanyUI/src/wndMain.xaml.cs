@@ -166,7 +166,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Budget Planning", () => new Focus.CoreTransaction.UI.wndBudgetPlanning(new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("Budget Plan", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.BudgetPlan)),
             new KeyValuePair<string, Func<FrameworkElement>>("Alerts", () => { var objAlert = new Focus.CoreTransaction.UI.wndAlert(); objAlert.OnAlertClick += OpenAlert; return objAlert; }),
-            new KeyValuePair<string, Func<FrameworkElement>>("Alerts List", () => new Focus.CoreTransaction.UI.wndAlerts()),
+            new KeyValuePair<string, Func<FrameworkElement>>("Alerts List", () => { var objAlerts = new Focus.CoreTransaction.UI.wndAlerts(); objAlerts.OnAlertClick += OpenAlert; return objAlerts; }),
             new KeyValuePair<string, Func<FrameworkElement>>("POS Printer Configuration", () => CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes.PrinterConfiguration)),
             new KeyValuePair<string, Func<FrameworkElement>>("Bank Reconciliation Filter", () => new Focus.CoreTransaction.UI.wndBRSFilter(new Focus.Common.DataStructs.AdvanceFilterQuery[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("PDC Grid Customization", () => new Focus.CoreTransaction.UI.wndPDCGridCustomization(new System.Collections.ObjectModel.ObservableCollection<Focus.CoreTransaction.DataStructs.GridFields>())),
@@ -222,15 +222,20 @@ namespace Focus.Company.UI
         }
 
         /// <summary>
-        /// An alert picked in the alerts panel (its transaction id and purpose): a voucher alert
+        /// An alert picked in the alerts panel or list (its transaction id and purpose): a voucher alert
         /// opens through 028's entry window (FVWindow.OpenAlert: the document, else the voucher
-        /// type's list), on the main window.
+        /// type's list), a matured PDC's (018's module 15, "Convert Matured PDC", screen 0) 010's
+        /// PDC conversion (FWindow.AlertOpen), on the main window.
         /// </summary>
         private static async void OpenAlert(int iModule, int iScreenId, object oParam)
         {
-            if (iModule != (int)ModuleList.Transaction)
+            FrameworkElement objScreen;
+            if (iModule == (int)MenuTypes.MaturedPdc)
+                objScreen = new global::Focus.CoreTransaction.UI.FWindow().AlertOpen(iModule, (int)global::Focus.CoreTransaction.UI.TransWindowTypes.PDCConversion, string.Empty, new int[0], oParam) as FrameworkElement;
+            else if (iModule == (int)ModuleList.Transaction)
+                objScreen = await new global::Focus.Transactions.UI.FVWindow().OpenAlert(iModule, iScreenId, string.Empty, new int[0], oParam) as FrameworkElement;
+            else
                 return;
-            FrameworkElement objScreen = await new global::Focus.Transactions.UI.FVWindow().OpenAlert(iModule, iScreenId, string.Empty, new int[0], oParam) as FrameworkElement;
             wndMain objMain = Application.Current.Windows.OfType<wndMain>().FirstOrDefault();
             if (objMain != null)
                 objMain.OpenScreen(objScreen, string.Empty);
