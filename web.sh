@@ -225,6 +225,9 @@ check() {
   # GSTController.RCMSelfInvoiceCreation (032, piece 9) creates the RCM self-invoices of the voucher types mapped
   # for RCM (BLPreferences.GetRCMVouchersSections); with no company database none are mapped and it says so.
   expect /GST/RCMSelfInvoiceCreation '"Message":"RCM vouchers are not mapped, first map the RCM vouchers."' 'iCompanyId=1&bRCMMonthly=false'
+  # GSTController.ReconciliationSettings2B (032, piece 39) draws the GSTR-2B reconciliation tolerances as an HTML
+  # table of drop-downs (BLReconciliationSettings.GetReconciliationSettings2B; with no company database none kept).
+  expect /GST/ReconciliationSettings2B "<select id = 'ddCGST' class='form-control'" 'iCompId=1&Name=GSTR2B'
 }
 
 case "${1:-start}" in

@@ -85,7 +85,7 @@ namespace TelbeDex
     /// Every setting except the column name is a decimal, including IgnoreSpecialChar and
     /// ReconcilePAN, so any on/off meaning rests on the numbers callers store.
     /// </summary>
-    public class RecoSettings
+    public partial class RecoSettings
     {
         public string sColName { get; set; }
         public decimal CGST { get; set; }

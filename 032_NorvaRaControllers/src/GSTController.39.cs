@@ -15,6 +15,7 @@ using TelsaRix.Schema;
 using Microsoft.VisualBasic;
 using Focus.TranSettings.BL;
 using Focus.TranSettings.DataStructs;
+using Preference = Focus.TranSettings.BL.Preference;
 
 namespace NorvaRa.Controllers
 {

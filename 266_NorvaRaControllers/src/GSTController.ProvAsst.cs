@@ -6,7 +6,7 @@ using DradeVel.DataStructs;
 namespace NorvaRa.Controllers
 {
     /// <summary>
-    /// The members of GSTController that piece 9 (provisional assessment, RCM self-invoices) uses
+    /// The members of GSTController that pieces 9 (provisional assessment, RCM self-invoices) and 39 (GSTR-2B supplier mails) use
     /// and no piece holds.
     /// </summary>
     public partial class GSTController : Controller
@@ -18,6 +18,9 @@ namespace NorvaRa.Controllers
         // The customer's CDID that piece 10's preferences save hands back (SavePreferencesDetails'
         // ref argument); piece 9 stores it with a provisional assessment. 0 until a save sets it.
         int iCDID = 0;
+
+        // The GSTR-2 BL whose mail settings the GSTR-2B supplier mails read (piece 39; piece 42 too).
+        BLGSTR2 objBLG2 = new BLGSTR2();
 
         /// <summary>
         /// Writes a GSTR-1/RCM log to the log file of that name (the GST log folder, as the
