@@ -1012,6 +1012,11 @@ namespace Focus.Transactions.Web
                         VWVoucherTree[] voucherTree = LoadVoucherTree(strSessionId);
                         return Compression.Convert(new Output { ReturnData = voucherTree });
 
+                    // the voucher entry's, the PDC conversion's and the reservation's names of the same (voucher type)
+                    case TransMethods.GetVoucherSettings:
+                    case TransMethods.GetVoucherSetting:
+                    case TransMethods.get_VoucherSetting:
+                    case TransMethods.GetVWVoucherSettings:
                     case TransMethods.LoadVoucherSettings:
                         VWVoucherSettings voucherSettings = LoadVoucherSettings((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = voucherSettings });
@@ -1020,11 +1025,15 @@ namespace Focus.Transactions.Web
                         VWVoucherSettings voucherFields = LoadVoucherFields((IdNamePair[])((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Boolean)((Object[])input.Params)[3], strSessionId);
                         return Compression.Convert(new Output { ReturnData = voucherFields });
 
+                    // 028's General.LoadGridCustomization: the same (screen id)
+                    case TransMethods.GetGridProperties:
                     case TransMethods.LoadGridCustomizationOnScreenId:
 
                         GridCustomizationHeader[] objGridHeader = LoadGridCustomizationOnScreenId((int)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = objGridHeader });
 
+                    // 028's General.SaveGridCustomization: the same (layouts, screen id)
+                    case TransMethods.SaveGridProperties:
                     case TransMethods.SaveGridCustmozation:
                         bool isGridSaved = SaveGridCustmozation((GridCustomizationHeader[])((Object[])input.Params)[1], (int)((Object[])input.Params)[2], strSessionId);
 
@@ -1103,6 +1112,12 @@ namespace Focus.Transactions.Web
                         GeneralVoucherSettings objGeneral = LoadGeneralSettings((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = objGeneral });
 
+                    // the voucher entry's, copy document's, hire purchase's, PDC grid's and day end's names of the same (voucher type, language)
+                    case TransMethods.get_TranFields:
+                    case TransMethods.GetVoucherFieldsByVoucherTypeByLang:
+                    case TransMethods.GetVoucherFieldsDataForAllLayout:
+                    case TransMethods.GetVoucherFieldsByVoucherType:
+                    case TransMethods.FetchVouchrFieldsByVouchertype:
                     case TransMethods.GetDocFields:
                         var tempIntScreenIdFields = 0;
                         // Index 3 is read only when the array has exactly 4 elements. With 5 or
@@ -1134,6 +1149,8 @@ namespace Focus.Transactions.Web
                         VWVoucherFields[] objHomeDocFields = GetDocFieldsForHome((Int32)((Object[])input.Params)[1], tempIntScreenIdHome, (Int32)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = objHomeDocFields });
 
+                    // the voucher entry's name of the same (voucher type, view)
+                    case TransMethods.get_TransVouchView:
                     case TransMethods.GetViewFields:
                         VWViewData objveDocNameValues = GetViewFields((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = objveDocNameValues });
@@ -1533,6 +1550,8 @@ namespace Focus.Transactions.Web
                                      (AuthData[])((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output());
 
+                    // the voucher entry's name of the same (voucher type)
+                    case TransMethods.get_TransVouchTriggersByVoucher:
                     case TransMethods.LoadVoucherTriggers:
                         VWVoucherTriggers[] arVoucher = LoadVoucherTriggers((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output
@@ -1583,6 +1602,8 @@ namespace Focus.Transactions.Web
                         decimal amount = GetRefrenceBalanceAmount((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = amount });
 
+                    // the voucher entry's name of the same (voucher type)
+                    case TransMethods.get_TranInfoPanel:
                     case TransMethods.GetInfoPanelDetails:
                         var objInfoPanels = GetInfoPanelDetails((int)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = objInfoPanels });

@@ -125,7 +125,20 @@ namespace Focus.Masters.Web
                 // master id, language, alternate language, tree, with product attributes; the
                 // MasterAPI record, the error as the Message)
                 case MastersMethods.GetMasterAPIData:
+                // the voucher entry's master variables (variable, master id, row id: the value in
+                // a ReturnMessege); 004's template company's masters XML (the MDIERetrieve; the
+                // session's company, as its master list)
+                case MastersMethods.MasterVariable:
+                case MastersMethods.GetMDIExportData:
                     return ServeMasterGeneration((MastersMethods)arrParams[0], arrParams, objSession);
+
+                // 004's template company: the authorization flows of the voucher types exported
+                // (authorization type, voucher types)
+                case MastersMethods.GetAll_AuthorizationScreenInfo:
+                    int iErrorNo = 0;
+                    string strErrorMsg = string.Empty;
+                    AuthorizationMasterTrans[] arrAuthorizations = new Authorization().GetAllAuthorization(Convert.ToInt32(arrParams[1]), (int[])arrParams[2], objSession.CompanyId, ref iErrorNo, ref strErrorMsg);
+                    return Compression.Convert(new Output { ReturnData = arrAuthorizations, Message = strErrorMsg ?? string.Empty, Status = iErrorNo == 0 });
 
                 // wndMigration: the company of the older program picked and the folder of its
                 // companies file, migrated into the session's company; wndDuplicateAbbr: the
@@ -221,6 +234,12 @@ namespace Focus.Masters.Web
                 case MastersMethods.GetMasterAPIData:
                     objResult = objMasterGeneration.GetMasterAPIData(Convert.ToInt32(arrParams[1]), Convert.ToInt32(arrParams[2]), Convert.ToInt32(arrParams[3]), Convert.ToInt32(arrParams[4]), Convert.ToInt32(arrParams[5]),
                         new MasterGeneration(objSession.CompanyId).GetTableInfo(Convert.ToInt32(arrParams[1]), Convert.ToInt32(arrParams[2]), ref strErrorMsg), Convert.ToBoolean(arrParams[6]), ref strErrorMsg, objSession.CompanyId);
+                    break;
+                case MastersMethods.MasterVariable:
+                    objResult = objMasterGeneration.GetMasterVariableValue((string)arrParams[1], Convert.ToInt32(arrParams[2]), Convert.ToInt32(arrParams[3]), objSession.CompanyId);
+                    break;
+                case MastersMethods.GetMDIExportData:
+                    objResult = objMasterGeneration.ExportMasterDataToXML((MDIERetrieve)arrParams[1], objSession.CompanyId, null);
                     break;
                 default:
                     objResult = objMasterGeneration.SaveMaster((MasterAPI)arrParams[1], ref strErrorMsg, objSession.CompanyId, objSession.LoginId);
