@@ -1042,6 +1042,8 @@ namespace Focus.Transactions.Web
                         IdNamePair[] dtDefaultReportsName = GetDefaultReportsName(strSessionId);
                         return Compression.Convert(new Output { ReturnData = dtDefaultReportsName });
 
+                    // grdTabItem's name of the same (no arguments)
+                    case TransMethods.GetExportVoucherSettings:
                     case TransMethods.LoadVoucherTree:
                         VWVoucherTree[] voucherTree = LoadVoucherTree(strSessionId);
                         return Compression.Convert(new Output { ReturnData = voucherTree });
@@ -1146,8 +1148,9 @@ namespace Focus.Transactions.Web
                         GeneralVoucherSettings objGeneral = LoadGeneralSettings((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = objGeneral });
 
-                    // the voucher entry's, copy document's, hire purchase's, PDC grid's and day end's names of the same (voucher type, language)
+                    // the voucher entry's, quotation analysis', copy document's, hire purchase's, PDC grid's and day end's names of the same (voucher type, language)
                     case TransMethods.get_TranFields:
+                    case TransMethods.eGetFieldList:
                     case TransMethods.GetVoucherFieldsByVoucherTypeByLang:
                     case TransMethods.GetVoucherFieldsDataForAllLayout:
                     case TransMethods.GetVoucherFieldsByVoucherType:
