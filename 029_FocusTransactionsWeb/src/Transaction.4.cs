@@ -78,6 +78,8 @@ namespace Focus.Transactions.Web
                         TransView transView = GetTransVoucherDetails((IdNamePair)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = transView });
 
+                    // 028's home views window
+                    case TransMethods.AddTransView:
                     case TransMethods.SaveTransHomeView:
                         return Compression.Convert(new Output { ReturnData = SaveTransHomeView((TransView)((Object[])input.Params)[1], strSessionId) });
 
@@ -920,6 +922,8 @@ namespace Focus.Transactions.Web
                         string SaveTransaction = ReSaveVoucher((AuditLogInput)((Object[])input.Params)[1], (int)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = SaveTransaction });
 
+                    // 028's document history previews a version (voucher type, audit id) as GetTransaction
+                    case TransMethods.GetTransaction:
                     case TransMethods.GetTransactionFromAudit:
                         return Compression.Convert(new Output { ReturnData = GetTransactionFromAudit((int)((Object[])input.Params)[1], (int)((Object[])input.Params)[2], strSessionId) });
 
@@ -1046,6 +1050,12 @@ namespace Focus.Transactions.Web
                         VWVoucherTree[] voucherTree = LoadVoucherTree(strSessionId);
                         return Compression.Convert(new Output { ReturnData = voucherTree });
 
+                    // the voucher type's settings as 028's voucher entry and reservation and 010's PDC
+                    // conversion ask them
+                    case TransMethods.GetVoucherSettings:
+                    case TransMethods.GetVoucherSetting:
+                    case TransMethods.get_VoucherSetting:
+                    case TransMethods.GetVWVoucherSettings:
                     case TransMethods.LoadVoucherSettings:
                         VWVoucherSettings voucherSettings = LoadVoucherSettings((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = voucherSettings });
@@ -1172,6 +1182,8 @@ namespace Focus.Transactions.Web
                         VWViewData objveDocNameValues = GetViewFields((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = objveDocNameValues });
 
+                    // 028's voucher views window (voucher type, user)
+                    case TransMethods.GetVouchersView:
                     case TransMethods.GetViewsForUser:
                         IdNamePair[] objViews = GetViewsForUser((Int32)((Object[])input.Params)[1],
                                                                  (Int32)((Object[])input.Params)[2], strSessionId);
@@ -1266,6 +1278,8 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output { ReturnData = SaveSkidDefinition((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3]
                             , (string)((Object[])input.Params)[4], strSessionId) });
 
+                    // 028's skid definition
+                    case TransMethods.GetSkidPrefixAndMaxCount:
                     case TransMethods.LoadSkidNumber:
                         // Convert.ToBoolean maps a null at index 1 to false instead of throwing.
                         return Compression.Convert(new Output
@@ -1593,6 +1607,8 @@ namespace Focus.Transactions.Web
                                      (AuthData[])((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output());
 
+                    // 028's voucher entry
+                    case TransMethods.get_TransVouchTriggersByVoucher:
                     case TransMethods.LoadVoucherTriggers:
                         VWVoucherTriggers[] arVoucher = LoadVoucherTriggers((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output
@@ -1676,6 +1692,8 @@ namespace Focus.Transactions.Web
                                                                                 (Int32)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], filterCompanyId);
                         return Compression.Convert(new Output { ReturnData = filterVoucherTypes });
 
+                    // 028's resync-missing-vouchers popup
+                    case TransMethods.GetVoucherTypeForSync:
                     case TransMethods.GetSyncVoucherTypes:
                         IdNamePair syncVoucherTypes = GetSyncVoucherTypes(strSessionId);
                         return Compression.Convert(new Output { ReturnData = syncVoucherTypes });
@@ -2262,6 +2280,8 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetAlternateItems:
                         return Compression.Convert(new Output { ReturnData = GetAlternateItems((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], strSessionId) });
 
+                    // 028's repost-vouchers popup asks the ongoing repost as GetPostingInfo
+                    case TransMethods.GetPostingInfo:
                     case TransMethods.GetOngoingRepost:
                         return Compression.Convert(new Output { ReturnData = GetOngoingRepost(strSessionId) });
 

@@ -192,21 +192,21 @@ namespace Focus.Transactions.BL
         /// <summary>
         /// The vouchers that adjusted the given references (their rows against them, type 2), with
         /// the amounts in the bill's currency and the base one and the exchange difference; the
-        /// voucher iHeaderId names is left out.
+        /// row iBodyId names (its callers hand a row's body id, or 0) is left out.
         /// </summary>
-        public AdjustedVouchers[] GetAdjustedVouchers(long[] arrRef, int iHeaderId, int iCompId)
+        public AdjustedVouchers[] GetAdjustedVouchers(long[] arrRef, int iBodyId, int iCompId)
         {
             if (arrRef == null || arrRef.Length == 0)
                 return new AdjustedVouchers[0];
             string y = FConvert.GetSuffix(iCompId);
             object[] arrValues = new object[arrRef.Length + 1];
-            arrValues[0] = iHeaderId;
+            arrValues[0] = iBodyId;
             for (int i = 0; i < arrRef.Length; i++)
                 arrValues[i + 1] = arrRef[i];
             string strIn = string.Join(", ", Enumerable.Range(1, arrRef.Length).Select(i => "@p" + i));
             DataTable dt = Table(DatabaseWrapper.GetDatabase(iCompId), null, "select R.iRef, H.iHeaderId, H.sVoucherNo, sum(R.mAmount) mAmount, sum(R.mBaseAmount) mBaseAmount, sum(isnull(R.mExchangeDiff, 0)) mExchangeDiff" +
                 " from tCore_Refrn" + y + " R join tCore_Data" + y + " D on D.iBodyId = R.iBodyId join tCore_Header" + y + " H on H.iHeaderId = D.iHeaderId" +
-                " where R.iRefType = 2 and H.iHeaderId <> @p0 and H.bCancelled = 0 and R.iRef in (" + strIn + ") group by R.iRef, H.iHeaderId, H.sVoucherNo", arrValues);
+                " where R.iRefType = 2 and R.iBodyId <> @p0 and H.bCancelled = 0 and R.iRef in (" + strIn + ") group by R.iRef, H.iHeaderId, H.sVoucherNo", arrValues);
             return dt.Rows.Cast<DataRow>().Select(dr => new AdjustedVouchers
             {
                 iRef = Convert.ToInt64(dr["iRef"]),
