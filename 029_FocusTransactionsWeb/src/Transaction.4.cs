@@ -78,6 +78,8 @@ namespace Focus.Transactions.Web
                         TransView transView = GetTransVoucherDetails((IdNamePair)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = transView });
 
+                    // 028's home views window
+                    case TransMethods.AddTransView:
                     case TransMethods.SaveTransHomeView:
                         return Compression.Convert(new Output { ReturnData = SaveTransHomeView((TransView)((Object[])input.Params)[1], strSessionId) });
 
@@ -920,6 +922,8 @@ namespace Focus.Transactions.Web
                         string SaveTransaction = ReSaveVoucher((AuditLogInput)((Object[])input.Params)[1], (int)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = SaveTransaction });
 
+                    // 028's document history previews a version (voucher type, audit id) as GetTransaction
+                    case TransMethods.GetTransaction:
                     case TransMethods.GetTransactionFromAudit:
                         return Compression.Convert(new Output { ReturnData = GetTransactionFromAudit((int)((Object[])input.Params)[1], (int)((Object[])input.Params)[2], strSessionId) });
 
@@ -1042,10 +1046,17 @@ namespace Focus.Transactions.Web
                         IdNamePair[] dtDefaultReportsName = GetDefaultReportsName(strSessionId);
                         return Compression.Convert(new Output { ReturnData = dtDefaultReportsName });
 
+                    // grdTabItem's name of the same (no arguments)
+                    case TransMethods.GetExportVoucherSettings:
                     case TransMethods.LoadVoucherTree:
                         VWVoucherTree[] voucherTree = LoadVoucherTree(strSessionId);
                         return Compression.Convert(new Output { ReturnData = voucherTree });
 
+                    // the voucher entry's, the PDC conversion's and the reservation's names of the same (voucher type)
+                    case TransMethods.GetVoucherSettings:
+                    case TransMethods.GetVoucherSetting:
+                    case TransMethods.get_VoucherSetting:
+                    case TransMethods.GetVWVoucherSettings:
                     case TransMethods.LoadVoucherSettings:
                         VWVoucherSettings voucherSettings = LoadVoucherSettings((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = voucherSettings });
@@ -1054,11 +1065,15 @@ namespace Focus.Transactions.Web
                         VWVoucherSettings voucherFields = LoadVoucherFields((IdNamePair[])((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Boolean)((Object[])input.Params)[3], strSessionId);
                         return Compression.Convert(new Output { ReturnData = voucherFields });
 
+                    // 028's General.LoadGridCustomization: the same (screen id)
+                    case TransMethods.GetGridProperties:
                     case TransMethods.LoadGridCustomizationOnScreenId:
 
                         GridCustomizationHeader[] objGridHeader = LoadGridCustomizationOnScreenId((int)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = objGridHeader });
 
+                    // 028's General.SaveGridCustomization: the same (layouts, screen id)
+                    case TransMethods.SaveGridProperties:
                     case TransMethods.SaveGridCustmozation:
                         bool isGridSaved = SaveGridCustmozation((GridCustomizationHeader[])((Object[])input.Params)[1], (int)((Object[])input.Params)[2], strSessionId);
 
@@ -1137,6 +1152,13 @@ namespace Focus.Transactions.Web
                         GeneralVoucherSettings objGeneral = LoadGeneralSettings((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = objGeneral });
 
+                    // the voucher entry's, quotation analysis', copy document's, hire purchase's, PDC grid's and day end's names of the same (voucher type, language)
+                    case TransMethods.get_TranFields:
+                    case TransMethods.eGetFieldList:
+                    case TransMethods.GetVoucherFieldsByVoucherTypeByLang:
+                    case TransMethods.GetVoucherFieldsDataForAllLayout:
+                    case TransMethods.GetVoucherFieldsByVoucherType:
+                    case TransMethods.FetchVouchrFieldsByVouchertype:
                     case TransMethods.GetDocFields:
                         var tempIntScreenIdFields = 0;
                         // Index 3 is read only when the array has exactly 4 elements. With 5 or
@@ -1168,10 +1190,14 @@ namespace Focus.Transactions.Web
                         VWVoucherFields[] objHomeDocFields = GetDocFieldsForHome((Int32)((Object[])input.Params)[1], tempIntScreenIdHome, (Int32)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = objHomeDocFields });
 
+                    // the voucher entry's name of the same (voucher type, view)
+                    case TransMethods.get_TransVouchView:
                     case TransMethods.GetViewFields:
                         VWViewData objveDocNameValues = GetViewFields((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = objveDocNameValues });
 
+                    // 028's voucher views window (voucher type, user)
+                    case TransMethods.GetVouchersView:
                     case TransMethods.GetViewsForUser:
                         IdNamePair[] objViews = GetViewsForUser((Int32)((Object[])input.Params)[1],
                                                                  (Int32)((Object[])input.Params)[2], strSessionId);
@@ -1266,6 +1292,8 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output { ReturnData = SaveSkidDefinition((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3]
                             , (string)((Object[])input.Params)[4], strSessionId) });
 
+                    // 028's skid definition
+                    case TransMethods.GetSkidPrefixAndMaxCount:
                     case TransMethods.LoadSkidNumber:
                         // Convert.ToBoolean maps a null at index 1 to false instead of throwing.
                         return Compression.Convert(new Output
@@ -1593,6 +1621,8 @@ namespace Focus.Transactions.Web
                                      (AuthData[])((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output());
 
+                    // the voucher entry's name of the same (voucher type)
+                    case TransMethods.get_TransVouchTriggersByVoucher:
                     case TransMethods.LoadVoucherTriggers:
                         VWVoucherTriggers[] arVoucher = LoadVoucherTriggers((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output
@@ -1643,6 +1673,8 @@ namespace Focus.Transactions.Web
                         decimal amount = GetRefrenceBalanceAmount((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = amount });
 
+                    // the voucher entry's name of the same (voucher type)
+                    case TransMethods.get_TranInfoPanel:
                     case TransMethods.GetInfoPanelDetails:
                         var objInfoPanels = GetInfoPanelDetails((int)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = objInfoPanels });
@@ -1676,6 +1708,8 @@ namespace Focus.Transactions.Web
                                                                                 (Int32)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], filterCompanyId);
                         return Compression.Convert(new Output { ReturnData = filterVoucherTypes });
 
+                    // 028's resync-missing-vouchers popup
+                    case TransMethods.GetVoucherTypeForSync:
                     case TransMethods.GetSyncVoucherTypes:
                         IdNamePair syncVoucherTypes = GetSyncVoucherTypes(strSessionId);
                         return Compression.Convert(new Output { ReturnData = syncVoucherTypes });
@@ -2262,6 +2296,8 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetAlternateItems:
                         return Compression.Convert(new Output { ReturnData = GetAlternateItems((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], strSessionId) });
 
+                    // 028's repost-vouchers popup asks the ongoing repost as GetPostingInfo
+                    case TransMethods.GetPostingInfo:
                     case TransMethods.GetOngoingRepost:
                         return Compression.Convert(new Output { ReturnData = GetOngoingRepost(strSessionId) });
 
