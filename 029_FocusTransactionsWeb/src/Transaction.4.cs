@@ -149,6 +149,9 @@ namespace Focus.Transactions.Web
                         string[] newBatchNumber = GetNewBatchNo((BatchCodeGeneration[])((Object[])input.Params)[1], (IdNamePair[])((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = newBatchNumber });
 
+                    // 028's voucher entry's new number (voucher type, series values)
+                    case TransMethods.GetNewDoc:
+                    case TransMethods.GetNewNumberingSeries:
                     case TransMethods.GetNewVoucherNo:
                         string strVoucherNo = GetNewVoucherNo((Int32)((Object[])input.Params)[1], (SeriesValues)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = strVoucherNo });
@@ -671,6 +674,8 @@ namespace Focus.Transactions.Web
                                                             , (int)((Object[])input.Params)[6], (String)((Object[])input.Params)[7], strSessionId);
                         return Compression.Convert(new Output { ReturnData = returnValue });
 
+                    // 028's RMA window
+                    case TransMethods.GetRMAGridHeader:
                     case TransMethods.GetRMAColumns:
                         GridHeaderDetails[] header = GetRMAColumns(strSessionId);
                         return Compression.Convert(new Output { ReturnData = header });
@@ -695,6 +700,9 @@ namespace Focus.Transactions.Web
                         int intResult = AdjustNewReferences((NewReferences)((Object[])input.Params)[1], ref strAlert, strSessionId);
                         return Compression.Convert(new Output { ReturnData = intResult, Message = strAlert });
 
+                    // 028's adjustment by bill and client-side AutoAdjustBills ask the pending bills of
+                    // their filter as GetPendingBills (026's AutoAdjustBills loads them here)
+                    case TransMethods.GetPendingBills:
                     case TransMethods.LoadBillAdjustments:
 
                         BillAdjustment[] adjustments = LoadBillAdjustments((BillFilter)((Object[])input.Params)[1], strSessionId);
@@ -1662,6 +1670,8 @@ namespace Focus.Transactions.Web
                         var accnames = GetAccountNames((int[])((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = accnames });
 
+                    // 028's adjustment by bill names the customer as GetLedgerName
+                    case TransMethods.GetLedgerName:
                     case TransMethods.GetCustomerName:
                         string customerName = GetCustomerName((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = customerName });
@@ -2107,6 +2117,8 @@ namespace Focus.Transactions.Web
                                                                  (Int32)((Object[])input.Params)[4], (Int64)((Object[])input.Params)[5], strSessionId)
                         });
 
+                    // 028's adjustment by bill reads a currency's decimals from it
+                    case TransMethods.GetCurrencyNoofDecimals:
                     case TransMethods.GetCurrencyDetails:
                         return Compression.Convert(new Output { ReturnData = GetCurrencyDetails((Int32)((Object[])input.Params)[1], strSessionId) });
 
@@ -2242,6 +2254,8 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetVoucherDates:
                         return Compression.Convert(new Output { ReturnData = GetVoucherDates((Int32[])((Object[])input.Params)[1], strSessionId) });
 
+                    // 028's voucher entry (option id, currency, local currency preference, date, time)
+                    case TransMethods.GetLocalExchangeRate:
                     case TransMethods.GetExchRateForLocalCurr:
                         return Compression.Convert(new Output
                         {
@@ -2281,6 +2295,8 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetDefaultEmails:
                         return Compression.Convert(new Output { ReturnData = GetDefaultEmails((Int32)((Object[])input.Params)[1], strSessionId) });
 
+                    // 028's voucher entry asks an account's overdue bills (account, tag, date) as GetOverdueBills
+                    case TransMethods.GetOverdueBills:
                     case TransMethods.CheckOverdueBills:
                         return Compression.Convert(new Output { ReturnData = CheckOverdueBills((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId) });
 
