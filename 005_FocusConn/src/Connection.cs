@@ -118,6 +118,8 @@ namespace Focus.Conn
                     else
                         return "wsHttpsSecurity";
 
+                // 013's voucher-field saves send the transaction service's codes under TranSettings
+                case ServiceType.TranSettings:
                 case ServiceType.Transaction:
                     if (!isHttpsBinding)
                         return "wsHttpTrans";

@@ -69,6 +69,7 @@ namespace Focus.Conn
                 case ServiceType.WMS: return GlobalPref.WMSServer;
                 case ServiceType.OrgGroup: return GlobalPref.OrganizationServer;
                 case ServiceType.Security: return GlobalPref.SecurityServer;
+                case ServiceType.TranSettings:
                 case ServiceType.Transaction: return GlobalPref.TransactionServer;
                 case ServiceType.RDService: return GlobalPref.RDServer;
                 case ServiceType.Scheduler: return GlobalPref.SchedulerServer;
