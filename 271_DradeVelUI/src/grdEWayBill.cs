@@ -79,12 +79,7 @@ namespace DradeVel.UI
         /// </summary>
         private static void SetCell(SheetData data, uint iRow, int iCol, object value)
         {
-            string sCol = string.Empty;
-            for (int n = iCol; n > 0; n = (n - 1) / 26)
-            {
-                sCol = (char)('A' + (n - 1) % 26) + sCol;
-            }
-            string sRef = sCol + iRow;
+            string sRef = DradeVel.BL.BL_General.GetExcelColumnName(iCol) + iRow;
 
             Row row = data.Elements<Row>().FirstOrDefault(x => x.RowIndex == iRow);
             if (row == null)
