@@ -14,17 +14,12 @@ namespace DradeVel.BL
         /// </summary>
         public int SendingGSTR2BMailData(int iCompId, GSTR2BNotify objNotify, string sCompanyName, string SellerGSTIN, string Month, ref string strErrorMessage)
         {
-            return SendGSTR2BMail(false, objNotify, sCompanyName, SellerGSTIN, Month, ref strErrorMessage);
-        }
-
-        private int SendGSTR2BMail(bool UnReconcile, GSTR2BNotify objNotify, string sCompanyName, string SellerGSTIN, string Month, ref string strErrorMessage)
-        {
             int iStatus = 0;
             try
             {
                 string sPath = AppDomain.CurrentDomain.BaseDirectory.ToString();
                 string sFileName = objNotify.sCustomer + " " + objNotify.sGSTIN + ".pdf";
-                if (new PDFCreation().GenerateGSTR2BPDF(UnReconcile, sPath, sFileName, objNotify, sCompanyName, SellerGSTIN, Month, ref strErrorMessage))
+                if (new PDFCreation().GenerateGSTR2BPDF(false, sPath, sFileName, objNotify, sCompanyName, SellerGSTIN, Month, ref strErrorMessage))
                 {
                     if (new BLGSTR2().SendingEmail(sPath + "\\" + sFileName, objNotify.sEmail, sCompanyName, "GSTR-2B", ref strErrorMessage))
                     {
