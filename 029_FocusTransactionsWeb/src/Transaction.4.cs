@@ -408,6 +408,9 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output { ReturnData = satFlag16 });
 
 
+                    // 015's unregistered-dealer purchase deletes its voucher in this form
+                    // (DeleteTransactions)
+                    case TransMethods.DeleteTransactions:
                     case TransMethods.DeleteVoucher:
                         VoucherDeleteStatus vds =
                             DeleteVoucher((Int32)((Object[])input.Params)[1],
@@ -499,12 +502,18 @@ namespace Focus.Transactions.Web
                         TransBody[] objBodies = GetTransBodyData((TranFilterData)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = objBodies });
 
+                    // 028's voucher rate formulas ask the item's last rate in this form
+                    // (ItemRateList)
+                    case TransMethods.ItemRateList:
                     case TransMethods.GetLastRate:
                         decimal rate = GetLastRate((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2],
                                                    (Int32)((Object[])input.Params)[3], (Boolean)((Object[])input.Params)[4],
                                                    strSessionId);
                         return Compression.Convert(new Output { ReturnData = rate });
 
+                    // 028's voucher formulas stkv and the stock rates ask the stock and value of a
+                    // row's item in this form (StockAndValueByCode)
+                    case TransMethods.StockAndValueByCode:
                     case TransMethods.GetStock:
                     // wndDayEnd's wastage entry asks the stock of a product in the same form.
                     case TransMethods.GetStockEntry:
@@ -546,6 +555,10 @@ namespace Focus.Transactions.Web
                             ReturnData = stockDetail
                         });
 
+                    // 028's voucher formula stkq and 010's stock reconciliation ask an item's stock
+                    // in this form (product, date, warehouse, transaction, batch)
+                    case TransMethods.SingleStockByCode:
+                    case TransMethods.GetStockForAdjustment:
                     case TransMethods.GetStockQty:
                         decimal decStockBatchQty = GetStockQty((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2],
                                                                Convert.ToInt32(((Object[])input.Params)[3]),
@@ -555,6 +568,8 @@ namespace Focus.Transactions.Web
                             ReturnData = decStockBatchQty
                         });
 
+                    // 028's voucher formula asks the budget in this form (BudgetCalc)
+                    case TransMethods.BudgetCalc:
                     case TransMethods.GetBudgetValue:
                         decimal budget = GetBudgetValue((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2],
                                                         Convert.ToInt32(((Object[])input.Params)[3]),
@@ -981,11 +996,16 @@ namespace Focus.Transactions.Web
                                                         strSessionId);
                         return Compression.Convert(new Output { ReturnData = objLinksNew });
 
+                    // 028's link of a typed base voucher number asks its pending lines in this form
+                    // (LoadData)
+                    case TransMethods.LoadData:
                     case TransMethods.GetLinkData:
                         Links[] objLinks = GetLinkData((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2],
                                                         (string)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], (Int32)((Object[])input.Params)[5], strSessionId);
                         return Compression.Convert(new Output { ReturnData = objLinks });
 
+                    // 028's pending-links popup (LoadPendingTransactions)
+                    case TransMethods.LoadPendingTransactions:
                     case TransMethods.LoadDetailedLinkData:
                         DetailedPendingLink[] objDetaillink = LoadDetailedLinkData((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2],
                                                         (Int32)((Object[])input.Params)[3], (Byte)((Object[])input.Params)[4],
@@ -1695,6 +1715,8 @@ namespace Focus.Transactions.Web
                             (Int32)((Object[])input.Params)[3], strSessionId);
                         return Compression.Convert(new Output { ReturnData = objValues });
 
+                    // 028's cost-of-sale lines (GetCostOfSale)
+                    case TransMethods.GetCostOfSale:
                     case TransMethods.GetCOGSDetails:
                         var objCOGSCostItems = GetCOGSDetails(
                             (Transactions.DataStructs.Transaction)((Object[])input.Params)[1], (Focus.Common.DataStructs.AverageRateType)((Object[])input.Params)[2],
@@ -1739,6 +1761,8 @@ namespace Focus.Transactions.Web
                         Links exhaustedLink = GetExhaustedLinkData((Int64)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = exhaustedLink });
 
+                    // 028's pending link status (PendingLinksReport)
+                    case TransMethods.PendingLinksReport:
                     case TransMethods.GetAllLinkData:
                         Links[] allLinks = GetAllLinkData((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = allLinks });
@@ -2029,15 +2053,21 @@ namespace Focus.Transactions.Web
                     case TransMethods.LoadEmailsSent:
                         return Compression.Convert(new Output { ReturnData = LoadEmailsSent((Int32)((Object[])input.Params)[1], strSessionId) });
 
+                    // 028's close-link of the loaded lines (CloseLink)
+                    case TransMethods.CloseLink:
                     case TransMethods.OpenCloseLinks:
                         return Compression.Convert(new Output { ReturnData = OpenCloseLinks((Int64[])((Object[])input.Params)[1], (Boolean)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], strSessionId) });
 
                     case TransMethods.GetNextAuthUsers:
                         return Compression.Convert(new Output { ReturnData = GetNextAuthUsers((Int32)((Object[])input.Params)[1], strSessionId) });
 
+                    // 028's link filter (GetLinkFilterFields)
+                    case TransMethods.GetLinkFilterFields:
                     case TransMethods.LoadLinkMasterFields:
                         return Compression.Convert(new Output { ReturnData = LoadLinkMasterFields((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId) });
 
+                    // 028's voucher formula ordrt (GetMaxOrderRate)
+                    case TransMethods.GetMaxOrderRate:
                     case TransMethods.GetOrderRate:
                         return Compression.Convert(new Output { ReturnData = GetOrderRate((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId) });
 
@@ -2062,9 +2092,15 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetNextChequeNoSeries:
                         return Compression.Convert(new Output { ReturnData = GetNextChequeNoSeries((Int32)((Object[])input.Params)[1], strSessionId) });
 
+                    // 028's cheque number checks against the account's series
+                    // (CheckIssuedChqNoDetails, BillStyleValidateChequeNo)
+                    case TransMethods.CheckIssuedChqNoDetails:
+                    case TransMethods.BillStyleValidateChequeNo:
                     case TransMethods.IsChequeValid:
                         return Compression.Convert(new Output { ReturnData = IsChequeValid((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId) });
 
+                    // 028's voucher formulas sqlf/sqlfa (GetExpressionsValueAt)
+                    case TransMethods.GetExpressionsValueAt:
                     case TransMethods.GetSqlFnValue:
                         bool blnSqlFnFlag = false;
                         // The trailing flag at index 4 is optional, defaults to false and is read
@@ -2075,6 +2111,8 @@ namespace Focus.Transactions.Web
                         }
                         return Compression.Convert(new Output { ReturnData = GetSqlFnValue((Transactions.DataStructs.Transaction)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], blnSqlFnFlag, strSessionId) });
 
+                    // 028's other sqlf formulas (GetExpressionsValue)
+                    case TransMethods.GetExpressionsValue:
                     case TransMethods.GetSqlFnValueString:
                         return Compression.Convert(new Output { ReturnData = GetSqlFnValueString((Transactions.DataStructs.Transaction)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId) });
 
@@ -2113,6 +2151,12 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetDependantMasters:
                         return Compression.Convert(new Output { ReturnData = GetDependantMasters((Int32[])((Object[])input.Params)[1], strSessionId) });
 
+                    // 028's bill adjustments ask the local currency in this form
+                    // (GetFATagLocalCurrencyRate, GetLocalCurrencyTagForInvoice,
+                    // GetLocalCurrencyValues)
+                    case TransMethods.GetFATagLocalCurrencyRate:
+                    case TransMethods.GetLocalCurrencyTagForInvoice:
+                    case TransMethods.GetLocalCurrencyValues:
                     case TransMethods.GetLocalCurrencyDetails:
                         return Compression.Convert(new Output
                         {
@@ -2257,6 +2301,9 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetVoucherDates:
                         return Compression.Convert(new Output { ReturnData = GetVoucherDates((Int32[])((Object[])input.Params)[1], strSessionId) });
 
+                    // 028's local exchange rate fields (GetCurExgRate, GetExchangeRate)
+                    case TransMethods.GetCurExgRate:
+                    case TransMethods.GetExchangeRate:
                     // 028's voucher entry (option id, currency, local currency preference, date, time)
                     case TransMethods.GetLocalExchangeRate:
                     case TransMethods.GetExchRateForLocalCurr:
