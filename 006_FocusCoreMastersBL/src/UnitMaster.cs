@@ -13,7 +13,7 @@ namespace Focus.CoreMasters.BL
     /// Unit master access for one company. Each public method opens its own connection and reports
     /// failure through iErrorNo = -1 and strErrorMsg instead of throwing.
     /// </summary>
-    public class UnitMaster
+    public class UnitMaster : IUnitMaster
     {
         private Database m_objDB = null;
 
