@@ -1846,11 +1846,14 @@ namespace Focus.Transactions.Web
                         List<ProdOutPutCostingPerData> costPercentages = GetCostPercentageForOutPutProducts(Convert.ToInt64(((Object[])input.Params)[1]), Convert.ToInt32(((Object[])input.Params)[2]), strSessionId);
                         return Compression.Convert(new Output { ReturnData = costPercentages });
 
+                    // 028's voucher entry's receipt from production: the order's output lines, in this case's form
+                    case TransMethods.GetReceiptDocData:
                     case TransMethods.GetProductionOrderDataForReciept:
                         object[] recieptData = GetProductionOrderDataForReciept(Convert.ToInt64(((Object[])input.Params)[1]), Convert.ToDecimal(((Object[])input.Params)[2]),
                                                                                 (ProdPreferences)((Object[])input.Params)[3], strSessionId);
                         return Compression.Convert(new Output { ReturnData = recieptData });
 
+                    case TransMethods.GetPartialReceiptDocData:
                     case TransMethods.GetProductionOrderDataForRecieptProcessWise:
                         object[] recieptDataProcessWise = GetProductionOrderDataForRecieptProcessWise(Convert.ToInt64(((Object[])input.Params)[1]), Convert.ToInt32(((Object[])input.Params)[2]),
                                                                                 Convert.ToDecimal(((Object[])input.Params)[3]), (ProdPreferences)((Object[])input.Params)[4], strSessionId);
@@ -2041,6 +2044,8 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetOrderRate:
                         return Compression.Convert(new Output { ReturnData = GetOrderRate((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId) });
 
+                    // 028's voucher entry's production quantities (the order's; with a process, the process's)
+                    case TransMethods.GetMaxQtyToReceipFromProd:
                     case TransMethods.GetRemainingProdQty:
                         Output objRemainingProdQty = new Output();
                         // An array of exactly 3 elements takes the plain quantity call. Any other
@@ -2504,6 +2509,8 @@ namespace Focus.Transactions.Web
                                                                                               (Int32)((Object[])input.Params)[4], strSessionId);
                         return Compression.Convert(objReleaseProductionOrder);
 
+                    // 028's voucher entry: a production order whose purchase is pending stops the voucher
+                    case TransMethods.IsPOExistsForAProduction:
                     case TransMethods.CheckIfProcurementIsDoneForPO:
                         return Compression.Convert(new Output { ReturnData = CheckIfProcurementIsDoneForPO((Int64)((Object[])input.Params)[1], strSessionId) });
 

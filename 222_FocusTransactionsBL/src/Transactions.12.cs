@@ -234,8 +234,8 @@ namespace Focus.Transactions.BL
         /// of one routing process, 0 all), each with its cost share: the BOM's output rows
         /// scaled to the size; the costs issued less what earlier receipts took are shared
         /// among them by the preferences' percentages (by quantity without them).
-        /// [0] the receipt lines (TransBody[]), [1] the cost shares (List of ProdOutPutCostingPerData),
-        /// [2] the cost still to take.
+        /// [0] the receipt lines (ProductionReturnData), [1] the order (ProductionOrderHeader), as 028's
+        /// voucher entry reads them, [2] the cost shares (List of ProdOutPutCostingPerData), [3] the cost still to take.
         /// </summary>
         public object[] GetProductionOrderDataForRecieptProcessWise(long iProductionOrder, int iProcessId, decimal dSize, ProdPreferences objProdPreferences, int iCompanyId)
         {
@@ -265,13 +265,15 @@ namespace Focus.Transactions.BL
                 lstBody.Add(ProductLine(ToInt(dr["iProductId"]), ToInt(dr["iUnit"]), dQty, dRate, iWarehouse, 0));
                 lstShares.Add(new ProdOutPutCostingPerData { iProductId = ToInt(dr["iProductId"]), bMainOutPut = Convert.ToBoolean(dr["bMainOutPut"]), dCostPercentageOrg = dShare * 100m, dCostPercentageMod = dShare * 100m });
             }
-            return new object[] { lstBody.ToArray(), lstShares, dCost };
+            return new object[] { new ProductionReturnData { arrTransBody = lstBody.ToArray() }, LoadProductionOrder(Convert.ToString(iProductionOrder), false, iCompanyId), lstShares, dCost };
         }
 
-        /// <summary>The receipt of the whole order (see the process-wise one).</summary>
+        /// <summary>The receipt of the whole order (see the process-wise one), its lines at [0] as a TransBody[], as 028's voucher entry reads them.</summary>
         public object[] GetProductionOrderDataForReciept(long iProductionOrder, decimal dSize, ProdPreferences objProdPreferences, int iCompanyId)
         {
-            return GetProductionOrderDataForRecieptProcessWise(iProductionOrder, 0, dSize, objProdPreferences, iCompanyId);
+            object[] arrReceipt = GetProductionOrderDataForRecieptProcessWise(iProductionOrder, 0, dSize, objProdPreferences, iCompanyId);
+            arrReceipt[0] = ((ProductionReturnData)arrReceipt[0]).arrTransBody;
+            return arrReceipt;
         }
 
         /// <summary>The quantity of the order's main product.</summary>
@@ -284,7 +286,7 @@ namespace Focus.Transactions.BL
         public List<ProdOutPutCostingPerData> GetCostPercentageForOutPutProducts(long iProductionOrder, int iProcessId, int iCompanyId)
         {
             decimal dQty = OrderedQuantity(DatabaseWrapper.GetDatabase(iCompanyId), iProductionOrder, iCompanyId);
-            return (List<ProdOutPutCostingPerData>)GetProductionOrderDataForRecieptProcessWise(iProductionOrder, iProcessId, dQty, null, iCompanyId)[1];
+            return (List<ProdOutPutCostingPerData>)GetProductionOrderDataForRecieptProcessWise(iProductionOrder, iProcessId, dQty, null, iCompanyId)[2];
         }
 
         /// <summary>
