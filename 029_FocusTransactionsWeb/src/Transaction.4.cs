@@ -508,6 +508,8 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetStock:
                     // wndDayEnd's wastage entry asks the stock of a product in the same form.
                     case TransMethods.GetStockEntry:
+                    // 028's below-cost check asks it too (the rate in Internal), through the masters service.
+                    case TransMethods.GetStockInfo:
                         // The three quantities start at zero. They are filled by ref and copied
                         // into the returned StockData, with the method result in Internal.
                         decimal decQuantity = default(decimal);
@@ -1026,6 +1028,8 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output { ReturnData = Preferencechange((Int32)((Object[])input.Params)[1], ((Object[])input.Params)[2], strSessionId) });
 
                     case TransMethods.ExportPreference:
+                    // 004's template company asks them under this name, through the masters service.
+                    case TransMethods.GetCompanyPreferences:
                         CompanyPreferences objExportPref = ExportPreference(strSessionId);
                         return Compression.Convert(new Output { ReturnData = objExportPref });
 
@@ -1586,7 +1590,9 @@ namespace Focus.Transactions.Web
 
 
                     case TransMethods.ExportVoucherWizardData:
-                        ExportVoucherWizard exportVoucher = ExportVoucherWizardData((ExportVoucherSettings[])((Object[])input.Params)[1], strSessionId, Convert.ToBoolean(((Object[])input.Params)[2]));
+                    // 004's template company asks it under this name with no closing flag, through the masters service.
+                    case TransMethods.GetExportData:
+                        ExportVoucherWizard exportVoucher = ExportVoucherWizardData((ExportVoucherSettings[])((Object[])input.Params)[1], strSessionId, ((Object[])input.Params).Length > 2 && Convert.ToBoolean(((Object[])input.Params)[2]));
                         return Compression.Convert(new Output { ReturnData = exportVoucher });
 
                     case TransMethods.ImportVoucherWizardData:

@@ -27,6 +27,10 @@ namespace Focus.Masters.Web
         {
             Input input = (Input)Compression.DeConvert(Params);
             Object[] arrParams = (Object[])input.Params;
+            // 004's template company and 028's below-cost check send transaction codes under
+            // ServiceType.Master: the transaction service answers them.
+            if (arrParams[0] is TransMethods)
+                return new global::Focus.Transactions.Web.Transaction().ServeRequest(Params, strSessionId);
             if (!(arrParams[0] is CoreMastersMethods) && !(arrParams[0] is MastersMethods) && !(arrParams[0] is CoreTransactionsMethods) && !(arrParams[0] is SchedulerMethods)
                 && !(arrParams[0] is SynchronizationMethods))
                 return null;
@@ -68,6 +72,12 @@ namespace Focus.Masters.Web
                         objSession.CompanyId, (RateType)arrParams[10], (string)arrParams[11]);
                     return Compression.Convert(new Output { ReturnData = arrItemRates, Message = strErrorMsg ?? string.Empty, Status = string.IsNullOrEmpty(strErrorMsg) });
 
+                // wndchequediscounting: the customers' discount limits the bank account given
+                // holds (WorkFlow's PDC discounts)
+                case CoreMastersMethods.getCustomerDiscLimitDets:
+                    PDCCustomerDiscount[] arrLimits = new WorkFlow().GetAssignPDCDiscount(Convert.ToInt32(arrParams[1]), ref strErrorMsg, objSession.CompanyId);
+                    return Compression.Convert(new Output { ReturnData = arrLimits, Message = strErrorMsg ?? string.Empty, Status = string.IsNullOrEmpty(strErrorMsg) });
+
                 default:
                     break;
             }
@@ -87,7 +97,9 @@ namespace Focus.Masters.Web
             {
                 case MastersMethods.GetAlerts:
                     List<Focus.CoreTransaction.DataStructs.AlertModules> lstModules = new List<Focus.CoreTransaction.DataStructs.AlertModules>();
-                    List<Focus.CoreTransaction.DataStructs.OnScreenAlerts> lstAlerts = objAlert.GetAlerts((Int32)arrParams[1], objSession.CompanyId, (Int32)arrParams[3], ref lstModules);
+                    // wndAlerts sends no language: its alerts are read without their modules
+                    List<Focus.CoreTransaction.DataStructs.OnScreenAlerts> lstAlerts = arrParams.Length > 3 ? objAlert.GetAlerts((Int32)arrParams[1], objSession.CompanyId, (Int32)arrParams[3], ref lstModules)
+                        : objAlert.GetAlerts((Int32)arrParams[1], objSession.CompanyId);
                     return Compression.Convert(new Output { ReturnData = lstAlerts, Status = lstModules, Message = string.Empty });
 
                 case MastersMethods.SetAlertStatus:
@@ -110,6 +122,8 @@ namespace Focus.Masters.Web
                 // 004's duplicate company: the older company's masters (its code) copied into the
                 // new company (language, user, the new company, alternate language; true when done)
                 case MastersMethods.ImportMstSettinFrmExpCoCodeInNewLanguage:
+                // 004's company window: whether the company keeps its documents in MongoDB
+                case MastersMethods.GetMongoDbMigrationStatus:
                     return ServeMasterCustomization((MastersMethods)arrParams[0], arrParams, objSession.CompanyId);
 
                 // 013's e-invoice settings: a master type's header and body fields (master type,
@@ -148,6 +162,17 @@ namespace Focus.Masters.Web
                 case MastersMethods.DataMigRemDuplicate:
                 case MastersMethods.DataMigRemDuplicateCurr:
                     return ServeMigration((MastersMethods)arrParams[0], arrParams, objSession.CompanyId);
+
+                // 004's login windows: the external modules of link type 4 (the only one they
+                // ask), which the preferences keep; those of OnEvent 6 run at sign-in
+                case MastersMethods.GetExternalModules:
+                    return Compression.Convert(new Output { ReturnData = new Focus.TranSettings.BL.Preference().LoadPreference(objSession.CompanyId).ArrExternalModules, Message = string.Empty });
+
+                // 010's stock reconciliation: a product's id by its name or code, an inventory
+                // tag's id by one field (MasterServices.9)
+                case MastersMethods.GetExistingMasterIdBN:
+                case MastersMethods.SearchMasterIdBySingleField:
+                    return ServeMasterIdLookUp((MastersMethods)arrParams[0], arrParams, objSession.CompanyId);
 
                 default:
                     return null;
@@ -206,6 +231,9 @@ namespace Focus.Masters.Web
                 case MastersMethods.ImportMstSettinFrmExpCoCodeInNewLanguage:
                     objResult = objMasterCustomization.ImportMastersFromOtherCompany((string)arrParams[1], Convert.ToInt32(arrParams[4]), Convert.ToInt32(arrParams[2]),
                         Convert.ToInt32(arrParams[5]), Convert.ToInt32(arrParams[3]), ref strErrorMsg);
+                    break;
+                case MastersMethods.GetMongoDbMigrationStatus:
+                    objResult = objMasterCustomization.IsMongoEnabled(iCompanyId, ref strErrorMsg);
                     break;
                 default:
                     objResult = objMasterCustomization.SaveExtraField((AddField)arrParams[1], ref strErrorMsg, iCompanyId, false);
