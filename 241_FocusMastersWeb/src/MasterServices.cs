@@ -77,7 +77,7 @@ namespace Focus.Masters.Web
         /// <summary>
         /// The masters codes that have their class here, handed to Focus.Masters.BL: the user's
         /// on-screen alerts (user, company, language: the alerts in ReturnData, grouped by module
-        /// in Status), an alert marked read/unread (status, user, alert), an alert snoozed until a
+        /// in Status; without the language, the alerts alone), an alert marked read/unread (status, user, alert), an alert snoozed until a
         /// date-time (snooze, alert, user, status: true when saved). Other codes answer null.
         /// </summary>
         private static Param ServeMasters(Object[] arrParams, Common.DataStructs.Session objSession)
@@ -86,6 +86,9 @@ namespace Focus.Masters.Web
             switch ((MastersMethods)arrParams[0])
             {
                 case MastersMethods.GetAlerts:
+                    // 010's alert list (wndAlerts) sends no language: the user's alerts alone
+                    if (arrParams.Length < 4)
+                        return Compression.Convert(new Output { ReturnData = objAlert.GetAlerts((Int32)arrParams[1], objSession.CompanyId), Message = string.Empty });
                     List<Focus.CoreTransaction.DataStructs.AlertModules> lstModules = new List<Focus.CoreTransaction.DataStructs.AlertModules>();
                     List<Focus.CoreTransaction.DataStructs.OnScreenAlerts> lstAlerts = objAlert.GetAlerts((Int32)arrParams[1], objSession.CompanyId, (Int32)arrParams[3], ref lstModules);
                     return Compression.Convert(new Output { ReturnData = lstAlerts, Status = lstModules, Message = string.Empty });
