@@ -228,6 +228,14 @@ check() {
   # GSTController.ReconciliationSettings2B (032, piece 39) draws the GSTR-2B reconciliation tolerances as an HTML
   # table of drop-downs (BLReconciliationSettings.GetReconciliationSettings2B; with no company database none kept).
   expect /GST/ReconciliationSettings2B "<select id = 'ddCGST' class='form-control'" 'iCompId=1&Name=GSTR2B'
+  # GSTController.Preference (032, piece 10) saves the company's GST preferences through DradeVel.BL's
+  # BLPreferences.SavePreferencesDetails, which first reads the kept ones; with no company database none are read,
+  # the save fails and the action answers the BL's reason.
+  expect /GST/Preference '{"Error":"' 'iAccountYear=0&iCompId=1&iLoginId=1&PIN=&bEcom_etinSeparateMaster=false&bEcom_etinExtranField=false&rcm=false&bReportUOM=false&ValideInvoicenumber=false&chkeWayBillShowContent=false&chkeWayBillVouchers=false&rbeWayBillSendSMS=false&rbeWayBillOnline=false&iExpImpPointPIN=0&IsEinvoiceEnabled=false&bAttachJson=false&DispatchCompDetails_checked=false&DispatchdetailsSepMas_checked=false&IsMultiEntityChecked=false'
+  # GSTController.BindEInvoiceFieldsMapping (032, piece 28), a voucher's e-invoice field mapping grid, is drawn only
+  # for a company with GST preferences (BLPreferences.GetPreferencesDetails); with no company database there are
+  # none and it answers the session as expired.
+  expect /GST/BindEInvoiceFieldsMapping '{"Message":"Session expired"}' 'iCompId=1&iVoucherType=3328&bEdit=false'
 }
 
 case "${1:-start}" in
