@@ -517,6 +517,8 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetStock:
                     // wndDayEnd's wastage entry asks the stock of a product in the same form.
                     case TransMethods.GetStockEntry:
+                    // 028's below-cost check asks it too (the rate in Internal), through the masters service.
+                    case TransMethods.GetStockInfo:
                         // The three quantities start at zero. They are filled by ref and copied
                         // into the returned StockData, with the method result in Internal.
                         decimal decQuantity = default(decimal);
@@ -1046,6 +1048,8 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output { ReturnData = Preferencechange((Int32)((Object[])input.Params)[1], ((Object[])input.Params)[2], strSessionId) });
 
                     case TransMethods.ExportPreference:
+                    // 004's template company asks them under this name, through the masters service.
+                    case TransMethods.GetCompanyPreferences:
                         CompanyPreferences objExportPref = ExportPreference(strSessionId);
                         return Compression.Convert(new Output { ReturnData = objExportPref });
 
@@ -1606,7 +1610,9 @@ namespace Focus.Transactions.Web
 
 
                     case TransMethods.ExportVoucherWizardData:
-                        ExportVoucherWizard exportVoucher = ExportVoucherWizardData((ExportVoucherSettings[])((Object[])input.Params)[1], strSessionId, Convert.ToBoolean(((Object[])input.Params)[2]));
+                    // 004's template company asks it under this name with no closing flag, through the masters service.
+                    case TransMethods.GetExportData:
+                        ExportVoucherWizard exportVoucher = ExportVoucherWizardData((ExportVoucherSettings[])((Object[])input.Params)[1], strSessionId, ((Object[])input.Params).Length > 2 && Convert.ToBoolean(((Object[])input.Params)[2]));
                         return Compression.Convert(new Output { ReturnData = exportVoucher });
 
                     case TransMethods.ImportVoucherWizardData:
@@ -1870,11 +1876,14 @@ namespace Focus.Transactions.Web
                         List<ProdOutPutCostingPerData> costPercentages = GetCostPercentageForOutPutProducts(Convert.ToInt64(((Object[])input.Params)[1]), Convert.ToInt32(((Object[])input.Params)[2]), strSessionId);
                         return Compression.Convert(new Output { ReturnData = costPercentages });
 
+                    // 028's voucher entry's receipt from production: the order's output lines, in this case's form
+                    case TransMethods.GetReceiptDocData:
                     case TransMethods.GetProductionOrderDataForReciept:
                         object[] recieptData = GetProductionOrderDataForReciept(Convert.ToInt64(((Object[])input.Params)[1]), Convert.ToDecimal(((Object[])input.Params)[2]),
                                                                                 (ProdPreferences)((Object[])input.Params)[3], strSessionId);
                         return Compression.Convert(new Output { ReturnData = recieptData });
 
+                    case TransMethods.GetPartialReceiptDocData:
                     case TransMethods.GetProductionOrderDataForRecieptProcessWise:
                         object[] recieptDataProcessWise = GetProductionOrderDataForRecieptProcessWise(Convert.ToInt64(((Object[])input.Params)[1]), Convert.ToInt32(((Object[])input.Params)[2]),
                                                                                 Convert.ToDecimal(((Object[])input.Params)[3]), (ProdPreferences)((Object[])input.Params)[4], strSessionId);
@@ -2071,6 +2080,8 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetOrderRate:
                         return Compression.Convert(new Output { ReturnData = GetOrderRate((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId) });
 
+                    // 028's voucher entry's production quantities (the order's; with a process, the process's)
+                    case TransMethods.GetMaxQtyToReceipFromProd:
                     case TransMethods.GetRemainingProdQty:
                         Output objRemainingProdQty = new Output();
                         // An array of exactly 3 elements takes the plain quantity call. Any other
@@ -2551,6 +2562,8 @@ namespace Focus.Transactions.Web
                                                                                               (Int32)((Object[])input.Params)[4], strSessionId);
                         return Compression.Convert(objReleaseProductionOrder);
 
+                    // 028's voucher entry: a production order whose purchase is pending stops the voucher
+                    case TransMethods.IsPOExistsForAProduction:
                     case TransMethods.CheckIfProcurementIsDoneForPO:
                         return Compression.Convert(new Output { ReturnData = CheckIfProcurementIsDoneForPO((Int64)((Object[])input.Params)[1], strSessionId) });
 
