@@ -19,7 +19,6 @@ using Focus.GSTN.API;
 using Focus.GSTN.API.Clients;
 using Focus.GSTN.API.Models.EWayBill;
 using FControls;
-using ReturnsCredentials = TelbeDex.ReturnsCredentials;
 
 namespace DradeVel.UI
 {

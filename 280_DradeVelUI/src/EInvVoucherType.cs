@@ -1,0 +1,10 @@
+namespace DradeVel.UI
+{
+    /// <summary>
+    /// An e-invoice voucher mapping's screen type (VoucherMapping.iVType): IRSA the purchase (2), whose mapping 013's BLEInvoice.12 skips in the same check.
+    /// </summary>
+    public enum EInvVoucherType
+    {
+        IRSA = 2
+    }
+}

@@ -1,0 +1,10 @@
+namespace DradeVel.UI
+{
+    /// <summary>
+    /// The transport mode Ship-ODC of the voucher's TransMode field (6, as 013's BLPreferences.29 lists it).
+    /// </summary>
+    public enum EWayBillTransMode
+    {
+        ShipODC = 6
+    }
+}
