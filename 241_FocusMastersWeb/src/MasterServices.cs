@@ -19,7 +19,8 @@ namespace Focus.Masters.Web
     /// Focus.CoreMasters.BL (the exchange rates, the price book rates), the masters codes of the
     /// GST preferences and the masters export/import to Focus.Masters.BL's MasterCustomization,
     /// the master fields, list and API read and save to its MasterGeneration, those of the company
-    /// migration to its Migration; other codes answer null, as the transaction service does.
+    /// migration to its Migration; transaction codes go to the transaction service; other codes
+    /// answer null, as the transaction service does.
     /// </summary>
     public partial class MasterServices : IMasterServices
     {
@@ -100,9 +101,7 @@ namespace Focus.Masters.Web
                     if (arrParams.Length < 4)
                         return Compression.Convert(new Output { ReturnData = objAlert.GetAlerts((Int32)arrParams[1], objSession.CompanyId), Message = string.Empty });
                     List<Focus.CoreTransaction.DataStructs.AlertModules> lstModules = new List<Focus.CoreTransaction.DataStructs.AlertModules>();
-                    // wndAlerts sends no language: its alerts are read without their modules
-                    List<Focus.CoreTransaction.DataStructs.OnScreenAlerts> lstAlerts = arrParams.Length > 3 ? objAlert.GetAlerts((Int32)arrParams[1], objSession.CompanyId, (Int32)arrParams[3], ref lstModules)
-                        : objAlert.GetAlerts((Int32)arrParams[1], objSession.CompanyId);
+                    List<Focus.CoreTransaction.DataStructs.OnScreenAlerts> lstAlerts = objAlert.GetAlerts((Int32)arrParams[1], objSession.CompanyId, (Int32)arrParams[3], ref lstModules);
                     return Compression.Convert(new Output { ReturnData = lstAlerts, Status = lstModules, Message = string.Empty });
 
                 case MastersMethods.SetAlertStatus:

@@ -58,6 +58,16 @@ namespace Focus.Tests.Web
             Assert.Equal(string.Empty, objOutput.Message);
         }
 
+        // The transaction codes the template company and the below-cost check send under
+        // ServiceType.Master reach the masters service: it hands them to the transaction service,
+        // whose connection test answers without a session.
+        [Fact]
+        public void TransactionCodeSentToMastersServiceIsAnsweredByTransactionService()
+        {
+            Output objOutput = (Output)Compression.DeConvert(new MasterServices().ServeRequest(Compression.Convert(new Input { Params = new object[] { TransMethods.TestConnection } }), string.Empty));
+            Assert.Equal(true, objOutput.Status);
+        }
+
         private static void AssertReaches(ServiceHost objHost, string strSvc, ServiceType eType)
         {
             ServiceEndpoint objEndpoint = objHost.Description.Endpoints[0];
