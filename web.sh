@@ -236,6 +236,20 @@ check() {
   # for a company with GST preferences (BLPreferences.GetPreferencesDetails); with no company database there are
   # none and it answers the session as expired.
   expect /GST/BindEInvoiceFieldsMapping '{"Message":"Session expired"}' 'iCompId=1&iVoucherType=3328&bEdit=false'
+  # GSTController.Ret1ANX2HSNWiseGridCreation (032, piece 74), a document's HSN lines of the ANX-2 table summary kept
+  # in the session (016's NewGSTReturnsBLW column names): without a voucher type nothing is drawn.
+  expect /GST/Ret1ANX2HSNWiseGridCreation '{"status":1,"data":"VoucherType Value Cannot be 0;"}' 'sDocNumber=1&sDocDate=&iVoucherType=0&irowindex=1'
+  # GSTController.RecoRet1Anx2 (032, piece 74), the ANX-2 reconciliation of an uploaded GSTR-2 zip: with no file
+  # posted the matching-result tables are empty.
+  expect /GST/RecoRet1Anx2 '{"status":true,"data":"","data1":""}' 'iCompanyID=1'
+  # GSTTriggersController.CheckGSTReturns (032, piece 4), the vendor's returns filing check before a voucher is saved,
+  # reads the company's GST preferences without a null check (as written): with no company database there are none
+  # and it answers the error it met. ResetGSTFlag (piece 4) clears a voucher's returns filing status through
+  # DradeVel.BL's BLReturnsFiling.ResetGSTFilingStatus and answers 1; GetGSTPreferenceTagNames (piece 4) names the
+  # preferences' place-of-supply, item category and sub-ledger masters only for a company with GST preferences.
+  expect /GSTTriggers/CheckGSTReturns '{"result":"failure","message":"' 'iFocusCDID=5&bHomePage=false&bEditing=false&bSuspend=false&objVoucher={"data":{"header":[{"CompanyId":1,"iVoucherType":3328},{"sFieldName":"DocNo","FieldValue":"1"},{"sFieldName":"Date","FieldValue":"1"}]}}'
+  expect /GSTTriggers/ResetGSTFlag '{"iReturn":1,"sErrorMsg":""}' 'bEditing=false&bSuspend=false&objVoucher={"data":{"header":[{"CompanyId":1,"iVoucherType":3328},{"sFieldName":"DocNo","FieldValue":"1"},{"sFieldName":"Date","FieldValue":"1"}]}}'
+  expect '/GSTTriggers/GetGSTPreferenceTagNames?iCompanyId=1' '{"poslist":"","merchantlist":"","itemlist":"","errmsg":""}'
 }
 
 case "${1:-start}" in

@@ -215,7 +215,7 @@ namespace NorvaRa.Controllers
                     {
                         myFile.SaveAs(System.IO.Path.Combine(appDirectory, sFileName));
                     }
-                    string url = Server.MapPath(Url.Content("~/Uploads/" + sFileName + ""));
+                    string url = System.IO.Path.Combine(appDirectory, sFileName);
 
                     GSTR2_Total oGSTR2 = new GSTR2_Total();
                     string filePath = url;

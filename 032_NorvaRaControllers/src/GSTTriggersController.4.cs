@@ -268,7 +268,7 @@ namespace NorvaRa.Controllers
                         }
 
 
-                        bool bValidData = bLPreferences.GetReturnsCredentialsData(companyID, PlaceOfSupply, ref gstin, ref userid, ref statecd, ref sErrorMsg);
+                        bool bValidData = bLPreferences.GetReturnsCredentials(companyID, PlaceOfSupply, ref gstin, ref userid, ref statecd, ref sErrorMsg);
                         if (!bValidData)
                         {
                             if (!string.IsNullOrWhiteSpace(sErrorMsg))

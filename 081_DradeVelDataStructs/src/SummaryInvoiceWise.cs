@@ -5,7 +5,7 @@ namespace DradeVel.DataStructs
     /// (one line per HSN, taken from the annexure's table summary) with its amounts as text, as
     /// the annexure rows hold them; the window groups the lines per document.
     /// </summary>
-    public class SummaryInvoiceWise
+    public partial class SummaryInvoiceWise
     {
         public string GSTIN { get; set; }
         public int VoucherType { get; set; }

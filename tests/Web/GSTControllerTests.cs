@@ -102,5 +102,30 @@ namespace Focus.Tests.Web
             Assert.Equal(true, Valid(System.DateTime.Now.ToString("d/M/yyyy", System.Globalization.CultureInfo.InvariantCulture)));
             Assert.Equal(true, Valid(" "));
         }
+
+        // The ANX-2 HSN grid of a document (piece 74): the HSN lines of the session's table summary of
+        // that voucher type and number; lines through an e-commerce operator only for table row 9.
+        [Fact]
+        public void Anx2HSNGridListsLinesOfDocument()
+        {
+            GSTController objController = WebSession.Make(() => new GSTController());
+            objController.ControllerContext = new ControllerContext(new TestContext(), new RouteData(), objController);
+            objController.Session["TableSummary"] = new List<Annexure1TableSummary>
+            {
+                new Annexure1TableSummary { VoucherType = 5, DocumentNumber = "P1", HSN = "1001" },
+                new Annexure1TableSummary { VoucherType = 5, DocumentNumber = "P1", HSN = "2002", EcommerceGSTIN = "29AAACE1234F1Z5" },
+                new Annexure1TableSummary { VoucherType = 5, DocumentNumber = "P2", HSN = "3003" }
+            };
+            System.Func<int, string> Grid = iRow =>
+            {
+                object objData = ((JsonResult)objController.Ret1ANX2HSNWiseGridCreation("P1", "", 5, iRow)).Data;
+                return (string)objData.GetType().GetProperty("data").GetValue(objData, null);
+            };
+            string sRows = Grid(1);
+            Assert.Contains("<tr><td>1001</td>", sRows);
+            Assert.DoesNotContain("2002", sRows);
+            Assert.DoesNotContain("3003", sRows);
+            Assert.Contains("<tr><td>2002</td>", Grid(9));
+        }
     }
 }

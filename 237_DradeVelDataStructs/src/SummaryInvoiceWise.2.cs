@@ -1,0 +1,11 @@
+namespace DradeVel.DataStructs
+{
+    /// <summary>
+    /// The invoice-wise summary row's status, the last column of the ANX-2 invoice-wise grids
+    /// (016's NewGSTReturnsBLW.GetAnx2ColNames), which GSTController piece 74 draws.
+    /// </summary>
+    public partial class SummaryInvoiceWise
+    {
+        public string Status { get; set; }
+    }
+}
