@@ -25,6 +25,8 @@ using Focus.TranSettings.DataStructs;
 using Focus.RD.DataStructs;
 using Focus.Pos.BusinessObjects;
 using Focus.Pos.DataAccessLayer;
+using InvoiceLayout = Focus.RD.BL.InvoiceLayout;
+using SyncCommon = Focus.Synchronization.DataStructs.SyncCommon;
 
 
 namespace Focus.CoreMasters.BL

@@ -17,6 +17,12 @@ namespace Focus.CoreMasters.DataStructs
         [EnumMember]
         SyncSettings=2,
         [EnumMember]
-        MasterSetting = 3
+        MasterSetting = 3,
+        /// <summary>
+        /// An import of an archive from any other place (the path is the caller's, and the
+        /// extracted folder is kept). Numbered on: no source gives its value.
+        /// </summary>
+        [EnumMember]
+        Others = 4
     }
 }

@@ -48,5 +48,14 @@ namespace Focus.RD.DataStructs
             }
             arrActions = lstActions.ToArray();
         }
+
+        /// <summary>
+        /// The built-in reports (id and name) the settings export takes along with the company's
+        /// own. No source lists them, so there are none.
+        /// </summary>
+        public IdNamePair[] GetDefaultReports()
+        {
+            return new IdNamePair[0];
+        }
 }
 }

@@ -35,5 +35,32 @@ namespace Focus.RD.BL
                 }
             };
         }
+
+        /// <summary>
+        /// The layouts of the report iReportId (the settings export asks for the bill print
+        /// formats, 8030), each with its name, report and html, for a settings archive
+        /// (BillPrintFormats.xml).
+        /// </summary>
+        public LayoutInformation[] ExportRD(int iReportId, int iCompanyId)
+        {
+            DataTable dt = Table(DatabaseWrapper.GetDatabase(iCompanyId), null,
+                string.Format("select iLayoutId, sLayout, iReportId, sHtml from cCore_InvoiceLayout{0} where iReportId = @p0", FConvert.GetSuffix(iCompanyId)), iReportId);
+            LayoutInformation[] arrLayouts = new LayoutInformation[dt.Rows.Count];
+            for (int i = 0; i < dt.Rows.Count; i++)
+            {
+                DataRow dr = dt.Rows[i];
+                arrLayouts[i] = new LayoutInformation
+                {
+                    LayoutId = ToInt(dr["iLayoutId"]),
+                    Layout = new _Reports
+                    {
+                        Name = Convert.ToString(dr["sLayout"]),
+                        ReportId = ToInt(dr["iReportId"]),
+                        Html = dr["sHtml"] == DBNull.Value ? string.Empty : Convert.ToString(dr["sHtml"])
+                    }
+                };
+            }
+            return arrLayouts;
+        }
     }
 }

@@ -78,10 +78,49 @@ namespace Focus.Masters.Web
                     PDCCustomerDiscount[] arrLimits = new WorkFlow().GetAssignPDCDiscount(Convert.ToInt32(arrParams[1]), ref strErrorMsg, objSession.CompanyId);
                     return Compression.Convert(new Output { ReturnData = arrLimits, Message = strErrorMsg ?? string.Empty, Status = string.IsNullOrEmpty(strErrorMsg) });
 
+                // 083's company template (004's duplicate company): the company's settings, all
+                // kinds, exported (company, POS server, description); the archive's bytes come
+                // back, an error as the Message.
+                case CoreMastersMethods.ExportSettingsInfo:
+                    return ExportSettingsInfo(Convert.ToInt32(arrParams[1]));
+
+                // 004's template company: the settings archive uploaded (the server's url, the
+                // archive's name in the Templates folder, company, its password, user, language,
+                // screen) imported; the import's code (1 all, 2 some, -1 none, -2 no file, -3 a
+                // failure) comes back as the Status.
+                case CoreMastersMethods.ImportSettingsInfo:
+                    new ExportSettings().ImportSettingsDataThroughSync((string)arrParams[2], Convert.ToInt32(arrParams[3]), (string)arrParams[4],
+                        Convert.ToInt32(arrParams[5]), Convert.ToInt32(arrParams[6]), ref strErrorMsg, ref iErrorNo, (ExportSettingScreens)arrParams[7]);
+                    return Compression.Convert(new Output { Status = iErrorNo, Message = strErrorMsg ?? string.Empty });
+
                 default:
                     break;
             }
             return null;
+        }
+
+        /// <summary>
+        /// The company's settings of every kind exported into a folder of the server's temporary
+        /// folder and packed (ExportSettings); the archive's bytes, read and the archive deleted.
+        /// Nothing to export: no bytes; a failure: its message.
+        /// </summary>
+        private static Param ExportSettingsInfo(int iCompanyId)
+        {
+            ExportSettingTypes objTypes = new ExportSettingTypes
+            {
+                IsDocuments = true, IsMaster = true, IsSecurity = true, IsReports = true, IsDesktop = true,
+                IsPreference = true, IsPOSPreference = true, IsBillPrint = true, IsMainTemplate = true, IsBBQ = true
+            };
+            string strFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), string.Format("ExportSettings_{0}_{1}", iCompanyId, DateTime.Now.Ticks)) + System.IO.Path.DirectorySeparatorChar;
+            int iErrNo = 0;
+            string strResult = new ExportSettings().PullExportSettingsDataFromServer(objTypes, iCompanyId, strFolder, ref iErrNo);
+            if (iErrNo != 0)
+                return Compression.Convert(new Output { Message = strResult });
+            if (string.IsNullOrEmpty(strResult) || !System.IO.File.Exists(strResult))
+                return Compression.Convert(new Output { Message = string.Empty });
+            byte[] arrArchive = System.IO.File.ReadAllBytes(strResult);
+            System.IO.File.Delete(strResult);
+            return Compression.Convert(new Output { ReturnData = arrArchive, Message = string.Empty });
         }
 
         /// <summary>
