@@ -74,6 +74,8 @@ namespace Focus.Transactions.Web
 
                     #region Transactions
 
+                    // 028's home views window loads a view (GetTransView)
+                    case TransMethods.GetTransView:
                     case TransMethods.GetTransVoucherDetails:
                         TransView transView = GetTransVoucherDetails((IdNamePair)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = transView });
@@ -127,6 +129,9 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output { ReturnData = objData, Status = intsFound[0] });
 
 
+                    // 028's product label window (GetProductsForBarCode; its trailing session id is
+                    // not read)
+                    case TransMethods.GetProductsForBarCode:
                     case TransMethods.GetProductLabelData:
                         int intLabelStatus = 0;
                         IdNamePair[] dtData = GetProductLabelData((Int32)((Object[])input.Params)[1],
@@ -141,6 +146,8 @@ namespace Focus.Transactions.Web
                         string[] strVoucherNoEx = GetNewVoucherNoEx((Int32)((Object[])input.Params)[1], (SeriesValues)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = strVoucherNoEx });
 
+                    // 028's voucher entry's next number after the typed one (GetNextDocNo)
+                    case TransMethods.GetNextDocNo:
                     case TransMethods.GetNextVoucherNoInSeries:
                         string strNextVoucherNoInSeries = GetNextVoucherNoInSeries((Int32)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = strNextVoucherNoInSeries });
@@ -149,6 +156,11 @@ namespace Focus.Transactions.Web
                         string[] newBatchNumber = GetNewBatchNo((BatchCodeGeneration[])((Object[])input.Params)[1], (IdNamePair[])((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = newBatchNumber });
 
+                    // 028's new document number (get_DocNo, GetVoucherNo: voucher type, series
+                    // values; the resync window's GetVoucherNo sends voucher types and dates
+                    // instead, which no case takes)
+                    case TransMethods.get_DocNo:
+                    case TransMethods.GetVoucherNo:
                     // 028's voucher entry's new number (voucher type, series values)
                     case TransMethods.GetNewDoc:
                     case TransMethods.GetNewNumberingSeries:
@@ -392,6 +404,10 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output { ReturnData = idName });
 
 
+                    // 028's tag and bin names (GetNameOrAbbrForTag, GetNamebyMastertypesandId:
+                    // master type, id, language)
+                    case TransMethods.GetNameOrAbbrForTag:
+                    case TransMethods.GetNamebyMastertypesandId:
                     case TransMethods.GetMasterName:
 
                         string strMasterName = GetMasterName((Int32)((Object[])input.Params)[1],
@@ -440,6 +456,10 @@ namespace Focus.Transactions.Web
                         Boolean isSaved = SaveChequeSeries((ChequeSeriesDefinition)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = isSaved });
 
+                    // 028's cancel-cheque window asks the bank's series (GetChequeSeries; the
+                    // series definition window casts the same answer to a ChequeSeries array and is
+                    // not served by it)
+                    case TransMethods.GetChequeSeries:
                     // 028's cheque series definition: …ByAccountId
                     case TransMethods.GetChequeSeriesDetailsByAccountId:
                     case TransMethods.GetChequeSeriesDetails:
@@ -462,6 +482,8 @@ namespace Focus.Transactions.Web
 
                         return Compression.Convert(new Output { ReturnData = isSavedCheque });
 
+                    // 028's voucher column customization (SaveVoucherHeaderFields)
+                    case TransMethods.SaveVoucherHeaderFields:
                     case TransMethods.SaveTransHomeCustomization:
                         return Compression.Convert(new Output
                         {
@@ -476,6 +498,8 @@ namespace Focus.Transactions.Web
                         IdNamePair[] IdNamePairs = GetTransHomeCustomization((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = IdNamePairs });
 
+                    // 028's copy-document window pages the vouchers (GetIdVouchers)
+                    case TransMethods.GetIdVouchers:
                     case TransMethods.CopyDocGetVoucherData:
                         // A null at index 4 is read as screen id 0. The id is passed by ref, and
                         // whatever value the call leaves is returned in Status.
@@ -680,12 +704,18 @@ namespace Focus.Transactions.Web
                         // resolved above. It is null when the client sent none.
                         return Compression.Convert(new Output { ReturnData = objBatches , Status = objParameters.AdjustedBatch});
 
+                    // 028's RMA window and RMA search (GetRMA, GetSavedRMAs) ask the line's serials
+                    // in this form
+                    case TransMethods.GetRMA:
+                    case TransMethods.GetSavedRMAs:
                     case TransMethods.GetRMASearchData:
                         RMASearchData[] objsearchData = GetRMASearchData((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3],
                                                                            (Int64)((Object[])input.Params)[4], (string)((Object[])input.Params)[5], (Int64)((Object[])input.Params)[6], (int)((Object[])input.Params)[7], strSessionId);
                         return Compression.Convert(new Output { ReturnData = objsearchData });
 
 
+                    // 028's RMA window's outward duplicate check (CheckRMAOutWardDuplicate)
+                    case TransMethods.CheckRMAOutWardDuplicate:
                     case TransMethods.CheckRMAExist:
                         int[] returnValue = CheckRMAExist((bool)((Object[])input.Params)[1], (bool)((Object[])input.Params)[2], (string[])((Object[])input.Params)[3], (int)((Object[])input.Params)[4], (int)((Object[])input.Params)[5]
                                                             , (int)((Object[])input.Params)[6], (String)((Object[])input.Params)[7], strSessionId);
@@ -754,6 +784,12 @@ namespace Focus.Transactions.Web
                         BillAdjustment[] pendingAdjustments = LoadAdjustmentsForPendingBills((int)((Object[])input.Params)[1], (string[])((Object[])input.Params)[2], (int[])((Object[])input.Params)[3], strSessionId);
                         return Compression.Convert(new Output { ReturnData = pendingAdjustments });
 
+                    // 028's bill adjustments ask the instalments already adjusted of a bill's row
+                    // (RowCountOfInstallmentsPaid, GetMinNooftargetInstallments,
+                    // GetBodyDatesBetweenInstallment: the body id)
+                    case TransMethods.RowCountOfInstallmentsPaid:
+                    case TransMethods.GetMinNooftargetInstallments:
+                    case TransMethods.GetBodyDatesBetweenInstallment:
                     case TransMethods.CheckMinimumInstallments:
                         int intValidInstallments = CheckMinimumInstallments((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = intValidInstallments });
@@ -762,6 +798,9 @@ namespace Focus.Transactions.Web
                         bool canChangeCurrency = CanChangeCurrency((int)((Object[])input.Params)[1], (bool)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = canChangeCurrency });
 
+                    // 028's auto adjustment asks the vouchers that adjusted its new references
+                    // (GetAdjustedFromNewRef)
+                    case TransMethods.GetAdjustedFromNewRef:
                     // 028's adjustment by bill asks the adjusted vouchers as GetAdjVouchers
                     case TransMethods.GetAdjVouchers:
                     case TransMethods.GetAdjustedVouchers:
@@ -802,6 +841,9 @@ namespace Focus.Transactions.Web
                                                                                     (string)((Object[])input.Params)[3], strSessionId);
                         return Compression.Convert(new Output { ReturnData = objUnadjustCheque });
 
+                    // 028's unadjusted-cheque windows move the bounced cheque's bills to the new
+                    // lines (UpdateBosunCreditRef)
+                    case TransMethods.UpdateBosunCreditRef:
                     case TransMethods.CallBouncedChequeAdjustments:
                         string adjustAmount = CallBouncedChequeAdjustments((Int32[])((Object[])input.Params)[1],
                                                                           (Int32[])((Object[])input.Params)[2],
@@ -1184,6 +1226,9 @@ namespace Focus.Transactions.Web
                         GeneralVoucherSettings objGeneral = LoadGeneralSettings((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = objGeneral });
 
+                    // 028's unadjusted-cheque windows ask the fields of the payment/receipt types
+                    // (GetMapListForPrinting: voucher type, language)
+                    case TransMethods.GetMapListForPrinting:
                     // the voucher entry's, quotation analysis', copy document's, hire purchase's, PDC grid's and day end's names of the same (voucher type, language)
                     case TransMethods.get_TranFields:
                     case TransMethods.eGetFieldList:
@@ -1490,6 +1535,8 @@ namespace Focus.Transactions.Web
                         updAutoIndent.ReturnData = UpdateAutoIndent(intUserIds, strSessionId);
                         return Compression.Convert(updAutoIndent);
 
+                    // 028's last batch of the voucher type and warehouse (GetNextBatchNo)
+                    case TransMethods.GetNextBatchNo:
                     case TransMethods.GetLastBatchUsed:
                         return Compression.Convert(new Output { ReturnData = GetLastBatchUsed((int)((Object[])input.Params)[1], (int)((Object[])input.Params)[2], strSessionId) });
                     // 028's stock reservation popup (GetReservationEntry) and reservation after an
@@ -1528,6 +1575,8 @@ namespace Focus.Transactions.Web
                             Message = stockReservationMessage,
                             Status = stockReservationStatus
                         });
+                    // 028's reservation delete popup (DeleteReservationDate: the date)
+                    case TransMethods.DeleteReservationDate:
                     case TransMethods.DeleteReservationWithDate:
                         int deleteReservationStatus = 0;
                         string deleteMessage = "";
@@ -1664,12 +1713,18 @@ namespace Focus.Transactions.Web
                             ReturnData = arVoucher
                         });
 
+                    // 028's GlobalPref.GetMasterValue/GetMasterCode ask a master's name and code in
+                    // this form (GetMasterValue: master id, master type, language)
+                    case TransMethods.GetMasterValue:
                     case TransMethods.GetFieldName:
                         // Convert.ToInt64 lets index 1 arrive as either a boxed int or a boxed
                         // long.
                         var strFielsId = GetFieldName(Convert.ToInt64(((Object[])input.Params)[1]), (int)((Object[])input.Params)[2], (int)((Object[])input.Params)[3], strSessionId);
                         return Compression.Convert(new Output { ReturnData = strFielsId });
 
+                    // 028's current rate import asks the products of the sheet's names or codes
+                    // (GetProductIdFromExcel)
+                    case TransMethods.GetProductIdFromExcel:
                     case TransMethods.GetMasterId:
                         var FieldToMasterMaps = GetMasterId((string[])((Object[])input.Params)[1], (int)((Object[])input.Params)[2], (Boolean)((Object[])input.Params)[3], (Boolean)((Object[])input.Params)[4], strSessionId);
                         return Compression.Convert(new Output { ReturnData = FieldToMasterMaps });
@@ -1705,6 +1760,9 @@ namespace Focus.Transactions.Web
                         string customerName = GetCustomerName((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = customerName });
 
+                    // 028's bill mode takes the amount left of the loaded voucher's references
+                    // (GetBillAmountForVoucher)
+                    case TransMethods.GetBillAmountForVoucher:
                     case TransMethods.GetRefrenceBalanceAmount:
                         decimal amount = GetRefrenceBalanceAmount((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = amount });
@@ -2023,6 +2081,8 @@ namespace Focus.Transactions.Web
                         bool isTagChanged = ChangeTag((Byte)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId);
                         return Compression.Convert(new Output { ReturnData = isTagChanged });
 
+                    // 028's voucher layout's advance-filtered rows (GetAdvanceFilteredRows)
+                    case TransMethods.GetAdvanceFilteredRows:
                     case TransMethods.CheckTransaction:
                         bool[] checkTransaction = CheckTransaction((AdvanceFilterQuery[])((Object[])input.Params)[1], (Transactions.DataStructs.Transaction)((Object[])input.Params)[2],
                                                                    ((Object[])input.Params).Length > 3 ? Convert.ToBoolean(((Object[])input.Params)[3]) : false, strSessionId);
@@ -2035,6 +2095,8 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetLevelWiseMasters:
                         return Compression.Convert(new Output { ReturnData = GetLevelWiseMasters((Int32)((Object[])input.Params)[1], (Int32[])((Object[])input.Params)[2], (Int32[])((Object[])input.Params)[3], strSessionId) });
 
+                    // 028's set product rows (GetSchemeSetData: set, warehouse, date, currency)
+                    case TransMethods.GetSchemeSetData:
                     case TransMethods.GetSetsDetails:
                         return Compression.Convert(new Output { ReturnData = GetSetsDetails((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], strSessionId) });
 
@@ -2097,6 +2159,9 @@ namespace Focus.Transactions.Web
                         }
                         return Compression.Convert(objRemainingProdQty);
 
+                    // 028's voucher entry fills the cheque number of the chosen bank
+                    // (GetLedgerChequeSeries)
+                    case TransMethods.GetLedgerChequeSeries:
                     case TransMethods.GetNextChequeNo:
                         return Compression.Convert(new Output { ReturnData = GetNextChequeNo((Int32)((Object[])input.Params)[1], strSessionId) });
 
@@ -2194,6 +2259,8 @@ namespace Focus.Transactions.Web
                         int intDeleteVoucherRule = DeleteVoucherRule((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = intDeleteVoucherRule });
 
+                    // 028's RMA window checks a typed or pasted number (IsRMANoValid)
+                    case TransMethods.IsRMANoValid:
                     case TransMethods.CheckForValidRMA:
                         Output objValidRMA = new Output();
                         // The overload is chosen by the runtime type name of index 3. Exactly
@@ -2263,6 +2330,8 @@ namespace Focus.Transactions.Web
                     case TransMethods.LoadBatchCodeGeneration:
                         return Compression.Convert(new Output { ReturnData = LoadBatchCodeGeneration(strSessionId) });
 
+                    // 028's negative-stock warning of a row (QuantityLeftBalanceNegative)
+                    case TransMethods.QuantityLeftBalanceNegative:
                     case TransMethods.CheckStock:
                         return Compression.Convert(new Output { ReturnData = CheckStock((Transactions.DataStructs.Transaction)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId) });
 
@@ -2284,6 +2353,12 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetLinkTransactionId:
                         return Compression.Convert(new Output { ReturnData = GetLinkTransactionId((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int64)((Object[])input.Params)[3], strSessionId) });
 
+                    // 028's voucher entry releases the server's loaded copy as RemoveLoaded and
+                    // DeleteFromMem, and its print loop the documents it loaded as UpdateLoadFlag
+                    // (header id)
+                    case TransMethods.RemoveLoaded:
+                    case TransMethods.DeleteFromMem:
+                    case TransMethods.UpdateLoadFlag:
                     // 028's voucher loads (General.LoadVoucher…) unload the previous voucher as UnLoadVoucher
                     case TransMethods.UnLoadVoucher:
                     case TransMethods.UnloadVoucher:
@@ -2364,6 +2439,8 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetOtherWarehouse:
                         return Compression.Convert(new Output { ReturnData = GetOtherWarehouse((Int32[])((Object[])input.Params)[1], strSessionId) });
 
+                    // 028's voucher status line lists the bills adjusted (GetBillWiseDetails)
+                    case TransMethods.GetBillWiseDetails:
                     case TransMethods.GetAdjustedBillsNos:
                         return Compression.Convert(new Output { ReturnData = GetAdjustedBillsNos((Int32)((Object[])input.Params)[1], (Boolean)((Object[])input.Params)[2], strSessionId) });
 
@@ -3138,6 +3215,9 @@ namespace Focus.Transactions.Web
 
                     #region POS
 
+                    // 028's RMA window's outward document of each serial
+                    // (GetRMAOutWardDuplicateCheckOrInfo)
+                    case TransMethods.GetRMAOutWardDuplicateCheckOrInfo:
                     case TransMethods.CheckRMAOutwordDateAndVoucherNo:
                         return Compression.Convert(new Output { ReturnData = CheckRMAOutwordDateAndVoucherNo((Int32)((Object[])input.Params)[1], (Boolean)((Object[])input.Params)[2], strSessionId) });
 
@@ -3153,6 +3233,10 @@ namespace Focus.Transactions.Web
 
                     case TransMethods.LoadMasterFieldValue:
                         return Compression.Convert(new Output { ReturnData = LoadMasterFieldValue((IdNamePair)((Object[])input.Params)[1], strSessionId) });
+                    // 028's account dependency (FetchGroupSP, four elements) and account filter
+                    // (GetMastersWithParent, five: the filter column) of a master-details field
+                    case TransMethods.FetchGroupSP:
+                    case TransMethods.GetMastersWithParent:
                     case TransMethods.GetMasterTreeValue:
                         Output getMasterTreeValue = new Output();
                         bool getExactMatch = false;
