@@ -142,9 +142,10 @@ namespace DravaTra.BL
 
         /// <summary>
         /// The inputs of a variant for dQuantity of its main output (iProductId): each line's
-        /// quantity for one unit of the main output times dQuantity, then its scrap (type 1 a
-        /// fixed quantity, else a percentage of the quantity), with the line's rate, unit,
-        /// alternate and warehouse and the product's base unit.
+        /// quantity for one unit of the main output times dQuantity (a fixed-quantity line its
+        /// own quantity), then its scrap as 020's MRP explosion adds it (type 0 a percentage of
+        /// the quantity, else a quantity per unit of the main output, none on a fixed line),
+        /// with the line's rate, unit, alternate and warehouse and the product's base unit.
         /// </summary>
         public BOMExplodedDataFirstLevel[] GetBOMExplodedDataAtFirstLevel(int iProductId, int iVarientId, decimal dQuantity, int iCompanyId)
         {
@@ -160,7 +161,7 @@ namespace DravaTra.BL
             DbCommand cmd = db.GetSqlStringCommand(@"select isnull((select top 1 fQty from mMRP_BomBody where iVariantId=@iVariantId and bInput=0
                 and (iProductId=@iProductId or bMainOutput=1) order by case when iProductId=@iProductId then 0 else 1 end),1)
                 select B.iProductId,B.iUnit,B.fQty,isnull(B.fRate,0) fRate,isnull(B.dScrapPerc,0) dScrapPerc,isnull(B.iScrapType,0) iScrapType,
-                isnull(B.iAlternateOf,0) iAlternateOf,isnull(B.iInvTagValue,0) iInvTagValue,P.iDefaultBaseUnit
+                isnull(B.iAlternateOf,0) iAlternateOf,isnull(B.iInvTagValue,0) iInvTagValue,P.iDefaultBaseUnit,isnull(B.bFixedQty,0) bFixedQty
                 from mMRP_BomBody B inner join vmCore_Product P on P.iMasterId=B.iProductId and P.iTreeId=0
                 where B.iVariantId=@iVariantId and B.bInput=1 order by B.iRowIndex");
             db.AddInParameter(cmd, "@iVariantId", DbType.Int32, iVarientId);
@@ -174,13 +175,15 @@ namespace DravaTra.BL
             List<BOMExplodedDataFirstLevel> lstLines = new List<BOMExplodedDataFirstLevel>();
             foreach (DataRow r in ds.Tables[1].Rows)
             {
-                decimal dQty = Convert.ToDecimal(r["fQty"]) * dQuantity / (dOutputQty == 0 ? 1 : dOutputQty);
+                bool bFixed = Convert.ToBoolean(r["bFixedQty"]);
+                decimal dRatio = bFixed ? 1 : dQuantity / (dOutputQty == 0 ? 1 : dOutputQty);
+                decimal dQty = Convert.ToDecimal(r["fQty"]) * dRatio;
                 decimal dScrap = Convert.ToDecimal(r["dScrapPerc"]);
                 lstLines.Add(new BOMExplodedDataFirstLevel
                 {
                     ProductId = Convert.ToInt32(r["iProductId"]),
                     Unit = ToInt(r["iUnit"]),
-                    Quantity = ToInt(r["iScrapType"]) == 1 ? dQty + dScrap : dQty + dQty * dScrap / 100,
+                    Quantity = ToInt(r["iScrapType"]) == 0 ? dQty + dQty * dScrap / 100 : bFixed ? dQty : dQty + dScrap * dRatio,
                     Rate = Convert.ToDecimal(r["fRate"]),
                     iAlternateOf = Convert.ToInt32(r["iAlternateOf"]),
                     iInvTagValue = Convert.ToInt32(r["iInvTagValue"]),
