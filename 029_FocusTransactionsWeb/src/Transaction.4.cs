@@ -518,6 +518,8 @@ namespace Focus.Transactions.Web
                                                           (Int32)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = objBody });
 
+                    // 028's batch pick asks the batches' row extras (GetBodyExtra)
+                    case TransMethods.GetBodyExtra:
                     case TransMethods.GetBodyDataByBatchId:
                         TransBody[] objBody1 = GetBodyDataByBatchId((Int64[])((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = objBody1 });
@@ -1162,6 +1164,11 @@ namespace Focus.Transactions.Web
                         int intSaveVSF = SaveVoucherScreenFields((VWVoucherFields)((Object[])input.Params)[1], ref intScreenId, strSessionId);
                         return Compression.Convert(new Output { ReturnData = intSaveVSF });
 
+                    // 028's voucher entry adds a missing row field (AddVoucherHeaderDetail,
+                    // AddtionalColumn, set_CreateFieldInsert: the field, true; the id created back)
+                    case TransMethods.AddVoucherHeaderDetail:
+                    case TransMethods.AddtionalColumn:
+                    case TransMethods.set_CreateFieldInsert:
                     case TransMethods.SaveVoucherFields:
                         int intSaveVF = SaveVoucherFields((VWVoucherFields)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = intSaveVF });
@@ -1337,6 +1344,9 @@ namespace Focus.Transactions.Web
                             (int)((Object[])input.Params)[3], (bool)((Object[])input.Params)[4], strSessionId);
                         return Compression.Convert(new Output { ReturnData = list });
 
+                    // 028's voucher import asks the names of the file's voucher types
+                    // (GetDistinctVouchers; its trailing session id is not read)
+                    case TransMethods.GetDistinctVouchers:
                     case TransMethods.GetVoucherName:
                         IdNamePair[] vouName = GetVoucherName((string[])((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = vouName });
@@ -1402,6 +1412,8 @@ namespace Focus.Transactions.Web
                             ReturnData = GetLCDetails(Convert.ToString(((Object[])input.Params)[1]), strSessionId)
                         });
 
+                    // 028's voucher print asks the voucher's payment term (GetPayterms)
+                    case TransMethods.GetPayterms:
                     case TransMethods.GetPaymentTermDetails:
                         return Compression.Convert(new Output
                         {
@@ -1444,6 +1456,8 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetDocumentViewFieldData:
                         return Compression.Convert(new Output { ReturnData = GetDocumentViewFieldData((IdNamePair[])((Object[])input.Params)[1], strSessionId) });
 
+                    // 028's voucher layout asks the masters' attachment fields (GetAttachmentField)
+                    case TransMethods.GetAttachmentField:
                     case TransMethods.GetMasterImageFields:
                         return Compression.Convert(new Output { ReturnData = GetMasterImageFields((int[])((Object[])input.Params)[1], strSessionId) });
 
@@ -1750,6 +1764,8 @@ namespace Focus.Transactions.Web
                         var voucherId_s = LoadInvoicesFromReturns((string)((Object[])input.Params)[1], (Boolean)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = voucherId_s });
 
+                    // 028's posting details popup (GetAllNames: account ids)
+                    case TransMethods.GetAllNames:
                     case TransMethods.GetAccountNames:
                         var accnames = GetAccountNames((int[])((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = accnames });
@@ -2026,6 +2042,8 @@ namespace Focus.Transactions.Web
                                                         (Int32)((Object[])input.Params)[4], (Int32)((Object[])input.Params)[5], strSessionId);
                         return Compression.Convert(new Output { ReturnData = rmaUsage });
 
+                    // 028's exchange adjustment window (AdjustPayment)
+                    case TransMethods.AdjustPayment:
                     case TransMethods.PostExchgRateFlux:
                         string[] exchgRateFlux = PostExchgRateFlux((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3],
                                                                    (IdNamePair[])((Object[])input.Params)[4], (Boolean)((Object[])input.Params)[5], (Int32)((Object[])input.Params)[6],
@@ -2033,10 +2051,15 @@ namespace Focus.Transactions.Web
                                                                    (Boolean)((Object[])input.Params)[10], (Boolean)((Object[])input.Params)[11], strSessionId);
                         return Compression.Convert(new Output { ReturnData = exchgRateFlux });
 
+                    // 028's display of a source row asks its voucher's header (DisplaySourceTrans:
+                    // transaction id)
+                    case TransMethods.DisplaySourceTrans:
                     case TransMethods.LoadExtraHeaderFldsByBodyId:
                         Transactions.DataStructs.Transaction extraHeaderTran = LoadExtraHeaderFldsByBodyId((Int64)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = extraHeaderTran });
 
+                    // 028's display of a source row asks its footer (DisplayBody: body id, year)
+                    case TransMethods.DisplayBody:
                     case TransMethods.LoadFooterData:
                         int footerScreenId = -1;
                         // The screen id defaults to -1 when index 2 is absent.
@@ -2129,6 +2152,9 @@ namespace Focus.Transactions.Web
                     case TransMethods.OpenCloseLinks:
                         return Compression.Convert(new Output { ReturnData = OpenCloseLinks((Int64[])((Object[])input.Params)[1], (Boolean)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[4], strSessionId) });
 
+                    // 028's voucher status asks the users who authorize next
+                    // (GetTemplateAuthPreferenceUsers)
+                    case TransMethods.GetTemplateAuthPreferenceUsers:
                     case TransMethods.GetNextAuthUsers:
                         return Compression.Convert(new Output { ReturnData = GetNextAuthUsers((Int32)((Object[])input.Params)[1], strSessionId) });
 
@@ -2279,6 +2305,8 @@ namespace Focus.Transactions.Web
                         }
                         return Compression.Convert(objValidRMA);
 
+                    // 028's PDC conversion as direct (ConvertPDCAsDirect)
+                    case TransMethods.ConvertPDCAsDirect:
                     case TransMethods.MarkConverted:
                         return Compression.Convert(new Output { ReturnData = MarkConverted((Int64[])((Object[])input.Params)[1], strSessionId) });
 
@@ -2384,6 +2412,8 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetMasterNameFieldId:
                         return Compression.Convert(new Output { ReturnData = GetMasterNameFieldId((Int32)((Object[])input.Params)[1], strSessionId) });
 
+                    // 028's display of source rows asks their dates (GetCostingRates: body ids)
+                    case TransMethods.GetCostingRates:
                     case TransMethods.GetVoucherDates:
                         return Compression.Convert(new Output { ReturnData = GetVoucherDates((Int32[])((Object[])input.Params)[1], strSessionId) });
 
@@ -3305,6 +3335,8 @@ namespace Focus.Transactions.Web
 
                     #region WMS
 
+                    // 028's target-bin column asks the source rows' bins (GetBinsQuantity)
+                    case TransMethods.GetBinsQuantity:
                     case TransMethods.LoadBins2Data:
                         return Compression.Convert(new Output { ReturnData = LoadBins2Data((Int64[])((Object[])input.Params)[1] ,strSessionId) });
 
