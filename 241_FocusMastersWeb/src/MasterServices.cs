@@ -125,6 +125,22 @@ namespace Focus.Masters.Web
         }
 
         /// <summary>
+        /// A settings archive imported as 083's CompanyTemplate packs the request (ExportSettings):
+        /// the import's code (1 all, 2 some, -1 none, -2 no file, -3 a failure) as the Status; when
+        /// not every part was imported, the last reason as the Message (083 reads only that).
+        /// </summary>
+        private static Param ImportSettingsInfo(Object[] arrParams)
+        {
+            int iErrorNo = 0;
+            string strErrorMsg = string.Empty;
+            bool bImported = new ExportSettings().ImportSettingsDataThroughSync((string)arrParams[1], Convert.ToInt32(arrParams[2]), null,
+                Convert.ToInt32(arrParams[3]), Convert.ToInt32(arrParams[4]), ref strErrorMsg, ref iErrorNo, (ExportSettingScreens)arrParams[6]);
+            if (!bImported && string.IsNullOrEmpty(strErrorMsg))
+                strErrorMsg = string.Format("The settings archive {0} could not be imported.", arrParams[1]);
+            return Compression.Convert(new Output { Status = iErrorNo, Message = iErrorNo == 1 ? string.Empty : strErrorMsg ?? string.Empty });
+        }
+
+        /// <summary>
         /// The masters codes that have their class here, handed to Focus.Masters.BL: the user's
         /// on-screen alerts (user, company, language: the alerts in ReturnData, grouped by module
         /// in Status; without the language, the alerts alone), an alert marked read/unread (status, user, alert), an alert snoozed until a
@@ -166,6 +182,13 @@ namespace Focus.Masters.Web
                 // 004's company window: whether the company keeps its documents in MongoDB
                 case MastersMethods.GetMongoDbMigrationStatus:
                     return ServeMasterCustomization((MastersMethods)arrParams[0], arrParams, objSession.CompanyId);
+
+                // 083's company template (004's new-company window): a template archive uploaded
+                // to the server's Templates folder imported (its name, company, user, language, POS
+                // server, screen); it sends no password. The import's code as the Status, a
+                // failure as the Message.
+                case MastersMethods.ImportSettingsInfo:
+                    return ImportSettingsInfo(arrParams);
 
                 // 013's e-invoice settings: a master type's header and body fields (master type,
                 // header only); 013's GST preferences and 015's GSTIN state load: a master record
