@@ -250,6 +250,12 @@ check() {
   expect /GSTTriggers/CheckGSTReturns '{"result":"failure","message":"' 'iFocusCDID=5&bHomePage=false&bEditing=false&bSuspend=false&objVoucher={"data":{"header":[{"CompanyId":1,"iVoucherType":3328},{"sFieldName":"DocNo","FieldValue":"1"},{"sFieldName":"Date","FieldValue":"1"}]}}'
   expect /GSTTriggers/ResetGSTFlag '{"iReturn":1,"sErrorMsg":""}' 'bEditing=false&bSuspend=false&objVoucher={"data":{"header":[{"CompanyId":1,"iVoucherType":3328},{"sFieldName":"DocNo","FieldValue":"1"},{"sFieldName":"Date","FieldValue":"1"}]}}'
   expect '/GSTTriggers/GetGSTPreferenceTagNames?iCompanyId=1' '{"poslist":"","merchantlist":"","itemlist":"","errmsg":""}'
+  # GSTTriggersController.CheckSMSCount (032, piece 44) sends a voucher's SMS to its customer or vendor when the voucher
+  # type's settings enable it (016's ClsTriggersW.IsSMSEnableForVoucher: PreferenceVM.GETGSTVoucherSettings); with no
+  # company database SMS is not enabled and it returns its view (the part ships no views). GetTermsandConditionValue
+  # (piece 44) reads the voucher type's terms and conditions (ClsTriggersW.GetTandCsValue): none kept, msg 1.
+  expect /GSTTriggers/CheckSMSCount "~/Views/GSTTriggers/CheckSMSCount.cshtml" 'iCompanyId=1&sSessionId=x&iVtype=3328&iAccountId=1&sAccountName=A&sDocNo=1&iDocDate=132645903'
+  expect /GSTTriggers/GetTermsandConditionValue '{"msg":1,"SPCResult":""}' 'iCompanyId=1&iVoucherType=3328&sTermsAndConditions='
 }
 
 case "${1:-start}" in
