@@ -230,6 +230,9 @@ namespace Focus.Transactions.Web
                                     (Int32)((Object[])input.Params)[2], voucherTriggerSettings1, true, strSessionId, ref strMsg);
                         return Compression.Convert(new Output { ReturnData = status, Message = strMsg });
                         
+                    // 013's GST vouchers load a posted voucher by number (LoadVoucherByVoucherNo:
+                    // voucher type, number, company)
+                    case TransMethods.LoadVoucherByVoucherNo:
                     case TransMethods.LoadVoucher:
                         int intCompanyId = 0;
                         bool isTransactionalLinkForInvoice = false;
@@ -396,6 +399,17 @@ namespace Focus.Transactions.Web
                             }
                         }
                         return Compression.Convert(new Output { ReturnData = tranById });
+
+                    // 010's PDC windows load a voucher to show it (voucher type, header id, load
+                    // by, the year's company id, then the log id, which is not read): loaded as
+                    // LoadVoucherById loads it, without being kept as open for editing.
+                    case TransMethods.LoadTransaction:
+                    case TransMethods.LoadTransactionVoucher:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = LoadVoucherById((Int32)((Object[])input.Params)[1], (Int64)((Object[])input.Params)[2], (LoadTransactionBy)((Object[])input.Params)[3],
+                                                         (Int32)((Object[])input.Params)[4], strSessionId, null, false)
+                        });
 
                     case TransMethods.GetMasterValues:
                         IdNamePair idName = GetMasterValues((Int32)((Object[])input.Params)[1],
@@ -583,6 +597,16 @@ namespace Focus.Transactions.Web
                             ReturnData = stockDetail
                         });
 
+                    // 028's voucher formula rstk asks the stock rate of an item (item, date,
+                    // warehouse): GetStock's rate, rounded as GetStock rounds by default.
+                    case TransMethods.RateStock:
+                        decimal decRstkQty = 0, decRstkValue = 0, decRstkAltQty = 0;
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = GetStock((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], ref decRstkQty, ref decRstkValue, true,
+                                                  Convert.ToInt32(((Object[])input.Params)[3]), 0, ref decRstkAltQty, 0, 0, 0, true, strSessionId)
+                        });
+
                     // 028's voucher formula stkq and 010's stock reconciliation ask an item's stock
                     // in this form (product, date, warehouse, transaction, batch)
                     case TransMethods.SingleStockByCode:
@@ -677,6 +701,15 @@ namespace Focus.Transactions.Web
                                                             (Int32)((Object[])input.Params)[3],
                                                             (BalanceType)((Object[])input.Params)[4], strSessionId);
                         return Compression.Convert(new Output { ReturnData = balance });
+
+                    // 028's voucher formula clr asks the closing balance of the book (cash or bank)
+                    // account in another order (account, FA tag, date), as accbal asks it.
+                    case TransMethods.CashBankBalance:
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = GetAccountBalance((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[3], (Int32)((Object[])input.Params)[2],
+                                                           BalanceType._Closing, strSessionId)
+                        });
 
                     // The batches are loaded first, with the adjusted batches as the client sent
                     // them. Only afterwards are adjusted entries without an id (BatchId of 0 or
@@ -1375,6 +1408,9 @@ namespace Focus.Transactions.Web
                     case TransMethods.SaveMRPWizard:
                         return Compression.Convert(new Output { ReturnData = SaveMRPWizard((Int32)((Object[])input.Params)[1], strSessionId) });
 
+                    // 028's skid definition saves its last number (UpdateSkidLabelLastNumber:
+                    // count, quantity, skid, prefix)
+                    case TransMethods.UpdateSkidLabelLastNumber:
                     case TransMethods.SaveSkidDefinition:
                         return Compression.Convert(new Output { ReturnData = SaveSkidDefinition((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3]
                             , (string)((Object[])input.Params)[4], strSessionId) });
@@ -3294,9 +3330,14 @@ namespace Focus.Transactions.Web
                     case TransMethods.DeleteMultipleBom:
                         return Compression.Convert(new Output { ReturnData = DeleteMultipleBom((List<DualIdNamePair>)((Object[])input.Params)[1], (int)((Object[])input.Params)[2], (int)((Object[])input.Params)[3], (long)((Object[])input.Params)[4], strSessionId) });
 
+                    // 028's batch popup fields (SaveBatchRequisition; the width each pair carries
+                    // in Tag is not kept by 225's table)
+                    case TransMethods.SaveBatchRequisition:
                     case TransMethods.SaveBatchCustomization:
                         return Compression.Convert(new Output { ReturnData = SaveBatchCustomization((Focus.Common.DataStructs.IdNamePair[])((Object[])input.Params)[1], strSessionId) });
 
+                    // 028's batch popup fields (RetriveBatchRequisition)
+                    case TransMethods.RetriveBatchRequisition:
                     case TransMethods.LoadBatchCustomization:
                         return Compression.Convert(new Output { ReturnData = LoadBatchCustomization(strSessionId) });
 
