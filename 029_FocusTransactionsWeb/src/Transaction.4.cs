@@ -1876,6 +1876,12 @@ namespace Focus.Transactions.Web
                         List<ProdOutPutCostingPerData> costPercentages = GetCostPercentageForOutPutProducts(Convert.ToInt64(((Object[])input.Params)[1]), Convert.ToInt32(((Object[])input.Params)[2]), strSessionId);
                         return Compression.Convert(new Output { ReturnData = costPercentages });
 
+                    // 028's voucher entry's BOM lines: a product's BOM (a variant's, sent negated) exploded for the quantity
+                    // (product, quantity, its preference options and BOM-wise flag, which no source gives a use for)
+                    case TransMethods.BOMDetails:
+                    case TransMethods.RequestBOM:
+                        return Compression.Convert(new Output { ReturnData = BOMDetails(Convert.ToInt64(((Object[])input.Params)[1]), Convert.ToDecimal(((Object[])input.Params)[2]), strSessionId) });
+
                     // 028's voucher entry's receipt from production: the order's output lines, in this case's form
                     case TransMethods.GetReceiptDocData:
                     case TransMethods.GetProductionOrderDataForReciept:
@@ -3192,6 +3198,12 @@ namespace Focus.Transactions.Web
 
                     case TransMethods.ValidateProdOrdOnReceipt:
                         return Compression.Convert(new Output { ReturnData = ValidateProdOrdOnReceipt((long)((Object[])input.Params)[1], (int)((Object[])input.Params)[2], strSessionId) });
+
+                    // 028's voucher entry's raw-material return asks, for the order and the date (a DateTime), [0] whether
+                    // something was issued to it and [1] whether the date is in order: ValidateProdOrdOnReceipt's [2] and [1]
+                    case TransMethods.IsIssueToProductionExistsForAProduction:
+                        bool[] arrReceiptChecks = ValidateProdOrdOnReceipt(Convert.ToInt64(((Object[])input.Params)[1]), Date.DateToInt((DateTime)((Object[])input.Params)[2]), strSessionId);
+                        return Compression.Convert(new Output { ReturnData = new[] { arrReceiptChecks[2], arrReceiptChecks[1] } });
 
                     case TransMethods.BOMAllExportToExcel:
                         return Compression.Convert(new Output { ReturnData = BOMAllExportToExcel(strSessionId, (int[])((Object[])input.Params)[1]) });

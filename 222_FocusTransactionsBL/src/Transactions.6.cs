@@ -53,6 +53,8 @@ namespace Focus.Transactions.BL
             objBody.Sales.BaseQuantity = dQty;
             objBody.Sales.Rate = dRate;
             objBody.Sales.Gross = dQty * dRate;
+            objBody.Sales.OrigRate = dRate;
+            objBody.Sales.OrigGross = dQty * dRate;
             objBody.InvTag = iInvTag;
             objBody.FATag = iFATag;
             return objBody;

@@ -1,0 +1,30 @@
+using DravaTra.BL;
+using Focus.MRP.DataStructs;
+using BOMExplodedDataFirstLevel = Focus.CoreMasters.DataStructs.BOMExplodedDataFirstLevel;
+
+namespace Focus.Transactions.Web
+{
+    /// <summary>
+    /// 028's voucher entry asks a bill of materials exploded for a quantity, to fill its lines:
+    /// BOMDetails for a product (its BOM variant, the product's iBOM as Routing gives it),
+    /// RequestBOM for a variant chosen in its BOM popup (sent negated). The variant's first level
+    /// for the quantity (BOMDefinition) laid out as voucher lines by Transactions.GetBOMInput, as
+    /// 020's release of a production order lays out its lines.
+    /// </summary>
+    public partial class Transaction
+    {
+        private ProductionReturnData BOMDetails(long iProductOrVariant, decimal dQuantity, string strSessionId)
+        {
+            int iCompanyId = GetCompanyId(strSessionId);
+            int iProductId = iProductOrVariant > 0 ? (int)iProductOrVariant : 0;
+            int iVariantId = iProductOrVariant > 0 ? ClassFactory.Instance.CreateRoutingObject().GetVatientIdFromProduct(iProductId, iCompanyId) : (int)-iProductOrVariant;
+            BOMDefinition objBOModels = new BOMDefinition();
+            objBOModels.m_objCalType = GetCalType(strSessionId);
+            BOMExplodedDataFirstLevel[] arrLines = objBOModels.GetBOMExplodedDataAtFirstLevel(iProductId, iVariantId, dQuantity, iCompanyId);
+            Focus.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
+            objTrans.m_objCalType = GetCalType(strSessionId);
+            decimal dTotalCost = 0;
+            return new ProductionReturnData { arrTransBody = objTrans.GetBOMInput(arrLines, null, 0, dQuantity, iCompanyId, ref dTotalCost) };
+        }
+    }
+}
