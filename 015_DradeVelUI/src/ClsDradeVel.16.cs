@@ -87,7 +87,7 @@ namespace DradeVel.UI
                     // Only item rows make records on this path; other row types are skipped.
                     for (int i = 0; i < lstBody.Count(); i++)
                     {
-                        if (objTr.BodyData[i].RowType == Focus.Transactions.DataStructs._RowType.Item)
+                        if (objTr.BodyData[i].RowType == Focus.Common.DataStructs._RowType.Item)
                         {
                             decAmt = objTr.BodyData[i].Sales.Gross;
                             int iBookNo = objTr.BodyData[i].Book;

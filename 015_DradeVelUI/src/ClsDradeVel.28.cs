@@ -16,6 +16,7 @@ using Focus.Common.DataStructs;
 using Focus.Transactions.DataStructs;
 using Focus.TranSettings.DataStructs;
 using FControls;
+using TaxPayerTypes = DradeVel.DataStructs.TypeofTaxpayer;
 namespace DradeVel.UI
 {
     /// <summary>
@@ -659,7 +660,7 @@ namespace DradeVel.UI
             Focus.GSTN.API.Clients.EWayBill objEWBBL = new Focus.GSTN.API.Clients.EWayBill();
             string URL = Focus.GSTN.API.GSTNConstants.EInvoiceDashboardURL;
             string GSTIN = string.Empty;
-            string CDID = objBLGen.GETAlmeno_CDID(false);
+            string CDID = objBLGen.GETFocus_CDID(false);
             long iCDID = 0;
             if (long.TryParse(CDID, out iCDID)) { }
 
@@ -683,7 +684,7 @@ namespace DradeVel.UI
                 GSTIN = string.Empty;
             }
             #endregion Read GSTIN data from
-            Focus.GSTN.API.Models.EWayBill.AlmenoDashBoardData response = objEWBBL.GETEInvoiceDashboard(URL, iCDID, GSTIN);
+            Focus.GSTN.API.Models.EWayBill.FocusDashBoardData response = objEWBBL.GETEInvoiceDashboard(URL, iCDID, GSTIN);
             if (response.data != null)
             {
                 try

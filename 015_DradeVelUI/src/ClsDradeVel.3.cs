@@ -117,7 +117,7 @@ namespace DradeVel.UI
                         string sRotrandom = string.Empty;
                         for (int i = 0; i < iRows; i++)
                         {
-                            if (objTrans.BodyData[i].RowType == Focus.Transactions.DataStructs._RowType.AccLedger)
+                            if (objTrans.BodyData[i].RowType == Focus.Common.DataStructs._RowType.AccLedger)
                             {
                                 iBodyCount++;
                                 iBillbybillid = objTrans.BodyData[i].Code;
@@ -497,7 +497,7 @@ namespace DradeVel.UI
 
                                 for (int iRow = 0; iRow < iRows; iRow++)
                                 {
-                                    if (objTrans.BodyData[iRow].RowType == Focus.Transactions.DataStructs._RowType.AccLedger)
+                                    if (objTrans.BodyData[iRow].RowType == Focus.Common.DataStructs._RowType.AccLedger)
                                     {
                                         // The flag is reset per row so each entry in lstadjamount
                                         // says whether that row had any New or Against reference.
@@ -511,12 +511,12 @@ namespace DradeVel.UI
                                             if (objTrans.BodyData[iRow].BillwiseData != null)
                                             {
                                                 iBillwiseReference = (objTrans.BodyData[iRow].BillwiseData[j].iRefType);
-                                                if (iBillwiseReference == (long)Focus.Transactions.DataStructs._ReferenceType.New)
+                                                if (iBillwiseReference == (long)Focus.Transactions.DataStructs.ReferenceType.New)
                                                 {
                                                     dAmount = objTrans.BodyData[iRow].BillwiseData[j].mBATDBaseCurrency;  //Bill Amount
                                                     bILPosted = true;
                                                 }
-                                                else if (iBillwiseReference == (long)Focus.Transactions.DataStructs._ReferenceType.Agst)
+                                                else if (iBillwiseReference == (long)Focus.Transactions.DataStructs.ReferenceType.Against)
                                                 {
                                                     // dAmount is not reset between rows, so a row that
                                                     // starts with an Against entry adds to the previous
@@ -524,7 +524,7 @@ namespace DradeVel.UI
                                                     dAmount = dAmount + objTrans.BodyData[iRow].BillwiseData[j].mBATDBaseCurrency;   //Bill Amount
                                                     bILPosted = true;
                                                 }
-                                                else if (iBillwiseReference == (long)Focus.Transactions.DataStructs._ReferenceType.Advance)
+                                                else if (iBillwiseReference == (long)Focus.Transactions.DataStructs.ReferenceType.Advance)
                                                 {
                                                     dAdvanceAmount = objTrans.BodyData[iRow].BillwiseData[j].mAAIDBaseCurrency;   //Advance Amount
                                                     bAGAINSTADVPOSTED = true;
@@ -680,7 +680,7 @@ namespace DradeVel.UI
                                         int iOldCurrencyId = objTrans.BodyData[0].CurrencyId;
                                         IdNamePair[] arrOldTags = objTrans.BodyData[0].Tags;
                                         List<IdNamePair> lstOldTags = arrOldTags.ToList();
-                                        List<Transactions.DataStructs.TransBody> lstBodyOld = objTrans.BodyData.ToList();
+                                        List<Focus.Transactions.DataStructs.TransBody> lstBodyOld = objTrans.BodyData.ToList();
                                         List<IdNamePair> arrBodyExtraold = arrBodyold[0].BodyExtra.ToList();
                                         // One body row is made per confirmed tax line, plus one
                                         // leading row when an advance adjustment was found. The
@@ -875,7 +875,7 @@ namespace DradeVel.UI
                                                     // Row 0 is always the advance row here, since
                                                     // bAdvanceRow needs iBodyRow to be zero.
                                                     objTrans.BodyData[0].BillwiseData = new Focus.Transactions.DataStructs.BillAdjustment[1];
-                                                    objTrans.BodyData[0].BillwiseData[0] = (((lstBodyOld[0].BillwiseData).Where(x => x.iRefType == (byte)Transactions.DataStructs._ReferenceType.Advance)).ToList())[0];
+                                                    objTrans.BodyData[0].BillwiseData[0] = (((lstBodyOld[0].BillwiseData).Where(x => x.iRefType == (byte)Focus.Transactions.DataStructs.ReferenceType.Advance)).ToList())[0];
                                                     iBodyRow++;
                                                 }
                                                 #endregion

@@ -40,7 +40,7 @@ namespace DradeVel.UI
                 //Check Preferences
                 objGSTPref = objBLPref.GetPreferencesDetails(iCompId, yearId, ref sErrorMsg);
 
-                    object Result = Connection.CallServeRequest(ServiceType.AlmenoDesign, new object[] { MastersMethods.GetMasterAPIInfo, MasterTypeId, iMasterId, 0, 0, 0, false });
+                    object Result = Connection.CallServeRequest(ServiceType.FocusDesign, new object[] { MastersMethods.GetMasterAPIInfo, MasterTypeId, iMasterId, 0, 0, 0, false });
                     //Get Master EWB API Control data
                     objMasterAPI = (MasterAPI)((Output)Result).ReturnData;
 
@@ -96,7 +96,7 @@ namespace DradeVel.UI
                                 #region EWaybillAPIConnection
                                 long iCDID = 0;
                                 //Get almeno CDID
-                                string sCDIDValue = objBLGen.GETAlmeno_CDID(false);
+                                string sCDIDValue = objBLGen.GETFocus_CDID(false);
                                 // With no CDID stored, 0 is sent in the taxpayer check and token
                                 // requests.
                                 if (!string.IsNullOrEmpty(sCDIDValue))
@@ -184,8 +184,8 @@ namespace DradeVel.UI
                                             // and token URL. The e-waybill route below uses a
                                             // different set, so the two token calls are not
                                             // interchangeable.
-                                            objtk1.clientid = GSTNConstants.Almeno_eINV_client_id;
-                                            objtk1.clientsecret = GSTNConstants.Almeno_eINV_client_secret;
+                                            objtk1.clientid = GSTNConstants.Focus_eINV_client_id;
+                                            objtk1.clientsecret = GSTNConstants.Focus_eINV_client_secret;
                                             objtk1.username = objGSTEInv.sUserName;
                                             objtk1.password = objGSTEInv.sPassword;
                                             objtk1.gstin = objGSTEInv.sGSTIN;
@@ -196,9 +196,9 @@ namespace DradeVel.UI
                                             // sent as the taxpayer IP.
                                             objtk1.taxpayerip = BL_General.GetPublicIP();
 
-                                            string sAuthenURL = GSTNConstants.Almeno_eINV_client_Accesstokenurl;
+                                            string sAuthenURL = GSTNConstants.Focus_eINV_client_Accesstokenurl;
 
-                                            Focus.GSTN.API.Models.EWayBill.FASPAccessTokenResponse objtoken = objEWAPI.AlmenoASP_AccessToken(sAuthenURL, objtk1);
+                                            Focus.GSTN.API.Models.EWayBill.FASPAccessTokenResponse objtoken = objEWAPI.FocusASP_AccessToken(sAuthenURL, objtk1);
                                             if (objtoken != null)
                                             {
                                                 if (objtoken.status == 1)
@@ -222,9 +222,9 @@ namespace DradeVel.UI
                                                         objSearchGST.username = objGSTEInv.sUserName;
                                                         objSearchGST.taxpayerip = BLEWaybill.Getpublicip();
 
-                                                        sAuthenURL = GSTNConstants.Almeno_eINV_GSTINDetailsurl;
+                                                        sAuthenURL = GSTNConstants.Focus_eINV_GSTINDetailsurl;
 
-                                                        Focus.GSTN.API.Models.EWayBill.APIResponse row = objEWAPI.AlmenoEINVGSTIN_Response(sAuthenURL, objSearchGST);
+                                                        Focus.GSTN.API.Models.EWayBill.APIResponse row = objEWAPI.FocusEINVGSTIN_Response(sAuthenURL, objSearchGST);
 
                                                         if (row.status == 1)
                                                         {
@@ -426,7 +426,7 @@ namespace DradeVel.UI
 
                                         string sAuthenURL = GSTNConstants.Focusclient_Accesstokenurl;
 
-                                        Focus.GSTN.API.Models.EWayBill.FASPAccessTokenResponse objtoken = objEWAPI.AlmenoASP_AccessToken(sAuthenURL, objtk);
+                                        Focus.GSTN.API.Models.EWayBill.FASPAccessTokenResponse objtoken = objEWAPI.FocusASP_AccessToken(sAuthenURL, objtk);
                                         if (objtoken != null)
                                         {
                                             if (objtoken.status == 1)
@@ -442,7 +442,7 @@ namespace DradeVel.UI
                                                     objSearchGST.custgstin = sGSTIN;
                                                     objSearchGST.taxpayerip = BLEWaybill.Getpublicip();
 
-                                                    sAuthenURL = GSTNConstants.Almeno_EWB_GSTINDetailsurl;
+                                                    sAuthenURL = GSTNConstants.Focus_EWB_GSTINDetailsurl;
 
                                                     Focus.GSTN.API.Models.EWayBill.APIResponse row = objEWAPI.DradeVelIN_Response(sAuthenURL, objSearchGST);
 

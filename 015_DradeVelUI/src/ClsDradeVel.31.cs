@@ -730,7 +730,7 @@ namespace DradeVel.UI
                                             int iBusinessType = objBLPref.GetBusinessTypeFrom(iCompanyId, iVouTypeId, ref sError);
                                             if (iBusinessType == 0)
                                             {
-                                                if (objBLGen.CheckVoucherHdrBodyFlds(iCompanyId, iVouTypeId, "BusinessTypes", (int)FieldType.Header, out sError))
+                                                if (objBLGen.CheckVoucherHdrBodyFlds(iCompanyId, iVouTypeId, "BusinessTypes", (int)FieldType.Header, ref sError))
                                                 {
                                                     string strTransBusinessType = objBLGen.GetBusinessType(iVouTypeId, iVouheaderId, ref sError);
                                                     if (!string.IsNullOrEmpty(strTransBusinessType))
@@ -2124,7 +2124,7 @@ namespace DradeVel.UI
                                                         string sTaggstin = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objSetting.iTag, itranNarrIdx, ref bIsGroup, ref decTDSLmt, ref decTCSLmt, ref sError);
 
                                                         sError = string.Empty;
-                                                        EInvoice objEInvoice_GSTIN = objBLGen.GetEInvoiceTagCredentialsByGSTIN(iCompanyId, sTaggstin, ref sError);
+                                                        GSTEInvoice objEInvoice_GSTIN = objBLGen.GetEInvoiceTagCredentialsByGSTIN(iCompanyId, sTaggstin, ref sError);
 
                                                         // With no e-invoice credentials for the tag GSTIN,
                                                         // the voucher is saved at once, skipping the

@@ -10,6 +10,7 @@ using System.Linq;
 using System.Data;
 using System.Windows;
 using SetLog = TelsaRix.Schema.SetLog;
+using GST = DradeVel;
 
 namespace DradeVel.UI
 {

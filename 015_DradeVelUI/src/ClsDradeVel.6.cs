@@ -437,7 +437,7 @@ namespace DradeVel.UI
                                     // row count can grow or shrink compared with the original
                                     // body.
                                     Focus.Transactions.DataStructs.TransBody[] objBody = new Focus.Transactions.DataStructs.TransBody[lstCalNotesTaxDetails.Count];
-                                    Focus.Transactions.DataStructs.TransBody[] objBodyTemp = objTrans.BodyData.ToArray<Transactions.DataStructs.TransBody>();
+                                    Focus.Transactions.DataStructs.TransBody[] objBodyTemp = objTrans.BodyData.ToArray<Focus.Transactions.DataStructs.TransBody>();
                                     for (int i = 0; i < lstCalNotesTaxDetails.Count; i++)
                                     {
                                         // Amounts are rounded to 2 places unless CGST and SGST are

@@ -51,6 +51,8 @@ namespace Focus.Common.DataStructs
         // 010's stock reconciliation: a master's id by its name or code (table given), a master
         // of a master type by one field (code or name); numbered on
         GetExistingMasterIdBN,
-        SearchMasterIdBySingleField
+        SearchMasterIdBySingleField,
+        // 015's ClsDradeVel reads an account or ship-to master through it with GetMasterAPIData's arguments
+        GetMasterAPIInfo = GetMasterAPIData
     }
 }

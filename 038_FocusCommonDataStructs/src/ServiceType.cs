@@ -67,6 +67,11 @@ namespace Focus.Common.DataStructs
         TModule = CoreTransaction,
         // the names 010's budget plan gives it (it sends them CoreTransactionsMethods)
         CoreTransactionsMethod = CoreTransaction,
-        Coretransaction = CoreTransaction
+        Coretransaction = CoreTransaction,
+        // the names 015's ClsDradeVel gives the transaction service (it sends it TransMethods.DeleteVouchers,
+        // DeleteByPrefix) and the masters service (MastersMethods.GetMasterAPIInfo)
+        TransactionService = Transaction,
+        ScriptsStatic = Transaction,
+        FocusDesign = Masters
     }
 }

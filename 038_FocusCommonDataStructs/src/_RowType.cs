@@ -39,6 +39,12 @@ namespace Focus.Common.DataStructs
         // 028's voucher print: a heading row (its net still prints); numbered on
         Header = 27,
         // 028's barcode print: an item row
-        ITEM = Item
+        ITEM = Item,
+        // 015's ClsDradeVel: the ordinary row (as Default), the account ledger row (as Account), the
+        // posting row (as Post); the row it counts in advance payments (PC) numbered on
+        General = Default,
+        AccLedger = Account,
+        PostRow = Post,
+        PC = 28
     }
 }

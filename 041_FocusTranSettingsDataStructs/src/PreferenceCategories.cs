@@ -226,5 +226,12 @@ namespace Focus.TranSettings.DataStructs
         PRODUCT_DIMENSIONS = Quantity,
         // 028's VAT return screen reads its sales/purchase field texts from the VAT category
         VATText = VAT,
+        // 015's ClsDradeVel reads the GST common settings (the tax calculation method) from the GST
+        // category and the invoice settings from the invoicing one (other names); the voucher-specific
+        // and payments/refunds registration settings: no source gives their ids, numbered on from free ids
+        GSTCommon = GST,
+        Invoice = Invoicing,
+        VchSpecificPref = 207,
+        Payementsrefundsregistration = 208,
     }
 }

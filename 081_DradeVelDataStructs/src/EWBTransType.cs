@@ -9,6 +9,11 @@ namespace DradeVel.DataStructs
         regular = 1,
         shipToBillTo = 2,
         billFromDispatchFrom = 3,
-        billToShipToBilFromDispFrom = 4
+        billToShipToBilFromDispFrom = 4,
+        // 015's ClsDradeVel's names: bill to - ship to, bill from - dispatch from (a sales credit
+        // note reads them the other way) and the combination
+        BillToDispatchFrm = shipToBillTo,
+        BillFrmDispatchTo = billFromDispatchFrom,
+        CombBillFrmDispatchTo = billToShipToBilFromDispFrom
     }
 }

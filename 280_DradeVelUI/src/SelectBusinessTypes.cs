@@ -1,0 +1,13 @@
+namespace DradeVel.UI
+{
+    /// <summary>
+    /// A voucher's business type as its BusinessTypes field stores it (0 B2B, 1 B2C, 2 EXP, 3 IMP, as 013's preferences list it).
+    /// </summary>
+    public enum SelectBusinessTypes
+    {
+        B2B = 0,
+        B2C = 1,
+        EXP = 2,
+        IMP = 3
+    }
+}

@@ -1,0 +1,10 @@
+namespace DradeVel.UI
+{
+    /// <summary>
+    /// The rate slab ClsDradeVel.31 hands InvoiceValidation.ProductValidation from that date; no source gives it: numbered in order.
+    /// </summary>
+    public enum budgetValid_ratesSlab
+    {
+        budget28 = 0
+    }
+}
