@@ -480,7 +480,7 @@ namespace DradeVel.UI
 
                         // When no section mapping exists, this still runs with an empty field list
                         // and an empty section name.
-                        List<GST.DataStructs.DetailsForTransaction> lstDetByInvoice = objBLPref.GetDetailsByVTForSI(iCompanyId, -1, iInvoiceNoAbbrVT, sInvoiceNumber, lstFlds, sRNVTSectionName, ref sError, iBook);
+                        List<GST.DataStructs.ClsReturnsTax> lstDetByInvoice = objBLPref.GetDetailsByVTForSI(iCompanyId, -1, iInvoiceNoAbbrVT, sInvoiceNumber, lstFlds, sRNVTSectionName, ref sError, iBook);
 
                         if (lstDetByInvoice.Count > 0)
                         {
@@ -588,11 +588,11 @@ namespace DradeVel.UI
                 }
 
                 sError = string.Empty;
-                List<GST.DataStructs.ReturnsCredentials> lstParty = objBLPref.GetReturnsCredentials(iCompId, iTag, ref sError);
+                List<ReturnsCredentials> lstParty = objBLPref.GetReturnsCredentials(iCompId, iTag, ref sError);
 
                 if (lstParty.Count > 0)
                 {
-                    GST.DataStructs.ReturnsCredentials objParty = new ReturnsCredentials();
+                    ReturnsCredentials objParty = new ReturnsCredentials();
                     if (lstParty.Where(x => x.iTagMasterId == iTag).Count() > 0)
                     {
                         objParty = lstParty.Where(x => x.iTagMasterId == iTag).ToList()[0];

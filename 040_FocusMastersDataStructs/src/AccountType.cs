@@ -24,6 +24,11 @@ namespace Focus.Masters.DataStructs
         // 010's assigned-users control's names of the vendor, customer and sales accounts
         Sundry_Creditors = Vendor,
         Sundry_Debtors = Customer,
-        Sales_Account = Sales
+        Sales_Account = Sales,
+        // 015's ClsDradeVel's names of the vendor, cash (the cash parties a sales invoice takes, as its
+        // checks list 1 with 5, 6 and 7) and bank accounts
+        Supplier = Vendor,
+        CashParty = Cash,
+        Bank_Accounts = Bank
     }
 }

@@ -12,6 +12,7 @@ namespace DradeVel.DataStructs
         Cancelled = 3,
         // the names ClsDradeVel's e-invoice steps give them
         GENERATE = 1,
-        CANCEL = Cancelled
+        CANCEL = Cancelled,
+        SUCCESS = GENERATE
     }
 }
