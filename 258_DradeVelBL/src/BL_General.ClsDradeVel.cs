@@ -44,14 +44,11 @@ namespace DradeVel.BL
         }
 
         /// <summary>
-        /// The name of the state whose code (TIN) is given, from vmCore_State as GetPlaceOfSupplyTIN reads the
-        /// code; empty when none matches or the query fails.
+        /// The name of the state whose code (TIN) is given, as BL_General.GetStatename reads it; empty when none.
         /// </summary>
         public string GetStatenamefromTIN(int iTIN)
         {
-            string sError = string.Empty;
-            DataSet ds = new BL_Registry().GetData("select sName from vmCore_State where TIN = @TIN and (iStatus <> 1 and iStatus <> 5)", ref sError, 0, "@TIN", iTIN);
-            return ds != null && ds.Tables[0].Rows.Count > 0 ? Convert.ToString(ds.Tables[0].Rows[0]["sName"]) : string.Empty;
+            return GetStatename(iTIN);
         }
 
         /// <summary>
