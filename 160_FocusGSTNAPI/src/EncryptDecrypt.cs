@@ -30,5 +30,24 @@ namespace Focus.GSTN.API
             }
             return arrDecoded;
         }
+
+        /// <summary>
+        /// A GST network session key (Base64 text) decrypted with the session's application key (AES-256, ECB,
+        /// PKCS7 padding, as the GST network encrypts it).
+        /// </summary>
+        public static byte[] AesDecrypt(string sEncrypted, byte[] arrKey)
+        {
+            byte[] arrData = Convert.FromBase64String(sEncrypted);
+            using (System.Security.Cryptography.Aes aes = System.Security.Cryptography.Aes.Create())
+            {
+                aes.Key = arrKey;
+                aes.Mode = System.Security.Cryptography.CipherMode.ECB;
+                aes.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
+                using (System.Security.Cryptography.ICryptoTransform decryptor = aes.CreateDecryptor())
+                {
+                    return decryptor.TransformFinalBlock(arrData, 0, arrData.Length);
+                }
+            }
+        }
     }
 }

@@ -43,6 +43,8 @@ namespace Focus.GSTN.API
         public static string DradeVel_client_Accesstokenurl { get { return Server + "/returns/accesstoken"; } }
         public static string DradeVel_client_baseurl { get { return Server + "/returns"; } }
         public static string DradeVel_client_ledgersurl { get { return Server + "/returns/ledgers"; } }
+        // the GST network session (OTP request, auth token) the returns filing opens
+        public static string GSTN_Authenticationurl { get { return Server + "/returns/authenticate"; } }
 
         // E-way bill
         public static string Focusclient_id { get { return Setting("Focusclient_id", string.Empty); } }

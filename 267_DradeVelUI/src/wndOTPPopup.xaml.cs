@@ -12,7 +12,8 @@ namespace DradeVel.UI
     /// check opens it when the sign-in asks for an OTP): the user types the OTP the portal sent
     /// within the minutes given, and Verify asks the access token with it
     /// (BL_General.GSTReturnsAPIAccessToken). AuthTokenPayload hands the request back with the
-    /// access token (bOTPVerify) or the error.
+    /// access token (bOTPVerify) or the error. ClsDradeVel's GST network session opens it with the
+    /// GSTIN, user and period instead: the OTP then buys the session, which is kept.
     /// </summary>
     public partial class wndOTPPopup : Window
     {
@@ -22,10 +23,33 @@ namespace DradeVel.UI
         private DispatcherTimer objTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
         private int iSecondsLeft;
 
+        // the GST network session's form (ClsDradeVel.DataSending_to_GSTN): the GSTIN, its user and the return
+        // period whose OTP was requested
+        private string sGSTIN;
+        private string sUserId;
+        private string sRetPeriod;
+
         public wndOTPPopup(ReturnsAPIPayload objAuthTokenPayload, int iMinutes)
+            : this(iMinutes)
+        {
+            AuthTokenPayload = objAuthTokenPayload;
+        }
+
+        /// <summary>
+        /// The GST network session's form: Verify asks the session's auth token with the OTP
+        /// (GSTNAuthentication.RequestAuthToken) and keeps the session (BLGSPAPI.SaveSession).
+        /// </summary>
+        public wndOTPPopup(int iMinutes, string sGSTIN, string sUserId, string sRetPeriod)
+            : this(iMinutes)
+        {
+            this.sGSTIN = sGSTIN;
+            this.sUserId = sUserId;
+            this.sRetPeriod = sRetPeriod;
+        }
+
+        private wndOTPPopup(int iMinutes)
         {
             InitializeComponent();
-            AuthTokenPayload = objAuthTokenPayload;
             iSecondsLeft = iMinutes * 60;
             ShowTimeLeft();
             objTimer.Tick += objTimer_Tick;
@@ -41,7 +65,10 @@ namespace DradeVel.UI
             {
                 objTimer.Stop();
                 btnVerify.IsEnabled = false;
-                AuthTokenPayload.error = "OTP time expired";
+                if (AuthTokenPayload != null)
+                {
+                    AuthTokenPayload.error = "OTP time expired";
+                }
             }
         }
 
@@ -55,6 +82,12 @@ namespace DradeVel.UI
             if (string.IsNullOrWhiteSpace(txtOTP.Text))
             {
                 FControls.FMessageBox.Show("Enter the OTP.", "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
+            if (AuthTokenPayload == null)
+            {
+                VerifyGSTNSession(txtOTP.Text.Trim());
+                Close();
                 return;
             }
             AuthTokenPayload.otp = txtOTP.Text.Trim();
@@ -75,6 +108,28 @@ namespace DradeVel.UI
                 AuthTokenPayload.error = string.IsNullOrEmpty(sError) ? "OTP not verified" : sError;
             }
             Close();
+        }
+
+        private void VerifyGSTNSession(string sOTP)
+        {
+            Focus.GSTN.API.GSTNAuthentication objClient = new Focus.GSTN.API.GSTNAuthentication(sGSTIN, sUserId);
+            Focus.GSTN.API.GSTNResult<Focus.GSTN.API.Models.Auth.AuthTokenResponseModel> objResult;
+            using (new OverrideCursor(Cursors.Wait))
+            {
+                objResult = objClient.RequestAuthToken(sOTP);
+            }
+            BL_General objBLGen = new BL_General();
+            int iCompId = Convert.ToInt32(Application.Current.Properties["CompId"]);
+            if (objResult.Data != null && objResult.Data.status_cd == "1")
+            {
+                objBLGen.SaveAPIDetails(iCompId, sGSTIN, sUserId, sRetPeriod, "Request for AuthToken", "AUTHTOKEN", "", "1", Environment.MachineName, DateTime.Now, true);
+                bOTPVerify = new BLGSPAPI().SaveSession(iCompId, sGSTIN, sUserId, objResult.Data.auth_token, objResult.Data.sek, objResult.Data.expiry) > 0;
+            }
+            else
+            {
+                objBLGen.SaveAPIDetails(iCompId, sGSTIN, sUserId, sRetPeriod, "Request for AuthToken", "AUTHTOKEN", "", "0", Environment.MachineName, DateTime.Now, true);
+                FControls.FMessageBox.Show(string.IsNullOrEmpty(objResult.Message) ? "OTP not verified" : objResult.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)
