@@ -59,6 +59,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("GST: e-Way Bill", () => new DradeVel.UI.wndEWayBillPopup(new DradeVel.DataStructs.GSTPreferences(), new DradeVel.DataStructs.GSTEWayBill(), new DradeVel.DataStructs.EWayBillHeader(), new List<DradeVel.DataStructs.EWayBillBody>(), false)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Bulk e-Invoice", () => new DradeVel.UI.grdBulkEInvoice(new int[0], string.Empty)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: e-Way Bills", () => new DradeVel.UI.grdEWayBill(new int[0], string.Empty)),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: Downloader", () => new DradeVel.UI.wndDownloader()),
             // 003_FocusCommonUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
             new KeyValuePair<string, Func<FrameworkElement>>("Rearrange Formula", () => new Focus.Common.UI.wndRearrangeFormula()),
