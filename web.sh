@@ -242,6 +242,9 @@ check() {
   # GSTController.RecoRet1Anx2 (032, piece 74), the ANX-2 reconciliation of an uploaded GSTR-2 zip: with no file
   # posted the matching-result tables are empty.
   expect /GST/RecoRet1Anx2 '{"status":true,"data":"","data1":""}' 'iCompanyID=1'
+  # GSTController.SahajAnx1SummarySubGrid (032, piece 74) draws a Sahaj annexure-1 row's document types from the
+  # summary kept in the session; a new session holds none, and it answers the error it met (status 1).
+  expect /GST/SahajAnx1SummarySubGrid '{"status":1,"data":"' 'rowindex=1'
   # GSTTriggersController.CheckGSTReturns (032, piece 4), the vendor's returns filing check before a voucher is saved,
   # reads the company's GST preferences without a null check (as written): with no company database there are none
   # and it answers the error it met. ResetGSTFlag (piece 4) clears a voucher's returns filing status through
@@ -250,12 +253,18 @@ check() {
   expect /GSTTriggers/CheckGSTReturns '{"result":"failure","message":"' 'iFocusCDID=5&bHomePage=false&bEditing=false&bSuspend=false&objVoucher={"data":{"header":[{"CompanyId":1,"iVoucherType":3328},{"sFieldName":"DocNo","FieldValue":"1"},{"sFieldName":"Date","FieldValue":"1"}]}}'
   expect /GSTTriggers/ResetGSTFlag '{"iReturn":1,"sErrorMsg":""}' 'bEditing=false&bSuspend=false&objVoucher={"data":{"header":[{"CompanyId":1,"iVoucherType":3328},{"sFieldName":"DocNo","FieldValue":"1"},{"sFieldName":"Date","FieldValue":"1"}]}}'
   expect '/GSTTriggers/GetGSTPreferenceTagNames?iCompanyId=1' '{"poslist":"","merchantlist":"","itemlist":"","errmsg":""}'
+  # GSTTriggersController.IsVMappingExists (032, piece 4) lists a voucher type's GST section mapping (016's
+  # ClsTriggersW.GetVoucherMapping); with no company database none is read.
+  expect '/GSTTriggers/IsVMappingExists?iCompId=1&iVoucherType=3328&sBusinessType=B2B' '{"valmapping":null,'
   # GSTTriggersController.CheckSMSCount (032, piece 44) sends a voucher's SMS to its customer or vendor when the voucher
   # type's settings enable it (016's ClsTriggersW.IsSMSEnableForVoucher: PreferenceVM.GETGSTVoucherSettings); with no
   # company database SMS is not enabled and it returns its view (the part ships no views). GetTermsandConditionValue
   # (piece 44) reads the voucher type's terms and conditions (ClsTriggersW.GetTandCsValue): none kept, msg 1.
   expect /GSTTriggers/CheckSMSCount "~/Views/GSTTriggers/CheckSMSCount.cshtml" 'iCompanyId=1&sSessionId=x&iVtype=3328&iAccountId=1&sAccountName=A&sDocNo=1&iDocDate=132645903'
   expect /GSTTriggers/GetTermsandConditionValue '{"msg":1,"SPCResult":""}' 'iCompanyId=1&iVoucherType=3328&sTermsAndConditions='
+  # GSTTriggersController.JGTASKforModifyBeforeSave (032, piece 44) asks whether the return's JSON of a voucher was
+  # generated (BL_General.CheckJSONGenerated) only for a company with GST preferences: none here, so no error.
+  expect '/GSTTriggers/JGTASKforModifyBeforeSave?CompID=1&iVoucherTypeNo=3328&sDocumentno=1' '{"bSaveError":false,"ErrmsgFilePath":""}'
 }
 
 case "${1:-start}" in
