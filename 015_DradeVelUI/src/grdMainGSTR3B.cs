@@ -4,7 +4,7 @@ using System.Data;
 using System.Linq;
 using System.Windows.Controls;
 using FControls;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using TelsaRix.Schema;

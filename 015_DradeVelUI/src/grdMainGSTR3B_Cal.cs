@@ -1,5 +1,5 @@
 using FControls;
-using Almeno.Common.DataStructs;
+using Focus.Common.DataStructs;
 using DradeVel.DataStructs;
 using System;
 using System.Collections.Generic;
