@@ -438,6 +438,9 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output { ReturnData = satFlag16 });
 
 
+                    // 015's GST self-invoice delete (DeleteByPrefix: voucher type, number, log id;
+                    // ClsDradeVel.13, not yet in the build)
+                    case TransMethods.DeleteByPrefix:
                     // 015's unregistered-dealer purchase deletes its voucher in this form
                     // (DeleteTransactions)
                     case TransMethods.DeleteTransactions:
@@ -1796,6 +1799,9 @@ namespace Focus.Transactions.Web
                         var transBody = GetAccountDetails((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId);
                         return Compression.Convert(new Output { ReturnData = transBody });
 
+                    // 028's voucher entry picks up the invoices of a typed number
+                    // (StockPickupTransByDocNo: the number, purchase)
+                    case TransMethods.StockPickupTransByDocNo:
                     case TransMethods.LoadInvoicesFromReturns:
                         var voucherId_s = LoadInvoicesFromReturns((string)((Object[])input.Params)[1], (Boolean)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = voucherId_s });
