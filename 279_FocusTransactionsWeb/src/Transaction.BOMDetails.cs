@@ -1,3 +1,4 @@
+using System.Linq;
 using DravaTra.BL;
 using Focus.MRP.DataStructs;
 using BOMExplodedDataFirstLevel = Focus.CoreMasters.DataStructs.BOMExplodedDataFirstLevel;
@@ -8,8 +9,9 @@ namespace Focus.Transactions.Web
     /// 028's voucher entry asks a bill of materials exploded for a quantity, to fill its lines:
     /// BOMDetails for a product (its BOM variant, the product's iBOM as Routing gives it),
     /// RequestBOM for a variant chosen in its BOM popup (sent negated). The variant's first level
-    /// for the quantity (BOMDefinition) laid out as voucher lines by Transactions.GetBOMInput, as
-    /// 020's release of a production order lays out its lines.
+    /// for the quantity (BOMDefinition), its alternates left out as the production-order issue
+    /// leaves them, laid out as voucher lines by Transactions.GetBOMInput, as 020's release of a
+    /// production order lays out its lines.
     /// </summary>
     public partial class Transaction
     {
@@ -24,7 +26,7 @@ namespace Focus.Transactions.Web
             Focus.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
             objTrans.m_objCalType = GetCalType(strSessionId);
             decimal dTotalCost = 0;
-            return new ProductionReturnData { arrTransBody = objTrans.GetBOMInput(arrLines, null, 0, dQuantity, iCompanyId, ref dTotalCost) };
+            return new ProductionReturnData { arrTransBody = objTrans.GetBOMInput(arrLines.Where(l => l.iAlternateOf == 0).ToArray(), null, 0, dQuantity, iCompanyId, ref dTotalCost) };
         }
     }
 }
