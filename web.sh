@@ -245,6 +245,11 @@ check() {
   # GSTController.SahajAnx1SummarySubGrid (032, piece 74) draws a Sahaj annexure-1 row's document types from the
   # summary kept in the session; a new session holds none, and it answers the error it met (status 1).
   expect /GST/SahajAnx1SummarySubGrid '{"status":1,"data":"' 'rowindex=1'
+  # GSTController.RequestForOTP (032, piece 23), the GST network sign-in before a return is filed: the GSTIN and user
+  # come from DradeVel.BL's BL_General.GetGSTNDetails; with no company database there is none and it says so.
+  # ExportAPISummaryDataToExcel (piece 23) writes the GSTR-1 upload's API summary to Excel: with no rows it refuses.
+  expect /GST/RequestForOTP '{"success":false,"Msg":"GSTIN number is mandatory."}' 'CompanyId=1&bFileEsign_DSC=false&sMonth=April 2024&iMultiTagId=0&iFormType=1&iReqType=1'
+  expect /GST/ExportAPISummaryDataToExcel '{"success":false,"Msg":"No focus data found to export"}' 'CompanyId=1&sReturnPeriod=042024&sAPISummaryJson='
   # GSTTriggersController.CheckGSTReturns (032, piece 4), the vendor's returns filing check before a voucher is saved,
   # reads the company's GST preferences without a null check (as written): with no company database there are none
   # and it answers the error it met. ResetGSTFlag (piece 4) clears a voucher's returns filing status through

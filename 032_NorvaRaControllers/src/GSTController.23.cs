@@ -323,7 +323,7 @@ namespace NorvaRa.Controllers
             }
             catch (Exception ex)
             {
-                DradeVel.BL.SetLog.Log("FocusGSPAPI", "[GSTR1] DataSending_to_GSTN : " + ex.Message.ToString());
+                TelsaRix.Schema.SetLog.Log("FocusGSPAPI", "[GSTR1] DataSending_to_GSTN : " + ex.Message.ToString());
                 return Json(new { success = false, Msg = ex.Message.ToString() });
             }
         }

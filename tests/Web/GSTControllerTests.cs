@@ -20,7 +20,9 @@ namespace Focus.Tests.Web
         private class TestContext : HttpContextBase
         {
             private readonly HttpSessionStateBase m_Session = new TestSession();
+            private readonly HttpResponseBase m_Response = new HttpResponseWrapper(new HttpResponse(new System.IO.StringWriter()));
             public override HttpSessionStateBase Session { get { return m_Session; } }
+            public override HttpResponseBase Response { get { return m_Response; } }
         }
 
         private static object Preview(G2BITC objReco, string sInvNo, string sJsonBillNo, string sProperty)
@@ -126,6 +128,30 @@ namespace Focus.Tests.Web
             Assert.DoesNotContain("2002", sRows);
             Assert.DoesNotContain("3003", sRows);
             Assert.Contains("<tr><td>2002</td>", Grid(9));
+        }
+
+        // The GSTR-1 upload's API summary export (piece 23): the rows posted as JSON are written to a
+        // workbook named after the return period's month, one row each from row 5; no rows, no workbook.
+        [Fact]
+        public void APISummaryExportWritesPostedRows()
+        {
+            GSTController objController = WebSession.Make(() => new GSTController());
+            objController.ControllerContext = new ControllerContext(new TestContext(), new RouteData(), objController);
+            System.Func<string, object[]> Export = sJson =>
+            {
+                object objData = ((JsonResult)objController.ExportAPISummaryDataToExcel(1, "042024", sJson)).Data;
+                return new[] { objData.GetType().GetProperty("success").GetValue(objData, null), objData.GetType().GetProperty("Msg").GetValue(objData, null) };
+            };
+            object[] arrAnswer = Export("[{\"SlNo\":1,\"Particulars\":\"B2B Invoices\",\"TotalRecordCount\":2,\"TotalTaxableValue\":100.5,\"TotalValue\":118.59}]");
+            Assert.Equal(true, arrAnswer[0]);
+            Assert.Contains("UploadAPISummary_April2024_", (string)arrAnswer[1]);
+            using (ClosedXML.Excel.XLWorkbook objBook = new ClosedXML.Excel.XLWorkbook((string)arrAnswer[1]))
+            {
+                Assert.Equal("B2B Invoices", objBook.Worksheet(1).Cell(5, "B").GetString());
+                Assert.Equal(100.5, objBook.Worksheet(1).Cell(5, "D").GetDouble());
+            }
+            System.IO.File.Delete((string)arrAnswer[1]);
+            Assert.Equal(new object[] { false, "No focus data found to export" }, Export(""));
         }
     }
 }

@@ -1,0 +1,14 @@
+using System.Web.Mvc;
+using Focus.GSTN.API;
+
+namespace NorvaRa.Controllers
+{
+    /// <summary>
+    /// GSTController's field that piece 23 (the OTP sign-in to the GST network) sets and piece 24 (the GSTR-1 filing)
+    /// reads, and no piece declares: the GST network session, as 015's ClsDradeVel.29 passes it on.
+    /// </summary>
+    public partial class GSTController : Controller
+    {
+        GSTNAuthentication client;
+    }
+}
