@@ -118,8 +118,10 @@ namespace Focus.Conn
                     else
                         return "wsHttpsSecurity";
 
-                // 013's voucher-field saves send the transaction service's codes under TranSettings
+                // 013's voucher-field saves send the transaction service's codes under TranSettings,
+                // its self-invoice voucher type and fields under GST
                 case ServiceType.TranSettings:
+                case ServiceType.GST:
                 case ServiceType.Transaction:
                     if (!isHttpsBinding)
                         return "wsHttpTrans";

@@ -1192,6 +1192,8 @@ namespace Focus.Transactions.Web
                         ReturnStatus status1 = SaveVoucherSettings((VWVoucherSettings)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId);
                         return Compression.Convert(new Output { ReturnData = status1 });
 
+                    // 013's self-invoice voucher type (BLPreferences.22): its mandatory GST fields
+                    case TransMethods.GESTSaveMandateGST:
                     case TransMethods.SaveVoucherScreenFields:
                         int intScreenId = 0;
                         int intSaveVSF = SaveVoucherScreenFields((VWVoucherFields)((Object[])input.Params)[1], ref intScreenId, strSessionId);
@@ -1202,6 +1204,7 @@ namespace Focus.Transactions.Web
                     case TransMethods.AddVoucherHeaderDetail:
                     case TransMethods.AddtionalColumn:
                     case TransMethods.set_CreateFieldInsert:
+                    case TransMethods.GESTSaveCommonGST:
                     case TransMethods.SaveVoucherFields:
                         int intSaveVF = SaveVoucherFields((VWVoucherFields)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = intSaveVF });
@@ -1246,6 +1249,7 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output { ReturnData = deleteStatus });
 
 
+                    case TransMethods.GESTCreateVoucher:
                     case TransMethods.CreateNewVoucher:
                         string strSatus = CreateNewVoucher((VWVoucherTree)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = strSatus });

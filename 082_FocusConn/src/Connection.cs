@@ -70,6 +70,7 @@ namespace Focus.Conn
                 case ServiceType.OrgGroup: return GlobalPref.OrganizationServer;
                 case ServiceType.Security: return GlobalPref.SecurityServer;
                 case ServiceType.TranSettings:
+                case ServiceType.GST:
                 case ServiceType.Transaction: return GlobalPref.TransactionServer;
                 case ServiceType.RDService: return GlobalPref.RDServer;
                 case ServiceType.Scheduler: return GlobalPref.SchedulerServer;
