@@ -535,7 +535,7 @@ namespace DradeVel.BL
             Focus.Transactions.DataStructs.Transaction objloadVoucher = new Focus.Transactions.DataStructs.Transaction();
             try
             {
-                Focus.Common.DataStructs.Output objLoadV = Focus.Conn.Connection.CallServeRequest(Focus.Common.DataStructs.ServiceType.Transaction, Focus.Common.DataStructs.TransMethods.LoadVoucher,
+                Focus.Common.DataStructs.Output objLoadV = Focus.Conn.Connection.CallServeRequest(Focus.Common.DataStructs.ServiceType.Transaction, Focus.Common.DataStructs.TransMethods.LoadTransaction,
                  iVType, Convert.ToInt64(iHeaderId), Focus.Transactions.DataStructs.LoadTransactionBy.Id, Focus.Conn.GlobalPref.CompId,
                     Convert.ToInt32(System.Windows.Application.Current.Properties["LogId"]));
                 if (objLoadV.Message != null)

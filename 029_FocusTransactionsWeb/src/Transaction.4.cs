@@ -400,9 +400,10 @@ namespace Focus.Transactions.Web
                         }
                         return Compression.Convert(new Output { ReturnData = tranById });
 
-                    // 010's PDC windows load a voucher to show it (voucher type, header id, load
-                    // by, the year's company id, then the log id, which is not read): loaded as
-                    // LoadVoucherById loads it, without being kept as open for editing.
+                    // 010's PDC windows and 013's BL_General.LoadVoucher load a voucher to show or
+                    // repost it (voucher type, header id, load by, the year's company id, then the
+                    // log id, which is not read): loaded as LoadVoucherById loads it, without being
+                    // kept as open for editing.
                     case TransMethods.LoadTransaction:
                     case TransMethods.LoadTransactionVoucher:
                         return Compression.Convert(new Output

@@ -43,7 +43,7 @@ namespace Focus.Transactions.UI
             {
                 GlobalPref.CallServeRequest(new object[] { TransMethods.UnLoadVoucher, iPrevHeaderId });
             }
-            return (Transaction)GlobalPref.CallServeRequest(new object[] { TransMethods.GetVoucherData, iVoucherType, strVoucherNo, iPrevHeaderId == -1 ? 0 : -1, true }).ReturnData;
+            return (Transaction)GlobalPref.CallServeRequest(new object[] { TransMethods.LoadVoucher, iVoucherType, strVoucherNo, iPrevHeaderId == -1 ? 0 : -1, true }).ReturnData;
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace Focus.Transactions.UI
             {
                 GlobalPref.CallServeRequest(new object[] { TransMethods.UnLoadVoucher, iPrevHeaderId });
             }
-            Output opResult = await GlobalPref.CallServeRequestAsync(new object[] { TransMethods.GetVoucherData, iVoucherType, strVoucherNo, iPrevHeaderId == -1 ? 0 : -1, true });
+            Output opResult = await GlobalPref.CallServeRequestAsync(new object[] { TransMethods.LoadVoucher, iVoucherType, strVoucherNo, iPrevHeaderId == -1 ? 0 : -1, true });
             return (Transaction)opResult.ReturnData;
         }
 
