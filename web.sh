@@ -250,6 +250,10 @@ check() {
   # ExportAPISummaryDataToExcel (piece 23) writes the GSTR-1 upload's API summary to Excel: with no rows it refuses.
   expect /GST/RequestForOTP '{"success":false,"Msg":"GSTIN number is mandatory."}' 'CompanyId=1&bFileEsign_DSC=false&sMonth=April 2024&iMultiTagId=0&iFormType=1&iReqType=1'
   expect /GST/ExportAPISummaryDataToExcel '{"success":false,"Msg":"No focus data found to export"}' 'CompanyId=1&sReturnPeriod=042024&sAPISummaryJson='
+  # GSTController.PreferenceSettings (032, piece 4), the GST preferences page: the invoice-validation sections
+  # (BLPreferences.GetSectionsDataforInvoiceValidation) and the terms-and-conditions triggers (016's
+  # PreferenceVM.InsertTermsAndConditionsTrigger) before its view; the part ships no views.
+  expect '/GST/PreferenceSettings?CompanyId=1' "~/Views/GST/PreferenceSettings.cshtml"
   # GSTTriggersController.CheckGSTReturns (032, piece 4), the vendor's returns filing check before a voucher is saved,
   # reads the company's GST preferences without a null check (as written): with no company database there are none
   # and it answers the error it met. ResetGSTFlag (piece 4) clears a voucher's returns filing status through
