@@ -34,7 +34,7 @@ namespace DradeVel.UI
             /// taken from the key, not summed, because every line already carries the whole note
             /// value.
             /// </summary>
-            internal CDNRCDNURInvoices ToCdnrInvoice(IGrouping<eo<int, string, string, string, string, string, string, string, string, string, string, string, string, string, string, double, string, int, string, string>, CDNRCDNURInvoices> y)
+            internal CDNRCDNURInvoices ToCdnrInvoice(IGrouping<dynamic, CDNRCDNURInvoices> y)
             {
                 return new CDNRCDNURInvoices
                 {
@@ -365,16 +365,16 @@ namespace DradeVel.UI
             /// The group key includes InvValue and iPlaceofSupply. Lines of one note that differ in
             /// any key field end up as separate output rows.
             /// </summary>
-            internal ep<int, string, string, string, string, string, string, string, string, string, string, string, string, string, string, double, int> ToCdnurGroupKey(CDNRCDNURInvoices x)
+            internal object ToCdnurGroupKey(CDNRCDNURInvoices x)
             {
-                return new ep<int, string, string, string, string, string, string, string, string, string, string, string, string, string, string, double, int>(x.VType, x.VName, x.InvNo, x.InvDate, x.PlaceofSupply, x.URType, x.CustomerVendor, x.SalesPurAccount, x.BusinessType, x.DocType, x.AdjInvNo, x.AdjInvDate, x.ReasonIssueNote, x.PreGST, x.Document, x.InvValue, x.iPlaceofSupply);
+                return new { x.VType, x.VName, x.InvNo, x.InvDate, x.PlaceofSupply, x.URType, x.CustomerVendor, x.SalesPurAccount, x.BusinessType, x.DocType, x.AdjInvNo, x.AdjInvDate, x.ReasonIssueNote, x.PreGST, x.Document, x.InvValue, x.iPlaceofSupply };
             }
             /// <summary>
             /// Unregistered-buyer notes have no GSTIN, so it is set to empty. ReverseCharge is
             /// blanked and BusinessType is fixed as CDNUR whatever the source row held. InvValue
             /// comes from the key; taxes are summed per group.
             /// </summary>
-            internal CDNRCDNURInvoices ToCdnurInvoice(IGrouping<ep<int, string, string, string, string, string, string, string, string, string, string, string, string, string, string, double, int>, CDNRCDNURInvoices> y)
+            internal CDNRCDNURInvoices ToCdnurInvoice(IGrouping<dynamic, CDNRCDNURInvoices> y)
             {
                 return new CDNRCDNURInvoices
                 {
@@ -513,16 +513,16 @@ namespace DradeVel.UI
                     InvValue = y.Sum((CDNRCDNURInvoices z) => z.InvValue)
                 };
             }
-            internal em<int, string, string, string, string, string, string, string, string, string, string, string, string, string, string, double, string> ToEcomCdnurGroupKey(CDNRCDNURInvoices x)
+            internal object ToEcomCdnurGroupKey(CDNRCDNURInvoices x)
             {
-                return new em<int, string, string, string, string, string, string, string, string, string, string, string, string, string, string, double, string>(x.VType, x.VName, x.InvNo, x.InvDate, x.PlaceofSupply, x.URType, x.CustomerVendor, x.SalesPurAccount, x.BusinessType, x.DocType, x.AdjInvNo, x.AdjInvDate, x.ReasonIssueNote, x.PreGST, x.Document, x.InvValue, x.EcomTIN);
+                return new { x.VType, x.VName, x.InvNo, x.InvDate, x.PlaceofSupply, x.URType, x.CustomerVendor, x.SalesPurAccount, x.BusinessType, x.DocType, x.AdjInvNo, x.AdjInvDate, x.ReasonIssueNote, x.PreGST, x.Document, x.InvValue, x.EcomTIN };
             }
             /// <summary>
             /// E-commerce variant of ToCdnurInvoice. EcomTIN is part of the key, so notes with the
             /// same number but different operators stay apart. iPlaceofSupply is not carried over
             /// here.
             /// </summary>
-            internal CDNRCDNURInvoices ToEcomCdnurInvoice(IGrouping<em<int, string, string, string, string, string, string, string, string, string, string, string, string, string, string, double, string>, CDNRCDNURInvoices> y)
+            internal CDNRCDNURInvoices ToEcomCdnurInvoice(IGrouping<dynamic, CDNRCDNURInvoices> y)
             {
                 return new CDNRCDNURInvoices
                 {
@@ -614,15 +614,15 @@ namespace DradeVel.UI
             {
                 return PadNumbers(x.InvNo);
             }
-            internal eq<int, string, string, string, string, double, string, string> ToB2csInvoiceGroupKey(CDNRCDNURInvoices x)
+            internal object ToB2csInvoiceGroupKey(CDNRCDNURInvoices x)
             {
-                return new eq<int, string, string, string, string, double, string, string>(x.VType, x.InvNo, x.InvDate, x.EcomType, x.PlaceofSupply, x.Rate, x.EcomTIN, x.Document);
+                return new { x.VType, x.InvNo, x.InvDate, x.EcomType, x.PlaceofSupply, x.Rate, x.EcomTIN, x.Document };
             }
             /// <summary>
             /// One row per invoice, place of supply, rate, operator and document. An invoice with
             /// lines at two rates yields two rows.
             /// </summary>
-            internal GridB2CSInvoices ToB2csInvoice(IGrouping<eq<int, string, string, string, string, double, string, string>, CDNRCDNURInvoices> y)
+            internal GridB2CSInvoices ToB2csInvoice(IGrouping<dynamic, CDNRCDNURInvoices> y)
             {
                 return new GridB2CSInvoices
                 {
@@ -644,15 +644,15 @@ namespace DradeVel.UI
             /// <summary>
             /// InvDate is part of the key, so the summary is per day, not per period.
             /// </summary>
-            internal er<string, string, string, double, string, string> ToB2csSummaryGroupKey(CDNRCDNURInvoices x)
+            internal object ToB2csSummaryGroupKey(CDNRCDNURInvoices x)
             {
-                return new er<string, string, string, double, string, string>(x.InvDate, x.PlaceofSupply, x.EcomType, x.Rate, x.EcomTIN, x.Document);
+                return new { x.InvDate, x.PlaceofSupply, x.EcomType, x.Rate, x.EcomTIN, x.Document };
             }
             /// <summary>
             /// Summary drops the invoice number and groups by date, place, type, rate, operator and
             /// document. Charges are summed per group here, unlike the per-invoice totals.
             /// </summary>
-            internal GridB2CSInvoices ToB2csSummary(IGrouping<er<string, string, string, double, string, string>, CDNRCDNURInvoices> y)
+            internal GridB2CSInvoices ToB2csSummary(IGrouping<dynamic, CDNRCDNURInvoices> y)
             {
                 return new GridB2CSInvoices
                 {
@@ -676,9 +676,9 @@ namespace DradeVel.UI
             /// Must build the same key as ToB2csSummaryGroupKey, or lookups against the summary
             /// will not match.
             /// </summary>
-            internal er<string, string, string, double, string, string> ToB2csSummaryKey(CDNRCDNURInvoices x)
+            internal object ToB2csSummaryKey(CDNRCDNURInvoices x)
             {
-                return new er<string, string, string, double, string, string>(x.InvDate, x.PlaceofSupply, x.EcomType, x.Rate, x.EcomTIN, x.Document);
+                return new { x.InvDate, x.PlaceofSupply, x.EcomType, x.Rate, x.EcomTIN, x.Document };
             }
         }
     }

@@ -16,6 +16,7 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using DradeVel.UI;
 using TelsaRix.Schema.Models.GSTR1;
+using NILInvoices = TelsaRix.Schema.Models.GSTR1.NILJs;
 using TelsaRix.Schema;
 using System.IO.Compression;
 

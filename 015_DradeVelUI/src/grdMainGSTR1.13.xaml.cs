@@ -16,7 +16,7 @@ namespace DradeVel.UI
 			/// group key and the amounts are summed over the lines. A group from GroupBy always has
 			/// at least one line, so the sums are over real entries.
 			/// </summary>
-			internal CDNRCDNURInvoices ToCdnrSummary(IGrouping<fy<string, double, string, string, string, string, double, string, string, string, string, string, int, string>, CDNRCDNURInvoices> y)
+			internal CDNRCDNURInvoices ToCdnrSummary(IGrouping<dynamic, CDNRCDNURInvoices> y)
 			{
 				return new CDNRCDNURInvoices
 				{
@@ -143,16 +143,16 @@ namespace DradeVel.UI
 			/// Rate is part of the key, so one note carrying two rates gives two summary rows.
 			/// There is no buyer GSTIN in this key, unlike the registered-buyer grouping.
 			/// </summary>
-			internal fz<string, double, string, string, string, string, double, string, string, string, string> CdnurGroupKey(CDNRCDNURInvoices x)
+			internal object CdnurGroupKey(CDNRCDNURInvoices x)
 			{
-				return new fz<string, double, string, string, string, string, double, string, string, string, string>(x.InvNo, x.Rate, x.InvDate, x.PlaceofSupply, x.URType, x.DocType, x.InvValue, x.AdjInvNo, x.AdjInvDate, x.ReasonIssueNote, x.PreGST);
+				return new { x.InvNo, x.Rate, x.InvDate, x.PlaceofSupply, x.URType, x.DocType, x.InvValue, x.AdjInvNo, x.AdjInvDate, x.ReasonIssueNote, x.PreGST };
 			}
 
 			/// <summary>
 			/// Same folding as ToCdnrSummary, without GSTIN, reverse charge or iPlaceofSupply.
 			/// DocType is copied as grouped, without trimming.
 			/// </summary>
-			internal CDNRCDNURInvoices ToCdnurSummary(IGrouping<fz<string, double, string, string, string, string, double, string, string, string, string>, CDNRCDNURInvoices> y)
+			internal CDNRCDNURInvoices ToCdnurSummary(IGrouping<dynamic, CDNRCDNURInvoices> y)
 			{
 				return new CDNRCDNURInvoices
 				{
@@ -285,12 +285,12 @@ namespace DradeVel.UI
 			/// Small-consumer lines are grouped per goods code, unit, product and rate, so the same
 			/// code at two rates yields two rows.
 			/// </summary>
-			internal ct<string, string, string, double> B2csHsnGroupKey(B2BB2CEXPInvoices x)
+			internal object B2csHsnGroupKey(B2BB2CEXPInvoices x)
 			{
-				return new ct<string, string, string, double>(x.HSN, x.Units, x.Product, x.Rate);
+				return new { x.HSN, x.Units, x.Product, x.Rate };
 			}
 
-			internal G2ExcelHSN ToB2csHsnSummary(IGrouping<ct<string, string, string, double>, B2BB2CEXPInvoices> y)
+			internal G2ExcelHSN ToB2csHsnSummary(IGrouping<dynamic, B2BB2CEXPInvoices> y)
 			{
 				G2ExcelHSN g2ExcelHSN = new G2ExcelHSN();
 				g2ExcelHSN.HSN = Convert.ToString(y.Key.HSN);
@@ -313,12 +313,12 @@ namespace DradeVel.UI
 			/// The four HSN key selectors build the same four-part key: code, unit, description and
 			/// rate. Rows merge only when all four match exactly, including case and spaces.
 			/// </summary>
-			internal cu<string, string, string, double> HsnGroupKey(G2ExcelHSN x)
+			internal object HsnGroupKey(G2ExcelHSN x)
 			{
-				return new cu<string, string, string, double>(x.HSN, x.UQC, x.Description, x.Rate);
+				return new { x.HSN, x.UQC, x.Description, x.Rate };
 			}
 
-			internal G2ExcelHSN ToHsnSummary(IGrouping<cu<string, string, string, double>, G2ExcelHSN> y)
+			internal G2ExcelHSN ToHsnSummary(IGrouping<dynamic, G2ExcelHSN> y)
 			{
 				return new G2ExcelHSN
 				{
@@ -336,12 +336,12 @@ namespace DradeVel.UI
 				};
 			}
 
-			internal cu<string, string, string, double> HsnTotalsGroupKey(G2ExcelHSN x)
+			internal object HsnTotalsGroupKey(G2ExcelHSN x)
 			{
-				return new cu<string, string, string, double>(x.HSN, x.UQC, x.Description, x.Rate);
+				return new { x.HSN, x.UQC, x.Description, x.Rate };
 			}
 
-			internal G2ExcelHSN ToHsnTotals(IGrouping<cu<string, string, string, double>, G2ExcelHSN> y)
+			internal G2ExcelHSN ToHsnTotals(IGrouping<dynamic, G2ExcelHSN> y)
 			{
 				G2ExcelHSN g2ExcelHSN = new G2ExcelHSN();
 				g2ExcelHSN.HSN = Convert.ToString(y.Key.HSN);
@@ -360,12 +360,12 @@ namespace DradeVel.UI
 				return g2ExcelHSN;
 			}
 
-			internal cu<string, string, string, double> HsnExportGroupKey(G2ExcelHSN x)
+			internal object HsnExportGroupKey(G2ExcelHSN x)
 			{
-				return new cu<string, string, string, double>(x.HSN, x.UQC, x.Description, x.Rate);
+				return new { x.HSN, x.UQC, x.Description, x.Rate };
 			}
 
-			internal G2ExcelHSN ToHsnExport(IGrouping<cu<string, string, string, double>, G2ExcelHSN> y)
+			internal G2ExcelHSN ToHsnExport(IGrouping<dynamic, G2ExcelHSN> y)
 			{
 				return new G2ExcelHSN
 				{
@@ -383,9 +383,9 @@ namespace DradeVel.UI
 				};
 			}
 
-			internal cu<string, string, string, double> HsnExcelGroupKey(G2ExcelHSN x)
+			internal object HsnExcelGroupKey(G2ExcelHSN x)
 			{
-				return new cu<string, string, string, double>(x.HSN, x.UQC, x.Description, x.Rate);
+				return new { x.HSN, x.UQC, x.Description, x.Rate };
 			}
 		}
 	}

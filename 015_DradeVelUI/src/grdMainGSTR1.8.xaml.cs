@@ -3,6 +3,8 @@ using Focus.Common.DataStructs;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using TelsaRix.Schema.Models.GSTR1;
+using ATJs = TelsaRix.Schema.Models.GSTR1.AT_Outward;
+using ATItmsJs = TelsaRix.Schema.Models.GSTR1.ATmDet;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -254,7 +256,7 @@ namespace DradeVel.UI
 
                 #region AT
 
-                List<TelsaRix.Schema.Models.GSTR1.ATJs> lstATJs = new List<TelsaRix.Schema.Models.GSTR1.ATJs>();
+                List<ATJs> lstATJs = new List<ATJs>();
                 // Revised advances are left out of the advance-received summary.
                 List<ATInvoices> lstG1AT = lstATUploadJs.Where(x => x.RevisedInvoice == false).ToList();
                 if (lstG1AT.Count() > 0)
@@ -888,7 +890,7 @@ namespace DradeVel.UI
                 sError = string.Empty;
               string sGSTJSON = objBLG1.GenerateSaveGSTR1JSON(objPref, sPayloadMonth, sPrefGSTIN, ToDataTable<TelsaRix.Schema.Models.GSTR1.B2BJs>(lstB2BJs),
                     ToDataTable<TelsaRix.Schema.Models.GSTR1.EXPJs>(lstExpJs), ToDataTable<TelsaRix.Schema.Models.GSTR1.B2CLJs>(lstB2CLJs), ToDataTable<TelsaRix.Schema.Models.GSTR1.B2CSJs>(lstb2cs),
-                    ToDataTable<TelsaRix.Schema.Models.GSTR1.ATJs>(lstATJs), ToDataTable<TelsaRix.Schema.Models.GSTR1.ATADJJs>(lstATADJJs), ToDataTable<TelsaRix.Schema.Models.GSTR1.CDNRJs>(lstCDNR), ToDataTable<TelsaRix.Schema.Models.GSTR1.CDNURJs>(lstCDNUR),
+                    ToDataTable<ATJs>(lstATJs), ToDataTable<TelsaRix.Schema.Models.GSTR1.ATADJJs>(lstATADJJs), ToDataTable<TelsaRix.Schema.Models.GSTR1.CDNRJs>(lstCDNR), ToDataTable<TelsaRix.Schema.Models.GSTR1.CDNURJs>(lstCDNUR),
                     ToDataTable<TelsaRix.Schema.Models.GSTR1.HSNsummaryJs>(lstHsnJs), ToDataTable<TelsaRix.Schema.Models.GSTR1.NILJs>(lstNIL), ToDataTable<TelsaRix.Schema.Models.GSTR1.DOCsJs>(lstFinDocs), ref sError);
                 return sGSTJSON;
             }

@@ -4,6 +4,7 @@ using DradeVel.BL;
 using DradeVel.DataStructs;
 using Focus.GSTN.API;
 using TelsaRix.Schema.Models.GSTR1;
+using ATJs = TelsaRix.Schema.Models.GSTR1.AT_Outward;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -470,7 +471,7 @@ namespace DradeVel.UI
         /// <summary>
         /// This uses the same INTRA/INTER rule as for B2CS, applied to advance entries.
         /// </summary>
-        void PredicateATJs(TelsaRix.Schema.Models.GSTR1.ATJs x)
+        void PredicateATJs(ATJs x)
         {
             if ((string.IsNullOrWhiteSpace(x.pos) ? 0 : Convert.ToInt32(x.pos)) == iPrefPlaceofSupply)
             {
