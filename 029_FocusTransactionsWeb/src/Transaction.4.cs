@@ -438,6 +438,9 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output { ReturnData = satFlag16 });
 
 
+                    // 015's GST self-invoice delete (DeleteByPrefix: voucher type, number, log id;
+                    // ClsDradeVel.13, not yet in the build)
+                    case TransMethods.DeleteByPrefix:
                     // 015's unregistered-dealer purchase deletes its voucher in this form
                     // (DeleteTransactions)
                     case TransMethods.DeleteTransactions:
@@ -1192,6 +1195,8 @@ namespace Focus.Transactions.Web
                         ReturnStatus status1 = SaveVoucherSettings((VWVoucherSettings)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId);
                         return Compression.Convert(new Output { ReturnData = status1 });
 
+                    // 013's self-invoice voucher type (BLPreferences.22): its mandatory GST fields
+                    case TransMethods.GESTSaveMandateGST:
                     case TransMethods.SaveVoucherScreenFields:
                         int intScreenId = 0;
                         int intSaveVSF = SaveVoucherScreenFields((VWVoucherFields)((Object[])input.Params)[1], ref intScreenId, strSessionId);
@@ -1202,6 +1207,7 @@ namespace Focus.Transactions.Web
                     case TransMethods.AddVoucherHeaderDetail:
                     case TransMethods.AddtionalColumn:
                     case TransMethods.set_CreateFieldInsert:
+                    case TransMethods.GESTSaveCommonGST:
                     case TransMethods.SaveVoucherFields:
                         int intSaveVF = SaveVoucherFields((VWVoucherFields)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = intSaveVF });
@@ -1246,6 +1252,7 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output { ReturnData = deleteStatus });
 
 
+                    case TransMethods.GESTCreateVoucher:
                     case TransMethods.CreateNewVoucher:
                         string strSatus = CreateNewVoucher((VWVoucherTree)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = strSatus });
@@ -1796,6 +1803,9 @@ namespace Focus.Transactions.Web
                         var transBody = GetAccountDetails((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId);
                         return Compression.Convert(new Output { ReturnData = transBody });
 
+                    // 028's voucher entry picks up the invoices of a typed number
+                    // (StockPickupTransByDocNo: the number, purchase)
+                    case TransMethods.StockPickupTransByDocNo:
                     case TransMethods.LoadInvoicesFromReturns:
                         var voucherId_s = LoadInvoicesFromReturns((string)((Object[])input.Params)[1], (Boolean)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = voucherId_s });
