@@ -418,7 +418,7 @@ namespace Focus.Transactions.UI
 
                 if (objLinks.Count > 0)
                 {
-                    strStatus = (string)GlobalPref.CallServeRequest(new object[] { TransMethods.UpdatePendingLinkStatus, objLinks.ToArray() }).ReturnData;
+                    strStatus = (string)GlobalPref.CallServeRequest(new object[] { TransMethods.UpdatePendingLinkStatus, objLinks.ToArray(), new Date().GetToday(GlobalPref.CalType).Value, Time.Now.Value }).ReturnData;
 
                     if (strStatus.Length > 0)
                     {
