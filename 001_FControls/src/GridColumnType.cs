@@ -38,6 +38,9 @@ namespace FControls
 		FOptionControl = OptionControl,
 		FOptionControlOpenMasterWindow = OptionControl,
 		Label = TextBox,
+		// 015's GSTR-1 summary grid's names
+		iLabelColumn = TextBox,
+		iCheckBoxColumn = CheckBox,
 		WPFControl = Object,
 		TextBlock = TextBox,
 		Textbox = TextBox,

@@ -7,6 +7,7 @@ using DradeVel.DataStructs;
 using System.Data;
 using FControls;
 using System.Linq;
+using Common = Focus.Common;
 
 namespace DradeVel.UI
 {

@@ -59,13 +59,13 @@ namespace DradeVel.UI
                 sGSTRRetPeriod = objBLGen.GetRetPeriod(sGSTRRetPeriod);
                 if (!string.IsNullOrWhiteSpace(sGSTRRetPeriod))
                 {
-                    string iEntUniqueID = objBLGen.GETAlmeno_CDID(false);
+                    string iEntUniqueID = objBLGen.GETFocus_CDID(false);
                     // An empty id becomes 0. A non-numeric value would make Convert.ToInt32 throw,
                     // and nothing in this method catches that.
                     iAlmenoCDID_h = (string.IsNullOrEmpty(iEntUniqueID) ? 0 : Convert.ToInt32(iEntUniqueID));
 
                     ReturnsAPIPayload objAuthTokenPayload = new ReturnsAPIPayload();
-                    objAuthTokenPayload.iAlmenoCDID = iAlmenoCDID_h;
+                    objAuthTokenPayload.iFocusCDID = iAlmenoCDID_h;
 
                     objAuthTokenPayload.userid = sUserId;
                     objAuthTokenPayload.gstin = sGSTIN;

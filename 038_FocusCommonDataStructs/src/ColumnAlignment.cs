@@ -17,5 +17,7 @@ namespace Focus.Common.DataStructs
         MiddleCenter = Center,
         // 015's GST preferences' name of the left alignment
         Near = Left,
+        // 015's GSTR-1 report grid's name of its amounts' alignment
+        Decimal = Right,
     }
 }
