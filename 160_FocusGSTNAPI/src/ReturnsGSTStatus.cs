@@ -8,5 +8,8 @@ namespace Focus.GSTN.API
     {
         public string status_cd { get; set; }
         public string ack_num { get; set; }
+        // the request's reference id and, on "PE"/"ER", its error report (015's GSTR-1 save reads them)
+        public string reference_id { get; set; }
+        public ReturnsErrorReport error_report { get; set; }
     }
 }
