@@ -1705,6 +1705,9 @@ namespace Focus.Transactions.Web
                             Status = stockStatus
                         });
 
+                    // 028's maximum release of a link row (GetMaxQty: the base transaction, the
+                    // link)
+                    case TransMethods.GetMaxQty:
                     case TransMethods.GetReservedQtyRemaining:
                         return Compression.Convert(new Output()
                         {

@@ -296,13 +296,14 @@ namespace Focus.Transactions.BL
         }
 
         /// <summary>
-        /// What is left reserved for a row on the link: ID the row's quantity reserved less
-        /// released (as an int of the base unit is not kept: Tag the quantity), Name the link.
+        /// What is left reserved for a row on the link (its quantity reserved less released), as
+        /// 028's link rows read it for their maximum release: Name the quantity, Tag the row's
+        /// transaction id, ID the link's value.
         /// </summary>
         public IdNamePair GetReservedQtyRemaining(long iTransactionId, int iLinkId, int iLinkValue, int iCompanyId)
         {
             decimal dLeft = ToDec(Scalar(DatabaseWrapper.GetDatabase(iCompanyId), null, "select isnull(sum(case when bReserveOrRelease = 0 then fQuantity else -fQuantity end), 0) from tCore_ReservedStock_" + Year(iCompanyId) + " where iReqTransactionId = @p0", iTransactionId));
-            return new IdNamePair(iLinkValue, iLinkId.ToString(), dLeft);
+            return new IdNamePair(iLinkValue, Convert.ToString(dLeft), iTransactionId);
         }
 
         /// <summary>The last batch number used on vouchers of the type in the warehouse ("" none).</summary>
