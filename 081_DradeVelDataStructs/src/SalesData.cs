@@ -5,7 +5,7 @@ namespace DradeVel.DataStructs
     /// (BLPreferences.PostSalPurVoucherData takes a list of them; the members its readers use
     /// come with them).
     /// </summary>
-    public class SalesData
+    public partial class SalesData
     {
     }
 }
