@@ -1,4 +1,5 @@
 using System;
+using Common = Focus.Common;
 using System.Net;
 using System.Data;
 using System.Collections.Generic;

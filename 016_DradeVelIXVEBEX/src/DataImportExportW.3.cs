@@ -1,5 +1,6 @@
 #region "Namespace"
 using System;
+using Common = Focus.Common;
 using System.Data;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,7 @@
 using Focus.Common.DataStructs;
 using Newtonsoft.Json;
 using System;
+using Common = Focus.Common;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;

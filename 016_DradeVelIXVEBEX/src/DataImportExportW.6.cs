@@ -1,4 +1,5 @@
 using System;
+using Common = Focus.Common;
 using System.Collections.Generic;
 using System.Web;
 using System.Data;
@@ -142,7 +143,7 @@ namespace DradeVel.IXVEBEX
                             // line 140.
                             strGstin = LstPur[i].GSTIN; strCode = LstPur[i].GSTIN;
                             MasterAPI objImpexMast = new MasterAPI();
-                            objImpexMast.MasterTypeId = (int)Focus.Masters.DataStructs.MasterTypes.Account;
+                            objImpexMast.MasterTypeId = (int)Focus.Common.DataStructs.MasterTypes.Account;
                             objImpexMast.LanguageId = 0;
                             objImpexMast.UserId = 1;
                             objImpexMast.Name = strGstin;
@@ -182,7 +183,7 @@ namespace DradeVel.IXVEBEX
                         {
                             strGSPCode = "G2";
                             MasterAPI objImpexMast = new MasterAPI();
-                            objImpexMast.MasterTypeId = (int)Focus.Masters.DataStructs.MasterTypes.Account;
+                            objImpexMast.MasterTypeId = (int)Focus.Common.DataStructs.MasterTypes.Account;
                             objImpexMast.LanguageId = 0;
                             objImpexMast.UserId = 1;
                             objImpexMast.Name = "GST Purchase";
@@ -238,7 +239,7 @@ namespace DradeVel.IXVEBEX
                                     // code, with a default base unit of "Nos". Line 220 finds it
                                     // again by that code.
                                     MasterAPI objImpexMast = new MasterAPI();
-                                    objImpexMast.MasterTypeId = (int)Focus.Masters.DataStructs.MasterTypes.Product;
+                                    objImpexMast.MasterTypeId = (int)Focus.Common.DataStructs.MasterTypes.Product;
                                     objImpexMast.LanguageId = 0;
                                     objImpexMast.UserId = 1;
                                     objImpexMast.Name = Items[ii].Items[j].ItemDescription;

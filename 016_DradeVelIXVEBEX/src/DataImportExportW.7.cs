@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using AlmenoAccounts = Focus.Accounts;
 
 namespace DradeVel.IXVEBEX
 {

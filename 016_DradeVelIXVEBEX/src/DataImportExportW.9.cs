@@ -15,6 +15,7 @@ using System.Xml.Serialization;
 using System.Dynamic;
 using System.Web.Configuration;
 using System.Security.Cryptography;
+using Transaction = Focus.Transactions.DataStructs.Transaction;
 
 namespace DradeVel.IXVEBEX
 {

@@ -385,5 +385,28 @@ namespace Focus.Common.DataStructs
         BILLSTAG = 509,
         AUTHORIZESTATUS = 510,
         AUTHORIZEDATE = 511,
+        // 016's DataImportExportW (the web import's voucher fields) under its VTF_ names; the sales
+        // unit and base amount, which no source gives, are numbered on
+        VTF_NUMBER = DocNo,
+        VTF_DATE = VTFIELDID_VOUCHERDATE,
+        VTF_PAYMENTTERMS = PAYMENTTERM,
+        VTF_ACCOUNT = Account,
+        VTF_BOOK = Book,
+        VTF_EXCHANGERATE = VTFIELDID_EXCHANGERATE,
+        VTF_CURRENCY = Currency,
+        VTF_UNIT = Unit,
+        VTF_FATAG = VTFLD_FATAG,
+        VTF_INVENTORYTAG = InvTag,
+        VTF_PRODUCT = Product,
+        VTF_QUANTITY = QUANTITY,
+        VTF_AMOUNT = AMOUNT,
+        VTF_DEBIT = DRAMOUNT,
+        VTF_BILLWISEALLOC1 = VTFIELDID_BILLWISE,
+        VTF_BATCHNO = BATCHNO,
+        VTF_BATCH_MFD_DATE = VTFIELDID_BATNO_MFGDATE,
+        VTF_BATCH_EXP_DATE = VTFIELDID_BATNO_EXPDATE,
+        VTF_RMANOS = VTFIELDID_RMA,
+        VTF_SALESUNIT = 512,
+        VTF_BASEAMOUNT = 513,
     }
 }

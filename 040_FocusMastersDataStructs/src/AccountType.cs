@@ -29,6 +29,12 @@ namespace Focus.Masters.DataStructs
         // checks list 1 with 5, 6 and 7) and bank accounts
         Supplier = Vendor,
         CashParty = Cash,
-        Bank_Accounts = Bank
+        Bank_Accounts = Bank,
+        // 016's DataImportExportW: purchases 4 as the master import lists it, the sundry creditor
+        // (vendor); the normal and group/heading accounts, which no source gives, numbered past the list (39)
+        Purchase = 4,
+        SundryCreditor = Vendor,
+        Normal = 40,
+        GroupOrHeading = 41
     }
 }

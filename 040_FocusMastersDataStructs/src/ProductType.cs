@@ -6,6 +6,10 @@ namespace Focus.Masters.DataStructs
     /// </summary>
     public enum ProductType
     {
-        Service = 1
+        Service = 1,
+        // 016's DataImportExportW's names: services, and products-and-services, which no source
+        // gives: numbered past the master import's list (service 1 … finished goods 4)
+        Services = Service,
+        ProAndSrv = 5
     }
 }

@@ -39,6 +39,14 @@ namespace DradeVel.BL
         }
 
         /// <summary>
+        /// As GetData on company id 0 (DBFactory's current company), the form 016's DataImportExportW calls.
+        /// </summary>
+        public DataSet GetData(string strSQL, ref string strError)
+        {
+            return GetData(strSQL, ref strError, 0);
+        }
+
+        /// <summary>
         /// As GetData, with the query's values as parameters (@name, value pairs).
         /// </summary>
         public DataSet GetData(string strSQL, ref string strError, int iCompId, params object[] arrNameValues)
