@@ -1224,7 +1224,15 @@ namespace Focus.Transactions.Web
                         int intSaveVT = SaveVoucherTriggers((VWVoucherTriggers)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = intSaveVT });
 
+                    // 010's grid customisations ask a voucher type's fields (type, company, 0)
+                    case TransMethods.GetListofVWVoucherFields:
+                    case TransMethods.GetVTDetailsField:
                     case TransMethods.GetVoucherFields:
+                        // The screens (010, 013, 028) send a voucher type, with a language or with a
+                        // company and a login, for its fields as GetDocFields gives them
+                        if (((Object[])input.Params).Length < 3 || !(((Object[])input.Params)[2] is String))
+                            return Compression.Convert(new Output { ReturnData = GetDocFields((Int32)((Object[])input.Params)[1], ((Object[])input.Params).Length == 4 ? (Int32)((Object[])input.Params)[2] : 0,
+                                ((Object[])input.Params).Length == 3 ? (Int32)((Object[])input.Params)[2] : 0, strSessionId) });
                         IdNamePair[] objVFields = GetVoucherFields((int)((Object[])input.Params)[1], (String)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = objVFields });
 
