@@ -274,6 +274,9 @@ check() {
   # GSTTriggersController.JGTASKforModifyBeforeSave (032, piece 44) asks whether the return's JSON of a voucher was
   # generated (BL_General.CheckJSONGenerated) only for a company with GST preferences: none here, so no error.
   expect '/GSTTriggers/JGTASKforModifyBeforeSave?CompID=1&iVoucherTypeNo=3328&sDocumentno=1' '{"bSaveError":false,"ErrmsgFilePath":""}'
+  # GSTController.ImportSettings (032, piece 76) reads the web import's settings (016's DataImportExportW.GetImportSettings,
+  # mGST_ImpExpSettings); with no company database the read fails, is dropped, and the empty settings are answered.
+  expect /GST/ImportSettings '{"success":true,"errorregister":"","data":{"iSId":0,' 'iCompId=1'
 }
 
 case "${1:-start}" in
