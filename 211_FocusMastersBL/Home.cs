@@ -37,10 +37,11 @@ namespace Focus.Masters.BL
         /// The dashboards of the user (0: all) for a settings archive. The dashboards
         /// (cCore_DashboardDef) and their dashlets are named by the sources only by their id, title
         /// and custom report: what a dashboard is made of can't be worked out, so none is exported
-        /// (an empty list, and no DashBoardData.xml is written).
+        /// (an empty list, and no DashBoardData.xml is written), with the reason in strErrorMsg.
         /// </summary>
         public DashBoardDtls[] ExportDashboards(int iUserId, int iCompanyId, int[] arrDashboardIds, ref string strErrorMsg)
         {
+            strErrorMsg = "The dashboards' tables are not part of this installation.";
             return new DashBoardDtls[0];
         }
 

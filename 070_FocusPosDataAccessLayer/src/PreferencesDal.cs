@@ -19,10 +19,12 @@ namespace Focus.Pos.DataAccessLayer
 
         /// <summary>
         /// The company's POS preferences (objPreferences: the request): none can be read (see the
-        /// class), so both lists are empty and the export writes no PosPreferencesData.xml.
+        /// class), so both lists are empty and the export writes no PosPreferencesData.xml; the reason
+        /// is in strErrorMsg.
         /// </summary>
         public PreferencesImportExport ExportPreferencesData(Preferences objPreferences, ref string strErrorMsg)
         {
+            strErrorMsg = "The POS preferences' tables are not part of this installation.";
             return new PreferencesImportExport { PrefsDataList = new List<Preferences>(), PrefsOutletWiseDataList = new List<Preferences>() };
         }
 

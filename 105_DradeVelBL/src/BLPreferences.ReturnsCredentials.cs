@@ -38,14 +38,14 @@ namespace DradeVel.BL
             return lstCredentials;
         }
         /// <summary>
-        /// The returns credentials of one tag master (0: the company's own), as the ledger pages
+        /// The returns credentials of one tag master (0, or -1 when the voucher has no tag: the company's own), as the ledger pages
         /// ask for them before a GST network call: the GSTIN, the GST user and the state code (the
         /// GSTIN's first two digits). True when a row is kept; false with the reason in sMessage.
         /// </summary>
         public bool GetReturnsCredentials(int iCompId, int iTagMasterId, ref string sGSTIN, ref string sUserName, ref string sStateCode, ref string sMessage)
         {
             DataSet ds = new BL_Registry().GetData("select ISNULL(sGSTIN, '') sGSTIN, ISNULL(sGSTUserName, '') sGSTUserName from cGST_ReturnsCredentials where iTagMasterId = @iTagMasterId",
-                ref sMessage, iCompId, "@iTagMasterId", iTagMasterId);
+                ref sMessage, iCompId, "@iTagMasterId", Math.Max(iTagMasterId, 0));
             if (ds == null)
             {
                 return false;

@@ -30,6 +30,7 @@ namespace Focus.GSTN.API
         /// <summary>Asks the GST network to send the user an OTP (action OTPREQUEST), with a new application key.</summary>
         public GSTNResult<OTPResponseModel> RequestOTP()
         {
+            GSTNConstants.appKey = null;
             return Post<OTPResponseModel>(new { action = "OTPREQUEST", gstin = gstin, username = userid, app_key = Convert.ToBase64String(GSTNConstants.GetAppKeyBytes()) });
         }
 

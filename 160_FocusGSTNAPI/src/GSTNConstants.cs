@@ -85,9 +85,12 @@ namespace Focus.GSTN.API
         /// <summary>The session's application key (the 256-bit AES key of the GST network's session), once one is made or read back.</summary>
         public static byte[] appKey;
 
-        /// <summary>A new random application key for a GST network session; it is kept in appKey.</summary>
+        /// <summary>The GST network session's application key: the one kept in appKey (the key the OTP and auth-token
+        /// requests sent, which BLGSPAPI.SaveSession stores), else a new random one, kept there.</summary>
         public static byte[] GetAppKeyBytes()
         {
+            if (appKey != null)
+                return appKey;
             byte[] arrKey = new byte[32];
             using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
             {
