@@ -3376,10 +3376,10 @@ namespace Focus.Transactions.Web
                     case TransMethods.ValidateProdOrdOnReceipt:
                         return Compression.Convert(new Output { ReturnData = ValidateProdOrdOnReceipt((long)((Object[])input.Params)[1], (int)((Object[])input.Params)[2], strSessionId) });
 
-                    // 028's voucher entry's raw-material return asks, for the order and the date (a DateTime), [0] whether
+                    // 028's voucher entry's raw-material return asks, for the order and the date (the date picker's int), [0] whether
                     // something was issued to it and [1] whether the date is in order: ValidateProdOrdOnReceipt's [2] and [1]
                     case TransMethods.IsIssueToProductionExistsForAProduction:
-                        bool[] arrReceiptChecks = ValidateProdOrdOnReceipt(Convert.ToInt64(((Object[])input.Params)[1]), Date.DateToInt((DateTime)((Object[])input.Params)[2]), strSessionId);
+                        bool[] arrReceiptChecks = ValidateProdOrdOnReceipt(Convert.ToInt64(((Object[])input.Params)[1]), Convert.ToInt32(((Object[])input.Params)[2]), strSessionId);
                         return Compression.Convert(new Output { ReturnData = new[] { arrReceiptChecks[2], arrReceiptChecks[1] } });
 
                     case TransMethods.BOMAllExportToExcel:
