@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using DradeVel.DataStructs;
 using DradeVel.BL;
+using Common = Focus.Common;
+using Conn = Focus.Conn;
 
 namespace DradeVel.UI
 {
@@ -50,12 +52,12 @@ namespace DradeVel.UI
                     // switched off, there is nothing to undo and the delete is allowed.
                     if (objGSTpref.iCDId <= 0)
                     {
-                        Focus.Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [ClsDradeVel] ReverseChargeDelete : No data available in Preferences.");
+                        Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [ClsDradeVel] ReverseChargeDelete : No data available in Preferences.");
                         return true;
                     }
                     if (objGSTpref.bRCMCalculate == 0 && objGSTpref.bRCMMonthlycalculate == 0)
                     {
-                        Focus.Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [ClsDradeVel] ReverseChargeDelete : Self-Invoice data not enabled in Preferences level.");
+                        Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [ClsDradeVel] ReverseChargeDelete : Self-Invoice data not enabled in Preferences level.");
                         return true;
                     }
 
@@ -64,17 +66,17 @@ namespace DradeVel.UI
                     string sCurVNO = objTrans.Header.DocNo;
                     int iTransDate = objTrans.Header.Date;
                     string sAppStartDate = "01-02-2019";
-                    Focus.Common.DataStructs.Date AppStartDate = objBLDate.StringToDate(sAppStartDate);
+                    Common.DataStructs.Date AppStartDate = objBLDate.StringToDate(sAppStartDate);
                     int iValidFromDate = objGSTpref.iRCMMonthlyAppDate;
                     // Vouchers dated before the RCM applicability date chosen in preferences never
                     // produced self-invoices, so they are skipped.
                     if (iTransDate < iValidFromDate)
                     {
-                        Focus.Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [ClsDradeVel] ReverseChargeExceed : The reverse charge mechanism should work only after selected date under Enable Self-Invoice posting for RCM services under Section 9(3).");
+                        Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [ClsDradeVel] ReverseChargeExceed : The reverse charge mechanism should work only after selected date under Enable Self-Invoice posting for RCM services under Section 9(3).");
                         return true;
                     }
 
-                    System.Collections.Generic.List<Focus.Common.DataStructs.IdNameTag> lstRCM= objBLPref.GetRCMVouchersSections(CompID, ref sError);
+                    System.Collections.Generic.List<Common.DataStructs.IdNameTag> lstRCM= objBLPref.GetRCMVouchersSections(CompID, ref sError);
                     if (lstRCM != null)
                     {
                         // In the RCM mappings, Tag 2 marks the self-invoice voucher type, 0 a
@@ -82,7 +84,7 @@ namespace DradeVel.UI
                         // falls through and returns true without doing anything.
                         if (lstRCM.Where(x => Convert.ToInt32(x.Tag) == 2).Count() > 0)
                         {
-                            System.Collections.Generic.List<Focus.Common.DataStructs.IdNameTag> lstRMCVouchers1 = lstRCM.Where(x => x.ID == iVoucherType).ToList();
+                            System.Collections.Generic.List<Common.DataStructs.IdNameTag> lstRMCVouchers1 = lstRCM.Where(x => x.ID == iVoucherType).ToList();
                             // Only voucher types mapped for RCM are processed. An unmapped type is
                             // logged and treated as success so that the delete goes ahead.
                             if (lstRMCVouchers1.Count > 0)
@@ -117,7 +119,7 @@ namespace DradeVel.UI
                                             }
                                             else
                                             {
-                                                Focus.Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [ClsDradeVel] ReverseChargeExceed : " + "FATag is not defined");
+                                                Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [ClsDradeVel] ReverseChargeExceed : " + "FATag is not defined");
                                                 return false;
                                             }
                                         }
@@ -138,7 +140,7 @@ namespace DradeVel.UI
                                                     }
                                                     else
                                                     {
-                                                       Focus.Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [ClsDradeVel] ReverseChargeExceed : " + "FATag is not defined");
+                                                       Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [ClsDradeVel] ReverseChargeExceed : " + "FATag is not defined");
                                                         return false;
                                                     }
                                                 }
@@ -193,7 +195,7 @@ namespace DradeVel.UI
                                         {
                                             if (arrTransBody[i].BodyExtra != null)
                                             {
-                                                System.Collections.Generic.List<Focus.Common.DataStructs.IdNamePair> lstdata = arrTransBody[i].BodyExtra.ToList().Where(x => x.ID == iItemFieldid).ToList();
+                                                System.Collections.Generic.List<Common.DataStructs.IdNamePair> lstdata = arrTransBody[i].BodyExtra.ToList().Where(x => x.ID == iItemFieldid).ToList();
                                                 if (lstdata.Count > 0)
                                                 {
                                                     lstIDNames.Add(new FControls.IDName { ID = i + 1, Name = Convert.ToString(lstdata[0].Tag) });
@@ -239,7 +241,7 @@ namespace DradeVel.UI
                                         // recalculated and the delete goes ahead.
                                         if (lstAccDetails.Where(x => string.IsNullOrEmpty(x.GSTIN.Trim())).Count() == 0)
                                         {
-                                            Focus.Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [ClsDradeVel] ReverseChargeDelete : Selected customer GSTIN must be empty.");
+                                            Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [ClsDradeVel] ReverseChargeDelete : Selected customer GSTIN must be empty.");
                                             return true;
                                         }
                                     }
@@ -279,7 +281,7 @@ namespace DradeVel.UI
                                     // allowed with no recalculation.
                                     if (objGSTpref.bRCMMonthlycalculate == 0)
                                     {
-                                        Focus.Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [ClsDradeVel] ReverseChargeDelete : Self-Invoice Monthly data not enabled in Preferences level.");
+                                        Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [ClsDradeVel] ReverseChargeDelete : Self-Invoice Monthly data not enabled in Preferences level.");
                                         return true;
                                     }
                                     DateTime dtTransDate = Convert.ToDateTime(objBLDate.IntToDateTime(objTrans.Header.Date));
@@ -297,7 +299,7 @@ namespace DradeVel.UI
                                 {
                                     if (objGSTpref.bRCMCalculate == 0)
                                     {
-                                        Focus.Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [ClsDradeVel] ReverseChargeDelete : Self-Invoice Daily data not enabled in Preferences level.");
+                                        Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [ClsDradeVel] ReverseChargeDelete : Self-Invoice Daily data not enabled in Preferences level.");
                                         return true;
                                     }
                                 }
@@ -335,7 +337,7 @@ namespace DradeVel.UI
                                                 int iRes = objBLPref.DeleteRowSelfInvoicesVoucher(CompID, iBook, iLedVtype, sVno, sNewVno, null, false);
                                                 if (iRes == 1)
                                                 {
-                                                    Focus.Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [ClsDradeVel] ReverseChargeDelete : Voucher Deleted.");
+                                                    Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [ClsDradeVel] ReverseChargeDelete : Voucher Deleted.");
                                                     return true;
                                                 }
                                                 else
@@ -373,7 +375,7 @@ namespace DradeVel.UI
                                                 curPurchases += arrTransBody[i].OrigAmount;
                                             }
                                         }
-                                        System.Collections.Generic.List<Focus.Common.DataStructs.IdNameTag> lstPurchases;
+                                        System.Collections.Generic.List<Common.DataStructs.IdNameTag> lstPurchases;
 
 
                                         // Existing RCM amounts are gathered from every
@@ -411,7 +413,7 @@ namespace DradeVel.UI
                                         }
 
                                         selectCount = 0;
-                                        System.Collections.Generic.List<Focus.Common.DataStructs.IdNameTag> lstPayment;
+                                        System.Collections.Generic.List<Common.DataStructs.IdNameTag> lstPayment;
                                         lstPayment = lstRCM.Where(x => Convert.ToInt32(x.Tag) == 1).ToList();
                                         if (lstPayment.Count > 0)
                                         {
@@ -478,19 +480,19 @@ namespace DradeVel.UI
                                                 // final true.
                                                 if (iLedVtype > 0 && !string.IsNullOrEmpty(sAddedVnos))
                                                 {
-                                                    Focus.Common.DataStructs.Output op = Focus.Conn.Connection.CallServeRequest(Focus.Common.DataStructs.ServiceType.TransactionService, Focus.Common.DataStructs.TransMethods.DeleteVouchers, iLedVtype, sAddedVnos, Convert.ToInt32(System.Windows.Application.Current.Properties["LogId"]));
+                                                    Common.DataStructs.Output op = Conn.Connection.CallServeRequest(Common.DataStructs.ServiceType.TransactionService, Common.DataStructs.TransMethods.DeleteVouchers, iLedVtype, sAddedVnos, Convert.ToInt32(System.Windows.Application.Current.Properties["LogId"]));
                                                     Focus.Transactions.DataStructs.VoucherDeleteStatus resDelete = op.ReturnData as Focus.Transactions.DataStructs.VoucherDeleteStatus;
                                                     // A failed delete of the self-invoice is logged but
                                                     // still returns true, so the user's voucher delete
                                                     // is not blocked by it.
                                                     if (resDelete.Deleted)
                                                     {
-                                                        Focus.Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [URDealerPurchase] ReverseChargeDelete :  Self Invoices data updated successfully.");
+                                                        Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [URDealerPurchase] ReverseChargeDelete :  Self Invoices data updated successfully.");
                                                         return true;
                                                     }
                                                     else
                                                     {
-                                                        Focus.Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [URDealerPurchase] ReverseChargeDelete :  Self Invoices data updated failed - " + resDelete.Errors[0].ToString());
+                                                        Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [URDealerPurchase] ReverseChargeDelete :  Self Invoices data updated failed - " + resDelete.Errors[0].ToString());
                                                         return true;
                                                     }
                                                 }
@@ -519,23 +521,23 @@ namespace DradeVel.UI
                                                         int iLedVtype = lstRCM.Where(x => Convert.ToInt32(x.Tag) == 2).ToList()[0].ID;
                                                         if (iLedVtype > 0 && !string.IsNullOrEmpty(sAddedVnos))
                                                         {
-                                                            Focus.Common.DataStructs.Output op = Focus.Conn.Connection.CallServeRequest(Focus.Common.DataStructs.ServiceType.TransactionService, Focus.Common.DataStructs.TransMethods.DeleteVouchers, iLedVtype, sAddedVnos, Convert.ToInt32(System.Windows.Application.Current.Properties["LogId"]));
+                                                            Common.DataStructs.Output op = Conn.Connection.CallServeRequest(Common.DataStructs.ServiceType.TransactionService, Common.DataStructs.TransMethods.DeleteVouchers, iLedVtype, sAddedVnos, Convert.ToInt32(System.Windows.Application.Current.Properties["LogId"]));
                                                             Focus.Transactions.DataStructs.VoucherDeleteStatus resDelete = op.ReturnData as Focus.Transactions.DataStructs.VoucherDeleteStatus;
                                                             if (resDelete.Deleted)
                                                             {
-                                                                Focus.Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [URDealerPurchase] ReverseChargeDelete :  Self Invoices data updated successfully.");
+                                                                Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [URDealerPurchase] ReverseChargeDelete :  Self Invoices data updated successfully.");
                                                                 return true;
                                                             }
                                                             else
                                                             {
-                                                                Focus.Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [URDealerPurchase] ReverseChargeDelete :  Self Invoices data updated failed - " + resDelete.Errors[0].ToString());
+                                                                Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [URDealerPurchase] ReverseChargeDelete :  Self Invoices data updated failed - " + resDelete.Errors[0].ToString());
                                                                 return true;
                                                             }
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        Focus.Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [URDealerPurchase] ReverseChargeDelete : Data updated failed ");
+                                                        Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [URDealerPurchase] ReverseChargeDelete : Data updated failed ");
                                                         return false;
                                                     }
                                                 }
@@ -557,7 +559,7 @@ namespace DradeVel.UI
                                             int iRes = objBLPref.DeleteRowSelfInvoicesVoucher(CompID, iBook, iLedVtype, sAddedVnos, sNewVno, null, false);
                                             if (iRes == 1)
                                             {
-                                                Focus.Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [ClsDradeVel] ReverseChargeDelete : Voucher Deleted.");
+                                                Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [ClsDradeVel] ReverseChargeDelete : Voucher Deleted.");
                                                 return true;
                                             }
                                             else
@@ -572,7 +574,7 @@ namespace DradeVel.UI
                             }
                             else
                             {
-                                Focus.Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [ClsDradeVel] ReverseChargeDelete : Vouchers mapping not found. ");
+                                Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [ClsDradeVel] ReverseChargeDelete : Vouchers mapping not found. ");
                                 return true;
                             }
                         }
@@ -587,7 +589,7 @@ namespace DradeVel.UI
             catch (Exception ex)
             {
                 FControls.FMessageBox.Show(ex.Message, AppCaption, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
-                Focus.Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [ClsDradeVel] ReverseChargeDelete : " + ex.Message);
+                Common.DataStructs.FConvert.LogFile(AppFN, DateTime.Now.ToString() + " [ClsDradeVel] ReverseChargeDelete : " + ex.Message);
                 bRes = false;
             }
             return bRes;

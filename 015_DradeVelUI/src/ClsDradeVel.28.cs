@@ -17,6 +17,7 @@ using Focus.Transactions.DataStructs;
 using Focus.TranSettings.DataStructs;
 using FControls;
 using TaxPayerTypes = DradeVel.DataStructs.TypeofTaxpayer;
+using GSTN = Focus.GSTN;
 namespace DradeVel.UI
 {
     /// <summary>
@@ -657,8 +658,8 @@ namespace DradeVel.UI
         /// <returns> 0(Success),1(Fail)</returns>
         private int GetGetTaxPayerAPIData(int CompanyId)
         {
-            Focus.GSTN.API.Clients.EWayBill objEWBBL = new Focus.GSTN.API.Clients.EWayBill();
-            string URL = Focus.GSTN.API.GSTNConstants.EInvoiceDashboardURL;
+            GSTN.API.Clients.EWayBill objEWBBL = new GSTN.API.Clients.EWayBill();
+            string URL = GSTN.API.GSTNConstants.EInvoiceDashboardURL;
             string GSTIN = string.Empty;
             string CDID = objBLGen.GETFocus_CDID(false);
             long iCDID = 0;
@@ -669,11 +670,11 @@ namespace DradeVel.UI
             // The GSTIN is looked up by the company id minus the year id, as returned by
             // FConvert.GetYearId.
             GSTIN = FConvert.CompanyCodeFromId(CompanyId - iYearID);
-            Focus.GSTN.API.Clients.EWayBill objCheckClient = new Focus.GSTN.API.Clients.EWayBill();
-            Focus.GSTN.API.Models.EWayBill.CheckTaxpayer objTaxpayerParams = new Focus.GSTN.API.Models.EWayBill.CheckTaxpayer();
+            GSTN.API.Clients.EWayBill objCheckClient = new GSTN.API.Clients.EWayBill();
+            GSTN.API.Models.EWayBill.CheckTaxpayer objTaxpayerParams = new GSTN.API.Models.EWayBill.CheckTaxpayer();
             objTaxpayerParams.iCDIDNo = iCDID;
             objTaxpayerParams.sGSTINNo = GSTIN;
-            string CheckTaxpayerURL = Focus.GSTN.API.GSTNConstants.Check_TaxpayerURL;
+            string CheckTaxpayerURL = GSTN.API.GSTNConstants.Check_TaxpayerURL;
             objTaxpayerParams.iCheckEnable = (int)FrameWorkEnums.BackgroundTask.BackgroundTaskSalesInvEdit;
             //to check if taxpayer is available or not
             Focus.GSTN.API.Models.EWayBill.FResult objFResultClient = objCheckClient.Check_Taxpayer(CheckTaxpayerURL, objTaxpayerParams);

@@ -7,6 +7,7 @@ using DradeVel.BL;
 using Focus.Common.DataStructs;
 using FControls;
 using Focus.TranSettings.DataStructs;
+using Transactions = Focus.Transactions;
 
 namespace DradeVel.UI
 {
@@ -680,7 +681,7 @@ namespace DradeVel.UI
                                         int iOldCurrencyId = objTrans.BodyData[0].CurrencyId;
                                         IdNamePair[] arrOldTags = objTrans.BodyData[0].Tags;
                                         List<IdNamePair> lstOldTags = arrOldTags.ToList();
-                                        List<Focus.Transactions.DataStructs.TransBody> lstBodyOld = objTrans.BodyData.ToList();
+                                        List<Transactions.DataStructs.TransBody> lstBodyOld = objTrans.BodyData.ToList();
                                         List<IdNamePair> arrBodyExtraold = arrBodyold[0].BodyExtra.ToList();
                                         // One body row is made per confirmed tax line, plus one
                                         // leading row when an advance adjustment was found. The

@@ -21,6 +21,8 @@ using System.Linq;
 using System.Web.Script.Serialization;
 using System.Windows;
 using System.Windows.Input;
+using Common = Focus.Common;
+using GSTN = Focus.GSTN;
 
 namespace DradeVel.UI
 {
@@ -286,7 +288,7 @@ namespace DradeVel.UI
                                                 rInvParam.iFocusCDID = iFocusCDIDCancel;
                                                 rInvParam.iVoucherType = iVoucherType;
                                                 rInvParam.sVoucherNo = sVoucherNo;
-                                                rInvParam.sCompanyCode = Focus.Common.DataStructs.FConvert.CompanyCodeFromId(iCompanyId);
+                                                rInvParam.sCompanyCode = Common.DataStructs.FConvert.CompanyCodeFromId(iCompanyId);
                                                 rInvParam.sUserName = objGSTEInvoicePref.sUserName;
                                                 rInvParam.sPassword = objGSTEInvoicePref.sPassword;
                                                 rInvParam.sGSTIN = objGSTEInvoicePref.sGSTIN;
@@ -297,7 +299,7 @@ namespace DradeVel.UI
                                                 // active.
                                                 if (!string.IsNullOrWhiteSpace(objEInvoiceStatus.sEInvIRN))
                                                 {
-                                                    Focus.GSTN.API.Models.EWayBill.eInvoiceApiResultJWS eInvByIrnResp = new Focus.GSTN.API.Models.EWayBill.eInvoiceApiResultJWS();
+                                                    GSTN.API.Models.EWayBill.eInvoiceApiResultJWS eInvByIrnResp = new GSTN.API.Models.EWayBill.eInvoiceApiResultJWS();
                                                     bool bIrnByIrnResp = objInv.EInvoiceGETIRNDetailsAPI(rInvParam, objEInvoiceStatus.sEInvIRN, ref eInvByIrnResp, ref sError);
                                                     if (bIrnByIrnResp == true)
                                                     {
@@ -403,13 +405,13 @@ namespace DradeVel.UI
                                                     // "CANEWB" action.
                                                     if (!string.IsNullOrWhiteSpace(sUserName) && !string.IsNullOrWhiteSpace(sPassword))
                                                     {
-                                                        Focus.GSTN.API.Models.EWayBill.EwaybillResponse ewbApiResp = new Focus.GSTN.API.Models.EWayBill.EwaybillResponse();
+                                                        GSTN.API.Models.EWayBill.EwaybillResponse ewbApiResp = new GSTN.API.Models.EWayBill.EwaybillResponse();
                                                         rInvParam.sUserName = sUserName;
                                                         rInvParam.sPassword = sPassword;
                                                         rInvParam.sGSTIN = sEWBGSTIN;
 
                                                         bool bIsCancel = true;
-                                                        Focus.GSTN.API.Models.EWayBill.GetEWayBillDetails AuthTokeneWayDetByEWayresponse1 = new Focus.GSTN.API.Models.EWayBill.GetEWayBillDetails();
+                                                        GSTN.API.Models.EWayBill.GetEWayBillDetails AuthTokeneWayDetByEWayresponse1 = new GSTN.API.Models.EWayBill.GetEWayBillDetails();
                                                         // The e-waybill status is looked up by the stored
                                                         // e-waybill number. If it is already inactive, only
                                                         // the local reason "7" is written and no cancel call
@@ -460,7 +462,7 @@ namespace DradeVel.UI
                                                         // attempted.
                                                         if (!string.IsNullOrWhiteSpace(objEInvoiceStatus.sEInvIRN))
                                                         {
-                                                            Focus.GSTN.API.Models.EWayBill.eInvEwaybillStatus eInvEwayBy = new Focus.GSTN.API.Models.EWayBill.eInvEwaybillStatus();
+                                                            GSTN.API.Models.EWayBill.eInvEwaybillStatus eInvEwayBy = new GSTN.API.Models.EWayBill.eInvEwaybillStatus();
                                                             bool bIsBYIRN = objInv.EInvoiceGETEWBDetailsByIRNAPI(rInvParam, objEInvoiceStatus.sEInvIRN, ref eInvEwayBy, ref sError);
                                                             if (bIsBYIRN == true)
                                                             {
@@ -615,7 +617,7 @@ namespace DradeVel.UI
                                                         // an empty note list.
                                                         if (bViewExists == true)
                                                         {
-                                                            Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] GenerateEInvoice : Body Item field not created.");
+                                                            Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] GenerateEInvoice : Body Item field not created.");
                                                             bCanBreak = true;
                                                             break;
                                                         }
@@ -623,7 +625,7 @@ namespace DradeVel.UI
                                                 }
                                                 else
                                                 {
-                                                    Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] GenerateEInvoice : Credit/Debit Note data empty.");
+                                                    Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] GenerateEInvoice : Credit/Debit Note data empty.");
                                                     bCanBreak = true;
                                                     break;
                                                 }
@@ -643,7 +645,7 @@ namespace DradeVel.UI
                                                     // B2C note supply types are never sent for an IRN.
                                                     if (sSupType == "B2CS" || sSupType == "B2CL")
                                                     {
-                                                        Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] GenerateEInvoice : e-Invoice not generated for  B2CS and B2CL.");
+                                                        Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] GenerateEInvoice : e-Invoice not generated for  B2CS and B2CL.");
                                                         bCanBreak = true;
                                                         break;
                                                     }
@@ -783,7 +785,7 @@ namespace DradeVel.UI
                                                 lstEInvPref = objInv.GetEInvoicePreferencesData(iCompanyId, ref tRetval, ref sError);
                                                 if (lstEInvPref == null || lstEInvPref.Count <= 0)
                                                 {
-                                                    Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] Generatee-Invoice : E-Invoice Preferences view data not exists.");
+                                                    Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] Generatee-Invoice : E-Invoice Preferences view data not exists.");
                                                 }
 
                                                 // The ECM GSTIN is filled only when the taxpayer
@@ -1092,7 +1094,7 @@ namespace DradeVel.UI
                                             {
                                                 if (!string.IsNullOrEmpty(sError))
                                                 {
-                                                    Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] GenerateEInvoice : Validate EInvoice Schema Error : " + sError);
+                                                    Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] GenerateEInvoice : Validate EInvoice Schema Error : " + sError);
                                                 }
 
                                                 string strMs = @"EInvoice Schema Validation Failed. Do you want to see the error log?";
@@ -1124,7 +1126,7 @@ namespace DradeVel.UI
                                                 rInvParam.iFocusCDID = iFocusCDID;
                                                 rInvParam.iVoucherType = iVoucherType;
                                                 rInvParam.sVoucherNo = sVoucherNo;
-                                                rInvParam.sCompanyCode = Focus.Common.DataStructs.FConvert.CompanyCodeFromId(iCompanyId);
+                                                rInvParam.sCompanyCode = Common.DataStructs.FConvert.CompanyCodeFromId(iCompanyId);
                                                 rInvParam.sUserName = objGSTEInvoicePref.sUserName;
                                                 rInvParam.sPassword = objGSTEInvoicePref.sPassword;
                                                 rInvParam.sGSTIN = objGSTEInvoicePref.sGSTIN;
@@ -1135,7 +1137,7 @@ namespace DradeVel.UI
                                                 // local format check.
                                                 if (bEwbIRN || Session.EWBIRNboth)
                                                 {
-                                                    Focus.GSTN.API.Models.EWayBill.eInvGetGSTINDetails eInvGstnResp = new Focus.GSTN.API.Models.EWayBill.eInvGetGSTINDetails();
+                                                    GSTN.API.Models.EWayBill.eInvGetGSTINDetails eInvGstnResp = new GSTN.API.Models.EWayBill.eInvGetGSTINDetails();
                                                     sError = string.Empty;
                                                     List<IDName> liGST = new List<IDName>();
                                                     if (!string.IsNullOrWhiteSpace(rInvParam.sGSTIN))
@@ -1493,16 +1495,16 @@ namespace DradeVel.UI
                                                                                         // the result.
                                                                                         if (nEmailstatus > 0)
                                                                                         {
-                                                                                            Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] GenerateEInvoice : E-Invoice email success (" + sIRN1 + ")");
+                                                                                            Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] GenerateEInvoice : E-Invoice email success (" + sIRN1 + ")");
                                                                                         }
                                                                                         else
                                                                                         {
-                                                                                            Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] GenerateEInvoice : E-Invoice email falied (" + sIRN1 + ")");
+                                                                                            Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] GenerateEInvoice : E-Invoice email falied (" + sIRN1 + ")");
                                                                                         }
                                                                                     }
                                                                                     else
                                                                                     {
-                                                                                        Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] GenerateEInvoice : E-Invoice email json path not exists.");
+                                                                                        Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] GenerateEInvoice : E-Invoice email json path not exists.");
                                                                                     }
 
                                                                                 }
@@ -1510,13 +1512,13 @@ namespace DradeVel.UI
                                                                                 {
                                                                                     if (!string.IsNullOrEmpty(sError))
                                                                                     {
-                                                                                        Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] GenerateEInvoice : E-Invoice email json error - " + sError);
+                                                                                        Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] GenerateEInvoice : E-Invoice email json error - " + sError);
                                                                                     }
                                                                                 }
                                                                             }
                                                                             else
                                                                             {
-                                                                                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] GenerateEInvoice : E-Invoice email not defined (" + sIRN1 + ")");
+                                                                                Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] GenerateEInvoice : E-Invoice email not defined (" + sIRN1 + ")");
 
                                                                             }
 
@@ -1654,12 +1656,12 @@ namespace DradeVel.UI
                                         }
                                         else
                                         {
-                                            Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] GenerateEInvoice : E-Invoice Voucher view data not exists.");
+                                            Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] GenerateEInvoice : E-Invoice Voucher view data not exists.");
                                         }
                                     }
                                     else
                                     {
-                                        Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] GenerateEInvoice : E-Invoice Voucher view data not exists.");
+                                        Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] GenerateEInvoice : E-Invoice Voucher view data not exists.");
                                     }
                                 }
 
@@ -1678,7 +1680,7 @@ namespace DradeVel.UI
                 // Any exception, including a bad conversion of an extra field, is shown and
                 // logged, and makes the method return false.
                 FMessageBox.Show(ex.Message, "DradeVel", MessageBoxButton.OK, MessageBoxImage.Error);
-                Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] GenerateEInvoice : " + ex.Message);
+                Common.DataStructs.FConvert.LogFile("Focus8GSTEInvoice.log", DateTime.Now.ToString() + " [ClsDradeVel] GenerateEInvoice : " + ex.Message);
                 bResult = false;
             }
             return bResult;

@@ -17,6 +17,7 @@ using Focus.TranSettings.DataStructs;
 using Page = System.Windows.Controls.Page;
 using Point = System.Windows.Point;
 using System.Xml.Serialization;
+using Common = Focus.Common;
 
 namespace DradeVel.UI
 
@@ -61,7 +62,7 @@ namespace DradeVel.UI
                 FControls.FMessageBox.Show(Ex.Message, "BeldaVik", MessageBoxButton.OK, MessageBoxImage.Error);
                 // The log tag reads "PostNotesTax", not the method name, so search for that text
                 // when tracing credit-note failures.
-                Focus.Common.DataStructs.FConvert.LogFile("BeldaVikUI.log", DateTime.Now.ToString() + " [ClsDradeVel] " + "PostNotesTax : " + Ex.Message);
+                Common.DataStructs.FConvert.LogFile("BeldaVikUI.log", DateTime.Now.ToString() + " [ClsDradeVel] " + "PostNotesTax : " + Ex.Message);
                 return false;
             }
         }
@@ -93,7 +94,7 @@ namespace DradeVel.UI
             catch (Exception Ex)
             {
                 FControls.FMessageBox.Show(Ex.Message, "BeldaVik", MessageBoxButton.OK, MessageBoxImage.Error);
-                Focus.Common.DataStructs.FConvert.LogFile("BeldaVikUI.log", DateTime.Now.ToString() + " [ClsDradeVel] " + "PostDNotesTax : " + Ex.Message);
+                Common.DataStructs.FConvert.LogFile("BeldaVikUI.log", DateTime.Now.ToString() + " [ClsDradeVel] " + "PostDNotesTax : " + Ex.Message);
                 return false;
             }
         }
