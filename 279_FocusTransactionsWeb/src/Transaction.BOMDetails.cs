@@ -1,5 +1,4 @@
 using System.Linq;
-using DravaTra.BL;
 using Focus.MRP.DataStructs;
 using BOMExplodedDataFirstLevel = Focus.CoreMasters.DataStructs.BOMExplodedDataFirstLevel;
 
@@ -20,9 +19,7 @@ namespace Focus.Transactions.Web
             int iCompanyId = GetCompanyId(strSessionId);
             int iProductId = iProductOrVariant > 0 ? (int)iProductOrVariant : 0;
             int iVariantId = iProductOrVariant > 0 ? ClassFactory.Instance.CreateRoutingObject().GetVatientIdFromProduct(iProductId, iCompanyId) : (int)-iProductOrVariant;
-            BOMDefinition objBOModels = new BOMDefinition();
-            objBOModels.m_objCalType = GetCalType(strSessionId);
-            BOMExplodedDataFirstLevel[] arrLines = objBOModels.GetBOMExplodedDataAtFirstLevel(iProductId, iVariantId, dQuantity, iCompanyId);
+            BOMExplodedDataFirstLevel[] arrLines = GetBOMExplodedDataAtFirstLevel(iProductId, iVariantId, dQuantity, strSessionId);
             Focus.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
             objTrans.m_objCalType = GetCalType(strSessionId);
             decimal dTotalCost = 0;
