@@ -21,19 +21,7 @@ namespace Focus.RD.BL
         {
             DataTable dt = Table(DatabaseWrapper.GetDatabase(iCompanyId), null,
                 string.Format("select iLayoutId, sLayout, iReportId, sHtml from cCore_InvoiceLayout{0} where iLayoutId = @p0", FConvert.GetSuffix(iCompanyId)), iLayoutId);
-            if (dt.Rows.Count == 0)
-                return null;
-            DataRow dr = dt.Rows[0];
-            return new LayoutInformation
-            {
-                LayoutId = ToInt(dr["iLayoutId"]),
-                Layout = new _Reports
-                {
-                    Name = Convert.ToString(dr["sLayout"]),
-                    ReportId = ToInt(dr["iReportId"]),
-                    Html = dr["sHtml"] == DBNull.Value ? string.Empty : Convert.ToString(dr["sHtml"])
-                }
-            };
+            return dt.Rows.Count == 0 ? null : ReadLayout(dt.Rows[0]);
         }
 
         /// <summary>
@@ -47,20 +35,23 @@ namespace Focus.RD.BL
                 string.Format("select iLayoutId, sLayout, iReportId, sHtml from cCore_InvoiceLayout{0} where iReportId = @p0", FConvert.GetSuffix(iCompanyId)), iReportId);
             LayoutInformation[] arrLayouts = new LayoutInformation[dt.Rows.Count];
             for (int i = 0; i < dt.Rows.Count; i++)
-            {
-                DataRow dr = dt.Rows[i];
-                arrLayouts[i] = new LayoutInformation
-                {
-                    LayoutId = ToInt(dr["iLayoutId"]),
-                    Layout = new _Reports
-                    {
-                        Name = Convert.ToString(dr["sLayout"]),
-                        ReportId = ToInt(dr["iReportId"]),
-                        Html = dr["sHtml"] == DBNull.Value ? string.Empty : Convert.ToString(dr["sHtml"])
-                    }
-                };
-            }
+                arrLayouts[i] = ReadLayout(dt.Rows[i]);
             return arrLayouts;
+        }
+
+        /// <summary>A layout row (iLayoutId, sLayout, iReportId, sHtml) as a LayoutInformation.</summary>
+        private static LayoutInformation ReadLayout(DataRow dr)
+        {
+            return new LayoutInformation
+            {
+                LayoutId = ToInt(dr["iLayoutId"]),
+                Layout = new _Reports
+                {
+                    Name = Convert.ToString(dr["sLayout"]),
+                    ReportId = ToInt(dr["iReportId"]),
+                    Html = dr["sHtml"] == DBNull.Value ? string.Empty : Convert.ToString(dr["sHtml"])
+                }
+            };
         }
     }
 }
