@@ -1,10 +1,10 @@
 namespace DradeVel.UI
 {
     /// <summary>
-    /// The bit of a voucher field's id that marks a header extra field (0x04000000, as ClsDradeVel.31 ORs it in by hand).
+    /// The bit of a voucher field's id that marks a header extra field (StaticResources' bit, as ClsDradeVel.31 ORs it in by hand).
     /// </summary>
     public enum FieldDimIndex
     {
-        VoucherSpecific = 0x04000000
+        VoucherSpecific = (int)Focus.Transactions.UI.StaticResources.DefaultFieldIDs.IDIsBillFirstAttributes
     }
 }

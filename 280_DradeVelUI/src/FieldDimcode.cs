@@ -1,10 +1,10 @@
 namespace DradeVel.UI
 {
     /// <summary>
-    /// The bit of a voucher field's id that marks a body extra field (0x01000000, as 013's preferences set it).
+    /// The bit of a voucher field's id that marks a body extra field (StaticResources' bit, as 013's preferences set it).
     /// </summary>
     public enum FieldDimcode
     {
-        Body = 0x01000000
+        Body = (int)Focus.Transactions.UI.StaticResources.DefaultFieldIDs.IDIsBodyAttributes
     }
 }
