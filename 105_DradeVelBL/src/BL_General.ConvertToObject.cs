@@ -1,4 +1,3 @@
-using System;
 using System.Data;
 
 namespace DradeVel.BL
@@ -10,21 +9,12 @@ namespace DradeVel.BL
     public partial class BL_General
     {
         /// <summary>
-        /// A new T whose properties take the first table's first row's columns of the same name
-        /// (DBNull leaves the default), as DataImportExportW.ConvertToList does for each row.
+        /// The first table's first row as a T (ConvertToList's mapping: the properties take the
+        /// columns of the same name, DBNull leaves the default).
         /// </summary>
         public T ConvertToObject<T>(DataSet ds)
         {
-            T objT = Activator.CreateInstance<T>();
-            DataRow row = ds.Tables[0].Rows[0];
-            foreach (var pro in typeof(T).GetProperties())
-            {
-                if (ds.Tables[0].Columns.Contains(pro.Name) && row[pro.Name] != DBNull.Value && pro.CanWrite)
-                {
-                    pro.SetValue(objT, Convert.ChangeType(row[pro.Name], Nullable.GetUnderlyingType(pro.PropertyType) ?? pro.PropertyType));
-                }
-            }
-            return objT;
+            return ConvertToList<T>(ds)[0];
         }
     }
 }
