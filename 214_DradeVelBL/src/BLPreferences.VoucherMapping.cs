@@ -69,20 +69,12 @@ namespace DradeVel.BL
         {
             try
             {
-                string[] arrIds = sEInvoiceSIds.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 List<object> lstParams = new List<object>();
-                List<string> lstNames = new List<string>();
-                for (int i = 0; i < arrIds.Length; i++)
-                {
-                    lstNames.Add("@iEInvoiceSId" + i);
-                    lstParams.Add("@iEInvoiceSId" + i);
-                    lstParams.Add(Convert.ToInt32(arrIds[i].Trim()));
-                }
-                if (lstNames.Count == 0)
+                string sIds = IdParameters(sEInvoiceSIds, "@iEInvoiceSId", lstParams);
+                if (sIds.Length == 0)
                 {
                     return 0;
                 }
-                string sIds = string.Join(",", lstNames);
                 DataSet ds = new BL_Registry().GetData(string.Format(@"set xact_abort on
                     begin tran
                     delete from cGST_EInvoiceSectiondetails_{0} where iEInvoiceSId in ({1})
