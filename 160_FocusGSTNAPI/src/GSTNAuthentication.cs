@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Net;
-using System.Text;
 using System.Web.Script.Serialization;
 using Focus.GSTN.API.Models.Auth;
 
@@ -49,40 +47,18 @@ namespace Focus.GSTN.API
         private GSTNResult<T> Post<T>(object objRequest)
         {
             GSTNResult<T> objResult = new GSTNResult<T>();
+            int iStatusCode = 0;
             try
             {
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(GSTNConstants.GSTN_Authenticationurl);
-                request.Method = "POST";
-                request.Accept = "application/json";
-                request.ContentType = "application/json";
-                byte[] bytes = Encoding.UTF8.GetBytes(m_js.Serialize(objRequest));
-                request.ContentLength = bytes.Length;
-                using (Stream stream = request.GetRequestStream())
-                {
-                    stream.Write(bytes, 0, bytes.Length);
-                }
-                HttpWebResponse response;
-                try
-                {
-                    response = (HttpWebResponse)request.GetResponse();
-                }
-                catch (WebException ex) when (ex.Response != null)
-                {
-                    response = (HttpWebResponse)ex.Response;
-                }
-                using (response)
-                using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
-                {
-                    objResult.HttpStatusCode = (int)response.StatusCode;
-                    string sAnswer = reader.ReadToEnd();
-                    objResult.Data = m_js.Deserialize<T>(sAnswer);
-                    objResult.Message = objResult.HttpStatusCode == (int)HttpStatusCode.OK ? string.Empty : sAnswer;
-                }
+                string sAnswer = Clients.EWayBill.Send("POST", GSTNConstants.GSTN_Authenticationurl, m_js.Serialize(objRequest), out iStatusCode);
+                objResult.Data = m_js.Deserialize<T>(sAnswer);
+                objResult.Message = iStatusCode == (int)HttpStatusCode.OK ? string.Empty : sAnswer;
             }
             catch (Exception ex)
             {
                 objResult.Message = ex.Message;
             }
+            objResult.HttpStatusCode = iStatusCode;
             return objResult;
         }
     }

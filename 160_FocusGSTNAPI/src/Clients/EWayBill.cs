@@ -204,6 +204,13 @@ namespace Focus.GSTN.API.Clients
 
         private static string Send(string sMethod, string sUrl, string sBody)
         {
+            int iStatusCode;
+            return Send(sMethod, sUrl, sBody, out iStatusCode);
+        }
+
+        /// <summary>Sends the request and reads the answer (an error answer too), its HTTP status in iStatusCode.</summary>
+        internal static string Send(string sMethod, string sUrl, string sBody, out int iStatusCode)
+        {
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(sUrl);
             request.Method = sMethod;
             request.Accept = "application/json";
@@ -226,6 +233,7 @@ namespace Focus.GSTN.API.Clients
             {
                 response = (HttpWebResponse)ex.Response;
             }
+            iStatusCode = (int)response.StatusCode;
             using (response)
             using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
             {
