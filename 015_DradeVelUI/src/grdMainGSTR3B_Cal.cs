@@ -643,7 +643,7 @@ namespace DradeVel.UI
             catch (Exception exp)
             {
                 FControls.FMessageBox.Show(exp.Message, "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
-                global::Almeno.Common.DataStructs.FConvert.LogFile("Almeno8GSTUI.log", DateTime.Now.ToString() + " [grdMainGSTR3B] GetITCReversedData : " + exp.Message.ToString());
+                global::Focus.Common.DataStructs.FConvert.LogFile("Almeno8GSTUI.log", DateTime.Now.ToString() + " [grdMainGSTR3B] GetITCReversedData : " + exp.Message.ToString());
                 // A null return marks failure. The error text has already been shown and logged by
                 // this point, and sErrorMsg is left as it was.
                 return null;

@@ -60,6 +60,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Bulk e-Invoice", () => new DradeVel.UI.grdBulkEInvoice(new int[0], string.Empty)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: e-Way Bills", () => new DradeVel.UI.grdEWayBill(new int[0], string.Empty)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Downloader", () => new DradeVel.UI.wndDownloader()),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-3B", () => new DradeVel.UI.grdMainGSTR3B(string.Empty)),
             // 003_FocusCommonUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
             new KeyValuePair<string, Func<FrameworkElement>>("Rearrange Formula", () => new Focus.Common.UI.wndRearrangeFormula()),
