@@ -12,7 +12,7 @@ namespace DradeVel.DataStructs
     /// Carries one row of small consumer supplies between views. The dates are plain strings and
     /// nothing here checks their format, so any parsing happens wherever these rows are read.
     /// </summary>
-    public class GridB2CSInvoices
+    public partial class GridB2CSInvoices
     {
         public int VType { get; set; }
         public string InvNo { get; set; }
@@ -44,7 +44,7 @@ namespace DradeVel.DataStructs
     /// flags or codes whose values are set elsewhere. Unset ints read 0 and unset strings read
     /// null, so a 0 cannot tell "not set" apart from a real zero.
     /// </summary>
-    public class CDNRCDNURInvoices
+    public partial class CDNRCDNURInvoices
     {
         // BLGSTR2B's rows: the voucher type (VDocTag, iVoucherType), place of supply and state code,
         // IGST charged (1), the document kind
@@ -201,7 +201,7 @@ namespace DradeVel.DataStructs
     /// One report row for the reconciliation grids. The lower-case fields sit next to the
     /// descriptive fields and are stored on their own, so setting one never updates the other.
     /// </summary>
-    public class GSTR1Report
+    public partial class GSTR1Report
     {
         public int iHeaderId { get; set; }
         public string Typeofgrid { get; set; }
@@ -457,7 +457,7 @@ namespace DradeVel.DataStructs
         public double NonGST { get; set; }
     }
 
-    public class VoucherDocs
+    public partial class VoucherDocs
     {
         public int VoucherType { get; set; }
         // the voucher type's name and invoice number the annual return (BLGSTR9.2) keeps for its check
@@ -476,7 +476,7 @@ namespace DradeVel.DataStructs
     /// The voucher number is a string, so any range or count based on it depends on how the caller
     /// turns it into a number; NumericPrefix is kept next to it for that.
     /// </summary>
-    public class ExcelDocsCount
+    public partial class ExcelDocsCount
     {
         public int VoucherType { get; set; }
         public string VoucherNo { get; set; }

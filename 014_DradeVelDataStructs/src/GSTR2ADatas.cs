@@ -670,7 +670,7 @@ namespace DradeVel.DataStructs
         public int CNDNUnit { get; set; }
     }
 
-    public class G2OnlineHSN
+    public partial class G2OnlineHSN
     {
         public int VType { get; set; }
         public string InvNo { get; set; }

@@ -532,7 +532,7 @@ namespace TelbeDex
     /// Advance received (AT) row for returns. Amounts and rates are double, so sums can show tiny
     /// binary rounding errors; round them before display or filing.
     /// </summary>
-    public class ATInvoices
+    public partial class ATInvoices
     {
         public int MultiEntity { get; set; }
         public int iDate { get; set; }
@@ -596,7 +596,7 @@ namespace TelbeDex
     /// Adjustment of an advance against a sales invoice. SalInvNo and SalInvVName identify the
     /// invoice being adjusted.
     /// </summary>
-    public class ATADJInvoices
+    public partial class ATADJInvoices
     {
         public int MultiEntity { get; set; }
         public int iDate { get; set; }
@@ -721,7 +721,7 @@ namespace TelbeDex
     /// port code and shipping bill for exports or the e-commerce fields, stay at their defaults for
     /// the others.
     /// </summary>
-    public class B2BB2CEXPInvoices
+    public partial class B2BB2CEXPInvoices
 {
 public string GSTIN { get; set; }
 public int ValidGSTIN { get; set; }
