@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using System.Linq;
+using DradeVel.BL;
+using DradeVel.DataStructs;
+using Xunit;
+using B2BB2CEXPInvoices = TelbeDex.B2BB2CEXPInvoices;
+using GST3BPaymentofTax = TelbeDex.GST3BPaymentofTax;
+
+namespace Focus.Tests.GST
+{
+    public class GSTR3BSectionsTests
+    {
+        // The period's rows into the GSTR-3B tables (own state 27): taxable sales less a sales
+        // credit note plus an advance in 3.1 (a), exports in (b), exempt in (c), a reverse-charge
+        // purchase in (d) and 4 (A)(3), an inter-state B2C sale in 3.2, a 17(5) purchase reversed
+        // in 4 (B)(1), an exempt purchase from another state in 5.
+        [Fact]
+        public void SectionTotalsFromThePeriodsRows()
+        {
+            List<B2BB2CEXPInvoices> lstSales = new List<B2BB2CEXPInvoices>
+            {
+                new B2BB2CEXPInvoices { BusinessType = "B2B", ProdCategory = "Normal", iPlaceofSupply = 27, TaxableValue = 1000, CGSTAmount = 90, SGSTAmount = 90 },
+                new B2BB2CEXPInvoices { BusinessType = "B2C", ProdCategory = "Normal", PlaceofSupply = "29-Karnataka", iPlaceofSupply = 29, TaxableValue = 500, IGSTAmount = 90 },
+                new B2BB2CEXPInvoices { BusinessType = "EXP", ProdCategory = "Normal", iPlaceofSupply = 96, TaxableValue = 2000 },
+                new B2BB2CEXPInvoices { BusinessType = "B2B", ProdCategory = "Exempted", iPlaceofSupply = 27, TaxableValue = 300 }
+            };
+            List<B2BIMPRCMInvoices> lstPurchases = new List<B2BIMPRCMInvoices>
+            {
+                new B2BIMPRCMInvoices { BusinessType = "B2B", ProdCategory = "Normal", TypeofPurchase = "Taxable Supply(T4)", iState = 27, TaxableValue = 800, CGSTAmount = 40, SGSTAmount = 40 },
+                new B2BIMPRCMInvoices { BusinessType = "B2B", ProdCategory = "Normal", TypeofPurchase = "Ineligible Credit Section 17(5)", iState = 27, TaxableValue = 100, CGSTAmount = 9, SGSTAmount = 9 },
+                new B2BIMPRCMInvoices { BusinessType = "Reverse Charge (UR Dealer)", ProdCategory = "Normal", iState = 27, TaxableValue = 200, CGSTAmount = 18, SGSTAmount = 18 },
+                new B2BIMPRCMInvoices { BusinessType = "B2B", ProdCategory = "Exempted", iState = 24, TaxableValue = 70 }
+            };
+            List<CDNRCDNURInvoices> lstNotes = new List<CDNRCDNURInvoices>
+            {
+                new CDNRCDNURInvoices { Document = "CN-Sales", BusinessType = "B2B", ProdCategory = "Normal", TaxableValue = 100, CGST = 9, SGST = 9 }
+            };
+            List<ATADJAT3BInvoices> lstAT = new List<ATADJAT3BInvoices> { new ATADJAT3BInvoices { TaxableValue = 50, IGSTAmount = 9 } };
+
+            G3BData o = BLReturnsOnline.GetR3BSections(lstSales, lstPurchases, lstNotes, lstAT, new List<ATADJAT3BInvoices>(), 27);
+
+            var s31 = o.lst3BOutwardSuppliesInwardReverseCharge;
+            Assert.Equal(1450, s31[0].TotalTaxablevalue);
+            Assert.Equal(81, s31[0].CGST);
+            Assert.Equal(99, s31[0].IGST);
+            Assert.Equal(2000, s31[1].TotalTaxablevalue);
+            Assert.Equal(300, s31[2].TotalTaxablevalue);
+            Assert.Equal(200, s31[3].TotalTaxablevalue);
+            Assert.Equal("29-Karnataka", o.lst3BInterURCompositionUINSupplies.Single().PlaceofSupply);
+            Assert.Equal(90, o.lst3BInterURCompositionUINSupplies.Single().IGSTAmount);
+            var itc = o.lstGST3BEligibleITC.ToDictionary(x => x.Details, x => x.CGST);
+            Assert.Equal(18, itc["(3) Inward supplies liable to reverse charge (other than 1 & 2 above)"]);
+            Assert.Equal(49, itc["(5) All other ITC"]);
+            Assert.Equal(9, itc["(1) As per rules 38,42 & 43 of CGST Rules and section 17(5)"]);
+            Assert.Equal(58, itc["(C) Net ITC Available (A) - (B)"]);
+            Assert.Equal(70, o.lstGST3BExemptNilNonGSTInward[0].InterStateSupplies);
+        }
+
+        // 6.1: integrated credit pays integrated tax first, then central, then state tax; central
+        // credit never pays state tax; the reverse charge tax is paid in cash.
+        [Fact]
+        public void IntegratedCreditIsSetOffFirstAndReverseChargeIsPaidInCash()
+        {
+            var oTaxable = new TelbeDex.GST3BOutwardSuppliesInwardReverseCharge { IGST = 100, CGST = 50, SGST = 50 };
+            var oZero = new TelbeDex.GST3BOutwardSuppliesInwardReverseCharge();
+            var oRCM = new TelbeDex.GST3BOutwardSuppliesInwardReverseCharge { CGST = 5, SGST = 5 };
+            var oNet = new TelbeDex.GST3BEligibleITC { IGST = 130, CGST = 40 };
+
+            List<GST3BPaymentofTax> lst = BLReturnsOnline.GetR3BPaymentofTax(oTaxable, oZero, oRCM, oNet);
+
+            Assert.Equal(100, lst[0].IGST);
+            Assert.Equal(30, lst[1].IGST);
+            Assert.Equal(20, lst[1].CGST);
+            Assert.Equal(5, lst[1].TaxCessPaidinCash);
+            Assert.Equal(0, lst[2].CGST);
+            Assert.Equal(55, lst[2].TaxCessPaidinCash);
+            Assert.Equal(55, lst[2].TaxPayable);
+        }
+    }
+}
