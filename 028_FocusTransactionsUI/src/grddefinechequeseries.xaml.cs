@@ -93,9 +93,9 @@ namespace Focus.Transactions.UI
             Output result = new Output();
 
             result = GlobalPref.CallServeRequest(TransMethods.GetChequeSeries, optAccount.SelectedID);
-            // ToList throws if the server returns null instead of an array, so the null check
-            // below does not cover that case.
-            arrChequeSeries = ((Focus.Transactions.DataStructs.ChequeSeries[])result.ReturnData).ToList<Focus.Transactions.DataStructs.ChequeSeries>();
+            // ToList throws if the server returns no series array, so the null check below does
+            // not cover that case.
+            arrChequeSeries = ((Focus.Transactions.DataStructs.ChequeSeriesDefinition)result.ReturnData).ChequeSeries.ToList<Focus.Transactions.DataStructs.ChequeSeries>();
             if (arrChequeSeries != null && arrChequeSeries.Count > 0)
             {
                 int iRow = 0;

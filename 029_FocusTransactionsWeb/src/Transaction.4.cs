@@ -452,6 +452,18 @@ namespace Focus.Transactions.Web
                                           strSessionId);
                         return Compression.Convert(new Output { ReturnData = vds });
 
+                    // 015's GST self-invoices delete theirs (DeleteVouchers: voucher type, the
+                    // numbers joined by commas, log id; ClsDradeVel.14): each deleted in turn, the
+                    // status of the last, or of the first that failed
+                    case TransMethods.DeleteVouchers:
+                        VoucherDeleteStatus vdsAll = null;
+                        foreach (string strDelVoucherNo in ((String)((Object[])input.Params)[2]).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                        {
+                            if (vdsAll == null || vdsAll.Deleted)
+                                vdsAll = DeleteVoucher((Int32)((Object[])input.Params)[1], strDelVoucherNo, (Int32)((Object[])input.Params)[3], strSessionId);
+                        }
+                        return Compression.Convert(new Output { ReturnData = vdsAll });
+
                     case TransMethods.DeleteVoucherById:
                         VoucherDeleteStatus vdsById =
                             DeleteVoucherById((Int32)((Object[])input.Params)[1],
@@ -465,6 +477,8 @@ namespace Focus.Transactions.Web
                         Boolean isDeleted = DeleteChequeSeries((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = isDeleted });
 
+                    // 028's used/unused cheque numbers window (GetAllChequeUsage: the bank account)
+                    case TransMethods.GetAllChequeUsage:
                     case TransMethods.LoadChequeDetails:
                         IdNamePair[] dtChequeDetails = LoadChequeDetails((Int32)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = dtChequeDetails });
@@ -474,9 +488,8 @@ namespace Focus.Transactions.Web
                         Boolean isSaved = SaveChequeSeries((ChequeSeriesDefinition)((Object[])input.Params)[1], strSessionId);
                         return Compression.Convert(new Output { ReturnData = isSaved });
 
-                    // 028's cancel-cheque window asks the bank's series (GetChequeSeries; the
-                    // series definition window casts the same answer to a ChequeSeries array and is
-                    // not served by it)
+                    // 028's cancel-cheque and series definition windows ask the bank's series
+                    // (GetChequeSeries)
                     case TransMethods.GetChequeSeries:
                     // 028's cheque series definition: …ByAccountId
                     case TransMethods.GetChequeSeriesDetailsByAccountId:
@@ -609,6 +622,17 @@ namespace Focus.Transactions.Web
                         {
                             ReturnData = GetStock((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], ref decRstkQty, ref decRstkValue, true,
                                                   Convert.ToInt32(((Object[])input.Params)[3]), 0, ref decRstkAltQty, 0, 0, 0, true, strSessionId)
+                        });
+
+                    // 028's voucher formula stkc asks an item's stock in GetStock's own order (item,
+                    // date, rate only, warehouse, FA tag, transaction, quantity used, batch)
+                    case TransMethods.StockForCost:
+                        decimal decStkcQty = 0, decStkcValue = 0, decStkcAltQty = 0;
+                        return Compression.Convert(new Output
+                        {
+                            ReturnData = GetStock((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], ref decStkcQty, ref decStkcValue, (Boolean)((Object[])input.Params)[3],
+                                                  Convert.ToInt32(((Object[])input.Params)[4]), Convert.ToInt32(((Object[])input.Params)[5]), ref decStkcAltQty,
+                                                  (Int64)((Object[])input.Params)[6], (Decimal)((Object[])input.Params)[7], (Int64)((Object[])input.Params)[8], true, strSessionId)
                         });
 
                     // 028's voucher formula stkq and 010's stock reconciliation ask an item's stock
@@ -1103,6 +1127,12 @@ namespace Focus.Transactions.Web
                         HPData hpArray = GetHirePurchaseSale((Int32)((Object[])input.Params)[1], strSessionId, ref isCheck, ref strHPMsg);
                         return Compression.Convert(new Output { ReturnData = hpArray, Message = strHPMsg, Status = isCheck });
 
+                    // 028's hire-purchase window loads the deal of its voucher (the header id)
+                    case TransMethods.GetHpDealsDetailsList:
+                        int iHpDealStatus = 0; string strHpDealMsg = string.Empty;
+                        HPData hpDeal = GetHpDealsDetailsList((Int32)((Object[])input.Params)[1], strSessionId, ref iHpDealStatus, ref strHpDealMsg);
+                        return Compression.Convert(new Output { ReturnData = hpDeal, Message = strHpDealMsg, Status = iHpDealStatus });
+
                     #region Preferences
 
                     case TransMethods.ReleaseMutex:
@@ -1513,6 +1543,9 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetMasterImageFields:
                         return Compression.Convert(new Output { ReturnData = GetMasterImageFields((int[])((Object[])input.Params)[1], strSessionId) });
 
+                    // 028's current rate window deletes a row (DeleteCurrentRateMaster: its
+                    // effective date, the product)
+                    case TransMethods.DeleteCurrentRateMaster:
                     case TransMethods.DeleteCurrentRateDetails:
                         return Compression.Convert(new Output { ReturnData = DeleteCurrentRateDetails((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId) });
 
@@ -1818,8 +1851,11 @@ namespace Focus.Transactions.Web
                     // 028's voucher entry picks up the invoices of a typed number
                     // (StockPickupTransByDocNo: the number, purchase)
                     case TransMethods.StockPickupTransByDocNo:
+                    // and the sales invoice's of the invoice number typed (GetLedgerTransactions:
+                    // the number alone, so not purchase)
+                    case TransMethods.GetLedgerTransactions:
                     case TransMethods.LoadInvoicesFromReturns:
-                        var voucherId_s = LoadInvoicesFromReturns((string)((Object[])input.Params)[1], (Boolean)((Object[])input.Params)[2], strSessionId);
+                        var voucherId_s = LoadInvoicesFromReturns((string)((Object[])input.Params)[1], ((Object[])input.Params).Length > 2 && (Boolean)((Object[])input.Params)[2], strSessionId);
                         return Compression.Convert(new Output { ReturnData = voucherId_s });
 
                     // 028's posting details popup (GetAllNames: account ids)
@@ -1885,6 +1921,10 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output { ReturnData = syncVoucherTypes });
 
                     // 028's resync-missing-vouchers popup
+                    // 028's COGS repost window's first date
+                    case TransMethods.OldestDocDate:
+                        return Compression.Convert(new Output { ReturnData = GetOldestDocDate(strSessionId) });
+
                     case TransMethods.ReSyncMissingVoucher:
                     case TransMethods.ReSyncVoucher:
                         ReSyncVoucher((IdNamePair[])((Object[])input.Params)[1], strSessionId);
@@ -1996,6 +2036,9 @@ namespace Focus.Transactions.Web
                                                                                         (List<IdNamePair>)((Object[])input.Params)[3], Convert.ToBoolean(((Object[])input.Params)[4]), strSessionId);
                         return Compression.Convert(new Output { ReturnData = issueData });
 
+                    // 028's production voucher asks its lines for the size typed, of the header's
+                    // process (BOMDetailsWithParameter: order, process, size, options, flag)
+                    case TransMethods.BOMDetailsWithParameter:
                     case TransMethods.GetPartialIssueDocData:
                     case TransMethods.GetProductionOrderDataForIssueProcessWise:
                         ProductionReturnData issueDataProcessWise = GetProductionOrderDataForIssueProcessWise(Convert.ToInt64(((Object[])input.Params)[1]), Convert.ToInt32(((Object[])input.Params)[2]),
@@ -2016,12 +2059,17 @@ namespace Focus.Transactions.Web
 
                     // 028's voucher entry's receipt from production: the order's output lines, in this case's form
                     case TransMethods.GetReceiptDocData:
+                    // 028's production voucher asks its output lines for the size typed
+                    // (ProdStructDetails: order, size, preferences)
+                    case TransMethods.ProdStructDetails:
                     case TransMethods.GetProductionOrderDataForReciept:
                         object[] recieptData = GetProductionOrderDataForReciept(Convert.ToInt64(((Object[])input.Params)[1]), Convert.ToDecimal(((Object[])input.Params)[2]),
                                                                                 (ProdPreferences)((Object[])input.Params)[3], strSessionId);
                         return Compression.Convert(new Output { ReturnData = recieptData });
 
                     case TransMethods.GetPartialReceiptDocData:
+                    // and of the header's process (ProdStructDetailsWithParameter)
+                    case TransMethods.ProdStructDetailsWithParameter:
                     case TransMethods.GetProductionOrderDataForRecieptProcessWise:
                         object[] recieptDataProcessWise = GetProductionOrderDataForRecieptProcessWise(Convert.ToInt64(((Object[])input.Params)[1]), Convert.ToInt32(((Object[])input.Params)[2]),
                                                                                 Convert.ToDecimal(((Object[])input.Params)[3]), (ProdPreferences)((Object[])input.Params)[4], strSessionId);
@@ -2232,7 +2280,8 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetOrderRate:
                         return Compression.Convert(new Output { ReturnData = GetOrderRate((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId) });
 
-                    // 028's voucher entry's production quantities (the order's; with a process, the process's)
+                    // 028's voucher entry's production quantities: the size issued to the order
+                    // (with a process, that issued in it and the ordered quantity)
                     case TransMethods.GetMaxQtyToReceipFromProd:
                     case TransMethods.GetRemainingProdQty:
                         Output objRemainingProdQty = new Output();

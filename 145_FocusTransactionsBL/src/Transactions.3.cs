@@ -104,15 +104,14 @@ namespace Focus.Transactions.BL
         }
 
         /// <summary>
-        /// The quantity of the production order not yet received by vouchers of the type.
+        /// The production size issued to the production order so far (its issue vouchers, the
+        /// 0x1A00 and 0x1B00 families, as 020 counts them): the production voucher takes what is
+        /// left to issue as the order's quantity less this, a receipt this as its maximum.
         /// </summary>
         public decimal GetRemainingProdQty(int iVoucherType, long iProdOrderId, int iCompId)
         {
-            string y = Year(iCompId);
-            Database objDb = DatabaseWrapper.GetDatabase(iCompId);
-            decimal dOrdered = ToDec(Scalar(objDb, null, "select sum(I.fQuantityInBase) from tCore_Indta_" + y + " I join tCore_Data_" + y + " D on D.iBodyId = I.iBodyId where D.iTransactionId = @p0", iProdOrderId));
-            decimal dReceived = ToDec(Scalar(objDb, null, "select sum(L.fValue) from tCore_Links_" + y + " L join tCore_Data_" + y + " D on D.iTransactionId = L.iTransactionId join tCore_Header_" + y + " H on H.iHeaderId = D.iHeaderId where L.iRefId = @p0 and H.iVoucherType = @p1", iProdOrderId, iVoucherType));
-            return dOrdered - dReceived;
+            return ToDec(Scalar(DatabaseWrapper.GetDatabase(iCompId), null, "select isnull(sum(H2.fProdSize), 0) from tCore_Header_2" + FConvert.GetSuffix(iCompId) + " H2 join tCore_Header_" + Year(iCompId) +
+                " H on H.iHeaderId = H2.iHeaderId where H2.iProdOrderId = @p0 and (H.iVoucherType & 0xff00) in (6656, 6912) and H.bCancelled = 0", iProdOrderId));
         }
 
         /// <summary>

@@ -290,17 +290,16 @@ namespace Focus.Transactions.BL
         }
 
         /// <summary>
-        /// What is left to make of the order's main product (in a process, 0 the order): [0] the
-        /// ordered quantity, [1] what the vouchers of the type received, [2] what is left.
+        /// The order's quantities in a process (0 the order), as 020's GetPendingProductionQuantity
+        /// gives them: [0] the production size issued in it (the issue vouchers, the 0x1A00 and
+        /// 0x1B00 families), [1] the ordered quantity of the main product.
         /// </summary>
         public object[] GetRemainingProdQtyProcessWise(int iVT, long iProdOrderId, int iProcessId, int iCompanyId)
         {
             Database objDb = DatabaseWrapper.GetDatabase(iCompanyId);
-            string s = Sfx(iCompanyId), y = Year(iCompanyId);
-            decimal dOrdered = OrderedQuantity(objDb, iProdOrderId, iCompanyId);
-            decimal dDone = ToDec(Scalar(objDb, null, "select isnull(sum(I.fQuantityInBase), 0) from tCore_Header_2" + s + " H2 join tCore_Header_" + y + " H on H.iHeaderId = H2.iHeaderId join tCore_Data_" + y + " D on D.iHeaderId = H.iHeaderId join tCore_Indta_" + y +
-                " I on I.iBodyId = D.iBodyId where H2.iProdOrderId = @p0 and (@p1 = 0 or H.iVoucherType = @p1) and (@p2 = 0 or H2.iProcessId = @p2) and H.bCancelled = 0", iProdOrderId, iVT, iProcessId));
-            return new object[] { dOrdered, dDone, dOrdered - dDone };
+            decimal dIssued = ToDec(Scalar(objDb, null, "select isnull(sum(H2.fProdSize), 0) from tCore_Header_2" + Sfx(iCompanyId) + " H2 join tCore_Header_" + Year(iCompanyId) +
+                " H on H.iHeaderId = H2.iHeaderId where H2.iProdOrderId = @p0 and (H.iVoucherType & 0xff00) in (6656, 6912) and (@p1 = 0 or H2.iProcessId = @p1) and H.bCancelled = 0", iProdOrderId, iProcessId));
+            return new object[] { dIssued, OrderedQuantity(objDb, iProdOrderId, iCompanyId) };
         }
 
         /// <summary>The raw materials still to issue to the order on the date: the issue lines for what is left of its size.</summary>

@@ -364,18 +364,22 @@ namespace Focus.Transactions.BL
             Execute(objDb, objTran, "insert into tCore_CurrentRates (iItemId, iEffectiveDate, fRate) values (@p0, @p1, @p2)", objRate.ItemId, objRate.EffectiveDate, objRate.Rate);
         }
 
-        /// <summary>Changes a saved current rate (its rate and effective date); empty on success, else the error.</summary>
+        /// <summary>
+        /// Changes the product's current rate saved from iEffectiveDate to the rate and effective
+        /// date given (the window keeps no ids: a product's date names its rate); empty on
+        /// success, else the error.
+        /// </summary>
         public string EditCurrentRateDetails(CurrentRate objCurrentRate, int iEffectiveDate, int iCompanyId)
         {
             Database objDb = DatabaseWrapper.GetDatabase(iCompanyId);
-            return InTransaction(objDb, t => Execute(objDb, t, "update tCore_CurrentRates set fRate = @p1, iEffectiveDate = @p2 where iId = @p0", objCurrentRate.ID, objCurrentRate.Rate, iEffectiveDate));
+            return InTransaction(objDb, t => Execute(objDb, t, "update tCore_CurrentRates set fRate = @p1, iEffectiveDate = @p2 where iItemId = @p0 and iEffectiveDate = @p3", objCurrentRate.ItemId, objCurrentRate.Rate, objCurrentRate.EffectiveDate, iEffectiveDate));
         }
 
-        /// <summary>Deletes a current rate of the product; empty on success, else the error.</summary>
-        public string DeleteCurrentRateDetails(int iCurrentRateID, int iItemId, int iCompanyId)
+        /// <summary>Deletes the product's current rate of the effective date; empty on success, else the error.</summary>
+        public string DeleteCurrentRateDetails(int iEffectiveDate, int iItemId, int iCompanyId)
         {
             Database objDb = DatabaseWrapper.GetDatabase(iCompanyId);
-            return InTransaction(objDb, t => Execute(objDb, t, "delete from tCore_CurrentRates where iId = @p0 and iItemId = @p1", iCurrentRateID, iItemId));
+            return InTransaction(objDb, t => Execute(objDb, t, "delete from tCore_CurrentRates where iEffectiveDate = @p0 and iItemId = @p1", iEffectiveDate, iItemId));
         }
 
         /// <summary>Saves the current rates of many products in one go; the number saved (0 when it failed).</summary>

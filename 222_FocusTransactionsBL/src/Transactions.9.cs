@@ -141,12 +141,12 @@ namespace Focus.Transactions.BL
             return objInfo;
         }
 
-        /// <summary>The cheques written on the account: ID the header, Name the cheque number, Tag the amount.</summary>
+        /// <summary>The cheques written on the account: ID the header, Name its voucher number, Tag the cheque number (the used cheques window reads them so).</summary>
         public IdNamePair[] LoadChequeDetails(int iAccountId, int iCompId)
         {
             string y = Year(iCompId);
-            return Table(DatabaseWrapper.GetDatabase(iCompId), null, "select H.iHeaderId, H.sChequeNo, sum(abs(D.mAmount1)) mAmount from tCore_Header_" + y + " H join tCore_Data_" + y + " D on D.iHeaderId = H.iHeaderId where isnull(H.sChequeNo, '') <> '' and (D.iCode = @p0 or D.iBookNo = @p0) and H.bCancelled = 0 group by H.iHeaderId, H.sChequeNo", iAccountId)
-                .Rows.Cast<DataRow>().Select(dr => new IdNamePair(ToInt(dr[0]), Convert.ToString(dr[1]), ToDec(dr[2]))).ToArray();
+            return Table(DatabaseWrapper.GetDatabase(iCompId), null, "select distinct H.iHeaderId, H.sVoucherNo, H.sChequeNo from tCore_Header_" + y + " H join tCore_Data_" + y + " D on D.iHeaderId = H.iHeaderId where isnull(H.sChequeNo, '') <> '' and (D.iCode = @p0 or D.iBookNo = @p0) and H.bCancelled = 0", iAccountId)
+                .Rows.Cast<DataRow>().Select(dr => new IdNamePair(ToInt(dr[0]), Convert.ToString(dr[1]), Convert.ToString(dr[2]))).ToArray();
         }
 
         /// <summary>
