@@ -10,13 +10,12 @@ using Focus.DatabaseFactory;
 namespace Focus.CoreTransaction.BL
 {
     /// <summary>
-    /// The bank reconciliation's members that 010's screens reach through 241's masters services:
-    /// the receipt/payment voucher types the reconciliation raises, and a statement line's cheque
-    /// number written to its voucher line (wndBRSImport). The rest of IBankReconciliation (the
-    /// statement, its posting, its grid columns) stays unwritten: no source gives where a
-    /// clearance is kept.
+    /// The bank reconciliation that 010's screens reach through 241's masters services: the
+    /// receipt/payment voucher types the reconciliation raises, and a statement line's cheque
+    /// number written to its voucher line (wndBRSImport); the statement, its posting and its grid
+    /// columns are in 289's pieces.
     /// </summary>
-    public class BankReconciliation
+    public partial class BankReconciliation : IBankReconciliation
     {
         /// <summary>
         /// The company's voucher types of the receipt and payment classes (the type's high byte).
