@@ -43,6 +43,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Customize GSTR-1 Report", () => new DradeVel.UI.wndCustomizeReport()),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-1A", () => new DradeVel.UI.grdMainGSTR1A(new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2", () => new DradeVel.UI.grdMainGSTR2()),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2B", () => new DradeVel.UI.grdMainGSTR2B(new int[0], string.Empty)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Statutory Returns", () => new DradeVel.UI.grdStatuatoryReturns(new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: New GST Returns", () => new DradeVel.UI.grdNewGSTReturns(new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Import Returns File", () => new DradeVel.UI.wndImportFile(string.Empty, string.Empty, string.Empty, 1)),
