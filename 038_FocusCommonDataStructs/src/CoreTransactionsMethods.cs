@@ -119,8 +119,8 @@ namespace Focus.Common.DataStructs
         DeleteBudget,
         BugetPlan,
         // 010's bank reconciliations (wndBRS, wndbankreconciliation_new), the bank statement import
-        // (wndBRSImport), the check of references and the PDC voucher details; no service answers
-        // them (008's IBankReconciliation has no implementation in any part)
+        // (wndBRSImport), the check of references and the PDC voucher details; the bank
+        // reconciliation's are answered by 008's BankReconciliation (241's masters services)
         GetBRS,
         PostBRS,
         SaveBRS,
