@@ -108,7 +108,7 @@ namespace DradeVel.UI
                     lstExpJs = lstExpUpdTemp.Select(s => new TelsaRix.Schema.Models.GSTR1.EXPJs()
                     {
                         exp_typ = "WPAY",
-                        inv = new List<TelsaRix.Schema.Models.GSTR1.ExpInvJs>() { new JSON.Schema.Models.GSTR1.ExpInvJs()
+                        inv = new List<TelsaRix.Schema.Models.GSTR1.ExpInvJs>() { new TelsaRix.Schema.Models.GSTR1.ExpInvJs()
                     { inum=s.InvoiceNo, idt=s.Date, val=s.Invoicevalue, sbpcode=null, sbnum=null,sbdt=null,
                       itms= lstDVGST.Where(w=>w.VoucherNo==s.VoucherNo && w.VoucherType==s.VoucherType && w.GSTRate != "-1").Select(si=>new ExpItmsJs() { txval=si.TaxableValue, rt=si.RateofIGST, iamt=si.IGST, csamt=si.Cess }).ToList()
                     } },
@@ -124,7 +124,7 @@ namespace DradeVel.UI
                 lstExpJs = lstExpJs.Concat(lstG1Exp.Select(s => new TelsaRix.Schema.Models.GSTR1.EXPJs()
                 {
                     exp_typ = "WPAY",
-                    inv = new List<TelsaRix.Schema.Models.GSTR1.ExpInvJs>() { new JSON.Schema.Models.GSTR1.ExpInvJs()
+                    inv = new List<TelsaRix.Schema.Models.GSTR1.ExpInvJs>() { new TelsaRix.Schema.Models.GSTR1.ExpInvJs()
                     { inum=s.VoucherNo, idt=s.Date, val=s.Amount, sbpcode=null, sbnum=null,sbdt=null,
                       itms= new List<ExpItmsJs>() { new ExpItmsJs() { txval=s.Amount} }
                     } },
@@ -146,7 +146,7 @@ namespace DradeVel.UI
                     lstB2CLJs = lstB2CLUpdTemp.Select(s => new TelsaRix.Schema.Models.GSTR1.B2CLJs()
                     {
                         pos = DradeVel.BL.GetStateCode.StateCode(s.Placeofsupply),
-                        inv = new List<TelsaRix.Schema.Models.GSTR1.InvLJs>() { new JSON.Schema.Models.GSTR1.InvLJs()
+                        inv = new List<TelsaRix.Schema.Models.GSTR1.InvLJs>() { new TelsaRix.Schema.Models.GSTR1.InvLJs()
                     { inum=s.InvoiceNo, idt=s.Date, val=s.Invoicevalue, sbpcode=null, sbnum=null,sbdt=null,etin=null,
                       itms= lstDVGST.Where(w=>w.VoucherNo==s.VoucherNo && w.VoucherType==s.VoucherType && w.GSTRate != "-1").Select(si=>new ItmLJs()
                          { num=1, itm_det = new ItmLDetJs() { txval=si.TaxableValue, rt=si.RateofIGST, iamt=si.IGST, csamt=si.Cess } }).ToList()
@@ -166,7 +166,7 @@ namespace DradeVel.UI
                 lstB2CLJs = lstB2CLJs.Concat(lstG1B2CL.Select(s => new TelsaRix.Schema.Models.GSTR1.B2CLJs()
                 {
                     pos = "00",
-                    inv = new List<TelsaRix.Schema.Models.GSTR1.InvLJs>() { new JSON.Schema.Models.GSTR1.InvLJs()
+                    inv = new List<TelsaRix.Schema.Models.GSTR1.InvLJs>() { new TelsaRix.Schema.Models.GSTR1.InvLJs()
                     { inum=s.VoucherNo, idt=s.Date, val=s.Amount, sbpcode=null, sbnum=null,sbdt=null,etin=null,
                       itms= new List<ItmLJs>() {new ItmLJs(){ num = 1, itm_det=new ItmLDetJs() { txval=s.Amount} } }
                     } },
@@ -862,13 +862,13 @@ namespace DradeVel.UI
                         OrderBy(x => x.NatureofDocument == "Refund Voucher").OrderBy(x => x.NatureofDocument == "Invoices for inward supply from unregistered person").ToList();
                 }
 
-                List<TelsaRix.Schema.Models.GSTR1.DOCsJs> lstDocs = new List<JSON.Schema.Models.GSTR1.DOCsJs>();
+                List<TelsaRix.Schema.Models.GSTR1.DOCsJs> lstDocs = new List<TelsaRix.Schema.Models.GSTR1.DOCsJs>();
 
                 if (lstExcelDocs.Count > 0)
                 {
                     // The total issued is the net count plus the cancelled count, for example 48
                     // net and 2 cancelled give totnum 50.
-                    lstDocs = lstExcelDocs.Select(x => new JSON.Schema.Models.GSTR1.DOCsJs()
+                    lstDocs = lstExcelDocs.Select(x => new TelsaRix.Schema.Models.GSTR1.DOCsJs()
                     {
                         doc_num = GetDocNum(x.NatureofDocument),
                         docs = new List<DocsJs>() { new DocsJs() { num = Convert.ToInt32(GetDocNum(x.NatureofDocument)), from = x.VoucherNoFrom, to = x.VoucherNoTo,
@@ -882,7 +882,7 @@ namespace DradeVel.UI
                     lstDocs = lstDocs.OrderBy(x => Convert.ToInt32(x.doc_num)).ToList();
                 }
 
-                List<JSON.Schema.Models.GSTR1.DOCsJs> lstFinDocs = lstDocs.ToList();
+                List<TelsaRix.Schema.Models.GSTR1.DOCsJs> lstFinDocs = lstDocs.ToList();
                 #endregion DOCS
 
                 // sError is cleared here, so the caller sees only errors reported by the payload

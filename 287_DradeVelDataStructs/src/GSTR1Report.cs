@@ -14,6 +14,10 @@ namespace DradeVel.DataStructs
         public string PartyState { get => PlaceofSupply; set => PlaceofSupply = value; }
         public string flag { get => Flag; set => Flag = value; }
         public string GSTRate { get; set; }
+        public double RateofIGST { get; set; }
+        public double RateofCGST { get; set; }
+        public double RateofSGST { get; set; }
+        public double RateofCess { get; set; }
         public bool IsRevised { get; set; }
         public bool IsB2BCredit { get; set; }
         public bool IsB2CLCredit { get; set; }

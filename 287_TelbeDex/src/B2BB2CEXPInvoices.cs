@@ -15,6 +15,8 @@ namespace TelbeDex
         public string PartyGSTIN { get => GSTIN; set => GSTIN = value; }
         public string Placeofsupply { get => PlaceofSupply; set => PlaceofSupply = value; }
         public string ReversedCharge { get => ReverseCharge; set => ReverseCharge = value; }
+        public double Qty { get => Quantity; set => Quantity = value; }
+        public double TAXABLE { get => TaxableValue; set => TaxableValue = value; }
         public string Partyname { get => CustomerVendor; set => CustomerVendor = value; }
         public string Phone { get; set; }
         public string Description { get; set; }

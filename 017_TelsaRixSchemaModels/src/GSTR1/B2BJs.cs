@@ -7,7 +7,7 @@ namespace TelsaRix.Schema.Models.GSTR1
     /// validation attributes.
     /// </summary>
     [Serializable]
-    public class B2BJs
+    public partial class B2BJs
     {
         public int VType { get; set; }
         public string ctin { get; set; }

@@ -7,7 +7,7 @@ namespace TelsaRix.Schema.Models.GSTR1
     /// Flattened row with one entry per rate line of an invoice, keyed by place of supply.
     /// </summary>
     [Serializable]
-    public class B2CLJs
+    public partial class B2CLJs
     {
         public int VType { get; set; }
         public string pos { get; set; }

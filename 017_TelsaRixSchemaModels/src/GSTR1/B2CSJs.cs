@@ -4,7 +4,7 @@ using System.Web;
 namespace TelsaRix.Schema.Models.GSTR1
 {
     [Serializable]
-    public class B2CSJs
+    public partial class B2CSJs
     {
         /// <summary>
         /// Flattened summary row with no validation attributes.

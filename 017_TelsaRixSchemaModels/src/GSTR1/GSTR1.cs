@@ -11,7 +11,7 @@ namespace TelsaRix.Schema.Models.GSTR1
     /// any values, null strings included. Property names are the JSON keys as written, so renaming
     /// one changes the wire format.
     /// </summary>
-    public class EXPJs
+    public partial class EXPJs
     {
         public string exp_typ { get; set; }
         public int VType { get; set; }

@@ -44,7 +44,7 @@ namespace TelsaRix.Schema.Models.GSTR1
     /// Flat row shape with the note header fields repeated beside each rate line (`rt`, `txval`,
     /// tax amounts), so one note with two rates gives two rows.
     /// </summary>
-    public class CDNRJs
+    public partial class CDNRJs
     {
         public int VType { get; set; }
         public string ctin { get; set; }
@@ -209,7 +209,7 @@ namespace TelsaRix.Schema.Models.GSTR1
     /// Flat row shape for unregistered-buyer notes, one row per rate line, with the note header
     /// repeated.
     /// </summary>
-    public class CDNURJs
+    public partial class CDNURJs
     {
         public int VType { get; set; }
         public string flag { get; set; }
@@ -309,7 +309,7 @@ namespace TelsaRix.Schema.Models.GSTR1
     /// Flat row for a document range, combining the group's `doc_num` and `doc_Name` with the range
     /// fields.
     /// </summary>
-    public class DOCsJs
+    public partial class DOCsJs
     {
         public string flag { get; set; }
         public string chksum { get; set; }

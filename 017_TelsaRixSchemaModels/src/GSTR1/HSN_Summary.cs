@@ -114,7 +114,7 @@ namespace TelsaRix.Schema.Models.GSTR1
     /// Flat, unvalidated shape of a summary line; num is a string here but an int in HSNdetails, so
     /// conversion between them must parse it.
     /// </summary>
-    public class HSNsummaryJs
+    public partial class HSNsummaryJs
     {
         public string flag { get; set; }
         public string num { get; set; }

@@ -82,7 +82,7 @@ namespace TelsaRix.Schema.Models.GSTR1
     /// <summary>
     /// Flat, unvalidated adjustment record; VType has no constraints here.
     /// </summary>
-    public class ATADJJs
+    public partial class ATADJJs
     {
         public int VType { get; set; }
         public string inum { get; set; }
