@@ -20,6 +20,7 @@ using Focus.GSTN.API;
 using Focus.GSTN.API.Models;
 using Focus.Common.DataStructs;
 using Newtonsoft.Json;
+using TelsaRix.Schema.Models.GSTR2B;
 
 namespace NorvaRa.Controllers
 {
