@@ -68,7 +68,7 @@ namespace DradeVel.UI
                                                         itms = lstDVGST.Where(w => w.VoucherNo == s.VoucherNo
                                                         && w.VoucherType == s.VoucherType && w.GSTRate != "-1").Select(si => new ItmsJs() 
                                                         {
-                                                            num = si.GSTRate,
+                                                            num = Convert.ToInt32(si.GSTRate),
                                                             itm_det = new ItmDetJs() { txval = si.TaxableValue, irt = si.RateofIGST, iamt = si.IGST, crt = si.RateofCGST, camt = si.CGST, srt = si.RateofSGST, samt = si.SGST, csrt = si.RateofCess, csamt = si.Cess }
                                                         }).ToList()
                                                     }
@@ -263,7 +263,7 @@ namespace DradeVel.UI
                 {
                     // Advances are summed per place-of-supply code and rate, so each group yields
                     // one entry with one item.
-                    lstATJs = lstG1AT.GroupBy(g => new { g.PosCode, g.Rate }).Select(ob => new ATJs() { pos = ob.Key.PosCode, itms = new List<ATItmsJs>() { new ATItmsJs() {rt= ob.Key.Rate, ad_amt = ob.Sum(s => s.GrossAdvAdjusted), iamt = ob.Sum(s => s.IGST), csamt = ob.Sum(s => s.Cess) } } }).ToList();
+                    lstATJs = lstG1AT.GroupBy(g => new { g.PosCode, g.Rate }).Select(ob => new ATJs() { pos = ob.Key.PosCode, itms = new List<ATItmsJs>() { new ATItmsJs() {rt= Convert.ToDecimal(ob.Key.Rate), ad_amt = Convert.ToDecimal(ob.Sum(s => s.GrossAdvAdjusted)), iamt = Convert.ToDecimal(ob.Sum(s => s.IGST)), csamt = Convert.ToDecimal(ob.Sum(s => s.Cess)) } } }).ToList();
                     // Only iamt is rounded, to 2 decimals; ad_amt and csamt are kept as summed.
                     lstATJs.ForEach(x => x.itms.ForEach(x1 => x1.iamt = Math.Round(x1.iamt, 2)));
                     // pos is trimmed to two characters after grouping, so two PosCode values that
@@ -336,7 +336,7 @@ namespace DradeVel.UI
                                      p_gst = s.IsRevised == false ? "N" : "Y",
                                      inum = s.OriginalInvoiceNumber,
                                      idt = s.OriginalInvoiceDate,
-                                     val = s.Amount,
+                                     val = Convert.ToDecimal(s.Amount),
                                      pos = "00",
                                      rchrg = "N",
                                      inv_typ = "R",
@@ -388,7 +388,7 @@ namespace DradeVel.UI
                                      p_gst = s.IsRevised == false ? "N" : "Y",
                                      inum = s.OriginalInvoiceNumber,
                                      idt = s.OriginalInvoiceDate,
-                                     val = s.Amount,
+                                     val = Convert.ToDecimal(s.Amount),
                                      pos = s.PartyState == "" ? "00" : DradeVel.BL.GetStateCode.StateCode(s.PartyState),
                                      itms= new List<CDNItemsJs>() { new CDNItemsJs() { num = 1, itm_det = new CDNItemDetJs() { txval = s.Amount}}}
                                }},
@@ -554,20 +554,20 @@ namespace DradeVel.UI
                 // quantity and value are carried.
                 lstHsnJs = lsthsn.Select(x => new TelsaRix.Schema.Models.GSTR1.HSNsummaryJs()
                 {
-                    num = 1,
+                    num = "1",
                     hsn_sc = x.HSN,
                     uqc = x.UQC,
-                    txval = x.TaxableValue,
+                    txval = Convert.ToDecimal(x.TaxableValue),
                     irt = 0,
-                    iamt = x.IGST,
+                    iamt = Convert.ToDecimal(x.IGST),
                     crt = 0,
-                    camt = x.CGST,
+                    camt = Convert.ToDecimal(x.CGST),
                     srt = 0,
-                    samt = x.SGST,
+                    samt = Convert.ToDecimal(x.SGST),
                     csrt = 0,
-                    csamt = x.Cess,
-                    qty = x.TotalQuantity,
-                    val = x.TotalValue
+                    csamt = Convert.ToDecimal(x.Cess),
+                    qty = Convert.ToDecimal(x.TotalQuantity),
+                    val = Convert.ToDecimal(x.TotalValue)
                 }).ToList();
 
                 #endregion HSN
@@ -870,14 +870,14 @@ namespace DradeVel.UI
                     // net and 2 cancelled give totnum 50.
                     lstDocs = lstExcelDocs.Select(x => new TelsaRix.Schema.Models.GSTR1.DOCsJs()
                     {
-                        doc_num = GetDocNum(x.NatureofDocument),
+                        doc_num = Convert.ToInt32(GetDocNum(x.NatureofDocument)),
                         docs = new List<DocsJs>() { new DocsJs() { num = Convert.ToInt32(GetDocNum(x.NatureofDocument)), from = x.VoucherNoFrom, to = x.VoucherNoTo,
                             totnum = x.CancelledVouchers>0? x.TotalVouchers+ x.CancelledVouchers:x.TotalVouchers, cancel = x.CancelledVouchers, net_issue = x.TotalVouchers } }
                     }).ToList();
 
                     // Natures with no document number get "0", so they sort ahead of the numbered
                     // ones.
-                    lstDocs.Where(x => x.doc_num == null).ToList().ForEach(x => x.doc_num = "0");
+                    lstDocs.Where(x => x.doc_num == null).ToList().ForEach(x => x.doc_num = 0);
                     
                     lstDocs = lstDocs.OrderBy(x => Convert.ToInt32(x.doc_num)).ToList();
                 }
