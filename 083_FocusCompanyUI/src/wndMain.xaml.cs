@@ -60,6 +60,9 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Bulk e-Invoice", () => new DradeVel.UI.grdBulkEInvoice(new int[0], string.Empty)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: e-Way Bills", () => new DradeVel.UI.grdEWayBill(new int[0], string.Empty)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Downloader", () => new DradeVel.UI.wndDownloader()),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: Update Masters", () => new DradeVel.UI.grdUpdateMasters()),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: About", () => new DradeVel.UI.wndAbout()),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2B Unreconciled", () => new DradeVel.UI.grdMainUnReconsile(new int[0], string.Empty)),
             // 003_FocusCommonUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
             new KeyValuePair<string, Func<FrameworkElement>>("Rearrange Formula", () => new Focus.Common.UI.wndRearrangeFormula()),
