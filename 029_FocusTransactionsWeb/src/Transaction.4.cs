@@ -500,6 +500,10 @@ namespace Focus.Transactions.Web
 
                         return Compression.Convert(new Output { ReturnData = isSavedCheque });
 
+                    // 028's cancel-cheque screen asks whether the number is used or cancelled
+                    case TransMethods.IsChequeNoInTransaction:
+                        return Compression.Convert(new Output { ReturnData = IsChequeNoInTransaction((String)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId) });
+
                     // 028's voucher column customization (SaveVoucherHeaderFields)
                     case TransMethods.SaveVoucherHeaderFields:
                     case TransMethods.SaveTransHomeCustomization:
@@ -847,6 +851,10 @@ namespace Focus.Transactions.Web
                         AdjustedVouchers[] vouchers = GetAdjustedVouchers((Int64[])((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], strSessionId);
 
                         return Compression.Convert(new Output { ReturnData = vouchers });
+
+                    // 028's bill adjustment asks the vouchers adjusted against a row's new reference
+                    case TransMethods.GetAdjustedVouchersAgainstReference:
+                        return Compression.Convert(new Output { ReturnData = GetAdjustedVouchersAgainstReference((Int32)((Object[])input.Params)[1], strSessionId) });
 
 
                     case TransMethods.CanbeSuspended:
@@ -3403,6 +3411,8 @@ namespace Focus.Transactions.Web
                     case TransMethods.GetLineinfo:
                         return Compression.Convert(new Output { ReturnData = GetLineinfo((Int64)((Object[])input.Params)[1], strSessionId) });
 
+                    // 028's voucher toolbar's update-stock-value button (SynchStockWithBranches)
+                    case TransMethods.SynchStockWithBranches:
                     case TransMethods.UpdateStockVal:
                         return Compression.Convert(new Output { ReturnData = UpdateStockVal((Int32)((Object[])input.Params)[1], strSessionId) });
 
