@@ -1,8 +1,12 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using Focus.Common.DataStructs;
 using Focus.Conn;
+using Focus.MRP.DataStructs;
 using Focus.Transactions.Web;
 using Xunit;
 
@@ -35,6 +39,29 @@ namespace Focus.Tests.Web
             Output objAnswer = (Output)Compression.DeConvert(new Transaction().ServeRequest(Compression.Convert(new Input { Params = new object[] { TransMethods.TestConnection } }), ""));
             Assert.Equal(true, objAnswer.Status);
             Assert.Null(new Transaction().ServeRequest(Compression.Convert(new Input { Params = new object[] { TransMethods.FetchAdjustmentData } }), ""));
+        }
+
+        // The requests of 028's production voucher (its order, the header's process, the size), of
+        // the stkc formula, the invoice number lookup and the hire-purchase window, and 015's
+        // self-invoice delete, as the screens send them: each is answered (not null) and its
+        // arguments are read in that form (no cast fails) up to the session lookup, which has
+        // no session here.
+        public static IEnumerable<object[]> ScreenRequests()
+        {
+            yield return new object[] { new object[] { TransMethods.ProdStructDetailsWithParameter, 7L, 2, 5m, new ProdPreferences() } };
+            yield return new object[] { new object[] { TransMethods.BOMDetailsWithParameter, 7L, 2, 5m, new List<IdNamePair>(), false } };
+            yield return new object[] { new object[] { TransMethods.StockForCost, 3, 20261214, false, 1, 0, 0L, 0m, 0L } };
+            yield return new object[] { new object[] { TransMethods.GetLedgerTransactions, "INV1" } };
+            yield return new object[] { new object[] { TransMethods.DeleteVouchers, 9, "SI1,SI2", 4 } };
+            yield return new object[] { new object[] { TransMethods.GetHpDealsDetailsList, 12 } };
+        }
+
+        [Theory]
+        [MemberData(nameof(ScreenRequests))]
+        public void ScreenRequestReachesSessionLookup(object[] arrRequest)
+        {
+            Exception objError = Record.Exception(() => new Transaction().ServeRequest(Compression.Convert(new Input { Params = arrRequest }), "no-session"));
+            Assert.True(objError is FaultException<InvalidSessionException> || objError?.GetType().Namespace == "StackExchange.Redis", Convert.ToString(objError));
         }
     }
 }
