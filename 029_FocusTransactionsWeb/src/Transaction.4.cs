@@ -1716,6 +1716,19 @@ namespace Focus.Transactions.Web
                             Message = strInwResMessage,
                             Status = resInwardStatus
                         });
+                    // 028's inward reservation window asks its lines' inward stock as
+                    // GetReservationDetails_117, with its reservation settings at index 2, which the
+                    // inward details do not read
+                    case TransMethods.GetReservationDetails_117:
+                        int resInward117Status = 0;
+                        string strInwRes117Message = "";
+                        return Compression.Convert(new Output()
+                        {
+                            ReturnData = GetInwardResDetails((Reservations[])((Object[])input.Params)[1], (int)((Object[])input.Params)[3], (bool?)((Object[])input.Params)[4],
+                                (bool)((Object[])input.Params)[5], (int)((Object[])input.Params)[6], ref resInward117Status, ref strInwRes117Message, strSessionId),
+                            Message = strInwRes117Message,
+                            Status = resInward117Status
+                        });
                     // 028's inward reservation cancels its lines as CancelReservations_112
                     case TransMethods.CancelReservations_112:
                     case TransMethods.CancelReservation:

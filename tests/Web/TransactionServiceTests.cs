@@ -42,10 +42,10 @@ namespace Focus.Tests.Web
         }
 
         // The requests of 028's production voucher (its order, the header's process, the size), of
-        // the stkc formula, the invoice number lookup and the hire-purchase window, and 015's
-        // self-invoice delete, as the screens send them: each is answered (not null) and its
-        // arguments are read in that form (no cast fails) up to the session lookup, which has
-        // no session here.
+        // the stkc formula, the invoice number lookup, the hire-purchase and inward reservation
+        // windows, and 015's self-invoice delete, as the screens send them: each is answered (not
+        // null) and its arguments are read in that form (no cast fails) up to the session lookup,
+        // which has no session here.
         public static IEnumerable<object[]> ScreenRequests()
         {
             yield return new object[] { new object[] { TransMethods.ProdStructDetailsWithParameter, 7L, 2, 5m, new ProdPreferences() } };
@@ -54,6 +54,7 @@ namespace Focus.Tests.Web
             yield return new object[] { new object[] { TransMethods.GetLedgerTransactions, "INV1" } };
             yield return new object[] { new object[] { TransMethods.DeleteVouchers, 9, "SI1,SI2", 4 } };
             yield return new object[] { new object[] { TransMethods.GetHpDealsDetailsList, 12 } };
+            yield return new object[] { new object[] { TransMethods.GetReservationDetails_117, new Focus.Transactions.DataStructs.Reservations[0], new Focus.Transactions.DataStructs.ResPrefVWSettings(), 3, null, false, 12 } };
         }
 
         [Theory]
