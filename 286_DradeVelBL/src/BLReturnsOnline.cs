@@ -75,6 +75,19 @@ namespace DradeVel.BL
                             break;
                         default:
                             oInvReturns.sDataColumns = ",'" + oSD.sSectionName + "' as BusinessType";
+                            // A voucher type in more than one section is split by its business
+                            // type, as the GSTR-2 read splits it (header's or account's).
+                            int iBusinessType = Array.IndexOf(new[] { "B2B", "B2C", "EXP", "IMP" }, oSD.sSectionName);
+                            if (iBusinessType > -1)
+                            {
+                                int iBusinessTypeFrom = _BLPref.GetBusinessTypeFrom(iCompId, oSD.iVoucherType, ref sDBError);
+                                if (iBusinessTypeFrom == 0 && !_BLGen.CheckVoucherHdrBodyFlds(iCompId, oSD.iVoucherType, "BusinessTypes", 1, ref sDBError))
+                                    iBusinessTypeFrom = 1;
+                                if (iBusinessTypeFrom == 0 && lstSD.Count(a => a.iVoucherType == oSD.iVoucherType) > 1)
+                                    oInvReturns.sWhereCondition = " and ISNULL(theader.BusinessTypes, 0) = " + iBusinessType + " ";
+                                else if (iBusinessTypeFrom == 1)
+                                    oInvReturns.sWhereCondition = " and ISNULL(bookac.BusinessTypes, 0) = " + iBusinessType;
+                            }
                             if (lstPurV.Any(x => x.ID == oSD.iVoucherType))
                                 lstPurchases.AddRange(_BLReturnsDB.GetR3BPurchaseInvoices(iCompId, objPref, oInvReturns, ref sDBError) ?? new List<B2BIMPRCMInvoices>());
                             else if (lstSalV.Any(x => x.ID == oSD.iVoucherType))
