@@ -240,7 +240,7 @@ namespace DradeVel.UI
 
                                         if (!string.IsNullOrWhiteSpace(jsonGSTR2_b2b))
                                         {
-                                            var caddb2bdt = JsonConvert.DeserializeObject<TelsaRix.Schema.Models.GSTR2.B2B2A_Inward>(jsonGSTR2_b2b).b2b;
+                                            var caddb2bdt = JsonConvert.DeserializeObject<TelsaRix.Schema.Models.GSTR2A.B2B2A_Inward>(jsonGSTR2_b2b).b2b;
                                             // The return period is stamped on each record, because
                                             // the portal response is parsed per month and the
                                             // records would otherwise not record which month they
@@ -254,7 +254,7 @@ namespace DradeVel.UI
                                         }
                                         if (!string.IsNullOrWhiteSpace(jsonGSTR2_cdn))
                                         {
-                                            var cb = JsonConvert.DeserializeObject<TelsaRix.Schema.Models.GSTR2.CDN2A_Inward>(jsonGSTR2_cdn).cdn;
+                                            var cb = JsonConvert.DeserializeObject<TelsaRix.Schema.Models.GSTR2A.CDN2A_Inward>(jsonGSTR2_cdn).cdn;
                                             cb.ForEach(z => { z.retperiod = item; });
                                             lstCDNData = lstCDNData.Concat(cb).ToList();
                                         }

@@ -79,7 +79,7 @@ namespace DradeVel.BL
         /// all (a pass that runs alone, the ECO pass). bISD: ISD documents carry tax only, so their
         /// taxable and invoice values are not compared.
         /// </summary>
-        private G2BITC GetReconcilationData(bool bProbable, bool bISD, RecoSettings objRecoPref, List<GSTR2Report> lstFocus, List<GSTR2Report> lstJson, bool bAllResults)
+        internal G2BITC GetReconcilationData(bool bProbable, bool bISD, RecoSettings objRecoPref, List<GSTR2Report> lstFocus, List<GSTR2Report> lstJson, bool bAllResults)
         {
             G2BITC objReco = new G2BITC();
             objReco.MatchedData = new List<GSTR2Report>();

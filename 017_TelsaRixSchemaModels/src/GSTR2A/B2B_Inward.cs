@@ -4,7 +4,7 @@ using Newtonsoft.Json;
 
 namespace TelsaRix.Schema.Models.GSTR2A
 {
-    public class B2B_Inward
+    public partial class B2B_Inward
     {
         /// <summary>
         /// Presence only; CDN_Inward.ctin also requires exactly 15 letters or digits.

@@ -4,7 +4,7 @@ using Newtonsoft.Json;
 
 namespace TelsaRix.Schema.Models.GSTR2A
 {
-    public class CDN_Inward
+    public partial class CDN_Inward
     {
         /// <summary>
         /// Exactly 15 letters or digits; a null value is left to Required.

@@ -24,5 +24,11 @@ namespace TelsaRix.Schema.Models.GSTR2
         public decimal samt { get; set; }
         public decimal csamt { get; set; }
         public string elg { get; set; }
+        // a GSTR-2A row (BLGSTR2.GetGSTR2AB2Binvoices): the voucher type (none on a portal row), the
+        // supplier's GSTR-1 and GSTR-3B filing status and the return period it was downloaded for
+        public int VType { get; set; }
+        public string cfs { get; set; }
+        public string cfs3b { get; set; }
+        public string retperiod { get; set; }
     }
 }

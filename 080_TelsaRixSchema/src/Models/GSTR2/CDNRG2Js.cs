@@ -24,5 +24,10 @@ namespace TelsaRix.Schema.Models.GSTR2
         public decimal samt { get; set; }
         public decimal csamt { get; set; }
         public string elg { get; set; }
+        // a GSTR-2A note row (BLGSTR2.GetGSTR2ACDNinvoices), as B2BG2Js's
+        public int VType { get; set; }
+        public string cfs { get; set; }
+        public string cfs3b { get; set; }
+        public string retperiod { get; set; }
     }
 }
