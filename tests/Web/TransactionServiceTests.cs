@@ -54,6 +54,10 @@ namespace Focus.Tests.Web
             yield return new object[] { new object[] { TransMethods.GetLedgerTransactions, "INV1" } };
             yield return new object[] { new object[] { TransMethods.DeleteVouchers, 9, "SI1,SI2", 4 } };
             yield return new object[] { new object[] { TransMethods.GetHpDealsDetailsList, 12 } };
+            // 028's cancel-cheque screen (number, bank), bill adjustment (row) and stock value update (voucher)
+            yield return new object[] { new object[] { TransMethods.IsChequeNoInTransaction, "000123", 15 } };
+            yield return new object[] { new object[] { TransMethods.GetAdjustedVouchersAgainstReference, 31 } };
+            yield return new object[] { new object[] { TransMethods.SynchStockWithBranches, 8 } };
         }
 
         [Theory]
