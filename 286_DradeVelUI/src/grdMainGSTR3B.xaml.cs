@@ -2,9 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
 using ClosedXML.Excel;
 using DradeVel.BL;
+using DradeVel.DataStructs;
+using FControls;
+using Focus.Common.DataStructs;
+using IxlaBex.GST.BL;
 using TelsaRix.Schema.Models.GSTR3B;
 
 namespace DradeVel.UI
@@ -12,10 +18,14 @@ namespace DradeVel.UI
     /// <summary>
     /// The GSTR-3B screen's main piece, which no part holds: the constructor FWindow calls with
     /// the version, the section tables and the return that grdMainGSTR3B.cs and
-    /// grdMainGSTR3B_Cal.cs read, and the list/table/Excel helpers they call.
+    /// grdMainGSTR3B_Cal.cs read, and the list/table/Excel helpers they call. The month list is
+    /// the GST screens' (July 2017 or the accounting year's April to the current month); Load
+    /// reads the month's return (BLReturnsOnline.GetDradeVelR3BData) into the tables and the
+    /// ITC grid; Export calls ExportToExcel.
     /// </summary>
     public partial class grdMainGSTR3B : Grid
     {
+        private readonly int iCompId = Convert.ToInt32(Application.Current.Properties["CompId"]);
         private readonly BL_General objBLGen = new BL_General();
 
         // The six sections as the export names their columns: 3.1, 3.1.1, 3.2, 4, 5, 6.1.
@@ -32,6 +42,74 @@ namespace DradeVel.UI
         public grdMainGSTR3B(string sVersion)
         {
             InitializeComponent();
+            cmbMonths.ItemsSource = new BLGeneralW().BindcmbMonth(iCompId);
+            // The ITC grid's columns are the ones GetEligibleITCEditableGridData and ExportToExcel
+            // read back, bound to GST3BEligibleITC's fields; its rows are DGV_ITC_dt's, in order.
+            string[,] sITCColumns = { { "sDetails", "Details", "Details" }, { "dIntegratedTax", "IGST", "Integrated Tax" }, { "dCentralTax", "CGST", "Central Tax" }, { "dStateTax", "SGST", "State/UT Tax" }, { "dCess", "Cess", "Cess" } };
+            for (int i = 0; i < sITCColumns.GetLength(0); i++)
+                fgEligibleITC.AddColumnToGrid(new GridColumnDetails { Name = sITCColumns[i, 0], DataPropertyname = sITCColumns[i, 1], HeaderText = sITCColumns[i, 2], ColumnType = GridColumnType.Text,
+                    DataType = i == 0 ? ColumnDataType.String : ColumnDataType.Double, ReadOnly = i == 0, Width = i == 0 ? 420 : 120 });
+        }
+
+        /// <summary>
+        /// The month's return, asked as the web part asks it (GSTController.91) for the company's
+        /// own GSTIN and state (the old state code before the Daman/Diu merger date), into the six
+        /// section tables, the return and the ITC grid.
+        /// </summary>
+        private void btnLoad_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                if (string.IsNullOrEmpty(cmbMonths.Text))
+                {
+                    FControls.FMessageBox.Show("Month selection is mandatory.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
+                string sError = string.Empty;
+                int iEnableCrDrBodyFldsQuery = 0, iAggregateTurnover = 0, iOLDStateCode = 0;
+                GSTPreferences objPref = new BLPreferences().GetPreferencesDetails(iCompId, FConvert.GetYearId(iCompId), ref sError);
+                int.TryParse(objPref.sOLDStateCode, out iOLDStateCode);
+                GSTInvoiceReturns Filter = new GSTInvoiceReturns { GSTReturnType = 1, SourceType = 1, bFocusOnlineReport = true, sMultiEntityGroupMasterIds = string.Empty, sDateMonth = cmbMonths.Text, Filter = new InvoiceFilter() };
+                Filter.sStartEndDate = new BLGSTR1().GetSEDatesQry(cmbMonths.Text.Replace(" ", ""), ref iEnableCrDrBodyFldsQuery, ref iAggregateTurnover);
+                Filter.iEnableCrDrBodyFldsQuery = iEnableCrDrBodyFldsQuery;
+                Filter.iAggregateTurnover = iAggregateTurnover;
+                Filter.iPrefPlaceofSupply = objBLGen.GetDamanDiuFlag(cmbMonths.Text.Replace(" ", "")) == 0 && iOLDStateCode > 0 ? iOLDStateCode : (string.IsNullOrEmpty(objPref.sStateCode) ? 0 : Convert.ToInt32(objPref.sStateCode));
+                G3BData objG3B = new BLReturnsOnline().GetDradeVelR3BData(iCompId, objPref, Filter, out sError);
+                if (objG3B == null)
+                {
+                    FControls.FMessageBox.Show(sError, "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
+                objSG3b = objG3B.GSTR3BTotal;
+                DGV_OS_IS_lab_RC_dt = ToDataTable(objG3B.lst3BOutwardSuppliesInwardReverseCharge);
+                DGV_ECom_dt = ToDataTable(objG3B.lstEcomSupplies);
+                // 3.2 one row a state: unregistered, composition and UIN holders side by side.
+                DGV_ISs_UP_dt = ToDataTable(objG3B.lst3BInterURCompositionUINSupplies.GroupBy(x => x.PlaceofSupply).Select(g => new GST3BInterURCompositionUINSuppliesRevised
+                {
+                    PlaceofSupply = g.Key,
+                    TaxableValueUR = g.Where(x => x.NatureofSupplies == "Supplies made to Unregistered Persons").Sum(x => x.TaxableValue),
+                    IGSTAmountUR = g.Where(x => x.NatureofSupplies == "Supplies made to Unregistered Persons").Sum(x => x.IGSTAmount),
+                    TaxableValueCT = g.Where(x => x.NatureofSupplies == "Supplies made to Composition Taxable Persons").Sum(x => x.TaxableValue),
+                    IGSTAmountCT = g.Where(x => x.NatureofSupplies == "Supplies made to Composition Taxable Persons").Sum(x => x.IGSTAmount),
+                    TaxableValueUN = g.Where(x => x.NatureofSupplies == "Supplies made to UIN holders").Sum(x => x.TaxableValue),
+                    IGSTAmountUN = g.Where(x => x.NatureofSupplies == "Supplies made to UIN holders").Sum(x => x.IGSTAmount)
+                }).ToList());
+                DGV_ITC_dt = ToDataTable(objG3B.lstGST3BEligibleITC);
+                DGV_Nill_Non_GST_dt = ToDataTable(objG3B.lstGST3BExemptNilNonGSTInward);
+                DGV_Pay_Tax_dt = ToDataTable(objG3B.lst3BGST3BPaymentofTax);
+                fgEligibleITC.GridRows = objG3B.lstGST3BEligibleITC.Count;
+                fgEligibleITC.DataSource = objG3B.lstGST3BEligibleITC.ToArray();
+            }
+            catch (Exception exc)
+            {
+                FControls.FMessageBox.Show(exc.Message, "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
+                FConvert.LogFile("Almeno8GSTUI.log", DateTime.Now.ToString() + " [grdMainGSTR3B] btnLoad_Click : " + exc.Message);
+            }
+        }
+
+        private void btnExport_Click(object sender, RoutedEventArgs e)
+        {
+            ExportToExcel();
         }
 
         private List<T> ConvertToList<T>(DataTable dt)
