@@ -263,7 +263,7 @@ public partial class GSTController : Controller
                     if (strCntDamanDiu.ToString().Trim() != "")
                     {
                         if (strCntDamanDiu.ToString().Trim() != "")
-                            objGSTR1W.LogFile("GSTMissingFields", " GSTMissingFields : " + strCntDamanDiu.ToString(), out sLogFile);
+                            objGSTR1W.LogFile("GSTMissingFields", " GSTMissingFields : " + strCntDamanDiu.ToString(), ref sLogFile);
 
                         ViewBag.Exception = sPath + @"DradeVelLog\" + sLogFile;
                         ViewBag.CountRows = "";

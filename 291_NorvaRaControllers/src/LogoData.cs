@@ -1,0 +1,11 @@
+namespace NorvaRa.Controllers
+{
+    /// <summary>
+    /// The company logo that GSTController.64's UpdateCompanyLogo sends to the REST API, as a
+    /// base64 image.
+    /// </summary>
+    public class LogoData
+    {
+        public string CompanyLogo { get; set; }
+    }
+}

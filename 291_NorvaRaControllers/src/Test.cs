@@ -1,0 +1,11 @@
+namespace NorvaRa.Controllers
+{
+    /// <summary>
+    /// The REST API request GSTController.64's UpdateCompanyLogo serialises:
+    /// {"data":[{"CompanyLogo":"…"}]}.
+    /// </summary>
+    public class Test
+    {
+        public LogoData[] data { get; set; }
+    }
+}
