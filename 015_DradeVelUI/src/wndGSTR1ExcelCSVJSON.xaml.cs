@@ -11,6 +11,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using System.Web.Script.Serialization;
 using Newtonsoft.Json;
+using SetLog = TelsaRix.Schema.SetLog;
 
 using FControls;
 using Focus.Common.DataStructs;

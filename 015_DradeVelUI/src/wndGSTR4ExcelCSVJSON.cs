@@ -71,7 +71,7 @@ namespace DradeVel.UI
             internal ATInvoices ToATInvoice(ATADJInvoices x) => new ATInvoices
             {
                 VType = x.VType,
-                VoucherNo = x.VoucherNo,
+                VoucherNo = x.InvNo,
                 Rate = x.Rate,
                 TaxableValue = x.TaxableValue,
                 CGSTAmount = x.CGSTAmount,

@@ -22,6 +22,7 @@ using MessageBox = FControls.FMessageBox;
 using MessageBoxButton = System.Windows.MessageBoxButton;
 using MessageBoxImage = System.Windows.MessageBoxImage;
 using Newtonsoft.Json;
+using SetLog = TelsaRix.Schema.SetLog;
 using System.Text;
 using System.Windows.Documents;
 using System.Web.Script.Serialization;

@@ -20,7 +20,7 @@ namespace Microsoft.Office.Interop.Excel
             throw new System.Runtime.InteropServices.COMException("Excel is not installed on this machine.");
         }
 
-        public void Close(object SaveChanges, object Filename, object RouteWorkbook)
+        public void Close(object SaveChanges = null, object Filename = null, object RouteWorkbook = null)
         {
         }
     }
