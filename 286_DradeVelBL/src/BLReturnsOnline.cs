@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DradeVel.DataStructs;
 using Focus.Common.DataStructs;
+using G3B = TelsaRix.Schema.Models.GSTR3B;
 
 namespace DradeVel.BL
 {
@@ -124,7 +125,7 @@ namespace DradeVel.BL
             bool bNoteRCM(CDNRCDNURInvoices x) => x.ProdCategory == "Reverse Charge" || x.iReverseCharge == 1;
 
             G3BData objG3B = new G3BData();
-            objG3B.GSTR3BTotal = new TelsaRix.Schema.Models.GSTR3B.GSTR3B_Total();
+            Func<double, decimal> fDec = d => Math.Round(Convert.ToDecimal(d), 2);
 
             // 3.1 (zero rated: exports and supplies to SEZ units, taxpayer type 8)
             Func<TelbeDex.B2BB2CEXPInvoices, bool> fTaxable = x => x.BusinessType != "EXP" && x.TypeofTaxpayers != 8 && !sNotGST.Contains(x.ProdCategory) && x.EComProduct != "Sec 9(5) notified";
@@ -162,6 +163,7 @@ namespace DradeVel.BL
 
             // 3.2: inter-state taxable supplies to unregistered persons (B2C) and UIN holders (9)
             List<DradeVel.DataStructs.GST3BInterURCompositionUINSupplies> lstInter = new List<DradeVel.DataStructs.GST3BInterURCompositionUINSupplies>();
+            G3B.inter_sup oInterSup = new G3B.inter_sup { comp_details = new List<G3B.comp_details>(), uin_details = new List<G3B.uin_details>(), unreg_details = new List<G3B.unreg_details>() };
             foreach (var g in lstSales.Where(x => fTaxable(x) && x.iPlaceofSupply > 0 && x.iPlaceofSupply != iPrefPlaceofSupply && (x.BusinessType == "B2C" || x.TypeofTaxpayers == 9))
                 .GroupBy(x => new { x.PlaceofSupply, x.iPlaceofSupply, UIN = x.BusinessType != "B2C" }).OrderBy(g => g.Key.iPlaceofSupply).ThenBy(g => g.Key.UIN))
             {
@@ -172,6 +174,10 @@ namespace DradeVel.BL
                     TaxableValue = g.Sum(x => x.TaxableValue),
                     IGSTAmount = g.Sum(x => x.IGSTAmount)
                 });
+                if (g.Key.UIN)
+                    oInterSup.uin_details.Add(new G3B.uin_details { pos = g.Key.iPlaceofSupply.ToString("00"), txval = fDec(lstInter.Last().TaxableValue), iamt = fDec(lstInter.Last().IGSTAmount) });
+                else
+                    oInterSup.unreg_details.Add(new G3B.unreg_details { pos = g.Key.iPlaceofSupply.ToString("00"), txval = fDec(lstInter.Last().TaxableValue), iamt = fDec(lstInter.Last().IGSTAmount) });
             }
             objG3B.lst3BInterURCompositionUINSupplies = lstInter;
 
@@ -210,6 +216,45 @@ namespace DradeVel.BL
 
             // 6.1: the tax of 3.1 (a), (b) paid through the net ITC, the reverse charge (d) in cash
             objG3B.lst3BGST3BPaymentofTax = GetR3BPaymentofTax(objG3B.lst3BOutwardSuppliesInwardReverseCharge[0], objG3B.lst3BOutwardSuppliesInwardReverseCharge[1], oRCM, oC);
+
+            // The return's model (the screen's export, 032's JSON) from the same figures; 4 (D)(1),
+            // the ITC reclaimed, is its ineligible RUL entry and 4 (D)(2) its OTH entry.
+            List<TelbeDex.GST3BOutwardSuppliesInwardReverseCharge> s31 = objG3B.lst3BOutwardSuppliesInwardReverseCharge;
+            List<TelbeDex.GST3BEligibleITC> s4 = objG3B.lstGST3BEligibleITC;
+            string[] sITCTy = { "IMPG", "IMPS", "ISRC", "ISD", "OTH", "RUL", "OTH", "RUL", "OTH" };
+            int[] iITCRow = { 1, 2, 3, 4, 5, 7, 8, 11, 12 };
+            objG3B.GSTR3BTotal = new G3B.GSTR3B_Total
+            {
+                sup_details = new G3B.sup_details
+                {
+                    osup_det = new G3B.osup_det { txval = fDec(s31[0].TotalTaxablevalue), iamt = fDec(s31[0].IGST), camt = fDec(s31[0].CGST), samt = fDec(s31[0].SGST), csamt = fDec(s31[0].Cess) },
+                    osup_zero = new G3B.osup_zero { txval = fDec(s31[1].TotalTaxablevalue), iamt = fDec(s31[1].IGST), csamt = fDec(s31[1].Cess) },
+                    osup_nil_exmp = new G3B.osup_nil_exmp { txval = fDec(s31[2].TotalTaxablevalue) },
+                    isup_rev = new G3B.isup_rev { txval = fDec(s31[3].TotalTaxablevalue), iamt = fDec(s31[3].IGST), camt = fDec(s31[3].CGST), samt = fDec(s31[3].SGST), csamt = fDec(s31[3].Cess) },
+                    osup_nongst = new G3B.osup_nongst { txval = fDec(s31[4].TotalTaxablevalue) }
+                },
+                inter_sup = oInterSup,
+                eco_dtls = new G3B.eco_dtls
+                {
+                    eco_sup = new G3B.eco_sup { txval = fDec(objG3B.lstEcomSupplies[0].TotalTaxablevalue), iamt = fDec(objG3B.lstEcomSupplies[0].IGST), camt = fDec(objG3B.lstEcomSupplies[0].CGST), samt = fDec(objG3B.lstEcomSupplies[0].SGST), csamt = fDec(objG3B.lstEcomSupplies[0].Cess) },
+                    eco_reg_sup = new G3B.eco_reg_sup { txval = fDec(objG3B.lstEcomSupplies[1].TotalTaxablevalue) }
+                },
+                itc_elg = new G3B.itc_elg
+                {
+                    itc_avl = Enumerable.Range(0, 5).Select(i => new G3B.itc_avl { ty = sITCTy[i], iamt = fDec(s4[iITCRow[i]].IGST), camt = fDec(s4[iITCRow[i]].CGST), samt = fDec(s4[iITCRow[i]].SGST), csamt = fDec(s4[iITCRow[i]].Cess) }).ToList(),
+                    itc_rev = Enumerable.Range(5, 2).Select(i => new G3B.itc_rev { ty = sITCTy[i], iamt = fDec(s4[iITCRow[i]].IGST), camt = fDec(s4[iITCRow[i]].CGST), samt = fDec(s4[iITCRow[i]].SGST), csamt = fDec(s4[iITCRow[i]].Cess) }).ToList(),
+                    itc_net = new G3B.itc_net { iamt = fDec(oC.IGST), camt = fDec(oC.CGST), samt = fDec(oC.SGST), csamt = fDec(oC.Cess) },
+                    itc_inelg = Enumerable.Range(7, 2).Select(i => new G3B.itc_inelg { ty = sITCTy[i], iamt = fDec(s4[iITCRow[i]].IGST), camt = fDec(s4[iITCRow[i]].CGST), samt = fDec(s4[iITCRow[i]].SGST), csamt = fDec(s4[iITCRow[i]].Cess) }).ToList()
+                },
+                inward_sup = new G3B.inward_sup
+                {
+                    isup_details = new List<G3B.isup_details>
+                    {
+                        new G3B.isup_details { ty = "GST", inter = fDec(objG3B.lstGST3BExemptNilNonGSTInward[0].InterStateSupplies), intra = fDec(objG3B.lstGST3BExemptNilNonGSTInward[0].IntraStateSupplies) },
+                        new G3B.isup_details { ty = "NONGST", inter = fDec(objG3B.lstGST3BExemptNilNonGSTInward[1].InterStateSupplies), intra = fDec(objG3B.lstGST3BExemptNilNonGSTInward[1].IntraStateSupplies) }
+                    }
+                }
+            };
 
             objG3B.lstGST3BITConInputsData = new List<TelbeDex.GST3BITC>();
             objG3B.lstGST3BITConCapitalGoodsData = new List<TelbeDex.GST3BITC>();

@@ -54,6 +54,13 @@ namespace Focus.Tests.GST
             Assert.Equal(9, itc["(1) As per rules 38,42 & 43 of CGST Rules and section 17(5)"]);
             Assert.Equal(58, itc["(C) Net ITC Available (A) - (B)"]);
             Assert.Equal(70, o.lstGST3BExemptNilNonGSTInward[0].InterStateSupplies);
+            // The return's model carries the same totals (the screen's export reads its RUL entry).
+            var m = o.GSTR3BTotal;
+            Assert.Equal(1450m, m.sup_details.osup_det.txval);
+            Assert.Equal(58m, m.itc_elg.itc_net.camt);
+            Assert.Equal(9m, m.itc_elg.itc_rev.Single(x => x.ty == "RUL").camt);
+            Assert.Equal("29", m.inter_sup.unreg_details.Single().pos);
+            Assert.Single(m.itc_elg.itc_inelg, x => x.ty == "RUL");
         }
 
         // 6.1: integrated credit pays integrated tax first, then central, then state tax; central
