@@ -40,6 +40,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Reconciliation Settings", () => new DradeVel.UI.wndReconciliationSettings(0)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: e-Invoice Dashboard", () => new DradeVel.UI.wndeInvoiceDashboard(string.Empty)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-3", () => new DradeVel.UI.grdMainGSTR3(new int[0], string.Empty)),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-9", () => new DradeVel.UI.grdMainGSTR9(new int[0], string.Empty)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Customize GSTR-1 Report", () => new DradeVel.UI.wndCustomizeReport()),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-1A", () => new DradeVel.UI.grdMainGSTR1A(new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2", () => new DradeVel.UI.grdMainGSTR2()),
