@@ -127,7 +127,10 @@ namespace DradeVel.BL
             List<GSTR1Filter> lstFilter, int iEnableCrDrBodyFldsQuery, int iAggregateTurnover, GSTR2ForPeriod objForPeriod, ref string sLogFile)
         {
             int iYearId = GetiYearID.iYearID;
-            List<string> lstReturnPeriod = new List<string> { new BL_General().GetJGTRetPeriod(sDate) };
+            // the period stamped on the vouchers: the for-period range's first month, else the month's
+            string sRetPeriod = (objForPeriod != null && objForPeriod.bForPeriod) ? objForPeriod.dtFromPeriod.ToString("MMyyyy")
+                : (string.IsNullOrWhiteSpace(sDate) ? string.Empty : new BL_General().GetJGTRetPeriod(sDate));
+            List<string> lstReturnPeriod = new List<string> { sRetPeriod };
             GSTR1Filter objFilter = (lstFilter != null && lstFilter.Count > 0) ? lstFilter[0] : null;
             G2BITC objBooks = new BLGSTR2B().GetGSTR2BData(iCompanyId, iYearId, 1, -1, objPref, string.Empty, sDate, lstReturnPeriod, sSEDates, sTagQry, objFilter,
                 iEnableCrDrBodyFldsQuery, iAggregateTurnover, objForPeriod, false, null, null, ref sLogFile);
