@@ -22,6 +22,10 @@ namespace TelbeDex
         public string Description { get; set; }
         public string UQC { get; set; }
         public string ActualVoucherNo { get; set; }
+        // the invoice's nil-rated, exempted and non-GST values the NIL section totals
+        public double Nilrated { get; set; }
+        public double Exempted { get; set; }
+        public double NonGST { get; set; }
         public bool IsUploaded { get; set; }
         public bool IsCancelled { get; set; }
     }
