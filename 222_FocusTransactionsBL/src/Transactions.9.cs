@@ -145,7 +145,7 @@ namespace Focus.Transactions.BL
         public IdNamePair[] LoadChequeDetails(int iAccountId, int iCompId)
         {
             string y = Year(iCompId);
-            return Table(DatabaseWrapper.GetDatabase(iCompId), null, "select distinct H.iHeaderId, H.sVoucherNo, H.sChequeNo from tCore_Header_" + y + " H join tCore_Data_" + y + " D on D.iHeaderId = H.iHeaderId where isnull(H.sChequeNo, '') <> '' and (D.iCode = @p0 or D.iBookNo = @p0) and H.bCancelled = 0", iAccountId)
+            return Table(DatabaseWrapper.GetDatabase(iCompId), null, "select distinct H.iHeaderId, H.sVoucherNo, T.sChequeNo from tCore_Header_" + y + " H join tCore_Data_" + y + " D on D.iHeaderId = H.iHeaderId join vCore_TranData_" + y + " T on T.iBodyId = D.iBodyId where isnull(T.sChequeNo, '') <> '' and (D.iCode = @p0 or D.iBookNo = @p0) and H.bCancelled = 0", iAccountId)
                 .Rows.Cast<DataRow>().Select(dr => new IdNamePair(ToInt(dr[0]), Convert.ToString(dr[1]), Convert.ToString(dr[2]))).ToArray();
         }
 
