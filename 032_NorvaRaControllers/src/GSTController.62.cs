@@ -258,7 +258,7 @@ namespace NorvaRa.Controllers
             if (ExportType == "Excel")
             {
                 string strMsg = string.Empty;
-                string outPath = objGSTR9AW.ExporttoExcelTemplate(fcboYear, sPrefGSTIN, strMultiEntityCompName, CRDecimal, FromDate, Todate, lstTotalGSTR9A, out strMsg);
+                string outPath = objGSTR9AW.ExporttoExcelTemplate(fcboYear, sPrefGSTIN, strMultiEntityCompName, CRDecimal, FromDate, Todate, lstTotalGSTR9A, ref strMsg);
                 if (!string.IsNullOrWhiteSpace(strMsg))
                 {
                     return Json(new
