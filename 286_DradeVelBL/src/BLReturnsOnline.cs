@@ -125,7 +125,8 @@ namespace DradeVel.BL
             bool bNoteRCM(CDNRCDNURInvoices x) => x.ProdCategory == "Reverse Charge" || x.iReverseCharge == 1;
 
             G3BData objG3B = new G3BData();
-            Func<double, decimal> fDec = d => Math.Round(Convert.ToDecimal(d), 2);
+            // Amounts with two decimals (0.00, not 0), as the return's schema asks them
+            Func<double, decimal> fDec = d => Math.Round(Convert.ToDecimal(d), 2) + 0.00m;
 
             // 3.1 (zero rated: exports and supplies to SEZ units, taxpayer type 8)
             Func<TelbeDex.B2BB2CEXPInvoices, bool> fTaxable = x => x.BusinessType != "EXP" && x.TypeofTaxpayers != 8 && !sNotGST.Contains(x.ProdCategory) && x.EComProduct != "Sec 9(5) notified";

@@ -63,6 +63,24 @@ namespace Focus.Tests.GST
             Assert.Single(m.itc_elg.itc_inelg, x => x.ty == "RUL");
         }
 
+        // 032's 3B JSON export: the period's return passes the GSTR-3B schema (amounts with two
+        // decimals) and is written with the GSTIN and return period stamped on it.
+        [Fact]
+        public void ReturnJsonPassesTheSchemaWithGstinAndPeriod()
+        {
+            var lstSales = new List<B2BB2CEXPInvoices> { new B2BB2CEXPInvoices { BusinessType = "B2B", ProdCategory = "Normal", iPlaceofSupply = 27, TaxableValue = 1000, CGSTAmount = 90, SGSTAmount = 90 } };
+            G3BData o = BLReturnsOnline.GetR3BSections(lstSales, new List<B2BIMPRCMInvoices>(), new List<CDNRCDNURInvoices>(), new List<ATADJAT3BInvoices>(), new List<ATADJAT3BInvoices>(), 27);
+            string sFileName = string.Empty;
+
+            string sPath = new DradeVel.IXVEBEX.GSTR3BW().GenerateJSON(o.GSTR3BTotal, "April 2024", "27AAAAA0000A1Z5", ref sFileName);
+
+            Assert.EndsWith(".json", sPath);
+            string sJson = System.IO.File.ReadAllText(sPath);
+            System.IO.File.Delete(sPath);
+            Assert.Contains("\"ret_period\":\"042024\"", sJson);
+            Assert.Contains("\"osup_det\":{\"txval\":1000.00,", sJson);
+        }
+
         // 6.1: integrated credit pays integrated tax first, then central, then state tax; central
         // credit never pays state tax; the reverse charge tax is paid in cash.
         [Fact]
