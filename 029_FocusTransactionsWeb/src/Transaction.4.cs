@@ -1941,11 +1941,11 @@ namespace Focus.Transactions.Web
                         IdNamePair syncVoucherTypes = GetSyncVoucherTypes(strSessionId);
                         return Compression.Convert(new Output { ReturnData = syncVoucherTypes });
 
-                    // 028's resync-missing-vouchers popup
                     // 028's COGS repost window's first date
                     case TransMethods.OldestDocDate:
                         return Compression.Convert(new Output { ReturnData = GetOldestDocDate(strSessionId) });
 
+                    // 028's resync-missing-vouchers popup
                     case TransMethods.ReSyncMissingVoucher:
                     case TransMethods.ReSyncVoucher:
                         ReSyncVoucher((IdNamePair[])((Object[])input.Params)[1], strSessionId);
