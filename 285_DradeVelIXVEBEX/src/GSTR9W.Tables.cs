@@ -29,10 +29,10 @@ namespace DradeVel.IXVEBEX
             Func<string, bool> IsTaxable = c => c == "Normal" || c == "Capital Goods";
 
             // Table 4: outward supplies on which tax is payable
-            Func<string, string, string, bool> Is4 = (b, e, c) => IsTaxable(c) && (b == "B2B" || e == "WPAY" || e == "SEZ supplies with payment" || e == "Deemed Exp" || b == "DE");
+            Func<string, string, string, bool> Is4 = (b, e, c) => IsTaxable(c) && e != "SEZ supplies without payment" && (b == "B2B" || e == "WPAY" || e == "SEZ supplies with payment" || e == "Deemed Exp" || b == "DE");
             List<GSTR9Returns> lstInward = objSrc.lstReturns.Where(x => x.Document == "CN-Purchase" || x.Document == "DN-Purchase").ToList();
             Set(objG9.gvPTII4, "A", SP(lstSales.Where(x => x.BusinessType == "B2C" && IsTaxable(x.ProdCategory))));
-            Set(objG9.gvPTII4, "B", SP(lstSales.Where(x => x.BusinessType == "B2B" && IsTaxable(x.ProdCategory))));
+            Set(objG9.gvPTII4, "B", SP(lstSales.Where(x => x.BusinessType == "B2B" && x.ExportType != "SEZ supplies with payment" && x.ExportType != "SEZ supplies without payment" && x.ExportType != "Deemed Exp" && IsTaxable(x.ProdCategory))));
             Set(objG9.gvPTII4, "C", SP(lstSales.Where(x => x.BusinessType == "EXP" && x.ExportType == "WPAY" && IsTaxable(x.ProdCategory))));
             Set(objG9.gvPTII4, "D", SP(lstSales.Where(x => x.ExportType == "SEZ supplies with payment" && IsTaxable(x.ProdCategory))));
             Set(objG9.gvPTII4, "E", SP(lstSales.Where(x => (x.ExportType == "Deemed Exp" || x.BusinessType == "DE") && IsTaxable(x.ProdCategory))));

@@ -13,9 +13,10 @@ namespace Focus.Tests.GST
             return fn(lst.First(x => x.SNO == sSNO));
         }
 
-        // The refresh (web page and screen): sales by business type into 4A/4B, a B2B credit
-        // note into 4I, the saved amendment 4K, 4M = J + K - (I + L), 4N = H + M, and table 9's
-        // tax payable taken from 4N (A integrated, B central tax).
+        // The refresh (web page and screen): sales by business type into 4A/4B (a B2B supply to
+        // an SEZ without payment in 5B only), a B2B credit note into 4I, the saved amendment 4K,
+        // 4M = J + K - (I + L), 4N = H + M, and table 9's tax payable taken from 4N (A
+        // integrated, B central tax).
         [Fact]
         public void OutwardSuppliesNotesAndSavedAmendmentsGiveTable4AndTaxPayable()
         {
@@ -23,6 +24,7 @@ namespace Focus.Tests.GST
             objSrc.lstSalesPurchase.Add(new GSTR9SalesPurchase { Document = "Sales", BusinessType = "B2C", ProdCategory = "Normal", TaxableValue = 1000, CGSTAmount = 90, SGSTAmount = 90 });
             objSrc.lstSalesPurchase.Add(new GSTR9SalesPurchase { Document = "Sales", BusinessType = "B2B", ProdCategory = "Normal", TaxableValue = 2000, IGSTAmount = 360 });
             objSrc.lstSalesPurchase.Add(new GSTR9SalesPurchase { Document = "Sales", BusinessType = "B2B", ProdCategory = "Exempted", TaxableValue = 500 });
+            objSrc.lstSalesPurchase.Add(new GSTR9SalesPurchase { Document = "Sales", BusinessType = "B2B", ExportType = "SEZ supplies without payment", ProdCategory = "Normal", TaxableValue = 400 });
             objSrc.lstReturns.Add(new GSTR9Returns { Document = "CN-Sales", BusinessType = "B2B", ProdCategory = "Normal", TaxableValue = 200, IGSTAmount = 36 });
             objSrc.lstSaved.Add(new GSTR9Data { SNO = "4.K", TaxableValue = 50, IGST = 9 });
 
@@ -36,7 +38,8 @@ namespace Focus.Tests.GST
             Assert.Equal("2850.00", Row(lst.gvPTII4, "N", x => x.TaxableValue));
             Assert.Equal("333.00", Row(lst.gvPTII4, "N", x => x.IGST));
             Assert.Equal("500.00", Row(lst.gvPTII5, "D", x => x.TaxableValue));
-            Assert.Equal("3350.00", Row(lst.gvPTII5, "N", x => x.TaxableValue));
+            Assert.Equal("400.00", Row(lst.gvPTII5, "B", x => x.TaxableValue));
+            Assert.Equal("3750.00", Row(lst.gvPTII5, "N", x => x.TaxableValue));
             Assert.Equal("333.00", Row(lst.gvPTIV9, "A", x => x.TaxPayable));
             Assert.Equal("90.00", Row(lst.gvPTIV9, "B", x => x.TaxPayable));
         }
