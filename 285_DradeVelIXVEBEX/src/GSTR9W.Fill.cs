@@ -26,7 +26,7 @@ namespace DradeVel.IXVEBEX
         {
             try
             {
-                GSTR9Sources objSrc = LoadGSTR9Sources(iCompanyId, objPref, foptMultyEntiyTag, iFromDate, iToDate, bInwardHSNFY, iStartYearInt, iEndYearInt, ref Error);
+                GSTR9Sources objSrc = LoadGSTR9Sources(iCompanyId, objPref, foptMultyEntiyTag, iFromDate, iToDate, bInwardHSNFY, iStartYearInt, iEndYearInt, true, ref Error);
                 return objSrc == null ? DataLoadintoGridsBeforeButtonclick() : GSTR9Tables(objSrc, fnHSNList);
             }
             catch (Exception ex)
@@ -61,7 +61,7 @@ namespace DradeVel.IXVEBEX
         {
             try
             {
-                GSTR9Sources objSrc = LoadGSTR9Sources(iCompanyId, objPref, foptMultyEntiyTag, iFromDate, iToDate, bInwardHSNFY, iStartYearInt, iEndYearInt, ref Error);
+                GSTR9Sources objSrc = LoadGSTR9Sources(iCompanyId, objPref, foptMultyEntiyTag, iFromDate, iToDate, bInwardHSNFY, iStartYearInt, iEndYearInt, false, ref Error);
                 return objSrc == null ? null : GSTR9MonthlyTables(objSrc, fnHSNList);
             }
             catch (Exception ex)
@@ -113,10 +113,11 @@ namespace DradeVel.IXVEBEX
         }
 
         /// <summary>
-        /// The period's vouchers, self invoices, GSTR-3B ITC lines and entered figures; null when
-        /// none was found ("No data found." in Error) or the sections could not be read.
+        /// The period's vouchers, self invoices and, with bYearFigures (the months leave them out),
+        /// GSTR-3B ITC lines and entered figures; null when none was found ("No data found." in
+        /// Error) or the sections could not be read.
         /// </summary>
-        public GSTR9Sources LoadGSTR9Sources(int iCompanyId, GSTPreferences objPref, int foptMultyEntiyTag, int iFromDate, int iToDate, bool bInwardHSNFY, int iStartYearInt, int iEndYearInt, ref string Error)
+        public GSTR9Sources LoadGSTR9Sources(int iCompanyId, GSTPreferences objPref, int foptMultyEntiyTag, int iFromDate, int iToDate, bool bInwardHSNFY, int iStartYearInt, int iEndYearInt, bool bYearFigures, ref string Error)
         {
             GSTR9Sources objSrc = new GSTR9Sources();
             List<VoucherMapping> lVALL = objBLPref.GetSectionsDataforGSTR9(iCompanyId, ref sError);
@@ -172,12 +173,15 @@ namespace DradeVel.IXVEBEX
                 }
                 objSrc.lstSelfInvoices = Rows<SelfInvoices>(objBLG9.GetSelfInvoices(iCompanyId, sFiltr, objPref.bReportUOM, ref sError));
             }
-            objSrc.lstITC = objBLG9.FillGSTR3BData(iCompanyId, iyes, iFromDate, iToDate, objPref, foptMultyEntiyTag, iStartYearInt, iEndYearInt) ?? new List<GST3BITC>();
-            objSrc.lstSaved = objBLG9.GetGSTR9Data(iCompanyId, "GSTR9", iFromDate, iToDate, ref sError);
-            if (objSrc.lstSaved == null)
+            if (bYearFigures)
             {
-                FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [GSTR9W] GetGSTR9Data : " + sError);
-                objSrc.lstSaved = new List<GSTR9Data>();
+                objSrc.lstITC = objBLG9.FillGSTR3BData(iCompanyId, iyes, iFromDate, iToDate, objPref, foptMultyEntiyTag, iStartYearInt, iEndYearInt) ?? new List<GST3BITC>();
+                objSrc.lstSaved = objBLG9.GetGSTR9Data(iCompanyId, "GSTR9", iFromDate, iToDate, ref sError);
+                if (objSrc.lstSaved == null)
+                {
+                    FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [GSTR9W] GetGSTR9Data : " + sError);
+                    objSrc.lstSaved = new List<GSTR9Data>();
+                }
             }
             if (objSrc.lstSalesPurchase.Count == 0 && objSrc.lstReturns.Count == 0 && objSrc.lstRctPmts.Count == 0 && objSrc.lstSelfInvoices.Count == 0)
             {
