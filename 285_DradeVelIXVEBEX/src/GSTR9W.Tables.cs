@@ -38,9 +38,7 @@ namespace DradeVel.IXVEBEX
             Set(objG9.gvPTII4, "E", SP(lstSales.Where(x => (x.ExportType == "Deemed Exp" || x.BusinessType == "DE") && IsTaxable(x.ProdCategory))));
             Set(objG9.gvPTII4, "F", Add(RP(objSrc.lstRctPmts.Where(x => x.Document == "Advance Tax")), Neg(RP(objSrc.lstRctPmts.Where(x => x.Document == "Advance Tax ADJ")))));
             Func<string, string, string, bool> IsRCMInward = (b, t, c) => c == "Reverse Charge" || (b == "IMP" && t == "Service");
-            Set(objG9.gvPTII4, "G", Add(SP(lstPur.Where(x => IsRCMInward(x.BusinessType, x.ProdType, x.ProdCategory))),
-                RT(lstInward.Where(x => x.Document == "CN-Purchase" && IsRCMInward(x.BusinessType, x.ProdType, x.ProdCategory))),
-                Neg(RT(lstInward.Where(x => x.Document == "DN-Purchase" && IsRCMInward(x.BusinessType, x.ProdType, x.ProdCategory)))),
+            Set(objG9.gvPTII4, "G", Add(Inward(lstPur, lstInward, (b, t, c, p) => IsRCMInward(b, t, c)),
                 SI(objSrc.lstSelfInvoices.Where(x => x.ProdCategory == "Reverse Charge")),
                 RP(objSrc.lstRctPmts.Where(x => x.Document == "Advance (Reverse Charge Supplies)")),
                 Neg(RP(objSrc.lstRctPmts.Where(x => x.Document == "Advance (Reverse Charge Supplies) ADJ")))));
@@ -69,19 +67,15 @@ namespace DradeVel.IXVEBEX
 
             // Table 6: ITC availed, by type (Inputs, Capital Goods, Input Services)
             Func<string, string, string> TypeOf = (t, c) => c == "Capital Goods" ? "Capital Goods" : t == "Service" ? "Input Services" : "Inputs";
-            Func<GSTR9SalesPurchase, bool> IsCredit = x => x.TypeofPurchase != "Ineligible Credit Section 17(5)" && x.ProdCategory != "Exempted" && x.ProdCategory != "Nil" && x.ProdCategory != "Non-GST";
-            Func<GSTR9Returns, bool> IsCreditNote = x => x.TypeofPurchase != "Ineligible Credit Section 17(5)" && x.ProdCategory != "Exempted" && x.ProdCategory != "Nil" && x.ProdCategory != "Non-GST";
+            Func<string, string, bool> IsCredit = (p, c) => p != "Ineligible Credit Section 17(5)" && c != "Exempted" && c != "Nil" && c != "Non-GST";
             foreach (string sType in new[] { "Inputs", "Capital Goods", "Input Services" })
             {
-                Set(objG9.gvPTIII6, "B", Inward(lstPur, lstInward, x => x.BusinessType == "B2B" && x.ProdCategory != "Reverse Charge" && IsCredit(x) && TypeOf(x.ProdType, x.ProdCategory) == sType,
-                    x => x.BusinessType == "B2B" && x.ProdCategory != "Reverse Charge" && IsCreditNote(x) && TypeOf(x.ProdType, x.ProdCategory) == sType), sType);
+                Set(objG9.gvPTIII6, "B", Inward(lstPur, lstInward, (b, t, c, p) => b == "B2B" && c != "Reverse Charge" && IsCredit(p, c) && TypeOf(t, c) == sType), sType);
                 Set(objG9.gvPTIII6, "C", SI(objSrc.lstSelfInvoices.Where(x => TypeOf(x.ProdType, x.ProdCategory) == sType)), sType);
-                Set(objG9.gvPTIII6, "D", Inward(lstPur, lstInward, x => x.BusinessType == "B2B" && x.ProdCategory == "Reverse Charge" && TypeOf(x.ProdType, x.ProdCategory) == sType,
-                    x => x.BusinessType == "B2B" && x.ProdCategory == "Reverse Charge" && TypeOf(x.ProdType, x.ProdCategory) == sType), sType);
-                Set(objG9.gvPTIII6, "E", Inward(lstPur, lstInward, x => x.BusinessType == "IMP" && x.ProdType != "Service" && IsCredit(x) && TypeOf(x.ProdType, x.ProdCategory) == sType,
-                    x => x.BusinessType == "IMP" && x.ProdType != "Service" && IsCreditNote(x) && TypeOf(x.ProdType, x.ProdCategory) == sType), sType);
+                Set(objG9.gvPTIII6, "D", Inward(lstPur, lstInward, (b, t, c, p) => b == "B2B" && c == "Reverse Charge" && TypeOf(t, c) == sType), sType);
+                Set(objG9.gvPTIII6, "E", Inward(lstPur, lstInward, (b, t, c, p) => b == "IMP" && t != "Service" && IsCredit(p, c) && TypeOf(t, c) == sType), sType);
             }
-            Set(objG9.gvPTIII6, "F", Inward(lstPur, lstInward, x => x.BusinessType == "IMP" && x.ProdType == "Service" && IsCredit(x), x => x.BusinessType == "IMP" && x.ProdType == "Service" && IsCreditNote(x)));
+            Set(objG9.gvPTIII6, "F", Inward(lstPur, lstInward, (b, t, c, p) => b == "IMP" && t == "Service" && IsCredit(p, c)));
             Set(objG9.gvPTIII6, "A", Total(objG9.gvPTIII6, "B", "C", "D", "E", "F"));
             SetSaved(objG9.gvPTIII6, objSrc.lstSaved, "6.", "A", "G", "H", "K", "L", "M");
             Set(objG9.gvPTIII6, "I", Total(objG9.gvPTIII6, "B", "C", "D", "E", "F", "G", "H"));
@@ -92,7 +86,7 @@ namespace DradeVel.IXVEBEX
             // Table 7: ITC reversed (Rule 37 and the capital goods' Rule 43 share from the GSTR-3B lines)
             Set(objG9.gvPTIII7, "A", IT(objSrc.lstITC.Where(x => x.Particulars == "Rule37")));
             Set(objG9.gvPTIII7, "D", IT(objSrc.lstITC.Where(x => x.Reference == "Te=E/F*Tr")));
-            Set(objG9.gvPTIII7, "E", Inward(lstPur, lstInward, x => x.TypeofPurchase == "Ineligible Credit Section 17(5)", x => x.TypeofPurchase == "Ineligible Credit Section 17(5)"));
+            Set(objG9.gvPTIII7, "E", Inward(lstPur, lstInward, (b, t, c, p) => p == "Ineligible Credit Section 17(5)"));
             SetSaved(objG9.gvPTIII7, objSrc.lstSaved, "7.", "B", "C", "F", "G", "H");
             Set(objG9.gvPTIII7, "I", Total(objG9.gvPTIII7, "A", "B", "C", "D", "E", "F", "G", "H"));
             Set(objG9.gvPTIII7, "J", Add(Total(objG9.gvPTIII6, "O"), Neg(Total(objG9.gvPTIII7, "I"))));
@@ -213,9 +207,15 @@ namespace DradeVel.IXVEBEX
             }).ToList();
         }
 
-        private static decimal[] Inward(List<GSTR9SalesPurchase> lstPur, List<GSTR9Returns> lstNotes, Func<GSTR9SalesPurchase, bool> fnPur, Func<GSTR9Returns, bool> fnNote)
+        /// <summary>
+        /// The purchases and purchase notes of fn (business type, product type, product category,
+        /// type of purchase): purchases and credit notes add, debit notes take away.
+        /// </summary>
+        private static decimal[] Inward(List<GSTR9SalesPurchase> lstPur, List<GSTR9Returns> lstNotes, Func<string, string, string, string, bool> fn)
         {
-            return Add(SP(lstPur.Where(fnPur)), RT(lstNotes.Where(x => x.Document == "CN-Purchase").Where(fnNote)), Neg(RT(lstNotes.Where(x => x.Document == "DN-Purchase").Where(fnNote))));
+            return Add(SP(lstPur.Where(x => fn(x.BusinessType, x.ProdType, x.ProdCategory, x.TypeofPurchase))),
+                RT(lstNotes.Where(x => x.Document == "CN-Purchase" && fn(x.BusinessType, x.ProdType, x.ProdCategory, x.TypeofPurchase))),
+                Neg(RT(lstNotes.Where(x => x.Document == "DN-Purchase" && fn(x.BusinessType, x.ProdType, x.ProdCategory, x.TypeofPurchase)))));
         }
 
         private static decimal[] SP(IEnumerable<GSTR9SalesPurchase> lst)
