@@ -181,7 +181,6 @@ if not exists (select * from sys.tables where name = 'cCore_BRSGridCustomization
             try
             {
                 Database objDb = DatabaseWrapper.GetDatabase(iCompanyId);
-                CreateTables(objDb);
                 DbCommand dbCmd = objDb.GetSqlStringCommand("select count(*) from sys.columns where object_id = object_id('tCore_BankReconciliation') and name = 'sBRSUser'");
                 return Convert.ToInt32(objDb.ExecuteScalar(dbCmd)) > 0;
             }
