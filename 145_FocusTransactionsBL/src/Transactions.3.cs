@@ -110,8 +110,7 @@ namespace Focus.Transactions.BL
         /// </summary>
         public decimal GetRemainingProdQty(int iVoucherType, long iProdOrderId, int iCompId)
         {
-            return ToDec(Scalar(DatabaseWrapper.GetDatabase(iCompId), null, "select isnull(sum(H2.fProdSize), 0) from tCore_Header_2" + FConvert.GetSuffix(iCompId) + " H2 join tCore_Header_" + Year(iCompId) +
-                " H on H.iHeaderId = H2.iHeaderId where H2.iProdOrderId = @p0 and (H.iVoucherType & 0xff00) in (6656, 6912) and H.bCancelled = 0", iProdOrderId));
+            return IssuedProdSize(DatabaseWrapper.GetDatabase(iCompId), iProdOrderId, 0, iCompId);
         }
 
         /// <summary>

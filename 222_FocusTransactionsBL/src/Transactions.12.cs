@@ -297,9 +297,17 @@ namespace Focus.Transactions.BL
         public object[] GetRemainingProdQtyProcessWise(int iVT, long iProdOrderId, int iProcessId, int iCompanyId)
         {
             Database objDb = DatabaseWrapper.GetDatabase(iCompanyId);
-            decimal dIssued = ToDec(Scalar(objDb, null, "select isnull(sum(H2.fProdSize), 0) from tCore_Header_2" + Sfx(iCompanyId) + " H2 join tCore_Header_" + Year(iCompanyId) +
+            return new object[] { IssuedProdSize(objDb, iProdOrderId, iProcessId, iCompanyId), OrderedQuantity(objDb, iProdOrderId, iCompanyId) };
+        }
+
+        /// <summary>
+        /// The production size issued to the order (in a process, 0 all) by its issue vouchers
+        /// (the 0x1A00 and 0x1B00 families) not cancelled.
+        /// </summary>
+        private static decimal IssuedProdSize(Database objDb, long iProdOrderId, int iProcessId, int iCompanyId)
+        {
+            return ToDec(Scalar(objDb, null, "select isnull(sum(H2.fProdSize), 0) from tCore_Header_2" + Sfx(iCompanyId) + " H2 join tCore_Header_" + Year(iCompanyId) +
                 " H on H.iHeaderId = H2.iHeaderId where H2.iProdOrderId = @p0 and (H.iVoucherType & 0xff00) in (6656, 6912) and (@p1 = 0 or H2.iProcessId = @p1) and H.bCancelled = 0", iProdOrderId, iProcessId));
-            return new object[] { dIssued, OrderedQuantity(objDb, iProdOrderId, iCompanyId) };
         }
 
         /// <summary>The raw materials still to issue to the order on the date: the issue lines for what is left of its size.</summary>
