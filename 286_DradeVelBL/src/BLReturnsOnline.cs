@@ -194,9 +194,7 @@ namespace DradeVel.BL
             TelbeDex.GST3BEligibleITC oRevOther = new TelbeDex.GST3BEligibleITC { Details = "(2) Others" };
             TelbeDex.GST3BEligibleITC oA = SumRow("(A) ITC Available (whether in full or part)", 1, oImpGoods, oImpServ, oRCMITC, oISD, oOther);
             TelbeDex.GST3BEligibleITC oB = SumRow("(B) ITC Reversed", 1, oRule, oRevOther);
-            TelbeDex.GST3BEligibleITC oC = SumRow("(C) Net ITC Available (A) - (B)", 1, oA);
-            TelbeDex.GST3BEligibleITC oMinusB = SumRow(string.Empty, -1, oB);
-            oC = SumRow(oC.Details, 1, oC, oMinusB);
+            TelbeDex.GST3BEligibleITC oC = SumRow("(C) Net ITC Available (A) - (B)", 1, oA, SumRow(string.Empty, -1, oB));
             objG3B.lstGST3BEligibleITC = new List<TelbeDex.GST3BEligibleITC>
             {
                 oA, oImpGoods, oImpServ, oRCMITC, oISD, oOther, oB, oRule, oRevOther, oC,
