@@ -13,8 +13,7 @@ namespace DradeVel.BL
         /// </summary>
         public int SaveGSTStatus(List<IDNameTag> lstStatus, ref string strError)
         {
-            int iCompanyId = Convert.ToInt32(System.Windows.Application.Current.Properties["CompId"]);
-            return new BLReturnsFiling().SaveGSTR2AStatus(iCompanyId, lstStatus, ref strError);
+            return new BLReturnsFiling().SaveGSTR2AStatus(GetOpenCompanyId(), lstStatus, ref strError);
         }
     }
 }

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using DradeVel.IXVEBEX;
@@ -39,6 +41,36 @@ namespace Focus.Tests.GST
             Assert.Null(json["b2bur"]);
             Assert.Equal(5m, (decimal)json["nil_supplies"]["inter"]["nilsply"]);
             Assert.Equal(7m, (decimal)json["nil_supplies"]["intra"]["exptdsply"]);
+        }
+    
+
+        // The web GSTR-2 JSON (GSTController.GenerateJsonGstr2 → GSTR2AW.GenerateJson): the invoices
+        // the reconciliation kept (FillGSTR2Data's lstB2BJs) that a grid row gives an action go into
+        // the file, one line per rate, the eligibility from the purchase type; an action on an
+        // invoice not kept writes no file and asks for an action.
+        [Fact]
+        public void GenerateJsonWritesActionedInvoicesAndAsksWhenNoneKept()
+        {
+            GSTR2AW objW = new GSTR2AW();
+            List<GSTRReportDataSaving> lstGrid = new List<GSTRReportDataSaving> { new GSTRReportDataSaving { Vtype = "1", InvoiceNo = "P1", Flag = "Accept" } };
+            GSTPreferences objPref = new GSTPreferences { sGSTIN = "29AAACB1234B1Z5" };
+            Assert.Equal("Select at least one status action in any of the grid.", objW.GenerateJson(false, objPref, null, null, null, lstGrid, null, null, null, null, "April 2024"));
+
+            typeof(GSTR2AW).GetField("lstB2BJs", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(objW, new List<B2BIMPRCMInvoices>
+            {
+                new B2BIMPRCMInvoices { VType = 1, InvNo = "P1", InvDate = "01-04-2024", GSTIN = "29AAACA1234A1Z5", InvValue = 1180, PlaceofSupply = "29-Karnataka", ReverseCharge = "N", Rate = 5, TaxableValue = 400, CGSTAmount = 10, SGSTAmount = 10, ProdType = "Goods", ProdCategory = "Normal", TypeofPurchase = "Taxable Supply(T4)" },
+                new B2BIMPRCMInvoices { VType = 1, InvNo = "P1", InvDate = "01-04-2024", GSTIN = "29AAACA1234A1Z5", InvValue = 1180, PlaceofSupply = "29-Karnataka", ReverseCharge = "N", Rate = 18, TaxableValue = 600, CGSTAmount = 54, SGSTAmount = 54, ProdType = "Goods", ProdCategory = "Normal", TypeofPurchase = "Taxable Supply(T4)" },
+                new B2BIMPRCMInvoices { VType = 1, InvNo = "P2", InvDate = "02-04-2024", GSTIN = "29AAACA1234A1Z5", InvValue = 100, Rate = 0, TaxableValue = 100 }
+            });
+            string sFile = objW.GenerateJson(false, objPref, null, null, null, lstGrid, null, null, null, null, "April 2024");
+
+            JObject json = JObject.Parse(File.ReadAllText(sFile + ".json"));
+            File.Delete(sFile + ".json");
+            JToken inv = json["b2b"].Single()["inv"].Single();
+            Assert.Equal("P1", (string)inv["inum"]);
+            Assert.Equal("29", (string)inv["pos"]);
+            Assert.Equal(new[] { 5m, 18m }, inv["itms"].Select(x => (decimal)x["itm_det"]["rt"]).ToArray());
+            Assert.Equal("ip", (string)inv["itms"][0]["itc"]["elg"]);
         }
     }
 }
