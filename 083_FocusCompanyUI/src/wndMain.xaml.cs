@@ -66,6 +66,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("GST: About", () => new DradeVel.UI.wndAbout()),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2B Unreconciled", () => new DradeVel.UI.grdMainUnReconsile(new int[0], string.Empty)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-3B", () => new DradeVel.UI.grdMainGSTR3B(string.Empty)),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-1 offline tool", () => new DradeVel.UI.wndGSTR1ExcelCSVJSON(string.Empty)),
             // 003_FocusCommonUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
             new KeyValuePair<string, Func<FrameworkElement>>("Rearrange Formula", () => new Focus.Common.UI.wndRearrangeFormula()),

@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using System.Linq;
+using DradeVel.BL;
+using DradeVel.DataStructs;
+using Newtonsoft.Json.Linq;
+using B2BB2CEXPInvoices = TelbeDex.B2BB2CEXPInvoices;
+using Xunit;
+
+namespace Focus.Tests.GST
+{
+    public class GSTR1OfflineUploadTests
+    {
+        // A sales line as BLGSTR1's excel-upload queries give it (company in state 29).
+        private static B2BB2CEXPInvoices Line(string sDocument, string sInvNo, string sGSTIN, int iPos, double dTaxable, double dRate, string sCategory = "Normal")
+        {
+            return new B2BB2CEXPInvoices { Document = sDocument, VType = 3335, InvNo = sInvNo, InvDate = "05-04-2024", GSTIN = sGSTIN, iPlaceofSupply = iPos, PlaceofSupply = iPos + "-State", ReverseCharge = "N", Rate = dRate, TaxableValue = dTaxable, IGSTAmount = iPos == 29 ? 0 : dTaxable * dRate / 100, CGSTAmount = iPos == 29 ? dTaxable * dRate / 200 : 0, SGSTAmount = iPos == 29 ? dTaxable * dRate / 200 : 0, InvValue = dTaxable * (1 + dRate / 100), ProdCategory = sCategory, HSN = "1001", Product = "Wheat", Units = "KGS", Quantity = 1, iStatus = 1 };
+        }
+
+        // The offline upload's JSON (what wndGSTR1ExcelCSVJSON writes when JSON is chosen): the
+        // month's lines split into B2B (an invoice's rate lines as its items), B2CL, B2CS,
+        // exports and the nil-rated table, through BLGSTR1's offline JSON.
+        [Fact]
+        public void PeriodLinesBecomeTheOfflineToolSectionsAndJson()
+        {
+            List<B2BB2CEXPInvoices> lines = new List<B2BB2CEXPInvoices>
+            {
+                Line("B2B", "S1", "29AAACA1234A1Z5", 29, 1000, 5),
+                Line("B2B", "S1", "29AAACA1234A1Z5", 29, 2000, 18),
+                Line("B2C", "S2", "", 27, 300000, 18),
+                Line("B2C", "S3", "", 29, 500, 12),
+                Line("EXP", "E1", "", 96, 800, 0),
+                Line("B2C", "S4", "", 29, 70, 0, "Nil")
+            };
+            GSTR1OfflineSections sec = GSTR1OfflineSections.Build(lines, new List<B2BB2CEXPInvoices>(), 29);
+            BL_General gen = new BL_General();
+            string sError = string.Empty, sSchemaLog = string.Empty;
+            string sJson = new BLGSTR1().GenerateGSTR1OfflineJsonData(new GSTPreferences(), "April 2024", 29, "29AAACB1234B1Z5", gen.ToDataTable(sec.B2BJson), gen.ToDataTable(sec.EXPJson), gen.ToDataTable(sec.B2CLJson), gen.ToDataTable(sec.B2CSJson),
+                new System.Data.DataTable(), new System.Data.DataTable(), new System.Data.DataTable(), new System.Data.DataTable(), gen.ToDataTable(GSTR1OfflineSections.HSNJsonRows(sec.HSN)), gen.ToDataTable(sec.NILJson), new System.Data.DataTable(), ref sError, ref sSchemaLog);
+
+            Assert.True(sJson != null, sError);
+            JObject json = JObject.Parse(sJson);
+            Assert.Equal("042024", (string)json["fp"]);
+            JToken inv = json["b2b"].Single()["inv"].Single();
+            Assert.Equal(2, inv["itms"].Count());
+            Assert.Equal(3410m, (decimal)inv["val"]);
+            Assert.Equal("27", (string)json["b2cl"].Single()["pos"]);
+            Assert.Equal("INTRA", (string)json["b2cs"].Single()["sply_ty"]);
+            Assert.Equal("WOPAY", (string)json["exp"].Single()["exp_typ"]);
+            Assert.Equal(70m, sec.NILJson.Single(x => x.sply_ty == "INTRAB2C").nil_amt);
+            Assert.Single(sec.B2B.Select(x => x.InvNo).Distinct());
+        }
+
+        // An unregistered invoice is B2CL only when it goes to another state and its value (its
+        // lines with the invoice's round-off once) is above 2.5 lakh.
+        [Fact]
+        public void B2CLNeedsAnotherStateAndAValueAboveTheLimit()
+        {
+            B2BB2CEXPInvoices a = Line("B2C", "A", "", 27, 125000, 0);
+            B2BB2CEXPInvoices b = Line("B2C", "A", "", 27, 125000, 0);
+            a.RoundOff = b.RoundOff = 0.4;
+            Dictionary<string, double> totals = GSTR1OfflineSections.InvoiceTotals(new List<B2BB2CEXPInvoices> { a, b });
+            Assert.Equal(250000.4, totals.Values.Single(), 6);
+            Assert.Equal("B2CL", GSTR1OfflineSections.SectionOf(a, 250000.4, 29));
+            Assert.Equal("B2CS", GSTR1OfflineSections.SectionOf(a, 250000, 29));
+            Assert.Equal("B2CS", GSTR1OfflineSections.SectionOf(Line("B2C", "B", "", 29, 900000, 0), 900000, 29));
+        }
+
+        // A credit note's nil-rated value is taken off the nil-rated supplies; an export of a
+        // nil-rated product stays an export.
+        [Fact]
+        public void ExemptCreditNotesLowerTheTableAndExportsStayExports()
+        {
+            B2BB2CEXPInvoices note = Line("CN-Sales", "C1", "", 29, 30, 0, "Nil");
+            GSTR1OfflineSections sec = GSTR1OfflineSections.Build(new List<B2BB2CEXPInvoices> { Line("B2C", "S4", "", 29, 100, 0, "Nil"), Line("EXP", "E1", "", 96, 800, 0, "Nil") }, new List<B2BB2CEXPInvoices> { note }, 29);
+            Assert.Equal(70, sec.EXEMP.IntraStateUnRegisteredExemp.NilRated, 6);
+            Assert.Equal("E1", sec.EXP.Single().InvNo);
+        }
+    }
+}
