@@ -2050,6 +2050,9 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output { ReturnData = strBomName });
 
                     case TransMethods.GetIssueDocData:
+                    // 028's production voucher asks its lines for the size typed by its header
+                    // field 8, the production order (BOMDetails: order, size, options, flag)
+                    case TransMethods.BOMDetails:
                     case TransMethods.GetProductionOrderDataForIssue:
                         // Conversions through Convert let the client send any numeric type for the
                         // id and quantity. The list at index 3 is a direct cast.
@@ -2072,9 +2075,8 @@ namespace Focus.Transactions.Web
                         List<ProdOutPutCostingPerData> costPercentages = GetCostPercentageForOutPutProducts(Convert.ToInt64(((Object[])input.Params)[1]), Convert.ToInt32(((Object[])input.Params)[2]), strSessionId);
                         return Compression.Convert(new Output { ReturnData = costPercentages });
 
-                    // 028's voucher entry's BOM lines: a product's BOM (a variant's, sent negated) exploded for the quantity
-                    // (product, quantity, its preference options and BOM-wise flag, which no source gives a use for)
-                    case TransMethods.BOMDetails:
+                    // 028's voucher entry's BOM lines: a BOM variant (sent negated) exploded for the quantity
+                    // (variant, quantity, its merge-item preferences and a flag, which no source gives a use for)
                     case TransMethods.RequestBOM:
                         return Compression.Convert(new Output { ReturnData = BOMDetails(Convert.ToInt64(((Object[])input.Params)[1]), Convert.ToDecimal(((Object[])input.Params)[2]), strSessionId) });
 

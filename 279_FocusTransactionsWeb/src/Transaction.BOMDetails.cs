@@ -6,20 +6,18 @@ namespace Focus.Transactions.Web
 {
     /// <summary>
     /// 028's voucher entry asks a bill of materials exploded for a quantity, to fill its lines:
-    /// BOMDetails for a product (its BOM variant, the product's iBOM as Routing gives it),
-    /// RequestBOM for a variant chosen in its BOM popup (sent negated). The variant's first level
+    /// RequestBOM for a variant chosen in its BOM popup (sent negated; the production voucher's
+    /// BOMDetails sends its production order and is answered as GetIssueDocData). The variant's first level
     /// for the quantity (BOMDefinition), its alternates left out as the production-order issue
     /// leaves them, laid out as voucher lines by Transactions.GetBOMInput, as 020's release of a
     /// production order lays out its lines.
     /// </summary>
     public partial class Transaction
     {
-        private ProductionReturnData BOMDetails(long iProductOrVariant, decimal dQuantity, string strSessionId)
+        private ProductionReturnData BOMDetails(long iVariant, decimal dQuantity, string strSessionId)
         {
             int iCompanyId = GetCompanyId(strSessionId);
-            int iProductId = iProductOrVariant > 0 ? (int)iProductOrVariant : 0;
-            int iVariantId = iProductOrVariant > 0 ? ClassFactory.Instance.CreateRoutingObject().GetVatientIdFromProduct(iProductId, iCompanyId) : (int)-iProductOrVariant;
-            BOMExplodedDataFirstLevel[] arrLines = GetBOMExplodedDataAtFirstLevel(iProductId, iVariantId, dQuantity, strSessionId);
+            BOMExplodedDataFirstLevel[] arrLines = GetBOMExplodedDataAtFirstLevel(0, (int)-iVariant, dQuantity, strSessionId);
             Focus.Transactions.BL.Transactions objTrans = ClassFactory.Instance.CreateTransactionObject();
             objTrans.m_objCalType = GetCalType(strSessionId);
             decimal dTotalCost = 0;
