@@ -7,5 +7,7 @@
     {
         RouteTable.Routes.MapRoute("Default", "{controller}/{action}/{id}",
             new { controller = "GST", action = "Index", id = UrlParameter.Optional });
+        // The scheduler service's tasks (241) start with the site.
+        Focus.Masters.Web.MasterServices.StartScheduler();
     }
 </script>

@@ -2600,6 +2600,9 @@ namespace Focus.Transactions.Web
                     case TransMethods.CheckOverdueBills:
                         return Compression.Convert(new Output { ReturnData = CheckOverdueBills((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId) });
 
+                    // 028's transfer linked from a transfer asks its second warehouse (InvTag2) of the
+                    // source rows as GetWorkflowStatusGroups: the warehouse of each row's pair
+                    case TransMethods.GetWorkflowStatusGroups:
                     case TransMethods.GetOtherWarehouse:
                         return Compression.Convert(new Output { ReturnData = GetOtherWarehouse((Int32[])((Object[])input.Params)[1], strSessionId) });
 

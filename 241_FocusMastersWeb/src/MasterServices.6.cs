@@ -21,6 +21,15 @@ namespace Focus.Masters.Web
         });
 
         /// <summary>
+        /// The site's start (Global.asax): the stored schedules of every company are loaded and the
+        /// timer aimed at the first due one, rather than on the first scheduler request.
+        /// </summary>
+        public static void StartScheduler()
+        {
+            ScheduleTask objTasks = s_objTasks.Value;
+        }
+
+        /// <summary>
         /// 028's reservation delete: a task registered (module, id, assembly, method, its
         /// parameters, recurrence, company, last fired, runs done) or deactivated (module, id,
         /// company), and whether the session company's task (module, id) is active, as a

@@ -59,6 +59,8 @@ namespace Focus.Tests.Web
             yield return new object[] { new object[] { TransMethods.IsChequeNoInTransaction, "000123", 15 } };
             yield return new object[] { new object[] { TransMethods.GetAdjustedVouchersAgainstReference, 31 } };
             yield return new object[] { new object[] { TransMethods.SynchStockWithBranches, 8 } };
+            // 028's transfer linked from a transfer: the second warehouse of its source rows
+            yield return new object[] { new object[] { TransMethods.GetWorkflowStatusGroups, new[] { 31 } } };
         }
 
         [Theory]
