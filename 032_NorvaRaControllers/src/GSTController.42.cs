@@ -11,6 +11,7 @@ using DradeVel.BL;
 using DradeVel.DataStructs;
 using Focus.TranSettings.BL;
 using Focus.TranSettings.DataStructs;
+using Preference = Focus.TranSettings.BL.Preference;
 
 namespace NorvaRa.Controllers
 {

@@ -14,12 +14,26 @@ namespace DradeVel.BL
         /// </summary>
         public int SendingGSTR2BMailData(int iCompId, GSTR2BNotify objNotify, string sCompanyName, string SellerGSTIN, string Month, ref string strErrorMessage)
         {
+            return SendGSTR2BMail(false, objNotify, sCompanyName, SellerGSTIN, Month, ref strErrorMessage);
+        }
+
+        /// <summary>
+        /// The same mail of the supplier's unreconciled rows (032's GSTR-2B unreconciled page): the
+        /// PDF drawn as the unreconciled one (GenerateGSTR2BPDF's UnReconcile).
+        /// </summary>
+        public int GSTR2BUnReconcileMailData(int iCompId, GSTR2BNotify objNotify, string sCompanyName, string SellerGSTIN, string Month, ref string strErrorMessage)
+        {
+            return SendGSTR2BMail(true, objNotify, sCompanyName, SellerGSTIN, Month, ref strErrorMessage);
+        }
+
+        private int SendGSTR2BMail(bool bUnReconcile, GSTR2BNotify objNotify, string sCompanyName, string SellerGSTIN, string Month, ref string strErrorMessage)
+        {
             int iStatus = 0;
             try
             {
                 string sPath = AppDomain.CurrentDomain.BaseDirectory.ToString();
                 string sFileName = objNotify.sCustomer + " " + objNotify.sGSTIN + ".pdf";
-                if (new PDFCreation().GenerateGSTR2BPDF(false, sPath, sFileName, objNotify, sCompanyName, SellerGSTIN, Month, ref strErrorMessage))
+                if (new PDFCreation().GenerateGSTR2BPDF(bUnReconcile, sPath, sFileName, objNotify, sCompanyName, SellerGSTIN, Month, ref strErrorMessage))
                 {
                     if (new BLGSTR2().SendingEmail(sPath + "\\" + sFileName, objNotify.sEmail, sCompanyName, "GSTR-2B", ref strErrorMessage))
                     {

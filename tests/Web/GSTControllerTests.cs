@@ -153,5 +153,23 @@ namespace Focus.Tests.Web
             System.IO.File.Delete((string)arrAnswer[1]);
             Assert.Equal(new object[] { false, "No focus data found to export" }, Export(""));
         }
+
+        // The GSTR-2B unreconciled page's supplier mails (UnRecoNotifyMail) go from the vouchers its
+        // report kept in the session (GSTR2BUnRecoData): none kept, or none selected, sends nothing.
+        [Fact]
+        public void UnReconciledMailsNeedKeptReportAndSelection()
+        {
+            System.Web.Util.HttpEncoder.Current = new System.Web.Util.HttpEncoder();
+            GSTController objController = WebSession.Make(() => new GSTController());
+            objController.ControllerContext = new ControllerContext(new TestContext(), new RouteData(), objController);
+            System.Func<List<GSTR2Report>, object> Mail = lstRows =>
+            {
+                object objData = ((JsonResult)objController.UnRecoNotifyMail(1, 0, "29AAACB1234B1Z5", "Date Range", "01/04/2024", "30/04/2024", lstRows)).Data;
+                return objData.GetType().GetProperty("Message").GetValue(objData, null);
+            };
+            Assert.Equal("Session expired.", Mail(new List<GSTR2Report> { new GSTR2Report { InvNo = "P1" } }));
+            objController.Session["G2BUnRecoData"] = new G2BITC { FocusData = new List<GSTR2Report>() };
+            Assert.Equal("Check atleast one selection.", Mail(null));
+        }
     }
 }
