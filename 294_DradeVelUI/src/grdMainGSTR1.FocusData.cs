@@ -1,0 +1,210 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Windows;
+using DradeVel.BL;
+using DradeVel.DataStructs;
+using FControls;
+using Focus.Common.DataStructs;
+using TelsaRix.Schema.Models.GSTR1;
+
+namespace DradeVel.UI
+{
+    /// <summary>
+    /// The GSTR-1 screen's members that its pieces call and no piece holds: the month/quarter
+    /// switch, the organisation of the upload's exempt totals and the books' data loader (g1).
+    /// </summary>
+    public partial class grdMainGSTR1 : System.Windows.Controls.Grid
+    {
+        /// <summary>
+        /// The organisation the upload's exempt totals are read for (.8 compares it with
+        /// ModuleDradeVel.G2BD); nothing sets it, so it stays 0.
+        /// </summary>
+        int OrgID;
+
+        /// <summary>
+        /// The quarterly tick switches the period list between the months and the quarters
+        /// BindcmbMonth builds.
+        /// </summary>
+        private void BindMonthQM()
+        {
+            chkQuarterly.Checked += (s, e) => BindcmbMonth(true);
+            chkQuarterly.Unchecked += (s, e) => BindcmbMonth(false);
+        }
+
+        /// <summary>
+        /// Loads the period's GSTR-1 data from the books (BLReturnsOnline.GetDradeVelR1Data: the
+        /// GST voucher sections' sales, notes and advances sorted into the return's sections) into
+        /// the screen's section lists, the pending and synced grids (documents not filed and filed)
+        /// and the summary; for a reconciliation (bReconciliation) the books' B2B, B2CL, export and
+        /// note rows are then reconciled with the return downloaded from the portal. False when
+        /// nothing could be read or bound.
+        /// </summary>
+        private bool FocusDataToGSTR1ReportGrid(string sTagMasterIds, string sSEDates, int iEnableCrDrBodyFldsQuery, int iAggregateTurnover, bool bExcludeEInvoice, bool bReconciliation)
+        {
+            string sLogFileName = "GSTR1Report";
+            try
+            {
+                SetProgressBarValue(10);
+                GSTInvoiceReturns oFilter = new GSTInvoiceReturns
+                {
+                    GSTReturnType = 1,
+                    SourceType = 1,
+                    bFocusOnlineReport = true,
+                    sDateMonth = cmbMonths.Text,
+                    sStartEndDate = sSEDates,
+                    iPrefPlaceofSupply = iPrefPlaceofSupply,
+                    iMultiEntityMasterId = iMultiTag,
+                    sMultiEntityGroupMasterIds = sTagMasterIds,
+                    iEnableCrDrBodyFldsQuery = iEnableCrDrBodyFldsQuery,
+                    iAggregateTurnover = iAggregateTurnover,
+                    bExcludeInvData = bExcludeEInvoice,
+                    bReconciliation = bReconciliation,
+                    Filter = new InvoiceFilter()
+                };
+                GSTR1Sections oSections = new BLReturnsOnline().GetDradeVelR1Data(iCompId, objPref, oFilter, out sError);
+                if (oSections == null)
+                {
+                    FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdMainGSTR1] FocusDataToGSTR1ReportGrid : " + sError);
+                    FMessageBox.Show(sError, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return false;
+                }
+                SetProgressBarValue(30);
+
+                lstB2BUploadJs = oSections.B2B;
+                lstB2CLUploadJs = oSections.B2CL;
+                lstEXPUploadJs = oSections.EXP;
+                lstCDNRUploadJs = oSections.CDNR;
+                lstCDNURUploadJsB2CL = oSections.CDNUR;
+                lstCDNURUploadJsB2CS = oSections.CDNB2CS;
+                lstATUploadJs = oSections.AT;
+                lstATADJUploadJs = oSections.ATADJ;
+                lstExempInvoicesJs = oSections.Exempt;
+                lstDeliveryNotes = oSections.DeliveryNotes;
+                lstPurReverseChargeURDealer = oSections.PurReverseChargeURDealer;
+                lstHSNTempJs = oSections.B2B.Concat(oSections.B2CL).Concat(oSections.EXP).Concat(oSections.B2CS).Concat(oSections.Exempt).ToList();
+                // The B2CS section is one row a place of supply, rate and e-commerce operator.
+                lstB2CSUploadJs = oSections.B2CS.GroupBy(x => new { x.iPlaceofSupply, x.Rate, x.EcomTIN }).Select(g => new B2CSJs
+                {
+                    pos = g.Key.iPlaceofSupply.ToString("00"),
+                    sply_ty = g.Key.iPlaceofSupply == iPrefPlaceofSupply ? "INTRA" : "INTER",
+                    typ = string.IsNullOrEmpty(g.Key.EcomTIN) ? "OE" : "E",
+                    etin = g.Key.EcomTIN,
+                    rt = Convert.ToDecimal(g.Key.Rate),
+                    txval = Convert.ToDecimal(g.Sum(x => x.TaxableValue)),
+                    iamt = Convert.ToDecimal(g.Sum(x => x.IGSTAmount)),
+                    camt = Convert.ToDecimal(g.Sum(x => x.CGSTAmount)),
+                    samt = Convert.ToDecimal(g.Sum(x => x.SGSTAmount)),
+                    csamt = Convert.ToDecimal(g.Sum(x => x.Cess))
+                }).ToList();
+
+                List<GSTR1Report> lstB2B = InvoiceRows(oSections.B2B, "B2B");
+                List<GSTR1Report> lstB2CL = InvoiceRows(oSections.B2CL, "B2CL");
+                List<GSTR1Report> lstB2CS = InvoiceRows(oSections.B2CS, "B2CS").Concat(NoteRows(oSections.CDNB2CS, "B2CS")).ToList();
+                List<GSTR1Report> lstEXP = InvoiceRows(oSections.EXP, "EXP");
+                List<GSTR1Report> lstCDNR = NoteRows(oSections.CDNR, "CDNR");
+                List<GSTR1Report> lstCDNUR = NoteRows(oSections.CDNUR, "CDNUR");
+                List<GSTR1Report> lstAll = lstB2B.Concat(lstB2CL).Concat(lstB2CS).Concat(lstEXP).Concat(lstCDNR).Concat(lstCDNUR).ToList();
+                lstGSTR1DtlView = lstAll;
+                lstGSTR1DtlSum = lstAll;
+                SetProgressBarValue(40);
+
+                // The pending grid takes the documents not yet filed, the synced grid the filed ones
+                // (filing status 1 to 3), each section in its order.
+                Func<List<GSTR1Report>, bool, DataTable> Table = (lst, bFiled) => ToDataTable(lst.Where(x => (x.iFilingStatus > 0) == bFiled).ToList());
+                bool bStatus = BindDataToGSTR1Report(Table(lstB2B, false), Table(lstB2CL, false), Table(lstB2CS, false), Table(lstCDNR, false), Table(lstCDNUR, false), Table(lstEXP, false),
+                    ToDataTable(new List<GSTR1Report>()), ToDataTable(new List<GSTR1Report>()), sLogFileName);
+                bStatus = BindSyncDataToGSTR1Report(Table(lstB2B, true), Table(lstB2CL, true), Table(lstB2CS, true), Table(lstCDNR, true), Table(lstCDNUR, true), Table(lstEXP, true),
+                    ToDataTable(new List<GSTR1Report>()), ToDataTable(new List<GSTR1Report>()), sLogFileName) && bStatus;
+                BindingGSTR1Summary();
+
+                if (bReconciliation)
+                {
+                    _RecoFocusData = new GSTR1Reco { b2b = lstB2B, b2cl = lstB2CL, exp = lstEXP, cdnr = lstCDNR, cdnur = lstCDNUR, at = lstATUploadJs, txpd = lstATADJUploadJs, nil = lstExempInvoicesJs, b2cs = lstB2CSUploadJs, hsn = lstHSNTempJs, doc_issue = lstVoucherDocsJs };
+                    _RecoGSTR1Data = GetReconcileDatafromGSTIN();
+                    if (_RecoGSTR1Data == null)
+                    {
+                        return false;
+                    }
+                    bStatus = GSTR1RecoData(_RecoFocusData, _RecoGSTR1Data, ToDataTable(lstAll.Where(x => x.iFilingStatus > 0).ToList()), sLogFileName);
+                }
+                return bStatus;
+            }
+            catch (Exception ex)
+            {
+                FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
+                FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdMainGSTR1] FocusDataToGSTR1ReportGrid : " + ex.Message);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// One grid row an invoice of a section: its lines' values and taxes summed.
+        /// </summary>
+        private static List<GSTR1Report> InvoiceRows(List<TelbeDex.B2BB2CEXPInvoices> lstLines, string sSection)
+        {
+            return lstLines.GroupBy(x => new { x.VType, x.InvNo }).Select(g =>
+            {
+                TelbeDex.B2BB2CEXPInvoices f = g.First();
+                return new GSTR1Report
+                {
+                    VType = f.VType,
+                    VName = f.VName,
+                    InvNo = f.InvNo,
+                    InvDate = f.InvDate,
+                    GSTIN = f.GSTIN,
+                    CustomerVendor = f.CustomerVendor,
+                    SalesPurAccount = f.SalesPurAccount,
+                    InvValue = g.Sum(x => x.InvValue),
+                    TaxableValue = g.Sum(x => x.TaxableValue),
+                    CGST = g.Sum(x => x.CGSTAmount),
+                    SGST = g.Sum(x => x.SGSTAmount),
+                    IGST = g.Sum(x => x.IGSTAmount),
+                    Cess = g.Sum(x => x.Cess),
+                    PlaceofSupply = f.PlaceofSupply,
+                    BusinessType = sSection,
+                    ReverseCharge = f.ReverseCharge,
+                    EcomTIN = f.EcomTIN,
+                    Document = f.Document,
+                    iFilingStatus = f.iFilingStatus
+                };
+            }).ToList();
+        }
+
+        /// <summary>
+        /// One grid row a note of a section: its lines' values and taxes summed, its value the
+        /// taxable value with the taxes, as the screen's note rows take it.
+        /// </summary>
+        private static List<GSTR1Report> NoteRows(List<CDNRCDNURInvoices> lstLines, string sSection)
+        {
+            return lstLines.GroupBy(x => new { x.VType, x.InvNo }).Select(g =>
+            {
+                CDNRCDNURInvoices f = g.First();
+                GSTR1Report oRow = new GSTR1Report
+                {
+                    VType = f.VType,
+                    VName = f.VName,
+                    InvNo = f.InvNo,
+                    InvDate = f.InvDate,
+                    GSTIN = f.GSTIN,
+                    CustomerVendor = f.CustomerVendor,
+                    SalesPurAccount = f.SalesPurAccount,
+                    TaxableValue = g.Sum(x => x.TaxableValue),
+                    CGST = g.Sum(x => x.CGST),
+                    SGST = g.Sum(x => x.SGST),
+                    IGST = g.Sum(x => x.IGST),
+                    Cess = g.Sum(x => x.Cess),
+                    PlaceofSupply = f.PlaceofSupply,
+                    BusinessType = sSection,
+                    ReverseCharge = f.ReverseCharge,
+                    EcomTIN = f.EcomTIN,
+                    Document = f.Document,
+                    iFilingStatus = f.iFilingStatus
+                };
+                oRow.InvValue = oRow.TaxableValue + oRow.CGST + oRow.SGST + oRow.IGST + oRow.Cess;
+                return oRow;
+            }).ToList();
+        }
+    }
+}
