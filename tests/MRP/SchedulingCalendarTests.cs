@@ -13,7 +13,7 @@ namespace Focus.Tests.MRP
     {
         const int Cal = 7, WorkCenter = 3;
 
-        static SchedulingCalendar Calendar(params DateTime[] holidays)
+        internal static SchedulingCalendar Calendar(params DateTime[] holidays)
         {
             return Calendar(9, 17, holidays);
         }
