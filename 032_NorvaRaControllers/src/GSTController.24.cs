@@ -584,7 +584,7 @@ namespace NorvaRa.Controllers
             {
                 // Only the exception message is logged, under a fixed tag and the method name. The
                 // stack trace is not kept.
-                DradeVel.BL.SetLog.Log("TalroFen", "[GSTR1] FileGSTR1 : " + ex.Message.ToString());
+                TelsaRix.Schema.SetLog.Log("TalroFen", "[GSTR1] FileGSTR1 : " + ex.Message.ToString());
                 // The exception message goes straight back to the caller as the user-facing
                 // message, with an empty data field.
                 return Json(new { result = false, message = ex.Message.ToString(), data = "" });

@@ -171,5 +171,14 @@ namespace Focus.Tests.Web
             objController.Session["G2BUnRecoData"] = new G2BITC { FocusData = new List<GSTR2Report>() };
             Assert.Equal("Check atleast one selection.", Mail(null));
         }
+
+        // The GSTR-1 filing summary (FileGSTR1) reads the return through the GST network session
+        // the OTP sign-in opens: without one it asks for the client details and fetches nothing.
+        [Fact]
+        public void GSTR1FilingSummaryNeedsNetworkSession()
+        {
+            object objData = ((JsonResult)WebSession.Make(() => new GSTController()).FileGSTR1(1, "April 2024", "29AAACB1234B1Z5")).Data;
+            Assert.Equal("Invalid client details.", objData.GetType().GetProperty("message").GetValue(objData, null));
+        }
     }
 }
