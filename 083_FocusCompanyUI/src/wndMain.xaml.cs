@@ -67,6 +67,8 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2B Unreconciled", () => new DradeVel.UI.grdMainUnReconsile(new int[0], string.Empty)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-3B", () => new DradeVel.UI.grdMainGSTR3B(string.Empty)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-1 offline tool", () => new DradeVel.UI.wndGSTR1ExcelCSVJSON(string.Empty)),
+            // enabled, as FWindow opens it, for a company reporting by tag or a composition taxpayer (types 1, 11, 12)
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-4 offline tool", () => { string sErr = string.Empty; DradeVel.DataStructs.GSTPreferences objPref = new DradeVel.BL.BLPreferences().GetPreferencesDetails(Convert.ToInt32(Application.Current.Properties["CompId"]), DradeVel.BL.GetiYearID.iYearID, ref sErr); return new DradeVel.UI.wndGSTR4ExcelCSVJSON(string.Empty, objPref != null && (objPref.iTag > -1 || objPref.iTypeofTaxPayer == 1 || objPref.iTypeofTaxPayer == 11 || objPref.iTypeofTaxPayer == 12)); }),
             // 003_FocusCommonUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
             new KeyValuePair<string, Func<FrameworkElement>>("Rearrange Formula", () => new Focus.Common.UI.wndRearrangeFormula()),

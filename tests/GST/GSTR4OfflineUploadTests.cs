@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+using System.Linq;
+using DradeVel.BL;
+using DradeVel.DataStructs;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using B2BB2CEXPInvoices = TelbeDex.B2BB2CEXPInvoices;
+
+namespace Focus.Tests.GST
+{
+    public class GSTR4OfflineUploadTests
+    {
+        // A purchase line as BLGSTR4's purchase query gives it, its section set from the mapping
+        // (company in state 29).
+        private static B2BIMPRCMInvoices Purchase(string sSection, string sInvNo, string sGSTIN, int iPos, double dTaxable, double dRate, string sProdType = "Goods")
+        {
+            return new B2BIMPRCMInvoices { BusinessType = sSection, VType = 1280, InvNo = sInvNo, InvDate = "05-04-2024", GSTIN = sGSTIN, iPlaceofSupply = iPos, PlaceofSupply = iPos + "-State", ReverseCharge = "No", InvType = "Regular", Rate = dRate, TaxableValue = dTaxable, IGSTAmount = iPos == 29 ? 0 : dTaxable * dRate / 100, CGSTAmount = iPos == 29 ? dTaxable * dRate / 200 : 0, SGSTAmount = iPos == 29 ? dTaxable * dRate / 200 : 0, InvValue = dTaxable * (1 + dRate / 100), ProdCategory = "Normal", ProdType = sProdType, iStatus = 1 };
+        }
+
+        // The GSTR-4 offline upload's JSON (what wndGSTR4ExcelCSVJSON writes when JSON is chosen):
+        // a quarter's purchases split into B2B, B2BUR and imports of services, and the outward
+        // turnover on the composition rate's line, through BLGSTR4's JSON.
+        [Fact]
+        public void QuarterLinesBecomeTheOfflineUtilityTablesAndJson()
+        {
+            List<B2BIMPRCMInvoices> purchases = new List<B2BIMPRCMInvoices>
+            {
+                Purchase("B2B", "P1", "29AAACA1234A1Z5", 29, 1000, 5),
+                Purchase("B2B", "P2", "", 27, 400, 12),
+                Purchase("IMP", "I1", "", 29, 700, 18, "Service"),
+                Purchase("IMP", "I2", "", 29, 900, 18)
+            };
+            List<B2BB2CEXPInvoices> sales = new List<B2BB2CEXPInvoices>
+            {
+                new B2BB2CEXPInvoices { TaxableValue = 5000, ProdCategory = "Normal", iStatus = 1 },
+                new B2BB2CEXPInvoices { TaxableValue = 300, ProdCategory = "Exempted", iStatus = 1 }
+            };
+            GSTR4OfflineSections sec = GSTR4OfflineSections.Build(purchases, sales, 29, 12);
+            BL_General gen = new BL_General();
+            string fp = string.Empty, sError = string.Empty, sSchemaLog = string.Empty;
+            System.Data.DataTable e = new System.Data.DataTable();
+            string sJson = new BLGSTR4().UploadGSTR4JsonData(new GSTPreferences(), "Apr-Jun", 2024, 29, "29AAACB1234B1Z5", gen.ToDataTable(sec.B2BJson), gen.ToDataTable(sec.B2BURJson), gen.ToDataTable(sec.IMPSJson), e, e, e, e, sec.TXOS, ref fp, ref sError, ref sSchemaLog);
+
+            Assert.True(string.IsNullOrEmpty(sError), sError);
+            JObject json = JObject.Parse(sJson);
+            Assert.Equal("062024", fp);
+            Assert.Equal("INTRA", (string)json["b2b"].Single()["inv"].Single()["sply_ty"]);
+            Assert.Equal("INTER", (string)json["b2bur"].Single()["sply_ty"]);
+            Assert.Equal("I1", (string)json["imp_s"].Single()["inum"]);
+            JToken rateLine = json["txos"]["itms"].Single(x => (decimal)x["rt"] == 5m);
+            Assert.Equal(5000m, (decimal)rateLine["trnovr"]);
+            Assert.Equal(125m, (decimal)rateLine["camt"]);
+            Assert.Equal(300, sec.TXOS[0].Turnover);
+        }
+
+        // The composition taxpayer types pick the turnover table's rate line (1%, 2%, 5%); any
+        // other type none.
+        [Fact]
+        public void TaxpayerTypesPickTheirTurnoverLine()
+        {
+            Assert.Equal(new[] { 1, 2, 3, 0 }, new[] { 1, 11, 12, 0 }.Select(GSTR4OfflineSections.TurnoverRow).ToArray());
+        }
+    }
+}
