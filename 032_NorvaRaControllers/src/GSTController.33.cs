@@ -59,10 +59,10 @@ namespace NorvaRa.Controllers
                 sBLDateQry = objBLG1.GetSEDatesQry(sDate.Replace(" ", ""), ref iStartDay, ref iEndDay);
                 // This reloads the GSTR-2 data and refreshes the shared lstB2BJSON through its out
                 // parameter; objData itself is not used afterwards.
-                G2OnlineData objData = objW.FillGSTR2Data(iCompanyId, false, sBLDateQry, objPref, lstB2B, lstCDNR, sB2BCRHash, sDate, lstGSTRFilters, sCustFilterQry, out lstB2BJSON, out sJSON, iStartDay, iEndDay, null);
+                G2OnlineData objData = objW.FillGSTR2Data(iCompanyId, false, sBLDateQry, objPref, lstB2B, lstCDNR, sB2BCRHash, sDate, lstGSTRFilters, sCustFilterQry, ref lstB2BJSON, ref sJSON, iStartDay, iEndDay, null);
 
                 // GridName is passed twice, once as the grid and once in the final position.
-                sMsg = objW.NotifyData(iCompanyId, lstSelected, GridName, lstSrcGSTDetails, sEmail, rbEmail, rbVendor, GridName, out sErrMsg);
+                sMsg = objW.NotifyData(iCompanyId, lstSelected, GridName, lstSrcGSTDetails, sEmail, rbEmail, rbVendor, GridName, ref sErrMsg);
                 if(!string.IsNullOrWhiteSpace(sErrMsg))
                 {
                     return Json(new { Success = false, Message = sErrMsg, SMessage = "" });

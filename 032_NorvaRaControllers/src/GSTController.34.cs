@@ -19,7 +19,12 @@ using Focus.Common.DataStructs;
 using FControls;
 using System.Data.SqlTypes;
 using System.IO.Compression;
+using TelsaRix.Schema.Models.GSTR2;
 using Focus.GSTN.API;
+using B2B_Inward = TelsaRix.Schema.Models.GSTR2A.B2B_Inward;
+using CDN_Inward = TelsaRix.Schema.Models.GSTR2A.CDN_Inward;
+using B2B2A_Inward = TelsaRix.Schema.Models.GSTR2A.B2B2A_Inward;
+using CDN2A_Inward = TelsaRix.Schema.Models.GSTR2A.CDN2A_Inward;
 
 namespace NorvaRa.Controllers
 {
