@@ -20,7 +20,12 @@ namespace DradeVel.BL
         /// </summary>
         public const double B2CLLimit = 250000d;
 
-        public GSTR1Sections GetDradeVelR1Data(int iCompId, GSTPreferences objPref, GSTInvoiceReturns Filter, out string sError)
+        /// <summary>
+        /// lstFilter (the screens' filter window, its first row) keeps only the sections of its
+        /// business type (the sales notes always) and of its voucher type, as the GSTR-1 screen's
+        /// section predicates take them; its customer, product and HSN go to the queries' filter.
+        /// </summary>
+        public GSTR1Sections GetDradeVelR1Data(int iCompId, GSTPreferences objPref, GSTInvoiceReturns Filter, List<TelbeDex.GSTR1Filter> lstFilter, out string sError)
         {
             sError = string.Empty;
             string sDBError = string.Empty;
@@ -41,6 +46,13 @@ namespace DradeVel.BL
                 }
                 // The delivery notes are the sections of nature of document 3 ("Delivery Notes",
                 // BLPreferences.GetNatureOfDocumentListByType's outward list).
+                TelbeDex.GSTR1Filter oFilter = lstFilter != null && lstFilter.Count > 0 ? lstFilter[0] : null;
+                if (oFilter != null)
+                {
+                    lstSD = lstSD.Where(x => (string.IsNullOrEmpty(oFilter.BusinessType) || x.sSectionName == oFilter.BusinessType || x.sSectionName == "CN-Sales" || x.sSectionName == "DN-Sales")
+                        && (oFilter.VoucherType <= 0 || x.iVoucherType == oFilter.VoucherType)).ToList();
+                    Filter.Filter = new InvoiceFilter { iVoucherType = oFilter.VoucherType, sBusinessType = oFilter.BusinessType, iCustomerVendorMasterId = oFilter.Customer, iProductMasterId = oFilter.Product, sGSTIN = oFilter.GSTIN, sHSNSACCode = oFilter.HSNSACCode };
+                }
                 lstDeliveryNotes = _BLPref.GetVoucherMappingData(iCompId, 0, false, ref sDBError).Where(x => x.iNatureOfDocument == 3).ToList();
                 foreach (VoucherMapping oSD in lstSD)
                 {
@@ -175,6 +187,97 @@ namespace DradeVel.BL
                     oSections.CDNB2CS.Add(oNote);
             }
             return oSections;
+        }
+
+        /// <summary>
+        /// One report row an invoice of a section (the screens' grid rows): its lines' values and
+        /// taxes summed, the section as its business type.
+        /// </summary>
+        public static List<GSTR1Report> GetR1InvoiceRows(List<TelbeDex.B2BB2CEXPInvoices> lstLines, string sSection)
+        {
+            return lstLines.GroupBy(x => new { x.VType, x.InvNo }).Select(g =>
+            {
+                TelbeDex.B2BB2CEXPInvoices f = g.First();
+                return new GSTR1Report
+                {
+                    VType = f.VType,
+                    VName = f.VName,
+                    InvNo = f.InvNo,
+                    InvDate = f.InvDate,
+                    GSTIN = f.GSTIN,
+                    CustomerVendor = f.CustomerVendor,
+                    SalesPurAccount = f.SalesPurAccount,
+                    InvValue = g.Sum(x => x.InvValue),
+                    TaxableValue = g.Sum(x => x.TaxableValue),
+                    CGST = g.Sum(x => x.CGSTAmount),
+                    SGST = g.Sum(x => x.SGSTAmount),
+                    IGST = g.Sum(x => x.IGSTAmount),
+                    Cess = g.Sum(x => x.Cess),
+                    PlaceofSupply = f.PlaceofSupply,
+                    BusinessType = sSection,
+                    ReverseCharge = f.ReverseCharge,
+                    EcomTIN = f.EcomTIN,
+                    Document = f.Document,
+                    iFilingStatus = f.iFilingStatus
+                };
+            }).ToList();
+        }
+
+        /// <summary>
+        /// One report row a note of a section: its lines' values and taxes summed, its value the
+        /// taxable value with the taxes, as the GSTR-1 screen's note rows take it.
+        /// </summary>
+        public static List<GSTR1Report> GetR1NoteRows(List<CDNRCDNURInvoices> lstLines, string sSection)
+        {
+            return lstLines.GroupBy(x => new { x.VType, x.InvNo }).Select(g =>
+            {
+                CDNRCDNURInvoices f = g.First();
+                GSTR1Report oRow = new GSTR1Report
+                {
+                    VType = f.VType,
+                    VName = f.VName,
+                    InvNo = f.InvNo,
+                    InvDate = f.InvDate,
+                    GSTIN = f.GSTIN,
+                    CustomerVendor = f.CustomerVendor,
+                    SalesPurAccount = f.SalesPurAccount,
+                    TaxableValue = g.Sum(x => x.TaxableValue),
+                    CGST = g.Sum(x => x.CGST),
+                    SGST = g.Sum(x => x.SGST),
+                    IGST = g.Sum(x => x.IGST),
+                    Cess = g.Sum(x => x.Cess),
+                    PlaceofSupply = f.PlaceofSupply,
+                    BusinessType = sSection,
+                    ReverseCharge = f.ReverseCharge,
+                    EcomTIN = f.EcomTIN,
+                    Document = f.Document,
+                    iFilingStatus = f.iFilingStatus
+                };
+                oRow.InvValue = oRow.TaxableValue + oRow.CGST + oRow.SGST + oRow.IGST + oRow.Cess;
+                return oRow;
+            }).ToList();
+        }
+
+        /// <summary>
+        /// The B2CS section's rows: one a place of supply, rate and e-commerce operator (e-commerce
+        /// "E" when an operator's GSTIN is given, else "OE"), intra-state when the place of supply is
+        /// the company's.
+        /// </summary>
+        public static List<TelsaRix.Schema.Models.GSTR1.B2CSJs> GetR1B2CSRows(List<TelbeDex.B2BB2CEXPInvoices> lstLines, int iPrefPlaceofSupply)
+        {
+            return lstLines.GroupBy(x => new { x.iPlaceofSupply, x.Rate, x.EcomTIN }).Select(g => new TelsaRix.Schema.Models.GSTR1.B2CSJs
+            {
+                pos = g.Key.iPlaceofSupply.ToString("00"),
+                sply_ty = g.Key.iPlaceofSupply == iPrefPlaceofSupply ? "INTRA" : "INTER",
+                typ = string.IsNullOrEmpty(g.Key.EcomTIN) ? "OE" : "E",
+                etin = g.Key.EcomTIN,
+                rt = Convert.ToDecimal(g.Key.Rate),
+                txval = Convert.ToDecimal(g.Sum(x => x.TaxableValue)),
+                iamt = Convert.ToDecimal(g.Sum(x => x.IGSTAmount)),
+                camt = Convert.ToDecimal(g.Sum(x => x.CGSTAmount)),
+                samt = Convert.ToDecimal(g.Sum(x => x.SGSTAmount)),
+                csamt = Convert.ToDecimal(g.Sum(x => x.Cess))
+            }).ToList();
         }
 
         private static bool IsNilExemptNonGST(string sProdCategory)

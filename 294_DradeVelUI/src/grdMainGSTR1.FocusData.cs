@@ -35,7 +35,8 @@ namespace DradeVel.UI
 
         /// <summary>
         /// Loads the period's GSTR-1 data from the books (BLReturnsOnline.GetDradeVelR1Data: the
-        /// GST voucher sections' sales, notes and advances sorted into the return's sections) into
+        /// GST voucher sections' sales, notes and advances sorted into the return's sections, under
+        /// the filter window's choice) into
         /// the screen's section lists, the pending and synced grids (documents not filed and filed)
         /// and the summary; for a reconciliation (bReconciliation) the books' B2B, B2CL, export and
         /// note rows are then reconciled with the return downloaded from the portal. False when
@@ -63,7 +64,7 @@ namespace DradeVel.UI
                     bReconciliation = bReconciliation,
                     Filter = new InvoiceFilter()
                 };
-                GSTR1Sections oSections = new BLReturnsOnline().GetDradeVelR1Data(iCompId, objPref, oFilter, out sError);
+                GSTR1Sections oSections = new BLReturnsOnline().GetDradeVelR1Data(iCompId, objPref, oFilter, lstGST1AFilter, out sError);
                 if (oSections == null)
                 {
                     FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdMainGSTR1] FocusDataToGSTR1ReportGrid : " + sError);
@@ -84,27 +85,14 @@ namespace DradeVel.UI
                 lstDeliveryNotes = oSections.DeliveryNotes;
                 lstPurReverseChargeURDealer = oSections.PurReverseChargeURDealer;
                 lstHSNTempJs = oSections.B2B.Concat(oSections.B2CL).Concat(oSections.EXP).Concat(oSections.B2CS).Concat(oSections.Exempt).ToList();
-                // The B2CS section is one row a place of supply, rate and e-commerce operator.
-                lstB2CSUploadJs = oSections.B2CS.GroupBy(x => new { x.iPlaceofSupply, x.Rate, x.EcomTIN }).Select(g => new B2CSJs
-                {
-                    pos = g.Key.iPlaceofSupply.ToString("00"),
-                    sply_ty = g.Key.iPlaceofSupply == iPrefPlaceofSupply ? "INTRA" : "INTER",
-                    typ = string.IsNullOrEmpty(g.Key.EcomTIN) ? "OE" : "E",
-                    etin = g.Key.EcomTIN,
-                    rt = Convert.ToDecimal(g.Key.Rate),
-                    txval = Convert.ToDecimal(g.Sum(x => x.TaxableValue)),
-                    iamt = Convert.ToDecimal(g.Sum(x => x.IGSTAmount)),
-                    camt = Convert.ToDecimal(g.Sum(x => x.CGSTAmount)),
-                    samt = Convert.ToDecimal(g.Sum(x => x.SGSTAmount)),
-                    csamt = Convert.ToDecimal(g.Sum(x => x.Cess))
-                }).ToList();
+                lstB2CSUploadJs = BLReturnsOnline.GetR1B2CSRows(oSections.B2CS, iPrefPlaceofSupply);
 
-                List<GSTR1Report> lstB2B = InvoiceRows(oSections.B2B, "B2B");
-                List<GSTR1Report> lstB2CL = InvoiceRows(oSections.B2CL, "B2CL");
-                List<GSTR1Report> lstB2CS = InvoiceRows(oSections.B2CS, "B2CS").Concat(NoteRows(oSections.CDNB2CS, "B2CS")).ToList();
-                List<GSTR1Report> lstEXP = InvoiceRows(oSections.EXP, "EXP");
-                List<GSTR1Report> lstCDNR = NoteRows(oSections.CDNR, "CDNR");
-                List<GSTR1Report> lstCDNUR = NoteRows(oSections.CDNUR, "CDNUR");
+                List<GSTR1Report> lstB2B = BLReturnsOnline.GetR1InvoiceRows(oSections.B2B, "B2B");
+                List<GSTR1Report> lstB2CL = BLReturnsOnline.GetR1InvoiceRows(oSections.B2CL, "B2CL");
+                List<GSTR1Report> lstB2CS = BLReturnsOnline.GetR1InvoiceRows(oSections.B2CS, "B2CS").Concat(BLReturnsOnline.GetR1NoteRows(oSections.CDNB2CS, "B2CS")).ToList();
+                List<GSTR1Report> lstEXP = BLReturnsOnline.GetR1InvoiceRows(oSections.EXP, "EXP");
+                List<GSTR1Report> lstCDNR = BLReturnsOnline.GetR1NoteRows(oSections.CDNR, "CDNR");
+                List<GSTR1Report> lstCDNUR = BLReturnsOnline.GetR1NoteRows(oSections.CDNUR, "CDNUR");
                 List<GSTR1Report> lstAll = lstB2B.Concat(lstB2CL).Concat(lstB2CS).Concat(lstEXP).Concat(lstCDNR).Concat(lstCDNUR).ToList();
                 lstGSTR1DtlView = lstAll;
                 lstGSTR1DtlSum = lstAll;
@@ -137,74 +125,6 @@ namespace DradeVel.UI
                 FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdMainGSTR1] FocusDataToGSTR1ReportGrid : " + ex.Message);
                 return false;
             }
-        }
-
-        /// <summary>
-        /// One grid row an invoice of a section: its lines' values and taxes summed.
-        /// </summary>
-        private static List<GSTR1Report> InvoiceRows(List<TelbeDex.B2BB2CEXPInvoices> lstLines, string sSection)
-        {
-            return lstLines.GroupBy(x => new { x.VType, x.InvNo }).Select(g =>
-            {
-                TelbeDex.B2BB2CEXPInvoices f = g.First();
-                return new GSTR1Report
-                {
-                    VType = f.VType,
-                    VName = f.VName,
-                    InvNo = f.InvNo,
-                    InvDate = f.InvDate,
-                    GSTIN = f.GSTIN,
-                    CustomerVendor = f.CustomerVendor,
-                    SalesPurAccount = f.SalesPurAccount,
-                    InvValue = g.Sum(x => x.InvValue),
-                    TaxableValue = g.Sum(x => x.TaxableValue),
-                    CGST = g.Sum(x => x.CGSTAmount),
-                    SGST = g.Sum(x => x.SGSTAmount),
-                    IGST = g.Sum(x => x.IGSTAmount),
-                    Cess = g.Sum(x => x.Cess),
-                    PlaceofSupply = f.PlaceofSupply,
-                    BusinessType = sSection,
-                    ReverseCharge = f.ReverseCharge,
-                    EcomTIN = f.EcomTIN,
-                    Document = f.Document,
-                    iFilingStatus = f.iFilingStatus
-                };
-            }).ToList();
-        }
-
-        /// <summary>
-        /// One grid row a note of a section: its lines' values and taxes summed, its value the
-        /// taxable value with the taxes, as the screen's note rows take it.
-        /// </summary>
-        private static List<GSTR1Report> NoteRows(List<CDNRCDNURInvoices> lstLines, string sSection)
-        {
-            return lstLines.GroupBy(x => new { x.VType, x.InvNo }).Select(g =>
-            {
-                CDNRCDNURInvoices f = g.First();
-                GSTR1Report oRow = new GSTR1Report
-                {
-                    VType = f.VType,
-                    VName = f.VName,
-                    InvNo = f.InvNo,
-                    InvDate = f.InvDate,
-                    GSTIN = f.GSTIN,
-                    CustomerVendor = f.CustomerVendor,
-                    SalesPurAccount = f.SalesPurAccount,
-                    TaxableValue = g.Sum(x => x.TaxableValue),
-                    CGST = g.Sum(x => x.CGST),
-                    SGST = g.Sum(x => x.SGST),
-                    IGST = g.Sum(x => x.IGST),
-                    Cess = g.Sum(x => x.Cess),
-                    PlaceofSupply = f.PlaceofSupply,
-                    BusinessType = sSection,
-                    ReverseCharge = f.ReverseCharge,
-                    EcomTIN = f.EcomTIN,
-                    Document = f.Document,
-                    iFilingStatus = f.iFilingStatus
-                };
-                oRow.InvValue = oRow.TaxableValue + oRow.CGST + oRow.SGST + oRow.IGST + oRow.Cess;
-                return oRow;
-            }).ToList();
         }
     }
 }
