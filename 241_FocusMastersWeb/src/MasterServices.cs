@@ -32,6 +32,9 @@ namespace Focus.Masters.Web
             // ServiceType.Master: the transaction service answers them.
             if (arrParams[0] is TransMethods)
                 return new global::Focus.Transactions.Web.Transaction().ServeRequest(Params, strSessionId);
+            // the login and company windows' company codes come before there is a session
+            if (arrParams[0] is CompanyMethods)
+                return ServeCompany(arrParams);
             if (!(arrParams[0] is CoreMastersMethods) && !(arrParams[0] is MastersMethods) && !(arrParams[0] is CoreTransactionsMethods) && !(arrParams[0] is SchedulerMethods)
                 && !(arrParams[0] is SynchronizationMethods))
                 return null;
