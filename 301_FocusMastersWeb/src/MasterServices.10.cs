@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using Focus.Common.DataStructs;
 using Focus.Company.BL;
+using Focus.Company.DataStructs;
 
 namespace Focus.Masters.Web
 {
@@ -58,6 +60,19 @@ namespace Focus.Masters.Web
                 case CompanyMethods.GetAlternateLanguageSetByUser:
                 case CompanyMethods.GetLanguageAndPOSuser:
                     objResult = objCompanies.GetUserLanguageAndPos(Convert.ToInt32(arrParams[1]), (string)arrParams[2], Convert.ToInt32(arrParams[3]), Convert.ToInt32(arrParams[4]), ref strErrorMsg);
+                    break;
+
+                // the company window (edit mode): the countries and currencies a company can
+                // be in and keep its accounts in, the lists the window makes itself on creation
+                case CompanyMethods.GetCountryCurrencyList:
+                    objResult = new object[] { new List<CompanyPair>(new CountryList()), new List<CompanyPair>(new DefaultCurrencyList()) };
+                    break;
+
+                // the login's "show companies" (user, password): the companies hidden from the
+                // list that the user may see; the company list keeps no company hidden, so none
+                case CompanyMethods.GetHiddenCompanyList:
+                case CompanyMethods.GetProtedtedCompanies:
+                    objResult = new List<CompanyList>();
                     break;
 
                 default:

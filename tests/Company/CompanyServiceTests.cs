@@ -22,6 +22,18 @@ namespace Focus.Tests.Company
             Assert.Equal(objOutput.ReturnData == null, objOutput.Message.Length > 0);
         }
 
+        // The company window in edit mode asks the countries and currencies: both lists come
+        // back through the service's packing as the window casts them.
+        [Fact]
+        public void CountryAndCurrencyListsComeBackAsTheCompanyWindowReadsThem()
+        {
+            Output objOutput = (Output)Compression.DeConvert(new MasterServices().ServeRequest(
+                Compression.Convert(new Input { Params = new object[] { CompanyMethods.GetCountryCurrencyList, 72 } }), string.Empty));
+            object[] arrLists = (object[])objOutput.ReturnData;
+            Assert.Contains(((System.Collections.Generic.IList<CompanyPair>)arrLists[0]), p => p.Code == "IN" && p.CurrencyCode == "INR");
+            Assert.Contains(((System.Collections.Generic.IList<CompanyPair>)arrLists[1]), p => p.Code == "INR");
+        }
+
         // Each year of a company is a row whose id is its code's (as the login computes the id it
         // opens); a later year is a child of the company's first year, the first year is not.
         [Fact]
