@@ -134,6 +134,11 @@ check() {
   # (iFocusCDID 0) the blocked-balance page (piece 84) refuses before it reads anything.
   expect /GST/GetCreditLedgerAPIData '{"success":false,"errormessage":"' 'iCompId=1&iFocusCDID=5&tagname=&iDeptTag=0&fromdt=01/04/2024&todt=30/04/2024&Output=0'
   expect /GST/GetReturnBlockedbalanceAPIData '"message":"Error in GetReturnliabilitiesAPIData"' 'iCompId=1&iFocusCDID=0&tagname=&iDeptTag=0&fromdt=01/04/2024&todt=30/04/2024&Output=0'
+  # GSTController.UnRecoNotifyMail (032, piece 42) mails the suppliers from the GSTR-2B unreconciled vouchers
+  # its report kept in the session; a new session holds none. FileGSTR1 (piece 24) reads the GSTR-1 summary
+  # through the GST network session, which only the OTP sign-in's request opens.
+  expect /GST/UnRecoNotifyMail '"Message":"Session expired."' 'iCompId=1&iMultiTag=0&sellarGSTIN=&DateOption=&StartDate=&EndDate='
+  expect /GST/FileGSTR1 '"message":"Invalid client details."' 'CompanyId=1&sMonth=April 2024&gstin=29AAACB1234B1Z5'
   # Transaction.ServeRequest (029, the WCF transaction service the WPF client calls) answers TestConnection
   # without a session: an Output with Status true.
   serve /Transaction.svc/wsHttpTrans ITransaction Focus.Common.DataStructs.TransMethods.TestConnection 'Status=True'
