@@ -60,5 +60,24 @@ namespace Focus.Tests.GST
         {
             Assert.Equal(new[] { 1, 2, 3, 0 }, new[] { 1, 11, 12, 0 }.Select(GSTR4OfflineSections.TurnoverRow).ToArray());
         }
+            // The web export's notes: purchase notes only, a registered supplier's in CDNR (value
+        // rebuilt from its parts, supply type from the place of supply), an unregistered
+        // purchase's (PurType 1) in CDNUR.
+        [Fact]
+        public void PurchaseNotesSplitIntoRegisteredAndUnregistered()
+        {
+            List<CDNRCDNURInvoices> notes = new List<CDNRCDNURInvoices>
+            {
+                new CDNRCDNURInvoices { Document = "CN-Purchase", BusinessType = "B2B", GSTIN = "29AAACA1234A1Z5", InvNo = "N1", iPlaceofSupply = 29, TaxableValue = 100, CGST = 9, SGST = 9, Rate = 18, DocType = "Credit", PreGST = "No", iStatus = 1 },
+                new CDNRCDNURInvoices { Document = "DN-Purchase", BusinessType = "B2B", PurType = 1, InvNo = "N2", iPlaceofSupply = 27, TaxableValue = 50, IGST = 6, Rate = 12, DocType = "Debit", PreGST = "No", iStatus = 1 },
+                new CDNRCDNURInvoices { Document = "CN-Sales", BusinessType = "B2B", GSTIN = "29AAACA1234A1Z5", InvNo = "S1", TaxableValue = 10, iStatus = 1 }
+            };
+            GSTR4OfflineNotes n = GSTR4OfflineNotes.Build(notes, new List<TelbeDex.ATADJInvoices>(), new List<TelbeDex.ATADJInvoices>(), 29);
+            Assert.Equal(118, n.CDNRJson.Single().val, 6);
+            Assert.Equal("INTRA", n.CDNRJson.Single().sply_ty);
+            Assert.Equal("C", n.CDNRJson.Single().ntty);
+            Assert.Equal("INTER", n.CDNURJson.Single().sply_ty);
+            Assert.Equal("N2", n.CDNUR.Single().InvNo);
+        }
     }
 }

@@ -36,7 +36,7 @@ namespace DradeVel.UI
         /// <summary>
         /// Reads the period's sales, exports and notes of every voucher mapped to a GSTR-1
         /// section (B2B, B2C, EXP, CN-Sales, DN-Sales), builds the offline tool's sections and
-        /// writes them to the offline tool's Excel template (beside the program) or the JSON, both saved in
+        /// writes them to the offline tool's Excel template ("GST Template" folder) or the JSON, both saved in
         /// the "GSTR1 Upload" folder. sSEDateQry is the period's date condition (empty when no
         /// period is chosen, as at the window's first render: nothing is exported);
         /// iEnableCrDrBodyFldsQuery is GetSEDatesQry's flag for the notes' query. False when
@@ -122,11 +122,17 @@ namespace DradeVel.UI
                     }
                     else
                     {
-                        // The template the program's update copies beside it (ClsDradeVel's file list).
-                        string sTemplate = AppDomain.CurrentDomain.BaseDirectory.ToString() + "GSTR1_Excel_Workbook_Template_V2.0.xlsx";
+                        // The template in the "GST Template" folder, as the web export (GSTController.52) and the GSTR-9 screen look for theirs.
+                        string sTemplatePath = AppDomain.CurrentDomain.BaseDirectory.ToString() + "GST Template";
+                        if (!Directory.Exists(sTemplatePath))
+                        {
+                            objBLG1.GSTR1UploadLogOpen("GST Template folder does not exists in focus folder.", sLogFileName, true);
+                            return false;
+                        }
+                        string sTemplate = sTemplatePath + "\\GSTR1_Excel_Workbook_Template_V2.0.xlsx";
                         if (!File.Exists(sTemplate))
                         {
-                            objBLG1.GSTR1UploadLogOpen("GSTR1 upload template file(" + Path.GetFileName(sTemplate) + ") does not exists in focus folder.", sLogFileName, true);
+                            objBLG1.GSTR1UploadLogOpen("GSTR1 upload template file (GSTR1_Excel_Workbook_Template_V2.0.xlsx) does not exists in GST Template folder.", sLogFileName, true);
                             return false;
                         }
                         if (!UploadDataToExcelTemplate(sTemplate, sFileName + ".xlsx", objBLGen.ToDataTable(objSec.B2B), objBLGen.ToDataTable(objSec.B2CL), objBLGen.ToDataTable(objSec.B2CS),

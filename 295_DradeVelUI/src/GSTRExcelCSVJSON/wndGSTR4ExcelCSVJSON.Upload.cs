@@ -22,10 +22,9 @@ namespace DradeVel.UI
     public partial class wndGSTR4ExcelCSVJSON
     {
         /// <summary>
-        /// Reads the quarter's purchases (B2B, IMP), sales (B2B, B2C, EXP: the turnover), the
-        /// purchase notes (CN/DN-Purchase) and the advances (Advance Tax) of every mapped voucher,
-        /// builds the offline utility's tables and writes them to its template (beside the
-        /// program) or the JSON, both saved in the "GSTR4 Upload" folder. iSec is handed to
+        /// Reads the quarter's purchases, sales, purchase notes and advances of every mapped voucher
+        /// (295's GSTR4OfflineBooks), builds the offline utility's tables and writes them to its
+        /// template ("GST Template" folder) or the JSON, both saved in the "GSTR4 Upload" folder. iSec is handed to
         /// BLGSTR4's queries; sSEDateQry is the quarter's date condition (empty when no quarter is
         /// chosen, as at the window's first render: nothing is exported);
         /// iEnableCrDrBodyFldsQuery is GetSEQuarterDatesQry's flag for the notes' query. False
@@ -40,55 +39,16 @@ namespace DradeVel.UI
                 using (new OverrideCursor(Cursors.Wait))
                 {
                     sError = string.Empty;
-                    List<VoucherMapping> lstVM = objBLPref.GetVoucherMappingData(iCompId, 0, false, ref sError);
-                    if (lstVM == null)
+                    GSTR4OfflineBooks objBooks = GSTR4OfflineBooks.Read(iCompId, objPref, sSEDateQry, foptMultyEntiyTag.SelectedID, sCustFilterQry, iSec, iEnableCrDrBodyFldsQuery, x => objBLG4.GSTR4UploadLog(x, sLogFileName), ref sError);
+                    if (objBooks == null)
                     {
                         objBLG4.GSTR4UploadLogOpen(sError, sLogFileName, true);
                         return false;
                     }
-                    List<B2BIMPRCMInvoices> lstPurchases = new List<B2BIMPRCMInvoices>();
-                    List<B2BB2CEXPInvoices> lstSales = new List<B2BB2CEXPInvoices>();
-                    List<CDNRCDNURInvoices> lstNotes = new List<CDNRCDNURInvoices>();
-                    List<ATADJInvoices> lstAT = new List<ATADJInvoices>();
-                    List<ATADJInvoices> lstATADJ = new List<ATADJInvoices>();
-                    foreach (VoucherMapping objVM in lstVM)
-                    {
-                        sError = string.Empty;
-                        bool bInward = objVM.sRetrunName == "Inward";
-                        List<GSTFieldsMapping> lstVMD = null;
-                        Func<List<GSTFieldsMapping>> fields = () => lstVMD ?? (lstVMD = objBLPref.GetVoucherMappingDatabyVtBt(iCompId, objVM.iVoucherType, objVM.sSectionName, ref sError) ?? new List<GSTFieldsMapping>());
-                        if (bInward && (objVM.sSectionName == "B2B" || objVM.sSectionName == "IMP"))
-                        {
-                            DataTable dt = objBLG4.GetGSTR4PurchaseInvoicesforInwardSupplies(iCompId, objPref.bSubLedger, objVM.iVoucherType, objVM.sSectionName, fields(), sSEDateQry, objPref.iTag, foptMultyEntiyTag.SelectedID, sCustFilterQry, string.Empty, iSec, string.Empty, string.Empty, string.Empty, objPref.bReportUOM, ref sError);
-                            if (dt != null)
-                            {
-                                List<B2BIMPRCMInvoices> lst = objBLGen.ConvertToList<B2BIMPRCMInvoices>(dt);
-                                lst.ForEach(x => x.BusinessType = objVM.sSectionName);
-                                lstPurchases.AddRange(lst);
-                            }
-                        }
-                        else if (!bInward && (objVM.sSectionName == "B2B" || objVM.sSectionName == "B2C" || objVM.sSectionName == "EXP"))
-                        {
-                            DataTable dt = objBLG4.GetGSTR4SalesInvoicesforOutwardSupplies(iCompId, objPref.bSubLedger, objVM.iVoucherType, objVM.sSectionName, fields(), sSEDateQry, objPref.iTag, foptMultyEntiyTag.SelectedID, sCustFilterQry, string.Empty, iSec, string.Empty, string.Empty, string.Empty, objPref.bReportUOM, objPref.iShipAddIsASeperateMaster, ref sError);
-                            if (dt != null) lstSales.AddRange(objBLGen.ConvertToList<B2BB2CEXPInvoices>(dt));
-                        }
-                        else if (objVM.sSectionName == "CN-Purchase" || objVM.sSectionName == "DN-Purchase")
-                        {
-                            DataTable dt = objBLG4.GetGSTR4CDNRInvoicesforInwardOutwardSupplies(iCompId, objPref.bSubLedger, objVM.iVoucherType, objVM.sSectionName, fields(), sSEDateQry, objPref.iTag, foptMultyEntiyTag.SelectedID, sCustFilterQry, string.Empty, iSec, string.Empty, string.Empty, string.Empty, iEnableCrDrBodyFldsQuery, objPref.bReportUOM, ref sError, false, objPref.iShipAddIsASeperateMaster);
-                            if (dt != null) lstNotes.AddRange(objBLGen.ConvertToList<CDNRCDNURInvoices>(dt));
-                        }
-                        else if (objVM.sSectionName == "Advance Tax")
-                        {
-                            DataTable dtAT = objBLG4.GetGSTR4ATandATADJInvoicesforInwardOutwardSupplies(iCompId, objPref.bSubLedger, objVM.iVoucherType, objVM.sSectionName, fields(), sSEDateQry, objPref.iTag, foptMultyEntiyTag.SelectedID, sCustFilterQry, string.Empty, iSec, string.Empty, string.Empty, string.Empty, true, ref sError);
-                            if (dtAT != null) lstAT.AddRange(objBLGen.ConvertToList<ATADJInvoices>(dtAT));
-                            DataTable dtATADJ = objBLG4.GetGSTR4ATandATADJInvoicesforInwardOutwardSupplies(iCompId, objPref.bSubLedger, objVM.iVoucherType, objVM.sSectionName, fields(), sSEDateQry, objPref.iTag, foptMultyEntiyTag.SelectedID, sCustFilterQry, string.Empty, iSec, string.Empty, string.Empty, string.Empty, false, ref sError);
-                            if (dtATADJ != null) lstATADJ.AddRange(objBLGen.ConvertToList<ATADJInvoices>(dtATADJ));
-                        }
-                        if (!string.IsNullOrEmpty(sError)) objBLG4.GSTR4UploadLog(objVM.sVoucherName + " : " + sError, sLogFileName);
-                    }
+                    List<CDNRCDNURInvoices> lstNotes = objBooks.Notes;
                     SetProgressBarValue(10);
 
-                    GSTR4OfflineSections objSec = GSTR4OfflineSections.Build(lstPurchases, lstSales, iPrefPlaceofSupply, iCompoundTaxPayerType);
+                    GSTR4OfflineSections objSec = GSTR4OfflineSections.Build(objBooks.Purchases, objBooks.Sales, iPrefPlaceofSupply, iCompoundTaxPayerType);
 
                     #region Notes
                     InvoiceSelectors objIS = new InvoiceSelectors();
@@ -103,8 +63,8 @@ namespace DradeVel.UI
                     #endregion
 
                     #region Advances
-                    List<ATADJInvoices> lstATActive = lstAT.Where(objIS.ATADJIsActive).ToList();
-                    List<ATADJInvoices> lstATADJActive = lstATADJ.Where(objIS.ATADJIsActive).ToList();
+                    List<ATADJInvoices> lstATActive = objBooks.AT.Where(objIS.ATADJIsActive).ToList();
+                    List<ATADJInvoices> lstATADJActive = objBooks.ATADJ.Where(objIS.ATADJIsActive).ToList();
                     #endregion
 
                     string sSaveUploadPath = AppDomain.CurrentDomain.BaseDirectory.ToString() + "GSTR4 Upload";
@@ -137,11 +97,17 @@ namespace DradeVel.UI
                     }
                     else
                     {
-                        // The utility the program's update copies beside it (ClsDradeVel's file list).
-                        string sTemplate = AppDomain.CurrentDomain.BaseDirectory.ToString() + "GSTR_4_Offline_Utility_v3.0.xls";
+                        // The template in the "GST Template" folder, as the web export (GSTController.52) and the GSTR-9 screen look for theirs.
+                        string sTemplatePath = AppDomain.CurrentDomain.BaseDirectory.ToString() + "GST Template";
+                        if (!Directory.Exists(sTemplatePath))
+                        {
+                            objBLG4.GSTR4UploadLogOpen("GST Template folder does not exists in focus folder.", sLogFileName, true);
+                            return false;
+                        }
+                        string sTemplate = sTemplatePath + "\\GSTR_4_Offline_Utility_v3.0.xls";
                         if (!File.Exists(sTemplate))
                         {
-                            objBLG4.GSTR4UploadLogOpen("GSTR4 upload template file(" + Path.GetFileName(sTemplate) + ") does not exists in focus folder.", sLogFileName, true);
+                            objBLG4.GSTR4UploadLogOpen("GSTR4 upload template file (GSTR_4_Offline_Utility_v3.0.xls) does not exists in GST Template folder.", sLogFileName, true);
                             return false;
                         }
                         List<ExcelGSTR4CDNRInvoices> lstExcelCDNR = lstCDNR.GroupBy(objIS.ExcelNoteGroupKey).Select(objIS.ToExcelCDNR).Select(objIS.CopyExcelCDNR).OrderBy(objIS.ExcelCDNRDateKey).ThenBy(objIS.ExcelCDNRNumberKey).ToList();
