@@ -122,6 +122,7 @@ namespace DradeVel.BL
                 sError = sDBError;
                 GSTR1Sections oSections = GetR1Sections(lstSales, lstNotes, Filter.iPrefPlaceofSupply);
                 oSections.AT = lstAT;
+                oSections.VoucherDocs = GetR1VoucherDocs(lstSales, lstNotes, lstAT);
                 oSections.ATADJ = lstATADJ;
                 oSections.DeliveryNotes = lstDeliveryNotes;
                 oSections.PurReverseChargeURDealer = lstURDealer;
@@ -187,6 +188,36 @@ namespace DradeVel.BL
                     oSections.CDNB2CS.Add(oNote);
             }
             return oSections;
+        }
+
+        /// <summary>
+        /// The documents issued in the period for the documents-issued section: each invoice, note
+        /// and advance receipt once (its voucher type and number, nature of document, number
+        /// without prefix, also as the reference the series are ordered by); a suspended voucher is
+        /// a cancelled document with status 0, as the GSTR-1 screen's suspended notes are taken.
+        /// </summary>
+        public static List<VoucherDocs> GetR1VoucherDocs(List<TelbeDex.B2BB2CEXPInvoices> lstSales, List<CDNRCDNURInvoices> lstNotes, List<TelbeDex.ATInvoices> lstAT)
+        {
+            IEnumerable<VoucherDocs> lstDocs = lstSales.Select(x => Doc(x.VType, x.InvNo, x.NatureofDocument, x.NumericPrefix, x.iStatus, x.SuspendedDoc))
+                .Concat(lstNotes.Select(x => Doc(x.VType, x.InvNo, x.NatureofDocument, x.NumericPrefix, x.iStatus, x.SuspendedDoc)))
+                .Concat(lstAT.Select(x => Doc(x.VType, x.VoucherNo, x.NatureofDocument, x.NumericPrefix, x.iStatus, 0)));
+            return lstDocs.GroupBy(x => new { x.VoucherType, x.VoucherNo }).Select(g => g.First()).ToList();
+        }
+
+        private static VoucherDocs Doc(int iVoucherType, string sVoucherNo, string sNatureofDocument, int iNumericPrefix, int iStatus, int iSuspendedDoc)
+        {
+            bool bSuspended = iSuspendedDoc == 1;
+            return new VoucherDocs
+            {
+                VoucherType = iVoucherType,
+                VoucherNo = sVoucherNo,
+                NatureofDocument = sNatureofDocument,
+                NumericPrefix = iNumericPrefix,
+                ReferenceId = iNumericPrefix.ToString(),
+                iStatus = bSuspended ? 0 : iStatus,
+                SuspendedDoc = bSuspended ? 1 : 0,
+                IsCancelled = bSuspended
+            };
         }
 
         /// <summary>

@@ -8,7 +8,7 @@ namespace DradeVel.BL
     /// lists 015's GSTR-1 screen uploads and shows): the invoices by B2B, B2CL, export and B2CS, the
     /// nil-rated, exempted and non-GST lines apart; the sales notes by registered (CDNR),
     /// unregistered large or export (CDNUR) and the rest, reported with the B2CS rows; the advances
-    /// received and adjusted; the delivery-note and unregistered-dealer reverse-charge mappings for
+    /// received and adjusted; the documents issued (one a voucher); the delivery-note and unregistered-dealer reverse-charge mappings for
     /// the documents-issued section.
     /// </summary>
     public class GSTR1Sections
@@ -23,6 +23,7 @@ namespace DradeVel.BL
         public List<CDNRCDNURInvoices> CDNB2CS { get; set; } = new List<CDNRCDNURInvoices>();
         public List<TelbeDex.ATInvoices> AT { get; set; } = new List<TelbeDex.ATInvoices>();
         public List<TelbeDex.ATADJInvoices> ATADJ { get; set; } = new List<TelbeDex.ATADJInvoices>();
+        public List<VoucherDocs> VoucherDocs { get; set; } = new List<VoucherDocs>();
         public List<VoucherMapping> DeliveryNotes { get; set; } = new List<VoucherMapping>();
         public List<VoucherMapping> PurReverseChargeURDealer { get; set; } = new List<VoucherMapping>();
     }

@@ -60,7 +60,7 @@ namespace DradeVel.IXVEBEX
                 objData.FocusData = lstAll.Where(x => x.iFilingStatus <= 0).ToList();
                 objData.SyncData = lstAll.Where(x => x.iFilingStatus > 0).ToList();
                 objData.FocusSummary = lstAll;
-                objData.RecoData = new GSTR1Reco { b2b = lstB2B, b2cl = lstB2CL, exp = lstEXP, cdnr = lstCDNR, cdnur = lstCDNUR, at = oSections.AT, txpd = oSections.ATADJ, nil = oSections.Exempt, b2cs = lstB2CSJs };
+                objData.RecoData = new GSTR1Reco { b2b = lstB2B, b2cl = lstB2CL, exp = lstEXP, cdnr = lstCDNR, cdnur = lstCDNUR, at = oSections.AT, txpd = oSections.ATADJ, nil = oSections.Exempt, b2cs = lstB2CSJs, doc_issue = oSections.VoucherDocs };
                 objData.UploadJs = new GSTR1UploadJs
                 {
                     lstB2BUploadJs = oSections.B2B,
@@ -74,6 +74,7 @@ namespace DradeVel.IXVEBEX
                     lstATADJUploadJs = oSections.ATADJ,
                     lstExempInvoicesJs = oSections.Exempt,
                     lstHSNTempJs = oSections.B2B.Concat(oSections.B2CL).Concat(oSections.EXP).Concat(oSections.B2CS).Concat(oSections.Exempt).ToList(),
+                    lstVoucherDocsJs = oSections.VoucherDocs,
                     lstDeliveryNotes = oSections.DeliveryNotes
                 };
                 objData.Status = 1;

@@ -82,6 +82,7 @@ namespace DradeVel.UI
                 lstATUploadJs = oSections.AT;
                 lstATADJUploadJs = oSections.ATADJ;
                 lstExempInvoicesJs = oSections.Exempt;
+                lstVoucherDocsJs = oSections.VoucherDocs;
                 lstDeliveryNotes = oSections.DeliveryNotes;
                 lstPurReverseChargeURDealer = oSections.PurReverseChargeURDealer;
                 lstHSNTempJs = oSections.B2B.Concat(oSections.B2CL).Concat(oSections.EXP).Concat(oSections.B2CS).Concat(oSections.Exempt).ToList();

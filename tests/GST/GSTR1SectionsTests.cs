@@ -72,5 +72,26 @@ namespace Focus.Tests.GST
             Assert.Equal("C1", o.CDNUR.Single().InvNo);
             Assert.Empty(o.Exempt);
         }
+
+        // The documents issued: a voucher of several lines once; a suspended one cancelled with
+        // status 0; its number without prefix is the reference the series are ordered by.
+        [Fact]
+        public void DocumentsIssuedOnceASuspendedOneCancelled()
+        {
+            List<B2BB2CEXPInvoices> lstSales = new List<B2BB2CEXPInvoices>
+            {
+                new B2BB2CEXPInvoices { VType = 1, InvNo = "SR-7", NatureofDocument = "Outward Supply", NumericPrefix = 7, iStatus = 1 },
+                new B2BB2CEXPInvoices { VType = 1, InvNo = "SR-7", NatureofDocument = "Outward Supply", NumericPrefix = 7, iStatus = 1 },
+                new B2BB2CEXPInvoices { VType = 1, InvNo = "SR-8", NatureofDocument = "Outward Supply", NumericPrefix = 8, iStatus = 1, SuspendedDoc = 1 }
+            };
+
+            List<VoucherDocs> lstDocs = BLReturnsOnline.GetR1VoucherDocs(lstSales, new List<CDNRCDNURInvoices>(), new List<TelbeDex.ATInvoices>());
+
+            Assert.Equal(2, lstDocs.Count);
+            Assert.False(lstDocs[0].IsCancelled);
+            Assert.Equal("7", lstDocs[0].ReferenceId);
+            Assert.True(lstDocs[1].IsCancelled);
+            Assert.Equal(0, lstDocs[1].iStatus);
+        }
     }
 }
