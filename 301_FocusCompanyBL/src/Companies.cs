@@ -138,7 +138,8 @@ namespace Focus.Company.BL
 
         /// <summary>
         /// The company as the login takes it over after sign-in: its row and this year's
-        /// (accounting date, modules, calendar, location, logo, customer portal link), the ids
+        /// (accounting date, modules, calendar, location, logo, customer portal link, the country
+        /// the transaction screens compare as GlobalPref.Country), the ids
         /// of its years and its languages (the default one as its language).
         /// </summary>
         public CompanyStruct GetCompanyDetails(int iCompanyId, ref string strErrorMsg)
@@ -147,7 +148,8 @@ namespace Focus.Company.BL
             {
                 Database objDb = DatabaseWrapper.GetDatabase(iCompanyId);
                 DataTable dtCompany = ParameterizedSql.Table(objDb, null, @"select c.sCompanyName, c.pLogo, isnull(c.iCalendarType, 1) iCalendarType,
-                    isnull(c.iLocationId, 0) iLocationId, isnull(c.sCustomerPortalLink, '') sCustomerPortalLink, d.iAccountingDate, isnull(d.iModulesImplemented, 0) iModulesImplemented
+                    isnull(c.iLocationId, 0) iLocationId, isnull(c.sCustomerPortalLink, '') sCustomerPortalLink, d.iAccountingDate, isnull(d.iModulesImplemented, 0) iModulesImplemented,
+                    isnull(d.sCountry, '') sCountry
                     from mCore_Company c with (ReadUncommitted) cross join tCore_Company_Details d with (ReadUncommitted) where d.iYearId = @p0", (int)FConvert.GetYearId(iCompanyId));
                 if (dtCompany.Rows.Count == 0)
                 {
@@ -166,6 +168,7 @@ namespace Focus.Company.BL
                     CalenderType = (byte)ParameterizedSql.ToInt(drCompany["iCalendarType"]),
                     LocationId = ParameterizedSql.ToInt(drCompany["iLocationId"]),
                     CustomerPortalLink = Convert.ToString(drCompany["sCustomerPortalLink"]),
+                    CountryPair = new CompanyPair { Code = Convert.ToString(drCompany["sCountry"]) },
                     FiscalPeriod = ParameterizedSql.ToInt(drCompany["iAccountingDate"]),
                     ModulesImplemented = ParameterizedSql.ToInt(drCompany["iModulesImplemented"]),
                     bIsChildCompnay = FConvert.GetYearId(iCompanyId) > 0,
