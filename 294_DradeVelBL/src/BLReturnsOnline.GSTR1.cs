@@ -138,8 +138,10 @@ namespace DradeVel.BL
 
         /// <summary>
         /// The GSTR-1 sections of a period's sales rows and sales notes (a row is a voucher's line).
-        /// Invoices: nil-rated, exempted and non-GST lines go apart (exports keep them, as the
-        /// screen's export rows do); exports (business type EXP) are EXP; a customer with a GSTIN is
+        /// Invoices: nil-rated, exempted and non-GST lines go apart with their value in the column
+        /// of their category (exports keep them, as the screen's export rows do); each line marked
+        /// uploaded when filed (filing status above 0) and cancelled when suspended, as the
+        /// screen's upload reads them; exports (business type EXP) are EXP; a customer with a GSTIN is
         /// B2B; an unregistered customer in another state whose invoice (all its lines) is above the
         /// B2CL limit is B2CL, as the queries' BLSBusinessType puts it; the rest is B2CS. Notes: the
         /// nil-rated, exempted and non-GST lines go apart too; a registered customer's note is CDNR;
@@ -154,8 +156,13 @@ namespace DradeVel.BL
             foreach (TelbeDex.B2BB2CEXPInvoices oInv in lstSales)
             {
                 double dInvValue = dicInvValue[oInv.VType + "|" + oInv.InvNo];
+                oInv.IsUploaded = oInv.iFilingStatus > 0;
+                oInv.IsCancelled = oInv.SuspendedDoc == 1;
                 if (oInv.BusinessType != "EXP" && IsNilExemptNonGST(oInv.ProdCategory))
+                {
+                    SetNilExemptNonGST(oInv, oInv.ProdCategory, oInv.TaxableValue);
                     oSections.Exempt.Add(oInv);
+                }
                 else if (oInv.BusinessType == "EXP")
                     oSections.EXP.Add(oInv);
                 else if (!string.IsNullOrWhiteSpace(oInv.GSTIN))
@@ -169,7 +176,8 @@ namespace DradeVel.BL
             {
                 bool bExport = oNote.BusinessType == "EXP" || oNote.CustBType == "EXP";
                 if (!bExport && IsNilExemptNonGST(oNote.ProdCategory))
-                    oSections.Exempt.Add(new TelbeDex.B2BB2CEXPInvoices
+                {
+                    TelbeDex.B2BB2CEXPInvoices oExempt = new TelbeDex.B2BB2CEXPInvoices
                     {
                         VType = oNote.VType,
                         InvNo = oNote.InvNo,
@@ -179,7 +187,10 @@ namespace DradeVel.BL
                         GSTIN = oNote.GSTIN,
                         TaxableValue = oNote.TaxableValue,
                         ProdCategory = oNote.ProdCategory
-                    });
+                    };
+                    SetNilExemptNonGST(oExempt, oNote.ProdCategory, oNote.TaxableValue);
+                    oSections.Exempt.Add(oExempt);
+                }
                 else if (!string.IsNullOrWhiteSpace(oNote.GSTIN))
                     oSections.CDNR.Add(oNote);
                 else if (bExport || (oNote.iPlaceofSupply != iPrefPlaceofSupply && oNote.AdjInvValue > B2CLLimit))
@@ -309,6 +320,17 @@ namespace DradeVel.BL
                 samt = Convert.ToDecimal(g.Sum(x => x.SGSTAmount)),
                 csamt = Convert.ToDecimal(g.Sum(x => x.Cess))
             }).ToList();
+        }
+
+        /// <summary>
+        /// A nil-rated, exempted or non-GST line's value in the NIL section's column of its
+        /// category (the upload's NIL totals read them).
+        /// </summary>
+        private static void SetNilExemptNonGST(TelbeDex.B2BB2CEXPInvoices oRow, string sProdCategory, double dValue)
+        {
+            oRow.Nilrated = sProdCategory == "Nil" ? dValue : 0;
+            oRow.Exempted = sProdCategory == "Exempted" ? dValue : 0;
+            oRow.NonGST = sProdCategory == "Non-GST" ? dValue : 0;
         }
 
         private static bool IsNilExemptNonGST(string sProdCategory)

@@ -19,7 +19,7 @@ namespace Focus.Tests.GST
                 new B2BB2CEXPInvoices { VType = 1, InvNo = "S2", BusinessType = "B2C", ProdCategory = "Normal", iPlaceofSupply = 29, InvValue = 300000 },
                 new B2BB2CEXPInvoices { VType = 1, InvNo = "S3", BusinessType = "B2C", ProdCategory = "Normal", iPlaceofSupply = 27, InvValue = 300000 },
                 new B2BB2CEXPInvoices { VType = 1, InvNo = "S4", BusinessType = "EXP", ProdCategory = "Exempted", iPlaceofSupply = 96, InvValue = 5000 },
-                new B2BB2CEXPInvoices { VType = 1, InvNo = "S5", BusinessType = "B2B", GSTIN = "27AAAAA0000A1Z5", ProdCategory = "Nil", iPlaceofSupply = 27, InvValue = 100 }
+                new B2BB2CEXPInvoices { VType = 1, InvNo = "S5", BusinessType = "B2B", GSTIN = "27AAAAA0000A1Z5", ProdCategory = "Nil", iPlaceofSupply = 27, InvValue = 100, TaxableValue = 100 }
             };
             List<CDNRCDNURInvoices> lstNotes = new List<CDNRCDNURInvoices>
             {
@@ -35,6 +35,7 @@ namespace Focus.Tests.GST
             Assert.Equal("S3", o.B2CS.Single().InvNo);
             Assert.Equal("S4", o.EXP.Single().InvNo);
             Assert.Equal("S5", o.Exempt.Single().InvNo);
+            Assert.Equal(100, o.Exempt.Single().Nilrated);
             Assert.Equal("C1", o.CDNR.Single().InvNo);
             Assert.Equal("C2", o.CDNUR.Single().InvNo);
             Assert.Equal("C3", o.CDNB2CS.Single().InvNo);
