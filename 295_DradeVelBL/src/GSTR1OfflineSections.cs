@@ -186,6 +186,21 @@ namespace DradeVel.BL
         }
 
         /// <summary>
+        /// The advances' table (received or adjusted, BLGSTR1's GetATInvoicesforExcelUpload /
+        /// GetATADJInvoicesforExcelUpload rows): one row per place of supply and rate, the
+        /// template's with the advance's net amount and cess (as the web part's GetExcelATADJInvoices
+        /// takes them), the JSON's with the supply type from the place of supply against the
+        /// company's state and the taxes; suspended advances left out.
+        /// </summary>
+        public static List<ATADJJs> Advances(List<ATInvoices> lstAdvances, int iPrefPlaceofSupply, out List<ExcelATADJInvoices> lstExcel)
+        {
+            var lst = lstAdvances.Where(x => x.iStatus == 1 && x.SuspendedDoc == 0).GroupBy(x => new { x.PlaceofSupply, x.iPlaceofSupply, x.Rate }).ToList();
+            lstExcel = lst.Select(y => new ExcelATADJInvoices() { PlaceofSupply = y.Key.PlaceofSupply, ApplicableTaxRate = string.Empty, Rate = y.Key.Rate, NetAmount = y.Sum(z => z.NetAmount), Cess = y.Sum(z => z.Cess) }).ToList();
+            return lst.Select(y => new ATADJJs() { pos = Pos(y.Key.iPlaceofSupply), sply_ty = y.Key.iPlaceofSupply == iPrefPlaceofSupply ? "INTRA" : "INTER", rt = Dec(y.Key.Rate), ad_amt = Dec(y.Sum(z => z.NetAmount)), iamt = Dec(y.Sum(z => z.IGSTAmount)), camt = Dec(y.Sum(z => z.CGSTAmount)), samt = Dec(y.Sum(z => z.SGSTAmount)), csamt = Dec(y.Sum(z => z.Cess)) })
+                .OrderBy(x => x.pos).ThenBy(x => x.rt).ToList();
+        }
+
+        /// <summary>
         /// The sales' and the notes' HSN rows added together per HSN, description, unit and rate.
         /// </summary>
         public static List<ExcelHSN> MergeHSN(List<ExcelHSN> lstHSN)

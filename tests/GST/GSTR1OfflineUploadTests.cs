@@ -18,7 +18,8 @@ namespace Focus.Tests.GST
 
         // The offline upload's JSON (what wndGSTR1ExcelCSVJSON writes when JSON is chosen): the
         // month's lines split into B2B (an invoice's rate lines as its items), B2CL, B2CS,
-        // exports and the nil-rated table, through BLGSTR1's offline JSON.
+        // exports and the nil-rated table, the advances without the suspended, through BLGSTR1's
+        // offline JSON.
         [Fact]
         public void PeriodLinesBecomeTheOfflineToolSectionsAndJson()
         {
@@ -32,10 +33,16 @@ namespace Focus.Tests.GST
                 Line("B2C", "S4", "", 29, 70, 0, "Nil")
             };
             GSTR1OfflineSections sec = GSTR1OfflineSections.Build(lines, new List<B2BB2CEXPInvoices>(), 29);
+            List<TelbeDex.ExcelATADJInvoices> atExcel;
+            List<TelsaRix.Schema.Models.GSTR1.ATADJJs> at = GSTR1OfflineSections.Advances(new List<TelbeDex.ATInvoices>
+            {
+                new TelbeDex.ATInvoices { iPlaceofSupply = 27, PlaceofSupply = "27-State", Rate = 18, NetAmount = 1000, IGSTAmount = 180, iStatus = 1 },
+                new TelbeDex.ATInvoices { iPlaceofSupply = 27, PlaceofSupply = "27-State", Rate = 18, NetAmount = 500, IGSTAmount = 90, iStatus = 1, SuspendedDoc = 1 }
+            }, 29, out atExcel);
             BL_General gen = new BL_General();
             string sError = string.Empty, sSchemaLog = string.Empty;
             string sJson = new BLGSTR1().GenerateGSTR1OfflineJsonData(new GSTPreferences(), "April 2024", 29, "29AAACB1234B1Z5", gen.ToDataTable(sec.B2BJson), gen.ToDataTable(sec.EXPJson), gen.ToDataTable(sec.B2CLJson), gen.ToDataTable(sec.B2CSJson),
-                new System.Data.DataTable(), new System.Data.DataTable(), new System.Data.DataTable(), new System.Data.DataTable(), gen.ToDataTable(GSTR1OfflineSections.HSNJsonRows(sec.HSN)), gen.ToDataTable(sec.NILJson), new System.Data.DataTable(), ref sError, ref sSchemaLog);
+                gen.ToDataTable(at), new System.Data.DataTable(), new System.Data.DataTable(), new System.Data.DataTable(), gen.ToDataTable(GSTR1OfflineSections.HSNJsonRows(sec.HSN)), gen.ToDataTable(sec.NILJson), new System.Data.DataTable(), ref sError, ref sSchemaLog);
 
             Assert.True(sJson != null, sError);
             JObject json = JObject.Parse(sJson);
@@ -48,6 +55,8 @@ namespace Focus.Tests.GST
             Assert.Equal("WOPAY", (string)json["exp"].Single()["exp_typ"]);
             Assert.Equal(70m, sec.NILJson.Single(x => x.sply_ty == "INTRAB2C").nil_amt);
             Assert.Single(sec.B2B.Select(x => x.InvNo).Distinct());
+            Assert.Equal(1000m, (decimal)json["at"].Single()["itms"].Single()["ad_amt"]);
+            Assert.Equal("INTER", (string)json["at"].Single()["sply_ty"]);
         }
 
         // An unregistered invoice is B2CL only when it goes to another state and its value (its

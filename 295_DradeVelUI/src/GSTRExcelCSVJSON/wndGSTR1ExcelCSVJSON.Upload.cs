@@ -34,8 +34,8 @@ namespace DradeVel.UI
         }
 
         /// <summary>
-        /// Reads the period's sales, exports and notes of every voucher mapped to a GSTR-1
-        /// section (B2B, B2C, EXP, CN-Sales, DN-Sales), builds the offline tool's sections and
+        /// Reads the period's sales, exports, notes and advances of every voucher mapped to a
+        /// GSTR-1 section (B2B, B2C, EXP, CN-Sales, DN-Sales, Advance Tax), builds the offline tool's sections and
         /// writes them to the offline tool's Excel template ("GST Template" folder) or the JSON, both saved in
         /// the "GSTR1 Upload" folder. sSEDateQry is the period's date condition (empty when no
         /// period is chosen, as at the window's first render: nothing is exported);
@@ -61,7 +61,10 @@ namespace DradeVel.UI
                     string sEInvCondition = bExcludeEInvoiceFlag ? " AND ISNULL(theader.IRNNumber,'') = '' " : string.Empty;
                     List<B2BB2CEXPInvoices> lstSales = new List<B2BB2CEXPInvoices>();
                     List<CDNRCDNURInvoices> lstNotes = new List<CDNRCDNURInvoices>();
-                    foreach (VoucherMapping objVM in lstVM.Where(x => x.sSectionName == "B2B" || x.sSectionName == "B2C" || x.sSectionName == "EXP" || x.sSectionName == "CN-Sales" || x.sSectionName == "DN-Sales"))
+                    List<ATInvoices> lstAT = new List<ATInvoices>();
+                    List<ATInvoices> lstATADJ = new List<ATInvoices>();
+                    List<ExcelDocs> lstExcelDocs = new List<ExcelDocs>();
+                    foreach (VoucherMapping objVM in lstVM.Where(x => x.sSectionName == "B2B" || x.sSectionName == "B2C" || x.sSectionName == "EXP" || x.sSectionName == "CN-Sales" || x.sSectionName == "DN-Sales" || x.sSectionName == "Advance Tax"))
                     {
                         sError = string.Empty;
                         List<GSTFieldsMapping> lstVMD = objBLPref.GetVoucherMappingDatabyVtBt(iCompId, objVM.iVoucherType, objVM.sSectionName, ref sError) ?? new List<GSTFieldsMapping>();
@@ -73,6 +76,13 @@ namespace DradeVel.UI
                         else if (objVM.sSectionName == "B2B" || objVM.sSectionName == "EXP")
                         {
                             dt = objBLG1.GetGSTR1InvoicesforExcelUpload(iCompId, false, objPref.bSubLedger, objPref, objVM.iVoucherType, objVM.sSectionName, lstVMD, sSEDateQry, objPref.iTag, foptMultyEntiyTag.SelectedID, sCustFilterQry, sEInvCondition, 0, string.Empty, string.Empty, string.Empty, objPref.bReportUOM, objPref.iShipAddIsASeperateMaster, iPrefPlaceofSupply, ref sError);
+                        }
+                        else if (objVM.sSectionName == "Advance Tax")
+                        {
+                            DataTable dtAT = objBLG1.GetATInvoicesforExcelUpload(iCompId, false, objPref.bSubLedger, objPref, objVM.iVoucherType, objVM.sSectionName, lstVMD, sSEDateQry, objPref.iTag, foptMultyEntiyTag.SelectedID, sCustFilterQry, string.Empty, 0, string.Empty, string.Empty, string.Empty, true, string.Empty, string.Empty, ref sError);
+                            if (dtAT != null) lstAT.AddRange(objBLGen.ConvertToList<ATInvoices>(dtAT));
+                            DataTable dtATADJ = objBLG1.GetATADJInvoicesforExcelUpload(iCompId, false, objPref.bSubLedger, objVM.iVoucherType, objVM.sSectionName, lstVMD, sSEDateQry, objPref.iTag, foptMultyEntiyTag.SelectedID, sCustFilterQry, string.Empty, 0, string.Empty, string.Empty, string.Empty, false, string.Empty, string.Empty, ref sError);
+                            if (dtATADJ != null) lstATADJ.AddRange(objBLGen.ConvertToList<ATInvoices>(dtATADJ));
                         }
                         else
                         {
@@ -86,6 +96,7 @@ namespace DradeVel.UI
 
                     #region Notes
                     QueryLambdas objQL = new QueryLambdas();
+                    List<CDNRCDNURInvoices> lstAllNotes = lstNotes;
                     lstNotes = lstNotes.Where(objQL.IsNotSuspended).ToList();
                     lstNotes.ForEach(objQL.SetUnregisteredType);
                     List<B2BB2CEXPInvoices> lstExemptNotes = lstNotes.Where(objQL.IsExemptCategory).Select(objQL.ToExemptInvoice).ToList();
@@ -96,6 +107,39 @@ namespace DradeVel.UI
                     #endregion
 
                     GSTR1OfflineSections objSec = GSTR1OfflineSections.Build(lstSales, lstExemptNotes, iPrefPlaceofSupply);
+                    List<TelbeDex.ExcelATADJInvoices> lstExcelAT, lstExcelATADJ;
+                    List<ATADJJs> lstATJs = GSTR1OfflineSections.Advances(lstAT, iPrefPlaceofSupply, out lstExcelAT);
+                    List<ATADJJs> lstATADJJs = GSTR1OfflineSections.Advances(lstATADJ, iPrefPlaceofSupply, out lstExcelATADJ);
+
+                    #region Documents
+                    // The period's document series per voucher type, as the GSTR-1 screen counts
+                    // them (grdMainGSTR1.GetVoucherPrefixDocs: suspended ones the cancelled), the
+                    // delivery notes' through BLGSTR1.GetGSTR1ExcelDocsData by their prefixes.
+                    foreach (var grpDocs in lstSales.Select(x => new { x.VType, x.InvNo, x.NumericPrefix, x.SuspendedDoc, sNature = "Invoices for outward supply" })
+                        .Concat(lstAllNotes.Select(x => new { x.VType, x.InvNo, x.NumericPrefix, x.SuspendedDoc, sNature = x.Document == "CN-Sales" ? "Credit Note" : "Debit Note" }))
+                        .GroupBy(x => new { x.VType, x.sNature }))
+                    {
+                        List<ExcelDocsCount> lstDocs = grpDocs.GroupBy(x => x.InvNo).Select(y => new ExcelDocsCount() { VoucherType = grpDocs.Key.VType, VoucherNo = y.Key, NumericPrefix = y.First().NumericPrefix, SuspendedDoc = y.Max(z => z.SuspendedDoc) }).ToList();
+                        lstExcelDocs.AddRange(grdMainGSTR1.GetVoucherPrefixDocs(lstDocs, grpDocs.Key.sNature));
+                    }
+                    foreach (VoucherMapping objDN in lstVM.Where(x => x.bDelNotes).GroupBy(x => x.iVoucherType).Select(y => y.First()))
+                    {
+                        string sWhr = "tCore_Header_" + GetiYearID.iYearID + ".iVoucherType = " + objDN.iVoucherType + " and " + sSEDateQry;
+                        if (!string.IsNullOrEmpty(sTagMasterIds))
+                        {
+                            string sTagIds = new string(sTagMasterIds.Where(ch => char.IsDigit(ch) || ch == ',' || ch == ' ' || ch == '-').ToArray());
+                            sWhr = sWhr + " and tCore_Data_" + GetiYearID.iYearID + ".iFaTag in (" + sTagIds + ")";
+                        }
+                        sError = string.Empty;
+                        List<ExcelDocsCount> lstDC = objBLG1.GetGSTR1ExcelDocsData(iCompId, 1, objDN.iVoucherType, sWhr, ref sError) ?? new List<ExcelDocsCount>();
+                        lstExcelDocs.AddRange(grdMainGSTR1.GetVoucherPrefixDocs(lstDC.Where(x => x.VoucherName.StartsWith("DCJW")).ToList(), "Delivery Challan for job work"));
+                        lstExcelDocs.AddRange(grdMainGSTR1.GetVoucherPrefixDocs(lstDC.Where(x => x.VoucherName.StartsWith("DCS")).ToList(), "Delivery Challan for supply on approval"));
+                        lstExcelDocs.AddRange(grdMainGSTR1.GetVoucherPrefixDocs(lstDC.Where(x => x.VoucherName.StartsWith("DCLG")).ToList(), "Delivery Challan in case of liquid gas"));
+                        lstExcelDocs.AddRange(grdMainGSTR1.GetVoucherPrefixDocs(lstDC.Where(x => x.VoucherName.StartsWith("DC") && !x.VoucherName.StartsWith("DCJW") && !x.VoucherName.StartsWith("DCS") && !x.VoucherName.StartsWith("DCLG")).ToList(), "Delivery Challan in case other than by way of supply (excluding at S no. 9 to 11)"));
+                    }
+                    lstExcelDocs = lstExcelDocs.OrderBy(x => Convert.ToInt32(grdMainGSTR1.GetDocNum(x.NatureofDocument) ?? "0")).ToList();
+                    List<DOCsJs> lstDocsJs = lstExcelDocs.Select(x => new DOCsJs() { doc_num = Convert.ToInt32(grdMainGSTR1.GetDocNum(x.NatureofDocument) ?? "0"), num = 1, from = x.VoucherNoFrom, to = x.VoucherNoTo, totnum = x.TotalVouchers + x.CancelledVouchers, cancel = x.CancelledVouchers, net_issue = x.TotalVouchers }).ToList();
+                    #endregion
                     List<ExcelHSN> lstHSN = GSTR1OfflineSections.MergeHSN(objSec.HSN.Concat(lstNotesHSN).ToList());
 
                     string sSaveUploadPath = AppDomain.CurrentDomain.BaseDirectory.ToString() + "GSTR1 Upload";
@@ -108,10 +152,10 @@ namespace DradeVel.UI
                         sError = string.Empty;
                         string sJson = objBLG1.GenerateGSTR1OfflineJsonData(objPref, fcboAsonMonth.Text, iPrefPlaceofSupply, sPrefGSTIN,
                             objBLGen.ToDataTable(objSec.B2BJson), objBLGen.ToDataTable(objSec.EXPJson), objBLGen.ToDataTable(objSec.B2CLJson), objBLGen.ToDataTable(objSec.B2CSJson),
-                            objBLGen.ToDataTable(new List<ATADJJs>()), objBLGen.ToDataTable(new List<ATADJJs>()),
+                            objBLGen.ToDataTable(lstATJs), objBLGen.ToDataTable(lstATADJJs),
                             objBLGen.ToDataTable(lstCDNR.Select(objQL.ToCdnrJson).OrderBy(x => x.ctin).ThenBy(x => x.nt_num).ToList()),
                             objBLGen.ToDataTable(lstCDNUR.Select(objQL.ToCdnurJson).OrderBy(x => x.typ).ThenBy(x => x.nt_num).ToList()),
-                            objBLGen.ToDataTable(GSTR1OfflineSections.HSNJsonRows(lstHSN)), objBLGen.ToDataTable(objSec.NILJson), objBLGen.ToDataTable(new List<DOCsJs>()), ref sError, ref sSchemaLogPath);
+                            objBLGen.ToDataTable(GSTR1OfflineSections.HSNJsonRows(lstHSN)), objBLGen.ToDataTable(objSec.NILJson), objBLGen.ToDataTable(lstDocsJs), ref sError, ref sSchemaLogPath);
                         if (string.IsNullOrEmpty(sJson))
                         {
                             objBLG1.GSTR1UploadLogOpen("JSON generation error : " + sError, sLogFileName, true);
@@ -138,7 +182,7 @@ namespace DradeVel.UI
                         if (!UploadDataToExcelTemplate(sTemplate, sFileName + ".xlsx", objBLGen.ToDataTable(objSec.B2B), objBLGen.ToDataTable(objSec.B2CL), objBLGen.ToDataTable(objSec.B2CS),
                             objBLGen.ToDataTable(lstCDNR.Select(objQL.ToExcelCdnr).OrderBy(objQL.ExcelCdnrDateSortKey).ThenBy(objQL.ExcelCdnrNumberSortKey).ToList()),
                             objBLGen.ToDataTable(lstCDNUR.Select(objQL.ToExcelCdnur).OrderBy(objQL.ExcelCdnurDateSortKey).ThenBy(objQL.ExcelCdnurNumberSortKey).ToList()),
-                            objBLGen.ToDataTable(objSec.EXP), new DataTable(), new DataTable(), objSec.EXEMP, objBLGen.ToDataTable(lstHSN), new DataTable(), sLogFileName))
+                            objBLGen.ToDataTable(objSec.EXP), objBLGen.ToDataTable(lstExcelAT), objBLGen.ToDataTable(lstExcelATADJ), objSec.EXEMP, objBLGen.ToDataTable(lstHSN), objBLGen.ToDataTable(lstExcelDocs), sLogFileName))
                         {
                             return false;
                         }
