@@ -223,6 +223,8 @@ namespace DradeVel.UI
 			try
 			{
 				int CompId = Convert.ToInt32(Application.Current.Properties["CompId"]);
+				// The signed-in company's year: the suffix of the GST module's year tables.
+				GetiYearID.iYearID = FConvert.GetYearId(CompId);
 				// 1 and 0 pick the two version-check paths; any other value skips version checks
 				// and still returns true.
 				int iFocus7or9 = IsitServer();

@@ -213,7 +213,7 @@ namespace NorvaRa.Controllers
                 }
 
                 //1. Get GSTIN & PLACE_OF_SUPPLY based on date range. 
-                bool bValidReturnsPayloadData = new ClsDradeVel().IsValidReturnsPayloadData(CompanyId, srtnprd, iMultiEntityTagVal, out sgstin, out userid, out spl, out strError);
+                bool bValidReturnsPayloadData = new ClsDradeVel().IsValidReturnsPayloadData(CompanyId, srtnprd, iMultiEntityTagVal, ref sgstin, ref userid, ref spl, ref strError);
                 if (bValidReturnsPayloadData)
                 {
                     //Get Focus CDID

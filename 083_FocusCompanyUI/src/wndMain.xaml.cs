@@ -35,18 +35,24 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("Migration: Currency Count", () => new wndDuplicateAbbr(MigWindowType.CurrencyCount, new List<Focus.Masters.DataStructs.MigrationCompanyList>())),
             new KeyValuePair<string, Func<FrameworkElement>>("Migration: Currencies", () => new MIgration.wndShowAllCurrencies()),
             new KeyValuePair<string, Func<FrameworkElement>>("Migration: Default Currencies", () => new MIgration.wndShowAllFocus8Currencies()),
-            // 015_DradeVelUI (GST)
+            // 015_DradeVelUI (GST): the GST menu's screens open through its entry window (FWindow.Open,
+            // by the menu's type id), the others directly
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: Preferences", () => GstScreen(102, "Preferences")),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-1 Online Filing", () => GstScreen(104, "Online Filing")),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-1 Offline Filing", () => GstScreen(105, "Offline Filing")),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2A", () => GstScreen(107, "GSTR2A")),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-4 Offline", () => GstScreen(110, "GSTR4 Offline")),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Import e-Invoice File", () => new DradeVel.UI.wndeInvoiceImportFile()),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Reconciliation Settings", () => new DradeVel.UI.wndReconciliationSettings(0)),
-            new KeyValuePair<string, Func<FrameworkElement>>("GST: e-Invoice Dashboard", () => new DradeVel.UI.wndeInvoiceDashboard(string.Empty)),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: e-Invoice Dashboard", () => GstScreen(117, "e-Invoice Dashboard")),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-3", () => new DradeVel.UI.grdMainGSTR3(new int[0], string.Empty)),
-            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-9", () => new DradeVel.UI.grdMainGSTR9(new int[0], string.Empty)),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-9", () => GstScreen(111, "GSTR9")),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Customize GSTR-1 Report", () => new DradeVel.UI.wndCustomizeReport()),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-1A", () => new DradeVel.UI.grdMainGSTR1A(new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2", () => new DradeVel.UI.grdMainGSTR2()),
-            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2B", () => new DradeVel.UI.grdMainGSTR2B(new int[0], string.Empty)),
-            new KeyValuePair<string, Func<FrameworkElement>>("GST: Statutory Returns", () => new DradeVel.UI.grdStatuatoryReturns(new int[0])),
-            new KeyValuePair<string, Func<FrameworkElement>>("GST: New GST Returns", () => new DradeVel.UI.grdNewGSTReturns(new int[0])),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2B", () => GstScreen(108, "GSTR2B")),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: Statutory Returns", () => new DradeVel.UI.FWindow().StatuatoryReturnsOld()),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: New GST Returns", () => new DradeVel.UI.FWindow().NewGSTReturns()),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Import Returns File", () => new DradeVel.UI.wndImportFile(string.Empty, string.Empty, string.Empty, 1)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-1 Online Summary", () => new DradeVel.UI.wndGSTR1APISummary(new TelsaRix.Schema.Models.GSTR1.Summary_Outward())),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: e-Invoice Fields Mapping", () => new DradeVel.UI.wndEInvoiceFieldsMapping(true, new string[0])),
@@ -59,13 +65,13 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Voucher Fields Mapping", () => new DradeVel.UI.wndVoucherFieldsMapping(true, new string[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2 Data Not Available in Accounts", () => new DradeVel.UI.wndDataNotAvailableInAccts(new List<DradeVel.DataStructs.GSTRDNAFields>())),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: e-Way Bill", () => new DradeVel.UI.wndEWayBillPopup(new DradeVel.DataStructs.GSTPreferences(), new DradeVel.DataStructs.GSTEWayBill(), new DradeVel.DataStructs.EWayBillHeader(), new List<DradeVel.DataStructs.EWayBillBody>(), false)),
-            new KeyValuePair<string, Func<FrameworkElement>>("GST: Bulk e-Invoice", () => new DradeVel.UI.grdBulkEInvoice(new int[0], string.Empty)),
-            new KeyValuePair<string, Func<FrameworkElement>>("GST: e-Way Bills", () => new DradeVel.UI.grdEWayBill(new int[0], string.Empty)),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: Bulk e-Invoice", () => GstScreen(118, "Bulk e-Invoice")),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: e-Way Bills", () => GstScreen(113, "Bulk EWay Bill")),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Downloader", () => new DradeVel.UI.wndDownloader()),
-            new KeyValuePair<string, Func<FrameworkElement>>("GST: Update Masters", () => new DradeVel.UI.grdUpdateMasters()),
-            new KeyValuePair<string, Func<FrameworkElement>>("GST: About", () => new DradeVel.UI.wndAbout()),
-            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2B Unreconciled", () => new DradeVel.UI.grdMainUnReconsile(new int[0], string.Empty)),
-            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-3B", () => new DradeVel.UI.grdMainGSTR3B(string.Empty)),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: Update Masters", () => GstScreen(114, "Update Masters")),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: About", () => GstScreen(116, "About GST")),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2B Unreconciled", () => GstScreen(119, "GSTR2B Unreconciled")),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-3B", () => GstScreen(109, "GSTR3B")),
             // 003_FocusCommonUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
             new KeyValuePair<string, Func<FrameworkElement>>("Rearrange Formula", () => new Focus.Common.UI.wndRearrangeFormula()),
@@ -255,6 +261,15 @@ namespace Focus.Company.UI
         private static FrameworkElement CoreTransactionScreen(global::Focus.CoreTransaction.UI.TransWindowTypes eType)
         {
             return new global::Focus.CoreTransaction.UI.FWindow().Open(0, (int)eType, string.Empty, new int[0]) as FrameworkElement;
+        }
+
+        /// <summary>
+        /// A screen of the GST menu (015's FWindow.Open, menu type 27: the screen its type id picks
+        /// after the patch and condition checks); null when a check declines it.
+        /// </summary>
+        private static FrameworkElement GstScreen(int iTypeId, string strMenuName)
+        {
+            return new DradeVel.UI.FWindow().Open(27, iTypeId, strMenuName, new int[0]) as FrameworkElement;
         }
 
         /// <summary>

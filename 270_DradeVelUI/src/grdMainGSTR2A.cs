@@ -20,7 +20,7 @@ namespace DradeVel.UI
                 return;
             }
             _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/DradeVel.UI;component/grdmaingstr2a.xaml", System.UriKind.Relative);
+            System.Uri resourceLocater = new System.Uri("/Focus.Company.UI;component/grdmaingstr2a.xaml", System.UriKind.Relative);
             System.Windows.Application.LoadComponent(this, resourceLocater);
         }
         
