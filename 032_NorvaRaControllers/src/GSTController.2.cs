@@ -45,6 +45,8 @@ namespace NorvaRa.Controllers
                 {
                     Session["sSessionId"] = SessionId;
                     Session["CompanyId"] = CompId;
+                    // The company's year: the suffix of the GST module's year tables.
+                    GetiYearID.iYearID = FConvert.GetYearId(CompId);
                     FConvert.LogFile("NorroDexUI.log", DateTime.Now.ToString() + " [Controller] CompanyId : " + CompId);
                     objBlWGen.SaveSectionDetails(CompId);
 
