@@ -301,6 +301,44 @@ namespace DradeVel.BL
         }
 
         /// <summary>
+        /// One report row an advance receipt (AT) or an adjustment of advances (ATADJ): its lines'
+        /// taxable value and taxes summed, its value the taxable value with the taxes, as the note
+        /// rows; an advance receipt has no filing status, so it is pending.
+        /// </summary>
+        public static List<GSTR1Report> GetR1AdvanceRows(List<TelbeDex.ATInvoices> lstAT, List<TelbeDex.ATADJInvoices> lstATADJ)
+        {
+            IEnumerable<GSTR1Report> lstRows = lstAT.GroupBy(x => new { x.VType, x.VoucherNo }).Select(g => AdvanceRow(g.First().VType, g.First().VName, g.Key.VoucherNo, g.First().InvDate, g.First().GSTIN, g.First().CustomerVendor,
+                g.First().SalesPurAccount, g.First().PlaceofSupply, g.First().Document, "AT", 0, g.Sum(x => x.TaxableValue), g.Sum(x => x.CGSTAmount), g.Sum(x => x.SGSTAmount), g.Sum(x => x.IGSTAmount), g.Sum(x => x.Cess)));
+            return lstRows.Concat(lstATADJ.GroupBy(x => new { x.VType, x.InvNo }).Select(g => AdvanceRow(g.First().VType, g.First().VName, g.Key.InvNo, g.First().InvDate, g.First().GSTIN, g.First().CustomerVendor,
+                g.First().SalesPurAccount, g.First().PlaceofSupply, g.First().Document, "ATADJ", g.First().iFilingStatus, g.Sum(x => x.TaxableValue), g.Sum(x => x.CGSTAmount), g.Sum(x => x.SGSTAmount), g.Sum(x => x.IGSTAmount), g.Sum(x => x.Cess)))).ToList();
+        }
+
+        private static GSTR1Report AdvanceRow(int iVType, string sVName, string sInvNo, string sInvDate, string sGSTIN, string sCustomerVendor, string sSalesPurAccount, string sPlaceofSupply, string sDocument, string sSection,
+            int iFilingStatus, double dTaxable, double dCGST, double dSGST, double dIGST, double dCess)
+        {
+            return new GSTR1Report
+            {
+                VType = iVType,
+                VName = sVName,
+                InvNo = sInvNo,
+                InvDate = sInvDate,
+                GSTIN = sGSTIN,
+                CustomerVendor = sCustomerVendor,
+                SalesPurAccount = sSalesPurAccount,
+                InvValue = dTaxable + dCGST + dSGST + dIGST + dCess,
+                TaxableValue = dTaxable,
+                CGST = dCGST,
+                SGST = dSGST,
+                IGST = dIGST,
+                Cess = dCess,
+                PlaceofSupply = sPlaceofSupply,
+                BusinessType = sSection,
+                Document = sDocument,
+                iFilingStatus = iFilingStatus
+            };
+        }
+
+        /// <summary>
         /// The B2CS section's rows: one a place of supply, rate and e-commerce operator (e-commerce
         /// "E" when an operator's GSTIN is given, else "OE"), intra-state when the place of supply is
         /// the company's.

@@ -54,7 +54,7 @@ namespace DradeVel.IXVEBEX
                 List<GSTR1Report> lstEXP = BLReturnsOnline.GetR1InvoiceRows(oSections.EXP, "EXP");
                 List<GSTR1Report> lstCDNR = BLReturnsOnline.GetR1NoteRows(oSections.CDNR, "CDNR");
                 List<GSTR1Report> lstCDNUR = BLReturnsOnline.GetR1NoteRows(oSections.CDNUR, "CDNUR");
-                List<GSTR1Report> lstAll = lstB2B.Concat(lstB2CL).Concat(lstB2CS).Concat(lstEXP).Concat(lstCDNR).Concat(lstCDNUR).ToList();
+                List<GSTR1Report> lstAll = lstB2B.Concat(lstB2CL).Concat(lstB2CS).Concat(lstEXP).Concat(lstCDNR).Concat(lstCDNUR).Concat(BLReturnsOnline.GetR1AdvanceRows(oSections.AT, oSections.ATADJ)).ToList();
                 List<TelsaRix.Schema.Models.GSTR1.B2CSJs> lstB2CSJs = BLReturnsOnline.GetR1B2CSRows(oSections.B2CS, iPrefPlaceofSupply);
 
                 objData.FocusData = lstAll.Where(x => x.iFilingStatus <= 0).ToList();

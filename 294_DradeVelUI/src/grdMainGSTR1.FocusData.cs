@@ -94,7 +94,9 @@ namespace DradeVel.UI
                 List<GSTR1Report> lstEXP = BLReturnsOnline.GetR1InvoiceRows(oSections.EXP, "EXP");
                 List<GSTR1Report> lstCDNR = BLReturnsOnline.GetR1NoteRows(oSections.CDNR, "CDNR");
                 List<GSTR1Report> lstCDNUR = BLReturnsOnline.GetR1NoteRows(oSections.CDNUR, "CDNUR");
-                List<GSTR1Report> lstAll = lstB2B.Concat(lstB2CL).Concat(lstB2CS).Concat(lstEXP).Concat(lstCDNR).Concat(lstCDNUR).ToList();
+                List<GSTR1Report> lstAT = BLReturnsOnline.GetR1AdvanceRows(oSections.AT, new List<TelbeDex.ATADJInvoices>());
+                List<GSTR1Report> lstATADJ = BLReturnsOnline.GetR1AdvanceRows(new List<TelbeDex.ATInvoices>(), oSections.ATADJ);
+                List<GSTR1Report> lstAll = lstB2B.Concat(lstB2CL).Concat(lstB2CS).Concat(lstEXP).Concat(lstCDNR).Concat(lstCDNUR).Concat(lstAT).Concat(lstATADJ).ToList();
                 lstGSTR1DtlView = lstAll;
                 lstGSTR1DtlSum = lstAll;
                 SetProgressBarValue(40);
@@ -103,9 +105,9 @@ namespace DradeVel.UI
                 // (filing status 1 to 3), each section in its order.
                 Func<List<GSTR1Report>, bool, DataTable> Table = (lst, bFiled) => ToDataTable(lst.Where(x => (x.iFilingStatus > 0) == bFiled).ToList());
                 bool bStatus = BindDataToGSTR1Report(Table(lstB2B, false), Table(lstB2CL, false), Table(lstB2CS, false), Table(lstCDNR, false), Table(lstCDNUR, false), Table(lstEXP, false),
-                    ToDataTable(new List<GSTR1Report>()), ToDataTable(new List<GSTR1Report>()), sLogFileName);
+                    Table(lstAT, false), Table(lstATADJ, false), sLogFileName);
                 bStatus = BindSyncDataToGSTR1Report(Table(lstB2B, true), Table(lstB2CL, true), Table(lstB2CS, true), Table(lstCDNR, true), Table(lstCDNUR, true), Table(lstEXP, true),
-                    ToDataTable(new List<GSTR1Report>()), ToDataTable(new List<GSTR1Report>()), sLogFileName) && bStatus;
+                    Table(lstAT, true), Table(lstATADJ, true), sLogFileName) && bStatus;
                 BindingGSTR1Summary();
 
                 if (bReconciliation)
