@@ -21,7 +21,8 @@ build() {
   dotnet build 241_FocusMastersWeb/Focus.Masters.Web.csproj -v q -nologo -clp:ErrorsOnly
   rm -rf "$SITE" && mkdir -p "$SITE/bin" "$RUN"
   cp 125_WebSite/Web.config 125_WebSite/Global.asax 125_WebSite/Transaction.svc 125_WebSite/Transaction.asmx 125_WebSite/Security.svc 125_WebSite/OptionService.svc 125_WebSite/MasterServices.svc 125_WebSite/PosService.svc 125_WebSite/Scheduler.svc "$SITE/"
-  cp 032_NorvaRaControllers/bin/Debug/net48/*.dll "$SITE/bin/"
+  # DradeVel.UI's classes (ClsDradeVel, …) are compiled into 004's Focus.Company.UI.exe, which 032 references
+  cp 032_NorvaRaControllers/bin/Debug/net48/*.dll 032_NorvaRaControllers/bin/Debug/net48/Focus.Company.UI.exe "$SITE/bin/"
   cp -n 029_FocusTransactionsWeb/bin/Debug/net48/*.dll "$SITE/bin/"
   cp -n 190_FocusSecurityWeb/bin/Debug/net48/*.dll "$SITE/bin/"
   cp -n 205_FocusCommonWeb/bin/Debug/net48/*.dll "$SITE/bin/"
