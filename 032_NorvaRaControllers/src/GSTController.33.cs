@@ -208,7 +208,7 @@ namespace NorvaRa.Controllers
                 }
                 // The userid argument is overwritten by this out parameter, so the value posted by
                 // the client is never used in the payload.
-                bool isValid = new ClsDradeVel().IsValidReturnsPayloadData(CompanyId, sLastBlockGSTR1Date, iAPITag, out gstin, out userid, out state_cd, out strError); 
+                bool isValid = new ClsDradeVel().IsValidReturnsPayloadData(CompanyId, sLastBlockGSTR1Date, iAPITag, ref gstin, ref userid, ref state_cd, ref strError); 
                 if (isValid)
                 {
                     DradeVel.DataStructs.ReturnsAPIPayload objPayload = new ReturnsAPIPayload();
