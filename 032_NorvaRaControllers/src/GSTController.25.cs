@@ -414,7 +414,7 @@ namespace NorvaRa.Controllers
 
                             strJson1 = objG4W.UploadExcelDataToOfflineTool(Convert.ToBoolean(Session["bValreNix_Version"]), CompanyId, Convert.ToInt32(sMonth[1]), sMonth[0], sQuery, objPref,
                                 li1, sCustFilterQry, iMultiTag, iPrefPlaceofSupply, true, sPrefGSTIN, "",
-                                sBL, iGSTR1Exists, out sErrLogFilePath, iTotalRow, iPages);
+                                sBL, iGSTR1Exists, ref sErrLogFilePath, iTotalRow, iPages);
                         }
                     }
 
@@ -442,7 +442,7 @@ namespace NorvaRa.Controllers
                             // lookup, which overwrites the userid argument. The period is sDate
                             // with spaces removed, and the tag is used only for multi-entity
                             // preferences.
-                            bool bValidRP = new ClsDradeVel().IsValidReturnsPayloadData(CompanyId, sRetPeriod, iTag, out sRPGstin, out userid, out sRPStateCode, out strError);
+                            bool bValidRP = new ClsDradeVel().IsValidReturnsPayloadData(CompanyId, sRetPeriod, iTag, ref sRPGstin, ref userid, ref sRPStateCode, ref strError);
                             if (bValidRP)
                             {
                                 if (Session["CDID"] != null)
@@ -568,7 +568,7 @@ namespace NorvaRa.Controllers
                                 iTag = iMultiTag;
                             }
 
-                            bool bValidRP = new ClsDradeVel().IsValidReturnsPayloadData(CompanyId, sRetPeriod, iTag, out sRPGstin, out userid, out sRPStateCode, out strError);
+                            bool bValidRP = new ClsDradeVel().IsValidReturnsPayloadData(CompanyId, sRetPeriod, iTag, ref sRPGstin, ref userid, ref sRPStateCode, ref strError);
                             if (bValidRP)
                             {
                                 if (Session["CDID"] != null)
@@ -677,7 +677,7 @@ namespace NorvaRa.Controllers
                                 iTag = iMultiTag;
                             }
 
-                            bool bValidRP = new ClsDradeVel().IsValidReturnsPayloadData(CompanyId, sRetPeriod, iTag, out sRPGstin, out userid, out sRPStateCode, out strError);
+                            bool bValidRP = new ClsDradeVel().IsValidReturnsPayloadData(CompanyId, sRetPeriod, iTag, ref sRPGstin, ref userid, ref sRPStateCode, ref strError);
                             if (bValidRP)
                             {
                                 if (Session["CDID"] != null)

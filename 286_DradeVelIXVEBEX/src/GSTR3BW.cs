@@ -43,6 +43,7 @@ namespace DradeVel.IXVEBEX
                 FConvert.LogFile("NorvaRaBL.log", System.DateTime.Now.ToString() + " GSTR3BW  FillGSTR3BData : " + sError);
                 return GetEmptyG3BData();
             }
+            objSG3b = objG3B.GSTR3BTotal;
             return objG3B;
         }
 

@@ -101,5 +101,23 @@ namespace Focus.Tests.GST
             Assert.Equal(55, lst[2].TaxCessPaidinCash);
             Assert.Equal(55, lst[2].TaxPayable);
         }
+
+        // The Lyte GSTR-3B upload (032's GSTController.25) files the last computed return with its
+        // amounts as absolute values, nested lists too; the GSTIN and the place of supply stay.
+        [Fact]
+        public void LyteUploadTakesReturnsAmountsAsAbsoluteValues()
+        {
+            TelsaRix.Schema.Models.GSTR3B.GSTR3B_Total objTotal = new TelsaRix.Schema.Models.GSTR3B.GSTR3B_Total
+            {
+                gstin = "27AAACB1234B1Z5",
+                sup_details = new TelsaRix.Schema.Models.GSTR3B.sup_details { osup_det = new TelsaRix.Schema.Models.GSTR3B.osup_det { txval = -100.5m, iamt = -18m, camt = 4m } },
+                inter_sup = new TelsaRix.Schema.Models.GSTR3B.inter_sup { comp_details = new List<TelsaRix.Schema.Models.GSTR3B.comp_details> { new TelsaRix.Schema.Models.GSTR3B.comp_details { pos = "29", txval = -50m, iamt = -9m } } }
+            };
+            TelsaRix.Schema.Models.GSTR3B.GSTR3B_Total objAbs = new DradeVel.IXVEBEX.GSTR3BW().GetAbsoluteObjectValues(objTotal);
+            Assert.Equal(new[] { 100.5m, 18m, 4m }, new[] { objAbs.sup_details.osup_det.txval, objAbs.sup_details.osup_det.iamt, objAbs.sup_details.osup_det.camt });
+            Assert.Equal(9m, objAbs.inter_sup.comp_details[0].iamt);
+            Assert.Equal("29", objAbs.inter_sup.comp_details[0].pos);
+            Assert.Equal("27AAACB1234B1Z5", objAbs.gstin);
+        }
     }
 }

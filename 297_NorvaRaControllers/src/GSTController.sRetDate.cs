@@ -1,0 +1,13 @@
+using System.Web.Mvc;
+
+namespace NorvaRa.Controllers
+{
+    /// <summary>
+    /// GSTController's field that pieces 20, 25 and 27 set to the return's month before their uploads, and no piece
+    /// declares.
+    /// </summary>
+    public partial class GSTController : Controller
+    {
+        string sRetDate;
+    }
+}
