@@ -124,7 +124,8 @@ namespace DradeVel.UI
                     }
                     foreach (VoucherMapping objDN in lstVM.Where(x => x.bDelNotes).GroupBy(x => x.iVoucherType).Select(y => y.First()))
                     {
-                        string sWhr = "tCore_Header_" + GetiYearID.iYearID + ".iVoucherType = " + objDN.iVoucherType + " and " + sSEDateQry;
+                        // The voucher type goes to GetGSTR1ExcelDocsData as its @iVoucherType parameter.
+                        string sWhr = sSEDateQry;
                         if (!string.IsNullOrEmpty(sTagMasterIds))
                         {
                             string sTagIds = new string(sTagMasterIds.Where(ch => char.IsDigit(ch) || ch == ',' || ch == ' ' || ch == '-').ToArray());
