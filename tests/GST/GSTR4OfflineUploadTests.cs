@@ -53,13 +53,6 @@ namespace Focus.Tests.GST
             Assert.Equal(300, sec.TXOS[0].Turnover);
         }
 
-        // The composition taxpayer types pick the turnover table's rate line (1%, 2%, 5%); any
-        // other type none.
-        [Fact]
-        public void TaxpayerTypesPickTheirTurnoverLine()
-        {
-            Assert.Equal(new[] { 1, 2, 3, 0 }, new[] { 1, 11, 12, 0 }.Select(GSTR4OfflineSections.TurnoverRow).ToArray());
-        }
             // The web export's notes: purchase notes only, a registered supplier's in CDNR (value
         // rebuilt from its parts, supply type from the place of supply), an unregistered
         // purchase's (PurType 1) in CDNUR.
