@@ -25,7 +25,7 @@ namespace DradeVel.BL
                 string sQry = string.Format("select distinct tCore_Header_{0}.iVoucherType, tCore_Header_{0}.sVoucherNo, v.sName,"
                     + " case when isnull(tCore_Header_{0}.bSuspended, 0) > 0 then 1 else 0 end SuspendedDoc"
                     + " from tCore_Header_{0} join tCore_Data_{0} on tCore_Data_{0}.iHeaderId = tCore_Header_{0}.iHeaderId"
-                    + " join cCore_Vouchers_0 v on v.iVoucherType = tCore_Header_{0}.iVoucherType"
+                    + " join cCore_Vouchers_{0} v on v.iVoucherType = tCore_Header_{0}.iVoucherType"
                     + " where tCore_Header_{0}.iVoucherType = @iVoucherType and tCore_Header_{0}.bVersion = 0 and ({1})", iYearId, sWhere);
                 DataSet ds = objBLReg.GetData(sQry, ref strError, iCompId, "@iVoucherType", iVoucherType);
                 if (ds == null)
