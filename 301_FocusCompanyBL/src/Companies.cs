@@ -149,7 +149,7 @@ namespace Focus.Company.BL
                 Database objDb = DatabaseWrapper.GetDatabase(iCompanyId);
                 DataTable dtCompany = ParameterizedSql.Table(objDb, null, @"select c.sCompanyName, c.pLogo, isnull(c.iCalendarType, 1) iCalendarType,
                     isnull(c.iLocationId, 0) iLocationId, isnull(c.sCustomerPortalLink, '') sCustomerPortalLink, d.iAccountingDate, isnull(d.iModulesImplemented, 0) iModulesImplemented,
-                    isnull(d.sCountry, '') sCountry
+                    isnull((select b.sCode from mCore_Country b with (ReadUncommitted) where b.iMasterId = d.iCountryId), '') sCountry
                     from mCore_Company c with (ReadUncommitted) cross join tCore_Company_Details d with (ReadUncommitted) where d.iYearId = @p0", (int)FConvert.GetYearId(iCompanyId));
                 if (dtCompany.Rows.Count == 0)
                 {
