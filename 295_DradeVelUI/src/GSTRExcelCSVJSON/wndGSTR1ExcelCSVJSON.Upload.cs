@@ -122,7 +122,7 @@ namespace DradeVel.UI
                         List<ExcelDocsCount> lstDocs = grpDocs.GroupBy(x => x.InvNo).Select(y => new ExcelDocsCount() { VoucherType = grpDocs.Key.VType, VoucherNo = y.Key, NumericPrefix = y.First().NumericPrefix, SuspendedDoc = y.Max(z => z.SuspendedDoc) }).ToList();
                         lstExcelDocs.AddRange(grdMainGSTR1.GetVoucherPrefixDocs(lstDocs, grpDocs.Key.sNature));
                     }
-                    foreach (VoucherMapping objDN in lstVM.Where(x => x.bDelNotes).GroupBy(x => x.iVoucherType).Select(y => y.First()))
+                    foreach (VoucherMapping objDN in lstVM.Where(x => x.iNatureOfDocument == 3).GroupBy(x => x.iVoucherType).Select(y => y.First()))
                     {
                         // The voucher type goes to GetGSTR1ExcelDocsData as its @iVoucherType parameter.
                         string sWhr = sSEDateQry;
