@@ -32,7 +32,7 @@ namespace DradeVel.BL
             BLPreferences objBLPref = new BLPreferences();
             BLGSTR4 objBLG4 = new BLGSTR4();
             BL_General objBLGen = new BL_General();
-            List<VoucherMapping> lstVM = objBLPref.GetVoucherMappingData(iCompId, 0, false, ref strError);
+            List<VoucherMapping> lstVM = objBLPref.GetSectionsDataforGSTR4(iCompId, ref strError);
             if (lstVM == null) return null;
             GSTR4OfflineBooks objBooks = new GSTR4OfflineBooks();
             foreach (VoucherMapping objVM in lstVM)

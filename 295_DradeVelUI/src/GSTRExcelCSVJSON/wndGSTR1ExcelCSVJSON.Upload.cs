@@ -51,7 +51,7 @@ namespace DradeVel.UI
                 using (new OverrideCursor(Cursors.Wait))
                 {
                     sError = string.Empty;
-                    List<VoucherMapping> lstVM = objBLPref.GetVoucherMappingData(iCompId, 0, false, ref sError);
+                    List<VoucherMapping> lstVM = objBLPref.GetSectionsDataforExcelUpload(iCompId, ref sError);
                     if (lstVM == null)
                     {
                         objBLG1.GSTR1UploadLogOpen(sError, sLogFileName, true);
