@@ -303,12 +303,12 @@ namespace DradeVel.BL
         /// <summary>
         /// One report row an advance receipt (AT) or an adjustment of advances (ATADJ): its lines'
         /// taxable value and taxes summed, its value the taxable value with the taxes, as the note
-        /// rows; an advance receipt has no filing status, so it is pending.
+        /// rows; each with its filing status.
         /// </summary>
         public static List<GSTR1Report> GetR1AdvanceRows(List<TelbeDex.ATInvoices> lstAT, List<TelbeDex.ATADJInvoices> lstATADJ)
         {
             IEnumerable<GSTR1Report> lstRows = lstAT.GroupBy(x => new { x.VType, x.VoucherNo }).Select(g => AdvanceRow(g.First().VType, g.First().VName, g.Key.VoucherNo, g.First().InvDate, g.First().GSTIN, g.First().CustomerVendor,
-                g.First().SalesPurAccount, g.First().PlaceofSupply, g.First().Document, "AT", 0, g.Sum(x => x.TaxableValue), g.Sum(x => x.CGSTAmount), g.Sum(x => x.SGSTAmount), g.Sum(x => x.IGSTAmount), g.Sum(x => x.Cess)));
+                g.First().SalesPurAccount, g.First().PlaceofSupply, g.First().Document, "AT", g.First().iFilingStatus, g.Sum(x => x.TaxableValue), g.Sum(x => x.CGSTAmount), g.Sum(x => x.SGSTAmount), g.Sum(x => x.IGSTAmount), g.Sum(x => x.Cess)));
             return lstRows.Concat(lstATADJ.GroupBy(x => new { x.VType, x.InvNo }).Select(g => AdvanceRow(g.First().VType, g.First().VName, g.Key.InvNo, g.First().InvDate, g.First().GSTIN, g.First().CustomerVendor,
                 g.First().SalesPurAccount, g.First().PlaceofSupply, g.First().Document, "ATADJ", g.First().iFilingStatus, g.Sum(x => x.TaxableValue), g.Sum(x => x.CGSTAmount), g.Sum(x => x.SGSTAmount), g.Sum(x => x.IGSTAmount), g.Sum(x => x.Cess)))).ToList();
         }
