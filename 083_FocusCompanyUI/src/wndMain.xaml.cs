@@ -68,6 +68,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Bulk e-Invoice", () => GstScreen(118, "Bulk e-Invoice")),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: e-Way Bills", () => GstScreen(113, "Bulk EWay Bill")),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Downloader", () => new DradeVel.UI.wndDownloader()),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: Download File (SFTP)", () => new DradeVel.UI.wndCommanPopup("Downloading the file from the server...", string.Empty, string.Empty)),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Update Masters", () => GstScreen(114, "Update Masters")),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: About", () => GstScreen(116, "About GST")),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2B Unreconciled", () => GstScreen(119, "GSTR2B Unreconciled")),
