@@ -91,6 +91,8 @@ namespace DradeVel.BL
                     {
                         case "CN-Sales":
                         case "DN-Sales":
+                            // The query's outer select names the e-commerce columns; its caller gives them.
+                            oInvReturns.sDataColumns = " ,'OE' as EcomType , '' as EcomTIN";
                             lstNotes.AddRange(_BLReturnsDB.GetR1CDNRInvoices(iCompId, objPref, oInvReturns, ref sDBError) ?? new List<CDNRCDNURInvoices>());
                             break;
                         case "Advance Tax":
@@ -105,6 +107,21 @@ namespace DradeVel.BL
                             if (!lstSalV.Any(x => x.ID == oSD.iVoucherType))
                                 break;
                             oInvReturns.sDataColumns = ",'" + oSD.sSectionName + "' as BusinessType";
+                            // The e-commerce, export and place-of-supply columns the query's outer select
+                            // names, given as the sales reads of DataImportExportW and BLGSTR9 give them.
+                            if (oSD.sSectionName == "EXP")
+                            {
+                                oInvReturns.sDataColumns += " ,'OE' as EcomType , '' as EcomTIN,CASE WHEN (theader.ex_tp IS NULL OR theader.ex_tp IN (0,1)) THEN 1 ELSE (CASE WHEN(ISNULL(theader.PlaceofSupply, 0) > 0) THEN 1 ELSE 0 END) END as ValidPlaceofSupply"
+                                    + " ,CASE WHEN (theader.ex_tp IS NULL OR theader.ex_tp IN (0)) THEN 'WPAY' WHEN (theader.ex_tp = 1) THEN 'WOPAY' WHEN (theader.ex_tp = 2) THEN 'SEZ supplies with payment' WHEN(theader.ex_tp = 3) THEN 'SEZ supplies without payment' WHEN(theader.ex_tp = 4) THEN 'Deemed Exp' ELSE '' END as InvType "
+                                    + " ,CASE WHEN (theader.ex_tp IS NULL OR theader.ex_tp IN (0,1)) THEN 'EXP' ELSE 'B2B' END as ExportType "
+                                    + " ,ISNULL(theader.sbpcode,'') PortCode,CASE WHEN (ISNULL(theader.sbpcode,'') <> '' OR ISNULL(theader.ex_tp,0) NOT IN (0,1)) then 1 else 0 END ValidPortCode "
+                                    + " ,ISNULL(theader.sbnum,'') ShippingBillNo,CASE WHEN (ISNULL(theader.sbnum,'') <> '') then 1 else 0 END ValidShippingBillNo "
+                                    + " ,dbo.fGST_GetDate(theader.sbdt) ShippingBillDate ";
+                                oInvReturns.sDataColumnsGroupBy = " ,theader.ex_tp,theader.sbpcode,theader.sbnum,theader.sbdt ";
+                            }
+                            else
+                                oInvReturns.sDataColumns += " ,'OE' as EcomType , '' as EcomTIN,CASE WHEN(ISNULL(theader.PlaceofSupply, 0) > 0) THEN 1 ELSE 0 END as ValidPlaceofSupply"
+                                    + " ,'Regular' as InvType ,'' ExportType ,'' PortCode,1 ValidPortCode ,'' ShippingBillNo,1 ValidShippingBillNo ,'' ShippingBillDate";
                             // A voucher type in more than one section is split by its business
                             // type, as the GSTR-3B read splits it (header's or account's).
                             int iBusinessType = Array.IndexOf(new[] { "B2B", "B2C", "EXP", "IMP" }, oSD.sSectionName);
