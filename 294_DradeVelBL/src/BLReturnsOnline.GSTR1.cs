@@ -159,8 +159,8 @@ namespace DradeVel.BL
         /// of their category (exports keep them, as the screen's export rows do); each line marked
         /// uploaded when filed (filing status above 0) and cancelled when suspended, as the
         /// screen's upload reads them; exports (business type EXP) are EXP; a customer with a GSTIN is
-        /// B2B; an unregistered customer in another state whose invoice (all its lines) is above the
-        /// B2CL limit is B2CL, as the queries' BLSBusinessType puts it; the rest is B2CS. Notes: the
+        /// B2B; an unregistered customer in another state whose invoice is above the B2CL limit is
+        /// B2CL, as the queries' BLSBusinessType puts it (each line's InvValue is its invoice's total); the rest is B2CS. Notes: the
         /// nil-rated, exempted and non-GST lines go apart too; a registered customer's note is CDNR;
         /// an unregistered one is CDNUR when it is an export or in another state above the limit
         /// (its adjusted invoice's value), else it is reported with the B2CS rows, as the screen's
@@ -169,10 +169,8 @@ namespace DradeVel.BL
         public static GSTR1Sections GetR1Sections(List<TelbeDex.B2BB2CEXPInvoices> lstSales, List<CDNRCDNURInvoices> lstNotes, int iPrefPlaceofSupply)
         {
             GSTR1Sections oSections = new GSTR1Sections();
-            Dictionary<string, double> dicInvValue = lstSales.GroupBy(x => x.VType + "|" + x.InvNo).ToDictionary(g => g.Key, g => g.Sum(x => x.InvValue));
             foreach (TelbeDex.B2BB2CEXPInvoices oInv in lstSales)
             {
-                double dInvValue = dicInvValue[oInv.VType + "|" + oInv.InvNo];
                 oInv.IsUploaded = oInv.iFilingStatus > 0;
                 oInv.IsCancelled = oInv.SuspendedDoc == 1;
                 if (oInv.BusinessType != "EXP" && IsNilExemptNonGST(oInv.ProdCategory))
@@ -184,7 +182,7 @@ namespace DradeVel.BL
                     oSections.EXP.Add(oInv);
                 else if (!string.IsNullOrWhiteSpace(oInv.GSTIN))
                     oSections.B2B.Add(oInv);
-                else if (oInv.iPlaceofSupply != iPrefPlaceofSupply && Math.Abs(dInvValue) > B2CLLimit)
+                else if (oInv.iPlaceofSupply != iPrefPlaceofSupply && Math.Abs(oInv.InvValue) > B2CLLimit)
                     oSections.B2CL.Add(oInv);
                 else
                     oSections.B2CS.Add(oInv);
@@ -249,8 +247,9 @@ namespace DradeVel.BL
         }
 
         /// <summary>
-        /// One report row an invoice of a section (the screens' grid rows): its lines' values and
-        /// taxes summed, the section as its business type.
+        /// One report row an invoice of a section (the screens' grid rows): its lines' taxable values
+        /// and taxes summed, its value the invoice's total each line carries, the section as its
+        /// business type.
         /// </summary>
         public static List<GSTR1Report> GetR1InvoiceRows(List<TelbeDex.B2BB2CEXPInvoices> lstLines, string sSection)
         {
@@ -266,7 +265,7 @@ namespace DradeVel.BL
                     GSTIN = f.GSTIN,
                     CustomerVendor = f.CustomerVendor,
                     SalesPurAccount = f.SalesPurAccount,
-                    InvValue = g.Sum(x => x.InvValue),
+                    InvValue = f.InvValue,
                     TaxableValue = g.Sum(x => x.TaxableValue),
                     CGST = g.Sum(x => x.CGSTAmount),
                     SGST = g.Sum(x => x.SGSTAmount),

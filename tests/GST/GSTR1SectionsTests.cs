@@ -41,22 +41,23 @@ namespace Focus.Tests.GST
             Assert.Equal("C3", o.CDNB2CS.Single().InvNo);
         }
 
-        // The B2CL limit is the invoice's value (all its lines), not a line's: two lines of
-        // 150000 make a B2CL invoice; exactly the limit stays B2CS.
+        // The B2CL limit is the invoice's value, which each of its lines carries (the query's
+        // InvValue is summed over the invoice): a two-line invoice of 200000 is not B2CL; exactly
+        // the limit stays B2CS.
         [Fact]
         public void B2CLLimitTakesTheWholeInvoice()
         {
             List<B2BB2CEXPInvoices> lstSales = new List<B2BB2CEXPInvoices>
             {
-                new B2BB2CEXPInvoices { VType = 1, InvNo = "S1", BusinessType = "B2C", ProdCategory = "Normal", iPlaceofSupply = 29, InvValue = 150000 },
-                new B2BB2CEXPInvoices { VType = 1, InvNo = "S1", BusinessType = "B2C", ProdCategory = "Normal", iPlaceofSupply = 29, InvValue = 150000 },
+                new B2BB2CEXPInvoices { VType = 1, InvNo = "S1", BusinessType = "B2C", ProdCategory = "Normal", iPlaceofSupply = 29, InvValue = 200000 },
+                new B2BB2CEXPInvoices { VType = 1, InvNo = "S1", BusinessType = "B2C", ProdCategory = "Normal", iPlaceofSupply = 29, InvValue = 200000 },
                 new B2BB2CEXPInvoices { VType = 1, InvNo = "S2", BusinessType = "B2C", ProdCategory = "Normal", iPlaceofSupply = 29, InvValue = 250000 }
             };
 
             GSTR1Sections o = BLReturnsOnline.GetR1Sections(lstSales, new List<CDNRCDNURInvoices>(), 27);
 
-            Assert.Equal(2, o.B2CL.Count(x => x.InvNo == "S1"));
-            Assert.Equal("S2", o.B2CS.Single().InvNo);
+            Assert.Empty(o.B2CL);
+            Assert.Equal(3, o.B2CS.Count);
         }
 
         // An unregistered export note is CDNUR whatever its value; its exempt lines stay in it.
