@@ -218,8 +218,9 @@ namespace DradeVel.BL
 
         /// <summary>
         /// The documents issued in the period for the documents-issued section: each invoice, note
-        /// and advance receipt once (its voucher type and number, nature of document, number
-        /// without prefix, also as the reference the series are ordered by); a suspended voucher is
+        /// and advance receipt once (its voucher type and number, nature of document, whether the
+        /// number is all digits, and the number's digits after its prefix as the reference the
+        /// screen orders the series by); a suspended voucher is
         /// a cancelled document with status 0, as the GSTR-1 screen's suspended notes are taken.
         /// </summary>
         public static List<VoucherDocs> GetR1VoucherDocs(List<TelbeDex.B2BB2CEXPInvoices> lstSales, List<CDNRCDNURInvoices> lstNotes, List<TelbeDex.ATInvoices> lstAT)
@@ -239,7 +240,7 @@ namespace DradeVel.BL
                 VoucherNo = sVoucherNo,
                 NatureofDocument = sNatureofDocument,
                 NumericPrefix = iNumericPrefix,
-                ReferenceId = iNumericPrefix.ToString(),
+                ReferenceId = sVoucherNo.Substring(sVoucherNo.TrimEnd("0123456789".ToCharArray()).Length),
                 iStatus = bSuspended ? 0 : iStatus,
                 SuspendedDoc = bSuspended ? 1 : 0,
                 IsCancelled = bSuspended

@@ -76,15 +76,15 @@ namespace Focus.Tests.GST
         }
 
         // The documents issued: a voucher of several lines once; a suspended one cancelled with
-        // status 0; its number without prefix is the reference the series are ordered by.
+        // status 0; its number's digits after the prefix are the reference the series are ordered by.
         [Fact]
         public void DocumentsIssuedOnceASuspendedOneCancelled()
         {
             List<B2BB2CEXPInvoices> lstSales = new List<B2BB2CEXPInvoices>
             {
-                new B2BB2CEXPInvoices { VType = 1, InvNo = "SR-7", NatureofDocument = "Outward Supply", NumericPrefix = 7, iStatus = 1 },
-                new B2BB2CEXPInvoices { VType = 1, InvNo = "SR-7", NatureofDocument = "Outward Supply", NumericPrefix = 7, iStatus = 1 },
-                new B2BB2CEXPInvoices { VType = 1, InvNo = "SR-8", NatureofDocument = "Outward Supply", NumericPrefix = 8, iStatus = 1, SuspendedDoc = 1 }
+                new B2BB2CEXPInvoices { VType = 1, InvNo = "SR-7", NatureofDocument = "Outward Supply", NumericPrefix = 0, iStatus = 1 },
+                new B2BB2CEXPInvoices { VType = 1, InvNo = "SR-7", NatureofDocument = "Outward Supply", NumericPrefix = 0, iStatus = 1 },
+                new B2BB2CEXPInvoices { VType = 1, InvNo = "SR-8", NatureofDocument = "Outward Supply", NumericPrefix = 0, iStatus = 1, SuspendedDoc = 1 }
             };
 
             List<VoucherDocs> lstDocs = BLReturnsOnline.GetR1VoucherDocs(lstSales, new List<CDNRCDNURInvoices>(), new List<TelbeDex.ATInvoices>());
