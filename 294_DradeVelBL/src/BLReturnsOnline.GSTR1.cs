@@ -158,7 +158,8 @@ namespace DradeVel.BL
         /// Invoices: nil-rated, exempted and non-GST lines go apart with their value in the column
         /// of their category (exports keep them, as the screen's export rows do); each line marked
         /// uploaded when filed (filing status above 0) and cancelled when suspended, as the
-        /// screen's upload reads them; exports (business type EXP) are EXP; a customer with a GSTIN is
+        /// screen's upload reads them; exports (business type EXP) are EXP, but for the SEZ and deemed exports the query
+        /// gives export type B2B, which go with B2B as GSTR1W and GSTR1OfflineW take them; a customer with a GSTIN is
         /// B2B; an unregistered customer in another state whose invoice is above the B2CL limit is
         /// B2CL, as the queries' BLSBusinessType puts it (each line's InvValue is its invoice's total); the rest is B2CS. Notes: the
         /// nil-rated, exempted and non-GST lines go apart too; a registered customer's note is CDNR;
@@ -178,7 +179,7 @@ namespace DradeVel.BL
                     SetNilExemptNonGST(oInv, oInv.ProdCategory, oInv.TaxableValue);
                     oSections.Exempt.Add(oInv);
                 }
-                else if (oInv.BusinessType == "EXP")
+                else if (oInv.BusinessType == "EXP" && oInv.ExportType != "B2B")
                     oSections.EXP.Add(oInv);
                 else if (!string.IsNullOrWhiteSpace(oInv.GSTIN))
                     oSections.B2B.Add(oInv);

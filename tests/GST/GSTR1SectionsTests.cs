@@ -9,7 +9,8 @@ namespace Focus.Tests.GST
 {
     public class GSTR1SectionsTests
     {
-        // A period's sales rows and notes into the GSTR-1 sections (own state 27).
+        // A period's sales rows and notes into the GSTR-1 sections (own state 27); an SEZ export
+        // (export type B2B) is B2B.
         [Fact]
         public void VoucherRowsIntoSections()
         {
@@ -19,7 +20,8 @@ namespace Focus.Tests.GST
                 new B2BB2CEXPInvoices { VType = 1, InvNo = "S2", BusinessType = "B2C", ProdCategory = "Normal", iPlaceofSupply = 29, InvValue = 300000 },
                 new B2BB2CEXPInvoices { VType = 1, InvNo = "S3", BusinessType = "B2C", ProdCategory = "Normal", iPlaceofSupply = 27, InvValue = 300000 },
                 new B2BB2CEXPInvoices { VType = 1, InvNo = "S4", BusinessType = "EXP", ProdCategory = "Exempted", iPlaceofSupply = 96, InvValue = 5000 },
-                new B2BB2CEXPInvoices { VType = 1, InvNo = "S5", BusinessType = "B2B", GSTIN = "27AAAAA0000A1Z5", ProdCategory = "Nil", iPlaceofSupply = 27, InvValue = 100, TaxableValue = 100 }
+                new B2BB2CEXPInvoices { VType = 1, InvNo = "S5", BusinessType = "B2B", GSTIN = "27AAAAA0000A1Z5", ProdCategory = "Nil", iPlaceofSupply = 27, InvValue = 100, TaxableValue = 100 },
+                new B2BB2CEXPInvoices { VType = 1, InvNo = "S6", BusinessType = "EXP", ExportType = "B2B", GSTIN = "27AAAAA0000A1Z5", ProdCategory = "Normal", iPlaceofSupply = 27, InvValue = 500 }
             };
             List<CDNRCDNURInvoices> lstNotes = new List<CDNRCDNURInvoices>
             {
@@ -30,7 +32,7 @@ namespace Focus.Tests.GST
 
             GSTR1Sections o = BLReturnsOnline.GetR1Sections(lstSales, lstNotes, 27);
 
-            Assert.Equal("S1", o.B2B.Single().InvNo);
+            Assert.Equal(new[] { "S1", "S6" }, o.B2B.Select(x => x.InvNo));
             Assert.Equal("S2", o.B2CL.Single().InvNo);
             Assert.Equal("S3", o.B2CS.Single().InvNo);
             Assert.Equal("S4", o.EXP.Single().InvNo);
