@@ -1,0 +1,17 @@
+using System.Text.RegularExpressions;
+
+namespace DradeVel.IXVEBEX
+{
+    public partial class GSTR1W
+    {
+        /// <summary>
+        /// Every run of digits widened to ten places, so that a text sort follows the numbers
+        /// (GSTR1W.13 orders the advances, notes and HSN rows by it). GSTR1W.7 holds the same rule but stays
+        /// out; when it comes in, this copy goes.
+        /// </summary>
+        internal static string PadNumbers(string input)
+        {
+            return Regex.Replace(input, "[0-9]+", match => match.Value.PadLeft(10, '0'));
+        }
+    }
+}
