@@ -104,6 +104,10 @@ check() {
   # GSTController.AboutGST (032) reads the company's GST preferences (with no SQL Server the BL logs the
   # error) and the version of the site's DradeVel.UI.dll, and returns its view; the part ships no views.
   expect '/GST/AboutGST?iCompId=1' "~/Views/GST/AboutGST.cshtml"
+  # GSTController.LoadSettingsview (032, piece 5), the GST preferences' general tab: the product version and the
+  # company logo (piece 67's GetCompanyLogo) are not found with no SQL Server (empty logo), then its partial view;
+  # the part ships no views.
+  expect '/GST/LoadSettingsview?id=1&iCompanyID=1' "~/Views/GST/_General.cshtml"
   # GSTTriggersController.GenerateOnlinePrint (032) draws the e-way bill posted to it as HTML: with a
   # mode of transport the full bill with its QR code, the bill number also as a Code128 barcode.
   expect /GSTTriggers/GenerateOnlinePrint "<strong style='font-size: 16px;'>e-Way Bill</strong>" 'EWay_Bill_no=331001234567&Mode=Road&Entered_By=29AAACE1234F1Z5&EWay_Bill_Date=01/04/2026&HSNCode=998'
