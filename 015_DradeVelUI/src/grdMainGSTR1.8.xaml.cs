@@ -1,6 +1,7 @@
 using FControls;
 using Focus.Common.DataStructs;
 using DradeVel.BL;
+using static DradeVel.BL.GSTR1DocSeries;
 using DradeVel.DataStructs;
 using TelsaRix.Schema.Models.GSTR1;
 using ATJs = TelsaRix.Schema.Models.GSTR1.AT_Outward;

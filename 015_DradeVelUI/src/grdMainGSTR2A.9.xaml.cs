@@ -2,6 +2,7 @@
 
 using System;
 using System.Linq;
+using DradeVel.BL;
 
 namespace DradeVel.UI {
     

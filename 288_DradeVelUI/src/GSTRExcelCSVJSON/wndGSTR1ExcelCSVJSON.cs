@@ -1,20 +1,11 @@
 namespace DradeVel.UI
 {
     /// <summary>
-    /// The GSTR-1 offline upload window's members its pieces call and no piece holds: the sort key
-    /// of its query lambdas and the release of the template upload's Excel objects.
+    /// The GSTR-1 offline upload window's member its pieces call and no piece holds: the release of
+    /// the template upload's Excel objects.
     /// </summary>
     public partial class wndGSTR1ExcelCSVJSON
     {
-        /// <summary>
-        /// Pads every run of digits to ten places, as the returns windows sort their document
-        /// numbers and dates (grdEWayBill's).
-        /// </summary>
-        public static string PadNumbers(string input)
-        {
-            return grdEWayBill.PadNumbers(input);
-        }
-
         /// <summary>
         /// Releases an Excel object of the template upload (UploadDataToExcelTemplate), as the W
         /// classes' ReleaseComObject does: until the count reaches zero, any exception ignored.

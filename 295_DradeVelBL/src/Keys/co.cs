@@ -1,4 +1,4 @@
-namespace DradeVel.UI
+namespace DradeVel.BL
 {
     /// <summary>
     /// The grouping key the GST return screens build from a row (InvNo, VType, Rate, InvDate, PlaceofSupply, GSTIN, CustomerVendor, DocType, InvValue, AdjInvNo, AdjInvDate, ReasonIssueNote, PreGST, ReverseCharge, iPlaceofSupply, URType, JSONURType):

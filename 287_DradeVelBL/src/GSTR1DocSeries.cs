@@ -3,12 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using DradeVel.DataStructs;
 
-namespace DradeVel.UI
+namespace DradeVel.BL
 {
     /// <summary>
-    /// The members of the GSTR-1 screen that its pieces call and no piece holds (g1).
+    /// The documents-issued section's series that the GSTR-1 screen (015's grdMainGSTR1.8), the
+    /// offline export (GSTR1OfflineBooks: the window and the web) and 016's web GSTR-1 count (g1;
+    /// moved from the screen so that the web part, which loads no WPF class, counts them alike).
     /// </summary>
-    public partial class grdMainGSTR1 : System.Windows.Controls.Grid
+    public static class GSTR1DocSeries
     {
         /// <summary>
         /// The natures of document of the documents-issued section in the order of its numbers
