@@ -16,7 +16,7 @@ namespace DradeVel.IXVEBEX
         /// documents. On any exception it returns null and puts the message in sError. Otherwise it
         /// returns the filled list, even if some fetches failed and left sError set.
         /// </summary>
-        public GSTSahajDataList LoadSahajData(int iCompId, StatuatoryReturns _Statuatoryreturns, ref string sError)
+        public GSTSahajDataList LoadSahajData(int iCompId, StatuatoryReturns _Statuatoryreturns, ref string sError, string sFormType = "Sahaj RET-2")
         {
             try
             {
@@ -24,7 +24,7 @@ namespace DradeVel.IXVEBEX
                 // These are the rows the user edited by hand for this return. Each is keyed by
                 // SNO, such as "3A.2" or "4B.1". Each section below uses only the first row with a
                 // given key, so any duplicates are ignored.
-                List<DGVGSTNormalForm> lstNormalFormData = oBLNewGSTReturn.GetNGREditFieldData(iCompId, "Sahaj RET-2", _Statuatoryreturns.iFromDate, _Statuatoryreturns.iToDate, _Statuatoryreturns.iTag, ref sError);
+                List<DGVGSTNormalForm> lstNormalFormData = oBLNewGSTReturn.GetNGREditFieldData(iCompId, sFormType, _Statuatoryreturns.iFromDate, _Statuatoryreturns.iToDate, _Statuatoryreturns.iTag, ref sError);
                 // If no edited rows come back, the error is logged and an empty list is used.
                 // Every section then falls back to its computed or zero value instead of failing.
                 if (lstNormalFormData == null)
