@@ -91,6 +91,8 @@ namespace DradeVel.BL
                     {
                         case "CN-Sales":
                         case "DN-Sales":
+                            // The query's outer select names the e-commerce columns; its caller gives them.
+                            oInvReturns.sDataColumns = " ,'OE' as EcomType , '' as EcomTIN";
                             lstNotes.AddRange(_BLReturnsDB.GetR1CDNRInvoices(iCompId, objPref, oInvReturns, ref sDBError) ?? new List<CDNRCDNURInvoices>());
                             break;
                         case "Advance Tax":
@@ -105,6 +107,21 @@ namespace DradeVel.BL
                             if (!lstSalV.Any(x => x.ID == oSD.iVoucherType))
                                 break;
                             oInvReturns.sDataColumns = ",'" + oSD.sSectionName + "' as BusinessType";
+                            // The e-commerce, export and place-of-supply columns the query's outer select
+                            // names, given as the sales reads of DataImportExportW and BLGSTR9 give them.
+                            if (oSD.sSectionName == "EXP")
+                            {
+                                oInvReturns.sDataColumns += " ,'OE' as EcomType , '' as EcomTIN,CASE WHEN (theader.ex_tp IS NULL OR theader.ex_tp IN (0,1)) THEN 1 ELSE (CASE WHEN(ISNULL(theader.PlaceofSupply, 0) > 0) THEN 1 ELSE 0 END) END as ValidPlaceofSupply"
+                                    + " ,CASE WHEN (theader.ex_tp IS NULL OR theader.ex_tp IN (0)) THEN 'WPAY' WHEN (theader.ex_tp = 1) THEN 'WOPAY' WHEN (theader.ex_tp = 2) THEN 'SEZ supplies with payment' WHEN(theader.ex_tp = 3) THEN 'SEZ supplies without payment' WHEN(theader.ex_tp = 4) THEN 'Deemed Exp' ELSE '' END as InvType "
+                                    + " ,CASE WHEN (theader.ex_tp IS NULL OR theader.ex_tp IN (0,1)) THEN 'EXP' ELSE 'B2B' END as ExportType "
+                                    + " ,ISNULL(theader.sbpcode,'') PortCode,CASE WHEN (ISNULL(theader.sbpcode,'') <> '' OR ISNULL(theader.ex_tp,0) NOT IN (0,1)) then 1 else 0 END ValidPortCode "
+                                    + " ,ISNULL(theader.sbnum,'') ShippingBillNo,CASE WHEN (ISNULL(theader.sbnum,'') <> '') then 1 else 0 END ValidShippingBillNo "
+                                    + " ,dbo.fGST_GetDate(theader.sbdt) ShippingBillDate ";
+                                oInvReturns.sDataColumnsGroupBy = " ,theader.ex_tp,theader.sbpcode,theader.sbnum,theader.sbdt ";
+                            }
+                            else
+                                oInvReturns.sDataColumns += " ,'OE' as EcomType , '' as EcomTIN,CASE WHEN(ISNULL(theader.PlaceofSupply, 0) > 0) THEN 1 ELSE 0 END as ValidPlaceofSupply"
+                                    + " ,'Regular' as InvType ,'' ExportType ,'' PortCode,1 ValidPortCode ,'' ShippingBillNo,1 ValidShippingBillNo ,'' ShippingBillDate";
                             // A voucher type in more than one section is split by its business
                             // type, as the GSTR-3B read splits it (header's or account's).
                             int iBusinessType = Array.IndexOf(new[] { "B2B", "B2C", "EXP", "IMP" }, oSD.sSectionName);
@@ -141,9 +158,10 @@ namespace DradeVel.BL
         /// Invoices: nil-rated, exempted and non-GST lines go apart with their value in the column
         /// of their category (exports keep them, as the screen's export rows do); each line marked
         /// uploaded when filed (filing status above 0) and cancelled when suspended, as the
-        /// screen's upload reads them; exports (business type EXP) are EXP; a customer with a GSTIN is
-        /// B2B; an unregistered customer in another state whose invoice (all its lines) is above the
-        /// B2CL limit is B2CL, as the queries' BLSBusinessType puts it; the rest is B2CS. Notes: the
+        /// screen's upload reads them; exports (business type EXP) are EXP, but for the SEZ and deemed exports the query
+        /// gives export type B2B, which go with B2B as GSTR1W and GSTR1OfflineW take them; a customer with a GSTIN is
+        /// B2B; an unregistered customer in another state whose invoice is above the B2CL limit is
+        /// B2CL, as the queries' BLSBusinessType puts it (each line's InvValue is its invoice's total); the rest is B2CS. Notes: the
         /// nil-rated, exempted and non-GST lines go apart too; a registered customer's note is CDNR;
         /// an unregistered one is CDNUR when it is an export or in another state above the limit
         /// (its adjusted invoice's value), else it is reported with the B2CS rows, as the screen's
@@ -152,10 +170,8 @@ namespace DradeVel.BL
         public static GSTR1Sections GetR1Sections(List<TelbeDex.B2BB2CEXPInvoices> lstSales, List<CDNRCDNURInvoices> lstNotes, int iPrefPlaceofSupply)
         {
             GSTR1Sections oSections = new GSTR1Sections();
-            Dictionary<string, double> dicInvValue = lstSales.GroupBy(x => x.VType + "|" + x.InvNo).ToDictionary(g => g.Key, g => g.Sum(x => x.InvValue));
             foreach (TelbeDex.B2BB2CEXPInvoices oInv in lstSales)
             {
-                double dInvValue = dicInvValue[oInv.VType + "|" + oInv.InvNo];
                 oInv.IsUploaded = oInv.iFilingStatus > 0;
                 oInv.IsCancelled = oInv.SuspendedDoc == 1;
                 if (oInv.BusinessType != "EXP" && IsNilExemptNonGST(oInv.ProdCategory))
@@ -163,11 +179,11 @@ namespace DradeVel.BL
                     SetNilExemptNonGST(oInv, oInv.ProdCategory, oInv.TaxableValue);
                     oSections.Exempt.Add(oInv);
                 }
-                else if (oInv.BusinessType == "EXP")
+                else if (oInv.BusinessType == "EXP" && oInv.ExportType != "B2B")
                     oSections.EXP.Add(oInv);
                 else if (!string.IsNullOrWhiteSpace(oInv.GSTIN))
                     oSections.B2B.Add(oInv);
-                else if (oInv.iPlaceofSupply != iPrefPlaceofSupply && Math.Abs(dInvValue) > B2CLLimit)
+                else if (oInv.iPlaceofSupply != iPrefPlaceofSupply && Math.Abs(oInv.InvValue) > B2CLLimit)
                     oSections.B2CL.Add(oInv);
                 else
                     oSections.B2CS.Add(oInv);
@@ -203,8 +219,9 @@ namespace DradeVel.BL
 
         /// <summary>
         /// The documents issued in the period for the documents-issued section: each invoice, note
-        /// and advance receipt once (its voucher type and number, nature of document, number
-        /// without prefix, also as the reference the series are ordered by); a suspended voucher is
+        /// and advance receipt once (its voucher type and number, nature of document, whether the
+        /// number is all digits, and the number's digits after its prefix as the reference the
+        /// screen orders the series by); a suspended voucher is
         /// a cancelled document with status 0, as the GSTR-1 screen's suspended notes are taken.
         /// </summary>
         public static List<VoucherDocs> GetR1VoucherDocs(List<TelbeDex.B2BB2CEXPInvoices> lstSales, List<CDNRCDNURInvoices> lstNotes, List<TelbeDex.ATInvoices> lstAT)
@@ -224,7 +241,7 @@ namespace DradeVel.BL
                 VoucherNo = sVoucherNo,
                 NatureofDocument = sNatureofDocument,
                 NumericPrefix = iNumericPrefix,
-                ReferenceId = iNumericPrefix.ToString(),
+                ReferenceId = sVoucherNo.Substring(sVoucherNo.TrimEnd("0123456789".ToCharArray()).Length),
                 iStatus = bSuspended ? 0 : iStatus,
                 SuspendedDoc = bSuspended ? 1 : 0,
                 IsCancelled = bSuspended
@@ -232,8 +249,9 @@ namespace DradeVel.BL
         }
 
         /// <summary>
-        /// One report row an invoice of a section (the screens' grid rows): its lines' values and
-        /// taxes summed, the section as its business type.
+        /// One report row an invoice of a section (the screens' grid rows): its lines' taxable values
+        /// and taxes summed, its value the invoice's total each line carries, the section as its
+        /// business type.
         /// </summary>
         public static List<GSTR1Report> GetR1InvoiceRows(List<TelbeDex.B2BB2CEXPInvoices> lstLines, string sSection)
         {
@@ -249,7 +267,7 @@ namespace DradeVel.BL
                     GSTIN = f.GSTIN,
                     CustomerVendor = f.CustomerVendor,
                     SalesPurAccount = f.SalesPurAccount,
-                    InvValue = g.Sum(x => x.InvValue),
+                    InvValue = f.InvValue,
                     TaxableValue = g.Sum(x => x.TaxableValue),
                     CGST = g.Sum(x => x.CGSTAmount),
                     SGST = g.Sum(x => x.SGSTAmount),
