@@ -14,6 +14,7 @@ namespace DradeVel.DataStructs
         public string Reason { get => ReasonIssueNote; set => ReasonIssueNote = value; }
         public string OriginalInvoiceNumber { get => OriginalInvNo; set => OriginalInvNo = value; }
         public string OriginalInvoiceDate { get => OriginalInvDate; set => OriginalInvDate = value; }
+        public double Total { get => InvValue; set => InvValue = value; }
         public double CessAmount { get => Cess; set => Cess = value; }
         public double CGSTAmount { get => CGST; set => CGST = value; }
         public double SGSTAmount { get => SGST; set => SGST = value; }
@@ -24,8 +25,6 @@ namespace DradeVel.DataStructs
         public bool IsStripeCanceled { get; set; }
         public string B2BUR { get; set; }
         public string Period { get; set; }
-        // the note's total before cess (the note's value adds the cess to it)
-        public double Total { get; set; }
         // the registered note's own figures beside the unregistered ones (NR…)
         public string NRInvType { get; set; }
         public double NRInvValue { get; set; }
