@@ -10,5 +10,7 @@ namespace DradeVel.DataStructs
         // the type of taxpayer a B2B section is mapped for (the account's TypeofTaxpayers, as the
         // annual return compares it with its rows')
         public int iTypeofTaxpayers { get; set; }
+        // the section's mapped fields (the GSTR-2 Excel/CSV/JSON window's summary reads them)
+        public System.Collections.Generic.List<GSTFieldsMapping> GSTFieldsMap { get; set; }
     }
 }

@@ -50,6 +50,7 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Customize GSTR-1 Report", () => new DradeVel.UI.wndCustomizeReport()),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-1A", () => new DradeVel.UI.grdMainGSTR1A(new int[0])),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2", () => new DradeVel.UI.grdMainGSTR2()),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2 Excel/CSV/JSON Fields", () => new DradeVel.UI.wndGSTR2ExcelCSVJSON()),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2B", () => GstScreen(108, "GSTR2B")),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: Statutory Returns", () => new DradeVel.UI.FWindow().StatuatoryReturnsOld()),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: New GST Returns", () => new DradeVel.UI.FWindow().NewGSTReturns()),
