@@ -97,6 +97,8 @@ namespace DradeVel.BL
                             break;
                         case "Advance Tax":
                             lstAT.AddRange(_BLReturnsDB.GetR1ATInvoices(iCompId, objPref, oInvReturns, ref sDBError) ?? new List<TelbeDex.ATInvoices>());
+                            // The advances adjusted: GetR1ATADJInvoices' own branch for this section.
+                            lstATADJ.AddRange(_BLReturnsDB.GetR1ATADJInvoices(iCompId, objPref, oInvReturns, ref sDBError) ?? new List<TelbeDex.ATADJInvoices>());
                             break;
                         case "Refund Voucher":
                             lstATADJ.AddRange(_BLReturnsDB.GetR1ATADJInvoices(iCompId, objPref, oInvReturns, ref sDBError) ?? new List<TelbeDex.ATADJInvoices>());
