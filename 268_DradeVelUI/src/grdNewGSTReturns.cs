@@ -116,8 +116,8 @@ namespace DradeVel.UI
         /// <summary>
         /// Builds the columns of the grids the return type shows (the RET tables as the statutory
         /// returns screen lists them, the annexure summaries from the fields their loads fill), empties
-        /// them and loads the type's data. No piece loads the normal RET-1 (0), Sugam RET-3 (6) or
-        /// PMT (9) tables, so those stay empty.
+        /// them and loads the type's data. No piece loads the normal RET-1 (0) or PMT (9) tables, so
+        /// those stay empty.
         /// </summary>
         private void CreateGrids(int iTypeofReturn)
         {
@@ -179,6 +179,9 @@ namespace DradeVel.UI
                     case 3:
                         LoadSahajData();
                         break;
+                    case 6:
+                        LoadSugamData();
+                        break;
                     case 4:
                     case 7:
                         LoadSahajSugamAnnexure1Data();
@@ -194,6 +197,30 @@ namespace DradeVel.UI
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
                 FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdNewGSTReturns] CreateGrids : " + ex.Message);
             }
+        }
+
+        /// <summary>
+        /// The Sugam RET-3 tables from 016's NewGSTReturnsBLW.LoadSugamData (the web form's), shown in the
+        /// grids the Sahaj form fills, as the rows (DGVGSTNormalForm) the save reads back.
+        /// </summary>
+        private bool LoadSugamData()
+        {
+            string sErr;
+            GSTSugamDataList oSugam = new NewGSTReturnsBLW().LoadSugamData(iCompId, _Statuatoryreturns, out sErr);
+            if (oSugam == null)
+            {
+                FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdNewGSTReturns] LoadSugamData : " + sErr);
+                return false;
+            }
+            Func<List<DGVGSTSugam>, List<DGVGSTNormalForm>> fRows = l => Newtonsoft.Json.JsonConvert.DeserializeObject<List<DGVGSTNormalForm>>(Newtonsoft.Json.JsonConvert.SerializeObject(l));
+            DataGrid[] grids = { tbl_SahajSugam_3A, tbl_SahajSugam_3B, tbl_SahajSugam_3C, tbl_SahajSugam_3D, tbl_SahajSugam_4A, tbl_SahajSugam_4B, tbl_SahajSugam_4C, tbl_SahajSugam_4D, tbl_SahajSugam_4E, tbl_SahajSugam_5, tbl_SahajSugam_6, tbl_SahajSugam_7, tbl_SahajSugam_8 };
+            List<DGVGSTSugam>[] tables = { oSugam.lstTbl_3A, oSugam.lstTbl_3B, oSugam.lstTbl_3C, oSugam.lstTbl_3D, oSugam.lstTbl_4A, oSugam.lstTbl_4B, oSugam.lstTbl_4C, oSugam.lstTbl_4D, oSugam.lstTbl_4E, oSugam.lstTbl_5, oSugam.lstTbl_6, oSugam.lstTbl_7, oSugam.lstTbl_8 };
+            for (int i = 0; i < grids.Length; i++)
+            {
+                grids[i].ItemsSource = null;
+                grids[i].ItemsSource = fRows(tables[i]);
+            }
+            return true;
         }
 
         /// <summary>
