@@ -143,6 +143,7 @@ namespace DradeVel.UI
             return;
             case 35:
             this.fgMatchedData = ((FControls.FGrid)(target));
+            this.fgMatchedData.Click += new FControls.FGrid.ClickEventHandler(this.fgDetailedViewData_Click);
             return;
             case 36:
             this.rectEditable = ((System.Windows.Shapes.Rectangle)(target));
@@ -171,6 +172,7 @@ namespace DradeVel.UI
             return;
             case 43:
             this.fgMismatchedData = ((FControls.FGrid)(target));
+            this.fgMismatchedData.Click += new FControls.FGrid.ClickEventHandler(this.fgDetailedViewData_Click);
             return;
             case 44:
             this.rectMismatched = ((System.Windows.Shapes.Rectangle)(target));
@@ -199,6 +201,7 @@ namespace DradeVel.UI
             return;
             case 51:
             this.fgDNAAccounts = ((FControls.FGrid)(target));
+            this.fgDNAAccounts.Click += new FControls.FGrid.ClickEventHandler(this.fgDetailedViewData_Click);
             return;
             case 52:
             this.btnSettingDNAAccounts = ((System.Windows.Controls.Button)(target));
@@ -220,6 +223,7 @@ namespace DradeVel.UI
             return;
             case 57:
             this.fgDAAccounts = ((FControls.FGrid)(target));
+            this.fgDAAccounts.Click += new FControls.FGrid.ClickEventHandler(this.fgDetailedViewData_Click);
             return;
             case 58:
             this.btnSettingDAAccounts = ((System.Windows.Controls.Button)(target));
@@ -241,6 +245,7 @@ namespace DradeVel.UI
             return;
             case 63:
             this.fgImports = ((FControls.FGrid)(target));
+            this.fgImports.Click += new FControls.FGrid.ClickEventHandler(this.fgDetailedViewData_Click);
             return;
             case 64:
             this.btnImportsSave = ((System.Windows.Controls.Button)(target));
@@ -262,6 +267,7 @@ namespace DradeVel.UI
             return;
             case 69:
             this.fgReverseCharge = ((FControls.FGrid)(target));
+            this.fgReverseCharge.Click += new FControls.FGrid.ClickEventHandler(this.fgDetailedViewData_Click);
             return;
             case 70:
             this.btnReverseChargeSave = ((System.Windows.Controls.Button)(target));
@@ -283,6 +289,7 @@ namespace DradeVel.UI
             return;
             case 75:
             this.fgNilRatedData = ((FControls.FGrid)(target));
+            this.fgNilRatedData.Click += new FControls.FGrid.ClickEventHandler(this.fgDetailedViewData_Click);
             return;
             case 76:
             this.btnNilRatedDataSave = ((System.Windows.Controls.Button)(target));
@@ -304,6 +311,7 @@ namespace DradeVel.UI
             return;
             case 81:
             this.fgAdvPaymentsRCMsupplies = ((FControls.FGrid)(target));
+            this.fgAdvPaymentsRCMsupplies.Click += new FControls.FGrid.ClickEventHandler(this.fgDetailedViewData_Click);
             return;
             case 82:
             this.btnAdvPaymentsRCMsuppliesSave = ((System.Windows.Controls.Button)(target));
@@ -325,6 +333,7 @@ namespace DradeVel.UI
             return;
             case 87:
             this.fgAdvadjustedRCMSupplies = ((FControls.FGrid)(target));
+            this.fgAdvadjustedRCMSupplies.Click += new FControls.FGrid.ClickEventHandler(this.fgDetailedViewData_Click);
             return;
             case 88:
             this.btnAdvadjustedRCMSuppliesSave = ((System.Windows.Controls.Button)(target));
@@ -346,6 +355,7 @@ namespace DradeVel.UI
             return;
             case 93:
             this.fgITCReversal = ((FControls.FGrid)(target));
+            this.fgITCReversal.Click += new FControls.FGrid.ClickEventHandler(this.fgDetailedViewData_Click);
             return;
             case 94:
             this.btnITCReversalSave = ((System.Windows.Controls.Button)(target));
