@@ -72,6 +72,10 @@ namespace Focus.Company.UI
             new KeyValuePair<string, Func<FrameworkElement>>("GST: About", () => GstScreen(116, "About GST")),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-2B Unreconciled", () => GstScreen(119, "GSTR2B Unreconciled")),
             new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-3B", () => GstScreen(109, "GSTR3B")),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: e-Invoice Alert", () => new DradeVel.UI.wndEinvoiceAlert(string.Empty, new TelsaRix.Schema.Models.EInvoice.ValDtls())),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-1 Detailed View", () => new DradeVel.UI.wndGSTR1DetailedView(new System.Data.DataTable(), new System.Data.DataTable())),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-1 Summary", () => new DradeVel.UI.wndGSTR1Summary(new TelsaRix.Schema.Models.GSTR1.Summary_Outward())),
+            new KeyValuePair<string, Func<FrameworkElement>>("GST: GSTR-3B ITC Details", () => new DradeVel.UI.wndViewITCDetails(new List<TelbeDex.GST3BITC>(), new List<TelbeDex.GST3BITC>())),
             // 003_FocusCommonUI
             new KeyValuePair<string, Func<FrameworkElement>>("Cash Calendar", () => new Focus.Common.UI.grdCalendar()),
             new KeyValuePair<string, Func<FrameworkElement>>("Rearrange Formula", () => new Focus.Common.UI.wndRearrangeFormula()),
