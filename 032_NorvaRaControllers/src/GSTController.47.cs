@@ -219,7 +219,7 @@ namespace NorvaRa.Controllers
                         sGSTMissingFields = sb.ToString().Trim();
                     if (sGSTMissingFields != "")
                     {
-                        objGSTR1W.LogFile("GSTMissingFields", " GSTMissingFields : " + sb.ToString(), out sLogFileName);
+                        objGSTR1W.LogFile("GSTMissingFields", " GSTMissingFields : " + sb.ToString(), ref sLogFileName);
                         string sGSTMissingfilepath = System.IO.Path.GetTempPath() + "DradeVelLog\\" + sLogFileName;
                         return Json(new { Status = 1, Message = sGSTMissingfilepath });
                     }
@@ -229,7 +229,7 @@ namespace NorvaRa.Controllers
                 WriteToFile("GSTR1 Offline Export Start", iCompId);
                 // An empty return means there is no data for the period. Otherwise it is a base
                 // path without extension: a folder for Excel, or the stem of the .json file.
-                string ExceloroffTool = GSTR1OfflineW.UploadExcelDataToOfflineTool(iCompId, sdate, StartEndDate, gSTR1Filters, sCustFilterQry, Multientitytag, iPrefPlaceofSupply, checkvalue, sPrefGSTIN, sGname, objPref, rbValue, out iCount, StartDate, EndDate,bExcludeEInvData, out sUploadJSonErrorLog);
+                string ExceloroffTool = GSTR1OfflineW.UploadExcelDataToOfflineTool(iCompId, sdate, StartEndDate, gSTR1Filters, sCustFilterQry, Multientitytag, iPrefPlaceofSupply, checkvalue, sPrefGSTIN, sGname, objPref, rbValue, ref iCount, StartDate, EndDate,bExcludeEInvData, ref sUploadJSonErrorLog);
                 WriteToFile("GSTR1 Offline Export with Return--" + ExceloroffTool + "--", iCompId);
 
                 // If No GSTR1 data is there and G1 json is empty
@@ -326,7 +326,7 @@ namespace NorvaRa.Controllers
                             }
 
                             BL_General objBL_Gen = new BL_General();
-                            int exppackid = objBL_Gen.SaveJsonGenerationTracking(sRetPeriod, iCompId, sPrefGSTIN, sMultiCompanyName, (int)Focus.Common.DataStructs.FEnums.FocusApplicationUI.Focus8GSTWUI, FocusEdition, sCdid, (int)JsonExportImport.Export, (int)JsonTypeId.None, Multientitytag, sUploadJSonErrorLog, Convert.ToString(objPref.iProductVersion), 0, out strError);
+                            int exppackid = objBL_Gen.SaveJsonGenerationTracking(sRetPeriod, iCompId, sPrefGSTIN, sMultiCompanyName, (int)Focus.Common.DataStructs.FEnums.FocusApplicationUI.Focus8GSTWUI, FocusEdition, sCdid, (int)JsonExportImport.Export, (int)JsonTypeId.None, Multientitytag, sUploadJSonErrorLog, Convert.ToString(objPref.iProductVersion), 0, ref strError);
                         }
                         WriteToFile("GSTR1 Offline Export end with logfile", iCompId);
                         return Json(new { Status = 1, Message = gsTR1Logpath1 });
@@ -356,7 +356,7 @@ namespace NorvaRa.Controllers
                         BL_General objBL_Gen = new BL_General();
                         // The success path records tracking with type None and an empty log. This
                         // distinguishes it from the Export row written when errors were logged.
-                        int exppackid = objBL_Gen.SaveJsonGenerationTracking(sRetPeriod, iCompId, sPrefGSTIN, sMultiCompanyName, (int)Focus.Common.DataStructs.FEnums.FocusApplicationUI.Focus8GSTWUI, FocusEdition, sCDid_GSTR1, (int)JsonExportImport.None, (int)JsonTypeId.None, Multientitytag, "", Convert.ToString(objPref.iProductVersion), 0, out strError);
+                        int exppackid = objBL_Gen.SaveJsonGenerationTracking(sRetPeriod, iCompId, sPrefGSTIN, sMultiCompanyName, (int)Focus.Common.DataStructs.FEnums.FocusApplicationUI.Focus8GSTWUI, FocusEdition, sCDid_GSTR1, (int)JsonExportImport.None, (int)JsonTypeId.None, Multientitytag, "", Convert.ToString(objPref.iProductVersion), 0, ref strError);
                     }
 
                     if (rbValue == "Excel")

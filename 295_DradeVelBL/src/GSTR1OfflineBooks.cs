@@ -39,20 +39,32 @@ namespace DradeVel.BL
         /// <summary>True when the period holds no line of any section.</summary>
         public bool IsEmpty => Sales.Count == 0 && Notes.Count == 0 && AT.Count == 0 && ATADJ.Count == 0 && DeliveryDocs.Count == 0;
 
+        /// <summary>The invoices and (not suspended) notes the return holds, each once.</summary>
+        public int InvoiceCount => Sales.Select(x => x.VType + "|" + x.InvNo).Concat(Notes.Where(x => x.SuspendedDoc == 0).Select(x => x.VType + "|" + x.InvNo)).Distinct().Count();
+
         /// <summary>
         /// Reads the period (sSEDateQry, GetSEDatesQry's condition; iEnableCrDrBodyFldsQuery its flag
         /// for the notes' query) under the tag filter (iTagSelected, sCustFilterQry; sTagMasterIds the
         /// tags the delivery notes' query keeps). e-invoiced vouchers are left out of B2B, EXP and the
         /// notes when bExcludeEInvoice is set. A voucher's query error goes to logError with the
-        /// voucher's name; null when the mappings cannot be read (strError).
+        /// voucher's name; null when the mappings cannot be read (strError). A filter's first row
+        /// (the web pages') keeps only the sections of its business type (notes always) and voucher
+        /// type, as the GSTR-1 loader (BLReturnsOnline.GetDradeVelR1Data) takes it.
         /// </summary>
-        public static GSTR1OfflineBooks Read(int iCompId, GSTPreferences objPref, string sSEDateQry, int iTagSelected, string sCustFilterQry, string sTagMasterIds, int iEnableCrDrBodyFldsQuery, bool bExcludeEInvoice, int iPrefPlaceofSupply, Action<string> logError, ref string strError)
+        public static GSTR1OfflineBooks Read(int iCompId, GSTPreferences objPref, string sSEDateQry, int iTagSelected, string sCustFilterQry, string sTagMasterIds, int iEnableCrDrBodyFldsQuery, bool bExcludeEInvoice, int iPrefPlaceofSupply, Action<string> logError, ref string strError, List<GSTR1Filter> lstFilter = null)
         {
             BLPreferences objBLPref = new BLPreferences();
             BLGSTR1 objBLG1 = new BLGSTR1();
             BL_General objBLGen = new BL_General();
             List<VoucherMapping> lstVM = objBLPref.GetSectionsDataforExcelUpload(iCompId, ref strError);
             if (lstVM == null) return null;
+            List<VoucherMapping> lstDN = lstVM.Where(x => x.iNatureOfDocument == 3).ToList();
+            GSTR1Filter oFilter = lstFilter != null && lstFilter.Count > 0 ? lstFilter[0] : null;
+            if (oFilter != null)
+            {
+                lstVM = lstVM.Where(x => (string.IsNullOrEmpty(oFilter.BusinessType) || x.sSectionName == oFilter.BusinessType || x.sSectionName == "CN-Sales" || x.sSectionName == "DN-Sales")
+                    && (oFilter.VoucherType <= 0 || x.iVoucherType == oFilter.VoucherType)).ToList();
+            }
             GSTR1OfflineBooks objBooks = new GSTR1OfflineBooks();
             // e-invoiced vouchers carry their IRN in the header (IRNNumber); B2C sales have none.
             string sEInvCondition = bExcludeEInvoice ? " AND ISNULL(theader.IRNNumber,'') = '' " : string.Empty;
@@ -84,7 +96,7 @@ namespace DradeVel.BL
                 if (dt != null) objBooks.Sales.AddRange(objBLGen.ConvertToList<B2BB2CEXPInvoices>(dt));
                 if (!string.IsNullOrEmpty(sError)) logError(objVM.sVoucherName + " : " + sError);
             }
-            foreach (VoucherMapping objDN in lstVM.Where(x => x.iNatureOfDocument == 3).GroupBy(x => x.iVoucherType).Select(y => y.First()))
+            foreach (VoucherMapping objDN in lstDN.GroupBy(x => x.iVoucherType).Select(y => y.First()))
             {
                 // The voucher type goes to GetGSTR1ExcelDocsData as its @iVoucherType parameter.
                 string sWhr = sSEDateQry;

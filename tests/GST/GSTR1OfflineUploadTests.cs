@@ -84,5 +84,32 @@ namespace Focus.Tests.GST
             Assert.Equal(70, sec.EXEMP.IntraStateUnRegisteredExemp.NilRated, 6);
             Assert.Equal("E1", sec.EXP.Single().InvNo);
         }
+
+        // The notes and documents issued as the window and the web export (016's GSTR1OfflineW)
+        // both build them through GSTR1OfflineBooks: a registered party's note CDNR, an
+        // unregistered inter-state one above the limit CDNUR (B2CL), a suspended note in neither
+        // but a cancelled document of the notes' series.
+        [Fact]
+        public void NotesGoToTheirSectionsAndSuspendedOnesCountAsCancelled()
+        {
+            GSTR1OfflineBooks books = new GSTR1OfflineBooks();
+            books.Notes.Add(new CDNRCDNURInvoices { Document = "CN-Sales", VType = 1793, InvNo = "CN/1", InvDate = "10-04-2024", BusinessType = "B2B", GSTIN = "29AAACA1234A1Z5", iPlaceofSupply = 29, Rate = 18, TaxableValue = 100, CGST = 9, SGST = 9, InvValue = 118, ProdCategory = "Normal", HSN = "1001" });
+            books.Notes.Add(new CDNRCDNURInvoices { Document = "CN-Sales", VType = 1793, InvNo = "CN/2", InvDate = "10-04-2024", BusinessType = "B2C", iPlaceofSupply = 27, Rate = 18, TaxableValue = 300000, IGST = 54000, InvValue = 354000, ProdCategory = "Normal", HSN = "1001" });
+            books.Notes.Add(new CDNRCDNURInvoices { Document = "CN-Sales", VType = 1793, InvNo = "CN/3", InvDate = "10-04-2024", BusinessType = "B2B", GSTIN = "29AAACA1234A1Z5", iPlaceofSupply = 29, Rate = 18, TaxableValue = 50, InvValue = 59, ProdCategory = "Normal", HSN = "1001", SuspendedDoc = 1 });
+
+            books.Build(29);
+
+            Assert.Equal("R", books.CDNRJson.Single().inv_typ);
+            Assert.Equal("CN/1", books.CDNRJson.Single().nt_num);
+            Assert.Equal("B2CL", books.CDNURJson.Single().typ);
+            Assert.Equal(-300100, books.HSN.Single().TaxableValue, 6);
+            ExcelDocs docs = books.Docs.Single();
+            Assert.Equal("Credit Note", docs.NatureofDocument);
+            Assert.Equal("CN/1", docs.VoucherNoFrom);
+            Assert.Equal("CN/3", docs.VoucherNoTo);
+            Assert.Equal(1, docs.CancelledVouchers);
+            Assert.Equal(5, books.DocsJson.Single().doc_num);
+            Assert.Equal(2, books.InvoiceCount);
+        }
     }
 }
