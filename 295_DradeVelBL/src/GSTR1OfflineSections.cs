@@ -57,14 +57,15 @@ namespace DradeVel.BL
         }
 
         /// <summary>
-        /// The invoice's value: its lines' values and, once, its round-off, other charges and
-        /// discount (as the notes' invoice totals are taken).
+        /// The invoice's value: its lines' values (a B2C line already carries its invoice's total,
+        /// GetB2CGSTR1InvoicesforExcelUpload summing it over the invoice, so it is taken once) and,
+        /// once, its round-off, other charges and discount (as the notes' invoice totals are taken).
         /// </summary>
         public static Dictionary<string, double> InvoiceTotals(List<B2BB2CEXPInvoices> lstLines)
         {
             return lstLines.GroupBy(y => new { y.InvNo, y.VType, y.RoundOff, y.OtherCharges, y.Discount })
                 .GroupBy(g => InvoiceKey(g.First()))
-                .ToDictionary(g => g.Key, g => g.Sum(y => y.Sum(z => z.InvValue) + y.Key.RoundOff + y.Key.OtherCharges + y.Key.Discount));
+                .ToDictionary(g => g.Key, g => g.Sum(y => (y.First().Document == "B2C" ? y.First().InvValue : y.Sum(z => z.InvValue)) + y.Key.RoundOff + y.Key.OtherCharges + y.Key.Discount));
         }
 
         static string InvoiceKey(B2BB2CEXPInvoices x)
@@ -145,8 +146,10 @@ namespace DradeVel.BL
             #endregion
 
             #region HSN
+            // A B2C line's value from its parts (its InvValue is the invoice's), as the GSTR-1
+            // screen's B2CS HSN summary takes it.
             objSec.HSN = lstTaxable.Where(x => x.HSN != "Y").GroupBy(x => new { x.HSN, x.Product, x.Units, x.Rate })
-                .Select(y => new ExcelHSN() { HSN = y.Key.HSN, Description = y.Key.Product, UQC = y.Key.Units, Rate = y.Key.Rate, TotalQuantity = y.Sum(z => z.Quantity), TotalValue = y.Sum(z => z.InvValue), TaxableValue = y.Sum(z => z.TaxableValue), IGST = y.Sum(z => z.IGSTAmount), CGST = y.Sum(z => z.CGSTAmount), SGST = y.Sum(z => z.SGSTAmount), Cess = y.Sum(z => z.Cess) }).ToList();
+                .Select(y => new ExcelHSN() { HSN = y.Key.HSN, Description = y.Key.Product, UQC = y.Key.Units, Rate = y.Key.Rate, TotalQuantity = y.Sum(z => z.Quantity), TotalValue = y.Sum(z => z.Document == "B2C" ? z.TaxableValue + z.IGSTAmount + z.CGSTAmount + z.SGSTAmount + z.Cess : z.InvValue), TaxableValue = y.Sum(z => z.TaxableValue), IGST = y.Sum(z => z.IGSTAmount), CGST = y.Sum(z => z.CGSTAmount), SGST = y.Sum(z => z.SGSTAmount), Cess = y.Sum(z => z.Cess) }).ToList();
             #endregion
 
             #region EXEMP

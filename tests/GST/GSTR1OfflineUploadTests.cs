@@ -10,7 +10,8 @@ namespace Focus.Tests.GST
 {
     public class GSTR1OfflineUploadTests
     {
-        // A sales line as BLGSTR1's excel-upload queries give it (company in state 29).
+        // A sales line as BLGSTR1's excel-upload queries give it (company in state 29): the B2B
+        // query's InvValue is the line's value; the B2C query's is its invoice's total (B2C).
         private static B2BB2CEXPInvoices Line(string sDocument, string sInvNo, string sGSTIN, int iPos, double dTaxable, double dRate, string sCategory = "Normal")
         {
             return new B2BB2CEXPInvoices { Document = sDocument, VType = 3335, InvNo = sInvNo, InvDate = "05-04-2024", GSTIN = sGSTIN, iPlaceofSupply = iPos, PlaceofSupply = iPos + "-State", ReverseCharge = "N", Rate = dRate, TaxableValue = dTaxable, IGSTAmount = iPos == 29 ? 0 : dTaxable * dRate / 100, CGSTAmount = iPos == 29 ? dTaxable * dRate / 200 : 0, SGSTAmount = iPos == 29 ? dTaxable * dRate / 200 : 0, InvValue = dTaxable * (1 + dRate / 100), ProdCategory = sCategory, HSN = "1001", Product = "Wheat", Units = "KGS", Quantity = 1, iStatus = 1 };
@@ -18,16 +19,18 @@ namespace Focus.Tests.GST
 
         // The offline upload's JSON (what wndGSTR1ExcelCSVJSON writes when JSON is chosen): the
         // month's lines split into B2B (an invoice's rate lines as its items), B2CL, B2CS,
-        // exports and the nil-rated table, the advances without the suspended, through BLGSTR1's
-        // offline JSON.
+        // exports and the nil-rated table (a B2C invoice's value taken once, its HSN value from
+        // the line's parts), the advances without the suspended, through BLGSTR1's offline JSON.
         [Fact]
         public void PeriodLinesBecomeTheOfflineToolSectionsAndJson()
         {
+            B2BB2CEXPInvoices s2a = Line("B2C", "S2", "", 27, 150000, 18), s2b = Line("B2C", "S2", "", 27, 150000, 18);
+            s2a.InvValue = s2b.InvValue = 354000;
             List<B2BB2CEXPInvoices> lines = new List<B2BB2CEXPInvoices>
             {
                 Line("B2B", "S1", "29AAACA1234A1Z5", 29, 1000, 5),
                 Line("B2B", "S1", "29AAACA1234A1Z5", 29, 2000, 18),
-                Line("B2C", "S2", "", 27, 300000, 18),
+                s2a, s2b,
                 Line("B2C", "S3", "", 29, 500, 12),
                 Line("EXP", "E1", "", 96, 800, 0),
                 Line("B2C", "S4", "", 29, 70, 0, "Nil")
@@ -51,6 +54,8 @@ namespace Focus.Tests.GST
             Assert.Equal(2, inv["itms"].Count());
             Assert.Equal(3410m, (decimal)inv["val"]);
             Assert.Equal("27", (string)json["b2cl"].Single()["pos"]);
+            Assert.Equal(354000m, (decimal)json["b2cl"].Single()["inv"].Single()["val"]);
+            Assert.Equal(356360, sec.HSN.Single(x => x.Rate == 18).TotalValue, 6);
             Assert.Equal("INTRA", (string)json["b2cs"].Single()["sply_ty"]);
             Assert.Equal("WOPAY", (string)json["exp"].Single()["exp_typ"]);
             Assert.Equal(70m, sec.NILJson.Single(x => x.sply_ty == "INTRAB2C").nil_amt);
@@ -59,14 +64,15 @@ namespace Focus.Tests.GST
             Assert.Equal("INTER", (string)json["at"].Single()["sply_ty"]);
         }
 
-        // An unregistered invoice is B2CL only when it goes to another state and its value (its
-        // lines with the invoice's round-off once) is above 2.5 lakh.
+        // An unregistered invoice is B2CL only when it goes to another state and its value (the
+        // total each of its lines carries, with the invoice's round-off once) is above 2.5 lakh.
         [Fact]
         public void B2CLNeedsAnotherStateAndAValueAboveTheLimit()
         {
             B2BB2CEXPInvoices a = Line("B2C", "A", "", 27, 125000, 0);
             B2BB2CEXPInvoices b = Line("B2C", "A", "", 27, 125000, 0);
             a.RoundOff = b.RoundOff = 0.4;
+            a.InvValue = b.InvValue = 250000;
             Dictionary<string, double> totals = GSTR1OfflineSections.InvoiceTotals(new List<B2BB2CEXPInvoices> { a, b });
             Assert.Equal(250000.4, totals.Values.Single(), 6);
             Assert.Equal("B2CL", GSTR1OfflineSections.SectionOf(a, 250000.4, 29));
