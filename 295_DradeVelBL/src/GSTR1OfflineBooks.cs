@@ -107,7 +107,6 @@ namespace DradeVel.BL
                 }
                 string sError = string.Empty;
                 List<ExcelDocsCount> lstDC = objBLG1.GetGSTR1ExcelDocsData(iCompId, 1, objDN.iVoucherType, sWhr, ref sError) ?? new List<ExcelDocsCount>();
-                if (!string.IsNullOrEmpty(sError)) logError(objDN.sVoucherName + " : " + sError);
                 objBooks.DeliveryDocs.AddRange(GSTR1DocSeries.GetVoucherPrefixDocs(lstDC.Where(x => x.VoucherName.StartsWith("DCJW")).ToList(), "Delivery Challan for job work"));
                 objBooks.DeliveryDocs.AddRange(GSTR1DocSeries.GetVoucherPrefixDocs(lstDC.Where(x => x.VoucherName.StartsWith("DCS")).ToList(), "Delivery Challan for supply on approval"));
                 objBooks.DeliveryDocs.AddRange(GSTR1DocSeries.GetVoucherPrefixDocs(lstDC.Where(x => x.VoucherName.StartsWith("DCLG")).ToList(), "Delivery Challan in case of liquid gas"));
