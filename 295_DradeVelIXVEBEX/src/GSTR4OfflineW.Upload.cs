@@ -18,7 +18,9 @@ namespace DradeVel.IXVEBEX
         /// utility's tables (GSTR4OfflineSections, GSTR4OfflineNotes) and writes the template (the
         /// "GST Template" folder's GSTR_4_Offline_Utility_v3.0.xls) when iOutput is 1 or the JSON
         /// (BLGSTR4.UploadGSTR4JsonData, also kept in sG4Json) when it is 2, in the "GSTR4 Upload"
-        /// folder. Answers the file written, the upload log's path when the export failed, the
+        /// folder; the JSON itself when iOutput is below 0 (GSTController.25's save through the returns
+        /// API, which passes -1 and uploads the answer, as GSTR1OfflineW answers "Lyte"). Otherwise
+        /// answers the file written, the upload log's path when the export failed, the
         /// template messages the controller checks for, or empty when the quarter holds no data.
         /// lstFilter, bDoNotExportProduct, sMultiCompanyName, sMultiEntityParameter,
         /// sDependentParamList, iAggregateTurnover and bValreNix are handed on by the controller
@@ -41,7 +43,7 @@ namespace DradeVel.IXVEBEX
                 if (!Directory.Exists(sSaveUploadPath)) Directory.CreateDirectory(sSaveUploadPath);
                 string sFileName = Path.Combine(sSaveUploadPath, sQuarter + "_" + iYear + "_" + DateTime.Now.ToString("HHmmss") + "_" + sPrefGSTIN);
 
-                if (iOutput == 2)
+                if (iOutput == 2 || iOutput < 0)
                 {
                     string fp = string.Empty, sSchemaLogPath = string.Empty;
                     sError = string.Empty;
@@ -54,6 +56,7 @@ namespace DradeVel.IXVEBEX
                         return string.IsNullOrEmpty(sSchemaLogPath) ? GSTR4UploadLog("JSON generation error : " + sError, sLogFileName) : sSchemaLogPath;
                     }
                     sG4Json = sJson;
+                    if (iOutput < 0) return sJson;
                     File.WriteAllText(sFileName + ".json", sJson);
                     return sFileName + ".json";
                 }
