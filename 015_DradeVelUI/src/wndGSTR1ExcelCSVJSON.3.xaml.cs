@@ -7,9 +7,10 @@ using TelsaRix.Schema.Models.GSTR1;
 namespace DradeVel.BL
 {
     /// <summary>
-    /// The GSTR-1 offline export's rules for its notes' sections, moved from the GSTR-1 offline
-    /// upload window (wndGSTR1ExcelCSVJSON's QueryLambdas) so that the window and the web export
-    /// (016's GSTR1OfflineW) build the sections alike through GSTR1OfflineBooks.
+    /// The GSTR-1 offline export's rules for its notes' sections: the GSTR-1 offline upload
+    /// window's QueryLambdas (this piece of wndGSTR1ExcelCSVJSON), taken out of the window class
+    /// and compiled by 013's project, so that the window and the web export (016's GSTR1OfflineW)
+    /// build the sections alike through GSTR1OfflineBooks.
     /// </summary>
     public sealed partial class GSTR1OfflineRules
     {
