@@ -44,15 +44,14 @@ namespace DradeVel.BL
                     sError = sDBError;
                     return null;
                 }
-                // The delivery notes are the sections of nature of document 3 ("Delivery Notes",
-                // BLPreferences.GetNatureOfDocumentListByType's outward list).
                 TelbeDex.GSTR1Filter oFilter = lstFilter != null && lstFilter.Count > 0 ? lstFilter[0] : null;
                 if (oFilter != null)
                 {
-                    lstSD = lstSD.Where(x => (string.IsNullOrEmpty(oFilter.BusinessType) || x.sSectionName == oFilter.BusinessType || x.sSectionName == "CN-Sales" || x.sSectionName == "DN-Sales")
-                        && (oFilter.VoucherType <= 0 || x.iVoucherType == oFilter.VoucherType)).ToList();
+                    lstSD = FilterR1Sections(lstSD, oFilter);
                     Filter.Filter = new InvoiceFilter { iVoucherType = oFilter.VoucherType, sBusinessType = oFilter.BusinessType, iCustomerVendorMasterId = oFilter.Customer, iProductMasterId = oFilter.Product, sGSTIN = oFilter.GSTIN, sHSNSACCode = oFilter.HSNSACCode };
                 }
+                // The delivery notes are the sections of nature of document 3 ("Delivery Notes",
+                // BLPreferences.GetNatureOfDocumentListByType's outward list).
                 lstDeliveryNotes = _BLPref.GetVoucherMappingData(iCompId, 0, false, ref sDBError).Where(x => x.iNatureOfDocument == 3).ToList();
                 foreach (VoucherMapping oSD in lstSD)
                 {
@@ -153,6 +152,16 @@ namespace DradeVel.BL
                 sError = ex.Message;
                 return null;
             }
+        }
+
+        /// <summary>
+        /// The voucher sections a GSTR-1 filter row keeps: those of its business type (the sales
+        /// notes always) and of its voucher type (each when it is given).
+        /// </summary>
+        internal static List<VoucherMapping> FilterR1Sections(List<VoucherMapping> lstSections, TelbeDex.GSTR1Filter oFilter)
+        {
+            return lstSections.Where(x => (string.IsNullOrEmpty(oFilter.BusinessType) || x.sSectionName == oFilter.BusinessType || x.sSectionName == "CN-Sales" || x.sSectionName == "DN-Sales")
+                && (oFilter.VoucherType <= 0 || x.iVoucherType == oFilter.VoucherType)).ToList();
         }
 
         /// <summary>

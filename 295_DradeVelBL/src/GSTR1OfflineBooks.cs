@@ -59,12 +59,7 @@ namespace DradeVel.BL
             List<VoucherMapping> lstVM = objBLPref.GetSectionsDataforExcelUpload(iCompId, ref strError);
             if (lstVM == null) return null;
             List<VoucherMapping> lstDN = lstVM.Where(x => x.iNatureOfDocument == 3).ToList();
-            GSTR1Filter oFilter = lstFilter != null && lstFilter.Count > 0 ? lstFilter[0] : null;
-            if (oFilter != null)
-            {
-                lstVM = lstVM.Where(x => (string.IsNullOrEmpty(oFilter.BusinessType) || x.sSectionName == oFilter.BusinessType || x.sSectionName == "CN-Sales" || x.sSectionName == "DN-Sales")
-                    && (oFilter.VoucherType <= 0 || x.iVoucherType == oFilter.VoucherType)).ToList();
-            }
+            if (lstFilter != null && lstFilter.Count > 0) lstVM = BLReturnsOnline.FilterR1Sections(lstVM, lstFilter[0]);
             GSTR1OfflineBooks objBooks = new GSTR1OfflineBooks();
             // e-invoiced vouchers carry their IRN in the header (IRNNumber); B2C sales have none.
             string sEInvCondition = bExcludeEInvoice ? " AND ISNULL(theader.IRNNumber,'') = '' " : string.Empty;
