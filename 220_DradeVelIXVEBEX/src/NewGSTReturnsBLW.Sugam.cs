@@ -43,14 +43,14 @@ namespace DradeVel.IXVEBEX
                 oSugam.lstTbl_3A = new List<DGVGSTSugam> {
                     SugamRow("1", lst3A[0].TypeofSupply, lst3A[0]),
                     SugamRow("2", "Taxable supplies made to registered persons", SugamSum(lstB2B.Where(x => x.VType == 1))),
-                    SugamRow("3", lst3A[1].TypeofSupply, SugamEdit(lstEdit, "3A.3") ?? SugamRow("", "", null)) };
+                    SugamRow("3", lst3A[1].TypeofSupply, SugamEdit(lstEdit, "3A.3")) };
                 oSugam.lstTbl_3A.Add(SugamRow("4", "Sub-total (A) [sum of 1 to 3]", SugamTotal(oSugam.lstTbl_3A, 1, 1, 1)));
                 oSugam.lstTbl_3C = new List<DGVGSTSugam> {
                     SugamRow("1", "Debit notes issued (FORM GST ANX-1)", SugamSum(lstB2B.Where(x => x.DocumentType == "Debit Note" && x.SectionName == "DN-Sales"))),
                     SugamRow("2", "Credit notes issued (FORM GST ANX-1)", SugamSum(lstB2B.Where(x => x.DocumentType == "Credit Note" && x.SectionName == "CN-Sales"))),
                     SugamRow("3", lst3C[0].TypeofSupply, SugamEdit(lstEdit, "3C.3") ?? lst3C[0]),
                     SugamRow("4", lst3C[1].TypeofSupply, SugamEdit(lstEdit, "3C.4") ?? lst3C[1]),
-                    SugamRow("5", lst3C[2].TypeofSupply, SugamEdit(lstEdit, "3C.5") ?? SugamRow("", "", null)) };
+                    SugamRow("5", lst3C[2].TypeofSupply, SugamEdit(lstEdit, "3C.5")) };
                 oSugam.lstTbl_3C.Add(SugamRow("6", "Sub-total (C) [1-2+3-4-5]", SugamTotal(oSugam.lstTbl_3C, 1, -1, 1, -1, -1)));
                 oSugam.lstTbl_3D = new List<DGVGSTSugam> { SugamRow("", "Total value and tax liability [A + B + C]",
                     SugamTotal(new List<DGVGSTSugam> { oSugam.lstTbl_3A[3], oSugam.lstTbl_3B[1], oSugam.lstTbl_3C[5] }, 1, 1, 1)) };
