@@ -103,15 +103,12 @@ namespace Focus.Company.BL
             return dtLanguages.Rows.Cast<DataRow>().Select(drLanguage =>
             {
                 SupportedLanguages eLanguage = (SupportedLanguages)ParameterizedSql.ToInt(drLanguage["iLanguageId"]);
-                System.Reflection.FieldInfo objField = typeof(SupportedLanguages).GetField(eLanguage.ToString());
-                System.ComponentModel.DescriptionAttribute objCulture = objField == null ? null
-                    : (System.ComponentModel.DescriptionAttribute)Attribute.GetCustomAttribute(objField, typeof(System.ComponentModel.DescriptionAttribute));
                 return new AllLanguagues
                 {
                     iLanguageId = (int)eLanguage,
                     sLanguageName = eLanguage.ToString(),
                     bDefault = drLanguage["bDefault"] != DBNull.Value && Convert.ToBoolean(drLanguage["bDefault"]),
-                    sLanguageCulture = objCulture == null ? string.Empty : objCulture.Description
+                    sLanguageCulture = Enum.IsDefined(typeof(SupportedLanguages), eLanguage) ? EnumUtils.DescriptionOf(eLanguage) : string.Empty
                 };
             }).ToArray();
         }
