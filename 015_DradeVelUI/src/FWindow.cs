@@ -52,13 +52,13 @@ namespace DradeVel.UI
         }
         public object Open(int iType, int iTypeId, string strMenuName, int[] arrActionId)
         {
-            // The open company's year, before anything reads the year tables' suffix.
-            GetiYearID.iYearID = Focus.Common.DataStructs.FConvert.GetYearId(Convert.ToInt32(Application.Current.Properties["CompId"]));
             ClsDradeVel objClsDradeVel = new ClsDradeVel();
             Assembly assembly = Assembly.GetExecutingAssembly();
             FileVersionInfo fileVersionInfo = FileVersionInfo.GetVersionInfo(assembly.Location);
             string sVersion = fileVersionInfo.FileVersion;
             int iCompId = Convert.ToInt32(Application.Current.Properties["CompId"]);
+            // The open company's year, before anything reads the year tables' suffix.
+            GetiYearID.iYearID = Focus.Common.DataStructs.FConvert.GetYearId(iCompId);
 
             // Every menu entry is refused when the host patch check fails, before any
             // screen-specific work.
