@@ -26,7 +26,8 @@ namespace Focus.Common.DataStructs
                 string strDir = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
                 // The GST module's DradeVel.UI.dll is built into the program itself (004's project
                 // compiles it), so a module with no file of its own is looked up in the program.
-                Assembly objAssembly = File.Exists(Path.Combine(strDir, strDllName)) ? Assembly.LoadFile(Path.Combine(strDir, strDllName)) : Assembly.GetEntryAssembly();
+                string strPath = Path.Combine(strDir, strDllName);
+                Assembly objAssembly = File.Exists(strPath) ? Assembly.LoadFile(strPath) : Assembly.GetEntryAssembly();
                 int iLastDot = strMethodName.LastIndexOf('.');
                 string strClassName = strMethodName.Substring(0, iLastDot);
                 string strFunction = strMethodName.Substring(iLastDot + 1);
