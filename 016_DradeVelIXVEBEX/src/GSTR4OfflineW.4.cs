@@ -173,7 +173,7 @@ namespace DradeVel.IXVEBEX
             stats.TotB2BInvValue = (from y in x
                                     where (y.BusinessType == Businesstype.B2B.ToString()) 
                                     group new { y } by new { y.InvNo, y.VType } into z
-                                    select z.Sum(a=>a.InvValue+a.Cess)).Sum();
+                                    select z.Sum(a=>a.y.InvValue+a.y.Cess)).Sum();
             stats.TotB2BInputTax = (from y in x
                                     where (y.BusinessType == Businesstype.B2B.ToString()) && (y.CGST + y.SGST) > 0
                                     select (y.CGST + y.SGST)).Sum();
@@ -199,7 +199,7 @@ namespace DradeVel.IXVEBEX
             stats.TotB2CLInvValue = (from y in x
                                      where y.BusinessType == Businesstype.B2C.ToString()
                                      group new { y } by new { y.InvNo, y.VType } into z
-                                     select z.Sum(a => a.InvValue + a.Cess)).Sum();
+                                     select z.Sum(a => a.y.InvValue + a.y.Cess)).Sum();
             stats.TotB2CLInputTax = (from y in x
                                      where y.BusinessType == Businesstype.B2C.ToString() && (y.CGST + y.SGST) > 0
                                      select(y.CGST+y.SGST)).Sum();
@@ -225,7 +225,7 @@ namespace DradeVel.IXVEBEX
             stats.TotEXPInvValue = (from y in x
                                     where y.BusinessType == Businesstype.EXP.ToString()
                                     group new { y } by new { y.InvNo, y.VType } into z
-                                    select z.Sum(a => a.TaxableValue + a.Cess)).Sum();
+                                    select z.Sum(a => a.y.TaxableValue + a.y.Cess)).Sum();
             stats.ErrorIntraEXP = (from y in x
                                    where (y.BusinessType == Businesstype.EXP.ToString()) && (y.iStatus == 1) && (y.TaxableValue > 0 || y.IndtaGross > 0)
                                    select y).Count();
@@ -242,7 +242,7 @@ namespace DradeVel.IXVEBEX
         }
         public static void UpdateB2BIMPRCMInvoicesForJson(B2BIMPRCMInvoices x)
         {
-            x.rate = Math.Round(x.rate, 2);
+            x.Rate = Math.Round(x.Rate, 2);
             x.InvValue = Math.Round(x.InvValue, 2);
             x.IGST = Math.Round(x.IGST, 2);
             x.SGST = Math.Round(x.SGST, 2);

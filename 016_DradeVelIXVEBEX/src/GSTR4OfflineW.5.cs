@@ -172,7 +172,7 @@ namespace DradeVel.IXVEBEX
 	        /// An adjustment is copied into an advance record, carrying only the voucher identity
 	        /// and amounts.
 	        /// </summary>
-	        internal ATInvoices zgv(ATADJInvoices x) => new ATInvoices() { VType = x.VType, VoucherNo = x.VoucherNo, Rate = x.Rate, TaxableValue = x.TaxableValue, CGSTAmount = x.CGSTAmount, SGSTAmount = x.SGSTAmount, IGSTAmount = x.IGSTAmount, Cess = x.Cess };
+	        internal ATInvoices zgv(ATADJInvoices x) => new ATInvoices() { VType = x.VType, VoucherNo = x.InvNo, Rate = x.Rate, TaxableValue = x.TaxableValue, CGSTAmount = x.CGSTAmount, SGSTAmount = x.SGSTAmount, IGSTAmount = x.IGSTAmount, Cess = x.Cess };
 	        internal double zgw(ATADJInvoices x) => x.CGSTRate + x.SGSTRate;
 	        internal double zgx(ATADJInvoices x) => x.IGSTRate;
 	        internal bool zgy(ATADJInvoices x) => x.iStatus == 1;

@@ -1,0 +1,14 @@
+namespace DradeVel.IXVEBEX
+{
+    /// <summary>
+    /// A B2B invoice row of the offline JSON/sheet as GSTR4OfflineW.4 reads it: the counterparty's
+    /// GSTIN, invoice type, reverse charge and flag.
+    /// </summary>
+    public class B2B_Invoices
+    {
+        public string ctin { get; set; }
+        public string inv_typ { get; set; }
+        public string rchrg { get; set; }
+        public string flag { get; set; }
+    }
+}

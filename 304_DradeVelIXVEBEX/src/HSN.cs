@@ -1,0 +1,10 @@
+namespace DradeVel.IXVEBEX
+{
+    /// <summary>
+    /// An HSN row of the offline sheet as GSTR4OfflineW.4 writes it: its code.
+    /// </summary>
+    public class HSN
+    {
+        public string HSNCode { get; set; }
+    }
+}
