@@ -867,36 +867,42 @@ namespace Focus.CreditManagement.BL
         }
         #endregion
         #region Method to Insert Data tp Intermediate table and based on setting Post
+        private static decimal InterestAmount(FinanceTermsDetails objFTDtl, PendingBills item, int iPostingDate, decimal dPendingAmt, CalendarType objCalType)
+        {
+            decimal interesetAmt;
+            interesetAmt = 0;
+
+            // Method 2 charges interest pro rata for the days since the bill's due date. 1000
+            // outstanding, 45 days, a rate of 12 and a period of 30 give 1000*45*12/(30*100) =
+            // 180. Method 1 charges a flat percentage: 1000 at 12 gives 120.
+            if (objFTDtl.InterestCalculationMethod == 2)
+            {
+                if (objFTDtl.IsPostInterest)
+                {
+                    int PostingDate = (int)((new Date(objCalType).IntToDate(iPostingDate) - new Date(objCalType).IntToDate(item.DueDate)).Days);
+
+                    // A zero period would divide by zero, so it yields no interest.
+                    if (objFTDtl.InterestPeriod != 0)
+                        interesetAmt = Math.Abs(dPendingAmt) * PostingDate * objFTDtl.InterestRate / (objFTDtl.InterestPeriod * 100);
+                    else
+                        interesetAmt = 0;
+                }
+            }
+            else if (objFTDtl.InterestCalculationMethod == 1)
+            {
+
+                interesetAmt = Math.Abs(dPendingAmt) * objFTDtl.InterestRate / 100;
+            }
+            return interesetAmt;
+        }
+
         public int InsertToIntermediateTableNPostInterest(int iCompanyId, FinanceTermsStruct objFinanceTerm, FinanceTermsDetails objFTDtl,
             PendingBills item, int iAccountId, int iPostingDate, decimal dPendingAmt, int iToday, int iUserId, int iLogId, int iLoginId)
         {
             try
             {
 
-                decimal interesetAmt;
-                interesetAmt = 0;
-
-                // Method 2 charges interest pro rata for the days since the bill's due date. 1000
-                // outstanding, 45 days, a rate of 12 and a period of 30 give 1000*45*12/(30*100) =
-                // 180. Method 1 charges a flat percentage: 1000 at 12 gives 120.
-                if (objFTDtl.InterestCalculationMethod == 2)
-                {
-                    if (objFTDtl.IsPostInterest)
-                    {
-                        int PostingDate = (int)((new Date(m_objCalType).IntToDate(iPostingDate) - new Date(m_objCalType).IntToDate(item.DueDate)).Days);
-
-                        // A zero period would divide by zero, so it yields no interest.
-                        if (objFTDtl.InterestPeriod != 0)
-                            interesetAmt = Math.Abs(dPendingAmt) * PostingDate * objFTDtl.InterestRate / (objFTDtl.InterestPeriod * 100);
-                        else
-                            interesetAmt = 0;
-                    }
-                }
-                else if (objFTDtl.InterestCalculationMethod == 1)
-                {
-
-                    interesetAmt = Math.Abs(dPendingAmt) * objFTDtl.InterestRate / 100;
-                }
+                decimal interesetAmt = InterestAmount(objFTDtl, item, iPostingDate, dPendingAmt, m_objCalType);
 
                 PendingBills oPendingBillsTemp = new PendingBills();
 
