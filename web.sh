@@ -102,7 +102,8 @@ check() {
   # charts) and returns its view with them; the part ships no views, so MVC reports the view it looked for.
   expect '/GST/Dashboard?iCompId=1&iFocusCDID=5' "~/Views/GST/Dashboard.cshtml"
   # GSTController.AboutGST (032) reads the company's GST preferences (with no SQL Server the BL logs the
-  # error) and the version of the site's DradeVel.UI.dll, and returns its view; the part ships no views.
+  # error) and the version of the site's Focus.Company.UI.exe (which holds DradeVel.UI's classes), and returns
+  # its view; the part ships no views.
   expect '/GST/AboutGST?iCompId=1' "~/Views/GST/AboutGST.cshtml"
   # GSTController.LoadSettingsview (032, piece 5), the GST preferences' general tab: the product version and the
   # company logo (piece 67's GetCompanyLogo) are not found with no SQL Server (empty logo), then its partial view;

@@ -188,7 +188,7 @@ namespace NorvaRa.Controllers
                
                 string sDllVersion = string.Empty;
                 string sHelpPath = AppDomain.CurrentDomain.BaseDirectory.ToString();
-                string sDllPath = sHelpPath + @"bin\DradeVel.UI.dll";
+                string sDllPath = sHelpPath + @"bin\Focus.Company.UI.exe";
 
                 if (iWritelogValue == 1)
                     FConvert.LogFile("DradeVelHelp.log", DateTime.Now.ToString() + " [wndAbout]  :  dll Path " + sDllPath);

@@ -60,7 +60,7 @@ namespace NorvaRa.Controllers
                 //Help Version
                 string sAppVersion = string.Empty;
                 string sApplicationPath = AppDomain.CurrentDomain.BaseDirectory.ToString();
-                string sadFilePath = sApplicationPath + @"bin\DradeVel.UI.dll";
+                string sadFilePath = sApplicationPath + @"bin\Focus.Company.UI.exe";
                 if (iWritelogValue == 1)
                 {
 
