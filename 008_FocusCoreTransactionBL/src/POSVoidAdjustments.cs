@@ -32,7 +32,7 @@ namespace Focus.CoreTransaction.BL
                 Inner Join tCore_Indta_{0} On tCore_Indta_{0}.iBodyId = tCore_Data_{0}.iBodyId 
                 Inner Join mCore_Product On mCore_Product.iMasterId=tCore_Indta_{0}.iProduct
                 Inner Join mCore_Units on mCore_Units.iMasterId=tCore_Indta_{0}.iUnit
-                Inner Join (select iBodyId,iTagId,iTagValue  from tCore_Data_Tags_{0}   ) EmployeeTag on EmployeeTag.iBodyId = tCore_Data_{0}.iBodyId
+                Inner Join (select iBodyId,iTag800  from tCore_Data_Tags_{0}   ) EmployeeTag on EmployeeTag.iBodyId = tCore_Data_{0}.iBodyId
                 Inner Join vmPay_Employee on vmPay_Employee.iMasterId=EmployeeTag.iTag800
                 inner join tCore_Data{1}_{0} on tCore_Data{1}_{0}.iBodyId =tCore_Data_{0}.iBodyId 
                 inner join mPos_VoidRemarks on tCore_Data{1}_{0}.iVoidRemarks =mPos_VoidRemarks.iMasterId
