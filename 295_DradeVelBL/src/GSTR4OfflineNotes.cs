@@ -12,7 +12,9 @@ namespace DradeVel.BL
     /// purchase notes only, the supply type from the place of supply against the company's
     /// state, reverse charge from the product category, the note's value rebuilt from its
     /// parts; registered notes (CDNR) and unregistered or import notes (CDNUR); advances summed
-    /// per place of supply, rate and supply type.
+    /// per place of supply, rate and supply type. The notes' JSON rows keep the rows' texts (note
+    /// type, pre-GST, supply type, reverse charge): the web export puts them in the JSON's form
+    /// through GSTR4OfflineW.4's UpdateCDNRInvoicesForJson/UpdateCDNURInvoicesForJson.
     /// </summary>
     public class GSTR4OfflineNotes
     {
@@ -24,11 +26,6 @@ namespace DradeVel.BL
         public List<CDNURG4Js> CDNURJson = new List<CDNURG4Js>();
         public List<ATADJG4Js> ATJson = new List<ATADJG4Js>();
         public List<ATADJG4Js> ATADJJson = new List<ATADJG4Js>();
-
-        static string First(string s)
-        {
-            return string.IsNullOrWhiteSpace(s) ? s : s.Trim().Substring(0, 1);
-        }
 
         static void SetSupplyDetails(CDNRCDNURInvoices x, int iPrefPlaceofSupply)
         {
@@ -54,13 +51,13 @@ namespace DradeVel.BL
             var lstCDNR = lst.Where(x => x.BusinessType == "B2B" && x.PurType != 1)
                 .GroupBy(x => new { x.GSTIN, x.InvNo, x.InvDate, x.AdjInvNo, x.AdjInvDate, x.PreGST, x.DocType, x.SupplyType, x.ReverseCharge, x.InvValue, x.Rate }).ToList();
             objNotes.CDNR = lstCDNR.Select(y => new ExcelGSTR4CDNRInvoices() { GSTIN = y.Key.GSTIN, InvNo = y.Key.InvNo, InvDate = y.Key.InvDate, AdjInvNo = y.Key.AdjInvNo, AdjInvDate = y.Key.AdjInvDate, DocType = y.Key.DocType, SupplyType = y.Key.SupplyType, ReverseCharge = y.Key.ReverseCharge, InvValue = y.Key.InvValue, Rate = y.Key.Rate, TaxableValue = y.Sum(z => z.TaxableValue), Cess = y.Sum(z => z.Cess), Action = "Add" }).ToList();
-            objNotes.CDNRJson = lstCDNR.Select(y => new CDNRG4Js() { flag = "A", ctin = y.Key.GSTIN, nt_num = y.Key.InvNo, nt_dt = y.Key.InvDate, inum = y.Key.AdjInvNo, idt = y.Key.AdjInvDate, ntty = First(y.Key.DocType), p_gst = First(y.Key.PreGST), sply_ty = y.Key.SupplyType == "Intra State" ? "INTRA" : "INTER", rchrg = First(y.Key.ReverseCharge), val = y.Key.InvValue, rt = y.Key.Rate, txval = y.Sum(z => z.TaxableValue), camt = y.Sum(z => z.CGST), samt = y.Sum(z => z.SGST), iamt = y.Sum(z => z.IGST), csamt = y.Sum(z => z.Cess) })
+            objNotes.CDNRJson = lstCDNR.Select(y => new CDNRG4Js() { flag = "A", ctin = y.Key.GSTIN, nt_num = y.Key.InvNo, nt_dt = y.Key.InvDate, inum = y.Key.AdjInvNo, idt = y.Key.AdjInvDate, ntty = y.Key.DocType, p_gst = y.Key.PreGST, sply_ty = y.Key.SupplyType, rchrg = y.Key.ReverseCharge, val = y.Key.InvValue, rt = y.Key.Rate, txval = y.Sum(z => z.TaxableValue), camt = y.Sum(z => z.CGST), samt = y.Sum(z => z.SGST), iamt = y.Sum(z => z.IGST), csamt = y.Sum(z => z.Cess) })
                 .OrderBy(x => x.ctin).ThenBy(x => x.nt_num).ToList();
 
             var lstCDNUR = lst.Where(x => x.BusinessType == "IMP" || x.BusinessType == "B2C" || (x.BusinessType == "B2B" && x.PurType == 1))
                 .GroupBy(x => new { x.InvNo, x.InvDate, x.AdjInvNo, x.AdjInvDate, x.PreGST, x.DocType, x.SupplyType, x.InwardSupplyType, x.InvValue, x.Rate }).ToList();
             objNotes.CDNUR = lstCDNUR.Select(y => new ExcelGSTR4CDNURInvoices() { InvNo = y.Key.InvNo, InvDate = y.Key.InvDate, AdjInvNo = y.Key.AdjInvNo, AdjInvDate = y.Key.AdjInvDate, DocType = y.Key.DocType, SupplyType = y.Key.SupplyType, InwardSupplyType = y.Key.InwardSupplyType, InvValue = y.Key.InvValue, Rate = y.Key.Rate, TaxableValue = y.Sum(z => z.TaxableValue), Cess = y.Sum(z => z.Cess), Action = "Add" }).ToList();
-            objNotes.CDNURJson = lstCDNUR.Select(y => new CDNURG4Js() { flag = "A", nt_num = y.Key.InvNo, nt_dt = y.Key.InvDate, inum = y.Key.AdjInvNo, idt = y.Key.AdjInvDate, ntty = First(y.Key.DocType), p_gst = First(y.Key.PreGST), typ = y.Key.InwardSupplyType, sply_ty = y.Key.SupplyType == "Intra State" ? "INTRA" : "INTER", val = y.Key.InvValue, rt = y.Key.Rate, txval = y.Sum(z => z.TaxableValue), camt = y.Sum(z => z.CGST), samt = y.Sum(z => z.SGST), iamt = y.Sum(z => z.IGST), csamt = y.Sum(z => z.Cess) })
+            objNotes.CDNURJson = lstCDNUR.Select(y => new CDNURG4Js() { flag = "A", nt_num = y.Key.InvNo, nt_dt = y.Key.InvDate, inum = y.Key.AdjInvNo, idt = y.Key.AdjInvDate, ntty = y.Key.DocType, p_gst = y.Key.PreGST, typ = y.Key.InwardSupplyType, sply_ty = y.Key.SupplyType, val = y.Key.InvValue, rt = y.Key.Rate, txval = y.Sum(z => z.TaxableValue), camt = y.Sum(z => z.CGST), samt = y.Sum(z => z.SGST), iamt = y.Sum(z => z.IGST), csamt = y.Sum(z => z.Cess) })
                 .OrderBy(x => x.nt_num).ToList();
 
             objNotes.AT = Advances(lstAT, out objNotes.ATJson);

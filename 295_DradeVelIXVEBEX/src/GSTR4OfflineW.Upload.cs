@@ -39,6 +39,8 @@ namespace DradeVel.IXVEBEX
 
                 GSTR4OfflineSections objSec = GSTR4OfflineSections.Build(objBooks.Purchases, objBooks.Sales, iPrefPlaceofSupply, objPref.iTypeofTaxPayer);
                 GSTR4OfflineNotes objNotes = GSTR4OfflineNotes.Build(objBooks.Notes, objBooks.AT, objBooks.ATADJ, iPrefPlaceofSupply);
+                objNotes.CDNRJson.ForEach(UpdateCDNRInvoicesForJson);
+                objNotes.CDNURJson.ForEach(UpdateCDNURInvoicesForJson);
                 string sSaveUploadPath = AppDomain.CurrentDomain.BaseDirectory.ToString() + "GSTR4 Upload";
                 if (!Directory.Exists(sSaveUploadPath)) Directory.CreateDirectory(sSaveUploadPath);
                 string sFileName = Path.Combine(sSaveUploadPath, sQuarter + "_" + iYear + "_" + DateTime.Now.ToString("HHmmss") + "_" + sPrefGSTIN);

@@ -53,9 +53,10 @@ namespace Focus.Tests.GST
             Assert.Equal(300, sec.TXOS[0].Turnover);
         }
 
-            // The web export's notes: purchase notes only, a registered supplier's in CDNR (value
+        // The web export's notes: purchase notes only, a registered supplier's in CDNR (value
         // rebuilt from its parts, supply type from the place of supply), an unregistered
-        // purchase's (PurType 1) in CDNUR.
+        // purchase's (PurType 1) in CDNUR; their JSON texts put in form by GSTR4OfflineW.4's rules,
+        // as the export does.
         [Fact]
         public void PurchaseNotesSplitIntoRegisteredAndUnregistered()
         {
@@ -66,6 +67,8 @@ namespace Focus.Tests.GST
                 new CDNRCDNURInvoices { Document = "CN-Sales", BusinessType = "B2B", GSTIN = "29AAACA1234A1Z5", InvNo = "S1", TaxableValue = 10, iStatus = 1 }
             };
             GSTR4OfflineNotes n = GSTR4OfflineNotes.Build(notes, new List<TelbeDex.ATADJInvoices>(), new List<TelbeDex.ATADJInvoices>(), 29);
+            n.CDNRJson.ForEach(DradeVel.IXVEBEX.GSTR4OfflineW.UpdateCDNRInvoicesForJson);
+            n.CDNURJson.ForEach(DradeVel.IXVEBEX.GSTR4OfflineW.UpdateCDNURInvoicesForJson);
             Assert.Equal(118, n.CDNRJson.Single().val, 6);
             Assert.Equal("INTRA", n.CDNRJson.Single().sply_ty);
             Assert.Equal("C", n.CDNRJson.Single().ntty);
