@@ -324,13 +324,14 @@ namespace Focus.Transactions.BL
         }
 
         /// <summary>
-        /// The voucher types set to be synchronised: ID their count, Tag their ids.
+        /// The voucher types set to be synchronised: ID their count, Tag their ids and names
+        /// (the resync window reads the Tag as IdNamePair[]).
         /// </summary>
         public IdNamePair GetSyncVoucherTypes(int iCompId)
         {
-            DataTable dt = Table(DatabaseWrapper.GetDatabase(iCompId), null, "select iVoucherType from cCore_Vouchers_0 where bSync = 1");
-            int[] arrTypes = dt.Rows.Cast<DataRow>().Select(dr => ToInt(dr[0])).ToArray();
-            return new IdNamePair(arrTypes.Length, string.Join(",", arrTypes), arrTypes);
+            DataTable dt = Table(DatabaseWrapper.GetDatabase(iCompId), null, "select iVoucherType, sName from cCore_Vouchers_0 where bSync = 1");
+            IdNamePair[] arrTypes = Pairs(dt);
+            return new IdNamePair(arrTypes.Length, string.Join(",", arrTypes.Select(p => p.ID)), arrTypes);
         }
 
         /// <summary>
