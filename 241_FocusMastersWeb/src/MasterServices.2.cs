@@ -40,21 +40,26 @@ namespace Focus.Masters.Web
 
                 // wndPDCVoucherDetailsGrid: one page of the cheques due (as-on date, post-on
                 // date and its check, the documents, filter, page, rows a page, parameters);
-                // Status is the number of pages.
+                // Status is the number of pages. wndPDCVoucherDetails asks it as GetPDCVoucherDetails.
                 case CoreTransactionsMethods.LoadPDCPostFields:
+                case CoreTransactionsMethods.GetPDCVoucherDetails:
                     PDCDetails[] arrCheques = objPDC.GetPDCDetails(iCompanyId, Convert.ToInt32(arrParams[1]), Convert.ToBoolean(arrParams[2]), Convert.ToInt32(arrParams[3]),
                         (PDCConversionDetails[])arrParams[4], (string)arrParams[5], Convert.ToInt32(arrParams[6]), ref iCount, Convert.ToInt32(arrParams[7]), ref strErrorMsg,
                         (PDCParameterDetails)arrParams[8]);
                     return Compression.Convert(new Output { ReturnData = arrCheques, Message = strErrorMsg ?? string.Empty, Status = iCount });
 
                 // the chosen cheques converted into vouchers; Status is ConvertPDC's outcome
-                // (1 all, 2 some converted, -4 a question for the user, below 0 an error).
+                // (1 all, 2 some converted, -4 a question for the user, below 0 an error);
+                // wndPDCVoucherDetails posts them as SaveImportingPDCVouchers.
                 case CoreTransactionsMethods.PostPDCDetails:
+                case CoreTransactionsMethods.SaveImportingPDCVouchers:
                     List<PDCDetails> lstConverted = objPDC.ConvertPDC(iCompanyId, (PDCDetails[])arrParams[1], (PDCConversionDetails[])arrParams[2], (PDCParameterDetails)arrParams[3],
                         ref iErrorNo, ref strErrorMsg);
                     return Compression.Convert(new Output { ReturnData = lstConverted, Message = strErrorMsg ?? string.Empty, Status = iErrorNo });
 
+                // wndPDCVoucherDetails asks the columns as GetPDCGridCustomizationFields.
                 case CoreTransactionsMethods.GetPDCGridCustomization:
+                case CoreTransactionsMethods.GetPDCGridCustomizationFields:
                     PDCGridCustomization[] arrFields = objPDC.GetPDCCustomizeFields((GetGridCustomizationFields)arrParams[1], iCompanyId, ref strErrorMsg, Convert.ToInt32(arrParams[2]));
                     return Compression.Convert(new Output { ReturnData = arrFields, Message = strErrorMsg ?? string.Empty, Status = string.IsNullOrEmpty(strErrorMsg) });
 
@@ -62,6 +67,12 @@ namespace Focus.Masters.Web
                 case CoreTransactionsMethods.SavePDCGridCustomization:
                     string strResult = objPDC.SavePDCCustomizeFields((SavePDCGridCustomization)arrParams[1], iCompanyId);
                     return Compression.Convert(new Output { ReturnData = strResult, Message = strResult ?? string.Empty, Status = string.IsNullOrEmpty(strResult) });
+
+                // wndPDCVoucherDetails: a row's voucher number in the type it converts into
+                // (prefix, voucher type, check flag, the cheque's number), as ConvertPDC gives it.
+                case CoreTransactionsMethods.GetActualVTType:
+                    string strVoucherNo = objPDC.GetNextVoucherNo(iCompanyId, (string)arrParams[1], ref strErrorMsg, Convert.ToInt32(arrParams[2]), Convert.ToBoolean(arrParams[3]), (string)arrParams[4]);
+                    return Compression.Convert(new Output { ReturnData = strVoucherNo, Message = strErrorMsg ?? string.Empty });
 
                 // wndchequediscounting: what each bank's discounted cheques still hold (Tag the
                 // amount), one page of the cheques to discount (Status the row count) and the

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
@@ -66,6 +68,30 @@ namespace Focus.Tests.Web
         {
             Output objOutput = (Output)Compression.DeConvert(new MasterServices().ServeRequest(Compression.Convert(new Input { Params = new object[] { TransMethods.TestConnection } }), string.Empty));
             Assert.Equal(true, objOutput.Status);
+        }
+
+        // 010's PDC voucher details window (its pages, columns, a row's voucher number, the
+        // conversion), its day-end summary (the save, the mall report's fields) and the check of
+        // references, in the forms they send: each reaches its BL method, whose error (no SQL
+        // Server here) comes back as the Message, where the code was answered by nothing.
+        public static IEnumerable<object[]> CoreTransactionRequests()
+        {
+            Focus.CoreTransaction.DataStructs.PDCConversionDetails[] arrDocs = { new Focus.CoreTransaction.DataStructs.PDCConversionDetails() };
+            Focus.CoreTransaction.DataStructs.PDCParameterDetails objParams = new Focus.CoreTransaction.DataStructs.PDCParameterDetails();
+            yield return new object[] { new object[] { CoreTransactionsMethods.GetPDCVoucherDetails, 20261201, false, 20261215, arrDocs, "", 1, 20, objParams } };
+            yield return new object[] { new object[] { CoreTransactionsMethods.GetPDCGridCustomizationFields, new Focus.CoreTransaction.DataStructs.GetGridCustomizationFields(), 0 } };
+            yield return new object[] { new object[] { CoreTransactionsMethods.GetActualVTType, "PDC", 4608, true, "7" } };
+            yield return new object[] { new object[] { CoreTransactionsMethods.SaveImportingPDCVouchers, new[] { new Focus.CoreTransaction.DataStructs.PDCDetails() }, arrDocs, objParams } };
+        }
+
+        [Theory]
+        [MemberData(nameof(CoreTransactionRequests))]
+        public void CoreTransactionRequestReachesItsBLMethod(object[] arrRequest)
+        {
+            MethodInfo objServe = typeof(MasterServices).GetMethod("ServeCoreTransactions", BindingFlags.NonPublic | BindingFlags.Static);
+            Param objParam = (Param)objServe.Invoke(null, new object[] { arrRequest, new Focus.Common.DataStructs.Session { CompanyId = 72 } });
+            Assert.NotNull(objParam);
+            Assert.NotEqual(string.Empty, ((Output)Compression.DeConvert(objParam)).Message);
         }
 
         private static void AssertReaches(ServiceHost objHost, string strSvc, ServiceType eType)
