@@ -58,7 +58,9 @@ namespace Focus.Masters.Web
                 // amounts (user-wise, user, outlet, counter, opening transaction, code, voucher
                 // type, POS and pre-order voucher types, location), the day-end saved (summary,
                 // user-wise, user, counter: true when saved) and the outlet's sales fields for the
-                // mall report (user, location, outlet, counter; Status -1 with no data).
+                // mall report (user, location, outlet, counter; Status -1 with no data). wndEODSummary
+                // (which wndDayEnd opens) saves the day-end as DayEndInsert and asks the report's
+                // fields as getEODExcelReportBytes, in those forms.
                 case CoreTransactionsMethods.GetDayInDetailsForDayEnd:
                     DayInStruct objDayOut = new DayInDayOut().GetDayOutDetails(Convert.ToBoolean(arrParams[1]), Convert.ToInt32(arrParams[2]), Convert.ToInt32(arrParams[3]),
                         Convert.ToInt32(arrParams[4]), iCompanyId, Convert.ToInt32(arrParams[5]));
@@ -77,11 +79,13 @@ namespace Focus.Masters.Web
                     return Compression.Convert(new Output { ReturnData = lstCards, Message = strErrorMsg ?? string.Empty });
 
                 case CoreTransactionsMethods.SaveDayEndInfo:
+                case CoreTransactionsMethods.DayEndInsert:
                     bool bDayOut = new DayInDayOut().SaveDayOut((EOD)arrParams[1], Convert.ToBoolean(arrParams[2]), Convert.ToInt32(arrParams[3]), Convert.ToInt32(arrParams[4]),
                         ref strErrorMsg, ref iErrorNo, iCompanyId);
                     return Compression.Convert(new Output { ReturnData = bDayOut, Message = strErrorMsg ?? string.Empty, Status = iErrorNo });
 
                 case CoreTransactionsMethods.GetOutletTotSalesAtEODReportValue:
+                case CoreTransactionsMethods.getEODExcelReportBytes:
                     string[] arrFields = new DayInDayOut().GetSalesNetAmtWithoutGST(Convert.ToInt32(arrParams[1]), Convert.ToInt32(arrParams[2]), Convert.ToInt32(arrParams[3]),
                         Convert.ToInt32(arrParams[4]), iCompanyId, ref strErrorMsg, ref iErrorNo);
                     return Compression.Convert(new Output { ReturnData = arrFields, Message = strErrorMsg ?? string.Empty, Status = iErrorNo });

@@ -82,6 +82,8 @@ namespace Focus.Tests.Web
             yield return new object[] { new object[] { CoreTransactionsMethods.GetPDCGridCustomizationFields, new Focus.CoreTransaction.DataStructs.GetGridCustomizationFields(), 0 } };
             yield return new object[] { new object[] { CoreTransactionsMethods.GetActualVTType, "PDC", 4608, true, "7" } };
             yield return new object[] { new object[] { CoreTransactionsMethods.SaveImportingPDCVouchers, new[] { new Focus.CoreTransaction.DataStructs.PDCDetails() }, arrDocs, objParams } };
+            yield return new object[] { new object[] { CoreTransactionsMethods.DayEndInsert, new Focus.CoreTransaction.DataStructs.EOD(), true, 3, 2 } };
+            yield return new object[] { new object[] { CoreTransactionsMethods.getEODExcelReportBytes, 3, 1, 1, 2 } };
         }
 
         [Theory]
