@@ -9,8 +9,8 @@ namespace Focus.Masters.Web
     /// <summary>
     /// The POS codes: 010's day-in and day-end, denominations, printer configuration and void adjustment
     /// screens, 004's login checks of the counter (ServiceType.POS, which PosService.svc opens on
-    /// this class), and 010's stock allocation of inwards, handed to Focus.CoreTransaction.BL for
-    /// the session's company.
+    /// this class), 010's stock allocation of inwards and check of references, handed to
+    /// Focus.CoreTransaction.BL for the session's company.
     /// </summary>
     public partial class MasterServices : IPosService
     {
@@ -135,6 +135,11 @@ namespace Focus.Masters.Web
                 case CoreTransactionsMethods.AllocateStock:
                     bool bAllocated = new CoreTransaction.BL.CoreTransaction().UpdateReallocation(iCompanyId, (List<Reallocation>)arrParams[1], Convert.ToInt32(arrParams[2]), ref strErrorMsg);
                     return Compression.Convert(new Output { ReturnData = bAllocated, Message = strErrorMsg ?? string.Empty });
+
+                // wndCheckReferences: the references the year's check procedure lists (a list).
+                case CoreTransactionsMethods.CheckReferences:
+                    IList<CheckReferences> lstReferences = new CoreTransaction.BL.CoreTransaction().CheckReferences(iCompanyId, ref strErrorMsg);
+                    return Compression.Convert(new Output { ReturnData = lstReferences, Message = strErrorMsg ?? string.Empty });
 
                 default:
                     return ServeStockReconciliation(arrParams, objSession);

@@ -84,6 +84,7 @@ namespace Focus.Tests.Web
             yield return new object[] { new object[] { CoreTransactionsMethods.SaveImportingPDCVouchers, new[] { new Focus.CoreTransaction.DataStructs.PDCDetails() }, arrDocs, objParams } };
             yield return new object[] { new object[] { CoreTransactionsMethods.DayEndInsert, new Focus.CoreTransaction.DataStructs.EOD(), true, 3, 2 } };
             yield return new object[] { new object[] { CoreTransactionsMethods.getEODExcelReportBytes, 3, 1, 1, 2 } };
+            yield return new object[] { new object[] { CoreTransactionsMethods.CheckReferences } };
         }
 
         [Theory]
