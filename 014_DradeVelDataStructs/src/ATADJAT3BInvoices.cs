@@ -9,6 +9,8 @@ namespace DradeVel.DataStructs
     /// </summary>
     public class ATADJAT3BInvoices
     {
+        // 016's GSTR2AW.cs (the not-available check): the row's version
+        public string sVersion { get; set; }
         public int MultiEntity { get; set; }
         public int iDate { get; set; }
         public string SalPurInvNo { get; set; }

@@ -9,6 +9,13 @@ namespace DradeVel.DataStructs
   /// </summary>
   public  class B2BIMPRCMInvoices
     {
+        // 016's GSTR2AW.cs (the not-available check): the TDS/TCS flags and version of a row, the voucher's
+        // number and date as its documents list keeps them
+        public int TDSApplicable { get; set; }
+        public int TCSApplicable { get; set; }
+        public string sVersion { get; set; }
+        public int iVch_No { get; set; }
+        public int VoucherDate { get; set; }
         // BLGSTR2B's rows: the voucher type (VDocTag, iVoucherType), place of supply and state code,
         // the document kind; the lines a failed check returns (products without their settings, invoices
         // with negative amounts)

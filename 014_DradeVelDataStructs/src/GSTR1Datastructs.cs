@@ -46,6 +46,10 @@ namespace DradeVel.DataStructs
     /// </summary>
     public partial class CDNRCDNURInvoices
     {
+        // 016's GSTR2AW.cs (the not-available check): the TDS/TCS flags and version of a row
+        public int TDSApplicable { get; set; }
+        public int TCSApplicable { get; set; }
+        public string sVersion { get; set; }
         // BLGSTR2B's rows: the voucher type (VDocTag, iVoucherType), place of supply and state code,
         // IGST charged (1), the document kind
         public int VDocTag { get; set; }
@@ -459,6 +463,11 @@ namespace DradeVel.DataStructs
 
     public partial class VoucherDocs
     {
+        // 016's GSTR2AW.cs (the not-available check): the voucher's type, number, date and number text
+        public int iVoucherType { get; set; }
+        public int iVoucherNo { get; set; }
+        public int iVoucherDate { get; set; }
+        public string VoucherNumber { get; set; }
         public int VoucherType { get; set; }
         // the voucher type's name and invoice number the annual return (BLGSTR9.2) keeps for its check
         public string VName { get; set; }

@@ -646,6 +646,19 @@ namespace DradeVel.DataStructs
 
     public class ValidateProduct
     {
+        // 016's GSTR2AW.cs (the not-available check): a line's HSN, party, document and
+        // rate per unit, gathered for the product check
+        public string HSNSAC { get; set; }
+        public int TypeofTaxpayers { get; set; }
+        public string BusinessType { get; set; }
+        public int iVoucherType { get; set; }
+        public string sInvoiceNo { get; set; }
+        public string sCustomerVendor { get; set; }
+        public string TransDate { get; set; }
+        public string sCustomerVendorCode { get; set; }
+        public string ProdType { get; set; }
+        public int iIndex { get; set; }
+        public string sRateUnitWiseTaxPer { get; set; }
         // BLGSTR2B's product check of a document line: category and type, HSN, invoice, units, product
         public int iCategory { get; set; }
         public int iType { get; set; }

@@ -7,6 +7,9 @@ namespace DradeVel.DataStructs
     /// </summary>
     public partial class VoucherMapping
     {
+        // 016's GSTR2AW.cs (the not-available check): the key it orders the sections by; nothing fills it,
+        // so the sections keep the order they were read in
+        public string sValue { get; set; }
         //GSTSections
         public int iSId { get; set; }
         /// <summary>

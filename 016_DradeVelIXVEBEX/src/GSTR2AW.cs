@@ -10,6 +10,7 @@ using Focus.TranSettings.BL;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.DataStructs;
 using Focus.Common.DataStructs;
+using BusinessType = DradeVel.DataStructs.SelectBusinessTypes;
 namespace DradeVel.IXVEBEX
 {
     public partial class GSTR2AW
@@ -202,9 +203,9 @@ namespace DradeVel.IXVEBEX
                     {
                         return null;
                     }
-                    lstGSTFieldsMapping = lstGSTFieldsMapping.GroupBy(x => new { x.sMappingFld, x.sRetrunName, x.sSectionName }).Select(x => new GSTFieldsMapping { sRetrunName = x.Key.sRetrunName, sSectionName = x.Key.sSectionName, sMappingFld = x.Key.sMappingFld, sColumn = x.Select(x1 => x1.sColumn != null ? x1.sColumn : "").Aggregate((i1, j1) => i1 + "," + j1.ToString()) }).ToList();
-                    lstGSTRB2BTotal = lstGSTRB2BTotal.Concat(lstGSTFieldsMapping.Where(p => p.sMappingFld == "crt" || p.sMappingFld == "camt" || p.sMappingFld == "samt" || p.sMappingFld == "srt" || p.sMappingFld == "csamt" || p.sMappingFld == "csrt" || p.sMappingFld == "iamt" || p.sMappingFld == "irt" || p.sMappingFld == "txval" || p.sMappingFld == "roundoff" || p.sMappingFld == "AdditionalCharges" || p.sMappingFld == "Discount" || p.sMappingFld == "CESValue" || p.sMappingFld == "CESRateUnits" || p.sMappingFld == "CESValueSpecificForm26A")).ToList();
-                    if (lstSalVReturns.Where(x => x.iMasterid == iVoucherType).Count() > 0)
+                    lstGSTFieldsMapping = lstGSTFieldsMapping.GroupBy(x => new { x.sParameterName, x.sRetrunName, x.sSectionName }).Select(x => new GSTFieldsMapping { sRetrunName = x.Key.sRetrunName, sSectionName = x.Key.sSectionName, sParameterName = x.Key.sParameterName, sColumn = x.Select(x1 => x1.sColumn != null ? x1.sColumn : "").Aggregate((i1, j1) => i1 + "," + j1.ToString()) }).ToList();
+                    lstGSTRB2BTotal = lstGSTRB2BTotal.Concat(lstGSTFieldsMapping.Where(p => p.sParameterName == "crt" || p.sParameterName == "camt" || p.sParameterName == "samt" || p.sParameterName == "srt" || p.sParameterName == "csamt" || p.sParameterName == "csrt" || p.sParameterName == "iamt" || p.sParameterName == "irt" || p.sParameterName == "txval" || p.sParameterName == "roundoff" || p.sParameterName == "AdditionalCharges" || p.sParameterName == "Discount" || p.sParameterName == "CESValue" || p.sParameterName == "CESRateUnits" || p.sParameterName == "CESValueSpecificForm26A")).ToList();
+                    if (lstSalVReturns.Where(x => x.ID == iVoucherType).Count() > 0)
                     {
                         if (!string.IsNullOrEmpty(sCustAliasName))
                         {
@@ -240,7 +241,7 @@ namespace DradeVel.IXVEBEX
                                 sCustFilterQry += " and tCore_Data_" + iYearID.ToString() + ".iBookNo =" + sCustAliasName;
                             }
                         }
-                        if (lstPurVReturns.Where(x => x.iMasterid == iVoucherType).Count() == 0)
+                        if (lstPurVReturns.Where(x => x.ID == iVoucherType).Count() == 0)
                         {
                             if (!string.IsNullOrEmpty(sProdAliasName))
                             {
@@ -308,9 +309,9 @@ namespace DradeVel.IXVEBEX
                             lstGSTFieldsMappingBKInvoice = lstGSTFieldsMapping.ToList();
                             if (lstGSTFieldsMappingBKInvoice != null && lstGSTFieldsMappingBKInvoice.Count() > 0)
                             {
-                                if (lstGSTFieldsMappingBKInvoice.Where(x => x.sMappingFld == "InvoiceNumber" && (x.sColumn != null && x.sColumn.Trim() != "")).Count() > 0)
+                                if (lstGSTFieldsMappingBKInvoice.Where(x => x.sParameterName == "InvoiceNumber" && (x.sColumn != null && x.sColumn.Trim() != "")).Count() > 0)
                                 {
-                                    var sInvoiceNumberMappingFld = lstGSTFieldsMappingBKInvoice.Where(x => x.sMappingFld == "InvoiceNumber" && (x.sColumn != null && x.sColumn.Trim() != "")).ToList()[0].sColumn;
+                                    var sInvoiceNumberMappingFld = lstGSTFieldsMappingBKInvoice.Where(x => x.sParameterName == "InvoiceNumber" && (x.sColumn != null && x.sColumn.Trim() != "")).ToList()[0].sColumn;
                                     if (!string.IsNullOrEmpty(sInvoiceNumberMappingFld))
                                     {
                                         sBodyColumns += " ,ISNULL(theader." + sInvoiceNumberMappingFld + ", '') BillNo,CASE WHEN(ISNULL(theader." + sInvoiceNumberMappingFld + ", '') <> '') THEN 1 ELSE 0 END as ValidBillNo";
@@ -327,9 +328,9 @@ namespace DradeVel.IXVEBEX
                                     sBodyColumns += " ,'' BillNo,0 ValidBillNo";
                                 }
 
-                                if (lstGSTFieldsMappingBKInvoice.Where(x => x.sMappingFld == "InvoiceDate" && (x.sColumn != null && x.sColumn.Trim() != "")).Count() > 0)
+                                if (lstGSTFieldsMappingBKInvoice.Where(x => x.sParameterName == "InvoiceDate" && (x.sColumn != null && x.sColumn.Trim() != "")).Count() > 0)
                                 {
-                                    var sInvoiceDateMappingFld = lstGSTFieldsMappingBKInvoice.Where(x => x.sMappingFld == "InvoiceDate" && (x.sColumn != null && x.sColumn.Trim() != "")).ToList()[0].sColumn;
+                                    var sInvoiceDateMappingFld = lstGSTFieldsMappingBKInvoice.Where(x => x.sParameterName == "InvoiceDate" && (x.sColumn != null && x.sColumn.Trim() != "")).ToList()[0].sColumn;
                                     if (!string.IsNullOrEmpty(sInvoiceDateMappingFld))
                                     {
                                         sBodyColumns += " , (CONVERT(VARCHAR(10), dbo.fGST_IntToDate(theader." + sInvoiceDateMappingFld + "), 105)) BillDate";
@@ -356,9 +357,9 @@ namespace DradeVel.IXVEBEX
                         {
                             sBodyColumns += " ,1 ValidPlaceofSupply,ISNULL(theader.IsIGST, 0) IsIGST,CASE WHEN(ISNULL(theader.IsIGST, 0) = 1) THEN 1 ELSE 0 END as ValidIsIGST ";
                             sBodyColumns1 += " ,theader.IsIGST";
-                            if (lstGSTFieldsMapping.Where(x => x.sMappingFld == "BillofEntryNo" && (x.sColumn != null && x.sColumn.Trim() != "")).Count() > 0)
+                            if (lstGSTFieldsMapping.Where(x => x.sParameterName == "BillofEntryNo" && (x.sColumn != null && x.sColumn.Trim() != "")).Count() > 0)
                             {
-                                var sBillofEntryNoMappingFld = lstGSTFieldsMapping.Where(x => x.sMappingFld == "BillofEntryNo" && (x.sColumn != null && x.sColumn.Trim() != "")).ToList()[0].sColumn;
+                                var sBillofEntryNoMappingFld = lstGSTFieldsMapping.Where(x => x.sParameterName == "BillofEntryNo" && (x.sColumn != null && x.sColumn.Trim() != "")).ToList()[0].sColumn;
                                 if (!string.IsNullOrEmpty(sBillofEntryNoMappingFld))
                                 {
                                     sBodyColumns += " ,ISNULL(theader." + sBillofEntryNoMappingFld + ", '') BillofEntryNo, CASE WHEN(ISNULL(theader." + sBillofEntryNoMappingFld + ", '') <> '') THEN 1 ELSE 0 END as ValidBillofEntryNo ";
@@ -374,9 +375,9 @@ namespace DradeVel.IXVEBEX
                                 sBodyColumns += " ,'' BillofEntryNo,0 ValidBillofEntryNo";
                             }
 
-                            if (lstGSTFieldsMapping.Where(x => x.sMappingFld == "BillofEntryDate" && (x.sColumn != null && x.sColumn.Trim() != "")).Count() > 0)
+                            if (lstGSTFieldsMapping.Where(x => x.sParameterName == "BillofEntryDate" && (x.sColumn != null && x.sColumn.Trim() != "")).Count() > 0)
                             {
-                                var sBillofEntryDateMappingFld = lstGSTFieldsMapping.Where(x => x.sMappingFld == "BillofEntryDate" && (x.sColumn != null && x.sColumn.Trim() != "")).ToList()[0].sColumn;
+                                var sBillofEntryDateMappingFld = lstGSTFieldsMapping.Where(x => x.sParameterName == "BillofEntryDate" && (x.sColumn != null && x.sColumn.Trim() != "")).ToList()[0].sColumn;
                                 if (!string.IsNullOrEmpty(sBillofEntryDateMappingFld))
                                 {
                                     sBodyColumns += " , (CONVERT(VARCHAR(10), dbo.fGST_IntToDate(theader." + sBillofEntryDateMappingFld + "), 105)) BillofEntryDate";
@@ -392,9 +393,9 @@ namespace DradeVel.IXVEBEX
                                 sBodyColumns += " ,'' BillofEntryDate";
                             }
 
-                            if (lstGSTFieldsMapping.Where(x => x.sMappingFld == "BillofEntryValue" && (x.sColumn != null && x.sColumn.Trim() != "")).Count() > 0)
+                            if (lstGSTFieldsMapping.Where(x => x.sParameterName == "BillofEntryValue" && (x.sColumn != null && x.sColumn.Trim() != "")).Count() > 0)
                             {
-                                var sBillofEntryValueMappingFld = lstGSTFieldsMapping.Where(x => x.sMappingFld == "BillofEntryValue" && (x.sColumn != null && x.sColumn.Trim() != "")).ToList()[0].sColumn;
+                                var sBillofEntryValueMappingFld = lstGSTFieldsMapping.Where(x => x.sParameterName == "BillofEntryValue" && (x.sColumn != null && x.sColumn.Trim() != "")).ToList()[0].sColumn;
                                 if (!string.IsNullOrEmpty(sBillofEntryValueMappingFld))
                                 {
                                     sBodyColumns += " ,CAST(ISNULL(theader." + sBillofEntryValueMappingFld + ", 0) as decimal(20,2)) BillofEntryVal,CASE WHEN(ISNULL(theader." + sBillofEntryValueMappingFld + ", 0) > 0) THEN 1 ELSE 0 END as ValidBillofEntryVal ";
@@ -419,9 +420,9 @@ namespace DradeVel.IXVEBEX
                         sBodyColumns1 += " ,theader.BillDate";
                     }
 
-                    lstGSTFieldsMapping = lstGSTFieldsMapping.GroupBy(x => x.sMappingFld).Select(x => new GSTFieldsMapping { sRetrunName = x.Select(y => y.sRetrunName).FirstOrDefault(), sSectionName = x.Select(y => y.sSectionName).FirstOrDefault(), sMappingFld = x.Key, sColumn = x.Select(x1 => x1.sColumn != null ? x1.sColumn : "").Aggregate((i1, j1) => i1 + "," + j1.ToString()) }).ToList();
+                    lstGSTFieldsMapping = lstGSTFieldsMapping.GroupBy(x => x.sParameterName).Select(x => new GSTFieldsMapping { sRetrunName = x.Select(y => y.sRetrunName).FirstOrDefault(), sSectionName = x.Select(y => y.sSectionName).FirstOrDefault(), sParameterName = x.Key, sColumn = x.Select(x1 => x1.sColumn != null ? x1.sColumn : "").Aggregate((i1, j1) => i1 + "," + j1.ToString()) }).ToList();
                     List<string> lstNillCheckCols = new List<string> { "crt", "camt", "srt", "samt", "irt", "iamt", "csrt", "csamt", "txval", "roundoff", "OtherCharges", "Discount", "CesNonAdVal", "StateCes", "StateCesNonAdvlAmt" };
-                    lstGSTFieldsMapping = lstGSTFieldsMapping.Where(x => lstNillCheckCols.Contains(x.sMappingFld)).ToList();
+                    lstGSTFieldsMapping = lstGSTFieldsMapping.Where(x => lstNillCheckCols.Contains(x.sParameterName)).ToList();
                     if (!(lstGSTFieldsMapping.Count > 0))
                     {
                         return null;
