@@ -26,6 +26,18 @@ namespace DradeVel.IXVEBEX
         /// sDependentParamList, iAggregateTurnover and bValreNix are handed on by the controller
         /// but no table uses them.
         /// </summary>
+        /// <summary>
+        /// The export's notes (GSTR4OfflineNotes), their JSON texts put in form by .4's
+        /// UpdateCDNRInvoicesForJson/UpdateCDNURInvoicesForJson.
+        /// </summary>
+        public static GSTR4OfflineNotes BuildNotes(List<CDNRCDNURInvoices> lstNotes, List<TelbeDex.ATADJInvoices> lstAT, List<TelbeDex.ATADJInvoices> lstATADJ, int iPrefPlaceofSupply)
+        {
+            GSTR4OfflineNotes objNotes = GSTR4OfflineNotes.Build(lstNotes, lstAT, lstATADJ, iPrefPlaceofSupply);
+            objNotes.CDNRJson.ForEach(UpdateCDNRInvoicesForJson);
+            objNotes.CDNURJson.ForEach(UpdateCDNURInvoicesForJson);
+            return objNotes;
+        }
+
         public string UploadExcelDataToOfflineTool(bool bValreNix, int iCompanyId, int iYear, string sQuarter, string sSEDateQry, GSTPreferences objPref, List<GSTR1Filter> lstFilter, string sCustFilterQry, int iMultiEntity, int iPrefPlaceofSupply, bool bDoNotExportProduct, string sPrefGSTIN, string sMultiCompanyName, string sMultiEntityParameter, int iOutput, ref string sDependentParamList, int iEnableCrDrBodyFldsQuery, int iAggregateTurnover)
         {
             string sLogFileName = "GSTR4Upload_" + DateTime.Now.ToString("ddMMyyyy") + ".log";
@@ -38,9 +50,7 @@ namespace DradeVel.IXVEBEX
                 if (objBooks.Purchases.Count == 0 && objBooks.Sales.Count == 0 && objBooks.Notes.Count == 0 && objBooks.AT.Count == 0 && objBooks.ATADJ.Count == 0) return string.Empty;
 
                 GSTR4OfflineSections objSec = GSTR4OfflineSections.Build(objBooks.Purchases, objBooks.Sales, iPrefPlaceofSupply, objPref.iTypeofTaxPayer);
-                GSTR4OfflineNotes objNotes = GSTR4OfflineNotes.Build(objBooks.Notes, objBooks.AT, objBooks.ATADJ, iPrefPlaceofSupply);
-                objNotes.CDNRJson.ForEach(UpdateCDNRInvoicesForJson);
-                objNotes.CDNURJson.ForEach(UpdateCDNURInvoicesForJson);
+                GSTR4OfflineNotes objNotes = BuildNotes(objBooks.Notes, objBooks.AT, objBooks.ATADJ, iPrefPlaceofSupply);
                 string sSaveUploadPath = AppDomain.CurrentDomain.BaseDirectory.ToString() + "GSTR4 Upload";
                 if (!Directory.Exists(sSaveUploadPath)) Directory.CreateDirectory(sSaveUploadPath);
                 string sFileName = Path.Combine(sSaveUploadPath, sQuarter + "_" + iYear + "_" + DateTime.Now.ToString("HHmmss") + "_" + sPrefGSTIN);

@@ -56,7 +56,7 @@ namespace Focus.Tests.GST
         // The web export's notes: purchase notes only, a registered supplier's in CDNR (value
         // rebuilt from its parts, supply type from the place of supply), an unregistered
         // purchase's (PurType 1) in CDNUR; their JSON texts put in form by GSTR4OfflineW.4's rules,
-        // as the export does.
+        // through the export's own step (GSTR4OfflineW.BuildNotes).
         [Fact]
         public void PurchaseNotesSplitIntoRegisteredAndUnregistered()
         {
@@ -66,9 +66,7 @@ namespace Focus.Tests.GST
                 new CDNRCDNURInvoices { Document = "DN-Purchase", BusinessType = "B2B", PurType = 1, InvNo = "N2", iPlaceofSupply = 27, TaxableValue = 50, IGST = 6, Rate = 12, DocType = "Debit", PreGST = "No", iStatus = 1 },
                 new CDNRCDNURInvoices { Document = "CN-Sales", BusinessType = "B2B", GSTIN = "29AAACA1234A1Z5", InvNo = "S1", TaxableValue = 10, iStatus = 1 }
             };
-            GSTR4OfflineNotes n = GSTR4OfflineNotes.Build(notes, new List<TelbeDex.ATADJInvoices>(), new List<TelbeDex.ATADJInvoices>(), 29);
-            n.CDNRJson.ForEach(DradeVel.IXVEBEX.GSTR4OfflineW.UpdateCDNRInvoicesForJson);
-            n.CDNURJson.ForEach(DradeVel.IXVEBEX.GSTR4OfflineW.UpdateCDNURInvoicesForJson);
+            GSTR4OfflineNotes n = DradeVel.IXVEBEX.GSTR4OfflineW.BuildNotes(notes, new List<TelbeDex.ATADJInvoices>(), new List<TelbeDex.ATADJInvoices>(), 29);
             Assert.Equal(118, n.CDNRJson.Single().val, 6);
             Assert.Equal("INTRA", n.CDNRJson.Single().sply_ty);
             Assert.Equal("C", n.CDNRJson.Single().ntty);
