@@ -5,7 +5,8 @@ namespace TelbeDex
     /// and sets and no row type held: the original invoice an amendment replaces and whether the
     /// original was to a registered party; the invoice's type (3: to a consumer), whether its party
     /// is registered (1, or no value), the party's country and the product's GST category (Nil,
-    /// Non-GST, Exempted) that pick the B2CL lines. Nothing in the sources fills them.
+    /// Non-GST, Exempted) that pick the B2CL lines, the row's ProdCategory under another name. Nothing
+    /// in the sources fills the others.
     /// </summary>
     public partial class B2BB2CEXPInvoices
     {
@@ -16,6 +17,6 @@ namespace TelbeDex
         public int InvoiceType { get; set; }
         public int? IsRegistered { get; set; }
         public string OrgCountry { get; set; }
-        public string ProductCategory { get; set; }
+        public string ProductCategory { get => ProdCategory; set => ProdCategory = value; }
     }
 }
