@@ -658,7 +658,7 @@ namespace DradeVel.UI
         }
 
         /// <summary>
-        /// Reads the version of DradeVel.UI.dll from the application base directory without
+        /// Reads the version of Focus.Company.UI.exe (which holds DradeVel.UI's classes) from the application base directory without
         /// loading the assembly. It returns an empty string if the file is missing or unreadable.
         /// </summary>
         public string GetVersionFromDll()
@@ -666,7 +666,7 @@ namespace DradeVel.UI
             try
             {
                 string assemblyPath = AppDomain.CurrentDomain.BaseDirectory.ToString();
-                string dllFilePath = assemblyPath + "DradeVel.UI.dll";
+                string dllFilePath = assemblyPath + "Focus.Company.UI.exe";
                 System.Reflection.AssemblyName an = System.Reflection.AssemblyName.GetAssemblyName(dllFilePath);
                 string version = an.Version.ToString();
                 return version;
