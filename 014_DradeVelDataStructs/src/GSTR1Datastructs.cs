@@ -463,11 +463,12 @@ namespace DradeVel.DataStructs
 
     public partial class VoucherDocs
     {
-        // 016's GSTR2AW.cs (the not-available check): the voucher's type, number, date and number text
-        public int iVoucherType { get; set; }
+        // 016's GSTR2AW.cs (the not-available check): the voucher's type and number text (the names VoucherType
+        // and VoucherNo hold), its number and date
+        public int iVoucherType { get => VoucherType; set => VoucherType = value; }
         public int iVoucherNo { get; set; }
         public int iVoucherDate { get; set; }
-        public string VoucherNumber { get; set; }
+        public string VoucherNumber { get => VoucherNo; set => VoucherNo = value; }
         public int VoucherType { get; set; }
         // the voucher type's name and invoice number the annual return (BLGSTR9.2) keeps for its check
         public string VName { get; set; }

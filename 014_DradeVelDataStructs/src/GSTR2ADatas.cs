@@ -647,12 +647,12 @@ namespace DradeVel.DataStructs
     public class ValidateProduct
     {
         // 016's GSTR2AW.cs (the not-available check): a line's HSN (the HSN the check reads), party,
-        // document and rate per unit, gathered for the product check
+        // document (sInvNo) and rate per unit, gathered for the product check
         public string HSNSAC { get => HSN; set => HSN = value; }
         public int TypeofTaxpayers { get; set; }
         public string BusinessType { get; set; }
         public int iVoucherType { get; set; }
-        public string sInvoiceNo { get; set; }
+        public string sInvoiceNo { get => sInvNo; set => sInvNo = value; }
         public string sCustomerVendor { get; set; }
         public string TransDate { get; set; }
         public string sCustomerVendorCode { get; set; }
