@@ -245,7 +245,7 @@ namespace Focus.CreditManagement.BL
                             InterestPeriod = Convert.ToInt32(dr["iInterestPeriod"]),
                             InterestRate = Convert.ToDecimal(dr["dInterestRate"]),
                             InterestAccount = Convert.ToInt32(dr["iInterestAccount"]),
-                            AdditionalCharges = Convert.ToInt32(dr["dAdditionalCharges"]),
+                            AdditionalCharges = Convert.ToDecimal(dr["dAdditionalCharges"]),
                             AdditionalChargesAccount = Convert.ToInt32(dr["iAdditionalChargesAccount"]),
                             ConfirmBeforePosting = Convert.ToBoolean(dr["bConfirmBeforePosting"])
                         });
@@ -493,7 +493,7 @@ namespace Focus.CreditManagement.BL
                             InterestPeriod = Convert.ToInt32(dr["iInterestPeriod"]),
                             InterestRate = Convert.ToDecimal(dr["dInterestRate"]),
                             InterestAccount = Convert.ToInt32(dr["iInterestAccount"]),
-                            AdditionalCharges = Convert.ToInt32(dr["dAdditionalCharges"]),
+                            AdditionalCharges = Convert.ToDecimal(dr["dAdditionalCharges"]),
                             AdditionalChargesAccount = Convert.ToInt32(dr["iAdditionalChargesAccount"]),
                             ConfirmBeforePosting = Convert.ToBoolean(dr["bConfirmBeforePosting"]),
                             ApplyFrom = Convert.ToInt32(dr["iApplyFrom"]),
