@@ -8,7 +8,7 @@ namespace DradeVel.UI
     public partial class ClsDradeVel
     {
         /// <summary>
-        /// The running program's version (its entry assembly's, as GetVersionFromDll reads DradeVel.UI.dll's);
+        /// The running program's version (its entry assembly's, as GetVersionFromDll reads Focus.Company.UI.exe's);
         /// empty when there is no entry assembly.
         /// </summary>
         public string GetVersionOfApplication()
