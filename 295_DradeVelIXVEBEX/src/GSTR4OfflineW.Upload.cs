@@ -14,6 +14,18 @@ namespace DradeVel.IXVEBEX
     public partial class GSTR4OfflineW
     {
         /// <summary>
+        /// The export's notes (GSTR4OfflineNotes), their JSON texts put in form by .4's
+        /// UpdateCDNRInvoicesForJson/UpdateCDNURInvoicesForJson.
+        /// </summary>
+        public static GSTR4OfflineNotes BuildNotes(List<CDNRCDNURInvoices> lstNotes, List<TelbeDex.ATADJInvoices> lstAT, List<TelbeDex.ATADJInvoices> lstATADJ, int iPrefPlaceofSupply)
+        {
+            GSTR4OfflineNotes objNotes = GSTR4OfflineNotes.Build(lstNotes, lstAT, lstATADJ, iPrefPlaceofSupply);
+            objNotes.CDNRJson.ForEach(UpdateCDNRInvoicesForJson);
+            objNotes.CDNURJson.ForEach(UpdateCDNURInvoicesForJson);
+            return objNotes;
+        }
+
+        /// <summary>
         /// Reads the quarter's lines of the mapped vouchers (295's GSTR4OfflineBooks), builds the
         /// utility's tables (GSTR4OfflineSections, GSTR4OfflineNotes) and writes the template (the
         /// "GST Template" folder's GSTR_4_Offline_Utility_v3.0.xls) when iOutput is 1 or the JSON
@@ -26,18 +38,6 @@ namespace DradeVel.IXVEBEX
         /// sDependentParamList, iAggregateTurnover and bValreNix are handed on by the controller
         /// but no table uses them.
         /// </summary>
-        /// <summary>
-        /// The export's notes (GSTR4OfflineNotes), their JSON texts put in form by .4's
-        /// UpdateCDNRInvoicesForJson/UpdateCDNURInvoicesForJson.
-        /// </summary>
-        public static GSTR4OfflineNotes BuildNotes(List<CDNRCDNURInvoices> lstNotes, List<TelbeDex.ATADJInvoices> lstAT, List<TelbeDex.ATADJInvoices> lstATADJ, int iPrefPlaceofSupply)
-        {
-            GSTR4OfflineNotes objNotes = GSTR4OfflineNotes.Build(lstNotes, lstAT, lstATADJ, iPrefPlaceofSupply);
-            objNotes.CDNRJson.ForEach(UpdateCDNRInvoicesForJson);
-            objNotes.CDNURJson.ForEach(UpdateCDNURInvoicesForJson);
-            return objNotes;
-        }
-
         public string UploadExcelDataToOfflineTool(bool bValreNix, int iCompanyId, int iYear, string sQuarter, string sSEDateQry, GSTPreferences objPref, List<GSTR1Filter> lstFilter, string sCustFilterQry, int iMultiEntity, int iPrefPlaceofSupply, bool bDoNotExportProduct, string sPrefGSTIN, string sMultiCompanyName, string sMultiEntityParameter, int iOutput, ref string sDependentParamList, int iEnableCrDrBodyFldsQuery, int iAggregateTurnover)
         {
             string sLogFileName = "GSTR4Upload_" + DateTime.Now.ToString("ddMMyyyy") + ".log";
