@@ -91,15 +91,16 @@ namespace DradeVel.BL
                 if (dt != null) objBooks.Sales.AddRange(objBLGen.ConvertToList<B2BB2CEXPInvoices>(dt));
                 if (!string.IsNullOrEmpty(sError)) logError(objVM.sVoucherName + " : " + sError);
             }
+            // The delivery notes' period and tag condition, the same for each voucher type.
+            string sWhr = sSEDateQry;
+            if (!string.IsNullOrEmpty(sTagMasterIds))
+            {
+                string sTagIds = new string(sTagMasterIds.Where(ch => char.IsDigit(ch) || ch == ',' || ch == ' ' || ch == '-').ToArray());
+                sWhr = sWhr + " and tCore_Data_" + GetiYearID.iYearID + ".iFaTag in (" + sTagIds + ")";
+            }
             foreach (VoucherMapping objDN in lstDN.GroupBy(x => x.iVoucherType).Select(y => y.First()))
             {
                 // The voucher type goes to GetGSTR1ExcelDocsData as its @iVoucherType parameter.
-                string sWhr = sSEDateQry;
-                if (!string.IsNullOrEmpty(sTagMasterIds))
-                {
-                    string sTagIds = new string(sTagMasterIds.Where(ch => char.IsDigit(ch) || ch == ',' || ch == ' ' || ch == '-').ToArray());
-                    sWhr = sWhr + " and tCore_Data_" + GetiYearID.iYearID + ".iFaTag in (" + sTagIds + ")";
-                }
                 string sError = string.Empty;
                 List<ExcelDocsCount> lstDC = objBLG1.GetGSTR1ExcelDocsData(iCompId, 1, objDN.iVoucherType, sWhr, ref sError) ?? new List<ExcelDocsCount>();
                 objBooks.DeliveryDocs.AddRange(GSTR1DocSeries.GetVoucherPrefixDocs(lstDC.Where(x => x.VoucherName.StartsWith("DCJW")).ToList(), "Delivery Challan for job work"));
