@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -8,8 +7,6 @@ using System.Windows.Input;
 using FControls;
 using Focus.Common.DataStructs;
 using DradeVel.BL;
-using DradeVel.DataStructs;
-using TelsaRix.Schema.Models.GSTR1;
 
 namespace DradeVel.UI
 {
