@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Businesstype = DradeVel.DataStructs.SelectBusinessTypes;
 
 namespace DradeVel.IXVEBEX
 {

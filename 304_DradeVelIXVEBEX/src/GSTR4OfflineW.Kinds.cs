@@ -6,7 +6,8 @@ namespace DradeVel.IXVEBEX
     /// ToString() is the text the rows carry; the product categories are the rows' own texts
     /// ("Non-GST", as .4's other checks write them), the taxpayer types the numbers GSTR1OfflineW's
     /// FillB2CData tells apart (13 unregistered persons, 10 exports, 8 SEZ as TypeofTaxpayer
-    /// has it, 14 the other type of that branch).
+    /// has it, 14 the other type of that branch). Its Businesstype is DradeVel.DataStructs'
+    /// SelectBusinessTypes (an alias line in .4).
     /// </summary>
     public partial class GSTR4OfflineW
     {
@@ -25,8 +26,6 @@ namespace DradeVel.IXVEBEX
             public const int UnregisteredPersons = 13;
             public const int Composition = 14;
         }
-
-        public enum Businesstype { B2B, B2C, EXP }
 
         public enum BillType { Amendment }
 

@@ -2,7 +2,8 @@ namespace DradeVel.DataStructs
 {
     /// <summary>
     /// A voucher's business type as its BusinessTypes field stores it (0 B2B, 1 B2C, 2 EXP, 3 IMP, as 013's preferences list it).
-    /// 015's ClsDradeVel.31 names it so; 016's GSTR2AW.cs names it BusinessType (an alias line there).
+    /// 015's ClsDradeVel.31 names it so; 016's GSTR2AW.cs names it BusinessType, GSTR4OfflineW.4 Businesstype
+    /// (an alias line in each).
     /// </summary>
     public enum SelectBusinessTypes
     {
