@@ -7,8 +7,8 @@ namespace DradeVel.BL
 {
     /// <summary>
     /// The documents-issued section's series that the GSTR-1 screen (015's grdMainGSTR1.8), the
-    /// offline export (GSTR1OfflineBooks: the window and the web) and 016's web GSTR-1 count (g1;
-    /// moved from the screen so that the web part, which loads no WPF class, counts them alike).
+    /// offline export (GSTR1OfflineBooks: the window and the web) and 016's web GSTR-1 count (here, not in
+    /// the screen, so that the web part, which loads no WPF class, counts them alike).
     /// </summary>
     public static class GSTR1DocSeries
     {

@@ -8,7 +8,7 @@ using BL = DradeVel.BL;
 namespace DradeVel.UI
 {
     /// <summary>
-    /// The GSTR-1 screen's tag look-up, which no piece holds; it waits with the screen (g1).
+    /// The GSTR-1 screen's tag look-up, which no piece holds; it waits with the screen.
     /// </summary>
     public partial class grdMainGSTR1 : System.Windows.Controls.Grid
     {

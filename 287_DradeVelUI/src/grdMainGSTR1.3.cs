@@ -12,7 +12,7 @@ namespace DradeVel.UI
 {
     /// <summary>
     /// The GSTR-1 screen's grid, selection and upload members that its pieces call and no piece
-    /// holds; they wait with the screen (g1).
+    /// holds; they wait with the screen.
     /// </summary>
     public partial class grdMainGSTR1 : System.Windows.Controls.Grid
     {

@@ -13,7 +13,7 @@ namespace DradeVel.UI
 {
     /// <summary>
     /// The GSTR-1 screen's members that its pieces call and no piece holds: the month/quarter
-    /// switch, the organisation of the upload's exempt totals and the books' data loader (g1).
+    /// switch, the organisation of the upload's exempt totals and the books' data loader.
     /// </summary>
     public partial class grdMainGSTR1 : System.Windows.Controls.Grid
     {
