@@ -1684,7 +1684,7 @@ Convert.ToInt32(strComText);
             }
             else
             {
-                ((TextBlock)objAdvGrid.lblConjunction.Content).Text = "WHERE";
+                ((TextBlock)objAdvGrid.lblConjunction.Content).Text = ((TextBlock)objAdvGrid.lblConjunction.Content).Text.Contains("(") ? "WHERE(" : "WHERE";
                 ArrangeRowsOfGrid(ref grd);
             }
         }

@@ -1356,7 +1356,7 @@ namespace FControls
                 ArrangeRowsOfGrid(ref grd);
                 return;
             }
-            ((TextBlock)objowAdvFilter.lblConjunction.Content).Text = "WHERE";
+            ((TextBlock)objowAdvFilter.lblConjunction.Content).Text = ((TextBlock)objowAdvFilter.lblConjunction.Content).Text.Contains("(") ? "WHERE(" : "WHERE";
             ArrangeRowsOfGrid(ref grd);
         }        
         #endregion Public Methods
