@@ -1435,7 +1435,7 @@ namespace FControls
                                 tempCompare = strOper;
                                 strComText = "";
                             }
-                            else if (tempOperator == "LIKE" || tempOperator == "NOT LIKE" || tempOperator == "LIKE LOWER('%")
+                            else if (strOper == "Begin With" || strOper == "Does Not Begin With" || strOper == "Contains")
                             {
                                 tempCompare = strOper;
                                 strComText = ((TextBlock)obj.lblCompareText.Content).Text;

@@ -1098,7 +1098,7 @@ namespace FControls
                         txtCompareWith = Tag.SelectedOperator;//Added for bugid:58
                         txtCompareValue = "";
                     }
-                    else if (strOperator == "LIKE" || strOperator == "NOT LIKE" || strOperator == "LIKE LOWER('%")
+                    else if (Tag.SelectedOperator == "Begin With" || Tag.SelectedOperator == "Does Not Begin With" || Tag.SelectedOperator == "Contains")
                     {
                         txtCompareWith = Tag.SelectedOperator;//Added for bugid:43165,57520
                         txtCompareValue = ((TextBlock)Tag.lblCompareText.Content).Text;
