@@ -31,7 +31,7 @@ namespace FControls
 
         public CPayrollVenueGrid()
         {
-            this.Background = Brushes.White;
+            this.Background = Brushes.Black;
             ShowGridLines = false;
             
             pn = new Pen(brForeGround, 1);
