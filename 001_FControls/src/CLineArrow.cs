@@ -187,9 +187,8 @@ namespace FControls
             X2 = To.X;
             Y2 = To.Y;//重新设置
             double k;
-            // A vertical line has no finite slope, so k is forced to 1. The 19-unit pull-back then
-            // runs diagonally, about 13.4 units along each axis, instead of straight along the
-            // line.
+            // A vertical line has no finite slope, so k is forced to 1 here. Its 19-unit pull-back
+            // is then set straight along the Y axis after the general case below.
             if (X2 == X1)
                 k = 1;
             else
@@ -211,6 +210,11 @@ namespace FControls
 
                 ePoint.X = X2 + 19 / Math.Sqrt(1 + k * k);
                 ePoint.Y = Y2 + 19 * k / Math.Sqrt(1 + k * k);
+            }
+            if (X2 == X1)
+            {
+                sPoint = new System.Windows.Point(X1, Y1 + 19 * Math.Sign(Y2 - Y1));
+                ePoint = new System.Windows.Point(X2, Y2 - 19 * Math.Sign(Y2 - Y1));
             }
             double sint, cost;
             // theta points from the end back toward the start, so the head's barbs lie behind the
