@@ -28,10 +28,13 @@ namespace FControls
             //Convert the Object into our custom LinkControl object.
             LinkControl _uc = sender as LinkControl;
             
-            // Every change to BodyId reloads data from the server; the new data is drawn on the
-            // next render.
+            // Every change to BodyId reloads data from the server; the control is then redrawn
+            // with the new data.
             if (e.NewValue != null)
+            {
                 _uc.LoadLinkData();
+                _uc.InvalidateVisual();
+            }
         }
 
         public int BodyId
@@ -116,7 +119,7 @@ namespace FControls
 
             m_arrNodeArea = new List<IdNamePair>();
 
-            if (m_arrLinkData != null)
+            if (m_arrLinkData != null && m_arrLinkData.Length > 0)
             {
                 // Levels are taken as zero based: the highest level plus one is the column count.
                 // Max throws on an empty array.
