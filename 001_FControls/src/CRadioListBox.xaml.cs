@@ -186,7 +186,7 @@ namespace FControls
                         }
                     }
                     else
-                    if (m_objSelectedValue == m_radio.Tag)
+                    if (object.Equals(m_objSelectedValue, m_radio.Tag))
                     {
                         m_radio.IsChecked = true;
                     }
@@ -394,10 +394,10 @@ namespace FControls
                     }
                 }
 
-                // The value is read through SelectedValuePath only for an array source. m_pInfo[0]
-                // is resolved only when both paths are set. Any other source uses the item itself
-                // as the value.
-                if (m_objItemsSource != null && m_objItemsSource is System.Array && !String.IsNullOrEmpty(this.SelectedValuePath))
+                // The value is read through SelectedValuePath only for an array source with both
+                // paths set, since m_pInfo[0] is resolved only then. Any other source uses the item
+                // itself as the value.
+                if (m_objItemsSource != null && m_objItemsSource is System.Array && !String.IsNullOrEmpty(this.SelectedValuePath) && !String.IsNullOrEmpty(this.DisplayMemberPath))
                 {
                     m_objSelectedValue = m_pInfo[0].GetValue(m_objSelectedItem, null);
                 }
@@ -459,7 +459,12 @@ namespace FControls
                         else
                         {
                             obj = be.DataItem;
-                            pi = be.DataItem.GetType().GetProperty(be.ParentBinding.Path.Path);
+                            path = be.ParentBinding.Path.Path.Split('.');
+                            for (int j = 0; j < path.Length - 1; j++)
+                            {
+                                obj = obj.GetType().GetProperty(path[j]).GetValue(obj, null);
+                            }
+                            pi = obj.GetType().GetProperty(path[path.Length - 1]);
                         }
 
                         // Convert.ToByte throws OverflowException for an index outside 0 to 255.
@@ -702,7 +707,18 @@ namespace FControls
         public ObservableCollection<object> Items
         {
             get { return m_ocOItems; }
-            set { m_ocOItems = value; }
+            set
+            {
+                if (m_ocOItems != null)
+                {
+                    m_ocOItems.CollectionChanged -= Items_CollectionChanged;
+                }
+                m_ocOItems = value;
+                if (m_ocOItems != null)
+                {
+                    m_ocOItems.CollectionChanged += Items_CollectionChanged;
+                }
+            }
         }
 
         public double ItemMinHeight
