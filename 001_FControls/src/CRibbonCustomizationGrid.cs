@@ -113,6 +113,7 @@ namespace FControls
             Panel.SetZIndex(dragSource, ZIndex);
             dragSource.RenderTransform = null;
             this.Cursor = Cursors.Arrow;
+            this.ReleaseMouseCapture();
             dragSource = null;
          }
          base.OnPreviewMouseLeftButtonDown(e);
@@ -149,6 +150,7 @@ namespace FControls
             ZIndex = Panel.GetZIndex(dragSource);
             // Raised so the dragged element draws above its siblings while moving.
             Panel.SetZIndex(dragSource, 100);
+            this.CaptureMouse();
          }
          base.OnPreviewMouseLeftButtonDown(e);
       
