@@ -36,7 +36,7 @@ namespace FControls {
                 // bPayrollVenue is set before DrawingList so the blocks are not linked.
                 State.StartDate         = State.m_arrVenues.Min(p => p.dtFrom).Date;
                 State.WorkCenter        = "Venue Details";
-                State.NumberOfDays      = (State.m_arrVenues.Max(p => p.dtTo).Date - State.StartDate).Days;
+                State.NumberOfDays      = (State.m_arrVenues.Max(p => p.dtTo).Date - State.StartDate).Days + 1;
                 State.Maximized         = true;
                 State.bPayrollVenue     = true;
 
@@ -1015,6 +1015,10 @@ namespace FControls {
             else if(canDrawing.Cursor == Cursors.SizeNS) {
                 // A resize writes the new size into the Tag.
                 if(this.MCapture.bResizeLocation || this.MCapture.bResizeSize) {
+                    if(this.MCapture.bResizeLocation) {
+                        ((ScheduleStructure)this.MCapture.Ctrl.Tag).ptRect  = new Point(((ScheduleStructure)this.MCapture.Ctrl.Tag).ptRect.X,
+                                                                            Canvas.GetTop(this.MCapture.Ctrl) + this.ptScrollpos.Y);
+                    }
                     ((ScheduleStructure)this.MCapture.Ctrl.Tag).szRect  = new Size(this.MCapture.Ctrl.Width,
                                                                             this.MCapture.Ctrl.Height);   
                 }
@@ -1095,8 +1099,8 @@ namespace FControls {
             short iBreak                        = (short)rcCtrl.Height;
 
             foreach(FrameworkElement cntrl in this.canDrawing.Children) {
-                if(ctrl.Tag != null && ((ScheduleStructure)ctrl.Tag).iRectType == 2) { 
-                    rect                        = new Rect(((ScheduleStructure)cntrl.Tag).ptRect, ((ScheduleStructure)ctrl.Tag).szRect);
+                if(cntrl.Tag != null && ((ScheduleStructure)cntrl.Tag).iRectType == 2) { 
+                    rect                        = new Rect(((ScheduleStructure)cntrl.Tag).ptRect, ((ScheduleStructure)cntrl.Tag).szRect);
                     rect.Location.Offset(1, 1);
                     if(rect.Width > 2) {
                         rect.Width              -= 2;
@@ -1157,7 +1161,7 @@ namespace FControls {
             Rect rectBreak                  = Rect.Empty;
             foreach(FrameworkElement ctrl in this.canDrawing.Children) {
                 if(ctrl.Tag != null && ((ScheduleStructure)ctrl.Tag).iRectType == 2) { 
-                    rectBreak               = new Rect(((ScheduleStructure)ctrl.Tag).ptRect, ctrl.RenderSize);
+                    rectBreak               = new Rect(((ScheduleStructure)ctrl.Tag).ptRect, ((ScheduleStructure)ctrl.Tag).szRect);
                     if(rectBreak.X == pt.X) {
                         if(rectBreak.Top == 0.00 && rectBreak.Bottom == 1440.00) {
                             al.Clear();
@@ -1519,6 +1523,9 @@ namespace FControls {
         /// </summary>
         public ScheduleStructure[] DrawingList {
             set {
+                foreach(FrameworkElement ctrl in this.canDrawing.Children.OfType<FrameworkElement>().Where(c => c.Tag != null).ToList()) {
+                    this.canDrawing.Children.Remove(ctrl);
+                }
                 this.LinkedCtrls.Clear();
                 for(int i = 0; i < value.Length; i ++) {
                     if(value[i].iRectType == 0) {
@@ -1570,6 +1577,10 @@ namespace FControls {
                 this.dt1                        = this.dt1.AddDays(days);
                 days                            = (short)(str1.Bounds.Bottom / RULER);
                 min                             = (short)(str1.Bounds.Bottom % RULER);
+                if(days >= 24) {
+                    this.dt1                    = this.dt1.AddDays(1);
+                    days                        -= 24;
+                }
                 dt[1]                           = new DateTime(this.dt1.Year, this.dt1.Month, 
                                                                this.dt1.Day, days, min, 0);
                 return dt;
@@ -1641,7 +1652,7 @@ namespace FControls {
                     scrHorizontal_Scroll(scrHorizontal, new ScrollEventArgs(ScrollEventType.SmallIncrement, scrHorizontal.Value));
                 }
             }
-            dtDate                              = (DateTime)this.dtpDate.SelectedDate;
+            dtDate                              = this.dtpDate.SelectedDate ?? dtDate;
         }
 
         /// <summary>
