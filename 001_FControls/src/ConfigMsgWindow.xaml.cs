@@ -200,7 +200,7 @@ namespace FControls
       lstSec1.Visibility = Visibility.Visible;
       // Integer division drops the remainder, so a fine value of 37 selects coarse index 7 and
       // reads back as 35.
-      lstSec1.SelectedIndex = iIndex / 5;
+      lstSec1.SelectedIndex = iIndex >= 0 ? iIndex / 5 : -1;
       txtTime.Text = OutputTime;
     }
 
@@ -209,7 +209,7 @@ namespace FControls
       iIndex = lstMinutes.SelectedIndex;
       lstMinutes.Visibility = Visibility.Collapsed;
       lstMin1.Visibility = Visibility.Visible;
-      lstMin1.SelectedIndex = iIndex / 5;
+      lstMin1.SelectedIndex = iIndex >= 0 ? iIndex / 5 : -1;
       txtTime.Text = OutputTime;
     }
 
