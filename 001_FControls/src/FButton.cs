@@ -59,7 +59,7 @@ namespace FControls
             ImageSetColumnSpanProperty = DependencyProperty.Register("ImageSetColumnSpan", typeof(int),
               typeof(FButton), new PropertyMetadata(1));
             ApplyStyleProperty = DependencyProperty.Register("ApplyStyle", typeof(ApplyStyle),
-            typeof(FButton), new PropertyMetadata(ApplyStyle.Normal));
+            typeof(FButton), new PropertyMetadata(ApplyStyle.Normal, OnAppliesStyleChanged));
             TextAlignmentProperty = DependencyProperty.Register("TextAlignment", typeof(TextAlignment),
              typeof(FButton), new PropertyMetadata(TextAlignment.Center));
             TextHorizontalAlignmentProperty = DependencyProperty.Register("TextHorizontalAlignment", typeof(HorizontalAlignment),
@@ -460,9 +460,9 @@ namespace FControls
             stkHost.Children.Remove(tbContent);
 
             // ImageHeight defaults to NaN, which WPF treats as auto size, so by default the image
-            // keeps its natural size.
+            // keeps its natural size. An unset ImageWidth keeps the square box of ImageHeight.
             this.imgBg.Height = ImageHeight ;
-            this.imgBg.Width = ImageHeight;
+            this.imgBg.Width = double.IsNaN(ImageWidth) ? ImageHeight : ImageWidth;
             // The order in which children are added decides which part comes first along the
             // stack's orientation. Overlay adds only the image, and None adds only the text.
             switch(TextImageRelation)
@@ -715,7 +715,7 @@ namespace FControls
                     return menu;
                 }
 
-                menuR = FindMenu(menu, (ActionMenuStruct)menu.Tag);
+                menuR = FindMenu(menu, Tag);
                 if (menuR != null) return menuR;
             }
             return null;
