@@ -579,7 +579,7 @@ namespace FControls
                     m_check.Tag = m_ocOItems[m_iIndex];
                     m_check.Checked += new RoutedEventHandler(m_check_Checked);
                     m_check.Unchecked += new RoutedEventHandler(m_check_Checked);
-                    Children.Insert(m_iIndex + 1, m_check);
+                    Children.Insert(m_iIndex, m_check);
                 }
                 return;
             }
@@ -701,9 +701,10 @@ namespace FControls
             object finalSource = null;
             string[] bits;
             // The source is written by reflection rather than through the binding. With a
-            // RelativeSource, the first path segment is read on the ancestor type from the
-            // binding's DataItem, and the second is set on that result; only these two segments
-            // are used. Without one, the whole path names a single property on DataItem.
+            // RelativeSource, the first path segment is read on the ancestor type (or on the
+            // DataItem's own type when none is given) from the binding's DataItem, and the second
+            // is set on that result; a single segment is set on DataItem itself, and only these
+            // two segments are used. Without one, the whole path names a single property on DataItem.
             be = GetBindingExpression(SelectedItemsProperty);
             if (be != null)
             {
@@ -712,9 +713,13 @@ namespace FControls
                     if (be.ParentBinding.RelativeSource != null)
                     {
                         bits = be.ParentBinding.Path.Path.Split('.');
-                        source = be.ParentBinding.RelativeSource.AncestorType.GetProperty(bits[0]);
-                        finalSource = source.GetValue(be.DataItem, null);
-                        source = finalSource.GetType().GetProperty(bits[1]);
+                        source = (be.ParentBinding.RelativeSource.AncestorType ?? be.DataItem.GetType()).GetProperty(bits[0]);
+                        finalSource = be.DataItem;
+                        if (bits.Length > 1)
+                        {
+                            finalSource = source.GetValue(be.DataItem, null);
+                            source = finalSource.GetType().GetProperty(bits[1]);
+                        }
                     }
                     else
                     {
@@ -732,9 +737,13 @@ namespace FControls
                     if (be.ParentBinding.RelativeSource != null)
                     {
                         bits = be.ParentBinding.Path.Path.Split('.');
-                        source = be.ParentBinding.RelativeSource.AncestorType.GetProperty(bits[0]);
-                        finalSource = source.GetValue(be.DataItem, null);
-                        source = finalSource.GetType().GetProperty(bits[1]);
+                        source = (be.ParentBinding.RelativeSource.AncestorType ?? be.DataItem.GetType()).GetProperty(bits[0]);
+                        finalSource = be.DataItem;
+                        if (bits.Length > 1)
+                        {
+                            finalSource = source.GetValue(be.DataItem, null);
+                            source = finalSource.GetType().GetProperty(bits[1]);
+                        }
                     }
                     else
                     {
@@ -753,9 +762,13 @@ namespace FControls
                     if (be.ParentBinding.RelativeSource != null)
                     {
                         bits = be.ParentBinding.Path.Path.Split('.');
-                        source = be.ParentBinding.RelativeSource.AncestorType.GetProperty(bits[0]);
-                        finalSource = source.GetValue(be.DataItem, null);
-                        source = finalSource.GetType().GetProperty(bits[1]);
+                        source = (be.ParentBinding.RelativeSource.AncestorType ?? be.DataItem.GetType()).GetProperty(bits[0]);
+                        finalSource = be.DataItem;
+                        if (bits.Length > 1)
+                        {
+                            finalSource = source.GetValue(be.DataItem, null);
+                            source = finalSource.GetType().GetProperty(bits[1]);
+                        }
                     }
                     else
                     {
@@ -788,9 +801,13 @@ namespace FControls
                     if (be.ParentBinding.RelativeSource != null)
                     {
                         bits = be.ParentBinding.Path.Path.Split('.');
-                        source = be.ParentBinding.RelativeSource.AncestorType.GetProperty(bits[0]);
-                        finalSource = source.GetValue(be.DataItem, null);
-                        source = finalSource.GetType().GetProperty(bits[1]);
+                        source = (be.ParentBinding.RelativeSource.AncestorType ?? be.DataItem.GetType()).GetProperty(bits[0]);
+                        finalSource = be.DataItem;
+                        if (bits.Length > 1)
+                        {
+                            finalSource = source.GetValue(be.DataItem, null);
+                            source = finalSource.GetType().GetProperty(bits[1]);
+                        }
                     }
                     else
                     {
@@ -889,7 +906,10 @@ namespace FControls
                                 catch { };
                             }
                             else
-                                strValue = m_ocOItems[m_iIndex].ToString();
+                                if (!string.IsNullOrEmpty(SelectedValuePath) && !string.IsNullOrEmpty(DisplayMemberPath) && m_ocOItems[m_iIndex].GetType() == m_sourecType)
+                                    strValue = m_pInfo[1].GetValue(m_ocOItems[m_iIndex], null).ToString();
+                                else
+                                    strValue = m_ocOItems[m_iIndex].ToString();
                             m_check = new CheckBox() { Content = strValue };
                             m_check.Margin = ItemMargin;
                             m_check.Tag = m_ocOItems[m_iIndex];
