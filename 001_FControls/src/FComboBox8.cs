@@ -89,6 +89,7 @@ namespace FControls
                 // m_arrData is the ItemsSource itself but is a plain List, so adding to it raises
                 // no collection-change notification.
                 m_arrData.AddRange(arrResult);
+                Items.Refresh();
 
             }
             catch (Exception ex)
