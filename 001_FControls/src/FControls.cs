@@ -257,7 +257,7 @@ namespace FControls
             get
             {
                 if (cmbColor.SelectedItem == null) return Colors.Transparent;
-                return generalMethods.ConvertToColor(generalMethods.ConvertToInt(cmbColor.SelectedItem.ToString()));
+                return generalMethods.ConvertToColor(IntColor);
             }
             set
             {

@@ -26,20 +26,24 @@ namespace FControls
         }
 
         /// <summary>
-        /// A colour given by name ("Black") or as "#AARRGGBB"; an unknown name gives 0.
+        /// A colour given by name ("Black"), as "#AARRGGBB" or as the custom "0xRRR,GGG,BBB";
+        /// an unknown name gives 0.
         /// </summary>
         public static int ConvertToInt(string strColor)
         {
+            if (strColor.StartsWith("0x") && strColor.Contains(","))
+                return ConvertToIntCustom(strColor);
             object objColor = ColorConverter.ConvertFromString(strColor);
             return objColor == null ? 0 : ConvertToInt((Color)objColor);
         }
 
         /// <summary>
-        /// A custom colour written as "R,G,B" or "A,R,G,B".
+        /// A custom colour written as "R,G,B" or "A,R,G,B", as the custom colour window gives it
+        /// ("0x007,128,255").
         /// </summary>
         public static int ConvertToIntCustom(string strColor)
         {
-            string[] arrParts = strColor.Split(',');
+            string[] arrParts = (strColor.StartsWith("0x") ? strColor.Substring(2) : strColor).Split(',');
             byte[] arrArgb = new byte[4] { 255, 0, 0, 0 };
             int iStart = 4 - arrParts.Length;
             for (int i = 0; i < arrParts.Length; i++)
