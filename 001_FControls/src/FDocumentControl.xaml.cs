@@ -382,6 +382,8 @@ namespace FControls
                 if (result == true)
                 {
                     string path = filter;
+                    if (System.IO.File.Exists(path))
+                        System.IO.File.Delete(path);
                     StreamWriteFile(ByteSource, path, false);
                 }
             }
@@ -421,10 +423,8 @@ namespace FControls
                 popMessege.IsOpen = false;
                 popTemp.IsOpen = false;
 
-                Uri dirUri = new System.Uri(System.IO.Path.GetTempPath());
-                // This keeps everything up to and including the last '/' of the temp folder URI
-                // and then appends DocName.
-                string path = dirUri.AbsolutePath.Substring(0, dirUri.AbsolutePath.LastIndexOf('/') + 1) + DocName.ToString();
+                // This joins the temp folder path and DocName.
+                string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), DocName.ToString());
 
                 // The file is written into the temp folder under DocName and opened from there. An
                 // existing copy is deleted first because the write refuses to overwrite.
@@ -503,6 +503,7 @@ namespace FControls
                     FConvert.WriteFavorites(favorites);
                     Uri fileUri = new System.Uri(FilePath, UriKind.RelativeOrAbsolute);
 
+                    string prevDocName = DocName;
                     try
                     {
                         strFie = FilePath;
@@ -531,8 +532,11 @@ namespace FControls
                         // clears the previews.
                         ByteSource = GetImage(strFie);
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        DocName = prevDocName;
+                        General.TraceError(ex.Message);
+                        FMessageBox.Show(ex.Message, "Picture", MessageBoxButton.OK, MessageBoxImage.Error);
                     }
                     popMessege.IsOpen = false;
                     popTemp.IsOpen = false;
@@ -632,10 +636,12 @@ namespace FControls
             {
                 System.IO.FileInfo fInfo = new System.IO.FileInfo(strFile);
                 long numBytes = fInfo.Length;
-                System.IO.FileStream fStream = new System.IO.FileStream(strFile, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-                System.IO.BinaryReader br = new System.IO.BinaryReader(fStream);
-                byte[] imgBytes = br.ReadBytes((int)numBytes);
-                return imgBytes;
+                using (System.IO.FileStream fStream = new System.IO.FileStream(strFile, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                using (System.IO.BinaryReader br = new System.IO.BinaryReader(fStream))
+                {
+                    byte[] imgBytes = br.ReadBytes((int)numBytes);
+                    return imgBytes;
+                }
             }
             catch
             {
@@ -752,6 +758,7 @@ namespace FControls
             {
                 imgCtrlImg.Source = null;
                 imgPreviewMain.Source = null;
+                ByteSource = null;
                 DocName = string.Empty;
                 return;
             }
