@@ -69,8 +69,8 @@ namespace FControls
 
         
         ComboBox cmb;
-        FTextBox txt;
-        FTextBox txt1;
+        FTextBox txt = new FTextBox();
+        FTextBox txt1 = new FTextBox();
         string[] arr ;
         Int32 iRowIndex;
         FFormula formula;
@@ -82,18 +82,18 @@ namespace FControls
             get
             {
                 if (IsForceEvaluation == true )
-                    txtFormula.Text.Insert(0, "&");
+                    return txtFormula.Text.Insert(0, "&");
 
                 return txtFormula.Text;
             }
 
             set
             {
-                 // Checks the text already in the box, not the incoming value. A leading "&" is
+                 // Checks the incoming value. A leading "&" is
                  // removed and turns force evaluation on.
-                 if (txtFormula.Text.StartsWith("&"))
+                 if (value != null && value.StartsWith("&"))
                  {
-                     txtFormula.Text = txtFormula.Text.Substring(1);
+                     value = value.Substring(1);
                      IsForceEvaluation = true;
                  }
                  // SetValue raises OnTextPropertyChanged, which copies the value into txtFormula.
