@@ -113,7 +113,7 @@ namespace FControls
                 for (iRow = 0; iRow <= GridRows; iRow++)
                 {
                     dRowLocation = dRowLocation + m_arrRowHeight[iRow];
-                    if (!blnFirstRect)
+                    if (iRow == 0)
                     {
                         dRowLocation = dRowLocation - m_dScrVert;
                     }
@@ -148,8 +148,8 @@ namespace FControls
                                 rct = new Rect(new Point(0, x), new Size(m_dCalculateWidth, y));
                             }
                             blnFirstRect = true;
+                            g.DrawRectangle(theBrushRow.brRows, new System.Windows.Media.Pen(m_brGridlines, 0.5), rct);
                         }
-                        g.DrawRectangle(theBrushRow.brRows, new System.Windows.Media.Pen(m_brGridlines, 0.5), rct);
                     }
                 }
             }
@@ -167,7 +167,7 @@ namespace FControls
                     double dFreezeHeight = GetRowHeight(m_iFreezeRowIndex);
                     // With a freeze height of 40, a bottom of 100 and a height of 25, 100 - 40 >=
                     // 25, so the full row is drawn. With a bottom of 55, only 15 units are drawn,
-                    // ending at the frozen row's bottom.
+                    // starting at the frozen row's bottom.
                     if (m_arrRowWidth[theBrushcells.iRowIndx] - dFreezeHeight >= m_arrRowHeight[theBrushcells.iRowIndx])
                     {
                         dRow = dRow + m_arrRowWidth[theBrushcells.iRowIndx];
@@ -175,7 +175,7 @@ namespace FControls
                     }
                     else
                     {
-                        dRow = dRow + m_arrRowWidth[m_iFreezeRowIndex];
+                        dRow = dRow + m_arrRowWidth[theBrushcells.iRowIndx];
                         dGridHeight = m_arrRowWidth[theBrushcells.iRowIndx] - dFreezeHeight;
                     }
                 }
@@ -193,7 +193,7 @@ namespace FControls
                     }
                 }
                 // A visible row header takes grid column 0. Cell column indices shift by one,
-                // which is why widths below are read at iColIndx + 1.
+                // which is why widths below are read at that shifted index.
                 int Column = theBrushcells.iColIndx + (RowHeaderVisible == true ? 1 : 0);
                 // Frozen columns stay in place; every other column moves left by the horizontal
                 // scroll offset.
@@ -209,7 +209,7 @@ namespace FControls
                 // covered rows draw nothing.
                 if (dGridHeight > 0)
                 {
-                    rct = new Rect(new Point(dColumn, dRow - dGridHeight), new Size(m_arrColumnWidth[theBrushcells.iColIndx + 1], dGridHeight));
+                    rct = new Rect(new Point(dColumn, dRow - dGridHeight), new Size(m_arrColumnWidth[Column], dGridHeight));
                     g.DrawRectangle(theBrushcells.brcells, new System.Windows.Media.Pen(m_brGridlines, 0.5), rct);
                 }
             }
@@ -297,7 +297,7 @@ namespace FControls
                     dtest = m_arrRowWidth[k - 1];
                 // The column starts left of the scroll offset. A frozen column keeps its full
                 // width, while a scrolled one is clipped to what remains visible. With a location
-                // of 300, a scroll of 250 and a width of 80, 50 units are drawn.
+                // of 200, a scroll of 250 and a width of 80, 30 units are drawn.
                 if (m_dScrHorz > getColumnLocation(m_objGridIndex.iCuurentColIndex))
                 {
                     if (m_objGridIndex.iCuurentColIndex <= m_iFreezeColIndex)
@@ -306,7 +306,7 @@ namespace FControls
                     }
                     else
                     {
-                        double dRemainigwidth = getColumnLocation(m_objGridIndex.iCuurentColIndex) - m_dScrHorz;
+                        double dRemainigwidth = getColumnLocation(m_objGridIndex.iCuurentColIndex) + m_arrColumnWidth[m_objGridIndex.iCuurentColIndex] - m_dScrHorz;
                         if (dRemainigwidth > 0)
                         {
                             if (m_arrColumnWidth[m_objGridIndex.iCuurentColIndex] > dRemainigwidth)
@@ -342,7 +342,7 @@ namespace FControls
                 // A zero width means the column is scrolled fully out of view.
                 if (dCutColumnWidth > 0)
                 {
-                    rect = new Rect(new Point(getColumnLocation(m_objGridIndex.iCuurentColIndex) - m_dScrHorz, dtest), new Size(dCutColumnWidth, m_arrRowHeight[k]));
+                    rect = new Rect(new Point(getColumnLocation(m_objGridIndex.iCuurentColIndex) - m_dScrHorz + m_arrColumnWidth[m_objGridIndex.iCuurentColIndex] - dCutColumnWidth, dtest), new Size(dCutColumnWidth, m_arrRowHeight[k]));
                     g.DrawRectangle(m_DefaultBrush, m_DefaultPen, rect);
                 }
             }
@@ -434,7 +434,7 @@ namespace FControls
                 OBJ = GetValueFromArray(iCnt + 1, iColCOunt);
                 if (GCTEmp.ColumnType == GridColumnType.CheckBox)
                 {
-                    DrawRectangleForCheckbox(g, iCnt, m_arrRowWidth[iCnt] + 5, false, 0, dColLocation - m_arrColumnWidth[iColCOunt], iColCOunt);
+                    DrawRectangleForCheckbox(g, iCnt + 1, m_arrRowWidth[iCnt] + 5, false, 0, dColLocation - m_arrColumnWidth[iColCOunt], iColCOunt);
                 }
                 else if (GCTEmp.ColumnType == GridColumnType.PopUp)
                 {
@@ -446,7 +446,7 @@ namespace FControls
                     if (GCTEmp.RowMerge || ColumnMerge)
                     {
                         DrawIfMergedCells((dColLocation - m_arrColumnWidth[iColCOunt]),
-                     (dRowLocation - m_arrRowHeight[iCnt]),
+                     dRowLocation,
                      iCurrentCol, ref iColCOunt, OBJ, ref dTextHeight, iCurrentRow, iCnt,
                      dColLocation, g, true, false);
                     }
@@ -487,7 +487,7 @@ namespace FControls
                 {
                     // A scrolled row whose bottom would lie inside the frozen area is pinned to
                     // start at the frozen row's bottom edge.
-                    if (dRowLocation - m_arrRowWidth[m_iFreezeRowIndex] > m_arrRowHeight[0])
+                    if (dRowLocation - m_arrRowWidth[m_iFreezeRowIndex] > m_arrRowHeight[iCnt])
                         rct = new Rect(new Point(dColumnlocation, dRowLocation - m_arrRowHeight[iCnt]),
                             new Size(Convert.ToDouble(m_arrColumnWidth[iColCOunt]), m_arrRowHeight[iCnt]));
                     else
@@ -495,7 +495,7 @@ namespace FControls
                                new Size(Convert.ToDouble(m_arrColumnWidth[iColCOunt]), m_arrRowHeight[iCnt]));
                     DrawAlternateRows(rct, g, iCnt, 0, true);
                 }
-                if (IsNotNullOrEmpty(OBJ))
+                if (!IsNotNullOrEmpty(OBJ) && iCnt != GridRows - 1)
                     return;
 
                 if (gcDetails.RowMerge && ColumnMerge)
