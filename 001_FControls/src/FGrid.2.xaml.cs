@@ -256,7 +256,8 @@ namespace FControls
                                 objOpt.DisplayPropertyName = string.Empty;
                                 m_arrData[iGridRowIndex][iGridColumnIndex] = objOpt;
                                 // This return skips the reset of m_bDeleteKeyPress at the end, so
-                                // the flag stays set for the next call.
+                                // the flag is cleared here.
+                                m_bDeleteKeyPress = false;
                                 return;
                             }
                             else
@@ -344,10 +345,10 @@ namespace FControls
                 System.Math.Round(dTextHeight) + 5 > RowHeight)
             {
                 m_arrRowHeight[iCnt] =
-                    System.Math.Round(dTextHeight) - 5;
+                    System.Math.Round(dTextHeight) + 5;
 
                 m_arrFixedRowHeight[iCnt] =
-                    System.Math.Round(dTextHeight) - 5;
+                    System.Math.Round(dTextHeight) + 5;
             }
             else if (System.Math.Round(dTextHeight) + 5 < m_arrRowHeight[iCnt] &&
                 System.Math.Round(dTextHeight) + 5 < RowHeight)
@@ -1389,7 +1390,7 @@ namespace FControls
             // one from the row index.
             if (m_lstTreeIndex[m_lstTreeIndex[iChild].iParentRowIndex - 1].iParentRowIndex > 0)
             {
-                GetParentRowIndex(m_lstTreeIndex[m_lstTreeIndex[iChild].iParentRowIndex - 1].iParentRowIndex, ref arrParent);
+                GetParentRowIndex(m_lstTreeIndex[iChild].iParentRowIndex - 1, ref arrParent);
             }
         }
         #endregion
