@@ -318,6 +318,7 @@ namespace FControls
                         else
                         {
                             GetCellIndex(-1, pt.Y, ref m_iIncrementRowIndex, ref m_iIncrementColumnIndex, true, true);
+                            m_dIncrementDragValue++;
 
                             // If the pointer is still within one start-row height above the down
                             // position, the rectangle grows downward; otherwise it is the upper
@@ -524,9 +525,10 @@ namespace FControls
                 {
                     if (RowFilling != null)
                     {
+                        // The args carry the start cell's column (Columns index) in RowIndex.
                         // RowFilling can cancel the fill by setting RowIndex to -1 on the event
                         // args; then no menu opens.
-                        RowDeletingEventArgs deletargs = new RowDeletingEventArgs((m_objGridIndex.iCuurentColIndex - 1));
+                        RowDeletingEventArgs deletargs = new RowDeletingEventArgs(RowHeaderVisible ? m_objGridIndex.iCuurentColIndex - 1 : m_objGridIndex.iCuurentColIndex);
                         RowFilling(this, deletargs);
                         if (deletargs.RowIndex == -1)
                         {
