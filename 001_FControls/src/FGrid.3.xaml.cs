@@ -142,8 +142,8 @@ namespace FControls
             try
             {
 
-                // Combo cells are compared by display member and walk upward (iRowIndex - 1).
-                // Plain values below walk downward (iRowIndex + 1).
+                // Combo cells are compared by display member and walk downward (iRowIndex + 1),
+                // like the plain values below.
                 foreach (StoreComboColumns ct in m_arrComboColumnList)
                 {
 
@@ -171,7 +171,7 @@ namespace FControls
                                             // in that column. DrawString skips cells up to that
                                             // row so merged text is drawn only once.
                                             iMergeRowIndex[iColumnIndex] = iRowIndex;
-                                            GetValueForRowMerge(iRowIndex - 1, iColumnIndex, ref iStartColumnIndex, ref iStartRowIndex,
+                                            GetValueForRowMerge(iRowIndex + 1, iColumnIndex, ref iStartColumnIndex, ref iStartRowIndex,
                                             strValue, iMergeRowIndex, gcDetails);
                                         }
                                     }
@@ -179,7 +179,7 @@ namespace FControls
                                     {
                                         iStartRowIndex = iRowIndex;
                                         iMergeRowIndex[iColumnIndex] = iRowIndex;
-                                        GetValueForRowMerge(iRowIndex - 1, iColumnIndex, ref iStartColumnIndex, ref iStartRowIndex,
+                                        GetValueForRowMerge(iRowIndex + 1, iColumnIndex, ref iStartColumnIndex, ref iStartRowIndex,
                                         strValue, iMergeRowIndex, gcDetails);
                                     }
                                 }
@@ -187,7 +187,7 @@ namespace FControls
                                 {
                                     iStartRowIndex = iRowIndex;
                                     iMergeRowIndex[iColumnIndex] = iRowIndex;
-                                    GetValueForRowMerge(iRowIndex - 1, iColumnIndex, ref iStartColumnIndex, ref iStartRowIndex,
+                                    GetValueForRowMerge(iRowIndex + 1, iColumnIndex, ref iStartColumnIndex, ref iStartRowIndex,
                                     strValue, iMergeRowIndex, gcDetails);
                                 }
                                 #endregion
@@ -582,6 +582,10 @@ namespace FControls
                         }
                         else
                         {
+                            if (m_iIncrementRowIndex + 1 > GridRows)
+                            {
+                                return;
+                            }
                             m_iIncrementRowIndex++;
                             m_rectGotFocus.Height = m_rectGotFocus.Height + m_arrRowHeight[m_iIncrementRowIndex];
                         }
