@@ -47,7 +47,7 @@ namespace FControls
                     // shifted.
                     if (m_iFreezeRowIndex > 0)
                     {
-                        if (location.Y > GetRowHeight(m_iFreezeRowIndex))
+                        if (location.Y > GetRowHeight(m_iFreezeRowIndex + 1))
                         {
                             location.Y = location.Y + m_dScrVert;
                         }
@@ -273,7 +273,7 @@ namespace FControls
                             // through the cell-leave event first. The first data column reports
                             // the earlier row when one was recorded.
                             m_iFillColumn = 2;
-                            int m_iTempRowIndex = m_objGridIndex.iPrevRowIndex < 0 ? m_objGridIndex.iCurrentRowIndex : m_objGridIndex.iPrevRowIndex;
+                            int m_iTempRowIndex = (m_objGridIndex.iPrevRowIndex < 0 ? m_objGridIndex.iCurrentRowIndex : m_objGridIndex.iPrevRowIndex) - 1;
 
                             if (RowHeaderVisible)
                             {
@@ -477,9 +477,9 @@ namespace FControls
                             m_objStoreControls.CurrentControl.Visibility = Visibility.Hidden;
                             // An option editor left over a cell with no stored value is reset to
                             // no selection, so its old choice does not carry into the next cell.
-                            // Its previous indices must be valid here, or the lookup throws and
-                            // the catch below ends the click.
-                            if (m_objStoreControls.CurrentControl is FOptionControl && m_arrData[m_objGridIndex.iPrevRowIndex][m_objGridIndex.iPrevColIndex] == null)
+                            // A previous row of -1, left by a header click, has no stored value,
+                            // so the lookup is skipped for it.
+                            if (m_objStoreControls.CurrentControl is FOptionControl && m_objGridIndex.iPrevRowIndex > -1 && m_arrData[m_objGridIndex.iPrevRowIndex][m_objGridIndex.iPrevColIndex] == null)
                             {
                                 ((FOptionControl)m_objStoreControls.CurrentControl).SelectedID = 0;
                             }
@@ -703,11 +703,10 @@ namespace FControls
                         if (e.RowIndex == 0)
                         {
                             // Only record row 0 reuses the stored DocumentData; other rows always
-                            // start a new object. The reuse reads column e.ColumnIndex + 1, which
-                            // equals iIndex only when the row header is shown.
+                            // start a new object. The reuse reads the same column, iIndex.
                             if (IsNotNullOrEmpty(m_arrData[e.RowIndex + 1][iIndex]))
                             {
-                                objDocData = (DocumentData)m_arrData[e.RowIndex + 1][e.ColumnIndex + 1];
+                                objDocData = (DocumentData)m_arrData[e.RowIndex + 1][iIndex];
                             }
                             else objDocData = new DocumentData();
                         }
@@ -862,7 +861,7 @@ namespace FControls
 
                     // This uses the same row choice as the header-click commit, so the first data
                     // column reports the earlier row when one was recorded.
-                    int iTempRowIndex = m_objGridIndex.iPrevRowIndex < 0 ? m_objGridIndex.iCurrentRowIndex : m_objGridIndex.iPrevRowIndex;
+                    int iTempRowIndex = (m_objGridIndex.iPrevRowIndex < 0 ? m_objGridIndex.iCurrentRowIndex : m_objGridIndex.iPrevRowIndex) - 1;
                     if (RowHeaderVisible)
                     {
                         OnCellLeave(new CellLeaveEventArgs(
