@@ -707,6 +707,22 @@ namespace FControls
                         // The value in the child column is this row's own id. Other rows point to
                         // it through their parent column.
                         int iSelectedParentId = Convert.ToInt32(m_arrData[j][Child]);
+                        // Rows whose parent row is present in the data are written under that
+                        // parent by FillTreeData, so they are not placed at the top level.
+                        int iOwnParentId = Convert.ToInt32(m_arrData[j][Parent]);
+                        bool bHasParentRow = false;
+                        for (int p = 1; iOwnParentId > 0 && p < Convert.ToInt32(m_arrData.GetLength(0)); p++)
+                        {
+                            if (Convert.ToInt32(m_arrData[p][Child]) == iOwnParentId)
+                            {
+                                bHasParentRow = true;
+                                break;
+                            }
+                        }
+                        if (bHasParentRow)
+                        {
+                            continue;
+                        }
                         ClassFieldInfo[] arrfields = null;
                         if (m_objDataSource != null && m_objDataSource.Length > 0)
                         {
@@ -870,10 +886,9 @@ namespace FControls
                     }
                     else
                     {
-                        // This is a leaf. It is attached to the first tree entry whose parent row
-                        // index equals this row's parent id value. Ids and row positions share one
-                        // number space here, so that first match decides where the leaf lands.
-                        TreeIndex[] arrResult = m_lstTreeIndex.Where(a => a.iParentRowIndex == iParId).ToArray();
+                        // This is a leaf. It is attached to the tree entry of the output row it
+                        // hangs under, iParentId.
+                        TreeIndex[] arrResult = new TreeIndex[] { m_lstTreeIndex[iParentId - 1] };
                         if (arrResult != null && arrResult.Length > 0)
                         {
                             List<int> lstIndex = arrResult[0].iRowIndex.ToList();
