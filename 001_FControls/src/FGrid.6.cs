@@ -425,11 +425,10 @@ namespace FControls
 
                 if (Columns[iCol].ShowTotal)
                 {
-                    // This loop stops before GridRows, so the last data row is left out, unlike
-                    // AddNumericTotal.
-                    for (int iRowCount = 1; iRowCount < GridRows; iRowCount++)
+                    // Data rows run from 1 to GridRows inclusive, as in AddNumericTotal.
+                    for (int iRowCount = 1; iRowCount <= GridRows; iRowCount++)
                     {
-                        if (!IsNotNullOrEmpty(m_arrData[iRowCount][iCol + 1]))
+                        if (IsNotNullOrEmpty(m_arrData[iRowCount][(RowHeaderVisible) ? iCol + 1 : iCol]))
                         {
                             if (!RowHeaderVisible)
                                 iValue = iValue + Convert.ToDouble(m_arrData[iRowCount][iCol]);
