@@ -510,13 +510,19 @@ namespace FControls
         private void miFreezeRow_Click(object sender, RoutedEventArgs e)
         {
             m_iFreezeRowIndex = m_objGridIndex.iCurrentRowIndex;
-            // A Tag of 0 means unfreeze. The menu goes back to "Freeze Row" and -1 marks that no
-            // row is frozen.
+            // A Tag of 0 means unfreeze, as the row-header menu sets it for the frozen row. The
+            // menu goes back to "Freeze Row" with Tag 1 and -1 marks that no row is frozen. Any
+            // other Tag freezes the current row and the menu switches to unfreeze.
             if (Convert.ToInt16((sender as MenuItem).Tag) == 0)
             {
-                m_miFreezeRow.Tag = 0;
+                m_miFreezeRow.Tag = 1;
                 m_miFreezeRow.Header = "Freeze Row";
                 m_iFreezeRowIndex = -1;
+            }
+            else
+            {
+                m_miFreezeRow.Tag = 0;
+                m_miFreezeRow.Header = "Unfreeze Row";
             }
             this.InvalidateVisual();
         }

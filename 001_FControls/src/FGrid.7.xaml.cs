@@ -156,7 +156,8 @@ namespace FControls
             m_mnuFreeze.Items.Clear();
 
             m_miFreezeRow.Header = "Freeze Row";
-            m_miFreezeRow.Tag = FreezeTYpe.Row;
+            // Tag 1 freezes, as the row-header menu sets it for a row that is not frozen.
+            m_miFreezeRow.Tag = 1;
             m_miFreezeRow.Foreground = Brushes.Black;
             m_miFreezeRow.Click += new RoutedEventHandler(miFreezeRow_Click);
             m_mnuFreeze.Background = Brushes.White;
