@@ -49,15 +49,22 @@ namespace FControls
                 //Next 4 lines of strange code. Just to avoid collectoin changed error while looping
                 //the data collection
                 arrTempData = new object[Convert.ToInt32(GridRows + 1)][];
-                // The new outer array takes over the existing row arrays, so values already stored
-                // keep their row and column positions while columns are added.
+                // The existing row values are copied into new, wider row arrays, so values already
+                // stored keep their row and column positions while columns are added.
                 for (J = 0; J < Convert.ToInt32(GridRows + 1); J++)
                 {
                     arrTempData[J] = new object[Convert.ToInt32(Columns.Count + 1)];
                 }
-                // Only row references are copied here; the inner arrays just created for those
-                // rows are replaced by the existing ones.
-                Array.Copy(m_arrData, arrTempData, arrTempData.Length);
+                // Each existing row's values are copied into the new row array of the same index. A
+                // row already wider than that, as sized for a bound source, keeps its width.
+                for (J = 0; J < arrTempData.Length && J < m_arrData.Length; J++)
+                {
+                    if (m_arrData[J] == null)
+                        continue;
+                    if (m_arrData[J].Length > arrTempData[J].Length)
+                        arrTempData[J] = new object[m_arrData[J].Length];
+                    Array.Copy(m_arrData[J], arrTempData[J], m_arrData[J].Length);
+                }
                 m_arrData = arrTempData;
             }
             else if (m_objDataSource != null)
@@ -760,6 +767,15 @@ namespace FControls
                 m_arrData[J] = new object[l1];
             }
 
+            // Rows above RowIndex keep their positions.
+            for (J = 0; J < RowIndex; J++)
+            {
+                for (int Col = 0; Col <= Columns.Count; Col++)
+                {
+                    m_arrData[J][Col] = arrTempData[J][Col];
+                }
+            }
+
             // Adding new Values
             AddClassValues(objRow, RowIndex);
 
@@ -788,7 +804,7 @@ namespace FControls
                 // Copying runs from the bottom up, so each row is read before it is overwritten.
                 // This moves the rows below down by one, and the copy of the source row lands
                 // directly under it.
-                for (int i = GridRows - 1; i > iRowIndex; i--)
+                for (int i = GridRows; i > iRowIndex; i--)
                 {
                     for (int Col = 0; Col <= Columns.Count; Col++)
                     {
@@ -816,6 +832,7 @@ namespace FControls
 
         public void AddRowAt(int RowIndex, object[] objRow)
         {
+            AddRowToGrid();
             // Store old values to temp variable
             object[][] arrTempData = m_arrData;
 
@@ -835,6 +852,14 @@ namespace FControls
             for (J = 0; J < Convert.ToInt32(GridRows + 1); J++)
             {
                 m_arrData[J] = new object[l1];
+            }
+            // Rows above RowIndex keep their positions.
+            for (J = 0; J < RowIndex; J++)
+            {
+                for (int Col = 0; Col <= Columns.Count; Col++)
+                {
+                    m_arrData[J][Col] = arrTempData[J][Col];
+                }
             }
             // Adding new Values
             Add2DValues(objRow, RowIndex);
