@@ -627,7 +627,6 @@ namespace FControls
         public static void OnRowColorChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             FGrid ctrl = (FGrid)sender;
-            ctrl.ColumnHeaderBrush = e.NewValue as Brush;
             ctrl.InvalidateVisual();
         }
         public static void OnColumnHeaderBrushChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
