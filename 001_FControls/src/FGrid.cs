@@ -70,6 +70,7 @@ namespace FControls
 				}
 
 				iCount = 0;
+				List<object> lstMoved = new List<object>();
 				for (int iCol = iOriginColumn; iCol <= iDestinationColumn; iCol++)
 				{
 					GridColumnType _coltype = this.Columns[RowHeaderVisible ? iCol - 1 : iCol].ColumnType;
@@ -77,12 +78,12 @@ namespace FControls
 					{
 						case GridColumnType.Combobox:
 							// Only the first registration matching iCol is re-indexed. The index
-							// is written in place while the loop goes on, so a registration that
-							// has just been moved to a higher index could be matched again at a
-							// later iCol in the same pass.
-							StoreComboColumns[] arrCombo = m_arrComboColumnList.OfType<StoreComboColumns>().ToArray().Where(t => t.iColIndex == iCol).ToArray();
+							// is written in place while the loop goes on, so registrations already
+							// moved in this pass are skipped.
+							StoreComboColumns[] arrCombo = m_arrComboColumnList.OfType<StoreComboColumns>().ToArray().Where(t => t.iColIndex == iCol && !lstMoved.Contains(t)).ToArray();
 							if (arrCombo.Length > 0)
 							{
+								lstMoved.Add(arrCombo[0]);
 								// A leftward move sends the last column of the range to its low
 								// end and pushes the rest right by one. A rightward move sends the
 								// first column to the high end and pulls the rest left by one. The
@@ -112,9 +113,10 @@ namespace FControls
 							}
 							break;
 						case GridColumnType.OptionControl:
-							StoreOptionControls[] arrOption = m_arrOptionColumnList.Where(t => t.iColIndex == iCol).ToArray();
+							StoreOptionControls[] arrOption = m_arrOptionColumnList.Where(t => t.iColIndex == iCol && !lstMoved.Contains(t)).ToArray();
 							if (arrOption.Length > 0)
 							{
+								lstMoved.Add(arrOption[0]);
 								if (blnIsMoveFirst)
 								{
 									if (iCol == iDestinationColumn)
@@ -140,9 +142,10 @@ namespace FControls
 							}
 							break;
 						case GridColumnType.DocumentControl:
-							StoreDOcumentControls[] arrDocument = m_arrDocumentColumnList.OfType<StoreDOcumentControls>().ToArray().Where(t => t.iColindex == iCol).ToArray();
+							StoreDOcumentControls[] arrDocument = m_arrDocumentColumnList.OfType<StoreDOcumentControls>().ToArray().Where(t => t.iColindex == iCol && !lstMoved.Contains(t)).ToArray();
 							if (arrDocument.Length > 0)
 							{
+								lstMoved.Add(arrDocument[0]);
 								if (blnIsMoveFirst)
 								{
 									if (iCol == iDestinationColumn)
@@ -168,9 +171,10 @@ namespace FControls
 							}
 							break;
 						case GridColumnType.Image:
-							ImageText[] arrImage = m_arrImageColumnList.OfType<ImageText>().ToArray().Where(t => t.iColIndex == iCol).ToArray();
+							ImageText[] arrImage = m_arrImageColumnList.OfType<ImageText>().ToArray().Where(t => t.iColIndex == iCol && !lstMoved.Contains(t)).ToArray();
 							if (arrImage.Length > 0)
 							{
+								lstMoved.Add(arrImage[0]);
 								if (blnIsMoveFirst)
 								{
 									if (iCol == iDestinationColumn)
@@ -196,9 +200,10 @@ namespace FControls
 							}
 							break;
 						case GridColumnType.CheckBox:
-							CheckBoxControl[] arrCheck = m_lstCheckboxStatus.OfType<CheckBoxControl>().ToArray().Where(t => t.iColumnIndex == iCol).ToArray();
+							CheckBoxControl[] arrCheck = m_lstCheckboxStatus.OfType<CheckBoxControl>().ToArray().Where(t => t.iColumnIndex == iCol && !lstMoved.Contains(t)).ToArray();
 							if (arrCheck.Length > 0)
 							{
+								lstMoved.Add(arrCheck[0]);
 								if (blnIsMoveFirst)
 								{
 									if (iCol == iDestinationColumn)
@@ -303,13 +308,12 @@ namespace FControls
 					}
 					else if (this.Columns[RowHeaderVisible ? iCol - 1 : iCol].ArrayIndex != 0 && this.Columns[RowHeaderVisible ? iCol - 1 : iCol].ArrayIndex.ToString() != string.Empty)
 					{
-						// These two fallbacks write at the offset iCount inside the range, while
-						// the first branch writes at iCol.
-						m_arrDataPropertyName[iCount] = this.Columns[RowHeaderVisible ? iCol - 1 : iCol].ArrayIndex.ToString().Trim();
+						// These two fallbacks write at iCol, like the first branch.
+						m_arrDataPropertyName[iCol] = this.Columns[RowHeaderVisible ? iCol - 1 : iCol].ArrayIndex.ToString().Trim();
 					}
 					else
 					{
-						m_arrDataPropertyName[iCount] = RowHeaderVisible ? (iCol - 1).ToString() : iCol.ToString();
+						m_arrDataPropertyName[iCol] = RowHeaderVisible ? (iCol - 1).ToString() : iCol.ToString();
 					}
 
 					iCount++;
@@ -459,7 +463,7 @@ namespace FControls
 				{
 					// A mapping of -1 means the field has no grid column. Null field values leave
 					// the cell untouched.
-					if (f[j] != null && m_arrMapping[j] != -1 && m_arrMapping[j] <= f.Length && f[j].fldValue != null)
+					if (f[j] != null && m_arrMapping[j] != -1 && m_arrMapping[j] < m_arrData[iCount + 1].Length && f[j].fldValue != null)
 					{
 						// A cell that already holds a typed wrapper is updated in place, and the
 						// value is converted through that wrapper's control. The editor controls
@@ -545,8 +549,8 @@ namespace FControls
 								else
 								{
 									FOptionControl cm = ((OptionData)m_arrData[1][m_arrMapping[j]]).CtrlOption;
-									// A value that does not fit in an int is only traced.
-									// SelectedID then keeps its earlier value, and -1 falls back
+									// A value that does not fit in an int is traced.
+									// SelectedID is then set to -1, which falls back
 									// to raw text.
 									try
 									{
@@ -555,6 +559,7 @@ namespace FControls
 									catch(Exception ex)
 									{
 										General.TraceError(ex.Message);
+										cm.SelectedID = -1;
 									}
 
 									if (cm.SelectedID != -1)
@@ -584,7 +589,7 @@ namespace FControls
 										// stores the formatted string.
 										if (string.IsNullOrEmpty(f[j].fldValue.ToString()))
 											f[j].fldValue = "0";
-										string sVal = string.Format("{0:f" + Columns[m_arrMapping[j]].Precision + "}", Convert.ToDecimal(f[j].fldValue));
+										string sVal = string.Format("{0:f" + Columns[iMapIndex].Precision + "}", Convert.ToDecimal(f[j].fldValue));
 										m_arrData[iCount + 1][m_arrMapping[j]] = m_arrColumns[iMapIndex].DataType == ColumnDataType.Decimal ? Convert.ToDecimal(sVal) : Convert.ToDecimal(sVal);
 									}
 									else
@@ -688,6 +693,7 @@ namespace FControls
 									catch (Exception ex)
 									{
 										General.TraceError(ex.Message);
+										cm.SelectedID = -1;
 									}
 
 									if (cm.SelectedID != -1)
@@ -768,15 +774,15 @@ namespace FControls
 							}
 							else
 							{
-								// Here m_arrColumns is indexed by iCol without the row-header
-								// shift, unlike the branches around it. Values with no precision
+								// Here m_arrColumns is indexed by iCol with the row-header
+								// shift, like the branches around it. Values with no precision
 								// are stored as strings.
-								if (m_arrColumns[iCol].DataType == ColumnDataType.Decimal || m_arrColumns[iCol].DataType == ColumnDataType.Double)
+								if (m_arrColumns[RowHeaderVisible ? iCol - 1 : iCol].DataType == ColumnDataType.Decimal || m_arrColumns[RowHeaderVisible ? iCol - 1 : iCol].DataType == ColumnDataType.Double)
 								{
-									if (m_arrColumns[iCol].Precision > 0)
+									if (m_arrColumns[RowHeaderVisible ? iCol - 1 : iCol].Precision > 0)
 									{
-										string sVal = string.Format("{0:f" + Columns[iCol].Precision + "}", Convert.ToDecimal(m_arrDataSorce[iCount][m_arrMapping[i]]));
-										m_arrData[iCount + 1][iCol] = m_arrColumns[iCol].DataType == ColumnDataType.Decimal ? Convert.ToDecimal(sVal) : Convert.ToDecimal(sVal);
+										string sVal = string.Format("{0:f" + Columns[RowHeaderVisible ? iCol - 1 : iCol].Precision + "}", Convert.ToDecimal(m_arrDataSorce[iCount][m_arrMapping[i]]));
+										m_arrData[iCount + 1][iCol] = m_arrColumns[RowHeaderVisible ? iCol - 1 : iCol].DataType == ColumnDataType.Decimal ? Convert.ToDecimal(sVal) : Convert.ToDecimal(sVal);
 									}
 									else
 										m_arrData[iCount + 1][iCol] = Convert.ToString(m_arrDataSorce[iCount][m_arrMapping[i]]);

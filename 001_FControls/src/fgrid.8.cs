@@ -343,7 +343,7 @@ namespace FControls
                                 {
                                     // A null field value leaves the cell unchanged from the
                                     // template or from an earlier bind.
-                                    if (classField[j1].fldValue != null && m_arrMapping[j1] <= classField.Length)
+                                    if (classField[j1].fldValue != null && m_arrMapping[j1] < m_arrData[i1 + 1].Length)
                                     {
                                         // An empty cell means the column has no special type, so
                                         // the raw field value is stored as is.
