@@ -665,10 +665,9 @@ namespace FControls
 	protected static void OnDataSourceChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 	{
 		FGrid objFGrid	= sender as FGrid;
-		// This condition can only hold when NewValue is null and also an Array, so
-		// ReInitializeVariables is never reached from here. Binding always runs with the cast
-		// value, including null.
-		if (e.NewValue == null && e.NewValue is Array)
+		// Variables are reinitialized only when the new value is a non-null Array. Binding always
+		// runs with the cast value, including null.
+		if (e.NewValue != null && e.NewValue is Array)
 		{
 			objFGrid.ReInitializeVariables();
 		}
