@@ -116,7 +116,7 @@ namespace FControls
 
                 case FMonthCalendar.ControlType.CurrentYearText:
                 case FMonthCalendar.ControlType.Years:
-                    this.m_dtCurrent = new DateTime(Convert.ToInt32((e.OriginalSource as TextBlock).Text), this.m_dtCurrent.Month, this.m_dtCurrent.Day);
+                    this.m_dtCurrent = new DateTime(Convert.ToInt32((e.OriginalSource as TextBlock).Text), this.m_dtCurrent.Month, Math.Min(this.m_dtCurrent.Day, DateTime.DaysInMonth(Convert.ToInt32((e.OriginalSource as TextBlock).Text), this.m_dtCurrent.Month)));
                     ShowCurrentGrid();
                     break;
 
@@ -128,7 +128,7 @@ namespace FControls
                     // Century cells read "1990-\r\n1999 ", so the part before the dash is the
                     // decade's first year.
                     string[] strArray = (e.OriginalSource as TextBlock).Text.Split(new char[] { '-' });
-                    this.m_dtCurrent = new DateTime(Convert.ToInt32(strArray[0]), this.m_dtCurrent.Month, this.m_dtCurrent.Day);
+                    this.m_dtCurrent = new DateTime(Convert.ToInt32(strArray[0]), this.m_dtCurrent.Month, Math.Min(this.m_dtCurrent.Day, DateTime.DaysInMonth(Convert.ToInt32(strArray[0]), this.m_dtCurrent.Month)));
                     ShowCurrentGrid();
                     break;
             }
@@ -481,10 +481,12 @@ namespace FControls
                             return;
 
                         case FMonthCalendar.ControlType.CurrentDecadeText:
-                            this.m_dtCurrent = this.m_dtCurrent.AddYears(iTemp * 10);
+                            bool bCentury = (FMonthCalendar.ControlType)(this.grdMonth.Children[0] as TextBlock).Tag == FMonthCalendar.ControlType.Decades;
+                            this.m_dtCurrent = this.m_dtCurrent.AddYears(iTemp * (bCentury ? 100 : 10));
+                            int iOffset = this.m_dtCurrent.Year % (bCentury ? 100 : 10);
                             this.lblMonthName.Tag = FMonthCalendar.ControlType.CurrentDecadeText;
-                            this.lblMonthName.Text = string.Format("{0}-{1}", this.m_dtCurrent.Year - iTemp, ((this.m_dtCurrent.Year + 9) - iTemp));
-                            this.FillYearInCalendar(iTemp, false);
+                            this.lblMonthName.Text = string.Format("{0}-{1}", this.m_dtCurrent.Year - iOffset, ((this.m_dtCurrent.Year + (bCentury ? 99 : 9)) - iOffset));
+                            this.FillYearInCalendar(iOffset, bCentury);
                             break;
                     }
                     break;
