@@ -91,6 +91,7 @@ namespace FControls
         public void CreateControl(string[] arrInput)
         {
             grdContainer.Children.Clear();
+            grdContainer.ColumnDefinitions.Clear();
             for (int i = 0; i < arrInput.Length; i++)
             {
                 //Create ColumnDefinition
