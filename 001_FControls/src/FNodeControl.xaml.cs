@@ -66,6 +66,9 @@ namespace FControls
         /// </summary>
         private void gridrect_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
+            // Presses on the panel's own buttons are left to their handlers.
+            if (btnInfo.IsMouseOver || btnShowParent.IsMouseOver)
+                return;
             //Check if parent display details option is off then do nothing
             if (this.Parent as RoutingPanel != null)
             {
