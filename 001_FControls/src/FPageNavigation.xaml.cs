@@ -345,7 +345,7 @@ namespace FControls
         {
             m_objPageButton = PageButton.Last;
             m_bPreviousButton = false;
-            m_iCurrentPage  = m_iTotalPage- 1;
+            m_iCurrentPage  = m_iTotalPage > 0 ? m_iTotalPage- 1 : 0;
             SetTotalPage();
         }
        
@@ -396,7 +396,7 @@ namespace FControls
             }
             if (iTmp >= m_iTotalPage)
             {
-                iTmp = (int)m_iTotalPage - 1;
+                iTmp = Math.Max((int)m_iTotalPage - 1, 0);
             }
             m_iCurrentPage = (UInt32)iTmp;
             SetTotalPage();
