@@ -62,7 +62,7 @@ namespace FControls
 
 		public static readonly DependencyProperty BGColorProperty =
 			DependencyProperty.Register("BGColor", typeof(object), typeof(FPopupWindow) ,
-				new PropertyMetadata(Brushes.White));
+				new PropertyMetadata(Colors.White));
 
 
 		public static readonly DependencyProperty BGColorBrushProperty =
@@ -138,19 +138,15 @@ namespace FControls
 			base.OnInitialized(e);
 		}
 
-		protected override void OnKeyUp(KeyEventArgs e)
+		protected override void OnKeyDown(KeyEventArgs e)
 		{
-			base.OnKeyUp(e);
+			base.OnKeyDown(e);
 
 			if (this.CloseOnEscape && e.Key == Key.Escape)
 			{
-                // Escape closes only when DialogResult already holds a value. In that case the
-                // result is reset to false before closing.
-                if (DialogResult != null)
-                {
-                    this.DialogResult = false;
-                    Close();
-                }
+                // Escape closes the window on key down, unless a control inside already handled it.
+                // A dialog closed this way returns false from ShowDialog.
+                Close();
 			}
 		}
 
@@ -214,7 +210,7 @@ namespace FControls
 				if (brdMain != null)
 				{
 					var converter = new BrushConverter();
-					converter.ConvertFromString(this.BGColor.ToString());
+					brdMain.Background = (Brush)converter.ConvertFromString(this.BGColor.ToString());
 				}
 			}
 		}
