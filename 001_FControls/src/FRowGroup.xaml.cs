@@ -162,9 +162,9 @@ namespace FControls
                     // The object stored in the tag is returned after its IsAscending is
                     // overwritten, so callers receive the live node data.
                     RowGroupingData objDataSource = ((RowGroupingData)((tviNode.Header as StackPanel).Tag));                    
-                    // Index 0 is "Asce" but converts to false, so IsAscending is true only when
-                    // "Desc" is picked; AddCombo uses the same mapping back.
-                    objDataSource.IsAscending = Convert.ToBoolean((grdCombo.Children[i] as ComboBox).SelectedIndex);
+                    // Index 0 is "Asce", so IsAscending is true only when "Asce" is picked;
+                    // AddCombo uses the same mapping back.
+                    objDataSource.IsAscending = (grdCombo.Children[i] as ComboBox).SelectedIndex == 0;
                     lstRowGroup.Add(objDataSource);
 
                     if (tviNode.HasItems)
@@ -182,6 +182,7 @@ namespace FControls
             // An empty array leaves the current tree untouched; nothing is cleared.
             if (arrValues.Length > 0)
             {
+                this.Clear();
                 grdCombo.RowDefinitions.Clear();
                 grdCombo.Children.Clear();
 
@@ -221,7 +222,7 @@ namespace FControls
             grdCombo.Children.Add(cboOrder);                        
             // The default of index 0 is replaced by the current field's flag, using the same
             // bool-to-index mapping that GetValues reads back.
-            cboOrder.SelectedIndex = Convert.ToInt32(m_objCurrentField.IsAscending);
+            cboOrder.SelectedIndex = m_objCurrentField.IsAscending ? 0 : 1;
         }
         
         #endregion
