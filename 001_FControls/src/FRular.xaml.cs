@@ -18,11 +18,11 @@ namespace FControls
         public static readonly DependencyProperty IsVerticalProperty = DependencyProperty.Register
                                                     ("IsVertical", typeof(bool), typeof(FRular),
                                                     new FrameworkPropertyMetadata((bool)false,
-                                                    FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnIsVerticalPropertyChanged));
+                                                    FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.AffectsRender, OnIsVerticalPropertyChanged));
         public static readonly DependencyProperty UnitTypeProperty = DependencyProperty.Register
                                                     ("UnitType", typeof(Unit), typeof(FRular),
                                                     new FrameworkPropertyMetadata(Unit.PIXEL,
-                                                    FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnUnitTypePropertyChanged));
+                                                    FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.AffectsRender, OnUnitTypePropertyChanged));
 
         #endregion
 
@@ -223,8 +223,7 @@ namespace FControls
         #region Depedency Property Callbacks
 
         /// <summary>
-        /// Neither property's metadata has AffectsRender and the callbacks do not invalidate, so a
-        /// change shows only at the next render pass.
+        /// Both properties' metadata has AffectsRender, so a change requests a new render pass.
         /// </summary>
         protected static void OnIsVerticalPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
