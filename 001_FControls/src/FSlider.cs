@@ -49,7 +49,7 @@ namespace FControls
 
         private void FormatAutoToolTipContent()
         {
-            if (!String.IsNullOrEmpty(AutoToolTipFormat))
+            if (!String.IsNullOrEmpty(AutoToolTipFormat) && AutoToolTip != null)
             {
                 // The tooltip content is replaced in place with the formatted text, using
                 // AutoToolTipFormat as a composite format string.
@@ -88,6 +88,7 @@ namespace FControls
 
         protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
         {
+            base.OnRenderSizeChanged(sizeInfo);
             InvalidateVisual();
         }
         protected override void OnRender(DrawingContext drawingContext)
@@ -104,7 +105,7 @@ namespace FControls
             // TickFrequency of 0 makes this infinite.
             double interval = (this.Maximum - this.Minimum) / this.TickFrequency;
             double num = this.Minimum;
-            for (int i = 0; i < interval + 1; i++)
+            for (int i = 0; !double.IsInfinity(interval) && i < interval + 1; i++)
             {
 
                 fText = new FormattedText(
