@@ -212,8 +212,15 @@ namespace FControls
                 {
                     Double dblValue = Convert.ToDouble(txtUpdown.Text);
                     dblValue -= Convert.ToDouble(Increment);
-                    txtUpdown.Text = dblValue.ToString();
-                    btnUp.IsEnabled = true;
+                    if (dblValue >= Minimum)
+                    {
+                        txtUpdown.Text = dblValue.ToString();
+                        btnUp.IsEnabled = true;
+                    }
+                    else
+                    {
+                        btnDown.IsEnabled = false;
+                    }
                 }
             }
         }
@@ -371,7 +378,7 @@ namespace FControls
                 else
                 {
                     // Leaving the control clamps only to Maximun. Empty text becomes 0.
-                    if (Convert.ToInt32(strText) > Maximun)
+                    if (Convert.ToDouble(strText) > Maximun)
                     {
                         txtUpdown.Text = Maximun.ToString();
                     }
@@ -391,7 +398,7 @@ namespace FControls
                 {
                     // The new digit is checked as if appended to the current text. It is refused
                     // if the result would exceed Maximun.
-                    if (Convert.ToInt32(strText + chrText.ToString()) > Maximun)
+                    if (Convert.ToDouble(strText + chrText.ToString()) > Maximun)
                     {
                         e.Handled = true;
                     }
