@@ -109,8 +109,8 @@ namespace FControls
             {
                 if (lblLoginTime.Text != string.Empty)
                 {
-                    // m_LoginTime is set once in the constructor; assigning LoginTime does not
-                    // change it, so the timer always counts from control creation.
+                    // m_LoginTime is set in the constructor and updated whenever LoginTime is
+                    // assigned, so the timer counts from the current login time.
                     DateTime dtd = new FDateTime(GlobalPref.CalType).IntToDateTime(m_LoginTime.Value);
                     // Only Hours, Minutes and Seconds are shown, so days are dropped: a span of 1
                     // day 2 h 3 min 4 s reads as "2 : 3 : 4".
@@ -143,10 +143,14 @@ namespace FControls
         {
             FStatusControl stcontrol = sender as FStatusControl;
             if (e.NewValue != null)
+            {
+                stcontrol.m_LoginTime = (FDateTime)e.NewValue;
                 stcontrol.lblLoginTime.Text = stcontrol.m_LoginTime.ToString();
+            }
             else
             {
                 FDateTime fd = new FDateTime().NowFDateTime(GlobalPref.CalType);
+                stcontrol.m_LoginTime = fd;
                 stcontrol.lblLoginTime.Text = fd.ToString();
             }
         }
