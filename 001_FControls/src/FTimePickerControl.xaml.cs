@@ -197,10 +197,11 @@ namespace FControls
                         // both bind to the same DataItem type.
                         if (propInfoArr == null) propInfoArr = be.DataItem.GetType().GetProperties();
 
-                        // First() throws when the path names no property of the data item, so only
-                        // a plain single-segment path works here.
-                        var propertyInfo = propInfoArr.Where(p => p.Name == be.ParentBinding.Path.Path).First();
-                        propertyInfo.SetValue(be.DataItem, this.Time, null);
+                        // A path that names no property of the data item is skipped here, so only
+                        // a plain single-segment path is written.
+                        var propertyInfo = propInfoArr.Where(p => p.Name == be.ParentBinding.Path.Path).FirstOrDefault();
+                        if (propertyInfo != null)
+                            propertyInfo.SetValue(be.DataItem, this.Time, null);
                     }
                 }
                 // Now check if the StringTime property is bound
@@ -211,8 +212,9 @@ namespace FControls
                     {
                         if (propInfoArr == null) propInfoArr = be.DataItem.GetType().GetProperties();
 
-                        var propertyInfo = propInfoArr.Where(p => p.Name == be.ParentBinding.Path.Path).First();
-                        propertyInfo.SetValue(be.DataItem, this.StringTime, null);
+                        var propertyInfo = propInfoArr.Where(p => p.Name == be.ParentBinding.Path.Path).FirstOrDefault();
+                        if (propertyInfo != null)
+                            propertyInfo.SetValue(be.DataItem, this.StringTime, null);
                     }
                 }
 
@@ -235,7 +237,9 @@ namespace FControls
                 {
                     SetText();
                     clock.IsOpen = false;
-                    ((UIElement)this.Parent).MoveFocus(new System.Windows.Input.TraversalRequest(
+                    UIElement parent = (this.Parent ?? VisualTreeHelper.GetParent(this)) as UIElement;
+                    if (parent != null)
+                        parent.MoveFocus(new System.Windows.Input.TraversalRequest(
                                         System.Windows.Input.FocusNavigationDirection.Next));
                 }
             }
@@ -270,12 +274,13 @@ namespace FControls
                 // Make sure the binding isn't one-way
                 if ((be.ParentBinding.Mode == BindingMode.Default) || (be.ParentBinding.Mode == BindingMode.TwoWay))
                 {
-                    // With a RelativeSource binding the path is read as exactly two segments,
-                    // "Owner.Property", and the first segment is looked up on the ancestor type.
-                    if (be.ParentBinding.RelativeSource != null)
+                    // With a RelativeSource binding and a two-segment path, "Owner.Property", the first
+                    // segment is looked up on the ancestor type, or on the source's own type when no
+                    // ancestor type is given.
+                    if (be.ParentBinding.RelativeSource != null && be.ParentBinding.Path.Path.Split('.').Length == 2)
                     {
                         propParts = be.ParentBinding.Path.Path.Split('.');
-                        propertyInfo = be.ParentBinding.RelativeSource.AncestorType.GetProperty(propParts[0]);
+                        propertyInfo = (be.ParentBinding.RelativeSource.AncestorType ?? be.DataItem.GetType()).GetProperty(propParts[0]);
                         dataItem = propertyInfo.GetValue(be.DataItem, null);
                         propertyInfo = dataItem.GetType().GetProperty(propParts[1]);
                     }
@@ -293,10 +298,10 @@ namespace FControls
             {
                 if ((be.ParentBinding.Mode == BindingMode.Default) || (be.ParentBinding.Mode == BindingMode.TwoWay))
                 {
-                    if (be.ParentBinding.RelativeSource != null)
+                    if (be.ParentBinding.RelativeSource != null && be.ParentBinding.Path.Path.Split('.').Length == 2)
                     {
                         propParts = be.ParentBinding.Path.Path.Split('.');
-                        propertyInfo = be.ParentBinding.RelativeSource.AncestorType.GetProperty(propParts[0]);
+                        propertyInfo = (be.ParentBinding.RelativeSource.AncestorType ?? be.DataItem.GetType()).GetProperty(propParts[0]);
                         dataItem = propertyInfo.GetValue(be.DataItem, null);
                         propertyInfo = dataItem.GetType().GetProperty(propParts[1]);
                     }
@@ -317,6 +322,7 @@ namespace FControls
         private void txtTime_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             m_iCurPart = GetTimePart();
+            int iPrevAmPm = m_arrTime[AMPM];
 
             //Determines the limit of current time part
             int limit = (m_iCurPart == HOUR ? 23 : (m_iCurPart == AMPM ? 1 : 59));
@@ -392,7 +398,7 @@ namespace FControls
 
             // Changing the AM/PM part shifts the hour by 12 so that the hour stays the source of
             // truth; changing any other part recomputes the flag from the hour.
-            if (m_iCurPart == AMPM)
+            if (m_iCurPart == AMPM && m_arrTime[AMPM] != iPrevAmPm)
                 m_arrTime[HOUR] += ((m_arrTime[AMPM] == 0) ? -12 : 12);
             else
                 m_arrTime[AMPM] = m_arrTime[HOUR] < 12?0:1;
@@ -555,6 +561,7 @@ namespace FControls
                         // The LabelType value doubles as the m_arrTime index, so Hour, Minute and
                         // Second must stay 0, 1 and 2.
                         m_arrTime[(int)m_curType] = Convert.ToInt32(((TextBlock)e.OriginalSource).Text);
+                        m_arrTime[AMPM] = m_arrTime[HOUR] < 12 ? 0 : 1;
 						break;
 					}
 			}
@@ -668,6 +675,7 @@ namespace FControls
                     fTimePickControl.m_arrTime[0] = (iNewVal & 0xff0000) >> 16;
                     fTimePickControl.m_arrTime[1] = (iNewVal & 0x00ff00) >> 8;
                     fTimePickControl.m_arrTime[2] = (iNewVal & 0x0000ff);
+                    fTimePickControl.m_arrTime[3] = (fTimePickControl.m_arrTime[0] < 12 ? 0 : 1);
                 }
                 else if (e.NewValue is string)
                 {
@@ -689,8 +697,13 @@ namespace FControls
                             fTimePickControl.m_arrTime[i] = Convert.ToInt32(strTimeArr[i]);
                         }
                     }
-                    // The AM/PM flag is taken from the parsed hour, so "03:00 PM" is stored with
-                    // hour 3 and flag AM.
+                    // A trailing PM moves hours below 12 into the afternoon and a trailing AM maps 12
+                    // to 0; the AM/PM flag is then taken from the hour.
+                    string strNewVal = e.NewValue.ToString();
+                    if (strNewVal.Contains("PM") && fTimePickControl.m_arrTime[0] < 12)
+                        fTimePickControl.m_arrTime[0] += 12;
+                    else if (strNewVal.Contains("AM") && fTimePickControl.m_arrTime[0] == 12)
+                        fTimePickControl.m_arrTime[0] = 0;
                     fTimePickControl.m_arrTime[3] = (fTimePickControl.m_arrTime[0]<12?0:1);
                 }
                 // Update the time display with the new value
