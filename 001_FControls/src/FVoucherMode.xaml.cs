@@ -338,9 +338,9 @@ namespace FControls
                         }
                         break;
                     case 6:
-                        // Convert.ToInt32 turns null into 0. Non-numeric text throws
-                        // FormatException, which leaves through the PrintCount setter.
-                        if (Convert.ToInt32(m_arrProperties[i].Name) > 0)
+                        // Null, empty or non-numeric text counts as 0 and adds no row.
+                        int iCount;
+                        if (int.TryParse(m_arrProperties[i].Name, out iCount) && iCount > 0)
                         {
                             strValue = string.Format("Printed\t\t: {0}", m_arrProperties[i].Name);
                         }
