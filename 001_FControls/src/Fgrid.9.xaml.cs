@@ -454,11 +454,18 @@ namespace FControls
                     }
                     else
                     {
-                        double dThis = Convert.ToDouble(strData);
-                        double dOther = Convert.ToDouble(sdOther.strData);
+                        double dThis, dOther;
+                        bool bThisNum = double.TryParse(strData, out dThis);
+                        bool bOtherNum = double.TryParse(sdOther.strData, out dOther);
                         // Numeric keys compare by value, so "10" sorts after "9", which a text
-                        // comparison would not do.
-                        iResult = dThis.CompareTo(dOther);
+                        // comparison would not do. Non-numeric keys sort before numeric ones and
+                        // compare as text among themselves.
+                        if (bThisNum && bOtherNum)
+                            iResult = dThis.CompareTo(dOther);
+                        else if (bThisNum != bOtherNum)
+                            iResult = bThisNum ? 1 : -1;
+                        else
+                            iResult = string.Compare(strData, sdOther.strData);
                     }
                 }
                 catch (Exception ex)
@@ -590,9 +597,15 @@ namespace FControls
             // was.
             if (e.NewValue != null && e.NewValue is Array)
             {
-                // This cast only works for reference-type arrays such as string[]; an int[] is an
-                // Array but throws an InvalidCastException here.
-                gcd.ComboDataSource = (object[])e.NewValue;
+                // Reference-type arrays such as string[] are used as they are; arrays of value
+                // types such as int[] are copied into a new object array.
+                object[] arrItems = e.NewValue as object[];
+                if (arrItems == null)
+                {
+                    arrItems = new object[((Array)e.NewValue).Length];
+                    ((Array)e.NewValue).CopyTo(arrItems, 0);
+                }
+                gcd.ComboDataSource = arrItems;
             }
         }
         #endregion
@@ -1104,9 +1117,10 @@ namespace FControls
                 // The dependency property callback also sets ComboDataSource for arrays, so the
                 // explicit assignment below runs after it for the same value.
                 SetValue(ComboboxSourceProperty, value);
-                // Assigning null gives a null ComboDataSource, while a non-array value throws an
-                // InvalidCastException even after the dependency property has already been stored.
-                ComboDataSource = (object[])value;
+                // Assigning null gives a null ComboDataSource, while any other value that is not
+                // an object array is left to the callback above.
+                if (value == null || value is object[])
+                    ComboDataSource = (object[])value;
             }
         }
         /// <summary>
