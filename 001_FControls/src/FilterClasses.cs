@@ -497,7 +497,7 @@ namespace FControls
             }
             catch (Exception ex)
             {
-
+                throw;
             }
             return QualifiedStrBuilder.ToString();
         }

@@ -1872,9 +1872,9 @@ namespace FControls
             // CheckFilterFormat returning true stops the action, here and in btnSave_Click.
             if (m_objAdvGrd.CheckFilterFormat() == true)
                 return;
-            strCol = m_objAdvGrd.GetFilterString();
             try
             {
+                strCol = m_objAdvGrd.GetFilterString();
                 if (strCol.Length > 0)
                     FMessageBox.Show(strCol, "Query String", MessageBoxButton.OK, MessageBoxImage.Information);
             }

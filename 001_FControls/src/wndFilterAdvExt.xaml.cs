@@ -2172,9 +2172,9 @@ namespace FControls
             string strFilter = "";
             if (m_objAdvGrd.CheckFilterFormat())
                 return;
-            strFilter = m_objAdvGrd.GetFilterString();
             try
             {
+                strFilter = m_objAdvGrd.GetFilterString();
                 if (strFilter.Length != 0)
                     FMessageBox.Show(strFilter, "Query String", MessageBoxButton.OK, MessageBoxImage.Information);
             }
