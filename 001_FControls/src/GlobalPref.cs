@@ -62,12 +62,12 @@ namespace FControls
                 for (iCount = 0; iCount < arrParams.Length; iCount++)
                     ((object[])objInput.Params)[iCount] = arrParams[iCount];
 
-                // Any failure, whether in the connection or in the parameters, is swallowed and
-                // the method returns null, so null cannot tell an error apart from empty data. A
-                // null arrArams array also ends up here as null.
+                // Any failure, whether in the connection or in the parameters, is passed on to
+                // the caller, so a null result means only that no data came back. A
+                // null arrArams array also ends up here as an exception.
                 objReturn = Connection.ServeRequest(ServiceType.Option, objInput);
             }
-            catch { }
+            catch { throw; }
 
             return objReturn != null ? objReturn.ReturnData : null;
         }
@@ -87,13 +87,13 @@ namespace FControls
                     ((object[])objInput.Params)[iCount] = arrParams[iCount];
 
                 // The request runs on the thread pool so the UI thread is not blocked, and
-                // failures are swallowed exactly as in the synchronous version.
+                // failures are passed on exactly as in the synchronous version.
                 objReturn = await Task.Run<Output>(() => 
                     {
                         return Connection.ServeRequest(ServiceType.Option, objInput);
                     });
             }
-            catch { }
+            catch { throw; }
 
             return objReturn != null ? objReturn.ReturnData : null;
         }
