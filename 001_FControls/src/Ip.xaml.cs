@@ -116,7 +116,8 @@ namespace FControls
                 str = "0";
             }
             // MaxLength is 3, so typed input is at most 999 and fits in Int32.
-            if (Convert.ToInt32(str) > 255)
+            int num;
+            if (!int.TryParse(str, out num) || num > 255)
             {
                 str = "0";
             }
