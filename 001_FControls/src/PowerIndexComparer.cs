@@ -6,8 +6,8 @@ namespace FControls
     public class PowerIndexComparer : IComparer
     {
         /// <summary>
-        /// Orders FButtons by grid row, with null before everything. Equal rows return -1 in both
-        /// directions, so order within a row is not kept stable.
+        /// Orders FButtons by grid row, with null before everything. Equal rows return 0, and the
+        /// sort does not keep order within a row stable.
         /// </summary>
         public int Compare(object first, object second)
         {
@@ -29,7 +29,11 @@ namespace FControls
            int iRowFirst = Grid.GetRow((FButton)first);
            int iRowSecond = Grid.GetRow((FButton)second);
 
-            if (iRowFirst <= iRowSecond)
+            if (iRowFirst == iRowSecond)
+            {
+                return 0;
+            }
+            if (iRowFirst < iRowSecond)
             {
                 return -1;
             }
