@@ -77,11 +77,13 @@ namespace FControls
         #region DetailedPropertyChanged
 
         /// <summary>
-        /// Only the backing array is stored; the grid is not rebuilt until LoadGrid runs.
+        /// The backing array is stored and the old controls are dropped; the grid is not rebuilt until LoadGrid runs.
         /// </summary>
         protected static void DetailedPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             (sender as VoucherInfoPanel).arrDetailMode = (SummaryInfoData[])e.NewValue;
+            (sender as VoucherInfoPanel).m_lstDetailCtrl.Clear();
+            (sender as VoucherInfoPanel).grdDetailed.Children.Clear();
         }
 
         #endregion
@@ -91,6 +93,8 @@ namespace FControls
         protected static void SummaryPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             (sender as VoucherInfoPanel).arrSummary = (SummaryInfoData[])e.NewValue;
+            (sender as VoucherInfoPanel).m_lstSummaryCtrl.Clear();
+            (sender as VoucherInfoPanel).grdSummary.Children.Clear();
         }
 
         #endregion
