@@ -68,9 +68,9 @@ namespace WelneTor
                     rectData.bMovable = true;
                     rectData.bResizable = true;
                     rectData.strDisplay = ctrl.m_arrVenues[nCount].strDisplayText;
-                    // The column is the day on which the entry ends, counted from StartDate, so an
-                    // entry running past midnight is drawn in its end day.
-                    rectData.iCol = (ctrl.m_arrVenues[nCount].dtTo - ctrl.StartDate).Days;
+                    // The column is the day on which the entry starts, counted from StartDate, so an
+                    // entry running past midnight is drawn in its start day.
+                    rectData.iCol = (ctrl.m_arrVenues[nCount].dtFrom.Date - ctrl.StartDate).Days;
                     rectData.iRow = (ctrl.m_arrVenues[nCount].dtFrom.Hour * 60) + ctrl.m_arrVenues[nCount].dtFrom.Minute;
                     // Only the Hours and Minutes parts of the span count. 08:00 to 16:30 gives
                     // 8*60+30 = 510 rows, while a span of whole days gives 0.
@@ -181,11 +181,11 @@ namespace WelneTor
 
                 foreach (CWPFDrawStruct rectData in rects)
                 {
-                    // This is a break, not a skip: the first entry with no positive span stops
-                    // drawing of every entry after it.
+                    // An entry with no positive span is skipped, and the entries after it are
+                    // still drawn.
                     if (rectData.iRowSpan <= 0)
                     {
-                        break;
+                        continue;
                     }
 
                     newRect = new CPayrollVenueRect(rectData.iType);
@@ -219,7 +219,7 @@ namespace WelneTor
                 {
                     if (rectData.iRowSpan <= 0)
                     {
-                        break;
+                        continue;
                     }
 
                     newRect = new Rectangle();
