@@ -195,7 +195,7 @@ namespace WelneTor
             //// Hide popup after 5secs
             DispatcherTimer dt = new DispatcherTimer() {
                 Interval = TimeSpan.FromSeconds(INTERVAL),
-                Tag = m_iCurrentRow
+                Tag = grdBorder
             };
 
             dt.Tick += new EventHandler(dt_Tick);
@@ -245,9 +245,11 @@ namespace WelneTor
             // the first tick.
             if ((sender as DispatcherTimer).Interval >= TimeSpan.FromTicks(INTERVAL))
             {
-                // Closes whatever notice is in row 0, the oldest one still shown. The timer is
+                // Closes this timer's own notice if it is still shown. The timer is
                 // then stopped, so each timer removes at most one notice.
-                closepop(0);
+                int iIndex = grdMain.Children.IndexOf((sender as DispatcherTimer).Tag as UIElement);
+                if (iIndex >= 0)
+                    closepop(iIndex);
                 (sender as DispatcherTimer).Stop();
             }
         }
