@@ -220,10 +220,10 @@ namespace FControls
                 {
                     int iCol = m_objGridIndex.iCuurentColIndex;
                     {
-                        // In this branch the event receives iCol unchanged, but AddControlToCell
-                        // receives the column minus 1.
+                        // In this branch the event and AddControlToCell both receive iCol
+                        // unchanged.
                         OnCellEnter(new CellEnterEventArgs(m_objGridIndex.iCurrentRowIndex - 1, iCol,
-                       AddControlToCell(m_objGridIndex.iCurrentRowIndex - 1, m_objGridIndex.iCuurentColIndex - 1, false, true), iCol < 0 ? "" : Columns[m_objGridIndex.iCuurentColIndex].Name, false));
+                       AddControlToCell(m_objGridIndex.iCurrentRowIndex - 1, iCol, false, true), iCol < 0 ? "" : Columns[m_objGridIndex.iCuurentColIndex].Name, false));
                     }
                 }
             }

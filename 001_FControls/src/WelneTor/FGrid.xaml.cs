@@ -300,9 +300,14 @@ namespace FControls
                   #endregion OtherTypes
                 }
 
-                // The column index advances only for editable columns, so a value aimed at a
+                // The value index advances only for editable columns, so a value aimed at a
                 // read-only column moves on to the next editable one instead of being skipped.
                 iColIndex++;
+              }
+              else
+              {
+                iColIndex++;
+                jj--;
               }
             }
 
@@ -417,7 +422,7 @@ namespace FControls
                           new CellEnterEventArgs(
                           this.m_objGridIndex.iCurrentRowIndex - 1,
                           this.m_objGridIndex.iCuurentColIndex,
-                          this.AddControlToCell(this.m_objGridIndex.iCurrentRowIndex - 1, this.m_objGridIndex.iCuurentColIndex - 1, false, true),
+                          this.AddControlToCell(this.m_objGridIndex.iCurrentRowIndex - 1, this.m_objGridIndex.iCuurentColIndex, false, true),
                           this.Columns[(this.RowHeaderVisible == false) ? this.m_objGridIndex.iCuurentColIndex : this.m_objGridIndex.iCuurentColIndex - 1].Name,
                           false));
                     }
@@ -620,7 +625,7 @@ namespace FControls
     public void SetFocusToCell(int iRowIndex, int iColIndex)
     {
       // Pass the index to the function so as to find the location of Row and Column
-      iColIndex++;
+      iColIndex += this.RowHeaderVisible ? 1 : 0;
       GridColumnDetails objGridColumnDetails = new GridColumnDetails();
 
       //// Take Index to the Grid - Col ID
