@@ -385,11 +385,12 @@ namespace WelneTor
             }
             set
             {
-                // This setter does not return the same point the getter reads: it subtracts the
-                // grid size and ignores the panel's row and column.
+                // The origin of the panel's cell (what the getter adds to the margin) is
+                // subtracted, so the getter reads back the same point.
+                Point pCurrent = Location;
                 Margin =
-                    new Thickness(value.X + ActualWidth - ParentGrid.ActualWidth,
-                        value.Y + ActualHeight - ParentGrid.ActualHeight,
+                    new Thickness(value.X - (pCurrent.X - Margin.Left),
+                        value.Y - (pCurrent.Y - Margin.Top),
                         0, 0);
             }
         }
