@@ -42,7 +42,7 @@ namespace WelneTor
                             // render transform, leaving out the drop-indicator rectangle. The last
                             // of them in child order marks where the next page starts in
                             // m_EleList.
-                            lstTemp = grd.Children.OfType<FrameworkElement>().Where(p => p.Visibility == System.Windows.Visibility.Visible && p.RenderTransform == null && p != grd.rcCtrl).ToList();
+                            lstTemp = grd.Children.OfType<FrameworkElement>().Where(p => p.Visibility == System.Windows.Visibility.Visible && HasNoTransform(p) && p != grd.rcCtrl).ToList();
                             if (lstTemp != null && lstTemp.Count > 0)
                             {
                                 // If the last visible item is already the last entry in m_EleList
@@ -59,7 +59,7 @@ namespace WelneTor
                                     // Only collapsed items with no transform are taken; an item
                                     // still carrying a transform from a drag or animation is
                                     // skipped and stays as it is.
-                                    if (grd.m_EleList[grd.irow].RenderTransform == null && grd.m_EleList[grd.irow].Visibility == System.Windows.Visibility.Collapsed)
+                                    if (HasNoTransform(grd.m_EleList[grd.irow]) && grd.m_EleList[grd.irow].Visibility == System.Windows.Visibility.Collapsed)
                                     {
                                         lstTemp.Add(grd.m_EleList[grd.irow]);
                                     }
@@ -73,7 +73,7 @@ namespace WelneTor
                                     // Every item without a transform is collapsed before the new
                                     // page is shown, so items from the old page do not keep their
                                     // rows and overlap the new ones.
-                                    grd.m_EleList.Where(p => p.RenderTransform == null).ToList().ForEach(p => p.Visibility = System.Windows.Visibility.Collapsed);
+                                    grd.m_EleList.Where(p => HasNoTransform(p)).ToList().ForEach(p => p.Visibility = System.Windows.Visibility.Collapsed);
 
                                     grd.irow = 0;
                                     while (grd.irow < lstTemp.Count && grd.irow < 6)
@@ -97,7 +97,7 @@ namespace WelneTor
                         {
                             // Sorting by row makes lstTemp[0] the item at the top of the page, and
                             // its index in m_EleList is where the backward search starts.
-                            lstTemp = grd.Children.OfType<FrameworkElement>().Where(p => p.Visibility == System.Windows.Visibility.Visible && p.RenderTransform == null && p != grd.rcCtrl)
+                            lstTemp = grd.Children.OfType<FrameworkElement>().Where(p => p.Visibility == System.Windows.Visibility.Visible && HasNoTransform(p) && p != grd.rcCtrl)
                                 .OrderBy(p => Grid.GetRow(p)).ToList();
 
                             if (lstTemp != null && lstTemp.Count > 0)
@@ -115,7 +115,7 @@ namespace WelneTor
                                 // the current first item, nearest first.
                                 while (grd.irow >= 0)
                                 {
-                                    if (grd.m_EleList[grd.irow].RenderTransform == null && grd.m_EleList[grd.irow].Visibility == System.Windows.Visibility.Collapsed)
+                                    if (HasNoTransform(grd.m_EleList[grd.irow]) && grd.m_EleList[grd.irow].Visibility == System.Windows.Visibility.Collapsed)
                                     {
                                         lstTemp.Add(grd.m_EleList[grd.irow]);
                                     }
@@ -127,7 +127,7 @@ namespace WelneTor
                                     // Reversing puts the collected items back into m_EleList
                                     // order, so the earliest item gets row 0.
                                     lstTemp.Reverse();
-                                    grd.m_EleList.Where(p => p.RenderTransform == null).ToList().ForEach(p => p.Visibility = System.Windows.Visibility.Collapsed);
+                                    grd.m_EleList.Where(p => HasNoTransform(p)).ToList().ForEach(p => p.Visibility = System.Windows.Visibility.Collapsed);
                                     grd.irow = 0;
                                     while (grd.irow < lstTemp.Count)
                                     {
@@ -143,6 +143,11 @@ namespace WelneTor
                     }
                 }
             }
+        }
+
+        private static bool HasNoTransform(FrameworkElement p)
+        {
+            return p.RenderTransform == null || p.RenderTransform == Transform.Identity;
         }
 
         /// <summary>
@@ -357,7 +362,7 @@ namespace WelneTor
                         }
                     }
 
-                    index = this.m_EleList.IndexOf(m_arrEle[m_arrEle.Count - 1]) + 1;
+                    index = (m_arrEle.Count > 0) ? this.m_EleList.IndexOf(m_arrEle[m_arrEle.Count - 1]) + 1 : this.m_EleList.Count;
                     for (; index < this.m_EleList.Count; ++index)
                     {
                         if (this.m_EleList[index].RenderTransform == null && !m_bIsTransformed)
@@ -416,14 +421,16 @@ namespace WelneTor
 
                                     bool move = false;
                                     // When the target row is more than one above the current one,
-                                    // every item from the target row down moves down one row and
-                                    // the placeholder takes the target. For an adjacent row, that
-                                    // item just swaps places with the placeholder.
+                                    // every item from the target row down to the placeholder's old
+                                    // row moves down one row and the placeholder takes the target.
+                                    // For an adjacent row, that item just swaps places with the
+                                    // placeholder.
                                     if (dragRow - index > 1)
                                     {
+                                        int iOldRow = dragRow;
                                         foreach (FrameworkElement c in m_arrEle)
                                         {
-                                            if (Grid.GetRow(c) >= index)
+                                            if (Grid.GetRow(c) >= index && Grid.GetRow(c) < iOldRow)
                                             {
                                                 if (c != rcCtrl && c != dragSource && c.RenderTransform == null)
                                                 {
