@@ -437,7 +437,7 @@ namespace WelneTor
             {
                 // Only the movement since the last event is added, because the anchor moves to the
                 // current point right after. A drag from x 100 to x 106 widens the column by 6.
-                m_arrColumns[m_iCurrentColumn].Width += e.GetPosition(this).X - m_ptLeftButtonDown.X;
+                m_arrColumns[m_iCurrentColumn].Width = Math.Max(MIN_VALUE, m_arrColumns[m_iCurrentColumn].Width + e.GetPosition(this).X - m_ptLeftButtonDown.X);
                 m_ptLeftButtonDown = e.GetPosition(this);
                 // Keeps the canvas, and with it the ScrollViewer extent, in step with the new
                 // total width.
@@ -603,7 +603,8 @@ namespace WelneTor
 
             // Numeric columns show two decimals, so "12.5" becomes "12.50". Text that IsNumeric
             // rejects is drawn as given.
-            if (cd.DataType == MasterDataType.mdtNumeric) strText = IsNumeric(strText) ? string.Format("{0:0.00}", Convert.ToDouble(strText)) : strText;
+            double dValue = 0;
+            if (cd.DataType == MasterDataType.mdtNumeric) strText = IsNumeric(strText) && double.TryParse(strText, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture, out dValue) ? string.Format("{0:0.00}", dValue) : strText;
 
             FormattedText formattedText = new FormattedText(strText, System.Globalization.CultureInfo.CurrentCulture,
                     System.Windows.FlowDirection.LeftToRight, new Typeface(
@@ -630,7 +631,7 @@ namespace WelneTor
                 if (area != Area.ColumnHeader)
                 {
                     formattedText.TextAlignment = System.Windows.TextAlignment.Right;
-                    formattedText.MaxTextWidth -= 2 * TEXT_MARRGIN;
+                    formattedText.MaxTextWidth = Math.Max(MIN_VALUE, formattedText.MaxTextWidth - 2 * TEXT_MARRGIN);
                 }
                 else 
                 {
@@ -1075,7 +1076,7 @@ namespace WelneTor
             bool bLastState = false;
 
             // Does nothing when the cursor is past the last loaded row.
-            if (m_arrData != null && m_arrData.Count > m_iCurrentRowIndex + m_iCurrentRow)
+            if (m_arrData != null && m_iCurrentRowIndex + m_iCurrentRow >= 0 && m_arrData.Count > m_iCurrentRowIndex + m_iCurrentRow)
             {
                 //Select or Deselected last state of current item
                 bLastState = m_arrData[m_iCurrentRowIndex + m_iCurrentRow].IsSelected;
@@ -1285,6 +1286,8 @@ namespace WelneTor
             m_arrColumns.Clear();
             if (m_arrData != null) m_arrData.Clear();
             m_bEndOfRecord = false;
+            m_iCurrentPage = 0;
+            m_iCurrentRowIndex = 0;
             // With no layout, Name takes the control width less 165 and Code takes 165 (2 × 80 +
             // 5); a control 500 wide gives 335 and 165. Before layout the Name width is negative,
             // and AddColumn replaces it with 80.
