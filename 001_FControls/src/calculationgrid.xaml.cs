@@ -135,6 +135,10 @@ namespace FControls
                     {
                         break;
                     }
+                    if (blnSuperHidden[iColumn] || blnHidden[iColumn])
+                    {
+                        continue;
+                    }
                     dWalkAlongx += AllColWidth[iColumn];
                     Rect re = new Rect(new Point(dWalkAlongx - AllColWidth[iColumn] + dHorizontalSize, 0),
                         new Size(AllColWidth[iColumn], dColumnHeight));
