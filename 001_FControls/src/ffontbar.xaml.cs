@@ -250,14 +250,16 @@ namespace FControls
             switch (strTag)
             {
                 case "cmbForeColor":
-                    // SelectedItem is not checked for null here as it is for the font and size
+                    // SelectedItem is checked for null here as it is for the font and size
                     // cases, and the items are brush names from Loaded.
+                    if ((sender as ComboBox).SelectedItem == null) break;
                     br = bc.ConvertFromString((sender as ComboBox).SelectedItem.ToString()) as SolidColorBrush;
                     txtForeColor.Foreground = br;
                     txtPreview.Foreground = br;
                     m_fontClass.Foreground = generalMethods.ConvertToInt(br.Color);
                     break;
                 case "cmbBackColor":
+                    if ((sender as ComboBox).SelectedItem == null) break;
                     br = bc.ConvertFromString((sender as ComboBox).SelectedItem.ToString()) as SolidColorBrush;
                     txtBackColor.Background = br;
                     txtPreview.Background = br;
