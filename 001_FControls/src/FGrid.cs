@@ -540,9 +540,9 @@ namespace FControls
 								if (((OptionData)m_arrData[1][m_arrMapping[j]]).DisplayPropertyName != null && ((OptionData)m_arrData[1][m_arrMapping[j]]).DisplayPropertyName != string.Empty)
 								{
 									// When a display property is set, the display text comes from
-									// row 1 at the mapped column, not from this row.
+									// that field of this record.
 									iComboParseResult = MappingColumn(true, f, objOption.DisplayPropertyName);
-									objOption.strDisplayMember = Convert.ToString(m_arrData[1][iComboParseResult]);
+									objOption.strDisplayMember = Convert.ToString(f[iComboParseResult].fldValue);
 									objOption.objPrimaryMember = f[j].fldValue;
 									m_arrData[iCount + 1][m_arrMapping[j]] = objOption;
 								}

@@ -398,10 +398,10 @@ namespace FControls
                                                     // With true, MappingColumn is used to look up the
                                                     // index of the named display property in this
                                                     // record.
-                                                    iMapIndex = MappingColumn(true,classField, objOptionData.DisplayPropertyName);
-                                                    // Row 1 is read here, not the current row, so every
-                                                    // row shows the text held in the first data row.
-                                                    objOptionData.strDisplayMember = m_arrData[1][iMapIndex].ToString();
+                                                    iMapIndex = MappingColumn(true,classField, ((OptionData)m_arrData[1][m_arrMapping[j1]]).DisplayPropertyName);
+                                                    // The display field of this record is read here,
+                                                    // so each row shows the text of its own record.
+                                                    objOptionData.strDisplayMember = Convert.ToString(classField[iMapIndex].fldValue);
                                                     objOptionData.objPrimaryMember = classField[j1].fldValue;
                                                     this.m_arrData[i1 + 1][m_arrMapping[j1]] = objOptionData;
                                                 }
@@ -585,9 +585,18 @@ namespace FControls
                                     {
                                         OptionData objOptionData = (OptionData)m_arrData[i1 + 1][iIndex];
                                         FOptionControl oCOptionControl = ((OptionData)m_arrData[1][iIndex]).CtrlOption;
-                                        // The current SelectedID of the control is tested without
-                                        // first setting it from the source value, so the result
-                                        // depends on the control's existing state.
+                                        // The control's SelectedID is set from the source value
+                                        // before it is tested. A value that is not an int gives
+                                        // -1, which falls back to raw text.
+                                        try
+                                        {
+                                            oCOptionControl.SelectedID = Convert.ToInt32(m_arrDataSorce[i1][m_arrMapping[i]]);
+                                        }
+                                        catch (Exception ex)
+                                        {
+                                            General.TraceError(ex.Message);
+                                            oCOptionControl.SelectedID = -1;
+                                        }
                                         if (oCOptionControl.SelectedID != -1)
                                         {
 
@@ -729,14 +738,14 @@ namespace FControls
                     // is passed again.
                     cmb.ItemsSource = null;
                     cmb.ItemsSource = objData;
-                    // The display and value paths come from the column's existing settings. The
-                    // DisplayMember and ValueMember arguments are not used for combo columns.
-                    cmb.DisplayMemberPath = cCol.DisplayMember;
-                    cmb.SelectedValuePath = cCol.ValueMember;
+                    // The display and value paths come from the DisplayMember and ValueMember
+                    // arguments.
+                    cmb.DisplayMemberPath = DisplayMember;
+                    cmb.SelectedValuePath = ValueMember;
 
                     Columns[RowHeaderVisible ? ColumnIndex - 1 : ColumnIndex].ComboDataSource = objData;
-                    Columns[RowHeaderVisible ? ColumnIndex - 1 : ColumnIndex].DisplayMember = cCol.DisplayMember;
-                    Columns[RowHeaderVisible ? ColumnIndex - 1 : ColumnIndex].ValueMember = cCol.ValueMember;
+                    Columns[RowHeaderVisible ? ColumnIndex - 1 : ColumnIndex].DisplayMember = DisplayMember;
+                    Columns[RowHeaderVisible ? ColumnIndex - 1 : ColumnIndex].ValueMember = ValueMember;
                 }
             }
             else if (cCol.ColumnType == GridColumnType.OptionControl)
@@ -882,12 +891,12 @@ namespace FControls
                     // GetArrayData returns null for an object list source.
                     if (m_arrDataSorce != null && m_arrDataSorce.Length > 0)
                     {
-                        return this.GetArrayData(Convert.ToInt32(strSelectRows[i]));
+                        return this.GetArrayData(Convert.ToInt32(strSelectRows[i]) - 1);
 
                     }
                     if (m_objDataSource != null && m_objDataSource.Length > 0)
                     {
-                        return this.GetArrayData(Convert.ToInt32(strSelectRows[i]));
+                        return this.GetArrayData(Convert.ToInt32(strSelectRows[i]) - 1);
 
                     }
 
