@@ -823,7 +823,7 @@ namespace FControls
                                 strVal = "txt" + objField.FieldName;
                                 break;
                             case FilterClass.FilterControlType.TimePicker:
-                                strVal = "tp" + objField.FieldName;
+                                strVal = "tpr" + objField.FieldName;
                                 break;
                             case FilterClass.FilterControlType.CheckBox:
                                 strVal = "chk" + objField.FieldName;
