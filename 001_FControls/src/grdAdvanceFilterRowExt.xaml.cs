@@ -831,7 +831,7 @@ namespace FControls
 
                         }
 
-                        Object objControl = this.FindName(strVal + "Adv");
+                        Object objControl = this.FindName((strVal + "Adv").Replace(" ", ""));
                         if (objControl != null)
                         {
                             AddTextBlock(0, "Type a Value", objControl, objField.ControlType, null);

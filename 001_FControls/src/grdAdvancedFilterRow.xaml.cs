@@ -1017,7 +1017,7 @@ namespace FControls
                             // FindName looks for the editor registered under prefix + FieldName +
                             // "Adv". If found, that editor's own commit handler runs as if it lost
                             // focus; otherwise the editors are just collapsed.
-                            Object Obj = FindName(strCtrl + "Adv");
+                            Object Obj = FindName((strCtrl + "Adv").Replace(" ", ""));
 
                             if (Obj != null)
                             {
@@ -1601,7 +1601,7 @@ namespace FControls
         private void AddTimePicker(FilterClass.DynamicFilterFields objField, int iValue)
         {
             FTimePickerControl objTime = new FTimePickerControl();
-            objTime.Name = "tpr" + (objField.FieldName).Replace(" ", "") + "Adv";
+            objTime.Name = "tp" + (objField.FieldName).Replace(" ", "") + "Adv";
             objTime.Width = 120;
             objTime.Height = 24;
             objTime.EnableSecondsSelection = true;
@@ -1727,7 +1727,7 @@ namespace FControls
                 return;
 
             // Focus moving onto the combo's own item list is not a real leave, so it is ignored.
-            if (e.Source== null || e.Source.GetType() == typeof(System.Windows.Controls.ItemsPresenter))
+            if (e.Source != null && e.Source.GetType() == typeof(System.Windows.Controls.ItemsPresenter))
                 return;
             ComboBoxValueChanged(sender, cmb);
         }
