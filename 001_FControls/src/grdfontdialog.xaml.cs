@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Windows.Media;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using Focus.Common.DataStructs;
 
 namespace FControls
@@ -16,8 +17,8 @@ namespace FControls
         private List<int> m_arrFontColor;
         /// <summary>
         /// Static and shared by all instances. Entries keep one decimal place because SetFontInfo
-        /// selects a size by matching FontSize.ToString() against these strings; a whole size such
-        /// as 12 gives "12", which is not in this list.
+        /// selects a size by matching FontSize, formatted with at least one decimal place, against
+        /// these strings; a whole size such as 12 gives "12.0".
         /// </summary>
         private static List<string> m_arrFontSizes = new List<string>() { "3.0", "4.0", "5.0", "6.0", "6.5", "7.0", "7.5", "8.0", "8.5", "9.0", "9.5", "10.0", "10.5", "11.0", "11.5", "12.0", "12.5", "13.0", "13.5", "14.0", "15.0", "16.0", "17.0", "18.0", "19.0", "20.0", "22.0", "24.0", "26.0", "28.0", "30.0", "32.0", "34.0", "36.0", "38.0", "40.0", "44.0", "48.0", "52.0", "56.0", "60.0", "64.0", "68.0", "72.0", "76.0", "80.0", "88.0", "96.0", "104.0", "112.0", "120.0", "128.0", "136.0", "144.0", "152.0", "160.0", "176.0", "192.0", "208.0", "224.0", "240.0", "256.0" };
         private List<string> m_arrFontStyle;
@@ -94,11 +95,10 @@ namespace FControls
         {
             try
             {
-                // The backing lists are rebuilt on every load, but each list box is filled only
-                // when empty. On a second load m_arrFontFamily and m_arrFontColor stay empty, so
-                // type-ahead on the family and colour matching in SetFontInfo find nothing.
-                m_arrFontFamily = new List<string>();
-                m_arrFontColor = new List<int>();
+                // Style and weight lists are rebuilt on every load; family and colour lists are
+                // kept across loads, since their list boxes are filled only when empty.
+                m_arrFontFamily = m_arrFontFamily ?? new List<string>();
+                m_arrFontColor = m_arrFontColor ?? new List<int>();
                 m_arrFontStyle = new List<string>();
                 m_arrFontWeight = new List<string>();
 
@@ -256,9 +256,9 @@ namespace FControls
                         
                     case "lstFontSize":
                         txtFontSize.Text = lstFontSize.SelectedItem.ToString();
-                        // Parses with the current culture; sizes like "12.5" read differently
-                        // where the decimal separator is a comma.
-                        m_fontClass.FontSize = txtFontPreview.FontSize = Convert.ToDouble(txtFontSize.Text);                        
+                        // Parses with the invariant culture, matching the list entries such as
+                        // "12.5".
+                        m_fontClass.FontSize = txtFontPreview.FontSize = Convert.ToDouble(txtFontSize.Text, CultureInfo.InvariantCulture);                        
                         break;
                 }
             }
@@ -388,6 +388,7 @@ namespace FControls
                 lstFontWeight.SelectedItem = txtFontWeight.Text;
                 lstFontWeight.SelectedIndex = m_fontClass.FontWeight;
                 lstFontSize.SelectedItem = txtFontSize.Text;
+                if (this.IsLoaded) { this.SetFontInfo(); }
                 chkBaseline.IsChecked = m_fontClass.BaseLine;
                 chkOverline.IsChecked = m_fontClass.OverLine;
                 chkStrikethrough.IsChecked = m_fontClass.StrikeThrough;
@@ -457,9 +458,8 @@ namespace FControls
                 txtFontWeight.Text = lstFontWeight.SelectedItem.ToString();
                 lstFontWeight.ScrollIntoView(txtFontWeight.Text);
 
-                // Example: FontSize 12.5 gives "12.5" and selects that entry; 12 gives "12" and
-                // leaves no size selected.
-                lstFontSize.SelectedItem = txtFontSize.Text = m_fontClass.FontSize.ToString();
+                // Example: FontSize 12.5 gives "12.5" and 12 gives "12.0"; each selects its entry.
+                lstFontSize.SelectedItem = txtFontSize.Text = m_fontClass.FontSize.ToString("0.0##", CultureInfo.InvariantCulture);
                 lstFontSize.ScrollIntoView(txtFontSize.Text);
 
                 // No break, so if several brush names share a colour the last index wins.
