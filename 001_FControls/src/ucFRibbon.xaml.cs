@@ -138,7 +138,7 @@ namespace FControls
                     Grid g = (((c as Border).Child) as Grid);
                     if (g.Children.Count > 0)
                     {
-                        foreach (FButton b in g.Children)
+                        foreach (FButton b in g.Children.OfType<FButton>())
                         {
                             if (b.Name.ToLower() == strButton)
                             {
@@ -190,7 +190,7 @@ namespace FControls
                     Grid g = (((c as Border).Child) as Grid);
                     if (g.Children.Count > 0)
                     {
-                        foreach (FButton b in g.Children)
+                        foreach (FButton b in g.Children.OfType<FButton>())
                         {
                             if (b.Name.ToLower() == strButton)
                             {
@@ -224,7 +224,7 @@ namespace FControls
                     Grid g = (((c as Border).Child) as Grid);
                     if (g.Children.Count > 0)
                     {
-                        foreach (FButton b in g.Children)
+                        foreach (FButton b in g.Children.OfType<FButton>())
                         {
                             if (b.Name.ToLower() == strButton)
                             {
@@ -1091,6 +1091,9 @@ namespace FControls
                 arr.Reverse();
                 // Only the first placement clears the group's ContolInfo; each later one appends,
                 // so ContolInfo is rebuilt in sorted order.
+                iNewRow = 1;
+                iNewCol = 1;
+                iCall = 0;
                 bool bClear = true;
                 for (int i = 0; i < arr.Count; i++)
                 {
@@ -1152,8 +1155,8 @@ namespace FControls
                                             // Placement walks down the content rows, then on to
                                             // the next content column; with 3 rows: (1, 1), (3,
                                             // 1), (5, 1), (1, 3) … iNewRow, iNewCol and iCall are
-                                            // fields that SortButtons does not reset, so a second
-                                            // sort carries on from where the last one ended.
+                                            // fields that SortButtons resets, so each sort starts
+                                            // at the first content cell.
                                             Grid.SetRow(btn, iNewRow);
                                             Grid.SetColumn(btn, iNewCol);
                                             iCall = iCall + 1;
@@ -1345,9 +1348,10 @@ namespace FControls
                 if (CustomizedMode && bIsCustomizable)
                 {
                     grp.ContextMenu = cntMenu;
-                    // cntMenu is one instance shared by every customizable group, and each such
-                    // group adds one more _menu_click handler to it. The handler listens for the
+                    // cntMenu is one instance shared by every customizable group, and it holds a
+                    // single _menu_click handler however many groups use it. The handler listens for the
                     // routed MenuItem click, so it also runs alongside mi_Click.
+                    grp.ContextMenu.RemoveHandler(MenuItem.ClickEvent, new RoutedEventHandler(_menu_click));
                     grp.ContextMenu.AddHandler(MenuItem.ClickEvent, new RoutedEventHandler(_menu_click));
                 }
 
@@ -2139,7 +2143,7 @@ namespace FControls
                                 }
                                 else
                                 {
-                                    myGrpStruct.FillInfo(ButtonText, (((Row > 0) ? Row : 1) * 2) + ((Row > 0) ? 1 : -1), (((Column > 0) ? Column : 1) * 2) - ((Column > 0) ? 1 : -1), (RowSpan * 2) - 1, (ColumnSpan * 2) - 1);
+                                    myGrpStruct.FillInfo(ButtonText, (((Row > 0) ? Row : 1) * 2) + ((Row > 0) ? 1 : -1), (((Column > 0) ? Column : 1) * 2) + ((Column > 0) ? 1 : -1), (RowSpan * 2) - 1, (ColumnSpan * 2) - 1);
                                 }
                                 FButton fb = new FButton();
                                 fb.Content = ButtonText;
@@ -2256,7 +2260,7 @@ namespace FControls
                                 }
                                 else
                                 {
-                                    myGrpStruct.FillInfo(img, (((Row > 0) ? Row : 1) * 2) + ((Row > 0) ? 1 : -1), (((Column > 0) ? Column : 1) * 2) - ((Column > 0) ? 1 : -1), (RowSpan * 2) - 1, (ColumnSpan * 2) - 1, enumImageAlign.MiddleCenter, ImageHeight);
+                                    myGrpStruct.FillInfo(img, (((Row > 0) ? Row : 1) * 2) + ((Row > 0) ? 1 : -1), (((Column > 0) ? Column : 1) * 2) + ((Column > 0) ? 1 : -1), (RowSpan * 2) - 1, (ColumnSpan * 2) - 1, enumImageAlign.MiddleCenter, ImageHeight);
                                 }
                                 break;
                             }
@@ -2375,7 +2379,7 @@ namespace FControls
                                 }
                                 else
                                 {
-                                    myGrpStruct.FillInfo(ButtonText, img, (((Row > 0) ? Row : 1) * 2) + ((Row > 0) ? 1 : -1), (((Column > 0) ? Column : 1) * 2) - ((Column > 0) ? 1 : -1), (RowSpan * 2) - 1, (ColumnSpan * 2) - 1, enumImageAlign.MiddleCenter, 24);
+                                    myGrpStruct.FillInfo(ButtonText, img, (((Row > 0) ? Row : 1) * 2) + ((Row > 0) ? 1 : -1), (((Column > 0) ? Column : 1) * 2) + ((Column > 0) ? 1 : -1), (RowSpan * 2) - 1, (ColumnSpan * 2) - 1, enumImageAlign.MiddleCenter, 24);
                                 }
                                 break;
                             }
@@ -2388,7 +2392,7 @@ namespace FControls
                             fb.Mode = SplitButtonMode.Button;
                             // The two trailing spaces count in the measured width below, which
                             // includes trailing whitespace.
-                            fb.Content = ButtonText + "  ";
+                            fb.Content = (CalledFromXML && ButtonText != null && ButtonText.EndsWith("  ")) ? ButtonText : ButtonText + "  ";
                             fb.ImageHeight = ImageHeight;
                             fb.TextImageRelation = TextImageRelation;
                             fb.ImageSource = new BitmapImage(uriSource1);
