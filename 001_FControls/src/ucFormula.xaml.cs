@@ -628,7 +628,7 @@ namespace FControls
                                     break;
                                 }
                             }
-                            if (j >= lstPVars.Count)
+                            if (j >= lstPVars.Count && !lstVars.Contains(v))
                             {
                                 lstPVars.Add(v);
                             }
