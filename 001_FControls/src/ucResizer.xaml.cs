@@ -38,7 +38,7 @@ namespace FControls
             set
             {
                 m_IsSidebarVisible = value;
-                if(!m_IsSidebarVisible)
+                if(!m_IsSidebarVisible && !m_bClose)
                 {
                     // Called with null sender and args; the handler uses neither.
                     btnOpenClose_Click(null, null);
@@ -209,8 +209,8 @@ namespace FControls
         }
 
         /// <summary>
-        /// The expand branch here switches views at once without animating, unlike the mouse
-        /// handler below.
+        /// The expand branch here switches views at once and then animates the width, like the
+        /// mouse handler below.
         /// </summary>
         private void btnOpenClose_Click(object sender, RoutedEventArgs e)
         {
@@ -232,6 +232,8 @@ namespace FControls
                     tbTittle.Visibility = Visibility.Visible;
                     grdOpen.Visibility = Visibility.Visible;
                     grdClose.Visibility = Visibility.Collapsed;
+                    CreateStoryBoard(m_FResizer.MinWidth, m_FResizer.MaxWidth);
+                    m_sb.Begin(this);
                     m_bClose = false;
                 }
             }
