@@ -74,6 +74,8 @@ namespace FControls
             get { return m_Control; }
             set
             {
+                if (m_Control != null && grdCtrlHost.Children.Contains(m_Control))
+                    grdCtrlHost.Children.Remove(m_Control);
                 m_Control = value;
 
                 if (m_Control == null)
@@ -94,7 +96,8 @@ namespace FControls
                 // False only stores the flag and leaves the children in place.
                 if (m_RemoveChildControl == true)
                 { 
-                  this.m_grdCtrlHost.Children.Clear();
+                  if (m_Control != null && this.grdCtrlHost.Children.Contains(m_Control))
+                      this.grdCtrlHost.Children.Remove(m_Control);
                 }
 
 
