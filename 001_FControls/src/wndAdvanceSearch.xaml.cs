@@ -218,7 +218,7 @@ namespace FControls
                                     {
                                         // A default that cannot be read as a date, or an empty
                                         // picker, lands in the catch and falls through, so the
-                                        // field is still sent as a criterion.
+                                        // field is still sent as a criterion if a date is picked.
                                         DateTime dt = Convert.ToDateTime(mstr.DefaultValue);
                                         string szDt = dt.ToString("dd/MM/yyyy");
                                         Nullable<DateTime> dtInst = (Ctrl as DatePicker).SelectedDate;
@@ -234,6 +234,8 @@ namespace FControls
                                         strMsg = exI.Message;
                                     }
                                     Nullable<DateTime> dtInst1 = (Ctrl as DatePicker).SelectedDate;
+                                    if (dtInst1 == null)
+                                        break;
                                     DateTime dt1 = dtInst1.Value;
                                     string szVal = dt1.ToString("dd/MM/yyyy");
                                     // The date goes out quoted, as dd/MM/yyyy, for example
@@ -278,6 +280,7 @@ namespace FControls
                                     }
                                     break;
                                 }
+                            case 0:
                             case 1:
                             case 7:
                                 {
@@ -332,6 +335,8 @@ namespace FControls
                                     }
 
                                     Nullable<DateTime> dtInil = (Ctrl as DatePicker).SelectedDate;
+                                    if (dtInil == null)
+                                        break;
                                     DateTime dt1 = dtInil.Value.Date;
                                     // This field is matched as the tick count of the selected date
                                     // at midnight, not as date text.
@@ -414,7 +419,7 @@ namespace FControls
                         }
                     case 1: //ComboBox...
                         {
-                            if (szValue != "")
+                            if (((ComboBox)ctrl.Ctrl).SelectedIndex >= 0)
                             {
                                 // The criterion uses the list position of the selection, not its
                                 // text.
@@ -436,9 +441,11 @@ namespace FControls
                         }
                     case 3: //Datetime Picker...
                         {
-                            // Date pickers always add a criterion, matched as the tick count of
-                            // the selected date at midnight.
+                            // A date picker with a date adds a criterion, matched as the tick count
+                            // of the selected date at midnight.
                             Nullable<DateTime> dtIn = (ctrl.Ctrl as DatePicker).SelectedDate;
+                            if (dtIn == null)
+                                break;
                             DateTime dt = dtIn.Value.Date;
                             szValue = dt.Ticks.ToString();
                             if (szValue != "")
@@ -585,11 +592,11 @@ namespace FControls
             ArrayList arrTableNames = new ArrayList();
             ArrayList alSorted = new ArrayList();
             string szCur = String.Empty;
-            // Collects table names in the order they first appear, adding a name whenever the
-            // table changes from the previous entry.
+            // Collects table names in the order they first appear, adding each name only the
+            // first time it is seen.
             foreach (MasterStruct mstr in arrMaster)
             {
-                if (szCur != mstr.TableName)
+                if (szCur != mstr.TableName && !arrTableNames.Contains(mstr.TableName))
                 {
                     szCur = mstr.TableName;
                     arrTableNames.Add(szCur);
@@ -616,12 +623,10 @@ namespace FControls
             int iRow = 1, iCol = 1, iCount = 0;
             foreach (MasterStruct mstr in arrMaster)
             {
-                // iCount is also increased in the check below, so these two checks together decide
-                // which entries get controls.
-                if (iCount++ == 0)
-                    continue;
-                if (iCount++ == 15)
+                // iCount counts the entries given controls; at most 15 entries get controls.
+                if (iCount == 15)
                     break;
+                iCount++;
 
                 if (szCur != mstr.TableName)
                 {
@@ -780,7 +785,7 @@ namespace FControls
                     case 9:
                         ctrl = new DatePicker();
                         ((DatePicker)ctrl).SelectedDateFormat = DatePickerFormat.Long;
-                        ((DatePicker)ctrl).SelectedDate = Convert.ToDateTime(DateTime.Today.ToString("dd/MM/yyyy"));
+                        ((DatePicker)ctrl).SelectedDate = DateTime.Today;
                         break;
                 }
                 // Capping the height keeps each field at 25 pixels inside its 40-pixel row.
@@ -1228,7 +1233,8 @@ namespace FControls
             {
                 case 0: //BomInfo Search...
                 case 3: //MasterInfo Search...
-                    ((CtrlInfo)alCtrl[0]).Ctrl.Focus();
+                    if (alCtrl != null)
+                        ((CtrlInfo)alCtrl[0]).Ctrl.Focus();
                     break;
                 case 2: //Work Shift Form...
                 case 1: //Std Time Estimation...
