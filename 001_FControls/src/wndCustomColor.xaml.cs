@@ -51,12 +51,16 @@ namespace FControls {
         private void FTextBox_LostFocus(object sender, RoutedEventArgs e) {
             // Each clamp must run before the byte conversion below, which cannot take values
             // outside 0 to 255.
+            int n;
+            if (!int.TryParse(txtRed.Text, out n)) txtRed.Text = "0";
             txtRed.Text = System.Convert.ToInt32(txtRed.Text) > 255 ? "255" : txtRed.Text;
             txtRed.Text = System.Convert.ToInt32(txtRed.Text) < 0 ? "0" : txtRed.Text;
 
+            if (!int.TryParse(txtGreen.Text, out n)) txtGreen.Text = "0";
             txtGreen.Text = System.Convert.ToInt32(txtGreen.Text) > 255 ? "255" : txtGreen.Text;
             txtGreen.Text = System.Convert.ToInt32(txtGreen.Text) < 0 ? "0" : txtGreen.Text;
 
+            if (!int.TryParse(txtBlue.Text, out n)) txtBlue.Text = "0";
             txtBlue.Text = System.Convert.ToInt32(txtBlue.Text) > 255 ? "255" : txtBlue.Text;
             txtBlue.Text = System.Convert.ToInt32(txtBlue.Text) < 0 ? "0" : txtBlue.Text;
 
