@@ -348,6 +348,7 @@ namespace FControls
         {
             this.InitializeComponent();
             m_bLoad = true;
+            m_expAdvanceFilter = new Expander();
             this.CompanyId = iCompId;
             m_arrGetDataSource = arrDataSource;
             m_iScreenId = iScreenId;
@@ -1323,33 +1324,33 @@ namespace FControls
                     switch (itemDefaultFilter.ControlType)
                     {
                         case FilterClass.FilterControlType.CheckBox:
-                            CheckBox chk = (CheckBox)m_repDFGrid.FindName("chk" + itemDefaultFilter.FieldName);
+                            CheckBox chk = (CheckBox)m_repDFGrid.FindName("chk" + itemDefaultFilter.FieldName.Replace(" ", ""));
                             if (chk != null) chk.IsChecked = false;
                             break;
 
                         case FilterClass.FilterControlType.ComboBox:
                         case FilterClass.FilterControlType.FComboBox:
-                            ComboBox cmb = (ComboBox)m_repDFGrid.FindName("cmb" + itemDefaultFilter.FieldName);
+                            ComboBox cmb = (ComboBox)m_repDFGrid.FindName("cmb" + itemDefaultFilter.FieldName.Replace(" ", ""));
                             if (cmb != null) cmb.SelectedIndex = -1;
                             break;
 
                         case FilterClass.FilterControlType.DatePicker:
-                            FDateTimePicker dtp = (FDateTimePicker)m_repDFGrid.FindName("dtp" + itemDefaultFilter.FieldName);
+                            FDateTimePicker dtp = (FDateTimePicker)m_repDFGrid.FindName("dtp" + itemDefaultFilter.FieldName.Replace(" ", ""));
                             if (dtp != null) dtp.SelectedDate = DateTime.Today;
                             break;
 
                         case FilterClass.FilterControlType.OptionControl:
-                            FOptionControl oc = (FOptionControl)m_repDFGrid.FindName("oc" + itemDefaultFilter.FieldName);
+                            FOptionControl oc = (FOptionControl)m_repDFGrid.FindName("oc" + itemDefaultFilter.FieldName.Replace(" ", ""));
                             if (oc != null) oc.SelectedID = -1;
                             break;
 
                         case FilterClass.FilterControlType.TextBox:
-                            TextBox txt = (TextBox)m_repDFGrid.FindName("txt" + itemDefaultFilter.FieldName);
+                            TextBox txt = (TextBox)m_repDFGrid.FindName("txt" + itemDefaultFilter.FieldName.Replace(" ", ""));
                             if (txt != null) txt.Text = "";
                             break;
 
                         case FilterClass.FilterControlType.TimePicker:
-                            FTimePickerControl tp = (FTimePickerControl)m_repDFGrid.FindName("tp" + itemDefaultFilter.FieldName);
+                            FTimePickerControl tp = (FTimePickerControl)m_repDFGrid.FindName("tp" + itemDefaultFilter.FieldName.Replace(" ", ""));
                             if (tp != null) tp.Time = Time.Now.Value;
                             break;
 
@@ -1651,7 +1652,7 @@ namespace FControls
                 // A date Value holds a date string. It is parsed with DateTime.Parse under the
                 // current culture and saved in Date's integer form, which LoadFilterBody converts
                 // back.
-                if (objDynField.ControlType == FilterClass.FilterControlType.DatePicker && objDynField.Value != "")
+                if (objDynField.ControlType == FilterClass.FilterControlType.DatePicker && !string.IsNullOrEmpty(objDynField.Value))
                 {
                     objFilterBody[i].Value = Date.DateToInt(DateTime.Parse(objDynField.Value)).ToString();
                 }

@@ -436,6 +436,7 @@ namespace FControls
         {
             InitializeComponent();
             m_bLoad = true;
+            m_expAdvanceFilter = new Expander();
             CompanyId = iCompId;
             m_arrGetDataSource = arrDataSource;
             m_iScreenId = iScreenId;
@@ -1961,9 +1962,9 @@ namespace FControls
                 }
                 if (objField.DynamicField.ControlType == FilterClass.FilterControlType.DatePicker)
                 {
-                    // A date Value of "" stays "". Any other Value must parse with DateTime.Parse
+                    // A date Value of "" or null stays "". Any other Value must parse with DateTime.Parse
                     // in the current culture and is saved as the integer date.
-                    if (objField.DynamicField.Value != "")
+                    if (!string.IsNullOrEmpty(objField.DynamicField.Value))
                         arrFilterBody[i].Value = Date.DateToInt(DateTime.Parse(objField.DynamicField.Value)).ToString();
                 }
                 ++i;
