@@ -254,7 +254,7 @@ namespace FControls
                         break;
                     case "lstFontSize":
                         txtFontSize.Text = lstFontSize.SelectedItem.ToString();
-                        this.m_fontClass.FontSize = this.txtFontPreview.FontSize = Convert.ToDouble(txtFontSize.Text);
+                        this.m_fontClass.FontSize = this.txtFontPreview.FontSize = Convert.ToDouble(txtFontSize.Text, System.Globalization.CultureInfo.InvariantCulture);
                         break;
                 }
             }
@@ -395,7 +395,7 @@ namespace FControls
                 txtFontWeight.Text = lstFontWeight.SelectedItem.ToString();
                 lstFontWeight.ScrollIntoView(txtFontWeight.Text);
 
-                lstFontSize.SelectedItem = txtFontSize.Text = this.m_fontClass.FontSize.ToString();
+                lstFontSize.SelectedItem = txtFontSize.Text = this.m_fontClass.FontSize.ToString("0.0##", System.Globalization.CultureInfo.InvariantCulture);
                 lstFontSize.ScrollIntoView(txtFontSize.Text);
 
                 // There is no break here, so if several entries hold the same value the last match
