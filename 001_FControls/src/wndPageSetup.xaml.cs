@@ -87,8 +87,8 @@ namespace FControls
 				}
 				m_PrinterInfo.Unit = unit == 1.0 ? Unit.Unit : Unit.Cm;
 				txtblock.Margin = new Thickness(m_PrinterInfo.Margin.Left, m_PrinterInfo.Margin.Top, m_PrinterInfo.Margin.Right, m_PrinterInfo.Margin.Bottom);
-				PageSizeDimensions.Text = string.Format("({0:0.00} x {1:0.00}) {2}", m_PrinterInfo.PageWidth,
-				m_PrinterInfo.PageHeight, (unit == 1.0 ? "Inch" : "Cm"));
+				PageSizeDimensions.Text = string.Format("({0:0.00} x {1:0.00}) {2}", m_PrinterInfo.PageWidth * unit,
+				m_PrinterInfo.PageHeight * unit, (unit == 1.0 ? "Inch" : "Cm"));
 			}
 			catch (Exception ex)
 			{
