@@ -52,7 +52,16 @@ namespace FControls
     {
       // IsMatch succeeds on a match anywhere in the test string. Testing the whole string takes ^
       // and $ in the pattern.
-      Regex oTest = new Regex(textRExpression.Text);		
+      Regex oTest;
+      try
+      {
+        oTest = new Regex(textRExpression.Text);
+      }
+      catch(ArgumentException ex)
+      {
+        MessageBox.Show("Invalid Regular Expression: " + ex.Message);
+        return;
+      }
       if(oTest.IsMatch(textString.Text)==true)
         MessageBox.Show("Valid String");
 			else
@@ -345,7 +354,7 @@ $       end of the line
     {
       if( Lazy.IsChecked.Value == true)
           strRep = strRep + "?";
-			else
+			else if(!string.IsNullOrEmpty(strRep))
 				strRep = strRep.Substring(0, strRep.Length -1);
 
       NamedClass_CheckedChanged(rBtn, null);
