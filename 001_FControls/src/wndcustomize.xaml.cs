@@ -153,12 +153,13 @@ namespace FControls
             if (iSelColumn >= 0)
             {
                 dgvHead.Columns.RemoveAt(iSelColumn);
+                iSelColumn = -1;
             }
         }
 
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
-            // Ok is set before saving, so it stays true even if SaveFlds throws.
+            // Ok is set before saving and cleared again if SaveFlds throws.
             this.Ok = true;
 
             switch (iControlType)
@@ -194,6 +195,9 @@ namespace FControls
                     catch (Exception ex)
                     {
                         strMsg = ex.Message;
+                        this.Ok = false;
+                        MessageBox.Show(ex.Message);
+                        return;
                     }
                     break;
                 case OptionControlType.PkgMaster:
@@ -222,6 +226,9 @@ namespace FControls
                     catch (Exception ex)
                     {
                         strMsg = ex.Message;
+                        this.Ok = false;
+                        MessageBox.Show(ex.Message);
+                        return;
                     }
                     break;
             }
