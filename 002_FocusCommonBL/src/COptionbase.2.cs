@@ -52,6 +52,14 @@ namespace Focus.Common.BL
                         return null;
                     if (!string.IsNullOrEmpty(optVals.ExtraFilter) && FConvert.IsSqlInjection(optVals.ExtraFilter))
                         return null;
+                    if (!string.IsNullOrEmpty(optVals.MandatoryFields) && FConvert.IsSqlInjection(optVals.MandatoryFields))
+                        return null;
+                    if (!string.IsNullOrEmpty(optVals.PrimaryFieldName) && FConvert.IsSqlInjection(optVals.PrimaryFieldName))
+                        return null;
+                    if (!string.IsNullOrEmpty(optVals.DisplayFields) && FConvert.IsSqlInjection(optVals.DisplayFields))
+                        return null;
+                    if (!string.IsNullOrEmpty(optVals.DisplayFieldName) && FConvert.IsSqlInjection(optVals.DisplayFieldName))
+                        return null;
 
                     #region Used to search for currency converstion for exchange values
                     if (optVals.TableView == "vCore_CurrencyExchange")
@@ -70,7 +78,7 @@ namespace Focus.Common.BL
                     //Retrieve the data for the given fields
                     oStrArrayList = new List<string>();
                     if (!string.IsNullOrEmpty(optVals.DisplayFields))
-                        strBuff = string.Format("SELECT {0} TOP {1} {2},", (optVals.IsDistinct || bNameStart) ? ("DISTINCT") : (""), optVals.PrimaryFieldName, optVals.Limit);
+                        strBuff = string.Format("SELECT {0} TOP {1} {2},", (optVals.IsDistinct || bNameStart) ? ("DISTINCT") : (""), optVals.Limit, optVals.PrimaryFieldName);
                     else
                         strBuff = string.Format("SELECT {0} TOP {1} {2},", (optVals.IsDistinct || bNameStart) ? ("DISTINCT") : (""), optVals.Limit, optVals.PrimaryFieldName);
 
@@ -315,7 +323,7 @@ namespace Focus.Common.BL
                     if (iPageNo > 0)
                     {
                         strBuff = string.Format("SELECT {1} * FROM ({0}) As Details", strBuff, (bNameContains ? ("DISTINCT") : ("")));
-                        if (!bNameContains)
+                        if (!bNameContains && !bNameStart)
                             strBuff += string.Format(" WHERE RowNum > {0}", iPageNo);
                     }
                     else
@@ -331,7 +339,7 @@ namespace Focus.Common.BL
                     dr = db.ExecuteReader(cmd);
                     oStrArrayList.Clear();
                     iIndex = dr.FieldCount;
-                    if (iPageNo > 0)
+                    if (iPageNo > 0 && !bNameStart)
                         iIndex--;
 
                     strTemp = string.Empty;
