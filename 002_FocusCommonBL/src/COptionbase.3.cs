@@ -295,6 +295,8 @@ namespace Focus.Common.BL
             // parameter added in this method optVals i.e. structure variable
             string[] sals = optVals.SearchOn.Split(FConvert.SPLIT_CHAR);
             sals[0] = sals[0].Trim();
+            if (sals[0].Length == 0 || !sals[0].All(c => char.IsLetterOrDigit(c) || c == '_'))
+                sals[0] = "szName";
             int count = optVals.Limit / BUFFER - 1;
             count *= BUFFER;
             byte i = 0;
@@ -340,7 +342,7 @@ namespace Focus.Common.BL
             {
                 qry += ",ROW_NUMBER() OVER (ORDER BY x.szName) AS RowNum ";
             }
-            qry += " FROM BomHeader x  JOIN BomVariantHeader z ON (z.iBomId=x.iBomId) LEFT JOIN BomExtraHeader y ON (x.iExtraOff = y.iHeaderId)  Where ( x." + str + " AND x.iProdOrderID = 0 AND x.bAuthorized=1)";
+            qry += " FROM BomHeader x  JOIN BomVariantHeader z ON (z.iBomId=x.iBomId) LEFT JOIN BomExtraHeader y ON (x.iExtraOff = y.iHeaderId)  Where ( x." + sals[0] + " LIKE @SearchVal AND x.iProdOrderID = 0 AND x.bAuthorized=1)";
             if (count > 0)
             {
                 str = string.Format("SELECT * From ({0}) AS Details  With (ReadUnCommitted) WHERE RowNum>{1}", qry, count);
@@ -349,6 +351,7 @@ namespace Focus.Common.BL
                 str = qry + " ORDER BY x." + sals[0];
             qry = str;
             dbcm = db.GetSqlStringCommand(qry);
+            db.AddInParameter(dbcm, "@SearchVal", DbType.String, sals.Length > 1 ? sals[1] + "%" : "%");
             dr = db.ExecuteReader(dbcm);
             ArrayList ret = new ArrayList();
 
@@ -625,6 +628,8 @@ namespace Focus.Common.BL
             string[] sals = optVals.SearchOn.Split(FConvert.SPLIT_CHAR);
             string str = null;
             sals[0] = sals[0].Trim();
+            if (sals[0].Length == 0 || !sals[0].All(c => char.IsLetterOrDigit(c) || c == '_'))
+                sals[0] = "szName";
             byte i = 0;
             int count = optVals.Limit / BUFFER - 1;
             count *= BUFFER;
@@ -668,7 +673,7 @@ namespace Focus.Common.BL
             {
                 qry += ",ROW_NUMBER() OVER (ORDER BY x.szName) AS RowNum ";
             }
-            qry += " FROM BomHeader x Left JOIN BomExtraHeader y ON (x.iExtraOff = y.iHeaderId  " + str + " AND  x.iProdOrderID = 0 AND x.bAuthorized=1)";
+            qry += " FROM BomHeader x Left JOIN BomExtraHeader y ON (x.iExtraOff = y.iHeaderId) Where ( x." + sals[0] + " LIKE @SearchVal AND  x.iProdOrderID = 0 AND x.bAuthorized=1)";
 
             if (count > 0)
             {
@@ -677,6 +682,7 @@ namespace Focus.Common.BL
             }
 
             dbcm = db.GetSqlStringCommand(qry);
+            db.AddInParameter(dbcm, "@SearchVal", DbType.String, sals.Length > 1 ? sals[1] + "%" : "%");
             dr = db.ExecuteReader(dbcm);
             ArrayList ret = new ArrayList();
 
