@@ -193,7 +193,7 @@ namespace Focus.Common.BL
             ArrayList list = new ArrayList();
             while (dr.Read())
             {
-                strSelect = string.Format("{0}{1}", dr.GetValue(0).ToString(), dr.GetValue(1).ToString());
+                strSelect = string.Format("{0}{1}{2}", dr.GetValue(0).ToString(), FConvert.SEPARATOR, dr.GetValue(1).ToString());
                 list.Add(strSelect);
             }
             dr.Close();
@@ -356,6 +356,8 @@ namespace Focus.Common.BL
                 if (iRowOffset > 0)
                 {
                     strFields.Append(string.Format(",ROW_NUMBER() OVER (ORDER BY {0} ) AS RowNum", optVals.DisplayFieldName));
+                    strReverseFields.Append(string.Format(",ROW_NUMBER() OVER (ORDER BY {0} ) AS RowNum", optVals.DisplayFieldName));
+                    strUnitFields.Append(string.Format(",ROW_NUMBER() OVER (ORDER BY {0} ) AS RowNum", optVals.DisplayFieldName));
                 }
 
                 strFields.Append(", iProductId FROM ");
@@ -707,16 +709,17 @@ namespace Focus.Common.BL
                                                 join mCore_UnitsLanguage on mCore_Units.iMasterId = mCore_UnitsLanguage.iMasterId and iLanguageId = {4}
                                                 Where iBaseUnitId={0} and (iProductId = {1} or iProductId = 0) And bIsDeleted = 0
                                                 Union all
-                                                Select iBaseUnitId, mCore_UnitsLanguage.sName,case when fXFactor + fAdditionalQty = 0 then 1 else 1/(fXFactor + fAdditionalQty) end, {2} fRoundOff, iNoOfDecimals, iProductId from mCore_UnitConversion 
+                                                Select iBaseUnitId, mCore_UnitsLanguage.sName,case when fXFactor + fAdditionalQty = 0 then 1 else 1/(fXFactor + fAdditionalQty) end, {2} fRoundOff, iNoOfDecimals, {5}iProductId from mCore_UnitConversion 
                                                 inner join mCore_Units on mCore_Units.iMasterId = mCore_UnitConversion.iBaseUnitId
                                                 join mCore_UnitsLanguage on mCore_Units.iMasterId = mCore_UnitsLanguage.iMasterId and iLanguageId = {4}
                                                 Where mCore_UnitConversion.iUnitId = {0} and (iProductId = {1} or iProductId = 0) And bIsDeleted = 0
                                                 union all
-                                                select mCore_Units.iMasterId, mCore_UnitsLanguage.sName, 1, 1,{3} iNoOfDecimals, 0 iProductId from mCore_Units
+                                                select mCore_Units.iMasterId, mCore_UnitsLanguage.sName, 1, 1,{3} iNoOfDecimals, {5}0 iProductId from mCore_Units
                                                 join mCore_UnitsLanguage on mCore_Units.iMasterId = mCore_UnitsLanguage.iMasterId and iLanguageId = {4}
                                                 where mCore_Units.iMasterId={0}",
                             Convert.ToInt32(optVals.MasterName), optVals.Param, bMand0 ? "case when fXFactor + fAdditionalQty = 0 then 1 else 1/(fXFactor + fAdditionalQty) end as Mand0," : "",
-                            bMand0 ? "1," : "", iLanguageId);
+                            bMand0 ? "1," : "", iLanguageId,
+                            iRowOffset > 0 ? string.Format("ROW_NUMBER() OVER (ORDER BY {0} ) AS RowNum,", optVals.DisplayFieldName) : "");
 
                 strFields.Append(strUnion);
 
@@ -761,7 +764,7 @@ namespace Focus.Common.BL
                         {
                             iunitId = Convert.ToInt32(dr[iLen]);
                             if (lstUnitIds.Contains(iunitId))
-                                continue;
+                                break;
                             else
                                 lstUnitIds.Add(iunitId);
                         }
@@ -774,7 +777,8 @@ namespace Focus.Common.BL
                         strVal += Convert.ToString(dr.GetValue(iLen));
                     }
 
-                    alist.Add(strVal);
+                    if (iLen == iFldCount)
+                        alist.Add(strVal);
                 }
 
                 dr.Close();
