@@ -313,12 +313,14 @@ namespace Focus.Common.BL
             string strQuery = string.Empty;
             FLinkData objLinkData = null;
             List<FLinkData> lstLinks = new List<FLinkData>();
+            DbConnection objNewCon = null;
+            DbTransaction transaction = null;
             try
             {
                 Database dbFocus = DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
-                DbConnection objNewCon = dbFocus.CreateConnection();
+                objNewCon = dbFocus.CreateConnection();
                 objNewCon.Open();
-                var transaction = objNewCon.BeginTransaction();
+                transaction = objNewCon.BeginTransaction();
 
                 strQuery = string.Format(@"
                             declare @Id int
@@ -367,6 +369,17 @@ namespace Focus.Common.BL
             {
                 lstLinks.Clear();
                 lstLinks.Add(new FLinkData() { BaseVoucherNo = "error", BaseVoucherName = exceptionObj.Message });
+            }
+            finally
+            {
+                if (transaction != null)
+                {
+                    transaction.Dispose();
+                }
+                if (objNewCon != null)
+                {
+                    objNewCon.Dispose();
+                }
             }
             return lstLinks.ToArray();
         }
@@ -528,7 +541,7 @@ namespace Focus.Common.BL
 
                     iFrom += 1;
 
-                    if (strBarcode.Contains(objBarCodeData.InitialString))
+                    if (strBarcode.Substring(iFrom).StartsWith(objBarCodeData.InitialString, StringComparison.Ordinal))
                     {
                         bSpaceInit = true;
                         iFrom += objBarCodeData.InitialString.Length;
@@ -676,7 +689,7 @@ namespace Focus.Common.BL
                         break;
                     case BarCodeField.ProductId:
                         wherequery += string.IsNullOrEmpty(wherequery) ? " WHERE " : " AND ";
-                        wherequery += string.Format(" LOWER(iMasterId) LIKE LOWER('{0}%')", EscapeSqlValue(lstQueryCode[i].Value));
+                        wherequery += string.Format(" LOWER(iMasterId) = LOWER('{0}')", EscapeSqlValue(lstQueryCode[i].Value));
                         break;
                     case BarCodeField.ProductName:
                         wherequery += string.IsNullOrEmpty(wherequery) ? " WHERE " : " AND ";
