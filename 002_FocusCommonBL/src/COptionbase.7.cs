@@ -25,6 +25,7 @@ namespace Focus.Common.BL
             int iLoop = 0;
             bool bFlag = false;
             bool bSNFlag = false;
+            int iBarcodeTag = 0;
             DbCommand objWTCmd = null;
             IDataReader objReader = null;
             List<IdNamePair> arrResult = null;
@@ -77,6 +78,8 @@ namespace Focus.Common.BL
                         case BarCodeField.Currency:
                             break;
                         default:
+                            if (!bFlag)
+                                iBarcodeTag = iLoop;
                             bFlag = true;
                             strMatch = String.Format(" (LOWER(sCode)=LOWER(@Tag{0}) OR LOWER(sBarcode)=LOWER(@Tag{0})) ", iLoop);
                             break;
@@ -104,6 +107,7 @@ namespace Focus.Common.BL
                     FROM mCore_Product JOIN muCore_Product_Units With (ReadUnCommitted) on muCore_Product_Units.iMasterId =  mCore_Product.iMasterId
                     LEFT JOIN muCore_Product_Classification_Details With (ReadUnCommitted) ON mCore_Product.iMasterId = muCore_Product_Classification_Details.iMasterId --AND muCore_Product_Classification_Details.iRowIndex = 0
                     AND LOWER(muCore_Product_Classification_Details.sBarcode)=LOWER(@Tag0)";
+                    strSql = strSql.Replace("@Tag0", "@Tag" + iBarcodeTag);
                 }
                 else
                 {
@@ -277,7 +281,7 @@ namespace Focus.Common.BL
                 {
                     strSql = string.Format(@"WITH RecursionCTE (iMasterId) AS  
                 (  
-                   SELECT iMasterId FROM {0} WHERE {1} and iStatus = 0
+                   SELECT iMasterId FROM {0} WHERE ({1}) and iStatus = 0
                    UNION ALL  
                    SELECT R1.iMasterId FROM {0} AS R1 JOIN RecursionCTE AS R2 ON R2.iMasterId = R1.iParentId and iStatus = 0
                 )  
