@@ -232,7 +232,7 @@ namespace Focus.Common.BL
 
                 sqlCommand = string.Format(@"SELECT iMasterId FROM mSec_UserMasterRestriction
                     WHERE mSec_UserMasterRestriction.iUserId = {0} AND mSec_UserMasterRestriction.iMasterTypeId = {1} AND (mSec_UserMasterRestriction.iType & {2}) > 0",
-                    UserId, strMasterType, iEntryType);
+                    UserId, Convert.ToInt32(strMasterType), iEntryType);
                                                 
                 
                 db = DatabaseWrapper.GetDatabase(iCoId);
@@ -278,7 +278,7 @@ namespace Focus.Common.BL
 
                 sqlCommand = string.Format(@"SELECT iMasterId FROM mSec_UserMasterRestriction
                     WHERE mSec_UserMasterRestriction.iUserId = {0} AND mSec_UserMasterRestriction.iMasterTypeId = {1} AND (mSec_UserMasterRestriction.iType & {2}) > 0",
-                    UserId, strMasterType,iEntryType);
+                    UserId, Convert.ToInt32(strMasterType),iEntryType);
                                 
                 
                 db = DatabaseWrapper.GetDatabase(iCoId);
@@ -302,7 +302,7 @@ namespace Focus.Common.BL
                 }
                 else
                 {
-                    sqlCommand = string.Format("SELECT 'vm'+sModule+'_'+sMasterName FROM cCore_MasterDef WHERE iMasterTypeId={0}", strMasterType);
+                    sqlCommand = string.Format("SELECT 'vm'+sModule+'_'+sMasterName FROM cCore_MasterDef WHERE iMasterTypeId={0}", Convert.ToInt32(strMasterType));
 
                     cmdSql = db.GetSqlStringCommand(sqlCommand);
 
@@ -313,7 +313,7 @@ namespace Focus.Common.BL
                 {
                     sqlCommand = string.Format(@"WITH RecursionCTE (iMasterId) AS  
                 (  
-                   SELECT iMasterId FROM {0} WHERE {1} and iStatus = 0
+                   SELECT iMasterId FROM {0} WHERE ({1}) and iStatus = 0
                    UNION ALL  
                    SELECT R1.iMasterId FROM {0} AS R1 JOIN RecursionCTE AS R2 ON R2.iMasterId = R1.iParentId and iStatus = 0
                 )  
@@ -465,7 +465,7 @@ namespace Focus.Common.BL
             }
             catch (Exception exc)
             {
-                value = exc.Message;
+                value = string.Empty;
             }
             finally
             {
