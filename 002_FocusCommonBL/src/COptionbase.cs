@@ -297,7 +297,7 @@ namespace Focus.Common.BL
                             int prefvalue = 0;
                             if (ProngHorn.USESOCKET(iCoId) && ProngHorn.GetSocketFlag(iCoId).PreferenceEnabled)
                             {
-                                prefvalue = ProngHorn.GetPrefValueFromSocket(0, 1, iCoId);
+                                prefvalue = ProngHorn.GetPrefValueFromSocket(0, 0, iCoId);
                             }
                             else
                             {
