@@ -99,6 +99,7 @@ namespace Focus.Common.BL
                 try
                 {
                     string Qry = string.Empty;
+                    m_Trans = null;
                     m_dbCon.Open();
                     m_Trans = m_dbCon.BeginTransaction(IsolationLevel.ReadUncommitted);
                
@@ -134,7 +135,9 @@ namespace Focus.Common.BL
                         if (bWriteLog)
                             FConvert.LogFile("ImageDocsMigratingToMongo.txt", string.Format("Transactions : {0}  ,FieldName:{1} ,Table Name:{2}  transfer start at {3}", Data[i].MasterName, Data[i].FieldName, Data[i].TableName, DateTime.Now.ToLongTimeString()));
                         // A failure on one field is logged and the loop moves on to the next
-                        // field; the transaction is still committed at the end.
+                        // field, unless its column was already being cleared; then the whole
+                        // transaction is rolled back.
+                        bool bColumnCleared = false;
                         try
                         {
                             //varbinary type
@@ -190,8 +193,9 @@ namespace Focus.Common.BL
                                     string ObjectName = string.Format("{0}{1}{2}{3}{4}{5}{6}{7}",
                                         "TableName=", MstData[f].TableName, "; FieldName=", MstData[f].FieldName, "; FileName=", MstData[f].FileName, ";RecordId=", MstData[f].MasterId);
                                     string uniqueId = SaveDocToMongo(MstData[f].imageData, ObjectName);
-                                    if (uniqueId.Length > 0)
-                                        MstData[f].UniqueId = uniqueId;
+                                    if (uniqueId.Length == 0)
+                                        throw new Exception(string.Format("Upload to Mongo failed for {0}", ObjectName));
+                                    MstData[f].UniqueId = uniqueId;
                                 }
                                 if (bWriteLog)
                                     FConvert.LogFile("ImageDocsMigratingToMongo.txt", string.Format("the alter query ececution started 'alter table {0} alter column {1} varchar(50)' at {2}", Data[i].TableName, Data[i].FieldName, DateTime.Now.ToLongTimeString()));
@@ -204,6 +208,7 @@ namespace Focus.Common.BL
                                     update {2} set {3}=null
                                     alter table {4} alter column {5} varchar(200)
                                     end",Data[i].FieldName,Data[i].TableName,Data[i].TableName,Data[i].FieldName,Data[i].TableName,Data[i].FieldName);
+                                bColumnCleared = true;
                                 cmd = m_db.GetSqlStringCommand(Qry);
                                 cmd.CommandTimeout = 0;
                                 m_db.ExecuteNonQuery(cmd, m_Trans);
@@ -211,6 +216,7 @@ namespace Focus.Common.BL
                                     FConvert.LogFile("ImageDocsMigratingToMongo.txt", string.Format("the Updating with uniqueid started ' table {0} alter column {1} varchar(50)' at {2}", Data[i].TableName, Data[i].FieldName, DateTime.Now.ToLongTimeString()));
                                 // The per-row updates are appended into one batch and run with no
                                 // timeout inside the same transaction.
+                                UpdateQry = "";
                                 for (int f = 0; f < MstData.Count; f++)
                                 {
                                     UpdateQry += string.Format(@"update {0} set {1}='{2}' where {3}={4}", MstData[f].TableName, MstData[f].FieldName, MstData[f].UniqueId, MstData[f].MasterIdColName, MstData[f].MasterId);
@@ -228,6 +234,8 @@ namespace Focus.Common.BL
                         catch(Exception ex)
                         {
                             FConvert.LogFile("ImageDocsMigratingToMongo.txt", string.Format("Master:{0}  ,FieldName:{1} ,Table Name:{2}  transfer end with error '{4}' at {3}", Data[i].MasterName, Data[i].FieldName, Data[i].TableName, DateTime.Now.ToLongTimeString(),ex.Message));
+                            if (bColumnCleared)
+                                throw;
                         }
                         if (bWriteLog)
                             FConvert.LogFile("ImageDocsMigratingToMongo.txt", string.Format("Master:{0}  ,FieldName:{1} ,Table Name:{2}  transfer end at {3}", Data[i].MasterName, Data[i].FieldName, Data[i].TableName, DateTime.Now.ToLongTimeString()));
@@ -238,7 +246,8 @@ namespace Focus.Common.BL
                 }
                 catch (Exception ex)
                 {
-                    m_Trans.Rollback();
+                    if (m_Trans != null && m_Trans.Connection != null)
+                        m_Trans.Rollback();
                     Error = ex.Message;
                 }
                 finally
