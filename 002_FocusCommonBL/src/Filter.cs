@@ -241,11 +241,14 @@ namespace Focus.Common.BL
             {
                 objDbRet.bStatus = false;
                 objDbRet.strErrorMessage += Environment.NewLine + ex.Message;
-                objDbTransaction.Rollback();
+                if (objDbTransaction != null)
+                {
+                    objDbTransaction.Rollback();
+                }
             }
             finally
             {
-                if (connection.State != ConnectionState.Closed)
+                if (connection != null && connection.State != ConnectionState.Closed)
                 {
                     connection.Close();
                 }
@@ -482,7 +485,9 @@ namespace Focus.Common.BL
                     }
                     catch (Exception ex)
                     {
+                        iStatus = 0;
                         strErrorMsg = ex.Message;
+                        return;
                     }
                     finally
                     { }
@@ -743,9 +748,12 @@ namespace Focus.Common.BL
             }
             catch (Exception exc)
             {
-                // objDbTransaction is still null if opening the connection fails, so this Rollback
-                // can itself throw from inside the catch.
-                objDbTransaction.Rollback();
+                // objDbTransaction is still null if opening the connection fails, so Rollback
+                // runs only when a transaction was begun.
+                if (objDbTransaction != null)
+                {
+                    objDbTransaction.Rollback();
+                }
                 strErrorMsg = exc.Message;
             }
             finally
