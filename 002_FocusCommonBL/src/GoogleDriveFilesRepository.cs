@@ -117,8 +117,8 @@ namespace Focus.Common.BL
                     case DownloadStatus.Completed:
                         {
                             // The file is written only once the download reports Completed; on
-                            // Failed nothing is saved, yet the path is still returned to the
-                            // caller.
+                            // Failed nothing is saved and the caller receives an exception
+                            // instead of the path.
                             SaveStream(stream1, FilePath);
                             break;
                         }
@@ -130,7 +130,11 @@ namespace Focus.Common.BL
             };
             // Download runs synchronously, so the handler has already fired by the time the path
             // is returned.
-            FileRequest.Download(stream1);
+            IDownloadProgress downloadProgress = FileRequest.Download(stream1);
+            if (downloadProgress.Status != DownloadStatus.Completed)
+            {
+                throw new Exception("Download failed.", downloadProgress.Exception);
+            }
 
             return FilePath;
         }
