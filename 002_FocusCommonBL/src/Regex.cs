@@ -29,7 +29,7 @@ namespace Focus.Common.BL
                 // test text. SaveRegexValues reads the same order.
                 string strQuery = string.Format("SELECT sName,sRegularExp,sDesc,sTestString FROM dbo.cCore_RegularExpressions");
                 db_cmd = db.GetSqlStringCommand(strQuery);
-                db_rdr = db.ExecuteReader(db_cmd);
+                using (db_rdr = db.ExecuteReader(db_cmd))
                 while (db_rdr.Read())
                 {
                     strfld = new string[db_rdr.FieldCount];
