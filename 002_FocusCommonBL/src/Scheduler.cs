@@ -22,11 +22,16 @@ namespace Focus.Common.BL
 
 			objDb = DatabaseFactory.DatabaseWrapper.GetDatabase(objTask.CompanyId);
 			
+			DbConnection objConn = objDb.CreateConnection();
+			objConn.Open();
+			DbTransaction objTran = objConn.BeginTransaction();
+			try
+			{
 			if (objTask.Id == 0)
 			{
-				// With no rows for the module, isnull gives 0 and the first id is 1. Two
-				// concurrent saves can read the same maximum.
-				objTask.Id = Convert.ToInt32(objDb.ExecuteScalar(CommandType.Text, string.Format("select isnull(max(iId), 0)+1 Id from tCore_Scheduler where iModuleId = {0}", objTask.Module)));
+				// With no rows for the module, isnull gives 0 and the first id is 1. The range
+				// lock is held until the row is written, so concurrent saves get distinct ids.
+				objTask.Id = Convert.ToInt32(objDb.ExecuteScalar(objTran, CommandType.Text, string.Format("select isnull(max(iId), 0)+1 Id from tCore_Scheduler with (updlock, holdlock) where iModuleId = {0}", objTask.Module)));
 			}
 
 			long iNextFire = 0;
@@ -49,7 +54,18 @@ namespace Focus.Common.BL
 			objDb.AddInParameter(objDbCmd, "@Param1", DbType.Binary, FConvert.ObjectToByteArray(objTask.RecurrenceType));
 			objDb.AddInParameter(objDbCmd, "@Param2", DbType.String, objTask.AssemblyName ?? string.Empty);
 			objDb.AddInParameter(objDbCmd, "@Param3", DbType.String, objTask.Method ?? string.Empty);
-			objDb.ExecuteNonQuery(objDbCmd);
+			objDb.ExecuteNonQuery(objDbCmd, objTran);
+			objTran.Commit();
+			}
+			catch
+			{
+				objTran.Rollback();
+				throw;
+			}
+			finally
+			{
+				objConn.Close();
+			}
 
 		}
 
