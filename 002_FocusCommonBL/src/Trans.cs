@@ -89,9 +89,10 @@ namespace Focus.Common.BL
 
             decimal qty = 0;
             decimal existingbalance = 0;
-			// Here iInvTag is passed as the warehouse filter, and qty is passed for both the
-			// quantity and the alternate quantity.
-			GetStock(iProduct, iDate, ref qty, ref existingbalance, false, iInvTag, ref qty, 0, 0, iCompId, iUserId);
+            decimal altQty = 0;
+			// Here iInvTag is passed as the warehouse filter, and the alternate quantity goes
+			// into its own variable.
+			GetStock(iProduct, iDate, ref qty, ref existingbalance, false, iInvTag, ref altQty, 0, 0, iCompId, iUserId);
 			return (existingbalance + val);
 		}
 
@@ -162,9 +163,9 @@ namespace Focus.Common.BL
 
             byte iYearId = FConvert.GetYearId(iCompId);
             decimal dNewRate = 0;
-			// In rate-only FIFO mode, dQty comes in holding the quantity to be costed, so it must
-			// not be cleared here.
-			if(!(method == ValuationMethod.Fifo && bRateOnly))
+			// In rate-only FIFO, FIFO2 and LIFO modes, dQty comes in holding the quantity to be
+			// costed, so it must not be cleared here.
+			if(!((method == ValuationMethod.Fifo || method == ValuationMethod.Fifo2 || method == ValuationMethod.Lifo) && bRateOnly))
 				dQty = dVal=0;
 				
 			if(!isGroup)
@@ -792,7 +793,7 @@ namespace Focus.Common.BL
 			string strSql=string.Format(@"select {3}.iDate, -Sign({4}.fQuantityInBase), sum({4}.fQuantityInBase) ,sum({4}.mStockValue), sum(fAlternateQty)
                                     from {5} join {4} on {5}.iBodyId = {4}.iBodyId
                                     join {3} on {5}.iHeaderId = {3}.iHeaderId
-                                    where {4}.iProduct = {0} and ({3}.iDate<= {1} or ("+FDataLayer.SQL_BITAND("iVoucherType", "0xff00")+") = {2})", iProduct, iDate, 512, tCore_Header, tCore_Indta, tCore_Data);
+                                    where {3}.bUpdateStocks = 1 and {4}.iProduct = {0} and ({3}.iDate<= {1} or ("+FDataLayer.SQL_BITAND("iVoucherType", "0xff00")+") = {2})", iProduct, iDate, 512, tCore_Header, tCore_Indta, tCore_Data);
 
 			if(iWarehouse > 0)
 			{
@@ -814,16 +815,15 @@ namespace Focus.Common.BL
                 {
                     if (bAll)
                     {
-                        strWhereAddition += "and iInvTag not in (" + strInventoryTag + ")";
+                        strSql += " and iInvTag not in (" + strInventoryTag + ")";
                     }
                     else
                     {
-                        strWhereAddition += "and iInvTag in (" + strInventoryTag + ")";
+                        strSql += " and iInvTag in (" + strInventoryTag + ")";
                     }
                 }
             }
-            // The role filter built into strWhereAddition is never added to strSql. Only the
-            // warehouse filter was appended earlier.
+            // The warehouse and role filters have both been appended to strSql above.
             strSql += string.Format("group by {0}.iDate,-Sign({1}.fQuantityInBase) order by iDate,-Sign(fQuantityInBase)", tCore_Header, tCore_Indta);
 			DbCommand dbCmd = null;
 			IDataReader dr = null;
@@ -1019,7 +1019,7 @@ namespace Focus.Common.BL
                                     join {5} b 
                                     on a.iBodyId = b.iBodyId
                                     join {6} c on a.iHeaderId = c.iHeaderId
-                                    where iProduct = {1} and iDate <= {2} {3}
+                                    where c.bUpdateStocks = 1 and iProduct = {1} and iDate <= {2} {3}
                                     order by iDate, iTransactionId", (iTransactionId > 0 ? "iTransactionId, iDate," : ""), iProduct, iDate, strWhere, tCore_Data, tCore_Indta, tCore_Header);
 			
 			DbCommand dbCmd = null;
