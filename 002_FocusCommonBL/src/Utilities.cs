@@ -290,7 +290,7 @@ namespace Focus.Common.BL
                         }
                         else
                         {
-                            strLeft = string.Format(@" AND a.iMasterId in ({0}) or bDoNotRestrict = 1", strResult);
+                            strLeft = string.Format(@" AND (a.iMasterId in ({0}) or bDoNotRestrict = 1)", strResult);
                         }
                     }
                 }
@@ -373,7 +373,7 @@ namespace Focus.Common.BL
 	                                        from {1} as R1
 	                                        join RecursionCTE as R2 on R1.iParentId = R2.iMasterId
                                         )  
-                                        select iMasterId from RecursionCTE --where bGroup = 1 or (bGroup = 0 and iParentId is null)", strTemp, strMaster);
+                                        select iMasterId from RecursionCTE --where bGroup = 1 or (bGroup = 0 and iParentId is null)", "(" + strTemp + ")", strMaster);
 
                 objReader = objDB.ExecuteReader(CommandType.Text, strQry);
 
@@ -674,7 +674,7 @@ namespace Focus.Common.BL
                         return null;
                     }
 
-                    strLevelValue = string.Format("iLevel < {0}", iCurrentLevel - 1);
+                    strLevelValue = string.Format("iLevel <= {0}", iCurrentLevel - 1);
                     break;
 
                 case UserLevelTypes.andBelow:
@@ -1343,6 +1343,7 @@ SET iLayoutId = {1}, iViewId = {2}, iBarcodeLayoutId = {3}, bPrintDraftMode = {4
                         oData.PrintLayoutId = Convert.ToInt32(oReader["iLayoutId"]);
                         oData.PrintBarcodeLayoutId = Convert.ToInt32(oReader["iBarcodeLayoutId"]);
                         oData.IsPrintDraftMode = Convert.ToBoolean(oReader["bPrintDraftMode"]);
+                        oData.SmsTemplateId = Convert.ToInt32(oReader["iSmsTemplate"]);
                     }
                     oReader.Close();
                 }
@@ -1375,6 +1376,7 @@ SET iLayoutId = {1}, iViewId = {2}, iBarcodeLayoutId = {3}, bPrintDraftMode = {4
                 {
                     sQry += string.Format(" {0} a.iUserId = {1}", (iMenuId > 0 ? "AND" : "WHERE"), iUserId);
                 }
+                sQry += " ORDER BY iOpenDate DESC, iOpenTime DESC";
                 sQry = string.Format("SELECT * FROM({0})a WHERE rank = 2", sQry);
                 sResult = string.Empty;
                 objReader = objDB.ExecuteReader(CommandType.Text, sQry);
