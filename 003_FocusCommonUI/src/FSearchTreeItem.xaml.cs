@@ -246,8 +246,7 @@ namespace Focus.Common.UI
 
                 if (tviChildTreeNested != null)
                 {
-                    if ((tviChildTreeNested.Items != null && tviChildTreeNested.Items.Count > 0) &&
-                        (m_SearchTree.Items != null && m_SearchTree.Items.Count <= 0))
+                    if (tviChildTreeNested.Items != null && tviChildTreeNested.Items.Count > 0)
                     {
                         m_SearchTree.Items.Add(tviChildTreeNested);
                         return;
