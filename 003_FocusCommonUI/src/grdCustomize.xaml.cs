@@ -194,6 +194,8 @@ namespace Focus.Common.UI
                 cmbLinkField.Visibility = Visibility.Collapsed;
                 lblLinkFiledName.Visibility = Visibility.Collapsed;
                 objFormula.Visibility = Visibility.Collapsed;
+                objFormula.Text = String.Empty;
+                objFormula.IsForceEvaluation = false;
                 lblFormula.Visibility = Visibility.Collapsed;
                 chkDatabaseField.Visibility = Visibility.Collapsed;
 
@@ -332,7 +334,7 @@ namespace Focus.Common.UI
             ftxtSeparator.Text = RDCommon.GetDateSeparator(iValue);
 
             //Date Format - Bits 23,22,21,20
-            cmbDateFormat.SelectedIndex = (iValue & Convert.ToInt32((Math.Pow(16, 6) - 1))) >> 20;
+            int iDateFormatIndex = (iValue & Convert.ToInt32((Math.Pow(16, 6) - 1))) >> 20;
             // Only bits 0-19 stay after this mask (16^5 - 1 = 0xFFFFF), so the flag reads below
             // never see the separator or date format bits. Bits 4 and 0 are not read.
             iValue = iValue & Convert.ToInt32(Math.Pow(16, 5) - 1);
@@ -373,7 +375,11 @@ namespace Focus.Common.UI
 
             //Hide Column - Bit 1
 
-            chkHideColumn.IsChecked = (((iValue >> 1) & 1) == 1);          
+            chkHideColumn.IsChecked = (((iValue >> 1) & 1) == 1);
+
+            // The date format is selected after the flags so the value reported to the host
+            // carries this column's flags.
+            cmbDateFormat.SelectedIndex = iDateFormatIndex;
         }
 
         /// <summary>
@@ -520,9 +526,9 @@ namespace Focus.Common.UI
         {
             if (!string.IsNullOrEmpty(txtColumnWidth.Text))
             {
-                // Only positive widths are reported. The text must parse as an integer, and 0 or
+                // Only positive widths are reported. The text must parse as a number, and 0 or
                 // negative values are dropped silently.
-                if (Convert.ToInt32(txtColumnWidth.Text) > 0)
+                if (Convert.ToDouble(txtColumnWidth.Text) > 0)
                     OnColumnPropertyChanged(new ColumnPropertyData(txtColumnWidth.Text, ColumnPropertyType.Width));
             }
         }
