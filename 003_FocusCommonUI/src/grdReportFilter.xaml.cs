@@ -266,7 +266,7 @@ namespace Focus.Common.UI
 
         private FilterClass.DynamicFilterFields[] GetCompareFields()
         {
-            byte iCount = 0;
+            int iCount = 0;
             FilterClass.DynamicFilterFields objFilter = null;
             List<FilterClass.DynamicFilterFields> lstFilter = null;
 
