@@ -20,6 +20,7 @@ namespace Focus.Common.UI
         LongIdNamePair[] m_arrData;
         int m_iCurrentRow;
         int m_irowsPerPaeg;
+        bool m_bLanguageSuffixAdded;
 
         public grdUserListControl()
         {
@@ -45,11 +46,12 @@ namespace Focus.Common.UI
             if (m_objListControlData != null && !String.IsNullOrEmpty(m_objListControlData.TableView))
             {
                 // Production-order views are read from a per-language variant when a language is
-                // set, for example "vMrp_ProdOrder_2" for language 2; the suffix is added again on
-                // each Loaded.
-                if (m_objListControlData.TableView.Contains("vMrp_ProdOrder") && CurrentData.get().LanguageId > 0)
+                // set, for example "vMrp_ProdOrder_2" for language 2; the suffix is added only
+                // once.
+                if (!m_bLanguageSuffixAdded && m_objListControlData.TableView.Contains("vMrp_ProdOrder") && CurrentData.get().LanguageId > 0)
                 {
                     m_objListControlData.TableView = m_objListControlData.TableView + String.Format("_{0}",CurrentData.get().LanguageId);
+                    m_bLanguageSuffixAdded = true;
                 }
                 m_arrData = (LongIdNamePair[])GeneralCommon.CallServeRequest(
                     new object[] { RDMethods.GetListControlData, m_objListControlData,
