@@ -113,6 +113,11 @@ namespace Focus.Common.UI
                     m_bExtraRowAdded = true;
                 }
             }
+            else if (!((iTotalDays == 30 && iCurCol == 6) || (iTotalDays == 31 && iCurCol > 4)))
+            {
+                this.grdMain.RowDefinitions.RemoveAt(this.grdMain.RowDefinitions.Count - 1);
+                m_bExtraRowAdded = false;
+            }
             for (int iCount = 1; iCount <= DateTime.DaysInMonth(this.m_iYear, this.m_iMonth); iCount++)
             {
                 iCurCol = (int)new DateTime(this.m_iYear, this.m_iMonth, iCount).DayOfWeek;
@@ -341,7 +346,9 @@ namespace Focus.Common.UI
             }
             if (e.Source.GetType() == typeof(Border))
             {
-                iDate = Convert.ToInt32(((e.Source as Border).Child as StackPanel).Tag);
+                StackPanel objPanel = (e.Source as Border).Child as StackPanel;
+                if (objPanel != null)
+                    iDate = Convert.ToInt32(objPanel.Tag);
             }
             if (iDate > 0)
             {
@@ -357,29 +364,30 @@ namespace Focus.Common.UI
 
         private void grdMain_PreviewKeyDown(object sender, KeyEventArgs e)
         {
+            int iDay = this.m_iPreviousDay;
             switch (e.Key)
             {
                 case Key.Left:
-                    this.m_iPreviousDay--;
+                    iDay--;
                     break;
                 case Key.Right:
-                    this.m_iPreviousDay++;
+                    iDay++;
                     break;
                 case Key.Up:
-                    this.m_iPreviousDay += 8;
+                    iDay -= 7;
                     break;
                 case Key.Down:
-                    this.m_iPreviousDay -= 8;
+                    iDay += 7;
                     break;
                 default:
                     break;
             }
             // Keeps the selection within day 1 and the last day of the month.
-            if (this.m_iPreviousDay < 1)
-                this.m_iPreviousDay = 1;
-            else if (this.m_iPreviousDay > DateTime.DaysInMonth(this.m_iYear, this.m_iMonth))
-                this.m_iPreviousDay = DateTime.DaysInMonth(this.m_iYear, this.m_iMonth);
-            this.SelectCurrentCell(this.m_iPreviousDay);
+            if (iDay < 1)
+                iDay = 1;
+            else if (iDay > DateTime.DaysInMonth(this.m_iYear, this.m_iMonth))
+                iDay = DateTime.DaysInMonth(this.m_iYear, this.m_iMonth);
+            this.SelectCurrentCell(iDay);
         }
 
         private void SelectCurrentCell(int iDate)
