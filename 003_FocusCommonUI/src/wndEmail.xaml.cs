@@ -114,9 +114,9 @@ namespace Focus.Common.UI
             oMsg.BCC = this.txtBcc.Text.Split(new char[]{';'});
             oMsg.Subject = this.txtSub.Text;
             oMsg.Messege = this.txtBody.Text;
-            // The body is marked HTML whenever it is not empty.
-            bool bBodyHtml = string.IsNullOrEmpty(txtBody.Text);
-            oMsg.IsBodyHtml = !bBodyHtml;
+            // The body is typed as plain text, so it is sent as plain text.
+            bool bBodyHtml = false;
+            oMsg.IsBodyHtml = bBodyHtml;
             // Users with Id 1 or less never get a signature. A signature of 10 bytes or fewer is
             // treated as absent.
             if (this.chkUserSignature.IsChecked == true)
