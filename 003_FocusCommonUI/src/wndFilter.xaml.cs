@@ -92,8 +92,8 @@ namespace Focus.Common.UI
         {
             if (chkSave.IsChecked == true && !m_bShowFilterSaving)
             {
-                // Saving needs a known report and filters; otherwise the click only reaches the
-                // final Close and the dialog result is left unset.
+                // Saving needs a known report and filters; otherwise the filters are applied
+                // without saving.
                 if (m_grdAdvanced.ReportId > 0 && m_grdAdvanced.FilterSource != null)
                 {
                     string strResult = (string)GeneralCommon.CallServeRequest(new object[] { RDMethods.SaveReportInteractiveFilter,
@@ -102,6 +102,7 @@ namespace Focus.Common.UI
                     if (!string.IsNullOrEmpty(strResult))
                     {
                         System.Windows.MessageBox.Show(strResult, "Saving failed");
+                        return;
                     }
                     else
                     {
@@ -112,6 +113,10 @@ namespace Focus.Common.UI
                         DialogResult = true;
                         this.Close();
                     }
+                }
+                else
+                {
+                    DialogResult = true;
                 }
             }
             else
