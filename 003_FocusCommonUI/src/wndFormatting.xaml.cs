@@ -411,9 +411,9 @@ namespace Focus.Common.UI {
                 {
                     lstPrevSelectedItem = lstFiltertxt.SelectedItem as ListBoxItem;
                     m_objCondition = (lstFiltertxt.SelectedItem as ListBoxItem).Tag as _Format;
-                    // A rule added with New has a null Font here, and this line throws unless the
-                    // font was set through btnFont first.
-                    FontClass objFont = (FontClass)m_objCondition.Font.ByteArrayToObject();
+                    // A rule added with New has a null Font here until the font is set through
+                    // btnFont, so the default preview colour is kept for it.
+                    FontClass objFont = m_objCondition.Font == null ? null : (FontClass)m_objCondition.Font.ByteArrayToObject();
 
                     this.txtFontPreview.Foreground = System.Windows.Media.Brushes.Black;
                     if (objFont != null)
