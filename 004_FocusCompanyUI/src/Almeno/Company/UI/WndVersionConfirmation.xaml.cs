@@ -110,7 +110,10 @@ namespace Focus.Company.UI
                         objResult = objOutput.ReturnData as CompanyTemplateExport;
                     }
                     if (objResult.Buffer == null)
+                    {
                         bFlag = false;
+                        break;
+                    }
                     if (objInput.OffSet == 0)
                     {
                         if (!Directory.Exists(strLoc))
@@ -242,7 +245,10 @@ namespace Focus.Company.UI
                         objResult = objOutput.ReturnData as CompanyTemplateExport;
                     }
                     if (objResult.Buffer == null)
+                    {
                         bFlag = false;
+                        break;
+                    }
                     if (objInput.OffSet == 0)
                         File.Create(fName).Close();
                     FileStream fs = null;
