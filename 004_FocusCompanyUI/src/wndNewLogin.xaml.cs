@@ -48,7 +48,7 @@ namespace Focus.Company.UI
             }
             catch (Exception ex)
             {
-                FMessageBox.Show(ex.InnerException.Message, GlobalPref.GetResourceValueResx("msgheadingCompany"), MessageBoxButton.OK, MessageBoxImage.Error);
+                FMessageBox.Show(ex.InnerException != null ? ex.InnerException.Message : ex.Message, GlobalPref.GetResourceValueResx("msgheadingCompany"), MessageBoxButton.OK, MessageBoxImage.Error);
                 if (bWriteLog)
                     FConvert.LogFile("LoginLog.txt", "GetCompanyDetails:" + ex.Message);
                 return null;

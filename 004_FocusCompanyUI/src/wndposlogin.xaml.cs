@@ -116,7 +116,7 @@ namespace Focus.Company.UI
             }
             catch (Exception objException)
             {
-                FMessageBox.Show(objException.InnerException.Message, Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                FMessageBox.Show(objException.InnerException != null ? objException.InnerException.Message : objException.Message, Title, MessageBoxButton.OK, MessageBoxImage.Error);
                 return null;
             }
         }
@@ -646,7 +646,7 @@ namespace Focus.Company.UI
             }
             catch (Exception objException)
             {
-                FMessageBox.Show(objException.InnerException.Message, Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                FMessageBox.Show(objException.InnerException != null ? objException.InnerException.Message : objException.Message, Title, MessageBoxButton.OK, MessageBoxImage.Error);
                 return null;
             }
         }

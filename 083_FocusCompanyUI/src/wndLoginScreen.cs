@@ -542,7 +542,7 @@ namespace Focus.Company.UI
             }
             catch (Exception e)
             {
-                FMessageBox.Show(e.InnerException.Message, GlobalPref.GetResourceValueResx("msgheadingCompany"), MessageBoxButton.OK, MessageBoxImage.Error);
+                FMessageBox.Show(e.InnerException != null ? e.InnerException.Message : e.Message, GlobalPref.GetResourceValueResx("msgheadingCompany"), MessageBoxButton.OK, MessageBoxImage.Error);
                 if (bWriteLog)
                     FConvert.LogFile("LoginLog.txt", "getLanguagesDetails:" + e.Message);
                 // A null return means the request threw. The error has already been shown to the
