@@ -153,10 +153,10 @@ namespace Focus.Company.UI
                         }
                         else
                         {
-                            // The last row is always placed at level 0 as a non-group, even when
-                            // it has a parent.
+                            // The last row is always placed as a non-group, at level 1 when it
+                            // has a parent and level 0 otherwise.
                             objReportRowHeader.TreeData.IsGroup = false;
-                            objReportRowHeader.TreeData.GroupLevel = 0;
+                            objReportRowHeader.TreeData.GroupLevel = (arrCompanyList[rowNo].ParentCompanyId > 0) ? 1 : 0;
                         }
                         this.rgridCompanyList.SetCellText(rowNo, 0, objReportRowHeader);
                         this.rgridCompanyList.SetCellText(rowNo, 1, arrCompanyList[rowNo].Name);
