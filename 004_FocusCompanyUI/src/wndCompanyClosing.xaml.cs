@@ -345,22 +345,22 @@ namespace Focus.Company.UI
                     this.FACopynewtransactionsBelongingtothenewyeartothenewCompany.IsChecked = false;
                 }
 
-                // The restored finance tags, the OK/message toggle, and the resizing all sit
-                // inside this non-null check. If the stock tag array is null, none of them run.
-                if (objCompanyClosereturn.arrStockMatserTypeId != null)
+                // The restored tags, the OK/message toggle, and the resizing all sit in this
+                // block. Stock tags are restored only when the stock tag array is non-null.
                 {
 
                     this.Height = grp.ActualHeight + 100;
                     this.Width = grp.ActualWidth + grp1.ActualWidth + 20;
-                    if (this.lstMaster.Children.Count > 0)
+                    if (objCompanyClosereturn.arrStockMatserTypeId != null && this.lstMaster.Children.Count > 0)
                     {
                         for (int i = 0; i < objCompanyClosereturn.arrStockMatserTypeId.Length; i++)
                         {
-                            // First() throws if a saved tag ID has no matching box. Checking a box
+                            // A saved tag ID with no matching box is skipped. Checking a box
                             // raises chk_Checked, so restored tags count toward the eight-tag
                             // limit and can trigger its message.
-                            CheckBox prevChk = this.lstMaster.Children.OfType<CheckBox>().Where(p => Convert.ToInt32(p.Tag) == objCompanyClosereturn.arrStockMatserTypeId[i]).First();
-                            prevChk.IsChecked = true;
+                            CheckBox prevChk = this.lstMaster.Children.OfType<CheckBox>().Where(p => Convert.ToInt32(p.Tag) == objCompanyClosereturn.arrStockMatserTypeId[i]).FirstOrDefault();
+                            if (prevChk != null)
+                                prevChk.IsChecked = true;
                         }
                     }
                     if (objCompanyClosereturn.arrFinMatserTypeId != null)
@@ -369,8 +369,9 @@ namespace Focus.Company.UI
                         {
                             for (int i = 0; i < objCompanyClosereturn.arrFinMatserTypeId.Length; i++)
                             {
-                                CheckBox prevChk = this.lstFAMaster.Children.OfType<CheckBox>().Where(p => Convert.ToInt32(p.Tag) == objCompanyClosereturn.arrFinMatserTypeId[i]).First();
-                                prevChk.IsChecked = true;
+                                CheckBox prevChk = this.lstFAMaster.Children.OfType<CheckBox>().Where(p => Convert.ToInt32(p.Tag) == objCompanyClosereturn.arrFinMatserTypeId[i]).FirstOrDefault();
+                                if (prevChk != null)
+                                    prevChk.IsChecked = true;
                             }
                         }
                     }
