@@ -120,6 +120,8 @@ namespace Focus.Company.UI
             // Creating the Columns of the Grid
             refreshGrid();
             CompanyTemplate cbase = new CompanyTemplate();
+            if (rdoLocal.IsChecked == true)
+                lstTemplateList.ItemsSource = cbase.GetCompanyTemplates();
         }
 
         /// <summary>
