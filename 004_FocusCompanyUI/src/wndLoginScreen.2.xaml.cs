@@ -284,6 +284,7 @@ namespace Focus.Company.UI {
         {
           if (objRecentLogin == null)
             objRecentLogin = new RecentLoginDtls();
+          objRecentLogin.UserName = objRecentCompany.UserName;
           objRecentLogin.CompanyCode = objRecentCompany.CompanyCode;
           objRecentLogin.AlternateLanguageId = objRecentCompany.AlternateLanguageId;
           objRecentLogin.LanguageId = objRecentCompany.LanguageId;
@@ -586,7 +587,7 @@ namespace Focus.Company.UI {
 			{
 				#region start up login 
 
-					string sCompCode = (cmbRecentCompanies.SelectedValue as RecentCompanyList).CompanyCode;
+					string sCompCode = (cmbRecentCompanies.SelectedItem as RecentCompanyList).CompanyCode;
 
 					#region abnormal start up company was selected
 
@@ -669,6 +670,8 @@ namespace Focus.Company.UI {
     {
       if (cmbRecentCompanies.SelectedItem == null)
       {
+        if (arrRecentCompanyList.Count == 0)
+          return;
         this.AccessRecentCompanyList = arrRecentCompanyList[0];
       }
       else
