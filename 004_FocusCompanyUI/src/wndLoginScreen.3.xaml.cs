@@ -440,7 +440,7 @@ namespace Focus.Company.UI
                             }
                             ShowPosEnableScreen(m_objAlterLanguageAndPosUser.PosUser);
                         }
-                    if (m_objAlterLanguageAndPosUser.PosUser == 0)
+                    if (m_objAlterLanguageAndPosUser == null || m_objAlterLanguageAndPosUser.PosUser == 0)
                     {
                         ShowPosEnableScreen(0);
                         return;
