@@ -278,8 +278,12 @@ namespace Focus.Company.UI
                         BindDataToCompanyGrid(m_objCompanyList);
                     }
 
-                    // The last row is selected after reloading the grid. This indexes
-                    // m_objCompanyList even when the bind above was skipped.
+                    // The last row is selected after reloading the grid, only when companies
+                    // were loaded.
+                    if (m_objCompanyList == null || m_objCompanyList.Length == 0)
+                    {
+                        return;
+                    }
                     int[] iRow = new int[] { m_objCompanyList.Length - 1 };
                     this.tgvCompanyList.SelectedRowIndex = iRow;
                     string strCode = tgvCompanyList.GetText(iRow[0], "Code").ToString();
@@ -376,7 +380,7 @@ namespace Focus.Company.UI
 
                 // Only a restored code not already in the list fetches details and adds a row.
                 // Otherwise the existing row for that code is selected.
-                if (objRestore.CompanyCode != null && objRestore.CompanyCode.Length > 0 && m_objCompanyList.Where(p => p.Code == objRestore.CompanyCode).Count() <= 0)
+                if (objRestore.CompanyCode != null && objRestore.CompanyCode.Length > 0 && (m_objCompanyList == null || m_objCompanyList.Where(p => p.Code == objRestore.CompanyCode).Count() <= 0))
                 {
 
                     CompanyList[] arrList = (CompanyList[])Connection.CallServeRequest(ServiceType.Company, CompanyMethods.GetRestoredCompanyDetails, objRestore.CompanyCode, true).ReturnData;
