@@ -210,7 +210,7 @@ namespace Focus.Company.UI
 
             string msg = objOutput.Message;
             m_objhiddenCompanieslst = (List<CompanyList>)((object)objOutput.ReturnData);
-            List<CompanyList> lstcomp = m_objCompanyList != null ? m_objCompanyList.ToList() : null;
+            List<CompanyList> lstcomp = m_objCompanyList != null ? m_objCompanyList.ToList() : new List<CompanyList>();
 
             if (m_objhiddenCompanieslst != null && msg == string.Empty)
             {
@@ -224,6 +224,9 @@ namespace Focus.Company.UI
                         {
                             lstcomp.Remove(m_objhiddenCompanieslsttemp[i]);
                         }
+
+                        m_objCompanyList = lstcomp.ToArray();
+                        BindDataToCompanyGrid(lstcomp.ToArray());
                     }
 
                     FControls.FMessageBox.Show(GlobalPref.GetResourceValueResx("AGK_NoHiddenCompaniesFound"), this.Title, MessageBoxButton.OK);
@@ -238,7 +241,7 @@ namespace Focus.Company.UI
                 // rows.
                 for (int i = 0; i < m_objhiddenCompanieslst.Count; i++)
                 {
-                    if (m_objCompanyList.Where(p => p.Code == m_objhiddenCompanieslst[i].Code).Count() == 0)
+                    if (lstcomp.Where(p => p.Code == m_objhiddenCompanieslst[i].Code).Count() == 0)
                     {
                         lstcomp.Add(m_objhiddenCompanieslst[i]);
                     }

@@ -55,7 +55,7 @@ namespace Focus.Company.UI
             m_objhiddenCompanieslst = (List<CompanyList>)outReturn.ReturnData;
 
             // A copy is edited so the grid and the stored array are replaced together at the end.
-            List<CompanyList> objCompanyList = (m_objCompanyList != null) ? m_objCompanyList.ToList<CompanyList>() : null;
+            List<CompanyList> objCompanyList = (m_objCompanyList != null) ? m_objCompanyList.ToList<CompanyList>() : new List<CompanyList>();
 
             if (m_objhiddenCompanieslst != null && strError == string.Empty)
             {
@@ -79,7 +79,7 @@ namespace Focus.Company.UI
 
                     // Companies are matched by code, so a hidden company already in the list is
                     // not added twice.
-                    if ((from p in m_objCompanyList where p.Code == m_objhiddenCompanieslst[i].Code select p).Count() == 0)
+                    if ((from p in objCompanyList where p.Code == m_objhiddenCompanieslst[i].Code select p).Count() == 0)
                         objCompanyList.Add(m_objhiddenCompanieslst[i]);
                 }
                 m_objCompanyList = objCompanyList.ToArray();
