@@ -581,8 +581,11 @@ namespace Focus.Company.UI
         void onSuccessfullLogin(LoginStruct objUserStatus, ref string strmsg)
         {
             strmsg = "";
-            // The session values are written before the password dialog opens, so they remain set
-            // even when the flow stops after a password change.
+            // The session values are written before the password dialog opens. The earlier user
+            // and session ids are put back when the flow stops after a password change or for
+            // missing company details.
+            object objPrevUserId = Application.Current.Properties["UserId"];
+            object objPrevSessionId = Application.Current.Properties["SessionId"];
             Application.Current.Properties["UserId"] = objUserStatus.iLoginId;
             Application.Current.Properties["SessionId"] = objUserStatus.SessionId;
             Application.Current.Properties["LoginAbbr"] = objUserStatus.strLoginAbbr;
@@ -621,6 +624,8 @@ namespace Focus.Company.UI
                 txtPWD.Password = "";
                 if (bFlag)
                 {
+                    Application.Current.Properties["UserId"] = objPrevUserId;
+                    Application.Current.Properties["SessionId"] = objPrevSessionId;
                     strmsg = "ChangedPassword";
 
                     return;
@@ -675,6 +680,8 @@ namespace Focus.Company.UI
             // false for any message, the method returns and strmsg stays empty.
             if (objCompanyDetails == null)
             {
+                Application.Current.Properties["UserId"] = objPrevUserId;
+                Application.Current.Properties["SessionId"] = objPrevSessionId;
                 if (!SetErrorLabel("Error: " + m_strErrorMsg))
                     return;
             }
@@ -697,7 +704,7 @@ namespace Focus.Company.UI
             Application.Current.Properties["CompId"] = m_iCompanyId;
             Application.Current.Properties["UserName"] = objUserStatus.LoginName;
             Application.Current.Properties["LanguageId"] = m_iLanguageId;
-            if (Application.Current.Properties["AlternateLanguageId"] == null)
+            if (cmbAlterLanguage.Visibility != Visibility.Visible)
             {
                 Application.Current.Properties["AlternateLanguageId"] = m_iLanguageId;
                 CurrentData.@get().AlternateLanguageId = m_iLanguageId;
