@@ -169,7 +169,7 @@ namespace Focus.Company.UI
 
 
             // select template
-            if (txtCompanyTemplate.Tag != null || (((ExeType)Application.Current.Properties["Exetype"] == ExeType.PosLite || ((ExeType)Application.Current.Properties["Exetype"] == ExeType.RetailLite) || (((ExeType)Application.Current.Properties["Exetype"] == ExeType.RestaurantLite && m_bCompanyType != 2)))))
+            if (txtCompanyTemplate.Tag != null || (m_bCompanyType != 2 && ((ExeType)Application.Current.Properties["Exetype"] == ExeType.PosLite || (ExeType)Application.Current.Properties["Exetype"] == ExeType.RetailLite || (ExeType)Application.Current.Properties["Exetype"] == ExeType.RestaurantLite)))
             {
 
 
@@ -268,7 +268,7 @@ namespace Focus.Company.UI
 
                 // save details and call new company form
                 SaveCompanyDetails();
-                // bNotEdit is set only when EditValidation fails, so the edit dialog stays open
+                // bNotEdit is set when an edit is not saved, so the edit dialog stays open
                 // for correction.
                 if (bNotEdit == true)
                     return;
@@ -473,6 +473,7 @@ namespace Focus.Company.UI
             if (objOutput.Message != null && objOutput.Message.Length > 0)
             {
                 m_strErrorMsg = objOutput.Message;
+                return "";
             }
             else if (Convert.ToString(objOutput.ReturnData).Length > 0)
             {
@@ -483,6 +484,8 @@ namespace Focus.Company.UI
                     if (bWriteLog)
                         FConvert.LogFile("CreateCompanyUsingTemplate.txt", "Company Restore Process ends at with error :" + DateTime.Now.ToLongTimeString() + "\t" + Convert.ToString(objOutput.ReturnData));
                     DeleteCompanyByCode(objCompanyStatus.CompanyCode);
+                    if (m_strErrorMsg.Length == 0)
+                        m_strErrorMsg = Convert.ToString(objOutput.ReturnData);
                     return "";
                 }
                 else if (Convert.ToString(objOutput.ReturnData).Contains("RESTORE DATABASE") == false)
@@ -609,7 +612,7 @@ namespace Focus.Company.UI
             {
                 objCompany.LanguageId = (this.cmbLanguages.SelectedItem as AllLanguagues).iLanguageId;
             }
-            if (cmbCountry.SelectedIndex == 0)
+            if (cmbCountry.SelectedIndex <= 0)
             {
                 FMessageBox.Show(GlobalPref.GetResourceValueResx("msgSelectthecountry"), this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
                 return false;
@@ -718,6 +721,7 @@ namespace Focus.Company.UI
         private void SaveCompanyDetails()
         {
             m_iErrorNo = 0;
+            bNotEdit = false;
             try
             {
                 try
@@ -743,6 +747,7 @@ namespace Focus.Company.UI
                                 if (m_strErrorMsg.Length > 0)
                                 {
                                     FMessageBox.Show(m_strErrorMsg, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                                    bNotEdit = true;
                                     return;
                                 }
                                 else
@@ -758,7 +763,10 @@ namespace Focus.Company.UI
                             }
                         }
                         else
+                        {
+                            bNotEdit = true;
                             return;
+                        }
                     }
                     else
                     {
@@ -786,9 +794,10 @@ namespace Focus.Company.UI
                 }
                 catch (Exception ex)
                 {
-                    FMessageBox.Show(ex.InnerException.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                    FMessageBox.Show((ex.InnerException ?? ex).Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
                     m_iErrorNo = -1;
-                    m_strErrorMsg = ex.InnerException.Message;
+                    m_strErrorMsg = (ex.InnerException ?? ex).Message;
+                    bNotEdit = true;
                     return;
                 }
             }
@@ -995,7 +1004,8 @@ namespace Focus.Company.UI
             dtStart = DateTime.Now;
             ForceUIToUpdate();
             CompanyCreation MyCompany = new CompanyCreation();
-            MyCompany.CreateDatabase(iCompanyId, iLanguageId, txtPassword.Text, lstCountryCurrency.ToArray(), false, ref objErrorInfo, ref m_strErrorMsg);
+            string strPassword = (string)this.Dispatcher.Invoke(new Func<string>(() => txtPassword.Text));
+            MyCompany.CreateDatabase(iCompanyId, iLanguageId, strPassword, lstCountryCurrency.ToArray(), false, ref objErrorInfo, ref m_strErrorMsg);
         }
 
         /// <summary>
@@ -1011,6 +1021,8 @@ namespace Focus.Company.UI
             grdMain.IsEnabled = true;
             tabNewCompany.Opacity = 1;
             this.ctrrLoadAnimation.Visibility = Visibility.Hidden;
+            if (e.Error != null)
+                m_strErrorMsg = m_strErrorMsg + e.Error.Message;
             if (m_strErrorMsg.Length > 0)
             {
                 FMessageBox.Show(m_strErrorMsg, GlobalPref.GetResourceValueResx("msgheadingCompany"), MessageBoxButton.OK, MessageBoxImage.Information);
@@ -1145,7 +1157,7 @@ namespace Focus.Company.UI
             }
             catch (Exception ex)
             {
-                FMessageBox.Show(ex.InnerException.Message, GlobalPref.GetResourceValueResx("msgheadingCompany"), MessageBoxButton.OK, MessageBoxImage.Error);
+                FMessageBox.Show((ex.InnerException ?? ex).Message, GlobalPref.GetResourceValueResx("msgheadingCompany"), MessageBoxButton.OK, MessageBoxImage.Error);
             }
             // objCompanyStruct is only filled by LoadCompanyDetails, so null means create mode.
             // The first language is checked by default.
@@ -1399,7 +1411,7 @@ namespace Focus.Company.UI
             }
             catch (Exception ex)
             {
-                FMessageBox.Show(ex.InnerException.Message, GlobalPref.GetResourceValueResx("msgheadingCompany"), MessageBoxButton.OK, MessageBoxImage.Error);
+                FMessageBox.Show((ex.InnerException ?? ex).Message, GlobalPref.GetResourceValueResx("msgheadingCompany"), MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
