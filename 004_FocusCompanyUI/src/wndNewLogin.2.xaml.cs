@@ -400,7 +400,7 @@ namespace Focus.Company.UI
             string UN = txtUserName.Text.Trim();
             if (tgvCompanyList.SelectedRowIndex != null)
             {
-                if (objRecentCompanyWrapper.RecentLoginList.Where(p => p.UserName.ToLower() == UN.ToLower() && p.CompanyCode == m_SelectCompanyCode).ToArray().Length > 0)
+                if (objRecentCompanyWrapper.RecentLoginList != null && objRecentCompanyWrapper.RecentLoginList.Where(p => p.UserName.ToLower() == UN.ToLower() && p.CompanyCode == m_SelectCompanyCode).ToArray().Length > 0)
                 {
                     var Rows = objRecentCompanyWrapper.RecentLoginList.Where(p => p.UserName.ToLower() == UN.ToLower() && p.CompanyCode == m_SelectCompanyCode).First();
 
@@ -531,11 +531,13 @@ namespace Focus.Company.UI
         private void btnok_Click(object sender, RoutedEventArgs e)
         {
             if (cmbRecentCompanies.SelectedItem == null)
-                AccessRecentCompanyList = arrRecentCompanyList[0];
+                AccessRecentCompanyList = arrRecentCompanyList.FirstOrDefault();
 
             else
                 AccessRecentCompanyList = cmbRecentCompanies.SelectedItem as RecentCompanyList;
 
+            if (AccessRecentCompanyList == null)
+                return;
             DialogResult = true;
             this.Close();
 
