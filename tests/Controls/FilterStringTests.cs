@@ -30,5 +30,11 @@ namespace Focus.Tests.Controls
             Assert.Equal("WHERE fQty <= 0 ", FilterCommon.GetFilterString(new[] { Condition(0, "fQty", 4, MasterDataType.Numeric, "1 OR 1=1") }));
             Assert.Equal(string.Empty, FilterCommon.GetFilterString(new AdvanceFilterQuery[0]));
         }
+
+        [Fact]
+        public void AConditionThatCannotBeBuiltGivesNoPartialClause()
+        {
+            Assert.ThrowsAny<System.Exception>(() => FilterCommon.GetFilterString(new[] { Condition(0, "sName", 0, MasterDataType.String, null) }));
+        }
     }
 }
