@@ -25,5 +25,14 @@ namespace Focus.Tests.Common
             Assert.Equal('!', arrTemplates[0].TemplateId);
             Assert.Equal('!', new Filter().LoadBarCodeData('0', 72).TemplateId);
         }
+
+        [Fact]
+        public void SavesThatCannotOpenTheDatabaseReturnTheirError()
+        {
+            GridCustomizationRetData objRet = new Filter().saveGridCustomizationHeader(72, new GridCustomizationHeader { ScreenId = 5, ScreenName = "Sales" });
+            Assert.False(objRet.bStatus);
+            Assert.False(string.IsNullOrEmpty(objRet.strErrorMessage));
+            Assert.False(string.IsNullOrEmpty(new Filter().SaveBarCodeGenerator(new BarCodeGenerator { TemplateId = '1', InitialString = "AB" }, 72)));
+        }
     }
 }
