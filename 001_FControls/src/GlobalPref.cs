@@ -62,9 +62,9 @@ namespace FControls
                 for (iCount = 0; iCount < arrParams.Length; iCount++)
                     ((object[])objInput.Params)[iCount] = arrParams[iCount];
 
-                // Any failure, whether in the connection or in the parameters, is passed on to
-                // the caller, so a null result means only that no data came back. A
-                // null arrArams array also ends up here as an exception.
+                // A failure in building the request, such as a null arrParams array, is passed
+                // on to the caller. Connection.ServeRequest answers a failed request itself with
+                // null.
                 objReturn = Connection.ServeRequest(ServiceType.Option, objInput);
             }
             catch { throw; }
