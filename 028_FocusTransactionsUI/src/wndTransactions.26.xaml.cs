@@ -268,9 +268,10 @@ namespace Focus.Transactions.UI
 
                         // The lookup assumes the LocationTag, RequiredQty and Superseded header
                         // fields all exist. If one is not configured, its variable stays null and
-                        // the cast below throws. An empty or non-numeric quantity text also throws
-                        // in Convert.ToDecimal.
-                        if (((FControls.FOptionControl)hfpVariant.Control).SelectedIdLong > 0 && Convert.ToDecimal(((FControls.FTextBox)hfpQty.Control).Text) > 0)
+                        // the cast below throws. An empty or non-numeric quantity text is treated
+                        // as no quantity, so F8 does nothing.
+                        decimal dReqQty;
+                        if (((FControls.FOptionControl)hfpVariant.Control).SelectedIdLong > 0 && decimal.TryParse(((FControls.FTextBox)hfpQty.Control).Text, out dReqQty) && dReqQty > 0)
                         {
                             int iSuppersede = 0;
                             // When superseded-tag allocation is on, a superseded option must be
@@ -396,7 +397,7 @@ namespace Focus.Transactions.UI
                 e.Handled = true;
                 // Ctrl+L loads pending orders. If focus is on a header option control, focus moves
                 // to a neighbouring field first, which commits the option's pending value before
-                // the links load. With only one header field, the else branch would use index -1.
+                // the links load. With only one header field, focus is not moved.
                 dtDate.RefreshDate();
                 for (int i = 0; i < m_lstHeaderFields.Count; i++)
                 {
@@ -406,7 +407,7 @@ namespace Focus.Transactions.UI
                         // the last.
                         if (i != (m_lstHeaderFields.Count - 1))
                             m_lstHeaderFields[i + 1].Control.Focus();
-                        else
+                        else if (i > 0)
                             m_lstHeaderFields[i - 1].Control.Focus();
                         break;
                     }
@@ -516,10 +517,11 @@ namespace Focus.Transactions.UI
                         grdBody.Columns[grdBody.CurrentColumnIndex].ColumnType == FControls.GridColumnType.Percentage ||
                         grdBody.Columns[grdBody.CurrentColumnIndex].ColumnType == FControls.GridColumnType.Value)
                     {
-                        // Number-type columns are read through GetValue, which returns an int
-                        // here, so any fractional part is not carried to the other rows.
-                        int i = grdBody.GetValue(grdBody.CurrentRowIndex, grdBody.CurrentColumnIndex);
-                        strValue = i.ToString();
+                        // Number-type columns are read as decimal text, so any fractional part is
+                        // carried to the other rows. An empty cell gives 0.
+                        decimal dValue;
+                        decimal.TryParse(Convert.ToString(grdBody.GetText(grdBody.CurrentRowIndex, grdBody.CurrentColumnIndex)), out dValue);
+                        strValue = dValue.ToString();
                     }
                     else
                     {
@@ -672,8 +674,8 @@ namespace Focus.Transactions.UI
                 #region Bill Adjustment
                 // Bill adjustment only runs when the voucher updates finance and adjusts bills on
                 // save. Row 0 decides the AR and AP tags, the debit side and the account type, so
-                // the body must have at least one row.
-                if (m_objVoucherSettings.Misc.UpdateFA && m_bOnSaveBillwise)
+                // nothing runs when the body has no rows.
+                if (m_objVoucherSettings.Misc.UpdateFA && m_bOnSaveBillwise && m_objTrans.BodyData != null && m_objTrans.BodyData.Length > 0)
                 {
                     AdjustmentBill BA = new AdjustmentBill();
                     bool bAddCode = false, bAddBook = false;
@@ -850,18 +852,21 @@ namespace Focus.Transactions.UI
                 #region Copy Prev Voucher
 
                 // The next document number is fetched before the reset, because ResetScreen clears
-                // the number shown on the screen. The prompt is only shown when the server returns
-                // a number and there are unsaved changes.
+                // the number shown on the screen. The prompt is shown when there are unsaved
+                // changes.
                 var output = GlobalPref.CallServeRequest(TransMethods.GetNextDocNo, m_iVoucherType, txtDocNo.Text);
 
                 e.Handled = true;
-                if (output.ReturnData != null && m_bDirty && FMessageBox.Show(GlobalPref.GetResourceValueResx("ContentChanged"), GlobalPref.GetResourceValueResx("Warning"), MessageBoxButton.OKCancel, MessageBoxImage.Exclamation) == MessageBoxResult.Cancel)
+                if (m_bDirty && FMessageBox.Show(GlobalPref.GetResourceValueResx("ContentChanged"), GlobalPref.GetResourceValueResx("Warning"), MessageBoxButton.OKCancel, MessageBoxImage.Exclamation) == MessageBoxResult.Cancel)
                     return;
                 await ResetScreen(false);
                 // The fetched number is put back in place after the reset. If the server returns
-                // nothing, the field ends up null.
-                m_strOldVoucherNo = output.ReturnData as string;
-                txtDocNo.Text = m_strOldVoucherNo;
+                // nothing, the number set by the reset is kept.
+                if (output.ReturnData != null)
+                {
+                    m_strOldVoucherNo = output.ReturnData as string;
+                    txtDocNo.Text = m_strOldVoucherNo;
+                }
                 #endregion Copy Prev Voucher
             }
         }
