@@ -58,6 +58,9 @@ namespace Focus.Transactions.UI
                         // edited screen copy.
                         var iRes = await SaveData(true, false, true, false);
 
+                        if (!iRes.Saved)
+                            break;
+
                         if (iRes.Saved)
                         {
                             using (OverrideCursor ObjCr = new OverrideCursor(Cursors.Wait))
