@@ -349,6 +349,7 @@ namespace Focus.Transactions.UI
                         if (m_iDueDateCol > 0 || m_iHeaderDueDateIndex >= 0)
                         {
                             FMessageBox.Show(GlobalPref.GetResourceValueResx("msgDueDtCantLessDocDt"), "Focus9", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                            m_objTrans.BodyData = lTransBody.ToArray();
                             return false;
                         }
                         else
@@ -360,6 +361,7 @@ namespace Focus.Transactions.UI
                         if (m_dMaxIssueRct > 0)
                         {
                             FMessageBox.Show("Production size cannot be zero.", "Focus9", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                            m_objTrans.BodyData = lTransBody.ToArray();
                             return false;
                         }
                     if (m_iSkidCol > 0 && m_iBinsCol > 0)
