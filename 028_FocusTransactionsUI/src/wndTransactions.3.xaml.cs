@@ -120,8 +120,8 @@ namespace Focus.Transactions.UI
                 // the code above does for group tabs.
                 Grid gr = (Grid)((ScrollViewer)((TabItem)tbHeader.Items[iTab]).Content).Content;
                 // The default tab takes every field with no group name. Every other tab takes
-                // every field that has any group name, not only the fields of its own group.
-                VWVoucherFields[] arrGeneric = arrHeaderFields.Where(x => string.IsNullOrEmpty(x.sGroupName) == (iTab == 0)).ToArray();
+                // only the fields of its own group.
+                VWVoucherFields[] arrGeneric = arrHeaderFields.Where(x => iTab == 0 ? string.IsNullOrEmpty(x.sGroupName) : x.sGroupName == lstGroups[iTab]).ToArray();
                 // Only fields with iFieldId of 128 or more in this tab's group are counted when
                 // sizing the rows.
                 VWVoucherFields[] arrPiecework = arrHeaderFields.Where(x => x.iFieldId >= 128 && x.sGroupName == lstGroups[iTab]).ToArray();
@@ -605,7 +605,7 @@ namespace Focus.Transactions.UI
                                 // id is dropped, and an empty id leaves a null slot at the end.
                                 string[] arr = arrGeneric[i2].sDefaultValue.Split(new char[] { ',' });
                                 arrCombo = new IdNamePair[arr.Length / 2];
-                                for (int j = 0, k = 0; j < arr.Length; j += 2)
+                                for (int j = 0, k = 0; j + 1 < arr.Length; j += 2)
                                 {
                                     if (arr[j].Length > 0)
                                         arrCombo[k++] = new IdNamePair(Convert.ToInt32(arr[j]), arr[j + 1]);
