@@ -277,11 +277,11 @@ namespace Focus.Transactions.UI
                                 {
                                     // When the row already holds more than pending plus tolerance,
                                     // the row is clamped to the pending value and the user is
-                                    // told. The structure written is the one at the current row,
-                                    // not the start row plus offset.
+                                    // told. The structure written is the one behind the start row
+                                    // plus offset.
                                     if (dInStock > arrPendingVals[iBodyCount] + arrTolerance[iBodyCount])
                                     {
-                                        m_objTrans.BodyData[grdBody.CurrentRowIndex].Sales.BaseQuantity = arrPendingVals[iBodyCount] * dConvVal * (m_bInwardsDoc == false ? -1 : 1);
+                                        m_objTrans.BodyData[GetStructIndex(iStartRow + iBodyCount)].Sales.BaseQuantity = arrPendingVals[iBodyCount] * dConvVal * (m_bInwardsDoc == false ? -1 : 1);
                                         grdBody.SetCellText(iStartRow + iBodyCount, m_iQtyCol, arrPendingVals[iBodyCount], true);
 
                                         FMessageBox.Show(GlobalPref.GetResourceValueResx("msgQtyCannotExceedBase"));
@@ -340,10 +340,9 @@ namespace Focus.Transactions.UI
                     if (!bStop)
                     {
                         lstDataLinks = null;
-                        // iLinkList is not reset for each body line, so the search resumes where
-                        // the previous line stopped. This relies on m_lstLinks being ordered by
-                        // row in the same order as the incoming lines.
-                        for (; iLinkList < m_lstLinks.Count; iLinkList++)
+                        // iLinkList is reset for each body line, so every line searches the whole
+                        // list and m_lstLinks need not be ordered by row.
+                        for (iLinkList = 0; iLinkList < m_lstLinks.Count; iLinkList++)
                         {
                             if (m_lstLinks[iLinkList].ID == iStartRow + iBodyCount)
                             {
@@ -487,7 +486,7 @@ namespace Focus.Transactions.UI
                                         // ordinal equals the current grid row, the same mapping as
                                         // the filtered lookup above. If none matches, the used
                                         // quantity stays 0.
-                                        for (int iBody = 0; iBody < m_objTrans.BodyData.Length; iBody++)
+                                        for (int iBody = 0; m_objTrans.BodyData != null && iBody < m_objTrans.BodyData.Length; iBody++)
                                         {
                                             if (m_objTrans.BodyData[iBody].RowType == _RowType.Saleable)
                                                 iSaleableRow++;
@@ -515,7 +514,7 @@ namespace Focus.Transactions.UI
                                     }
                                     else
                                     {
-                                        dQtyUsed = Math.Abs(m_objTrans.BodyData[grdBody.CurrentRowIndex].OrigAmount);
+                                        dQtyUsed = m_objTrans.BodyData == null ? 0 : Math.Abs(m_objTrans.BodyData[GetStructIndex(grdBody.CurrentRowIndex)].OrigAmount);
                                     }
                                 }
                             }
