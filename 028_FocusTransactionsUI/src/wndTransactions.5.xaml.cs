@@ -253,6 +253,7 @@ namespace Focus.Transactions.UI
                             {
                                 lblControl = lblDocNo;
                                 objControl = txtDocNo;
+                                bHeaderField = true;
                             }
                             else
                             {
@@ -556,21 +557,21 @@ namespace Focus.Transactions.UI
                                                         {
                                                             if (m_iRateCol > 0 && m_iQtyCol > 0)
                                                             {
-                                                                grdBody.SetCellText(iTempIndex, m_iRateCol, Convert.ToDecimal(arrRules[iRuleIndex].RuleBody[iIndex].RuleFormatting[iFormat].Value) / Convert.ToDecimal(grdBody.GetText(iRowIndex, m_iQtyCol)));
+                                                                grdBody.SetCellText(iTempIndex, m_iRateCol, Convert.ToDecimal(arrRules[iRuleIndex].RuleBody[iIndex].RuleFormatting[iFormat].Value) / Convert.ToDecimal(grdBody.GetText(iTempIndex, m_iQtyCol)));
                                                             }
                                                         }
                                                         else if (iGridColIndex == m_iQtyCol)
                                                         {
                                                             if (m_iRateCol > 0 && m_iGrossCol > 0)
                                                             {
-                                                                grdBody.SetCellText(iTempIndex, m_iGrossCol, Convert.ToDecimal(arrRules[iRuleIndex].RuleBody[iIndex].RuleFormatting[iFormat].Value) * Convert.ToDecimal(grdBody.GetText(iRowIndex, m_iRateCol)));
+                                                                grdBody.SetCellText(iTempIndex, m_iGrossCol, Convert.ToDecimal(arrRules[iRuleIndex].RuleBody[iIndex].RuleFormatting[iFormat].Value) * Convert.ToDecimal(grdBody.GetText(iTempIndex, m_iRateCol)));
                                                             }
                                                         }
                                                         else if (iGridColIndex == m_iRateCol)
                                                         {
                                                             if (m_iQtyCol > 0 && m_iGrossCol > 0)
                                                             {
-                                                                grdBody.SetCellText(iTempIndex, m_iGrossCol, Convert.ToDecimal(arrRules[iRuleIndex].RuleBody[iIndex].RuleFormatting[iFormat].Value) * Convert.ToDecimal(grdBody.GetText(iRowIndex, m_iQtyCol)));
+                                                                grdBody.SetCellText(iTempIndex, m_iGrossCol, Convert.ToDecimal(arrRules[iRuleIndex].RuleBody[iIndex].RuleFormatting[iFormat].Value) * Convert.ToDecimal(grdBody.GetText(iTempIndex, m_iQtyCol)));
                                                             }
                                                         }
                                                     }
@@ -670,27 +671,27 @@ namespace Focus.Transactions.UI
                                                                 {
                                                                     if (m_iRateCol > 0 && m_iQtyCol > 0)
                                                                     {
-                                                                        grdBody.SetCellText(iTempIndex, m_iRateCol, Convert.ToDecimal(tmpFieldIdValuePair[0].Tag) / Convert.ToDecimal(grdBody.GetText(iRowIndex, m_iQtyCol)));
+                                                                        grdBody.SetCellText(iTempIndex, m_iRateCol, Convert.ToDecimal(tmpFieldIdValuePair[0].Tag) / Convert.ToDecimal(grdBody.GetText(iTempIndex, m_iQtyCol)));
                                                                     }
                                                                 }
                                                                 else if (iGridColIndex == m_iQtyCol)
                                                                 {
                                                                     // The quantity cell-leave handler is run as if the
-                                                                    // user had left the quantity cell of iRowIndex, so
+                                                                    // user had left the quantity cell of each row, so
                                                                     // that the logic tied to quantity changes runs after
                                                                     // the value is set.
-                                                                    FGrid.CellLeaveEventArgs e1 = new FGrid.CellLeaveEventArgs(iRowIndex, m_iQtyCol, null, "");
+                                                                    FGrid.CellLeaveEventArgs e1 = new FGrid.CellLeaveEventArgs(iTempIndex, m_iQtyCol, null, "");
                                                                     grdBody_CellLeave(grdBody, e1);
                                                                     if (m_iRateCol > 0 && m_iGrossCol > 0)
                                                                     {
-                                                                        grdBody.SetCellText(iTempIndex, m_iGrossCol, Convert.ToDecimal(tmpFieldIdValuePair[0].Tag) * Convert.ToDecimal(grdBody.GetText(iRowIndex, m_iRateCol)));
+                                                                        grdBody.SetCellText(iTempIndex, m_iGrossCol, Convert.ToDecimal(tmpFieldIdValuePair[0].Tag) * Convert.ToDecimal(grdBody.GetText(iTempIndex, m_iRateCol)));
                                                                     }
                                                                 }
                                                                 else if (iGridColIndex == m_iRateCol)
                                                                 {
                                                                     if (m_iQtyCol > 0 && m_iGrossCol > 0)
                                                                     {
-                                                                        grdBody.SetCellText(iTempIndex, m_iGrossCol, Convert.ToDecimal(tmpFieldIdValuePair[0].Tag) * Convert.ToDecimal(grdBody.GetText(iRowIndex, m_iQtyCol)));
+                                                                        grdBody.SetCellText(iTempIndex, m_iGrossCol, Convert.ToDecimal(tmpFieldIdValuePair[0].Tag) * Convert.ToDecimal(grdBody.GetText(iTempIndex, m_iQtyCol)));
                                                                     }
                                                                 }
                                                             }
@@ -783,23 +784,23 @@ namespace Focus.Transactions.UI
                                                         {
                                                             if (m_iRateCol > 0 && m_iQtyCol > 0)
                                                             {
-                                                                grdBody.SetCellText(iTempIndex, m_iRateCol, Convert.ToDecimal(value) / Convert.ToDecimal(grdBody.GetText(iRowIndex, m_iQtyCol)));
+                                                                grdBody.SetCellText(iTempIndex, m_iRateCol, Convert.ToDecimal(value) / Convert.ToDecimal(grdBody.GetText(iTempIndex, m_iQtyCol)));
                                                             }
                                                         }
                                                         else if (iGridColIndex == m_iQtyCol)
                                                         {
                                                             if (m_iRateCol > 0 && m_iGrossCol > 0)
                                                             {
-                                                                grdBody.SetCellText(iTempIndex, m_iGrossCol, Convert.ToDecimal(value) * Convert.ToDecimal(grdBody.GetText(iRowIndex, m_iRateCol)));
+                                                                grdBody.SetCellText(iTempIndex, m_iGrossCol, Convert.ToDecimal(value) * Convert.ToDecimal(grdBody.GetText(iTempIndex, m_iRateCol)));
                                                             }
-                                                            FGrid.CellLeaveEventArgs e1 = new FGrid.CellLeaveEventArgs(iRowIndex, m_iQtyCol, null, "");
+                                                            FGrid.CellLeaveEventArgs e1 = new FGrid.CellLeaveEventArgs(iTempIndex, m_iQtyCol, null, "");
                                                             grdBody_CellLeave(grdBody, e1);
                                                         }
                                                         else if (iGridColIndex == m_iRateCol)
                                                         {
                                                             if (m_iQtyCol > 0 && m_iGrossCol > 0)
                                                             {
-                                                                grdBody.SetCellText(iTempIndex, m_iGrossCol, Convert.ToDecimal(value) * Convert.ToDecimal(grdBody.GetText(iRowIndex, m_iQtyCol)));
+                                                                grdBody.SetCellText(iTempIndex, m_iGrossCol, Convert.ToDecimal(value) * Convert.ToDecimal(grdBody.GetText(iTempIndex, m_iQtyCol)));
                                                             }
                                                         }
                                                     }
