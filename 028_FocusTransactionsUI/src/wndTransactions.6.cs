@@ -51,7 +51,10 @@ namespace Focus.Transactions.UI
             {
                 long lTransId = 0;
                 if (grdBody.SelectedRowIndex != null && grdBody.SelectedRowIndex.Length > 0)
-                    lTransId = m_lstLoadedData.Where(p => p.BodyId == Convert.ToInt32(grdBody.GetText(grdBody.SelectedRowIndex[0],0))).ToArray()[0].transactionId;
+                {
+                    var arrLoaded = m_lstLoadedData.Where(p => p.BodyId == Convert.ToInt32(grdBody.GetText(grdBody.SelectedRowIndex[0],0))).ToArray();
+                    lTransId = arrLoaded.Length > 0 ? arrLoaded[0].transactionId : -m_objTrans.Header.HeaderId;
+                }
                 else
                     lTransId = -m_objTrans.Header.HeaderId;
                 
@@ -130,7 +133,7 @@ namespace Focus.Transactions.UI
                     }
                 }
                 // The user picks only when more than one distinct base document matches. If the
-                // dialog is cancelled, iTransId stays 0 and the load below still runs with id 0.
+                // dialog is cancelled, nothing is done.
                 if (lstIdName.Count > 1)
                 {
 
@@ -141,6 +144,8 @@ namespace Focus.Transactions.UI
                     {
                         iTransId = objList.SelectedId;
                     }
+                    else
+                        return;
                 }
                 else
                 {
@@ -159,8 +164,9 @@ namespace Focus.Transactions.UI
                     }
                 }
             }
-            // A value of 0 also reaches this branch, so a load is attempted with transaction id 0.
-            if (iTransId >= 0)
+            // A value of 0 reaches this branch only for documents found on the HO server. With no
+            // link found for the row, nothing is done.
+            if (iTransId > 0 || (iTransId == 0 && bExistOnHOServer))
             {
                 if (bExistOnHOServer)
                 {
@@ -193,7 +199,7 @@ namespace Focus.Transactions.UI
                     await objTrans.LoadDocAsync(e.ID, iTransId, LoadTransactionBy.LoadbyTransId);
                 }
             }
-            else
+            else if (iTransId < 0)
                 new wndVoucherPopup(m_iVoucherType, e.ID, m_objTrans.Header.HeaderId);
         }
 
