@@ -75,9 +75,11 @@ namespace Focus.Transactions.UI{
 					}else{
 						m_strLastBatch = qbr[0].Name;
 					}
-					// The cell gets the number that follows the cached one; the cache itself keeps
-					// the base value.
-					grdBody.SetCellText(iRowIndex, iColIndex, FConvert.GetNextNo(m_strLastBatch), true);
+					// The cell gets the number that follows the cached one, which then becomes
+					// the cached number.
+					m_strLastBatch = FConvert.GetNextNo(m_strLastBatch);
+					m_lstUsedBatchNo.First(p => p.ID == iInvTag).Name = m_strLastBatch;
+					grdBody.SetCellText(iRowIndex, iColIndex, m_strLastBatch, true);
 				}
 			}
 			if (m_iItemCol != -1){
@@ -410,7 +412,7 @@ namespace Focus.Transactions.UI{
 							var dBatchQty = (decimal)FConvert.BatchRoundOff(dts[i + 1].Qty, dFactor, GlobalPref.Pref.DecimalsInQty);
 							grdBody.SetCellText(iRowIndex + i + 1, m_iQtyCol, dBatchQty, true);
 							if(iBatchValuationMethod == (byte)ValuationMethod.Batch && m_iRateCol > 0 && m_objVoucherSettings.RateFormula != null && m_objVoucherSettings.RateFormula.StartsWith("&")){
-								grdBody.SetCellText(iRowIndex + i + 1, m_iRateCol, EvaluateBodyFormula(m_objVoucherSettings.RateFormula, iRowIndex), true);
+								grdBody.SetCellText(iRowIndex + i + 1, m_iRateCol, EvaluateBodyFormula(m_objVoucherSettings.RateFormula, iRowIndex + i + 1), true);
 							}
 							
 							dTotalBatchQty += dBatchQty;
@@ -515,12 +517,12 @@ namespace Focus.Transactions.UI{
 						((UIElement)grdBody).InvalidateVisual();
 						// Columns that recompute with the master are spread across the split rows
 						// in proportion to quantity. For example, a value of 100 on a quantity of
-						// 10 gives 30 to a batch of 3. The source row is offset by the column's
-						// loop index.
+						// 10 gives 30 to a batch of 3. The source value is read from the original
+						// row.
 						if(dts.Length > 1 && m_lstScreenColIndex.Count > 0){
 							for(int i = 0; i < m_lstScreenColIndex.Count; i++){
 								if(((FieldProperties)grdBody.Columns[m_lstScreenColIndex[i]].Tag).FormulaBehaviour == (int)FormulaBehaviour.ReComputeWithMaster){
-									var testValue = Convert.ToDecimal(grdBody.GetText(iRowIndex + i, m_lstScreenColIndex[i]));
+									var testValue = Convert.ToDecimal(grdBody.GetText(iRowIndex, m_lstScreenColIndex[i]));
 									if(testValue != 0){
 										for(int j = 0; j < dts.Length; j++){
 											grdBody.SetCellText(iRowIndex + j, m_lstScreenColIndex[i], testValue / (decimal)dQty * Convert.ToDecimal(dts[j].Qty), true);
