@@ -43,9 +43,9 @@ namespace Focus.Transactions.UI
             if ((bool)m_lstNoBins.ToArray().Where(p => p.ID == iRowIndex).ToArray()[0].Tag)
                 return;
 
-            // The per-row no-warehouse-bin flag is read only when the list holds at least
+            // The per-row no-warehouse-bin flag is read only when the list holds more than
             // iRowIndex entries. Otherwise the document-wide m_bNoWHBin flag decides.
-            if (m_lstNoWHBins.Count > 0 && m_lstNoWHBins.Count >= iRowIndex)
+            if (m_lstNoWHBins.Count > 0 && m_lstNoWHBins.Count > iRowIndex)
             {
                 if ((bool)m_lstNoWHBins.ToArray().Where(p => p.ID == iRowIndex).ToArray()[0].Tag)
                     return;
@@ -255,9 +255,8 @@ namespace Focus.Transactions.UI
                     objBinQty = objWndBinPopup.DirectAutoAllocateBin((VTTYPE)(m_iVoucherType & 0xFF00),null);
                 else
                 {
-                    // On cancel, the previous selection is kept only if the row still has an entry
-                    // in m_lstBins. A server-loaded fallback alone is not kept, and the row's bins
-                    // become null.
+                    // On cancel, the previous selection is kept, whether it came from m_lstBins
+                    // or from the server-loaded fallback.
                     if (objWndBinPopup.ShowDialog() == true)
                     {
                         objBinQty = objWndBinPopup.BinsQuantity;
@@ -265,7 +264,7 @@ namespace Focus.Transactions.UI
                         // bin-wise reservations below.
                         isReleased = true;
                     }
-                    else if (objTempBinCol.Length > 0 && m_lstBins.ToArray().Where(p => p.ID == iRowIndex).ToArray().Length > 0)
+                    else if (objTempBinCol.Length > 0)
                     {
                         objBinQty = objTempBinCol[0].Tag as BinsQuantity[];
                     }
