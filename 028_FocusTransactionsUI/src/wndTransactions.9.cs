@@ -259,7 +259,7 @@ namespace Focus.Transactions.UI
             // Field 9 reloads production materials only when the numeric value really changed.
             // Example: "10" to "10.0" counts as a text change but is not a numeric one, so nothing
             // reloads.
-            if (m_lstHeaderFields[headerField].FieldId == 9 && flag && Convert.ToDecimal(m_objPrevCellValue.ToString()) != Convert.ToDecimal(sText.ToString()))
+            if (m_lstHeaderFields[headerField].FieldId == 9 && flag && !string.IsNullOrWhiteSpace(sText) && (string.IsNullOrWhiteSpace(m_objPrevCellValue.ToString()) || Convert.ToDecimal(m_objPrevCellValue.ToString()) != Convert.ToDecimal(sText.ToString())))
             {
                 HeaderFieldProperties[] array2 = m_lstHeaderFields.Where((HeaderFieldProperties p) => p.FieldId == 8).ToArray<HeaderFieldProperties>();
                 HeaderFieldProperties[] array3 = m_lstHeaderFields.Where((HeaderFieldProperties p) => p.FieldId == 167).ToArray<HeaderFieldProperties>();
