@@ -203,9 +203,9 @@ namespace Focus.Transactions.UI
                     // Column 0 holds the body id. Zeroing it marks the copy as a new line, so it
                     // does not inherit the loaded line's id.
                     grdBody.SetCellText(iRowIndex + iCount + 1, 0, 0);
-                    // Split rows take the allocation quantity as returned, without dividing by
-                    // dConvFactor, unlike the first row.
-                    grdBody.SetCellText(iRowIndex + iCount + 1, m_iQtyCol, objDestAlloc[iCount + 1].Qty);
+                    // Split rows take the allocation quantity converted back to the row's unit
+                    // through dConvFactor, like the first row.
+                    grdBody.SetCellText(iRowIndex + iCount + 1, m_iQtyCol, objDestAlloc[iCount + 1].Qty / dConvFactor);
                     grdBody.SetCellText(iRowIndex + iCount + 1, iColIndex, "Released");
                     // This shifts the row-keyed side lists past the duplicated row so their IDs
                     // stay aligned with grid rows. It runs before the per-row entries below are
