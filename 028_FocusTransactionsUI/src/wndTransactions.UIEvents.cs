@@ -881,10 +881,10 @@ namespace Focus.Transactions.UI
 					if (GlobalPref.Pref.FATag > 0)
 					{
 						var objMandatoryValue = GetMandatoryValFromTag(iRowIndex, GlobalPref.Pref.FATag, "iVATDate_Val");
-						// A null mandatory value leaves ivalue at 0, which skips the per-tag date
+						// A null or empty mandatory value leaves ivalue at 0, which skips the per-tag date
 						// check.
 						int ivalue = 0;
-						if (objMandatoryValue != null)
+						if (objMandatoryValue != null && objMandatoryValue.ToString() != "")
 							ivalue = Convert.ToInt32(objMandatoryValue);
 
 						if (ivalue > 0 && this.dtDate.Date < new Date(ivalue, GlobalPref.CalType).Value)
