@@ -235,8 +235,7 @@ namespace Focus.Transactions.UI
         {
             int index = -1;
             // In sales-type mode the first "taxcode" column is taken, otherwise the last one. With
-            // no such column the index stays -1, which is not a valid position in
-            // m_lstLayoutColIndex.
+            // no such column the index stays -1 and the rate is zero.
             for (int columnIndex = 0; columnIndex < this.m_lstLayoutColIndex.Count; ++columnIndex)
             {
                 if (((Focus.Transactions.DataStructs.FieldProperties)this.grdBody.Columns[this.m_lstLayoutColIndex[columnIndex]].Tag).FieldName.ToLower() == "taxcode")
@@ -246,6 +245,8 @@ namespace Focus.Transactions.UI
                         break;
                 }
             }
+            if (index < 0)
+                return decimal.Zero;
             int taxCode = this.grdBody.GetValue(iRowIndex, m_lstLayoutColIndex[index]);
             if (taxCode <= 0)
                 return decimal.Zero;
