@@ -99,7 +99,7 @@ namespace Focus.Transactions.UI
                 // voucher; without it the screen is reset and nothing more is shown.
                 if (m_objTrans.Header.EnteredBy != GlobalPref.iUserId && GlobalPref.iUserId != 1)
                 {
-                    if (m_arrSecurityRights.Where(p => p == 218).ToArray().Length == 0)
+                    if (m_arrSecurityRights == null || m_arrSecurityRights.Where(p => p == 218).ToArray().Length == 0)
                     {
                         FControls.FMessageBox.Show(GlobalPref.GetResourceValueResx("msgNoViewRights"), "Focus9",
                             MessageBoxButton.OK, MessageBoxImage.Exclamation);
@@ -410,7 +410,7 @@ namespace Focus.Transactions.UI
             }
 
             // k1 holds the index of the latest account row; posting and flow-down rows after it
-            // are tied to that index. t is never reset, so it keeps adding across every flow-down
+            // are tied to that index. t starts again from the account row at each flow-down
             // group in the voucher.
             int k1 = 0;
             decimal t = 0;
@@ -438,7 +438,7 @@ namespace Focus.Transactions.UI
                     // amount, followed by each flow-down row up to the next account row.
                     lstTAG.Add(new IdNamePair(m_objTrans.BodyData[k1].FATag,
                         System.Math.Abs(m_objTrans.BodyData[k1].OriginalAmounts[0])));
-                    t += System.Math.Abs(m_objTrans.BodyData[k1].OriginalAmounts[0]);
+                    t = System.Math.Abs(m_objTrans.BodyData[k1].OriginalAmounts[0]);
 
                     do
                     {
