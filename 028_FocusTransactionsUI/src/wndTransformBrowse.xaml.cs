@@ -92,9 +92,9 @@ namespace Focus.Transactions.UI
             {
                 if (txtFromChar.Text.Trim() == "" || txtToChar.Text.Trim() == "")
                     return false;
-                // Only digits can be typed, so these parse. Convert.ToInt32 throws on text beyond
-                // the int range.
-                if (Convert.ToInt32(txtFromChar.Text) < 0 || Convert.ToInt32(txtToChar.Text) < 0)
+                // Pasted text or text beyond the int range does not parse and is rejected here.
+                int iFrom, iTo;
+                if (!int.TryParse(txtFromChar.Text, out iFrom) || !int.TryParse(txtToChar.Text, out iTo) || iFrom < 0 || iTo < 0)
                 {
                     txtToChar.Text = "";
                     txtFromChar.Text = "";
@@ -182,7 +182,7 @@ namespace Focus.Transactions.UI
                 int iCnt = m_fGrd.GridRows;
                 for (int i = 0; i < iCnt; i++)
                     m_fGrd.DeleteRow(i);
-                for (int i = 0; i < objTransform.FixedData.Length; i++)
+                for (int i = 0; i <= objTransform.FixedData.Length; i++)
                     m_fGrd.AddRowToGrid();
                 for (int i = 0; i < objTransform.FixedData.Length; i++)
                 {
