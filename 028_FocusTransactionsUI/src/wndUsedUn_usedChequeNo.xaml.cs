@@ -100,12 +100,12 @@ namespace Focus.Transactions.UI
         }
 
         /// <summary>
-        /// Moves forward only while another page starts before ToChequeNo. With From 100, To 130,
-        /// 10 rows per page and index 20, the test is 130 &lt; 130, so the page stays.
+        /// Moves forward only while another page starts at or before ToChequeNo. With From 100, To 130,
+        /// 10 rows per page and index 20, the test is 130 &lt;= 130, so the page advances.
         /// </summary>
         private void btnNext_Click(object sender, RoutedEventArgs e)
         {
-            if (FromChequeNo + grdMain.CurrentRowIndex + grdMain.RowsPerPage < ToChequeNo)
+            if (FromChequeNo + grdMain.CurrentRowIndex + grdMain.RowsPerPage <= ToChequeNo)
             {
                 grdMain.CurrentRowIndex += grdMain.RowsPerPage;
             }
