@@ -234,8 +234,8 @@ namespace Focus.Transactions.UI
         }
 
         /// <summary>
-        /// Returns null when the text fails to load. XmlResolver is null so no external resources
-        /// are fetched.
+        /// Throws the load error when the text fails to load. XmlResolver is null so no external
+        /// resources are fetched.
         /// </summary>
         private XmlDocument CreateXmlDocFromString(string strXML)
         {
@@ -250,7 +250,7 @@ namespace Focus.Transactions.UI
             }
             catch
             {
-                return null;
+                throw;
             }
             return xmlDoc;
         }
