@@ -638,8 +638,8 @@ namespace Focus.Transactions.UI
                                         m_objTransaction = General.LoadVoucherById(m_iVoucherType, m_arrTranIds[iCount]);
                                     }
 
-                                    // A document with CantPrint skips printing here without a
-                                    // message, unlike Print and PDF.
+                                    // A document with CantPrint skips printing and mailing here
+                                    // without a message, unlike Print and PDF.
                                     if (m_objTransaction != null && m_objTransaction.Header != null && !m_objTransaction.Header.Flags.CantPrint)
                                     {
                                         m_strVoucherNo = m_objTransaction.Header.DocNo;
@@ -665,10 +665,10 @@ namespace Focus.Transactions.UI
                                         {
                                             objPrint.ExecuteClickEvent(ClickEvent.PrintOnly);
                                         }
-                                    }
 
-                                    ClickPrintCount(m_iVoucherType, m_strVoucherNo, m_iHeaderId);
-                                    SendInvoiceMail(objPrint);
+                                        ClickPrintCount(m_iVoucherType, m_strVoucherNo, m_iHeaderId);
+                                        SendInvoiceMail(objPrint);
+                                    }
                                 }
                             }
                             break;
@@ -962,6 +962,8 @@ namespace Focus.Transactions.UI
             // Reset here; the GetVoucherFields calls below turn it on when they find a credit
             // period field.
             m_bPaymentTerm = false;
+            // Each new designer gets its own Formula field.
+            m_bFormulaAdded = false;
 
             objPrintDesightAlt = new wndInvoiceDesigner(m_arrRights);
             objPrintDesightAlt.ReportID = m_iVoucherType;
@@ -1968,7 +1970,8 @@ namespace Focus.Transactions.UI
 
                             // The Formula field is added once, ahead of the first body field, and
                             // carries the whole transaction as its value. It is not added again
-                            // until GetPrintObject resets the flag between grouped bodies.
+                            // until GetPrintObject resets the flag for a new designer or between
+                            // grouped bodies.
                             if (m_bFormulaAdded == false)
                             {
                                 lstTemplateFields.Add(AddFormulaField());
@@ -2602,6 +2605,7 @@ namespace Focus.Transactions.UI
                 for (int iCount = 0; iCount < m_objTransaction.BodyData.Length; iCount++)
                 {
                     lstAmtValues.Clear();
+                    decTemp = 0;
                     if (m_objTransaction.BodyData[iCount].BillwiseData != null)
                     {
                         for (int iCount1 = 0; iCount1 < m_objTransaction.BodyData[iCount].BillwiseData.Length; iCount1++)
