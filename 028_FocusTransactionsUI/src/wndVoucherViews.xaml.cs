@@ -206,14 +206,14 @@ namespace Focus.Transactions.UI
         public void ShowViewPopup(int iVoucherType)
         {
             wndVoucherViews objUserViews = new wndVoucherViews(iVoucherType);
-            m_iViewCount = objUserViews.Views.Length;
-            if (objUserViews.Views.Length > 1)
+            m_iViewCount = objUserViews.Views == null ? 0 : objUserViews.Views.Length;
+            if (m_iViewCount > 1)
             {
                 objUserViews.ShowDialog();
 
                 m_iViewId = objUserViews.VoucherViewId;
             }
-            else if (objUserViews.Views.Length == 1)
+            else if (m_iViewCount == 1)
             {
                 m_iViewId = objUserViews.Views[0].ID;
             }
