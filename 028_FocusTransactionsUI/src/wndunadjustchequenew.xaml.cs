@@ -23,14 +23,15 @@ namespace Focus.Transactions.UI
         }
 
         /// <summary>
-        /// The account and cheque arguments are not stored, so LoadData runs with a zero account
-        /// and no cheque number.
+        /// The account and cheque arguments are stored before LoadData runs.
         /// </summary>
         public wndUnadjustChequeNew(int iAccountId, string strAccountName, string strCheque, bool bPayment)
         {
             InitializeComponent();
 
             m_bPayment = bPayment;
+            m_iAccount = iAccountId;
+            m_sChequeNo = strCheque;
             LoadData();
         }
 
@@ -39,6 +40,7 @@ namespace Focus.Transactions.UI
             InitializeComponent();
 
             m_bPayment = bPayment;
+            m_iAccount = iAccountId;
 
             LoadData();
         }
