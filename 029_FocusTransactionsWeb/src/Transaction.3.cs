@@ -38,10 +38,10 @@ namespace Focus.Transactions.Web
             objVoucherWiz.m_objCalType = GetCalType(strSessionId);
             VWVoucherFields[] objScreenFields = null;
             // The import returns null when the file does not deserialize to VWVoucherSettings. The
-            // next line dereferences the result before the null checks below.
+            // stored settings are then not loaded, and the null checks below skip the merge.
             VWVoucherSettings objVoucherSettings = Common.DataStructs.ExportImport.Import(strFileName, typeof(VWVoucherSettings)) as VWVoucherSettings;
             //This method is to add missing fields if newly added
-            VWVoucherSettings objSaveSettings = objVoucherWiz.LoadVoucherSettings(objVoucherSettings.VoucherType, iCompanyId, ref strErrorMessage);
+            VWVoucherSettings objSaveSettings = objVoucherSettings != null ? objVoucherWiz.LoadVoucherSettings(objVoucherSettings.VoucherType, iCompanyId, ref strErrorMessage) : null;
             // i and j are declared outside the loops because the inner index is read after the
             // inner loop ends.
             int i = 0;
@@ -55,7 +55,7 @@ namespace Focus.Transactions.Web
                 {
                     for (j = 0; j < objVoucherSettings.ScreenFields.Length; j++)
                     {
-                        if (objVoucherSettings.ScreenFields[i].sFieldName == objSaveSettings.ScreenFields[j].sFieldName || objVoucherSettings.ScreenFields[i].bBody == objSaveSettings.ScreenFields[i].bBody)
+                        if (objVoucherSettings.ScreenFields[j].sFieldName == objSaveSettings.ScreenFields[i].sFieldName && objVoucherSettings.ScreenFields[j].bBody == objSaveSettings.ScreenFields[i].bBody)
                         {
                             break;
                         }
@@ -83,7 +83,7 @@ namespace Focus.Transactions.Web
                 {
                     for (j = 0; j < objVoucherSettings.VoucherFields.Length; j++)
                     {
-                        if (objVoucherSettings.VoucherFields[i].sFieldName == objSaveSettings.VoucherFields[j].sFieldName || objVoucherSettings.VoucherFields[i].bBody == objSaveSettings.VoucherFields[i].bBody)
+                        if (objVoucherSettings.VoucherFields[j].sFieldName == objSaveSettings.VoucherFields[i].sFieldName && objVoucherSettings.VoucherFields[j].bBody == objSaveSettings.VoucherFields[i].bBody)
                         {
                             break;
                         }
