@@ -139,6 +139,8 @@ namespace Focus.Transactions.Web
             int iCompId = GetCompanyId(strSessionId);
             int iLoginId = GetLoginId(strSessionId);
             ClassFactory.Instance.CreateTransactionObject().EraseAll(bOnlyTrans, bDelOrgInfo, iCompId, iLoginId);
+            lock (thisLock)
+            {
                 // Only the first cached loaded-voucher entry for this company is dropped. The
                 // break also keeps RemoveAt from shifting the indexes under the loop.
                 for (int i = 0; i < lstLoadedVoucher.Count; i++)
@@ -149,6 +151,7 @@ namespace Focus.Transactions.Web
                         break;
                     }
                 }
+            }
         }
 
         private VoucherPostStatus PostVoucher(Focus.Transactions.DataStructs.Transaction objTrans, int iLogId, VWVoucherTriggers[] arrTriggers, bool bVersion, string strSessionId, ref string strError)

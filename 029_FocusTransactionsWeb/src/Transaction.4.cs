@@ -255,7 +255,11 @@ namespace Focus.Transactions.Web
                         // lstLoadedVoucher holds one IdNamePair per company. ID is the company id
                         // and Tag is a List<int> of loaded header ids. Only the first match is
                         // used. A Tag of another type yields null through the as-cast.
-                        IdNamePair[] idNamePairs = lstLoadedVoucher.Where(p => p.ID == GetCompanyId(strSessionId)).ToArray();
+                        IdNamePair[] idNamePairs;
+                        lock (thisLock)
+                        {
+                            idNamePairs = lstLoadedVoucher.Where(p => p.ID == GetCompanyId(strSessionId)).ToArray();
+                        }
                         if (idNamePairs.Length > 0 && idNamePairs[0].Tag != null)
                         {
                             lstHeaderId = idNamePairs[0].Tag as List<int>;
@@ -288,13 +292,14 @@ namespace Focus.Transactions.Web
                                 // one with HeaderId 0 or less, leaves lstLoadedVoucher as it is.
                                 if (tran.Header.HeaderId > 0 && tran.Header.Flags.AlreadyLoaded == false)
                                 {
-                                    // Both branches rely on the idNamePairs snapshot taken before
-                                    // the lock. If an entry existed then, the list is written back
+                                    // Both branches rely on the idNamePairs snapshot taken again
+                                    // under the lock. If an entry exists, the list is written back
                                     // to the first entry with this session's company id. Otherwise
                                     // a new entry is appended. When lstHeaderId was nulled above,
                                     // the fresh one-item list replaces whatever ids that entry
                                     // held. When it came from the entry's Tag, Add changes the
                                     // stored list in place.
+                                    idNamePairs = lstLoadedVoucher.Where(p => p.ID == GetCompanyId(strSessionId)).ToArray();
                                     if (idNamePairs.Length > 0)
                                     {
                                         if (lstHeaderId == null)
@@ -342,7 +347,11 @@ namespace Focus.Transactions.Web
                             intCompanyIdByID = (Int32)((Object[])input.Params)[4];
                         }
                         List<int> lstHeaderIdByID = null;
-                        IdNamePair[] idNamePairsByID = lstLoadedVoucher.Where(p => p.ID == GetCompanyId(strSessionId)).ToArray();
+                        IdNamePair[] idNamePairsByID;
+                        lock (thisLock)
+                        {
+                            idNamePairsByID = lstLoadedVoucher.Where(p => p.ID == GetCompanyId(strSessionId)).ToArray();
+                        }
                         if (idNamePairsByID.Length > 0 && idNamePairsByID[0].Tag != null)
                         {
                             lstHeaderIdByID = idNamePairsByID[0].Tag as List<int>;
@@ -369,6 +378,7 @@ namespace Focus.Transactions.Web
                         {
                             if (tranById != null && tranById.Header.HeaderId > 0 && tranById.Header.Flags.AlreadyLoaded == false)
                             {
+                                idNamePairsByID = lstLoadedVoucher.Where(p => p.ID == GetCompanyId(strSessionId)).ToArray();
                                 if (idNamePairsByID.Length > 0)
                                 {
                                     if (lstHeaderIdByID == null)
