@@ -655,10 +655,10 @@ namespace Focus.Transactions.Web
             VoucherWiz objVoucherWiz = ClassFactory.Instance.CreateVoucherWizObject();
             objVoucherWiz.m_objCalType = GetCalType(strSessionId);
             VWVoucherFields[] arrFields = objVoucherWiz.GetDocFields(iVoucherType, iSuppliedCompId > 0 ? iSuppliedCompId : iCompanyId, iLoginId, iLanguageId);
-            // The cache is refreshed under the session company id and not the supplied one.
+            // The cache is refreshed under the same company id the fields were loaded for.
             // Example: a session in company 5 asking with iSuppliedCompId 9 loads company 9's
-            // fields but stores them under company 5.
-            objVoucherWiz.UpdateCache(arrFields, iVoucherType, iLanguageId, iCompanyId);
+            // fields and stores them under company 9.
+            objVoucherWiz.UpdateCache(arrFields, iVoucherType, iLanguageId, iSuppliedCompId > 0 ? iSuppliedCompId : iCompanyId);
             return arrFields;
         }
 
