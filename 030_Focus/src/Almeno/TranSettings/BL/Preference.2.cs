@@ -524,12 +524,11 @@ namespace Focus.TranSettings.BL
             // date 0, and Saudi Arabia falls into the earlier-year branch.
             int iDate = Convert.ToInt32(objDB.ExecuteScalar(CommandType.Text, string.Format("select iAccountingDate from tCore_Company_Details with (ReadUnCommitted) where iYearId = {0}",iYearId)));
             
-            // This stamps iAffectDate on every row in mCore_TaxRate, whatever its country, not
-            // only the rows added above. It has to run after all the inserts so they get the date,
-            // and before the Saudi step. If it ran after that step, it would overwrite the
-            // threshold date on the copied rows. The last insert comes after it, so that insert
-            // supplies iAffectDate itself.
-            objDB.ExecuteNonQuery(CommandType.Text, string.Format("UPDATE mCore_TaxRate set iAffectDate = {0}",iDate));
+            // This stamps iAffectDate on the rows that have none yet, the rows added above. It has
+            // to run after all the inserts so they get the date, and before the Saudi step. Rows
+            // dated earlier, such as the threshold-dated Saudi copy of an earlier call, keep their
+            // date. The last insert comes after it, so that insert supplies iAffectDate itself.
+            objDB.ExecuteNonQuery(CommandType.Text, string.Format("UPDATE mCore_TaxRate set iAffectDate = {0} where iAffectDate is null",iDate));
             // Only Saudi Arabia gets the rate increase and the extra zero-rated rows. Other
             // countries keep the single set dated iDate.
             if (cnt == VATCountries.Saudi)
@@ -546,16 +545,18 @@ namespace Focus.TranSettings.BL
                 else
                 {
                     // The year starts before the threshold, so the current rows stay as they are.
-                    // A second set dated at the threshold is added, copying every row in the table
+                    // A second set dated at the threshold is added, copying every row of this country
                     // with 5 changed to 15 and any other rate changed to 0. For example,
                     // (1,0,33,10,5) gains a twin (1,0,33,10,15). If any row already carries that
                     // date, nothing is copied, so this step adds the set only once.
-                    objDB.ExecuteNonQuery(CommandType.Text, @"if not exists (select top 1 * from mCore_TaxRate where iAffectDate = 132384513)
-				                    insert into mCore_TaxRate
-				                    select iTaxCode, iTaxCat, iJuris, iPlaceSupply, case when fPerc = 5 then 15 else 0 end, iType, 132384513 from mCore_TaxRate");
+                    DbCommand objCopyCmd = objDB.GetSqlStringCommand(@"if not exists (select top 1 * from mCore_TaxRate where iAffectDate = 132384513)
+				                    insert into mCore_TaxRate (iTaxCode, iTaxCat, iJuris, iPlaceSupply, fPerc, iType, iAffectDate, iCountryId)
+				                    select iTaxCode, iTaxCat, iJuris, iPlaceSupply, case when fPerc = 5 then 15 else 0 end, iType, 132384513, iCountryId from mCore_TaxRate where iCountryId = @iCountryId");
+                    objDB.AddInParameter(objCopyCmd, "@iCountryId", DbType.Int32, iCountryId);
+                    objDB.ExecuteNonQuery(objCopyCmd);
                 }
 
-                // These four zero-rated rows with code 4 and iType 1 go in after the blanket date
+                // These four zero-rated rows with code 4 and iType 1 go in after the date stamping
                 // update, so they carry iDate explicitly. They are added after the Saudi rate step
                 // and its copy, so they get neither the 5-to-15 change nor a threshold-dated twin.
                 // In the earlier-year branch they exist only at iDate.
