@@ -696,7 +696,7 @@ namespace Focus.TranSettings.BL
                 sGroupName = "Debit card",
                 sFieldName = "fDrCardCharges",
                 sCaption = "Debit card charges",
-                iDataTypeId = (byte)ControlDataType.Integer,
+                iDataTypeId = (byte)ControlDataType.Double,
                 sColumnToType = "decimal(18,7)",
                 iMaxSize = 60,
             };
