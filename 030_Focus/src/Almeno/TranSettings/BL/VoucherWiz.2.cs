@@ -103,7 +103,7 @@ namespace Focus.TranSettings.BL
                         odbCommand = objDB.GetSqlStringCommand(sSQL);
                         objDB.AddInParameter(odbCommand, "@TableName", DbType.String, sTableName);
                         objDB.AddInParameter(odbCommand, "@ColumnName", DbType.String, m_VoucherFlds.sFieldName);
-                        if (Convert.ToInt32(objDB.ExecuteScalar(odbCommand)) > 0)
+                        if (Convert.ToInt32(objDB.ExecuteScalar(odbCommand)) > 0 && !(m_VoucherFlds.bBody && (m_VoucherFlds.iDataTypeId == (byte)VDATATYPE.RICHTEXT || m_VoucherFlds.iDataTypeId == (byte)VDATATYPE.MULTILINETEXT)))
                         {
                             sSQL = string.Format("ALTER TABLE {0} DROP COLUMN {1}", sTableName, QuoteColumnName(m_VoucherFlds.sFieldName));
                             odbCommand = objDB.GetSqlStringCommand(sSQL);
@@ -465,10 +465,10 @@ namespace Focus.TranSettings.BL
                     string sTableName = GetTableName("tCore_" + (!bBody ? "Header" : "") + "Data" + iVType, FConvert.GetYearId(iComp));
 
                     sSQL = string.Empty;
-                    sSQL = string.Format("DELETE FROM cCore_VoucherFieldIncrement{0} WHERE (iLinkType={1} AND iFieldId={2})", GetSuffix(iComp), (byte)VCFIELDTYPE.VOUCHERFIELDS, iFieldId);
+                    sSQL = string.Format("DELETE FROM cCore_VoucherFieldIncrement{0} WHERE (iLinkType={1} AND iFieldId={2})", GetSuffix(iComp), (byte)VCFIELDTYPE.SCREENFIELDS, iFieldId);
                     odbCommand = objDB.GetSqlStringCommand(sSQL); objDB.ExecuteNonQuery(odbCommand, odbTrans);
 
-                    sSQL = string.Format("DELETE FROM cCore_ExternalModule WHERE (iLinkType={0} AND iLinkTypeId={1})", (byte)VCFIELDTYPE.VOUCHERFIELDS, iFieldId);
+                    sSQL = string.Format("DELETE FROM cCore_ExternalModule WHERE (iLinkType={0} AND iLinkTypeId={1})", (byte)VCFIELDTYPE.SCREENFIELDS, iFieldId);
                     odbCommand = objDB.GetSqlStringCommand(sSQL); objDB.ExecuteNonQuery(odbCommand, odbTrans);
 
                     sSQL = string.Format("select iColMap from cCore_VoucherScreenFields{0}  with (ReadUncommitted) where iFieldId = {1}", GetSuffix(iComp), iFieldId);
