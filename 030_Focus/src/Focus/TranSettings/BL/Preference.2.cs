@@ -207,7 +207,7 @@ namespace Focus.TranSettings.BL
                                 //when Ledger access rules
                                 if (CompPref.ArrPreferenceData[i].IdValArray[j].FieldId == 36)
                                 {
-                                    if (CompPref.ArrPreferenceData[i].IdValArray[j].Value == 1)
+                                    if (CompPref.ArrPreferenceData[i].IdValArray[j].Value == 1 && iPrefVal != 1)
                                     {
                                         iCloseSessionRule = CompPref.ArrPreferenceData[0].IdValArray[0].Value;
 
@@ -403,7 +403,7 @@ namespace Focus.TranSettings.BL
 
                 // iCloseSessionAuto gates both voucher master updates that follow.
                 int iCloseSessionAuto = GetPrefValue(sSuffix, 4, 18, objDB);
-                if (CompPref.ArrPreferenceData.Length < 0 && CompPref.ArrPreferenceData[0].IdValArray != null && CompPref.ArrPreferenceData[0].IdValArray.Length < 0)
+                if (CompPref.ArrPreferenceData.Length > 0 && CompPref.ArrPreferenceData[0].IdValArray != null && CompPref.ArrPreferenceData[0].IdValArray.Length > 0)
                 {
                     int iNewVal = CompPref.ArrPreferenceData[0].IdValArray[0].Value;
                     int iOldVal = GetPrefValue(sSuffix, 0, 0, objDB);
@@ -411,7 +411,7 @@ namespace Focus.TranSettings.BL
                         UpdateMasterInVoucher(iNewVal, iOldVal, true, iComp);
                 }
 
-                if (CompPref.ArrPreferenceData.Length < 0 && CompPref.ArrPreferenceData[0].IdValArray != null && CompPref.ArrPreferenceData[0].IdValArray.Length < 1)
+                if (CompPref.ArrPreferenceData.Length > 0 && CompPref.ArrPreferenceData[0].IdValArray != null && CompPref.ArrPreferenceData[0].IdValArray.Length > 1)
                 {
                     int iNewVal = CompPref.ArrPreferenceData[0].IdValArray[1].Value;
                     int iOldVal = GetPrefValue(sSuffix, 0, 1, objDB);
