@@ -7,7 +7,7 @@ namespace Focus.Tds.BL
     /// <summary>
     /// Creates a company's TDS database objects (Preference.SaveTDSWizard calls it before it
     /// writes the module flags). The module's database objects are not in the source, so it
-    /// refuses; the wizard logs nothing of it (it discards the error, as written).
+    /// refuses; the wizard returns the refusal's message with ID -1 and writes no module flag.
     /// </summary>
     public class TdsDBCreation
     {

@@ -581,14 +581,17 @@ namespace Focus.TranSettings.BL
 
                 try
                 {
-                    // An error from enabling TDS is caught and discarded, so the module flag below
-                    // is still written and the wizard reports success.
+                    // An error from enabling TDS is returned with ID -1, and the module flag below
+                    // is not written.
                     new Focus.Tds.BL.TdsDBCreation().EnableTDS(iCompId, DatabaseSql);
                 }
                 catch (Exception ex)
                 {
 
                    string log = ex.Message;
+                   ReturnStatus.ID = -1;
+                   ReturnStatus.Name = log;
+                   return ReturnStatus;
                 }
 
                 try
@@ -648,14 +651,17 @@ namespace Focus.TranSettings.BL
             {
                 try
                 {
-                    // A failure here is stored in sFlag but the module flag is still written and
-                    // success is returned; the stored text is not logged.
+                    // A failure here is stored in sFlag and returned with ID -1; the module flag is
+                    // not written and the stored text is not logged.
                     ((dynamic)Activator.CreateInstance(Type.GetType("DradeVel.BL.GSTDBCreation, DradeVel.BL", true))).EnableGST(iCompId, DatabaseSql);
                 }
                 catch (Exception ex)
                 {
 
                     sFlag = ex.Message;
+                    ReturnStatus.ID = -1;
+                    ReturnStatus.Name = sFlag;
+                    return ReturnStatus;
                 }
                 try
                 {
