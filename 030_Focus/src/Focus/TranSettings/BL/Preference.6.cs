@@ -436,9 +436,8 @@ namespace Focus.TranSettings.BL
                     }
                     else
                     {
-                        // In the non-inventory case, a VAT body field that already exists ends the
-                        // whole method at once with iReturn. Entries later in the array are not
-                        // processed.
+                        // In the non-inventory case, a VAT body field that already exists is left
+                        // as it is and the loop moves on to the next entry.
                         strSql = string.Format("SELECT iFieldId FROM cCore_VoucherFields{0} WHERE iVoucherType = {1} AND bHeader = 0 AND sFieldName = 'VAT'"
                                 , strSuffix
                                 , arrVATFeilds[i].VoucherType
@@ -446,7 +445,7 @@ namespace Focus.TranSettings.BL
                         dbcmd = objDatabase.GetSqlStringCommand(strSql);
                         iFieldId = Convert.ToInt32(objDatabase.ExecuteScalar(dbcmd));
                         if (iFieldId > 0)
-                            return iReturn;
+                            continue;
 
                         objVouFields = new VWVoucherFields();
                         objVouFields.iVoucherType = arrVATFeilds[i].VoucherType;
