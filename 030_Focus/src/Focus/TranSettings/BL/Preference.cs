@@ -162,10 +162,10 @@ namespace Focus.TranSettings.BL
                     if (id != iValueFAtag && id != iValueINVtag)
                     {
                         // When the column iTag<id> does not exist yet, a pair with ID 2 and value
-                        // 0 is added first. If the master still has a main table, a second pair
-                        // with ID 2 follows from the count query. Callers can therefore see two
-                        // entries with ID 2.
-                        if (Convert.ToInt32(objDb.ExecuteScalar(CommandType.Text, string.Format(@"SELECT count(*) FROM INFORMATION_SCHEMA.COLUMNS WHERE  TABLE_NAME = 'tCore_Data_Tags_{0}' AND COLUMN_NAME = 'iTag{1}'", iYearId, id))) == 0)
+                        // 0 is added. Otherwise, if the master has a main table, a pair with ID 2
+                        // follows from the count query.
+                        bool bColExists = Convert.ToInt32(objDb.ExecuteScalar(CommandType.Text, string.Format(@"SELECT count(*) FROM INFORMATION_SCHEMA.COLUMNS WHERE  TABLE_NAME = 'tCore_Data_Tags_{0}' AND COLUMN_NAME = 'iTag{1}'", iYearId, id))) != 0;
+                        if (!bColExists)
                             {
                                 objVal = new IdValuePair();
                                 objVal.ID = 2;
@@ -173,7 +173,7 @@ namespace Focus.TranSettings.BL
                                 lstVals.Add(objVal);
                             }
                             strTableName = GetTableName(objDb, id);
-                            if (!string.IsNullOrEmpty(strTableName))
+                            if (bColExists && !string.IsNullOrEmpty(strTableName))
                             {
                             strQry = string.Format(@"select count(*) from tCore_Data_Tags_{0} where iTag{1} > 0", iYearId, id);
                             cmd = objDb.GetSqlStringCommand(strQry);
@@ -236,10 +236,11 @@ namespace Focus.TranSettings.BL
                 if (id > 0)
                 {
                     // Same rules as the GdFATag block above, with ID 3: a missing column yields a
-                    // 0 pair, possibly followed by a real count.
+                    // 0 pair, otherwise a real count may follow.
                     if (id != iValueFAtag && id != iValueINVtag)
                     {
-                        if (Convert.ToInt32(objDb.ExecuteScalar(CommandType.Text, string.Format(@"SELECT count(*) FROM INFORMATION_SCHEMA.COLUMNS WHERE  TABLE_NAME = 'tCore_Data_Tags_{0}' AND COLUMN_NAME = 'iTag{1}'", iYearId, id))) == 0)
+                        bool bColExists = Convert.ToInt32(objDb.ExecuteScalar(CommandType.Text, string.Format(@"SELECT count(*) FROM INFORMATION_SCHEMA.COLUMNS WHERE  TABLE_NAME = 'tCore_Data_Tags_{0}' AND COLUMN_NAME = 'iTag{1}'", iYearId, id))) != 0;
+                        if (!bColExists)
                         {
                             objVal = new IdValuePair();
                             objVal.ID = 3;
@@ -247,7 +248,7 @@ namespace Focus.TranSettings.BL
                             lstVals.Add(objVal);
                         }
                         strTableName = GetTableName(objDb, id);
-                        if (!string.IsNullOrEmpty(strTableName))
+                        if (bColExists && !string.IsNullOrEmpty(strTableName))
                         {
                             strQry = string.Format(@"select count(*) from tCore_Data_Tags_{0} where iTag{1} > 0", iYearId, id);
                             cmd = objDb.GetSqlStringCommand(strQry);
