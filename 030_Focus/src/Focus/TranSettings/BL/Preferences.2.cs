@@ -553,7 +553,7 @@ namespace Focus.TranSettings.BL
 
                     objTransactionSetData.Filter = lstFilterData.ToArray();
 
-                    objTransactionSetData.DivisionWiseData = lstReports.Where(p => (p.TransactionSetNumber == objTransactionSetData.TransactionSetNumber)).ToArray();
+                    objTransactionSetData.DivisionWiseData = lstReports.Where(p => (p.TransactionSetNumber == objTransactionSetData.TransactionSetNumber && p.DivisionType != DivisionType.Normal && p.DivisionType != DivisionType.Ledger)).ToArray();
 
                     lstTransactionSetData.Add(objTransactionSetData);
                 }
