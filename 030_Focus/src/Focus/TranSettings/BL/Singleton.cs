@@ -854,7 +854,7 @@ namespace Focus.TranSettings.BL
             {
                 ReportBufferData report = null;
                 // Returns null when nothing has been stored for this report yet.
-                if (arrReportBuffer.TryGetValue(sUniqueId, out report))
+                if (arrReportBuffer != null && arrReportBuffer.TryGetValue(sUniqueId, out report))
                 {
                     return report.BalanceValue;
                 }
@@ -863,6 +863,10 @@ namespace Focus.TranSettings.BL
             set
             {
                 ReportBufferData report = null;
+                if (arrReportBuffer == null)
+                {
+                    arrReportBuffer = new Dictionary<string, ReportBufferData>();
+                }
                 if (arrReportBuffer.TryGetValue(sUniqueId, out report) == false)
                 {
                     report = new ReportBufferData();
