@@ -14,9 +14,9 @@ namespace Focus.Tests.TranSettings
             var objFields = new VoucherFields();
             Assert.Equal("tCore_Data_3.mAmount1", objFields.GetTableName(16, 75));
             Assert.Equal("vPos_MemberPoints.Points", objFields.GetTableName(103, 75));
-            Assert.Equal("vPos_MemberPoints_3.RedPoints", objFields.GetTableName(101, 75));
+            Assert.Equal("vPos_MemberPoints.RedPoints", objFields.GetTableName(101, 75));
             Assert.Equal("", objFields.GetTableName(8, 75));
-            Assert.Equal("vPos_MemberPoints_3.Points", objFields.GetTableName("Point earned", 75));
+            Assert.Equal("vPos_MemberPoints.Points", objFields.GetTableName("Point earned", 75));
         }
 
         [Fact]

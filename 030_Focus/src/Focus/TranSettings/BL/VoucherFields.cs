@@ -119,8 +119,8 @@ namespace Focus.TranSettings.BL
             return arrFields[GetIndex(FieldName)].ID;
         }
         /// <summary>
-        /// The suffix is added to every table except those of fields 102, 103, 104 and 107, which
-        /// are used without it. Fields 101, 105 and 106 still get the suffix. An unknown ID
+        /// The suffix is added to every table except those of fields 101 to 107, which
+        /// are used without it. An unknown ID
         /// resolves to entry 0, so it yields the Document No column.
         /// </summary>
         public string GetTableName(int FieldId, int iComp)
@@ -137,10 +137,10 @@ namespace Focus.TranSettings.BL
                     case 102:
                         break;
                     default:
-                        // Case 102 already breaks above, so only 103, 104 and 107 are actually
+                        // Case 102 already breaks above, so only 101, 103 to 107 are actually
                         // filtered here. Example: ID 23 with a year ID of 5 becomes
                         // "tCore_Indta_5.iProduct".
-                        if(FieldId != 102 && FieldId != 103 && FieldId != 104 && FieldId != 107)
+                        if(FieldId != 101 && FieldId != 102 && FieldId != 103 && FieldId != 104 && FieldId != 105 && FieldId != 106 && FieldId != 107)
                         strArrayRes[0] = strArrayRes[0] + GetSuffix(iComp);
                         break;
                 }
@@ -151,7 +151,7 @@ namespace Focus.TranSettings.BL
             return sTableName;
         }
         /// <summary>
-        /// Unlike the ID overload, this one adds the year suffix to every table, including the
+        /// Like the ID overload, this one adds the year suffix to every table except the
         /// vPos_/mPos_ loyalty-point tables.
         /// </summary>
         public string GetTableName(string FieldName, int iComp)
@@ -160,6 +160,8 @@ namespace Focus.TranSettings.BL
             string[] strArrayRes = Convert.ToString(arrFields[GetIndex(FieldName)].Tag).Split('.');
             if (strArrayRes != null && strArrayRes.Length > 1)
             {
+                int iFieldId = arrFields[GetIndex(FieldName)].ID;
+                if (iFieldId < 101 || iFieldId > 107)
                 strArrayRes[0] = strArrayRes[0] + GetSuffix(iComp);
                 sTableName = string.Format("{0}.{1}", strArrayRes[0], strArrayRes[1]);
             }
