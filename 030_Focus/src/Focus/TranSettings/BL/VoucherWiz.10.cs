@@ -31,9 +31,8 @@ namespace Focus.TranSettings.BL
             int i = 0;
             for (int j = 0; j < m_lstAllDocFlds.Count; j++)
             {
-                // Matches on company only, not on language, so the first cached language entry of
-                // the company is the one updated.
-                if (m_lstAllDocFlds[j].ID == iComp )
+                // Matches on company and language, as GetAllDocFields keys its cache entries.
+                if (m_lstAllDocFlds[j].ID == iComp && m_lstAllDocFlds[j].Name == iLangId.ToString())
                 {
                     List<IdNamePair> lst = m_lstAllDocFlds[j].Tag as List<IdNamePair>;
                         for (i = 0; i < lst.Count; i++)
@@ -50,8 +49,8 @@ namespace Focus.TranSettings.BL
                         {
                             lst.Add(new IdNamePair() { ID = iVoucherType, Tag = arrFields });
                         }
-                        // Only the first matching company entry is touched. If the company has no
-                        // cache entry, nothing happens.
+                        // Only the first entry of the company and language is touched. If there
+                        // is no such cache entry, nothing happens.
                         return;
                     
                     
