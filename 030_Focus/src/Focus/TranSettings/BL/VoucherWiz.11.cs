@@ -323,12 +323,12 @@ namespace Focus.TranSettings.BL
                 }
                 catch (Exception ex)
                 {
-                    // On failure a marker object is created with iFieldId -1 and the message, but
-                    // it is not added to lstFields, so the fields read before the error are
-                    // returned as they are.
+                    // On failure a marker object is created with iFieldId -1 and the message, and
+                    // it is added to lstFields after the fields read before the error.
                     objField = new VWVoucherFields();
                     objField.iFieldId = -1;
                     objField.sFieldName = ex.Message;
+                    lstFields.Add(objField);
                 }
                 finally
                 {
