@@ -83,7 +83,7 @@ namespace Focus.TranSettings.BL
             {//first time open
                 int iVoucherOrder = Convert.ToInt32(dbData.ExecuteScalar(CommandType.Text, string.Format("select max(iVoucherOrder) from cCore_Vouchers{0} WITH (READUNCOMMITTED)", GetSuffix(iCompId))));
                 int iValue = Convert.ToInt32(dbData.ExecuteScalar(CommandType.Text, string.Format("select iValue from cCore_PreferenceVal_{0} WITH (READUNCOMMITTED) where iCategory = {1} and iFieldId = {2}", iYear, (int)Preference.transaction, (int)pref.use_batch_item)));
-                int iMenuId = Convert.ToInt32(dbData.ExecuteScalar(CommandType.Text, string.Format("select max(iMenuId) from mCore_Menu WITH (READUNCOMMITTED) where iMenuId between 2001 and 2999")));
+                int iMenuId = Convert.ToInt32(dbData.ExecuteScalar(CommandType.Text, string.Format("select ISNULL(max(iMenuId),2000) from mCore_Menu WITH (READUNCOMMITTED) where iMenuId between 2001 and 2999")));
                 int iLang = Convert.ToInt32(dbData.ExecuteScalar(CommandType.Text, "select top 1 iLanguageId from cCore_LanguageSupported"));
 
                 // New vouchers take the next menu id after the highest one in the 2001 to 2999
@@ -205,7 +205,7 @@ namespace Focus.TranSettings.BL
             {//first time open
                 int iVoucherOrder = Convert.ToInt32(dbData.ExecuteScalar(CommandType.Text, string.Format("select max(iVoucherOrder) from cCore_Vouchers{0} WITH (READUNCOMMITTED)", GetSuffix(iCompId))));
                 int iValue = Convert.ToInt32(dbData.ExecuteScalar(CommandType.Text, string.Format("select iValue from cCore_PreferenceVal_{0} WITH (READUNCOMMITTED) where iCategory = {1} and iFieldId = {2}", iYear, (int)Preference.transaction, (int)pref.use_batch_item)));
-                int iMenuId = Convert.ToInt32(dbData.ExecuteScalar(CommandType.Text, string.Format("select max(iMenuId) from mCore_Menu WITH (READUNCOMMITTED) where iMenuId between 2001 and 2999")));
+                int iMenuId = Convert.ToInt32(dbData.ExecuteScalar(CommandType.Text, string.Format("select ISNULL(max(iMenuId),2000) from mCore_Menu WITH (READUNCOMMITTED) where iMenuId between 2001 and 2999")));
                 int iLang = Convert.ToInt32(dbData.ExecuteScalar(CommandType.Text, "select top 1 iLanguageId from cCore_LanguageSupported"));
 
                 CreateVoucher((int)AccInternalType.StockRevaluation, "Stock revaluation", "StkRev", iVoucherOrder, true, true, true, iMenuId + 1, 2033, 6, iLang, dbData, iYear, iValue);

@@ -181,8 +181,8 @@ namespace Focus.TranSettings.BL
                 // when there is a base.
                 iMenuGroupID = 61;
                 // The new menu id is one past the highest id between 2001 and 2999; if no row is
-                // in that range the result is NULL and Convert gives 0.
-                sSql = string.Format(@"select MAX(iMenuId)+1 from mCore_Menu where iMenuId > 2000 and iMenuId < 3000");
+                // in that range the first id, 2001, is used.
+                sSql = string.Format(@"select ISNULL(MAX(iMenuId),2000)+1 from mCore_Menu where iMenuId > 2000 and iMenuId < 3000");
                 dbCommand = db.GetSqlStringCommand(sSql);
                 iMenuId = Convert.ToInt32(db.ExecuteScalar(dbCommand));
 

@@ -48,10 +48,10 @@ namespace Focus.TranSettings.BL
             int iGatePassOrder = Convert.ToInt32(db.ExecuteScalar(CommandType.Text, string.Format("select max(iVoucherOrder) from cCore_Vouchers{0} with (ReadUncommitted) ", GetSuffix(iCompId))));
             // Submenu ids are handed out by incrementing this value from the current maximum in
             // the 2001–2999 band. For example, a maximum of 2100 makes the Inward Flow group 2101
-            // and the ASN entry 2102. If the band is empty, the null maximum becomes 0 and ids
-            // start at 1, which falls outside the band. Nothing here checks for reaching 2999 or
-            // for clashes with ids created by other code.
-            int iMenuId = Convert.ToInt32(db.ExecuteScalar(CommandType.Text, string.Format("select max(iMenuId) from mCore_Menu  with (ReadUncommitted) where iMenuId between 2001 and 2999")));
+            // and the ASN entry 2102. If the band is empty, ISNULL gives 2000 and ids start at
+            // 2001. Nothing here checks for reaching 2999 or for clashes with ids created by
+            // other code.
+            int iMenuId = Convert.ToInt32(db.ExecuteScalar(CommandType.Text, string.Format("select ISNULL(max(iMenuId),2000) from mCore_Menu  with (ReadUncommitted) where iMenuId between 2001 and 2999")));
             // Only one language is taken, and every caption below is written once, for that
             // language only. Without an ORDER BY, which row "top 1" returns is not fixed by the
             // query.
