@@ -39,8 +39,8 @@ namespace Focus.TranSettings.BL
                     return "int";
                 case MasterDataType.STRING:
                 case MasterDataType.ENCRYPT:
-                    // Only STRING and ENCRYPT use iMaxSize. CopyFieldDetails passes 0 here, so
-                    // these types get "nvarchar(0)" in sColumnToType.
+                    // Only STRING and ENCRYPT use iMaxSize. CopyFieldDetails passes the field's
+                    // own iMaxSize here for sColumnToType.
                     return string.Format("nvarchar({0})", iMaxSize);
                 case MasterDataType.BOOLEAN:
                     return "bit";
@@ -164,7 +164,7 @@ namespace Focus.TranSettings.BL
                         bExternalModuleAttached = Convert.ToBoolean(reader["bExternalModuleAttached"]),
                         bRuleAttached = Convert.ToBoolean(reader["bRuleAttached"]),
                         iIntervalValue=Convert.ToInt32(reader["iIntervalValue"]),
-                        sColumnToType=GetDataType(Convert.ToInt32(reader["iDataTypeId"]),0)
+                        sColumnToType=GetDataType(Convert.ToInt32(reader["iDataTypeId"]),Convert.ToInt32(reader["iMaxSize"]))
                     });
                 }
                 //Update array
@@ -287,6 +287,7 @@ namespace Focus.TranSettings.BL
                     }
                 }
                 //Save now
+                if (arrVoucherFields != null)
                 for (i = 0; i < arrVoucherFields.Length; i++)
                 {
                     // Logs each copied field by caption and target voucher type before its save.
