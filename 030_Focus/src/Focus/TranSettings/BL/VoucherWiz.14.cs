@@ -300,9 +300,9 @@ namespace Focus.TranSettings.BL
                     objField.sFieldName = "UpdateStock";
                     objField.sCaption = objField.sFieldName;
                     objField.sDefaultValue = bUpdateInv == true ? "1" : "0";
-                    // The read-only flag is set straight from bUpdateInvCanBeChanged, so a true
+                    // The read-only flag is the inverse of bUpdateInvCanBeChanged, so a false
                     // value locks the UpdateStock field.
-                    objField.bReadOnly = bUpdateInvCanBeChanged;
+                    objField.bReadOnly = !bUpdateInvCanBeChanged;
                     objField.iDataTypeId = (byte)Focus.Common.DataStructs.DataType.YesNo;
                     objField.iFieldId = 20;
                     arrFields.Add(objField);
