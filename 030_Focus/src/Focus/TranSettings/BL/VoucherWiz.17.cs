@@ -95,7 +95,7 @@ namespace Focus.TranSettings.BL
             // This is an upsert of preference category 8, field 13, to the value 1. The two-column
             // VALUES list matches the table columns by position. That column order is relied on
             // and not named here.
-            sql = string.Format(@"if not exists (select iValue from cCore_PreferenceVal_{0} where iCategory = {1} and iFieldId = 1)
+            sql = string.Format(@"if not exists (select iValue from cCore_PreferenceVal_{0} where iCategory = {1} and iFieldId = {4})
 	                        insert into cCore_PreferenceVal_{2} values({3}, {4}, 1)
                         else
 	                        update cCore_PreferenceVal_{5} set iValue = 1 where iCategory = {6} and iFieldId = {7}
