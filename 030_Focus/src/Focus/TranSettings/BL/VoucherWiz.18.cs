@@ -34,8 +34,8 @@ namespace Focus.TranSettings.BL
                                 , int iMenuId, int iMenuGroup, int iMenuOrder, int iLanguage, Microsoft.Practices.EnterpriseLibrary.Data.Database objDB,int iYearId,int iInvTag)
         {
             // The stored procedure name carries the year id, so each year has its own
-            // pCore_SaveVouchers_{year}. A failure here is only logged. The table creation below
-            // still runs even though the voucher row may not exist.
+            // pCore_SaveVouchers_{year}. A failure here is logged and the method returns false
+            // without creating the tables below.
             DbCommand cmd = objDB.GetStoredProcCommand(string.Format("pCore_SaveVouchers_{0}",iYearId));            
             objDB.AddInParameter(cmd, "iVoucher", DbType.Int32, iVoucherType);
             objDB.AddInParameter(cmd, "iOrder", DbType.Int32, iOrder);            
@@ -54,6 +54,7 @@ namespace Focus.TranSettings.BL
             catch (Exception e1)
             {
                 FConvert.LogFile("EnableWMS.log", "Error while" + " creating Voucher " + strVoucherName + " The error was: " + e1.Message);
+                return false;
             }
             finally
             {
