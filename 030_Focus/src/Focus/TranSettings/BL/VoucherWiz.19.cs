@@ -166,6 +166,7 @@ namespace Focus.TranSettings.BL
             catch (Exception expGen)
             {
                 Focus.Common.DataStructs.FConvert.LogFile("VoucherWizard.txt", string.Format("Create Query GetQuery:\t{0}\t{1}", DateTime.Now, expGen.Message));
+                sQuery = null;
             }
             return sQuery;
         }
@@ -479,9 +480,8 @@ WHERE iVoucherType = {13}", strSuffix, string.Join(",", lstCoulmns.ToArray()), s
                     {
                         for (iDocCnt = 0; iDocCnt < lstView.Count; iDocCnt++)
                         {
-                            // Unlike the first pass, captions match here even when empty. Two
-                            // fields that both have blank captions count as present.
-                            if (lstView[iDocCnt].iFieldId == arrDocFields[jDocCnt].iFieldId || lstView[iDocCnt].sFieldName == arrDocFields[jDocCnt].sFieldName || lstView[iDocCnt].sCaption == arrDocFields[jDocCnt].sCaption)
+                            // As in the first pass, captions match here only when non-empty.
+                            if (lstView[iDocCnt].iFieldId == arrDocFields[jDocCnt].iFieldId || lstView[iDocCnt].sFieldName == arrDocFields[jDocCnt].sFieldName || (!string.IsNullOrEmpty(arrDocFields[jDocCnt].sCaption) && lstView[iDocCnt].sCaption == arrDocFields[jDocCnt].sCaption))
                             {
                                 iPosition = iDocCnt;
                                 break;
