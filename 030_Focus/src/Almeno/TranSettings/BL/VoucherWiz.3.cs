@@ -154,7 +154,7 @@ namespace Focus.TranSettings.BL
                                     iRowSpan = Convert.ToByte(objReader["iRowSpan"]),
                                     iCharacterCasing = Convert.ToByte(objReader["iCharacterCasing"]),
                                     iTextAlign = Convert.ToByte(objReader["iTextAlign"]),
-                                    biFont = (byte[])objReader["biFont"],
+                                    biFont = objReader["biFont"] == DBNull.Value ? new byte[0] : (byte[])objReader["biFont"],
                                     iBackColor = Convert.ToInt32(objReader["iBackColor"]),
                                     bExternalModuleAttached = Convert.ToBoolean(objReader["bExternalModuleAttached"]),
                                     bRuleAttached = Convert.ToBoolean(objReader["bRuleAttached"]),

@@ -247,9 +247,9 @@ namespace Focus.TranSettings.BL
                             objField.iColumnWidth = Convert.ToInt32(dr["iColumnWidth"]);
                             objField.bClearDate = Convert.ToBoolean(dr["bClearDate"]);
                             objField.bHideNetFromSummary = Convert.ToBoolean(dr["bHideNet"]);
-                            // biFont is cast directly, so a NULL in this column throws and ends
-                            // the read loop through the catch below.
-                            objField.biFont = (byte[])dr["biFont"];
+                            // biFont has no ISNULL wrapper in this query, so a NULL font column
+                            // is mapped to an empty byte array here.
+                            objField.biFont = dr["biFont"] == DBNull.Value ? new byte[0] : (byte[])dr["biFont"];
                             // The rules are attached only when the first rule's first body has a
                             // condition; an empty first rule skips the rules for every field.
                             if (!(RuleRecords == null || RuleRecords.Length == 0) && RuleRecords[0].RuleBody[0].RuleCondition.Length != 0)

@@ -300,10 +300,10 @@ namespace Focus.TranSettings.BL
                             {
                                 while (objReader.Read())
                                 {
-                                    // biFont is cast directly to byte[] with no ISNULL wrapper in
-                                    // this query. A NULL font column therefore throws
-                                    // InvalidCastException, unlike the screen and layout field
-                                    // queries, which default it.
+                                    // biFont has no ISNULL wrapper in this query. A NULL font
+                                    // column is therefore mapped to an empty byte array here,
+                                    // whereas the screen and layout field queries default it in
+                                    // SQL.
                                     arrVoucherReports.Add(new VWVoucherFields
                                     {
                                         iViewFieldId = Convert.ToInt32(objReader["iViewFieldId"]),
@@ -337,7 +337,7 @@ namespace Focus.TranSettings.BL
                                         iRowSpan = Convert.ToByte(objReader["iRowSpan"]),
                                         iCharacterCasing = Convert.ToByte(objReader["iCharacterCasing"]),
                                         iTextAlign = Convert.ToByte(objReader["iTextAlign"]),
-                                        biFont = (byte[])objReader["biFont"],
+                                        biFont = objReader["biFont"] == DBNull.Value ? new byte[0] : (byte[])objReader["biFont"],
                                         iBackColor = Convert.ToInt32(objReader["iBackColor"]),
                                         bExternalModuleAttached = Convert.ToBoolean(objReader["bExternalModuleAttached"]),
                                         bRuleAttached = Convert.ToBoolean(objReader["bRuleAttached"]),
