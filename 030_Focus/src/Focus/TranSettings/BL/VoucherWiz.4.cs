@@ -368,9 +368,9 @@ namespace Focus.TranSettings.BL
                         (m_trigger.SendToRoles != null && m_trigger.SendToRoles.Length != 0) ||
                         m_trigger.SendToAuthorizationLevel > 0)
                     {
-                        // With no user list the starting count is 1. A longer role list then
-                        // raises it to the role count.
-                        int iFinalLength = m_trigger.SendToUsers != null ? m_trigger.SendToUsers.Length : 1;
+                        // With no or an empty user list the starting count is 1. A longer role
+                        // list then raises it to the role count.
+                        int iFinalLength = m_trigger.SendToUsers != null && m_trigger.SendToUsers.Length > 0 ? m_trigger.SendToUsers.Length : 1;
 
                         iFinalLength = m_trigger.SendToRoles != null && m_trigger.SendToRoles.Length > iFinalLength ? m_trigger.SendToRoles.Length : iFinalLength;
 
@@ -378,7 +378,7 @@ namespace Focus.TranSettings.BL
                         // runs out, that column is written as 0, so users {5, 7} with roles {3}
                         // give the rows (5,3) and (7,0). Every row carries the same authorization
                         // level.
-                        for (iLoop = 0; iLoop <= iFinalLength; iLoop++)
+                        for (iLoop = 0; iLoop < iFinalLength; iLoop++)
                         {
                             strSql = string.Format(@"INSERT INTO cCore_VoucherTriggersSendTo{0} (iTriggerId, iSendToUser, iSendToRole, iSendToAuthorizationLevel) 
                                                     VALUES ( {1}, {2}, {3}, {4} )", strSuffix, m_trigger.iTriggerId, (m_trigger.SendToUsers != null && iLoop < m_trigger.SendToUsers.Length ? m_trigger.SendToUsers[iLoop] : 0),
@@ -398,7 +398,10 @@ namespace Focus.TranSettings.BL
             catch (Exception e)
             {
                 m_strCatchException = e.Message;
-                Trans.Rollback();
+                if (Trans != null)
+                {
+                    Trans.Rollback();
+                }
                 m_trigger.iTriggerId = 0;
             }
             finally
