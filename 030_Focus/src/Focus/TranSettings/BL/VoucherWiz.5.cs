@@ -549,6 +549,7 @@ namespace Focus.TranSettings.BL
                         // Those run outside the transaction, so if they fail they cannot undo the
                         // save.
                         dbTran.Commit();
+                        dbTran = null;
                     }
                     SaveMasterRules(m_scrFlds, null, 0, iComp);
                     //Saving Multi Language
@@ -571,11 +572,11 @@ namespace Focus.TranSettings.BL
             }
             catch (Exception Ex)
             {
-                // If an exception happens after the commit, the rollback below throws again on a
-                // finished transaction, and that exception escapes this method.
+                // If an exception happens after the commit, or before a transaction was opened,
+                // no rollback is attempted.
                 FConvert.LogFile("VoucherWizard.txt", string.Format("Save voucher screen fields:\t{0}\t{1}", DateTime.Now, Ex.Message));
                 m_strCatchException = Ex.Message;
-                if (!isMemoryDB)
+                if (!isMemoryDB && dbTran != null)
                 {
                     dbTran.Rollback();
                 }
