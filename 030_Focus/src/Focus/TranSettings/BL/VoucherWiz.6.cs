@@ -305,8 +305,8 @@ namespace Focus.TranSettings.BL
                         if (m_Views.ArrFields != null && m_Views.ArrFields.Length != 0)
                         {
                             // Errors while saving filter conditions are kept in
-                            // m_strCatchException and swallowed, so the view and fields still
-                            // commit with whatever conditions were written before the failure.
+                            // m_strCatchException and passed on, so the whole save rolls back
+                            // and the caller receives the failure result.
                             try
                             {
                                 for (int iFieldCtr = 0; iFieldCtr < m_Views.ArrFields.Length; iFieldCtr++)
@@ -363,6 +363,7 @@ namespace Focus.TranSettings.BL
                             catch (Exception ex)
                             {
                                 m_strCatchException = ex.Message;
+                                throw;
                             }
                         }
                     }
