@@ -281,7 +281,7 @@ namespace Focus.TranSettings.BL
                                             xVal.Name = System.DateTime.Today.ToString(m_VoucherFlds.InfoDateTimeFormat.FullDateTimePattern);
                                         }
                                         else
-                                            xVal.Name = Convert.ToDateTime(lTime).ToString(m_VoucherFlds.InfoDateTimeFormat.FullDateTimePattern);
+                                            xVal.Name = new Date().IntToDate((int)lTime).ToString(m_VoucherFlds.InfoDateTimeFormat.FullDateTimePattern);
                                         xValues.Add(xVal);
                                     }
                                     Reader.Close();
@@ -823,13 +823,13 @@ namespace Focus.TranSettings.BL
             {
                 FConvert.LogFile("VoucherWizard.txt", String.Format("Save voucher fields:\t{0}\t{1}", DateTime.Now, e.Message));
                 m_strCatchException = e.Message;
-                if (!isMemoryDB)
+                if (!isMemoryDB && dbTrn != null && dbTrn.Connection != null)
                     dbTrn.Rollback();
                 retValue = 0;
             }
             finally
             {
-                if ((cmdObj != null) && (cmdObj.Connection.State == ConnectionState.Open))
+                if ((dbCon != null) && (dbCon.State == ConnectionState.Open))
                     dbCon.Close();
             }
 
