@@ -926,7 +926,7 @@ namespace Focus.TranSettings.BL
                         lstMasters.Add(new IdNamePair(iMasterType, loReader["sMasterName"].ToString(), loReader["iPos"]));
                         // Holds the group name, with iPos in Tag, for each kept master. It is read
                         // by index i in the header-tag loop.
-                        arlMasterPos.Add(new IdNamePair(0, loReader["sGroupName"].ToString(), loReader["iPos"]));
+                        arlMasterPos.Add(new IdNamePair(iMasterType, loReader["sGroupName"].ToString(), loReader["iPos"]));
                         // A master marked mandatory on the document joins the same list as the tag
                         // and receivable/payable preferences. Any field whose master type is in
                         // that list is shown as mandatory.
@@ -954,6 +954,7 @@ namespace Focus.TranSettings.BL
                     // instead as the fixed InvTag / InvTag2 fields, either in the header or in the
                     // body.
                     lstMasters = lstMasters.Where(p => !(p.ID == iInvTag)).ToList();
+                    arlMasterPos = arlMasterPos.Where(p => !(p.ID == iInvTag)).ToList();
                 }
                 // iPos 0 places a master in the header and iPos 1 in the body. Masters with any
                 // other position are not added anywhere.
