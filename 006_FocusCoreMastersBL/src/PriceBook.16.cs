@@ -489,7 +489,7 @@ namespace Focus.CoreMasters.BL
             int iValue = 0;
             if (bCheckProngHorn && ProngHorn.USESOCKET(iCompId) && ProngHorn.GetSocketFlag(iCompId).PreferenceEnabled)      //Check ProngHorn
             {
-                ProngHorn.GetPrefValueFromSocket(iCategory, iField, iCompId);
+                iValue = ProngHorn.GetPrefValueFromSocket(iCategory, iField, iCompId);
             }
             else
             {

@@ -96,12 +96,11 @@ namespace Focus.TranSettings.BL
         {
 
             int PreferenceValue = 0;
-            // When the cache service is in use and has preferences enabled, the socket call's
-            // result is not assigned, so this branch always returns 0. Only the database branch
-            // yields a stored value.
+            // When the cache service is in use and has preferences enabled, the value is read
+            // from the socket; otherwise it is read from the database.
             if (ProngHorn.USESOCKET(iCompId) && ProngHorn.GetSocketFlag(iCompId).PreferenceEnabled == true)
             {
-                ProngHorn.GetPrefValueFromSocket(iCategory, iField, iCompId);
+                PreferenceValue = Convert.ToInt32(ProngHorn.GetPrefValueFromSocket(iCategory, iField, iCompId));
             }
             else
             {
