@@ -80,10 +80,8 @@ namespace DradeVel.UI
                     return true;
                 }
 
-                if (vList.Count > 0)
+                if (vList.Count > 0 && vList.Any(x => x.iVoucherType == iVoucherType && x.sSectionName == "B2B"))
                 {
-                    // Assumes a "B2B" section row exists for this voucher type; if none matches,
-                    // filterData[0] throws and the catch shows the error.
                     List<VoucherMapping> filterData = vList.Where(x => x.iVoucherType == iVoucherType && x.sSectionName == "B2B").ToList();
                     int iNatureOfSupply = filterData[0].iNatureOfDocument;
                     // Nature 4 on the B2B section selects list type 6; every other value selects

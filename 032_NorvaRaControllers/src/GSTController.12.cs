@@ -65,7 +65,7 @@ namespace NorvaRa.Controllers
             retHtml += "<select style = \"border-radius:0px; height:25px; border:1px solid #fff;\" class=\"form-control gdropdown grequired clMasterTag\" id=ddlMasterTag" + i + " onchange = \"loadewbgstinbyid(this)\">";
             foreach (MultiEntity dr in objmulti.MultiEntityData)
             {
-                retHtml += "<option value=" + dr.iMasterId + ">" + dr.sName + "</option>";
+                retHtml += "<option value=" + dr.iMasterId + ">" + HttpUtility.HtmlEncode(dr.sName) + "</option>";
             }
             retHtml += "</select>";
             retHtml += "</td>";
@@ -118,7 +118,7 @@ namespace NorvaRa.Controllers
             retHtml += "<select style = \"border-radius:0px; height:25px; border:1px solid #fff;\" class=\"form-control gdropdown grequired clEINVMasterTag\" id=ddlEINVMasterTag" + i + " onchange = \"loadgstinbyid(this)\">";
             foreach (MultiEntity dr in objmulti.MultiEntityData)
             {
-                retHtml += "<option value=" + dr.iMasterId + ">" + dr.sName + "</option>";
+                retHtml += "<option value=" + dr.iMasterId + ">" + HttpUtility.HtmlEncode(dr.sName) + "</option>";
             }
             retHtml += "</select>";
             retHtml += "</td>";
@@ -238,7 +238,7 @@ namespace NorvaRa.Controllers
             retHtml += "<select style = \"border-radius:0px; height:25px; border:1px solid #fff;\" class=\"form-control gdropdown grequired clRETMasterTag\" id=ddlRETMasterTag" + i + " >";
             foreach (MultiEntity dr in objmulti.MultiEntityData)
             {
-                retHtml += "<option value=" + dr.iMasterId + ">" + dr.sName + "</option>";
+                retHtml += "<option value=" + dr.iMasterId + ">" + HttpUtility.HtmlEncode(dr.sName) + "</option>";
             }
             retHtml += "</select>";
             retHtml += "</td>";
@@ -368,7 +368,7 @@ namespace NorvaRa.Controllers
                 int iNatureOfDocumentType = objBLPreferences.GetNatureOfDocumentType(VoucherType, ref strError);
                 List<VoucherMapping> list = objBLPreferences.GetSectionsDataByVoucherType(iCompId, VoucherType, ref strError);
 
-                if(list.Count > 0)
+                if(list.Count > 0 && list.Any(x => x.iVoucherType == VoucherType && x.sSectionName == "B2B"))
                 {
                     List<VoucherMapping> objVM = list.Where(x => x.iVoucherType == VoucherType && x.sSectionName == "B2B").ToList();
                     int NOD = objVM[0].iNatureOfDocument;
