@@ -18,7 +18,8 @@ namespace NorvaRa.Controllers
     {
         /// <summary>
         /// Saves one voucher-type-to-section mapping and answers with JSON: {Error} when validation
-        /// fails or anything throws, otherwise {Success} after the save and any QR field creation.
+        /// or the save fails or anything throws, otherwise {Success} after the save and any QR
+        /// field creation.
         /// </summary>
         [HttpPost]
         public ActionResult Savevoucher(int CompId, int VoucherType, string txtvoucher, string BusinessType, int Businesstypeval, int NatureOfDoc, int rbBusinessTypefromVoucher, bool chkExFldDiffTab, Boolean chkEwayBill, Boolean chkValidatePurGSTIN, string[] Fields, string[] FocussFlds, int[] CreditAccoFields, int[] DebitAccFields, bool rbBTVoucherfields, bool rbBTCV)
@@ -66,9 +67,13 @@ namespace NorvaRa.Controllers
                         }
                     }
                 }
-                // The return code of the save is not checked; the method reports Success whatever
-                // it returns.
+                // A negative return code from the save is reported as Error.
                 int iResult = objPrefVMW.SaveVoucherData(CompId, VoucherType, txtvoucher, BusinessType, Businesstypeval, NatureOfDoc, rbBusinessTypefromVoucher, chkExFldDiffTab, chkEwayBill, chkValidatePurGSTIN, Fields, FocussFlds, CreditAccoFields, DebitAccFields);
+                if (iResult < 0)
+                {
+                    FConvert.LogFile("Focus8GSTWUI.log", DateTime.Now.ToString() + " [Controller]: Savevoucher - SaveVoucherData returned " + iResult);
+                    return Json(new { Error = "Error" });
+                }
 
                 GSTPreferences objPref = objBLPreferences.GetPreferencesDetails(CompId, intYearId, ref strError);
                 if (objPref != null)
