@@ -52,6 +52,7 @@ namespace NorvaRa.Controllers
 
                 if (Focus.GSTN.API.GSTNConstants.GSTReturnsAPIEnable)
                 {
+                    objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
                     var Credentials = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError);
                     // EnableReturnsAPI is set only when the API switch is on and at least one
                     // credential exists for the company and tag.

@@ -59,6 +59,7 @@ namespace NorvaRa.Controllers
                 }
                 else
                 {
+                    objPref = objBLPreferences.GetPreferencesDetails(iCompanyId, FConvert.GetYearId(iCompanyId), ref strError);
                     Credentials = objBLPreferences.GetReturnsCredentials(iCompanyId, objPref.iTag, ref strError);
                     if (Credentials.Count > 0)
                     {

@@ -53,6 +53,7 @@ namespace NorvaRa.Controllers
             // least one credential row exists for the company; otherwise it stays "Disable".
             if (Focus.GSTN.API.GSTNConstants.GSTReturnsAPIEnable)
             {
+                objPref = objBLPreferences.GetPreferencesDetails(iCompId, DradeVel.BL.GetiYearID.iYearID, ref strError);
                 List<ReturnsCredentials> lstGSTNCredentials = objBLPreferences.GetReturnsCredentials(iCompId,objPref.iTag, ref strError);
                 if (lstGSTNCredentials.Count > 0)
                 {

@@ -45,8 +45,8 @@ namespace NorvaRa.Controllers
             }
             else
             {
-                // The checks are made with the iTag from objPref as it stands before the reload on
-                // line 58, so they may use the previous request's tag rather than this company's.
+                // The checks are made with the iTag of this company's preferences, loaded first.
+                objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
                 List<ReturnsCredentials> lstCredentials = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError);
                 if (lstCredentials.Count > 0)
                 {

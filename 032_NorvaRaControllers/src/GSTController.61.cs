@@ -43,6 +43,7 @@ namespace NorvaRa.Controllers
             }
             else
             {
+                objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
                 List<ReturnsCredentials> lst1 = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError);
                 if (lst1.Count > 0)
                 {

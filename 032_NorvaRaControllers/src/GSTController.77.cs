@@ -40,6 +40,7 @@ namespace NorvaRa.Controllers
             }
             else
             {
+                objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
                 List<ReturnsCredentials> returnsCredentialslist = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError);
                 if (returnsCredentialslist.Count > 0)
                 {

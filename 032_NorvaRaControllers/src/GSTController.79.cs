@@ -46,6 +46,7 @@ namespace NorvaRa.Controllers
             }
             else
             {
+                objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
                 List<ReturnsCredentials> lstUser = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError);
                 // The API is shown as enabled only when the feature switch is on and at least one
                 // credential row exists.

@@ -52,8 +52,8 @@ namespace NorvaRa.Controllers
       }
       else
       {
-        // objPref is still the field's freshly constructed instance here, since saved preferences
-        // are only loaded further down, so this lookup uses its initial iTag.
+        // This company's preferences are loaded first, so this lookup uses their iTag.
+        objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
         if (objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError).Count > 0)
         {
           AuthUrl = "Enable";

@@ -144,8 +144,8 @@ namespace NorvaRa.Controllers
             }
             else
             {
-                // This reads objPref.iTag before objPref is reloaded below, so it uses whatever
-                // objPref held before this request.
+                // This company's preferences are loaded first, so this reads their iTag.
+                objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
                 List<ReturnsCredentials> data = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError);
                 if (data.Count > 0)
                 {

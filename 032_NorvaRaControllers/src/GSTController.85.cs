@@ -32,6 +32,7 @@ namespace NorvaRa.Controllers
             }
             else
             {
+                objPref = objBLPreferences.GetPreferencesDetails(iCompId, iYearId, ref strError);
                 List<ReturnsCredentials> objCredentials = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError);
                 if (objCredentials.Count > 0)
                 {

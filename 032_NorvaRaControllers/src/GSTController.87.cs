@@ -45,8 +45,9 @@ namespace NorvaRa.Controllers
             }
             else
             {
-                // Credentials are looked up with objPref.iTag before objPref is reloaded below, so
-                // this reads whatever preferences the controller already holds at this point.
+                // Credentials are looked up with the iTag of this company's preferences, loaded
+                // first.
+                objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
                 List<ReturnsCredentials> objCredentials = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError);
                 if (objCredentials.Count > 0)
                 {

@@ -37,8 +37,8 @@ namespace NorvaRa.Controllers
             }
             else
             {
-                // Uses objPref.iTag from the preferences already loaded, since objPref is
-                // refreshed for this year only further down.
+                // Uses objPref.iTag from this company's preferences, loaded first.
+                objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
                 List<ReturnsCredentials> obj1 = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError);
                 if (obj1.Count > 0) 
                 {

@@ -75,6 +75,7 @@ namespace NorvaRa.Controllers
                 sEnableAPI = "Disable";
             else
             {
+                objPref = objBLPreferences.GetPreferencesDetails(iCompId, FConvert.GetYearId(iCompId), ref sError);
                 List<ReturnsCredentials> ReturnsCredentials = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref sError);
                 if (ReturnsCredentials.Count > 0)
                 {
@@ -86,8 +87,7 @@ namespace NorvaRa.Controllers
             ViewBag.YearDropDown = sDate;
             // The year id comes from the company, not from sDate.
             int iYearId = FConvert.GetYearId(iCompId);
-            // Preferences are reloaded for the current year here. Lines above this one use objPref
-            // as it stood before the reload.
+            // Preferences are reloaded for the current year here.
             objPref = objBLPreferences.GetPreferencesDetails(iCompId, iYearId, ref sError);
             try
             {
