@@ -142,10 +142,9 @@ namespace DradeVel.UI
                                             if (objReturnsStatusInfo != null)
                                             {
                                                 // "P" and "IP" are the only codes that mark the
-                                                // selected invoices as synced; "PE" and "ER" record
-                                                // the reference id with flag "0" and leave the
-                                                // invoices unsynced, and any other code shows
-                                                // nothing at all.
+                                                // selected invoices as synced; any other code records
+                                                // the reference id with flag "0" and leaves the
+                                                // invoices unsynced.
                                                 if (objReturnsStatusInfo.data.status_cd == "P" || objReturnsStatusInfo.data.status_cd == "IP")
                                                 {
 
@@ -212,6 +211,14 @@ namespace DradeVel.UI
                                                     FMessageBox.Show("Data Processed with errors." + sErrorMSG, "BeldaVik",
                                                                                                         MessageBoxButton.OK, MessageBoxImage.Error);
 
+                                                }
+                                                else
+                                                {
+                                                    objBLRF.SaveAPIDetails(iCompId, sGSTIN, sUserID, sRetPeriod, "GSTR1", "Save GSTR1", objReturnsStatusInfo.data.reference_id, "0",
+                                                                                                                                    Environment.MachineName, DateTime.Now, true);
+                                                    FConvert.LogFile("Returns_" + sGSTIN + "_" + sRetPeriod, DateTime.Now.ToString() + " [Controller] : Upload GSTR1 Response status: " + objReturnsStatusInfo.data.status_cd);
+                                                    FMessageBox.Show("Save GSTR1 API status - " + objReturnsStatusInfo.data.status_cd + ", Reference Id: " + objReturnsStatusInfo.data.reference_id, "BeldaVik",
+                                                                                                        MessageBoxButton.OK, MessageBoxImage.Information);
                                                 }
 
                                             }

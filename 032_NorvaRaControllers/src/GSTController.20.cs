@@ -415,6 +415,12 @@ namespace NorvaRa.Controllers
                                                 FConvert.LogFile("Returns_" + gstn + "_" + sretPeriod, DateTime.Now.ToString() + " [Controller] : Upload GSTR1 ER Response: " + sresponse);
                                                 return Json(new { bError = true, message = "Data Processed with errors." + sresponse });
                                             }
+                                            else
+                                            {
+                                                objRetFiling.SaveAPIDetails(CompanyId, gstn, userid, sretPeriod, "GSTR1", "Save GSTR1", retstatusinfo.data.reference_id, "0", System.Environment.MachineName, System.DateTime.Now, true);
+                                                FConvert.LogFile("Returns_" + gstn + "_" + sretPeriod, DateTime.Now.ToString() + " [Controller] : Upload GSTR1 Response status: " + retstatusinfo.data.status_cd);
+                                                return Json(new { bError = true, message = "Save GSTR1 API status - " + retstatusinfo.data.status_cd + ", Reference Id: " + retstatusinfo.data.reference_id });
+                                            }
                                         }
                                         else
                                             return Json(new { bError = true, message = "Save GSTR1 API success - " + retsponsestr });
