@@ -236,7 +236,7 @@ namespace NorvaRa.Controllers
                             sDate1 = objBLGen.GetRetPeriod(sDate1);
 
                             // The payload PAN comes from preferences. When that is blank and the
-                            // GSTIN has the full 15 characters, a fixed PAN value is used instead.
+                            // GSTIN has the full 15 characters, the PAN held within the GSTIN is used instead.
                             // A GSTIN of any other length leaves the PAN unset.
                             if (!string.IsNullOrWhiteSpace(objPref.sPAN))
                             {
@@ -246,7 +246,7 @@ namespace NorvaRa.Controllers
                             {
                                 if (g.gstin.Length == 15)
                                 {
-                                    g.pan = "ABCDE1234F";
+                                    g.pan = g.gstin.Substring(2, 10);
                                 }
                             }
 
@@ -275,7 +275,7 @@ namespace NorvaRa.Controllers
                                         // After a submit, a status of PE or ER stops the flow
                                         // before the OTP request. Any other status continues on to
                                         // the EVC OTP step.
-                                        if (EVCJsonResult.data.status_cd == "PE" || EVCJsonResult.data.status_cd == "ER")
+                                        if (EVCJsonResult.data != null && (EVCJsonResult.data.status_cd == "PE" || EVCJsonResult.data.status_cd == "ER"))
                                         {
                                             return Json(new { success = false, msg = "Data submit Processed with errors." }, JsonRequestBehavior.AllowGet);
                                         }
@@ -587,7 +587,7 @@ namespace NorvaRa.Controllers
                             bool bResultOffline1 = objBLGen.GSTReturnsAPI(1, g, ref rawEVCJsonResult, ref EVCJsonResult, ref strError);
                             if (bResultOffline1)
                             {
-                                if (EVCJsonResult != null)
+                                if (EVCJsonResult != null && EVCJsonResult.data != null)
                                 {
                                     // A successful submit returns at once with success = true for
                                     // P, PE and ER alike. Any other status falls through to the
@@ -628,7 +628,7 @@ namespace NorvaRa.Controllers
                                 {
                                     if (g.gstin.Length == 15)
                                     {
-                                        g.pan = "ABCDE1234F";
+                                        g.pan = g.gstin.Substring(2, 10);
                                     }
                                 }
                                 g.formtype = "R1";
