@@ -183,7 +183,7 @@ namespace NorvaRa.Controllers
                     string strMyDocPath = string.Empty;
                     if (!string.IsNullOrWhiteSpace(sReturnPeriod))
                     {
-                        strMyDocPath = sFilePath + "\\UploadAPISummary_" + sReturnPeriod.Replace(" ", "") + "_" + DateTime.Now.ToString("HHmmss") + ".xlsx";
+                        strMyDocPath = sFilePath + "\\UploadAPISummary_" + System.IO.Path.GetFileName(sReturnPeriod.Replace(" ", "")) + "_" + DateTime.Now.ToString("HHmmss") + ".xlsx";
                     }
                     else
                     {
@@ -289,7 +289,7 @@ namespace NorvaRa.Controllers
                     client.DecryptedKey = EncryptDecrypt.AesDecrypt(DecryptedKey, GSTNConstants.appKey);
                     string decrpystr = System.Text.Encoding.UTF8.GetString(client.DecryptedKey);
 
-                    return Json(new { success = true, GSTINNumber = strEmailId, userName = sGSTINUserName, returnPeriod = strRetPeriod, aesKey = client, Msg = "" });
+                    return Json(new { success = true, GSTINNumber = strEmailId, userName = sGSTINUserName, returnPeriod = strRetPeriod, Msg = "" });
                 }
 
                 DateTime apiStartTime = DateTime.Now;
