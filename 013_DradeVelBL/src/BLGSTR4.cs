@@ -48,9 +48,8 @@ namespace DradeVel.BL
                 int iTIDt = objBLDt.DateToInt(TDt);
                 
                 sQuery = " tCore_Header_" + GetiYearID.iYearID.ToString() + ".iDate between " + iFIDt.ToString() + " and " + iTIDt.ToString();
-                // Aggregate turnover applies from April 2021 onward, but this check only covers
-                // months 4 to 12 of years from 2021. January to March of any year never sets it.
-                if (iFM >= 4 && iFYear >= 2021)
+                // Aggregate turnover applies from April 2021 onward.
+                if (iFYear > 2021 || (iFM >= 4 && iFYear == 2021))
                 {
                     iAggregateTurnover = 1;
                 }

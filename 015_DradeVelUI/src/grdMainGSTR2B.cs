@@ -319,11 +319,11 @@ namespace DradeVel.UI
 						// ref parameters.
 						if (BL_General.bCrDrbodyFlds)
 						{
-							if (dtFromDate.Month > 1 && dtFromDate.Year >= 2018)
+							if (dtFromDate >= new DateTime(2018, 2, 1))
 							{
 								iNew = 1;
 							}
-							if (dtFromDate.Month >= 4 && dtFromDate.Year >= 2021)
+							if (dtFromDate >= new DateTime(2021, 4, 1))
 							{
 								igstr1a = 1;
 							}

@@ -239,9 +239,9 @@ public partial class GSTController : Controller
                     {
                         // These flags are only set for a period load when bCrDrbodyFlds is on. For
                         // a month load, GetSEDatesQry sets them from sDate.
-                        if (dtFM.Month > 1 && dtFM.Year >= 2018)
+                        if (dtFM >= new DateTime(2018, 2, 1))
                             iFrDamanDiu = 1;
-                        if (dtFM.Month >= 4 && dtFM.Year >= 2021)
+                        if (dtFM >= new DateTime(2021, 4, 1))
                             iFrTDSTCS = 1;
                     }
                     // Both bounds come from DateToInt, so the range runs from day 1 of the From
