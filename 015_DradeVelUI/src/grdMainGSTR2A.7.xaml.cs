@@ -262,10 +262,10 @@ namespace DradeVel.UI
                                         }).ToList();
                                         lstG2B2B = lstB2BSales;
                                     }
-                                    // Credit/debit notes are built only when no business type
-                                    // filter is set, so a "B2B" filter leaves lstG2CDNR empty. Any
-                                    // other filter value builds neither list.
-                                    if (sFltBusType == "")
+                                    // Credit/debit notes are built when no business type filter
+                                    // is set or it is "CDN", so a "B2B" filter leaves lstG2CDNR
+                                    // empty.
+                                    if (sFltBusType == "" || sFltBusType == "CDN")
                                     {
                                         // For notes, the note number and date fill InvNo and
                                         // InvDate, and the original invoice number and date are

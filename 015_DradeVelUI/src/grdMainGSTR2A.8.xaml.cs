@@ -328,8 +328,7 @@ namespace DradeVel.UI
                                 }
 
                                 // B2B rows are built when there is no type filter or when the
-                                // filter is "B2B". CDN rows are built only when there is no type
-                                // filter at all, so the filter "CDN" loads neither kind.
+                                // filter is "B2B"; CDN rows when there is none or it is "CDN".
                                 if (sFltRetType == "" || sFltRetType == "B2B")
                                 {
                                     List<GSTR2Report> LGST2_2A = lstB2Binvoices.Select(x => new GSTR2Report
@@ -431,7 +430,7 @@ namespace DradeVel.UI
                                         Filing = x.Filing
                                     }).ToList();
                                 }
-                                if (sFltRetType == "")
+                                if (sFltRetType == "" || sFltRetType == "CDN")
                                 {
                                     List<GSTR2Report> LGST2CDNR_2A = lstCDNRinvoices.Select(x => new GSTR2Report
                                     {

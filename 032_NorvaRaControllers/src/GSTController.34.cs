@@ -231,12 +231,12 @@ namespace NorvaRa.Controllers
             string fnFilePath = string.Empty;
             int iDamanDiv = 0; int iNewSec = 0;
 
-            if (bForPeriod)
+            if (!bOffline && bForPeriod)
             {
                 if (BL_General.bCrDrbodyFlds)
                 {
-                    if (dtFromPeriod.Month > 1 && dtFromPeriod.Year >= 2018) iDamanDiv = 1;
-                    if (dtFromPeriod.Month >= 4 && dtFromPeriod.Year >= 2021) iNewSec = 1;
+                    if (dtFromPeriod >= new DateTime(2018, 2, 1)) iDamanDiv = 1;
+                    if (dtFromPeriod >= new DateTime(2021, 4, 1)) iNewSec = 1;
                 }
                 
                 strSEDates = " tCore_Header_" + GetiYearID.iYearID + ".iDate between " + lsdate + " and " + ledate;
@@ -278,13 +278,19 @@ namespace NorvaRa.Controllers
             {
                 if (myFile != null && myFile.ContentLength != 0)
                 {
-                    string path = Server.MapPath("~/Uploads");
-                    if (CreateFolderIfNeeded(path))
+                    if (!string.Equals(Path.GetExtension(myFile.FileName), ".zip", StringComparison.OrdinalIgnoreCase))
                     {
-                        myFile.SaveAs(Path.Combine(path, Path.GetFileName(myFile.FileName)));
+                        return Json(new { Success = false, Message = "Please select a zip file.", RetYearMonth = DateMonth });
                     }
 
-                    FilePath = Server.MapPath(Url.Content("~/Uploads/" + Path.GetFileName(myFile.FileName)));
+                    string path = Server.MapPath("~/Uploads");
+                    string sUploadName = Guid.NewGuid().ToString("N") + ".zip";
+                    if (CreateFolderIfNeeded(path))
+                    {
+                        myFile.SaveAs(Path.Combine(path, sUploadName));
+                    }
+
+                    FilePath = Path.Combine(path, sUploadName);
 
                     GSTR2_Total gstr2J = new GSTR2_Total();
                     string FileNamewithPath = FilePath;
@@ -294,7 +300,7 @@ namespace NorvaRa.Controllers
 
                     string driveName = AppDomain.CurrentDomain.BaseDirectory.ToString();
                     string path1 = driveName + "GSTExtractJson";
-                    path1 = driveName.Substring(0, 3) + "GSTExtractJson";
+                    path1 = driveName.Substring(0, 3) + "GSTExtractJson\\" + Guid.NewGuid().ToString("N");
                     if (System.IO.Directory.Exists(path1))
                     {
                         Array.ForEach(Directory.GetFiles(path1), System.IO.File.Delete);
@@ -403,6 +409,10 @@ namespace NorvaRa.Controllers
                                     sTRANSJson = statuscheck.response;
                                 }
                             }
+                            else
+                            {
+                                ViewBag.Message = Convert.ToString(ViewBag.Message) + rRetPeriod + " B2B: " + strresponse + " ";
+                            }
 
                             js = new System.Web.Script.Serialization.JavaScriptSerializer();
                             objPayload.otp = "";
@@ -421,6 +431,10 @@ namespace NorvaRa.Controllers
                                 {
                                     sDOCJson = statuscheck.response;
                                 }
+                            }
+                            else
+                            {
+                                ViewBag.Message = Convert.ToString(ViewBag.Message) + rRetPeriod + " CDN: " + strresponse + " ";
                             }
 
                             if (!string.IsNullOrWhiteSpace(sTRANSJson))
@@ -560,7 +574,7 @@ namespace NorvaRa.Controllers
                                                         
                         }
 
-                        if (sFltBType == "")
+                        if (sFltBType == "" || sFltBType == "CDN")
                         {
                             List<GSTR2Report> lstWBLCDNRG = lstCDNNew.Select(x => new GSTR2Report
                             {
