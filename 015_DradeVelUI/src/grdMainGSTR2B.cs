@@ -1135,12 +1135,8 @@ namespace DradeVel.UI
 														}
 													}
 												}
-												// gstin and rtnprd are read from the accumulator.
-												// The merges above only touch lists and summaries,
-												// so these values stay as they were in the first
-												// JSON loaded. Each later file is then checked
-												// against those values.
-												if (objGSTR2B.data.gstin != gstn)
+												// Each file's own gstin and rtnprd are checked.
+												if (obj2.data.gstin != gstn)
 												{
 													if (!string.IsNullOrWhiteSpace(sTag))
 													{
@@ -1154,7 +1150,7 @@ namespace DradeVel.UI
 												}
 												// The file period must equal the string GetRetPeriod
 												// built from the selected month or quarter.
-												if (objGSTR2B.data.rtnprd != strReturnPeriod)
+												if (obj2.data.rtnprd != strReturnPeriod)
 												{
 													FMessageBox.Show("The file does not belong to the selected " + cmbMonth.Text + ". Provide correct file.", "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
 													return;
@@ -1620,11 +1616,10 @@ namespace DradeVel.UI
 												}
 											}
 										}
-										// The checks are guarded because the accumulator can still
-										// lack data if every file read so far had none.
-										if (objGSTR2B.data != null)
+										// The checks are guarded because a file can lack data.
+										if (obj2.data != null)
 										{
-											if (objGSTR2B.data.gstin != gstn)
+											if (obj2.data.gstin != gstn)
 											{
 												if (!string.IsNullOrWhiteSpace(sTag))
 												{
@@ -1636,7 +1631,7 @@ namespace DradeVel.UI
 												}
 												return;
 											}
-											if (objGSTR2B.data.rtnprd != strReturnPeriod)
+											if (obj2.data.rtnprd != strReturnPeriod)
 											{
 												FMessageBox.Show("The file does not belong to the selected " + cmbMonth.Text + ". Provide correct file.", "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
 												return;

@@ -217,11 +217,11 @@ namespace NorvaRa.Controllers
 
                 if (BL_General.bCrDrbodyFlds)
                 {
-                    if (DtmFromDate.Month > 1 && DtmFromDate.Year >= 2018)
+                    if (DtmFromDate >= new DateTime(2018, 2, 1))
                     {
                         iIsBody = 1;
                     }
-                    if (DtmFromDate.Month >= 4 && DtmFromDate.Year >= 2021)
+                    if (DtmFromDate >= new DateTime(2021, 4, 1))
                     {
                         iIsDN = 1;
                     }
@@ -378,10 +378,12 @@ namespace NorvaRa.Controllers
                         ViewBag.Version = "Focusweb";
                         ViewBag.isFocusX = IsFocusX(objPref);
                     }
+                    return PartialView("_GSTR2BITC");
                 }
             }
 
             string sJsonFile = string.Empty;
+            string sExtractFolder = "GSTExtractJson\\" + Guid.NewGuid().ToString("N");
             GSTR2B_Data objGSTR2B_Data = new GSTR2B_Data();
             GSTR2BExcelData objExcelData = null;
             if(iRecoType == 2)
@@ -411,7 +413,7 @@ namespace NorvaRa.Controllers
                         {
                             //extract the zip file and upload all the files
                             string path1 = Server.MapPath("~/Uploads");
-                            string sUploadFileName = Path.GetFileName(file.FileName);
+                            string sUploadFileName = Guid.NewGuid().ToString("N") + Path.GetExtension(file.FileName);
                             if (CreateFolderIfNeeded(path1))
                             {
                                 file.SaveAs(System.IO.Path.Combine(path1, sUploadFileName));
@@ -420,7 +422,7 @@ namespace NorvaRa.Controllers
                             string sZipPath = zipFilePath;
                             string sDirectory = AppDomain.CurrentDomain.BaseDirectory.ToString();
                             string OutputFilePath = sDirectory + "GSTExtractJson";
-                            OutputFilePath = sDirectory.Substring(0, 3) + "GSTExtractJson";
+                            OutputFilePath = sDirectory.Substring(0, 3) + sExtractFolder;
                             if (Directory.Exists(OutputFilePath))
                             {
                                 Directory.Delete(OutputFilePath, true);
@@ -477,7 +479,7 @@ namespace NorvaRa.Controllers
                         if (file.ContentLength > 0)
                         {
                             string path1 = Server.MapPath("~/Uploads");
-                            string sUploadFileName = Path.GetFileName(file.FileName);
+                            string sUploadFileName = Guid.NewGuid().ToString("N") + Path.GetExtension(file.FileName);
                             if (CreateFolderIfNeeded(path1))
                             {
                                 file.SaveAs(System.IO.Path.Combine(path1, sUploadFileName));
@@ -499,7 +501,7 @@ namespace NorvaRa.Controllers
                                 //extract the zip file and upload all the files
                                 string sDirectory = AppDomain.CurrentDomain.BaseDirectory.ToString();
                                 string OutputFilePath = sDirectory + "GSTExtractJson";
-                                OutputFilePath = sDirectory.Substring(0, 3) + "GSTExtractJson";
+                                OutputFilePath = sDirectory.Substring(0, 3) + sExtractFolder;
                                 if (Directory.Exists(OutputFilePath))
                                 {
                                     Directory.Delete(OutputFilePath, true);
@@ -961,9 +963,9 @@ namespace NorvaRa.Controllers
                                                 }
                                             }
 
-                                            if (objGSTR2B_Data.data != null)
+                                            if (responseJson.data != null)
                                             {
-                                                if (objGSTR2B_Data.data.gstin != sPrefGSTIN)
+                                                if (responseJson.data.gstin != sPrefGSTIN)
                                                 {
                                                     if (!string.IsNullOrWhiteSpace(sBranch))
                                                     {
@@ -974,7 +976,7 @@ namespace NorvaRa.Controllers
                                                         return Json(new { status = 0, Message = "The file provided does not belong to the GSTIN defined in GST Preferences.", DateMonth = DateMonth });
                                                     }
                                                 }
-                                                else if (objGSTR2B_Data.data.rtnprd != iPerId)
+                                                else if (responseJson.data.rtnprd != iPerId)
                                                 {
                                                     return Json(new { status = 0, Message = "The file does not belong to the selected " + DateMonth + ". Provide correct file.", DateMonth = DateMonth });
                                                 }
@@ -1422,9 +1424,9 @@ namespace NorvaRa.Controllers
                                         }
                                     }
 
-                                    if (objGSTR2B_Data.data != null)
+                                    if (responseJson.data != null)
                                     {
-                                        if (objGSTR2B_Data.data.gstin != sPrefGSTIN)
+                                        if (responseJson.data.gstin != sPrefGSTIN)
                                         {
                                             if (!string.IsNullOrWhiteSpace(sBranch))
                                             {
@@ -1435,7 +1437,7 @@ namespace NorvaRa.Controllers
                                                 return Json(new { status = 0, Message = "The file provided does not belong to the GSTIN defined in GST Preferences.", DateMonth = DateMonth });
                                             }
                                         }
-                                        else if (objGSTR2B_Data.data.rtnprd != iPerId)
+                                        else if (responseJson.data.rtnprd != iPerId)
                                         {
                                             return Json(new { status = 0, Message = "The file does not belong to the selected " + DateMonth + ". Provide correct file.", DateMonth = DateMonth });
                                         }

@@ -237,7 +237,7 @@ namespace NorvaRa.Controllers
 
                     string sDir3 = Path.GetTempPath();
                     string sDir2 = sDir3 + "GSTExtractJson";
-                    sDir2 = sDir3.Substring(0, 3) + "GSTExtractJson";
+                    sDir2 = sDir3.Substring(0, 3) + "GSTExtractJson\\" + Guid.NewGuid().ToString("N");
                     if (Directory.Exists(sDir2))
                     {
                         Array.ForEach(Directory.GetFiles(sDir2), System.IO.File.Delete);
