@@ -203,12 +203,12 @@ namespace NorvaRa.Controllers
                     Output += "<table class='table table-hover table-bordered pursal-tax-table ChildGrid'>";
                     Output += "<tbody>";
 
-                    // Book and portal rows are paired by position, so JsonData must hold at least
-                    // as many rows as MatchedData. Its extra rows are not listed here, although
-                    // the totals above include them.
+                    // Book and portal rows are paired by position; a book row with no portal row
+                    // at its position shows an empty portal cell. Extra portal rows are not listed
+                    // here, although the totals above include them.
                     for (int j = 0; j < icount; j++)
                     {
-                        Output += "<tr><td>Taxable Value</td><td style='text-align:right;'>" + Convert.ToString(MatchedData[j].TaxableValue.ToString("F02", CultureInfo.InvariantCulture)) + "</td><td style='text-align:right;'>" + Convert.ToString(JsonData[j].TaxableValue.ToString("F02", CultureInfo.InvariantCulture)) + "</td></tr>";
+                        Output += "<tr><td>Taxable Value</td><td style='text-align:right;'>" + Convert.ToString(MatchedData[j].TaxableValue.ToString("F02", CultureInfo.InvariantCulture)) + "</td><td style='text-align:right;'>" + Convert.ToString(j < JsonData.Count ? JsonData[j].TaxableValue.ToString("F02", CultureInfo.InvariantCulture) : "") + "</td></tr>";
                     }
 
                     Output += "</tbody>";
@@ -233,7 +233,7 @@ namespace NorvaRa.Controllers
                     Output += "<tbody>";
                     for (int j = 0; j < icount; j++)
                     {
-                        Output += "<tr><td>CGST</td><td style='text-align:right;'>" + Convert.ToString(MatchedData[j].CGST.ToString("F02", CultureInfo.InvariantCulture)) + "</td><td style='text-align:right;'>" + Convert.ToString(JsonData[j].CGST.ToString("F02", CultureInfo.InvariantCulture)) + "</td></tr>";
+                        Output += "<tr><td>CGST</td><td style='text-align:right;'>" + Convert.ToString(MatchedData[j].CGST.ToString("F02", CultureInfo.InvariantCulture)) + "</td><td style='text-align:right;'>" + Convert.ToString(j < JsonData.Count ? JsonData[j].CGST.ToString("F02", CultureInfo.InvariantCulture) : "") + "</td></tr>";
                     }
 
                     Output += "</tbody>";
@@ -255,7 +255,7 @@ namespace NorvaRa.Controllers
                     Output += "<tbody>";
                     for (int j = 0; j < icount; j++)
                     {
-                        Output += "<tr><td>SGST</td><td style='text-align:right;'>" + Convert.ToString(MatchedData[j].SGST.ToString("F02", CultureInfo.InvariantCulture)) + "</td><td style='text-align:right;'>" + Convert.ToString(JsonData[j].SGST.ToString("F02", CultureInfo.InvariantCulture)) + "</td></tr>";
+                        Output += "<tr><td>SGST</td><td style='text-align:right;'>" + Convert.ToString(MatchedData[j].SGST.ToString("F02", CultureInfo.InvariantCulture)) + "</td><td style='text-align:right;'>" + Convert.ToString(j < JsonData.Count ? JsonData[j].SGST.ToString("F02", CultureInfo.InvariantCulture) : "") + "</td></tr>";
                     }
 
                     Output += "</tbody>";
@@ -280,7 +280,7 @@ namespace NorvaRa.Controllers
                     Output += "<tbody>";
                     for (int j = 0; j < icount; j++)
                     {
-                        Output += "<tr><td>IGST</td><td style='text-align:right;'>" + Convert.ToString(MatchedData[j].IGST.ToString("F02", CultureInfo.InvariantCulture)) + "</td><td style='text-align:right;'>" + Convert.ToString(JsonData[j].IGST.ToString("F02", CultureInfo.InvariantCulture)) + "</td></tr>";
+                        Output += "<tr><td>IGST</td><td style='text-align:right;'>" + Convert.ToString(MatchedData[j].IGST.ToString("F02", CultureInfo.InvariantCulture)) + "</td><td style='text-align:right;'>" + Convert.ToString(j < JsonData.Count ? JsonData[j].IGST.ToString("F02", CultureInfo.InvariantCulture) : "") + "</td></tr>";
                     }
 
                     Output += "</tbody>";
@@ -304,7 +304,7 @@ namespace NorvaRa.Controllers
                     Output += "<tbody>";
                     for (int j = 0; j < icount; j++)
                     {
-                        Output += "<tr><td>CESS</td><td style='text-align:right;'>" + Convert.ToString(MatchedData[j].Cess.ToString("F02", CultureInfo.InvariantCulture)) + "</td><td style='text-align:right;'>" + Convert.ToString(JsonData[j].Cess.ToString("F02", CultureInfo.InvariantCulture)) + "</td></tr>";
+                        Output += "<tr><td>CESS</td><td style='text-align:right;'>" + Convert.ToString(MatchedData[j].Cess.ToString("F02", CultureInfo.InvariantCulture)) + "</td><td style='text-align:right;'>" + Convert.ToString(j < JsonData.Count ? JsonData[j].Cess.ToString("F02", CultureInfo.InvariantCulture) : "") + "</td></tr>";
                     }
 
                     Output += "</tbody>";
