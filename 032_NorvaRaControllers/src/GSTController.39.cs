@@ -251,6 +251,7 @@ namespace NorvaRa.Controllers
             try
             {
                 string strErrorMessage = string.Empty;
+                string strAllErrors = string.Empty;
                 BLReturnsFiling objReturns = new BLReturnsFiling();
 
                 #region [2B-Gridview]
@@ -272,6 +273,8 @@ namespace NorvaRa.Controllers
                         {
                             strInvIds = "'" + strInvIds + "'";
                             List<IDNameTag> lstExtraIds = objBLGen.GetVoucherHeaderIds(iCompId, lstTemp[i], strInvIds, ref strErrorMessage);
+                            if (!string.IsNullOrWhiteSpace(strErrorMessage))
+                            { strAllErrors += strErrorMessage + " "; strErrorMessage = string.Empty; }
 
                             // When the lookup returns nothing for a group, that group is skipped
                             // and none of its rows are updated.
@@ -303,14 +306,18 @@ namespace NorvaRa.Controllers
                                 // id. For example, Id 5 and year 3 give tCore_HeaderData5_3.
                                 var sTableName = "tCore_HeaderData" + lstTemp[i] + "_" + DradeVel.BL.GetiYearID.iYearID;
                                 objReturns.UpdateGSTR2BFilingDate(iCompId, sTableName, lst, ref strUpdateErrorMessage);
+                                if (!string.IsNullOrWhiteSpace(strUpdateErrorMessage))
+                                    strAllErrors += strUpdateErrorMessage + " ";
                             }
                         }
                     }
                 }
                 #endregion
                 
-                // The response is true whenever no exception was thrown. Messages set through
-                // strErrorMessage and strUpdateErrorMessage are not passed back to the caller.
+                // The response is true when no exception was thrown and no message was set through
+                // strErrorMessage or strUpdateErrorMessage; otherwise those messages are returned.
+                if (!string.IsNullOrWhiteSpace(strAllErrors))
+                    return Json(new { status = false, stacktrace = strAllErrors.Trim() });
                 return Json(new { status = true });
             }
             catch (Exception ex)
