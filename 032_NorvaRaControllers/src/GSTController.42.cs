@@ -181,12 +181,12 @@ namespace NorvaRa.Controllers
                         iMonth++;
                 }
 
-                // These two flags depend only on the start month. A range beginning in January of
-                // any year leaves blnCrDRbodyFlds at 0, even for 2018 or later.
+                // These two flags depend only on the start month. A range beginning in February
+                // 2018 or any later month sets blnCrDRbodyFlds to 1.
                 if (BL_General.bCrDrbodyFlds)
                 {
-                    if (sFromDate.Month > 1 && sFromDate.Year >= 2018) blnCrDRbodyFlds = 1;
-                    if (sFromDate.Month >= 4 && sFromDate.Year >= 2021) iRemoveGSTINCheck = 1;
+                    if (sFromDate >= new DateTime(2018, 2, 1)) blnCrDRbodyFlds = 1;
+                    if (sFromDate >= new DateTime(2021, 4, 1)) iRemoveGSTINCheck = 1;
                 }
 
                 period.bForPeriod = true;
