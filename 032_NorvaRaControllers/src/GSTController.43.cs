@@ -26,8 +26,8 @@ namespace NorvaRa.Controllers
             {
                 if (_AllData.Where(x => x.GSTIN == item.GSTIN && x.InvNo == item.InvNo && x.CustomerVendor == item.CustomerVendor).Count() > 0)
                 {
-                    GSTR2Report _GSTR2Report = _AllData.Where(x => x.GSTIN == item.GSTIN && x.InvNo == item.InvNo && x.CustomerVendor == item.CustomerVendor).SingleOrDefault();
-                    _Filter_CheckedRecoData.Add(_GSTR2Report);
+                    List<GSTR2Report> _GSTR2Report = _AllData.Where(x => x.GSTIN == item.GSTIN && x.InvNo == item.InvNo && x.CustomerVendor == item.CustomerVendor && !_Filter_CheckedRecoData.Contains(x)).ToList();
+                    _Filter_CheckedRecoData.AddRange(_GSTR2Report);
                 }
             }
 
