@@ -36,8 +36,9 @@ namespace NorvaRa.Controllers
             }
             else
             {
-                // This reads objPref.iTag before objPref is reloaded below, so the tag used here
-                // is whatever objPref held on entry, not this company's fresh preferences.
+                // Preferences are loaded for this company first, so the tag used here
+                // comes from this company's fresh preferences.
+                objPref = objBLPreferences.GetPreferencesDetails(iCompId, DradeVel.BL.GetiYearID.iYearID, ref strError);
                 List<ReturnsCredentials> objCredentialsList = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError);
                 if (objCredentialsList.Count > 0)
                 {
