@@ -177,7 +177,7 @@ namespace NorvaRa.Controllers
                 }
                 else
                 {
-                    return RedirectToAction("GSTR4Online", "GST", new { CompanyId = iCompanyId });
+                    return RedirectToAction("GSTR4Online", "GST", new { iCompId = iCompanyId });
                 }
             }
             else
@@ -206,7 +206,7 @@ namespace NorvaRa.Controllers
                     }
                     else
                     {
-                        return RedirectToAction("GSTR4Online", "GST", new { CompanyId = iCompanyId });
+                        return RedirectToAction("GSTR4Online", "GST", new { iCompId = iCompanyId });
                     }
                 }
                 else if (output == "GSTR4 upload template file (GSTR_4_Offline_Utility_v3.0.xls) does not exists in GST Template folder.")
@@ -230,7 +230,7 @@ namespace NorvaRa.Controllers
                     }
                     else
                     {
-                        return RedirectToAction("GSTR4Online", "GST", new { CompanyId = iCompanyId });
+                        return RedirectToAction("GSTR4Online", "GST", new { iCompId = iCompanyId });
                     }
                 }
                 else if (output.Contains(".log") || output.Contains(".json"))
