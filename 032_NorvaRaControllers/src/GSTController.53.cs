@@ -51,10 +51,16 @@ namespace NorvaRa.Controllers
         #region GSTR4
         public ActionResult Errorlog(string sContainsPath)
         {
-            if (!string.IsNullOrWhiteSpace(sContainsPath))
+            // Only the program's exports and logs are sent: files in the temp folder, and
+            // workbooks, JSON and logs in the site's folders.
+            string sFullPath = GetPathInTempFolder(sContainsPath);
+            if (sFullPath == null && !string.IsNullOrWhiteSpace(sContainsPath) && new[] { ".xls", ".xlsx", ".csv", ".json", ".log", ".txt" }.Contains(Path.GetExtension(sContainsPath), StringComparer.OrdinalIgnoreCase)
+                && Path.GetFullPath(sContainsPath).StartsWith(AppDomain.CurrentDomain.BaseDirectory, StringComparison.OrdinalIgnoreCase))
+                sFullPath = Path.GetFullPath(sContainsPath);
+            if (sFullPath != null)
             {
                 System.Threading.Thread.Sleep(100);
-                return File(sContainsPath, "application/vnd.ms -excel", Path.GetFileName(sContainsPath));
+                return File(sFullPath, "application/vnd.ms -excel", Path.GetFileName(sFullPath));
             }
             else
                 return Content("");

@@ -70,10 +70,14 @@ namespace NorvaRa.Controllers
         }
         public ActionResult Errorlog(string sContainsPath)
         {
-            if (!String.IsNullOrEmpty(sContainsPath))
+            // Only the program's exports and logs are sent: files in the temp folder, and
+            // workbooks, JSON and logs in the site's folders.
+            string sFullPath = String.IsNullOrEmpty(sContainsPath) ? string.Empty : Path.GetFullPath(sContainsPath);
+            if (sFullPath.StartsWith(Path.GetFullPath(Path.GetTempPath()), StringComparison.OrdinalIgnoreCase)
+                || (sFullPath.StartsWith(AppDomain.CurrentDomain.BaseDirectory, StringComparison.OrdinalIgnoreCase) && new[] { ".xls", ".xlsx", ".csv", ".json", ".log", ".txt" }.Contains(Path.GetExtension(sFullPath), StringComparer.OrdinalIgnoreCase)))
             {
                 Thread.Sleep(1000);
-                return File(sContainsPath, "application/vnd.ms-excel", Path.GetFileName(sContainsPath));
+                return File(sFullPath, "application/vnd.ms-excel", Path.GetFileName(sFullPath));
             }
             else
                 return Content("");
