@@ -269,7 +269,7 @@ namespace NorvaRa.Controllers
                                 client.Headers.Add("Content-Type", "application/json");
                                 client.Headers.Add("fsessionid", SessionId);
                                 ServicePointManager.Expect100Continue = true;
-                                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                                 var jsonResult = client.UploadString(baseurl + "/CoreMasters/SellerPriceBook", id);
                                 FConvert.LogFile("DataImportRateMaster.log", DateTime.Now.ToString() + "ImportMaster_fromJSON : " + jsonResult);
                                 RootObjectData objectrs = new JavaScriptSerializer().Deserialize<RootObjectData>(jsonResult);
