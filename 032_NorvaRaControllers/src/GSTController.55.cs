@@ -598,7 +598,7 @@ namespace NorvaRa.Controllers
                                             client.Headers.Add("fsessionid", SessionId);
 
                                             ServicePointManager.Expect100Continue = true;
-                                            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                                            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                                             string id1 = client.UploadString(url + "/CoreMasters/SellerPriceBook", data);
 
                                             FConvert.LogFile("DataImportRateMaster.log", System.DateTime.Now.ToString() + "ImportMaster_fromJSON : " + id1);
