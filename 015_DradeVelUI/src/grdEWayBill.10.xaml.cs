@@ -172,10 +172,6 @@ namespace DradeVel.UI
                                         List<EInvoiceEWayBillData> _EInvoiceEwaybillData = new List<EInvoiceEWayBillData>();
                                         if (_EInvoiceEWayBillData != null && _EInvoiceEWayBillData.Count > 0)
                                         {
-                                            // Only the outer list is checked for being empty. If
-                                            // nothing matches this voucher,
-                                            // _EInvoiceEwaybillData[0] below throws, and the catch
-                                            // makes the whole method return null.
                                             _EInvoiceEwaybillData = _EInvoiceEWayBillData.Where(x => x.VoucherType == iVType && x.VoucherNo == InvoiceNo).ToList();
                                             ErrorMsg = string.Empty;
 
@@ -185,7 +181,7 @@ namespace DradeVel.UI
                                             // 0, which is treated as export with payment.
                                             if (Int32.TryParse(exportType, out iExportTypeFlag)) { }
 
-                                            string ExportPort = _EInvoiceEwaybillData[0].ExportPort;
+                                            string ExportPort = _EInvoiceEwaybillData.Count > 0 ? _EInvoiceEwaybillData[0].ExportPort : string.Empty;
 
                                             // The ship-to pincode replaces the billing-based state
                                             // only when an export port is present and the flag is

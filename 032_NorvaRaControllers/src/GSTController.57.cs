@@ -362,7 +362,7 @@ namespace NorvaRa.Controllers
                                         int iExportType = 0;
                                         string sExportType = objBLGen.GetExportTypeValue(iVType, InvoiceNo, ref s);
                                         int.TryParse(sExportType, out iExportType);
-                                        string sExportPort = objEWBData[0].ExportPort;
+                                        string sExportPort = objEWBData.Count > 0 ? objEWBData[0].ExportPort : string.Empty;
                                         if (!String.IsNullOrWhiteSpace(sExportPort))
                                         {
                                             // For direct exports and SEZ exports that have an
