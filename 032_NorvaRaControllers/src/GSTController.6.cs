@@ -21,8 +21,8 @@ namespace NorvaRa.Controllers
     {
         /// <summary>
         /// Every failure, including the GSTIN parsing below, is logged and returns null, so callers
-        /// must handle null. On success it returns the ProvAsst reset on line 210, never the data
-        /// loaded at line 109.
+        /// must handle null. On success it returns the PA edit data when a public PA id is set,
+        /// otherwise an empty ProvAsst.
         /// </summary>
         public ProvAsst GetIndexData(int iCompanyId)
         {
@@ -236,9 +236,11 @@ namespace NorvaRa.Controllers
                 }
 
                 List<EInvoice> einvMappedVouchers = objBLPreferences.GetEInvoiceMappingDetails(iCompanyId, ref strError);
-                // This replaces the PA edit data stored at line 109, so the view and the return
-                // value always get an empty ProvAsst.
-                ViewBag.EditCount = new ProvAsst();
+                // Without a public PA id, the view and the return value get an empty ProvAsst.
+                if (iPublicPAId <= 0)
+                {
+                    ViewBag.EditCount = new ProvAsst();
+                }
                 ViewBag.ProductList = new List<ProvAsstProducts>();
                 foreach (VoucherMapping Obj in lstDataVmaping)
                 {
