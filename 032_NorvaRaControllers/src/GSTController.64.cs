@@ -411,7 +411,7 @@ namespace NorvaRa.Controllers
         {
             // An empty upload is rejected before any setting or session value is read. It still
             // records the company id at the else branch.
-            if (Imagefile.ContentLength > 0)
+            if (Imagefile != null && Imagefile.ContentLength > 0)
             {
                 // GSTWriteLog must be present and numeric. A value of 1 turns on request and
                 // response logging.
