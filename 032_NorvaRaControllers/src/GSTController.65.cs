@@ -44,7 +44,7 @@ namespace NorvaRa.Controllers
                     string tagDocsListUrl1 = baseUri + "/utility/savepreferences/help";
                     ServicePointManager.ServerCertificateValidationCallback = (a, c, g, i) => { return i == SslPolicyErrors.None; };
                     ServicePointManager.Expect100Continue = true;
-                    ServicePointManager.SecurityProtocol = (SecurityProtocolType)(SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls
+                    ServicePointManager.SecurityProtocol = (SecurityProtocolType)(SecurityProtocolType.Tls
                            | SecurityProtocolType.Tls11
                            | SecurityProtocolType.Tls12);
                     string prefHelpJSrs = client.DownloadString(tagDocsListUrl1);
@@ -69,7 +69,7 @@ namespace NorvaRa.Controllers
                     client.Headers.Add("Content-Type", "application/json");
                     ServicePointManager.ServerCertificateValidationCallback = (a, c, g, i) => { return i == SslPolicyErrors.None; };
                     ServicePointManager.Expect100Continue = true;
-                    ServicePointManager.SecurityProtocol = (SecurityProtocolType)(SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls
+                    ServicePointManager.SecurityProtocol = (SecurityProtocolType)(SecurityProtocolType.Tls
                             | SecurityProtocolType.Tls11
                             | SecurityProtocolType.Tls12);
                     string acctSaveResults = client.UploadString(baseUri + "/utility/savepreferences", acctsavelistDocs);
@@ -111,7 +111,7 @@ namespace NorvaRa.Controllers
                     client.Headers.Add("Content-Type", "application/json");
                     ServicePointManager.ServerCertificateValidationCallback = (a, c, g, i) => { return i == SslPolicyErrors.None; };
                     ServicePointManager.Expect100Continue = true;
-                    ServicePointManager.SecurityProtocol = (SecurityProtocolType)(SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls
+                    ServicePointManager.SecurityProtocol = (SecurityProtocolType)(SecurityProtocolType.Tls
                             | SecurityProtocolType.Tls11
                             | SecurityProtocolType.Tls12);
                     string invSaveResults = client.UploadString(baseUri + "/utility/savepreferences", invsavelistDocs);
@@ -149,7 +149,7 @@ namespace NorvaRa.Controllers
 
                                             ServicePointManager.ServerCertificateValidationCallback = (a, c, g, i) => { return i == SslPolicyErrors.None; };
                                             ServicePointManager.Expect100Continue = true;
-                                            ServicePointManager.SecurityProtocol = (SecurityProtocolType)(SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls
+                                            ServicePointManager.SecurityProtocol = (SecurityProtocolType)(SecurityProtocolType.Tls
                                                    | SecurityProtocolType.Tls11
                                                    | SecurityProtocolType.Tls12);
 
@@ -176,7 +176,7 @@ namespace NorvaRa.Controllers
                                             client.Headers.Add("Content-Type", "application/json");
                                             ServicePointManager.ServerCertificateValidationCallback = (a, c, g, i) => { return i == SslPolicyErrors.None; };
                                             ServicePointManager.Expect100Continue = true;
-                                            ServicePointManager.SecurityProtocol = (SecurityProtocolType)(SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls
+                                            ServicePointManager.SecurityProtocol = (SecurityProtocolType)(SecurityProtocolType.Tls
                                                     | SecurityProtocolType.Tls11
                                                     | SecurityProtocolType.Tls12);
                                             string DeleteResluts = client.UploadString(deleteUrl, savelistDocs);
@@ -206,7 +206,7 @@ namespace NorvaRa.Controllers
                                             #endregion
                                         }
                                     }
-                                    else
+                                    else if (!bTAG)
                                     {
                                         break;
                                     }
@@ -221,7 +221,7 @@ namespace NorvaRa.Controllers
                                         string saveurl = (baseUri + "/Transactions/vouchersettings/" + voucherTypeIds[index]);
                                         ServicePointManager.ServerCertificateValidationCallback = (a, c, g, i) => { return i == SslPolicyErrors.None; };
                                         ServicePointManager.Expect100Continue = true;
-                                        ServicePointManager.SecurityProtocol = (SecurityProtocolType)(SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls
+                                        ServicePointManager.SecurityProtocol = (SecurityProtocolType)(SecurityProtocolType.Tls
                                                | SecurityProtocolType.Tls11
                                                | SecurityProtocolType.Tls12);
                                         string vchListJS = client.DownloadString(vchListUrl);
@@ -246,7 +246,7 @@ namespace NorvaRa.Controllers
                                         client.Headers.Add("Content-Type", "application/json");
                                         ServicePointManager.ServerCertificateValidationCallback = (a, c, g, i) => { return i == SslPolicyErrors.None; };
                                         ServicePointManager.Expect100Continue = true;
-                                        ServicePointManager.SecurityProtocol = (SecurityProtocolType)(SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls
+                                        ServicePointManager.SecurityProtocol = (SecurityProtocolType)(SecurityProtocolType.Tls
                                                 | SecurityProtocolType.Tls11
                                                 | SecurityProtocolType.Tls12);
                                         string UploadResults = client.UploadString(saveurl, savelistDocs);
@@ -289,7 +289,7 @@ namespace NorvaRa.Controllers
                                         string deleteUrl = (baseUri + "/Transactions/vouchersettings/" + voucherTypeIds[index]);
                                         ServicePointManager.ServerCertificateValidationCallback = (a, c, g, i) => { return i == SslPolicyErrors.None; };
                                         ServicePointManager.Expect100Continue = true;
-                                        ServicePointManager.SecurityProtocol = (SecurityProtocolType)(SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls
+                                        ServicePointManager.SecurityProtocol = (SecurityProtocolType)(SecurityProtocolType.Tls
                                                | SecurityProtocolType.Tls11
                                                | SecurityProtocolType.Tls12);
 
@@ -316,7 +316,7 @@ namespace NorvaRa.Controllers
                                         client.Headers.Add("Content-Type", "application/json");
                                         ServicePointManager.ServerCertificateValidationCallback = (a, c, g, i) => { return i == SslPolicyErrors.None; };
                                         ServicePointManager.Expect100Continue = true;
-                                        ServicePointManager.SecurityProtocol = (SecurityProtocolType)(SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls
+                                        ServicePointManager.SecurityProtocol = (SecurityProtocolType)(SecurityProtocolType.Tls
                                                 | SecurityProtocolType.Tls11
                                                 | SecurityProtocolType.Tls12);
                                         string DeleteResluts = client.UploadString(deleteUrl, savelistDocs);
