@@ -71,7 +71,7 @@ namespace NorvaRa.Controllers
                     var URLString = strURL + "/utility/savepreferences/help"; ;
                     System.Net.ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => { return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None; };
                     System.Net.ServicePointManager.Expect100Continue = true;
-                    System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12 | System.Net.SecurityProtocolType.Ssl3;
+                    System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
                     var PrefCategoryRespone = client.DownloadString(URLString);
                     var SavePref = new JavaScriptSerializer().Deserialize<BLGeneralW.SavePrefRootObject>(PrefCategoryRespone);
                     if (SavePref.result == 1)
@@ -93,7 +93,7 @@ namespace NorvaRa.Controllers
                     client.Headers.Add("Content-Type", "application/json");
                     System.Net.ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => { return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None; };
                     System.Net.ServicePointManager.Expect100Continue = true;
-                    System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12 | System.Net.SecurityProtocolType.Ssl3;
+                    System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
                     var ResultResponse = client.UploadString(strURL + "/utility/savepreferences", SavePrefOutput); ;
                     var getResultResponse = new JavaScriptSerializer().Deserialize<BLGeneralW.ResultRootObject>(ResultResponse);
                     if (getResultResponse.result == 1)
@@ -125,7 +125,7 @@ namespace NorvaRa.Controllers
                     client.Headers.Add("Content-Type", "application/json");
                     System.Net.ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => { return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None; };
                     System.Net.ServicePointManager.Expect100Continue = true;
-                    System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12 | System.Net.SecurityProtocolType.Ssl3;
+                    System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
                     ResultResponse = client.UploadString(strURL + "/utility/savepreferences", SavePrefOutput); ;
                     getResultResponse = new JavaScriptSerializer().Deserialize<BLGeneralW.ResultRootObject>(ResultResponse);
                     if (getResultResponse.result == 1)
@@ -193,7 +193,7 @@ namespace NorvaRa.Controllers
                 {
                     System.IO.File.Delete(updaterpath);
                 }
-                client.DownloadFile("http://download.vendor.example/pc/ValreNixUpdater.exe", updaterpath);
+                client.DownloadFile("https://download.vendor.example/pc/ValreNixUpdater.exe", updaterpath);
                 return true;
             }
             catch (Exception ez)
@@ -225,21 +225,15 @@ namespace NorvaRa.Controllers
             {
                 if (System.IO.File.Exists(filePath))
                 {
-                    DataSet ds = new DataSet();
-                    ds.Clear();
-                    ds.ReadXml(filePath);
+                    System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+                    doc.PreserveWhitespace = true;
+                    doc.Load(filePath);
 
-                    for (int i = 0; i < ds.Tables[3].Rows.Count; i++)
+                    foreach (System.Xml.XmlElement node in doc.SelectNodes("//add[@key='OULDS']"))
                     {
-                        foreach (var data in ds.Tables[3].Rows[i].ItemArray)
-                        {
-                            if (data.ToString().Equals("OULDS"))
-                            {
-                                ds.Tables[3].Rows[i]["value"] = "1";
-                            }
-                        }
+                        node.SetAttribute("value", "1");
                     }
-                    ds.WriteXml(filePath);
+                    doc.Save(filePath);
                 }
             }
             catch (Exception ez)
