@@ -34,7 +34,6 @@ namespace NorvaRa.Controllers
             // Reset before the server call so a stale critical flag from an earlier check never
             // survives when no newer version is found.
             Session["CriticalUpdate"] = 0;
-            string presver = PresentVersion.Replace(".", "");
             WebClient wc = new WebClient();
             // A failed download or a malformed response throws out of this method, so neither
             // session value is written for this call.
@@ -47,12 +46,9 @@ namespace NorvaRa.Controllers
             if (model != null)
             {
                 var serverval = model.NorvaRa;
-                string serverval1 = serverval.Replace(".", "");
-
-                // Dots are stripped and the digits compared as one integer, so "1.2.10" becomes
-                // 1210 and "1.3.1" becomes 131, making 1210 look newer; a non-numeric part makes
-                // Convert.ToInt32 throw.
-                if (Convert.ToInt32(presver) < Convert.ToInt32(serverval1))
+                // Each dot-separated part is compared as a number in turn, so "1.2.10" is older
+                // than "1.3.1"; a non-numeric part makes Convert.ToInt32 throw.
+                if (BL_General.CompareVersions(PresentVersion, serverval) < 0)
                 {
                     // The critical flag is copied only when the server version is higher, so it
                     // stays 0 whenever the present version is current or ahead.

@@ -13,6 +13,26 @@ namespace DradeVel.BL
     public partial class BL_General
     {
         /// <summary>
+        /// Compares two dotted version numbers part by part as numbers, so "9.10" is later than
+        /// "9.9"; a missing part counts as 0. Less than 0 when a is earlier, 0 when equal.
+        /// </summary>
+        public static int CompareVersions(string a, string b)
+        {
+            string[] pa = a.Split('.');
+            string[] pb = b.Split('.');
+            for (int i = 0; i < Math.Max(pa.Length, pb.Length); i++)
+            {
+                int va = i < pa.Length ? Convert.ToInt32(pa[i]) : 0;
+                int vb = i < pb.Length ? Convert.ToInt32(pb[i]) : 0;
+                if (va != vb)
+                {
+                    return va.CompareTo(vb);
+                }
+            }
+            return 0;
+        }
+
+        /// <summary>
         /// Maps each row to a new T, setting each public property whose name is a column of the
         /// table (DBNull leaves the property unset).
         /// </summary>
