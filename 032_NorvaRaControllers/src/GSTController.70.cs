@@ -107,6 +107,8 @@ namespace NorvaRa.Controllers
                 iPrefPOSCode = string.IsNullOrWhiteSpace(objPref.sStateCode) ? 0 : Convert.ToInt32(objPref.sStateCode);
             }
 
+            objSta.iPrefPOSCode = iPrefPOSCode;
+
             NewGSTReturnsBLW newGstBlw = new NewGSTReturnsBLW();
             dynamic objTableList = new System.Dynamic.ExpandoObject();
 
