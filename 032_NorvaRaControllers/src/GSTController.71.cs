@@ -142,6 +142,7 @@ namespace NorvaRa.Controllers
                 sGSTIN = objPref.sGSTIN;
                 iPrefPOSCode = string.IsNullOrWhiteSpace(objPref.sStateCode) ? 0 : Convert.ToInt32(objPref.sStateCode);
             }
+            objRetSes.iPrefPOSCode = iPrefPOSCode;
             NewGSTReturnsBLW objBLW = new NewGSTReturnsBLW();
             dynamic model = new System.Dynamic.ExpandoObject();
 
