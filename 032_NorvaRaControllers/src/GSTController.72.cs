@@ -126,6 +126,7 @@ namespace NorvaRa.Controllers
                 sGSTIN = objPref.sGSTIN;
                 iPrefPOSCode = string.IsNullOrWhiteSpace(objPref.sStateCode) ? 0 : Convert.ToInt32(objPref.sStateCode);
             }
+            objGetGSTNdata.iPrefPOSCode = iPrefPOSCode;
 
             NewGSTReturnsBLW objGetGSTNdataBL = new NewGSTReturnsBLW();
             dynamic LoginInfo = new ExpandoObject();
