@@ -162,7 +162,7 @@ namespace NorvaRa.Controllers
                         if (rowindex == 2)
                             dynamicAnnexupreSW += "<td class='GSTIN'>" + item.GSTIN + "</td>";
 
-                        dynamicAnnexupreSW += "<td>" + item.Customervendor + "</td>";
+                        dynamicAnnexupreSW += "<td>" + System.Web.HttpUtility.HtmlEncode(item.Customervendor) + "</td>";
                         if (rowindex == 1) { dynamicAnnexupreSW += "<td class='placeofSupl'>" + item.PlaceofSupply + "</td>"; }
                         dynamicAnnexupreSW += "<td>" + item.NoofInvoices + "</td>";
                         dynamicAnnexupreSW += "<td style='text-align:right;'>" + item.TotalInvoicevalue + "</td>";
@@ -178,7 +178,7 @@ namespace NorvaRa.Controllers
                         dynamicAnnexupreSW += "<td hidden='hidden'>" + item.VoucherType + "</td>";
                         dynamicAnnexupreSW += "<td hidden='hidden' class='CusVendCode'>" + item.CustomerVendorCode + "</td>";
                         dynamicAnnexupreSW += "<td>" + item.SNO + "</td>";
-                        dynamicAnnexupreSW += "<td class='GSTIN'>" + item.Customervendor + "</td>";
+                        dynamicAnnexupreSW += "<td class='GSTIN'>" + System.Web.HttpUtility.HtmlEncode(item.Customervendor) + "</td>";
                         dynamicAnnexupreSW += "<td>" + item.NoofInvoices + "</td>";
                         dynamicAnnexupreSW += "<td style='text-align:right;'>" + item.TotalInvoicevalue + "</td>";
                         dynamicAnnexupreSW += "<td style='text-align:right;'>" + item.Totaltaxablevalue + "</td>";
@@ -191,7 +191,7 @@ namespace NorvaRa.Controllers
                         dynamicAnnexupreSW += "<td hidden='hidden'>" + item.VoucherType + "</td>";
                         dynamicAnnexupreSW += "<td hidden='hidden' class='CusVendCode'>" + item.CustomerVendorCode + "</td>";
                         dynamicAnnexupreSW += "<td>" + item.SNO + "</td>";
-                        dynamicAnnexupreSW += "<td class='GSTIN'>" + item.Customervendorname + "</td>";
+                        dynamicAnnexupreSW += "<td class='GSTIN'>" + System.Web.HttpUtility.HtmlEncode(item.Customervendorname) + "</td>";
                         dynamicAnnexupreSW += "<td>" + item.RecipientGSTINUIN + "</td>";
                         dynamicAnnexupreSW += "<td>" + item.NoofInvoices + "</td>";
                         dynamicAnnexupreSW += "<td style='text-align:right;'>" + item.TotalInvoicevalue + "</td>";
@@ -205,7 +205,7 @@ namespace NorvaRa.Controllers
                         dynamicAnnexupreSW += "<td hidden='hidden'>" + item.VoucherType + "</td>";
                         dynamicAnnexupreSW += "<td hidden='hidden' class='CusVendCode'>" + item.CustomerVendorCode + "</td>";
                         dynamicAnnexupreSW += "<td>" + item.SNO + "</td>";
-                        dynamicAnnexupreSW += "<td class='GSTIN'>" + item.Customervendorname + "</td>";
+                        dynamicAnnexupreSW += "<td class='GSTIN'>" + System.Web.HttpUtility.HtmlEncode(item.Customervendorname) + "</td>";
                         dynamicAnnexupreSW += "<td>" + item.RecipientGSTINUIN + "</td>";
                         dynamicAnnexupreSW += "<td>" + item.NoofInvoices + "</td>";
                         dynamicAnnexupreSW += "<td style='text-align:right;'>" + item.TotalInvoicevalue + "</td>";
@@ -221,7 +221,7 @@ namespace NorvaRa.Controllers
                         dynamicAnnexupreSW += "<td hidden='hidden'>" + item.VoucherType + "</td>";
                         dynamicAnnexupreSW += "<td hidden='hidden' class='CusVendCode'>" + item.CustomerVendorCode + "</td>";
                         dynamicAnnexupreSW += "<td>" + item.SNO + "</td>";
-                        dynamicAnnexupreSW += "<td class='GSTIN'>" + item.Customervendorname + "</td>";
+                        dynamicAnnexupreSW += "<td class='GSTIN'>" + System.Web.HttpUtility.HtmlEncode(item.Customervendorname) + "</td>";
                         dynamicAnnexupreSW += "<td>" + item.GSTIN + "</td>";
                         dynamicAnnexupreSW += "<td>" + item.NoofInvoices + "</td>";
                         dynamicAnnexupreSW += "<td>" + item.PlaceofSupply + "</td>";
@@ -240,7 +240,7 @@ namespace NorvaRa.Controllers
                         dynamicAnnexupreSW += "<td hidden='hidden'>" + item.VoucherType + "</td>";
                         dynamicAnnexupreSW += "<td hidden='hidden' class='CusVendCode'>" + item.CustomerVendorCode + "</td>";
                         dynamicAnnexupreSW += "<td>" + item.SNO + "</td>";
-                        dynamicAnnexupreSW += "<td class='GSTIN'>" + item.Customervendor + "</td>";           
+                        dynamicAnnexupreSW += "<td class='GSTIN'>" + System.Web.HttpUtility.HtmlEncode(item.Customervendor) + "</td>";           
                         if (rowindex == 8) {
                             dynamicAnnexupreSW += "<td class='placeofSupl'>" + item.PlaceofSupply + "</td>";
                         }
@@ -259,7 +259,7 @@ namespace NorvaRa.Controllers
                         dynamicAnnexupreSW += "<td hidden='hidden'>" + item.VoucherType + "</td>";
                         dynamicAnnexupreSW += "<td hidden='hidden' class='CusVendCode'>" + item.CustomerVendorCode + "</td>";
                         dynamicAnnexupreSW += "<td>" + item.SNO + "</td>";
-                        dynamicAnnexupreSW += "<td class='GSTIN'>" + item.Customervendorname + "</td>";
+                        dynamicAnnexupreSW += "<td class='GSTIN'>" + System.Web.HttpUtility.HtmlEncode(item.Customervendorname) + "</td>";
                         dynamicAnnexupreSW += "<td>" + item.EcommerceGSTIN + "</td>";
                         dynamicAnnexupreSW += "<td>" + item.NoofInvoices + "</td>";
                         dynamicAnnexupreSW += "<td style='text-align:right;'>" + item.TotalInvoicevalue + "</td>";
@@ -277,17 +277,17 @@ namespace NorvaRa.Controllers
                         dynamicAnnexupreSW += "<td>" + item.SNO + "</td>";
                         if (rowindex == 14 || rowindex == 15)
                         {
-                            dynamicAnnexupreSW += "<td class='GSTIN'>" + item.OriginalCustomervendor + "</td>";
+                            dynamicAnnexupreSW += "<td class='GSTIN'>" + System.Web.HttpUtility.HtmlEncode(item.OriginalCustomervendor) + "</td>";
                             dynamicAnnexupreSW += "<td>" + item.OriginalGSTIN + "</td>";
-                            dynamicAnnexupreSW += "<td>" + item.RevisedCustomervendor + "</td>";
+                            dynamicAnnexupreSW += "<td>" + System.Web.HttpUtility.HtmlEncode(item.RevisedCustomervendor) + "</td>";
                             dynamicAnnexupreSW += "<td>" + item.RevisedGSTIN + "</td>";
                             dynamicAnnexupreSW += "<td>" + item.NoofInvoices + "</td>";
                         }
                         else if(rowindex == 16 || rowindex == 17)
                         {
-                            dynamicAnnexupreSW += "<td class='GSTIN'>" + item.OriginalCustomervendorname + "</td>";
+                            dynamicAnnexupreSW += "<td class='GSTIN'>" + System.Web.HttpUtility.HtmlEncode(item.OriginalCustomervendorname) + "</td>";
                             dynamicAnnexupreSW += "<td>" + item.OriginalRecipientGSTINUIN + "</td>";
-                            dynamicAnnexupreSW += "<td>" + item.RevisedCustomervendor + "</td>";
+                            dynamicAnnexupreSW += "<td>" + System.Web.HttpUtility.HtmlEncode(item.RevisedCustomervendor) + "</td>";
                             dynamicAnnexupreSW += "<td>" + item.RevisedGSTIN + "</td>";
                         }                       
                        
@@ -337,18 +337,18 @@ namespace NorvaRa.Controllers
                         dynamicAnnexupreDW += "<td style='padding: 0px;text-align-last: center;'><input style='border-radius: 0px; height: 25px; border: 1px solid #fff;' type='checkbox' class='clschkselection' id='" + inum + "DWCheckbox' OnClick='selectedDWCheckbox(this);'></td>";
                         dynamicAnnexupreDW += "<td hidden='hidden' class='iVoucherType'>" + item.VoucherType + "</td>";
                         dynamicAnnexupreDW += "<td>" + item.SNO + "</td>";
-                        dynamicAnnexupreDW += "<td>" + item.Customervendorname + "</td>";
+                        dynamicAnnexupreDW += "<td>" + System.Web.HttpUtility.HtmlEncode(item.Customervendorname) + "</td>";
                         if (rowindex == 2)
-                            dynamicAnnexupreDW += "<td>" + item.GSTINUIN + "</td>";
+                            dynamicAnnexupreDW += "<td>" + System.Web.HttpUtility.HtmlEncode(item.GSTINUIN) + "</td>";
                         else if (rowindex == 4 || rowindex == 5 || rowindex == 7)
-                            dynamicAnnexupreDW += "<td>" + item.RecipientGSTINUIN + "</td>";
+                            dynamicAnnexupreDW += "<td>" + System.Web.HttpUtility.HtmlEncode(item.RecipientGSTINUIN) + "</td>";
                         else if (rowindex == 13)
-                            dynamicAnnexupreDW += "<td>" + item.EcommerceGSTIN + "</td>";
+                            dynamicAnnexupreDW += "<td>" + System.Web.HttpUtility.HtmlEncode(item.EcommerceGSTIN) + "</td>";
 
-                        dynamicAnnexupreDW += "<td class='docnumber'>" + item.DocumentNumber + "</td>";
-                        dynamicAnnexupreDW += "<td class='docDate'>" + item.Documentdate + "</td>";
-                        dynamicAnnexupreDW += "<td>" + item.DocumentType + "</td>";
-                        dynamicAnnexupreDW += "<td>" + item.PlaceofSupply + "</td>";
+                        dynamicAnnexupreDW += "<td class='docnumber'>" + System.Web.HttpUtility.HtmlEncode(item.DocumentNumber) + "</td>";
+                        dynamicAnnexupreDW += "<td class='docDate'>" + System.Web.HttpUtility.HtmlEncode(item.Documentdate) + "</td>";
+                        dynamicAnnexupreDW += "<td>" + System.Web.HttpUtility.HtmlEncode(item.DocumentType) + "</td>";
+                        dynamicAnnexupreDW += "<td>" + System.Web.HttpUtility.HtmlEncode(item.PlaceofSupply) + "</td>";
                         if (rowindex == 7)
                         {
                             dynamicAnnexupreDW += "<td style='text-align:right;'>" + item.BillNumber + "</td>";
@@ -378,10 +378,10 @@ namespace NorvaRa.Controllers
                         dynamicAnnexupreDW += "<td style='padding: 0px;text-align-last: center;'><input style='border-radius: 0px; height: 25px; border: 1px solid #fff;' type='checkbox' class='clschkselection' id='" + inum + "DWCheckbox' OnClick='selectedDWCheckbox(this);'></td>";
                         dynamicAnnexupreDW += "<td hidden='hidden' class='iVoucherType'>" + item.VoucherType + "</td>";
                         dynamicAnnexupreDW += "<td>" + item.SNO + "</td>";
-                        dynamicAnnexupreDW += "<td>" + item.OriginalDocumentNumber + "</td>";
+                        dynamicAnnexupreDW += "<td>" + System.Web.HttpUtility.HtmlEncode(item.OriginalDocumentNumber) + "</td>";
                         dynamicAnnexupreDW += "<td >" + item.OriginalDocumentdate + "</td>";
                         dynamicAnnexupreDW += "<td>" + item.OriginalDocumenttype + "</td>";
-                        dynamicAnnexupreDW += "<td class='docnumber'>" + item.RevisedDocumentNumber + "</td>";
+                        dynamicAnnexupreDW += "<td class='docnumber'>" + System.Web.HttpUtility.HtmlEncode(item.RevisedDocumentNumber) + "</td>";
                         dynamicAnnexupreDW += "<td class='docDate'>" + item.RevisedDocumentdate + "</td>";
                         dynamicAnnexupreDW += "<td>" + item.RevisedDocumenttype + "</td>";
                         dynamicAnnexupreDW += "<td>" + item.RevisedInvoicevalue + "</td>";
@@ -409,8 +409,8 @@ namespace NorvaRa.Controllers
                         dynamicAnnexupreDW += "<td style='padding: 0px;text-align-last: center;'><input style='border-radius: 0px; height: 25px; border: 1px solid #fff;' type='checkbox' class='clschkselection' id='" + inum + "DWCheckbox' OnClick='selectedDWCheckbox(this);'></td>";
                         dynamicAnnexupreDW += "<td hidden='hidden' class='iVoucherType'>" + item.VoucherType + "</td>";
                         dynamicAnnexupreDW += "<td>" + item.SNO + "</td>";
-                        dynamicAnnexupreDW += "<td>" + item.Customervendorname + "</td>";
-                        dynamicAnnexupreDW += "<td class='docnumber'>" + item.DocumentNumber + "</td>";
+                        dynamicAnnexupreDW += "<td>" + System.Web.HttpUtility.HtmlEncode(item.Customervendorname) + "</td>";
+                        dynamicAnnexupreDW += "<td class='docnumber'>" + System.Web.HttpUtility.HtmlEncode(item.DocumentNumber) + "</td>";
                         dynamicAnnexupreDW += "<td class='docDate'>" + item.Documentdate + "</td>";
                         dynamicAnnexupreDW += "<td>" + item.DocumentType + "</td>";
                         dynamicAnnexupreDW += "<td>" + item.PlaceofSupply + "</td>";

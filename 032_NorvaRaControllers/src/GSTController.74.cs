@@ -155,7 +155,7 @@ namespace NorvaRa.Controllers
                 {
                     row += "<td style='padding: 0px;text-align-last: center;'><input style='border-radius: 0px; height: 25px; border: 1px solid #fff;' type='checkbox' class='clsInvoicechkselection' id='" + r + 1 + "INVWCheckbox' OnClick='selectedInvoicewiseCheckbox(this);'></td>";
                     row += "<td class='invwisevoucherType' hidden='hidden'>" + prdItem.VoucherType + "</td>";
-                    row += "<td class='invwiseDocnumber'>" + prdItem.DocumentNumber + "</td>";
+                    row += "<td class='invwiseDocnumber'>" + System.Web.HttpUtility.HtmlEncode(prdItem.DocumentNumber) + "</td>";
                     row += "<td class='invwiseDocDate'>" + prdItem.Documentdate + "</td>";
                     if (irowIndex == 3)
                     {
@@ -394,7 +394,7 @@ namespace NorvaRa.Controllers
                         str1 += "<td hidden='hidden'>" + prdItem.VoucherType + "</td>";
                         str1 += "<td hidden='hidden' class='CusVendCode'>" + prdItem.CustomerVendorCode + "</td>";
                         str1 += "<td>" + prdItem.SNO + "</td>";
-                        str1 += "<td>" + prdItem.Customervendor + "</td>";
+                        str1 += "<td>" + System.Web.HttpUtility.HtmlEncode(prdItem.Customervendor) + "</td>";
                         str1 += "<td class='placeofSupl'>" + prdItem.PlaceofSupply + "</td>";
                         str1 += "<td>" + prdItem.NoofInvoices + "</td>";
                         str1 += "<td>" + prdItem.TotalInvoicevalue + "</td>";
@@ -410,7 +410,7 @@ namespace NorvaRa.Controllers
                         str1 += "<td hidden='hidden'>" + prdItem.VoucherType + "</td>";
                         str1 += "<td hidden='hidden'  class='CusVendCode'>" + prdItem.CustomerVendorCode + "</td>";
                         str1 += "<td>" + prdItem.SNO + "</td>";
-                        str1 += "<td>" + prdItem.Customervendorname + "</td>";
+                        str1 += "<td>" + System.Web.HttpUtility.HtmlEncode(prdItem.Customervendorname) + "</td>";
                         str1 += "<td class='GSTIN'>" + prdItem.GSTIN + "</td>";
                         str1 += "<td>" + prdItem.NoofInvoices + "</td>";
                         str1 += "<td class='placeofSupl'>" + prdItem.PlaceofSupply + "</td>";
@@ -452,8 +452,8 @@ namespace NorvaRa.Controllers
                         str2 += "<td style='padding: 0px;text-align-last: center;'><input style='border-radius: 0px; height: 25px; border: 1px solid #fff;' type='checkbox' class='clschkselection' id='" + p + "DWCheckbox' OnClick='selectedDWCheckbox(this);'></td>";
                         str2 += "<td hidden='hidden' class='iVoucherType'>" + prdItem.VoucherType + "</td>";
                         str2 += "<td>" + prdItem.SNO + "</td>";
-                        str2 += "<td>" + prdItem.Customervendorname + "</td>";
-                        str2 += "<td class='docnumber'>" + prdItem.DocumentNumber + "</td>";
+                        str2 += "<td>" + System.Web.HttpUtility.HtmlEncode(prdItem.Customervendorname) + "</td>";
+                        str2 += "<td class='docnumber'>" + System.Web.HttpUtility.HtmlEncode(prdItem.DocumentNumber) + "</td>";
                         str2 += "<td class='docDate'>" + prdItem.Documentdate + "</td>";
                         str2 += "<td>" + prdItem.DocumentType + "</td>";
                         str2 += "<td>" + prdItem.PlaceofSupply + "</td>";
@@ -469,9 +469,9 @@ namespace NorvaRa.Controllers
                         str2 += "<td style='padding: 0px;text-align-last: center;'><input style='border-radius: 0px; height: 25px; border: 1px solid #fff;' type='checkbox' class='clschkselection' id='" + p + "DWCheckbox' OnClick='selectedDWCheckbox(this);'></td>";
                         str2 += "<td hidden='hidden' class='iVoucherType'>" + prdItem.VoucherType + "</td>";
                         str2 += "<td>" + prdItem.SNO + "</td>";
-                        str2 += "<td>" + prdItem.Customervendorname + "</td>";
+                        str2 += "<td>" + System.Web.HttpUtility.HtmlEncode(prdItem.Customervendorname) + "</td>";
                         str2 += "<td>" + prdItem.RecipientGSTINUIN + "</td>";
-                        str2 += "<td class='docnumber'>" + prdItem.DocumentNumber + "</td>";
+                        str2 += "<td class='docnumber'>" + System.Web.HttpUtility.HtmlEncode(prdItem.DocumentNumber) + "</td>";
                         str2 += "<td class='docDate'>" + prdItem.Documentdate + "</td>";
                         str2 += "<td>" + prdItem.DocumentType + "</td>";
                         str2 += "<td>" + prdItem.PlaceofSupply + "</td>";
