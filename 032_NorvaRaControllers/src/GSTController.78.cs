@@ -108,6 +108,10 @@ namespace NorvaRa.Controllers
                         }
                     }
                 }
+                else
+                {
+                    return Json(new { Status = false, Message = errorMessage });
+                }
             }
             else
             {

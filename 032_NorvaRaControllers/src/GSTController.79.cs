@@ -198,6 +198,11 @@ namespace NorvaRa.Controllers
 
                     bool bAccess = objBLGen.GSTReturnsAPIAccessToken(stAuthenticationReq, ref sAccesstoken, ref serrormsg);
 
+                    if (!bAccess)
+                    {
+                        return Json(new { success = false, errormessage = serrormsg });
+                    }
+
                     if (bAccess)
                     {
                         // A successful call that returns no token means the user must supply a

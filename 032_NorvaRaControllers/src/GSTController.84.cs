@@ -29,10 +29,9 @@ namespace NorvaRa.Controllers
     public partial class GSTController : Controller
     {
         /// <summary>
-        /// Returns JSON with status false on a bad date range, missing iFocusCDID or a credentials
-        /// or API failure, JSON with status "OTP" when no access token is held, and otherwise
-        /// renders the partial view, with an empty BlockedbalanceCL if the token lookup reports
-        /// failure.
+        /// Returns JSON with status false on a bad date range, missing iFocusCDID or a credentials,
+        /// token or API failure, JSON with status "OTP" when no access token is held, and otherwise
+        /// renders the partial view.
         /// </summary>
         public ActionResult GetReturnBlockedbalanceAPIData(int iCompId, long iFocusCDID, string tagname, int iDeptTag, string fromdt, string todt, int Output)
         {
@@ -127,6 +126,10 @@ namespace NorvaRa.Controllers
                             }
                         }
                     }
+                }
+                else
+                {
+                    return Json(new { status = false, message = sMessage });
                 }
             }
             else
