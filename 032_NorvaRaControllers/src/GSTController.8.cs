@@ -59,7 +59,7 @@ namespace NorvaRa.Controllers
                                 //Inventry BatchNumber
                                 var url = FocusApiBaseURL + "/utility/preferences/InventoryBatchNumber/0";
                                 ServicePointManager.Expect100Continue = true;
-                                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                                 var result = wc.DownloadString(url);
                                 var ser = new System.Web.Script.Serialization.JavaScriptSerializer();
                                 IxlaBex.GST.BL.BLGeneralW.ResultRootObject strBatch = ser.Deserialize<IxlaBex.GST.BL.BLGeneralW.ResultRootObject>(result);
@@ -91,7 +91,7 @@ namespace NorvaRa.Controllers
                                 //Inventory Negitive Stock
                                 var url1 = FocusApiBaseURL + "/utility/preferences/Inventory/1";
                                 ServicePointManager.Expect100Continue = true;
-                                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                                 var result1 = wc.DownloadString(url1);
                                 var ser1 = new System.Web.Script.Serialization.JavaScriptSerializer();
                                 IxlaBex.GST.BL.BLGeneralW.ResultRootObject strNegitive = ser1.Deserialize<IxlaBex.GST.BL.BLGeneralW.ResultRootObject>(result1);
@@ -118,7 +118,7 @@ namespace NorvaRa.Controllers
                                 //Inventry BatchNumber
                                 var url = FocusApiBaseURL + "/utility/preferences/InventoryBatchNumber/0";
                                 ServicePointManager.Expect100Continue = true;
-                                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                                 var result = wc.DownloadString(url);
                                 var ser = new System.Web.Script.Serialization.JavaScriptSerializer();
                                 IxlaBex.GST.BL.BLGeneralW.ResultRootObject strBatch = ser.Deserialize<IxlaBex.GST.BL.BLGeneralW.ResultRootObject>(result);
@@ -133,7 +133,7 @@ namespace NorvaRa.Controllers
                                 //Inventory Negitive Stock
                                 var url1 = FocusApiBaseURL + "/utility/preferences/Inventory/1";
                                 ServicePointManager.Expect100Continue = true;
-                                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                                 var result1 = wc.DownloadString(url1);
                                 var ser1 = new System.Web.Script.Serialization.JavaScriptSerializer();
                                 IxlaBex.GST.BL.BLGeneralW.ResultRootObject strNegitive = ser1.Deserialize<IxlaBex.GST.BL.BLGeneralW.ResultRootObject>(result1);
