@@ -38,10 +38,10 @@ namespace NorvaRa.Controllers
             {
                 return Json(new { Value = false, Message = "Period selected for which the ledger/register can be viewed cannot be greater than 12 months" });
             }
-            else if (pdtToday.ToString("MMyyyy") == eDate.ToString("MMyyyy"))
+            else if ((eDate.Year * 12 + eDate.Month) > (pdtToday.Year * 12 + pdtToday.Month))
             {
-                // Only an end month equal to the current month and year is rejected here. Any
-                // other month passes this check.
+                // Only an end month later than the current month and year is rejected here. The
+                // current month and earlier months pass this check.
                 return Json(new { Value = false, Message = "To Date cannot be beyond the current month" });
             }
 
@@ -120,6 +120,10 @@ namespace NorvaRa.Controllers
                             }
                         }
                     }
+                }
+                else
+                {
+                    return Json(new { Value = false, Message = sMessageContent });
                 }
             }
             else
