@@ -162,7 +162,7 @@ namespace NorvaRa.Controllers
                             }
                             else if (objRet.gstin.Length == 15)
                             {
-                                objRet.pan = "ABCPX1234Z";
+                                objRet.pan = objRet.gstin.Substring(2, 10);
                             }
 
                             if (!string.IsNullOrWhiteSpace(sEVCOTP))
