@@ -213,9 +213,9 @@ namespace NorvaRa.Controllers
                     }
                     if (BL_General.bCrDrbodyFlds)
                     {
-                        if (sDate.Month > 1 && sDate.Year >= 2018)
+                        if (sDate.Year > 2018 || (sDate.Month > 1 && sDate.Year == 2018))
                             isGSTR2B = 1;
-                        if (sDate.Month >= 4 && sDate.Year >= 2021)
+                        if (sDate.Year > 2021 || (sDate.Month >= 4 && sDate.Year == 2021))
                             isGSTR1B = 1;
                     }
                     fp.bForPeriod = true;
@@ -352,7 +352,7 @@ namespace NorvaRa.Controllers
                     {
                         string basedirctory = AppDomain.CurrentDomain.BaseDirectory.ToString();
                         string targetFolder = basedirctory + "GSTExtractJson";
-                        targetFolder = basedirctory.Substring(0, 3) + "GSTExtractJson";
+                        targetFolder = Path.Combine(basedirctory.Substring(0, 3) + "GSTExtractJson", Guid.NewGuid().ToString("N"));
 
                         if (Directory.Exists(targetFolder))
                         {
