@@ -133,6 +133,7 @@ namespace NorvaRa.Controllers
                     {
                         List<ProvAsstProducts> objprodut = objBlWGen.GetProductList(MAsterId, objProvAsst.iPAId);
                         val = objBLPreferences.SaveProvAsstProducts(CompId, objprodut, iPid, ref strError);
+                        if (val > 0 || (objprodut.Count == 0 && string.IsNullOrEmpty(strError)))
                         return Json(new
                         {
                             Code = "Success",
