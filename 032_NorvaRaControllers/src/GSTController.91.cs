@@ -105,12 +105,12 @@ namespace NorvaRa.Controllers
                             string sTagName = objTagDetails[0].MasterName;
                             string sGSTIN = string.Empty;
                             bool IsGrp = false;
-                            if (TagMasterId > 0)
+                            if (objPref.iTag > 0)
                             {
                                 // The tag id from the request becomes the multi-entity master used
-                                // by every lookup that follows. This branch is entered only for a
-                                // positive id, so the mandatory-selection message below is reached
-                                // only through the TagMasterId guard.
+                                // by every lookup that follows. This branch is entered whenever the
+                                // company uses tags, so a missing or zero id reaches the
+                                // mandatory-selection message below.
                                 iMultiTag = TagMasterId;
                                 if (iMultiTag <= 0)
                                 {
