@@ -332,7 +332,7 @@ namespace DradeVel.UI
                                                 {
                                                     // When exactly one upload mapping exists for the
                                                     // invoice's voucher type, its section name decides
-                                                    // the note supply type directly. Otherwise the
+                                                    // the note supply type directly. With several, the
                                                     // invoice's own business type is read, and
                                                     // bBTypeselection chooses the first argument, 0 or
                                                     // 1, passed to the lookup.
@@ -377,7 +377,7 @@ namespace DradeVel.UI
                                                             }
                                                         }
                                                     }
-                                                    else
+                                                    else if (ExcelUploadlstvoucher1.Where(x => x.iVoucherType == iVType).Count() > 0)
                                                     {
                                                         bool Btypeeselction = ExcelUploadlstvoucher1.Where(y => y.iVoucherType == iVType).ToList()[0].bBTypeselection;
                                                         if (!Btypeeselction)
@@ -723,7 +723,7 @@ namespace DradeVel.UI
                                                                 }
                                                             }
                                                         }
-                                                        else
+                                                        else if (ExcelUploadlstvoucher.Where(x => x.iVoucherType == iVType).Count() > 0)
                                                         {
                                                             bool Btypeeselction = ExcelUploadlstvoucher.Where(y => y.iVoucherType == iVType).ToList()[0].bBTypeselection;
                                                             if (!Btypeeselction)
@@ -947,7 +947,7 @@ namespace DradeVel.UI
                                                                         }
                                                                     }
                                                                 }
-                                                                else
+                                                                else if (ExcelUploadlstvoucher1.Where(x => x.iVoucherType == iVType).Count() > 0)
                                                                 {
                                                                     bool Btypeeselction = ExcelUploadlstvoucher1.Where(y => y.iVoucherType == iVType).ToList()[0].bBTypeselection;
                                                                     if (!Btypeeselction)

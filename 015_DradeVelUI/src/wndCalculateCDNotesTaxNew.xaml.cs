@@ -976,10 +976,8 @@ namespace DradeVel.UI
                                         }
                                     }
                                 }
-                                else
+                                else if (lstVoucherMap.Where(x => x.iVoucherType == iVoucherType).Count() > 0)
                                 {
-                                    // This line takes element 0 without a count check and expects
-                                    // at least one mapping to exist for iVoucherType.
                                     bool bTypeOfSupplyExist = lstVoucherMap.Where(x => x.iVoucherType == iVoucherType).ToList()[0].bBTypeselection;
                                     if (bTypeOfSupplyExist == false)
                                     {

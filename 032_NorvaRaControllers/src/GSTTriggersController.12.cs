@@ -96,7 +96,7 @@ namespace NorvaRa.Controllers
                             MastersLst = new List<IdNameTag>();
                         }
                         string sTagLedgerTable = objBLGen.GetMasterTableName(CompID, objPref.iTag, ref errmsg);
-                        string sTagName = sTagLedgerTable.Substring(sTagLedgerTable.LastIndexOf("_") + 1);
+                        string sTagName = sTagLedgerTable?.Substring(sTagLedgerTable.LastIndexOf("_") + 1);
                         if (!string.IsNullOrEmpty(sTagLedgerTable))
                         {
                             if (MastersLst.Where(x => x.ID == objPref.iTag).Count() > 0)
@@ -296,7 +296,7 @@ namespace NorvaRa.Controllers
                                         }
                                     }
                                 }
-                                else
+                                else if (objVoucherMappingList.Where(x => x.iVoucherType == iVType).Count() > 0)
                                 {
                                     bool bBTypeselection = objVoucherMappingList.Where(x => x.iVoucherType == iVType).ToList()[0].bBTypeselection;
                                     if (!bBTypeselection)
