@@ -119,7 +119,7 @@ namespace NorvaRa.Controllers
                     if(iInvTag != 0)
                     {
                         int iShipTagMasterId=0;
-                        if (iInvTag == iShippingTag)
+                        if (iInventoryTag == iShippingTag)
                         {
                             iShipTagMasterId = Convert.ToInt32(iInvoiceTag);
                         }
@@ -178,7 +178,8 @@ namespace NorvaRa.Controllers
                     strPOS = "in Shipping tag";
                     strVoucherPOS = objTriggers.GetStateCodefromMultipleEntity(iCompId,iShippingTag, Convert.ToInt32(iShippingTagMasterid));
                 }
-                strVoucherPOS = Convert.ToString(objBLGen.GetStateTIN(strVoucherPOS == "" ? 0 : Convert.ToInt32(strVoucherPOS)));
+                if (strPOS == "in Shipping tag")
+                    strVoucherPOS = Convert.ToString(objBLGen.GetStateTIN(strVoucherPOS == "" ? 0 : Convert.ToInt32(strVoucherPOS)));
             }
             else if (chkz == 2)
             {
