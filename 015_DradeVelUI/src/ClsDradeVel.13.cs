@@ -463,7 +463,7 @@ namespace DradeVel.UI
                                                         // month, year, book account or tag differs from the
                                                         // edited voucher. Month is compared as two digits,
                                                         // for example "02", to match sMonth.
-                                                        if (existmonth != lstVoucherData[0].sMonth || existyear != lstVoucherData[0].sYear || lstItem.Where(x => x.ID == currentselfinvoicelist[0].iBookNo).Count() == 0 || (bTagPrefix && iTag != currentselfinvoicelist[0].iTagValue))
+                                                        if (existmonth != lstVoucherData[0].sMonth || existyear != lstVoucherData[0].sYear || lstItem.Where(x => x.Name == Convert.ToString(currentselfinvoicelist[0].iBookNo)).Count() == 0 || (bTagPrefix && iTag != currentselfinvoicelist[0].iTagValue))
                                                         {
                                                             // The other vouchers still in the old self-invoice
                                                             // are reposted without this voucher. If this voucher

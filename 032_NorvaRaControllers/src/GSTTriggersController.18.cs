@@ -716,7 +716,7 @@ namespace NorvaRa.Controllers
                                                         {
                                                             object RCMCGST = row1.Where(x => x.sFieldName == "crt").ToList()[0].FieldValue.ToString() == "" ? null : row1.Where(x => x.sFieldName == "crt").ToList()[0].FieldValue;
                                                             decimal dblSGST = Convert.ToDecimal(RCMCGST);
-                                                            decimal dblSGSTRate = Math.Round(dblSGST * 100 / dblAmount, 2);
+                                                            decimal dblSGSTRate = dblAmount == 0 ? 0 : Math.Round(dblSGST * 100 / dblAmount, 2);
                                                             objvoucherdata.CGST = dblSGSTRate;
                                                             objvoucherdata.CGSTAmount = dblSGST;
                                                         }
@@ -729,7 +729,7 @@ namespace NorvaRa.Controllers
                                                         {
                                                             object RCMSGST = row1.Where(x => x.sFieldName == "srt").ToList()[0].FieldValue == "" ? null : row1.Where(x => x.sFieldName == "srt").ToList()[0].FieldValue;
                                                             decimal dblSGST = Convert.ToDecimal(RCMSGST);
-                                                            decimal dblSGSTRate = Math.Round(dblSGST * 100 / dblAmount, 2);
+                                                            decimal dblSGSTRate = dblAmount == 0 ? 0 : Math.Round(dblSGST * 100 / dblAmount, 2);
                                                             objvoucherdata.SGST = dblSGSTRate;
                                                             objvoucherdata.SGSTAmount = dblSGST;
                                                         }
@@ -742,7 +742,7 @@ namespace NorvaRa.Controllers
                                                         {
                                                             object RCMIGST = row1.Where(x => x.sFieldName == "irt").ToList()[0].FieldValue.ToString() == "" ? null : row1.Where(x => x.sFieldName == "irt").ToList()[0].FieldValue;
                                                             decimal dblSGST = Convert.ToDecimal(RCMIGST);
-                                                            decimal dblSGSTRate = Math.Round(dblSGST * 100 / dblAmount, 2);
+                                                            decimal dblSGSTRate = dblAmount == 0 ? 0 : Math.Round(dblSGST * 100 / dblAmount, 2);
                                                             objvoucherdata.IGST = dblSGSTRate;
                                                             objvoucherdata.IGSTAmount = dblSGST;
                                                         }
@@ -884,7 +884,7 @@ namespace NorvaRa.Controllers
                                                                         string _Month = _DateTime.Month < 10 ? "0" + _DateTime.Month : Convert.ToString(_DateTime.Month);
                                                                         string _Year = Convert.ToString(_DateTime.Year);
                                                                         if ((_Month != lstVoucherData[0].sMonth || _Year != lstVoucherData[0].sYear) ||
-                                                                            lstBook.Where(x => x.ID == currentselfinvoicelist[0].iBookNo).Count() <= 0 ||
+                                                                            lstBook.Where(x => x.Name == Convert.ToString(currentselfinvoicelist[0].iBookNo)).Count() <= 0 ||
                                                                             (bSubLedger && iSubLedgerBook != currentselfinvoicelist[0].iSubLedger) ||
                                                                             (bMultiEntity && (iSubLedgerTag != currentselfinvoicelist[0].iTagValue)))
                                                                         {
