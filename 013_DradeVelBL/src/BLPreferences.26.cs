@@ -286,7 +286,7 @@ namespace DradeVel.BL
                             TrAINfo.BodyData[iI2].BodyExtra[3].ID = iRemarks;
                             TrAINfo.BodyData[iI2].BodyExtra[3].Tag = lstsiData[iI2].sRemarks;
 
-                            TrAINfo.BodyData[iI2].Sales.ScreenData = new ScreenData[2];
+                            TrAINfo.BodyData[iI2].Sales.ScreenData = new ScreenData[3];
                             TrAINfo.BodyData[iI2].Sales.ScreenData[0] = new ScreenData();
                             TrAINfo.BodyData[iI2].Sales.ScreenData[0].FieldId = iCGST;
                             TrAINfo.BodyData[iI2].Sales.ScreenData[0].ColMap = iCGSTColMap;
@@ -295,6 +295,10 @@ namespace DradeVel.BL
                             TrAINfo.BodyData[iI2].Sales.ScreenData[1].FieldId = iSGST;
                             TrAINfo.BodyData[iI2].Sales.ScreenData[1].ColMap = iSGSTColMap;
                             TrAINfo.BodyData[iI2].Sales.ScreenData[1].Input = lstsiData[iI2].SGST;
+                            TrAINfo.BodyData[iI2].Sales.ScreenData[2] = new ScreenData();
+                            TrAINfo.BodyData[iI2].Sales.ScreenData[2].FieldId = iIGST;
+                            TrAINfo.BodyData[iI2].Sales.ScreenData[2].ColMap = iIGSTColMap;
+                            TrAINfo.BodyData[iI2].Sales.ScreenData[2].Input = lstsiData[iI2].IGST;
 
                         }
 

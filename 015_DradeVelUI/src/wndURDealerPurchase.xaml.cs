@@ -628,10 +628,7 @@ namespace DradeVel.UI
                                     SavedSalesData.BodyData[i1].BodyExtra[3] = new IdNamePair();
                                     SavedSalesData.BodyData[i1].BodyExtra[3].ID = iRemarksFId;
                                     SavedSalesData.BodyData[i1].BodyExtra[3].Tag = lstSData[i1].sRemarks;
-                                    // Only CGST and SGST screen fields are written back. The IGST
-                                    // field id and column map are read above but are not part of
-                                    // the rewritten line.
-                                    SavedSalesData.BodyData[i1].Sales.ScreenData = new ScreenData[2];
+                                    SavedSalesData.BodyData[i1].Sales.ScreenData = new ScreenData[3];
                                     SavedSalesData.BodyData[i1].Sales.ScreenData[0] = new ScreenData();
                                     SavedSalesData.BodyData[i1].Sales.ScreenData[0].FieldId = iCGSTFId;
                                     SavedSalesData.BodyData[i1].Sales.ScreenData[0].ColMap = iCGSTColMap;
@@ -640,6 +637,10 @@ namespace DradeVel.UI
                                     SavedSalesData.BodyData[i1].Sales.ScreenData[1].FieldId = iSGSTFId;
                                     SavedSalesData.BodyData[i1].Sales.ScreenData[1].ColMap = iSGSTColMap;
                                     SavedSalesData.BodyData[i1].Sales.ScreenData[1].Input = lstSData[i1].SGST;
+                                    SavedSalesData.BodyData[i1].Sales.ScreenData[2] = new ScreenData();
+                                    SavedSalesData.BodyData[i1].Sales.ScreenData[2].FieldId = iIGSTFId;
+                                    SavedSalesData.BodyData[i1].Sales.ScreenData[2].ColMap = iIGSTColMap;
+                                    SavedSalesData.BodyData[i1].Sales.ScreenData[2].Input = lstSData[i1].IGST;
                                 }
 
                                 VoucherPostStatus a = null;

@@ -473,7 +473,7 @@ namespace NorvaRa.Controllers
                                         objcheck.BodyData[k].BodyExtra[3] = new Focus.Common.DataStructs.IdNamePair();
                                         objcheck.BodyData[k].BodyExtra[3].ID = iRemarksTagDiminID;
                                         objcheck.BodyData[k].BodyExtra[3].Tag = lstRCMDataToPost[k].sRemarks;
-                                        objcheck.BodyData[k].Sales.ScreenData = new Focus.Transactions.DataStructs.ScreenData[2];
+                                        objcheck.BodyData[k].Sales.ScreenData = new Focus.Transactions.DataStructs.ScreenData[3];
                                         objcheck.BodyData[k].Sales.ScreenData[0] = new Focus.Transactions.DataStructs.ScreenData();
                                         objcheck.BodyData[k].Sales.ScreenData[0].FieldId = iCGSTMapID;
                                         objcheck.BodyData[k].Sales.ScreenData[0].ColMap = iCGSTmap;
@@ -483,6 +483,11 @@ namespace NorvaRa.Controllers
                                         objcheck.BodyData[k].Sales.ScreenData[1].FieldId = iSGSTMapID;
                                         objcheck.BodyData[k].Sales.ScreenData[1].ColMap = iSGSTmap;
                                         objcheck.BodyData[k].Sales.ScreenData[1].Input = lstRCMDataToPost[k].SGST;
+
+                                        objcheck.BodyData[k].Sales.ScreenData[2] = new Focus.Transactions.DataStructs.ScreenData();
+                                        objcheck.BodyData[k].Sales.ScreenData[2].FieldId = iIGSTMapID;
+                                        objcheck.BodyData[k].Sales.ScreenData[2].ColMap = iIGSTmap;
+                                        objcheck.BodyData[k].Sales.ScreenData[2].Input = lstRCMDataToPost[k].IGST;
                                     }
                                     Focus.Transactions.DataStructs.VoucherPostStatus SelfPostStatus = null;
                                     Focus.Transactions.BL.Transactions objTran = new Focus.Transactions.BL.Transactions();
