@@ -3034,7 +3034,7 @@ namespace NorvaRa.Controllers
                                                                 {
                                                                     lstErrMsg.Add("Bill of Entry Value is mandatory..");
                                                                 }
-                                                                else if (Convert.ToInt32(strBoEValue) == 0)
+                                                                else if (Convert.ToDecimal(strBoEValue) == 0)
                                                                 {
                                                                     lstErrMsg.Add("Bill of Entry Value is mandatory..");
                                                                 }
