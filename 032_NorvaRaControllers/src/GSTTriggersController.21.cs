@@ -191,6 +191,7 @@ namespace NorvaRa.Controllers
  EntityTag = objBLGen.GetRCMTagGSTIN(GroupID, strTable, ref sGSTIN);
  }
  }
+ strGSTIN = " AND data.iFaTag = " + iAccountingYear;
  strCustAccGSTIN = "d.iFaTag  iTagValue";
  }
  else
