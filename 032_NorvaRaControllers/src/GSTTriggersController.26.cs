@@ -889,7 +889,7 @@ namespace NorvaRa.Controllers
                     BarcodeLib.Barcode barcodegen = new BarcodeLib.Barcode();
                     // The barcode library is given the bill number unchanged. Its length and
                     // digits must suit the chosen symbology, or Encode may throw.
-                    barcodegen.Encode(BarcodeLib.TYPE.UCC12, _LstClsEwaybillDetails[0].EWayBillNo);
+                    barcodegen.Encode(BarcodeLib.TYPE.CODE128, _LstClsEwaybillDetails[0].EWayBillNo);
                     System.IO.MemoryStream barcodeImgMemory = new MemoryStream();
                     barcodegen.SaveImage(barcodeImgMemory, BarcodeLib.SaveTypes.PNG);
                     barcodeImgMemory.Seek(0, SeekOrigin.Begin);
