@@ -73,7 +73,7 @@ namespace NorvaRa.Controllers {
                 // a sibling of them, not nested inside.
                 strHtmlContent += "<tr><td><p align='center'><span><img style='width:115px;' src='" + strBarCode + "'></span></p></td></tr></tbody></table></td></tr></tbody></table>";
             } else {
-                strHtmlContent += "<tr><td style='border: none;'></td></tr><tr><td><p align='center' style='margin-top: 20px;'><span><strong style='font-size: 16px;'>Part - A Slip</strong></span></p></td></tr>";
+                strHtmlContent += "<tr><td style='border: none;'></td></tr><tr><td><p align='center' style='margin-top: 20px;'><span><strong style='font-size: 16px;'>Part - A Slip</strong></span></p></td></tr></tbody></table></td></tr></tbody></table>";
             }
             // Both branches open the same 60% detail table. They differ in row labels ("E-Way Bill
             // No" against "Unique No.") and in that only the e-Way Bill gets a Valid Until row.
