@@ -258,12 +258,10 @@ namespace DradeVel.UI
                                     }
                                     else if (rbEWBCancel.IsChecked.Value)
                                     {
-                                        // For cancel, the same date test runs on the generation
-                                        // date. True means it was generated on an earlier calendar
-                                        // day, which is taken as outside the 24-hour cancel
-                                        // window. Only the date part is compared, so the check
-                                        // follows days, not hours.
-                                        bIsValid = EWBValidityExpiry(Convert.ToString(fgBulkEWayBill.GetText(iRow, "EWBGenDt")));
+                                        // For cancel, the generation date and time are tested.
+                                        // True means they are earlier than the time 24 hours ago,
+                                        // outside the 24-hour cancel window.
+                                        bIsValid = EWBValidityExpiry(Convert.ToString(fgBulkEWayBill.GetText(iRow, "EWBGenDt")), true);
                                         if (bIsValid & bEWBPendingForGen)
                                         {
                                             if ((iEven % 2) == 0)
@@ -470,9 +468,10 @@ namespace DradeVel.UI
         /// <summary>
         /// Returns true only when today's date is strictly later than the date part of sValidate.
         /// It returns false for an empty string and on the same day. The name reads the other way,
-        /// so callers treat true as expired.
+        /// so callers treat true as expired. With bGenerated, the date and its time are compared
+        /// with the time 24 hours ago instead.
         /// </summary>
-        private bool EWBValidityExpiry(string sValidate)
+        private bool EWBValidityExpiry(string sValidate, bool bGenerated = false)
         {
             if (string.IsNullOrWhiteSpace(sValidate))
                 return false;
@@ -488,8 +487,9 @@ namespace DradeVel.UI
 
             dtToday = (DateTime)objDt.StringToDate(sSelected);
 
-            // Only the text before the first space is used, so any time part is ignored. The input
-            // must contain a date with three parts, otherwise indexing datecomp throws.
+            // The date is the text before the first space; the time part is read only with
+            // bGenerated. The input must contain a date with three parts, otherwise indexing
+            // datecomp throws.
             string[] lArray = sValidate.Split(new string[] { " " }, StringSplitOptions.None);
             // Two layouts are accepted: "d/M/yyyy" with slashes, kept as day/month/year, or
             // "yyyy-M-d" with dashes, reordered to day/month/year. For example, "5/3/yyyy" and
@@ -506,6 +506,9 @@ namespace DradeVel.UI
             }
 
             DateTime dtDate = (DateTime)objDt.StringToDate(check);
+            // A generation date is taken with its time and compared with the time 24 hours ago.
+            if (bGenerated)
+                return DateTime.Compare(DateTime.Now.AddHours(-24), objDt.AddGenTime(dtDate, lArray)) > 0;
             // A positive Compare result means today is later, so a bill valid until today is still
             // counted as valid.
             if (DateTime.Compare(dtToday, dtDate) > 0)

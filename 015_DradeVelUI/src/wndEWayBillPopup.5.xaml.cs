@@ -228,10 +228,8 @@ namespace DradeVel.UI
                     }
                     else if (rbnCancel.IsChecked == true)
                     {
-                        // Cancellation is refused when today is a later calendar date than the
-                        // generation date. Because only dates are compared, a bill generated
-                        // yesterday at 23:00 is refused at 01:00 today, while one generated this
-                        // morning is always accepted.
+                        // Cancellation is refused when the generation date and time are earlier
+                        // than the time 24 hours ago.
                         if (!string.IsNullOrEmpty(obj.EWBGenDt))
                         {
                             DateTime dtCurrentDateTime = DateTime.Now;
@@ -257,8 +255,8 @@ namespace DradeVel.UI
                                                          (arrDate[1].Length == 1 ? ("0" + arrDate[1]) : arrDate[1]) + "/" +
                                                          arrDate[0];
                             }
-                            DateTime dtWayBillGeneratedDate = (DateTime)objBLDate.StringToDate(sEWayBillGenerateDT);
-                            if (DateTime.Compare(dtCurrentDateTime, dtWayBillGeneratedDate) > 0)
+                            DateTime dtWayBillGeneratedDate = objBLDate.AddGenTime((DateTime)objBLDate.StringToDate(sEWayBillGenerateDT), arrEWayBillGeneratedDateTime);
+                            if (DateTime.Compare(DateTime.Now.AddHours(-24), dtWayBillGeneratedDate) > 0)
                             {
                                 sError = sError + "[VoucherType : " + obj.VName + " and VoucherNo : " + obj.InvNo + "] E-Way Bill was generated before 24 hours." + Environment.NewLine;
                             }

@@ -211,7 +211,7 @@ namespace NorvaRa.Controllers
                 var validator = new SchemaValidator();
                 if (lstEWayAPI.Count > 0)
                 {
-                    lstEWayAPI.ForEach(x => x.TransDate.Replace("-", "/"));
+                    lstEWayAPI.ForEach(x => x.TransDate?.Replace("-", "/"));
                     string resultMsg = string.Empty;
                     string resultNos = string.Empty;
                     // Button types 0 to 5 act on individual e-way bills, so every selected voucher
@@ -225,7 +225,7 @@ namespace NorvaRa.Controllers
                             // Dashes in the transport document date become slashes before the date
                             // is placed in any request body. For example, 05-06-2024 becomes
                             // 05/06/2024.
-                            item.TransDate = item.TransDate.Replace("-", "/");
+                            item.TransDate = item.TransDate?.Replace("-", "/");
                             string sCity = "";
                             int iStateCode = 0;
                             sType = string.Empty;

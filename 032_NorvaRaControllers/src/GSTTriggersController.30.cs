@@ -215,8 +215,8 @@ namespace NorvaRa.Controllers
                 }
                 else if (iAPI == 1)
                 {
-                    // Generation is compared by calendar day only. Any generation date earlier
-                    // than today adds the message.
+                    // Generation time is compared with the time 24 hours ago. Any earlier
+                    // generation adds the message.
                     if (!string.IsNullOrEmpty(_objEwb.EWBGenDt))
                     {
                         DateTime dateTime1 = System.DateTime.Now;
@@ -233,8 +233,8 @@ namespace NorvaRa.Controllers
                         {
                             sFinalDate = "" + ((date4[2].Length == 1) ? "0" + date4[2] : date4[2]) + "/" + ((date4[1].Length == 1) ? "0" + date4[1] : date4[1]) + "/" + date4[0] + "";
                         }
-                        DateTime dateTime11 = (DateTime)objBLDate.StringToDate(sFinalDate);
-                        if (DateTime.Compare(dateTime1, dateTime11) > 0)
+                        DateTime dateTime11 = objBLDate.AddGenTime((DateTime)objBLDate.StringToDate(sFinalDate), date3);
+                        if (DateTime.Compare(System.DateTime.Now.AddHours(-24), dateTime11) > 0)
                         {
                             sValidationMsg = sValidationMsg + "[VoucherType : " + _objEwb.VName + " and VoucherNo : " + _objEwb.InvNo + "] E-Way Bill was generated before 24 hours." + Environment.NewLine;
                         }
@@ -499,7 +499,8 @@ namespace NorvaRa.Controllers
             SchemaValidator validateSchema = new SchemaValidator();
             // Transport dates are normalised from dashes to slashes before they go into the
             // payload.
-            objEWBHeader.TransDate = objEWBHeader.TransDate.Replace("-", "/");
+            if (objEWBHeader.TransDate != null)
+                objEWBHeader.TransDate = objEWBHeader.TransDate.Replace("-", "/");
             int TransType = 0;
             int ereason = 0;
             // Modes 5 and 6 are sent as 1 and 4. Modes 0 to 4 pass through unchanged, and any

@@ -88,5 +88,25 @@ namespace DradeVel.BL
         {
             return (dtDate.Year - 1950) * 416L + 32 * dtDate.Month + dtDate.Day;
         }
+
+        /// <summary>
+        /// The date with the time of a generation text added. parts is that text split at spaces
+        /// ("05/06/2024 11:30:00 PM" gives its date, "11:30:00" and "PM"); an hour before 12 with
+        /// PM is taken as afternoon and 12 with AM as midnight. Without a readable time the date
+        /// comes back as it is.
+        /// </summary>
+        public DateTime AddGenTime(DateTime date, string[] parts)
+        {
+            TimeSpan time;
+            if (parts.Length > 1 && TimeSpan.TryParse(parts[1], out time))
+            {
+                if (parts.Length > 2 && parts[2].Equals("PM", StringComparison.OrdinalIgnoreCase) && time.Hours < 12)
+                    time = time.Add(TimeSpan.FromHours(12));
+                else if (parts.Length > 2 && parts[2].Equals("AM", StringComparison.OrdinalIgnoreCase) && time.Hours == 12)
+                    time = time.Subtract(TimeSpan.FromHours(12));
+                return date.Add(time);
+            }
+            return date;
+        }
 }
 }
