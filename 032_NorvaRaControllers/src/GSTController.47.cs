@@ -435,6 +435,7 @@ namespace NorvaRa.Controllers
         /// Returns false only when CreateDirectory throws. A folder that already exists counts as
         /// success.
         /// </summary>
+        [NonAction]
         public bool CreateFolderIfNeeded(string path)
         {
             bool result = true;

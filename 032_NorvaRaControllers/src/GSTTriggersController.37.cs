@@ -201,6 +201,7 @@ namespace NorvaRa.Controllers
             return View();
         }
 
+        [NonAction]
         public bool CreateFolderIfNeeded(string path)
         {
             bool result = true;
