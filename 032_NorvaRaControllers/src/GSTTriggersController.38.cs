@@ -70,7 +70,7 @@ namespace NorvaRa.Controllers
 
                     var Appurl = System.AppDomain.CurrentDomain.BaseDirectory.ToString();
                     string sourcePath = Appurl + "GSTeInvExtractJson";
-                    sourcePath = Appurl.Substring(0, 3) + "GSTeInvExtractJson";
+                    sourcePath = Path.Combine(Appurl.Substring(0, 3) + "GSTeInvExtractJson", Guid.NewGuid().ToString("N"));
                     //Remove file if any
                     if (Directory.Exists(sourcePath))
                     {
@@ -258,7 +258,7 @@ namespace NorvaRa.Controllers
                         if (lstAccounts.Count() == 0)
                         {
                             html += "<tr>";
-                            html += "<td>" + eInvoiceData.BuyerDtls.Gstin + "</td>";
+                            html += "<td>" + HttpUtility.HtmlEncode(eInvoiceData.BuyerDtls.Gstin) + "</td>";
                             html += "<td style='background: red;'>Vendor Account not found</td>";
                             html += "</tr>";
                             negative = true;
@@ -268,7 +268,7 @@ namespace NorvaRa.Controllers
                             if (lstAccounts.Count() == 1)
                             {
                                 html += "<tr>";
-                                html += "<td>" + eInvoiceData.BuyerDtls.Gstin + "</td>";
+                                html += "<td>" + HttpUtility.HtmlEncode(eInvoiceData.BuyerDtls.Gstin) + "</td>";
                                 html += "<td style='background: lightgreen;'>Account Verified</td>";
                                 html += "</tr>";
                                 iAccountId = lstAccounts[0].Id;
@@ -281,7 +281,7 @@ namespace NorvaRa.Controllers
                                 html1 += "<thead> ";
                                 html1 += "<tr> ";
                                 html1 += "<th style='text-align-last: center;width: 44px;'><label class='control-label glabel'></label></th> ";
-                                html1 += "<th style='text-align-last: left;'><label class='control-label glabel'>Accounts with GSTIN-" + eInvoiceData.BuyerDtls.Gstin + "</label></th> ";
+                                html1 += "<th style='text-align-last: left;'><label class='control-label glabel'>Accounts with GSTIN-" + HttpUtility.HtmlEncode(eInvoiceData.BuyerDtls.Gstin) + "</label></th> ";
                                 html1 += "</tr> ";
                                 html1 += "</thead> ";
                                 html1 += "<tbody class='operation-params' id='tbAccountList'> ";
@@ -292,8 +292,8 @@ namespace NorvaRa.Controllers
                                     html1 += "<tr> ";
                                     html1 += "<td style='display:none'><input type='hidden' class='control-label glabel iAccountId' value='" + item.Id + "' /></td> ";
                                     html1 += "<td style='padding: 0px;text-align-last: center;'><input style='border-radius: 0px; height: 25px; border: 1px solid #fff;' type='checkbox' class='clsAccchkselection' value='" + item.Id + "' OnClick='AccountselectedCheckbox(this);' /></td> ";
-                                    html1 += "<td><label class='control-label glabel sAccName' >" + item.Name + "</label></td> ";
-                                    html1 += "<td style='display:none'><input type='hidden' class='control-label glabel iAcctype' value='" + item.Tag + "' /></td> ";
+                                    html1 += "<td><label class='control-label glabel sAccName' >" + HttpUtility.HtmlEncode(item.Name) + "</label></td> ";
+                                    html1 += "<td style='display:none'><input type='hidden' class='control-label glabel iAcctype' value='" + HttpUtility.HtmlEncode(Convert.ToString(item.Tag)) + "' /></td> ";
                                     html1 += "</tr> ";
                                 }
 
@@ -317,7 +317,7 @@ namespace NorvaRa.Controllers
                             if (lstProduct.Count() == 0)
                             {
                                 html += "<tr>";
-                                html += "<td>HSN-" + list.HsnCd + "</td>";
+                                html += "<td>HSN-" + HttpUtility.HtmlEncode(list.HsnCd) + "</td>";
                                 html += "<td style='background: red;'>Product not found</td>";
                                 html += "</tr>";
                                 negative = true;
@@ -328,14 +328,14 @@ namespace NorvaRa.Controllers
                                 {
                                     eInvoice_Items.iMasterId = lstProduct[0].ID;
                                     html += "<tr>";
-                                    html += "<td>HSN-" + list.HsnCd + "</td>";
+                                    html += "<td>HSN-" + HttpUtility.HtmlEncode(list.HsnCd) + "</td>";
                                     html += "<td style='background: lightgreen;'>Product Verified</td>";
                                     html += "</tr>";
                                 }
                                 else
                                 {
                                     html += "<tr>";
-                                    html += "<td>HSN-" + list.HsnCd + "</td>";
+                                    html += "<td>HSN-" + HttpUtility.HtmlEncode(list.HsnCd) + "</td>";
                                     html += "<td style='background: lightgreen;'>Product Verified</td>";
                                     html += "</tr>";
                                     itempop = true;
@@ -344,19 +344,19 @@ namespace NorvaRa.Controllers
                                     html1 += "<thead> ";
                                     html1 += "<tr> ";
                                     html1 += "<th style='text-align-last: center;width: 44px;'><label class='control-label glabel'></label></th> ";
-                                    html1 += "<th style='text-align-last: left;'><label class='control-label glabel'>Products with HSN-" + list.HsnCd + "</label></th> ";
+                                    html1 += "<th style='text-align-last: left;'><label class='control-label glabel'>Products with HSN-" + HttpUtility.HtmlEncode(list.HsnCd) + "</label></th> ";
                                     html1 += "</tr> ";
                                     html1 += "</thead> ";
-                                    html1 += "<tbody class='operation-params' id='tbItemList" + list.HsnCd + "'> ";
+                                    html1 += "<tbody class='operation-params' id='tbItemList" + HttpUtility.HtmlEncode(list.HsnCd) + "'> ";
                                     itemcountc = 0;
 
                                     foreach (var item in lstProduct)
                                     {
                                         html1 += "<tr> ";
-                                        html1 += "<td style='display:none'><input type='hidden' class='control-label glabel iItemId' id='ProductID" + list.HsnCd + itemcountc++ + "' value='" + item.ID + "' /></td> ";
-                                        html1 += "<td style='padding: 0px;text-align-last: center;'><input style='border-radius: 0px; height: 25px; border: 1px solid #fff;' type='checkbox' class='clschkselection" + item.Tag + "' id='selectionFields' value='" + item.ID + "' OnClick='ItemselectedCheckbox(this);' /></td> ";
-                                        html1 += "<td><label class='control-label glabel sItemName' >" + item.Name + "</label></td> ";
-                                        html1 += "<td style='display:none'><input type='hidden' class='control-label glabel iItemHSN' value='" + item.Tag + "' /></td> ";
+                                        html1 += "<td style='display:none'><input type='hidden' class='control-label glabel iItemId' id='ProductID" + HttpUtility.HtmlEncode(list.HsnCd) + itemcountc++ + "' value='" + item.ID + "' /></td> ";
+                                        html1 += "<td style='padding: 0px;text-align-last: center;'><input style='border-radius: 0px; height: 25px; border: 1px solid #fff;' type='checkbox' class='clschkselection" + HttpUtility.HtmlEncode(Convert.ToString(item.Tag)) + "' id='selectionFields' value='" + item.ID + "' OnClick='ItemselectedCheckbox(this);' /></td> ";
+                                        html1 += "<td><label class='control-label glabel sItemName' >" + HttpUtility.HtmlEncode(item.Name) + "</label></td> ";
+                                        html1 += "<td style='display:none'><input type='hidden' class='control-label glabel iItemHSN' value='" + HttpUtility.HtmlEncode(Convert.ToString(item.Tag)) + "' /></td> ";
                                         html1 += "</tr> ";
 
                                     }
