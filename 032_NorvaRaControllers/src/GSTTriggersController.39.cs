@@ -260,6 +260,7 @@ namespace NorvaRa.Controllers
                                                         objBLGen.UpdateExtraFieldData(CompanyId, oEInvoiceAPI.iVoucherType, oEInvoiceAPI.sVoucherNo, "EWBReason", "7", ref sMailId);
                                                         objBLGen.UpdateExtraFieldData(CompanyId, oEInvoiceAPI.iVoucherType, oEInvoiceAPI.sVoucherNo, "EWBCancelDt", oTestEway.cancelDate, ref sMailId);
                                                         sEWayBillNoEINV = oTestEway.ewayBillNo;
+                                                        objBLEinv.SaveGenEInvoiceData(CompanyId, objGenEInvoiceData, ref sMailId);
                                                     }
                                                     else
                                                     {
@@ -281,6 +282,7 @@ namespace NorvaRa.Controllers
                                                         sMailId = string.Empty;
                                                         objBLGen.UpdateExtraFieldData(CompanyId, oEInvoiceAPI.iVoucherType, oEInvoiceAPI.sVoucherNo, "EWBReason", "7", ref sMailId);
                                                         objBLGen.UpdateExtraFieldData(CompanyId, oEInvoiceAPI.iVoucherType, oEInvoiceAPI.sVoucherNo, "EWBCancelDt", oEInvoiceAPIRespons.CancelDate, ref sMailId);
+                                                        objBLEinv.SaveGenEInvoiceData(CompanyId, objGenEInvoiceData, ref sMailId);
                                                     }
                                                     else
                                                     {
@@ -296,6 +298,9 @@ namespace NorvaRa.Controllers
                                                 sMailId = string.Empty;
                                                 int iMsgType = 0;
                                                 oEInvoiceAPI.sAPIaction = "CANCEL";
+                                                oEInvoiceAPI.sUserName = objGSTEInvoice.sUserName;
+                                                oEInvoiceAPI.sPassword = objGSTEInvoice.sPassword;
+                                                oEInvoiceAPI.sGSTIN = objGSTEInvoice.sGSTIN;
                                                 bool bEinvoiceGenerationStatus = objBLEinv.EInvoiceAPI(oEInvoiceAPI, str, ref oEInvoiceAPIRespons, ref sMailId, ref iMsgType);
                                                 if (bEinvoiceGenerationStatus)
                                                 {
