@@ -127,6 +127,7 @@ namespace NorvaRa.Controllers
                             default:
                                 var l = data.ToList().Where(x => x.sFieldName == sMasterfieldName &&
                                     x.iFieldId == item.iFieldId).ToList();
+                                if (l.Count == 0) break;
                                 Focus.Common.DataStructs.IdNamePair objVouc = new Focus.Common.DataStructs.IdNamePair();
                                 {
                                     objVouc.Name = l[0].sFieldName;

@@ -72,6 +72,7 @@ namespace NorvaRa.Controllers
  if (items.sFieldName != "SalesAC" && items.sFieldName != "CustomerAC" && items.sFieldName != "VendorAC" && items.sFieldName != "PlaceofSupply" && items.sFieldName != "City" && items.sFieldName != "StateName")
  {
  List<Header> _MV = AdditionalData.Where(x => x.sFieldName == items.sFieldName && x.iFieldId == items.iFieldId).ToList();
+ if (_MV.Count > 0)
  {
  IDName idNamePair = new IDName();
  idNamePair.Name = _MV[0].sFieldName;

@@ -121,6 +121,7 @@ namespace NorvaRa.Controllers
                                     break;
                                 default:
                                     var objList1 = objList.Where(x => x.sFieldName == item.sFieldName && x.iFieldId == item.iFieldId).ToList();
+                                    if (objList1.Count == 0) break;
                                     IdNamePair objIdNamePair = new IdNamePair();
                                     objIdNamePair.Name = objList1[0].sFieldName;
                                     objIdNamePair.Tag = objList1[0].FieldValue;

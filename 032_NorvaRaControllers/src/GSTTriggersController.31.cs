@@ -86,6 +86,7 @@ namespace NorvaRa.Controllers
                         if (masterFieldName != "SalesAC" && masterFieldName != "CustomerAC" && masterFieldName != "VendorAC" && masterFieldName != "PlaceofSupply" && masterFieldName != "City" && masterFieldName != "StateName")
                         {
                             List<Header> header = salesHeaders.ToList().Where(x => x.sFieldName == masterFieldName && x.iFieldId == masterType.iFieldId).ToList();
+                            if (header.Count == 0) continue;
                             IdNamePair laps = new IdNamePair();
                             laps.Name = header[0].sFieldName;
                             laps.Tag = header[0].FieldValue;

@@ -118,6 +118,7 @@ namespace NorvaRa.Controllers
                                 case "StateName": break;
                                 default:
                                     List<Header> lstoHeader = lstHeader.Where(x => x.sFieldName == fieldName && x.iFieldId == item.iFieldId).ToList();
+                                    if (lstoHeader.Count == 0) break;
                                     IdNamePair oIdNamePair = new IdNamePair();
                                     oIdNamePair.Name = lstoHeader[0].sFieldName;
                                     oIdNamePair.Tag = lstoHeader[0].FieldValue;
