@@ -127,7 +127,7 @@ namespace NorvaRa.Controllers
             try
             {
                 
-                if (string.IsNullOrEmpty(sInvoiceNo.Trim()))
+                if (string.IsNullOrWhiteSpace(sInvoiceNo))
                     lstErrorMessages.Add("Invoice No");
                 if (iInvoiceDate == 0)
                     lstErrorMessages.Add("Invoice date");
