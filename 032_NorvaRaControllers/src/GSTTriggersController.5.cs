@@ -84,7 +84,7 @@ namespace NorvaRa.Controllers
                         break;
 
                     case 2:
-                        decAAID = (decimal)objRef.data[item].mAAIDBaseCurrency;
+                        decAAID += (decimal)objRef.data[item].mAAIDBaseCurrency;
                         isAAID = true;
                         break;
                 }
