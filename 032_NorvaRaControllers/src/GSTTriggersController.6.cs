@@ -263,7 +263,7 @@ namespace NorvaRa.Controllers
                                                 }
                                                 else if (sSecNameInp == "B2C")
                                                 {
-                                                    if (lstInvDetails[0].iStateCode != CondCstate && (lstInvDetails[0].dAmount > 250000 || lstInvDetails[0].dAmount < -250000))
+                                                    if (lstInvDetails.Count > 0 && lstInvDetails[0].iStateCode != CondCstate && (lstInvDetails[0].dAmount > 250000 || lstInvDetails[0].dAmount < -250000))
                                                     {
                                                         sNoteSupplyType = "B2CL";
                                                     }
@@ -285,7 +285,7 @@ namespace NorvaRa.Controllers
                                                 }
                                             }
                                         }
-                                        else
+                                        else if (lstVoucherMapping.Where(x => x.iVoucherType == iVType1).Count() > 1)
                                         {
                                             bool bBtypeSelection = lstVoucherMapping.Where(y => y.iVoucherType == iVType1).ToList()[0].bBTypeselection;
                                             if (!bBtypeSelection)
@@ -317,7 +317,7 @@ namespace NorvaRa.Controllers
                                                     }
                                                     else if (sSecNameInp == "B2C")
                                                     {
-                                                        if (lstInvDetails[0].iStateCode != CondCstate && (lstInvDetails[0].dAmount > 250000 || lstInvDetails[0].dAmount < -250000))
+                                                        if (lstInvDetails.Count > 0 && lstInvDetails[0].iStateCode != CondCstate && (lstInvDetails[0].dAmount > 250000 || lstInvDetails[0].dAmount < -250000))
                                                         {
                                                             sNoteSupplyType = "B2CL";
                                                         }
@@ -379,7 +379,7 @@ namespace NorvaRa.Controllers
                                                     }
                                                     else if (sSecNameInp == "B2C")
                                                     {
-                                                        if (lstInvDetails[0].iStateCode != CondCstate && (lstInvDetails[0].dAmount > 250000 || lstInvDetails[0].dAmount < -250000))
+                                                        if (lstInvDetails.Count > 0 && lstInvDetails[0].iStateCode != CondCstate && (lstInvDetails[0].dAmount > 250000 || lstInvDetails[0].dAmount < -250000))
                                                         {
                                                             sNoteSupplyType = "B2CL";
                                                         }
@@ -614,7 +614,7 @@ namespace NorvaRa.Controllers
                                                     }
                                                 }
                                             }
-                                            else
+                                            else if (lstVoucherMapping.Where(x => x.iVoucherType == iVouType).Count() > 1)
                                             {
                                                 bool bBtypeSelection = lstVoucherMapping.Where(y => y.iVoucherType == iVouType).ToList()[0].bBTypeselection;
                                                 if (!bBtypeSelection)
