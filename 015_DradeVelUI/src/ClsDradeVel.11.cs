@@ -264,6 +264,7 @@ namespace DradeVel.UI
                                                 if (lstFmaping == null)
                                                 {
                                                     SetLog.Log("DradeVelUI", DateTime.Now.ToString() + " PostReturnsValues - " + sError);
+                                                    lstFmaping = new List<GSTFieldsMapping>();
                                                 }
 
                                                 // Duplicate mappings for the same field, column and
@@ -530,6 +531,7 @@ namespace DradeVel.UI
                                                     if (lstFmaping == null)
                                                     {
                                                         SetLog.Log("DradeVelUI", DateTime.Now.ToString() + " PostReturnsValues - " + sError);
+                                                        lstFmaping = new List<GSTFieldsMapping>();
                                                     }
 
                                                     lstFmaping = lstFmaping.GroupBy(x => new { x.sFocusFieldName, x.sColumn, x.sTableName })
@@ -651,6 +653,7 @@ namespace DradeVel.UI
                                                         if (lstFmaping == null)
                                                         {
                                                             SetLog.Log("DradeVelUI", DateTime.Now.ToString() + " PostReturnsValues - " + sError);
+                                                            lstFmaping = new List<GSTFieldsMapping>();
                                                         }
 
                                                         lstFmaping = lstFmaping.GroupBy(x => new { x.sFocusFieldName, x.sColumn, x.sTableName })
@@ -868,6 +871,7 @@ namespace DradeVel.UI
                                                             if (lstFmaping == null)
                                                             {
                                                                 SetLog.Log("DradeVelUI", DateTime.Now.ToString() + " PostReturnsValues - " + sError);
+                                                                lstFmaping = new List<GSTFieldsMapping>();
                                                             }
 
                                                             lstFmaping = lstFmaping.GroupBy(x => new { x.sFocusFieldName, x.sColumn, x.sTableName })

@@ -446,6 +446,7 @@ namespace DradeVel.UI
                             if (lstFieldMapping == null)
                             {
                                 SetLog.Log("DradeVelUI", DateTime.Now.ToString() + " PostReturnsValues - " + sError);
+                                lstFieldMapping = new List<GST.DataStructs.GSTFieldsMapping>();
                             }
 
                             // Duplicate mappings for the same field, column and table are reduced

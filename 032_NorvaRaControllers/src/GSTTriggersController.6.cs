@@ -212,6 +212,7 @@ namespace NorvaRa.Controllers
                                             if (lstfields == null)
                                             {
                                                 SetLog.Log("Focus8GSTWUI.log", DateTime.Now.ToString() + " PostReturnsValues - " + sError);
+                                                lstfields = new List<GSTFieldsMapping>();
                                             }
                                             lstfields = lstfields.GroupBy(x => new { x.sFocusFieldName, x.sColumn, x.sTableName }).Select(y => y.First()).ToList();
                                             List<string> lstFlds = new List<string>();
@@ -522,6 +523,7 @@ namespace NorvaRa.Controllers
                                                 if (lstfields == null)
                                                 {
                                                     SetLog.Log("Focus8GSTWUI.log", DateTime.Now.ToString() + " PostReturnsValues - " + sError);
+                                                    lstfields = new List<GSTFieldsMapping>();
                                                 }
                                                 lstfields = lstfields.GroupBy(x => new { x.sFocusFieldName, x.sColumn, x.sTableName }).Select(y => y.First()).ToList();
                                                 List<string> lstFlds = new List<string>();
@@ -882,6 +884,7 @@ namespace NorvaRa.Controllers
                                                 if (lstfields == null)
                                                 {
                                                     SetLog.Log("Focus8GSTWUI.log", DateTime.Now.ToString() + " PostReturnsValues - " + sError);
+                                                    lstfields = new List<GSTFieldsMapping>();
                                                 }
                                                 lstfields = lstfields.GroupBy(x => new { x.sFocusFieldName, x.sColumn, x.sTableName }).Select(y => y.First()).ToList();
                                                 List<string> lstFlds = new List<string>();

@@ -43,6 +43,7 @@ namespace NorvaRa.Controllers
                         if (lstFieldsMapping == null)
                         {
                             SetLog.Log("Focus8GSTWUI.log", DateTime.Now.ToString() + " PostReturnsValues - " + sError);
+                            lstFieldsMapping = new List<GSTFieldsMapping>();
 
                         }
                         lstFieldsMapping = lstFieldsMapping.GroupBy(x => new { x.sFocusFieldName, x.sColumn, x.sTableName }).Select(y => y.First()).ToList();
@@ -137,6 +138,7 @@ namespace NorvaRa.Controllers
                     if (lstFieldsMapping == null)
                     {
                         SetLog.Log("Focus8GSTWUI.log", DateTime.Now.ToString() + " PostReturnsValues - " + sError);
+                        lstFieldsMapping = new List<GSTFieldsMapping>();
 
                     }
                     lstFieldsMapping = lstFieldsMapping.GroupBy(x => new { x.sFocusFieldName, x.sColumn, x.sTableName }).Select(y => y.First()).ToList();
@@ -169,7 +171,7 @@ namespace NorvaRa.Controllers
 
             if (objBLGen.IsSubLedgerEnabledOnGST(iCompanyId))
             {
-                if (iSubLedger != lstDetails[0].iSubLedger)
+                if (lstDetails.Count == 0 || iSubLedger != lstDetails[0].iSubLedger)
                 {
                     string sMessage = "Invoice number is not respective to selected Sub Ledger master.";
                     lstFill = new List<ClsReturnsTax>();
@@ -178,7 +180,7 @@ namespace NorvaRa.Controllers
             }
             else
             {
-                if (iBook != lstDetails[0].iBook)
+                if (lstDetails.Count == 0 || iBook != lstDetails[0].iBook)
                 {
                     string sMessage = "Invoice number is not respective to selected customer/Vendor.";
                     lstFill = new List<ClsReturnsTax>();
