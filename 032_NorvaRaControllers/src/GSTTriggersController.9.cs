@@ -255,7 +255,7 @@ namespace NorvaRa.Controllers
                                     }
                                 }
                             }
-                            if (DTaxRate == 0.1)
+                            if (DTaxRate == 0.1 && !bIsITCGSTFlds)
                             {
                                 CGSTAmount = Convert.ToDecimal(0.05);
                                 SGSTAmount = Convert.ToDecimal(0.05);
@@ -557,7 +557,7 @@ namespace NorvaRa.Controllers
                                 }
                             }
                         }
-                        if (DTaxRate == 0.1)
+                        if (DTaxRate == 0.1 && !bIsITCGSTFlds)
                         {
                             CGSTAmount = Convert.ToDecimal(0.05);
                             SGSTAmount = Convert.ToDecimal(0.05);
