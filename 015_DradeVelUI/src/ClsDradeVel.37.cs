@@ -236,10 +236,9 @@ namespace DradeVel.UI
 					{
 						if (CheckInternetConnection())
 						{
-							// Versions are compared as plain integers after the dots are removed,
-							// so "1.2.10" becomes 1210 and "1.3.1" becomes 131, which makes the
-							// installed version look newer. A value with too many digits overflows
-							// Convert.ToInt32 and ends in the catch below.
+							// Versions are compared part by part as integers, with missing parts
+							// taken as 0, so "1.2.10" is older than "1.3.1". A part that is not a
+							// number makes Convert.ToInt32 throw and ends in the catch below.
 							string newCode = patchversion.Replace(".", "");
 							string cloudpatchinfo = GetCloudPatchVersionInfo();
 							// When the cloud lookup fails, cloudpatchinfo is "0", so newCCode is 0
@@ -247,9 +246,9 @@ namespace DradeVel.UI
 							string newCCode = cloudpatchinfo.Replace(".", "");
 							// A zero installed version means it could not be read in a usable
 							// form, so no comparison is made.
-							if (Convert.ToInt32(newCode) > 0)
+							if (BL_General.CompareVersions(patchversion, "0") > 0)
 							{
-								if (Convert.ToInt32(newCode) < Convert.ToInt32(newCCode))
+								if (BL_General.CompareVersions(patchversion, cloudpatchinfo) < 0)
 								{
 									string str = "An update to the DradeVel patch is released(" + cloudpatchinfo + " ). To update to the latest patch, click on ‘Check for Update’ button in ‘About GST’ menu to install the latest patch.";
 									MessageBox.Show(str, "DradeVel", MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -280,9 +279,9 @@ namespace DradeVel.UI
 								string newCode1 = patchversion1.Replace(".", "");
 								string cloudpatchinfo = GetCloudPatchVersionInfo();
 								string newCCode = cloudpatchinfo.Replace(".", "");
-								if (Convert.ToInt32(newCode1) > 0)
+								if (BL_General.CompareVersions(patchversion1, "0") > 0)
 								{
-									if (Convert.ToInt32(newCode1) < Convert.ToInt32(newCCode))
+									if (BL_General.CompareVersions(patchversion1, cloudpatchinfo) < 0)
 									{
 										string str = "An update to the DradeVel patch is released(" + cloudpatchinfo + " ). To update to the latest patch, click on ‘Check for Update’ button in ‘About GST’ menu to install the latest patch.";
 										MessageBox.Show(str, "DradeVel", MessageBoxButton.OK, MessageBoxImage.Asterisk);

@@ -52,9 +52,8 @@ namespace NorvaRa.Controllers
                     
                 }
 
-                // Versions are compared as integers with the dots removed. For example, local
-                // "1.0.5" becomes 105 and live "1.0.6" becomes 106, so 105 < 106 raises the
-                // prompt.
+                // Versions are compared part by part as integers, with missing parts taken as 0.
+                // For example, local "1.0.5" is lower than live "1.0.6", so the prompt is raised.
                 string localPatchVer = AppVersion.Replace(".", "");
 
                 string url = GSTNConstants.GST_PatchVersionweb;
@@ -75,9 +74,9 @@ namespace NorvaRa.Controllers
 
                     // A local version of 0 never raises the prompt. If the dll is absent, the
                     // empty string makes Convert.ToInt32 throw, and the catch returns no update.
-                    if (Convert.ToInt32(localPatchVer) > 0)
+                    if (BL_General.CompareVersions(AppVersion, "0") > 0)
                     {
-                        if (Convert.ToInt32(localPatchVer) < Convert.ToInt32(LivePatchverfilename))
+                        if (BL_General.CompareVersions(AppVersion, LivePatchver) < 0)
                         {
                             flag = true;
                             sUrl = GSTNConstants.GST_ThinClient_Setup;
