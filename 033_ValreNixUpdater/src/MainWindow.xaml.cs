@@ -67,7 +67,6 @@ namespace ValreNixUpdater
             {
                 lbldownloadstatus.Content = "Please check your internet connection";
                 btnRetry.Visibility = Visibility.Visible;
-                Close();
             }
             else
             {
