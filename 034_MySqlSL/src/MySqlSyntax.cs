@@ -577,9 +577,9 @@ namespace MySqlSL
             string rowNumber=string.Empty;
             // An empty or null partition falls back to an ORDER BY-only window; if the order-by is
             // empty the result is an empty string, since ROW_NUMBER without ordering is not
-            // generated here. A null argument is not equal to string.Empty, so null is treated as
+            // generated here. A null order-by is not equal to string.Empty, so it is treated as
             // a supplied expression and concatenated as empty text.
-            if (partitionByExpression != string.Empty && orderByExpression != string.Empty)
+            if (!string.IsNullOrEmpty(partitionByExpression) && orderByExpression != string.Empty)
                 rowNumber= "ROW_NUMBER() OVER (PARTITION BY " + partitionByExpression + " ORDER BY " + orderByExpression + ")";
             else if (orderByExpression != string.Empty)
                 rowNumber= "ROW_NUMBER() OVER ( ORDER BY " + orderByExpression + ")";

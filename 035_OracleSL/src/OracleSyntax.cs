@@ -520,7 +520,7 @@ namespace OracleSL
             // Both parts are needed for a partitioned window; when orderByExpression is empty the
             // result is an empty string even if a partition is given, so callers must check for
             // empty before embedding it.
-            if ((partitionByExpression != string.Empty) && (orderByExpression != string.Empty))
+            if (!string.IsNullOrEmpty(partitionByExpression) && (orderByExpression != string.Empty))
                 rownumber = "ROW_NUMBER() OVER (PARTITION BY " + partitionByExpression +
                             " ORDER BY " + orderByExpression + ")";
             else if (orderByExpression != string.Empty)

@@ -392,7 +392,7 @@ namespace SqlServerSL
         public string SQL_ROW_NUMBER(string orderByExpression, string partitionByExpression)
         {
             string expression = string.Empty;
-            if( partitionByExpression != string.Empty && orderByExpression != string.Empty )
+            if( !string.IsNullOrEmpty(partitionByExpression) && orderByExpression != string.Empty )
                 expression = "ROW_NUMBER() OVER (PARTITION BY " + partitionByExpression  + " ORDER BY "+ orderByExpression + ")" ;
             else if (orderByExpression != string.Empty)
                 expression = "ROW_NUMBER() OVER ( ORDER BY " + orderByExpression + ")";
