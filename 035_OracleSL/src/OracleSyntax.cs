@@ -142,9 +142,9 @@ namespace OracleSL
         /// </summary>
         public string SQL_SPACE(string expression, string length)
         {
-            // The pad string is an empty literal, which Oracle treats as NULL, so the whole
-            // fragment evaluates to NULL.
-            return "RPAD(" + expression + "," + length + ",'')";
+            // The pad string is a single space, so the expression is padded on the right with
+            // spaces.
+            return "RPAD(" + expression + "," + length + ",' ')";
         }
 
         /// <summary>
@@ -321,7 +321,7 @@ namespace OracleSL
         /// </summary>
         public string SQL_RAND(string seedExpression)
         {
-            return "RANDOM(" + seedExpression+ ")";
+            return "DBMS_RANDOM.VALUE";
         }
 
         /// <summary>
@@ -329,7 +329,7 @@ namespace OracleSL
         /// </summary>
         public string SQL_RADIANS(string expression)
         {
-            return "radians(" + expression + ")";
+            return "((" + expression + ")*ACOS(-1)/180)";
         }
 
         /// <summary>
@@ -337,7 +337,7 @@ namespace OracleSL
         /// </summary>
         public string SQL_DEGREES(string expression)
         {
-            return "DEGREES(" + expression + ")";
+            return "((" + expression + ")*180/ACOS(-1))";
         }
 
         /// <summary>
@@ -552,7 +552,7 @@ namespace OracleSL
         /// </summary>
         public string SQL_BITOR(string expression1, string expression2)
         {
-            return "BITOR(" + expression1 + ", " + expression2 + ")";
+            return "((" + expression1 + ") + (" + expression2 + ") - BITAND(" + expression1 + ", " + expression2 + "))";
         }
 
         /// <summary>
