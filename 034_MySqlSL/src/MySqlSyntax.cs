@@ -158,10 +158,9 @@ namespace MySqlSL
         /// <param name="length">the number of spaces</param>
         public string SQL_SPACE(string expression, string length)
         {
-            // The expression is placed before SPACE with a single blank between them, not passed
-            // into it; for expression "a" and length "3" the output is "a SPACE(3)", so the caller
-            // must supply any operator or separator that joins the two.
-            return expression + " SPACE(" + length + ")";
+            // The expression is joined to SPACE through CONCAT; for expression "a" and length "3"
+            // the output is "CONCAT(a, SPACE(3))".
+            return "CONCAT(" + expression + ", SPACE(" + length + "))";
         }
 
         /// <summary>

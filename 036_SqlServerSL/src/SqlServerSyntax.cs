@@ -98,12 +98,12 @@ namespace SqlServerSL
         }
 
         /// <summary>
-        /// The given expression is placed first, followed by a space and the space() call. With
-        /// ("'a'","3") this gives 'a' space(3).
+        /// The given expression is placed first, joined by + to the space() call. With
+        /// ("'a'","3") this gives 'a'+space(3).
         /// </summary>
         public string SQL_SPACE(string expression, string length)
         {
-            return (expression + " space(" + length + ")");
+            return (expression + "+space(" + length + ")");
         }
 
         /// <summary>
