@@ -42,5 +42,17 @@ namespace Focus.Tests.TranSettings
             Assert.Equal((int)VDFBEHAVIOUR.VDF_HIDDEN, arrResult[0].iFieldBehaviour);
             Assert.Equal((int)VDFBEHAVIOUR.VDF_READONLY, arrResult[1].iFieldBehaviour);
         }
+
+        [Fact]
+        public void NewFieldWithoutCaptionIsAddedBesideAnotherFieldWithoutCaption()
+        {
+            VWVoucherFields[] arrDoc = { Field(1, "A"), Field(2, "B") };
+            VWVoucherFields[] arrView = { Field(1, "A") };
+            arrDoc[0].sCaption = arrDoc[1].sCaption = arrView[0].sCaption = "";
+
+            VWVoucherFields[] arrResult = VoucherWiz.RefreshViewFields(arrDoc, arrView);
+
+            Assert.Equal(new[] { "A", "B" }, arrResult.Select(f => f.sFieldName).ToArray());
+        }
     }
 }
