@@ -73,5 +73,15 @@ namespace Focus.Tests.GST
             Assert.Equal("INTER", n.CDNURJson.Single().sply_ty);
             Assert.Equal("N2", n.CDNUR.Single().InvNo);
         }
+
+        // The quarter's dates (BLGSTR4.GetSEQuarterDatesQry): aggregate turnover applies to every
+        // quarter from April 2021, a January to March quarter of a later year too.
+        [Fact]
+        public void QuarterAfterApril2021SetsAggregateTurnover()
+        {
+            int iBodyFlds = 0, iAggregateTurnover = 0;
+            new BLGSTR4().GetSEQuarterDatesQry("2022", "Jan-Mar", ref iBodyFlds, ref iAggregateTurnover);
+            Assert.Equal(1, iAggregateTurnover);
+        }
     }
 }

@@ -62,6 +62,25 @@ namespace Focus.Tests.Web
             Assert.Equal("Session expired.", Preview(null, "DN/1", "B7", "Message"));
         }
 
+        // A book voucher of more lines than the return's invoice lists each book line, the
+        // return's cell left empty where it has no line of that place.
+        [Fact]
+        public void VoucherPreviewListsBookLinesBeyondReturnLines()
+        {
+            G2BITC objReco = new G2BITC
+            {
+                FocusData = new List<GSTR2Report>
+                {
+                    new GSTR2Report { InvNo = "P1", VType = 5, BusinessType = "B2B", TaxableValue = 100 },
+                    new GSTR2Report { InvNo = "P1", VType = 5, BusinessType = "B2B", TaxableValue = 50 }
+                },
+                JsonData = new List<GSTR2Report> { new GSTR2Report { InvNo = "B1", BusinessType = "B2B", TaxableValue = 150 } }
+            };
+            string sRows = (string)Preview(objReco, "P1", "B1", "VoucherDetails");
+            Assert.Contains("<tr><td>Taxable Value</td><td style='text-align:right;'>100.00</td><td style='text-align:right;'>150.00</td></tr>", sRows);
+            Assert.Contains("<tr><td>Taxable Value</td><td style='text-align:right;'>50.00</td><td style='text-align:right;'></td></tr>", sRows);
+        }
+
         // The e-invoice mapping's master fields: a master id that is none of the voucher type's
         // fields (no company database answers here, so only the fixed fields stand) gives an
         // empty text, not an object.
@@ -170,6 +189,27 @@ namespace Focus.Tests.Web
             Assert.Equal("Session expired.", Mail(new List<GSTR2Report> { new GSTR2Report { InvNo = "P1" } }));
             objController.Session["G2BUnRecoData"] = new G2BITC { FocusData = new List<GSTR2Report>() };
             Assert.Equal("Check atleast one selection.", Mail(null));
+        }
+
+        // An invoice kept in the report as several lines (one per tax rate) is mailed as one
+        // selection: the mails go on to the company's name and mail settings.
+        [Fact]
+        public void UnReconciledMailsTakeInvoiceOfSeveralLines()
+        {
+            System.Web.Util.HttpEncoder.Current = new System.Web.Util.HttpEncoder();
+            GSTController objController = WebSession.Make(() => new GSTController());
+            objController.ControllerContext = new ControllerContext(new TestContext(), new RouteData(), objController);
+            objController.Session["G2BUnRecoData"] = new G2BITC
+            {
+                FocusData = new List<GSTR2Report>
+                {
+                    new GSTR2Report { InvNo = "P1", GSTIN = "29AAACB1234B1Z5", CustomerVendor = "Vendor", Rate = 5 },
+                    new GSTR2Report { InvNo = "P1", GSTIN = "29AAACB1234B1Z5", CustomerVendor = "Vendor", Rate = 18 }
+                }
+            };
+            object objData = ((JsonResult)objController.UnRecoNotifyMail(1, 0, "29AAACB1234B1Z5", "Date Range", "01/04/2024", "30/04/2024",
+                new List<GSTR2Report> { new GSTR2Report { InvNo = "P1", GSTIN = "29AAACB1234B1Z5", CustomerVendor = "Vendor" } })).Data;
+            Assert.Equal("Company Name is not defined in the respective Tag.", objData.GetType().GetProperty("Message").GetValue(objData, null));
         }
 
         // The GSTR-1 filing summary (FileGSTR1) reads the return through the GST network session
