@@ -149,6 +149,59 @@ namespace Focus.Tests.Web
             Assert.Contains("<tr><td>2002</td>", Grid(9));
         }
 
+        // The ANX-1 document-wise table (piece 73) of the session's documents: a party name or
+        // document number is shown as text, "&" and all.
+        [Fact]
+        public void Anx1DocumentTableShowsNamesAsText()
+        {
+            System.Web.Util.HttpEncoder.Current = new System.Web.Util.HttpEncoder();
+            GSTController objController = WebSession.Make(() => new GSTController());
+            HttpContext ctx = WebSession.Start();
+            try
+            {
+                ctx.Session["SupplierWiseDate"] = new List<Annexure1TableSummary>();
+                ctx.Session["DocumentWiseDate"] = new List<Annexure1TableSummary>
+                {
+                    new Annexure1TableSummary { NRBusinessType = "B2C", Customervendorname = "Ravi & Sons", DocumentNumber = "S&1" }
+                };
+                object objData = ((JsonResult)objController.GetAnx1SWDWTables(1)).Data;
+                string sRows = (string)objData.GetType().GetProperty("Anx1DWTabSummary").GetValue(objData, null);
+                Assert.Contains("<td>Ravi &amp; Sons</td>", sRows);
+                Assert.Contains("<td class='docnumber'>S&amp;1</td>", sRows);
+            }
+            finally
+            {
+                WebSession.End();
+            }
+        }
+
+        // The company logo upload (piece 64) posted without a file asks for one.
+        [Fact]
+        public void LogoUploadWithoutFileAsksForOne()
+        {
+            GSTController objController = WebSession.Make(() => new GSTController());
+            objController.ControllerContext = new ControllerContext(new TestContext(), new RouteData(), objController);
+            object objData = ((JsonResult)objController.ConvertionOfImage(null, 1)).Data;
+            Assert.Equal("Please select image file.", objData.GetType().GetProperty("responseText").GetValue(objData, null));
+        }
+
+        // The returns liabilities (piece 81) take an end date up to the current month, today (the
+        // page default) included; a later month is refused.
+        [Fact]
+        public void LiabilitiesTakeEndDateUpToCurrentMonth()
+        {
+            GSTController objController = WebSession.Make(() => new GSTController());
+            System.DateTime dtToday = System.DateTime.Today;
+            System.Func<System.DateTime, object> Liabilities = dtEnd =>
+            {
+                object objData = ((JsonResult)objController.GetReturnliabilitiesAPIData(1, 0, "", 0, dtToday.ToString("01/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture),
+                    dtEnd.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture), 0)).Data;
+                return objData.GetType().GetProperty("Message").GetValue(objData, null);
+            };
+            Assert.Equal("Error in GetReturnliabilitiesAPIData", Liabilities(dtToday));
+            Assert.Equal("To Date cannot be beyond the current month", Liabilities(dtToday.AddMonths(1)));
+        }
+
         // The GSTR-1 upload's API summary export (piece 23): the rows posted as JSON are written to a
         // workbook named after the return period's month, one row each from row 5; no rows, no workbook.
         [Fact]
