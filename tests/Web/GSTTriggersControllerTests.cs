@@ -73,6 +73,31 @@ namespace Focus.Tests.Web
             Assert.DoesNotContain("Part-B", sSlip);
         }
 
+        // Every advance adjusted (reference type 2) counts towards the adjusted amount.
+        [Fact]
+        public void AdjustedAdvancesSummed()
+        {
+            object objData = WebSession.Make(() => new GSTTriggersController()).ReferenceJSON("[{\"iRefType\":2,\"mAAIDBaseCurrency\":7},{\"iRefType\":2,\"mAAIDBaseCurrency\":3}]").Data;
+            Assert.Equal(10m, objData.GetType().GetProperty("decAAID").GetValue(objData, null));
+        }
+
+        // A note's invoice number left empty reaches the action as null and is named as missing.
+        [Fact]
+        public void NoteWithoutInvoiceNoRefused()
+        {
+            Assert.Equal("Invoice No is mandatory", WebSession.Make(() => new GSTTriggersController()).GetCNDNReturnsLog(5, null, 4, 10m));
+        }
+
+        // A cancel request carries no transport date; its payload is still built.
+        [Fact]
+        public void CancelPayloadWithoutTransportDate()
+        {
+            string sError = string.Empty;
+            var lstHeader = new List<EWayBillHeader> { new EWayBillHeader { EWaybillNo = "331001234567", EWBReason = 2, sEWBReason = "Order cancelled" } };
+            string sJSON = WebSession.Make(() => new GSTTriggersController()).EWayBillAPIJSON(1, 1, "1", 0, lstHeader, (int)EWayBillAPIs.CANEWB, new Focus.Common.DataStructs.IdNamePair(), ref sError);
+            Assert.Contains("\"ewbNo\":331001234567", sJSON);
+        }
+
         // The voucher mapping's tax rate captions are read only for a company with GST preferences;
         // without them (no company database answers here) the answer is success false.
         [Fact]
