@@ -58,9 +58,6 @@ namespace Focus.Transactions.UI
                         // edited screen copy.
                         var iRes = await SaveData(true, false, true, false);
 
-                        if (!iRes.Saved)
-                            break;
-
                         if (iRes.Saved)
                         {
                             using (OverrideCursor ObjCr = new OverrideCursor(Cursors.Wait))
@@ -76,6 +73,8 @@ namespace Focus.Transactions.UI
                             if (!rbnTrans.IsButtonEnabled("btn_Authorize"))
                                 break;
                         }
+                        else
+                            break;
                     }
                     
                     // Pulls the current screen values into m_objTrans before anything is sent to
