@@ -241,17 +241,10 @@ namespace Focus.Transactions.UI
         {
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.XmlResolver = null;
-            try
-            {
-                MemoryStream memoryStr = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(strXML));
-                memoryStr.Flush();
-                memoryStr.Position = 0;
-                xmlDoc.Load(memoryStr);
-            }
-            catch
-            {
-                throw;
-            }
+            MemoryStream memoryStr = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(strXML));
+            memoryStr.Flush();
+            memoryStr.Position = 0;
+            xmlDoc.Load(memoryStr);
             return xmlDoc;
         }
 
