@@ -239,11 +239,9 @@ namespace DradeVel.UI
 							// Versions are compared part by part as integers, with missing parts
 							// taken as 0, so "1.2.10" is older than "1.3.1". A part that is not a
 							// number makes Convert.ToInt32 throw and ends in the catch below.
-							string newCode = patchversion.Replace(".", "");
 							string cloudpatchinfo = GetCloudPatchVersionInfo();
-							// When the cloud lookup fails, cloudpatchinfo is "0", so newCCode is 0
-							// and the comparison below never raises the update message.
-							string newCCode = cloudpatchinfo.Replace(".", "");
+							// When the cloud lookup fails, cloudpatchinfo is "0", so the
+							// comparison below never raises the update message.
 							// A zero installed version means it could not be read in a usable
 							// form, so no comparison is made.
 							if (BL_General.CompareVersions(patchversion, "0") > 0)
@@ -276,9 +274,7 @@ namespace DradeVel.UI
 						{
 							if (CheckInternetConnection())
 							{
-								string newCode1 = patchversion1.Replace(".", "");
 								string cloudpatchinfo = GetCloudPatchVersionInfo();
-								string newCCode = cloudpatchinfo.Replace(".", "");
 								if (BL_General.CompareVersions(patchversion1, "0") > 0)
 								{
 									if (BL_General.CompareVersions(patchversion1, cloudpatchinfo) < 0)

@@ -54,7 +54,6 @@ namespace NorvaRa.Controllers
 
                 // Versions are compared part by part as integers, with missing parts taken as 0.
                 // For example, local "1.0.5" is lower than live "1.0.6", so the prompt is raised.
-                string localPatchVer = AppVersion.Replace(".", "");
 
                 string url = GSTNConstants.GST_PatchVersionweb;
 
@@ -70,7 +69,6 @@ namespace NorvaRa.Controllers
                 {
 
                     string LivePatchver = data.NorvaRa;
-                    string LivePatchverfilename = LivePatchver.Replace(".", "");
 
                     // A local version of 0 never raises the prompt. If the dll is absent, the
                     // empty string makes Convert.ToInt32 throw, and the catch returns no update.
