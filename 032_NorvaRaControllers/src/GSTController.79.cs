@@ -198,11 +198,6 @@ namespace NorvaRa.Controllers
 
                     bool bAccess = objBLGen.GSTReturnsAPIAccessToken(stAuthenticationReq, ref sAccesstoken, ref serrormsg);
 
-                    if (!bAccess)
-                    {
-                        return Json(new { success = false, errormessage = serrormsg });
-                    }
-
                     if (bAccess)
                     {
                         // A successful call that returns no token means the user must supply a
@@ -241,6 +236,10 @@ namespace NorvaRa.Controllers
                                 return Json(new { success = false, errormessage = serrormsg });
                             }
                         }
+                    }
+                    else
+                    {
+                        return Json(new { success = false, errormessage = serrormsg });
                     }
                 }
                 else
