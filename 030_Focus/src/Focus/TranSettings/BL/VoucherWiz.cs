@@ -100,7 +100,7 @@ namespace Focus.TranSettings.BL
             // from the socket; otherwise it is read from the database.
             if (ProngHorn.USESOCKET(iCompId) && ProngHorn.GetSocketFlag(iCompId).PreferenceEnabled == true)
             {
-                PreferenceValue = Convert.ToInt32(ProngHorn.GetPrefValueFromSocket(iCategory, iField, iCompId));
+                PreferenceValue = ProngHorn.GetPrefValueFromSocket(iCategory, iField, iCompId);
             }
             else
             {
