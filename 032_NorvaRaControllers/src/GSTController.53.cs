@@ -51,12 +51,7 @@ namespace NorvaRa.Controllers
         #region GSTR4
         public ActionResult Errorlog(string sContainsPath)
         {
-            // Only the program's exports and logs are sent: files in the temp folder, and
-            // workbooks, JSON and logs in the site's folders.
-            string sFullPath = GetPathInTempFolder(sContainsPath);
-            if (sFullPath == null && !string.IsNullOrWhiteSpace(sContainsPath) && new[] { ".xls", ".xlsx", ".csv", ".json", ".log", ".txt" }.Contains(Path.GetExtension(sContainsPath), StringComparer.OrdinalIgnoreCase)
-                && Path.GetFullPath(sContainsPath).StartsWith(AppDomain.CurrentDomain.BaseDirectory, StringComparison.OrdinalIgnoreCase))
-                sFullPath = Path.GetFullPath(sContainsPath);
+            string sFullPath = GetExportPath(sContainsPath);
             if (sFullPath != null)
             {
                 System.Threading.Thread.Sleep(100);
@@ -64,6 +59,20 @@ namespace NorvaRa.Controllers
             }
             else
                 return Content("");
+        }
+
+        /// <summary>
+        /// The full path of one of the program's exports or logs, the only files the Errorlog
+        /// actions send: a file in the temp folder, or a workbook, JSON, log or text file in the
+        /// site's folders. Null for any other path.
+        /// </summary>
+        internal static string GetExportPath(string sPath)
+        {
+            string sFullPath = GetPathInTempFolder(sPath);
+            if (sFullPath == null && !string.IsNullOrWhiteSpace(sPath) && new[] { ".xls", ".xlsx", ".csv", ".json", ".log", ".txt" }.Contains(Path.GetExtension(sPath), StringComparer.OrdinalIgnoreCase)
+                && Path.GetFullPath(sPath).StartsWith(AppDomain.CurrentDomain.BaseDirectory, StringComparison.OrdinalIgnoreCase))
+                sFullPath = Path.GetFullPath(sPath);
+            return sFullPath;
         }
         #endregion
         public ActionResult GSTR4Online(int iCompId)

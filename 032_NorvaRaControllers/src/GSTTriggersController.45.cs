@@ -70,11 +70,9 @@ namespace NorvaRa.Controllers
         }
         public ActionResult Errorlog(string sContainsPath)
         {
-            // Only the program's exports and logs are sent: files in the temp folder, and
-            // workbooks, JSON and logs in the site's folders.
-            string sFullPath = String.IsNullOrEmpty(sContainsPath) ? string.Empty : Path.GetFullPath(sContainsPath);
-            if (sFullPath.StartsWith(Path.GetFullPath(Path.GetTempPath()), StringComparison.OrdinalIgnoreCase)
-                || (sFullPath.StartsWith(AppDomain.CurrentDomain.BaseDirectory, StringComparison.OrdinalIgnoreCase) && new[] { ".xls", ".xlsx", ".csv", ".json", ".log", ".txt" }.Contains(Path.GetExtension(sFullPath), StringComparer.OrdinalIgnoreCase)))
+            // Only the program's exports and logs are sent (GSTController.GetExportPath).
+            string sFullPath = GSTController.GetExportPath(sContainsPath);
+            if (sFullPath != null)
             {
                 Thread.Sleep(1000);
                 return File(sFullPath, "application/vnd.ms-excel", Path.GetFileName(sFullPath));
