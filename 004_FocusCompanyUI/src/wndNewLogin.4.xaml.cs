@@ -43,15 +43,15 @@ namespace Focus.Company.UI
                     if (m_objCompanyList != null && m_objCompanyList.Length != 0)
                     {
                         BindDataToCompanyGrid(m_objCompanyList);
-                    }
-                    int[] iRow = new int[1];
-                    iRow[0] = m_objCompanyList.Length - 1;
-                    this.tgvCompanyList.SelectedRowIndex = iRow;
-                    string strCode = this.tgvCompanyList.GetText(iRow[0], "Code").ToString();
-                    if (strCode != null)
-                    {
-                        this.SetLanguageWiseCompany(strCode);
-                        SetRecentCompanyCombo(strCode);
+                        int[] iRow = new int[1];
+                        iRow[0] = m_objCompanyList.Length - 1;
+                        this.tgvCompanyList.SelectedRowIndex = iRow;
+                        string strCode = this.tgvCompanyList.GetText(iRow[0], "Code").ToString();
+                        if (strCode != null)
+                        {
+                            this.SetLanguageWiseCompany(strCode);
+                            SetRecentCompanyCombo(strCode);
+                        }
                     }
                 }
             }
@@ -433,7 +433,7 @@ namespace Focus.Company.UI
         }
 
         /// <summary>
-        /// Returns every link whose Link equals the given voucher type, as soon as one entry of
+        /// Returns every link whose Base equals the given voucher type, as soon as one entry of
         /// Links is not fully covered by existing paths. An entry counts as covered when its Base
         /// is some path's From and its Link is some path's To. Returns null when all entries are
         /// covered or no link matches. An empty Links array also returns null.
@@ -448,9 +448,9 @@ namespace Focus.Company.UI
                         continue;
                 }
 
-                if (objcomp.Links.Where(p => p.Link == link).Count() > 0)
+                if (objcomp.Links.Where(p => p.Base == link).Count() > 0)
                 {
-                    return objcomp.Links.Where(q => q.Link == link).ToArray();
+                    return objcomp.Links.Where(q => q.Base == link).ToArray();
                 }
             }
             return null;
@@ -458,7 +458,7 @@ namespace Focus.Company.UI
 
         /// <summary>
         /// Same rule as getRelatedBaseLink, with the From and To checks swapped. The result is
-        /// still filtered on Link equal to the given voucher type.
+        /// filtered on Link, rather than Base, equal to the given voucher type.
         /// </summary>
         private Childlink[] getRelatedLink(int link, LinkPath[] linkPathExist, LinkCompany objcomp)
         {
