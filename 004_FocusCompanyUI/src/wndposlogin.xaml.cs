@@ -200,11 +200,19 @@ namespace Focus.Company.UI
             // The flag is the value "Reindex" under HKLM\Software\Focus. When the key is missing
             // from the default registry view, the 32-bit view is tried.
             string RegistryPath = @"Software\Focus";
-            RegistryKey regKey = Registry.LocalMachine.OpenSubKey(RegistryPath, true);
-            if (regKey == null)
+            RegistryKey regKey = null;
+            try
             {
-                regKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
-                regKey = regKey.OpenSubKey(RegistryPath, false);
+                regKey = Registry.LocalMachine.OpenSubKey(RegistryPath, true);
+                if (regKey == null)
+                {
+                    regKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
+                    regKey = regKey.OpenSubKey(RegistryPath, true);
+                }
+            }
+            catch (System.Security.SecurityException)
+            {
+                regKey = null;
             }
 
             if (regKey != null)
@@ -308,7 +316,7 @@ namespace Focus.Company.UI
                 Application.Current.Properties["SessionId"] = objUserStatus.SessionId;
 
 
-                if (objUserStatus.Status != LoginStatus.Success)
+                if (objUserStatus.Status != LoginStatus.Success && objUserStatus.Status != LoginStatus.ChangePassword)
                 {
                     FMessageBox.Show(GlobalPref.GetResourceValueResx("msgUsernotFound"), Title, MessageBoxButton.OK, MessageBoxImage.Error);
                     return;
@@ -368,11 +376,11 @@ namespace Focus.Company.UI
                     // run on null.
                     m_arrAllRecentCompanies = m_arrAllRecentCompanies.Where(p => p.RememberMe != null).ToList();
                     // When a remembered entry for this login abbreviation matches the selected
-                    // company code, the first entry remembered for that abbreviation becomes the
-                    // current company. Its names are then used for CompName and the status bar.
+                    // company code, that matching entry becomes the current company. Its names
+                    // are then used for CompName and the status bar.
                     if (m_arrAllRecentCompanies.Where(p => p.RememberMe.ToUpper() == objUserStatus.strLoginAbbr.ToUpper() && p.CompanyCode == m_objRecentCompanyList.CompanyCode).Count() > 0)
                     {
-                        m_objRecentCompanyList = m_arrAllRecentCompanies.Where(p => p.RememberMe.ToUpper() == objUserStatus.strLoginAbbr.ToUpper()).First();
+                        m_objRecentCompanyList = m_arrAllRecentCompanies.Where(p => p.RememberMe.ToUpper() == objUserStatus.strLoginAbbr.ToUpper() && p.CompanyCode == m_objRecentCompanyList.CompanyCode).First();
                     }
                     Application.Current.Properties["CompName"] = m_objRecentCompanyList.CompanyName;
 
