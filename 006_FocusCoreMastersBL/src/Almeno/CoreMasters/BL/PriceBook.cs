@@ -118,14 +118,16 @@ namespace Focus.CoreMasters.BL
                             ISNULL({0}.iLocationId, 0) as LocationId,ISNULL({0}.bEditedFrom, 0) as EditedFrom,ISNULL({0}.iCreatedDate, 0) as CreatedDate,
                             ISNULL({0}.iModifiedDate, 0) as ModifiedDate,ISNULL({0}.iSyncReceivedDate,0) as SyncReceivedDate,
                             ISNULL({0}.iEditingLocation,0) as EditingLocation,ISNULL(iCreatedBy,0) as CreatedBy,ISNULL(iModifiedBy,0) as ModifiedBy
-                            from {0} With (ReadUncommitted) where 0=0", strDetails, strAccountName);
+                            from {0} With (ReadUncommitted) where 0=0 and {0}.iPriceBookId = @iPriceBookId", strDetails, strAccountName);
 
                         if (logFlag)
                         {
                             FConvert.LogFile(string.Format("PriceBookDetailedLog_{1}_{0}.txt", iLastSentDateTime, iToLocationId), strSQLQuery);
                         }
 
-                        using (IDataReader objDataReader = m_objDB.ExecuteReader(CommandType.Text, strSQLQuery))
+                        DbCommand objDetailsCmd = m_objDB.GetSqlStringCommand(strSQLQuery);
+                        m_objDB.AddInParameter(objDetailsCmd, "@iPriceBookId", DbType.Int32, lstPriceBookHeader[iHeaderIndex].PriceBookId);
+                        using (IDataReader objDataReader = m_objDB.ExecuteReader(objDetailsCmd))
                         {
                             // A fresh list is built for each header, so the array assigned to
                             // PBDetails is never shared between headers.
@@ -314,12 +316,13 @@ namespace Focus.CoreMasters.BL
                     // This is reached only when the header list is non-empty.
                     bIsEmpty = false;
                 }
+                if (objCon != null && objCon.State == ConnectionState.Open) { objCon.Close(); }
                 return SyncStatus;
             }
             catch (Exception ex)
             {
                 strErrorMsg = ex.Message;
-                // The connection is closed here only on failure. m_objDB opens and closes its own
+                // The connection is also closed here on failure. m_objDB opens and closes its own
                 // connections for the queries above.
                 if (objCon != null && objCon.State == ConnectionState.Open) { objCon.Close(); }
                 FConvert.LogFile("PriceBookLog.txt", string.Format("GetPriceBookDataAsXML : {0} : {1} : {2}", DateTime.Now, ex.Message, ""));
