@@ -225,7 +225,7 @@ namespace Focus.CoreMasters.BL
                        begin  
                         --checking for users in Zone master... Getting all users with Racks zone  
                         set @ZoneId=(select iZone from vmWms_Rack where iMasterId=@RackId)  
-                        if(select count(*) from tWms_TaskManager where iMasterTypeId=1001 )>0  
+                        if(select count(*) from tWms_TaskManager where iMasterTypeId=1001 and iMasterId=@ZoneId )>0  
                          begin  
                           insert into @CTE  
                           select iEmployeeId from tWms_TaskManager where iMasterTypeId=1001 and iMasterId=@ZoneId   
@@ -234,7 +234,7 @@ namespace Focus.CoreMasters.BL
                          begin  
                           --checking for users in Area master... Getting all users with Zones Area..   
                           set @AreaId=(select iArea from vmWms_Zone where iMasterId=@ZoneId)  
-                          if(select count(*) from tWms_TaskManager where iMasterTypeId=1000 )>0  
+                          if(select count(*) from tWms_TaskManager where iMasterTypeId=1000 and iMasterId=@AreaId )>0  
                            begin  
                             insert into @CTE  
                             select iEmployeeId from tWms_TaskManager where iMasterTypeId=1000 and iMasterId=@AreaId   
@@ -325,7 +325,7 @@ namespace Focus.CoreMasters.BL
 			                    begin
 				                    --checking for users in Zone master... Getting all users with Racks zone
 				                    set @ZoneId=(select iZone from vmWms_Rack where iMasterId=@RackId)
-				                    if(select count(*) from tWms_TaskManager where iMasterTypeId=1001 and iPickPermission =0)>0
+				                    if(select count(*) from tWms_TaskManager where iMasterTypeId=1001 and iMasterId=@ZoneId and iPickPermission =0)>0
 					                    begin
 						                    insert into @CTE
 						                    select iEmployeeId from tWms_TaskManager where iMasterTypeId=1001 and iMasterId=@ZoneId and iPickPermission =0
@@ -334,7 +334,7 @@ namespace Focus.CoreMasters.BL
 					                    begin
 						                    --checking for users in Area master... Getting all users with Zones Area.. 
 						                    set @AreaId=(select iArea from vmWms_Zone where iMasterId=@ZoneId)
-						                    if(select count(*) from tWms_TaskManager where iMasterTypeId=1000 and iPickPermission =0)>0
+						                    if(select count(*) from tWms_TaskManager where iMasterTypeId=1000 and iMasterId=@AreaId and iPickPermission =0)>0
 							                    begin
 								                    insert into @CTE
 								                    select iEmployeeId from tWms_TaskManager where iMasterTypeId=1000 and iMasterId=@AreaId and iPickPermission =0
@@ -373,7 +373,7 @@ namespace Focus.CoreMasters.BL
 			                    begin
 				                    --checking for users in Zone master... Getting all users with Racks zone
 				                    set @ZoneId=(select iZone from vmWms_Rack where iMasterId=@RackId)
-				                    if(select count(*) from tWms_TaskManager where iMasterTypeId=1001 and iPutPermission =0)>0
+				                    if(select count(*) from tWms_TaskManager where iMasterTypeId=1001 and iMasterId=@ZoneId and iPutPermission =0)>0
 					                    begin
 						                    insert into @CTE
 						                    select iEmployeeId from tWms_TaskManager where iMasterTypeId=1001 and iMasterId=@ZoneId and iPutPermission =0
@@ -382,7 +382,7 @@ namespace Focus.CoreMasters.BL
 					                    begin
 						                    --checking for users in Area master... Getting all users with all Areas..
 						                    set @AreaId=(select iArea from vmWms_Zone where iMasterId=@ZoneId)
-						                    if(select count(*) from tWms_TaskManager where iMasterTypeId=1000 and iPutPermission =0)>0
+						                    if(select count(*) from tWms_TaskManager where iMasterTypeId=1000 and iMasterId=@AreaId and iPutPermission =0)>0
 							                    begin
 								                    insert into @CTE
 								                    select iEmployeeId from tWms_TaskManager where iMasterTypeId=1000 and iMasterId=@AreaId and iPutPermission =0
