@@ -34,11 +34,10 @@ namespace Focus.CoreMasters.BL
                 cnDB = m_objDB.CreateConnection();
                 cnDB.Open();
                 dbTransaction = cnDB.BeginTransaction(IsolationLevel.ReadCommitted);
-                // The update-or-insert choice rests on this lookup. It runs on its own connection,
-                // outside the transaction just opened, and it answers true when any currency row
-                // matches either the name or the ISO code. Either match alone sends the save down
-                // the UPDATE branch.
-                bool blnAlreadyExist = CheckNameCodeExist(objCurrencyMaster.CurrencyName, objCurrencyMaster.ISOCurrencyCode);
+                // The update-or-insert choice rests on the CurrencyId the struct carries. An id
+                // above zero sends the save down the UPDATE branch for that row; otherwise a new
+                // row is inserted.
+                bool blnAlreadyExist = objCurrencyMaster.CurrencyId > 0;
                 string strQry = "";
 
 
@@ -134,7 +133,14 @@ namespace Focus.CoreMasters.BL
                 cmdDB.CommandType = CommandType.Text;
                 cmdDB.CommandText = strQry;
 
-                m_objDB.ExecuteNonQuery(cmdDB, dbTransaction);
+                if (blnAlreadyExist)
+                {
+                    m_objDB.ExecuteNonQuery(cmdDB, dbTransaction);
+                }
+                else
+                {
+                    objCurrencyMaster.CurrencyId = Convert.ToInt32(m_objDB.ExecuteScalar(cmdDB, dbTransaction));
+                }
 
                 // Commit or rollback happens only inside this branch, when the struct carries a
                 // CurrencyId above zero. Denominations are written on the same transaction. Any
@@ -160,7 +166,7 @@ namespace Focus.CoreMasters.BL
                 strErrorMsg = ex.ToString();
                 // Rollback is attempted only while the transaction still holds its connection,
                 // which is no longer the case after a commit or an earlier rollback.
-                if (dbTransaction.Connection != null)
+                if (dbTransaction != null && dbTransaction.Connection != null)
                 {
                     dbTransaction.Rollback();
                 }
@@ -169,7 +175,7 @@ namespace Focus.CoreMasters.BL
             finally
             {
                 // The connection is closed whether the save succeeded or failed.
-                if (cnDB.State != ConnectionState.Closed)
+                if (cnDB != null && cnDB.State != ConnectionState.Closed)
                 {
                     cnDB.Close();
                 }
