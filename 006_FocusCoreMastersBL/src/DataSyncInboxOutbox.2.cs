@@ -391,7 +391,7 @@ namespace Focus.CoreMasters.BL
                     {2}.dbo.tCore_Indta_{3} Ind on Ind.iBodyId = ID.iBodyId left join
                     {2}.dbo.cCore_Vouchers_{3} v on v.iVoucherType= H.iVoucherType left join
                     {2}.dbo.mCore_Product p on p.iMasterId=Ind.iProduct and p.iStatus <> 5  left join
-                    {2}.dbo.mCore_Account iCode on iCode.iMasterId= iCode and iCode.iStatus <> 5 inner join 
+                    {2}.dbo.mCore_Account iCode on iCode.iMasterId= iCode and iCode.iStatus <> 5 left join 
                     {2}.dbo.mCore_Account iBook on iBook.iMasterId= iBookNo and iBook.iStatus <> 5 
                     where I.iMapHeaderId in ({1}) and I.iCompanyId = {4}", 
                     lstYearIds[i], sHeaderIds, strMapCompanyDB, iMapCmpYearId, iMapCompanyId);
@@ -545,7 +545,7 @@ namespace Focus.CoreMasters.BL
                     ISNULL(Ind.fQuantity,0), ISNULL(Ind.mRate,0) , D.mAmount1,D.mAmount2
                     from {3}.dbo.tCore_Data_{0} D left join 
                     tCore_InboxOutbox_{0} I on I.iMapHeaderId = D.iHeaderId left join
-	                {3}.dbo.tCore_Indta_{0} Ind on Ind.iBodyId = Ind.iBodyId left join 
+	                {3}.dbo.tCore_Indta_{0} Ind on Ind.iBodyId = D.iBodyId left join 
 	                {3}.dbo.mCore_Product p on p.iMasterId = Ind.iProduct and p.iStatus <> 5 
 	                where I.iInboxOutboxId = @InboxOutboxId
                     set @MinRank = @MinRank+1
