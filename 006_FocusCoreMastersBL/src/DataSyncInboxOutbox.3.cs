@@ -434,7 +434,7 @@ namespace Focus.CoreMasters.BL
                         Date = Convert.ToInt32(objIData["Date"]),
                         Product = objIData["Product"].ToString(),
                         Quantity = Math.Abs(Convert.ToDecimal(objIData["Quantity"])),
-                        Rate = Math.Abs(Convert.ToInt32(objIData["Rate"])),
+                        Rate = Math.Abs(Convert.ToDecimal(objIData["Rate"])),
                         CreditAccount = objIData["CreditAccount"].ToString(),
                         DebitAccount = objIData["DebitAccount"].ToString(),
                         More = "more..",
