@@ -321,7 +321,7 @@ namespace Focus.CoreMasters.BL
             lstYearIds = lstYearIds.Distinct().ToList();
             try
             {
-                objDB.CreateConnection().Open();
+                using (DbConnection tConn = objDB.CreateConnection()) tConn.Open();
                 //loop on each year used to update IO as per yearId
                 for (int i = 0; i < lstYearIds.Count(); i++)
                 {
@@ -355,7 +355,7 @@ namespace Focus.CoreMasters.BL
             List<Transactions> lstTransactions = new List<Transactions>();
             try
             {
-                objDB.CreateConnection().Open();
+                using (DbConnection tConn = objDB.CreateConnection()) tConn.Open();
 
                 // Rows are marked Rejected rather than deleted.
                 string str = string.Format(@"update tCore_InboxOutbox_{2} set iStatus={0} where 
@@ -536,7 +536,8 @@ namespace Focus.CoreMasters.BL
                 Select top 1 tCore_Data_{0}.iHeaderId, tCore_Data_{0}.iCode, tCore_Data_{0}.iBookNo, ISNULL(mCore_Product.sName,''), ISNULL(fQuantity,0),
                 ISNULL(mRate,0) , mAmount1,mAmount2, @InboxOutboxId  from tCore_Data_{0} left join tCore_Indta_{0}
                 on tCore_Data_{0}.iBodyId= tCore_Indta_{0}.iBodyId left join mCore_Product
-                on mCore_Product.iMasterId = iProduct and mCore_Product.iStatus <> 5 where tCore_Data_{0}.iHeaderId =  @VoucherId AND I.iStatus <>8
+                on mCore_Product.iMasterId = iProduct and mCore_Product.iStatus <> 5 left join tCore_InboxOutbox_{0} I
+                on I.iInboxOutboxId = @InboxOutboxId where tCore_Data_{0}.iHeaderId =  @VoucherId AND I.iStatus <>8
                 set @MinRank = @MinRank+1
             end
 
