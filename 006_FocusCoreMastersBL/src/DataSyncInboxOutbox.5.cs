@@ -412,10 +412,10 @@ namespace Focus.CoreMasters.BL
                 decimal[] arrAmount = new decimal[2];
                 int iDrAc = 0;
                 int iCrAc = 0;
-                // The switch compares the whole voucher type, not its class bits, so only these
-                // exact values take the reversing branches and every other journal falls to
-                // default.
-                switch(objSrcTransaction.Header.VoucherType)
+                // The switch compares the voucher type masked with 65280, as the caller does, so
+                // only these class values take the reversing branches and every other journal
+                // falls to default.
+                switch(objSrcTransaction.Header.VoucherType & 65280)
                 {
                     case (int)VoucherClasses.JReversing:
                         if ((objMappedTransaction.Header.VoucherType & (int)VoucherClasses.ClassTypes) == (int)VoucherClasses.Credit)
