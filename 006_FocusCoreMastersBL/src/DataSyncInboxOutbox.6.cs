@@ -146,17 +146,20 @@ namespace Focus.CoreMasters.BL
                                                 objAutoMappingData.objProductMapping = new List<MasterMappingDetails>().ToArray();
                                             }
                                             lstMasterMappingList = objAutoMappingData.objProductMapping.ToList();
-                                            // The mapping is recorded with whatever CreateMaster
-                                            // returned, even -1. A -1 then also fails the check
-                                            // below with error -3.
-                                            lstMasterMappingList.Add(new MasterMappingDetails()
+                                            // The mapping is recorded only when CreateMaster
+                                            // returned a valid id. A -1 fails the check below
+                                            // with error -3.
+                                            if (iProdId > 0)
                                             {
-                                                CurrentMasterTypeId = Convert.ToInt32(MasterTypeId.Product),
-                                                CurrentMasterId = iProdId,
-                                                MappedMasterTypeId = Convert.ToInt32(MasterTypeId.Product),
-                                                MappedMasterId = iSrcProdId
-                                            });
-                                            objAutoMappingData.objProductMapping = lstMasterMappingList.ToArray();
+                                                lstMasterMappingList.Add(new MasterMappingDetails()
+                                                {
+                                                    CurrentMasterTypeId = Convert.ToInt32(MasterTypeId.Product),
+                                                    CurrentMasterId = iProdId,
+                                                    MappedMasterTypeId = Convert.ToInt32(MasterTypeId.Product),
+                                                    MappedMasterId = iSrcProdId
+                                                });
+                                                objAutoMappingData.objProductMapping = lstMasterMappingList.ToArray();
+                                            }
                                         }
 
                                     }
@@ -209,7 +212,7 @@ namespace Focus.CoreMasters.BL
                                                         objAutoMappingData.objUnitsMapping = new List<MasterMappingDetails>().ToArray();
                                                     }
                                                     List<MasterMappingDetails> lstUnitMasterMappingList = objAutoMappingData.objUnitsMapping.ToList();
-                                                    // Unlike products, a unit that fails to be created
+                                                    // As with products, a unit that fails to be created
                                                     // is not recorded in the auto-map list.
                                                     if (iMapUnitId > 0)
                                                     {
@@ -657,6 +660,8 @@ namespace Focus.CoreMasters.BL
 
                     objSQLCon = db.CreateConnection();
                     objSQLCon.Open();
+                    try
+                    {
                     objSQLTrans = objSQLCon.BeginTransaction(IsolationLevel.ReadCommitted);
 
                     var objDataSyncMapping = new DataSyncMapping();
@@ -698,6 +703,12 @@ namespace Focus.CoreMasters.BL
                             }
                         }
                         objSQLTrans.Commit();
+                        if (objSQLCon.State == ConnectionState.Open)
+                            objSQLCon.Close();
+                    }
+                    }
+                    finally
+                    {
                         if (objSQLCon.State == ConnectionState.Open)
                             objSQLCon.Close();
                     }
