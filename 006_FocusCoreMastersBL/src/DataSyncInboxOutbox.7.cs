@@ -107,7 +107,7 @@ namespace Focus.CoreMasters.BL
                                                where p.CurrDocTypeId == iTargetFATagId
                                                select p.MapDocTypeId).FirstOrDefault();
 
-                            object objSrcTagValue = objSrcTransaction.BodyData[i1].Tags.Where(p => p.ID == iSrcFATagId).Select(q => q.Tag).FirstOrDefault();
+                            object objSrcTagValue = objSrcTransaction.BodyData[i1].Tags == null ? null : objSrcTransaction.BodyData[i1].Tags.Where(p => p.ID == iSrcFATagId).Select(q => q.Tag).FirstOrDefault();
 
                             object objTagMapping = (from r in objMappingData.objTagsMapping
                                                     where r.CurrDocTypeId == iTargetFATagId
@@ -142,7 +142,7 @@ namespace Focus.CoreMasters.BL
                                                 where p.CurrDocTypeId == iTargetInvTagId
                                                 select p.MapDocTypeId).FirstOrDefault();
 
-                            object objSrcTagValue = objSrcTransaction.BodyData[i1].Tags.Where(p => p.ID == iSrcInvTagId).Select(q => q.Tag).FirstOrDefault();
+                            object objSrcTagValue = objSrcTransaction.BodyData[i1].Tags == null ? null : objSrcTransaction.BodyData[i1].Tags.Where(p => p.ID == iSrcInvTagId).Select(q => q.Tag).FirstOrDefault();
 
                             object objTagMapping = (from r in objMappingData.objTagsMapping
                                                     where r.CurrDocTypeId == iTargetInvTagId 
@@ -262,7 +262,7 @@ namespace Focus.CoreMasters.BL
                       int iFieldId=objMapTransaction.Footer[i].FieldId;
                       // Footer entries whose field is not set to post to an account have both
                       // accounts cleared in the else branch below.
-                      if (objFooterFields.Where(p => (p.iFieldId - iFooterTagsFlag) == iFieldId).FirstOrDefault().bPostToAccount)
+                      if (objFooterFields.Where(p => (p.iFieldId - iFooterTagsFlag) == iFieldId).Select(p => p.bPostToAccount).FirstOrDefault())
                         {
                             // A count above zero means this footer field is mandatory, so an
                             // unmapped account aborts the whole mapping instead of being cleared.
