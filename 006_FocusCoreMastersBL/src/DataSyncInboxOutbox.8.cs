@@ -316,14 +316,14 @@ namespace Focus.CoreMasters.BL
                                         // Line extra and header extra values are converted to
                                         // decimal. A non-numeric value throws, which ends the
                                         // whole mapping with -10.
-                                        objTmpHE = new Focus.Transactions.DataStructs.ScreenData { FieldId = iTargetFldId, Input = Convert.ToDecimal(objValue) };
+                                        objTmpHE = new Focus.Transactions.DataStructs.ScreenData { FieldId = Convert.ToInt32((Common.DataStructs.VTFIELDFLAG)(iTargetFldId - 33554432)), Input = Convert.ToDecimal(objValue) };
                                         objHFooter.Add(objTmpHE);
                                     }
                                 }
                                 else if ((iSourceFieldId & 67108864) > 0)
                                 {
                                     objValue = objSrcTransaction.HeaderExtra.Where(p => p.ID == iSourceFieldId).Select(q => q.Tag).FirstOrDefault();
-                                    objTmpHE = new Focus.Transactions.DataStructs.ScreenData { FieldId = iTargetFldId, Input = Convert.ToDecimal(objValue), Value = Convert.ToDecimal(objValue) };
+                                    objTmpHE = new Focus.Transactions.DataStructs.ScreenData { FieldId = Convert.ToInt32((Common.DataStructs.VTFIELDFLAG)(iTargetFldId - 33554432)), Input = Convert.ToDecimal(objValue), Value = Convert.ToDecimal(objValue) };
                                     objHFooter.Add(objTmpHE);
                                 }
                             }
