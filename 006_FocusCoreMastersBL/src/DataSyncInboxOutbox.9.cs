@@ -48,6 +48,7 @@ namespace Focus.CoreMasters.BL
             objDB = DatabaseWrapper.GetDatabase(iCompanyId);
 
             DbConnection conn = null;
+            IDataReader oReader = null;
             List<Transactions> lstRetHeaderVoucherDetails = new List<Transactions>();
             try
             {
@@ -74,7 +75,7 @@ namespace Focus.CoreMasters.BL
                 mCore_Account a on a.iMasterId=I.iCode and a.iStatus <> 5
                 where I.iStatus=4) D inner join 
                 mCore_Account a on a.iMasterId=D.iBookNo and a.iStatus <> 5", FConvert.GetYearId(iCompanyId));
-                IDataReader oReader = objDB.ExecuteReader(CommandType.Text, strExec);
+                oReader = objDB.ExecuteReader(CommandType.Text, strExec);
                 while (oReader.Read())
                 {
                     Transactions objTransactions = new Transactions();
@@ -100,6 +101,10 @@ namespace Focus.CoreMasters.BL
             {
                 // Any failure returns null rather than an empty array, so callers must treat null
                 // as an error and an empty array as an empty inbox.
+                if (oReader != null && !oReader.IsClosed)
+                    oReader.Close();
+                if (conn != null)
+                    conn.Close();
                 return null;
             }
         }
