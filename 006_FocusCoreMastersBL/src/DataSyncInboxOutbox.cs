@@ -31,6 +31,7 @@ namespace Focus.CoreMasters.BL
             DbConnection con = null;
             int iInboxOutBoxId = 0;
             DbTransaction trans = null;
+            bool bPostFailed = false;
 
             try
             {
@@ -66,8 +67,7 @@ namespace Focus.CoreMasters.BL
                         // Inserts a new queue row only when no row other than status 8 exists for
                         // this target company and source header. Otherwise it returns the id of
                         // the existing row, so saving the same voucher again reuses that row. The
-                        // else branch has no status filter, so it can return any matching row,
-                        // including one with status 8.
+                        // else branch skips rows with status 8, like the check above.
                         string sSql = string.Format(@"
                         if not exists (select * from tCore_InboxOutbox_{0} where iCompanyId={1} and iCurrentHeaderId={2} and iStatus <>8)
                         begin
@@ -77,7 +77,7 @@ namespace Focus.CoreMasters.BL
                         else 
                         begin
                             --select 0;
-                            select iInboxOutboxId from tCore_InboxOutbox_{0} where iCompanyId={1} and iCurrentHeaderId={2} --and iStatus={6};
+                            select iInboxOutboxId from tCore_InboxOutbox_{0} where iCompanyId={1} and iCurrentHeaderId={2} and iStatus <>8 --and iStatus={6};
                         end"
                             , FConvert.GetYearId(iCompanyId)
                             , lstInterCoSettings[i].CompanyId
@@ -98,7 +98,11 @@ namespace Focus.CoreMasters.BL
                         if (!bIsConfirmationRequired)
                         {
                             FConvert.LogFile(m_strLogFileName, "No confirmation is required for posting");
-                            PostVoucherToMapCompany(iCompanyId, iInboxOutBoxId, ref  strErrorMsg, iUserId, iLanguageId, iLogId);
+                            if (!PostVoucherToMapCompany(iCompanyId, iInboxOutBoxId, ref  strErrorMsg, iUserId, iLanguageId, iLogId))
+                            {
+                                iErrorNo = -1;
+                                bPostFailed = true;
+                            }
                         }
                         else
                         {
@@ -121,7 +125,7 @@ AlertPurpose.Acknowledgement);
                             dbCmd = objDb.GetSqlStringCommand(sAlertSql);
                             // The alert is created with an empty binary payload. The queue row is
                             // linked to the alert through iRecordId in the detail row instead.
-                            objDb.AddInParameter(dbCmd, "@biData", DbType.Binary, "");
+                            objDb.AddInParameter(dbCmd, "@biData", DbType.Binary, new byte[0]);
                             int iAlertId = Convert.ToInt32(objDb.ExecuteScalar(dbCmd, trans));
 
                             if (iAlertId > 0)
@@ -149,11 +153,11 @@ AlertPurpose.Acknowledgement);
                     }
                     catch (Exception ex)
                     {
-                        // The error is recorded and the loop continues. If a later company
-                        // succeeds, the error is not kept, because the code after the loop resets
-                        // both outputs to success.
+                        // The error is recorded and the loop continues. The error is kept even
+                        // if a later company succeeds.
                         iErrorNo = -1;
                         strErrorMsg = ex.Message;
+                        bPostFailed = true;
                         continue;
                     }
                     finally
@@ -165,10 +169,13 @@ AlertPurpose.Acknowledgement);
                     }
                 }
 
-                // This runs after every target has been tried, so per-company errors caught inside
-                // the loop never reach the caller.
-                iErrorNo = 0;
-                strErrorMsg = "";
+                // This runs after every target has been tried, and resets the outputs only when
+                // no company failed.
+                if (!bPostFailed)
+                {
+                    iErrorNo = 0;
+                    strErrorMsg = "";
+                }
             }
             catch (Exception ex)
             {
