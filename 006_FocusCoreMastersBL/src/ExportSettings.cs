@@ -533,13 +533,13 @@ namespace Focus.CoreMasters.BL
                             // the count at 0.
                             iImportedReports = objReportIdNames.Where(p => !string.IsNullOrEmpty(p.Name)).Count();
                         }
-                        if (arrExportReports.Length == iImportedReports)
+                        if (arrExportReports.Length != iImportedReports)
                         {
                             FConvert.LogFile("SyncSettingsLog.txt", string.Format("ImportFile:\t{0}\t METHOD:{1} \t INFO:{2}", strImportPath, MethodBase.GetCurrentMethod().Name, "Error Importing Reports Data"));
                         }
                         else if (objReportIdNames.Length > 0)
                         {
-                            if (iImportedReports <= 0 || iImportedReports < arrExportReports.Length)
+                            if (iImportedReports > 0 && iImportedReports == arrExportReports.Length)
                             {
                                 iImportCount += 1;
                                 FConvert.LogFile("SyncSettingsLog.txt", string.Format("ImportFile:\t{0}\t METHOD:{1} \t INFO:{2}", strImportPath, MethodBase.GetCurrentMethod().Name, "Reports Data Imported"));
