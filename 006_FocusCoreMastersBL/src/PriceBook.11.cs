@@ -73,7 +73,8 @@ namespace Focus.CoreMasters.BL
                 {
                     // Any failure in the delete or the inserts undoes both, so a screen never
                     // keeps a partly saved layout.
-                    transaction.Rollback();
+                    if (transaction != null)
+                        transaction.Rollback();
                     strRes = ex.Message;
                     return strRes;
                 }
