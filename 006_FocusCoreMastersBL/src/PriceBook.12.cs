@@ -206,6 +206,7 @@ namespace Focus.CoreMasters.BL
                         tagCode.Add(dr["TagCode"].ToString());
                     unitCode.Add(dr["UnitCode"].ToString());
                 }
+                dr.Close();
                 GetGridCustomizationFields objGetGridCustomizationFields = new GetGridCustomizationFields();
                 objGetGridCustomizationFields.iInvTag = iInvTag;
                 objGetGridCustomizationFields.bPriceBookType = bFlag;
@@ -245,11 +246,11 @@ namespace Focus.CoreMasters.BL
                     {
                         case "Val1":
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 8 : 7;
-                            // A caption applies only when the paired field (Val1 uses 8 for
-                            // buying, 7 for selling) holds non-blank text; the caption itself is
-                            // then read from the id one lower, e.g. 7 for buying or 6 for selling.
+                            // A caption applies only when the column's field (Val1 uses 8 for
+                            // buying, 7 for selling) holds non-blank text; that text is then the
+                            // caption.
                             if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId - 1).Select(p => p.Tag).First());
+                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
                             else
                                 val = "Val1";
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val1.ToArray() });
@@ -259,7 +260,7 @@ namespace Focus.CoreMasters.BL
                             // e.g. Val2 gives 10 or 9 and Val13 gives 32 or 31.
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 10 : 9;
                             if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId - 1).Select(p => p.Tag).First());
+                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
                             else
                                 val = "Val2";
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val2.ToArray() });
@@ -267,7 +268,7 @@ namespace Focus.CoreMasters.BL
                         case "Val3":
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 12 : 11;
                             if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId - 1).Select(p => p.Tag).First());
+                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
                             else
                                 val = "Val3";
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val3.ToArray() });
@@ -275,7 +276,7 @@ namespace Focus.CoreMasters.BL
                         case "Val4":
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 14 : 13;
                             if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId - 1).Select(p => p.Tag).First());
+                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
                             else
                                 val = "Val4";
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val4.ToArray() });
@@ -283,7 +284,7 @@ namespace Focus.CoreMasters.BL
                         case "Val5":
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 16 : 15;
                             if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId - 1).Select(p => p.Tag).First());
+                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
                             else
                                 val = "Val5";
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val5.ToArray() });
@@ -291,7 +292,7 @@ namespace Focus.CoreMasters.BL
                         case "Val6":
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 18 : 17;
                             if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId - 1).Select(p => p.Tag).First());
+                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
                             else
                                 val = "Val6";
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val6.ToArray() });
@@ -299,7 +300,7 @@ namespace Focus.CoreMasters.BL
                         case "Val7":
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 20 : 19;
                             if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId - 1).Select(p => p.Tag).First());
+                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
                             else
                                 val = "Val7";
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val7.ToArray() });
@@ -307,7 +308,7 @@ namespace Focus.CoreMasters.BL
                         case "Val8":
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 22 : 21;
                             if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId - 1).Select(p => p.Tag).First());
+                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
                             else
                                 val = "Val8";
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val8.ToArray() });
@@ -315,7 +316,7 @@ namespace Focus.CoreMasters.BL
                         case "Val9":
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 24 : 23;
                             if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId - 1).Select(p => p.Tag).First());
+                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
                             else
                                 val = "Val9";
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val9.ToArray() });
@@ -323,7 +324,7 @@ namespace Focus.CoreMasters.BL
                         case "Val10":
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 26 : 25;
                             if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId - 1).Select(p => p.Tag).First());
+                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
                             else
                                 val = "Val10";
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val10.ToArray() });
@@ -331,7 +332,7 @@ namespace Focus.CoreMasters.BL
                         case "Val11":
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 28 : 27;
                             if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId - 1).Select(p => p.Tag).First());
+                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
                             else
                                 val = "Val11";
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val11.ToArray() });
@@ -339,7 +340,7 @@ namespace Focus.CoreMasters.BL
                         case "Val12":
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 30 : 29;
                             if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId - 1).Select(p => p.Tag).First());
+                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
                             else
                                 val = "Val12";
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val12.ToArray() });
@@ -347,7 +348,7 @@ namespace Focus.CoreMasters.BL
                         case "Val13":
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 32 : 31;
                             if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId - 1).Select(p => p.Tag).First());
+                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
                             else
                                 val = "Val13";
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val13.ToArray() });
