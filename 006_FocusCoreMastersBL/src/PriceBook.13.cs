@@ -85,18 +85,18 @@ namespace Focus.CoreMasters.BL
                     {
                         string sFilter = objMterRights.Exclude ? "NOT IN" : "IN";
                         if (objMterRights.ID == iInvTag)
-                            sAuthorizationFilter = string.Format(" And Det.iTagId {0} (0,{1})", sFilter, objMterRights.Tag);
+                            sAuthorizationFilter += string.Format(" And Det.iTagId {0} (0,{1})", sFilter, objMterRights.Tag);
                         else if (objMterRights.ID == iAgentHeaderFieldId)
                         {
                             if (bFlag)
-                                sAuthorizationFilter = string.Format(" And Det.iVendorTagId {0} (0,{1})", sFilter, objMterRights.Tag);
+                                sAuthorizationFilter += string.Format(" And Det.iVendorTagId {0} (0,{1})", sFilter, objMterRights.Tag);
                             else
-                                sAuthorizationFilter = string.Format(" And Det.iAccountId {0} (0,{1})", sFilter, objMterRights.Tag);
+                                sAuthorizationFilter += string.Format(" And Det.iAccountId {0} (0,{1})", sFilter, objMterRights.Tag);
                         }
                         else if (objMterRights.ID == (int)TableIds.Tbl_MasterProduct)
-                            sAuthorizationFilter = string.Format(" And Det.iProductId {0} ({1})", sFilter, objMterRights.Tag);
+                            sAuthorizationFilter += string.Format(" And Det.iProductId {0} ({1})", sFilter, objMterRights.Tag);
                         else if (objMterRights.ID == (int)TableIds.Tbl_MasterUnit)
-                            sAuthorizationFilter = string.Format(" And Det.iUnit {0} ({1})", sFilter, objMterRights.Tag);
+                            sAuthorizationFilter += string.Format(" And Det.iUnit {0} ({1})", sFilter, objMterRights.Tag);
                     }
                 }
                 string sSelectQuery;
