@@ -180,7 +180,10 @@ namespace Focus.CoreMasters.BL
             m_objDB = DatabaseWrapper.GetDatabase(iCompanyID);
             // This opens a separate connection on the company database. The later reader calls do
             // not take it as a parameter.
-            m_objDB.CreateConnection().Open();
+            using (DbConnection objConnection = m_objDB.CreateConnection())
+            {
+                objConnection.Open();
+            }
             List<IdNamePair> lstPreference = new List<IdNamePair>();
             IdNamePair objIdNamePair;
             // Preference rows are read for category 16, keeping only even field ids because
@@ -375,11 +378,13 @@ namespace Focus.CoreMasters.BL
                 // authorization details exist at all, it is then marked Completed.
                 if (m_iLevel == 0)
                 {
-                    // This reads KeepUnpostedInitialStatus before the null check below. If
-                    // GetAuthorization returns null, this line throws, and the outer catch ends up
-                    // setting strError.
-                    objPriceBookAuth.Status = objmAuthorizationMasterTrans.KeepUnpostedInitialStatus;
-                    AuthorizePricebookStatus(iCompanyId, objPriceBookAuth, ref Trans, ref strError);
+                    // KeepUnpostedInitialStatus is applied only when GetAuthorization returns an
+                    // authorization.
+                    if (objmAuthorizationMasterTrans != null)
+                    {
+                        objPriceBookAuth.Status = objmAuthorizationMasterTrans.KeepUnpostedInitialStatus;
+                        AuthorizePricebookStatus(iCompanyId, objPriceBookAuth, ref Trans, ref strError);
+                    }
                     if (objmAuthorizationMasterTrans == null || objmAuthorizationMasterTrans.AuthorizationDetails == null || objmAuthorizationMasterTrans.AuthorizationDetails.Length == 0)
                     {
                         //Authorization is Approved                 
