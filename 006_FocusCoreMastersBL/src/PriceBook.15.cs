@@ -141,7 +141,7 @@ namespace Focus.CoreMasters.BL
                 // This assigns the shared m_objDB field, which UndoAuthorizationOnEditing also
                 // uses.
                 m_objDB = DatabaseWrapper.GetDatabase(iCompanyId);
-                m_objDB.CreateConnection().Open();
+                using (DbConnection objConn = m_objDB.CreateConnection()) objConn.Open();
 
                 List<IdNamePair> lstFiled = new List<IdNamePair>();
                 IdNamePair objTPair;
@@ -283,6 +283,7 @@ namespace Focus.CoreMasters.BL
                 // Every row appends exactly once to each list, so index i in every list refers to
                 // the same detail row. Adding a column means adding it here and in the field list
                 // below, to keep the lists the same length.
+                using (objPriceBookReader)
                 while (objPriceBookReader.Read())
                 {
                     strPriceBookName.Add(objPriceBookReader["sPriceBookName"].ToString());
