@@ -83,6 +83,7 @@ namespace Focus.CoreMasters.BL
                                                 .Select(p => p.Trim()));
                     // The low three bits of iType hold the action type. Bit 0x8 is read separately
                     // as the flag stored in Tag.
+                    strQuery = strQuery.Replace("UNION", string.Format(" AND (iType & 0x7) IN ({0}) UNION", strSafeFilter));
                     strQuery += string.Format(" AND (iType & 0x7) IN ({0})", strSafeFilter);
                 }
                 // Rows must come ordered by master type and then by flag. The loop below starts a
@@ -497,19 +498,19 @@ namespace Focus.CoreMasters.BL
                             // bPriceBookType is passed as 1 for buying and 0 for selling. The
                             // abbreviation goes in as the @sPBAbbr parameter, and a null is sent
                             // as an empty string.
-                            strQuery = "select dbo.fCore_GetProductRate(" + iProductId + "," + iCustomerId + "," + iTag + "," + iDate + "," + iCurrency + "," + iUnit + "," + (i = bPriceBookType ? 1 : 0) + "," + dQty + "," + iValue[j] + ",@sPBAbbr)";
+                            strQuery = "select dbo.fCore_GetProductRate(" + iProductId + "," + iCustomerId + "," + iTag + "," + iDate + "," + iCurrency + "," + iUnit + "," + (i = bPriceBookType ? 1 : 0) + "," + dQty.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + iValue[j] + ",@sPBAbbr)";
                         }
                         else if (Convert.ToInt16(iRateType) == (int)RateType.ParentWise)
                         {
-                            strQuery = "select dbo.fCore_GetRateOnCustImmediateParent(" + iProductId + "," + iCustomerId + "," + iTag + "," + iDate + "," + iCurrency + "," + iUnit + "," + (i = bPriceBookType ? 1 : 0) + "," + dQty + "," + iValue[j] + ",@sPBAbbr)";
+                            strQuery = "select dbo.fCore_GetRateOnCustImmediateParent(" + iProductId + "," + iCustomerId + "," + iTag + "," + iDate + "," + iCurrency + "," + iUnit + "," + (i = bPriceBookType ? 1 : 0) + "," + dQty.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + iValue[j] + ",@sPBAbbr)";
                         }
                         else if (Convert.ToInt16(iRateType) == (int)RateType.ClipRate)
                         {
-                            strQuery = "select dbo.fCore_GetProductRateBasedOnGroup(" + iProductId + "," + iCustomerId + "," + iTag + "," + iDate + "," + iCurrency + "," + iUnit + "," + (i = bPriceBookType ? 1 : 0) + "," + dQty + "," + iValue[j] + ",@sPBAbbr," + (tbaOrClipRate ? 1 : 0) + ")";
+                            strQuery = "select dbo.fCore_GetProductRateBasedOnGroup(" + iProductId + "," + iCustomerId + "," + iTag + "," + iDate + "," + iCurrency + "," + iUnit + "," + (i = bPriceBookType ? 1 : 0) + "," + dQty.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + iValue[j] + ",@sPBAbbr," + (tbaOrClipRate ? 1 : 0) + ")";
                         }
                         else //TBA
                         {
-                            strQuery = "select dbo.fCore_GetProductRateBasedOnGroup(" + iProductId + "," + iCustomerId + "," + iTag + "," + iDate + "," + iCurrency + "," + iUnit + "," + (i = bPriceBookType ? 1 : 0) + "," + dQty + "," + iValue[j] + ",@sPBAbbr," + (tbaOrClipRate ? 1 : 0) + ")";
+                            strQuery = "select dbo.fCore_GetProductRateBasedOnGroup(" + iProductId + "," + iCustomerId + "," + iTag + "," + iDate + "," + iCurrency + "," + iUnit + "," + (i = bPriceBookType ? 1 : 0) + "," + dQty.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + iValue[j] + ",@sPBAbbr," + (tbaOrClipRate ? 1 : 0) + ")";
                         }
                         DbCommand cmdRate = m_objDB.GetSqlStringCommand(strQuery);
                         m_objDB.AddInParameter(cmdRate, "@sPBAbbr", DbType.String, sPBAbbr ?? string.Empty);
@@ -644,7 +645,7 @@ namespace Focus.CoreMasters.BL
                 strDecimals += "0";
             }
             strDecimals += "1";
-            dRoundOffTo = Convert.ToDouble(strDecimals);
+            dRoundOffTo = iNumPlaces <= 0 ? Math.Pow(10, -iNumPlaces) : Convert.ToDouble(strDecimals);
             switch (RoundingType)
             {
                 case RoundingType.RoundUp:

@@ -331,9 +331,9 @@ namespace Focus.CoreMasters.BL
                                 if (Convert.ToBoolean(m_objDB.ExecuteScalar(CommandType.Text, query1)))
                                 {
                                     finished = true;
-                                    // dQty is formatted with the current culture, so the SQL text
-                                    // depends on the thread's number format.
-                                    query = string.Format("select dbo.fCore_GetProductRate({0},{1},{2},{3},{4},{5},{6},{7},{8})", iProductId, iAccountId, iTagId, iStartDate, iCurrency, iUnit, iPriceBookType, dQty, iIndex);
+                                    // dQty is formatted with the invariant culture, so the SQL
+                                    // text does not depend on the thread's number format.
+                                    query = string.Format("select dbo.fCore_GetProductRate({0},{1},{2},{3},{4},{5},{6},{7},{8})", iProductId, iAccountId, iTagId, iStartDate, iCurrency, iUnit, iPriceBookType, dQty.ToString(System.Globalization.CultureInfo.InvariantCulture), iIndex);
                                     retvalue = Convert.ToDecimal(m_objDB.ExecuteScalar(CommandType.Text, query));
                                     break;
                                 }
