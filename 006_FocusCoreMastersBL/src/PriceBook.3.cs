@@ -78,12 +78,12 @@ namespace Focus.CoreMasters.BL
                                                 AND (Det.fMinQty <= {9} or Det.fMinQty = 0)
                                                 AND (Det.fMaxQty >= {9} or Det.fMaxQty = 0) AND Det.bMarkDeleted = 0 
                                                 ORDER BY isnull({0},0) DESC, iStartDate DESC, Hea.iModifiedDate DESC", 
-                                                sColName, sBPDetails, sBPHeader, iProductId, iCustomerId, iTag, iDate, iCurrency, iUnit, dQty);
+                                                sColName, sBPDetails, sBPHeader, iProductId, iCustomerId, iTag, iDate, iCurrency, iUnit, dQty.ToString(System.Globalization.CultureInfo.InvariantCulture));
                                                               
 
                 // The query text is built with string.Format from the arguments. dQty is formatted
-                // with the current culture, so a culture that uses a comma as the decimal
-                // separator produces different SQL text.
+                // with the invariant culture, so the SQL text does not depend on the current
+                // culture's decimal separator.
                 System.Data.IDataReader objRead = m_objDB.ExecuteReader(System.Data.CommandType.Text, strQry);
 
                 List<PriceBookDetails> pbDet = new List<PriceBookDetails>();
@@ -118,7 +118,7 @@ namespace Focus.CoreMasters.BL
                     });
                 }
 
-                // Each row's first requested column becomes that account's rate, because rows
+                // Each row's requested columns become that account's rates, because rows
                 // arrive ordered by account id descending, then by latest start date, then by the
                 // header's latest modified date. Only the first row per account is kept, so the
                 // newest applicable price book wins for each account.
@@ -131,10 +131,11 @@ namespace Focus.CoreMasters.BL
                     // result is returned.
                     for (int ctr = 0; ctr < iValue.Length; ctr++)
                     {
-                        // The list is recreated on every pass, so it never gathers more than one
-                        // value. Codes outside 1 to 14 leave it empty, and the account is then
-                        // stored with an empty Rate array.
-                        pValue = new List<decimal>();
+                        // The list is created on the first pass and gathers one value per code.
+                        // Codes outside 1 to 14 add nothing, so the account may be stored with
+                        // an empty Rate array.
+                        if (pValue == null)
+                            pValue = new List<decimal>();
 
                         // The codes are one-based and the columns zero-based: code 1 selects fVal0
                         // and code 14 selects fVal13.
@@ -195,11 +196,10 @@ namespace Focus.CoreMasters.BL
                             pValue.Add(objPriceBook.Val13);
                         }
 
-                        // An account is added once, on the first pass through iValue for its first
-                        // row. The Rate array therefore always holds one value, the column named
-                        // by iValue[0], and later entries of iValue and later rows for the same
-                        // account are not added.
-                        if(res.Count(p => p.AccountId == objPriceBook.AccountId) <= 0)
+                        // An account is added once, on the last pass through iValue for its first
+                        // row. The Rate array therefore holds the columns named by iValue in
+                        // order, and later rows for the same account are not added.
+                        if(ctr == iValue.Length - 1 && res.Count(p => p.AccountId == objPriceBook.AccountId) <= 0)
                             res.Add(new ProductRatesAccountWise { AccountId = objPriceBook.AccountId, Rate = pValue.ToArray() });
                     }
                 }
@@ -437,7 +437,7 @@ namespace Focus.CoreMasters.BL
                                                   AND Det.iPriceBookId = Header.iPriceBookId AND Det.bMarkDeleted = 0;",
                                                    sBPDetails, sBPHeader, sColName, objDet_Filter.PriceBookId, objDet_Filter.ProductId,
                                                    objDet_Filter.AccountId, objDet_Filter.TagId, objDet_Filter.StartDate, objDet_Filter.EndDate,
-                                                   objDet_Filter.CurrencyId, objDet_Filter.UnitId, objDet_Filter.MinQty, objDet_Filter.MaxQty);     
+                                                   objDet_Filter.CurrencyId, objDet_Filter.UnitId, Convert.ToDecimal(objDet_Filter.MinQty).ToString(System.Globalization.CultureInfo.InvariantCulture), Convert.ToDecimal(objDet_Filter.MaxQty).ToString(System.Globalization.CultureInfo.InvariantCulture));     
 
                 System.Data.IDataReader objRead = m_objDB.ExecuteReader(System.Data.CommandType.Text, strQry);
                 
