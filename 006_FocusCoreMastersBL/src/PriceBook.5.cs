@@ -262,6 +262,7 @@ namespace Focus.CoreMasters.BL
                         iErrorNo = iOratorErrorNo;
                     }
                 }
+                dbConn.Close();
             }
             catch (Exception ex)
             {
@@ -512,10 +513,10 @@ namespace Focus.CoreMasters.BL
                     inStream.Close();
                     inStream.Dispose();
 
-                    // After the final, shortened chunk has been read, the temp file is removed.
+                    // After the final chunk has been read, the temp file is removed.
                     // The next call then finds no file and takes the generate branch, which writes
                     // a fresh file.
-                    if (bIsresized && File.Exists(strFilePath))
+                    if ((bIsresized || (fileSize > 0 && iOffSet == fileSize)) && File.Exists(strFilePath))
                     {
                         File.Delete(strFilePath);
                     }
@@ -538,6 +539,8 @@ namespace Focus.CoreMasters.BL
                     string strValues = string.Empty;
 
                     XmlWriter objXw = XmlWriter.Create(strFilePath);
+                    try
+                    {
                     objXw.WriteStartDocument();
                     objXw.WriteStartElement("PriceBook");
 
@@ -562,6 +565,13 @@ namespace Focus.CoreMasters.BL
                     }
 
                     objXw.WriteEndElement();
+                    }
+                    catch
+                    {
+                        objXw.Close();
+                        File.Delete(strFilePath);
+                        throw;
+                    }
                     objXw.Close();
 
                     byte[] buffer = null;
