@@ -50,7 +50,7 @@ namespace Focus.CoreMasters.BL
                 objPriceBookDetails = null;
 
                 string strFilterBP = FConvert.GetFilterString(arrAdvanceFilterQuery);
-                string strFilterIDScript = FConvert.GetFilterString(arrAdvanceFilterQuery);
+                string strFilterIDScript = string.Empty;
                 if (strFilterBP.Contains("iPriceBookId"))
                 {
                     List<AdvanceFilterQuery> lst = arrAdvanceFilterQuery.Where(p => p.Name == "iPriceBookId").ToList();
@@ -170,7 +170,7 @@ namespace Focus.CoreMasters.BL
                         strFilterBP = strFilterBP.Replace("WHERE", "and");
                         if (strFilterBP.Contains("iTagId"))
                         {
-                            strFilterBP = strFilterBP + " or iTagId = 0";
+                            strFilterBP = "and (1=1 " + strFilterBP + " or iTagId = 0)";
                         }
                     }
                     foreach (var PBH in objPriceBookHeader)
@@ -517,6 +517,13 @@ namespace Focus.CoreMasters.BL
                 }
                 FConvert.LogFile("PriceBookLog.txt", String.Format("GetPriceBookDataAsXML : {0} : {1} : {2}", DateTime.Now, ex.Message, ""));
                 return objStatus;
+            }
+            finally
+            {
+                if (objConnection != null && objConnection.State == ConnectionState.Open)
+                {
+                    objConnection.Close();
+                }
             }
         }
     }
