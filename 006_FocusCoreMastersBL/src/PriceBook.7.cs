@@ -491,7 +491,15 @@ namespace Focus.CoreMasters.BL
 
                                 // The first collection whose type is Account or Organization is
                                 // used. A mapped value of 0 drops the row.
-                                int iAccount = objReturnMessege.MasterIdCollection.SingleOrDefault(p => p.MasterTypeId == (int)MasterType.Account || p.MasterTypeId == (int)MasterType.Organization).MasterIDs.SingleOrDefault(p => p.OldMasterId == lstPriceBooks[k].PBDetails[iPriceBookDetails].AccountId).NewMasterId;
+                                int iAccount = 0;
+                                try
+                                {
+                                    iAccount = objReturnMessege.MasterIdCollection.SingleOrDefault(p => p.MasterTypeId == (int)MasterType.Account || p.MasterTypeId == (int)MasterType.Organization).MasterIDs.SingleOrDefault(p => p.OldMasterId == lstPriceBooks[k].PBDetails[iPriceBookDetails].AccountId).NewMasterId;
+                                }
+                                catch (Exception)
+                                {
+                                    iAccount = 0;
+                                }
 
                                 if (iAccount == 0)
                                 {
@@ -540,7 +548,15 @@ namespace Focus.CoreMasters.BL
                             if (lstPriceBooks[k].PBDetails[iPriceBookDetails].UnitId != 0)
                             {
 
-                                int iUnit = objReturnMessege.MasterIdCollection.SingleOrDefault(p => p.MasterTypeId == (int)MasterType.Unit).MasterIDs.SingleOrDefault(p => p.OldMasterId == lstPriceBooks[k].PBDetails[iPriceBookDetails].UnitId).NewMasterId;
+                                int iUnit = 0;
+                                try
+                                {
+                                    iUnit = objReturnMessege.MasterIdCollection.SingleOrDefault(p => p.MasterTypeId == (int)MasterType.Unit).MasterIDs.SingleOrDefault(p => p.OldMasterId == lstPriceBooks[k].PBDetails[iPriceBookDetails].UnitId).NewMasterId;
+                                }
+                                catch (Exception)
+                                {
+                                    iUnit = 0;
+                                }
 
                                 // A unit mapping to 0 drops the row. No continue is needed,
                                 // because unit is the last check.
