@@ -278,8 +278,8 @@ namespace Focus.CoreMasters.BL
                     lstProduct.Add(hierarchy);
                 }
                 // The second result set exists only when iTagId > 0 appended the tag query; with
-                // no tag, NextResult returns false and lstTag stays empty, so the search loop
-                // below never runs and the rate stays 0.
+                // no tag, NextResult returns false and one default entry (MasterId 0) is added,
+                // so rate lines with iTagId = 0 are checked.
                 if (oReader.NextResult())
                 {
                     while (oReader.Read())
@@ -298,6 +298,10 @@ namespace Focus.CoreMasters.BL
                     {
                         lstTag.Add(new TreeHeirarchy());
                     }
+                }
+                else
+                {
+                    lstTag.Add(new TreeHeirarchy());
                 }
                 oReader.Close();
                 // Both lists are reversed after the queries sort by iMasterId; the search below
@@ -435,6 +439,7 @@ namespace Focus.CoreMasters.BL
                 string tagMasterName = string.Empty;
                 string tagMasterNameQuery = string.Empty;
                 string strFromTags = "";
+                string strTagColumns = "0 TagId, '' TagName, '' TagCode";
                 // Preference field 4 in category 0 holds the tag master type; 0 or a missing row
                 // means no tag join is added.
                 string preferencequery = string.Format("select iValue  from cCore_PreferenceVal_{0} where iCategory={1} and iFieldId={2}",
@@ -448,6 +453,7 @@ namespace Focus.CoreMasters.BL
                     // The tag master is joined with iStatus <> 5, so rate lines whose tag has
                     // status 5 are left out of the page.
                     strFromTags = string.Format("INNER JOIN {0} I ON I.iMasterId = Det.iTagId AND I.iStatus <> 5", tagMasterName);
+                    strTagColumns = "I.iMasterId TagId, I.sName TagName,I.sCode TagCode";
                 }
 
                 // A search containing '*' uses it as the LIKE wildcard; otherwise the text is a
@@ -465,13 +471,13 @@ namespace Focus.CoreMasters.BL
                 // mCore_Account, so AccountId, AccountName and AccountCode come from whichever
                 // table IsSubLedger selects.
                 string strTagTable = IsSubLedger(iCompanyId, objDB) ? "mCore_SubLedger" : "mCore_Account";
-                // Paging is by ROW_NUMBER over iSequenceNumber: rows from (iPageNo - 1) *
+                // Paging is by ROW_NUMBER over iSequenceNumber: rows after (iPageNo - 1) *
                 // iRecordsPerPage, taking iRecordsPerPage. For page 2 of 10 this starts at RowNo
-                // 10, so row 10 shows on both page 1 and page 2 and page 1 holds 9 rows.
+                // 11.
                 preferencequery = string.Format(@"
                         select top {4} * from (
                         select ROW_NUMBER()  over (order by Det.iSequenceNumber) RowNo, Det.iSequenceNumber, P.iMasterId ProductId,  P.sName ProductName, P.sCode ProductCode,U.iMasterId UnitId, U.sName UnitName, 
-                        Det.fVal0 Rate, A.iMasterId AccountId, A.sName AccountName,A.sCode AccountCode, I.iMasterId TagId, I.sName TagName,I.sCode TagCode, {7} DefaultSalesUnitId
+                        Det.fVal0 Rate, A.iMasterId AccountId, A.sName AccountName,A.sCode AccountCode, {10}, {7} DefaultSalesUnitId
                         from {6} Det
                         inner join mCore_Product P on P.iMasterId = Det.iProductId
                         inner join mCore_Units U on U.iMasterId = Det.iUnit
@@ -479,7 +485,7 @@ namespace Focus.CoreMasters.BL
                         inner join {9} A on A.iMasterId = Det.{8}
                         {2}
                         where Det.bMarkDeleted =0 and iPriceBookId ={0}  and LOWER({5}) like {1}) A 
-                        where A.RowNo>={3}",
+                        where A.RowNo>{3}",
                                                         iPricebookId,
                                                         "@SearchText",
                                                         strFromTags,
@@ -489,7 +495,8 @@ namespace Focus.CoreMasters.BL
                                                         strTableName,
                                                         strUnitRow,
                                                         strTagColumn,
-                                                        strTagTable
+                                                        strTagTable,
+                                                        strTagColumns
                                                         );
                 DbCommand dbCommand = objDB.GetSqlStringCommand(preferencequery);
                 // Search text is lowered here and the column is lowered in SQL, giving a
