@@ -250,13 +250,13 @@ namespace Focus.CoreMasters.BL
                         // One comment is needed per sequence number, so the array length must
                         // match the sequence array passed below. For example, a new book with 3
                         // rows produces 3 comments and SeqNum's 3 numbers.
-                        string[] comment = new string[(IsNew) ? SeqNum.Count() : ModifiedSeqNum.Count()];
+                        string[] comment = new string[(IsNew || SeqNum.Count() > 0) ? SeqNum.Count() : ModifiedSeqNum.Count()];
                         for (int i = 0; i < comment.Length; i++)
                         {
                             comment[i] = "User login";
                         }
                         SetAuthorizationStatus((bFlag) ? PriceBookType.Buying : PriceBookType.Selling, objPriceBookHeader.PriceBookId, 1, objPriceBookHeader.iUserId, iCompanyId, 
-                            ref iErrorNo, ref strErrorMsg, comment, (IsNew) ? SeqNum.ToArray() : ModifiedSeqNum.ToArray(), String.Empty);
+                            ref iErrorNo, ref strErrorMsg, comment, (IsNew || SeqNum.Count() > 0) ? SeqNum.ToArray() : ModifiedSeqNum.ToArray(), String.Empty);
                     }
                 }
                 else
@@ -386,20 +386,20 @@ namespace Focus.CoreMasters.BL
                         // or unit (11).
                         if (objMstAccRights.ID == iInvTag)
                         {
-                            strRoleWhereCondition = string.Format(" And Det.iTagId {0} ({1})", sAccessRights, objMstAccRights.Tag);
+                            strRoleWhereCondition += string.Format(" And Det.iTagId {0} ({1})", sAccessRights, objMstAccRights.Tag);
                         }
                         else if (objMstAccRights.ID == iAccountTag)
                         {
-                            if (bFlag) strRoleWhereCondition = string.Format(" And Det.iVendorTagId {0} ({1})", sAccessRights, objMstAccRights.Tag);
-                            else strRoleWhereCondition = string.Format(" And Det.iAccountId {0} ({1})", sAccessRights, objMstAccRights.Tag);
+                            if (bFlag) strRoleWhereCondition += string.Format(" And Det.iVendorTagId {0} ({1})", sAccessRights, objMstAccRights.Tag);
+                            else strRoleWhereCondition += string.Format(" And Det.iAccountId {0} ({1})", sAccessRights, objMstAccRights.Tag);
                         }
                         else if (objMstAccRights.ID == 2) //Product/Service
                         {
-                            strRoleWhereCondition = string.Format(" And Det.iProductId {0} ({1})", sAccessRights, objMstAccRights.Tag);
+                            strRoleWhereCondition += string.Format(" And Det.iProductId {0} ({1})", sAccessRights, objMstAccRights.Tag);
                         }
                         else if (objMstAccRights.ID==11)
                         {
-                            strRoleWhereCondition = String.Format(" And Det.iUnit {0} ({1})", sAccessRights, objMstAccRights.Tag);
+                            strRoleWhereCondition += String.Format(" And Det.iUnit {0} ({1})", sAccessRights, objMstAccRights.Tag);
                         }
                     }
                 }
@@ -477,7 +477,7 @@ namespace Focus.CoreMasters.BL
                                                   AND (Det.iStartDate >= {7} or {7} = 0 or {7} is null)                                                          
                                                   AND Header.bActive = {9} AND Det.bMarkDeleted = 0 {13} ;", PriceBookDetailTable, PriceBookHeaderTable,
                 AccountTag, iPriceBookId, iProductId, iAccountId, iTagId, iStartDate, iEndDate, Convert.ToByte(bActive),
-                strTagTable, iStartRowIndex, iLaguageId, strRoleWhereCondition, iCurrencyId, groupFilter, productFilter);
+                strTagTable, iStartRowIndex, iLaguageId, strRoleWhereCondition, iCurrencyId, query + groupFilter, productFilter);
 
                 SqlCommand Cmd = new SqlCommand();
                 // A timeout of 0 lets the query run with no time limit.
