@@ -78,6 +78,21 @@ namespace Focus.CoreMasters.BL
                 // database object inside the transaction.
                 dr.Close();
 
+                // Counts are summed per stage, so every row of a stage is judged on the same totals.
+                Dictionary<int, int[]> dictStageCounts = new Dictionary<int, int[]>();
+                foreach (AutorizedCount objRow in objAuthorisedCount)
+                {
+                    if (!dictStageCounts.ContainsKey(objRow.iAuthId))
+                        dictStageCounts[objRow.iAuthId] = new int[2];
+                    dictStageCounts[objRow.iAuthId][0] += objRow.iAuthorisedCount;
+                    dictStageCounts[objRow.iAuthId][1] += objRow.iTotalCount;
+                }
+                foreach (AutorizedCount objRow in objAuthorisedCount)
+                {
+                    objRow.iAuthorisedCount = dictStageCounts[objRow.iAuthId][0];
+                    objRow.iTotalCount = dictStageCounts[objRow.iAuthId][1];
+                }
+
                 // With no pending rows, nothing is updated and no status changes.
                 if (objAuthorisedCount != null && objAuthorisedCount.Count > 0)
                 {
@@ -489,8 +504,9 @@ namespace Focus.CoreMasters.BL
                     strUsers += ",";
                 strUsers += iUserIds[i].ToString();
             }
-            // If no user ids were found, this becomes IN (), which SQL Server rejects, and the
-            // exception is not caught in this method.
+            // If no user ids were found, there is nobody to notify and an empty list is returned.
+            if (iUserIds.Count == 0)
+                return new List<IdNamePair>();
             strCmd = string.Format(@"select isnull(sEmail, '') sEmail, iUserId from mSec_Users With (ReadUncommitted) 
                                         where iUserId in ({0}) ", strUsers);
             cmd = m_objDB.GetSqlStringCommand(strCmd);
