@@ -725,8 +725,8 @@ namespace Focus.CoreMasters.BL
             {
                 dbConn = objDB.CreateConnection();
                 dbConn.Open();
-                // The transaction belongs to this first connection only; the saves below open
-                // their own connections, so rollback and commit here do not undo or cover them.
+                // The transaction belongs to this first connection; the saves below run on it,
+                // so rollback and commit here undo or cover them.
                 m_Trans = dbConn.BeginTransaction(IsolationLevel.ReadCommitted);
                 DbCommand objDBCommand = objDB.DbProviderFactory.CreateCommand();
                 objDBCommand.CommandType = CommandType.Text;
@@ -752,7 +752,7 @@ namespace Focus.CoreMasters.BL
                         objDB.AddInParameter(dbCmd, "@iFieldType", DbType.Byte, arrQuestions[i].FieldType);
                         objDB.AddParameter(dbCmd, "@iErrorNo", DbType.Int32, ParameterDirection.Output, "@iErrorNo", DataRowVersion.Current, iErrorNo);
                         objDB.AddParameter(dbCmd, "@sErrorMsg", DbType.String, 500, ParameterDirection.Output, true, 0, 0, "@sErrorMsg", DataRowVersion.Current, strErrorMsg);
-                        iQuestionId = Convert.ToInt32(objDB.ExecuteScalar(dbCmd));
+                        iQuestionId = Convert.ToInt32(objDB.ExecuteScalar(dbCmd, m_Trans));
 
                         iErrorNo = Convert.ToInt16(dbCmd.Parameters["@iErrorNo"].Value);
                         strErrorMsg = Convert.ToString(dbCmd.Parameters["@sErrorMsg"].Value);
@@ -763,7 +763,7 @@ namespace Focus.CoreMasters.BL
                             {
 
                                 dbCmd = objDB.GetStoredProcCommand("pCore_saveQuestionDetails");
-                                objDB.AddInParameter(dbCmd, "@iQuestionID", DbType.Int32, arrQuestions[i].QuestionId);
+                                objDB.AddInParameter(dbCmd, "@iQuestionID", DbType.Int32, iQuestionId);
                                 objDB.AddInParameter(dbCmd, "@iQuestionDetailID", DbType.Int32, objQuestions.lstQuestionDetails[d].QuestionDetailId);
 
                                 byte iFieldType = objQuestions.FieldType;
@@ -774,15 +774,14 @@ namespace Focus.CoreMasters.BL
                                 objDB.AddInParameter(dbCmd, "@sRemarks", DbType.String, objQuestions.lstQuestionDetails[d].Remarks);
                                 objDB.AddParameter(dbCmd, "@iErrorNo", DbType.Int32, ParameterDirection.Output, "@iErrorNo", DataRowVersion.Current, iErrorNo);
                                 objDB.AddParameter(dbCmd, "@sErrorMsg", DbType.String, 500, ParameterDirection.Output, true, 0, 0, "@sErrorMsg", DataRowVersion.Current, strErrorMsg);
-                                // Details are linked to the id from the file rather than the id
-                                // just returned by the save.
-                                if (arrQuestions[i].QuestionId != 0)
+                                // Details are linked to the id just returned by the save.
+                                if (iQuestionId != 0)
                                 {
                                     // The point filter tests the question's FieldType, not a data
                                     // type as in SaveQuestionDetails.
                                     if ((objQuestions.lstQuestionDetails[d].Points != 0) || (iFieldType == 8 || iFieldType == 9 || iFieldType == 2))
                                     {
-                                        objDB.ExecuteNonQuery(dbCmd);
+                                        objDB.ExecuteNonQuery(dbCmd, m_Trans);
                                         iErrorNo = Convert.ToInt16(dbCmd.Parameters["@iErrorNo"].Value);
                                         strErrorMsg = Convert.ToString(dbCmd.Parameters["@sErrorMsg"].Value);
                                     }
@@ -790,8 +789,8 @@ namespace Focus.CoreMasters.BL
                             }
                         }
                     }
-                    // A save that returns no positive id stops the import; earlier questions stay
-                    // saved since they ran outside the transaction.
+                    // A save that returns no positive id stops the import; earlier questions are
+                    // undone with the transaction.
                     if (iQuestionId <= 0)
                     {
                         strErrorMsg = "Error in Questionnaire ";
@@ -820,7 +819,7 @@ namespace Focus.CoreMasters.BL
                                 objDB.AddInParameter(dbCmdResult, "@sRemarks", DbType.String, objQuestions.lstQuestionResult[d].Remarks);
                                 objDB.AddParameter(dbCmdResult, "@iErrorNo", DbType.Int32, ParameterDirection.Output, "@iErrorNo", DataRowVersion.Current, iErrorNo);
                                 objDB.AddParameter(dbCmdResult, "@sErrorMsg", DbType.String, 500, ParameterDirection.Output, true, 0, 0, "@sErrorMsg", DataRowVersion.Current, strErrorMsg);
-                                objDB.ExecuteNonQuery(dbCmdResult);
+                                objDB.ExecuteNonQuery(dbCmdResult, m_Trans);
                                 iErrorNo = Convert.ToInt16(dbCmdResult.Parameters["@iErrorNo"].Value);
                                 strErrorMsg = Convert.ToString(dbCmdResult.Parameters["@sErrorMsg"].Value);
                             }
