@@ -134,8 +134,8 @@ namespace Focus.CoreMasters.BL
                    int iResult = Convert.ToInt32(m_objDB.ExecuteScalar(dbCommand,objDBTransaction));
 
                     // A new unit (id 0 or less) fails if any unit already has the pair. An
-                    // existing unit fails if the pair is missing or belongs to another id; with
-                    // UnitId 5 and a match on 7, or no match at all, it is rejected.
+                    // existing unit fails if the pair belongs to another id; with
+                    // UnitId 5 and a match on 7 it is rejected.
                     if (arrUnitMasterDs[i].UnitId <= 0)
                     {
                         if (iResult > 0)
@@ -147,7 +147,7 @@ namespace Focus.CoreMasters.BL
                             continue;
                         }
                     }
-                    else if (iResult != arrUnitMasterDs[i].UnitId)
+                    else if (iResult > 0 && iResult != arrUnitMasterDs[i].UnitId)
                     {
                         bError = true;
                         errorMsg = string.Format("Name {0} and Code {1} already Exist ", arrUnitMasterDs[i].UnitName, arrUnitMasterDs[i].UnitCode);
@@ -204,7 +204,7 @@ namespace Focus.CoreMasters.BL
                 strErrorMsg = Ex.ToString();
                 // Once bError is set the transaction has already been rolled back, so a second
                 // rollback is skipped.
-                if (!bError)
+                if (!bError && objDBTransaction != null)
                 {
                     objDBTransaction.Rollback();
                 }
