@@ -721,6 +721,7 @@ namespace Focus.CoreMasters.BL
 	                        iStatus	Tinyint,--0 Pending ,1 Snoozed,2 Authorized, 3 Abandoned
                             bType bit
                         );
+                        IF OBJECT_ID('tWMS_PackingSkid') IS NULL
                         CREATE TABLE tWMS_PackingSkid
                         (
 	                        iId int  IDENTITY(1,1) NOT NULL,
