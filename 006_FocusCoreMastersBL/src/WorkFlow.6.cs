@@ -248,7 +248,7 @@ WHERE iLinkId in (Select distinct mCore_LinkPath_{0}.iFromLinkId from mCore_Link
             int[] BaseF = allnodes.Except(Touchingnodes).ToArray();
 
             int iCount = 1;
-            while (BaseF.Length > 0)
+            while (BaseF.Length > 0 && iCount <= allnodes.Length)
             {
                 List<int> newlist = new List<int>();
                 for (int f = 0; f < BaseF.Length; f++)
