@@ -226,6 +226,8 @@ namespace Focus.CoreMasters.BL
                     }
                     catch (Exception ex)
                     {
+                        iErrorNo = -1;
+                        strErrorMsg = ex.Message;
                         con.Close();
                         cmd.Dispose();
                         objWorkFlowInfo.ErrorMessege = ex.Message;
@@ -370,9 +372,6 @@ namespace Focus.CoreMasters.BL
                                     cmd = m_db.GetSqlStringCommand(strSQl.ToString());
                                     cmd.Connection = con;
                                     cmd.Transaction = trans;
-                                    // The exported path id is kept because the stored mappings are
-                                    // looked up by it after the path id has been replaced.
-                                    int iOldPathId = objWNInfo.LinkPath[j].LinkPathId;
                                     objWNInfo.LinkPath[j].LinkPathId = iId = Convert.ToInt32(cmd.ExecuteScalar());
                                     strSQl = string.Format(@"INSERT INTO mCore_LinkPath_{0}(
                                                     iLinkPathId,iWorkFlowId,iFromLinkId,iToLinkId,iLinkValue,iLoadPendingDoc,
@@ -438,10 +437,10 @@ namespace Focus.CoreMasters.BL
                                     }
 
                                     sqlBuilder = new StringBuilder();
-                                    // Mappings come from the path whose id equals the exported id.
+                                    // Mappings come from the path's own exported mappings.
                                     // When none are found, matching field names supply a default
                                     // mapping.
-                                    MapLinkFields[] mapfields = objWNInfo.LinkPath.Where(p => p.LinkPathId == iOldPathId)?.FirstOrDefault()?.MapLinkFields;
+                                    MapLinkFields[] mapfields = objWNInfo.LinkPath[j].MapLinkFields;
                                     if (mapfields == null || mapfields.Length == 0)
                                     {
                                         VoucherWiz voucherwizard = new Focus.TranSettings.BL.VoucherWiz();
@@ -581,10 +580,10 @@ namespace Focus.CoreMasters.BL
                     if (bNamesAreEqual == true)
                     {
                         MapLinkFields objMapField = new MapLinkFields();
-                        // The ids are stored crosswise: the link-side id goes into BaseFieldId and
-                        // the base-side id into LinkFieldId.
-                        objMapField.BaseFieldId = iLinkVouFieldId;
-                        objMapField.LinkFieldId = iBaseVouFieldId;
+                        // The base-side id goes into BaseFieldId and the link-side id into
+                        // LinkFieldId.
+                        objMapField.BaseFieldId = iBaseVouFieldId;
+                        objMapField.LinkFieldId = iLinkVouFieldId;
                         objMapLnkFieldList.Add(objMapField);
                         iBaseVouFieldCnt = iBaseVouFieldCnt + 1;
 
