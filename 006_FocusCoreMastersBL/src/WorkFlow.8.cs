@@ -33,12 +33,14 @@ namespace Focus.CoreMasters.BL
                 // Each entry gets numbered parameters, so two entries give
                 // @CustomerAccountId0/@CustomerLimit0 and @CustomerAccountId1/@CustomerLimit1. All
                 // inserts share one @BankAccountId.
+                strSqlQuery = "set xact_abort on; begin tran; ";
                 for (int i = 0; i < arrPDCCustomerDiscount.Length; i++)
                 {
                     // The insert lists no column names, so the value order must match the table's
                     // column order: bank account, customer account, limit.
                     strSqlQuery += string.Format("insert into tCore_AssignPDCDiscountDetails values (@BankAccountId,@CustomerAccountId{0},@CustomerLimit{0})", i);
                 }
+                strSqlQuery += " commit tran;";
                 idbCmd = m_db.GetSqlStringCommand(strSqlQuery);
                 m_db.AddInParameter(idbCmd, "@BankAccountId", DbType.Int32, BankAccountId);
                 for (int i = 0; i < arrPDCCustomerDiscount.Length; i++)
@@ -221,7 +223,7 @@ namespace Focus.CoreMasters.BL
             // LstOrignal is the path built so far, ending with this edge.
             LstOrignal.Add(iChildId);
             // The next edges are the ones whose source is this edge's target.
-            arrData = lstFromTo.Where(p => p.ID == iChildId.Tag).ToList();
+            arrData = lstFromTo.Where(p => p.ID == iChildId.Tag && !LstOrignal.Contains(p)).ToList();
             if (arrData.Count == 0)
             {
                 // No further edge means the path is complete. It is stored, and the working path
