@@ -42,12 +42,12 @@ public partial class WorkFlow : IWorkFlow
             int iId = 0;
 
             #region ImportMasterExports
-            // CodeBase is turned into a URI path, and everything up to the last '/' gives the
+            // CodeBase is turned into an unescaped local file path, and its directory gives the
             // assembly's folder, where the XMLFiles subfolder is read from.
             Uri uri = new System.Uri(Assembly.GetExecutingAssembly().GetName().CodeBase);
             Assembly asmb = System.Reflection.Assembly.GetExecutingAssembly();
             string strfullpath = asmb.ToString();
-            string strpath = uri.AbsolutePath.Substring(0, uri.AbsolutePath.LastIndexOf('/') + 1);
+            string strpath = System.IO.Path.GetDirectoryName(uri.LocalPath) + System.IO.Path.DirectorySeparatorChar;
             strpath += @"XMLFiles/";
             WorkFlowInfo[] XmlData = (WorkFlowInfo[])XMLDeSerializer<WorkFlowInfo[]>(strpath + "WMSWorkFlowSetting" + ".xml", ref strErrorMessage);
 

@@ -338,6 +338,9 @@ begin
     End  
     Drop Table #ViewNames  
   
+	if @bFirst = 1
+		SET @sFinalQuery += 'Select 0 PendingAmt'
+
 	SET @sFinalQuery += '
 	)Data
 	RETURN @val
@@ -363,16 +366,16 @@ End", iYearId);
                 // to the caller.
                 int iDuplicateCount = 0;
 
-                // CodeBase is a URI string. Wrapping it in Uri gives a path with '/' separators,
-                // which the LastIndexOf('/') below depends on.
+                // CodeBase is a URI string. Wrapping it in Uri gives an unescaped local file path
+                // through LocalPath, which the folder lookup below depends on.
                 Uri assemblyLocation = new Uri(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
 
                 string sLocation = System.Reflection.Assembly.GetExecutingAssembly().ToString();
 
-                // The text up to and including the last '/' is the assembly's folder, so the XML
+                // The directory of the local path is the assembly's folder, so the XML
                 // file must be deployed in an XMLFiles subfolder beside the assembly.
                 // Deserialization problems are written to strErrorMessage by XMLDeSerializer.
-                WorkFlowInfo[] aWorkFlowInfo = XMLDeSerializer<WorkFlowInfo[]>(assemblyLocation.AbsolutePath.Substring(0, assemblyLocation.AbsolutePath.LastIndexOf('/') + 1) + Convert.ToString("XMLFiles/") + "WMSWorkFlowSetting.xml", ref strErrorMessage);
+                WorkFlowInfo[] aWorkFlowInfo = XMLDeSerializer<WorkFlowInfo[]>(System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(assemblyLocation.LocalPath), Convert.ToString("XMLFiles")), "WMSWorkFlowSetting.xml"), ref strErrorMessage);
                 // The same strErrorMessage is passed on, so a message left by deserialization may
                 // be overwritten or added to by the import.
                 ImportWorkFlow(aWorkFlowInfo, iCompanyId, ref iDuplicateCount, ref strErrorMessage);
