@@ -380,15 +380,16 @@ namespace Focus.CoreMasters.DataStructs
     }
 
     /// <summary>
-    /// The properties in this class carry no [DataMember], so DataContractSerializer leaves both
-    /// out even though the class is a [DataContract]. Only serializers that ignore that attribute
-    /// will write them.
+    /// The properties in this class carry [DataMember], so DataContractSerializer writes both
+    /// along with the [DataContract] class.
     /// </summary>
     [DataContract]
     [Serializable]
     public class ExportBOM
     {
+        [DataMember]
         public List<ExportBOMDetails> BOMDetails { get; set; }
+        [DataMember]
         public string MastersFromBOM { get; set; }
     }
 
