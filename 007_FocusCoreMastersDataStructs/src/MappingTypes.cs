@@ -10,11 +10,11 @@ namespace Focus.CoreMasters.DataStructs
     [DataContract]
     public enum MappingTypes
     {
-        [DataMember]
+        [EnumMember]
         FileMapping=-1,
-        [DataMember]
+        [EnumMember]
         SyncMapping=0,
-        [DataMember]
+        [EnumMember]
         Mapping=1
     }
 }
