@@ -11,11 +11,11 @@ namespace Focus.CoreMasters.DataStructs
     [DataContract]
     public enum MasterSelectionType
     {
-        [DataMember]
+        [EnumMember]
         None,
-        [DataMember]
+        [EnumMember]
         sCode,
-        [DataMember]
+        [EnumMember]
         sName
     }
 }
