@@ -10,11 +10,11 @@ namespace Focus.CoreMasters.DataStructs
     [DataContract]
     public enum PbImportFilter
     {
-        [DataMember]
+        [EnumMember]
         name,
-        [DataMember]
+        [EnumMember]
         code,
-        [DataMember]
+        [EnumMember]
         both
     }
 }
