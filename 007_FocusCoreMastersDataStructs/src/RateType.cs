@@ -10,13 +10,13 @@ namespace Focus.CoreMasters.DataStructs
     [DataContract]
     public enum RateType
     {
-        [DataMember]
+        [EnumMember]
         Default,
-        [DataMember]
+        [EnumMember]
         ImmediateGroup,
-        [DataMember]
+        [EnumMember]
         Group,
-        [DataMember]
+        [EnumMember]
         GroupCheckInEndZeroCustomer,
         // GetRates' names: the product's own rate, the customer's immediate parent's, the rate by group, and by group with the group check.
         ProductWise = Default,
@@ -24,9 +24,10 @@ namespace Focus.CoreMasters.DataStructs
         ClipRate = Group,
         ParentGroupWise = GroupCheckInEndZeroCustomer,
         // 008's StockReconciliation: the purchase price a product is valued at; numbered on.
-        [DataMember]
+        [EnumMember]
         PurchasePrice = GroupCheckInEndZeroCustomer + 1,
         // the voucher entry screen's names; no source gives their numbers: numbered on
+        [EnumMember]
         Rate = 9,
     }
 }
