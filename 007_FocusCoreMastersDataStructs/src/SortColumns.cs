@@ -11,13 +11,13 @@ namespace Focus.CoreMasters.DataStructs
     [DataContract]
     public enum SortColumns
     {
-        [DataMember]
+        [EnumMember]
         Date,
         
-        [DataMember]
+        [EnumMember]
         VoucherType,
 
-        [DataMember]
+        [EnumMember]
         VoucherNo
      }
     #endregion
