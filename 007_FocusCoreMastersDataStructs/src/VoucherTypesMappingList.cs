@@ -45,6 +45,7 @@ namespace Focus.CoreMasters.DataStructs
 
             new InterCompanyVoucherTypes{CurrVoucherTypeId=7936,MapVoucherTypeId=7936},
 
+            new InterCompanyVoucherTypes{CurrVoucherTypeId=3584,MapVoucherTypeId=3584},
             new InterCompanyVoucherTypes{CurrVoucherTypeId=3584,MapVoucherTypeId=8448},
             new InterCompanyVoucherTypes{CurrVoucherTypeId=3584,MapVoucherTypeId=3840},
             new InterCompanyVoucherTypes{CurrVoucherTypeId=3584,MapVoucherTypeId=4096},
