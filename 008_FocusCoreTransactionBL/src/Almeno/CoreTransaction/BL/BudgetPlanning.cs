@@ -193,8 +193,8 @@ namespace Focus.CoreTransaction.BL
                     {
                         sSQL = string.Format(@" Update tCore_CommittedBudget_{0} 
                                                        Set iAccountId = {1},iProduct ={2},iTag1 ={3},iTag2 ={4},iTag3 ={5},dQty ={6},dAmt={7},
-                                                                 dQtyUsed = Case when abs(dQty) < abs(dQtyUsed) then dQty else abs(dQtyUsed) end,
-                                                           dAmtUsed = Case when abs(dAmt) < abs(dAmtUsed) then dAmt else -abs(dAmtUsed) end ,
+                                                                 dQtyUsed = Case when abs({6}) < abs(dQtyUsed) then {6} else abs(dQtyUsed) end,
+                                                           dAmtUsed = Case when abs({7}) < abs(dAmtUsed) then {7} else -abs(dAmtUsed) end ,
                                                            iBaseTransId = {9},bRejected = {10}
                                                 Where  iTransId = {8}", iYearId, objBudgetInput.AccountId,
                                                         objBudgetInput.ProductId, objBudgetInput.Tag1Id, objBudgetInput.Tag2Id, objBudgetInput.Tag3Id, objBudgetInput.Qty, objBudgetInput.Amount, objBudgetInput.TransId, objBudgetInput.BaseTransId, objBudgetInput.bRejected ? 1 : 0);
