@@ -26,6 +26,7 @@ namespace Focus.CoreTransaction.BL
             {
                 try
                 {
+                    m_Trans = null;
                     cn.Open();
                     m_Trans = cn.BeginTransaction();
                     retVal = 0;
@@ -50,7 +51,7 @@ namespace Focus.CoreTransaction.BL
                         ", FConvert.GetYearId(iCompanyId), objIAssignedUsers.TransactionId, Convert.ToInt32(objIAssignedUsers.Status), strWith);
                             // Adds up the affected row counts. An id whose rows are all at status
                             // 4 or 5 adds 0.
-                            retVal = retVal + objDB.ExecuteNonQuery(CommandType.Text, strSql);
+                            retVal = retVal + objDB.ExecuteNonQuery(m_Trans, CommandType.Text, strSql);
                         }
                     }
                     m_Trans.Commit();
@@ -60,7 +61,7 @@ namespace Focus.CoreTransaction.BL
                 {
                     // Any failure rolls back the whole batch and returns -1, so the caller gets no
                     // partial count.
-                    m_Trans.Rollback();                    
+                    if (m_Trans != null) m_Trans.Rollback();                    
                     strErrorMsg = ex.ToString();                                       
                     return -1;
                 }
