@@ -122,15 +122,16 @@ namespace Focus.CoreTransaction.BL
                                            return false;
                                         }
                                         // The commit happens only when no error text is left. If a
-                                        // helper set strError but still returned true, nothing is
-                                        // committed here. Control then falls to the break, and the
-                                        // method returns true at the end.
+                                        // helper set strError but still returned true, the
+                                        // transaction is rolled back and the method returns false.
                                         if (RetVal && strError == "")
                                         {
                                             //comit the transaction
                                             m_Trans.Commit();
                                             return true;
                                         }
+                                        m_Trans.Rollback();
+                                        return false;
                                     }
                                     else
                                     {
@@ -683,9 +684,10 @@ namespace Focus.CoreTransaction.BL
                     strTable = "mCore_DBudget_Quarterly";
                 }
                 // Null quantity and value are read as 0, so Convert.ToDecimal never sees DBNull.
-                string strSql = string.Format("select iFromDate,isnull(fQuantity,0) fQuantity , isnull(fvalue,0) fvalue from {0}", strTable);
+                string strSql = string.Format("select iFromDate,isnull(fQuantity,0) fQuantity , isnull(fvalue,0) fvalue from {0} where iBudgetDetailId=@Param1", strTable);
                 DbCommand cmd = null;
                 cmd = m_objDB.GetSqlStringCommand(strSql);
+                m_objDB.AddInParameter(cmd, "@Param1", DbType.Int32, BudgetDetailId);
                 IDataReader dr = m_objDB.ExecuteReader(cmd);
                 SplitDBudget ObjSplitBudget = null;
                 while (dr.Read())
