@@ -437,7 +437,14 @@ namespace Focus.CoreTransaction.BL
                     // insert in the loop shares m_Trans, so a single rollback undoes all pairs.
                     m_dbCon.Open();
                     m_Trans = m_dbCon.BeginTransaction(IsolationLevel.ReadUncommitted);
+                    strError = string.Empty;
                     List<AuthorizationDetails> lstAuthorizationDetails = GetBudgetAuthDetails(iCompanyId, BudgetScreenType.AddEditReviseBudget, ref strError);
+                    // These two messages only mean that no authorization is set up; the pairs are
+                    // then updated directly below, so they are not errors of this save.
+                    if (strError == "Authorization not found" || strError == "Authorization Details not found")
+                    {
+                        strError = string.Empty;
+                    }
                     for (int i = 0; i < lstTransferBudgetBody.Count; i++)
                     {
                         #region From
@@ -489,7 +496,7 @@ namespace Focus.CoreTransaction.BL
                         if (iTransferBudget > 0 && iTransferBudgetTo > 0)
                         {
                             // Once any earlier step has set strError, the remaining pairs skip the
-                            // authorization path and fall into the direct status update below.
+                            // authorization path, and the whole save is rolled back after the loop.
                             if (lstAuthorizationDetails != null && lstAuthorizationDetails.Count > 0 && strError.Length == 0)
                             {
                                 if (iBudgetId > 0 && objTransferBudget != null)
@@ -547,6 +554,11 @@ namespace Focus.CoreTransaction.BL
 
                     }
 
+                    if (!string.IsNullOrEmpty(strError))
+                    {
+                        m_Trans.Rollback();
+                        return false;
+                    }
                     m_Trans.Commit();
                 }
                 return true;
