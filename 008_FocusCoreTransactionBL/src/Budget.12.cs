@@ -125,9 +125,8 @@ namespace Focus.CoreTransaction.BL
                                     {
                                         UpdateReviseBudgetStatus(iCompanyId, iReviseId, objTransferBudgetTo, ref strError);
                                     }
-                                    // The whole split list is passed in, not only the entries for
-                                    // row i.
-                                    UpdateSplitBudgetDetails(iCompanyId, lstTBSplitBudget, eBudgetFromSplitType, eBudgetToSplitType, ref strError);
+                                    // Only the split entry for row i is passed in.
+                                    UpdateSplitBudgetDetails(iCompanyId, lstTBSplitBudget != null && i < lstTBSplitBudget.Count ? new List<TBSplitBudget> { lstTBSplitBudget[i] } : null, eBudgetFromSplitType, eBudgetToSplitType, ref strError);
                                 }
                             }
                             else
@@ -160,7 +159,7 @@ namespace Focus.CoreTransaction.BL
                                 }
                                 UpdateReviseBudgetStatus(iCompanyId, iReviseId, objTransferBudgetTo, ref strError);
                             }
-                            UpdateSplitBudgetDetails(iCompanyId, lstTBSplitBudget, eBudgetFromSplitType, eBudgetToSplitType, ref strError);
+                            UpdateSplitBudgetDetails(iCompanyId, lstTBSplitBudget != null && i < lstTBSplitBudget.Count ? new List<TBSplitBudget> { lstTBSplitBudget[i] } : null, eBudgetFromSplitType, eBudgetToSplitType, ref strError);
                         }
                     }
                 }
