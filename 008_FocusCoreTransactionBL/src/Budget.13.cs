@@ -235,6 +235,8 @@ namespace Focus.CoreTransaction.BL
                         objDbCommand = m_objDB.GetSqlStringCommand(strSql);
                         objDbCommand.CommandTimeout = 0;
 
+                        if (objDbConnection != null)
+                            objDbConnection.Close();
                         objDbConnection = m_objDB.CreateConnection();
                         objDbConnection.Open();
                         // Each line gets its own connection and transaction, so lines saved
@@ -470,17 +472,24 @@ namespace Focus.CoreTransaction.BL
             catch (Exception objException)
             {
                 strErrorMsg = objException.Message;
+                if (bAuditLog == true)
+                {
+                    objSecurityLog.ActionType = AuditActionType.Error;
+                    objSecurityLog.Result = -1;
+                }
                     return null;
             }
 
             finally 
             {
                 // This runs on every exit, including a successful read, and updates the entry
-                // opened above with these values.
+                // opened above.
                 if (bAuditLog == true)
                 {
-                    objSecurityLog.ActionType = AuditActionType.Error;
-                    objSecurityLog.Result = -1;
+                    if (objSecurityLog.ActionType != AuditActionType.Error)
+                    {
+                        objSecurityLog.ActionType = AuditActionType.Success;
+                    }
                     iLogid = objUtilities.UpdateLog(objSecurityLog, iCompanyId, iLogid, m_objCalType);
                 }
             }
@@ -543,6 +552,11 @@ namespace Focus.CoreTransaction.BL
             catch (Exception objException)
             {
                 strErrorMsg = objException.Message;
+                if (bAuditLog == true)
+                {
+                    objSecurityLog.ActionType = AuditActionType.Error;
+                    objSecurityLog.Result = -1;
+                }
                 return null;
             }
 
@@ -550,8 +564,10 @@ namespace Focus.CoreTransaction.BL
             {
                 if (bAuditLog == true)
                 {
-                    objSecurityLog.ActionType = AuditActionType.Error;
-                    objSecurityLog.Result = -1;
+                    if (objSecurityLog.ActionType != AuditActionType.Error)
+                    {
+                        objSecurityLog.ActionType = AuditActionType.Success;
+                    }
                     iLogid = objUtilities.UpdateLog(objSecurityLog, iCompanyId, iLogid, m_objCalType);
                 }
             }
