@@ -44,6 +44,7 @@ namespace Focus.CoreTransaction.BL
             DbTransaction Trans = null;
             DbConnection dbConnection = null;
             int iRecordId = 0;
+            bool bSuccess = false;
 
             try 
             {
@@ -149,6 +150,7 @@ namespace Focus.CoreTransaction.BL
                     Masters::AuthorizationDetails authorizationDetail = objAuthorization.GetAuthorizationDetailsById(authorizationLevel.iAuthId, iCompanyId,  ref strError, true);
                     if (authorizationDetail == null) 
                     {
+                        Trans.Rollback();
                         return false;
                     }
 
@@ -535,8 +537,12 @@ namespace Focus.CoreTransaction.BL
                                         dReader = m_objDB.ExecuteReader(Trans, CommandType.Text, strActiveFlag);
 
                                         // If several rows match, only the last row read is kept.
-                                        // If none match, the values stay 0 or keep those of an
-                                        // earlier iteration.
+                                        // If none match, the values stay 0.
+                                        iValue = 0;
+                                        iQuantity = 0;
+                                        iCid = 0;
+                                        iRid = 0;
+                                        iSplitType = 0;
                                         while (dReader.Read())
                                         { 
                                             iValue = Convert.ToDecimal(dReader["fValue"]);
@@ -586,6 +592,7 @@ namespace Focus.CoreTransaction.BL
                     }
                 }
                 Trans.Commit();
+                bSuccess = true;
                 return true;
             }
             catch (Exception ex)
@@ -599,13 +606,17 @@ namespace Focus.CoreTransaction.BL
             }
             finally 
             {
-                // This runs on success as well as on failure, and it always records the audit
-                // entry as an error with result -1.
-                if (this.bAuditLog)
+                // This runs on success as well as on failure, and it records the audit entry as
+                // an error with result -1 when the operation did not succeed.
+                if (this.bAuditLog && !bSuccess)
                 {
                     objSecurityLog.ActionType = AuditActionType.Error;
                     objSecurityLog.Result = -1;
                     iRecordId = objUtilities.UpdateLog(objSecurityLog, iCompanyId, iRecordId, m_objCalType);
+                }
+                if (dbConnection != null)
+                {
+                    dbConnection.Close();
                 }
             }
         }
