@@ -80,8 +80,11 @@ namespace Focus.CoreTransaction.BL
                 if (m_iLevel == 0)
                 {
                     //If keep Unposted is checked then initial default status should be Unposted 
-                    objBudgetAuth.Status = (byte)objAuthorizationMasterTrans.KeepUnpostedInitialStatus;
-                    AuthorizeBudgetStatus(iCompanyId, objBudgetAuth, ref Trans, ref strError);
+                    if (objAuthorizationMasterTrans != null)
+                    {
+                        objBudgetAuth.Status = (byte)objAuthorizationMasterTrans.KeepUnpostedInitialStatus;
+                        AuthorizeBudgetStatus(iCompanyId, objBudgetAuth, ref Trans, ref strError);
+                    }
 
                     if (objAuthorizationMasterTrans == null || objAuthorizationMasterTrans.AuthorizationDetails == null || objAuthorizationMasterTrans.AuthorizationDetails.Length == 0)
                     {
@@ -157,11 +160,11 @@ namespace Focus.CoreTransaction.BL
 
 
                             // A date window counts only when at least one bound is set. If only
-                            // the start is set, lEndDate stays 0 and every created moment after
-                            // the start falls outside. So a one-sided window rejects every record.
+                            // the start is set, lEndDate stays 0 and the window has no upper
+                            // bound.
                             if (lStartDate != 0 || lEndDate != 0)
                             {
-                                if ((lCreatedDateTime < lStartDate || lCreatedDateTime > lEndDate))
+                                if ((lCreatedDateTime < lStartDate || (lEndDate != 0 && lCreatedDateTime > lEndDate)))
                                 {
                                     // Once an earlier level has matched, a level that is skipped
                                     // leaves bChkAuth false so the match is not undone. bChkAuth
