@@ -106,10 +106,13 @@ namespace Focus.CoreTransaction.BL
                 }
                 else if (objBudgetAuth.ScreenType == ReviseBudgetType.Transfer)
                     strSubject = string.Format("Transferred budget {0} requires your approval", m_strPlanName);
-            // The auth token body is built for the first recipient only, so every recipient
-            // receives the same message text.
-            string strMessage = getAuthToken(objBudgetAuth, lstUserList[0].Name, "", strHeaderTemplateMsg, iUserId, iCompanyId, (byte)objBudgetAuth.ScreenType);
-            SendEmail(objMailSettings, strMessage, lstUserList, strSubject, iTemplateId, iCompanyId, arrHeaderGroup, objBudgetAuth);
+            // The auth token body is built for each recipient, so every recipient
+            // receives a token of their own user id in their own message text.
+            foreach (IdNamePair objUser in lstUserList)
+            {
+                string strMessage = getAuthToken(objBudgetAuth, objUser.Name, "", strHeaderTemplateMsg, objUser.ID, iCompanyId, (byte)objBudgetAuth.ScreenType);
+                SendEmail(objMailSettings, strMessage, new List<IdNamePair> { objUser }, strSubject, iTemplateId, iCompanyId, arrHeaderGroup, objBudgetAuth);
+            }
 
         }
 
