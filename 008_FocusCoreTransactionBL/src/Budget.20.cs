@@ -25,6 +25,7 @@ namespace Focus.CoreTransaction.BL
             // Created before the try block so the catch can return whatever groups were gathered
             // so far.
             List<HeaderGroup> objHeaders = new List<HeaderGroup>();//collection of headerGroups that holds the template fields along with data records
+            IDataReader dRetReader = null;
             
             try
             {
@@ -143,7 +144,8 @@ namespace Focus.CoreTransaction.BL
 
                 // The first leg returns one Define Budget row (ScreenType 3) for the given
                 // revision and detail. The second leg takes revise rows, where a source leg fills
-                // the plain names and a target leg fills the To names, and groups them by budget,
+                // the plain names and a target leg fills the To names from the To row saved right
+                // after the given From row (its detail id plus 1), and groups them by budget,
                 // plan, type and validity. Each grouped row then carries both sides, because max
                 // picks the filled name over an empty string. Every leg must yield the same
                 // columns in the same order for Union All to work, which is why the tag fragments
@@ -197,13 +199,13 @@ namespace Focus.CoreTransaction.BL
                     Join mCore_Budget B with (readuncommitted) on B.iBudgetId = BR.iBudgetId
                     Join mCore_Account Account on Account.iMasterId = BD.iAccountId 
                     Join mCore_Product Product on Product.iMasterId = BD.iProductId {2} {3} {4}
-                    where BD.iReviseId = {0}
+                    where BD.iReviseId = {0} AND BD.iReviseDetailId - 1 = {1}
                 ) B
                 group by iBudgetId, sPlanName, iType, iValidFrom, iValidTo
 ", objBudgetAuth.RevisonReviseId, objBudgetAuth.DetailId, sTag1Join, sTag2Join, sTag3Join, sSelTag1Name, sSelTag2Name, sSelTag3Name, sFocusTagUnion);
                 // One row is read per union result. Each list below gains at most one item per
                 // row, keeping the field arrays aligned by row index.
-                IDataReader dRetReader = m_objDB.ExecuteReader(CommandType.Text, strQuery);
+                dRetReader = m_objDB.ExecuteReader(CommandType.Text, strQuery);
                 List<object> iBudgetId = new List<object>();
                 List<object> strPlanName = new List<object>();
                 List<object> iValidFrom = new List<object>();
@@ -376,6 +378,13 @@ namespace Focus.CoreTransaction.BL
                 // list may be empty or hold only the groups added before the error.
                 strErrorMsg = ex.Message;
                 return objHeaders;
+            }
+            finally
+            {
+                if (dRetReader != null)
+                {
+                    dRetReader.Dispose();
+                }
             }
         }
     }
