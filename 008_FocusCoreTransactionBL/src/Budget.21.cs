@@ -18,10 +18,13 @@ namespace Focus.CoreTransaction.BL
         public List<HeaderGroup> GetBudgetFieldsWithData(int iCompanyId, BudgetAuth objBudgetAuth, ref int iErrorNo, ref string strErrorMsg)
         {
             List<HeaderGroup> hGroup = new List<HeaderGroup>();
+            System.Data.IDataReader objReader = null;
+            System.Data.IDbConnection objConn = null;
             try
             {
                 string strSeqWhere = string.Empty;
                 string strSeqWhere1 = string.Empty;
+                string strSeqWhere2 = string.Empty;
 
                 string sSQL = "";
                 bool bRoundOff = false;
@@ -126,12 +129,14 @@ namespace Focus.CoreTransaction.BL
                 {
                     strSeqWhere = string.Format("AND BD.iBudgetDetailId = {0}", objBudgetAuth.DetailId);
                     strSeqWhere1 = string.Format("AND BD.iReviseDetailId = {0}", objBudgetAuth.DetailId);
+                    strSeqWhere2 = string.Format("AND BD.iReviseDetailId - 1 = {0}", objBudgetAuth.DetailId);
                 }
                 else
                 {
                     string strSafeSeqNos = GetSafeIdList(strSeqNos);
                     strSeqWhere = string.Format("AND BD.iBudgetDetailId in ({0})", strSafeSeqNos);
                     strSeqWhere1 = string.Format("AND BD.iReviseDetailId in ({0})", strSafeSeqNos);
+                    strSeqWhere2 = string.Format("AND BD.iReviseDetailId - 1 in ({0})", strSafeSeqNos);
                 }
 
 
@@ -139,14 +144,14 @@ namespace Focus.CoreTransaction.BL
                 // on the field points to a fresh company database with its own connection, which
                 // the detail query and reader below use.
                 m_objDB = DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
-                m_objDB.CreateConnection();
+                objConn = m_objDB.CreateConnection();
                 // The first branch reads the budget's own detail rows and labels them screen type
                 // 3. The second reads revise rows whose iMainBudgetConfirmId is 0 and links them
                 // to a confirmed row through their own iBudgetConfirmId. The third reads revise
-                // rows linked through iMainBudgetConfirmId. The {9} and {8} detail filters apply
-                // only to the first two branches, so the third returns every linked row of the
-                // revise id. Column order and aliases must match across all three branches for
-                // Union All.
+                // rows linked through iMainBudgetConfirmId. The {9} detail filter applies to the
+                // first branch and {8} to the second. The third takes the linked row saved right
+                // after each requested row (detail id plus 1) through {10}. Column order and
+                // aliases must match across all three branches for Union All.
                 string sSqlStr = string.Format
                     (@"
                 Select B.iBudgetId, B.sPlanName, CONVERT(varchar, dbo.IntToDate(B.iValidFrom), 103)  iValidFrom, CONVERT(varchar, dbo.IntToDate(B.iValidTo), 103) iValidTo, 
@@ -190,12 +195,12 @@ namespace Focus.CoreTransaction.BL
                 Join mSec_Users Users with (readuncommitted) on Users.iUserId = a.iCreatedby
                 Join mCore_Account Account on Account.iMasterId = BD.iAccountId 
                 Join mCore_Product Product on Product.iMasterId = BD.iProductId {2} {3} {4}
-                where BD.iReviseId = {0}"
-                , objBudgetAuth.RevisonReviseId, objBudgetAuth.DetailId, sTag1Inner1, sTag2Inner1, sTag3Inner, sTag1Select1, sTag2Select1, sTag3Select, strSeqWhere1, strSeqWhere);
+                where BD.iReviseId = {0} {10}"
+                , objBudgetAuth.RevisonReviseId, objBudgetAuth.DetailId, sTag1Inner1, sTag2Inner1, sTag3Inner, sTag1Select1, sTag2Select1, sTag3Select, strSeqWhere1, strSeqWhere, strSeqWhere2);
 
                 // The reader is read forward once and its row values are copied into the lists
                 // below.
-                System.Data.IDataReader objReader = m_objDB.ExecuteReader(CommandType.Text, sSqlStr);
+                objReader = m_objDB.ExecuteReader(CommandType.Text, sSqlStr);
 
                 List<object> BudgetId = new List<object>();
                 List<object> PlanName = new List<object>();
@@ -425,6 +430,17 @@ namespace Focus.CoreTransaction.BL
                 iErrorNo = -1;
                 strErrorMsg = ex.Message;
                 return hGroup;
+            }
+            finally
+            {
+                if (objReader != null)
+                {
+                    objReader.Dispose();
+                }
+                if (objConn != null)
+                {
+                    objConn.Dispose();
+                }
             }
         }
         #endregion
