@@ -37,6 +37,7 @@ namespace Focus.CoreTransaction.BL
             Int32 iBudgetValue = 0;
             Int32 decimalValue = 0;
             Int32 quantityDecimalValue = 0;
+            IDataReader objReader = null;
             try
             {
                 if (m_objDB == null)
@@ -184,7 +185,7 @@ namespace Focus.CoreTransaction.BL
                      objBudgetAuth.RevisonReviseId, objBudgetAuth.DetailId, strTableNameDim4Join, strTableNameDim5Join, strTableNameDim6Join,
                      strTableNameDim4Select, strTableNameDim5Select, strTableNameDim6Select, strTableNameDim4Blank, strTableNameDim5Blank, strTableNameDim6Blank);
 
-                IDataReader objReader = m_objDB.ExecuteReader(CommandType.Text, strQuery);
+                objReader = m_objDB.ExecuteReader(CommandType.Text, strQuery);
                 List<object> ListAddBudgetValues = new List<object>();
                 List<object> ListBudgetPlan = new List<object>();
                 List<object> ListValidFrom = new List<object>();
@@ -420,6 +421,10 @@ namespace Focus.CoreTransaction.BL
             }
             finally
             {
+                if (objReader != null)
+                {
+                    objReader.Dispose();
+                }
                 // Runs on the success and failure paths alike and records Success either way,
                 // updating the log row whose id was returned by the first UpdateLog call.
                 if (bAuditLog)
