@@ -144,9 +144,7 @@ namespace Focus.CoreTransaction.BL
 
                 // Adds approved budget, pre-committed, committed, spent and returned amounts into
                 // one total, each part summed with the sign it is stored with. The budget part
-                // filters on objBudgetFilter.Date directly ({8}), not on the today fallback in
-                // iDate. A filter date of 0 therefore matches only budgets whose window contains
-                // 0.
+                // filters on iDate ({8}), which includes the today fallback.
                 case DataSetType.BudgetAnaylysis:
 
                     strQuery = string.Format(@"Select IsNull(Sum(Value),0) Value From (select sum(fValue) Value from mCore_Budget a with (readuncommitted) Join 
@@ -183,7 +181,7 @@ namespace Focus.CoreTransaction.BL
                                                     tCore_Header_{0} c On c.iHeaderId = a.iHeaderId 
                                                    Where  c.iDate between {1} and {2} and IsNull(bRejected,0) = 0 and b.iAccountId ={3} and
 	                                                                    b.iProduct in ({4},0) and b.iTag1 = {5} and b.iTag2 = {6} and b.iTag3 = {7})A",
-                                               iYearId, iValidFrom, iValidTo, objBudgetFilter.AccountId, objBudgetFilter.ProductId, objBudgetFilter.Tag1, objBudgetFilter.Tag2, objBudgetFilter.Tag3, objBudgetFilter.Date);
+                                               iYearId, iValidFrom, iValidTo, objBudgetFilter.AccountId, objBudgetFilter.ProductId, objBudgetFilter.Tag1, objBudgetFilter.Tag2, objBudgetFilter.Tag3, iDate);
                     break;
             }
             return strQuery;
