@@ -190,6 +190,7 @@ namespace Focus.CoreTransaction.BL
             ReviseBudgetHomeScreen objrevisehomescreen = new ReviseBudgetHomeScreen();
             List<ReviseBudgetHomeScreen> lstRevisedetails = new List<ReviseBudgetHomeScreen>();
             int iLogRecordId = 0;
+            bool bSuccess = false;
             if (bAuditLog)
             {
                 objUtilities = new Utilities();
@@ -290,6 +291,7 @@ Where Rb.iType=2  and B.iValidFrom={0} and B.iValidTo ={1} and Rbd.iStatus<>5 an
                     lstRevisedetails.Add(objrevisehomescreen);
                 }
                 implementedRoles.Close();
+                bSuccess = true;
 
             }
             catch (Exception exc)
@@ -299,9 +301,9 @@ Where Rb.iType=2  and B.iValidFrom={0} and B.iValidTo ={1} and Rbd.iStatus<>5 an
             }
             finally
             {
-                // The finally block always logs the action again with Error and result -1, even
-                // after a successful read.
-                if (bAuditLog)
+                // When the read did not complete, the action is logged again with Error and
+                // result -1.
+                if (bAuditLog && !bSuccess)
                 {
                     objSecurityLog.ActionType = AuditActionType.Error;
                     objSecurityLog.Result = -1;
