@@ -42,6 +42,7 @@ namespace Focus.CoreTransaction.BL
 
             _AuthStatus authStatus = _AuthStatus.None;
             AuthorizationTokenData oAuthorizationTokenData = null;       
+            bool bStatusSet = false;
 
             int iErrCode = 0;
             string strErrMsg = string.Empty;
@@ -121,7 +122,8 @@ namespace Focus.CoreTransaction.BL
                                     }
                                     if (authStatus == _AuthStatus.Rejected)
                                     {
-                                        if (SetAuthorizationStatus(Convert.ToByte(authStatus), iToUserId, oAuthorizationTokenData.CompanyId, ref iErrCode, ref strErrMsg, iBudgetType, oBudgetApproveRevisionDetails, iDisplayType))
+                                        bStatusSet = SetAuthorizationStatus(Convert.ToByte(authStatus), iToUserId, oAuthorizationTokenData.CompanyId, ref iErrCode, ref strErrMsg, iBudgetType, oBudgetApproveRevisionDetails, iDisplayType);
+                                        if (bStatusSet)
                                         {
                                             msgString = @"<!DOCTYPE html>
                                                         <html>
@@ -140,7 +142,8 @@ namespace Focus.CoreTransaction.BL
                                     }
                                     else if (authStatus == _AuthStatus.Approved)
                                     {
-                                        if (SetAuthorizationStatus(Convert.ToByte(authStatus), iToUserId, oAuthorizationTokenData.CompanyId, ref iErrCode, ref strErrMsg, iBudgetType, oBudgetApproveRevisionDetails, iDisplayType))
+                                        bStatusSet = SetAuthorizationStatus(Convert.ToByte(authStatus), iToUserId, oAuthorizationTokenData.CompanyId, ref iErrCode, ref strErrMsg, iBudgetType, oBudgetApproveRevisionDetails, iDisplayType);
+                                        if (bStatusSet)
                                         {
                                             msgString = @"<!DOCTYPE html>
                                                         <html>
@@ -159,8 +162,15 @@ namespace Focus.CoreTransaction.BL
                                     }
                                 }
 
-                                strQuery = string.Format("Update cCore_BudgetAuthToken set bAuthorized = 1 WHERE iTokenId = {0}", oAuthorizationTokenData.TokenId);
-                                oDatabase.ExecuteNonQuery(CommandType.Text, strQuery);
+                                if (bStatusSet)
+                                {
+                                    strQuery = string.Format("Update cCore_BudgetAuthToken set bAuthorized = 1 WHERE iTokenId = {0}", oAuthorizationTokenData.TokenId);
+                                    oDatabase.ExecuteNonQuery(CommandType.Text, strQuery);
+                                }
+                                else if (msgString == null)
+                                {
+                                    msgString = "Invalid parameter";
+                                }
                             }
                             else
                             {
