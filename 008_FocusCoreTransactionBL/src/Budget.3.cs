@@ -47,10 +47,10 @@ namespace Focus.CoreTransaction.BL
                 // object is returned.
                 if (iBudgetId > 0)
                 {
-                    // Revisions are ordered by sRevisionNo as text, descending, so "top 1" is the
-                    // highest number only while every revision number has the same width. For
-                    // example, "9" sorts above "10".
-                    str = string.Format("select top 1 iValidFrom,iValidTo,iDate,sRevisionNo,iRevisionId from mCore_Budget\r\n                    join mCore_Budget_Revisions  on mCore_Budget_Revisions.iBudgetId=mCore_Budget.iBudgetId \r\n                    where mCore_Budget.iBudgetId={0}\r\n                    order by sRevisionNo desc", iBudgetId);
+                    // Revisions are ordered by the length of sRevisionNo first and then by its
+                    // text, descending, so "top 1" is the highest number. For example, "10" sorts
+                    // above "9".
+                    str = string.Format("select top 1 iValidFrom,iValidTo,iDate,sRevisionNo,iRevisionId from mCore_Budget\r\n                    join mCore_Budget_Revisions  on mCore_Budget_Revisions.iBudgetId=mCore_Budget.iBudgetId \r\n                    where mCore_Budget.iBudgetId={0}\r\n                    order by len(sRevisionNo) desc, sRevisionNo desc", iBudgetId);
                     objCommand = this.m_objDB.GetSqlStringCommand(str);
                     IDataReader reader = this.m_objDB.ExecuteReader(objCommand);
                     // At most one row comes back, so this loop either leaves the default object in
