@@ -524,13 +524,16 @@ namespace Focus.CoreTransaction.BL
                         m_objDB.AddInParameter(dbCommand, "@Param1", System.Data.DbType.Int32, objDefineBudget.ValidTo);
                         m_objDB.AddInParameter(dbCommand, "@Param2", System.Data.DbType.Int32, objDefineBudget.BudgetId);
                         m_objDB.ExecuteNonQuery(dbCommand, m_Trans);
-                        // Any leftover text in strErrorMsg prevents the commit, but the method
-                        // still returns true below.
-                        if (m_Trans != null && strErrorMsg.Length == 0)
+                        // Any leftover text in strErrorMsg rolls back the whole save.
+                        if (m_Trans != null && strErrorMsg.Length > 0)
                         {
-                            m_Trans.Commit();
-                            
+                            m_Trans.Rollback();
+                            return false;
                         }
+                    }
+                    if (m_Trans != null)
+                    {
+                        m_Trans.Commit();
                     }
                     return true;
                 }
