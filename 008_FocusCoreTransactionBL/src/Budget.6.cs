@@ -7,6 +7,7 @@ using System.Data.Common;
 using Focus.Transactions.DataStructs;
 using Focus.Common.DataStructs;
 using System.Linq;
+using System.Globalization;
 using Focus.TranSettings.DataStructs;
 using Focus.TranSettings.BL;
 
@@ -41,12 +42,12 @@ namespace Focus.CoreTransaction.BL
                             // reads it.
                             strCombination = string.Join(",", lst[l].Tag1.ToString(), lst[l].Tag2.ToString(), lst[l].Tag3.ToString(), lst[l].AccountId.ToString()); ;
                             // iterate this combination with whole list
-                            if (lstDetails.Where(s => s.Tag1 == lst[l].Tag1 && s.Tag2 == lst[l].Tag2 && s.Tag3 == lst[l].Tag3 && s.AccountId == lst[l].AccountId).Count() > 0)
+                            if (lstDetails.Where(s => s.Tag1 == lst[l].Tag1 && s.Tag2 == lst[l].Tag2 && s.Tag3 == lst[l].Tag3 && s.AccountId == lst[l].AccountId).Count() > 1)
                             {
                                 // Returns on the first candidate, so only the rows of one
                                 // combination are reported. The candidate row is always in
-                                // lstDetails, so this branch is taken whenever any row has
-                                // ProductId 0. string.Join uses the product text as the separator,
+                                // lstDetails, so this branch is taken only when another row shares
+                                // its combination. string.Join uses the product text as the separator,
                                 // so for product "P1" the result is "Account=>A1product=>P1Tag
                                 // 1=>...".
                                 return lstDetails.Where(s => s.Tag1 == lst[l].Tag1 && s.Tag2 == lst[l].Tag2 && s.Tag3 == lst[l].Tag3 && s.AccountId == lst[l].AccountId).ToList().Select(s => string.Join("product=>" + s.Product, "Account=>" + s.Account, "Tag 1=>" + s.Tag1Name, "Tag2=>" + s.Tag2Name, "Tag3=>" + s.Tag3Name)).ToList();
@@ -164,6 +165,7 @@ namespace Focus.CoreTransaction.BL
                 while (reader.Read())
                 {
                     objBudgetDetail = new BudgetDetails();
+                    objBudgetDetail.BudgetType = Convert.ToByte(reader["iBudgetType"]);
                     objBudgetDetail.AccountId = Convert.ToInt32(reader["iAccountId"]);
                     objBudgetDetail.ProductId = Convert.ToInt32(reader["iProductId"]);
                     objBudgetDetail.Tag1 = Convert.ToInt32(reader["iTag1"]);
@@ -208,11 +210,11 @@ namespace Focus.CoreTransaction.BL
                         }
                         if (!bIsExist)
                         {
-                            // BudgetType is never read from the database above, so it is inserted
-                            // as the default value of the property. Decimal values are formatted
-                            // with the current culture, so a comma decimal separator would break
+                            // BudgetType is read from the database above. Decimal values are
+                            // formatted with the invariant culture, so the decimal separator is
+                            // always a point in
                             // this statement.
-                            strQuery = string.Format(@"insert into mCore_Budget_Details (iRevisionId,iBudgetType,iAccountId,iProductId,iTag1,iTag2,iTag3,
+                            strQuery = string.Format(CultureInfo.InvariantCulture, @"insert into mCore_Budget_Details (iRevisionId,iBudgetType,iAccountId,iProductId,iTag1,iTag2,iTag3,
                                            fQuantity,fValue,iStatus,iSplitType,iCreatedBy,iSpillOver) values ({0},{1},{2},
                                             {3},{4},{5},{6},{7},
                                             {8},{9},{10},{11},{12})",
