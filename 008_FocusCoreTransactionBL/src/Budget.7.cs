@@ -502,13 +502,13 @@ namespace Focus.CoreTransaction.BL
                         strSQLCommand = string.Format("select iMasterId from {0} where iStatus<>5 and lower(sCode)=@sCode", sMasterTag3);
                         lstBudgetDetails[i].Tag3 = GetImportMasterId(strSQLCommand, lstBudgetDetails[i].Tag3Name.ToLower());
                     }
-                    if (lstBudgetDetails[i].Account.Length > 0)
+                    if (lstBudgetDetails[i].Account != null && lstBudgetDetails[i].Account.Length > 0)
                     {
                         strSQLCommand = @"select iMasterId from mCore_Account where iStatus<>5 and lower(sCode)=@sCode";
                         lstBudgetDetails[i].AccountId = GetImportMasterId(strSQLCommand, lstBudgetDetails[i].Account.ToLower());
                     }
 
-                    if (lstBudgetDetails[i].Product.Length > 0)
+                    if (lstBudgetDetails[i].Product != null && lstBudgetDetails[i].Product.Length > 0)
                     {
                         strSQLCommand = @"select iMasterId from mCore_Product where iStatus<>5 and lower(sCode)=@sCode";
                         lstBudgetDetails[i].ProductId = GetImportMasterId(strSQLCommand, lstBudgetDetails[i].Product.ToLower());
@@ -523,9 +523,9 @@ namespace Focus.CoreTransaction.BL
                         objReason.Append("Tag2Name is not a valid code");
                     if (sMasterTag3.Length > 0 && lstBudgetDetails[i].Tag3 == 0)
                         objReason.Append("Tag3Name is not a valid code");
-                    if (lstBudgetDetails[i].Account.Length > 0 && lstBudgetDetails[i].AccountId == 0)
+                    if (lstBudgetDetails[i].Account != null && lstBudgetDetails[i].Account.Length > 0 && lstBudgetDetails[i].AccountId == 0)
                         objReason.Append("Account is not a valid code");
-                    if (lstBudgetDetails[i].Product.Length > 0 && lstBudgetDetails[i].ProductId == 0)
+                    if (lstBudgetDetails[i].Product != null && lstBudgetDetails[i].Product.Length > 0 && lstBudgetDetails[i].ProductId == 0)
                         objReason.Append("Product is not a valid code");
                 }
 

@@ -156,14 +156,14 @@ namespace Focus.CoreTransaction.BL
 
                         lstNotFound.Add(i);
                     }
-                    else if (lstBudgetDetails[i].Account.Length > 0 && lstBudgetDetails[i].AccountId == 0)
+                    else if (lstBudgetDetails[i].Account != null && lstBudgetDetails[i].Account.Length > 0 && lstBudgetDetails[i].AccountId == 0)
                     {
                         if (IsWriteLog)
                             FConvert.LogFile("BudgetImport.log", String.Format("{0} - {1} ", "Budget-", "Account " + lstBudgetDetails[i].Account + " is not a valid code/name at row  " + i));
 
                         lstNotFound.Add(i);
                     }
-                    else if (lstBudgetDetails[i].Product.Length > 0 && lstBudgetDetails[i].ProductId == 0)
+                    else if (lstBudgetDetails[i].Product != null && lstBudgetDetails[i].Product.Length > 0 && lstBudgetDetails[i].ProductId == 0)
                     {
                         if (IsWriteLog)
                             FConvert.LogFile("BudgetImport.log", String.Format("{0} - {1} ", "Budget-", "Product " + lstBudgetDetails[i].Product + " is not a valid code/name at row " + i));
