@@ -106,7 +106,13 @@ where B.iBudgetId = {0} and A.bBudgetTypeId = {1} and R.iRevisionId = {2}", Budg
 
                 if (m_Trans != null)
                 {
-                    m_Trans.Rollback();
+                    try
+                    {
+                        m_Trans.Rollback();
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
 
                 return false;
