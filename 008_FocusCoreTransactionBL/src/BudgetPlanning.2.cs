@@ -18,6 +18,9 @@ namespace Focus.CoreTransaction.BL
 		#region Public method(s)
 		public List<BudgetPlanningDetails> GetBudgetRevisionDetail(int iRevisionId,bool bReport, int[] iArrGroupId,int iAccountingDate,int iBudgetTagId,int iCompanyId,bool bYear)
 		{
+			IDataReader dr = null;
+			IDataReader budgetPlanDetailsDataReader = null;
+			IDataReader dr1 = null;
 			try
 			{
 				// iArrGroupId[0]-Expense Acc Id , iArrGroupId[1]-Revenue Acc Id 
@@ -74,7 +77,7 @@ namespace Focus.CoreTransaction.BL
 				// A timeout of zero means the command waits without limit. This applies to this
 				// query and, through the reassignment below, to the saved-details query.
 				cmd.CommandTimeout = 0;
-				IDataReader dr = objDB.ExecuteReader(cmd);
+				dr = objDB.ExecuteReader(cmd);
 
 				while (dr.Read())
 				{
@@ -93,7 +96,7 @@ namespace Focus.CoreTransaction.BL
 
 				cmd = objDB.GetSqlStringCommand(strBudgetDetailsByRevisionIdQuery);
 				cmd.CommandTimeout = 0;
-				IDataReader budgetPlanDetailsDataReader = objDB.ExecuteReader(cmd);
+				budgetPlanDetailsDataReader = objDB.ExecuteReader(cmd);
 				List<BudgetPlanningDetails> lstBudgetDetails = new List<BudgetPlanningDetails>();
 				while (budgetPlanDetailsDataReader.Read())
 				{
@@ -145,7 +148,7 @@ namespace Focus.CoreTransaction.BL
 							// Unlike the two queries above, this per-plan command keeps the
 							// provider's default timeout.
 							cmd = objDB.GetSqlStringCommand(strSplitDetailQuery);
-							IDataReader dr1 = objDB.ExecuteReader(cmd);
+							dr1 = objDB.ExecuteReader(cmd);
 							while (dr1.Read())
 							{
 								decimal mvalue;
@@ -170,8 +173,8 @@ namespace Focus.CoreTransaction.BL
 				}
 
 				budgetPlanDetailsDataReader.Close();
-				// The readers and the connection are closed only on the success path. An exception
-				// goes straight to the catch, which returns null without closing them.
+				// On an exception the catch returns null and the finally block closes any reader
+				// that is still open.
 				cmd.Connection.Close();
 				return lstBudgetDetails;
 
@@ -185,6 +188,12 @@ namespace Focus.CoreTransaction.BL
 			}
 			finally
 			{
+				if (dr1 != null && !dr1.IsClosed)
+					dr1.Close();
+				if (budgetPlanDetailsDataReader != null && !budgetPlanDetailsDataReader.IsClosed)
+					budgetPlanDetailsDataReader.Close();
+				if (dr != null && !dr.IsClosed)
+					dr.Close();
 			}
 		}
 
@@ -356,9 +365,8 @@ namespace Focus.CoreTransaction.BL
 				sbdata.Append(string.Format(@" 0 As LastYearBudgetQty,0 As LastYearActualQty,", new object[0]));
 			}
 			// Actuals are counted only from headers that are not suspended, with iAuthStatus 1 and
-			// iDate between iStartDate and iEndDate. Because these conditions sit in the WHERE
-			// clause, accounts with no matching transactions drop out of CurrentYear and show zero
-			// through IsNull.
+			// iDate between iStartDate and iEndDate. Because CurrentYear groups with ALL, accounts
+			// with no matching transactions keep their row in CurrentYear, with zero actuals.
 			sbdata.Append(string.Format(@" IsNull(CurrentYear.ThisYearBudgetQty,0) As ThisYearBudgetQty,Isnull(CurrentYear.ThisYearActualQty,0) ThisYearActualQty,
                                                            Case When Isnull(tCore_BPTypeDetails.iType,0) =0 then 'Yearly' When Isnull(tCore_BPTypeDetails.iType,0) =1 then 'Monthly' else 'Weekly' end iType,iAccountTypeId, GetSequence.iLevel 
                                                      From  vmCore_Account left outer join 
@@ -375,7 +383,7 @@ namespace Focus.CoreTransaction.BL
                                                             ) Budget on mCore_Account.iMasterId= Budget.AccountId  
                                                             where mCore_Account.iMasterId >0 and mCore_Account.iMasterId in ({0}) 
                                                             and tCore_Header_{2}.bSuspended = 0 and tCore_Data_{2}.iAuthStatus = 1  and tCore_Header_{2}.iDate between {7} and {8}
-                                                            Group By mCore_Account.iMasterId,BPDetailsId,RevisionId,TypeId,BudgetPlanId,ThisYearBudgetQty
+                                                            Group By ALL mCore_Account.iMasterId,BPDetailsId,RevisionId,TypeId,BudgetPlanId,ThisYearBudgetQty
                                                           )CurrentYear on vmCore_Account.iMasterId =CurrentYear.AccountId left outer join ", new object[]
 			{
 				strAccountId,
@@ -390,8 +398,12 @@ namespace Focus.CoreTransaction.BL
 			}));
 			if (iYearId > 0)
 			{
-				// The previous-year block reuses iStartDate and iEndDate, which are the same date
-				// range as the current-year block.
+				// The previous-year block uses the date range one year before the current-year
+				// block.
+				Date objLastYearStart = new Date(iStartDate, this.m_objCalType);
+				Date objLastYearEnd = new Date(iStartDate, this.m_objCalType);
+				int iLastYearStartDate = Date.DateToInt((DateTime)objLastYearStart.Add(-1, DateAdd.Year));
+				int iLastYearEndDate = Date.DateToInt((DateTime)objLastYearEnd.Add(-1, DateAdd.Day));
 				sbdata.Append(string.Format(@" (Select mCore_Account.iMasterId AccountId,Isnull(ThisYearBudgetQty,0) ThisYearBudgetQty,
                                                            Isnull(BPDetailsId,0) BPDetailsId,Isnull(RevisionId,0)RevisionId,Isnull(TypeId,0) TypeId,Isnull(BudgetPlanId,0) BudgetPlanId,
                                                            {6}  left join
@@ -405,7 +417,7 @@ namespace Focus.CoreTransaction.BL
                                                             ) Budget on mCore_Account.iMasterId= Budget.AccountId  
                                                             where mCore_Account.iMasterId >0 
                                                             and tCore_Header_{3}.bSuspended = 0 and tCore_Data_{3}.iAuthStatus = 1 and tCore_Header_{3}.iDate between {7} and {8}
-                                                            Group By mCore_Account.iMasterId,BPDetailsId,RevisionId,TypeId,BudgetPlanId,ThisYearBudgetQty
+                                                            Group By ALL mCore_Account.iMasterId,BPDetailsId,RevisionId,TypeId,BudgetPlanId,ThisYearBudgetQty
                                                           )LastYear on vmCore_Account.iMasterId =LastYear.AccountId left outer join", new object[]
 				{
 					strAccountId,
@@ -415,8 +427,8 @@ namespace Focus.CoreTransaction.BL
 					(int)iReportType,
 					iBudgetTagId,
 					strLastYearTagFilter,
-					iStartDate,
-					iEndDate
+					iLastYearStartDate,
+					iLastYearEndDate
 				}));
 			}
 
