@@ -260,7 +260,7 @@ namespace Focus.CoreTransaction.BL
                                         else if (objBudgetPlan.BRevision[i].BPType[j].BudgetPlanDetailsId > 0 && objBudgetPlan.BRevision[i].BPType[j].Value <= 0)
                                         {
                                             // A value of zero or less removes the detail together
-                                            // with its monthly values.
+                                            // with its monthly and weekly values.
                                             DeleteBudgetPlanDetails(objBudgetPlan.BRevision[i].BPType[j].BudgetPlanDetailsId);
                                         }
                                         else
@@ -345,7 +345,7 @@ namespace Focus.CoreTransaction.BL
         /// Writes the split rows for one detail, selected by revision index and type index. Monthly
         /// input is stored in the monthly table as given and turned into weekly rows. Weekly input
         /// is stored in the weekly table as given and turned into monthly rows. Yearly input is
-        /// spread over both tables. Returns false when any step throws.
+        /// spread over both tables. An exception from any step is passed on to the caller.
         /// </summary>
         private bool SaveBPMonthlyAndWeeklyBudget(BudgetPlan objBP, int iMainLoopIndex, int iSubLoopIndex, int iAccountingDate, short iCalId)
         {
@@ -429,7 +429,7 @@ namespace Focus.CoreTransaction.BL
             catch (Exception ex)
             {
                 ex.ToString();
-                return false;
+                throw;
             }
 
             #endregion BulidMonthlyandWeekly
@@ -467,7 +467,7 @@ namespace Focus.CoreTransaction.BL
         private bool IsActiveRevision(string strActiveQuery, int iRevisionId)
         {
             objDB.GetSqlStringCommand(strActiveQuery);
-            int iRevisionVal = Convert.ToInt32(objDB.ExecuteScalar(CommandType.Text, strActiveQuery));
+            int iRevisionVal = Convert.ToInt32(objDB.ExecuteScalar(objTrans, CommandType.Text, strActiveQuery));
             // No row converts to 0 and passes the check.
             if (iRevisionVal > 0 && iRevisionVal != iRevisionId)
             {
@@ -498,13 +498,13 @@ namespace Focus.CoreTransaction.BL
                 "", iBudgetPlanId, iRevision, bBYear ? 1 : 0, bReport ? 1 : 0, iBudgetTagId > 0 ? iBudgetTagId : 0,
                 bActive ? 1 : 0, (bBYear ? (iYearId + 1) : iYearId));
                 objDB.GetSqlStringCommand(strSqlInsert);
-                // Returns the new revision id from @@IDENTITY, or -1 if the insert throws.
+                // Returns the new revision id from @@IDENTITY.
                 return Convert.ToInt32(objDB.ExecuteScalar(objTrans, CommandType.Text, strSqlInsert));
             }
             catch (Exception ex)
             {
                 ex.ToString();
-                return -1;
+                throw;
             }
         }
 
@@ -514,10 +514,10 @@ namespace Focus.CoreTransaction.BL
             {
                 //Check for same year or not.
 
-                string strSqlRevision = string.Format("Select iYearId from tCore_BudgetRevision where iRevision={0}", iRevision);
+                string strSqlRevision = string.Format("Select iYearId from tCore_BudgetRevision where iRevision={0} and iBudgetPlanId={1}", iRevision, iBudgetPlanId);
                 // The lookup is by revision number, not by revision id. When there is no row, the
                 // result is 0.
-                int iRevisionYearId = Convert.ToInt32(objDB.ExecuteScalar(CommandType.Text, strSqlRevision));
+                int iRevisionYearId = Convert.ToInt32(objDB.ExecuteScalar(objTrans, CommandType.Text, strSqlRevision));
                 string strSqlUpdate = "";
                 // When the stored year matches, bYear is written as 0 and the year id is kept
                 // unchanged. Otherwise the year flag and the +1 year shift apply as on insert.
@@ -555,7 +555,7 @@ namespace Focus.CoreTransaction.BL
             catch (Exception ex)
             {
                 ex.ToString();
-                return -1;
+                throw;
             }
         }
 
@@ -581,9 +581,10 @@ namespace Focus.CoreTransaction.BL
             try
             {
                 StringBuilder sbdelete = new StringBuilder();
-                // The monthly values are deleted first, so no monthly row is left pointing at a
-                // removed detail.
+                // The monthly and weekly values are deleted first, so no split row is left
+                // pointing at a removed detail.
                 sbdelete.Append(string.Format("Delete from tCore_BPMonthlyDetails where iBPDetailsId = {0};", iBPDetailsId));
+                sbdelete.Append(string.Format("Delete from tCore_BPWeeklyDetails where iBPDetailsId = {0};", iBPDetailsId));
                 sbdelete.Append(string.Format("Delete from tCore_BPTypeDetails where  iBPDetailsId = {0};", iBPDetailsId));
 
                 objDB.GetSqlStringCommand(sbdelete.ToString());
