@@ -182,7 +182,7 @@
                                                     select @iBaseTransId=iBaseTransId   from tCore_CommittedBudget_{0} with (readuncommitted)  where iTransId = {1}
                                                     delete from tCore_CommittedBudget_{0} where iTransId = {1}
                                                     select @Qty= IsNull(sum(dQty),0), @Amount= IsNull(sum(dAmt),0)  from tCore_CommittedBudget_{0} with (readuncommitted)  
-                                                    where iTransId=@iBaseTransId
+                                                    where iBaseTransId=@iBaseTransId
                                                     update tCore_PreCommittedBudget_{0} set dQtyUsed = Case When @Qty > dQty then dQty else @Qty end  ,
                                                            dAmtUsed = Case When abs(@Amount) > abs(dAmt) then dAmt else @Amount end  
                                                     where iTransId= @iBaseTransId ", iYearId, arrTransId[i]);
@@ -195,7 +195,7 @@
                                                     select @iBaseTransId=iBaseTransId   from tCore_SpentBudget_{0} with (readuncommitted)  where iTransId = {1}
                                                     delete from tCore_SpentBudget_{0} where iTransId = {1}
                                                     select @Qty= IsNull(sum(dQty),0), @Amount= IsNull(sum(dAmt),0)  from tCore_SpentBudget_{0} with (readuncommitted)  
-                                                    where iTransId=@iBaseTransId
+                                                    where iBaseTransId=@iBaseTransId
                                                     update tCore_CommittedBudget_{0} set dQtyUsed = Case When @Qty > dQty then dQty else @Qty end  ,
                                                            dAmtUsed = Case When abs(@Amount) > abs(dAmt) then dAmt else @Amount end  
                                                     where iTransId= @iBaseTransId ", iYearId, arrTransId[i]);
