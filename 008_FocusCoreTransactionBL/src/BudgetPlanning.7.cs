@@ -232,8 +232,9 @@ namespace Focus.CoreTransaction.BL
 
                     Date StartDate = new Date(Date.DateToInt(Convert.ToDateTime(null)), m_objCalType);
 
-                    // For weekly splits, StartDate becomes the first day on or after the
-                    // accounting date that falls on the week-start day. The first period then runs
+                    // For weekly splits, StartDate becomes the first day after the accounting
+                    // date that falls on the week-start day, unless the accounting date already
+                    // falls on it. The first period then runs
                     // from the accounting date up to that day. When it stays at the date built
                     // from a null DateTime, full 7-day periods are used instead.
                     if (iSplitType == 2)
@@ -251,7 +252,7 @@ namespace Focus.CoreTransaction.BL
                             }
                         }
                         else
-                            StartDate = new Date(iAccountingDate, m_objCalType);
+                            StartDate = new Date(Date.DateToInt(Convert.ToDateTime(null)), m_objCalType);
                     }
 
                     DateTime LstStartDate = (DateTime)dtAcctDate.Add(1, DateAdd.YEAR);
@@ -311,20 +312,22 @@ namespace Focus.CoreTransaction.BL
                             }
                             if (iSelectedYear < 0)
                                 iSelectedYear = Convert.ToInt16(FConvert.GetYearId(iCompanyId));
-                            // Each pass queries the actuals from dtAcctDate through PeriodEndDate,
-                            // with both ends included, so a boundary date falls into two adjacent
-                            // periods. After the first pass the sentinel is restored, so only the
+                            // Each pass queries the actuals from dtAcctDate up to but not including
+                            // PeriodEndDate, and the last period is clipped to the year end. After
+                            // the first pass the sentinel is restored, so only the
                             // first period is shortened to reach the week-start day.
                             while (dtAcctDate < LstStartDate)
                             {
                                 Date PeriodEndDate;
-                                if (StartDate != new Date(Date.DateToInt(Convert.ToDateTime(null)), m_objCalType))
+                                if (StartDate.Value != Date.DateToInt(Convert.ToDateTime(null)))
                                     PeriodEndDate = StartDate;
                                 else
                                     PeriodEndDate = iSplitType == 1 ? dtAcctDate.Add(1, DateAdd.MONTH) : (Date)dtAcctDate.Add(7, DateAdd.DAY);
+                                while (PeriodEndDate > LstStartDate)
+                                    PeriodEndDate = PeriodEndDate.Add(-1, DateAdd.DAY);
                                 strAct_Date = string.Format(@"select case when iCode={0} then abs(isnull(sum(mAmount1),0)) else abs(isnull(sum(mAmount2),0)) end as mAmount
                                     from tCore_Header_{3} inner join tCore_Data_{3} on tCore_Header_{3}.iHeaderId=tCore_Data_{3}.iHeaderId 
-                                    where (iBookNo={0} or iCode={0}) and iDate>={1} and iDate<={2} group by iCode", iAccountId, dtAcctDate.Value,
+                                    where (iBookNo={0} or iCode={0}) and iDate>={1} and iDate<{2} group by iCode", iAccountId, dtAcctDate.Value,
                                     PeriodEndDate.Value, iSelectedYear);
 
                                 indent = objDB.ExecuteScalar(CommandType.Text, strAct_Date);
@@ -352,16 +355,20 @@ namespace Focus.CoreTransaction.BL
                             break;
                         case 3:
                             Date PeriodEndDate1;
+                            if (iSelectedYear < 0)
+                                iSelectedYear = Convert.ToInt16(FConvert.GetYearId(iCompanyId));
                             while (dtAcctDate < LstStartDate)
                             {
-                                if (StartDate != null)
+                                if (StartDate != null && StartDate.Value != Date.DateToInt(Convert.ToDateTime(null)))
                                     PeriodEndDate1 = StartDate;
                                 else
                                     PeriodEndDate1 = iSplitType == 1 ? dtAcctDate.Add(1, DateAdd.MONTH) : dtAcctDate.Add(7, DateAdd.DAY);
+                                while (PeriodEndDate1 > LstStartDate)
+                                    PeriodEndDate1 = PeriodEndDate1.Add(-1, DateAdd.DAY);
                                 strAct_Date = string.Format(@"select case when iCode={0} then isnull(sum(mAmount1),0) else isnull(sum(mAmount2),0) end as mAmount
                                     from tCore_Header_{3} inner join tCore_Data_{3} on tCore_Header_{3}.iHeaderId=tCore_Data_{3}.iHeaderId 
-                                    where (iBookNo={0} or iCode={0}) and iDate>={1} and iDate<={2} group by iCode", iAccountId, dtAcctDate.Value,
-                                    PeriodEndDate1.Value, FConvert.GetYearId(iCompanyId));
+                                    where (iBookNo={0} or iCode={0}) and iDate>={1} and iDate<{2} group by iCode", iAccountId, dtAcctDate.Value,
+                                    PeriodEndDate1.Value, iSelectedYear);
 
                                 indent = objDB.ExecuteScalar(CommandType.Text, strAct_Date);
                                 valuesList.Add(indent != DBNull.Value ? Convert.ToDecimal(indent) : decimal.Zero);
@@ -508,11 +515,11 @@ namespace Focus.CoreTransaction.BL
                         string strAstDay = AccountingDay(iDayOfWeek);
                         string strIntDay = new Date().IntToDate(iAccountigDate).DayOfWeek.ToString();
                         Date first_Day;
-                        // The first period runs from the accounting date to the first day that
-                        // matches iDayOfWeek, and every period after that steps by 7 days.
+                        // The first period runs from the accounting date to the next day after it
+                        // that matches iDayOfWeek, and every period after that steps by 7 days.
                         if (strAstDay == strIntDay)
                         {
-                            first_Day = StartDate;
+                            first_Day = StartDate.Add(7, DateAdd.DAY);
                         }
                         else
                         {
