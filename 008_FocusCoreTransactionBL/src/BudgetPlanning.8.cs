@@ -12,6 +12,7 @@ namespace Focus.CoreTransaction.BL
     using System.Data.Common;
     using System.Linq;
     using System.Text;
+    using System.Globalization;
 
     #endregion Namespaces.
 
@@ -157,7 +158,7 @@ namespace Focus.CoreTransaction.BL
                                     {
                                         // iType is always written as 0 here. It is not the pass
                                         // number, which goes to the revision's bReport instead.
-                                        sSql = string.Format(@"Insert Into tCore_BPTypeDetails(iRevisionId,iAccountId,mBudgetValue,iType)
+                                        sSql = string.Format(CultureInfo.InvariantCulture, @"Insert Into tCore_BPTypeDetails(iRevisionId,iAccountId,mBudgetValue,iType)
                                                              Values({0}, {1}, {2}, {3}); select @@IDENTITY; ", iRevisionId, lstBudgets[iCount].AccountId
                                             , lstBudgets[iCount].BudgetValue, 0);
                                         // The new detail id keys the dated rows below. Zero or
@@ -198,7 +199,7 @@ namespace Focus.CoreTransaction.BL
                                                 // lstValues and the insert below, so both must use
                                                 // the same expression.
                                                 lstValues.Add(!flgValSum ? lstBudgets[iCount].BudgetValue / 12 : lstBudgets[iCount].SplitedValues[iValCount].Value);
-                                                sb.AppendFormat(@"Insert Into tCore_BPMonthlyDetails(iBPDetailsId, mValue, iBudgetDate)
+                                                sb.AppendFormat(CultureInfo.InvariantCulture, @"Insert Into tCore_BPMonthlyDetails(iBPDetailsId, mValue, iBudgetDate)
                                                             Values({0}, {1}, {2}); ", iBPDetailsId, !flgValSum ? lstBudgets[iCount].BudgetValue / 12 : lstBudgets[iCount].SplitedValues[iValCount].Value, lstIntDates[iValCount]);
                                             }
                                             // The twelve inserts are sent as one batch. When the
@@ -222,7 +223,7 @@ namespace Focus.CoreTransaction.BL
                                             lstSplitedValues = SplitValues(lstValues.ToList(), lstIntDate, 2, iAccountingDate, 0, lstIntDates).ToList();
                                             for (int iValueCount = 0; iValueCount < lstSplitedValues.Count; iValueCount++)
                                             {
-                                                sb.AppendFormat(@"Insert Into tCore_BPWeeklyDetails(iBPDetailsId, mValue, iBudgetDate)
+                                                sb.AppendFormat(CultureInfo.InvariantCulture, @"Insert Into tCore_BPWeeklyDetails(iBPDetailsId, mValue, iBudgetDate)
                                                             Values({0}, {1}, {2}); ", iBPDetailsId, lstSplitedValues[iValueCount], lstIntDates[iValueCount]);
                                             }
                                             // Same guard as for the first batch. It tests the
@@ -255,7 +256,8 @@ namespace Focus.CoreTransaction.BL
                 // caller gets no further detail back.
                 FConvert.LogFile("MigrationLog.txt", String.Format("Migration -Log:\t{0}\t METHOD:{1} \t  Error-:{2}",
                              DateTime.Now, "MigrateBudgetDetails", e.ToString()));
-                objTrans.Rollback();
+                if (objTrans != null && objTrans.Connection != null)
+                    objTrans.Rollback();
                 return false;
             }
         }
@@ -353,7 +355,7 @@ namespace Focus.CoreTransaction.BL
                                 {
                                     for (int iCount = 0; iCount < lstBudgets.Count; iCount++)
                                     {
-                                        sSql = string.Format(@"Insert Into tCore_BPTypeDetails(iRevisionId,iAccountId,mBudgetValue,iType)
+                                        sSql = string.Format(CultureInfo.InvariantCulture, @"Insert Into tCore_BPTypeDetails(iRevisionId,iAccountId,mBudgetValue,iType)
                                                              Values({0}, {1}, {2}, {3}); select @@IDENTITY; ", iRevisionId, lstBudgets[iCount].AccountId
                                             , lstBudgets[iCount].BudgetValue, 0);
                                         int iBPDetailsId = Convert.ToInt32(objDB.ExecuteScalar(objTrans, CommandType.Text, sSql));
@@ -380,7 +382,7 @@ namespace Focus.CoreTransaction.BL
                                                 // Zero or negative period totals fall back to bud0 /
                                                 // 12 per period.
                                                 lstValues.Add(!flgValSum ? lstBudgets[iCount].BudgetValue / 12 : lstBudgets[iCount].SplitedValues[iValCount].Value);
-                                                sb.AppendFormat(@"Insert Into tCore_BPMonthlyDetails(iBPDetailsId, mValue, iBudgetDate)
+                                                sb.AppendFormat(CultureInfo.InvariantCulture, @"Insert Into tCore_BPMonthlyDetails(iBPDetailsId, mValue, iBudgetDate)
                                                             Values({0}, {1}, {2}); ", iBPDetailsId, !flgValSum ? lstBudgets[iCount].BudgetValue / 12 : lstBudgets[iCount].SplitedValues[iValCount].Value, lstIntDates[iValCount]);
                                             }
                                             if (lstBudgets[iCount].SplitedValues.Count > 0)
@@ -398,7 +400,7 @@ namespace Focus.CoreTransaction.BL
                                             lstSplitedValues = SplitValues(lstValues.ToList(), lstIntDate, 2, iAccountingDate, 0, lstIntDates).ToList();
                                             for (int iValueCount = 0; iValueCount < lstSplitedValues.Count; iValueCount++)
                                             {
-                                                sb.AppendFormat(@"Insert Into tCore_BPWeeklyDetails(iBPDetailsId, mValue, iBudgetDate)
+                                                sb.AppendFormat(CultureInfo.InvariantCulture, @"Insert Into tCore_BPWeeklyDetails(iBPDetailsId, mValue, iBudgetDate)
                                                             Values({0}, {1}, {2}); ", iBPDetailsId, lstSplitedValues[iValueCount], lstIntDates[iValueCount]);
                                             }
                                             if (lstBudgets[iCount].SplitedValues.Count > 0)
@@ -424,7 +426,8 @@ namespace Focus.CoreTransaction.BL
             {
                 FConvert.LogFile("MigrationLog.txt", String.Format("Migration -Log:\t{0}\t METHOD:{1} \t  Error-:{2}",
                              DateTime.Now, "MigrateBudgetDetails", e.ToString()));
-                objTrans.Rollback();
+                if (objTrans != null && objTrans.Connection != null)
+                    objTrans.Rollback();
                 return false;
             }
         }
@@ -549,7 +552,7 @@ namespace Focus.CoreTransaction.BL
                     from tCore_BudgetPlanning  
                     inner join tCore_BudgetRevision on  tCore_BudgetPlanning.iBudgetPlanId = tCore_BudgetRevision.iBudgetPlanId
                     where bYear = '{0}' and bActive = '{1}' {2}", objBudgetSearch.Year, objBudgetSearch.Active, sBudgetTagId);
-                IDataReader dr = objDB.ExecuteReader(CommandType.Text, sSql);
+                using (IDataReader dr = objDB.ExecuteReader(CommandType.Text, sSql))
                 while (dr.Read())
                 {
                     BudgetSearch objBudgetSearch1 = new BudgetSearch();
