@@ -242,7 +242,7 @@ namespace Focus.CoreTransaction.BL
                     // The current-year block is limited to the collected accounts, to unsuspended
                     // headers, to authorised rows and to dates inside the computed year range.
                     // Budget rows come only from active revisions for this year, with a matching
-                    // bReport flag and budget tag.
+                    // bReport flag and budget tag. An account with no postings keeps its row.
                     sbSql.Append(string.Format(@"  From  vmCore_Account left outer join (
                                                     Select mCore_Account.iMasterId AccountId,Isnull(ThisYearBudgetQty,0) ThisYearBudgetQty,
                                                            Isnull(BPDetailsId,0) BPDetailsId,Isnull(RevisionId,0)RevisionId,Isnull(TypeId,0) TypeId,Isnull(BudgetPlanId,0) BudgetPlanId,
@@ -257,7 +257,7 @@ namespace Focus.CoreTransaction.BL
                                                            tCore_BudgetRevision.iBudgetTagId=(case {3} when -1 then 0 else {3} end)      
                                                     ) Budget on mCore_Account.iMasterId= Budget.AccountId  
                                                     where mCore_Account.iMasterId >0 and mCore_Account.iMasterId in ({2})
-                                                    and tCore_Header_{0}.bSuspended = 0 and tCore_Data_{0}.iAuthStatus = 1  and tCore_Header_{0}.iDate between {5} and {6}
+                                                    and (tCore_Data_{0}.iHeaderId is null or (tCore_Header_{0}.bSuspended = 0 and tCore_Data_{0}.iAuthStatus = 1  and tCore_Header_{0}.iDate between {5} and {6}))
                                                     Group By mCore_Account.iMasterId,BPDetailsId,RevisionId,TypeId,BudgetPlanId,ThisYearBudgetQty
                                                            )CurrentYear on vmCore_Account.iMasterId =CurrentYear.AccountId join
                                                             dbo.fCore_GetAccountTreeSequence(0,0) GetSequence on vmCore_Account.iMasterId=GetSequence.iMasterId ", iYearId, iReportType, sGrpWithChildAcc, iBudgetTagId, sSql2, iStartingDate, iEndingDate));
@@ -279,7 +279,7 @@ namespace Focus.CoreTransaction.BL
                                                            tCore_BudgetRevision.iBudgetTagId= (case {2} when -1 then 0 else {2} end)      
                                                     ) Budget on mCore_Account.iMasterId= Budget.AccountId  
                                                     where mCore_Account.iMasterId >0
-                                                    and tCore_Header_{0}.bSuspended = 0 and tCore_Data_{0}.iAuthStatus = 1 --and tCore_Header_{0}.iDate between 132251905 and 132254751
+                                                    and (tCore_Data_{0}.iHeaderId is null or (tCore_Header_{0}.bSuspended = 0 and tCore_Data_{0}.iAuthStatus = 1)) --and tCore_Header_{0}.iDate between 132251905 and 132254751
                                                     Group By mCore_Account.iMasterId,BPDetailsId,RevisionId,TypeId,BudgetPlanId,ThisYearBudgetQty
                                                            )LastYear on vmCore_Account.iMasterId =LastYear.AccountId", (iYearId - 1), iReportType, iBudgetTagId, ssql4));
                     }
@@ -320,12 +320,12 @@ namespace Focus.CoreTransaction.BL
                     // Grouping the Child Account Values to the Parent Account Node : Could not choose Grouping method in Query for the fight issue 22709. 
                     // Issue:ThisYearActualValue was not updating if we group the values from the query
                     decimal lsum = 0;
-                    for (int i = 0; i < lstBudgetPlanningDetails.Count; i++)
+                    for (int i = lstBudgetPlanningDetails.Count - 1; i >= 0; i--)
                     {
                         // For each row, this sums ThisYearActualValue over its direct children
-                        // only, and the rows are walked in query order. Because the query sorts
-                        // groups by level descending within a sequence, a deeper group may already
-                        // hold its children's total when its parent is summed. For example,
+                        // only, and the rows are walked in reverse query order. Because a parent
+                        // precedes its child groups in tree sequence, a deeper group already
+                        // holds its children's total when its parent is summed. For example,
                         // children with 40 and 60 under parent 7 give parent 7 the value 100.
                         lsum = lstBudgetPlanningDetails.Where((p) => p.ParentId == lstBudgetPlanningDetails[i].MasterId).Sum((t) => t.ThisYearActualValue);
                         // A zero sum leaves the row's own actual in place, so leaf accounts and
