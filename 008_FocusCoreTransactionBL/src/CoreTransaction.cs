@@ -38,7 +38,7 @@ namespace Focus.CoreTransaction.BL
             Int16 YearId = FConvert.GetYearId(iCompanyId);
             List<int> ProductIds = new List<int>();
             // A first filter with ID 1 is a flag rather than a condition, and its Tag sets
-            // IsProduct. A nonzero value suppresses the "where" keyword further down.
+            // IsProduct. A nonzero value opens the where clause with "1=1" further down.
             if (lstSearchFilter != null && lstSearchFilter.Count > 0 && lstSearchFilter[0].ID == 1)
             {
                 IsProduct = (int)lstSearchFilter[0].Tag;
@@ -69,11 +69,15 @@ namespace Focus.CoreTransaction.BL
                     if (lstSearchFilter.Count > 0)
                     {
                         sbCmd.AppendLine();
-                        // "where" is written only when IsProduct is 0, so with a nonzero product
-                        // flag the following conditions are appended without it.
+                        // With a nonzero product flag the where clause opens with "1=1", so the
+                        // following conditions can all be chained with "and".
                         if (IsProduct == 0)
                         {
                             sbCmd.Append("where");
+                        }
+                        else
+                        {
+                            sbCmd.Append("where 1=1");
                         }
                         for (int i = 0; i < lstSearchFilter.Count; i++)
                         {
@@ -249,9 +253,7 @@ namespace Focus.CoreTransaction.BL
                 {
                     idNamePair = new IdNamePair();
                     AType = Convert.ToInt16(dr["iInventoryAllocation"]);
-                    // Convert.ToInt16 throws for product ids above 32767. The catch then makes the
-                    // whole method return null.
-                    idNamePair.ID = Convert.ToInt16(dr["ProductId"]);
+                    idNamePair.ID = Convert.ToInt32(dr["ProductId"]);
                     idNamePair.Name = Convert.ToString(dr["sName"]);
                     idNamePair.Tag = AType;
                     lstAllocationType.Add(idNamePair);
@@ -445,12 +447,8 @@ namespace Focus.CoreTransaction.BL
         /// </summary>
         public IList<CheckReferences> CheckReferences(int CompanyId, ref string strErroMsg)
         {
-            // A database already set by an earlier call on this instance is reused, so CompanyId
-            // is used only when none exists yet.
-            if (objDB == null)
-            {
-                objDB = DatabaseWrapper.GetDatabase(CompanyId, -1,false);
-            }
+            // The database is always taken for the given CompanyId.
+            objDB = DatabaseWrapper.GetDatabase(CompanyId, -1,false);
             int YearId = FConvert.GetYearId(CompanyId);
             DbCommand cmdSelect = null;
             // This command is replaced below by the stored procedure command for the year.
