@@ -485,7 +485,7 @@ namespace Focus.CoreTransaction.BL
                                                                          tCore_Data_Tags_{0} Tag  On Tag.iBodyId = D.iBodyId Join
                                                                          tCore_Header_{0} H  On H.iHeaderId = D.iHeaderId
                                                                   Where  iTransactionId > {3} and cast((iTransactionId&0xffffffff00000000)/4294967296 as int) = {4} and 
-                                                                          Tag.iTag1101 = {2} and bUpdateFA = 1 '
+                                                                          Tag.iTag1101 = {2} and H.iVoucherType = {1} and bUpdateFA = 1 AND H.bSuspended = 0 and H.bCancelled = 0 and H.bUpdateStocks = 1 '
                                                     EXEC sp_executesql @Query, N'@BodyDiscount decimal(18,7) OUTPUT', @BodyDiscount = @BodyDiscount output;
 
 
@@ -495,7 +495,7 @@ namespace Focus.CoreTransaction.BL
 			                                                             tCore_Data_{0} D  On D.iHeaderId  = H.iHeaderId AND iSerialNo =0  Join 
                                                                          tCore_Data_Tags_{0} Tag  On Tag.iBodyId = D.iBodyId 
                                                                   Where  iTransactionId > {3} and cast((iTransactionId&0xffffffff00000000)/4294967296 as int) = {4} and 
-                                                                         Tag.iTag1101 = {2} and bUpdateFA = 1 '
+                                                                         Tag.iTag1101 = {2} and H.iVoucherType = {1} and bUpdateFA = 1 AND H.bSuspended = 0 and H.bCancelled = 0 and H.bUpdateStocks = 1 '
                                                     EXEC sp_executesql @Query, N'@FooterDiscount decimal(18,7) OUTPUT', @FooterDiscount = @FooterDiscount output;
 
 
