@@ -71,7 +71,7 @@ namespace Focus.CoreTransaction.BL
 			                                                                     tCore_Data_{FConvert.GetYearId(iCompanyId)} D  On D.iHeaderId  = H.iHeaderId AND iSerialNo =0  Join 
                                                                                  tCore_Data_Tags_{FConvert.GetYearId(iCompanyId)} Tag  On Tag.iBodyId = D.iBodyId 
                                                                           Where  iTransactionId > {iOpeningTransId} and cast((iTransactionId&0xffffffff00000000)/4294967296 as int) = {iLocationId} and 
-                                                                                 Tag.iTag1101 = {iCounterId} and bUpdateFA = 1 '
+                                                                                 Tag.iTag1101 = {iCounterId} and bUpdateFA = 1 and H.iVoucherType = {iVoucherType} AND H.bSuspended = 0 and H.bCancelled = 0 and H.bUpdateStocks = 1 '
 		                                                    EXEC sp_executesql @Query, N'@FooterVal decimal(18,7) OUTPUT', @FooterVal = @FooterVal output;
 	   
 		                                                    INSERT INTO @FooterTable VALUES(@sFieldName, @FooterVal)
