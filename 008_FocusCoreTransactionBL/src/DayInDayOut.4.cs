@@ -186,7 +186,7 @@ namespace Focus.CoreTransaction.BL
                                             tCore_Data{1}_{0} on tCore_Data_{0}.iBodyId=tCore_Data{1}_{0}.iBodyId
                                     where   iTransactionId >  {5} and cast((iTransactionId&0xffffffff00000000)/4294967296 as int) = {7} and {11} ={2} and 
                                             tCore_Data{1}_{0}.iPaymentType in ({6}) and iVoucherType in ({1}) and tCore_Data_Tags_{0}.iTagId = 1101 and 
-                                            tCore_Data_Tags_{0}.iTagValue = {3} and bUpdateFA = 1  ";
+                                            tCore_Data_Tags_{0}.iTagValue = {3} {4} and bUpdateFA = 1  ";
 
                                 // Payment type 10 reaches the query through {6} as an IN list.
                                 // Only placeholders 0 to 7 and {11} are used here, so the later
@@ -237,7 +237,7 @@ namespace Focus.CoreTransaction.BL
                                 #region CardBank Query
                                 // The account list is the configured card-bank accounts plus this
                                 // entry's own account, when it is non-zero.
-                                List<string> lstBankCards = GetCardBankIds(iCompanyId);
+                                List<string> lstBankCards = GetCardBankIds(iCompanyId) ?? new List<string>();
 
                                 if (objVoucherDetails[iIndex].Account != 0)
                                 {
@@ -258,6 +258,11 @@ namespace Focus.CoreTransaction.BL
                                 // A comma-separated id list for the "in ({1})" filters, for
                                 // example "101,205".
                                 cardIds = string.Join(",", cards);
+                                if (cardIds == string.Empty)
+                                {
+                                    strQry = string.Empty;
+                                    break;
+                                }
 
                                 // Payment types 2 and 3 are fixed in the SQL, so iEODVoucherType
                                 // is not used by this query.
