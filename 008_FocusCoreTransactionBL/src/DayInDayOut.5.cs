@@ -288,7 +288,7 @@ namespace Focus.CoreTransaction.BL
 
                 while (sqlDReader.Read())
                 {
-                    bDayIn = Convert.ToBoolean(sqlDReader["bDayOut"]);
+                    bDayIn = !Convert.ToBoolean(sqlDReader["bDayOut"]);
                 }
                 sqlDReader.Close();
 
