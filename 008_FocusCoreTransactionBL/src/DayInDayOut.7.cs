@@ -288,9 +288,10 @@ namespace Focus.CoreTransaction.BL
         {
            int iYearId=FConvert.GetYearId(iCompanyId);
             List<ConsolidatedPostingVType> loTypes=GetConsolidatedPostingDetails(iYearId);
-            // A null list means no consolidated settings could be read, so posting is skipped. The
-            // method still returns true.
-            if(loTypes!=null)
+            // A null list means no consolidated settings could be read, so posting is skipped and
+            // the method returns false.
+            if(loTypes==null)
+                return false;
             EODConsolidatedPosting(loTypes, iCompanyId,iFromTransId,iToTransId,iUserId);
             return true;
          }
@@ -332,8 +333,12 @@ namespace Focus.CoreTransaction.BL
                });
                 return loTypes;
            }
-           catch (Exception )
+           catch (Exception ex)
            { 
+             FConvert.LogFile("EODLog.txt", string.Format("EOD-Log:\t{0}\t ERROR:{1}\t BLMethod:{2},",
+                                                                    DateTime.Now,
+                                                                    ex.Message,
+                                                                    "GetConsolidatedPostingDetails"));
              return null;
            }
         }
