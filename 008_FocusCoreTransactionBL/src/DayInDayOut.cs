@@ -490,7 +490,7 @@ namespace Focus.CoreTransaction.BL
 
                     strErrorMsg = ex.Message;
 
-                    if (trans != null)
+                    if (trans != null && trans.Connection != null)
                     {
                         trans.Rollback();
                     }
