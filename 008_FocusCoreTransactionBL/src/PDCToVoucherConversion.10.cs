@@ -77,6 +77,7 @@ namespace Focus.CoreTransaction.BL
                     for (iYears = 0; iYears <= iYearId; iYears++)
                     {
                         iYrId = iYears;
+                        stQuery = null;
 
                         StringBuilder sbFilter = new StringBuilder();
                         if (objChequeDiscounting.iBankId > 0)
