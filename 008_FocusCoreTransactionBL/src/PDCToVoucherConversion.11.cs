@@ -19,7 +19,7 @@ namespace Focus.CoreTransaction.BL
         /// <summary>
         /// Builds and posts a new voucher that reverses the discounting voucher of one cheque, then
         /// records its header id on the cheque row. Returns false, with strErrorMsg set, when
-        /// posting fails with no error text already given or when an exception is thrown.
+        /// posting fails or when an exception is thrown.
         /// </summary>
         private bool ReversePosingChequeDiscounting(ChequeDiscounting chq, int iCompanyId, DbTransaction objDbTransaction, int iLogId, int iLoginId, ref string strErrorMsg)
         {
@@ -141,14 +141,14 @@ namespace Focus.CoreTransaction.BL
 
                 if (objVPStatus.Posted == false)
                 {
-                    // When posting fails but strErrorMsg already has text, control falls through
-                    // and returns true.
+                    // When posting fails but strErrorMsg already has text, that text is kept
+                    // and false is returned.
                     if (strErrorMsg.Trim() == "")
                     { 
                         strErrorMsg = Convert.ToString(objVPStatus.Messages[0]);
                         FConvert.LogFile("PDCConvertion.txt", string.Format("ConvertPDC : {0} : {1} : {2}", DateTime.Now, "", strErrorMsg));
-                        return false;
                     }
+                    return false;
                 }
                 else
                 {
@@ -219,11 +219,15 @@ namespace Focus.CoreTransaction.BL
                 // Each pass deletes the voucher for iRecHeaderId and clears the matching link
                 // columns. The loop stops when the lookup returns no voucher number, which a NULL
                 // result from ExecuteScalar also gives.
+                string sPrevVoucherNo = null;
                 do
                 {
                     string cSql = string.Format(@"Select sVoucherNo sVoucherNo from tCore_Header_{0}  
                                                              where iHeaderId={1};", FConvert.GetYearId(iCompanyId), iRecHeaderId);
                     sVocherno = Convert.ToString(objDB.ExecuteScalar(CommandType.Text, cSql));
+                    if (sVocherno == sPrevVoucherNo)
+                        return false;
+                    sPrevVoucherNo = sVocherno;
                     Transactions.BL.Transactions objTrans = new Transactions.BL.Transactions();
                     objTrans.DeleteVoucher(iVoucherTypeId, sVocherno, 0, iCompanyId, iUserId);
                     strSql = string.Format("update cCore_ChequeDiscounting set  iReceiptHeaderId=0,iReverseReceiptHeaderId=0 where iReceiptHeaderId={0} and iReverseReceiptHeaderId={1}", iHeaderId,iRecHeaderId);
