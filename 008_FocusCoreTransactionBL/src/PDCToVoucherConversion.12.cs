@@ -334,10 +334,10 @@ namespace Focus.CoreTransaction.BL
                                     }
 
                                     objDSTransPDRDiscounting.BodyData[iPDRCount].BodyExtra = arrBodyMandatoryFields;
-                                    if (objVoucherFields3 != null && objVoucherFields3.Length > 0)
-                                    {
-                                        arrMastersMandatoryFields = objVoucherFields3.Select<TSISettings.VWVoucherFields, CDataStructs.IdNamePair>(p => new CDataStructs.IdNamePair() { ID = p.iFieldId, Name = p.sFieldName, Tag = p.iMasterTypeId }).ToArray<CDataStructs.IdNamePair>();
-                                    }
+                                }
+                                if (objVoucherFields3 != null && objVoucherFields3.Length > 0)
+                                {
+                                    arrMastersMandatoryFields = objVoucherFields3.Select<TSISettings.VWVoucherFields, CDataStructs.IdNamePair>(p => new CDataStructs.IdNamePair() { ID = p.iFieldId, Name = p.sFieldName, Tag = p.iMasterTypeId }).ToArray<CDataStructs.IdNamePair>();
                                 }
                                 List<CDataStructs.IdNamePair> arrTags = new List<CDataStructs.IdNamePair>();
                                 // Inventory and fixed-asset tags have dedicated fields on the body
@@ -524,10 +524,10 @@ namespace Focus.CoreTransaction.BL
                                             }
 
                                             objDSTransPDRDiscounting.BodyData[iPDRCount].BodyExtra = arrBodyMandatoryFields;
-                                            if (objVoucherFields3 != null && objVoucherFields3.Length > 0)
-                                            {
-                                                arrMastersMandatoryFields = objVoucherFields3.Select<TSISettings.VWVoucherFields, CDataStructs.IdNamePair>(p => new CDataStructs.IdNamePair() { ID = p.iFieldId, Name = p.sFieldName, Tag = p.iMasterTypeId }).ToArray<CDataStructs.IdNamePair>();
-                                            }
+                                        }
+                                        if (objVoucherFields3 != null && objVoucherFields3.Length > 0)
+                                        {
+                                            arrMastersMandatoryFields = objVoucherFields3.Select<TSISettings.VWVoucherFields, CDataStructs.IdNamePair>(p => new CDataStructs.IdNamePair() { ID = p.iFieldId, Name = p.sFieldName, Tag = p.iMasterTypeId }).ToArray<CDataStructs.IdNamePair>();
                                         }
                                         List<CDataStructs.IdNamePair> arrTags = new List<CDataStructs.IdNamePair>();
                                         foreach (CDataStructs.IdNamePair item in arrMastersMandatoryFields)
@@ -580,7 +580,7 @@ namespace Focus.CoreTransaction.BL
                                 iErrorNo = 0;
                                 iSuccessCount = iSuccessCount + 1;
                             }
-                            else if ((objPostStatusMargin.Messages != null) && (objPostStatusMargin.Messages[0].ToString() != ""))
+                            else if (objPostStatusMargin != null && (objPostStatusMargin.Messages != null) && objPostStatusMargin.Messages.Length > 0 && (objPostStatusMargin.Messages[0].ToString() != ""))
                             {
                                 strErrorMsg = objPostStatusMargin.Messages[0].ToString();
                                 iErrorNo = -1;
@@ -606,7 +606,7 @@ namespace Focus.CoreTransaction.BL
 
                         }
                     }
-                    else if ((objPostStatus.Messages != null) && (objPostStatus.Messages[0].ToString() != ""))
+                    else if (objPostStatus != null && (objPostStatus.Messages != null) && objPostStatus.Messages.Length > 0 && (objPostStatus.Messages[0].ToString() != ""))
                     {
                         strErrorMsg = objPostStatus.Messages[0].ToString();
                         iErrorNo = -1;
@@ -635,7 +635,7 @@ namespace Focus.CoreTransaction.BL
                             objSecurityLog.RecordId = objPostStatus.HeaderId;
                         }
                         objSecurityLog.ScreenId = 25;
-                        if ((objPostStatus.Messages != null) && (objPostStatus.Messages[0].ToString() != ""))
+                        if (objPostStatus != null && (objPostStatus.Messages != null) && objPostStatus.Messages.Length > 0 && (objPostStatus.Messages[0].ToString() != ""))
                         {
                             objSecurityLog.Message = objPostStatus.Messages[0].ToString();
                         }
