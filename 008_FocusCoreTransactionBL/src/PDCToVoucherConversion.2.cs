@@ -54,6 +54,7 @@ namespace Focus.CoreTransaction.BL
                 string strVoucherList = string.Empty;
                 string strProject = string.Empty;
                 string strFilterProject = string.Empty;
+                string strFilterProjectFormat = string.Empty;
                 string strwhProject = string.Empty;
                 string strWhere;
                 string colNames;
@@ -105,7 +106,7 @@ namespace Focus.CoreTransaction.BL
 
                         if (right.ID == iFATag)
                         {
-                            strFilterProject += string.Format(" And tCore_Data_{0}.iFaTag  {1} ({2})", iYear, strDivOption, right.Tag);
+                            strFilterProjectFormat += string.Format(" And tCore_Data_{{0}}.iFaTag  {0} ({1})", strDivOption, right.Tag);
                         }
                     }
                 }
@@ -120,6 +121,7 @@ namespace Focus.CoreTransaction.BL
                 for (; iYear <= iLastYear; iYear++)
                 {
                     VoucherWiz objVW = new VoucherWiz();
+                    strFilterProject = strFilterProjectFormat.Replace("{0}", iYear.ToString());
                     List<int> arrVoucherClass = GetPDCVoucherTypes(iCompanyId, iYear);
                     List<VWVoucherFields> arrVFieldsList = new List<VWVoucherFields>();
                     List<VWVoucherFields> arrCostCenterField = new List<VWVoucherFields>();
@@ -516,7 +518,7 @@ namespace Focus.CoreTransaction.BL
                             if (lstExtraFields[i].FieldName != string.Empty)
                             {
                                 byte byDataType = GetDataTypeOfVoucherField(iLastYear, m_objDB, lstExtraFields[i].FieldId);
-                                if (byDataType == Convert.ToByte(DataTypes.Date) || byDataType == Convert.ToByte(DataTypes.Integer))
+                                if (byDataType == Convert.ToByte(DataTypes.Date))
                                 {
                                     lstProperty.Add(new Property(lstExtraFields[i].Caption, new Date(m_objCalType).IntToDate(Convert.ToInt32(dr[lstExtraFields[i].FieldName])).ToString("dd-MMM-yyyy"), lstExtraFields[i].FieldName, lstExtraFields[i].Width));
                                 }
