@@ -243,15 +243,8 @@ namespace Focus.CoreTransaction.BL
 
                                         }
                                     }
-                                    // This loop overwrites ReassignedVNo for every row of the same
-                                    // target type, including the suffixed value computed just
-                                    // above. Each row ends up with the current row's own
-                                    // VoucherNo.
-                                    for (int x = 0; x < arrPDCDetails.Length; x++)
-                                    {
-                                        if (arrPDCDetails[x].ConvertedVoucherType == arrPDCdet[0].ConvertedDocNo)
-                                            arrPDCDetails[x].ReassignedVNo = arrPDCDetails[i].VoucherNo; //Calculating auto number logic when voucher no field exists
-                                    }
+                                    // Each row keeps its own number, including any suffix
+                                    // computed just above.
                                 }
                                 else
                                 {
