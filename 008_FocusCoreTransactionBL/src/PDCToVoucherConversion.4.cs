@@ -71,7 +71,7 @@ namespace Focus.CoreTransaction.BL
                 strErrorMsg = ex.Message;
                 iErrorNo = ex.Number;
 
-                return true;
+                return false;
             }
             catch (Exception ex)
             {
@@ -83,7 +83,7 @@ namespace Focus.CoreTransaction.BL
                 strErrorMsg = ex.Message;
                 iErrorNo = -1;
 
-                return true;
+                return false;
             }
             finally
             {
@@ -282,7 +282,7 @@ namespace Focus.CoreTransaction.BL
                     // The receipt's header is looked up from its body id in the current year's
                     // data table. It is written to the discounting row and then returned by the
                     // final Select. If the body is not found, @iHeaderId is null, and
-                    // Convert.ToInt32 then gives 0.
+                    // Convert.ToInt32 then throws on the DBNull result.
                     strUpdateTransactionQuery =
                         string.Format(@"
                         declare @iHeaderId int=(select iHeaderId from tCore_Data_{2} where iBodyId={1}) 
@@ -321,7 +321,8 @@ namespace Focus.CoreTransaction.BL
                         }
                     }
 
-                    objDbTransaction1.Commit();
+                    if (objDbTransaction1.Connection != null)
+                        objDbTransaction1.Commit();
 
                     FConvert.LogFile("PDCConvertion.txt", string.Format("ConvertPDC : {0} : {1} : {2}", DateTime.Now, "", "After reverse posting"));
 
@@ -344,12 +345,12 @@ namespace Focus.CoreTransaction.BL
             catch (SqlException ex)
             {
                 FConvert.LogFile("PDCConvertion.txt", string.Format("ConvertPDC : {0} : {1} : {2}", DateTime.Now, "", ex.ToString()));
-                if (objDbTransaction != null)
+                if (objDbTransaction != null && objDbTransaction.Connection != null)
                 {
                     objDbTransaction.Rollback();
                 }
 
-                if (objDbTransaction1 != null)
+                if (objDbTransaction1 != null && objDbTransaction1.Connection != null)
                 {
                     objDbTransaction1.Rollback();
                 }
@@ -361,12 +362,12 @@ namespace Focus.CoreTransaction.BL
             catch (Exception ex)
             {
                 FConvert.LogFile("PDCConvertion.txt", string.Format("ConvertPDC : {0} : {1} : {2}", DateTime.Now, "", ex.ToString()));
-                if (objDbTransaction != null)
+                if (objDbTransaction != null && objDbTransaction.Connection != null)
                 {
                     objDbTransaction.Rollback();
                 }
 
-                if (objDbTransaction1 != null)
+                if (objDbTransaction1 != null && objDbTransaction1.Connection != null)
                 {
                     objDbTransaction1.Rollback();
                 }
