@@ -50,8 +50,8 @@ namespace Focus.CoreTransaction.BL
                 // each iRef on this body, the original rate and currency come from the iRefType 0
                 // row, and today's rate is compared against it. Example: mAmount 100, stored rate
                 // 3.65, current rate 3.67 gives mExDiff 2.0 and mBaseAmount 367. The local
-                // exchange difference only builds up when a base currency id is set ({4} > 0), and
-                // it adds up across every reference in the loop. The base difference is worked out
+                // exchange difference is only worked out when a base currency id is set ({4} > 0),
+                // once for each reference on its own. The base difference is worked out
                 // again for each reference. If the rate is unchanged, the reference is left as it
                 // is.
                 sQueryRefrn = string.Format(@"
@@ -87,7 +87,7 @@ namespace Focus.CoreTransaction.BL
                                 begin                            
                                     select @iAdjustedLocalCurrency = iLocalCurrencyId from tCore_Refrn_{0} with (readuncommitted) where iBodyId  =  @iNewBodyId and iRef = @iAdjustmentiRef
 							        select @CurrentExRateLocal =  dbo.fCore_GetCurrencyRate(@iAdjustedLocalCurrency, @iAdjustedCurrency, {5})
-                                    set @mLocalExDiff = @mLocalExDiff +((@CurrentExRateLocal - @iAdjustedLocalExRate) * @mAmount)
+                                    set @mLocalExDiff = ((@CurrentExRateLocal - @iAdjustedLocalExRate) * @mAmount)
                                 end                              
                                 
                                 if(@CurrentExRate <> @iAdjustedExRate)
@@ -143,12 +143,8 @@ namespace Focus.CoreTransaction.BL
 
                  // Here the original rates come from the PDC year's iRefType 0 rows ({5}), while
                  // the amounts and currencies come from the converted year's iRefType 2 rows
-                 // ({0}). The differences add up across all references, and one update is then
-                 // applied to every row on the body after the loop. That update uses the
-                 // @CurrentExRate and @CurrentExRateLocal from the last reference fetched, so with
-                 // several references in different currencies they all get the last one's rate. If
-                 // no reference is fetched, those rates stay null and 0, so mBaseAmount becomes
-                 // null.
+                 // ({0}). The differences are worked out for each reference, and that reference's
+                 // row on the body is updated inside the loop with its own rates.
                  sQueryRefrn = string.Format(@"
                        
                         
@@ -182,17 +178,17 @@ namespace Focus.CoreTransaction.BL
                                 begin
                                     select @iPDCLocalCurrency = iLocalCurrencyId from tCore_Refrn_{0} with (readuncommitted) where iBodyId  =  @iNewBodyId and iRefType = 2 and iRef = @iReceiptiRef
 							        select @CurrentExRateLocal = (select dbo.fCore_GetCurrencyRate(@iPDCLocalCurrency, @iPDCCurrency, {6}))
-                                    set @mLocalExDiff = @mLocalExDiff +((@CurrentExRateLocal - @iReceiptLocalExRate) * @mAmount)
+                                    set @mLocalExDiff = ((@CurrentExRateLocal - @iReceiptLocalExRate) * @mAmount)
                                 end  
-                                set @mExDiff = @mExDiff + ((@CurrentExRate - @iReceiptExRate) * @mAmount)
+                                set @mExDiff = ((@CurrentExRate - @iReceiptExRate) * @mAmount)
+                                update tCore_Refrn_{0} set mBaseAmount = (mAmount * @CurrentExRate), mExchangeDiff = @mExDiff, 
+                                mLocalExchangeDiff = @mLocalExDiff,
+                                mLocalAmount = (mAmount * @CurrentExRateLocal) where iBodyId = @iNewBodyId and iRef = @iReceiptiRef
                             FETCH NEXT FROM db_cursor INTO @iReceiptiRef   
 							END   
 
 							CLOSE db_cursor   
 							DEALLOCATE db_cursor 
-                            update tCore_Refrn_{0} set mBaseAmount = (mAmount * @CurrentExRate), mExchangeDiff = @mExDiff, 
-                            mLocalExchangeDiff = @mLocalExDiff,
-                            mLocalAmount = (mAmount * @CurrentExRateLocal) where iBodyId = @iNewBodyId
                         End ", iConvertedTransactionYearId, item.BodyId, (bReversePosting) ? 1 : 0, iLocalCurrencyId, iBaseCurrencyId, iBasePDCTransactionYearId, iToday);
                         
             }
