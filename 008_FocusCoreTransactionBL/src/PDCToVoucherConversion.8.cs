@@ -187,9 +187,8 @@ namespace Focus.CoreTransaction.BL
 
                     foreach (var objVF in header1)
                     {
-                        // Master fields get the master's name column as a prefix. The field name
-                        // is then added after ".sName" with no separator, so for master X and
-                        // field F the internal name is "X.sNameF".
+                        // Master fields use the master's name column aliased by the field
+                        // name, so for master X and field F the internal name is "X.sName F".
                         if (lstPDCGridCustomize.Where(p => p.sFieldName == objVF.sFieldName).Count() <= 0)
                         {
                             // Each missing master field makes its own lookup call. Any error is
@@ -198,7 +197,7 @@ namespace Focus.CoreTransaction.BL
                             string sInternalFieldName = new MasterCommon().GetMasterNameByMasterTypeId(objVF.iMasterTypeId, iCompanyId, ref strErrorMsg);
                             schema = String.Format("{0}.sName", sInternalFieldName);
                             var iColumnIndex = 0;
-                            lstPDCGridCustomize.Add(new miscDS.PDCGridCustomization() { Exist = false, iFieldId = objVF.iFieldId, InternalFieldName = schema + objVF.sFieldName, sFieldName = objVF.sFieldName, sHeaderText = objVF.sCaption, DataType = (int)objVF.iDataTypeId, iColumnIndex = iColumnIndex });
+                            lstPDCGridCustomize.Add(new miscDS.PDCGridCustomization() { Exist = false, iFieldId = objVF.iFieldId, InternalFieldName = schema + " " + objVF.sFieldName, sFieldName = objVF.sFieldName, sHeaderText = objVF.sCaption, DataType = (int)objVF.iDataTypeId, iColumnIndex = iColumnIndex });
                         }
                     }
                     foreach (var objVF in body1)
@@ -208,7 +207,7 @@ namespace Focus.CoreTransaction.BL
                             string sInternalFieldName = new MasterCommon().GetMasterNameByMasterTypeId(objVF.iMasterTypeId, iCompanyId, ref strErrorMsg);
                             schema = String.Format("{0}.sName", sInternalFieldName);
                             var iColumnIndex = 0;
-                            lstPDCGridCustomize.Add(new miscDS.PDCGridCustomization() { Exist = false, iFieldId = objVF.iFieldId, InternalFieldName = schema + objVF.sFieldName, sFieldName = objVF.sFieldName, sHeaderText = objVF.sCaption, DataType = (int)objVF.iDataTypeId, iColumnIndex = iColumnIndex });
+                            lstPDCGridCustomize.Add(new miscDS.PDCGridCustomization() { Exist = false, iFieldId = objVF.iFieldId, InternalFieldName = schema + " " + objVF.sFieldName, sFieldName = objVF.sFieldName, sHeaderText = objVF.sCaption, DataType = (int)objVF.iDataTypeId, iColumnIndex = iColumnIndex });
                         }
                     }
                     // Once all candidate columns are gathered, saved widths and indexes are loaded
@@ -240,9 +239,12 @@ namespace Focus.CoreTransaction.BL
                             bIsFirstColumn = false;
                         }
 
-                        // If every entry already exists, the list is empty and the SQL ends in "in
-                        // ()", which fails to run. The catch below then takes the error into
-                        // strErrorMsg.
+                        // If every entry already exists, the list holds only NULL, so the query
+                        // runs and returns no rows.
+                        if (bIsFirstColumn)
+                        {
+                            sbInternalFieldNames.Append("NULL");
+                        }
                         sbInternalFieldNames.Append(")");
 
                         DbCommand oExtraFieldsCommand = DatabaseInstance.GetSqlStringCommand(sbInternalFieldNames.ToString());

@@ -217,9 +217,8 @@ namespace Focus.CoreTransaction.BL
                         strBuilder.Append(string.Format(@"SELECT  iScreenTypeId, sFieldName, sHeaderText, iWidth, iColumnIndex 
                                                         FROM cCore_PDCGridCustomization where iScreenTypeId={0} and sFieldName in (", objGridCustomizationFields.iScreenTypeId));
                         bool bFirstRecord = true;
-                        // If every column already exists, this array is empty and the query ends
-                        // with "in ()", which is invalid SQL; the resulting exception only sets
-                        // strErrorMsg, since the list is already built.
+                        // If every column already exists, this array is empty and the list
+                        // holds only NULL, so the query runs and returns no rows.
                         string[] strArrayToString = arrPDCGridFields.Where(p => p.Exist == false).Select(p => p.sFieldName).ToArray();
                         int iParamIndex = 0;
                         foreach (string strItem in strArrayToString)
@@ -234,6 +233,10 @@ namespace Focus.CoreTransaction.BL
                             }
                             bFirstRecord = false;
                             iParamIndex++;
+                        }
+                        if (bFirstRecord)
+                        {
+                            strBuilder.Append("NULL");
                         }
                         strBuilder.Append(")");
                         DbCommand objCmdExtraFields = objDbConfigDB.GetSqlStringCommand(strBuilder.ToString());
