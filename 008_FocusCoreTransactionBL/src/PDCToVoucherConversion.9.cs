@@ -176,13 +176,13 @@ namespace Focus.CoreTransaction.BL
                          for (int iVF = 0; iVF < arrTemp.Length; iVF++)
                          {
                              VWVoucherFields objVF = arrTemp[iVF];
+                             MasterCommon objMs = new MasterCommon();
+                             string strMasterTypeCaption = objMs.GetMasterCaptionByMasterTypeId(objVF.iMasterTypeId, iCompanyId, ref strErrorMsg);
                              // Also matches on header text, so a fixed column whose header equals
                              // this field name blocks a duplicate.
-                             if (arrPDCGridFields.Where(p => p.sFieldName == objVF.sFieldName || p.sHeaderText == objVF.sFieldName).Count() <= 0)
+                             if (arrPDCGridFields.Where(p => p.sFieldName == objVF.sFieldName || p.sHeaderText == objVF.sFieldName || p.sFieldName == strMasterTypeCaption).Count() <= 0)
                              {
-                                 MasterCommon objMs = new MasterCommon();
                                  string strMasterTypeName = objMs.GetMasterNameByMasterTypeId(objVF.iMasterTypeId, iCompanyId, ref strErrorMsg);
-                                 string strMasterTypeCaption = objMs.GetMasterCaptionByMasterTypeId(objVF.iMasterTypeId, iCompanyId, ref strErrorMsg);
                                  // The column is the master's sName, aliased by its caption; e.g.
                                  // a master named X with caption Y gives "X.sName Y", and
                                  // sFieldName becomes Y so the saved layout is keyed by caption.
@@ -487,6 +487,7 @@ namespace Focus.CoreTransaction.BL
                         SELECT R1.iMasterId, R1.iParentId, R1.bGroup
                         FROM {0} AS R1
                         JOIN RecursionCTE AS R2 ON R1.iParentId = R2.iMasterId
+                        WHERE R1.iTreeId = 0
                     )SELECT iMasterId  FROM RecursionCTE WHERE bGroup = 0 ", lstMasters[iOuterIndex].Name, lstMasters[iOuterIndex].ID);
 
 
