@@ -46,7 +46,8 @@ namespace Focus.CoreTransaction.BL
                                                                                        tCore_RecurringJournalDetails on tCore_RecurringJournalDetails.iRJDetailsId=tCore_PostRJHeader.iRJDetailsId
                                                                                 where  tCore_PostRJHeader.IsConfirmBeforePosting ={0} and tCore_PostRJHeader.sVoucherNo is null  ", bIsConfirm ? 1 : 0);
                     DbCommand dbComSFPM = objDB.GetSqlStringCommand(sQuery);
-                    IDataReader drdReader = objDB.ExecuteReader(dbComSFPM);
+                    using (IDataReader drdReader = objDB.ExecuteReader(dbComSFPM))
+                    {
                     // Each row overwrites the same object, so only the last row's values remain.
                     // If there are no rows, a record with default values is returned.
                     while (drdReader.Read())
@@ -64,9 +65,10 @@ namespace Focus.CoreTransaction.BL
 
 
                     }
-                    // The reader is closed before returning. If an exception happens first, only
-                    // the connection is closed in finally.
+                    // The reader is closed before returning, and is also disposed if an exception
+                    // happens first.
                     drdReader.Close();
+                    }
 
                     return objLMDS;
                 }
