@@ -127,55 +127,55 @@ namespace Focus.CoreTransaction.BL
 					                                                        tCore_Data_{0} on tCore_Data_{0}.iHeaderId=tCore_Header_{0}.iHeaderId Inner Join
 					                                                        tCore_Indta_{0} on tCore_Indta_{0}.iBodyId=tCore_Data_{0}.iBodyId 
                                                                             Where tCore_Header_{0}.iVoucherType&{6}={1} 
-															                            Group By tCore_Header_{0}.iHeaderId ,tCore_Data_0.iTransactionId
+															                            Group By tCore_Header_{0}.iHeaderId ,tCore_Data_{0}.iTransactionId
 					                                                        )PendingASN on PendingASN.iTransactionId=tCore_AllocateUserDetails_{0}.iTransactionId Left Join
 		                                                        (select tCore_Header_{0}.iHeaderId,abs(sum(tCore_Indta_{0}.fQuantity)) as Vol,tCore_Data_{0}.iTransactionId from tCore_Header_{0} Inner Join
 					                                                        tCore_Data_{0} on tCore_Data_{0}.iHeaderId=tCore_Header_{0}.iHeaderId Inner Join
 					                                                        tCore_Indta_{0} on tCore_Indta_{0}.iBodyId=tCore_Data_{0}.iBodyId 
                                                                             Where tCore_Header_{0}.iVoucherType&{6}={2}
-															                            Group By tCore_Header_{0}.iHeaderId,tCore_Data_0.iTransactionId
+															                            Group By tCore_Header_{0}.iHeaderId,tCore_Data_{0}.iTransactionId
 					                                                        )PendingSRA on PendingSRA.iTransactionId=tCore_AllocateUserDetails_{0}.iTransactionId Left Join
 		                                                        (select tCore_Header_{0}.iHeaderId,abs(sum(B.fQuantity)) as Vol,tCore_Data_{0}.iTransactionId,B.iBin from tCore_Header_{0} Inner Join
 					                                                        tCore_Data_{0} on tCore_Data_{0}.iHeaderId=tCore_Header_{0}.iHeaderId Inner Join
 					                                                        tCore_Indta_{0} on tCore_Indta_{0}.iBodyId=tCore_Data_{0}.iBodyId inner join
-                                                                            tCore_Bins_{0} B on tCore_Data_0.iBodyId=B.iBodyId
+                                                                            tCore_Bins_{0} B on tCore_Data_{0}.iBodyId=B.iBodyId
                                                                             Where tCore_Header_{0}.iVoucherType&{6}={3} and tCore_Indta_{0}.fQuantity<0
-															                            Group By tCore_Header_{0}.iHeaderId ,tCore_Data_0.iTransactionId ,B.iBin
-					                                                        )PendingPL on PendingPL.iTransactionId=tCore_AllocateUserDetails_{0}.iTransactionId and tCore_AllocateUserDetails_0.iBinId=PendingPL.iBin  left join
+															                            Group By tCore_Header_{0}.iHeaderId ,tCore_Data_{0}.iTransactionId ,B.iBin
+					                                                        )PendingPL on PendingPL.iTransactionId=tCore_AllocateUserDetails_{0}.iTransactionId and tCore_AllocateUserDetails_{0}.iBinId=PendingPL.iBin  left join
 															                                (select tCore_Header_{0}.iHeaderId,sum(B.fQuantity) as Vol,tCore_Data_{0}.iTransactionId,B.iBin from tCore_Header_{0} Inner Join
 					                                                        tCore_Data_{0} on tCore_Data_{0}.iHeaderId=tCore_Header_{0}.iHeaderId Inner Join
 					                                                        tCore_Indta_{0} on tCore_Indta_{0}.iBodyId=tCore_Data_{0}.iBodyId inner join
-                                                                            tCore_Bins_{0} B on tCore_Data_0.iBodyId=B.iBodyId
+                                                                            tCore_Bins_{0} B on tCore_Data_{0}.iBodyId=B.iBodyId
                                                                             Where tCore_Header_{0}.iVoucherType&{6}={4} and tCore_Indta_{0}.fQuantity>0
-															                            Group By tCore_Header_{0}.iHeaderId ,tCore_Data_0.iTransactionId,B.iBin
-					                                                        )PendingPC on PendingPC.iTransactionId=tCore_AllocateUserDetails_{0}.iTransactionId and tCore_AllocateUserDetails_0.iBinId=PendingPC.iBin left join
+															                            Group By tCore_Header_{0}.iHeaderId ,tCore_Data_{0}.iTransactionId,B.iBin
+					                                                        )PendingPC on PendingPC.iTransactionId=tCore_AllocateUserDetails_{0}.iTransactionId and tCore_AllocateUserDetails_{0}.iBinId=PendingPC.iBin left join
 															                                (select tCore_Header_{0}.iHeaderId,sum(B.fQuantity) as Vol,tCore_Data_{0}.iTransactionId,B.iBin from tCore_Header_{0} Inner Join
 					                                                        tCore_Data_{0} on tCore_Data_{0}.iHeaderId=tCore_Header_{0}.iHeaderId Inner Join
 					                                                        tCore_Indta_{0} on tCore_Indta_{0}.iBodyId=tCore_Data_{0}.iBodyId inner join
-                                                                            tCore_Bins_{0} B on tCore_Data_0.iBodyId=B.iBodyId
+                                                                            tCore_Bins_{0} B on tCore_Data_{0}.iBodyId=B.iBodyId
                                                                             Where tCore_Header_{0}.iVoucherType&{6}={5} and tCore_Indta_{0}.fQuantity>0
-															                            Group By tCore_Header_{0}.iHeaderId ,tCore_Data_0.iTransactionId,B.iBin
-					                                                        )PendingPA on PendingPA.iTransactionId=tCore_AllocateUserDetails_{0}.iTransactionId and tCore_AllocateUserDetails_0.iBinId=PendingPA.iBin LEFT JOIN
+															                            Group By tCore_Header_{0}.iHeaderId ,tCore_Data_{0}.iTransactionId,B.iBin
+					                                                        )PendingPA on PendingPA.iTransactionId=tCore_AllocateUserDetails_{0}.iTransactionId and tCore_AllocateUserDetails_{0}.iBinId=PendingPA.iBin LEFT JOIN
                                                                 (select tCore_Header_{0}.iHeaderId,sum(B.fQuantity) as Vol,tCore_Data_{0}.iTransactionId,B.iBin from tCore_Header_{0} Inner Join
 					                                                        tCore_Data_{0} on tCore_Data_{0}.iHeaderId=tCore_Header_{0}.iHeaderId Inner Join
 					                                                        tCore_Indta_{0} on tCore_Indta_{0}.iBodyId=tCore_Data_{0}.iBodyId inner join
-                                                                            tCore_Bins_{0} B on tCore_Data_0.iBodyId=B.iBodyId
+                                                                            tCore_Bins_{0} B on tCore_Data_{0}.iBodyId=B.iBodyId
                                                                             Where tCore_Header_{0}.iVoucherType&{6}={7} and tCore_Indta_{0}.fQuantity>0
-															                            Group By tCore_Header_{0}.iHeaderId ,tCore_Data_0.iTransactionId,B.iBin
-					                                                        )PendingMV on PendingMV.iTransactionId=tCore_AllocateUserDetails_{0}.iTransactionId and tCore_AllocateUserDetails_0.iBinId=PendingMV.iBin LEFT JOIN
+															                            Group By tCore_Header_{0}.iHeaderId ,tCore_Data_{0}.iTransactionId,B.iBin
+					                                                        )PendingMV on PendingMV.iTransactionId=tCore_AllocateUserDetails_{0}.iTransactionId and tCore_AllocateUserDetails_{0}.iBinId=PendingMV.iBin LEFT JOIN
                                                                 (select tCore_Header_{0}.iHeaderId,sum(B.fQuantity) as Vol,tCore_Data_{0}.iTransactionId,B.iBin from tCore_Header_{0} Inner Join
 					                                                        tCore_Data_{0} on tCore_Data_{0}.iHeaderId=tCore_Header_{0}.iHeaderId Inner Join
 					                                                        tCore_Indta_{0} on tCore_Indta_{0}.iBodyId=tCore_Data_{0}.iBodyId inner join
-                                                                            tCore_Bins_{0} B on tCore_Data_0.iBodyId=B.iBodyId
+                                                                            tCore_Bins_{0} B on tCore_Data_{0}.iBodyId=B.iBodyId
                                                                             Where tCore_Header_{0}.iVoucherType&{6}={8} and tCore_Indta_{0}.fQuantity>0
-															                            Group By tCore_Header_{0}.iHeaderId ,tCore_Data_0.iTransactionId,B.iBin
-					                                                        )PendingDR on PendingDR.iTransactionId=tCore_AllocateUserDetails_{0}.iTransactionId and tCore_AllocateUserDetails_0.iBinId=PendingDR.iBin LEFT JOIN
+															                            Group By tCore_Header_{0}.iHeaderId ,tCore_Data_{0}.iTransactionId,B.iBin
+					                                                        )PendingDR on PendingDR.iTransactionId=tCore_AllocateUserDetails_{0}.iTransactionId and tCore_AllocateUserDetails_{0}.iBinId=PendingDR.iBin LEFT JOIN
 					                                      
                                                                 (select tCore_Header_{0}.iHeaderId,abs(sum(tCore_Indta_{0}.fQuantity)) as Vol,tCore_Data_{0}.iTransactionId from tCore_Header_{0} Inner Join
 					                                                        tCore_Data_{0} on tCore_Data_{0}.iHeaderId=tCore_Header_{0}.iHeaderId Inner Join
 					                                                        tCore_Indta_{0} on tCore_Indta_{0}.iBodyId=tCore_Data_{0}.iBodyId 
                                                                             Where tCore_Header_{0}.iVoucherType&{6}={1} 
-															                            Group By tCore_Header_{0}.iHeaderId ,tCore_Data_0.iTransactionId
+															                            Group By tCore_Header_{0}.iHeaderId ,tCore_Data_{0}.iTransactionId
 					                                                        )PendingCCR on PendingCCR.iTransactionId=tCore_AllocateUserDetails_{0}.iTransactionId
 
 
@@ -303,9 +303,9 @@ Where tCore_AllocateUserDetails_{0}.iStatus=0 Group By vmPay_Employee.sName,tCor
                 try
                 {
                     con.Open();
-                    // The transaction is opened on con, but the deletes and log writes below go
-                    // through objDB calls that are not handed m_Trans, so the commit only covers
-                    // work done on that connection.
+                    // The transaction is opened on con and the deletes below run in m_Trans; the
+                    // log writes go through calls that are not handed m_Trans, so the commit does
+                    // not cover them.
                     m_Trans = con.BeginTransaction();
 
                     
@@ -359,7 +359,7 @@ Where tCore_AllocateUserDetails_{0}.iStatus=0 Group By vmPay_Employee.sName,tCor
                         Delete tCore_AllocateUser_{0} where iHeaderId not in (select iHeaderId from tCore_AllocateUserDetails_{0}) "
                                                            , FConvert.GetYearId(iCompanyId), lstLineWiseBodyDet[i].TransactionId, lstLineWiseBodyDet[i].HeaderId, lstLineWiseBodyDet[i].BinId);
 
-                            objDB.ExecuteNonQuery(CommandType.Text, strSQL);
+                            objDB.ExecuteNonQuery(m_Trans, CommandType.Text, strSQL);
                             //END (strSQL)
                         }
                     }
@@ -372,7 +372,7 @@ Where tCore_AllocateUserDetails_{0}.iStatus=0 Group By vmPay_Employee.sName,tCor
                         Delete tCore_AllocateUser_{0} where iHeaderId not in (select iHeaderId from tCore_AllocateUserDetails_{0}) "
                                                            , FConvert.GetYearId(iCompanyId), lstLineWiseBodyDet[i].TransactionId, lstLineWiseBodyDet[i].HeaderId, lstLineWiseBodyDet[i].BinId);
 
-                            objDB.ExecuteNonQuery(CommandType.Text, strSQL);
+                            objDB.ExecuteNonQuery(m_Trans, CommandType.Text, strSQL);
                             //END (strSQL)
                         }
                     }
@@ -395,7 +395,7 @@ Where tCore_AllocateUserDetails_{0}.iStatus=0 Group By vmPay_Employee.sName,tCor
                                                Delete tCore_AllocateUserDetails_{0} where iHeaderId={1}  and iStatus in (0,2)  "
                                                    , FConvert.GetYearId(iCompanyId), objAssignedUsers.HeaderId);
 
-                        objDB.ExecuteNonQuery(CommandType.Text, strSQL);
+                        objDB.ExecuteNonQuery(m_Trans, CommandType.Text, strSQL);
                         //END (strSQL)
                         objUtilities = new Utilities();
 
