@@ -41,14 +41,14 @@ namespace Focus.CoreTransaction.BL
                                     end 
                                 ", Common.DataStructs.FConvert.GetYearId(iCompanyId), iTransId[i],strNoLock);
 
-                        objDB.ExecuteNonQuery(CommandType.Text, strSql);
+                        if (m_Trans != null) objDB.ExecuteNonQuery(m_Trans, CommandType.Text, strSql); else objDB.ExecuteNonQuery(CommandType.Text, strSql);
                     }
 
                     // This runs once, after all the detail deletes. It drops every allocation
                     // header in the year table that no longer has any detail row, so headers left
                     // empty by earlier operations are removed too.
                     strSql = String.Format(@"delete tCore_AllocateUser_{0} where iHeaderId not in (select distinct iHeaderId from tCore_AllocateUserDetails_{0} {1} )", Common.DataStructs.FConvert.GetYearId(iCompanyId),strNoLock);
-                    objDB.ExecuteNonQuery(CommandType.Text, strSql);
+                    if (m_Trans != null) objDB.ExecuteNonQuery(m_Trans, CommandType.Text, strSql); else objDB.ExecuteNonQuery(CommandType.Text, strSql);
                 }
                 else if (ObjAllocationType == AllocationType.PickListPickStage || ObjAllocationType == AllocationType.PickList || ObjAllocationType == AllocationType.PickOrder || ObjAllocationType == AllocationType.Pick || ObjAllocationType == AllocationType.Putaway || ObjAllocationType == AllocationType.RTO)
                 {
@@ -76,6 +76,7 @@ namespace Focus.CoreTransaction.BL
                                             begin
 	                                            update tCore_AllocateUserDetails_{0} set dAllocatedQty=dAllocatedQty-@qty,
 	                                            dConfirmedQty=dConfirmedQty-@qty where iTransactionId={1} and iStatus=3 and iTargetVoucherHeaderId = @iTargetHeaderId and dConfirmedQty>=@qty
+	                                            if(@@ROWCOUNT=0) set @qty=0
 
 	                                            if(select count(*) from tCore_AllocateUserDetails_{0} {4} where iTransactionId={1} and iStatus=0 and iTargetVoucherHeaderId = @iTargetHeaderId)>0
                                                 begin
@@ -114,6 +115,7 @@ namespace Focus.CoreTransaction.BL
                                             begin
 	                                            update tCore_AllocateUserDetails_{0} set dAllocatedQty=dAllocatedQty-@qty,
 	                                            dConfirmedQty=dConfirmedQty-@qty where iTransactionId={1} and iStatus=3 and dConfirmedQty>=@qty
+	                                            if(@@ROWCOUNT=0) set @qty=0
 
                                                 if(select count(*) from tCore_AllocateUserDetails_{0} {4} where iTransactionId={1} and iStatus=0 )>0
                                                 begin
@@ -147,11 +149,11 @@ namespace Focus.CoreTransaction.BL
                                     else if(select count(*) from tCore_AllocateUserDetails_{0} {4} where iToTransactionId={1})>0
                                     begin
                                         update tCore_AllocateUserDetails_{0} set iStatus=0 where iToTransactionId={1} and iStatus not in (4,5)
-                                    end", Common.DataStructs.FConvert.GetYearId(iCompanyId), iTransId[i], string.Join(",", iToTransId.ToArray()), Convert.ToInt16(ObjAllocationType), strNoLock);
+                                    end", Common.DataStructs.FConvert.GetYearId(iCompanyId), iTransId[i], iToTransId.Length > 0 ? string.Join(",", iToTransId.ToArray()) : "NULL", Convert.ToInt16(ObjAllocationType), strNoLock);
                         // The full SQL text is logged before it runs, so a failed batch can be
                         // traced from the log.
                         Common.DataStructs.FConvert.LogFile("DeleteRTS.txt", strSql.ToString());
-                        objDB.ExecuteNonQuery(CommandType.Text, strSql);
+                        if (m_Trans != null) objDB.ExecuteNonQuery(m_Trans, CommandType.Text, strSql); else objDB.ExecuteNonQuery(CommandType.Text, strSql);
                         Common.DataStructs.FConvert.LogFile("DeleteRTS.txt", "Starting Delete ");
                         // This delete covers the whole year table, not just the current
                         // transaction. It removes every detail row left at zero allocated
@@ -159,7 +161,7 @@ namespace Focus.CoreTransaction.BL
                         // again on each pass of the loop.
                         string strDelSql = String.Format(" Delete tCore_AllocateUserDetails_{0} where dAllocatedQty=0 ", Common.DataStructs.FConvert.GetYearId(iCompanyId));
                         Common.DataStructs.FConvert.LogFile("DeleteRTS.txt", strDelSql.ToString());
-                        objDB.ExecuteNonQuery(CommandType.Text, strDelSql);
+                        if (m_Trans != null) objDB.ExecuteNonQuery(m_Trans, CommandType.Text, strDelSql); else objDB.ExecuteNonQuery(CommandType.Text, strDelSql);
                     }
                 }
                 // Service charges are cleared only for the header of iToTransId[0]. Other target
@@ -172,7 +174,7 @@ namespace Focus.CoreTransaction.BL
                 Delete tWms_SrvcChargesDocWiseDet where iChargeVoucherId=(select iId from  tWms_SrvcChargesDocWise where iHeaderId=@iHeaderId)
                 Delete tWms_SrvcChargesDocWise where iHeaderId=@iHeaderId ", Common.DataStructs.FConvert.GetYearId(iCompanyId), iToTransId[0]);
                     Common.DataStructs.FConvert.LogFile("DeleteServiceCharges.txt", strDelSql.ToString());
-                    objDB.ExecuteNonQuery(CommandType.Text, strDelSql);
+                    if (m_Trans != null) objDB.ExecuteNonQuery(m_Trans, CommandType.Text, strDelSql); else objDB.ExecuteNonQuery(CommandType.Text, strDelSql);
                 }
                 
             }
