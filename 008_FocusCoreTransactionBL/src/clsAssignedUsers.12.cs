@@ -108,14 +108,14 @@ namespace Focus.CoreTransaction.BL
                                     if (aType != AllocationType.Sales_Delivery)
                                     {
                                         string strQry = string.Empty;
-                                        // This query already covers every requested voucher type
-                                        // in one go, but it runs again on each pass of the loop,
-                                        // and its rows are appended to lst each time.
+                                        // This query fetches the allocation rows of the current
+                                        // voucher type on each pass of the loop, and its rows are
+                                        // appended to lst each time.
                                         strQry = string.Format(@"select iTransactionId,iBinId,iToBinId,isnull(sum(dAllocatedQty),0) dAllocatedQty,iVoucherType 
                                                 from tCore_AllocateUserDetails_0 {1}
                                                 join tCore_Header_0  on tCore_AllocateUserDetails_0.iHeaderId=tCore_Header_0.iHeaderId
                                                 where 
-                                                iVoucherType in ({0}) and istatus <=3 group by iTransactionId,iBinId,iToBinId,iVoucherType  ", string.Join(",", VoucherType), IsMemoryDbReadUncommited);
+                                                iVoucherType in ({0}) and istatus <=3 group by iTransactionId,iBinId,iToBinId,iVoucherType  ", iVoucherType, IsMemoryDbReadUncommited);
                                         IDataReader drs = objDB.ExecuteReader(System.Data.CommandType.Text, strQry);
                                         AllocateUserTableDetails objAllDetails = new AllocateUserTableDetails();
                                         while (drs.Read())
