@@ -129,7 +129,7 @@ namespace Focus.CoreTransaction.BL
                         join tCore_Indta_{0} I on I.iBodyId=CD.iBodyId                        
                         left join tCore_Data_{0} CD2  on AUD.iToTransactionId=CD2.iTransactionId
                         left join (select distinct sGroupPickId,iHeaderId from tCore_AllocateUser_{0} ) AU on AU.iHeaderId=AUD.iHeaderId
-                        join (Select iBodyId, iBin, iSkidId from tCore_Bins_0 where fQuantity<0) sk on isnull(AUD.iToBinId,0)= sk.iBin and isnull(CD2.iBodyId,0)=sk.iBodyId
+                        join (Select iBodyId, iBin, iSkidId from tCore_Bins_{0} where fQuantity<0) sk on isnull(AUD.iToBinId,0)= sk.iBin and isnull(CD2.iBodyId,0)=sk.iBodyId
                         where AUD.iAllocatedUserId > 0 and AUD.iStatus={1} ", iYearId, Convert.ToInt16(iStatus), sMyDb));
                         }
                         else
@@ -184,7 +184,8 @@ namespace Focus.CoreTransaction.BL
 						join tCore_Bins_{0} B2 on B2.iBodyId=Cd.iMainBodyId
                         join tCore_Indta_{0} I on I.iBodyId=CD.iBodyId                        
                         left join tCore_AllocateUserDetails_{0} AUD {3} on AUD.iTransactionId=CD.iTransactionId
-                        join (Select iBodyId, iBin, iSkidId from tCore_Bins_0 where fQuantity<0) sk on isnull(AUD.iToBinId,0)= sk.iBin and isnull(CD2.iBodyId,0)=sk.iBodyId
+                        left join tCore_Data_{0} CD2  on AUD.iToTransactionId=CD2.iTransactionId
+                        join (Select iBodyId, iBin, iSkidId from tCore_Bins_{0} where fQuantity<0) sk on isnull(AUD.iToBinId,0)= sk.iBin and isnull(CD2.iBodyId,0)=sk.iBodyId
                         where CD.iBodyId>0  ", iYearId, Convert.ToInt16(iStatus), iAllocationType == AllocationType.Picking ? 1 : 0, sMyDb));
                         }
                         else
