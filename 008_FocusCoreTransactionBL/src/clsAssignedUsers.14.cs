@@ -309,7 +309,7 @@ namespace Focus.CoreTransaction.BL
                                     // from lines that have not run yet.
                                     using (DbCommand command = CreateAllocationCommand(objDB, strQuery, all_User))
                                     {
-                                        TargetVoucherHeaderResult += objDB.ExecuteNonQuery(command);
+                                        TargetVoucherHeaderResult += objDB.ExecuteNonQuery(command, m_Trans);
                                     }
                                 }
                                 else //--For ShortPick,Alternate Pick or Normal
@@ -533,7 +533,7 @@ namespace Focus.CoreTransaction.BL
                                     FConvert.LogFile("MobileInsertion.txt", "UpdateAllocatedStatusLineWise Query: " + strQuery + "  " + DateTime.Now.ToString());
                                     using (DbCommand command = CreateAllocationCommand(objDB, strQuery, all_User))
                                     {
-                                        TargetVoucherHeaderResult += objDB.ExecuteNonQuery(command);
+                                        TargetVoucherHeaderResult += objDB.ExecuteNonQuery(command, m_Trans);
                                     }
                                 }
                             }
@@ -544,7 +544,7 @@ namespace Focus.CoreTransaction.BL
                             // example an open row fully moved into a completed row by the
                             // OldStatus subtraction, are removed here rather than left behind.
                             strQuery1 = string.Format(@" Delete tCore_AllocateUserDetails_{0} where dAllocatedQty=0 ", Common.DataStructs.FConvert.GetYearId(iCompanyId));
-                            objDB.ExecuteNonQuery(CommandType.Text, strQuery1);
+                            objDB.ExecuteNonQuery(m_Trans, CommandType.Text, strQuery1);
 
                         }
                         else
