@@ -417,7 +417,7 @@ namespace Focus.CoreTransaction.BL
 
 
                         // A record that matches no row adds 0 but does not fail the batch.
-                        count += objDB.ExecuteNonQuery(System.Data.CommandType.Text, stTransaction);
+                        count += objDB.ExecuteNonQuery(m_Trans, System.Data.CommandType.Text, stTransaction);
                     }
                     m_Trans.Commit();
                     return count;
@@ -541,12 +541,11 @@ namespace Focus.CoreTransaction.BL
                     // RMA number is sent as an empty string.
                     objDB.AddInParameter(cmdReserved, "@sReferenceNo", DbType.String, strRMANo ?? "");
                     objreader = objDB.ExecuteReader(cmdReserved);
-                    // Rows are grouped by product, tag and batch. Only the last group's reserved
-                    // total is returned, not a sum, and it is the gross reserved amount, not the
-                    // balance. No rows gives 0.
+                    // Rows are grouped by product, tag and batch. The balance of every group is
+                    // summed and returned. No rows gives 0.
                     while (objreader.Read())
                     {
-                        fReservedQty = Convert.ToDecimal(objreader["ReservedQty"]);
+                        fReservedQty += Convert.ToDecimal(objreader["BalanceQty"]);
                     }
 
                     objreader.Close();
