@@ -247,7 +247,7 @@ namespace Focus.CoreTransaction.BL
                     else if (AUType == AllocationType.PickList)
                         strSQL.Append(strColumnsStringSRA);
 
-                    strSQL.Append(" FROM tCore_Header_" + iYearId + " CH inner join tCore_Data_0 CD on CH.iHeaderId=CD.iHeaderId left join vCore_TranData_0 on vCore_TranData_0.iBodyId=CD.iBodyId ");
+                    strSQL.Append(" FROM tCore_Header_" + iYearId + " CH inner join tCore_Data_" + iYearId + " CD on CH.iHeaderId=CD.iHeaderId left join vCore_TranData_" + iYearId + " on vCore_TranData_" + iYearId + ".iBodyId=CD.iBodyId ");
                     strSQL.Append("left join tCore_Indta_" + iYearId + " CI on CI.iBodyId=CD.iBodyId left join tCore_AllocateUser_" + iYearId + " AU on AU.iHeaderId=CH.iHeaderId");
                     // For allocated vouchers, an inner join drops rows without a matching active
                     // employee. A left join keeps unallocated vouchers whose employee name is
