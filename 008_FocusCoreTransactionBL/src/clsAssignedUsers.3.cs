@@ -278,8 +278,8 @@ namespace Focus.CoreTransaction.BL
                     {
                         sbSqlSelect.Append(sCustomerBill1);
                     }
-                    sbSqlSelect.Append(" FROM tCore_Header_" + iYear + " CH inner join tCore_Data_0 CD on CH.iHeaderId=CD.iHeaderId left join vCore_TranData_0 " +
-                        "on vCore_TranData_0.iBodyId=CD.iBodyId ");
+                    sbSqlSelect.Append(" FROM tCore_Header_" + iYear + " CH inner join tCore_Data_" + iYear + " CD on CH.iHeaderId=CD.iHeaderId left join vCore_TranData_" + iYear + " " +
+                        "on vCore_TranData_" + iYear + ".iBodyId=CD.iBodyId ");
                     sbSqlSelect.Append("left join tCore_Indta_" + iYear + " CI on CI.iBodyId=CD.iBodyId left join tCore_AllocateUser_" + iYear + " AU on AU.iHeaderId=CH.iHeaderId");
                     // An inner join drops vouchers whose allocated employee is missing, 0 or in
                     // status 4 or 5; the left join in unallocated mode keeps them with a blank
@@ -289,10 +289,10 @@ namespace Focus.CoreTransaction.BL
                     else
                         sbSqlSelect.Append(" left join ");
 
-                    // The inner joins on mSec_Users also drop every row without an allocation
-                    // record, because AU.iCreatedBy and AU.iModifiedBy are null there.
+                    // The left joins on mSec_Users keep rows without an allocation record,
+                    // where AU.iCreatedBy and AU.iModifiedBy are null.
                     sbSqlSelect.Append(" vPay_Employee on AU.iAllocatedUserId=vPay_Employee.iMasterId and vPay_Employee.iMasterId<>0  and AU.iStatus not in (4,5) " +
-                        "inner join mSec_Users SU1 on SU1.iUserId=AU.iCreatedBy inner join mSec_Users SU2 on SU2.iUserId=AU.iModifiedBy ");
+                        "left join mSec_Users SU1 on SU1.iUserId=AU.iCreatedBy left join mSec_Users SU2 on SU2.iUserId=AU.iModifiedBy ");
 
 
                     // The WHERE and group by clause is appended before the column condition list,
@@ -378,9 +378,9 @@ namespace Focus.CoreTransaction.BL
                         int iPurchaseVoucherOrderVType = 8960;
                         string sVouType;
                         sVouType = "select iValue from cCore_PreferenceVal_" + FConvert.GetYearId(iCompanyId) + " where iCategory =35 and iFieldId =1;";
-                        // There is no fallback to 1792 here, so when the preference is unset the
-                        // sales count matches voucher type 0 while the list uses 1792.
+                        // As in the list, an unset preference falls back to voucher type 1792.
                         int iSalesVoucherReturnDispatch = Convert.ToInt32(objDB.ExecuteScalar(CommandType.Text, sVouType));
+                        iSalesVoucherReturnDispatch = iSalesVoucherReturnDispatch == 0 ? 1792 : iSalesVoucherReturnDispatch;
                         int iSalesVoucherReturnDispatchVType = 11008;
                         StringBuilder sbSql = new StringBuilder();
 
@@ -481,6 +481,7 @@ namespace Focus.CoreTransaction.BL
                         string sVouType;
                         sVouType = "select iValue from cCore_PreferenceVal_" + FConvert.GetYearId(iCompanyId) + " where iCategory =35 and iFieldId =1;";
                         iVoucherType = Convert.ToInt32(objDB.ExecuteScalar(CommandType.Text, sVouType));
+                        iVoucherType = iVoucherType == 0 ? 1792 : iVoucherType;
                     }
                     else if (AUType == AllocationType.SalesReturnAllocations)
                     {
@@ -504,7 +505,7 @@ namespace Focus.CoreTransaction.BL
                         // The voucher number goes in as a parameter, and a null one becomes an
                         // empty string, which finds no header and updates nothing.
                         objDB.AddInParameter(cmdUpdate, "@VoucherNo", DbType.String, OArowitem.VoucherNo ?? string.Empty);
-                        iRowsAffected = iRowsAffected + objDB.ExecuteNonQuery(cmdUpdate);
+                        iRowsAffected = iRowsAffected + objDB.ExecuteNonQuery(cmdUpdate, m_Trans);
                     }
 
                     m_Trans.Commit();
