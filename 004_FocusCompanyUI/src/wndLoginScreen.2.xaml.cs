@@ -499,11 +499,11 @@ namespace Focus.Company.UI {
 
       if (tgvCompanyList.SelectedRowIndex != null) //company is selected
       {
-        if (objRecentCompanyWrapper.RecentLoginList.Where(p => p.UserName.ToLower() == UN.ToLower() &&
+        if (objRecentCompanyWrapper.RecentLoginList.Where(p => p.UserName != null && p.UserName.ToLower() == UN.ToLower() &&
           p.CompanyCode == m_SelectCompanyCode).ToArray().Length > 0)
         {
           //show relevant info
-          RecentLoginDtls objTempList = objRecentCompanyWrapper.RecentLoginList.Where(p => p.UserName.ToLower() == UN.ToLower() &&
+          RecentLoginDtls objTempList = objRecentCompanyWrapper.RecentLoginList.Where(p => p.UserName != null && p.UserName.ToLower() == UN.ToLower() &&
               p.CompanyCode == m_SelectCompanyCode).First();
           SetNewLoginRememberDtls(objTempList);
 

@@ -136,6 +136,8 @@ namespace Focus.Company.UI
             if (e != null)
             {
                 lblError.Content = "";
+                if (tgvCompanyList.GetText(e.RowIndex, "Code") == null)
+                    return;
                 if (objRecentCompanyWrapper != null && objRecentCompanyWrapper.RecentCompanyList != null && objRecentCompanyWrapper.RecentCompanyList.Count == 0 && m_objCompanyList != null && m_objCompanyList.Count() > 0)
                 {
                     m_SelectCompanyCode = tgvCompanyList.GetText(e.RowIndex, "Code").ToString();

@@ -400,9 +400,9 @@ namespace Focus.Company.UI
             string UN = txtUserName.Text.Trim();
             if (tgvCompanyList.SelectedRowIndex != null)
             {
-                if (objRecentCompanyWrapper.RecentLoginList != null && objRecentCompanyWrapper.RecentLoginList.Where(p => p.UserName.ToLower() == UN.ToLower() && p.CompanyCode == m_SelectCompanyCode).ToArray().Length > 0)
+                if (objRecentCompanyWrapper.RecentLoginList != null && objRecentCompanyWrapper.RecentLoginList.Where(p => p.UserName != null && p.UserName.ToLower() == UN.ToLower() && p.CompanyCode == m_SelectCompanyCode).ToArray().Length > 0)
                 {
-                    var Rows = objRecentCompanyWrapper.RecentLoginList.Where(p => p.UserName.ToLower() == UN.ToLower() && p.CompanyCode == m_SelectCompanyCode).First();
+                    var Rows = objRecentCompanyWrapper.RecentLoginList.Where(p => p.UserName != null && p.UserName.ToLower() == UN.ToLower() && p.CompanyCode == m_SelectCompanyCode).First();
 
                     SetNewLoginRememberDtls(Rows);
 

@@ -49,6 +49,8 @@ namespace Focus.Company.UI
                     }
                     SetUserDetails(tgvCompanyList.GetText(e.RowIndex, "Code").ToString());
                 }
+                  if (tgvCompanyList.GetText(e.RowIndex, "Code") == null)
+                      return;
                   m_SelectCompanyCode = tgvCompanyList.GetText(e.RowIndex, "Code").ToString();
                   GetAllowRemmberSetting(m_SelectCompanyCode);
             }
@@ -373,9 +375,9 @@ namespace Focus.Company.UI
                 string sCode = m_SelectCompanyCode;
                 m_iCompanyId = GetCompanyId(sCode);
                 Application.Current.Properties["CompId"] = m_iCompanyId;
-                if (objRecentCompanyWrapper.RecentLoginList.Where(p => p.UserName.ToLower() == UN.ToLower() && p.CompanyCode == sCode).ToArray().Length > 0)
+                if (objRecentCompanyWrapper.RecentLoginList.Where(p => p.UserName != null && p.UserName.ToLower() == UN.ToLower() && p.CompanyCode == sCode).ToArray().Length > 0)
                 {
-                    RecentLoginDtls newLoginCredentials = objRecentCompanyWrapper.RecentLoginList.Where(p => p.UserName.ToLower() == UN.ToLower() && p.CompanyCode == sCode).First();
+                    RecentLoginDtls newLoginCredentials = objRecentCompanyWrapper.RecentLoginList.Where(p => p.UserName != null && p.UserName.ToLower() == UN.ToLower() && p.CompanyCode == sCode).First();
                     if (newLoginCredentials.OutletId == -1)
                     {
                         ShowPosEnableScreen(0);
