@@ -19,5 +19,34 @@ namespace Focus.Tests.CoreMastersBL
             Assert.NotEqual(string.Empty, strErrorMsg);
             Assert.True(objHeader.PriceBookId <= 0);
         }
+
+        [Fact]
+        public void SavingTheRateGridLayoutReportsAnUnreachableDatabase()
+        {
+            SaveGridCustomization objLayout = new SaveGridCustomization { iScreenTypeId = 1, GridCustomization = new[] { new PBGridCustomization { sFieldName = "Val1", sHeaderText = "Rate A", iWidth = 80 } } };
+            string strResult = new PriceBook().SaveViewPriceCustomizeFields(objLayout, 75);
+            Assert.False(string.IsNullOrEmpty(strResult));
+        }
+
+        [Fact]
+        public void XmlExportRemovesTheFileOnceItsLastFullChunkIsRead()
+        {
+            string strFilePath = System.IO.Path.GetTempPath() + "SellerPriceBookData.xml";
+            System.IO.File.WriteAllBytes(strFilePath, new byte[65536]);
+            try
+            {
+                int iErrorNo = 0;
+                string strErrorMsg = string.Empty;
+                PriceBookXmlExport objChunk = new PriceBook().ExportPriceBookDataToXML(75, 0, PriceBookType.Selling, string.Empty, ref iErrorNo, ref strErrorMsg, new PriceBookXmlExport { OffSet = 0 });
+                Assert.Equal(65536, objChunk.OffSet);
+                Assert.Equal(65536, objChunk.fileSize);
+                Assert.False(System.IO.File.Exists(strFilePath));
+            }
+            finally
+            {
+                if (System.IO.File.Exists(strFilePath))
+                    System.IO.File.Delete(strFilePath);
+            }
+        }
     }
 }
