@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using Focus.CoreMasters.BL;
 using Focus.CoreMasters.DataStructs;
 using Xunit;
@@ -38,6 +39,20 @@ namespace Focus.Tests.CoreMastersBL
             };
             typeof(WorkFlow).GetMethod("UpdateSequence", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new WorkFlow(), new object[] { objFlow });
             Assert.Equal(new[] { 1, 0, 2 }, objFlow.LinkInfo.Select(p => p.NodeSeq).ToArray());
+        }
+
+        [Fact]
+        public void NumberingEndsWhenPathsLeadBackToAnEarlierDocument()
+        {
+            // Quote (1) -> order (2) -> invoice (3) -> order (2) again.
+            WorkFlowInfo objFlow = new WorkFlowInfo
+            {
+                LinkInfo = new[] { 1, 2, 3 }.Select(v => new LinkNodes { VoucherType = v }).ToArray(),
+                LinkPath = new[] { Path(1, 2), Path(2, 3), Path(3, 2) }
+            };
+            Task objRun = Task.Run(() => typeof(WorkFlow).GetMethod("UpdateSequence", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new WorkFlow(), new object[] { objFlow }));
+            Assert.True(objRun.Wait(10000));
+            Assert.Equal(1, objFlow.LinkInfo[0].NodeSeq);
         }
     }
 }
