@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Serialization;
 using DravaTra.DataStructs;
 using Focus.Common.DataStructs;
 using Focus.Pos.BusinessObjects;
@@ -7,6 +9,7 @@ using Focus.RD.DataStructs;
 using Focus.TranSettings.DataStructs;
 using Focus.Transactions.DataStructs;
 using Xunit;
+using CoreMastersDS = Focus.CoreMasters.DataStructs;
 
 namespace Focus.Tests.DataStructs
 {
@@ -117,6 +120,33 @@ namespace Focus.Tests.DataStructs
             objMember.PropertyChanged += (s, e) => lstChanged.Add(e.PropertyName);
             objMember.MemberType = 2;
             Assert.Equal(new[] { "MemberType" }, lstChanged);
+        }
+
+        private static T DataContractRoundTrip<T>(T objValue)
+        {
+            DataContractSerializer objSerializer = new DataContractSerializer(typeof(T));
+            using (MemoryStream objStream = new MemoryStream())
+            {
+                objSerializer.WriteObject(objStream, objValue);
+                objStream.Position = 0;
+                return (T)objSerializer.ReadObject(objStream);
+            }
+        }
+
+        // A BOM export keeps its details and masters through the data contract serializer.
+        [Fact]
+        public void BomExportKeepsItsDataThroughTheDataContractSerializer()
+        {
+            CoreMastersDS.ExportBOM objExport = DataContractRoundTrip(new CoreMastersDS.ExportBOM { BOMDetails = new List<CoreMastersDS.ExportBOMDetails> { new CoreMastersDS.ExportBOMDetails() }, MastersFromBOM = "Items" });
+            Assert.Single(objExport.BOMDetails);
+            Assert.Equal("Items", objExport.MastersFromBOM);
+        }
+
+        // A rate type goes through the data contract serializer.
+        [Fact]
+        public void RateTypeGoesThroughTheDataContractSerializer()
+        {
+            Assert.Equal(CoreMastersDS.RateType.PurchasePrice, DataContractRoundTrip(CoreMastersDS.RateType.PurchasePrice));
         }
     }
 }
