@@ -18,5 +18,14 @@ namespace Focus.Tests.CoreTransactionBL
             Assert.Equal(-1, new clsAssignedUsers().SaveAllocateUsersDetails(72, lstDocs, AllocationType.PickList, ref strError, 1));
             Assert.NotEmpty(strError);
         }
+
+        [Fact]
+        public void DesktopStatusUpdateReportsTheFailureWhenTheDatabaseCannotBeOpened()
+        {
+            string strError = string.Empty;
+            AllocationBodyProgress[] arrLines = { new AllocationBodyProgress { TransactionId = 5 } };
+            Assert.Equal(-1, new clsAssignedUsers().UpdateAllocatedStatusfromDesktop(arrLines, ref strError, 72));
+            Assert.NotEmpty(strError);
+        }
     }
 }

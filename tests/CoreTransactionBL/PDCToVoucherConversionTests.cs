@@ -17,5 +17,15 @@ namespace Focus.Tests.CoreTransactionBL
             Assert.Empty(lstBanks);
             Assert.NotEmpty(strError);
         }
+
+        [Fact]
+        public void SavingChequeLinksReportsTheFailure()
+        {
+            int iErrorNo = 0;
+            string strError = string.Empty;
+            List<IdNamePair> lstLinks = new List<IdNamePair> { new IdNamePair { Name = "5", Tag = "6" } };
+            Assert.False(new PDCToVoucherConversion().SavePDCLins(72, lstLinks, ref iErrorNo, ref strError));
+            Assert.NotEmpty(strError);
+        }
     }
 }
