@@ -28,6 +28,14 @@ namespace Focus.Tests.CoreTransactionBL
             Assert.Empty(objPlanning.SplitDates("None", D(2026, 4, 1), 1));
         }
 
+        // 6 Apr 2026 is a Monday: the first week starts on it once and runs to the next Monday
+        [Fact]
+        public void AYearStartingOnTheWeekStartDayListsItsFirstDayOnce()
+        {
+            List<int> lstWeeks = new BudgetPlanning().SplitDates("Monthly", D(2026, 4, 6), 1);
+            Assert.Equal(new[] { D(2026, 4, 6), D(2026, 4, 13) }, lstWeeks.GetRange(0, 2));
+        }
+
         // Month amounts go to the weeks by the day: each spread evenly over its own month's days.
         [Fact]
         public void MonthAmountsSpreadIntoTheWeeksDayByDay()
