@@ -188,35 +188,6 @@ namespace Focus.CoreMasters.BL
         }
 
 
-        private bool CheckNameCodeExist(string strName, string strCode)
-        {
-
-            DbCommand cmdDB = null;
-            cmdDB = m_objDB.DbProviderFactory.CreateCommand();
-            cmdDB.CommandType = CommandType.Text;
-
-            string strQry = string.Format("Select iCurrencyId from  mCore_Currency where sName=@strName or sCode=@strCode", strName, strCode);
-            m_objDB.AddInParameter(cmdDB, "@strName", DbType.String);
-            m_objDB.SetParameterValue(cmdDB, "@strName", strName);
-            m_objDB.AddInParameter(cmdDB, "@strCode", DbType.String);
-            m_objDB.SetParameterValue(cmdDB, "@strCode", strCode);
-
-            cmdDB.CommandType = CommandType.Text;
-            cmdDB.CommandText = strQry;
-            object obj = m_objDB.ExecuteScalar(cmdDB);
-            // ExecuteScalar returns the first column of the first row only. Any positive id counts
-            // as existing, whichever of the matching rows comes back.
-            int iIDCount = (obj == null || obj == DBNull.Value) ? 0 : Convert.ToInt32(obj);
-            if (iIDCount > 0)
-            {
-                return true;
-            }
-
-            return false;
-        }
-
-
-
 
         /// <summary>
         /// Saves each denomination row on the caller's transaction. A row with DenominationId 0 is
