@@ -539,7 +539,7 @@ namespace Focus.CoreMasters.BL
                         }
                         else if (objReportIdNames.Length > 0)
                         {
-                            if (iImportedReports > 0 && iImportedReports == arrExportReports.Length)
+                            if (iImportedReports > 0)
                             {
                                 iImportCount += 1;
                                 FConvert.LogFile("SyncSettingsLog.txt", string.Format("ImportFile:\t{0}\t METHOD:{1} \t INFO:{2}", strImportPath, MethodBase.GetCurrentMethod().Name, "Reports Data Imported"));

@@ -491,6 +491,7 @@ namespace Focus.CoreMasters.BL
                     {
                         tbaOrClipRate = true;
                     }
+                    string strQty = dQty.ToString(System.Globalization.CultureInfo.InvariantCulture);
                     for (int j = 0; j < iValue.Count(); j++)
                     {
                         if (Convert.ToInt16(iRateType) == (int)RateType.ProductWise)
@@ -498,19 +499,19 @@ namespace Focus.CoreMasters.BL
                             // bPriceBookType is passed as 1 for buying and 0 for selling. The
                             // abbreviation goes in as the @sPBAbbr parameter, and a null is sent
                             // as an empty string.
-                            strQuery = "select dbo.fCore_GetProductRate(" + iProductId + "," + iCustomerId + "," + iTag + "," + iDate + "," + iCurrency + "," + iUnit + "," + (i = bPriceBookType ? 1 : 0) + "," + dQty.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + iValue[j] + ",@sPBAbbr)";
+                            strQuery = "select dbo.fCore_GetProductRate(" + iProductId + "," + iCustomerId + "," + iTag + "," + iDate + "," + iCurrency + "," + iUnit + "," + (i = bPriceBookType ? 1 : 0) + "," + strQty + "," + iValue[j] + ",@sPBAbbr)";
                         }
                         else if (Convert.ToInt16(iRateType) == (int)RateType.ParentWise)
                         {
-                            strQuery = "select dbo.fCore_GetRateOnCustImmediateParent(" + iProductId + "," + iCustomerId + "," + iTag + "," + iDate + "," + iCurrency + "," + iUnit + "," + (i = bPriceBookType ? 1 : 0) + "," + dQty.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + iValue[j] + ",@sPBAbbr)";
+                            strQuery = "select dbo.fCore_GetRateOnCustImmediateParent(" + iProductId + "," + iCustomerId + "," + iTag + "," + iDate + "," + iCurrency + "," + iUnit + "," + (i = bPriceBookType ? 1 : 0) + "," + strQty + "," + iValue[j] + ",@sPBAbbr)";
                         }
                         else if (Convert.ToInt16(iRateType) == (int)RateType.ClipRate)
                         {
-                            strQuery = "select dbo.fCore_GetProductRateBasedOnGroup(" + iProductId + "," + iCustomerId + "," + iTag + "," + iDate + "," + iCurrency + "," + iUnit + "," + (i = bPriceBookType ? 1 : 0) + "," + dQty.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + iValue[j] + ",@sPBAbbr," + (tbaOrClipRate ? 1 : 0) + ")";
+                            strQuery = "select dbo.fCore_GetProductRateBasedOnGroup(" + iProductId + "," + iCustomerId + "," + iTag + "," + iDate + "," + iCurrency + "," + iUnit + "," + (i = bPriceBookType ? 1 : 0) + "," + strQty + "," + iValue[j] + ",@sPBAbbr," + (tbaOrClipRate ? 1 : 0) + ")";
                         }
                         else //TBA
                         {
-                            strQuery = "select dbo.fCore_GetProductRateBasedOnGroup(" + iProductId + "," + iCustomerId + "," + iTag + "," + iDate + "," + iCurrency + "," + iUnit + "," + (i = bPriceBookType ? 1 : 0) + "," + dQty.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + iValue[j] + ",@sPBAbbr," + (tbaOrClipRate ? 1 : 0) + ")";
+                            strQuery = "select dbo.fCore_GetProductRateBasedOnGroup(" + iProductId + "," + iCustomerId + "," + iTag + "," + iDate + "," + iCurrency + "," + iUnit + "," + (i = bPriceBookType ? 1 : 0) + "," + strQty + "," + iValue[j] + ",@sPBAbbr," + (tbaOrClipRate ? 1 : 0) + ")";
                         }
                         DbCommand cmdRate = m_objDB.GetSqlStringCommand(strQuery);
                         m_objDB.AddInParameter(cmdRate, "@sPBAbbr", DbType.String, sPBAbbr ?? string.Empty);

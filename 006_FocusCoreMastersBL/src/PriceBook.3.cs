@@ -124,19 +124,13 @@ namespace Focus.CoreMasters.BL
                 // newest applicable price book wins for each account.
                 foreach (PriceBookDetails objPriceBook in pbDet)
                 {
-                    List<decimal> pValue = null;
+                    List<decimal> pValue = new List<decimal>();
 
                     // If iValue is empty, no account is ever added and the method returns an empty
                     // array. If iValue is null, the exception is logged and an empty or partial
                     // result is returned.
                     for (int ctr = 0; ctr < iValue.Length; ctr++)
                     {
-                        // The list is created on the first pass and gathers one value per code.
-                        // Codes outside 1 to 14 add nothing, so the account may be stored with
-                        // an empty Rate array.
-                        if (pValue == null)
-                            pValue = new List<decimal>();
-
                         // The codes are one-based and the columns zero-based: code 1 selects fVal0
                         // and code 14 selects fVal13.
                         if (iValue[ctr] == 1)
@@ -195,13 +189,13 @@ namespace Focus.CoreMasters.BL
                         {
                             pValue.Add(objPriceBook.Val13);
                         }
-
-                        // An account is added once, on the last pass through iValue for its first
-                        // row. The Rate array therefore holds the columns named by iValue in
-                        // order, and later rows for the same account are not added.
-                        if(ctr == iValue.Length - 1 && res.Count(p => p.AccountId == objPriceBook.AccountId) <= 0)
-                            res.Add(new ProductRatesAccountWise { AccountId = objPriceBook.AccountId, Rate = pValue.ToArray() });
                     }
+
+                    // An account is added once, after every code of its first row is read. The
+                    // Rate array therefore holds one value per code in 1 to 14, in the order of
+                    // iValue, and later rows for the same account are not added.
+                    if (iValue.Length > 0 && res.Count(p => p.AccountId == objPriceBook.AccountId) <= 0)
+                        res.Add(new ProductRatesAccountWise { AccountId = objPriceBook.AccountId, Rate = pValue.ToArray() });
                 }
 
                 objRead.Close();
@@ -437,7 +431,7 @@ namespace Focus.CoreMasters.BL
                                                   AND Det.iPriceBookId = Header.iPriceBookId AND Det.bMarkDeleted = 0;",
                                                    sBPDetails, sBPHeader, sColName, objDet_Filter.PriceBookId, objDet_Filter.ProductId,
                                                    objDet_Filter.AccountId, objDet_Filter.TagId, objDet_Filter.StartDate, objDet_Filter.EndDate,
-                                                   objDet_Filter.CurrencyId, objDet_Filter.UnitId, Convert.ToDecimal(objDet_Filter.MinQty).ToString(System.Globalization.CultureInfo.InvariantCulture), Convert.ToDecimal(objDet_Filter.MaxQty).ToString(System.Globalization.CultureInfo.InvariantCulture));     
+                                                   objDet_Filter.CurrencyId, objDet_Filter.UnitId, objDet_Filter.MinQty.ToString(System.Globalization.CultureInfo.InvariantCulture), objDet_Filter.MaxQty.ToString(System.Globalization.CultureInfo.InvariantCulture));     
 
                 System.Data.IDataReader objRead = m_objDB.ExecuteReader(System.Data.CommandType.Text, strQry);
                 

@@ -277,9 +277,7 @@ namespace Focus.CoreMasters.BL
                     };
                     lstProduct.Add(hierarchy);
                 }
-                // The second result set exists only when iTagId > 0 appended the tag query; with
-                // no tag, NextResult returns false and one default entry (MasterId 0) is added,
-                // so rate lines with iTagId = 0 are checked.
+                // The second result set exists only when iTagId > 0 appended the tag query.
                 if (oReader.NextResult())
                 {
                     while (oReader.Read())
@@ -291,15 +289,10 @@ namespace Focus.CoreMasters.BL
                         };
                         lstTag.Add(hierarchy);
                     }
-                    // When a tag query was sent but found nothing, one default entry (MasterId 0)
-                    // is added so the product walk still runs, checking rate lines with iTagId =
-                    // 0.
-                    if (lstTag.Count == 0)
-                    {
-                        lstTag.Add(new TreeHeirarchy());
-                    }
                 }
-                else
+                // With no tag, or when the tag query found nothing, one default entry (MasterId 0)
+                // is added so the product walk still runs, checking rate lines with iTagId = 0.
+                if (lstTag.Count == 0)
                 {
                     lstTag.Add(new TreeHeirarchy());
                 }

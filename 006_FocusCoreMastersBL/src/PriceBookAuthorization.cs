@@ -79,18 +79,15 @@ namespace Focus.CoreMasters.BL
                 dr.Close();
 
                 // Counts are summed per stage, so every row of a stage is judged on the same totals.
-                Dictionary<int, int[]> dictStageCounts = new Dictionary<int, int[]>();
-                foreach (AutorizedCount objRow in objAuthorisedCount)
+                foreach (IGrouping<int, AutorizedCount> objStage in objAuthorisedCount.GroupBy(p => p.iAuthId))
                 {
-                    if (!dictStageCounts.ContainsKey(objRow.iAuthId))
-                        dictStageCounts[objRow.iAuthId] = new int[2];
-                    dictStageCounts[objRow.iAuthId][0] += objRow.iAuthorisedCount;
-                    dictStageCounts[objRow.iAuthId][1] += objRow.iTotalCount;
-                }
-                foreach (AutorizedCount objRow in objAuthorisedCount)
-                {
-                    objRow.iAuthorisedCount = dictStageCounts[objRow.iAuthId][0];
-                    objRow.iTotalCount = dictStageCounts[objRow.iAuthId][1];
+                    int iAuthorised = objStage.Sum(p => p.iAuthorisedCount);
+                    int iTotal = objStage.Sum(p => p.iTotalCount);
+                    foreach (AutorizedCount objRow in objStage)
+                    {
+                        objRow.iAuthorisedCount = iAuthorised;
+                        objRow.iTotalCount = iTotal;
+                    }
                 }
 
                 // With no pending rows, nothing is updated and no status changes.
