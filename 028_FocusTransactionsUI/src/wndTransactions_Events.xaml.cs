@@ -413,7 +413,6 @@ namespace Focus.Transactions.UI
             // are tied to that index. t starts again from the account row at each flow-down
             // group in the voucher.
             int k1 = 0;
-            decimal t = 0;
             i = 0;
 
             while (i < m_objTrans.BodyData.Length)
@@ -438,7 +437,7 @@ namespace Focus.Transactions.UI
                     // amount, followed by each flow-down row up to the next account row.
                     lstTAG.Add(new IdNamePair(m_objTrans.BodyData[k1].FATag,
                         System.Math.Abs(m_objTrans.BodyData[k1].OriginalAmounts[0])));
-                    t = System.Math.Abs(m_objTrans.BodyData[k1].OriginalAmounts[0]);
+                    decimal t = System.Math.Abs(m_objTrans.BodyData[k1].OriginalAmounts[0]);
 
                     do
                     {

@@ -102,7 +102,7 @@ namespace Focus.Transactions.UI
                     return false;
                 }
                 // An equal from and to is accepted, which selects one character.
-                if (Convert.ToInt32(txtToChar.Text) < Convert.ToInt32(txtFromChar.Text))
+                if (iTo < iFrom)
                 {
                     txtToChar.Text = "";
                     FControls.FMessageBox.Show("To charecter must be greater than from character", "", MessageBoxButton.OKCancel, MessageBoxImage.Exclamation);

@@ -33,10 +33,7 @@ namespace Focus.Transactions.UI
         public async Task LoadDocAsync(int iVoucherType, long iId, LoadTransactionBy objLoadBy = LoadTransactionBy.HeaderId, int[] arrActionId = null)
         {
             wndTransactions objTrans = new wndTransactions();
-            if (arrActionId != null)
-            {
-                objTrans.SecurityRights = arrActionId;
-            }
+            objTrans.SecurityRights = arrActionId;
             await objTrans.ShowDocAsync(iVoucherType, iId, objLoadBy);
             if (iVoucherType != 0)
             {

@@ -140,7 +140,7 @@ namespace Focus.TranSettings.BL
                         // Case 102 already breaks above, so only 101, 103 to 107 are actually
                         // filtered here. Example: ID 23 with a year ID of 5 becomes
                         // "tCore_Indta_5.iProduct".
-                        if(FieldId != 101 && FieldId != 102 && FieldId != 103 && FieldId != 104 && FieldId != 105 && FieldId != 106 && FieldId != 107)
+                        if (FieldId < 101 || FieldId > 107)
                         strArrayRes[0] = strArrayRes[0] + GetSuffix(iComp);
                         break;
                 }

@@ -304,66 +304,57 @@ namespace Focus.TranSettings.BL
                         //Save the Filter criteria details
                         if (m_Views.ArrFields != null && m_Views.ArrFields.Length != 0)
                         {
-                            // Errors while saving filter conditions are kept in
-                            // m_strCatchException and passed on, so the whole save rolls back
-                            // and the caller receives the failure result.
-                            try
+                            // Errors while saving filter conditions reach the outer catch, so the
+                            // whole save rolls back and the caller receives the failure result.
+                            for (int iFieldCtr = 0; iFieldCtr < m_Views.ArrFields.Length; iFieldCtr++)
                             {
-                                for (int iFieldCtr = 0; iFieldCtr < m_Views.ArrFields.Length; iFieldCtr++)
+                                // Field id 35 gets no filter conditions at all, not even the
+                                // delete of old ones.
+                                if (m_Views.ArrFields[iFieldCtr].iFieldId != 35)
                                 {
-                                    // Field id 35 gets no filter conditions at all, not even the
-                                    // delete of old ones.
-                                    if (m_Views.ArrFields[iFieldCtr].iFieldId != 35)
+                                    // For header fields of data type 12, only the low 24 bits
+                                    // of the field id are kept, for example 0x01000005 becomes
+                                    // 5. This changes only the in-memory array, after the
+                                    // field row has already been saved.
+                                    if (!m_Views.ArrFields[iFieldCtr].bBody && m_Views.ArrFields[iFieldCtr].iDataTypeId == 12)
+                                        m_Views.ArrFields[iFieldCtr].iFieldId = m_Views.ArrFields[iFieldCtr].iFieldId & 16777215;
+
+                                    // Conditions are keyed by the new view field id, so this
+                                    // delete clears any leftovers for that id before the fresh
+                                    // inserts.
+                                    sQuery = string.Format("Delete from cCore_VoucherFilterConditionDetails{0} where iField = {1}", sThousandString,m_Views.ArrFields[iFieldCtr].iViewFieldId);
+                                    cmd = objDB.GetSqlStringCommand(sQuery);
+                                    objDB.ExecuteNonQuery(cmd, trans);
+                                    if (m_Views.ArrFields[iFieldCtr].ArrFilterCriteria != null && m_Views.ArrFields[iFieldCtr].ArrFilterCriteria.Length != 0)
                                     {
-                                        // For header fields of data type 12, only the low 24 bits
-                                        // of the field id are kept, for example 0x01000005 becomes
-                                        // 5. This changes only the in-memory array, after the
-                                        // field row has already been saved.
-                                        if (!m_Views.ArrFields[iFieldCtr].bBody && m_Views.ArrFields[iFieldCtr].iDataTypeId == 12)
-                                            m_Views.ArrFields[iFieldCtr].iFieldId = m_Views.ArrFields[iFieldCtr].iFieldId & 16777215;
-
-                                        // Conditions are keyed by the new view field id, so this
-                                        // delete clears any leftovers for that id before the fresh
-                                        // inserts.
-                                        sQuery = string.Format("Delete from cCore_VoucherFilterConditionDetails{0} where iField = {1}", sThousandString,m_Views.ArrFields[iFieldCtr].iViewFieldId);
-                                        cmd = objDB.GetSqlStringCommand(sQuery);
-                                        objDB.ExecuteNonQuery(cmd, trans);
-                                        if (m_Views.ArrFields[iFieldCtr].ArrFilterCriteria != null && m_Views.ArrFields[iFieldCtr].ArrFilterCriteria.Length != 0)
+                                        for (int iCriteriaCount = 0; iCriteriaCount < m_Views.ArrFields[iFieldCtr].ArrFilterCriteria.Length; iCriteriaCount++)
                                         {
-                                            for (int iCriteriaCount = 0; iCriteriaCount < m_Views.ArrFields[iFieldCtr].ArrFilterCriteria.Length; iCriteriaCount++)
-                                            {
-                                                // A positive FilterFieldID overrides FilterField
-                                                // with its number as text; otherwise the text
-                                                // FilterField is kept. The object passed in is
-                                                // changed.
-                                                m_Views.ArrFields[iFieldCtr].ArrFilterCriteria[iCriteriaCount].FilterField = m_Views.ArrFields[iFieldCtr].ArrFilterCriteria[iCriteriaCount].FilterFieldID > 0 ? m_Views.ArrFields[iFieldCtr].ArrFilterCriteria[iCriteriaCount].FilterFieldID.ToString() : m_Views.ArrFields[iFieldCtr].ArrFilterCriteria[iCriteriaCount].FilterField;
-                                                // The insert names no columns, so the eight values
-                                                // must match the table's column order exactly.
-                                                sQuery = string.Format(@"insert into cCore_VoucherFilterConditionDetails{8} 
-                                    values({0},{1},{2},{3},{4},{5},{6},{7})",
-                                                    m_Views.ArrFields[iFieldCtr].iViewFieldId,
-                                                    m_Views.ArrFields[iFieldCtr].ArrFilterCriteria[iCriteriaCount].FilterOnColumnValue,
-                                                    "@sFilterOnColumn",
-                                                    m_Views.ArrFields[iFieldCtr].ArrFilterCriteria[iCriteriaCount].OperatorID,
-                                                    m_Views.ArrFields[iFieldCtr].ArrFilterCriteria[iCriteriaCount].CompareWith,
-                                                    "@sFilterField",
-                                                    "@sLinkField",
-                                                    m_Views.ArrFields[iFieldCtr].ArrFilterCriteria[iCriteriaCount].Conjunction,sThousandString);
+                                            // A positive FilterFieldID overrides FilterField
+                                            // with its number as text; otherwise the text
+                                            // FilterField is kept. The object passed in is
+                                            // changed.
+                                            m_Views.ArrFields[iFieldCtr].ArrFilterCriteria[iCriteriaCount].FilterField = m_Views.ArrFields[iFieldCtr].ArrFilterCriteria[iCriteriaCount].FilterFieldID > 0 ? m_Views.ArrFields[iFieldCtr].ArrFilterCriteria[iCriteriaCount].FilterFieldID.ToString() : m_Views.ArrFields[iFieldCtr].ArrFilterCriteria[iCriteriaCount].FilterField;
+                                            // The insert names no columns, so the eight values
+                                            // must match the table's column order exactly.
+                                            sQuery = string.Format(@"insert into cCore_VoucherFilterConditionDetails{8} 
+                                values({0},{1},{2},{3},{4},{5},{6},{7})",
+                                                m_Views.ArrFields[iFieldCtr].iViewFieldId,
+                                                m_Views.ArrFields[iFieldCtr].ArrFilterCriteria[iCriteriaCount].FilterOnColumnValue,
+                                                "@sFilterOnColumn",
+                                                m_Views.ArrFields[iFieldCtr].ArrFilterCriteria[iCriteriaCount].OperatorID,
+                                                m_Views.ArrFields[iFieldCtr].ArrFilterCriteria[iCriteriaCount].CompareWith,
+                                                "@sFilterField",
+                                                "@sLinkField",
+                                                m_Views.ArrFields[iFieldCtr].ArrFilterCriteria[iCriteriaCount].Conjunction,sThousandString);
 
-                                                cmd = objDB.GetSqlStringCommand(sQuery);
-                                                objDB.AddInParameter(cmd, "@sFilterOnColumn", DbType.String, ToSqlText(m_Views.ArrFields[iFieldCtr].ArrFilterCriteria[iCriteriaCount].FilterOnColumn));
-                                                objDB.AddInParameter(cmd, "@sFilterField", DbType.String, ToSqlText(m_Views.ArrFields[iFieldCtr].ArrFilterCriteria[iCriteriaCount].FilterField));
-                                                objDB.AddInParameter(cmd, "@sLinkField", DbType.String, ToSqlText(m_Views.ArrFields[iFieldCtr].ArrFilterCriteria[iCriteriaCount].LinkField));
-                                                objDB.ExecuteNonQuery(cmd, trans);
-                                            }
+                                            cmd = objDB.GetSqlStringCommand(sQuery);
+                                            objDB.AddInParameter(cmd, "@sFilterOnColumn", DbType.String, ToSqlText(m_Views.ArrFields[iFieldCtr].ArrFilterCriteria[iCriteriaCount].FilterOnColumn));
+                                            objDB.AddInParameter(cmd, "@sFilterField", DbType.String, ToSqlText(m_Views.ArrFields[iFieldCtr].ArrFilterCriteria[iCriteriaCount].FilterField));
+                                            objDB.AddInParameter(cmd, "@sLinkField", DbType.String, ToSqlText(m_Views.ArrFields[iFieldCtr].ArrFilterCriteria[iCriteriaCount].LinkField));
+                                            objDB.ExecuteNonQuery(cmd, trans);
                                         }
                                     }
                                 }
-                            }
-                            catch (Exception ex)
-                            {
-                                m_strCatchException = ex.Message;
-                                throw;
                             }
                         }
                     }
