@@ -77,10 +77,7 @@ namespace Focus.Common.BL
 
                     //Retrieve the data for the given fields
                     oStrArrayList = new List<string>();
-                    if (!string.IsNullOrEmpty(optVals.DisplayFields))
-                        strBuff = string.Format("SELECT {0} TOP {1} {2},", (optVals.IsDistinct || bNameStart) ? ("DISTINCT") : (""), optVals.Limit, optVals.PrimaryFieldName);
-                    else
-                        strBuff = string.Format("SELECT {0} TOP {1} {2},", (optVals.IsDistinct || bNameStart) ? ("DISTINCT") : (""), optVals.Limit, optVals.PrimaryFieldName);
+                    strBuff = string.Format("SELECT {0} TOP {1} {2},", (optVals.IsDistinct || bNameStart) ? ("DISTINCT") : (""), optVals.Limit, optVals.PrimaryFieldName);
 
                     for (iIndex = 0; iIndex < optVals.OptFields.Length; iIndex++)
                     {

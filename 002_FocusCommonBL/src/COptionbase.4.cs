@@ -355,9 +355,10 @@ namespace Focus.Common.BL
 
                 if (iRowOffset > 0)
                 {
-                    strFields.Append(string.Format(",ROW_NUMBER() OVER (ORDER BY {0} ) AS RowNum", optVals.DisplayFieldName));
-                    strReverseFields.Append(string.Format(",ROW_NUMBER() OVER (ORDER BY {0} ) AS RowNum", optVals.DisplayFieldName));
-                    strUnitFields.Append(string.Format(",ROW_NUMBER() OVER (ORDER BY {0} ) AS RowNum", optVals.DisplayFieldName));
+                    string strRowNum = string.Format(",ROW_NUMBER() OVER (ORDER BY {0} ) AS RowNum", optVals.DisplayFieldName);
+                    strFields.Append(strRowNum);
+                    strReverseFields.Append(strRowNum);
+                    strUnitFields.Append(strRowNum);
                 }
 
                 strFields.Append(", iProductId FROM ");

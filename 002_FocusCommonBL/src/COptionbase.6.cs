@@ -313,14 +313,9 @@ namespace Focus.Common.BL
             string strQuery = string.Empty;
             FLinkData objLinkData = null;
             List<FLinkData> lstLinks = new List<FLinkData>();
-            DbConnection objNewCon = null;
-            DbTransaction transaction = null;
             try
             {
                 Database dbFocus = DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
-                objNewCon = dbFocus.CreateConnection();
-                objNewCon.Open();
-                transaction = objNewCon.BeginTransaction();
 
                 strQuery = string.Format(@"
                             declare @Id int
@@ -369,17 +364,6 @@ namespace Focus.Common.BL
             {
                 lstLinks.Clear();
                 lstLinks.Add(new FLinkData() { BaseVoucherNo = "error", BaseVoucherName = exceptionObj.Message });
-            }
-            finally
-            {
-                if (transaction != null)
-                {
-                    transaction.Dispose();
-                }
-                if (objNewCon != null)
-                {
-                    objNewCon.Dispose();
-                }
             }
             return lstLinks.ToArray();
         }

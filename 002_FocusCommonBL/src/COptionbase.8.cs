@@ -463,7 +463,7 @@ namespace Focus.Common.BL
                 
                 value = Convert.ToString(db.ExecuteScalar(cmdSql));
             }
-            catch (Exception exc)
+            catch (Exception)
             {
                 value = string.Empty;
             }

@@ -102,18 +102,18 @@ namespace Focus.Common.UI
             // DayOfWeek gives Sunday = 0, so the columns run Sunday to Saturday.
             iCurCol = (int)new DateTime(this.m_iYear, this.m_iMonth, 1).DayOfWeek;
             iTotalDays = DateTime.DaysInMonth(this.m_iYear, this.m_iMonth);
+            // These months span six weeks. For example, 31 days starting on Friday (column 5) end
+            // on the Sunday of a sixth week row, and 30 days starting on Saturday do the same.
+            bool bSixWeeks = (iTotalDays == 30 && iCurCol == 6) || (iTotalDays == 31 && iCurCol > 4);
             if (m_bExtraRowAdded == false)
             {
-                // These months span six weeks. For example, 31 days starting on Friday (column 5)
-                // end on the Sunday of a sixth week row, and 30 days starting on Saturday do the
-                // same.
-                if ((iTotalDays == 30 && iCurCol == 6) || (iTotalDays == 31 && iCurCol > 4))
+                if (bSixWeeks)
                 {
                     this.grdMain.RowDefinitions.Add(new RowDefinition());
                     m_bExtraRowAdded = true;
                 }
             }
-            else if (!((iTotalDays == 30 && iCurCol == 6) || (iTotalDays == 31 && iCurCol > 4)))
+            else if (!bSixWeeks)
             {
                 this.grdMain.RowDefinitions.RemoveAt(this.grdMain.RowDefinitions.Count - 1);
                 m_bExtraRowAdded = false;

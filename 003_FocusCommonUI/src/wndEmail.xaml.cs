@@ -115,8 +115,7 @@ namespace Focus.Common.UI
             oMsg.Subject = this.txtSub.Text;
             oMsg.Messege = this.txtBody.Text;
             // The body is typed as plain text, so it is sent as plain text.
-            bool bBodyHtml = false;
-            oMsg.IsBodyHtml = bBodyHtml;
+            oMsg.IsBodyHtml = false;
             // Users with Id 1 or less never get a signature. A signature of 10 bytes or fewer is
             // treated as absent.
             if (this.chkUserSignature.IsChecked == true)
