@@ -15,6 +15,11 @@ namespace Focus.Tests.CoreMastersBL
             return new LinkPath { FVoucher = iFrom, TVoucher = iTo };
         }
 
+        private static void UpdateSequence(WorkFlowInfo objFlow)
+        {
+            typeof(WorkFlow).GetMethod("UpdateSequence", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new WorkFlow(), new object[] { objFlow });
+        }
+
         [Fact]
         public void NodesAreNumberedByTheLevelTheyAreLastReachedAt()
         {
@@ -25,7 +30,7 @@ namespace Focus.Tests.CoreMastersBL
                 LinkInfo = new[] { 1, 2, 3, 9 }.Select(v => new LinkNodes { VoucherType = v }).ToArray(),
                 LinkPath = new[] { Path(1, 2), Path(2, 3), Path(1, 3) }
             };
-            typeof(WorkFlow).GetMethod("UpdateSequence", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new WorkFlow(), new object[] { objFlow });
+            UpdateSequence(objFlow);
             Assert.Equal(new[] { 1, 2, 3, 1 }, objFlow.LinkInfo.Select(p => p.NodeSeq).ToArray());
         }
 
@@ -37,7 +42,7 @@ namespace Focus.Tests.CoreMastersBL
                 LinkInfo = new[] { 5, 5, 6 }.Select(v => new LinkNodes { VoucherType = v }).ToArray(),
                 LinkPath = new[] { Path(5, 6) }
             };
-            typeof(WorkFlow).GetMethod("UpdateSequence", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new WorkFlow(), new object[] { objFlow });
+            UpdateSequence(objFlow);
             Assert.Equal(new[] { 1, 0, 2 }, objFlow.LinkInfo.Select(p => p.NodeSeq).ToArray());
         }
 
@@ -50,7 +55,7 @@ namespace Focus.Tests.CoreMastersBL
                 LinkInfo = new[] { 1, 2, 3 }.Select(v => new LinkNodes { VoucherType = v }).ToArray(),
                 LinkPath = new[] { Path(1, 2), Path(2, 3), Path(3, 2) }
             };
-            Task objRun = Task.Run(() => typeof(WorkFlow).GetMethod("UpdateSequence", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new WorkFlow(), new object[] { objFlow }));
+            Task objRun = Task.Run(() => UpdateSequence(objFlow));
             Assert.True(objRun.Wait(10000));
             Assert.Equal(1, objFlow.LinkInfo[0].NodeSeq);
         }

@@ -228,6 +228,8 @@ namespace Focus.Tests.Web
 
         // The GSTR-2B unreconciled page's supplier mails (UnRecoNotifyMail) go from the vouchers its
         // report kept in the session (GSTR2BUnRecoData): none kept, or none selected, sends nothing.
+        // An invoice kept in the report as several lines (one per tax rate) is mailed as one
+        // selection: the mails go on to the company's name and mail settings.
         [Fact]
         public void UnReconciledMailsNeedKeptReportAndSelection()
         {
@@ -242,16 +244,6 @@ namespace Focus.Tests.Web
             Assert.Equal("Session expired.", Mail(new List<GSTR2Report> { new GSTR2Report { InvNo = "P1" } }));
             objController.Session["G2BUnRecoData"] = new G2BITC { FocusData = new List<GSTR2Report>() };
             Assert.Equal("Check atleast one selection.", Mail(null));
-        }
-
-        // An invoice kept in the report as several lines (one per tax rate) is mailed as one
-        // selection: the mails go on to the company's name and mail settings.
-        [Fact]
-        public void UnReconciledMailsTakeInvoiceOfSeveralLines()
-        {
-            System.Web.Util.HttpEncoder.Current = new System.Web.Util.HttpEncoder();
-            GSTController objController = WebSession.Make(() => new GSTController());
-            objController.ControllerContext = new ControllerContext(new TestContext(), new RouteData(), objController);
             objController.Session["G2BUnRecoData"] = new G2BITC
             {
                 FocusData = new List<GSTR2Report>
@@ -260,9 +252,7 @@ namespace Focus.Tests.Web
                     new GSTR2Report { InvNo = "P1", GSTIN = "29AAACB1234B1Z5", CustomerVendor = "Vendor", Rate = 18 }
                 }
             };
-            object objData = ((JsonResult)objController.UnRecoNotifyMail(1, 0, "29AAACB1234B1Z5", "Date Range", "01/04/2024", "30/04/2024",
-                new List<GSTR2Report> { new GSTR2Report { InvNo = "P1", GSTIN = "29AAACB1234B1Z5", CustomerVendor = "Vendor" } })).Data;
-            Assert.Equal("Company Name is not defined in the respective Tag.", objData.GetType().GetProperty("Message").GetValue(objData, null));
+            Assert.Equal("Company Name is not defined in the respective Tag.", Mail(new List<GSTR2Report> { new GSTR2Report { InvNo = "P1", GSTIN = "29AAACB1234B1Z5", CustomerVendor = "Vendor" } }));
         }
 
         // The GSTR-1 filing summary (FileGSTR1) reads the return through the GST network session

@@ -21,12 +21,14 @@ namespace Focus.Tests.Web
         }
 
         // A credit/debit note's return fields: the missing ones named (one "is", several "are
-        // mandatory"), and an invoice dated after the note refused.
+        // mandatory"; an invoice number left empty reaches the action as null), and an invoice
+        // dated after the note refused.
         [Fact]
         public void NoteReturnFieldsNamedWhenMissing()
         {
             GSTTriggersController objController = WebSession.Make(() => new GSTTriggersController());
             Assert.Equal("Invoice No is mandatory", objController.GetCNDNReturnsLog(5, " ", 4, 10m));
+            Assert.Equal("Invoice No is mandatory", objController.GetCNDNReturnsLog(5, null, 4, 10m));
             Assert.Equal("Invoice date,Invoice Value are mandatory", objController.GetCNDNReturnsLog(5, "I1", 0, 0m));
             Assert.Equal("Invoice date should always be less than or equal to Document date.", objController.GetCNDNReturnsLog(4, "I1", 5, 10m));
             Assert.Equal("", objController.GetCNDNReturnsLog(5, "I1", 5, 10m));
@@ -79,13 +81,6 @@ namespace Focus.Tests.Web
         {
             object objData = WebSession.Make(() => new GSTTriggersController()).ReferenceJSON("[{\"iRefType\":2,\"mAAIDBaseCurrency\":7},{\"iRefType\":2,\"mAAIDBaseCurrency\":3}]").Data;
             Assert.Equal(10m, objData.GetType().GetProperty("decAAID").GetValue(objData, null));
-        }
-
-        // A note's invoice number left empty reaches the action as null and is named as missing.
-        [Fact]
-        public void NoteWithoutInvoiceNoRefused()
-        {
-            Assert.Equal("Invoice No is mandatory", WebSession.Make(() => new GSTTriggersController()).GetCNDNReturnsLog(5, null, 4, 10m));
         }
 
         // A cancel request carries no transport date; its payload is still built.
