@@ -91,6 +91,8 @@ namespace Focus.CoreTransaction.BL
 
                     if (iFromRevDetailId > 0 && iToRevDetailId > 0)
                     {
+                        // Only the split entry for row i is passed on.
+                        List<TBSplitBudget> lstRowSplit = lstTBSplitBudget != null && i < lstTBSplitBudget.Count ? new List<TBSplitBudget> { lstTBSplitBudget[i] } : null;
                         // Authorization is used only when rules exist for the TransferBudget
                         // screen and the rule lookup left no error. Otherwise the else branch
                         // applies the amounts directly.
@@ -125,8 +127,7 @@ namespace Focus.CoreTransaction.BL
                                     {
                                         UpdateReviseBudgetStatus(iCompanyId, iReviseId, objTransferBudgetTo, ref strError);
                                     }
-                                    // Only the split entry for row i is passed in.
-                                    UpdateSplitBudgetDetails(iCompanyId, lstTBSplitBudget != null && i < lstTBSplitBudget.Count ? new List<TBSplitBudget> { lstTBSplitBudget[i] } : null, eBudgetFromSplitType, eBudgetToSplitType, ref strError);
+                                    UpdateSplitBudgetDetails(iCompanyId, lstRowSplit, eBudgetFromSplitType, eBudgetToSplitType, ref strError);
                                 }
                             }
                             else
@@ -159,7 +160,7 @@ namespace Focus.CoreTransaction.BL
                                 }
                                 UpdateReviseBudgetStatus(iCompanyId, iReviseId, objTransferBudgetTo, ref strError);
                             }
-                            UpdateSplitBudgetDetails(iCompanyId, lstTBSplitBudget != null && i < lstTBSplitBudget.Count ? new List<TBSplitBudget> { lstTBSplitBudget[i] } : null, eBudgetFromSplitType, eBudgetToSplitType, ref strError);
+                            UpdateSplitBudgetDetails(iCompanyId, lstRowSplit, eBudgetFromSplitType, eBudgetToSplitType, ref strError);
                         }
                     }
                 }

@@ -19,7 +19,6 @@ namespace Focus.CoreTransaction.BL
         {
             List<HeaderGroup> hGroup = new List<HeaderGroup>();
             System.Data.IDataReader objReader = null;
-            System.Data.IDbConnection objConn = null;
             try
             {
                 string strSeqWhere = string.Empty;
@@ -144,7 +143,7 @@ namespace Focus.CoreTransaction.BL
                 // on the field points to a fresh company database with its own connection, which
                 // the detail query and reader below use.
                 m_objDB = DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
-                objConn = m_objDB.CreateConnection();
+                m_objDB.CreateConnection();
                 // The first branch reads the budget's own detail rows and labels them screen type
                 // 3. The second reads revise rows whose iMainBudgetConfirmId is 0 and links them
                 // to a confirmed row through their own iBudgetConfirmId. The third reads revise
@@ -436,10 +435,6 @@ namespace Focus.CoreTransaction.BL
                 if (objReader != null)
                 {
                     objReader.Dispose();
-                }
-                if (objConn != null)
-                {
-                    objConn.Dispose();
                 }
             }
         }

@@ -400,10 +400,9 @@ namespace Focus.CoreTransaction.BL
 			{
 				// The previous-year block uses the date range one year before the current-year
 				// block.
-				Date objLastYearStart = new Date(iStartDate, this.m_objCalType);
-				Date objLastYearEnd = new Date(iStartDate, this.m_objCalType);
-				int iLastYearStartDate = Date.DateToInt((DateTime)objLastYearStart.Add(-1, DateAdd.Year));
-				int iLastYearEndDate = Date.DateToInt((DateTime)objLastYearEnd.Add(-1, DateAdd.Day));
+				Date objStart = new Date(iStartDate, this.m_objCalType);
+				int iLastYearStartDate = Date.DateToInt((DateTime)objStart.Add(-1, DateAdd.Year));
+				int iLastYearEndDate = Date.DateToInt((DateTime)objStart.Add(-1, DateAdd.Day));
 				sbdata.Append(string.Format(@" (Select mCore_Account.iMasterId AccountId,Isnull(ThisYearBudgetQty,0) ThisYearBudgetQty,
                                                            Isnull(BPDetailsId,0) BPDetailsId,Isnull(RevisionId,0)RevisionId,Isnull(TypeId,0) TypeId,Isnull(BudgetPlanId,0) BudgetPlanId,
                                                            {6}  left join

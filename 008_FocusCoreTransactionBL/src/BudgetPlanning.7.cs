@@ -336,19 +336,6 @@ namespace Focus.CoreTransaction.BL
                                 dtAcctDate = PeriodEndDate;
                             }
 
-                            StartDate = dtAcctDate;
-                            if ((DateTime)dtAcctDate != LstStartDate)
-                            {
-                                while (dtAcctDate < LstStartDate)
-                                    dtAcctDate.Add(1, DateAdd.DAY);
-                                strAct_Date = string.Format(@"select case when iCode={0} then abs(isnull(sum(mAmount1),0)) else abs(isnull(sum(mAmount2),0)) end as mAmount
-                                    from tCore_Header_{3} inner join tCore_Data_{3} on tCore_Header_{3}.iHeaderId=tCore_Data_{3}.iHeaderId 
-                                    where (iBookNo={0} or iCode={0}) and iDate>={1} and iDate<={2} group by iCode", iAccountId, StartDate.Value,
-                                    dtAcctDate.Value, FConvert.GetYearId(iCompanyId));
-                                indent = objDB.ExecuteScalar(CommandType.Text, strAct_Date);
-                                valuesList.Add(indent != DBNull.Value ? Convert.ToDecimal(indent) : decimal.Zero);
-                                StartDate = null;
-                            }
                             // A trailing zero is always appended, in line with the monthly output
                             // of SplitValues.
                             valuesList.Add(decimal.Zero);
@@ -376,20 +363,6 @@ namespace Focus.CoreTransaction.BL
                                 dtAcctDate = PeriodEndDate1;
                             }
 
-                            StartDate = dtAcctDate;
-                            if ((DateTime)dtAcctDate != LstStartDate)
-                            {
-                                while (dtAcctDate < LstStartDate)
-                                    dtAcctDate.Add(1, DateAdd.DAY);
-                                strAct_Date = string.Format(@"select case when iCode={0} then isnull(sum(mAmount1),0) else isnull(sum(mAmount2),0) end as mAmount
-                                    from tCore_Header_{3} inner join tCore_Data_{3} on tCore_Header_{3}.iHeaderId=tCore_Data_{3}.iHeaderId 
-                                    where (iBookNo={0} or iCode={0}) and iDate>={1} and iDate<={2} group by iCode", iAccountId, StartDate.Value,
-                                    dtAcctDate.Value, FConvert.GetYearId(iCompanyId));
-
-                                indent = objDB.ExecuteScalar(CommandType.Text, strAct_Date);
-                                valuesList.Add(indent != DBNull.Value ? Convert.ToDecimal(indent) : decimal.Zero);
-                                StartDate = null;
-                            }
                             valuesList.Add(decimal.Zero);
                             break;
                         case 4:

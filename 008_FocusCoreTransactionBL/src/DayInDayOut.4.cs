@@ -241,10 +241,6 @@ namespace Focus.CoreTransaction.BL
 
                                 if (objVoucherDetails[iIndex].Account != 0)
                                 {
-                                    if (lstBankCards == null)
-                                    {
-                                        lstBankCards = new List<string>();
-                                    }
                                     lstBankCards.Add(Convert.ToString(objVoucherDetails[iIndex].Account));
                                 }
                                 // Distinct stops an account that is both configured and passed in

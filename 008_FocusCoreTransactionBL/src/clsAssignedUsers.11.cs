@@ -41,14 +41,14 @@ namespace Focus.CoreTransaction.BL
                                     end 
                                 ", Common.DataStructs.FConvert.GetYearId(iCompanyId), iTransId[i],strNoLock);
 
-                        if (m_Trans != null) objDB.ExecuteNonQuery(m_Trans, CommandType.Text, strSql); else objDB.ExecuteNonQuery(CommandType.Text, strSql);
+                        DatabaseFactory.ParameterizedSql.Execute(objDB, m_Trans, strSql);
                     }
 
                     // This runs once, after all the detail deletes. It drops every allocation
                     // header in the year table that no longer has any detail row, so headers left
                     // empty by earlier operations are removed too.
                     strSql = String.Format(@"delete tCore_AllocateUser_{0} where iHeaderId not in (select distinct iHeaderId from tCore_AllocateUserDetails_{0} {1} )", Common.DataStructs.FConvert.GetYearId(iCompanyId),strNoLock);
-                    if (m_Trans != null) objDB.ExecuteNonQuery(m_Trans, CommandType.Text, strSql); else objDB.ExecuteNonQuery(CommandType.Text, strSql);
+                    DatabaseFactory.ParameterizedSql.Execute(objDB, m_Trans, strSql);
                 }
                 else if (ObjAllocationType == AllocationType.PickListPickStage || ObjAllocationType == AllocationType.PickList || ObjAllocationType == AllocationType.PickOrder || ObjAllocationType == AllocationType.Pick || ObjAllocationType == AllocationType.Putaway || ObjAllocationType == AllocationType.RTO)
                 {
@@ -153,7 +153,7 @@ namespace Focus.CoreTransaction.BL
                         // The full SQL text is logged before it runs, so a failed batch can be
                         // traced from the log.
                         Common.DataStructs.FConvert.LogFile("DeleteRTS.txt", strSql.ToString());
-                        if (m_Trans != null) objDB.ExecuteNonQuery(m_Trans, CommandType.Text, strSql); else objDB.ExecuteNonQuery(CommandType.Text, strSql);
+                        DatabaseFactory.ParameterizedSql.Execute(objDB, m_Trans, strSql);
                         Common.DataStructs.FConvert.LogFile("DeleteRTS.txt", "Starting Delete ");
                         // This delete covers the whole year table, not just the current
                         // transaction. It removes every detail row left at zero allocated
@@ -161,7 +161,7 @@ namespace Focus.CoreTransaction.BL
                         // again on each pass of the loop.
                         string strDelSql = String.Format(" Delete tCore_AllocateUserDetails_{0} where dAllocatedQty=0 ", Common.DataStructs.FConvert.GetYearId(iCompanyId));
                         Common.DataStructs.FConvert.LogFile("DeleteRTS.txt", strDelSql.ToString());
-                        if (m_Trans != null) objDB.ExecuteNonQuery(m_Trans, CommandType.Text, strDelSql); else objDB.ExecuteNonQuery(CommandType.Text, strDelSql);
+                        DatabaseFactory.ParameterizedSql.Execute(objDB, m_Trans, strDelSql);
                     }
                 }
                 // Service charges are cleared only for the header of iToTransId[0]. Other target
@@ -174,7 +174,7 @@ namespace Focus.CoreTransaction.BL
                 Delete tWms_SrvcChargesDocWiseDet where iChargeVoucherId=(select iId from  tWms_SrvcChargesDocWise where iHeaderId=@iHeaderId)
                 Delete tWms_SrvcChargesDocWise where iHeaderId=@iHeaderId ", Common.DataStructs.FConvert.GetYearId(iCompanyId), iToTransId[0]);
                     Common.DataStructs.FConvert.LogFile("DeleteServiceCharges.txt", strDelSql.ToString());
-                    if (m_Trans != null) objDB.ExecuteNonQuery(m_Trans, CommandType.Text, strDelSql); else objDB.ExecuteNonQuery(CommandType.Text, strDelSql);
+                    DatabaseFactory.ParameterizedSql.Execute(objDB, m_Trans, strDelSql);
                 }
                 
             }
