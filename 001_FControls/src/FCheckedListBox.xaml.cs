@@ -699,33 +699,14 @@ namespace FControls
             BindingExpression be = null;
             PropertyInfo source = null;
             object finalSource = null;
-            string[] bits;
-            // The source is written by reflection rather than through the binding. With a
-            // RelativeSource, the first path segment is read on the ancestor type (or on the
-            // DataItem's own type when none is given) from the binding's DataItem, and the second
-            // is set on that result; a single segment is set on DataItem itself, and only these
-            // two segments are used. Without one, the whole path names a single property on DataItem.
+            // The source is written by reflection rather than through the binding; see
+            // GetBindingSourceProperty.
             be = GetBindingExpression(SelectedItemsProperty);
             if (be != null)
             {
                 if (be.ParentBinding.Mode == BindingMode.Default || be.ParentBinding.Mode == BindingMode.TwoWay)
                 {
-                    if (be.ParentBinding.RelativeSource != null)
-                    {
-                        bits = be.ParentBinding.Path.Path.Split('.');
-                        source = (be.ParentBinding.RelativeSource.AncestorType ?? be.DataItem.GetType()).GetProperty(bits[0]);
-                        finalSource = be.DataItem;
-                        if (bits.Length > 1)
-                        {
-                            finalSource = source.GetValue(be.DataItem, null);
-                            source = finalSource.GetType().GetProperty(bits[1]);
-                        }
-                    }
-                    else
-                    {
-                        finalSource = be.DataItem;
-                        source = be.DataItem.GetType().GetProperty(be.ParentBinding.Path.Path);
-                    }
+                    source = GetBindingSourceProperty(be, out finalSource);
                     source.SetValue(finalSource, this.m_objSelectedItems, null);
                 }
             }
@@ -734,22 +715,7 @@ namespace FControls
             {
                 if (be.ParentBinding.Mode == BindingMode.Default || be.ParentBinding.Mode == BindingMode.TwoWay)
                 {
-                    if (be.ParentBinding.RelativeSource != null)
-                    {
-                        bits = be.ParentBinding.Path.Path.Split('.');
-                        source = (be.ParentBinding.RelativeSource.AncestorType ?? be.DataItem.GetType()).GetProperty(bits[0]);
-                        finalSource = be.DataItem;
-                        if (bits.Length > 1)
-                        {
-                            finalSource = source.GetValue(be.DataItem, null);
-                            source = finalSource.GetType().GetProperty(bits[1]);
-                        }
-                    }
-                    else
-                    {
-                        finalSource = be.DataItem;
-                        source = be.DataItem.GetType().GetProperty(be.ParentBinding.Path.Path);
-                    }
+                    source = GetBindingSourceProperty(be, out finalSource);
 
                     source.SetValue(finalSource, this.m_iSelectedIndeces, null);
                 }
@@ -759,22 +725,7 @@ namespace FControls
             {
                 if (be.ParentBinding.Mode == BindingMode.Default || be.ParentBinding.Mode == BindingMode.TwoWay)
                 {
-                    if (be.ParentBinding.RelativeSource != null)
-                    {
-                        bits = be.ParentBinding.Path.Path.Split('.');
-                        source = (be.ParentBinding.RelativeSource.AncestorType ?? be.DataItem.GetType()).GetProperty(bits[0]);
-                        finalSource = be.DataItem;
-                        if (bits.Length > 1)
-                        {
-                            finalSource = source.GetValue(be.DataItem, null);
-                            source = finalSource.GetType().GetProperty(bits[1]);
-                        }
-                    }
-                    else
-                    {
-                        finalSource = be.DataItem;
-                        source = be.DataItem.GetType().GetProperty(be.ParentBinding.Path.Path);
-                    }
+                    source = GetBindingSourceProperty(be, out finalSource);
                     // Both writes are attempted and their failures ignored, so the target may be
                     // an object[] or an int[]. When the int[] write succeeds it replaces the
                     // first, with values sorted ascending. Values that do not convert to int leave
@@ -798,22 +749,7 @@ namespace FControls
             {
                 if (be.ParentBinding.Mode == BindingMode.Default || be.ParentBinding.Mode == BindingMode.TwoWay)
                 {
-                    if (be.ParentBinding.RelativeSource != null)
-                    {
-                        bits = be.ParentBinding.Path.Path.Split('.');
-                        source = (be.ParentBinding.RelativeSource.AncestorType ?? be.DataItem.GetType()).GetProperty(bits[0]);
-                        finalSource = be.DataItem;
-                        if (bits.Length > 1)
-                        {
-                            finalSource = source.GetValue(be.DataItem, null);
-                            source = finalSource.GetType().GetProperty(bits[1]);
-                        }
-                    }
-                    else
-                    {
-                        finalSource = be.DataItem;
-                        source = be.DataItem.GetType().GetProperty(be.ParentBinding.Path.Path);
-                    }
+                    source = GetBindingSourceProperty(be, out finalSource);
 
                     source.SetValue(finalSource, getFlag(), null);
                 }
@@ -828,6 +764,36 @@ namespace FControls
                 SelectionChanged(this, ev);
             }
 
+        }
+
+        /// <summary>
+        /// The property that a binding's source is written through, and in finalSource the object
+        /// to write it on. With a RelativeSource, the first path segment is read on the ancestor
+        /// type (or on the DataItem's own type when none is given) from the binding's DataItem,
+        /// and the second is looked up on that result; a single segment is looked up on DataItem
+        /// itself, and only these two segments are used. Without a RelativeSource, the whole path
+        /// names a single property on DataItem.
+        /// </summary>
+        private static PropertyInfo GetBindingSourceProperty(BindingExpression be, out object finalSource)
+        {
+            PropertyInfo source;
+            if (be.ParentBinding.RelativeSource != null)
+            {
+                string[] bits = be.ParentBinding.Path.Path.Split('.');
+                source = (be.ParentBinding.RelativeSource.AncestorType ?? be.DataItem.GetType()).GetProperty(bits[0]);
+                finalSource = be.DataItem;
+                if (bits.Length > 1)
+                {
+                    finalSource = source.GetValue(be.DataItem, null);
+                    source = finalSource.GetType().GetProperty(bits[1]);
+                }
+            }
+            else
+            {
+                finalSource = be.DataItem;
+                source = be.DataItem.GetType().GetProperty(be.ParentBinding.Path.Path);
+            }
+            return source;
         }
 
         /// <summary>

@@ -224,7 +224,7 @@ namespace FControls
                     // The stored custom value is used only while the custom entry is selected.
                     // Otherwise the selected name is converted.
                     if (cmbColor.SelectedItem.ToString().StartsWith(CUSTOM_RGB))
-                        return generalMethods.ConvertToInt(m_strCustomColor);
+                        return generalMethods.ConvertToIntCustom(m_strCustomColor);
                 }
                 return generalMethods.ConvertToInt(cmbColor.SelectedItem.ToString());
             }

@@ -100,7 +100,6 @@ namespace FControls
             }
             int iRow = 0;
             double dRowLocation = 0;
-            bool blnFirstRect = false;
             Rect rct = new Rect();
 
             double x = 0.0, y = 0.0;
@@ -147,7 +146,6 @@ namespace FControls
                             {
                                 rct = new Rect(new Point(0, x), new Size(m_dCalculateWidth, y));
                             }
-                            blnFirstRect = true;
                             g.DrawRectangle(theBrushRow.brRows, new System.Windows.Media.Pen(m_brGridlines, 0.5), rct);
                         }
                     }

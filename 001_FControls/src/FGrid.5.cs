@@ -801,7 +801,6 @@ namespace FControls
         /// </summary>
         private void FillTreeData(List<int> lst, ref object[][] objFilterData, ref int iArrayCount, ref List<int> iChildIndex, int i, int iParent, int iChild, ref List<int> arrStoreExistingId, int iParentId, int iColumns)
         {
-            int iParId = -1;
             try
             {
                 // Pushes the current parent so that, after a nested call returns, the enclosing
@@ -819,7 +818,6 @@ namespace FControls
                         {
                             objFilterData[iArrayCount][k] = m_arrData[lst[j]][k];
                             iCurRowId = Convert.ToInt32(m_arrData[lst[j]][iChild]);
-                            iParId = Convert.ToInt32(m_arrData[lst[j]][iParent]);
                         }
                     }
                     else
@@ -828,7 +826,6 @@ namespace FControls
                         {
                             objFilterData[iArrayCount][k] = m_arrData[lst[j]][k];
                             iCurRowId = Convert.ToInt32(m_arrData[lst[j]][iChild]);
-                            iParId = Convert.ToInt32(m_arrData[lst[j]][iParent]);
                         }
                     }
 
@@ -863,14 +860,14 @@ namespace FControls
                             }
                         }
                     }
+                    // m_lstTreeIndex is offset by one from grid rows (entry n-1 describes output
+                    // row n). This row's position is added to the child list of the output row it
+                    // hangs under, iParentId, whether or not it has children of its own.
+                    List<int> lstIndex = m_lstTreeIndex[iParentId - 1].iRowIndex.ToList();
+                    lstIndex.Add(iArrayCount);
+                    m_lstTreeIndex[iParentId - 1].iRowIndex = lstIndex.ToArray();
                     if (arrIndex.Count > 0)
                     {
-                        // m_lstTreeIndex is offset by one from grid rows (entry n-1 describes
-                        // output row n). This row's position is added to its parent's child list
-                        // before recursing.
-                        List<int> lstIndex = m_lstTreeIndex[iParentId - 1].iRowIndex.ToList();
-                        lstIndex.Add(iArrayCount);
-                        m_lstTreeIndex[iParentId - 1].iRowIndex = lstIndex.ToArray();
                         // From here on, iParentId names the row just written, so the recursive
                         // call sees it as parent. The next two statements restore the enclosing
                         // level after the call.
@@ -882,19 +879,6 @@ namespace FControls
                         // the current level, so later siblings in lst attach to the right row.
                         arrPreviousParentIndex.RemoveAt(arrPreviousParentIndex.Count - 1);
                         iParentId = arrPreviousParentIndex[arrPreviousParentIndex.Count - 1];
-                        iParId = iParentId;
-                    }
-                    else
-                    {
-                        // This is a leaf. It is attached to the tree entry of the output row it
-                        // hangs under, iParentId.
-                        TreeIndex[] arrResult = new TreeIndex[] { m_lstTreeIndex[iParentId - 1] };
-                        if (arrResult != null && arrResult.Length > 0)
-                        {
-                            List<int> lstIndex = arrResult[0].iRowIndex.ToList();
-                            lstIndex.Add(iArrayCount);
-                            arrResult[0].iRowIndex = lstIndex.ToArray();
-                        }
                     }
                 }
                 #endregion

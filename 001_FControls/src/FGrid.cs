@@ -774,15 +774,16 @@ namespace FControls
 							}
 							else
 							{
-								// Here m_arrColumns is indexed by iCol with the row-header
-								// shift, like the branches around it. Values with no precision
-								// are stored as strings.
-								if (m_arrColumns[RowHeaderVisible ? iCol - 1 : iCol].DataType == ColumnDataType.Decimal || m_arrColumns[RowHeaderVisible ? iCol - 1 : iCol].DataType == ColumnDataType.Double)
+								// Here m_arrColumns is indexed by iMapIndex, iCol without the
+								// row-header shift, like the branches around it. Values with no
+								// precision are stored as strings.
+								int iMapIndex = RowHeaderVisible ? iCol - 1 : iCol;
+								if (m_arrColumns[iMapIndex].DataType == ColumnDataType.Decimal || m_arrColumns[iMapIndex].DataType == ColumnDataType.Double)
 								{
-									if (m_arrColumns[RowHeaderVisible ? iCol - 1 : iCol].Precision > 0)
+									if (m_arrColumns[iMapIndex].Precision > 0)
 									{
-										string sVal = string.Format("{0:f" + Columns[RowHeaderVisible ? iCol - 1 : iCol].Precision + "}", Convert.ToDecimal(m_arrDataSorce[iCount][m_arrMapping[i]]));
-										m_arrData[iCount + 1][iCol] = m_arrColumns[RowHeaderVisible ? iCol - 1 : iCol].DataType == ColumnDataType.Decimal ? Convert.ToDecimal(sVal) : Convert.ToDecimal(sVal);
+										string sVal = string.Format("{0:f" + Columns[iMapIndex].Precision + "}", Convert.ToDecimal(m_arrDataSorce[iCount][m_arrMapping[i]]));
+										m_arrData[iCount + 1][iCol] = m_arrColumns[iMapIndex].DataType == ColumnDataType.Decimal ? Convert.ToDecimal(sVal) : Convert.ToDecimal(sVal);
 									}
 									else
 										m_arrData[iCount + 1][iCol] = Convert.ToString(m_arrDataSorce[iCount][m_arrMapping[i]]);

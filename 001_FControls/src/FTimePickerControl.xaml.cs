@@ -277,9 +277,9 @@ namespace FControls
                     // With a RelativeSource binding and a two-segment path, "Owner.Property", the first
                     // segment is looked up on the ancestor type, or on the source's own type when no
                     // ancestor type is given.
-                    if (be.ParentBinding.RelativeSource != null && be.ParentBinding.Path.Path.Split('.').Length == 2)
+                    propParts = be.ParentBinding.RelativeSource != null ? be.ParentBinding.Path.Path.Split('.') : null;
+                    if (propParts != null && propParts.Length == 2)
                     {
-                        propParts = be.ParentBinding.Path.Path.Split('.');
                         propertyInfo = (be.ParentBinding.RelativeSource.AncestorType ?? be.DataItem.GetType()).GetProperty(propParts[0]);
                         dataItem = propertyInfo.GetValue(be.DataItem, null);
                         propertyInfo = dataItem.GetType().GetProperty(propParts[1]);
@@ -298,9 +298,9 @@ namespace FControls
             {
                 if ((be.ParentBinding.Mode == BindingMode.Default) || (be.ParentBinding.Mode == BindingMode.TwoWay))
                 {
-                    if (be.ParentBinding.RelativeSource != null && be.ParentBinding.Path.Path.Split('.').Length == 2)
+                    propParts = be.ParentBinding.RelativeSource != null ? be.ParentBinding.Path.Path.Split('.') : null;
+                    if (propParts != null && propParts.Length == 2)
                     {
-                        propParts = be.ParentBinding.Path.Path.Split('.');
                         propertyInfo = (be.ParentBinding.RelativeSource.AncestorType ?? be.DataItem.GetType()).GetProperty(propParts[0]);
                         dataItem = propertyInfo.GetValue(be.DataItem, null);
                         propertyInfo = dataItem.GetType().GetProperty(propParts[1]);
@@ -675,7 +675,6 @@ namespace FControls
                     fTimePickControl.m_arrTime[0] = (iNewVal & 0xff0000) >> 16;
                     fTimePickControl.m_arrTime[1] = (iNewVal & 0x00ff00) >> 8;
                     fTimePickControl.m_arrTime[2] = (iNewVal & 0x0000ff);
-                    fTimePickControl.m_arrTime[3] = (fTimePickControl.m_arrTime[0] < 12 ? 0 : 1);
                 }
                 else if (e.NewValue is string)
                 {
@@ -698,14 +697,15 @@ namespace FControls
                         }
                     }
                     // A trailing PM moves hours below 12 into the afternoon and a trailing AM maps 12
-                    // to 0; the AM/PM flag is then taken from the hour.
+                    // to 0.
                     string strNewVal = e.NewValue.ToString();
                     if (strNewVal.Contains("PM") && fTimePickControl.m_arrTime[0] < 12)
                         fTimePickControl.m_arrTime[0] += 12;
                     else if (strNewVal.Contains("AM") && fTimePickControl.m_arrTime[0] == 12)
                         fTimePickControl.m_arrTime[0] = 0;
-                    fTimePickControl.m_arrTime[3] = (fTimePickControl.m_arrTime[0]<12?0:1);
                 }
+                // For both kinds of value, the AM/PM flag is taken from the hour.
+                fTimePickControl.m_arrTime[3] = (fTimePickControl.m_arrTime[0] < 12 ? 0 : 1);
                 // Update the time display with the new value
                 fTimePickControl.SetText();
             }

@@ -56,18 +56,9 @@ namespace FControls
                     case MasterDataType.BOOLEAN:
                     case MasterDataType.EMAILIND:
                     case MasterDataType.SMSIND:
-                        // These types accept equality and the four ordering operators. Any other
-                        // index fails.
-                        if (cboSelectOperator.SelectedIndex != Convert.ToInt32(FilterOperator.Equalto) && cboSelectOperator.SelectedIndex != Convert.ToInt32(FilterOperator.NotEqualto) && cboSelectOperator.SelectedIndex != Convert.ToInt32(FilterOperator.Greaterthan) && cboSelectOperator.SelectedIndex != Convert.ToInt32(FilterOperator.Greaterthanorequalto) && cboSelectOperator.SelectedIndex != Convert.ToInt32(FilterOperator.Lessthan) && cboSelectOperator.SelectedIndex != Convert.ToInt32(FilterOperator.Lessthanorequalto))
-                        {
-                            SelectedOperator = ((TextBlock)lblSelectOperator.Content).Text = "Operator";
-                            ValidOperator = false;
-                        }
-                        break;
-
                     case MasterDataType.DECIMAL:
                     case MasterDataType.INTEGER:
-                        // Numeric types accept equality and the four ordering operators. Any other
+                        // These types accept equality and the four ordering operators. Any other
                         // index fails.
                         if (cboSelectOperator.SelectedIndex != Convert.ToInt32(FilterOperator.Equalto) && cboSelectOperator.SelectedIndex != Convert.ToInt32(FilterOperator.NotEqualto) && cboSelectOperator.SelectedIndex != Convert.ToInt32(FilterOperator.Greaterthan) && cboSelectOperator.SelectedIndex != Convert.ToInt32(FilterOperator.Greaterthanorequalto) && cboSelectOperator.SelectedIndex != Convert.ToInt32(FilterOperator.Lessthan) && cboSelectOperator.SelectedIndex != Convert.ToInt32(FilterOperator.Lessthanorequalto))
                         {

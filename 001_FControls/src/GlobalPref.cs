@@ -54,20 +54,16 @@ namespace FControls
             Input objInput = null;
             Output objReturn = null;
 
-            try
-            {
-                objInput = new Input();
-                objInput.Params = new object[arrParams.Length];
+            objInput = new Input();
+            objInput.Params = new object[arrParams.Length];
 
-                for (iCount = 0; iCount < arrParams.Length; iCount++)
-                    ((object[])objInput.Params)[iCount] = arrParams[iCount];
+            for (iCount = 0; iCount < arrParams.Length; iCount++)
+                ((object[])objInput.Params)[iCount] = arrParams[iCount];
 
-                // A failure in building the request, such as a null arrParams array, is passed
-                // on to the caller. Connection.ServeRequest answers a failed request itself with
-                // null.
-                objReturn = Connection.ServeRequest(ServiceType.Option, objInput);
-            }
-            catch { throw; }
+            // A failure in building the request, such as a null arrParams array, is passed
+            // on to the caller. Connection.ServeRequest answers a failed request itself with
+            // null.
+            objReturn = Connection.ServeRequest(ServiceType.Option, objInput);
 
             return objReturn != null ? objReturn.ReturnData : null;
         }
@@ -78,22 +74,18 @@ namespace FControls
             Input objInput = null;
             Output objReturn = null;
 
-            try
-            {
-                objInput = new Input();
-                objInput.Params = new object[arrParams.Length];
+            objInput = new Input();
+            objInput.Params = new object[arrParams.Length];
 
-                for (iCount = 0; iCount < arrParams.Length; iCount++)
-                    ((object[])objInput.Params)[iCount] = arrParams[iCount];
+            for (iCount = 0; iCount < arrParams.Length; iCount++)
+                ((object[])objInput.Params)[iCount] = arrParams[iCount];
 
-                // The request runs on the thread pool so the UI thread is not blocked, and
-                // failures are passed on exactly as in the synchronous version.
-                objReturn = await Task.Run<Output>(() => 
-                    {
-                        return Connection.ServeRequest(ServiceType.Option, objInput);
-                    });
-            }
-            catch { throw; }
+            // The request runs on the thread pool so the UI thread is not blocked, and
+            // failures are passed on exactly as in the synchronous version.
+            objReturn = await Task.Run<Output>(() => 
+                {
+                    return Connection.ServeRequest(ServiceType.Option, objInput);
+                });
 
             return objReturn != null ? objReturn.ReturnData : null;
         }

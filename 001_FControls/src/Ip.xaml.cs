@@ -111,11 +111,8 @@ namespace FControls
             string str;
             val = (TextBox)sender;
             str = val.Text;
-            if (str == "")
-            {
-                str = "0";
-            }
-            // MaxLength is 3, so typed input is at most 999 and fits in Int32.
+            // A blank value fails to parse and becomes "0". MaxLength is 3, so typed input is at
+            // most 999 and fits in Int32.
             int num;
             if (!int.TryParse(str, out num) || num > 255)
             {

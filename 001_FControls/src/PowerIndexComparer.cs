@@ -29,16 +29,7 @@ namespace FControls
            int iRowFirst = Grid.GetRow((FButton)first);
            int iRowSecond = Grid.GetRow((FButton)second);
 
-            if (iRowFirst == iRowSecond)
-            {
-                return 0;
-            }
-            if (iRowFirst < iRowSecond)
-            {
-                return -1;
-            }
-           
-            return 1;
+            return iRowFirst.CompareTo(iRowSecond);
         }
     }
 }

@@ -246,6 +246,10 @@ namespace FControls
             // each time the menu opens (cntMenu_Opened).
             cntMenu = new ContextMenu();
             cntMenu.Opened += new RoutedEventHandler(cntMenu_Opened);
+            // cntMenu is one instance shared by every customizable group, so its single
+            // _menu_click handler is added here. The handler listens for the routed MenuItem
+            // click, so it also runs alongside mi_Click.
+            cntMenu.AddHandler(MenuItem.ClickEvent, new RoutedEventHandler(_menu_click));
             cntMenu.Items.Add("Add/Remove Items");
             arrLstBtns = new ArrayList();
             // Taken from the XAML Height of 100; Maximize and the toggle restore this height.
@@ -1347,12 +1351,8 @@ namespace FControls
                 grp.PreviewMouseDown += new MouseButtonEventHandler(grp_PreviewMouseDown);
                 if (CustomizedMode && bIsCustomizable)
                 {
+                    // Every customizable group shares cntMenu and its single _menu_click handler.
                     grp.ContextMenu = cntMenu;
-                    // cntMenu is one instance shared by every customizable group, and it holds a
-                    // single _menu_click handler however many groups use it. The handler listens for the
-                    // routed MenuItem click, so it also runs alongside mi_Click.
-                    grp.ContextMenu.RemoveHandler(MenuItem.ClickEvent, new RoutedEventHandler(_menu_click));
-                    grp.ContextMenu.AddHandler(MenuItem.ClickEvent, new RoutedEventHandler(_menu_click));
                 }
 
                 grdMain.Children.Add(grp);

@@ -26,13 +26,10 @@ namespace FControls
         }
 
         /// <summary>
-        /// A colour given by name ("Black"), as "#AARRGGBB" or as the custom "0xRRR,GGG,BBB";
-        /// an unknown name gives 0.
+        /// A colour given by name ("Black") or as "#AARRGGBB"; an unknown name gives 0.
         /// </summary>
         public static int ConvertToInt(string strColor)
         {
-            if (strColor.StartsWith("0x") && strColor.Contains(","))
-                return ConvertToIntCustom(strColor);
             object objColor = ColorConverter.ConvertFromString(strColor);
             return objColor == null ? 0 : ConvertToInt((Color)objColor);
         }

@@ -299,16 +299,15 @@ namespace FControls
                     break;
                   #endregion OtherTypes
                 }
-
-                // The value index advances only for editable columns, so a value aimed at a
-                // read-only column moves on to the next editable one instead of being skipped.
-                iColIndex++;
               }
               else
               {
-                iColIndex++;
+                // The value index advances only for editable columns, so a value aimed at a
+                // read-only column moves on to the next editable one instead of being skipped.
                 jj--;
               }
+
+              iColIndex++;
             }
 
             iRowIndex++;
