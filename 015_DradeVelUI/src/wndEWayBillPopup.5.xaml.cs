@@ -232,12 +232,6 @@ namespace DradeVel.UI
                         // than the time 24 hours ago.
                         if (!string.IsNullOrEmpty(obj.EWBGenDt))
                         {
-                            DateTime dtCurrentDateTime = DateTime.Now;
-                            string sCurrentDateTime = (dtCurrentDateTime.Day.ToString().Length == 1 ? ("0" + dtCurrentDateTime.Day.ToString()) : dtCurrentDateTime.Day.ToString()) + "/" +
-                                                          (dtCurrentDateTime.Month.ToString().Length == 1 ? ("0" + dtCurrentDateTime.Month.ToString()) : dtCurrentDateTime.Month.ToString()) + "/" +
-                                                          dtCurrentDateTime.Year.ToString();
-                            dtCurrentDateTime = (DateTime)objBLDate.StringToDate(sCurrentDateTime);
-
                             string[] arrEWayBillGeneratedDateTime = obj.EWBGenDt.Split(new string[] { " " }, StringSplitOptions.None);
 
                             string[] arrDate = arrEWayBillGeneratedDateTime[0].Contains("/") ? arrEWayBillGeneratedDateTime[0].Split(new string[] { "/" }, StringSplitOptions.None) : arrEWayBillGeneratedDateTime[0].Split(new string[] { "-" }, StringSplitOptions.None);

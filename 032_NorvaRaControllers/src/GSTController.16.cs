@@ -50,9 +50,11 @@ namespace NorvaRa.Controllers
                 ViewBag.SubLedger = "";
 
 
+                // Preferences are loaded for the current year, and everything from here on reads
+                // this objPref, including the entity tag.
+                objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
                 if (Focus.GSTN.API.GSTNConstants.GSTReturnsAPIEnable)
                 {
-                    objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
                     var Credentials = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError);
                     // EnableReturnsAPI is set only when the API switch is on and at least one
                     // credential exists for the company and tag.
@@ -71,9 +73,6 @@ namespace NorvaRa.Controllers
 
                 #endregion
                 ViewBag.iCompId = iCompId;
-                // Preferences are reloaded for the current year, and everything from here on reads
-                // this objPref, including the entity tag.
-                objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
                 if (objPref.iTag > 0)
                 {
                     ViewBag.Multientity = "Show";

@@ -51,6 +51,8 @@ namespace NorvaRa.Controllers
 
                 ViewBag.EnableReturnsAPI = false;
                 string sStatus = "Disable";
+                int iYearId = FConvert.GetYearId(iCompanyId);
+                objPref = objBLPreferences.GetPreferencesDetails(iCompanyId, iYearId, ref strError);
                 // When the returns API is turned off, no credentials are read. The Credentials
                 // list stays empty, which also skips the payload check below.
                 if (!GSTNConstants.GSTReturnsAPIEnable)
@@ -59,7 +61,6 @@ namespace NorvaRa.Controllers
                 }
                 else
                 {
-                    objPref = objBLPreferences.GetPreferencesDetails(iCompanyId, FConvert.GetYearId(iCompanyId), ref strError);
                     Credentials = objBLPreferences.GetReturnsCredentials(iCompanyId, objPref.iTag, ref strError);
                     if (Credentials.Count > 0)
                     {
@@ -80,10 +81,7 @@ namespace NorvaRa.Controllers
                 iPrefPlaceofSupply = -1;
                 iMultiTag = -1;
 
-                int iYearId = FConvert.GetYearId(iCompanyId);
                 GSTR1OfflineW objGSTR1OffW = new GSTR1OfflineW();
-
-                objPref = objBLPreferences.GetPreferencesDetails(iCompanyId, iYearId, ref strError);
 
                 List<GSTR1Filter> lstvalueType = new List<GSTR1Filter>();
 

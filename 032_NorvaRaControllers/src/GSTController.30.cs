@@ -49,11 +49,12 @@ namespace NorvaRa.Controllers
             ViewBag.SubLedger = "";
             ViewBag.iCompId = iCompId;
             String GSTStatus = "Disable";
+            //Preferences
+            objPref = objBLPreferences.GetPreferencesDetails(iCompId, DradeVel.BL.GetiYearID.iYearID, ref strError);
             // The filing status becomes "Enable" only when the returns API switch is on and at
             // least one credential row exists for the company; otherwise it stays "Disable".
             if (Focus.GSTN.API.GSTNConstants.GSTReturnsAPIEnable)
             {
-                objPref = objBLPreferences.GetPreferencesDetails(iCompId, DradeVel.BL.GetiYearID.iYearID, ref strError);
                 List<ReturnsCredentials> lstGSTNCredentials = objBLPreferences.GetReturnsCredentials(iCompId,objPref.iTag, ref strError);
                 if (lstGSTNCredentials.Count > 0)
                 {
@@ -67,8 +68,6 @@ namespace NorvaRa.Controllers
             // Kept in session so later requests in the same session can read the filing status
             // without looking up credentials again.
             Session["GSTAPI"] = GSTStatus;
-            //Preferences
-            objPref = objBLPreferences.GetPreferencesDetails(iCompId, DradeVel.BL.GetiYearID.iYearID, ref strError);
 
             // The multi-entity selector is shown only when a tag is configured in the preferences.
             if (objPref.iTag > 0)

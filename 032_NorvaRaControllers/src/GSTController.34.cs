@@ -301,10 +301,6 @@ namespace NorvaRa.Controllers
                     string driveName = AppDomain.CurrentDomain.BaseDirectory.ToString();
                     string path1 = driveName + "GSTExtractJson";
                     path1 = driveName.Substring(0, 3) + "GSTExtractJson\\" + Guid.NewGuid().ToString("N");
-                    if (System.IO.Directory.Exists(path1))
-                    {
-                        Array.ForEach(Directory.GetFiles(path1), System.IO.File.Delete);
-                    }
                     ZipFile.ExtractToDirectory(FileNamewithPath, path1);
                     cFileUploaded = path1;
 

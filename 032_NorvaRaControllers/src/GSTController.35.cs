@@ -39,14 +39,14 @@ namespace NorvaRa.Controllers
             var iYearId = FConvert.GetYearId(iCompId);
             string strCDName = string.Empty, strDivName = string.Empty;
             G2BOnlineData objItem = new G2BOnlineData();
+            objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
             if (!GSTNConstants.GSTReturnsAPIEnable)
             {
                 strGSTAPI = "Disable";
             }
             else
             {
-                // The checks are made with the iTag of this company's preferences, loaded first.
-                objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
+                // The checks are made with the iTag of this company's preferences, loaded above.
                 List<ReturnsCredentials> lstCredentials = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError);
                 if (lstCredentials.Count > 0)
                 {
@@ -56,7 +56,6 @@ namespace NorvaRa.Controllers
             // Stored in session so later actions on the page can tell whether live portal calls
             // are allowed. Any company with at least one saved credential counts as enabled.
             Session["GSTAPI"] = strGSTAPI;
-            objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
             if (objPref.iTag > 0)
             {
                 ViewBag.Multientity = "Show";

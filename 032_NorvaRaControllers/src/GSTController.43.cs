@@ -24,11 +24,8 @@ namespace NorvaRa.Controllers
 
             foreach( GSTR2Report item in _CheckedRecoData)
             {
-                if (_AllData.Where(x => x.GSTIN == item.GSTIN && x.InvNo == item.InvNo && x.CustomerVendor == item.CustomerVendor).Count() > 0)
-                {
-                    List<GSTR2Report> _GSTR2Report = _AllData.Where(x => x.GSTIN == item.GSTIN && x.InvNo == item.InvNo && x.CustomerVendor == item.CustomerVendor && !_Filter_CheckedRecoData.Contains(x)).ToList();
-                    _Filter_CheckedRecoData.AddRange(_GSTR2Report);
-                }
+                List<GSTR2Report> _GSTR2Report = _AllData.Where(x => x.GSTIN == item.GSTIN && x.InvNo == item.InvNo && x.CustomerVendor == item.CustomerVendor && !_Filter_CheckedRecoData.Contains(x)).ToList();
+                _Filter_CheckedRecoData.AddRange(_GSTR2Report);
             }
 
             foreach(GSTR2Report item in _Filter_CheckedRecoData)

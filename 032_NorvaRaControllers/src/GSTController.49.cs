@@ -30,15 +30,15 @@ namespace NorvaRa.Controllers
             string sMasterName = string.Empty;
             string sTableName = string.Empty;
             string iGSTAPIEnable = "Disable";
+            objPref = objBLPreferences.GetPreferencesDetails(iCompId, DradeVel.BL.GetiYearID.iYearID, ref strError);
             if (GSTNConstants.GSTReturnsAPIEnable == false)
             {
                 iGSTAPIEnable = "Disable";
             }
             else
             {
-                // Preferences are loaded for this company first, so the tag used here
+                // Preferences are loaded for this company above, so the tag used here
                 // comes from this company's fresh preferences.
-                objPref = objBLPreferences.GetPreferencesDetails(iCompId, DradeVel.BL.GetiYearID.iYearID, ref strError);
                 List<ReturnsCredentials> objCredentialsList = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError);
                 if (objCredentialsList.Count > 0)
                 {
@@ -51,7 +51,6 @@ namespace NorvaRa.Controllers
             Session["GSTAPI"] = iGSTAPIEnable;
             /*Get Year Id*/
             int iYearId = DradeVel.BL.GetiYearID.iYearID;
-            objPref = objBLPreferences.GetPreferencesDetails(iCompId, DradeVel.BL.GetiYearID.iYearID, ref strError);
             if (objPref.iTag > 0)
             {
                 ViewBag.Multientity = "Show"; //for displaying multientity column in the grid

@@ -211,7 +211,6 @@ namespace NorvaRa.Controllers
                 var validator = new SchemaValidator();
                 if (lstEWayAPI.Count > 0)
                 {
-                    lstEWayAPI.ForEach(x => x.TransDate?.Replace("-", "/"));
                     string resultMsg = string.Empty;
                     string resultNos = string.Empty;
                     // Button types 0 to 5 act on individual e-way bills, so every selected voucher

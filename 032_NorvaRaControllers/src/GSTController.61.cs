@@ -37,13 +37,13 @@ namespace NorvaRa.Controllers
             String strCompanyName = string.Empty;
             string sAPIEnableDisable = "Disable";
              
+            objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
             if (GSTNConstants.GSTReturnsAPIEnable == false)
             {
                 sAPIEnableDisable = "Disable";
             }
             else
             {
-                objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
                 List<ReturnsCredentials> lst1 = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError);
                 if (lst1.Count > 0)
                 {
@@ -53,7 +53,6 @@ namespace NorvaRa.Controllers
             }
             Session["GSTAPI"] = sAPIEnableDisable;
 
-            objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
             if (objPref.iCDId > 0 && objPref.iTag > 0)
             {
                 Int32 iYearId = GetiYearID.iYearID;

@@ -238,10 +238,6 @@ namespace NorvaRa.Controllers
                     string sDir3 = Path.GetTempPath();
                     string sDir2 = sDir3 + "GSTExtractJson";
                     sDir2 = sDir3.Substring(0, 3) + "GSTExtractJson\\" + Guid.NewGuid().ToString("N");
-                    if (Directory.Exists(sDir2))
-                    {
-                        Array.ForEach(Directory.GetFiles(sDir2), System.IO.File.Delete);
-                    }
 
                     ZipFile.ExtractToDirectory(filePath, sDir2);
                     sPath = sDir2;

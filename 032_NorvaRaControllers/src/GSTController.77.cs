@@ -31,6 +31,7 @@ namespace NorvaRa.Controllers
             // Determines whether the GST Returns API is Enabled or Disabled in Preferences
             string EnableAPI = "Disable";
             ViewBag.SubLedger = "";
+            objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
             #region GSTN API
             // Returns are reported as "Enable" only when the global API switch is on and the
             // company has at least one stored returns credential. Otherwise they stay "Disable".
@@ -40,7 +41,6 @@ namespace NorvaRa.Controllers
             }
             else
             {
-                objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
                 List<ReturnsCredentials> returnsCredentialslist = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError);
                 if (returnsCredentialslist.Count > 0)
                 {
@@ -50,8 +50,6 @@ namespace NorvaRa.Controllers
             ViewBag.EnableAPI = EnableAPI;
 
             #endregion
-
-            objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
 
             if (objPref.iTag > 0)
             {

@@ -40,21 +40,19 @@ namespace NorvaRa.Controllers
 
             ViewBag.SubLedger = "";
 
+            objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
             if (GSTNConstants.GSTReturnsAPIEnable == false)
             {
                 sEnableAPI = "Disable";
             }
             else
             {
-                objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
                 List<ReturnsCredentials> lstUser = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError);
                 // The API is shown as enabled only when the feature switch is on and at least one
                 // credential row exists.
                 if (lstUser.Count > 0) { sEnableAPI = "Enable"; }
             }
             ViewBag.EnableAPI = sEnableAPI;
-
-            objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
 
             if (objPref.iTag > 0)
             {

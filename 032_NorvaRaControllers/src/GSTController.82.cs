@@ -43,6 +43,7 @@ namespace NorvaRa.Controllers
       int iYearId = FConvert.GetYearId(iCompId);
       string AuthUrl = "Disable";
 
+      objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
       #region GSTN API
       // AuthUrl stays "Disable" unless the returns API is switched on and at least one set of
       // returns credentials exists for the company.
@@ -52,8 +53,7 @@ namespace NorvaRa.Controllers
       }
       else
       {
-        // This company's preferences are loaded first, so this lookup uses their iTag.
-        objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
+        // This company's preferences are loaded above, so this lookup uses their iTag.
         if (objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError).Count > 0)
         {
           AuthUrl = "Enable";
@@ -62,7 +62,6 @@ namespace NorvaRa.Controllers
       #endregion
       ViewBag.SubLedger = "";
       ViewBag.EnableAPI = AuthUrl;
-      objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
       if (objPref.iTag > 0)
       {
         ViewBag.Multientity = "Show";

@@ -136,6 +136,7 @@ namespace NorvaRa.Controllers
             string API = "Disable";
             ViewBag.SubLedger = "";
 
+            objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
             // The API is shown as enabled only when the returns API is switched on globally and
             // the company has at least one stored credential.
             if (!GSTNConstants.GSTReturnsAPIEnable)
@@ -144,8 +145,7 @@ namespace NorvaRa.Controllers
             }
             else
             {
-                // This company's preferences are loaded first, so this reads their iTag.
-                objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
+                // This company's preferences are loaded above, so this reads their iTag.
                 List<ReturnsCredentials> data = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError);
                 if (data.Count > 0)
                 {
@@ -154,7 +154,6 @@ namespace NorvaRa.Controllers
             }
             ViewBag.EnableAPI = API;
 
-            objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
             if (objPref.iTag > 0)
             {
                 ViewBag.Multientity = "Show";

@@ -26,13 +26,13 @@ namespace NorvaRa.Controllers
             string bEnableAPI = "Disable";
             ViewBag.SubLedger = "";
             ViewBag.TagMasterId = TagMasterId;
+            objPref = objBLPreferences.GetPreferencesDetails(iCompId, iYearId, ref strError);
             if (GSTNConstants.GSTReturnsAPIEnable == false)
             {
                 bEnableAPI = "Disable";
             }
             else
             {
-                objPref = objBLPreferences.GetPreferencesDetails(iCompId, iYearId, ref strError);
                 List<ReturnsCredentials> objCredentials = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError);
                 if (objCredentials.Count > 0)
                 {
@@ -41,7 +41,6 @@ namespace NorvaRa.Controllers
             }
 
             ViewBag.EnableAPI = bEnableAPI;
-            objPref = objBLPreferences.GetPreferencesDetails(iCompId, iYearId, ref strError);
             if (objPref.iTag > 0)
             {
                 ViewBag.Multientity = "Show";

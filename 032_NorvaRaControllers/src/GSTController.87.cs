@@ -39,6 +39,8 @@ namespace NorvaRa.Controllers
             G2BOnlineData GSTR2BOnlineData = new G2BOnlineData();
             string EnableAPI = "Disable";
             bool isSubLedger = false;
+            // Every objPref read from here on uses the preferences loaded on this line.
+            objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
             if (GSTNConstants.GSTReturnsAPIEnable == false)
             {
                 EnableAPI = "Disable";
@@ -46,8 +48,7 @@ namespace NorvaRa.Controllers
             else
             {
                 // Credentials are looked up with the iTag of this company's preferences, loaded
-                // first.
-                objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
+                // above.
                 List<ReturnsCredentials> objCredentials = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError);
                 if (objCredentials.Count > 0)
                 {
@@ -57,8 +58,6 @@ namespace NorvaRa.Controllers
                 }
             }
             ViewBag.EnableAPI = EnableAPI;
-            // Every objPref read from here on uses the preferences loaded on this line.
-            objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
             if(objPref.iTag > 0)
                 ViewBag.Multientity = "Show";
             if (Convert.ToBoolean(Session["bValreNix_Version"]))

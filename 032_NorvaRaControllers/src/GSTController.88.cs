@@ -213,9 +213,9 @@ namespace NorvaRa.Controllers
                     }
                     if (BL_General.bCrDrbodyFlds)
                     {
-                        if (sDate.Year > 2018 || (sDate.Month > 1 && sDate.Year == 2018))
+                        if (sDate >= new DateTime(2018, 2, 1))
                             isGSTR2B = 1;
-                        if (sDate.Year > 2021 || (sDate.Month >= 4 && sDate.Year == 2021))
+                        if (sDate >= new DateTime(2021, 4, 1))
                             isGSTR1B = 1;
                     }
                     fp.bForPeriod = true;
@@ -354,10 +354,6 @@ namespace NorvaRa.Controllers
                         string targetFolder = basedirctory + "GSTExtractJson";
                         targetFolder = Path.Combine(basedirctory.Substring(0, 3) + "GSTExtractJson", Guid.NewGuid().ToString("N"));
 
-                        if (Directory.Exists(targetFolder))
-                        {
-                            Array.ForEach(Directory.GetFiles(targetFolder), System.IO.File.Delete);
-                        }
                         ZipFile.ExtractToDirectory(path, targetFolder);
                         path = targetFolder;
                         if (!Directory.Exists(path))

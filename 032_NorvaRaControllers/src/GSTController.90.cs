@@ -31,14 +31,15 @@ namespace NorvaRa.Controllers
             string sEntityMasterName = string.Empty;
             var EnableAPI = "Disable";
 
+            // Everything below reads objPref as loaded here for the current year.
+            objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
             if (!GSTNConstants.GSTReturnsAPIEnable)
             {
                 EnableAPI = "Disable";
             }
             else
             {
-                // Uses objPref.iTag from this company's preferences, loaded first.
-                objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
+                // Uses objPref.iTag from this company's preferences, loaded above.
                 List<ReturnsCredentials> obj1 = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError);
                 if (obj1.Count > 0) 
                 {
@@ -48,8 +49,6 @@ namespace NorvaRa.Controllers
             }
             ViewBag.EnableAPI = EnableAPI;
             var iYearID = GetiYearID.iYearID;
-            // Everything below reads objPref after this refresh for the current year.
-            objPref = objBLPreferences.GetPreferencesDetails(iCompId, GetiYearID.iYearID, ref strError);
 
             if (objPref.iTag > 0)
             { ViewBag.Multientity = "Show"; }

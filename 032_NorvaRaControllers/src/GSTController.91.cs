@@ -69,13 +69,16 @@ namespace NorvaRa.Controllers
 
             string sEnableAPI = "Disable";
             string sError = string.Empty;
+            // The year id comes from the company, not from sDate.
+            int iYearId = FConvert.GetYearId(iCompId);
+            // Preferences are loaded for the current year here.
+            objPref = objBLPreferences.GetPreferencesDetails(iCompId, iYearId, ref sError);
             // The API is enabled only when it is switched on globally and the company has at least
             // one returns credential stored for its tag.
             if (!GSTNConstants.GSTReturnsAPIEnable)
                 sEnableAPI = "Disable";
             else
             {
-                objPref = objBLPreferences.GetPreferencesDetails(iCompId, FConvert.GetYearId(iCompId), ref sError);
                 List<ReturnsCredentials> ReturnsCredentials = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref sError);
                 if (ReturnsCredentials.Count > 0)
                 {
@@ -85,10 +88,6 @@ namespace NorvaRa.Controllers
             ViewBag.EnableAPI = sEnableAPI;
 
             ViewBag.YearDropDown = sDate;
-            // The year id comes from the company, not from sDate.
-            int iYearId = FConvert.GetYearId(iCompId);
-            // Preferences are reloaded for the current year here.
-            objPref = objBLPreferences.GetPreferencesDetails(iCompId, iYearId, ref sError);
             try
             {
                 string sPreferenceTags = string.Empty;

@@ -219,9 +219,6 @@ namespace NorvaRa.Controllers
                     // generation adds the message.
                     if (!string.IsNullOrEmpty(_objEwb.EWBGenDt))
                     {
-                        DateTime dateTime1 = System.DateTime.Now;
-                        string currentDate1 = "" + ((dateTime1.Day.ToString().Length == 1) ? "0" + dateTime1.Day.ToString() : dateTime1.Day.ToString()) + "/" + ((dateTime1.Month.ToString().Length == 1) ? "0" + dateTime1.Month.ToString() : dateTime1.Month.ToString()) + "/" + dateTime1.Year + "";
-                        dateTime1 = (DateTime)objBLDate.StringToDate(currentDate1);
                         var date3 = _objEwb.EWBGenDt.Split(' ');
                         var date4 = date3[0].Contains("/") ? date3[0].Split('/') : date3[0].Split('-');
                         string sFinalDate = "";

@@ -71,11 +71,6 @@ namespace NorvaRa.Controllers
                     var Appurl = System.AppDomain.CurrentDomain.BaseDirectory.ToString();
                     string sourcePath = Appurl + "GSTeInvExtractJson";
                     sourcePath = Path.Combine(Appurl.Substring(0, 3) + "GSTeInvExtractJson", Guid.NewGuid().ToString("N"));
-                    //Remove file if any
-                    if (Directory.Exists(sourcePath))
-                    {
-                        Array.ForEach(Directory.GetFiles(sourcePath), System.IO.File.Delete);
-                    }
                     ZipFile.ExtractToDirectory(eInvUrl, sourcePath);
                     response = sourcePath;
                     if (!Directory.Exists(response))
