@@ -101,7 +101,7 @@ namespace Focus.CoreTransaction.BL
                         // A null GroupPickId is stored as an empty string, so the column always
                         // receives a value.
                         objDB.AddInParameter(cmdAllocateUser, "@GroupPickId", DbType.String, (object)objItem.GroupPickId ?? "");
-                        objDB.ExecuteNonQuery(cmdAllocateUser);
+                        objDB.ExecuteNonQuery(cmdAllocateUser, m_Trans);
 
                         // A second entry is written per header after its SQL runs, recording
                         // success with the header id as the record.
@@ -159,7 +159,7 @@ namespace Focus.CoreTransaction.BL
                         delete tCore_AllocateUserDetails_{0} where iTransactionId={1} and iBinId = {2} and iToBinId = {3} ",
                         FConvert.GetYearId(iCompanyId), lstLineWiseBodyDet[i].TransactionId, lstLineWiseBodyDet[i].BinId, lstLineWiseBodyDet[i].ToBinId);
 
-                                objDB.ExecuteScalar(CommandType.Text, strSql);
+                                objDB.ExecuteScalar(m_Trans, CommandType.Text, strSql);
                             }
                             // One row per user in the list. If the same user appears twice, the
                             // second entry finds the row just inserted and adds to it: entries of
@@ -206,7 +206,7 @@ namespace Focus.CoreTransaction.BL
                                     lstLineWiseBodyDet[i].HeaderId, lstLineWiseBodyDet[i].TransactionId, lstLineWiseBodyDet[i].lstAllocationQtyData[k].AllocatedUserId, lstLineWiseBodyDet[i].BinId,
                                         0, FConvert.GetYearId(iCompanyId), bAllocateMainBody ? 0 : lstLineWiseBodyDet[i].ToTransactionId, bAllocateMainBody ? 0 : lstLineWiseBodyDet[i].ToBinId, lstLineWiseBodyDet[i].lstAllocationQtyData[k].AllocatedQty, lstLineWiseBodyDet[i].lstAllocationQtyData[k].Status, strNoLock);
 
-                                    objDB.ExecuteNonQuery(CommandType.Text, strSql);
+                                    objDB.ExecuteNonQuery(m_Trans, CommandType.Text, strSql);
                                 }
                                 else
                                 {
@@ -218,7 +218,7 @@ namespace Focus.CoreTransaction.BL
                         and iAllocatedUserId={2} and iStatus in (0,2))>0
                     begin              
 	                    Declare @Qty decimal(18,3)
-	                    set @Qty =(select dAllocatedQty from tCore_AllocateUserDetails_0  {9} where iTransactionId={1} and iBinId = {3} and iToBinId = {7} and iAllocatedUserId={2} and iStatus in (0,2))
+	                    set @Qty =(select dAllocatedQty from tCore_AllocateUserDetails_{5}  {9} where iTransactionId={1} and iBinId = {3} and iToBinId = {7} and iAllocatedUserId={2} and iStatus in (0,2))
 
                         Declare @iStatus int
                         set @iStatus =(select istatus from tCore_AllocateUserDetails_{5}  {9} where iTransactionId={1} and iBinId = {3} and 
@@ -231,7 +231,7 @@ namespace Focus.CoreTransaction.BL
                         end
                         else
                         begin
-                        update tCore_AllocateUserDetails_0 set dAllocatedQty ={8}+@Qty where iTransactionId={1} and iBinId = {3} and iToBinId = {7} and iAllocatedUserId={2} and iStatus in (0,2)
+                        update tCore_AllocateUserDetails_{5} set dAllocatedQty ={8}+@Qty where iTransactionId={1} and iBinId = {3} and iToBinId = {7} and iAllocatedUserId={2} and iStatus in (0,2)
                         END
 	                end
                     else
@@ -242,7 +242,7 @@ namespace Focus.CoreTransaction.BL
                                     lstLineWiseBodyDet[i].HeaderId, lstLineWiseBodyDet[i].TransactionId, lstLineWiseBodyDet[i].lstAllocationQtyData[k].AllocatedUserId, lstLineWiseBodyDet[i].BinId,
                                         0, FConvert.GetYearId(iCompanyId), bAllocateMainBody ? 0 : lstLineWiseBodyDet[i].ToTransactionId, bAllocateMainBody ? 0 : lstLineWiseBodyDet[i].ToBinId, lstLineWiseBodyDet[i].lstAllocationQtyData[k].AllocatedQty, strNoLock);
 
-                                    objDB.ExecuteNonQuery(CommandType.Text, strSql);
+                                    objDB.ExecuteNonQuery(m_Trans, CommandType.Text, strSql);
                                 }
                             }
                         }
@@ -257,7 +257,7 @@ namespace Focus.CoreTransaction.BL
                                 delete tCore_AllocateUserDetails_{0} where iTransactionId={1} and iBinId = {2} and iToBinId = {3} and iStatus in (0,2) ",
                                 FConvert.GetYearId(iCompanyId), lstLineWiseBodyDet[i].TransactionId, lstLineWiseBodyDet[i].BinId, lstLineWiseBodyDet[i].ToBinId);
 
-                                objDB.ExecuteScalar(CommandType.Text, strSql);
+                                objDB.ExecuteScalar(m_Trans, CommandType.Text, strSql);
                             }
                             if (bAllocated)
                             {
@@ -296,7 +296,7 @@ namespace Focus.CoreTransaction.BL
                                     lstLineWiseBodyDet[i].HeaderId, lstLineWiseBodyDet[i].TransactionId, lstLineWiseBodyDet[i].AllocatedUserId, lstLineWiseBodyDet[i].BinId,
                                         0, FConvert.GetYearId(iCompanyId), bAllocateMainBody ? 0 : lstLineWiseBodyDet[i].ToTransactionId, bAllocateMainBody ? 0 : lstLineWiseBodyDet[i].ToBinId,
                                         (lstLineWiseBodyDet[i].Quantity), 0, strNoLock);
-                                objDB.ExecuteNonQuery(CommandType.Text, strSql);
+                                objDB.ExecuteNonQuery(m_Trans, CommandType.Text, strSql);
                             }
                             else
                             {
@@ -307,7 +307,7 @@ namespace Focus.CoreTransaction.BL
                 and iAllocatedUserId={2} and iStatus in (0,2))>0
                 begin              
                     Declare @Qty decimal(18,3)
-                    set @Qty =(select dAllocatedQty from tCore_AllocateUserDetails_0  {9} where iTransactionId={1} and iBinId = {3} and iToBinId = {7} and iAllocatedUserId={2} and iStatus in (0,2))
+                    set @Qty =(select dAllocatedQty from tCore_AllocateUserDetails_{5}  {9} where iTransactionId={1} and iBinId = {3} and iToBinId = {7} and iAllocatedUserId={2} and iStatus in (0,2))
 
                     Declare @iStatus int
                     set @iStatus =(select istatus from tCore_AllocateUserDetails_{5}  {9} where iTransactionId={1} and iBinId = {3} and 
@@ -315,12 +315,12 @@ namespace Focus.CoreTransaction.BL
 
                     if(@iStatus=0)
                     begin
-                    update tCore_AllocateUserDetails_0 set dAllocatedQty ={8}+@Qty,dConfirmedQty ={8}+@Qty 
+                    update tCore_AllocateUserDetails_{5} set dAllocatedQty ={8}+@Qty,dConfirmedQty ={8}+@Qty 
                     where iTransactionId={1} and iBinId = {3} and iToBinId = {7} and iAllocatedUserId={2} and iStatus in (0,2)
                     end
                     else
                     begin
-                    update tCore_AllocateUserDetails_0 set dAllocatedQty ={8}+@Qty 
+                    update tCore_AllocateUserDetails_{5} set dAllocatedQty ={8}+@Qty 
                     where iTransactionId={1} and iBinId = {3} and iToBinId = {7} and iAllocatedUserId={2} and iStatus in (0,2)
                     end    
                         
@@ -333,14 +333,14 @@ namespace Focus.CoreTransaction.BL
                                 lstLineWiseBodyDet[i].HeaderId, lstLineWiseBodyDet[i].TransactionId, lstLineWiseBodyDet[i].AllocatedUserId, lstLineWiseBodyDet[i].BinId,
                                     0, FConvert.GetYearId(iCompanyId), bAllocateMainBody ? 0 : lstLineWiseBodyDet[i].ToTransactionId, bAllocateMainBody ? 0 : lstLineWiseBodyDet[i].ToBinId, (lstLineWiseBodyDet[i].Quantity), strNoLock);
 
-                                objDB.ExecuteNonQuery(CommandType.Text, strSql);
+                                objDB.ExecuteNonQuery(m_Trans, CommandType.Text, strSql);
                             }
                         }
                     }
                     // Rows left with zero allocated quantity are purged once all lines are
                     // written, so a zero entry never remains as an allocation.
-                    string strSqlZero = string.Format(@" Delete tCore_AllocateUserDetails_0 where dAllocatedQty=0 ", FConvert.GetYearId(iCompanyId));
-                    objDB.ExecuteNonQuery(CommandType.Text, strSqlZero);
+                    string strSqlZero = string.Format(@" Delete tCore_AllocateUserDetails_{0} where dAllocatedQty=0 ", FConvert.GetYearId(iCompanyId));
+                    objDB.ExecuteNonQuery(m_Trans, CommandType.Text, strSqlZero);
 
                     #endregion
                     #endregion
@@ -389,7 +389,7 @@ namespace Focus.CoreTransaction.BL
                         from tCore_Header_0 CH 
                         inner join tCore_Data_0 CD on CH.iHeaderId=CD.iHeaderId 
                         left join tCore_Indta_0 CI on CI.iBodyId=CD.iBodyId 
-                        left join tCore_AllocateUserDetails_0 AUD {2} on AUD.itransactionId=CD.iTransactionId and AUD.iStatus not in (4,5)
+                        left join (select itransactionId, sum(dAllocatedQty) dAllocatedQty from tCore_AllocateUserDetails_0 {2} where iStatus not in (4,5) group by itransactionId) AUD on AUD.itransactionId=CD.iTransactionId
                         where CD.iTransactionId={1}  ", FConvert.GetYearId(iCompanyId), iTransId, strNoLock);
                 }
                 else if (AUType == AllocationType.iStore)
@@ -400,8 +400,7 @@ namespace Focus.CoreTransaction.BL
                         tCore_Data_0 CD on CH.iHeaderId=CD.iHeaderId inner join 
                         tCore_Bins_0 B on  b.iBodyId=CD.iBodyId  left join 
                         tCore_Indta_0 CI on CI.iBodyId=CD.iBodyId                         
-                        left join tCore_AllocateUserDetails_0 AUD {3} on AUD.itransactionId=CD.iTransactionId and AUD.iBinId=B.iBin 
-                        and AUD.iStatus not in (4,5)
+                        left join (select itransactionId, iBinId, sum(dAllocatedQty) dAllocatedQty from tCore_AllocateUserDetails_0 {3} where iStatus not in (4,5) group by itransactionId, iBinId) AUD on AUD.itransactionId=CD.iTransactionId and AUD.iBinId=B.iBin 
                         where CD.iTransactionId={1} and B.iBin={2} ", FConvert.GetYearId(iCompanyId), iTransId, iBinId, strNoLock);
                 }
                 else
@@ -415,8 +414,7 @@ namespace Focus.CoreTransaction.BL
                         tCore_Bins_0 B on  b.iBodyId=CD.iBodyId  left join 
                         tCore_Indta_0 CI on CI.iBodyId=CD.iBodyId inner JOIN
                         tCore_Bins_0 B2 on  B2.iBodyId=CD.iMainBodyId
-                        left join tCore_AllocateUserDetails_0 AUD {4} on AUD.itransactionId=CD.iTransactionId and AUD.iBinId=B.iBin and Aud.iToBinId=B2.iBin 
-                        and AUD.iStatus not in (4,5)
+                        left join (select itransactionId, iBinId, iToBinId, sum(dAllocatedQty) dAllocatedQty from tCore_AllocateUserDetails_0 {4} where iStatus not in (4,5) group by itransactionId, iBinId, iToBinId) AUD on AUD.itransactionId=CD.iTransactionId and AUD.iBinId=B.iBin and Aud.iToBinId=B2.iBin 
                         where CD.iTransactionId={1} and B.iBin={2} and B2.ibin={3} ", FConvert.GetYearId(iCompanyId)
                         , iTransId, iBinId, iToBinId, strNoLock);
                 }
