@@ -251,7 +251,7 @@ namespace Focus.CoreTransaction.BL
                                                    -- dbo.tCore_Bins_0 B  on  B.iBodyId=CD.iBodyId  inner JOIN  
                                                     --dbo.tCore_Bins_0 B2   on  B2.iBodyId=CD.iMainBodyId   
                                                     join dbo.tCore_Indta_0 CI  on CI.iBodyId=CD.iBodyId  
-                                                    join #tabTransIds AA on AA.iBodyId=CD.iTransactionId                                                                                               
+                                                    join #tabTransIds AA on AA.iBodyId=CD.iBodyId                                                                                               
 			        left join (select tCore_AllocateUserDetails_0.iTransactionId, 0 iBinId,0 iToBinId,abs(isnull(sum(dAllocatedQty),0)) dAllocatedQty  
                                                         from dbo.tCore_AllocateUserDetails_0 
 												        join dbo.tCore_Header_0  on tCore_AllocateUserDetails_0.iHeaderId=tCore_Header_0.iHeaderId  
@@ -930,7 +930,7 @@ namespace Focus.CoreTransaction.BL
                     sUserDetails.Append(string.Format(" FROM tCore_Header_{0} CH inner join tCore_Data_{0} CD on CH.iHeaderId=CD.iHeaderId ", yearId)
                                                          + string.Format(" inner join tCore_Indta_{0} CI on CI.iBodyId=CD.iBodyId   ", yearId));
                     // Pending mode limits rows to #Table and adds a left join to B2. The main-line
-                    // bin join is then repeated below when bin filters apply.
+                    // bin join below is then added only in assigned mode when bin filters apply.
                     if (bAllocated == false)
                     {
                         sUserDetails.Append(string.Format(" inner join #Table T on CD.iTransactionId=T.Id left join tCore_Bins_0 B2  on B2.iBodyId=CD.iMainBodyId    ", FConvert.GetYearId(iCompanyId)));
@@ -942,7 +942,7 @@ namespace Focus.CoreTransaction.BL
                         || AllocType == DataStructs.AllocationType.PickandPack || AllocType == DataStructs.AllocationType.Others))
                     {
                         sUserDetails.Append(string.Format(@" inner join tCore_Bins_{0} B   on B.iBodyId=CD.iBodyId
-                        left join tCore_Bins_{0} B2   on  B2.iBodyId=CD.iMainBodyId ", yearId));
+                        {1} ", yearId, bAllocated == true ? string.Format(" left join tCore_Bins_{0} B2   on  B2.iBodyId=CD.iMainBodyId ", yearId) : ""));
 
 
                         if (ADF.iCategoryId > 0)
