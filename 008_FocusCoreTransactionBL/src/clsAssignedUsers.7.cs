@@ -35,7 +35,7 @@ namespace Focus.CoreTransaction.BL
                   WHEN 9985 THEN (select 9985 * power(2,16) | 5376)--9985--5376--Disposal Request
                   WHEN 10496 THEN (select 10496 * power(2,16) | 10752)--10496--10752--Replnishment
                   WHEN 11520 THEN (select 11520 * power(2,16) | 11776)--11520--11776--Dispatch
-                  WHEN 12032 THEN (select 12032 * power(2,16) | 9216)--12032--12288--Sales return note
+                  WHEN 12032 THEN (select 12032 * power(2,16) | 12288)--12032--12288--Sales return note
                   WHEN 8960 THEN (select 8960 * power(2,16) | 9216)--8960--9216--ASN--RTS
                   ELSE  --(select 11008 * power(2,16) | 11264)
                         (select @iVoucherType * power(2,16) | @LinkVoucherid)--Getting Link id				  
