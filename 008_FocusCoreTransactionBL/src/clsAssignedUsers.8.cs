@@ -112,7 +112,7 @@ namespace Focus.CoreTransaction.BL
                     // A transaction whose link entries for this voucher type add up to zero (base
                     // minus non-base) counts as fully consumed and is collected here so the main
                     // select can drop it.
-                    sbQry.Append(string.Format(" Declare @tabTransIds as table(iTransactionId bigint,iBodyId int)\r\n                    insert into @tabTransIds \r\n                    select iTransactionId,iBodyId   from tCore_Data_0 D \r\n                    join tCore_Header_0 H on D.iHeaderId=H.iHeaderId\r\n                    join \r\n                    (\r\n\t                    select irefid--,sum(case when bBase = 1 then fValue else -fValue end)  \r\n\t                    from tCore_Links_0 L \r\n\t                    where iLinkId = {1}\r\n\t                    group by iRefId\r\n\t                    having sum(case when bBase = 1 then fValue else -fValue end)=0"
+                    sbQry.Append(string.Format(" Declare @tabTransIds as table(iTransactionId bigint,iBodyId int)\r\n                    insert into @tabTransIds \r\n                    select iTransactionId,iBodyId   from tCore_Data_{0} D \r\n                    join tCore_Header_{0} H on D.iHeaderId=H.iHeaderId\r\n                    join \r\n                    (\r\n\t                    select irefid--,sum(case when bBase = 1 then fValue else -fValue end)  \r\n\t                    from tCore_Links_{0} L \r\n\t                    where iLinkId = {1}\r\n\t                    group by iRefId\r\n\t                    having sum(case when bBase = 1 then fValue else -fValue end)=0"
                         , Focus.Common.DataStructs.FConvert.GetYearId(
                         iCompanyId), iLinkId));
                     // For picklist, QC and put-away, base links already marked closed also count
@@ -122,7 +122,7 @@ namespace Focus.CoreTransaction.BL
                         case AllocationType.PickList:
                         case AllocationType.QC:
                         case AllocationType.PutAway:
-                            sbQry.Append(string.Format(" union\tselect iRefId from tCore_Links_0 where iLinkId={1} and bBase=1 and bClosed=1\r\n                        ", Focus.Common.DataStructs.FConvert.GetYearId(
+                            sbQry.Append(string.Format(" union\tselect iRefId from tCore_Links_{0} where iLinkId={1} and bBase=1 and bClosed=1\r\n                        ", Focus.Common.DataStructs.FConvert.GetYearId(
                         iCompanyId), iLinkId));
                             break;
                     }
@@ -237,8 +237,8 @@ namespace Focus.CoreTransaction.BL
                         else
                         {
                             // Open lines keep lines with no allocation yet through a left join; B2
-                            // is the bin row of the main body line, read from the year-0 bin
-                            // table.
+                            // is the bin row of the main body line, read from the current year's
+                            // bin table.
                             sbQryWhere.Append(string.Format(@"    From    tCore_Header_{0} H   inner Join                         
                         tCore_Data_{0} D  on  H.iHeaderId = D.iHeaderId and D.iAuthStatus=1                        
                         inner join tCore_Bins_{0} B   on B.iBodyId=D.iBodyId
@@ -246,7 +246,7 @@ namespace Focus.CoreTransaction.BL
                         inner join vmCore_Product P on P.iMasterId=T.iProduct   and P.iTreeId=0                     
                         left join vCore_TranData_{0} on vCore_TranData_{0}.iBodyId=D.iBodyId 
                         left JOIN mCore_Bins M on M.iMasterId=B.iBin
-                        left join tCore_Bins_0 B2   on  B2.iBodyId=D.iMainBodyId 
+                        left join tCore_Bins_{0} B2   on  B2.iBodyId=D.iMainBodyId 
                         left JOIN mCore_Bins M2 on M2.iMasterId=B2.iBin
                         {3} tCore_AllocateUserDetails_{0} AD {4} on AD.iTransactionId=D.iTransactionId 
                          ", iYearId, iVoucherType, iHeaderId,
@@ -370,13 +370,14 @@ namespace Focus.CoreTransaction.BL
                         // concatenated integers.
                         sbQryWhere.Append(" and H.sVoucherNo = @sVoucherNo ");
                     }
-                    if (ADF.iSkidId > 0)
+                    bool bBinJoined = !bAllocated && iTransType != AllocationTypeBody.PickList && iTransType != AllocationTypeBody.Move;
+                    if (ADF.iSkidId > 0 && bBinJoined)
                     {
-                        // B2 only exists in the open bin join; in other query shapes this filter
-                        // refers to an unknown alias.
+                        // B2 only exists in the open bin join, so these filters apply only
+                        // there.
                         sbQryWhere.Append(" and ( isnull(B2.iSkidId,0) = " + ADF.iSkidId + " ) ");
                     }
-                    if (ADF.iBinId > 0)
+                    if (ADF.iBinId > 0 && bBinJoined)
                     {
                         sbQryWhere.Append(" and ( isnull(B2.iBin,0) = " + ADF.iBinId + " ) ");
                     }

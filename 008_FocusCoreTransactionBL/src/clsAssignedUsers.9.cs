@@ -160,6 +160,7 @@ namespace Focus.CoreTransaction.BL
                         select D.iTransactionId,D.iBodyId  from tCore_Data_{0} D  inner join @tabTransIds a on D.iMainBodyId=a.iBodyId {1}
                         ", FConvert.GetYearId(iCompanyId), sHeaderFilter));
                     }
+                    bool bBinJoined = false;
                     // Bin-based types have two bins per line: B holds the line's own bin and B2
                     // the bin on its main (parent) line. Every other type falls through to the
                     // simpler quantity-only select in the else branch.
@@ -271,6 +272,7 @@ namespace Focus.CoreTransaction.BL
                         left JOIN mCore_Bins M2 on M2.iMasterId=B2.iBin
                         {3} tCore_AllocateUserDetails_{0} AD {4} on AD.iTransactionId=D.iTransactionId 
                          ", iYear, iVoucherType, iHeaderId, bAllocated ? " inner join " : " left join ", sMemoryTableNoLock));
+                            bBinJoined = true;
                             // For most pending types, an allocation only counts against a line
                             // when its from-bin and to-bin match the line's bins. The text
                             // appended here is added to the ON clause of the AD join, so it must
@@ -367,8 +369,8 @@ namespace Focus.CoreTransaction.BL
                             sbSqlString.Append(string.Format(" and D.iTransactionId not in (select iTransactionId from tCore_AllocateUserDetails_{0} {1} )", iYear, sMemoryTableNoLock));
                         }
                     }
-                    // The user and bin-side filters refer to AD and B2. The non-bin path never
-                    // joins B2, so the skid and bin filters only work for bin-based types.
+                    // The user and bin-side filters refer to AD and B2. Only the pending bin
+                    // join has B2, so the skid and bin filters apply there alone.
                     if (ADF.iUserId > 0)
                     {
                         sbSqlString.Append(" and AD.iAllocatedUserId = " + ADF.iUserId + " ");
@@ -387,11 +389,11 @@ namespace Focus.CoreTransaction.BL
                     {
                         sbSqlString.Append(" and H.sVoucherNo = @sVoucherNo ");
                     }
-                    if (ADF.iSkidId > 0)
+                    if (ADF.iSkidId > 0 && bBinJoined)
                     {
                         sbSqlString.Append(" and ( isnull(B2.iSkidId,0) = " + ADF.iSkidId + " ) ");
                     }
-                    if (ADF.iBinId > 0)
+                    if (ADF.iBinId > 0 && bBinJoined)
                     {
                         sbSqlString.Append(" and ( isnull(B2.iBin,0) = " + ADF.iBinId + " ) ");
                     }
