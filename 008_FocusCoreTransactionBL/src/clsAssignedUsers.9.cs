@@ -122,12 +122,12 @@ namespace Focus.CoreTransaction.BL
                     // is only an opening; the derived table it starts is closed further down.
                     sbIndexQuery.Append(string.Format(@" Declare @tabTransIds as table(iTransactionId bigint,iBodyId int)
                     insert into @tabTransIds 
-                    select iTransactionId,iBodyId   from tCore_Data_0 D 
-                    join tCore_Header_0 H on D.iHeaderId=H.iHeaderId
+                    select iTransactionId,iBodyId   from tCore_Data_{0} D 
+                    join tCore_Header_{0} H on D.iHeaderId=H.iHeaderId
                     join 
                     (
 	                    select irefid--,sum(case when bBase = 1 then fValue else -fValue end)  
-	                    from tCore_Links_0 L 
+	                    from tCore_Links_{0} L 
 	                    where iLinkId = {1}
 	                    group by iRefId
 	                    having sum(case when bBase = 1 then fValue else -fValue end)=0", FConvert.GetYearId(iCompanyId),
@@ -137,7 +137,7 @@ namespace Focus.CoreTransaction.BL
                     // finished, even when the quantities do not net to zero.
                     if ((AUType == AllocationType.PickList) || (AUType == AllocationType.ReplenishmentBody) || (AUType == AllocationType.PickListSR))
                     {
-                        sbIndexQuery.Append(string.Format(@" union	select iRefId from tCore_Links_0 where iLinkId={1} and bBase=1 and bClosed=1
+                        sbIndexQuery.Append(string.Format(@" union	select iRefId from tCore_Links_{0} where iLinkId={1} and bBase=1 and bClosed=1
                         ", FConvert.GetYearId(iCompanyId),
                                         lLinkId));
                     }
@@ -206,7 +206,7 @@ namespace Focus.CoreTransaction.BL
                             , T.iUnit iUnit, isnull(AD.iBinId,0) iBin,M2.sCode sCodeTo,isnull(AD.iToBinId,0) iBinTo, M.sCode sCode
                             , isnull(dbo.fn_GetBinIdforTransactionId_{1}(D.iTransactionId,0,1),0) iToTransactionId 
                             ,(T.fQuantityInBase/T.fQuantity) as XFactor ", iRoundOff, FConvert.GetYearId(iCompanyId), bAllocated ? " isnull(AD.iAllocatedUserId,0) " : " 0 "));
-                                sbSelect.Append(" group by D.iTransactionId,H.iHeaderId,iProduct,P.sCode,P.sName, T.iUnit,AD.iBinId,M2.sCode,AD.iToBinId,M.sCode, T.fQuantityInBase, T.fQuantity,vCore_TranData_0.sCarton   ");
+                                sbSelect.Append(string.Format(" group by D.iTransactionId,H.iHeaderId,iProduct,P.sCode,P.sName, T.iUnit,AD.iBinId,M2.sCode,AD.iToBinId,M.sCode, T.fQuantityInBase, T.fQuantity,vCore_TranData_{0}.sCarton   ", iYear));
                             }
                         }
                         else //if pending(not allocated), then we need details from calculated from body and control tables 
@@ -237,7 +237,7 @@ namespace Focus.CoreTransaction.BL
                             , T.iUnit iUnit, isnull(B.iBin,0) iBin,M2.sCode sCodeTo,isnull(B2.iBin,0) iBinTo, M.sCode sCode
                             , isnull(dbo.fn_GetBinIdforTransactionId_{1}(D.iTransactionId,0,1),0) iToTransactionId
                             ,(T.fQuantityInBase/T.fQuantity) as XFactor ", iRoundOff, FConvert.GetYearId(iCompanyId), bAllocated ? " isnull(AD.iAllocatedUserId,0) " : " 0 "));
-                                sbSelect.Append(" group by D.iTransactionId,H.iHeaderId,iProduct,P.sCode,P.sName, T.iUnit,B.fQuantity,B.iBin,M2.sCode,B2.iBin,M.sCode, T.fQuantityInBase, T.fQuantity,vCore_TranData_0.sCarton  ");
+                                sbSelect.Append(string.Format(" group by D.iTransactionId,H.iHeaderId,iProduct,P.sCode,P.sName, T.iUnit,B.fQuantity,B.iBin,M2.sCode,B2.iBin,M.sCode, T.fQuantityInBase, T.fQuantity,vCore_TranData_{0}.sCarton  ", iYear));
                             }
                         }
                         if (bAllocated)
@@ -268,7 +268,7 @@ namespace Focus.CoreTransaction.BL
                         inner join vmCore_Product P on P.iMasterId=T.iProduct   and P.iTreeId=0                     
                         left join vCore_TranData_{0} on vCore_TranData_{0}.iBodyId=D.iBodyId 
                         left JOIN mCore_Bins M on M.iMasterId=B.iBin
-                        left join tCore_Bins_0 B2   on  B2.iBodyId=D.iMainBodyId 
+                        left join tCore_Bins_{0} B2   on  B2.iBodyId=D.iMainBodyId 
                         left JOIN mCore_Bins M2 on M2.iMasterId=B2.iBin
                         {3} tCore_AllocateUserDetails_{0} AD {4} on AD.iTransactionId=D.iTransactionId 
                          ", iYear, iVoucherType, iHeaderId, bAllocated ? " inner join " : " left join ", sMemoryTableNoLock));
@@ -337,7 +337,7 @@ namespace Focus.CoreTransaction.BL
                         where  H.bSuspended = 0 and H.bCancelled=0 and D.iAuthStatus=1 ", iYear, iVoucherType, iHeaderId, bAllocated ? "and AD.iStatus not in (3,4,5) " : " and AD.iStatus not in (4,5) ", sMemoryTableNoLock));
 
 
-                        sbSelect.Append(" group by D.iTransactionId,H.iHeaderId,iProduct,P.sCode,P.sName, T.iUnit,fQuantityInBase, T.fQuantityInBase, T.fQuantity,vCore_TranData_0.sCarton  ");
+                        sbSelect.Append(string.Format(" group by D.iTransactionId,H.iHeaderId,iProduct,P.sCode,P.sName, T.iUnit,fQuantityInBase, T.fQuantityInBase, T.fQuantity,vCore_TranData_{0}.sCarton  ", iYear));
                     }
 
 
