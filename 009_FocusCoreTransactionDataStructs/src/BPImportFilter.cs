@@ -5,15 +5,15 @@ using System.Runtime.Serialization;
 namespace Focus.CoreTransaction.DataStructs
 {
     /// <summary>
-    /// DataMember has no effect on enum fields; without EnumMember each value serializes by its
+    /// DataMember has no effect on enum fields; with EnumMember each value serializes by its
     /// name.
     /// </summary>
     [Serializable]
     [DataContract]
     public enum BPImportFilter
     {
-        [DataMember]name,
-        [DataMember]code,
-        [DataMember]both
+        [EnumMember]name,
+        [EnumMember]code,
+        [EnumMember]both
     }
 }
