@@ -88,9 +88,11 @@ namespace Focus.CoreTransaction.DataStructs
     }
 
     /// <summary>
-    /// Inherits the DataContract members of BudgetPlan. The class has no DataContract attribute of
-    /// its own, so whether its fields serialize with the contract depends on the serializer.
+    /// Inherits the DataContract members of BudgetPlan. The class carries its own DataContract and
+    /// Serializable attributes, so its fields serialize with the contract as well.
     /// </summary>
+    [Serializable]
+    [System.Runtime.Serialization.DataContract]
     public class BudgetPlanningImportExcel : BudgetPlan
     {
         /// <summary>
