@@ -9,8 +9,11 @@ namespace Focus.CoreTransaction.DataStructs
     [DataContract]
     public class VoucherTags
     {
+        [DataMember]
         public int VoucherType { get; set; }
+        [DataMember]
         public int MasterType { get; set; }
+        [DataMember]
         public string MasterName { get; set; }
     }
 }
