@@ -153,7 +153,7 @@ namespace Focus.CoreTransaction.UI
 
                 // The wastage voucher is posted before the day-end voucher, and its result does
                 // not stop the steps that follow.
-                if (m_bEODCaptureWastage && objEod.WastageEntry != null && objEod.WastageEntry.Count() > 1)
+                if (m_bEODCaptureWastage && objEod.WastageEntry != null && objEod.WastageEntry.Count() > 0)
                 {
                     objDayEnd.PostWastageVoucher(objEod.WastageEntry);
                 }
