@@ -189,6 +189,7 @@ namespace Focus.CoreTransaction.UI
                         p.Select = true;
                         return p;
                     }).ToArray();
+                    grdPDC.DataBind();
                 }
             }
             catch (Exception ex)
