@@ -196,22 +196,20 @@ namespace Focus.CoreTransaction.UI
                         // direct edit.
                         if (Convert.ToBoolean(fgrdBudget.GetText(e.RowIndex, 3))) // 3: index of isparent column
                             return;
-                        // dAmt sums the Value of every row with the same parent. It reads the
-                        // grid's data source before the edited value is copied to its row below,
-                        // e.g. siblings 100 and 50 give dAmt = 150.
-                        dAmt = ((object[])((FGrid)fgrdBudget).DataSource).OfType<BudgetPlanningDetails>().Where(p => p.ParentId == Convert.ToInt32(fgrdBudget.GetText(e.RowIndex, 1))).Sum(q => q.Value); // 1: index of parentid column
                         int mId = Convert.ToInt32(this.fgrdBudget.GetText(e.RowIndex, 2)); // 2:master id column
                         iParentId = Convert.ToInt32(this.fgrdBudget.GetText(e.RowIndex, 1)); // 1:parent id column
-
-                        // The parent is set to that sum before the row's own new value is stored.
-                        // First() throws if no row has this MasterId, including parent id 0.
-                        objBudgetPlanningDetails.Where(p => p.MasterId == iParentId).First().Value = dAmt;
                         decimal val = Convert.ToDecimal(fgrdBudget.GetText(e.RowIndex, 5)); // 5: index of value column
                         objBudgetPlanningDetails.Where(p => p.MasterId == mId).First().Value = Convert.ToDecimal(val);
+                        // dAmt sums the Value of every row with the same parent, after the edited
+                        // value is stored in its row, e.g. siblings 100 and 50 give dAmt = 150.
+                        dAmt = objBudgetPlanningDetails.Where(p => p.ParentId == iParentId).Sum(q => q.Value);
 
-                        // Higher levels are updated only when there is a parent and the sum is
-                        // positive; a zero sum leaves ancestors as they were.
-                        if (iParentId > 0 && dAmt > 0)
+                        // The parent is set to that sum.
+                        // First() throws if no row has this MasterId, including parent id 0.
+                        objBudgetPlanningDetails.Where(p => p.MasterId == iParentId).First().Value = dAmt;
+
+                        // Higher levels are updated whenever there is a parent.
+                        if (iParentId > 0)
                             this.UpdateParentAccountBudgetValue();
                         this.BindBudgetDetails();
 
