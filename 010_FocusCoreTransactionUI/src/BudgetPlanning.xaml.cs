@@ -34,6 +34,7 @@ namespace Focus.CoreTransaction.UI
                     // Each lookup below uses First(), so a revision id missing from BRevision
                     // throws InvalidOperationException and ends up as a footer message.
                     cmbYear.SelectedValue = Convert.ToInt32(objBudgetPlan.BRevision.Where(Q => Q.RevisionId == Convert.ToInt32(cmbRevision.SelectedValue)).First().Year);
+                    iYear = (Convert.ToInt16(cmbYear.SelectedValue) == 0) ? GlobalPref.AccountingDate : new Date(GlobalPref.AccountingDate, GlobalPref.CalenderType).Add(1, DateAdd.Year).Value;
                     // The report handler is detached while the report combo is set from the
                     // revision, so cmbReport_SelectionChanged does not run for this change; it is
                     // reattached after the revision's fields are copied.
