@@ -59,10 +59,11 @@ namespace Focus.CoreTransaction.UI
         int iCurrentRowIndexDetails = -1;
         /// <summary>
         /// Set by grdAllocUsers_CheckedChanged. Line-level edits copy priority and group id from
-        /// this header row.
+        /// this header row when their own voucher's row is not found.
         /// </summary>
         public int iHeaderRowIndex;
         int[] m_arrActionId;
+        object[][] m_arrCartonRows = new object[0][];
         /// <summary>
         /// While true, GetAllocationLines is asked to return the line-grid customisation too. It is
         /// cleared after the first successful load, and set again whenever the mode, carton option
@@ -566,7 +567,7 @@ namespace Focus.CoreTransaction.UI
                 {
                     // A row beyond the loaded data is a stray added row. The row after it is
                     // deleted, and the handler ends.
-                    if (e.RowIndex >= m_lstAssignedUsers.Count)
+                    if (e.RowIndex >= arrAssignedUsersDetails[0].DataArray.Length)
                     {
                         if (e.RowIndex <= grdAllocUsers.GridRows - 1)
                         {
@@ -624,7 +625,7 @@ namespace Focus.CoreTransaction.UI
                     // joined by commas. Each of them gets its own line entry.
                     if (chkCartonWise.IsChecked == true)
                     {
-                        object[][] arrLWDetails = grdAllocUsersLineWise.ArrayDataSource;
+                        object[][] arrLWDetails = m_arrCartonRows;
                         for (int i = 0; i < arrLWDetails.Length; i++)
                         {
 
@@ -1371,7 +1372,7 @@ namespace Focus.CoreTransaction.UI
 
         /// <summary>
         /// Records a line-level user when the "Assigned To" cell is left. The header entry is
-        /// marked line-wise, with user 0, and takes priority and group id from iHeaderRowIndex.
+        /// marked line-wise, with user 0, and takes priority and group id from its voucher's row.
         /// </summary>
         private void grdAllocUsersLineWise_CellLeave(object sender, FGrid.CellLeaveEventArgs e)
         {
@@ -1436,8 +1437,8 @@ namespace Focus.CoreTransaction.UI
                                 objAD.HeaderId = obj.HeaderId;
                                 objAD.UserId = 0;
                                 objAD.LineWiseAllocation = true;
-                                objAD.Priority = Convert.ToInt32(grdAllocUsers.GetValue(iHeaderRowIndex, "iPriority"));
-                                objAD.GroupPickId = Convert.ToString(grdAllocUsers.GetText(iHeaderRowIndex, "sGroupPickId"));
+                                objAD.Priority = Convert.ToInt32(grdAllocUsers.GetValue(GetHeaderRowIndex(objAD.HeaderId), "iPriority"));
+                                objAD.GroupPickId = Convert.ToString(grdAllocUsers.GetText(GetHeaderRowIndex(objAD.HeaderId), "sGroupPickId"));
                                 if (lstData.Where(x => x.HeaderId == objAD.HeaderId).ToList().Count() > 0)
                                 {
                                     int iIndexoflstData = lstData.FindIndex(p => p.HeaderId == obj.HeaderId);
@@ -1490,8 +1491,8 @@ namespace Focus.CoreTransaction.UI
                         objAD.HeaderId = obj.HeaderId;
                         objAD.UserId = 0;
                         objAD.LineWiseAllocation = true;
-                        objAD.Priority = Convert.ToInt32(grdAllocUsers.GetValue(iHeaderRowIndex, "iPriority"));
-                        objAD.GroupPickId = Convert.ToString(grdAllocUsers.GetText(iHeaderRowIndex, "sGroupPickId"));
+                        objAD.Priority = Convert.ToInt32(grdAllocUsers.GetValue(GetHeaderRowIndex(objAD.HeaderId), "iPriority"));
+                        objAD.GroupPickId = Convert.ToString(grdAllocUsers.GetText(GetHeaderRowIndex(objAD.HeaderId), "sGroupPickId"));
                         if (lstData.Where(x => x.HeaderId == objAD.HeaderId).ToList().Count() > 0)
                         {
                             lstData.RemoveAt(lstData.FindIndex(x => x.HeaderId == objAD.HeaderId));
@@ -1653,6 +1654,18 @@ namespace Focus.CoreTransaction.UI
             }
         }
 
+        int GetHeaderRowIndex(int iHeaderId)
+        {
+            for (int r = 0; r < grdAllocUsers.GridRows; r++)
+            {
+                if (Convert.ToInt32(grdAllocUsers.GetText(r, "iHeaderId")) == iHeaderId)
+                {
+                    return r;
+                }
+            }
+            return iHeaderRowIndex;
+        }
+
         /// <summary>
         /// Fills the line-wise grid with carton rows. Product and bin columns are hidden. Cell 6
         /// shows the pending user of any transaction in the row, the last match winning.
@@ -1660,6 +1673,7 @@ namespace Focus.CoreTransaction.UI
         /// </summary>
         void setCarton(List<object[]> obj, int gridRowIndex)
         {
+            m_arrCartonRows = obj.ToArray();
             for (int i = 0; i < obj.ToArray().Length; i++)
             {
                 grdAllocUsersLineWise.AddRowToGrid();
@@ -2033,7 +2047,7 @@ namespace Focus.CoreTransaction.UI
                 List<AllocationLineWise> objAllLW = new List<AllocationLineWise>();
                 AllocationData objAD=new AllocationData();
                 AllocationLineWise objLW=new AllocationLineWise();
-                for (int i = 0; i < ((grdAllocUsers.ArrayDataSource) as Array[]).Count(); i++)
+                for (int i = 0; i < grdAllocUsers.GridRows; i++)
                 {
                     if (Convert.ToBoolean(grdAllocUsers.GetText(i, "bLineWiseAllocation")) == true)
                     {
@@ -2093,7 +2107,7 @@ namespace Focus.CoreTransaction.UI
                 // The text box is reset to the server value first, so pressing Apply twice gives
                 // the same ids.
                 txtGroupId.Text = Convert.ToString(arrAssignedUsersDetails[0].sGroupPickId);
-                for (int i = 0; i < ((grdAllocUsers.ArrayDataSource) as Array[]).Count(); i++)
+                for (int i = 0; i < grdAllocUsers.GridRows; i++)
                 {
                     if (Convert.ToBoolean(grdAllocUsers.GetText(i, "bLineWiseAllocation")) == true)
                     {
@@ -2138,9 +2152,9 @@ namespace Focus.CoreTransaction.UI
                 }
 
             }
-            catch (Exception)
+            catch (Exception er)
             {
-                throw;
+                SetValidationMessage(true, er.Message);
             }
         }
 
@@ -2244,8 +2258,8 @@ namespace Focus.CoreTransaction.UI
                 objAD.HeaderId = obj.HeaderId;
                 objAD.UserId = 0;
                 objAD.LineWiseAllocation = true;
-                objAD.Priority = Convert.ToInt32(grdAllocUsers.GetValue(iHeaderRowIndex, "iPriority"));
-                objAD.GroupPickId = Convert.ToString(grdAllocUsers.GetText(iHeaderRowIndex, "sGroupPickId"));
+                objAD.Priority = Convert.ToInt32(grdAllocUsers.GetValue(GetHeaderRowIndex(objAD.HeaderId), "iPriority"));
+                objAD.GroupPickId = Convert.ToString(grdAllocUsers.GetText(GetHeaderRowIndex(objAD.HeaderId), "sGroupPickId"));
                 if (lstData.Where(x => x.HeaderId == objAD.HeaderId).ToList().Count() > 0)
                 {
                     int iIndexoflstData = lstData.FindIndex(p => p.HeaderId == obj.HeaderId);

@@ -34,6 +34,7 @@ namespace Focus.CoreTransaction.UI
         private int iColumnCount;
         private int iPrevRowIndex = -1;
         private int iCurrentRowIndex = -1;
+        private object[][] m_arrCartonRows = new object[0][];
 
         public bool bShowScreen
         {
@@ -565,7 +566,7 @@ namespace Focus.CoreTransaction.UI
                 {
                     // A row at or beyond the loaded voucher count is a stray row added by the
                     // grid. The row after it is deleted and nothing is recorded.
-                    if (e.RowIndex >= m_lstAssignedUsers.Count)
+                    if (e.RowIndex >= ((object[][])this.arrAssignedUsersDetails[0].DataArray).Length)
                     {
                         if (e.RowIndex <= grdAllocUsers.GridRows - 1)
                         {
@@ -630,7 +631,7 @@ namespace Focus.CoreTransaction.UI
                     // describe the same line.
                     if (this.chkCartonWise.IsChecked == true)
                     {
-                        var AZ = grdAllocUsersLineWise.ArrayDataSource;
+                        var AZ = m_arrCartonRows;
                         for (int i = 0; i < AZ.Length; i++)
                         {
                             // Only line rows belonging to the edited voucher are touched.
@@ -1427,8 +1428,7 @@ namespace Focus.CoreTransaction.UI
         /// <summary>
         /// Records a line-level user change. Each affected transaction gets an entry in
         /// lstDataBody, and the voucher gets an lstData entry with UserId 0 and LineWiseAllocation
-        /// true. That entry takes priority and group id from the header row at iHeaderRowIndex, the
-        /// row last checked, not necessarily the voucher being edited.
+        /// true. That entry takes priority and group id from the header row of the edited voucher.
         /// </summary>
         private void grdAllocUsersLineWise_CellLeave(object sender, FGrid.CellLeaveEventArgs e)
         {
@@ -1492,8 +1492,9 @@ namespace Focus.CoreTransaction.UI
                                 objAD.HeaderId = objLW.HeaderId;
                                 objAD.UserId = 0;
                                 objAD.LineWiseAllocation = true;
-                                objAD.Priority = Convert.ToInt32(grdAllocUsers.GetValue(iHeaderRowIndex, "iPriority"));
-                                objAD.GroupPickId = Convert.ToString(grdAllocUsers.GetText(iHeaderRowIndex, "sGroupPickId"));
+                                int iEditedHeaderRow = GetHeaderRowIndex(objAD.HeaderId);
+                                objAD.Priority = Convert.ToInt32(grdAllocUsers.GetValue(iEditedHeaderRow, "iPriority"));
+                                objAD.GroupPickId = Convert.ToString(grdAllocUsers.GetText(iEditedHeaderRow, "sGroupPickId"));
 
                                 if (lstData.Where(x => x.HeaderId == objAD.HeaderId).ToList().Count > 0)
                                 {
@@ -1544,8 +1545,9 @@ namespace Focus.CoreTransaction.UI
                         objAD.HeaderId = objLW.HeaderId;
                         objAD.UserId = 0;
                         objAD.LineWiseAllocation = true;
-                        objAD.Priority = Convert.ToInt32(grdAllocUsers.GetValue(iHeaderRowIndex, "iPriority"));
-                        objAD.GroupPickId = Convert.ToString(grdAllocUsers.GetText(iHeaderRowIndex, "sGroupPickId"));
+                        int iEditedHeaderRow = GetHeaderRowIndex(objAD.HeaderId);
+                        objAD.Priority = Convert.ToInt32(grdAllocUsers.GetValue(iEditedHeaderRow, "iPriority"));
+                        objAD.GroupPickId = Convert.ToString(grdAllocUsers.GetText(iEditedHeaderRow, "sGroupPickId"));
 
                         if (lstData.Where(x => x.HeaderId == objAD.HeaderId).ToList().Count > 0)
                         {
@@ -1696,12 +1698,25 @@ namespace Focus.CoreTransaction.UI
             }
         }
 
+        private int GetHeaderRowIndex(int iHeaderId)
+        {
+            for (int r = 0; r < grdAllocUsers.GridRows; r++)
+            {
+                if (Convert.ToInt32(grdAllocUsers.GetText(r, "iHeaderId")) == iHeaderId)
+                {
+                    return r;
+                }
+            }
+            return iHeaderRowIndex;
+        }
+
         /// <summary>
         /// Adds the merged or single carton rows to the line grid and sets the Assigned To cell
         /// from pending line entries. The header row at gridRowIndex then decides visibility.
         /// </summary>
         private void setCarton(List<object[]> obj, int gridRowIndex)
         {
+            m_arrCartonRows = obj.ToArray();
             for (int k = 0; k < obj.ToArray().Length; k++)
             {
                 grdAllocUsersLineWise.AddRowToGrid();
@@ -2006,9 +2021,8 @@ namespace Focus.CoreTransaction.UI
                 AllocationData objAD = new AllocationData();
                 AllocationLineWise objLW = new AllocationLineWise();
 
-                // Rows are counted from ArrayDataSource, which SetData binds only when the result
-                // is empty.
-                for (int i = 0; i < ((object[][])grdAllocUsers.ArrayDataSource).Count(); i++)
+                // Rows are counted from GridRows, which SetData sets to the loaded row count.
+                for (int i = 0; i < grdAllocUsers.GridRows; i++)
                 {
                     if (Convert.ToBoolean(grdAllocUsers.GetText(i, "bLineWiseAllocation")))
                     {
@@ -2061,7 +2075,7 @@ namespace Focus.CoreTransaction.UI
             try
             {
                 AllocationData objAD = new AllocationData();
-                for (int i = 0; i < ((object[][])grdAllocUsers.ArrayDataSource).Count(); i++)
+                for (int i = 0; i < grdAllocUsers.GridRows; i++)
                 {
                     if (Convert.ToBoolean(grdAllocUsers.GetText(i, "bLineWiseAllocation")))
                     {
@@ -2081,9 +2095,9 @@ namespace Focus.CoreTransaction.UI
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception objException)
             {
-                throw;
+                SetValidationMessage(true, objException.Message);
             }
         }
 
