@@ -145,7 +145,7 @@ namespace Focus.CoreTransaction.UI
                     // Generic columns come after the fixed ones. Assigned mode adds two user
                     // columns (old user and re-assign), which is why the index starts at i + 3
                     // there and i + 2 otherwise.
-                    objColdtls = new GridColumnDetails() { ArrayIndex = rdoAssigned.IsChecked == true ? i + 3 : i + 2, Name = sColumnName, HeaderText = arrFields[i].HeaderText, ColumnType = MDT == MasterDataType.Numeric || MDT == MasterDataType.EditText || MDT == MasterDataType.ComboBox || MDT == MasterDataType.Text ? GridColumnType.TextBox : MDT == MasterDataType.Checkbox || MDT == MasterDataType.DateTime || MDT == MasterDataType.Time ? GridColumnType.Date : GridColumnType.FOptionControl, DataType = ColumnDataType.String, ReadOnly = true, Width = arrFields[i].Width, Sort = true };
+                    objColdtls = new GridColumnDetails() { ArrayIndex = rdoAssigned.IsChecked == true ? i + 3 : i + 2, Name = sColumnName, HeaderText = arrFields[i].HeaderText, ColumnType = MDT == MasterDataType.Numeric || MDT == MasterDataType.EditText || MDT == MasterDataType.ComboBox || MDT == MasterDataType.Text ? GridColumnType.TextBox : MDT == MasterDataType.Checkbox || MDT == MasterDataType.DateTime || MDT == MasterDataType.Time ? GridColumnType.Date : GridColumnType.FOptionControl, DataType = ColumnDataType.String, ReadOnly = true, Width = arrFields[i].Width == 0 ? 100 : arrFields[i].Width, Sort = true };
                     grdAllocUsers.AddColumnToGrid(objColdtls);
                 }
             }
@@ -331,7 +331,7 @@ namespace Focus.CoreTransaction.UI
                     // Rows past the loaded list are blank rows the grid adds because
                     // AllowUserToAddRows is on. Leaving the user cell there deletes the row after
                     // it, and no assignment is recorded.
-                    if(e.RowIndex>=m_lstAssignedUsers.Count)
+                    if(e.RowIndex>=((Object[][])arrAssignedUsersDetails[0].DataArray).Length)
                     {
                         if (e.RowIndex <= grdAllocUsers.GridRows - 1)
                         {
@@ -353,7 +353,7 @@ namespace Focus.CoreTransaction.UI
                         objData.UserId = objUsers.SelectedID;
                         if (lstData.Where(x => x.HeaderId == iVoucherId).ToList().Count() > 0)
                         {
-                            lstData.Remove(objData);
+                            lstData.RemoveAll(x => x.HeaderId == iVoucherId);
                         }
                         lstData.Add(objData);
                     }
@@ -367,7 +367,7 @@ namespace Focus.CoreTransaction.UI
                         objData.UserId = objUsers.SelectedID;
                         if (lstData.Where(x => x.HeaderId == iVoucherId).ToList().Count() > 0)
                         {
-                            lstData.Remove(objData);
+                            lstData.RemoveAll(x => x.HeaderId == iVoucherId);
                         }
                         lstData.Add(objData);
                     }
