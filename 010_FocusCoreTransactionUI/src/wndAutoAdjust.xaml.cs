@@ -35,8 +35,8 @@ namespace Focus.CoreTransaction.UI
         private void rdoSetAutoAlwRef_Checked(object sender, RoutedEventArgs e)
         {
             var currMetorFace = sender as System.Windows.Controls.RadioButton;
-            // Any other button in either group collapses the date choice, so checking Selected or
-            // All also hides it even while References stays checked.
+            // Any other button collapses the date choice only while References is not checked, so
+            // checking Selected or All leaves it shown while References stays checked.
             if (currMetorFace.Name == "rdoSetAutoAlwRef" && currMetorFace.IsChecked == true)
             {
                 // The shared Checked handler fires during InitializeComponent for the
@@ -45,7 +45,7 @@ namespace Focus.CoreTransaction.UI
                 if (stckDates != null)
                     stckDates.Visibility = System.Windows.Visibility.Visible;
             }
-            else
+            else if (rdoSetAutoAlwRef == null || rdoSetAutoAlwRef.IsChecked != true)
             {
                 if (stckDates != null)
                     stckDates.Visibility = System.Windows.Visibility.Collapsed;
