@@ -91,9 +91,8 @@ namespace Focus.CoreTransaction.UI
             if (e.RowIndex < 0) return;
             if (e.ColumnName == "iDueDate")
             {
-             // The status text is read from grid column index 2, the first column after Sequence
-             // and the check box.
-             if( this.grdBankReconc!=null && this.grdBankReconc[e.RowIndex,2]!=null &&  this.grdBankReconc[e.RowIndex,2].ToString() == "Cleared")
+             // The status text is read from the BRSStatus column, wherever the layout puts it.
+             if( this.grdBankReconc!=null && Convert.ToString(this.grdBankReconc.GetText(e.RowIndex,"BRSStatus")) == "Cleared")
             {
                 Int64 iTransId = Convert.ToInt64(this.grdBankReconc.GetText(e.RowIndex, "iTransactionId"));
                 // GetValue gives the date picker's integer date, the same form used by
@@ -1172,8 +1171,8 @@ namespace Focus.CoreTransaction.UI
                 object[][] arrCol = new object[1][];
                 for (int i = 0; i < 1; i++)
                 {
-                    // The placeholder is built with the field count plus 2 cells.
-                    arrCol[i] = new object[arrField.Length + 2];
+                    // The placeholder is built with the field count plus 3 cells.
+                    arrCol[i] = new object[arrField.Length + 3];
 
                 }
                 grdBankReconc.ArrayDataSource = arrCol;
@@ -1394,11 +1393,12 @@ namespace Focus.CoreTransaction.UI
             else
             {
                 // Preset periods lock the pickers, so the worked-out range cannot be edited;
-                // "Custom" also disables them here.
-                dtpStartDate.IsChecked = false;
-                ((UIElement)dtpStartDate).IsEnabled = false;
-                dtpEndingDate.IsChecked = false;
-                ((UIElement)dtpEndingDate).IsEnabled = false;
+                // "Custom" leaves them enabled and checked for the user's own dates.
+                bool bCustom = cmbDatePeriod.SelectedIndex == 4;
+                dtpStartDate.IsChecked = bCustom;
+                ((UIElement)dtpStartDate).IsEnabled = bCustom;
+                dtpEndingDate.IsChecked = bCustom;
+                ((UIElement)dtpEndingDate).IsEnabled = bCustom;
                 int iStartDate=0,iEndDate=0;
                 CalculateStartDateEndDate(ref iStartDate, ref iEndDate, (byte)cmbDatePeriod.SelectedIndex);
                 dtpStartDate.Date = iStartDate;
@@ -1467,7 +1467,7 @@ namespace Focus.CoreTransaction.UI
             }
             else
             {
-                btnSave.IsEnabled = true;
+                btnSave.IsEnabled = LoadActions(MenuActions.Save);
 
             }
         }
@@ -1500,7 +1500,7 @@ namespace Focus.CoreTransaction.UI
         {
             try
             {
-                if (rdoSaveImmediate.IsChecked == true)
+                if (rdoSaveImmediate.IsChecked == true && LoadActions(MenuActions.Save))
                 {
                     if (Convert.ToString(grdBankReconc.GetText(iRowIndex, GetIndexOfTransaction())) == "") return;
 
@@ -1674,7 +1674,7 @@ namespace Focus.CoreTransaction.UI
         /// <summary>
         /// Difference = bank balance less cleared balance, both taken as typed or displayed. 1000
         /// less 950 gives 50, shown in red; only exactly zero is black. Bank balance text that is
-        /// not a number throws.
+        /// not a number counts as 0.
         /// </summary>
         private void CalDiffereceAndColor()
         {
@@ -1682,11 +1682,11 @@ namespace Focus.CoreTransaction.UI
             {
                 if (tbClearedBalance.Text.ToString().Contains("D"))
                 {
-                    tbDifference.Text = Convert.ToString(Convert.ToDecimal(((TextBox)txtBankkBalance).Text) - Convert.ToDecimal(tbClearedBalance.Text.Split('D')[0]));
+                    tbDifference.Text = Convert.ToString(GetBankBalance() - Convert.ToDecimal(tbClearedBalance.Text.Split('D')[0]));
                 }
                 else
                 {
-                    tbDifference.Text = Convert.ToString(Convert.ToDecimal(((TextBox)txtBankkBalance).Text) - Convert.ToDecimal(tbClearedBalance.Text.Split('C')[0]));
+                    tbDifference.Text = Convert.ToString(GetBankBalance() - Convert.ToDecimal(tbClearedBalance.Text.Split('C')[0]));
                 }
                 if(Convert.ToDecimal(tbDifference.Text) == Convert.ToDecimal(0))
                     tbDifference.Foreground = System.Windows.Media.Brushes.Black;
@@ -1703,6 +1703,13 @@ namespace Focus.CoreTransaction.UI
        
 
         #endregion
+
+        private decimal GetBankBalance()
+        {
+            decimal dBankBal;
+            decimal.TryParse(((TextBox)txtBankkBalance).Text, out dBankBal);
+            return dBankBal;
+        }
 
         /// <summary>
         /// Keeps the same current-cell tracking as CellEnter, so a click on an already-focused cell

@@ -181,10 +181,9 @@ namespace Focus.CoreTransaction.UI
 
                     if (Convert.ToInt32(grdBankReconc.GetValue(e.RowIndex, "iDueDate")) < iCurrentDueDate)
                     {
-                        // Column index 2 in the grid is expected to be BRSStatus, which is the
-                        // first customized field. Only pending rows are held to the earlier-date
-                        // rule.
-                        if (rdoSaveImmediate.IsChecked == true && grdBankReconc[e.RowIndex, 2] != null && grdBankReconc[e.RowIndex, 2].ToString() == GlobalPref.GetResourceValueResx("BR_Pending").ToString())
+                        // The status is read from the BRSStatus column, wherever the layout puts
+                        // it. Only pending rows are held to the earlier-date rule.
+                        if (rdoSaveImmediate.IsChecked == true && Convert.ToString(grdBankReconc.GetText(e.RowIndex, "BRSStatus")) == GlobalPref.GetResourceValueResx("BR_Pending").ToString())
                         {
                             FMessageBox.Show(string.Format("Clearance date cannot be less than due date {0}", new Date(iCurrentDueDate, GlobalPref.CalenderType)), "", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                             // Restores the row captured in CellEnter (iCurrentRowIndex). This is
@@ -1828,7 +1827,7 @@ namespace Focus.CoreTransaction.UI
             }
             else
             {
-                btnSave.IsEnabled = true;
+                btnSave.IsEnabled = LoadActions(MenuActions.Save);
             }
         }
 
@@ -2117,19 +2116,21 @@ namespace Focus.CoreTransaction.UI
         /// <summary>
         /// Difference = bank balance − |cleared balance|, with the Dr/Cr marker and commas removed
         /// from the footer text. For example, bank 1,000.00 and cleared 850.00 Cr gives 150.00. The
-        /// difference is shown red unless it is exactly zero. A non-numeric bank balance throws.
+        /// difference is shown red unless it is exactly zero. A non-numeric bank balance counts as 0.
         /// </summary>
         private void CalDiffereceAndColor()
         {
             try
             {
+                double dBankBal;
+                double.TryParse(txtBankkBalance.Text, out dBankBal);
                 if (tbClearedBalance.Text.ToString().Contains("D"))
                 {
-                    tbDifference.Text = Convert.ToString(RDCommon.InsertComma(Convert.ToDouble(txtBankkBalance.Text) - Convert.ToDouble(tbClearedBalance.Text.Split('D')[0].Replace(",", "")), DecimalCount, true));
+                    tbDifference.Text = Convert.ToString(RDCommon.InsertComma(dBankBal - Convert.ToDouble(tbClearedBalance.Text.Split('D')[0].Replace(",", "")), DecimalCount, true));
                 }
                 else
                 {
-                    tbDifference.Text = Convert.ToString(RDCommon.InsertComma(Convert.ToDouble(txtBankkBalance.Text) - Convert.ToDouble(tbClearedBalance.Text.Split('C')[0].Replace(",", "")), DecimalCount, true));
+                    tbDifference.Text = Convert.ToString(RDCommon.InsertComma(dBankBal - Convert.ToDouble(tbClearedBalance.Text.Split('C')[0].Replace(",", "")), DecimalCount, true));
                 }
 
                 if (Convert.ToDecimal(tbDifference.Text.Replace(",", "")) == Convert.ToDecimal(0))
