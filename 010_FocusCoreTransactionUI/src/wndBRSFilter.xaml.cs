@@ -3,6 +3,7 @@ using System.Windows;
 using FControls;
 using Focus.Common.DataStructs;
 using System.Windows.Controls;
+using System.Text.RegularExpressions;
 
 namespace Focus.CoreTransaction.UI
 {
@@ -37,13 +38,12 @@ namespace Focus.CoreTransaction.UI
                 m_strFilterString = fltrBRS.FilterString;
                 if (m_strFilterString != string.Empty)
                 {
-                    // The debit field is matched on its absolute value. Replace works on plain
-                    // text, so every occurrence of "Debit" in the filter is rewritten, including
-                    // inside any other field name or typed value that contains it.
-                    m_strFilterString = m_strFilterString.Replace("Debit", "abs(Debit)");
+                    // The debit field is matched on its absolute value. Only the whole word
+                    // "Debit" outside quoted literals is rewritten, so typed values are kept.
+                    m_strFilterString = Regex.Replace(m_strFilterString, @"'(?:[^']|'')*'|\bDebit\b", m => m.Value.StartsWith("'") ? m.Value : "abs(Debit)");
                     // Qualifies the account column with the InnerTable alias, so wherever this
-                    // filter text is applied a table with that alias must be in scope. The same
-                    // plain-text rule as for "Debit" applies to "AccountId".
+                    // filter text is applied a table with that alias must be in scope. Every
+                    // occurrence of "AccountId" is rewritten as plain text.
                     m_strFilterString = m_strFilterString.Replace("AccountId", "InnerTable.AccountId");
                     // Keeping the grid's query array lets the caller pass it back to the
                     // constructor, which reopens the dialog with the same conditions.
