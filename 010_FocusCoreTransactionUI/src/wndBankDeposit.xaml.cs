@@ -481,11 +481,11 @@ namespace Focus.CoreTransaction.UI
             }
             else
             {
-                // The preset ranges lock the pickers and leave them unchecked, which affects the
-                // dates LoadBankDepositData sends.
-                dtpStartDate.IsChecked = false;
+                // The preset ranges lock the pickers and leave them checked, so LoadBankDepositData
+                // sends the computed range.
+                dtpStartDate.IsChecked = true;
                 dtpStartDate.IsEnabled = false;
-                dtpEndingDate.IsChecked = false;
+                dtpEndingDate.IsChecked = true;
                 dtpEndingDate.IsEnabled = false;
 
                 int iStartDate = 0, iEndDate = 0;
