@@ -93,12 +93,14 @@ namespace Focus.CoreTransaction.UI
         #region Grid EnterEvent
         private void fgrdBudget_CellEnter(object Sndr, FControls.FGrid.CellEnterEventArgs e)
         {
+            bool bYearLocked = false;
             try
             {
                 if (objBudgetPlan != null && objBudgetPlan.BRevision != null)
                 {
                     int planyear = 0;
                     bool yearstatus = false;
+                    bYearLocked = false;
                     // Only the values from the last revision in the array survive the loop. They
                     // are what decide the read-only check below.
                     for (int i = 0; i < objBudgetPlan.BRevision.Length; i++)
@@ -111,21 +113,22 @@ namespace Focus.CoreTransaction.UI
                     if (Convert.ToInt16(FConvert.GetYearId(GlobalPref.CompId)) > planyear && yearstatus == false)
                     {
                         e.ReadOnly = true;
+                        bYearLocked = true;
                     }
                     if (e.ColumnName == "Value")
                     {
                         strValue = Convert.ToString(fgrdBudget.GetCellText(e.RowIndex, iBudgetIndex));
                     }
                 }
-                // Column 3 holds a flag, likely the group marker. This check runs last, so it
-                // overrides the year-based read-only setting above in both directions.
+                // Column 3 holds a flag, likely the group marker. This check runs last; it can
+                // make a cell read-only but keeps the year-based read-only setting above.
                 if (Convert.ToBoolean(fgrdBudget.GetCellText(e.RowIndex, 3)))
                 {
                     e.ReadOnly = true;
                 }
                 else
                 {
-                    e.ReadOnly = false;
+                    e.ReadOnly = bYearLocked;
                 }
                 if (e.ColumnName == "Value")
                 {
@@ -171,14 +174,14 @@ namespace Focus.CoreTransaction.UI
                     return;
                 }
 
-                // Only grid rows whose amount in column 2 is above zero are saved. A zero or
-                // negative entry is treated as not entered.
+                // At least one grid row needs an amount above zero in column 2.
                 Object[][] objectData = ((object[])this.fgrdBudget.DataSource).OfType<Object[]>().Where(p => Convert.ToDecimal(p[2]) > 0).ToArray();
                 if (objectData.Length == 0)
                 {
                     SetFooterMessag(true, GlobalPref.GetResourceValueResx("msgPlanDetails").ToString());
                     return;
                 }
+                objectData = ((object[])this.fgrdBudget.DataSource).OfType<Object[]>().ToArray();
                 for (int i = 0; i < objectData.Length; i++)
                 {
                     // Copies each grid amount back onto the detail row with the same MasterId,
@@ -186,7 +189,9 @@ namespace Focus.CoreTransaction.UI
                     // MasterId, FirstOrDefault yields null and the assignment throws.
                     objBudgetPlanningDetails.Where(p => p.MasterId == Convert.ToInt32(objectData[i][9])).FirstOrDefault().Value = Convert.ToDecimal(objectData[i][2]);
                 }
-                objBPDetails = objBudgetPlanningDetails.Where(p => p.Value > 0).ToArray();
+                // A saved detail of a saved revision cleared to zero is sent too, so the server
+                // deletes it.
+                objBPDetails = objBudgetPlanningDetails.Where(p => p.Value > 0 || (p.BudgetPlanDetailsId > 0 && Convert.ToInt32(cmbRevision.SelectedValue) > 0)).ToArray();
 
                 if (objBudgetPlan != null && objBudgetPlan.BRevision != null)
                 {

@@ -180,11 +180,12 @@ namespace Focus.CoreTransaction.UI
                     return;
                 }
 
-                // Rows with a zero or negative Value are dropped, so they are never sent; at least
-                // one positive row is required.
-                BudgetPlanningDetails[] objBPDetails = (from p in ((object[])fgrdBudget.DataSource).OfType<BudgetPlanningDetails>() where p.Value > 0 select p).ToArray();
+                // Rows with a zero or negative Value are dropped, unless they are saved details of
+                // a saved revision, which are sent so the server deletes them; at least one
+                // positive row is required.
+                BudgetPlanningDetails[] objBPDetails = (from p in ((object[])fgrdBudget.DataSource).OfType<BudgetPlanningDetails>() where p.Value > 0 || (p.BudgetPlanDetailsId > 0 && Convert.ToInt32(cmbRevision.SelectedValue) > 0) select p).ToArray();
 
-                if (objBPDetails.Length == 0)
+                if (!objBPDetails.Any(p => p.Value > 0))
                 {
                     SetFooterMessag(true, GlobalPref.GetResourceValueResx("msgPlanDetails").ToString());
                     return;
