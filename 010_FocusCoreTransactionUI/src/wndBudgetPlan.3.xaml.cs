@@ -99,13 +99,14 @@ namespace Focus.CoreTransaction.UI
                             // This returns after the revision, year, report, tag and active
                             // controls are already filled, so the grid is not rebuilt for this
                             // plan.
-                            if (iIncomeGroupId <= 0 && iExpenseGroupId <= 0)
+                            if (Convert.ToInt32(cmbReport.SelectedValue) == 0 && iIncomeGroupId <= 0 && iExpenseGroupId <= 0)
                             {
                                 SetFooterMessag(true, GlobalPref.GetResourceValueResx("Budget_IncomeAndExpense").ToString());
                                 return;
                             }
 
                             objBudgetPlanningDetails = null;
+                            iDate = Convert.ToInt16(cmbYear.SelectedValue) == 0 ? GlobalPref.AccountingDate : new Date(GlobalPref.AccountingDate, GlobalPref.CalenderType).Add(1, Common.DataStructs.DateAdd.Year).Value;
                             // Only the income and expense slots are written here. Slots 2 and 3
                             // still hold the asset and liability ids from the array's first fill.
                             groupIds[0] = iIncomeGroupId;
