@@ -238,11 +238,11 @@ namespace Focus.CoreTransaction.UI
         /// The parameter hides the field iMasterId, so the field is left untouched. cmbYear's value
         /// 0 picks last year and 1 picks this year. Method 1 reads budget and method 2 reads
         /// actual. Method 3 always reads this-year actual. Methods 4 and 5 read it only when the
-        /// year is 1. Any other combination leaves dAmt with its previous value, which is then
-        /// adjusted again.
+        /// year is 1. Any other combination leaves dAmt at 0.
         /// </summary>
         private void CalculateBudgetAmtForAccount(int iMasterId)
         {
+            dAmt = 0;
             if (iMethodType == 1 && Convert.ToInt32(cmbYear.SelectedValue) == 0)
             {
                 dAmt = objBudgetPlanningDetails.Where(p => p.MasterId == iMasterId).First().LastYearBudgetValue;

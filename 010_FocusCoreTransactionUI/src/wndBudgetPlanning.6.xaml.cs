@@ -23,11 +23,12 @@ namespace Focus.CoreTransaction.UI
     {
         /// <summary>
         /// Sets the field dAmt, not a return value. The source column depends on iMethodType and
-        /// the cmbYear choice. If no branch matches, dAmt keeps its previous value and is still
-        /// adjusted by the percentage. First() throws when iMasterId has no row.
+        /// the cmbYear choice. If no branch matches, dAmt is 0. First() throws when iMasterId has
+        /// no row.
         /// </summary>
         private void CalculateBudgetAmtForAccount(int iMasterId)
         {
+            dAmt = 0;
             // Methods 3, 4 and 5 read ThisYearActualValue. Methods 4 and 5 match only when cmbYear
             // is 1.
             if (iMethodType == 1 && Convert.ToInt32(cmbYear.SelectedValue) == 0)
