@@ -100,8 +100,8 @@ namespace Focus.CoreTransaction.UI
         }
 
         /// <summary>
-        /// Walks the given rows, recomputes leaf amounts, and recurses into any group that has more
-        /// than one child. It then rebuilds the parent total of the last row processed and applies
+        /// Walks the given rows, recomputes leaf amounts, and recurses into any group that has at
+        /// least one child. It then rebuilds the parent total of the last row processed and applies
         /// the percentage to it.
         /// </summary>
         void UpdateGroupAccount(BudgetPlanningDetails[] objBFilter)
@@ -126,9 +126,9 @@ namespace Focus.CoreTransaction.UI
                                  select p).ToArray();
                     if (objND != null)
                     {
-                        // A group with one child or none is not recursed into. Its parent is
+                        // A group with no children is not recursed into. Its parent is
                         // instead set straight to the sum of its siblings' Value.
-                        if (objND.Count() > 1)
+                        if (objND.Count() > 0)
                         {
                             UpdateGroupAccount(objND);
                         }
@@ -485,7 +485,7 @@ namespace Focus.CoreTransaction.UI
                          select p).First().Value = Convert.ToDecimal(damt);
 
 
-                        if (iParentId > 0 && dAmt > 0) UpdateParentAccountBudgetValue();
+                        if (iParentId > 0) UpdateParentAccountBudgetValue();
 
                         #region Netprofit += NetLoss
 

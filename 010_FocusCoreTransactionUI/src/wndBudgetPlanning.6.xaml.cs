@@ -148,7 +148,7 @@ namespace Focus.CoreTransaction.UI
         }
         /// <summary>
         /// Recomputes Value for each row in objBFilter. Leaf accounts get their own adjusted
-        /// amount, and groups with more than one child are handled by recursion. Afterwards the
+        /// amount, and groups with at least one child are handled by recursion. Afterwards the
         /// parent of the last row handled gets the sum of its children, adjusted again by the
         /// percentage.
         /// </summary>
@@ -174,9 +174,9 @@ namespace Focus.CoreTransaction.UI
                                                            where p.ParentId == (objBFilter[i]).MasterId
                                                            select p).ToArray();
 
-                    // A group with exactly one child does not recurse. It sums the rows under its
-                    // own ParentId and writes that sum to its parent.
-                    if (objBFilter1 != null && objBFilter1.Count() > 1)
+                    // A group with no children does not recurse. It sums the rows under its own
+                    // ParentId and writes that sum to its parent.
+                    if (objBFilter1 != null && objBFilter1.Count() > 0)
                     {
                         UpdateGroupAccount(objBFilter1);
                     }
