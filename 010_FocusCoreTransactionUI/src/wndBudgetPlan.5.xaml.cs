@@ -237,7 +237,7 @@ namespace Focus.CoreTransaction.UI
         /// <summary>
         /// The parameter hides the field iMasterId, so the field is left untouched. cmbYear's value
         /// 0 picks last year and 1 picks this year. Method 1 reads budget and method 2 reads
-        /// actual. Method 3 always reads this-year actual. Methods 4 and 5 read it only when the
+        /// actual. Method 3 reads actual like method 2. Methods 4 and 5 read it only when the
         /// year is 1. Any other combination leaves dAmt at 0.
         /// </summary>
         private void CalculateBudgetAmtForAccount(int iMasterId)
@@ -251,7 +251,7 @@ namespace Focus.CoreTransaction.UI
             {
                 dAmt = objBudgetPlanningDetails.Where(p => p.MasterId == iMasterId).First().ThisYearBudgetValue;
             }
-            else if (iMethodType == 2 && Convert.ToInt32(cmbYear.SelectedValue) == 0)
+            else if ((iMethodType == 2 || iMethodType == 3) && Convert.ToInt32(cmbYear.SelectedValue) == 0)
             {
                 dAmt = objBudgetPlanningDetails.Where(p => p.MasterId == iMasterId).First().LastYearActualValue;
             }

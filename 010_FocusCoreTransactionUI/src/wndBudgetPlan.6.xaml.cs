@@ -50,7 +50,7 @@ namespace Focus.CoreTransaction.UI
                     dAmt = (from p in objBudgetPlanningDetails where p.ParentId == iParentId
                             select p.ThisYearBudgetValue).Sum();
                 }
-                else if (iMethodType == 2 && (Convert.ToInt32(cmbYear.SelectedValue) == 0))
+                else if ((iMethodType == 2 || iMethodType == 3) && (Convert.ToInt32(cmbYear.SelectedValue) == 0))
                 {
                     dAmt = (from p in objBudgetPlanningDetails where p.ParentId == iParentId
                             select p.LastYearActualValue).Sum();

@@ -181,7 +181,7 @@ namespace Focus.CoreTransaction.UI
                         }
                         else if (iMethodType == (short)CBuget.PreviousYear && Convert.ToInt32(cmbYear.SelectedValue) == 0)
                         {
-                            dAmt = objBudgetPlanningDetails.Where(p => p.MasterId == iMasterId).First().ThisYearActualValue;
+                            dAmt = objBudgetPlanningDetails.Where(p => p.MasterId == iMasterId).First().LastYearActualValue;
                         }
                         else if (iMethodType == (short)CBuget.Projected && Convert.ToInt32(cmbYear.SelectedValue) == 1)
                         {
@@ -236,7 +236,7 @@ namespace Focus.CoreTransaction.UI
                             decimal DRCount = Convert.ToDecimal(Connection.CallServeRequest(ServiceType.CoreTransaction, CoreTransactionsMethods.GetBRevisionCount, iMasterId, Convert.ToInt32(optBudgetTag.SelectedID)).ReturnData);
                             if (DRCount != 0)
                             {
-                                dAmt = dAmt / DRCount * objBudgetPlanningDetails.Where(p => p.MasterId == iMasterId).First().ThisYearActualValue;
+                                dAmt = dAmt / DRCount;
                             }
                         }
 

@@ -29,8 +29,8 @@ namespace Focus.CoreTransaction.UI
         private void CalculateBudgetAmtForAccount(int iMasterId)
         {
             dAmt = 0;
-            // Methods 3, 4 and 5 read ThisYearActualValue. Methods 4 and 5 match only when cmbYear
-            // is 1.
+            // Method 3 reads LastYearActualValue when cmbYear is 0 and ThisYearActualValue
+            // otherwise; methods 4 and 5 read ThisYearActualValue and match only when cmbYear is 1.
             if (iMethodType == 1 && Convert.ToInt32(cmbYear.SelectedValue) == 0)
             {
                 dAmt = ((from p in objBudgetPlanningDetails
@@ -44,7 +44,7 @@ namespace Focus.CoreTransaction.UI
                          where p.MasterId == iMasterId
                          select p).First()).ThisYearBudgetValue;
             }
-            else if (iMethodType == 2 && Convert.ToInt32(cmbYear.SelectedValue) == 0)
+            else if ((iMethodType == 2 || iMethodType == 3) && Convert.ToInt32(cmbYear.SelectedValue) == 0)
             {
                 dAmt = ((from p in objBudgetPlanningDetails
                          where p.MasterId == iMasterId
@@ -108,7 +108,7 @@ namespace Focus.CoreTransaction.UI
                             where p.ParentId == iParentId
                             select p).Sum(q => q.ThisYearBudgetValue);
                 }
-                else if (iMethodType == 2 && Convert.ToInt32(cmbYear.SelectedValue) == 0)
+                else if ((iMethodType == 2 || iMethodType == 3) && Convert.ToInt32(cmbYear.SelectedValue) == 0)
                 {
                     dAmt = (from p in objBudgetPlanningDetails
                             where p.ParentId == iParentId

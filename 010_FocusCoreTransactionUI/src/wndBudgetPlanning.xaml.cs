@@ -140,7 +140,7 @@ namespace Focus.CoreTransaction.UI
                         }
                         else if (iMethodType == 3 && Convert.ToInt32(cmbYear.SelectedValue) == 0)
                         {
-                            dAmt = objBudgetPlanningDetails.Where((BudgetPlanningDetails p) => p.MasterId == iMasterId).First().ThisYearActualValue;
+                            dAmt = objBudgetPlanningDetails.Where((BudgetPlanningDetails p) => p.MasterId == iMasterId).First().LastYearActualValue;
                         }
                         else if (iMethodType == 4 && Convert.ToInt32(cmbYear.SelectedValue) == 1)
                         {
