@@ -116,6 +116,7 @@ namespace Focus.CoreTransaction.UI
         {
             try
             {
+                bool bLocked = false;
                 if (objBudgetPlan != null && objBudgetPlan.BRevision != null)
                 {
                     int iYear = 0;
@@ -132,6 +133,7 @@ namespace Focus.CoreTransaction.UI
                     if (Convert.ToInt16(FConvert.GetYearId(GlobalPref.CompId)) > iYear && isYear == false)
                     {
                         e.ReadOnly = true;
+                        bLocked = true;
                     }
 
                     if (e.ColumnName == "Value")
@@ -139,15 +141,15 @@ namespace Focus.CoreTransaction.UI
                         strValue = Convert.ToString(fgrdBudget[e.RowIndex, 5]);
                     }
                 }
-                // This overrides the read-only decision above: group rows are always locked and
-                // all other rows are always editable.
+                // Group rows are always locked; all other rows follow the read-only decision
+                // above.
                 if (Convert.ToBoolean(fgrdBudget.GetText(e.RowIndex, "IsGroup")))
                 {
                     e.ReadOnly = true;
                 }
                 else
                 {
-                    e.ReadOnly = false;
+                    e.ReadOnly = bLocked;
                 }
                 if (e.ColumnName == "Value")
                 {
