@@ -155,8 +155,9 @@ namespace Focus.CoreTransaction.UI
             if (bIsIncrease == true) dAmt = dAmt + (dAmt * dPerc) / 100;
             else dAmt = dAmt - (dAmt * dPerc) / 100;
 
-            (from p in objBudgetPlanningDetails where p.MasterId == iParentId
-             select p).First().Value = dAmt;
+            if (iParentId > 0)
+                (from p in objBudgetPlanningDetails where p.MasterId == iParentId
+                 select p).First().Value = dAmt;
             // The update only moves up the tree for a real parent and a positive total. A zero or
             // negative total stays at this level.
             if (iParentId > 0 && dAmt > 0) UpdateParentAccountBudgetValue();           

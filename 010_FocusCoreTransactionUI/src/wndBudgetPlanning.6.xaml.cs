@@ -208,9 +208,10 @@ namespace Focus.CoreTransaction.UI
             {
                 dAmt -= dAmt * (dPerc) / 100;
             }
-            (from p in objBudgetPlanningDetails
-             where p.MasterId == iParentId
-             select p).First().Value = dAmt;
+            if (iParentId > 0)
+                (from p in objBudgetPlanningDetails
+                 where p.MasterId == iParentId
+                 select p).First().Value = dAmt;
             // The walk upward only continues for a real parent and a positive total. A zero or
             // negative group total is written to the parent here but is not carried further up.
             if (iParentId > 0 && dAmt > 0)
