@@ -313,13 +313,13 @@ namespace Focus.CoreTransaction.UI
                         decimal Dcmlval = arrDataValues[i].Amount;
                         objbudget.BudgetTagName = arrDataValues[i].Tag;
                         Type = (arrDataValues[i].Type);
-                        // value[0] is only zero before the first SplitValue call, or when the
-                        // amount split into it was zero. Otherwise the shared arrays still hold
-                        // the last row read in the first loop, not row i.
-                        if (value[0] == 0)
-                        {
-                            SplitValue(Dcmlval);
-                        }
+                        // Fresh arrays are made for each row, so every row gets its own split of
+                        // its own amount and no row shares an array with another.
+                        value = new decimal[54];
+                        Date = new int[54];
+                        val2 = new decimal[12];
+                        DateMonthly = new int[12];
+                        SplitValue(Dcmlval);
                         // An empty Type means a yearly plan. The split depends on preferences:
                         // BudgetControl equal to 1 with plan type below 2 gets the 64-slot split.
                         // Anything else gets a single value dated at the accounting date, or one
@@ -623,7 +623,7 @@ namespace Focus.CoreTransaction.UI
                     }
                 }
                 else
-                    nextDay = (DateTime)new Date(accDate, GlobalPref.CalenderType); 
+                    nextDay = currentDateTime.AddDays(7);
             }
             // The first entry always uses the start date itself, even mid-week, and the second
             // entry jumps to the next first-day-of-week found above.
