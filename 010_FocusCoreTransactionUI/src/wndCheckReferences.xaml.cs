@@ -186,8 +186,9 @@ namespace Focus.CoreTransaction.UI
             }
             else if (lstCheckReferences != null && lstCheckReferences.Count == 0)
             {
-                // An empty result list adds five rows; a null list, as when the server returned no
-                // data, leaves the grid untouched.
+                // An empty result list rebuilds the grid with five blank rows; a null list, as when
+                // the server returned no data, leaves the grid untouched.
+                creatreferencesgrid();
                 grdreferences.AddRows(5);
             }
         }
