@@ -61,8 +61,10 @@ namespace Focus.CoreTransaction.UI
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
             // An empty or non-positive percentage is rejected only for the two "plus" methods;
-            // other methods may pass 0. Convert.ToDecimal throws on non-numeric text.
-            if (txtBudget.Text.Trim() == "" || Convert.ToDecimal(txtBudget.Text.Trim()) <= 0)
+            // other methods may pass 0. Non-numeric text is treated like an empty box.
+            decimal dValue;
+            bool bParsed = decimal.TryParse(txtBudget.Text.Trim(), out dValue);
+            if (!bParsed || dValue <= 0)
             {
                 if (Convert.ToInt16(cmbMethod.SelectedValue) == (int)BudgetCreationMethod.SamePeriodLastYearBudgetPlus || Convert.ToInt16(cmbMethod.SelectedValue) == (int)BudgetCreationMethod.SamePeriodLastYearActualPlus)
                 {
@@ -73,7 +75,7 @@ namespace Focus.CoreTransaction.UI
             iMethodType = Convert.ToInt16(cmbMethod.SelectedValue);
             // An empty box yields 0, so methods that disable the percentage still give a defined
             // dPerc.
-            dPerc = txtBudget.Text.Trim() != string.Empty ? Convert.ToDecimal(txtBudget.Text.Trim()) : 0;
+            dPerc = bParsed ? dValue : 0;
             // IsChecked is a nullable bool; Convert.ToBoolean turns null into false, which reads
             // as a decrease.
             IsIncrease = Convert.ToBoolean(rdoIncrease.IsChecked);
