@@ -2168,6 +2168,10 @@ namespace Focus.CoreTransaction.UI
             }
             finally
             {
+                if (_prefClient.State == CommunicationState.Faulted)
+                    _prefClient.Abort();
+                else
+                    _prefClient.Close();
                 // The return value is already taken, so clearing the locals here does not affect
                 // what the caller receives.
                 objprefMiscOthersTab = null;

@@ -414,6 +414,10 @@ namespace Focus.CoreTransaction.UI
             }
             finally
             {
+                if (Proxy.State == CommunicationState.Faulted)
+                    Proxy.Abort();
+                else
+                    Proxy.Close();
                 // The return value is already fixed when finally runs, so clearing these locals
                 // does not change what the caller receives.
                 m_objPrefMiscOthrsTab = null;
