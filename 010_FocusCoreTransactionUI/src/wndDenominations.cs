@@ -169,8 +169,19 @@ namespace Focus.CoreTransaction.UI
                 {
                     return;
                 }
+                if (e.EditAction == DataGridEditAction.Cancel)
+                {
+                    return;
+                }
                 var txtCount = e.EditingElement as TextBox;
                 var currentDenom = currentItem.SelectedItem as DenominationStruct;
+                if (bIsExchangeRateApplied)
+                {
+                    foreach (var objDenom in currentItem.ItemsSource.OfType<DenominationStruct>())
+                    {
+                        objDenom.Total = decimal.Round(objDenom.Count * objDenom.DenominationValue, GlobalPref.DefCurrency.NoofDecimals, MidpointRounding.AwayFromZero);
+                    }
+                }
                 // The total is built from the typed text, not the bound Count, because the binding
                 // may not have committed yet. No exchange rate applies here. Non-numeric text
                 // throws in Convert.ToInt32 and is shown by the catch.
