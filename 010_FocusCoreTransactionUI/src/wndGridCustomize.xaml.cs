@@ -285,9 +285,11 @@ namespace Focus.CoreTransaction.UI
                                         TransMethods.GetListofVWVoucherFields,
                                         iActionType & 0xFF00,
                                         GlobalPref.CompId,0 });
-                        // The cast assumes ReturnData is a VWVoucherFields array. This branch does
-                        // not check Message or null, unlike the allocation branch.
-                        vVoucherFields = ((VWVoucherFields[])objReturn.ReturnData).ToList();
+                        // The cast assumes ReturnData is a VWVoucherFields array. A server message
+                        // is shown, and missing data leaves no voucher fields to add.
+                        if (objReturn.Message != null)
+                            FMessageBox.Show(objReturn.Message);
+                        vVoucherFields = objReturn.ReturnData != null ? ((VWVoucherFields[])objReturn.ReturnData).ToList() : new List<VWVoucherFields>();
                         vVoucherFields = vVoucherFields.Where(p => (p.iFieldId & 0x01000000) > 0 || (p.iFieldId & 0x02000000) > 0 ||
                                                                  (p.iFieldId & 0x04000000) > 0 || (p.iFieldId & 0x08000000) > 0).ToList();
                         foreach (VWVoucherFields vVoucherField in vVoucherFields)
