@@ -225,11 +225,13 @@ namespace Focus.CoreTransaction.UI
                     {
                         grdLoadSummary.DataSource = null;
                         grdLoadSummary.Columns.Clear();
-                        // m_arrActionIDs is not restored, so a details window opened after
-                        // customizing receives null action IDs.
+                        // m_arrActionIDs is kept aside and restored, so a details window opened
+                        // after customizing still receives the action IDs.
+                        int[] arrActionIDs = m_arrActionIDs;
                         m_arrActionIDs = null;
                         m_arrSummary = null;
                         m_arrAllFields = null;
+                        m_arrActionIDs = arrActionIDs;
                         GetCustomizationFields();
                         setGridColumns();
                         LoadDetails();
