@@ -34,7 +34,14 @@ namespace Focus.CoreTransaction.UI
             // arrMoveDetails[0], which only LoadData fills.
             InitializeComponent();
             LoadData();
-            SetData();
+            try
+            {
+                SetData();
+            }
+            catch (Exception ex)
+            {
+                SetValidationMessage(true, ex.Message);
+            }
         }
 
         /// <summary>
