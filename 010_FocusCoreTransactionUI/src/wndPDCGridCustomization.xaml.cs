@@ -396,7 +396,7 @@ namespace Focus.CoreTransaction.UI
             {
                 for (int i = 0; i < lbColumnsList.Items.Count; i++)
                 {
-                    if ((lbColumnsList.Items[i] as FChkListBoxItem).IsChecked)
+                    if (lbColumnsList.Items[i] is FChkListBoxItem && (lbColumnsList.Items[i] as FChkListBoxItem).IsChecked)
                     {
                         objTag = new PDCGridCustomization();
                         // An item with no Tag is still added, with default values.
@@ -430,7 +430,7 @@ namespace Focus.CoreTransaction.UI
         {
             try
             {
-                if (lbColumnsList.SelectedItem != null && txtColWidth.Text.Length > 0)
+                if (lbColumnsList.SelectedItem is FChkListBoxItem && txtColWidth.Text.Length > 0)
                 {
                     ((lbColumnsList.SelectedItem as FChkListBoxItem).Tag as LBITag).Width = Convert.ToInt16(txtColWidth.Text);
                 }
@@ -452,7 +452,7 @@ namespace Focus.CoreTransaction.UI
         {
             try
             {
-                if (lbColumnsList.SelectedItem != null && lbColumnsList.SelectedIndex >= 0)
+                if (lbColumnsList.SelectedItem is FChkListBoxItem && lbColumnsList.SelectedIndex >= 0)
                 {
                     if ((lbColumnsList.SelectedItem as FChkListBoxItem).Tag != null)
                     {
