@@ -28,6 +28,7 @@ namespace Focus.CoreTransaction.UI
 
         public object m_lstPDCDtls { set; get; }
         bool m_bWorkStarted;
+        bool m_bLoadPending;
         string m_strFilter = string.Empty;
         string m_strWorkerErrorMsg = string.Empty;
         BackgroundWorker m_worker;
@@ -425,7 +426,10 @@ namespace Focus.CoreTransaction.UI
 
         private void BackgroundWorkerProcess_PostDetails()
             {
-            m_bWorkStarted = false;
+            if (m_bWorkStarted)
+                {
+                return;
+                }
             if (!m_bWorkStarted)
                 {
                 m_bWorkStarted = true;
@@ -627,6 +631,11 @@ namespace Focus.CoreTransaction.UI
                 m_arrPDCDetailsMaturity = new PDCDetails[] { };
                 bSuccessMessage = false;
                 m_iStatus = 0;
+                if (m_bLoadPending)
+                    {
+                    m_bLoadPending = false;
+                    LoadDetils();
+                    }
                 }
             }
 
@@ -869,6 +878,12 @@ namespace Focus.CoreTransaction.UI
             {
             try
                 {
+                // A page, sort or filter change during a load or post is run once that work ends.
+                if (m_bWorkStarted)
+                    {
+                    m_bLoadPending = true;
+                    return;
+                    }
                 chkHeader.IsChecked = false;
                 bSuccessMessage = false;
 
@@ -901,7 +916,10 @@ namespace Focus.CoreTransaction.UI
 
         private void BackgroundWorkerProcess_LoadDetails()
             {
-            m_bWorkStarted = false;
+            if (m_bWorkStarted)
+                {
+                return;
+                }
             if (!m_bWorkStarted)
                 {
                 m_bWorkStarted = true;
@@ -1011,6 +1029,11 @@ namespace Focus.CoreTransaction.UI
                 m_arrPDCDetailsMaturity = new PDCDetails[] { };
                 bSuccessMessage = false;
                 m_iStatus = 0;
+                if (m_bLoadPending)
+                    {
+                    m_bLoadPending = false;
+                    LoadDetils();
+                    }
                 }
             }
 
@@ -1590,7 +1613,11 @@ namespace Focus.CoreTransaction.UI
                                             {
                                             iTotal += 1;
                                             }
-                                        m_lstSelectedPDCDtls[i].DebitAccount = Convert.ToInt32(opcBankChange.SelectedID);
+                                        else
+                                            {
+                                            m_lstSelectedPDCDtls[i].DebitAccount = Convert.ToInt32(opcBankChange.SelectedID);
+                                            m_lstSelectedPDCDtls[i].ChangedAccount = Convert.ToInt32(opcBankChange.SelectedID);
+                                            }
                                         }
                                     else
                                         {
@@ -1607,9 +1634,12 @@ namespace Focus.CoreTransaction.UI
                                             {
                                             iTotal += 1;
                                             }
-                                        m_lstSelectedPDCDtls[i].CreditAccount = Convert.ToInt32(opcBankChange.SelectedID);
+                                        else
+                                            {
+                                            m_lstSelectedPDCDtls[i].CreditAccount = Convert.ToInt32(opcBankChange.SelectedID);
+                                            m_lstSelectedPDCDtls[i].ChangedAccount = Convert.ToInt32(opcBankChange.SelectedID);
+                                            }
                                         }
-                                    m_lstSelectedPDCDtls[i].ChangedAccount = Convert.ToInt32(opcBankChange.SelectedID);
                                     }
                                 }
                             }
