@@ -283,6 +283,7 @@ namespace Focus.CoreTransaction.UI
 
                 if (objPCS != null)
                 {
+                    m_bCheckAlternatePrinter = false;
                     if (objPCS.PrinterName != null && objPCS.PrinterName != string.Empty)
                     {
                         TestPrint(objPCS, objPCS.PrinterName);
@@ -290,9 +291,9 @@ namespace Focus.CoreTransaction.UI
 
                     // The alternate printer is tried when the primary failed or when no primary is
                     // set. The order matters because TestPrint sets the flag tested here.
-                    if (m_bCheckAlternatePrinter || objPCS.PrinterName == string.Empty)
+                    if (m_bCheckAlternatePrinter || string.IsNullOrEmpty(objPCS.PrinterName))
                     {
-                        if (objPCS.AltPrinterName != string.Empty)
+                        if (!string.IsNullOrEmpty(objPCS.AltPrinterName))
                         {
                             TestPrint(objPCS, objPCS.AltPrinterName);
                         }
@@ -300,9 +301,9 @@ namespace Focus.CoreTransaction.UI
 
                     // The duplicate printer follows the same rule as the alternate one, so it is
                     // also tried only after a primary failure or when no primary is set.
-                    if (m_bCheckAlternatePrinter || objPCS.PrinterName == string.Empty)
+                    if (m_bCheckAlternatePrinter || string.IsNullOrEmpty(objPCS.PrinterName))
                     {
-                        if (objPCS.DupPrinterName != string.Empty)
+                        if (!string.IsNullOrEmpty(objPCS.DupPrinterName))
                         {
                             TestPrint(objPCS, objPCS.DupPrinterName);
                         }
