@@ -150,14 +150,14 @@ namespace Focus.CoreTransaction.UI
                 gridcol6.Name = "TYQtyValForecast";
                 gridcol6.Frozen = false;
                 gridcol6.Width = 150;
-                gridcol6.ColumnType = GridColumnType.CheckBox;
+                gridcol6.DataType = ColumnDataType.Numeric;
                 gridcol6.HeaderText = GlobalPref.GetResourceValueResx("SaleForeCast_grdThisYrQty").ToString();
                 fgrdSalesForecasting.AddColumnToGrid(gridcol6);
 
                 GridColumnDetails gridcol7 = new GridColumnDetails();
                 gridcol7.DataPropertyname = "TYQtyValActual";
                 gridcol7.Name = "TYQtyValActual";
-                gridcol7.DataType = ColumnDataType.CheckBox;
+                gridcol7.DataType = ColumnDataType.Numeric;
                 gridcol7.Frozen = false;
                 gridcol7.Width = 150;
                 gridcol7.HeaderText = GlobalPref.GetResourceValueResx("SaleForeCast_grdThisYrActualQty").ToString();
