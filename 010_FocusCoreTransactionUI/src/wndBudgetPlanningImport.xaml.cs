@@ -606,15 +606,14 @@ namespace Focus.CoreTransaction.UI
             DateTime nextDay = currentDateTime;
             if (bIsMonth != true)
             {
-                // Compares the English DayOfWeek name with a localized resource string. If the two
-                // never match, this loop does not end.
-                if (currentDateTime.DayOfWeek.ToString() != firstDay)
+                // Compares the localized resource name of each day with the localized first day.
+                if (GlobalPref.GetResourceValueResx(currentDateTime.DayOfWeek.ToString()).ToString() != firstDay)
                 {
                     nextDay = currentDateTime.AddDays(1);
                     short a = 0;
                     while (a == 0)
                     {
-                        if (nextDay.DayOfWeek.ToString() == firstDay)
+                        if (GlobalPref.GetResourceValueResx(nextDay.DayOfWeek.ToString()).ToString() == firstDay)
                         {
                             a = 1;
                             continue;

@@ -171,7 +171,9 @@ namespace Focus.CoreTransaction.UI
             cmbSplit.ItemsSource = objSplit;
             cmbSplit.DisplayMemberPath = "Name";
             cmbSplit.SelectedValuePath = "ID";
+            cmbSplit.SelectionChanged -= new SelectionChangedEventHandler(cmbSplit_SelectionChanged);
             cmbSplit.SelectedValue = iRecords > 0 ? 1 : 0;
+            cmbSplit.SelectionChanged += new SelectionChangedEventHandler(cmbSplit_SelectionChanged);
         }
 
         /// <summary>
@@ -405,8 +407,7 @@ namespace Focus.CoreTransaction.UI
             fgrdSplitBudget.AddColumnToGrid(colDetails);
             string dayFrom;
             // Maps the week-start setting to a localized day name. The name is later compared with
-            // DayOfWeek.ToString(), so the weekly layout depends on these resource names matching
-            // the framework's day names.
+            // the localized name of DayOfWeek.ToString().
             if (iWeekStartsFrom == 0)
                 dayFrom = GlobalPref.GetResourceValueResx("Sunday").ToString();
             else if (iWeekStartsFrom == 2)
@@ -449,18 +450,24 @@ namespace Focus.CoreTransaction.UI
             // then begin at the first later date that falls on the configured week-start day.
             if (!bIsMonth)
             {
-                if (dateFrom.DayOfWeek.ToString() != dayFrom)
+                if (GlobalPref.GetResourceValueResx(dateFrom.DayOfWeek.ToString()).ToString() != dayFrom)
                 {
                     dateFromWeek = dateFrom.AddDays(+1);
                     //the condition works if starting day of the week not found within one week
                     short indexRunCount = 0;
-                    while (indexRunCount == 0)
+                    int iDaysChecked = 0;
+                    while (indexRunCount == 0 && iDaysChecked < 7)
                     {
-                        if (dateFromWeek.DayOfWeek.ToString() == dayFrom)
+                        if (GlobalPref.GetResourceValueResx(dateFromWeek.DayOfWeek.ToString()).ToString() == dayFrom)
                             indexRunCount = 1;
                         else
+                        {
                             dateFromWeek = dateFromWeek.AddDays(+1);
+                            iDaysChecked++;
+                        }
                     }
+                    if (indexRunCount == 0)
+                        dateFromWeek = dateFrom.AddDays(+1);
                 }
                 else
                     dateFromWeek = dateFrom;
@@ -706,7 +713,6 @@ namespace Focus.CoreTransaction.UI
                     arrObjArrayDataSource[i][1] = objBudget[i].Account;
                     arrObjArrayDataSource[i][2] = objBudget[i].Value;
 
-                    if (rdoIncrease.IsChecked == true)
                     {
                         for (int j = 0; j < fgrdSplitBudget.Columns.Count; j++)
                         {
@@ -719,14 +725,11 @@ namespace Focus.CoreTransaction.UI
                             }
                         }
                         arrObjArrayDataSource[i][2] = sum;
+                        objBudget[i].Value = sum;
 
                     }
 
                 }
-
-                // Only the budget on the current grid row gets the total of the last processed
-                // row.
-                objBudget.Where(p => p.MasterId == (Convert.ToInt32(fgrdSplitBudget[fgrdSplitBudget.CurrentRowIndex, 0]))).First().Value = sum;
 
                 fgrdSplitBudget.ArrayDataSource = arrObjArrayDataSource;
                 fgrdSplitBudget.DataBind();
