@@ -331,7 +331,7 @@ namespace Focus.CoreTransaction.UI
                                 // is replaced by -1 so it stays selectable, and a null character
                                 // is mapped to -1 as well. For tags 5,7,9 on a row holding 7, the
                                 // filter becomes "a.iMasterId not in (5,-1,9)".
-                                savedrecords = string.Join(",", (((object[])grd.DataSource).OfType<ReleaseAllocation>().Select(p => Convert.ToString(p.FATagRecordId)).ToArray())).Replace(savedValue.ToString(), "-1").Replace("\0", "-1");
+                                savedrecords = string.Join(",", (((object[])grd.DataSource).OfType<ReleaseAllocation>().Select(p => Convert.ToString(p.FATagRecordId)).Select(s => s == savedValue.ToString() ? "-1" : s).ToArray())).Replace("\0", "-1");
                                 optObject.Filter = string.Format("a.iMasterId not in ({0}) ",savedrecords);
                             }
                         }
@@ -467,7 +467,7 @@ namespace Focus.CoreTransaction.UI
                         // Blocks allocation for a product when the search result lists it with an
                         // allocation type tag of 0. Products missing from that list are not
                         // blocked.
-                        if (ProductAllocationType != null && ProductAllocationType.Count > 0 && ProductAllocationType.Where(s => Convert.ToInt16(s.ID) == m_objReallocation.ProductId).Count()>0 && Convert.ToInt16(ProductAllocationType.Where(s => Convert.ToInt16(s.ID) == m_objReallocation.ProductId).First().Tag) == 0)
+                        if (ProductAllocationType != null && ProductAllocationType.Count > 0 && ProductAllocationType.Where(s => Convert.ToInt32(s.ID) == m_objReallocation.ProductId).Count()>0 && Convert.ToInt32(ProductAllocationType.Where(s => Convert.ToInt32(s.ID) == m_objReallocation.ProductId).First().Tag) == 0)
                         {
                             FMessageBox.Show("Please Select AllocationType For this Product", "Stock Allocation", MessageBoxButton.OK, MessageBoxImage.Warning);
                             return;
