@@ -198,6 +198,8 @@ namespace Focus.CoreTransaction.UI
             catch (Exception ex)
             {
                 ex.ToString();
+                obFe.Close();
+                throw;
             }
             obFe.Close();
             return table;
@@ -279,7 +281,7 @@ namespace Focus.CoreTransaction.UI
                         qty = qty.Replace('-',' ').Trim().Length ==0 ? "0" : qty.Trim();
 
                         // assign blank date if no date mapping between file and focus
-                        if (chkByBatch.IsChecked == true || chkByBin.IsChecked == true)
+                        if (chkByBatch.IsChecked == true)
                         {
                             string strExpDate = dts.Tables[0].Rows[iIndex][expDate].ToString();
                             string[] strDate = null;
@@ -322,6 +324,7 @@ namespace Focus.CoreTransaction.UI
                 }
                 catch (Exception)
                 {
+                    stockdetails.Clear();
                     FMessageBox.Show(GlobalPref.GetResourceValueResx("msgChkFld_SR").ToString(), GlobalPref.GetResourceValueResx("msgErrorHead").ToString(),
                        MessageBoxButton.OK, MessageBoxImage.Error);
                 }
