@@ -99,13 +99,13 @@ namespace Focus.CoreTransaction.UI
                         // Rows already in m_lstStockRecDet are skipped. This covers repeats of the
                         // same key in the count, and also keys left in the list from an earlier
                         // run, because the list is not cleared here.
-                        if (!m_lstStockRecDet.Exists(p => ((p.ProductCode == objPhysicalStock.ProductCode || p.ProductName == objPhysicalStock.ProductName)
+                        if (!m_lstStockRecDet.Exists(p => (((objPhysicalStock.ProductCode != string.Empty && p.ProductCode == objPhysicalStock.ProductCode) || (objPhysicalStock.ProductName != string.Empty && p.ProductName == objPhysicalStock.ProductName))
                                                         && (p.InvTagCode == objPhysicalStock.InvTagCode || p.InvTagName == objPhysicalStock.InvTagName))
                                                         && (p.BatchNo == objPhysicalStock.BatchNo) && (p.Bin == objPhysicalStock.Bin)))
                         {
                             // Counted quantity is the sum over every count row with this key; for
                             // example, three rows of 4, 6 and 5 give 15.
-                            decimal dPhysicalStock = arrPhyStockDet.Where(p => ((p.ProductCode == objPhysicalStock.ProductCode || p.ProductName == objPhysicalStock.ProductName)
+                            decimal dPhysicalStock = arrPhyStockDet.Where(p => (((objPhysicalStock.ProductCode != string.Empty && p.ProductCode == objPhysicalStock.ProductCode) || (objPhysicalStock.ProductName != string.Empty && p.ProductName == objPhysicalStock.ProductName))
                                                                     && (p.InvTagCode == objPhysicalStock.InvTagCode || p.InvTagName == objPhysicalStock.InvTagName))
                                                                     && (p.BatchNo == objPhysicalStock.BatchNo) && (p.Bin == objPhysicalStock.Bin)).Sum(p => p.Quantity);
 
