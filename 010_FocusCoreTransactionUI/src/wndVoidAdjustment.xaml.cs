@@ -509,7 +509,15 @@ namespace Focus.CoreTransaction.UI
 
             if (lstJournalTrnBody != null && lstJournalTrnBody.Count > 0)
             {
-                bStatus = ((MTTran.VoucherPostStatus)Connection.CallServeRequest(Common.ServiceType.Transaction, Common.TransMethods.PostTransaction, objTran, GlobalPref.UserId).ReturnData).Posted;
+                try
+                {
+                    bStatus = ((MTTran.VoucherPostStatus)Connection.CallServeRequest(Common.ServiceType.Transaction, Common.TransMethods.PostTransaction, objTran, GlobalPref.UserId).ReturnData).Posted;
+                }
+                catch (Exception Ex)
+                {
+                    FControls.FMessageBox.Show(Ex.Message, GlobalPref.GetResourceValueResx("msgErrorHead").ToString(), MessageBoxButton.OK, MessageBoxImage.Error);
+                    return false;
+                }
             }
             return bStatus;
         }
