@@ -159,8 +159,8 @@ namespace Focus.CoreTransaction.UI
         }
 
         /// <summary>
-        /// Validates a clearance date edited in the grid. A date later than today is rejected with
-        /// a status message. In immediate-save mode, a pending row cannot have its date moved
+        /// Validates a clearance date edited in the grid. A date later than today is reset to today
+        /// with a status message. In immediate-save mode, a pending row cannot have its date moved
         /// earlier than the value it had when the cell was entered (iCurrentDueDate, captured in
         /// CellEnter). The earlier value is restored in that case.
         /// </summary>
@@ -175,6 +175,7 @@ namespace Focus.CoreTransaction.UI
                 {
                     if (Convert.ToInt32(grdBankReconc.GetValue(e.RowIndex, "iDueDate")) > Date.DateToInt(DateTime.Today))
                     {
+                        grdBankReconc.SetCellText(e.RowIndex, "iDueDate", Date.DateToInt(DateTime.Today));
                         SetValidationMessage(true, GlobalPref.GetResourceValueResx("msgInvalidClearanceDate").ToString());
                         return;
                     }
@@ -1538,8 +1539,8 @@ namespace Focus.CoreTransaction.UI
         }
 
         /// <summary>
-        /// Resets filters, footer and grid. The placeholder row is built with only N + 2 slots,
-        /// which is shorter than the N + 4 used by CreateGridColumns.
+        /// Resets filters, footer and grid. The placeholder row is built with N + 4 slots, the
+        /// same width used by CreateGridColumns.
         /// </summary>
         private void btnClear_Click(object sender, RoutedEventArgs e)
         {
@@ -1572,7 +1573,7 @@ namespace Focus.CoreTransaction.UI
                 object[][] arrtemp = new object[1][];
                 for (int i = 0; i < 1; i++)
                 {
-                    arrtemp[i] = new object[arrGridCustomization.Length + 2];
+                    arrtemp[i] = new object[arrGridCustomization.Length + 4];
                 }
                 grdBankReconc.ArrayDataSource = arrtemp;
                 grdBankReconc.DataBind();
@@ -1751,8 +1752,8 @@ namespace Focus.CoreTransaction.UI
         /// <summary>
         /// Client-side text search over the cached result, matching a row when any cell contains
         /// the text (case-sensitive). The outstanding totals and counts consider only rows whose
-        /// status is the literal "Pending", and the totals are rounded to whole units by
-        /// Math.Round. An empty search shows every row. A null cell throws on ToString.
+        /// status is the localized pending text. An empty search shows every row. A null cell is
+        /// treated as empty text.
         /// </summary>
         private void txtFSearch_LostFocus(object sender, RoutedEventArgs e)
         {
@@ -1762,7 +1763,7 @@ namespace Focus.CoreTransaction.UI
             {
                 for (int i = 0; i < objarray.Length; i++)
                 {
-                    if (objarray[i].ToString().Contains(txtFSearch.Text))
+                    if (Convert.ToString(objarray[i]).Contains(txtFSearch.Text))
                     {
                         arrTemp.Add(objarray);
                         break;
@@ -1776,11 +1777,11 @@ namespace Focus.CoreTransaction.UI
 
             if (arrTemp.Count > 0)
             {
-                tbOutDebits.Text = RDCommon.InsertComma(Math.Round(Convert.ToDouble(arrTemp.Where(p => p[iBRSStatusIndex].ToString() == "Pending").Sum(p => Convert.ToDecimal(p[iDrAmountIndex])))), DecimalCount, true) + "Dr";
-                tbOutCredits.Text = RDCommon.InsertComma(Math.Round(Convert.ToDouble(arrTemp.Where(p => p[iBRSStatusIndex].ToString() == "Pending").Sum(p => Convert.ToDecimal(p[iCrAmountIndex])))), DecimalCount, true) + "Cr";
+                tbOutDebits.Text = RDCommon.InsertComma(Convert.ToDouble(arrTemp.Where(p => p[iBRSStatusIndex].ToString() == GlobalPref.GetResourceValueResx("BR_Pending").ToString()).Sum(p => Convert.ToDecimal(p[iDrAmountIndex]))), DecimalCount, true) + "Dr";
+                tbOutCredits.Text = RDCommon.InsertComma(Convert.ToDouble(arrTemp.Where(p => p[iBRSStatusIndex].ToString() == GlobalPref.GetResourceValueResx("BR_Pending").ToString()).Sum(p => Convert.ToDecimal(p[iCrAmountIndex]))), DecimalCount, true) + "Cr";
 
-                tbDebitsCount.Text = Convert.ToDecimal(arrTemp.Where(p => p[iBRSStatusIndex].ToString() == "Pending" && Convert.ToDecimal(p[iDrAmountIndex]) > 0).Count()).ToString();
-                tbCreditsCount.Text = Convert.ToDecimal(arrTemp.Where(p => p[iBRSStatusIndex].ToString() == "Pending" && Convert.ToDecimal(p[iCrAmountIndex]) > 0).Count()).ToString();
+                tbDebitsCount.Text = Convert.ToDecimal(arrTemp.Where(p => p[iBRSStatusIndex].ToString() == GlobalPref.GetResourceValueResx("BR_Pending").ToString() && Convert.ToDecimal(p[iDrAmountIndex]) > 0).Count()).ToString();
+                tbCreditsCount.Text = Convert.ToDecimal(arrTemp.Where(p => p[iBRSStatusIndex].ToString() == GlobalPref.GetResourceValueResx("BR_Pending").ToString() && Convert.ToDecimal(p[iCrAmountIndex]) > 0).Count()).ToString();
             }
             else
             {
@@ -1988,7 +1989,7 @@ namespace Focus.CoreTransaction.UI
 
         /// <summary>
         /// Adjusts the footer incrementally rather than reloading. Clearing a row takes its amounts
-        /// out of the outstanding totals; reopening adds only the debit back. The cleared balance
+        /// out of the outstanding totals; reopening adds them back. The cleared balance
         /// is signed: credits add and debits subtract. For example, a balance of 500 with a 200
         /// debit cleared gives 300. Only one branch applies, with credit checked first. This relies
         /// on the footer text format "1,234.00 Dr/Cr".
@@ -2003,6 +2004,7 @@ namespace Focus.CoreTransaction.UI
             else
             {
                 tbOutDebits.Text = Convert.ToString(RDCommon.InsertComma(Convert.ToDouble(tbOutDebits.Text.Split('D')[0].Replace(",", "")) + Convert.ToDouble(grdBankReconc.GetText(iCurrentRowIndex, "DebitAmount")), DecimalCount, true)) + " Dr";
+                tbOutCredits.Text = Convert.ToString(RDCommon.InsertComma(Convert.ToDouble(tbOutCredits.Text.Split('C')[0].Replace(",", "")) + Convert.ToDouble(grdBankReconc.GetText(iCurrentRowIndex, "CreditAmount")), DecimalCount, true)) + " Cr";
             }
 
             CalDiffereceAndColor();
