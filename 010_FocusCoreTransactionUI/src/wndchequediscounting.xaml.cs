@@ -1077,11 +1077,13 @@ namespace Focus.CoreTransaction.UI
             try
             {
                 // Columns 10 (discount amount) and 13 (margin) accept only digits and a decimal
-                // point. Every other key is swallowed here, including Backspace, Delete and the
-                // arrow keys.
+                // point, plus Backspace, Delete, the arrow keys and Tab for editing and
+                // navigation. Every other key is swallowed here.
                 if ((this.grdData.CurrentColumnIndex == 10) || (this.grdData.CurrentColumnIndex == 13))
                 {
-                    if ((!((e.Key >= Key.D0) && (e.Key <= Key.D9)) && !((e.Key >= Key.NumPad0) && (e.Key <= Key.NumPad9))) && ((e.Key != Key.Decimal) && (e.Key != Key.OemPeriod)))
+                    if ((!((e.Key >= Key.D0) && (e.Key <= Key.D9)) && !((e.Key >= Key.NumPad0) && (e.Key <= Key.NumPad9))) && ((e.Key != Key.Decimal) && (e.Key != Key.OemPeriod))
+                        && (e.Key != Key.Back) && (e.Key != Key.Delete) && (e.Key != Key.Tab)
+                        && (e.Key != Key.Left) && (e.Key != Key.Right) && (e.Key != Key.Up) && (e.Key != Key.Down))
                     {
                         e.Handled = true;
                     }
