@@ -138,13 +138,13 @@ namespace Focus.CoreTransaction.UI
                 grdBankReconc.RowHeaderVisible = true;
 
 
-                // Builds an empty square array whose row and cell counts both equal the number of
-                // existing fields. For example, 5 configured fields give 5 rows of 5 empty cells.
+                // Builds an empty array with one row per existing field and, in each row, one cell
+                // per field plus the two fixed columns. For example, 5 configured fields give 5 rows of 7 empty cells.
                 // With no existing fields the array is empty and the grid binds with no rows.
                 object[][] dataSource = new object[ObjGridColumns.Length][];
                 for (int i = 0; i < ObjGridColumns.Length; i++)
                 {
-                    dataSource[i] = new object[ObjGridColumns.Length];
+                    dataSource[i] = new object[ObjGridColumns.Length + 2];
                 }
                 grdBankReconc.ArrayDataSource = dataSource;
                 grdBankReconc.DataBind();
@@ -375,10 +375,12 @@ namespace Focus.CoreTransaction.UI
                 }
                 else
                 {
-                    // When the server returns no rows, the grid is left bound to whatever it
-                    // showed before. It is not cleared.
+                    // When the server returns no rows, the grid is bound to the empty result so
+                    // that earlier rows are cleared.
                     if (objBankReconc.BankReconciliationStruct.Length!=0)
                     grdBankReconc.DataSource = SetConsolidateData(objBankReconc.BankReconciliationStruct).ToArray();
+                    else
+                    grdBankReconc.DataSource = objBankReconc.BankReconciliationStruct;
                 }
             }
             catch (Exception ea)
