@@ -146,7 +146,7 @@ namespace Focus.CreditManagement.BL
                     FConvert.LogFile(@"RemindersLog.txt", "-------------------------------------------------------------------");
                     FConvert.LogFile(@"RemindersLog.txt", "Start Retrieving PendingBill for Account Id:" + lstAccounts[idxAccount].ID);
 
-                    m_objDB.CreateConnection().Open();
+                    using (DbConnection objAccConnection = m_objDB.CreateConnection()) { objAccConnection.Open(); }
                     string vt = string.Format("select iAccountType from mCore_Account where iMasterId={0}", lstAccounts[idxAccount].ID);
                     // vtype is not read anywhere below. The comparison sign in the pending-bill
                     // query comes from the account type loaded with the account list.
@@ -281,7 +281,7 @@ namespace Focus.CreditManagement.BL
                         lstReminderTerms = lstAllReminderLevels.Where(p => p.MinAmount <= Math.Abs(objPendingBill.DueAmount)).ToList();
                         lstReminderTerms = lstReminderTerms.Where(delegate(ReminderTermsDetailsDs p)
                                                           {
-                                                              bool bIsApplicable = false;
+                                                              bool bIsApplicable = true;
                                                               return bIsApplicable;
                                                           }).ToList();
 
@@ -383,6 +383,8 @@ namespace Focus.CreditManagement.BL
                     if (objRTDs.IsConfirmBefore == false)
                     {
                         string sEmail = string.Empty;
+                        IsEmailSuccess = false;
+                        IsSMSSuccess = false;
                         Database mDB = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
                         sQuery = string.Format(@"select  sEMail from vmCore_Account where iMasterId={0}", objMostDelayedBill.AccountId);
                         using (DbConnection mDBConnection = mDB.CreateConnection())
