@@ -367,7 +367,7 @@ namespace Focus.CreditManagement.BL
                     Declare @MaxDocNo varchar(50);
                     set @MaxDocNo = 0;
                     if exists (select * from tCore_Reminders_{0})
-                        set @MaxDocNo = (select top 1 sDocumentNo from tCore_Reminders_0 order by iReminderId desc)
+                        set @MaxDocNo = (select top 1 sDocumentNo from tCore_Reminders_{0} order by iReminderId desc)
                     set @MaxDocNo = @MaxDocNo+1;
                     print @MaxDocNo
                     if not exists( select * from tCore_Reminders_{0} R inner join 
@@ -535,8 +535,7 @@ namespace Focus.CreditManagement.BL
                         tCore_Reminders_{0} R on R.iReminderId = RC.iReminderId 
                         where RC.iStatus in({1}) and isnull(RC.iReminderTermDetailId,0) >0", FConvert.GetYearId(iCompanyId), (short)ReminderStatus.PENDING);
 
-                    // The consolidation rows must come back in the same order and count as the
-                    // headers, because they are paired by list index below.
+                    // The consolidation rows are matched to the headers by reminder id below.
                     objReader = m_objDB.ExecuteReader(CommandType.Text, strQry);
                     while (objReader.Read())
                     {
@@ -559,9 +558,10 @@ namespace Focus.CreditManagement.BL
 
                 for (int i = 0; i < lstReminders.Count; i++)
                 {
+                    sms = false;
                     //Get the Values
                     HeaderGroup[] objFields = GetReminderTemplateDetails(iCompanyId, lstReminders[i].ReminderId,
-                        lstRmdrCons[i].AccountId, FConvert.GetYearId(iCompanyId), ref iErrorNo, ref strErrorMsg);
+                        lstRmdrCons.First(p => p.ReminderId == lstReminders[i].ReminderId).AccountId, FConvert.GetYearId(iCompanyId), ref iErrorNo, ref strErrorMsg);
 
                     //Send SMS only if the SMS template selected is not-0
                     if (lstReminders[i].SMSTemplateId > 0)
@@ -580,6 +580,7 @@ namespace Focus.CreditManagement.BL
                         }
                         objCustom.GetSMSTemplateMessage(lstReminders[i].SMSTemplateId, lstFields.ToArray(), 1, iCompanyId,
                                                         ref strErrorMsg);
+                        sms = true;
                     }
 
                     //If a reminder is sent once, just update the Reminder Status to RESOLVED.
