@@ -105,10 +105,12 @@ namespace Focus.CreditManagement.BL
 
                     // The day of the month comes from iFreqValue / iMultiValue, so iFreqValue 62
                     // with iMultiValue 2 gives day 31, and the result is then moved forward
-                    // iMultiValue - 1 months. Only February is clamped here.
+                    // iMultiValue - 1 months. Only the base month's length is clamped here.
                     iDayOfMonth = iFreqValue/ iMultiValue;
 
                     //to handle month with 28,29,30,31 Days
+                    if (dtBaseDate.Month == 4 || dtBaseDate.Month == 6 || dtBaseDate.Month == 9 || dtBaseDate.Month == 11)
+                        iDayOfMonth = iDayOfMonth > 30 ? 30 : iDayOfMonth;
                     if (dtBaseDate.Month == 2)
                     {
                         // February is clamped to 29 when the year divides by 4 and to 28
@@ -275,13 +277,16 @@ namespace Focus.CreditManagement.BL
             int iDate = new Date().GetToday(m_objCalType).Value;
             try
             {
-                m_objDB.CreateConnection().Open();
+                using (DbConnection objConn = m_objDB.CreateConnection())
+                {
+                objConn.Open();
                 // Sets the status on every consolidation row of this reminder in the company's
                 // current year table.
                 strSql = string.Format(@"UPDATE tCore_Reminders_Consolidation_{0} SET iStatus = {1} 
                     WHERE iReminderId = {2}", FConvert.GetYearId(iCompanyId), (int) Status, iReminderId);
 
                 m_objDB.ExecuteNonQuery(CommandType.Text, strSql);
+                }
             }
             catch (Exception ex)
             {
@@ -308,12 +313,14 @@ namespace Focus.CreditManagement.BL
             FConvert.LogFile("RemindersLog.txt", string.Format("Method: {0}    CompanyId:{1}    INFO:{2} ", System.Reflection.MethodBase.GetCurrentMethod().Name, iCompanyId, "Start Retrieving the Email Template Values"));
             m_objDB = DatabaseWrapper.GetDatabase(iCompanyId);
             IDataReader objReader = null;
+            DbConnection objConn = null;
             string strSql = string.Empty;
             List<HeaderGroup> lstTemplate = new List<HeaderGroup>();
 
             try
             {
-                m_objDB.CreateConnection().Open();
+                objConn = m_objDB.CreateConnection();
+                objConn.Open();
                 //vmCore_Account for getting the account fields based on the master Id
                 strSql = string.Format(@"select * from vmCore_Account where iMasterId in ({0})", iMasterId);
                 objReader = m_objDB.ExecuteReader(CommandType.Text, strSql);
@@ -356,6 +363,8 @@ namespace Focus.CreditManagement.BL
                 from tCore_Reminders_{0} R left join
                 tCore_Reminders_Consolidation_{0} RC on RC.iReminderId =  R.iReminderId 
                 where R.iReminderId ={1}", iYearId, iReminderId);
+
+                objReader.Close();
 
                 // The reminder tables are chosen by iYearId as passed in, not by the company's
                 // current year.
@@ -413,6 +422,11 @@ namespace Focus.CreditManagement.BL
                 // On error the caller receives the groups built so far, with iErrorNo set to -1
                 // and the message in strErrorMsg.
                 return lstTemplate.ToArray();
+            }
+            finally
+            {
+                if (objReader != null) objReader.Close();
+                if (objConn != null) objConn.Close();
             }
         }
         
