@@ -586,7 +586,7 @@ namespace Focus.CreditManagement.BL
 
                 Set @Query='
                 Select PendingRef.iTransactionId,PendingRef.mBaseAmount mAmount, PendingRef.iBodyId
-                from (SELECT     iRef ,SUM(CASE WHEN iRefType < 2 THEN iBodyId ELSE 0 END) AS  iBodyId, SUM(CASE WHEN iRefType < 2 THEN iTransactionId ELSE 0 END) AS iTransactionId, SUM(mBaseAmount) AS mBaseAmount, sReference,
+                from (SELECT     iRef ,SUM(CASE WHEN iRefType < 2 THEN iBodyId ELSE 0 END) AS  iBodyId, SUM(CASE WHEN iRefType < 2 THEN iTransactionId ELSE 0 END) AS iTransactionId, SUM(mBaseAmount) AS mBaseAmount, MAX(CASE WHEN iRefType < 2 THEN sReference ELSE '''' END) AS sReference,
                       SUM(CASE WHEN iRefType < 2 THEN iRefType ELSE 0 END) AS iRefType,SUM(CASE WHEN iRefType < 2 THEN iVoucherType ELSE 0 END) AS iVoucherType
 		                FROM ( '+  @InnerQuery + '
 
@@ -596,12 +596,12 @@ namespace Focus.CreditManagement.BL
 				                join tCore_Header_{0} h  on h.iHeaderId= b.iHeaderId  and bUpdateStocks = 1 and bUpdateFA = 1 and bSuspended = 0 and bCancelled =0
 				                join cCore_Vouchers_{0} v on v.iVoucherType= h.iVoucherType 		
 			                 )tCore_Refrn_{0}
-				                where  iBodyId={1} 
-				                GROUP BY  iRef ,sReference
+				                GROUP BY  iRef
 				                HAVING      (SUM(mBaseAmount) < 0)
 	                 ) PendingRef
                 inner join dbo.tCore_Refrn_{0} on PendingRef.iBodyId=dbo.tCore_Refrn_{0}.iBodyId 
-                and PendingRef.iRef=dbo.tCore_Refrn_{0}.iRef '			        
+                and PendingRef.iRef=dbo.tCore_Refrn_{0}.iRef 
+				                where  PendingRef.iBodyId={1} '			        
                 exec( @Query )
                     ", iLeastYearId, iBodyId);
 

@@ -58,7 +58,7 @@ namespace Focus.CreditManagement.BL
                 Set @Query='
                 Select PendingRef.iTransactionId,PendingRef.mBaseAmount mAmount, PendingRef.iBodyId,PendingRef.iHeaderId, PendingRef.iDueDate
                 from (SELECT     iRef ,SUM(CASE WHEN iRefType < 2 THEN iBodyId ELSE 0 END) AS  iBodyId, 
-                SUM(CASE WHEN iRefType < 2 THEN iTransactionId ELSE 0 END) AS iTransactionId, SUM(mBaseAmount) AS mBaseAmount, sReference,
+                SUM(CASE WHEN iRefType < 2 THEN iTransactionId ELSE 0 END) AS iTransactionId, SUM(mBaseAmount) AS mBaseAmount, MAX(CASE WHEN iRefType < 2 THEN sReference ELSE '''' END) AS sReference,
                 SUM(CASE WHEN iRefType < 2 THEN iRefType ELSE 0 END) AS iRefType,SUM(CASE WHEN iRefType < 2 THEN iVoucherType ELSE 0 END) AS iVoucherType,
                 SUM(CASE WHEN iRefType < 2 THEN iHeaderId ELSE 0 END) AS iHeaderId,
                 SUM(CASE WHEN iRefType < 2 THEN iDueDate ELSE 0 END) AS iDueDate
@@ -70,10 +70,10 @@ namespace Focus.CreditManagement.BL
 			                join tCore_Header_{0} h  on h.iHeaderId= b.iHeaderId and bUpdateStocks = 1 and bUpdateFA = 1 and bSuspended = 0 and bCancelled =0 
 			                join cCore_Vouchers_{0} v on v.iVoucherType= h.iVoucherType 		
 		                 )tCore_Refrn_{0}
-			                where  iHeaderId={1} 
-			                GROUP BY  iRef ,sReference
+			                GROUP BY  iRef
 			                HAVING      (SUM(mBaseAmount) < 0)
 	                 ) PendingRef
+			                where  PendingRef.iHeaderId={1} 
                 --inner join dbo.tCore_Refrn_{0} on PendingRef.iBodyId=dbo.tCore_Refrn_{0}.iBodyId 
                 --and PendingRef.iRef=dbo.tCore_Refrn_{0}.iRef 
                 '			        
@@ -127,8 +127,11 @@ namespace Focus.CreditManagement.BL
                     ORDER BY iLastReminderDate DESC",
                       objPendingBill.AccountId, objPendingBill.VoucherId, objPendingBill.VoucherTypeId, FConvert.GetYearId(iCompanyId));
 
-                    m_objDB.CreateConnection().Open();
-                    iLastReminderDate = Convert.ToInt32(m_objDB.ExecuteScalar(CommandType.Text, strLastReminderDate));
+                    using (DbConnection objLastCon = m_objDB.CreateConnection())
+                    {
+                        objLastCon.Open();
+                        iLastReminderDate = Convert.ToInt32(m_objDB.ExecuteScalar(CommandType.Text, strLastReminderDate));
+                    }
                     // 0 means this account and voucher have no earlier reminder, either because no
                     // row exists or because the date is NULL. In that case the schedule starts
                     // from the level's own reminder date.
@@ -171,9 +174,9 @@ namespace Focus.CreditManagement.BL
                             {
                                 rDate = GetSendReminderDate(iCompanyId, lstReminderDetailsIds[i].ReminderDate, arrLevel[0].RepeatTypeId,
                                     j * arrLevel[0].RepeatTypeVal, j);
-                                // This compares the level's base date, not rDate, with today. The
+                                // This compares rDate with today. The
                                 // loop ends once rDate passes today.
-                                if (iToday == iReminderDate)
+                                if (iToday == rDate)
                                 {
                                     bFlag = true;
                                     break;
@@ -241,9 +244,8 @@ namespace Focus.CreditManagement.BL
                 List<PendingBills> lstBills = new List<PendingBills>();
                 lstBills.Add(new PendingBills() { AccountId = 14, VoucherTypeId = 3329, VoucherId = 1, DueDate = Date.DateToInt(new DateTime(2011, 3, 1).Date), DueAmount = 200 });
                 lstBills.Add(new PendingBills() { AccountId = 14, VoucherTypeId = 3329, VoucherId = 2, DueDate = Date.DateToInt(new DateTime(2011, 3, 1).Date), DueAmount = 1200 });
-                // Today is shifted forward by one month and four days. Every "due by today" test
-                // in this method uses that shifted value.
-                int iToday = new Date().GetToday(m_objCalType).Add(1, DateAdd.Month).Add(4, DateAdd.Day).Value;
+                // Every "due by today" test in this method uses this value.
+                int iToday = new Date().GetToday(m_objCalType).Value;
                 List<AddReminderStruct> AddreminderTodayList = new List<AddReminderStruct>();
 
                 // Reminder terms belong to the account, so levels are loaded once per account and
@@ -489,11 +491,9 @@ namespace Focus.CreditManagement.BL
                                             // today Monday (1) and target Friday (5) give 4 days.
                                             iDifferenceInDays = (iDay - (Convert.ToInt16(objDate.DayOfWeek)));
                                         }
-                                        // Here iReminderDate still holds its value from the
-                                        // previous level of the same bill, or 0 for the first
-                                        // level. It is not the due date, so the weekday offset is
-                                        // added to that carried-over value.
-                                        int iTempDate = (int)new Date(iReminderDate, m_objCalType).Add(iDifferenceInDays, DateAdd.Day);
+                                        // The weekday offset was computed from today, so it is
+                                        // added to today.
+                                        int iTempDate = (int)new Date(iToday, m_objCalType).Add(iDifferenceInDays, DateAdd.Day);
 
                                         // When the due date's day number equals DueDateVal - 1,
                                         // the due date itself is used. Otherwise the date from the
@@ -577,9 +577,12 @@ namespace Focus.CreditManagement.BL
                     }
 
                     // Logic for finding the minimum date add reminders only on minimum date if send reminders daily not hit then next day send only mindate 
+                    if (lstReminderDetailsIds.Count == 0)
+                    {
+                        continue;
+                    }
                     lstReminderDetailsIds = lstReminderDetailsIds.Where(q => q.ReminderDate == (from r in lstReminderDetailsIds select r.ReminderDate).Min()).ToList();
-                    // Picks the bill whose voucher owns the earliest due reminder. This throws
-                    // when no level produced a date, because then lstReminderDetailsIds is empty.
+                    // Picks the bill whose voucher owns the earliest due reminder.
                     PendingBills objPendingBill1 = item.Where(p => p.VoucherId == lstReminderDetailsIds[0].VoucherId).ToArray()[0];
                 }
                 iErrorNo = 0;
