@@ -390,9 +390,8 @@ namespace Focus.CreditManagement.BL
                                         Date objDate4 = new Date(objPendingBill.DueDate, m_objCalType);
                                         // For a negative DueDateVal, -DueDateVal is used as a day
                                         // of month in the month before the due date. If the due
-                                        // day already equals DueDateVal, the due date is used, but
-                                        // this cannot match a negative value.
-                                        iReminderDate = new Date(objPendingBill.DueDate, m_objCalType).Day == objLevel.DueDateVal
+                                        // day already equals -DueDateVal, the due date is used.
+                                        iReminderDate = new Date(objPendingBill.DueDate, m_objCalType).Day == -objLevel.DueDateVal
                                                         ? objPendingBill.DueDate
                                                         : new Date(objDate4.Year, objDate4.Month, -objLevel.DueDateVal, m_objCalType).Add(-1, DateAdd.Month).Value;
                                         if (iReminderDate > iToday)

@@ -111,7 +111,8 @@ namespace Focus.CreditManagement.BL
                     FConvert.LogFile("RemindersLog.txt", "-------------------------------------------------------------------");
                     FConvert.LogFile("RemindersLog.txt", "Start Retrieving PendingBill for Account Id:" + lstAccountIds[iAccountCount]);
                     // Opens a connection before running this account's pending-bill query.
-                    m_objDB.CreateConnection().Open();
+                    var objConnection = m_objDB.CreateConnection();
+                    objConnection.Open();
                     // Finds the open references of one account. When the current year id is above
                     // zero, it adds one SELECT per year listed in tCore_RefrnOb_{year}, joined
                     // with that year's data and header tables, ahead of the current year's rows.
@@ -186,6 +187,7 @@ namespace Focus.CreditManagement.BL
                         });
                     }
                     idr.Close();
+                    objConnection.Dispose();
                     FConvert.LogFile("RemindersLog.txt", "PendingBill Retrieved for Account Id:" + lstAccountIds[iAccountCount]);
                     // An account whose references are all settled produces no reminder.
                     if (lstPendingBill.Count == 0)
@@ -333,7 +335,7 @@ namespace Focus.CreditManagement.BL
                                         // of month. Otherwise the day is -DueDateVal of the due
                                         // month, moved back one month. For example, a due date of
                                         // 20 March with DueDateVal -5 gives 5 February.
-                                        iReminderDate = (new Date(objPendingBill.DueDate, m_objCalType).Day == objReminderTermsDetailsDs.DueDateVal) ?
+                                        iReminderDate = (new Date(objPendingBill.DueDate, m_objCalType).Day == (objReminderTermsDetailsDs.DueDateVal * -1)) ?
                                             objPendingBill.DueDate
                                             : new Date(objDeltaDate.Year, objDeltaDate.Month, (objReminderTermsDetailsDs.DueDateVal * -1), m_objCalType).Add(-1, DateAdd.Month).Value;
                                         if (iReminderDate > iToday)
@@ -343,7 +345,7 @@ namespace Focus.CreditManagement.BL
                                         break;
                                     case DueDateType.MonthEnd:
                                         objDeltaDate = new Date(objPendingBill.DueDate, m_objCalType);
-                                        iReminderDate = objDeltaDate.Add(-1 * objDeltaDate.Day, DateAdd.Day).Day;
+                                        iReminderDate = objDeltaDate.Add(-1 * objDeltaDate.Day, DateAdd.Day).Value;
                                         if (iReminderDate > iToday)
                                             continue;
                                         ReminderLevelsNDate _rLvlMonthEnd = new ReminderLevelsNDate() { ReminderDetailsId = objReminderTermsDetailsDs.ReminderDetailId, ReminderDate = iReminderDate, VoucherId = objPendingBill.VoucherId };
@@ -401,7 +403,7 @@ namespace Focus.CreditManagement.BL
                                         {
                                             iDays = Convert.ToInt16(((DayOfWeek)(objReminderTermsDetailsDs.DueDateVal - 1))) - Convert.ToInt16(new Date(m_objCalType).IntToDate(iToday).DayOfWeek);
                                         }
-                                        int _TempDate = (int)(new Date(iReminderDate, m_objCalType).Add(iDays, DateAdd.Day));
+                                        int _TempDate = (int)(new Date(iToday, m_objCalType).Add(iDays, DateAdd.Day));
                                         iReminderDate = (new Date(objPendingBill.DueDate, m_objCalType).Day == ((objReminderTermsDetailsDs.DueDateVal - 1))) ? 
                                             objPendingBill.DueDate
                                             : _TempDate;
@@ -447,7 +449,7 @@ namespace Focus.CreditManagement.BL
                                         break;
                                     case DueDateType.MonthEnd:
                                         objDeltaDate = new Date(objPendingBill.DueDate, m_objCalType);
-                                        iReminderDate = objDeltaDate.Add(1, DateAdd.Month).Add(-1 * objDeltaDate.Day, DateAdd.Day).Day;
+                                        iReminderDate = objDeltaDate.Add(1, DateAdd.Month).Add(-1 * objDeltaDate.Day, DateAdd.Day).Value;
                                         if (iReminderDate <= iToday)
                                         {
                                             ReminderLevelsNDate _rLvlMonthEnd = new ReminderLevelsNDate() { ReminderDetailsId = objReminderTermsDetailsDs.ReminderDetailId, ReminderDate = iReminderDate, VoucherId = objPendingBill.VoucherId };
