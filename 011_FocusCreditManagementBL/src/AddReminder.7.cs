@@ -194,7 +194,7 @@ namespace Focus.CreditManagement.BL
                     Declare @MaxDocNo varchar(50);
                     set @MaxDocNo = 0;
                     if exists (select * from tCore_Reminders_{FConvert.GetYearId(iCompanyId)})
-                        set @MaxDocNo = (select top 1 sDocumentNo from tCore_Reminders_0 order by iReminderId desc)
+                        set @MaxDocNo = (select top 1 sDocumentNo from tCore_Reminders_{FConvert.GetYearId(iCompanyId)} order by iReminderId desc)
                     set @MaxDocNo = @MaxDocNo+1;
                     print @MaxDocNo
                     if not exists( select * from tCore_Reminders_{FConvert.GetYearId(iCompanyId)} R inner join 
