@@ -615,6 +615,7 @@ namespace Focus.CreditManagement.BL
                 }
                 objDr.Close();
                 objDr.Dispose();
+                objConn.Close();
                 return arrStAccountDetails.ToArray();
             }
             catch (Exception e)
