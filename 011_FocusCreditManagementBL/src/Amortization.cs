@@ -29,6 +29,7 @@ namespace Focus.CreditManagement.BL
             System.Data.Common.DbConnection connection = m_objDB.CreateConnection();
             connection.Open();
             System.Data.Common.DbTransaction transaction = connection.BeginTransaction(System.Data.IsolationLevel.ReadCommitted);
+            bool bCommitted = false;
 
             try
             {
@@ -57,10 +58,12 @@ namespace Focus.CreditManagement.BL
                     }
                 }
 
-                // With no tagged details the batch is empty text, which still gets executed.
-                m_objDB.ExecuteNonQuery(transaction, System.Data.CommandType.Text, sb.ToString());
+                // With no tagged details the batch is empty text, which is not executed.
+                if (sb.Length > 0)
+                    m_objDB.ExecuteNonQuery(transaction, System.Data.CommandType.Text, sb.ToString());
 
                 transaction.Commit();
+                bCommitted = true;
 
                 #endregion
 
@@ -133,9 +136,8 @@ namespace Focus.CreditManagement.BL
                 RecurringJournal recJournal = new RecurringJournal();
 
                 int templateId = recJournal.SaveCreateTemplateDetails(iCompanyId, CreateTemplateObj, ref iErrorNo, ref strErrorMsg);
-                // A template error is turned into -2 with a prefixed message, but the error fields
-                // are reset to 0 before the journal is saved.
-                if (iErrorNo < 0) { iErrorNo = -2; strErrorMsg = "Error while saving Recurring Journal Template : " + strErrorMsg; }
+                // A template error is turned into -2 with a prefixed message and ends the save.
+                if (iErrorNo < 0) { iErrorNo = -2; strErrorMsg = "Error while saving Recurring Journal Template : " + strErrorMsg; return false; }
 
                 // The id is read from CreateTemplateObj rather than from the return value of the
                 // save call.
@@ -181,6 +183,7 @@ namespace Focus.CreditManagement.BL
                 
 
                 recJournal.SaveRecurringJournalDetails(iCompanyId, objrecurringJournalHeaderObj, ref iErrorNo, ref strErrorMsg);
+                if (iErrorNo < 0) return false;
 
                 int SrcCompanyId = 0;
                 int LogId = iCompanyId1;
@@ -193,9 +196,8 @@ namespace Focus.CreditManagement.BL
             }
             catch (Exception exp)
             {
-                // Once the commit has gone through, this rollback throws inside the catch, so a
-                // later failure escapes instead of returning false.
-                transaction.Rollback();
+                // The rollback runs only while the transaction is still uncommitted.
+                if (!bCommitted) transaction.Rollback();
                 iErrorNo = -1;
                 strErrorMsg = exp.Message;
                 return false;
