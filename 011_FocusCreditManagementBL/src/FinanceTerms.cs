@@ -139,12 +139,14 @@ namespace Focus.CreditManagement.BL
                         // finally block does not null the m_objDB field this method still needs.
                         // It does reassign the shared m_Connection field.
                         deleteFinanceTerms(iCompanyId, LogId, ActionSrc, objFinanceTerms.FinanceTermId, objFinanceTerms.LstFTDeletedIds, ref iErrorNo, ref strErrorMsg);
-                        // The delete's outcome is discarded here. A -2 (term in use) or -1 from
-                        // the delete must not count as a save failure in the iErrorNo check, and
-                        // deleteFinanceTerms always sets iErrorNo to 1 first, which would
-                        // otherwise force a rollback.
-                        iErrorNo = 0;
-                        strErrorMsg = "";
+                        // A -2 (term in use) or -1 from the delete counts as a save failure in
+                        // the iErrorNo check. deleteFinanceTerms sets iErrorNo to 1 first and
+                        // leaves it there on success, which must not force a rollback.
+                        if (iErrorNo == 1)
+                        {
+                            iErrorNo = 0;
+                            strErrorMsg = "";
+                        }
                     }
 
                     // The placeholders are out of order: {5} is the term id and {6} is ApplyFrom.
@@ -473,9 +475,9 @@ namespace Focus.CreditManagement.BL
             {
                 iErrorNo = -1;
                 sErrorMsg = ex.Message.ToString();
-                // This rollback is only reached after a transaction has begun. An exception from
+                // The rollback runs only when a transaction has begun. An exception from
                 // the usage check itself is caught inside that method and never gets here.
-                dbTransaction.Rollback();
+                if (dbTransaction != null) dbTransaction.Rollback();
             }
             finally
             {
@@ -930,10 +932,10 @@ namespace Focus.CreditManagement.BL
                 m_Connection = m_objDB.CreateConnection();
                 m_Connection.Open();
 
-                // The same id is checked first against account finance charge terms, then against
-                // the current year's posted-interest rows. It returns 1 when either matches. When
+                // The term id is checked first against account finance charge terms, then against
+                // the current year's posted-interest rows of its detail rows. It returns 1 when either matches. When
                 // neither does, the batch returns 0.
-                strSql = string.Format("if exists(select iFinanceChargeTerms from vmCore_Account where iFinanceChargeTerms={0})\r\n                           select 1 as FinanceChargeTermId\r\n                           else if exists(select iPostInterestId from tCore_PostInterestDetails_{1} where iFinanceTermDetailsId={0})\r\n                            select 1 as FinanceChargeTermId\r\n                            select 0 as FinanceChargeTermId;", iFTId, FConvert.GetYearId(iCompanyId));
+                strSql = string.Format("if exists(select iFinanceChargeTerms from vmCore_Account where iFinanceChargeTerms={0})\r\n                           select 1 as FinanceChargeTermId\r\n                           else if exists(select iPostInterestId from tCore_PostInterestDetails_{1} where iFinanceTermDetailsId in (select iMasterId from mCore_FinanceTermsDetails where iFinanceTermId={0}))\r\n                            select 1 as FinanceChargeTermId\r\n                            select 0 as FinanceChargeTermId;", iFTId, FConvert.GetYearId(iCompanyId));
 
 
                 // The reader runs through the database object, not on the connection opened above.
