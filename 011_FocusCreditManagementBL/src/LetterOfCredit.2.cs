@@ -307,7 +307,7 @@ namespace Focus.CreditManagement.BL
                         objLetterOfCreditStruct.VoucherNo = Convert.ToString(objReader["sVoucherNo"]);
                         objLetterOfCreditStruct.Date = (int)objReader["iDate"];
                         objLetterOfCreditStruct.LCNumber = (string)objReader["sLCNumber"];
-                        objLetterOfCreditStruct.LCDescription=(string)objReader["sLCDescription"];
+                        objLetterOfCreditStruct.LCDescription=Convert.ToString(objReader["sLCDescription"]);
                         objLetterOfCreditStruct.TransactionType = Convert.ToInt16 (objReader["iTransactionType"]);
                         objLetterOfCreditStruct.IssuedTo = (int)objReader["iAccountId"];
                         objLetterOfCreditStruct.IssuingBank = (int)objReader["iIssueingBankId"];
@@ -325,7 +325,7 @@ namespace Focus.CreditManagement.BL
                         objLetterOfCreditStruct.EditedFrom = Convert.ToBoolean(objReader["bEditedFrom"]);
                         objLetterOfCreditStruct.CreatedDate = Convert.ToInt64(objReader["iCreatedDate"]);
                         objLetterOfCreditStruct.ModifiedDate = Convert.ToInt64(objReader["iModifiedDate"]);
-                        objLetterOfCreditStruct.SyncRecDate = Convert.ToInt64(objReader["iSyncReceivedDate"]);
+                        objLetterOfCreditStruct.SyncRecDate = objReader["iSyncReceivedDate"] == DBNull.Value ? 0 : Convert.ToInt64(objReader["iSyncReceivedDate"]);
                         objLetterOfCreditStruct.EditingLocationId = Convert.ToInt32(objReader["iEditingLocation"]);
                         lstLetterOfCreditStruct.Add(objLetterOfCreditStruct);
                     }
@@ -457,6 +457,7 @@ namespace Focus.CreditManagement.BL
             }
             catch (Exception error)
             {
+                objWriter.Close();
                 strErrorMsg = error.ToString();
                 return null;
             }
