@@ -501,9 +501,8 @@ namespace Focus.CreditManagement.BL
                                 else
                                 {
                                     // After one single-period voucher, the next day is set after
-                                    // today, which ends the loop whenever the posting date is not
-                                    // past today.
-                                    iPostingDay = (int)new Date().GetToday(m_objCalType).Add(1, DateAdd.Day);
+                                    // the posting date, which ends the loop.
+                                    iPostingDay = (int)new Date(iPostingDate, m_objCalType).Add(1, DateAdd.Day);
                                 }
                             }
                             else
@@ -511,6 +510,10 @@ namespace Focus.CreditManagement.BL
                                 objTrans.Rollback();
                                 return false;
                             } 
+                        }
+                        else
+                        {
+                            break;
                         }
                     }
                     // The commit happens only while the connection is still open.
