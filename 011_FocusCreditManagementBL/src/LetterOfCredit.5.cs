@@ -300,8 +300,9 @@ where seq > {1} and seq <={2}", strWhereCondition, iPageNo * m_RecordsPerPage, (
 	    objReader.Close();
 	    return lstHomeObj;
                 }
-                catch (Exception)
+                catch (Exception Ex)
                 {
+                    strErrorMsg = Ex.ToString();
                     return lstHomeObj;
                 }
                 finally
