@@ -502,7 +502,7 @@ namespace Focus.CreditManagement.BL
                     // distinct keeps each currency once even when several outlets share it. No
                     // ORDER BY is given, so the order of the ids is not fixed.
                     string query = String.Format(@"select distinct iBaseCurrency from vmPos_Outlet");
-                    IDataReader objInlandCurdr = objDB.ExecuteReader(CommandType.Text, query);
+                    using (IDataReader objInlandCurdr = objDB.ExecuteReader(CommandType.Text, query))
                     while (objInlandCurdr.Read())
                     {
                         // Each id is followed by a comma, so the string always ends with one
