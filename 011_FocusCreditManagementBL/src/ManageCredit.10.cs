@@ -36,7 +36,7 @@ namespace Focus.CreditManagement.BL
                     
                     if (bDefineCreditLimitbyFATag)
                     {
-                        if (TransFilter.Length == 0)
+                        if (TransFilter != null)
                         {
                             // TransFilter is appended as raw SQL after the last condition, so any
                             // non-empty value has to start with its own connector such as "and".
@@ -46,7 +46,7 @@ namespace Focus.CreditManagement.BL
                     }
                     else
                     {
-                        if (TransFilter.Length == 0)
+                        if (TransFilter != null)
                         {
                             query = string.Format(@"Update mCore_DefineCreditLimitByFATag set iApprovalStatus=2 where  dUserCreditLimit={0} and WefDate={1} and iAccountId={2} {3}",
                                                      objCreditLimit.UserCreditLimit, objCreditLimit.FromDate, AccountId, TransFilter);
@@ -59,7 +59,7 @@ namespace Focus.CreditManagement.BL
                     
                     if (bDefineCreditLimitbyFATag)
                     {
-                        if (TransFilter.Length == 0)
+                        if (TransFilter != null)
                         {
                             query = string.Format(@"Update mCore_DefineCreditLimitByFATag set iApprovalStatus=2 where iFATagId={0} and dUserCreditLimit={1} and WefDate={2} and iAccountId={3} {4}",
                                                      objCreditLimit.FATagId, objCreditLimit.UserCreditLimit, objCreditLimit.FromDate, AccountId, TransFilter);
@@ -67,7 +67,7 @@ namespace Focus.CreditManagement.BL
                     }
                     else
                     {
-                        if (TransFilter.Length == 0)
+                        if (TransFilter != null)
                         {
                             query = string.Format(@"Update mCore_DefineCreditLimitByFATag set iApprovalStatus=2 where  dUserCreditLimit={0} and WefDate={1} and iAccountId={2} {3}",
                                                      objCreditLimit.UserCreditLimit, objCreditLimit.FromDate, AccountId, TransFilter);
@@ -81,6 +81,7 @@ namespace Focus.CreditManagement.BL
             catch (Exception ex)
             {
 
+                throw;
             }
         }
         /// <summary>
@@ -349,6 +350,7 @@ namespace Focus.CreditManagement.BL
 
                     for (int ctr = 0; ctr < lstCreditLimit.Count; ctr++)
                     {
+                        strMessageReceived = string.Empty;
                         // The limit's flow id is looked up among lstFlowDetails, whose Tag holds
                         // the CreditApprovalDefinition of that flow.
                         if (lstFlowDetails != null && lstFlowDetails.Where(s => s.ID == lstCreditLimit[ctr].CreditLimitAuthFlowId).Count() > 0)
@@ -357,9 +359,8 @@ namespace Focus.CreditManagement.BL
 
                             if (Authdetails.Recieved && Authdetails.ReceivedAlert > 0)
                             {
-                                // strMessageReceived is never reset inside the loop. Once one
-                                // limit produces a template message, later limits without their
-                                // own template reuse it instead of the default text.
+                                // strMessageReceived is reset for each limit, so limits without
+                                // their own template get the default text.
                                 strMessageReceived = GetReceivedTemplateMessage(Authdetails, lstCreditLimit[ctr].UserId, lstCreditLimit[ctr].AccountId, CompanyId, ref strErrorMsg);
                             }
                         }
@@ -393,7 +394,7 @@ namespace Focus.CreditManagement.BL
 
                         AlertStruct objAlertStructnew = new AlertStruct();
                         // The default text is used only while no template message has been
-                        // produced in this call.
+                        // produced for this limit.
                         objAlertStructnew.Message = (strMessageReceived == "") ? ("Need Credit Approval for Customer-->" + lstCreditLimit[ctr].CustomerName) : strMessageReceived;
                         objAlertStructnew.ModuleId = 11;
                         objAlertStructnew.ScreenId = 14;
