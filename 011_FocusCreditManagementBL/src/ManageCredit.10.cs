@@ -317,9 +317,12 @@ namespace Focus.CreditManagement.BL
                         objAlertStructnew.AlertDetails = arrAlertDetailsStruct.ToArray();
                         string strError = string.Empty;
                         objAlertDetails.SaveAlert(objAlertStructnew, ref iSavedRecsCnt, ref strError, CompanyId);
-                        // Only the error from the last save survives, because each iteration
-                        // overwrites strErrorMsg.
-                        strErrorMsg = strError;
+                        // The first pass sets the result; later passes only replace it with an
+                        // error, so an earlier error is not cleared by a later success.
+                        if (ctr == 0 || !string.IsNullOrEmpty(strError))
+                        {
+                            strErrorMsg = strError;
+                        }
                         arrAlertDetailsStruct.Clear();
                     }
                 }
@@ -405,7 +408,10 @@ namespace Focus.CreditManagement.BL
                         objAlertStructnew.AlertDetails = arrAlertDetailsStruct.ToArray();
                         string strError = string.Empty;
                         objAlertDetails.SaveAlert(objAlertStructnew, ref iSavedRecsCnt, ref strError, CompanyId);
-                        strErrorMsg = strError;
+                        if (ctr == 0 || !string.IsNullOrEmpty(strError))
+                        {
+                            strErrorMsg = strError;
+                        }
                         arrAlertDetailsStruct.Clear();
                     }
                 }

@@ -132,9 +132,12 @@ namespace Focus.CreditManagement.BL
                         int OutputId = 0;
                         string ErrorMsg = string.Empty;
                         objAlert.SaveAlert(alertStruct, ref OutputId, ref ErrorMsg, CompanyId);
-                        // This overwrites the error on every pass, so only the last limit's
-                        // SaveAlert result survives and earlier errors are lost.
-                        strErrorMsg = ErrorMsg;
+                        // The first pass sets the result; later passes only replace it with an
+                        // error, so an earlier error is not cleared by a later success.
+                        if (i == 0 || !string.IsNullOrEmpty(ErrorMsg))
+                        {
+                            strErrorMsg = ErrorMsg;
+                        }
                         // Clearing after each save keeps one limit's users out of the next limit's
                         // alert. ToArray has already copied the details, so the saved alert is
                         // unaffected.
