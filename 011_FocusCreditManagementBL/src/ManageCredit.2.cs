@@ -136,6 +136,7 @@ namespace Focus.CreditManagement.BL
             }
             catch (Exception)
             {
+                throw;
                 
             }
             return ledgerAgewise;
