@@ -236,102 +236,102 @@ namespace Focus.CreditManagement.BL
 	                                                ) InnerQuery
 	                                                union all
 	                                                Select 
-                                        abs(SUM( CASE WHEN DATEDIFF(dd,getdate(),dbo.IntToGregDate(iDueDate)) <= 30 THEN 
+                                        abs(SUM( CASE WHEN DATEDIFF(dd,dbo.IntToGregDate(iDueDate),getdate()) <= 30 THEN 
 	                                case when @bIncludePDC=1 then 
 		                                case when @bReceivables=1 then 
-				                                case when WithPDCAdj <0 then WithPDCAdj else 0 end 
+				                                case when WithPDCLocalAdj <0 then WithPDCLocalAdj else 0 end 
 			                                else 
-				                                case when WithPDCAdj >0 then WithPDCAdj else 0 end  
+				                                case when WithPDCLocalAdj >0 then WithPDCLocalAdj else 0 end  
 			                                end 
 		                                else
 			                                case when @bReceivables=1 then 
-				                                case when WithOutPDCAdj <0 then WithOutPDCAdj else 0 end 
+				                                case when WithOutPDCLocalAdj <0 then WithOutPDCLocalAdj else 0 end 
 			                                else 
-				                                case when WithOutPDCAdj >0 then WithOutPDCAdj else 0 end  
+				                                case when WithOutPDCLocalAdj >0 then WithOutPDCLocalAdj else 0 end  
 			                                end
 		                                end		
 	                                ELSE 0 END))[0-30 Days]
 
-                                ,abs(SUM(CASE WHEN DATEDIFF(dd,getdate(),dbo.IntToGregDate(iDueDate)) > 30 AND 
+                                ,abs(SUM(CASE WHEN DATEDIFF(dd,dbo.IntToGregDate(iDueDate),getdate()) > 30 AND 
                                 DATEDIFF(dd,dbo.IntToGregDate(iDueDate), dbo.IntToGregDate(dbo.DateToInt(getdate()))) <= 60 THEN 
 		                                case when @bIncludePDC=1 then 
 			                                case when @bReceivables=1 then 
-				                                case when WithPDCAdj <0 then WithPDCAdj else 0 end 
+				                                case when WithPDCLocalAdj <0 then WithPDCLocalAdj else 0 end 
 			                                else 
-				                                case when WithPDCAdj >0 then WithPDCAdj else 0 end  
+				                                case when WithPDCLocalAdj >0 then WithPDCLocalAdj else 0 end  
 			                                end 
 		                                else
 			                                case when @bReceivables=1 then 
-				                                case when WithOutPDCAdj <0 then WithOutPDCAdj else 0 end 
+				                                case when WithOutPDCLocalAdj <0 then WithOutPDCLocalAdj else 0 end 
 			                                else 
-				                                case when WithOutPDCAdj >0 then WithOutPDCAdj else 0 end  
+				                                case when WithOutPDCLocalAdj >0 then WithOutPDCLocalAdj else 0 end  
 			                                end
 		                                end		
                                 ELSE 0 END))[30-60 Days]
-                                ,abs(SUM(CASE WHEN DATEDIFF(dd,getdate(),dbo.IntToGregDate(iDueDate)) > 60 AND 
+                                ,abs(SUM(CASE WHEN DATEDIFF(dd,dbo.IntToGregDate(iDueDate),getdate()) > 60 AND 
                                 DATEDIFF(dd,dbo.IntToGregDate(iDueDate), dbo.IntToGregDate(dbo.DateToInt(getdate()))) <= 180 THEN 
 		                                case when @bIncludePDC=1 then 
 			                                case when @bReceivables=1 then 
-				                                case when WithPDCAdj <0 then WithPDCAdj else 0 end 
+				                                case when WithPDCLocalAdj <0 then WithPDCLocalAdj else 0 end 
 			                                else 
-				                                case when WithPDCAdj >0 then WithPDCAdj else 0 end  
+				                                case when WithPDCLocalAdj >0 then WithPDCLocalAdj else 0 end  
 			                                end 
 		                                else
 			                                case when @bReceivables=1 then 
-				                                case when WithOutPDCAdj <0 then WithOutPDCAdj else 0 end 
+				                                case when WithOutPDCLocalAdj <0 then WithOutPDCLocalAdj else 0 end 
 			                                else 
-				                                case when WithOutPDCAdj >0 then WithOutPDCAdj else 0 end  
+				                                case when WithOutPDCLocalAdj >0 then WithOutPDCLocalAdj else 0 end  
 			                                end
 		                                end		
                                 ELSE 0 END))[60-180 Days]
-                                ,abs(SUM(CASE WHEN DATEDIFF(dd,getdate(),dbo.IntToGregDate(iDueDate)) > 180 AND 
+                                ,abs(SUM(CASE WHEN DATEDIFF(dd,dbo.IntToGregDate(iDueDate),getdate()) > 180 AND 
                                 DATEDIFF(dd,dbo.IntToGregDate(iDueDate), dbo.IntToGregDate(dbo.DateToInt(getdate()))) <= 360 THEN 
 		                                case when @bIncludePDC=1 then 
 			                                case when @bReceivables=1 then 
-				                                case when WithPDCAdj <0 then WithPDCAdj else 0 end 
+				                                case when WithPDCLocalAdj <0 then WithPDCLocalAdj else 0 end 
 			                                else 
-				                                case when WithPDCAdj >0 then WithPDCAdj else 0 end  
+				                                case when WithPDCLocalAdj >0 then WithPDCLocalAdj else 0 end  
 			                                end 
 		                                else
 			                                case when @bReceivables=1 then 
-				                                case when WithOutPDCAdj <0 then WithOutPDCAdj else 0 end 
+				                                case when WithOutPDCLocalAdj <0 then WithOutPDCLocalAdj else 0 end 
 			                                else 
-				                                case when WithOutPDCAdj >0 then WithOutPDCAdj else 0 end  
+				                                case when WithOutPDCLocalAdj >0 then WithOutPDCLocalAdj else 0 end  
 			                                end
 		                                end		
                                 ELSE 0 END))[180-360 Days]
-                                ,abs(SUM(CASE WHEN DATEDIFF(dd,getdate(),dbo.IntToGregDate(iDueDate)) > 360 THEN 
+                                ,abs(SUM(CASE WHEN DATEDIFF(dd,dbo.IntToGregDate(iDueDate),getdate()) > 360 THEN 
 		                                case when @bIncludePDC=1 then 
 			                                case when @bReceivables=1 then 
-				                                case when WithPDCAdj <0 then WithPDCAdj else 0 end 
+				                                case when WithPDCLocalAdj <0 then WithPDCLocalAdj else 0 end 
 			                                else 
-				                                case when WithPDCAdj >0 then WithPDCAdj else 0 end  
+				                                case when WithPDCLocalAdj >0 then WithPDCLocalAdj else 0 end  
 			                                end 
 		                                else
 			                                case when @bReceivables=1 then 
-				                                case when WithOutPDCAdj <0 then WithOutPDCAdj else 0 end 
+				                                case when WithOutPDCLocalAdj <0 then WithOutPDCLocalAdj else 0 end 
 			                                else 
-				                                case when WithOutPDCAdj >0 then WithOutPDCAdj else 0 end  
+				                                case when WithOutPDCLocalAdj >0 then WithOutPDCLocalAdj else 0 end  
 			                                end
 		                                end		 
                                 ELSE 0 END))[>360 Days]
-                                ,abs(SUM(WithOutPDCAdj) )[Ledger Balance]
-                                ,abs(Sum(OnlyPDCAmount)) PDCAmount
+                                ,abs(SUM(WithOutPDCLocalAdj) )[Ledger Balance]
+                                ,abs(Sum(OnlyPDCLocalAmount)) PDCAmount
                                 ,abs(sum(case when @bIncludePDC=1 then 
 		                                case when @bReceivables=1 then 
-				                                case when iRefType=0 and WithPDCAdj >0 then WithPDCAdj else 0 end 
+				                                case when iRefType=0 and WithPDCLocalAdj >0 then WithPDCLocalAdj else 0 end 
 			                                else 
-				                                case when iRefType=0 and WithPDCAdj <0 then WithPDCAdj else 0 end  
+				                                case when iRefType=0 and WithPDCLocalAdj <0 then WithPDCLocalAdj else 0 end  
 			                                end 
 		                                else
 			                                case when @bReceivables=1 then 
-				                                case when iRefType=0 and WithOutPDCAdj >0 then WithOutPDCAdj else 0 end 
+				                                case when iRefType=0 and WithOutPDCLocalAdj >0 then WithOutPDCLocalAdj else 0 end 
 			                                else 
-				                                case when iRefType=0 and WithOutPDCAdj <0 then WithOutPDCAdj else 0 end  
+				                                case when iRefType=0 and WithOutPDCLocalAdj <0 then WithOutPDCLocalAdj else 0 end  
 			                                end
 		                                end		)) UnadjsutedAmount
 
-                                ,abs(SUM(case when @bIncludePDC=1 then WithOutPDCAdj +OnlyPDCAmount else WithOutPDCAdj end))[Balance Amount]
+                                ,abs(SUM(case when @bIncludePDC=1 then WithOutPDCLocalAdj +OnlyPDCLocalAmount else WithOutPDCLocalAdj end))[Balance Amount]
 									   from (
                                 Select tCore_Refrn_0.iRef,SUM(case when iRefType <= 1 THEN tCore_Refrn_0.iDueDate ELSE 0 END) iDueDate,
                                 tCore_Refrn_0.iCode,  sum(case when iRefType <= 1 THEN tCore_Refrn_0.iRefType ELSE 0 END)iRefType,
@@ -407,7 +407,8 @@ namespace Focus.CreditManagement.BL
                                 ) InnerQuery
 
 ", iAccountId);
-                // This is the base-currency query. Both halves filter on iDueDate <= @Currentdate.
+                // This is the base-currency query. The first half filters on posting date up to
+                // @Currentdate and the second on iDueDate <= @Currentdate.
                 // Amounts are base amounts with the exchange difference taken out. For example,
                 // mBaseAmount 100 with mExchangeDiff 5 gives 95, and -100 with 5 gives -105; in
                 // both cases the amount minus the difference.
@@ -582,12 +583,12 @@ namespace Focus.CreditManagement.BL
                                     JOIN tCore_Header_0  ON tCore_Data_0.iHeaderId = tCore_Header_0.iHeaderId
 	                                join cCore_Vouchers_0 WITH (READUNCOMMITTED) ON tCore_Header_0.iVoucherType=cCore_Vouchers_0.iVoucherType
                                     WHERE tCore_Data_0.bSuspendUpdateFA <> 1 AND tCore_Data_0.iAuthStatus = 1 AND tCore_Header_0.bSuspended = 0 
-                                    AND tCore_Refrn_0.iDueDate <= @Currentdate  and tCore_Refrn_0.iCode=@CustomerId
+                                    AND tCore_Header_0.iDate BETWEEN 0 AND @Currentdate  and tCore_Refrn_0.iCode=@CustomerId
                                 group by tCore_Refrn_0.iCode	,tCore_Refrn_0.iRef
 
                                 ) InnerQuery
 								union all
-								select abs(SUM( CASE WHEN DATEDIFF(dd,getdate(),dbo.IntToGregDate(iDueDate)) <= 30 THEN 
+								select abs(SUM( CASE WHEN DATEDIFF(dd,dbo.IntToGregDate(iDueDate),getdate()) <= 30 THEN 
 		                                case when @bIncludePDC=1 then 
 			                                case when @bReceivables=1 then 
 				                                case when WithPDCBaseAdj <0 then WithPDCBaseAdj else 0 end 
@@ -603,7 +604,7 @@ namespace Focus.CreditManagement.BL
 		                                end		
 	                                ELSE 0 END))[0-30 Days In Base]
 
-                                ,abs(SUM(CASE WHEN DATEDIFF(dd,getdate(),dbo.IntToGregDate(iDueDate)) > 30 AND 
+                                ,abs(SUM(CASE WHEN DATEDIFF(dd,dbo.IntToGregDate(iDueDate),getdate()) > 30 AND 
                                 DATEDIFF(dd,dbo.IntToGregDate(iDueDate), dbo.IntToGregDate(@Currentdate)) <= 60 THEN 
 		                                case when @bIncludePDC=1 then 
 			                                case when @bReceivables=1 then 
@@ -619,7 +620,7 @@ namespace Focus.CreditManagement.BL
 			                                end
 		                                end		
                                 ELSE 0 END))[30-60 Days In Base]
-                                ,abs(SUM(CASE WHEN DATEDIFF(dd,getdate(),dbo.IntToGregDate(iDueDate)) > 60 AND 
+                                ,abs(SUM(CASE WHEN DATEDIFF(dd,dbo.IntToGregDate(iDueDate),getdate()) > 60 AND 
                                 DATEDIFF(dd,dbo.IntToGregDate(iDueDate), dbo.IntToGregDate(@Currentdate)) <= 180 THEN 
 		                                case when @bIncludePDC=1 then 
 			                                case when @bReceivables=1 then 
@@ -635,7 +636,7 @@ namespace Focus.CreditManagement.BL
 			                                end
 		                                end		
                                 ELSE 0 END))[60-180 Days In Base]
-                                ,abs(SUM(CASE WHEN DATEDIFF(dd,getdate(),dbo.IntToGregDate(iDueDate)) > 180 AND 
+                                ,abs(SUM(CASE WHEN DATEDIFF(dd,dbo.IntToGregDate(iDueDate),getdate()) > 180 AND 
                                 DATEDIFF(dd,dbo.IntToGregDate(iDueDate), dbo.IntToGregDate(@Currentdate)) <= 360 THEN 
 		                                case when @bIncludePDC=1 then 
 			                                case when @bReceivables=1 then 
@@ -652,7 +653,7 @@ namespace Focus.CreditManagement.BL
 		                                end		
                                 ELSE 0 END))[180-360 Days In Base]
 
-                                ,abs(SUM(CASE WHEN DATEDIFF(dd,getdate(),dbo.IntToGregDate(iDueDate)) > 360 THEN 
+                                ,abs(SUM(CASE WHEN DATEDIFF(dd,dbo.IntToGregDate(iDueDate),getdate()) > 360 THEN 
 		                                case when @bIncludePDC=1 then 
 			                                case when @bReceivables=1 then 
 				                                case when WithPDCBaseAdj <0 then WithPDCBaseAdj else 0 end 
@@ -942,7 +943,7 @@ declare @bIncludePDC bit = 0
 
 								union all
 								Select 
-                                abs(SUM( CASE WHEN DATEDIFF(dd,getdate(),dbo.IntToGregDate(iDueDate)) <= 30 THEN 
+                                abs(SUM( CASE WHEN DATEDIFF(dd,dbo.IntToGregDate(iDueDate),getdate()) <= 30 THEN 
 		                                case when @bIncludePDC=1 then 
 			                                case when @bReceivables=1 then 
 				                                case when WithPDCAdj <0 then WithPDCAdj else 0 end 
@@ -958,7 +959,7 @@ declare @bIncludePDC bit = 0
 		                                end		
 	                                ELSE 0 END))[0-30 Days]
 
-                                ,abs(SUM(CASE WHEN DATEDIFF(dd,getdate(),dbo.IntToGregDate(iDueDate)) > 30 AND 
+                                ,abs(SUM(CASE WHEN DATEDIFF(dd,dbo.IntToGregDate(iDueDate),getdate()) > 30 AND 
                                 DATEDIFF(dd,dbo.IntToGregDate(iDueDate), dbo.IntToGregDate(dbo.DateToInt(getdate()))) <= 60 THEN 
 		                                case when @bIncludePDC=1 then 
 			                                case when @bReceivables=1 then 
@@ -974,7 +975,7 @@ declare @bIncludePDC bit = 0
 			                                end
 		                                end		
                                 ELSE 0 END))[30-60 Days]
-                                ,abs(SUM(CASE WHEN DATEDIFF(dd,getdate(),dbo.IntToGregDate(iDueDate)) > 60 AND 
+                                ,abs(SUM(CASE WHEN DATEDIFF(dd,dbo.IntToGregDate(iDueDate),getdate()) > 60 AND 
                                 DATEDIFF(dd,dbo.IntToGregDate(iDueDate), dbo.IntToGregDate(dbo.DateToInt(getdate()))) <= 180 THEN 
 		                                case when @bIncludePDC=1 then 
 			                                case when @bReceivables=1 then 
@@ -990,7 +991,7 @@ declare @bIncludePDC bit = 0
 			                                end
 		                                end		
                                 ELSE 0 END))[60-180 Days]
-                                ,abs(SUM(CASE WHEN DATEDIFF(dd,getdate(),dbo.IntToGregDate(iDueDate)) > 180 AND 
+                                ,abs(SUM(CASE WHEN DATEDIFF(dd,dbo.IntToGregDate(iDueDate),getdate()) > 180 AND 
                                 DATEDIFF(dd,dbo.IntToGregDate(iDueDate), dbo.IntToGregDate(dbo.DateToInt(getdate()))) <= 360 THEN 
 		                                case when @bIncludePDC=1 then 
 			                                case when @bReceivables=1 then 
@@ -1006,7 +1007,7 @@ declare @bIncludePDC bit = 0
 			                                end
 		                                end		
                                 ELSE 0 END))[180-360 Days]
-                                ,abs(SUM(CASE WHEN DATEDIFF(dd,getdate(),dbo.IntToGregDate(iDueDate)) > 360 THEN 
+                                ,abs(SUM(CASE WHEN DATEDIFF(dd,dbo.IntToGregDate(iDueDate),getdate()) > 360 THEN 
 		                                case when @bIncludePDC=1 then 
 			                                case when @bReceivables=1 then 
 				                                case when WithPDCAdj <0 then WithPDCAdj else 0 end 
