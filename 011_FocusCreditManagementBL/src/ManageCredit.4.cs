@@ -285,13 +285,12 @@ namespace Focus.CreditManagement.BL
 
 
 
-                    // The existence check and delete match on account only, so each pass removes
-                    // every comment for the account before inserting one. With several items, only
-                    // the last comment is left.
+                    // The existence check and delete match on account, user and date, so saving
+                    // the same comment again replaces it while other comments are kept.
                     strComments = string.Format(@"    
-                                     IF  EXISTS(SELECT iCommentId  FROM mCore_MangeCreditComments WHERE iAccountId =  {0})
+                                     IF  EXISTS(SELECT iCommentId  FROM mCore_MangeCreditComments WHERE iAccountId =  {0} And iUserId = {2} and iDate = {1})
                                     BEGIN 
-                                        DELETE FROM mCore_MangeCreditComments WHERE iAccountId = {0}
+                                        DELETE FROM mCore_MangeCreditComments WHERE iAccountId = {0} And iUserId = {2} and iDate = {1}
                                     End  
                               INSERT INTO [dbo].[mCore_MangeCreditComments]
                                            ([iAccountId],[iDate],[iUserId],[sComments])
@@ -388,9 +387,9 @@ namespace Focus.CreditManagement.BL
                     strBuilder1.Append("Update UpdateTable");
                     StringBuilder strFromBuilder = new StringBuilder();
                     strFromBuilder.Append(" Set ");
-                    // CreditLimit is formatted with the current culture; it is embedded directly
+                    // CreditLimit is formatted with the invariant culture; it is embedded directly
                     // in the SQL text.
-                    strFromBuilder.Append(string.Format(" fCreditLimit={0},iStatus={1} ", objMCreditStruct.CreditLimit, objMCreditStruct.Status));
+                    strFromBuilder.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, " fCreditLimit={0},iStatus={1} ", objMCreditStruct.CreditLimit, objMCreditStruct.Status));
                     strFromBuilder.Append(" ");
                     strBuilder1.Append(strFromBuilder.ToString());
                     strBuilder1.Append("from (");

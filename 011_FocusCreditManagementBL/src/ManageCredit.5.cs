@@ -571,7 +571,7 @@ namespace Focus.CreditManagement.BL
 
                 for (int i = 0; i < lstCreditLimit.Count; i++)
                 {
-                    strQuery = string.Format(@"INSERT INTO mCore_DefineCreditLimitByFATag
+                    strQuery = string.Format(System.Globalization.CultureInfo.InvariantCulture, @"INSERT INTO mCore_DefineCreditLimitByFATag
                                            (iAccountId,WefDate,WetDate,iFATagId,dUserCreditLimit,iUserCreditDays,iApprovalStatus,iTransactionId)
                                  VALUES( {0},{1},{2},{3},{4},{5},{6},{7})
                                 SELECT  SCOPE_IDENTITY()", AccountId, lstCreditLimit[i].FromDate, lstCreditLimit[i].ToDate, lstCreditLimit[i].FATagId,
@@ -644,7 +644,7 @@ namespace Focus.CreditManagement.BL
                 {
 
 
-                    strQuery = string.Format(@"INSERT INTO mCore_DefineCreditLimitByFATag
+                    strQuery = string.Format(System.Globalization.CultureInfo.InvariantCulture, @"INSERT INTO mCore_DefineCreditLimitByFATag
                                            (iAccountId,WefDate,WetDate,iFATagId,dUserCreditLimit,iUserCreditDays,iApprovalStatus,iTransactionId,iCrLmtAuthId,iCrLmtAuthLevel)
                                  VALUES( {0},{1},{2},{3},{4},{5},{6},{7},{8},{9})
                                 SELECT  SCOPE_IDENTITY()", AccountId, lstCreditLimit[i].FromDate, lstCreditLimit[i].FromDate, lstCreditLimit[i].FATagId,
@@ -744,7 +744,7 @@ namespace Focus.CreditManagement.BL
 
                     // iTransactionId is written as 0, which keeps these rows out of the
                     // TransactionId-based deletes above.
-                    strQuery = string.Format(@"INSERT INTO mCore_DefineCreditLimitByFATag
+                    strQuery = string.Format(System.Globalization.CultureInfo.InvariantCulture, @"INSERT INTO mCore_DefineCreditLimitByFATag
                                            (iAccountId,WefDate,WetDate,iFATagId,dUserCreditLimit,iUserCreditDays,iApprovalStatus,iTransactionId,iCrLmtAuthId,iCrLmtAuthLevel)
                                  VALUES( {0},{1},{2},{3},{4},{5},{6},{7},{8},{9})
                                   SELECT  SCOPE_IDENTITY()  ", AccountId, lstCreditLimit[i].FromDate, lstCreditLimit[i].ToDate, lstCreditLimit[i].FATagId,
