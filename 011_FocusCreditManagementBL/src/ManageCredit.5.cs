@@ -284,6 +284,7 @@ namespace Focus.CreditManagement.BL
 
                                 if (lstFlowIds != null && lstFlowIds.Count > 0)
                                 {
+                                    var OriginalCreditLimitId = lstCreditLimit[i].CreditLimitId;
                                     for (int j = 0; j < lstFlowIds.Count; j++)
                                     {
 
@@ -291,6 +292,7 @@ namespace Focus.CreditManagement.BL
                                         // overwrites its flow id and sends it through the lookup
                                         // as a one-item list.
                                         lstCreditLimit[i].CreditLimitAuthFlowId = lstFlowIds[j];
+                                        lstCreditLimit[i].CreditLimitId = OriginalCreditLimitId;
 
                                         if (lstCreditLimit[i].CreditLimitAuthFlowId > 0)
                                         {
@@ -360,13 +362,13 @@ namespace Focus.CreditManagement.BL
                                                                 // last item. Earlier items stay uncommitted in the
                                                                 // same transaction, so a later failure can still
                                                                 // undo them.
-                                                                if (lstCreditLimit.Count == i + 1)
+                                                                if (lstCreditLimit.Count == i + 1 && lstFlowIds.Count == j + 1)
                                                                 {
                                                                     objTrans.Commit();
                                                                 }
                                                             }
                                                             strErrorMsg = sb.ToString().Length > 0 ? sb.ToString() : "";
-                                                            if (lstCreditLimit.Count == i + 1)
+                                                            if (lstCreditLimit.Count == i + 1 && lstFlowIds.Count == j + 1)
                                                             {
                                                                 return true;
                                                             }
