@@ -46,10 +46,11 @@ namespace Focus.CreditManagement.BL
             // The delete action is logged before the transaction opens, so it stays in the log
             // even when the delete is rolled back.
             int iLogId = Obj.UpdateLog(Log, companyid, 0, m_objCalType);
+            System.Data.Common.DbConnection connObj = null;
             try
             {
 
-                System.Data.Common.DbConnection connObj = objDB.CreateConnection();
+                connObj = objDB.CreateConnection();
                 connObj.Open();
 
                 ConfigTransaction = connObj.BeginTransaction();
@@ -94,6 +95,11 @@ namespace Focus.CreditManagement.BL
                 if (ConfigTransaction != null) { ConfigTransaction.Rollback(); }
                 strErrorMsg = ex.Message;
                 return false;
+            }
+            finally
+            {
+                if (connObj != null && connObj.State != ConnectionState.Closed)
+                    connObj.Close();
             }
         }
 
@@ -221,6 +227,7 @@ namespace Focus.CreditManagement.BL
             System.Data.Common.DbConnection connObj = null;
             string strQuery = string.Empty;
             List<CommentsStruct> objCommentsList = new List<CommentsStruct>();
+            IDataReader objSqlDataReader = null;
             try
             {
                 connObj = objDB.CreateConnection();
@@ -232,7 +239,7 @@ namespace Focus.CreditManagement.BL
                                     from mCore_MangeCreditComments 
                                     Inner join mSec_Users on mSec_Users.iUserId = mCore_MangeCreditComments.iUserId            
                                     where [mCore_MangeCreditComments].iAccountId = {0}", iCustomerId);
-                IDataReader objSqlDataReader = objDB.ExecuteReader(CommandType.Text, strQuery);
+                objSqlDataReader = objDB.ExecuteReader(CommandType.Text, strQuery);
                 while (objSqlDataReader.Read())
                 {
                     CommentsStruct objComments = new CommentsStruct();
@@ -258,6 +265,8 @@ namespace Focus.CreditManagement.BL
                 // objDB is cleared after each call, so the next call must fetch the database
                 // again.
                 objDB = null;
+                if (objSqlDataReader != null)
+                    objSqlDataReader.Close();
                 if (connObj.State != ConnectionState.Closed)
                     connObj.Close();
             }
@@ -275,6 +284,7 @@ namespace Focus.CreditManagement.BL
             DbConnection conn = null;
            
             QuestionareDtls objObject = new QuestionareDtls();
+            IDataReader objSqlDataReader = null;
             conn = objDB.CreateConnection();
             conn.Open();
 
@@ -307,7 +317,7 @@ namespace Focus.CreditManagement.BL
                                                            join cCore_Fields on cCore_Fields.iFieldId=mCore_QuestionnaireSetup.iFieldId
                                                             where iProfileId={0};", iProfileId);
 
-                IDataReader objSqlDataReader = objDB.ExecuteReader(CommandType.Text, strQuestion);
+                objSqlDataReader = objDB.ExecuteReader(CommandType.Text, strQuestion);
                 List<int> questList = new List<int>();
                 while (objSqlDataReader.Read())
                 {
@@ -347,6 +357,7 @@ namespace Focus.CreditManagement.BL
                     // All field columns are fetched in one select; if the account has no row in
                     // the view, field answers keep their default values.
                     string strFieldQuery = string.Format(" select {0}  from {2} where iMasterId={1} ", strFieldNames.ToString(), iAccountId, strSubLedgerViewAccount);
+                    objSqlDataReader.Close();
                     objSqlDataReader = objDB.ExecuteReader(CommandType.Text, strFieldQuery);
                     if (objSqlDataReader.Read())
                     {
@@ -411,6 +422,7 @@ namespace Focus.CreditManagement.BL
                 string strquestsetup = string.Format(@" Select iQuestionDetailId,iQuestionId,sValue1,sValue2,fPoints,sRemarks
                                                     FROM mCore_QuestionnaireSetupDetails where iQuestionId in ( {0} ) ", strQuestionIds.ToString());
 
+                objSqlDataReader.Close();
                 objSqlDataReader = objDB.ExecuteReader(CommandType.Text, strquestsetup);
                 while (objSqlDataReader.Read())
                 {
@@ -447,6 +459,7 @@ namespace Focus.CreditManagement.BL
                 string strQuerysetupresult = string.Format(@"SELECT iResultId,iProfileId,fFromPoint,fToPoint,sRemarks
                                                 FROM mCore_QuestionnaireSetupResult where iProfileId= {0} ;", iProfileId);
 
+                objSqlDataReader.Close();
                 objSqlDataReader = objDB.ExecuteReader(CommandType.Text, strQuerysetupresult);
                 QuestionnaireResult objResult = new QuestionnaireResult();
                 List<QuestionnaireResult> lstQuestResult = new List<QuestionnaireResult>();
@@ -483,6 +496,8 @@ namespace Focus.CreditManagement.BL
             }
             finally
             {
+                if (objSqlDataReader != null)
+                    objSqlDataReader.Close();
                 if (conn.State != ConnectionState.Closed)
                     conn.Close();
             }
@@ -498,7 +513,8 @@ namespace Focus.CreditManagement.BL
             List<CreditLimit> lstcredit = new List<CreditLimit>();
             CreditLimit LstdefinecreditLimit = null;
             QuestionareDtls objObject = new QuestionareDtls();
-            objDB.CreateConnection().Open();
+            System.Data.Common.DbConnection connObj = objDB.CreateConnection();
+            connObj.Open();
             string strqurry = string.Empty;
             try
             {
@@ -527,6 +543,11 @@ namespace Focus.CreditManagement.BL
             {
                 return null;
             }   
+            finally
+            {
+                if (connObj.State != ConnectionState.Closed)
+                    connObj.Close();
+            }
             
         }
 
@@ -635,8 +656,8 @@ namespace Focus.CreditManagement.BL
                 connObj.Open();                
                 // Counts distinct overdue debit references (iRefType 0, negative base amount, due
                 // on or before today) that have no settlement (iRefType 2) with a due date on or
-                // before their own. The isnull with NewRef.iDueDate+1 makes the comparison true
-                // when there is no matching settlement, so such a reference is counted. For
+                // before their own. A reference with no such settlement joins to nulls and is
+                // counted. For
                 // example, a reference due on day 100 settled on day 105 is counted; one settled
                 // on day 100 is not.
                 string strQuery = string.Format(@" 
@@ -650,7 +671,8 @@ namespace Focus.CreditManagement.BL
                 Select iRef, iDueDate
                 from tCore_Refrn_{0} 
                 where iCode={1} and iRefType=2 and iDueDate<= dbo.DateToInt(dbo.fCore_GetDate()) and mBaseAmount>0 
-				) AgainstRef on NewRef.iRef=AgainstRef.iRef  and NewRef.iDueDate< isnull(AgainstRef.iDueDate,NewRef.iDueDate+1)
+				) AgainstRef on NewRef.iRef=AgainstRef.iRef  and AgainstRef.iDueDate<=NewRef.iDueDate
+                where AgainstRef.iRef is null
                 ", iCompYearId, iCustomerAccountId);
                 object objNoOfTimeCustomerDefaulter = new object();
                 objNoOfTimeCustomerDefaulter = objDB.ExecuteScalar(CommandType.Text, strQuery);
