@@ -176,7 +176,7 @@ namespace Focus.CreditManagement.BL
                 " declare @iGlAccountIdForSLCreditlUsed int " +
                 " Declare @dSalesProfit decimal(18,2) " +
                 " Set @iGLAccountIdForSLAccount= (select iGLAccountId from tAcc_SLAccount where iBookNo= {1} and iYearCode={0})  " +
-                " ----Profit CAn Be obtain only in the Google Order 'Book' And from the highest sequence no in the file " +
+                " ----Profit CAn Be obtain only in the Google Order 'Book' And from the highest sequence no in the file \r\n" +
                 " set @dSalesProfit= (select top 1 isnull(sum(profit),0) from (select isnull(abs(sum(d.mAmount)),0) Profit, max(d.iSeqNo) iSeqNo from tCore_Data_{0} d " +
                 " inner join tCore_Header_{0} h on d.iHeaderId= h.iHeaderId " +
                 "where iBookNo = @iGLAccountIdForSLAccount " +
@@ -283,6 +283,7 @@ namespace Focus.CreditManagement.BL
                     idName.ID = Convert.ToInt32(dr["RecordCount"]);
                     lst.Add(idName);
                 }
+                dr.Close();
                 return lst.ToArray();
             }
             catch (Exception ex)
@@ -374,7 +375,7 @@ namespace Focus.CreditManagement.BL
 
                 if (objScalar != System.DBNull.Value && objScalar != null)
                     dCreditLimit = Convert.ToDecimal(objScalar);
-                return Math.Abs(dCreditUsed - dCreditUsed);
+                return Math.Abs(dCreditLimit - dCreditUsed);
             }
             catch (Exception ex)
             {
