@@ -57,6 +57,7 @@ namespace Focus.CreditManagement.BL
 
             DbConnection cn = null;
             DbTransaction trn = null;
+            bool bCommitted = false;
 
             String strQuery = string.Empty;
 
@@ -124,15 +125,15 @@ namespace Focus.CreditManagement.BL
 
 
                     // Read once up front and reused by both permanent-limit upserts.
-                    strQuery = string.Format("select iUserCreditDays from mCore_DefineCreditLimitByFATag where iId={0}", CreditLimitId);
+                    strQuery = string.Format("select isnull(iUserCreditDays,0) from mCore_DefineCreditLimitByFATag where iId={0}", CreditLimitId);
                     int iCreditDays = Convert.ToInt32(objDB.ExecuteScalar(CommandType.Text, strQuery));
 
                     // Reads the approval rules for the level stored on this request. It returns
                     // null when no rule row exists or the read fails.
                     CreditLimits = GetCreditLimitAuthDetailsLevelWise(ref objDB, CreditLimitId);
-                    bAllUser = CreditLimits.UserSelection;
                     if (CreditLimits != null)
                     {
+                        bAllUser = CreditLimits.UserSelection;
                         // Index 0 holds the voucher type and index 1 holds the voucher's creating
                         // user. Both default to 0.
                         int[] iVoucher = new int[2];
@@ -508,7 +509,10 @@ namespace Focus.CreditManagement.BL
                     // approval status is stored. A posting failure cannot undo the approval and
                     // does not change the true return value.
                     if (trn != null)
+                    {
                         trn.Commit();
+                        bCommitted = true;
+                    }
 
                     #region Posting (Order Approval)
 
@@ -576,10 +580,10 @@ namespace Focus.CreditManagement.BL
             {
                 // The full exception text, including the stack, is returned to the caller.
                 strErrorMessage = Ex.ToString();
-                if (trn != null)
+                if (trn != null && !bCommitted)
                     trn.Rollback();
 
-                return false;
+                return bCommitted;
             }
             finally
             {
