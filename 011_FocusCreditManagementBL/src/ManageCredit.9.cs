@@ -59,9 +59,11 @@ namespace Focus.CreditManagement.BL
             IdNamePair objIdName = null;               
             List<CreditApprovalDefinition> ListCreditAuthorization = null;
             int YearId = FConvert.GetYearId(iCompanyId);
+            DbConnection objConn = null;
             try
             {
-                objDB.CreateConnection().Open();
+                objConn = objDB.CreateConnection();
+                objConn.Open();
                 string strQuery = "";
 
                 for (int i = 0; i < lstCreditLimit.Count; i++)
@@ -70,6 +72,7 @@ namespace Focus.CreditManagement.BL
                     // A new pair is made for each credit limit, so every match adds a separate
                     // entry, and one list can hold several levels, one per item.
                     objIdName = new IdNamePair();
+                    int iMatchedBefore = ListUserId.Count;
 
                     if (FlowId > 0)
                     {
@@ -186,10 +189,9 @@ namespace Focus.CreditManagement.BL
                         }
 
 
-                        // This tests the count across all items so far, not just the current one.
-                        // Once any earlier item has matched, an unmatched later item keeps
-                        // whatever AuthLevelId it had before.
-                        if (ListUserId != null && ListUserId.Count == 0)
+                        // This tests whether the current item added an entry. An unmatched item
+                        // has its AuthLevelId reset, whatever earlier items matched.
+                        if (ListUserId != null && ListUserId.Count == iMatchedBefore)
                         {
                             lstCreditLimit[i].AuthLevelId = 0;
                         }
@@ -212,6 +214,11 @@ namespace Focus.CreditManagement.BL
                 FConvert.LogFile("CreditLimitAuth.txt", "GetCreditLimitUsersForAlert" + ex.Message.ToString());
                 strErrorMessage = ex.Message;
                 return null;
+            }
+            finally
+            {
+                if (objConn != null)
+                    objConn.Dispose();
             }
         }
 
