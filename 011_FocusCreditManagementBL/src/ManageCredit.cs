@@ -379,7 +379,7 @@ namespace Focus.CreditManagement.BL
                     // A positive Fatag replaces the limit from the overview with the limit for
                     // that tag. If no tag row exists, ExecuteScalar returns null and
                     // Convert.ToDecimal turns that into 0.
-                    strQuery = string.Format(@"select  fCLCreditLimit from muCore_Account_CreditLimit_Details where iMasterId={0} and iCLFATag={1}", iMasterId, Fatag);
+                    strQuery = string.Format(@"select  fCLCreditLimit from {2} where iMasterId={0} and iCLFATag={1}", iMasterId, Fatag, strSubLedgerCreditLimitDetails);
                     objDelinq.CreditLimit = Convert.ToDecimal(objDB.ExecuteScalar(CommandType.Text, strQuery));
                 }
                 if (objDelinq.CreditLimit > decimal.Zero)
@@ -431,9 +431,10 @@ namespace Focus.CreditManagement.BL
             string qHeaderTran=string.Empty;
             string qHeaderTranValue = string.Empty;
             
-            // Here the account type is always read from mCore_Account, even in sub-ledger mode,
-            // and the query uses the fixed year tables tCore_*_0.
-            string strQuery1 = string.Format(@"select iAccountType from mCore_Account where iMasterId = {0}", AccountId);
+            // Here the account type is read from the account or sub-ledger table,
+            // and the query uses the current year tables.
+            int YearId = FConvert.GetYearId(iCompanyId);
+            string strQuery1 = string.Format(@"select iAccountType from {1} where iMasterId = {0}", AccountId, strSubLedgerAccount);
             int iAccounttype = Convert.ToInt32(objDB.ExecuteScalar(CommandType.Text, strQuery1));
             
             // In this method a supplier is account type 4, while GetDelinquencyManagementDtls
@@ -491,13 +492,13 @@ namespace Focus.CreditManagement.BL
 
                 strQuery = string.Format(@"Select   (e.sAbbr + '-' +a.sVoucherNo) InvoiceNumber,a.iDate ShippmentDate
                                                     ,d.sName Item, abs(c.fQuantity)Quantity, c.mRate Rate,
-                                                    (c.mGross) Amount, b.iDueDate  from tCore_Header_0 a Inner join
-                                                    (select tCore_Data_0.* from tCore_Data_0  )  b on a.iHeaderId = b.iHeaderId Inner Join
-                                                    tCore_Indta_0 c on b.iBodyId = c.iBodyId Inner Join
+                                                    (c.mGross) Amount, b.iDueDate  from tCore_Header_{3} a Inner join
+                                                    (select tCore_Data_{3}.* {5} from tCore_Data_{3} {4} )  b on a.iHeaderId = b.iHeaderId Inner Join
+                                                    tCore_Indta_{3} c on b.iBodyId = c.iBodyId Inner Join
                                                     vmCore_Product d on c.iProduct = d.iMasterId Inner Join
-                                                    cCore_Vouchers_0 e  on e.iVoucherType = a.iVoucherType
-                                                    Where iBookNo = {0} {1}  and a.bSuspended = 0 and {2}
-                                                    Order By a.iDate Desc", AccountId, qHeaderTran, qHeaderTranValue);
+                                                    cCore_Vouchers_{3} e  on e.iVoucherType = a.iVoucherType
+                                                    Where {6} = {0} {1}  and a.bSuspended = 0 and {2}
+                                                    Order By a.iDate Desc", AccountId, qHeaderTran, qHeaderTranValue, YearId, strSubledgertagJoin, m_bSubLedger ? string.Format(@",tCore_Data_Tags_{0}.iTag50", YearId) : "", GetTag50("iBookNo"));
 
 
 
