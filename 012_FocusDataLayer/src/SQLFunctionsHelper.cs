@@ -72,7 +72,7 @@ namespace Focus.DataLayer
 			// The path is taken from this assembly's own location, not the process working
 			// directory, so the config must sit in an XMLFiles folder beside the library.
 			Uri uriPath = new Uri(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
-			string strDir = uriPath.AbsolutePath.Substring(0, uriPath.AbsolutePath.LastIndexOf('/') + 1);
+			string strDir = Uri.UnescapeDataString(uriPath.AbsolutePath.Substring(0, uriPath.AbsolutePath.LastIndexOf('/') + 1));
 			strDir += "XMLFiles/DbConfig.xml";
 			objDocument.Load(strDir);
 

@@ -66,7 +66,7 @@ namespace DradeVel.BL
             XmlDocument xmlDoc = new XmlDocument();
             Uri RootLocalPath = new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase);
             string strRoot = Assembly.GetExecutingAssembly().ToString();
-            string strSubRoot = RootLocalPath.AbsolutePath.Substring(0, RootLocalPath.AbsolutePath.LastIndexOf('/') + 1);
+            string strSubRoot = Uri.UnescapeDataString(RootLocalPath.AbsolutePath.Substring(0, RootLocalPath.AbsolutePath.LastIndexOf('/') + 1));
             strSubRoot = strSubRoot + XMLFilePath;
             xmlDoc.Load(strSubRoot);
             DbConnectionStringBuilder DbConnectionStringProps = null;

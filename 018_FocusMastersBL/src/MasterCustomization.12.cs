@@ -220,7 +220,7 @@ namespace Focus.Masters.BL
             Uri uri = new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase);
             string x = Assembly.GetExecutingAssembly().ToString();
             string Res = string.Empty;
-            string strPath = uri.AbsolutePath.Substring(0, uri.AbsolutePath.LastIndexOf('/') + 1);
+            string strPath = Uri.UnescapeDataString(uri.AbsolutePath.Substring(0, uri.AbsolutePath.LastIndexOf('/') + 1));
             strPath += "XMLFiles/MyMasters.xml";
 
             objStreamReader = new StreamReader(strPath);

@@ -31,7 +31,7 @@ namespace Focus.TranSettings.BL
 
             // Keeps the assembly's folder, up to and including the last '/', so the file name can
             // be appended.
-            string sXmlPath = XMLPath.AbsolutePath.Substring(0, XMLPath.AbsolutePath.LastIndexOf('/') + 1);
+            string sXmlPath = system.Uri.UnescapeDataString(XMLPath.AbsolutePath.Substring(0, XMLPath.AbsolutePath.LastIndexOf('/') + 1));
             if (iMaster == 0)
             {
                 sXmlPath = sXmlPath + @"XMLFiles/PlaceOfSupply.xml";
