@@ -119,8 +119,8 @@ namespace DradeVel.BL
                             // label. Codes 1 and 5 both read 'Road', and any code outside 0–5
                             // gives a NULL label.
                             strEwayBillColumns += ("ISNULL(theader." + objEway.TransMode + ",0) TransModeCode,CASE WHEN (ISNULL(theader." + objEway.TransMode + ",0) = 0) THEN 'NA' WHEN (ISNULL(theader." + objEway.TransMode + ",0) = 1) THEN 'Road' WHEN(ISNULL(theader." + objEway.TransMode + ", 0) = 2) THEN 'Rail' WHEN(ISNULL(theader." + objEway.TransMode + ", 0) = 3) THEN 'Air' WHEN(ISNULL(theader." + objEway.TransMode + ", 0) = 4) THEN 'Ship' WHEN (ISNULL(theader." + objEway.TransMode + ", 0) = 5) THEN 'Road' END as TransMode, ");
-                            // rOrderbyInner and ctblinner are filled here and below, but the query
-                            // assembled at the end uses neither of them.
+                            // rOrderbyInner is filled here and below, but the query assembled at
+                            // the end does not use it.
                             rOrderbyInner = rOrderbyInner + " ,theader." + objEway.TransMode + ",theader." + objEway.TransMode;
                         }
                         else
@@ -150,10 +150,9 @@ namespace DradeVel.BL
                                 // an empty TransName instead of a join.
                                 if (l > 0 && !string.IsNullOrWhiteSpace(sMasterTable))
                                 {
-                                    // These joins go into ctblinner only, and that string is never
-                                    // added to the query. The tntbl.sName column then refers to an
-                                    // alias that is not in the FROM clause.
-                                    ctblinner = ctblinner + " LEFT JOIN tCore_Data_Tags_" + iYearId.ToString() + " tntag ON (tntag.iBodyId = tCore_Data_" + iYearId.ToString() + ".iBodyId)";
+                                    // These joins go into ctblinner, which is appended to the
+                                    // query's FROM clause so tntbl.sName can be selected.
+                                    ctblinner = ctblinner + " LEFT JOIN tCore_Data_Tags_" + iYearId.ToString() + " tntag ON (tntag.iBodyId = data.iBodyId)";
                                     ctblinner = ctblinner + " LEFT JOIN " + sMasterTable + " tntbl ON tntbl.iMasterId = tntag.iTag" + Convert.ToInt32(objEway.TransName).ToString();
                                     strEwayBillColumns += ("ISNULL(tntbl.sName,'') TransName,");
                                     rOrderbyInner = rOrderbyInner + " ,tntbl.sName";
@@ -239,6 +238,7 @@ namespace DradeVel.BL
                 // type 3 in year 1 gives tCore_HeaderData3_1. It is LEFT JOINed so vouchers
                 // without a row there still return rows with the defaults.
                 requiredQuery.AppendFormat(" LEFT JOIN tCore_HeaderData{0}_{1} theader ON theader.iHeaderId = header.iHeaderId", iVoucherType, iYearId);
+                requiredQuery.Append(ctblinner);
                 // Single quotes in the voucher number are doubled before embedding it in the
                 // literal, and a null number matches the empty string.
                 requiredQuery.Append(" WHERE header.iVoucherType = " + iVoucherType + " AND header.sVoucherNo = '" + (sVoucherNo ?? string.Empty).Replace("'", "''") + "'");
