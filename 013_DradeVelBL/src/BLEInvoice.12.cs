@@ -575,7 +575,7 @@ namespace DradeVel.BL
                                     // The tax-code line count is computed only when JSON was
                                     // produced, so on any other outcome the caller's ref value is
                                     // left unchanged.
-                                    iEINVEWBHSNCount = GetEINVEWBHSNCount(0, _GSTPref, iVoucherType, sDocumentNo, ref strError);
+                                    iEINVEWBHSNCount = GetEINVEWBHSNCount(iCompanyId, _GSTPref, iVoucherType, sDocumentNo, ref strError);
                                     return sJSON;
                                 }
                             }
