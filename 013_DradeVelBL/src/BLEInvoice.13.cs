@@ -204,7 +204,7 @@ namespace DradeVel.BL
                         {
                             // For date fields, a non-zero raw value falls back to the voucher
                             // date, and only a zero value is formatted from the column itself.
-                            sb.AppendFormat("CASE WHEN (ISNULL({0}.{1},0) <> 0) THEN dbo.fGST_GetDateMonth(header.iDate) ELSE  dbo.fGST_GetDateMonth({0}.{1}) END as Buyer{2}DisplayDate,", sTableName, item.sMasterColumn, sColumnName);
+                            sb.AppendFormat("CASE WHEN (ISNULL({0}.{1},0) <> 0) THEN dbo.fGST_GetDateMonth(header.iDate) ELSE  dbo.fGST_GetDateMonth({0}.{1}) END as Buyer{2}DisplayDate,", sTableName, sFColumn, sColumnName);
                         }
                         if (item.iMasterDataType == 12)
                         {
@@ -291,7 +291,7 @@ namespace DradeVel.BL
                             sb.AppendFormat("{0}.{1} BuyerShipping{2},", sTableName, sFColumn, sColumnName);
                             if (item.iDataType == 4)
                             {
-                                sb.AppendFormat("CASE WHEN (ISNULL({0}.{1},0) <> 0) THEN dbo.fGST_GetDateMonth(header.iDate) ELSE  dbo.fGST_GetDateMonth({0}.{1}) END as BuyerShipping{2}DisplayDate,", sTableName, item.sMasterColumn, sColumnName);
+                                sb.AppendFormat("CASE WHEN (ISNULL({0}.{1},0) <> 0) THEN dbo.fGST_GetDateMonth(header.iDate) ELSE  dbo.fGST_GetDateMonth({0}.{1}) END as BuyerShipping{2}DisplayDate,", sTableName, sFColumn, sColumnName);
                             }
                             if (item.iMasterDataType == 12)
                             {
