@@ -69,8 +69,8 @@ namespace DradeVel.BL
                                 
                                 // This takes the text before the first space of the earliest e-way
                                 // bill generation date, which is the date part. The ordering is on
-                                // the string, not on a real date.
-                                strSQL = "select TOP 1 CASE WHEN (ISNULL(sEWayBillGenDt, '') <> '') THEN (SUBSTRING(sEWayBillGenDt,1,CHARINDEX(' ',sEWayBillGenDt))) ELSE '' END as sEWayBillGenDt from " + db + ".dbo.cGST_EInvoiceData_" + i + " where ISNULL(sEWayBillGenDt,'') <> '' order by sEWayBillGenDt asc";
+                                // the parsed date, with unparseable values placed last.
+                                strSQL = "select TOP 1 CASE WHEN (ISNULL(sEWayBillGenDt, '') <> '') THEN (SUBSTRING(sEWayBillGenDt,1,CHARINDEX(' ',sEWayBillGenDt))) ELSE '' END as sEWayBillGenDt from " + db + ".dbo.cGST_EInvoiceData_" + i + " where ISNULL(sEWayBillGenDt,'') <> '' order by ISNULL(CASE WHEN CHARINDEX('/',sEWayBillGenDt) > 0 THEN TRY_CONVERT(date, LEFT(sEWayBillGenDt, CHARINDEX(' ', sEWayBillGenDt + ' ') - 1), 103) ELSE TRY_CONVERT(date, LEFT(sEWayBillGenDt, CHARINDEX(' ', sEWayBillGenDt + ' ') - 1)) END, '99991231') asc";
                                 DataSet dsdtdate = _BLReg.GetData(strSQL, ref strErr, iCompid);
                                 if (dsdtdate != null)
                                 {
@@ -245,7 +245,7 @@ namespace DradeVel.BL
                                 int iFY1StandardDate = 132385281;
                                 int iCurrDate = _BLDate.DateToInt(dtnow);
                                 
-                                strSQL = "select TOP 1 CASE WHEN (ISNULL(sEWayBillGenDt, '') <> '') THEN (SUBSTRING(sEWayBillGenDt,1,CHARINDEX(' ',sEWayBillGenDt))) ELSE '' END as sEWayBillGenDt from " + db + ".dbo.cGST_EInvoiceData_" + i + " where ISNULL(sEWayBillGenDt,'') <> '' order by sEWayBillGenDt asc";
+                                strSQL = "select TOP 1 CASE WHEN (ISNULL(sEWayBillGenDt, '') <> '') THEN (SUBSTRING(sEWayBillGenDt,1,CHARINDEX(' ',sEWayBillGenDt))) ELSE '' END as sEWayBillGenDt from " + db + ".dbo.cGST_EInvoiceData_" + i + " where ISNULL(sEWayBillGenDt,'') <> '' order by ISNULL(CASE WHEN CHARINDEX('/',sEWayBillGenDt) > 0 THEN TRY_CONVERT(date, LEFT(sEWayBillGenDt, CHARINDEX(' ', sEWayBillGenDt + ' ') - 1), 103) ELSE TRY_CONVERT(date, LEFT(sEWayBillGenDt, CHARINDEX(' ', sEWayBillGenDt + ' ') - 1)) END, '99991231') asc";
                                 DataSet dsdtdate = _BLReg.GetData(strSQL, ref strErr, iCompid);
                                 if (dsdtdate != null)
                                 {
