@@ -203,7 +203,7 @@ namespace DradeVel.BL
                         if (item.iDataType == 4)
                         {
                             strSQLColumns.AppendFormat("CASE WHEN (ISNULL({0}.{1},0) <> 0) THEN dbo.fGST_GetDateMonth(header.iDate) ELSE " +
-                                " dbo.fGST_GetDateMonth({0}.{1}) END as Buyer{2}DisplayDate,", sDataTable, item.sMasterColumn, eInvoiceColumnTemp);
+                                " dbo.fGST_GetDateMonth({0}.{1}) END as Buyer{2}DisplayDate,", sDataTable, sDataColumn, eInvoiceColumnTemp);
                         }
                         // For master-typed values, the display text is read from the companion
                         // column that has the same name with "Name" appended.
@@ -287,7 +287,7 @@ namespace DradeVel.BL
                             if (item.iDataType == 4)
                             {
                                 strSQLColumns.AppendFormat("CASE WHEN (ISNULL({0}.{1},0) <> 0) THEN dbo.fGST_GetDateMonth(header.iDate) ELSE " +
-                                    " dbo.fGST_GetDateMonth({0}.{1}) END as BuyerShipping{2}DisplayDate,", sDataTable, item.sMasterColumn, eInvoiceColumnTemp);
+                                    " dbo.fGST_GetDateMonth({0}.{1}) END as BuyerShipping{2}DisplayDate,", sDataTable, sDataColumn, eInvoiceColumnTemp);
                             }
                             if (item.iMasterDataType == 12)
                             {
