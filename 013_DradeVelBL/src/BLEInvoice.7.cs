@@ -63,6 +63,10 @@ namespace DradeVel.BL
                             }
 
                         }
+                        else
+                        {
+                            bIsShipEmpty = true;
+                        }
                     }
                 }
                 else if (_GSTPref.iShippingDetails == 2)
@@ -633,7 +637,11 @@ namespace DradeVel.BL
                             _ShipingDtls.Addr1 = _EInvoiceData[0].ShippingAddr1;
                             _ShipingDtls.Addr2 = string.IsNullOrWhiteSpace(_EInvoiceData[0].ShippingAddr2) ? null : _EInvoiceData[0].ShippingAddr2;
                             iStateShort = 0;
-                            if (!string.IsNullOrWhiteSpace(_EInvoiceData[0].ShippingLoc))
+                            if (!string.IsNullOrEmpty(_EInvoiceData[0].ShippingLoc) && (Int32.TryParse(_EInvoiceData[0].ShippingLoc, out iStateShort)) && iStateShort > 0)
+                            {
+                                _ShipingDtls.Loc = _BLGen.GetCityMasterValue(iStateShort);
+                            }
+                            else if (!string.IsNullOrWhiteSpace(_EInvoiceData[0].ShippingLoc))
                             {
                                 _ShipingDtls.Loc = _EInvoiceData[0].ShippingLoc;
                             }
@@ -1084,8 +1092,7 @@ namespace DradeVel.BL
 
 
                     // The parsed value is always replaced by its absolute value. If parsing fails,
-                    // TryParse leaves dExRate at 0. That value then goes into dTransRate or
-                    // dLocalRate, so every amount multiplied by dLocalRate becomes 0.
+                    // or the rate is 0, dExRate falls back to 1.
                     decimal dExRate = 1.00M;
                     decimal dLocalRate = 1.00M;
                     decimal dTransRate = 1.00M;
@@ -1097,6 +1104,7 @@ namespace DradeVel.BL
                     {
                         dExRate = Math.Abs(Convert.ToDecimal(_EInvoiceData[0].fExchangeRate));
                     }
+                    if (dExRate == 0) { dExRate = 1.00M; }
 
                     // Only one of the two rates takes the exchange rate; the other stays 1. In
                     // transaction-currency mode, only the unit price is divided. In local mode,
@@ -1759,7 +1767,7 @@ namespace DradeVel.BL
                         string strWhere1 = "AND (sd.sEInvoiceColumn = 'CntCode')";
                         List<EInvoiceMapping> _MappingData1 = GetEInvoiceSectionDetails(CompanyId, _EInvoiceData[0].VoucherType, strWhere1, ref conString);
 
-                        if (_MappingData1.Count > 0)
+                        if (_MappingData1 != null)
                         {
                             if (_MappingData1.Where(x => x.sEInvoiceColumn == "CntCode" && x.iHBSFM == 5).Count() > 0)
                             {
@@ -1909,12 +1917,9 @@ namespace DradeVel.BL
                                     }
                                     else
                                     {
-                                        // This path converts through IntToDateTime with a
-                                        // narrowing cast to int, unlike the GetDatetime path used
-                                        // for the other long dates. A long above int.MaxValue
-                                        // throws OverflowException here, and the outer catch
-                                        // reports it.
-                                        dDeliveryDate = Convert.ToDateTime(_BLDate.IntToDateTime(Convert.ToInt32(lDate)));
+                                        // This path converts through GetDatetime, like the other
+                                        // long dates.
+                                        dDeliveryDate = Convert.ToDateTime(_BLDate.GetDatetime(lDate));
                                         string strDate = ((dDeliveryDate.Day.ToString().Length == 1) ? "0" + dDeliveryDate.Day.ToString() : dDeliveryDate.Day.ToString()) + "/" + ((dDeliveryDate.Month.ToString().Length == 1) ? "0" + dDeliveryDate.Month.ToString() : dDeliveryDate.Month.ToString()) + "/" + dDeliveryDate.Year;
                                         _EwbDtls.TransDocDt = strDate;
                                     }
