@@ -673,21 +673,24 @@ namespace DradeVel.BL
                 if (_EWBErrorList == null || !(_EWBErrorList.Count > 0))
                 {
                     bool bErrGet = false;
-                    // The call repeats until a non-empty list comes back. Exceptions and empty
-                    // replies both lead to another attempt, and only a non-empty list is cached.
+                    // The call is made once per request. Exceptions and empty replies leave the
+                    // cache empty so a later call tries again, and only a non-empty list is cached.
                     while (!bErrGet)
                     {
                         try
                         {
-                            lstErrList = _EWayBillAPI.GetErrorList(gstin, authtoken, sek, appkbyte);
+                            lstErrList = _EWayBillAPI.GetErrorList(gstin, authtoken, sek, appkbyte) ?? lstErrList;
+                            bErrGet = true;
                             if (lstErrList != null && lstErrList.Count > 0)
                             {
                                 _EWBErrorList = lstErrList;
                                 bErrGet = true;
                             }
                         }
-                        catch (Exception)
+                        catch (Exception ExGet)
                         {
+                            FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [GenerateEWaybillPDF] GetErrorList : " + ExGet.Message);
+                            bErrGet = true;
                         }
                     }
 
