@@ -475,8 +475,8 @@ namespace DradeVel.BL
                             txval = Convert.ToDecimal(string.Format("{0:F2}", rw["txval"])),
                             rt = Convert.ToDecimal(string.Format("{0:F2}", rw["rt"])),
                             iamt = Convert.ToDecimal(string.Format("{0:F2}", rw["iamt"])),
-                            camt = Convert.ToDecimal(string.Format("{0:F2}", rw["samt"])),
-                            samt = Convert.ToDecimal(string.Format("{0:F2}", rw["camt"])),
+                            camt = Convert.ToDecimal(string.Format("{0:F2}", rw["camt"])),
+                            samt = Convert.ToDecimal(string.Format("{0:F2}", rw["samt"])),
                             csamt = Convert.ToDecimal(string.Format("{0:F2}", rw["csamt"])),
                         }
                     }
@@ -636,14 +636,15 @@ namespace DradeVel.BL
                         );
 
                     // If the last row is one of the skipped blank-place rows, this closing step
-                    // never runs. The final group is then left with the empty list it was created
-                    // with.
+                    // never runs. The final group is then closed after the loop instead.
                     if (data == drrw.Rows.Count - 1)
                     {
                         at[at.Count - 1].itms = atmDetlist;
                     }
                     data++;
                 }
+                if (at.Count > 0)
+                    at[at.Count - 1].itms = atmDetlist;
 
                 objGSTR1Total.at = at;
             }

@@ -490,8 +490,8 @@ namespace DradeVel.BL
                                 txval = Convert.ToDecimal(string.Format("{0:F2}", dt7["txval"])),
                                 rt = Convert.ToDecimal(string.Format("{0:F2}", dt7["rt"])),
                                 iamt = Convert.ToDecimal(string.Format("{0:F2}", dt7["iamt"])),
-                                camt = Convert.ToDecimal(string.Format("{0:F2}", dt7["samt"])),
-                                samt = Convert.ToDecimal(string.Format("{0:F2}", dt7["camt"])),
+                                camt = Convert.ToDecimal(string.Format("{0:F2}", dt7["camt"])),
+                                samt = Convert.ToDecimal(string.Format("{0:F2}", dt7["samt"])),
                                 csamt = Convert.ToDecimal(string.Format("{0:F2}", dt7["csamt"]))
                             }
                         });
@@ -655,6 +655,8 @@ namespace DradeVel.BL
                         }
                         j++;
                     }
+                    if (lstInv6.Count > 0)
+                        lstInv6[lstInv6.Count - 1].itms = ilstItmDet4;
                     objGSTR1.at = lstInv6;
                 }
                 if (dsATAdJData.Rows.Count > 0)
