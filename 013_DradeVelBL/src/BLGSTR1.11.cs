@@ -439,10 +439,11 @@ namespace DradeVel.BL
                             var strinum11 = string.Empty;
                             strinum1 = lstinv[j].inum;
                             if (j > 0)
-                                strinum11 = Convert.ToString(lstb2bitems[j - 1].inum);
+                                strinum11 = Convert.ToString(lstinv[j - 1].inum);
 
                             if (j > 0 && strinum1 != strinum11)
                             {
+                                intrec++;
                                 lstb2bitems.Add(new B2BJs
                                 {
                                     ctin = lstB2BData[i].ctin,
@@ -574,10 +575,11 @@ namespace DradeVel.BL
                             var strinum11 = string.Empty;
                             strinum1 = lstitem[j].nt_num;
                             if (j > 0)
-                                strinum11 = Convert.ToString(lstitemscdn[j - 1].nt_num);
+                                strinum11 = Convert.ToString(lstitem[j - 1].nt_num);
 
                             if (j > 0 && strinum1 != strinum11)
                             {
+                                intrec++;
                                 lstitemscdn.Add(new CDNRJs
                                 {
                                     ctin = lstCDN[i].ctin,
@@ -747,10 +749,11 @@ namespace DradeVel.BL
                             var strinum11 = string.Empty;
                             strinum1 = lstinv[j].inum;
                             if (j > 0)
-                                strinum11 = Convert.ToString(lstb2clitems[j - 1].inum);
+                                strinum11 = Convert.ToString(lstinv[j - 1].inum);
 
                             if (j > 0 && strinum1 != strinum11)
                             {
+                                intrec++;
                                 lstb2clitems.Add(new B2CLJs
                                 {
                                     pos = lstB2clData[i].pos,
@@ -854,10 +857,11 @@ namespace DradeVel.BL
                             var strinum11 = string.Empty;
                             strinum1 = lstinv[j].inum;
                             if (j > 0)
-                                strinum11 = Convert.ToString(lstexpitems[j - 1].inum);
+                                strinum11 = Convert.ToString(lstinv[j - 1].inum);
 
                             if (j > 0 && strinum1 != strinum11)
                             {
+                                intrec++;
                                 lstexpitems.Add(new EXPJs
                                 {
                                     exp_typ = lstEXPData[i].exp_typ,
