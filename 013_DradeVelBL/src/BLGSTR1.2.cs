@@ -49,9 +49,9 @@ namespace DradeVel.BL
                 var crt_srt = lstVMD.Where(x => x.sParameterName == "crt" || x.sParameterName == "srt").ToList();
                 if (crt_srt.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                    if (lstVMD.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
                         sCGSTCalc = lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iYearId + "." + lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
-                    if (!string.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                    if (lstVMD.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
                         sSGSTCalc = lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYearId + "." + lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                 }
 
@@ -842,7 +842,7 @@ namespace DradeVel.BL
                             }
                             else
                             {
-                                sbQry.AppendFormat("CASE WHEN ((ISNULL(" + sCGSTCalc + ",0) + ISNULL(" + sSGSTCalc + ",0)) = 0) THEN CAST(ISNULL(tCore_Data_" + iYearId + ".mAmount2 * -1,0) as decimal(20, 2)) ELSE ISNULL(CAST(ISNULL(" + sCGSTCalc.Replace("Input", "Val") + ",0) as decimal(20, 2)) + CAST(ISNULL(" + sSGSTCalc.Replace("Input", "Val") + ",0) as decimal(20, 2)) + CAST(ISNULL(" + sValueCalc.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) END as InvValue,", iYearId);
+                                sbQry.AppendFormat("CASE WHEN ((ISNULL(" + sCGSTCalc + ",0) + ISNULL(" + sSGSTCalc + ",0)) = 0) THEN CAST(ISNULL(tCore_Data_" + iYearId + ".mAmount2 * -1,0) as decimal(20, 2)) ELSE ISNULL(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sCGSTCalc.Replace("Input", "Val") + ",0) as decimal(20, 2)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sSGSTCalc.Replace("Input", "Val") + ",0) as decimal(20, 2)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sValueCalc.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) END as InvValue,", iYearId);
                             }
 
                             sGroupColumns = sGroupColumns + ",ISNULL(" + sCGSTCalc + ",0),ISNULL(" + sSGSTCalc + ",0),ISNULL(" + sCGSTCalc.Replace("Input", "Val") + ",0),ISNULL(" + sSGSTCalc.Replace("Input", "Val") + ",0)";

@@ -80,9 +80,9 @@ namespace DradeVel.BL
 
                 if (lstVmdGSTCat.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty(lstVMD.Where(x => (x.sParameterName == "crt")).ToList()[0].sColumn))
+                    if (lstVMD.Any(x => (x.sParameterName == "crt")) && !string.IsNullOrEmpty(lstVMD.Where(x => (x.sParameterName == "crt")).ToList()[0].sColumn))
                         sVitemCGSTRate = lstVMD.Where(x => (x.sParameterName == "crt")).ToList()[0].sTableName + iYearId.ToString() + "." + lstVMD.Where(x => (x.sParameterName == "crt")).ToList()[0].sColumn;
-                    if (!string.IsNullOrEmpty(lstVMD.Where(x => (x.sParameterName == "srt")).ToList()[0].sColumn))
+                    if (lstVMD.Any(x => (x.sParameterName == "srt")) && !string.IsNullOrEmpty(lstVMD.Where(x => (x.sParameterName == "srt")).ToList()[0].sColumn))
                         sVitemSGSTRate = lstVMD.Where(x => (x.sParameterName == "srt")).ToList()[0].sTableName + iYearId.ToString() + "." + lstVMD.Where(x => (x.sParameterName == "srt")).ToList()[0].sColumn;
                 }
                 if (lstVmdIGSTCat.Count > 0)

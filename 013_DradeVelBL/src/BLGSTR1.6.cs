@@ -89,17 +89,16 @@ namespace DradeVel.BL
                 List<GSTFieldsMapping> lstStateCesNonAdvlAmt = lstVMD.Where(x => x.sParameterName == "StateCesNonAdvlAmt").ToList();
                 if (lstCGSTSGST.Count > 0)
                 {
-                    // lstCGSTSGST can hold only one of "crt" and "srt". Taking [0] of the other
-                    // filter then throws, and the catch turns that into a null return with the
-                    // exception message. Both must be mapped together.
-                    if (!string.IsNullOrEmpty(lstCGSTSGST.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                    // lstCGSTSGST can hold only one of "crt" and "srt"; the missing one is
+                    // skipped.
+                    if (lstCGSTSGST.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(lstCGSTSGST.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
                     {
                         // Each tax expression is "<table><year>.<column>" and names a rate field.
                         // The matching amount field is obtained later by replacing "Input" with
                         // "Val" in this text. Example: "T2024.crtInput" pairs with "T2024.crtVal".
                         sCTValue = lstCGSTSGST.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iYearID.ToString() + "." + lstCGSTSGST.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
                     }
-                    if (!string.IsNullOrEmpty(lstCGSTSGST.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                    if (lstCGSTSGST.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(lstCGSTSGST.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
                     {
                         sRTValue = lstCGSTSGST.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYearID.ToString() + "." + lstCGSTSGST.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                     }

@@ -81,14 +81,14 @@ namespace DradeVel.BL
 
                 if (lstCGSTSGST.Count > 0)
                 {
-                    GSTFieldsMapping objCGSTField = lstCGSTSGST.Where(x => x.sParameterName == "crt").ToList()[0];
-                    if (!string.IsNullOrEmpty(objCGSTField.sColumn))
+                    GSTFieldsMapping objCGSTField = lstCGSTSGST.Where(x => x.sParameterName == "crt").FirstOrDefault();
+                    if (objCGSTField != null && !string.IsNullOrEmpty(objCGSTField.sColumn))
                     {
                         sCGST = objCGSTField.sTableName + iYearId.ToString() + "." + objCGSTField.sColumn;
                     }
 
-                    GSTFieldsMapping objSGSTField = lstCGSTSGST.Where(x => x.sParameterName == "srt").ToList()[0];
-                    if (!string.IsNullOrEmpty(objSGSTField.sColumn))
+                    GSTFieldsMapping objSGSTField = lstCGSTSGST.Where(x => x.sParameterName == "srt").FirstOrDefault();
+                    if (objSGSTField != null && !string.IsNullOrEmpty(objSGSTField.sColumn))
                     {
                         sSGST = objSGSTField.sTableName + iYearId.ToString() + "." + objSGSTField.sColumn;
                     }
