@@ -10,6 +10,7 @@ using Focus.TranSettings.DataStructs;
 using Focus.Transactions.DataStructs;
 using Xunit;
 using CoreMastersDS = Focus.CoreMasters.DataStructs;
+using CoreTransactionDS = Focus.CoreTransaction.DataStructs;
 
 namespace Focus.Tests.DataStructs
 {
@@ -147,6 +148,28 @@ namespace Focus.Tests.DataStructs
         public void RateTypeGoesThroughTheDataContractSerializer()
         {
             Assert.Equal(CoreMastersDS.RateType.PurchasePrice, DataContractRoundTrip(CoreMastersDS.RateType.PurchasePrice));
+        }
+
+        // A budget import keeps its plan, rows and match filter through the services' packing.
+        [Fact]
+        public void BudgetImportKeepsItsRowsAndFilterThroughTheServicePacking()
+        {
+            CoreTransactionDS.BudgetPlanningImportExcel objImport = Compression.DeConvert<CoreTransactionDS.BudgetPlanningImportExcel>(Compression.Convert(new CoreTransactionDS.BudgetPlanningImportExcel
+            {
+                BPlan = "FY27",
+                BPImportData = new[] { new CoreTransactionDS.BudgetPlanningImportData { Account = "Sales", Amount = 1200 } },
+                eFilter = CoreTransactionDS.BPImportFilter.code
+            }));
+            Assert.Equal("FY27", objImport.BPlan);
+            Assert.Equal("Sales", objImport.BPImportData[0].Account);
+            Assert.Equal(CoreTransactionDS.BPImportFilter.code, objImport.eFilter);
+        }
+
+        // A budget import's match filter goes through the data contract serializer.
+        [Fact]
+        public void BudgetImportFilterGoesThroughTheDataContractSerializer()
+        {
+            Assert.Equal(CoreTransactionDS.BPImportFilter.code, DataContractRoundTrip(CoreTransactionDS.BPImportFilter.code));
         }
     }
 }
