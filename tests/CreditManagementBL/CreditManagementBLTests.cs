@@ -1,3 +1,5 @@
+using System.IO;
+using Focus.Common.DataStructs;
 using Focus.CoreTransaction.DataStructs;
 using Focus.CreditManagement.BL;
 using Xunit;
@@ -17,6 +19,14 @@ namespace Focus.Tests.CreditManagementBL
             Assert.Equal(-1, iErrorNo);
             Assert.Null(arrDocs);
             Assert.NotEmpty(strError);
+        }
+
+        [Fact]
+        public void AFailedLetterOfCreditExportLeavesItsFileFree()
+        {
+            string strError = string.Empty;
+            Assert.Null(new LetterOfCredit().ExportLetterOfCredit_old(new SyncStatus(), 2, 0, 0, 72, ref strError, ""));
+            new FileStream(Path.Combine(Path.GetTempPath(), "LetterOfCredit.xml"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
         }
     }
 }

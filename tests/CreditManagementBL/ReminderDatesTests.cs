@@ -44,5 +44,13 @@ namespace Focus.Tests.CreditManagementBL
             // the second repeat on the 15th of the month: the month after the level's
             Assert.Equal(new Date(2026, 4, 15, CalendarType.Gregorian).Value, m.Invoke(objReminder, new object[] { 1, Due, (int)FrequencyType.MonthDate, 30, 2 }));
         }
+
+        [Fact]
+        public void ADay31RepeatInAThirtyDayMonthFallsOnItsLastDay()
+        {
+            MethodInfo m = typeof(AddReminder).GetMethod("GetSendReminderDate", BindingFlags.NonPublic | BindingFlags.Instance);
+            int iBase = new Date(2026, 4, 20, CalendarType.Gregorian).Value;
+            Assert.Equal(new Date(2026, 4, 30, CalendarType.Gregorian).Value, m.Invoke(new AddReminder(), new object[] { 1, iBase, (int)FrequencyType.MonthDate, 31, 1 }));
+        }
     }
 }
