@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Focus.Common.DataStructs;
 using Focus.CoreTransaction.DataStructs;
@@ -27,6 +28,13 @@ namespace Focus.Tests.CreditManagementBL
             string strError = string.Empty;
             Assert.Null(new LetterOfCredit().ExportLetterOfCredit_old(new SyncStatus(), 2, 0, 0, 72, ref strError, ""));
             new FileStream(Path.Combine(Path.GetTempPath(), "LetterOfCredit.xml"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+        }
+
+        [Fact]
+        public void AgeingAnalysisFailsWhenTheBillsCannotBeLoaded()
+        {
+            // Not a set of zero bands, which would show an indebted account as owing nothing.
+            Assert.ThrowsAny<Exception>(() => new ManageCredit().GetAgeingAnalysis(5, 72, 1));
         }
     }
 }
