@@ -32,5 +32,15 @@ namespace Focus.Tests.DradeVelBL
             Assert.Equal(string.Empty, objBLGen.GetLegalFileName("/:*", ref sError));
             Assert.NotEqual(string.Empty, sError);
         }
+
+        // The portal's error list when no portal answers: one try, and an empty list back.
+        [Fact]
+        public void ErrorListWithoutPortalComesBackEmpty()
+        {
+            var call = System.Threading.Tasks.Task.Run(() => new BLEWaybill().GetErrorList("27AAACA1234A1Z5", "", ""));
+
+            Assert.True(call.Wait(System.TimeSpan.FromSeconds(30)));
+            Assert.Empty(call.Result);
+        }
     }
 }

@@ -1,9 +1,11 @@
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using G1 = TelsaRix.Schema.Models.GSTR1;
 
 namespace Focus.Tests.GST
 {
@@ -62,6 +64,24 @@ namespace Focus.Tests.GST
             Assert.Equal(new[] { 1, 2 }, new[] { (int)s1["itms"][0]["num"], (int)s1["itms"][1]["num"] });
             Assert.Equal(50m, (decimal)s1["itms"][1]["itm_det"]["txval"]);
             Assert.Equal("S3", (string)j["b2b"][1]["inv"][0]["inum"]);
+        }
+
+        // The GSTR-1 report's B2B rows from the downloaded return: a customer's second invoice
+        // gets its own row with its own amounts, and the first keeps its amounts.
+        [Fact]
+        public void B2BInvoicesOfOneCustomerKeepTheirRows()
+        {
+            var inv = new List<G1.B2BInv>
+            {
+                new G1.B2BInv { inum = "S1", idt = "05-04-2024", val = 105, pos = "29", itms = new List<G1.B2Bitem> { new G1.B2Bitem { num = 1, itm_det = new G1.ItmDet { rt = 5, txval = 100, camt = 2.5m, samt = 2.5m } } } },
+                new G1.B2BInv { inum = "S2", idt = "06-04-2024", val = 236, pos = "29", itms = new List<G1.B2Bitem> { new G1.B2Bitem { num = 1, itm_det = new G1.ItmDet { rt = 18, txval = 200, camt = 18, samt = 18 } } } }
+            };
+            string sError = "";
+
+            List<G1.B2BJs> rows = new BLGSTR1().GetAPIGSTR1B2Binvoices(new List<G1.B2B_Outward> { new G1.B2B_Outward { ctin = "29AAACA1234A1Z5", inv = inv } }, ref sError);
+
+            Assert.Equal(new[] { "S1", "S2" }, rows.Select(x => x.inum));
+            Assert.Equal(new[] { 100m, 200m }, rows.Select(x => x.txval));
         }
     }
 }

@@ -117,5 +117,30 @@ namespace Focus.Tests.GST
             Assert.Equal(5, books.DocsJson.Single().doc_num);
             Assert.Equal(2, books.InvoiceCount);
         }
+
+        // The offline JSON of a registered note keeps its central and state tax in their own
+        // fields, and the advances keep their lines when the table's last row has no place of
+        // supply.
+        [Fact]
+        public void NoteTaxesAndAdvancesReachTheirFields()
+        {
+            var notes = new List<TelsaRix.Schema.Models.GSTR1.CDNRJs> { new TelsaRix.Schema.Models.GSTR1.CDNRJs { ctin = "29AAACA1234A1Z5", ntty = "C", nt_num = "CN/1", nt_dt = "10-04-2024", pos = "29", rchrg = "N", inv_typ = "R", val = 118.01m, rt = 18, txval = 100, camt = 9.01m, samt = 9 } };
+            var at = new List<TelsaRix.Schema.Models.GSTR1.ATADJJs>
+            {
+                new TelsaRix.Schema.Models.GSTR1.ATADJJs { pos = "27", sply_ty = "INTER", rt = 18, ad_amt = 1000, iamt = 180 },
+                new TelsaRix.Schema.Models.GSTR1.ATADJJs { pos = "", sply_ty = "INTER", rt = 18, ad_amt = 500, iamt = 90 }
+            };
+            BL_General gen = new BL_General();
+            System.Data.DataTable e = new System.Data.DataTable();
+            string sError = string.Empty, sSchemaLog = string.Empty;
+
+            string sJson = new BLGSTR1().GenerateGSTR1OfflineJsonData(new GSTPreferences(), "April 2024", 29, "29AAACB1234B1Z5", e, e, e, e, gen.ToDataTable(at), e, gen.ToDataTable(notes), e, e, e, e, ref sError, ref sSchemaLog);
+
+            Assert.True(sJson != null, sError);
+            JObject json = JObject.Parse(sJson);
+            JToken itm = json["cdnr"].Single()["nt"].Single()["itms"].Single()["itm_det"];
+            Assert.Equal(new[] { 9.01m, 9m }, new[] { (decimal)itm["camt"], (decimal)itm["samt"] });
+            Assert.Equal(1000m, (decimal)json["at"].Single()["itms"].Single()["ad_amt"]);
+        }
     }
 }
