@@ -251,8 +251,6 @@ namespace Focus.CoreTransaction.BL
                                     StartDate = StartDate.Add(1, DateAdd.DAY);
                             }
                         }
-                        else
-                            StartDate = new Date(Date.DateToInt(Convert.ToDateTime(null)), m_objCalType);
                     }
 
                     DateTime LstStartDate = (DateTime)dtAcctDate.Add(1, DateAdd.YEAR);
