@@ -321,8 +321,8 @@ namespace Focus.CoreTransaction.BL
                                     PeriodEndDate = StartDate;
                                 else
                                     PeriodEndDate = iSplitType == 1 ? dtAcctDate.Add(1, DateAdd.MONTH) : (Date)dtAcctDate.Add(7, DateAdd.DAY);
-                                while (PeriodEndDate > LstStartDate)
-                                    PeriodEndDate = PeriodEndDate.Add(-1, DateAdd.DAY);
+                                if (PeriodEndDate > LstStartDate)
+                                    PeriodEndDate = new Date(Date.DateToInt(LstStartDate), m_objCalType);
                                 strAct_Date = string.Format(@"select case when iCode={0} then abs(isnull(sum(mAmount1),0)) else abs(isnull(sum(mAmount2),0)) end as mAmount
                                     from tCore_Header_{3} inner join tCore_Data_{3} on tCore_Header_{3}.iHeaderId=tCore_Data_{3}.iHeaderId 
                                     where (iBookNo={0} or iCode={0}) and iDate>={1} and iDate<{2} group by iCode", iAccountId, dtAcctDate.Value,
@@ -348,8 +348,8 @@ namespace Focus.CoreTransaction.BL
                                     PeriodEndDate1 = StartDate;
                                 else
                                     PeriodEndDate1 = iSplitType == 1 ? dtAcctDate.Add(1, DateAdd.MONTH) : dtAcctDate.Add(7, DateAdd.DAY);
-                                while (PeriodEndDate1 > LstStartDate)
-                                    PeriodEndDate1 = PeriodEndDate1.Add(-1, DateAdd.DAY);
+                                if (PeriodEndDate1 > LstStartDate)
+                                    PeriodEndDate1 = new Date(Date.DateToInt(LstStartDate), m_objCalType);
                                 strAct_Date = string.Format(@"select case when iCode={0} then isnull(sum(mAmount1),0) else isnull(sum(mAmount2),0) end as mAmount
                                     from tCore_Header_{3} inner join tCore_Data_{3} on tCore_Header_{3}.iHeaderId=tCore_Data_{3}.iHeaderId 
                                     where (iBookNo={0} or iCode={0}) and iDate>={1} and iDate<{2} group by iCode", iAccountId, dtAcctDate.Value,
