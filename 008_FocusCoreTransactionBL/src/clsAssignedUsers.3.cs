@@ -44,11 +44,7 @@ namespace Focus.CoreTransaction.BL
                     int iDecimalPlace;
                     string sVouType;
 
-                    sVouType = "select iValue from cCore_PreferenceVal_" + FConvert.GetYearId(iCompanyId) + " where iCategory =35 and iFieldId =1;";
-                    iSalesVoucherReturnDispatch = Convert.ToInt32(objDB.ExecuteScalar(CommandType.Text, sVouType));
-                    // A stored value of 0, or no preference row (ExecuteScalar returns null, which
-                    // converts to 0), falls back to voucher type 1792.
-                    iSalesVoucherReturnDispatch = iSalesVoucherReturnDispatch == 0 ? 1792 : iSalesVoucherReturnDispatch;
+                    iSalesVoucherReturnDispatch = GetSalesReturnDispatchVoucherType(iCompanyId);
 
                     sVouType = "select iValue from cCore_PreferenceVal_" + FConvert.GetYearId(iCompanyId) + " where iCategory =6 and iFieldId =0;";
                     // Sets the scale of the Qty cast below; with 2 the column becomes
@@ -361,6 +357,17 @@ namespace Focus.CoreTransaction.BL
 
 
         /// <summary>
+        /// The voucher type set in preference 35, field 1. A stored value of 0, or no preference
+        /// row (ExecuteScalar returns null, which converts to 0), falls back to voucher type 1792.
+        /// </summary>
+        private int GetSalesReturnDispatchVoucherType(int iCompanyId)
+        {
+            string sVouType = "select iValue from cCore_PreferenceVal_" + FConvert.GetYearId(iCompanyId) + " where iCategory =35 and iFieldId =1;";
+            int iVoucherType = Convert.ToInt32(objDB.ExecuteScalar(CommandType.Text, sVouType));
+            return iVoucherType == 0 ? 1792 : iVoucherType;
+        }
+
+        /// <summary>
         /// Counts distinct headers with the same filters as LoadAllocationData, so a grid can size
         /// its pages; returns 0 and sets strErrorMsg on failure.
         /// </summary>
@@ -376,11 +383,7 @@ namespace Focus.CoreTransaction.BL
                         DbCommand cmdBriefDesc;
                         int iYear = FConvert.GetYearId(iCompanyId);
                         int iPurchaseVoucherOrderVType = 8960;
-                        string sVouType;
-                        sVouType = "select iValue from cCore_PreferenceVal_" + FConvert.GetYearId(iCompanyId) + " where iCategory =35 and iFieldId =1;";
-                        // As in the list, an unset preference falls back to voucher type 1792.
-                        int iSalesVoucherReturnDispatch = Convert.ToInt32(objDB.ExecuteScalar(CommandType.Text, sVouType));
-                        iSalesVoucherReturnDispatch = iSalesVoucherReturnDispatch == 0 ? 1792 : iSalesVoucherReturnDispatch;
+                        int iSalesVoucherReturnDispatch = GetSalesReturnDispatchVoucherType(iCompanyId);
                         int iSalesVoucherReturnDispatchVType = 11008;
                         StringBuilder sbSql = new StringBuilder();
 
@@ -478,10 +481,7 @@ namespace Focus.CoreTransaction.BL
                     }
                     else if (AUType == AllocationType.SalesAllocations)
                     {
-                        string sVouType;
-                        sVouType = "select iValue from cCore_PreferenceVal_" + FConvert.GetYearId(iCompanyId) + " where iCategory =35 and iFieldId =1;";
-                        iVoucherType = Convert.ToInt32(objDB.ExecuteScalar(CommandType.Text, sVouType));
-                        iVoucherType = iVoucherType == 0 ? 1792 : iVoucherType;
+                        iVoucherType = GetSalesReturnDispatchVoucherType(iCompanyId);
                     }
                     else if (AUType == AllocationType.SalesReturnAllocations)
                     {
