@@ -426,10 +426,6 @@ namespace Focus.CoreTransaction.UI
 
         private void BackgroundWorkerProcess_PostDetails()
             {
-            if (m_bWorkStarted)
-                {
-                return;
-                }
             if (!m_bWorkStarted)
                 {
                 m_bWorkStarted = true;
@@ -916,10 +912,6 @@ namespace Focus.CoreTransaction.UI
 
         private void BackgroundWorkerProcess_LoadDetails()
             {
-            if (m_bWorkStarted)
-                {
-                return;
-                }
             if (!m_bWorkStarted)
                 {
                 m_bWorkStarted = true;
