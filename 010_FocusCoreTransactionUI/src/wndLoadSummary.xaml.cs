@@ -225,13 +225,10 @@ namespace Focus.CoreTransaction.UI
                     {
                         grdLoadSummary.DataSource = null;
                         grdLoadSummary.Columns.Clear();
-                        // m_arrActionIDs is kept aside and restored, so a details window opened
-                        // after customizing still receives the action IDs.
-                        int[] arrActionIDs = m_arrActionIDs;
-                        m_arrActionIDs = null;
+                        // m_arrActionIDs is kept, so a details window opened after customizing
+                        // still receives the action IDs.
                         m_arrSummary = null;
                         m_arrAllFields = null;
-                        m_arrActionIDs = arrActionIDs;
                         GetCustomizationFields();
                         setGridColumns();
                         LoadDetails();
