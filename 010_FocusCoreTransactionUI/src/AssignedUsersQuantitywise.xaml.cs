@@ -1437,8 +1437,9 @@ namespace Focus.CoreTransaction.UI
                                 objAD.HeaderId = obj.HeaderId;
                                 objAD.UserId = 0;
                                 objAD.LineWiseAllocation = true;
-                                objAD.Priority = Convert.ToInt32(grdAllocUsers.GetValue(GetHeaderRowIndex(objAD.HeaderId), "iPriority"));
-                                objAD.GroupPickId = Convert.ToString(grdAllocUsers.GetText(GetHeaderRowIndex(objAD.HeaderId), "sGroupPickId"));
+                                int iEditedHeaderRow = GetHeaderRowIndex(objAD.HeaderId);
+                                objAD.Priority = Convert.ToInt32(grdAllocUsers.GetValue(iEditedHeaderRow, "iPriority"));
+                                objAD.GroupPickId = Convert.ToString(grdAllocUsers.GetText(iEditedHeaderRow, "sGroupPickId"));
                                 if (lstData.Where(x => x.HeaderId == objAD.HeaderId).ToList().Count() > 0)
                                 {
                                     int iIndexoflstData = lstData.FindIndex(p => p.HeaderId == obj.HeaderId);
@@ -1491,8 +1492,9 @@ namespace Focus.CoreTransaction.UI
                         objAD.HeaderId = obj.HeaderId;
                         objAD.UserId = 0;
                         objAD.LineWiseAllocation = true;
-                        objAD.Priority = Convert.ToInt32(grdAllocUsers.GetValue(GetHeaderRowIndex(objAD.HeaderId), "iPriority"));
-                        objAD.GroupPickId = Convert.ToString(grdAllocUsers.GetText(GetHeaderRowIndex(objAD.HeaderId), "sGroupPickId"));
+                        int iEditedHeaderRow = GetHeaderRowIndex(objAD.HeaderId);
+                        objAD.Priority = Convert.ToInt32(grdAllocUsers.GetValue(iEditedHeaderRow, "iPriority"));
+                        objAD.GroupPickId = Convert.ToString(grdAllocUsers.GetText(iEditedHeaderRow, "sGroupPickId"));
                         if (lstData.Where(x => x.HeaderId == objAD.HeaderId).ToList().Count() > 0)
                         {
                             lstData.RemoveAt(lstData.FindIndex(x => x.HeaderId == objAD.HeaderId));
@@ -2258,8 +2260,9 @@ namespace Focus.CoreTransaction.UI
                 objAD.HeaderId = obj.HeaderId;
                 objAD.UserId = 0;
                 objAD.LineWiseAllocation = true;
-                objAD.Priority = Convert.ToInt32(grdAllocUsers.GetValue(GetHeaderRowIndex(objAD.HeaderId), "iPriority"));
-                objAD.GroupPickId = Convert.ToString(grdAllocUsers.GetText(GetHeaderRowIndex(objAD.HeaderId), "sGroupPickId"));
+                int iEditedHeaderRow = GetHeaderRowIndex(objAD.HeaderId);
+                objAD.Priority = Convert.ToInt32(grdAllocUsers.GetValue(iEditedHeaderRow, "iPriority"));
+                objAD.GroupPickId = Convert.ToString(grdAllocUsers.GetText(iEditedHeaderRow, "sGroupPickId"));
                 if (lstData.Where(x => x.HeaderId == objAD.HeaderId).ToList().Count() > 0)
                 {
                     int iIndexoflstData = lstData.FindIndex(p => p.HeaderId == obj.HeaderId);
