@@ -23,10 +23,6 @@ namespace Focus.CoreTransaction.UI
             try
             {
                 chkActive.IsChecked = false;
-                // Target year: when cmbYear's selected value converts to 0 the accounting date's
-                // value is used as is; otherwise the accounting date is moved one year forward on
-                // the configured calendar. This year is what the planning request is sent with.
-                int iYear = (Convert.ToInt16(cmbYear.SelectedValue) == 0) ? GlobalPref.AccountingDate : new Date(GlobalPref.AccountingDate, GlobalPref.CalenderType).Add(1, DateAdd.Year).Value;
                 // Only a saved revision (id above 0) loads figures and locks report and year; 0
                 // re-enables both combos so a new plan can be set up.
                 if (Convert.ToInt32(cmbRevision.SelectedValue) > 0)
@@ -34,7 +30,11 @@ namespace Focus.CoreTransaction.UI
                     // Each lookup below uses First(), so a revision id missing from BRevision
                     // throws InvalidOperationException and ends up as a footer message.
                     cmbYear.SelectedValue = Convert.ToInt32(objBudgetPlan.BRevision.Where(Q => Q.RevisionId == Convert.ToInt32(cmbRevision.SelectedValue)).First().Year);
-                    iYear = (Convert.ToInt16(cmbYear.SelectedValue) == 0) ? GlobalPref.AccountingDate : new Date(GlobalPref.AccountingDate, GlobalPref.CalenderType).Add(1, DateAdd.Year).Value;
+                    // Target year: when cmbYear's selected value converts to 0 the accounting
+                    // date's value is used as is; otherwise the accounting date is moved one year
+                    // forward on the configured calendar. This year is what the planning request
+                    // is sent with.
+                    int iYear = (Convert.ToInt16(cmbYear.SelectedValue) == 0) ? GlobalPref.AccountingDate : new Date(GlobalPref.AccountingDate, GlobalPref.CalenderType).Add(1, DateAdd.Year).Value;
                     // The report handler is detached while the report combo is set from the
                     // revision, so cmbReport_SelectionChanged does not run for this change; it is
                     // reattached after the revision's fields are copied.

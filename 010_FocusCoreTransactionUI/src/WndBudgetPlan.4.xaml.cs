@@ -33,16 +33,14 @@ namespace Focus.CoreTransaction.UI
             {
                 chkActive.IsChecked = false;
 
-                // Year value 0 means the current accounting year; any other value means one year
-                // after it.
-                int iSelectedYear = (Convert.ToInt16(cmbYear.SelectedValue) == 0) ? GlobalPref.AccountingDate : new Date(GlobalPref.AccountingDate, GlobalPref.CalenderType).Add(1, DateAdd.Year).Value;
-
                 if (Convert.ToInt32(cmbRevision.SelectedValue) > 0)
                 {
                     // The revision's stored year, report, tag and active flag override what the
                     // user picked.
                     cmbYear.SelectedValue = Convert.ToInt32(objBudgetPlan.BRevision.Where(Q => Q.RevisionId == Convert.ToInt32(cmbRevision.SelectedValue)).First().Year);
-                    iSelectedYear = (Convert.ToInt16(cmbYear.SelectedValue) == 0) ? GlobalPref.AccountingDate : new Date(GlobalPref.AccountingDate, GlobalPref.CalenderType).Add(1, DateAdd.Year).Value;
+                    // Year value 0 means the current accounting year; any other value means one
+                    // year after it.
+                    int iSelectedYear = (Convert.ToInt16(cmbYear.SelectedValue) == 0) ? GlobalPref.AccountingDate : new Date(GlobalPref.AccountingDate, GlobalPref.CalenderType).Add(1, DateAdd.Year).Value;
                     // Detach the report handler so setting the report from the revision does not
                     // start its own reload; it is reattached at 49 after all revision fields are
                     // set.
