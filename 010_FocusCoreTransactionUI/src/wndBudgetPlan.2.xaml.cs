@@ -100,7 +100,6 @@ namespace Focus.CoreTransaction.UI
                 {
                     int planyear = 0;
                     bool yearstatus = false;
-                    bYearLocked = false;
                     // Only the values from the last revision in the array survive the loop. They
                     // are what decide the read-only check below.
                     for (int i = 0; i < objBudgetPlan.BRevision.Length; i++)
@@ -175,13 +174,12 @@ namespace Focus.CoreTransaction.UI
                 }
 
                 // At least one grid row needs an amount above zero in column 2.
-                Object[][] objectData = ((object[])this.fgrdBudget.DataSource).OfType<Object[]>().Where(p => Convert.ToDecimal(p[2]) > 0).ToArray();
-                if (objectData.Length == 0)
+                Object[][] objectData = ((object[])this.fgrdBudget.DataSource).OfType<Object[]>().ToArray();
+                if (objectData.Count(p => Convert.ToDecimal(p[2]) > 0) == 0)
                 {
                     SetFooterMessag(true, GlobalPref.GetResourceValueResx("msgPlanDetails").ToString());
                     return;
                 }
-                objectData = ((object[])this.fgrdBudget.DataSource).OfType<Object[]>().ToArray();
                 for (int i = 0; i < objectData.Length; i++)
                 {
                     // Copies each grid amount back onto the detail row with the same MasterId,
