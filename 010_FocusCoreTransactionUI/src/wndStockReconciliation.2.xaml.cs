@@ -195,13 +195,10 @@ namespace Focus.CoreTransaction.UI
                 liststr.Add(list.ToArray());
                 ConvertListToDataTable(listas, liststr);
             }
-            catch (Exception ex)
+            finally
             {
-                ex.ToString();
                 obFe.Close();
-                throw;
             }
-            obFe.Close();
             return table;
         }
         /// <summary>
