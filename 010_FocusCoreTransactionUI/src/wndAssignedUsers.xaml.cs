@@ -351,10 +351,7 @@ namespace Focus.CoreTransaction.UI
                         AllocationData objData = new AllocationData();
                         objData.HeaderId = iVoucherId;
                         objData.UserId = objUsers.SelectedID;
-                        if (lstData.Where(x => x.HeaderId == iVoucherId).ToList().Count() > 0)
-                        {
-                            lstData.RemoveAll(x => x.HeaderId == iVoucherId);
-                        }
+                        lstData.RemoveAll(x => x.HeaderId == iVoucherId);
                         lstData.Add(objData);
                     }
                     else
@@ -365,10 +362,7 @@ namespace Focus.CoreTransaction.UI
                         AllocationData objData = new AllocationData();
                         objData.HeaderId = iVoucherId;
                         objData.UserId = objUsers.SelectedID;
-                        if (lstData.Where(x => x.HeaderId == iVoucherId).ToList().Count() > 0)
-                        {
-                            lstData.RemoveAll(x => x.HeaderId == iVoucherId);
-                        }
+                        lstData.RemoveAll(x => x.HeaderId == iVoucherId);
                         lstData.Add(objData);
                     }
                 }
