@@ -672,26 +672,13 @@ namespace DradeVel.BL
             {
                 if (_EWBErrorList == null || !(_EWBErrorList.Count > 0))
                 {
-                    bool bErrGet = false;
-                    // The call is made once per request. Exceptions and empty replies leave the
-                    // cache empty so a later call tries again, and only a non-empty list is cached.
-                    while (!bErrGet)
+                    // The call is made once per request. Exceptions (logged by the catch below)
+                    // and empty replies leave the cache empty so a later call tries again, and
+                    // only a non-empty list is cached.
+                    lstErrList = _EWayBillAPI.GetErrorList(gstin, authtoken, sek, appkbyte) ?? lstErrList;
+                    if (lstErrList != null && lstErrList.Count > 0)
                     {
-                        try
-                        {
-                            lstErrList = _EWayBillAPI.GetErrorList(gstin, authtoken, sek, appkbyte) ?? lstErrList;
-                            bErrGet = true;
-                            if (lstErrList != null && lstErrList.Count > 0)
-                            {
-                                _EWBErrorList = lstErrList;
-                                bErrGet = true;
-                            }
-                        }
-                        catch (Exception ExGet)
-                        {
-                            FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [GenerateEWaybillPDF] GetErrorList : " + ExGet.Message);
-                            bErrGet = true;
-                        }
+                        _EWBErrorList = lstErrList;
                     }
 
                 }
