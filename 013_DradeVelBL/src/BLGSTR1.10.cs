@@ -635,14 +635,10 @@ namespace DradeVel.BL
                     }
                         );
 
-                    // If the last row is one of the skipped blank-place rows, this closing step
-                    // never runs. The final group is then closed after the loop instead.
-                    if (data == drrw.Rows.Count - 1)
-                    {
-                        at[at.Count - 1].itms = atmDetlist;
-                    }
                     data++;
                 }
+                // The final group receives its items after the loop, so it is closed even when
+                // the last row is one of the skipped blank-place rows.
                 if (at.Count > 0)
                     at[at.Count - 1].itms = atmDetlist;
 

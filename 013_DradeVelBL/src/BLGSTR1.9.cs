@@ -648,13 +648,10 @@ namespace DradeVel.BL
                             samt = Convert.ToDecimal(string.Format("{0:F2}", dt7["samt"])),
                             csamt = Convert.ToDecimal(string.Format("{0:F2}", dt7["csamt"]))
                         });
-                        // The last row's items are attached to the final group explicitly.
-                        if (j == dsATData.Rows.Count - 1)
-                        {
-                            lstInv6[lstInv6.Count - 1].itms = ilstItmDet4;
-                        }
                         j++;
                     }
+                    // The last group's items are attached after the loop, also when the last row
+                    // was skipped for a blank place of supply.
                     if (lstInv6.Count > 0)
                         lstInv6[lstInv6.Count - 1].itms = ilstItmDet4;
                     objGSTR1.at = lstInv6;
