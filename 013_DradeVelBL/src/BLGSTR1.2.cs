@@ -49,10 +49,12 @@ namespace DradeVel.BL
                 var crt_srt = lstVMD.Where(x => x.sParameterName == "crt" || x.sParameterName == "srt").ToList();
                 if (crt_srt.Count > 0)
                 {
-                    if (lstVMD.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
-                        sCGSTCalc = lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iYearId + "." + lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
-                    if (lstVMD.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
-                        sSGSTCalc = lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYearId + "." + lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
+                    GSTFieldsMapping objCGSTField = lstVMD.Where(x => x.sParameterName == "crt").FirstOrDefault();
+                    if (objCGSTField != null && !string.IsNullOrEmpty(objCGSTField.sColumn))
+                        sCGSTCalc = objCGSTField.sTableName + iYearId + "." + objCGSTField.sColumn;
+                    GSTFieldsMapping objSGSTField = lstVMD.Where(x => x.sParameterName == "srt").FirstOrDefault();
+                    if (objSGSTField != null && !string.IsNullOrEmpty(objSGSTField.sColumn))
+                        sSGSTCalc = objSGSTField.sTableName + iYearId + "." + objSGSTField.sColumn;
                 }
 
                 var irt = lstVMD.Where(x => x.sParameterName == "irt").ToList();

@@ -80,10 +80,12 @@ namespace DradeVel.BL
 
                 if (lstVmdGSTCat.Count > 0)
                 {
-                    if (lstVMD.Any(x => (x.sParameterName == "crt")) && !string.IsNullOrEmpty(lstVMD.Where(x => (x.sParameterName == "crt")).ToList()[0].sColumn))
-                        sVitemCGSTRate = lstVMD.Where(x => (x.sParameterName == "crt")).ToList()[0].sTableName + iYearId.ToString() + "." + lstVMD.Where(x => (x.sParameterName == "crt")).ToList()[0].sColumn;
-                    if (lstVMD.Any(x => (x.sParameterName == "srt")) && !string.IsNullOrEmpty(lstVMD.Where(x => (x.sParameterName == "srt")).ToList()[0].sColumn))
-                        sVitemSGSTRate = lstVMD.Where(x => (x.sParameterName == "srt")).ToList()[0].sTableName + iYearId.ToString() + "." + lstVMD.Where(x => (x.sParameterName == "srt")).ToList()[0].sColumn;
+                    GSTFieldsMapping objCGSTField = lstVMD.Where(x => (x.sParameterName == "crt")).FirstOrDefault();
+                    if (objCGSTField != null && !string.IsNullOrEmpty(objCGSTField.sColumn))
+                        sVitemCGSTRate = objCGSTField.sTableName + iYearId.ToString() + "." + objCGSTField.sColumn;
+                    GSTFieldsMapping objSGSTField = lstVMD.Where(x => (x.sParameterName == "srt")).FirstOrDefault();
+                    if (objSGSTField != null && !string.IsNullOrEmpty(objSGSTField.sColumn))
+                        sVitemSGSTRate = objSGSTField.sTableName + iYearId.ToString() + "." + objSGSTField.sColumn;
                 }
                 if (lstVmdIGSTCat.Count > 0)
                 {

@@ -91,16 +91,18 @@ namespace DradeVel.BL
                 {
                     // lstCGSTSGST can hold only one of "crt" and "srt"; the missing one is
                     // skipped.
-                    if (lstCGSTSGST.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(lstCGSTSGST.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                    GSTFieldsMapping objCGSTField = lstCGSTSGST.Where(x => x.sParameterName == "crt").FirstOrDefault();
+                    if (objCGSTField != null && !string.IsNullOrEmpty(objCGSTField.sColumn))
                     {
                         // Each tax expression is "<table><year>.<column>" and names a rate field.
                         // The matching amount field is obtained later by replacing "Input" with
                         // "Val" in this text. Example: "T2024.crtInput" pairs with "T2024.crtVal".
-                        sCTValue = lstCGSTSGST.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iYearID.ToString() + "." + lstCGSTSGST.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
+                        sCTValue = objCGSTField.sTableName + iYearID.ToString() + "." + objCGSTField.sColumn;
                     }
-                    if (lstCGSTSGST.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(lstCGSTSGST.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                    GSTFieldsMapping objSGSTField = lstCGSTSGST.Where(x => x.sParameterName == "srt").FirstOrDefault();
+                    if (objSGSTField != null && !string.IsNullOrEmpty(objSGSTField.sColumn))
                     {
-                        sRTValue = lstCGSTSGST.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYearID.ToString() + "." + lstCGSTSGST.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
+                        sRTValue = objSGSTField.sTableName + iYearID.ToString() + "." + objSGSTField.sColumn;
                     }
                 }
                 if (lstIGST.Count > 0)
