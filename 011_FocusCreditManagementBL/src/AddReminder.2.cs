@@ -146,7 +146,6 @@ namespace Focus.CreditManagement.BL
                     FConvert.LogFile(@"RemindersLog.txt", "-------------------------------------------------------------------");
                     FConvert.LogFile(@"RemindersLog.txt", "Start Retrieving PendingBill for Account Id:" + lstAccounts[idxAccount].ID);
 
-                    using (DbConnection objAccConnection = m_objDB.CreateConnection()) { objAccConnection.Open(); }
                     string vt = string.Format("select iAccountType from mCore_Account where iMasterId={0}", lstAccounts[idxAccount].ID);
                     // vtype is not read anywhere below. The comparison sign in the pending-bill
                     // query comes from the account type loaded with the account list.

@@ -127,11 +127,7 @@ namespace Focus.CreditManagement.BL
                     ORDER BY iLastReminderDate DESC",
                       objPendingBill.AccountId, objPendingBill.VoucherId, objPendingBill.VoucherTypeId, FConvert.GetYearId(iCompanyId));
 
-                    using (DbConnection objLastCon = m_objDB.CreateConnection())
-                    {
-                        objLastCon.Open();
-                        iLastReminderDate = Convert.ToInt32(m_objDB.ExecuteScalar(CommandType.Text, strLastReminderDate));
-                    }
+                    iLastReminderDate = Convert.ToInt32(m_objDB.ExecuteScalar(CommandType.Text, strLastReminderDate));
                     // 0 means this account and voucher have no earlier reminder, either because no
                     // row exists or because the date is NULL. In that case the schedule starts
                     // from the level's own reminder date.

@@ -110,9 +110,6 @@ namespace Focus.CreditManagement.BL
                     FConvert.LogFile("RemindersLog.txt", string.Format("ReminderTermId :{0}     {1}     Account Id : {2}", iReminderTermId, System.DateTime.Now.Date, lstAccountIds[iAccountCount]));
                     FConvert.LogFile("RemindersLog.txt", "-------------------------------------------------------------------");
                     FConvert.LogFile("RemindersLog.txt", "Start Retrieving PendingBill for Account Id:" + lstAccountIds[iAccountCount]);
-                    // Opens a connection before running this account's pending-bill query.
-                    var objConnection = m_objDB.CreateConnection();
-                    objConnection.Open();
                     // Finds the open references of one account. When the current year id is above
                     // zero, it adds one SELECT per year listed in tCore_RefrnOb_{year}, joined
                     // with that year's data and header tables, ahead of the current year's rows.
@@ -187,7 +184,6 @@ namespace Focus.CreditManagement.BL
                         });
                     }
                     idr.Close();
-                    objConnection.Dispose();
                     FConvert.LogFile("RemindersLog.txt", "PendingBill Retrieved for Account Id:" + lstAccountIds[iAccountCount]);
                     // An account whose references are all settled produces no reminder.
                     if (lstPendingBill.Count == 0)
