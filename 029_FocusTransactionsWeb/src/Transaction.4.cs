@@ -252,13 +252,14 @@ namespace Focus.Transactions.Web
                             }
                         }
                         List<int> lstHeaderId = null;
+                        int iSessionCompId = GetCompanyId(strSessionId);
                         // lstLoadedVoucher holds one IdNamePair per company. ID is the company id
                         // and Tag is a List<int> of loaded header ids. Only the first match is
                         // used. A Tag of another type yields null through the as-cast.
                         IdNamePair[] idNamePairs;
                         lock (thisLock)
                         {
-                            idNamePairs = lstLoadedVoucher.Where(p => p.ID == GetCompanyId(strSessionId)).ToArray();
+                            idNamePairs = lstLoadedVoucher.Where(p => p.ID == iSessionCompId).ToArray();
                         }
                         if (idNamePairs.Length > 0 && idNamePairs[0].Tag != null)
                         {
@@ -299,7 +300,7 @@ namespace Focus.Transactions.Web
                                     // the fresh one-item list replaces whatever ids that entry
                                     // held. When it came from the entry's Tag, Add changes the
                                     // stored list in place.
-                                    idNamePairs = lstLoadedVoucher.Where(p => p.ID == GetCompanyId(strSessionId)).ToArray();
+                                    idNamePairs = lstLoadedVoucher.Where(p => p.ID == iSessionCompId).ToArray();
                                     if (idNamePairs.Length > 0)
                                     {
                                         if (lstHeaderId == null)
@@ -307,7 +308,7 @@ namespace Focus.Transactions.Web
                                         lstHeaderId.Add(tran.Header.HeaderId);
                                         for (int i = 0; i < lstLoadedVoucher.Count; i++)
                                         {
-                                            if (lstLoadedVoucher[i].ID == GetCompanyId(strSessionId))
+                                            if (lstLoadedVoucher[i].ID == iSessionCompId)
                                             {
                                                 lstLoadedVoucher[i].Tag = lstHeaderId;
                                                 break;
@@ -322,7 +323,7 @@ namespace Focus.Transactions.Web
                                         lstHeaderId.Add(tran.Header.HeaderId);
                                         IdNamePair idNamePair = new IdNamePair
                                         {
-                                            ID = GetCompanyId(strSessionId),
+                                            ID = iSessionCompId,
                                             Tag = lstHeaderId
                                         };
                                         lstLoadedVoucher.Add(idNamePair);
@@ -347,10 +348,11 @@ namespace Focus.Transactions.Web
                             intCompanyIdByID = (Int32)((Object[])input.Params)[4];
                         }
                         List<int> lstHeaderIdByID = null;
+                        int iSessionCompIdByID = GetCompanyId(strSessionId);
                         IdNamePair[] idNamePairsByID;
                         lock (thisLock)
                         {
-                            idNamePairsByID = lstLoadedVoucher.Where(p => p.ID == GetCompanyId(strSessionId)).ToArray();
+                            idNamePairsByID = lstLoadedVoucher.Where(p => p.ID == iSessionCompIdByID).ToArray();
                         }
                         if (idNamePairsByID.Length > 0 && idNamePairsByID[0].Tag != null)
                         {
@@ -378,7 +380,7 @@ namespace Focus.Transactions.Web
                         {
                             if (tranById != null && tranById.Header.HeaderId > 0 && tranById.Header.Flags.AlreadyLoaded == false)
                             {
-                                idNamePairsByID = lstLoadedVoucher.Where(p => p.ID == GetCompanyId(strSessionId)).ToArray();
+                                idNamePairsByID = lstLoadedVoucher.Where(p => p.ID == iSessionCompIdByID).ToArray();
                                 if (idNamePairsByID.Length > 0)
                                 {
                                     if (lstHeaderIdByID == null)
@@ -386,7 +388,7 @@ namespace Focus.Transactions.Web
                                     lstHeaderIdByID.Add(tranById.Header.HeaderId);
                                     for (int i = 0; i < lstLoadedVoucher.Count; i++)
                                     {
-                                        if (lstLoadedVoucher[i].ID == GetCompanyId(strSessionId))
+                                        if (lstLoadedVoucher[i].ID == iSessionCompIdByID)
                                         {
                                             lstLoadedVoucher[i].Tag = lstHeaderIdByID;
                                             break;
@@ -401,7 +403,7 @@ namespace Focus.Transactions.Web
                                     lstHeaderIdByID.Add(tranById.Header.HeaderId);
                                     IdNamePair idNamePair = new IdNamePair
                                     {
-                                        ID = GetCompanyId(strSessionId),
+                                        ID = iSessionCompIdByID,
                                         Tag = lstHeaderIdByID
                                     };
                                     lstLoadedVoucher.Add(idNamePair);
