@@ -122,6 +122,11 @@ namespace NorvaRa.Controllers
                     objProvAsstEditData = objBlWGen.GetProvAsstPAIdEditData(iCompanyId, iPublicPAId);
                     ViewBag.EditCount = objProvAsstEditData;
                 }
+                else
+                {
+                    // Without a public PA id, the view and the return value get an empty ProvAsst.
+                    ViewBag.EditCount = new ProvAsst();
+                }
 
                 List<VoucherMapping> lstData = new List<VoucherMapping>();
                 lstData = objPrefVMW.GetVoucherMappingData(iCompanyId, 0, false, ref strError);
@@ -236,11 +241,6 @@ namespace NorvaRa.Controllers
                 }
 
                 List<EInvoice> einvMappedVouchers = objBLPreferences.GetEInvoiceMappingDetails(iCompanyId, ref strError);
-                // Without a public PA id, the view and the return value get an empty ProvAsst.
-                if (iPublicPAId <= 0)
-                {
-                    ViewBag.EditCount = new ProvAsst();
-                }
                 ViewBag.ProductList = new List<ProvAsstProducts>();
                 foreach (VoucherMapping Obj in lstDataVmaping)
                 {
