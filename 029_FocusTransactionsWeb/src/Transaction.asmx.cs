@@ -654,11 +654,12 @@ namespace Focus.Transactions.Web
             int iLoginId = GetLoginId(strSessionId);
             VoucherWiz objVoucherWiz = ClassFactory.Instance.CreateVoucherWizObject();
             objVoucherWiz.m_objCalType = GetCalType(strSessionId);
-            VWVoucherFields[] arrFields = objVoucherWiz.GetDocFields(iVoucherType, iSuppliedCompId > 0 ? iSuppliedCompId : iCompanyId, iLoginId, iLanguageId);
+            int iFieldsCompId = iSuppliedCompId > 0 ? iSuppliedCompId : iCompanyId;
+            VWVoucherFields[] arrFields = objVoucherWiz.GetDocFields(iVoucherType, iFieldsCompId, iLoginId, iLanguageId);
             // The cache is refreshed under the same company id the fields were loaded for.
             // Example: a session in company 5 asking with iSuppliedCompId 9 loads company 9's
             // fields and stores them under company 9.
-            objVoucherWiz.UpdateCache(arrFields, iVoucherType, iLanguageId, iSuppliedCompId > 0 ? iSuppliedCompId : iCompanyId);
+            objVoucherWiz.UpdateCache(arrFields, iVoucherType, iLanguageId, iFieldsCompId);
             return arrFields;
         }
 
