@@ -249,108 +249,69 @@ namespace Focus.CoreMasters.BL
                             // A caption applies only when the column's field (Val1 uses 8 for
                             // buying, 7 for selling) holds non-blank text; that text is then the
                             // caption.
-                            if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
-                            else
-                                val = "Val1";
+                            val = GetValueColumnCaption(objFields, FieldId, "Val1");
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val1.ToArray() });
                             break;
                         case "Val2":
                             // Each later ValN moves two ids up: buying uses 2N+6 and selling 2N+5,
                             // e.g. Val2 gives 10 or 9 and Val13 gives 32 or 31.
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 10 : 9;
-                            if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
-                            else
-                                val = "Val2";
+                            val = GetValueColumnCaption(objFields, FieldId, "Val2");
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val2.ToArray() });
                             break;
                         case "Val3":
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 12 : 11;
-                            if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
-                            else
-                                val = "Val3";
+                            val = GetValueColumnCaption(objFields, FieldId, "Val3");
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val3.ToArray() });
                             break;
                         case "Val4":
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 14 : 13;
-                            if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
-                            else
-                                val = "Val4";
+                            val = GetValueColumnCaption(objFields, FieldId, "Val4");
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val4.ToArray() });
                             break;
                         case "Val5":
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 16 : 15;
-                            if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
-                            else
-                                val = "Val5";
+                            val = GetValueColumnCaption(objFields, FieldId, "Val5");
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val5.ToArray() });
                             break;
                         case "Val6":
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 18 : 17;
-                            if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
-                            else
-                                val = "Val6";
+                            val = GetValueColumnCaption(objFields, FieldId, "Val6");
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val6.ToArray() });
                             break;
                         case "Val7":
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 20 : 19;
-                            if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
-                            else
-                                val = "Val7";
+                            val = GetValueColumnCaption(objFields, FieldId, "Val7");
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val7.ToArray() });
                             break;
                         case "Val8":
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 22 : 21;
-                            if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
-                            else
-                                val = "Val8";
+                            val = GetValueColumnCaption(objFields, FieldId, "Val8");
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val8.ToArray() });
                             break;
                         case "Val9":
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 24 : 23;
-                            if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
-                            else
-                                val = "Val9";
+                            val = GetValueColumnCaption(objFields, FieldId, "Val9");
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val9.ToArray() });
                             break;
                         case "Val10":
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 26 : 25;
-                            if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
-                            else
-                                val = "Val10";
+                            val = GetValueColumnCaption(objFields, FieldId, "Val10");
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val10.ToArray() });
                             break;
                         case "Val11":
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 28 : 27;
-                            if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
-                            else
-                                val = "Val11";
+                            val = GetValueColumnCaption(objFields, FieldId, "Val11");
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val11.ToArray() });
                             break;
                         case "Val12":
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 30 : 29;
-                            if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
-                            else
-                                val = "Val12";
+                            val = GetValueColumnCaption(objFields, FieldId, "Val12");
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val12.ToArray() });
                             break;
                         case "Val13":
                             FieldId = objGetGridCustomizationFields.bPriceBookType ? 32 : 31;
-                            if (Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault()).Trim() != "")
-                                val = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).First());
-                            else
-                                val = "Val13";
+                            val = GetValueColumnCaption(objFields, FieldId, "Val13");
                             objPriceBookField.Add(new TemplateFields() { Name = val, Values = val13.ToArray() });
                             break;
                     }
@@ -392,6 +353,16 @@ namespace Focus.CoreMasters.BL
                     #endregion
                 }
             }
+        }
+
+        /// <summary>
+        /// A value column's caption: the text of its preference field when that text is not
+        /// blank, otherwise the column's own name, e.g. "Val1".
+        /// </summary>
+        private static string GetValueColumnCaption(List<IdNamePair> objFields, int FieldId, string strColumnName)
+        {
+            string strCaption = Convert.ToString(objFields.Where(p => p.ID == FieldId).Select(p => p.Tag).FirstOrDefault());
+            return strCaption.Trim() != "" ? strCaption : strColumnName;
         }
     }
 }
