@@ -247,16 +247,17 @@ namespace Focus.CoreMasters.BL
                     // straight away with the comment "User login".
                     if (IsAuthorizationSet && AuthStatusForUserId(bFlag, objPriceBookHeader.PriceBookId, objPriceBookHeader.iUserId, iCompanyId)) //Approve by default by login user
                     {
-                        // One comment is needed per sequence number, so the array length must
-                        // match the sequence array passed below. For example, a new book with 3
+                        // One comment is needed per sequence number, so the comment array is sized
+                        // from the sequence array passed below. For example, a new book with 3
                         // rows produces 3 comments and SeqNum's 3 numbers.
-                        string[] comment = new string[(IsNew || SeqNum.Count() > 0) ? SeqNum.Count() : ModifiedSeqNum.Count()];
+                        int[] arrSeqNum = (IsNew || SeqNum.Count() > 0) ? SeqNum.ToArray() : ModifiedSeqNum.ToArray();
+                        string[] comment = new string[arrSeqNum.Length];
                         for (int i = 0; i < comment.Length; i++)
                         {
                             comment[i] = "User login";
                         }
                         SetAuthorizationStatus((bFlag) ? PriceBookType.Buying : PriceBookType.Selling, objPriceBookHeader.PriceBookId, 1, objPriceBookHeader.iUserId, iCompanyId, 
-                            ref iErrorNo, ref strErrorMsg, comment, (IsNew || SeqNum.Count() > 0) ? SeqNum.ToArray() : ModifiedSeqNum.ToArray(), String.Empty);
+                            ref iErrorNo, ref strErrorMsg, comment, arrSeqNum, String.Empty);
                     }
                 }
                 else
