@@ -511,10 +511,6 @@ namespace Focus.CoreMasters.BL
             catch (Exception ex)
             {
                 strErrorMsg = ex.Message;
-                if (objConnection != null && objConnection.State == ConnectionState.Open)
-                {
-                    objConnection.Close();
-                }
                 FConvert.LogFile("PriceBookLog.txt", String.Format("GetPriceBookDataAsXML : {0} : {1} : {2}", DateTime.Now, ex.Message, ""));
                 return objStatus;
             }
