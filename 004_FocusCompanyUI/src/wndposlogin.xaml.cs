@@ -378,9 +378,10 @@ namespace Focus.Company.UI
                     // When a remembered entry for this login abbreviation matches the selected
                     // company code, that matching entry becomes the current company. Its names
                     // are then used for CompName and the status bar.
-                    if (m_arrAllRecentCompanies.Where(p => p.RememberMe.ToUpper() == objUserStatus.strLoginAbbr.ToUpper() && p.CompanyCode == m_objRecentCompanyList.CompanyCode).Count() > 0)
+                    RecentCompanyList objRememberedCompany = m_arrAllRecentCompanies.FirstOrDefault(p => p.RememberMe.ToUpper() == objUserStatus.strLoginAbbr.ToUpper() && p.CompanyCode == m_objRecentCompanyList.CompanyCode);
+                    if (objRememberedCompany != null)
                     {
-                        m_objRecentCompanyList = m_arrAllRecentCompanies.Where(p => p.RememberMe.ToUpper() == objUserStatus.strLoginAbbr.ToUpper() && p.CompanyCode == m_objRecentCompanyList.CompanyCode).First();
+                        m_objRecentCompanyList = objRememberedCompany;
                     }
                     Application.Current.Properties["CompName"] = m_objRecentCompanyList.CompanyName;
 
