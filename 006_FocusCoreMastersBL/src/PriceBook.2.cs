@@ -83,8 +83,9 @@ namespace Focus.CoreMasters.BL
                                                 .Select(p => p.Trim()));
                     // The low three bits of iType hold the action type. Bit 0x8 is read separately
                     // as the flag stored in Tag.
-                    strQuery = strQuery.Replace("UNION", string.Format(" AND (iType & 0x7) IN ({0}) UNION", strSafeFilter));
-                    strQuery += string.Format(" AND (iType & 0x7) IN ({0})", strSafeFilter);
+                    string strTypeFilter = string.Format(" AND (iType & 0x7) IN ({0})", strSafeFilter);
+                    strQuery = strQuery.Replace("UNION", strTypeFilter + " UNION");
+                    strQuery += strTypeFilter;
                 }
                 // Rows must come ordered by master type and then by flag. The loop below starts a
                 // new group each time either value changes, so any other order would split one
