@@ -375,7 +375,7 @@ End", iYearId);
                 // The directory of the local path is the assembly's folder, so the XML
                 // file must be deployed in an XMLFiles subfolder beside the assembly.
                 // Deserialization problems are written to strErrorMessage by XMLDeSerializer.
-                WorkFlowInfo[] aWorkFlowInfo = XMLDeSerializer<WorkFlowInfo[]>(System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(assemblyLocation.LocalPath), Convert.ToString("XMLFiles")), "WMSWorkFlowSetting.xml"), ref strErrorMessage);
+                WorkFlowInfo[] aWorkFlowInfo = XMLDeSerializer<WorkFlowInfo[]>(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(assemblyLocation.LocalPath), "XMLFiles", "WMSWorkFlowSetting.xml"), ref strErrorMessage);
                 // The same strErrorMessage is passed on, so a message left by deserialization may
                 // be overwritten or added to by the import.
                 ImportWorkFlow(aWorkFlowInfo, iCompanyId, ref iDuplicateCount, ref strErrorMessage);
