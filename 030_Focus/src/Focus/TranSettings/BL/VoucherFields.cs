@@ -157,11 +157,11 @@ namespace Focus.TranSettings.BL
         public string GetTableName(string FieldName, int iComp)
         {
             string sTableName = string.Empty;
-            string[] strArrayRes = Convert.ToString(arrFields[GetIndex(FieldName)].Tag).Split('.');
+            IdNamePair objField = arrFields[GetIndex(FieldName)];
+            string[] strArrayRes = Convert.ToString(objField.Tag).Split('.');
             if (strArrayRes != null && strArrayRes.Length > 1)
             {
-                int iFieldId = arrFields[GetIndex(FieldName)].ID;
-                if (iFieldId < 101 || iFieldId > 107)
+                if (objField.ID < 101 || objField.ID > 107)
                 strArrayRes[0] = strArrayRes[0] + GetSuffix(iComp);
                 sTableName = string.Format("{0}.{1}", strArrayRes[0], strArrayRes[1]);
             }
