@@ -634,7 +634,7 @@ namespace DradeVel.BL
                         else
                         {
                             strQry.AppendFormat("CASE WHEN ((ISNULL(" + sVitemCGSTRate + ",0) + ISNULL(" + sVitemSGSTRate + ",0)) = 0) THEN CAST(ISNULL(tCore_Data_{0}.mAmount2 * -1,0) as decimal(20, 2)) " +
-                                "ELSE ISNULL(CAST(ISNULL(" + (sVitemCGSTRate.Replace("Input", "Val")) + ",0) as decimal(20, 2)) + CAST(ISNULL(" + (sVitemSGSTRate.Replace("Input", "Val")) + ",0) as decimal(20, 2)) + CAST(ISNULL(" + (sVbaseTaxableValue.Replace("Input", "Val")) + ", 0) as decimal(20, 2)) ,0) END as InvValue,", iYearId);
+                                "ELSE ISNULL(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + (sVitemCGSTRate.Replace("Input", "Val")) + ",0) as decimal(20, 2)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + (sVitemSGSTRate.Replace("Input", "Val")) + ",0) as decimal(20, 2)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + (sVbaseTaxableValue.Replace("Input", "Val")) + ", 0) as decimal(20, 2)) ,0) END as InvValue,", iYearId);
                         }
 
                         sGroupByColumns = sGroupByColumns + ",ISNULL(" + sVitemCGSTRate + ",0),ISNULL(" + sVitemSGSTRate + ",0),ISNULL(" + (sVitemCGSTRate.Replace("Input", "Val")) + ",0),ISNULL(" + (sVitemSGSTRate.Replace("Input", "Val")) + ",0)";
