@@ -219,7 +219,7 @@ namespace DradeVel.BL
                     {
                         long lProductMasterId;
                         long.TryParse(sProductMasterId, out lProductMasterId);
-                        sbGsTemp.AppendFormat(" AND bItem.Item = {0}", lProductMasterId);
+                        sbGsTemp.AppendFormat(" AND bItem.iMasterId = {0}", lProductMasterId);
                     }
                     if (!string.IsNullOrWhiteSpace(sHSNCode))
                     {

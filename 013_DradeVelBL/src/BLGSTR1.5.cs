@@ -194,7 +194,7 @@ namespace DradeVel.BL
                     {
                         long lProductMasterId;
                         long.TryParse(sProductMasterId, out lProductMasterId);
-                        SqlStrBld.AppendFormat(" AND bItem.Item = {0}", lProductMasterId);
+                        SqlStrBld.AppendFormat(" AND bItem.iMasterId = {0}", lProductMasterId);
                     }
                     if (!string.IsNullOrWhiteSpace(sHSNCode))
                     {
