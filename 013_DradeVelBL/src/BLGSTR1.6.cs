@@ -451,11 +451,11 @@ namespace DradeVel.BL
                             if (string.IsNullOrEmpty(sInValue))
                             {
                                 sb.AppendFormat("ISNULL(ABS(CAST(100 / NULLIF((+cast(SUM(" + sCTValue + ") as decimal(20, 2)) + cast(SUM(" + sRTValue + ") as decimal(20, 2))), 0) * NULLIF((+cast(SUM(" + sCTValue.Replace("Input", "Val") + ") as decimal(20, 2)) + cast(SUM(" + sRTValue.Replace("Input", "Val") + ") as decimal(20, 2))), 0) as decimal(20,2))),0) TaxableValue,", iYearID);
-                                sb.AppendFormat("CASE WHEN (ISNULL(" + sCTValue + ",0) + ISNULL(" + sRTValue + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ABS(ISNULL(" + sCTValue.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ABS(ISNULL(" + sRTValue.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + ISNULL(ABS(CAST(100 / NULLIF((+cast(SUM(" + sCTValue + ") as decimal(20, 2)) + cast(SUM(" + sRTValue + ") as decimal(20, 2))), 0) * NULLIF((+cast(SUM(" + sCTValue.Replace("Input", "Val") + ") as decimal(20, 2)) + cast(SUM(" + sRTValue.Replace("Input", "Val") + ") as decimal(20, 2))), 0) as decimal(20,2))),0) ,0)) END as InvValue,", iYearID);
+                                sb.AppendFormat("CASE WHEN ((ISNULL(" + sCTValue + ",0) + ISNULL(" + sRTValue + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ABS(ISNULL(" + sCTValue.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ABS(ISNULL(" + sRTValue.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + ISNULL(ABS(CAST(100 / NULLIF((+cast(SUM(" + sCTValue + ") as decimal(20, 2)) + cast(SUM(" + sRTValue + ") as decimal(20, 2))), 0) * NULLIF((+cast(SUM(" + sCTValue.Replace("Input", "Val") + ") as decimal(20, 2)) + cast(SUM(" + sRTValue.Replace("Input", "Val") + ") as decimal(20, 2))), 0) as decimal(20,2))),0) ,0)) END as InvValue,", iYearID);
                             }
                             else
                             {
-                                sb.AppendFormat("CASE WHEN (ISNULL(" + sCTValue + ",0) + ISNULL(" + sRTValue + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ABS(ISNULL(" + sCTValue.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ABS(ISNULL(" + sRTValue.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(" + sInValue.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0)) END as InvValue,", iYearID);
+                                sb.AppendFormat("CASE WHEN ((ISNULL(" + sCTValue + ",0) + ISNULL(" + sRTValue + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ABS(ISNULL(" + sCTValue.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ABS(ISNULL(" + sRTValue.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(" + sInValue.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0)) END as InvValue,", iYearID);
                             }
 
                             sColDataAmount = sColDataAmount + ",ISNULL(" + sCTValue + ",0),ISNULL(" + sRTValue + ",0),ISNULL(" + sCTValue.Replace("Input", "Val") + ",0),ISNULL(" + sRTValue.Replace("Input", "Val") + ",0)";
@@ -643,11 +643,11 @@ namespace DradeVel.BL
                             if (string.IsNullOrEmpty(sInValue))
                             {
                                 sb.AppendFormat("ISNULL(ABS(CAST(100 / NULLIF((+cast(SUM(" + sCTValue + ") as decimal(20, 2)) + cast(SUM(" + sRTValue + ") as decimal(20, 2))), 0) * NULLIF((+cast(ISNULL(mCurrency.fExchangeRate, 1) * SUM(" + sCTValue.Replace("Input", "Val") + ") as decimal(20, 2)) + cast(ISNULL(mCurrency.fExchangeRate, 1) * SUM(" + sRTValue.Replace("Input", "Val") + ") as decimal(20, 2))), 0) as decimal(20,2))),0) TaxableValue,", iYearID);
-                                sb.AppendFormat("CASE WHEN (ISNULL(" + sCTValue + ",0) + ISNULL(" + sRTValue + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sCTValue.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sRTValue.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + ISNULL(ABS(CAST(100 / NULLIF((+cast(SUM(" + sCTValue + ") as decimal(20, 2)) + cast(SUM(" + sRTValue + ") as decimal(20, 2))), 0) * NULLIF((+cast(ISNULL(mCurrency.fExchangeRate, 1) * SUM(" + sCTValue.Replace("Input", "Val") + ") as decimal(20, 2)) + cast(ISNULL(mCurrency.fExchangeRate, 1) * SUM(" + sRTValue.Replace("Input", "Val") + ") as decimal(20, 2))), 0) as decimal(20,2))),0) ,0)) END as InvValue,", iYearID);
+                                sb.AppendFormat("CASE WHEN ((ISNULL(" + sCTValue + ",0) + ISNULL(" + sRTValue + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sCTValue.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sRTValue.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + ISNULL(ABS(CAST(100 / NULLIF((+cast(SUM(" + sCTValue + ") as decimal(20, 2)) + cast(SUM(" + sRTValue + ") as decimal(20, 2))), 0) * NULLIF((+cast(ISNULL(mCurrency.fExchangeRate, 1) * SUM(" + sCTValue.Replace("Input", "Val") + ") as decimal(20, 2)) + cast(ISNULL(mCurrency.fExchangeRate, 1) * SUM(" + sRTValue.Replace("Input", "Val") + ") as decimal(20, 2))), 0) as decimal(20,2))),0) ,0)) END as InvValue,", iYearID);
                             }
                             else
                             {
-                                sb.AppendFormat("CASE WHEN (ISNULL(" + sCTValue + ",0) + ISNULL(" + sRTValue + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sCTValue.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sRTValue.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sInValue.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0)) END as InvValue,", iYearID);
+                                sb.AppendFormat("CASE WHEN ((ISNULL(" + sCTValue + ",0) + ISNULL(" + sRTValue + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sCTValue.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sRTValue.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sInValue.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0)) END as InvValue,", iYearID);
                             }
 
                             sColDataAmount = sColDataAmount + ",ISNULL(" + sCTValue + ",0),ISNULL(" + sRTValue + ",0),ISNULL(" + sCTValue.Replace("Input", "Val") + ",0),ISNULL(" + sRTValue.Replace("Input", "Val") + ",0)";
@@ -964,10 +964,14 @@ namespace DradeVel.BL
                 sb.AppendFormat(" LEFT JOIN vmCore_Account vAcct ON vAcct.iMasterId = tCore_Data_{0}.iCode", iYearID);
                 if (iEnableCrDrBodyFldsQuery <= 0 || lstVouchersWithGST22A.Where(x => x.ID == iVoucherType).Count() > 0)
                 {
-                    // The state join exists only when the header columns are selected.
-                    // vmCore_State still appears unconditionally in the GROUP BY.
+                    // The state join is added here when the header columns are selected.
+                    // Otherwise the caller's joins are used, and must supply vmCore_State.
                     sb.AppendFormat(" LEFT JOIN vmCore_State ON vmCore_State.iMasterId = theader.PlaceofSupply", iYearID);
                 }                                                
+                else
+                {
+                    sb.Append(" " + sTbljoin + " ");
+                }
                 sb.AppendFormat(" LEFT JOIN tCore_Data_FX_{0} mCurrency ON mCurrency.iBodyId = tCore_Data_{0}.iBodyId", iYearID);
                 #region Shipping Account
                 if (iShipAddIsASeperateMaster > 0 && !string.IsNullOrEmpty(sShipAddTableName))
@@ -1023,18 +1027,18 @@ namespace DradeVel.BL
 
                 if (iShipAddIsASeperateMaster > 0 && !string.IsNullOrEmpty(sShipAddTableName))
                 {
-                    sb.AppendFormat("bookac.GSTIN,shipAcct.GSTIN,shipAcct.sName,shipAcct.sCode,", iYearID);
+                    sb.AppendFormat("bookac.GSTIN,shipAcct.GSTIN,shipAcct.sName,shipAcct.sCode", iYearID);
                 }
                 else
                 {
-                    sb.AppendFormat("bookac.GSTIN,",iYearID);
+                    sb.AppendFormat("bookac.GSTIN",iYearID);
                 }
                                 
                 if (iEnableCrDrBodyFldsQuery <= 0 || lstVouchersWithGST22A.Where(x => x.ID == iVoucherType).Count() > 0)
                 {
                     // No trailing comma here. sColDataAmount, which always starts with a comma,
                     // follows directly.
-                    sb.AppendFormat("theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote",iYearID);
+                    sb.AppendFormat(",theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote",iYearID);
                 }
                 // A leading comma is added only when missing, so the list never starts without a
                 // separator or with a doubled one.
