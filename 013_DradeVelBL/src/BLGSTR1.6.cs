@@ -465,6 +465,7 @@ namespace DradeVel.BL
                             // With no tax mappings all tax columns are zero. The column order
                             // differs from the other branches, so readers must rely on names.
                             sb.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) IGST,CAST(ISNULL(0,0) as decimal(20,2)) CGST,CAST(ISNULL(0,0) as decimal(20,2)) SGST,CAST(ISNULL(0,0) as decimal(20,2)) IGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) CGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) SGSTRate,");
+                            sb.AppendFormat("ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0) InvValue,", iYearID);
                         }
                         // A mapped taxable value adds a TaxableValue column here. The
                         // derived-value branches above already emitted one, and the outer select
@@ -474,7 +475,7 @@ namespace DradeVel.BL
                             sb.AppendFormat("CAST(ISNULL(" + sInValue.Replace("Input", "Val") + ", 0) as decimal(20, 2)) TaxableValue,", iYearID);
                             sColDataAmount = sColDataAmount + ",ISNULL(" + sInValue.Replace("Input", "Val") + ",0)";
                         }
-                        else if (string.IsNullOrEmpty(sCTValue) && string.IsNullOrEmpty(sRTValue) && string.IsNullOrEmpty(sIRTValue) && string.IsNullOrEmpty(sInValue))
+                        else if (string.IsNullOrEmpty(sIRTValue) && (string.IsNullOrEmpty(sCTValue) || string.IsNullOrEmpty(sRTValue)))
                         {
                             sb.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue, ", iYearID);
                         }
@@ -655,13 +656,14 @@ namespace DradeVel.BL
                         else
                         {
                             sb.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) IGST,CAST(ISNULL(0,0) as decimal(20,2)) CGST,CAST(ISNULL(0,0) as decimal(20,2)) SGST,CAST(ISNULL(0,0) as decimal(20,2)) IGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) CGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) SGSTRate,", iYearID);
+                            sb.AppendFormat("ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0) InvValue,", iYearID);
                         }
                         if (!string.IsNullOrEmpty(sInValue))
                         {
                             sb.AppendFormat("CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sInValue.Replace("Input", "Val") + ", 0) as decimal(20, 2)) TaxableValue,", iYearID);
                             sColDataAmount = sColDataAmount + ",ISNULL(" + sInValue.Replace("Input", "Val") + ",0)";
                         }
-                        else if (string.IsNullOrEmpty(sCTValue) && string.IsNullOrEmpty(sRTValue) && string.IsNullOrEmpty(sIRTValue) && string.IsNullOrEmpty(sInValue))
+                        else if (string.IsNullOrEmpty(sIRTValue) && (string.IsNullOrEmpty(sCTValue) || string.IsNullOrEmpty(sRTValue)))
                         {
                             sb.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue, ", iYearID);
                         }

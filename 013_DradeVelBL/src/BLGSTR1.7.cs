@@ -355,6 +355,7 @@ namespace DradeVel.BL
                         else
                         {
                             qrySales.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) IGST,CAST(ISNULL(0,0) as decimal(20,2)) CGST,CAST(ISNULL(0,0) as decimal(20,2)) SGST,CAST(ISNULL(0,0) as decimal(20,2)) IGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) CGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) SGSTRate,");
+                            qrySales.AppendFormat("ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0) InvValue,", iYearId);
                         }
 
                         if (!string.IsNullOrEmpty(sTaxableValue))
@@ -362,7 +363,7 @@ namespace DradeVel.BL
                             qrySales.AppendFormat("CAST(ISNULL(" + sTaxableValue.Replace("Input", "Val") + ", 0) as decimal(20, 2)) TaxableValue,");
                             sGroupByColumns = sGroupByColumns + ",ISNULL(" + sTaxableValue.Replace("Input", "Val") + ",0)";
                         }
-                        else if (string.IsNullOrEmpty(sCGST) && string.IsNullOrEmpty(sSGST) && string.IsNullOrEmpty(sIGST) && string.IsNullOrEmpty(sTaxableValue))
+                        else if (string.IsNullOrEmpty(sIGST) && (string.IsNullOrEmpty(sCGST) || string.IsNullOrEmpty(sSGST)))
                         {
                             qrySales.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue, ");
                         }
@@ -540,6 +541,7 @@ namespace DradeVel.BL
                         else
                         {
                             qrySales.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) IGST,CAST(ISNULL(0,0) as decimal(20,2)) CGST,CAST(ISNULL(0,0) as decimal(20,2)) SGST,CAST(ISNULL(0,0) as decimal(20,2)) IGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) CGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) SGSTRate,");
+                            qrySales.AppendFormat("ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0) InvValue,", iYearId);
                         }
 
                         if (!string.IsNullOrEmpty(sTaxableValue))
@@ -547,7 +549,7 @@ namespace DradeVel.BL
                             qrySales.AppendFormat("CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sTaxableValue.Replace("Input", "Val") + ", 0) as decimal(20, 2)) TaxableValue,");
                             sGroupByColumns = sGroupByColumns + ",ISNULL(" + sTaxableValue.Replace("Input", "Val") + ",0)";
                         }
-                        else if (string.IsNullOrEmpty(sCGST) && string.IsNullOrEmpty(sSGST) && string.IsNullOrEmpty(sIGST) && string.IsNullOrEmpty(sTaxableValue))
+                        else if (string.IsNullOrEmpty(sIGST) && (string.IsNullOrEmpty(sCGST) || string.IsNullOrEmpty(sSGST)))
                         {
                             qrySales.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue, ");
                         }
@@ -958,6 +960,10 @@ namespace DradeVel.BL
                 {
                     qrySales.AppendFormat(" LEFT JOIN vmCore_State ON vmCore_State.iMasterId = theader.PlaceofSupply");
                 }
+                else
+                {
+                    qrySales.Append(" " + sTbljoin + " ");
+                }
 
                 if (lstSalPurReturn.Count(X => X.ID == iVoucherType) <= 0)
                 {
@@ -1023,11 +1029,11 @@ namespace DradeVel.BL
                     qrySales.AppendFormat("bookac.GSTIN,");
                 }
 
-                qrySales.Append("theader.SupplyNoteType,");
+                qrySales.Append("theader.SupplyNoteType");
 
                 if (iEnableCrDrBodyFldsQuery <= 0 || lstSalPurReturn.Count(X => X.ID == iVoucherType) > 0)
                 {
-                    qrySales.AppendFormat("theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote");
+                    qrySales.AppendFormat(",theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote");
                 }
 
                 qrySales.Append(sGroupByColumns.Trim().StartsWith(",") ? sGroupByColumns : "," + sGroupByColumns);
