@@ -157,7 +157,7 @@ namespace DradeVel.BL
                     ToMonth = Convert.ToInt32(objBLGen.GetMonthNum(arySt[1].Remove(3).ToLower()));
                     // A period starting in July 2022 or later sets iAggregateTurnover to 6. A
                     // single-month period uses August or later instead.
-                    if (FrMonth >= 7 && (ufyear >= 2022))
+                    if ((FrMonth >= 7 && ufyear == 2022) || ufyear > 2022)
                     {
                         iAggregateTurnover = 6;
                     }
@@ -166,7 +166,7 @@ namespace DradeVel.BL
                 {
                     ToMonth = DateTime.ParseExact(sDate.Remove(Math.Max(0, sDate.Length - 4)), "MMMM", System.Globalization.CultureInfo.CurrentCulture).Month;
                     FrMonth = ToMonth;
-                    if (FrMonth >= 8 && (ufyear >= 2022))
+                    if ((FrMonth >= 8 && ufyear == 2022) || ufyear > 2022)
                     {
                         iAggregateTurnover = 6;
                     }
@@ -611,10 +611,10 @@ namespace DradeVel.BL
                             }
                             else
                             {
-                                // Both dates are parsed with the current culture, and the linked
-                                // date comes back as "dd-mm-yyyy". A note dated the same day as
+                                // The note date is parsed with the current culture, and the linked
+                                // date comes back as "dd-mm-yyyy" and is parsed in that format. A note dated the same day as
                                 // its invoice passes; only an earlier date fails.
-                                if (Convert.ToDateTime(lstTemp[i].VDate) < Convert.ToDateTime(sInvDateFrCrDrNt))
+                                if (Convert.ToDateTime(lstTemp[i].VDate) < DateTime.ParseExact(sInvDateFrCrDrNt, "dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture))
                                 {
                                     bool bLogFile = FConvert.LogFile(sPath, DateTime.Now.ToString("hh:mm:ss") + " [" + lstTemp[i].VType + " : " + lstTemp[i].VNo + " (" + lstTemp[i].BusinessType + ")]  Credit/Debit note date should be after the invoice date.");
                                     iRes1 = 0;
@@ -683,11 +683,11 @@ namespace DradeVel.BL
                 DateTime dt18Mns = dtSYS.AddMonths(-18);
                 int i18Mns = dt18Mns.Month;
                 int i18Yr = dt18Mns.Year;
-                if (dtVoucher.Month > iMonth-1)
+                if (dtVoucher >= new DateTime(iYear, iMonth, 1))
                 {
                     return ret = 0;
                 }
-                else if (dtVoucher.AddMonths(-18).Month < i18Mns)
+                else if (dtVoucher.Date < dt18Mns.Date)
                 {
                     return ret = 1;
                 }
