@@ -77,7 +77,7 @@ namespace DradeVel.BL
                 {
                     // ExportType maps a null or zero flag to EXPWP and one to EXPWOP; DISTINCT
                     // folds the repeated rows from the body join.
-                    sbGetVouchers = sbGetVouchers.Append("SELECT DISTINCT CASE WHEN (ISNULL(uh.ExportTypeYH,0) = 0) THEN 'EXPWP' WHEN (ISNULL(uh.ExportTypeYH,0) = 1) THEN 'EXPWOP' ELSE '' END as FieldValue");
+                    sbGetVouchers = sbGetVouchers.Append("SELECT DISTINCT CASE WHEN (ISNULL(tbody.ExportTypeYH,0) = 0) THEN 'EXPWP' WHEN (ISNULL(tbody.ExportTypeYH,0) = 1) THEN 'EXPWOP' ELSE '' END as FieldValue");
                 }
                 else if (sColumnName == "TypeofPurchase")
                 {
