@@ -506,7 +506,7 @@ namespace DradeVel.BL
                         }
                         else
                         {
-                            strQry.AppendFormat("CASE WHEN ((ISNULL(" + strIGST + ",0) + ISNULL(" + strCGST + ",0) + ISNULL(" + strSGST + ",0)) = 0) THEN CAST(ISNULL(ABS(tCore_Data_{0}.mAmount2),0) as decimal(20, 2)) ELSE (CASE WHEN (ISNULL(" + strIGST + ",0) > 0) THEN ISNULL(ABS(CAST((ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + strIGST.Replace("Input", "Val") + ",0))) as decimal(20, 2))) + CAST((ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + strTaxable.Replace("Input", "Val") + ", 0)) as decimal(20, 2)) ,0) ELSE ISNULL(ABS(CAST((ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + strCGST.Replace("Input", "Val") + ",0))) as decimal(20, 2)) + CAST((ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + strSGST.Replace("Input", "Val") + ",0))) as decimal(20, 2))) + CAST(ISNULL(" + strTaxable.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) END) END as InvValue,", iNextYear);
+                            strQry.AppendFormat("CASE WHEN ((ISNULL(" + strIGST + ",0) + ISNULL(" + strCGST + ",0) + ISNULL(" + strSGST + ",0)) = 0) THEN CAST(ISNULL(ABS(tCore_Data_{0}.mAmount2),0) as decimal(20, 2)) ELSE (CASE WHEN (ISNULL(" + strIGST + ",0) > 0) THEN ISNULL(ABS(CAST((ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + strIGST.Replace("Input", "Val") + ",0))) as decimal(20, 2))) + CAST((ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + strTaxable.Replace("Input", "Val") + ", 0)) as decimal(20, 2)) ,0) ELSE ISNULL(ABS(CAST((ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + strCGST.Replace("Input", "Val") + ",0))) as decimal(20, 2)) + CAST((ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + strSGST.Replace("Input", "Val") + ",0))) as decimal(20, 2))) + CAST((ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + strTaxable.Replace("Input", "Val") + ", 0)) as decimal(20, 2)) ,0) END) END as InvValue,", iNextYear);
                         }
                         strQrySelect = strQrySelect + ",ISNULL(" + strIGST + ",0),ISNULL(" + strCGST + ",0),ISNULL(" + strSGST + ",0),ISNULL(" + strIGST.Replace("Input", "Val") + ",0),ISNULL(" + strCGST.Replace("Input", "Val") + ",0),ISNULL(" + strSGST.Replace("Input", "Val") + ",0)";
                     }
@@ -783,7 +783,7 @@ namespace DradeVel.BL
                 // name and place of supply in the select.
                 if (bValidateGSTIN)
                 {
-                    strQry.AppendFormat("theader.GSTIN,theader.GSTINState,theader.VendorName,vState.TIN,", iNextYear);
+                    strQry.AppendFormat("theader.GSTIN,bookac.GSTIN,theader.GSTINState,theader.VendorName,vState.TIN,", iNextYear);
                 }
                 else
                 {
