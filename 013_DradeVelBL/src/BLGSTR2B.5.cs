@@ -243,13 +243,13 @@ namespace DradeVel.BL
             sb.Append("WHEN V.sSectionName = 'B2C' AND X.iVoucherTypeID = 2070 THEN 'DN-Purchase' ");
             sb.Append("WHEN V.sSectionName = 'B2C' AND DocType = 'C' THEN 'CDNUR' ");
             sb.Append("WHEN V.sSectionName = 'Reverse Charge (UR Dealer)' THEN 'B2B' ELSE 'B2C' END) BusinessType, ");
-            sb.Append("isnull(g.iTypeofTaxpayerId, 3) as TypeofTaxpayers, X.iRevChrg, X.iITCAvbl, X.iVoucherITCAvbl FROM ");
+            sb.Append("isnull(g.iTypeofTaxpayerId, 3) as TypeofTaxpayers, X.iRevChrg, X.iITCAvbl, X.iVoucherITCAvbl, u.sDetails, u.sBarcode, u.sUnitName, u.sAltUnitName, Prod.sCategoryName, Prod.sCompanyName FROM ");
             sb.Append("( SELECT T.iMasterID, T.iBranchID,e.iBranchID as Branch, Z.isLocked, T.iLedgerID [From], Z.iVoucherTypeID, T.iBillToId, Z.partytinNo, T.eInterState, T.tDate, T.sInvoiceNo, tVoucherDate, T.sVoucherName, Customer.sName partyName,  ");
             sb.Append("T.sPartyTIN, T.sPartyAddress, T.sConsignCountry, T.sBillNo, T.tBillDate, T.sBillOfEntryNo, T.tBillOfEntryDate, T.iAssessableValue, T.iNetAmount,  multiplier, CGST1 CGST1, SGST1 SGST1, IGST1 IGST1, iCessAmount,  eRegistrationType, ");
             sb.Append("iRevChrg, iITCAvbl, iVoucherITCAvbl, TOT_CENVAT ");
             sb.Append("FROM cn_Tran_Val T WITH (NOLOCK)  ");
             sb.Append("INNER JOIN GSTVoucherTransSummarise Z ON T.iMasterID = Z.iMasterID ");
-            sb.Append("INNER JOIN (SELECT cn_Tran_Stock.iMasterID from cn_Tran_Stock where iMasterId=T.iMasterId GROUP BY iMasterId) TS ON T.iMasterID = TS.iMasterID   ");
+            sb.Append("INNER JOIN (SELECT cn_Tran_Stock.iMasterID from cn_Tran_Stock GROUP BY iMasterId) TS ON T.iMasterID = TS.iMasterID   ");
             sb.Append(" LEFT JOIN M_Ledger e WITH (NOLOCK) ON T.iBranchID = e.iLedgerID    "); 
             sb.Append(" LEFT JOIN M_Ledger Customer WITH (NOLOCK) ON T.iLedgerID = Customer.iLedgerID     ");
             sb.Append("WHERE T.iBranchID = @Branch AND T.tDate BETWEEN @FromDate AND @ToDate AND T.bCancelled = 0 AND T.iVoucherTypeID NOT IN(@PurchaseChallan, @PurchaseOrder, @SaleChallan) ) X ");
@@ -315,7 +315,7 @@ namespace DradeVel.BL
                                           FUnits = x.Field<string>("sAltUnitName"),
                                           ProductCode = x.Field<string>("sCategoryName"),
                                           ProdCategory = x.Field<string>("sCompanyName"),
-                                          IsServc = x.Field<string>("iRevChrg"),
+                                          IsServc = x.Field<Int32>("iRevChrg").ToString(),
                                       }).ToList();
 
                     if (validation.Where(y => string.IsNullOrEmpty(y.ProductCode) || string.IsNullOrEmpty(y.FUnits) || string.IsNullOrEmpty(y.ProdCategory)).Count() > 0)
@@ -387,7 +387,7 @@ namespace DradeVel.BL
                                     iRevChrg = row.Field<Int32>("iRevChrg"),
                                     iITCAvbl = row.Field<Int32>("iITCAvbl"),
                                     iVoucherITCAvbl = row.Field<Int32>("iVoucherITCAvbl"),
-                                    ProdType = row.Field<string>("iRevChrg"),
+                                    ProdType = row.Field<Int32>("iRevChrg").ToString(),
                                     FiledDate = row.Field<string>("FiledDate"),
                                     MonthYear = row.Field<string>("MonthYear"),
                                 }).ToList().GroupBy(
@@ -574,7 +574,7 @@ namespace DradeVel.BL
 
                             File.WriteAllText(pObject.Path + "rcm.json", JsonConvert.SerializeObject(ilstHeaderType));
 
-                            File.WriteAllText(pObject.Path + "rcm.json", JsonConvert.SerializeObject(ilstHeaderType2));
+                            File.WriteAllText(pObject.Path + "rcm.json", JsonConvert.SerializeObject(ilstHeaderType.Concat(ilstHeaderType2)));
 
                         }
                     }
