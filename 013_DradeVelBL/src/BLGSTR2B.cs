@@ -2924,7 +2924,7 @@ namespace DradeVel.BL
                                             if (sDate.Contains("-"))
                                             {
                                                 string[] sAmtSplit = sDate.Trim().Split('-');
-                                                imonth3 = Convert.ToInt32(_BLGen.GetMonthNum(sAmtSplit[1].Remove(3).ToLower()));
+                                                imonth3 = Convert.ToInt32(_BLGen.GetMonthNum(sAmtSplit[Math.Max(0, sAmtSplit.Length - 2)].Remove(3).ToLower()));
                                             }
                                             else
                                             {
@@ -2962,7 +2962,7 @@ namespace DradeVel.BL
                                         {
                                             mydataFocusReco = mydataFocusReco.Concat(objG2BITC2.FocusData).ToList();
                                         }
-                                        if (objG2BITC2.NotAvailableAcctsData != null && objG2BITC2.NotAvailableAcctsData.Count > 0)
+                                        if (objG2BITC2.NotAvailableAcctsData != null)
                                         {
                                             mdlReco.NotAvailableAcctsData = objG2BITC2.NotAvailableAcctsData.Distinct().ToList();
                                         }
