@@ -37,11 +37,11 @@ namespace DradeVel.BL
                 // Set Column Value
                 if (crts.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty(crts.Where(x => x.sParameterName == "crt").ToList<GSTFieldsMapping>()[0].sColumn))
+                    if (crts.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(crts.Where(x => x.sParameterName == "crt").ToList<GSTFieldsMapping>()[0].sColumn))
                     {
                         CGST = crts.Where(x => x.sParameterName == "crt").ToList<GSTFieldsMapping>()[0].sTableName + iYearId + "." + crts.Where(x => x.sParameterName == "crt").ToList<GSTFieldsMapping>()[0].sColumn;
                     }
-                    if (!string.IsNullOrEmpty(crts.Where(x => x.sParameterName == "srt").ToList<GSTFieldsMapping>()[0].sColumn))
+                    if (crts.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(crts.Where(x => x.sParameterName == "srt").ToList<GSTFieldsMapping>()[0].sColumn))
                     {
                         SGST = crts.Where(x => x.sParameterName == "srt").ToList<GSTFieldsMapping>()[0].sTableName + iYearId + "." + crts.Where(x => x.sParameterName == "srt").ToList<GSTFieldsMapping>()[0].sColumn;
                     }
@@ -295,6 +295,10 @@ namespace DradeVel.BL
                     {
                         sb.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue ");
                     }
+                    else
+                    {
+                        sb.Remove(sb.Length - 1, 1);
+                    }
                     ugrpBy += ",mCurrency.fExchangeRate";
                 }
                 else
@@ -395,6 +399,10 @@ namespace DradeVel.BL
                     else if (string.IsNullOrEmpty(CGST) && string.IsNullOrEmpty(SGST) && string.IsNullOrEmpty(IGST) && string.IsNullOrEmpty(TaxableValue))
                     {
                         sb.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue ");
+                    }
+                    else
+                    {
+                        sb.Remove(sb.Length - 1, 1);
                     }
                     ugrpBy += ",mCurrency.fExchangeRate";
                 }
