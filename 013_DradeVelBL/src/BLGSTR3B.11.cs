@@ -343,11 +343,11 @@ namespace DradeVel.BL
                             {
                                 // If Taxable Values Is Not Present, Calculate From Tax, Item GST Rate And Tax Amt
                                 sb.AppendFormat("ISNULL(ABS(CAST(100 / NULLIF((+cast(SUM(" + sCGSTName + ") as decimal(20, 2)) + cast(SUM(" + sSGSTName + ") as decimal(20, 2))), 0) * NULLIF((+cast(SUM(" + sCGSTName.Replace("Input", "Val") + ") as decimal(20, 2)) + cast(SUM(" + sSGSTName.Replace("Input", "Val") + ") as decimal(20, 2))), 0) as decimal(20,2))),0) TaxableValue,");
-                                sb.AppendFormat("CASE WHEN (ISNULL(" + sCGSTName + ",0) + ISNULL(" + sSGSTName + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ABS(ISNULL(" + sCGSTName.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ABS(ISNULL(" + sSGSTName.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + ISNULL(ABS(CAST(100 / NULLIF((+cast(SUM(" + sCGSTName + ") as decimal(20, 2)) + cast(SUM(" + sSGSTName + ") as decimal(20, 2))), 0) * NULLIF((+cast(SUM(" + sCGSTName.Replace("Input", "Val") + ") as decimal(20, 2)) + cast(SUM(" + sSGSTName.Replace("Input", "Val") + ") as decimal(20, 2))), 0) as decimal(20,2))),0) ,0)) END as InvValue,", iYearId);
+                                sb.AppendFormat("CASE WHEN ((ISNULL(" + sCGSTName + ",0) + ISNULL(" + sSGSTName + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ABS(ISNULL(" + sCGSTName.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ABS(ISNULL(" + sSGSTName.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + ISNULL(ABS(CAST(100 / NULLIF((+cast(SUM(" + sCGSTName + ") as decimal(20, 2)) + cast(SUM(" + sSGSTName + ") as decimal(20, 2))), 0) * NULLIF((+cast(SUM(" + sCGSTName.Replace("Input", "Val") + ") as decimal(20, 2)) + cast(SUM(" + sSGSTName.Replace("Input", "Val") + ") as decimal(20, 2))), 0) as decimal(20,2))),0) ,0)) END as InvValue,", iYearId);
                             }
                             else
                             {
-                                sb.AppendFormat("CASE WHEN (ISNULL(" + sCGSTName + ",0) + ISNULL(" + sSGSTName + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ABS(ISNULL(" + sCGSTName.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ABS(ISNULL(" + sSGSTName.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(" + sColGroupBy.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0)) END as InvValue,", iYearId);
+                                sb.AppendFormat("CASE WHEN ((ISNULL(" + sCGSTName + ",0) + ISNULL(" + sSGSTName + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ABS(ISNULL(" + sCGSTName.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ABS(ISNULL(" + sSGSTName.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(" + sColGroupBy.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0)) END as InvValue,", iYearId);
                             }
                             sJoin = sJoin + ",ISNULL(" + sCGSTName + ",0),ISNULL(" + sSGSTName + ",0),ISNULL(" + sCGSTName.Replace("Input", "Val") + ",0),ISNULL(" + sSGSTName.Replace("Input", "Val") + ",0)";
                         }
@@ -446,11 +446,11 @@ namespace DradeVel.BL
                             {
                                 // If Taxable Values Is Not Present, Calculate From Tax, Item GST Rate And Tax Amt
                                 sb.AppendFormat("ISNULL(ABS(CAST(100 / NULLIF((+cast(SUM(" + sCGSTName + ") as decimal(20, 2)) + cast(SUM(" + sSGSTName + ") as decimal(20, 2))), 0) * NULLIF((+cast(ISNULL(mCurrency.fExchangeRate, 1) * SUM(" + sCGSTName.Replace("Input", "Val") + ") as decimal(20, 2)) + cast(ISNULL(mCurrency.fExchangeRate, 1) * SUM(" + sSGSTName.Replace("Input", "Val") + ") as decimal(20, 2))), 0) as decimal(20,2))),0) TaxableValue,");
-                                sb.AppendFormat("CASE WHEN (ISNULL(" + sCGSTName + ",0) + ISNULL(" + sSGSTName + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sCGSTName.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sSGSTName.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + ISNULL(ABS(CAST(100 / NULLIF((+cast(SUM(" + sCGSTName + ") as decimal(20, 2)) + cast(SUM(" + sSGSTName + ") as decimal(20, 2))), 0) * NULLIF((+cast(ISNULL(mCurrency.fExchangeRate, 1) * SUM(" + sCGSTName.Replace("Input", "Val") + ") as decimal(20, 2)) + cast(ISNULL(mCurrency.fExchangeRate, 1) * SUM(" + sSGSTName.Replace("Input", "Val") + ") as decimal(20, 2))), 0) as decimal(20,2))),0) ,0)) END as InvValue,", iYearId);
+                                sb.AppendFormat("CASE WHEN ((ISNULL(" + sCGSTName + ",0) + ISNULL(" + sSGSTName + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sCGSTName.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sSGSTName.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + ISNULL(ABS(CAST(100 / NULLIF((+cast(SUM(" + sCGSTName + ") as decimal(20, 2)) + cast(SUM(" + sSGSTName + ") as decimal(20, 2))), 0) * NULLIF((+cast(ISNULL(mCurrency.fExchangeRate, 1) * SUM(" + sCGSTName.Replace("Input", "Val") + ") as decimal(20, 2)) + cast(ISNULL(mCurrency.fExchangeRate, 1) * SUM(" + sSGSTName.Replace("Input", "Val") + ") as decimal(20, 2))), 0) as decimal(20,2))),0) ,0)) END as InvValue,", iYearId);
                             }
                             else
                             {
-                                sb.AppendFormat("CASE WHEN (ISNULL(" + sCGSTName + ",0) + ISNULL(" + sSGSTName + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sCGSTName.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sSGSTName.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sColGroupBy.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0)) END as InvValue,", iYearId);
+                                sb.AppendFormat("CASE WHEN ((ISNULL(" + sCGSTName + ",0) + ISNULL(" + sSGSTName + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sCGSTName.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sSGSTName.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sColGroupBy.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0)) END as InvValue,", iYearId);
                             }
                             sJoin = sJoin + ",ISNULL(" + sCGSTName + ",0),ISNULL(" + sSGSTName + ",0),ISNULL(" + sCGSTName.Replace("Input", "Val") + ",0),ISNULL(" + sSGSTName.Replace("Input", "Val") + ",0)";
                         }
@@ -631,7 +631,7 @@ namespace DradeVel.BL
                 {
                     sb.AppendFormat(sColumns.Substring(0) + ",");
                 }
-                else
+                else if (iEnableCrDrBodyFldsQuery <= 0 || lstIDName.Where(x => x.ID == iVoucherType).Count() > 0)
                 {
                     sb.AppendFormat(",");
                 }
@@ -737,7 +737,7 @@ namespace DradeVel.BL
                 sb.AppendFormat(" JOIN tCore_Refrn_{0} refrn ON refrn.iBodyId = tCore_Data_{0}.iBodyId", iYearId);
                 sb.AppendFormat(" WHERE {0} AND tCore_Header_{1}.iVoucherType = {2}", sSEDate, iYearId, iVoucherType);
                 sb.AppendFormat(" AND tCore_Data_{0}.iAuthStatus = 1 AND tCore_Header_{0}.bVersion = 0 AND tCore_Header_{0}.bSuspended = 0", iYearId);
-                sb.AppendFormat(" GROUP BY tCore_Header_0.iHeaderId");
+                sb.AppendFormat(" GROUP BY tCore_Header_{0}.iHeaderId", iYearId);
                 sb.AppendFormat(" )y  on y.iHeaderId = x.iHeaderId");
                 sb.AppendFormat(" GROUP BY x.iHeaderId,iNoPaymentDays,iPrevMonthNoPaymentDays,VName,VType,InvNo,InvDate,iDate,PurNetAmount,ITCEligible,FiledDate,PlaceofSupply");
                 sb.AppendFormat(" )u LEFT JOIN (");

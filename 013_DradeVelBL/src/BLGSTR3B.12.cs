@@ -776,12 +776,13 @@ namespace DradeVel.BL
         }
         // sColumns is appended raw and must be valid select-list SQL without a trailing comma. The
         // comma added here separates it from BusinessType, and with no extra columns it still
-        // separates Cess from BusinessType.
+        // separates Cess from BusinessType. In body-field mode for a type outside lst no Cess
+        // column was added, and the list already ends with a comma.
         if (!string.IsNullOrEmpty(sColumns.Trim()))
         {
           sb.AppendFormat((sColumns.Substring(0)) + ",");
         }
-        else
+        else if (iEnableCrDrBodyFldsQuery <= 0 || lst.Where(x => x.ID.Equals(iVoucherType)).Count() > 0)
         {
           sb.AppendFormat(",");
         }

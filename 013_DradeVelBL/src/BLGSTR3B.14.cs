@@ -759,10 +759,11 @@ namespace DradeVel.BL
                     sColumnName = sColumnName + ",ISNULL(tbody.irt, 0),ISNULL(tbody.crt, 0),ISNULL(tbody.srt, 0),ISNULL(tbody.csrt, 0)";
                 }
                 // Caller columns are appended verbatim, followed by a comma. When none are given,
-                // the lone comma still separates the Cess column from BusinessType.
+                // the lone comma still separates the Cess column from BusinessType. The body-fields
+                // query for a non-product voucher adds no Cess column, so no comma is needed there.
                 if (!string.IsNullOrEmpty(sColumns.Trim()))
                 { sbBuild.AppendFormat(sColumns.Substring(0) + ","); }
-                else
+                else if (iEnableCrDrBodyFldsQuery <= 0 || lstVoucherNames.Where(x => x.ID == iVoucherType).Count() > 0)
                 { sbBuild.AppendFormat(",", companyDateId); }
                 // Business type 0 is B2B, 1 is B2C and 2 is EXP. Anything else, including values
                 // above 2, is IMP.

@@ -1068,10 +1068,11 @@ namespace DradeVel.BL
                 {
                     sbAllInvoices.AppendFormat("" + sColumns.Substring(0) + ",", System.Array.Empty<object>());
                 }
-                else
+                else if (iEnableCrDrBodyFldsQuery <= 0 || lstVTypes.Where(x => x.ID == iVoucherType).Count() > 0)
                 {
                     // This comma is appended even when sColumns is blank, because the BusinessType
-                    // column always follows.
+                    // column always follows. The body-fields query for other voucher types adds no
+                    // Cess column, and the list already ends with a comma there.
                     sbAllInvoices.AppendFormat(",", System.Array.Empty<object>());
                 }
 

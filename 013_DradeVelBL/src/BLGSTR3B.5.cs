@@ -622,7 +622,7 @@ namespace DradeVel.BL
                 {
                     sbPurRetDebitNotes.AppendFormat(sColumns.Substring(0) + ",");
                 }
-                else
+                else if (iEnableCrDrBodyFldsQuery <= 0 || lstVTypes.Where(x => x.ID == iVoucherType).Count() > 0)
                 {
                     sbPurRetDebitNotes.AppendFormat(",");
                 }

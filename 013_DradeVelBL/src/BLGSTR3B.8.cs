@@ -604,7 +604,7 @@ namespace DradeVel.BL
                 {
                     sbErp.AppendFormat(sColumns.Substring(0) + ",");
                 }
-                else
+                else if (iEnableCrDrBodyFldsQuery <= 0 || plstCRDRType.Where(x => x.ID == iVoucherType).Count() > 0)
                 {
                     sbErp.AppendFormat(",");
                 }
