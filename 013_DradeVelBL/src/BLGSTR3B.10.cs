@@ -536,7 +536,14 @@ namespace DradeVel.BL
                     sb.AppendFormat(" AND (DATEDIFF(DAY, dbo.IntToDate(tCore_Header_{0}.iDate), dbo.IntToDate({1})) > 180)", iYearId, iMonthEndDate);
                 }
                 sb.Append(" AND (ISNULL(tbody.TypeofPurchase, 0) IN (3,4,5))");
-                sb.Append(" AND (ISNULL(theader.ITCEligible, 0) IN (3,4))");
+                if (objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sErrMsg))
+                {
+                    sb.Append(" AND (ISNULL(theader.ITCEligible, 0) IN (3,4))");
+                }
+                else
+                {
+                    sb.Append(" AND 1 = 0");
+                }
                 sb.AppendFormat(" AND tCore_Data_{0}.iAuthStatus = 1 AND tCore_Header_{0}.bVersion = 0 AND tCore_Header_{0}.bSuspended = 0", iYearId);
                 sb.AppendFormat(" AND (ISNULL(vAcct.iTreeId, 0) = 0) AND (ISNULL(vmCore_Product.iTreeId, 0) = 0) AND (ISNULL(bookac.iTreeId, 0) = 0)");
                 sb.AppendFormat(" " + sCustFilterQry);

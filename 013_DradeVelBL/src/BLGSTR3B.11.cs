@@ -688,7 +688,14 @@ namespace DradeVel.BL
                     sb.AppendFormat(" AND (DATEDIFF(DAY, dbo.IntToDate(tCore_Header_{0}.iDate), dbo.IntToDate({1})) > 180)", iYearId, iMonthEndDate);
                 }
                 sb.Append(" AND (ISNULL(tbody.TypeofPurchase, 0) IN (3,4,5))");
-                sb.Append(" AND (ISNULL(theader.ITCEligible, 0) IN (3,4))");
+                if (objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sError))
+                {
+                    sb.Append(" AND (ISNULL(theader.ITCEligible, 0) IN (3,4))");
+                }
+                else
+                {
+                    sb.Append(" AND 1 = 0");
+                }
                 sb.AppendFormat(" AND tCore_Data_{0}.iAuthStatus = 1 AND tCore_Header_{0}.bVersion = 0 AND tCore_Header_{0}.bSuspended = 0", iYearId);
                 //  Debit Note Qty = Negative , added iType = 0 Condition - To avoid ref. before Newlly added body.
                 sb.AppendFormat(" AND (tCore_Data_{0}.iType = 0)", iYearId);

@@ -476,6 +476,7 @@ namespace DradeVel.BL
               // With no rate mapping at all, all six tax columns are 0. TaxableValue then comes
               // only from a mapped taxable value or the zero fallback below.
               sb.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) IGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) IGST,CAST(ISNULL(0,0) as decimal(20,2)) CGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) CGST,CAST(ISNULL(0,0) as decimal(20,2)) SGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) SGST,", sYear);
+              sb.AppendFormat("ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0) InvValue,", sYear);
             }
             // A mapped taxable value adds a TaxableValue column on top of any rebuilt one. The
             // last branch emits one only when nothing at all is mapped, so a TaxableValue column
@@ -587,6 +588,7 @@ namespace DradeVel.BL
             else
             {
               sb.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) IGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) IGST,CAST(ISNULL(0,0) as decimal(20,2)) CGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) CGST,CAST(ISNULL(0,0) as decimal(20,2)) SGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) SGST,", sYear);
+              sb.AppendFormat("ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0) InvValue,", sYear);
             }
             if (!string.IsNullOrEmpty(sTaxilVal))
             {
@@ -847,8 +849,16 @@ namespace DradeVel.BL
         // TypeofPurchase 3, 4 and 5 are the 'Taxable Supply(T4)', 'CC Non Business' and 'CC Exempt
         // Supply' labels used above. A NULL value counts as 0 and is excluded.
         sb.Append(" AND (ISNULL(tbody.TypeofPurchase, 0) IN (3,4,5))");
-        // Only ITCEligible 3 or 4 pass. A NULL value counts as 0 and is excluded.
-        sb.Append(" AND (ISNULL(theader.ITCEligible, 0) IN (3,4))");
+        // Only ITCEligible 3 or 4 pass. A NULL value counts as 0 and is excluded, and so is every
+        // line of a voucher type whose header has no ITCEligible field.
+        if (objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref strErr))
+        {
+          sb.Append(" AND (ISNULL(theader.ITCEligible, 0) IN (3,4))");
+        }
+        else
+        {
+          sb.Append(" AND 1 = 0");
+        }
         sb.AppendFormat(" AND tCore_Data_{0}.iAuthStatus = 1 AND tCore_Header_{0}.bVersion = 0 AND tCore_Header_{0}.bSuspended = 0", sYear);
         // iType = 0 limits the rows to one kind of line, so other line kinds on the same voucher
         // are not added in.

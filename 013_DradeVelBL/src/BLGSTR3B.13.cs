@@ -59,7 +59,15 @@ namespace DradeVel.BL
                     // excluded.
                     sbQuery.AppendFormat(" AND (DATEDIFF(DAY, dbo.IntToDate(tCore_Header_{0}.iDate), dbo.IntToDate({1})) > 180)", iYearId, iMonthEndDate);
                 }
-                sbQuery.Append(" AND (ISNULL(theader.ITCEligible, 0) IN (3,4))");
+                // A voucher type whose header has no ITCEligible field has no line marked 3 or 4.
+                if (objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sError))
+                {
+                    sbQuery.Append(" AND (ISNULL(theader.ITCEligible, 0) IN (3,4))");
+                }
+                else
+                {
+                    sbQuery.Append(" AND 1 = 0");
+                }
                 sbQuery.AppendFormat(" AND tCore_Data_{0}.iAuthStatus = 1 AND tCore_Header_{0}.bVersion = 0 AND tCore_Header_{0}.bSuspended = 0", iYearId);
                 sbQuery.Append(")pur on pur.AdjustedRef = pmt.AdjustedRef");
 

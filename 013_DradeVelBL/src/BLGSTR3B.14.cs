@@ -447,6 +447,7 @@ namespace DradeVel.BL
                             // With no tax columns mapped, all six rate and amount columns are
                             // zero. TaxableValue then comes from 335.
                             sbBuild.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) IGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) IGST,CAST(ISNULL(0,0) as decimal(20,2)) CGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) CGST,CAST(ISNULL(0,0) as decimal(20,2)) SGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) SGST,", companyDateId);
+                            sbBuild.AppendFormat("ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0) InvValue,", companyDateId);
                         }
                         // A mapped taxable column always adds its own TaxableValue column here.
                         if (!string.IsNullOrEmpty(sColTaxableValue))
@@ -554,6 +555,7 @@ namespace DradeVel.BL
                         else
                         {
                             sbBuild.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) IGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) IGST,CAST(ISNULL(0,0) as decimal(20,2)) CGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) CGST,CAST(ISNULL(0,0) as decimal(20,2)) SGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) SGST,", companyDateId);
+                            sbBuild.AppendFormat("ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0) InvValue,", companyDateId);
                         }
                         if (!string.IsNullOrEmpty(sColTaxableValue))
                         {

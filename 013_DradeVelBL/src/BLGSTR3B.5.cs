@@ -354,6 +354,7 @@ namespace DradeVel.BL
                         {
                             sbPurRetDebitNotes.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) IGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) IGST,CAST(ISNULL(0,0) as decimal(20,2)) CGSTRate,"
                                 + "CAST(ISNULL(0,0) as decimal(20,2)) CGST,CAST(ISNULL(0,0) as decimal(20,2)) SGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) SGST,",iYearID);
+                            sbPurRetDebitNotes.AppendFormat("ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0) InvValue,",iYearID);
                         }
                         if (!string.IsNullOrEmpty(sTaxableValue))
                         {
@@ -449,6 +450,7 @@ namespace DradeVel.BL
                         else
                         {
                             sbPurRetDebitNotes.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) IGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) IGST,CAST(ISNULL(0,0) as decimal(20,2)) CGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) CGST,CAST(ISNULL(0,0) as decimal(20,2)) SGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) SGST,",iYearID);
+                            sbPurRetDebitNotes.AppendFormat("ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0) InvValue,",iYearID);
                         }
                         if (!string.IsNullOrEmpty(sTaxableValue))
                         {
