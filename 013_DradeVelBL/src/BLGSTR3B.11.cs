@@ -724,17 +724,17 @@ namespace DradeVel.BL
                 }
                 sb.AppendFormat(",bookac.sCode,vAcct.sName,bookac.iAccountType,bookac.TypeofTaxpayers,vmCore_Product.sName,vmCore_Product.sCode,vmCore_Product.iProductType,vmCore_Product.ProductCategory,vmCore_Product.HSNSAC,vmCore_Product.iDefaultBaseUnitName,");
                 
-                sb.AppendFormat(" bookac.BusinessTypes,bookac.GSTStateName,vAcctState.TIN,vState.TIN,");
+                sb.AppendFormat(" bookac.BusinessTypes,bookac.GSTStateName,vAcctState.TIN");
 
                 if (iEnableCrDrBodyFldsQuery <= 0 || lstIDName.Where(x => x.ID == iVoucherType).Count() > 0)
                 {
                     if (bValidateGSTIN)
                     {
-                        sb.AppendFormat("theader.inum,theader.idt,theader.val,theader.GSTINState,theader.ReasonForIssuingNote");
+                        sb.AppendFormat(",vState.TIN,theader.inum,theader.idt,theader.val,theader.GSTINState,theader.ReasonForIssuingNote");
                     }
                     else
                     {
-                        sb.AppendFormat("theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote");
+                        sb.AppendFormat(",vState.TIN,theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote");
                     }
                 }
                 sb.AppendFormat(")x JOIN (");

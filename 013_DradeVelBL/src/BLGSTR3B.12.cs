@@ -893,18 +893,18 @@ namespace DradeVel.BL
           sb.AppendFormat(",bookac.sName,bookac.GSTIN");
         }
         sb.AppendFormat(",bookac.sCode,vAcct.sName,bookac.iAccountType,bookac.TypeofTaxpayers,vmCore_Product.sName,vmCore_Product.sCode,vmCore_Product.iProductType,vmCore_Product.ProductCategory,vmCore_Product.HSNSAC,vmCore_Product.iDefaultBaseUnitName,");
-        sb.AppendFormat(" bookac.BusinessTypes,bookac.GSTStateName,vAcctState.TIN,vState.TIN,");
+        sb.AppendFormat(" bookac.BusinessTypes,bookac.GSTStateName,vAcctState.TIN");
         // These grouped header fields exist only when the adjusted-invoice columns were selected
         // under the same condition.
         if (iEnableCrDrBodyFldsQuery <= 0 || lst.Where(x => x.ID.Equals(iVoucherType)).Count() > 0)
         {
           if (bValidateGSTIN == true)
           {
-            sb.AppendFormat("theader.inum,theader.idt,theader.val,theader.GSTINState,theader.ReasonForIssuingNote");
+            sb.AppendFormat(",vState.TIN,theader.inum,theader.idt,theader.val,theader.GSTINState,theader.ReasonForIssuingNote");
           }
           else
           {
-            sb.AppendFormat("theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote");
+            sb.AppendFormat(",vState.TIN,theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote");
           }
         }
         // y lists every reference of each voucher in the period. Joining x to it on iHeaderId

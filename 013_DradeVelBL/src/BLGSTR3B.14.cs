@@ -260,6 +260,7 @@ namespace DradeVel.BL
                     // instead of the account master. ValidGSTIN is then simply whether a GSTIN is
                     // present.
                     sbBuild.AppendFormat("1 ValidateGSTIN,theader.VendorName CustomerVendor,bookac.sCode CustomerVendorCode,vAcct.sName SalesPurAccount,ISNULL(theader.GSTIN,'') GSTIN,CASE WHEN (ISNULL(theader.GSTIN, '') <> '') THEN 1 ELSE 0 END as ValidGSTIN,", companyDateId);
+                    sbBuild.Append("'' ShippingTagName,'' ShippingTagCode,");
                 }
                 else
                 {
@@ -873,7 +874,7 @@ namespace DradeVel.BL
                 // These master fields are read outside aggregates in the select and CASE columns
                 // above, so each one has to stay in the GROUP BY.
                 sbBuild.AppendFormat(",bookac.sCode,vAcct.sName,bookac.iAccountType,bookac.TypeofTaxpayers,vmCore_Product.sName,vmCore_Product.sCode,vmCore_Product.iProductType,vmCore_Product.ProductCategory,vmCore_Product.HSNSAC,vmCore_Product.iDefaultBaseUnitName,", companyDateId);
-                sbBuild.AppendFormat(" bookac.BusinessTypes,bookac.GSTStateName,vAcctState.TIN,vState.TIN,", companyDateId);
+                sbBuild.AppendFormat(" bookac.BusinessTypes,bookac.GSTStateName,vAcctState.TIN", companyDateId);
                 if (iEnableCrDrBodyFldsQuery > 0 && !(lstVoucherNames.Where(x => x.ID == iVoucherType).Count() > 0))
                 { }
                 else
@@ -882,11 +883,11 @@ namespace DradeVel.BL
                     {
                         // These header fields have to match the state source used at 232 and the
                         // join at 599.
-                        sbBuild.AppendFormat("theader.inum,theader.idt,theader.val,theader.GSTINState,theader.ReasonForIssuingNote");
+                        sbBuild.AppendFormat(",vState.TIN,theader.inum,theader.idt,theader.val,theader.GSTINState,theader.ReasonForIssuingNote");
                     }
                     else
                     {
-                        sbBuild.AppendFormat("theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote");
+                        sbBuild.AppendFormat(",vState.TIN,theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote");
                     }
                 }
                 sbBuild.AppendFormat(" )a ");

@@ -715,7 +715,7 @@ namespace DradeVel.BL
                     }
                 }
                 sbPurRetDebitNotes.AppendFormat(",bookac.sCode,vAcct.sName,bookac.iAccountType,bookac.TypeofTaxpayers,vmCore_Product.sName,vmCore_Product.sCode,vmCore_Product.iProductType,vmCore_Product.ProductCategory,vmCore_Product.HSNSAC,vmCore_Product.iDefaultBaseUnitName,",iYearID);
-                sbPurRetDebitNotes.AppendFormat(" bookac.BusinessTypes,bookac.GSTStateName,vAcctState.TIN,vState.TIN,", iYearID);
+                sbPurRetDebitNotes.AppendFormat(" bookac.BusinessTypes,bookac.GSTStateName,vAcctState.TIN", iYearID);
                 if (iEnableCrDrBodyFldsQuery > 0 && !(lstVTypes.Where(x => x.ID == iVoucherType).Count() > 0))
                 {
                 }//end of reg journal vType
@@ -723,11 +723,11 @@ namespace DradeVel.BL
                 {
                     if (bValidateGSTIN)
                     {
-                        sbPurRetDebitNotes.AppendFormat("theader.inum,theader.idt,theader.val,theader.GSTINState,theader.ReasonForIssuingNote");
+                        sbPurRetDebitNotes.AppendFormat(",vState.TIN,theader.inum,theader.idt,theader.val,theader.GSTINState,theader.ReasonForIssuingNote");
                     }
                     else
                     {
-                        sbPurRetDebitNotes.AppendFormat("theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote");
+                        sbPurRetDebitNotes.AppendFormat(",vState.TIN,theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote");
                     }
                 }
                 sbPurRetDebitNotes.AppendFormat(" )a ");

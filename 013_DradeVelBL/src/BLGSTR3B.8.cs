@@ -680,16 +680,16 @@ namespace DradeVel.BL
                     sbErp.AppendFormat(",bookac.sName,bookac.GSTIN");
                 }
                 sbErp.AppendFormat(",bookac.sCode,vAcct.sName,bookac.iAccountType,bookac.TypeofTaxpayers,vmCore_Product.sName,vmCore_Product.sCode,vmCore_Product.iProductType,vmCore_Product.ProductCategory,vmCore_Product.HSNSAC,vmCore_Product.iDefaultBaseUnitName,");
-                sbErp.AppendFormat(@" bookac.BusinessTypes,bookac.GSTStateName,vAcctState.TIN,vState.TIN,");
+                sbErp.AppendFormat(@" bookac.BusinessTypes,bookac.GSTStateName,vAcctState.TIN");
                 if (iEnableCrDrBodyFldsQuery <= 0 || plstCRDRType.Where(x => x.ID == iVoucherType).Count() > 0)
                 {
                     if (bValidateGSTIN)
                     {
-                        sbErp.AppendFormat("theader.inum,theader.idt,theader.val,theader.GSTINState,theader.ReasonForIssuingNote");
+                        sbErp.AppendFormat(",vState.TIN,theader.inum,theader.idt,theader.val,theader.GSTINState,theader.ReasonForIssuingNote");
                     }
                     else
                     {
-                        sbErp.AppendFormat("theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote");
+                        sbErp.AppendFormat(",vState.TIN,theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote");
                     }
                 }
 
