@@ -301,8 +301,9 @@ namespace DradeVel.BL
                 sbAllInvoices.AppendFormat("'" + (sBType ?? string.Empty).Replace("'", "''") + "' Document,a.AdjInvNo,a.AdjInvDate,a.ValidAdjInvNo,a.AdjInvValue,a.VType,a.GSTIN,a.ValidGSTIN,a.NatureofDocument,a.VName,"                                           
                                            );
                 // The outer query names the shipping columns only under the same condition that
-                // adds them to the inner query. The two conditions must stay identical.
-                if (iShipAddIsASeperateMaster>0 && !string.IsNullOrEmpty(sShipAddIsASeperateMasterTableName))
+                // adds them to the inner query, including GSTIN validation being off. The two
+                // conditions must stay equivalent.
+                if (!bValidateGSTIN && iShipAddIsASeperateMaster>0 && !string.IsNullOrEmpty(sShipAddIsASeperateMasterTableName))
                 {
                     sbAllInvoices.AppendFormat("a.ShippingTagName,a.ShippingTagCode,"
                                                 , iYearID);
@@ -601,6 +602,7 @@ namespace DradeVel.BL
                             // No tax mapping at all: every tax column is 0. The taxable value is
                             // then set to 0 below.
                             sbAllInvoices.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) IGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) IGST,CAST(ISNULL(0,0) as decimal(20,2)) CGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) CGST,CAST(ISNULL(0,0) as decimal(20,2)) SGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) SGST,", iYearID);
+                            sbAllInvoices.AppendFormat("ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0) InvValue,", iYearID);
                         }
 
                         // A mapped taxable value is emitted after the branch above. Each path must
@@ -728,6 +730,7 @@ namespace DradeVel.BL
                         else
                         {
                             sbAllInvoices.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) IGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) IGST,CAST(ISNULL(0,0) as decimal(20,2)) CGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) CGST,CAST(ISNULL(0,0) as decimal(20,2)) SGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) SGST,", iYearID);
+                            sbAllInvoices.AppendFormat("ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0) InvValue,", iYearID);
                         }
 
                         if (!string.IsNullOrEmpty(sTaxableValue))
@@ -1257,12 +1260,12 @@ namespace DradeVel.BL
 
                 sbAllInvoices.AppendFormat(",bookac.sCode,vAcct.sName,bookac.iAccountType,bookac.TypeofTaxpayers,vmCore_Product.sName,vmCore_Product.sCode,vmCore_Product.iProductType,vmCore_Product.ProductCategory,vmCore_Product.HSNSAC,vmCore_Product.iDefaultBaseUnitName,"
                                             );
-                sbAllInvoices.AppendFormat(" bookac.BusinessTypes,bookac.GSTStateName,vAcctState.TIN,vState.TIN,"
+                sbAllInvoices.AppendFormat(" bookac.BusinessTypes,bookac.GSTStateName,vAcctState.TIN,"
                                             );
 
                 // This column is not preceded by a comma. The comma at the end of the previous
                 // line must stay.
-                sbAllInvoices.Append("theader.SupplyNoteType,");
+                sbAllInvoices.Append("theader.SupplyNoteType");
 
                 if (iEnableCrDrBodyFldsQuery > 0 && (lstVTypes.Where(x => x.ID == iVoucherType).Count() <= 0))     //For Credit & Debit Note
                 {
@@ -1274,11 +1277,11 @@ namespace DradeVel.BL
                     // either GSTINState or PlaceofSupply.
                     if (bValidateGSTIN)
                     {
-                        sbAllInvoices.AppendFormat("theader.inum,theader.idt,theader.val,theader.GSTINState,theader.ReasonForIssuingNote");
+                        sbAllInvoices.AppendFormat(",vState.TIN,theader.inum,theader.idt,theader.val,theader.GSTINState,theader.ReasonForIssuingNote");
                     }
                     else
                     {
-                        sbAllInvoices.AppendFormat("theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote");
+                        sbAllInvoices.AppendFormat(",vState.TIN,theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote");
                     }
                 }
 
