@@ -92,10 +92,10 @@ namespace DradeVel.BL
                     {
                         var listCGST = listCRT.Where(x => x.sParameterName == "crt").ToList();
                         var listSGST = listCRT.Where(x => x.sParameterName == "srt").ToList();
-                        if (!string.IsNullOrEmpty(listCGST[0].sColumn))
+                        if (listCGST.Count > 0 && !string.IsNullOrEmpty(listCGST[0].sColumn))
                             sCGSTName = listCGST[0].sTableName + iYearId.ToString() +
                                    "." + listCGST[0].sColumn;
-                        if (!string.IsNullOrEmpty(listSGST[0].sColumn))
+                        if (listSGST.Count > 0 && !string.IsNullOrEmpty(listSGST[0].sColumn))
                             sSGSTName = listSGST[0].sTableName + iYearId.ToString() +
                                    "." + listSGST[0].sColumn;
                     }

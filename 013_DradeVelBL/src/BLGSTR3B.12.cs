@@ -86,9 +86,9 @@ namespace DradeVel.BL
           {
             // A mapped column becomes "table + year + . + column". An empty column leaves the
             // expression empty, which later selects the zero branches.
-            if (!string.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+            if (lstVMD.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
             { sCGSTRate = lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + sYear + "." + lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sColumn; }
-            if (!string.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+            if (lstVMD.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
             { sSGSTRate = lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + sYear + "." + lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sColumn; }
           }
 

@@ -78,8 +78,8 @@ namespace DradeVel.BL
                     // still there after the method returns.
                     lstVMD.ForEach(x => x.sParameterName = x.sParameterName.Trim());
                     // CGST and SGST mappings are collected together. Each one is then picked out
-                    // by name and indexed at [0], so both "crt" and "srt" entries are expected to
-                    // be present.
+                    // by name and indexed at [0] when present; a missing "crt" or "srt" entry
+                    // leaves that tax out.
                     List<GSTFieldsMapping> objCRDTMasterDt = lstVMD.Where(x => x.sParameterName == "crt" || x.sParameterName == "srt").ToList();
                     List<GSTFieldsMapping> objIGSTMasterDt = lstVMD.Where(x => x.sParameterName == "irt").ToList();
                     List<GSTFieldsMapping> objCessMasterDt = lstVMD.Where(x => x.sParameterName == "csrt").ToList();
@@ -97,9 +97,9 @@ namespace DradeVel.BL
                         // name. For example, table "T_", year 3 and column "C" give "T_3.C". An
                         // empty column name leaves the reference empty, and an empty reference
                         // drops that tax from the query.
-                        if (!string.IsNullOrEmpty(objCRDTMasterDt.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                        if (objCRDTMasterDt.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(objCRDTMasterDt.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
                             sColCGST = objCRDTMasterDt.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + companyDateId.ToString() + "." + objCRDTMasterDt.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
-                        if (!string.IsNullOrEmpty(objCRDTMasterDt.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                        if (objCRDTMasterDt.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(objCRDTMasterDt.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
                             sColSGST = objCRDTMasterDt.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + companyDateId.ToString() + "." + objCRDTMasterDt.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                     }
                     if (objIGSTMasterDt.Count > 0)

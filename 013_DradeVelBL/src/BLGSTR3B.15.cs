@@ -137,9 +137,8 @@ namespace DradeVel.BL
                     // "crt " would match none of the filters below.
                     lstVMD.ForEach(x => x.sParameterName = x.sParameterName.Trim());
                     // crt and srt are collected together. Both lookups below index [0] of the
-                    // filtered list, so a mapping list that holds crt but no srt, or srt but no
-                    // crt, throws ArgumentOutOfRangeException. The catch block turns that into a
-                    // null result.
+                    // filtered list only when it holds that entry, so a mapping list that holds
+                    // crt but no srt, or srt but no crt, leaves the missing tax out.
                     List<GSTFieldsMapping> lstVMD_CRT = lstVMD.Where(x => x.sParameterName == "crt" || x.sParameterName == "srt").ToList();
                     List<GSTFieldsMapping> lstVMD_IRT = lstVMD.Where(x => x.sParameterName == "irt").ToList();
                     List<GSTFieldsMapping> lstVMD_CSRT = lstVMD.Where(x => x.sParameterName == "csrt").ToList();
@@ -153,7 +152,7 @@ namespace DradeVel.BL
 
                     if (lstVMD_CRT.Count > 0)     //CGST
                     {
-                        if (!string.IsNullOrEmpty(lstVMD_CRT.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                        if (lstVMD_CRT.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(lstVMD_CRT.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
                         {
                             // Each resolved expression has the form table + year + "." + column.
                             // For table T, year 7 and column C it becomes "T7.C", which the query
@@ -161,7 +160,7 @@ namespace DradeVel.BL
                             sCGSTVal = lstVMD_CRT.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iYearID.ToString() + "." + lstVMD_CRT.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
                         }
 
-                        if (!string.IsNullOrEmpty(lstVMD_CRT.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                        if (lstVMD_CRT.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(lstVMD_CRT.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
                         {
                             sSGSTVal = lstVMD_CRT.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYearID.ToString() + "." + lstVMD_CRT.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                         }

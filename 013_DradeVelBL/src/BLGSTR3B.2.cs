@@ -47,9 +47,9 @@ namespace DradeVel.BL
 
                 if (member_CRT.Count > 0 || member_SRT.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty(member_CRT.ToList()[0].sColumn))
+                    if (member_CRT.Count > 0 && !string.IsNullOrEmpty(member_CRT.ToList()[0].sColumn))
                         sInputColumn_CGST = member_CRT.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iYearId.ToString() + "." + member_CRT.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
-                    if (!string.IsNullOrEmpty(member_SRT.ToList()[0].sColumn))
+                    if (member_SRT.Count > 0 && !string.IsNullOrEmpty(member_SRT.ToList()[0].sColumn))
                         sInputColumn_SGST = member_SRT.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYearId.ToString() + "." + member_SRT.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                 }
 

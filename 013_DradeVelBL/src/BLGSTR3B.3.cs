@@ -46,11 +46,11 @@ namespace DradeVel.BL
                 List<GSTFieldsMapping> lstElg = lstVMD.Where(x => x.sParameterName == "StateCesNonAdvlAmt").ToList();
                 if (lstCrt.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                    if (lstVMD.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
                     {
                         sCGSTPer = lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iYearId + "." + lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
                     }
-                    if (!string.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                    if (lstVMD.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
                     {
                         sSGSTPer = lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYearId + "." + lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                     }

@@ -53,9 +53,9 @@ namespace DradeVel.BL
 
                 if (lstGSTTaxRates.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty(lstGSTTaxRates.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                    if (lstGSTTaxRates.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(lstGSTTaxRates.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
                         strCGSTValAmtField = lstGSTTaxRates.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iYearId + "." + lstGSTTaxRates.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
-                    if (!string.IsNullOrEmpty(lstGSTTaxRates.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                    if (lstGSTTaxRates.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(lstGSTTaxRates.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
                         strSGSTValAmtField = lstGSTTaxRates.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYearId + "." + lstGSTTaxRates.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                 }
                 if (lstIGST.Count > 0)

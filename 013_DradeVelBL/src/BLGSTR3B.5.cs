@@ -84,9 +84,9 @@ namespace DradeVel.BL
 
                     if (CRTColumn.Count > 0)
                     {
-                        if (!String.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                        if (lstVMD.Any(x => x.sParameterName == "crt") && !String.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
                             sCGSTRate = lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iYearID + "." + lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
-                        if (!String.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                        if (lstVMD.Any(x => x.sParameterName == "srt") && !String.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
                             sSGSTRate = lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYearID + "." + lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                     }
                     if (IRTColumn.Count > 0)

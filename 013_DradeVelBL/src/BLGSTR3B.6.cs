@@ -33,11 +33,11 @@ namespace DradeVel.BL
                 List<GSTFieldsMapping> lstCrtSrt = lstVMD.Where(x => x.sParameterName == "crt" || x.sParameterName == "srt").ToList();
                 if (lstCrtSrt.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                    if (lstVMD.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
                     {
                         sCrt = lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iYearId.ToString() + "." + lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
                     }
-                    if (!string.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                    if (lstVMD.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
                     {
                         sSrt = lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYearId.ToString() + "." + lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                     }

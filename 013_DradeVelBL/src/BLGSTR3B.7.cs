@@ -47,11 +47,11 @@ namespace DradeVel.BL
 
                 if (objGFM != null && objGFM.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty(objGFM.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                    if (objGFM.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(objGFM.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
                     {
                         strCgst = objGFM.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iYearId + "." + objGFM.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
                     }
-                    if (!string.IsNullOrEmpty(objGFM.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                    if (objGFM.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(objGFM.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
                     {
                         strSgst = objGFM.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYearId + "." + objGFM.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                     }

@@ -76,11 +76,11 @@ namespace DradeVel.BL
 
                     if (lstCitiCessRt.Count > 0)
                     {
-                        if (!String.IsNullOrEmpty(lstCitiCessRt.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                        if (lstCitiCessRt.Any(x => x.sParameterName == "crt") && !String.IsNullOrEmpty(lstCitiCessRt.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
                         {
                             sFAV = lstCitiCessRt.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + Convert.ToString(iYearId) + "." + lstCitiCessRt.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
                         }
-                        if (!String.IsNullOrEmpty(lstCitiCessRt.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                        if (lstCitiCessRt.Any(x => x.sParameterName == "srt") && !String.IsNullOrEmpty(lstCitiCessRt.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
                         {
                             sFV = lstCitiCessRt.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + Convert.ToString(iYearId) + "." + lstCitiCessRt.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                         }
