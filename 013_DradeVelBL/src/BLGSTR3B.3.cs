@@ -193,6 +193,10 @@ namespace DradeVel.BL
                 {
                     sb.AppendFormat("ISNULL(bookac.GSTIN,'') GSTIN, CASE WHEN (ISNULL(bookac.TypeofTaxpayers, 0) = 8 OR ISNULL(bookac.TypeofTaxpayers, 0) = 14) THEN (CASE WHEN (ISNULL(bookac.GSTIN, '') <> '') THEN 1 ELSE 0 END) ELSE (CASE WHEN (ISNULL(bookac.GSTIN, '') <> '') THEN 0 ELSE 1 END) END as ValidGSTIN, ");
                     sb.AppendFormat("CASE WHEN (ISNULL(bookac.TypeofTaxpayers, 0) = 8 OR ISNULL(bookac.TypeofTaxpayers, 0) = 14) THEN (CASE WHEN (ISNULL(bookac.GSTIN, '') <> '') THEN 1 ELSE 0 END) ELSE 1 END as ValidTypeofTaxpayers,");
+                    if (bValidateGSTIN)
+                    {
+                        sColumnsGroupBy += ",bookac.GSTIN ";
+                    }
                 }
                 else if (sBType == "Reverse Charge (UR Dealer)")
                 {
@@ -285,7 +289,7 @@ namespace DradeVel.BL
                         }
                         else
                         {
-                            sb.AppendFormat("CASE WHEN (ISNULL(" + sIGSTPer + ",0) = 0) THEN CAST(ISNULL(ABS(tCore_Data_{0}.mAmount2),0) as decimal(20, 2)) ELSE (ISNULL(ABS(CAST((ABS(ISNULL(" + sIGSTPer.Replace("Input", "Val") + ",0))) as decimal(20, 2))) + CAST((ISNULL(" + sSelect.Replace("Input", "Val") + ", 0)) as decimal(20, 2)) ,0)) END as InvValue,", iYearId);
+                            sb.AppendFormat("CASE WHEN ((ISNULL(" + sCGSTPer + ",0) + ISNULL(" + sSGSTPer + ",0)) = 0) THEN CAST(ISNULL(ABS(tCore_Data_{0}.mAmount2),0) as decimal(20, 2)) ELSE (ISNULL(ABS(CAST((ABS(ISNULL(" + sCGSTPer.Replace("Input", "Val") + ",0))) as decimal(20, 2)) + CAST((ABS(ISNULL(" + sSGSTPer.Replace("Input", "Val") + ",0))) as decimal(20, 2))) + CAST((ISNULL(" + sSelect.Replace("Input", "Val") + ", 0)) as decimal(20, 2)) ,0)) END as InvValue,", iYearId);
                         }
                         sTaxColumnsGroupBy += ",ISNULL(" + sCGSTPer + ",0),ISNULL(" + sSGSTPer + ",0),ISNULL(" + sCGSTPer.Replace("Input", "Val") + ",0),ISNULL(" + sSGSTPer.Replace("Input", "Val") + ",0)";
                     }
@@ -342,6 +346,10 @@ namespace DradeVel.BL
                     {
                         sb.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue ");
                     }
+                    else
+                    {
+                        sb.Remove(sb.Length - 1, 1);
+                    }
                     sTaxColumnsGroupBy += ",mCurrency.fExchangeRate";
                 }
                 else
@@ -390,7 +398,7 @@ namespace DradeVel.BL
                         }
                         else
                         {
-                            sb.AppendFormat("CASE WHEN (ISNULL(" + sIGSTPer + ",0) = 0) THEN CAST(ISNULL(ABS(tCore_Data_{0}.mAmount2),0) as decimal(20, 2)) ELSE (ISNULL(ABS(CAST((ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sIGSTPer.Replace("Input", "Val") + ",0))) as decimal(20, 2))) + CAST((ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sSelect.Replace("Input", "Val") + ", 0)) as decimal(20, 2)) ,0)) END as InvValue,", iYearId);
+                            sb.AppendFormat("CASE WHEN ((ISNULL(" + sCGSTPer + ",0) + ISNULL(" + sSGSTPer + ",0)) = 0) THEN CAST(ISNULL(ABS(tCore_Data_{0}.mAmount2),0) as decimal(20, 2)) ELSE (ISNULL(ABS(CAST((ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sCGSTPer.Replace("Input", "Val") + ",0))) as decimal(20, 2)) + CAST((ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sSGSTPer.Replace("Input", "Val") + ",0))) as decimal(20, 2))) + CAST((ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sSelect.Replace("Input", "Val") + ", 0)) as decimal(20, 2)) ,0)) END as InvValue,", iYearId);
                         }
                         sTaxColumnsGroupBy += ",ISNULL(" + sCGSTPer + ",0),ISNULL(" + sSGSTPer + ",0),ISNULL(" + sCGSTPer.Replace("Input", "Val") + ",0),ISNULL(" + sSGSTPer.Replace("Input", "Val") + ",0)";
                     }
@@ -446,6 +454,10 @@ namespace DradeVel.BL
                     else if (string.IsNullOrEmpty(sCGSTPer) && string.IsNullOrEmpty(sSGSTPer) && string.IsNullOrEmpty(sIGSTPer) && string.IsNullOrEmpty(sSelect))
                     {
                         sb.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue ");
+                    }
+                    else
+                    {
+                        sb.Remove(sb.Length - 1, 1);
                     }
                     sTaxColumnsGroupBy += ",mCurrency.fExchangeRate";
                 }

@@ -419,6 +419,10 @@ namespace DradeVel.BL
                         objMainQuery.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue " +
                             "", iYearId);
                     }
+                    else
+                    {
+                        objMainQuery.Remove(objMainQuery.Length - 1, 1);
+                    }
                     sTaxColumnsGroupBy += ",mCurrency.fExchangeRate";
                 }
                 else
@@ -595,6 +599,10 @@ namespace DradeVel.BL
                         objMainQuery.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue " +
                             "", iYearId);
                     }
+                    else
+                    {
+                        objMainQuery.Remove(objMainQuery.Length - 1, 1);
+                    }
                     sTaxColumnsGroupBy += ",mCurrency.fExchangeRate";
                 }
 
@@ -758,7 +766,7 @@ namespace DradeVel.BL
                 }
                 if (bValidateGSTIN)
                 {
-                    objMainQuery.AppendFormat("theader.GSTIN,theader.GSTINState,theader.VendorName,");
+                    objMainQuery.AppendFormat("theader.GSTIN,theader.GSTINState,theader.VendorName,bookac.GSTIN,");
                 }
                 else
                 {

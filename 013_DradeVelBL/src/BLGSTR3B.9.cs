@@ -291,6 +291,10 @@ namespace DradeVel.BL
                     {
                         sb.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue ");
                     }
+                    else
+                    {
+                        sb.Remove(sb.Length - 1, 1);
+                    }
 
                     sKeyColumns = sKeyColumns + ",mCurrency.fExchangeRate";
                 }
@@ -406,6 +410,10 @@ namespace DradeVel.BL
                     else if (string.IsNullOrEmpty(sCGSTColmn) && string.IsNullOrEmpty(sSGSTColmn) && string.IsNullOrEmpty(sIGSTColmn) && string.IsNullOrEmpty(sTaxValColmn))
                     {
                         sb.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue ");
+                    }
+                    else
+                    {
+                        sb.Remove(sb.Length - 1, 1);
                     }
 
                     sKeyColumns = sKeyColumns + ",mCurrency.fExchangeRate";
@@ -562,7 +570,7 @@ namespace DradeVel.BL
                 }
 
                 if (bValidateGSTIN)
-                    sb.AppendFormat("theader.GSTIN,theader.GSTINState,theader.VendorName,");
+                    sb.AppendFormat("theader.GSTIN,theader.GSTINState,theader.VendorName,bookac.GSTIN,");
                 else
                     sb.AppendFormat("bookac.GSTIN,theader.PlaceofSupply,bookac.sName,");
 
