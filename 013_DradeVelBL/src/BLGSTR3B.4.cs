@@ -745,7 +745,8 @@ namespace DradeVel.BL
                     objMainQuery.AppendFormat(" AND (DATEDIFF(DAY, dbo.IntToDate(tCore_Header_{0}.iDate), dbo.IntToDate({1})) > 180)", iYearId, iMonthEndDate);
 
                 objMainQuery.Append(" AND (ISNULL(tbody.TypeofPurchase, 0) IN (3,4,5))");
-                objMainQuery.Append(" AND (ISNULL(theader.ITCEligible, 0) NOT IN (1,2))");
+                if (objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sQry))
+                    objMainQuery.Append(" AND (ISNULL(theader.ITCEligible, 0) NOT IN (1,2))");
 
                 objMainQuery.AppendFormat(" AND tCore_Data_{0}.iAuthStatus = 1 AND tCore_Header_{0}.bVersion = 0 AND tCore_Header_{0}.bSuspended = 0", iYearId);
                 objMainQuery.AppendFormat(" AND (ISNULL(vAcct.iTreeId, 0) = 0) AND (ISNULL(vmCore_Product.iTreeId, 0) = 0) AND (ISNULL(bookac.iTreeId, 0) = 0)");
@@ -786,7 +787,7 @@ namespace DradeVel.BL
 
                 objMainQuery.AppendFormat(" WHERE {0} AND tCore_Header_{1}.iVoucherType = {2}", sSEDate, iYearId, iVoucherType);
                 objMainQuery.AppendFormat(" AND tCore_Data_{0}.iAuthStatus = 1 AND tCore_Header_{0}.bVersion = 0 AND tCore_Header_{0}.bSuspended = 0", iYearId);
-                objMainQuery.AppendFormat(" GROUP BY tCore_Header_0.iHeaderId");
+                objMainQuery.AppendFormat(" GROUP BY tCore_Header_{0}.iHeaderId", iYearId);
                 objMainQuery.AppendFormat(" )y  on y.iHeaderId = x.iHeaderId");
                 objMainQuery.AppendFormat(" GROUP BY x.iHeaderId,iNoPaymentDays,iPrevMonthNoPaymentDays,VName,VType,InvNo,InvDate,iDate,PurNetAmount,ITCEligible,BusinessType,FiledDate,PlaceofSupply");
 
@@ -800,14 +801,14 @@ namespace DradeVel.BL
                 objMainQuery.AppendFormat(" AND tCore_Data_{0}.iAuthStatus = 1 AND tCore_Header_{0}.bVersion = 0 AND tCore_Header_{0}.bSuspended = 0", iYearId);
                 objMainQuery.AppendFormat(" )v  on v.iHeaderId = u.iHeaderId ");
                 objMainQuery.AppendFormat(" )z LEFT JOIN (");
-                objMainQuery.AppendFormat(" select tCore_Header_0.iHeaderId,ISNULL(SUM(refrn.mAmount), 0) PmtAdjustedAmount,refrn.iRef", iYearId);
+                objMainQuery.AppendFormat(" select MAX(tCore_Header_{0}.iHeaderId) iHeaderId,ISNULL(SUM(refrn.mAmount), 0) PmtAdjustedAmount,refrn.iRef", iYearId);
                 objMainQuery.AppendFormat(" FROM tCore_Header_{0}", iYearId);
                 objMainQuery.AppendFormat(" JOIN tCore_Data_{0} ON tCore_Data_{0}.iHeaderId = tCore_Header_{0}.iHeaderId", iYearId);
                 objMainQuery.AppendFormat(" JOIN tCore_Refrn_{0} refrn ON refrn.iBodyId = tCore_Data_{0}.iBodyId", iYearId);
 
                 objMainQuery.AppendFormat(" WHERE {0} AND tCore_Header_{1}.iVoucherType&0xff00 = 4864", sSEDate, iYearId);
                 objMainQuery.AppendFormat(" AND tCore_Data_{0}.iAuthStatus = 1 AND tCore_Header_{0}.bVersion = 0 AND tCore_Header_{0}.bSuspended = 0", iYearId);
-                objMainQuery.AppendFormat(" GROUP BY tCore_Header_0.iHeaderId,refrn.iRef");
+                objMainQuery.AppendFormat(" GROUP BY refrn.iRef");
                 objMainQuery.AppendFormat(" )p on p.iRef = z.PurRef");
 
                 objMainQuery.AppendFormat(" WHERE ((ISNULL(z.PurNetAmount,0) + ISNULL(p.PmtAdjustedAmount,0)) > 0)");

@@ -614,7 +614,8 @@ namespace DradeVel.BL
                 }
                 sbQry.Append(" AND (ISNULL(tbody.TypeofPurchase, 0) IN (3,4,5))");
                 //Invoice Reconciliation Proposal
-                sbQry.Append(" AND (ISNULL(theader.ITCEligible, 0) NOT IN (1,2))");
+                if (objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sLabel))
+                    sbQry.Append(" AND (ISNULL(theader.ITCEligible, 0) NOT IN (1,2))");
                 sbQry.AppendFormat(" AND tCore_Data_{0}.iAuthStatus = 1 AND tCore_Header_{0}.bVersion = 0 AND tCore_Header_{0}.bSuspended = 0", iYearId);
                 sbQry.AppendFormat(" AND (ISNULL(vAcct.iTreeId, 0) = 0) AND (ISNULL(vmCore_Product.iTreeId, 0) = 0) AND (ISNULL(bookac.iTreeId, 0) = 0)");
                 sbQry.AppendFormat(" " + sCustFilterQry);

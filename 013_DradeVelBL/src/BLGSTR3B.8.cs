@@ -655,7 +655,8 @@ namespace DradeVel.BL
                     sbErp.AppendFormat(@" AND (DATEDIFF(DAY, dbo.IntToDate(tCore_Header_{0}.iDate), dbo.IntToDate({1})) > 180)", iYearId, iMonthEndDate);
                 }
                 sbErp.Append(@" AND (ISNULL(tbody.TypeofPurchase, 0) IN (3,4,5))");
-                sbErp.Append(@" AND (ISNULL(theader.ITCEligible, 0) NOT IN (1,2))");
+                if (objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sErrMsg))
+                    sbErp.Append(@" AND (ISNULL(theader.ITCEligible, 0) NOT IN (1,2))");
                 sbErp.AppendFormat(@" AND tCore_Data_{0}.iAuthStatus = 1 AND tCore_Header_{0}.bVersion = 0 AND tCore_Header_{0}.bSuspended = 0", iYearId);
                 sbErp.AppendFormat(@" AND (tCore_Data_{0}.iType = 0)", iYearId);
                 sbErp.AppendFormat(@" AND ISNULL(vmCore_Product.iTreeId, 0) = 0", iYearId);
