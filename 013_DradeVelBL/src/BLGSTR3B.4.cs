@@ -792,13 +792,14 @@ namespace DradeVel.BL
                 objMainQuery.AppendFormat(" GROUP BY x.iHeaderId,iNoPaymentDays,iPrevMonthNoPaymentDays,VName,VType,InvNo,InvDate,iDate,PurNetAmount,ITCEligible,BusinessType,FiledDate,PlaceofSupply");
 
                 objMainQuery.AppendFormat(" )u LEFT JOIN (");
-                objMainQuery.AppendFormat("select tCore_Header_{0}.iHeaderId,ISNULL(refrn.iRef,0) PurRetRef", iYearId);
+                objMainQuery.AppendFormat("select tCore_Header_{0}.iHeaderId,ISNULL(MAX(refrn.iRef),0) PurRetRef", iYearId);
                 objMainQuery.AppendFormat(" FROM tCore_Header_{0}", iYearId);
                 objMainQuery.AppendFormat(" JOIN tCore_Data_{0} ON tCore_Data_{0}.iHeaderId = tCore_Header_{0}.iHeaderId", iYearId);
                 objMainQuery.AppendFormat(" JOIN tCore_Refrn_{0} refrn ON refrn.iBodyId = tCore_Data_{0}.iBodyId", iYearId);
 
                 objMainQuery.AppendFormat(" WHERE {0} AND tCore_Header_{1}.iVoucherType = {2}", sSEDate, iYearId, iVoucherType);
                 objMainQuery.AppendFormat(" AND tCore_Data_{0}.iAuthStatus = 1 AND tCore_Header_{0}.bVersion = 0 AND tCore_Header_{0}.bSuspended = 0", iYearId);
+                objMainQuery.AppendFormat(" GROUP BY tCore_Header_{0}.iHeaderId", iYearId);
                 objMainQuery.AppendFormat(" )v  on v.iHeaderId = u.iHeaderId ");
                 objMainQuery.AppendFormat(" )z LEFT JOIN (");
                 objMainQuery.AppendFormat(" select MAX(tCore_Header_{0}.iHeaderId) iHeaderId,ISNULL(SUM(refrn.mAmount), 0) PmtAdjustedAmount,refrn.iRef", iYearId);

@@ -169,7 +169,7 @@ namespace DradeVel.BL
 
                 sbPurRetDebitNotes.AppendFormat("SELECT a.iDate,a.iHeaderId,a.PurRef,a.PurRefAmount,ISNULL(cCore_Vouchers_{0}.iVoucherType,0) RefAdjVType,a.AdjInvNo RefAdjNo,cCore_Vouchers_{0}.sName RefAdjVName,a.AdjInvDate RefAdjDate,", iYearID);
                 sbPurRetDebitNotes.AppendFormat("'" + (sBType ?? "").Replace("'", "''") + "' Document,a.AdjInvNo,a.AdjInvDate,a.ValidAdjInvNo,a.AdjInvValue,a.VType,a.GSTIN,a.ValidGSTIN,a.NatureofDocument,a.VName,",iYearID);
-                if (iShipAddIsASeperateMaster > 0 && !string.IsNullOrEmpty(strAdd))
+                if (!bValidateGSTIN && iShipAddIsASeperateMaster > 0 && !string.IsNullOrEmpty(strAdd))
                 {
                     sbPurRetDebitNotes.AppendFormat("a.ShippingTagName,a.ShippingTagCode,");
                 }
@@ -734,13 +734,14 @@ namespace DradeVel.BL
                 sbPurRetDebitNotes.AppendFormat(" LEFT JOIN cCore_Vouchers_{0} ON cCore_Vouchers_{0}.sAbbr = a.AdjInvVt",iYearID);
                 sbPurRetDebitNotes.AppendFormat(" )x GROUP BY iDate,iHeaderId,VName,VType,InvNo,InvDate");
                 sbPurRetDebitNotes.AppendFormat(")u LEFT JOIN (");
-                sbPurRetDebitNotes.AppendFormat("select tCore_Header_{0}.iHeaderId,ISNULL(refrn.iRef,0) PurRetRef",iYearID);
+                sbPurRetDebitNotes.AppendFormat("select tCore_Header_{0}.iHeaderId,ISNULL(MAX(refrn.iRef),0) PurRetRef",iYearID);
                 sbPurRetDebitNotes.AppendFormat(" FROM tCore_Header_{0}",iYearID);
                 sbPurRetDebitNotes.AppendFormat(" JOIN tCore_Data_{0} ON tCore_Data_{0}.iHeaderId = tCore_Header_{0}.iHeaderId",iYearID);
                 sbPurRetDebitNotes.AppendFormat(" JOIN tCore_Refrn_{0} refrn ON refrn.iBodyId = tCore_Data_{0}.iBodyId",iYearID);
                 sbPurRetDebitNotes.AppendFormat(" WHERE tCore_Header_{0}.iDate <= {1} AND tCore_Header_{0}.iVoucherType = {2}",iYearID,iMonthEndDate, iVoucherType);
                 sbPurRetDebitNotes.AppendFormat(" AND tCore_Data_{0}.iAuthStatus = 1 AND tCore_Header_{0}.bVersion = 0 AND tCore_Header_{0}.bSuspended = 0",iYearID);
                 sbPurRetDebitNotes.AppendFormat(" AND ISNULL(refrn.iRefType,0) = 2",iYearID);
+                sbPurRetDebitNotes.AppendFormat(" GROUP BY tCore_Header_{0}.iHeaderId",iYearID);
                 sbPurRetDebitNotes.AppendFormat(" )y on y.iHeaderId = u.iHeaderId",iYearID);
 
                 sqlCmd = sbPurRetDebitNotes.ToString();

@@ -707,12 +707,13 @@ namespace DradeVel.BL
                 sbErp.AppendFormat(@" )y  on y.iHeaderId = x.iHeaderId");
                 sbErp.AppendFormat(@" GROUP BY x.iHeaderId,iNoPaymentDays,iPrevMonthNoPaymentDays,VName,VType,InvNo,InvDate,iDate,PurNetAmount,ITCEligible,FiledDate,PlaceofSupply");
                 sbErp.AppendFormat(@" )u LEFT JOIN (");
-                sbErp.AppendFormat("select tCore_Header_{0}.iHeaderId,ISNULL(refrn.iRef,0) PurRetRef", iYearId);
+                sbErp.AppendFormat("select tCore_Header_{0}.iHeaderId,ISNULL(MAX(refrn.iRef),0) PurRetRef", iYearId);
                 sbErp.AppendFormat(@" FROM tCore_Header_{0}", iYearId);
                 sbErp.AppendFormat(" JOIN tCore_Data_{0} ON tCore_Data_{0}.iHeaderId = tCore_Header_{0}.iHeaderId", iYearId);
                 sbErp.AppendFormat(@" JOIN tCore_Refrn_{0} refrn ON refrn.iBodyId = tCore_Data_{0}.iBodyId", iYearId);
                 sbErp.AppendFormat(@" WHERE {0} AND tCore_Header_{1}.iVoucherType = {2}", sSEDate, iYearId, iVoucherType);
                 sbErp.AppendFormat(@" AND tCore_Data_{0}.iAuthStatus = 1 AND tCore_Header_{0}.bVersion = 0 AND tCore_Header_{0}.bSuspended = 0", iYearId);
+                sbErp.AppendFormat(@" GROUP BY tCore_Header_{0}.iHeaderId", iYearId);
                 sbErp.AppendFormat(@" )v on v.iHeaderId = u.iHeaderId ");
                 sbErp.AppendFormat(@" )z ");
                 sbErp.AppendFormat(@" )q LEFT JOIN (");
