@@ -372,6 +372,10 @@ namespace DradeVel.BL
                     {
                         sbQry.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue ");
                     }
+                    else
+                    {
+                        sbQry.Length = sbQry.ToString().TrimEnd(',').Length;
+                    }
                     sqlQry1 = sqlQry1 + (",mCurrency.fExchangeRate");
                 }
                 else
@@ -476,6 +480,10 @@ namespace DradeVel.BL
                     else if (string.IsNullOrEmpty(sCrt) && string.IsNullOrEmpty(sSrt) && string.IsNullOrEmpty(sIrt) && string.IsNullOrEmpty(sTxVal))
                     {
                         sbQry.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue ");
+                    }
+                    else
+                    {
+                        sbQry.Length = sbQry.ToString().TrimEnd(',').Length;
                     }
                     sqlQry1 = sqlQry1 + (",mCurrency.fExchangeRate");
                 }
@@ -634,7 +642,7 @@ namespace DradeVel.BL
                 }
                 if (bValidateGSTIN)
                 {
-                    sbQry.AppendFormat("theader.GSTIN,theader.GSTINState,theader.VendorName,");
+                    sbQry.AppendFormat("theader.GSTIN,theader.GSTINState,theader.VendorName,bookac.GSTIN,");
                 }
                 else
                 {
