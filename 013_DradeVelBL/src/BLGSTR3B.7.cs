@@ -358,6 +358,10 @@ namespace DradeVel.BL
                     {
                         strSql.AppendFormat(@"CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue ");
                     }
+                    else
+                    {
+                        strSql.Length = strSql.Length - 1;
+                    }
                     sTaxGroupBy = sTaxGroupBy + ",mCurrency.fExchangeRate";
                 }
                 else
@@ -459,6 +463,10 @@ namespace DradeVel.BL
                     else if (string.IsNullOrEmpty(strCgst) && string.IsNullOrEmpty(strSgst) && string.IsNullOrEmpty(strIgst) && string.IsNullOrEmpty(strTxVal))
                     {
                         strSql.AppendFormat(@"CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue ");
+                    }
+                    else
+                    {
+                        strSql.Length = strSql.Length - 1;
                     }
                     sTaxGroupBy = sTaxGroupBy + ",mCurrency.fExchangeRate";
                 }
@@ -593,7 +601,8 @@ namespace DradeVel.BL
                 if (iMonthEndDate > 0)
                     strSql.AppendFormat(@" AND (DATEDIFF(DAY, dbo.IntToDate(tCore_Header_{0}.iDate), dbo.IntToDate({1})) > 180)", iYearId, iMonthEndDate);
                 strSql.Append(@" AND (ISNULL(tbody.TypeofPurchase, 0) IN (3,4,5))");
-                strSql.Append(@" AND (ISNULL(theader.ITCEligible, 0) NOT IN (1,2))");
+                if (objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sEMessage))
+                    strSql.Append(@" AND (ISNULL(theader.ITCEligible, 0) NOT IN (1,2))");
                 strSql.AppendFormat(@" AND tCore_Data_{0}.iAuthStatus = 1 AND tCore_Header_{0}.bVersion = 0 AND tCore_Header_{0}.bSuspended = 0", iYearId);
                 strSql.AppendFormat(@" AND (ISNULL(vAcct.iTreeId, 0) = 0) AND (ISNULL(vmCore_Product.iTreeId, 0) = 0) AND (ISNULL(bookac.iTreeId, 0) = 0)", iYearId);
                 strSql.AppendFormat(@" " + sCustFilterQry);
@@ -612,7 +621,7 @@ namespace DradeVel.BL
                 }
                 if (bValidateGSTIN)
                 {
-                    strSql.AppendFormat(@"theader.GSTIN,theader.GSTINState,theader.VendorName,", iYearId);
+                    strSql.AppendFormat(@"theader.GSTIN,theader.GSTINState,theader.VendorName,bookac.GSTIN,", iYearId);
                 }
                 else
                 {
