@@ -345,11 +345,11 @@ namespace DradeVel.BL
                             if (string.IsNullOrEmpty(sFActVal))
                             {
                                 sbErp.AppendFormat("ISNULL(ABS(CAST(100 / NULLIF((+cast(SUM(" + sFAV + ") as decimal(20, 2)) + cast(SUM(" + sFV + ") as decimal(20, 2))), 0) * NULLIF((+cast(SUM(" + sFAV.Replace("Input", "Val") + ") as decimal(20, 2)) + cast(SUM(" + sFV.Replace("Input", "Val") + ") as decimal(20, 2))), 0) as decimal(20,2))),0) TaxableValue,", iYearId);
-                                sbErp.AppendFormat("CASE WHEN (ISNULL(" + sFAV + ",0) + ISNULL(" + sFV + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ABS(ISNULL(" + sFAV.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ABS(ISNULL(" + sFV.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + ISNULL(ABS(CAST(100 / NULLIF((+cast(SUM(" + sFAV + ") as decimal(20, 2)) + cast(SUM(" + sFV + ") as decimal(20, 2))), 0) * NULLIF((+cast(SUM(" + sFAV.Replace("Input", "Val") + ") as decimal(20, 2)) + cast(SUM(" + sFV.Replace("Input", "Val") + ") as decimal(20, 2))), 0) as decimal(20,2))),0) ,0)) END as InvValue,", iYearId);
+                                sbErp.AppendFormat("CASE WHEN ((ISNULL(" + sFAV + ",0) + ISNULL(" + sFV + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ABS(ISNULL(" + sFAV.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ABS(ISNULL(" + sFV.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + ISNULL(ABS(CAST(100 / NULLIF((+cast(SUM(" + sFAV + ") as decimal(20, 2)) + cast(SUM(" + sFV + ") as decimal(20, 2))), 0) * NULLIF((+cast(SUM(" + sFAV.Replace("Input", "Val") + ") as decimal(20, 2)) + cast(SUM(" + sFV.Replace("Input", "Val") + ") as decimal(20, 2))), 0) as decimal(20,2))),0) ,0)) END as InvValue,", iYearId);
                             }
                             else
                             {
-                                sbErp.AppendFormat("CASE WHEN (ISNULL(" + sFAV + ",0) + ISNULL(" + sFV + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ABS(ISNULL(" + sFAV.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ABS(ISNULL(" + sFV.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(" + sFActVal.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0)) END as InvValue,", iYearId);
+                                sbErp.AppendFormat("CASE WHEN ((ISNULL(" + sFAV + ",0) + ISNULL(" + sFV + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ABS(ISNULL(" + sFAV.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ABS(ISNULL(" + sFV.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(" + sFActVal.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0)) END as InvValue,", iYearId);
                             }
                             sColGroupByCr = sColGroupByCr + ",ISNULL(" + sFAV + ",0),ISNULL(" + sFV + ",0),ISNULL(" + sFAV.Replace("Input", "Val") + ",0),ISNULL(" + sFV.Replace("Input", "Val") + ",0)";
                         }
@@ -440,11 +440,11 @@ namespace DradeVel.BL
                             if (string.IsNullOrEmpty(sFActVal))
                             {
                                 sbErp.AppendFormat("ISNULL(ABS(CAST(100 / NULLIF((+cast(SUM(" + sFAV + ") as decimal(20, 2)) + cast(SUM(" + sFV + ") as decimal(20, 2))), 0) * NULLIF((+cast(ISNULL(mCurrency.fExchangeRate, 1) * SUM(" + sFAV.Replace("Input", "Val") + ") as decimal(20, 2)) + cast(ISNULL(mCurrency.fExchangeRate, 1) * SUM(" + sFV.Replace("Input", "Val") + ") as decimal(20, 2))), 0) as decimal(20,2))),0) TaxableValue,", iYearId);
-                                sbErp.AppendFormat("CASE WHEN (ISNULL(" + sFAV + ",0) + ISNULL(" + sFV + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sFAV.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sFV.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + ISNULL(ABS(CAST(100 / NULLIF((+cast(SUM(" + sFAV + ") as decimal(20, 2)) + cast(SUM(" + sFV + ") as decimal(20, 2))), 0) * NULLIF((+cast(ISNULL(mCurrency.fExchangeRate, 1) * SUM(" + sFAV.Replace("Input", "Val") + ") as decimal(20, 2)) + cast(ISNULL(mCurrency.fExchangeRate, 1) * SUM(" + sFV.Replace("Input", "Val") + ") as decimal(20, 2))), 0) as decimal(20,2))),0) ,0)) END as InvValue,", iYearId);
+                                sbErp.AppendFormat("CASE WHEN ((ISNULL(" + sFAV + ",0) + ISNULL(" + sFV + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sFAV.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sFV.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + ISNULL(ABS(CAST(100 / NULLIF((+cast(SUM(" + sFAV + ") as decimal(20, 2)) + cast(SUM(" + sFV + ") as decimal(20, 2))), 0) * NULLIF((+cast(ISNULL(mCurrency.fExchangeRate, 1) * SUM(" + sFAV.Replace("Input", "Val") + ") as decimal(20, 2)) + cast(ISNULL(mCurrency.fExchangeRate, 1) * SUM(" + sFV.Replace("Input", "Val") + ") as decimal(20, 2))), 0) as decimal(20,2))),0) ,0)) END as InvValue,", iYearId);
                             }
                             else
                             {
-                                sbErp.AppendFormat("CASE WHEN (ISNULL(" + sFAV + ",0) + ISNULL(" + sFV + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sFAV.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sFV.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sFActVal.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0)) END as InvValue,", iYearId);
+                                sbErp.AppendFormat("CASE WHEN ((ISNULL(" + sFAV + ",0) + ISNULL(" + sFV + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sFAV.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sFV.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sFActVal.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0)) END as InvValue,", iYearId);
                             }
                             sColGroupByCr = sColGroupByCr + ",ISNULL(" + sFAV + ",0),ISNULL(" + sFV + ",0),ISNULL(" + sFAV.Replace("Input", "Val") + ",0),ISNULL(" + sFV.Replace("Input", "Val") + ",0)";
                         }
@@ -703,7 +703,7 @@ namespace DradeVel.BL
                 sbErp.AppendFormat(@" JOIN tCore_Refrn_{0} refrn ON refrn.iBodyId = tCore_Data_{0}.iBodyId", iYearId);
                 sbErp.AppendFormat(" WHERE {0} AND tCore_Header_{1}.iVoucherType = {2}", sSEDate, iYearId, iVoucherType);
                 sbErp.AppendFormat(@" AND tCore_Data_{0}.iAuthStatus = 1 AND tCore_Header_{0}.bVersion = 0 AND tCore_Header_{0}.bSuspended = 0", iYearId);
-                sbErp.AppendFormat(@" GROUP BY tCore_Header_0.iHeaderId");
+                sbErp.AppendFormat(@" GROUP BY tCore_Header_{0}.iHeaderId", iYearId);
                 sbErp.AppendFormat(@" )y  on y.iHeaderId = x.iHeaderId");
                 sbErp.AppendFormat(@" GROUP BY x.iHeaderId,iNoPaymentDays,iPrevMonthNoPaymentDays,VName,VType,InvNo,InvDate,iDate,PurNetAmount,ITCEligible,FiledDate,PlaceofSupply");
                 sbErp.AppendFormat(@" )u LEFT JOIN (");
@@ -717,13 +717,13 @@ namespace DradeVel.BL
                 sbErp.AppendFormat(@" )v on v.iHeaderId = u.iHeaderId ");
                 sbErp.AppendFormat(@" )z ");
                 sbErp.AppendFormat(@" )q LEFT JOIN (");
-                sbErp.AppendFormat(@" select tCore_Header_0.iHeaderId,ISNULL(SUM(refrn.mAmount), 0) PmtAdjustedAmount,refrn.iRef", iYearId);
+                sbErp.AppendFormat(@" select MAX(tCore_Header_{0}.iHeaderId) iHeaderId,ISNULL(SUM(refrn.mAmount), 0) PmtAdjustedAmount,refrn.iRef", iYearId);
                 sbErp.AppendFormat(@" FROM tCore_Header_{0}", iYearId);
                 sbErp.AppendFormat(@" JOIN tCore_Data_{0} ON tCore_Data_{0}.iHeaderId = tCore_Header_{0}.iHeaderId", iYearId);
                 sbErp.AppendFormat(@" JOIN tCore_Refrn_{0} refrn ON refrn.iBodyId = tCore_Data_{0}.iBodyId", iYearId);
                 sbErp.AppendFormat(@" WHERE {0} AND tCore_Header_{1}.iVoucherType&0xff00 = 4864", sSEDate, iYearId);
                 sbErp.AppendFormat(@" AND tCore_Data_{0}.iAuthStatus = 1 AND tCore_Header_{0}.bVersion = 0 AND tCore_Header_{0}.bSuspended = 0", iYearId);
-                sbErp.AppendFormat(@" GROUP BY tCore_Header_0.iHeaderId,refrn.iRef");
+                sbErp.AppendFormat(@" GROUP BY refrn.iRef");
                 sbErp.AppendFormat(@" )p on p.iRef = PurRef");
                 sbErp.AppendFormat(@" WHERE ((ISNULL(q.PurNewRefAmount,0) + ISNULL(p.PmtAdjustedAmount,0)) > 0)");
                 strQry = sbErp.ToString();
