@@ -234,7 +234,7 @@ namespace DradeVel.BL
                         }
                         else
                         {
-                            sb.AppendFormat("CASE WHEN (ISNULL(" + sIGSTColmn + ",0) = 0) THEN CAST(ISNULL(ABS(tCore_Data_{0}.mAmount2),0) as decimal(20, 2)) ELSE (ISNULL(ABS(CAST((ABS(ISNULL(" + sIGSTColmn.Replace("Input", "Val") + ",0))) as decimal(20, 2))) + CAST((ISNULL(" + sTaxValColmn.Replace("Input", "Val") + ", 0)) as decimal(20, 2)) ,0)) END as InvValue,", iYearId);
+                            sb.AppendFormat("CASE WHEN ((ISNULL(" + sCGSTColmn + ",0) + ISNULL(" + sSGSTColmn + ",0)) = 0) THEN CAST(ISNULL(ABS(tCore_Data_{0}.mAmount2),0) as decimal(20, 2)) ELSE (ISNULL(ABS(CAST((ABS(ISNULL(" + sCGSTColmn.Replace("Input", "Val") + ",0))) as decimal(20, 2)) + CAST((ABS(ISNULL(" + sSGSTColmn.Replace("Input", "Val") + ",0))) as decimal(20, 2))) + CAST((ISNULL(" + sTaxValColmn.Replace("Input", "Val") + ", 0)) as decimal(20, 2)) ,0)) END as InvValue,", iYearId);
                         }
 
                         sKeyColumns = sKeyColumns + ",ISNULL(" + sCGSTColmn + ",0),ISNULL(" + sSGSTColmn + ",0),ISNULL(" + sCGSTColmn.Replace("Input", "Val") + ",0),ISNULL(" + sSGSTColmn.Replace("Input", "Val") + ",0)";
@@ -354,7 +354,7 @@ namespace DradeVel.BL
                         }
                         else
                         {
-                            sb.AppendFormat("CASE WHEN (ISNULL(" + sIGSTColmn + ",0) = 0) THEN CAST(ISNULL(ABS(tCore_Data_{0}.mAmount2),0) as decimal(20, 2)) ELSE (ISNULL(ABS(CAST((ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sIGSTColmn.Replace("Input", "Val") + ",0))) as decimal(20, 2))) + CAST((ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sTaxValColmn.Replace("Input", "Val") + ", 0)) as decimal(20, 2)) ,0)) END as InvValue,", iYearId);
+                            sb.AppendFormat("CASE WHEN ((ISNULL(" + sCGSTColmn + ",0) + ISNULL(" + sSGSTColmn + ",0)) = 0) THEN CAST(ISNULL(ABS(tCore_Data_{0}.mAmount2),0) as decimal(20, 2)) ELSE (ISNULL(ABS(CAST((ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sCGSTColmn.Replace("Input", "Val") + ",0))) as decimal(20, 2)) + CAST((ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sSGSTColmn.Replace("Input", "Val") + ",0))) as decimal(20, 2))) + CAST((ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sTaxValColmn.Replace("Input", "Val") + ", 0)) as decimal(20, 2)) ,0)) END as InvValue,", iYearId);
                         }
 
                         sKeyColumns = sKeyColumns + ",ISNULL(" + sCGSTColmn + ",0),ISNULL(" + sSGSTColmn + ",0),ISNULL(" + sCGSTColmn.Replace("Input", "Val") + ",0),ISNULL(" + sSGSTColmn.Replace("Input", "Val") + ",0)";
