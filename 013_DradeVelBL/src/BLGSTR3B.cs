@@ -41,9 +41,9 @@ namespace DradeVel.BL
                 else
                 {
                     // Without a dash, the text before the year must be a full month name in the
-                    // current culture; the trailing space is left in, so parsing depends on it
-                    // being accepted by ParseExact.
-                    iToMonthNo = DateTime.ParseExact(sDate.Remove(Math.Max(0, sDate.Length - 4)), "MMMM", CultureInfo.CurrentCulture).Month;
+                    // current culture; surrounding spaces are trimmed before parsing with
+                    // ParseExact.
+                    iToMonthNo = DateTime.ParseExact(sDate.Remove(Math.Max(0, sDate.Length - 4)).Trim(), "MMMM", CultureInfo.CurrentCulture).Month;
                     iCurrentMonthNo = iToMonthNo;
                 }
 
@@ -92,7 +92,7 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    iCurrentMonthNo = DateTime.ParseExact(sDate.Remove(Math.Max(0, sDate.Length - 4)), "MMMM", CultureInfo.CurrentCulture).Month;
+                    iCurrentMonthNo = DateTime.ParseExact(sDate.Remove(Math.Max(0, sDate.Length - 4)).Trim(), "MMMM", CultureInfo.CurrentCulture).Month;
                     iToMonthNo = iCurrentMonthNo;
                 }
                 
