@@ -64,11 +64,11 @@ namespace DradeVel.BL
 
                 if (lstCRcols.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty(lstCRcols.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                    if (lstCRcols.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(lstCRcols.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
                     {
                         sCGSTColumn = lstCRcols.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iYearId + "." + lstCRcols.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
                     }
-                    if (!string.IsNullOrEmpty(lstCRcols.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                    if (lstCRcols.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(lstCRcols.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
                     {
                         sSGSTColumn = lstCRcols.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYearId + "." + lstCRcols.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                     }
@@ -159,7 +159,7 @@ namespace DradeVel.BL
 
                 strQryBuilderGSTR4.AppendFormat("");
 
-                if ((!string.IsNullOrEmpty(sCGSTColumn) || !string.IsNullOrEmpty(sSGSTColumn)) && !string.IsNullOrEmpty(sIGSTColumn))
+                if ((!string.IsNullOrEmpty(sCGSTColumn) && !string.IsNullOrEmpty(sSGSTColumn)) && !string.IsNullOrEmpty(sIGSTColumn))
                 {
                     #region IGST CGST SGST
 

@@ -40,11 +40,11 @@ namespace DradeVel.BL
 
                 if (lstMapColumn.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty(lstMapColumn.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                    if (lstMapColumn.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(lstMapColumn.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
                     {
                         strCGSTC = lstMapColumn.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iYearId.ToString() + "." + lstMapColumn.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
                     }
-                    if (!string.IsNullOrEmpty(lstMapColumn.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                    if (lstMapColumn.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(lstMapColumn.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
                     {
                         strSGSTC = lstMapColumn.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYearId.ToString() + "." + lstMapColumn.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                     }
@@ -121,7 +121,7 @@ namespace DradeVel.BL
                 strQry.AppendFormat(" CASE WHEN ((ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0) > 0) OR (tCore_Data_{0}.iSerialNo > 0)) THEN 1 ELSE 0 END as ValidInvValue,", iYearId);
                 strQry.AppendFormat(" CASE WHEN (vmCore_Product.ProductCategory = 4) THEN 'Yes' ELSE 'No' END as ReverseCharge,");
                 strQry.AppendFormat("");
-                if ((!string.IsNullOrEmpty(strCGSTC) || !string.IsNullOrEmpty(strSGSTC)) && !string.IsNullOrEmpty(strIGSTC))
+                if ((!string.IsNullOrEmpty(strCGSTC) && !string.IsNullOrEmpty(strSGSTC)) && !string.IsNullOrEmpty(strIGSTC))
                 {
                     strQry.AppendFormat("CAST(ISNULL(" + strIGSTC + ",0) as decimal(20,2)) IGST,CAST((ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + strIGSTC.Replace("Input", "Val") + ",0)) as decimal(20,2)) IGSTAmount," +
                         "CAST(ISNULL(" + strCGSTC + ",0) as decimal(20,2)) CGST,CAST((ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + strCGSTC.Replace("Input", "Val") + ",0)) as decimal(20,2)) CGSTAmount," +

@@ -48,9 +48,9 @@ namespace DradeVel.BL
 
                     if (aGST.Count > 0)
                     {
-                        if (!string.IsNullOrEmpty((aGST.Where(x => x.sParameterName == "crt").ToList()[0]).sColumn))
+                        if (aGST.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty((aGST.Where(x => x.sParameterName == "crt").ToList()[0]).sColumn))
                             sCGSTColName = (aGST.Where(x => x.sParameterName == "crt").ToList()[0]).sTableName + iYearId.ToString() + "." + (aGST.Where(x => x.sParameterName == "crt").ToList()[0]).sColumn;
-                        if (!string.IsNullOrEmpty((aGST.Where(x => x.sParameterName == "srt").ToList()[0]).sColumn))
+                        if (aGST.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty((aGST.Where(x => x.sParameterName == "srt").ToList()[0]).sColumn))
                             sSGSTColName = (aGST.Where(x => x.sParameterName == "srt").ToList()[0]).sTableName + iYearId.ToString() + "." + (aGST.Where(x => x.sParameterName == "srt").ToList()[0]).sColumn;
                     }
                     if (aIGST.Count > 0)
@@ -182,7 +182,7 @@ namespace DradeVel.BL
                     else
                         sbQry.AppendFormat("'' TypeofPurchase,", new object[] { });
 
-                    if ((!string.IsNullOrEmpty(sCGSTColName) || !string.IsNullOrEmpty(sSGSTColName)) && !string.IsNullOrEmpty(sIGSTColName))
+                    if ((!string.IsNullOrEmpty(sCGSTColName) && !string.IsNullOrEmpty(sSGSTColName)) && !string.IsNullOrEmpty(sIGSTColName))
                     {
                         sbQry.AppendFormat("CAST(ISNULL(" + sIGSTColName + ",0) as decimal(20,2)) IGSTRate,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sIGSTColName.Replace("Input", "Val") + ",0) as decimal(20,2)) IGST,CAST(ISNULL(" + sCGSTColName + ",0) as decimal(20,2)) CGSTRate,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sCGSTColName.Replace("Input", "Val") + ",0) as decimal(20,2)) CGST,CAST(ISNULL(" + sSGSTColName + ",0) as decimal(20,2)) SGSTRate,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sSGSTColName.Replace("Input", "Val") + ",0) as decimal(20,2)) SGST,", new object[] { });
                         if (string.IsNullOrEmpty(sTaxableValColName))

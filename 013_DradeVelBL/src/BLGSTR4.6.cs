@@ -306,7 +306,7 @@ namespace DradeVel.BL
                         strSqlCmdText.AppendFormat("'' TypeofPurchase,", iyearid);
                     }
 
-                    if ((!string.IsNullOrEmpty(sCrt) ||
+                    if ((!string.IsNullOrEmpty(sCrt) &&
                        !string.IsNullOrEmpty(sSrt)) && !string.IsNullOrEmpty(sIgst))
                     {
                         strSqlCmdText.AppendFormat("CAST(ISNULL(" + sIgst + ",0) as decimal(20,2)) IGSTRate," +
