@@ -217,7 +217,7 @@ namespace DradeVel.BL
                 {
                     strQry.AppendFormat("" + sColumns + ",");
                 }
-                else { strQry.AppendFormat(","); }
+                else if (!strQry.ToString().TrimEnd().EndsWith(",")) { strQry.AppendFormat(","); }
                 if (bReportUOM)
                 {
                     strQry.AppendFormat("dbo.fGST_GetFUnits(vmCore_Product.iDefaultBaseUnitName) Units,ISNULL(vmCore_Product.iDefaultBaseUnitName,'') FUnits,");
