@@ -40,7 +40,7 @@ namespace DradeVel.BL
                     {
                         query.AppendFormat("a.MultiEntity,", Array.Empty<object>());
                     }
-                    query.AppendFormat("CAST(ABS(SUM(ISNULL(tCore_Refrn_0.mAmount, 0))) as decimal(20, 2)) NetAmount,CAST(SUM(ISNULL(0, 0)) as decimal(20, 2)) AdjAmount,", Array.Empty<object>());
+                    query.AppendFormat("CAST(ABS(SUM(ISNULL(tCore_Refrn_{0}.mAmount, 0))) as decimal(20, 2)) NetAmount,CAST(SUM(ISNULL(0, 0)) as decimal(20, 2)) AdjAmount,", (object)Year);
                     query.AppendFormat("'' Product,'' ProdType,'' ProdCategory,", Array.Empty<object>());
                     query.AppendFormat("a.IGSTRate, a.CGSTRate, a.SGSTRate,a.CSGSTAmount,a.IGSTAmount,a.CGSTAmount,a.SGSTAmount,a.Cess,", Array.Empty<object>());
                 }
