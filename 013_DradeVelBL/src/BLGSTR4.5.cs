@@ -394,14 +394,14 @@ namespace DradeVel.BL
                 }
 
                 sbQry.AppendFormat(",bookac.sCode,vAcct.sName,bookac.iAccountType,bookac.TypeofTaxpayers,vmCore_Product.sName,vmCore_Product.sCode,vmCore_Product.iProductType,vmCore_Product.ProductCategory,", new object[] { });
-                sbQry.AppendFormat("vmCore_Product.HSNSAC,vmCore_Product.iDefaultBaseUnitName,vState.TIN,bookac.BusinessTypes,", new object[] { });
+                sbQry.AppendFormat("vmCore_Product.HSNSAC,vmCore_Product.iDefaultBaseUnitName,bookac.BusinessTypes", new object[] { });
 
                 if (iEnableCrDrBodyFldsQuery <= 0 || lstDebitCreditVType.Where(x => x.ID == iVoucherType).Count() > 0)
                 {
                     if (bValidateGSTIN)
-                        sbQry.AppendFormat("theader.inum,theader.idt,theader.val,theader.GSTINState,theader.ReasonForIssuingNote", new object[] { });
+                        sbQry.AppendFormat(",vState.TIN,theader.inum,theader.idt,theader.val,theader.GSTINState,theader.ReasonForIssuingNote", new object[] { });
                     else
-                        sbQry.AppendFormat("theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote", new object[] { });
+                        sbQry.AppendFormat(",vState.TIN,theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote", new object[] { });
                 }
 
                 sbQry.AppendFormat(" )a ", new object[] { });
