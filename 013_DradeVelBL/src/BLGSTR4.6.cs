@@ -73,10 +73,10 @@ namespace DradeVel.BL
                     List<GSTFieldsMapping> lstColumns_RF = lstVMD.Where(x => x.sParameterName == "roundoff").ToList();
                     if (lstColumns.Count > 0)
                     {
-                        if (!string.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                        if (!string.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "crt").Select(x => x.sColumn).FirstOrDefault()))
                             sCrt = lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iyearid + "." + lstVMD.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
 
-                        if (!string.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                        if (!string.IsNullOrEmpty(lstVMD.Where(x => x.sParameterName == "srt").Select(x => x.sColumn).FirstOrDefault()))
                             sSrt = lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iyearid + "." + lstVMD.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                     }
 
@@ -171,6 +171,8 @@ namespace DradeVel.BL
 
                 if (bValidateGSTIN)
                 {
+                    strSqlCmdText.Append("'' ShippingTagName,'' ShippingTagCode,");
+
                     strSqlCmdText.AppendFormat(" 1 ValidateGSTIN,theader.VendorName CustomerVendor,bookac.sCode CustomerVendorCode,vAcct.sName SalesPurAccount,ISNULL(theader.GSTIN,'') GSTIN," +
                         "CASE WHEN (ISNULL(theader.GSTIN, '') <> '') THEN 1 ELSE 0 END as ValidGSTIN,", iyearid);
                 }
@@ -793,16 +795,16 @@ namespace DradeVel.BL
                 }
 
                 strSqlCmdText.AppendFormat(",bookac.sCode,vAcct.sName,bookac.iAccountType,bookac.TypeofTaxpayers,vmCore_Product.sName,vmCore_Product.sCode,vmCore_Product.iProductType," +
-                        "vmCore_Product.ProductCategory,vmCore_Product.HSNSAC,vmCore_Product.iDefaultBaseUnitName,vState.TIN,bookac.BusinessTypes,theader.SupplyNoteType,", iyearid);
+                        "vmCore_Product.ProductCategory,vmCore_Product.HSNSAC,vmCore_Product.iDefaultBaseUnitName,bookac.BusinessTypes,theader.SupplyNoteType", iyearid);
 
                 if (iEnableCrDrBodyFldsQuery > 0 && !(lstBaseTypes.Where(x => x.ID == iVoucherType).Count() > 0))
                 { }
                 else
                 {
                     if (bValidateGSTIN)
-                        strSqlCmdText.AppendFormat("theader.inum,theader.idt,theader.val,theader.GSTINState,theader.ReasonForIssuingNote", iyearid);
+                        strSqlCmdText.AppendFormat(",vState.TIN,theader.inum,theader.idt,theader.val,theader.GSTINState,theader.ReasonForIssuingNote", iyearid);
                     else
-                        strSqlCmdText.AppendFormat("theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote", iyearid);
+                        strSqlCmdText.AppendFormat(",vState.TIN,theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote", iyearid);
                 }
 
                 strSqlCmdText.AppendFormat(" )a ");
