@@ -234,9 +234,13 @@ namespace DradeVel.BL
 
                 if (!string.IsNullOrEmpty(sCondition))
                 {
-                    strSubQuery1 += " WHERE " + sCondition;
+                    strSubQuery1 += " WHERE (" + sCondition + ") AND";
                 }
-                strSubQuery1 += " AND (ISNULL(bookac.iTreeId, 0) = 0)";
+                else
+                {
+                    strSubQuery1 += " WHERE";
+                }
+                strSubQuery1 += " (ISNULL(bookac.iTreeId, 0) = 0)";
 
                 #endregion
 
