@@ -843,7 +843,7 @@ namespace DradeVel.BL
                     if (dtsInwS.Rows.Count > 0)
                     {
                         lstB2BIMPRCMInv = ConvertToList<B2BIMPRCMInvoices>(dtsInwS);
-                        List<B2BIMPRCMInvoices> lstInward = new List<B2BIMPRCMInvoices>();
+                        List<B2BIMPRCMInvoices> lstInward = lstB2BIMPRCMInv.Where(data => data.InvNo != "").ToList();
                         lstValidateProduct = lstValidateProduct.Concat(lstInward.Select(data => new ValidateProduct() { HSN = data.HSN, ProdCategory = data.ProdCategory }).ToList()).ToList();
 
                         List<B2BIMPRCMInvoices> lstNonGST = lstInward.Where(data => data.ProdCategory == "Non-GST").ToList();
@@ -1140,7 +1140,7 @@ namespace DradeVel.BL
                 }
 
                 //Sales Start
-                List<VoucherMapping> lstSDOutward = lstSD.Where(data => data.sRetrunName != "Inward").ToList();
+                List<VoucherMapping> lstSDOutward = lstTempSD.Where(data => data.sRetrunName != "Inward").ToList();
                 // Uses the same section setup as the inward loop for mappings whose return is not
                 // Inward. Here the early exits return lstGST3B, so the Rule37 line is kept.
                 for (int iOutSection = 0; iOutSection < lstSDOutward.Count; iOutSection++)
