@@ -623,16 +623,18 @@ namespace DradeVel.BL
 
                     #region B2C Json data
                     string plsofsup = "";
+                    List<string> lstB2CPOS = new List<string>();
                     // A new b2c entry starts only when the place of supply differs from the
                     // previous row. Every grouped row with that place is then collected as an
-                    // item. If the same place appears again after a different one, a second entry
-                    // with the same items is produced.
+                    // item. If the same place appears again after a different one, it is skipped,
+                    // because its items were already collected.
                     foreach (var itemb2c in lstANX1B2CInvoices)
                     {
                         B2C_Data objb2cdata = new B2C_Data();
-                        if (plsofsup != itemb2c.PlaceofSupply)
+                        if (plsofsup != itemb2c.PlaceofSupply && !lstB2CPOS.Contains(itemb2c.PlaceofSupply))
                         {
                             plsofsup = itemb2c.PlaceofSupply;
+                            lstB2CPOS.Add(plsofsup);
                             objb2cdata.flag = "";
                             // The differential percentage is a fixed 0.65 for every entry written
                             // in this method.
@@ -716,11 +718,9 @@ namespace DradeVel.BL
                                     Document_Details objb2b_Document_Details = new Document_Details();
                                     objb2b_Document_Details.num = itemsb2b1.DocNo;
                                     objb2b_Document_Details.dt = itemsb2b1.DocDate;
-                                    // The document value is the sum of DocValue over every grouped
-                                    // line with this number and supplier. Each line already holds
-                                    // the full invoice value, so a document split over two HSN
-                                    // lines of value 1180 is written as 2360.
-                                    objb2b_Document_Details.val = Convert.ToDecimal(lstANX1B2BInvoices.Where(x => x.DocNo == DocNo && x.GSTIN == sGSTINFind).Sum(y => y.DocValue));
+                                    // The document value is the DocValue of this line. Each line
+                                    // already holds the full invoice value.
+                                    objb2b_Document_Details.val = Convert.ToDecimal(itemsb2b1.DocValue);
                                     objb2b_Document_Data.doc = objb2b_Document_Details;
 
                                     foreach (var itemb2b in lstANX1B2BInvoices.Where(x => x.DocNo == DocNo && x.GSTIN == sGSTINFind))
@@ -759,7 +759,7 @@ namespace DradeVel.BL
 
                     foreach (var itemsexpwp in lstANX1EXPInvoices)
                     {
-                        if (lstexpwp_Data.Any(x => x.doctyp == itemsexpwp.DocType))
+                        if (lstexpwp_Data.Any(x => x.doctyp == itemsexpwp.DocType.Substring(0, 1)))
                         {
                             continue;
                         }
@@ -790,7 +790,7 @@ namespace DradeVel.BL
                                         objexpwp_Document_Details.num = itemsexpwp1.DocNo;
                                         objexpwp_Document_Details.dt = itemsexpwp1.DocDate;
                                         // Export documents take DocValue from the first grouped
-                                        // line only, unlike B2B, which sums across lines.
+                                        // line only, as B2B does.
                                         objexpwp_Document_Details.val = Convert.ToDecimal(itemsexpwp1.DocValue);
                                         objexpwpdata.doc = objexpwp_Document_Details;
 
@@ -817,7 +817,7 @@ namespace DradeVel.BL
                                 }
                             }
                             // Document types are cut to their first letter after each pass. The
-                            // skip test above compares the full DocType text, so it does not match
+                            // skip test above compares the first letter of DocType, so it matches
                             // entries that have already been shortened.
                             lstexpwp_Data.ForEach(x => x.doctyp = x.doctyp.Substring(0, 1));
                         }
@@ -831,7 +831,7 @@ namespace DradeVel.BL
 
                     foreach (var itemsexpwop in lstANX1EXPInvoices)
                     {
-                        if (lstexpwop_Data.Any(x => x.doctyp == itemsexpwop.DocType))
+                        if (lstexpwop_Data.Any(x => x.doctyp == itemsexpwop.DocType.Substring(0, 1)))
                         {
                             continue;
 
@@ -933,10 +933,9 @@ namespace DradeVel.BL
                                     Document_Details objb2b_Document_Details = new Document_Details();
                                     objb2b_Document_Details.num = itemssezwp1.DocNo;
                                     objb2b_Document_Details.dt = itemssezwp1.DocDate;
-                                    // The value is summed across lines in the same way as B2B, so
-                                    // it is multiplied when a document has several HSN or rate
-                                    // lines.
-                                    objb2b_Document_Details.val = Convert.ToDecimal(lstANX1SEZInvoices.Where(x => x.DocNo == DocNo && x.GSTIN == sGSTINFind).Sum(y => y.DocValue));
+                                    // The value is the DocValue of this line, which holds the full
+                                    // invoice value.
+                                    objb2b_Document_Details.val = Convert.ToDecimal(itemssezwp1.DocValue);
                                     objb2b_Document_Data.doc = objb2b_Document_Details;
 
                                     foreach (var itemssezwppay in lstANX1SEZInvoices.Where(x => x.DocNo == DocNo && x.GSTIN == sGSTINFind))
@@ -1000,7 +999,7 @@ namespace DradeVel.BL
                                     Document_Details objb2b_Document_Details = new Document_Details();
                                     objb2b_Document_Details.num = itemssezwop1.DocNo;
                                     objb2b_Document_Details.dt = itemssezwop1.DocDate;
-                                    objb2b_Document_Details.val = Convert.ToDecimal(lstANX1SEZInvoices.Where(x => x.DocNo == DocNo && x.GSTIN == sGSTINFind).Sum(y => y.DocValue));
+                                    objb2b_Document_Details.val = Convert.ToDecimal(itemssezwop1.DocValue);
                                     objb2b_Document_Data.doc = objb2b_Document_Details;
 
                                     foreach (var itemssezwoppay in lstANX1SEZInvoices.Where(x => x.DocNo == DocNo && x.GSTIN == sGSTINFind))
@@ -1063,9 +1062,9 @@ namespace DradeVel.BL
                                     Document_Details objde_Document_Details = new Document_Details();
                                     objde_Document_Details.num = itemsde1.DocNo;
                                     objde_Document_Details.dt = itemsde1.DocDate;
-                                    // Deemed-export values are summed across lines in the same way
-                                    // as B2B.
-                                    objde_Document_Details.val = Convert.ToDecimal(lstANX1SDEInvoices.Where(x => x.DocNo == DocNo && x.GSTIN == sGSTINFind).Sum(y => y.DocValue));
+                                    // Deemed-export values are taken from this line in the same
+                                    // way as B2B.
+                                    objde_Document_Details.val = Convert.ToDecimal(itemsde1.DocValue);
                                     objde_Document_Data1.doc = objde_Document_Details;
 
                                     foreach (var itemsdepay in lstANX1SDEInvoices.Where(x => x.DocNo == DocNo && x.GSTIN == sGSTINFind))
@@ -1101,14 +1100,13 @@ namespace DradeVel.BL
                     {
                         Rev_Data objrev_Data = new Rev_Data();
                         List<Rev_Document_Data> objrev_Document_Data = new List<Rev_Document_Data>();
-                        // Each reverse-charge entry carries the filer's own GSTIN as ctin, not the
-                        // supplier's. Rows whose supplier GSTIN equals the filer's GSTIN are
-                        // skipped.
-                        objrev_Data.ctin = sGSTIN;
+                        // Each reverse-charge entry carries the supplier's GSTIN as ctin. Rows
+                        // whose supplier GSTIN equals the filer's GSTIN are skipped.
+                        objrev_Data.ctin = itemsrev.GSTIN;
                         objrev_Data.type = "G";
 
                         List<ItemDetails> lstrev_ItemDetails = new List<ItemDetails>();
-                        if (objrev_Data.ctin == itemsrev.GSTIN)
+                        if (sGSTIN == itemsrev.GSTIN)
                         {
                             continue;
                         }
@@ -1148,14 +1146,16 @@ namespace DradeVel.BL
                     #endregion
                     #region Imps Doman and SEZ
                     plsofsup = "";
+                    List<string> lstIMPSPOS = new List<string>();
                     foreach (var itemsimps in lstANX1IMPSInvoices)
                     {
                         Imps_Data objimps = new Imps_Data();
-                        // Import-of-services entries are opened per change of place of supply, in
-                        // the same way as B2C.
-                        if (plsofsup != itemsimps.PlaceofSupply)
+                        // Import-of-services entries are opened once per place of supply, in the
+                        // same way as B2C.
+                        if (plsofsup != itemsimps.PlaceofSupply && !lstIMPSPOS.Contains(itemsimps.PlaceofSupply))
                         {
                             plsofsup = itemsimps.PlaceofSupply;
+                            lstIMPSPOS.Add(plsofsup);
                             objimps.flag = "";
                             objimps.rfndelg = "";
                             string[] plsofsups = itemsimps.PlaceofSupply.Split('-');
@@ -1202,10 +1202,9 @@ namespace DradeVel.BL
                             {
                                 sPOS = itemsimpg.PlaceofSupply;
 
-                                // One document is written per grouped row for this place of
-                                // supply. Each document receives every item for that place of
-                                // supply, not just its own bill's lines.
-                                foreach (var item in lstANX1IMPGInvoices.Where(x => x.PlaceofSupply == sPOS))
+                                // One document is written per bill of entry for this place of
+                                // supply. Each document receives only its own bill's lines.
+                                foreach (var item in lstANX1IMPGInvoices.Where(x => x.PlaceofSupply == sPOS).GroupBy(x => x.BillofEntryNumber).Select(g => g.First()))
                                 {
                                     Impg_Document_Data objimpg_Document_Data = new Impg_Document_Data();
                                     objimpg_Document_Data.flag = "";
@@ -1218,7 +1217,7 @@ namespace DradeVel.BL
 
 
                                     List<InterItemDetails> lstimpg_ItemDetails = new List<InterItemDetails>();
-                                    foreach (var items in lstANX1IMPGInvoices.Where(x => x.PlaceofSupply == sPOS))
+                                    foreach (var items in lstANX1IMPGInvoices.Where(x => x.PlaceofSupply == sPOS && x.BillofEntryNumber == item.BillofEntryNumber))
                                     {
 
                                         InterItemDetails objitemdetails_Data = new InterItemDetails();
@@ -1249,13 +1248,16 @@ namespace DradeVel.BL
                     #endregion
                     #region Impgsez
                     string BillofEntryNumber = "";
-                    // Exactly one impgsez entry, carrying the filer's GSTIN, is always added, even
-                    // when there are no SEZ import rows. In that case its docs list is empty.
+                    // One impgsez entry is added per supplier GSTIN. Nothing is added when there
+                    // are no SEZ import rows.
+                    foreach (string sSezGSTIN in lstANX1IMPGSEZInvoices.Select(x => x.GSTIN).Distinct())
+                    {
                     Impgsez_Data objimpgsez = new Impgsez_Data();
                     List<Impgsez_Document_Data> lstimpgsez_Data_Document = new List<Impgsez_Document_Data>();
 
-                    objimpgsez.ctin = sGSTIN;
-                    foreach (var itemsimpgsez in lstANX1IMPGSEZInvoices)
+                    objimpgsez.ctin = sSezGSTIN;
+                    BillofEntryNumber = "";
+                    foreach (var itemsimpgsez in lstANX1IMPGSEZInvoices.Where(x => x.GSTIN == sSezGSTIN))
                     {
                         List<InterItemDetails> lstimpgsez_ItemDetails = new List<InterItemDetails>();
                         // Bills of entry are unique by number. All rows with that number become
@@ -1280,7 +1282,7 @@ namespace DradeVel.BL
                             objBillEntry_Details.dt = itemsimpgsez.BillofEntryDate;
                             objBillEntry_Details.val = Convert.ToDecimal(itemsimpgsez.BillofEntryValue);
                             objimpg_Document_Data.boe = objBillEntry_Details;
-                            foreach (var items in lstANX1IMPGSEZInvoices.Where(x => x.BillofEntryNumber == BillofEntryNumber))
+                            foreach (var items in lstANX1IMPGSEZInvoices.Where(x => x.BillofEntryNumber == BillofEntryNumber && x.GSTIN == sSezGSTIN))
                             {
 
                                 InterItemDetails objitemdetails_Data = new InterItemDetails();
@@ -1301,6 +1303,7 @@ namespace DradeVel.BL
 
                     objimpgsez.docs = lstimpgsez_Data_Document;
                     lstimpgsez_Data.Add(objimpgsez);
+                    }
                     objANX1NormalFiling.impgsez = lstimpgsez_Data;
                     #endregion
                     #region Ecom Supply Filing
@@ -1501,10 +1504,9 @@ namespace DradeVel.BL
                     foreach (var itemssezwp in lstANX1SEZInvoices)
                     {
                         List<A2Doc> lstsezwp_A2Doc = new List<A2Doc>();
-                        // SEZ and DE counterparties are checked against the B2B list, not against
-                        // their own. A GSTIN already written under b2b is left out of these
-                        // sections. A GSTIN repeated on non-consecutive rows can appear twice.
-                        if (lstb2b_Data.Any(x => x.ctin == itemssezwp.GSTIN))
+                        // SEZ and DE counterparties are checked against their own section's list,
+                        // so each GSTIN is written once per section.
+                        if (lstsezwp_Data.Any(x => x.ctin == itemssezwp.GSTIN))
                         {
                             continue;
                         }
@@ -1544,7 +1546,7 @@ namespace DradeVel.BL
                     foreach (var itemssezwop in lstANX1SEZInvoices)
                     {
                         List<A2Doc> lstsezwop_A2Doc = new List<A2Doc>();
-                        if (lstb2b_Data.Any(x => x.ctin == itemssezwop.GSTIN))
+                        if (lstsezwop_Data.Any(x => x.ctin == itemssezwop.GSTIN))
                         {
                             continue;
                         }
@@ -1585,7 +1587,7 @@ namespace DradeVel.BL
                     foreach (var itemsde in lstANX1SDEInvoices)
                     {
                         List<A2Doc> lstde_A2Doc = new List<A2Doc>();
-                        if (lstb2b_Data.Any(x => x.ctin == itemsde.GSTIN))
+                        if (lstde_Data.Any(x => x.ctin == itemsde.GSTIN))
                         {
                             continue;
                         }
