@@ -710,7 +710,7 @@ namespace DradeVel.BL
                         });
                     }
 
-                    if (!objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVType, "val", 0, ref str))
+                    if (!objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVType, "val", 1, ref str))
                     {
                         objVouFlds.Add(new ClsVoucherFieldsCreation
                         {
