@@ -42,10 +42,9 @@ namespace DradeVel.BL
                 // would make the scalar subquery fail at the server, and the call would end in the
                 // catch block.
                 sbQry.AppendFormat("CASE WHEN (SELECT 1 FROM cGST_Sections_{0} WHERE iVoucherType = a.iVoucherType and (sSectionName = 'B2C')) = 1 THEN 1 ELSE 0 END as IsB2CMapped,", iYear);
-                // LIKE without wildcards matches the same as equality here. As with the B2C check,
-                // more than one EXP/IMP row for a voucher type makes this scalar subquery return
-                // several rows.
-                sbQry.AppendFormat("CASE WHEN (SELECT 1 FROM cGST_Sections_{0} WHERE iVoucherType = a.iVoucherType and (sSectionName LIKE 'EXP' or sSectionName LIKE 'IMP')) = 1 THEN 1 ELSE 0 END as IsExportType", iYear);
+                // LIKE without wildcards matches the same as equality here. EXISTS is used, so a
+                // voucher type with rows for both EXP and IMP still gives a single value of 1.
+                sbQry.AppendFormat("CASE WHEN EXISTS (SELECT 1 FROM cGST_Sections_{0} WHERE iVoucherType = a.iVoucherType and (sSectionName LIKE 'EXP' or sSectionName LIKE 'IMP')) THEN 1 ELSE 0 END as IsExportType", iYear);
                 sbQry.AppendFormat(" FROM (");
                 sbQry.AppendFormat("SELECT iSId,c.iVoucherType,v.sName VName,sSectionName,iNatureOfDocument,bBTypeselection,bCreateExtrafieldsIndiffTab,");
                 // The 0xff00 mask keeps only bits 8 to 15 of the voucher type before matching

@@ -135,11 +135,9 @@ namespace DradeVel.BL
                 // Groups above 2 get a count of 1, so they are never treated as mapped to several
                 // sections. Groups 0 to 2 count their B2B, B2C, EXP and IMP rows.
                 stbXMLQry.AppendFormat("CASE WHEN (iVType > 2) THEN 1 ELSE (SELECT COUNT(*) FROM cGST_Sections_{0} WHERE iVoucherType = a.iVoucherType AND sSectionName IN ('B2B','B2C','EXP','IMP')) END as iVMCount,", iYearId);
-                // The subquery is compared to 1, so a voucher type with rows for both EXP and IMP
-                // returns two rows here, and SQL Server raises an error for a scalar subquery that
-                // returns more than one value. That error ends in the catch block, which returns
-                // null.
-                stbXMLQry.AppendFormat("CASE WHEN (SELECT 1 FROM cGST_Sections_{0} WHERE iVoucherType = a.iVoucherType and (sSectionName LIKE 'EXP' OR sSectionName LIKE 'IMP')) = 1 THEN 1 ELSE 0 END as IsExportType", iYearId);
+                // EXISTS is used, so a voucher type with rows for both EXP and IMP still gives a
+                // single value of 1 here.
+                stbXMLQry.AppendFormat("CASE WHEN EXISTS (SELECT 1 FROM cGST_Sections_{0} WHERE iVoucherType = a.iVoucherType and (sSectionName LIKE 'EXP' OR sSectionName LIKE 'IMP')) THEN 1 ELSE 0 END as IsExportType", iYearId);
                 stbXMLQry.AppendFormat(" FROM (");
                 // bDelNotes is set from the same masked value that the iVType CASE sends to group
                 // 11, so both always agree.
@@ -255,7 +253,7 @@ namespace DradeVel.BL
                 int iYearId = GetiYearID.iYearID;
                 stbXMLQry.AppendFormat("SELECT iSId,a.iVoucherType,cv.sName sVoucherName,sSectionName,iNatureOfDocument,bBTypeselection,bEWaybill,bValidateGSTIN,iVType,", iYearId);
                 stbXMLQry.AppendFormat("CASE WHEN (iVType > 2) THEN 1 ELSE (SELECT COUNT(*) FROM cGST_Sections_{0} WHERE iVoucherType = a.iVoucherType AND sSectionName IN ('B2B','B2C','EXP','IMP')) END as iVMCount,", iYearId);
-                stbXMLQry.AppendFormat("CASE WHEN (SELECT 1 FROM cGST_Sections_{0} WHERE iVoucherType = a.iVoucherType and (sSectionName LIKE 'EXP' OR sSectionName LIKE 'IMP')) = 1 THEN 1 ELSE 0 END as IsExportType", iYearId);
+                stbXMLQry.AppendFormat("CASE WHEN EXISTS (SELECT 1 FROM cGST_Sections_{0} WHERE iVoucherType = a.iVoucherType and (sSectionName LIKE 'EXP' OR sSectionName LIKE 'IMP')) THEN 1 ELSE 0 END as IsExportType", iYearId);
                 stbXMLQry.AppendFormat(" FROM (");
                 stbXMLQry.AppendFormat("SELECT iSId,iVoucherType,sSectionName,iNatureOfDocument,bBTypeselection,bCreateExtrafieldsIndiffTab,bEWaybill,bValidateGSTIN,", iYearId);
                 // This CASE puts 6144 in group 1 and has no group 11, unlike the GSTR9 query. Rows
