@@ -45,6 +45,7 @@ namespace DradeVel.BL
                 {
                     for (int i = 0; i <= dsVouchermap.Tables[0].Rows.Count - 1; i++)
                     {
+                        objBl = new CLsCreditNotesBT();
                         objBl.iVoucherType = Convert.ToInt32(dsVouchermap.Tables[0].Rows[i]["iVoucherType"]);
                         objBl.sSectionName = Convert.ToString(dsVouchermap.Tables[0].Rows[i]["sSectionName"]);
                         objBTVouchersmap.Add(objBl);
@@ -99,6 +100,7 @@ namespace DradeVel.BL
                 {
                     for (int i = 0; i <= dsVouchermap.Tables[0].Rows.Count - 1; i++)
                     {
+                        objBl = new CLsCreditNotesBT();
                         objBl.iVoucherType = Convert.ToInt32(dsVouchermap.Tables[0].Rows[i]["iVoucherType"]);
                         objBl.sSectionName = Convert.ToString(dsVouchermap.Tables[0].Rows[i]["sSectionName"]);
                         objBTVouchersmap.Add(objBl);
