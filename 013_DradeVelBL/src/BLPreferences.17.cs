@@ -136,6 +136,7 @@ namespace DradeVel.BL
 					{
 						continue;
 					}
+					int iRowsBefore = list.Count();
 					for (int j = 0; j <= data.Tables[0].Rows.Count - 1; j++)
 					{
 						clsReturnsTax = new ClsReturnsTax();
@@ -254,10 +255,9 @@ namespace DradeVel.BL
 						}
 						list.Add(clsReturnsTax);
 					}
-					// The adjustment below runs after each pass that leaves rows in the list, and
-					// always on list[0], which on the prior-year pass is still the first row of
-					// the first pass.
-					if (0 >= list.Count())
+					// The adjustment below runs once, after the pass that first puts rows in the
+					// list, and always on list[0].
+					if (0 >= list.Count() || iRowsBefore > 0)
 					{
 						continue;
 					}

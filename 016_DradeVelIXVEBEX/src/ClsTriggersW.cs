@@ -450,6 +450,7 @@ namespace DradeVel.IXVEBEX
                     DataSet ds = objBLreg.GetData(sQuery, ref sError, iCompanyId);
                     if (ds != null)
                     {
+                        int iRowsBefore = lst.Count;
                         for (int ig = 0; ig < ds.Tables[0].Rows.Count; ig++)
                         {
                             obj = new DradeVel.DataStructs.ClsReturnsTax();
@@ -568,8 +569,8 @@ namespace DradeVel.IXVEBEX
                         }
 
                         // Footer charges apply once per invoice, so they are folded into the first
-                        // row only. This runs after each pass over the accumulated list.
-                        if (lst.Count > 0)
+                        // row only. This runs once, after the pass that first puts rows in the list.
+                        if (lst.Count > 0 && iRowsBefore == 0)
                         {
                             decimal lInvValue = lst[0].dAmount;
                             // A footer round-off is one invoice-level value, so it is added once.
