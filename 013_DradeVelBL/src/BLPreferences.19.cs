@@ -308,13 +308,13 @@ namespace DradeVel.BL
                 {
                     if (System.Web.HttpRuntime.AppDomainAppId != null)//web
                     {
-                        // The existence check looks at iVchTypeId while the delete targets rows
-                        // linked to iFieldId, so both ids must be resolved before this runs.
-                        sSQL = "IF  EXISTS(select * from cCore_ExternalModule where sFunctionName = 'ISIGSTPosting' and iModuleType=3 and iLinkTypeId=" + iVchTypeId.ToString() + ") BEGIN DELETE FROM cCore_ExternalModule WHERE iLinkTypeId=" + iFieldId.ToString() + " AND sModuleName='NorvaRa/Scripts/Triggers/POS.js'  AND  sFunctionName='ISIGSTPosting' AND iModuleType=3 END";
+                        // The existence check and the delete both look at rows linked to
+                        // iFieldId.
+                        sSQL = "IF  EXISTS(select * from cCore_ExternalModule where sFunctionName = 'ISIGSTPosting' and iModuleType=3 and iLinkTypeId=" + iFieldId.ToString() + ") BEGIN DELETE FROM cCore_ExternalModule WHERE iLinkTypeId=" + iFieldId.ToString() + " AND sModuleName='NorvaRa/Scripts/Triggers/POS.js'  AND  sFunctionName='ISIGSTPosting' AND iModuleType=3 END";
                         _iResult = objBLReg.GetExecute(sSQL, ref exSQL, iCompId);
-                        // The existence check uses function name ISIGST while the delete removes
-                        // IGSTDataPost rows.
-                        sSQL = "IF  EXISTS(select * from cCore_ExternalModule where sFunctionName = 'ISIGST' and iLinkTypeId=" + iFieldId.ToString() + ") BEGIN DELETE FROM cCore_ExternalModule WHERE iLinkTypeId=" + iFieldId.ToString() + " AND sModuleName='NorvaRa/Scripts/Triggers/IGST.js' AND  sFunctionName='IGSTDataPost' AND iModuleType=3 END";
+                        // The existence check and the delete both use function name
+                        // IGSTDataPost.
+                        sSQL = "IF  EXISTS(select * from cCore_ExternalModule where sFunctionName = 'IGSTDataPost' and iLinkTypeId=" + iFieldId.ToString() + ") BEGIN DELETE FROM cCore_ExternalModule WHERE iLinkTypeId=" + iFieldId.ToString() + " AND sModuleName='NorvaRa/Scripts/Triggers/IGST.js' AND  sFunctionName='IGSTDataPost' AND iModuleType=3 END";
                         _iResult = objBLReg.GetExecute(sSQL, ref exSQL, iCompId);
                     }
                     else
