@@ -349,6 +349,10 @@ namespace DradeVel.BL
                                 Focus.Masters.BL.MasterGeneration objmasgeneration = new Focus.Masters.BL.MasterGeneration(iCompId);
                                 string sErr1 = string.Empty;
                                 int iRetId = objmasgeneration.SaveMaster(stDetails, ref sErr1, iCompId, LoginId);
+                                if (iRetId > 0)
+                                {
+                                    iReturn = 1;
+                                }
                                 if (!string.IsNullOrEmpty(sErr1))
                                 {
                                     StrError = sErr1;
