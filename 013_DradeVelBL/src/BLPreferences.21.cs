@@ -351,15 +351,15 @@ namespace DradeVel.BL
                     sWhereClause = sWhereClause + " and (mup.ProductCategory <> 4)";
                 }
 
-                // The vendor filter applies only when ids are passed, and the ids go through
-                // ToIdList first. With sub-ledgers the vendor tag column is matched; otherwise the
+                // The vendor filter applies only when ids are passed and ToIdList keeps at least
+                // one of them. With sub-ledgers the vendor tag column is matched; otherwise the
                 // account column is matched.
-                if (!string.IsNullOrEmpty(sVendorMasterIds))
+                if (!string.IsNullOrEmpty(sVendorMasterIds) && ToIdList(sVendorMasterIds) != "")
                 {
                     string sVendorIds = ToIdList(sVendorMasterIds);
                     if (bSubLedgerEnabled)
                     {
-                        sWhereClause = sWhereClause + " and subledgertag.iTag" + ((int)imap_Tags.Vendor).ToString() + " = " + sVendorIds;
+                        sWhereClause = sWhereClause + " and subledgertag.iTag" + ((int)imap_Tags.Vendor).ToString() + " IN (" + sVendorIds + ")";
                     }
                     else
                     {
@@ -429,8 +429,9 @@ namespace DradeVel.BL
                 {
                     for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                     {
-                        // iTAccRef is declared outside the loop and is updated only when iTagValue
-                        // is not empty.
+                        // iTAccRef is declared outside the loop, is reset for each row and is set
+                        // only when iTagValue is not empty.
+                        iTAccRef = 0;
                         if (Convert.ToString(ds.Tables[0].Rows[i]["iTagValue"]) != "")
                         {
                             iTAccRef = Convert.ToInt32(ds.Tables[0].Rows[i]["iTagValue"]);
@@ -563,12 +564,12 @@ namespace DradeVel.BL
                     sWhereClause = sWhereClause + " and (mup.ProductCategory <> 4)";
                 }
 
-                if (!string.IsNullOrEmpty(sVendorMasterIds))
+                if (!string.IsNullOrEmpty(sVendorMasterIds) && ToIdList(sVendorMasterIds) != "")
                 {
                     string sVendorIds = ToIdList(sVendorMasterIds);
                     if (bSubLedgerEnabled)
                     {
-                        sWhereClause = sWhereClause + " and subledgertag.iTag" + ((int)imap_Tags.Vendor).ToString() + " = " + sVendorIds;
+                        sWhereClause = sWhereClause + " and subledgertag.iTag" + ((int)imap_Tags.Vendor).ToString() + " IN (" + sVendorIds + ")";
                     }
                     else
                     {
