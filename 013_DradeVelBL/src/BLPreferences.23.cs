@@ -139,9 +139,10 @@ namespace DradeVel.BL
                                     var arrBody1 = Trans.BodyData;
 
                                     int iTagval = 0;
+                                    var arrDiscount = arrBody1.Where(p => p.RowType == _RowType.normalItem).Select(p => p.Sales.ScreenData.Where(sd => sd.FieldName == "Discount").Select(sd => Convert.ToDecimal(sd.Input)).LastOrDefault()).ToArray();
                                     for (int l = 0; l < arrBody1.Count(); l++)
                                     {
-                                        iTagval = Trans.BodyData[l].FATag;
+                                        iTagval = arrBody1[l].FATag;
                                         decimal dDiscount = 0;
                                         // Only normal item rows are kept. arrBody1 still holds the
                                         // unfiltered rows, so the outer loop count and the
@@ -212,7 +213,7 @@ namespace DradeVel.BL
                                             var lstDisc = lstObjRCMResetSave.Where(x => x.iVoucherType == objRCMResetSave.iVoucherType).ToList()[0].ScrFlds.Where(x => x.sCaption == "Discount").ToList();
                                             Trans.BodyData[j].Sales.ScreenData[2].FieldId = lstDisc[0].iFieldId;
                                             Trans.BodyData[j].Sales.ScreenData[2].ColMap = Convert.ToInt16(lstDisc[0].iColMap);
-                                            Trans.BodyData[j].Sales.ScreenData[2].Input = dDiscount;
+                                            Trans.BodyData[j].Sales.ScreenData[2].Input = arrDiscount[j];
                                             
                                             // The two amount slots carry the same total with
                                             // opposite signs, for example -1680 and 1680.
