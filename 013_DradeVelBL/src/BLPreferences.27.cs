@@ -425,10 +425,12 @@ namespace DradeVel.BL
                             bGroup = Convert.ToInt32(ds.Tables[0].Rows[0]["bGroup"]);
                             bRootIN = true;
                             // This moves up to the parent. If the last row read was a group, the
-                            // prefix is taken from that group's parent and not from the group
-                            // itself. A parent id of 0 skips the prefix lookup and returns an
-                            // empty string.
-                            iMasterId = Convert.ToInt32(ds.Tables[0].Rows[0]["iParentId"]);
+                            // prefix is taken from that group itself. A parent id of 0 skips the
+                            // prefix lookup and returns an empty string.
+                            if (bGroup == 0)
+                            {
+                                iMasterId = Convert.ToInt32(ds.Tables[0].Rows[0]["iParentId"]);
+                            }
                         }
                         else
                         {
