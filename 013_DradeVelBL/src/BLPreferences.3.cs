@@ -119,6 +119,10 @@ namespace DradeVel.BL
                         {
                             FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] Attachment : Focus8API folder is not available in Inetpub as mentioned in NorvaRa web.config.");
                         }
+                        else
+                        {
+                            FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] Attachment : " + ex.Message);
+                        }
                     }
                     // If the upload threw, res is still "" and DeserializeObject returns null, so
                     // nothing more is logged here.
