@@ -382,6 +382,10 @@ namespace DradeVel.BL
                                     strQry.Append("ISNULL(theader.ex_tp,0) ExportType,");
                                     strFldsToConvert = strFldsToConvert + " ,theader.ex_tp";
                                 }
+                                else
+                                {
+                                    strQry.Append("-1 ExportType,");
+                                }
                             }
                             else
                             {
@@ -736,6 +740,10 @@ namespace DradeVel.BL
                                 strFldsToConvert = strFldsToConvert + " ,metag.GSTIN,metag.CompanyName,metag.Address,metag.Address1,metag.PIN,metag.StateName";
                                 strFldsToConvert = strFldsToConvert + " ,mecity.sName";
                             }
+                            else
+                            {
+                                strQry.Append("'' PrefGSTIN,'' PrefCompName,'' PrefAddress1,'' PrefAddress2,'' PrefCity,'' PrefPIN,'' PrefStateCode,'' PrefStateName,");
+                            }
                         }
                         else
                         {
@@ -919,6 +927,11 @@ namespace DradeVel.BL
                     }
 
                     strQry.Append(strExpImpPointPIN);
+
+                    if (!bShippingAccount)
+                    {
+                        iShipAddIsASeperateMasterGSTIN = 0;
+                    }
 
                     // CustVenState is always the bill-to party's registered state, whatever source
                     // the shipping address came from.

@@ -280,9 +280,9 @@ namespace DradeVel.BL
                             if (objPref.iTag > -1)
                             {
                                 string sLocMasterTable = objBLGen.GetMasterTableName(iCompanyId, objPref.iTag, ref ErrorMsg);
-                                // If the location master table cannot be resolved, no Pref*
-                                // columns are appended, and the outer SELECT, which names them,
-                                // will fail.
+                                // If the location master table cannot be resolved, the Pref*
+                                // columns are appended as blanks, because the outer SELECT names
+                                // them.
                                 if (!string.IsNullOrWhiteSpace(sLocMasterTable))
                                 {
                                     joinQry = joinQry + " left join " + sLocMasterTable + " metag  on metag.iMasterId = tCore_Data_" + iYearID + ".iFaTag";
@@ -295,6 +295,10 @@ namespace DradeVel.BL
                                     selValQry += " ," + "metag.GSTIN,metag.CompanyName,metag.Address,metag.Address1,metag.PIN,metag.StateName";
 
                                     selValQry += " ," + "mecity.sName";
+                                }
+                                else
+                                {
+                                    sbEwayFldQry.Append("'' PrefGSTIN,'' PrefCompName,'' PrefAddress1,'' PrefAddress2,'' PrefCity,'' PrefPIN,'' PrefStateCode,'' PrefStateName,");
                                 }
                             }
                             else
