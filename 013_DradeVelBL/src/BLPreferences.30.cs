@@ -689,7 +689,7 @@ namespace DradeVel.BL
                                 strExpImpPointPIN = "'0' ExpImpPointPIN,";
                             }
                         }
-                        else if (HttpRuntime.AppDomainAppId != null && HttpContext.Current.Session["bValreNix_Version"] != null)
+                        else if (HttpRuntime.AppDomainAppId != null && HttpContext.Current != null && HttpContext.Current.Session != null && HttpContext.Current.Session["bValreNix_Version"] != null)
                         {
                             bool bValreNix_Version = Convert.ToBoolean(HttpContext.Current.Session["bValreNix_Version"]);
 

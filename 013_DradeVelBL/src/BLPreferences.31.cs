@@ -102,6 +102,10 @@ namespace DradeVel.BL
                                     sbEwayFldQry.Append("ISNULL(theader.ex_tp,0) ExportType,");
                                     selValQry += " ,theader.ex_tp";
                                 }
+                                else
+                                {
+                                    sbEwayFldQry.Append("-1 ExportType,");
+                                }
                             }
                             else
                             {
@@ -250,7 +254,7 @@ namespace DradeVel.BL
                                 // Session is read only inside a hosted app domain. Outside a web
                                 // request, or without that session key, expImpQry stays empty and
                                 // the shipping-address branch below supplies CustPIN instead.
-                                if ((HttpRuntime.AppDomainAppId != null))
+                                if ((HttpRuntime.AppDomainAppId != null) && HttpContext.Current != null && HttpContext.Current.Session != null)
                                 {
                                     if (HttpContext.Current.Session["bValreNix_Version"] != null)
                                     {
@@ -340,7 +344,7 @@ namespace DradeVel.BL
                         }
                         else
                         {
-                            sbEwayFldQry.Append("'' PrefGSTIN,'' PrefCompName,'' PrefAddress1,'' PrefAddress2,'' PrefPIN,'' PrefStateCode,'' PrefStateName,");
+                            sbEwayFldQry.Append("'' PrefGSTIN,'' PrefCompName,'' PrefAddress1,'' PrefAddress2,'' PrefCity,'' PrefPIN,'' PrefStateCode,'' PrefStateName,");
                         }
 
                         bool isBillingAddr = false;
