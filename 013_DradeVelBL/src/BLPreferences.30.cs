@@ -160,16 +160,16 @@ namespace DradeVel.BL
                     List<GSTFieldsMapping> lstSCESNAAFLst = lstVouFldMapping.Where(x => x.sParameterName == "StateCesNonAdvlAmt").ToList();
 
                     // Each mapped field becomes "table" + year id + "." + column, so the table
-                    // used matches the current year. This assumes the crt and srt entries both
-                    // exist whenever either one does; with only one of them, the [0] index throws.
+                    // used matches the current year. A missing crt or srt entry leaves its
+                    // string empty.
                     if (lstCfs.Count > 0)
                     {
-                        if (!string.IsNullOrEmpty(lstCfs.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                        if (lstCfs.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(lstCfs.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
                         {
                             sCGSTInput = lstCfs.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iYearID + "." + lstCfs.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
                         }
 
-                        if (!string.IsNullOrEmpty(lstCfs.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                        if (lstCfs.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(lstCfs.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
                         {
                             sSGSTInput = lstCfs.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYearID + "." + lstCfs.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                         }
@@ -1226,7 +1226,7 @@ namespace DradeVel.BL
                             sbQry.AppendFormat("CAST(ISNULL(" + sTVal.Replace("Input", "Val") + ", 0) as decimal(20, 2)) TaxableValue,");
                             sCGSTFs = sCGSTFs + ",ISNULL(" + sTVal.Replace("Input", "Val") + ",0)";
                         }
-                        else if (string.IsNullOrEmpty(sCGSTInput) && string.IsNullOrEmpty(sSGSTInput) && string.IsNullOrEmpty(sIGSTInput) && string.IsNullOrEmpty(sTVal))
+                        else if (string.IsNullOrEmpty(sIGSTInput) && (string.IsNullOrEmpty(sCGSTInput) || string.IsNullOrEmpty(sSGSTInput)))
                         {
                             sbQry.AppendFormat("CAST(ISNULL(0,0) as decimal(20, 2)) TaxableValue, ");
                         }
@@ -1719,7 +1719,7 @@ namespace DradeVel.BL
                             sbQry.AppendFormat("CAST(ISNULL(" + sTVal.Replace("Input", "Val") + ", 0) as decimal(20, 2)) TaxableValue,");
                             sCGSTFs = sCGSTFs + ",ISNULL(" + sTVal.Replace("Input", "Val") + ",0)";
                         }
-                        else if (string.IsNullOrEmpty(sCGSTInput) && string.IsNullOrEmpty(sSGSTInput) && string.IsNullOrEmpty(sIGSTInput) && string.IsNullOrEmpty(sTVal))
+                        else if (string.IsNullOrEmpty(sIGSTInput) && (string.IsNullOrEmpty(sCGSTInput) || string.IsNullOrEmpty(sSGSTInput)))
                         {
                             sbQry.AppendFormat("CAST(ISNULL(0,0) as decimal(20, 2)) TaxableValue, ");
                         }

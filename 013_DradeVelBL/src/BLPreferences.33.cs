@@ -94,13 +94,13 @@ namespace DradeVel.BL
                 {
                     var lstCRTParameter = lstGSTParameter.Where(x => x.sParameterName == "crt").ToList();
                     var lstSRTParameter = lstGSTParameter.Where(x => x.sParameterName == "srt").ToList();
-                    if (!string.IsNullOrEmpty(lstCRTParameter[0].sColumn))
+                    if (lstCRTParameter.Count > 0 && !string.IsNullOrEmpty(lstCRTParameter[0].sColumn))
                     {
                         // Column references are built as table name plus year id, a dot and the
                         // column, matching the year-suffixed tables in the query.
                         strCRT = lstCRTParameter[0].sTableName + iYear + "." + lstCRTParameter[0].sColumn;
                     }
-                    if (!string.IsNullOrEmpty(lstSRTParameter[0].sColumn))
+                    if (lstSRTParameter.Count > 0 && !string.IsNullOrEmpty(lstSRTParameter[0].sColumn))
                     {
                         strIRT = lstSRTParameter[0].sTableName + iYear + "." + lstSRTParameter[0].sColumn;
                     }
@@ -423,12 +423,12 @@ namespace DradeVel.BL
 
                     if (!string.IsNullOrEmpty(strTxVal))
                     {
-                        // TaxableValue is added here only when mapped, or as zero when nothing is
-                        // mapped. When it is derived, the tax branch above already added it, and
+                        // TaxableValue is added here only when mapped, or as zero when no rate
+                        // branch derives it. When it is derived, the tax branch above already added it, and
                         // the outer SUM needs exactly one such column.
                         strQuery = strQuery + "CAST(ISNULL(" + strTxVal.Replace("Input", "Val") + ", 0) as decimal(20, 2)) TaxableValue,";
                     }
-                    else if (string.IsNullOrEmpty(strCRT) && string.IsNullOrEmpty(strIRT) && string.IsNullOrEmpty(strCSRT) && string.IsNullOrEmpty(strTxVal))
+                    else if (string.IsNullOrEmpty(strCSRT) && (string.IsNullOrEmpty(strCRT) || string.IsNullOrEmpty(strIRT)))
                     {
                         strQuery = strQuery + "CAST(ISNULL(0,0) as decimal(20, 2)) TaxableValue, ";
                     }
@@ -770,7 +770,7 @@ namespace DradeVel.BL
                     {
                         strQuery = strQuery + "CAST(ISNULL(" + strTxVal.Replace("Input", "Val") + ", 0) as decimal(20, 2)) TaxableValue,";
                     }
-                    else if (string.IsNullOrEmpty(strCRT) && string.IsNullOrEmpty(strIRT) && string.IsNullOrEmpty(strCSRT) && string.IsNullOrEmpty(strTxVal))
+                    else if (string.IsNullOrEmpty(strCSRT) && (string.IsNullOrEmpty(strCRT) || string.IsNullOrEmpty(strIRT)))
                     {
                         strQuery = strQuery + "CAST(ISNULL(0,0) as decimal(20, 2)) TaxableValue, ";
                     }

@@ -93,7 +93,7 @@ namespace DradeVel.BL
                 // string empty, which later selects the zero-valued SQL branch for that tax.
                 if (lstsrtRowMapData.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty(lstsrtRowMapData.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                    if (lstsrtRowMapData.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(lstsrtRowMapData.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
                     {
                         // The mapped column holds the rate. The matching amount column is reached
                         // further down by replacing "Input" with "Val" in this whole qualified
@@ -101,7 +101,7 @@ namespace DradeVel.BL
                         sCGSTInputAmount = lstsrtRowMapData.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iYearId +
                             "." + lstsrtRowMapData.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
                     }
-                    if (!string.IsNullOrEmpty(lstsrtRowMapData.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                    if (lstsrtRowMapData.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(lstsrtRowMapData.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
                     {
                         sSGSTInputAmount = lstsrtRowMapData.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYearId +
                             "." + lstsrtRowMapData.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
