@@ -1133,6 +1133,10 @@ namespace DradeVel.BL
                         // amount column in the same table.
                         if ((!string.IsNullOrEmpty(sCGSTInput) || !string.IsNullOrEmpty(sSGSTInput)) && !string.IsNullOrEmpty(sIGSTInput))
                         {
+                            // An unmapped half of the CGST/SGST pair is read as a literal 0,
+                            // which stays out of the GROUP BY list.
+                            if (string.IsNullOrEmpty(sCGSTInput)) sCGSTInput = "0";
+                            if (string.IsNullOrEmpty(sSGSTInput)) sSGSTInput = "0";
                             sbQry.AppendFormat("CAST(ISNULL(" + sIGSTInput + ",0) as decimal(20, 2)) IGST,CAST(ISNULL(" + sIGSTInput.Replace("Input", "Val") + ",0) as decimal(20, 2)) IGSTAmount,CAST(ISNULL(" + sCGSTInput + ",0) as decimal(20, 2)) CGST,CAST(ISNULL(" + sCGSTInput.Replace("Input", "Val") + ",0) as decimal(20, 2)) CGSTAmount,CAST(ISNULL(" + sSGSTInput + ",0) as decimal(20, 2)) SGST,CAST(ISNULL(" + sSGSTInput.Replace("Input", "Val") + ",0) as decimal(20, 2)) SGSTAmount,");
 
                             sbQry.AppendFormat("CASE WHEN (ISNULL(" + sIGSTInput + ",0) > 0) THEN CAST(ISNULL(" + sIGSTInput + ",0) as decimal(20, 2)) ELSE (CAST(ISNULL(" + sCGSTInput + ",0) as decimal(20, 2)) + CAST(ISNULL(" + sSGSTInput + ",0) as decimal(20, 2))) END as Rate,");
@@ -1161,7 +1165,7 @@ namespace DradeVel.BL
                                 sbQry.AppendFormat("CASE WHEN ((ISNULL(" + sIGSTInput + ",0) + ISNULL(" + sCGSTInput + ",0) + ISNULL(" + sSGSTInput + ",0)) = 0) THEN CAST(ISNULL(ABS(tCore_Data_{0}.mAmount2),0) as decimal(20, 2)) ELSE (CASE WHEN (ISNULL(" + sIGSTInput + ",0) > 0) THEN ISNULL(ABS(CAST(ABS(ISNULL(" + sIGSTInput.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(" + sTVal.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) ELSE ISNULL(ABS(CAST(ABS(ISNULL(" + sCGSTInput.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ABS(ISNULL(" + sSGSTInput.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(" + sTVal.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) END) END as InvValue,", iYearID);
                             }
 
-                            sCGSTFs = sCGSTFs + ",ISNULL(" + sIGSTInput + ",0),ISNULL(" + sCGSTInput + ",0),ISNULL(" + sSGSTInput + ",0),ISNULL(" + sIGSTInput.Replace("Input", "Val") + ",0),ISNULL(" + sCGSTInput.Replace("Input", "Val") + ",0),ISNULL(" + sSGSTInput.Replace("Input", "Val") + ",0)";
+                            sCGSTFs = sCGSTFs + (",ISNULL(" + sIGSTInput + ",0),ISNULL(" + sCGSTInput + ",0),ISNULL(" + sSGSTInput + ",0),ISNULL(" + sIGSTInput.Replace("Input", "Val") + ",0),ISNULL(" + sCGSTInput.Replace("Input", "Val") + ",0),ISNULL(" + sSGSTInput.Replace("Input", "Val") + ",0)").Replace(",ISNULL(0,0)", "");
                         }
                         else if (!string.IsNullOrEmpty(sIGSTInput))
                         {
@@ -1641,6 +1645,10 @@ namespace DradeVel.BL
 
                         if ((!string.IsNullOrEmpty(sCGSTInput) || !string.IsNullOrEmpty(sSGSTInput)) && !string.IsNullOrEmpty(sIGSTInput))
                         {
+                            // An unmapped half of the CGST/SGST pair is read as a literal 0,
+                            // which stays out of the GROUP BY list.
+                            if (string.IsNullOrEmpty(sCGSTInput)) sCGSTInput = "0";
+                            if (string.IsNullOrEmpty(sSGSTInput)) sSGSTInput = "0";
                             sbQry.AppendFormat("CAST(ISNULL(" + sIGSTInput + ",0) as decimal(20, 2)) IGST,CAST(ISNULL(" + sIGSTInput.Replace("Input", "Val") + ",0) as decimal(20, 2)) IGSTAmount,CAST(ISNULL(" + sCGSTInput + ",0) as decimal(20, 2)) CGST,CAST(ISNULL(" + sCGSTInput.Replace("Input", "Val") + ",0) as decimal(20, 2)) CGSTAmount,CAST(ISNULL(" + sSGSTInput + ",0) as decimal(20, 2)) SGST,CAST(ISNULL(" + sSGSTInput.Replace("Input", "Val") + ",0) as decimal(20, 2)) SGSTAmount,");
 
                             sbQry.AppendFormat("CASE WHEN (ISNULL(" + sIGSTInput + ",0) > 0) THEN CAST(ISNULL(" + sIGSTInput + ",0) as decimal(20, 2)) ELSE (CAST(ISNULL(" + sCGSTInput + ",0) as decimal(20, 2)) + CAST(ISNULL(" + sSGSTInput + ",0) as decimal(20, 2))) END as Rate,");
@@ -1657,7 +1665,7 @@ namespace DradeVel.BL
                                 sbQry.AppendFormat("CASE WHEN ((ISNULL(" + sIGSTInput + ",0) + ISNULL(" + sCGSTInput + ",0) + ISNULL(" + sSGSTInput + ",0)) = 0) THEN CAST(ISNULL(ABS(tCore_Data_{0}.mAmount2),0) as decimal(20, 2)) ELSE (CASE WHEN (ISNULL(" + sIGSTInput + ",0) > 0) THEN ISNULL(ABS(CAST(ABS(ISNULL(" + sIGSTInput.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(" + sTVal.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) ELSE ISNULL(ABS(CAST(ABS(ISNULL(" + sCGSTInput.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ABS(ISNULL(" + sSGSTInput.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(" + sTVal.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) END) END as InvValue,", iYearID);
                             }
 
-                            sCGSTFs = sCGSTFs + ",ISNULL(" + sIGSTInput + ",0),ISNULL(" + sCGSTInput + ",0),ISNULL(" + sSGSTInput + ",0),ISNULL(" + sIGSTInput.Replace("Input", "Val") + ",0),ISNULL(" + sCGSTInput.Replace("Input", "Val") + ",0),ISNULL(" + sSGSTInput.Replace("Input", "Val") + ",0)";
+                            sCGSTFs = sCGSTFs + (",ISNULL(" + sIGSTInput + ",0),ISNULL(" + sCGSTInput + ",0),ISNULL(" + sSGSTInput + ",0),ISNULL(" + sIGSTInput.Replace("Input", "Val") + ",0),ISNULL(" + sCGSTInput.Replace("Input", "Val") + ",0),ISNULL(" + sSGSTInput.Replace("Input", "Val") + ",0)").Replace(",ISNULL(0,0)", "");
                         }
                         else if (!string.IsNullOrEmpty(sIGSTInput))
                         {

@@ -336,6 +336,9 @@ namespace DradeVel.BL
 
                     if ((!string.IsNullOrEmpty(strCRT) || !string.IsNullOrEmpty(strIRT)) && !string.IsNullOrEmpty(strCSRT))
                     {
+                        // An unmapped half of the CGST/SGST pair is read as a literal 0.
+                        if (string.IsNullOrEmpty(strCRT)) strCRT = "0";
+                        if (string.IsNullOrEmpty(strIRT)) strIRT = "0";
                         // Amount columns are found by replacing "Input" with "Val" in the rate
                         // column name, so each mapped rate column must have a matching amount
                         // column named that way. IGST takes its rate from the "irt" mapping, CGST
@@ -705,6 +708,9 @@ namespace DradeVel.BL
 
                     if ((!string.IsNullOrEmpty(strCRT) || !string.IsNullOrEmpty(strIRT)) && !string.IsNullOrEmpty(strCSRT))
                     {
+                        // An unmapped half of the CGST/SGST pair is read as a literal 0.
+                        if (string.IsNullOrEmpty(strCRT)) strCRT = "0";
+                        if (string.IsNullOrEmpty(strIRT)) strIRT = "0";
                         strQuery = strQuery + "CAST(ISNULL(" + strCSRT + ",0) as decimal(20, 2)) IGST,CAST(ISNULL(" + strCSRT.Replace("Input", "Val") + ",0) as decimal(20, 2)) IGSTAmount,CAST(ISNULL(" + strCRT + ",0) as decimal(20, 2)) CGST,CAST(ISNULL(" + strCRT.Replace("Input", "Val") + ",0) as decimal(20, 2)) CGSTAmount,CAST(ISNULL(" + strIRT + ",0) as decimal(20, 2)) SGST,CAST(ISNULL(" + strIRT.Replace("Input", "Val") + ",0) as decimal(20, 2)) SGSTAmount,";
                         strQuery = strQuery + "CASE WHEN (ISNULL(" + strCSRT + ",0) > 0) THEN CAST(ISNULL(" + strCSRT + ",0) as decimal(20, 2)) ELSE (CAST(ISNULL(" + strCRT + ",0) as decimal(20, 2)) + CAST(ISNULL(" + strIRT + ",0) as decimal(20, 2))) END as Rate,";
                         strQuery = strQuery + "CASE WHEN (ISNULL(" + strCSRT + ",0) > 0) THEN (CASE WHEN (CAST(ISNULL(" + strCSRT + ",0) as decimal(20, 2)) IN (0.00,0.10,0.25,1.00,1.50,3.00,5.00,6.00,7.50,12.00,18.00,28.00)) THEN 1 ELSE 0 END) ELSE (CASE WHEN((CAST(ISNULL(" + strCRT + ", 0) as decimal(20, 2)) + CAST(ISNULL(" + strIRT + ", 0) as decimal(20, 2))) IN(0.00,0.10,0.25,1.00,1.50,3.00,5.00,6.00,7.50,12.00,18.00,28.00)) THEN 1 ELSE 0 END) END as ValidRate,";

@@ -398,6 +398,9 @@ namespace DradeVel.BL
                     if ((!string.IsNullOrEmpty(sCGSTInputAmount) ||
                         !string.IsNullOrEmpty(sSGSTInputAmount)) && !string.IsNullOrEmpty(sIGSTInputAmount))
                     {
+                        // An unmapped half of the CGST/SGST pair is read as a literal 0.
+                        if (string.IsNullOrEmpty(sCGSTInputAmount)) sCGSTInputAmount = "0";
+                        if (string.IsNullOrEmpty(sSGSTInputAmount)) sSGSTInputAmount = "0";
                         // IGST and CGST/SGST are all mapped, so any given line may carry either.
                         // Each rate and amount column is emitted, NULL is read as 0, and values
                         // are rounded to two decimals.
@@ -547,13 +550,13 @@ namespace DradeVel.BL
                     }
                     // Exactly one TaxableValue column must reach the outer query. When a
                     // taxable-value column is mapped, the rate branches above emitted none, so it
-                    // is emitted here. When nothing is mapped at all, a zero one is emitted. In
+                    // is emitted here. When the zero-rate branch was taken, a zero one is emitted. In
                     // the remaining cases the rate branch already produced it.
                     if (!string.IsNullOrEmpty(sTxvalInputAmount))
                     {
                         sbSQLQuery.AppendFormat("CAST(ISNULL(" + sTxvalInputAmount.Replace("Input", "Val") + ", 0) as decimal(20, 2)) TaxableValue,");
                     }
-                    else if (string.IsNullOrEmpty(sCGSTInputAmount) && string.IsNullOrEmpty(sSGSTInputAmount) && string.IsNullOrEmpty(sIGSTInputAmount) && string.IsNullOrEmpty(sTxvalInputAmount))
+                    else if (string.IsNullOrEmpty(sIGSTInputAmount) && (string.IsNullOrEmpty(sCGSTInputAmount) || string.IsNullOrEmpty(sSGSTInputAmount)))
                     {
                         sbSQLQuery.AppendFormat("CAST(ISNULL(0,0) as decimal(20, 2)) TaxableValue, ");
                     }
@@ -670,6 +673,9 @@ namespace DradeVel.BL
                     if ((!string.IsNullOrEmpty(sCGSTInputAmount) ||
                         !string.IsNullOrEmpty(sSGSTInputAmount)) && !string.IsNullOrEmpty(sIGSTInputAmount))
                     {
+                        // An unmapped half of the CGST/SGST pair is read as a literal 0.
+                        if (string.IsNullOrEmpty(sCGSTInputAmount)) sCGSTInputAmount = "0";
+                        if (string.IsNullOrEmpty(sSGSTInputAmount)) sSGSTInputAmount = "0";
                         // Same layout as the stored-currency branch, but each amount is multiplied
                         // by the line's exchange rate. A missing currency row leaves the factor at
                         // 1, so base-currency lines pass through unchanged. Rates stay
@@ -816,13 +822,13 @@ namespace DradeVel.BL
                         "CAST(ISNULL(0, 0) as decimal(20, 2)) Cess, ");
                     }
                     // As in the stored-currency branch, this emits the only TaxableValue column
-                    // when one is mapped or when no tax is mapped at all. Here it is converted by
+                    // when one is mapped or when the zero-rate branch was taken. Here it is converted by
                     // the exchange rate.
                     if (!string.IsNullOrEmpty(sTxvalInputAmount))
                     {
                         sbSQLQuery.AppendFormat("CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sTxvalInputAmount.Replace("Input", "Val") + ", 0) as decimal(20, 2)) TaxableValue,");
                     }
-                    else if (string.IsNullOrEmpty(sCGSTInputAmount) && string.IsNullOrEmpty(sSGSTInputAmount) && string.IsNullOrEmpty(sIGSTInputAmount) && string.IsNullOrEmpty(sTxvalInputAmount))
+                    else if (string.IsNullOrEmpty(sIGSTInputAmount) && (string.IsNullOrEmpty(sCGSTInputAmount) || string.IsNullOrEmpty(sSGSTInputAmount)))
                     {
                         sbSQLQuery.AppendFormat("CAST(ISNULL(0,0) as decimal(20, 2)) TaxableValue, ");
                     }
