@@ -155,11 +155,12 @@ namespace DradeVel.BL
                     dataset = objBLReg.GetData(sSQL, ref sResult, iCompanyId);
                     if (dataset != null)
                     {
-                        // The choice between update and insert comes from the iSAId the caller
-                        // passed, not from whether the select above found a row.
-                        if (iSAId > 0)
+                        // The choice between update and insert comes from whether the select above
+                        // found a row, not from the iSAId the caller passed.
+                        if (dataset.Tables[0].Rows.Count > 0)
                         {
                             sOpMode = "update";
+                            iSAId = Convert.ToInt32(dataset.Tables[0].Rows[0]["iSAId"]);
                         }
                         else
                         {
@@ -296,7 +297,7 @@ namespace DradeVel.BL
                         {
                             // The name is found by matching ID, not by position, because the type
                             // 5 list is not in ID order.
-                            strReturnVal = lstNatureOfDoc.Where(x => x.ID == iNatureOfDocument).ToList()[0].Name;  
+                            strReturnVal = lstNatureOfDoc.Where(x => x.ID == iNatureOfDocument).Select(x => x.Name).FirstOrDefault() ?? string.Empty;  
                         }
                     }
                     else
