@@ -448,7 +448,7 @@ namespace DradeVel.BL
                                 MaxSize = 4,
                                 ReadOnly = false,
                                 iMasterTypeId = iCity,
-                                iDisplayControlId = iCity>0? 12 : 0
+                                iDisplayControlId = iCity>0? 4 : 0
                             },
                             new ClsMasterFields()
                             {

@@ -1298,7 +1298,7 @@ namespace DradeVel.IXVEBEX
                     {
                         new ClsMasterFields{iDataTypeId = 0, sFieldCaption = "Address1", sFieldName = "Address1", MaxSize=200, ReadOnly = false},
                         new ClsMasterFields{iDataTypeId = 0, sFieldCaption = "Address2", sFieldName = "Address2", MaxSize=200, ReadOnly = false},
-                        new ClsMasterFields{iDataTypeId = (iCityMasterTypeId>0) ? 12:0, sFieldCaption = "City", sFieldName = "City", MaxSize=4, ReadOnly = false, iMasterTypeId = iCityMasterTypeId,iDisplayControlId=(iCityMasterTypeId>0)?12:0},
+                        new ClsMasterFields{iDataTypeId = (iCityMasterTypeId>0) ? 12:0, sFieldCaption = "City", sFieldName = "City", MaxSize=4, ReadOnly = false, iMasterTypeId = iCityMasterTypeId,iDisplayControlId=(iCityMasterTypeId>0)?4:0},
                         new ClsMasterFields{iDataTypeId = (iStatMasterTypeId>0) ? 12:0, sFieldCaption = "State", sFieldName = "State", MaxSize = 4 , ReadOnly = false, iMasterTypeId = iStatMasterTypeId,iDisplayControlId=(iStatMasterTypeId>0)?4:0},
                         new ClsMasterFields{iDataTypeId = 0, sFieldCaption = "PIN", sFieldName = "PIN", MaxSize=6, ReadOnly = false},
                     }
