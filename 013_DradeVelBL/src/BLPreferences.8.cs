@@ -501,9 +501,9 @@ namespace DradeVel.BL
                         }
                     }
 
-                    // This depends only on sBtype, not on the current entry, so it is evaluated on
-                    // every pass of the loop.
-                    if (sBtype == "EXP")
+                    // This depends only on sBtype, not on the current entry, so it is checked on
+                    // the first pass of the loop only.
+                    if (sBtype == "EXP" && i == 0)
                     {
                         if (!objBLGen.CheckVoucherHdrBodyFlds(iCompanyId, iVType, "ClaimRefund", 1, ref sVType))
                         {
@@ -1224,9 +1224,9 @@ namespace DradeVel.BL
                         });
                     }
                     // This is the hidden twin of the field above. When bNRBodyFields is true it
-                    // becomes a body column named ReasonForIssuingNoteb; otherwise it carries the
-                    // same header name as the visible one.
-                    if (!objBLGen.CheckVoucherHdrBodyFlds(iCompanyId, iVType, "ReasonForIssuingNote" + (bNRBodyFields == true ? "b" : ""), bNRBodyFields == true ? 0 : 1, ref sVType))
+                    // becomes a body column named ReasonForIssuingNoteb; otherwise it would carry
+                    // the same header name as the visible one, so it is not added.
+                    if (bNRBodyFields != bDocTypeHdr && !objBLGen.CheckVoucherHdrBodyFlds(iCompanyId, iVType, "ReasonForIssuingNote" + (bNRBodyFields == true ? "b" : ""), bNRBodyFields == true ? 0 : 1, ref sVType))
                     {
                         lstVFields.Add(new ClsVoucherFieldsCreation
                         {
@@ -1269,7 +1269,7 @@ namespace DradeVel.BL
                     }
                     // The hidden twin of Inclusive Tax follows the same bNRBodyFields naming rule
                     // as the Reason For Issuing Note twin at 1132.
-                    if (!objBLGen.CheckVoucherHdrBodyFlds(iCompanyId, iVType, "InclusiveTax" + (bNRBodyFields == true ? "b" : ""), bNRBodyFields == true ? 0 : 1, ref sVType))
+                    if (bNRBodyFields != bDocTypeHdr && !objBLGen.CheckVoucherHdrBodyFlds(iCompanyId, iVType, "InclusiveTax" + (bNRBodyFields == true ? "b" : ""), bNRBodyFields == true ? 0 : 1, ref sVType))
                     {
                         lstVFields.Add(new ClsVoucherFieldsCreation
                         {
@@ -1360,7 +1360,7 @@ namespace DradeVel.BL
 
                 // The hidden twin of Place of Supply follows the same bNRBodyFields naming rule as
                 // the other twins.
-                if (!objBLGen.CheckVoucherHdrBodyFlds(iCompanyId, iVType, "PlaceofSupply" + (bNRBodyFields == true ? "b" : ""), bNRBodyFields == true ? 0 : 1, ref sVType))
+                if (bNRBodyFields != bDocTypeHdr && !objBLGen.CheckVoucherHdrBodyFlds(iCompanyId, iVType, "PlaceofSupply" + (bNRBodyFields == true ? "b" : ""), bNRBodyFields == true ? 0 : 1, ref sVType))
                 {
                     lstVFields.Add(new ClsVoucherFieldsCreation
                     {
