@@ -76,7 +76,14 @@ namespace DradeVel.BL
                     sbQuery.AppendFormat(" END");
 
                     string query = sbQuery.ToString();
+                    sError = string.Empty;
                     objBLreg.GetExecute(query, ref sError, iCompId);
+                    if (!string.IsNullOrEmpty(sError))
+                    {
+                        FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLReturnsFiling] SaveReturnsFilingStatus Error : " + sError);
+                        strErr = sError;
+                        return -1;
+                    }
                 }
 
                 return 1;
@@ -182,7 +189,10 @@ namespace DradeVel.BL
                                 ires = 12;
                             }
                             strErr = string.Empty;
-                            SaveReturnsFilingStatus(iCompId, ires, lstfilterdata, ref strErr);
+                            if (SaveReturnsFilingStatus(iCompId, ires, lstfilterdata, ref strErr) == -1)
+                            {
+                                return -1;
+                            }
                         }
                     }
                 }
@@ -220,7 +230,14 @@ namespace DradeVel.BL
                     sbQuery.AppendFormat(" END");
 
                     string query = sbQuery.ToString();
+                    sError = string.Empty;
                     objBLreg.GetExecute(query, ref sError, iCompId);
+                    if (!string.IsNullOrEmpty(sError))
+                    {
+                        FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLReturnsFiling] UpdateGSTR2BFilingDate Error : " + sError);
+                        strErr = sError;
+                        return -1;
+                    }
                 }
 
                 return 1;
