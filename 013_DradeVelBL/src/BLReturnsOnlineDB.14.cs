@@ -61,11 +61,11 @@ namespace DradeVel.BL
                     var srcStateCessNonAdValAmt = _InvoiceReturns.VoucherMapping.Where(x => x.sParameterName == "StateCesNonAdvlAmt").ToList();
                     if (srcTaxType.Count > 0)
                     {
-                        if (!string.IsNullOrEmpty(srcTaxType.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                        if (srcTaxType.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(srcTaxType.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
                         {
                             rCGST = srcTaxType.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iYearId.ToString() + "." + srcTaxType.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
                         }
-                        if (!string.IsNullOrEmpty(srcTaxType.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                        if (srcTaxType.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(srcTaxType.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
                         {
                             rSGST = srcTaxType.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYearId.ToString() + "." + srcTaxType.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                         }
@@ -456,7 +456,7 @@ namespace DradeVel.BL
                         {
                             sb.AppendFormat("CASE WHEN ((ISNULL(" + rIGST + ",0) + ISNULL(" + rCGST + ",0) + ISNULL(" + rSGST + ",0)) = 0) THEN CAST(ISNULL(ABS(tCore_Data_{0}.mAmount2),0) as decimal(20, 2)) ELSE " +
                                 "(CASE WHEN (ISNULL(" + rIGST + ",0) > 0) THEN ISNULL(ABS(CAST((ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + rIGST.Replace("Input", "Val") + ",0))) as decimal(20, 2))) + CAST((ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + rTaxType.Replace("Input", "Val") + ", 0)) as decimal(20, 2)) ,0) " +
-                                "ELSE ISNULL(ABS(CAST((ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + rCGST.Replace("Input", "Val") + ",0))) as decimal(20, 2)) + CAST((ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + rSGST.Replace("Input", "Val") + ",0))) as decimal(20, 2))) + CAST(ISNULL(" + rTaxType.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) END) END as InvValue,", iYearId);
+                                "ELSE ISNULL(ABS(CAST((ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + rCGST.Replace("Input", "Val") + ",0))) as decimal(20, 2)) + CAST((ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + rSGST.Replace("Input", "Val") + ",0))) as decimal(20, 2))) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + rTaxType.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) END) END as InvValue,", iYearId);
                         }
                         InvValue = InvValue + ",ISNULL(" + rIGST + ",0),ISNULL(" + rCGST + ",0),ISNULL(" + rSGST + ",0),ISNULL(" + rIGST.Replace("Input", "Val") + ",0),ISNULL(" + rCGST.Replace("Input", "Val") + ",0),ISNULL(" + rSGST.Replace("Input", "Val") + ",0)";
                     }

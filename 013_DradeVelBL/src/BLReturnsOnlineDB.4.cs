@@ -52,11 +52,11 @@ namespace DradeVel.BL
 
                     if (IGSTPerfieldMapping.Count > 0)
                     {
-                        if (!string.IsNullOrEmpty(IGSTPerfieldMapping.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                        if (IGSTPerfieldMapping.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(IGSTPerfieldMapping.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
                         {
                             sCGSTPerqty = IGSTPerfieldMapping.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iYearId.ToString() + '.' + IGSTPerfieldMapping.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
                         }
-                        if (!string.IsNullOrEmpty(IGSTPerfieldMapping.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                        if (IGSTPerfieldMapping.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(IGSTPerfieldMapping.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
                         {
                             sSGSTPerqty = IGSTPerfieldMapping.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYearId.ToString() + '.' + IGSTPerfieldMapping.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                         }
@@ -469,7 +469,7 @@ namespace DradeVel.BL
                             }
                             else
                             {
-                                _SqlCmdText.AppendFormat("CASE WHEN ((ISNULL(" + sTCodename + ",0) + ISNULL(" + sCGSTPerqty + ",0) + ISNULL(" + sSGSTPerqty + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (CASE WHEN (ISNULL(" + sTCodename + ",0) > 0) THEN ISNULL(ABS(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sTCodename.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sTaxvalueqty.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) ELSE ISNULL(ABS(CAST(ABS(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sCGSTPerqty.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sSGSTPerqty.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(" + sTaxvalueqty.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) END) END as InvValue,", iYearId);
+                                _SqlCmdText.AppendFormat("CASE WHEN ((ISNULL(" + sTCodename + ",0) + ISNULL(" + sCGSTPerqty + ",0) + ISNULL(" + sSGSTPerqty + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (CASE WHEN (ISNULL(" + sTCodename + ",0) > 0) THEN ISNULL(ABS(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sTCodename.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sTaxvalueqty.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) ELSE ISNULL(ABS(CAST(ABS(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sCGSTPerqty.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sSGSTPerqty.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sTaxvalueqty.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) END) END as InvValue,", iYearId);
                             }
                             sGroupBy = sGroupBy + ",ISNULL(" + sTCodename + ",0),ISNULL(" + sCGSTPerqty + ",0),ISNULL(" + sSGSTPerqty + ",0),ISNULL(" + sTCodename.Replace("Input", "Val") + ",0),ISNULL(" + sCGSTPerqty.Replace("Input", "Val") + ",0),ISNULL(" + sSGSTPerqty.Replace("Input", "Val") + ",0)";
                         }

@@ -47,11 +47,11 @@ namespace DradeVel.BL
 
                     if (sTaxColumnMap.Count > 0)
                     {
-                        if (!string.IsNullOrEmpty(_VoucherMapping.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                        if (_VoucherMapping.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(_VoucherMapping.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
                         {
                             sTaxColumnSGSTInput = _VoucherMapping.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iYearId.ToString() + "." + _VoucherMapping.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
                         }
-                        if (!string.IsNullOrEmpty(_VoucherMapping.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                        if (_VoucherMapping.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(_VoucherMapping.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
                         {
                             sTaxColumnIGSTInput = _VoucherMapping.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYearId.ToString() + "." + _VoucherMapping.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                         }

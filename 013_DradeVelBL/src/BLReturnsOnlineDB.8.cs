@@ -69,11 +69,11 @@ namespace DradeVel.BL
                     
                     if (lCurTxtTR.Count > 0)
                     {
-                        if (!string.IsNullOrEmpty(lRetVals.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                        if (lRetVals.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(lRetVals.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
                         {
                             TxCRAmt = lRetVals.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iFinYearId + "." + lRetVals.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
                         }
-                        if (!string.IsNullOrEmpty(lRetVals.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                        if (lRetVals.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(lRetVals.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
                         {
                             TxSRAmt = lRetVals.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iFinYearId + "." + lRetVals.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                         }

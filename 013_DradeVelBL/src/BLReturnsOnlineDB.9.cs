@@ -55,12 +55,12 @@ namespace DradeVel.BL
 
                     if (ExportsMapping.Count > 0)
                     {
-                        if (!string.IsNullOrEmpty(_VouchersMapping.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                        if (_VouchersMapping.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(_VouchersMapping.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
                         {
                             sCGSTRateColumn = _VouchersMapping.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iYear + "." + _VouchersMapping.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
                         }
 
-                        if (!string.IsNullOrEmpty(_VouchersMapping.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                        if (_VouchersMapping.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(_VouchersMapping.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
                         {
                             sSGSTRateColumn = _VouchersMapping.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYear + "." + _VouchersMapping.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                         }

@@ -60,11 +60,11 @@ namespace DradeVel.BL
 
                         if (CRT_Details.Count > 0)
                         {
-                            if (!string.IsNullOrEmpty(CRT_Details.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                            if (CRT_Details.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(CRT_Details.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
                             {
                                 strCGST_String = CRT_Details.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iYearId.ToString() + "." + CRT_Details.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
                             }
-                            if (!string.IsNullOrEmpty(CRT_Details.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                            if (CRT_Details.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(CRT_Details.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
                             {
                                 strSGST_String = CRT_Details.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYearId.ToString() + "." + CRT_Details.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                             }
