@@ -266,7 +266,7 @@ namespace DradeVel.BL
                 sb.AppendFormat("CASE WHEN (vmCore_Product.ProductCategory = 4) THEN 'Y' ELSE 'N' END as ReverseCharge,CASE WHEN (vmCore_Product.ProductCategory = 4) THEN 1 ELSE 0 END as iRevChrg,");
                 if (_Prefrences.bReportTransCurrency) //WithoutExchangeRate Limitation
                 {
-                    if ((!string.IsNullOrEmpty(rCGST) || !string.IsNullOrEmpty(rSGST)) && !string.IsNullOrEmpty(rIGST))
+                    if ((!string.IsNullOrEmpty(rCGST) && !string.IsNullOrEmpty(rSGST)) && !string.IsNullOrEmpty(rIGST))
                     {
                         sb.AppendFormat("CAST(ISNULL(" + rIGST + ",0) as decimal(20,2)) IGST,CAST((ISNULL(" + rIGST.Replace("Input", "Val") + ",0)) as decimal(20,2)) IGSTAmount,CAST(ISNULL(" + rCGST + ",0) as decimal(20,2)) CGST,CAST((ISNULL(" + rCGST.Replace("Input", "Val") + ",0)) as decimal(20,2)) CGSTAmount,CAST(ISNULL(" + rSGST + ",0) as decimal(20,2)) SGST,CAST((ISNULL(" + rSGST.Replace("Input", "Val") + ",0)) as decimal(20,2)) SGSTAmount,");
                         sb.AppendFormat("CASE WHEN (ISNULL(" + rIGST + ",0) > 0) THEN CAST(ISNULL(" + rIGST + ",0) as decimal(20,2)) ELSE CAST(CAST((CAST(ISNULL(" + rCGST + ",0) as decimal(10,3)) + CAST(ISNULL(" + rSGST + ",0) as decimal(10,3))) as decimal(20,2)) as decimal(20,2)) END as Rate,");
@@ -440,7 +440,7 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    if ((!string.IsNullOrEmpty(rCGST) || !string.IsNullOrEmpty(rSGST)) && !string.IsNullOrEmpty(rIGST))
+                    if ((!string.IsNullOrEmpty(rCGST) && !string.IsNullOrEmpty(rSGST)) && !string.IsNullOrEmpty(rIGST))
                     {
                         sb.AppendFormat("CAST(ISNULL(" + rIGST + ",0) as decimal(20,2)) IGST,CAST((ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + rIGST.Replace("Input", "Val") + ",0)) as decimal(20,2)) IGSTAmount,CAST(ISNULL(" + rCGST + ",0) as decimal(20,2)) CGST,CAST((ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + rCGST.Replace("Input", "Val") + ",0)) as decimal(20,2)) CGSTAmount,CAST(ISNULL(" + rSGST + ",0) as decimal(20,2)) SGST,CAST((ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + rSGST.Replace("Input", "Val") + ",0)) as decimal(20,2)) SGSTAmount,");
                         sb.AppendFormat("CASE WHEN (ISNULL(" + rIGST + ",0) > 0) THEN CAST(ISNULL(" + rIGST + ",0) as decimal(20,2)) ELSE CAST(CAST((CAST(ISNULL(" + rCGST + ",0) as decimal(10,3)) + CAST(ISNULL(" + rSGST + ",0) as decimal(10,3))) as decimal(20,2)) as decimal(20,2)) END as Rate,");

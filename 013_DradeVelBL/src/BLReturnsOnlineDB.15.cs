@@ -68,11 +68,11 @@ namespace DradeVel.BL
 
                         if (lstVoucherMappingNonAdj_CRate.Count > 0)
                         {
-                            if (!string.IsNullOrEmpty(lstVoucherMappingNonAdj_CRate.Where(x => x.sParameterName == "crt").ToList()[0].sColumn)) //crt
+                            if (lstVoucherMappingNonAdj_CRate.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(lstVoucherMappingNonAdj_CRate.Where(x => x.sParameterName == "crt").ToList()[0].sColumn)) //crt
                             {
                                 sCRate = lstVoucherMappingNonAdj_CRate.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iYearId.ToString() + "." + lstVoucherMappingNonAdj_CRate.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
                             }
-                            if (!string.IsNullOrEmpty(lstVoucherMappingNonAdj_CRate.Where(x => x.sParameterName == "srt").ToList()[0].sColumn)) //srt
+                            if (lstVoucherMappingNonAdj_CRate.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(lstVoucherMappingNonAdj_CRate.Where(x => x.sParameterName == "srt").ToList()[0].sColumn)) //srt
                             {
                                 sSGSTRate = lstVoucherMappingNonAdj_CRate.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYearId.ToString() + "." + lstVoucherMappingNonAdj_CRate.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                             }
@@ -300,7 +300,7 @@ namespace DradeVel.BL
                     }
                     if (_Prefrences.bReportTransCurrency)
                     {
-                        if ((!string.IsNullOrEmpty(sCRate) || !string.IsNullOrEmpty(sSGSTRate)) && !string.IsNullOrEmpty(sIGSTRate))
+                        if ((!string.IsNullOrEmpty(sCRate) && !string.IsNullOrEmpty(sSGSTRate)) && !string.IsNullOrEmpty(sIGSTRate))
                         {
                             SQLCommand.Append("CAST(ISNULL(" + sIGSTRate + ",0) as decimal(20,2)) IGSTRate,CAST(ISNULL(" + sIGSTRate.Replace("Input", "Val") + ",0) as decimal(20,2)) IGST,CAST(ISNULL(" + sCRate + ",0) as decimal(10,5)) CGSTRate,CAST(ISNULL(" + sCRate.Replace("Input", "Val") + ",0) as decimal(20,2)) CGST,CAST(ISNULL(" + sSGSTRate + ",0) as decimal(10,5)) SGSTRate,CAST(ISNULL(" + sSGSTRate.Replace("Input", "Val") + ",0) as decimal(20,2)) SGST,");
                             if (string.IsNullOrEmpty(sTaxableValue))
@@ -466,7 +466,7 @@ namespace DradeVel.BL
                     }
                     else
                     {
-                        if ((!string.IsNullOrEmpty(sCRate) || !string.IsNullOrEmpty(sSGSTRate)) && !string.IsNullOrEmpty(sIGSTRate))
+                        if ((!string.IsNullOrEmpty(sCRate) && !string.IsNullOrEmpty(sSGSTRate)) && !string.IsNullOrEmpty(sIGSTRate))
                         {
                             SQLCommand.Append("CAST(ISNULL(" + sIGSTRate + ",0) as decimal(20,2)) IGSTRate,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sIGSTRate.Replace("Input", "Val") + ",0) as decimal(20,2)) IGST,CAST(ISNULL(" + sCRate + ",0) as decimal(10,5)) CGSTRate,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sCRate.Replace("Input", "Val") + ",0) as decimal(20,2)) CGST,CAST(ISNULL(" + sSGSTRate + ",0) as decimal(10,5)) SGSTRate,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sSGSTRate.Replace("Input", "Val") + ",0) as decimal(20,2)) SGST,");
                             if (string.IsNullOrEmpty(sTaxableValue))
@@ -909,13 +909,13 @@ namespace DradeVel.BL
                     SQLCommand.AppendFormat(",bookac.sName,bookac.GSTIN");
                 }
                 SQLCommand.AppendFormat(",bookac.sCode,bookac.sEMail,vAcct.sName,bookac.iAccountType,bookac.TypeofTaxpayers,vmCore_Product.sName,vmCore_Product.sCode,vmCore_Product.iProductType,vmCore_Product.ProductCategory,");
-                SQLCommand.AppendFormat("vState.TIN,bookac.BusinessTypes,");
+                SQLCommand.AppendFormat("bookac.BusinessTypes");
                 if (_InvoiceReturns.iEnableCrDrBodyFldsQuery <= 0 || lstIDName_CDNAdj.Where(x => x.ID == _InvoiceReturns.iVoucherType).Count() > 0)
                 {
                     if (_InvoiceReturns.bValidateGSTIN)
-                        SQLCommand.AppendFormat("theader.inum,theader.idt,theader.val,theader.GSTINState,theader.ReasonForIssuingNote");
+                        SQLCommand.AppendFormat(",vState.TIN,theader.inum,theader.idt,theader.val,theader.GSTINState,theader.ReasonForIssuingNote");
                     else
-                        SQLCommand.AppendFormat("theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote");
+                        SQLCommand.AppendFormat(",vState.TIN,theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote");
                 }
                 SQLCommand.AppendFormat(" )a ");
                 #endregion From Query

@@ -322,7 +322,7 @@ namespace DradeVel.BL
 
                     if (_Prefrences.bReportTransCurrency)
                     {
-                        if ((!string.IsNullOrEmpty(strAlterCol1) || !string.IsNullOrEmpty(strAlterCol2)) && !string.IsNullOrEmpty(strAlterCol3))
+                        if ((!string.IsNullOrEmpty(strAlterCol1) && !string.IsNullOrEmpty(strAlterCol2)) && !string.IsNullOrEmpty(strAlterCol3))
                         {
                             sbBuilder.AppendFormat("CAST(ISNULL(" + strAlterCol3 + ",0) as decimal(20,2)) IGSTRate,CAST(ISNULL(" + strAlterCol3.Replace("Input", "Val") + ",0) as decimal(20,2)) IGST,CAST(ISNULL(" + strAlterCol1 + ",0) as decimal(10,3)) CGSTRate,CAST(ISNULL(" + strAlterCol1.Replace("Input", "Val") + ",0) as decimal(20,2)) CGST,CAST(ISNULL(" + strAlterCol2 + ",0) as decimal(10,3)) SGSTRate,CAST(ISNULL(" + strAlterCol2.Replace("Input", "Val") + ",0) as decimal(20,2)) SGST,", iYear);
                             if (string.IsNullOrEmpty(strAlterCol4))
@@ -497,7 +497,7 @@ namespace DradeVel.BL
                     }
                     else
                     {
-                        if ((!string.IsNullOrEmpty(strAlterCol1) || !string.IsNullOrEmpty(strAlterCol2)) && !string.IsNullOrEmpty(strAlterCol3))
+                        if ((!string.IsNullOrEmpty(strAlterCol1) && !string.IsNullOrEmpty(strAlterCol2)) && !string.IsNullOrEmpty(strAlterCol3))
                         {
                             sbBuilder.AppendFormat("CAST(ISNULL(" + strAlterCol3 + ",0) as decimal(20,2)) IGSTRate,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + strAlterCol3.Replace("Input", "Val") + ",0) as decimal(20,2)) IGST,CAST(ISNULL(" + strAlterCol1 + ",0) as decimal(10,3)) CGSTRate,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + strAlterCol1.Replace("Input", "Val") + ",0) as decimal(20,2)) CGST,CAST(ISNULL(" + strAlterCol2 + ",0) as decimal(10,3)) SGSTRate,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + strAlterCol2.Replace("Input", "Val") + ",0) as decimal(20,2)) SGST,", iYear);
                             if (string.IsNullOrEmpty(strAlterCol4))

@@ -289,7 +289,7 @@ namespace DradeVel.BL
                     }
                     if (_Prefrences.bReportTransCurrency)
                     {
-                        if ((!string.IsNullOrEmpty(sCGSTPerqty) || !string.IsNullOrEmpty(sSGSTPerqty)) && !string.IsNullOrEmpty(sTCodename))
+                        if ((!string.IsNullOrEmpty(sCGSTPerqty) && !string.IsNullOrEmpty(sSGSTPerqty)) && !string.IsNullOrEmpty(sTCodename))
                         {
                             _SqlCmdText.AppendFormat("CAST(ISNULL(" + sTCodename + ",0) as decimal(20,2)) IGSTRate,CAST(ISNULL(" + sTCodename.Replace("Input", "Val") + ",0) as decimal(20,2)) IGST,CAST(ISNULL(" + sCGSTPerqty + ",0) as decimal(10,3)) CGSTRate,CAST(ISNULL(" + sCGSTPerqty.Replace("Input", "Val") + ",0) as decimal(20,2)) CGST,CAST(ISNULL(" + sSGSTPerqty + ",0) as decimal(10,3)) SGSTRate,CAST(ISNULL(" + sSGSTPerqty.Replace("Input", "Val") + ",0) as decimal(20,2)) SGST,");
                             if (string.IsNullOrEmpty(sTaxvalueqty))
@@ -459,7 +459,7 @@ namespace DradeVel.BL
                     }
                     else
                     {
-                        if ((!string.IsNullOrEmpty(sCGSTPerqty) || !string.IsNullOrEmpty(sSGSTPerqty)) && !string.IsNullOrEmpty(sTCodename))
+                        if ((!string.IsNullOrEmpty(sCGSTPerqty) && !string.IsNullOrEmpty(sSGSTPerqty)) && !string.IsNullOrEmpty(sTCodename))
                         {
                             _SqlCmdText.AppendFormat("CAST(ISNULL(" + sTCodename + ",0) as decimal(20,2)) IGSTRate,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sTCodename.Replace("Input", "Val") + ",0) as decimal(20,2)) IGST,CAST(ISNULL(" + sCGSTPerqty + ",0) as decimal(10,3)) CGSTRate,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sCGSTPerqty.Replace("Input", "Val") + ",0) as decimal(20,2)) CGST,CAST(ISNULL(" + sSGSTPerqty + ",0) as decimal(10,3)) SGSTRate,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sSGSTPerqty.Replace("Input", "Val") + ",0) as decimal(20,2)) SGST,");
                             if (string.IsNullOrEmpty(sTaxvalueqty))

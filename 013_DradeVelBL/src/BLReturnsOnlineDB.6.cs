@@ -239,7 +239,7 @@ namespace DradeVel.BL
                 {
                     if (_InvoiceReturns.sBusinessType == "EXP")
                     {
-                        if ((!String.IsNullOrEmpty(sTaxColumnSGSTInput) || !String.IsNullOrEmpty(sTaxColumnIGSTInput)) && !String.IsNullOrEmpty(sTaxColumnInput))  //with variant input and gst input
+                        if ((!String.IsNullOrEmpty(sTaxColumnSGSTInput) && !String.IsNullOrEmpty(sTaxColumnIGSTInput)) && !String.IsNullOrEmpty(sTaxColumnInput))  //with variant input and gst input
                         {
                             SQLCommand.AppendFormat("CASE WHEN (theader.ex_tp IS NULL OR theader.ex_tp IN (1,3)) THEN CAST(ISNULL(0, 0) as decimal(20, 2)) ELSE CAST(ISNULL(" + sTaxColumnInput + ",0) as decimal(20,2)) END as IGST,CASE WHEN (theader.ex_tp IS NULL OR theader.ex_tp IN (1,3)) THEN CAST(ISNULL(0, 0) as decimal(20, 2)) ELSE CAST((ISNULL(" + sTaxColumnInput.Replace("Input", "Val") + ",0)) as decimal(20,2)) END as IGSTAmount,");
                             SQLCommand.AppendFormat("CASE WHEN (theader.ex_tp IS NULL OR theader.ex_tp IN (1,3)) THEN CAST(ISNULL(0, 0) as decimal(20, 2)) ELSE CAST(ISNULL(" + sTaxColumnSGSTInput + ",0) as decimal(20,2)) END as CGST,CASE WHEN (theader.ex_tp IS NULL OR theader.ex_tp IN (1,3)) THEN CAST(ISNULL(0, 0) as decimal(20, 2)) ELSE CAST((ISNULL(" + sTaxColumnSGSTInput.Replace("Input", "Val") + ",0)) as decimal(20,2)) END as CGSTAmount,");
@@ -347,7 +347,7 @@ namespace DradeVel.BL
                     }
                     else
                     {
-                        if ((!String.IsNullOrEmpty(sTaxColumnSGSTInput) || !String.IsNullOrEmpty(sTaxColumnIGSTInput)) && !String.IsNullOrEmpty(sTaxColumnInput))  //with variant input and gst input
+                        if ((!String.IsNullOrEmpty(sTaxColumnSGSTInput) && !String.IsNullOrEmpty(sTaxColumnIGSTInput)) && !String.IsNullOrEmpty(sTaxColumnInput))  //with variant input and gst input
                         {
                             SQLCommand.AppendFormat("CAST(ISNULL(" + sTaxColumnInput + ",0) as decimal(20,2)) IGST,CAST(ISNULL(" + sTaxColumnInput.Replace("Input", "Val") + ",0) as decimal(20,2)) IGSTAmount,CAST(ISNULL(" + sTaxColumnSGSTInput + ",0) as decimal(20,2)) CGST,CAST(ISNULL(" + sTaxColumnSGSTInput.Replace("Input", "Val") + ",0) as decimal(20,2)) CGSTAmount,CAST(ISNULL(" + sTaxColumnIGSTInput + ",0) as decimal(20,2)) SGST,CAST(ISNULL(" + sTaxColumnIGSTInput.Replace("Input", "Val") + ",0) as decimal(20,2)) SGSTAmount,");
                             SQLCommand.AppendFormat("CASE WHEN (ISNULL(" + sTaxColumnInput + ",0) > 0) THEN CAST(ISNULL(" + sTaxColumnInput + ",0) as decimal(20,2)) ELSE (CAST(ISNULL(" + sTaxColumnSGSTInput + ",0) as decimal(20,2)) + CAST(ISNULL(" + sTaxColumnIGSTInput + ",0) as decimal(20,2))) END as Rate,");
@@ -454,7 +454,7 @@ namespace DradeVel.BL
                 {
                     if (_InvoiceReturns.sBusinessType == "EXP")
                     {
-                        if ((!String.IsNullOrEmpty(sTaxColumnSGSTInput) || !String.IsNullOrEmpty(sTaxColumnIGSTInput)) && !String.IsNullOrEmpty(sTaxColumnInput))  //with variant input and gst input
+                        if ((!String.IsNullOrEmpty(sTaxColumnSGSTInput) && !String.IsNullOrEmpty(sTaxColumnIGSTInput)) && !String.IsNullOrEmpty(sTaxColumnInput))  //with variant input and gst input
                         {
                             SQLCommand.AppendFormat("CASE WHEN (theader.ex_tp IS NULL OR theader.ex_tp IN (1,3)) THEN CAST(ISNULL(0, 0) as decimal(20, 2)) ELSE CAST(ISNULL(" + sTaxColumnInput + ",0) as decimal(20,2)) END as IGST,CASE WHEN (theader.ex_tp IS NULL OR theader.ex_tp IN (1,3)) THEN CAST(ISNULL(0, 0) as decimal(20, 2)) ELSE CAST((ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sTaxColumnInput.Replace("Input", "Val") + ",0)) as decimal(20,2)) END as IGSTAmount,");
                             SQLCommand.AppendFormat("CASE WHEN (theader.ex_tp IS NULL OR theader.ex_tp IN (1,3)) THEN CAST(ISNULL(0, 0) as decimal(20, 2)) ELSE CAST(ISNULL(" + sTaxColumnSGSTInput + ",0) as decimal(20,2)) END as CGST,CASE WHEN (theader.ex_tp IS NULL OR theader.ex_tp IN (1,3)) THEN CAST(ISNULL(0, 0) as decimal(20, 2)) ELSE CAST((ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sTaxColumnSGSTInput.Replace("Input", "Val") + ",0)) as decimal(20,2)) END as CGSTAmount,");
@@ -562,7 +562,7 @@ namespace DradeVel.BL
                     }
                     else
                     {
-                        if ((!String.IsNullOrEmpty(sTaxColumnSGSTInput) || !String.IsNullOrEmpty(sTaxColumnIGSTInput)) && !String.IsNullOrEmpty(sTaxColumnInput))  //with variant input and gst input
+                        if ((!String.IsNullOrEmpty(sTaxColumnSGSTInput) && !String.IsNullOrEmpty(sTaxColumnIGSTInput)) && !String.IsNullOrEmpty(sTaxColumnInput))  //with variant input and gst input
                         {
                             SQLCommand.AppendFormat("CAST(ISNULL(" + sTaxColumnInput + ",0) as decimal(20,2)) IGST,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sTaxColumnInput.Replace("Input", "Val") + ",0) as decimal(20,2)) IGSTAmount,CAST(ISNULL(" + sTaxColumnSGSTInput + ",0) as decimal(20,2)) CGST,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sTaxColumnSGSTInput.Replace("Input", "Val") + ",0) as decimal(20,2)) CGSTAmount,CAST(ISNULL(" + sTaxColumnIGSTInput + ",0) as decimal(20,2)) SGST,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sTaxColumnIGSTInput.Replace("Input", "Val") + ",0) as decimal(20,2)) SGSTAmount,");
                             SQLCommand.AppendFormat("CASE WHEN (ISNULL(" + sTaxColumnInput + ",0) > 0) THEN CAST(ISNULL(" + sTaxColumnInput + ",0) as decimal(20,2)) ELSE (CAST(ISNULL(" + sTaxColumnSGSTInput + ",0) as decimal(20,2)) + CAST(ISNULL(" + sTaxColumnIGSTInput + ",0) as decimal(20,2))) END as Rate,");

@@ -261,7 +261,7 @@ namespace DradeVel.BL
                 sbGetData.AppendFormat("");
                 if (_Prefrences.bReportTransCurrency)
                 {
-                    if ((!String.IsNullOrEmpty(sCGST) || !String.IsNullOrEmpty(sSGST)) && !String.IsNullOrEmpty(sIGST))
+                    if ((!String.IsNullOrEmpty(sCGST) && !String.IsNullOrEmpty(sSGST)) && !String.IsNullOrEmpty(sIGST))
                     {
                         sbGetData.AppendFormat("CAST(ISNULL(" + sIGST + ",0) as decimal(20,2)) IGST," +
                                                     "CAST((ISNULL(" + sIGST.Replace("Input", "Val") + ",0)) as decimal(20,2)) IGSTAmount," +
@@ -408,7 +408,7 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    if ((!String.IsNullOrEmpty(sCGST) || !String.IsNullOrEmpty(sSGST)) && !String.IsNullOrEmpty(sIGST))
+                    if ((!String.IsNullOrEmpty(sCGST) && !String.IsNullOrEmpty(sSGST)) && !String.IsNullOrEmpty(sIGST))
                     {
                         sbGetData.AppendFormat("CAST(ISNULL(" + sIGST + ",0) as decimal(20,2)) IGST," +
                                                     "CAST((ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sIGST.Replace("Input", "Val") + ",0)) as decimal(20,2)) IGSTAmount," +

@@ -318,7 +318,7 @@ namespace DradeVel.BL
                     }
                     if (_Prefrences.bReportTransCurrency)
                     {
-                        if ((!string.IsNullOrEmpty(TxCRAmt) || !string.IsNullOrEmpty(TxSRAmt)) && !string.IsNullOrEmpty(TxIRAmt))
+                        if ((!string.IsNullOrEmpty(TxCRAmt) && !string.IsNullOrEmpty(TxSRAmt)) && !string.IsNullOrEmpty(TxIRAmt))
                         {
                             sb.AppendFormat("CAST(ISNULL(" + TxIRAmt + ",0) as decimal(20,2)) IGSTRate,CAST(ISNULL(" + TxIRAmt.Replace("Input", "Val") + ",0) as decimal(20,2)) IGST,CAST(ISNULL(" + TxCRAmt + ",0) as decimal(10,3)) CGSTRate,CAST(ISNULL(" + TxCRAmt.Replace("Input", "Val") + ",0) as decimal(20,2)) CGST,CAST(ISNULL(" + TxSRAmt + ",0) as decimal(10,3)) SGSTRate,CAST(ISNULL(" + TxSRAmt.Replace("Input", "Val") + ",0) as decimal(20,2)) SGST,");
                             if (string.IsNullOrEmpty(TxVal))
@@ -414,7 +414,7 @@ namespace DradeVel.BL
                     }
                     else
                     {
-                        if ((!string.IsNullOrEmpty(TxCRAmt) || !string.IsNullOrEmpty(TxSRAmt)) && !string.IsNullOrEmpty(TxIRAmt))
+                        if ((!string.IsNullOrEmpty(TxCRAmt) && !string.IsNullOrEmpty(TxSRAmt)) && !string.IsNullOrEmpty(TxIRAmt))
                         {
                             sb.AppendFormat("CAST(ISNULL(" + TxIRAmt + ",0) as decimal(20,2)) IGSTRate,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + TxIRAmt.Replace("Input", "Val") + ",0) as decimal(20,2)) IGST,CAST(ISNULL(" + TxCRAmt + ",0) as decimal(10,3)) CGSTRate,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + TxCRAmt.Replace("Input", "Val") + ",0) as decimal(20,2)) CGST,CAST(ISNULL(" + TxSRAmt + ",0) as decimal(10,3)) SGSTRate,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + TxSRAmt.Replace("Input", "Val") + ",0) as decimal(20,2)) SGST,", iFinYearId);
                             if (string.IsNullOrEmpty(TxVal))

@@ -242,7 +242,7 @@ namespace DradeVel.BL
 
                     if (_Prefrences.bReportTransCurrency)
                     {
-                        if ((!string.IsNullOrEmpty(sCGSTRateColumn) || !string.IsNullOrEmpty(sSGSTRateColumn)) && !string.IsNullOrEmpty(sIGSTRateColumn))
+                        if ((!string.IsNullOrEmpty(sCGSTRateColumn) && !string.IsNullOrEmpty(sSGSTRateColumn)) && !string.IsNullOrEmpty(sIGSTRateColumn))
                         {
                             strInvoiceDataSql.AppendFormat("CAST(ISNULL(" + sIGSTRateColumn + ",0) as decimal(20,2)) IGSTRate,CAST(ISNULL(" + sIGSTRateColumn.Replace("Input", "Val") + ",0) as decimal(20,2)) IGST,CAST(ISNULL(" + sCGSTRateColumn + ",0) as decimal(10,3)) CGSTRate,CAST(ISNULL(" + sCGSTRateColumn.Replace("Input", "Val") + ",0) as decimal(20,2)) CGST,CAST(ISNULL(" + sSGSTRateColumn + ",0) as decimal(10,3)) SGSTRate,CAST(ISNULL(" + sSGSTRateColumn.Replace("Input", "Val") + ",0) as decimal(20,2)) SGST,", iYear);
                             if (string.IsNullOrEmpty(sTaxableColumn))
@@ -342,7 +342,7 @@ namespace DradeVel.BL
                     }
                     else
                     {
-                        if ((!string.IsNullOrEmpty(sCGSTRateColumn) || !string.IsNullOrEmpty(sSGSTRateColumn)) && !string.IsNullOrEmpty(sIGSTRateColumn))
+                        if ((!string.IsNullOrEmpty(sCGSTRateColumn) && !string.IsNullOrEmpty(sSGSTRateColumn)) && !string.IsNullOrEmpty(sIGSTRateColumn))
                         {
                             strInvoiceDataSql.AppendFormat("CAST(ISNULL(" + sIGSTRateColumn + ",0) as decimal(20,2)) IGSTRate,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sIGSTRateColumn.Replace("Input", "Val") + ",0) as decimal(20,2)) IGST,CAST(ISNULL(" + sCGSTRateColumn + ",0) as decimal(10,3)) CGSTRate,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sCGSTRateColumn.Replace("Input", "Val") + ",0) as decimal(20,2)) CGST,CAST(ISNULL(" + sSGSTRateColumn + ",0) as decimal(10,3)) SGSTRate,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sSGSTRateColumn.Replace("Input", "Val") + ",0) as decimal(20,2)) SGST,", iYear);
                             if (string.IsNullOrEmpty(sTaxableColumn))

@@ -329,7 +329,7 @@ namespace DradeVel.BL
                 if (_Prefrences.bReportTransCurrency)
                 {
 
-                    if ((!string.IsNullOrEmpty(strCGST_String) || !string.IsNullOrEmpty(strSGST_String)) && !string.IsNullOrEmpty(strIGST_String))
+                    if ((!string.IsNullOrEmpty(strCGST_String) && !string.IsNullOrEmpty(strSGST_String)) && !string.IsNullOrEmpty(strIGST_String))
                     {
                         strBuilder.AppendFormat(@"CAST(ISNULL(" + strIGST_String + ",0) as decimal(20,2)) IGST,CAST(ISNULL(" + strIGST_String.Replace("Input", "Val") + ",0) as decimal(20,2)) IGSTAmount,CAST(ISNULL(" + strCGST_String + ",0) as decimal(20,2)) CGST,CAST(ISNULL(" + strCGST_String.Replace("Input", "Val") + ",0) as decimal(20,2)) CGSTAmount,CAST(ISNULL(" + strSGST_String + ",0) as decimal(20,2)) SGST,CAST(ISNULL(" + strSGST_String.Replace("Input", "Val") + ",0) as decimal(20,2)) SGSTAmount,");
                         strBuilder.AppendFormat(@"CASE WHEN (ISNULL(" + strIGST_String + ",0) > 0) THEN CAST(ISNULL(" + strIGST_String + ",0) as decimal(20,2)) ELSE (CAST(ISNULL(" + strCGST_String + ",0) as decimal(10,3)) + CAST(ISNULL(" + strSGST_String + ",0) as decimal(10,3))) END as Rate,");
@@ -511,7 +511,7 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    if ((!string.IsNullOrEmpty(strCGST_String) || !string.IsNullOrEmpty(strSGST_String)) && !string.IsNullOrEmpty(strIGST_String))
+                    if ((!string.IsNullOrEmpty(strCGST_String) && !string.IsNullOrEmpty(strSGST_String)) && !string.IsNullOrEmpty(strIGST_String))
                     {
                         strBuilder.AppendFormat(@"CAST(ISNULL(" + strIGST_String + ",0) as decimal(20,2)) IGST,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + strIGST_String.Replace("Input", "Val") + ",0) as decimal(20,2)) IGSTAmount,CAST(ISNULL(" + strCGST_String + ",0) as decimal(20,2)) CGST,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + strCGST_String.Replace("Input", "Val") + ",0) as decimal(20,2)) CGSTAmount,CAST(ISNULL(" + strSGST_String + ",0) as decimal(20,2)) SGST,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + strSGST_String.Replace("Input", "Val") + ",0) as decimal(20,2)) SGSTAmount,");
                         strBuilder.AppendFormat(@"CASE WHEN (ISNULL(" + strIGST_String + ",0) > 0) THEN CAST(ISNULL(" + strIGST_String + ",0) as decimal(20,2)) ELSE (CAST(ISNULL(" + strCGST_String + ",0) as decimal(10,3)) + CAST(ISNULL(" + strSGST_String + ",0) as decimal(10,3))) END as Rate,");
