@@ -72,11 +72,11 @@ namespace DradeVel.BL
 
                     if (lstGSTIN.Count > 0)
                     {
-                        if (!string.IsNullOrEmpty(lstinvoicemapping.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                        if (lstinvoicemapping.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(lstinvoicemapping.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
                         {
                             strAlterCol1 = lstinvoicemapping.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iYear + "." + lstinvoicemapping.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
                         }
-                        if (!string.IsNullOrEmpty(lstinvoicemapping.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                        if (lstinvoicemapping.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(lstinvoicemapping.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
                         {
                             strAlterCol2 = lstinvoicemapping.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYear + "." + lstinvoicemapping.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                         }
@@ -370,6 +370,7 @@ namespace DradeVel.BL
                         else
                         {
                             sbBuilder.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) IGST,CAST(ISNULL(0,0) as decimal(20,2)) CGST,CAST(ISNULL(0,0) as decimal(20,2)) SGST,CAST(ISNULL(0,0) as decimal(20,2)) IGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) CGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) SGSTRate,", iYear);
+                            sbBuilder.AppendFormat("(ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) InvValue,", iYear);
                         }
 
                         if (!string.IsNullOrEmpty(strAlterCol4))
@@ -545,6 +546,7 @@ namespace DradeVel.BL
                         else
                         {
                             sbBuilder.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) IGST,CAST(ISNULL(0,0) as decimal(20,2)) CGST,CAST(ISNULL(0,0) as decimal(20,2)) SGST,CAST(ISNULL(0,0) as decimal(20,2)) IGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) CGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) SGSTRate,", iYear);
+                            sbBuilder.AppendFormat("(ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) InvValue,", iYear);
                         }
 
                         if (!string.IsNullOrEmpty(strAlterCol4))
