@@ -807,14 +807,14 @@ namespace DradeVel.BL
                 }
                 _SqlCmdText.AppendFormat(sWhereCondition ?? "");
                 _SqlCmdText.AppendFormat(" GROUP BY tCore_Data_{0}.iBodyId,tCore_Header_{0}.iHeaderId,cCore_Vouchers_{0}.sName,tCore_Header_{0}.iVoucherType,tCore_Header_{0}.sVoucherNo,tCore_Header_{0}.iDate,tCore_Data_{0}.mAmount2,tCore_Header_{0}.iGSTFlag,", iYearId);
-                _SqlCmdText.AppendFormat("bookac.sName,bookac.sCode,vAcct.sName,bookac.iAccountType,bookac.BusinessTypes,bookac.TypeofTaxpayers,vmCore_State.TIN,bookac.GSTStateName,");
+                _SqlCmdText.AppendFormat("bookac.sName,bookac.sCode,vAcct.sName,bookac.iAccountType,bookac.BusinessTypes,bookac.TypeofTaxpayers,bookac.GSTStateName,");
                 if (iShipAddIsASeperateMaster > 0 && !string.IsNullOrEmpty(sShipAddIsASeperateMaster))
                 {
-                    _SqlCmdText.AppendFormat("bookac.GSTIN,shipAcct.GSTIN,shipAcct.sName,shipAcct.sCode,");
+                    _SqlCmdText.AppendFormat("bookac.GSTIN,shipAcct.GSTIN,shipAcct.sName,shipAcct.sCode");
                 }
                 else
                 {
-                    _SqlCmdText.AppendFormat("bookac.GSTIN,");
+                    _SqlCmdText.AppendFormat("bookac.GSTIN");
                 }
                 if (_InvoiceReturns.iEnableCrDrBodyFldsQuery > 0 && _VType.Where(x => x.ID == _InvoiceReturns.iVoucherType).Count() <= 0)
                 {
@@ -822,7 +822,7 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    _SqlCmdText.AppendFormat("theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote");
+                    _SqlCmdText.AppendFormat(",vmCore_State.TIN,theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote");
                 }
                 _SqlCmdText.Append((sGroupBy.Trim().StartsWith(",") ? sGroupBy : "," + sGroupBy));
                 if (!string.IsNullOrEmpty(_InvoiceReturns.sDataColumnsGroupBy))
