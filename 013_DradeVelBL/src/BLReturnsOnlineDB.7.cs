@@ -50,12 +50,12 @@ namespace DradeVel.BL
 
                     if (lstQty.Count > 0)
                     {
-                        if (!String.IsNullOrEmpty(lstInvMapping.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                        if (lstInvMapping.Any(x => x.sParameterName == "crt") && !String.IsNullOrEmpty(lstInvMapping.Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
                         {
                             sCGST = lstInvMapping.Where(x => x.sParameterName == "crt").ToList()[0].sTableName + iYearId.ToString() + "." +
                                 lstInvMapping.Where(x => x.sParameterName == "crt").ToList()[0].sColumn;
                         }
-                        if (!String.IsNullOrEmpty(lstInvMapping.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                        if (lstInvMapping.Any(x => x.sParameterName == "srt") && !String.IsNullOrEmpty(lstInvMapping.Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
                         {
                             sSGST = lstInvMapping.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYearId.ToString() + "." +
                                 lstInvMapping.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
@@ -404,6 +404,10 @@ namespace DradeVel.BL
                     {
                         sbGetData.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue ");
                     }
+                    else
+                    {
+                        sbGetData.Length -= 1;
+                    }
                     TransSep += ",mCurrency.fExchangeRate";
                 }
                 else
@@ -550,6 +554,10 @@ namespace DradeVel.BL
                     else if (String.IsNullOrEmpty(sCGST) && String.IsNullOrEmpty(sSGST) && String.IsNullOrEmpty(sIGST) && String.IsNullOrEmpty(TaxableValue))
                     {
                         sbGetData.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue ");
+                    }
+                    else
+                    {
+                        sbGetData.Length -= 1;
                     }
                     TransSep += ",mCurrency.fExchangeRate";
                 }
