@@ -248,7 +248,7 @@ namespace DradeVel.BL
 
                 if (_InvoiceReturns.bValidateGSTIN)
                 {
-                    sb.AppendFormat("1 ValidateGSTIN,theader.VendorName CustomerVendor,bookac.sCode CustomerVendorCode,vAcct.sName SalesPurAccount,ISNULL(theader.GSTIN,'') GSTIN,CASE WHEN (ISNULL(theader.GSTIN, '') <> '') THEN 1 ELSE 0 END as ValidGSTIN,", iFinYearId);
+                    sb.AppendFormat("1 ValidateGSTIN,'' ShippingTagName,'' ShippingTagCode,theader.VendorName CustomerVendor,bookac.sCode CustomerVendorCode,vAcct.sName SalesPurAccount,ISNULL(theader.GSTIN,'') GSTIN,CASE WHEN (ISNULL(theader.GSTIN, '') <> '') THEN 1 ELSE 0 END as ValidGSTIN,", iFinYearId);
                 }
                 else
                 {
@@ -806,17 +806,17 @@ namespace DradeVel.BL
                     }
                 }
                 sb.AppendFormat(",bookac.sCode,vAcct.sName,bookac.iAccountType,bookac.TypeofTaxpayers,vmCore_Product.sName,vmCore_Product.sCode,vmCore_Product.iProductType,vmCore_Product.ProductCategory,vmCore_Product.HSNSAC,vmCore_Product.iDefaultBaseUnitName,", iFinYearId);
-                sb.AppendFormat(" bookac.BusinessTypes,bookac.GSTStateName,vAcctState.TIN,vState.TIN,", iFinYearId);
-                sb.Append("theader.SupplyNoteType,");
+                sb.AppendFormat(" bookac.BusinessTypes,bookac.GSTStateName,vAcctState.TIN,", iFinYearId);
+                sb.Append("theader.SupplyNoteType");
                 if (!(_InvoiceReturns.iEnableCrDrBodyFldsQuery > 0 && !(lVType.Where(x => x.ID == _InvoiceReturns.iVoucherType).Count() > 0)))
                 {
                     if (_InvoiceReturns.bValidateGSTIN)
                     {
-                        sb.AppendFormat("theader.inum,theader.idt,theader.val,theader.GSTINState,theader.ReasonForIssuingNote", iFinYearId);
+                        sb.AppendFormat(",vState.TIN,theader.inum,theader.idt,theader.val,theader.GSTINState,theader.ReasonForIssuingNote", iFinYearId);
                     }
                     else
                     {
-                        sb.AppendFormat("theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote", iFinYearId);
+                        sb.AppendFormat(",vState.TIN,theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote", iFinYearId);
                     }
                 }
                 sb.AppendFormat(" )a ", iFinYearId);

@@ -171,7 +171,7 @@ namespace DradeVel.BL
                 strInvoiceDataSql.AppendFormat(" select cCore_Vouchers_{0}.sName VName,tCore_Header_{0}.iVoucherType VType,tCore_Header_{0}.sVoucherNo InvNo,dbo.fGST_GetDateMonth(tCore_Header_{0}.iDate) InvDate,", iYear);
                 if (_InvoiceReturns.bValidateGSTIN)
                 {
-                    strInvoiceDataSql.AppendFormat("1 ValidateGSTIN,theader.VendorName CustomerVendor,bookac.sCode CustomerVendorCode,vAcct.sName SalesPurAccount,ISNULL(theader.GSTIN,'') GSTIN,CASE WHEN (ISNULL(theader.GSTIN, '') <> '') THEN 1 ELSE 0 END as ValidGSTIN,", iYear);
+                    strInvoiceDataSql.AppendFormat("1 ValidateGSTIN,'' ShippingTagName,'' ShippingTagCode,theader.VendorName CustomerVendor,bookac.sCode CustomerVendorCode,vAcct.sName SalesPurAccount,ISNULL(theader.GSTIN,'') GSTIN,CASE WHEN (ISNULL(theader.GSTIN, '') <> '') THEN 1 ELSE 0 END as ValidGSTIN,", iYear);
                 }
                 else
                 {
@@ -662,16 +662,16 @@ namespace DradeVel.BL
                     }
                 }
                 strInvoiceDataSql.AppendFormat(",bookac.sCode,vAcct.sName,bookac.iAccountType,bookac.TypeofTaxpayers,vmCore_Product.sName,vmCore_Product.sCode,vmCore_Product.iProductType,vmCore_Product.ProductCategory,vmCore_Product.HSNSAC,vmCore_Product.iDefaultBaseUnitName,");
-                strInvoiceDataSql.AppendFormat(" bookac.BusinessTypes,bookac.GSTStateName,vAcctState.TIN,vState.TIN,");
+                strInvoiceDataSql.AppendFormat(" bookac.BusinessTypes,bookac.GSTStateName,vAcctState.TIN");
                 if (_InvoiceReturns.iEnableCrDrBodyFldsQuery <= 0 || _VTypes.Where(x => x.ID == _InvoiceReturns.iVoucherType).Count() > 0)
                 {
                     if (_InvoiceReturns.bValidateGSTIN)
                     {
-                        strInvoiceDataSql.AppendFormat("theader.inum,theader.idt,theader.val,theader.GSTINState,theader.ReasonForIssuingNote");
+                        strInvoiceDataSql.AppendFormat(",vState.TIN,theader.inum,theader.idt,theader.val,theader.GSTINState,theader.ReasonForIssuingNote");
                     }
                     else
                     {
-                        strInvoiceDataSql.AppendFormat("theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote");
+                        strInvoiceDataSql.AppendFormat(",vState.TIN,theader.inum,theader.idt,theader.val,theader.PlaceofSupply,theader.ReasonForIssuingNote");
                     }
                 }
                 strInvoiceDataSql.AppendFormat(" )a ");
