@@ -237,7 +237,7 @@ namespace DradeVel.BL
 
                 strQry.AppendFormat(",CASE WHEN ((CAST(ISNULL(TaxableValue,0) as decimal(20, 2)) = 0) AND (CAST(ISNULL(Rate,0) as decimal(20, 2)) = 0)) THEN InvValue ELSE TaxableValue END as TaxableValue");
 
-                strQry.AppendFormat(",CASE WHEN (CAST(ISNULL(Rate,0) as decimal(20, 2)) = 0) THEN TaxableValue ELSE InvValue END as InvValue");
+                strQry.AppendFormat(",CASE WHEN ((CAST(ISNULL(Rate,0) as decimal(20, 2)) = 0) AND (CAST(ISNULL(TaxableValue,0) as decimal(20, 2)) <> 0)) THEN TaxableValue ELSE InvValue END as InvValue");
                 strQry.AppendFormat(",iFilingStatus");
 
                 strQry.AppendFormat(" FROM (");

@@ -258,7 +258,7 @@ namespace DradeVel.BL
                 strBuilder.AppendFormat(",CASE WHEN (ISNULL(ProdCategory,'') = 'Exempted' OR ISNULL(ProdCategory,'') = 'Non-GST' OR ISNULL(ProdCategory,'') = 'Nil') THEN 0.00 ELSE Cess END as Cess");
 
                 strBuilder.AppendFormat(",CASE WHEN ((CAST(ISNULL(TaxableValue,0) as decimal(20, 2)) = 0) AND (CAST(ISNULL(Rate,0) as decimal(20, 2)) = 0)) THEN InvValue ELSE TaxableValue END as TaxableValue");
-                strBuilder.AppendFormat(",CASE WHEN (CAST(ISNULL(Rate,0) as decimal(20, 2)) = 0) THEN TaxableValue ELSE InvValue END as InvValue");
+                strBuilder.AppendFormat(",CASE WHEN ((CAST(ISNULL(Rate,0) as decimal(20, 2)) = 0) AND (CAST(ISNULL(TaxableValue,0) as decimal(20, 2)) <> 0)) THEN TaxableValue ELSE InvValue END as InvValue");
                 strBuilder.AppendFormat(",iFilingStatus");
                 strBuilder.AppendFormat(" FROM (");
 
@@ -555,7 +555,7 @@ namespace DradeVel.BL
                         }
                         else
                         {
-                            strBuilder.AppendFormat("CASE WHEN ((ISNULL(" + strCGST_String + ",0) + ISNULL(" + strSGST_String + ",0)) = 0) THEN CAST(ISNULL(tCore_Data_{0}.mAmount2 * -1,0) as decimal(20, 2)) ELSE ISNULL(CAST(ISNULL(" + strCGST_String.Replace("Input", "Val") + ",0) as decimal(20, 2)) + CAST(ISNULL(" + strSGST_String.Replace("Input", "Val") + ",0) as decimal(20, 2)) + CAST(ISNULL(" + strTxVal_String.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) END as InvValue,", iYearId);
+                            strBuilder.AppendFormat("CASE WHEN ((ISNULL(" + strCGST_String + ",0) + ISNULL(" + strSGST_String + ",0)) = 0) THEN CAST(ISNULL(tCore_Data_{0}.mAmount2 * -1,0) as decimal(20, 2)) ELSE ISNULL(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + strCGST_String.Replace("Input", "Val") + ",0) as decimal(20, 2)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + strSGST_String.Replace("Input", "Val") + ",0) as decimal(20, 2)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + strTxVal_String.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) END as InvValue,", iYearId);
                         }
                         sParColumn = sParColumn + ",ISNULL(" + strCGST_String + ",0),ISNULL(" + strSGST_String + ",0),ISNULL(" + strCGST_String.Replace("Input", "Val") + ",0),ISNULL(" + strSGST_String.Replace("Input", "Val") + ",0)";
                     }
