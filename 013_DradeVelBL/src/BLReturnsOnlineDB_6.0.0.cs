@@ -157,7 +157,7 @@ namespace DradeVel.BL
                     {
                         if (_InvoiceReturns.Filter.iProductMasterId > 0)
                         {
-                            sb1.AppendFormat(" AND bItem.Item = {0}", _InvoiceReturns.Filter.iProductMasterId);
+                            sb1.AppendFormat(" AND bItem.iMasterId = {0}", _InvoiceReturns.Filter.iProductMasterId);
                         }
 
                         if (!string.IsNullOrWhiteSpace(_InvoiceReturns.Filter.sHSNSACCode))
