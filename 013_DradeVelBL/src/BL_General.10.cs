@@ -618,7 +618,7 @@ namespace DradeVel.BL
         /// Returns 1 when the document month falls on or after the configured delink date. sDate
         /// ends in a four-digit year. It is either "Mon-…yyyy", using a short month name, or a full
         /// month name immediately followed by the year. Example: with a delink date of Apr 2021,
-        /// "Jun-2021" gives 1 and "Jan-2022" gives 1 through the Jan–Mar branch, while "Mar-2021"
+        /// "Jun-2021" gives 1 and "Jan-2022" gives 1 as a later date, while "Mar-2021"
         /// gives 0.
         /// </summary>
         public int GetCNDNDelinkFlag(int iCompId,string sDate)
@@ -642,7 +642,7 @@ namespace DradeVel.BL
                     {
                         string[] sDocArr = sDate.Trim().Split('-');
                         int iMonthInt = System.Convert.ToInt32(GetMonthNum(sDocArr[0].ToLower()));
-                        if (iMonthInt >= iMonth && iDocYear >= iYear)
+                        if (iDocYear > iYear || (iDocYear == iYear && iMonthInt >= iMonth))
                         {
                             iRet = 1;
                         }
@@ -659,7 +659,7 @@ namespace DradeVel.BL
                         // The full month name is parsed in the current culture, so month names in
                         // another language will throw and yield 0.
                         int iMonthInt = System.DateTime.ParseExact(sDate.Remove(Math.Max(0, sDate.Length - 4)), "MMMM", CultureInfo.CurrentCulture).Month;
-                        if (iMonthInt >= iMonth && iDocYear >= iYear)
+                        if (iDocYear > iYear || (iDocYear == iYear && iMonthInt >= iMonth))
                         {
                             iRet = 1;
                         }
@@ -753,7 +753,7 @@ namespace DradeVel.BL
         }
 
         /// <summary>
-        /// Only the first matching row is added, even when several masters are in state TIN 25. The
+        /// Every matching row is added, one for each master in state TIN 25. The
         /// query runs only when the master table has both the OLDGSTIN and OLDState columns. On an
         /// exception the method returns null, not an empty list.
         /// </summary>
@@ -774,12 +774,15 @@ namespace DradeVel.BL
                     {
                         if (dsResult.Tables[0].Rows.Count > 0)
                         {
-                            idnameTag.Add(new IDNameTag()
+                            foreach (DataRow dr in dsResult.Tables[0].Rows)
                             {
-                                Id = Convert.ToInt32(dsResult.Tables[0].Rows[0]["iMasterId"]),
-                                Name = Convert.ToString(dsResult.Tables[0].Rows[0]["GSTIN"]),
-                                Tag = Convert.ToString(dsResult.Tables[0].Rows[0]["StateName"])
-                            });
+                                idnameTag.Add(new IDNameTag()
+                                {
+                                    Id = Convert.ToInt32(dr["iMasterId"]),
+                                    Name = Convert.ToString(dr["GSTIN"]),
+                                    Tag = Convert.ToString(dr["StateName"])
+                                });
+                            }
                         }
                     }
                 }
