@@ -503,6 +503,7 @@ namespace DradeVel.BL
                     strError = error;
                     return -1;
                 }
+                return iAffectedCount;
 
             }
             catch (Exception e)
@@ -547,6 +548,7 @@ namespace DradeVel.BL
                     strError = error;
                     return -1;
                 }
+                return iAffectedCount;
 
             }
             catch (Exception e)
