@@ -366,6 +366,7 @@ namespace DradeVel.BL
                         else return string.Empty;
 
                     }
+                    else { FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetMETagOLDGSTINState : GetData - " + error); strErr = error; return strGSTIN; }
                 }
             }
             catch (Exception Ex) { FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetMETagOLDGSTINState : " + Ex.Message); strErr = Ex.Message; return strGSTIN; }
@@ -414,6 +415,7 @@ namespace DradeVel.BL
                         }
 
                     }
+                    else { FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGeneral] GetMultiEnityTagGSTINTypeofTaxpayers : GetData - " + error); strErr = error; return -1; }
                 }
                 return iTypeofTaxpayers;
             }
