@@ -791,7 +791,7 @@ namespace DradeVel.BL
                         {
                             // The tag column name is built from the fixed number, giving
                             // subledgertag.iTag50. The vendor ids come only from ToIdList.
-                            stb.AppendFormat(" AND (mup.ProductCategory = 4) AND subledgertag.iTag{0} = {1}", 50, ToIdList(sVendorMasterIds));
+                            stb.AppendFormat(" AND (mup.ProductCategory = 4) AND subledgertag.iTag{0} IN ({1})", 50, ToIdList(sVendorMasterIds));
                         }
                     }
                     else
