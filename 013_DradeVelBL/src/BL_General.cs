@@ -746,15 +746,14 @@ namespace DradeVel.BL
             try
             {
                 int iYearId = Focus.Common.DataStructs.FConvert.GetYearId(iCompanyId);
-                // The ORDER BY casts sVoucherNo to int, so the query fails for any voucher type
-                // whose numbers are not purely numeric. The error is then logged and an empty list
-                // returned.
+                // The ORDER BY sorts sVoucherNo by length and then by text. This gives numeric
+                // order for plain numbers and still works for numbers that contain letters.
                 string strSQL = "select tCore_Header_" + iYearId.ToString() + ".sVoucherNo,iVoucherType " +
                                 "from tCore_Header_" + iYearId.ToString() + " join tCore_Data_" + iYearId.ToString()
                                 + " on tCore_Header_" + iYearId.ToString() + ".iHeaderId=tCore_Data_" + iYearId.ToString() + ".iHeaderId "
                                 + "join tCore_Indta_" + iYearId.ToString() + " on tCore_Indta_" + iYearId.ToString() + ".iBodyId = tCore_Data_" + iYearId.ToString() + ".iBodyId "
                                 + "where iVoucherType = " + iVoucherType.ToString() + " and tCore_Indta_" + iYearId.ToString() + ".iProduct = " + iProductId.ToString()
-                                + "  order by cast(tCore_Header_" + iYearId.ToString() + ".sVoucherNo as int) asc";
+                                + "  order by len(tCore_Header_" + iYearId.ToString() + ".sVoucherNo) asc, tCore_Header_" + iYearId.ToString() + ".sVoucherNo asc";
 
 
                 DataSet ds = objBLreg.GetData(strSQL, ref error, iCompanyId);
