@@ -501,14 +501,14 @@ namespace DradeVel.BL
             {
                 decimal d = 0.00m;
 
-                // TryParse rejects text that is not a number. The pattern then requires one or two
-                // decimals, so "12" fails and "12.50" passes.
+                // TryParse rejects text that is not a number. The pattern then allows at most two
+                // decimals, so "12" and "12.50" pass.
                 if (!decimal.TryParse(sTax, out d))//TryParse
                 {
                     return false;
                 }
 
-                objPattern = new Regex(@"^[0-9]+(\.[0-9]{1,2})$");
+                objPattern = new Regex(@"^[0-9]+(\.[0-9]{1,2})?$");
                 if (objPattern.IsMatch(sTax))
                 {
                     if (d >= 0.00m && d <= 9999999999999.99m)
