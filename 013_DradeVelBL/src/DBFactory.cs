@@ -16,8 +16,8 @@ namespace DradeVel.BL
     public class DBFactory : IDisposable
     {
         /// <summary>
-        /// Static, so GetConnection always uses the last company set through GetCompanyid. Its own
-        /// iCompanyId argument is ignored.
+        /// Static, so GetConnection uses the last company set through GetCompanyid when its own
+        /// iCompanyId argument is 0.
         /// </summary>
         private static int Companyid;
         private static SqlConnection _con;
@@ -27,7 +27,7 @@ namespace DradeVel.BL
         /// <returns></returns>
         public static Database GetConnection(int iCompanyId = 0)
         {
-            return DatabaseWrapper.GetDatabase(Companyid);
+            return DatabaseWrapper.GetDatabase(iCompanyId != 0 ? iCompanyId : Companyid);
         }
 
         /// <summary>
@@ -58,8 +58,9 @@ namespace DradeVel.BL
         /// <summary>
         /// Reads the config file that sits next to this assembly. Each child of an active Database
         /// element with Active="1" becomes a connection-string key, with underscores turned into
-        /// spaces. The company code is appended to Initial_Catalog, Database and Data_Source. If no
-        /// element is active, the result is null and the caller throws.
+        /// spaces. The company code is appended to Initial_Catalog and Database, and to a
+        /// Data_Source that is not the first child. If no element is active, the result is null
+        /// and the caller throws.
         /// </summary>
         private static DbConnectionStringBuilder BuildConnectionString(int iCompId, string XMLFilePath, out string DatabaseType)
         {
@@ -85,14 +86,18 @@ namespace DradeVel.BL
                     DatabaseType = DBItr.Current.GetAttribute("Type", "");
                     DbConnectionStringProps = new DbConnectionStringBuilder();
                     XPathNavigator ParamItr = null;
-                    // Only values of later siblings get the company code, so a first child named
-                    // Data_Source is added unchanged. An active element with no children leaves
-                    // ParamItr null, and MoveToNext then throws.
+                    // A first child that names the catalog gets the company code like its later
+                    // siblings. A first Data_Source, the server, is added unchanged. An active
+                    // element with no children leaves ParamItr null, and MoveToNext then throws.
                     if (DBItr.Current.MoveToFirstChild())
                     {
                         ParamItr = DBItr.Current;
                         string strParName = ParamItr.Name.ToString();
                         string strParVal = ParamItr.Value;
+                        if (strParName == "Initial_Catalog" || strParName == "Database")
+                        {
+                            strParVal = strParVal + GetCompanyCode(iCompId);
+                        }
                         strParName = strParName.Replace("_", " ");
                         DbConnectionStringProps.Add(strParName, strParVal);
                     }

@@ -35,9 +35,9 @@ namespace DradeVel.BL
         {
             get
             {
-                // GetConnection ignores this 36 and uses the company last set through
+                // With no company id, GetConnection uses the company last set through
                 // GetCompanyid.
-                return DBFactory.GetConnection(36);
+                return DBFactory.GetConnection();
             }
             set
             {
