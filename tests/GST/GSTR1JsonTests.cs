@@ -32,14 +32,14 @@ namespace Focus.Tests.GST
 
         // The month's other sections (HSN summary, nil-rated supplies, documents issued) as the
         // return always carries them.
-        private static string Build(DataTable b2b, ref string sError)
+        private static string Build(DataTable b2b, ref string sError, DataTable at = null)
         {
             var pref = new GSTPreferences { fAggregateTurnOverLFY = 1234.5m };
             DataTable e = new DataTable();
             DataTable hsn = Table("hsn_sc,uqc,qty,val,txval,rt,iamt,camt,samt,csamt", "1001", "KGS", 10, 177, 150, 18, 27, 0, 0, 0);
             DataTable nil = Table("sply_ty,nil_amt,expt_amt,ngsup_amt", "INTRB2B", 10, 0, 0);
             DataTable docs = Table("doc_num,from,to,totnum,cancel", 1, "S1", "S3", 3, 0);
-            return new BLGSTR1().GenerateSaveGSTR1JSON(pref, "042022", "29AAAAA0000A1Z5", b2b, e, e, e, e, e, e, e, hsn, nil, docs, ref sError);
+            return new BLGSTR1().GenerateSaveGSTR1JSON(pref, "042022", "29AAAAA0000A1Z5", b2b, e, e, e, at ?? e, e, e, e, hsn, nil, docs, ref sError);
         }
 
         // The GSTR-1 JSON of a month from the voucher rows (sorted by customer, invoice): rows of
@@ -64,6 +64,24 @@ namespace Focus.Tests.GST
             Assert.Equal(new[] { 1, 2 }, new[] { (int)s1["itms"][0]["num"], (int)s1["itms"][1]["num"] });
             Assert.Equal(50m, (decimal)s1["itms"][1]["itm_det"]["txval"]);
             Assert.Equal("S3", (string)j["b2b"][1]["inv"][0]["inum"]);
+        }
+
+        // Advances received group by place of supply. A last row with no place of supply is left
+        // out, and the group before it still keeps its items.
+        [Fact]
+        public void AdvancesKeepTheirItemsWhenTheLastRowHasNoPlaceOfSupply()
+        {
+            var at = new DataTable();
+            foreach (string c in "pos,sply_ty,rt,ad_amt,iamt,camt,samt,csamt".Split(','))
+                at.Columns.Add(c, c == "pos" || c == "sply_ty" ? typeof(string) : typeof(decimal));
+            at.Rows.Add("27", "INTER", 18, 1000, 180, 0, 0, 0);
+            at.Rows.Add("", "INTER", 18, 500, 90, 0, 0, 0);
+            string sError = "";
+
+            string json = Build(B2B(), ref sError, at);
+
+            Assert.True(json != null, sError);
+            Assert.Equal(1000m, (decimal)JObject.Parse(json)["at"].Single()["itms"].Single()["ad_amt"]);
         }
 
         // The GSTR-1 report's B2B rows from the downloaded return: a customer's second invoice
