@@ -380,6 +380,7 @@ namespace DradeVel.BL
             catch (Exception ex)
             {
                 FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLGSTR1] GetTagQryIsGroup : " + ex.Message);
+                sTagQry = iTag > 0 ? " AND 1 = 0 " : "";
             }
             return sTagQry;
         }

@@ -92,6 +92,7 @@ namespace DradeVel.BL
             catch (Exception Ex)
             {
                 FConvert.LogFile("Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLGSTR1] GetTagQry : " + Ex.Message);
+                sQry = iTag > -1 ? " AND 1 = 0 " : "";
             }
             return sQry;
         }
