@@ -81,6 +81,19 @@ namespace Focus.Tests.GST
             Assert.Contains("\"osup_det\":{\"txval\":1000.00,", sJson);
         }
 
+        // A single month written with its year ("February 2024") gives that month's first and
+        // last day, the leap day included.
+        [Fact]
+        public void MonthEndOfASingleMonthWithItsYear()
+        {
+            long iMonthStartDate = 0;
+
+            long iMonthEndDate = new BLGSTR3B().GetMonthEndIntDate("February 2024", ref iMonthStartDate);
+
+            Assert.Equal(Focus.Common.DataStructs.Date.DateToInt(new System.DateTime(2024, 2, 29)), iMonthEndDate);
+            Assert.Equal(Focus.Common.DataStructs.Date.DateToInt(new System.DateTime(2024, 2, 1)), iMonthStartDate);
+        }
+
         // 6.1: integrated credit pays integrated tax first, then central, then state tax; central
         // credit never pays state tax; the reverse charge tax is paid in cash.
         [Fact]
