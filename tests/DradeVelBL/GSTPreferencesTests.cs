@@ -18,5 +18,16 @@ namespace Focus.Tests.DradeVelBL
             Assert.Equal("Inward-ISD", objPref.GetNatureOfDocumentListByType(6, ref sError).Single(x => x.ID == 4).Name);
             Assert.Equal("Delivery Notes", objPref.GetNatureOfDocumentListByType(1, ref sError).Single(x => x.ID == 3).Name);
         }
+
+        // A stored nature of document that the voucher's list lacks (3, with the list of type 2)
+        // shows no name, and the lookup reports no error.
+        [Fact]
+        public void NatureOfDocumentMissingFromListGivesEmptyName()
+        {
+            string sError = "";
+            BLPreferences objPref = new BLPreferences();
+            Assert.Equal("", objPref.GetNatureOfDocument(0, "B2B", 3, ref sError));
+            Assert.Equal("", sError);
+        }
     }
 }
