@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using DradeVel.BL;
+using DradeVel.DataStructs;
 using Xunit;
 
 namespace Focus.Tests.GST
@@ -23,6 +25,21 @@ namespace Focus.Tests.GST
             Assert.Equal(2, lines.Length);
             Assert.EndsWith(" [GSTR1] B2B saved", lines[0]);
             Assert.EndsWith(" [GSTR1] HSN failed", lines[1]);
+        }
+
+        // The uploaded vouchers' filing status is saved with one statement on the company's
+        // database; with no server behind it the save reports the failure (-1 and its message)
+        // instead of the statuses as saved.
+        [Fact]
+        public void UploadedStatusThatCannotBeSavedIsReportedAsAFailure()
+        {
+            string strError = string.Empty;
+            var lstVouchers = new List<IDNameTag> { new IDNameTag { Id = 3335, Name = "INV/1" } };
+
+            int iResult = new BLReturnsFiling().SaveReturnsFilingStatus(75, 1, lstVouchers, ref strError);
+
+            Assert.Equal(-1, iResult);
+            Assert.NotEqual(string.Empty, strError);
         }
     }
 }
