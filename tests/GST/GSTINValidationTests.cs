@@ -18,5 +18,12 @@ namespace Focus.Tests.GST
             Assert.False(be.IsValidGSTIN("27ABCDE1234F1Z"));
             Assert.Throws<NullReferenceException>(() => be.IsValidGSTIN(null));
         }
+
+        // A tax amount is a number with at most two decimals; a whole number is one.
+        [Fact]
+        public void WholeNumberTaxAmountIsValid()
+        {
+            Assert.True(new BussinessEntities().IsValidTaxRatesAmounts("12"));
+        }
     }
 }
