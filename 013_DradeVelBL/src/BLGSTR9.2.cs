@@ -843,6 +843,8 @@ namespace DradeVel.BL
                     if (dtsInwS.Rows.Count > 0)
                     {
                         lstB2BIMPRCMInv = ConvertToList<B2BIMPRCMInvoices>(dtsInwS);
+                        // Rows with a blank InvNo are left out of validation and never reach the
+                        // valid list.
                         List<B2BIMPRCMInvoices> lstInward = lstB2BIMPRCMInv.Where(data => data.InvNo != "").ToList();
                         lstValidateProduct = lstValidateProduct.Concat(lstInward.Select(data => new ValidateProduct() { HSN = data.HSN, ProdCategory = data.ProdCategory }).ToList()).ToList();
 
@@ -870,10 +872,6 @@ namespace DradeVel.BL
                                 }
                             }
                         }
-
-                        // Rows with a blank InvNo are left out of validation and never reach the
-                        // valid list.
-                        lstInward = lstB2BIMPRCMInv.Where(data => data.InvNo != "").ToList();
 
                         if (lstInward.Count > 0)
                         {
