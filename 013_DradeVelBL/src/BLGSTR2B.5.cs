@@ -572,8 +572,6 @@ namespace DradeVel.BL
                             File.WriteAllText(pObject.Path + "RCMColumns.json", JsonConvert.SerializeObject(RCMColumns.GetSampleData()));
 
 
-                            File.WriteAllText(pObject.Path + "rcm.json", JsonConvert.SerializeObject(ilstHeaderType));
-
                             File.WriteAllText(pObject.Path + "rcm.json", JsonConvert.SerializeObject(ilstHeaderType.Concat(ilstHeaderType2)));
 
                         }
