@@ -682,8 +682,6 @@ namespace DradeVel.BL
                 int iMonth = dtSYS.Month;
                 int iYear = dtSYS.Year;
                 DateTime dt18Mns = dtSYS.AddMonths(-18);
-                int i18Mns = dt18Mns.Month;
-                int i18Yr = dt18Mns.Year;
                 if (dtVoucher >= new DateTime(iYear, iMonth, 1))
                 {
                     return ret = 0;
