@@ -177,9 +177,10 @@ namespace DradeVel.BL
                 sb.AppendFormat(" CASE WHEN ((ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0) > 0) OR (tCore_Data_{0}.iSerialNo > 0)) THEN 1 ELSE 0 END as ValidInvValue,", iYearId);
                 sb.AppendFormat(" CASE WHEN (vmCore_Product.ProductCategory = 4) THEN 'Y' ELSE 'N' END as ReverseCharge,");
                
+                bool bITCEligibleFld = objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sErrMsg);
                 if (sBType == "B2B" || sBType == "IMP")
                 {
-                    if (objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sErrMsg))
+                    if (bITCEligibleFld)
                     {
                         sb.AppendFormat("ISNULL(theader.ITCEligible, 0) ITCEligible,");
                         sColumnsGroupBy += ",theader.ITCEligible ";
@@ -536,7 +537,7 @@ namespace DradeVel.BL
                     sb.AppendFormat(" AND (DATEDIFF(DAY, dbo.IntToDate(tCore_Header_{0}.iDate), dbo.IntToDate({1})) > 180)", iYearId, iMonthEndDate);
                 }
                 sb.Append(" AND (ISNULL(tbody.TypeofPurchase, 0) IN (3,4,5))");
-                if (objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sErrMsg))
+                if (bITCEligibleFld)
                 {
                     sb.Append(" AND (ISNULL(theader.ITCEligible, 0) IN (3,4))");
                 }

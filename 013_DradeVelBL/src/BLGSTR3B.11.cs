@@ -234,9 +234,10 @@ namespace DradeVel.BL
 
                 sb.AppendFormat(" ISNULL(bookac.TypeofTaxpayers, 0) TypeofTaxpayers ,");
 
+                bool bITCEligibleFld = objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sError);
                 if (sBType == "CN-Purchase")
                 {
-                    if (objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sError))
+                    if (bITCEligibleFld)
                     {
                         sb.AppendFormat("ISNULL(theader.ITCEligible, 0) ITCEligible,");
                         sColumnsGroupBy += ",theader.ITCEligible ";
@@ -688,7 +689,7 @@ namespace DradeVel.BL
                     sb.AppendFormat(" AND (DATEDIFF(DAY, dbo.IntToDate(tCore_Header_{0}.iDate), dbo.IntToDate({1})) > 180)", iYearId, iMonthEndDate);
                 }
                 sb.Append(" AND (ISNULL(tbody.TypeofPurchase, 0) IN (3,4,5))");
-                if (objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sError))
+                if (bITCEligibleFld)
                 {
                     sb.Append(" AND (ISNULL(theader.ITCEligible, 0) IN (3,4))");
                 }

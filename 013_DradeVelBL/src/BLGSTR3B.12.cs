@@ -295,12 +295,13 @@ namespace DradeVel.BL
           sb.AppendFormat("0 iNoPaymentDays,0 iPrevMonthNoPaymentDays,");
         }
         sb.AppendFormat(" ISNULL(bookac.TypeofTaxpayers, 0) TypeofTaxpayers ,");
+        bool bITCEligibleFld = objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref strErr);
         if (sBType == "CN-Purchase")
         {
           // ITCEligible is read from the header only when that field exists for this voucher type.
           // Otherwise the column would not exist and the query would fail, so a constant 0 is
           // used.
-          if (objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref strErr))
+          if (bITCEligibleFld)
           {
             sb.AppendFormat("ISNULL(theader.ITCEligible, 0) ITCEligible,", sYear);
             // theader.ITCEligible is selected without an aggregate, so it has to be in GROUP BY.
@@ -851,7 +852,7 @@ namespace DradeVel.BL
         sb.Append(" AND (ISNULL(tbody.TypeofPurchase, 0) IN (3,4,5))");
         // Only ITCEligible 3 or 4 pass. A NULL value counts as 0 and is excluded, and so is every
         // line of a voucher type whose header has no ITCEligible field.
-        if (objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref strErr))
+        if (bITCEligibleFld)
         {
           sb.Append(" AND (ISNULL(theader.ITCEligible, 0) IN (3,4))");
         }

@@ -219,9 +219,10 @@ namespace DradeVel.BL
                        , iYearId);
                 objMainQuery.AppendFormat(" CASE WHEN (vmCore_Product.ProductCategory = 4) THEN 'Y' ELSE 'N' END as ReverseCharge,");
 
+                bool bITCEligibleFld = objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sQry);
                 if (sBType == "B2B" || sBType == "IMP")
                 {
-                    if (objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sQry))
+                    if (bITCEligibleFld)
                     {
                         objMainQuery.AppendFormat("ISNULL(theader.ITCEligible, 0) ITCEligible,");
                         sColumnsGroupBy += ",theader.ITCEligible ";
@@ -745,7 +746,7 @@ namespace DradeVel.BL
                     objMainQuery.AppendFormat(" AND (DATEDIFF(DAY, dbo.IntToDate(tCore_Header_{0}.iDate), dbo.IntToDate({1})) > 180)", iYearId, iMonthEndDate);
 
                 objMainQuery.Append(" AND (ISNULL(tbody.TypeofPurchase, 0) IN (3,4,5))");
-                if (objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sQry))
+                if (bITCEligibleFld)
                     objMainQuery.Append(" AND (ISNULL(theader.ITCEligible, 0) NOT IN (1,2))");
 
                 objMainQuery.AppendFormat(" AND tCore_Data_{0}.iAuthStatus = 1 AND tCore_Header_{0}.bVersion = 0 AND tCore_Header_{0}.bSuspended = 0", iYearId);

@@ -253,9 +253,10 @@ namespace DradeVel.BL
                 sbQry.AppendFormat(" CASE WHEN ((ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0) > 0) OR (tCore_Data_{0}.iSerialNo > 0)) THEN 1 ELSE 0 END as ValidInvValue,", iYearId);
                 sbQry.AppendFormat(" CASE WHEN (vmCore_Product.ProductCategory = 4) THEN 'Y' ELSE 'N' END as ReverseCharge,");
                 //Phase II Changes
+                bool bITCEligibleFld = objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sLabel);
                 if (sBType == "B2B" || sBType == "IMP")
                 {
-                    if (objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sLabel))
+                    if (bITCEligibleFld)
                     {
                         sbQry.AppendFormat("ISNULL(theader.ITCEligible, 0) ITCEligible,");
                         sColumnsGroupBy += ",theader.ITCEligible ";
@@ -622,7 +623,7 @@ namespace DradeVel.BL
                 }
                 sbQry.Append(" AND (ISNULL(tbody.TypeofPurchase, 0) IN (3,4,5))");
                 //Invoice Reconciliation Proposal
-                if (objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sLabel))
+                if (bITCEligibleFld)
                     sbQry.Append(" AND (ISNULL(theader.ITCEligible, 0) NOT IN (1,2))");
                 sbQry.AppendFormat(" AND tCore_Data_{0}.iAuthStatus = 1 AND tCore_Header_{0}.bVersion = 0 AND tCore_Header_{0}.bSuspended = 0", iYearId);
                 sbQry.AppendFormat(" AND (ISNULL(vAcct.iTreeId, 0) = 0) AND (ISNULL(vmCore_Product.iTreeId, 0) = 0) AND (ISNULL(bookac.iTreeId, 0) = 0)");

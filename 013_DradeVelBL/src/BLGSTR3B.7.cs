@@ -240,9 +240,10 @@ namespace DradeVel.BL
                 strSql.AppendFormat(@" CASE WHEN ((ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0) > 0) OR (tCore_Data_{0}.iSerialNo > 0)) THEN 1 ELSE 0 END as ValidInvValue,", iYearId);
                 strSql.AppendFormat(@" CASE WHEN (vmCore_Product.ProductCategory = 4) THEN 'Y' ELSE 'N' END as ReverseCharge,");
 
+                bool bITCEligibleFld = objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sEMessage);
                 if (sBType == "B2B" || sBType == "IMP")
                 {
-                    if (objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sEMessage))
+                    if (bITCEligibleFld)
                     {
                         strSql.AppendFormat(@"ISNULL(theader.ITCEligible, 0) ITCEligible,");
                         sColumnsGroupBy += ",theader.ITCEligible ";
@@ -601,7 +602,7 @@ namespace DradeVel.BL
                 if (iMonthEndDate > 0)
                     strSql.AppendFormat(@" AND (DATEDIFF(DAY, dbo.IntToDate(tCore_Header_{0}.iDate), dbo.IntToDate({1})) > 180)", iYearId, iMonthEndDate);
                 strSql.Append(@" AND (ISNULL(tbody.TypeofPurchase, 0) IN (3,4,5))");
-                if (objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sEMessage))
+                if (bITCEligibleFld)
                     strSql.Append(@" AND (ISNULL(theader.ITCEligible, 0) NOT IN (1,2))");
                 strSql.AppendFormat(@" AND tCore_Data_{0}.iAuthStatus = 1 AND tCore_Header_{0}.bVersion = 0 AND tCore_Header_{0}.bSuspended = 0", iYearId);
                 strSql.AppendFormat(@" AND (ISNULL(vAcct.iTreeId, 0) = 0) AND (ISNULL(vmCore_Product.iTreeId, 0) = 0) AND (ISNULL(bookac.iTreeId, 0) = 0)", iYearId);

@@ -237,9 +237,10 @@ namespace DradeVel.BL
                     sbErp.AppendFormat("0 iNoPaymentDays,0 iPrevMonthNoPaymentDays,");
                 }
                 sbErp.AppendFormat(" ISNULL(bookac.TypeofTaxpayers, 0) TypeofTaxpayers ,");
+                bool bITCEligibleFld = objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sErrMsg);
                 if (sBType == "CN-Purchase")
                 {
-                    if (objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sErrMsg))
+                    if (bITCEligibleFld)
                     {
                         sbErp.AppendFormat(@"ISNULL(theader.ITCEligible, 0) ITCEligible,");
                         sColumnsGroupBy += ",theader.ITCEligible ";
@@ -655,7 +656,7 @@ namespace DradeVel.BL
                     sbErp.AppendFormat(@" AND (DATEDIFF(DAY, dbo.IntToDate(tCore_Header_{0}.iDate), dbo.IntToDate({1})) > 180)", iYearId, iMonthEndDate);
                 }
                 sbErp.Append(@" AND (ISNULL(tbody.TypeofPurchase, 0) IN (3,4,5))");
-                if (objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sErrMsg))
+                if (bITCEligibleFld)
                     sbErp.Append(@" AND (ISNULL(theader.ITCEligible, 0) NOT IN (1,2))");
                 sbErp.AppendFormat(@" AND tCore_Data_{0}.iAuthStatus = 1 AND tCore_Header_{0}.bVersion = 0 AND tCore_Header_{0}.bSuspended = 0", iYearId);
                 sbErp.AppendFormat(@" AND (tCore_Data_{0}.iType = 0)", iYearId);
