@@ -375,7 +375,7 @@ namespace DradeVel.BL
                     }
                     else
                     {
-                        sbQry.Length = sbQry.ToString().TrimEnd(',').Length;
+                        sbQry.Remove(sbQry.Length - 1, 1);
                     }
                     sqlQry1 = sqlQry1 + (",mCurrency.fExchangeRate");
                 }
@@ -484,7 +484,7 @@ namespace DradeVel.BL
                     }
                     else
                     {
-                        sbQry.Length = sbQry.ToString().TrimEnd(',').Length;
+                        sbQry.Remove(sbQry.Length - 1, 1);
                     }
                     sqlQry1 = sqlQry1 + (",mCurrency.fExchangeRate");
                 }
