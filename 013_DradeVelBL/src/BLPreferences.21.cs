@@ -354,9 +354,9 @@ namespace DradeVel.BL
                 // The vendor filter applies only when ids are passed and ToIdList keeps at least
                 // one of them. With sub-ledgers the vendor tag column is matched; otherwise the
                 // account column is matched.
-                if (!string.IsNullOrEmpty(sVendorMasterIds) && ToIdList(sVendorMasterIds) != "")
+                string sVendorIds = string.IsNullOrEmpty(sVendorMasterIds) ? "" : ToIdList(sVendorMasterIds);
+                if (sVendorIds != "")
                 {
-                    string sVendorIds = ToIdList(sVendorMasterIds);
                     if (bSubLedgerEnabled)
                     {
                         sWhereClause = sWhereClause + " and subledgertag.iTag" + ((int)imap_Tags.Vendor).ToString() + " IN (" + sVendorIds + ")";
@@ -564,9 +564,9 @@ namespace DradeVel.BL
                     sWhereClause = sWhereClause + " and (mup.ProductCategory <> 4)";
                 }
 
-                if (!string.IsNullOrEmpty(sVendorMasterIds) && ToIdList(sVendorMasterIds) != "")
+                string sVendorIds = string.IsNullOrEmpty(sVendorMasterIds) ? "" : ToIdList(sVendorMasterIds);
+                if (sVendorIds != "")
                 {
-                    string sVendorIds = ToIdList(sVendorMasterIds);
                     if (bSubLedgerEnabled)
                     {
                         sWhereClause = sWhereClause + " and subledgertag.iTag" + ((int)imap_Tags.Vendor).ToString() + " IN (" + sVendorIds + ")";
