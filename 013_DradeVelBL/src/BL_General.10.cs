@@ -646,13 +646,6 @@ namespace DradeVel.BL
                         {
                             iRet = 1;
                         }
-                        else if(iMonthInt <=3)
-                        {
-                            if(iDocYear > iYear)
-                            {
-                                iRet = 1;
-                            }
-                        }
                     }
                     else
                     {
@@ -662,13 +655,6 @@ namespace DradeVel.BL
                         if (iDocYear > iYear || (iDocYear == iYear && iMonthInt >= iMonth))
                         {
                             iRet = 1;
-                        }
-                        else if (iMonthInt <= 3)
-                        {
-                            if (iDocYear > iYear)
-                            {
-                                iRet = 1;
-                            }
                         }
                     }
                     
