@@ -375,17 +375,10 @@ namespace DradeVel.BL
                                 }
                             }
 
-                            if (sBType == "EXP")
+                            if (sBType == "EXP" && !string.IsNullOrEmpty(objEWayBillHeaderFNames.SupplyType))
                             {
-                                if (!string.IsNullOrEmpty(objEWayBillHeaderFNames.SupplyType))
-                                {
-                                    strQry.Append("ISNULL(theader.ex_tp,0) ExportType,");
-                                    strFldsToConvert = strFldsToConvert + " ,theader.ex_tp";
-                                }
-                                else
-                                {
-                                    strQry.Append("-1 ExportType,");
-                                }
+                                strQry.Append("ISNULL(theader.ex_tp,0) ExportType,");
+                                strFldsToConvert = strFldsToConvert + " ,theader.ex_tp";
                             }
                             else
                             {

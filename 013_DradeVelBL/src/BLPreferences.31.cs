@@ -94,18 +94,11 @@ namespace DradeVel.BL
                             NFName.TransactionType = lstMapping.ToList().Where(x => x.sParameterName == "TransactionType").ToList()[0].sColumn;
 
                             // Only EXP reads the export type, and only when SupplyType is mapped.
-                            // For any other business type the column is the constant -1.
-                            if (sBType == "EXP")
+                            // Otherwise the column is the constant -1.
+                            if (sBType == "EXP" && !string.IsNullOrEmpty(NFName.SupplyType))
                             {
-                                if (!string.IsNullOrEmpty(NFName.SupplyType))
-                                {
-                                    sbEwayFldQry.Append("ISNULL(theader.ex_tp,0) ExportType,");
-                                    selValQry += " ,theader.ex_tp";
-                                }
-                                else
-                                {
-                                    sbEwayFldQry.Append("-1 ExportType,");
-                                }
+                                sbEwayFldQry.Append("ISNULL(theader.ex_tp,0) ExportType,");
+                                selValQry += " ,theader.ex_tp";
                             }
                             else
                             {
