@@ -1104,10 +1104,6 @@ namespace DradeVel.BL
                             {
                                 sbQry.Append("CASE WHEN (ISNULL(sdtbl.sCode,'') = 'NA') THEN (CASE WHEN (ISNULL(vmCore_Account.GSTIN,'') <> '') THEN vmCore_Account.GSTIN ELSE 'URP' END) ELSE (CASE WHEN (ISNULL(sdtbl.GSTIN,'') <> '') THEN sdtbl.GSTIN ELSE 'URP' END) END as CustGSTIN,");
                             }
-                            if (!bShippingAccount)
-                            {
-                                strFldsToConvert = strFldsToConvert + " ,sdtbl.sCode";
-                            }
                             strFldsToConvert = strFldsToConvert + " ,sdtbl.GSTIN";
                         }
                         else
@@ -1617,10 +1613,6 @@ namespace DradeVel.BL
                             else
                             {
                                 sbQry.Append("CASE WHEN (ISNULL(sdtbl.sCode,'') = 'NA') THEN (CASE WHEN (ISNULL(vmCore_Account.GSTIN,'') <> '') THEN vmCore_Account.GSTIN ELSE 'URP' END) ELSE (CASE WHEN (ISNULL(sdtbl.GSTIN,'') <> '') THEN sdtbl.GSTIN ELSE 'URP' END) END as CustGSTIN,");
-                            }
-                            if (!bShippingAccount)
-                            {
-                                strFldsToConvert = strFldsToConvert + " ,sdtbl.sCode";
                             }
                             strFldsToConvert = strFldsToConvert + " ,sdtbl.GSTIN";
                         }
