@@ -512,7 +512,6 @@ namespace DradeVel.BL
                 strError = e.Message;
                 return -1;
             }
-            return -1;
         }
 
         public int UpdateMasterDefaultValue(int CompanyId, List<DataStructs.ClsMasterFields> lstMasterFields, ref string strError)
@@ -557,7 +556,6 @@ namespace DradeVel.BL
                 strError = e.Message;
                 return -1;
             }
-            return -1;
         }
 
         /// <summary>
