@@ -146,7 +146,6 @@ namespace DradeVel.BL
                 }
                 for (int i = 0; i < lstGFAccts.Count; i++)
                 {
-                    iSAId = lstGFAccts[i].iSAId;
                     sParameterName = lstGFAccts[i].sParameterName;
                     iDrAccount = lstGFAccts[i].iDrAccount;
                     iCrAccount = lstGFAccts[i].iCrAccount;
