@@ -24,7 +24,6 @@ namespace DradeVel.BL
             string sQuery = string.Empty;
 
             List<CLsCreditNotesBT> objBTVouchersmap = new List<CLsCreditNotesBT>();
-            CLsCreditNotesBT objBl = new CLsCreditNotesBT();
 
             try
             {
@@ -45,7 +44,7 @@ namespace DradeVel.BL
                 {
                     for (int i = 0; i <= dsVouchermap.Tables[0].Rows.Count - 1; i++)
                     {
-                        objBl = new CLsCreditNotesBT();
+                        CLsCreditNotesBT objBl = new CLsCreditNotesBT();
                         objBl.iVoucherType = Convert.ToInt32(dsVouchermap.Tables[0].Rows[i]["iVoucherType"]);
                         objBl.sSectionName = Convert.ToString(dsVouchermap.Tables[0].Rows[i]["sSectionName"]);
                         objBTVouchersmap.Add(objBl);
@@ -82,7 +81,6 @@ namespace DradeVel.BL
             string sQuery = string.Empty;
 
             List<CLsCreditNotesBT> objBTVouchersmap = new List<CLsCreditNotesBT>();
-            CLsCreditNotesBT objBl = new CLsCreditNotesBT();
 
             try
             {
@@ -100,7 +98,7 @@ namespace DradeVel.BL
                 {
                     for (int i = 0; i <= dsVouchermap.Tables[0].Rows.Count - 1; i++)
                     {
-                        objBl = new CLsCreditNotesBT();
+                        CLsCreditNotesBT objBl = new CLsCreditNotesBT();
                         objBl.iVoucherType = Convert.ToInt32(dsVouchermap.Tables[0].Rows[i]["iVoucherType"]);
                         objBl.sSectionName = Convert.ToString(dsVouchermap.Tables[0].Rows[i]["sSectionName"]);
                         objBTVouchersmap.Add(objBl);
