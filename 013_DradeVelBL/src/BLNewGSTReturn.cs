@@ -1204,8 +1204,9 @@ namespace DradeVel.BL
 
                                 // One document is written per bill of entry for this place of
                                 // supply. Each document receives only its own bill's lines.
-                                foreach (var item in lstANX1IMPGInvoices.Where(x => x.PlaceofSupply == sPOS).GroupBy(x => x.BillofEntryNumber).Select(g => g.First()))
+                                foreach (var bill in lstANX1IMPGInvoices.Where(x => x.PlaceofSupply == sPOS).GroupBy(x => x.BillofEntryNumber))
                                 {
+                                    var item = bill.First();
                                     Impg_Document_Data objimpg_Document_Data = new Impg_Document_Data();
                                     objimpg_Document_Data.flag = "";
                                     objimpg_Document_Data.doctyp = item.DocumentType;
@@ -1217,7 +1218,7 @@ namespace DradeVel.BL
 
 
                                     List<InterItemDetails> lstimpg_ItemDetails = new List<InterItemDetails>();
-                                    foreach (var items in lstANX1IMPGInvoices.Where(x => x.PlaceofSupply == sPOS && x.BillofEntryNumber == item.BillofEntryNumber))
+                                    foreach (var items in bill)
                                     {
 
                                         InterItemDetails objitemdetails_Data = new InterItemDetails();
