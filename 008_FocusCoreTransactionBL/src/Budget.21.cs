@@ -140,10 +140,9 @@ namespace Focus.CoreTransaction.BL
 
 
                 // The preference and master lookups above run on the existing m_objDB. From here
-                // on the field points to a fresh company database with its own connection, which
-                // the detail query and reader below use.
+                // on the field points to a fresh company database, which the detail query and
+                // reader below use.
                 m_objDB = DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
-                m_objDB.CreateConnection();
                 // The first branch reads the budget's own detail rows and labels them screen type
                 // 3. The second reads revise rows whose iMainBudgetConfirmId is 0 and links them
                 // to a confirmed row through their own iBudgetConfirmId. The third reads revise
