@@ -277,16 +277,12 @@ namespace Focus.CreditManagement.BL
             int iDate = new Date().GetToday(m_objCalType).Value;
             try
             {
-                using (DbConnection objConn = m_objDB.CreateConnection())
-                {
-                objConn.Open();
                 // Sets the status on every consolidation row of this reminder in the company's
                 // current year table.
                 strSql = string.Format(@"UPDATE tCore_Reminders_Consolidation_{0} SET iStatus = {1} 
                     WHERE iReminderId = {2}", FConvert.GetYearId(iCompanyId), (int) Status, iReminderId);
 
                 m_objDB.ExecuteNonQuery(CommandType.Text, strSql);
-                }
             }
             catch (Exception ex)
             {
@@ -313,14 +309,11 @@ namespace Focus.CreditManagement.BL
             FConvert.LogFile("RemindersLog.txt", string.Format("Method: {0}    CompanyId:{1}    INFO:{2} ", System.Reflection.MethodBase.GetCurrentMethod().Name, iCompanyId, "Start Retrieving the Email Template Values"));
             m_objDB = DatabaseWrapper.GetDatabase(iCompanyId);
             IDataReader objReader = null;
-            DbConnection objConn = null;
             string strSql = string.Empty;
             List<HeaderGroup> lstTemplate = new List<HeaderGroup>();
 
             try
             {
-                objConn = m_objDB.CreateConnection();
-                objConn.Open();
                 //vmCore_Account for getting the account fields based on the master Id
                 strSql = string.Format(@"select * from vmCore_Account where iMasterId in ({0})", iMasterId);
                 objReader = m_objDB.ExecuteReader(CommandType.Text, strSql);
@@ -426,7 +419,6 @@ namespace Focus.CreditManagement.BL
             finally
             {
                 if (objReader != null) objReader.Close();
-                if (objConn != null) objConn.Close();
             }
         }
         
