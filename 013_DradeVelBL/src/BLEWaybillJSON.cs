@@ -676,7 +676,7 @@ namespace DradeVel.BL
                     // and empty replies leave the cache empty so a later call tries again, and
                     // only a non-empty list is cached.
                     lstErrList = _EWayBillAPI.GetErrorList(gstin, authtoken, sek, appkbyte) ?? lstErrList;
-                    if (lstErrList != null && lstErrList.Count > 0)
+                    if (lstErrList.Count > 0)
                     {
                         _EWBErrorList = lstErrList;
                     }
