@@ -467,7 +467,8 @@ namespace Focus.CoreTransaction.UI
                         // Blocks allocation for a product when the search result lists it with an
                         // allocation type tag of 0. Products missing from that list are not
                         // blocked.
-                        if (ProductAllocationType != null && ProductAllocationType.Count > 0 && ProductAllocationType.Where(s => Convert.ToInt32(s.ID) == m_objReallocation.ProductId).Count()>0 && Convert.ToInt32(ProductAllocationType.Where(s => Convert.ToInt32(s.ID) == m_objReallocation.ProductId).First().Tag) == 0)
+                        IdNamePair objProductAllocationType = ProductAllocationType != null ? ProductAllocationType.FirstOrDefault(s => s.ID == m_objReallocation.ProductId) : null;
+                        if (objProductAllocationType != null && Convert.ToInt32(objProductAllocationType.Tag) == 0)
                         {
                             FMessageBox.Show("Please Select AllocationType For this Product", "Stock Allocation", MessageBoxButton.OK, MessageBoxImage.Warning);
                             return;
