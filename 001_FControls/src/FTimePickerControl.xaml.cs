@@ -264,7 +264,6 @@ namespace FControls
         {
             BindingExpression be = null;
             PropertyInfo propertyInfo = null;
-            string[] propParts = null;
             object dataItem = null;
             
             // Check the StringTime property
@@ -274,21 +273,7 @@ namespace FControls
                 // Make sure the binding isn't one-way
                 if ((be.ParentBinding.Mode == BindingMode.Default) || (be.ParentBinding.Mode == BindingMode.TwoWay))
                 {
-                    // With a RelativeSource binding and a two-segment path, "Owner.Property", the first
-                    // segment is looked up on the ancestor type, or on the source's own type when no
-                    // ancestor type is given.
-                    propParts = be.ParentBinding.RelativeSource != null ? be.ParentBinding.Path.Path.Split('.') : null;
-                    if (propParts != null && propParts.Length == 2)
-                    {
-                        propertyInfo = (be.ParentBinding.RelativeSource.AncestorType ?? be.DataItem.GetType()).GetProperty(propParts[0]);
-                        dataItem = propertyInfo.GetValue(be.DataItem, null);
-                        propertyInfo = dataItem.GetType().GetProperty(propParts[1]);
-                    }
-                    else
-                    {
-                        dataItem = be.DataItem;
-                        propertyInfo = be.DataItem.GetType().GetProperty(be.ParentBinding.Path.Path);
-                    }
+                    propertyInfo = GetBindingSourceProperty(be, out dataItem);
                     propertyInfo.SetValue(dataItem, this.StringTime, null);
                 }
             }
@@ -298,21 +283,30 @@ namespace FControls
             {
                 if ((be.ParentBinding.Mode == BindingMode.Default) || (be.ParentBinding.Mode == BindingMode.TwoWay))
                 {
-                    propParts = be.ParentBinding.RelativeSource != null ? be.ParentBinding.Path.Path.Split('.') : null;
-                    if (propParts != null && propParts.Length == 2)
-                    {
-                        propertyInfo = (be.ParentBinding.RelativeSource.AncestorType ?? be.DataItem.GetType()).GetProperty(propParts[0]);
-                        dataItem = propertyInfo.GetValue(be.DataItem, null);
-                        propertyInfo = dataItem.GetType().GetProperty(propParts[1]);
-                    }
-                    else
-                    {
-                        dataItem = be.DataItem;
-                        propertyInfo = be.DataItem.GetType().GetProperty(be.ParentBinding.Path.Path);
-                    }
+                    propertyInfo = GetBindingSourceProperty(be, out dataItem);
                     propertyInfo.SetValue(dataItem, this.Time, null);
                 }
             }
+        }
+
+        /// <summary>
+        /// The property that a binding's source is written through, and in dataItem the object to
+        /// write it on. With a RelativeSource binding and a two-segment path, "Owner.Property", the
+        /// first segment is looked up on the ancestor type, or on the source's own type when no
+        /// ancestor type is given, and read from DataItem; the second is looked up on that result.
+        /// Otherwise the whole path names a single property on DataItem.
+        /// </summary>
+        private static PropertyInfo GetBindingSourceProperty(BindingExpression be, out object dataItem)
+        {
+            string[] propParts = be.ParentBinding.RelativeSource != null ? be.ParentBinding.Path.Path.Split('.') : null;
+            if (propParts != null && propParts.Length == 2)
+            {
+                PropertyInfo propertyInfo = (be.ParentBinding.RelativeSource.AncestorType ?? be.DataItem.GetType()).GetProperty(propParts[0]);
+                dataItem = propertyInfo.GetValue(be.DataItem, null);
+                return dataItem.GetType().GetProperty(propParts[1]);
+            }
+            dataItem = be.DataItem;
+            return be.DataItem.GetType().GetProperty(be.ParentBinding.Path.Path);
         }
 
         /// <summary>
