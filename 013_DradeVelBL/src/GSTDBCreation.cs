@@ -193,7 +193,7 @@ namespace DradeVel.BL
                                                     [sPIN] VARCHAR(6) NOT NULL,                                                    
 													[bReportUOM] [bit] NOT NULL,
                                                     [bInvNoValidate] [bit] NOT NULL,
-													[bValidations] [bit] NOT NULL,
+													[bValidations] [bit] NOT NULL DEFAULT(0),
                                                     [bISD] [bit] NOT NULL,
 													sISDNo [nvarchar](20) NULL,
                                                     [bGSTINValidate] [bit] NOT NULL DEFAULT(0),
@@ -302,7 +302,7 @@ namespace DradeVel.BL
                 // cGST_Sections_7 with PK_cGST_Sections_7_iSId.
                 sQuery = @"DECLARE @SQLString NVARCHAR(MAX) IF  NOT EXISTS(SELECT 1 FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = 'cGST_Sections_" + iYearId.ToString() + "') BEGIN Set @SQLString = 'CREATE TABLE cGST_Sections_" + iYearId.ToString() + @"(iSId[int] NOT NULL, sRetrunName[varchar](50) NOT NULL, 
                                                 sSectionName [varchar](100) NOT NULL,iNatureOfDocument [int] NOT NULL, iVoucherType [int] NOT NULL,bBTypeselection [bit] NOT NULL 
-                                                ,[bCreateExtrafieldsIndiffTab] [bit] NOT NULL,[bEWaybill] [bit] NOT NULL,[bValidateGSTIN] bit NOT NULL,
+                                                ,[bCreateExtrafieldsIndiffTab] [bit] NOT NULL,[bEWaybill] [bit] NOT NULL,[bValidateGSTIN] bit NOT NULL DEFAULT(0),
                                                 CONSTRAINT PK_cGST_Sections_" + iYearId.ToString() + @"_iSId PRIMARY KEY(iSId))'EXEC(@SQLString)END";
 
                 iResult = objDatabase.ExecuteNonQuery(CommandType.Text, sQuery);
@@ -379,8 +379,8 @@ namespace DradeVel.BL
                 // contain '/' or a single quote.
                 string[] sUnitslistdetails = { "1/BAG/BAGS", "2/BAL/BALE", "3/BDL/BUNDLES", "4/BKL/BUCKLES", "5/BOU/BILLION OF UNITS", "6/BOX/BOX", "7/BTL/BOTTLES", "8/BUN/BUNCHES", "9/CAN/CANS", "10/CBM/CUBIC METERS", "11/CCM/CUBIC CENTIMETERS", "12/CMS/CENTIMETERS", "13/CTN/CARTONS", "14/DOZ/DOZENS", "15/DRM/DRUMS", "16/GGK/GREAT GROSS", "17/GMS/GRAMMES", "18/GRS/GROSS", "19/GYD/GROSS YARDS", "20/KGS/KILOGRAMS", "21/KLR/KILOLITRE", "22/KME/KILOMETRE", "23/MLT/MILILITRE", "24/MTR/METERS", "25/MTS/METRIC TON", "26/NOS/NUMBERS", "27/PAC/PACKS", "28/PCS/PIECES", "29/PRS/PAIRS", "30/QTL/QUINTAL", "31/ROL/ROLLS", "32/SET/SETS", "33/SQF/SQUARE FEET", "34/SQM/SQUARE METERS", "35/SQY/SQUARE YARDS", "36/TBS/TABLETS", "37/TGM/TEN GROSS", "38/THD/THOUSANDS", "39/TON/TONNES", "40/TUB/TUBES", "41/UGS/US GALLONS", "42/UNT/UNITS", "43/YDS/YARDS", "44/OTH/OTHERS" };
 
-                // These inserts have no existence check. iUId is the primary key, so they only go
-                // through while mGST_FUnits holds none of these ids. A failing insert ends the
+                // Each insert first checks its iUId, the primary key, so ids already in
+                // mGST_FUnits are skipped. A failing insert ends the
                 // method through the catch, and the tables created after this loop are then not
                 // reached on that call.
                 for (int iIndx = 0; iIndx < sUnitslistdetails.Length; iIndx++)
@@ -389,7 +389,7 @@ namespace DradeVel.BL
                     string sUnit_Id = value[0];
                     string sUnit_name = value[1];
                     string sUnit_description = value[2];
-                    sQuery = "INSERT INTO mGST_FUnits(iUId,sName,sDescription) VALUES (" + sUnit_Id + ",'" + sUnit_name + "','" + sUnit_description + "')";
+                    sQuery = "IF NOT EXISTS(SELECT 1 FROM mGST_FUnits WHERE iUId = " + sUnit_Id + ") INSERT INTO mGST_FUnits(iUId,sName,sDescription) VALUES (" + sUnit_Id + ",'" + sUnit_name + "','" + sUnit_description + "')";
                     iResult = objDatabase.ExecuteNonQuery(CommandType.Text, sQuery);
                 }
 

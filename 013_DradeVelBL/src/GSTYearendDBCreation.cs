@@ -74,7 +74,7 @@ namespace DradeVel.BL
                 BL_DateTime blObj_DateTime = new BL_DateTime();
 
                 // Coding For GSTR 1 
-                sqr1 = "DECLARE @SQLString NVARCHAR(MAX) IF  NOT EXISTS(SELECT 1 FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = 'cGST_Sections_" + iNextYearId.ToString() + "') BEGIN Set @SQLString = 'CREATE TABLE cGST_Sections_" + iNextYearId.ToString() + "(iSId[int] NOT NULL, sRetrunName[varchar](50) NOT NULL, sSectionName [varchar](100) NOT NULL,iNatureOfDocument [int] NOT NULL, iVoucherType [int] NOT NULL,bBTypeselection [bit] NOT NULL ,[bCreateExtrafieldsIndiffTab] [bit] NOT NULL,[bEWaybill] [bit] NOT NULL,[bValidateGSTIN] bit NOT NULL,CONSTRAINT PK_cGST_Sections_" + iNextYearId.ToString() + "_iSId PRIMARY KEY(iSId))'EXEC(@SQLString)END";
+                sqr1 = "DECLARE @SQLString NVARCHAR(MAX) IF  NOT EXISTS(SELECT 1 FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = 'cGST_Sections_" + iNextYearId.ToString() + "') BEGIN Set @SQLString = 'CREATE TABLE cGST_Sections_" + iNextYearId.ToString() + "(iSId[int] NOT NULL, sRetrunName[varchar](50) NOT NULL, sSectionName [varchar](100) NOT NULL,iNatureOfDocument [int] NOT NULL, iVoucherType [int] NOT NULL,bBTypeselection [bit] NOT NULL ,[bCreateExtrafieldsIndiffTab] [bit] NOT NULL,[bEWaybill] [bit] NOT NULL,[bValidateGSTIN] bit NOT NULL DEFAULT(0),CONSTRAINT PK_cGST_Sections_" + iNextYearId.ToString() + "_iSId PRIMARY KEY(iSId))'EXEC(@SQLString)END";
                 int iExe = objDatabase.ExecuteNonQuery(CommandType.Text, sqr1);
 
                 // Sections must be created before this table because of the foreign key on iSId.
@@ -413,7 +413,7 @@ namespace DradeVel.BL
 
                 // Coding For GSTR 1 
 
-                sqr1 = "DECLARE @SQLString NVARCHAR(MAX) IF  NOT EXISTS(SELECT 1 FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = 'cGST_Sections_" + iCurrentYearid.ToString() + "') BEGIN Set @SQLString = 'CREATE TABLE cGST_Sections_" + iCurrentYearid.ToString() + "(iSId[int] NOT NULL, sRetrunName[varchar](50) NOT NULL, sSectionName [varchar](100) NOT NULL,iNatureOfDocument [int] NOT NULL, iVoucherType [int] NOT NULL,bBTypeselection [bit] NOT NULL ,[bCreateExtrafieldsIndiffTab] [bit] NOT NULL,[bEWaybill] [bit] NOT NULL,[bValidateGSTIN] bit NOT NULL,CONSTRAINT PK_cGST_Sections_" + iCurrentYearid.ToString() + "_iSId PRIMARY KEY(iSId))'EXEC(@SQLString)END";
+                sqr1 = "DECLARE @SQLString NVARCHAR(MAX) IF  NOT EXISTS(SELECT 1 FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = 'cGST_Sections_" + iCurrentYearid.ToString() + "') BEGIN Set @SQLString = 'CREATE TABLE cGST_Sections_" + iCurrentYearid.ToString() + "(iSId[int] NOT NULL, sRetrunName[varchar](50) NOT NULL, sSectionName [varchar](100) NOT NULL,iNatureOfDocument [int] NOT NULL, iVoucherType [int] NOT NULL,bBTypeselection [bit] NOT NULL ,[bCreateExtrafieldsIndiffTab] [bit] NOT NULL,[bEWaybill] [bit] NOT NULL,[bValidateGSTIN] bit NOT NULL DEFAULT(0),CONSTRAINT PK_cGST_Sections_" + iCurrentYearid.ToString() + "_iSId PRIMARY KEY(iSId))'EXEC(@SQLString)END";
                 // The error text is returned through Errormessage and is not checked here. A
                 // failing statement does not stop the steps that follow unless GetExecute throws.
                 int iExe = objval.GetExecute(sqr1, ref Errormessage, iCompId);
