@@ -23,6 +23,11 @@ namespace DradeVel.BL
                 string sErrMsg1 = string.Empty;
             GSTRValidate _GSTValidate = new GSTRValidate();
             List<ValidateProduct> validateProducts = _BLGen.GetProductData(sMasterIds, ref sErrMsg1);
+            if (!string.IsNullOrEmpty(sErrMsg1))
+            {
+                Errorlist.Add(sErrMsg1);
+                return Errorlist;
+            }
             if (validateProducts.Count > 0)
             {
                 // Collapses rows that agree on all seven grouped fields into one, so the same

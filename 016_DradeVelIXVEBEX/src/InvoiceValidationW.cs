@@ -23,6 +23,11 @@ namespace DradeVel.IXVEBEX
                 string sError = string.Empty;
                 DradeVel.BL.GSTRValidate objGSTValidate = new DradeVel.BL.GSTRValidate();
                 List<ValidateProduct> ProductList = objBLGen.GetProductData(sMasterIds, ref sError);
+                if (!string.IsNullOrEmpty(sError))
+                {
+                    sErrorList.Add(sError);
+                    return sErrorList;
+                }
 
                 // Validation only runs when at least one product lacks an HSN or units; otherwise
                 // the list comes back empty.
