@@ -581,10 +581,9 @@ namespace DradeVel.BL
 
                 tableA.AddCell(new PdfPCell(tableLay3) { Border = 0 });
 
-                // The footer is not added to the document flow. It is drawn at an absolute
-                // position on the direct content: x = 20 and y = 65 + 35 = 100 points from the
-                // bottom edge of whatever page is current when this runs.
-                tableA.WriteSelectedRows(0, -1, 20, 65 + 35, writer.DirectContent);
+                // The footer is added to the document flow after the last table, so it starts a
+                // new page when the current one has no room left.
+                docbody.Add(tableA);
 
         }
         /// <summary>
@@ -1293,9 +1292,9 @@ namespace DradeVel.BL
 
                 tableFooterA.AddCell(new PdfPCell(tableLay3) { Border = 0 });
 
-                // As in the letter report, the footer is drawn at a fixed spot 100 points above
-                // the bottom of the current page, not after the last table.
-                tableFooterA.WriteSelectedRows(0, -1, 20, 65 + 35, writer.DirectContent);
+                // As in the letter report, the footer is added to the document flow after the
+                // last table.
+                docbody.Add(tableFooterA);
 
         }
     }
