@@ -215,7 +215,7 @@ namespace DradeVel.UI
                                 {
                                     dTotalPayment += objTrans.BodyData[cnt].BillwiseData[i].mAAIDBaseCurrency;
                                     dRefAmt1 = objTrans.BodyData[cnt].BillwiseData[i].mAAIDBaseCurrency;
-                                    sBRef = objTrans.BodyData[iRowindex].BillwiseData[i].sReference;
+                                    sBRef = objTrans.BodyData[cnt].BillwiseData[i].sReference;
                                     bFind1 = true;
                                     iPaymentBillcount++;
                                 }
