@@ -929,8 +929,8 @@ namespace DradeVel.UI
                                                                         }
                                                                         else if (typeGroup == "B2C")
                                                                         {
-                                                                            if ((lstReturnsTax1[0].iStateCode != newNoteSupplyType_fieldId) &&
-                                                                                ((lstReturnsTax1[0].dAmount > 250000) || (lstReturnsTax1[0].dAmount < -250000)))
+                                                                            if ((lstReturnsTax[0].iStateCode != newNoteSupplyType_fieldId) &&
+                                                                                ((lstReturnsTax[0].dAmount > 250000) || (lstReturnsTax[0].dAmount < -250000)))
                                                                             {
                                                                                 sNoteSupplyType = "B2CL";
 
@@ -984,8 +984,8 @@ namespace DradeVel.UI
                                                                             }
                                                                             else if (typeGroup == "B2C")
                                                                             {
-                                                                                if ((lstReturnsTax1[0].iStateCode != newNoteSupplyType_fieldId) &&
-                                                                              ((lstReturnsTax1[0].dAmount > 250000) || (lstReturnsTax1[0].dAmount < -250000)))
+                                                                                if ((lstReturnsTax[0].iStateCode != newNoteSupplyType_fieldId) &&
+                                                                              ((lstReturnsTax[0].dAmount > 250000) || (lstReturnsTax[0].dAmount < -250000)))
                                                                                 {
                                                                                     sNoteSupplyType = "B2CL";
                                                                                 }
@@ -1030,8 +1030,8 @@ namespace DradeVel.UI
                                                                             }
                                                                             else if (typeGroup == "B2C")
                                                                             {
-                                                                                if ((lstReturnsTax1[0].iStateCode != newNoteSupplyType_fieldId) &&
-                                                                              ((lstReturnsTax1[0].dAmount > 250000) || (lstReturnsTax1[0].dAmount < -250000)))
+                                                                                if ((lstReturnsTax[0].iStateCode != newNoteSupplyType_fieldId) &&
+                                                                              ((lstReturnsTax[0].dAmount > 250000) || (lstReturnsTax[0].dAmount < -250000)))
                                                                                 {
                                                                                     sNoteSupplyType = "B2CL";
                                                                                 }
