@@ -141,7 +141,7 @@ namespace DradeVel.UI
                         {
                             if (iMulEntInvTagId == iInvTagID)
                             {
-                                string sMulEntInvTagCode = objBLGen.GetMasterTagFieldValue(iCompId, iInvTagID, iMulEntInvTagId, "sCode", ref sError); ;
+                                string sMulEntInvTagCode = objBLGen.GetMasterTagFieldValue(iCompId, iInvTagID, iMulEntTagId, "sCode", ref sError); ;
                                 // A tag whose code is "NA" means the entity has no own state, so
                                 // the buyer account state is used instead.
                                 if (sMulEntInvTagCode == "NA")
