@@ -98,8 +98,8 @@ namespace DradeVel.UI
                             ibtrl = objTr.BodyData[i].Sales.ScreenData.Count();
 
                             // decDiscVal and the three rates are declared outside the loop and are
-                            // not reset per row. A row with no Discount or rate field keeps the
-                            // previous row's value.
+                            // reset per row. A row with no Discount or rate field gets zero.
+                            decDiscVal = 0; decCgstP = 0; decSgstP = 0; decIgstP = 0;
                             for (int n = 0; n < ibtrl; n++)
                             {
                                 if (objTr.BodyData[i].Sales.ScreenData[n].FieldName == "Discount")
@@ -223,11 +223,12 @@ namespace DradeVel.UI
                         // be null, or Trim throws.
                         if (lstAccts.Where(x => x.iMasterId == iBookNo && string.IsNullOrEmpty(x.GSTIN.Trim())).ToList().Count() > 0)
                         {
-                            // Every line takes its amount from OrigAmount. Several later values
-                            // are not reset per line: decAmt for lines that fail the GSTIN check,
-                            // the three rates, sRemarks and sUnits. A line missing one of these
-                            // fields keeps the previous line's value.
+                            // Every line takes its amount from OrigAmount. decAmt is not reset for
+                            // lines that fail the GSTIN check. The three rates, sRemarks and sUnits
+                            // are reset per line, so a line missing one of these fields gets zero
+                            // or an empty string.
                             decAmt = objTr.BodyData[i].OrigAmount;
+                            decCgstP = 0; decSgstP = 0; decIgstP = 0; sRemarks = string.Empty; sUnits = string.Empty;
 
                             for (int n = 0; n < objTr.BodyData[i].BodyExtra.Count(); n++)
                             {
