@@ -277,12 +277,13 @@ namespace DradeVel.UI
                                 nBillDate = Convert.ToInt32(objTransact.HeaderExtra[nSNO].Tag);
                             }
                         }
-                        // n_TransactionDataCount counts qualifying bill references and is never
-                        // reset between lines, so after the first qualifying line every later line
-                        // passes the check at 303.
+                        // n_TransactionDataCount counts the qualifying bill references of the
+                        // current line and is reset at the start of each line.
                         int n_CGSTValue = 0, n_CustomerCount = 0, n_TransactionDataCount = 0;
                         for (int row = 0; row < transBody.Count(); row++)
                         {
+                            n_TransactionDataCount = 0;
+                            mAmount = 0;
                             if (bMultipleEntity)
                             {
                                 nEntityTag = objTransact.BodyData[row].FATag;
@@ -294,9 +295,8 @@ namespace DradeVel.UI
                                     return null;
                                 }
                             }
-                            // Only the first line's BillwiseData is tested for null; a later line
-                            // with null BillwiseData throws on Count.
-                            if (objTransact.BodyData[0].BillwiseData != null)
+                            // A line with null BillwiseData counts no bills and is skipped.
+                            if (objTransact.BodyData[row].BillwiseData != null)
                             {
                                 int nbilllogcount = objTransact.BodyData[row].BillwiseData.Count();
                                 if (nbilllogcount != 0)
@@ -331,8 +331,7 @@ namespace DradeVel.UI
                                                 continue;
                                             }
                                             // The adjusted amounts are added to mAmount, which
-                                            // still holds whatever the previous line left, since
-                                            // it is not cleared per line.
+                                            // is cleared at the start of each line.
                                             mAmount += objTransact.BodyData[row].BillwiseData[i].mBATDBaseCurrency;
                                             n_TransactionDataCount += 1;
                                         }
