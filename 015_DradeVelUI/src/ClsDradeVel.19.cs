@@ -257,9 +257,10 @@ namespace DradeVel.UI
                                         else
                                         {
                                             int iCurrentDate = lstData[k].Date;
-                                            // Selects every row of the date whatever its iGroupId,
-                                            // even in tag mode.
-                                            chk = lstGST.Where(x => x.Date == iCurrentDate).ToList();
+                                            int iTagGroup = lstData[k].iGroupId;
+                                            // Selects every row of the date, and in tag mode only
+                                            // the rows of the same iGroupId.
+                                            chk = lstGST.Where(x => x.Date == iCurrentDate && (!isTagSetOnMoveTag || x.iGroupId == iTagGroup)).ToList();
                                             if (chk.Count() > 0)
                                             {
                                                 objBLPref.ResetOrSaveRCMVoucherData(iCompId, chk, true);

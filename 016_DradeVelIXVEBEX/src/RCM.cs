@@ -332,13 +332,14 @@ namespace DradeVel.IXVEBEX
                                         else
                                         {
                                             int iDate = lstGroupedAmt[iPurchaseData].Date;
+                                            int iGroupid1 = lstGroupedAmt[iPurchaseData].iGroupId;
 
-                                            lstfuture = lstGroup.Where(x => x.Date == iDate).ToList();
+                                            lstfuture = lstGroup.Where(x => x.Date == iDate && (!bTag || x.iGroupId == iGroupid1)).ToList();
                                             if (lstfuture.Count > 0)
                                             {
                                                 // Totals at or under the limit are reset rather than
-                                                // posted. Rows are picked by date alone, even when
-                                                // tagging is on.
+                                                // posted. Rows are picked by date, and when tagging
+                                                // is on by GSTIN group too.
                                                 iResetreturn = objBLPref.ResetOrSaveRCMVoucherData(iCompanyId, lstfuture, true, objTransVoucherW);
                                             }
                                         }
