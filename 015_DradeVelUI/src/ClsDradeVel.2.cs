@@ -58,9 +58,10 @@ namespace DradeVel.UI
                         // and returns 0.
                         string sqry = "select Count(iVoucherType) iVoucherType from  cCore_Vouchers_" + iYearid.ToString() + " where iVoucherType&0xff00 = 5376 and iVouchertype = (select iVoucherType from cCore_Vouchers_" + iYearid.ToString() + " where sAbbr = 'RCM' )";
                         int iCt = objBLReg.GetExecuteScalar(iComapnyId, sqry, ref sError);
-                        // A count above one means several rows share the RCM self-invoice type.
+                        // A count other than one means the RCM abbreviation belongs to a voucher that
+                        // is not a self-invoice type, or several rows share the RCM self-invoice type.
                         // Posting is refused rather than picking one of them.
-                        if (iCt > 1)
+                        if (iCt != 1)
                         {
                             FControls.FMessageBox.Show("RCM Self Invoice creation was failed due to duplicate abbrevations ", "Almeno8GST", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
                             return 0;
