@@ -60,7 +60,7 @@ namespace DradeVel.UI
 	                                RETURNS VARCHAR(60)
 	                                AS
 	                                BEGIN
-		                                RETURN RIGHT(0 + CONVERT(VARCHAR(2), DATEPART(DD, CONVERT(datetime, dbo.IntToDate(@iDate_), 103))), 2) +''-'' + CAST(DATENAME(MONTH, CONVERT(datetime, dbo.IntToDate(@iDate_), 103)) AS VARCHAR(3)) + ''-'' + CAST(DATEPART(YEAR, CONVERT(datetime, dbo.IntToDate(@iDate_), 103)) AS VARCHAR(4))
+		                                RETURN RIGHT(''0'' + CONVERT(VARCHAR(2), DATEPART(DD, CONVERT(datetime, dbo.IntToDate(@iDate_), 103))), 2) +''-'' + CAST(DATENAME(MONTH, CONVERT(datetime, dbo.IntToDate(@iDate_), 103)) AS VARCHAR(3)) + ''-'' + CAST(DATEPART(YEAR, CONVERT(datetime, dbo.IntToDate(@iDate_), 103)) AS VARCHAR(4))
 	                                END'
                                 EXEC(@SQLString)
                                 END";
