@@ -206,6 +206,9 @@ namespace DradeVel.UI
                 "                    @sAutoUpdateTime        nvarchar(10),\r\n" +
                 "                    @bRCMcalculate\t\t    int,\r\n" +
                 "                    @bSelfInvoicesPosted\tint,\r\n" +
+                "                    @bRCMMonthlycalculate   int,\r\n" +
+                "                    @bMonthlySelfInvoicesPosted int,\r\n" +
+                "                    @iRCMMonthlyAppDate     bigint,\r\n" +
                 "                    @sPIN                   nvarchar(10),\r\n" +
                 "                    @bReportUOM \t\t    int,\r\n" +
                 "                    @bInvNoValidate         int,\r\n" +
@@ -224,7 +227,7 @@ namespace DradeVel.UI
                 "                                     (iCDId, iCompanyId, sCompanyCode, sCompanyName, sAccountingYear, iYearId, iTag, sGSTIN, iGSTRegistrationDate, sTIN, \r\n" +
                 "                                      iStateName, sStateCode, sCompDtlsPAN, iTypeofTaxpayers, iShippingDetails,iShipAddIsASeperateMaster, \r\n" +
                 "                                      bTypeofSignature, sPAN, iAadharNo,iProductVersion, bITConCapitalGoods,bEcom_etin,iEComOperatorAsASeparateMaster,bB2CData, \r\n" +
-                "                                      sEtinAsExtraField,sNameoftheBank,sBranch,iAccountNo,bTaxRatesPopup,iCreatedDate, iModifiedDate, sPatchVersion,sAutoUpdateTime, fAggregateTurnOverLFY, fAggregateTurnOverAprJun,bRCMcalculate,bSelfInvoicesPosted,sPIN,bReportUOM,bInvNoValidate,bISD,sISDNo)\r\n" +
+                "                                      sEtinAsExtraField,sNameoftheBank,sBranch,iAccountNo,bTaxRatesPopup,iCreatedDate, iModifiedDate, sPatchVersion,sAutoUpdateTime, fAggregateTurnOverLFY, fAggregateTurnOverAprJun,bRCMcalculate,bSelfInvoicesPosted,bRCMMonthlycalculate,bMonthlySelfInvoicesPosted,iRCMMonthlyAppDate,sPIN,bReportUOM,bInvNoValidate,bISD,sISDNo)\r\n" +
                 "                                    VALUES\r\n" +
                 "                                      (@iCDId, @iCompanyId, @sCompanyCode, @sCompanyName, @sAccountingYear, @iYearId , @iTag, @sGSTIN, @iGSTRegistrationDate, @sTIN, \r\n" +
                 "                                       @iStateName, @sStateCode, @sCompDtlsPAN, @iTypeofTaxpayers,@iShippingDetails,@iShipAddIsASeperateMaster , \r\n" +
