@@ -73,7 +73,8 @@ namespace DradeVel.UI
                     int iYearId = GetiYearID.iYearID;
                     int iCompId = Convert.ToInt32(Application.Current.Properties["CompId"]);
                     // This starts from a fresh GSTPreferences. It is replaced further down by the
-                    // multi-entity tag's taxpayer type when a tag is configured.
+                    // loaded preferences, and then by the multi-entity tag's taxpayer type when a
+                    // tag is configured.
                     int iTypeofTaxpayers = objPref.iTypeofTaxPayer;
 
                     GSTEWayBill objEWayBill = new GSTEWayBill();
@@ -298,6 +299,7 @@ namespace DradeVel.UI
                     objPref = objBLPref.GetPreferencesDetails(iCompId, iYearId, ref sError);
                     if (objPref != null)
                     {
+                        iTypeofTaxpayers = objPref.iTypeofTaxPayer;
                         string sTagName = string.Empty;
 
                         if (objPref.iCDId > 0)
@@ -2665,6 +2667,7 @@ namespace DradeVel.UI
                             }
                         }
 
+                        int iSalesRow = 0;
                         for (int i = 0; i < objTrans.BodyData.Count(); i++)
                         {
                             if (objTrans.BodyData[i].Sales != null)
@@ -2808,10 +2811,11 @@ namespace DradeVel.UI
                                     }
                                 }
 
-                                lstEWayBill[iRowNo].dCGSTRate = dCGSTRate;
-                                lstEWayBill[iRowNo].dSGSTRate = dSGSTRate;
-                                lstEWayBill[iRowNo].dIGSTRate = dIGSTRate;
-                                lstEWayBill[iRowNo].dCessRate = dCessRate;
+                                lstEWayBill[iSalesRow].dCGSTRate = dCGSTRate;
+                                lstEWayBill[iSalesRow].dSGSTRate = dSGSTRate;
+                                lstEWayBill[iSalesRow].dIGSTRate = dIGSTRate;
+                                lstEWayBill[iSalesRow].dCessRate = dCessRate;
+                                iSalesRow++;
 
                                 lstEInvoiceTax.Add(new EWayBillTaxes
                                 {
