@@ -1197,7 +1197,7 @@ namespace DradeVel.UI
                                 {
                                     // A zero date value defaults to today, but iTransDate stays 0.
                                     // As a result, the not-before-voucher-date check below is
-                                    // skipped for mode 1/5, yet fails for modes 2, 3, 4 and 6.
+                                    // skipped for every mode.
                                     if (iTransDate > 0)
                                     {
                                         objEWayBill.TransDate = Convert.ToDateTime(objBLDate.IntToDateTime(Convert.ToInt32(deptlist1[0].Tag))).ToString("dd/MM/yyyy");
@@ -1274,7 +1274,7 @@ namespace DradeVel.UI
                             return true;
                         }
 
-                        if (Convert.ToInt32(objEWayBill.iTransDate) < objTrans.Header.Date)
+                        if (Convert.ToInt32(objEWayBill.iTransDate) > 0 && Convert.ToInt32(objEWayBill.iTransDate) < objTrans.Header.Date)
                         {
                             return true;
                         }
