@@ -250,11 +250,10 @@ namespace DradeVel.UI
                         {
                             List<IDNameTag> HeaderFlds = objBLGen.GetFieldsId(iCompanyId, iTransType, "'TransMode'", (int)EInvoiceFieldType.HeaderField);
                             int iTransMode = -1;
-                            // HeaderFlds is indexed with [0] without a count check, so a voucher
-                            // type with no TransMode header field throws here and the catch block
-                            // reports it as an E-Way bill error and returns false.
+                            // A voucher type with no TransMode header field matches no extra
+                            // field here, so iTransMode stays at -1.
                             List<IdNamePair> objIdNamePairSet = (from x in objTrans.HeaderExtra
-                                                                 where x.ID == ((int)FrameworkLookup.BasicFeature | HeaderFlds.Where(y => y.Tag == "TransMode").ToList()[0].Id)
+                                                                 where HeaderFlds.Any(y => y.Tag == "TransMode") && x.ID == ((int)FrameworkLookup.BasicFeature | HeaderFlds.Where(y => y.Tag == "TransMode").ToList()[0].Id)
                                                                  select x).ToList();
 
                             if (objIdNamePairSet.Count > 0)
