@@ -2126,18 +2126,25 @@ namespace DradeVel.UI
                                                         sError = string.Empty;
                                                         GSTEInvoice objEInvoice_GSTIN = objBLGen.GetEInvoiceTagCredentialsByGSTIN(iCompanyId, sTaggstin, ref sError);
 
-                                                        // With no e-invoice credentials for the tag GSTIN,
-                                                        // the voucher is saved at once, skipping the
-                                                        // remaining checks, including the row tax-rate
-                                                        // checks.
+                                                        // With no e-invoice credentials for the tag GSTIN
+                                                        // and no messages collected, the voucher is saved at
+                                                        // once, skipping the remaining checks, including the
+                                                        // row tax-rate checks. With messages collected, only
+                                                        // the portal GSTIN lookup is skipped.
                                                         if (objEInvoice_GSTIN == null || !(objEInvoice_GSTIN.iTagMasterId > 0))
                                                         {
-                                                            return true;
+                                                            if (lst.Count == 0)
+                                                            {
+                                                                return true;
+                                                            }
+                                                            objEInvoice.sGSTIN = string.Empty;
                                                         }
-
-                                                        objEInvoice.sUserName = objEInvoice_GSTIN.sUserName;
-                                                        objEInvoice.sPassword = objEInvoice_GSTIN.sPassword;
-                                                        objEInvoice.sGSTIN = objEInvoice_GSTIN.sGSTIN;
+                                                        else
+                                                        {
+                                                            objEInvoice.sUserName = objEInvoice_GSTIN.sUserName;
+                                                            objEInvoice.sPassword = objEInvoice_GSTIN.sPassword;
+                                                            objEInvoice.sGSTIN = objEInvoice_GSTIN.sGSTIN;
+                                                        }
 
                                                     }
                                                     else
@@ -2533,7 +2540,7 @@ namespace DradeVel.UI
 
                                                             if (lstBillValue.Count > 0)
                                                             {
-                                                                if (sFieldName == "BillofEntryValue")
+                                                                if (item.sParameterName == "BillofEntryValue")
                                                                 {
                                                                     // A bill-of-entry value that is not an integer makes
                                                                     // Convert.ToInt32 throw. The catch below then blocks
