@@ -98,10 +98,10 @@ namespace DradeVel.UI
                         {
                             #region Validation for Supply Note Type
 
-                            // The tag list asks only for 'inum','idt','val'. Unless the field
-                            // lookup also returns SupplyNoteType for this list, the tag check
-                            // below fails and the "not exist" message is shown.
-                            List<IDNameTag> lstHeaderFldsR = objBLGen.GetFieldsId(iCompId, iCDVchType, "'inum','idt','val'", 1);
+                            // The tag list asks for 'inum','idt','val','SupplyNoteType'. If the
+                            // SupplyNoteType field is not defined, the tag check below fails and
+                            // the "not exist" message is shown.
+                            List<IDNameTag> lstHeaderFldsR = objBLGen.GetFieldsId(iCompId, iCDVchType, "'inum','idt','val','SupplyNoteType'", 1);
                             string strAlertMssg = string.Empty;
 
                             if (sCreditNotes == "CN-Sales" || sCreditNotes == "DN-Sales")
@@ -518,6 +518,7 @@ namespace DradeVel.UI
                                         // a value from one row never carries into the next.
                                         dCGST = 0; dSGST = 0; dIGST = 0; dCess = 0;
                                         int iProduct = 0, iCDUnits = 0, iOtherCharges = 0;
+                                        bool bNoLineInvoice = true;
                                         iCode = objTrans.BodyData[i].Code;
 
                                         if (objTrans.BodyData[iRowindex].RowType == _RowType.PostRow)
@@ -560,11 +561,10 @@ namespace DradeVel.UI
                                                 // With the new popup, a line-level invoice number
                                                 // replaces the header one. The line date is used
                                                 // only if the invoice entry came earlier in
-                                                // BodyExtra within the same iteration, because
-                                                // bNoLineInvoice is reset for every extra.
+                                                // BodyExtra of the same row, because
+                                                // bNoLineInvoice is reset for every row.
                                                 if (DradeVel.BL.BL_General.bCrDrNewPopup && (sCreditNotes == "CN-Sales" || sCreditNotes == "DN-Sales"))
                                                 {
-                                                    bool bNoLineInvoice = true;
                                                     if (objTrans.BodyData[iRowindex].BodyExtra[extra].ID == iInvoiceTagId)
                                                     {
                                                         if (!string.IsNullOrWhiteSpace(Convert.ToString(objTrans.BodyData[iRowindex].BodyExtra[extra].Tag)))
