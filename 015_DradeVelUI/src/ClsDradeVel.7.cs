@@ -898,10 +898,10 @@ namespace DradeVel.UI
                             else
                             {
 
-                                string strMsgvgst = objBLGen.ValidateGSTINTIN_Damanand_Diu(lBilldate, "", Convert.ToInt32(sStateCode));
+                                string strMsgvgst = objBLGen.ValidateGSTINTIN_Damanand_Diu(lBilldate, "", Convert.ToInt32(strStateCode));
                                 if (!string.IsNullOrEmpty(strMsgvgst))
                                 {
-                                    sStateCode = "";
+                                    strStateCode = "";
                                     FMessageBox.Show(strMsgvgst + "in MultiEntity tag", "BeldaVik", MessageBoxButton.OK, MessageBoxImage.Error);
                                     FConvert.LogFile("BeldaVikBL.log", System.DateTime.Now.ToString() + " [ClsDradeVel] ISIGSTPOS : " + strMsgvgst + "in Multi Entity tag");
 
