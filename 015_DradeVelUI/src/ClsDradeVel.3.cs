@@ -198,7 +198,7 @@ namespace DradeVel.UI
                                     // remaining shipping checks.
                                     if (iTagColumnID == iShippingFieldId)
                                     {
-                                        string strshippingdetails = objBLGen.GetMasterTagFieldValue(iCmpid, iShippingFieldId, iTagColumnID, "sCode", ref sError);
+                                        string strshippingdetails = objBLGen.GetMasterTagFieldValue(iCmpid, iShippingFieldId, iShiptag, "sCode", ref sError);
                                         // NA means the tag has no shipping state, so the account's
                                         // state is used instead.
                                         if (strshippingdetails == "NA")

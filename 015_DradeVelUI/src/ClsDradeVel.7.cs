@@ -665,7 +665,7 @@ namespace DradeVel.UI
                             // any other code uses the shipping tag's state.
                             if (invtag == nnotag)
                             {
-                                string code = objBLGen.GetMasterTagFieldValue(iCompId, nnotag, invtag, "sCode", ref sError);
+                                string code = objBLGen.GetMasterTagFieldValue(iCompId, nnotag, iInvTag, "sCode", ref sError);
                                 if (code == "NA")
                                 {
                                     if (iAccountTag != 0)

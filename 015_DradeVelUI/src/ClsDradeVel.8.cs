@@ -123,8 +123,8 @@ namespace DradeVel.UI
                 {
                     if (IsGSTINfieldexists)
                     {
-                        strTaxPayerType = Convert.ToString(objBLGen.GetStateTIN(IGSTGSTIN));
-                        if (strTaxPayerType == "")
+                        strAccountStateCode = Convert.ToString(objBLGen.GetStateTIN(IGSTGSTIN));
+                        if (strAccountStateCode == "")
                         {
                             FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [ClsDradeVel] ISIGST : TIN field is empty in voucher level GSTIN State");
                         }
@@ -213,7 +213,7 @@ namespace DradeVel.UI
                                 if (inventoryTag == tag)
                                 {
                                     isInventoryTagMatched = true;
-                                    string ismultiplevalue = objBLGen.GetMasterTagFieldValue(iCompanyid, tag, inventoryTag, "sCode", ref sError);
+                                    string ismultiplevalue = objBLGen.GetMasterTagFieldValue(iCompanyid, tag, freight, "sCode", ref sError);
                                     // "NA" from the master lookup sends the code back to the
                                     // account master's state instead of the tag master.
                                     if (ismultiplevalue == "NA")

@@ -222,7 +222,7 @@ namespace DradeVel.UI
                         {
                             if (invTag == iShipping)
                             {
-                                string strPerValue = objBLGen.GetMasterTagFieldValue(iCompID, iShipping, invTag, "sCode", ref sError);
+                                string strPerValue = objBLGen.GetMasterTagFieldValue(iCompID, iShipping, iTag, "sCode", ref sError);
                                 // "NA" means the tag has no state, so the account master is used
                                 // instead.
                                 if (strPerValue == "NA")
