@@ -505,11 +505,11 @@ namespace DradeVel.UI
                             {
 
                                 blIsCustomerVendorRow = false;
+                                dBillNetAmount = 0;
                                 // For each general row, the bill lines are totalled. Ref type 0
                                 // starts the total and type 1 adds to it. Type 2 records the
-                                // adjusted amount as dCalAmount. dBillNetAmount is not reset
-                                // between rows, so a row with no type 0 line builds on the
-                                // previous row's total.
+                                // adjusted amount as dCalAmount. dBillNetAmount is reset for
+                                // each row, so a row with no type 0 line starts from zero.
                                 for (int j = 0; j < objTrans.BodyData[i].BillwiseData.Count(); j++)
                                 {
                                     // This null check runs inside a loop that has already read
@@ -563,8 +563,7 @@ namespace DradeVel.UI
                         List<ClsAdvanceTax> lstCalTaxDetails1 = new List<ClsAdvanceTax>();
                         List<int> productList = new List<int>();
 
-                        // i indexes lstAmount but is also used as a body index below. The two
-                        // match only when every body row is General.
+                        // i indexes lstAmount. Its Id gives the matching body index below.
                         for (int i = 0; i < lstAmount.Count; i++)
                         {
 
@@ -598,32 +597,33 @@ namespace DradeVel.UI
                                         }
                                     }
                                 }
-                                for (int k = 0; k < objTrans.BodyData[i].BodyExtra.Count(); k++)
+                                int iBodyRow = lstAmount[i].Id;
+                                for (int k = 0; k < objTrans.BodyData[iBodyRow].BodyExtra.Count(); k++)
                                 {
-                                    if (objTrans.BodyData[i].BodyExtra[k].ID == iCGSTfieldIdWithBody)
+                                    if (objTrans.BodyData[iBodyRow].BodyExtra[k].ID == iCGSTfieldIdWithBody)
                                     {
-                                        dCGST = Convert.ToDecimal(objTrans.BodyData[i].BodyExtra[k].Tag);
+                                        dCGST = Convert.ToDecimal(objTrans.BodyData[iBodyRow].BodyExtra[k].Tag);
                                         dljTotal = dljTotal + dCGST;
 
                                     }
-                                    if (objTrans.BodyData[i].BodyExtra[k].ID == iSGSTfieldIdWithBody)
+                                    if (objTrans.BodyData[iBodyRow].BodyExtra[k].ID == iSGSTfieldIdWithBody)
                                     {
-                                        dSGST = Convert.ToDecimal(objTrans.BodyData[i].BodyExtra[k].Tag);
+                                        dSGST = Convert.ToDecimal(objTrans.BodyData[iBodyRow].BodyExtra[k].Tag);
                                         dljTotal = dljTotal + dSGST;
                                     }
-                                    if (objTrans.BodyData[i].BodyExtra[k].ID == iIGSTfieldIdWithBody)
+                                    if (objTrans.BodyData[iBodyRow].BodyExtra[k].ID == iIGSTfieldIdWithBody)
                                     {
-                                        dIGST = Convert.ToDecimal(objTrans.BodyData[i].BodyExtra[k].Tag);
+                                        dIGST = Convert.ToDecimal(objTrans.BodyData[iBodyRow].BodyExtra[k].Tag);
                                         dljTotal = dljTotal + dIGST;
                                     }
-                                    if (objTrans.BodyData[i].BodyExtra[k].ID == iCESSfieldIdWithBody)
+                                    if (objTrans.BodyData[iBodyRow].BodyExtra[k].ID == iCESSfieldIdWithBody)
                                     {
-                                        dCess = Convert.ToDecimal(objTrans.BodyData[i].BodyExtra[k].Tag);
+                                        dCess = Convert.ToDecimal(objTrans.BodyData[iBodyRow].BodyExtra[k].Tag);
                                         dljTotal = dljTotal + dCess;
                                     }
-                                    if (objTrans.BodyData[i].BodyExtra[k].ID == iItemfieldIdWithBody)
+                                    if (objTrans.BodyData[iBodyRow].BodyExtra[k].ID == iItemfieldIdWithBody)
                                     {
-                                        iProduct = Convert.ToInt32(objTrans.BodyData[i].BodyExtra[k].Tag);
+                                        iProduct = Convert.ToInt32(objTrans.BodyData[iBodyRow].BodyExtra[k].Tag);
                                     }
                                 }
                                 // blInclusive is never set to true in this method, so the
