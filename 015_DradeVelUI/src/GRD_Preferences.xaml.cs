@@ -424,6 +424,7 @@ namespace DradeVel.UI
                 fgReturnsMultiEntity.DataBind();
                 fgReturnsMultiEntity.Focus();
                 // Cell-leave handling fills GSTIN and the validate button from the chosen master.
+                fgReturnsMultiEntity.CellLeave -= FgReturnsMultiEntity_CellLeave;
                 fgReturnsMultiEntity.CellLeave += FgReturnsMultiEntity_CellLeave;
             }
             catch (Exception ex)
@@ -597,7 +598,7 @@ namespace DradeVel.UI
                             return;
                         }
                         string sError = string.Empty;
-                        int iDelStatus = objBLPref.DeleteEWaybillCredentials(0, iTagMasterId, ref sError);
+                        int iDelStatus = objBLPref.DeleteReturnsCredentials(0, iTagMasterId, ref sError);
                     }
                     else
                     {

@@ -382,6 +382,7 @@ namespace DradeVel.UI
                 fgEWBCredentials.GridRows = 12;
                 fgEWBCredentials.DataBind();
                 fgEWBCredentials.Focus();
+                fgEWBCredentials.CellLeave -= FgEWBCredentials_CellLeave;
                 fgEWBCredentials.CellLeave += FgEWBCredentials_CellLeave;
             }
             catch (Exception ex) { FConvert.LogFile("Focus8GSTUI.log", System.DateTime.Now.ToString() + " [grdPreferences] " + MethodBase.GetCurrentMethod().Name + " : " + ex.Message); FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error); }
