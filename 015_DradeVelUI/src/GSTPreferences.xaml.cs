@@ -363,9 +363,9 @@ namespace DradeVel.UI
             }
             else if (sname.Equals("ftxtCompLastFYTurnover"))
             {
-                // For the turnover fields, every key other than Decimal and Backspace is
-                // suppressed.
-                if (!(e.Key == Key.Decimal))
+                // For the turnover fields, only digit keys, Decimal and Backspace are accepted,
+                // and a second Decimal is suppressed.
+                if (!((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9)))
                 {
                     if (e.Key != Key.Back && !(e.Key == Key.Decimal))
                     {
@@ -379,7 +379,7 @@ namespace DradeVel.UI
             }
             else if (sname.Equals("ftxtCompAprJunTurnover"))
             {
-                if (!(e.Key == Key.Decimal))
+                if (!((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9)))
                 {
                     if (e.Key != Key.Back && !(e.Key == Key.Decimal))
                     {
@@ -393,9 +393,9 @@ namespace DradeVel.UI
             }
             else if (sname.Equals("ftxtCompBankAcctNo"))
             {
-                // The account number box accepts Backspace, plus keys whose code passes the digit
-                // test.
-                if (!(char.IsDigit((char)e.Key)))
+                // The account number box accepts Backspace, plus the digit keys on the main row
+                // and the number pad.
+                if (!((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9)))
                 {
                     if (!(e.Key == Key.Back))
                     {
