@@ -94,23 +94,23 @@ namespace DradeVel.UI
                 bool checked1 = x.InvValue.ToString().IndexOf(".") > -1 && !(x.InvValue - Convert.ToInt32(x.InvValue) == 0);
                 if (checked1)
                 {
-                    // The digits after the decimal point are read as hundredths. For 105.73, s is
-                    // "73" and num is 27. For 105.23, s is "23" and num is 77.
-                    string s = x.InvValue.ToString().Substring(x.InvValue.ToString().IndexOf(".") + 1);
-                    int num = 100 - Convert.ToInt32(s);
-                    // If num is 50 or less, the value is raised to the next whole unit: 105.73 +
+                    // s is the fractional part and num the distance to the next whole unit. For
+                    // 105.73, s is 0.73 and num is 0.27. For 105.23, s is 0.23 and num is 0.77.
+                    double s = x.InvValue - Math.Floor(x.InvValue);
+                    double num = 1.0 - s;
+                    // If num is 0.5 or less, the value is raised to the next whole unit: 105.73 +
                     // 0.27 = 106.00. Otherwise the fraction is dropped: 105.23 - 0.23 = 105.00. An
                     // exact half (.50) rounds up.
-                    bool flag2 = num <= 50;
+                    bool flag2 = num <= 0.5;
                     if (flag2)
                     {
-                        x.TaxableValue += Convert.ToDouble(num) / 100.0;
-                        x.InvValue += Convert.ToDouble(num) / 100.0;
+                        x.TaxableValue += num;
+                        x.InvValue = Math.Floor(x.InvValue) + 1.0;
                     }
                     else
                     {
-                        x.TaxableValue -= Convert.ToDouble(s) / 100.0;
-                        x.InvValue -= Convert.ToDouble(s) / 100.0;
+                        x.TaxableValue -= s;
+                        x.InvValue = Math.Floor(x.InvValue);
                     }
                 }
             }
@@ -582,20 +582,19 @@ namespace DradeVel.UI
                 bool checked1 = x.InvValue.ToString().IndexOf(".") > -1 && !(x.InvValue - Convert.ToInt32(x.InvValue) == 0);
                 if (checked1)
                 {
-                    // For 210.60, if the text form is "210.6", s is "6" and num is 94, so 0.06 is
-                    // subtracted.
-                    string s = x.InvValue.ToString().Substring(x.InvValue.ToString().IndexOf(".") + 1);
-                    int num = 100 - Convert.ToInt32(s);
-                    bool flag2 = num <= 50;
+                    // For 210.60, s is 0.60 and num is 0.40, so 0.40 is added.
+                    double s = x.InvValue - Math.Floor(x.InvValue);
+                    double num = 1.0 - s;
+                    bool flag2 = num <= 0.5;
                     if (flag2)
                     {
-                        x.TaxableValue += Convert.ToDouble(num) / 100.0;
-                        x.InvValue += Convert.ToDouble(num) / 100.0;
+                        x.TaxableValue += num;
+                        x.InvValue = Math.Floor(x.InvValue) + 1.0;
                     }
                     else
                     {
-                        x.TaxableValue -= Convert.ToDouble(s) / 100.0;
-                        x.InvValue -= Convert.ToDouble(s) / 100.0;
+                        x.TaxableValue -= s;
+                        x.InvValue = Math.Floor(x.InvValue);
                     }
                 }
             }

@@ -121,12 +121,11 @@ public partial class wndGSTR4ExcelCSVJSON : FPopupWindow
 			// comma decimal separator skips this block entirely.
 			if (x.InvValue.ToString().IndexOf(".") > -1 && x.InvValue - (double)Convert.ToInt32(x.InvValue) != 0.0)
 			{
-				// Takes the digits after the point and pads to two, so 12.5 gives "50". Three or
-				// more digits (12.345 gives "345") make num negative, which falls into the
-				// round-up branch.
-				string text = x.InvValue.ToString().Substring(x.InvValue.ToString().IndexOf(".") + 1).PadRight(2, '0');
-				int num = 100 - Convert.ToInt32(text);
-				// Rounds to the nearest whole rupee: 12.60 gives text "60", num 40, so 0.40 is
+				// Takes the fraction after the point in hundredths, so 12.5 gives 50 and 12.345
+				// gives 34.5.
+				var text = Math.Round((x.InvValue - Math.Floor(x.InvValue)) * 100, 10);
+				var num = 100 - text;
+				// Rounds to the nearest whole rupee: 12.60 gives text 60, num 40, so 0.40 is
 				// added to reach 13.00. 12.30 gives num 70, so 0.30 is taken off to reach 12.00.
 				// Exactly .50 rounds up.
 				if (num <= 50)
@@ -571,11 +570,11 @@ public partial class wndGSTR4ExcelCSVJSON : FPopupWindow
 		internal void aegn(ExcelGSTR4CDNRInvoices x)
 		{
 			// Same whole-rupee rounding as for unregistered notes; see that method for worked
-			// numbers and the culture and digit-count limits.
+			// numbers and the culture limit.
 			if (x.InvValue.ToString().IndexOf(".") > -1 && x.InvValue - (double)Convert.ToInt32(x.InvValue) != 0.0)
 			{
-				string text = x.InvValue.ToString().Substring(x.InvValue.ToString().IndexOf(".") + 1).PadRight(2, '0');
-				int num = 100 - Convert.ToInt32(text);
+				var text = Math.Round((x.InvValue - Math.Floor(x.InvValue)) * 100, 10);
+				var num = 100 - text;
 				if (num <= 50)
 				{
 					x.TaxableValue += Convert.ToDouble(num) / 100.0;

@@ -427,11 +427,11 @@ namespace DradeVel.UI
                 {
                     if (!((x.InvValue - Convert.ToInt32(x.InvValue)) == 0))
                     {
-                        // The digits after the point are read as text, so the step depends on the
-                        // current culture writing "." as the separator.
-                        string mystr = x.InvValue.ToString().Substring(x.InvValue.ToString().IndexOf(".") + 1);
-                        int difference = (100 - Convert.ToInt32(mystr));
-                        // With two decimal digits, 100.75 gives mystr "75" and difference 25, so
+                        // The fraction after the point in hundredths; the check above still
+                        // depends on the current culture writing "." as the separator.
+                        var mystr = Math.Round((x.InvValue - Math.Floor(x.InvValue)) * 100, 10);
+                        var difference = (100 - mystr);
+                        // 100.75 gives mystr 75 and difference 25, so
                         // 0.25 is added to reach 101.00. 100.25 gives difference 75, so 0.25 is
                         // taken off below to reach 100.00.
                         if (difference <= 50)

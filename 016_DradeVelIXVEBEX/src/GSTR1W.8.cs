@@ -271,20 +271,18 @@ namespace DradeVel.IXVEBEX
                 {
                     foreach (GSTR1Report x in DATCDNRB2B)
                     {
-                        // Rounds the note value to a whole unit using the first two decimals of
-                        // its string form. Example: 1180.37 gives "37", the difference 63 is over
+                        // Rounds the note value to a whole unit using its fraction in hundredths.
+                        // Example: 1180.37 gives 37, the difference 63 is over
                         // 50, so 0.37 is taken off to give 1180.00. 1180.75 gives a difference of
-                        // 25, so 0.25 is added to give 1181.00. 1180.5 pads to "50", and a
+                        // 25, so 0.25 is added to give 1181.00. 1180.5 gives 50, and a
                         // difference of 50 is not over 50, so halves round up. The same amount is
                         // moved on TaxableValue, so InvValue minus TaxableValue, the tax total,
                         // stays the same. This relies on "." being the decimal separator in the
                         // current culture; with another separator the value is left as it is.
-                        // Digits past the second decimal are not looked at, so only values with at
-                        // most two decimals come out whole.
                         if (x.InvValue.ToString().IndexOf(".") > -1 && x.InvValue - (int)x.InvValue != 0)
                         {
-                            var CDN_DEC = x.InvValue.ToString().Substring(x.InvValue.ToString().IndexOf(".") + 1).PadRight(2, '0').Substring(0, 2);
-                            var Diff = 100 - Convert.ToInt32(CDN_DEC);
+                            var CDN_DEC = Math.Round((x.InvValue - Math.Floor(x.InvValue)) * 100, 10);
+                            var Diff = 100 - CDN_DEC;
                             if (Diff > 50)
                             {
                                 x.TaxableValue = x.TaxableValue - (Convert.ToDouble(CDN_DEC) / 100);
@@ -344,8 +342,8 @@ namespace DradeVel.IXVEBEX
                         // Same whole-unit rounding as the B2B list above.
                         if (x.InvValue.ToString().IndexOf(".") > -1 && x.InvValue - (int)x.InvValue != 0)
                         {
-                            var CDN_DEC = x.InvValue.ToString().Substring(x.InvValue.ToString().IndexOf(".") + 1).PadRight(2, '0').Substring(0, 2);
-                            var Diff = 100 - Convert.ToInt32(CDN_DEC);
+                            var CDN_DEC = Math.Round((x.InvValue - Math.Floor(x.InvValue)) * 100, 10);
+                            var Diff = 100 - CDN_DEC;
                             if (Diff > 50)
                             {
                                 x.TaxableValue = x.TaxableValue - (Convert.ToDouble(CDN_DEC) / 100);
@@ -730,8 +728,8 @@ namespace DradeVel.IXVEBEX
                         // Same whole-unit rounding as in GSTR1Report_CDNR.
                         if (x.InvValue.ToString().IndexOf(".") > -1 && x.InvValue - (int)x.InvValue != 0)
                         {
-                            var CDN_DEC = x.InvValue.ToString().Substring(x.InvValue.ToString().IndexOf(".") + 1).PadRight(2, '0').Substring(0, 2);
-                            var Diff = 100 - Convert.ToInt32(CDN_DEC);
+                            var CDN_DEC = Math.Round((x.InvValue - Math.Floor(x.InvValue)) * 100, 10);
+                            var Diff = 100 - CDN_DEC;
                             if (Diff > 50)
                             {
                                 x.TaxableValue = x.TaxableValue - (Convert.ToDouble(CDN_DEC) / 100);
@@ -815,8 +813,8 @@ namespace DradeVel.IXVEBEX
                     {
                         if (x.InvValue.ToString().IndexOf(".") > -1 && x.InvValue - (int)x.InvValue != 0)
                         {
-                            var CDN_DEC = x.InvValue.ToString().Substring(x.InvValue.ToString().IndexOf(".") + 1).PadRight(2, '0').Substring(0, 2);
-                            var Diff = 100 - Convert.ToInt32(CDN_DEC);
+                            var CDN_DEC = Math.Round((x.InvValue - Math.Floor(x.InvValue)) * 100, 10);
+                            var Diff = 100 - CDN_DEC;
                             if (Diff > 50)
                             {
                                 x.TaxableValue = x.TaxableValue - (Convert.ToDouble(CDN_DEC) / 100);
@@ -911,8 +909,8 @@ namespace DradeVel.IXVEBEX
                 {
                     if (x.InvValue.ToString().IndexOf(".") > -1 && x.InvValue - (int)x.InvValue != 0)
                     {
-                        var CDN_DEC = x.InvValue.ToString().Substring(x.InvValue.ToString().IndexOf(".") + 1).PadRight(2, '0').Substring(0, 2);
-                        var Diff = 100 - Convert.ToInt32(CDN_DEC);
+                        var CDN_DEC = Math.Round((x.InvValue - Math.Floor(x.InvValue)) * 100, 10);
+                        var Diff = 100 - CDN_DEC;
                         if (Diff > 50)
                         {
                             x.TaxableValue = x.TaxableValue - (Convert.ToDouble(CDN_DEC) / 100);

@@ -111,8 +111,8 @@ namespace DradeVel.IXVEBEX
                                     // 1234.75, d is 75 and d1 is 25, so 0.25 is added to give
                                     // 1235. For 1234.25, d1 is 75, which is over 50, so 0.25 is
                                     // taken off to give 1234.
-                                    var d = x.InvValue.ToString().Substring(x.InvValue.ToString().IndexOf(".") + 1);
-                                    var d1 = (100 - Convert.ToInt32(d));
+                                    var d = Math.Round((x.InvValue - Math.Floor(x.InvValue)) * 100, 10);
+                                    var d1 = 100 - d;
                                     if (d1 <= 50)
                                     {
                                         // TaxableValue moves by the same amount as InvValue, so
@@ -250,8 +250,8 @@ namespace DradeVel.IXVEBEX
                             {
                                 if ((x.InvValue - Convert.ToInt32(x.InvValue)) != 0)
                                 {
-                                    var d = x.InvValue.ToString().Substring(x.InvValue.ToString().IndexOf(".") + 1);
-                                    var d1 = (100 - Convert.ToInt32(d));
+                                    var d = Math.Round((x.InvValue - Math.Floor(x.InvValue)) * 100, 10);
+                                    var d1 = 100 - d;
                                     if (d1 <= 50)
                                     {
                                         x.TaxableValue = x.TaxableValue + (Convert.ToDouble(d1) / 100);
@@ -327,8 +327,8 @@ namespace DradeVel.IXVEBEX
                             {
                                 if ((x.InvValue - Convert.ToInt32(x.InvValue)) != 0)
                                 {
-                                    var d = x.InvValue.ToString().Substring(x.InvValue.ToString().IndexOf(".") + 1);
-                                    var d1 = (100 - Convert.ToInt32(d));
+                                    var d = Math.Round((x.InvValue - Math.Floor(x.InvValue)) * 100, 10);
+                                    var d1 = 100 - d;
                                     if (d1 <= 50)
                                     {
                                         x.TaxableValue = x.TaxableValue + (Convert.ToDouble(d1) / 100);

@@ -303,8 +303,8 @@ namespace DradeVel.IXVEBEX
                         {
                             if (x.InvValue - Convert.ToInt32(x.InvValue) != 0)
                             {
-                                var dec = x.InvValue.ToString().Substring(x.InvValue.ToString().IndexOf(".") + 1);
-                                int roundoff = 100 - Convert.ToInt32(dec);
+                                var dec = Math.Round((x.InvValue - Math.Floor(x.InvValue)) * 100, 10);
+                                var roundoff = 100 - dec;
                                 if (roundoff <= 50)
                                 {
                                     x.TaxableValue = x.TaxableValue + (Convert.ToDouble(roundoff) / 100);

@@ -574,9 +574,9 @@ namespace DradeVel.IXVEBEX
 
 
                 // Moves each non-whole invoice value to a whole number and shifts the taxable
-                // value by the same amount. For example, 100.25 gives a residue of "25" and
+                // value by the same amount. For example, 100.25 gives a residue of 25 and
                 // nRoundOff 75, so 0.25 is subtracted to give 100.00. For 100.75 the residue is
-                // "75" and nRoundOff 25, so 0.25 is added to give 101.00.
+                // 75 and nRoundOff 25, so 0.25 is added to give 101.00.
                 foreach (var t in query)
                 {
                     // Whole values print with no dot, so they skip the adjustment.
@@ -584,13 +584,13 @@ namespace DradeVel.IXVEBEX
                     {
                         if (t.InvValue - Convert.ToInt32(t.InvValue) != 0)
                         {
-                            // The residue is the raw digit text after the dot, read as a whole
-                            // number. It is not scaled to the number of digits.
-                            string sResidue = t.InvValue.ToString().Substring(t.InvValue.ToString().IndexOf(".") + 1);
+                            // The residue is the fraction after the dot in hundredths, so 100.5
+                            // gives 50 and 100.736 gives 73.6.
+                            var sResidue = Math.Round((t.InvValue - Math.Floor(t.InvValue)) * 100, 10);
 
                             // This is the distance from the residue up to 100. A value over 50
                             // means the residue is under 50, so the amount is rounded down.
-                            int nRoundOff = 100 - Convert.ToInt32(sResidue);
+                            var nRoundOff = 100 - sResidue;
 
                             if (nRoundOff > 50)
                             {
@@ -724,9 +724,9 @@ namespace DradeVel.IXVEBEX
                     {
                         if (t.InvValue - Convert.ToInt32(t.InvValue) != 0)
                         {
-                            string sResidue = t.InvValue.ToString().Substring(t.InvValue.ToString().IndexOf(".") + 1);
+                            var sResidue = Math.Round((t.InvValue - Math.Floor(t.InvValue)) * 100, 10);
 
-                            int nRoundOff = 100 - Convert.ToInt32(sResidue);
+                            var nRoundOff = 100 - sResidue;
 
                             if (nRoundOff > 50)
                             {
@@ -900,9 +900,9 @@ namespace DradeVel.IXVEBEX
                     {
                         if (t.InvValue - Convert.ToInt32(t.InvValue) != 0)
                         {
-                            string sResidue = t.InvValue.ToString().Substring(t.InvValue.ToString().IndexOf(".") + 1);
+                            var sResidue = Math.Round((t.InvValue - Math.Floor(t.InvValue)) * 100, 10);
 
-                            int nRoundOff = 100 - Convert.ToInt32(sResidue);
+                            var nRoundOff = 100 - sResidue;
 
                             if (nRoundOff > 50)
                             {
