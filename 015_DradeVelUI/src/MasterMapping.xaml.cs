@@ -102,6 +102,11 @@ namespace DradeVel.UI
                                 // the choice list just set on column 4.
                                 fgDispatch.SetCellText(e.RowIndex, "sFocusMasterFieldName", lstMasterFields.ToArray());
                             }
+                            else
+                            {
+                                fgDispatch.ChangeSource(4, new List<GSTFieldsMapping>().ToArray(), "", "", "sFocusFieldName", "sColumn");
+                                fgDispatch.SetCellText(e.RowIndex, "sFocusMasterFieldName", new List<GSTFieldsMapping>().ToArray());
+                            }
                         }
                     }
                     else if (((FrameworkElement)fgGrdAttributes).Name == "fgShipping")
