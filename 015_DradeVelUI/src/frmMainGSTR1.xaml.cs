@@ -90,6 +90,17 @@ namespace DradeVel.UI
                     PlaceofSupply = x.PlaceofSupply,
                     BusinessType = x.BusinessType,
                     EcomTIN = x.EcomTIN,
+                    InvDate = x.InvDate,
+                    Rate = x.Rate,
+                    Document = x.Document,
+                    ItemName = x.ItemName,
+                    HSN = x.HSN,
+                    ProductCode = x.ProductCode,
+                    Units = x.Units,
+                    FUnits = x.FUnits,
+                    ProdCategory = x.ProdCategory,
+                    IsServc = x.IsServc,
+                    CNDNUnit = x.CNDNUnit,
                     
                 }));
             }
@@ -534,8 +545,8 @@ namespace DradeVel.UI
                     // This uses the same match-first pattern as the export rows. A grouped row
                     // with no exact source invoice still gets the first invoice's number, date and
                     // place of supply, and null comes back only when there are no B2B lines.
-                    var B2BB2CEXPInvoices = GSTR1B2CInvoices.OrderByDescending(x => x.GSTIN == item.ctin && x.InvType == item.inv_typ && x.InvValue == Convert.ToDouble(item.val) && x.TaxableValue == Convert.ToDouble(item.txval)
-                    && x.CGSTAmount == Convert.ToDouble(item.camt) && x.SGSTAmount == Convert.ToDouble(item.samt) && x.IGSTAmount == Convert.ToDouble(item.iamt) && x.Cess == Convert.ToDouble(item.csamt)).FirstOrDefault();
+                    var B2BB2CEXPInvoices = GSTR1B2CInvoices.OrderByDescending(x => x.InvNo == item.inum && x.InvDate == item.idt && x.PlaceofSupply == item.pos
+                    && x.EcomTIN == item.etin && x.InvValue == Convert.ToDouble(item.val)).FirstOrDefault();
                     if (B2BB2CEXPInvoices != null)
                     {
                         GSTR1Report.flag = "D";
@@ -742,6 +753,7 @@ namespace DradeVel.UI
                                 .ThenBy(x => PadNumbers(x.AdjInvNo))
                                 .ThenBy(x => PadNumbers(x.GSTIN)).ToList();
                 GSTR1ResponseData.Add("CDNR", CDNRJs1);
+                ListGST1.AddRange(GSTR1ReportDatasCDNR);
 
 
                 string input1 = GSTR1ResponseData.Select(x => x.Value).ToJSON();
