@@ -70,9 +70,9 @@ namespace DradeVel.UI
                     // returned nothing, the user is told and the load stops.
                     if (l_tplSalesInv.Item1 != null || l_tplSalesInv.Item2 != null || l_tplSalesInv.Item3 != null)
                     {
-                        l_lstFilterData = l_tplSalesInv.Item1;
-                        l_lstExclusionData = l_tplSalesInv.Item2;
-                        l_lstFilterData_reti = l_tplSalesInv.Item3;
+                        l_lstFilterData = l_tplSalesInv.Item1 ?? new List<GSTDataStructs.Annexure1TableSummary>();
+                        l_lstExclusionData = l_tplSalesInv.Item2 ?? new List<GSTDataStructs.ExclusionData>();
+                        l_lstFilterData_reti = l_tplSalesInv.Item3 ?? new List<GSTDataStructs.Annexure1Summary>();
                     }
                     else
                     {
@@ -105,9 +105,9 @@ namespace DradeVel.UI
                     {
                         // Return documents are appended to the invoice data, so every filter below
                         // sees sales and returns together.
-                        l_lstFilterData = l_lstFilterData.Concat(l_tplSalesRet.Item1).ToList();
-                        l_lstExclusionData = l_lstExclusionData.Concat(l_tplSalesRet.Item2).ToList();
-                        l_lstFilterData_reti = l_lstFilterData_reti.Concat(l_tplSalesRet.Item3).ToList();
+                        l_lstFilterData = l_lstFilterData.Concat(l_tplSalesRet.Item1 ?? Enumerable.Empty<GSTDataStructs.Annexure1TableSummary>()).ToList();
+                        l_lstExclusionData = l_lstExclusionData.Concat(l_tplSalesRet.Item2 ?? Enumerable.Empty<GSTDataStructs.ExclusionData>()).ToList();
+                        l_lstFilterData_reti = l_lstFilterData_reti.Concat(l_tplSalesRet.Item3 ?? Enumerable.Empty<GSTDataStructs.Annexure1Summary>()).ToList();
                     }
                     else
                     {
@@ -136,8 +136,8 @@ namespace DradeVel.UI
                     if (l_tplAdvAdj.Item1 != null || l_tplAdvAdj.Item2 != null || l_tplAdvAdj.Item3 != null)
                     {
                         l_lstFilterData_retii = l_tplAdvAdj.Item1;
-                        l_lstExclusionData = l_lstExclusionData.Concat(l_tplAdvAdj.Item2).ToList();
-                        l_lstFilterData_retiii = l_tplAdvAdj.Item3;
+                        l_lstExclusionData = l_lstExclusionData.Concat(l_tplAdvAdj.Item2 ?? Enumerable.Empty<GSTDataStructs.ExclusionData>()).ToList();
+                        l_lstFilterData_retiii = l_tplAdvAdj.Item3 ?? new List<GSTDataStructs.Annexure1Summary>();
                     }
                 }
 

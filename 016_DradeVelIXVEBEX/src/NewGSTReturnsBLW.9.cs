@@ -56,9 +56,9 @@ namespace DradeVel.IXVEBEX
                     {
                         // This first fetch assigns the lists outright. The fetch below appends its
                         // rows to them, so these two calls must stay in this order.
-                        lstDocumentsAnnexure1TableSummaryArchive = _ResultNormalArchive.Item1;
-                        lstExclusionData = _ResultNormalArchive.Item2;
-                        lstDocumentsAnnexure1Summary = _ResultNormalArchive.Item3;
+                        lstDocumentsAnnexure1TableSummaryArchive = _ResultNormalArchive.Item1 ?? new List<Annexure1TableSummary>();
+                        lstExclusionData = _ResultNormalArchive.Item2 ?? new List<ExclusionData>();
+                        lstDocumentsAnnexure1Summary = _ResultNormalArchive.Item3 ?? new List<Annexure1Summary>();
                     }
                     else
                     {
@@ -85,9 +85,9 @@ namespace DradeVel.IXVEBEX
                         // Rows from this fetch are appended after the rows from the fetch above.
                         // Totals later sum over both sets, so one document in both results counts
                         // twice.
-                        lstDocumentsAnnexure1TableSummaryArchive = lstDocumentsAnnexure1TableSummaryArchive.Concat(_Result.Item1).ToList();
-                        lstExclusionData = lstExclusionData.Concat(_Result.Item2).ToList();
-                        lstDocumentsAnnexure1Summary = lstDocumentsAnnexure1Summary.Concat(_Result.Item3).ToList();
+                        lstDocumentsAnnexure1TableSummaryArchive = lstDocumentsAnnexure1TableSummaryArchive.Concat(_Result.Item1 ?? Enumerable.Empty<Annexure1TableSummary>()).ToList();
+                        lstExclusionData = lstExclusionData.Concat(_Result.Item2 ?? Enumerable.Empty<ExclusionData>()).ToList();
+                        lstDocumentsAnnexure1Summary = lstDocumentsAnnexure1Summary.Concat(_Result.Item3 ?? Enumerable.Empty<Annexure1Summary>()).ToList();
                     }
                     else
                     {
@@ -113,8 +113,8 @@ namespace DradeVel.IXVEBEX
                     if (_ResultAdjAv.Item1 != null || _ResultAdjAv.Item2 != null || _ResultAdjAv.Item3 != null)
                     {
                         lstDocSummaryAdvancesAdjustmentsArchive = _ResultAdjAv.Item1;
-                        lstExclusionData = lstExclusionData.Concat(_ResultAdjAv.Item2).ToList();
-                        lstDocSummaryAdvancesAdjustments = _ResultAdjAv.Item3;
+                        lstExclusionData = lstExclusionData.Concat(_ResultAdjAv.Item2 ?? Enumerable.Empty<ExclusionData>()).ToList();
+                        lstDocSummaryAdvancesAdjustments = _ResultAdjAv.Item3 ?? new List<Annexure1Summary>();
                     }
                 }
 
