@@ -373,7 +373,8 @@ namespace DradeVel.UI
                             objEInvoiceTranDtls = new EInvoiceTranDtls();
 
                             // On the note path, only EXPWP and EXPWOP switch on the export flag.
-                            // RegRev is taken from the first note row.
+                            // RegRev is taken from the first note row, or from the view rows when
+                            // there are no note rows.
                             if (bIsExportType)
                             {
                                 if (sSupplyType == "EXPWP" || sSupplyType == "EXPWOP")
@@ -382,7 +383,7 @@ namespace DradeVel.UI
                                 }
 
                                 objEInvoiceTranDtls.SupTyp = sSupplyType;
-                                objEInvoiceTranDtls.RegRev = lstCNDNDtls[0].ReverseCharge;
+                                objEInvoiceTranDtls.RegRev = (lstCNDNDtls != null && lstCNDNDtls.Count > 0) ? lstCNDNDtls[0].ReverseCharge : (lstEInvoiceData.Where(x => x.iProductCategory == (int)enmProduct.ProductService).Count() > 0 ? "Y" : "N");
                             }
                             else if (item.VType == 3)//sales CRN 
                             {
