@@ -189,7 +189,7 @@ namespace DradeVel.UI
                     // no e-way bill to cancel. Cancelling the IRN first would leave a live e-way
                     // bill tied to a cancelled invoice, so a failed e-way bill cancel skips the
                     // voucher and reports the e-way bill error.
-                    if (bEInvoice || string.IsNullOrWhiteSpace(sCmbResults))
+                    if ((bEInvoice || string.IsNullOrWhiteSpace(sCmbResults)) && !string.IsNullOrWhiteSpace(sDGVResults))
                     {
                         objApi.sAPIaction = "CANCEL";
                         // The credentials are set again because objApi is reused from the e-way
@@ -200,9 +200,8 @@ namespace DradeVel.UI
                         objRES = new EInvoiceAPIResponse();
                         int iDGrr = 0;
 
-                        // When the voucher has an e-way bill but no IRN, sDGVResults is empty and
-                        // is still sent with the "CANCEL" action. The voucher then counts as a
-                        // success or a failure based only on what this call returns.
+                        // This branch runs only when the voucher has an IRN to cancel. The voucher
+                        // then counts as a success or a failure based only on what this call returns.
                         bool bInvoicCancel = _BLEInvoice.EInvoiceAPI(objApi, sDGVResults, ref objRES, ref sErrorMsg, ref iDGrr);
 
                         if (bInvoicCancel)
@@ -281,6 +280,14 @@ namespace DradeVel.UI
                             _lstError.Add("[" + _Bulkdata.VoucherName + " : " + _Bulkdata.VoucherNo + "] API Error : " + sResults);
                             continue;
                         }
+                    }
+                    else if (bEInvoice)
+                    {
+                        // The voucher had an e-way bill but no IRN, and the e-way bill cancel succeeded.
+                        sErrorMsg = string.Empty;
+                        _BLEInvoice.SaveGenEInvoiceData(iCompId, objGenEInvoiceData, ref sErrorMsg);
+                        _lstSuccessDesc.Add("[" + _Bulkdata.VoucherName + " : " + _Bulkdata.VoucherNo + "] e-Waybill No [" + _Bulkdata.EWBNumber + "] is cancelled on the respective Portal");
+                        continue;
                     }
                     else
                     {
