@@ -23,17 +23,21 @@ namespace DradeVel.UI
                 PrintObj = new PrintEWB();
                 EInvoiceEWayBillPrint objEINVEWBPrint = lstEINVEWBPrint[iPrintDoc];
                 PrintObj = GetPrintEWayBillObject(objEINVEWBPrint);
-                // A null result returns before the page counter advances and before HasMorePages
-                // is set, so it keeps its default of false and the whole print job ends on this
-                // page.
-                if (PrintObj == null) return;
+                // A null result advances the page counter and sets HasMorePages before returning,
+                // so the remaining documents still print.
+                if (PrintObj == null)
+                {
+                    iPrintDoc = iPrintDoc + 1;
+                    e.HasMorePages = iPrintDoc < lstEINVEWBPrint.Count;
+                    return;
+                }
 
                 // The index is advanced before drawing so that the check at the end compares it
                 // with the list count. With 3 documents, the third page leaves iPrintDoc at 3 and
                 // ends the job.
                 iPrintDoc = iPrintDoc + 1; //turn the page
-                // An empty bill number leaves this page blank and skips the HasMorePages
-                // assignment, so the job stops here even if more documents remain in the list.
+                // An empty bill number leaves this page blank; the else branch below still sets
+                // HasMorePages, so the remaining documents in the list are printed.
                 if (PrintObj.EWay_Bill_no != "")
                 {
                     StringFormat sf = new StringFormat();
@@ -329,6 +333,10 @@ namespace DradeVel.UI
                     {
                         e.HasMorePages = true;
                     }
+                }
+                else
+                {
+                    e.HasMorePages = iPrintDoc < lstEINVEWBPrint.Count;
                 }
             }
             catch (Exception ex)
