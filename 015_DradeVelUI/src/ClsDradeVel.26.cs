@@ -79,7 +79,7 @@ namespace DradeVel.UI
                 // The header date is stored as an integer and converted here. It is rendered as
                 // dd/MM/yyyy, and that string is later reused in the SMS text.
                 dtDate = Convert.ToDateTime(objBLDate.IntToDateTime(objTrans.Header.Date));
-                sDocDate = dtDate.ToString("dd/MM/yyyy");
+                sDocDate = dtDate.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
 
                 objEWayBill.InvoiceType = iVoucherType;
                 objEWayBill.InvoiceNo = sDocNo;
@@ -1200,12 +1200,12 @@ namespace DradeVel.UI
                                     // skipped for every mode.
                                     if (iTransDate > 0)
                                     {
-                                        objEWayBill.TransDate = Convert.ToDateTime(objBLDate.IntToDateTime(Convert.ToInt32(deptlist1[0].Tag))).ToString("dd/MM/yyyy");
+                                        objEWayBill.TransDate = Convert.ToDateTime(objBLDate.IntToDateTime(Convert.ToInt32(deptlist1[0].Tag))).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                                         objEWayBill.iTransDate = Convert.ToInt32(deptlist1[0].Tag);
                                     }
                                     else
                                     {
-                                        objEWayBill.TransDate = DateTime.Now.Date.ToString("dd/MM/yyyy");
+                                        objEWayBill.TransDate = DateTime.Now.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                                     }
                                 }
                             }

@@ -5,6 +5,7 @@ using FControls;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -93,10 +94,9 @@ namespace DradeVel.UI
                                             }
                                         }
                                     }
-                                    // Index 0 is read here even when the filtered list is empty.
-                                    // That case throws, and the outer catch then abandons the
-                                    // whole batch.
-                                    if (lstEWayBillExcelJSONDataNew[0].sBType == "EXP")
+                                    // Index 0 is read only when the filtered list has rows, so a
+                                    // voucher with no prepared rows is not treated as an export.
+                                    if (lstEWayBillExcelJSONDataNew.Count > 0 && lstEWayBillExcelJSONDataNew[0].sBType == "EXP")
                                     {
                                         bIsExports = true;
                                         // Exports of type 1 or 3 take the customer state from the
@@ -425,12 +425,12 @@ namespace DradeVel.UI
                                         {
                                             if (item.iTransDate > 0)
                                             {
-                                                sTransDate = Convert.ToDateTime(objDt.IntToDateTime(item.iTransDate)).ToString("dd/MM/yyyy");
+                                                sTransDate = Convert.ToDateTime(objDt.IntToDateTime(item.iTransDate)).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
 
                                             }
                                             else
                                             {
-                                                sTransDate = DateTime.Now.ToString("dd/MM/yyyy");
+                                                sTransDate = DateTime.Now.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                                             }
                                         }
                                         selectjsonitem.VehicleNo = item.VehicleNo;

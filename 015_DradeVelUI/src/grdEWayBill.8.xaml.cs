@@ -392,11 +392,11 @@ namespace DradeVel.UI
                             // dd/MM/yyyy.
                             if (item.iTransDate > 0)
                             {
-                                sTransDate = Convert.ToDateTime(objDt.IntToDateTime(item.iTransDate)).ToString("dd/MM/yyyy");
+                                sTransDate = Convert.ToDateTime(objDt.IntToDateTime(item.iTransDate)).ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                             }
                             else
                             {
-                                sTransDate = DateTime.Now.ToString("dd/MM/yyyy");
+                                sTransDate = DateTime.Now.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                             }
                             rItem.VehicleNo = item.VehicleNo;
                             rItem.TransDocNo = item.TransDocNo;

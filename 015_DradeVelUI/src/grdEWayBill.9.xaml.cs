@@ -70,13 +70,13 @@ namespace DradeVel.UI
                                             // into a date. It is then written in the dd/MM/yyyy
                                             // form the bill data uses, e.g. 5 March 2024 becomes
                                             // "05/03/2024".
-                                            sTransDate = Convert.ToDateTime(objDt.IntToDateTime(objEWaybill.iTransDate)).ToString("dd/MM/yyyy");
+                                            sTransDate = Convert.ToDateTime(objDt.IntToDateTime(objEWaybill.iTransDate)).ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                                         }
                                         else
                                         {
                                         // With no date entered, today's date is used, so TransDate
                                         // is never left empty.
-                                        sTransDate = System.DateTime.Now.ToString("dd/MM/yyyy");
+                                        sTransDate = System.DateTime.Now.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                                         }                                   
 
                                         // The vehicle and transport document number typed in the
@@ -508,12 +508,12 @@ namespace DradeVel.UI
                             if (Convert.ToString(fgBulkEWayBill.GetText(i, "Select")).ToLower().Equals("true"))
                             {
                             //GST-12144 (transdate format for IRP)
-                            string sTransDate = System.DateTime.Now.ToString("dd/MM/yyyy");
+                            string sTransDate = System.DateTime.Now.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                             // A zero transport document date keeps today's date, set just above.
                             // The raw integer is also kept in iTransDate for later use.
                             if (Convert.ToInt32(fgBulkEWayBill.GetValue(i, "iTransDocDate")) > 0)
                             {
-                                sTransDate = Convert.ToDateTime(objDt.IntToDateTime(Convert.ToInt32(fgBulkEWayBill.GetValue(i, "iTransDocDate")))).ToString("dd/MM/yyyy");
+                                sTransDate = Convert.ToDateTime(objDt.IntToDateTime(Convert.ToInt32(fgBulkEWayBill.GetValue(i, "iTransDocDate")))).ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                             }
                             // Message type 2 is the only case where the vehicle update, cancel and
                             // extend validity reasons, the remaining distance, the transporter ID

@@ -446,13 +446,13 @@ namespace DradeVel.UI
                                 jsonRow.TransDocNo = sTransDocNo;
                                 if (lTransDocDate > 0)
                                 {
-                                    jsonRow.TransDate = Convert.ToDateTime(objDt.IntToDateTime(Convert.ToInt32(lTransDocDate))).ToString("dd/MM/yyyy");
+                                    jsonRow.TransDate = Convert.ToDateTime(objDt.IntToDateTime(Convert.ToInt32(lTransDocDate))).ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                                 }
                                 else
                                 {
                                     // With no transport document date, today's date is sent
                                     // instead, in dd/MM/yyyy form.
-                                    jsonRow.TransDate = DateTime.Now.ToString("dd/MM/yyyy");
+                                    jsonRow.TransDate = DateTime.Now.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                                 }
                                 jsonRow.EWayBillNo = sEWBNo;
                                 jsonRow.iHeaderId = Convert.ToInt32(fgBulkEWayBill.GetText(i, "iHeaderId"));

@@ -121,9 +121,9 @@ namespace NorvaRa.Controllers
                 int i = 0, j = 1;
                 
 
-                sTransDate = System.Convert.ToDateTime(objBLDate.IntToDateTime(Convert.ToInt32(objEWayBillHeader.iTransDate))).ToString("dd/MM/yyyy");
+                sTransDate = System.Convert.ToDateTime(objBLDate.IntToDateTime(Convert.ToInt32(objEWayBillHeader.iTransDate))).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
 
-                string sDocDate = System.Convert.ToDateTime(objBLDate.IntToDateTime(Convert.ToInt32(Session["DocDate"]))).ToString("dd/MM/yyyy");
+                string sDocDate = System.Convert.ToDateTime(objBLDate.IntToDateTime(Convert.ToInt32(Session["DocDate"]))).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
 
                 objEWayBillHeader.InvoiceType = iVoucherType;
                 objEWayBillHeader.InvoiceNo = Convert.ToString(Session["DocNumber"]);               
