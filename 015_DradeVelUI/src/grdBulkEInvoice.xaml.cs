@@ -578,6 +578,7 @@ namespace DradeVel.UI
 
                 // Subscribing last means the handler is not raised while columns are being added
                 // and bound.
+                fgBulkEInvoice.CheckedChanged -= new FGrid.CheckedChangedEventHandler(FgBulkEInvoice_CheckedChanged);
                 fgBulkEInvoice.CheckedChanged += new FGrid.CheckedChangedEventHandler(FgBulkEInvoice_CheckedChanged);
                 
             }

@@ -267,8 +267,10 @@ namespace DradeVel.UI
 
                 // The handlers are attached after DataBind. Setting up the columns and binding
                 // therefore does not raise CellLeave or CheckedChanged in these handlers.
+                this.fgBulkEWayBill.CellLeave -= new FControls.FGrid.CellLeaveEventHandler(this.FgBulkEWayBill_CellLeave);
                 this.fgBulkEWayBill.CellLeave += new FControls.FGrid.CellLeaveEventHandler(this.FgBulkEWayBill_CellLeave);
 
+                this.fgBulkEWayBill.CheckedChanged -= new FControls.FGrid.CheckedChangedEventHandler(this.FgBulkEWayBill_CheckedChanged);
                 this.fgBulkEWayBill.CheckedChanged += new FControls.FGrid.CheckedChangedEventHandler(this.FgBulkEWayBill_CheckedChanged);
             }
             catch (Exception ex)
