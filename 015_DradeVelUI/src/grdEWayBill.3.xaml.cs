@@ -104,18 +104,17 @@ namespace DradeVel.UI
                         // unchanged.
                         if (!string.IsNullOrWhiteSpace(Convert.ToString(fgBulkEWayBill.GetText(iRow, "sEWBOriginalNo"))))
                         {
-                            // A row counts as cancelled only when CancelReason is a positive
-                            // integer and a cancel date is present. Convert.ToInt32 throws on
-                            // non-numeric text, and this handler has no catch.
-                            if (!string.IsNullOrWhiteSpace(Convert.ToString(fgBulkEWayBill.GetText(iRow, "CancelReason"))) && Convert.ToInt32(fgBulkEWayBill.GetText(iRow, "CancelReason")) > 0
+                            // A row counts as cancelled only when CancelReason holds a reason
+                            // (its value, not the reason's text) and a cancel date is present.
+                            if (fgBulkEWayBill.GetValue(iRow, "CancelReason") > 0
                                 && !string.IsNullOrWhiteSpace(Convert.ToString(fgBulkEWayBill.GetText(iRow, "EWBCancelDt"))))
                                 bCancelled = true;
 
                             string sMsg = string.Empty;
 
-                            if (!bCancelled)
+                            if (bCancelled)
                             {
-                                if (fgBulkEWayBill.GetValue(iRow, "CancelReason") > 1 && !string.IsNullOrWhiteSpace(Convert.ToString(fgBulkEWayBill.GetText(iRow, "EWBCancelDt"))))
+                                if (fgBulkEWayBill.GetValue(iRow, "CancelReason") > 0 && !string.IsNullOrWhiteSpace(Convert.ToString(fgBulkEWayBill.GetText(iRow, "EWBCancelDt"))))
                                 {
                                     sMsg += (string.IsNullOrWhiteSpace(sMsg) ? "" : "\n") + " Voucher Type: " + Convert.ToString(fgBulkEWayBill.GetText(iRow, "sVoucherType")) + " and Voucher No: " + Convert.ToString(fgBulkEWayBill.GetText(iRow, "sInvoiceNo"));
                                     fgBulkEWayBill.SetCellText(iRow, "Select", 0);
