@@ -185,8 +185,8 @@ namespace DradeVel.UI
                     PrintObj.Transporter = ewayBill.TransName.ToString();
                 }
 
-                // The page is drawn only for a bill with a number. HasMorePages is also set only
-                // inside this block, so a blank number ends the job here.
+                // The page is drawn only for a bill with a number. A blank number leaves this
+                // page empty and the job moves on to the next bill.
                 if (PrintObj.EWay_Bill_no != "")
                 {
                     // All rows use a label column at x=220 and a value column at x=380. Separator
@@ -437,6 +437,10 @@ namespace DradeVel.UI
                     {
                         e.HasMorePages = true;
                     }
+                }
+                else
+                {
+                    e.HasMorePages = iPrintDoc != lstGridPrintData.Count;
                 }
             }
             catch (Exception ex)
