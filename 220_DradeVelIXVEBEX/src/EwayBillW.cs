@@ -689,7 +689,7 @@ namespace DradeVel.IXVEBEX
                 Unit = string.IsNullOrWhiteSpace(x.Units) ? "" : x.Units.Substring(x.Units.IndexOf("-") + 1),
                 Qty = x.Quantity,
                 AssessbleValue = x.TaxableValue,
-                TaxRate = Convert.ToInt32(x.SGST).ToString() + "+" + Convert.ToInt32(x.CGST).ToString() + "+" + Convert.ToInt32(x.IGST).ToString() + "+" + Convert.ToInt32(x.Cess).ToString(),
+                TaxRate = Convert.ToDecimal(x.SGST).ToString("G29", System.Globalization.CultureInfo.InvariantCulture) + "+" + Convert.ToDecimal(x.CGST).ToString("G29", System.Globalization.CultureInfo.InvariantCulture) + "+" + Convert.ToDecimal(x.IGST).ToString("G29", System.Globalization.CultureInfo.InvariantCulture) + "+" + Convert.ToDecimal(x.Cess).ToString("G29", System.Globalization.CultureInfo.InvariantCulture),
                 CGSTAmount = x.CGSTAmount,
                 SGSTAmount = x.SGSTAmount,
                 IGSTAmount = x.IGSTAmount,
