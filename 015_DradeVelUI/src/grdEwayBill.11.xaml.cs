@@ -138,12 +138,12 @@ namespace DradeVel.UI
                                     {
                                         genDate = (genDatearr[2].Length == 1 ? "0" + genDatearr[2] : genDatearr[2]) + "/" + (genDatearr[1].Length == 1 ? "0" + genDatearr[1] : genDatearr[1]) + "/" + genDatearr[0];
                                     }
-                                    DateTime Gendt_24Hrs = (DateTime)objDt.StringToDate(genDate);
+                                    DateTime Gendt_24Hrs = objDt.AddGenTime((DateTime)objDt.StringToDate(genDate), sArrValidupto_24Hrs);
 
-                                    // This compares calendar dates only, not hours. A bill
-                                    // generated on any earlier day is flagged, however few hours
-                                    // have passed, and one generated today always passes.
-                                    if (DateTime.Compare(currenntDate_24Hrs, Gendt_24Hrs) > 0)
+                                    // The generation time, when present, is added to the date.
+                                    // A bill is flagged once more than 24 hours have passed
+                                    // since it was generated.
+                                    if (DateTime.Compare(DateTime.Now, Gendt_24Hrs.AddHours(24)) > 0)
                                     {
                                         distanceValidateMessage = distanceValidateMessage + (string.IsNullOrWhiteSpace(distanceValidateMessage) ? "" : "\n") + " Voucher Type: " + fgBulkEWayBill.GetText(i, "sVoucherType") + " and Voucher No: " + fgBulkEWayBill.GetText(i, "sInvoiceNo");
                                     }
@@ -567,6 +567,7 @@ namespace DradeVel.UI
                             {
                                 string sFromPlace = "";
                                 int iFromState = 0;
+                                sRequestData = string.Empty;
 
                                 if (iBtnType == 1 || iBtnType == 5)
                                 {
