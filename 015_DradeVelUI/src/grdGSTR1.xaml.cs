@@ -52,9 +52,8 @@ namespace DradeVel.UI
                 if (i == 1)
                     sQrCodePath = sQrCodeText;
 
-                // When the bill number is empty nothing is drawn and HasMorePages keeps its
-                // default of false, so printing stops at that bill even if more remain in the
-                // list.
+                // When the bill number is empty nothing is drawn, and printing moves on to the
+                // next bill if more remain in the list.
                 if (fPrintTripsheetData.ConsolidatedEWayBillNo != "")
                 {
 
@@ -266,6 +265,10 @@ namespace DradeVel.UI
                     {
                         e.HasMorePages = true;
                     }
+                }
+                else
+                {
+                    e.HasMorePages = iPrintDoc < lstGridPrintTripsheetData.Count;
                 }
             }
             catch (Exception ex)
