@@ -113,15 +113,16 @@ namespace DradeVel.UI
 					// Pads to two digits so that a single decimal such as ".3" is read as 30 paise
 					// and not 3.
 					string s = x.InvValue.ToString().Substring(x.InvValue.ToString().IndexOf(".") + 1).PadRight(2, '0');
-					int num = 100 - Convert.ToInt32(s);
-					if (num <= 50)
+					double d = Math.Pow(10.0, s.Length);
+					double num = d - Convert.ToDouble(s);
+					if (num <= d / 2.0)
 					{
-						x.TaxableValue = x.TaxableValue + Convert.ToDouble(num) / 100.0;
-						x.InvValue = x.InvValue + Convert.ToDouble(num) / 100.0;
+						x.TaxableValue = x.TaxableValue + num / d;
+						x.InvValue = x.InvValue + num / d;
 						return;
 					}
-					x.TaxableValue = x.TaxableValue - Convert.ToDouble(s) / 100.0;
-					x.InvValue = x.InvValue - Convert.ToDouble(s) / 100.0;
+					x.TaxableValue = x.TaxableValue - Convert.ToDouble(s) / d;
+					x.InvValue = x.InvValue - Convert.ToDouble(s) / d;
 				}
 			}
 
@@ -201,15 +202,16 @@ namespace DradeVel.UI
 				if ((x.InvValue.ToString().IndexOf(".") > -1) && (x.InvValue - Convert.ToInt32(x.InvValue) != 0.0))
 				{
 					string s = x.InvValue.ToString().Substring(x.InvValue.ToString().IndexOf(".") + 1).PadRight(2, '0');
-					int num = 100 - Convert.ToInt32(s);
-					if (num <= 50)
+					double d = Math.Pow(10.0, s.Length);
+					double num = d - Convert.ToDouble(s);
+					if (num <= d / 2.0)
 					{
-						x.TaxableValue = x.TaxableValue + Convert.ToDouble(num) / 100.0;
-						x.InvValue = x.InvValue + Convert.ToDouble(num) / 100.0;
+						x.TaxableValue = x.TaxableValue + num / d;
+						x.InvValue = x.InvValue + num / d;
 						return;
 					}
-					x.TaxableValue = x.TaxableValue - Convert.ToDouble(s) / 100.0;
-					x.InvValue = x.InvValue - Convert.ToDouble(s) / 100.0;
+					x.TaxableValue = x.TaxableValue - Convert.ToDouble(s) / d;
+					x.InvValue = x.InvValue - Convert.ToDouble(s) / d;
 				}
 			}
 
@@ -727,15 +729,16 @@ namespace DradeVel.UI
 				if ((x.InvValue.ToString().IndexOf(".") > -1) && (x.InvValue - Convert.ToInt32(x.InvValue) != 0.0))
 				{
 					string s = x.InvValue.ToString().Substring(x.InvValue.ToString().IndexOf(".") + 1).PadRight(2, '0');
-					int num = 100 - Convert.ToInt32(s);
-					if (num <= 50)
+					double d = Math.Pow(10.0, s.Length);
+					double num = d - Convert.ToDouble(s);
+					if (num <= d / 2.0)
 					{
-						x.TaxableValue = x.TaxableValue + Convert.ToDouble(num) / 100.0;
-						x.InvValue = x.InvValue + Convert.ToDouble(num) / 100.0;
+						x.TaxableValue = x.TaxableValue + num / d;
+						x.InvValue = x.InvValue + num / d;
 						return;
 					}
-					x.TaxableValue = x.TaxableValue - Convert.ToDouble(s) / 100.0;
-					x.InvValue = x.InvValue - Convert.ToDouble(s) / 100.0;
+					x.TaxableValue = x.TaxableValue - Convert.ToDouble(s) / d;
+					x.InvValue = x.InvValue - Convert.ToDouble(s) / d;
 				}
 			}
 
@@ -760,15 +763,16 @@ namespace DradeVel.UI
 				if ((x.InvValue.ToString().IndexOf(".") > -1) && (x.InvValue - Convert.ToInt32(x.InvValue) != 0.0))
 				{
 					string s = x.InvValue.ToString().Substring(x.InvValue.ToString().IndexOf(".") + 1).PadRight(2, '0');
-					int num = 100 - Convert.ToInt32(s);
-					if (num <= 50)
+					double d = Math.Pow(10.0, s.Length);
+					double num = d - Convert.ToDouble(s);
+					if (num <= d / 2.0)
 					{
-						x.TaxableValue = x.TaxableValue + Convert.ToDouble(num) / 100.0;
-						x.InvValue = x.InvValue + Convert.ToDouble(num) / 100.0;
+						x.TaxableValue = x.TaxableValue + num / d;
+						x.InvValue = x.InvValue + num / d;
 						return;
 					}
-					x.TaxableValue = x.TaxableValue - Convert.ToDouble(s) / 100.0;
-					x.InvValue = x.InvValue - Convert.ToDouble(s) / 100.0;
+					x.TaxableValue = x.TaxableValue - Convert.ToDouble(s) / d;
+					x.InvValue = x.InvValue - Convert.ToDouble(s) / d;
 				}
 			}
 
