@@ -171,17 +171,18 @@ namespace DradeVel.UI {
                 if (x.InvValue.ToString().IndexOf(".") > -1 && x.InvValue - Convert.ToInt32(x.InvValue) != 0d)
                 {
                     string e = x.InvValue.ToString().Substring(x.InvValue.ToString().IndexOf(".") + 1).PadRight(2, '0');
-                    int f = 100 - Convert.ToInt32(e);
-                    // The boundary f <= 50 is what sends a fraction of exactly .50 upward.
-                    if (f <= 50)
+                    double s = Math.Pow(10d, e.Length);
+                    double f = s - Convert.ToDouble(e);
+                    // The boundary f <= s / 2 is what sends a fraction of exactly .50 upward.
+                    if (f <= s / 2d)
                     {
-                        x.TaxableValue = x.TaxableValue + Convert.ToDouble(f) / 100d;
-                        x.InvValue = x.InvValue + Convert.ToDouble(f) / 100d;
+                        x.TaxableValue = x.TaxableValue + f / s;
+                        x.InvValue = x.InvValue + f / s;
                     }
                     else
                     {
-                        x.TaxableValue = x.TaxableValue - Convert.ToDouble(e) / 100d;
-                        x.InvValue = x.InvValue - Convert.ToDouble(e) / 100d;
+                        x.TaxableValue = x.TaxableValue - Convert.ToDouble(e) / s;
+                        x.InvValue = x.InvValue - Convert.ToDouble(e) / s;
                     }
                 }
             }
@@ -214,16 +215,17 @@ namespace DradeVel.UI {
                 if (x.InvValue.ToString().IndexOf(".") > -1 && x.InvValue - Convert.ToInt32(x.InvValue) != 0d)
                 {
                     string e = x.InvValue.ToString().Substring(x.InvValue.ToString().IndexOf(".") + 1).PadRight(2, '0');
-                    int f = 100 - Convert.ToInt32(e);
-                    if (f <= 50)
+                    double s = Math.Pow(10d, e.Length);
+                    double f = s - Convert.ToDouble(e);
+                    if (f <= s / 2d)
                     {
-                        x.TaxableValue = x.TaxableValue + Convert.ToDouble(f) / 100d;
-                        x.InvValue = x.InvValue + Convert.ToDouble(f) / 100d;
+                        x.TaxableValue = x.TaxableValue + f / s;
+                        x.InvValue = x.InvValue + f / s;
                     }
                     else
                     {
-                        x.TaxableValue = x.TaxableValue - Convert.ToDouble(e) / 100d;
-                        x.InvValue = x.InvValue - Convert.ToDouble(e) / 100d;
+                        x.TaxableValue = x.TaxableValue - Convert.ToDouble(e) / s;
+                        x.InvValue = x.InvValue - Convert.ToDouble(e) / s;
                     }
                 }
             }
