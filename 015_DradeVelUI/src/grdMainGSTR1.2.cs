@@ -42,11 +42,12 @@ namespace DradeVel.UI
                         // RoundOff, OtherCharges and Discount are part of the key and are counted
                         // once rather than once per line. InvValue is not carried through and
                         // stays 0; it is rebuilt from the components further down.
-                        lstGSTR1DT = lstGSTR1DT.GroupBy(x => new { x.BusinessType, x.Document, x.VType, x.InvNo, x.RoundOff, x.OtherCharges, x.Discount })
+                        lstGSTR1DT = lstGSTR1DT.GroupBy(x => new { x.BusinessType, x.Document, x.VType, x.InvNo, x.RoundOff, x.OtherCharges, x.Discount, x.ReverseCharge })
                                           .Select(y => new GSTR1Report()
                                           {
                                               BusinessType = y.Key.BusinessType,
                                               Document = y.Key.Document,
+                                              ReverseCharge = y.Key.ReverseCharge,
                                               RoundOff = y.Key.RoundOff,
                                               OtherCharges = y.Key.OtherCharges,
                                               Discount = y.Key.Discount,

@@ -33,10 +33,11 @@ namespace DradeVel.IXVEBEX
                         // differ in these values splits into separate rows. InvValue is not
                         // carried forward; it is rebuilt from the components at the final
                         // projection.
-                        tempSummary = tempSummary.GroupBy(x => new { x.BusinessType, x.Document, x.VType, x.InvNo, x.RoundOff, x.OtherCharges, x.Discount }).Select(y => new GSTR1Report()
+                        tempSummary = tempSummary.GroupBy(x => new { x.BusinessType, x.Document, x.VType, x.InvNo, x.RoundOff, x.OtherCharges, x.Discount, x.ReverseCharge }).Select(y => new GSTR1Report()
                         {
                             BusinessType = y.Key.BusinessType,
                             Document = y.Key.Document,
+                            ReverseCharge = y.Key.ReverseCharge,
 
                             RoundOff = y.Key.RoundOff,
                             OtherCharges = y.Key.OtherCharges,
