@@ -312,12 +312,10 @@ namespace DradeVel.UI
                         // With duplicate matches only the first mapping is used. The header then
                         // takes the readable mapping name, spaces and punctuation included.
                         sColumnName = list[0].sFocusFieldName;
-                        // The header is shortened to "Customer". Because the binding name is
-                        // derived from the header further down, this column binds to "Customer"
-                        // rather than to the table's "CustomerVendor".
+                        // The header is shortened to "Customer". The binding still uses the
+                        // table's "CustomerVendor".
                         if (sColumnName == "Customer/Vendor") sColumnName = "Customer";
-                        // Likewise "Sales Account/Pur Account" binds to "SalesAccount" instead of
-                        // the table column name.
+                        // Likewise "Sales Account/Pur Account" is shortened in the header only.
                         if (sColumnName == "Sales Account/Pur Account") sColumnName = "Sales Account";
 
                         // Columns read from the body or footer screen-data tables, or from an
@@ -336,10 +334,9 @@ namespace DradeVel.UI
                     }
 
                     sHeaderText = sColumnName;
-                    // The binding name and the column name are the header with the same four
-                    // characters removed. For unmapped columns this is the original table column
-                    // name.
-                    sCustomFieldName = sColumnName.Replace(",", string.Empty).Replace(".", string.Empty).Replace("/", string.Empty).Replace(" ", string.Empty);
+                    // The binding name is the table column name. The column name is the header
+                    // with the same four characters removed.
+                    sCustomFieldName = dtCust.Columns[iColn].ColumnName;
                     sColName = sColumnName.Replace(",", string.Empty).Replace(".", string.Empty).Replace("/", string.Empty).Replace(" ", string.Empty);
 
                     bool Chk = false;
