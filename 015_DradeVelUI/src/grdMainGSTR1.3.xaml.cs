@@ -74,21 +74,23 @@ namespace DradeVel.UI
                         ws.Range[ws.Cells[3, 1], ws.Cells[3, cols]].Font.Size = 12;
                         ws.Range[ws.Cells[3, 1], ws.Cells[3, cols]].Font.Underline = false;
 
-                        for (int i = 1; i <= cols; i++)
+                        int sc = 0;
+                        for (int i = 1; i < fgv.Columns.Count(); i++)
                         {
-                            // Hidden columns are skipped but still use up their sheet column,
-                            // which keeps header cells lined up with the data cells written below.
+                            // Hidden columns are skipped and take no sheet column, the same way
+                            // as the data cells written below, so headers stay lined up.
                             if (fgv.Columns[i].Hidden == false)
                             {
+                                sc++;
                                 string colName = fgv.Columns[i].Name;
-                                ws.Cells[5, i].Interior.Color = System.Drawing.ColorTranslator.FromHtml("#9999ff");
-                                ws.Cells[5, i].Font.Size = 12;
-                                ws.Cells[5, i].BorderAround(Microsoft.Office.Interop.Excel.XlLineStyle.xlContinuous,
+                                ws.Cells[5, sc].Interior.Color = System.Drawing.ColorTranslator.FromHtml("#9999ff");
+                                ws.Cells[5, sc].Font.Size = 12;
+                                ws.Cells[5, sc].BorderAround(Microsoft.Office.Interop.Excel.XlLineStyle.xlContinuous,
                                 Microsoft.Office.Interop.Excel.XlBorderWeight.xlThin, 
                                 Microsoft.Office.Interop.Excel.XlColorIndex.xlColorIndexAutomatic,
                                 Microsoft.Office.Interop.Excel.XlColorIndex.xlColorIndexAutomatic);
 
-                                ws.Cells[5, i] = colName;
+                                ws.Cells[5, sc] = colName;
                             }
                         }
 
@@ -97,20 +99,22 @@ namespace DradeVel.UI
                         int rowInex = 6;
                         for (int i = 0; i < fgv.GridRows; i++)
                         {
-                            // Grid column j is written to sheet column j, starting at 1, so grid
-                            // column 0 is never exported. A hidden column inside 1..cols leaves
-                            // its sheet column empty instead of shifting the later columns left.
-                            for (int j = 1; j <= cols; j++)
+                            // Visible grid columns from 1 on are written to consecutive sheet
+                            // columns starting at 1, so grid column 0 is never exported and hidden
+                            // columns shift the later columns left.
+                            int dc = 0;
+                            for (int j = 1; j < fgv.Columns.Count(); j++)
                             {
                                 if (fgv.Columns[j].Hidden == false)
                                 {
-                                    ws.Cells[rowInex, j].Font.Size = 12;
-                                    ws.Cells[rowInex, j].BorderAround(Microsoft.Office.Interop.Excel.XlLineStyle.xlContinuous,
+                                    dc++;
+                                    ws.Cells[rowInex, dc].Font.Size = 12;
+                                    ws.Cells[rowInex, dc].BorderAround(Microsoft.Office.Interop.Excel.XlLineStyle.xlContinuous,
                                     Microsoft.Office.Interop.Excel.XlBorderWeight.xlThin,
                                     Microsoft.Office.Interop.Excel.XlColorIndex.xlColorIndexAutomatic,
                                     Microsoft.Office.Interop.Excel.XlColorIndex.xlColorIndexAutomatic);
         
-                                    ws.Cells[rowInex, j] = fgv.GetText(i, j);
+                                    ws.Cells[rowInex, dc] = fgv.GetText(i, j);
                                 }
                             }
                             rowInex++;
