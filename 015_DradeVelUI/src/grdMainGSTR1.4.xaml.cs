@@ -489,24 +489,25 @@ namespace DradeVel.UI
                     var lstB2CLtemp = new List<GSTR1Report>();
 
                     // B2CL invoices are keyed by InvNo alone. Portal rows whose number is absent
-                    // from the accounts are dropped from the portal list here and are not added to
-                    // any result list.
+                    // from the accounts are reported as missing in the accounts and dropped from
+                    // the portal list here.
                     lstB2CLtemp = lstGSTB2CLRec.Where(y => !lstFocB2CLRec.Any(x => x.InvNo == y.InvNo)).ToList();
                     if (lstB2CLtemp.Count > 0)
                     {
                         var lstB2CLdembtemp = lstGSTB2CLRec.Where(y => lstB2CLtemp.Any(x => x.InvNo == y.InvNo)).ToList();
+                        lstNotRecAvailableAccts = lstNotRecAvailableAccts.Concat(lstB2CLdembtemp).ToList();
                         lstGSTB2CLRec = lstGSTB2CLRec.Except(lstB2CLdembtemp).ToList();
                     }
                     // Reset before it is reused for the opposite direction.
                     lstB2CLtemp = new List<GSTR1Report>();
 
-                    // Accounts B2CL rows whose number is absent from the portal are dropped from
-                    // the accounts list, so they are not reported as missing in the portal by this
-                    // block.
+                    // Accounts B2CL rows whose number is absent from the portal are reported as
+                    // missing in the portal and dropped from the accounts list.
                     lstB2CLtemp = lstFocB2CLRec.Where(y => !lstGSTB2CLRec.Any(x => x.InvNo == y.InvNo)).ToList();
                     if (lstB2CLtemp.Count > 0)
                     {
                         var lstB2CLdembFtemp = lstFocB2CLRec.Where(y => lstB2CLtemp.Any(x => x.InvNo == y.InvNo)).ToList();
+                        lstNotRecAvailableGSTN = lstNotRecAvailableGSTN.Concat(lstB2CLdembFtemp).ToList();
                         lstFocB2CLRec = lstFocB2CLRec.Except(lstB2CLdembFtemp).ToList();
                     }
 
@@ -1247,12 +1248,13 @@ namespace DradeVel.UI
 
                     // Registered credit and debit notes are keyed by InvNo, GSTIN and Document, so
                     // a credit note and a debit note with the same number are kept apart.
-                    // Unmatched portal notes are removed at 1132 but are not listed as missing in
-                    // the accounts.
+                    // Unmatched portal notes are listed as missing in the accounts and removed at
+                    // 1132.
                     lstCDNRtemp = lstGSTCDNRRec.Where(y => !lstFocCDNRRec.Any(x => x.InvNo == y.InvNo && x.GSTIN == y.GSTIN && x.Document == y.Document)).ToList();
                     if (lstCDNRtemp.Count > 0)
                     {
                         var lstCDNRdembtemp = lstGSTCDNRRec.Where(y => lstCDNRtemp.Any(x => x.InvNo == y.InvNo && x.GSTIN == y.GSTIN && x.Document == y.Document)).ToList();
+                        lstNotRecAvailableAccts = lstNotRecAvailableAccts.Concat(lstCDNRdembtemp).ToList();
                         lstGSTCDNRRec = lstGSTCDNRRec.Except(lstCDNRdembtemp).ToList();
                     }
                     if (lstFocCDNRRec.Count > 0)
@@ -2002,6 +2004,7 @@ namespace DradeVel.UI
                     Cess = y.Sum(z => z.Cess),
                     BusinessType = y.Key.BusinessType,
                     Flag = y.FirstOrDefault().Flag,
+                    CFS = y.FirstOrDefault().CFS,
                     Document = y.Key.Document
                 }).ToList();
 
@@ -2048,6 +2051,7 @@ namespace DradeVel.UI
                     Cess = y.Sum(z => z.Cess),
                     BusinessType = y.Key.BusinessType,
                     Flag = y.FirstOrDefault().Flag,
+                    CFS = y.FirstOrDefault().CFS,
                     Document = y.Key.Document
                 }).ToList();
 
