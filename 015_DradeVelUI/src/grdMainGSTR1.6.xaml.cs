@@ -117,6 +117,12 @@ namespace DradeVel.UI
             {
                 case 0: fgTotal = fgUnsyncedData;
                     break;
+                case 1: fgTotal = fgSyncedData;
+                    break;
+                case 2: fgTotal = fgNotAvailableAcctsData;
+                    break;
+                case 3: fgTotal = fgAvailableAcctsData;
+                    break;
                 case 4: fgTotal = fgSummaryData;
                     break;
             }
@@ -670,7 +676,7 @@ namespace DradeVel.UI
                         PropertyInfo pI = objT.GetType().GetProperty(pro.Name);
                         // DBNull becomes null, and other values are converted to the property's
                         // type, so a string column can fill an int property when the text parses.
-                        pro.SetValue(objT, row[pro.Name] == DBNull.Value ? null : Convert.ChangeType(row[pro.Name], pI.PropertyType));
+                        pro.SetValue(objT, row[pro.Name] == DBNull.Value ? null : Convert.ChangeType(row[pro.Name], Nullable.GetUnderlyingType(pI.PropertyType) ?? pI.PropertyType));
                     }
                 }
                 return objT;

@@ -420,7 +420,7 @@ namespace DradeVel.IXVEBEX
                         if (columnNames.Contains(pro.Name))
                         {
                             PropertyInfo pI = objT.GetType().GetProperty(pro.Name);
-                            pro.SetValue(objT, row[pro.Name] == DBNull.Value ? null : Convert.ChangeType(row[pro.Name], pI.PropertyType));
+                            pro.SetValue(objT, row[pro.Name] == DBNull.Value ? null : Convert.ChangeType(row[pro.Name], Nullable.GetUnderlyingType(pI.PropertyType) ?? pI.PropertyType));
                         }
                     }
                     return objT;

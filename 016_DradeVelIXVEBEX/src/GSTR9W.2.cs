@@ -42,10 +42,10 @@ namespace DradeVel.IXVEBEX
                     if (columnNames.Contains(pro.Name))
                     {
                         var p = objT.GetType().GetProperty(pro.Name);
-                        // Convert.ChangeType does not handle Nullable<> types, so a non-null value
-                        // bound for a property such as int? throws. A null bound for a
-                        // non-nullable value type property also throws.
-                        pro.SetValue(objT, row[pro.Name] == DBNull.Value ? null : Convert.ChangeType(row[pro.Name], p.PropertyType));
+                        // Convert.ChangeType does not handle Nullable<> types, so a value bound for
+                        // a property such as int? is converted to the underlying type. A null bound
+                        // for a non-nullable value type property throws.
+                        pro.SetValue(objT, row[pro.Name] == DBNull.Value ? null : Convert.ChangeType(row[pro.Name], Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType));
                     }
                 }
                 return objT;
