@@ -254,6 +254,7 @@ namespace DradeVel.UI
             {
                 string sEr = DateTime.Now.ToString() + " [grdMainGSTR1] GSTR1savebw_DoWork : " + ex.Message; 
                 FConvert.LogFile("TalroFen.log", sEr);
+                this.Dispatcher.Invoke(() => { FMessageBox.Show("Save GSTR1 Error - " + ex.Message, "BeldaVik", MessageBoxButton.OK, MessageBoxImage.Error); });
             }
 
         }
