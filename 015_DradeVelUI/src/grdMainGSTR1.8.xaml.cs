@@ -221,14 +221,14 @@ namespace DradeVel.UI
                                 {
                                     if (g1ReturnReport.Document == "CN-Sales")
                                     {
-                                        // A credit note subtracts its amounts and Math.Abs keeps
-                                        // the result non-negative. For example, txval 1000 with a
-                                        // note of 1200 gives 200.
-                                        lstB2CSJs[i].txval = Math.Abs(lstB2CSJs[i].txval - Convert.ToDecimal(g1ReturnReport.TaxableValue));
-                                        lstB2CSJs[i].iamt = Math.Abs(lstB2CSJs[i].iamt - Convert.ToDecimal(g1ReturnReport.IGST));
-                                        lstB2CSJs[i].camt = Math.Abs(lstB2CSJs[i].camt - Convert.ToDecimal(g1ReturnReport.CGST));
-                                        lstB2CSJs[i].samt = Math.Abs(lstB2CSJs[i].samt - Convert.ToDecimal(g1ReturnReport.SGST));
-                                        lstB2CSJs[i].csamt = Math.Abs(lstB2CSJs[i].csamt - Convert.ToDecimal(g1ReturnReport.Cess));
+                                        // A credit note subtracts its amounts and the result keeps
+                                        // its sign. For example, txval 1000 with a
+                                        // note of 1200 gives -200.
+                                        lstB2CSJs[i].txval = lstB2CSJs[i].txval - Convert.ToDecimal(g1ReturnReport.TaxableValue);
+                                        lstB2CSJs[i].iamt = lstB2CSJs[i].iamt - Convert.ToDecimal(g1ReturnReport.IGST);
+                                        lstB2CSJs[i].camt = lstB2CSJs[i].camt - Convert.ToDecimal(g1ReturnReport.CGST);
+                                        lstB2CSJs[i].samt = lstB2CSJs[i].samt - Convert.ToDecimal(g1ReturnReport.SGST);
+                                        lstB2CSJs[i].csamt = lstB2CSJs[i].csamt - Convert.ToDecimal(g1ReturnReport.Cess);
                                     }
                                     else if (g1ReturnReport.Document == "DN-Sales")
                                     {
@@ -426,8 +426,8 @@ namespace DradeVel.UI
                     List<B2BB2CEXPInvoices> lstHSNTemp = new List<B2BB2CEXPInvoices>();
                     lstHSNTemp = lstHSNTempJs.Where(x => x.IsUploaded == false && x.IsCancelled == false && x.Amount != 0).ToList();
                     // Pending rows with a non-zero amount are taken first. From uploaded rows,
-                    // only those flagged cancelled are added.
-                    lstHSNTemp = lstHSNTemp.Concat(lstHSNTempJs.Where(x=>x.Amount != 0 && x.IsCancelled == true && x.IsUploaded == true).ToList()).ToList();
+                    // only those not cancelled are added.
+                    lstHSNTemp = lstHSNTemp.Concat(lstHSNTempJs.Where(x=>x.Amount != 0 && x.IsCancelled == false && x.IsUploaded == true).ToList()).ToList();
 
                     if (lstHSNTemp.Count > 0)
                     {
@@ -441,6 +441,7 @@ namespace DradeVel.UI
                                 // Product and Description are also seen by every other list
                                 // holding the same objects.
                                 BB2CEXP.Product = "";
+                                BB2CEXP.Description = "";
                             }
                             foreach (G2ExcelHSN gelHSN in lstHSNSalReturnsTemp)
                             {
@@ -610,8 +611,8 @@ namespace DradeVel.UI
                         objEXENG.Exempted = lstregistered.Where(x =>  x.iPlaceofSupply != iPrefPlaceofSupply).ToList().Where(d => OrgID == (int)global::Focus.Common.ModuleDradeVel.G2BD && lstregistered.Where(x => x.iPlaceofSupply != iPrefPlaceofSupply).ToList().Count() > 0 ? d.HSN != "9997" : d.HSN == "9997").Sum(x => x.Exempted) + lstregistered.Where(x => x.iPlaceofSupply != iPrefPlaceofSupply).Sum(x => x.Amount) - lstregistered.Where(x => x.iPlaceofSupply != iPrefPlaceofSupply).Sum(x => x.Nilrated);
                         objEXENG.NonGST = lstregistered.Where(x => x.iPlaceofSupply != iPrefPlaceofSupply).Sum(x => x.NonGST);
                         objEXE.IntraStateRegisteredExemp = objEXENilrated;
-                        objEXE.IntraStateUnRegisteredExemp = objEXENR;
-                        objEXE.InterStateRegisteredExemp = objEXEEX;
+                        objEXE.IntraStateUnRegisteredExemp = objEXEEX;
+                        objEXE.InterStateRegisteredExemp = objEXENR;
                         objEXE.InterStateUnRegisteredExemp = objEXENG;
                         if (objEXE != null)
                         {

@@ -266,14 +266,13 @@ namespace DradeVel.IXVEBEX
                                 {
                                     if (obj.Document == "CN-Sales")
                                     {
-                                        // A credit note subtracts and Math.Abs keeps the result
-                                        // non-negative. For example, txval 1000 with a note of
-                                        // 1200 gives 200, not -200.
-                                        lstB2CSJs[i].txval = Math.Abs(lstB2CSJs[i].txval - Convert.ToDecimal(obj.TaxableValue));
-                                        lstB2CSJs[i].iamt = Math.Abs(lstB2CSJs[i].iamt - Convert.ToDecimal(obj.IGST));
-                                        lstB2CSJs[i].camt = Math.Abs(lstB2CSJs[i].camt - Convert.ToDecimal(obj.CGST));
-                                        lstB2CSJs[i].samt = Math.Abs(lstB2CSJs[i].samt - Convert.ToDecimal(obj.SGST));
-                                        lstB2CSJs[i].csamt = Math.Abs(lstB2CSJs[i].csamt - Convert.ToDecimal(obj.Cess));
+                                        // A credit note subtracts and the result keeps its sign.
+                                        // For example, txval 1000 with a note of 1200 gives -200.
+                                        lstB2CSJs[i].txval = lstB2CSJs[i].txval - Convert.ToDecimal(obj.TaxableValue);
+                                        lstB2CSJs[i].iamt = lstB2CSJs[i].iamt - Convert.ToDecimal(obj.IGST);
+                                        lstB2CSJs[i].camt = lstB2CSJs[i].camt - Convert.ToDecimal(obj.CGST);
+                                        lstB2CSJs[i].samt = lstB2CSJs[i].samt - Convert.ToDecimal(obj.SGST);
+                                        lstB2CSJs[i].csamt = lstB2CSJs[i].csamt - Convert.ToDecimal(obj.Cess);
                                     }
                                     else if (obj.Document == "DN-Sales")
                                     {
