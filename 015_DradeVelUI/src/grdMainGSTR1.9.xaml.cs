@@ -397,6 +397,10 @@ namespace DradeVel.UI
                                     FMessageBox.Show(sError, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
                                 }
                             }
+                            else
+                            {
+                                FMessageBox.Show(sError, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
+                            }
                         }
                         else
                         {
