@@ -242,6 +242,7 @@ namespace DradeVel.UI
                 worker.DoWork += new DoWorkEventHandler(worker_DoWork);
                 worker.ProgressChanged += new ProgressChangedEventHandler(Worker_ProgressChanged);
                 worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(Worker_RunWorkerCompleted);
+                worker.WorkerSupportsCancellation = true;
 
                 GSTR1savebw.DoWork += new DoWorkEventHandler(GSTR1savebw_DoWork);
                 GSTR1savebw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(GSTR1savebw_RunWorkerCompleted);
@@ -478,12 +479,21 @@ namespace DradeVel.UI
                         if (reslt == MessageBoxResult.Yes)
                         {
                             FGrid FgGrid = new FGrid();
-                            // Only the unsynced tab (index 0) has a source grid. Any other tab
-                            // exports a new, empty FGrid.
+                            // Each tab exports the grid it shows.
                             switch (tcTotalData.SelectedIndex)
                             {
                                 case 0:
                                     FgGrid = fgUnsyncedData;
+                                    break;
+                                default:
+                                    if (tcTotalData.SelectedItem == tabSyncedData)
+                                        FgGrid = fgSyncedData;
+                                    else if (tcTotalData.SelectedItem == tabNotAvailableAccts)
+                                        FgGrid = fgNotAvailableAcctsData;
+                                    else if (tcTotalData.SelectedItem == tabAvailableAccts)
+                                        FgGrid = fgAvailableAcctsData;
+                                    else if (tcTotalData.SelectedItem == tabSummaryData)
+                                        FgGrid = fgSummaryData;
                                     break;
                             }
                             if (FgGrid.GridRows > 0)
