@@ -105,7 +105,7 @@ namespace DradeVel.UI
                                 // state the ones used for the return.
                                 if (iDamanDiuFlag == 0 && iPOSGSTR1 == 25)//Valid only for GSTR1
                                 {
-                                    if (string.IsNullOrEmpty(strMultiEnityTagGSTIN))
+                                    if (string.IsNullOrEmpty(sOldGSTIN))
                                     {
                                         FControls.FMessageBox.Show("Selected tag (" + sTagName + ") OLD GSTIN can not be empty.", "Focus8GST", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
                                         foptMultyEntiyTag.Focus1();
@@ -136,7 +136,8 @@ namespace DradeVel.UI
                                 objPref.fAggregateTurnOverLFY = fAggregateTurnOverLFY;
                                 objPref.fAggregateTurnOverAprJun = fAggregateTurnOverAprJun;
                             }
-                            sPrefGSTIN = strMultiEnityTagGSTIN;
+                            if (!foptMultyEntiyTag.IsEnabled)
+                                sPrefGSTIN = strMultiEnityTagGSTIN;
                             sTagMasterIds = objBLGen.GetMultiEnityTagIsGroup(iCompId, objPref.iTag, iMultiTag, ref sTag);
                             // Null signals an error, with the text in sTag. An empty string means
                             // the tag has no group members, so the selected tag id alone is used
@@ -400,6 +401,7 @@ namespace DradeVel.UI
             {
                 using (OverrideCursor Default = new OverrideCursor(Cursors.Arrow))
                 {
+                    btnSummaryExcel.IsEnabled = true;
                     FControls.FMessageBox.Show(ex.Message, "Focus8GST", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
                     //Write log
                     FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdMainGSTR1] btnSummaryExcel_Click : " + ex.Message);
