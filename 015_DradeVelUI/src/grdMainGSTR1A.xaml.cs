@@ -1337,7 +1337,7 @@ namespace DradeVel.UI
         }
 
         /// <summary>
-        /// Turns a detail table into field records. Any error shows a message and returns null.
+        /// Turns a detail table into field records. Any error shows a message and returns an empty list.
         /// </summary>
         private List<GSTRFields> GSTRData(DataTable DtData)
         {
@@ -1388,7 +1388,7 @@ namespace DradeVel.UI
             {
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
                 FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdMainGSTR1A] GSTRData : " + ex.Message);
-                return null;
+                return new List<GSTRFields>();
             }
 
         }
@@ -1447,7 +1447,7 @@ namespace DradeVel.UI
                         for (int j = 1; j <= FGridView.Columns.Count; j++)
                         {
                             cr = activeWorksheet1.Cells[5, j] as Microsoft.Office.Interop.Excel.Range;
-                            cr.Interior.Color = System.Drawing.ColorTranslator.FromHtml("#9999ff");
+                            cr.Interior.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.ColorTranslator.FromHtml("#9999ff"));
                             cr.Font.Size = 12;
                             cr.BorderAround(Microsoft.Office.Interop.Excel.XlLineStyle.xlContinuous, Microsoft.Office.Interop.Excel.XlBorderWeight.xlThin,
                               Microsoft.Office.Interop.Excel.XlColorIndex.xlColorIndexAutomatic, Microsoft.Office.Interop.Excel.XlColorIndex.xlColorIndexAutomatic);
