@@ -450,18 +450,18 @@ namespace DradeVel.UI
                     lstDataHsnUR = lstDataHsnUR.Concat(lstData).ToList();
                     if (lstData != null && lstData.Count > 0)
                     {
-                        // This reassigns the field itself, so entries not selected now are gone
-                        // from lstSelfInvoicesJs for any later call on this instance.
-                        lstSelfInvoicesJs = lstSelfInvoicesJs.Where(x => lstData.Any(y => y.VType == x.VType && y.InvNo == x.InvNo)).ToList();
-                        if (lstSelfInvoicesJs.Count() > 0)
+                        // The selected entries are taken into a local list, so lstSelfInvoicesJs
+                        // keeps every entry for any later call on this instance.
+                        var lstValidSelf = lstSelfInvoicesJs.Where(x => lstData.Any(y => y.VType == x.VType && y.InvNo == x.InvNo)).ToList();
+                        if (lstValidSelf.Count() > 0)
                         {
                             lstSelectedDataJs = lstSelectedDataJs.Concat(lstData).ToList();
                             bIsvalidStatus = true;
-                            lstSelfInvoicesJs.ForEach(x => x.flag = lstData.Where(y => y.VType == x.VType && y.InvNo == x.InvNo).ToList()[0].Status);
+                            lstValidSelf.ForEach(x => x.flag = lstData.Where(y => y.VType == x.VType && y.InvNo == x.InvNo).ToList()[0].Status);
                             // Every self invoice is given eligibility "ip" without calling
                             // Eligibility.
-                            lstSelfInvoicesJs.ForEach(x => x.elg = "ip");
-                            List<SelfInvoices> lstIMTransFiltered = lstSelfInvoicesJs.GroupBy(y => new { y.InvNo, y.InvDate, y.InvValue, y.Rate, y.elg })
+                            lstValidSelf.ForEach(x => x.elg = "ip");
+                            List<SelfInvoices> lstIMTransFiltered = lstValidSelf.GroupBy(y => new { y.InvNo, y.InvDate, y.InvValue, y.Rate, y.elg })
                             .Select(y => new SelfInvoices
                             {
                                 InvNo = y.Key.InvNo,
@@ -914,6 +914,8 @@ namespace DradeVel.UI
                                 }).ToList();
                                 lstCDNR = lstCDNR.OrderBy(x => x.ctin).ToList();
                             }
+                        }
+                    }
 
                             //MATCHED CREDIT NOTES
                             lstData = lstMatchedData.Where(x => x.BusinessType == "CDN").ToList();
@@ -1078,8 +1080,6 @@ namespace DradeVel.UI
                             // date. Own and portal-derived notes of one counterparty are therefore
                             // interleaved.
                             lstCDNR = lstCDNR.OrderBy(x => x.ctin).ThenBy(x => x.ntty).ThenBy(x => x.nt_num).ThenBy(x => x.nt_dt).ToList();
-                        }
-                    }
 
 
                     //UNREGISTERED CREDIT NOTES
@@ -1288,7 +1288,7 @@ namespace DradeVel.UI
                     }
                     if (lstDataHsn != null && lstDataHsn.Count > 0)
                     {
-                        lstHSNSalReturnsTemp = lstHSNSalReturnsTemp.Concat(lstHSNSalReturnsTempJs.Where(x => lstDataHsn.Any(y => y.VType == x.VType && y.InvNo == x.InvNo)).ToList().Where(x => lstDataHsn.Any(y => y.VType == x.VType && y.InvNo == x.InvNo)).Select(y => new G2ExcelHSN
+                        lstHSNSalReturnsTemp = lstHSNSalReturnsTemp.Concat(lstHSNSalReturnsTempJs.Where(x => lstDataHsn.Any(y => y.VType == x.VType && y.InvNo == x.InvNo)).ToList().Where(x => !lstDataHsnUR.Any(y => y.VType == x.VType && y.InvNo == x.InvNo)).Select(y => new G2ExcelHSN
                         {
                             HSN = Convert.ToString(y.HSN),
                             Description = y.Description,

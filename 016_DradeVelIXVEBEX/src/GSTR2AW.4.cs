@@ -433,23 +433,22 @@ namespace DradeVel.IXVEBEX
 
                 if (lstData != null && lstData.Count > 0)
                 {
-                    // This filter assigns the narrowed list back to the field lstSelfInvoicesJs
-                    // itself. Rows that were not selected are gone for any later use of that field
-                    // on this object.
-                    lstSelfInvoicesJs = lstSelfInvoicesJs.Where(x => lstData.Any(y => y.VType == x.VType && y.InvNo == x.InvNo)).ToList();
-                    if (lstSelfInvoicesJs.Count() > 0)
+                    // The selected rows are taken into a local list, so lstSelfInvoicesJs keeps
+                    // every row for any later use on this object.
+                    var lstValidSelf = lstSelfInvoicesJs.Where(x => lstData.Any(y => y.VType == x.VType && y.InvNo == x.InvNo)).ToList();
+                    if (lstValidSelf.Count() > 0)
                     {
                         lstjsondata = lstjsondata.Concat(lstData).ToList();
                         bJson = true;
 
-                        lstSelfInvoicesJs.ForEach(x => x.flag = lstData.Where(y => y.VType == x.VType && y.InvNo == x.InvNo).ToList()[0].Status);
+                        lstValidSelf.ForEach(x => x.flag = lstData.Where(y => y.VType == x.VType && y.InvNo == x.InvNo).ToList()[0].Status);
                         // Every self-invoice line is marked with elg "ip", whatever the product
                         // category.
-                        lstSelfInvoicesJs.ForEach(x => x.elg = "ip");
+                        lstValidSelf.ForEach(x => x.elg = "ip");
 
                         // Grouped per invoice and rate, so a self-invoice with two rates gives two
                         // lines, each carrying the full invoice value.
-                        var lstgrpInvNoB2CSB = lstSelfInvoicesJs.GroupBy(x => new { x.InvNo, x.InvDate, x.InvValue, x.Rate, x.elg })
+                        var lstgrpInvNoB2CSB = lstValidSelf.GroupBy(x => new { x.InvNo, x.InvDate, x.InvValue, x.Rate, x.elg })
                             .Select(y => new SelfInvoices
                             {
                                 InvNo = y.Key.InvNo,
@@ -781,10 +780,8 @@ namespace DradeVel.IXVEBEX
 
                 /**************** CDNR *******************/
                 List<GSTR2.CDNRG2Js> lstCDNtemp = new List<GSTR2.CDNRG2Js>();
-                // The registered credit and debit note section runs only when lstDataHsn has
-                // entries. The passes over the CDN rows of lstdata1, lstdata2 and lstdata3 below
-                // are nested inside the check on line 672. They therefore run only when at least
-                // one B2B note in lstCNJs or lstDNJs matches a selection.
+                // The own-note part runs only when lstDataHsn has entries. The passes over the
+                // CDN rows of lstdata1, lstdata2 and lstdata3 below run in any case.
                 if (lstDataHsn != null && lstDataHsn.Count > 0)
                 {
                     List<CDNRCDNURInvoices> lstCDNCDNRJs = new List<CDNRCDNURInvoices>();
@@ -885,6 +882,8 @@ namespace DradeVel.IXVEBEX
 
                             lstCDNtemp = lstCDNtemp.OrderBy(x => x.ctin).ToList();
                         }
+                    }
+                }
 
                         // CDN rows split off here are removed from lstdata1. The notes come from
                         // lstDVGST, matched on number, date and GSTIN.
@@ -1013,8 +1012,6 @@ namespace DradeVel.IXVEBEX
                         }
                         // Final order is by GSTIN, note type, note number, then note date as text.
                         lstCDNtemp = lstCDNtemp.OrderBy(x => x.ctin).ThenBy(x => x.ntty).ThenBy(x => x.nt_num).ThenBy(x => x.nt_dt).ToList();
-                    }
-                }
 
                 /**************** CDNUR *******************/
                 List<GSTR2.CDNURG2Js> lstCDNURtemp = new List<GSTR2.CDNURG2Js>();
@@ -1259,11 +1256,12 @@ namespace DradeVel.IXVEBEX
                         Cess = y.Cess
                     }).ToList()).ToList();
                 }
-                // An import row can pass both the check on line 1084 and this one, so its amounts
-                // can appear twice in lstHSNSalReturnsTemp.
+                // Rows already taken through lstDataHsnUR above are left out here, so an import
+                // row is counted once.
                 if (lstDataHsn != null && lstDataHsn.Count > 0)
                 {
                     lstHSNSalReturnsTemp = lstHSNSalReturnsTemp.Concat(lstHSNSalReturnsTempJs.Where(x => lstDataHsn.Any(y => y.VType == x.VType && y.InvNo == x.InvNo))
+                    .Where(x => !lstDataHsnUR.Any(y => y.VType == x.VType && y.InvNo == x.InvNo))
                     .Select(y => new G2ExcelHSN
                     {
                         HSN = Convert.ToString(y.HSN),
