@@ -130,7 +130,7 @@ namespace DradeVel.UI
                     Name = "InvValue",
                     ColumnType = GridColumnType.iLabelColumn,
                     ColumnAlignment = Common.DataStructs.ColumnAlignment.Right,
-                    DataType = ColumnDataType.DateTime,
+                    DataType = ColumnDataType.Decimal,
                     Width = 150,
                     ReadOnly = true
                 };
@@ -143,7 +143,7 @@ namespace DradeVel.UI
                     Name = "TaxbleValue",
                     ColumnType = GridColumnType.iLabelColumn,
                     ColumnAlignment = Common.DataStructs.ColumnAlignment.Right,
-                    DataType = ColumnDataType.DateTime,
+                    DataType = ColumnDataType.Decimal,
                     Width = 150,
                     ReadOnly = true
                 };
@@ -156,7 +156,7 @@ namespace DradeVel.UI
                     Name = "CGST",
                     ColumnType = GridColumnType.iLabelColumn,
                     ColumnAlignment = Common.DataStructs.ColumnAlignment.Right,
-                    DataType = ColumnDataType.DateTime,
+                    DataType = ColumnDataType.Decimal,
                     Width = 150,
                     ReadOnly = true
                 };
@@ -169,7 +169,7 @@ namespace DradeVel.UI
                     Name = "SGST",
                     ColumnType = GridColumnType.iLabelColumn,
                     ColumnAlignment = Common.DataStructs.ColumnAlignment.Right,
-                    DataType = ColumnDataType.DateTime,
+                    DataType = ColumnDataType.Decimal,
                     Width = 150,
                     ReadOnly = true
                 };
@@ -182,7 +182,7 @@ namespace DradeVel.UI
                     Name = "IGST",
                     ColumnType = GridColumnType.iLabelColumn,
                     ColumnAlignment = Common.DataStructs.ColumnAlignment.Right,
-                    DataType = ColumnDataType.DateTime,
+                    DataType = ColumnDataType.Decimal,
                     Width = 150,
                     ReadOnly = true
                 };
@@ -195,7 +195,7 @@ namespace DradeVel.UI
                     Name = "Cess",
                     ColumnType = GridColumnType.iLabelColumn,
                     ColumnAlignment = Common.DataStructs.ColumnAlignment.Right,
-                    DataType = ColumnDataType.DateTime,
+                    DataType = ColumnDataType.Decimal,
                     Width = 150,
                     ReadOnly = true
                 };

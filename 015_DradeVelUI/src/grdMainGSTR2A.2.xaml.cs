@@ -157,10 +157,10 @@ namespace DradeVel.UI
                     fgTotalData.AddColumnToGrid(columnDetails);
                 }
 
-                columnDetails = new GridColumnDetails { HeaderText = "Inv Value", DataPropertyname = "InvValue", Name = "InvValue", ColumnType = GridColumnType.Text, ColumnAlignment = ColumnAlignment.Right, DataType = ColumnDataType.DateTime, Width = 150, ReadOnly = true };
+                columnDetails = new GridColumnDetails { HeaderText = "Inv Value", DataPropertyname = "InvValue", Name = "InvValue", ColumnType = GridColumnType.Text, ColumnAlignment = ColumnAlignment.Right, DataType = ColumnDataType.Decimal, Width = 150, ReadOnly = true };
                 fgTotalData.AddColumnToGrid(columnDetails);
 
-                columnDetails = new GridColumnDetails { HeaderText = "Taxable Value", DataPropertyname = "TaxableValue", Name = "TaxableValue", ColumnType = GridColumnType.Text, ColumnAlignment = ColumnAlignment.Right, DataType = ColumnDataType.DateTime, Width = 150, ReadOnly = true };
+                columnDetails = new GridColumnDetails { HeaderText = "Taxable Value", DataPropertyname = "TaxableValue", Name = "TaxableValue", ColumnType = GridColumnType.Text, ColumnAlignment = ColumnAlignment.Right, DataType = ColumnDataType.Decimal, Width = 150, ReadOnly = true };
                 fgTotalData.AddColumnToGrid(columnDetails);
 
                 // Nil-rated rows carry no tax columns at all. Imports show only IGST and Cess,
@@ -169,17 +169,17 @@ namespace DradeVel.UI
                 {
                     if (fgTotalData != fgImports)
                     {
-                        columnDetails = new GridColumnDetails { HeaderText = "CGST", DataPropertyname = "CGST", Name = "CGST", ColumnType = GridColumnType.Text, ColumnAlignment = ColumnAlignment.Right, DataType = ColumnDataType.DateTime, Width = 150, ReadOnly = true };
+                        columnDetails = new GridColumnDetails { HeaderText = "CGST", DataPropertyname = "CGST", Name = "CGST", ColumnType = GridColumnType.Text, ColumnAlignment = ColumnAlignment.Right, DataType = ColumnDataType.Decimal, Width = 150, ReadOnly = true };
                         fgTotalData.AddColumnToGrid(columnDetails);
 
-                        columnDetails = new GridColumnDetails { HeaderText = "SGST", DataPropertyname = "SGST", Name = "SGST", ColumnType = GridColumnType.Text, ColumnAlignment = ColumnAlignment.Right, DataType = ColumnDataType.DateTime, Width = 150, ReadOnly = true };
+                        columnDetails = new GridColumnDetails { HeaderText = "SGST", DataPropertyname = "SGST", Name = "SGST", ColumnType = GridColumnType.Text, ColumnAlignment = ColumnAlignment.Right, DataType = ColumnDataType.Decimal, Width = 150, ReadOnly = true };
                         fgTotalData.AddColumnToGrid(columnDetails);
                     }
 
-                    columnDetails = new GridColumnDetails { HeaderText = "IGST", DataPropertyname = "IGST", Name = "IGST", ColumnType = GridColumnType.Text, ColumnAlignment = ColumnAlignment.Right, DataType = ColumnDataType.DateTime, Width = 150, ReadOnly = true };
+                    columnDetails = new GridColumnDetails { HeaderText = "IGST", DataPropertyname = "IGST", Name = "IGST", ColumnType = GridColumnType.Text, ColumnAlignment = ColumnAlignment.Right, DataType = ColumnDataType.Decimal, Width = 150, ReadOnly = true };
                     fgTotalData.AddColumnToGrid(columnDetails);
 
-                    columnDetails = new GridColumnDetails { HeaderText = "Cess", DataPropertyname = "Cess", Name = "Cess", ColumnType = GridColumnType.Text, ColumnAlignment = ColumnAlignment.Right, DataType = ColumnDataType.DateTime, Width = 150, ReadOnly = true };
+                    columnDetails = new GridColumnDetails { HeaderText = "Cess", DataPropertyname = "Cess", Name = "Cess", ColumnType = GridColumnType.Text, ColumnAlignment = ColumnAlignment.Right, DataType = ColumnDataType.Decimal, Width = 150, ReadOnly = true };
                     fgTotalData.AddColumnToGrid(columnDetails);
                 }
 
