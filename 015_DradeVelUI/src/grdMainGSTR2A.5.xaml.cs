@@ -138,6 +138,7 @@ namespace DradeVel.UI
                                     {
                                         sBillNo = Convert.ToString(SqlDataGrid.GetText(i, "BillNo"));
                                         sBillDate = Convert.ToString(SqlDataGrid.GetText(i, "BillDate"));
+                                        sBillDate = sBillDate.Replace('-', '/');
                                     }
 
                                     if (!String.IsNullOrWhiteSpace(sVNo))
@@ -170,19 +171,18 @@ namespace DradeVel.UI
                                             if (lstCNJsF.Count() > 0 && lstCNURjsF.Count() > 0 && lstDNjsF.Count() > 0 && lstDNURjsF.Count() > 0)
                                             {
                                                 // The indexed Where pairs the j-th B2B row with the
-                                                // j-th note row by position. Indexing beyond the end
-                                                // of the note list throws, and the outer catch turns
-                                                // that into a message and a log entry.
-                                                var CNx = lstB2BJsF.Where((x, j) => x.InvNo.Contains(lstCNJsF[j].InvNo) && x.InvDate.Contains(lstCNJsF[j].InvDate)
+                                                // j-th note row by position. B2B rows beyond the end
+                                                // of the note list are skipped.
+                                                var CNx = lstB2BJsF.Where((x, j) => j < lstCNJsF.Count && x.InvNo.Contains(lstCNJsF[j].InvNo) && x.InvDate.Contains(lstCNJsF[j].InvDate)
                                                 && x.VType == lstCNJsF[j].VType && x.GSTIN.Contains(lstCNJsF[j].GSTIN)).ToList();
 
-                                                var CNURx = lstB2BJsF.Where((x, j) => x.InvNo.Contains(lstCNURjsF[j].InvNo) && x.InvDate.Contains(lstCNURjsF[j].InvDate)
+                                                var CNURx = lstB2BJsF.Where((x, j) => j < lstCNURjsF.Count && x.InvNo.Contains(lstCNURjsF[j].InvNo) && x.InvDate.Contains(lstCNURjsF[j].InvDate)
                                                 && x.VType == lstCNURjsF[j].VType && x.GSTIN.Contains(lstCNURjsF[j].GSTIN)).ToList();
 
-                                                var DNx = lstB2BJsF.Where((x, j) => x.InvNo.Contains(lstDNjsF[j].InvNo) && x.InvDate.Contains(lstDNjsF[j].InvDate)
+                                                var DNx = lstB2BJsF.Where((x, j) => j < lstDNjsF.Count && x.InvNo.Contains(lstDNjsF[j].InvNo) && x.InvDate.Contains(lstDNjsF[j].InvDate)
                                                 && x.VType == lstDNjsF[j].VType && x.GSTIN.Contains(lstDNjsF[j].GSTIN)).ToList();
 
-                                                var DNURx = lstB2BJsF.Where((x, j) => x.InvNo.Contains(lstDNURjsF[j].InvNo) && x.InvDate.Contains(lstDNURjsF[j].InvDate)
+                                                var DNURx = lstB2BJsF.Where((x, j) => j < lstDNURjsF.Count && x.InvNo.Contains(lstDNURjsF[j].InvNo) && x.InvDate.Contains(lstDNURjsF[j].InvDate)
                                                 && x.VType == lstDNURjsF[j].VType && x.GSTIN.Contains(lstDNURjsF[j].GSTIN)).ToList();
 
                                                 // Note matches are appended after the B2B rows, so
@@ -220,16 +220,16 @@ namespace DradeVel.UI
                                             if (lstCNJsF.Count() > 0 && lstCNURjsF.Count() > 0 && lstDNjsF.Count() > 0 && lstDNURjsF.Count() > 0)
                                             {
 
-                                                var CNx = lstB2BJsF.Where((x, j) => x.InvNo.Contains(lstCNJsF[j].InvNo) && x.InvDate.Contains(lstCNJsF[j].InvDate)
+                                                var CNx = lstB2BJsF.Where((x, j) => j < lstCNJsF.Count && x.InvNo.Contains(lstCNJsF[j].InvNo) && x.InvDate.Contains(lstCNJsF[j].InvDate)
                                                 && x.VType == lstCNJsF[j].VType && x.GSTIN.Contains(lstCNJsF[j].GSTIN)).ToList();
 
-                                                var CNURx = lstB2BJsF.Where((x, j) => x.InvNo.Contains(lstCNURjsF[j].InvNo) && x.InvDate.Contains(lstCNURjsF[j].InvDate)
+                                                var CNURx = lstB2BJsF.Where((x, j) => j < lstCNURjsF.Count && x.InvNo.Contains(lstCNURjsF[j].InvNo) && x.InvDate.Contains(lstCNURjsF[j].InvDate)
                                                 && x.VType == lstCNURjsF[j].VType && x.GSTIN.Contains(lstCNURjsF[j].GSTIN)).ToList();
 
-                                                var DNx = lstB2BJsF.Where((x, j) => x.InvNo.Contains(lstDNjsF[j].InvNo) && x.InvDate.Contains(lstDNjsF[j].InvDate)
+                                                var DNx = lstB2BJsF.Where((x, j) => j < lstDNjsF.Count && x.InvNo.Contains(lstDNjsF[j].InvNo) && x.InvDate.Contains(lstDNjsF[j].InvDate)
                                                 && x.VType == lstDNjsF[j].VType && x.GSTIN.Contains(lstDNjsF[j].GSTIN)).ToList();
 
-                                                var DNURx = lstB2BJsF.Where((x, j) => x.InvNo.Contains(lstDNURjsF[j].InvNo) && x.InvDate.Contains(lstDNURjsF[j].InvDate)
+                                                var DNURx = lstB2BJsF.Where((x, j) => j < lstDNURjsF.Count && x.InvNo.Contains(lstDNURjsF[j].InvNo) && x.InvDate.Contains(lstDNURjsF[j].InvDate)
                                                 && x.VType == lstDNURjsF[j].VType && x.GSTIN.Contains(lstDNURjsF[j].GSTIN)).ToList();
 
                                                 lstB2BJsF = lstB2BJsF.Concat(CNx).Concat(CNURx).Concat(DNx).Concat(DNURx).ToList();
@@ -506,8 +506,8 @@ namespace DradeVel.UI
 
                                         // For the not-in-accounts grid SendFilesTempOld is still
                                         // empty at this point, so its GSTIN branch below never
-                                        // runs. sVendorGSTIN stays empty unless B2B rows exist for
-                                        // this supplier.
+                                        // runs. sVendorGSTIN is then taken from SendFilesTempOld
+                                        // once it is filled.
                                         if (SqlDataGrid == fgDNAAccounts)
                                         {
                                             SendFilesTemp = SendFilesNew.Where(x => x.CustomerVendor == sVendor).ToList();
@@ -525,9 +525,16 @@ namespace DradeVel.UI
                                             // sVendorGSTIN only matches rows whose GSTIN is also
                                             // empty.
                                             SendFilesTempOld = SendFilesOld.Where(x => x.CustomerVendor == sVendor || x.GSTIN == sVendorGSTIN).ToList();
+
+                                            if (string.IsNullOrEmpty(sVendorGSTIN) && SendFilesTempOld.Count > 0)
+                                            {
+                                                sVendorGSTIN = SendFilesTempOld[0].GSTIN;
+                                            }
                                         }
                                         else if (SqlDataGrid == fgMismatchedData)
                                         {
+                                            SendFilesTemp = SendFilesNew.Where(x => x.CustomerVendor == sVendor).ToList();
+
                                             // sVendorGSTIN is still empty when this filter runs,
                                             // so rows match by name unless their GSTIN is empty.
                                             // The GSTIN is only taken from the result afterwards.

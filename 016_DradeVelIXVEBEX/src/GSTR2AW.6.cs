@@ -113,13 +113,12 @@ namespace DradeVel.IXVEBEX
                                     if (listCNJs1.Count() > 0 && listCNURJs1.Count() > 0 && listDNJs1.Count() > 0 && listDNURJs1.Count() > 0)
                                     {
                                         // The indexed Where pairs the j-th invoice with the j-th
-                                        // note and matches by substring. If there are more
-                                        // invoices than notes, it throws
-                                        // ArgumentOutOfRangeException, which is caught below.
-                                        List<B2BIMPRCMInvoices> CNB2BJs = listB2B.Where((x, j) => x.InvNo.Contains(listCNJs1[j].InvNo) && x.InvDate.Contains(listCNJs1[j].InvDate) && x.VType == listCNJs1[j].VType && x.GSTIN.Contains(listCNJs1[j].GSTIN)).ToList();
-                                        List<B2BIMPRCMInvoices> CNURB2BJs = listB2B.Where((x, j) => x.InvNo.Contains(listCNURJs1[j].InvNo) && x.InvDate.Contains(listCNURJs1[j].InvDate) && x.VType == listCNURJs1[j].VType && x.GSTIN.Contains(listCNURJs1[j].GSTIN)).ToList();
-                                        List<B2BIMPRCMInvoices> DNB2BJs = listB2B.Where((x, j) => x.InvNo.Contains(listDNJs1[j].InvNo) && x.InvDate.Contains(listDNJs1[j].InvDate) && x.VType == listDNJs1[j].VType && x.GSTIN.Contains(listDNJs1[j].GSTIN)).ToList();
-                                        List<B2BIMPRCMInvoices> DNURB2BJs = listB2B.Where((x, j) => x.InvNo.Contains(listDNURJs1[j].InvNo) && x.InvDate.Contains(listDNURJs1[j].InvDate) && x.VType == listDNURJs1[j].VType && x.GSTIN.Contains(listDNURJs1[j].GSTIN)).ToList();
+                                        // note and matches by substring. Invoices beyond the end
+                                        // of the note list are skipped.
+                                        List<B2BIMPRCMInvoices> CNB2BJs = listB2B.Where((x, j) => j < listCNJs1.Count && x.InvNo.Contains(listCNJs1[j].InvNo) && x.InvDate.Contains(listCNJs1[j].InvDate) && x.VType == listCNJs1[j].VType && x.GSTIN.Contains(listCNJs1[j].GSTIN)).ToList();
+                                        List<B2BIMPRCMInvoices> CNURB2BJs = listB2B.Where((x, j) => j < listCNURJs1.Count && x.InvNo.Contains(listCNURJs1[j].InvNo) && x.InvDate.Contains(listCNURJs1[j].InvDate) && x.VType == listCNURJs1[j].VType && x.GSTIN.Contains(listCNURJs1[j].GSTIN)).ToList();
+                                        List<B2BIMPRCMInvoices> DNB2BJs = listB2B.Where((x, j) => j < listDNJs1.Count && x.InvNo.Contains(listDNJs1[j].InvNo) && x.InvDate.Contains(listDNJs1[j].InvDate) && x.VType == listDNJs1[j].VType && x.GSTIN.Contains(listDNJs1[j].GSTIN)).ToList();
+                                        List<B2BIMPRCMInvoices> DNURB2BJs = listB2B.Where((x, j) => j < listDNURJs1.Count && x.InvNo.Contains(listDNURJs1[j].InvNo) && x.InvDate.Contains(listDNURJs1[j].InvDate) && x.VType == listDNURJs1[j].VType && x.GSTIN.Contains(listDNURJs1[j].GSTIN)).ToList();
                                         // Matching invoices are appended to the base list, so an
                                         // invoice can appear more than once in the report.
                                         listB2B = listB2B.Concat(CNB2BJs).Concat(CNURB2BJs).Concat(DNB2BJs).Concat(DNURB2BJs).ToList();
@@ -145,10 +144,10 @@ namespace DradeVel.IXVEBEX
                                     listDNURJs1 = lstDNURJs.Where(x => x.InvNo == sVNo && x.InvDate == sVDate && x.VType == VoucherType && x.GSTIN == sGSTN).ToList();
                                     if (listCNJs1.Count() > 0 && listCNURJs1.Count() > 0 && listDNJs1.Count() > 0 && listDNURJs1.Count() > 0)
                                     {
-                                        List<B2BIMPRCMInvoices> CNB2BJs = listB2B.Where((x, j) => x.InvNo.Contains(listCNJs1[j].InvNo) && x.InvDate.Contains(listCNJs1[j].InvDate) && x.VType == listCNJs1[j].VType && x.GSTIN.Contains(listCNJs1[j].GSTIN)).ToList();
-                                        List<B2BIMPRCMInvoices> CNURB2BJs = listB2B.Where((x, j) => x.InvNo.Contains(listCNURJs1[j].InvNo) && x.InvDate.Contains(listCNURJs1[j].InvDate) && x.VType == listCNURJs1[j].VType && x.GSTIN.Contains(listCNURJs1[j].GSTIN)).ToList();
-                                        List<B2BIMPRCMInvoices> DNB2BJs = listB2B.Where((x, j) => x.InvNo.Contains(listDNJs1[j].InvNo) && x.InvDate.Contains(listDNJs1[j].InvDate) && x.VType == listDNJs1[j].VType && x.GSTIN.Contains(listDNJs1[j].GSTIN)).ToList();
-                                        List<B2BIMPRCMInvoices> DNURB2BJs = listB2B.Where((x, j) => x.InvNo.Contains(listDNURJs1[j].InvNo) && x.InvDate.Contains(listDNURJs1[j].InvDate) && x.VType == listDNURJs1[j].VType && x.GSTIN.Contains(listDNURJs1[j].GSTIN)).ToList();
+                                        List<B2BIMPRCMInvoices> CNB2BJs = listB2B.Where((x, j) => j < listCNJs1.Count && x.InvNo.Contains(listCNJs1[j].InvNo) && x.InvDate.Contains(listCNJs1[j].InvDate) && x.VType == listCNJs1[j].VType && x.GSTIN.Contains(listCNJs1[j].GSTIN)).ToList();
+                                        List<B2BIMPRCMInvoices> CNURB2BJs = listB2B.Where((x, j) => j < listCNURJs1.Count && x.InvNo.Contains(listCNURJs1[j].InvNo) && x.InvDate.Contains(listCNURJs1[j].InvDate) && x.VType == listCNURJs1[j].VType && x.GSTIN.Contains(listCNURJs1[j].GSTIN)).ToList();
+                                        List<B2BIMPRCMInvoices> DNB2BJs = listB2B.Where((x, j) => j < listDNJs1.Count && x.InvNo.Contains(listDNJs1[j].InvNo) && x.InvDate.Contains(listDNJs1[j].InvDate) && x.VType == listDNJs1[j].VType && x.GSTIN.Contains(listDNJs1[j].GSTIN)).ToList();
+                                        List<B2BIMPRCMInvoices> DNURB2BJs = listB2B.Where((x, j) => j < listDNURJs1.Count && x.InvNo.Contains(listDNURJs1[j].InvNo) && x.InvDate.Contains(listDNURJs1[j].InvDate) && x.VType == listDNURJs1[j].VType && x.GSTIN.Contains(listDNURJs1[j].GSTIN)).ToList();
                                         listB2B = listB2B.Concat(CNB2BJs).Concat(CNURB2BJs).Concat(DNB2BJs).Concat(DNURB2BJs).ToList();
                                     }
                                     // The return-side rows in lstDVGST are also normalised in
