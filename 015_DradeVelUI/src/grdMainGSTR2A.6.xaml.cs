@@ -42,11 +42,10 @@ namespace DradeVel.UI
                 {
                     if (objPDFCreation.GeneratePDF(sPath, FileName, lstFocus, lstGST, sTitle, CustomerVendor,CompanyName,bDetailedView, ref sError))
                     {
-                        // The mail attachment path is rebuilt from this fixed root rather than the
-                        // sPath passed to GeneratePDF, so the PDF must end up under it for the
-                        // attachment to be found.
-                        sPath = "C:\\";
-                        bool bResult = this.objBLG2.SendingEmail(sPath + "\\" + FileName, CustomerVendoremail, CompanyName, sTitle, ref sError);
+                        // The mail attachment path is built from the same sPath passed to
+                        // GeneratePDF, so it points at the generated PDF.
+                        string sAttachmentPath = System.IO.Path.Combine(sPath, FileName);
+                        bool bResult = this.objBLG2.SendingEmail(sAttachmentPath, CustomerVendoremail, CompanyName, sTitle, ref sError);
                         if (bResult)
                         {
                             iResult = 1;
