@@ -110,7 +110,7 @@ namespace DradeVel.UI {
                                     if (dt.Columns[j].ColumnName.ToLower().Contains("date")) {
                                         if (!string.IsNullOrWhiteSpace(Convert.ToString(dt.Rows[i][j]))) {
                                             string dtval = Convert.ToString(dt.Rows[i][j]).Replace('-', '/');
-                                            temp[i, j] = FromExcelSerialDate(DateTime.ParseExact(dtval, "dd/MM/yyyy", null).ToOADate());
+                                            temp[i, j] = FromExcelSerialDate(DateTime.ParseExact(dtval, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToOADate());
                                         } else
                                             temp[i, j] = (dt.Rows[i][j]);
                                     } else
