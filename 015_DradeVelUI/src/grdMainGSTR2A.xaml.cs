@@ -19,7 +19,7 @@ namespace DradeVel.UI
 {
     public partial class grdMainGSTR2A : Grid
     {
-        void fgDetailedViewData_Click(Object sender, FGrid.ClickEventArgs e)
+        async void fgDetailedViewData_Click(Object sender, FGrid.ClickEventArgs e)
         {
             FGrid fg = sender as FGrid;
             try
@@ -49,6 +49,7 @@ namespace DradeVel.UI
                         if (iVoucherType > 0 && iHeaderId > 0)
                         {
                             wndVoucherPopup wnd = new wndVoucherPopup();
+                            await wnd.LoadDocAsync(iVoucherType, iHeaderId);
                             return;
                         }
                         else
