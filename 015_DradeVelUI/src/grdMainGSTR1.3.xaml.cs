@@ -83,7 +83,7 @@ namespace DradeVel.UI
                             {
                                 sc++;
                                 string colName = fgv.Columns[i].Name;
-                                ws.Cells[5, sc].Interior.Color = System.Drawing.ColorTranslator.FromHtml("#9999ff");
+                                ws.Cells[5, sc].Interior.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.ColorTranslator.FromHtml("#9999ff"));
                                 ws.Cells[5, sc].Font.Size = 12;
                                 ws.Cells[5, sc].BorderAround(Microsoft.Office.Interop.Excel.XlLineStyle.xlContinuous,
                                 Microsoft.Office.Interop.Excel.XlBorderWeight.xlThin, 

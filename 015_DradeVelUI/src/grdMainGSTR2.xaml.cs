@@ -679,7 +679,7 @@ namespace DradeVel.UI
                         // Excel cells are 1-based while grid columns are 0-based. j runs from 1
                         // and colIndex from 0, so column j of the sheet takes grid column j-1.
                         oRange = oSheet.Cells[5, j];
-                        oRange.Interior.Color = System.Drawing.ColorTranslator.FromHtml("#9999ff");
+                        oRange.Interior.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.ColorTranslator.FromHtml("#9999ff"));
                         oRange.Font.Size = 12;
                         oRange.BorderAround(Microsoft.Office.Interop.Excel.XlLineStyle.xlContinuous, Microsoft.Office.Interop.Excel.XlBorderWeight.xlThin, Microsoft.Office.Interop.Excel.XlColorIndex.xlColorIndexAutomatic, Microsoft.Office.Interop.Excel.XlColorIndex.xlColorIndexAutomatic);
                         oSheet.Cells[5, j] = FGridView.Columns[colIndex].HeaderText;

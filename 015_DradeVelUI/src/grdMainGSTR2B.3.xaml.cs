@@ -140,7 +140,7 @@ namespace DradeVel.UI
                     {
                         String sColName = dtIncluded.Columns[iCnt - 1].ColumnName;
                         EXLRANGE = (Excel.Range)xlWorkSheet.Cells[4, iCnt];
-                        EXLRANGE.Interior.Color = ColorTranslator.FromHtml("#9999ff");
+                        EXLRANGE.Interior.Color = ColorTranslator.ToOle(ColorTranslator.FromHtml("#9999ff"));
                         EXLRANGE.Font.Size = 12;
                         EXLRANGE.BorderAround(Excel.XlLineStyle.xlContinuous, Excel.XlBorderWeight.xlThin,
                             Excel.XlColorIndex.xlColorIndexAutomatic, Excel.XlColorIndex.xlColorIndexAutomatic);
@@ -262,7 +262,7 @@ namespace DradeVel.UI
                     {
                         String sColName = dtExcluded.Columns[iCnt - 1].ColumnName;
                         EXLRANGE = (Excel.Range)xlWorkSheet.Cells[4, iCnt];
-                        EXLRANGE.Interior.Color = ColorTranslator.FromHtml("#9999ff");
+                        EXLRANGE.Interior.Color = ColorTranslator.ToOle(ColorTranslator.FromHtml("#9999ff"));
                         EXLRANGE.Font.Size = 12;
                         EXLRANGE.BorderAround(Excel.XlLineStyle.xlContinuous, Excel.XlBorderWeight.xlThin,
                             Excel.XlColorIndex.xlColorIndexAutomatic, Excel.XlColorIndex.xlColorIndexAutomatic);

@@ -135,7 +135,7 @@ namespace DradeVel.UI
                     string Colname = dt.Columns[i - 1].ColumnName;
                     Excel.Range ColVal;
                     ColVal = xlWorkSheet.Cells[5, i];
-                    ColVal.Interior.Color = System.Drawing.ColorTranslator.FromHtml("#9999ff");
+                    ColVal.Interior.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.ColorTranslator.FromHtml("#9999ff"));
                     ColVal.Font.Size = 12;
                     ColVal.BorderAround(Excel.XlLineStyle.xlContinuous, Excel.XlBorderWeight.xlThin, Excel.XlColorIndex.xlColorIndexAutomatic, Excel.XlColorIndex.xlColorIndexAutomatic);
                     ColVal.Value2 = Colname;

@@ -1384,7 +1384,7 @@ namespace DradeVel.UI
                 {
                     string ColumnName = dt.Columns[i - 1].ColumnName;
                     crg = ExcelWorkSheet.Cells[5, i];
-                    crg.Interior.Color = System.Drawing.ColorTranslator.FromHtml("#9999ff");
+                    crg.Interior.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.ColorTranslator.FromHtml("#9999ff"));
                     crg.Font.Size = 12;
                     crg.BorderAround(Excel.XlLineStyle.xlContinuous, Excel.XlBorderWeight.xlThin, Excel.XlColorIndex.xlColorIndexAutomatic, Excel.XlColorIndex.xlColorIndexAutomatic);
                     crg.Value2 = ColumnName;
