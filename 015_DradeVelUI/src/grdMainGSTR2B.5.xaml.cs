@@ -158,6 +158,7 @@ namespace DradeVel.UI
                 // column used by UpdateStatusInGrid for this grid, or rows are read from the wrong
                 // cell.
                 List<IDNameTag> lsData = GetGridDataForFilingDateUpdation(DGV, 19);
+                bool bSaved = false;
                 if (lsData != null)
                 {
                     if (lsData.Count > 0)
@@ -204,15 +205,16 @@ namespace DradeVel.UI
                                     // tCore_HeaderData5_3.
                                     string sTableName = "tCore_HeaderData" + lstTemp[i].ToString() + "_" + GetiYearID.iYearID.ToString();
                                     objBLReturnsFiling.UpdateGSTR2BFilingDate(iCompId, sTableName, lstdata, ref sUpdatedCount);
+                                    bSaved = true;
                                 }
                             }
                         }
                     }
                 }
-                // This message is shown whenever no exception was thrown, including when nothing
-                // was checked or no lookup rows came back.
-                FMessageBox.Show("Data saved successfully.", "BeldaVik", MessageBoxButton.OK, MessageBoxImage.Information);
-                return true;
+                // This message is shown only when at least one update call was made.
+                if (bSaved)
+                    FMessageBox.Show("Data saved successfully.", "BeldaVik", MessageBoxButton.OK, MessageBoxImage.Information);
+                return lsData != null;
             }
             catch (Exception ex)
             {
