@@ -488,9 +488,14 @@ namespace DradeVel.UI
 
             foreach (var item in fgGrid.Items)
             {
-                // GetCellContent only returns a cell for rows that are currently realised. With
-                // row virtualisation, rows that are scrolled out of view are skipped and keep
-                // their previous check state.
+                // The bound bSelect value is set on every item so rows scrolled out of view pick
+                // up the new state when realised. GetCellContent only returns a cell for rows
+                // that are currently realised.
+                var selectProperty = item?.GetType().GetProperty("bSelect");
+                if (selectProperty != null && selectProperty.CanWrite)
+                {
+                    selectProperty.SetValue(item, headerChekbox.IsChecked == true);
+                }
                 var checkBoxCell = checkBoxColumn.GetCellContent(item) as CheckBox;
                 if (checkBoxCell == null) continue;
 
