@@ -253,9 +253,9 @@ namespace DradeVel.BL
                     // H is read back from the Te and G rows by their Reference strings, so
                     // renaming those references on the rows above leaves H at zero without any
                     // error.
-                    double localTetota = ITCReversed.Where(x => x.Reference == "Te=E/F*Tr").Sum(x => x.IGST) * ITCReversed.Where(x => x.Reference == "G(24%)").Sum(x => x.IGST) / 12;
-                    double localTotalSGST2 = ITCReversed.Where(x => x.Reference == "Te=E/F*Tr").Sum(x => x.CGST) * ITCReversed.Where(x => x.Reference == "G(24%)").Sum(x => x.CGST) / 12;
-                    double localTotalSGST3 = ITCReversed.Where(x => x.Reference == "Te=E/F*Tr").Sum(x => x.SGST) * ITCReversed.Where(x => x.Reference == "G(24%)").Sum(x => x.SGST) / 12;
+                    double localTetota = ITCReversed.Where(x => x.Reference == "Te=E/F*Tr").Sum(x => x.IGST) + ITCReversed.Where(x => x.Reference == "G(24%)").Sum(x => x.IGST) / 12;
+                    double localTotalSGST2 = ITCReversed.Where(x => x.Reference == "Te=E/F*Tr").Sum(x => x.CGST) + ITCReversed.Where(x => x.Reference == "G(24%)").Sum(x => x.CGST) / 12;
+                    double localTotalSGST3 = ITCReversed.Where(x => x.Reference == "Te=E/F*Tr").Sum(x => x.SGST) + ITCReversed.Where(x => x.Reference == "G(24%)").Sum(x => x.SGST) / 12;
                     ITCReversed.Add(new GST3BITC() { Particulars = "Total credit which has to be reversed", Reference = "H=Te*G/12", TaxableValue = 0, IGST = localTetota, CGST = localTotalSGST2, SGST = localTotalSGST3, iType = 1 });
                 }
                 else

@@ -619,11 +619,11 @@ namespace DradeVel.UI
                 if (lstGSTR3BTableITCReversed_Capital.Count > 0)
                 {
                     double i_I = lstGSTR3BTableITCReversed_Capital.Where(x => x.Reference == "Te=E/F*Tr").Sum(x => x.IGST)
-                        * lstGSTR3BTableITCReversed_Capital.Where(x => x.Reference == "G(24%)").Sum(x => x.IGST) / 12;
+                        + lstGSTR3BTableITCReversed_Capital.Where(x => x.Reference == "G(24%)").Sum(x => x.IGST) / 12;
                     double i_C = lstGSTR3BTableITCReversed_Capital.Where(x => x.Reference == "Te=E/F*Tr").Sum(x => x.CGST)
-                        * lstGSTR3BTableITCReversed_Capital.Where(x => x.Reference == "G(24%)").Sum(x => x.CGST) / 12;
+                        + lstGSTR3BTableITCReversed_Capital.Where(x => x.Reference == "G(24%)").Sum(x => x.CGST) / 12;
                     double i_S = lstGSTR3BTableITCReversed_Capital.Where(x => x.Reference == "Te=E/F*Tr").Sum(x => x.SGST)
-                        * lstGSTR3BTableITCReversed_Capital.Where(x => x.Reference == "G(24%)").Sum(x => x.SGST) / 12;
+                        + lstGSTR3BTableITCReversed_Capital.Where(x => x.Reference == "G(24%)").Sum(x => x.SGST) / 12;
 
                     lstGSTR3BTableITCReversed_Capital.Add(new GST3BITC { Particulars = "Total credit which has to be reversed", Reference = "H=Te*G/12", TaxableValue = 0, IGST = i_I, CGST = i_C, SGST = i_S, iType = 1 });
                 }

@@ -1067,13 +1067,13 @@ namespace DradeVel.IXVEBEX
                 }
                 if (lstITCReversedCapitalGoods.Count > 0)
                 {
-                    // H multiplies the Te row by the G row and divides by 12, as its Reference
-                    // text states. With Te = 200 and G = 48 this gives 200 * 48 / 12 = 800.
-                    double dITCReversedIGST = lstITCReversedCapitalGoods.Where(x => x.Reference == "Te=E/F*Tr").Sum(x => x.IGST) *
+                    // H adds a twelfth of the G row (a month's interest) to the Te row. With
+                    // Te = 200 and G = 48 this gives 200 + 48 / 12 = 204.
+                    double dITCReversedIGST = lstITCReversedCapitalGoods.Where(x => x.Reference == "Te=E/F*Tr").Sum(x => x.IGST) +
                         lstITCReversedCapitalGoods.Where(x => x.Reference == "G(24%)").Sum(x => x.IGST) / 12;
-                    double dITCReversedCGST = lstITCReversedCapitalGoods.Where(x => x.Reference == "Te=E/F*Tr").Sum(x => x.CGST) *
+                    double dITCReversedCGST = lstITCReversedCapitalGoods.Where(x => x.Reference == "Te=E/F*Tr").Sum(x => x.CGST) +
                         lstITCReversedCapitalGoods.Where(x => x.Reference == "G(24%)").Sum(x => x.CGST) / 12;
-                    double dITCReversedSGST = lstITCReversedCapitalGoods.Where(x => x.Reference == "Te=E/F*Tr").Sum(x => x.SGST) *
+                    double dITCReversedSGST = lstITCReversedCapitalGoods.Where(x => x.Reference == "Te=E/F*Tr").Sum(x => x.SGST) +
                         lstITCReversedCapitalGoods.Where(x => x.Reference == "G(24%)").Sum(x => x.SGST) / 12;
 
                     lstITCReversedCapitalGoods.Add(new GST3BITC
