@@ -76,8 +76,8 @@ namespace DradeVel.UI
                                     {
                                         // Each edit works on a clone of every row, and each value
                                         // is written to both the clone and _lstPTII4. The grid is
-                                        // then rebound to the clone, while _lstPTII4 keeps the
-                                        // same numbers for the next edit to clone from.
+                                        // then rebound to _lstPTII4, so later edits to any row
+                                        // reach the list the next edit clones from.
                                         List<DGVGSTR9> tmpPTII4 = new List<DGVGSTR9>();
                                         foreach (DGVGSTR9 model in _lstPTII4)
                                         {
@@ -114,28 +114,28 @@ namespace DradeVel.UI
                                                 decimal FLEK = 0.0M;
                                                 decimal FLEL = 0.0M;
                                                 // Stored values were written with the invariant
-                                                // "F02" format but are parsed here with the current
+                                                // "F02" format and are parsed here with the invariant
                                                 // culture. A cell that is empty or fails to parse
                                                 // counts as 0. TryParse overwrites res, but the
                                                 // entered value has already been stored by this
                                                 // point.
                                                 var tmpVal = tmpPTII4.Where(x => x.SNO == "I").ToList()[0].TaxableValue;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     FLEI = res;
                                                 }
                                                 tmpVal = tmpPTII4.Where(x => x.SNO == "J").ToList()[0].TaxableValue;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     FLEJ = res;
                                                 }
                                                 tmpVal = tmpPTII4.Where(x => x.SNO == "K").ToList()[0].TaxableValue;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     FLEK = res;
                                                 }
                                                 tmpVal = tmpPTII4.Where(x => x.SNO == "L").ToList()[0].TaxableValue;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     FLEL = res;
                                                 }
@@ -147,7 +147,7 @@ namespace DradeVel.UI
                                                 _lstPTII4.Where(x => x.SNO == "M").ToList()[0].TaxableValue = tot.ToString("F02", CultureInfo.InvariantCulture);
                                                 decimal HLE = 0.0M;
                                                 tmpVal = tmpPTII4.Where(x => x.SNO == "H").ToList()[0].TaxableValue;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     HLE = res;
                                                 }
@@ -181,22 +181,22 @@ namespace DradeVel.UI
                                                 decimal FLEK = 0.0M;
                                                 decimal FLEL = 0.0M;
                                                 var tmpVal = tmpPTII4.Where(x => x.SNO == "I").ToList()[0].CGST;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     FLEI = res;
                                                 }
                                                 tmpVal = tmpPTII4.Where(x => x.SNO == "J").ToList()[0].CGST;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     FLEJ = res;
                                                 }
                                                 tmpVal = tmpPTII4.Where(x => x.SNO == "K").ToList()[0].CGST;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     FLEK = res;
                                                 }
                                                 tmpVal = tmpPTII4.Where(x => x.SNO == "L").ToList()[0].CGST;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     FLEL = res;
                                                 }
@@ -205,7 +205,7 @@ namespace DradeVel.UI
                                                 _lstPTII4.Where(x => x.SNO == "M").ToList()[0].CGST = tot.ToString("F02", CultureInfo.InvariantCulture);
                                                 decimal HLE = 0.0M;
                                                 tmpVal = tmpPTII4.Where(x => x.SNO == "H").ToList()[0].CGST;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     HLE = res;
                                                 }
@@ -243,22 +243,22 @@ namespace DradeVel.UI
                                                 decimal FLEK = 0.0M;
                                                 decimal FLEL = 0.0M;
                                                 var tmpVal = tmpPTII4.Where(x => x.SNO == "I").ToList()[0].SGST;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     FLEI = res;
                                                 }
                                                 tmpVal = tmpPTII4.Where(x => x.SNO == "J").ToList()[0].SGST;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     FLEJ = res;
                                                 }
                                                 tmpVal = tmpPTII4.Where(x => x.SNO == "K").ToList()[0].SGST;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     FLEK = res;
                                                 }
                                                 tmpVal = tmpPTII4.Where(x => x.SNO == "L").ToList()[0].SGST;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     FLEL = res;
                                                 }
@@ -267,7 +267,7 @@ namespace DradeVel.UI
                                                 _lstPTII4.Where(x => x.SNO == "M").ToList()[0].SGST = tot.ToString("F02", CultureInfo.InvariantCulture);
                                                 decimal HLE = 0.0M;
                                                 tmpVal = tmpPTII4.Where(x => x.SNO == "H").ToList()[0].SGST;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     HLE = res;
                                                 }
@@ -301,22 +301,22 @@ namespace DradeVel.UI
                                                 decimal FLEK = 0.0M;
                                                 decimal FLEL = 0.0M;
                                                 var tmpVal = tmpPTII4.Where(x => x.SNO == "I").ToList()[0].IGST;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     FLEI = res;
                                                 }
                                                 tmpVal = tmpPTII4.Where(x => x.SNO == "J").ToList()[0].IGST;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     FLEJ = res;
                                                 }
                                                 tmpVal = tmpPTII4.Where(x => x.SNO == "K").ToList()[0].IGST;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     FLEK = res;
                                                 }
                                                 tmpVal = tmpPTII4.Where(x => x.SNO == "L").ToList()[0].IGST;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     FLEL = res;
                                                 }
@@ -325,7 +325,7 @@ namespace DradeVel.UI
                                                 _lstPTII4.Where(x => x.SNO == "M").ToList()[0].IGST = tot.ToString("F02", CultureInfo.InvariantCulture);
                                                 decimal HLE = 0.0M;
                                                 tmpVal = tmpPTII4.Where(x => x.SNO == "H").ToList()[0].IGST;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     HLE = res;
                                                 }
@@ -357,22 +357,22 @@ namespace DradeVel.UI
                                                 decimal FLEK = 0.0M;
                                                 decimal FLEL = 0.0M;
                                                 var tmpVal = tmpPTII4.Where(x => x.SNO == "I").ToList()[0].Cess;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     FLEI = res;
                                                 }
                                                 tmpVal = tmpPTII4.Where(x => x.SNO == "J").ToList()[0].Cess;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     FLEJ = res;
                                                 }
                                                 tmpVal = tmpPTII4.Where(x => x.SNO == "K").ToList()[0].Cess;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     FLEK = res;
                                                 }
                                                 tmpVal = tmpPTII4.Where(x => x.SNO == "L").ToList()[0].Cess;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     FLEL = res;
                                                 }
@@ -381,7 +381,7 @@ namespace DradeVel.UI
                                                 _lstPTII4.Where(x => x.SNO == "M").ToList()[0].Cess = tot.ToString("F02", CultureInfo.InvariantCulture);
                                                 decimal HLE = 0.0M;
                                                 tmpVal = tmpPTII4.Where(x => x.SNO == "H").ToList()[0].Cess;
-                                                if (decimal.TryParse(tmpVal, out res))
+                                                if (decimal.TryParse(tmpVal, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
                                                 {
                                                     HLE = res;
                                                 }
@@ -394,11 +394,11 @@ namespace DradeVel.UI
                                                 dgPTIV9.ItemsSource = _lstPTIV9;
                                             }
                                         }
-                                        // The grid is rebound to the clone for every column
+                                        // The grid is rebound to _lstPTII4 for every column
                                         // handled above. This makes it show the recomputed M and N
                                         // rows along with the formatted entry.
                                         dgPTII4.ItemsSource = null;
-                                        dgPTII4.ItemsSource = tmpPTII4;
+                                        dgPTII4.ItemsSource = _lstPTII4;
                                     }
                                     else
                                     {

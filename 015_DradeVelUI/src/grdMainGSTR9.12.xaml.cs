@@ -118,7 +118,7 @@ namespace DradeVel.UI
                                                 // A cell that is empty or not a number leaves its
                                                 // value at zero, so one bad cell never blocks the
                                                 // recomputation.
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     h = l;
                                                 }
@@ -127,7 +127,7 @@ namespace DradeVel.UI
 
                                                 text = temp.Where(x => x.SNO == "I").ToList()[0].TaxableValue;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     i = l;
                                                 }
@@ -139,7 +139,7 @@ namespace DradeVel.UI
                                                 // figure, not the previous one, enters L.
                                                 text = temp.Where(x => x.SNO == "J").ToList()[0].TaxableValue;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     j = l;
                                                 }
@@ -148,7 +148,7 @@ namespace DradeVel.UI
 
                                                 text = temp.Where(x => x.SNO == "K").ToList()[0].TaxableValue;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     k = l;
                                                 }
@@ -172,7 +172,7 @@ namespace DradeVel.UI
 
                                                 text = temp.Where(x => x.SNO == "G").ToList()[0].TaxableValue;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     g = l;
                                                 }
@@ -196,7 +196,7 @@ namespace DradeVel.UI
                                                 // same way.
                                                 text = _lstPTII4.Where(x => x.SNO == "G").ToList()[0].TaxableValue;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     NMinP = l;
                                                 }
@@ -205,7 +205,7 @@ namespace DradeVel.UI
 
                                                 text = _lstPTII4.Where(x => x.SNO == "N").ToList()[0].TaxableValue;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     chk = l;
                                                 }
@@ -241,7 +241,7 @@ namespace DradeVel.UI
 
                                                 String text = temp.Where(x => x.SNO == "H").ToList()[0].CGST;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     h = l;
                                                 }
@@ -250,7 +250,7 @@ namespace DradeVel.UI
 
                                                 text = temp.Where(x => x.SNO == "I").ToList()[0].CGST;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     i = l;
                                                 }
@@ -259,7 +259,7 @@ namespace DradeVel.UI
 
                                                 text = temp.Where(x => x.SNO == "J").ToList()[0].CGST;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     j = l;
                                                 }
@@ -268,7 +268,7 @@ namespace DradeVel.UI
 
                                                 text = temp.Where(x => x.SNO == "K").ToList()[0].CGST;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     k = l;
                                                 }
@@ -284,7 +284,7 @@ namespace DradeVel.UI
 
                                                 text = temp.Where(x => x.SNO == "G").ToList()[0].CGST;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     g = l;
                                                 }
@@ -301,7 +301,7 @@ namespace DradeVel.UI
 
                                                 text = _lstPTII4.Where(x => x.SNO == "G").ToList()[0].CGST;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     NMinP = l;
                                                 }
@@ -310,7 +310,7 @@ namespace DradeVel.UI
 
                                                 text = _lstPTII4.Where(x => x.SNO == "N").ToList()[0].CGST;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     chk = l;
                                                 }
@@ -342,7 +342,7 @@ namespace DradeVel.UI
 
                                                 String text = temp.Where(x => x.SNO == "H").ToList()[0].SGST;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     h = l;
                                                 }
@@ -351,7 +351,7 @@ namespace DradeVel.UI
 
                                                 text = temp.Where(x => x.SNO == "I").ToList()[0].SGST;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     i = l;
                                                 }
@@ -360,7 +360,7 @@ namespace DradeVel.UI
 
                                                 text = temp.Where(x => x.SNO == "J").ToList()[0].SGST;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     j = l;
                                                 }
@@ -369,7 +369,7 @@ namespace DradeVel.UI
 
                                                 text = temp.Where(x => x.SNO == "K").ToList()[0].SGST;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     k = l;
                                                 }
@@ -385,7 +385,7 @@ namespace DradeVel.UI
 
                                                 text = temp.Where(x => x.SNO == "G").ToList()[0].SGST;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     g = l;
                                                 }
@@ -402,7 +402,7 @@ namespace DradeVel.UI
 
                                                 text = _lstPTII4.Where(x => x.SNO == "G").ToList()[0].SGST;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     NMinP = l;
                                                 }
@@ -411,7 +411,7 @@ namespace DradeVel.UI
 
                                                 text = _lstPTII4.Where(x => x.SNO == "N").ToList()[0].SGST;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     chk = l;
                                                 }
@@ -443,7 +443,7 @@ namespace DradeVel.UI
 
                                                 String text = temp.Where(x => x.SNO == "H").ToList()[0].IGST;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     h = l;
                                                 }
@@ -452,7 +452,7 @@ namespace DradeVel.UI
 
                                                 text = temp.Where(x => x.SNO == "I").ToList()[0].IGST;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     i = l;
                                                 }
@@ -461,7 +461,7 @@ namespace DradeVel.UI
 
                                                 text = temp.Where(x => x.SNO == "J").ToList()[0].IGST;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     j = l;
                                                 }
@@ -470,7 +470,7 @@ namespace DradeVel.UI
 
                                                 text = temp.Where(x => x.SNO == "K").ToList()[0].IGST;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     k = l;
                                                 }
@@ -486,7 +486,7 @@ namespace DradeVel.UI
 
                                                 text = temp.Where(x => x.SNO == "G").ToList()[0].IGST;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     g = l;
                                                 }
@@ -503,7 +503,7 @@ namespace DradeVel.UI
 
                                                 text = _lstPTII4.Where(x => x.SNO == "G").ToList()[0].IGST;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     NMinP = l;
                                                 }
@@ -512,7 +512,7 @@ namespace DradeVel.UI
 
                                                 text = _lstPTII4.Where(x => x.SNO == "N").ToList()[0].IGST;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     chk = l;
                                                 }
@@ -544,7 +544,7 @@ namespace DradeVel.UI
 
                                                 String text = temp.Where(x => x.SNO == "H").ToList()[0].Cess;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     h = l;
                                                 }
@@ -553,7 +553,7 @@ namespace DradeVel.UI
 
                                                 text = temp.Where(x => x.SNO == "I").ToList()[0].Cess;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     i = l;
                                                 }
@@ -562,7 +562,7 @@ namespace DradeVel.UI
 
                                                 text = temp.Where(x => x.SNO == "J").ToList()[0].Cess;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     j = l;
                                                 }
@@ -571,7 +571,7 @@ namespace DradeVel.UI
 
                                                 text = temp.Where(x => x.SNO == "K").ToList()[0].Cess;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     k = l;
                                                 }
@@ -587,7 +587,7 @@ namespace DradeVel.UI
 
                                                 text = temp.Where(x => x.SNO == "G").ToList()[0].Cess;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     g = l;
                                                 }
@@ -604,7 +604,7 @@ namespace DradeVel.UI
 
                                                 text = _lstPTII4.Where(x => x.SNO == "G").ToList()[0].Cess;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     NMinP = l;
                                                 }
@@ -613,7 +613,7 @@ namespace DradeVel.UI
 
                                                 text = _lstPTII4.Where(x => x.SNO == "N").ToList()[0].Cess;
 
-                                                if (decimal.TryParse(text, out l))
+                                                if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out l))
                                                 {
                                                     chk = l;
                                                 }

@@ -97,10 +97,9 @@ namespace DradeVel.UI
                                     {
                                         List<DGVGSTR9> lstLocal;
                                         lstLocal = new List<DGVGSTR9>();
-                                        // The rows are cloned into a new list so that a new object
-                                        // can be given to ItemsSource. Each value is written to
-                                        // both lstLocal and _lstPTIII6 so the stored list and the
-                                        // displayed copy hold the same numbers.
+                                        // The rows are cloned into a new list for the totals below.
+                                        // Each value is written to both lstLocal and _lstPTIII6 so
+                                        // the stored list and the working copy hold the same numbers.
                                         foreach (DGVGSTR9 obj in _lstPTIII6)
                                         {
                                             lstLocal.Add(obj.Clone());
@@ -323,10 +322,10 @@ namespace DradeVel.UI
                                         }
                                         // ItemsSource is cleared before the new list is assigned,
                                         // so the grid rebinds and shows the recalculated totals.
-                                        // After this the grid shows lstLocal, while the next edit
-                                        // clones from _lstPTIII6 again.
+                                        // After this the grid shows _lstPTIII6 itself, so later
+                                        // edits reach the list the next edit clones from.
                                         dgPTIII6.ItemsSource = null;
-                                        dgPTIII6.ItemsSource = lstLocal;
+                                        dgPTIII6.ItemsSource = _lstPTIII6;
                                     }
                                     else
                                     {

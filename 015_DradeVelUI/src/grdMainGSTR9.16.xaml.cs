@@ -135,7 +135,7 @@ namespace DradeVel.UI
                                                 String AA = lstTableAA.Where(x => x.SNO == "A").ToList()[0].CGST;
                                                 // A value that does not parse adds nothing to the
                                                 // total.
-                                                if (decimal.TryParse(AA, out dB))
+                                                if (decimal.TryParse(AA, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
@@ -143,14 +143,14 @@ namespace DradeVel.UI
                                                 dB = 0.00m;
 
                                                 String BB = lstTableAA.Where(x => x.SNO == "B").ToList()[0].CGST;
-                                                if (decimal.TryParse(BB, out dB))
+                                                if (decimal.TryParse(BB, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
                                                 dB = 0.00m;
 
                                                 String CC = lstTableAA.Where(x => x.SNO == "C").ToList()[0].CGST;
-                                                if (decimal.TryParse(CC, out dB))
+                                                if (decimal.TryParse(CC, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
@@ -158,14 +158,14 @@ namespace DradeVel.UI
                                                 dB = 0.00m;
 
                                                 String DD = lstTableAA.Where(x => x.SNO == "D").ToList()[0].CGST;
-                                                if (decimal.TryParse(DD, out dB))
+                                                if (decimal.TryParse(DD, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
                                                 dB = 0.00m;
 
                                                 String EE = lstTableAA.Where(x => x.SNO == "E").ToList()[0].CGST;
-                                                if (decimal.TryParse(EE, out dB))
+                                                if (decimal.TryParse(EE, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
@@ -173,21 +173,21 @@ namespace DradeVel.UI
                                                 dB = 0.00m;
 
                                                 String FF = lstTableAA.Where(x => x.SNO == "F").ToList()[0].CGST;
-                                                if (decimal.TryParse(FF, out dB))
+                                                if (decimal.TryParse(FF, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
                                                 dB = 0.00m;
 
                                                 String GG = lstTableAA.Where(x => x.SNO == "G").ToList()[0].CGST;
-                                                if (decimal.TryParse(GG, out dB))
+                                                if (decimal.TryParse(GG, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
                                                 dB = 0.00m;
 
                                                 String HH = lstTableAA.Where(x => x.SNO == "H").ToList()[0].CGST;
-                                                if (decimal.TryParse(HH, out dB))
+                                                if (decimal.TryParse(HH, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
@@ -202,7 +202,7 @@ namespace DradeVel.UI
                                                 // CC is reused here to hold row O of the previous
                                                 // table, _lstPTIII6, for the same tax head.
                                                 CC = _lstPTIII6.Where(x => x.SNO == "O").ToList()[0].CGST;
-                                                if (decimal.TryParse(CC, out dB))
+                                                if (decimal.TryParse(CC, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     dC = dB;
                                                 }
@@ -252,7 +252,7 @@ namespace DradeVel.UI
                                                 decimal dB;
                                                 dB = 0.00m;
                                                 String AA = lstTableAA.Where(x => x.SNO == "A").ToList()[0].SGST;
-                                                if (decimal.TryParse(AA, out dB))
+                                                if (decimal.TryParse(AA, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
@@ -260,14 +260,14 @@ namespace DradeVel.UI
                                                 dB = 0.00m;
 
                                                 String BB = lstTableAA.Where(x => x.SNO == "B").ToList()[0].SGST;
-                                                if (decimal.TryParse(BB, out dB))
+                                                if (decimal.TryParse(BB, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
                                                 dB = 0.00m;
 
                                                 String CC = lstTableAA.Where(x => x.SNO == "C").ToList()[0].SGST;
-                                                if (decimal.TryParse(CC, out dB))
+                                                if (decimal.TryParse(CC, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
@@ -275,14 +275,14 @@ namespace DradeVel.UI
                                                 dB = 0.00m;
 
                                                 String DD = lstTableAA.Where(x => x.SNO == "D").ToList()[0].SGST;
-                                                if (decimal.TryParse(DD, out dB))
+                                                if (decimal.TryParse(DD, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
                                                 dB = 0.00m;
 
                                                 String EE = lstTableAA.Where(x => x.SNO == "E").ToList()[0].SGST;
-                                                if (decimal.TryParse(EE, out dB))
+                                                if (decimal.TryParse(EE, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
@@ -290,21 +290,21 @@ namespace DradeVel.UI
                                                 dB = 0.00m;
 
                                                 String FF = lstTableAA.Where(x => x.SNO == "F").ToList()[0].SGST;
-                                                if (decimal.TryParse(FF, out dB))
+                                                if (decimal.TryParse(FF, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
                                                 dB = 0.00m;
 
                                                 String GG = lstTableAA.Where(x => x.SNO == "G").ToList()[0].SGST;
-                                                if (decimal.TryParse(GG, out dB))
+                                                if (decimal.TryParse(GG, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
                                                 dB = 0.00m;
 
                                                 String HH = lstTableAA.Where(x => x.SNO == "H").ToList()[0].SGST;
-                                                if (decimal.TryParse(HH, out dB))
+                                                if (decimal.TryParse(HH, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
@@ -317,7 +317,7 @@ namespace DradeVel.UI
                                                 dC = 0.00m;
                                                 dB = 0.00m;
                                                 CC = _lstPTIII6.Where(x => x.SNO == "O").ToList()[0].SGST;
-                                                if (decimal.TryParse(CC, out dB))
+                                                if (decimal.TryParse(CC, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     dC = dB;
                                                 }
@@ -367,7 +367,7 @@ namespace DradeVel.UI
                                                 decimal dB;
                                                 dB = 0.00m;
                                                 String AA = lstTableAA.Where(x => x.SNO == "A").ToList()[0].IGST;
-                                                if (decimal.TryParse(AA, out dB))
+                                                if (decimal.TryParse(AA, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
@@ -375,14 +375,14 @@ namespace DradeVel.UI
                                                 dB = 0.00m;
 
                                                 String BB = lstTableAA.Where(x => x.SNO == "B").ToList()[0].IGST;
-                                                if (decimal.TryParse(BB, out dB))
+                                                if (decimal.TryParse(BB, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
                                                 dB = 0.00m;
 
                                                 String CC = lstTableAA.Where(x => x.SNO == "C").ToList()[0].IGST;
-                                                if (decimal.TryParse(CC, out dB))
+                                                if (decimal.TryParse(CC, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
@@ -390,14 +390,14 @@ namespace DradeVel.UI
                                                 dB = 0.00m;
 
                                                 String DD = lstTableAA.Where(x => x.SNO == "D").ToList()[0].IGST;
-                                                if (decimal.TryParse(DD, out dB))
+                                                if (decimal.TryParse(DD, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
                                                 dB = 0.00m;
 
                                                 String EE = lstTableAA.Where(x => x.SNO == "E").ToList()[0].IGST;
-                                                if (decimal.TryParse(EE, out dB))
+                                                if (decimal.TryParse(EE, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
@@ -405,21 +405,21 @@ namespace DradeVel.UI
                                                 dB = 0.00m;
 
                                                 String FF = lstTableAA.Where(x => x.SNO == "F").ToList()[0].IGST;
-                                                if (decimal.TryParse(FF, out dB))
+                                                if (decimal.TryParse(FF, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
                                                 dB = 0.00m;
 
                                                 String GG = lstTableAA.Where(x => x.SNO == "G").ToList()[0].IGST;
-                                                if (decimal.TryParse(GG, out dB))
+                                                if (decimal.TryParse(GG, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
                                                 dB = 0.00m;
 
                                                 String HH = lstTableAA.Where(x => x.SNO == "H").ToList()[0].IGST;
-                                                if (decimal.TryParse(HH, out dB))
+                                                if (decimal.TryParse(HH, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
@@ -432,7 +432,7 @@ namespace DradeVel.UI
                                                 dC = 0.00m;
                                                 dB = 0.00m;
                                                 CC = _lstPTIII6.Where(x => x.SNO == "O").ToList()[0].IGST;
-                                                if (decimal.TryParse(CC, out dB))
+                                                if (decimal.TryParse(CC, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     dC = dB;
                                                 }
@@ -482,7 +482,7 @@ namespace DradeVel.UI
                                                 decimal dB;
                                                 dB = 0.00m;
                                                 String AA = lstTableAA.Where(x => x.SNO == "A").ToList()[0].Cess;
-                                                if (decimal.TryParse(AA, out dB))
+                                                if (decimal.TryParse(AA, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
@@ -490,14 +490,14 @@ namespace DradeVel.UI
                                                 dB = 0.00m;
 
                                                 String BB = lstTableAA.Where(x => x.SNO == "B").ToList()[0].Cess;
-                                                if (decimal.TryParse(BB, out dB))
+                                                if (decimal.TryParse(BB, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
                                                 dB = 0.00m;
 
                                                 String CC = lstTableAA.Where(x => x.SNO == "C").ToList()[0].Cess;
-                                                if (decimal.TryParse(CC, out dB))
+                                                if (decimal.TryParse(CC, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
@@ -505,14 +505,14 @@ namespace DradeVel.UI
                                                 dB = 0.00m;
 
                                                 String DD = lstTableAA.Where(x => x.SNO == "D").ToList()[0].Cess;
-                                                if (decimal.TryParse(DD, out dB))
+                                                if (decimal.TryParse(DD, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
                                                 dB = 0.00m;
 
                                                 String EE = lstTableAA.Where(x => x.SNO == "E").ToList()[0].Cess;
-                                                if (decimal.TryParse(EE, out dB))
+                                                if (decimal.TryParse(EE, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
@@ -520,21 +520,21 @@ namespace DradeVel.UI
                                                 dB = 0.00m;
 
                                                 String FF = lstTableAA.Where(x => x.SNO == "F").ToList()[0].Cess;
-                                                if (decimal.TryParse(FF, out dB))
+                                                if (decimal.TryParse(FF, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
                                                 dB = 0.00m;
 
                                                 String GG = lstTableAA.Where(x => x.SNO == "G").ToList()[0].Cess;
-                                                if (decimal.TryParse(GG, out dB))
+                                                if (decimal.TryParse(GG, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
                                                 dB = 0.00m;
 
                                                 String HH = lstTableAA.Where(x => x.SNO == "H").ToList()[0].Cess;
-                                                if (decimal.TryParse(HH, out dB))
+                                                if (decimal.TryParse(HH, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     d = d + dB;
                                                 }
@@ -547,7 +547,7 @@ namespace DradeVel.UI
                                                 dC = 0.00m;
                                                 dB = 0.00m;
                                                 CC = _lstPTIII6.Where(x => x.SNO == "O").ToList()[0].Cess;
-                                                if (decimal.TryParse(CC, out dB))
+                                                if (decimal.TryParse(CC, NumberStyles.Number, CultureInfo.InvariantCulture, out dB))
                                                 {
                                                     dC = dB;
                                                 }

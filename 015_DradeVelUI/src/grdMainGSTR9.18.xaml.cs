@@ -87,10 +87,9 @@ namespace DradeVel.UI
                                     {
 
 
-                                        // The working copy is built from clones, so the rebind
-                                        // below gets new item instances while _lstPTIII8 keeps its
-                                        // own. Every change is written to both lists so they stay
-                                        // in step.
+                                        // The working copy is built from clones, and the grid is
+                                        // rebound below to _lstPTIII8 itself. Every change is
+                                        // written to both lists so they stay in step.
                                         List<DGVGSTR9> objgsttmp = new List<DGVGSTR9>();
                                         foreach (var item in this._lstPTIII8)
                                         {
@@ -225,10 +224,10 @@ namespace DradeVel.UI
 
                                         // The ItemsSource is cleared before it is reassigned so
                                         // the grid drops its old items and shows the recalculated
-                                        // total. Afterwards the grid is bound to the cloned list,
-                                        // not to _lstPTIII8.
+                                        // total. Afterwards the grid is bound to _lstPTIII8, not
+                                        // to the cloned list.
                                         dgPTIII8.ItemsSource = null;
-                                        dgPTIII8.ItemsSource = objgsttmp;
+                                        dgPTIII8.ItemsSource = _lstPTIII8;
                                     }
                                     else
                                     {
