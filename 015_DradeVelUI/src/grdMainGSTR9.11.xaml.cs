@@ -66,6 +66,10 @@ namespace DradeVel.UI
                     case 13:
                         e.Row.IsEnabled = false;
                         break;
+                    case 9:
+                    case 10:
+                        e.Row.IsEnabled = true;
+                        break;
                 }
 
 
