@@ -70,9 +70,9 @@ namespace DradeVel.UI
 
                                     if (decimal.TryParse(strinng, out d))
                                     {
-                                        // A fresh list of clones is built on every commit. It is
-                                        // assigned back as the ItemsSource below, so the grid
-                                        // redraws from a new collection. Each write goes to both
+                                        // A fresh list of clones is built on every commit. The
+                                        // grid is rebound to _lstPTII5 below, so it redraws from
+                                        // the backing list itself. Each write goes to both
                                         // the clone and _lstPTII5, keeping the backing list in
                                         // step with what is displayed.
                                         List<DGVGSTR9> temp = new List<DGVGSTR9>();
@@ -623,11 +623,11 @@ namespace DradeVel.UI
                                             }
                                         }
 
-                                        // The source is cleared before the new list is assigned.
+                                        // The source is cleared before the backing list is assigned.
                                         // This makes the grid drop its old rows and rebind, so the
                                         // recomputed L, M and N cells become visible.
                                         dgPTII5.ItemsSource = null;
-                                        dgPTII5.ItemsSource = temp;
+                                        dgPTII5.ItemsSource = _lstPTII5;
                                     }
                                     else
                                     {
