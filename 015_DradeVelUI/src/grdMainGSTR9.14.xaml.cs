@@ -144,17 +144,17 @@ namespace DradeVel.UI
                                             {
                                                 decimal dtemp;
                                                 dtemp = 0;
-                                                dtemp = Convert.ToDecimal(lstLocal.Where(x => x.SNO == "B" || x.SNO == "C" || x.SNO == "D" || x.SNO == "E" || x.SNO == "F" || x.SNO == "G" || x.SNO == "H").ToList().Sum(x => Convert.ToDecimal(x.CGST)));
+                                                dtemp = Convert.ToDecimal(lstLocal.Where(x => x.SNO == "B" || x.SNO == "C" || x.SNO == "D" || x.SNO == "E" || x.SNO == "F" || x.SNO == "G" || x.SNO == "H").ToList().Sum(x => Convert.ToDecimal(x.CGST, System.Globalization.CultureInfo.InvariantCulture)));
                                                 lstLocal.Where(x => x.SNO == "I").ToList()[0].CGST = dtemp.ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 _lstPTIII6.Where(x => x.SNO == "I").ToList()[0].CGST = dtemp.ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 decimal dtemp1;
-                                                dtemp1 = Convert.ToDecimal(lstLocal.Where(x => x.SNO == "A").ToList()[0].CGST);
+                                                dtemp1 = Convert.ToDecimal(lstLocal.Where(x => x.SNO == "A").ToList()[0].CGST, System.Globalization.CultureInfo.InvariantCulture);
                                                 lstLocal.Where(x => x.SNO == "J").ToList()[0].CGST = (dtemp - dtemp1).ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 _lstPTIII6.Where(x => x.SNO == "J").ToList()[0].CGST = (dtemp - dtemp1).ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 decimal dtemp2;
                                                 // Row N sums rows K, L and M. Row O is then I + N,
                                                 // so with I = 400 and N = 75, O becomes 475.00.
-                                                dtemp2 = Convert.ToDecimal(lstLocal.Where(x => x.SNO == "K" || x.SNO == "L" || x.SNO == "M").ToList().Sum(x => Convert.ToDecimal(x.CGST)));
+                                                dtemp2 = Convert.ToDecimal(lstLocal.Where(x => x.SNO == "K" || x.SNO == "L" || x.SNO == "M").ToList().Sum(x => Convert.ToDecimal(x.CGST, System.Globalization.CultureInfo.InvariantCulture)));
                                                 lstLocal.Where(x => x.SNO == "N").ToList()[0].CGST = dtemp2.ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 _lstPTIII6.Where(x => x.SNO == "N").ToList()[0].CGST = dtemp2.ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 lstLocal.Where(x => x.SNO == "O").ToList()[0].CGST = (dtemp + dtemp2).ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
@@ -200,15 +200,15 @@ namespace DradeVel.UI
                                             {
                                                 decimal dtemp;
                                                 dtemp = 0;
-                                                dtemp = Convert.ToDecimal(lstLocal.Where(x => x.SNO == "B" || x.SNO == "C" || x.SNO == "D" || x.SNO == "E" || x.SNO == "F" || x.SNO == "G" || x.SNO == "H").ToList().Sum(x => Convert.ToDecimal(x.SGST)));
+                                                dtemp = Convert.ToDecimal(lstLocal.Where(x => x.SNO == "B" || x.SNO == "C" || x.SNO == "D" || x.SNO == "E" || x.SNO == "F" || x.SNO == "G" || x.SNO == "H").ToList().Sum(x => Convert.ToDecimal(x.SGST, System.Globalization.CultureInfo.InvariantCulture)));
                                                 lstLocal.Where(x => x.SNO == "I").ToList()[0].SGST = dtemp.ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 _lstPTIII6.Where(x => x.SNO == "I").ToList()[0].SGST = dtemp.ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 decimal dtemp1;
-                                                dtemp1 = Convert.ToDecimal(lstLocal.Where(x => x.SNO == "A").ToList()[0].SGST);
+                                                dtemp1 = Convert.ToDecimal(lstLocal.Where(x => x.SNO == "A").ToList()[0].SGST, System.Globalization.CultureInfo.InvariantCulture);
                                                 lstLocal.Where(x => x.SNO == "J").ToList()[0].SGST = (dtemp - dtemp1).ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 _lstPTIII6.Where(x => x.SNO == "J").ToList()[0].SGST = (dtemp - dtemp1).ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 decimal dtemp2;
-                                                dtemp2 = Convert.ToDecimal(lstLocal.Where(x => x.SNO == "K" || x.SNO == "L" || x.SNO == "M").ToList().Sum(x => Convert.ToDecimal(x.SGST)));
+                                                dtemp2 = Convert.ToDecimal(lstLocal.Where(x => x.SNO == "K" || x.SNO == "L" || x.SNO == "M").ToList().Sum(x => Convert.ToDecimal(x.SGST, System.Globalization.CultureInfo.InvariantCulture)));
                                                 lstLocal.Where(x => x.SNO == "N").ToList()[0].SGST = dtemp2.ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 _lstPTIII6.Where(x => x.SNO == "N").ToList()[0].SGST = dtemp2.ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 lstLocal.Where(x => x.SNO == "O").ToList()[0].SGST = (dtemp + dtemp2).ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
@@ -252,15 +252,15 @@ namespace DradeVel.UI
                                             {
                                                 decimal dtemp;
                                                 dtemp = 0;
-                                                dtemp = Convert.ToDecimal(lstLocal.Where(x => x.SNO == "B" || x.SNO == "C" || x.SNO == "D" || x.SNO == "E" || x.SNO == "F" || x.SNO == "G" || x.SNO == "H").ToList().Sum(x => Convert.ToDecimal(x.IGST)));
+                                                dtemp = Convert.ToDecimal(lstLocal.Where(x => x.SNO == "B" || x.SNO == "C" || x.SNO == "D" || x.SNO == "E" || x.SNO == "F" || x.SNO == "G" || x.SNO == "H").ToList().Sum(x => Convert.ToDecimal(x.IGST, System.Globalization.CultureInfo.InvariantCulture)));
                                                 lstLocal.Where(x => x.SNO == "I").ToList()[0].IGST = dtemp.ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 _lstPTIII6.Where(x => x.SNO == "I").ToList()[0].IGST = dtemp.ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 decimal dtemp1;
-                                                dtemp1 = Convert.ToDecimal(lstLocal.Where(x => x.SNO == "A").ToList()[0].IGST);
+                                                dtemp1 = Convert.ToDecimal(lstLocal.Where(x => x.SNO == "A").ToList()[0].IGST, System.Globalization.CultureInfo.InvariantCulture);
                                                 lstLocal.Where(x => x.SNO == "J").ToList()[0].IGST = (dtemp - dtemp1).ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 _lstPTIII6.Where(x => x.SNO == "J").ToList()[0].IGST = (dtemp - dtemp1).ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 decimal dtemp2;
-                                                dtemp2 = Convert.ToDecimal(lstLocal.Where(x => x.SNO == "K" || x.SNO == "L" || x.SNO == "M").ToList().Sum(x => Convert.ToDecimal(x.IGST)));
+                                                dtemp2 = Convert.ToDecimal(lstLocal.Where(x => x.SNO == "K" || x.SNO == "L" || x.SNO == "M").ToList().Sum(x => Convert.ToDecimal(x.IGST, System.Globalization.CultureInfo.InvariantCulture)));
                                                 lstLocal.Where(x => x.SNO == "N").ToList()[0].IGST = dtemp2.ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 _lstPTIII6.Where(x => x.SNO == "N").ToList()[0].IGST = dtemp2.ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 lstLocal.Where(x => x.SNO == "O").ToList()[0].IGST = (dtemp + dtemp2).ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
@@ -304,16 +304,16 @@ namespace DradeVel.UI
                                             {
                                                 decimal dtemp;
                                                 dtemp = 0;
-                                                dtemp = Convert.ToDecimal(lstLocal.Where(x => x.SNO == "B" || x.SNO == "C" || x.SNO == "D" || x.SNO == "E" || x.SNO == "F" || x.SNO == "G" || x.SNO == "H").ToList().Sum(x => Convert.ToDecimal(x.Cess)));
+                                                dtemp = Convert.ToDecimal(lstLocal.Where(x => x.SNO == "B" || x.SNO == "C" || x.SNO == "D" || x.SNO == "E" || x.SNO == "F" || x.SNO == "G" || x.SNO == "H").ToList().Sum(x => Convert.ToDecimal(x.Cess, System.Globalization.CultureInfo.InvariantCulture)));
                                                 lstLocal.Where(x => x.SNO == "I").ToList()[0].Cess = dtemp.ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 _lstPTIII6.Where(x => x.SNO == "I").ToList()[0].Cess = dtemp.ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 decimal dtemp1;
-                                                dtemp1 = Convert.ToDecimal(lstLocal.Where(x => x.SNO == "A").ToList()[0].Cess);
+                                                dtemp1 = Convert.ToDecimal(lstLocal.Where(x => x.SNO == "A").ToList()[0].Cess, System.Globalization.CultureInfo.InvariantCulture);
                                                 lstLocal.Where(x => x.SNO == "J").ToList()[0].Cess = (dtemp - dtemp1).ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 _lstPTIII6.Where(x => x.SNO == "J").ToList()[0].Cess = (dtemp - dtemp1).ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
 
                                                 decimal dtemp2;
-                                                dtemp2 = Convert.ToDecimal(lstLocal.Where(x => x.SNO == "K" || x.SNO == "L" || x.SNO == "M").ToList().Sum(x => Convert.ToDecimal(x.Cess)));
+                                                dtemp2 = Convert.ToDecimal(lstLocal.Where(x => x.SNO == "K" || x.SNO == "L" || x.SNO == "M").ToList().Sum(x => Convert.ToDecimal(x.Cess, System.Globalization.CultureInfo.InvariantCulture)));
                                                 lstLocal.Where(x => x.SNO == "N").ToList()[0].Cess = dtemp2.ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 _lstPTIII6.Where(x => x.SNO == "N").ToList()[0].Cess = dtemp2.ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 lstLocal.Where(x => x.SNO == "O").ToList()[0].Cess = (dtemp + dtemp2).ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
