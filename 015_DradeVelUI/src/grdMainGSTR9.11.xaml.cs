@@ -47,6 +47,9 @@ namespace DradeVel.UI
                     case 10:
                         e.Row.Background = new SolidColorBrush(warningColor);
                         break;
+                    default:
+                        e.Row.ClearValue(Control.BackgroundProperty);
+                        break;
                 }
 
                 // Only rows 9 and 10 stay editable. The not-required rows are locked here as well.

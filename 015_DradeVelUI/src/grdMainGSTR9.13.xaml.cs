@@ -33,15 +33,23 @@ namespace DradeVel.UI
       }
       // Heading rows get amber but are left editable, since none of these indexes is in the lock
       // list.
-      if (index == 0 || index == 13 || index == 14 || index == 17 || index == 18 || index == 19)
+      else if (index == 0 || index == 13 || index == 14 || index == 17 || index == 18 || index == 19)
       {
         e.Row.Background = new System.Windows.Media.SolidColorBrush(color);
+      }
+      else
+      {
+        e.Row.ClearValue(System.Windows.Controls.Control.BackgroundProperty);
       }
       // Rows 1 to 12 are the fixed detail rows; 15, 16, 20 and 21 are the subtotals.
       if(index == 1 || index == 2 || index == 3 || index == 4 || index == 5 || index == 6 || index == 7 || index == 8 ||
         index == 9 || index == 10 || index == 11 || index == 12 || index == 15 || index == 16 || index == 20 || index == 21)
       {
         e.Row.IsEnabled = false; 
+      }
+      else
+      {
+        e.Row.IsEnabled = true;
       }
     }
   }

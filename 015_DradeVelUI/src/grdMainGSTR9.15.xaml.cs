@@ -21,8 +21,8 @@ namespace DradeVel.UI
     public partial class grdMainGSTR9 : Grid
     {
         /// <summary>
-        /// Rows are recycled by the DataGrid, so a row leaving every branch keeps whatever
-        /// Background and IsEnabled it had before.
+        /// Rows are recycled by the DataGrid, so a row leaving every branch has its
+        /// Background and IsEnabled restored to the defaults.
         /// </summary>
         private void dgPTIII7_LoadingRow(object sender, DataGridRowEventArgs e)
         {
@@ -42,12 +42,20 @@ namespace DradeVel.UI
             {
                 e.Row.Background = new SolidColorBrush(colorA);
             }
+            else
+            {
+                e.Row.ClearValue(Control.BackgroundProperty);
+            }
 
             // Disabled rows are 0, 3, 4, 8 and 9, so the shaded rows 8 and 9 are also locked,
             // while rows 0, 3 and 4 are locked but left unshaded.
             if (rowIndex == 0 || rowIndex == 3 || rowIndex == 4 || rowIndex == 8 || rowIndex == 9)
             {
                 e.Row.IsEnabled = false;
+            }
+            else
+            {
+                e.Row.IsEnabled = true;
             }
         }
     }

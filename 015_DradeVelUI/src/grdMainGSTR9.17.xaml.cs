@@ -20,7 +20,7 @@ namespace DradeVel.UI
             // The index is zero-based, so 6 and 10 are the seventh and eleventh rows.
             int index = e.Row.GetIndex();
 
-            // Index 6 gets no brush here, so it keeps the default or recycled background while
+            // Index 6 gets no brush here, so it has its background cleared to the default while
             // staying locked.
             if (index == 10) // Row is read-only
             {
@@ -30,13 +30,19 @@ namespace DradeVel.UI
             {
                 e.Row.Background = new SolidColorBrush(BackColor);
             }
+            else
+            {
+                e.Row.ClearValue(Control.BackgroundProperty);
+            }
 
             // Disable the read-only rows
             if (index == 6 || index == 10)
             {
-                // Disabling a recycled row is never undone: a DataGrid that reuses row containers
-                // can carry IsEnabled false onto a different index when it scrolls.
                 e.Row.IsEnabled = false;
+            }
+            else
+            {
+                e.Row.IsEnabled = true;
             }
         }
 }

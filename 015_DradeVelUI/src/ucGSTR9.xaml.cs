@@ -124,12 +124,20 @@ namespace DradeVel.UI
                 {
                     e.Row.Background = new SolidColorBrush(colorRed);
                 }
+                else
+                {
+                    e.Row.ClearValue(Control.BackgroundProperty);
+                }
 
                 // Rows 0 to 9, 12 and 13 are locked; only rows 10, 11 and any past 13 can be
                 // edited.
                 if (Rindex == 0 || Rindex == 1 || Rindex == 2 || Rindex == 3 || Rindex == 4 || Rindex == 5 || Rindex == 6 || Rindex == 7 || Rindex == 8 || Rindex == 9 || Rindex == 12 || Rindex == 13)
                 {
                     e.Row.IsEnabled = false;
+                }
+                else
+                {
+                    e.Row.IsEnabled = true;
                 }
             }
             catch (Exception)
