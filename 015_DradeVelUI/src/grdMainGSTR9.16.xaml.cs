@@ -63,6 +63,12 @@ namespace DradeVel.UI
                             {
                                 decimal num = 0;
 
+                                if (!decimal.TryParse(tbText, out num))
+                                {
+                                    tb.Text = "0.00";
+                                    tbText = "0";
+                                }
+
                                 if (decimal.TryParse(tbText, out num))
                                 {
                                     // The row index maps to SNO by position: 1 is B, 2 is C, 5 is
@@ -76,9 +82,8 @@ namespace DradeVel.UI
 
                                         foreach (var item in _lstPTIII7)
                                         {
-                                            // The grid gets a new list built from copies, and each
-                                            // changed cell is set in both lists so they stay in
-                                            // step.
+                                            // A list of copies is built, and each changed cell is
+                                            // set in both lists so they stay in step.
                                             lstTableAA.Add(item.Clone());
                                         }
 
@@ -96,9 +101,8 @@ namespace DradeVel.UI
                                                 // This event fires before the binding commits the
                                                 // edit, so the row item does not hold the new value
                                                 // yet. The value is written here so the sum below
-                                                // sees it. It also goes into _lstPTIII7, because
-                                                // after an earlier refresh the grid shows copies
-                                                // rather than _lstPTIII7's own rows.
+                                                // sees it. It also goes into _lstPTIII7, whose own
+                                                // rows the grid shows after the refresh below.
                                                 _lstPTIII7.Where(x => x.SNO == "B").ToList()[0].CGST = num.ToString("F02", CultureInfo.InvariantCulture);
                                             }
                                             else if (IRow == 2)
@@ -558,7 +562,7 @@ namespace DradeVel.UI
                                         }
 
                                         dgPTIII7.ItemsSource = null;
-                                        dgPTIII7.ItemsSource = lstTableAA;
+                                        dgPTIII7.ItemsSource = _lstPTIII7;
                                     }
                                 }
                                 else
