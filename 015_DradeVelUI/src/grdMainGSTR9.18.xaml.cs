@@ -129,7 +129,7 @@ namespace DradeVel.UI
                                                 // then reports it. At that point the edited cell is
                                                 // already stored in _lstPTIII8, but "K" is not yet
                                                 // updated.
-                                                detailsNotPreviouslyReturned = objgsttmp.Where(x => x.SNO == "E" || x.SNO == "F" || x.SNO == "J").ToList().Sum(x => Convert.ToDecimal(x.CGST));
+                                                detailsNotPreviouslyReturned = objgsttmp.Where(x => x.SNO == "E" || x.SNO == "F" || x.SNO == "J").ToList().Sum(x => Convert.ToDecimal(x.CGST, CultureInfo.InvariantCulture));
 
                                                 // The total is written to both lists so the rebound
                                                 // grid and the backing list agree.
@@ -159,7 +159,7 @@ namespace DradeVel.UI
                                             {
                                                 decimal detailsNotPreviouslyReturned;
 
-                                                detailsNotPreviouslyReturned = objgsttmp.Where(x => x.SNO == "E" || x.SNO == "F" || x.SNO == "J").ToList().Sum(x => Convert.ToDecimal(x.SGST));
+                                                detailsNotPreviouslyReturned = objgsttmp.Where(x => x.SNO == "E" || x.SNO == "F" || x.SNO == "J").ToList().Sum(x => Convert.ToDecimal(x.SGST, CultureInfo.InvariantCulture));
 
                                                 objgsttmp.Where(x => x.SNO == "K").ToList()[0].SGST = detailsNotPreviouslyReturned.ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 _lstPTIII8.Where(x => x.SNO == "K").ToList()[0].SGST = detailsNotPreviouslyReturned.ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
@@ -187,7 +187,7 @@ namespace DradeVel.UI
                                             {
                                                 decimal detailsNotPreviouslyReturned;
 
-                                                detailsNotPreviouslyReturned = objgsttmp.Where(x => x.SNO == "E" || x.SNO == "F" || x.SNO == "J").ToList().Sum(x => Convert.ToDecimal(x.IGST));
+                                                detailsNotPreviouslyReturned = objgsttmp.Where(x => x.SNO == "E" || x.SNO == "F" || x.SNO == "J").ToList().Sum(x => Convert.ToDecimal(x.IGST, CultureInfo.InvariantCulture));
 
                                                 objgsttmp.Where(x => x.SNO == "K").ToList()[0].IGST = detailsNotPreviouslyReturned.ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 _lstPTIII8.Where(x => x.SNO == "K").ToList()[0].IGST = detailsNotPreviouslyReturned.ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
@@ -215,7 +215,7 @@ namespace DradeVel.UI
                                             {
                                                 decimal detailsNotPreviouslyReturned;
 
-                                                detailsNotPreviouslyReturned = objgsttmp.Where(x => x.SNO == "E" || x.SNO == "F" || x.SNO == "J").ToList().Sum(x => Convert.ToDecimal(x.Cess));
+                                                detailsNotPreviouslyReturned = objgsttmp.Where(x => x.SNO == "E" || x.SNO == "F" || x.SNO == "J").ToList().Sum(x => Convert.ToDecimal(x.Cess, CultureInfo.InvariantCulture));
 
                                                 objgsttmp.Where(x => x.SNO == "K").ToList()[0].Cess = detailsNotPreviouslyReturned.ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
                                                 _lstPTIII8.Where(x => x.SNO == "K").ToList()[0].Cess = detailsNotPreviouslyReturned.ToString("F02", System.Globalization.CultureInfo.InvariantCulture);
