@@ -332,16 +332,21 @@ namespace DradeVel.UI
                 }
                 finally
                 {
+                    ReleaseComObject(range);
+                    ReleaseComObject(sheet);
+                    ReleaseComObject(book);
+                    ReleaseComObject(books);
+                    if (excel != null)
+                    {
+                        excel.DisplayAlerts = false;
+                        excel.Quit();
+                    }
+                    ReleaseComObject(excel);
                     excel = null;
                     books = null;
                     book = null;
                     sheet = null;
                     range = null;
-                    ReleaseComObject(excel);
-                    ReleaseComObject(books);
-                    ReleaseComObject(book);
-                    ReleaseComObject(sheet);
-                    ReleaseComObject(range);
                     // Collecting twice, around the wait for finalizers, lets runtime callable
                     // wrappers that are no longer referenced be finalized, releasing their COM
                     // references.

@@ -205,16 +205,17 @@ namespace DradeVel.IXVEBEX
                 }
                 finally
                 {
-                    excel = null;
-                    workBooks = null;
-                    workBook = null;
-                    workSheet = null;
-                    range = null;
+                    try { if (excel != null) { excel.DisplayAlerts = false; excel.Quit(); } } catch { }
                     ReleaseComObject(excel);
                     ReleaseComObject(workBooks);
                     ReleaseComObject(workBook);
                     ReleaseComObject(workSheet);
                     ReleaseComObject(range);
+                    excel = null;
+                    workBooks = null;
+                    workBook = null;
+                    workSheet = null;
+                    range = null;
                     // Collecting twice with a wait in between lets finalizers release any
                     // remaining COM wrappers, which allows the Excel process to exit.
                     GC.Collect();
@@ -488,13 +489,7 @@ namespace DradeVel.IXVEBEX
                 }
                 finally
                 {
-                    excel = null;
-                    workBooks = null;
-                    workBook = null;
-                    worksheetB2CL = null;
-                    worksheetCDNUR = null;
-                    worksheetHSN = null;
-                    worksheet = null;
+                    try { if (excel != null) { excel.DisplayAlerts = false; excel.Quit(); } } catch { }
                     ReleaseComObject(excel);
                     ReleaseComObject(workBooks);
                     ReleaseComObject(workBook);
@@ -502,6 +497,13 @@ namespace DradeVel.IXVEBEX
                     ReleaseComObject(worksheetCDNUR);
                     ReleaseComObject(worksheetHSN);
                     ReleaseComObject(worksheet);
+                    excel = null;
+                    workBooks = null;
+                    workBook = null;
+                    worksheetB2CL = null;
+                    worksheetCDNUR = null;
+                    worksheetHSN = null;
+                    worksheet = null;
                     GC.Collect();
                     GC.WaitForPendingFinalizers();
                     GC.Collect();

@@ -16,5 +16,7 @@ namespace Microsoft.Office.Interop.Excel
         public int ODBCTimeout { get; set; }
         public bool Interactive { get; set; }
         public bool DisplayAlerts { get; set; }
+
+        public void Quit() { }
     }
 }

@@ -6,5 +6,7 @@ namespace Microsoft.Office.Interop.Excel
         Workbooks Workbooks { get; }
         int ODBCTimeout { get; set; }
         bool Interactive { get; set; }
+        bool DisplayAlerts { get; set; }
+        void Quit();
     }
 }
