@@ -480,9 +480,9 @@ namespace DradeVel.UI
                     }
 
                     // The rows needed for table 17 are the most HSN codes in any single month.
-                    // Only the monthly lists are counted here, not the dgPTVI17 grid.
+                    // The dgPTVI17 grid row count is counted as well.
                     int iCntR = 0;
-                    for (int iMonth = 4; iMonth < 16; iMonth++)
+                    for (int iMonth = 4; lstData.lstHSNOutward != null && iMonth < 16; iMonth++)
                     {
                         string sMonth = objBLGen.GetMonthFromApr(iMonth);
                         List<GSTR9DGV> lstTmpHSN = lstData.lstHSNOutward.Where(x => x.sMonth == sMonth).ToList();
@@ -492,6 +492,9 @@ namespace DradeVel.UI
                             iCntR = iCntR < lstTmpHSN[0].lstG9.Count ? lstTmpHSN[0].lstG9.Count : iCntR;
                         }
                     }
+
+                    if (iCntR < dgPTVI17.Items.Count)
+                        iCntR = dgPTVI17.Items.Count;
 
                     // The template reserves three HSN rows. Extra rows are inserted above row
                     // iEndTbl7 so that everything below is pushed down. iEndTbl7 ends at iEndTbl6
@@ -567,7 +570,7 @@ namespace DradeVel.UI
                     xlRange = (Microsoft.Office.Interop.Excel.Range)xlWorksheet.get_Range("A" + (iEndTbl6 + 2), Type.Missing);
 
                     iCntR = 0;
-                    for (int iMonth = 4; iMonth < 16; iMonth++)
+                    for (int iMonth = 4; lstData.lstHSNInward != null && iMonth < 16; iMonth++)
                     {
                         string sMonth = objBLGen.GetMonthFromApr(iMonth);
                         List<GSTR9DGV> lstTmpHSN = lstData.lstHSNInward.Where(x => x.sMonth == sMonth).ToList();
@@ -578,7 +581,7 @@ namespace DradeVel.UI
                         }
                     }
 
-                    // Unlike table 17, the grid row count also widens table 18, so yearly totals
+                    // As for table 17, the grid row count also widens table 18, so yearly totals
                     // with more codes than any month still fit.
                     if (iCntR < dgPTVI18.Items.Count)
                         iCntR = dgPTVI18.Items.Count;
@@ -680,17 +683,29 @@ namespace DradeVel.UI
                 }
                 finally
                 {
+                    if (xlApp != null)
+                    {
+                        try
+                        {
+                            xlApp.DisplayAlerts = false;
+                            xlApp.Quit();
+                        }
+                        catch (COMException)
+                        {
+                        }
+                    }
+
+                    ReleaseComObject(xlRange);
+                    ReleaseComObject(xlWorksheet);
+                    ReleaseComObject(xlWorkbook);
+                    ReleaseComObject(xlWorkbooks);
+                    ReleaseComObject(xlApp);
+
                     xlApp = null;
                     xlWorkbooks = null;
                     xlWorkbook = null;
                     xlWorksheet = null;
                     xlRange = null;
-
-                    ReleaseComObject(xlApp);
-                    ReleaseComObject(xlWorkbooks);
-                    ReleaseComObject(xlWorkbook);
-                    ReleaseComObject(xlWorksheet);
-                    ReleaseComObject(xlRange);
 
                     // Two collections with a wait for finalizers in between let the COM wrappers
                     // be finalized, so the Excel process is not held open by them.
