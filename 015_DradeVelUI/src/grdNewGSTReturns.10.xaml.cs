@@ -317,27 +317,14 @@ namespace DradeVel.UI
                   }
                     catch (Exception ex1)
                     {
-                        // Any failure while opening, writing or saving only sets the result to
-                        // false. The caller gets no exception details.
+                        // Any failure while opening, writing or saving sets the result to false
+                        // and closes the workbook unsaved. The caller gets no exception details.
                         Result = false;
+                        try { if (excelWorkbook != null) excelWorkbook.Close(false, Type.Missing, Type.Missing); } catch { }
                     }
                     finally
                     {
-                        excelApp = null;
-                        excelWorkbooks = null;
-                        excelWorkbook = null;
-                        excelSheets = null;
-                        excelWorksheetb2c = null;
-                        excelWorksheet2b = null;
-                        excelWorksheetExp = null;
-                        excelWorksheetsez = null;
-                        excelWorksheetde = null;
-                        excelWorksheetrev = null;
-                        excelWorksheetimps = null;
-                        excelWorksheetimpg = null;
-                        excelWorksheetimpgsez = null;
-                        excelWorksheetecom = null;
-                        cell1 = null;
+                        try { if (excelApp != null) excelApp.Quit(); } catch { }
                         ReleaseComObject(excelApp);
                         ReleaseComObject(excelWorkbooks);
                         ReleaseComObject(excelWorkbook);
@@ -354,6 +341,21 @@ namespace DradeVel.UI
                         ReleaseComObject(excelWorksheetimpgsez);
                         ReleaseComObject(excelWorksheetecom);                        
                         ReleaseComObject(cell1);
+                        excelApp = null;
+                        excelWorkbooks = null;
+                        excelWorkbook = null;
+                        excelSheets = null;
+                        excelWorksheetb2c = null;
+                        excelWorksheet2b = null;
+                        excelWorksheetExp = null;
+                        excelWorksheetsez = null;
+                        excelWorksheetde = null;
+                        excelWorksheetrev = null;
+                        excelWorksheetimps = null;
+                        excelWorksheetimpg = null;
+                        excelWorksheetimpgsez = null;
+                        excelWorksheetecom = null;
+                        cell1 = null;
 
                         // The collect, wait and collect sequence runs finalizers for COM wrappers
                         // that are no longer referenced, and then collects anything those

@@ -172,12 +172,14 @@ namespace DradeVel.UI
                 {
                     bSucess = false;
                     strError = ex.Message.ToString();
+                    try { if (workbook != null) workbook.Close(false, Type.Missing, Type.Missing); } catch { }
                 }
                 finally
                 {
                     // Every COM wrapper is released even after a failure, otherwise the Excel
                     // process started above can stay alive; releasing a null reference throws
                     // inside ReleaseComObject and is swallowed there.
+                    try { if (excelApp != null) excelApp.Quit(); } catch { }
                     ReleaseComObject(excelApp);
                     ReleaseComObject(books);
                     ReleaseComObject(workbook);

@@ -376,26 +376,12 @@ namespace DradeVel.UI
                     // Only the exception message is logged, with the prefix that marks it as
                     // coming from the Excel step.
                     IsSuccess = false;
+                    try { if (wkbInvoice != null) wkbInvoice.Close(false); } catch { }
                     objBLG1.GSTR1UploadLogOpen("Excel upload error : " + ex.Message, sLogFileName, true);
                 }
                 finally
                 {
-                    xlApp = null;
-                    workbooks = null;
-                    wkbInvoice = null;
-                    AllWorksheet = null;
-                    xlSheetB2B = null;
-                    xlSheetB2CL = null;
-                    xlSheetB2CS = null;
-                    xlSheetCDNR = null;
-                    xlSheetCDNUR = null;
-                    xlSheetEXP = null;
-                    xlSheetAT = null;
-                    xlSheetATADJ = null;
-                    xlSheetEXEMP = null;
-                    xlSheetHSN = null;
-                    xlSheetDocs = null;
-                    range = null;
+                    try { if (xlApp != null) xlApp.Quit(); } catch { }
                     ReleaseComObject(xlApp);
                     ReleaseComObject(workbooks);
                     ReleaseComObject(wkbInvoice);
@@ -412,6 +398,22 @@ namespace DradeVel.UI
                     ReleaseComObject(xlSheetHSN);
                     ReleaseComObject(xlSheetDocs);
                     ReleaseComObject(range);
+                    xlApp = null;
+                    workbooks = null;
+                    wkbInvoice = null;
+                    AllWorksheet = null;
+                    xlSheetB2B = null;
+                    xlSheetB2CL = null;
+                    xlSheetB2CS = null;
+                    xlSheetCDNR = null;
+                    xlSheetCDNUR = null;
+                    xlSheetEXP = null;
+                    xlSheetAT = null;
+                    xlSheetATADJ = null;
+                    xlSheetEXEMP = null;
+                    xlSheetHSN = null;
+                    xlSheetDocs = null;
+                    range = null;
                     // Collecting, waiting for finalizers, then collecting again lets COM wrappers
                     // that were only reachable through finalizers be released in the second pass.
                     // This is what allows the Excel process behind them to shut down.

@@ -468,12 +468,26 @@ namespace DradeVel.UI
                     // Failures are not rethrown. The caller sees only the false result, and the
                     // message goes to the log file named by sLogFileName.
                     bReturn = false;
+                    try { if (ExcelWorkbook != null) ExcelWorkbook.Close(false, Type.Missing, Type.Missing); } catch { }
                     objBLG4.GSTR4UploadLogOpen("Excel upload error : " + ex.Message, sLogFileName, true);
                 }
                 finally
                 {
                     // The finally block runs on success and on failure, so cleanup happens in both
                     // cases.
+                    try { if (ExcelApplication != null) ExcelApplication.Quit(); } catch { }
+                    ReleaseComObject(ExcelApplication);
+                    ReleaseComObject(ExcelWorkbooks);
+                    ReleaseComObject(ExcelWorkbook);
+                    ReleaseComObject(Excel_B2B);
+                    ReleaseComObject(Excel_B2BUR);
+                    ReleaseComObject(Excel_IMPS);
+                    ReleaseComObject(Excel_CDNR);
+                    ReleaseComObject(Excel_CDNUR);
+                    ReleaseComObject(Excel_AT);
+                    ReleaseComObject(Excel_ATADJ);
+                    ReleaseComObject(rg);
+
                     ExcelApplication = null;
                     ExcelWorkbooks = null;
                     ExcelWorkbook = null;
@@ -487,18 +501,6 @@ namespace DradeVel.UI
                     Excel_ATADJ = null;
 
                     rg = null;
-
-                    ReleaseComObject(ExcelApplication);
-                    ReleaseComObject(ExcelWorkbooks);
-                    ReleaseComObject(ExcelWorkbook);
-                    ReleaseComObject(Excel_B2B);
-                    ReleaseComObject(Excel_B2BUR);
-                    ReleaseComObject(Excel_IMPS);
-                    ReleaseComObject(Excel_CDNR);
-                    ReleaseComObject(Excel_CDNUR);
-                    ReleaseComObject(Excel_AT);
-                    ReleaseComObject(Excel_ATADJ);
-                    ReleaseComObject(rg);
 
                     // Collecting, waiting for finalizers, then collecting again lets
                     // runtime-callable wrappers that are no longer referenced be finalized. Their

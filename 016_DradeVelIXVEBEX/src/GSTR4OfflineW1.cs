@@ -506,26 +506,16 @@ namespace DradeVel.IXVEBEX
                 catch (Exception ex)
                 {
                     // Any interop or data error stops the remaining sections. The workbook is then
-                    // neither saved nor closed here.
+                    // closed unsaved.
                     result = false;
+                    try { if (workbook != null) workbook.Close(false, Type.Missing, Type.Missing); } catch { }
                     objBLG4.GSTR4UploadLogOpen("Excel upload error : " + ex.Message, sLogFileName, true);
                 }
                 finally
                 {
-                    application = null;
-                    workbooks = null;
-                    workbook = null;
-                    worksheet = null;
-                    worksheet1 = null;
-                    worksheet3 = null;
-                    worksheet4 = null;
-                    worksheet5 = null;
-                    worksheet6 = null;
-                    worksheet7 = null;
-                    worksheet9 = null;
-                    range = null;
                     // Releasing the interop wrappers lets the Excel process exit once nothing
                     // refers to it.
+                    try { if (application != null) application.Quit(); } catch { }
                     ReleaseComObject(application);
                     ReleaseComObject(workbooks);
                     ReleaseComObject(workbook);
@@ -538,6 +528,18 @@ namespace DradeVel.IXVEBEX
                     ReleaseComObject(worksheet7);
                     ReleaseComObject(worksheet9);
                     ReleaseComObject(range);
+                    application = null;
+                    workbooks = null;
+                    workbook = null;
+                    worksheet = null;
+                    worksheet1 = null;
+                    worksheet3 = null;
+                    worksheet4 = null;
+                    worksheet5 = null;
+                    worksheet6 = null;
+                    worksheet7 = null;
+                    worksheet9 = null;
+                    range = null;
                     // The collect, wait, collect sequence finalises runtime callable wrappers that
                     // are still pending, so their COM references drop as well.
                     GC.Collect();
