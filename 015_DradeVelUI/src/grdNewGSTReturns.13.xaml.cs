@@ -150,7 +150,7 @@ namespace DradeVel.UI
                     // of one supplier collapse into a single row; the original and revised party
                     // and GSTIN fields are in the key, so an amended document stays apart from the
                     // unamended one.
-                    lstSupplierWise = lstSupplierWise.GroupBy(x => new { x.NRBusinessType, x.Customervendor, x.Customervendorname, x.CustomerVendorCode, x.PlaceofSupply, x.GSTIN, x.RecipientGSTINUIN, x.GSTINPAN, x.RecipientGSTINPAN, x.EcommerceGSTIN, x.OriginalCustomervendor,x.OriginalCustomervendorname, x.RevisedCustomervendor, x.OriginalGSTIN, x.RevisedGSTIN,x.OriginalRecipientGSTINUIN }
+                    lstSupplierWise = lstSupplierWise.GroupBy(x => new { x.NRBusinessType, x.Customervendor, x.Customervendorname, x.CustomerVendorCode, x.PlaceofSupply, x.GSTIN, x.RecipientGSTINUIN, x.GSTINPAN, x.RecipientGSTINPAN, x.EcommerceGSTIN, x.OriginalCustomervendor,x.OriginalCustomervendorname, x.RevisedCustomervendor, x.RevisedCustomervendorname, x.OriginalGSTIN, x.RevisedGSTIN,x.OriginalRecipientGSTINUIN }
                             ).Select(y => new Annexure1TableSummary
                             {
                                 NRBusinessType = y.Key.NRBusinessType,
@@ -173,7 +173,7 @@ namespace DradeVel.UI
                                 OriginalCustomervendor = y.Key.OriginalCustomervendor,
                                 OriginalCustomervendorname = y.Key.OriginalCustomervendorname,
                                 RevisedCustomervendor = y.Key.RevisedCustomervendor,
-                                RevisedCustomervendorname = y.Key.RevisedCustomervendor,
+                                RevisedCustomervendorname = y.Key.RevisedCustomervendorname,
                                 OriginalGSTIN = y.Key.OriginalGSTIN,
                                 RevisedGSTIN = y.Key.RevisedGSTIN,
                                 OriginalRecipientGSTINUIN = y.Key.OriginalRecipientGSTINUIN,
