@@ -403,9 +403,10 @@ namespace DradeVel.UI
                 AMT_TDS_TCS, Dtls_Intrest_LateFee, Dtls_PaymentTax, Dtls_RefundClimed);
 
             // The tables scroll inside the ScrollViewer while the ribbon row above it stays fixed.
-            // Because the ScrollViewer sits in an auto-height row, it is measured to its content,
-            // so it may not show a scroll bar unless its height is limited elsewhere.
+            // The ScrollViewer's row is given star height, so it is limited to the space below the
+            // ribbon and shows a scroll bar when the tables are taller.
             grdNormal = AddRows(Named(new System.Windows.Controls.Grid(), "grdNormal"), grdNormalRibbon, NewScrollViewer(NormalAllGrids));
+            grdNormal.RowDefinitions[1].Height = new System.Windows.GridLength(1, System.Windows.GridUnitType.Star);
         }
 
         private void BuildNormalAnnexure1Area()
@@ -573,6 +574,7 @@ namespace DradeVel.UI
                 Expander_SahajSugam_5, Expander_SahajSugam_6, Expander_SahajSugam_7, Expander_SahajSugam_8);
 
             grdSahajSugam = AddRows(Named(new System.Windows.Controls.Grid(), "grdSahajSugam"), grdSahajRibbon, NewScrollViewer(SahajSugamAllGrids));
+            grdSahajSugam.RowDefinitions[1].Height = new System.Windows.GridLength(1, System.Windows.GridUnitType.Star);
         }
 
         private void BuildSahajSugamAnnexure1Area()
