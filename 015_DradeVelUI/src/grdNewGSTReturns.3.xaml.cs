@@ -435,9 +435,9 @@ namespace DradeVel.UI
                 // Rebuilding the text would otherwise put the caret back at the start, so it is
                 // moved to the end.
                 textbox.CaretIndex = newText.Length;
-                // This tests the text as typed, before filtering. A box holding exactly "0" is
-                // greyed, disabled, hidden and cleared.
-                if (currentText == "0")
+                // This tests the text as typed, before filtering. A box holding exactly "0" that
+                // the user is not typing in is greyed, disabled, hidden and cleared.
+                if (currentText == "0" && !textbox.IsKeyboardFocusWithin)
                 {
                     System.Windows.Media.Color color = System.Windows.Media.Color.FromArgb(255, 166, 166, 166);
                     textbox.Background = new SolidColorBrush(color);
