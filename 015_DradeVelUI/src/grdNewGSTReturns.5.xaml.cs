@@ -174,7 +174,7 @@ namespace DradeVel.UI
                         OriginalCustomervendor = y.Key.OriginalCustomervendor,
                         OriginalCustomervendorname = y.Key.OriginalCustomervendorname,
                         RevisedCustomervendor = y.Key.RevisedCustomervendor,
-                        RevisedCustomervendorname = y.Key.RevisedCustomervendor,
+                        RevisedCustomervendorname = y.First().RevisedCustomervendorname,
                         OriginalGSTIN = y.Key.OriginalGSTIN,
                         RevisedGSTIN = y.Key.RevisedGSTIN,
                         OriginalRecipientGSTINUIN = y.Key.OriginalRecipientGSTINUIN
@@ -808,13 +808,14 @@ namespace DradeVel.UI
                     {
                         img = "/DradeVel.BL;component/Images/Down1.png",
                         SNO = "15",
-                        NumberofRecords = obj.NumberofRecords,
+                        NumberofRecords = lstEditFields[0].NumberofRecords,
                         OutwardInwardSupplyType = "3BA. Amendment (others)- registered persons (B2BAO)",
-                        TaxableValue = Convert.ToString(obj.TaxableValue),
-                        Centraltax = Convert.ToString(obj.Centraltax),
-                        Statetax = Convert.ToString(obj.Statetax),
-                        Integratedtax = Convert.ToString(obj.Integratedtax),
-                        Cess = Convert.ToString(obj.Cess)
+                        TaxableValue = Convert.ToString(lstEditFields[0].TaxableValue),
+                        Centraltax = Convert.ToString(lstEditFields[0].CGST),
+                        Statetax = Convert.ToString(lstEditFields[0].SGST),
+                        StatetaxUTtax = Convert.ToString(lstEditFields[0].SGST),
+                        Integratedtax = Convert.ToString(lstEditFields[0].IGST),
+                        Cess = Convert.ToString(lstEditFields[0].Cess)
                     });
                 }
                 else

@@ -145,7 +145,7 @@ namespace DradeVel.UI
                         OriginalCustomervendor = y.Key.OriginalCustomervendor,
                         OriginalCustomervendorname = y.Key.OriginalCustomervendorname,
                         RevisedCustomervendor = y.Key.RevisedCustomervendor,
-                        RevisedCustomervendorname = y.Key.RevisedCustomervendor,
+                        RevisedCustomervendorname = y.First().RevisedCustomervendorname,
                         OriginalGSTIN = y.Key.OriginalGSTIN,
                         RevisedGSTIN = y.Key.RevisedGSTIN,
                         OriginalRecipientGSTINUIN = y.Key.OriginalRecipientGSTINUIN

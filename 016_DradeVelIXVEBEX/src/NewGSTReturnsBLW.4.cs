@@ -153,7 +153,7 @@ namespace DradeVel.IXVEBEX
                                            OriginalCustomervendor = y.Key.OriginalCustomervendor,
                                            OriginalCustomervendorname = y.Key.OriginalCustomervendorname,
                                            RevisedCustomervendor = y.Key.RevisedCustomervendor,
-                                           RevisedCustomervendorname = y.Key.RevisedCustomervendor,
+                                           RevisedCustomervendorname = y.First().RevisedCustomervendorname,
                                            OriginalGSTIN = y.Key.OriginalGSTIN,
                                            RevisedGSTIN = y.Key.RevisedGSTIN,
                                            OriginalRecipientGSTINUIN = y.Key.OriginalRecipientGSTINUIN
@@ -740,21 +740,22 @@ namespace DradeVel.IXVEBEX
                         Cess = Convert.ToString(mainSNO5.Cess)
                     });
                 }
-                // Row 15 is filled from the placeholder values whether or not a matching line item
-                // exists.
+                // Row 15 is filled from the saved line item when one exists, else from the
+                // placeholder values.
                 lstTemp3 = Annexure1LineItems.Where(x => x.Description == "SalB2BAO").ToList();
                 if (lstTemp3.Count > 0)
                 {
                     tbl_Summary_total.Add(new Annexure1Summary
                     {
                         SNO = "15",
-                        NumberofRecords = mainSNO5.NumberofRecords,
+                        NumberofRecords = lstTemp3[0].NumberofRecords,
                         OutwardInwardSupplyType = "3BA. Amendment (others)- registered persons (B2BAO)",
-                        TaxableValue = Convert.ToString(mainSNO5.TaxableValue),
-                        Centraltax = Convert.ToString(mainSNO5.Centraltax),
-                        Statetax = Convert.ToString(mainSNO5.Statetax),
-                        Integratedtax = Convert.ToString(mainSNO5.Integratedtax),
-                        Cess = Convert.ToString(mainSNO5.Cess)
+                        TaxableValue = Convert.ToString(lstTemp3[0].TaxableValue),
+                        Centraltax = Convert.ToString(lstTemp3[0].CGST),
+                        Statetax = Convert.ToString(lstTemp3[0].SGST),
+                        StatetaxUTtax = Convert.ToString(lstTemp3[0].SGST),
+                        Integratedtax = Convert.ToString(lstTemp3[0].IGST),
+                        Cess = Convert.ToString(lstTemp3[0].Cess)
                     });
                 }
                 else
