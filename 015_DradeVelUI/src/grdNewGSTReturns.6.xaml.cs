@@ -212,7 +212,7 @@ namespace DradeVel.UI
                         else if (iSelectedIndex == 3)
                             lstColNames = new List<string>() { "Selection", "VoucherType", "Document Number", "Document date", "Document Type", "Place of Supply", "Bill of entry number", "Bill of entry date", "Bill of entry value", "Bill Number", "Bill date", "Invoice Value", "Taxable Value", "Integrated tax", "Cess" };
                         else if (iSelectedIndex == 5)
-                            lstColNames = new List<string>() { "Selection", "VoucherType", "Document Number", "Document date", "Place of Supply", "Invoice Value", "Taxable Value", "Integrated tax", "Central tax", "State/UT tax", "Cess" };
+                            lstColNames = new List<string>() { "Selection", "VoucherType", "Document Number", "Document date", "Place of Supply", "Bill Number", "Bill date", "Invoice Value", "Taxable Value", "Integrated tax", "Central tax", "State/UT tax", "Cess" };
                         else if (iSelectedIndex == 6)
                             lstColNames = new List<string>() { "Selection", "VoucherType", "Document Number", "Document date", "Place of Supply", "Invoice Value", "Taxable Value", "Integrated tax", "Cess" };
                         else if (iSelectedIndex == 7)
