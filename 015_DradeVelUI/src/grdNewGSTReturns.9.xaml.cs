@@ -101,30 +101,30 @@ namespace DradeVel.UI
 
                         #region B2C
 
-                        // Credit notes are negated in place on the shared summary items, not on
-                        // copies. Exporting twice without reloading lstTableSummary flips their
-                        // sign back. For example, a taxable value of 500 becomes -500 on the first
-                        // export and 500 on the second.
+                        // Credit notes are set negative in place on the shared summary items, not
+                        // on copies. Exporting twice without reloading lstTableSummary keeps them
+                        // negative. For example, a taxable value of 500 becomes -500 on the first
+                        // export and stays -500 on the second.
                         var lstB2CSource = lstTableSummary.Where(x => x.NRBusinessType == "B2C").ToList();
                         // Debit notes only round-trip through decimal, which normalises the text
-                        // form of each amount. An empty amount makes Convert.ToDecimal throw here,
-                        // even though the sums below treat empty as zero.
+                        // form of each amount. An empty amount is treated as zero here, as in the
+                        // sums below.
                         lstB2CSource.ForEach(x => {
                             if (x.DocumentType == "Credit Note")
                             {
-                                x.TaxableValue = Convert.ToString(Convert.ToDecimal(x.TaxableValue) * -1);
-                                x.Integratedtax = Convert.ToString(Convert.ToDecimal(x.Integratedtax) * -1);
-                                x.Centraltax = Convert.ToString(Convert.ToDecimal(x.Centraltax) * -1);
-                                x.StateUTtax = Convert.ToString(Convert.ToDecimal(x.StateUTtax) * -1);
-                                x.Cess = Convert.ToString(Convert.ToDecimal(x.Cess) * -1);
+                                x.TaxableValue = Convert.ToString(-Math.Abs(ToDecimalOrZero(x.TaxableValue)));
+                                x.Integratedtax = Convert.ToString(-Math.Abs(ToDecimalOrZero(x.Integratedtax)));
+                                x.Centraltax = Convert.ToString(-Math.Abs(ToDecimalOrZero(x.Centraltax)));
+                                x.StateUTtax = Convert.ToString(-Math.Abs(ToDecimalOrZero(x.StateUTtax)));
+                                x.Cess = Convert.ToString(-Math.Abs(ToDecimalOrZero(x.Cess)));
                             }
                             else if(x.DocumentType == "Debit Note")
                             {
-                                x.TaxableValue = Convert.ToString(Convert.ToDecimal(x.TaxableValue));
-                                x.Integratedtax = Convert.ToString(Convert.ToDecimal(x.Integratedtax));
-                                x.Centraltax = Convert.ToString(Convert.ToDecimal(x.Centraltax));
-                                x.StateUTtax = Convert.ToString(Convert.ToDecimal(x.StateUTtax));
-                                x.Cess = Convert.ToString(Convert.ToDecimal(x.Cess));
+                                x.TaxableValue = Convert.ToString(ToDecimalOrZero(x.TaxableValue));
+                                x.Integratedtax = Convert.ToString(ToDecimalOrZero(x.Integratedtax));
+                                x.Centraltax = Convert.ToString(ToDecimalOrZero(x.Centraltax));
+                                x.StateUTtax = Convert.ToString(ToDecimalOrZero(x.StateUTtax));
+                                x.Cess = Convert.ToString(ToDecimalOrZero(x.Cess));
                             }
                         });
                         // B2C rows collapse to one line per place of supply, IGST flag and rate,
@@ -590,6 +590,11 @@ namespace DradeVel.UI
                 global::Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", System.DateTime.Now.ToString() + " [grdNewGSTReturns] ExportToExcel : " + ex.Message.ToString());
                 return false;
             }
+        }
+
+        private static decimal ToDecimalOrZero(string value)
+        {
+            return string.IsNullOrEmpty(value) ? 0 : Convert.ToDecimal(value);
         }
 
         #endregion

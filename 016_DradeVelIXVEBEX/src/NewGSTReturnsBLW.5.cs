@@ -97,24 +97,24 @@ namespace DradeVel.IXVEBEX
                         {
                             if (x.DocumentType == "Credit Note")
                             {
-                                // Convert.ToDecimal returns 0 for a null string but throws on an
-                                // empty or non-numeric one. The catch then aborts the whole
+                                // A null or empty amount counts as 0, as in the sums below. A
+                                // non-numeric one throws, and the catch then aborts the whole
                                 // export.
-                                x.TaxableValue = Convert.ToString(Convert.ToDecimal(x.TaxableValue) * -1);
-                                x.Integratedtax = Convert.ToString(Convert.ToDecimal(x.Integratedtax) * -1);
-                                x.Centraltax = Convert.ToString(Convert.ToDecimal(x.Centraltax) * -1);
-                                x.StateUTtax = Convert.ToString(Convert.ToDecimal(x.StateUTtax) * -1);
-                                x.Cess = Convert.ToString(Convert.ToDecimal(x.Cess) * -1);
+                                x.TaxableValue = Convert.ToString((string.IsNullOrEmpty(x.TaxableValue) ? 0 : Convert.ToDecimal(x.TaxableValue)) * -1);
+                                x.Integratedtax = Convert.ToString((string.IsNullOrEmpty(x.Integratedtax) ? 0 : Convert.ToDecimal(x.Integratedtax)) * -1);
+                                x.Centraltax = Convert.ToString((string.IsNullOrEmpty(x.Centraltax) ? 0 : Convert.ToDecimal(x.Centraltax)) * -1);
+                                x.StateUTtax = Convert.ToString((string.IsNullOrEmpty(x.StateUTtax) ? 0 : Convert.ToDecimal(x.StateUTtax)) * -1);
+                                x.Cess = Convert.ToString((string.IsNullOrEmpty(x.Cess) ? 0 : Convert.ToDecimal(x.Cess)) * -1);
                             }
                             else if (x.DocumentType == "Debit Note")
                             {
                                 // Debit notes are only reparsed and reformatted. Their sign stays
                                 // positive, so they add to the group totals.
-                                x.TaxableValue = Convert.ToString(Convert.ToDecimal(x.TaxableValue));
-                                x.Integratedtax = Convert.ToString(Convert.ToDecimal(x.Integratedtax));
-                                x.Centraltax = Convert.ToString(Convert.ToDecimal(x.Centraltax));
-                                x.StateUTtax = Convert.ToString(Convert.ToDecimal(x.StateUTtax));
-                                x.Cess = Convert.ToString(Convert.ToDecimal(x.Cess));
+                                x.TaxableValue = Convert.ToString(string.IsNullOrEmpty(x.TaxableValue) ? 0 : Convert.ToDecimal(x.TaxableValue));
+                                x.Integratedtax = Convert.ToString(string.IsNullOrEmpty(x.Integratedtax) ? 0 : Convert.ToDecimal(x.Integratedtax));
+                                x.Centraltax = Convert.ToString(string.IsNullOrEmpty(x.Centraltax) ? 0 : Convert.ToDecimal(x.Centraltax));
+                                x.StateUTtax = Convert.ToString(string.IsNullOrEmpty(x.StateUTtax) ? 0 : Convert.ToDecimal(x.StateUTtax));
+                                x.Cess = Convert.ToString(string.IsNullOrEmpty(x.Cess) ? 0 : Convert.ToDecimal(x.Cess));
                             }
                         });
 
