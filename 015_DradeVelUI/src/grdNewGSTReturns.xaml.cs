@@ -255,11 +255,16 @@ namespace DradeVel.UI
         /// </summary>
         private void cmbYear_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Choosing a year resets the report range to the first entry. WPF raises
-            // SelectionChanged only when the index actually changes, so if the range is already 0,
-            // the periods are not rebound by this line.
+            // Choosing a year resets an unlocked or empty report range to the first entry. WPF
+            // raises SelectionChanged only when the index actually changes, so when the range is
+            // kept as it is, the periods are rebound by calling the range handler directly.
             if (cmbYear.SelectedIndex > -1)
-                cmbReportRange.SelectedIndex = 0;
+            {
+                if ((cmbReportRange.IsEnabled || cmbReportRange.SelectedIndex < 0) && cmbReportRange.SelectedIndex != 0)
+                    cmbReportRange.SelectedIndex = 0;
+                else if (cmbReportRange.SelectedIndex > -1)
+                    cmbReportRange_SelectionChanged(cmbReportRange, null);
+            }
         }
 
         /// <summary>
