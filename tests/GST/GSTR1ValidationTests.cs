@@ -69,5 +69,17 @@ namespace Focus.Tests.GST
 
             Assert.Equal(new[] { 6, 6 }, new[] { iQuarter, iMonth });
         }
+
+        // The voucher's product check reports a product lookup that fails (no server behind
+        // it) instead of passing the products as valid.
+        [Fact]
+        public void ProductCheckReportsAFailedProductLookup()
+        {
+            string sErr = string.Empty;
+
+            var lst = new InvoiceValidation().ProductValidation("1", ref sErr, 0, 0, false);
+
+            Assert.NotEmpty(lst);
+        }
     }
 }
