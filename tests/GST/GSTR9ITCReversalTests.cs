@@ -51,5 +51,17 @@ namespace Focus.Tests.GST
             Assert.Equal(100000, lst.Single(x => x.Reference == "F").TaxableValue);
             Assert.Equal(20, IGSTOf(lst, "Te=E/F*Tr"), 6);
         }
+
+        // The credit to reverse (H) is Te with a month of its 24% interest: Te 20, G 4.8, H 20.4.
+        [Fact]
+        public void CreditToReverseIsTeWithAMonthsInterest()
+        {
+            string sError = string.Empty;
+            List<GST3BITC> lst = new BLGSTR9().GetITCReversedData(new List<B2BIMPRCMInvoices> { CapitalGoods("CC Exempt Supply", 6000) }, new List<B2BIMPRCMInvoices>(),
+                new List<B2BB2CEXPInvoices> { new B2BB2CEXPInvoices { TaxableValue = 80000 } }, new List<B2BB2CEXPInvoices> { new B2BB2CEXPInvoices { TaxableValue = 20000 } },
+                new List<CDNRCDNURInvoices>(), new List<CDNRCDNURInvoices>(), ref sError);
+
+            Assert.Equal(20.4, IGSTOf(lst, "H=Te*G/12"), 6);
+        }
     }
 }
