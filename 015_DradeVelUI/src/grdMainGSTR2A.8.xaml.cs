@@ -199,6 +199,8 @@ namespace DradeVel.UI
                                         ObjAuthitoken.retperiod = item;
                                         ObjAuthitoken.jsondata = "";
                                         string sRefId = string.Empty;
+                                        jsonGSTR2_b2b = string.Empty;
+                                        jsonGSTR2_cdn = string.Empty;
 
                                         ReturnsStatusInfo objrtstat = new ReturnsStatusInfo();
                                         sError = string.Empty;
@@ -209,10 +211,8 @@ namespace DradeVel.UI
                                         {
                                             if (objrtstat.response != null)
                                             {
-                                                // jsonGSTR2_b2b and jsonGSTR2_cdn are not cleared
-                                                // between months. If a call fails or returns a null
-                                                // response, the previous month's JSON stays in place
-                                                // and is parsed again under the current month.
+                                                // jsonGSTR2_b2b and jsonGSTR2_cdn are cleared at the
+                                                // start of each month, so a failed call adds nothing.
                                                 jsonGSTR2_b2b = objrtstat.response;
                                             }
                                         }
@@ -532,24 +532,19 @@ namespace DradeVel.UI
                                     if (chkForPeriod.IsChecked == true)
                                     {
                                         // When this setting is on, iTaxMgtMonth is set to 1 if the
-                                        // From month is February or later in 2018 or any later
-                                        // year. iTaxMgtYear is set to 1 if the From month is April
-                                        // or later in 2021 or any later year. Both tests look only
-                                        // at the month number, so for example January 2022 sets
-                                        // neither flag.
+                                        // From date is in February 2018 or later, and iTaxMgtYear
+                                        // if it is in April 2021 or later.
                                         if (BL_General.bCrDrbodyFlds == true)
                                         {
-                                            if (fdtpFrom.SelectedDate.Month >= 2)
-                                                if (!(fdtpFrom.SelectedDate.Year < 2018))
-                                                {
-                                                    iTaxMgtMonth = 1;
-                                                }
+                                            if (fdtpFrom.SelectedDate >= new DateTime(2018, 2, 1))
+                                            {
+                                                iTaxMgtMonth = 1;
+                                            }
 
-                                            if (fdtpFrom.SelectedDate.Month >= 4)
-                                                if (!(fdtpFrom.SelectedDate.Year < 2021))
-                                                {
-                                                    iTaxMgtYear = 1;
-                                                }
+                                            if (fdtpFrom.SelectedDate >= new DateTime(2021, 4, 1))
+                                            {
+                                                iTaxMgtYear = 1;
+                                            }
                                         }
 
                                         // The range text is built from the dates' default ToString
