@@ -737,7 +737,11 @@ namespace DradeVel.UI
 														// which are concatenated section by section. A file
 														// without docdata is treated as a summary file and
 														// merged through itcsumm and cpsumm instead.
-														if (obj2.data.docdata != null)
+														if (obj2.data.docdata != null && objGSTR2B.data.docdata == null)
+														{
+															objGSTR2B.data.docdata = obj2.data.docdata;
+														}
+														else if (obj2.data.docdata != null)
 														{
 															try
 															{
@@ -1231,7 +1235,11 @@ namespace DradeVel.UI
 											// accumulator.
 											if (obj2.data != null)
 											{
-												if (obj2.data.docdata != null)
+												if (obj2.data.docdata != null && objGSTR2B.data.docdata == null)
+												{
+													objGSTR2B.data.docdata = obj2.data.docdata;
+												}
+												else if (obj2.data.docdata != null)
 												{
 													try
 													{

@@ -581,7 +581,11 @@ namespace NorvaRa.Controllers
                                             {
                                                 if (responseJson.data != null)
                                                 {
-                                                    if (responseJson.data.docdata != null)
+                                                    if (responseJson.data.docdata != null && objGSTR2B_Data.data.docdata == null)
+                                                    {
+                                                        objGSTR2B_Data.data.docdata = responseJson.data.docdata;
+                                                    }
+                                                    else if (responseJson.data.docdata != null)
                                                     {
                                                         try
                                                         {
@@ -1042,7 +1046,11 @@ namespace NorvaRa.Controllers
                                     {
                                         if (responseJson.data != null)
                                         {
-                                            if (responseJson.data.docdata != null)
+                                            if (responseJson.data.docdata != null && objGSTR2B_Data.data.docdata == null)
+                                            {
+                                                objGSTR2B_Data.data.docdata = responseJson.data.docdata;
+                                            }
+                                            else if (responseJson.data.docdata != null)
                                             {
                                                 try
                                                 {
