@@ -72,5 +72,23 @@ namespace Focus.Tests.GST
             Assert.Equal(new[] { 5m, 18m }, inv["itms"].Select(x => (decimal)x["itm_det"]["rt"]).ToArray());
             Assert.Equal("ip", (string)inv["itms"][0]["itc"]["elg"]);
         }
+
+        // A portal credit note ticked on the matched grid goes into the file's cdn section also
+        // when no invoice is ticked.
+        [Fact]
+        public void GenerateJsonWritesTickedPortalNoteWithoutTickedInvoices()
+        {
+            GSTR2AW objW = new GSTR2AW();
+            typeof(GSTR2AW).GetField("lstDVGST", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(objW, new List<GSTR2Report>
+            {
+                new GSTR2Report { BusinessType = "CDN", InvNo = "N1", InvDate = "05-04-2024", GSTIN = "29AAACA1234A1Z5", InvValue = 118, Rate = 18, TaxableValue = 100, CGST = 9, SGST = 9, Document = "C" }
+            });
+            List<GSTRReportDataSaving> lstGrid = new List<GSTRReportDataSaving> { new GSTRReportDataSaving { Vtype = "0", InvoiceNo = "N1", InvoiceDate = "05-04-2024", GSTIN = "29AAACA1234A1Z5", BusinessType = "CDN", Flag = "Accept" } };
+            string sFile = objW.GenerateJson(false, new GSTPreferences { sGSTIN = "29AAACB1234B1Z5" }, lstGrid, null, null, null, null, null, null, null, "April 2024");
+
+            JObject json = JObject.Parse(File.ReadAllText(sFile + ".json"));
+            File.Delete(sFile + ".json");
+            Assert.Equal("N1", (string)json["cdn"].Single()["nt"].Single()["nt_num"]);
+        }
     }
 }
