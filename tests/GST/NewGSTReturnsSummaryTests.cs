@@ -31,5 +31,35 @@ namespace Focus.Tests.GST
             Assert.Equal(new[] { "1", "29AAAAA0000A1Z5", "2", "120.50", "90" }, new[] { lst[0].SNO, lst[0].GSTIN, lst[0].NoofInvoices, lst[0].TotalInvoicevalue, lst[0].Totaltaxablevalue });
             Assert.Equal(new[] { "2", "27BBBBB0000B1Z5", "1" }, new[] { lst[1].SNO, lst[1].GSTIN, lst[1].NoofInvoices });
         }
+
+        // A party with an amended name keeps that name in the merged row, not its code.
+        [Fact]
+        public void SupplierWiseRowKeepsRevisedPartyName()
+        {
+            HttpContext ctx = Focus.Tests.Web.WebSession.Start();
+            ctx.Session["SupplierWiseDate"] = new List<Annexure1TableSummary>
+            {
+                new Annexure1TableSummary { NRBusinessType = "SalB2B", GSTIN = "29AAAAA0000A1Z5", RevisedCustomervendor = "C01", RevisedCustomervendorname = "New Traders", NoofInvoices = "1" }
+            };
+
+            List<Annexure1TableSummary> lst = new NewGSTReturnsBLW().GetTableSummaryData(0, 2, 1);
+            Focus.Tests.Web.WebSession.End();
+
+            Assert.Equal("New Traders", lst[0].RevisedCustomervendorname);
+        }
+
+        // ANX-1 export: a B2C credit note with an empty cess counts it as 0 and goes on to the
+        // template step (no template folder here) instead of failing on the empty amount.
+        [Fact]
+        public void ExportTakesEmptyCreditNoteAmountAsZero()
+        {
+            var lst = new List<Annexure1TableSummary> { new Annexure1TableSummary { NRBusinessType = "B2C", DocumentType = "Credit Note", TaxableValue = "500", Integratedtax = "90", Cess = "" } };
+            string err = "";
+
+            new NewGSTReturnsBLW().ExportExcel(lst, "Co", 29, "29AAAAA0000A1Z5", new StatuatoryReturns(), "Anx1", ref err);
+
+            Assert.Equal("GST Template folder does not exists in focus folder.", err);
+            Assert.Equal("-500", lst[0].TaxableValue);
+        }
     }
 }
