@@ -466,18 +466,18 @@ namespace DradeVel.BL
                             // differs from the other branches, so readers must rely on names.
                             sb.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) IGST,CAST(ISNULL(0,0) as decimal(20,2)) CGST,CAST(ISNULL(0,0) as decimal(20,2)) SGST,CAST(ISNULL(0,0) as decimal(20,2)) IGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) CGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) SGSTRate,");
                             sb.AppendFormat("ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0) InvValue,", iYearID);
+                            if (string.IsNullOrEmpty(sInValue))
+                            {
+                                sb.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue, ", iYearID);
+                            }
                         }
-                        // A mapped taxable value adds a TaxableValue column here. The
-                        // derived-value branches above already emitted one, and the outer select
-                        // reads a.TaxableValue by name.
+                        // A mapped taxable value adds a TaxableValue column here. Otherwise the
+                        // branches above already emitted one (derived, or zero with no tax
+                        // mappings), and the outer select reads a.TaxableValue by name.
                         if (!string.IsNullOrEmpty(sInValue))
                         {
                             sb.AppendFormat("CAST(ISNULL(" + sInValue.Replace("Input", "Val") + ", 0) as decimal(20, 2)) TaxableValue,", iYearID);
                             sColDataAmount = sColDataAmount + ",ISNULL(" + sInValue.Replace("Input", "Val") + ",0)";
-                        }
-                        else if (string.IsNullOrEmpty(sIRTValue) && (string.IsNullOrEmpty(sCTValue) || string.IsNullOrEmpty(sRTValue)))
-                        {
-                            sb.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue, ", iYearID);
                         }
                         // Round off is reported only for a footer mapping. A body-line mapping
                         // still yields 0 here.
@@ -657,15 +657,15 @@ namespace DradeVel.BL
                         {
                             sb.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) IGST,CAST(ISNULL(0,0) as decimal(20,2)) CGST,CAST(ISNULL(0,0) as decimal(20,2)) SGST,CAST(ISNULL(0,0) as decimal(20,2)) IGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) CGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) SGSTRate,", iYearID);
                             sb.AppendFormat("ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0) InvValue,", iYearID);
+                            if (string.IsNullOrEmpty(sInValue))
+                            {
+                                sb.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue, ", iYearID);
+                            }
                         }
                         if (!string.IsNullOrEmpty(sInValue))
                         {
                             sb.AppendFormat("CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sInValue.Replace("Input", "Val") + ", 0) as decimal(20, 2)) TaxableValue,", iYearID);
                             sColDataAmount = sColDataAmount + ",ISNULL(" + sInValue.Replace("Input", "Val") + ",0)";
-                        }
-                        else if (string.IsNullOrEmpty(sIRTValue) && (string.IsNullOrEmpty(sCTValue) || string.IsNullOrEmpty(sRTValue)))
-                        {
-                            sb.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue, ", iYearID);
                         }
                         if (bRoundOff)
                         {

@@ -356,16 +356,16 @@ namespace DradeVel.BL
                         {
                             qrySales.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) IGST,CAST(ISNULL(0,0) as decimal(20,2)) CGST,CAST(ISNULL(0,0) as decimal(20,2)) SGST,CAST(ISNULL(0,0) as decimal(20,2)) IGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) CGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) SGSTRate,");
                             qrySales.AppendFormat("ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0) InvValue,", iYearId);
+                            if (string.IsNullOrEmpty(sTaxableValue))
+                            {
+                                qrySales.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue, ");
+                            }
                         }
 
                         if (!string.IsNullOrEmpty(sTaxableValue))
                         {
                             qrySales.AppendFormat("CAST(ISNULL(" + sTaxableValue.Replace("Input", "Val") + ", 0) as decimal(20, 2)) TaxableValue,");
                             sGroupByColumns = sGroupByColumns + ",ISNULL(" + sTaxableValue.Replace("Input", "Val") + ",0)";
-                        }
-                        else if (string.IsNullOrEmpty(sIGST) && (string.IsNullOrEmpty(sCGST) || string.IsNullOrEmpty(sSGST)))
-                        {
-                            qrySales.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue, ");
                         }
 
                         if (bFooterRoundOff)
@@ -542,16 +542,16 @@ namespace DradeVel.BL
                         {
                             qrySales.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) IGST,CAST(ISNULL(0,0) as decimal(20,2)) CGST,CAST(ISNULL(0,0) as decimal(20,2)) SGST,CAST(ISNULL(0,0) as decimal(20,2)) IGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) CGSTRate,CAST(ISNULL(0,0) as decimal(20,2)) SGSTRate,");
                             qrySales.AppendFormat("ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0) InvValue,", iYearId);
+                            if (string.IsNullOrEmpty(sTaxableValue))
+                            {
+                                qrySales.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue, ");
+                            }
                         }
 
                         if (!string.IsNullOrEmpty(sTaxableValue))
                         {
                             qrySales.AppendFormat("CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sTaxableValue.Replace("Input", "Val") + ", 0) as decimal(20, 2)) TaxableValue,");
                             sGroupByColumns = sGroupByColumns + ",ISNULL(" + sTaxableValue.Replace("Input", "Val") + ",0)";
-                        }
-                        else if (string.IsNullOrEmpty(sIGST) && (string.IsNullOrEmpty(sCGST) || string.IsNullOrEmpty(sSGST)))
-                        {
-                            qrySales.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue, ");
                         }
 
                         if (bFooterRoundOff)
