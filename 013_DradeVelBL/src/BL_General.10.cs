@@ -638,24 +638,21 @@ namespace DradeVel.BL
                     // start on short input, but that input then fails to parse and ends up in the
                     // catch, giving 0.
                     int iDocYear = System.Convert.ToInt32(sDate.Substring(Math.Max(0, sDate.Length - 4)));
+                    int iMonthInt;
                     if (sDate.Contains("-"))
                     {
                         string[] sDocArr = sDate.Trim().Split('-');
-                        int iMonthInt = System.Convert.ToInt32(GetMonthNum(sDocArr[0].ToLower()));
-                        if (iDocYear > iYear || (iDocYear == iYear && iMonthInt >= iMonth))
-                        {
-                            iRet = 1;
-                        }
+                        iMonthInt = System.Convert.ToInt32(GetMonthNum(sDocArr[0].ToLower()));
                     }
                     else
                     {
                         // The full month name is parsed in the current culture, so month names in
                         // another language will throw and yield 0.
-                        int iMonthInt = System.DateTime.ParseExact(sDate.Remove(Math.Max(0, sDate.Length - 4)), "MMMM", CultureInfo.CurrentCulture).Month;
-                        if (iDocYear > iYear || (iDocYear == iYear && iMonthInt >= iMonth))
-                        {
-                            iRet = 1;
-                        }
+                        iMonthInt = System.DateTime.ParseExact(sDate.Remove(Math.Max(0, sDate.Length - 4)), "MMMM", CultureInfo.CurrentCulture).Month;
+                    }
+                    if (iDocYear > iYear || (iDocYear == iYear && iMonthInt >= iMonth))
+                    {
+                        iRet = 1;
                     }
                     
                 }
