@@ -138,11 +138,9 @@ namespace DradeVel.BL
                                     var arrHExtra = Trans.HeaderExtra;
                                     var arrBody1 = Trans.BodyData;
 
-                                    int iTagval = 0;
                                     var arrDiscount = arrBody1.Where(p => p.RowType == _RowType.normalItem).Select(p => p.Sales.ScreenData.Where(sd => sd.FieldName == "Discount").Select(sd => Convert.ToDecimal(sd.Input)).LastOrDefault()).ToArray();
                                     for (int l = 0; l < arrBody1.Count(); l++)
                                     {
-                                        iTagval = arrBody1[l].FATag;
                                         decimal dDiscount = 0;
                                         // Only normal item rows are kept. arrBody1 still holds the
                                         // unfiltered rows, so the outer loop count and the
