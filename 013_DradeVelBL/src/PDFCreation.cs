@@ -42,7 +42,7 @@ namespace DradeVel.BL
 
                 Document doc = new Document(PageSize.A4, 15f, 15f, 15f, 15f);
                 // FileMode.Create truncates any existing file at this path.
-                PdfWriter writer = PdfWriter.GetInstance(doc, new FileStream(spath, FileMode.Create));
+                PdfWriter.GetInstance(doc, new FileStream(spath, FileMode.Create));
                 doc.Open();
 
                 Font minorHeadBold = FontFactory.GetFont("Arial", 8, Font.BOLD, BaseColor.Black);
@@ -50,7 +50,7 @@ namespace DradeVel.BL
 
                 try 
                 {
-                    PDFContent(doc, writer, lstFocus, lstGST, sTitle, sCustomer, sCompanyName, bDetailedView);
+                    PDFContent(doc, lstFocus, lstGST, sTitle, sCustomer, sCompanyName, bDetailedView);
                 }
                 catch (Exception ex)
                 {
@@ -85,7 +85,7 @@ namespace DradeVel.BL
         /// the own-records rows. The regards footer is drawn outside any try block, so an exception
         /// there reaches GeneratePDF.
         /// </summary>
-        private static void PDFContent(Document docbody, PdfWriter writer, List<GSTRFields> lstFocus, List<GSTRFields> lstGST, string sTitle, string sCustomer, string sCompanyName, bool bDetailedView)
+        private static void PDFContent(Document docbody, List<GSTRFields> lstFocus, List<GSTRFields> lstGST, string sTitle, string sCustomer, string sCompanyName, bool bDetailedView)
         {
             Font minorHeadBold = FontFactory.GetFont("Arial", 8, Font.BOLD, BaseColor.Black);
             Font minorHeadNormal = FontFactory.GetFont("Arial", 8, Font.NORMAL, BaseColor.Black);
@@ -873,7 +873,7 @@ namespace DradeVel.BL
                 }
 
                 Document doc = new Document(PageSize.A4, 15f, 15f, 15f, 15f);
-                PdfWriter writer = PdfWriter.GetInstance(doc, new FileStream(spath, FileMode.Create));
+                PdfWriter.GetInstance(doc, new FileStream(spath, FileMode.Create));
                 doc.Open();
 
                 Font minorHeadBold = FontFactory.GetFont("Arial", 8, Font.BOLD, BaseColor.Black);
@@ -881,7 +881,7 @@ namespace DradeVel.BL
 
                 try 
                 {
-                    GSTR2BPDFContent(UnReconcile, doc, writer, lstFocus, sCompanyName, SellerGSTIN, Month);
+                    GSTR2BPDFContent(UnReconcile, doc, lstFocus, sCompanyName, SellerGSTIN, Month);
                 }
                 catch (Exception ex)
                 {
@@ -910,7 +910,7 @@ namespace DradeVel.BL
         /// footer is drawn in every case. The seller GSTIN and month shown are the parameters
         /// passed in, not values from the data.
         /// </summary>
-        private static void GSTR2BPDFContent(bool UnReconcile, Document docbody, PdfWriter writer, GSTR2BNotify lstFocus, string sCompanyName, string SellerGSTIN, string Month)
+        private static void GSTR2BPDFContent(bool UnReconcile, Document docbody, GSTR2BNotify lstFocus, string sCompanyName, string SellerGSTIN, string Month)
         {
             Font minorHeadBold = FontFactory.GetFont("Arial", 8, Font.BOLD, BaseColor.Black);
             Font minorHeadNormal = FontFactory.GetFont("Arial", 8, Font.NORMAL, BaseColor.Black);
