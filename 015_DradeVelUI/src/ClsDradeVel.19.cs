@@ -235,20 +235,15 @@ namespace DradeVel.UI
                                     for (int k = 0; k < lstData.Count(); k++)
                                     {
                                         Decimal Amount = lstData[k].Amount;
+                                        int iCurrentDate = lstData[k].Date;
+                                        int iTagGroup = lstData[k].iGroupId;
+                                        // Selects every row of the date, and in tag mode only
+                                        // the rows of the same iGroupId.
+                                        chk = lstGST.Where(x => x.Date == iCurrentDate && (!isTagSetOnMoveTag || x.iGroupId == iTagGroup)).ToList();
                                         // The comparison is strict, so a day total of exactly 5000
                                         // is reset rather than posted.
                                         if (Amount > 5000)
                                         {
-                                            int iCurrentDate = lstData[k].Date;
-                                            if (isTagSetOnMoveTag)
-                                            {
-                                                int iTagGroup = lstData[k].iGroupId;
-                                                chk = lstGST.Where(x => x.Date == iCurrentDate && x.iGroupId == iTagGroup).ToList();
-                                            }
-                                            else
-                                            {
-                                                chk = lstGST.Where(x => x.Date == iCurrentDate).ToList();
-                                            }
                                             if (chk.Count() > 0)
                                             {
                                                 iRet = objBLPref.PostRCMSelfInvoicesVouchers(iCompId, 0, chk, iCurrentDate, isTagSetOnMoveTag, false);
@@ -256,11 +251,6 @@ namespace DradeVel.UI
                                         }
                                         else
                                         {
-                                            int iCurrentDate = lstData[k].Date;
-                                            int iTagGroup = lstData[k].iGroupId;
-                                            // Selects every row of the date, and in tag mode only
-                                            // the rows of the same iGroupId.
-                                            chk = lstGST.Where(x => x.Date == iCurrentDate && (!isTagSetOnMoveTag || x.iGroupId == iTagGroup)).ToList();
                                             if (chk.Count() > 0)
                                             {
                                                 objBLPref.ResetOrSaveRCMVoucherData(iCompId, chk, true);
