@@ -277,12 +277,12 @@ namespace DradeVel.UI
                                 nBillDate = Convert.ToInt32(objTransact.HeaderExtra[nSNO].Tag);
                             }
                         }
-                        // n_TransactionDataCount counts the qualifying bill references of the
-                        // current line and is reset at the start of each line.
-                        int n_CGSTValue = 0, n_CustomerCount = 0, n_TransactionDataCount = 0;
+                        int n_CGSTValue = 0, n_CustomerCount = 0;
                         for (int row = 0; row < transBody.Count(); row++)
                         {
-                            n_TransactionDataCount = 0;
+                            // n_TransactionDataCount counts the qualifying bill references of the
+                            // current line.
+                            int n_TransactionDataCount = 0;
                             mAmount = 0;
                             if (bMultipleEntity)
                             {
