@@ -485,15 +485,17 @@ namespace DradeVel.UI
                                 case 0:
                                     FgGrid = fgUnsyncedData;
                                     break;
-                                default:
-                                    if (tcTotalData.SelectedItem == tabSyncedData)
-                                        FgGrid = fgSyncedData;
-                                    else if (tcTotalData.SelectedItem == tabNotAvailableAccts)
-                                        FgGrid = fgNotAvailableAcctsData;
-                                    else if (tcTotalData.SelectedItem == tabAvailableAccts)
-                                        FgGrid = fgAvailableAcctsData;
-                                    else if (tcTotalData.SelectedItem == tabSummaryData)
-                                        FgGrid = fgSummaryData;
+                                case 1:
+                                    FgGrid = fgSyncedData;
+                                    break;
+                                case 2:
+                                    FgGrid = fgNotAvailableAcctsData;
+                                    break;
+                                case 3:
+                                    FgGrid = fgAvailableAcctsData;
+                                    break;
+                                case 4:
+                                    FgGrid = fgSummaryData;
                                     break;
                             }
                             if (FgGrid.GridRows > 0)
