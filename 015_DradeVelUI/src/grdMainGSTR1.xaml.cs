@@ -136,7 +136,7 @@ namespace DradeVel.UI
                                 objPref.fAggregateTurnOverLFY = fAggregateTurnOverLFY;
                                 objPref.fAggregateTurnOverAprJun = fAggregateTurnOverAprJun;
                             }
-                            if (!foptMultyEntiyTag.IsEnabled)
+                            else
                                 sPrefGSTIN = strMultiEnityTagGSTIN;
                             sTagMasterIds = objBLGen.GetMultiEnityTagIsGroup(iCompId, objPref.iTag, iMultiTag, ref sTag);
                             // Null signals an error, with the text in sTag. An empty string means
