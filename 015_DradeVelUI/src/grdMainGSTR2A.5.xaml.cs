@@ -504,10 +504,9 @@ namespace DradeVel.UI
                                         List<GSTRFields> SendFilesTemp = new List<GSTRFields>();
                                         List<GSTRFields> SendFilesTempOld = new List<GSTRFields>();
 
-                                        // For the not-in-accounts grid SendFilesTempOld is still
-                                        // empty at this point, so its GSTIN branch below never
-                                        // runs. sVendorGSTIN is then taken from SendFilesTempOld
-                                        // once it is filled.
+                                        // For the not-in-accounts grid sVendorGSTIN is taken from
+                                        // SendFilesTemp, or else from SendFilesTempOld once it is
+                                        // filled.
                                         if (SqlDataGrid == fgDNAAccounts)
                                         {
                                             SendFilesTemp = SendFilesNew.Where(x => x.CustomerVendor == sVendor).ToList();
@@ -515,10 +514,6 @@ namespace DradeVel.UI
                                             if(SendFilesTemp.Count>0)
                                             {
                                                 sVendorGSTIN = SendFilesTemp[0].GSTIN;
-                                            }
-                                            else if(SendFilesTempOld.Count>0)
-                                            {
-                                                sVendorGSTIN = SendFilesTempOld[0].GSTIN;
                                             }
 
                                             // Rows match by supplier name or by GSTIN. An empty
