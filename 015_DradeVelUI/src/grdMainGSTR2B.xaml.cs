@@ -491,10 +491,10 @@ namespace DradeVel.UI
                 // The bound bSelect value is set on every item so rows scrolled out of view pick
                 // up the new state when realised. GetCellContent only returns a cell for rows
                 // that are currently realised.
-                var selectProperty = item?.GetType().GetProperty("bSelect");
-                if (selectProperty != null && selectProperty.CanWrite)
+                var report = item as GSTR2Report;
+                if (report != null)
                 {
-                    selectProperty.SetValue(item, headerChekbox.IsChecked == true);
+                    report.bSelect = headerChekbox.IsChecked == true;
                 }
                 var checkBoxCell = checkBoxColumn.GetCellContent(item) as CheckBox;
                 if (checkBoxCell == null) continue;
