@@ -199,20 +199,7 @@ namespace DradeVel.UI
 				// Uses the same whole-amount rounding as RoundCdnrValue: InvValue and TaxableValue
 				// shift by the same amount, up when the missing fraction is 50 or less, otherwise
 				// down.
-				if ((x.InvValue.ToString().IndexOf(".") > -1) && (x.InvValue - Convert.ToInt32(x.InvValue) != 0.0))
-				{
-					string s = x.InvValue.ToString().Substring(x.InvValue.ToString().IndexOf(".") + 1).PadRight(2, '0');
-					double d = Math.Pow(10.0, s.Length);
-					double num = d - Convert.ToDouble(s);
-					if (num <= d / 2.0)
-					{
-						x.TaxableValue = x.TaxableValue + num / d;
-						x.InvValue = x.InvValue + num / d;
-						return;
-					}
-					x.TaxableValue = x.TaxableValue - Convert.ToDouble(s) / d;
-					x.InvValue = x.InvValue - Convert.ToDouble(s) / d;
-				}
+				RoundCdnrValue(x);
 			}
 
 			internal string CdnrNoteInvDate(GSTR1Report x)
@@ -726,20 +713,7 @@ namespace DradeVel.UI
 			{
 				// Uses the same whole-amount rounding as RoundCdnrValue, applied to e-commerce
 				// unregistered note rows.
-				if ((x.InvValue.ToString().IndexOf(".") > -1) && (x.InvValue - Convert.ToInt32(x.InvValue) != 0.0))
-				{
-					string s = x.InvValue.ToString().Substring(x.InvValue.ToString().IndexOf(".") + 1).PadRight(2, '0');
-					double d = Math.Pow(10.0, s.Length);
-					double num = d - Convert.ToDouble(s);
-					if (num <= d / 2.0)
-					{
-						x.TaxableValue = x.TaxableValue + num / d;
-						x.InvValue = x.InvValue + num / d;
-						return;
-					}
-					x.TaxableValue = x.TaxableValue - Convert.ToDouble(s) / d;
-					x.InvValue = x.InvValue - Convert.ToDouble(s) / d;
-				}
+				RoundCdnrValue(x);
 			}
 
 			internal string EcomCdnurInvDate(GSTR1Report x)
@@ -760,20 +734,7 @@ namespace DradeVel.UI
 			internal void RoundSummaryValue(GSTR1Report x)
 			{
 				// Uses the same whole-amount rounding as RoundCdnrValue, applied to summary rows.
-				if ((x.InvValue.ToString().IndexOf(".") > -1) && (x.InvValue - Convert.ToInt32(x.InvValue) != 0.0))
-				{
-					string s = x.InvValue.ToString().Substring(x.InvValue.ToString().IndexOf(".") + 1).PadRight(2, '0');
-					double d = Math.Pow(10.0, s.Length);
-					double num = d - Convert.ToDouble(s);
-					if (num <= d / 2.0)
-					{
-						x.TaxableValue = x.TaxableValue + num / d;
-						x.InvValue = x.InvValue + num / d;
-						return;
-					}
-					x.TaxableValue = x.TaxableValue - Convert.ToDouble(s) / d;
-					x.InvValue = x.InvValue - Convert.ToDouble(s) / d;
-				}
+				RoundCdnrValue(x);
 			}
 
 			internal string SummaryInvDate(GSTR1Report x)

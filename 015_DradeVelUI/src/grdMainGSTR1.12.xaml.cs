@@ -207,27 +207,11 @@ namespace DradeVel.UI {
             }
             
             /// <summary>
-            /// The body repeats RoundInvoiceValue line for line. A change to the rounding rule has
-            /// to be made in both places, or the two report lists will round differently.
+            /// Rounds with RoundInvoiceValue, so the two report lists round the same way.
             /// </summary>
             internal void RoundInvoiceValueAlt(DradeVel.DataStructs.GSTR1Report x)
             {
-                if (x.InvValue.ToString().IndexOf(".") > -1 && x.InvValue - Convert.ToInt32(x.InvValue) != 0d)
-                {
-                    string e = x.InvValue.ToString().Substring(x.InvValue.ToString().IndexOf(".") + 1).PadRight(2, '0');
-                    double s = Math.Pow(10d, e.Length);
-                    double f = s - Convert.ToDouble(e);
-                    if (f <= s / 2d)
-                    {
-                        x.TaxableValue = x.TaxableValue + f / s;
-                        x.InvValue = x.InvValue + f / s;
-                    }
-                    else
-                    {
-                        x.TaxableValue = x.TaxableValue - Convert.ToDouble(e) / s;
-                        x.InvValue = x.InvValue - Convert.ToDouble(e) / s;
-                    }
-                }
+                RoundInvoiceValue(x);
             }
             
             internal string SelectInvDateAlt(DradeVel.DataStructs.GSTR1Report x)
