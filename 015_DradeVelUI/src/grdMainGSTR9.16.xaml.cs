@@ -565,10 +565,6 @@ namespace DradeVel.UI
                                         dgPTIII7.ItemsSource = _lstPTIII7;
                                     }
                                 }
-                                else
-                                {
-                                    tb.Text = "0.00";
-                                }
 
                             }
                         }
