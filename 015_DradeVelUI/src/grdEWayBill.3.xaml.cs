@@ -114,12 +114,9 @@ namespace DradeVel.UI
 
                             if (bCancelled)
                             {
-                                if (fgBulkEWayBill.GetValue(iRow, "CancelReason") > 0 && !string.IsNullOrWhiteSpace(Convert.ToString(fgBulkEWayBill.GetText(iRow, "EWBCancelDt"))))
-                                {
-                                    sMsg += (string.IsNullOrWhiteSpace(sMsg) ? "" : "\n") + " Voucher Type: " + Convert.ToString(fgBulkEWayBill.GetText(iRow, "sVoucherType")) + " and Voucher No: " + Convert.ToString(fgBulkEWayBill.GetText(iRow, "sInvoiceNo"));
-                                    fgBulkEWayBill.SetCellText(iRow, "Select", 0);
-                                    sPrevId = sId;
-                                }
+                                sMsg += (string.IsNullOrWhiteSpace(sMsg) ? "" : "\n") + " Voucher Type: " + Convert.ToString(fgBulkEWayBill.GetText(iRow, "sVoucherType")) + " and Voucher No: " + Convert.ToString(fgBulkEWayBill.GetText(iRow, "sInvoiceNo"));
+                                fgBulkEWayBill.SetCellText(iRow, "Select", 0);
+                                sPrevId = sId;
                             }
 
                             // The single & evaluates both sides. Once a cancelled row is rejected,
