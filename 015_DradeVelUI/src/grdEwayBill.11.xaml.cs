@@ -123,27 +123,10 @@ namespace DradeVel.UI
                                 if (!string.IsNullOrWhiteSpace(Convert.ToString(fgBulkEWayBill.GetText(i, "EWBGenDt"))))
                                 {
                                     string sEwayGenDate = Convert.ToString(fgBulkEWayBill.GetText(i, "EWBGenDt"));
-                                    DateTime currenntDate_24Hrs = DateTime.Now;
-                                    string currDateTime_24Hrs = currenntDate_24Hrs.Day.ToString("00") + "/" + currenntDate_24Hrs.Month.ToString("00") + "/" + currenntDate_24Hrs.Year;
-                                    currenntDate_24Hrs = (DateTime)objDt.StringToDate(currDateTime_24Hrs);
-                                    var sArrValidupto_24Hrs = sEwayGenDate.Split(' ');
-                                    string[] genDatearr = sArrValidupto_24Hrs[0].Contains("/") ? sArrValidupto_24Hrs[0].Split('/') : sArrValidupto_24Hrs[0].Split('-');
-                                    string genDate = "";
-
-                                    if (sArrValidupto_24Hrs[0].Contains("/"))
-                                    {
-                                        genDate = (genDatearr[0].Length == 1 ? "0" + genDatearr[0] : genDatearr[0]) + "/" + (genDatearr[1].Length == 1 ? "0" + genDatearr[1] : genDatearr[1]) + "/" + genDatearr[2];
-                                    }
-                                    else
-                                    {
-                                        genDate = (genDatearr[2].Length == 1 ? "0" + genDatearr[2] : genDatearr[2]) + "/" + (genDatearr[1].Length == 1 ? "0" + genDatearr[1] : genDatearr[1]) + "/" + genDatearr[0];
-                                    }
-                                    DateTime Gendt_24Hrs = objDt.AddGenTime((DateTime)objDt.StringToDate(genDate), sArrValidupto_24Hrs);
-
                                     // The generation time, when present, is added to the date.
                                     // A bill is flagged once more than 24 hours have passed
                                     // since it was generated.
-                                    if (DateTime.Compare(DateTime.Now, Gendt_24Hrs.AddHours(24)) > 0)
+                                    if (EWBValidityExpiry(sEwayGenDate, true))
                                     {
                                         distanceValidateMessage = distanceValidateMessage + (string.IsNullOrWhiteSpace(distanceValidateMessage) ? "" : "\n") + " Voucher Type: " + fgBulkEWayBill.GetText(i, "sVoucherType") + " and Voucher No: " + fgBulkEWayBill.GetText(i, "sInvoiceNo");
                                     }
