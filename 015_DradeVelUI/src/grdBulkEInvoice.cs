@@ -23,22 +23,14 @@ namespace DradeVel.UI
                 PrintObj = new PrintEWB();
                 EInvoiceEWayBillPrint objEINVEWBPrint = lstEINVEWBPrint[iPrintDoc];
                 PrintObj = GetPrintEWayBillObject(objEINVEWBPrint);
-                // A null result advances the page counter and sets HasMorePages before returning,
-                // so the remaining documents still print.
-                if (PrintObj == null)
-                {
-                    iPrintDoc = iPrintDoc + 1;
-                    e.HasMorePages = iPrintDoc < lstEINVEWBPrint.Count;
-                    return;
-                }
 
                 // The index is advanced before drawing so that the check at the end compares it
                 // with the list count. With 3 documents, the third page leaves iPrintDoc at 3 and
                 // ends the job.
                 iPrintDoc = iPrintDoc + 1; //turn the page
-                // An empty bill number leaves this page blank; the else branch below still sets
-                // HasMorePages, so the remaining documents in the list are printed.
-                if (PrintObj.EWay_Bill_no != "")
+                // A null result or an empty bill number leaves this page blank; the else branch
+                // below still sets HasMorePages, so the remaining documents in the list are printed.
+                if (PrintObj != null && PrintObj.EWay_Bill_no != "")
                 {
                     StringFormat sf = new StringFormat();
                     sf.LineAlignment = StringAlignment.Center;
