@@ -195,7 +195,7 @@ namespace DradeVel.UI
                                                             Unit = string.IsNullOrWhiteSpace(x.Units) ? "" : x.Units.Substring(x.Units.IndexOf("-") + 1),
                                                             Qty = x.Quantity,
                                                             AssessbleValue = x.TaxableValue,
-                                                            TaxRate = Convert.ToDecimal(x.SGST).ToString("G29", System.Globalization.CultureInfo.InvariantCulture) + "+" + Convert.ToDecimal(x.CGST).ToString("G29", System.Globalization.CultureInfo.InvariantCulture) + "+" + Convert.ToDecimal(x.IGST).ToString("G29", System.Globalization.CultureInfo.InvariantCulture) + "+" + Convert.ToDecimal(x.Cess).ToString("G29", System.Globalization.CultureInfo.InvariantCulture),
+                                                            TaxRate = EWBExcelTaxRate(x),
                                                             CGSTAmount = x.CGSTAmount,
                                                             SGSTAmount = x.SGSTAmount,
                                                             IGSTAmount = x.IGSTAmount,
@@ -241,7 +241,7 @@ namespace DradeVel.UI
                                                             Unit = string.IsNullOrWhiteSpace(x.Units) ? "" : x.Units.Substring(x.Units.IndexOf("-") + 1),
                                                             Qty = x.Quantity,
                                                             AssessbleValue = x.TaxableValue,
-                                                            TaxRate = Convert.ToDecimal(x.SGST).ToString("G29", System.Globalization.CultureInfo.InvariantCulture) + "+" + Convert.ToDecimal(x.CGST).ToString("G29", System.Globalization.CultureInfo.InvariantCulture) + "+" + Convert.ToDecimal(x.IGST).ToString("G29", System.Globalization.CultureInfo.InvariantCulture) + "+" + Convert.ToDecimal(x.Cess).ToString("G29", System.Globalization.CultureInfo.InvariantCulture),
+                                                            TaxRate = EWBExcelTaxRate(x),
                                                             CGSTAmount = x.CGSTAmount,
                                                             SGSTAmount = x.SGSTAmount,
                                                             IGSTAmount = x.IGSTAmount,
@@ -288,7 +288,7 @@ namespace DradeVel.UI
                                                             Unit = string.IsNullOrWhiteSpace(x.Units) ? "" : x.Units.Substring(x.Units.IndexOf("-") + 1),
                                                             Qty = x.Quantity,
                                                             AssessbleValue = x.TaxableValue,
-                                                            TaxRate = Convert.ToDecimal(x.SGST).ToString("G29", System.Globalization.CultureInfo.InvariantCulture) + "+" + Convert.ToDecimal(x.CGST).ToString("G29", System.Globalization.CultureInfo.InvariantCulture) + "+" + Convert.ToDecimal(x.IGST).ToString("G29", System.Globalization.CultureInfo.InvariantCulture) + "+" + Convert.ToDecimal(x.Cess).ToString("G29", System.Globalization.CultureInfo.InvariantCulture),
+                                                            TaxRate = EWBExcelTaxRate(x),
                                                             CGSTAmount = x.CGSTAmount,
                                                             SGSTAmount = x.SGSTAmount,
                                                             IGSTAmount = x.IGSTAmount,
@@ -333,7 +333,7 @@ namespace DradeVel.UI
                                                             Unit = string.IsNullOrWhiteSpace(x.Units) ? "" : x.Units.Substring(x.Units.IndexOf("-") + 1),
                                                             Qty = x.Quantity,
                                                             AssessbleValue = x.TaxableValue,
-                                                            TaxRate = Convert.ToDecimal(x.SGST).ToString("G29", System.Globalization.CultureInfo.InvariantCulture) + "+" + Convert.ToDecimal(x.CGST).ToString("G29", System.Globalization.CultureInfo.InvariantCulture) + "+" + Convert.ToDecimal(x.IGST).ToString("G29", System.Globalization.CultureInfo.InvariantCulture) + "+" + Convert.ToDecimal(x.Cess).ToString("G29", System.Globalization.CultureInfo.InvariantCulture),
+                                                            TaxRate = EWBExcelTaxRate(x),
                                                             CGSTAmount = x.CGSTAmount,
                                                             SGSTAmount = x.SGSTAmount,
                                                             IGSTAmount = x.IGSTAmount,
@@ -468,6 +468,14 @@ namespace DradeVel.UI
                 sErrMsg = ex.Message;
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
             }
+        }
+        /// <summary>
+        /// Tax rate column of the e-way bill Excel rows: SGST, CGST, IGST and cess rates joined
+        /// with "+", each written without trailing zeros and with "." as the decimal separator.
+        /// </summary>
+        private static string EWBExcelTaxRate(EWayBillExcelJSON x)
+        {
+            return Convert.ToDecimal(x.SGST).ToString("G29", System.Globalization.CultureInfo.InvariantCulture) + "+" + Convert.ToDecimal(x.CGST).ToString("G29", System.Globalization.CultureInfo.InvariantCulture) + "+" + Convert.ToDecimal(x.IGST).ToString("G29", System.Globalization.CultureInfo.InvariantCulture) + "+" + Convert.ToDecimal(x.Cess).ToString("G29", System.Globalization.CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// Get voucher data from grid to an List and return list
