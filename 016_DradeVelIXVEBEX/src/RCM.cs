@@ -305,23 +305,16 @@ namespace DradeVel.IXVEBEX
                                     for (int iPurchaseData = 0; iPurchaseData < lstGroupedAmt.Count(); iPurchaseData++)
                                     {
                                         decimal iGroupval = lstGroupedAmt[iPurchaseData].Amount;
+                                        int iDate = lstGroupedAmt[iPurchaseData].Date;
+                                        int iGroupid1 = lstGroupedAmt[iPurchaseData].iGroupId;
+
+                                        // Rows are picked by date, and when tagging is on by GSTIN
+                                        // group too, for posting and for reset alike.
+                                        lstfuture = lstGroup.Where(x => x.Date == iDate && (!bTag || x.iGroupId == iGroupid1)).ToList();
                                         // Only a daily total strictly above 5000 is posted, so a
                                         // total of exactly 5000 goes to reset.
                                         if (iGroupval > 5000)
                                         {
-
-                                            int iDate = lstGroupedAmt[iPurchaseData].Date;
-                                            if (bTag)
-                                            {
-                                                int iGroupid1 = lstGroupedAmt[iPurchaseData].iGroupId;
-
-                                                lstfuture = lstGroup.Where(x => x.Date == iDate && x.iGroupId == iGroupid1).ToList();
-                                            }
-                                            else
-                                            {
-                                                lstfuture = lstGroup.Where(x => x.Date == iDate).ToList();
-                                            }
-
                                             if (lstfuture.Count > 0)
                                             {
                                                 // iReturn keeps only the result of the last posting
@@ -331,15 +324,10 @@ namespace DradeVel.IXVEBEX
                                         }
                                         else
                                         {
-                                            int iDate = lstGroupedAmt[iPurchaseData].Date;
-                                            int iGroupid1 = lstGroupedAmt[iPurchaseData].iGroupId;
-
-                                            lstfuture = lstGroup.Where(x => x.Date == iDate && (!bTag || x.iGroupId == iGroupid1)).ToList();
                                             if (lstfuture.Count > 0)
                                             {
                                                 // Totals at or under the limit are reset rather than
-                                                // posted. Rows are picked by date, and when tagging
-                                                // is on by GSTIN group too.
+                                                // posted.
                                                 iResetreturn = objBLPref.ResetOrSaveRCMVoucherData(iCompanyId, lstfuture, true, objTransVoucherW);
                                             }
                                         }
