@@ -1778,11 +1778,12 @@ namespace Focus.CoreTransaction.UI
             if (arrTemp.Count > 0)
             {
                 string strPending = GlobalPref.GetResourceValueResx("BR_Pending").ToString();
-                tbOutDebits.Text = RDCommon.InsertComma(Convert.ToDouble(arrTemp.Where(p => p[iBRSStatusIndex].ToString() == strPending).Sum(p => Convert.ToDecimal(p[iDrAmountIndex]))), DecimalCount, true) + "Dr";
-                tbOutCredits.Text = RDCommon.InsertComma(Convert.ToDouble(arrTemp.Where(p => p[iBRSStatusIndex].ToString() == strPending).Sum(p => Convert.ToDecimal(p[iCrAmountIndex]))), DecimalCount, true) + "Cr";
+                List<Object[]> arrPending = arrTemp.Where(p => p[iBRSStatusIndex].ToString() == strPending).ToList();
+                tbOutDebits.Text = RDCommon.InsertComma(Convert.ToDouble(arrPending.Sum(p => Convert.ToDecimal(p[iDrAmountIndex]))), DecimalCount, true) + "Dr";
+                tbOutCredits.Text = RDCommon.InsertComma(Convert.ToDouble(arrPending.Sum(p => Convert.ToDecimal(p[iCrAmountIndex]))), DecimalCount, true) + "Cr";
 
-                tbDebitsCount.Text = Convert.ToDecimal(arrTemp.Where(p => p[iBRSStatusIndex].ToString() == strPending && Convert.ToDecimal(p[iDrAmountIndex]) > 0).Count()).ToString();
-                tbCreditsCount.Text = Convert.ToDecimal(arrTemp.Where(p => p[iBRSStatusIndex].ToString() == strPending && Convert.ToDecimal(p[iCrAmountIndex]) > 0).Count()).ToString();
+                tbDebitsCount.Text = Convert.ToDecimal(arrPending.Count(p => Convert.ToDecimal(p[iDrAmountIndex]) > 0)).ToString();
+                tbCreditsCount.Text = Convert.ToDecimal(arrPending.Count(p => Convert.ToDecimal(p[iCrAmountIndex]) > 0)).ToString();
             }
             else
             {
