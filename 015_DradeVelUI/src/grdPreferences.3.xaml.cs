@@ -620,6 +620,16 @@ namespace DradeVel.UI
                                             chkEWBEINVValues.Visibility = Visibility.Visible;
                                             iStateSave = objBLPref.InsertEInvoiceDashboardMenu(iCompId, false, ref sError);
                                         }
+                                        else
+                                        {
+                                            Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdPreferences] SaveEInvoice : " + sError);
+                                            this.tabeInvoice.IsSelected = true;
+                                            using (new OverrideCursor(Cursors.Arrow))
+                                            {
+                                                FControls.FMessageBox.Show(sError, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
+                                            }
+                                            return false;
+                                        }
                                     }
                                 }
                                 else
@@ -860,6 +870,16 @@ namespace DradeVel.UI
                                             bShowSuccessMsgbox = true;
                                             chkEWBEINVValues.Visibility = Visibility.Visible;
                                             iStateSave = objBLPref.InsertEInvoiceDashboardMenu(iCompId, false, ref sError);
+                                        }
+                                        else
+                                        {
+                                            Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [grdPreferences] SaveEInvoice : " + sError);
+                                            this.tabeInvoice.IsSelected = true;
+                                            using (new OverrideCursor(Cursors.Arrow))
+                                            {
+                                                FControls.FMessageBox.Show(sError, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
+                                            }
+                                            return false;
                                         }
                                     }
                                 }
