@@ -351,17 +351,21 @@ namespace DradeVel.UI
                                 // The stored time is expected as a two-digit hour, a colon,
                                 // two-digit minutes and an AM/PM marker. For a PM time the hour is
                                 // lifted by 12, so "03:30 PM" gives sHr "03", then "03:30", then
-                                // ":30", and finally "15:30:00". A value that does not follow this
-                                // layout makes Substring, Remove or Convert.ToInt32 throw, and the
-                                // outer catch reports that exception.
-                                stime = (Convert.ToInt32(sHr) + 12).ToString() + stime + ":00";
+                                // ":30", and finally "15:30:00". An hour of 12 stays 12. A value
+                                // that does not follow this layout makes Substring, Remove or
+                                // Convert.ToInt32 throw, and the outer catch reports that exception.
+                                stime = ((Convert.ToInt32(sHr) % 12) + 12).ToString() + stime + ":00";
                             }
                             else
                             {
                                 // An AM time keeps its first five characters, so "09:15 AM"
-                                // becomes "09:15:00". That is the hh:mm:ss form TimeToInt is given
-                                // here.
+                                // becomes "09:15:00", and an hour of 12 becomes 00. That is the
+                                // hh:mm:ss form TimeToInt is given here.
                                 stime = stime.Remove(5);
+                                if (stime.StartsWith("12"))
+                                {
+                                    stime = "00" + stime.Substring(2);
+                                }
                                 stime = stime + ":00";
                             }
                             ftpkrUpdateTime.Time = objBLDateTime.TimeToInt(stime);
