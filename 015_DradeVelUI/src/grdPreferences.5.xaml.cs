@@ -522,6 +522,7 @@ namespace DradeVel.UI
             {
                 FMessageBox.Show(ex.Message, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
                 FConvert.LogFile("Focus8GSTUI.log", DateTime.Now + " [grdPreferences] SaveProvAsstProductsList : " + ex.Message);
+                return false;
             }
             return true;
         }
