@@ -247,6 +247,8 @@ namespace DradeVel.UI
                 }
             }
         }
+        private bool bEInvoiceRestoring = false;
+
         /// <summary>
         /// CHECKBOX CLICK EVENT OF EINVOICE CHECKBOX 
         /// </summary>
@@ -254,6 +256,10 @@ namespace DradeVel.UI
         /// <param name="e"></param>
         private void chkEInvoice_Checked(object sender, RoutedEventArgs e)
         {
+            if (bEInvoiceRestoring)
+            {
+                return;
+            }
             if (chkEInvoice.IsChecked.Value)
             {
                 if (!chkMultiEntity.IsChecked.Value)
@@ -289,9 +295,12 @@ namespace DradeVel.UI
                     }
                     else
                     {
-                        // Answering No puts the tick back. The visibility block below then runs as
-                        // if the box were checked.
+                        // Answering No puts the tick back and leaves the panels and the
+                        // credentials grid as they were.
+                        bEInvoiceRestoring = true;
                         chkEInvoice.IsChecked = true;
+                        bEInvoiceRestoring = false;
+                        return;
                     }
                 }
             }
@@ -662,9 +671,15 @@ namespace DradeVel.UI
                             bool bGSTIN = true;
                             sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, foptMultiEntity.SelectedID, iMetaTagId, ref bGSTIN, ref iCGSTUTGST, ref iIGST, ref sError);
                             string sTerm = string.Empty;
-                            // TOP is filled only on that fallback path. When the mandatory field
-                            // already has a GSTIN, TOP stays 0 and the SEZ check below does not
-                            // apply.
+                            // TOP is read on both paths so the SEZ check below always applies.
+                            TOP = objBLGen.GetMETagTypeofTaxpayersGSTIN(iCompId, foptMultiEntity.SelectedID, iMetaTagId, ref sTerm, ref sError, ref iCGSTUTGST, ref iIGST);
+                        }
+                        else
+                        {
+                            int iMetaTagId = Convert.ToInt32(fgEInvMultiEntity.GetValue(rowIndex, "sMETagId"));
+                            decimal iCGSTUTGST = 0;
+                            decimal iIGST = 0;
+                            string sTerm = string.Empty;
                             TOP = objBLGen.GetMETagTypeofTaxpayersGSTIN(iCompId, foptMultiEntity.SelectedID, iMetaTagId, ref sTerm, ref sError, ref iCGSTUTGST, ref iIGST);
                         }
 
