@@ -86,7 +86,7 @@ namespace DradeVel.UI
                     int accountingDate = Convert.ToInt32(Application.Current.Properties["AccountingDate"]);
 
                     //Method to save TaxPayer Details
-                    SaveTaxpayerdetailsMultiEntity(iCDIDNo, sPatchVersion, "", sCompanyCode, "", 0, "", "", "", "", strGSTUsername);
+                    SaveTaxpayerdetailsMultiEntity(iCDIDNo, sPatchVersion, "", sCompanyCode, strGSTIN, iTagMasterId, "", "", "", "", strGSTUsername);
 
                     ReturnsCredentials objReturnsCredentials = new ReturnsCredentials();
                     objReturnsCredentials.iTagMasterId = iTagMasterId;
@@ -257,6 +257,15 @@ namespace DradeVel.UI
                         {
                             sError = string.Empty;
                             objBLPref.SaveReturnsCredentials(iCompId, _ReturnsCredentials, ref sError);
+                            if (!string.IsNullOrWhiteSpace(sError))
+                            {
+                                sErrMsg = sError;
+                                return false;
+                            }
+                        }
+                        else
+                        {
+                            return false;
                         }
                     }
                     else
