@@ -137,8 +137,14 @@ namespace DradeVel.UI
                         objDetails.iCode = Convert.ToInt32(fgNotestax.GetValue(i, "iAccount"));
                         objDetails.sInvioceNo = Convert.ToString(fgNotestax.GetText(i, "Invoice_No"));
                         objDetails.iProduct = Convert.ToInt32(fgNotestax.GetValue(i, "iProductCodeName"));
-                        objDetails.iInvDate = Convert.ToInt32(fgNotestax.GetValue(i, "Invoice_Date"));
-                        objDetails.dInvoiceValue = Convert.ToDecimal(fgNotestax.GetText(i, "Invoice_Value"));
+                        if (!string.IsNullOrWhiteSpace(Convert.ToString(fgNotestax.GetValue(i, "Invoice_Date"))))
+                        {
+                            objDetails.iInvDate = Convert.ToInt32(fgNotestax.GetValue(i, "Invoice_Date"));
+                        }
+                        if (!string.IsNullOrWhiteSpace(Convert.ToString(fgNotestax.GetText(i, "Invoice_Value"))))
+                        {
+                            objDetails.dInvoiceValue = Convert.ToDecimal(fgNotestax.GetText(i, "Invoice_Value"));
+                        }
                         objDetails.iInclusiveTax = Convert.ToInt32(Convert.ToBoolean(fgNotestax.GetText(i, "Inclusive_Tax")));
                         // A blank place of supply is stored as -1.
                         objDetails.iPlaceofSupply = Convert.ToInt16(string.IsNullOrWhiteSpace(Convert.ToString(fgNotestax.GetText(i, "Place_of_Supply"))) ? -1 : fgNotestax.GetText(i, "Place_of_Supply"));
@@ -790,8 +796,8 @@ namespace DradeVel.UI
                             if (lstCalNotesTax.Count() > 0)
                             {
                                 // The invoice must belong to the book this popup was opened for.
-                                // On a mismatch the Item list is emptied and nothing is filled
-                                // into the row.
+                                // On a mismatch the Item list is emptied and the row's invoice
+                                // and tax cells are cleared.
                                 if (iBookNo != lstCalNotesTax[0].iBook)
                                 {
                                     lstProducts = new List<Focus.Common.DataStructs.IdNamePair>();
@@ -801,6 +807,7 @@ namespace DradeVel.UI
                                     // call.
                                     fgNotestax.ChangeSource(2, [.. lstProducts], "", "", "Name", "ID");
                                     FMessageBox.Show("Invoice number is not respective to selected customer/Vendor.", "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
+                                    AllClear(e.RowIndex);
                                     return false;
                                 }
                                 string sdCGST = string.Empty;

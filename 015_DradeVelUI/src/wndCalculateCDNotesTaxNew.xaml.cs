@@ -238,12 +238,16 @@ namespace DradeVel.UI
                                 }
                             }
 
-                            objTax.iInvDate = Convert.ToInt32(fgNotestax.GetValue(i, "Invoice_Date"));
-                            // Invoice_Value is hidden and filled by the invoice lookup. It is
-                            // never blank here because CellLeave resets it to 0, but an untouched
-                            // new row passes through Convert.ToDecimal on whatever text the grid
-                            // returns.
-                            objTax.dInvoiceValue = Convert.ToDecimal(fgNotestax.GetText(i, "Invoice_Value"));
+                            if (!string.IsNullOrWhiteSpace(Convert.ToString(fgNotestax.GetValue(i, "Invoice_Date"))))
+                            {
+                                objTax.iInvDate = Convert.ToInt32(fgNotestax.GetValue(i, "Invoice_Date"));
+                            }
+                            // Invoice_Value is hidden and filled by the invoice lookup. A blank
+                            // value, as left by AllClear, keeps the default of 0.
+                            if (!string.IsNullOrWhiteSpace(Convert.ToString(fgNotestax.GetText(i, "Invoice_Value"))))
+                            {
+                                objTax.dInvoiceValue = Convert.ToDecimal(fgNotestax.GetText(i, "Invoice_Value"));
+                            }
                             objTax.iInclusiveTax = iInclusiveTax;
 
                             if (!string.IsNullOrEmpty(Convert.ToString(fgNotestax.GetText(i, "dAmount"))))
@@ -925,6 +929,7 @@ namespace DradeVel.UI
                             if (iBookNo != lstDetails[0].iBook)
                             {
                                 FMessageBox.Show("Invoice number is not respective to selected customer/Vendor.", "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
+                                AllClear(e.RowIndex);
                                 return false;
                             }
 
