@@ -1,6 +1,8 @@
 using DradeVel.BL;
+using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Threading;
 
 namespace DradeVel.UI
 {
@@ -29,7 +31,7 @@ namespace DradeVel.UI
         private void wndPopup_Loaded(object sender, RoutedEventArgs e)
         {
             txtmsg.Text = sMsg;
-            objClsHelpers.Dwonload_FileFromSFTP(sPath, sFilename);
+            Dispatcher.BeginInvoke(DispatcherPriority.ContextIdle, new Action(() => objClsHelpers.Dwonload_FileFromSFTP(sPath, sFilename)));
         }
     }
 }
