@@ -124,6 +124,12 @@ namespace DradeVel.UI
                             bOnlyItemTags = true;
                         }
                         _BLPref.EInvoiceFieldsCreation(iCompId, foptVoucherType.SelectedID, bOnlyItemTags, bForHsnCd, ref sError);
+                        if (!string.IsNullOrEmpty(sError))
+                        {
+                            FControls.FMessageBox.Show(sError,
+                                "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
+                            return;
+                        }
                     }
                     // Only master-id mappings with iHBSFM 5 are tag references here; column values
                     // "1" and "2" are excluded before the tag check.
@@ -190,7 +196,14 @@ namespace DradeVel.UI
                         bool bUpdateTrigger = false;
                         if (bIsTransactionType)
                         {
+                            sError = string.Empty;
                             _BLEInvoice.CreateEInvoiceView(iCompId, eInvSettings, bForHsnCd, ref sError);
+                            if (!string.IsNullOrEmpty(sError))
+                            {
+                                FControls.FMessageBox.Show(sError,
+                                    "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
+                                return;
+                            }
                         }
                         else
                         {
@@ -201,8 +214,7 @@ namespace DradeVel.UI
                         }
 
                         sError = string.Empty;
-                        // The result of InsertTrigger and any error from view creation do not stop
-                        // the success message.
+                        // The result of InsertTrigger does not stop the success message.
                         iResult = _BLPref.InsertTrigger(iCompId, foptVoucherType.SelectedID, "", -1, false, ref sError, "", true, bUpdateTrigger);
 
                         FControls.FMessageBox.Show("Data saved successfully.",
