@@ -21,8 +21,7 @@ namespace DradeVel.UI
         int iFieldIdG = 0;
         string strFieldNameG = "";
         /// <summary>
-        /// Never assigned from the constructor, so the generation calls always receive row index 0
-        /// regardless of the caller's row.
+        /// Assigned from the constructor, so the generation calls receive the caller's row index.
         /// </summary>
         int iRowindexG = 0;
         DradeVel.DataStructs.GSTEWayBill _EWayBill = new DradeVel.DataStructs.GSTEWayBill();
@@ -41,6 +40,7 @@ namespace DradeVel.UI
             this.objSettingsG = objSettings;
             this.iFieldIdG = iFieldId;
             this.strFieldNameG = strFieldName;
+            this.iRowindexG = iRowindex;
             bNilNonGSTExemptExists = bNilNonGSTExempt;
             iSubType = iSubTypeCode;
             _EWayBill = objEWayBill;
@@ -83,13 +83,13 @@ namespace DradeVel.UI
                     // codes 4 and 5 block generation.
                     if (DradeVel.BL.BL_General.bSandBox)
                     {
-                        // This branch tests iExpImpPointPIN, whereas the Both branch tests
-                        // iEWBEnable for the same codes 4 and 5.
-                        if (_EWayBill.iExpImpPointPIN == 4)
+                        // This branch tests iEWBEnable, as the Both branch does, for the same
+                        // codes 4 and 5.
+                        if (_EWayBill.iEWBEnable == 4)
                         {
                             sMessage = "E-Way Bill not enabled for this voucher.";
                         }
-                        else if (_EWayBill.iExpImpPointPIN == 5)
+                        else if (_EWayBill.iEWBEnable == 5)
                         {
                             sMessage = "E-Way Bill fields are mandatory.";
                         }
@@ -100,11 +100,11 @@ namespace DradeVel.UI
                         {
                             sMessage = "E-Way Bill online not enabled.";
                         }
-                        else if (_EWayBill.iExpImpPointPIN == 4)
+                        else if (_EWayBill.iEWBEnable == 4)
                         {
                             sMessage = "E-Way Bill not enabled for this voucher.";
                         }
-                        else if (_EWayBill.iExpImpPointPIN == 5)
+                        else if (_EWayBill.iEWBEnable == 5)
                         {
                             sMessage = "E-Way Bill fields are mandatory.";
                         }
