@@ -84,7 +84,7 @@ namespace DradeVel.UI
                 System.Windows.Point point = spExtendValidity.TransformToAncestor(spEWBRAPI).Transform(new System.Windows.Point(0, VerticalOffset));
                 spExtendValidity.SetVerticalOffset(VerticalOffset);
 
-                cmbEReason.SelectedIndex = lstGridData[0].ExtendValidityReason;
+                cmbEReason.SelectedIndex = lstGridData[0].ExtendValidityReason == 5 ? 3 : (lstGridData[0].ExtendValidityReason == 99 ? 5 : lstGridData[0].ExtendValidityReason);
                 txtRDistance.Text = lstGridData[0].RemaingDistance.ToString();
             }
             else if(iAPIType == 7)
