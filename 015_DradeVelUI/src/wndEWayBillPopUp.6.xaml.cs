@@ -277,8 +277,8 @@ namespace DradeVel.UI
                                 {
                                     // Stored as the numeric code in string form so the branches
                                     // below can pass it to Convert.ToInt32. If the ship-to state
-                                    // is 0 or less it stays empty, and Convert.ToInt32 then throws
-                                    // on it.
+                                    // is 0 or less it stays empty, and the actual customer state
+                                    // then keeps the value read from the database.
                                     sShipToState = Convert.ToString(lstTransactionType[0].iShipToState);
                                     sError = string.Empty;
                                     sShipToStateName = objBLGen.GetPlaceOfSupplyCodefromName(lstTransactionType[0].iShipToState, ref sError);
@@ -299,8 +299,11 @@ namespace DradeVel.UI
                                 lstJSTemp[0].CustCity = lstTransactionType[0].sShipToCity;
                                 lstJSTemp[0].CustPIN = lstTransactionType[0].sShipToPin;
 
-                                lstJSTemp[0].ActualCustStateCode = Convert.ToInt32(sShipToState);
-                                lstJSTemp[0].ActualCustState = sShipToStateName;
+                                if (!string.IsNullOrEmpty(sShipToState))
+                                {
+                                    lstJSTemp[0].ActualCustStateCode = Convert.ToInt32(sShipToState);
+                                    lstJSTemp[0].ActualCustState = sShipToStateName;
+                                }
 
                                 lstJSTemp[0].ActualPrefStateCode = lstJSTemp[0].PrefStateCode;
                                 lstJSTemp[0].ActualPrefStateName = lstJSTemp[0].PrefStateName;
@@ -321,8 +324,11 @@ namespace DradeVel.UI
                                 lstJSTemp[0].CustCity = lstTransactionType[0].sShipToCity;
                                 lstJSTemp[0].CustPIN = lstTransactionType[0].sShipToPin;
 
-                                lstJSTemp[0].ActualCustStateCode = Convert.ToInt32(sShipToState);
-                                lstJSTemp[0].ActualCustState = sShipToStateName;
+                                if (!string.IsNullOrEmpty(sShipToState))
+                                {
+                                    lstJSTemp[0].ActualCustStateCode = Convert.ToInt32(sShipToState);
+                                    lstJSTemp[0].ActualCustState = sShipToStateName;
+                                }
 
                                 lstJSTemp[0].PrefCity = lstTransactionType[0].sDispatchFromCity;
                                 lstJSTemp[0].PrefPIN = lstTransactionType[0].sDispatchFromPin;
@@ -663,10 +669,21 @@ namespace DradeVel.UI
                                 }
 
                                 string sRetJson = string.Empty;
-                                // Other charges and the non-advalorem cess are read straight from
-                                // the text boxes. Convert.ToDecimal throws on blank or non-numeric
-                                // text, and nothing here catches that.
-                                string resToJson = objBLEWaybill.GenerateEWayBillOnlineJSON(iCompId, false, lstJsons, bIsLargeJson, chkProductName.IsChecked.Value, true, ref sError, ref sRetJson, true, Convert.ToDecimal(ftxtOtherCharges.Text), Convert.ToDecimal(ftxtCessNonAdvolValue.Text));
+                                // Other charges and the non-advalorem cess are read from the text
+                                // boxes. Blank text counts as 0; non-numeric text stops generation
+                                // with a message.
+                                decimal dOtherCharges = 0;
+                                decimal dCessNonAdvol = 0;
+                                if ((!string.IsNullOrWhiteSpace(ftxtOtherCharges.Text) && !decimal.TryParse(ftxtOtherCharges.Text, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out dOtherCharges)) ||
+                                    (!string.IsNullOrWhiteSpace(ftxtCessNonAdvolValue.Text) && !decimal.TryParse(ftxtCessNonAdvolValue.Text, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out dCessNonAdvol)))
+                                {
+                                    using (new OverrideCursor(Cursors.Arrow))
+                                    {
+                                        FMessageBox.Show("Other charges and cess value must be numeric.", "Almeno8GST", MessageBoxButton.OK, MessageBoxImage.Error);
+                                    }
+                                    return "";
+                                }
+                                string resToJson = objBLEWaybill.GenerateEWayBillOnlineJSON(iCompId, false, lstJsons, bIsLargeJson, chkProductName.IsChecked.Value, true, ref sError, ref sRetJson, true, dOtherCharges, dCessNonAdvol);
                                 if (!string.IsNullOrEmpty(resToJson))
                                 {
                                     // The copy is written under <app folder>\EWaybill\JSON. Both

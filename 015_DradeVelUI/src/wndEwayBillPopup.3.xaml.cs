@@ -107,10 +107,10 @@ namespace DradeVel.UI
                                 else
                                 {
                                     // These strings stay empty when the matching state id in
-                                    // lstTransactionType is 0 or less. Types 2, 3 and 4 then pass
-                                    // them to Convert.ToInt32, which throws on an empty string. So
-                                    // each type needs its ship-to state, its dispatch-from state,
-                                    // or both, set to a positive value.
+                                    // lstTransactionType is 0 or less. An empty ship-to state
+                                    // leaves the actual customer state as read; types 3 and 4 pass
+                                    // the dispatch-from state to Convert.ToInt32, which throws on
+                                    // an empty string.
                                     string sShipToState = string.Empty;
                                     string sActualShipToState = string.Empty;
                                     string sDispatchFromState = string.Empty; string sActualDispatchFromState = string.Empty;
@@ -151,8 +151,11 @@ namespace DradeVel.UI
                                     {
                                         lst[0].CustCity = lstTransactionType[0].sShipToCity;
                                         lst[0].CustPIN = lstTransactionType[0].sShipToPin;
-                                        lst[0].ActualCustStateCode = Convert.ToInt32(sShipToState);
-                                        lst[0].ActualCustState = sActualShipToState;
+                                        if (!string.IsNullOrEmpty(sShipToState))
+                                        {
+                                            lst[0].ActualCustStateCode = Convert.ToInt32(sShipToState);
+                                            lst[0].ActualCustState = sActualShipToState;
+                                        }
 
                                         lst[0].ActualPrefStateCode = lst[0].PrefStateCode;
                                         lst[0].ActualPrefStateName = lst[0].PrefStateName;
@@ -176,8 +179,11 @@ namespace DradeVel.UI
                                     {
                                         lst[0].CustCity = lstTransactionType[0].sShipToCity;
                                         lst[0].CustPIN = lstTransactionType[0].sShipToPin;
-                                        lst[0].ActualCustStateCode = Convert.ToInt32(sShipToState);
-                                        lst[0].ActualCustState = sActualShipToState;
+                                        if (!string.IsNullOrEmpty(sShipToState))
+                                        {
+                                            lst[0].ActualCustStateCode = Convert.ToInt32(sShipToState);
+                                            lst[0].ActualCustState = sActualShipToState;
+                                        }
 
                                         lst[0].PrefCity = lstTransactionType[0].sDispatchFromCity;
                                         lst[0].PrefPIN = lstTransactionType[0].sDispatchFromPin;
@@ -510,11 +516,10 @@ namespace DradeVel.UI
                                 if (lstEwayBill.Count > 0)
                                 {
                                     string sJSONPath = string.Empty;
-                                    // Both text boxes must hold decimal text. Convert.ToDecimal
-                                    // throws on empty or non-numeric input, and the exception
-                                    // escapes this handler. sJSONPath is filled here but not used
-                                    // below.
-                                    string sJSON = objBLEWaybill.GenerateEWayBillJSON(iCompId, false, lstEwayBill, bOnline, chkProductName.IsChecked.Value, false, ref sError, ref sJSONPath, Convert.ToDecimal(ftxtOtherCharges.Text), Convert.ToDecimal(ftxtCessNonAdvolValue.Text));
+                                    // Blank text boxes count as 0; the values are read with the
+                                    // invariant culture they are written with. sJSONPath is
+                                    // filled here but not used below.
+                                    string sJSON = objBLEWaybill.GenerateEWayBillJSON(iCompId, false, lstEwayBill, bOnline, chkProductName.IsChecked.Value, false, ref sError, ref sJSONPath, string.IsNullOrWhiteSpace(ftxtOtherCharges.Text) ? 0 : Convert.ToDecimal(ftxtOtherCharges.Text, System.Globalization.CultureInfo.InvariantCulture), string.IsNullOrWhiteSpace(ftxtCessNonAdvolValue.Text) ? 0 : Convert.ToDecimal(ftxtCessNonAdvolValue.Text, System.Globalization.CultureInfo.InvariantCulture));
                                     if (!string.IsNullOrEmpty(sJSON))
                                     {
                                         // The folder is placed under the application base
