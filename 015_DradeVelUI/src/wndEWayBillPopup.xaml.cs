@@ -303,11 +303,13 @@ namespace DradeVel.UI
 
                     
                     // Other charges and the non-ad-valorem cess are read from the first item line
-                    // only, so this throws when the body list is empty or null. The exception is
-                    // caught below. Values are formatted with the invariant culture and two
-                    // decimals, e.g. 12.5 becomes "12.50".
-                    ftxtOtherCharges.Text = lstBdy[0].OtherValueCalcValue.ToString("F02", CultureInfo.InvariantCulture);
-                    ftxtCessNonAdvolValue.Text = lstBdy[0].CesNonAdValCalcValue.ToString("F02", CultureInfo.InvariantCulture);
+                    // only, and are left blank when the body list is empty or null. Values are
+                    // formatted with the invariant culture and two decimals, e.g. 12.5 becomes "12.50".
+                    if (lstBdy != null && lstBdy.Count > 0)
+                    {
+                        ftxtOtherCharges.Text = lstBdy[0].OtherValueCalcValue.ToString("F02", CultureInfo.InvariantCulture);
+                        ftxtCessNonAdvolValue.Text = lstBdy[0].CesNonAdValCalcValue.ToString("F02", CultureInfo.InvariantCulture);
+                    }
 
                 }
                 // The grid is bound only when item lines exist; an empty list leaves it with
