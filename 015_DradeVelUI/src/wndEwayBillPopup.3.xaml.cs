@@ -197,6 +197,7 @@ namespace DradeVel.UI
                                 // only entry 0 is read.
                                 if (bEWBValuesFromEINVPopup)
                                 {
+                                    bExpShpExist = !string.IsNullOrWhiteSpace(_EInvoiceEWayBillDataPopup[0].ExportPort) && !string.IsNullOrWhiteSpace(_EInvoiceEWayBillDataPopup[0].ShippingPin);
                                     #region Exp address details start
                                     if (bExpShpExist)
                                     {
