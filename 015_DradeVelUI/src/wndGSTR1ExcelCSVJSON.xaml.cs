@@ -111,14 +111,16 @@ namespace DradeVel.UI
             Close();
         }
         /// <summary>
-        /// The worker is started once, after the window is first shown. ProgressChanged is attached
+        /// The worker is started once, after the window is first shown, if a month is already
+        /// selected. ProgressChanged is attached
         /// after RunWorkerAsync, so a report raised before that line has no handler.
         /// </summary>
         private void Window_ContentRendered(object sender, EventArgs e)
         {
             worker.WorkerReportsProgress = true;
             worker.DoWork += worker_DoWork;
-            worker.RunWorkerAsync();
+            if (fcboAsonMonth.SelectedIndex != -1)
+                worker.RunWorkerAsync();
             worker.ProgressChanged += Worker_ProgressChanged;
         }
 
