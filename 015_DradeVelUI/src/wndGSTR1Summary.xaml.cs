@@ -144,9 +144,9 @@ namespace DradeVel.UI
                     List<CptySum> lstCODetails = new List<CptySum>();
                     List<CptySum> lstSCDetails = new List<CptySum>();
 
-                    // The counterparty grid takes the names B2B, B2BA, CDN, CDNA, AT and ATA. A
+                    // The counterparty grid takes the names B2B, B2BA, CDNR, CDNRA, AT and ATA. A
                     // section whose cpty_sum is null adds nothing.
-                    List<List<CptySum>> sumB2ACount = objSOtw.sec_sum.Where(x => x.sec_nm == "B2B" || x.sec_nm == "B2BA" || x.sec_nm == "CDN" || x.sec_nm == "CDNA" || x.sec_nm == "AT" || x.sec_nm == "ATA").Select(y => y.cpty_sum).ToList();
+                    List<List<CptySum>> sumB2ACount = objSOtw.sec_sum.Where(x => x.sec_nm == "B2B" || x.sec_nm == "B2BA" || x.sec_nm == "CDNR" || x.sec_nm == "CDNRA" || x.sec_nm == "AT" || x.sec_nm == "ATA").Select(y => y.cpty_sum).ToList();
                     if (sumB2ACount != null)
                     {
                         // Concat followed by ToList copies the list on each pass. The order is
