@@ -117,7 +117,8 @@ namespace DradeVel.UI
         {
             worker.WorkerReportsProgress = true;
             worker.DoWork += worker_DoWork;
-            worker.RunWorkerAsync();
+            if (fcboYear.SelectedIndex != -1 && fcboQuarter.SelectedIndex != -1)
+                worker.RunWorkerAsync();
             worker.ProgressChanged += Worker_ProgressChanged;
         }
 
@@ -383,6 +384,7 @@ namespace DradeVel.UI
             {
                 // A missing or non-numeric old state code leaves i at 0, which selects the current
                 // GSTIN and state code.
+                iDamanDiuFlag = objBLGen.GetDamanDiuFlag(sSelPeriod);
                 int i = 0; if (int.TryParse(objPref.sOLDStateCode, out i)) { }
                 if (iDamanDiuFlag == 0 && i > 0)
                 {
