@@ -43,6 +43,7 @@ namespace DradeVel.UI
                 InitializeComponent();
                 this.Title = sFormName;
                 _lstHSNColNames = lstHSNColNames;
+                objPref = _Pref;
                 // The GSTIN label comes from the first row, so an empty list throws here and the
                 // catch sets bClose.
                 lblGSTIN.Content = _lstInvoiceWise[0].GSTIN;
