@@ -166,7 +166,7 @@ namespace DradeVel.UI
                 {
                     // Single quotes are doubled so a quote in the GSTIN stays inside the SQL
                     // string literal. Example: AB'C becomes 'AB''C'.
-                    sFilter += " and bookac.GSTIN='" + txtGSTIN.Text.Replace("'", "''") + "'";
+                    sFilter += " and bookac.GSTIN='" + txtGSTIN.Text.Trim().Replace("'", "''") + "'";
                 }
 
                 sCustFilterQry = sFilter;
