@@ -82,7 +82,7 @@ namespace DradeVel.UI
                             FMessageBox.Show("Vendor is not available for selected voucher.", "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Hand);
                             return;
                         }
-                        sEmail = objBLG2.GetCustomerEmailId(iCompId, sCustomerVen, sGSTIN, ref sError);
+                        sEmail = objBLG2.GetCustomerEmailId(iCompId, sCustomerVen, sGSTIN, ref sError)?.ToLower();
                         // With no stored address the dialog stays open, because sEmail is empty
                         // and the block below is skipped.
                         if (string.IsNullOrWhiteSpace(sEmail))

@@ -125,7 +125,7 @@ namespace DradeVel.IXVEBEX
                     ErrorMessage = "Vendor is not available for selected voucher.";
                     return;
                 }
-                sCEmail = objBLG2.GetCustomerEmailId(iCompId, sVendorAcName, sGSTIN, ref sVendorName);
+                sCEmail = objBLG2.GetCustomerEmailId(iCompId, sVendorAcName, sGSTIN, ref sVendorName)?.ToLower();
                 if (string.IsNullOrWhiteSpace(sCEmail))
                 {
                     SetLog.Log("NorvaRaBL.log", DateTime.Now.ToString() + "GSTR2AW: [GetCustomerEmailId] Mail cannot be sent as there is/are no Email addresse(s) available for selected vendor(s).");
