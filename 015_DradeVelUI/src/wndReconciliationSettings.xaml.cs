@@ -203,7 +203,7 @@ namespace DradeVel.UI
                         // This checks the first row over 99.99, resets it to 0 and stops the save
                         // without writing anything. A cell that cannot be converted to a number
                         // throws here and is reported by the catch below.
-                        if (Convert.ToDouble(fgRecoSettings.GetText(r, "Value")) > 99.99)
+                        if (Convert.ToDouble(fgRecoSettings.GetText(r, "Value"), CultureInfo.InvariantCulture) > 99.99)
                         {
                             FControls.FMessageBox.Show(Convert.ToString(fgRecoSettings.GetText(r, "Name")) + " should not exceeds 99.99.", "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
                             fgRecoSettings.SetCellText(r, "Value", 0d);       
@@ -213,11 +213,11 @@ namespace DradeVel.UI
 
                     // The row order here (Taxable Value, CGST, SGST, IGST, Cess) must match
                     // BindFGV.
-                    sRS.TaxableValue = Convert.ToDecimal(fgRecoSettings.GetText(0, "Value"));
-                    sRS.CGST = Convert.ToDecimal(fgRecoSettings.GetText(1, "Value"));
-                    sRS.SGST = Convert.ToDecimal(fgRecoSettings.GetText(2, "Value"));
-                    sRS.IGST = Convert.ToDecimal(fgRecoSettings.GetText(3, "Value"));
-                    sRS.Cess = Convert.ToDecimal(fgRecoSettings.GetText(4, "Value"));
+                    sRS.TaxableValue = Convert.ToDecimal(fgRecoSettings.GetText(0, "Value"), CultureInfo.InvariantCulture);
+                    sRS.CGST = Convert.ToDecimal(fgRecoSettings.GetText(1, "Value"), CultureInfo.InvariantCulture);
+                    sRS.SGST = Convert.ToDecimal(fgRecoSettings.GetText(2, "Value"), CultureInfo.InvariantCulture);
+                    sRS.IGST = Convert.ToDecimal(fgRecoSettings.GetText(3, "Value"), CultureInfo.InvariantCulture);
+                    sRS.Cess = Convert.ToDecimal(fgRecoSettings.GetText(4, "Value"), CultureInfo.InvariantCulture);
                     sRS.IgnoreSpecialChar = chkSpecialChar.IsChecked.Value ? 1 : 0;
                 }
                 int Value = objRE.SaveReconciliationSettings(iCompId, sRS, sFormType, ref sError);
