@@ -94,7 +94,7 @@ namespace DradeVel.UI
                                 if (i > 8)
                                     fgVoucherFieldsMapping.AddRowToGrid();
 
-                                if (lstGFMData[i].sFocusFieldName.Contains("Inp"))
+                                if (!string.IsNullOrEmpty(lstGFMData[i].sFocusFieldName) && lstGFMData[i].sFocusFieldName.Contains("Inp"))
                                 {
                                     string sFieldName = lstGFMData[i].sFocusFieldName;
                                     // Cuts from the last "Inp" to the end, so "CGSTInp" becomes
@@ -122,9 +122,9 @@ namespace DradeVel.UI
                                     fgVoucherFieldsMapping.SetCellText(i, "sFocusFieldName", lstGFMData[i].sFocusFieldName);
                             }
                             // Removes GST fields already written above so no parameter appears
-                            // twice. "VehicleNo" is dropped because the loop above already wrote
+                            // twice. "VehicleNo" is dropped when the loop above already wrote
                             // it as the EWayBillVehicleNo row.
-                            lstGSTFileds = lstGSTFileds.Where(y => !lstGFMData.Any(x => x.sParameterName == y.Tag && !string.IsNullOrEmpty(x.sFocusFieldName)) && y.Tag != "VehicleNo").ToList();
+                            lstGSTFileds = lstGSTFileds.Where(y => !lstGFMData.Any(x => x.sParameterName == y.Tag && !string.IsNullOrEmpty(x.sFocusFieldName)) && !(y.Tag == "VehicleNo" && lstGFMData.Any(x => x.sParameterName == "EWayBillVehicleNo"))).ToList();
                             for (int i = 0; i < lstGSTFileds.Count; i++)
                             {
                                 // Same 9-row rule as above, shifted by the r rows already used.
