@@ -420,7 +420,7 @@ namespace DradeVel.UI
                                         // skipped.
                                         if (ltSectionName.Count() > 1)
                                         {
-                                            if (!objBLPref.BTypeFieldCreation(iCompId, iVoucherType, chkExFldDiffTab.IsEnabled, ref sError))
+                                            if (!objBLPref.BTypeFieldCreation(iCompId, iVoucherType, chkExFldDiffTab.IsChecked.Value, ref sError))
                                             {
                                                 FConvert.LogFile("Almeno8GSTUI.log", DateTime.Now.ToString() + " [wndVoucherFieldsMapping] btnSave_Click Fields Creation : BTypeStatusFieldsCreation -" + sError);
                                                 return;
