@@ -154,7 +154,7 @@ namespace DradeVel.UI
 
                         // This adds to the shared ship-field list in place, and only when it
                         // already holds items.
-                        if (lstGSTShipFileds.Count() > 0)
+                        if (lstGSTShipFileds.Count() > 0 && !lstGSTShipFileds.Any(x => x.Tag == "IsIGST" || x.Tag == "PlaceofSupply"))
                         {
                             lstGSTShipFileds.Add(new IDNameTag { Name = "Is IGST", Tag = "IsIGST" });
                             lstGSTShipFileds.Add(new IDNameTag { Name = "Place of Supply", Tag = "PlaceofSupply" });
