@@ -129,7 +129,7 @@ namespace DradeVel.UI
                     objGFM = new GSTFieldsMapping();
                     objGFM.sParameterName = "idt"; objGFM.sFocusFieldName = "VDate"; objGFM.sColumn = "iDate"; objGFM.sTableName = "tCore_Header_"; objGFM.sTablePkey = ""; objGFM.sJoinTableName = ""; objGFM.sJoinPKey = ""; objGFM.iHBSFM = 1; objGFM.bCustField = true; lstGFMNew.Add(objGFM);
                     objGFM = new GSTFieldsMapping();
-                    objGFM.sParameterName = "ival"; objGFM.sFocusFieldName = "Inv Value"; objGFM.sColumn = "mAmount2"; objGFM.sTableName = "tCore_Data"; objGFM.sTablePkey = "iBodyId"; objGFM.sJoinTableName = "tCore_Header_"; objGFM.sJoinPKey = "iHeaderId"; objGFM.iHBSFM = 1; objGFM.bCustField = true; lstGFMNew.Add(objGFM);
+                    objGFM.sParameterName = "ival"; objGFM.sFocusFieldName = "Inv Value"; objGFM.sColumn = "mAmount2"; objGFM.sTableName = "tCore_Data_"; objGFM.sTablePkey = "iBodyId"; objGFM.sJoinTableName = "tCore_Header_"; objGFM.sJoinPKey = "iHeaderId"; objGFM.iHBSFM = 1; objGFM.bCustField = true; lstGFMNew.Add(objGFM);
                     objGFM = new GSTFieldsMapping();
                     objGFM.sParameterName = "hsn_sc"; objGFM.sFocusFieldName = "HSN/SAC"; objGFM.sColumn = "HSNSAC"; objGFM.sTableName = "vmCore_Product"; objGFM.sTablePkey = "iMasterId"; objGFM.sJoinTableName = "tCore_Indta_"; objGFM.sJoinPKey = "iProduct"; objGFM.iHBSFM = 5; lstGFMNew.Add(objGFM);
                     objGFM = new GSTFieldsMapping();
