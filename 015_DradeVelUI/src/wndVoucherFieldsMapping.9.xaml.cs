@@ -118,8 +118,8 @@ namespace DradeVel.UI
                 if (duplicatesItems.Count() > 0)
                 {
                     // Reports duplicates through the ref flag rather than a null return, so the
-                    // caller can tell a duplicate mapping from a load failure. The caller stops
-                    // processing the remaining vouchers when this is set.
+                    // caller can tell a duplicate mapping from a load failure. SaveSectionDetails
+                    // skips the section when this is set.
                     iDupCount = 1;
                     return lstItems;
                 }
@@ -214,13 +214,15 @@ namespace DradeVel.UI
                                 if (lstTTVM[0].iVMCount == 0)
                                 {
                                     // When both counts are zero, this filter and the next apply in
-                                    // sequence. The ShipTo tags cannot pass the DispatchFrom
-                                    // filter, so the saved list ends up empty.
-                                    lstTransactionTypeFields = lstTransactionTypeFields.Where(x => x.Tag == "ShipToState" || x.Tag == "ShipToCity" || x.Tag == "ShipToPIN").ToList();
+                                    // sequence, and each keeps the other's tags, so both sets are
+                                    // saved.
+                                    lstTransactionTypeFields = lstTransactionTypeFields.Where(x => x.Tag == "ShipToState" || x.Tag == "ShipToCity" || x.Tag == "ShipToPIN"
+                                        || (lstTTVM[0].iTransTypeFldDFCount == 0 && (x.Tag == "DispatchFromState" || x.Tag == "DispatchFromCity" || x.Tag == "DispatchFromPIN"))).ToList();
                                 }
                                 if (lstTTVM[0].iTransTypeFldDFCount == 0)
                                 {
-                                    lstTransactionTypeFields = lstTransactionTypeFields.Where(x => x.Tag == "DispatchFromState" || x.Tag == "DispatchFromCity" || x.Tag == "DispatchFromPIN").ToList();
+                                    lstTransactionTypeFields = lstTransactionTypeFields.Where(x => x.Tag == "DispatchFromState" || x.Tag == "DispatchFromCity" || x.Tag == "DispatchFromPIN"
+                                        || (lstTTVM[0].iVMCount == 0 && (x.Tag == "ShipToState" || x.Tag == "ShipToCity" || x.Tag == "ShipToPIN"))).ToList();
                                 }
 
                                 sError = string.Empty;
@@ -314,13 +316,13 @@ namespace DradeVel.UI
                         int iDupCount = 0;
 
                         List<GSTFieldsMapping> lstVoucherDetails = GetGSTFieldsMapping(iVType, ref iDupCount, SectionMapping);
-                        // break rather than continue: a load failure or duplicate stops all
-                        // remaining sections. The method then still creates add-in fields,
-                        // reindexes and returns true.
-                        if (lstVoucherDetails == null) break;
+                        // A load failure stops all remaining sections and the method returns
+                        // false. A section with duplicate names is reported and skipped.
+                        if (lstVoucherDetails == null) return false;
                         if (iDupCount > 0)
                         {
-                            break;
+                            FMessageBox.Show("Duplicate voucher field names are mapped for section " + SectionMapping + ".", "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
+                            continue;
                         }
                         // Vouchers without e-way bill drop every transport, e-way bill and
                         // dispatch/ship parameter, so none of them is saved in the mapping.

@@ -190,13 +190,15 @@ namespace IxlaBex.GST.BL
                     bool bValidateGSTIN = lstVouchers[i].bValidateGSTIN;
                     int Result = 0;
                     List<GSTFieldsMapping> lstGSTFields = GetGSTFieldsMapping(iCompanyId, iVType, ref Result, strSectionName);
-                    // A null field list, or a positive Result, ends the loop for all remaining
-                    // vouchers, not just the current one. The add-in field creation and reindex
-                    // steps still run afterwards.
+                    // A null field list ends the save. A positive Result (duplicate names) is
+                    // logged and only that voucher's section is skipped.
                     if (lstGSTFields == null)
-                        break;
+                        return false;
                     if (Result > 0)
-                        break;
+                    {
+                        FConvert.LogFile("Focus8GSTWBL.log", (DateTime.Now.ToString() + " [BLGeneralW] SaveSectionDetails : duplicate voucher field names are mapped for section " + strSectionName));
+                        continue;
+                    }
                     // When e-way bill is off for the voucher, the transport and e-way bill
                     // parameters are removed so they are never saved into its section mapping.
                     if (!bEWayBill)
