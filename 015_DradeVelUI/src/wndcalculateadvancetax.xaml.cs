@@ -46,8 +46,9 @@ namespace DradeVel.UI
             {
                 InitializeComponent();
                 // This total is taken before any rows are bound and is the fixed target that Post
-                // checks the grid amounts against. It keeps the sign of each voucher amount.
-                dTotAmt = (from x in lstVouDetails select x.dAmount).Sum();
+                // checks the grid amounts against. It uses the absolute value of each voucher
+                // amount, matching how the grid shows them.
+                dTotAmt = (from x in lstVouDetails select Math.Abs(x.dAmount)).Sum();
                 bInclusiveVisible = bincVisible;
                 btnPost.IsEnabled = bPost;
                 iPaymVoucherType = iPaymentsVType;
