@@ -111,12 +111,12 @@ namespace DradeVel.UI
                     extractPath = (tempPath.Substring(0, 3) + "GSTeInvExtractJson");
 
 
-                    // Only top-level files are removed; subfolders from an earlier archive stay.
+                    // The whole folder, subfolders included, is removed before each import.
                     // Deletion must come before extraction, because ExtractToDirectory throws when
                     // a target file already exists.
                     if (Directory.Exists(extractPath))
                     {
-                        Array.ForEach(Directory.GetFiles(extractPath), File.Delete);
+                        Directory.Delete(extractPath, true);
                     }
 
                     // Throws for a damaged or non-zip file; the catch below shows the message and
