@@ -215,11 +215,10 @@ namespace DradeVel.UI
                                 {
                                     // Fills in row 0's company GSTIN from the screen header only
                                     // when the database value is blank. A GSTIN that is already
-                                    // loaded is never replaced. PrefGSTIN must not be null here,
-                                    // because Trim is called on it.
+                                    // loaded is never replaced.
                                     if (!string.IsNullOrEmpty(objEWBHeader.PrefGSTIN))
                                     {
-                                        if (string.IsNullOrEmpty(lstHdrs[0].PrefGSTIN.Trim()))
+                                        if (string.IsNullOrWhiteSpace(lstHdrs[0].PrefGSTIN))
                                         {
                                             lstHdrs[0].PrefGSTIN = objEWBHeader.PrefGSTIN;
                                         }

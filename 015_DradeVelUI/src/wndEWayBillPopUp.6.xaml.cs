@@ -439,8 +439,8 @@ namespace DradeVel.UI
                             if (!string.IsNullOrEmpty(objEWBHeader.PrefGSTIN))
                             {
                                 // The header GSTIN fills PrefGSTIN only when the row's value is
-                                // empty. Trim throws if the row value is null.
-                                if (string.IsNullOrEmpty(Obj.PrefGSTIN.Trim()))
+                                // null, empty or whitespace.
+                                if (string.IsNullOrWhiteSpace(Obj.PrefGSTIN))
                                 {
                                     Obj.PrefGSTIN = objEWBHeader.PrefGSTIN;
                                 }

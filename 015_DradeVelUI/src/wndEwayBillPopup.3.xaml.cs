@@ -282,11 +282,10 @@ namespace DradeVel.UI
                             {
                                 #region Bill from part 
                                 // The header consignor GSTIN only fills in a blank one and never
-                                // replaces a value that is already set. obj.PrefGSTIN must not be
-                                // null here, because Trim is called on it.
+                                // replaces a value that is already set.
                                 if (!string.IsNullOrEmpty(objEWBHeader.PrefGSTIN))
                                 {
-                                    if (string.IsNullOrEmpty(obj.PrefGSTIN.Trim()))
+                                    if (string.IsNullOrWhiteSpace(obj.PrefGSTIN))
                                     {
                                         obj.PrefGSTIN = objEWBHeader.PrefGSTIN;
                                     }

@@ -64,10 +64,8 @@ namespace DradeVel.UI
                             {
                                 foreach (EWayBillExcelJSON eJson in lEWayBillJson)
                                 {
-                                    // Trim() is called on the value before the empty check, so a
-                                    // row whose PrefGSTIN is null throws here and ends in the
-                                    // catch block.
-                                    if (string.IsNullOrEmpty(eJson.PrefGSTIN.Trim()))
+                                    // A null, empty or whitespace-only PrefGSTIN counts as blank.
+                                    if (String.IsNullOrWhiteSpace(eJson.PrefGSTIN))
                                     {
                                         eJson.PrefGSTIN = objEWBHeader.PrefGSTIN;
                                     }

@@ -167,8 +167,8 @@ namespace NorvaRa.Controllers
                         if (!String.IsNullOrEmpty(objEwayBillHeader.PrefGSTIN))
                         {
                             // Only an empty row GSTIN is filled from the header. A non-empty one
-                            // is kept. A null PrefGSTIN would throw on Trim.
-                            if (String.IsNullOrEmpty(_ExcelUploadJson[0].PrefGSTIN.Trim()))
+                            // is kept.
+                            if (String.IsNullOrWhiteSpace(_ExcelUploadJson[0].PrefGSTIN))
                             { _ExcelUploadJson[0].PrefGSTIN = objEwayBillHeader.PrefGSTIN; }
                         }
 

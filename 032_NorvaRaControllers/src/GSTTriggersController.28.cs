@@ -89,7 +89,7 @@ namespace NorvaRa.Controllers {
                         }
                         if (!string.IsNullOrEmpty(PrefGSTIN)) {
                             foreach (EWayBillExcelJSON item in lstJSonData) {
-                                if (string.IsNullOrEmpty(item.PrefGSTIN.Trim())) {
+                                if (string.IsNullOrWhiteSpace(item.PrefGSTIN)) {
                                     item.PrefGSTIN = PrefGSTIN;
                                 }
                             }
