@@ -84,7 +84,7 @@ namespace DradeVel.IXVEBEX
                 // unregistered, B2C, 250000 and out-of-state conditions. Taxable value and every
                 // tax are negated so these rows carry the opposite sign to sales. InvValue and
                 // RoundOff keep their sign.
-                List<GridB2CSInvoices> B2CSPos_Salesret_Dr_Taxable1 = gst21.Invoices.Where(x => x.Inv_Regd == InvoiceRegd.Unregistered && x.InvValue <= 250000 && x.RefDocType == "CN-Sales" && (((x.Document == "DN-Sales" || x.Document == "CN-Sales") && (x.AccountType == null && x.AccountGroup == null)) || (x.Document == "FSales" && (x.RateExemApp == "1" || x.AccountType == null)) || (x.Document == "Sales" && x.GroupCode == "1001")) && x.CategoryName == "B2C" && x.POSDetail != comp_state).Select(x => new GridB2CSInvoices()
+                List<GridB2CSInvoices> B2CSPos_Salesret_Dr_Taxable1 = gst21.Invoices.Where(x => x.Inv_Regd == InvoiceRegd.Unregistered && x.InvValue <= 250000 && x.RefDocType == "CN-Sales" && (((x.Document == "DN-Sales" || x.Document == "CN-Sales") && (x.AccountType == null)) || (x.Document == "FSales" && (x.RateExemApp == "1" || x.AccountType == null)) || (x.Document == "Sales" && x.GroupCode == "1001")) && x.CategoryName == "B2C" && x.POSDetail != comp_state).Select(x => new GridB2CSInvoices()
                 {
                     EcomTIN = x.EcomTIN,
                     Type = x.Type,
@@ -158,6 +158,7 @@ namespace DradeVel.IXVEBEX
                         Rate = Convert.ToDouble(y.Key.Rate),
                         PlaceofSupply = y.Key.PlaceofSupply.ToString(),
                         TaxableValue = y.Sum(z => z.TaxableValue),
+                        InvValue = y.Sum(z => z.InvValue),
                         IGST = y.Sum(z => z.IGST),
                         CGST = y.Sum(z => z.CGST),
                         SGST = y.Sum(z => z.SGST),
@@ -250,8 +251,8 @@ namespace DradeVel.IXVEBEX
             // Selects registered (non-empty GSTIN), out-of-state B2B sales from the sales account
             // category. The rows are split by RCM_DetailID: zero goes to b2bInvoice, nonzero to
             // b2bInvoice_RCM.
-            List<B2BInvoice> b2bInvoice = gst21.Invoices.Where(c => c.CategoryName == "B2B" && c.GSTIN != null && c.GSTIN != "" && c.RCM_DetailID == 0 && c.POSDetail != comp_state && c.AccountType == AccountCategoryEnumType._Sales_Accounts_.ToString()).Distinct().ToList();
-            List<B2BInvoice> b2bInvoice_RCM = gst21.Invoices.Where(c => c.CategoryName == "B2B" && c.GSTIN != null && c.GSTIN != "" && c.RCM_DetailID != 0 && c.POSDetail != comp_state && c.AccountType == AccountCategoryEnumType._Sales_Accounts_.ToString()).Distinct().ToList();
+            List<B2BInvoice> b2bInvoice = gst21.Invoices.Where(c => c.CategoryName == "B2B" && c.GSTIN != null && c.GSTIN != "" && c.RCM_DetailID == 0 && c.POSDetail != comp_state && c.AccountType == "Sales Accounts").Distinct().ToList();
+            List<B2BInvoice> b2bInvoice_RCM = gst21.Invoices.Where(c => c.CategoryName == "B2B" && c.GSTIN != null && c.GSTIN != "" && c.RCM_DetailID != 0 && c.POSDetail != comp_state && c.AccountType == "Sales Accounts").Distinct().ToList();
 
             if (b2bInvoice.Count > 0 || b2bInvoice_RCM.Count > 0)
             {
@@ -408,10 +409,10 @@ namespace DradeVel.IXVEBEX
             gst21.Invoices = gst21.Invoices.Where(x => !string.IsNullOrEmpty(x.AccountGroup) && x.AccountGroup.Split('|')[0] == comp_state).ToList();
             gst21.invs = gst21.invs.Where(x => !string.IsNullOrEmpty(x.AccountGroup) && x.AccountGroup.Split('|')[0] == comp_state).ToList();
 
-            // Selects CDNR notes: Document equal to the CDNR or SalesNote enum name, not referring
+            // Selects CDNR notes: Document equal to the CDNR or SalesNote enum name or "DN-Sales", not referring
             // to a Receipt, with a non-empty GSTIN, AccountType other than "Services", and
             // out-of-state.
-            List<CDNRCDNURInvoices> crdr = gst21.Invoices.Where(x => x.RefDocType != MastersBL.BaseVouchers.Receipt.ToString() && x.GSTIN != null && x.GSTIN != "" && x.AccountType != "Services" && (x.Document == InvoiceType.CDNR.ToString() || x.Document == InvoiceType.SalesNote.ToString()) && x.POSDetail != comp_state).Distinct().ToList();
+            List<CDNRCDNURInvoices> crdr = gst21.Invoices.Where(x => x.RefDocType != MastersBL.BaseVouchers.Receipt.ToString() && x.GSTIN != null && x.GSTIN != "" && x.AccountType != "Services" && (x.Document == InvoiceType.CDNR.ToString() || x.Document == InvoiceType.SalesNote.ToString() || x.Document == "DN-Sales") && x.POSDetail != comp_state).Distinct().ToList();
 
 
 
@@ -939,7 +940,7 @@ namespace DradeVel.IXVEBEX
 
                 }else if (RegNumb == "CDNUR")
                 {
-                    return new[] { "ntp", "ntty", "inum", "rt", "txval", "ntnum", "flag","val", "inv", "idt", "nt", "ntdt", "typ","val","pos" ,"itms"}.Any(name => name == propertyName);
+                    return new[] { "ntp", "ntty", "inum", "rt", "txval", "ntnum", "flag","val", "inv", "idt", "nt", "ntdt", "typ","val","pos" ,"itms", "iamt", "csamt"}.Any(name => name == propertyName);
                 }
                 else if (RegNumb == "CDNURA")
                 {
