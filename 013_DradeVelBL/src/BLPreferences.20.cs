@@ -159,7 +159,7 @@ namespace DradeVel.BL
                             List<ClsNotesTaxRates> lstd = new List<ClsNotesTaxRates>();
                             ClsNotesTaxRates st = new ClsNotesTaxRates();
                             int iInvDate = 0;
-                            int iFy = objBLDate.DateToInt(Convert.ToDateTime("01-07-2017"));
+                            int iFy = objBLDate.DateToInt(new DateTime(2017, 7, 1));
                             Qry = "select d.iBookNo,h.sVoucherNo,h.iDate,ABS(d.mAmount2) InvoiceValue from cCore_Vouchers_"+iYearID+" c  join tCore_Header_"+iYearID+" h on h.iVoucherType = c.iVoucherType join tCore_Data_"+iYearID+" d on d.iHeaderId = h.iHeaderId where c.sAbbr = '" + EscapeSql(sAbbr) + "' and h.sVoucherNo = '" + EscapeSql(sVNo) + "' and h.bVersion = 0 and h.bSuspended=0 and d.iAuthStatus=1";
                             ds = objBLReg.GetData(Qry, ref sErr1, iCompId);
                             if (ds != null)

@@ -385,7 +385,7 @@ namespace DradeVel.IXVEBEX
                         int iInvDate = 0;
                         // Only invoices dated before this fixed date are accepted by the fallback
                         // below. Later invoices must have matched a mapped section above.
-                        int iDefaultDate = objBLDate.DateToInt(Convert.ToDateTime("01-07-2017"));
+                        int iDefaultDate = objBLDate.DateToInt(new DateTime(2017, 7, 1));
                         strJson = "select d.iBookNo,h.sVoucherNo,h.iDate,ABS(d.mAmount2) InvoiceValue from cCore_Vouchers_" + iYearID +
                         " c  join tCore_Header_" + iYearID + " h on h.iVoucherType = c.iVoucherType join tCore_Data_" + iYearID +
                         " d on d.iHeaderId = h.iHeaderId where c.sAbbr = '" + EscapeSqlText(sAbbr) + "' and h.sVoucherNo = '" + EscapeSqlText(sInvNo) +
