@@ -767,7 +767,7 @@ namespace DradeVel.IXVEBEX
                     }
                     if (bSLEnabled)
                     {
-                        strQry.AppendFormat("subledger.iMasterId iSubLedger,");
+                        strQry.AppendFormat("ISNULL(subledger.iMasterId, 0) iSubLedger,");
                     }
                     else
                     {
@@ -806,6 +806,16 @@ namespace DradeVel.IXVEBEX
                     // Rows are kept only when the account's iTreeId is 0 or has no account row.
                     // With a sub-ledger, the same rule applies to it.
                     strQry.AppendFormat(" AND (ISNULL(ua.iTreeId, 0) = 0)");
+                    strQry.Append(" GROUP BY d.iBodyId, d.iBookNo, h.sVoucherNo, ti.iProduct, h.iDate, d.mAmount2, ua.BusinessTypes");
+                    if (brw)
+                    {
+                        strQry.Append(", THD.PlaceofSupply");
+                    }
+                    if (bSLEnabled)
+                    {
+                        strQry.Append(", subledger.iMasterId");
+                    }
+                    strQry.Append(additionColumns);
                     // Ordering by iBodyId fixes which line is row 0. That row receives the voucher
                     // total below.
                     strQry.AppendFormat(" ORDER BY d.iBodyId");
