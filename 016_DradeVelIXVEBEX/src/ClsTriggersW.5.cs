@@ -20,8 +20,8 @@ namespace DradeVel.IXVEBEX
         /// starting with "quit" (or "EWB not enabled") meaning no e-way bill applies, the joined
         /// error text, or an empty string. An empty string means either the voucher passed or
         /// validation was skipped, for example when iBook is not positive or the fields are not
-        /// mapped. Any exception is logged and returns whatever had been collected in result when
-        /// it was thrown.
+        /// mapped. Any exception is logged and returns the text collected in result, or the
+        /// exception message when nothing was collected.
         /// </summary>
         public string IsValidEWayBillEntry(bool bFocusVersion, int iCompanyId, Int64 iFocusCDID
             , int iHeaderId, int iVoucherType, int iFATag, int iVoucherDate
@@ -607,7 +607,7 @@ namespace DradeVel.IXVEBEX
                                 {
                                     // Each body line takes the unit and HSN of its product. The
                                     // product id must appear in lstProducts, otherwise the indexer
-                                    // throws and the catch returns the text collected so far.
+                                    // throws and the catch returns an error text.
                                     x.sUnits = lstProducts.Where(y => y.iMasterId == Convert.ToInt32(x.sProduct)).ToList()[0].Units;
                                     x.sHSN = lstProducts.Where(y => y.iMasterId == Convert.ToInt32(x.sProduct)).ToList()[0].HSN;
                                 });
@@ -2583,7 +2583,7 @@ namespace DradeVel.IXVEBEX
                             // Indexes lstEWayBillBody by the tax-line position. This assumes
                             // lstTaxesTemp has one entry per element of sArrProducts, in the same
                             // order. A tax list longer than the product list throws, and the outer
-                            // catch then returns the text collected so far.
+                            // catch then returns an error text.
                             lstEWayBillBody[i].dCGSTRate = dCGSTperc;
                             lstEWayBillBody[i].dSGSTRate = dSGSTperc;
                             lstEWayBillBody[i].dIGSTRate = dlIGSTperc;
@@ -2664,7 +2664,7 @@ namespace DradeVel.IXVEBEX
             catch (Exception ex)
             {
                 FConvert.LogFile("Focus8GSTWEWayBill.log", DateTime.Now.ToString() + " [ClsTriggersW] IsValidEWayBillEntry : " + ex.Message);
-                response = result;
+                response = string.IsNullOrEmpty(result) ? "E-Way Bill validation could not be completed. " + ex.Message : result;
             }
             return response;
         }
