@@ -61,10 +61,17 @@ namespace DradeVel.IXVEBEX
                                sQuery = "INSERT INTO mGST_ImpExpMappingDetails (iId,iMapid,iFFieldId,sFFieldName,sFFieldCaption,iFLinkMasterId,iFDatatype,sExcelFieldCaption,iHBSFM,iDefault,bMandatory) values("
                                    + maxId + "," + maxMapId + "," + item.iFFieldId + ",'" + EscapeSqlText(item.sFFieldName) + "','" + EscapeSqlText(item.sFFieldCaption) + "'," + item.iFLinkMasterId + "," + item.iFDatatype +
                                    ",'" + EscapeSqlText(item.sExcelFieldCaption) + "'," + item.iHBSFM + "," + item.iDefault + "," + item.bMandatory + ")";
-                                // iResult is overwritten by each detail insert and is not checked,
-                                // so a failed detail insert still leaves the success status in
-                                // place.
+                                // A detail insert that fails clears the success status and
+                                // reports the save as failed.
                                 iResult = objBLReg.GetExecute(sQuery, ref sMasterName, iCompanyId);
+                                if (iResult <= 0)
+                                {
+                                    objStatusDetails.Status = null;
+                                    objError.Code = "Err10";
+                                    objError.Description = "Saving failed.";
+                                    objStatusDetails.error = objError;
+                                    return objStatusDetails;
+                                }
                             }
                         }
                     }
@@ -82,8 +89,8 @@ namespace DradeVel.IXVEBEX
                     // delete-then-reinsert of the whole list.
                     sQuery = "delete from mGST_ImpExpMappingDetails where iMapid = " + iMapid;
                     iResult = objBLReg.GetExecute(sQuery, ref sMasterName, iCompanyId);
-                    // When the mapping had no detail rows, the delete affects zero rows and this
-                    // branch reports "Updation failed." without inserting anything.
+                    // GetExecute gives 1 when the delete ran, also when it removed no rows, and 0
+                    // when it failed.
                     if (iResult > 0)
                     {
                         objStatusDetails.Status = "Updated successfully!!.";
@@ -98,9 +105,17 @@ namespace DradeVel.IXVEBEX
                                 sQuery = "INSERT INTO mGST_ImpExpMappingDetails (iId,iMapid,iFFieldId,sFFieldName,sFFieldCaption,iFLinkMasterId,iFDatatype,sExcelFieldCaption,iHBSFM,iDefault,bMandatory) values("
                                       + maxId + "," + iMapid + "," + item.iFFieldId + ",'" + EscapeSqlText(item.sFFieldName) + "','" + EscapeSqlText(item.sFFieldCaption) + "'," + item.iFLinkMasterId + ","
                                       + item.iFDatatype + ",'" + EscapeSqlText(item.sExcelFieldCaption) + "'," + item.iHBSFM + "," + item.iDefault + "," + item.bMandatory + ")";
-                                // Detail inserts in this loop are also unchecked; a failure part
-                                // way through leaves only the rows written up to that point.
+                                // A detail insert that fails clears the success status and
+                                // reports the update as failed.
                                 iResult = objBLReg.GetExecute(sQuery, ref sMasterName, iCompanyId);
+                                if (iResult <= 0)
+                                {
+                                    objStatusDetails.Status = null;
+                                    objError.Code = "Err10";
+                                    objError.Description = "Updation failed.";
+                                    objStatusDetails.error = objError;
+                                    return objStatusDetails;
+                                }
                             }
                         }
                     }
