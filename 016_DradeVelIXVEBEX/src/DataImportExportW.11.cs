@@ -261,7 +261,7 @@ namespace DradeVel.IXVEBEX
                             // An HTTP error status makes UploadString throw a WebException, which
                             // the catch reports as the exception message rather than an API
                             // message.
-                            string responseString = w.UploadString(APIBaseURL + "/Transactions/" + sVoucherName + "/" + sDocNo, "DELETE", "");
+                            string responseString = w.UploadString(APIBaseURL + "/Transactions/" + Uri.EscapeDataString(sVoucherName) + "/" + Uri.EscapeDataString(sDocNo), "DELETE", "");
                             // The delete reply is read with the HashData shape; result == 1 is the
                             // only value taken as success.
                             BLPreferences.HashData _VI = JsonConvert.DeserializeObject<BLPreferences.HashData>(responseString);
