@@ -198,7 +198,8 @@ namespace DradeVel.IXVEBEX
                         }
                     case (int)VTFIELDID.VTF_UNIT:
                         {
-                            objTransBody.CurrencyId = int.Parse(sValue);
+                            if (objTransBody.Sales != null)
+                                objTransBody.Sales.Unit = int.Parse(sValue);
                             break;
                         }
                     case (int)VTFIELDID.VTF_FATAG:
@@ -327,7 +328,7 @@ namespace DradeVel.IXVEBEX
                                 else
                                     objTransBody.Sales.BatchNo.MfgDate = objBLDate.GetTodayDate();
                             }
-                            else
+                            else if (objTransBody.Sales.BatchNo != null)
                             {
                                 objTransBody.Sales.BatchNo.MfgDate = objBLDate.GetTodayDate();
                             }
@@ -342,7 +343,7 @@ namespace DradeVel.IXVEBEX
                                 else
                                     objTransBody.Sales.BatchNo.ExpDate = objBLDate.GetTodayDate();
                             }
-                            else
+                            else if (objTransBody.Sales.BatchNo != null)
                             {
                                 objTransBody.Sales.BatchNo.ExpDate = objBLDate.GetTodayDate();
                             }
