@@ -744,9 +744,8 @@ namespace DradeVel.IXVEBEX
                         TransBd1.Sales.Quantity = LstSalPur[iSalCount].Items[j].Quantity;
                         TransBd1.Sales.OrigRate = LstSalPur[iSalCount].Items[j].Rate;
                         TransBd1.Sales.Rate = TransBd1.Sales.OrigRate;
-                        // OrigAmount is set to the rate, not the line total. The line value is
-                        // carried in Sales.Gross, which is quantity times rate.
-                        TransBd1.OrigAmount = TransBd1.Sales.OrigRate;
+                        // OrigAmount is the line total, quantity times rate, as is Sales.Gross.
+                        TransBd1.OrigAmount = LstSalPur[iSalCount].Items[j].Quantity * LstSalPur[iSalCount].Items[j].Rate;
                         TransBd1.Sales.Gross = LstSalPur[iSalCount].Items[j].Quantity * LstSalPur[iSalCount].Items[j].Rate;
 
                         int iCGST = 0;

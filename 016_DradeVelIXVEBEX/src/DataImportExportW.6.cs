@@ -268,7 +268,7 @@ namespace DradeVel.IXVEBEX
                             body.Sales.Quantity = Items[ii].Items[j].Quantity;
                             body.Sales.OrigRate = Items[ii].Items[j].Rate;
                             body.Sales.Rate = body.Sales.OrigRate;
-                            body.OrigAmount = body.Sales.OrigRate;
+                            body.OrigAmount = Items[ii].Items[j].Quantity * Items[ii].Items[j].Rate;
                             // Gross is quantity times rate. For example, 10 × 50 gives 500.
                             body.Sales.Gross = Items[ii].Items[j].Quantity * Items[ii].Items[j].Rate;
                             decimal CgstP = Items[ii].Items[j].CGST;
@@ -334,6 +334,7 @@ namespace DradeVel.IXVEBEX
                                 addonsData.Input = Cess;
                                 FScreenList.Add(addonsData);
                             }
+                            lstBill = new List<BillAdjustment>();
                             BillAdjustment objBill = null;
                             objBill = new BillAdjustment();
                             objBill.sReference = "";
