@@ -111,7 +111,7 @@ namespace DradeVel.IXVEBEX
                                                 sDocNo = Convert.ToString(dt.Rows[i][objHeaderFields.DocNumber]);
                                                 // sDocNoIter holds the number of the voucher being
                                                 // built; it is empty at the start and again after
-                                                // every successful post, so the first row of each
+                                                // every post, so the first row of each
                                                 // group never takes this branch.
                                                 if (sDocNoIter != "" && sDocNoIter != sDocNo)
                                                 {
@@ -143,7 +143,8 @@ namespace DradeVel.IXVEBEX
                                             {
                                                 sMessage = "Document Number value is mandatory for Voucher Creation in Line no :" + (i + 1);
                                                 lstErrMsg.Add(sMessage);
-                                                continue;
+                                                sDocNo = sDocNoIter;
+                                                goto L5;
                                             }
                                         }
                                         else if (lstTemp[0].sCaption == "Date")
@@ -392,6 +393,7 @@ namespace DradeVel.IXVEBEX
                                                     objMasterAPI.HeaderData.MAPIDataRow.AddField("iProductType", (int)ProductTypeSelection.Product);
                                                     // New products always get base unit "NOS" with
                                                     // master id 70 as the default unit.
+                                                    field = new MasterField();
                                                     field.Name = "NOS";
                                                     field.MasterId = 70;
                                                     List<IdNamePair> objBase = new List<IdNamePair>();
@@ -621,8 +623,7 @@ namespace DradeVel.IXVEBEX
                             }
 
                         }
-                        else
-                            sDocNoIter = string.Empty;
+                        sDocNoIter = string.Empty;
                     }
                 }
                 string sError = string.Empty;
@@ -693,9 +694,10 @@ namespace DradeVel.IXVEBEX
                     }
                     else
                     {
-                        // An unknown product stops reading at that row; the rows already read are
-                        // still posted, and no error is recorded for the stopped row.
-                        break;
+                        // An unknown product stops the import at that row; nothing is posted and
+                        // the error is returned for that row.
+                        sErr = "Product not found for Stock Voucher Creation in Line no :" + (i + 1);
+                        return sErr;
                     }
 
                     decimal dQuantity = 0.00m;
@@ -727,7 +729,7 @@ namespace DradeVel.IXVEBEX
                 VoucherPostStatus objPostStatus = objBL_Trans.PostVoucher(objBE_Trans, (int)EntryMode.Add, iCompId, iLoginId, ref sLogFile);
 
                 // Errors collected here are not returned or logged; the caller only sees them
-                // through sErr when the first message is set.
+                // through sErr.
                 if (objPostStatus.HeaderId <= 0)
                 {
                     if (objPostStatus.Messages != null && !string.IsNullOrEmpty(Convert.ToString(objPostStatus.Messages[0])))
@@ -738,6 +740,7 @@ namespace DradeVel.IXVEBEX
                     else if (!string.IsNullOrEmpty(sLogFile))
                     {
                         sMessage = sLogFile;
+                        sErr = sMessage;
                         lstErrMsg.Add(sMessage);
                     }                    
                 }
