@@ -146,8 +146,7 @@ namespace DradeVel.IXVEBEX
                                          // non-GST or nil category and have positive taxable
                                          // value; lines with a negative rate are left out.
                                          // BusinessType is forced to "EXEMPT". The query is
-                                         // enumerated twice, once for B2B_List and once for
-                                         // EXEMPT_List, and the grouping is redone each time.
+                                         // enumerated for EXEMPT_List alone.
                                          VType = y.Key.VType,
                                          VName = y.Key.VName,
                                          InvNo = y.Key.InvNo,
@@ -167,9 +166,33 @@ namespace DradeVel.IXVEBEX
                                          IGSTAmount = y.Sum(z => z.IGSTAmount),
                                          Cess = y.Sum(z => z.Cess)
                                      };
-                // These rows keep EcomTIN, while the copy sent to EXEMPT_List below does not set
-                // it.
-                var dtDistCN = B2B_CreditNote.AsEnumerable().Select(x => new GSTR1Report()
+                var B2BInvoices = from Inv in Invoices.AsEnumerable()
+                                  where Inv.GSTIN != "" && (Inv.iFilingStatus == (int)FilingStatus.NotFiled || Inv.iFilingStatus == (int)FilingStatus.Edited || Inv.iFilingStatus == (int)FilingStatus.Amended) && Inv.BusinessType != "EXPWP" && Inv.BusinessType != "EXPWOP" && (0d) + Inv.Rate >= 0d && Inv.ProdCategory != "Exempted" && Inv.ProdCategory != "Non-GST" && Inv.ProdCategory != "Nil"
+                                  group Inv by new { Inv.VType, Inv.VName, Inv.InvNo, Inv.InvDate, Inv.CustomerVendor, Inv.SalesPurAccount, Inv.GSTIN, Inv.PlaceofSupply, Inv.BusinessType, Inv.ReverseCharge, Inv.Document, Inv.InvValue, Inv.EcomTIN } into y
+                                  select new B2BB2CEXPInvoices
+                                  {
+                                      VType = y.Key.VType,
+                                      VName = y.Key.VName,
+                                      InvNo = y.Key.InvNo,
+                                      InvDate = y.Key.InvDate,
+                                      CustomerVendor = y.Key.CustomerVendor,
+                                      SalesPurAccount = y.Key.SalesPurAccount,
+                                      GSTIN = y.Key.GSTIN,
+                                      PlaceofSupply = y.Key.PlaceofSupply,
+                                      BusinessType = y.Key.BusinessType,
+                                      ReverseCharge = y.Key.ReverseCharge,
+                                      Document = y.Key.Document,
+                                      InvValue = y.Key.InvValue,
+                                      EcomTIN = y.Key.EcomTIN,
+                                      TaxableValue = y.Sum(z => z.TaxableValue),
+                                      CGSTAmount = y.Sum(z => z.CGSTAmount),
+                                      SGSTAmount = y.Sum(z => z.SGSTAmount),
+                                      IGSTAmount = y.Sum(z => z.IGSTAmount),
+                                      Cess = y.Sum(z => z.Cess)
+                                  };
+                // These rows keep EcomTIN, while the exempt rows sent to EXEMPT_List below do not
+                // set it.
+                var dtDistCN = B2BInvoices.AsEnumerable().Select(x => new GSTR1Report()
                 {
                     VType = x.VType,
                     VName = x.VName,
