@@ -299,12 +299,12 @@ namespace DradeVel.IXVEBEX {
 
 
 
-                // This replaces any response from the deletion step. Whenever no exception is
-                // thrown, the caller gets empty Errors together with the grouped sales list (B2CS)
-                // and the combined list (B2CSA).
+                // This replaces any response from the deletion step but keeps its Errors. Whenever
+                // no exception is thrown, the caller gets those Errors (empty if no deletion ran)
+                // together with the grouped sales list (B2CS) and the combined list (B2CSA).
                 response = new Response
                 {
-                    Errors="" ,
+                    Errors = response != null ? response.Errors : "",
                     ResponseData = new CommonStructures.GSTR1B2CS()
                     {
                         B2CS = b2C,
@@ -539,7 +539,7 @@ namespace DradeVel.IXVEBEX {
                                     {
                                         EcomTIN = x.EcomTIN,
                                         Type = x.EcomType,
-                                        InvDate = x.InvDate,
+                                        InvDate = x.InvDate.Split('-')[1].Trim(),
                                         InvValue = x.InvValue,
                                         TaxableValue = (x.TaxableValue * -1),
                                         Rate = x.Rate,
@@ -588,8 +588,8 @@ namespace DradeVel.IXVEBEX {
 
                     // The combined list (B2CSA) merges the base rows, both value bands and the
                     // negated credit notes. They are grouped by type, e-commerce GSTIN, InvDate,
-                    // rate and place of supply. The credit-note rows keep their full InvDate, so
-                    // they group only with rows that have the same InvDate text.
+                    // rate and place of supply. The credit-note rows keep only the month part of
+                    // InvDate, so they group with sales rows of the same month.
                     B2CSn = b2CSGrid1.Concat(b2CSGrid2).Concat(b2CSGrid4).Concat(b2CSGrid22).Select(x => new GridB2CSInvoices()
                     {
                         EcomTIN = x.EcomTIN,
