@@ -161,8 +161,8 @@ namespace DradeVel.IXVEBEX
             B2BB2CEXPGridSyncSales objGridB2CSInvoices = CSClassic.GetGSTR1B2CSInvoices(FromDate, ToDate, null);
             List<GridB2CSInvoices> CumGridList = objGridB2CSInvoices.gSTR1B2CsInvoices.ToList();
 
-            // Only rows whose CGST, SGST and IGST are all zero are kept.
-            List<B2CSJs> UserInput = CumGridList.Where(x => x.CGST == 0 && x.SGST == 0 && x.IGST == 0).Select(x => new B2CSJs
+            // Rows whose CGST, SGST and IGST are all zero are left out.
+            List<B2CSJs> UserInput = CumGridList.Where(x => !(x.CGST == 0 && x.SGST == 0 && x.IGST == 0)).Select(x => new B2CSJs
             {
                 typ = x.Type,
                 etin = x.EcomTIN,
@@ -207,8 +207,7 @@ namespace DradeVel.IXVEBEX
                 // Null properties are left out of the file.
                 string JsonFile = JsonConvert.SerializeObject(response, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
                 // The folder path is joined without a separator, so it must end with one.
-                // Substring(12, 10) throws if the JSON is shorter than 22 characters.
-                System.IO.File.WriteAllText(Profile.GSTR1JSONFOLDERPATH + string.Concat(Convert.ToString(response.GSTIN), "_GSTR1B2CS_", DateTime.Now.ToString("yyMMddHHmmssff"), JsonFile.Substring(12, 10), ".json"), JsonFile);
+                System.IO.File.WriteAllText(Profile.GSTR1JSONFOLDERPATH + string.Concat(Convert.ToString(response.GSTIN), "_GSTR1B2CS_", DateTime.Now.ToString("yyMMddHHmmssff"), ".json"), JsonFile);
             }
         }
     }
