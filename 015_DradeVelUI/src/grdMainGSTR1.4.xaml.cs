@@ -1624,11 +1624,12 @@ namespace DradeVel.UI
                     var lstCDNURtemp = new List<GSTR1Report>();
 
                     // Unregistered notes have no GSTIN and are keyed by InvNo and Document.
-                    // Unmatched portal notes are removed at 1490 without being listed.
+                    // Unmatched portal notes are listed as missing in the accounts and removed.
                     lstCDNURtemp = lstGSTCDNURRec.Where(y => !lstFocCDNURRec.Any(x => x.InvNo == y.InvNo && x.Document == y.Document)).ToList();
                     if (lstCDNURtemp.Count > 0)
                     {
                         var lstCDNURdembtemp = lstGSTCDNURRec.Where(y => lstCDNURtemp.Any(x => x.InvNo == y.InvNo && x.Document == y.Document)).ToList();
+                        lstNotRecAvailableAccts = lstNotRecAvailableAccts.Concat(lstCDNURdembtemp).ToList();
                         lstGSTCDNURRec = lstGSTCDNURRec.Except(lstCDNURdembtemp).ToList();
                     }
                     if (lstFocCDNURRec.Count > 0)

@@ -390,6 +390,7 @@ namespace DradeVel.IXVEBEX
                     if (lstB2CLtemp.Count > 0)
                     {
                         List<GSTR1Report> lstMatch = lstGSTB2CLRec.Where(y => lstB2CLtemp.Any(x => x.InvNo == y.InvNo)).ToList();
+                        lstGSTR1ReportNotAvailable = lstGSTR1ReportNotAvailable.Concat(lstMatch).ToList();
                         // Those rows are removed from lstGSTB2CLRec, so the comparison below only
                         // sees portal invoices whose number exists in the books.
                         lstGSTB2CLRec = lstGSTB2CLRec.Except(lstMatch).ToList();
@@ -401,6 +402,7 @@ namespace DradeVel.IXVEBEX
                     if (lstB2CLtemp.Count > 0)
                     {
                         List<GSTR1Report> lstMatch = lstFocB2CLRec.Where(y => lstB2CLtemp.Any(x => x.InvNo == y.InvNo)).ToList();
+                        lstGSTR1ReportAvailable = lstGSTR1ReportAvailable.Concat(lstMatch).ToList();
                         // Those rows are removed from lstFocB2CLRec before the per-invoice
                         // comparison.
                         lstFocB2CLRec = lstFocB2CLRec.Except(lstMatch).ToList();
@@ -894,6 +896,7 @@ namespace DradeVel.IXVEBEX
                     if (lstCDNRtemp.Count > 0)
                     {
                         List<GSTR1Report> lstMatch = lstGSTCDNRRec.Where(y => lstCDNRtemp.Any(x => x.InvNo == y.InvNo && x.GSTIN == y.GSTIN && x.Document == y.Document)).ToList();
+                        lstGSTR1ReportNotAvailable = lstGSTR1ReportNotAvailable.Concat(lstMatch).ToList();
                         // Those notes are removed from lstGSTCDNRRec, so the comparison below only
                         // sees notes present on both sides.
                         lstGSTCDNRRec = lstGSTCDNRRec.Except(lstMatch).ToList();
@@ -1135,6 +1138,7 @@ namespace DradeVel.IXVEBEX
                     if (lstCDNURtemp.Count > 0)
                     {
                         List<GSTR1Report> lstMatch = lstGSTCDNURRec.Where(y => lstCDNURtemp.Any(x => x.InvNo == y.InvNo && x.Document == y.Document)).ToList();
+                        lstGSTR1ReportNotAvailable = lstGSTR1ReportNotAvailable.Concat(lstMatch).ToList();
                         // Those notes are removed from lstGSTCDNURRec, so the comparison below
                         // only sees notes present on both sides.
                         lstGSTCDNURRec = lstGSTCDNURRec.Except(lstMatch).ToList();
