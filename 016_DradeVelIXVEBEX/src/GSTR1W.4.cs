@@ -311,8 +311,8 @@ namespace DradeVel.IXVEBEX
                 {
                     data_EXP = objBLG1.GetAPIGSTR1EXPinvoices(jsonResult_EXP_Outward, ref strError);
                     var jsonResultEXPOctDetails = data_EXP;
-                    // Export lines carry only integrated tax; cess is fixed at zero here, whatever
-                    // the download holds. Shipping bill fields are kept only in the detail list.
+                    // Export lines carry only integrated tax and cess. Shipping bill fields are
+                    // kept only in the detail list.
                     var l_EXP = jsonResultEXPOctDetails.Select(x => new GSTR1Report
                     {
                         VType = x.VType,
@@ -332,7 +332,7 @@ namespace DradeVel.IXVEBEX
                         SGST = 0,
                         IGST = Convert.ToDouble(x.iamt),
 
-                        Cess = 0,
+                        Cess = Convert.ToDouble(x.csamt),
 
                         Rate = Convert.ToDouble(x.rt),
                         BusinessType = "EXP",
