@@ -558,7 +558,7 @@ namespace DradeVel.IXVEBEX
                             + Convert.ToDouble(lstMerge.Where(i => (i.b_s_typ == "URTDI")).Sum(r => ((r.lstB2BB2CEXPInvoiceItemsDetails.Sum(x => Convert.ToDouble(x.txval)))
                             + ((r.sply_ty == "INTRAB2B") ? (r.lstB2BB2CEXPInvoiceItemsDetails.Sum(z => Convert.ToDouble(z.camt) + Convert.ToDouble(z.samt)))
                             : ((r.sply_ty == "INTRAB2C") ? (r.lstB2BB2CEXPInvoiceItemsDetails.Sum(z => Convert.ToDouble(z.iamt))) : 0)))))
-                            - Convert.ToDouble(lstDVGST.Where(x => x.b_s_typ == "URTDI").Sum(r => r.NilRated) + lstDVGST.Where(j => j.b_s_typ == "URTDI").Sum(r => r.NilRated));
+                            - Convert.ToDouble(lstDVGST.Where(x => x.b_s_typ == "UQDI").Sum(r => r.NilRated) + lstDVGST.Where(j => j.b_s_typ == "URTDI").Sum(r => r.NilRated));
                         IntraStateUnRegistered.Exempted = Convert.ToDouble(lstMerge.Where(i => (i.b_s_typ == "UQDI")).Sum(r => ((r.lstB2BB2CEXPInvoiceItemsDetails.Sum(x => Convert.ToDouble(x.txval)))
                             + ((r.sply_ty == "INTRAB2B") ? (r.lstB2BB2CEXPInvoiceItemsDetails.Sum(z => Convert.ToDouble(z.camt) + Convert.ToDouble(z.samt)))
                             : ((r.sply_ty == "INTRAB2C") ? (r.lstB2BB2CEXPInvoiceItemsDetails.Sum(z => Convert.ToDouble(z.iamt))) : 0)))))
