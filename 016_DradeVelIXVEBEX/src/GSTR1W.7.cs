@@ -176,7 +176,7 @@ namespace DradeVel.IXVEBEX
                 .ToList();
 
             //To update dynamic parameter
-            for (int j = 0; j < GSTFieldsMappingList.Count; j++)
+            for (int j = 0; j < GSTFieldsMappingList.Where(w => w.sColumn == "BusinessTypes").GroupBy(y => y.sParameterName).Count(); j++)
             {
                 GSTFieldsMappingList.Where(w => w.sColumn == "BusinessTypes").GroupBy(y => y.sParameterName)
                      .Select(y => y.First())
@@ -241,6 +241,12 @@ namespace DradeVel.IXVEBEX
                                                   InvNo = y.Key.InvNo,
                                                   VType = y.Key.VType,
                                                   iPlaceofSupply = y.Key.iPlaceofSupply,
+                                                  TypeofTaxpayers = y.First().TypeofTaxpayers,
+                                                  GSTIN = y.First().GSTIN,
+                                                  B2CL = y.First().B2CL,
+                                                  ProdCategory = y.First().ProdCategory,
+                                                  iAccountType = y.First().iAccountType,
+                                                  ExportType = y.First().ExportType,
                                                   InvValue = y.Sum(z => z.InvValue + z.Cess) + Convert.ToDouble(y.Key.RoundOff) + Convert.ToDouble(y.Key.OtherCharges) + Convert.ToDouble(y.Key.Discount)
                                               })
                                               .ToList();
@@ -344,7 +350,7 @@ namespace DradeVel.IXVEBEX
             // Lines that differ in any of these stay as separate rows, while the tax amounts are
             // summed within each row.
             DocumentIssued = (from x in B2BB2CEXPInvoiceList
-                              group x by new { x.InvNo, x.VType, x.VName, x.InvDate, x.Rate, x.CustomerVendor, x.GSTIN, x.PlaceofSupply, x.BusinessType, x.ReverseCharge, x.Document, x.InvValue, x.EcomTIN, x.RoundOff, x.OtherCharges, x.Discount, x.ProdCategory } into y
+                              group x by new { x.InvNo, x.VType, x.VName, x.InvDate, x.Rate, x.CustomerVendor, x.GSTIN, x.PlaceofSupply, x.BusinessType, x.ExportType, x.ReverseCharge, x.Document, x.InvValue, x.EcomTIN, x.RoundOff, x.OtherCharges, x.Discount, x.ProdCategory } into y
 
                               select new B2BB2CEXPInvoices()
                               {
@@ -369,7 +375,10 @@ namespace DradeVel.IXVEBEX
                                   ReverseCharge = y.Key.ReverseCharge,
                                   Document = y.Key.Document,
                                   EcomTIN = y.Key.EcomTIN,
-                                  ProdCategory = y.Key.ProdCategory
+                                  ProdCategory = y.Key.ProdCategory,
+                                  ExportType = y.Key.ExportType,
+                                  ValidGSTIN = y.First().ValidGSTIN,
+                                  B2CL = y.First().B2CL
                               }).ToList();
 
             B2BGSTR1Invoices = DocumentIssued.Where(x => x.BusinessType == "B2B"
