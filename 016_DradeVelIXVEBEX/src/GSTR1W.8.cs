@@ -88,7 +88,14 @@ namespace DradeVel.IXVEBEX
                              ProdCategory = ROW.ProdCategory,
                              PurSale = ROW.PurSale,
                              VName = ROW.VName,
-                             VType = ROW.VType
+                             VType = ROW.VType,
+                             Rate = ROW.Rate,
+                             InvValue = ROW.InvValue,
+                             TaxableValue = ROW.TaxableValue,
+                             CGST = ROW.CGST,
+                             SGST = ROW.SGST,
+                             IGST = ROW.IGST,
+                             Cess = ROW.Cess
                          }).DistinctProduct().ToList();
             }
             #region CDNR
@@ -519,7 +526,15 @@ namespace DradeVel.IXVEBEX
                               PurSale = ROW.PurSale,
                               VName = ROW.VName,
                               VType = ROW.VType,
-                              SalesPurAccount = ROW.SalesPurAccount
+                              SalesPurAccount = ROW.SalesPurAccount,
+                              URType = ROW.URType,
+                              Rate = ROW.Rate,
+                              InvValue = ROW.InvValue,
+                              TaxableValue = ROW.TaxableValue,
+                              CGST = ROW.CGST,
+                              SGST = ROW.SGST,
+                              IGST = ROW.IGST,
+                              Cess = ROW.Cess
                           }).DistinctProduct().ToList();
             }
             #region CDNUR
@@ -547,7 +562,7 @@ namespace DradeVel.IXVEBEX
                     {
                         // Where and ToList copy references, not rows, so this relabel changes the
                         // same objects that CDNURC and CDNURB2G hold. These rows then read "CBW"
-                        // everywhere, and the CBW section built from CDNURC below picks them up.
+                        // everywhere until the B2G pass below relabels them "G2OnlineSales".
                         foreach (var ff in CDNURB2C)
                         {
                             if (ff.URType == "EXPWOP")
@@ -562,7 +577,7 @@ namespace DradeVel.IXVEBEX
                     {
                         foreach (var ff in CDNURB2G)
                         {
-                            if (ff.URType == "EXPWOP")
+                            if (ff.URType == "EXPWOP" || ff.URType == "CBW")
                                 ff.URType = "G2OnlineSales";
                         }
                     }
@@ -836,7 +851,7 @@ namespace DradeVel.IXVEBEX
             }
 
             // Built on every call, with no count check, from the CDNURC rows whose URType is
-            // "CBW"; in strict mode this includes the relabelled EXPWOP rows. Unlike the B2G
+            // "CBW"; in strict mode the EXPWOP rows are relabelled "G2OnlineSales" and stay out. Unlike the B2G
             // section, each row keeps its own place of supply, and Document keeps only its first
             // character. The BusinessType set on the intermediate record is not carried over; the
             // report row is always "CDNR".
