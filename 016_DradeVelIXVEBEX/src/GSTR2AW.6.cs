@@ -459,7 +459,10 @@ namespace DradeVel.IXVEBEX
                                             return sErrorMsg = "Mail Settings is not defined in Configure Transactions";
                                         }
                                         if (iFinal == 0)
+                                        {
                                             iSent = -1;
+                                            lstErrorMsg.Add("Mail not sent to vendor : (" + sCustomerVendor + ")." + Environment.NewLine);
+                                        }
                                         else
                                             iSent = iSent + 1;
                                     }
@@ -497,6 +500,12 @@ namespace DradeVel.IXVEBEX
                             else
                                 iSent = iSent + 1;
                         }
+                        if (lstErrorMsg.Count > 0)
+                            sErrorMsg = string.Concat(lstErrorMsg) + "Please find the Log File";
+                        else if (iSent == -1)
+                            sErrorMsg = "Mail not sent. Please find the Log File";
+                        else if (iSent > 0)
+                            sErrorMsg = "Mail Sent Successfully.";
                     }
                 }
             }
