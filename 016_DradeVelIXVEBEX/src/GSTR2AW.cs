@@ -102,7 +102,7 @@ namespace DradeVel.IXVEBEX
                    x.sSectionName == "Amendment(DebitNoteOtherthanRegistered)" ? "AMBTDN" :
                    x.sSectionName == "Amendment(CreditNoteOtherthanRegistered)" ? "AMBTCN" :
                    x.sSectionName == "Amendment(DebitNoteRegistered)" ? "AMBTCDNR" :
-                   x.sSectionName == "Amendment(CreditNoteRegistered)" ? "AMBTCDNR" : ""
+                   x.sSectionName == "Amendment(CreditNoteRegistered)" ? "AMBTCDNR" : x.sSectionName
                    );
                 lstSectionsData = lstSectionsData.Where(x => x.sSectionName != "").ToList();
                 List<VoucherMapping> lstSectionsDataBK = lstSectionsData.ToList(); // for specific qry based on section, don't remove
@@ -1145,7 +1145,7 @@ namespace DradeVel.IXVEBEX
                     {
                         List<CDNRCDNURInvoices> lstCDNRJs = ConvertToList<CDNRCDNURInvoices>(dtCDNRInwardSlupplies);
                         List<CDNRCDNURInvoices> lstDataCN = lstCDNRJs.Where(x => x.TDSApplicable == 1 && x.TCSApplicable != 1).ToList();
-                        List<CDNRCDNURInvoices> lstCNReForerrors = lstCDNRJs.Where(x => x.TDSApplicable == 1).ToList();
+                        List<CDNRCDNURInvoices> lstCNReForerrors = lstCDNRJs.Where(x => x.TDSApplicable == 1 && x.TCSApplicable == 1).ToList();
 
                         if (lstDataCN.Count > 0)
                         {
