@@ -49,6 +49,28 @@ namespace DradeVel.IXVEBEX
                 // With no rows at all, atadj and ExcelAT keep whatever jSONReturn already held.
                 if (atadj.Count != 0)
                 {
+                    // Only vouchers of nature "Advance Tax" are checked against already-filed
+                    // documents.
+                    List<SelectedData> ListCheckTransaction = atadj.Where(x => x.NatureofDocument == "Advance Tax").Select(x => new SelectedData { VType = x.VType, InvNo = x.VoucherNo }).ToList();
+                    if (ListCheckTransaction.Count > 0)
+                    {
+                        List<VoucherDocs> voucherDocs = GetVoucherTypeNames(ListCheckTransaction);
+                        voucherDocs.ForEach(x =>
+                        {
+                            // Matching is on voucher type and number. When the looked-up document
+                            // has iStatus 1, every atadj row of that voucher is set to iStatus 0.
+                            // This runs before atadj is summed, so those rows are left out of the
+                            // totals.
+                            if (ListCheckTransaction.Any(y => y.VType == x.VoucherType && y.InvNo == x.VoucherNo && x.iStatus == 1))
+                            {
+                                var item = atadj.Where(y => y.VType == x.VoucherType && y.VoucherNo == x.VoucherNo);
+                                item.ToList().ForEach(y =>
+                                {
+                                    y.iStatus = 0;
+                                });
+                            }
+                        });
+                    }
                     // Only rows still marked iStatus 1 are summed, giving one entry per place of
                     // supply, rate and supply type, each flagged "A".
                     List<ATADJG4Js> atgg4j = (from y in atadj.Where(x => x.iStatus == 1)
@@ -95,6 +117,8 @@ namespace DradeVel.IXVEBEX
                       {
                           VType = x.VType,
                           VoucherNo = x.VoucherNo,
+                          PlaceofSupply = x.PlaceofSupply,
+                          SupplyType = x.SupplyType,
                           Rate = x.Rate,
                           TaxableValue = x.TaxableValue,
                           CGSTAmount = x.CGSTAmount,
@@ -134,28 +158,6 @@ namespace DradeVel.IXVEBEX
                         }
                     });
                     jSONReturn.at = atgg4j;
-                    // Only vouchers of nature "Advance Tax" are checked against already-filed
-                    // documents.
-                    List<SelectedData> ListCheckTransaction = atadj.Where(x => x.NatureofDocument == "Advance Tax").Select(x => new SelectedData { VType = x.VType, InvNo = x.VoucherNo }).ToList();
-                    if (ListCheckTransaction.Count > 0)
-                    {
-                        List<VoucherDocs> voucherDocs = GetVoucherTypeNames(ListCheckTransaction);
-                        voucherDocs.ForEach(x =>
-                        {
-                            // Matching is on voucher type and number. When the looked-up document
-                            // has iStatus 1, every atadj row of that voucher is set to iStatus 0.
-                            // This runs after atadj was summed, so that list is not filtered
-                            // again.
-                            if (ListCheckTransaction.Any(y => y.VType == x.VoucherType && y.InvNo == x.VoucherNo && x.iStatus == 1))
-                            {
-                                var item = atadj.Where(y => y.VType == x.VoucherType && y.VoucherNo == x.VoucherNo);
-                                item.ToList().ForEach(y =>
-                                {
-                                    y.iStatus = 0;
-                                });
-                            }
-                        });
-                    }
 
                     List<ExcelGSTR4DocDetailedInvoices> DocDeatiledATAdj = _database.Fill("spGSTR4DocDetailedATAdjReport", month, year).ToDataSet().ToList<ExcelGSTR4DocDetailedInvoices>();
                     jSONReturn.DocDeatiledATAdj = DocDeatiledATAdj;
