@@ -100,10 +100,10 @@ namespace DradeVel.IXVEBEX
 	        }
 	        internal b<string, int> zfa(SelfInvoices y) => new b<string, int>(y.InvNo, y.VType);
 	        /// <summary>
-	        /// This sums InvValue across all lines of a voucher. Because each line repeats the
-	        /// invoice value, a two-line invoice of 1000 gives 2000 here.
+	        /// This takes InvValue from the first line of a voucher. Because each line repeats the
+	        /// invoice value, a two-line invoice of 1000 gives 1000 here.
 	        /// </summary>
-	        internal SelfInvoices zfb(IGrouping<b<string, int>, SelfInvoices> y) => new SelfInvoices() { InvNo = y.Key.InvNo, VType = y.Key.VType, InvValue = y.Sum(z => z.InvValue) };
+	        internal SelfInvoices zfb(IGrouping<b<string, int>, SelfInvoices> y) => new SelfInvoices() { InvNo = y.Key.InvNo, VType = y.Key.VType, InvValue = y.First().InvValue };
 	        internal ew<string, string, string, string, double, double> zfd(SelfInvoices x) => new ew<string, string, string, string, double, double>(x.InvNo, x.InvDate, x.PlaceofSupply, x.SupplyType, x.Rate, x.InvValue);
 	        /// <summary>
 	        /// Unregistered-supplier rows sum only central and state tax. Cess is always zero and
