@@ -685,28 +685,28 @@ namespace DradeVel.IXVEBEX
 
                 decimal dOutValue = 0;
 
-                if (decimal.TryParse(lstGSTR9A.gvPT15[fP].IGST, out dOutValue))
+                if (decimal.TryParse(lstGSTR9A.gvPT16[fP].IGST, out dOutValue))
                 {
                     fIGST = dOutValue;
                 }
 
                 dOutValue = 0;
 
-                if (decimal.TryParse(lstGSTR9A.gvPT15[fP].CGST, out dOutValue))
+                if (decimal.TryParse(lstGSTR9A.gvPT16[fP].CGST, out dOutValue))
                 {
                     fCGST = dOutValue;
                 }
 
                 dOutValue = 0;
 
-                if (decimal.TryParse(lstGSTR9A.gvPT15[fP].SGST, out dOutValue))
+                if (decimal.TryParse(lstGSTR9A.gvPT16[fP].SGST, out dOutValue))
                 {
                     fSGST = dOutValue;
                 }
 
                 dOutValue = 0;
 
-                if (decimal.TryParse(lstGSTR9A.gvPT15[fP].Cess, out dOutValue))
+                if (decimal.TryParse(lstGSTR9A.gvPT16[fP].Cess, out dOutValue))
                 {
                     fCess = dOutValue;
                 }
