@@ -1043,8 +1043,8 @@ namespace DradeVel.IXVEBEX
                 row = 61;
                 col = 0;
 
-                // Unlike the other formatting-only tables, each month and quarter group here also
-                // receives interest, penalty and late-fee values for rows 4 to 6.
+                // As in the other formatting-only tables, the month and quarter groups here
+                // receive no values; only the year-total group below is filled.
                 for (int i = 0; i <= 15; i++)
                 {
                     for (int j = 0; j < 7; j++)
@@ -1063,10 +1063,7 @@ namespace DradeVel.IXVEBEX
                         ws1.Cell(row + j, col + 8).Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
 
                         // Rows 0 to 3 grey the interest, penalty and late-fee cells. Rows 4 to 6
-                        // take those three values from the annual list gvPT15 at the same row
-                        // index, so every group repeats the year's figures. This needs gvPT15 to
-                        // hold at least seven items; otherwise the indexer throws and the export
-                        // returns null.
+                        // leave those three cells blank, since no per-month figures are available.
                         switch (j)
                         {
                             case 0:
@@ -1081,9 +1078,9 @@ namespace DradeVel.IXVEBEX
                                 }
                             default:
                                 {
-                                    ws1.Cell(row + j, col + 9).Value = lstGSTR9A.gvPT15[j].Interest;
-                                    ws1.Cell(row + j, col + 10).Value = lstGSTR9A.gvPT15[j].Penalty;
-                                    ws1.Cell(row + j, col + 11).Value = lstGSTR9A.gvPT15[j].latefeeOthers;
+                                    ws1.Cell(row + j, col + 9).Value = string.Empty;
+                                    ws1.Cell(row + j, col + 10).Value = string.Empty;
+                                    ws1.Cell(row + j, col + 11).Value = string.Empty;
                                     break;
                                 }
                         }
@@ -1130,8 +1127,8 @@ namespace DradeVel.IXVEBEX
                     ws1.Cell(row + i, col + 8).Style.Border.InsideBorder = XLBorderStyleValues.Thin;
                     ws1.Cell(row + i, col + 8).Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
 
-                    // Mirrors the monthly rule: the first four total rows grey interest, penalty
-                    // and late fee, and later rows carry the values.
+                    // Mirrors the monthly greying: the first four total rows grey interest,
+                    // penalty and late fee, and later rows carry the values.
                     switch (i)
                     {
                         case 0:
