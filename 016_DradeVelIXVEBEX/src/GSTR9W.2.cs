@@ -398,20 +398,28 @@ namespace DradeVel.IXVEBEX
                 {
                     FConvert.LogFile("NorvaRaBL.log", System.DateTime.Now.ToString() + " [GSTR9W] UploadDataToExcelTemplate :" + ex.Message);
                     bReturnValue = false;
+                    try
+                    {
+                        if (objWrkBook != null)
+                        {
+                            objWrkBook.Close(false, Type.Missing, Type.Missing);
+                        }
+                        if (objApp != null)
+                        {
+                            objApp.Interactive = true;
+                        }
+                    }
+                    catch { }
                 }
                 finally
                 {
-                    // for safety, explicitly clear references
-                    objApp = null;
-                    wbks = null;
+                    if (objApp != null)
+                    {
+                        try { objApp.Quit(); } catch { }
+                    }
 
-                    objWrkBook = null;
-                    objSheet = null;
-                    rng = null;
-
-                    // objApp and the other references are set to null just above, so these release
-                    // calls receive null and the Excel COM objects are not released through these
-                    // variables; only the garbage collection passes below can free them.
+                    // The Excel COM objects are released through these variables before the
+                    // references are cleared below.
                     ReleaseComObject(objApp);
                     ReleaseComObject(wbks);
                     ReleaseComObject(objWrkBook);
@@ -419,6 +427,14 @@ namespace DradeVel.IXVEBEX
                     ReleaseComObject(objSheet);
 
                     ReleaseComObject(rng);
+
+                    // for safety, explicitly clear references
+                    objApp = null;
+                    wbks = null;
+
+                    objWrkBook = null;
+                    objSheet = null;
+                    rng = null;
                     
 
                     // The first collection queues finalizers for unreachable COM wrappers,
