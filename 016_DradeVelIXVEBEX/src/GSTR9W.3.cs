@@ -272,6 +272,7 @@ namespace DradeVel.IXVEBEX
                     iMaxRows = 0;
                     // Finds the longest monthly HSN list, because all months share the same rows
                     // side by side.
+                    if (lstData.lstHSNOutward != null)
                     for (int iMonth = 4; iMonth < 16; iMonth++)
                     {
                         var sMonth = objBLGen.GetMonthFromApr(iMonth);
@@ -337,6 +338,7 @@ namespace DradeVel.IXVEBEX
                     // layout as 17.1.
                     oCell = oWorkSheet.get_Range("A" + (x + 2), Type.Missing);
                     iMaxRows = 0;
+                    if (lstData.lstHSNInward != null)
                     for (int iMonth = 4; iMonth < 16; iMonth++)
                     {
                         var sMonth = objBLGen.GetMonthFromApr(iMonth);
@@ -406,6 +408,15 @@ namespace DradeVel.IXVEBEX
                     // Runs on success and on failure so that no Excel process is left running. The
                     // references are released even if they are null, because ReleaseComObject
                     // swallows its own errors.
+                    try
+                    {
+                        if (oExcel != null)
+                        {
+                            oExcel.DisplayAlerts = false;
+                            oExcel.Quit();
+                        }
+                    }
+                    catch { }
                     ReleaseComObject(oExcel);
                     ReleaseComObject(oWorkBooks);
                     ReleaseComObject(oWorkBook);
