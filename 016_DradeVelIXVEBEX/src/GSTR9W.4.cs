@@ -134,11 +134,11 @@ namespace DradeVel.IXVEBEX
                             // becomes 1234.50, and 10.005 becomes 10.01.
                             sData.table4.b2c = new TaxableNegativeTaxes
                             {
-                                txval = Convert.ToDecimal((Taxable).ToString("F02", CultureInfo.InvariantCulture)),
-                                camt = Convert.ToDecimal((CentralTax).ToString("F02", CultureInfo.InvariantCulture)),
-                                samt = Convert.ToDecimal((StateGST).ToString("F02", CultureInfo.InvariantCulture)),
-                                iamt = Convert.ToDecimal((IGST).ToString("F02", CultureInfo.InvariantCulture)),
-                                csamt = Convert.ToDecimal((Cess).ToString("F02", CultureInfo.InvariantCulture))
+                                txval = Convert.ToDecimal((Taxable).ToString("F02", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture),
+                                camt = Convert.ToDecimal((CentralTax).ToString("F02", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture),
+                                samt = Convert.ToDecimal((StateGST).ToString("F02", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture),
+                                iamt = Convert.ToDecimal((IGST).ToString("F02", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture),
+                                csamt = Convert.ToDecimal((Cess).ToString("F02", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture)
                             };
                             #endregion
                         }
