@@ -147,7 +147,7 @@ namespace DradeVel.IXVEBEX
             {
                 Focus.Common.DataStructs.FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [GSTR9AW] CreateJSON :" + ex.Message);
 
-                return ex.Message;
+                return string.Empty;
             }
             return sSaveJSONString;
         }

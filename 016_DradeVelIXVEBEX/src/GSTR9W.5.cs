@@ -19,7 +19,7 @@ namespace DradeVel.IXVEBEX
                 string sFileDate = sYear.Replace(" ", "_").Replace("-", "_");
 
                 // sYear must contain a '-'; without it finYear[1] throws, and the caller gets the
-                // exception message instead of a path.
+                // exception message in sJSONErrorMSg and an empty path.
                 string[] finYear = sYear.Split('-');
                 string GSTStYear = finYear[0];
                 string GSTEnYear = finYear[1];
@@ -44,9 +44,9 @@ namespace DradeVel.IXVEBEX
             catch (Exception ee)
             {
                 FConvert.LogFile("NorvaRaBL.log", DateTime.Now.ToString() + " [GSTR9W] CreateJSON :" + ee.Message);
-                // Errors come back through the same return value as the path, and sJSONErrorMSg is
-                // never set.
-                return ee.Message;
+                // Errors come back through sJSONErrorMSg, and the returned path is empty.
+                sJSONErrorMSg = ee.Message;
+                return string.Empty;
             }
             return sFilePath;
         }

@@ -326,7 +326,7 @@ namespace NorvaRa.Controllers
                     }
 
                 }
-                return Json(new { Error = false, Message = "", JsonStr = "" });
+                return Json(new { Error = false, Message = sReturnsMessage, JsonStr = "" });
             }
             catch (Exception ex)
             {
