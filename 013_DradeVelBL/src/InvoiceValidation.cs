@@ -13,7 +13,7 @@ namespace DradeVel.BL
         BussinessEntities _BEntities = new BussinessEntities();
         /// <summary>
         /// Returns an empty list when no products are found, when the checker returns null or
-        /// nothing, or when an exception is thrown. sErrMsg is never written here.
+        /// nothing, or when an exception is thrown. sErrMsg takes the read error or the exception text.
         /// </summary>
         public List<string> ProductValidation(string sMasterIds, ref string sErrMsg, int iAggregateTurnover,decimal dLastFYTurnover,bool bEInvoiceValidate, int iCompanyid = 0)
         {
@@ -25,6 +25,7 @@ namespace DradeVel.BL
             List<ValidateProduct> validateProducts = _BLGen.GetProductData(sMasterIds, ref sErrMsg1);
             if (!string.IsNullOrEmpty(sErrMsg1))
             {
+                sErrMsg = sErrMsg1;
                 Errorlist.Add(sErrMsg1);
                 return Errorlist;
             }
@@ -86,6 +87,7 @@ namespace DradeVel.BL
                 {
                     FConvert.LogFile("Almeno8GSTBL.log", System.DateTime.Now.ToString() + " InvoiceValidation ProductValidation : " + ex.Message);
                 }
+                sErrMsg = ex.Message;
             }
             return Errorlist;
         }

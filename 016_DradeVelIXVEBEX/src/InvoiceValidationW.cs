@@ -25,6 +25,7 @@ namespace DradeVel.IXVEBEX
                 List<ValidateProduct> ProductList = objBLGen.GetProductData(sMasterIds, ref sError);
                 if (!string.IsNullOrEmpty(sError))
                 {
+                    sErrMsg = sError;
                     sErrorList.Add(sError);
                     return sErrorList;
                 }
@@ -75,6 +76,7 @@ namespace DradeVel.IXVEBEX
                 // Errors are logged, not rethrown, so callers get whatever messages were gathered
                 // before the failure.
                 FConvert.LogFile("NorvaRaBL", DateTime.Now.ToString() + " InvoiceValidationW ProductValidation : " + ex.Message);
+                sErrMsg = ex.Message;
             }
             return sErrorList;
         }
