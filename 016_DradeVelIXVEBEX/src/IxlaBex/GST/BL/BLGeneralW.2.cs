@@ -363,7 +363,7 @@ namespace IxlaBex.GST.BL
         #endregion
 
         /// <summary>
-        /// Reads all companies and keeps the name from the last row returned. With no rows the
+        /// Reads the company with the given id and returns its name. With no rows the
         /// result is an empty string.
         /// </summary>
         public string GetCompanyName(int Companyid)
@@ -371,7 +371,7 @@ namespace IxlaBex.GST.BL
             string iname = string.Empty;
             try
             {
-                DataSet ds = objBLreg.GetData("select iCompanyId,sCompanyName from mCore_Company", ref strError, 0);
+                DataSet ds = objBLreg.GetData("select iCompanyId,sCompanyName from mCore_Company where iCompanyId = @iCompanyId", ref strError, 0, "@iCompanyId", Companyid);
                 for (int j = 0; j < ds.Tables[0].Rows.Count; j++)
                 {
                     iname = Convert.ToString(ds.Tables[0].Rows[j]["sCompanyName"].ToString());
