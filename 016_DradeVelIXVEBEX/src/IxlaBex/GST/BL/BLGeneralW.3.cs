@@ -366,12 +366,14 @@ namespace IxlaBex.GST.BL
         public ProvAsst GetProvAsstPAIdEditData(Int32 iCompId,Int32 PAId)
         {
               ProvAsst objprovast = new ProvAsst();
-              // PAId must match a provisional-assessment record of the company, since the first
-              // match is read by index. When PAId is zero or negative, a default object is
+              // The first provisional-assessment record of the company that matches PAId is read.
+              // When none matches, or PAId is zero or negative, a default object is
               // returned.
               if (PAId > 0)
                 {
                     List<ProvAsst> lstBindProvedit = objBLPreferences.GetProvAsst(iCompId, "", 1, ref strError).Where(e => e.iPAId == PAId).ToList();
+                    if (lstBindProvedit.Count == 0)
+                        return objprovast;
                     objprovast.bProvAsst = Convert.ToBoolean(lstBindProvedit[0].bProvAsst);
                     objprovast.bExtendProvAsst = Convert.ToBoolean(lstBindProvedit[0].bExtendProvAsst);
                     objprovast.iPAId = PAId;
