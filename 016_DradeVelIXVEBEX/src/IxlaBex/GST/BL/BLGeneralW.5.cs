@@ -438,15 +438,15 @@ namespace IxlaBex.GST.BL
                                 List<IDNameTag> lstTransTypeFields = objBLPreferences.GetEWaybillTransactionTypeFields();
 
                                 // When both counts are 0, the two filters run one after the other
-                                // on the same list. A tag cannot be both ShipTo and DispatchFrom,
-                                // so the list ends up empty.
+                                // on the same list, and each filter also keeps the other missing
+                                // group, so both groups are saved.
                                 if (lstTTVM[0].iVMCount == 0)
                                 {
-                                    lstTransTypeFields = lstTransTypeFields.Where(x => x.Tag == "ShipToState" || x.Tag == "ShipToCity" || x.Tag == "ShipToPIN").ToList();
+                                    lstTransTypeFields = lstTransTypeFields.Where(x => x.Tag == "ShipToState" || x.Tag == "ShipToCity" || x.Tag == "ShipToPIN" || (lstTTVM[0].iTransTypeFldDFCount == 0 && (x.Tag == "DispatchFromState" || x.Tag == "DispatchFromCity" || x.Tag == "DispatchFromPIN"))).ToList();
                                 }
                                 if (lstTTVM[0].iTransTypeFldDFCount == 0)
                                 {
-                                    lstTransTypeFields = lstTransTypeFields.Where(x => x.Tag == "DispatchFromState" || x.Tag == "DispatchFromCity" || x.Tag == "DispatchFromPIN").ToList();
+                                    lstTransTypeFields = lstTransTypeFields.Where(x => x.Tag == "DispatchFromState" || x.Tag == "DispatchFromCity" || x.Tag == "DispatchFromPIN" || (lstTTVM[0].iVMCount == 0 && (x.Tag == "ShipToState" || x.Tag == "ShipToCity" || x.Tag == "ShipToPIN"))).ToList();
                                 }
                                 strError = string.Empty;
                                 objBLPreferences.SaveTransTypeGSTFieldsMappingData(iCompanyId, lstTTVM[0].iVoucherType, lstTTVM[0].iSId, lstTransTypeFields, ref strError);
