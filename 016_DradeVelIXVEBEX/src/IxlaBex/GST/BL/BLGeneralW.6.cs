@@ -53,19 +53,20 @@ namespace IxlaBex.GST.BL
                         {
                             if (lstTTVM[0].bEWaybill && (lstTTVM[0].iVMCount == 0 || lstTTVM[0].iTransTypeFldDFCount == 0))
                             {
-                                List<IDNameTag> lstTTFnames = objBLPreferences.GetEWaybillTransactionTypeFields();
-                                // When both counts are 0, the second filter runs on the ship-to
-                                // result, whose tags never match dispatch-from, so nothing is
-                                // passed to the save.
+                                List<IDNameTag> lstAllTTFnames = objBLPreferences.GetEWaybillTransactionTypeFields();
+                                List<IDNameTag> lstTTFnames = lstAllTTFnames;
+                                // When both counts are 0, the ship-to and dispatch-from fields
+                                // are both passed to the save.
                                 if (lstTTVM[0].iVMCount == 0)
                                 {
-                                    lstTTFnames = lstTTFnames.Where(x => x.Tag == "ShipToState" || x.Tag == "ShipToCity" || x.Tag == "ShipToPIN").ToList();
+                                    lstTTFnames = lstAllTTFnames.Where(x => x.Tag == "ShipToState" || x.Tag == "ShipToCity" || x.Tag == "ShipToPIN").ToList();
                                 }
                                 if (lstTTVM[0].iTransTypeFldDFCount == 0)
                                 {
-                                    // Narrows to dispatch-from tags, applied after any ship-to
-                                    // narrowing above.
-                                    lstTTFnames = lstTTFnames.Where(x => x.Tag == "DispatchFromState" || x.Tag == "DispatchFromCity" || x.Tag == "DispatchFromPIN").ToList();
+                                    // Takes the dispatch-from tags from the full list, added to
+                                    // any ship-to tags selected above.
+                                    List<IDNameTag> lstDFnames = lstAllTTFnames.Where(x => x.Tag == "DispatchFromState" || x.Tag == "DispatchFromCity" || x.Tag == "DispatchFromPIN").ToList();
+                                    lstTTFnames = lstTTVM[0].iVMCount == 0 ? lstTTFnames.Concat(lstDFnames).ToList() : lstDFnames;
                                 }
                                 strErr = string.Empty;
 
