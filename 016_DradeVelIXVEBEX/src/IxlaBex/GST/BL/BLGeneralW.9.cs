@@ -413,7 +413,14 @@ namespace IxlaBex.GST.BL
 									iCompanyId = Convert.ToInt32(ds2.Tables[0].Rows[t][0]);
 								}
 
-								// With no row for iMasterId 1 an insert is made, keyed by the
+								query = "select case when count(*) >0 then 1 else 0 end icount From mCore_Company_CompDetails where iMasterId=@iMasterId";
+								DataSet ds3 = objBLreg.GetData(query, ref strError, 0, "@iMasterId", iCompanyId);
+								if (ds3 != null && ds3.Tables[0].Rows.Count > 0)
+								{
+									icount = Convert.ToInt32(ds3.Tables[0].Rows[0][0]);
+								}
+
+								// With no row for that company id an insert is made, keyed by the
 								// company id found above; if that query returned no rows
 								// iCompanyId stays -1, nothing is written and the method falls
 								// through to return 1.
@@ -429,9 +436,8 @@ namespace IxlaBex.GST.BL
 								}
 								else
 								{
-									// The update is keyed by iCompanyId while the existence check
-									// counted rows with iMasterId 1, so the two only agree when
-									// the company id is 1.
+									// The update is keyed by iCompanyId, the same id the existence
+									// check counted rows for.
 									query = string.Format("update mCore_Company_CompDetails set Address1='{0}',State={1},City={2},Pin={3},GSTIN='{4}' where iMasterId={5}", Address1,
 										State, City, Pin, GSTIN, iCompanyId);
 									int res = objBLreg.GetExecute(query, ref strError, 0);
