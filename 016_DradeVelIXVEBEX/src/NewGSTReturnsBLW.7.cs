@@ -115,24 +115,24 @@ namespace DradeVel.IXVEBEX
                         // a credit note of 200 of another type becomes -200.
                         if (x.DocumentType == "Credit Note" && (x.NRBusinessType != "PurB2B" && x.NRBusinessType != "RCM" && x.NRBusinessType != "IMPS" && x.NRBusinessType != "IMPG" && x.NRBusinessType != "IMPGSEZ" && x.NRBusinessType != "ISD"))
                         {
-                            // Convert.ToDecimal returns 0 for a null string but throws on an empty
-                            // or non-numeric one. Such a throw lands in the catch, so the whole
-                            // load returns null with sError set.
-                            x.TotalInvoicevalue = Convert.ToString(Convert.ToDecimal(x.TotalInvoicevalue) * -1);
-                            x.Totaltaxablevalue = Convert.ToString(Convert.ToDecimal(x.Totaltaxablevalue) * -1);
-                            x.TotalIntegratedtax = Convert.ToString(Convert.ToDecimal(x.TotalIntegratedtax) * -1);
-                            x.TotalCentraltax = Convert.ToString(Convert.ToDecimal(x.TotalCentraltax) * -1);
-                            x.TotalStateUTtax = Convert.ToString(Convert.ToDecimal(x.TotalStateUTtax) * -1);
-                            x.TotalCess = Convert.ToString(Convert.ToDecimal(x.TotalCess) * -1);
+                            // A null or empty string counts as 0; a non-numeric one throws. Such a
+                            // throw lands in the catch, so the whole load returns null with sError
+                            // set.
+                            x.TotalInvoicevalue = Convert.ToString((string.IsNullOrEmpty(x.TotalInvoicevalue) ? 0 : Convert.ToDecimal(x.TotalInvoicevalue)) * -1);
+                            x.Totaltaxablevalue = Convert.ToString((string.IsNullOrEmpty(x.Totaltaxablevalue) ? 0 : Convert.ToDecimal(x.Totaltaxablevalue)) * -1);
+                            x.TotalIntegratedtax = Convert.ToString((string.IsNullOrEmpty(x.TotalIntegratedtax) ? 0 : Convert.ToDecimal(x.TotalIntegratedtax)) * -1);
+                            x.TotalCentraltax = Convert.ToString((string.IsNullOrEmpty(x.TotalCentraltax) ? 0 : Convert.ToDecimal(x.TotalCentraltax)) * -1);
+                            x.TotalStateUTtax = Convert.ToString((string.IsNullOrEmpty(x.TotalStateUTtax) ? 0 : Convert.ToDecimal(x.TotalStateUTtax)) * -1);
+                            x.TotalCess = Convert.ToString((string.IsNullOrEmpty(x.TotalCess) ? 0 : Convert.ToDecimal(x.TotalCess)) * -1);
                         }
                         else if (x.DocumentType == "Debit Note" && (x.NRBusinessType == "PurB2B" || x.NRBusinessType == "RCM" || x.NRBusinessType == "IMPS" || x.NRBusinessType == "IMPG" || x.NRBusinessType == "IMPGSEZ" || x.NRBusinessType == "ISD"))
                         {
-                            x.TotalInvoicevalue = Convert.ToString(Convert.ToDecimal(x.TotalInvoicevalue) * -1);
-                            x.Totaltaxablevalue = Convert.ToString(Convert.ToDecimal(x.Totaltaxablevalue) * -1);
-                            x.TotalIntegratedtax = Convert.ToString(Convert.ToDecimal(x.TotalIntegratedtax) * -1);
-                            x.TotalCentraltax = Convert.ToString(Convert.ToDecimal(x.TotalCentraltax) * -1);
-                            x.TotalStateUTtax = Convert.ToString(Convert.ToDecimal(x.TotalStateUTtax) * -1);
-                            x.TotalCess = Convert.ToString(Convert.ToDecimal(x.TotalCess) * -1);
+                            x.TotalInvoicevalue = Convert.ToString((string.IsNullOrEmpty(x.TotalInvoicevalue) ? 0 : Convert.ToDecimal(x.TotalInvoicevalue)) * -1);
+                            x.Totaltaxablevalue = Convert.ToString((string.IsNullOrEmpty(x.Totaltaxablevalue) ? 0 : Convert.ToDecimal(x.Totaltaxablevalue)) * -1);
+                            x.TotalIntegratedtax = Convert.ToString((string.IsNullOrEmpty(x.TotalIntegratedtax) ? 0 : Convert.ToDecimal(x.TotalIntegratedtax)) * -1);
+                            x.TotalCentraltax = Convert.ToString((string.IsNullOrEmpty(x.TotalCentraltax) ? 0 : Convert.ToDecimal(x.TotalCentraltax)) * -1);
+                            x.TotalStateUTtax = Convert.ToString((string.IsNullOrEmpty(x.TotalStateUTtax) ? 0 : Convert.ToDecimal(x.TotalStateUTtax)) * -1);
+                            x.TotalCess = Convert.ToString((string.IsNullOrEmpty(x.TotalCess) ? 0 : Convert.ToDecimal(x.TotalCess)) * -1);
                         }
                     });
                     // Rows are grouped per supplier and place-of-supply identity, so two rows that
@@ -180,11 +180,11 @@ namespace DradeVel.IXVEBEX
                 {
                     if (x.DocumentType == "Debit Note")
                     {
-                        x.TaxableValue = Convert.ToString(Convert.ToDecimal(x.TaxableValue) * -1);
-                        x.Integratedtax = Convert.ToString(Convert.ToDecimal(x.Integratedtax) * -1);
-                        x.Centraltax = Convert.ToString(Convert.ToDecimal(x.Centraltax) * -1);
-                        x.Statetax = Convert.ToString(Convert.ToDecimal(x.Statetax) * -1);
-                        x.Cess = Convert.ToString(Convert.ToDecimal(x.Cess) * -1);
+                        x.TaxableValue = Convert.ToString((string.IsNullOrEmpty(x.TaxableValue) ? 0 : Convert.ToDecimal(x.TaxableValue)) * -1);
+                        x.Integratedtax = Convert.ToString((string.IsNullOrEmpty(x.Integratedtax) ? 0 : Convert.ToDecimal(x.Integratedtax)) * -1);
+                        x.Centraltax = Convert.ToString((string.IsNullOrEmpty(x.Centraltax) ? 0 : Convert.ToDecimal(x.Centraltax)) * -1);
+                        x.Statetax = Convert.ToString((string.IsNullOrEmpty(x.Statetax) ? 0 : Convert.ToDecimal(x.Statetax)) * -1);
+                        x.Cess = Convert.ToString((string.IsNullOrEmpty(x.Cess) ? 0 : Convert.ToDecimal(x.Cess)) * -1);
                     }
                 });
                 // The caller receives the merged and sign-adjusted summary by reference. The list
