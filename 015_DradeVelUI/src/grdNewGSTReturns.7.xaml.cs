@@ -191,20 +191,19 @@ namespace DradeVel.UI
                         });
                     else if (lstIsd.Count > 0)
                     {
-                        // SingleOrDefault throws if the summary data holds more than one ISD row.
-                        // The catch block then reports the error and the method returns false.
+                        // Several ISD rows, one from each source, are added together.
                         lstAn1sSum.Add(new Annexure1Summary()
                         {
                             SNO = "5",
                             Typeofinwardsupplies = "ISD credits received (ISDC)",
-                            NumberofRecords = lstIsd.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? Convert.ToString(lstIsd.Where(x => x.NRBusinessType == "ISD").SingleOrDefault().NumberofRecords) : Convert.ToString(""),
-                            TaxableValue = lstIsd.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? Convert.ToString(lstIsd.Where(x => x.NRBusinessType == "ISD").SingleOrDefault().TaxableValue) : Convert.ToString(""),
-                            Totaltax = lstIsd.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? Convert.ToString(Convert.ToDecimal(lstIsd.Where(x => x.NRBusinessType == "ISD").SingleOrDefault().Centraltax) + Convert.ToDecimal(lstIsd.Where(x => x.NRBusinessType == "ISD").SingleOrDefault().Statetax) +
-                                Convert.ToDecimal(lstIsd.Where(x => x.NRBusinessType == "ISD").SingleOrDefault().Integratedtax) + Convert.ToDecimal(lstIsd.Where(x => x.NRBusinessType == "ISD").SingleOrDefault().Cess)) : Convert.ToString(""),
-                            Centraltax = lstIsd.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? Convert.ToString(lstIsd.Where(x => x.NRBusinessType == "ISD").SingleOrDefault().Centraltax) : Convert.ToString(""),
-                            Statetax = lstIsd.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? Convert.ToString(lstIsd.Where(x => x.NRBusinessType == "ISD").SingleOrDefault().Statetax) : Convert.ToString(""),
-                            Integratedtax = lstIsd.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? Convert.ToString(lstIsd.Where(x => x.NRBusinessType == "ISD").SingleOrDefault().Integratedtax) : Convert.ToString(""),
-                            Cess = lstIsd.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? Convert.ToString(lstIsd.Where(x => x.NRBusinessType == "ISD").SingleOrDefault().Cess) : Convert.ToString("")
+                            NumberofRecords = lstIsd.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? Convert.ToString(SumISD(lstIsd, x => x.NumberofRecords)) : Convert.ToString(""),
+                            TaxableValue = lstIsd.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? Convert.ToString(SumISD(lstIsd, x => x.TaxableValue)) : Convert.ToString(""),
+                            Totaltax = lstIsd.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? Convert.ToString(Convert.ToDecimal(SumISD(lstIsd, x => x.Centraltax)) + Convert.ToDecimal(SumISD(lstIsd, x => x.Statetax)) +
+                                Convert.ToDecimal(SumISD(lstIsd, x => x.Integratedtax)) + Convert.ToDecimal(SumISD(lstIsd, x => x.Cess))) : Convert.ToString(""),
+                            Centraltax = lstIsd.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? Convert.ToString(SumISD(lstIsd, x => x.Centraltax)) : Convert.ToString(""),
+                            Statetax = lstIsd.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? Convert.ToString(SumISD(lstIsd, x => x.Statetax)) : Convert.ToString(""),
+                            Integratedtax = lstIsd.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? Convert.ToString(SumISD(lstIsd, x => x.Integratedtax)) : Convert.ToString(""),
+                            Cess = lstIsd.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? Convert.ToString(SumISD(lstIsd, x => x.Cess)) : Convert.ToString("")
                         });
                     }
                     else
@@ -266,6 +265,13 @@ namespace DradeVel.UI
             }
             // A return of true means both fetches succeeded and the main grid was bound.
             return true;
+        }
+
+        private static string SumISD(List<DradeVel.DataStructs.Annexure1Summary> lstIsd, Func<DradeVel.DataStructs.Annexure1Summary, string> selector)
+        {
+            if (lstIsd.Count == 1)
+                return Convert.ToString(selector(lstIsd[0]));
+            return Convert.ToString(lstIsd.Sum(z => string.IsNullOrEmpty(selector(z)) ? 0.00M : Convert.ToDecimal(selector(z))));
         }
     }
 }

@@ -425,14 +425,14 @@ namespace DradeVel.IXVEBEX
                     {
                         SNO = "5",
                         //GST2 R2.2 I-1 Modification Start
-                        NumberofRecords =Convert.ToString(lstSummary.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? lstSummary.Where(x => x.NRBusinessType == "ISD").SingleOrDefault().NumberofRecords : ""),
+                        NumberofRecords =Convert.ToString(lstSummary.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? SumISD(lstSummary, x => x.NumberofRecords) : ""),
                         Typeofinwardsupplies = "ISD credits received (ISDC)",
-                        TaxableValue = Convert.ToString(lstSummary.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? lstSummary.Where(x => x.NRBusinessType == "ISD").SingleOrDefault().TaxableValue : ""),
-                        Totaltax = Convert.ToString(lstSummary.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? Convert.ToString(Convert.ToDecimal(lstSummary.Where(x => x.NRBusinessType == "ISD").SingleOrDefault().Centraltax) + Convert.ToDecimal(lstSummary.Where(x => x.NRBusinessType == "ISD").SingleOrDefault().Statetax) + Convert.ToDecimal(lstSummary.Where(x => x.NRBusinessType == "ISD").SingleOrDefault().Integratedtax) + Convert.ToDecimal(lstSummary.Where(x => x.NRBusinessType == "ISD").SingleOrDefault().Cess)) : ""),
-                        Centraltax = Convert.ToString(lstSummary.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? lstSummary.Where(x => x.NRBusinessType == "ISD").SingleOrDefault().Centraltax : ""),
-                        StateUTtax =Convert.ToString(lstSummary.Where(x => x.NRBusinessType == "ISD").Count() > 0 ?  lstSummary.Where(x => x.NRBusinessType == "ISD").SingleOrDefault().Statetax : ""),
-                        Integratedtax = Convert.ToString(lstSummary.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? lstSummary.Where(x => x.NRBusinessType == "ISD").SingleOrDefault().Integratedtax : ""),
-                        Cess = Convert.ToString(lstSummary.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? lstSummary.Where(x => x.NRBusinessType == "ISD").SingleOrDefault().Cess : "")
+                        TaxableValue = Convert.ToString(lstSummary.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? SumISD(lstSummary, x => x.TaxableValue) : ""),
+                        Totaltax = Convert.ToString(lstSummary.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? Convert.ToString(Convert.ToDecimal(SumISD(lstSummary, x => x.Centraltax)) + Convert.ToDecimal(SumISD(lstSummary, x => x.Statetax)) + Convert.ToDecimal(SumISD(lstSummary, x => x.Integratedtax)) + Convert.ToDecimal(SumISD(lstSummary, x => x.Cess))) : ""),
+                        Centraltax = Convert.ToString(lstSummary.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? SumISD(lstSummary, x => x.Centraltax) : ""),
+                        Statetax =Convert.ToString(lstSummary.Where(x => x.NRBusinessType == "ISD").Count() > 0 ?  SumISD(lstSummary, x => x.Statetax) : ""),
+                        Integratedtax = Convert.ToString(lstSummary.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? SumISD(lstSummary, x => x.Integratedtax) : ""),
+                        Cess = Convert.ToString(lstSummary.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? SumISD(lstSummary, x => x.Cess) : "")
                         //GST2 R2.2 I-1 Modification End
                     },
                     new Annexure1Summary
@@ -483,6 +483,14 @@ namespace DradeVel.IXVEBEX
                 sError = ex.Message.ToString();
                 return null;
             }
+        }
+
+        private static string SumISD(List<Annexure1Summary> lstSummary, Func<Annexure1Summary, string> selector)
+        {
+            List<Annexure1Summary> lstISD = lstSummary.Where(x => x.NRBusinessType == "ISD").ToList();
+            if (lstISD.Count == 1)
+                return Convert.ToString(selector(lstISD[0]));
+            return Convert.ToString(lstISD.Sum(z => string.IsNullOrEmpty(selector(z)) ? 0.00M : Convert.ToDecimal(selector(z))));
         }
     }
 }
