@@ -158,7 +158,7 @@ namespace DradeVel.IXVEBEX
                             break;
                         case "Advanced Tax":
                             iOpType = 2;
-                            lstSectionnames.Add("Advanced Tax");
+                            lstSectionnames.Add("Advance Tax");
                             lstSectionnames.Add("Tax Paid");
                             break;
                         case "Reverse Charge (UR Dealer)":
@@ -371,11 +371,11 @@ namespace DradeVel.IXVEBEX
                             GFM.sColumn = Convert.ToString(Fields[i]);
                             if (debitfields[i] != 0)
                             {
-                                GFM.iCrAccount = debitfields[i];
+                                GFM.iDrAccount = debitfields[i];
                             }
                             if (creditfields[i] != 0)
                             {
-                                GFM.iDrAccount = creditfields[i];
+                                GFM.iCrAccount = creditfields[i];
                             }
                         }
                         lstGFM.Add(GFM);
@@ -610,7 +610,7 @@ namespace DradeVel.IXVEBEX
                             {
                                 lstSGFM.Add(new GSTFieldsMapping { sParameterName = lstGFM[ii].sParameterName, sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iDrAccount = 0, iCrAccount = 0, iHBSFM = sType, bCustField = true });
                             }
-                            if (bExport)
+                            if (bExport && lstVoucherFieldsins.Count > 0)
                                 lstSGFM.Add(new GSTFieldsMapping { sParameterName = strColname, sFocusFieldName = lstVoucherFieldsins[0].sFocusFieldName, sColumn = sGST, sTableName = lstVoucherFieldsins[0].sTableName, sTablePkey = lstVoucherFieldsins[0].sTablePkey, sJoinTableName = lstVoucherFieldsins[0].sJoinTableName, sJoinPKey = lstVoucherFieldsins[0].sJoinPKey, iHBSFM = 3, bCustField = true });
                             else
                             {
@@ -838,7 +838,7 @@ namespace DradeVel.IXVEBEX
                                 lstSGFM.Add(new GSTFieldsMapping { sParameterName = lstGFM[ii].sParameterName, sFocusFieldName = "", sColumn = "", sTableName = "", sTablePkey = "", sJoinTableName = "", sJoinPKey = "", iDrAccount = 0, iCrAccount = 0, iHBSFM = sType, bCustField = true });
                             }
 
-                            if (bExport)
+                            if (bExport && lstVoucherFieldsins.Count > 0)
                             {
                                 lstSGFM.Add(new GSTFieldsMapping { sParameterName = strColname, sFocusFieldName = lstVoucherFieldsins[0].sFocusFieldName, sColumn = sGST, sTableName = lstVoucherFieldsins[0].sTableName, sTablePkey = lstVoucherFieldsins[0].sTablePkey, sJoinTableName = lstVoucherFieldsins[0].sJoinTableName, sJoinPKey = lstVoucherFieldsins[0].sJoinPKey, iHBSFM = 3, bCustField = true });
                             }
@@ -1558,6 +1558,12 @@ namespace DradeVel.IXVEBEX
         public void EwayBillSavedData(int iCompanyId, List<IDNameTag> lstVMappingEWayBill, string txtbtype, int iVoucherType, int iNatureOfDoc, bool bBTypeselection, bool chkExFldDiffTab)
         {
             int iOpType = -1;
+            List<IdNamePair> _liSaleVType = objBLGen.GetVTypesByBaseVType("3328,6144,5632,1792,7424,2048", ref strError);
+            List<IdNamePair> _liPurVType = objBLGen.GetVTypesByBaseVType("2560,1280,768,6400,2304,7936,8192", ref strError);
+            if (_liSaleVType != null && _liSaleVType.Where(x => x.ID == iVoucherType).Count() > 0)
+                iOpType = 0;
+            else if (_liPurVType != null && _liPurVType.Where(x => x.ID == iVoucherType).Count() > 0)
+                iOpType = 1;
             List<string> lstSectionnames = new List<string>();
             List<GSTFieldsMapping> lstSGFM = new List<GSTFieldsMapping>();
             List<GSTFieldsMapping> lstGFM = EwayBillSave(iCompanyId, lstVMappingEWayBill, iVoucherType);
@@ -1597,7 +1603,7 @@ namespace DradeVel.IXVEBEX
                     break;
                 case "Advanced Tax":
                     iOpType = 2;
-                    lstSectionnames.Add("Advanced Tax");
+                    lstSectionnames.Add("Advance Tax");
                     lstSectionnames.Add("Tax Paid");
                     break;    
                 case "Reverse Charge (UR Dealer)":
@@ -2177,7 +2183,7 @@ namespace DradeVel.IXVEBEX
                     {
                         int iFieldID = 0;
                         int iRes = objBLPreferences.GetVoucherFieldID(iCompId, lstTermsConditionsVtypes[i], "Terms_Conditions", ref iFieldID, ref strError);
-                        string sql = "IF NOT EXISTS(select * from cCore_ExternalModule where sModuleName = 'NorvaRa/Scripts/Triggers/SMS.js' and iModuleType=3 and sFunctionName='TermsandConditions' and iLinkTypeId=" + iRes + ") BEGIN DECLARE @iCallingOrder int SELECT @iCallingOrder = ISNULL(max(iCallingOrder) + 1, 1) from cCore_ExternalModule where iLinkTypeId=" + iRes + " INSERT INTO cCore_ExternalModule(iOnEvent, sButton, iModuleType, sModuleName, sClassName, sFunctionName, iCallingOrder, iLinkTypeId, iLinkType,iAvailableIn, iExecuteOnServer) VALUES(0, '', 3, 'NorvaRa/Scripts/Triggers/SMS.js', '', 'TermsandConditions', @iCallingOrder, " + iRes + ", 7, 0,0) END";
+                        string sql = "IF NOT EXISTS(select * from cCore_ExternalModule where sModuleName = 'NorvaRa/Scripts/Triggers/SMS.js' and iModuleType=3 and sFunctionName='TermsandConditions' and iLinkTypeId=" + iFieldID + ") BEGIN DECLARE @iCallingOrder int SELECT @iCallingOrder = ISNULL(max(iCallingOrder) + 1, 1) from cCore_ExternalModule where iLinkTypeId=" + iFieldID + " INSERT INTO cCore_ExternalModule(iOnEvent, sButton, iModuleType, sModuleName, sClassName, sFunctionName, iCallingOrder, iLinkTypeId, iLinkType,iAvailableIn, iExecuteOnServer) VALUES(0, '', 3, 'NorvaRa/Scripts/Triggers/SMS.js', '', 'TermsandConditions', @iCallingOrder, " + iFieldID + ", 7, 0,0) END";
                         int iRet = objBLReg.GetExecute(sql, ref strError, iCompId);
                     }
                 }
