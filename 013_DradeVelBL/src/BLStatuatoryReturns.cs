@@ -751,20 +751,8 @@ namespace DradeVel.BL
                     }
                 };
 
-                // SNO numbering in this table starts at "0", unlike the other tables.
                 var lstTbl_4E = new List<DGVGSTNormalForm>
                 {
-                    new DGVGSTNormalForm
-                    {
-                        SNO="0",
-                        Description= "Input tax credit on capital goods (out of C)",
-                        InvoiceValue = Convert.ToString(objtbl_4E.InvoiceValue),
-                        TaxableValue = Convert.ToString(objtbl_4E.TaxableValue),
-                        CGST = Convert.ToString(objtbl_4E.CGST) ,
-                        SGST = Convert.ToString(objtbl_4E.SGST),
-                        IGST = Convert.ToString(objtbl_4E.IGST),
-                        Cess = Convert.ToString(objtbl_4E.Cess)
-                    },
                     new DGVGSTNormalForm
                     {
                         SNO="1",

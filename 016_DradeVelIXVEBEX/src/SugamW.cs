@@ -608,7 +608,6 @@ namespace DradeVel.IXVEBEX
                 // Table 4E splits the credit available in C by type, and the captions all say "out
                 // of C".
                 list_4E = new List<DGVGSTNormalForm> {
-                    new DGVGSTNormalForm { SNO = "0", Description = "Input tax credit on capital goods (out of C)", InvoiceValue = Convert.ToString(objTbl_4E.InvoiceValue), TaxableValue = Convert.ToString(objTbl_4E.TaxableValue), CGST = Convert.ToString(objTbl_4E.CGST), SGST = Convert.ToString(objTbl_4E.SGST), IGST = Convert.ToString(objTbl_4E.IGST), Cess = Convert.ToString(objTbl_4E.Cess) },
                     new DGVGSTNormalForm { SNO = "1", Description = "Input tax credit on capital goods (out of C)", InvoiceValue = Convert.ToString(objTbl_4E.InvoiceValue), TaxableValue = Convert.ToString(objTbl_4E.TaxableValue), CGST = Convert.ToString(objTbl_4E.CGST), SGST = Convert.ToString(objTbl_4E.SGST), IGST = Convert.ToString(objTbl_4E.IGST), Cess = Convert.ToString(objTbl_4E.Cess) },
                     new DGVGSTNormalForm { SNO = "2", Description = "Input tax credit on services (out of C)", InvoiceValue = Convert.ToString(objTbl_4E.InvoiceValue), TaxableValue = Convert.ToString(objTbl_4E.TaxableValue), CGST = Convert.ToString(objTbl_4E.CGST), SGST = Convert.ToString(objTbl_4E.SGST), IGST = Convert.ToString(objTbl_4E.IGST), Cess = Convert.ToString(objTbl_4E.Cess) }
                 };                
@@ -792,8 +791,8 @@ namespace DradeVel.IXVEBEX
                 if (Period == 1)
                 {
                     // Entries are added until the last label built matches the current month's
-                    // name followed by the current year.
-                    while (CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(DateTime.Now.Month) + " " + DateTime.Now.Year.ToString() != sMonthYear)
+                    // name, a dash and the current year.
+                    while (CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(DateTime.Now.Month) + "-" + DateTime.Now.Year.ToString() != sMonthYear)
                     {
                         // When exactly one preference row exists, the list stops once the months
                         // have wrapped past December and come back round to April. That limits it
