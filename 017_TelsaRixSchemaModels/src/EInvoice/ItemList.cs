@@ -61,7 +61,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         /// </summary>
         [Display(Name = "Quantity")]
         [Range(0, 9999999999.999, ErrorMessage = "Quantity must be between 0 to 9999999999.999")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,3})$", ErrorMessage = "Quantity is not valid. Valid decimal number with maximum 3 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,3})?$", ErrorMessage = "Quantity is not valid. Valid decimal number with maximum 3 decimal places.")]
         public decimal Qty { get; set; }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         /// </summary>
         [Display(Name = "Free Quantity")]
         [Range(0, 9999999999.999, ErrorMessage = "Free Quantity must be between 0 to 9999999999.999")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,3})$", ErrorMessage = "Free Quantity is not valid. Valid decimal number with maximum 3 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,3})?$", ErrorMessage = "Free Quantity is not valid. Valid decimal number with maximum 3 decimal places.")]
         public decimal FreeQty { get; set; }
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         [Required]
         [Display(Name = "Unit Price")]
         [Range(0, 999999999999.999, ErrorMessage = "Unit Price must be between 0 to 999999999999.999")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,3})$", ErrorMessage = "Unit Price is not valid. Valid decimal number with maximum 3 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,3})?$", ErrorMessage = "Unit Price is not valid. Valid decimal number with maximum 3 decimal places.")]
         public decimal UnitPrice { get; set; }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         [Required]
         [Display(Name = "Total Amount(Unit Price * Quantity)")]
         [Range(0, 999999999999.99, ErrorMessage = "Total Amount must be between 0 to 999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Total Amount is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Total Amount is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal TotAmt { get; set; }
 
         /// <summary>
@@ -104,7 +104,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         /// </summary>
         [Display(Name = "Discount")]
         [Range(0, 999999999999.99, ErrorMessage = "Discount must be between 0 to 999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Discount is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Discount is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal Discount { get; set; }
 
         /// <summary>
@@ -112,7 +112,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         /// </summary>
         [Display(Name = "Pre Tax Value")]
         [Range(0, 999999999999.99, ErrorMessage = "Pre Tax Value must be between 0 to 999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Pre Tax Value is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Pre Tax Value is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal PreTaxVal { get; set; }
 
         /// <summary>
@@ -121,7 +121,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         [Required]
         [Display(Name = "Assessable Amount(Total Amount - Discount)")]
         [Range(0, 999999999999.99, ErrorMessage = "Assessable Amount must be between 0 to 999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Assessable Amount is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Assessable Amount is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal AssAmt { get; set; }
 
         /// <summary>
@@ -130,7 +130,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         [Required]
         [Display(Name = "GSTRate")]
         [Range(0, 999.999, ErrorMessage = "GSTRate must be between 0 to 999.999")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,3})$", ErrorMessage = "GSTRate is not valid. Valid decimal number with maximum 3 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,3})?$", ErrorMessage = "GSTRate is not valid. Valid decimal number with maximum 3 decimal places.")]
         public decimal GstRt { get; set; }
 
         /// <summary>
@@ -138,7 +138,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         /// </summary>
         [Display(Name = "Amount of IGST Payable")]
         [Range(0, 999999999999.99, ErrorMessage = "Amount of IGST Payable must be between 0 to 999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Amount of IGST Payable is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Amount of IGST Payable is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal IgstAmt { get; set; }
 
         /// <summary>
@@ -146,7 +146,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         /// </summary>
         [Display(Name = "Amount of CGST Payable")]
         [Range(0, 999999999999.99, ErrorMessage = "Amount of CGST Payable must be between 0 to 999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Amount of CGST Payable is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Amount of CGST Payable is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal CgstAmt { get; set; }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         /// </summary>
         [Display(Name = "Amount of SGST Payable")]
         [Range(0, 999999999999.99, ErrorMessage = "Amount of SGST Payable must be between 0 to 999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Amount of SGST Payable is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Amount of SGST Payable is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal SgstAmt { get; set; }
 
         /// <summary>
@@ -162,7 +162,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         /// </summary>
         [Display(Name = "CESSRate")]
         [Range(0, 999.999, ErrorMessage = "CESSRate must be between 0 to 999.999")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,3})$", ErrorMessage = "CESSRate is not valid. Valid decimal number with maximum 3 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,3})?$", ErrorMessage = "CESSRate is not valid. Valid decimal number with maximum 3 decimal places.")]
         public decimal CesRt { get; set; }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         /// </summary>
         [Display(Name = "Cess Amount")]
         [Range(0, 999999999999.99, ErrorMessage = "Cess Amount must be between 0 to 999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Cess Amount is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Cess Amount is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal CesAmt { get; set; }
 
         /// <summary>
@@ -178,7 +178,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         /// </summary>
         [Display(Name = "Cess Non-Advol Amount")]
         [Range(0, 999999999999.99, ErrorMessage = "Cess Non-Advol Amount must be between 0 to 999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Cess Non-Advol Amount is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Cess Non-Advol Amount is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal CesNonAdvlAmt { get; set; }
 
         /// <summary>
@@ -186,7 +186,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         /// </summary>
         [Display(Name = "State Cess Rate")]
         [Range(0, 999.999, ErrorMessage = "State Cess Rate must be between 0 to 999.999")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,3})$", ErrorMessage = "State Cess Rate is not valid. Valid decimal number with maximum 3 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,3})?$", ErrorMessage = "State Cess Rate is not valid. Valid decimal number with maximum 3 decimal places.")]
         public decimal StateCesRt { get; set; }
 
         /// <summary>
@@ -194,7 +194,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         /// </summary>
         [Display(Name = "State CESS Amount")]
         [Range(0, 999999999999.99, ErrorMessage = "State CESS Amount must be between 0 to 999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "State CESS Amount is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "State CESS Amount is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal StateCesAmt { get; set; }
 
         /// <summary>
@@ -202,7 +202,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         /// </summary>
         [Display(Name = "State CESS Non Adval Amount")]
         [Range(0, 999999999999.99, ErrorMessage = "State CESS Non Adval Amount must be between 0 to 999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "State CESS Non Adval Amount is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "State CESS Non Adval Amount is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal StateCesNonAdvlAmt { get; set; }
 
         /// <summary>
@@ -210,7 +210,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         /// </summary>
         [Display(Name = "Other Charges")]
         [Range(0, 999999999999.99, ErrorMessage = "Other Charges must be between 0 to 999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Other Charges is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Other Charges is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal OthChrg { get; set; }
 
         /// <summary>
@@ -219,7 +219,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         [Required]
         [Display(Name = "Total Item Value")]
         [Range(0, 999999999999.99, ErrorMessage = "Total Item Value must be between 0 to 999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Total Item Value is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Total Item Value is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal TotItemVal { get; set; }
 
         /// <summary>
