@@ -13,7 +13,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         [Required]
         [Display(Name = "Total Assessable Value of all Items")]
         [Range(0, 99999999999999.99, ErrorMessage = "Assessable Value of all Items must be between 0 to 99999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Assessable Value of all Items is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Assessable Value of all Items is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal AssVal { get; set; }
 
         /// <summary>
@@ -21,7 +21,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         /// </summary>
         [Display(Name = "Total CGST Value of all Items")]
         [Range(0, 99999999999999.99, ErrorMessage = "CGST Value of all Items must be between 0 to 99999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Total CGST Value of all Items is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Total CGST Value of all Items is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal CgstVal { get; set; }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         /// </summary>
         [Display(Name = "Total SGST Value of all Items")]
         [Range(0, 99999999999999.99, ErrorMessage = "SGST Value of all Items must be between 0 to 99999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Total SGST Value of all Items is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Total SGST Value of all Items is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal SgstVal { get; set; }
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         /// </summary>
         [Display(Name = "Total IGST Value of all Items")]
         [Range(0, 99999999999999.99, ErrorMessage = "IGST Value of all Items must be between 0 to 99999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Total IGST Value of all Items is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Total IGST Value of all Items is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal IgstVal { get; set; }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         /// </summary>
         [Display(Name = "Total Cess Value of all Items")]
         [Range(0, 99999999999999.99, ErrorMessage = "Cess Value of all Items must be between 0 to 99999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Total Cess Value of all Items is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Total Cess Value of all Items is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal CesVal { get; set; }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         /// </summary>
         [Display(Name = "Total State Cess Value of all Items")]
         [Range(0, 99999999999999.99, ErrorMessage = "State Cess Value of all Items must be between 0 to 99999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Total State Cess Value of all Items is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Total State Cess Value of all Items is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal StCesVal { get; set; }
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         /// </summary>
         [Display(Name = "Discount on Document")]
         [Range(0, 999999999999999.99, ErrorMessage = "Discount on Document Value must be between 0 to 999999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Discount on Document is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Discount on Document is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal Discount { get; set; }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         /// </summary>
         [Display(Name = "Other Charges")]
         [Range(0, 99999999999999.99, ErrorMessage = "Other Charges must be between 0 to 99999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Other Charges is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Other Charges is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal OthChrg { get; set; }
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         /// </summary>
         [Display(Name = "Rounded Off Amount")]
         [Range(-99.99, 99.99, ErrorMessage = "Rounded Off Amount must be between -99.99 to 99.99")]
-        [RegularExpression("^[\\-0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Rounded Off Amount is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[\\-0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Rounded Off Amount is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal RndOffAmt { get; set; }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         [Required]
         [Display(Name = "Final Invoice Value")]
         [Range(0, 99999999999999.99, ErrorMessage = "Final Invoice Value must be between 0 to 99999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Final Invoice Value is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Final Invoice Value is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal TotInvVal { get; set; }
     }
 }

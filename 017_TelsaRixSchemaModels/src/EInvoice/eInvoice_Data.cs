@@ -70,12 +70,12 @@ namespace TelsaRix.Schema.Models.EInvoice
         /// </summary>
         [Display(Name = "The Sum of Amount Paid in Advance")]
         [Range(0, 99999999999999.99, ErrorMessage = "The Sum of Amount Paid in Advance must be between 0 to 99999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "The Sum of Amount Paid in Advance is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "The Sum of Amount Paid in Advance is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal PaidAmt { get; set; }
 
         [Display(Name = "Outstanding Amount to be Paid")]
         [Range(0, 99999999999999.99, ErrorMessage = "Outstanding Amount to be Paid must be between 0 to 99999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Outstanding Amount to be Paid is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Outstanding Amount to be Paid is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal PaymtDue { get; set; }
 
     }
@@ -289,7 +289,7 @@ namespace TelsaRix.Schema.Models.EInvoice
 
         [Display(Name = "Export duty")]
         [Range(0, 99999999999999.99, ErrorMessage = "Export duty must be between 0 to 99999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Export duty is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Export duty is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal ExpDuty { get; set; }
     }
     /// <summary>
