@@ -1,5 +1,6 @@
 using System.Linq;
 using DradeVel.BL;
+using DradeVel.IXVEBEX;
 using Xunit;
 
 namespace Focus.Tests.DradeVelBL
@@ -28,6 +29,16 @@ namespace Focus.Tests.DradeVelBL
             BLPreferences objPref = new BLPreferences();
             Assert.Equal("", objPref.GetNatureOfDocument(0, "B2B", 3, ref sError));
             Assert.Equal("", sError);
+        }
+
+        // The web preferences' voucher mapping keeps a tax field's accounts as chosen: the debit
+        // account becomes the mapping's debit account and the credit account its credit one.
+        [Fact]
+        public void WebVoucherMappingKeepsDebitAndCreditAccounts()
+        {
+            var objMap = new PreferenceVM().FocusFields(0, new[] { "CGST" }, new[] { "CGST" }, new[] { 11 }, new[] { 22 }, 0).Single();
+            Assert.Equal(11, objMap.iDrAccount);
+            Assert.Equal(22, objMap.iCrAccount);
         }
     }
 }
