@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using DradeVel.BL;
 using DradeVel.DataStructs;
 using Newtonsoft.Json.Linq;
@@ -27,6 +28,20 @@ namespace Focus.Tests.DradeVelBL
             JObject json = JObject.Parse(File.ReadAllText(sFile));
             Assert.Equal("062020", (string)json["rtnprd"]);
             Assert.Equal(new[] { 10m, 20m, 30.50m }, new[] { (decimal)json["table3"]["nonrev"]["igst"], (decimal)json["table3"]["rev"]["igst"], (decimal)json["table3"]["itc"]["igst"] });
+        }
+
+        // The normal form's table 4E holds one capital goods row (SNO 1) and one services row
+        // (SNO 2), the rows the main-return JSON reads as itccg and itccs.
+        [Fact]
+        public void Table4EHasCapitalGoodsAndServicesRows()
+        {
+            var lstBL = new BLStatuatoryReturns().LoadNormalFormData().lstTbl_4E;
+            Assert.Equal(new[] { "1", "2" }, lstBL.Select(x => x.SNO));
+            Assert.Equal(new[] { "Input tax credit on capital goods (out of C)", "Input tax credit on services (out of C)" }, lstBL.Select(x => x.Description));
+
+            var lstW = new DradeVel.IXVEBEX.SugamW().LoadNormalFormDataOld().lstTbl_4E;
+            Assert.Equal(new[] { "1", "2" }, lstW.Select(x => x.SNO));
+            Assert.Equal(lstBL.Select(x => x.Description), lstW.Select(x => x.Description));
         }
 
         // A return without its ITC row writes nothing and says so.

@@ -120,6 +120,25 @@ namespace Focus.Tests.Schema
             Assert.Contains("The document date should not be future date", v.ValidateEInvoiceSchema(e, ref err).errmsg);
         }
 
+        // Amounts without a fractional part (whole values, and the zero of an unused tax, discount
+        // or advance) are valid e-invoice values.
+        [Fact]
+        public void EInvoice_WholeAndZeroAmountsPass()
+        {
+            var e = new eInvoice_Data
+            {
+                TranDtls = new TranDtls { TaxSch = "GST", SupTyp = "B2B" },
+                DocDtls = new DocDtls { Typ = "INV", No = "INV2", Dt = "01/04/2024" },
+                SellerDtls = new SellerDtls { Gstin = Gstin, LglNm = "Seller Ltd", Addr1 = "Road 1", Loc = "Pune", Pin = 411001, Stcd = "27" },
+                BuyerDtls = new BuyerDtls { Gstin = Buyer, LglNm = "Buyer Ltd", Pos = "29", Addr1 = "Road 2", Loc = "Bengaluru", Pin = 560001, Stcd = "29" },
+                ValDtls = new ValDtls { AssVal = 1000m, IgstVal = 180m, TotInvVal = 1180m },
+                ItemList = new List<TelsaRix.Schema.Models.EInvoice.ItemList> { new TelsaRix.Schema.Models.EInvoice.ItemList { SlNo = "1", IsServc = "N", HsnCd = "1001", Unit = "NOS", Qty = 10m, UnitPrice = 100m, TotAmt = 1000m, AssAmt = 1000m, GstRt = 18m, IgstAmt = 180m, TotItemVal = 1180m } },
+                PayDtls = new PayDtls(),
+            };
+            var r = v.ValidateEInvoiceSchema(e, ref err);
+            Assert.True(r.result, r.errmsg);
+        }
+
         [Fact]
         public void EWaybillByIrn_ValidGivesJson_ShortIrnIsReported()
         {
