@@ -190,7 +190,12 @@ namespace DradeVel.IXVEBEX
                         PlaceofSupply = y.Key.PlaceofSupply,
                         ReverseCharge = "",
                         Document = y.Key.Document,
-                        EcomTIN = y.Key.EcomTIN
+                        EcomTIN = y.Key.EcomTIN,
+                        IsRegOriginnal = y.Key.IsRegOriginnal,
+                        PrvInvoiceNo = y.Key.PrvInvoiceNo,
+                        PrvInvoiceDate = y.Key.PrvInvoiceDate,
+                        PrvGSTIN = y.Key.PrvGSTIN,
+                        Narration = y.Key.Narration
                     });
                     // Unlike CDNURList, this result is neither sorted nor rounded.
                     srcdnurList = lst.ToList();
