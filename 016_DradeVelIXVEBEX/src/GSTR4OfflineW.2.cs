@@ -75,9 +75,32 @@ namespace DradeVel.IXVEBEX
                                                     GSTTin = Convert.ToString(x["GSTTin"]),
                                                     NumericPrefix = Convert.ToString(x["NumericPrefix"]),
                                                     RefAdjVType = Convert.ToInt32(x["RefAdjVType"]),
+                                                    RefAdjNo = Convert.ToString(x["RefAdjNo"]),
+                                                    RoundOff = Convert.ToDouble(x["RoundOff"]),
                                                 }).ToList();
                 if (cdnr.Any(x => x.Document != "CN-Sales" && x.Document != "DN-Sales"))
                 {
+                    // Unlike the advance-payment pass, every voucher except those of nature
+                    // "Advance Tax" is checked here.
+                    List<SelectedData> ListCheckTransaction = cdnr.Where(x => x.NatureofDocument != "Advance Tax").Select(x => new SelectedData { VType = x.VType, InvNo = x.InvNo }).ToList();
+                    if (ListCheckTransaction.Count > 0)
+                    {
+                        List<VoucherDocs> voucherDocs = GetVoucherTypeNames(ListCheckTransaction);
+                        voucherDocs.ForEach(x =>
+                        {
+                            // A voucher whose looked-up document has iStatus 1 gets all its cdnr
+                            // rows set to iStatus 0. This runs before immecdnrn is built, so that
+                            // list leaves those rows out.
+                            if (ListCheckTransaction.Any(y => y.VType == x.VoucherType && y.InvNo == x.VoucherNo && x.iStatus == 1))
+                            {
+                                var item = cdnr.Where(y => y.VType == x.VoucherType && y.InvNo == x.VoucherNo);
+                                item.ToList().ForEach(y =>
+                                {
+                                    y.iStatus = 0;
+                                });
+                            }
+                        });
+                    }
                     // Distinct RefAdjVType and RefAdjNo pairs come from non-sales notes. Every
                     // cdnr row with that pair and iStatus 1 then yields one entry, so a note with
                     // several rows appears once per row. val is the note total: all rows with the
@@ -117,27 +140,6 @@ namespace DradeVel.IXVEBEX
                                                        ctin = PadNumbers(x.GSTIN)
                                                    })).ToList();
                     jSONReturn.immecdnrn = cdnrgr4j;
-                    // Unlike the advance-payment pass, every voucher except those of nature
-                    // "Advance Tax" is checked here.
-                    List<SelectedData> ListCheckTransaction = cdnr.Where(x => x.NatureofDocument != "Advance Tax").Select(x => new SelectedData { VType = x.VType, InvNo = x.InvNo }).ToList();
-                    if (ListCheckTransaction.Count > 0)
-                    {
-                        List<VoucherDocs> voucherDocs = GetVoucherTypeNames(ListCheckTransaction);
-                        voucherDocs.ForEach(x =>
-                        {
-                            // A voucher whose looked-up document has iStatus 1 gets all its cdnr
-                            // rows set to iStatus 0. This runs after immecdnrn is built, so that
-                            // list is not filtered again.
-                            if (ListCheckTransaction.Any(y => y.VType == x.VoucherType && y.InvNo == x.VoucherNo && x.iStatus == 1))
-                            {
-                                var item = cdnr.Where(y => y.VType == x.VoucherType && y.InvNo == x.VoucherNo);
-                                item.ToList().ForEach(y =>
-                                {
-                                    y.iStatus = 0;
-                                });
-                            }
-                        });
-                    }
                     List<ExcelGSTR4DocDetailedInvoices> DocDetailed = _database.Fill("spGSTR4DocDetailedCDNRCDNURReport", month, year).ToDataSet().ToList<ExcelGSTR4DocDetailedInvoices>();
                     jSONReturn.DocDetailed = DocDetailed;
                 }
@@ -217,7 +219,7 @@ namespace DradeVel.IXVEBEX
                     // Rate and the per-row recomputed InvValue are part of the key. Rows of one
                     // note that differ in either stay separate, and val is that row-level value,
                     // not a note total.
-                    jSONReturn.cdnr = cdnr1.GroupBy(x => new { x.GSTIN, x.InvNo, x.InvDate, x.AdjInvNo, x.AdjInvDate, x.PreGST, x.DocType, x.ReasonIssueNote, x.SupplyType, x.ReverseCharge, x.Rate, x.InvValue }).Select(y => new CDNRG4Js
+                    jSONReturn.cdnr = cdnr1.GroupBy(x => new { x.GSTIN, x.InvNo, x.InvDate, x.AdjInvNo, x.AdjInvDate, x.PreGST, x.DocType, x.ReasonIssueNote, x.SupplyType, x.ReverseCharge, x.Rate, x.InvValue }).Select(y => new CDNRGR4Js
                     {
                         flag = "A",
                         ctin = y.Key.GSTIN,
