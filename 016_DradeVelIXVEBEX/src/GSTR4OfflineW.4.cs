@@ -126,6 +126,7 @@ namespace DradeVel.IXVEBEX
             }
             else if (x.TypeofTaxpayers == VoucherTypeTaxPayers.Composition || x.TypeofTaxpayers == VoucherTypeTaxPayers.SEZ)
             {
+                x.BusinessType = "B2B";
                 if (string.IsNullOrEmpty(x.GSTIN))
                     x.ValidGSTIN = 0;
                 else
@@ -360,7 +361,7 @@ namespace DradeVel.IXVEBEX
                 x.ctin = x.ctin.Trim().Remove(15);
 
             // Any type other than bill of supply becomes "R", including an empty one.
-            if (x.inv_typ == Doc_type.Bill_of_supply.ToString())
+            if (x.inv_typ == Doc_type.Bill_of_supply.ToString() || x.inv_typ == "Bill of supply")
                 x.inv_typ = "EXPWT";
             else
                 x.inv_typ = "R";
@@ -456,12 +457,13 @@ namespace DradeVel.IXVEBEX
             if (exportCDNR.Count > 0)
             {
                 // Lines are grouped by note, rate and header fields, so each group is one rate
-                // slab of one note with its tax amounts summed. GSTIN is not set on these rows.
+                // slab of one note with its tax amounts summed. GSTIN is kept on these rows.
                 var SaveB2BInvoices = (from x in CDNR.Where(x => x.iStatus == 1 &&
                                                                (x.Document == "CN-Sales" ||
                                                                x.Document == "DN-Sales"))
                                        group x by new
                                        {
+                                           x.GSTIN,
                                            x.InvNo,
                                            x.Rate,
                                            x.InvDate,
@@ -495,10 +497,11 @@ namespace DradeVel.IXVEBEX
                                             CGST = y.Sum(z => z.CGST),
                                             SGST = y.Sum(z => z.SGST),
                                             IGST = y.Sum(z => z.IGST),
-                                            Cess = y.Sum(z => z.Cess)
+                                            Cess = y.Sum(z => z.Cess),
+                                            GSTIN = y.Key.GSTIN
                                         }).ToList();
                 // With no cache, every row is written through CacheGSTDetail instead. The lookups
-                // below still use gstingCache.
+                // below are skipped when there is no cache.
                 if (gstingCache == null)
                 {
                     foreach (var t in SaveB2BInvoices)
@@ -514,7 +517,7 @@ namespace DradeVel.IXVEBEX
                 }
 
                 // The .Result call blocks on the cache lookup once for every row.
-                var query = (from x in SaveB2BInvoices.Where(x => gstingCache.InwardGSTINTypeImport(x.GSTIN).Result == 0)
+                var query = (from x in SaveB2BInvoices.Where(x => gstingCache != null && gstingCache.InwardGSTINTypeImport(x.GSTIN).Result == 0)
                              group x by new
                              {
                                  x.GSTIN,
@@ -665,7 +668,7 @@ namespace DradeVel.IXVEBEX
 
                 // Only GSTINs for which the cache returns 1 go into this list. They are marked
                 // IsInward 0 below.
-                var exportRecord = (from x in export.Where(x => gstingCache.InwardGSTINTypeImport(x.GSTIN).Result == 1)
+                var exportRecord = (from x in export.Where(x => gstingCache != null && gstingCache.InwardGSTINTypeImport(x.GSTIN).Result == 1)
                                     group x by new
                                     {
                                         x.GSTIN,
