@@ -329,9 +329,8 @@ namespace DradeVel.UI
                         rg.Value2 = INPUTTYPE;
                     }
                     SetProgressBarValue(65);
-                    // The list needs at least two entries. The first always fills row 7. The
-                    // second fills one of rows 8 to 10, chosen by its Row value. With only one
-                    // entry, index 1 throws, the catch logs it and the method returns false.
+                    // The first entry always fills row 7. A second entry, when present, fills one
+                    // of rows 8 to 10, chosen by its Row value.
                     if (lstExcelTXOS.Count > 0)
                     {
                         Excel_TXOS = (Worksheet)ExcelWorkbook.Sheets[13];
@@ -341,14 +340,17 @@ namespace DradeVel.UI
                         // settings.
                         Excel_TXOS.Cells[7, 3] = objExcelTXOSS.Turnover.ToString("F02", CultureInfo.InvariantCulture);
 
-                        ExcelTXOS objExcelTXOS = lstExcelTXOS[1];
-                        // A Row value other than 1, 2 or 3 writes nothing for the second entry.
-                        if (objExcelTXOS.Row == 1)
-                            Excel_TXOS.Cells[8, 3] = objExcelTXOS.Turnover.ToString("F02", CultureInfo.InvariantCulture);
-                        else if (objExcelTXOS.Row == 2)
-                            Excel_TXOS.Cells[9, 3] = objExcelTXOS.Turnover.ToString("F02", CultureInfo.InvariantCulture);
-                        else if (objExcelTXOS.Row == 3)
-                            Excel_TXOS.Cells[10, 3] = objExcelTXOS.Turnover.ToString("F02", CultureInfo.InvariantCulture);
+                        if (lstExcelTXOS.Count > 1)
+                        {
+                            ExcelTXOS objExcelTXOS = lstExcelTXOS[1];
+                            // A Row value other than 1, 2 or 3 writes nothing for the second entry.
+                            if (objExcelTXOS.Row == 1)
+                                Excel_TXOS.Cells[8, 3] = objExcelTXOS.Turnover.ToString("F02", CultureInfo.InvariantCulture);
+                            else if (objExcelTXOS.Row == 2)
+                                Excel_TXOS.Cells[9, 3] = objExcelTXOS.Turnover.ToString("F02", CultureInfo.InvariantCulture);
+                            else if (objExcelTXOS.Row == 3)
+                                Excel_TXOS.Cells[10, 3] = objExcelTXOS.Turnover.ToString("F02", CultureInfo.InvariantCulture);
+                        }
                     }
                     SetProgressBarValue(80);
                     if (dtAT.Rows.Count > 0)

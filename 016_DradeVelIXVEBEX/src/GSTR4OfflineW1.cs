@@ -352,8 +352,7 @@ namespace DradeVel.IXVEBEX
                     #endregion
 
                     #region "GSTR4TXOS Data"
-                    // Any non-empty list must hold at least two items, because the second item is
-                    // read without a count check.
+                    // A missing second item counts as Row 0 and writes nothing.
                     if (lstExcelTXOS.Count > 0)
                     {
                         worksheet8 = ((Microsoft.Office.Interop.Excel.Worksheet)workbook.Sheets[13]);
@@ -363,7 +362,7 @@ namespace DradeVel.IXVEBEX
                         // example, 1234.5 becomes "1234.50".
                         worksheet8.Cells[7, 3] = obj.Turnover.ToString("F02", CultureInfo.InvariantCulture);
 
-                        obj = lstExcelTXOS[1];
+                        obj = lstExcelTXOS.Count > 1 ? lstExcelTXOS[1] : new ExcelTXOS();
                         // The Row value of the second item picks sheet row 8, 9 or 10 (Row 1 to
                         // 3). Any other value writes nothing, and items after the second are never
                         // read.
