@@ -151,8 +151,7 @@ namespace DradeVel.UI
                     if (dtB2BUR.Rows.Count > 0)
                     {
                         int iColCount = dtB2BUR.Columns.Count;
-                        // Unlike the other sheets, this one takes only the last table column as a
-                        // separate value, written to column M.
+                        // The last two table columns land in fixed columns L and M on this sheet.
                         Excel_B2BUR = (Worksheet)ExcelWorkbook.Sheets[5];
                         object[,] data = new object[dtB2BUR.Rows.Count, iColCount - 1];
 
@@ -169,6 +168,21 @@ namespace DradeVel.UI
                         rg.Value2 = data;
 
                         object[,] INPUTTYPE = new object[dtB2BUR.Rows.Count, 1];
+
+                        for (int i = 0; i < dtB2BUR.Rows.Count; i++)
+                        {
+                            for (int k = 0; k < 1; k++)
+                            {
+                                INPUTTYPE[i, k] = dtB2BUR.Rows[i][iColCount - 2];
+                            }
+                        }
+                        start = Excel_B2BUR.Cells[7, 12];
+                        end = Excel_B2BUR.Cells[dtB2BUR.Rows.Count + 6, 12];
+                        rg = Excel_B2BUR.Range[start, end];
+                        rg.Value2 = INPUTTYPE;
+
+                        INPUTTYPE = null;
+                        INPUTTYPE = new object[dtB2BUR.Rows.Count, 1];
 
                         for (int i = 0; i < dtB2BUR.Rows.Count; i++)
                         {

@@ -143,9 +143,8 @@ namespace DradeVel.IXVEBEX
                     {
                         int noOfCol = dtB2BUR.Columns.Count;
 
-                        // This section writes only the last source column separately, into column
-                        // 13. The second-to-last column reaches the sheet only through the main
-                        // block.
+                        // This section writes the second-to-last source column separately into
+                        // column 12 and the last source column into column 13.
                         worksheet1 = ((Microsoft.Office.Interop.Excel.Worksheet)workbook.Sheets[5]);
                         object[,] data = new object[dtB2BUR.Rows.Count, noOfCol - 1];
 
@@ -161,6 +160,18 @@ namespace DradeVel.IXVEBEX
                         Range stop = worksheet1.Cells[dtB2BUR.Rows.Count + 6, noOfCol - 1];
                         Range writeRange = worksheet1.get_Range(start, stop);
                         writeRange.Value2 = data;
+
+                        object[,] data2 = new object[dtB2BUR.Rows.Count, 1];
+
+                        for (int y = 0; y < dtB2BUR.Rows.Count; y++)
+                        {
+                            data2[y, 0] = dtB2BUR.Rows[y][noOfCol - 2];
+                        }
+
+                        Range start2 = worksheet1.Cells[7, 12];
+                        Range stop2 = worksheet1.Cells[dtB2BUR.Rows.Count + 6, 12];
+                        Range writeRange2 = worksheet1.get_Range(start2, stop2);
+                        writeRange2.Value2 = data2;
 
 
                         object[,] data1 = new object[dtB2BUR.Rows.Count, 1];
