@@ -74,6 +74,48 @@ namespace Focus.Tests.GST
             Assert.Equal("N2", n.CDNUR.Single().InvNo);
         }
 
+        // GSTR4OfflineW.4's rules: a composition taxpayer's voucher is counted with the B2B
+        // invoices, and a bill of supply stored as "Bill of supply" is written as EXPWT.
+        [Fact]
+        public void CompositionVoucherIsB2BAndBillOfSupplyIsExpwt()
+        {
+            B2BB2CEXPInvoices inv = new B2BB2CEXPInvoices { TypeofTaxpayers = DradeVel.IXVEBEX.GSTR4OfflineW.VoucherTypeTaxPayers.Composition, InvNo = "S1", VType = 3330, GSTIN = "29AAACA1234A1Z5", InvValue = 1000, TaxableValue = 1000 };
+            DradeVel.IXVEBEX.GSTR4OfflineW.UpdateB2BB2CEXPInvoices(inv);
+            Assert.Equal(1, DradeVel.IXVEBEX.GSTR4OfflineW.GenerateStaticsForResultB2B(new List<B2BB2CEXPInvoices> { inv }).TotB2BInvoices);
+
+            DradeVel.IXVEBEX.B2B_Invoices b2b = new DradeVel.IXVEBEX.B2B_Invoices { inv_typ = "Bill of supply", flag = "N" };
+            DradeVel.IXVEBEX.GSTR4OfflineW.UpdateB2B_B2BCInvoicesForExcel(b2b);
+            Assert.Equal("EXPWT", b2b.inv_typ);
+        }
+
+        // GSTR4OfflineW.4's CDNR sheet rows of sales notes: the GSTIN cache is asked with the
+        // note's GSTIN, and without a cache the rows are only cached, with no lookup.
+        [Fact]
+        public void SalesNoteGstinReachesTheCacheAndNoCacheNeedsNoLookup()
+        {
+            List<CDNRCDNURInvoices> notes = new List<CDNRCDNURInvoices>
+            {
+                new CDNRCDNURInvoices { Document = "CN-Sales", GSTIN = "29AAACA1234A1Z5", InvNo = "C1", VType = 1793, InvDate = "05-04-2024", AdjInvNo = "S1", AdjInvDate = "01-04-2024", ReasonIssueNote = "Return", Rate = 18, InvValue = 118, TaxableValue = 100, iStatus = 1 }
+            };
+            GstinRecorder cache = new GstinRecorder();
+            DradeVel.IXVEBEX.GSTR4OfflineW.GenerateExcelCDNR(notes, cache);
+            Assert.Contains("29AAACA1234A1Z5", cache.Gstins);
+            Assert.DoesNotContain(null, cache.Gstins);
+
+            DradeVel.IXVEBEX.GSTR4OfflineW.GenerateExcelCDNR(notes, null);
+        }
+
+        private class GstinRecorder : DradeVel.IXVEBEX.IGSTGSTINCache
+        {
+            public List<string> Gstins = new List<string>();
+
+            public System.Threading.Tasks.Task<int> InwardGSTINTypeImport(string sGSTIN)
+            {
+                Gstins.Add(sGSTIN);
+                return System.Threading.Tasks.Task.FromResult(0);
+            }
+        }
+
         // The quarter's dates (BLGSTR4.GetSEQuarterDatesQry): aggregate turnover applies to every
         // quarter from April 2021, a January to March quarter of a later year too.
         [Fact]
