@@ -211,6 +211,11 @@ namespace DradeVel.IXVEBEX
                     ReleaseComObject(workBook);
                     ReleaseComObject(workSheet);
                     ReleaseComObject(range);
+                    ReleaseComObject(worksheetB2B);
+                    ReleaseComObject(worksheetB2CL);
+                    ReleaseComObject(worksheetCDNUR);
+                    ReleaseComObject(worksheetHSN);
+                    ReleaseComObject(worksheet);
                     excel = null;
                     workBooks = null;
                     workBook = null;
@@ -387,10 +392,9 @@ namespace DradeVel.IXVEBEX
                         {
                             i = 11;
                         }
-                        // The turnover is converted to an Int32 from its text. Any fractional text
-                        // such as "1250.50" throws a FormatException, and the whole fill then
-                        // returns false.
-                        worksheetB2CL.Cells[i, 5] = Convert.ToInt32(Convert.ToString(lstGSTR9.gvPTII6[a].Turnover));
+                        // The turnover is converted to a decimal from its invariant text, so a
+                        // fractional value such as "1250.50" keeps its fraction.
+                        worksheetB2CL.Cells[i, 5] = Convert.ToDecimal(Convert.ToString(lstGSTR9.gvPTII6[a].Turnover), System.Globalization.CultureInfo.InvariantCulture);
                     }
 
                     i = 16;
