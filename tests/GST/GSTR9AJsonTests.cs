@@ -36,5 +36,27 @@ namespace Focus.Tests.GST
             Assert.Equal(300m, json.table7.imps.txval);
             Assert.Equal(54m, json.table7.imps.iamt);
         }
+
+        // Table 16's debit and credit are read from the table 16 grid (rows A and B), not from
+        // table 15's rows.
+        [Fact]
+        public void Table16DebitAndCreditComeFromTheTable16Grid()
+        {
+            LstGSTR9A lst = new LstGSTR9A { gvPTII6 = Rows(), gvPTII7 = Rows(), gvPTII8 = Rows(), gvPTIII9 = Rows(), gvPTIV = Rows(), gvPT14 = Rows(), gvPT15 = Rows(), gvPT16 = Rows(), gvPT17 = Rows() };
+            lst.gvPT15[0].IGST = "500";
+            lst.gvPT15[1].CGST = "700";
+            lst.gvPT16 = Rows().Take(2).ToList();
+            lst.gvPT16[0].IGST = "120.50";
+            lst.gvPT16[1].CGST = "40";
+            lst.gvPT16[1].SGST = "40";
+
+            Save_GSTR9A json = new GSTR9AW().PrepareJSONData(lst, 0m);
+
+            Assert.Equal(120.50m, json.table16.debit.iamt);
+            Assert.Equal(0m, json.table16.debit.camt);
+            Assert.Equal(40m, json.table16.credit.camt);
+            Assert.Equal(40m, json.table16.credit.samt);
+            Assert.Equal(0m, json.table16.credit.iamt);
+        }
     }
 }

@@ -28,5 +28,19 @@ namespace Focus.Tests.GST
             Assert.Equal(0m, json.table4.b2b.camt);
             Assert.Equal(90.01m, json.table4.b2b.samt);
         }
+
+        // A year without a dash fails before any upload: the JSON text handed on for saving is
+        // empty, and GSTR-9's error text comes back through its message parameter.
+        [Fact]
+        public void CreateJSONWithAYearWithoutADashGivesNoJsonAndReportsTheError()
+        {
+            string sMessage = string.Empty;
+
+            string sJson = new GSTR9W().CreateJSON("2023", "27AAAAA0000A1Z5", "Company", new LstGSTR9(), ref sMessage);
+
+            Assert.Equal(string.Empty, sJson);
+            Assert.NotEqual(string.Empty, sMessage);
+            Assert.Equal(string.Empty, new GSTR9AW().CreateJSON("2023", "27AAAAA0000A1Z5", "Company", 0m, new LstGSTR9A()));
+        }
     }
 }
