@@ -211,12 +211,11 @@ namespace DradeVel.UI
                             // A note matches a summary row when its GSTIN equals sply_ty
                             // concatenated with rt. This works only while sply_ty still carries
                             // its three-character suffix, so the trimming further down must stay
-                            // after this loop. Only the first matching note is applied to each
-                            // row.
+                            // after this loop. Every matching note is applied to each row.
                             List<CDNRCDNURInvoices> lstCDNReturns = lstCDNRCDNURTemp.Where(x => x.GSTIN == lstB2CSJs[i].sply_ty + lstB2CSJs[i].rt).ToList();
-                            if (lstCDNReturns.Count > 0)
+                            for (int c = 0; c < lstCDNReturns.Count; c++)
                             {
-                                CDNRCDNURInvoices g1ReturnReport = lstCDNReturns[0];
+                                CDNRCDNURInvoices g1ReturnReport = lstCDNReturns[c];
                                 if (!string.IsNullOrEmpty(g1ReturnReport.PlaceofSupply))
                                 {
                                     if (g1ReturnReport.Document == "CN-Sales")
@@ -235,11 +234,11 @@ namespace DradeVel.UI
                                         // A debit note adds its amounts to the row. A note that is
                                         // neither "CN-Sales" nor "DN-Sales", or that has an empty
                                         // PlaceofSupply, leaves the row unchanged.
-                                        lstB2CSJs[i].txval = Math.Abs(lstB2CSJs[i].txval + Convert.ToDecimal(g1ReturnReport.TaxableValue));
-                                        lstB2CSJs[i].iamt = Math.Abs(lstB2CSJs[i].iamt + Convert.ToDecimal(g1ReturnReport.IGST));
-                                        lstB2CSJs[i].camt = Math.Abs(lstB2CSJs[i].camt + Convert.ToDecimal(g1ReturnReport.CGST));
-                                        lstB2CSJs[i].samt = Math.Abs(lstB2CSJs[i].samt + Convert.ToDecimal(g1ReturnReport.SGST));
-                                        lstB2CSJs[i].csamt = Math.Abs(lstB2CSJs[i].csamt + Convert.ToDecimal(g1ReturnReport.Cess));
+                                        lstB2CSJs[i].txval = lstB2CSJs[i].txval + Convert.ToDecimal(g1ReturnReport.TaxableValue);
+                                        lstB2CSJs[i].iamt = lstB2CSJs[i].iamt + Convert.ToDecimal(g1ReturnReport.IGST);
+                                        lstB2CSJs[i].camt = lstB2CSJs[i].camt + Convert.ToDecimal(g1ReturnReport.CGST);
+                                        lstB2CSJs[i].samt = lstB2CSJs[i].samt + Convert.ToDecimal(g1ReturnReport.SGST);
+                                        lstB2CSJs[i].csamt = lstB2CSJs[i].csamt + Convert.ToDecimal(g1ReturnReport.Cess);
                                     }
                                 }
                             }

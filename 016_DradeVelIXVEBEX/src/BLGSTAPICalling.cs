@@ -249,8 +249,7 @@ namespace DradeVel.IXVEBEX
                         for (int i = 0; i < lstB2CSJs.Count; i++)
                         {
                             // A note matches a B2CS row only when all four tax rates, typ and
-                            // place of supply are equal. Only the first matching note is applied,
-                            // and any further matches are ignored.
+                            // place of supply are equal. Every matching note is applied in turn.
                             List<CDNRCDNURInvoices> lstCDNURDetails = lstCDNUR.Where(X => X.InvDetailsTaxRateCGST == lstB2CSJs[i].InvDetailsTaxRateCGST
                               && X.InvDetailsTaxRateSGST == lstB2CSJs[i].InvDetailsTaxRateSGST
                               && X.InvDetailsTaxRateIGST == lstB2CSJs[i].InvDetailsTaxRateIGST
@@ -258,9 +257,9 @@ namespace DradeVel.IXVEBEX
                               && X.typ == lstB2CSJs[i].typ 
                               && X.PlaceofSupply == lstB2CSJs[i].pos).ToList();
 
-                            if (lstCDNURDetails.Count > 0)
+                            for (int c = 0; c < lstCDNURDetails.Count; c++)
                             {
-                                CDNRCDNURInvoices obj = lstCDNURDetails[0];
+                                CDNRCDNURInvoices obj = lstCDNURDetails[c];
                                 // A note with an empty place of supply leaves the row unchanged.
                                 if (!string.IsNullOrEmpty(obj.PlaceofSupply))
                                 {
@@ -276,13 +275,12 @@ namespace DradeVel.IXVEBEX
                                     }
                                     else if (obj.Document == "DN-Sales")
                                     {
-                                        // A debit note adds its amounts. Math.Abs only matters if
-                                        // either amount is negative.
-                                        lstB2CSJs[i].txval = Math.Abs(lstB2CSJs[i].txval + Convert.ToDecimal(obj.TaxableValue));
-                                        lstB2CSJs[i].iamt = Math.Abs(lstB2CSJs[i].iamt + Convert.ToDecimal(obj.IGST));
-                                        lstB2CSJs[i].camt = Math.Abs(lstB2CSJs[i].camt + Convert.ToDecimal(obj.CGST));
-                                        lstB2CSJs[i].samt = Math.Abs(lstB2CSJs[i].samt + Convert.ToDecimal(obj.SGST));
-                                        lstB2CSJs[i].csamt = Math.Abs(lstB2CSJs[i].csamt + Convert.ToDecimal(obj.Cess));
+                                        // A debit note adds its amounts.
+                                        lstB2CSJs[i].txval = lstB2CSJs[i].txval + Convert.ToDecimal(obj.TaxableValue);
+                                        lstB2CSJs[i].iamt = lstB2CSJs[i].iamt + Convert.ToDecimal(obj.IGST);
+                                        lstB2CSJs[i].camt = lstB2CSJs[i].camt + Convert.ToDecimal(obj.CGST);
+                                        lstB2CSJs[i].samt = lstB2CSJs[i].samt + Convert.ToDecimal(obj.SGST);
+                                        lstB2CSJs[i].csamt = lstB2CSJs[i].csamt + Convert.ToDecimal(obj.Cess);
                                     }
                                 }
                             }
@@ -487,9 +485,9 @@ namespace DradeVel.IXVEBEX
                             Cess = x.Cess
                         }).ToList();
                         List<B2BB2CEXPInvoices> lstFilterHSNTemp = new List<B2BB2CEXPInvoices>();
-                        // This uses the same B2B filter as the invoice table, so a row matching
-                        // both the type and SplyTy "R" is counted twice in the sums below.
-                        lstFilterHSNTemp = lstHSNTempJs.Where(x => x.InvoiceType == "B2B-Regular" || x.InvoiceType == "B2B-SEZ Units" || x.InvoiceType == "B2B-SEZ Development" || x.InvoiceType == "CN-B2B").Concat(lstHSNTempJs.Where(x => x.SplyTy == "R").ToList()).ToList();
+                        // This uses the same B2B filter as the invoice table, and Distinct keeps a
+                        // row matching both the type and SplyTy "R" only once in the sums below.
+                        lstFilterHSNTemp = lstHSNTempJs.Where(x => x.InvoiceType == "B2B-Regular" || x.InvoiceType == "B2B-SEZ Units" || x.InvoiceType == "B2B-SEZ Development" || x.InvoiceType == "CN-B2B").Concat(lstHSNTempJs.Where(x => x.SplyTy == "R").ToList()).Distinct().ToList();
                         if (lstFilterHSNTemp.Count > 0)
                         {
                             List<B2BB2CEXPInvoices> lstFilterHSNTemp1 = lstFilterHSNTemp.ToList();
@@ -821,9 +819,9 @@ namespace DradeVel.IXVEBEX
                             for (int j = 0; j < lstVoucherPrefix.Count; j++)
                             {
                                 // A voucher is added as a new prefix only when it starts with
-                                // every prefix found so far. The first voucher always goes through
+                                // none of the prefixes found so far. The first voucher always goes through
                                 // because the loop does not run while the list is empty.
-                                if (lstVoucherPrefix.Any(x => !string.IsNullOrEmpty(sPrefix) && !sPrefix.StartsWith(x)))
+                                if (lstVoucherPrefix.Any(x => !string.IsNullOrEmpty(sPrefix) && sPrefix.StartsWith(x)))
                                 {
                                     bPrefix = true;
                                 }
