@@ -273,14 +273,15 @@ namespace DradeVel.BL
 						decimal roundOff2 = list.Sum((ClsReturnsTax x) => x.RoundOff);
 						dAmount2 += roundOff2;
 					}
-					// Both branches add only the first row's other charges.
+					// Footer other charges are counted once from the first row; otherwise the
+					// other charges of every row are summed.
 					if (list[0].bFooterOthChg == 1)
 					{
 						dAmount2 += list[0].OtherCharges;
 					}
 					else
 					{
-						decimal otherCharges2 = list[0].OtherCharges;
+						decimal otherCharges2 = list.Sum((ClsReturnsTax x) => x.OtherCharges);
 						dAmount2 += otherCharges2;
 					}
 					if (list[0].bFooterDiscount == 1)

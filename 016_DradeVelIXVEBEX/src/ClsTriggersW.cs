@@ -590,7 +590,7 @@ namespace DradeVel.IXVEBEX
                             }
                             else
                             {
-                                lInvValue += lst[0].OtherCharges;
+                                lInvValue += lst.Sum(x => x.OtherCharges);
                             }
                             if (lst[0].bFooterDiscount == 1)
                             {
