@@ -495,7 +495,7 @@ namespace DradeVel.BL
                             PlaceofSupply = z.Key.PlaceofSupply,
                             DiffTaxRate = string.Empty,
                             IsIGST = z.Key.IGSTAct,
-                            SupplyType = z.Key.PlaceofSupply.Substring(0, 2) == Convert.ToString(iPrefPlaceofSupply) ? "Intra-State" : "Inter-State",
+                            SupplyType = z.Key.PlaceofSupply.Substring(0, 2) == iPrefPlaceofSupply.ToString("00") ? "Intra-State" : "Inter-State",
                             HSNCode = z.Key.HSN,
                             Rate = Convert.ToDouble(z.Key.Rate),
                             TaxableValue = z.Sum(k => (string.IsNullOrEmpty(k.TaxableValue) ? 0 : Convert.ToDouble(k.TaxableValue))),

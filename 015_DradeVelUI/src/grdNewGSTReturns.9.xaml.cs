@@ -292,7 +292,7 @@ namespace DradeVel.UI
                                  PlaceofSupply = z.Key.PlaceofSupply,
                                  DiffTaxRate = string.Empty,
                                  IsIGST = z.Key.IGSTAct,
-                                 SupplyType = z.Key.PlaceofSupply.Substring(0, 2) == Convert.ToString(iPrefPOSCode) ? "Intra-State" : "Inter-State",
+                                 SupplyType = z.Key.PlaceofSupply.Substring(0, 2) == iPrefPOSCode.ToString("00") ? "Intra-State" : "Inter-State",
                                  HSNCode = z.Key.HSN,
                                  Rate = Convert.ToDouble(z.Key.Rate),
                                  TaxableValue = z.Sum(k => string.IsNullOrEmpty(k.TaxableValue) ? 0 : Convert.ToDouble(k.TaxableValue)),

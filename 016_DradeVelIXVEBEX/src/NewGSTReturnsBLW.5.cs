@@ -273,7 +273,7 @@ namespace DradeVel.IXVEBEX
                                 PlaceofSupply = z.Key.PlaceofSupply,
                                 DiffTaxRate = string.Empty,
                                 IsIGST = z.Key.IGSTAct,
-                                SupplyType = (z.Key.PlaceofSupply.Substring(0, 2) == Convert.ToString(iPrefPlaceofSupply)) ? "Intra-State" : "Inter-State",
+                                SupplyType = (z.Key.PlaceofSupply.Substring(0, 2) == iPrefPlaceofSupply.ToString("00")) ? "Intra-State" : "Inter-State",
                                 HSNCode = z.Key.HSN,
                                 Rate = Convert.ToDouble(z.Key.Rate),
                                 TaxableValue = z.Sum(k => string.IsNullOrEmpty(k.TaxableValue) ? 0 : Convert.ToDouble(k.TaxableValue)),
@@ -368,8 +368,8 @@ namespace DradeVel.IXVEBEX
                         if (lstAXEcomsales.Count() > 0 && lstAXEcomsales != null)
                         {
                             // NetValofSupplies sums InvoiceValue, which after the earlier step
-                            // holds the whole invoice total on every line. An invoice with several
-                            // lines is therefore counted once per line. The made and returned
+                            // holds the whole invoice total on every line. Lines are therefore
+                            // taken once per document within each group. The made and returned
                             // supply columns are left empty.
                             lstEcom = lstAXEcomsales.GroupBy(x => new { x.EcommerceGSTIN, x.DocumentType, x.Rate }).Select(z => new ANX1ExcelEcomInvoices()
                             {
@@ -377,7 +377,7 @@ namespace DradeVel.IXVEBEX
                                 LegalName = sComapnyName,
                                 ValSuppliesmade = string.Empty,
                                 ValSuppliesreturns = string.Empty,
-                                NetValofSupplies = z.Sum(k => string.IsNullOrEmpty(k.InvoiceValue) ? 0 : Convert.ToDouble(k.InvoiceValue)),
+                                NetValofSupplies = z.GroupBy(k => new { k.DocumentNumber, k.VoucherType }).Sum(d => string.IsNullOrEmpty(d.First().InvoiceValue) ? 0 : Convert.ToDouble(d.First().InvoiceValue)),
                                 IGST = z.Sum(k => string.IsNullOrEmpty(k.Integratedtax) ? 0 : Convert.ToDouble(k.Integratedtax)),
                                 CGST = z.Sum(k => string.IsNullOrEmpty(k.Centraltax) ? 0 : Convert.ToDouble(k.Centraltax)),
                                 SGST = z.Sum(k => string.IsNullOrEmpty(k.StateUTtax) ? 0 : Convert.ToDouble(k.StateUTtax)),
