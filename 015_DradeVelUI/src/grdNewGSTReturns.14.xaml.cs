@@ -138,21 +138,21 @@ namespace DradeVel.UI
                             // Credit notes on outward business types are negated so that grouping
                             // by supplier nets them against invoices. A value of 500 becomes -500,
                             // so an invoice of 1000 and this note total 500.
-                            x.TotalInvoicevalue = Convert.ToString((string.IsNullOrEmpty(x.TotalInvoicevalue) ? 0 : Convert.ToDecimal(x.TotalInvoicevalue)) * -1);
-                            x.Totaltaxablevalue = Convert.ToString((string.IsNullOrEmpty(x.Totaltaxablevalue) ? 0 : Convert.ToDecimal(x.Totaltaxablevalue)) * -1);
-                            x.TotalIntegratedtax = Convert.ToString((string.IsNullOrEmpty(x.TotalIntegratedtax) ? 0 : Convert.ToDecimal(x.TotalIntegratedtax)) * -1);
-                            x.TotalCentraltax = Convert.ToString((string.IsNullOrEmpty(x.TotalCentraltax) ? 0 : Convert.ToDecimal(x.TotalCentraltax)) * -1);
-                            x.TotalStateUTtax = Convert.ToString((string.IsNullOrEmpty(x.TotalStateUTtax) ? 0 : Convert.ToDecimal(x.TotalStateUTtax)) * -1);
-                            x.TotalCess = Convert.ToString((string.IsNullOrEmpty(x.TotalCess) ? 0 : Convert.ToDecimal(x.TotalCess)) * -1);
+                            x.TotalInvoicevalue = Convert.ToString(ToDecimalOrZero(x.TotalInvoicevalue) * -1);
+                            x.Totaltaxablevalue = Convert.ToString(ToDecimalOrZero(x.Totaltaxablevalue) * -1);
+                            x.TotalIntegratedtax = Convert.ToString(ToDecimalOrZero(x.TotalIntegratedtax) * -1);
+                            x.TotalCentraltax = Convert.ToString(ToDecimalOrZero(x.TotalCentraltax) * -1);
+                            x.TotalStateUTtax = Convert.ToString(ToDecimalOrZero(x.TotalStateUTtax) * -1);
+                            x.TotalCess = Convert.ToString(ToDecimalOrZero(x.TotalCess) * -1);
                         }
                         else if (x.DocumentType == "Debit Note" && (x.NRBusinessType == "PurB2B" || x.NRBusinessType == "RCM" || x.NRBusinessType == "IMPS" || x.NRBusinessType == "IMPG" || x.NRBusinessType == "IMPGSEZ" || x.NRBusinessType == "ISD"))
                         {
-                            x.TotalInvoicevalue = Convert.ToString((string.IsNullOrEmpty(x.TotalInvoicevalue) ? 0 : Convert.ToDecimal(x.TotalInvoicevalue)) * -1);
-                            x.Totaltaxablevalue = Convert.ToString((string.IsNullOrEmpty(x.Totaltaxablevalue) ? 0 : Convert.ToDecimal(x.Totaltaxablevalue)) * -1);
-                            x.TotalIntegratedtax = Convert.ToString((string.IsNullOrEmpty(x.TotalIntegratedtax) ? 0 : Convert.ToDecimal(x.TotalIntegratedtax)) * -1);
-                            x.TotalCentraltax = Convert.ToString((string.IsNullOrEmpty(x.TotalCentraltax) ? 0 : Convert.ToDecimal(x.TotalCentraltax)) * -1);
-                            x.TotalStateUTtax = Convert.ToString((string.IsNullOrEmpty(x.TotalStateUTtax) ? 0 : Convert.ToDecimal(x.TotalStateUTtax)) * -1);
-                            x.TotalCess = Convert.ToString((string.IsNullOrEmpty(x.TotalCess) ? 0 : Convert.ToDecimal(x.TotalCess)) * -1);
+                            x.TotalInvoicevalue = Convert.ToString(ToDecimalOrZero(x.TotalInvoicevalue) * -1);
+                            x.Totaltaxablevalue = Convert.ToString(ToDecimalOrZero(x.Totaltaxablevalue) * -1);
+                            x.TotalIntegratedtax = Convert.ToString(ToDecimalOrZero(x.TotalIntegratedtax) * -1);
+                            x.TotalCentraltax = Convert.ToString(ToDecimalOrZero(x.TotalCentraltax) * -1);
+                            x.TotalStateUTtax = Convert.ToString(ToDecimalOrZero(x.TotalStateUTtax) * -1);
+                            x.TotalCess = Convert.ToString(ToDecimalOrZero(x.TotalCess) * -1);
                         }
                     });
 
@@ -195,11 +195,11 @@ namespace DradeVel.UI
                     // check, unlike the supplier-wise rule above.
                     if (x.DocumentType == "Debit Note")
                     {
-                        x.TaxableValue = Convert.ToString((string.IsNullOrEmpty(x.TaxableValue) ? 0 : Convert.ToDecimal(x.TaxableValue)) * -1);
-                        x.Integratedtax = Convert.ToString((string.IsNullOrEmpty(x.Integratedtax) ? 0 : Convert.ToDecimal(x.Integratedtax)) * -1);
-                        x.Centraltax = Convert.ToString((string.IsNullOrEmpty(x.Centraltax) ? 0 : Convert.ToDecimal(x.Centraltax)) * -1);
-                        x.Statetax = Convert.ToString((string.IsNullOrEmpty(x.Statetax) ? 0 : Convert.ToDecimal(x.Statetax)) * -1);
-                        x.Cess = Convert.ToString((string.IsNullOrEmpty(x.Cess) ? 0 : Convert.ToDecimal(x.Cess)) * -1);
+                        x.TaxableValue = Convert.ToString(ToDecimalOrZero(x.TaxableValue) * -1);
+                        x.Integratedtax = Convert.ToString(ToDecimalOrZero(x.Integratedtax) * -1);
+                        x.Centraltax = Convert.ToString(ToDecimalOrZero(x.Centraltax) * -1);
+                        x.Statetax = Convert.ToString(ToDecimalOrZero(x.Statetax) * -1);
+                        x.Cess = Convert.ToString(ToDecimalOrZero(x.Cess) * -1);
                     }
                 });
 
