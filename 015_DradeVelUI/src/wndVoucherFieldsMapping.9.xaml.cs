@@ -210,20 +210,11 @@ namespace DradeVel.UI
                             // both.
                             if (lstTTVM[0].bEWaybill && (lstTTVM[0].iVMCount == 0 || lstTTVM[0].iTransTypeFldDFCount == 0))
                             {
-                                List<IDNameTag> lstTransactionTypeFields = objBLPref.GetEWaybillTransactionTypeFields();
-                                if (lstTTVM[0].iVMCount == 0)
-                                {
-                                    // When both counts are zero, this filter and the next apply in
-                                    // sequence, and each keeps the other's tags, so both sets are
-                                    // saved.
-                                    lstTransactionTypeFields = lstTransactionTypeFields.Where(x => x.Tag == "ShipToState" || x.Tag == "ShipToCity" || x.Tag == "ShipToPIN"
-                                        || (lstTTVM[0].iTransTypeFldDFCount == 0 && (x.Tag == "DispatchFromState" || x.Tag == "DispatchFromCity" || x.Tag == "DispatchFromPIN"))).ToList();
-                                }
-                                if (lstTTVM[0].iTransTypeFldDFCount == 0)
-                                {
-                                    lstTransactionTypeFields = lstTransactionTypeFields.Where(x => x.Tag == "DispatchFromState" || x.Tag == "DispatchFromCity" || x.Tag == "DispatchFromPIN"
-                                        || (lstTTVM[0].iVMCount == 0 && (x.Tag == "ShipToState" || x.Tag == "ShipToCity" || x.Tag == "ShipToPIN"))).ToList();
-                                }
+                                // The ship-to fields are kept when iVMCount is zero and the
+                                // dispatch-from fields when iTransTypeFldDFCount is zero; when both
+                                // are zero both sets are saved.
+                                List<IDNameTag> lstTransactionTypeFields = objBLPref.GetEWaybillTransactionTypeFields().Where(x => (lstTTVM[0].iVMCount == 0 && (x.Tag == "ShipToState" || x.Tag == "ShipToCity" || x.Tag == "ShipToPIN"))
+                                    || (lstTTVM[0].iTransTypeFldDFCount == 0 && (x.Tag == "DispatchFromState" || x.Tag == "DispatchFromCity" || x.Tag == "DispatchFromPIN"))).ToList();
 
                                 sError = string.Empty;
                                 objBLPref.SaveTransTypeGSTFieldsMappingData(iCompId, lstTTVM[0].iVoucherType, lstTTVM[0].iSId, lstTransactionTypeFields, ref sError);
