@@ -435,19 +435,11 @@ namespace IxlaBex.GST.BL
                                 lstTTVM[0].bEWaybill &&
                                 (lstTTVM[0].iVMCount == 0 || lstTTVM[0].iTransTypeFldDFCount == 0))
                             {
-                                List<IDNameTag> lstTransTypeFields = objBLPreferences.GetEWaybillTransactionTypeFields();
-
-                                // When both counts are 0, the two filters run one after the other
-                                // on the same list, and each filter also keeps the other missing
-                                // group, so both groups are saved.
-                                if (lstTTVM[0].iVMCount == 0)
-                                {
-                                    lstTransTypeFields = lstTransTypeFields.Where(x => x.Tag == "ShipToState" || x.Tag == "ShipToCity" || x.Tag == "ShipToPIN" || (lstTTVM[0].iTransTypeFldDFCount == 0 && (x.Tag == "DispatchFromState" || x.Tag == "DispatchFromCity" || x.Tag == "DispatchFromPIN"))).ToList();
-                                }
-                                if (lstTTVM[0].iTransTypeFldDFCount == 0)
-                                {
-                                    lstTransTypeFields = lstTransTypeFields.Where(x => x.Tag == "DispatchFromState" || x.Tag == "DispatchFromCity" || x.Tag == "DispatchFromPIN" || (lstTTVM[0].iVMCount == 0 && (x.Tag == "ShipToState" || x.Tag == "ShipToCity" || x.Tag == "ShipToPIN"))).ToList();
-                                }
+                                // Each missing group is kept: the ship-to fields when iVMCount is
+                                // 0 and the dispatch-from fields when iTransTypeFldDFCount is 0, so
+                                // when both counts are 0 both groups are saved.
+                                List<IDNameTag> lstTransTypeFields = objBLPreferences.GetEWaybillTransactionTypeFields().Where(x => (lstTTVM[0].iVMCount == 0 && (x.Tag == "ShipToState" || x.Tag == "ShipToCity" || x.Tag == "ShipToPIN"))
+                                    || (lstTTVM[0].iTransTypeFldDFCount == 0 && (x.Tag == "DispatchFromState" || x.Tag == "DispatchFromCity" || x.Tag == "DispatchFromPIN"))).ToList();
                                 strError = string.Empty;
                                 objBLPreferences.SaveTransTypeGSTFieldsMappingData(iCompanyId, lstTTVM[0].iVoucherType, lstTTVM[0].iSId, lstTransTypeFields, ref strError);
                             }

@@ -53,21 +53,11 @@ namespace IxlaBex.GST.BL
                         {
                             if (lstTTVM[0].bEWaybill && (lstTTVM[0].iVMCount == 0 || lstTTVM[0].iTransTypeFldDFCount == 0))
                             {
-                                List<IDNameTag> lstAllTTFnames = objBLPreferences.GetEWaybillTransactionTypeFields();
-                                List<IDNameTag> lstTTFnames = lstAllTTFnames;
-                                // When both counts are 0, the ship-to and dispatch-from fields
-                                // are both passed to the save.
-                                if (lstTTVM[0].iVMCount == 0)
-                                {
-                                    lstTTFnames = lstAllTTFnames.Where(x => x.Tag == "ShipToState" || x.Tag == "ShipToCity" || x.Tag == "ShipToPIN").ToList();
-                                }
-                                if (lstTTVM[0].iTransTypeFldDFCount == 0)
-                                {
-                                    // Takes the dispatch-from tags from the full list, added to
-                                    // any ship-to tags selected above.
-                                    List<IDNameTag> lstDFnames = lstAllTTFnames.Where(x => x.Tag == "DispatchFromState" || x.Tag == "DispatchFromCity" || x.Tag == "DispatchFromPIN").ToList();
-                                    lstTTFnames = lstTTVM[0].iVMCount == 0 ? lstTTFnames.Concat(lstDFnames).ToList() : lstDFnames;
-                                }
+                                // The ship-to fields are kept when iVMCount is 0 and the
+                                // dispatch-from fields when iTransTypeFldDFCount is 0; when both
+                                // counts are 0, both are passed to the save.
+                                List<IDNameTag> lstTTFnames = objBLPreferences.GetEWaybillTransactionTypeFields().Where(x => (lstTTVM[0].iVMCount == 0 && (x.Tag == "ShipToState" || x.Tag == "ShipToCity" || x.Tag == "ShipToPIN"))
+                                    || (lstTTVM[0].iTransTypeFldDFCount == 0 && (x.Tag == "DispatchFromState" || x.Tag == "DispatchFromCity" || x.Tag == "DispatchFromPIN"))).ToList();
                                 strErr = string.Empty;
 
                                 // strErr from this save is neither checked nor logged.
