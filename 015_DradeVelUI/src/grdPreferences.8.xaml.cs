@@ -663,25 +663,18 @@ namespace DradeVel.UI
                         // The GSTIN comes from the master's mandatory field first. Only when that
                         // is blank is it looked up through the tag master.
                         string sGSTIN = Convert.ToString(fgEInvMultiEntity.GetMandatoryValues("sMETagId", rowIndex, "GSTIN", 0));
+                        int iMetaTagId = Convert.ToInt32(fgEInvMultiEntity.GetValue(rowIndex, "sMETagId"));
+                        decimal iCGSTUTGST = 0;
+                        decimal iIGST = 0;
                         if (string.IsNullOrWhiteSpace(sGSTIN))
                         {
-                            int iMetaTagId = Convert.ToInt32(fgEInvMultiEntity.GetValue(rowIndex, "sMETagId"));
-                            decimal iCGSTUTGST = 0;
-                            decimal iIGST = 0;
                             bool bGSTIN = true;
                             sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, foptMultiEntity.SelectedID, iMetaTagId, ref bGSTIN, ref iCGSTUTGST, ref iIGST, ref sError);
-                            string sTerm = string.Empty;
-                            // TOP is read on both paths so the SEZ check below always applies.
-                            TOP = objBLGen.GetMETagTypeofTaxpayersGSTIN(iCompId, foptMultiEntity.SelectedID, iMetaTagId, ref sTerm, ref sError, ref iCGSTUTGST, ref iIGST);
                         }
-                        else
-                        {
-                            int iMetaTagId = Convert.ToInt32(fgEInvMultiEntity.GetValue(rowIndex, "sMETagId"));
-                            decimal iCGSTUTGST = 0;
-                            decimal iIGST = 0;
-                            string sTerm = string.Empty;
-                            TOP = objBLGen.GetMETagTypeofTaxpayersGSTIN(iCompId, foptMultiEntity.SelectedID, iMetaTagId, ref sTerm, ref sError, ref iCGSTUTGST, ref iIGST);
-                        }
+                        string sTerm = string.Empty;
+                        // TOP is read whichever way the GSTIN was found, so the SEZ check below
+                        // always applies.
+                        TOP = objBLGen.GetMETagTypeofTaxpayersGSTIN(iCompId, foptMultiEntity.SelectedID, iMetaTagId, ref sTerm, ref sError, ref iCGSTUTGST, ref iIGST);
 
                         if (string.IsNullOrWhiteSpace(sGSTIN))
                         {
