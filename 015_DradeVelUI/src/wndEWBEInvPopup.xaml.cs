@@ -74,42 +74,7 @@ namespace DradeVel.UI
             if (rbnewb.IsChecked == true)
             {
                 
-                string sMessage = string.Empty;
-                // Checks run only when an e-way bill record exists (iEWId above zero); otherwise
-                // sMessage stays empty and generation proceeds.
-                if (_EWayBill.iEWId > 0)
-                {
-                    // In sandbox the online-sending switch is not checked; only the per-voucher
-                    // codes 4 and 5 block generation.
-                    if (DradeVel.BL.BL_General.bSandBox)
-                    {
-                        // This branch tests iEWBEnable, as the Both branch does, for the same
-                        // codes 4 and 5.
-                        if (_EWayBill.iEWBEnable == 4)
-                        {
-                            sMessage = "E-Way Bill not enabled for this voucher.";
-                        }
-                        else if (_EWayBill.iEWBEnable == 5)
-                        {
-                            sMessage = "E-Way Bill fields are mandatory.";
-                        }
-                    }
-                    else
-                    {
-                        if (_EWayBill.iSendMsgType != 2)
-                        {
-                            sMessage = "E-Way Bill online not enabled.";
-                        }
-                        else if (_EWayBill.iEWBEnable == 4)
-                        {
-                            sMessage = "E-Way Bill not enabled for this voucher.";
-                        }
-                        else if (_EWayBill.iEWBEnable == 5)
-                        {
-                            sMessage = "E-Way Bill fields are mandatory.";
-                        }
-                    }
-                }
+                string sMessage = EWayBillCheckMessage();
                 // An empty number means no e-way bill number is stored yet on the voucher header.
                 string EwayNo = string.Empty;
                 if (objTransG.HeaderExtra.Where(x => x.Name == "EWaybillNo").ToList().Count > 0)
@@ -183,36 +148,7 @@ namespace DradeVel.UI
                     // the e-invoice can still go through without it.
                     bool bEWB = true;
                     ClsDradeVel.Session.EWBIRNboth = true;
-                    string sMessage = string.Empty;
-                    if (_EWayBill.iEWId > 0)
-                    {
-                        if (DradeVel.BL.BL_General.bSandBox)
-                        {
-                            if (_EWayBill.iEWBEnable == 4)
-                            {
-                                sMessage = "E-Way Bill not enabled for this voucher.";
-                            }
-                            else if (_EWayBill.iEWBEnable == 5)
-                            {
-                                sMessage = "E-Way Bill fields are mandatory.";
-                            }
-                        }
-                        else
-                        {
-                            if (_EWayBill.iSendMsgType != 2)
-                            {
-                                sMessage = "E-Way Bill online not enabled.";
-                            }
-                            else if (_EWayBill.iEWBEnable == 4)
-                            {
-                                sMessage = "E-Way Bill not enabled for this voucher.";
-                            }
-                            else if (_EWayBill.iEWBEnable == 5)
-                            {
-                                sMessage = "E-Way Bill fields are mandatory.";
-                            }
-                        }
-                    }
+                    string sMessage = EWayBillCheckMessage();
 
                    // A failed e-way bill check becomes a Yes/No question; the e-invoice is
                    // generated only on Yes, and the dialog closes either way.
@@ -249,6 +185,32 @@ namespace DradeVel.UI
             }  
         }
 
+        /// <summary>
+        /// The e-way bill checks shared by the e-way bill and Both options. They run only when an
+        /// e-way bill record exists (iEWId above zero); otherwise the message is empty and
+        /// generation proceeds. In sandbox the online-sending switch is not checked; only the
+        /// per-voucher codes 4 and 5 block generation.
+        /// </summary>
+        private string EWayBillCheckMessage()
+        {
+            string sMessage = string.Empty;
+            if (_EWayBill.iEWId > 0)
+            {
+                if (!DradeVel.BL.BL_General.bSandBox && _EWayBill.iSendMsgType != 2)
+                {
+                    sMessage = "E-Way Bill online not enabled.";
+                }
+                else if (_EWayBill.iEWBEnable == 4)
+                {
+                    sMessage = "E-Way Bill not enabled for this voucher.";
+                }
+                else if (_EWayBill.iEWBEnable == 5)
+                {
+                    sMessage = "E-Way Bill fields are mandatory.";
+                }
+            }
+            return sMessage;
+        }
 
         void HandleEsc(object sender, KeyEventArgs e)
         {
