@@ -176,11 +176,12 @@ namespace DradeVel.IXVEBEX
                 .ToList();
 
             //To update dynamic parameter
-            for (int j = 0; j < GSTFieldsMappingList.Where(w => w.sColumn == "BusinessTypes").GroupBy(y => y.sParameterName).Count(); j++)
+            var lstBusinessTypes = GSTFieldsMappingList.Where(w => w.sColumn == "BusinessTypes").GroupBy(y => y.sParameterName)
+                .Select(y => y.First())
+                .ToList();
+            for (int j = 0; j < lstBusinessTypes.Count; j++)
             {
-                GSTFieldsMappingList.Where(w => w.sColumn == "BusinessTypes").GroupBy(y => y.sParameterName)
-                     .Select(y => y.First())
-                     .ToList()[j].asParameterValue = new string[] { "Exempted", "Company, Government, LLP, Other" };
+                lstBusinessTypes[j].asParameterValue = new string[] { "Exempted", "Company, Government, LLP, Other" };
             }
         }
 
