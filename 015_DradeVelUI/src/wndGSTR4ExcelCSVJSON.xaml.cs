@@ -296,6 +296,7 @@ namespace DradeVel.UI
             string sYear = fcboYear.Text;
             string sQuarter = fcboQuarter.Text;
             string sSelPeriod = sQuarter + " " + sYear;
+            iDamanDiuFlag = objBLGen.GetDamanDiuFlag(sSelPeriod);
 
             // An iTag above -1 means data is filtered per business entity tag, and the GSTIN and
             // state come from that tag rather than from preferences.
@@ -305,7 +306,6 @@ namespace DradeVel.UI
                 string sMultiENGSTIN = string.Empty; string sGSTINByState = string.Empty;
                 sSelfInvoiceCondition = string.Empty; sTagMasterIds = string.Empty;
                 decimal fAggregateTurnOverLFY = 0; decimal fAggregateTurnOverAprJun = 0;
-                iDamanDiuFlag = objBLGen.GetDamanDiuFlag(sSelPeriod);
                 if (!(foptMultyEntiyTag.SelectedID > 0))
                 {
                     MessageBox.Show(lblMultyentity.Content?.ToString() + " selection is mandatory.", "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -384,7 +384,6 @@ namespace DradeVel.UI
             {
                 // A missing or non-numeric old state code leaves i at 0, which selects the current
                 // GSTIN and state code.
-                iDamanDiuFlag = objBLGen.GetDamanDiuFlag(sSelPeriod);
                 int i = 0; if (int.TryParse(objPref.sOLDStateCode, out i)) { }
                 if (iDamanDiuFlag == 0 && i > 0)
                 {
