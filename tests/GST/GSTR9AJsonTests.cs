@@ -42,10 +42,9 @@ namespace Focus.Tests.GST
         [Fact]
         public void Table16DebitAndCreditComeFromTheTable16Grid()
         {
-            LstGSTR9A lst = new LstGSTR9A { gvPTII6 = Rows(), gvPTII7 = Rows(), gvPTII8 = Rows(), gvPTIII9 = Rows(), gvPTIV = Rows(), gvPT14 = Rows(), gvPT15 = Rows(), gvPT16 = Rows(), gvPT17 = Rows() };
+            LstGSTR9A lst = new LstGSTR9A { gvPTII6 = Rows(), gvPTII7 = Rows(), gvPTII8 = Rows(), gvPTIII9 = Rows(), gvPTIV = Rows(), gvPT14 = Rows(), gvPT15 = Rows(), gvPT16 = Rows().Take(2).ToList(), gvPT17 = Rows() };
             lst.gvPT15[0].IGST = "500";
             lst.gvPT15[1].CGST = "700";
-            lst.gvPT16 = Rows().Take(2).ToList();
             lst.gvPT16[0].IGST = "120.50";
             lst.gvPT16[1].CGST = "40";
             lst.gvPT16[1].SGST = "40";
