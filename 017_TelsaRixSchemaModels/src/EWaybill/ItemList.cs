@@ -29,27 +29,27 @@ namespace TelsaRix.Schema.Models.EWaybill
         [MaxLength(3, ErrorMessage = "Unit length can not exceed 3.")]
         public string qtyUnit { get; set; }
         /// <summary>
-        /// The pattern needs a decimal point with one or two decimals, so "500" fails and "500.00"
-        /// passes.
+        /// The pattern allows an optional decimal point with one or two decimals, so "500" and
+        /// "500.00" both pass.
         /// </summary>
         [Required]
         [Display(Name = "Taxable Amount")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Taxable Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Taxable Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal taxableAmount { get; set; }
         /// <summary>
         /// Rates allow up to three decimals, although the message says two.
         /// </summary>
         [Display(Name = "SGST Rate of Tax")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,3})$", ErrorMessage = "SGST Rate of Tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,3})?$", ErrorMessage = "SGST Rate of Tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal sgstRate { get; set; }
         [Display(Name = "CGST Rate of Tax")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,3})$", ErrorMessage = "CGST Rate of Tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,3})?$", ErrorMessage = "CGST Rate of Tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal cgstRate { get; set; }
         [Display(Name = "IGST Rate of Tax")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,3})$", ErrorMessage = "IGST Rate of Tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,3})?$", ErrorMessage = "IGST Rate of Tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal igstRate { get; set; }
         [Display(Name = "Cess Rate of Tax")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,3})$", ErrorMessage = "Cess Rate of Tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,3})?$", ErrorMessage = "Cess Rate of Tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal cessRate { get; set; }
     }
 }
