@@ -28,11 +28,11 @@ namespace TelsaRix.Schema.Models.EWaybill
         public string hsnCode { get; set; }// number
 
         /// <summary>
-        /// The pattern is digits, a point, then one to three digits. For example, "10.5" and
-        /// "2.125" match, but "2.1254" does not.
+        /// The pattern is digits, optionally followed by a point and one to three digits. For example,
+        /// "10", "10.5" and "2.125" match, but "2.1254" does not.
         /// </summary>
         [Display(Name = "Quantity")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,3})$", ErrorMessage = "Quantity is not valid. Valid decimal number with maximum 3 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,3})?$", ErrorMessage = "Quantity is not valid. Valid decimal number with maximum 3 decimal places.")]
         public decimal quantity { get; set; }
 
         /// <summary>
@@ -51,23 +51,23 @@ namespace TelsaRix.Schema.Models.EWaybill
         /// </summary>
         [Required]
         [Display(Name = "Taxable Amount")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Taxable Amount is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Taxable Amount is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal taxableAmount { get; set; }
 
         [Display(Name = "SGST Rate of Tax")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,3})$", ErrorMessage = "SGST Rate of Tax is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,3})?$", ErrorMessage = "SGST Rate of Tax is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal sgstRate { get; set; }
 
         [Display(Name = "CGST Rate of Tax")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,3})$", ErrorMessage = "CGST Rate of Tax is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,3})?$", ErrorMessage = "CGST Rate of Tax is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal cgstRate { get; set; }
 
         [Display(Name = "IGST Rate of Tax")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,3})$", ErrorMessage = "IGST Rate of Tax is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,3})?$", ErrorMessage = "IGST Rate of Tax is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal igstRate { get; set; }
 
         [Display(Name = "Cess Rate of Tax")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,3})$", ErrorMessage = "Cess Rate of Tax is not valid. Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,3})?$", ErrorMessage = "Cess Rate of Tax is not valid. Valid decimal number with maximum 2 decimal places.")]
         public decimal cessRate { get; set; }
 
         public decimal cessNonAdvol { get; set; }
