@@ -14,40 +14,40 @@ namespace TelsaRix.Schema.Models.GSTR1
         [Required]
         [Display(Name = "Rate")]
         [Range(0.00, 999.99, ErrorMessage = "Rate must be between 0 to 999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Rate is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Rate is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal rt { get; set; }
 
         /// <summary>
-        /// The pattern requires a decimal point with one or two digits, so the text "100" fails
-        /// while "100.0" passes.
+        /// The pattern allows an optional decimal point with one or two digits, so the texts "100"
+        /// and "100.0" both pass.
         /// </summary>
         [Required]
         [Display(Name = "Amount of Advance received")]
         [Range(0.00, 99999999999.99, ErrorMessage = "Amount of Advance received must be between 0 to 99999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Amount of Advance received is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Amount of Advance received is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal ad_amt { get; set; }
 
         [Required]
         [Display(Name = "IGST Amount as per invoice")]
         [Range(0.00, 99999999999.99, ErrorMessage = "IGST Amount must be between 0 to 99999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "IGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "IGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal iamt { get; set; }
 
         [Required]
         [Display(Name = "CGST Amount as per invoice")]
         [Range(0.00, 99999999999.99, ErrorMessage = "CGST Amount must be between 0 to 99999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "CGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "CGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal camt { get; set; }
         [Required]
         [Display(Name = "SGST Amount as per invoice")]
         [Range(0.00, 99999999999.99, ErrorMessage = "SGST Amount must be between 0 to 99999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "SGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "SGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal samt { get; set; }
 
         [Required]
         [Display(Name = "cess Amount as per invoice")]
         [Range(0.00, 99999999999.99, ErrorMessage = "Cess Amount must be between 0 to 99999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Cess Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Cess Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal csamt { get; set; }
     }
     public class TaxPaidData_Outward
