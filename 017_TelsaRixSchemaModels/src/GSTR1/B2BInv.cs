@@ -26,13 +26,13 @@ namespace TelsaRix.Schema.Models.GSTR1
         public string idt { get; set; }
 
         /// <summary>
-        /// The pattern requires a decimal point with one or two fractional digits, so the value's
-        /// string form must include them. For example, 120.50 matches.
+        /// The pattern allows an optional decimal point with one or two fractional digits, so the
+        /// value's string form may omit them. For example, 120 and 120.50 match.
         /// </summary>
         [Required]
         [Display(Name = "Supplier Invoice Value")]
         [Range(0, 9999999999999.99, ErrorMessage = "Invoice value must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Invoice Value is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Invoice Value is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal val { get; set; }
 
         /// <summary>
