@@ -27,12 +27,12 @@ namespace TelsaRix.Schema.Models.GSTR1
         public string idt { get; set; }
 
         /// <summary>
-        /// Up to 9999999999999.99. The string form must show one or two decimal places.
+        /// Up to 9999999999999.99. The string form may show at most two decimal places.
         /// </summary>
         [Required]
         [Display(Name = "Supplier Invoice Value")]
         [Range(0, 9999999999999.99, ErrorMessage = "Invoice value must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Invoice Value is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Invoice Value is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal val { get; set; }
 
         /// <summary>
