@@ -25,7 +25,7 @@ namespace TelsaRix.Schema.Models.GSTR1
         [Required]
         [Display(Name = "Taxable value of Goods or Service as per invoice")]
         [Range(int.MinValue, 99999999999.99, ErrorMessage = "Taxable value can not exceed 99999999999.99")]
-        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})$", ErrorMessage = "Taxable Value is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})?$", ErrorMessage = "Taxable Value is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal txval { get; set; }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace TelsaRix.Schema.Models.GSTR1
         [Required]
         [Display(Name = "Rate")]
         [Range(0, 999.99, ErrorMessage = "Rate must be between 0 to 999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Rate is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Rate is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal rt { get; set; }
 
         /// <summary>
@@ -69,25 +69,25 @@ namespace TelsaRix.Schema.Models.GSTR1
         [Required]
         [Display(Name = "IGST Amount as per invoice")]
         [Range(int.MinValue, 99999999999.99, ErrorMessage = "IGST Amount value can not exceed 99999999999.99")]
-        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})$", ErrorMessage = "IGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})?$", ErrorMessage = "IGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal iamt { get; set; }
         
         [Required]
         [Display(Name = "CGST Amount as per invoice")]
         [Range(int.MinValue, 99999999999.99, ErrorMessage = "CGST Amount value can not exceed 99999999999.99")]
-        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})$", ErrorMessage = "CGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})?$", ErrorMessage = "CGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal camt { get; set; }
 
         [Required]
         [Display(Name = "SGST Amount as per invoice")]
         [Range(int.MinValue, 99999999999.99, ErrorMessage = "SGST Amount value can not exceed 99999999999.99")]
-        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})$", ErrorMessage = "SGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})?$", ErrorMessage = "SGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal samt { get; set; }
 
         [Required]
         [Display(Name = "cess Amount as per invoice")]
         [Range(int.MinValue, 99999999999.99, ErrorMessage = "Cess Amount value can not exceed 99999999999.99")]
-        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})$", ErrorMessage = "Cess Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})?$", ErrorMessage = "Cess Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal csamt { get; set; }
         public string error_cd { get; set; }
         public string error_msg { get; set; }
