@@ -33,12 +33,12 @@ namespace TelsaRix.Schema.Models.GSTR1
         public string nt_dt { get; set; }// Credit/Debit/Refund Date
 
         /// <summary>
-        /// Note value from 0 to 9999999999999.99, written with one or two decimal places.
+        /// Note value from 0 to 9999999999999.99, written with at most two decimal places.
         /// </summary>
         [Required]
         [Display(Name = "Total Note Value")]
         [Range(0, 9999999999999.99, ErrorMessage = "Total Note Value must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Total Note Value is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Total Note Value is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal val { get; set; }//Total Note Value
 
         /// <summary>

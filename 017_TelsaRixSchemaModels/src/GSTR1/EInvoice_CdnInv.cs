@@ -32,12 +32,12 @@ namespace TelsaRix.Schema.Models.GSTR1
 
         /// <summary>
         /// The amount is checked against the regex in its string form, so a value such as 1250.50
-        /// must render with one or two decimal places to pass.
+        /// must render with no more than two decimal places to pass.
         /// </summary>
         [Required]
         [Display(Name = "Total Note Value")]
         [Range(0, 9999999999999.99, ErrorMessage = "Total Note Value must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Total Note Value is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Total Note Value is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal val { get; set; } = 0;
 
         /// <summary>
