@@ -87,14 +87,14 @@ namespace TelsaRix.Schema.Models.GSTR1
     public class CDNURItmDet
     {
         /// <summary>
-        /// The pattern is matched against the value's string form and requires a decimal point with
-        /// one or two digits after it. Because decimal keeps its scale, 18.00m ("18.00") passes and
-        /// 18m ("18") does not. Required never fails on a decimal.
+        /// The pattern is matched against the value's string form and allows an optional decimal
+        /// point with one or two digits after it. So 18.00m ("18.00") and 18m ("18") both pass.
+        /// Required never fails on a decimal.
         /// </summary>
         [Required]
         [Display(Name = "Rate")]
         [Range(0, 999.99, ErrorMessage = "Rate must be between 0 to 999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Rate is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Rate is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal rt { get; set; }
         /// <summary>
         /// The upper bound is 99999999999.99 (eleven integer digits), which is lower than the
@@ -103,18 +103,18 @@ namespace TelsaRix.Schema.Models.GSTR1
         [Required]
         [Display(Name = "Taxable value of Goods or Service as per invoice")]
         [Range(0, (99999999999.99), ErrorMessage = "Taxable value must be between 0 to 99999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Taxable Value is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Taxable Value is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal txval { get; set; }
 
         [Required]
         [Display(Name = "IGST Amount as per invoice")]
         [Range(0, (99999999999.99), ErrorMessage = "IGST Amount must be between 0 to 99999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "IGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "IGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal iamt { get; set; }
         [Required]
         [Display(Name = "cess Amount as per invoice")]
         [Range(0, (99999999999.99), ErrorMessage = "Cess Amount must be between 0 to 99999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Cess Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Cess Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal csamt { get; set; }
     }
 
@@ -172,7 +172,7 @@ namespace TelsaRix.Schema.Models.GSTR1
         [Required]
         [Display(Name = "Total Note Value")]
         [Range(0, (9999999999999.99), ErrorMessage = "Total Note Value must be between 0 to 9999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Total Note Value is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Total Note Value is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal val { get; set; }
 
         /// <summary>
