@@ -33,19 +33,19 @@ namespace TelsaRix.Schema.Models.GSTR1
         }
 
         /// <summary>
-        /// The pattern requires a decimal point with one or two digits, so a whole number written
-        /// without a fraction, such as "100", does not match.
+        /// The pattern allows an optional decimal point with one or two digits, so a whole number
+        /// written without a fraction, such as "100", also matches.
         /// </summary>
         [Required]
         [Display(Name = "Total Turnover of the year")]
         [Range(0, 999999999999.99, ErrorMessage = "Turnover must be between 0 to 999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Turnover is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Turnover is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal gt { get; set; }
 
         [Required]
         [Display(Name = "Total Turnover from 1st April of the current year till the month period")]
         [Range(0, 999999999999.99, ErrorMessage = "Turnover must be between 0 to 999999999999.99")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Turnover is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Turnover is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal cur_gt { get; set; }
 
         [Required]
