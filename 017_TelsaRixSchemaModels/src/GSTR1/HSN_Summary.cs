@@ -48,7 +48,7 @@ namespace TelsaRix.Schema.Models.GSTR1
         [Required]
         [Display(Name = "Quantity of goods sold")]
         [Range(-2147483648, 99999999999.99, ErrorMessage = "Quantity of goods must be between 0 to 99999999999.99")]
-        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})$", ErrorMessage = "Quantity of goods is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})?$", ErrorMessage = "Quantity of goods is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal qty { get; set; }
         /// <summary>
         /// Rate has no Required attribute, so an unset rate stays 0 and still satisfies the 0 to
@@ -56,7 +56,7 @@ namespace TelsaRix.Schema.Models.GSTR1
         /// </summary>
         [Display(Name = "Rate")]
         [Range(0.00, 999.99, ErrorMessage = "Rate must be between 0 to 999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Rate is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Rate is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal rt { get; set; }
 
         /// <summary>
@@ -65,36 +65,36 @@ namespace TelsaRix.Schema.Models.GSTR1
         /// </summary>
         [Display(Name = "Supplier Invoice Value")]
         [Range(-2147483648, 9999999999999.99, ErrorMessage = "Invoice Value must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})$", ErrorMessage = "Invoice Value is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})?$", ErrorMessage = "Invoice Value is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal val { get; set; }
 
         [Required]
         [Display(Name = "Taxable value of Goods or Service as per invoice")]
         [Range(-2147483648, 99999999999.99, ErrorMessage = "Taxable value can not exceed 99999999999.99")]
-        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})$", ErrorMessage = "Taxable Value is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})?$", ErrorMessage = "Taxable Value is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal txval { get; set; }
 
         [Required]
         [Display(Name = "IGST Amount as per invoice")]
         [Range(-2147483648, 99999999999.99, ErrorMessage = "IGST Amount value can not exceed 99999999999.99")]
-        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})$", ErrorMessage = "IGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})?$", ErrorMessage = "IGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal iamt { get; set; }
 
         [Required]
         [Display(Name = "CGST Amount as per invoice")]
         [Range(-2147483648, 99999999999.99, ErrorMessage = "CGST Amount value can not exceed 99999999999.99")]
-        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})$", ErrorMessage = "CGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})?$", ErrorMessage = "CGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal camt { get; set; }
         [Required]
         [Display(Name = "SGST Amount as per invoice")]
         [Range(-2147483648, 99999999999.99, ErrorMessage = "SGST Amount value can not exceed 99999999999.99")]
-        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})$", ErrorMessage = "SGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})?$", ErrorMessage = "SGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal samt { get; set; }
 
         [Required]
         [Display(Name = "cess Amount as per invoice")]
         [Range(-2147483648, 99999999999.99, ErrorMessage = "Cess Amount value can not exceed 99999999999.99")]
-        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})$", ErrorMessage = "Cess Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})?$", ErrorMessage = "Cess Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal csamt { get; set; }
     }
     /// <summary>
