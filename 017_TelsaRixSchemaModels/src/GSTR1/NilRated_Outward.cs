@@ -14,19 +14,19 @@ namespace TelsaRix.Schema.Models.GSTR1
         [Required]
         [Display(Name = "Total Nil rated outward supplies")]
         [Range(-2147483648, 99999999999.99, ErrorMessage = "Total Nil rated outward supplies value can not exceed 99999999999.99")]
-        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})$", ErrorMessage = "Total Nil rated outward supplies is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})?$", ErrorMessage = "Total Nil rated outward supplies is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal nil_amt { get; set; }
 
         [Required]
         [Display(Name = "Total Exempted outward supplies")]
         [Range(-2147483648, 99999999999.99, ErrorMessage = "Total Exempted outward supplies value can not exceed 99999999999.99")]
-        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})$", ErrorMessage = "Total Exempted outward supplies is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})?$", ErrorMessage = "Total Exempted outward supplies is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal expt_amt { get; set; }
 
         [Required]
         [Display(Name = "Total Non GST outward supplies")]
         [Range(-2147483648, 99999999999.99, ErrorMessage = "Total Non GST outward supplies value can not exceed 99999999999.99")]
-        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})$", ErrorMessage = "Total Non GST outward supplies is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})?$", ErrorMessage = "Total Non GST outward supplies is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal ngsup_amt { get; set; }
 
         /// <summary>
