@@ -53,34 +53,34 @@ namespace TelsaRix.Schema.Models.GSTR3B
     }
 
     /// <summary>
-    /// Taxable outward supplies with every tax head. Each amount must be written with one or two
-    /// decimals, e.g. 0.00 rather than 0, within 0 to 9999999999999.99.
+    /// Taxable outward supplies with every tax head. Each amount has at most two decimals, e.g. 0,
+    /// 0.5 or 0.00, within 0 to 9999999999999.99.
     /// </summary>
     public class osup_det
     {
         [Required]
         [Display(Name = "Taxable value")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Taxable Value is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Taxable Value is not valid.Valid decimal number with maximum 2 decimal places.")]
         [Range(0, 9999999999999.99, ErrorMessage = "Taxable value must be between 0 to 9999999999999.99")]
         public decimal txval { get; set; }
         [Required]
         [Display(Name = "Integrated Tax amount available in the current month")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Integrated Tax amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Integrated Tax amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         [Range(0, 9999999999999.99, ErrorMessage = "Integrated Tax amount must be between 0 to 9999999999999.99")]
         public decimal iamt { get; set; }
         [Required]
         [Display(Name = "Central Tax amount available in the current month")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Central Tax amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Central Tax amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         [Range(0, 9999999999999.99, ErrorMessage = "Central Tax amount must be between 0 to 9999999999999.99")]
         public decimal camt { get; set; }
         [Required]
         [Display(Name = "State Tax amount available in the current month")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "State Tax amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "State Tax amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         [Range(0, 9999999999999.99, ErrorMessage = "State Tax amount must be between 0 to 9999999999999.99")]
         public decimal samt { get; set; }
         [Required]
         [Display(Name = "Cess Taxamount available in the current month")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Cess Tax amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Cess Tax amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         [Range(0, 9999999999999.99, ErrorMessage = "Cess Tax amount must be between 0 to 9999999999999.99")]
         public decimal csamt { get; set; }
     }
@@ -92,17 +92,17 @@ namespace TelsaRix.Schema.Models.GSTR3B
     {
         [Required]
         [Display(Name = "Taxable value")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Taxable Value is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Taxable Value is not valid.Valid decimal number with maximum 2 decimal places.")]
         [Range(0, 9999999999999.99, ErrorMessage = "Taxable value must be between 0 to 9999999999999.99")]
         public decimal txval { get; set; }
         [Required]
         [Display(Name = "Integrated Tax amount available in the current month")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Integrated Tax amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Integrated Tax amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         [Range(0, 9999999999999.99, ErrorMessage = "Integrated Tax amount must be between 0 to 9999999999999.99")]
         public decimal iamt { get; set; }
         [Required]
         [Display(Name = "Cess Taxamount available in the current month")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Cess Tax amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Cess Tax amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         [Range(0, 9999999999999.99, ErrorMessage = "Cess Tax amount must be between 0 to 9999999999999.99")]
         public decimal csamt { get; set; }
     }
@@ -113,7 +113,7 @@ namespace TelsaRix.Schema.Models.GSTR3B
     {
         [Required]
         [Display(Name = "Taxable value")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Taxable Value is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Taxable Value is not valid.Valid decimal number with maximum 2 decimal places.")]
         [Range(0, 9999999999999.99, ErrorMessage = "Taxable value must be between 0 to 9999999999999.99")]
         public decimal txval { get; set; }
     }
@@ -124,27 +124,27 @@ namespace TelsaRix.Schema.Models.GSTR3B
     {
         [Required]
         [Display(Name = "Taxable value")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Taxable Value is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Taxable Value is not valid.Valid decimal number with maximum 2 decimal places.")]
         [Range(0, 9999999999999.99, ErrorMessage = "Taxable value must be between 0 to 9999999999999.99")]
         public decimal txval { get; set; }
         [Required]
         [Display(Name = "Integrated Tax amount available in the current month")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Integrated Tax amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Integrated Tax amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         [Range(0, 9999999999999.99, ErrorMessage = "Integrated Tax amount must be between 0 to 9999999999999.99")]
         public decimal iamt { get; set; }
         [Required]
         [Display(Name = "Central Tax amount available in the current month")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Central Tax amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Central Tax amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         [Range(0, 9999999999999.99, ErrorMessage = "Central Tax amount must be between 0 to 9999999999999.99")]
         public decimal camt { get; set; }
         [Required]
         [Display(Name = "State Tax amount available in the current month")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "State Tax amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "State Tax amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         [Range(0, 9999999999999.99, ErrorMessage = "State Tax amount must be between 0 to 9999999999999.99")]
         public decimal samt { get; set; }
         [Required]
         [Display(Name = "Cess Taxamount available in the current month")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Cess Tax amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Cess Tax amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         [Range(0, 9999999999999.99, ErrorMessage = "Cess Tax amount must be between 0 to 9999999999999.99")]
         public decimal csamt { get; set; }
     }
@@ -155,7 +155,7 @@ namespace TelsaRix.Schema.Models.GSTR3B
     {
         [Required]
         [Display(Name = "Taxable value")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Taxable Value is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Taxable Value is not valid.Valid decimal number with maximum 2 decimal places.")]
         [Range(0, 9999999999999.99, ErrorMessage = "Taxable value must be between 0 to 9999999999999.99")]
         public decimal txval { get; set; }
     }
@@ -178,7 +178,7 @@ namespace TelsaRix.Schema.Models.GSTR3B
     {
         [Required]
         [Display(Name = "Integrated Amount")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Integrated Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Integrated Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         [Range(0, 9999999999999.99, ErrorMessage = "Integrated Amount must be between 0 to 9999999999999.99")]
         public decimal iamt { get; set; }
         /// <summary>
@@ -192,7 +192,7 @@ namespace TelsaRix.Schema.Models.GSTR3B
         public string pos { get; set; }
         [Required]
         [Display(Name = "Taxable value")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Taxable Value is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Taxable Value is not valid.Valid decimal number with maximum 2 decimal places.")]
         [Range(0, 9999999999999.99, ErrorMessage = "Taxable value must be between 0 to 9999999999999.99")]
         public decimal txval { get; set; }
     }

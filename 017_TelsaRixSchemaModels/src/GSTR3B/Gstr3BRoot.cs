@@ -18,7 +18,7 @@ namespace TelsaRix.Schema.Models.GSTR3B
         [Required]
         [Display(Name = "Integrated Amount")]
         [Range(0, 9999999999999.99, ErrorMessage = "Integrated Amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Integrated Amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Integrated Amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal iamt { get; set; }
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace TelsaRix.Schema.Models.GSTR3B
         [Required]
         [Display(Name = "Taxable value")]
         [Range(0, 9999999999999.99, ErrorMessage = "Taxable value must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Taxable Value is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Taxable Value is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal txval { get; set; }
     }
 
@@ -48,7 +48,7 @@ namespace TelsaRix.Schema.Models.GSTR3B
         [Required]
         [Display(Name = "Integrated Amount")]
         [Range(0, 9999999999999.99, ErrorMessage = "Integrated Amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Integrated Amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Integrated Amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal iamt { get; set; }
 
         [Required]
@@ -61,7 +61,7 @@ namespace TelsaRix.Schema.Models.GSTR3B
         [Required]
         [Display(Name = "Taxable value")]
         [Range(0, 9999999999999.99, ErrorMessage = "Taxable value must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Taxable Value is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Taxable Value is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal txval { get; set; }
 
     }
@@ -93,25 +93,25 @@ namespace TelsaRix.Schema.Models.GSTR3B
         [Required]
         [Display(Name = "Integrated Tax amount available in the current month")]
         [Range(0, 9999999999999.99, ErrorMessage = "Integrated Tax amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Integrated Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Integrated Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal iamt { get; set; }
 
         [Required]
         [Display(Name = "Central Tax amount available in the current month")]
         [Range(0, 9999999999999.99, ErrorMessage = "Central Tax amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Central Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Central Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal camt { get; set; }
 
         [Required]
         [Display(Name = "State Tax amount available in the current month")]
         [Range(0, 9999999999999.99, ErrorMessage = "State Tax amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "State Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "State Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal samt { get; set; }
 
         [Required]
         [Display(Name = "Cess Taxamount available in the current month")]
         [Range(0, 9999999999999.99, ErrorMessage = "Cess Tax amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Cess Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Cess Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal csamt { get; set; }
 
         /// <summary>
@@ -133,25 +133,25 @@ namespace TelsaRix.Schema.Models.GSTR3B
         [Required]
         [Display(Name = "Amount of CTC reversal of IGST")]
         [Range(0, 9999999999999.99, ErrorMessage = "Amount of CTC reversal of IGST must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Amount of CTC reversal of IGST is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Amount of CTC reversal of IGST is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal iamt { get; set; }
 
         [Required]
         [Display(Name = "Amount of CTC reversal of CGST")]
         [Range(0, 9999999999999.99, ErrorMessage = "Amount of CTC reversal of CGST must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Amount of CTC reversal of CGST is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Amount of CTC reversal of CGST is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal camt { get; set; }
 
         [Required]
         [Display(Name = "Amount of CTC reversal of SGST")]
         [Range(0, 9999999999999.99, ErrorMessage = "Amount of CTC reversal of SGST must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Amount of CTC reversal of SGST is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Amount of CTC reversal of SGST is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal samt { get; set; }
 
         [Required]
         [Display(Name = "Amount of CTC reversal of Cess")]
         [Range(0, 9999999999999.99, ErrorMessage = "Amount of CTC reversal of Cess must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Amount of CTC reversal of Cess is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Amount of CTC reversal of Cess is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal csamt { get; set; }
 
         /// <summary>
@@ -172,25 +172,25 @@ namespace TelsaRix.Schema.Models.GSTR3B
         [Required]
         [Display(Name = "Amount of CTC reversal of IGST")]
         [Range(0, 9999999999999.99, ErrorMessage = "Amount of CTC reversal of IGST must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Amount of CTC reversal of IGST is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Amount of CTC reversal of IGST is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal iamt { get; set; }
 
         [Required]
         [Display(Name = "Amount of CTC reversal of CGST")]
         [Range(0, 9999999999999.99, ErrorMessage = "Amount of CTC reversal of CGST must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Amount of CTC reversal of CGST is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Amount of CTC reversal of CGST is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal camt { get; set; }
 
         [Required]
         [Display(Name = "Amount of CTC reversal of SGST")]
         [Range(0, 9999999999999.99, ErrorMessage = "Amount of CTC reversal of SGST must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Amount of CTC reversal of SGST is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Amount of CTC reversal of SGST is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal samt { get; set; }
 
         [Required]
         [Display(Name = "Amount of CTC reversal of Cess")]
         [Range(0, 9999999999999.99, ErrorMessage = "Amount of CTC reversal of Cess must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Amount of CTC reversal of Cess is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Amount of CTC reversal of Cess is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal csamt { get; set; }
     }
 
@@ -202,25 +202,25 @@ namespace TelsaRix.Schema.Models.GSTR3B
         [Required]
         [Display(Name = "Amount of CTC reversal of IGST")]
         [Range(0, 9999999999999.99, ErrorMessage = "Amount of CTC reversal of IGST must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Amount of CTC reversal of IGST is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Amount of CTC reversal of IGST is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal iamt { get; set; }
 
         [Required]
         [Display(Name = "Amount of CTC reversal of CGST")]
         [Range(0, 9999999999999.99, ErrorMessage = "Amount of CTC reversal of CGST must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Amount of CTC reversal of CGST is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Amount of CTC reversal of CGST is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal camt { get; set; }
 
         [Required]
         [Display(Name = "Amount of CTC reversal of SGST")]
         [Range(0, 9999999999999.99, ErrorMessage = "Amount of CTC reversal of SGST must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Amount of CTC reversal of SGST is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Amount of CTC reversal of SGST is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal samt { get; set; }
 
         [Required]
         [Display(Name = "Amount of CTC reversal of Cess")]
         [Range(0, 9999999999999.99, ErrorMessage = "Amount of CTC reversal of Cess must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Amount of CTC reversal of Cess is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Amount of CTC reversal of Cess is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal csamt { get; set; }
 
         [Required]
@@ -246,13 +246,13 @@ namespace TelsaRix.Schema.Models.GSTR3B
         [Required]
         [Display(Name = "Inter State supplies")]
         [Range(0, 9999999999999.99, ErrorMessage = "Inter State supplies amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Inter State supplies amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Inter State supplies amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal inter { get; set; }
 
         [Required]
         [Display(Name = "Intra State supplies")]
         [Range(0, 9999999999999.99, ErrorMessage = "Intra State supplies amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Intra State supplies amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Intra State supplies amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal intra { get; set; }
 
         /// <summary>
@@ -283,31 +283,31 @@ namespace TelsaRix.Schema.Models.GSTR3B
         [Required]
         [Display(Name = "Taxable value")]
         [Range(0, 9999999999999.99, ErrorMessage = "Taxable value must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Taxable Value is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Taxable Value is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal txval { get; set; }
 
         [Required]
         [Display(Name = "Integrated Tax amount available in the current month")]
         [Range(0, 9999999999999.99, ErrorMessage = "Integrated Tax amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Integrated Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Integrated Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal iamt { get; set; }
 
         [Required]
         [Display(Name = "Central Tax amount available in the current month")]
         [Range(0, 9999999999999.99, ErrorMessage = "Central Tax amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Central Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Central Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal camt { get; set; }
 
         [Required]
         [Display(Name = "State Tax amount available in the current month")]
         [Range(0, 9999999999999.99, ErrorMessage = "State Tax amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "State Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "State Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal samt { get; set; }
 
         [Required]
         [Display(Name = "Cess Taxamount available in the current month")]
         [Range(0, 9999999999999.99, ErrorMessage = "Cess Tax amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Cess Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Cess Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal csamt { get; set; }
     }
 
@@ -319,7 +319,7 @@ namespace TelsaRix.Schema.Models.GSTR3B
         [Required]
         [Display(Name = "Taxable value")]
         [Range(0, 9999999999999.99, ErrorMessage = "Taxable value must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Taxable Value is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Taxable Value is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal txval { get; set; }
     }
 
@@ -341,25 +341,25 @@ namespace TelsaRix.Schema.Models.GSTR3B
         [Required]
         [Display(Name = "Integrated Tax amount available in the current month")]
         [Range(0, 9999999999999.99, ErrorMessage = "Integrated Tax amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Integrated Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Integrated Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal iamt { get; set; }
 
         [Required]
         [Display(Name = "Central Tax amount available in the current month")]
         [Range(0, 9999999999999.99, ErrorMessage = "Central Tax amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Central Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Central Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal camt { get; set; }
 
         [Required]
         [Display(Name = "State Tax amount available in the current month")]
         [Range(0, 9999999999999.99, ErrorMessage = "State Tax amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "State Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "State Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal samt { get; set; }
 
         [Required]
         [Display(Name = "Cess Taxamount available in the current month")]
         [Range(0, 9999999999999.99, ErrorMessage = "Cess Tax amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Cess Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Cess Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal csamt { get; set; }
     }
 
@@ -368,25 +368,25 @@ namespace TelsaRix.Schema.Models.GSTR3B
         [Required]
         [Display(Name = "Integrated Tax amount available in the current month")]
         [Range(0, 9999999999999.99, ErrorMessage = "Integrated Tax amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Integrated Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Integrated Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal iamt { get; set; }
 
         [Required]
         [Display(Name = "Central Tax amount available in the current month")]
         [Range(0, 9999999999999.99, ErrorMessage = "Central Tax amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Central Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Central Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal camt { get; set; }
 
         [Required]
         [Display(Name = "State Tax amount available in the current month")]
         [Range(0, 9999999999999.99, ErrorMessage = "State Tax amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "State Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "State Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal samt { get; set; }
 
         [Required]
         [Display(Name = "Cess Taxamount available in the current month")]
         [Range(0, 9999999999999.99, ErrorMessage = "Cess Tax amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Cess Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Cess Tax amount is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal csamt { get; set; }
     }
 
