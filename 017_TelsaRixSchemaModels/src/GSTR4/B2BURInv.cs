@@ -3,43 +3,42 @@ using System.ComponentModel.DataAnnotations;
 namespace TelsaRix.Schema.Models.GSTR4
 {
     /// <summary>
-    /// Tax figures for one item of a purchase from an unregistered supplier. All amounts must be
-    /// written with one or two decimals, between 0 and 9999999999999.99.
+    /// Tax figures for one item of a purchase from an unregistered supplier. All amounts have at
+    /// most two decimals, between 0 and 9999999999999.99.
     /// </summary>
     public class B2BURItmDet
     {
         /// <summary>
-        /// As with the other amounts, a whole rate like 12 fails the pattern unless it is written
-        /// as 12.00.
+        /// As with the other amounts, a whole rate like 12 passes the pattern as does 12.00.
         /// </summary>
         [Required]
         [Display(Name = "Rate")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Rate is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Rate is not valid.Valid decimal number with maximum 2 decimal places.")]
         [Range(0.0, 999.99, ErrorMessage = "Rate must be between 0 to 999.99")]
         public decimal rt { get; set; }
         [Required]
         [Display(Name = "Taxable value of Goods or Service as per invoice")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Taxable Value is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Taxable Value is not valid.Valid decimal number with maximum 2 decimal places.")]
         [Range(0, 9999999999999.99, ErrorMessage = "Taxable value must be between 0 to 9999999999999.99")]
         public decimal txval { get; set; }
         [Required]
         [Display(Name = "IGST Amount as per invoice")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "IGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "IGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         [Range(0, 9999999999999.99, ErrorMessage = "IGST Amount must be between 0 to 9999999999999.99")]
         public decimal iamt { get; set; }
         [Required]
         [Display(Name = "CGST Amount as per invoice")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "CGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "CGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         [Range(0, 9999999999999.99, ErrorMessage = "CGST Amount must be between 0 to 9999999999999.99")]
         public decimal camt { get; set; }
         [Required]
         [Display(Name = "SGST Amount as per invoice")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "SGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "SGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         [Range(0, 9999999999999.99, ErrorMessage = "SGST Amount must be between 0 to 9999999999999.99")]
         public decimal samt { get; set; }
         [Required]
         [Display(Name = "cess Amount as per invoice")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Cess Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Cess Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         [Range(0, 9999999999999.99, ErrorMessage = "Cess Amount must be between 0 to 9999999999999.99")]
         public decimal csamt { get; set; }
     }
@@ -113,7 +112,7 @@ namespace TelsaRix.Schema.Models.GSTR4
         /// </summary>
         [Required]
         [Display(Name = "Supplier Invoice Value")]
-        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})$", ErrorMessage = "Invoice Value is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression("^[0-9]+(\\.[0-9]{1,2})?$", ErrorMessage = "Invoice Value is not valid.Valid decimal number with maximum 2 decimal places.")]
         [Range(0, 9999999999999.99, ErrorMessage = "Invoice value must be between 0 to 9999999999999.99")]
         public decimal val { get; set; }
         /// <summary>

@@ -27,22 +27,22 @@ namespace TelsaRix.Schema.Models.GSTR4
 
     /// <summary>
     /// Tax figures for one note line. Every amount must lie between 0 and 9999999999999.99 and show
-    /// one or two decimal places in its string form.
+    /// at most two decimal places in its string form.
     /// </summary>
     public class CDNItmDet
     {
         /// <summary>
-        /// The rate range is 0 to 999.99. 18.00 passes, but 18 with zero scale fails the pattern.
+        /// The rate range is 0 to 999.99. 18.00 passes, and so does 18 with zero scale.
         /// </summary>
         [Required]
         [Display(Name = "Rate")]
         [Range(0, 999.99, ErrorMessage = "Rate must be between 0 to 999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Rate is not valid." + "Valid decimal number with maximum 2 decimal places")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Rate is not valid." + "Valid decimal number with maximum 2 decimal places")]
         public decimal rt { get;set;}
         [Required]
         [Display(Name = "Taxable value of Goods or Service as per invoice")]
         [Range(0, 9999999999999.99, ErrorMessage = "Taxable value must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Taxable Value is not valid." + "Valid decimal number with maximum 2 decimal places")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Taxable Value is not valid." + "Valid decimal number with maximum 2 decimal places")]
         public decimal txval { get; set; }
         /// <summary>
         /// IGST, CGST and SGST are each required independently. Nothing here checks that they add
@@ -51,17 +51,17 @@ namespace TelsaRix.Schema.Models.GSTR4
         [Required]
         [Display(Name = "IGST Amount as per invoice")]
         [Range(0, 9999999999999.99, ErrorMessage = "IGST Amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "IGST Amount is not valid." + "Valid decimal number with maximum 2 decimal places")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "IGST Amount is not valid." + "Valid decimal number with maximum 2 decimal places")]
         public decimal iamt { get; set; }
         [Required]
         [Display(Name = "CGST Amount as per invoice")]
         [Range(0, 9999999999999.99, ErrorMessage = "CGST Amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "CGST Amount is not valid." + "Valid decimal number with maximum 2 decimal places")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "CGST Amount is not valid." + "Valid decimal number with maximum 2 decimal places")]
         public decimal camt { get; set; }
         [Required]
         [Display(Name = "SGST Amount as per invoice")]
         [Range(0, 9999999999999.99, ErrorMessage = "SGST Amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "SGST Amount is not valid." + "Valid decimal number with maximum 2 decimal places")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "SGST Amount is not valid." + "Valid decimal number with maximum 2 decimal places")]
         public decimal samt { get; set; }
         /// <summary>
         /// The cess amount is required as well. Supply a zero value with scale, such as 0.00, when
@@ -70,7 +70,7 @@ namespace TelsaRix.Schema.Models.GSTR4
         [Required]
         [Display(Name = "Cess Amount as per invoice")]
         [Range(0, 9999999999999.99, ErrorMessage = "Cess Amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Cess Amount is not valid." + "Valid decimal number with maximum 2 decimal places")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Cess Amount is not valid." + "Valid decimal number with maximum 2 decimal places")]
         public decimal csamt { get; set; }
     }
 }

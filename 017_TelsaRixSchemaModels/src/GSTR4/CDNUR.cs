@@ -29,13 +29,13 @@ namespace TelsaRix.Schema.Models.GSTR4
           , ErrorMessage = "Invoice Date is not valid")]
         public string idt { get; set; }
         /// <summary>
-        /// The string form needs one or two decimal places, so a value parsed as 250 fails while
-        /// 250.00 passes.
+        /// The string form may have one or two decimal places, so a value parsed as 250 passes as
+        /// does 250.00.
         /// </summary>
         [Required]
         [Display(Name = "Supplier Invoice Value")]
         [Range(0, 9999999999999.99, ErrorMessage = "Invoice value must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Invoice Value is not valid." + "Valid decimal number with maximum 2 decimal places")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Invoice Value is not valid." + "Valid decimal number with maximum 2 decimal places")]
         public decimal val { get; set; }
         [Required]
         [Display(Name = "Credit/Debit Note Number")]

@@ -36,14 +36,14 @@ namespace TelsaRix.Schema.Models.GSTR4
       
         public string idt { get; set; }        
         /// <summary>
-        /// The pattern runs against the decimal's string form, so a whole amount must still carry a
-        /// fraction. For example, 1500.00 passes but 1500 with no scale fails. Negative values fail
-        /// both the range and the pattern.
+        /// The pattern runs against the decimal's string form, whose fraction is optional. For
+        /// example, 1500.00 and 1500 with no scale both pass. Negative values fail both the range
+        /// and the pattern.
         /// </summary>
         [Required]
         [Display(Name = "Supplier Invoice Value")]
         [Range(0, 9999999999999.99, ErrorMessage = "Invoice value must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Invoice Value is not valid." + "Valid decimal number with maximum 2 decimal places")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Invoice Value is not valid." + "Valid decimal number with maximum 2 decimal places")]
         public decimal val { get; set; }
       
         /// <summary>

@@ -29,12 +29,12 @@ namespace TelsaRix.Schema.Models.GSTR4
     public class ImpSItm
     {
         /// <summary>
-        /// Ranges from 0 to 999.99 and must show one or two decimals. 12.50 passes and 12 fails.
+        /// Ranges from 0 to 999.99 and shows at most two decimals. 12.50 and 12 pass.
         /// </summary>
         [Required]
         [Display(Name = "Rate")]
         [Range(0, 999.99, ErrorMessage = "Rate must be between 0 to 999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$"
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$"
          , ErrorMessage = "Rate is not valid." + "Valid decimal number with maximum 2 decimal places.")]
         public decimal rt { get; set; }
         /// <summary>
@@ -43,13 +43,13 @@ namespace TelsaRix.Schema.Models.GSTR4
         [Required]
         [Display(Name = "Taxable value of Goods or Service as per invoice")]
         [Range(0, 9999999999999.99, ErrorMessage = "Taxable value must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Taxable Value is not valid." 
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Taxable Value is not valid." 
             + "Valid decimal number with maximum 2 decimal places.")]
         public decimal txval { get; set; }
         [Required]
         [Display(Name = "IGST Amount as per invoice")]
         [Range(0, 9999999999999.99, ErrorMessage = "IGST Amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "IGST Amount is not valid."
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "IGST Amount is not valid."
             + "Valid decimal number with maximum 2 decimal places.")]
         public decimal iamt { get; set; }
         /// <summary>
@@ -58,7 +58,7 @@ namespace TelsaRix.Schema.Models.GSTR4
         [Required]
         [Display(Name = "Cess Amount as per invoice")]
         [Range(0, 9999999999999.99, ErrorMessage = "Cess Amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Cess Amount is not valid."
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Cess Amount is not valid."
             + "Valid decimal number with maximum 2 decimal places.")]
         public decimal csamt { get; set; }
     }

@@ -29,12 +29,12 @@ namespace TelsaRix.Schema.Models.GSTR4
           , ErrorMessage = "Invoice Date is not valid.")]
         public string idt { get; set; }
         /// <summary>
-        /// Must show one or two decimal places, so 1000.00 passes and 1000 fails.
+        /// Shows at most two decimal places, so 1000.00 and 1000 pass.
         /// </summary>
         [Required]
         [Display(Name = "Supplier Invoice Value")]
         [Range(0, 9999999999999.99, ErrorMessage = "Invoice value must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Invoice Value is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Invoice Value is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal val { get; set; }
         /// <summary>
         /// Exactly two digits: 01 to 38, 97 or 99. For example, "07" passes while "7" and "40"
