@@ -11,14 +11,14 @@ namespace TelsaRix.Schema.Models.GSTR9
     public class Taxes
     {
         /// <summary>
-        /// The regular expression is matched against the decimal's text form, which needs one or
+        /// The regular expression is matched against the decimal's text form, which may have one or
         /// two digits after the point. 1200.5 and 1200.50 pass; 1200.505 fails both the pattern and
         /// the range. A sign or exponent never matches.
         /// </summary>
         [Required]
         [Display(Name = "Integrated tax")]
         [Range(0, 9999999999999.99, ErrorMessage = "Integrated tax must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Integrated tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Integrated tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal iamt { get; set; }
         /// <summary>
         /// Required on a non-nullable decimal is met by 0 as well. When the JSON leaves this field
@@ -27,17 +27,17 @@ namespace TelsaRix.Schema.Models.GSTR9
         [Required]
         [Display(Name = "Central tax")]
         [Range(0, 9999999999999.99, ErrorMessage = "Central tax must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Central tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Central tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal camt { get; set; }
         [Required]
         [Display(Name = "State tax/UT Tax")]
         [Range(0, 9999999999999.99, ErrorMessage = "State tax/UT Tax must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "State tax/UT Tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "State tax/UT Tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal samt { get; set; }
         [Required]
         [Display(Name = "Cess")]
         [Range(0, 9999999999999.99, ErrorMessage = "Cess must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Cess is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Cess is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal csamt { get; set; }
     }
     /// <summary>
@@ -52,22 +52,22 @@ namespace TelsaRix.Schema.Models.GSTR9
         [Required]
         [Display(Name = "Integrated tax")]
         [Range(-9999999999999.99, 9999999999999.99, ErrorMessage = "Integrated tax must be between -9999999999999.99 to 9999999999999.99")]
-        [RegularExpression(@"^\-?[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Integrated tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^\-?[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Integrated tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal iamt { get; set; }
         [Required]
         [Display(Name = "Central tax")]
         [Range(-9999999999999.99, 9999999999999.99, ErrorMessage = "Central tax must be between -9999999999999.99 to 9999999999999.99")]
-        [RegularExpression(@"^\-?[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Central tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^\-?[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Central tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal camt { get; set; }
         [Required]
         [Display(Name = "State tax/UT Tax")]
         [Range(-9999999999999.99, 9999999999999.99, ErrorMessage = "State tax/UT Tax must be between -9999999999999.99 to 9999999999999.99")]
-        [RegularExpression(@"^\-?[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "State tax/UT Tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^\-?[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "State tax/UT Tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal samt { get; set; }
         [Required]
         [Display(Name = "Cess")]
         [Range(-9999999999999.99, 9999999999999.99, ErrorMessage = "Cess must be between -9999999999999.99 to 9999999999999.99")]
-        [RegularExpression(@"^\-?[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Cess is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^\-?[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Cess is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal csamt { get; set; }
     }
     /// <summary>
@@ -78,12 +78,12 @@ namespace TelsaRix.Schema.Models.GSTR9
         [Required]
         [Display(Name = "Integrated tax")]
         [Range(0, 9999999999999.99, ErrorMessage = "Integrated tax must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Integrated tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Integrated tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal iamt { get; set; }
         [Required]
         [Display(Name = "Cess")]
         [Range(0, 9999999999999.99, ErrorMessage = "Cess must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Cess is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Cess is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal csamt { get; set; }
     }
     /// <summary>
@@ -95,7 +95,7 @@ namespace TelsaRix.Schema.Models.GSTR9
         [Required]
         [Display(Name = "Total Taxable value")]
         [Range(0, 9999999999999.99, ErrorMessage = "Total Taxable value must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Total Taxable value is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Total Taxable value is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal txval { get; set; }
     }
     /// <summary>
@@ -114,22 +114,22 @@ namespace TelsaRix.Schema.Models.GSTR9
         [Required]
         [Display(Name = "Integrated tax")]
         [Range(0, 9999999999999.99, ErrorMessage = "Integrated tax must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Integrated tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Integrated tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal iamt { get; set; }
         [Required]
         [Display(Name = "Central tax")]
         [Range(0, 9999999999999.99, ErrorMessage = "Central tax must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Central tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Central tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal camt { get; set; }
         [Required]
         [Display(Name = "State tax/UT Tax")]
         [Range(0, 9999999999999.99, ErrorMessage = "State tax/UT Tax must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "State tax/UT Tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "State tax/UT Tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal samt { get; set; }
         [Required]
         [Display(Name = "Cess")]
         [Range(0, 9999999999999.99, ErrorMessage = "Cess must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Cess is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Cess is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal csamt { get; set; }
     }
     /// <summary>
@@ -148,12 +148,12 @@ namespace TelsaRix.Schema.Models.GSTR9
         [Required]
         [Display(Name = "Integrated tax")]
         [Range(0, 9999999999999.99, ErrorMessage = "Integrated tax must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Integrated tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Integrated tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal iamt { get; set; }
         [Required]
         [Display(Name = "Cess")]
         [Range(0, 9999999999999.99, ErrorMessage = "Cess must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Cess is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Cess is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal csamt { get; set; }
     }
     /// <summary>
@@ -164,12 +164,12 @@ namespace TelsaRix.Schema.Models.GSTR9
         [Required]
         [Display(Name = "Central tax")]
         [Range(0, 9999999999999.99, ErrorMessage = "Central tax must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Central tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Central tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal camt { get; set; }
         [Required]
         [Display(Name = "State tax/UT Tax")]
         [Range(0, 9999999999999.99, ErrorMessage = "State tax/UT Tax must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "State tax/UT Tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "State tax/UT Tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal samt { get; set; }
     }
     /// <summary>
@@ -187,22 +187,22 @@ namespace TelsaRix.Schema.Models.GSTR9
         [Required]
         [Display(Name = "Integrated tax")]
         [Range(0, 9999999999999.99, ErrorMessage = "Integrated tax must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Integrated tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Integrated tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal iamt { get; set; }
         [Required]
         [Display(Name = "Central tax")]
         [Range(0, 9999999999999.99, ErrorMessage = "Central tax must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Central tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Central tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal camt { get; set; }
         [Required]
         [Display(Name = "State tax/UT Tax")]
         [Range(0, 9999999999999.99, ErrorMessage = "State tax/UT Tax must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "State tax/UT Tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "State tax/UT Tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal samt { get; set; }
         [Required]
         [Display(Name = "Cess")]
         [Range(0, 9999999999999.99, ErrorMessage = "Cess must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Cess is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Cess is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal csamt { get; set; }
     }
     /// <summary>
@@ -213,7 +213,7 @@ namespace TelsaRix.Schema.Models.GSTR9
         [Required]
         [Display(Name = "Taxpayable")]
         [Range(0, 9999999999999.99, ErrorMessage = "Taxpayable must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Taxpayable is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Taxpayable is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal txpyble { get; set; }
     }
     /// <summary>
@@ -228,12 +228,12 @@ namespace TelsaRix.Schema.Models.GSTR9
         [Required]
         [Display(Name = "Taxpayable")]
         [Range(-9999999999999.99, 9999999999999.99, ErrorMessage = "Taxpayable must be between -9999999999999.99 to 9999999999999.99")]
-        [RegularExpression(@"^\-?[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Taxpayable is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^\-?[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Taxpayable is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal txpyble { get; set; }
         [Required]
         [Display(Name = "Tax Paid")]
         [Range(-9999999999999.99, 9999999999999.99, ErrorMessage = "Tax Paid must be between -9999999999999.99 to 9999999999999.99")]
-        [RegularExpression(@"^\-?[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Tax Paid is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^\-?[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Tax Paid is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal txpaid { get; set; }
     }
     /// <summary>
@@ -245,7 +245,7 @@ namespace TelsaRix.Schema.Models.GSTR9
         [Required]
         [Display(Name = "Taxpayable")]
         [Range(0, 9999999999999.99, ErrorMessage = "Taxpayable must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Taxpayable is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Taxpayable is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal txpyble { get; set; }
     }
     public class TaxpayablePaidCGSTTaxes
@@ -253,7 +253,7 @@ namespace TelsaRix.Schema.Models.GSTR9
         [Required]
         [Display(Name = "Taxpayable")]
         [Range(0, 9999999999999.99, ErrorMessage = "Taxpayable must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Taxpayable is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Taxpayable is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal txpyble { get; set; }
     }
     public class TaxpayablePaidSGSTTaxes
@@ -261,7 +261,7 @@ namespace TelsaRix.Schema.Models.GSTR9
         [Required]
         [Display(Name = "Taxpayable")]
         [Range(0, 9999999999999.99, ErrorMessage = "Taxpayable must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Taxpayable is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Taxpayable is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal txpyble { get; set; }
     }
     public class TaxpayablePaidCessTaxes
@@ -269,7 +269,7 @@ namespace TelsaRix.Schema.Models.GSTR9
         [Required]
         [Display(Name = "Taxpayable")]
         [Range(0, 9999999999999.99, ErrorMessage = "Taxpayable must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Taxpayable is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Taxpayable is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal txpyble { get; set; }
     }
     /// <summary>
@@ -281,37 +281,37 @@ namespace TelsaRix.Schema.Models.GSTR9
         [Required]
         [Display(Name = "Integrated tax")]
         [Range(0, 9999999999999.99, ErrorMessage = "Integrated tax must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Integrated tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Integrated tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal iamt { get; set; }
         [Required]
         [Display(Name = "Central tax")]
         [Range(0, 9999999999999.99, ErrorMessage = "Central tax must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Central tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Central tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal camt { get; set; }
         [Required]
         [Display(Name = "State tax/UT Tax")]
         [Range(0, 9999999999999.99, ErrorMessage = "State tax/UT Tax must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "State tax/UT Tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "State tax/UT Tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal samt { get; set; }
         [Required]
         [Display(Name = "Cess")]
         [Range(0, 9999999999999.99, ErrorMessage = "Cess must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Cess is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Cess is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal csamt { get; set; }
         [Required]
         [Display(Name = "Interest")]
         [Range(0, 9999999999999.99, ErrorMessage = "Interest must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Interest is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Interest is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal intr { get; set; }
         [Required]
         [Display(Name = "Late Fee/Others")]
         [Range(0, 9999999999999.99, ErrorMessage = "Late Fee/Others must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Late Fee/Others is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Late Fee/Others is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal fee { get; set; }
         [Required]
         [Display(Name = "Penalty")]
         [Range(0, 9999999999999.99, ErrorMessage = "Penalty must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Penalty is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Penalty is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal pen { get; set; }
     }
     /// <summary>
@@ -361,7 +361,7 @@ namespace TelsaRix.Schema.Models.GSTR9
         /// </summary>
         [Display(Name = "Quantity")]
         [Range(0, 99999999999.99, ErrorMessage = "Quantity must be between 0 to 99999999999.99")]
-        [RegularExpression(@"^([0-9]|\-)+(\.[0-9]{1,2})$", ErrorMessage = "Quantity is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Quantity is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal? qty { get; set; }
         /// <summary>
         /// This has the same 0 to 9999999999999.99 range as the tax heads.
@@ -369,7 +369,7 @@ namespace TelsaRix.Schema.Models.GSTR9
         [Required]
         [Display(Name = "Total Taxable value")]
         [Range(0, 9999999999999.99, ErrorMessage = "Total Taxable value must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Total Taxable value is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Total Taxable value is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal txval { get; set; }
         /// <summary>
         /// The rate has a much smaller range than the amounts: 0 to 999.99. 18 passes in the range,
@@ -378,27 +378,27 @@ namespace TelsaRix.Schema.Models.GSTR9
         [Required]
         [Display(Name = "Rate")]
         [Range(0, 999.99, ErrorMessage = "Rate must be between 0 to 999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Rate is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Rate is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal rt { get; set; }
         [Required]
         [Display(Name = "Integrated tax")]
         [Range(0, 9999999999999.99, ErrorMessage = "Integrated tax must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Integrated tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Integrated tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal iamt { get; set; }
         [Required]
         [Display(Name = "Central tax")]
         [Range(0, 9999999999999.99, ErrorMessage = "Central tax must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Central tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Central tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal camt { get; set; }
         [Required]
         [Display(Name = "State tax/UT Tax")]
         [Range(0, 9999999999999.99, ErrorMessage = "State tax/UT Tax must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "State tax/UT Tax is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "State tax/UT Tax is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal samt { get; set; }
         [Required]
         [Display(Name = "Cess")]
         [Range(0, 9999999999999.99, ErrorMessage = "Cess must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Cess is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Cess is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal csamt { get; set; }
     }
     /// <summary>
