@@ -20,27 +20,27 @@ namespace TelsaRix.Schema.Models.GSTR9A
         [Required]
         [Display(Name = "Total TurnOver")]
         [Range(0, 9999999999999.99, ErrorMessage = "Total TurnOver must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Total TurnOver is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Total TurnOver is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal trnovr { get; set; }
         [Required]
         [Display(Name = "IGST Amount")]
         [Range(0, 9999999999999.99, ErrorMessage = "IGST Amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "IGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "IGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal iamt { get; set; }
         [Required]
         [Display(Name = "CGST Amount")]
         [Range(0, 9999999999999.99, ErrorMessage = "CGST Amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "CGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "CGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal camt { get; set; }
         [Required]
         [Display(Name = "SGST Amount")]
         [Range(0, 9999999999999.99, ErrorMessage = "SGST Amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "SGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "SGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal samt { get; set; }
         [Required]
         [Display(Name = "Cess Amount")]
         [Range(0, 9999999999999.99, ErrorMessage = "Cess Amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Cess Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Cess Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal csamt { get; set; }
     }
 
@@ -53,22 +53,22 @@ namespace TelsaRix.Schema.Models.GSTR9A
         [Required]
         [Display(Name = "IGST Amount")]
         [Range(-9999999999999.99, 9999999999999.99, ErrorMessage = "IGST Amount must be between -9999999999999.99 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "IGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^-?[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "IGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal iamt { get; set; }
         [Required]
         [Display(Name = "CGST Amount")]
         [Range(-9999999999999.99, 9999999999999.99, ErrorMessage = "CGST Amount must be between -9999999999999.99 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "CGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^-?[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "CGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal camt { get; set; }
         [Required]
         [Display(Name = "SGST Amount")]
         [Range(-9999999999999.99, 9999999999999.99, ErrorMessage = "SGST Amount must be between -9999999999999.99 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "SGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^-?[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "SGST Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal samt { get; set; }
         [Required]
         [Display(Name = "Cess Amount")]
         [Range(-9999999999999.99, 9999999999999.99, ErrorMessage = "Cess Amount must be between -9999999999999.99 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Cess Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^-?[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Cess Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal csamt { get; set; }
         /// <summary>
         /// Unlike the tax heads above, interest has a lower bound of 0.
@@ -76,7 +76,7 @@ namespace TelsaRix.Schema.Models.GSTR9A
         [Required]
         [Display(Name = "Interest Amount")]
         [Range(0, 9999999999999.99, ErrorMessage = "Interest Amount must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Interest Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Interest Amount is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal intr { get; set; }
     }
 
@@ -91,7 +91,7 @@ namespace TelsaRix.Schema.Models.GSTR9A
         [Required]
         [Display(Name = "Gross TrunOver")]
         [Range(0, 9999999999999.99, ErrorMessage = "Gross TrunOver must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Gross TrunOver is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Gross TrunOver is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal gt { get; set; }
     }
 
