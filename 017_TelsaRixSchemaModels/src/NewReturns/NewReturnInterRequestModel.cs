@@ -143,7 +143,7 @@ namespace TelsaRix.Schema.Models.NewReturns
         [Required]
         [Display(Name = "Document Value")]
         [Range(0, 9999999999999.99, ErrorMessage = "Document Value must be between 0 to 9999999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Document Value is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Document Value is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal val { get; set; }
     }
     #endregion
