@@ -15,18 +15,18 @@ namespace TelsaRix.Schema.Models.NewReturns
         public string hsn { get; set; }
 
         /// <summary>
-        /// Negative rates fail Range. The pattern requires a fractional part of one or two digits.
+        /// Negative rates fail Range. The pattern allows an optional fractional part of one or two digits.
         /// </summary>
         [Required]
         [Display(Name = "Rate")]
         [Range(0, 999.99, ErrorMessage = "Rate must be between 0 to 999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Rate is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Rate is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal rate { get; set; }
 
         [Required]
         [Display(Name = "Taxable value of Goods or Service as per invoice")]
         [Range(0, 99999999999.99, ErrorMessage = "Taxable value must be between 0 to 99999999999.99")]
-        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})$", ErrorMessage = "Taxable Value is not valid.Valid decimal number with maximum 2 decimal places.")]
+        [RegularExpression(@"^[0-9]+(\.[0-9]{1,2})?$", ErrorMessage = "Taxable Value is not valid.Valid decimal number with maximum 2 decimal places.")]
         public decimal txval { get; set; }
     }
 }
