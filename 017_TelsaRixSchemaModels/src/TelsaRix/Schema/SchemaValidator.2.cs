@@ -129,10 +129,9 @@ namespace TelsaRix.Schema
                     int itemp = 0;
 
                     List<Models.GSTR3B.comp_details> inter_comp_details = objGSTR3B_Total.inter_sup.comp_details;
-                    // The three lists are enumerated without a null check. If inter_sup is present
-                    // but one of its lists is null, the foreach throws and the call returns null
-                    // through the catch.
-                    foreach (Models.GSTR3B.comp_details itemComp_details in inter_comp_details)
+                    // A null list among the three is treated as empty, so a present inter_sup
+                    // holding only some of its lists is still validated.
+                    foreach (Models.GSTR3B.comp_details itemComp_details in inter_comp_details ?? Enumerable.Empty<Models.GSTR3B.comp_details>())
                     {
                         itemp = itemp + 1;
                         ICollection<System.ComponentModel.DataAnnotations.ValidationResult> validationResults = null;
@@ -149,7 +148,7 @@ namespace TelsaRix.Schema
                     }
                     itemp = 0;
                     List<Models.GSTR3B.uin_details> inter_uin_details = objGSTR3B_Total.inter_sup.uin_details;
-                    foreach (Models.GSTR3B.uin_details itemUin_details in inter_uin_details)
+                    foreach (Models.GSTR3B.uin_details itemUin_details in inter_uin_details ?? Enumerable.Empty<Models.GSTR3B.uin_details>())
                     {
                         itemp = itemp + 1;
                         ICollection<System.ComponentModel.DataAnnotations.ValidationResult> validationResults = null;
@@ -164,7 +163,7 @@ namespace TelsaRix.Schema
                     }
                     itemp = 0;
                     List<Models.GSTR3B.unreg_details> inter_unreg_details = objGSTR3B_Total.inter_sup.unreg_details;
-                    foreach (Models.GSTR3B.unreg_details itemUnreg_details in inter_unreg_details)
+                    foreach (Models.GSTR3B.unreg_details itemUnreg_details in inter_unreg_details ?? Enumerable.Empty<Models.GSTR3B.unreg_details>())
                     {
                         itemp = itemp + 1;
                         ICollection<System.ComponentModel.DataAnnotations.ValidationResult> validationResults = null;
@@ -193,7 +192,7 @@ namespace TelsaRix.Schema
                     // by each IsValidModel call through its out parameter.
                     int itemp = 0;
                     List<Models.GSTR3B.itc_avl> list_itc_avl = objGSTR3B_Total.itc_elg.itc_avl;
-                    foreach (Models.GSTR3B.itc_avl itemItc_avl in list_itc_avl)
+                    foreach (Models.GSTR3B.itc_avl itemItc_avl in list_itc_avl ?? Enumerable.Empty<Models.GSTR3B.itc_avl>())
                     {
                         itemp = itemp + 1;
                         if (!IsValidModel(itemItc_avl, out validationResults))
@@ -208,7 +207,7 @@ namespace TelsaRix.Schema
                     itemp = 0;
                     validationResults = null;
                     List<Models.GSTR3B.itc_rev> list_itc_rev = objGSTR3B_Total.itc_elg.itc_rev;
-                    foreach (Models.GSTR3B.itc_rev itemItc_rev in list_itc_rev)
+                    foreach (Models.GSTR3B.itc_rev itemItc_rev in list_itc_rev ?? Enumerable.Empty<Models.GSTR3B.itc_rev>())
                     {
                         itemp = itemp + 1;
                         if (!IsValidModel(itemItc_rev, out validationResults))
@@ -233,9 +232,8 @@ namespace TelsaRix.Schema
                     itemp = 0;
                     validationResults = null;
                     List<Models.GSTR3B.itc_inelg> list_itc_inelg = objGSTR3B_Total.itc_elg.itc_inelg;
-                    // Like the other lists, itc_inelg is enumerated directly, so a null list
-                    // throws and the call goes to the catch.
-                    foreach (Models.GSTR3B.itc_inelg itemItc_inelg in list_itc_inelg)
+                    // Like the other lists, a null itc_inelg is treated as empty.
+                    foreach (Models.GSTR3B.itc_inelg itemItc_inelg in list_itc_inelg ?? Enumerable.Empty<Models.GSTR3B.itc_inelg>())
                     {
                         itemp = itemp + 1;
                         if (!IsValidModel(itemItc_inelg, out validationResults))
@@ -261,7 +259,7 @@ namespace TelsaRix.Schema
                     listErrors = new List<string>();
                     int itemp = 0;
                     List<Models.GSTR3B.isup_details> inward_isup_details = objGSTR3B_Total.inward_sup.isup_details;
-                    foreach (Models.GSTR3B.isup_details item in inward_isup_details)
+                    foreach (Models.GSTR3B.isup_details item in inward_isup_details ?? Enumerable.Empty<Models.GSTR3B.isup_details>())
                     {
                         itemp = itemp + 1;
                         ICollection<System.ComponentModel.DataAnnotations.ValidationResult> validationResults = null;
