@@ -77,9 +77,9 @@ namespace TelsaRix.Schema
                         if (lstErrors.Count > 0)
                         {
                             // Each bill or item that fails adds another "Document No" header, so
-                            // Distinct stops a document number from repeating. It would also merge
-                            // any identical error lines.
-                            lstErrors = lstErrors.Distinct().ToList();
+                            // only the first of each header is kept so a document number does not
+                            // repeat. Error lines are all kept.
+                            lstErrors = lstErrors.Where((e, i) => !e.StartsWith("Document No:") || lstErrors.IndexOf(e) == i).ToList();
                             lstErrors.Add(":: ======================== ::");
                             // The errors are set only when at least one was found, so the
                             // validator keeps the empty list when everything is valid.
