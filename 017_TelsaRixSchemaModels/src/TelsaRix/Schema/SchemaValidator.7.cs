@@ -543,19 +543,22 @@ namespace TelsaRix.Schema
                     #endregion
                     
                     #region GSTIN Validation - - Seller GSTN and Buyer GSTN should not be the same
-                    // This check sits outside the null guards used by the sections above, so it
-                    // assumes both SellerDtls and BuyerDtls are present. When either is null the
-                    // dereference throws, and the outer catch returns null instead of a validation
-                    // error. Two null GSTINs compare equal and are reported as the same.
-                    if (eInvoiceData.SellerDtls.Gstin == eInvoiceData.BuyerDtls.Gstin)
+                    // A missing SellerDtls or BuyerDtls is reported as required, and the check
+                    // runs only when both are present. Two null GSTINs compare equal and are
+                    // reported as the same.
+                    if (eInvoiceData.SellerDtls == null) objSchemaValidator.generalerrors.Add("(SellerDtls) The SellerDtls field is required.");
+                    if (eInvoiceData.BuyerDtls == null) objSchemaValidator.generalerrors.Add("(BuyerDtls) The BuyerDtls field is required.");
+                    if (eInvoiceData.SellerDtls != null && eInvoiceData.BuyerDtls != null && eInvoiceData.SellerDtls.Gstin == eInvoiceData.BuyerDtls.Gstin)
                     {
                         objSchemaValidator.generalerrors.Add("Seller and Buyer GSTIN should not be the same.");
                     }
                     #endregion
 
                     #region Interstate/Intrastate Validation
+                    // A missing TranDtls is reported as required; the supply type checks need it.
+                    if (eInvoiceData.TranDtls == null) objSchemaValidator.generalerrors.Add("(TranDtls) The TranDtls field is required.");
                     //Intra
-                    if (eInvoiceData.TranDtls.SupTyp == "B2B" || eInvoiceData.TranDtls.SupTyp == "DEXP")
+                    if (eInvoiceData.TranDtls != null && (eInvoiceData.TranDtls.SupTyp == "B2B" || eInvoiceData.TranDtls.SupTyp == "DEXP"))
                     {
                         // EntityStateCode and POS stay 0 when their strings are missing or not
                         // numeric, so two unparsable values compare equal and the invoice is
@@ -583,7 +586,7 @@ namespace TelsaRix.Schema
                     // For export types, POS and recipient state code must both be 96 and the PIN
                     // must be 999999. Because unparsed values stay 0, a missing or non-numeric
                     // POS, state code or PIN always fails these checks.
-                    if (eInvoiceData.TranDtls.SupTyp == "EXPWP" || eInvoiceData.TranDtls.SupTyp == "EXPWOP")
+                    if (eInvoiceData.TranDtls != null && (eInvoiceData.TranDtls.SupTyp == "EXPWP" || eInvoiceData.TranDtls.SupTyp == "EXPWOP"))
                     {
                         if (POS != 96) { objSchemaValidator.generalerrors.Add("Recipient POS is incorrect for EXPWP/EXPWOP transaction"); }
                         if (stcd != 96) { objSchemaValidator.generalerrors.Add("Recipient state code is incorrect for EXPWP/EXPWOP transaction"); }
