@@ -83,10 +83,10 @@ namespace TelsaRix.Schema
                             }
                         }
 
-                        // inv and itms are enumerated without a null check, so a record with no
-                        // invoice list, or an invoice with no item list, throws rather than being
-                        // reported as a field error.
-                        foreach (B2BInv objInv in objB2B.inv)
+                        // A record with no invoice list, or an invoice with no item list, is
+                        // reported by the list's Required attribute and the missing list is
+                        // skipped. The other sections' lists below are walked the same way.
+                        foreach (B2BInv objInv in objB2B.inv ?? Enumerable.Empty<B2BInv>())
                         {
                             results = null;
                             if (!IsValidModel(objInv, out results))
@@ -97,7 +97,7 @@ namespace TelsaRix.Schema
                                     errorgrp.Add("(" + errlist.MemberNames.ToList()[0] + ") " + errlist.ErrorMessage.ToString());
                                 }
                             }
-                            foreach (B2Bitem objB2Bitem in objInv.itms)
+                            foreach (B2Bitem objB2Bitem in objInv.itms ?? Enumerable.Empty<B2Bitem>())
                             {
                                 results = null;
                                 // Only the itm_det part of each item is validated; the item's own
@@ -142,7 +142,7 @@ namespace TelsaRix.Schema
                                 errorgrp.Add("(" + errlist.MemberNames.ToList()[0] + ") " + errlist.ErrorMessage.ToString());
                             }
                         }
-                        foreach (B2CLInv objInv in objB2CL.inv)
+                        foreach (B2CLInv objInv in objB2CL.inv ?? Enumerable.Empty<B2CLInv>())
                         {
                             results = null;
                             if (!IsValidModel(objInv, out results))
@@ -155,7 +155,7 @@ namespace TelsaRix.Schema
                             }
                             // The variable keeps the B2B name but holds B2CL items; the check
                             // mirrors the B2B block.
-                            foreach (B2CLitem objB2Bitem in objInv.itms)
+                            foreach (B2CLitem objB2Bitem in objInv.itms ?? Enumerable.Empty<B2CLitem>())
                             {
                                 results = null;
                                 if (!IsValidModel(objB2Bitem.itm_det, out results))
@@ -223,7 +223,7 @@ namespace TelsaRix.Schema
                             }
                         }
 
-                        foreach (ExpInv objExpInv in objEXP.inv)
+                        foreach (ExpInv objExpInv in objEXP.inv ?? Enumerable.Empty<ExpInv>())
                         {
                             results = null;
                             if (!IsValidModel(objExpInv, out results))
@@ -237,7 +237,7 @@ namespace TelsaRix.Schema
                             // k restarts at 0 for every invoice, so export item numbers are
                             // positions within that invoice, not across the section.
                             int k = 0;
-                            foreach (ExpItmDet objExpItm in objExpInv.itms)
+                            foreach (ExpItmDet objExpItm in objExpInv.itms ?? Enumerable.Empty<ExpItmDet>())
                             {
                                 k++;
                                 results = null;
@@ -281,7 +281,7 @@ namespace TelsaRix.Schema
 
                         // Credit/debit notes live under nt, not inv, and are labelled by nt_num in
                         // item errors.
-                        foreach (CdnInv objInv in objCDNR.nt)
+                        foreach (CdnInv objInv in objCDNR.nt ?? Enumerable.Empty<CdnInv>())
                         {
                             results = null;
                             if (!IsValidModel(objInv, out results))
@@ -292,7 +292,7 @@ namespace TelsaRix.Schema
                                     errorgrp.Add("(" + errlist.MemberNames.ToList()[0] + ") " + errlist.ErrorMessage.ToString());
                                 }
                             }
-                            foreach (CDNR_ItmDet objItm in objInv.itms)
+                            foreach (CDNR_ItmDet objItm in objInv.itms ?? Enumerable.Empty<CDNR_ItmDet>())
                             {
                                 results = null;
                                 if (!IsValidModel(objItm.itm_det, out results))
@@ -337,7 +337,7 @@ namespace TelsaRix.Schema
                         // For unregistered credit/debit notes the items hang directly off the
                         // outward record, so the voucher number comes from objCDNUR rather than
                         // from an inner invoice.
-                        foreach (CDNUR_ItmDet objInv in objCDNUR.itms)
+                        foreach (CDNUR_ItmDet objInv in objCDNUR.itms ?? Enumerable.Empty<CDNUR_ItmDet>())
                         {
                             results = null;
                             if (!IsValidModel(objInv.itm_det, out results))
@@ -380,7 +380,7 @@ namespace TelsaRix.Schema
                             }
                         }
 
-                        foreach (ATmDet objItem in objAT.itms)
+                        foreach (ATmDet objItem in objAT.itms ?? Enumerable.Empty<ATmDet>())
                         {
                             results = null;
                             if (!IsValidModel(objItem, out results))
@@ -422,7 +422,7 @@ namespace TelsaRix.Schema
                                 errorgrp.Add("(" + errlist.MemberNames.ToList()[0] + ") " + errlist.ErrorMessage.ToString());
                             }
                         }
-                        foreach (TXPitms atitm in objadj.itms)
+                        foreach (TXPitms atitm in objadj.itms ?? Enumerable.Empty<TXPitms>())
                         {
                             results = null;
                             if (!IsValidModel(atitm, out results))
@@ -518,7 +518,7 @@ namespace TelsaRix.Schema
                                 errorgrp.Add("(" + errlist.MemberNames.ToList()[0] + ") " + errlist.ErrorMessage.ToString());
                             }
                         }
-                        foreach (Doc_linewiseDetails objlinewise in objdoc.docs)
+                        foreach (Doc_linewiseDetails objlinewise in objdoc.docs ?? Enumerable.Empty<Doc_linewiseDetails>())
                         {
                             results = null;
                             if (!IsValidModel(objlinewise, out results))
