@@ -905,9 +905,9 @@ namespace Focus.Masters.BL
                         and (iDisplayDate = 0 or iDisplayDate <= {11}) and {10}
                         group by iModuleId, iScreenId,sMasterName,isnull(iPurposeId,{9})
                         union all
-                        select count(*) AlertCount, iModuleId, iScreenId,  (case when iModuleId = {3} then 'Convert Matured PDC' else cCore_Vouchers_0.sName end) Name, isnull(iPurposeId,{9}) iPurposeId from mCore_Alert
+                        select count(*) AlertCount, iModuleId, iScreenId,  (case when iModuleId = {3} then 'Convert Matured PDC' else cCore_Vouchers_{0}.sName end) Name, isnull(iPurposeId,{9}) iPurposeId from mCore_Alert
                         inner join mCore_AlertDetails ON mCore_AlertDetails.iAlertId = mCore_Alert.iAlertId AND mCore_AlertDetails.iStatus in({4},{5})
-                        left join cCore_Vouchers_{0} on cCore_Vouchers_0.iVoucherType= mCore_Alert.iScreenId where mCore_Alert.iModuleId in ({2},{3})
+                        left join cCore_Vouchers_{0} on cCore_Vouchers_{0}.iVoucherType= mCore_Alert.iScreenId where mCore_Alert.iModuleId in ({2},{3})
                         and iUserId= case when isnull(iUserSelectionFlag,0)= 0 then {6} else {7} end  and iSnooze<{8} 
                         and (iDisplayDate = 0 or iDisplayDate <= {11}) and {10}
                         group by iModuleId, iScreenId,sName,isnull(iPurposeId,{9})"
