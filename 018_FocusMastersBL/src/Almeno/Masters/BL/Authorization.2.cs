@@ -33,6 +33,7 @@ namespace Focus.Masters.BL
         public void SetAuthorizationStatus(int iMasterTypeId, int[] iMasterIds, int iStatus, int iUserId, int iCompanyId, ref int iErrorNo, ref string strError, bool bAuthType, string strAuthorizationReason)
         {
             DbTransaction Trans = null;
+            DbConnection Conn = null;
             int iCurrentLogId = 0;
             Utilities u = null;
             SecurityLog sLog = null;
@@ -61,7 +62,7 @@ namespace Focus.Masters.BL
 
                 // One connection is opened for the whole batch, and every per-record transaction
                 // is started on it.
-                DbConnection Conn = m_db.CreateConnection();
+                Conn = m_db.CreateConnection();
                 Conn.Open();
 
                 // Creating instance for check Utilities class.
@@ -113,6 +114,8 @@ namespace Focus.Masters.BL
                     // record commits or rolls back on its own. If a later id fails, the ids
                     // already committed stay committed.
                     Trans = Conn.BeginTransaction(IsolationLevel.ReadUncommitted);
+                    lstTaskUserIds = null;
+                    bAlert = false;
 
                     // The master table name is resolved once and cached in the field. Later
                     // iterations and the helper methods reuse it.
@@ -148,11 +151,11 @@ namespace Focus.Masters.BL
                         // Get authorization details object.
                         AuthorizationDetails objAuthorizationDetails = GetAuthorizationDetailsById(objAuthorization.iAuthId, iCompanyId, ref strError, bAuthType);
 
-                        // Returning here skips all remaining ids in the list. The open transaction
-                        // for this id is not committed, and the finally block still writes the
-                        // closing log entry.
+                        // Throwing here skips all remaining ids in the list. The transaction for
+                        // this id is rolled back, and the finally block still writes the closing
+                        // log entry.
                         if (objAuthorizationDetails == null)
-                            return;
+                            throw new InvalidOperationException("Authorization details not found");
 
                         // Get the authorized recipient email list
                         var objUtility = new Utilities();
@@ -401,6 +404,8 @@ namespace Focus.Masters.BL
             }
             finally
             {
+                if (Conn != null)
+                    Conn.Close();
                 if (sLog != null)
                 {
                     // The closing entry reuses the same log object and the id from the opening
@@ -761,6 +766,8 @@ namespace Focus.Masters.BL
 
                 iUserIds = iUserIds + UserIds[i].ToString();
             }
+            if (UserIds.Count == 0)
+                return null;
             strQuery = string.Format(@"select isnull(sEmail, '') sEmail, iUserId from mSec_Users With (ReadUncommitted) 
                                         where iUserId in
                                         (
