@@ -24,6 +24,7 @@ namespace Focus.Masters.BL
             SecurityLog objLog = null;
             List<int> lstTempLogId = new List<int>();
             List<int> lstDeletedMasterIds = new List<int>();
+            List<Action> lstPendingDocDeletes = new List<Action>();
 
             // The per-id audit path is used only when the caller asked to delete everything and
             // auditing is on. Otherwise a single audit entry is written, keyed on the first id
@@ -304,11 +305,11 @@ namespace Focus.Masters.BL
                                 logMessage.AppendLine();
                                 objDeleteMaster.DeleteMasterDtls = lstSchemeMasterIds.ToArray();
                             }
-                            // The product modifier count never adds to iExistMasterTransCount.
-                            // Unless another check raises the counter, the record still reaches
-                            // the delete branch despite this message.
+                            // A product modifier usage raises iExistMasterTransCount, so the
+                            // record does not reach the delete branch.
                             if (productModifierCount > 0)
                             {
+                                iExistMasterTransCount = iExistMasterTransCount + 1;
                                 objDeleteMaster.ErrorMessege = " Cannot delete record because, Master record exist in the Product Modifier. ";
                                 objDeleteMaster.Deleted = false;
                                 logMessage.Append("Master->Id" + lstMasterId[i] + " Cannot be deleted because,  Master record exist in the Product Modifier.");
@@ -413,9 +414,9 @@ namespace Focus.Masters.BL
                                             cmdMongo.CommandTimeout = 0;
                                             string sGuid = Convert.ToString(m_db.ExecuteScalar(cmdMongo));
 
-                                            // External documents are deleted immediately. A later
-                                            // rollback cannot restore them.
-                                            if (!string.IsNullOrEmpty(sGuid)) objMongoDb.DeleteDocFromMongo(sGuid);
+                                            // External documents are deleted only after the
+                                            // transaction is committed.
+                                            if (!string.IsNullOrEmpty(sGuid)) lstPendingDocDeletes.Add(() => objMongoDb.DeleteDocFromMongo(sGuid));
                                         }
                                     }
 
@@ -461,7 +462,7 @@ namespace Focus.Masters.BL
                                             cmdMongo.CommandTimeout = 0;
                                             string sFileName = Convert.ToString(m_db.ExecuteScalar(cmdMongo));
 
-                                            if (!string.IsNullOrEmpty(sFileName)) objGoogleDrive.DeleteFileFromGoogleDrive(sFileName, GoogleDriveUserName);
+                                            if (!string.IsNullOrEmpty(sFileName)) lstPendingDocDeletes.Add(() => objGoogleDrive.DeleteFileFromGoogleDrive(sFileName, GoogleDriveUserName));
                                         }
                                     }
 
@@ -553,6 +554,18 @@ namespace Focus.Masters.BL
                         // The commit runs only when the expanded list was non-empty. An empty list
                         // leaves the transaction open until the connection is disposed.
                         m_Trans.Commit();
+
+                        foreach (Action deleteDoc in lstPendingDocDeletes)
+                        {
+                            try
+                            {
+                                deleteDoc();
+                            }
+                            catch (Exception exDoc)
+                            {
+                                FConvert.LogFile(strImportLogBC, string.Format("Master -Log:\t{0}\t METHOD:{1} \t  Message-:{2}", DateTime.Now, MethodBase.GetCurrentMethod().Name, "Errro: " + exDoc.ToString()));
+                            }
+                        }
 
                         // The deleted status is reported only when at least one record was deleted
                         // and no price-book block was flagged.
