@@ -120,12 +120,12 @@ namespace Focus.Masters.BL
             string query = "";
             // Returns true when at least one non-deleted escalation rule exists for the node and
             // its master authorization row is still pending (iStatus 0) and active. The query
-            // filters only on AuthNodeId. Exceptions are not caught here, so they reach the
+            // filters on AuthNodeId and MasterId. Exceptions are not caught here, so they reach the
             // caller.
             query = string.Format(@"select case count(*) when 0 then 0 else 1 end from mCore_AuthorizationEscalation_0 E
                          join mCore_AuthorizationDetails_0 D on D.iAuthorizationDetailId = E.iAuthorizationDetailId
                          join tCore_MasterAuth M with (readuncommitted) on M.iAuthNodeId = D.iAuthorizationDetailId
-                         where D.iAuthorizationDetailId = {0} and ISNULL(E.bMarkDeleted, 0)= 0 and M.iStatus = 0 and M.bInActive=0",AuthNodeId);
+                         where D.iAuthorizationDetailId = {0} and ISNULL(E.bMarkDeleted, 0)= 0 and M.iStatus = 0 and M.bInActive=0 and M.iMasterId={1}",AuthNodeId,MasterId);
             return Convert.ToBoolean(m_db.ExecuteScalar(m_db.GetSqlStringCommand(query)));
              
         }
@@ -490,9 +490,9 @@ namespace Focus.Masters.BL
 
             Task taskEscellation = new Task();
             taskEscellation.Id = 1;
-            taskEscellation.Module = iMasterTypeId;
-            taskEscellation.AssemblyName = "Focus.Masters.BL.Authorization.Dll";
-            taskEscellation.Method = "CheckEscellation"; //Namespace.class.method
+            taskEscellation.Module = (int)Modules.MasterServices;
+            taskEscellation.AssemblyName = "Focus.Masters.BL.dll";
+            taskEscellation.Method = "Authorization.CheckEscellation"; //Namespace.class.method
             taskEscellation.Params = parameters;
 
             TaskSchedule objTimeSchedule = new TaskSchedule();
