@@ -9,9 +9,10 @@ namespace Focus.Masters.BL
         /// </summary>
         private void CheckEscellation(Focus.Masters.DataStructs.AuthorizationEscellationDetails objAuthorizationEscellationDetails, int iCompanyId)
         {
+            System.Data.Common.DbConnection Conn = null;
+            System.Data.Common.DbTransaction Trans = null;
             try
             {
-                System.Data.Common.DbTransaction Trans = null;
                 m_iMasterTypeId = objAuthorizationEscellationDetails.iMasterTypeId;
                 m_iCompanyId = iCompanyId;
 
@@ -26,7 +27,7 @@ namespace Focus.Masters.BL
                 }
 
 
-                System.Data.Common.DbConnection Conn = m_db.CreateConnection();
+                Conn = m_db.CreateConnection();
                 Conn.Open();
 
                 Trans = Conn.BeginTransaction(System.Data.IsolationLevel.ReadUncommitted);
@@ -67,6 +68,11 @@ namespace Focus.Masters.BL
             }
             catch (System.Exception)
             { }
+            finally
+            {
+                if (Trans != null) Trans.Dispose();
+                if (Conn != null) Conn.Dispose();
+            }
         }
 
         private void UpdateEscellationStatusOfUsers(int iAuthId, int iStatus)
