@@ -198,10 +198,11 @@ namespace Focus.Masters.BL
                 }
                 else
                 {
-
+                    if (arrAuthorizationsIds != null)
+                        authnodeids.AddRange(arrAuthorizationsIds);
                     if (authnodeids != null && authnodeids.Count > 0)
                     {
-                        strSql = string.Format(@"select count(iAuthId) from tCore_MasterAuth with (ReadUncommitted) where iAuthNodeId in {0} and iStatus=0 and tCore_MasterAuth.bInActive=0", string.Join(",", authnodeids.ToArray()));
+                        strSql = string.Format(@"select count(iAuthId) from tCore_MasterAuth with (ReadUncommitted) where iAuthNodeId in ({0}) and iStatus=0 and tCore_MasterAuth.bInActive=0", string.Join(",", authnodeids.ToArray()));
                         count = Convert.ToInt32(m_db.ExecuteScalar(CommandType.Text, strSql) == DBNull.Value ? 0 : m_db.ExecuteScalar(CommandType.Text, strSql));
                     }
                     if (count > 0)
@@ -229,11 +230,11 @@ namespace Focus.Masters.BL
                 string strSql = string.Empty;
                 if (IsUser)
                 {
-                    strSql = String.Format("select count(iAuthorizationUserSelectionId) from mCore_AuthorizationUserSelection_{0} where iUserOrRoleOrDesignationId =1 and iAuthorizationUserSelectionId={1}", YearId, iUserorRoleId);
+                    strSql = String.Format("select count(iAuthorizationUserSelectionId) from mCore_AuthorizationUserSelection_{0} where iUserOrRoleOrDesignationId={1} and iAuthorizationDetailId in (select iAuthorizationDetailId from mCore_AuthorizationDetails_{0} where iUserSelectionFlag=0)", YearId, iUserorRoleId);
                 }
                 else
                 {
-                    strSql = String.Format("select count(iAuthorizationUserSelectionId) from mCore_AuthorizationUserSelection_{0} where iUserOrRoleOrDesignationId =2 and iAuthorizationUserSelectionId={1}", YearId, iUserorRoleId);
+                    strSql = String.Format("select count(iAuthorizationUserSelectionId) from mCore_AuthorizationUserSelection_{0} where iUserOrRoleOrDesignationId={1} and iAuthorizationDetailId in (select iAuthorizationDetailId from mCore_AuthorizationDetails_{0} where iUserSelectionFlag=1)", YearId, iUserorRoleId);
                 }
 
                 object objCount = m_db.ExecuteScalar(CommandType.Text, strSql);
