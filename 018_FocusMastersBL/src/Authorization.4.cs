@@ -262,6 +262,13 @@ namespace Focus.Masters.BL
                 // are included only when bFullUpdate or bOnSave is true.
                 if (objAuthorization.AuthorizationDetails?.Length>0)
                 {
+                    // With no saved levels to compare against, every level is written in full,
+                    // as on save.
+                    if (!(objSavedAuthorization.AuthorizationDetails?.Length > 0))
+                    {
+                        objSavedAuthorization = objAuthorization;
+                        bOnSave = true;
+                    }
                     
                     for (int iAuthorizationDetailsCount = 0; iAuthorizationDetailsCount < objAuthorization.AuthorizationDetails.Length; iAuthorizationDetailsCount++)
                     {
