@@ -311,10 +311,10 @@ namespace Focus.Masters.BL
                             ,isnull(iRejectedEmailHeaderTemplateId,0)iRejectedEmailHeaderTemplateId
                             ,isnull(iStoppedEmailHeaderTemplateId,0)iStoppedEmailHeaderTemplateId
                             ,isnull(bApprovalRemarksMandatory,0) bApprovalRemarksMandatory
-                            ,isnull(bApprovalRemarksMandatory,0) bRejectionRemarksMandatory    
+                            ,isnull(bRejectionRemarksMandatory,0) bRejectionRemarksMandatory    
                             FROM [dbo].[mCore_AuthorizationDetails_{1}] 
                             where iAuthorizationDetailId={0} ORDER BY iStage asc, iLevel asc, bNodeType DESC ", iAuthorizationDetaildId,iYear);
-                IDataReader reader = m_db.ExecuteReader(System.Data.CommandType.Text, strSql);
+                IDataReader reader = objDB.ExecuteReader(System.Data.CommandType.Text, strSql);
                 // The query filters on a single detail id, so at most one row is expected. If
                 // several match, the last row's values win. With no match the caller gets a
                 // default object, not null.
@@ -377,12 +377,12 @@ namespace Focus.Masters.BL
                     ObjAuthDetails.AskremarksonRejection = Convert.ToBoolean(reader["bAskremarksonRejection"].ToString());
                     // Filter conditions, user selections and escalations are loaded with the same
                     // year suffix as the detail row.
-                    ObjAuthDetails.FilterCondition = GetAuthorizationFilterCondion(bAuthType, ObjAuthDetails.AuthorizationDetailId, ref strErrorMsg, iYear, m_db);
+                    ObjAuthDetails.FilterCondition = GetAuthorizationFilterCondion(bAuthType, ObjAuthDetails.AuthorizationDetailId, ref strErrorMsg, iYear, objDB);
                     ObjAuthDetails.UndoAutherization = Convert.ToInt32(reader["iUndoAutherization"]);
                     ObjAuthDetails.StatusUpdate = Convert.ToInt32(reader["iStatusUpdate"]);
                     ObjAuthDetails.Reason = Convert.ToString(reader["sReason"]);
-                    ObjAuthDetails.ListAuthorizationUserSelection =  GetAuthorizationUserSelectionById(ObjAuthDetails.AuthorizationDetailId, ref strErrorMsg, iYear, m_db);
-                    ObjAuthDetails.ListAuthorizationEscalation = GetAuthorizationEscalationById(false, ObjAuthDetails.AuthorizationDetailId, ref strErrorMsg, iYear, m_db);                    
+                    ObjAuthDetails.ListAuthorizationUserSelection =  GetAuthorizationUserSelectionById(ObjAuthDetails.AuthorizationDetailId, ref strErrorMsg, iYear, objDB);
+                    ObjAuthDetails.ListAuthorizationEscalation = GetAuthorizationEscalationById(false, ObjAuthDetails.AuthorizationDetailId, ref strErrorMsg, iYear, objDB);                    
                     ObjAuthDetails.ReceivedEmailHeaderTemplateId = Convert.ToInt32(reader["iReceivedEmailHeaderTemplateId"].ToString());
                     ObjAuthDetails.ApprovedEmailHeaderTemplateId = Convert.ToInt32(reader["iApprovedEmailHeaderTemplateId"].ToString());
                     ObjAuthDetails.RejectedEmailHeaderTemplateId = Convert.ToInt32(reader["iRejectedEmailHeaderTemplateId"].ToString());
