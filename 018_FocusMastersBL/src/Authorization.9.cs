@@ -352,10 +352,10 @@ namespace Focus.Masters.BL
                         }
                         else
                         {
-                            // The serial path runs only for the last row of the list. Earlier
-                            // stages get only their stage status and alert updates. The row order
-                            // comes from the query, which has no ORDER BY.
-                            if (objAutorizedCountList.Count == 1 || i == objAutorizedCountList.Count - 1)//serial
+                            // The serial path runs only for the last row of each master in the
+                            // list. Earlier stages of that master get only their stage status and
+                            // alert updates. The row order comes from the query, which has no ORDER BY.
+                            if (objAutorizedCountList.Count == 1 || !objAutorizedCountList.Skip(i + 1).Any(x => x.iMasterId == objAutorizedCountList[i].iMasterId))//serial
                             {
                                 if (iStatus == 1 && objAutorizedCountList[i].iAuthorizationMode == 0)
                                 {
