@@ -612,12 +612,22 @@ namespace Focus.Masters.BL
                 // The caller receives the full exception text, including the stack trace, as the
                 // message.
                 strErrorMsg = Ex.ToString();
-                m_Trans.Rollback();
+                try
+                {
+                    if (m_Trans != null)
+                    {
+                        m_Trans.Rollback();
+                    }
+                }
+                catch (Exception)
+                {
+                    // The transaction was already completed; the original error is kept.
+                }
             }
             finally
             {
                 Dcmd = null;
-                if (DbCon.State != ConnectionState.Closed)
+                if (DbCon != null && DbCon.State != ConnectionState.Closed)
                 {
                     DbCon.Close();
                 }
