@@ -259,12 +259,14 @@ namespace Focus.Masters.BL
                    
                 }
                 sbQuery.Append(string.Format(" from {0} where iMasterId = {1}", cusGrp, iCustomerId));
-                IDataReader idr = m_db.ExecuteReader(System.Data.CommandType.Text, sbQuery.ToString());
-                while(idr.Read())
+                using (IDataReader idr = m_db.ExecuteReader(System.Data.CommandType.Text, sbQuery.ToString()))
                 {
-                    object[] objValues = new object[idr.FieldCount];
-                    idr.GetValues(objValues);
-                    oFieldDetails.Add(objValues);
+                    while(idr.Read())
+                    {
+                        object[] objValues = new object[idr.FieldCount];
+                        idr.GetValues(objValues);
+                        oFieldDetails.Add(objValues);
+                    }
                 }
                 objCustomer.FieldDetails = oFieldDetails.ToArray();
                 if (bWriteLog) FConvert.LogFile("CustomerPortalAdmin.txt", "GetEditProfileDetails() - > iCustomerId :" + iCustomerId + " End at " + DateTime.Now.ToString());
@@ -497,9 +499,19 @@ namespace Focus.Masters.BL
                     if (!objCustomer.Select)
                     {
                         query = string.Format(string.Format(@"
-                            update {0} set bAllowCustomerPortal=0 where iMasterId={1}", acGrp, objCustomer.CustomerId));
+                            update {0} set {1}=0 where iMasterId={2}", acGrp, customerPortal, objCustomer.CustomerId));
                         cmd = m_db.GetSqlStringCommand(query);
                         int iresult1 = m_db.ExecuteNonQuery(cmd, m_Trans);
+                        m_Trans.Commit();
+                        m_dbCon.Close();
+                    }
+                    else
+                    {
+                        query = string.Format(@"
+                            update {0} set {1}=1 where iMasterId={2}", acGrp, customerPortal, objCustomer.CustomerId);
+                        cmd = m_db.GetSqlStringCommand(query);
+                        m_db.ExecuteNonQuery(cmd, m_Trans);
+                        SaveCustomerDetailToFocus8Erp(objCustomer, iCompanyId);
                         m_Trans.Commit();
                         m_dbCon.Close();
                     }
@@ -565,6 +577,7 @@ namespace Focus.Masters.BL
             }
             catch (Exception Ex)
             {
+                strErrorMsg = Ex.Message;
                 m_Trans.Rollback();
                 m_dbCon.Close();
                 if (bWriteLog) FConvert.LogFile("CustomerPortalAdmin.txt", "Exception Updating Customer for :" + objCustomer.CustomerName + " end at " + DateTime.Now.ToString() + " Rollback with Exception " + Ex.Message);
@@ -893,6 +906,9 @@ namespace Focus.Masters.BL
                         m_dbCon.Close();
                         return "Error updating password Old Password";
                     }
+                    m_Trans.Rollback();
+                    m_dbCon.Close();
+                    return "Invalid Old Password";
                 }
                 catch (Exception Ex)
                 {
@@ -1040,6 +1056,7 @@ namespace Focus.Masters.BL
                     oPortalAdmin.StorerPortalLink = sqlReader["sStorerPortalLink"].ToString();
                     oPortalAdmin.ShipToFieldID = Convert.ToInt32(sqlReader["iShipToFieldId"]);
                 }
+                sqlReader.Close();
 
                 string sQuery = string.Empty;
 
@@ -1117,6 +1134,7 @@ namespace Focus.Masters.BL
                 {
                     objBaseVouchers.Add(Convert.ToInt32(sqlReader["BaseVoucherId"]));
                 }
+                sqlReader.Close();
                 string strVoucherType = string.Format("({0})", string.Join(",", objBaseVouchers.ToArray()));
                 List<Focus.Common.DataStructs.IdNamePair> lisSONoFields = new List<Focus.Common.DataStructs.IdNamePair>();
                 lisSONoFields.Add(new Focus.Common.DataStructs.IdNamePair() { ID = 0, Name = "" });
@@ -1130,6 +1148,7 @@ namespace Focus.Masters.BL
                     idNamePair.ID = Convert.ToInt32(sqlReader["iFieldId"]);
                     lisSONoFields.Add(idNamePair);
                 }
+                sqlReader.Close();
                 oPortalAdmin.SONoFields = lisSONoFields;
                 if (oPortalAdmin.UpdateSOStatus)
                 {
@@ -1144,6 +1163,7 @@ namespace Focus.Masters.BL
                         idNamePair.ID = Convert.ToInt32(sqlReader["iFieldId"]);
                         lisStatus1Fields.Add(idNamePair);
                     }
+                    sqlReader.Close();
                     oPortalAdmin.Status1Fields = lisStatus1Fields;
 
                     lisStatus1Fields = new List<Focus.Common.DataStructs.IdNamePair>();
@@ -1340,6 +1360,10 @@ namespace Focus.Masters.BL
                 iErrorNo = -1;
                 strErrorMsg = ex.Message;
                 return lisHeaderMaster;
+            }
+            finally
+            {
+                if (con != null) con.Close();
             }
         }
         #endregion
@@ -2006,6 +2030,10 @@ namespace Focus.Masters.BL
                 strErrorMsg = ex.Message;
                 return lisHeaderMaster;
             }
+            finally
+            {
+                if (con != null) con.Close();
+            }
         }
 
         #region GetAccountOfStorer
@@ -2103,6 +2131,7 @@ namespace Focus.Masters.BL
             {
                 objBaseVouchers.Add(Convert.ToInt32(sqlReader["BaseVoucherId"]));
             }
+            sqlReader.Close();
             if (objBaseVouchers.Count > 0)
             {
                 string strVoucherType = string.Format("({0})", string.Join(",", objBaseVouchers.ToArray()));
@@ -2121,6 +2150,7 @@ namespace Focus.Masters.BL
                     idNamePair.ID = Convert.ToInt32(sqlReader["iFieldId"]);
                     lisStatus1Fields.Add(idNamePair);
                 }
+                sqlReader.Close();
                 oPortalAdmin.Status1Fields = lisStatus1Fields;
 
                 lisStatus1Fields = new List<Focus.Common.DataStructs.IdNamePair>();
@@ -2175,6 +2205,7 @@ namespace Focus.Masters.BL
                     objStatus2Field.Name = sqlReader["sFieldName"].ToString();
                     objStatus2Field.Tag = sqlReader["sCaption"];
                 }
+                sqlReader.Close();
                 string sQuery = string.Empty;
 
                 if (objStatus2Field != null)
@@ -2230,6 +2261,7 @@ namespace Focus.Masters.BL
                         lisPOGridCustomization.Add(grid);
                     }
                 }
+                ReaderObj.Close();
                 int iIndex = 13;
                 //get extra columns which are not in the default list
                 sCommandText = string.Format(@"select Distinct sFieldName, iUniqueId iFieldId, c.sCaption, c.iDataTypeId
@@ -2257,6 +2289,7 @@ namespace Focus.Masters.BL
                         iIndex++;
                     }
                 }
+                ReaderObj.Close();
                 if (lisPOGridCustomization != null && lisPOGridCustomization.Count > 0)
                 {
                     StringBuilder sbSql = new StringBuilder();
