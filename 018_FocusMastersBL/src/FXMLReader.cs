@@ -31,6 +31,7 @@ namespace Focus.Masters.BL
         public List<MDIE> FDataImport(string strFilePath, string strXMLVal, ref string strError)
         {
             List<MDIE> objList = new List<MDIE>();
+            XmlTextReader objTextReader = null;
             try
             {
                 MDIETableData objTableData = new MDIETableData();
@@ -55,7 +56,6 @@ namespace Focus.Masters.BL
                 MDIEFields objFields = new MDIEFields();
                 List<MDIEFields> listFields = new List<MDIEFields>();
 
-                XmlTextReader objTextReader = null;
                 // A non-empty path takes precedence, and the XML text is then ignored. Null text
                 // with no path fails when the reader is built, and the outer catch turns that into
                 // an error.
@@ -261,6 +261,11 @@ namespace Focus.Masters.BL
             {
                 strError = ex.Message;
                 objList.Clear();
+            }
+            finally
+            {
+                if (objTextReader != null)
+                    objTextReader.Close();
             }
             return objList;
         }
