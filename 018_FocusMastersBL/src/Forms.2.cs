@@ -34,9 +34,7 @@ namespace Focus.Masters.BL
                 iFormTypeId = objFormAPI.FormTypeId;
 
 
-                // Body tables without a name are resolved before validation, because the later
-                // body save matches tables by name.
-                SetFormBodyTableNames(ref objFormAPI, iCompanyId);
+
                 
                 
                 if (bWriteLog)
@@ -117,6 +115,9 @@ namespace Focus.Masters.BL
                 {
                     return -1;
                 }
+                // Body tables without a name are resolved once the form type id is known, because
+                // the later body save matches tables by name.
+                SetFormBodyTableNames(ref objFormAPI, iCompanyId);
                 // The next sequence number is the current maximum plus one, or 1 for an empty
                 // table. For example, a maximum of 41 gives 42. It is read with ReadUncommitted
                 // and outside the transaction.
@@ -309,8 +310,8 @@ namespace Focus.Masters.BL
                                 // Get FFM Form Id from Mapped Table
                                 string strSelect = string.Format("select iMappedFormId,iMappedMasterId,iMappedVoucherId from tCore_FormsMappingDetails where iFormId={0} and iFormTypeId={1}", iFormId, objFormAPI.FormTypeId);
                                 DbCommand sqlCmd = m_db.GetSqlStringCommand(strSelect);
-                                IDataReader dataReader = m_db.ExecuteReader(sqlCmd);
                                 int iCount = 0;
+                                using (IDataReader dataReader = m_db.ExecuteReader(sqlCmd))
                                 while (dataReader.Read())
                                 {
                                     int iMappedFormId = Convert.ToInt32(dataReader["iMappedFormId"]);
@@ -370,7 +371,7 @@ namespace Focus.Masters.BL
                                 {
 
                                     int iNewSerialNo = 0;
-                                    GetFormAuthorization(objFormAPI.FormTypeId, objFormAPI.FormId,
+                                    GetFormAuthorization(objFormAPI.FormTypeId, iFormId,
                                             iCompanyId, ref m_Trans, ref iNewSerialNo, ref strError, 0);
 
                                     // This flag is set even when GetFormAuthorization reports an
@@ -382,8 +383,8 @@ namespace Focus.Masters.BL
                                 {
                                     // With no approval configured for the form type, a new record
                                     // goes straight to Active, both here and in the CRM status.
-                                    SetFormAuthStatus(objFormAPI.FormId, (int)FormStatus.Active, iCompanyId, ref m_Trans, ref strError);
-                                    UpdateCRMAuthStatus(objFormAPI.FormTypeId, objFormAPI.FormId, (int)FormStatus.Active, ref m_Trans, ref strError);
+                                    SetFormAuthStatus(iFormId, (int)FormStatus.Active, iCompanyId, ref m_Trans, ref strError);
+                                    UpdateCRMAuthStatus(objFormAPI.FormTypeId, iFormId, (int)FormStatus.Active, ref m_Trans, ref strError);
 
                                 }
                             }
@@ -424,11 +425,11 @@ namespace Focus.Masters.BL
                             // user is allowed to authorise it.
                             if (IsAuthorizationCommitted == true)
                             {
-                                if (AuthStatusForUserId(objFormAPI.UserId, objFormAPI.FormTypeId, objFormAPI.FormId, iCompanyId))
+                                if (AuthStatusForUserId(objFormAPI.UserId, objFormAPI.FormTypeId, iFormId, iCompanyId))
                                 {
                                     int iSerialNo = 0;
                                     int[] iFormIdArr = new int[1];
-                                    iFormIdArr[0] = objFormAPI.FormId;
+                                    iFormIdArr[0] = iFormId;
                                     SetFormAuthorizationStatus(objFormAPI.FormTypeId, iFormIdArr, (int)Enums.FormAuthStatus.Authorised, objFormAPI.UserId, iCompanyId, ref iSerialNo, ref strError, true, "");
                                 }
                             }
@@ -571,7 +572,7 @@ namespace Focus.Masters.BL
                 dbCommandProc = m_db.GetSqlStringCommand(strSql);
                 if (iFormTypeId == 0)
                 {
-                    m_db.AddInParameter(dbCommandProc, "@FormName", DbType.String, strFormName);
+                    m_db.AddInParameter(dbCommandProc, "@FormName", DbType.String, strFormName.Substring(strFormName.IndexOf('_') + 1));
                     m_db.AddInParameter(dbCommandProc, "@ModuleName", DbType.String, strModuleName);
                 }
                 dReader = m_db.ExecuteReader(dbCommandProc);
@@ -579,7 +580,7 @@ namespace Focus.Masters.BL
                 // strFormName keeps its incoming value.
                 while (dReader.Read())
                 {
-                    iFormTypeId = Convert.ToInt32(dReader["iFormTypeId"]);
+                    this.iFormTypeId = Convert.ToInt32(dReader["iFormTypeId"]);
                     strFormName = dReader["FormName"].ToString();
                     m_bAllowRevisions = Convert.ToBoolean(dReader["bAllowRevision"]);
                 }
