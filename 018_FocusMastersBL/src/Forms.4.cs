@@ -117,7 +117,7 @@ namespace Focus.Masters.BL
                                 }
                                 // A detail whose date window does not contain the record's
                                 // modified date is skipped. With both bounds 0 every date passes.
-                                if ((lFromDate != 0 || lToDate != 0) && (lDate < lFromDate || lDate > lToDate))
+                                if ((lFromDate != 0 && lDate < lFromDate) || (lToDate != 0 && lDate > lToDate))
                                 {
                                     continue;
                                 }
