@@ -398,10 +398,12 @@ namespace Focus.Masters.BL
             catch (Exception ex)
             {
                 strErrorMsg = strErrorMsg + Environment.NewLine + ex.Message;
-                return (true);
+                return false;
             }
             finally
             {                
+                if (m_dbCon != null)
+                    m_dbCon.Dispose();
             }
         }
 
