@@ -122,9 +122,10 @@ namespace Focus.Masters.BL
                         sMappingFieldValues = sbMappingFields.ToString().Trim();
                     // Removes the trailing comma left by the "{0}," pattern, for example
                     // "iAccount,iAccountName," becomes "iAccount,iAccountName". If every mapping
-                    // is fixed-value this is empty and the SELECT list is blank, so the query
-                    // fails and null is returned.
+                    // is fixed-value this is empty, no query is run and the fixed values are returned.
                     sMappingFieldValues = sMappingFieldValues.TrimEnd(',');
+                    if (sMappingFieldValues.Length == 0)
+                        return lstIdNamevalue.ToArray();
 
                     // Checked before the query is built so a missing key column fails with a
                     // readable message instead of a SQL error; the message is caught below and
@@ -188,16 +189,16 @@ namespace Focus.Masters.BL
                                             }
                                             else if (objFieldtoMap[i].DataTypeId == 7)//Time Only
                                             {
-                                                // Time and date-time values are converted to a byte,
-                                                // so any stored value outside 0 to 255 throws and
-                                                // the whole call returns null.
-                                                objIdNamePair.Tag = Convert.ToByte(dr[sFieldName]);
+                                                // Types 7 and 10 are stored as varbinary(max) (or, once
+                                                // moved to Mongo, as a document id), so the column value
+                                                // is kept as read, as MasterGeneration does for them.
+                                                objIdNamePair.Tag = dr[sFieldName];
                                             }
                                             else if (objFieldtoMap[i].DataTypeId == 10)//Date Time
                                             {
-                                                objIdNamePair.Tag = Convert.ToByte(dr[sFieldName]);
+                                                objIdNamePair.Tag = dr[sFieldName];
                                             }
-                                            else if (objFieldtoMap[i].DataTypeId == 13)//File(attach)
+                                            else if (objFieldtoMap[i].DataTypeId == 3 || objFieldtoMap[i].DataTypeId == 13)//Date time (bigint) or File(attach)
                                             {
                                                 objIdNamePair.Tag = Convert.ToInt64(dr[sFieldName]);
                                             }
@@ -378,8 +379,8 @@ namespace Focus.Masters.BL
                 }
             }
 
-            // The values computed in the loop are not returned; callers always receive null.
-            return null;
+            // The values computed in the loop are returned as a single row.
+            return new object[][] { Value };
 
         }
 
