@@ -121,6 +121,7 @@ namespace Focus.Masters.BL
                             {
                                 defVal = Convert.ToInt32(rea["sDefaultValue"] == DBNull.Value ? (object)0 : (object)rea["sDefaultValue"]);
                             }
+                            frmFld.DefaultValue = defVal.ToString();
                         }
                         else frmFld.DefaultValue = Convert.ToString(rea["sDefaultValue"]);
                         frmFld.FieldOrder = Convert.ToInt32(rea["iFieldOrder"]);
@@ -161,6 +162,7 @@ namespace Focus.Masters.BL
                                     };
                                     lstIncrement.Add(fieldIncrmnt);
                                 }
+                                frmFld.FieldIncrement = lstIncrement.ToArray();
                             }
                         }
                         frmFld.WordWrap = Convert.ToBoolean(rea["bWordWrap"]);
