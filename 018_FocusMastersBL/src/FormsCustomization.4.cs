@@ -478,6 +478,8 @@ namespace Focus.Masters.BL
                         lstRule[i].RuleBody[j].RuleCondition = GetRuleCondition(lstRule[i].RuleBody[j].RuleConditionId, ref strErrorMsg);
                         lstRule[i].RuleBody[j].RuleFormatting = GetRuleFormatting(lstRule[i].RuleBody[j].RuleConditionId, ref strErrorMsg);
                         lstRule[i].RuleBody[j].RuleAlertBody = GetRuleAlertBody(lstRule[i].RuleBody[j].RuleConditionId, ref strErrorMsg);
+                        if (lstRule[i].RuleBody[j].RuleCondition == null || lstRule[i].RuleBody[j].RuleFormatting == null || lstRule[i].RuleBody[j].RuleAlertBody == null)
+                            return null;
                     }
                 }
             }

@@ -42,6 +42,8 @@ namespace Focus.Masters.BL
                         rules[i].RuleBody[j].RuleCondition = GetRuleCondition(rules[i].RuleBody[j].RuleConditionId, ref strErrorMsg);
                         rules[i].RuleBody[j].RuleFormatting = GetRuleFormatting(rules[i].RuleBody[j].RuleConditionId, ref strErrorMsg);
                         rules[i].RuleBody[j].RuleAlertBody = GetRuleAlertBody(rules[i].RuleBody[j].RuleConditionId, ref strErrorMsg);
+                        if (rules[i].RuleBody[j].RuleCondition == null || rules[i].RuleBody[j].RuleFormatting == null || rules[i].RuleBody[j].RuleAlertBody == null)
+                            return null;
                     }
                 }
             }
@@ -415,13 +417,13 @@ namespace Focus.Masters.BL
             List<Focus.Masters.DataStructs.FormsExternalModule> fomsList = new List<Masters.DataStructs.FormsExternalModule>();
             try
             {
-                // In SQL, AND binds tighter than OR, so the iExModType filter here applies only to
-                // the first link pair.
+                // In SQL, AND binds tighter than OR, so the link pairs are bracketed together and
+                // the iExModType filter applies to both.
                 string sqlStmt = string.Format(@"Select cCore_ExternalModule.iModuleId, cCore_ExternalModule.iOnEvent, cCore_ExternalModule.sButton, cCore_ExternalModule.iModuleType,cCore_ExternalModule.sModuleName,
                                                             cCore_ExternalModule.sClassName,cCore_ExternalModule.sFunctionName, cCore_ExternalModule.iAvailableIn,  cCore_ExternalModule.iCallingOrder,isnull(cCore_ExternalModule.iExecuteOnServer,0)iExecuteOnServer
                                                             from cCore_ExternalModule With (ReadUncommitted)  where isnull(iExModType,0)={4} and
-                                                            (cCore_ExternalModule.iLinkType={0} and cCore_ExternalModule.iLinkTypeId={1}) or 
-                                                            (cCore_ExternalModule.iLinkType={2} and cCore_ExternalModule.iLinkTypeId={3})
+                                                            ((cCore_ExternalModule.iLinkType={0} and cCore_ExternalModule.iLinkTypeId={1}) or 
+                                                            (cCore_ExternalModule.iLinkType={2} and cCore_ExternalModule.iLinkTypeId={3}))
                                                             order by cCore_ExternalModule.iCallingOrder"
                     , iLinkTypeField, iFieldId, iLinkTypeViewField, iFieldViewId, (byte)objexmodtype);
                 dbCommand = m_db.GetSqlStringCommand(sqlStmt);
