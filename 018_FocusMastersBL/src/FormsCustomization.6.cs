@@ -380,7 +380,7 @@ namespace Focus.Masters.BL
                     string strQuery = string.Format(@"Declare @RowCount int
 declare @iFormTypeId int
 declare @iTableId int
-Declare @Query varchar(100)
+Declare @Query varchar(max)
 declare @bMainTable bit
 declare @bAllowRevision bit
 declare @sRevisionTableName varchar(100)
