@@ -150,7 +150,7 @@ namespace Focus.Masters.BL
                                     delete from mSec_RolesExtraRights where iMenuId =@iMenuID		
 									delete from mCore_Menu where iMenuId =@iMenuID and iTypeId ={0} and iType=30
 
-                                    delete from cCore_FormLanguage where iLinkId={0}
+                                    delete from cCore_FormLanguage where iLinkId={0} and iLinkTypeId=0
                                     delete from cCore_FormViewUserRoleWise where iViewId in (Select iViewId from cCore_FormView where iFormId={0})
 									delete from cCore_FormView where iFormId= {0}
                                     delete from cCore_TreeCustomization where iMasterTypeId = @iFormTypeId and bType = 2 
