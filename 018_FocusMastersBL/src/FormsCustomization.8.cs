@@ -352,7 +352,7 @@ namespace Focus.Masters.BL
                     }
                     for (int i = 0; i < lstForm.Count; i++)
                     {
-                        objStrBuilder.Append(GetFormTableQuery(lstForm[i].TableName, iCompanyId, strOldCompName, ref strErrorMessege, false, ""));
+                        objStrBuilder.Append(GetFormTableQuery(lstForm[i].TableName, iCompanyId, strOldCompName, ref strErrorMessege, lstForm[i].IsMainTable, ""));
                         if (strErrorMessege.Trim().Length > 0)
                         {
                             return false;
