@@ -72,7 +72,7 @@ namespace Focus.Masters.BL
 
                                     // TabId is set before bTabPresent is known; when no tab has
                                     // this caption, FirstOrDefault gives 0, and that 0 is what
-                                    // later reaches SaveTab through iTabIdRetnd.
+                                    // later reaches SaveImportTab through iTabIdRetnd.
                                     objFormImportExportData.Forms[iForm].Tabs[iTabs].TabId = tabs.Where(tab => tab.TabCaption == objFormImportExportData.Forms[iForm].Tabs[iTabs].TabCaption).Select(tab => tab.TabId).FirstOrDefault();
                                     bool bTabPresent = false;
                                     // The null check comes after tabs has already been used on the
@@ -134,10 +134,9 @@ namespace Focus.Masters.BL
                                                             objForm.TableId = objFormImportExportData.Forms[iForm].Tabs[iTabs].Tables[iTables].TableId;
                                                             objForm.TableName = objFormImportExportData.Forms[iForm].Tabs[iTabs].Tables[iTables].TableName;
                                                             objForm.TabId = objFormImportExportData.Forms[iForm].Tabs[iTabs].TabId;
-                                                            // FormTypeId is assigned from itself, so it keeps
-                                                            // whatever value the new AddFormField object starts
-                                                            // with; the form's FormTypeId is not passed here.
-                                                            objForm.FormTypeId = objForm.FormTypeId;
+                                                            // FormTypeId is taken from the imported form, which
+                                                            // holds the existing form's id copied above.
+                                                            objForm.FormTypeId = objFormImportExportData.Forms[iForm].FormTypeId;
                                                             objForm.TableType = objFormImportExportData.Forms[iForm].Tabs[iTabs].Tables[iTables].TableType;
 
                                                             objForm.FieldsDetails = objFormFields;
@@ -160,7 +159,7 @@ namespace Focus.Masters.BL
                                                         objForm.TableId = objFormImportExportData.Forms[iForm].Tabs[iTabs].Tables[iTables].TableId;
                                                         objForm.TableName = objFormImportExportData.Forms[iForm].Tabs[iTabs].Tables[iTables].TableName;
                                                         objForm.TabId = objFormImportExportData.Forms[iForm].Tabs[iTabs].TabId;
-                                                        objForm.FormTypeId = objForm.FormTypeId;
+                                                        objForm.FormTypeId = objFormImportExportData.Forms[iForm].FormTypeId;
                                                         objForm.TableType = objFormImportExportData.Forms[iForm].Tabs[iTabs].Tables[iTables].TableType;
                                                         objForm.FieldsDetails = objFormFields;
 
@@ -180,11 +179,16 @@ namespace Focus.Masters.BL
                                     {
                                         int iTabIdRetnd = objFormImportExportData.Forms[iForm].Tabs[iTabs].TabId;
 
-                                        // SaveTab is not given m_Trans and its return value is
-                                        // discarded here; the tab id it hands back through
-                                        // iTabIdRetnd is not written to the tab, so the fields
-                                        // below are saved with the TabId set earlier.
-                                        SaveTab(objFormImportExportData.Forms[iForm].FormTypeId, objFormImportExportData.Forms[iForm].Tabs[iTabs].TabCaption, objFormImportExportData.Forms[iForm].Tabs[iTabs].TabName, ref iTabIdRetnd, objFormImportExportData.Forms[iForm].Tabs[iTabs].TabType, ref strErrorMsg, iCompanyId, objFormImportExportData.Forms[iForm].Tabs[iTabs].IsHidden);
+                                        // The tab is saved inside m_Trans and its new id, read
+                                        // from m_iImportiTabId, is written to the tab, so the
+                                        // fields below are saved with it.
+                                        if (!SaveImportTab(objFormImportExportData.Forms[iForm].FormTypeId, objFormImportExportData.Forms[iForm].Tabs[iTabs].TabCaption, objFormImportExportData.Forms[iForm].Tabs[iTabs].TabName, ref iTabIdRetnd, objFormImportExportData.Forms[iForm].Tabs[iTabs].TabType, ref strErrorMsg, iCompanyId, m_Trans, objFormImportExportData.Forms[iForm].Tabs[iTabs].IsHidden))
+                                        {
+                                            m_Trans.Rollback();
+
+                                            return false;
+                                        }
+                                        objFormImportExportData.Forms[iForm].Tabs[iTabs].TabId = m_iImportiTabId;
 
                                         if (strErrorMsg?.Length == 0)
                                         {
@@ -193,11 +197,16 @@ namespace Focus.Masters.BL
                                                 for (int iFields = 0; iFields < objFormImportExportData.Forms[iForm].Tabs[iTabs].Tables[iTables].Fields?.Length; iFields++)
                                                 {
                                                     FormFields objFormFields = objFormImportExportData.Forms[iForm].Tabs[iTabs].Tables[iTables].Fields[iFields];
+                                                    // SaveImportTab has already made the new tab's iFormId fields, so as
+                                                    // for a new form these three names are not saved as fields.
+                                                    if (objFormFields.FieldName == "iFormId" || objFormFields.FieldName == "iRowIndex" || objFormFields.FieldName == "iStatus")
+                                                        continue;
                                                     AddFormField objForm = new AddFormField();
-                                                    objForm.TableId = objFormImportExportData.Forms[iForm].Tabs[iTabs].Tables[iTables].TableId;
+                                                    // The new tab's own table of this type (0 main, 1 rows, 2 footer).
+                                                    objForm.TableId = GetTableId(objFormImportExportData.Forms[iForm].Tabs[iTabs].TabId, (int)objFormImportExportData.Forms[iForm].Tabs[iTabs].Tables[iTables].TableType, iCompanyId, m_Trans, ref strErrorMsg);
                                                     objForm.TableName = objFormImportExportData.Forms[iForm].Tabs[iTabs].Tables[iTables].TableName;
                                                     objForm.TabId = objFormImportExportData.Forms[iForm].Tabs[iTabs].TabId;
-                                                    objForm.FormTypeId = objForm.FormTypeId;
+                                                    objForm.FormTypeId = objFormImportExportData.Forms[iForm].FormTypeId;
                                                     objForm.TableType = objFormImportExportData.Forms[iForm].Tabs[iTabs].Tables[iTables].TableType;
 
                                                     objForm.FieldsDetails = objFormFields;
@@ -390,7 +399,7 @@ namespace Focus.Masters.BL
                                             objForm.TableId = objFormImportExportData.Forms[iForm].Tabs[iTab].Tables[iTable].TableId;
                                             objForm.TableName = objFormImportExportData.Forms[iForm].Tabs[iTab].Tables[iTable].TableName;
                                             objForm.TabId = objFormImportExportData.Forms[iForm].Tabs[iTab].TabId;
-                                            objForm.FormTypeId = objForm.FormTypeId;
+                                            objForm.FormTypeId = objFormImportExportData.Forms[iForm].FormTypeId;
                                             objForm.TableType = objFormImportExportData.Forms[iForm].Tabs[iTab].Tables[iTable].TableType;
                                             objForm.FieldsDetails = objFormFields;
                                             SaveImportFormField(objForm, ref strErrorMsg, iCompanyId, m_Trans);
