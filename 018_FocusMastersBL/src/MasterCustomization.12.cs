@@ -61,7 +61,7 @@ namespace Focus.Masters.BL
                                         select MT.iTabId,iTableId,bTableType,bMainTable from cCore_MasterTabs  Tab with (readuncommitted)  inner join cCore_MasterTables  MT with (readuncommitted) 
                                         on MT.iTabId=Tab.iTabId
                                         inner join cCore_MasterDef MD with (readuncommitted)  on MD.iMasterTypeId=Tab.iMasterId
-                                        where MD.sMasterName='Aisle' and MD.sModule='Wms' and Tab.sTabName='tp_General' and  MT.bMainTable=0
+                                        where MD.iMasterTypeId={0} and MD.sModule='Wms' and Tab.sTabName='tp_General' and  MT.bMainTable=0
                                         end", iMasterID);
                    objCmd = m_db.GetSqlStringCommand(sCmdTxt);
                    m_db.AddInParameter(objCmd, "@sConstraintName", DbType.String, ConstraintName ?? string.Empty);
@@ -135,15 +135,14 @@ namespace Focus.Masters.BL
                     for (int i = 0; i < objRules.RuleBody.Length; i++)
                     {
                         // Example with 3 body entries and 1 supplied id: entry 0 gets that id,
-                        // entry 1 keeps its existing value because i equals n, and entry 2 is set
-                        // to 0.
+                        // and entries 1 and 2 are set to 0.
                         if(i < n)
                         {
                             objRules.RuleBody[i].RuleConditionId = RuleConditionIds[i];
                         }
                         else
                         {
-                            if(i > n)
+                            if(i >= n)
                             {
                                 objRules.RuleBody[i].RuleConditionId = 0;
                             }
@@ -531,9 +530,9 @@ namespace Focus.Masters.BL
 
                     iRes = Convert.ToInt32(m_db.ExecuteScalar(objCmd));
 
-                    // The scalar is the master type id, so only an id of exactly 1 counts as
-                    // success here. Every other id is reported as "Error Saving Other Master".
-                    if (iRes == 1)
+                    // The scalar is the master type id, so any id above 0 counts as
+                    // success here. Otherwise "Error Saving Other Master" is reported.
+                    if (iRes > 0)
                     {
                         return iRes;
                     }
