@@ -41,10 +41,9 @@ namespace Focus.Masters.BL
                                 arrOFS[k].OldLinkMasterId = iOldLinkMasterId;
                                 arrOFS[k].LinkMasterId = iLinkMasterId;
                             }
-                        // OtherExtraFields is overwritten with only the fields of the current
-                        // tab's table, so after the inner loop only the last tab's fields are
-                        // left. When no field matches a tab, the list becomes empty.
-                        objMasterImportExportData.OtherMaster[i].OtherMasterTab.OtherExtraFields = arrOFS;
+                        // OtherExtraFields keeps the fields of the other tables and takes the
+                        // current tab's table fields from arrOFS.
+                        objMasterImportExportData.OtherMaster[i].OtherMasterTab.OtherExtraFields = objMasterImportExportData.OtherMaster[i].OtherMasterTab.OtherExtraFields.Where(p => p.TableId != iTable).Concat(arrOFS).ToArray();
 
                     }
                 }
@@ -148,18 +147,19 @@ namespace Focus.Masters.BL
         {
             for (int i = 0; i < objMasterImportExportData.Views.Length; i++)
             {
-                // OldMasterTypeId is captured before any remap so the original id stays known.
-                // Both comparisons below use the value as it stands when they run, so a new id
-                // that happens to equal a later master's old id would be remapped a second time.
+                // OldMasterTypeId and the view id are captured before any remap, and both
+                // comparisons use the captured ids, so a new id that happens to equal a later
+                // master's old id is not remapped a second time.
                 objMasterImportExportData.Views[i].OldMasterTypeId = objMasterImportExportData.Views[i].MasterTypeId;
+                int iOldViewId = objMasterImportExportData.Views[i].ViewId;
                 for (int j = 0; j < objMasterImportExportData.Masters.Length; j++)
                 {
-                    if (objMasterImportExportData.Views[i].MasterTypeId == objMasterImportExportData.Masters[j].OldMasterTypeId)
+                    if (objMasterImportExportData.Views[i].OldMasterTypeId == objMasterImportExportData.Masters[j].OldMasterTypeId)
                     {
                         objMasterImportExportData.Views[i].MasterTypeId = objMasterImportExportData.Masters[j].MasterTypeId;
 
                     }
-                    if (objMasterImportExportData.Views[i].ViewId == objMasterImportExportData.Masters[j].OldViewId)
+                    if (iOldViewId == objMasterImportExportData.Masters[j].OldViewId)
                     {
                         objMasterImportExportData.Views[i].ViewId = objMasterImportExportData.Masters[j].ViewId;
 
@@ -209,6 +209,8 @@ namespace Focus.Masters.BL
             {
                 for (int Imasters = 0; Imasters < objMasterImportExportData.Masters.Length; Imasters++)
                 {
+                    HashSet<Tuple<int, int>> setRemappedUCFields = new HashSet<Tuple<int, int>>();
+                    HashSet<int> setRemappedUCTabs = new HashSet<int>();
                     for (int iTabs = 0; iTabs < objMasterImportExportData.Masters[Imasters].Tabs.Length; iTabs++)
                     {
                         for (int iTables = 0; iTables < objMasterImportExportData.Masters[Imasters].Tabs[iTabs].Tables.Length; iTables++)
@@ -221,20 +223,20 @@ namespace Focus.Masters.BL
                                     for (int iUCFields = 0; iUCFields < objMasterImportExportData.Masters[Imasters].UniqueConstraints[iUC].ConstraintFields.Length; iUCFields++)
                                     {
                                         // The tab check sits inside the field loops, so it repeats
-                                        // for every field and constraint field. The result holds
-                                        // only because after the first match TabId no longer
-                                        // equals the old id, unless a new tab id equals another
-                                        // tab's old id.
-                                        if (objMasterImportExportData.Masters[Imasters].UniqueConstraints[iUC].TabId == objMasterImportExportData.Masters[Imasters].Tabs[iTabs].OldTabId)
+                                        // for every field and constraint field. A constraint's tab
+                                        // is remapped once, on its first match.
+                                        if (objMasterImportExportData.Masters[Imasters].UniqueConstraints[iUC].TabId == objMasterImportExportData.Masters[Imasters].Tabs[iTabs].OldTabId
+                                            && setRemappedUCTabs.Add(iUC))
                                         {
                                             objMasterImportExportData.Masters[Imasters].UniqueConstraints[iUC].OldTabId = objMasterImportExportData.Masters[Imasters].UniqueConstraints[iUC].TabId;
                                             objMasterImportExportData.Masters[Imasters].UniqueConstraints[iUC].TabId = objMasterImportExportData.Masters[Imasters].Tabs[iTabs].TabId;
 
                                         }
-                                        // A constraint field is remapped when its FieldId equals
-                                        // an imported field's OldFieldId. After the swap,
-                                        // OldFieldId keeps the id from the import file.
-                                        if (objMasterImportExportData.Masters[Imasters].UniqueConstraints[iUC].ConstraintFields[iUCFields].FieldId == objMasterImportExportData.Masters[Imasters].Tabs[iTabs].Tables[iTables].Fields[iFields].OldFieldId)
+                                        // A constraint field is remapped once, when its FieldId
+                                        // first equals an imported field's OldFieldId. After the
+                                        // swap, OldFieldId keeps the id from the import file.
+                                        if (objMasterImportExportData.Masters[Imasters].UniqueConstraints[iUC].ConstraintFields[iUCFields].FieldId == objMasterImportExportData.Masters[Imasters].Tabs[iTabs].Tables[iTables].Fields[iFields].OldFieldId
+                                            && setRemappedUCFields.Add(Tuple.Create(iUC, iUCFields)))
                                         {
                                             objMasterImportExportData.Masters[Imasters].UniqueConstraints[iUC].ConstraintFields[iUCFields].OldFieldId = objMasterImportExportData.Masters[Imasters].UniqueConstraints[iUC].ConstraintFields[iUCFields].FieldId;
                                             objMasterImportExportData.Masters[Imasters].UniqueConstraints[iUC].ConstraintFields[iUCFields].FieldId = objMasterImportExportData.Masters[Imasters].Tabs[iTabs].Tables[iTables].Fields[iFields].FieldId;
@@ -355,9 +357,9 @@ namespace Focus.Masters.BL
                             // lstEM is rebuilt for each field. It holds the modules that will be
                             // added to that field.
                             List<ExternalModules> lstEM = new List<ExternalModules>();
-                            // Existing modules are found by FieldName across all existing masters.
-                            // The last field with that name wins.
-                            ExternalModules[] arrEMExisting = getExistingEMonFields(arrExistingMasters,
+                            // Existing modules are found by FieldName in the existing master of
+                            // the same name. The last field with that name wins.
+                            ExternalModules[] arrEMExisting = getExistingEMonFields(arrExistingMasters == null ? null : arrExistingMasters.Where(p => p.MasterName == objMasterImportExportData.Masters[i].MasterName).ToArray(),
                                                                                   objMasterImportExportData.Masters[i].Tabs[j].Tables[k].Fields[l]);
 
                             if (arrEMExisting != null && arrEMExisting.Length > 0)
@@ -457,7 +459,7 @@ namespace Focus.Masters.BL
                                     && arrExistingMasters.Length > 0
                                     && arrExistingMasters.Select(p => p.MasterName).Contains(objMasterImportExportData.Masters[i].MasterName))
                             {
-                                arrRulestoImportExistFields = getExistingFieldRules(arrExistingMasters,
+                                arrRulestoImportExistFields = getExistingFieldRules(arrExistingMasters.Where(p => p.MasterName == objMasterImportExportData.Masters[i].MasterName).ToArray(),
                                                                                      objMasterImportExportData.Masters[i].Tabs[j].Tables[k].Fields[l]);
 
                                 if (arrRulestoImportExistFields != null && arrRulestoImportExistFields.Length > 0)
