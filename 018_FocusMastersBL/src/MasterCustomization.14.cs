@@ -429,6 +429,7 @@ namespace Focus.Masters.BL
                     m_Trans.Rollback();
                     m_dbCon.Close();
                     strErrorMsg = ex.Message;
+                    return false;
 
                 }
 
