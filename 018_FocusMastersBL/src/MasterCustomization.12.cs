@@ -174,8 +174,8 @@ namespace Focus.Masters.BL
             else if (objRules != null && RuleId == 0)
             {
                 objRules.RuleId = 0;
-                // In this branch RuleBody is not null-checked, so a rule with no body throws here.
-                for (int i = 0; i < objRules.RuleBody.Length; i++)
+                // A rule with no body has no condition ids to clear.
+                for (int i = 0; objRules.RuleBody != null && i < objRules.RuleBody.Length; i++)
                 {
                     objRules.RuleBody[i].RuleConditionId = 0;
 

@@ -515,7 +515,7 @@ namespace Focus.Masters.BL
                                     // updating. The original id stays in OldRuleId.
                                     arrRules[m].OldRuleId = arrRules[m].RuleId;
                                     arrRules[m].RuleId = 0;
-                                    for (int n = 0; n < arrRules[m].RuleBody.Length; n++)
+                                    for (int n = 0; arrRules[m].RuleBody != null && n < arrRules[m].RuleBody.Length; n++)
                                         arrRules[m].RuleBody[n].RuleConditionId = 0;
                                 }
 
@@ -601,7 +601,7 @@ namespace Focus.Masters.BL
             {
                 for (int i = 0; i < arrRulestoImport.Length; i++)
                 {
-                    for (int m = 0; m < arrRulestoImport[i].RuleBody.Length; m++)
+                    for (int m = 0; arrRulestoImport[i].RuleBody != null && m < arrRulestoImport[i].RuleBody.Length; m++)
                         for (int n = 0; n < arrRulestoImport[i].RuleBody[m].RuleCondition.Length; n++)
                         {
                             if (arrFields.Where(p => p.FieldName == arrRulestoImport[i].RuleBody[m].RuleCondition[n].LinkIdFieldName).Count() > 0)

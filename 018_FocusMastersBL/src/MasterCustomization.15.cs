@@ -72,9 +72,8 @@ namespace Focus.Masters.BL
 						// steps can still match the rule to its source.
 						objRules[index].OldRuleId = objRules[index].RuleId;
 						objRules[index].RuleId = 0; // For creation, the ruleid will be 0
-						// RuleBody is read without a null check here; a rule with a null body
-						// throws.
-						for (int iRuleBdyCnt = 0; iRuleBdyCnt < objRules[index].RuleBody.Length; iRuleBdyCnt++)
+						// A rule with a null body has no conditions to clear.
+						for (int iRuleBdyCnt = 0; objRules[index].RuleBody != null && iRuleBdyCnt < objRules[index].RuleBody.Length; iRuleBdyCnt++)
 						{
 							// Condition ids are cleared along with RuleId so that the bodies are
 							// saved as new rows and not tied to source ids.
@@ -107,6 +106,7 @@ namespace Focus.Masters.BL
 			// entry, so the cost grows with fields times rule entries.
 			for (int iMasterCount = 0; iMasterCount < objMasterImportExportData.Masters.Length; iMasterCount++)
 			{
+				HashSet<string> remappedEntries = new HashSet<string>();
 				for (int iTabsCount = 0; iTabsCount < objMasterImportExportData.Masters[iMasterCount].Tabs.Length; iTabsCount++)
 				{
 					for (int iTablesCount = 0; iTablesCount < objMasterImportExportData.Masters[iMasterCount].Tabs[iTabsCount].Tables.Length; iTablesCount++)
@@ -133,16 +133,14 @@ namespace Focus.Masters.BL
 													// FieldId and LinkID are matched and remapped on
 													// their own, so one condition may have either, both
 													// or neither rewritten.
-													if (objMasterImportExportData.Masters[iMasterCount].Rules[iRuleCount].RuleBody[iRuleBodyCount].RuleCondition[iRuleCondition].FieldId == iOldFieldId)
+													if (objMasterImportExportData.Masters[iMasterCount].Rules[iRuleCount].RuleBody[iRuleBodyCount].RuleCondition[iRuleCondition].FieldId == iOldFieldId && remappedEntries.Add("CF:" + iRuleCount + ":" + iRuleBodyCount + ":" + iRuleCondition))
 													{
-														// The old value is saved before it is overwritten. A
-														// later field whose OldFieldId equals an id already
-														// written can remap the entry again and overwrite
-														// that saved value.
+														// The old value is saved before it is overwritten.
+														// Each entry is remapped at most once.
 														objMasterImportExportData.Masters[iMasterCount].Rules[iRuleCount].RuleBody[iRuleBodyCount].RuleCondition[iRuleCondition].OldFieldId = objMasterImportExportData.Masters[iMasterCount].Rules[iRuleCount].RuleBody[iRuleBodyCount].RuleCondition[iRuleCondition].FieldId;
 														objMasterImportExportData.Masters[iMasterCount].Rules[iRuleCount].RuleBody[iRuleBodyCount].RuleCondition[iRuleCondition].FieldId = objMasterImportExportData.Masters[iMasterCount].Tabs[iTabsCount].Tables[iTablesCount].Fields[iFieldsCount].FieldId;
 													}
-													if (objMasterImportExportData.Masters[iMasterCount].Rules[iRuleCount].RuleBody[iRuleBodyCount].RuleCondition[iRuleCondition].LinkID == iOldFieldId)
+													if (objMasterImportExportData.Masters[iMasterCount].Rules[iRuleCount].RuleBody[iRuleBodyCount].RuleCondition[iRuleCondition].LinkID == iOldFieldId && remappedEntries.Add("CL:" + iRuleCount + ":" + iRuleBodyCount + ":" + iRuleCondition))
 													{
 														objMasterImportExportData.Masters[iMasterCount].Rules[iRuleCount].RuleBody[iRuleBodyCount].RuleCondition[iRuleCondition].OldLinkID = objMasterImportExportData.Masters[iMasterCount].Rules[iRuleCount].RuleBody[iRuleBodyCount].RuleCondition[iRuleCondition].LinkID;
 														objMasterImportExportData.Masters[iMasterCount].Rules[iRuleCount].RuleBody[iRuleBodyCount].RuleCondition[iRuleCondition].LinkID = objMasterImportExportData.Masters[iMasterCount].Tabs[iTabsCount].Tables[iTablesCount].Fields[iFieldsCount].FieldId;
@@ -156,12 +154,12 @@ namespace Focus.Masters.BL
 											{
 												for (int iFormatting = 0; iFormatting < objMasterImportExportData.Masters[iMasterCount].Rules[iRuleCount].RuleBody[iRuleBodyCount].RuleFormatting.Length; iFormatting++)
 												{
-													if (objMasterImportExportData.Masters[iMasterCount].Rules[iRuleCount].RuleBody[iRuleBodyCount].RuleFormatting[iFormatting].FieldId == iOldFieldId)
+													if (objMasterImportExportData.Masters[iMasterCount].Rules[iRuleCount].RuleBody[iRuleBodyCount].RuleFormatting[iFormatting].FieldId == iOldFieldId && remappedEntries.Add("FF:" + iRuleCount + ":" + iRuleBodyCount + ":" + iFormatting))
 													{
 														objMasterImportExportData.Masters[iMasterCount].Rules[iRuleCount].RuleBody[iRuleBodyCount].RuleFormatting[iFormatting].OldFieldId = objMasterImportExportData.Masters[iMasterCount].Rules[iRuleCount].RuleBody[iRuleBodyCount].RuleFormatting[iFormatting].FieldId;
 														objMasterImportExportData.Masters[iMasterCount].Rules[iRuleCount].RuleBody[iRuleBodyCount].RuleFormatting[iFormatting].FieldId = objMasterImportExportData.Masters[iMasterCount].Tabs[iTabsCount].Tables[iTablesCount].Fields[iFieldsCount].FieldId;
 													}
-													if (objMasterImportExportData.Masters[iMasterCount].Rules[iRuleCount].RuleBody[iRuleBodyCount].RuleFormatting[iFormatting].LinkID == iOldFieldId)
+													if (objMasterImportExportData.Masters[iMasterCount].Rules[iRuleCount].RuleBody[iRuleBodyCount].RuleFormatting[iFormatting].LinkID == iOldFieldId && remappedEntries.Add("FL:" + iRuleCount + ":" + iRuleBodyCount + ":" + iFormatting))
 													{
 														objMasterImportExportData.Masters[iMasterCount].Rules[iRuleCount].RuleBody[iRuleBodyCount].RuleFormatting[iFormatting].OldLinkID = objMasterImportExportData.Masters[iMasterCount].Rules[iRuleCount].RuleBody[iRuleBodyCount].RuleFormatting[iFormatting].LinkID;
 														objMasterImportExportData.Masters[iMasterCount].Rules[iRuleCount].RuleBody[iRuleBodyCount].RuleFormatting[iFormatting].LinkID = objMasterImportExportData.Masters[iMasterCount].Tabs[iTabsCount].Tables[iTablesCount].Fields[iFieldsCount].FieldId;
@@ -221,9 +219,9 @@ namespace Focus.Masters.BL
 				}
 				else
 				{
-					// ExternalModules is read here without a null check, unlike the
-					// existing-master branch.
-					externalModulesForMaster = objMasterImportExportData.Masters[iMasterCount].ExternalModules.ToList();
+					// A null ExternalModules leaves the list empty.
+					if (objMasterImportExportData.Masters[iMasterCount].ExternalModules != null)
+						externalModulesForMaster = objMasterImportExportData.Masters[iMasterCount].ExternalModules.ToList();
 				}
 				if (externalModulesForMaster != null && externalModulesForMaster.Count > 0)
 				{
@@ -261,10 +259,13 @@ namespace Focus.Masters.BL
 				if (arrExistingMasters != null && arrExistingMasters.Length > 0 && arrExistingMasters.Select(p => p.MasterName).Contains(objMasterImportExportData.Masters[iMasterCount].MasterName))
 				{
 					InfoPanel[] existingInfoPanels = arrExistingMasters.Where(p => p.MasterName == objMasterImportExportData.Masters[iMasterCount].MasterName).First().InfoPanels;
-					// Panels are matched by PanelName only. InfoPanels must not be null on either
-					// the imported or the existing master, or this throws.
-					string[] arrToImport = objMasterImportExportData.Masters[iMasterCount].InfoPanels.Select(p => p.PanelName).Distinct().Except(existingInfoPanels.Select(p => p.PanelName).Distinct()).ToArray();
-					objIP = objMasterImportExportData.Masters[iMasterCount].InfoPanels.Where(p => arrToImport.Distinct().Select(q => q).Contains(p.PanelName)).ToArray();
+					// Panels are matched by PanelName only. A null InfoPanels on either master is
+					// read as no panels.
+					if (objMasterImportExportData.Masters[iMasterCount].InfoPanels != null)
+					{
+						string[] arrToImport = objMasterImportExportData.Masters[iMasterCount].InfoPanels.Select(p => p.PanelName).Distinct().Except((existingInfoPanels ?? new InfoPanel[0]).Select(p => p.PanelName).Distinct()).ToArray();
+						objIP = objMasterImportExportData.Masters[iMasterCount].InfoPanels.Where(p => arrToImport.Distinct().Select(q => q).Contains(p.PanelName)).ToArray();
+					}
 
 				}
 				else

@@ -290,7 +290,7 @@ namespace Focus.Masters.BL
 
             try
             {
-                for (int iBodyCount = 0; iBodyCount < arrRuleBody.Length; iBodyCount++)
+                for (int iBodyCount = 0; arrRuleBody != null && iBodyCount < arrRuleBody.Length; iBodyCount++)
                 {
                     if (arrRuleBody[iBodyCount] == null)
                         continue;
