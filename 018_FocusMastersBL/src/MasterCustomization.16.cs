@@ -187,7 +187,7 @@ namespace Focus.Masters.BL
 	            , [iPaymentAdvFreqType] SMALLINT NULL
 	            , [fPaymentAdvFreqVal] DECIMAL(18,4) NULL
 	            , [iCalculationType] SMALLINT NULL
-	            , [iSlabInputType] SMALLDATETIME NULL
+	            , [iSlabInputType] SMALLINT NULL
 	            , [iEarningDeductionId] INT NULL
 	            , [sFormula] NVARCHAR(4000) COLLATE SQL_Latin1_General_CP1_CS_AS NULL
 	            , [iSysParameterId] INT NULL
