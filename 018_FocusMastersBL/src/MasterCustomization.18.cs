@@ -575,7 +575,7 @@ namespace Focus.Masters.BL
                     // master type. The not-in checks skip ids that already exist, so existing
                     // actions and rights are not inserted again.
                     sqlString = string.Format(@"insert into mSec_Actions
-						Select iTabId+10000 iActionId, replace(sCaption ,' ','') sAction,sCaption from mCore_Menu with (Readuncommitted)
+						Select distinct iTabId+10000 iActionId, replace(sCaption ,' ','') sAction,sCaption from mCore_Menu with (Readuncommitted)
 						inner join cCore_MasterTabs with (Readuncommitted)  on mCore_Menu.iTypeId=cCore_MasterTabs.iMasterId
 						where iType=0 and iTypeId={1}  and cCore_MasterTabs.iTabId={0}
 						and iTabId+10000 not in(Select iActionId from mSec_Actions with (Readuncommitted))
