@@ -72,7 +72,7 @@ namespace Focus.Masters.BL
         private int GetTabMaxSequence(int iMasterTypeId)
         {
             DbCommand m_dbCmd;
-            string sqry = string.Format(@"Select  max(iTabSequence) + 1 from cCore_MasterTabs With (ReadUnCommitted)
+            string sqry = string.Format(@"Select  isnull(max(iTabSequence),0) + 1 from cCore_MasterTabs With (ReadUnCommitted)
                                                          where iMasterId={0}", iMasterTypeId);
 
             m_dbCmd = m_db.GetSqlStringCommand(sqry);
