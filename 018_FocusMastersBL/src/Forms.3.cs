@@ -210,13 +210,13 @@ namespace Focus.Masters.BL
                     m_db.AddInParameter(command, "@sMapTemplate", DbType.String, objTemplate.Name);
                     objTemplate.ID =Convert.ToInt32(m_db.ExecuteScalar(command));
                 }
-                 // Every mapping row for this form type is deleted before the new rows are
-                 // written, whatever template they belonged to. Saving one template therefore
-                 // leaves only this list's rows for the form type. The form type comes from the
+                 // The mapping rows of this template for this form type are deleted before the
+                 // new rows are written; other templates keep theirs. The form type comes from the
                  // first element, so an empty list throws and is reported as a failure.
-                 strSql = string.Format(@"delete from mCore_AdvImportFormFieldsMapping  where iFormTypeId={0}
+                 strSql = string.Format(@"delete from mCore_AdvImportFormFieldsMapping  where iFormTypeId={0} and iMapId=@iMapId
 		                                 ", advFieldList[0].FormTypeId);
                 command = m_db.GetSqlStringCommand(strSql);
+                m_db.AddInParameter(command, "@iMapId", DbType.Int32, objTemplate.ID);
                 m_db.ExecuteNonQuery(command);
              
                 System.Text.StringBuilder sb= new System.Text.StringBuilder();

@@ -180,11 +180,12 @@ namespace Focus.Masters.BL
                 #region Field_Delete
 
                 // advFieldList[0] requires a non-empty list. An empty list throws here, which the
-                // catch turns into false. The delete filters on iMasterTypeId only, not on iMapId.
-                sql = string.Format(@"delete from mCore_AdvImportMasterFieldsMapping  where iMasterTypeId={0}
+                // catch turns into false. The delete filters on both iMasterTypeId and iMapId.
+                sql = string.Format(@"delete from mCore_AdvImportMasterFieldsMapping  where iMasterTypeId={0} and iMapId=@iMapId
 		                                 ", advFieldList[0].MasterTypeId);
                 
                 objCmd = m_db.GetSqlStringCommand(sql);
+                m_db.AddInParameter(objCmd, "@iMapId", DbType.Int32, objTemplate.ID);
                 m_db.ExecuteNonQuery(objCmd);
 
                 #endregion
