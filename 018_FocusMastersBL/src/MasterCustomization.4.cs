@@ -166,7 +166,7 @@ namespace Focus.Masters.BL
                         else
                         {    // IsSubledger
                             strQuery = @" Select isnull(sum(abs(mAmount2)),0) NetAmount from tCore_Data_{0} d {3} 
-                    inner join tCore_Data_Tags_{0} on tCore_Data_Tags_{0}.iBodyId=tCore_Refrn_{0}.iBodyId
+                    inner join tCore_Data_Tags_{0} on tCore_Data_Tags_{0}.iBodyId=d.iBodyId
                     inner join tCore_Header_{0} h   {3} on d.iHeaderId= h.iHeaderId
                     where iVoucherType & 0xff00 ={2} and iTag50={1}";
                             strQuery = string.Format(strQuery, iYearId, iMasterId, (int)VoucherType.Sales, strNoLock);
@@ -303,7 +303,7 @@ namespace Focus.Masters.BL
                                                     Select isnull(abs(sum(aa.Amount))/@iNoofMonths,0) from 
                                                     (
                                                     Select sum(a.mAmount1) Amount 
-                                                    from tCore_Data_{0} a {4} join tCore_Header_0 b   on a.iHeaderId = b.iHeaderId
+                                                    from tCore_Data_{0} a {4} join tCore_Header_{0} b   on a.iHeaderId = b.iHeaderId
                                                      join tCore_Indta_{0} c    on a.iBodyId=c.iBodyId
                                                     where (iVoucherType & 0xff00)={3} and iAuthStatus<2 and bUpdateFA=1 and bSuspended=0  and bSuspendUpdateFA=0 
                                                      and iCode ={1}
@@ -360,7 +360,7 @@ namespace Focus.Masters.BL
                                                     from tCore_Refrn_{0} WITH(READUNCOMMITTED)
                                                     join tCore_Data_{0} d  on d.iBodyId=tCore_Refrn_{0}.iBodyId
                                                     inner join tCore_Header_{0} h  on h.iHeaderId= d.iHeaderId
-                                                    where bSuspended={0} and bSuspendUpdateFA=0 and tCore_Refrn_{0}.iCode={1} 
+                                                    where bSuspended=0 and bSuspendUpdateFA=0 and tCore_Refrn_{0}.iCode={1} 
 													and iAuthStatus<2
                                                
                                                 select @iCreditdays=iCreditDays from mCore_Account where iMasterId={1}
@@ -410,10 +410,10 @@ namespace Focus.Masters.BL
                                                     from tCore_Refrn_{0} WITH(READUNCOMMITTED)
                                                     join tCore_Data_{0} d  on d.iBodyId=tCore_Refrn_{0}.iBodyId
                                                     inner join tCore_Header_{0} h  on h.iHeaderId= d.iHeaderId
-                                                    where bSuspended={0} and bSuspendUpdateFA=0 and tCore_Refrn_{0}.iCode={1} 
+                                                    where bSuspended=0 and bSuspendUpdateFA=0 and tCore_Refrn_{0}.iCode={1} 
 													and iAuthStatus<2
 
-													select @AccountReceivableVal=abs(isnull(@TotalNetsaleofCust/@OutstandingAmount,0)) 
+													select @AccountReceivableVal=abs(isnull(@TotalNetsaleofCust/nullif(@OutstandingAmount,0),0)) 
                                                 select @AccountReceivableVal
 												print @AccountReceivableVal";
 
@@ -553,7 +553,7 @@ namespace Focus.Masters.BL
                                                     from tCore_Refrn_{0} WITH(READUNCOMMITTED)
                                                     join tCore_Data_{0} d  on d.iBodyId=tCore_Refrn_{0}.iBodyId
                                                     inner join tCore_Header_{0} h  on h.iHeaderId= d.iHeaderId
-                                                    where bSuspended={0} and bSuspendUpdateFA=0 and tCore_Refrn_{0}.iCode={1} 
+                                                    where bSuspended=0 and bSuspendUpdateFA=0 and tCore_Refrn_{0}.iCode={1} 
 													and iAuthStatus<2
 
                                                     declare @NetSalesInvoice decimal (10,3)
@@ -594,7 +594,7 @@ namespace Focus.Masters.BL
                                                     ) aa
                                                     select @NetSales=abs(isnull(@NetSalesInvoice,0)-isnull(@NetSalesReturn,0))
                                                     
-                                                    select abs(isnull((@OutstandingAmount*365)/@NetSales,0))";
+                                                    select abs(isnull((@OutstandingAmount*365)/nullif(@NetSales,0),0))";
 
                         strQuery = string.Format(strQuery, iYearId, iMasterId, (int)VoucherType.Sales,
                             (int)VoucherType.SalesReturn, (int)VoucherType.ManualJournal, strNoLock, DateTime.Now.DateToInt());
