@@ -317,11 +317,11 @@ namespace Focus.CreditManagement.BL
                 objQuest = GetQuestResult(0, iAccountId, iCompanyId);
                 decimal dRiskPoints = 0;
 
-                if (objQuest != null && objQuest.QuestionsAll != null && objQuest.QuestionsAll.Length > 0)
+                if (objQuest != null && objQuest.QuestSetup != null && objQuest.QuestSetup.Length > 0)
                 {
-                    for (int i = 0; i < objQuest.QuestionsAll.Length; i++)
+                    for (int i = 0; i < objQuest.QuestSetup.Length; i++)
                     {
-                        dRiskPoints = dRiskPoints + objQuest.QuestionsAll[i].Points;
+                        dRiskPoints = dRiskPoints + objQuest.QuestSetup[i].Points;
                     }
                 }
                 if (objQuest != null && objQuest.QuestResult != null && objQuest.QuestResult.Length > 0)

@@ -257,17 +257,16 @@ namespace Focus.Masters.BL
         /// </summary>
         public string GetRatingResults(Int32 iAccountId, ref string strErrorMsg,Int32 iCompanyId)
         {
-            // Points are added up over every detail row in QuestionsAll, not over the points
-            // picked for each question in QuestSetup. The total is then matched against the result
-            // ranges for profile 0.
+            // Points are added up over the points picked for each question in QuestSetup. The
+            // total is then matched against the result ranges for profile 0.
             string strRating = "";
             QuestionareDtls QuestionareDetails = GetQuestResult(0, iAccountId, iCompanyId);
             decimal iOverAllPoints = 0;
-            if (QuestionareDetails != null && QuestionareDetails.QuestionsAll != null && QuestionareDetails.QuestionsAll.Length > 0)
+            if (QuestionareDetails != null && QuestionareDetails.QuestSetup != null && QuestionareDetails.QuestSetup.Length > 0)
             {
-                for (int i = 0; i < QuestionareDetails.QuestionsAll.Length; i++)
+                for (int i = 0; i < QuestionareDetails.QuestSetup.Length; i++)
                 {
-                    iOverAllPoints = iOverAllPoints + QuestionareDetails.QuestionsAll[i].Points;
+                    iOverAllPoints = iOverAllPoints + QuestionareDetails.QuestSetup[i].Points;
                 }
             }
             // Ranges are checked in the order the database returns them. The first range whose
@@ -297,11 +296,11 @@ namespace Focus.Masters.BL
             string strRating = "";
             QuestionareDtls QuestionareDetails = GetQuestResultW(0, iCompanyId);
             decimal iOverAllPoints = 0;
-            if (QuestionareDetails != null && QuestionareDetails.QuestionsAll != null && QuestionareDetails.QuestionsAll.Length > 0)
+            if (QuestionareDetails != null && QuestionareDetails.QuestSetup != null && QuestionareDetails.QuestSetup.Length > 0)
             {
-                for (int i = 0; i < QuestionareDetails.QuestionsAll.Length; i++)
+                for (int i = 0; i < QuestionareDetails.QuestSetup.Length; i++)
                 {
-                    iOverAllPoints = iOverAllPoints + QuestionareDetails.QuestionsAll[i].Points;
+                    iOverAllPoints = iOverAllPoints + QuestionareDetails.QuestSetup[i].Points;
                 }
             }
             if (QuestionareDetails != null && QuestionareDetails.QuestResult != null && QuestionareDetails.QuestResult.Length > 0)
@@ -759,7 +758,7 @@ namespace Focus.Masters.BL
                     case (int)FDataType.StrongDecimal:
                         // This type is compared as whole numbers, so fractional parts are rounded
                         // before the equality check.
-                        if (Convert.ToInt32(objValueEntered) == Convert.ToInt32(strFromValue))
+                        if (Convert.ToInt32(Convert.ToDecimal(objValueEntered)) == Convert.ToInt32(Convert.ToDecimal(strFromValue)))
                         {
                             return true;
                         }
