@@ -609,13 +609,13 @@ namespace Focus.Masters.BL
             dbParam.DbType = dbtType;
             dbParam.Value = objValue;
             // Output strings need a fixed size to return a value, so @sErrorMsg may return up to
-            // 1000 characters and @sModule up to 10. Any other name keeps the provider's default
-            // size.
+            // 1000 characters, @sModule up to 10 and @sVariable up to 100. Any other name keeps
+            // the provider's default size.
             if (strParamName == "@sErrorMsg")
                 dbParam.Size = 1000;
             else if (strParamName == "@sModule")
                 dbParam.Size = 10;
-            else if (strParamName == "@Variable")
+            else if (strParamName == "@sVariable")
                 dbParam.Size = 100;
 
 
