@@ -72,7 +72,7 @@ namespace Focus.Masters.BL
                 catch (Exception ex)
                 {
                     strErrorMsg = ex.Message;
-                    if (m_Trans != null) m_Trans.Rollback();
+                    if (m_Trans != null && m_Trans.Connection != null) m_Trans.Rollback();
                     return 0;
                 }
                 finally
@@ -125,7 +125,7 @@ namespace Focus.Masters.BL
                 catch (Exception ex)
                 {
                     strErrorMsg = ex.Message;
-                    if (m_Trans != null) m_Trans.Rollback();
+                    if (m_Trans != null && m_Trans.Connection != null) m_Trans.Rollback();
                     return 0;
                 }
                 finally

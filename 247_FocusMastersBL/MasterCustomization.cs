@@ -128,7 +128,7 @@ namespace Focus.Masters.BL
                 catch (Exception ex)
                 {
                     strErrorMsg = ex.Message;
-                    if (m_Trans != null)
+                    if (m_Trans != null && m_Trans.Connection != null)
                         m_Trans.Rollback();
                     return 0;
                 }

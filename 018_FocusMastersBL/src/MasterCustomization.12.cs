@@ -661,7 +661,7 @@ namespace Focus.Masters.BL
                 }
                 catch (Exception ex)
                 {
-                    if (m_Trans != null) m_Trans.Rollback();
+                    if (m_Trans != null && m_Trans.Connection != null) m_Trans.Rollback();
                     strErrorMsg = ex.Message;
                     return false;
                 }

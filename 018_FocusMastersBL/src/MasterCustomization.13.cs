@@ -125,9 +125,9 @@ namespace Focus.Masters.BL
                 }
                 catch (Exception ex)
                 {
-                    // m_Trans may still hold a transaction from an earlier call if Open or
-                    // BeginTransaction threw. Rollback is only attempted when the field is set.
-                    if (m_Trans != null) m_Trans.Rollback();
+                    // m_Trans may still hold a finished transaction from an earlier call if Open
+                    // or BeginTransaction threw. Rollback is only attempted on an open one.
+                    if (m_Trans != null && m_Trans.Connection != null) m_Trans.Rollback();
                     strErrorMsg = ex.Message;
                     return false;
                 }

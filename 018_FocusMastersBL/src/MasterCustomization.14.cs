@@ -424,9 +424,10 @@ namespace Focus.Masters.BL
                 }
                 catch (Exception ex)
                 {
-                    // Any exception from opening, beginning or a step lands here. The rollback
-                    // assumes m_Trans was set, and the exception text replaces strErrorMsg.
-                    m_Trans.Rollback();
+                    // Any exception from opening, beginning or a step lands here. Only an open
+                    // m_Trans is rolled back, and the exception text replaces strErrorMsg.
+                    if (m_Trans != null && m_Trans.Connection != null)
+                        m_Trans.Rollback();
                     m_dbCon.Close();
                     strErrorMsg = ex.Message;
                     return false;

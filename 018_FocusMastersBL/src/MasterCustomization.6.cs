@@ -467,7 +467,7 @@ namespace Focus.Masters.BL
                 strErrorMsg = ex.Message;
                 // The rollback is guarded because the exception may occur before the transaction
                 // is started.
-                if(m_Trans != null)
+                if(m_Trans != null && m_Trans.Connection != null)
                     m_Trans.Rollback();
                 return false;
             }

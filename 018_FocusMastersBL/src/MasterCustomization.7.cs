@@ -37,6 +37,7 @@ namespace Focus.Masters.BL
             {
                 try
                 {
+                    m_Trans = null;
                     m_dbCon.Open();
                     // The transaction is stored in m_Trans because AddRuleBody runs its commands
                     // on the same field. The deletes and saves below are therefore all committed
@@ -139,7 +140,8 @@ namespace Focus.Masters.BL
                     // m_Trans is set once the transaction has begun, so this rollback covers
                     // failures that happen after the transaction is opened.
                     strErrorMsg = ex.Message;
-                    m_Trans.Rollback();
+                    if (m_Trans != null && m_Trans.Connection != null)
+                        m_Trans.Rollback();
                     return false;
                 }
                 finally
@@ -622,7 +624,7 @@ namespace Focus.Masters.BL
         /// <summary>
         /// Replaces every external module of this link for one ExModType. Existing rows are
         /// deleted, then the array is inserted with its index as the module id. A null array only
-        /// deletes. The delete runs without m_Trans, while the inserts use m_Trans.
+        /// deletes. The delete and the inserts use m_Trans when it is set.
         /// </summary>
         public bool AddExternalModule(ExternalModules[] arrExternalModules, int iLinkTypeId, byte iLinkType, ref string strErrorMsg,ExModType objExModType=0)
         {
@@ -632,7 +634,7 @@ namespace Focus.Masters.BL
                 // ISNULL lets rows with no module type match the default type 0.
                 string strDelete = string.Format("delete from cCore_ExternalModule where iLinkTypeId={0} and iLinkType={1} and ISNULL(iExModType,0)={2}", iLinkTypeId.ToString(), iLinkType.ToString(),(byte)objExModType);
                 dbcmd = m_db.GetSqlStringCommand(strDelete);
-                int iDelete = m_db.ExecuteNonQuery(dbcmd);
+                int iDelete = m_Trans != null ? m_db.ExecuteNonQuery(dbcmd, m_Trans) : m_db.ExecuteNonQuery(dbcmd);
 
                 if (arrExternalModules != null)
                 {

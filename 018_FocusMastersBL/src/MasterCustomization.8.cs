@@ -111,7 +111,7 @@ namespace Focus.Masters.BL
                     // The exception text is appended to any message already present. An earlier
                     // message from the caller is kept, with a newline in between.
                     strErrorMsg = strErrorMsg + Environment.NewLine + ex.Message;
-                    if (m_Trans != null)
+                    if (m_Trans != null && m_Trans.Connection != null)
                         m_Trans.Rollback();
                     return 0;
                 }

@@ -612,7 +612,7 @@ namespace Focus.Masters.BL
                 catch (Exception ex)
                 {
                     strErrorMsg = ex.Message;
-                    if (m_Trans != null)
+                    if (m_Trans != null && m_Trans.Connection != null)
                         m_Trans.Rollback();
                     return false;
                 }
@@ -733,7 +733,7 @@ namespace Focus.Masters.BL
                 catch (Exception ex)
                 {
                     strErrorMsg = ex.Message;
-                    if (m_Trans != null)
+                    if (m_Trans != null && m_Trans.Connection != null)
                         m_Trans.Rollback();
                     return false;
                 }
@@ -837,7 +837,8 @@ namespace Focus.Masters.BL
                 catch (Exception e)
                 {
                     strErrorMsg = e.Message;
-                    m_Trans.Rollback();
+                    if (m_Trans != null && m_Trans.Connection != null)
+                        m_Trans.Rollback();
                     return 0;
                 }
             }
