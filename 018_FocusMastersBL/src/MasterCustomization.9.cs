@@ -67,7 +67,8 @@ namespace Focus.Masters.BL
                         // is appended. For example, "5,Old" becomes "5," plus the current name of
                         // id 5.
                         if ((Convert.ToInt32(dr["iDataTypeId"]) == 12 || Convert.ToInt32(dr["iDataTypeId"]) == 14)
-                            && Convert.ToInt32(dr["iValueType"]) == 1 && !string.IsNullOrEmpty(dr["sValue"].ToString()))
+                            && Convert.ToInt32(dr["iValueType"]) == 1 && !string.IsNullOrEmpty(dr["sValue"].ToString())
+                            && !string.IsNullOrEmpty(dr["sTableName"].ToString()))
                         {
                             sQuery = string.Empty;
                             string s13 = string.Empty;
@@ -217,8 +218,8 @@ namespace Focus.Masters.BL
                 string sQuery = string.Format(@"Select cCore_ExternalModule.iOnEvent, cCore_ExternalModule.sButton, cCore_ExternalModule.iModuleType,cCore_ExternalModule.sModuleName,
                                                             cCore_ExternalModule.sClassName,cCore_ExternalModule.sFunctionName, cCore_ExternalModule.iAvailableIn,  cCore_ExternalModule.iCallingOrder,isnull(cCore_ExternalModule.iExecuteOnServer,0)iExecuteOnServer
                                                             from cCore_ExternalModule With (ReadUncommitted)  where isnull(iExModType,0)={4} and
-                                                            (cCore_ExternalModule.iLinkType={0} and cCore_ExternalModule.iLinkTypeId={1}) or 
-                                                            (cCore_ExternalModule.iLinkType={2} and cCore_ExternalModule.iLinkTypeId={3})
+                                                            ((cCore_ExternalModule.iLinkType={0} and cCore_ExternalModule.iLinkTypeId={1}) or 
+                                                            (cCore_ExternalModule.iLinkType={2} and cCore_ExternalModule.iLinkTypeId={3}))
                                                             order by cCore_ExternalModule.iCallingOrder"
                     , iLinkTypeField, iFieldId, iLinkTypeViewField, iFieldViewId, (byte)objexmodtype);
 
@@ -486,8 +487,10 @@ namespace Focus.Masters.BL
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                strErrorMsg = ex.Message;
+                return null;
             }
             finally
             {
@@ -535,7 +538,7 @@ namespace Focus.Masters.BL
                     }
                 }
             }
-            catch (EncoderFallbackException ex)
+            catch (Exception ex)
             {
                 strErrorMsg = ex.Message;
                 return null;
