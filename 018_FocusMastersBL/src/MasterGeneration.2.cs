@@ -53,6 +53,8 @@ namespace Focus.Masters.BL
 
             int iReturnVal = 0;
             bool bIsNew = false;
+            bool bTransOpen = false;
+            bool bRecordCommitted = false;
 
             try
             {
@@ -255,6 +257,7 @@ namespace Focus.Masters.BL
                     // Every write from here until the first commit belongs to this transaction.
                     // Each early return rolls it back first.
                     m_Trans = m_dbCon.BeginTransaction();
+                    bTransOpen = true;
                     #region Rollback
                     if (objMasterAPI != null)
                     {
@@ -522,7 +525,10 @@ namespace Focus.Masters.BL
                     // the authorization, auto-tree and outlet work, so a later failure rolls back
                     // only that work and the saved record stays.
                     m_Trans.Commit();
+                    bTransOpen = false;
+                    bRecordCommitted = true;
                     m_Trans = m_dbCon.BeginTransaction();
+                    bTransOpen = true;
                     #endregion
 
                     #region Authorization
@@ -608,6 +614,7 @@ namespace Focus.Masters.BL
                     {
                         m_Trans.Rollback();
                     }
+                    bTransOpen = false;
                     #endregion
 
                     #region Authorize Record
@@ -636,12 +643,14 @@ namespace Focus.Masters.BL
                                   string.Format("Master -Log:\t{0}\t METHOD:{1} \t  Error Message-:{2}",
                                   DateTime.Now, "InsertMAPIHeaderTablesData", ex.ToString()
                                  ));
-                    // This rolls back whichever transaction is current. After the first commit,
+                    // This rolls back whichever transaction is still open. After the first commit,
                     // that is only the second transaction.
-                    m_Trans.Rollback();
-                    // The exception is not rethrown. Execution continues to the portal,
+                    if (bTransOpen) m_Trans.Rollback();
+                    // The exception is not rethrown. If the record was not committed, 0 is
+                    // returned. Otherwise execution continues to the portal,
                     // external-module and in-memory steps below, with strError set.
                     strError = ex.Message;
+                    if (!bRecordCommitted) return 0;
                 }
                 finally
                 {
@@ -702,11 +711,11 @@ namespace Focus.Masters.BL
 							// When importing, the portal user is saved on a background task so
 							// that the import does not wait for it. The log line below may run
 							// before the task finishes, so it can show an empty message.
-							Task.Run(() => SaveCustomerPortalDetails(iCompanyId, objMasterAPI.MasterId, objMasterAPI.Name, objMasterAPI.CompanyName, (byte)objMasterAPI.AccountType, objMasterAPI.Code, PortalEmail, ref strCustomerPortalErroMsg));
+							Task.Run(() => SaveCustomerPortalDetails(iCompanyId, iReturnVal, objMasterAPI.Name, objMasterAPI.CompanyName, (byte)objMasterAPI.AccountType, objMasterAPI.Code, PortalEmail, ref strCustomerPortalErroMsg));
 						}
 						else
 						{
-							SaveCustomerPortalDetails(iCompanyId, objMasterAPI.MasterId, objMasterAPI.Name, objMasterAPI.CompanyName, (byte)objMasterAPI.AccountType, objMasterAPI.Code, PortalEmail, ref strCustomerPortalErroMsg);
+							SaveCustomerPortalDetails(iCompanyId, iReturnVal, objMasterAPI.Name, objMasterAPI.CompanyName, (byte)objMasterAPI.AccountType, objMasterAPI.Code, PortalEmail, ref strCustomerPortalErroMsg);
 						}
 
 						if (bWriteLog) Focus.Common.DataStructs.FConvert.LogFile(
@@ -749,7 +758,7 @@ namespace Focus.Masters.BL
                         storerDetail.Email = Convert.ToString(storerPortalEmail.Tag);
                         storerDetail.StorerCode = objMasterAPI.Code;
                         storerDetail.StorerName = objMasterAPI.Name;
-                        storerDetail.StorerId = objMasterAPI.MasterId;
+                        storerDetail.StorerId = iReturnVal;
                         SaveStorerDetails(objMasterAPI.CompanyId, storerDetail, ref strStoarerPortalErroMsg);
 
                         if (bWriteLog) Focus.Common.DataStructs.FConvert.LogFile(
@@ -775,7 +784,7 @@ namespace Focus.Masters.BL
                 // Authorized.
                 if ( preAuthStatus == (int)AuthorizationStatus.Authorized)
                 { 
-                AddUpdateProductInMemory(objMasterAPI.MasterId, objMasterAPI.MasterTypeId, objMasterAPI.Name, objMasterAPI.Code, objMasterAPI.ParentId, bIsNew, iCompanyId, Convert.ToDouble(objMasterAPI.CreditLimit));
+                AddUpdateProductInMemory(iReturnVal, objMasterAPI.MasterTypeId, objMasterAPI.Name, objMasterAPI.Code, objMasterAPI.ParentId, bIsNew, iCompanyId, Convert.ToDouble(objMasterAPI.CreditLimit));
                 }
                 return iReturnVal;
 
