@@ -79,8 +79,8 @@ namespace Focus.Masters.BL
                                                                                 i,
                                                                                 Convert.ToByte(arrProductModifierDetails[i].IsMultipleModifier),
                                                                                 Convert.ToByte(arrProductModifierDetails[i].RestrictExtraModifier),
-                                                                                Convert.ToInt32(arrProductModifierDetails[i].MinChoice),
-                                                                                Convert.ToInt32(arrProductModifierDetails[i].MaxChoice));
+                                                                                Convert.ToInt32(arrProductModifierDetails[i].MaxChoice),
+                                                                                Convert.ToInt32(arrProductModifierDetails[i].MinChoice));
                     sb.Append(sqlCommand);
                     // iRowIndex is the position inside the modifier's own list. It restarts at 0
                     // for each modifier index.
@@ -440,7 +440,7 @@ namespace Focus.Masters.BL
                                 FrameTreeData(objMasterDataInfo.MasterTreeInfo.MasterTypeId, "m" + objMasterDataInfo.MasterTreeInfo.Module + "_" + objMasterDataInfo.MasterTreeInfo.MasterName, objMasterDataInfo.MasterData[i].TableName, iMasterId, objMasterDataInfo.MasterTreeInfo.TreeId, objMasterDataInfo.MasterData[i], ref strError);
                         }
                         // Body rows are written for both insert and update.
-                        strError = InsertBodyData(i, objMasterDataInfo, iMasterId, iCompanyId);
+                        strError = strError + InsertBodyData(i, objMasterDataInfo, iMasterId, iCompanyId);
                         if (bTreeTable)
                         {
                             if (m_bUpdateMode)
@@ -544,6 +544,13 @@ namespace Focus.Masters.BL
                     if (SaveMasterAssetsInLoop(objMasterDataInfo, m_strName, m_strCode, ref strError, iCompanyId, UserId))
                     {
                         UpdateFixedAssetQty(m_lstMasterId, iMasterId, ref strError);
+                        if (strError.Length > 0)
+                        {
+                            m_Trans.Rollback();
+                            objRetMsg.ErrorMessege = strError;
+                            objRetMsg.Save = false;
+                            return objRetMsg;
+                        }
                     }
                     else
                     {
@@ -727,7 +734,8 @@ namespace Focus.Masters.BL
                 // the first commit, only the second transaction is undone.
                 FConvert.LogFile(strImportLogBC, string.Format("Master -Log:\t{0}\t METHOD:{1} \t  Message-:{2}",
                     DateTime.Now, MethodBase.GetCurrentMethod().Name, ("Errro: " + ex.ToString())));
-                m_Trans.Rollback();
+                if (m_Trans != null && m_Trans.Connection != null)
+                    m_Trans.Rollback();
                 objRetMsg.Save = false;
                 strError = ex.Message;
                 objRetMsg.ErrorMessege = strError;
