@@ -634,7 +634,7 @@ namespace Focus.Masters.BL
                                 {
                                     if (((byte[])obj).Length > 1)
                                     {
-                                        string fileName = Convert.ToString(((object[][])objMasterDataInfo.MasterData[iMasterDataLoop].FormData[FormDataLoop].ObjData)[FormDataLoop][iFieldNamesLoop + 1]);
+                                        string fileName = Path.GetFileName(Convert.ToString(((object[][])objMasterDataInfo.MasterData[iMasterDataLoop].FormData[FormDataLoop].ObjData)[FormDataLoop][iFieldNamesLoop + 1]));
                                         string strMetaData = "TableName=" + objMasterDataInfo.MasterData[iMasterDataLoop].TableName + "; FieldName=" + objMasterDataInfo.MasterData[iMasterDataLoop].FieldProperties[iFieldNamesLoop].FieldName + "; FileName=" + fileName;
                                         // The metadata text is appended to a temp file path and
                                         // written there before the upload.
