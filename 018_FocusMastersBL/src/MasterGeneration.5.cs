@@ -44,6 +44,7 @@ namespace Focus.Masters.BL
                         Select {12}.iMasterId, {13}TreeDetails.iParentId from {14} {15}
                         inner join {16}TreeDetails on {17}.iMasterId= {18}TreeDetails.iMasterId
                         inner join Masters on Masters.iMaserId= {19}TreeDetails.iParentId
+                        where {19}TreeDetails.iTreeId=0
 
                         )
                         Update {20} set bDoNotRestrict=1
@@ -194,7 +195,6 @@ namespace Focus.Masters.BL
                     catch (Exception e)
                     {
                         
-                        m_Trans.Rollback();
                         FConvert.LogFile(strImportLogBC, string.Format("Master -Log:\t{0}\t METHOD:{1} \t  Message-:{2}", DateTime.Now, MethodBase.GetCurrentMethod().Name, "Errro: " + e.ToString()));
                         objMessage.ErrorMessege = e.Message;
                         objMessage.Saved = false;
@@ -312,8 +312,8 @@ namespace Focus.Masters.BL
         
         /// <summary>
         /// Same expansion as the overload above, but on the database path the result is filtered by
-        /// the report access rights of objMasterHierarchy.iUserId. The cache path returns the full
-        /// expansion without applying those rights.
+        /// the report access rights of objMasterHierarchy.iUserId. The cache path applies the same
+        /// rights to its expansion.
         /// </summary>
         public ReturnMessege GetMasterHirarchy(MasterHierarchy objMasterHierarchy, int iCompanyId)
         {
@@ -339,6 +339,13 @@ namespace Focus.Masters.BL
                     objMaster.AddRange(ProngHorn.GetMasterHierarchy(objMasterHierarchy.MasterTypeId, Convert.ToInt32(masterIds[i]),objMasterHierarchy.TreeId, iIsReport, iCompanyId).ToList());
                 }
                 strMasterHierarchyIds = GetMasterHierarchyStringIds(objMaster.ToArray());
+                strMasterAccess = ReportRestrictionMasterIds(objMasterHierarchy.iUserId, objMasterHierarchy.TreeId, objMasterHierarchy.MasterTypeId, ref strError, ref bExclude);
+                if (strMasterHierarchyIds.Length > 0 && strMasterAccess?.Length > 0)
+                {
+                    List<string> lstResult = strMasterHierarchyIds.Split(',').ToList();
+                    List<string> lstMasterAccess = strMasterAccess.Split(',').ToList();
+                    strMasterHierarchyIds = String.Join(",", bExclude ? lstResult.Except(lstMasterAccess) : lstMasterAccess.Intersect(lstResult));
+                }
                 objReturnMssg.Value = strMasterHierarchyIds;
                 objReturnMssg.Saved = true;
                 objReturnMssg.ID = objMasterHierarchy.TreeId;
