@@ -589,7 +589,7 @@ namespace Focus.Masters.BL
                                                 group by iProduct
                                             )b on a.iProduct = b.iProduct
                                         ) vCore_ProductBalances on {2}.iMasterId = vCore_ProductBalances.iMasterId
-                                        ", iYearId, strInvTagIds == "" ? "" : string.Format(" where iInvTag in ({0})", strInvTagIds), tableName, noOfDecimals);
+                                        ", iYearId, strInvTagIds == "" ? "" : string.Format(" where iInvTag {1} in ({0})", strInvTagIds, bGetBugs ? " not " : ""), tableName, noOfDecimals);
                             sbSearchSecondQuery.Append(string.Format(@"declare @AccountClubBy as xml
                                                             set @AccountClubBy= (Select iR,ID  from(
                                                             Select iRowNo iR,value ID from dbo.[fCore_SplitStringListWithIndex]('0')) R FOR XML Auto);
