@@ -715,7 +715,7 @@ namespace Focus.Masters.BL
                     strWhere = string.Format("LOWER({0}) Like LOWER(N'{1}%') ", strFeildName, strValue);
                     break;
                 case (int)DataStructs.Searchcondition.EndsWith:
-                    strWhere = string.Format("LOWER({0}) Like LOWER('%{1}') ", strFeildName, strValue);
+                    strWhere = string.Format("LOWER({0}) Like LOWER(N'%{1}') ", strFeildName, strValue);
                     break;
                 default:
                     strWhere = string.Format("LOWER({0}) Like LOWER(N'%{1}%') ", strFeildName, strValue);

@@ -139,7 +139,7 @@ namespace Focus.Masters.BL
                     strQry = "LOWER(" + strFeildName + ") Like LOWER(N'" + strValue + "%') ";
                     break;
                 case (int)DataStructs.TextFilterTypes.EndWith:
-                    strQry = "LOWER(" + strFeildName + ") Like LOWER('%" + strValue + "') ";
+                    strQry = "LOWER(" + strFeildName + ") Like LOWER(N'%" + strValue + "') ";
                     break;
                 // default c contains
                 default:
@@ -293,7 +293,7 @@ namespace Focus.Masters.BL
                         strWhrQuery = " order by iSequence asc ";
                         break;
                     case SearchType.Previous:
-                        strWhrQuery = "  order by iSequence Desc ) tmpTable order by iSequence asc ";
+                        strWhrQuery = "  order by iSequence asc ) tmpTable order by iSequence asc ";
                         break;
                     default:
                         strWhrQuery = "";
@@ -617,7 +617,8 @@ namespace Focus.Masters.BL
                     objViewConditionDtls[i].FieldId,
                     objViewConditionDtls[i].OperatorId, (int)objViewConditionDtls[i].CompareWith,
                     ((objViewConditionDtls[i].CompareWith == CompareWith.AnotherField ?
-                    objViewConditionDtls[i].CompareFieldName : objViewConditionDtls[i].Value) ?? "").Replace("'", "''"),
+                    objViewConditionDtls[i].CompareFieldName : objViewConditionDtls[i].CompareWith == CompareWith.Variable ?
+                    objViewConditionDtls[i].VariableName : objViewConditionDtls[i].Value) ?? "").Replace("'", "''"),
                     (objViewConditionDtls[i].CloseBrackets ?? "").Replace("'", "''"),
                     (int)objViewConditionDtls[i].Conjunction, objViewConditionDtls[i].Sequence, i
                     );
