@@ -193,15 +193,15 @@ using Focus.Pronghorn.BL;
                     item.MandatoryRevision = Convert.ToBoolean(reader["bMandatoryinRevision"]);
                     item.ToolTip = (reader["sDefaultValue"] == null) ? "" : reader["sToolTip"].ToString();
                     item.BannerText = (reader["sDefaultValue"] == null) ? "" : reader["sBannerText"].ToString();
-                    item.MinVal = (reader["dMinimumValue"] == null) ? 0.0 : Convert.ToDouble(reader["dMinimumValue"]);
-                    item.MaxVal = (reader["dMaximumValue"] == null) ? 0.0 : Convert.ToDouble(reader["dMaximumValue"]);
-                    item.MaxSize = (reader["iMaxSize"] == null) ? 0 : Convert.ToInt32(reader["iMaxSize"]);
-                    item.ReadOnly = (reader["bReadOnly"] != null) && Convert.ToBoolean(reader["bReadOnly"]);
-                    item.Behaviour = (reader["iBehaviour"] == null) ? 0 : Convert.ToInt32(reader["iBehaviour"]);
+                    item.MinVal = (reader["dMinimumValue"] == DBNull.Value) ? 0.0 : Convert.ToDouble(reader["dMinimumValue"]);
+                    item.MaxVal = (reader["dMaximumValue"] == DBNull.Value) ? 0.0 : Convert.ToDouble(reader["dMaximumValue"]);
+                    item.MaxSize = (reader["iMaxSize"] == DBNull.Value) ? 0 : Convert.ToInt32(reader["iMaxSize"]);
+                    item.ReadOnly = (reader["bReadOnly"] != DBNull.Value) && Convert.ToBoolean(reader["bReadOnly"]);
+                    item.Behaviour = (reader["iBehaviour"] == DBNull.Value) ? 0 : Convert.ToInt32(reader["iBehaviour"]);
                     item.IsMainTable = Convert.ToBoolean(reader["bMainTable"]);
                     item.RegularExpression = (reader["sRegularExpression"] == null) ? "" : reader["sRegularExpression"].ToString();
                     item.ErrorMessege = (reader["sErrorMessage"] == null) ? "" : reader["sErrorMessage"].ToString();
-                    item.RowSpan = (reader["iRowSpan"] == null) ? 0 : Convert.ToInt32(reader["iRowSpan"]);
+                    item.RowSpan = (reader["iRowSpan"] == DBNull.Value) ? 0 : Convert.ToInt32(reader["iRowSpan"]);
                     // The filter criteria lookup shares searchTypeMessage. An error it reports
                     // does not stop the loop and is not copied to the result.
                     item.QcFieldCriteria = this.GetFilterCriteria(item.FieldId, ref searchTypeMessage);
