@@ -294,14 +294,14 @@ namespace Focus.Masters.BL
                 string strCompanyCode = QuoteF7DatabaseName("Focus5" + strF7CompanyCode);
 
                 //Check Max Screen Fields for Footer Screen
-                string sFieldCount = string.Format("select max(iColMap) from cCore_VoucherScreenFields_{0} where bFooter = 1", iYearId);
+                string sFieldCount = string.Format("select isnull(max(iColMap),-1) from cCore_VoucherScreenFields_{0} where bFooter = 1", iYearId);
                 int iMaxFooterScreenField = Convert.ToInt32(m_F8db.ExecuteScalar(CommandType.Text, sFieldCount));
 
                 //Build Query for Footer Screen Data
                 string sQueryApprove = string.Format(@"insert into tCore_IndtaFooterScreenData_{0}(iHeaderId", iYearId);
                 string sSelect = "SELECT HeaderId";
 
-                if (iMaxFooterScreenField <= 0) return;
+                if (iMaxFooterScreenField < 0) return;
 
                 // Footer columns include the max index itself, unlike the body loop. A max of 3
                 // copies columns 0 to 3.
