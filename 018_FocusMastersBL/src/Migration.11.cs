@@ -169,7 +169,7 @@ namespace Focus.Masters.BL
                 // Dates are packed as year * 65536 | month * 256 | day. This reads the converted
                 // date as dd?mm?yyyy: positions 1-2, 4-5 and 7-10. For example, 21/03/2015 gives
                 // 132055040 | 768 | 21 = 132055829. A stored 0 stays 0 instead of being converted.
-                string strSql = string.Format(@"INSERT INTO tCore_Batch_{0}(iBatchId,iBodyId,sBatchNo,iMfDate,iExpiryDate,fRate,fValue1,fValue2)
+                string strSql = string.Format(@"INSERT INTO tCore_Batch_{0}(iBatchId,iBodyId,sBatchNo,iExpiryDate,iMfDate,fRate,fValue1,fValue2)
                                     SELECT D.TransactionID iBatchId, D.BodyId iBodyId, B.BatchNo BatchNo, 
                                     CASE B.Expiry WHEN 0 THEN 0 ELSE 
                                     SUBSTRING({1}.dbo.convertfocusdate(B.Expiry),7,4) * 65536 |  SUBSTRING({1}.dbo.convertfocusdate(B.Expiry),4,2) * 256 | 
@@ -183,7 +183,7 @@ namespace Focus.Masters.BL
                                     INNER JOIN {1}..Data D on D.Salesoff = I.SalesId
                                     WHERE I.Quantity > 0
 
-                                    INSERT INTO tCore_Batch_{0}(iBatchId,iBodyId,sBatchNo,iMfDate,iExpiryDate,fRate,fValue1,fValue2)
+                                    INSERT INTO tCore_Batch_{0}(iBatchId,iBodyId,sBatchNo,iExpiryDate,iMfDate,fRate,fValue1,fValue2)
                                     SELECT B2.TransactionID iBatchId, D.BodyId iBodyId, B.BatchNo BatchNo, 
                                     CASE B.Expiry WHEN 0 THEN 0 ELSE 
                                     SUBSTRING({1}.dbo.convertfocusdate(B.Expiry),7,4) * 65536 |  SUBSTRING({1}.dbo.convertfocusdate(B.Expiry),4,2) * 256 | 
@@ -195,10 +195,10 @@ namespace Focus.Masters.BL
                                     FROM {1}..batch B
                                     INNER JOIN {1}..indta I on I.SalesId = B.SalesId 
                                     INNER JOIN {1}..Data D on D.Salesoff = I.SalesId
-                                    INNER JOIN (SELECT D.TransactionID, B.BatchNo FROM {1}..batch B
+                                    INNER JOIN (SELECT MIN(D.TransactionID) TransactionID, B.BatchNo FROM {1}..batch B
                                                 INNER JOIN {1}..indta I on I.SalesId = B.SalesId 
                                                 INNER JOIN {1}..Data D on D.Salesoff = I.SalesId
-                                                WHERE I.Quantity > 0) B2 on B2.BatchNo = B.BatchNo
+                                                WHERE I.Quantity > 0 GROUP BY B.BatchNo) B2 on B2.BatchNo = B.BatchNo
                                     WHERE I.Quantity < 0", iYearId, strF7CompanyName);
 
                 DbCommand dbCommand = null;
@@ -309,7 +309,7 @@ namespace Focus.Masters.BL
                                                     select BaseVoucherId,LinkVoucherId, iLinkValue, iLinkPathId from vmCore_Links_{0} 
                                                     order by BaseVoucherId
                                                     set @iRowCount=@@ROWCOUNT
-                                                    create table #Links (iRefId	bigint,iTransactionId	bigint,iLinkId	int,bBase	bit,fValue	numeric,bClosed	bit)
+                                                    create table #Links (iRefId	bigint,iTransactionId	bigint,iLinkId	int,bBase	bit,fValue	float,bClosed	bit)
 	
                                                      --Select * from vmCore_Links_{0} 
                                                     set @iLoop=1
