@@ -318,9 +318,8 @@ namespace Focus.Masters.BL
                 AuthCompany objAuth = Company.company.Where(p => p.CompanyCode == (sCompanyCode)).First();
                 myFileStream.Close();
 
-                // This list is created once, outside the loop over authorizations, and is never
-                // cleared. Each saved flow therefore also carries the levels of every earlier
-                // voucher type in the file.
+                // This list is created once, outside the loop over authorizations, and is
+                // cleared for each voucher type, so each saved flow carries only its own levels.
                 List<AuthorizationDetails> arrAuthDetails = new List<AuthorizationDetails>();
                 if (objAuth.Authorization == null)
                 {
@@ -331,6 +330,7 @@ namespace Focus.Masters.BL
                 }
                 for (int i = 0; i < objAuth.Authorization.Length; i++)
                 {
+                    arrAuthDetails.Clear();
                     AuthLevel[] arrAuthLevel = objAuth.Authorization[i].AuthLevel;
                     for (int j = 0; j < arrAuthLevel.Length; j++)
                     {
