@@ -96,7 +96,8 @@ namespace Focus.Masters.BL
                     // The Units section is not filtered by year id and runs on every call. It
                     // collects distinct upper-cased names from the fourteen Units columns, drops
                     // empty names, and numbers the rest from 1. Only names not already in
-                    // mCore_Units are inserted. The unit language and tree rows for every id above
+                    // mCore_Units are inserted, with their ids placed after the highest existing
+                    // unit id. The unit language and tree rows for every id above
                     // 0 are then deleted and rebuilt from mCore_Units. That keeps them in step
                     // with the units table on reruns, and row 0 is left untouched.
                     strSql = string.Format(@"declare @MasterIds Table (iMasterId int)
@@ -205,10 +206,12 @@ namespace Focus.Masters.BL
                                         ) As Units where Units<>''
 
 
+                                        declare @iUnitIdBase int
+                                        Select @iUnitIdBase = isnull(max(iMasterId),0) from mCore_Units
                                         SET IDENTITY_INSERT dbo.mCore_Units ON
                                         insert into mCore_Units(iMasterId,sName,sCode,iNoOfDecimals,iRoundingType,bGroup,iStatus,bDoNotRestrict,iCreatedBy,iModifiedBy,iCreatedDate,iModifiedDate,iLocationId,bEditedFrom,iClosingDate,
                                         bAllowOtherCompaniesToViewRecord,iAuthStatus,iEditingLocation,iSyncReceivedDate)
-                                        Select MasterId,Name,Name Code,2,0,
+                                        Select MasterId + @iUnitIdBase,Name,Name Code,2,0,
                                         0 bGroup,0 iStatus,1 bDoNotRestrict,1,1, 
                                         dbo.fCore_DateTimeToInt(dbo.fCore_GetDate()),dbo.fCore_DateTimeToInt(dbo.fCore_GetDate()),0,0,0,1,1,0,0
                                           from @Units
