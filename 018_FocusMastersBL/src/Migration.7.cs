@@ -433,9 +433,9 @@ namespace Focus.Masters.BL
 											    if (isnull(@iExchangeRateId,0)<>0)
 											    begin
 												    insert into mCore_ExchangeRateDefinition(iExchangeRateId,iCurrencyNameId,iDefinedAs,fRate)
-												    Select @iExchangeRateId,CurrMap.Focus8Id,case when ExchgRate <0 then @iCurrencyId  else  CurrMap.Focus8Id end,case when ExchgRate >0 then ExchgRate else 1/abs(ExchgRate) end  from {0}..Data c
+												    Select @iExchangeRateId,r.Focus8Id,case when r.ExchgRate <0 then @iCurrencyId  else  r.Focus8Id end,case when r.ExchgRate >0 then r.ExchgRate else 1/abs(r.ExchgRate) end  from (Select CurrMap.Focus8Id,max(c.ExchgRate) ExchgRate from {0}..Data c
 												    inner join CurrMap on Case when (c.flags/4&0x7f)>16 then 0 else (c.flags/4&0x7f) end= CurrMap.Focus7Id
-												    where Case when (c.flags/4&0x7f)>16 then 0 else (c.flags/4&0x7f) end<>0 and Date_ =@Dt
+												    where Case when (c.flags/4&0x7f)>16 then 0 else (c.flags/4&0x7f) end<>0 and Date_ =@Dt group by CurrMap.Focus8Id) r
 											    end
 	                                            Set @CurrLoop=@CurrLoop+1
                                             end
