@@ -128,8 +128,8 @@ namespace Focus.Masters.BL
                 DbCommand command = null;
                 // This selects link fields on tables whose names start with 'u'. Types 5 to 15
                 // give the linked master as type minus 5, so type 7 gives sequence 2. Types 20 and
-                // up give type minus 10, so type 22 gives sequence 12.
-                string query = string.Format("Select TableName,dbo.GetF7FieldName(Name)  FieldName, \r\n            case when (cast( ExtraFieldType as int) >=5 and cast( ExtraFieldType as int)<=15 ) then  cast( ExtraFieldType as int)-5 else cast( ExtraFieldType as int)-10 end DataTypeId\r\n            from [dbo].[custflds] \r\n\t\t\twhere ((cast( ExtraFieldType as int) >=5 and cast( ExtraFieldType as int)<=15 ) or cast( ExtraFieldType as int)>=20 ) and substring(TableName,1,1)='u'\r\n            ");
+                // up give type minus 9, so type 22 gives sequence 13.
+                string query = string.Format("Select TableName,dbo.GetF7FieldName(Name)  FieldName, \r\n            case when (cast( ExtraFieldType as int) >=5 and cast( ExtraFieldType as int)<=15 ) then  cast( ExtraFieldType as int)-5 else cast( ExtraFieldType as int)-9 end DataTypeId\r\n            from [dbo].[custflds] \r\n\t\t\twhere ((cast( ExtraFieldType as int) >=5 and cast( ExtraFieldType as int)<=15 ) or cast( ExtraFieldType as int)>=20 ) and substring(TableName,1,1)='u'\r\n            ");
                 List<ExtraMasterField> list = new List<ExtraMasterField>();
                 Database db = this.m_F7db;
                 using (IDataReader reader = db.ExecuteReader(CommandType.Text, query))

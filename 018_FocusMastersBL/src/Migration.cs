@@ -366,7 +366,7 @@ namespace Focus.Masters.BL
                 int iMasterTypeId = 0;
                 string strMasterName = "";
                 // Data types 5 to 15 map to m_arrMasterNames[0..10], and types 20 and up map from
-                // index 10 onward. Types 16 to 19 and any type below 5 leave the name empty. An
+                // index 11 onward. Types 16 to 19 and any type below 5 leave the name empty. An
                 // empty name, or one not found in dicMasterNames, gives 0.
                 if (iDataTypeId >= 5 && iDataTypeId <= 15)
                 {
@@ -374,7 +374,7 @@ namespace Focus.Masters.BL
                 }
                 else if (iDataTypeId >= 20)
                 {
-                    strMasterName = m_arrMasterNames[iDataTypeId - 10];
+                    strMasterName = m_arrMasterNames[iDataTypeId - 9];
                 }
                 if (dicMasterNames.ContainsKey(strMasterName))
                 {
