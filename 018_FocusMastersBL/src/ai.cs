@@ -146,9 +146,9 @@ namespace Focus.Masters.BL
                             // empty or null list leaves the stored entities unchanged.
                             if (objAISetUp.AISetUpEntities?.Count > 0)
                             {
-                                // Every cCore_EntityDetails row is cleared, not only those of this
-                                // setup. The detail rows are deleted before their parent entities.
-                                sqlStr = "delete from cCore_EntityDetails";
+                                // Only the cCore_EntityDetails rows of this setup's entities are
+                                // cleared. The detail rows are deleted before their parent entities.
+                                sqlStr = string.Format("delete from cCore_EntityDetails where iEntityId in (select iEntityId from cCore_Entities where iAiSetUpId={0})", objAISetUp.AISetUpId);
                                 sqlcmd = m_db.GetSqlStringCommand(sqlStr);
                                 m_db.ExecuteNonQuery(sqlcmd, m_Trans);
 
