@@ -64,18 +64,23 @@ namespace Focus.MRP.DataStructs
     public enum OrderStatus
     {
         [Description("Not released")]
+        [EnumMember]
         NotReleased = 0,
 
         [Description("Released")]
+        [EnumMember]
         Released = 2, 
 
         [Description("Work in process")]
+        [EnumMember]
         WIP = 3, 
 
         [Description("Finish")]
+        [EnumMember]
         Finish = 4, 
 
         [Description("Closed")]
+        [EnumMember]
         Closed = 6
     }
 }
