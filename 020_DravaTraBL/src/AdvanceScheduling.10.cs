@@ -192,7 +192,7 @@ namespace DravaTra.BL
                                             // Both this test and the one below can hold for the
                                             // same shift. In that case two rows are inserted for
                                             // it.
-                                            if (dtStart <= dtFrom)
+                                            if (FromTs < Time.IntToTime(arrShiftDetails[s].intToTime).TimeOfDay)
                                             {
                                                 dtStrtTime = dtStart;
                                                 dtEndTime = new FDateTime(dtStart.DateTime.Year, dtStart.DateTime.Month, dtStart.DateTime.Day, Time.IntToTime(arrShiftDetails[s].intToTime).Hour, Time.IntToTime(arrShiftDetails[s].intToTime).Minute, 0, CalendarType.Miladi);
@@ -258,7 +258,7 @@ namespace DravaTra.BL
 
                     // On the task's last day, slices end at dtEnd. This block is skipped if an
                     // earlier slice already reached the end.
-                    if ((dtCurrStart.DateTime.Date == dtEnd.DateTime.Date && !blnAllocEnd))
+                    if ((dtCurrStart.DateTime.Date == dtEnd.DateTime.Date && dtCurrStart.DateTime.Date != dtStart.DateTime.Date && !blnAllocEnd))
                     {
                         for (int c = 0; c < objCalendar.ShiftHeaders.Length; c++)
                         {
@@ -315,7 +315,7 @@ namespace DravaTra.BL
                                             SaveShiftsSchedueles(objCapacitiesData, iHeaderId, sqlCmd, objDB, objTran, i, iCompanyId, iWShiftHeaderId, iWShiftDetailsId);
                                         }
                                     }
-                                    else
+                                    else if (ToTs > Time.IntToTime(arrShiftDetails[z].intFromTime).TimeOfDay)
                                     {
                                         //Alloc wise shift
                                         iWShiftHeaderId = objCalendar.ShiftHeaders[c].ShiftId;
