@@ -242,7 +242,7 @@ namespace DravaTra.BL
 
         }
         /// <summary>
-        /// Unlike the other insert overloads, the rework path queries tMRP_AllocDetails without the
+        /// Like the other insert overloads, the rework path queries tMRP_AllocDetails with the
         /// company suffix. If ExecuteScalar returns DBNull because the schedule has no rows,
         /// Convert.ToInt64 throws. The result can be an empty list rather than null.
         /// </summary>
@@ -253,7 +253,7 @@ namespace DravaTra.BL
             string strQuery = string.Empty;
             FDateTime dtMax = new FDateTime(CalendarType.Gregorian).MinValue;
             Database dbResource = DatabaseWrapper.GetDatabase(iCoId);
-            strQuery = string.Format("select MAX(iEndDate) from tMRP_AllocDetails where iScheduleId = {0}", iInsertAfterScheduleId);
+            strQuery = string.Format("select MAX(iEndDate) from tMRP_AllocDetails{1} where iScheduleId = {0}", iInsertAfterScheduleId, FConvert.GetSuffix(iCoId));
             dtMax = new FDateTime(Convert.ToInt64(dbResource.ExecuteScalar(CommandType.Text, strQuery)), CalendarType.Gregorian);
             arrResult = RescheduleInternal(arr, dtMax, iCoId, false, ref lstHierarchyObject, true, false, "", "", false);
             return arrResult;

@@ -268,7 +268,7 @@ namespace DravaTra.BL
                                 sRemarks,
                                 bExceeds ? 1 : 0,
                                 oHierarchy[iCount].dtStart.Value, oHierarchy[iCount].dtEnd.Value,oHierarchy[iCount].iParentRoutingId,
-                                Date.DateToInt(oHierarchy[iCount].DueDate), iScheduleID,
+                                Date.DateToInt(oHierarchy[iCount].DueDate == DateTime.MinValue ? oHierarchy[iCount].dtStart.DateTime : oHierarchy[iCount].DueDate), iScheduleID,
                                 new FDateTime(oHierarchy[iCount].oldStartDate, CalendarType.Gregorian).Value,
                                 new FDateTime(oHierarchy[iCount].oldEndDate, CalendarType.Gregorian).Value,FConvert.GetSuffix(iCompanyId));
 
@@ -373,14 +373,14 @@ namespace DravaTra.BL
                     }
                     else
                     {
-                        // Unlike SaveReSchedule, these statements use the unsuffixed table names.
-                        sCommand = string.Format("Update tMrp_AllocHeader Set iRoutingId = {0}, iDate = {1}, iTime={2}, iLoginId={3} where iScheduleId={4}", oScheduleResult[0].iRoutingId, new Date().GetToday(CalendarType.Gregorian).Value, Time.Now.Value, iLoginId, iScheduleID);
+                        // As in SaveReSchedule, these statements use the company-suffixed table names.
+                        sCommand = string.Format("Update tMrp_AllocHeader{5} Set iRoutingId = {0}, iDate = {1}, iTime={2}, iLoginId={3} where iScheduleId={4}", oScheduleResult[0].iRoutingId, new Date().GetToday(CalendarType.Gregorian).Value, Time.Now.Value, iLoginId, iScheduleID, FConvert.GetSuffix(iCompanyId));
                         cmd = oDatabase.GetSqlStringCommand(sCommand);
                         iCount = Convert.ToInt32(oDatabase.ExecuteNonQuery(cmd, trans));
 
 
                         // Details are rebuilt from the first result's CapAlloc after this delete.
-                        sCommand = string.Format("Delete From tMrp_AllocDetails where iScheduleId={0}", iScheduleID);
+                        sCommand = string.Format("Delete From tMrp_AllocDetails{1} where iScheduleId={0}", iScheduleID, FConvert.GetSuffix(iCompanyId));
                         cmd = oDatabase.GetSqlStringCommand(sCommand);
                         iCount = Convert.ToInt32(oDatabase.ExecuteNonQuery(cmd, trans));
 
@@ -397,10 +397,10 @@ namespace DravaTra.BL
                                 for (int i = 0; i < Capacity.arrTimeData.Length; i++)
                                 {
                                     sCommand = string.Format(
-                                            @"insert into tMrp_AllocDetails(iScheduleId, iWorkCenter, iNodeNo, iCapacity, iStartDate, iEndDate, iEndDateMat, fCapValue, fQty, iCal, bConfirmed) 
+                                            @"insert into tMrp_AllocDetails{10}(iScheduleId, iWorkCenter, iNodeNo, iCapacity, iStartDate, iEndDate, iEndDateMat, fCapValue, fQty, iCal, bConfirmed) 
 								                                              values({0}, {1}, {2}, {3}, {4}, {5}, {6}, {7}, {8},{9},1)",
                                         iScheduleID, Capacity.iWorkCenter, Cap.iNodeId, Capacity.iCapacity, Capacity.arrTimeData[i].dtStart.Value, Capacity.arrTimeData[i].dtEnd.Value, Capacity.arrTimeData[i].dtEndMat.Value,
-                                        Capacity.arrTimeData[i].fCapValue, Capacity.arrTimeData[i].fQty, Capacity.iCalendar);
+                                        Capacity.arrTimeData[i].fCapValue, Capacity.arrTimeData[i].fQty, Capacity.iCalendar, FConvert.GetSuffix(iCompanyId));
 
                                     cmd = oDatabase.GetSqlStringCommand(sCommand);
                                     oDatabase.ExecuteNonQuery(cmd, trans);
@@ -507,7 +507,10 @@ namespace DravaTra.BL
             {
                 DravaTra.DataStructs.CalendarStaticMethods.m_bFromReplan = false;
                 DravaTra.DataStructs.CalendarStaticMethods.m_strScheduleList = "";
-                // On failure it returns null, and the static lists are not cleared.
+                // On failure it logs the error, clears the static lists and returns null.
+                LOGClass.LogMessage(0, GetType().FullName, ex.Message, ex.Source);
+                DravaTra.DataStructs.CalendarStaticMethods.m_lstSchedules.Clear();
+                DravaTra.DataStructs.CalendarStaticMethods.m_lst_ScheduleResult.Clear();
                 return null;
             }
         }
