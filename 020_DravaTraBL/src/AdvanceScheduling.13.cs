@@ -185,6 +185,8 @@ namespace DravaTra.BL
                                                                   iCompanyId,
                                                                   iNodeBodyId,
                                                                   new SplitSchedule[] { arrSplitSchedule[i] });
+                if (Result == null || Result.bError)
+                    return Result;
                 if (i == 0)
                 {
                     ResultFinal = Result;
@@ -248,7 +250,7 @@ namespace DravaTra.BL
             if (objRouting.lstPath.Count > 0)
             {
                 DravaTra.DataStructs.Path path = objRouting.lstPath[0];
-                List<AllocationData> arrAllocation = null;
+                List<AllocationData> arrAllocation = new List<AllocationData>();
                 int listNodesCount = objRouting.lstPath.Count;
                 // If either end of the first path is flagged do-not-schedule, nothing is allotted.
                 // A zero-length placeholder is recorded instead, with start, end and material end
@@ -343,8 +345,8 @@ namespace DravaTra.BL
                 }
                 int iOldMold = 0;
                 string strOldCapacity = "";
-                // If the unscheduled branch was taken, arrAllocation is still null at this point
-                // and this loop dereferences it.
+                // If the unscheduled branch was taken, arrAllocation is still empty at this point
+                // and this loop adds nothing.
                 for (int i = 0; i < arrAllocation.Count; i++)
                 {
                     Allocations objTemp = new Allocations();
