@@ -297,6 +297,7 @@ namespace DravaTra.BL
                 #region If Processtype is forward normal, no need to check for already existing allocations, mold capacity.
                 else
                 {
+                    lstCapAllocTemp = new List<NodeCapacitiesData>();
                     ncDataNew = new NodeCapacitiesData();
                     ncDataNew.arrCapacities = new List<CapacitiesData>();
                     ncDataNew.iNodeId = iNode;
@@ -385,13 +386,11 @@ namespace DravaTra.BL
                                         for (int m = 0; m < AllocationsMold[k].Data[l].arrTimeData.Count; m++)
                                         {
                                             // Two intervals count as overlapping when a booked
-                                            // interval starts inside the candidate interval, or
-                                            // ends inside it. A booking that fully encloses the
-                                            // candidate interval matches neither test.
-                                            if ((AllocationsMold[k].Data[l].arrTimeData[m].dtStart >= arrTimeData[j].dtStart
-                                                && AllocationsMold[k].Data[l].arrTimeData[m].dtStart < arrTimeData[j].dtEnd)
-                                                || ((AllocationsMold[k].Data[l].arrTimeData[m].dtEnd > arrTimeData[j].dtStart
-                                                && AllocationsMold[k].Data[l].arrTimeData[m].dtEnd <= arrTimeData[j].dtEnd)))
+                                            // interval starts before the candidate interval ends
+                                            // and ends after it starts, including a booking that
+                                            // fully encloses the candidate interval.
+                                            if (AllocationsMold[k].Data[l].arrTimeData[m].dtStart < arrTimeData[j].dtEnd
+                                                && AllocationsMold[k].Data[l].arrTimeData[m].dtEnd > arrTimeData[j].dtStart)
                                             {
                                                 dtStart = AllocationsMold[k].Data[l].arrTimeData[m].dtEnd;
                                                 resetFlag = true;
@@ -574,11 +573,10 @@ namespace DravaTra.BL
                     {
                         for (int i = 0; i < objRes.Length; i++)
                         {
-                            // Results for the matching mold are appended to Allocations, not to
-                            // AllocationsMold.
+                            // Results for the matching mold are appended to AllocationsMold.
                             if (objRes[i].iMoldId == iMoldId)
                             {
-                                Allocations.Add(objRes[i]);
+                                AllocationsMold.Add(objRes[i]);
                             }
                         }
                     }
@@ -606,16 +604,14 @@ namespace DravaTra.BL
             objTran = objCon.BeginTransaction();
             long iScheduleId = 0;
 
-            // The schedule rows are written before the try block. An exception here leaves the
-            // transaction uncommitted and the connection open.
-            if (!bShiftWise)
-                iScheduleId = SaveSchedule(objRes, iLoginId, iCompanyId, objDB, objCon, objTran, iProcessType);
-            else
-                iScheduleId = SaveScheduleShiftWise(objRes, iLoginId, iCompanyId, objDB, objCon, objTran, iProcessType, true);
-
-
             try
             {
+                // The schedule rows are written on the same transaction as the order update.
+                if (!bShiftWise)
+                    iScheduleId = SaveSchedule(objRes, iLoginId, iCompanyId, objDB, objCon, objTran, iProcessType);
+                else
+                    iScheduleId = SaveScheduleShiftWise(objRes, iLoginId, iCompanyId, objDB, objCon, objTran, iProcessType, true);
+
                 if (iScheduleId > 0)
                 {
                     string str = string.Format("update tMrp_ProdOrder{0} set iScheduleId={2},iStartDate={3},iEndDate={4} where iProdOrderId={1}",
@@ -644,9 +640,9 @@ namespace DravaTra.BL
             catch (System.Exception ex)
             {
                 FConvert.LogFile("MRPLOG", ex.Message);
-                // A failure is only logged and rolled back. The caller still gets the schedule id
-                // computed before the failure.
+                // A failure is logged and rolled back, and the caller gets 0.
                 objTran.Rollback();
+                iScheduleId = 0;
             }
             finally
             {
@@ -760,13 +756,14 @@ namespace DravaTra.BL
                 }
 
                 // All results are committed together. A failure rolls back every result in the
-                // array, but ids already added to the list are still returned.
+                // array, and no ids are returned.
                 objTran.Commit();
             }
             catch (Exception ex)
             {
                 FConvert.LogFile("MRPLOG", ex.Message);
                 objTran.Rollback();
+                iScheduleIds.Clear();
             }
             finally
             {
@@ -846,10 +843,12 @@ namespace DravaTra.BL
             catch (System.Exception ex)
             {
                 LOGClass.LogMessage(0, GetType().FullName, ex.Message, ex.Source);
-                // When an outer transaction was passed in, it is rolled back here. The outer
-                // caller's own later commit or rollback then acts on a transaction that has
-                // already finished.
+                // When an outer transaction was passed in, the error is passed on so the outer
+                // caller can roll back its own transaction.
+                if (!bTran)
+                    throw;
                 objTran.Rollback();
+                iScheduleId = 0;
             }
             finally
             {

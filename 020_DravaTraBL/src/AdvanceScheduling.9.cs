@@ -474,7 +474,10 @@ namespace DravaTra.BL
             {
                 LOGClass.LogMessage(0, GetType().FullName, ex.Message, ex.Source);
                 // Every insert runs on the same transaction, so a failure undoes the header and
-                // all details written so far. The exception is logged and not rethrown.
+                // all details written so far. When the caller's transaction is used, the
+                // exception is passed on so the caller rolls back its own transaction.
+                if (!bCommit)
+                    throw;
                 objTran.Rollback();
             }
             finally
@@ -599,6 +602,9 @@ namespace DravaTra.BL
             {
                 LOGClass.LogMessage(0, GetType().FullName, ex.Message, ex.Source);
                 // A rollback here also undoes any shift rows already written on this transaction.
+                // When the caller's transaction is used, the exception is passed on instead.
+                if (!bCommit)
+                    throw;
                 objTran.Rollback();
             }
             finally
