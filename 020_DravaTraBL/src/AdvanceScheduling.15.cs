@@ -114,6 +114,7 @@ namespace DravaTra.BL
                 // rolled back. No exception reaches the caller.
                 FConvert.LogFile("MRPLOG", ex.Message);
                 objDbT.Rollback();
+                iSchedule = 0;
             }
             finally { objCon.Close(); }
             return iSchedule;
@@ -154,7 +155,7 @@ namespace DravaTra.BL
                     decimal dBalanceReverseQty = WCData.MaxCapacity - lstData[i].fTotalALtQty;
 
                     decimal dBalanceQty = 0;
-                    if (dBalanceReverseQty > 0)
+                    if (dBalanceReverseQty > 0 && dQty > 0)
                     {
                         // The rest of the request fits into this slot. The slot consumes only d,
                         // the whole base quantity is placed here, and nothing is left for later
@@ -261,7 +262,7 @@ namespace DravaTra.BL
             List<object> lstResult = new List<object>();
             // Capacity category 0 is handled by the caller, so only the other categories are read
             // here. The filter uses process type 3, the same as in FillWorkCenterCapacityData.
-            string strOtherCap = string.Format(@"select iCapacity,iCapacitycategory from tMrp_AllocDetails{0} AllocDetails
+            string strOtherCap = string.Format(@"select distinct iCapacity,iCapacitycategory from tMrp_AllocDetails{0} AllocDetails
                                 inner join tMrp_ProdOrder{1} ProdOrders on  ProdOrders.iScheduleId = AllocDetails.iScheduleId
                                 inner join muMrp_Capacity cap on cap.iMasterId = iCapacity
                                 where iCapacitycategory <> 0 And AllocDetails.iScheduleId = {2} And iWorkCenter = {3} And iProcessType = 3", FConvert.GetSuffix(iCompanyId), FConvert.GetSuffix(iCompanyId),
@@ -367,9 +368,9 @@ namespace DravaTra.BL
                                     // the stored entry.
                                     y.fQty += Convert.ToDecimal(rdr["fQty"]);
                                     if (m_objMrpPref.bCheckCapacityBasedOnAlternateQuantity)
-                                        lstData[i].fTotalALtQty = CalculateAlternateQty(objDB, objQty.fQty, Convert.ToInt32(rdr["iVaraintId"]),0);
+                                        lstData[i].fTotalALtQty += CalculateAlternateQty(objDB, Convert.ToDecimal(rdr["fQty"]), Convert.ToInt32(rdr["iVaraintId"]),0);
                                     else
-                                        lstData[i].fTotalALtQty = objQty.fQty;
+                                        lstData[i].fTotalALtQty += Convert.ToDecimal(rdr["fQty"]);
                                     break;
                                 }
                             }
@@ -479,9 +480,9 @@ namespace DravaTra.BL
                                         AllocDetailsQtyData y = objQty;
                                         y.fQty += psched.arrData[0].arrTimeData[0].fQty;
                                         if (m_objMrpPref.bCheckCapacityBasedOnAlternateQuantity)
-                                            lstData[k].fTotalALtQty = CalculateAlternateQty(objDB, objQty.fQty, objQty.iVaraintId,0);
+                                            lstData[k].fTotalALtQty += CalculateAlternateQty(objDB, psched.arrData[0].arrTimeData[0].fQty, objQty.iVaraintId,0);
                                         else
-                                            lstData[k].fTotalALtQty = objQty.fQty;
+                                            lstData[k].fTotalALtQty += psched.arrData[0].arrTimeData[0].fQty;
                                         break;
                                     }
                                 }

@@ -479,6 +479,7 @@ namespace DravaTra.BL
                 if (!bCommit)
                     throw;
                 objTran.Rollback();
+                iScheduleId = 0;
             }
             finally
             {
@@ -606,6 +607,7 @@ namespace DravaTra.BL
                 if (!bCommit)
                     throw;
                 objTran.Rollback();
+                iScheduleId = 0;
             }
             finally
             {
