@@ -246,7 +246,7 @@ namespace DravaTra.BL
                 else
                 {
                     fConsumption = data.MaxCapacity;
-                    fCurrentQty = CalculateAlternateQtyForMaxCpacity(objDB, fConsumption, iVariantId, 0);
+                    fCurrentQty = m_objMrpPref.bCheckCapacityBasedOnAlternateQuantity ? CalculateAlternateQtyForMaxCpacity(objDB, fConsumption, iVariantId, 0) : fConsumption;
                     // This decrease depends on CalculateAlternateQtyForMaxCpacity returning a
                     // positive value, since that is what lets the loop reach zero.
                     dQty -= (double)fCurrentQty;
