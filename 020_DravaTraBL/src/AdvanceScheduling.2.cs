@@ -60,7 +60,7 @@ namespace DravaTra.BL
                             // used as they stand.
                             if (!m_objMrpPref.bAllowMultipleWorkCenterSelectionInRouting)
                             {
-                                strWorkClause = string.Format(@"declare @Ids varchar(100) 
+                                strWorkClause = string.Format(@"declare @Ids varchar(max) 
 														            set @Ids = '' 
 														            select @Ids = @Ids + cast(iWorkCenterId as varchar) + ',' from mMRP_RoutingNodes where iHeaderId = {0} 
 														            select @Ids", iRoutingId);
@@ -90,7 +90,7 @@ namespace DravaTra.BL
                             }
                             else
                             {
-                                strWorkClause = string.Format(@"declare @Ids varchar(100) 
+                                strWorkClause = string.Format(@"declare @Ids varchar(max) 
                                                           set @Ids = '' 
                                                           select @Ids = @Ids +  cast(rd.iWorkCenterId as varchar) + ',' from mMRP_RoutingNodesDetails rd WITH (READUNCOMMITTED)
                                                           JOIN mMRP_RoutingNodes r WITH (READUNCOMMITTED) on r.iBodyId = rd.iBodyId
@@ -98,9 +98,10 @@ namespace DravaTra.BL
 
                                 sWC = objDB.ExecuteScalar(CommandType.Text, strWorkClause).ToString();
                             }
-                            // sWC must hold at least one id here. An empty list makes Substring
-                            // throw ArgumentOutOfRangeException, which the SqlException handler
-                            // does not catch.
+                            // An empty list means there is nothing to load, and the method
+                            // returns true without touching the lists.
+                            if (string.IsNullOrEmpty(sWC))
+                                return true;
                             sWC = sWC.Substring(0, sWC.Length - 1);
                             // Only the capacity-tree root (iTreeId = 0) with iStatus below 5 is
                             // joined. Orders count only while iOrderStatus is below 4 and they are
@@ -374,12 +375,14 @@ namespace DravaTra.BL
                             for (int iTemp = 0; iTemp < Allocations[j].Data[k].arrTimeData.Count; iTemp++)
                             {
                                 // An existing piece counts as overlapping when its start lies in
-                                // [start, end) or its end lies in (start, end]. A piece that fully
-                                // contains the candidate matches neither test and is not detected.
+                                // [start, end), its end lies in (start, end], or it fully
+                                // contains the candidate.
                                 if ((Allocations[j].Data[k].arrTimeData[iTemp].dtStart >= objTime.dtStart &&
                                 Allocations[j].Data[k].arrTimeData[iTemp].dtStart < objTime.dtEnd) ||
                                 (Allocations[j].Data[k].arrTimeData[iTemp].dtEnd > objTime.dtStart
-                                && Allocations[j].Data[k].arrTimeData[iTemp].dtEnd <= objTime.dtEnd))
+                                && Allocations[j].Data[k].arrTimeData[iTemp].dtEnd <= objTime.dtEnd) ||
+                                (Allocations[j].Data[k].arrTimeData[iTemp].dtStart < objTime.dtStart
+                                && Allocations[j].Data[k].arrTimeData[iTemp].dtEnd > objTime.dtEnd))
                                 {
                                     // The next candidate starts at the end of the conflicting
                                     // piece, and the whole scan repeats from the beginning.
@@ -503,7 +506,7 @@ namespace DravaTra.BL
                         // the search goes on to the gap checks.
                         if (finalData.arrTimeData[0].dtEnd <= allocation.Data[0].arrTimeData[0].dtStart)
                         {
-                            allocation.Data.Add(finalData);
+                            allocation.Data.Insert(0, finalData);
                             // The same group is added to Allocations a second time, so it appears
                             // twice in the list.
                             Allocations.Add(allocation);
@@ -606,10 +609,9 @@ namespace DravaTra.BL
                             finalData.arrTimeData[0].dtStart = dtStartAfter;
                             finalData.iScheduleId = 0;
                             finalData.iNode = iNode;
-                            // The entry goes in at iTemp + 1, before the last existing entry, even
-                            // though its time is later.
+                            // The entry goes in after the last existing entry.
                             if (!m_objMrpPref.bAllowCapacityOrMachinePlanningManually)
-                                allocation.Data.Insert(iTemp + 1, finalData);
+                                allocation.Data.Add(finalData);
                             return finalData;
                         }
                         #endregion

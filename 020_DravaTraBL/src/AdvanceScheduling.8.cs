@@ -202,8 +202,11 @@ namespace DravaTra.BL
                 dr11.Close();
             }
             FDateTime dtNow = new FDateTime(System.DateTime.Now, CalendarType.Regular);
-            // This drops the trailing comma. If no child work centers come back, strWC is empty,
-            // Substring gets a length of -1 and throws ArgumentOutOfRangeException.
+            // With no child work centers there are no bookings to load, and the routing is
+            // scheduled on empty allocations.
+            if (strWC.Length == 0)
+                return FwdScheduleIt(-2, dtStart, dQty, new AllocResult { AllocArray = new Allocations[0] }, iCompanyId);
+            // This drops the trailing comma.
             strWC = strWC.Substring(0, strWC.Length - 1);
             // Work center ids go into the SQL text only as integers formatted with the invariant
             // culture. The date limits are passed as parameters.
