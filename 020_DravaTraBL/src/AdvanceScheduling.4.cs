@@ -205,6 +205,8 @@ namespace DravaTra.BL
                                                 double dTempAvgQtyToRun = Math.Floor((dShiftDurationInHours - (dSetupTime + dTeardowntime)) / dRunQty);
                                                 if (iTmpInc > 0)
                                                     dTempAvgQtyToRun = dTempAvgQtyToRun - iTmpInc;
+                                                if (dTempAvgQtyToRun <= 0)
+                                                    break;
 
                                                 if (dTempAvgQtyToRun < dTmpTotalQty)
                                                     dTmpTotalQty = dTempAvgQtyToRun == 0 ? dTmpTotalQty : dTempAvgQtyToRun;
@@ -266,6 +268,7 @@ namespace DravaTra.BL
                                             }
                                             dtReverse = WorkCenter.dtStart;
                                             bNoSlotFound = true;
+                                            dTotal = 0;
                                             break;
                                         }
                                         // The count of units that fit after the slot is capped at
@@ -341,6 +344,8 @@ namespace DravaTra.BL
                                                     double dTempAvgQtyToRun = Math.Floor((dShiftDurationInHours - (dSetupTime + dTeardowntime)) / dRunQty);
                                                     if (iTmpInc > 0)
                                                         dTempAvgQtyToRun = dTempAvgQtyToRun - iTmpInc;
+                                                    if (dTempAvgQtyToRun <= 0)
+                                                        break;
 
                                                     if (dTempAvgQtyToRun < dTmpTotalQty)
                                                         dTmpTotalQty = dTempAvgQtyToRun == 0 ? dTmpTotalQty : dTempAvgQtyToRun;
@@ -486,6 +491,8 @@ namespace DravaTra.BL
                                                     double dTempAvgQtyToRun = Math.Floor((dShiftDurationInHours - (dSetupTime + dTeardowntime)) / dRunQty);
                                                     if (iTmpInc > 0)
                                                         dTempAvgQtyToRun = dTempAvgQtyToRun - iTmpInc;
+                                                    if (dTempAvgQtyToRun <= 0)
+                                                        break;
 
                                                     if (dTempAvgQtyToRun < dTmpTotalQty)
                                                         dTmpTotalQty = dTempAvgQtyToRun == 0 ? dTmpTotalQty : dTempAvgQtyToRun;
@@ -717,6 +724,8 @@ namespace DravaTra.BL
                                                     double dTempAvgQtyToRun = Math.Floor((dShiftDurationInHours - (dSetupTime + dTeardowntime)) / dRunQty);
                                                     if (iTmpInc > 0)
                                                         dTempAvgQtyToRun = dTempAvgQtyToRun - iTmpInc;
+                                                    if (dTempAvgQtyToRun <= 0)
+                                                        break;
 
                                                     if (dTempAvgQtyToRun < dTmpTotalQty)
                                                         dTmpTotalQty = dTempAvgQtyToRun == 0 ? dTmpTotalQty : dTempAvgQtyToRun;
@@ -787,6 +796,8 @@ namespace DravaTra.BL
                                 double dTempAvgQtyToRun = Math.Floor((dShiftDurationInHours - (dSetupTime + dTeardowntime)) / dRunQty);
                                 if (iTmpInc > 0)
                                     dTempAvgQtyToRun = dTempAvgQtyToRun - iTmpInc;
+                                if (dTempAvgQtyToRun <= 0)
+                                    break;
 
                                 if (dTempAvgQtyToRun < dTmpTotalQty)
                                     dTmpTotalQty = dTempAvgQtyToRun == 0 ? dTmpTotalQty : dTempAvgQtyToRun;
