@@ -101,6 +101,9 @@ namespace DravaTra.BL
                 {
                     bAllocated = true;
                     TimeSlots ts;
+                    foreach (Allocations aw in Allocations.Where(a => a.iWorkCenter == iWorkCenter && a.Data != null))
+                    {
+                    dataNew = aw;
                     for(int i1=0;i1<dataNew.Data.Count;i1++)
                     {
                         for (int j1 = 0; j1 < dataNew.Data[i1].arrTimeData.Count; j1++)
@@ -112,6 +115,7 @@ namespace DravaTra.BL
                         }
                     }
                     
+                    }
                     // The checks below read index 0 as the first booking and the last index as the
                     // last one, so they depend on this sort order.
                     TimeSlotsColl.Sort();
@@ -154,11 +158,11 @@ namespace DravaTra.BL
                                 TimeSpan tsAvail = (cal.GetTimeSpan(dtShiftEndTimeAndNextDummy[1].DateTime) - cal.GetTimeSpan(dtShiftEndTimeAndNextDummy[0].DateTime)).Duration();
                                 double dtAvailHrs = tsAvail.TotalHours;
                                 // The window cannot hold setup plus teardown plus one unit, so
-                                // scheduling moves on to the next shift.
+                                // scheduling moves on to the next shift, or past the booking that ends the window.
                                 if(dtAvailHrs<=0 || dtAvailHrs<i || dtAvailHrs<h || dtAvailHrs -(i+p) < h)
                                 {
                                     //move to next day
-                                    dtStartAfter = dtShiftEndTimeAndNextDummy[1];
+                                    dtStartAfter = dtShiftEndTimeAndNextDummy[1] < t.dtStart ? dtShiftEndTimeAndNextDummy[1] : (t.dtEnd > dtShiftEndTimeAndNextDummy[1] ? t.dtEnd : dtShiftEndTimeAndNextDummy[1]);
                                 }
                                 else
                                 {
@@ -170,6 +174,12 @@ namespace DravaTra.BL
                                     // overflows keeps shrinking. A result of 0 leaves the quantity
                                     // as it was.
                                     if(z>0) temp1-=z; 
+                                    if(temp1<0)
+                                    {
+                                        dtStartAfter = dtShiftEndTimeAndNextDummy[1] < t.dtStart ? dtShiftEndTimeAndNextDummy[1] : (t.dtEnd > dtShiftEndTimeAndNextDummy[1] ? t.dtEnd : dtShiftEndTimeAndNextDummy[1]);
+                                        z = 0;
+                                        continue;
+                                    }
                                     if(temp1<temp) temp = (temp1==0 ? temp : temp1);
                                     dtStart =  cal.ForwardSchedule(iWorkCenter, ref dtStartAfter, i + p + (h * temp), iCal, ref flowOver,iCompanyId);
                                     z++;
@@ -204,7 +214,10 @@ namespace DravaTra.BL
                             if (dtShiftEndTimeAndNextDummy[0] > dtStartAfter)
                                 dtStartAfter = dtShiftEndTimeAndNextDummy[0];
                             if (dtShiftEndTimeAndNextDummy[1] > TimeSlotsColl[TimeSlotsColl.Count - 1].dtStart && TimeSlotsColl[TimeSlotsColl.Count - 1].dtStart > dtShiftEndTimeAndNextDummy[0])
+                            {
                                 dtShiftEndTimeAndNextDummy[1] = TimeSlotsColl[TimeSlotsColl.Count - 1].dtStart;
+                                dtShiftEndTimeAndNextDummy[0] = dtStartAfter;
+                            }
                             TimeSpan tsAvail = (cal.GetTimeSpan(dtShiftEndTimeAndNextDummy[1].DateTime) - cal.GetTimeSpan(dtShiftEndTimeAndNextDummy[0].DateTime)).Duration();
                             double dtAvailHrs = tsAvail.TotalHours;
                             if (dtAvailHrs <= 0 || dtAvailHrs < i || dtAvailHrs < h || dtAvailHrs - (i + p) < h)
@@ -220,6 +233,12 @@ namespace DravaTra.BL
                                 double temp1 = Math.Floor((dtAvailHrs - (i + p)) / h);
 
                                 if (z > 0) temp1 -= z;
+                                if (temp1 < 0)
+                                {
+                                    dtStartAfter = (TimeSlotsColl[TimeSlotsColl.Count - 1].dtEnd <= dtShiftEndTimeAndNextDummy[1] ? dtShiftEndTimeAndNextDummy[1] : TimeSlotsColl[TimeSlotsColl.Count - 1].dtEnd);
+                                    z = 0;
+                                    continue;
+                                }
                                 if (temp1 < temp) temp = (temp1 == 0 ? temp : temp1);
                                 dtStart = cal.ForwardSchedule(iWorkCenter, ref dtStartAfter, i + p + (h * temp), iCal, ref flowOver,iCompanyId);
                                 z++;
@@ -283,6 +302,12 @@ namespace DravaTra.BL
                                 {
                                     double temp1 = Math.Floor((dtAvailHrs - (i + p)) / h);
                                     if (z > 0) temp1 -= z;
+                                    if (temp1 < 0)
+                                    {
+                                        dtStartAfter = dtShiftEndTimeAndNextDummy[1];
+                                        z = 0;
+                                        continue;
+                                    }
                                     if (temp1 < temp) temp = (temp1 == 0 ? temp : temp1);
                                     dtStart = cal.ForwardSchedule(iWorkCenter, ref dtStartAfter, i + p + (h * temp), iCal, ref flowOver, iCompanyId);
                                     z++;
@@ -331,7 +356,10 @@ namespace DravaTra.BL
                                     // The window is capped at the next booking's start so work
                                     // cannot run into it.
                                     if (dtShiftEndTimeAndNextDummy[1] > tNext.dtStart)
+                                    {
                                         dtShiftEndTimeAndNextDummy[1] = tNext.dtStart;
+                                        dtShiftEndTimeAndNextDummy[0] = dtStartAfter;
+                                    }
                                     TimeSpan tsAvail = (cal.GetTimeSpan(dtShiftEndTimeAndNextDummy[1].DateTime) - cal.GetTimeSpan(dtShiftEndTimeAndNextDummy[0].DateTime)).Duration();
                                     double dtAvailHrs = tsAvail.TotalHours;
                                     if (dtAvailHrs <= 0 || dtAvailHrs < i || dtAvailHrs < h || dtAvailHrs - (i + p) < h)
@@ -347,6 +375,12 @@ namespace DravaTra.BL
                                     {
                                         double temp1 = Math.Floor((dtAvailHrs - (i + p)) / h);
                                         if (z > 0) temp1 -= z;
+                                        if (temp1 < 0)
+                                        {
+                                            dtStartAfter = tNext.dtEnd;
+                                            bCountOverflow = true;
+                                            break;
+                                        }
                                         if (temp1 < temp) temp = (temp1 == 0 ? temp : temp1);
                                         dtStart = cal.ForwardSchedule(iWorkCenter, ref dtStartAfter, i + p + (h * temp), iCal, ref flowOver,iCompanyId);
                                         z++;
@@ -413,6 +447,12 @@ namespace DravaTra.BL
                                         {
                                             double temp1 = Math.Floor((dtAvailHrs - (i + p)) / h);
                                             if (z > 0) temp1 -= z;
+                                            if (temp1 < 0)
+                                            {
+                                                dtStartAfter = dtShiftEndTimeAndNextDummy[1];
+                                                z = 0;
+                                                continue;
+                                            }
                                             if (temp1 < temp) temp = (temp1 == 0 ? temp : temp1);
                                             dtStart = cal.ForwardSchedule(iWorkCenter, ref dtStartAfter, i + p + (h * temp), iCal, ref flowOver, iCompanyId);
                                             z++;
@@ -475,6 +515,12 @@ namespace DravaTra.BL
                         {
                             double temp1 = Math.Floor((dtAvailHrs - (i + p)) / h);
                             if (z > 0) temp1 -= z;
+                            if (temp1 < 0)
+                            {
+                                dtStartAfter = dtShiftEndTimeAndNextDummy[1];
+                                z = 0;
+                                continue;
+                            }
                             if (temp1 < temp) temp = (temp1 == 0 ? temp : temp1);
                             dtStart = cal.ForwardSchedule(iWorkCenter, ref dtStartAfter, i + p + (h * temp), iCal, ref flowOver, iCompanyId);
                             z++;
