@@ -277,14 +277,14 @@ namespace DravaTra.BL
                                 // Each pass asks every work center for its next slot with the flag
                                 // false, and the earliest finisher takes that piece.
                                 List<AllocationData> lstAllocationData = new List<AllocationData>();
-                                double dTempQty1 = 0;
+                                decimal dTempQty1 = 0;
                                 // dQtyToAlloc keeps the original total while dQty shrinks, so the
-                                // loop ends when the booked sum equals the total. The test is
-                                // exact double equality, so the pieces returned must add up
-                                // exactly. For example, 100 split as 40 + 35 + 25 ends after three
+                                // loop ends when the booked sum reaches the total. The sum is
+                                // kept in decimal, like the slice quantities it adds up.
+                                // For example, 100 split as 40 + 35 + 25 ends after three
                                 // passes.
-                                double dQtyToAlloc = dQty;
-                                while (dTempQty1 != dQtyToAlloc)
+                                decimal dQtyToAlloc = Convert.ToDecimal(dQty);
+                                while (dTempQty1 < dQtyToAlloc)
                                 {
                                     lstAllocationData.Clear();
                                     for (int j = 0; j < lstNcdWc.Count; j++)
@@ -322,12 +322,12 @@ namespace DravaTra.BL
                                     // larger quantity.
                                     FDateTime dtStartTime = new FDateTime(CalendarType.Gregorian).MaxValue;
                                     decimal dtStartQty = new decimal();
-                                    int iWorker = 0;
+                                    int iWorker = -1;
                                     for (int j = 0; j < lstAllocationData.Count; j++)
                                     {
-                                        // A candidate with no slices is skipped, but iWorker
-                                        // defaults to 0. If every candidate is empty, work center
-                                        // 0 is still indexed below.
+                                        // A candidate with no slices is skipped. If every
+                                        // candidate is empty, iWorker stays -1 and the pass
+                                        // ends below.
                                         if (lstAllocationData[j].arrTimeData == null || lstAllocationData[j].arrTimeData.Count == 0)
                                         { }
                                         else if (lstAllocationData[j].arrTimeData[0].dtEnd < dtStartTime)
@@ -347,6 +347,12 @@ namespace DravaTra.BL
                                             iWorker = j;
                                         }
 
+                                    }
+                                    if (iWorker < 0 || lstAllocationData[iWorker].arrTimeData[0].fQty <= 0)
+                                    {
+                                        if (lstAllocData.Count == 0)
+                                            return null;
+                                        break;
                                     }
                                     int l1 = 0;
                                     for (l1 = 0; l1 < lstAllocData.Count; l1++)
@@ -405,7 +411,7 @@ namespace DravaTra.BL
                                     // Only the first slice's quantity counts as booked for this
                                     // pass, even if the candidate returned more slices.
                                     dQty -= Convert.ToDouble(lstAllocationData[iWorker].arrTimeData[0].fQty);
-                                    dTempQty1 += Convert.ToDouble(lstAllocationData[iWorker].arrTimeData[0].fQty);
+                                    dTempQty1 += Convert.ToDecimal(lstAllocationData[iWorker].arrTimeData[0].fQty);
                                 }
                             }
                             #endregion
@@ -425,15 +431,16 @@ namespace DravaTra.BL
                             ncdObj.arrCapacities = arrTempCap;
 
                             arrCapacitiesAlloc.Add(ncdObj);
-                            // The accumulated bookings are filed into Allocations a second time
-                            // here, after the per-pass filing above.
+                            // The accumulated bookings are filed into Allocations here, skipping
+                            // any booking already filed above.
                             for (int j = 0; j < lstAllocData.Count; j++)
                             {
                                 for (int k1 = 0; k1 < Allocations.Count; k1++)
                                 {
                                     if (lstAllocData[j].iWorkCenter == Allocations[k1].iWorkCenter)
                                     {
-                                        Allocations[k1].Data.Add(lstAllocData[j]);
+                                        if (!Allocations[k1].Data.Contains(lstAllocData[j]))
+                                            Allocations[k1].Data.Add(lstAllocData[j]);
                                         break;
                                     }
                                 }
@@ -586,7 +593,7 @@ namespace DravaTra.BL
                                                 // Same piecewise distribution as in the start-node
                                                 // case, but the fallback start is the recorded
                                                 // material end of this node.
-                                                while (dTempQty1 != dQtyToAlloc)
+                                                while (dTempQty1 < dQtyToAlloc)
                                                 {
                                                     lstAllocationData.Clear();
                                                     for (int j = 0; j < lstNcdWc.Count; j++)
@@ -615,7 +622,7 @@ namespace DravaTra.BL
 
                                                     FDateTime dtStartTime = new FDateTime(CalendarType.Gregorian).MaxValue;
                                                     decimal dtStartQty = new decimal();
-                                                    int iWorker = 0;
+                                                    int iWorker = -1;
                                                     for (int j = 0; j < lstAllocationData.Count; j++)
                                                     {
                                                         if (lstAllocationData[j].arrTimeData == null || lstAllocationData[j].arrTimeData.Count == 0)
@@ -634,6 +641,12 @@ namespace DravaTra.BL
                                                             iWorker = j;
                                                         }
 
+                                                    }
+                                                    if (iWorker < 0 || lstAllocationData[iWorker].arrTimeData[0].fQty <= 0)
+                                                    {
+                                                        if (lstAllocData1.Count == 0)
+                                                            return null;
+                                                        break;
                                                     }
                                                     int l1 = 0;
                                                     for (l1 = 0; l1 < lstAllocData1.Count; l1++)
@@ -700,7 +713,8 @@ namespace DravaTra.BL
                                                 {
                                                     if (lstAllocData1[j].iWorkCenter == Allocations[k1].iWorkCenter)
                                                     {
-                                                        Allocations[k1].Data.Add(lstAllocData1[j]);
+                                                        if (!Allocations[k1].Data.Contains(lstAllocData1[j]))
+                                                            Allocations[k1].Data.Add(lstAllocData1[j]);
                                                         break;
                                                     }
                                                 }
@@ -833,7 +847,7 @@ namespace DravaTra.BL
                                             double dQtyToAlloc = dQty;
                                             // Piecewise distribution of dQty across the work
                                             // centers, using dtStart as the fallback start.
-                                            while (dTempQty1 != dQtyToAlloc)
+                                            while (dTempQty1 < dQtyToAlloc)
                                             {
                                                 lstAllocationData.Clear();
                                                 for (int j = 0; j < lstNcdWc.Count; j++)
@@ -859,7 +873,7 @@ namespace DravaTra.BL
 
                                                 FDateTime dtStartTime = new FDateTime(CalendarType.Gregorian).MaxValue;
                                                 decimal dtStartQty = new decimal();
-                                                int iWorker = 0;
+                                                int iWorker = -1;
                                                 for (int j = 0; j < lstAllocationData.Count; j++)
                                                 {
                                                     if (lstAllocationData[j].arrTimeData == null || lstAllocationData[j].arrTimeData.Count == 0)
@@ -878,6 +892,12 @@ namespace DravaTra.BL
                                                         iWorker = j;
                                                     }
 
+                                                }
+                                                if (iWorker < 0 || lstAllocationData[iWorker].arrTimeData[0].fQty <= 0)
+                                                {
+                                                    if (lstAllocData.Count == 0)
+                                                        return null;
+                                                    break;
                                                 }
                                                 int l1 = 0;
                                                 for (l1 = 0; l1 < lstAllocData.Count; l1++)
@@ -944,7 +964,8 @@ namespace DravaTra.BL
                                             {
                                                 if (lstAllocData[j].iWorkCenter == Allocations[k1].iWorkCenter)
                                                 {
-                                                    Allocations[k1].Data.Add(lstAllocData[j]);
+                                                    if (!Allocations[k1].Data.Contains(lstAllocData[j]))
+                                                        Allocations[k1].Data.Add(lstAllocData[j]);
                                                     break;
                                                 }
                                             }
@@ -1204,7 +1225,7 @@ namespace DravaTra.BL
                                 double dQtyToAlloc = dQty;
                                 // Piecewise distribution for the target node. Each work center
                                 // first continues from its own previous piece.
-                                while (dTempQty1 != dQtyToAlloc)
+                                while (dTempQty1 < dQtyToAlloc)
                                 {
                                     lstAllocationData.Clear();
                                     for (int j = 0; j < lstNcdWc.Count; j++)
@@ -1235,7 +1256,7 @@ namespace DravaTra.BL
                                     // selection.
                                     FDateTime dtStartTime1 = new FDateTime(CalendarType.Gregorian).MaxValue;
                                     decimal dtStartQty = new decimal();
-                                    int iWorker = 0;
+                                    int iWorker = -1;
                                     for (int j = 0; j < lstAllocationData.Count; j++)
                                     {
                                         if (lstAllocationData[j].arrTimeData == null || lstAllocationData[j].arrTimeData.Count == 0)
@@ -1254,6 +1275,12 @@ namespace DravaTra.BL
                                             iWorker = j;
                                         }
 
+                                    }
+                                    if (iWorker < 0 || lstAllocationData[iWorker].arrTimeData[0].fQty <= 0)
+                                    {
+                                        if (lstAllocData.Count == 0)
+                                            return null;
+                                        break;
                                     }
                                     int l1 = 0;
                                     for (l1 = 0; l1 < lstAllocData.Count; l1++)
@@ -1320,7 +1347,8 @@ namespace DravaTra.BL
                                 {
                                     if (lstAllocData[j].iWorkCenter == Allocations[k1].iWorkCenter)
                                     {
-                                        Allocations[k1].Data.Add(lstAllocData[j]);
+                                        if (!Allocations[k1].Data.Contains(lstAllocData[j]))
+                                            Allocations[k1].Data.Add(lstAllocData[j]);
                                         break;
                                     }
                                 }
@@ -1487,7 +1515,7 @@ namespace DravaTra.BL
                                         List<AllocationData> lstAllocationData = new List<AllocationData>();
                                         double dTempQty1 = 0;
                                         double dQtyToAlloc = dQty;
-                                        while (dTempQty1 != dQtyToAlloc)
+                                        while (dTempQty1 < dQtyToAlloc)
                                         {
                                             lstAllocationData.Clear();
                                             for (int j = 0; j < lstNcdWc.Count; j++)
@@ -1527,7 +1555,7 @@ namespace DravaTra.BL
 
                                             FDateTime dtStartTime1 = new FDateTime(CalendarType.Gregorian).MaxValue;
                                             decimal dtStartQty = new decimal();
-                                            int iWorker = 0;
+                                            int iWorker = -1;
                                             for (int j = 0; j < lstAllocationData.Count; j++)
                                             {
                                                 if (lstAllocationData[j].arrTimeData == null || lstAllocationData[j].arrTimeData.Count == 0)
@@ -1546,6 +1574,12 @@ namespace DravaTra.BL
                                                     iWorker = j;
                                                 }
 
+                                            }
+                                            if (iWorker < 0 || lstAllocationData[iWorker].arrTimeData[0].fQty <= 0)
+                                            {
+                                                if (lstAllocData.Count == 0)
+                                                    return null;
+                                                break;
                                             }
                                             int l1 = 0;
                                             for (l1 = 0; l1 < lstAllocData.Count; l1++)
@@ -1612,7 +1646,8 @@ namespace DravaTra.BL
                                         {
                                             if (lstAllocData[j].iWorkCenter == Allocations[k1].iWorkCenter)
                                             {
-                                                Allocations[k1].Data.Add(lstAllocData[j]);
+                                                if (!Allocations[k1].Data.Contains(lstAllocData[j]))
+                                                    Allocations[k1].Data.Add(lstAllocData[j]);
                                                 break;
                                             }
                                         }
