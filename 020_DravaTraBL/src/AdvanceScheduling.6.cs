@@ -220,8 +220,13 @@ namespace DravaTra.BL
                                         if (objAllocation.Data[j].iNode == path.iFrom && objAllocation.Data[j].iScheduleId == 0 && objAllocation.Data[j].iWorkCenter != lstNcdWc[0].arrCapacities[0].iWorkCenter)
                                         {
                                             Allocations[i1].Data.RemoveAt(j);
+                                            j--;
                                             if (Allocations[i1].Data.Count == 0)
+                                            {
                                                 Allocations.RemoveAt(i1);
+                                                i1--;
+                                                break;
+                                            }
                                         }
                                     }
                                 }
@@ -539,8 +544,13 @@ namespace DravaTra.BL
                                                         if (objAllocation.Data[j].iNode == path.iFrom && objAllocation.Data[j].iScheduleId == 0 && objAllocation.Data[j].iWorkCenter != lstNcdWc[0].arrCapacities[0].iWorkCenter)
                                                         {
                                                             Allocations[i1].Data.RemoveAt(j);
+                                                            j--;
                                                             if (Allocations[i1].Data.Count == 0)
+                                                            {
                                                                 Allocations.RemoveAt(i1);
+                                                                i1--;
+                                                                break;
+                                                            }
                                                         }
                                                     }
                                                 }
@@ -794,8 +804,13 @@ namespace DravaTra.BL
                                                         objAllocation.Data[j].iWorkCenter != lstNcdWc[0].arrCapacities[0].iWorkCenter)
                                                     {
                                                         Allocations[i1].Data.RemoveAt(j);
+                                                        j--;
                                                         if (Allocations[i1].Data.Count == 0)
+                                                        {
                                                             Allocations.RemoveAt(i1);
+                                                            i1--;
+                                                            break;
+                                                        }
                                                     }
                                                 }
                                             }
@@ -1167,8 +1182,13 @@ namespace DravaTra.BL
                                         if (objAllocation.Data[j].iNode == path.iTo && objAllocation.Data[j].iScheduleId == 0 && objAllocation.Data[j].iWorkCenter != lstNcdWc[0].arrCapacities[0].iWorkCenter)
                                         {
                                             Allocations[i1].Data.RemoveAt(j);
+                                            j--;
                                             if (Allocations[i1].Data.Count == 0)
+                                            {
                                                 Allocations.RemoveAt(i1);
+                                                i1--;
+                                                break;
+                                            }
                                         }
                                     }
                                 }
@@ -1450,8 +1470,13 @@ namespace DravaTra.BL
                                                 if (objAllocation.Data[j].iNode == path.iTo && objAllocation.Data[j].iScheduleId == 0 && objAllocation.Data[j].iWorkCenter != lstNcdWc[0].arrCapacities[0].iWorkCenter)
                                                 {
                                                     Allocations[i1].Data.RemoveAt(j);
+                                                    j--;
                                                     if (Allocations[i1].Data.Count == 0)
+                                                    {
                                                         Allocations.RemoveAt(i1);
+                                                        i1--;
+                                                        break;
+                                                    }
                                                 }
                                             }
                                         }

@@ -170,8 +170,13 @@ namespace DravaTra.BL
                                         if (workAlloc.Data[i2].iNode == path.iFrom && workAlloc.Data[i2].iScheduleId == 0 && workAlloc.Data[i2].iWorkCenter != arrCapacitiesData[0].arrCapacities[0].iWorkCenter)
                                         {
                                             Allocations[i1].Data.RemoveAt(i2);
+                                            i2--;
                                             if (Allocations[i1].Data.Count == 0)
+                                            {
                                                 Allocations.RemoveAt(i1);
+                                                i1--;
+                                                break;
+                                            }
                                         }
                                     }
                                 }
@@ -236,13 +241,12 @@ namespace DravaTra.BL
                                     FDateTime dtSlotToResume = new FDateTime(CalendarType.GREGORIAN).MinValue;
 
                                     // Each pass books exactly one slice on one machine, so the
-                                    // loop ends only when the fQty of the chosen slices adds up to
-                                    // the starting quantity exactly. Because this is a double
-                                    // equality, the slices from SearchForReverseSlot must sum to
-                                    // dLoopQty with no rounding gap. With false passed in, a
+                                    // loop ends when the fQty of the chosen slices reaches the
+                                    // starting quantity, or when a pass books a slice with no
+                                    // quantity. With false passed in, a
                                     // single search may return less than the full quantity, and
                                     // the remainder is picked up by later passes.
-                                    while (dLoopQtyAlloted != dLoopQty)
+                                    while (dLoopQtyAlloted < dLoopQty)
                                     {
                                         lstLoopAllocated.Clear();
                                         //Do Reverse Search
@@ -352,6 +356,8 @@ namespace DravaTra.BL
                                         // quantity.
                                         dQty = dQty - Convert.ToDouble(lstLoopAllocated[iAllocIndex].arrTimeData[0].fQty);
                                         dLoopQtyAlloted += Convert.ToDouble(lstLoopAllocated[iAllocIndex].arrTimeData[0].fQty);
+                                        if (Convert.ToDouble(lstLoopAllocated[iAllocIndex].arrTimeData[0].fQty) <= 0)
+                                            break;
                                     }
                                     #endregion
 
@@ -459,8 +465,13 @@ namespace DravaTra.BL
                                                     if (workAlloc.Data[i2].iNode == path.iFrom && workAlloc.Data[i2].iScheduleId == 0 && workAlloc.Data[i2].iWorkCenter != arrCapacitiesData[0].arrCapacities[0].iWorkCenter)
                                                     {
                                                         Allocations[i1].Data.RemoveAt(i2);
+                                                        i2--;
                                                         if (Allocations[i1].Data.Count == 0)
+                                                        {
                                                             Allocations.RemoveAt(i1);
+                                                            i1--;
+                                                            break;
+                                                        }
                                                     }
                                                 }
                                             }
@@ -508,7 +519,7 @@ namespace DravaTra.BL
                                                 List<AllocationData> lstLoopAllocated = new List<AllocationData>();
                                                 double dLoopQtyAlloted = 0;
                                                 double dLoopQty = dQty;
-                                                while (dLoopQtyAlloted != dLoopQty)
+                                                while (dLoopQtyAlloted < dLoopQty)
                                                 {
                                                     lstLoopAllocated.Clear();
                                                     //Do Reverse Search
@@ -584,6 +595,8 @@ namespace DravaTra.BL
                                                         }
                                                     dQty = dQty - Convert.ToDouble(lstLoopAllocated[iAllocIndex].arrTimeData[0].fQty);
                                                     dLoopQtyAlloted += Convert.ToDouble(lstLoopAllocated[iAllocIndex].arrTimeData[0].fQty);
+                                                    if (Convert.ToDouble(lstLoopAllocated[iAllocIndex].arrTimeData[0].fQty) <= 0)
+                                                        break;
                                                 }
                                             }
 
@@ -666,8 +679,13 @@ namespace DravaTra.BL
                                                 if (workAlloc.Data[i2].iNode == path.iFrom && workAlloc.Data[i2].iScheduleId == 0 && workAlloc.Data[i2].iWorkCenter != arrCapacitiesData[0].arrCapacities[0].iWorkCenter)
                                                 {
                                                     Allocations[i1].Data.RemoveAt(i2);
+                                                    i2--;
                                                     if (Allocations[i1].Data.Count == 0)
+                                                    {
                                                         Allocations.RemoveAt(i1);
+                                                        i1--;
+                                                        break;
+                                                    }
                                                 }
                                             }
                                         }
@@ -716,7 +734,7 @@ namespace DravaTra.BL
                                             double dLoopQtyAllotedNew = 0;
                                             double dLoopQtyNew = dQty;
 
-                                            while (dLoopQtyAllotedNew != dLoopQtyNew)
+                                            while (dLoopQtyAllotedNew < dLoopQtyNew)
                                             {
                                                 lstLoopAllocatedNew.Clear();
                                                 for (i4 = 0; i4 < arrCapacitiesData.Count; i4++)
@@ -792,6 +810,8 @@ namespace DravaTra.BL
                                                     }
                                                 dQty = dQty - Convert.ToDouble(lstLoopAllocatedNew[iAllocIndex].arrTimeData[0].fQty);
                                                 dLoopQtyAllotedNew += Convert.ToDouble(lstLoopAllocatedNew[iAllocIndex].arrTimeData[0].fQty);
+                                                if (Convert.ToDouble(lstLoopAllocatedNew[iAllocIndex].arrTimeData[0].fQty) <= 0)
+                                                    break;
                                             }
                                         }
 
@@ -945,8 +965,13 @@ namespace DravaTra.BL
                                             if (workAlloc.Data[i2].iNode == path.iTo && workAlloc.Data[i2].iScheduleId == 0 && workAlloc.Data[i2].iWorkCenter != arrCapacitiesData[0].arrCapacities[0].iWorkCenter)
                                             {
                                                 Allocations[i1].Data.RemoveAt(i2);
+                                                i2--;
                                                 if (Allocations[i1].Data.Count == 0)
+                                                {
                                                     Allocations.RemoveAt(i1);
+                                                    i1--;
+                                                    break;
+                                                }
                                             }
                                         }
                                     }
@@ -994,7 +1019,7 @@ namespace DravaTra.BL
                                         List<AllocationData> lstLoopAllocated = new List<AllocationData>();
                                         double dLoopQtyAlloted = 0;
                                         double dLoopQty = dQty;
-                                        while (dLoopQtyAlloted != dLoopQty)
+                                        while (dLoopQtyAlloted < dLoopQty)
                                         {
                                             lstLoopAllocated.Clear();
                                             //Do Reverse Search
@@ -1071,6 +1096,8 @@ namespace DravaTra.BL
                                                 }
                                             dQty = dQty - Convert.ToDouble(lstLoopAllocated[iAllocIndex].arrTimeData[0].fQty);
                                             dLoopQtyAlloted += Convert.ToDouble(lstLoopAllocated[iAllocIndex].arrTimeData[0].fQty);
+                                            if (Convert.ToDouble(lstLoopAllocated[iAllocIndex].arrTimeData[0].fQty) <= 0)
+                                                break;
                                         }
                                     }
 
@@ -1154,8 +1181,13 @@ namespace DravaTra.BL
                                                 if (workAlloc.Data[i2].iNode == path.iTo && workAlloc.Data[i2].iScheduleId == 0 && workAlloc.Data[i2].iWorkCenter != arrCapacitiesData[0].arrCapacities[0].iWorkCenter)
                                                 {
                                                     Allocations[i1].Data.RemoveAt(i2);
+                                                    i2--;
                                                     if (Allocations[i1].Data.Count == 0)
+                                                    {
                                                         Allocations.RemoveAt(i1);
+                                                        i1--;
+                                                        break;
+                                                    }
                                                 }
                                             }
                                         }
@@ -1203,7 +1235,7 @@ namespace DravaTra.BL
                                             List<AllocationData> lstLoopAllocated = new List<AllocationData>();
                                             double dLoopQtyAlloted = 0;
                                             double dLoopQty = dQty;
-                                            while (dLoopQtyAlloted != dLoopQty)
+                                            while (dLoopQtyAlloted < dLoopQty)
                                             {
                                                 lstLoopAllocated.Clear();
                                                 //Do Reverse Search
@@ -1283,6 +1315,8 @@ namespace DravaTra.BL
                                                     }
                                                 dQty = dQty - Convert.ToDouble(lstLoopAllocated[iAllocIndex].arrTimeData[0].fQty);
                                                 dLoopQtyAlloted += Convert.ToDouble(lstLoopAllocated[iAllocIndex].arrTimeData[0].fQty);
+                                                if (Convert.ToDouble(lstLoopAllocated[iAllocIndex].arrTimeData[0].fQty) <= 0)
+                                                    break;
                                             }
                                         }
 
@@ -1298,8 +1332,8 @@ namespace DravaTra.BL
                                         capacitiesData5.arrCapacities = theCapacities;
                                         arrCapacitiesAlloc.Add(capacitiesData5);
 
-                                        // The allocations built up in the split loop are added to
-                                        // Allocations again here, by work centre, after the
+                                        // Any allocation from the single or split loop not yet in
+                                        // Allocations is added here, by work centre, after the
                                         // capacities are recorded.
                                         for (i3 = 0; i3 < lstAllocated.Count; i3++)
                                         {
@@ -1307,7 +1341,8 @@ namespace DravaTra.BL
                                             {
                                                 if (lstAllocated[i3].iWorkCenter == Allocations[i2].iWorkCenter)
                                                 {
-                                                    Allocations[i2].Data.Add(lstAllocated[i3]);
+                                                    if (!Allocations[i2].Data.Contains(lstAllocated[i3]))
+                                                        Allocations[i2].Data.Add(lstAllocated[i3]);
                                                     break;
                                                 }
                                             }
