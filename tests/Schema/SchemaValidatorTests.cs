@@ -37,6 +37,25 @@ namespace Focus.Tests.Schema
             Assert.Contains("(inum) The Supplier Invoice Number field is required.", Log(v.ValidateGSTR1Schema(t, ref err)));
         }
 
+        // Whole amounts and rates (the zero of an unused tax among them) are valid GSTR-1 values.
+        [Fact]
+        public void Gstr1_WholeAndZeroAmountsPass()
+        {
+            var inv = new B2BInv { inum = "INV-2", idt = "01-03-2024", val = 1180m, pos = "29", rchrg = "N", inv_typ = "R",
+                itms = new List<B2Bitem> { new B2Bitem { num = 1, itm_det = new ItmDet { rt = 18m, txval = 1000m, iamt = 180m, camt = 0m, samt = 0m, csamt = 0m } } } };
+            var note = new CdnInv { ntty = "C", nt_num = "CN-1", nt_dt = "05-03-2024", val = 118m, pos = "29", rchrg = "N", inv_typ = "R",
+                itms = new List<CDNR_ItmDet> { new CDNR_ItmDet { num = 1, itm_det = new CDNRItmDet { rt = 18m, txval = 100m, iamt = 18m, camt = 0m, samt = 0m, csamt = 0m } } } };
+            var t = new GSTR1_Total { gstin = Gstin, fp = "032024", gt = 1500m, cur_gt = 0m, version = "3.0", doc_issue = null,
+                nil = new NilRated_Outward { inv = new List<NilSupply> { new NilSupply { sply_ty = "INTRB2B", nil_amt = 500m, expt_amt = 0m, ngsup_amt = 0m } } },
+                hsn = new HSN_Summary { data = new List<HSNdetails> { new HSNdetails { num = 1, hsn_sc = "1001", uqc = "NOS", qty = 10m, rt = 18m, val = 1180m, txval = 1000m, iamt = 180m, camt = 0m, samt = 0m, csamt = 0m } } } };
+            t.b2b.Add(new B2B_Outward { ctin = Buyer, inv = new List<B2BInv> { inv } });
+            t.cdnr.Add(new CDNR_Outward { ctin = Buyer, nt = new List<CdnInv> { note } });
+            t.at.Add(new AT_Outward { pos = "29", sply_ty = "INTER", itms = new List<ATmDet> { new ATmDet { rt = 18m, ad_amt = 1000m, iamt = 180m, camt = 0m, samt = 0m, csamt = 0m } } });
+            var r = v.ValidateGSTR1Schema(t, ref err);
+            Assert.True(r.result, r.log);
+            Assert.Contains("\"val\":1180.0", r.json);
+        }
+
         [Fact]
         public void Gstr3b_Gstr4_Gstr9a_HeaderChecks()
         {
@@ -83,6 +102,21 @@ namespace Focus.Tests.Schema
             Assert.Contains("For Intra-state transaction, IGST amount is not applicable", Log(v.ValidateOnline_EWaybillSchema(online, ref err)));
             online.toGstin = Gstin; online.toStateCode = 29; // same GSTIN both ends needs a challan/others type
             Assert.Contains("Invalid document type for the given supply type", Log(v.ValidateOnline_EWaybillSchema(online, ref err)));
+        }
+
+        // Whole quantities, amounts and rates (zero for the taxes that do not apply) are valid e-way bill values.
+        [Fact]
+        public void EWaybill_WholeQuantityAmountAndRatesPass()
+        {
+            var item = new TelsaRix.Schema.Models.EWaybill.ItemList { itemNo = 1, hsnCode = "1001", quantity = 10m, taxableAmount = 100m, sgstRate = 0m, cgstRate = 0m, igstRate = 18m, cessRate = 0m };
+            var bulk = new EWaybill_Data { version = "1.0.0219", billLists = new List<BillList> { new BillList { docNo = "INV-2", itemList = new List<TelsaRix.Schema.Models.EWaybill.ItemList> { item } } } };
+            Assert.True(v.ValidateEWaybillSchema(bulk, ref err).result);
+
+            var line = new onlineItemList { itemNo = 1, hsnCode = "1001", quantity = 10m, taxableAmount = 100m, sgstRate = 0m, cgstRate = 0m, igstRate = 18m, cessRate = 0m };
+            var online = new EWaybill_OnlineData { docNo = "INV-2", supplyType = "O", subSupplyType = "1", fromGstin = Gstin, toGstin = Buyer,
+                fromStateCode = 27, toStateCode = 29, igstValue = 18m, itemList = new List<onlineItemList> { line } };
+            var r = v.ValidateOnline_EWaybillSchema(online, ref err);
+            Assert.True(r.result, r.log);
         }
 
         [Fact]
