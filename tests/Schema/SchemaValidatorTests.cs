@@ -173,6 +173,56 @@ namespace Focus.Tests.Schema
             Assert.True(r.result, r.errmsg);
         }
 
+        // Whole amounts and rates (0, 100, 5) are valid return values; an inter-state section may
+        // hold only some of its lists and the credit section may leave its reversal lists out.
+        [Fact]
+        public void Gstr3b_Gstr4_WholeAmountsAndPartialListsPass()
+        {
+            var g3 = new GSTR3B_Total { gstin = Gstin, ret_period = "032024",
+                inter_sup = new inter_sup { unreg_details = new List<unreg_details> { new unreg_details { pos = "29", txval = 100m, iamt = 18m } } },
+                itc_elg = new itc_elg { itc_avl = new List<itc_avl> { new itc_avl { ty = "OTH", iamt = 10m } }, itc_net = new itc_net { iamt = 10m } } };
+            var r = v.ValidateGSTR3BSchema(g3, ref err);
+            Assert.NotNull(r);
+            Assert.True(r.result, r.log);
+
+            var item = new TelsaRix.Schema.Models.GSTR4.ATmDet { rt = 5m, ad_amt = 1000m, iamt = 50m };
+            var g4 = new GSTR4_Total { gstin = Gstin, fp = "062024", at = new List<TelsaRix.Schema.Models.GSTR4.AT> { new TelsaRix.Schema.Models.GSTR4.AT { pos = "29", sply_ty = "INTER", flag = "A", itms = new List<TelsaRix.Schema.Models.GSTR4.ATmDet> { item } } } };
+            Assert.True(v.ValidateGSTR4Schema(g4, ref err).result);
+        }
+
+        // A B2B record without its invoice list, or an e-invoice without seller details, is a
+        // failed check naming the field, not a null response.
+        [Fact]
+        public void Gstr1_MissingInvoiceList_EInvoice_MissingSellerAreReported()
+        {
+            var t = new GSTR1_Total { gstin = Gstin, fp = "032024", gt = 1500.50m, cur_gt = 200.00m, version = "3.0", nil = null, hsn = null, doc_issue = null };
+            t.b2b.Add(new B2B_Outward { ctin = Buyer, inv = null });
+            Assert.Contains("(inv) The Invoice Details field is required.", Log(v.ValidateGSTR1Schema(t, ref err)));
+
+            var e = new eInvoice_Data
+            {
+                TranDtls = new TranDtls { TaxSch = "GST", SupTyp = "B2B" },
+                DocDtls = new DocDtls { Typ = "INV", No = "INV3", Dt = "01/04/2024" },
+                BuyerDtls = new BuyerDtls { Gstin = Buyer, LglNm = "Buyer Ltd", Pos = "29", Addr1 = "Road 2", Loc = "Bengaluru", Pin = 560001, Stcd = "29" },
+            };
+            var r = v.ValidateEInvoiceSchema(e, ref err);
+            Assert.False(r.result);
+            Assert.Contains("(SellerDtls) The SellerDtls field is required.", r.errmsg);
+        }
+
+        // Two bills failing with the same item error each keep their error line under their own
+        // document number.
+        [Fact]
+        public void EWaybill_SameErrorInTwoBillsIsLoggedForEach()
+        {
+            var bulk = new EWaybill_Data { version = "1.0.0219", billLists = new List<BillList>() };
+            foreach (string sDocNo in new[] { "INV-1", "INV-2" })
+                bulk.billLists.Add(new BillList { docNo = sDocNo, itemList = new List<TelsaRix.Schema.Models.EWaybill.ItemList> { new TelsaRix.Schema.Models.EWaybill.ItemList { itemNo = 1, quantity = 1.000m, taxableAmount = 100.00m, sgstRate = 0.000m, cgstRate = 0.000m, igstRate = 18.000m, cessRate = 0.000m } } });
+            string sLog = Log(v.ValidateEWaybillSchema(bulk, ref err));
+            Assert.Contains("Document No:INV-2", sLog);
+            Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(sLog, @"\(hsnCode\) line item No:1-").Count);
+        }
+
         [Fact]
         public void EWaybillByIrn_ValidGivesJson_ShortIrnIsReported()
         {
