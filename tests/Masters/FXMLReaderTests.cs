@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Focus.Masters.BL;
 using Focus.Masters.DataStructs;
 using Xunit;
@@ -13,10 +14,10 @@ namespace Focus.Tests.Masters
     /// </summary>
     public class FXMLReaderTests
     {
-        private static List<MDIE> Read(string strXml, out string strError)
+        private static List<MDIE> Read(string strXml, out string strError, string strFilePath = null)
         {
             Type objType = typeof(AI).Assembly.GetType("Focus.Masters.BL.FXMLReader");
-            object[] arrArgs = { null, strXml, "" };
+            object[] arrArgs = { strFilePath, strXml, "" };
             var lstMasters = (List<MDIE>)objType.GetMethod("FDataImport").Invoke(Activator.CreateInstance(objType), arrArgs);
             strError = (string)arrArgs[2];
             return lstMasters;
@@ -48,6 +49,28 @@ namespace Focus.Tests.Masters
             string strError;
             Assert.Empty(Read(@"<Masters><Master MasterName=""Item""><Table TableName=""mCore_Item"">", out strError));
             Assert.NotEqual("", strError);
+        }
+
+        [Fact]
+        public void TheImportFileIsReleasedAfterTheImport()
+        {
+            string strPath = Path.GetTempFileName();
+            try
+            {
+                foreach (string strXml in new[] { @"<Masters><Master MasterName=""Item""></Master></Masters>", @"<Masters><Master MasterName=""Item"">" })
+                {
+                    File.WriteAllText(strPath, strXml);
+                    string strError;
+                    Read(null, out strError, strPath);
+                    using (new FileStream(strPath, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                    {
+                    }
+                }
+            }
+            finally
+            {
+                File.Delete(strPath);
+            }
         }
     }
 }
