@@ -8,7 +8,8 @@ namespace Focus.Tests.Masters
 {
     /// <summary>
     /// The forms export (FormsCustomization.GetFormsExport): the walk that adds every form a
-    /// selected form uses, through chains of dependencies, once each, ending on a cycle.
+    /// selected form uses, through chains of dependencies, once each, ending on a cycle; and the
+    /// info panel's variables (IPVariables.GetVariableData): one row holding a value per variable.
     /// </summary>
     public class FormsCustomizationTests
     {
@@ -30,6 +31,17 @@ namespace Focus.Tests.Masters
             typeof(FormsCustomization).GetMethod("CheckAllDepFormTest", eFlags).Invoke(objForms, new object[] { arrForms[0] });
             List<int> lstIds = (List<int>)typeof(FormsCustomization).GetField("arrAllDepFormId", eFlags).GetValue(objForms);
             Assert.Equal(new[] { 2, 3, 1 }, lstIds.ToArray());
+        }
+
+        [Fact]
+        public void InfoPanelVariablesComeBackAsOneRowOfValues()
+        {
+            string strError = "";
+            VariableDtls[] arrVariables = { new VariableDtls { Caption = "Balance", Code = "BAL" }, new VariableDtls { Caption = "Limit", Code = "LIM" } };
+            object[][] arrRows = new IPVariables().GetVariableData(arrVariables, new VariableFilter { MasterId = 7 }, 1, ref strError);
+            Assert.NotNull(arrRows);
+            Assert.Single(arrRows);
+            Assert.Equal(2, arrRows[0].Length);
         }
     }
 }
