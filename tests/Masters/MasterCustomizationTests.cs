@@ -1,14 +1,18 @@
+using System.Data;
+using System.Data.Common;
 using System.Reflection;
 using Focus.Masters.BL;
 using Focus.Masters.DataStructs;
+using Microsoft.Practices.EnterpriseLibrary.Data.Sql;
 using Xunit;
 
 namespace Focus.Tests.Masters
 {
     /// <summary>
     /// The master customisation: a questionnaire answer's points (QualifyPointsCondition, which
-    /// the rating of an account rests on) and the extra-field and tab saves when the company's
-    /// database can't be opened (no SQL Server runs here).
+    /// the rating of an account rests on), the field save's output parameters, and the
+    /// extra-field, tab and rule saves when the company's database can't be opened (no SQL
+    /// Server runs here).
     /// </summary>
     public class MasterCustomizationTests
     {
@@ -30,6 +34,27 @@ namespace Focus.Tests.Masters
             Assert.True(Qualifies(FDataType.Boolean, "True", "", true));
             Assert.False(Qualifies(FDataType.Date, "1", "9", 3));
             Assert.False(Qualifies(FDataType.Integer, "x", "5", 3));
+        }
+
+        [Fact]
+        public void DecimalAnswersWithAFractionAreComparedAsWholeNumbers()
+        {
+            Assert.True(Qualifies(FDataType.StrongDecimal, "12", "", "12.4"));
+            Assert.False(Qualifies(FDataType.StrongDecimal, "12", "", "13.6"));
+        }
+
+        [Fact]
+        public void FieldSaveSizesItsVariableOutputAndRuleSaveReportsFailureWithoutTheDatabase()
+        {
+            var objMC = new MasterCustomization();
+            typeof(MasterCustomization).GetField("m_db", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(objMC, new SqlDatabase("Data Source=127.0.0.1"));
+            MethodInfo objOut = typeof(MasterCustomization).GetMethod("AddOutParameter", BindingFlags.NonPublic | BindingFlags.Instance);
+            var objParam = (DbParameter)objOut.Invoke(objMC, new object[] { "@sVariable", DbType.String, "", ParameterDirection.InputOutput });
+            Assert.Equal(100, objParam.Size);
+
+            string strError = string.Empty;
+            Assert.False(new MasterCustomization().SaveRules(new Rules[0], 1, 72, 1, ref strError));
+            Assert.NotEqual(string.Empty, strError);
         }
 
         [Fact]
