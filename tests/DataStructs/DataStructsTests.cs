@@ -150,6 +150,13 @@ namespace Focus.Tests.DataStructs
             Assert.Equal(CoreMastersDS.RateType.PurchasePrice, DataContractRoundTrip(CoreMastersDS.RateType.PurchasePrice));
         }
 
+        // A production order's status goes through the data contract serializer.
+        [Fact]
+        public void OrderStatusGoesThroughTheDataContractSerializer()
+        {
+            Assert.Equal(Focus.MRP.DataStructs.OrderStatus.WIP, DataContractRoundTrip(Focus.MRP.DataStructs.OrderStatus.WIP));
+        }
+
         // A budget import keeps its plan, rows and match filter through the services' packing.
         [Fact]
         public void BudgetImportKeepsItsRowsAndFilterThroughTheServicePacking()

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using Focus.Common.DataStructs;
 using Focus.Masters.BL;
 using Focus.Masters.DataStructs;
@@ -35,6 +37,20 @@ namespace Focus.Tests.Masters
             Assert.Equal(MasterDataType.Gradation, objLink.MasterDataType);
             Assert.True(objLink.Unique);
             Assert.Equal("3", objLink.DefaultValue);
+        }
+
+        [Fact]
+        public void MasterLinkTypesAfterTheSpecialTypesGoOnFromTheNextMaster()
+        {
+            // Types 5 to 15 link masters 0 to 10; 16 to 19 are special types; 20 links master 11.
+            var objMigration = new Focus.Masters.BL.Migration();
+            string[] arrNames = new string[12];
+            var dicIds = new Dictionary<string, int>();
+            for (int i = 0; i < arrNames.Length; i++) { arrNames[i] = "M" + i; dicIds.Add(arrNames[i], 100 + i); }
+            typeof(Focus.Masters.BL.Migration).GetField("m_arrMasterNames", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(objMigration, arrNames);
+            typeof(Focus.Masters.BL.Migration).GetField("dicMasterNames", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(objMigration, dicIds);
+            Assert.Equal(110, objMigration.GetF8MasterTypeIdByF7DataTypeId(15));
+            Assert.Equal(111, objMigration.GetF8MasterTypeIdByF7DataTypeId(20));
         }
 
         [Fact]
