@@ -27,6 +27,41 @@ namespace Focus.Tests.MRP
             return ((AllocationData)objSearch.Invoke(objScheduling, arrArgs)).arrTimeData[0];
         }
 
+        static void Booked(AdvanceScheduling objScheduling, params int[] arrHours)
+        {
+            var lstAllocations = (List<Allocations>)typeof(AdvanceScheduling).GetField("Allocations", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(objScheduling);
+            for (int i = 0; i < arrHours.Length; i += 2)   // one entry of the work centre per booking
+            {
+                var objBooking = new Allocations { iWorkCenter = 3 };
+                objBooking.Data.Add(new AllocationData { arrTimeData = new List<TimeData> { new TimeData { dtStart = At(arrHours[i]), dtEnd = At(arrHours[i + 1]) } } });
+                lstAllocations.Add(objBooking);
+            }
+        }
+
+        [Fact]
+        public void AJobKeepsClearOfTheBookingsInEveryEntryOfItsWorkCentre()
+        {
+            SchedulingCalendarTests.Calendar();
+            var objScheduling = new AdvanceScheduling();
+            Booked(objScheduling, 13, 14, 10, 12);
+
+            TimeData objJob = Book(objScheduling, At(9), 2);             // 09:00-11:00 would run into 10:00-12:00
+            Assert.Equal(new[] { At(14).DateTime, At(16).DateTime }, new[] { objJob.dtStart.DateTime, objJob.dtEnd.DateTime });
+        }
+
+        [Fact]
+        public void AManualSlotMovesPastABookingThatHoldsItWhole()
+        {
+            SchedulingCalendarTests.Calendar();
+            var objScheduling = new AdvanceScheduling();
+            Booked(objScheduling, 9, 17);
+            var arrCapacities = new List<CapacitiesData> { new CapacitiesData { iCategory = 0, dUsage = 2, dUsageMat = 2 } };
+            object[] arrArgs = { 3, 2m, 1, 7, arrCapacities, At(10), 0.0, 0.0, 1 };
+            MethodInfo objSearch = typeof(AdvanceScheduling).GetMethod("SearchForContinuousSlotManual", BindingFlags.NonPublic | BindingFlags.Instance);
+            TimeData objSlot = ((AllocationData)objSearch.Invoke(objScheduling, arrArgs)).arrTimeData[0];
+            Assert.Equal(new[] { At(17).DateTime, new DateTime(2024, 1, 2, 11, 0, 0) }, new[] { objSlot.dtStart.DateTime, objSlot.dtEnd.DateTime });
+        }
+
         [Fact]
         public void AJobTakesItsSetupTeardownAndUnitTimesAroundTheBooking()
         {
