@@ -187,15 +187,11 @@ namespace Focus.Masters.BL
                                             {
                                                 objIdNamePair.Tag = Convert.ToDouble(dr[sFieldName]);
                                             }
-                                            else if (objFieldtoMap[i].DataTypeId == 7)//Time Only
+                                            else if (objFieldtoMap[i].DataTypeId == 7 || objFieldtoMap[i].DataTypeId == 10)//Time Only or Date Time
                                             {
                                                 // Types 7 and 10 are stored as varbinary(max) (or, once
                                                 // moved to Mongo, as a document id), so the column value
                                                 // is kept as read, as MasterGeneration does for them.
-                                                objIdNamePair.Tag = dr[sFieldName];
-                                            }
-                                            else if (objFieldtoMap[i].DataTypeId == 10)//Date Time
-                                            {
                                                 objIdNamePair.Tag = dr[sFieldName];
                                             }
                                             else if (objFieldtoMap[i].DataTypeId == 3 || objFieldtoMap[i].DataTypeId == 13)//Date time (bigint) or File(attach)
