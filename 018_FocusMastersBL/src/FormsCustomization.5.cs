@@ -16,45 +16,16 @@ namespace Focus.Masters.BL
         /// </summary>
         public Focus.Masters.DataStructs.Rules[] GetRules(int iLinkType, int iLinkTypeId, ref string strErrorMsg, Int32 iCompanyId)
         {            
-            List<Focus.Masters.DataStructs.Rules> rules = new List<Masters.DataStructs.Rules>();
             // The database is bound to the first company id seen, and iCompanyId is ignored on
             // later calls for this instance.
             if (m_db == null)
             {
                 m_db = DatabaseWrapper.GetDatabase(iCompanyId);
             }
-            try
-            {
-                // The second link pair is passed as 0, 0, so rows stored with iLinkType = 0 and
-                // iLinkTypeId = 0 are also returned alongside the requested link.
-                rules = GetRuleList(iLinkType, iLinkTypeId, 0, 0, ref strErrorMsg);                
-                if (rules.Count == 0)
-                    return null;
-                // Each rule costs one query for its bodies, and each body costs three more. For
-                // example, 2 rules with 3 bodies each make 1 + 2 + 2 * 3 * 3 = 21 queries.
-                for (int i = 0; i < rules.Count; i++)
-                {
-                    rules[i].RuleBody = GetRuleBody(Convert.ToInt32(rules[i].RuleId), ref strErrorMsg);
-                    for (int j = 0; j < rules[i].RuleBody.Length; j++)
-                    {
-                        // Condition, formatting and alert rows all hang off the body's
-                        // RuleConditionId, not off the rule id.
-                        rules[i].RuleBody[j].RuleCondition = GetRuleCondition(rules[i].RuleBody[j].RuleConditionId, ref strErrorMsg);
-                        rules[i].RuleBody[j].RuleFormatting = GetRuleFormatting(rules[i].RuleBody[j].RuleConditionId, ref strErrorMsg);
-                        rules[i].RuleBody[j].RuleAlertBody = GetRuleAlertBody(rules[i].RuleBody[j].RuleConditionId, ref strErrorMsg);
-                        if (rules[i].RuleBody[j].RuleCondition == null || rules[i].RuleBody[j].RuleFormatting == null || rules[i].RuleBody[j].RuleAlertBody == null)
-                            return null;
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                // Any failure while filling the rule tree discards the partly built list, so
-                // callers never receive half-loaded rules.
-                strErrorMsg = ex.Message;
-                return null;
-            }            
-            return rules.ToArray();
+            // The second link pair is passed as 0, 0, so rows stored with iLinkType = 0 and
+            // iLinkTypeId = 0 are also returned alongside the requested link. GetRule fills the
+            // rule tree and discards it on any failure.
+            return GetRule(iLinkType, iLinkTypeId, 0, 0, ref strErrorMsg);
         }
         //Parameters: iLinkTypeField - Module type if the clicked form field is Part or Account or Transaction else zero        
         //            iFieldId - Id of the field in the metadata table if moduletype exists else zero
