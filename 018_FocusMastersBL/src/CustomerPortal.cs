@@ -496,25 +496,16 @@ namespace Focus.Masters.BL
 
                 if (sPassword.Length > 0)
                 {
-                    if (!objCustomer.Select)
+                    query = string.Format(@"
+                            update {0} set {1}={2} where iMasterId={3}", acGrp, customerPortal, Convert.ToByte(objCustomer.Select), objCustomer.CustomerId);
+                    cmd = m_db.GetSqlStringCommand(query);
+                    m_db.ExecuteNonQuery(cmd, m_Trans);
+                    if (objCustomer.Select)
                     {
-                        query = string.Format(string.Format(@"
-                            update {0} set {1}=0 where iMasterId={2}", acGrp, customerPortal, objCustomer.CustomerId));
-                        cmd = m_db.GetSqlStringCommand(query);
-                        int iresult1 = m_db.ExecuteNonQuery(cmd, m_Trans);
-                        m_Trans.Commit();
-                        m_dbCon.Close();
-                    }
-                    else
-                    {
-                        query = string.Format(@"
-                            update {0} set {1}=1 where iMasterId={2}", acGrp, customerPortal, objCustomer.CustomerId);
-                        cmd = m_db.GetSqlStringCommand(query);
-                        m_db.ExecuteNonQuery(cmd, m_Trans);
                         SaveCustomerDetailToFocus8Erp(objCustomer, iCompanyId);
-                        m_Trans.Commit();
-                        m_dbCon.Close();
                     }
+                    m_Trans.Commit();
+                    m_dbCon.Close();
                     return;
                 }
 
