@@ -915,7 +915,6 @@ namespace Focus.Masters.BL
 
                     if (m_dbCon.State != ConnectionState.Closed) m_dbCon.Close();
                 }
-            return "";
         }
 
         /// <summary>
