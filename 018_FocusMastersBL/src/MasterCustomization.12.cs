@@ -142,10 +142,7 @@ namespace Focus.Masters.BL
                         }
                         else
                         {
-                            if(i >= n)
-                            {
-                                objRules.RuleBody[i].RuleConditionId = 0;
-                            }
+                            objRules.RuleBody[i].RuleConditionId = 0;
                         }
 
                         if ((objRules.RuleBody[i].RuleCondition != null) && (objRules.RuleBody[i].RuleCondition.Length != 0))
