@@ -212,24 +212,7 @@ namespace DravaTra.BL
                                 // center other than the first one are dropped from Allocations, so
                                 // only the first work center keeps unscheduled bookings for the
                                 // node.
-                                for (int i1 = 0; i1 < Allocations.Count; i1++)
-                                {
-                                    Allocations objAllocation = Allocations[i1];
-                                    for (int j = 0; j < objAllocation.Data.Count; j++)
-                                    {
-                                        if (objAllocation.Data[j].iNode == path.iFrom && objAllocation.Data[j].iScheduleId == 0 && objAllocation.Data[j].iWorkCenter != lstNcdWc[0].arrCapacities[0].iWorkCenter)
-                                        {
-                                            Allocations[i1].Data.RemoveAt(j);
-                                            j--;
-                                            if (Allocations[i1].Data.Count == 0)
-                                            {
-                                                Allocations.RemoveAt(i1);
-                                                i1--;
-                                                break;
-                                            }
-                                        }
-                                    }
-                                }
+                                RemoveUnscheduledNodeEntries(path.iFrom, lstNcdWc[0].arrCapacities[0].iWorkCenter);
 
                                 // The continuous path returns the chosen booking. The split paths
                                 // below return null after recording their results in the shared
@@ -536,24 +519,7 @@ namespace DravaTra.BL
                                                 // logged in this method.
                                                 strMsg = string.Format("Node no: {0}, Finished by {1}", path.iFrom, objFinished1.dtFinished);
 
-                                                for (int i1 = 0; i1 < Allocations.Count; i1++)
-                                                {
-                                                    Allocations objAllocation = Allocations[i1];
-                                                    for (int j = 0; j < objAllocation.Data.Count; j++)
-                                                    {
-                                                        if (objAllocation.Data[j].iNode == path.iFrom && objAllocation.Data[j].iScheduleId == 0 && objAllocation.Data[j].iWorkCenter != lstNcdWc[0].arrCapacities[0].iWorkCenter)
-                                                        {
-                                                            Allocations[i1].Data.RemoveAt(j);
-                                                            j--;
-                                                            if (Allocations[i1].Data.Count == 0)
-                                                            {
-                                                                Allocations.RemoveAt(i1);
-                                                                i1--;
-                                                                break;
-                                                            }
-                                                        }
-                                                    }
-                                                }
+                                                RemoveUnscheduledNodeEntries(path.iFrom, lstNcdWc[0].arrCapacities[0].iWorkCenter);
 
                                                 return lstAllocData1[iLeastPos1];
                                             }
@@ -795,25 +761,7 @@ namespace DravaTra.BL
                                             // Here the status text reports the from node being
                                             // booked.
                                             strMsg = string.Format("Node no: {0}, Finished by {1}", path.iFrom, objFinished.dtFinished);
-                                            for (int i1 = 0; i1 < Allocations.Count; i1++)
-                                            {
-                                                Allocations objAllocation = Allocations[i1];
-                                                for (int j = 0; j < objAllocation.Data.Count; j++)
-                                                {
-                                                    if (objAllocation.Data[j].iNode == path.iFrom && objAllocation.Data[j].iScheduleId == 0 &&
-                                                        objAllocation.Data[j].iWorkCenter != lstNcdWc[0].arrCapacities[0].iWorkCenter)
-                                                    {
-                                                        Allocations[i1].Data.RemoveAt(j);
-                                                        j--;
-                                                        if (Allocations[i1].Data.Count == 0)
-                                                        {
-                                                            Allocations.RemoveAt(i1);
-                                                            i1--;
-                                                            break;
-                                                        }
-                                                    }
-                                                }
-                                            }
+                                            RemoveUnscheduledNodeEntries(path.iFrom, lstNcdWc[0].arrCapacities[0].iWorkCenter);
 
                                             return lstAllocData[iLeastPos];
 
@@ -1172,26 +1120,9 @@ namespace DravaTra.BL
                                 // reported belongs to the target node.
                                 strMsg = string.Format("Node no: {0}, Finished by {1}", path.iFrom, objFinished1.dtFinished);
 
-                                for (int i1 = 0; i1 < Allocations.Count; i1++)
-                                {
-                                    Allocations objAllocation = Allocations[i1];
-                                    for (int j = 0; j < objAllocation.Data.Count; j++)
-                                    {
-                                        // The cleanup for target nodes removes unscheduled entries
-                                        // of path.iTo on other work centers.
-                                        if (objAllocation.Data[j].iNode == path.iTo && objAllocation.Data[j].iScheduleId == 0 && objAllocation.Data[j].iWorkCenter != lstNcdWc[0].arrCapacities[0].iWorkCenter)
-                                        {
-                                            Allocations[i1].Data.RemoveAt(j);
-                                            j--;
-                                            if (Allocations[i1].Data.Count == 0)
-                                            {
-                                                Allocations.RemoveAt(i1);
-                                                i1--;
-                                                break;
-                                            }
-                                        }
-                                    }
-                                }
+                                // The cleanup for target nodes removes unscheduled entries
+                                // of path.iTo on other work centers.
+                                RemoveUnscheduledNodeEntries(path.iTo, lstNcdWc[0].arrCapacities[0].iWorkCenter);
 
                                 // As in the start-node branch, the continuous search returns its
                                 // chosen booking.
@@ -1459,27 +1390,10 @@ namespace DravaTra.BL
                                         FinishedList.Add(objFinished1);
                                         strMsg = string.Format("Node no: {0}, Finished by {1}", path.iFrom, objFinished1.dtFinished);
 
-                                        for (int i1 = 0; i1 < Allocations.Count; i1++)
-                                        {
-                                            Allocations objAllocation = Allocations[i1];
-                                            for (int j = 0; j < objAllocation.Data.Count; j++)
-                                            {
-                                                // Unscheduled entries of the target node on other
-                                                // work centers are dropped, keeping the first work
-                                                // center's.
-                                                if (objAllocation.Data[j].iNode == path.iTo && objAllocation.Data[j].iScheduleId == 0 && objAllocation.Data[j].iWorkCenter != lstNcdWc[0].arrCapacities[0].iWorkCenter)
-                                                {
-                                                    Allocations[i1].Data.RemoveAt(j);
-                                                    j--;
-                                                    if (Allocations[i1].Data.Count == 0)
-                                                    {
-                                                        Allocations.RemoveAt(i1);
-                                                        i1--;
-                                                        break;
-                                                    }
-                                                }
-                                            }
-                                        }
+                                        // Unscheduled entries of the target node on other
+                                        // work centers are dropped, keeping the first work
+                                        // center's.
+                                        RemoveUnscheduledNodeEntries(path.iTo, lstNcdWc[0].arrCapacities[0].iWorkCenter);
 
                                         return lstAllocData[iLeastPos];
                                     }
@@ -1704,6 +1618,33 @@ namespace DravaTra.BL
             // This is reached when no routing detail matches the path end, or when a predecessor's
             // finished record is missing. Nothing is booked in that case.
             return null;
+        }
+
+        /// <summary>
+        /// Drops from Allocations the entries of iNode that have no schedule id and sit on a work
+        /// center other than iWorkCenter. A work-center record whose last entry is dropped here is
+        /// removed as well; a record that was already empty is kept.
+        /// </summary>
+        private void RemoveUnscheduledNodeEntries(int iNode, int iWorkCenter)
+        {
+            for (int i1 = 0; i1 < Allocations.Count; i1++)
+            {
+                Allocations objAllocation = Allocations[i1];
+                for (int j = 0; j < objAllocation.Data.Count; j++)
+                {
+                    if (objAllocation.Data[j].iNode == iNode && objAllocation.Data[j].iScheduleId == 0 && objAllocation.Data[j].iWorkCenter != iWorkCenter)
+                    {
+                        Allocations[i1].Data.RemoveAt(j);
+                        j--;
+                        if (Allocations[i1].Data.Count == 0)
+                        {
+                            Allocations.RemoveAt(i1);
+                            i1--;
+                            break;
+                        }
+                    }
+                }
+            }
         }
     }
 }

@@ -162,24 +162,7 @@ namespace DravaTra.BL
                                 // centre other than the first capacity's work centre are removed
                                 // from Allocations. A work-centre record left with no data is
                                 // removed as well.
-                                for (i1 = 0; i1 < Allocations.Count; i1++)
-                                {
-                                    Allocations workAlloc = Allocations[i1];
-                                    for (i2 = 0; i2 < workAlloc.Data.Count; i2++)
-                                    {
-                                        if (workAlloc.Data[i2].iNode == path.iFrom && workAlloc.Data[i2].iScheduleId == 0 && workAlloc.Data[i2].iWorkCenter != arrCapacitiesData[0].arrCapacities[0].iWorkCenter)
-                                        {
-                                            Allocations[i1].Data.RemoveAt(i2);
-                                            i2--;
-                                            if (Allocations[i1].Data.Count == 0)
-                                            {
-                                                Allocations.RemoveAt(i1);
-                                                i1--;
-                                                break;
-                                            }
-                                        }
-                                    }
-                                }
+                                RemoveUnscheduledNodeEntries(path.iFrom, arrCapacitiesData[0].arrCapacities[0].iWorkCenter);
                                 #endregion
 
 
@@ -457,24 +440,7 @@ namespace DravaTra.BL
                                             strDebug = string.Format("Node no: {0}, Start at {1}", path.iFrom, finishedItem1.dtFinished);
 
                                             #region Experimental                                
-                                            for (i1 = 0; i1 < Allocations.Count; i1++)
-                                            {
-                                                Allocations workAlloc = Allocations[i1];
-                                                for (i2 = 0; i2 < workAlloc.Data.Count; i2++)
-                                                {
-                                                    if (workAlloc.Data[i2].iNode == path.iFrom && workAlloc.Data[i2].iScheduleId == 0 && workAlloc.Data[i2].iWorkCenter != arrCapacitiesData[0].arrCapacities[0].iWorkCenter)
-                                                    {
-                                                        Allocations[i1].Data.RemoveAt(i2);
-                                                        i2--;
-                                                        if (Allocations[i1].Data.Count == 0)
-                                                        {
-                                                            Allocations.RemoveAt(i1);
-                                                            i1--;
-                                                            break;
-                                                        }
-                                                    }
-                                                }
-                                            }
+                                            RemoveUnscheduledNodeEntries(path.iFrom, arrCapacitiesData[0].arrCapacities[0].iWorkCenter);
                                             #endregion
 
                                             return lstAllocated[iIndex];
@@ -671,24 +637,7 @@ namespace DravaTra.BL
                                         string strDebug = string.Format("Node no: {0}, Start at {1}", path.iFrom, finishedItemNew.dtFinished);
 
                                         #region Experimental                                
-                                        for (i1 = 0; i1 < Allocations.Count; i1++)
-                                        {
-                                            Allocations workAlloc = Allocations[i1];
-                                            for (i2 = 0; i2 < workAlloc.Data.Count; i2++)
-                                            {
-                                                if (workAlloc.Data[i2].iNode == path.iFrom && workAlloc.Data[i2].iScheduleId == 0 && workAlloc.Data[i2].iWorkCenter != arrCapacitiesData[0].arrCapacities[0].iWorkCenter)
-                                                {
-                                                    Allocations[i1].Data.RemoveAt(i2);
-                                                    i2--;
-                                                    if (Allocations[i1].Data.Count == 0)
-                                                    {
-                                                        Allocations.RemoveAt(i1);
-                                                        i1--;
-                                                        break;
-                                                    }
-                                                }
-                                            }
-                                        }
+                                        RemoveUnscheduledNodeEntries(path.iFrom, arrCapacitiesData[0].arrCapacities[0].iWorkCenter);
                                         #endregion
 
                                         return lstAllocatedNew[iIndex];
@@ -957,24 +906,7 @@ namespace DravaTra.BL
                                     string strDebug = string.Format("Node no: {0}, Start at {1}", path.iTo, finishedItem1.dtFinished);
 
                                     #region Experimental                                
-                                    for (i1 = 0; i1 < Allocations.Count; i1++)
-                                    {
-                                        Allocations workAlloc = Allocations[i1];
-                                        for (i2 = 0; i2 < workAlloc.Data.Count; i2++)
-                                        {
-                                            if (workAlloc.Data[i2].iNode == path.iTo && workAlloc.Data[i2].iScheduleId == 0 && workAlloc.Data[i2].iWorkCenter != arrCapacitiesData[0].arrCapacities[0].iWorkCenter)
-                                            {
-                                                Allocations[i1].Data.RemoveAt(i2);
-                                                i2--;
-                                                if (Allocations[i1].Data.Count == 0)
-                                                {
-                                                    Allocations.RemoveAt(i1);
-                                                    i1--;
-                                                    break;
-                                                }
-                                            }
-                                        }
-                                    }
+                                    RemoveUnscheduledNodeEntries(path.iTo, arrCapacitiesData[0].arrCapacities[0].iWorkCenter);
                                     #endregion
 
                                     return lstAllocated[iIndex];
@@ -1173,24 +1105,7 @@ namespace DravaTra.BL
                                         string strDebug = string.Format("Node no: {0}, Start at {1}", path.iTo, finishedItem1.dtFinished);
 
                                         #region Experimental                                
-                                        for (i1 = 0; i1 < Allocations.Count; i1++)
-                                        {
-                                            Allocations workAlloc = Allocations[i1];
-                                            for (i2 = 0; i2 < workAlloc.Data.Count; i2++)
-                                            {
-                                                if (workAlloc.Data[i2].iNode == path.iTo && workAlloc.Data[i2].iScheduleId == 0 && workAlloc.Data[i2].iWorkCenter != arrCapacitiesData[0].arrCapacities[0].iWorkCenter)
-                                                {
-                                                    Allocations[i1].Data.RemoveAt(i2);
-                                                    i2--;
-                                                    if (Allocations[i1].Data.Count == 0)
-                                                    {
-                                                        Allocations.RemoveAt(i1);
-                                                        i1--;
-                                                        break;
-                                                    }
-                                                }
-                                            }
-                                        }
+                                        RemoveUnscheduledNodeEntries(path.iTo, arrCapacitiesData[0].arrCapacities[0].iWorkCenter);
                                         #endregion
 
                                         return lstAllocated[p];
