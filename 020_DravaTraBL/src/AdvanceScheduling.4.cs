@@ -209,7 +209,7 @@ namespace DravaTra.BL
                                                     break;
 
                                                 if (dTempAvgQtyToRun < dTmpTotalQty)
-                                                    dTmpTotalQty = dTempAvgQtyToRun == 0 ? dTmpTotalQty : dTempAvgQtyToRun;
+                                                    dTmpTotalQty = dTempAvgQtyToRun;
 
                                                 iTmpInc++;
                                             }
@@ -348,7 +348,7 @@ namespace DravaTra.BL
                                                         break;
 
                                                     if (dTempAvgQtyToRun < dTmpTotalQty)
-                                                        dTmpTotalQty = dTempAvgQtyToRun == 0 ? dTmpTotalQty : dTempAvgQtyToRun;
+                                                        dTmpTotalQty = dTempAvgQtyToRun;
 
                                                     iTmpInc++;
                                                 }
@@ -495,7 +495,7 @@ namespace DravaTra.BL
                                                         break;
 
                                                     if (dTempAvgQtyToRun < dTmpTotalQty)
-                                                        dTmpTotalQty = dTempAvgQtyToRun == 0 ? dTmpTotalQty : dTempAvgQtyToRun;
+                                                        dTmpTotalQty = dTempAvgQtyToRun;
 
                                                     iTmpInc++;
                                                 }
@@ -728,7 +728,7 @@ namespace DravaTra.BL
                                                         break;
 
                                                     if (dTempAvgQtyToRun < dTmpTotalQty)
-                                                        dTmpTotalQty = dTempAvgQtyToRun == 0 ? dTmpTotalQty : dTempAvgQtyToRun;
+                                                        dTmpTotalQty = dTempAvgQtyToRun;
 
                                                     iTmpInc++;
                                                 }
@@ -800,7 +800,7 @@ namespace DravaTra.BL
                                     break;
 
                                 if (dTempAvgQtyToRun < dTmpTotalQty)
-                                    dTmpTotalQty = dTempAvgQtyToRun == 0 ? dTmpTotalQty : dTempAvgQtyToRun;
+                                    dTmpTotalQty = dTempAvgQtyToRun;
 
                                 iTmpInc++;
                             }
