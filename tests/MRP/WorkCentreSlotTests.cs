@@ -67,10 +67,7 @@ namespace Focus.Tests.MRP
         {
             SchedulingCalendarTests.Calendar();
             var objScheduling = new AdvanceScheduling();
-            var objBooking = new Allocations { iWorkCenter = 3 };
-            objBooking.Data.Add(new AllocationData { arrTimeData = new List<TimeData> { new TimeData { dtStart = At(13), dtEnd = At(14) } } });
-            var lstAllocations = (List<Allocations>)typeof(AdvanceScheduling).GetField("Allocations", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(objScheduling);
-            lstAllocations.Add(objBooking);
+            Booked(objScheduling, 13, 14);
 
             TimeData objBefore = Book(objScheduling, At(9), 2);         // 1 + 0.5 + 2 x 0.25 = 2 h, ends by 13:00
             Assert.Equal(new[] { At(9).DateTime, At(11).DateTime }, new[] { objBefore.dtStart.DateTime, objBefore.dtEnd.DateTime });
