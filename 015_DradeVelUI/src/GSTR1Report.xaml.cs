@@ -577,26 +577,9 @@ namespace DradeVel.UI
             internal void RoundEcomInvoiceValue(GSTR1Report x)
             {
                 // Same whole-unit rounding as RoundCdnrInvoiceValue, applied to e-commerce
-                // unregistered note rows. Keep the two in step so both sections round the same
-                // way.
-                bool checked1 = x.InvValue.ToString().IndexOf(".") > -1 && !(x.InvValue - Convert.ToInt32(x.InvValue) == 0);
-                if (checked1)
-                {
-                    // For 210.60, s is 0.60 and num is 0.40, so 0.40 is added.
-                    double s = x.InvValue - Math.Floor(x.InvValue);
-                    double num = 1.0 - s;
-                    bool flag2 = num <= 0.5;
-                    if (flag2)
-                    {
-                        x.TaxableValue += num;
-                        x.InvValue = Math.Floor(x.InvValue) + 1.0;
-                    }
-                    else
-                    {
-                        x.TaxableValue -= s;
-                        x.InvValue = Math.Floor(x.InvValue);
-                    }
-                }
+                // unregistered note rows, so both sections round the same way. For 210.60, 0.40
+                // is added.
+                RoundCdnrInvoiceValue(x);
             }
             internal string EcomInvDateKey(GSTR1Report x)
             {
