@@ -28,8 +28,8 @@ namespace DradeVel.UI
                 // with the list count. With 3 documents, the third page leaves iPrintDoc at 3 and
                 // ends the job.
                 iPrintDoc = iPrintDoc + 1; //turn the page
-                // A null result or an empty bill number leaves this page blank; the else branch
-                // below still sets HasMorePages, so the remaining documents in the list are printed.
+                // A null result or an empty bill number leaves this page blank; HasMorePages is
+                // still set below, so the remaining documents in the list are printed.
                 if (PrintObj != null && PrintObj.EWay_Bill_no != "")
                 {
                     StringFormat sf = new StringFormat();
@@ -315,20 +315,16 @@ namespace DradeVel.UI
                     // Each document prints on exactly one page, so the page number is always the
                     // fixed text "1/1".
                     e.Graphics.DrawString("1/1", new Font("Arail", 8), Brushes.Black, e.MarginBounds.Right, e.MarginBounds.Bottom);
+                }
 
-                    //the following lines are used if you printing multiple pages.
-                    if (iPrintDoc == lstEINVEWBPrint.Count)
-                    {
-                        e.HasMorePages = false;
-                    }
-                    else
-                    {
-                        e.HasMorePages = true;
-                    }
+                //the following lines are used if you printing multiple pages.
+                if (iPrintDoc == lstEINVEWBPrint.Count)
+                {
+                    e.HasMorePages = false;
                 }
                 else
                 {
-                    e.HasMorePages = iPrintDoc < lstEINVEWBPrint.Count;
+                    e.HasMorePages = true;
                 }
             }
             catch (Exception ex)

@@ -427,20 +427,16 @@ namespace DradeVel.UI
                     }
                     // Each bill is exactly one page, so every page is numbered "1/1".
                     e.Graphics.DrawString("1/1", new System.Drawing.Font("Arail", 08), Brushes.Black, e.MarginBounds.Right, e.MarginBounds.Bottom);
-                    // More pages are requested only until the last item in lstGridPrintData has
-                    // been used.
-                    if (iPrintDoc == lstGridPrintData.Count)
-                    {
-                        e.HasMorePages = false;
-                    }
-                    else
-                    {
-                        e.HasMorePages = true;
-                    }
+                }
+                // More pages are requested only until the last item in lstGridPrintData has
+                // been used.
+                if (iPrintDoc == lstGridPrintData.Count)
+                {
+                    e.HasMorePages = false;
                 }
                 else
                 {
-                    e.HasMorePages = iPrintDoc != lstGridPrintData.Count;
+                    e.HasMorePages = true;
                 }
             }
             catch (Exception ex)

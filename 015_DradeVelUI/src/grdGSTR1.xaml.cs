@@ -255,20 +255,16 @@ namespace DradeVel.UI
                     #endregion
 
                     #endregion
+                }
 
-                    // HasMorePages stays true until every bill in the list has had its page.
-                    if (iPrintDoc == lstGridPrintTripsheetData.Count)
-                    {
-                        e.HasMorePages = false;
-                    }
-                    else
-                    {
-                        e.HasMorePages = true;
-                    }
+                // HasMorePages stays true until every bill in the list has had its page.
+                if (iPrintDoc == lstGridPrintTripsheetData.Count)
+                {
+                    e.HasMorePages = false;
                 }
                 else
                 {
-                    e.HasMorePages = iPrintDoc < lstGridPrintTripsheetData.Count;
+                    e.HasMorePages = true;
                 }
             }
             catch (Exception ex)
