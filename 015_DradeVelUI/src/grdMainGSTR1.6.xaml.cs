@@ -112,20 +112,7 @@ namespace DradeVel.UI
         /// </summary>
         void chkE_Unchecked(object sender, RoutedEventArgs e)
         {
-            FControls.FGrid fgTotal = sender as FControls.FGrid;
-            switch (tcTotalData.SelectedIndex)
-            {
-                case 0: fgTotal = fgUnsyncedData;
-                    break;
-                case 1: fgTotal = fgSyncedData;
-                    break;
-                case 2: fgTotal = fgNotAvailableAcctsData;
-                    break;
-                case 3: fgTotal = fgAvailableAcctsData;
-                    break;
-                case 4: fgTotal = fgSummaryData;
-                    break;
-            }
+            FControls.FGrid fgTotal = ActiveTabGrid(sender as FControls.FGrid);
             // Summary rows with an empty BusinessType are never touched, so only rows that name a
             // business type get a Select value.
             if (fgTotal.Name == "fgSummaryData")
@@ -152,12 +139,12 @@ namespace DradeVel.UI
         }
 
         /// <summary>
-        /// Selects rows on the grid for the active tab. Tab indexes 0 to 4 map to unsynced, synced,
-        /// not-available, available and summary.
+        /// The grid shown on the active tab. Tab indexes 0 to 4 map to unsynced, synced,
+        /// not-available, available and summary; any other index gives fgOther.
         /// </summary>
-        void chkE_Checked(object sender, RoutedEventArgs e)
+        private FControls.FGrid ActiveTabGrid(FControls.FGrid fgOther)
         {
-            FControls.FGrid fgTotal = sender as FControls.FGrid;
+            FControls.FGrid fgTotal = fgOther;
             switch (tcTotalData.SelectedIndex)
             {
                 case 0: fgTotal = fgUnsyncedData;
@@ -171,6 +158,15 @@ namespace DradeVel.UI
                 case 4: fgTotal = fgSummaryData;
                     break;
             }
+            return fgTotal;
+        }
+
+        /// <summary>
+        /// Selects rows on the grid for the active tab.
+        /// </summary>
+        void chkE_Checked(object sender, RoutedEventArgs e)
+        {
+            FControls.FGrid fgTotal = ActiveTabGrid(sender as FControls.FGrid);
             // On the summary tab, rows with an empty BusinessType stay unselected, matching the
             // uncheck handler.
             if (fgTotal == fgSummaryData)

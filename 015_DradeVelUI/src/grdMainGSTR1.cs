@@ -478,26 +478,8 @@ namespace DradeVel.UI
                         MessageBoxResult reslt = FMessageBox.Show("Do you want to export report to the Excel?", "Focus8GST", MessageBoxButton.YesNo, MessageBoxImage.Question);
                         if (reslt == MessageBoxResult.Yes)
                         {
-                            FGrid FgGrid = new FGrid();
                             // Each tab exports the grid it shows.
-                            switch (tcTotalData.SelectedIndex)
-                            {
-                                case 0:
-                                    FgGrid = fgUnsyncedData;
-                                    break;
-                                case 1:
-                                    FgGrid = fgSyncedData;
-                                    break;
-                                case 2:
-                                    FgGrid = fgNotAvailableAcctsData;
-                                    break;
-                                case 3:
-                                    FgGrid = fgAvailableAcctsData;
-                                    break;
-                                case 4:
-                                    FgGrid = fgSummaryData;
-                                    break;
-                            }
+                            FGrid FgGrid = ActiveTabGrid(new FGrid());
                             if (FgGrid.GridRows > 0)
                             {
                                 // Voucher numbers are joined only to test whether any row has one.
