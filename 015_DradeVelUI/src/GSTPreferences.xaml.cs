@@ -340,6 +340,8 @@ namespace DradeVel.UI
         private void ftxtTextBox_KeyDown(Object sender, KeyEventArgs e)
         {
             string sname = ((FrameworkElement)sender).Name;
+            // The digit keys on the main row and the number pad.
+            bool bDigitKey = (e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9);
             if (sname.Equals("ftxtCompGSTIN"))
             {
                 // A length above 14 means 15 characters are already in the box, so any key other
@@ -365,7 +367,7 @@ namespace DradeVel.UI
             {
                 // For the turnover fields, only digit keys, Decimal and Backspace are accepted,
                 // and a second Decimal is suppressed.
-                if (!((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9)))
+                if (!bDigitKey)
                 {
                     if (e.Key != Key.Back && !(e.Key == Key.Decimal))
                     {
@@ -379,7 +381,7 @@ namespace DradeVel.UI
             }
             else if (sname.Equals("ftxtCompAprJunTurnover"))
             {
-                if (!((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9)))
+                if (!bDigitKey)
                 {
                     if (e.Key != Key.Back && !(e.Key == Key.Decimal))
                     {
@@ -395,7 +397,7 @@ namespace DradeVel.UI
             {
                 // The account number box accepts Backspace, plus the digit keys on the main row
                 // and the number pad.
-                if (!((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9)))
+                if (!bDigitKey)
                 {
                     if (!(e.Key == Key.Back))
                     {
