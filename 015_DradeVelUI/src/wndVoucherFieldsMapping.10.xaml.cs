@@ -44,11 +44,7 @@ namespace DradeVel.UI {
                                 // the count query returned.
                                 if (lstVoucherMappings.Where(x => x.iVoucherType == lstTTVM[0].iVoucherType).Count() <= 0) {
                                     if (lstTTVM[0].bEWaybill && (lstTTVM[0].iVMCount == 0 || lstTTVM[0].iTransTypeFldDFCount == 0)) {
-                                        // A zero mapping count keeps the ship-to fields, and
-                                        // a zero dispatch-from count keeps the dispatch-from
-                                        // fields; when both are zero both sets are kept.
-                                        List<IDNameTag> lstITFM = objBLPref.GetEWaybillTransactionTypeFields().Where(x => (lstTTVM[0].iVMCount == 0 && (x.Tag == "ShipToState" || x.Tag == "ShipToCity" || x.Tag == "ShipToPIN"))
-                                            || (lstTTVM[0].iTransTypeFldDFCount == 0 && (x.Tag == "DispatchFromState" || x.Tag == "DispatchFromCity" || x.Tag == "DispatchFromPIN"))).ToList();
+                                        List<IDNameTag> lstITFM = GetUnmappedTransactionTypeFields(lstTTVM[0]);
                                         // sError is cleared so that the save reports only its own
                                         // error, not one left over from the lookups above.
                                         sError = string.Empty;

@@ -133,6 +133,17 @@ namespace DradeVel.UI
         }
 
         /// <summary>
+        /// The e-way bill transaction-type fields to save for a voucher type: the ship-to fields
+        /// when iVMCount is zero and the dispatch-from fields when iTransTypeFldDFCount is zero;
+        /// when both are zero both sets are kept.
+        /// </summary>
+        private List<IDNameTag> GetUnmappedTransactionTypeFields(VoucherMapping objTTVM)
+        {
+            return objBLPref.GetEWaybillTransactionTypeFields().Where(x => (objTTVM.iVMCount == 0 && (x.Tag == "ShipToState" || x.Tag == "ShipToCity" || x.Tag == "ShipToPIN"))
+                || (objTTVM.iTransTypeFldDFCount == 0 && (x.Tag == "DispatchFromState" || x.Tag == "DispatchFromCity" || x.Tag == "DispatchFromPIN"))).ToList();
+        }
+
+        /// <summary>
         /// Creates the GST, e-way bill and add-in fields, then saves the section mappings for
         /// unsaved vouchers. Returns false on the first lookup or save failure. Errors in the
         /// field-creation steps are only reported or logged.
@@ -210,11 +221,7 @@ namespace DradeVel.UI
                             // both.
                             if (lstTTVM[0].bEWaybill && (lstTTVM[0].iVMCount == 0 || lstTTVM[0].iTransTypeFldDFCount == 0))
                             {
-                                // The ship-to fields are kept when iVMCount is zero and the
-                                // dispatch-from fields when iTransTypeFldDFCount is zero; when both
-                                // are zero both sets are saved.
-                                List<IDNameTag> lstTransactionTypeFields = objBLPref.GetEWaybillTransactionTypeFields().Where(x => (lstTTVM[0].iVMCount == 0 && (x.Tag == "ShipToState" || x.Tag == "ShipToCity" || x.Tag == "ShipToPIN"))
-                                    || (lstTTVM[0].iTransTypeFldDFCount == 0 && (x.Tag == "DispatchFromState" || x.Tag == "DispatchFromCity" || x.Tag == "DispatchFromPIN"))).ToList();
+                                List<IDNameTag> lstTransactionTypeFields = GetUnmappedTransactionTypeFields(lstTTVM[0]);
 
                                 sError = string.Empty;
                                 objBLPref.SaveTransTypeGSTFieldsMappingData(iCompId, lstTTVM[0].iVoucherType, lstTTVM[0].iSId, lstTransactionTypeFields, ref sError);
