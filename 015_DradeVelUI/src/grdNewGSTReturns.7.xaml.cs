@@ -169,8 +169,8 @@ namespace DradeVel.UI
 
                 {
                     // The ISD row takes its figures from the first source that has any. First is
-                    // the first edit-field row tagged "ISD", then the single ISD row in the
-                    // summary data. If neither has one, it falls back to an empty summary.
+                    // the first edit-field row tagged "ISD", then the ISD rows in the summary
+                    // data. If neither has one, it falls back to an empty summary.
                     lsthelper = incomingview.Where(x => x.SNO == "ISD").ToList();
                     List<DradeVel.DataStructs.Annexure1Summary> lstIsd = data.Where(x => x.NRBusinessType == "ISD").ToList();
 
@@ -196,14 +196,14 @@ namespace DradeVel.UI
                         {
                             SNO = "5",
                             Typeofinwardsupplies = "ISD credits received (ISDC)",
-                            NumberofRecords = lstIsd.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? Convert.ToString(SumISD(lstIsd, x => x.NumberofRecords)) : Convert.ToString(""),
-                            TaxableValue = lstIsd.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? Convert.ToString(SumISD(lstIsd, x => x.TaxableValue)) : Convert.ToString(""),
-                            Totaltax = lstIsd.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? Convert.ToString(Convert.ToDecimal(SumISD(lstIsd, x => x.Centraltax)) + Convert.ToDecimal(SumISD(lstIsd, x => x.Statetax)) +
-                                Convert.ToDecimal(SumISD(lstIsd, x => x.Integratedtax)) + Convert.ToDecimal(SumISD(lstIsd, x => x.Cess))) : Convert.ToString(""),
-                            Centraltax = lstIsd.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? Convert.ToString(SumISD(lstIsd, x => x.Centraltax)) : Convert.ToString(""),
-                            Statetax = lstIsd.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? Convert.ToString(SumISD(lstIsd, x => x.Statetax)) : Convert.ToString(""),
-                            Integratedtax = lstIsd.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? Convert.ToString(SumISD(lstIsd, x => x.Integratedtax)) : Convert.ToString(""),
-                            Cess = lstIsd.Where(x => x.NRBusinessType == "ISD").Count() > 0 ? Convert.ToString(SumISD(lstIsd, x => x.Cess)) : Convert.ToString("")
+                            NumberofRecords = SumISD(lstIsd, x => x.NumberofRecords),
+                            TaxableValue = SumISD(lstIsd, x => x.TaxableValue),
+                            Totaltax = Convert.ToString(Convert.ToDecimal(SumISD(lstIsd, x => x.Centraltax)) + Convert.ToDecimal(SumISD(lstIsd, x => x.Statetax)) +
+                                Convert.ToDecimal(SumISD(lstIsd, x => x.Integratedtax)) + Convert.ToDecimal(SumISD(lstIsd, x => x.Cess))),
+                            Centraltax = SumISD(lstIsd, x => x.Centraltax),
+                            Statetax = SumISD(lstIsd, x => x.Statetax),
+                            Integratedtax = SumISD(lstIsd, x => x.Integratedtax),
+                            Cess = SumISD(lstIsd, x => x.Cess)
                         });
                     }
                     else
