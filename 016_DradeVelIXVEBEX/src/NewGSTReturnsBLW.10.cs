@@ -126,21 +126,21 @@ namespace DradeVel.IXVEBEX
                         // whole load.
                         if (x.DocumentType == "Credit Note" && x.NRBusinessType != "RCM")//CDNR
                         {
-                            x.TotalInvoicevalue = Convert.ToString(((string.IsNullOrEmpty(x.TotalInvoicevalue) ? 0 : Convert.ToDecimal(x.TotalInvoicevalue)) * -1));
-                            x.Totaltaxablevalue = Convert.ToString(((string.IsNullOrEmpty(x.Totaltaxablevalue) ? 0 : Convert.ToDecimal(x.Totaltaxablevalue)) * -1));
-                            x.TotalIntegratedtax = Convert.ToString(((string.IsNullOrEmpty(x.TotalIntegratedtax) ? 0 : Convert.ToDecimal(x.TotalIntegratedtax)) * -1));
-                            x.TotalCentraltax = Convert.ToString(((string.IsNullOrEmpty(x.TotalCentraltax) ? 0 : Convert.ToDecimal(x.TotalCentraltax)) * -1));
-                            x.TotalStateUTtax = Convert.ToString(((string.IsNullOrEmpty(x.TotalStateUTtax) ? 0 : Convert.ToDecimal(x.TotalStateUTtax)) * -1));
-                            x.TotalCess = Convert.ToString(((string.IsNullOrEmpty(x.TotalCess) ? 0 : Convert.ToDecimal(x.TotalCess)) * -1));
+                            x.TotalInvoicevalue = Convert.ToString((SugamAmt(x.TotalInvoicevalue) * -1));
+                            x.Totaltaxablevalue = Convert.ToString((SugamAmt(x.Totaltaxablevalue) * -1));
+                            x.TotalIntegratedtax = Convert.ToString((SugamAmt(x.TotalIntegratedtax) * -1));
+                            x.TotalCentraltax = Convert.ToString((SugamAmt(x.TotalCentraltax) * -1));
+                            x.TotalStateUTtax = Convert.ToString((SugamAmt(x.TotalStateUTtax) * -1));
+                            x.TotalCess = Convert.ToString((SugamAmt(x.TotalCess) * -1));
                         }
                         else if (x.DocumentType == "Debit Note" && x.NRBusinessType == "RCM")//CDN RCM
                         {
-                            x.TotalInvoicevalue = Convert.ToString(((string.IsNullOrEmpty(x.TotalInvoicevalue) ? 0 : Convert.ToDecimal(x.TotalInvoicevalue)) * -1));
-                            x.Totaltaxablevalue = Convert.ToString(((string.IsNullOrEmpty(x.Totaltaxablevalue) ? 0 : Convert.ToDecimal(x.Totaltaxablevalue)) * -1));
-                            x.TotalIntegratedtax = Convert.ToString(((string.IsNullOrEmpty(x.TotalIntegratedtax) ? 0 : Convert.ToDecimal(x.TotalIntegratedtax)) * -1));
-                            x.TotalCentraltax = Convert.ToString(((string.IsNullOrEmpty(x.TotalCentraltax) ? 0 : Convert.ToDecimal(x.TotalCentraltax)) * -1));
-                            x.TotalStateUTtax = Convert.ToString(((string.IsNullOrEmpty(x.TotalStateUTtax) ? 0 : Convert.ToDecimal(x.TotalStateUTtax)) * -1));
-                            x.TotalCess = Convert.ToString(((string.IsNullOrEmpty(x.TotalCess) ? 0 : Convert.ToDecimal(x.TotalCess)) * -1));
+                            x.TotalInvoicevalue = Convert.ToString((SugamAmt(x.TotalInvoicevalue) * -1));
+                            x.Totaltaxablevalue = Convert.ToString((SugamAmt(x.Totaltaxablevalue) * -1));
+                            x.TotalIntegratedtax = Convert.ToString((SugamAmt(x.TotalIntegratedtax) * -1));
+                            x.TotalCentraltax = Convert.ToString((SugamAmt(x.TotalCentraltax) * -1));
+                            x.TotalStateUTtax = Convert.ToString((SugamAmt(x.TotalStateUTtax) * -1));
+                            x.TotalCess = Convert.ToString((SugamAmt(x.TotalCess) * -1));
                         }
                     });
                     // Rows are grouped by party identity and by original or revised party details.
@@ -203,19 +203,19 @@ namespace DradeVel.IXVEBEX
                 {
                     if (x.DocumentType == "Credit Note" && x.NRBusinessType != "RCM")//CDNR
                     {
-                        x.TaxableValue = Convert.ToString(((string.IsNullOrEmpty(x.TaxableValue) ? 0 : Convert.ToDecimal(x.TaxableValue)) * -1));
-                        x.Integratedtax = Convert.ToString(((string.IsNullOrEmpty(x.Integratedtax) ? 0 : Convert.ToDecimal(x.Integratedtax)) * -1));
-                        x.Centraltax = Convert.ToString(((string.IsNullOrEmpty(x.Centraltax) ? 0 : Convert.ToDecimal(x.Centraltax)) * -1));
-                        x.Statetax = Convert.ToString(((string.IsNullOrEmpty(x.Statetax) ? 0 : Convert.ToDecimal(x.Statetax)) * -1));
-                        x.Cess = Convert.ToString(((string.IsNullOrEmpty(x.Cess) ? 0 : Convert.ToDecimal(x.Cess)) * -1));
+                        x.TaxableValue = Convert.ToString((SugamAmt(x.TaxableValue) * -1));
+                        x.Integratedtax = Convert.ToString((SugamAmt(x.Integratedtax) * -1));
+                        x.Centraltax = Convert.ToString((SugamAmt(x.Centraltax) * -1));
+                        x.Statetax = Convert.ToString((SugamAmt(x.Statetax) * -1));
+                        x.Cess = Convert.ToString((SugamAmt(x.Cess) * -1));
                     }
                     else if (x.DocumentType == "Debit Note" && x.NRBusinessType == "RCM")//CDN RCM
                     {
-                        x.TaxableValue = Convert.ToString(((string.IsNullOrEmpty(x.TaxableValue) ? 0 : Convert.ToDecimal(x.TaxableValue)) * -1));
-                        x.Integratedtax = Convert.ToString(((string.IsNullOrEmpty(x.Integratedtax) ? 0 : Convert.ToDecimal(x.Integratedtax)) * -1));
-                        x.Centraltax = Convert.ToString(((string.IsNullOrEmpty(x.Centraltax) ? 0 : Convert.ToDecimal(x.Centraltax)) * -1));
-                        x.Statetax = Convert.ToString(((string.IsNullOrEmpty(x.Statetax) ? 0 : Convert.ToDecimal(x.Statetax)) * -1));
-                        x.Cess = Convert.ToString(((string.IsNullOrEmpty(x.Cess) ? 0 : Convert.ToDecimal(x.Cess)) * -1));
+                        x.TaxableValue = Convert.ToString((SugamAmt(x.TaxableValue) * -1));
+                        x.Integratedtax = Convert.ToString((SugamAmt(x.Integratedtax) * -1));
+                        x.Centraltax = Convert.ToString((SugamAmt(x.Centraltax) * -1));
+                        x.Statetax = Convert.ToString((SugamAmt(x.Statetax) * -1));
+                        x.Cess = Convert.ToString((SugamAmt(x.Cess) * -1));
                     }
                 });
                 // Rows are collapsed to one per business type and document type. Totaltaxablevalue

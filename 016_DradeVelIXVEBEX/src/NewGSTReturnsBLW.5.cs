@@ -100,21 +100,21 @@ namespace DradeVel.IXVEBEX
                                 // A null or empty amount counts as 0, as in the sums below. A
                                 // non-numeric one throws, and the catch then aborts the whole
                                 // export.
-                                x.TaxableValue = Convert.ToString((string.IsNullOrEmpty(x.TaxableValue) ? 0 : Convert.ToDecimal(x.TaxableValue)) * -1);
-                                x.Integratedtax = Convert.ToString((string.IsNullOrEmpty(x.Integratedtax) ? 0 : Convert.ToDecimal(x.Integratedtax)) * -1);
-                                x.Centraltax = Convert.ToString((string.IsNullOrEmpty(x.Centraltax) ? 0 : Convert.ToDecimal(x.Centraltax)) * -1);
-                                x.StateUTtax = Convert.ToString((string.IsNullOrEmpty(x.StateUTtax) ? 0 : Convert.ToDecimal(x.StateUTtax)) * -1);
-                                x.Cess = Convert.ToString((string.IsNullOrEmpty(x.Cess) ? 0 : Convert.ToDecimal(x.Cess)) * -1);
+                                x.TaxableValue = Convert.ToString(SugamAmt(x.TaxableValue) * -1);
+                                x.Integratedtax = Convert.ToString(SugamAmt(x.Integratedtax) * -1);
+                                x.Centraltax = Convert.ToString(SugamAmt(x.Centraltax) * -1);
+                                x.StateUTtax = Convert.ToString(SugamAmt(x.StateUTtax) * -1);
+                                x.Cess = Convert.ToString(SugamAmt(x.Cess) * -1);
                             }
                             else if (x.DocumentType == "Debit Note")
                             {
                                 // Debit notes are only reparsed and reformatted. Their sign stays
                                 // positive, so they add to the group totals.
-                                x.TaxableValue = Convert.ToString(string.IsNullOrEmpty(x.TaxableValue) ? 0 : Convert.ToDecimal(x.TaxableValue));
-                                x.Integratedtax = Convert.ToString(string.IsNullOrEmpty(x.Integratedtax) ? 0 : Convert.ToDecimal(x.Integratedtax));
-                                x.Centraltax = Convert.ToString(string.IsNullOrEmpty(x.Centraltax) ? 0 : Convert.ToDecimal(x.Centraltax));
-                                x.StateUTtax = Convert.ToString(string.IsNullOrEmpty(x.StateUTtax) ? 0 : Convert.ToDecimal(x.StateUTtax));
-                                x.Cess = Convert.ToString(string.IsNullOrEmpty(x.Cess) ? 0 : Convert.ToDecimal(x.Cess));
+                                x.TaxableValue = Convert.ToString(SugamAmt(x.TaxableValue));
+                                x.Integratedtax = Convert.ToString(SugamAmt(x.Integratedtax));
+                                x.Centraltax = Convert.ToString(SugamAmt(x.Centraltax));
+                                x.StateUTtax = Convert.ToString(SugamAmt(x.StateUTtax));
+                                x.Cess = Convert.ToString(SugamAmt(x.Cess));
                             }
                         });
 
