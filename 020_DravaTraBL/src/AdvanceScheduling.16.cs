@@ -247,8 +247,9 @@ namespace DravaTra.BL
                 {
                     fConsumption = data.MaxCapacity;
                     fCurrentQty = m_objMrpPref.bCheckCapacityBasedOnAlternateQuantity ? CalculateAlternateQtyForMaxCpacity(objDB, fConsumption, iVariantId, 0) : fConsumption;
-                    // This decrease depends on CalculateAlternateQtyForMaxCpacity returning a
-                    // positive value, since that is what lets the loop reach zero.
+                    // This decrease depends on the amount (CalculateAlternateQtyForMaxCpacity's
+                    // result, or MaxCapacity when the preference is off) being positive, since
+                    // that is what lets the loop reach zero.
                     dQty -= (double)fCurrentQty;
                 }
                 for (int i = 0; i < arrCapacities.Count; i++)
