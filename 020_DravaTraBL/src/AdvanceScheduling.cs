@@ -331,6 +331,7 @@ namespace DravaTra.BL
                        sFieldName = Convert.ToString(idr["sFieldName"]);
                        sQuery = string.Format("Select {0} From {1} where iMasterId = {2}", sFieldName, sTableName, iProfileId);
                        objValue.Tag = objDB.ExecuteScalar(CommandType.Text, sQuery);
+                       if (objValue.Tag == DBNull.Value) objValue.Tag = 0;
 
                        lstFieldValue.Add(objValue);
                    }
