@@ -46,7 +46,7 @@ namespace DravaTra.BL
                                         inner join (select min(details.iStartDate) iStartDate,max( details.iEndDate) iEndDate,Header.iScheduleId from tMrp_AllocHeader{1}  Header
                                                     inner join tMrp_AllocDetails{1} details  on Header.iScheduleId=details.iScheduleId group by Header.iScheduleId) schedule
                                         on schedule.iScheduleId=tMrp_ProdOrder{1}.iScheduleId
-                                        where iMainProdId = 0 And iOrderStatus < 2 and schedule.iStartDate >= {0} Or schedule.iEndDate > {0}
+                                        where iMainProdId = 0 And iOrderStatus < 2 and (schedule.iStartDate >= {0} Or schedule.iEndDate > {0})
                                         order by OrderStartDt,  isnull(tMrp_ProdOrder{1}.iScheduleId, 0)  desc
                                     ", dtStartDateTime.Value, FConvert.GetSuffix(iCoId));
                 }
@@ -63,9 +63,10 @@ namespace DravaTra.BL
                                             inner join (select min(details.iStartDate) iStartDate,max( details.iEndDate) iEndDate,Header.iScheduleId from tMrp_AllocHeader{0}  Header
                                            inner join tMrp_AllocDetails{0} details  on Header.iScheduleId=details.iScheduleId group by Header.iScheduleId) schedule
                                            on schedule.iScheduleId=ProdOrder.iScheduleId
-                                           where iMainProdId = 0  And iOrderStatus < 2 And iProdOrderId Not in ({2}) and schedule.iStartDate >= {1} Or schedule.iEndDate > {1} 
+                                           where iMainProdId = 0  And iOrderStatus < 2 {2} and (schedule.iStartDate >= {1} Or schedule.iEndDate > {1}) 
                                            order by OrderStartDt,  isnull(ProdOrder.iScheduleID, 0)  desc",
-                        FConvert.GetSuffix(iCoId), dtStartDateTime.Value, ToIdList(strProductionOrderList));
+                        FConvert.GetSuffix(iCoId), dtStartDateTime.Value,
+                        string.IsNullOrEmpty(ToIdList(strProductionOrderList)) ? "" : "And iProdOrderId Not in (" + ToIdList(strProductionOrderList) + ")");
             }
 
             int i = 0;
@@ -252,8 +253,12 @@ namespace DravaTra.BL
                 {
                     // For a replan, the schedules passed in by the caller are added to the
                     // excluded list after being filtered into numeric ids.
-                    sbScheduleIdList.Append(ToIdList(strScheduleList));
-                    sbScheduleIdList.Append(",");
+                    string strReplanIds = ToIdList(strScheduleList);
+                    if (!string.IsNullOrEmpty(strReplanIds))
+                    {
+                        sbScheduleIdList.Append(strReplanIds);
+                        sbScheduleIdList.Append(",");
+                    }
                 }
                 // The trailing comma is overwritten with a closing bracket, so a list like
                 // "(12,15," becomes "(12,15)" for use in a NOT IN clause. If nothing was appended
@@ -262,6 +267,7 @@ namespace DravaTra.BL
                 #endregion                
             }catch(Exception)
             {
+                throw;
             }
 
             #region CapAlloc
@@ -406,9 +412,10 @@ namespace DravaTra.BL
                         {
                             for (int l = 0; l < Hier.Length; l++)
                             {
-                                strQuery = string.Format("update tMrp_ProdOrder{3} set iScheduleID = {0}, iStartDate = '{1}', iEndDate = '{2}' where iProdOrderId = {3}",
+                                strQuery = string.Format("update tMrp_ProdOrder{4} set iScheduleID = {0}, iStartDate = '{1}', iEndDate = '{2}' where iProdOrderId = {3}",
                                    Hier[l].iScheduleId, Hier[l].dtStart.Value, Hier[l].dtEnd.Value, Hier[l].iProdOrderId,
                                    FConvert.GetSuffix(iCoId));
+                                dbObject.ExecuteNonQuery(CommandType.Text, strQuery);
                             }
                         }
 
