@@ -139,7 +139,7 @@ Select * From(
             (Convert(float, RoutingProcess.RoutingBOMProduct)/CEILING(Convert(float, RoutingProcess.BomInput) )) * Convert(float, PartialReleasedPO.Qty) End
         Else
         --Added for If Item Not available in BOM and added as Intermediate in Routing Process
-	        case when ISNULL(bNotExistsInBOM, 0) = 0  or (select iProductId from tMRP_IssueToProduction_0 where ISNULL(bNotExistsInBOM,0) = 1 and iIssToProdId = iIssToProdId) = RoutingProcess.iProductId then
+	        case when ISNULL(bNotExistsInBOM, 0) = 0  or (select iProductId from tMRP_IssueToProduction_0 where ISNULL(bNotExistsInBOM,0) = 1 and iIssToProdId = IssueToProduction.iIssToProdId) = RoutingProcess.iProductId then
 		        Case when  ISNULL(RoutingProcess.bRoundOff,0) = 1 then
 			        (CEILING(Convert(float, RoutingProcess.RoutingBOMProduct)/CEILING(Convert(float, RoutingProcess.BomInput) ))
 			        * Convert(float, PartialReleasedPO.Qty))
@@ -167,7 +167,7 @@ Select * From(
                 End) - Convert(float, ISNULL(issues.IssuedQty, 0.00))
             End
         Else
-        case when ISNULL(bNotExistsInBOM, 0) = 0  or (select iProductId from tMRP_IssueToProduction_0 where ISNULL(bNotExistsInBOM,0) = 1 and iIssToProdId = iIssToProdId) = RoutingProcess.iProductId then
+        case when ISNULL(bNotExistsInBOM, 0) = 0  or (select iProductId from tMRP_IssueToProduction_0 where ISNULL(bNotExistsInBOM,0) = 1 and iIssToProdId = IssueToProduction.iIssToProdId) = RoutingProcess.iProductId then
             (Case when  ISNULL(RoutingProcess.bRoundOff,0) = 1 then
             (CEILING(Convert(float, RoutingProcess.RoutingBOMProduct)/CEILING(Convert(float, RoutingProcess.BomInput)))
             * Convert(float, PartialReleasedPO.Qty))
@@ -237,7 +237,7 @@ Select * From(
 					where iResDocType =  3  and bReserveOrRelease = 0
 					Group By iProductId, PDR.iPDRId
 		) SR1 On IssueToProduction.ProductId = SR1.iProductId and IssueToProduction.iPDRID = SR1.iPDRId
-        LEFT OUTER JOIN tMRP_PlannedDependentRequirement_0 PlannedDependentRequirements ON PlannedDependentRequirements.iProdOrderId = IssueToProduction.iPDRID
+        LEFT OUTER JOIN tMRP_PlannedDependentRequirement_0 PlannedDependentRequirements ON PlannedDependentRequirements.iPDRId = IssueToProduction.iPDRID
         LEFT OUTER JOIN(
 						SELECT iProductionOrderiD, iProductId, SUM(fQuantity) AS IssuedQty, 0 IssueDate, iSubProcess, iIssToProdID
 						FROM tMRP_Issues_0 Issues
@@ -328,7 +328,7 @@ ORDER BY iNodeSeq, IssToProdID
                 cmd = db.GetSqlStringCommand(sCommandText);
                 cmd.CommandTimeout=0;
                 IDataReader sqlReader;
-                sqlReader = db.ExecuteReader(CommandType.Text, sCommandText);
+                sqlReader = db.ExecuteReader(cmd);
                 while (sqlReader.Read())
                 {
 
@@ -376,7 +376,7 @@ ORDER BY iNodeSeq, IssToProdID
                     {
                         MRPIssuesBodyGrid Data = new MRPIssuesBodyGrid();
                         Data.bSelect = Convert.ToBoolean(sqlReader["Select"]);
-                        Data.iProcessId = Convert.ToInt32(sqlReader["ProcessId"]);
+                        Data.iProcessId = sqlReader["ProcessId"] == DBNull.Value ? 0 : Convert.ToInt32(sqlReader["ProcessId"]);
                         Data.sProcessName = Convert.ToString(sqlReader["ProcessName"]);
                         Data.iProductId = Convert.ToInt32(sqlReader["ProductId"]);
                         Data.sProductName = Convert.ToString(sqlReader["ProductName"]);
@@ -417,17 +417,17 @@ ORDER BY iNodeSeq, IssToProdID
                         // bIntermediate are then true.
                         Data.iIssToProdId = Convert.ToInt32(sqlReader["IssToProdID"]);
                         Data.sWorkCenterName = Convert.ToString(sqlReader["WorkCenterName"]);
-                        Data.iWorkCenterID = Convert.ToInt32(sqlReader["WorkCenterID"]);
+                        Data.iWorkCenterID = sqlReader["WorkCenterID"] == DBNull.Value ? 0 : Convert.ToInt32(sqlReader["WorkCenterID"]);
                         Data.iIssueingWarehouse = Convert.ToInt32(sqlReader["IssuingWarehouse"]);
                         Data.iDefaultStockAccount = Convert.ToInt32(sqlReader["DefaultStockAccount"]);
                         Data.bDoNotIncludeScrap = Convert.ToBoolean(sqlReader["bDoNotIncludeScrap"]);
-                        Data.iNodeSeq = Convert.ToInt32(sqlReader["iNodeSeq"]);
+                        Data.iNodeSeq = sqlReader["iNodeSeq"] == DBNull.Value ? 0 : Convert.ToInt32(sqlReader["iNodeSeq"]);
                         Data.iCanIssueOn = Convert.ToInt32(sqlReader["CanIssueOn"]);
                         Data.iInvTagValue = Convert.ToInt32(sqlReader["InvTagValue"]);
                         Data.fTolerencePerc = Convert.ToDecimal(sqlReader["fTolerence"]);
                         Data.iAlternate = Convert.ToInt32(sqlReader["iAlternateOf"]);
                         Data.bEditedQuantity = Convert.ToBoolean(sqlReader["bEditedQuantity"]);
-                        Data.iProcessMasterId = Convert.ToInt32(sqlReader["iProcessMasterId"]);
+                        Data.iProcessMasterId = sqlReader["iProcessMasterId"] == DBNull.Value ? 0 : Convert.ToInt32(sqlReader["iProcessMasterId"]);
                         arrBody.Add(Data);
                     }
 
@@ -474,7 +474,7 @@ ORDER BY iNodeSeq, IssToProdID
                 cmd = db.GetSqlStringCommand(sCommandText);
                 cmd.CommandTimeout=0;
                 IDataReader sqlReader;
-                sqlReader = db.ExecuteReader(CommandType.Text, sCommandText);
+                sqlReader = db.ExecuteReader(cmd);
                 // Each row overwrites the previous values, so the result holds the last row the
                 // reader returns. The query has no ORDER BY, so which node comes last depends on
                 // the order the server returns rows in. If there are no rows, the default values
