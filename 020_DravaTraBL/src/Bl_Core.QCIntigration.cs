@@ -220,10 +220,16 @@ namespace DravaTra.BL
                             objBatchData.iInvTag = iWarehouseId;
                         }
                         objPostStatus = PostVoucherToFocus8StockTransfer(objQuantityBreakUpData, objBatchData, iStockTransferVoucher, bInvtag, iDate, bMaintainInventoryInAlternateUnit, iUserId, sUser, iLogId, iCompanyId, lstHeaderTags, lstBodyTags, lstBodyTagsPassed, lstDocumentFieldsValues);
-                        // When shortage data is supplied, iStockTransferTransactionId is never
-                        // written to the requisition header, and iTransactionId is left at 0.
+                        // When shortage data is supplied, iStockTransferTransactionId is written to
+                        // the requisition header before the shortage voucher is raised.
                         if (objPostStatus.Posted == true && objShortageStockData != null)
                         {
+                            sQry = string.Format("update  tQC_RequisitionHeader{0} set iStockTransferTransactionId=@iStockTransferTransactionId where iReqHeaderId=@iReqHeaderId ", FConvert.GetSuffix(iCompanyId));
+                            dbCommand = db.GetSqlStringCommand(sQry);
+                            db.AddInParameter(dbCommand, "@iStockTransferTransactionId", DbType.Int64, objPostStatus.BodyIds[0]);
+                            db.AddInParameter(dbCommand, "@iReqHeaderId", DbType.Int32, iRequistionId);
+                            dbCommand.CommandTimeout = 0;
+                            db.ExecuteNonQuery(dbCommand, Trans);
                             decimal dConsumption = CalculateRequisitionConsumptionQty(iRequistionId, iCompanyId);
                             if (dConsumption > 0)
                             {
@@ -251,6 +257,7 @@ namespace DravaTra.BL
                             // message list maps to 0.
                             objPost.sStatusMessage = objPostStatus.Messages == null ? 0 : (MessagesToUI)objPostStatus.Messages[0];
                             objPost.bPosted = true;
+                            objPost.iTransactionId = objPostStatus.BodyIds == null ? 0 : objPostStatus.BodyIds[0];
                             return objPost;
                         }
                         else if (objPostStatus.Posted == true)
