@@ -77,6 +77,7 @@ namespace DravaTra.BL
                     objBomvo.iProductId = Convert.ToInt32(dr["iProductId"]);
                     lstBomAuthorization.Add(objBomvo);
                 }
+                dr.Close();
             }
             catch (Exception ex)
             {
@@ -99,6 +100,7 @@ namespace DravaTra.BL
             DbConnection con = null;
             Database dbMRPWrapper;
             int iRecordsUpdated = 0;
+            int iTotalUpdated = 0;
             DbCommand cmd = null;
             string sqlCmd = string.Empty;
             string results = "";
@@ -126,7 +128,7 @@ namespace DravaTra.BL
                                 sqlCmd = string.Format(string.Format(@"select iProductId from mMRP_BOMBody where bMainOutPut=1 and iVariantId={0}", lstBomAuthorize[iCounter].ivariantId));
                                 cmd = dbMRPWrapper.GetSqlStringCommand(sqlCmd);
                                 cmd.CommandType = CommandType.Text;
-                                lstBomAuthorize[iCounter].iProductId = Convert.ToInt32(dbMRPWrapper.ExecuteScalar(cmd));
+                                lstBomAuthorize[iCounter].iProductId = Convert.ToInt32(dbMRPWrapper.ExecuteScalar(cmd, tran));
                             }
                             // Placeholder {1} (iBomId) is passed but never used; the status
                             // written is always Approved, whatever the caller's item holds, and
@@ -140,7 +142,8 @@ namespace DravaTra.BL
                             // ExecuteNonQuery reports the rows touched by both statements
                             // together, so a variant update that matches nothing still counts if
                             // the replenishment row was updated.
-                            iRecordsUpdated = dbMRPWrapper.ExecuteNonQuery(cmd);
+                            iRecordsUpdated = dbMRPWrapper.ExecuteNonQuery(cmd, tran);
+                            iTotalUpdated += iRecordsUpdated;
                             // The approval alert fires only when some row changed, and is raised
                             // per item, before the transaction outcome is known.
                             if (iRecordsUpdated > 0)
@@ -161,7 +164,7 @@ namespace DravaTra.BL
                                 sqlCmd = string.Format(string.Format(@"select iProductId from mMRP_BOMBody where bMainOutPut=1 and iVariantId={0}", lstBomAuthorize[iCounter].ivariantId));
                                 cmd = dbMRPWrapper.GetSqlStringCommand(sqlCmd);
                                 cmd.CommandType = CommandType.Text;
-                                lstBomAuthorize[iCounter].iProductId = Convert.ToInt32(dbMRPWrapper.ExecuteScalar(cmd));
+                                lstBomAuthorize[iCounter].iProductId = Convert.ToInt32(dbMRPWrapper.ExecuteScalar(cmd, tran));
                             }
                             // The replenishment link is re-set only when the variant's stored
                             // status is 1; the status column itself is left unchanged on this
@@ -176,9 +179,10 @@ namespace DravaTra.BL
 
                             cmd = dbMRPWrapper.GetSqlStringCommand(sqlCmd);
                             cmd.CommandType = CommandType.Text;
-                            // iRecordsUpdated is overwritten on every pass, so only the last
-                            // item's row count decides commit or rollback further down.
-                            iRecordsUpdated = dbMRPWrapper.ExecuteNonQuery(cmd);
+                            // iRecordsUpdated is overwritten on every pass; the running total
+                            // decides commit or rollback further down.
+                            iRecordsUpdated = dbMRPWrapper.ExecuteNonQuery(cmd, tran);
+                            iTotalUpdated += iRecordsUpdated;
                         }
                     }
                     else
@@ -190,7 +194,7 @@ namespace DravaTra.BL
                                 sqlCmd = string.Format(string.Format(@"select iProductId from mMRP_BOMBody where bMainOutPut=1 and iVariantId={0}", lstBomAuthorize[iCounter].ivariantId));
                                 cmd = dbMRPWrapper.GetSqlStringCommand(sqlCmd);
                                 cmd.CommandType = CommandType.Text;
-                                lstBomAuthorize[iCounter].iProductId = Convert.ToInt32(dbMRPWrapper.ExecuteScalar(cmd));
+                                lstBomAuthorize[iCounter].iProductId = Convert.ToInt32(dbMRPWrapper.ExecuteScalar(cmd, tran));
                             }
                             // A plain reject also clears the product's replenishment BOM to 0;
                             // every other status only writes the status value itself.
@@ -204,7 +208,8 @@ namespace DravaTra.BL
 
                             cmd = dbMRPWrapper.GetSqlStringCommand(sqlCmd);
                             cmd.CommandType = CommandType.Text;
-                            iRecordsUpdated = dbMRPWrapper.ExecuteNonQuery(cmd);
+                            iRecordsUpdated = dbMRPWrapper.ExecuteNonQuery(cmd, tran);
+                            iTotalUpdated += iRecordsUpdated;
 
                             if (iRecordsUpdated > 0)
                             {
@@ -223,10 +228,9 @@ namespace DravaTra.BL
                             }
                         }
                     }
-                    // The decision rests on the last statement's row count alone, so earlier
-                    // successful items are rolled back if the final one touched no rows, and an
+                    // The decision rests on the rows touched across all items, and an
                     // empty list always gives "Not Updated".
-                    if (iRecordsUpdated > 0)
+                    if (iTotalUpdated > 0)
                     {
                         tran.Commit();
                         results = "Updated Successfully";
@@ -284,7 +288,7 @@ namespace DravaTra.BL
                     // can be cut out of it.
                     if (eOrder == RecordOrderBom.Previous || eOrder == RecordOrderBom.Next)
                     {
-                        sb.Append("select top 1");
+                        sb.Append("select top 1 0 sequence,");
                     }
                     else
                     {
@@ -365,23 +369,22 @@ namespace DravaTra.BL
                     else if (eOrder == RecordOrderBom.Next)
                     {
                         sb.Append(System.Environment.NewLine);
-                        sb.Append(" where ");
+                        sb.Append(" and 1=1 ");
                         if (iBOMID != 0)
                         {
                             // In Next mode the appended text follows a select that already has a
-                            // WHERE clause, so the result depends on how this SQL is pieced
-                            // together.
-                            sb.Append("and iBomId<" + iBOMID + " ");
+                            // WHERE clause, so the condition is joined to it with AND.
+                            sb.Append("and BH.iBomId<" + iBOMID + " ");
                         }
                         sb.Append(" order by iVariantId desc");
                     }
                     else if (eOrder == RecordOrderBom.Previous)
                     {
                         sb.Append(System.Environment.NewLine);
-                        sb.Append(" where ");
+                        sb.Append(" and 1=1 ");
                         if (iBOMID != 0)
                         {
-                            sb.Append(" iBomId >'" + iBOMID + "' order by iVariantId asc");
+                            sb.Append(" and BH.iBomId >'" + iBOMID + "' order by iVariantId asc");
                         }
                     }
                     else if (iBOMID > 0)
@@ -401,8 +404,8 @@ namespace DravaTra.BL
                     while (dr.Read())
                     {
                         DravaTra.DataStructs.BomAuthorization objBomvo = new DravaTra.DataStructs.BomAuthorization();
-                        // The column "sequence" exists only in the CTE form; in Previous/Next mode
-                        // the read fails and the method returns null with the message set.
+                        // The column "sequence" is numbered only in the CTE form; in Previous/Next
+                        // mode it is the constant 0.
                         objBomvo.sequence = Convert.ToInt32(dr["sequence"]);
                         objBomvo.iBomId = Convert.ToInt32(dr["iBomId"]);
                         objBomvo.ivariantId = Convert.ToInt32(dr["iVariantId"]);
@@ -422,9 +425,9 @@ namespace DravaTra.BL
                         lstBomAuthorization.Add(objBomvo);
                     }
 
-                    // The total is stored on the first item only, and reading it throws when the
+                    // The total is stored on the first item only, so it is skipped when the
                     // page came back empty.
-                    if (dr.NextResult())
+                    if (dr.NextResult() && lstBomAuthorization.Count > 0)
                     {
                         while (dr.Read())
                             lstBomAuthorization[0].iTotalRecord = Convert.ToInt32(dr["iCount"]);
