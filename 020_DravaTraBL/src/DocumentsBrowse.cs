@@ -232,6 +232,7 @@ namespace DravaTra.BL
                 }
                 DocMaster.lstFilesData = lstDoc;
             }
+            idrDoc.Close();
             return DocMaster;
 
 
@@ -448,6 +449,7 @@ namespace DravaTra.BL
                     }
                     break;             
             }
+            if (idr != null) idr.Close();
             return lstIdNamePair;
         }
     }
