@@ -666,10 +666,10 @@ namespace DravaTra.BL
                         {
                             if (strCosting.Length != 0 && strCosting != "0")
                             {
-                                // A costing expression is evaluated in a fresh formula object, so
-                                // the ir/iq/or/oq variables set above are not visible to it. The
+                                // A costing expression is evaluated in the node's formula object,
+                                // so the ir/iq/or/oq variables set above are visible to it. The
                                 // second element of the result is used as the value.
-                                cPreProd = new CFormula();
+                                cPreProd = cPreProd ?? new CFormula();
                                 rVal = cPreProd.Result(strCosting);
                                 dConstVal = Convert.ToDouble(rVal[1]);
                             }
@@ -1355,15 +1355,14 @@ namespace DravaTra.BL
                                     // Drops the trailing comma from the list of processes that
                                     // already have outputs, so it can be used in the NOT IN filter
                                     // below.
-                                    strOldProcess = strOldProcess.Length > 0 ? strOldProcess.Remove(strOldProcess.Length - 1) : strOldProcess;
+                                    string strOldList = strOldProcess.TrimEnd(',');
 
                                     string inputQuery = string.Empty;
                                     if ((object)strOldProcess != null && strOldProcess != string.Empty)
                                     {
-                                        // The whole list is quoted as one string literal, so NOT
-                                        // IN compares iSubProcess with the full text, such as
-                                        // '3,5', and not with each id separately.
-                                        inputQuery = string.Format("select iSubProcess, iProductId, (fQuantity * fRate) fCost,fQuantity from tMRP_Issues{2} with (readuncommitted) where iProductionOrderId={0}  and iSubProcess not in ('{1}')", bd.ProductionOrderId, strOldProcess, Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId));
+                                        // Each id of the list, such as (3,5), is compared
+                                        // separately with iSubProcess by NOT IN.
+                                        inputQuery = string.Format("select iSubProcess, iProductId, (fQuantity * fRate) fCost,fQuantity from tMRP_Issues{2} with (readuncommitted) where iProductionOrderId={0}  and iSubProcess not in ({1})", bd.ProductionOrderId, strOldList, Focus.Common.DataStructs.FConvert.GetSuffix(iCompanyId));
                                     }
                                     else
                                     {
@@ -1384,15 +1383,11 @@ namespace DravaTra.BL
                                     }
                                     reader.Close();
 
-                                    if (strNodes.Length >= 2 && strNodes.Substring(strNodes.Length - 1, 1) == ",")
-                                    {
-                                        strNodes = strNodes.Remove(strNodes.Length - 1);   
-                                    }
-                                    // Matches issues to nodes by substring on the comma-joined
-                                    // node list. An iProcess of 1 therefore also matches a list
+                                    // Matches issues to nodes by whole id in the comma-joined
+                                    // node list, so an iProcess of 1 does not match a list
                                     // such as "12".
                                     var arrIssueList = arrIssuesMain.OfType<IdRateQtyReceipt>().ToList();
-                                    arrIssueList = arrIssueList.Where(s => strNodes.Contains(s.iProcess.ToString())).ToList();
+                                    arrIssueList = arrIssueList.Where(s => ("," + strNodes.TrimEnd(',') + ",").Contains("," + s.iProcess.ToString() + ",")).ToList();
 
                                     if (arrIssueList != null & arrIssueList.Count > 0)
                                     {
@@ -1756,11 +1751,11 @@ namespace DravaTra.BL
             {
 
                 // Any exception rolls back the caller's transaction, so every insert and delete
-                // made here and by earlier work in the same transaction is lost. The method then
-                // returns whatever total it had reached; the caller still sees its own arrCost,
-                // because only the local parameter is set to null.
+                // made here and by earlier work in the same transaction is lost. The exception is
+                // then passed on to the caller; only the local arrCost parameter is set to null.
                 Trans.Rollback();
                 arrCost = null;
+                throw;
             }
             return dTotalProductCost;
         }
