@@ -279,7 +279,7 @@ namespace DravaTra.BL
                     Select iProduct, Case when dStock > 0 then dStock Else 0 End Stock
                     From (
                     SELECT     iProduct, SUM(ISNULL(fQrec, 0) - ISNULL(ABS(fQiss), 0) - ISNULL(fQCQty, 0)) AS dStock
-                    FROM   vCore_ibals_0 a
+                    FROM   vCore_ibals{2} a
                     where iProduct=@Item And a.iInvTag = Case when @InvTag = 0 then a.iInvTag Else @InvTag End
                     GROUP BY iProduct, iInvTag,case when iDate <= dbo.DateToInt(getDate())	then dbo.DateToInt(getDate()) else iDate End
                     ) as Stock
@@ -290,20 +290,20 @@ namespace DravaTra.BL
 	                    Select  Sum(case when bReserveOrRelease = 0 then fQuantity else 0 end) fResQuantity,
 	                    Sum(case when bReserveOrRelease = 1 then fQuantity else 0 end) fRelQuantity
 	                    ,iReqTransactionId,iResDocType,Min(iType)  iType,Case When bReserveOrRelease = 1 And iType = 0 then 0 else iTransactionId End  iTransactionId 
-	                    From tCore_ReservedStock_0
+	                    From tCore_ReservedStock{2}
 	                    where iResDocType =3 And iType in (0)
 	                    Group by iReqTransactionId,iResDocType,Case When bReserveOrRelease = 1 And iType = 0 then 0 else iTransactionId End
                     ) Res 
-                    Join  tMRP_PDRStockReservationLink_0 D On D.iPDRSTRId = Res.iReqTransactionId  And res.iType = 0  And iResDocType =3
-                    Join tMRP_PlannedDependentRequirement_0 E On D.iPDRId = E.iPDRId 
-                    Join tMRP_IssueToProduction_0 F on F.iPDRID = E.iPDRId
-                    Join tMrp_ProdOrder_0 Pr on Pr.iProdOrderId = F.iProdOrderId 
-                    Left Join tCore_Data_0 G on G.iTransactionId = Res.iTransactionId
+                    Join  tMRP_PDRStockReservationLink{2} D On D.iPDRSTRId = Res.iReqTransactionId  And res.iType = 0  And iResDocType =3
+                    Join tMRP_PlannedDependentRequirement{2} E On D.iPDRId = E.iPDRId 
+                    Join tMRP_IssueToProduction{2} F on F.iPDRID = E.iPDRId
+                    Join tMrp_ProdOrder{2} Pr on Pr.iProdOrderId = F.iProdOrderId 
+                    Left Join tCore_Data{2} G on G.iTransactionId = Res.iTransactionId
                     where E.iProductId =@Item	And Pr.iOrderStatus < 4  
                     And Case when ISNULL(iInvTag,0) > 0 then iInvTag Else D.iWarehouseId End = Case when @InvTag = 0 then Case when ISNULL(iInvTag,0) > 0 then iInvTag Else D.iWarehouseId End Else  @InvTag End
                     Group By E.iProductId,Case when ISNULL(iInvTag,0) > 0 then iInvTag Else D.iWarehouseId End,Res.iTransactionId,Pr.sProdOrderNo
                     Having Sum(Case when (res.fResQuantity)< res.fRelQuantity Then 0 Else (res.fResQuantity)- res.fRelQuantity End) > 0
-                    ) as a", iProductId, iInvTagId);
+                    ) as a", iProductId, iInvTagId, FConvert.GetSuffix(iCompanyId));
 
                 cmd = db.GetSqlStringCommand(strSql);
                 IDataReader dr = db.ExecuteReader(cmd);
@@ -552,7 +552,7 @@ namespace DravaTra.BL
 					where a.iType in (0,11) and iInvTag = Case when @iInvTag = 0 then iInvTag else @iInvTag End and f.iDate <= @iDueDate And c.iProduct = @iProduct
                     
 					Group by iProduct,iReqTransactionId,iInvTag,f.iDate
-                    ) as a   where iProduct=@iProduct  And ReserveType = 0
+                    ) as a   where iProduct=@iProduct  And ReserveType = 0 And a.iInvTag = Case when @iInvTag = 0 then a.iInvTag else @iInvTag End
                     Group By Case when @iInvTag>0 then a.iInvTag else @iInvTag end
                     Having Sum(dStock) > 0", FConvert.GetSuffix(iCompanyId), iProductId, iProductionOrderId, iInvTagId);
 
@@ -560,8 +560,8 @@ namespace DravaTra.BL
                 IDataReader dr = db.ExecuteReader(cmd);
                 decimal iStock = 0;
 
-                // When several warehouse groups come back, the value is overwritten rather than
-                // summed, so only the last row read is returned.
+                // The query returns at most one group: the chosen warehouse, or all warehouses
+                // together when the InvTag is 0.
                 while (dr.Read())
                 {
                     iStock = Convert.ToDecimal(dr[0]);
