@@ -140,6 +140,7 @@ namespace DravaTra.BL
                                 FROM tMrp_ProdOrder{0} WHERE  substring(sProdOrderNo,1,len(@sProdOrderNo)) = @sProdOrderNo
                                 and LEN(sProdOrderNo )<=len(@sProdOrderNo)+LEN(sProdOrderNo )
                                 and sProdOrderNo not like ( @sProdOrderNo +'%-%')
+                                and (ISNUMERIC( substring(sProdOrderNo,len( @sProdOrderNo)+1,len(sProdOrderNo))))=1
                                 GROUP  BY substring(sProdOrderNo,1,len(@sProdOrderNo))
                                 UNION all
                                 SELECT 2,@sProdOrderNo +'1'
@@ -290,7 +291,7 @@ namespace DravaTra.BL
 
                         //update tag filter
                         strMsg = string.Format(@"update prod set iTagFilterId=h.iTagId ,iTagFilterValue=h.iTagValue
-                                                    from tMrp_ProdOrder_0 prod 
+                                                    from tMrp_ProdOrder{0} prod 
                                                     inner join  mMRP_BomVariantHeader V  on prod.iVaraintId=v.iVariantId
                                                     inner join mMRP_BomHeader H on H.iBomId=V.iBomId 
                                                     where v.iVariantId ={1} and iProdOrderId={2}", FConvert.GetSuffix(iCompanyId),
