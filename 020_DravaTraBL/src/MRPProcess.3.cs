@@ -114,6 +114,7 @@ namespace DravaTra.BL
 				                            --and LEN(ProductionOrderNo )<=len(@ProductionOrderNo)+2 
 				                            and LEN(sProdOrderNo )<=len(@ProductionOrderNo)+LEN(sProdOrderNo )
 				                            and sProdOrderNo not like ( @ProductionOrderNo +'%-%')
+				                            and (ISNUMERIC( substring(sProdOrderNo,len( @ProductionOrderNo)+1,len(sProdOrderNo))))=1
 				                            GROUP  BY substring(sProdOrderNo,1,len(@ProductionOrderNo))
 				                            UNION all
 				                            SELECT 2,@ProductionOrderNo +'1'
@@ -147,6 +148,7 @@ namespace DravaTra.BL
                                                     FROM tMrp_ProdOrder{0} WITH (READUNCOMMITTED) WHERE  substring(sProdOrderNo,1,len(@ProductionOrderNo)) = @ProductionOrderNo
                                                     and LEN(sProdOrderNo )<=len(@ProductionOrderNo)+LEN(sProdOrderNo )
                                                     and sProdOrderNo not like ( @ProductionOrderNo +'%-%')
+                                                    and (ISNUMERIC( substring(sProdOrderNo,len( @ProductionOrderNo)+1,len(sProdOrderNo))))=1
                                                     GROUP  BY substring(sProdOrderNo,1,len(@ProductionOrderNo))
                                                     UNION all
                                                     SELECT 2,@ProductionOrderNo +'1'
@@ -318,7 +320,7 @@ namespace DravaTra.BL
                     RaiseIssue = MRPRaiseIssueToProduction(lstIssueToProduction, ref db, ref sqlTran, iCompanyID);
 
                     // ***************************************************update PDRProductionId on production request  ***************************************//
-                    bool POUpdateID = UpdatePDRProdOrderId(iId, lstStockReservations[0].iReserveBy, ref db, ref sqlTran, iCompanyID);
+                    bool POUpdateID = lstStockReservations.Count > 0 && UpdatePDRProdOrderId(iId, lstStockReservations[0].iReserveBy, ref db, ref sqlTran, iCompanyID);
 
                     // This uses a non-short-circuit &, so RaiseIssue is always evaluated; both
                     // values are already computed here anyway.
@@ -356,8 +358,8 @@ namespace DravaTra.BL
                 {
                     sqlConn.Close();
                     // sqlCmd is still null when the failure happens before the first command is
-                    // built, and this line then throws inside finally.
-                    if (sqlCmd.Connection.State == ConnectionState.Open)
+                    // built, so it is only closed when it exists and has a connection.
+                    if (sqlCmd != null && sqlCmd.Connection != null && sqlCmd.Connection.State == ConnectionState.Open)
                         sqlCmd.Connection.Close();
                 }
 
