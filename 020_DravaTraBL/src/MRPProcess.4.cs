@@ -259,20 +259,20 @@ namespace DravaTra.BL
                     Union All
 
                     Select 
-                    tMrp_ProdOrderBody_0.iItem ,'PIO Production Orders',
-                    case when tMrp_ProdOrder_0.iEndDate <=@iGetDate then @iGetDate else tMrp_ProdOrder_0.iEndDate end ,
+                    tMrp_ProdOrderBody{0}.iItem ,'PIO Production Orders',
+                    case when tMrp_ProdOrder{0}.iEndDate <=@iGetDate then @iGetDate else tMrp_ProdOrder{0}.iEndDate end ,
                     isnull(-res.resQuantity,0)	Stock
-                    , isnull(tMrp_ProdOrder_0.iWareHouseId,0)iWareHouseId , tMrp_ProdOrderBody_0.iMasterID TransactionID , 11 ReserveType, 200 QNo
-                    from tMrp_ProdOrder_0
-                    inner join tMrp_ProdOrderBody_0 on tMrp_ProdOrderBody_0.iProdOrderId= tMrp_ProdOrder_0.iProdOrderId And iOrderStatus < 4 and bMRPOrder in (1,2)
+                    , isnull(tMrp_ProdOrder{0}.iWareHouseId,0)iWareHouseId , tMrp_ProdOrderBody{0}.iMasterID TransactionID , 11 ReserveType, 200 QNo
+                    from tMrp_ProdOrder{0}
+                    inner join tMrp_ProdOrderBody{0} on tMrp_ProdOrderBody{0}.iProdOrderId= tMrp_ProdOrder{0}.iProdOrderId And iOrderStatus < 4 and bMRPOrder in (1,2)
                     Left Join
                     (Select -(Sum(Case when bReserveOrRelease =1 then -fQuantity	 else fQuantity End))resQuantity, iInwardResTransId 
-					From tCore_ReservedStock_0 where iResDocType = 1 And iType = 11
+					From tCore_ReservedStock{0} where iResDocType = 1 And iType = 11
 					Group by iInwardResTransId) res
-                    on res.iInwardResTransId = tMrp_ProdOrderBody_0.iMasterID
-                    where  isnull(tMrp_ProdOrder_0.bRollBack,0)=0 and ISNULL(tMrp_ProdOrder_0.bCancelled,0)=0  
-                    And tMrp_ProdOrder_0.iDueDate <=@iDueDate
-                    and  tMrp_ProdOrderBody_0.iItem= @iProduct
+                    on res.iInwardResTransId = tMrp_ProdOrderBody{0}.iMasterID
+                    where  isnull(tMrp_ProdOrder{0}.bRollBack,0)=0 and ISNULL(tMrp_ProdOrder{0}.bCancelled,0)=0  
+                    And tMrp_ProdOrder{0}.iDueDate <=@iDueDate
+                    and  tMrp_ProdOrderBody{0}.iItem= @iProduct
 
                     --Union All
                     --Select iProduct,'Stock In Hand' sStockType,f.iDate,-sum(Case when bReserveOrRelease = 0 then a.fQuantity else -a.fQuantity End),
