@@ -365,6 +365,7 @@ namespace DravaTra.BL
                                     bool bSaveStkRes = obj.SaveStockReservation(new Focus.Transactions.DataStructs.Reservations[] { iReservation },
                                                                                 iCompanyId,
                                                                                 ref database, ref trans, ref iWarehouseId, ref sLocation);
+                                    if (!bSaveStkRes) { trans.Rollback(); return null; }
                                 }
                                 else
                                 {
@@ -392,6 +393,7 @@ namespace DravaTra.BL
                                         bSaveStkRes = obj.SaveStockReservation(new Focus.Transactions.DataStructs.Reservations[] { iReservation },
                                                                                iCompanyId, ref database, ref trans, ref iWarehouseId,
                                                                                ref sLocation);
+                                        if (!bSaveStkRes) { trans.Rollback(); return null; }
                                     }
                                 }
 

@@ -291,9 +291,9 @@ namespace DravaTra.BL
                                 ((StockReservationList)objReservations[0]).StockList[i].DocumentId = dslLineLIDs[i].LID;
                                 objReservations[0].ReqTransactionId = dslLineLIDs[i].LID;
                             }
-                            // The result of SaveStockReservation is not checked, so a failed
-                            // reservation does not stop the commit.
+                            // A failed reservation rolls the order back.
                             bool ok = objStockReserve.SaveStockReservation(objReservations, iCompanyID, ref db, ref sqlTran, ref iErrorRow, ref strErrMGs);
+                            if (!ok) { sqlTran.Rollback(); return -1; }
                         }
                         // The reservation is stored as a negative quantity, so summing this table
                         // nets out what has been reserved.

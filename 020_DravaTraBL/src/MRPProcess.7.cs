@@ -108,7 +108,8 @@ namespace DravaTra.BL
                 sQry += ToNumericIdList(strProductIDs);
                 sQry += ") order by szName";
                 cmd = db.GetSqlStringCommand(sQry);
-                IDataReader drReader = db.ExecuteReader(cmd);
+                using (IDataReader drReader = db.ExecuteReader(cmd))
+                {
                 while (drReader.Read())
                 {
                     ProductPlanData Data = new ProductPlanData();
@@ -128,6 +129,7 @@ namespace DravaTra.BL
                     Data.VariantID = Convert.ToInt32(drReader["VariantID"]);
                     Data.LeadTime = Convert.ToInt32(drReader["LeadTime"]);
                     lstPlan.Add(Data);
+                }
                 }
                 return lstPlan ;
             }
@@ -532,9 +534,10 @@ namespace DravaTra.BL
                                         r.ResDocType = lstAdjustOrders[i].lstTransQty[j].iDocumentType == 0 ?
                                             (ResDocType)0 : lstAdjustOrders[i].iDocumentType == 1 ? (ResDocType)2 : (ResDocType)1;
                                     bool bRetVal = false;
-                                    // The result of each save is not checked; only an exception
-                                    // stops the batch.
+                                    // A failed save or an exception stops the batch and rolls it
+                                    // back.
                                     bRetVal = tbTransactions.SaveStockReservation(new Focus.Transactions.DataStructs.Reservations[] { r }, iCompanyId, ref db, ref tran, ref Retval, ref ErrorMSG);
+                                    if (!bRetVal) { tran.Rollback(); return false; }
                                     #endregion
                                 }
                                 // The stock reserve rows are written in a second pass, after every
@@ -559,9 +562,9 @@ namespace DravaTra.BL
                 }
                 catch (Exception ex)
                 {
-                    // After a rollback the method still returns true, so callers cannot tell
-                    // success from failure.
+                    // After a rollback the method returns false.
                     tran.Rollback();
+                    return false;
                 }
             }
             return true;
