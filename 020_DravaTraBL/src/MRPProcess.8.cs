@@ -227,7 +227,7 @@ namespace DravaTra.BL
                             when ProdOrder.iOrderStatus=3 then 'Work In Progress'
                             when ProdOrder.iOrderStatus= 4 then 'Finished'
                             else 'Cancelled'  end sOrderStatus,a.iFullfillTransId
-                            from tMrp_ProdOrder_0 ProdOrder
+                            from tMrp_ProdOrder{0} ProdOrder
                             inner join tMrp_ProdOrderBody{0} ProdOrderBody on ProdOrder.iProdOrderId=ProdOrderBody.iProdOrderId and bMainProduct=1 and iOrderStatus<=3
                             inner join 
                             (select body.iProdOrderId,res.iReqTransactionId,Header.iVoucherType,Header.sVoucherNo ,iResDocType,res.fQuantity ReservedQty,res.iFullfillTransId from tCore_ReservedStock{0}  res
@@ -251,9 +251,9 @@ namespace DravaTra.BL
                             inner join tMrp_ProdOrderBody{0} ProdOrderBody on ProdOrder.iProdOrderId=ProdOrderBody.iProdOrderId and bMainProduct=1 and iOrderStatus<=3
                             inner join 
                             (select body.iProdOrderId,res.iReqTransactionId,0 iVoucherType,'' sVoucherNo,iResDocType,res.fQuantity ReservedQty,res.iFullfillTransId from tCore_ReservedStock{0}  res
-                            inner join tMrp_ProdOrderBody_0 body on res.iFullfillTransId=body.iMasterID
-                            inner join tMrp_PIODetails_0 PIODetails on PIODetails.iId=res.iReqTransactionId
-                            inner join tMrp_PIO_0 Header on  PIODetails.iPIOId=Header.iPIOId 
+                            inner join tMrp_ProdOrderBody{0} body on res.iFullfillTransId=body.iMasterID
+                            inner join tMrp_PIODetails{0} PIODetails on PIODetails.iId=res.iReqTransactionId
+                            inner join tMrp_PIO{0} Header on  PIODetails.iPIOId=Header.iPIOId 
                             {5} {6}
                             
                             where iResDocType=1 and res.iType=11 ) a on a.iProdOrderId=ProdOrder.iProdOrderId
