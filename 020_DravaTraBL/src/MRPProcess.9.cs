@@ -41,7 +41,7 @@ namespace DravaTra.BL
         /// <param name="lstWriteOffProductionOrders">Written-off production orders whose reservations are moved.</param>
         /// <param name="arrSalesOrdersToAdjust">Sales orders that receive the reservations.</param>
         /// <param name="iCompanyId">Company whose database is used.</param>
-        /// <returns>False when nothing could be reserved, otherwise true.</returns>
+        /// <returns>False when nothing could be reserved or the changes could not be saved, otherwise true.</returns>
         public bool SaveWriteOffReservatons(List<WriteOffProductionOrders> lstWriteOffProductionOrders, MRPDocsData[] arrSalesOrdersToAdjust, int iCompanyId)
         {
             #region Write Off Reserve POs
@@ -412,9 +412,11 @@ namespace DravaTra.BL
                                         // set from the same iResDocType.
                                         objReservations.ResDocType = lstMRPOrdersToRaises[j].lstTransQty[p].iDocumentType == 0 ? ResDocType.PendingPo : lstMRPOrdersToRaises[j].iDocumentType == 1 ? ResDocType.PendingPIO : ResDocType.PendingSJoborder;
                                     }
-                                    // The returned status and error code are not checked; a
-                                    // failure only rolls back if it throws.
+                                    // A failed save throws so that the catch below rolls back
+                                    // every change.
                                     bool bStockReservationStatus = objTransaction.SaveStockReservation(new Reservations[] { objReservations }, iCompanyId, ref database, ref dbTransaction, ref code, ref strErrorMsg);
+                                    if (!bStockReservationStatus)
+                                        throw new Exception(strErrorMsg);
                                     #endregion
                                 }
                             }
@@ -435,9 +437,9 @@ namespace DravaTra.BL
                 }
                 catch (Exception)
                 {
-                    // Any exception undoes every change, but it is swallowed and the method still
-                    // returns true.
+                    // Any exception undoes every change and the method returns false.
                     dbTransaction.Rollback();
+                    return false;
                 }
                 #endregion
             }
