@@ -86,15 +86,18 @@ namespace DravaTra.BL
                 // In the Farsi calendar the Gregorian date is shifted by the safety lead time and
                 // then converted back to a Persian int date. This is done because the date
                 // arithmetic has to take place on a real date value.
-                sDueDateSal = String.Format("dbo.DateToInt( dbo.GregorianToPersian(((Convert(varchar, DATEADD(day,(isnull(iSafetyLeadTime,0)), dbo.IntToGregDate(b.iDueDate)),23)))) ) as DueDate");
-                sDueDatePiOs = String.Format("dbo.DateToInt( dbo.GregorianToPersian(((Convert(varchar, DATEADD(day,(isnull(iSafetyLeadTime,0)), dbo.IntToGregDate(A.DueDate)),23)))) ) as DueDate");
+                sDueDateSal = String.Format("dbo.DateToInt( dbo.GregorianToPersian(((Convert(varchar, DATEADD(day,-(isnull(iSafetyLeadTime,0)), dbo.IntToGregDate(b.iDueDate)),23)))) ) as DueDate");
+                sDueDatePiOs = String.Format("dbo.DateToInt( dbo.GregorianToPersian(((Convert(varchar, DATEADD(day,-(isnull(iSafetyLeadTime,0)), dbo.IntToGregDate(A.DueDate)),23)))) ) as DueDate");
                 sDueDatePio = " dbo.DateToInt( dbo.GregorianToPersian(((Convert(varchar, DATEADD(day,-(isnull(iSafetyLeadTime,0)), dbo.IntToGregDate(b.iDueDate)),23)))) )";
                 sDueDateSOs = " dbo.DateToInt( dbo.GregorianToPersian(((Convert(varchar, DATEADD(day,-(isnull(iSafetyLeadTime,0)), dbo.IntToGregDate(A.DueDate)),23)))) )";
 
             }
             else if ((MRPGlobal.m_objCalType == CalendarType.GregorianWithTime))
             {
-                sDueDateSal = string.Empty;
+                sDueDateSal = String.Format(" dbo.DateToInt(DATEADD(day, -(isnull(iSafetyLeadTime, 0)), dbo.IntToDate(b.iDueDate))) as DueDate");
+                sDueDatePiOs = String.Format(" dbo.DateToInt(DATEADD(day, -(isnull(iSafetyLeadTime, 0)), dbo.IntToDate(A.DueDate))) as DueDate");
+                sDueDatePio = "dbo.DateToInt(DATEADD(day, -(isnull(iSafetyLeadTime, 0)), dbo.IntToDate(b.iDueDate)))";
+                sDueDateSOs = "dbo.DateToInt(DATEADD(day, -(isnull(iSafetyLeadTime, 0)), dbo.IntToDate(A.DueDate)))";
             }
             else
             {
