@@ -89,6 +89,11 @@ namespace DravaTra.BL
                     // null rather than an empty list, so callers must check for null.
                     return null;
                 }
+                finally
+                {
+                    if (IDataReader != null)
+                        IDataReader.Dispose();
+                }
 
             }
         
