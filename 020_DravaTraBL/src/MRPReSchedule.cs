@@ -66,9 +66,9 @@ namespace DravaTra.BL
                             reSchedule.ProductName = Convert.ToString(dataReader["ProductName"]);
                             reSchedule.ProductCode = Convert.ToString(dataReader["ProductCode"]);
                             reSchedule.Quantity = Convert.ToDecimal(dataReader["Quantity"]);
-                            reSchedule.ScheduleEndDate = Convert.ToInt64(dataReader["iStartDate"]);
-                            reSchedule.ScheduleStartDate = Convert.ToInt64(dataReader["iEndDate"]);
-                            reSchedule.ScheduleStartDate = Convert.ToInt64(dataReader["iDueDate"]);
+                            reSchedule.ScheduleEndDate = Convert.ToInt64(dataReader["iEndDate"]);
+                            reSchedule.ScheduleStartDate = Convert.ToInt64(dataReader["iStartDate"]);
+                            reSchedule.DueDate = Convert.ToInt32(dataReader["iDueDate"]);
                             reSchedule.RouteID = Convert.ToInt32(dataReader["iRoutingId"]);
                             reSchedule.DisplayScheduleEndDate = Convert.ToDateTime(dataReader["sEnddate"]);
                             reSchedule.DisplayScheduleStartDate = Convert.ToDateTime(dataReader["sStartdate"]);
