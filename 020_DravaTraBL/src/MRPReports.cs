@@ -171,8 +171,8 @@ namespace DravaTra.BL
                             Left join tMrp_ProdOrderBody{9} ProdBody on ProdOrder.iProdOrderId=ProdBody.iProdOrderId  
                             Left join vCore_Product on ProdBody.iItem=vCore_Product.iMasterId  
                             Left join #ProductionOrder ON #ProductionOrder.ID=ProdOrder.iProdOrderId  
-                            where #ProductionOrder.MainProdID =case  @iProductionOrderID when 0 then #ProductionOrder.MainProdID else @iProductionOrderID end   
-                            or ProdOrder.iProdOrderId=case  @iProductionOrderId when 0 then ProdOrder.iProdOrderId else @iProductionOrderID end   
+                            where (#ProductionOrder.MainProdID =case  @iProductionOrderID when 0 then #ProductionOrder.MainProdID else @iProductionOrderID end   
+                            or ProdOrder.iProdOrderId=case  @iProductionOrderId when 0 then ProdOrder.iProdOrderId else @iProductionOrderID end)   
                             And iItem=case @iProduct when 0 then iItem else @iProduct end
                             and  AllocDetails.iStartDate >= case when @dtstartDate >0 then @iStartdate else  AllocDetails.iStartDate end
                             and AllocDetails.iEndDate<= case when  @dtEndDate>0 then @iEndDate else AllocDetails.iEndDate end
@@ -502,7 +502,7 @@ namespace DravaTra.BL
                                             --Convert (Time,dbo.fCore_IntToDateTime(tMrp_AllocDetails.iEndDate))EndTime ,
                                             tMrp_AllocDetails.iStartDate,
                                             tMrp_AllocDetails.iEndDate,
-                                            fQty,mMrp_WorkCenter.sName WorkCenterName
+                                            fQty,mMrp_WorkCenter.sName WorkCenterName,tMrp_AllocDetails.iScheduleId ScheduleId
                                             from tMrp_AllocHeader{0} tMrp_AllocHeader
                                             inner join tMrp_AllocDetails{1} tMrp_AllocDetails on tMrp_AllocHeader.iScheduleId = tMrp_AllocDetails.iScheduleId 
                                             Inner Join tMrp_ProdOrder{2} on tMrp_ProdOrder{3}.iScheduleID = tMrp_AllocHeader.iScheduleId
@@ -541,13 +541,14 @@ namespace DravaTra.BL
                     objReport.ProductName = Convert.ToString(sqlDtr["ProductName"]);
                     objReport.ProductCode = Convert.ToString(sqlDtr["ProductCode"]);
                     objReport.ProductionOrderNo = Convert.ToString(sqlDtr["sProdOrderNo"]);
+                    objReport.ScheduleId = Convert.ToInt32(sqlDtr["ScheduleId"]);
                     lstScheduleData.Add(objReport);
 
                 }
                 sqlDtr.Close();
 
-                // Each row gets a second query for its schedule and work centre, using whatever
-                // ScheduleId the object holds at this point.
+                // Each row gets a second query for its schedule and work centre, using the
+                // ScheduleId read from its allocation.
                 if (lstScheduleData != null && lstScheduleData.Count() > 0)
                 {
                     for (int i = 0; i < lstScheduleData.Count(); i++)
@@ -979,7 +980,7 @@ namespace DravaTra.BL
                                             mMRP_RoutingNodes RN ON RH.iRoutingId = RN.iHeaderId Left Outer JOIN               
                                             tMrp_AllocDetails{0}   allocs   ON ProdOrder.iScheduleID=allocs.iScheduleId  AND RN.iNodeSeq = allocs.iNodeNo  Left Outer JOIN                  
                                             vmMrp_Capacity Cap ON allocs.iCapacity = Cap.iMasterId                  
-                                            where ProdOrder.iProdOrderId in (select iMasterId from vmMrp_Capacity where vmMrp_Capacity.iCapacityCategory IN (0, 1))                  
+                                            where ProdOrder.iProdOrderId in (select Master_Id from dbo.fMrp_GetCompleteProductionHierarchy{0}(@iProdOrder))                  
                                             ORDER BY iProdOrderId, RN.iNodeSeq 
 	  	 
                                             SELECT  ProdOrder.iProdOrderId , Product.iMasterId iProductId,Product.UnitId UOM,
@@ -1073,7 +1074,7 @@ namespace DravaTra.BL
                                         inner JOIN mMRP_RoutingNodes RN ON mMRP_RoutingHeader.iRoutingId = RN.iHeaderId                   
                                         inner JOIN mMRP_RoutingBOMProduct RoutingBOMProduct ON RN.iBodyId =RoutingBOMProduct.iBodyId 
                                         inner JOIN vMRP_Products Product ON RoutingBOMProduct.iProductId = Product.MasterId                  
-                                        where ProdOrder.iProdOrderId  =@iProdOrder  
+                                        where ProdOrder.iProdOrderId  =@iProdId  
                                         ORDER BY iProdOrderId 
                                         end
                                         else
@@ -1087,7 +1088,7 @@ namespace DravaTra.BL
                                         inner join (select fQty,bInput,iProductId,iVariantId from mMRP_BOMBody   ) BOMOutput 
                                         on  BOMOutput.iVariantId=ProdOrder.iVaraintId and BOMOutput.bInput=0
                                         inner JOIN vMRP_Products Product ON BOMProduct.iProductId = Product.MasterId                  
-                                        where ProdOrder.iProdOrderId  =@iProdOrder    
+                                        where ProdOrder.iProdOrderId  =@iProdId    
                                         ORDER BY iProdOrderId
                                         end
 
@@ -1124,20 +1125,20 @@ namespace DravaTra.BL
                                         INNER JOIN mMRP_RoutingNodes RN ON ProdOrder.iRoutingID = RN.iHeaderId                   
                                         INNER JOIN mMRP_RoutingOutput RO ON RN.iBodyId = RO.iBodyId                   
                                         INNER JOIN dbo.fMRP_Product(0) Product ON RO.iProductId = Product.iMasterId                 
-                                        where ProdOrder.iProdOrderId  = @iProdOrder  
+                                        where ProdOrder.iProdOrderId  = @iProdId2  
                                         ORDER BY iProdOrderId 
                                         end
                                         else
                                         begin
                                         insert into #ProductionOrder2
                                         SELECT ProdOrder.iProdOrderId , 0 iNodeNo, Product.MasterId iProductId,
-                                        Product.UnitId UOM, (BOMProduct.fqty * ISNULL(BOMProduct.fqty,0)) Quantity ,case when BOMProduct.bMainOutPut =1 and BOMProduct.bInput=0  then 'Main Output' else 'Bi-Product' end OutputType
+                                        Product.UnitId UOM, (ProdBody.fQuantity * ISNULL(BOMProduct.fqty,0)) Quantity ,case when BOMProduct.bMainOutPut =1 and BOMProduct.bInput=0  then 'Main Output' else 'Bi-Product' end OutputType
                                         --,CASE RO.iType WHEN 0 THEN 'Output' WHEN 1 THEN 'Wastage' WHEN 2 THEN 'Bi-Product' END AS OutputType
                                         FROM tMrp_ProdOrder{0} ProdOrder         
                                         INNER JOIN tMrp_ProdOrderBody{0}  ProdBody  on ProdOrder.iProdOrderId=ProdBody.iProdOrderId and ProdBody.bMainProduct =1 
                                         inner join mMRP_BOMBody BOMProduct on BOMProduct.iVariantId=ProdOrder.iVaraintId and BOMProduct.bInput=0              
                                         INNER JOIN vMRP_Products Product ON BOMProduct.iProductId = Product.MasterId                 
-                                        where ProdOrder.iProdOrderId = @iProdOrder
+                                        where ProdOrder.iProdOrderId = @iProdId2
 
                                         ORDER BY iProdOrderId
                                         end
