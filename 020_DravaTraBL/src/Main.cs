@@ -328,7 +328,8 @@ namespace DravaTra.BL
             int k = 0;
             // The wrapping parentheses make the final ')' flush every remaining operator, and they
             // make index i-1 valid for the unary check below.
-            strInfix = "(" + strInfix + ")";
+            strInfix = "(" + strInfix.Replace(" ", "") + ")";
+            strInfix = strInfix.Replace("(-(", "(0-(");
             strarr = strInfix.Split('(', ')', '/', '*', '+', '-');
 
             // Any formula that uses the token "qty" marks this instance as non-static. Nothing
