@@ -204,7 +204,7 @@ namespace DravaTra.BL
             bool p = (modules & 131072) > 0 ? true : false;
             bool bIsByProducts = (modules & 65536) > 0 ? true : false;
 
-            if (bIsByProducts)
+            if (bIsByProducts || !p)
             {
                 Query = string.Format(@"select ReorderPolicy,SafetyStock,ReorderCycle,MaxOrderQty,MinOrderQty,ReordePoint,MaxInventory,ReorderQty,SaftyLeadTime,0 iRoutingId from fMRP_Product({1})
                                        where iMasterId= {0}", iProductId, iWareHouseId);
