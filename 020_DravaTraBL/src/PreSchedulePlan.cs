@@ -85,11 +85,11 @@ namespace DravaTra.BL
                 objHeaderData.sOrderNumber = Convert.ToString(oReader["sOrderNumber"]);
                 objHeaderData.iType = Convert.ToInt32(oReader["iType"]);
                 objHeaderData.iProductId = Convert.ToInt32(oReader["iProduct"]);
-                objHeaderData.dQuantity = Convert.ToInt32(oReader["dQuantity"]);
+                objHeaderData.dQuantity = Convert.ToDecimal(oReader["dQuantity"]);
                 objHeaderData.iVarientId = Convert.ToInt32(oReader["iVarientId"]);
                 objHeaderData.iRoutingId = Convert.ToInt32(oReader["iRoutingId"]);
                 objHeaderData.iScheduleId = Convert.ToInt64(oReader["iScheduleId"]);
-                objHeaderData.iScheduleId = Convert.ToInt64(oReader["iStartDate"]);
+                objHeaderData.iProductionStartDate = Convert.ToInt64(oReader["iStartDate"]);
                 objData.PreSchedulePlanHeaderData = objHeaderData;
             }
 
@@ -379,7 +379,7 @@ namespace DravaTra.BL
             {
                 string query = string.Format(@"declare @iPlanId int ={1}
                                                 declare @sPlanNumber nvarchar(max)=@sPlanNumberValue
-                                                if(@iPlanId>0)
+                                                if(@iPlanId<=0)
                                                 begin
                                                 select @iPlanId=id from tMRP_PreSchedulePlan{0} where sDocumentNo=@sPlanNumber
                                                 end
@@ -493,7 +493,7 @@ namespace DravaTra.BL
                     join muMrp_WorkCenter_Capacity_Details c on d.iWorkCenterId = c.iMasterId
                     INNER JOIN  muMrp_Capacity CAP ON CAP.iMasterId=c.iCapcity 
                     where b.iPreSchedulePlanId = {1}
-                    and a.iBodyId = {3} and d.iWorkcenterId in ({2}) ", FConvert.GetSuffix(iCompanyId), iPlanId, iWorkCenterId, iProcessId, iNode);
+                    and a.iBodyId = {4} and a.iProcessId = {3} and d.iWorkcenterId in ({2}) ", FConvert.GetSuffix(iCompanyId), iPlanId, iWorkCenterId, iProcessId, iNode);
                 dbCmd = Db.GetSqlStringCommand(sQuery);
                 // A timeout of 0 lets this query run without a time limit.
                 dbCmd.CommandTimeout = 0;
