@@ -433,14 +433,14 @@ namespace DravaTra.BL
                     if(stringSeq.Length>0)
                     {
                         stringSeq = stringSeq.Remove(stringSeq.Length - 1, 1);
-                        // The schedule id comes from the first entry of ScheduleNodeDtls, so the
-                        // caller must supply at least one entry when holding. "select *" relies on
+                        // The schedule is looked up from the production order itself, as the
+                        // cancel branch does. "select *" relies on
                         // tMrp_AllocDetails and tMrp_AllocDetailsTemp having identical column
                         // order. The cancel branch relies on the same thing in the other
                         // direction.
                         sQry = string.Format(string.Format(@"insert into tMrp_AllocDetailsTemp{0} 
-                                                 select * from tMrp_AllocDetails{1} where iScheduleId={2} and iNodeNo in({3}) ; ", suffix, suffix, objProcessTracker.ScheduleNodeDtls[0].iScheduleId, stringSeq),
-                                             objProcessTracker.ScheduleNodeDtls[0].iScheduleId,
+                                                 select * from tMrp_AllocDetails{1} where iScheduleId in (select iScheduleID from tMrp_ProdOrder{2} where iProdOrderId ={3}) and iNodeNo in({4}) ; ", suffix, suffix, suffix, objProcessTracker.iProductionOrderId, stringSeq),
+                                             objProcessTracker.iProductionOrderId,
                                              stringSeq);
                         dbCommand = database.GetSqlStringCommand(sQry);
                         int i = database.ExecuteNonQuery(dbCommand);
@@ -449,8 +449,8 @@ namespace DravaTra.BL
                         // the temp table.
                         if (i > 0)
                         {
-                            sQry = string.Format(string.Format(@"Delete from tMrp_AllocDetails{0}  where iScheduleId={1} and iNodeNo in({2}) ; ", suffix, objProcessTracker.ScheduleNodeDtls[0].iScheduleId, stringSeq),
-                                               objProcessTracker.ScheduleNodeDtls[0].iScheduleId,
+                            sQry = string.Format(string.Format(@"Delete from tMrp_AllocDetails{0}  where iScheduleId in (select iScheduleID from tMrp_ProdOrder{1} where iProdOrderId ={2}) and iNodeNo in({3}) ; ", suffix, suffix, objProcessTracker.iProductionOrderId, stringSeq),
+                                               objProcessTracker.iProductionOrderId,
                                                stringSeq);
                             dbCommand = database.GetSqlStringCommand(sQry);
                             i = database.ExecuteNonQuery(dbCommand);
@@ -574,7 +574,6 @@ namespace DravaTra.BL
                     }
                 }
                 // An empty list here means the order has no allocation for this node.
-                // SaveProcessTimeTracker needs at least one entry when placing a hold.
                 objProcessTracker.ScheduleNodeDtls = objschedulenodeslis;
                 List<ProcessTimeTrackerEmployee> objEmployeeList = new List<ProcessTimeTrackerEmployee>();
                 if (drReader.NextResult())
