@@ -129,7 +129,7 @@ namespace DravaTra.BL
             {
                 // On failure the method still returns objPSO, possibly with lstProducts or
                 // VoucherExtraFields unset.
-                if (!oReader.IsClosed)
+                if (oReader != null && !oReader.IsClosed)
                     oReader.Close();
                
             }
@@ -206,7 +206,7 @@ namespace DravaTra.BL
                         {
                             oDatabase.AddInParameter(InsertCommand, "@sField" + k, DbType.String, objProductionOrderSeriesNew.lstProductionOrderSeries[k].FieldOrValue);
                         }
-                        rowsAffected = Convert.ToInt32(oDatabase.ExecuteNonQuery(InsertCommand));
+                        rowsAffected = Convert.ToInt32(oDatabase.ExecuteNonQuery(InsertCommand, InsertTransaction));
 
                         // Commit depends on the affected-row count that ExecuteNonQuery returns
                         // for the whole batch. Zero rows is treated as a failed save.
@@ -310,7 +310,7 @@ namespace DravaTra.BL
             }
             finally
             {
-                if (InsertCommand.Connection.State == ConnectionState.Open) InsertCommand.Connection.Close();
+                if (InsertCommand != null && InsertCommand.Connection != null && InsertCommand.Connection.State == ConnectionState.Open) InsertCommand.Connection.Close();
             }
             return objPSO;
 
@@ -353,7 +353,7 @@ namespace DravaTra.BL
             }
             finally
             {
-                if (InsertCommand.Connection.State == ConnectionState.Open) InsertCommand.Connection.Close();
+                if (InsertCommand != null && InsertCommand.Connection != null && InsertCommand.Connection.State == ConnectionState.Open) InsertCommand.Connection.Close();
             }
             return sMsg;
         }
