@@ -151,7 +151,7 @@ namespace DravaTra.BL
                         IDataReader dr = dbHandle.ExecuteReader(dbCommand);
                         if (dr.Read())
                         {                          
-                            iEmployeeId = Convert.ToInt32(dr["iLinkId"]);                           
+                            iEmployeeId = dr["iLinkId"] == DBNull.Value ? 0 : Convert.ToInt32(dr["iLinkId"]);                           
                         }
                         dr.Close();
 
@@ -248,8 +248,8 @@ namespace DravaTra.BL
                 {
                     // The same user-to-employee rule as the order list applies, except that a
                     // missing link becomes 0 here. User id 1 matches a header of any employee. The
-                    // detail query uses "=" against a subquery, so it expects at most one header
-                    // for an order, process, skill and employee. When the subquery finds none, the
+                    // detail query uses "in" against a subquery, so it returns the details of every
+                    // matching header. When the subquery finds none, the
                     // detail result is empty.
                     string strCmd = string.Format(@"
                                                 declare @iUserId int = {4} , @iEmployeeId int 
@@ -263,7 +263,7 @@ namespace DravaTra.BL
                                                 select Details.id iBodyId,iHeaderId,iStartDateTime,iEndDateTime,dQuantity,sRemarks,Emp.sName EmployeeName,Details.iStatus from EmployeeActivityHeader{0} Header 
                                                 inner join EmployeeActivityDetails{0} Details on Header.id = Details.iHeaderId 
                                                 left join vmPay_Employee Emp on Emp.iMasterId=iUserId
-                                                where iheaderid = (select id from EmployeeActivityHeader{0} 
+                                                where iheaderid in (select id from EmployeeActivityHeader{0} 
                                                 where iProductionOrderId = {1} and iProcessId = {2} and iSkillId = {3} and iUserId = case when @iUserId = 1 then iUserId
 																										                                                     when @iEmployeeId = 0 then null
 																										                                                     when @iEmployeeId > 0 then @iEmployeeId
@@ -363,7 +363,7 @@ namespace DravaTra.BL
 
                                                 select iStartDateTime,iEndDateTime,dQuantity,sRemarks from EmployeeActivityHeader{0} Header 
                                                 inner join EmployeeActivityDetails{0} Details on Header.id = Details.iHeaderId 
-                                                where iheaderid = (select id from EmployeeActivityHeader{0}
+                                                where iheaderid in (select id from EmployeeActivityHeader{0}
                                                 where iProductionOrderId = {1} and iProcessId = {2} and iSkillId = {3} and iUserId = case when @iUserId = 1 then iUserId
                                                 when @iEmployeeId = 0 then null
                                                 when @iEmployeeId > 0 then @iEmployeeId
