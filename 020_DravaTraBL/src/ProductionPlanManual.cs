@@ -495,6 +495,7 @@ namespace DravaTra.BL
                     objIdNamepair.LID = Convert.ToInt32(drDetail["iWorkCenter"]);
                     objIdNamepair.ParentID = Convert.ToInt32(drDetail["iCapcity"]);
                 }
+                drDetail.Close();
                 return objIdNamepair;
             }
             catch (Exception ex)
@@ -730,7 +731,8 @@ namespace DravaTra.BL
 
         /// <summary>
         /// Counts the mold's allocations whose half-open span [iStartDate, iEndDate) contains the
-        /// requested start or the requested end. Returns -1 on error.
+        /// requested start or the requested end, or that start inside the requested range.
+        /// Returns -1 on error.
         /// </summary>
         public int GetExistanceOfMoldAvailability(int iMoldId,long iStartDate,long iEndDate,int iCompanyId)
         {
@@ -741,7 +743,8 @@ namespace DravaTra.BL
 
                 string sQuery = string.Format(@"declare @istartdate bigint={2},@iEndate bigint ={3}
                 select COUNT(*) from tMrp_AllocDetails{0} where iMoldId={1} and
-                ((@istartdate >= iStartDate and @istartdate<iEndDate) or (@iEndate >= iStartDate and @iEndate<iEndDate))", FConvert.GetSuffix(iCompanyId), iMoldId, iStartDate,iEndDate);
+                ((@istartdate >= iStartDate and @istartdate<iEndDate) or (@iEndate >= iStartDate and @iEndate<iEndDate)
+                or (iStartDate >= @istartdate and iStartDate < @iEndate))", FConvert.GetSuffix(iCompanyId), iMoldId, iStartDate,iEndDate);
 
                 int iCount = Convert.ToInt32(db.ExecuteScalar(CommandType.Text, sQuery));
 
@@ -1010,14 +1013,14 @@ namespace DravaTra.BL
             decimal fMaxAllowedQty = 0;
             string sQuery = string.Empty;
             sQuery = string.Format(@"declare @MinPlannedQty decimal(16,9) = 0,@QuantityFraction decimal(16,9) = 0,@iItem BigInt = 0,@iVarientId int = {0},@iproductionOrderId Bigint = {1}
-                        Select @MinPlannedQty = isnull(Min(dPlannedQty),0),@iItem = isnull(iItem,0)  
+                        Select top 1 @MinPlannedQty = isnull(dPlannedQty,0),@iItem = isnull(iItem,0)  
                         from (select isnull(sum(details.fQty),0) dPlannedQty,ProdOrderBody.iItem from tMrp_AllocHeader{2} header
                         inner join tMrp_AllocDetails{3} details on header.iScheduleId=details.iScheduleId
                         inner join tMrp_ProdOrder{4} ProdOrder on ProdOrder.iScheduleId=header.iScheduleId
                         inner join tMrp_ProdOrderBody{5} ProdOrderBody on ProdOrderBody.iProdOrderId = ProdOrder.iProdOrderId
                         where ProdOrder.iProdOrderId in (select Master_Id from dbo.fMrp_GetCompleteProductionHierarchy{6}(@iproductionOrderId)  where lvl = 1)
                         group by ProdOrder.iProdOrderId,ProdOrderBody.iItem)temp
-                        group by iItem
+                        order by dPlannedQty asc
 
                         --print @MinPlannedQty
                         select @QuantityFraction=(@MinPlannedQty/fQty)  from mMRP_BOMBody where iVariantId = @iVarientId and iProductId = @iItem
