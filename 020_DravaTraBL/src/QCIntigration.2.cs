@@ -320,7 +320,8 @@ namespace DravaTra.BL
                 // A timeout of 0 lets the query wait without limit.
                 command.CommandTimeout = 0;
 
-                dt = database.ExecuteReader(command);
+                using (dt = database.ExecuteReader(command))
+                {
                 // Only the first row is read. A line with several batch rows reports just one of
                 // them.
                 if (dt.Read())
@@ -353,6 +354,7 @@ namespace DravaTra.BL
 
 
 
+                }
                 }
             }
             return objcoreRMAData;
