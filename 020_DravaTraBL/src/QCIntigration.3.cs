@@ -166,6 +166,7 @@ namespace DravaTra.BL
                                     }
                                 }
                                 resStatus = UpdateRequisitionAndStockTransfer(QcModifyTestResultData.ReqHeaderId, (QcModifyTestResultData.FinalResultModified == (int)QCResult.OK) ? true : false, QcModifyTestResultData.iTransactionId, pDatabase, trans, QcModifyTestResultData.iReqPrevWarehouse, iCompanyId, objQCStockVoucherData, lstHeaderTags, lstBodyTags, lstBodyTagsPassed, lstIdNamePair, QcModifyTestResultData.iUserId);
+                                flag = resStatus.bPosted;
                             }
                             else
                             {
