@@ -41,7 +41,7 @@ namespace DravaTra.BL
                                             "from tQC_RequisitionBody{0} RB with(ReadUnCommitted)\r\n" +
                                             "inner join tQC_RequisitionHeader{1} RH with(ReadUnCommitted) on RH.iReqHeaderId = RB.iReqHeaderId\r\n" +
                                             "inner join mQC_TestDefinitionHeader TH on TH.iTestDefHeaderId = RB.iTestDefHeaderId\r\n" +
-                                            "inner join mQC_TestDefinitionBody TB on TB.iTestDefHeaderId = TH.iTestDefHeaderId\r\n" +
+                                            "inner join (select distinct iTestDefHeaderId from mQC_TestDefinitionBody) TB on TB.iTestDefHeaderId = TH.iTestDefHeaderId\r\n" +
                                             "inner join tQC_TestingHeader{2} SH with(ReadUnCommitted) on SH.iReqBodyId = RB.iReqBodyId\r\n" +
                                             "where TH.bTestType = 0 and isnull(TH.bConsumeDuringTest,0) = 1 and RH.iReqHeaderId = {3}"
                                                 , FConvert.GetSuffix(iCompanyId), FConvert.GetSuffix(iCompanyId), FConvert.GetSuffix(iCompanyId), iRequisitionId);
