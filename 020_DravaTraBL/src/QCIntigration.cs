@@ -441,11 +441,11 @@ namespace DravaTra.BL
                     {
                         #region Passed Quantity
                         decPassedQuantity = lstPassedQntData[i].dQSplityQuantity;
+                        arrSerialNosList = new List<string>();
                         if (lstPassedQntData[i].arrRMA != null)
                         {
-                            // Serials are added here, not replaced. Each accepted outflow
-                            // therefore carries the serials of every accepted line up to and
-                            // including its own.
+                            // The serial list is rebuilt for each accepted line, so each
+                            // outflow carries only its own line's serials.
                             arrSerialNosList.AddRange(lstPassedQntData[i].arrRMA);
                         }
 
@@ -714,11 +714,10 @@ namespace DravaTra.BL
                                 objTransBody.Sales.BatchNo.Value2 = 0;
                             }
                             sSerialNo = "";
-                            // By now the list holds the serials of all accepted lines, so every
-                            // accepted inflow carries the full accumulated set.
-                            if (objQuantityBreakUpData.bRMA == true && arrSerialNosList.Count > 0)
+                            // Each accepted inflow carries its own line's serials.
+                            if (objQuantityBreakUpData.bRMA == true && lstPassedQntData[i].arrRMA != null && lstPassedQntData[i].arrRMA.Any())
                             {
-                                objTransBody.Sales.RMANos = arrSerialNosList.ToArray();
+                                objTransBody.Sales.RMANos = lstPassedQntData[i].arrRMA;
                             }
                             // Accepted inflows join the rejected inflows, keeping every receipt
                             // after every issue in the posted body.
