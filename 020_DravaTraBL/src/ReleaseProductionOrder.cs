@@ -42,6 +42,10 @@ namespace DravaTra.BL
         /// </summary>
         List<string> lstVoucherNos = new List<string>();
         /// <summary>
+        /// Transaction ids of each voucher posted through this instance, keyed by voucher number.
+        /// </summary>
+        Dictionary<string, long[]> m_dictVoucherTransIds = new Dictionary<string, long[]>();
+        /// <summary>
         /// Holds the rows of the vendor group being posted in the current pass of
         /// SaveReleaseProductionOrderData.
         /// </summary>
@@ -300,7 +304,7 @@ namespace DravaTra.BL
                     // database write.
                     lstSaveReleaseProductionOrder = lstSaveReleaseProductionOrder.Where(p => p.fQuantity > 0).ToList();
                     // TransIds holds only the ids from the last voucher posted. The detail save
-                    // indexes them by row position within each voucher group.
+                    // uses the ids kept per voucher, indexed by row position within each group.
                     if (SaveReleaseProductionOrderDetails(lstSaveReleaseProductionOrder.ToArray(), objRPOPosting.iPostingVoucherType,
                         lstVoucherNos.ToArray(), objRPOPosting.sBatchNo, objRPOPosting.dTotalCost, iCompanyId, ref db, ref Trans, TransIds.ToArray(), iLoginId))
                     {
@@ -411,14 +415,14 @@ namespace DravaTra.BL
                         sqlCmd.CommandTimeout = 0;
                         db.ExecuteNonQuery(sqlCmd, Trans);
                         strSQlcmd = "";
-                        // TransIds[i] pairs the i-th row of this voucher group with the i-th
-                        // transaction id from the last post. A group larger than that list throws,
-                        // and the method returns false.
+                        // The i-th row of this voucher group is paired with the i-th transaction
+                        // id of that voucher. A group larger than that list throws, and the
+                        // method returns false.
                         strSQlcmd = string.Format(@"Insert Into tMRP_PartialReleasedProdOrd{9} (iProdOrderId,iDate,fQuantity,bOutSourced,iVendorId,sDescription,iTransactionId,iJobOrderId,fCostPrice,
                                               iCreatedDate,iCreatedTime,iCreatedBy)
                                                 values ( {0},{1},{2},{3},{4},@sDescription,{6},{7},{8},{10},{11},{12})"
                                             , arrReleaseProductionOrderData[i].iProdOrderId, arrReleaseProductionOrderData[i].iDate, arrReleaseProductionOrderData[i].fQuantity, (arrReleaseProductionOrderData[i].bOutSource == true ? 1 : 0),
-                                             arrReleaseProductionOrderData[i].iVendorId, arrReleaseProductionOrderData[i].sDescription, TransIds[i], iPOId, arrReleaseProductionOrderData[i].dCostPrice, FConvert.GetSuffix(iCompanyId), new Date().GetToday(MRPGlobal.m_objCalType).Value, (int)Time.Now, iLoginId);
+                                             arrReleaseProductionOrderData[i].iVendorId, arrReleaseProductionOrderData[i].sDescription, m_dictVoucherTransIds[sVoucherNos[icount]][i], iPOId, arrReleaseProductionOrderData[i].dCostPrice, FConvert.GetSuffix(iCompanyId), new Date().GetToday(MRPGlobal.m_objCalType).Value, (int)Time.Now, iLoginId);
                         sqlCmd = db.GetSqlStringCommand(strSQlcmd);
                         // The description goes in as a parameter. The {5} format slot is not
                         // present in the text.
@@ -731,6 +735,7 @@ namespace DravaTra.BL
                     lstVoucherNos.Add(VPS.VoucherNo);
                     strVchNo = VPS.VoucherNo;
                     TransIds = VPS.TransIds.ToList();
+                    m_dictVoucherTransIds[VPS.VoucherNo] = TransIds.ToArray();
                     return 1;
 
                 }
@@ -945,8 +950,8 @@ namespace DravaTra.BL
                 if (lstVoucherNos.Count > 0)
                 {
 
-                    // TransIds comes from the last voucher posted only, and the detail save
-                    // indexes it per row within each voucher.
+                    // TransIds comes from the last voucher posted only. The detail save uses the
+                    // ids kept per voucher, indexed per row within each voucher.
                     if (SaveReleaseJobOrderDetails(lstSaveReleaseJobOrder.ToArray(), objRJOPostingDetails.PostingVoucherType, lstVoucherNos.ToArray(), strBatchNo, objRJOPostingDetails.TotalCost, objRJOPostingDetails.PerUnit, ref TransIds, iLogId, iLoginId, iCompanyId))
                     {
                         RetlstVoucherNos = lstVoucherNos.ToArray();
@@ -1047,12 +1052,12 @@ namespace DravaTra.BL
                                 }
                                 strSQLcmd = "";
                                 // The due date is stored as the release date, and the description
-                                // is a single space. TransIds[i] pairs the i-th row of this
-                                // voucher with the i-th transaction id, and a shorter list throws
-                                // and rolls back.
+                                // is a single space. The i-th row of this voucher is paired with
+                                // the i-th transaction id of that voucher, and a shorter list
+                                // throws and rolls back.
                                 strSQLcmd = string.Format(@"Insert Into tMRP_PartialReleasedProdOrd{10} (iProdOrderId,iDate,fQuantity,bOutSourced,iVendorId,bStatus,sDescription,iTransactionId,iJobOrderId,fCostPrice)
                                                          values ( {0},{1},{2},{3},{4},{5},'{6}',{7},{8},{9});", arrMRPReleaseJobOrder[i].iProductionOrderId, arrMRPReleaseJobOrder[i].iDueDate, arrMRPReleaseJobOrder[i].dQuantityToRelease, 1,
-                                                         arrMRPReleaseJobOrder[i].iVendorId, 1, " ", TransIds[i], iJobOrderId, arrMRPReleaseJobOrder[i].dCostPrice, FConvert.GetSuffix(iCompanyId));
+                                                         arrMRPReleaseJobOrder[i].iVendorId, 1, " ", m_dictVoucherTransIds[sVoucherNos[icount]][i], iJobOrderId, arrMRPReleaseJobOrder[i].dCostPrice, FConvert.GetSuffix(iCompanyId));
                                 cmd = db.GetSqlStringCommand(strSQLcmd);
                                 cmd.CommandTimeout = 0;
                                 int iInserted = db.ExecuteNonQuery(cmd, tran);
@@ -1210,6 +1215,7 @@ namespace DravaTra.BL
 
                     lstVoucherNos.Add(VPS.VoucherNo);
                     transIds = VPS.TransIds.ToList();
+                    m_dictVoucherTransIds[VPS.VoucherNo] = transIds.ToArray();
                     return 1;
                 }
                 else
@@ -1630,9 +1636,8 @@ namespace DravaTra.BL
             DbCommand cmd = null;
             try
             {
-                // The order header table is named with a fixed _0, while the body table uses the
-                // company suffix.
-                string strSQLCommand = string.Format(@"select  distinct a.iProdOrderId, iVaraintId,B.iItem from tMrp_ProdOrder_0 A
+                // The order header and body tables both use the company suffix.
+                string strSQLCommand = string.Format(@"select  distinct a.iProdOrderId, iVaraintId,B.iItem from tMrp_ProdOrder{0} A
                     inner join tMrp_ProdOrderBody{0}  B on A.iProdOrderId=b.iProdOrderId 
                     and b.bMainProduct=1 where A.iProdOrderId={1}", FConvert.GetSuffix(iCompanyId), iProductionOrderId);
 
@@ -1821,11 +1826,11 @@ namespace DravaTra.BL
             {
                 db = DatabaseWrapper.GetDatabase(iCompnayId, -1);
                 string strSQL = string.Empty;
-                strSQL = string.Format(@"select ISP.iProductId,isp.iProdOrderId,SUM(A.fQuantity) fQuantity,iType from tCore_ReservedStock_0 A
-                                        inner join tMRP_PDRStockReservationLink_0 B on A.iReqTransactionId = b.iPDRSTRId
-                                        inner join  tMRP_IssueToProduction_0 ISP on ISP.iPDRID = b.iPDRId
+                strSQL = string.Format(@"select ISP.iProductId,isp.iProdOrderId,SUM(A.fQuantity) fQuantity,iType from tCore_ReservedStock{0} A
+                                        inner join tMRP_PDRStockReservationLink{0} B on A.iReqTransactionId = b.iPDRSTRId
+                                        inner join  tMRP_IssueToProduction{0} ISP on ISP.iPDRID = b.iPDRId
                                         where iResDocType = 3 and iType in (12, 0)
-                                        group by isp.iProdOrderId, ISP.iProductId,iType");
+                                        group by isp.iProdOrderId, ISP.iProductId,iType", FConvert.GetSuffix(iCompnayId));
                 cmd = db.GetSqlStringCommand(strSQL);
                 cmd.CommandTimeout = 0;
                 cmd.CommandType = CommandType.Text;
@@ -1981,12 +1986,11 @@ namespace DravaTra.BL
         {
             DbCommand cmd = null;
             string strSql = string.Empty;
-            // The family is picked by masking the voucher type with 0xff00. The join also requires
-            // iProdOrderId = 1 while the WHERE clause filters on the list, so only order 1 can
-            // match when it is in the list.
+            // The family is picked by masking the voucher type with 0xff00. The WHERE clause
+            // filters on the list of orders.
             strSql = string.Format(string.Format(@"select  indta.iProduct,sum(fQuantity) fQuantity from tCore_Header{0}  H1 with (readuncommitted)
             inner join tCore_Header_2{1}  H2 with (readuncommitted) on H1.iHeaderId=H2.iHeaderId and (iVoucherType & 0xff00) in (6656) 
-            And bUpdateStocks = 1 and H2.iProdOrderId=1 
+            And bUpdateStocks = 1 
             inner join tCore_Data{2}  D on H1.iHeaderId=D.iHeaderId
             LEFT join tCore_Indta{3} indta on D.iBodyId = indta.iBodyId
             where H2.iProdOrderId in ({4})
