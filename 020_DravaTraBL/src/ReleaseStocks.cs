@@ -100,7 +100,8 @@ namespace DravaTra.BL
             {
                 // Any failure undoes every delete made so far. The message is returned through
                 // sError and the method reports false.
-                myTransaction.Rollback();
+                if (myTransaction != null && myTransaction.Connection != null)
+                    myTransaction.Rollback();
                 sError = e.Message;
                 return false;
             }
@@ -243,7 +244,7 @@ namespace DravaTra.BL
                     oProdOrderDataRRS.iOrderDate = Convert.ToInt32(dataReader["OrderDate"]);
                     oProdOrderDataRRS.fReceivedQuantity = Convert.ToDecimal(dataReader["ReceivedQuantity"]);
                     oProdOrderDataRRS.bGroup = Convert.ToBoolean(dataReader["IsGroup"]);
-                    oProdOrderDataRRS.CanIssueOn = Convert.ToInt32(dataReader["EndDate"]); ;
+                    oProdOrderDataRRS.CanIssueOn = Convert.ToInt32(dataReader["CanIssueOn"]); ;
                     AllOrdersList.Add(oProdOrderDataRRS);
                 }
                 dataReader.Close();
@@ -316,9 +317,10 @@ namespace DravaTra.BL
 
                 return AllOrdersList;
             }
-            catch (Exception)
+            catch (Exception e)
             {
                 // Any error yields an empty list.
+                sError = e.Message;
                 return new List<RawMaterailDataRRS>();
             }
         }
@@ -568,7 +570,8 @@ namespace DravaTra.BL
             {
                 // Rolling back discards every entry's changes. The message is returned through
                 // sError and the method reports false.
-                myTransaction.Rollback();
+                if (myTransaction != null && myTransaction.Connection != null)
+                    myTransaction.Rollback();
                 sError = e.Message;
                 return false;
             }
