@@ -33,17 +33,17 @@ namespace DravaTra.BL
             {
                 if (objRoutingHeader.iUsed > 0)
                 {
-                    // A routing already in use is never edited; it is saved as a new copy. Unlike
-                    // a new routing, this call gets null rather than Trans.
-                    bFlag = SaveNewRouting(objRoutingHeader, ref iNewRoutingId, iCompanyId, false, null, null);
-                    MRPGlobal.UpdateProductionTable("mMRP_RoutingHeader", "iRoutingId", iNewRoutingId, false, 1, iCompanyId, null);
+                    // A routing already in use is never edited; it is saved as a new copy. Like
+                    // a new routing, this call gets Trans.
+                    bFlag = SaveNewRouting(objRoutingHeader, ref iNewRoutingId, iCompanyId, false, null, Trans);
+                    MRPGlobal.UpdateProductionTable("mMRP_RoutingHeader", "iRoutingId", iNewRoutingId, false, 1, iCompanyId, Trans);
                 }
                 else
                 {
-                    bFlag = UpdateRouting(objRoutingHeader, ref iNewRoutingId, iCompanyId, null);
+                    bFlag = UpdateRouting(objRoutingHeader, ref iNewRoutingId, iCompanyId, Trans);
                     // Passes true here but false after an insert, and iNewRoutingId is passed by
                     // ref, so it reflects whatever UpdateRouting leaves in it.
-                    MRPGlobal.UpdateProductionTable("mMRP_RoutingHeader", "iRoutingId", iNewRoutingId, true, 1, iCompanyId, null);
+                    MRPGlobal.UpdateProductionTable("mMRP_RoutingHeader", "iRoutingId", iNewRoutingId, true, 1, iCompanyId, Trans);
                 }
             }
             return bFlag;

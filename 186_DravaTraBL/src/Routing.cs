@@ -78,16 +78,18 @@ namespace DravaTra.BL
 
         /// <summary>
         /// Rewrites a routing no production order uses yet: the header row in place, its nodes
-        /// and paths replaced. iNewRoutingId is the routing's own id.
+        /// and paths replaced, in Trans when given, else in its own transaction. iNewRoutingId is
+        /// the routing's own id.
         /// </summary>
         private bool UpdateRouting(RoutingHeader objRoutingHeader, ref int iNewRoutingId, int iCompanyId, DbTransaction Trans)
         {
             Database db = DatabaseWrapper.GetDatabase(iCompanyId);
             iNewRoutingId = objRoutingHeader.iRoutingId;
-            using (DbConnection con = db.CreateConnection())
+            using (DbConnection con = Trans == null ? db.CreateConnection() : null)
             {
-                con.Open();
-                DbTransaction tran = con.BeginTransaction();
+                if (con != null)
+                    con.Open();
+                DbTransaction tran = Trans ?? con.BeginTransaction();
                 try
                 {
                     if (objRoutingHeader.bSetAsDefault)
@@ -112,12 +114,14 @@ namespace DravaTra.BL
                     db.AddInParameter(cmd, "@iRoutingId", DbType.Int32, objRoutingHeader.iRoutingId);
                     db.ExecuteNonQuery(cmd, tran);
                     SaveRoutingBody(db, tran, objRoutingHeader, objRoutingHeader.iRoutingId);
-                    tran.Commit();
+                    if (con != null)
+                        tran.Commit();
                     return true;
                 }
                 catch (Exception ex)
                 {
-                    tran.Rollback();
+                    if (con != null)
+                        tran.Rollback();
                     WriteLog(ex);
                     return false;
                 }
