@@ -191,9 +191,9 @@ namespace DravaTra.BL
                 bFromExternal = true;
                 strError = string.Empty;
 
-                // The transaction argument is not handed to the save check, so each routing is
-                // saved outside any caller transaction.
-                if (!SaveRoutingCheck(lstRoutingHeader[j], ref iNewRoutingId, iCompanyId, ref strError))
+                // The transaction argument is handed to the save check, so each routing is
+                // saved inside the caller transaction when one is given.
+                if (!SaveRoutingCheck(lstRoutingHeader[j], ref iNewRoutingId, iCompanyId, ref strError, null, Trans))
                 {
                     return false;
                 }
@@ -397,7 +397,7 @@ namespace DravaTra.BL
 
                 // The check is done by code only; a routing whose code already exists is rejected
                 // rather than overwritten.
-                bResult = CheckRoutingExternal(objRoutingHeader.sCode, ref db, iCompanyId);
+                bResult = CheckRoutingExternal(objRoutingHeader.sCode, ref db, iCompanyId, dbTran);
                                               
                 //Save Routing 
                 if (!bResult)

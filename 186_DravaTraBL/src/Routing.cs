@@ -146,14 +146,15 @@ namespace DravaTra.BL
         }
 
         /// <summary>
-        /// True when a routing of this code exists; db is opened for the company when not given.
+        /// True when a routing of this code exists; db is opened for the company when not given,
+        /// and the lookup runs in Trans when given.
         /// </summary>
-        private bool CheckRoutingExternal(string sCode, ref Database db, int iCompanyId)
+        private bool CheckRoutingExternal(string sCode, ref Database db, int iCompanyId, DbTransaction Trans = null)
         {
             db = db ?? DatabaseWrapper.GetDatabase(iCompanyId);
             DbCommand cmd = db.GetSqlStringCommand("select count(*) from mMRP_RoutingHeader where sCode=@sCode");
             db.AddInParameter(cmd, "@sCode", DbType.String, sCode ?? string.Empty);
-            return Convert.ToInt32(db.ExecuteScalar(cmd)) > 0;
+            return Convert.ToInt32(Trans == null ? db.ExecuteScalar(cmd) : db.ExecuteScalar(cmd, Trans)) > 0;
         }
 
         /// <summary>
