@@ -214,6 +214,7 @@ namespace DravaTra.BL
             // bStartDateSet is cleared so that only the first AddDurationForward1 call snaps the
             // start time.
             bStartDateSet = false;
+            bCheckLastShift = false;
             m_dtfinalStartDateTime = new FDateTime(CalendarType.Default).IntToDateTime(dtStartDt1.Value);
             if (iCalId == 0)
             {
@@ -223,6 +224,10 @@ namespace DravaTra.BL
                 dtStartDt1.Hour, dtStartDt1.Minutes, dtStartDt1.Seconds);
             this.iCalId = iCalId;
             this.iCompanyId = iCompanyId;
+            if (CalendarStaticMethods.m_lstAllShiftList.Count == 0 || (CalendarStaticMethods.m_lstAllShiftList[0].iCalId != iCalId))
+            {
+                this.GetAllShiftsForCalender();
+            }
             TimeSpan tspDuration1 = new TimeSpan(0, Convert.ToInt32(dDuration*60), 0);
             DateTime dtEndDate = AddDurationForward1(iWorkCenterId,dtStartDate,tspDuration1, false, ref bExistsInSameShift);
             DateTime dtOriginalStartDt = m_dtfinalStartDateTime;
@@ -460,7 +465,7 @@ namespace DravaTra.BL
                             // case the time left in the first shift is measured up to
                             // shFirstShift's end. shFirstShift stays null in this method, so this
                             // branch expects the flag to be false on forward runs. ForwardSchedule
-                            // does not reset it.
+                            // resets it before each run.
                             if (bCheckLastShift)
                             {
                                 totaltime = GetTimeSpan(dtStartTime) - GetTimeSpan((shFirstShift.dtEndTime
@@ -654,7 +659,7 @@ namespace DravaTra.BL
                 // GetShiftsForholidays.
                 if (shifts.Count > 0 && shifts[0].iShiftType == 1)
                 {
-                    iStartDate = Date.DateToInt(dtStartTime.AddDays(-1));
+                    iStartDate = Date.DateToInt(dtStartTime);
                     iEndDate = Date.DateToInt(dtStartTime.AddDays(1));
                     var existException = CalendarStaticMethods.m_lstHoliDays.Where(p => p.CalId == iCalId && iStartDate >= (int)p.HolidayDate && iStartDate <= (int)p.ToHolidayDate).ToList();
                     if (existException.Count > 0 && existException[0].IsHoliday == true)
@@ -843,7 +848,7 @@ namespace DravaTra.BL
             List<WorkWeekRestrictions> temp = new List<WorkWeekRestrictions>();
             temp = (from p in CalendarStaticMethods.m_lstWorkWeekRestrictions
                     where p.iCalId == iCalId &&
-                    (p.iStartDate >= Date.DateToInt(dtDate) && Date.DateToInt(dtDate) <= p.iEnddate)
+                    (p.iStartDate <= Date.DateToInt(dtDate) && Date.DateToInt(dtDate) <= p.iEnddate)
                     select p).ToList<WorkWeekRestrictions>();
             if (temp.Count > 0)
                 return true;
@@ -1114,6 +1119,10 @@ namespace DravaTra.BL
             DateTime dtDateTimeIssue = new FDateTime(CalendarType.Default).IntToDateTime(dtEndDtTemp.Value);
             this.iCalId = iCalId;
             this.iCompanyId = iCompanyId;
+            if (CalendarStaticMethods.m_lstAllShiftList.Count == 0 || (CalendarStaticMethods.m_lstAllShiftList[0].iCalId != iCalId))
+            {
+                this.GetAllShiftsForCalender();
+            }
             TimeSpan tspDuration1 = new TimeSpan(0, Convert.ToInt32(dDuration * 60), 0);
             DateTime dtStartDate = AddDurationBackword1(iWorkCenterId,dtDateTimeIssue, tspDuration1, false, ref bExistsInSameShift);
             DateTime dtOriginalEndDt = dtStartDate;
@@ -1148,7 +1157,7 @@ namespace DravaTra.BL
             sFTDates[2] = diffBreakToStartTime.ToString();
             dtDateTimeIssue = m_dtfinalEndDateTime;
             dtEndDtTemp = new FDateTime(dtDateTimeIssue, CalendarType.Default);
-            FDateTime dtDetStDt = new FDateTime(dtStartDate, CalendarType.Default);
+            FDateTime dtDetStDt = new FDateTime(dtOriginalEndDt, CalendarType.Default);
             bExistsInSameShift = !bExistsInSameShift;
             return dtDetStDt;
         }
@@ -1384,7 +1393,7 @@ namespace DravaTra.BL
                 }
                 if (shifts.Count > 0 && shifts[0].iShiftType == 1)
                 {
-                    iStartDate = Date.DateToInt(dtEndTime.AddDays(1));
+                    iStartDate = Date.DateToInt(dtEndTime);
                     iEndDate = Date.DateToInt(dtEndTime.AddDays(-1));
                     var existException = CalendarStaticMethods.m_lstHoliDays.Where(p => p.CalId == iCalId && iStartDate >= (int)p.HolidayDate && iStartDate <= (int)p.ToHolidayDate).ToList();
                     if (existException.Count > 0 && existException[0].IsHoliday == true)
@@ -1617,16 +1626,18 @@ namespace DravaTra.BL
                         dtEndTime = dtEndDateTemp;
                         dtEndTime = dtEndDateTemp.AddDays(-1);
                         shiftsTemp = GetShiftsForTheDateBackWord1(iWorkCenterId,ref m_bHoliday, ref dtEndTime, bGetCurrentDayShifts);
-                        // Both branches take the end time from shifts, the list of the original
-                        // day. shiftsTemp was re-read for the previous day.
+                        // The round-the-clock branch takes the end time from shiftsTemp, which
+                        // was re-read for the previous day. The other branch takes it from
+                        // shifts, the list of the original day.
                         if (shiftsTemp[0].bRoundClockShift == true)
                         {
-                            dtEndTime = shiftsTemp[shifts.Count-1].dtEndTime;
+                            dtEndTime = shiftsTemp[shiftsTemp.Count-1].dtEndTime;
                             m_dtfinalEndDateTime = dtEndTime;
-                            iFirstShiftId = shifts[shifts.Count-1].iShiftId;
+                            iFirstShiftId = shiftsTemp[shiftsTemp.Count-1].iShiftId;
                             bConsiderLastShiftTime = true;
                             bCheckLastShift = true;
-
+                            setFinalBreak = true;
+                            break;
                         }
 
                         else
@@ -1967,10 +1978,13 @@ namespace DravaTra.BL
             {
                 Shifts shRestrictedShift = new Shifts();
                 shRestrictedShift.iShiftId = Convert.ToInt32(idr2["iShiftId"]);
-                shRestrictedShift.iDayId=Convert.ToInt32(idr2["iFromTime"]);
-                 shRestrictedShift.dtStartTime = Convert.ToDateTime(idr2["iToTime"]);
-                 shRestrictedShift.dtEndTime = Convert.ToDateTime(idr2["iDayId"]);
+                shRestrictedShift.iDayId=Convert.ToInt32(idr2["iDayId"]);
+                 shRestrictedShift.dtStartTime = dtStartDt.Date + GetTimeSpan(Time.IntToTime(Convert.ToInt32(idr2["iFromTime"])));
+                 shRestrictedShift.dtEndTime = dtStartDt.Date + GetTimeSpan(Time.IntToTime(Convert.ToInt32(idr2["iToTime"])));
+                 if (shRestrictedShift.dtEndTime < shRestrictedShift.dtStartTime)
+                     shRestrictedShift.dtEndTime = shRestrictedShift.dtEndTime.AddDays(1);
                 shRestrictedShift.iShiftType = 2;
+                shifts.Add(shRestrictedShift);
 
             }
                    if (!idr2.IsClosed)
@@ -2038,9 +2052,10 @@ namespace DravaTra.BL
                    }
                    else
                    {
-                         if (finalDateTime <= dt && finalDateTime.DateTime.Date == DateTime.Now.Date)
+                         if (finalDateTime <= dt && finalDateTime.DateTime.Date == DateTime.Now.Date && fDateTime[0].DateTime.Date == DateTime.Now.Date)
                          {
                               dt = fDateTime[1];
+                              finalDateTime = dt;
                          }
                          else
                          {
@@ -2265,7 +2280,7 @@ namespace DravaTra.BL
                 if (iRestricted == 0)
                 {
                      strItemsSql = string.Format(@"select top 1 iId,strRestrictName from mMRP_Cal_WC_Res_Header 
-                                               Where (iStartDate between {1} and {2}) or (iEndDate between {1} and {2})or (iStartDate<={1} AND iEndDate>={2}) and iCalId={0}",iCalendarId,iStartDate,iEndDate);
+                                               Where ((iStartDate between {1} and {2}) or (iEndDate between {1} and {2})or (iStartDate<={1} AND iEndDate>={2})) and iCalId={0}",iCalendarId,iStartDate,iEndDate);
                     cmdmadmin = db.GetSqlStringCommand(strItemsSql);
                     madmin1 = db.ExecuteReader(cmdmadmin);
                 
@@ -2276,7 +2291,9 @@ namespace DravaTra.BL
                     }
                 }
                  strItemsSql ="";
+                if (madmin1 != null)
                   madmin1.Close();
+                if (cmdmadmin != null)
                 cmdmadmin.Connection.Close();
                 cmdmadmin = null;
                   return objIdName;
