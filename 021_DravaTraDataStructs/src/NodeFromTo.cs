@@ -10,10 +10,13 @@ namespace DravaTra.DataStructs
     [DataContract]
     public class NodeFromTo
     {
+        [DataMember]
         public int iFrom { get; set; }
 
+        [DataMember]
         public int iTo { get; set; }
 
+        [DataMember]
         public int iHeaderid { get; set; }
     }
 }
