@@ -204,18 +204,24 @@ namespace DravaTra.DataStructs
         public int dOutputType { get; set; }
     }
     /// <summary>
-    /// None of these properties carry DataMember. Under DataContractSerializer, instances of this
-    /// class therefore reach the other side with every property at its default value.
+    /// Every property carries DataMember, so under DataContractSerializer all of them cross the
+    /// wire with their values.
     /// </summary>
     [Serializable]
     [DataContract]
     public class DetailPricesMaster
     {
+        [DataMember]
         public int CostingType { get; set; }
+        [DataMember]
         public int CategoryID { get; set; }
+        [DataMember]
         public string CategoryName { get; set; }
+        [DataMember]
         public double CategoryWiseCost { get; set; }
+        [DataMember]
         public bool IsCategoryCheck { get; set; }
+        [DataMember]
         public int MapField { get; set; }
     }
     /// <summary>
