@@ -120,8 +120,8 @@ namespace DravaTra.DataStructs.Utilities
             // Splitting on single '|' and '&' turns "a>1&&b<2" into "(a>1", "", "b<2)", with empty
             // pieces between the doubled characters. TernaryResult skips those pieces and matches
             // the rest against the postfix text.
-            Tstrarr = strInfix.Split('|', '&');
             strInfix = strInfix.Replace(" ", "");
+            Tstrarr = strInfix.Split('|', '&');
             stkOpt.Clear();
             // A condition that opens with '*' or '/' has no left operand, so it is rejected as "",
             // which TernaryResult turns into 0.
@@ -496,13 +496,17 @@ namespace DravaTra.DataStructs.Utilities
                     {
                         return "";
                     }
-                    // A sign straight after '(' is unary. '-' is written out as "@-" and '+' as
-                    // "$+" so UnaryResult can tell it apart from the binary operators.
+                    // A sign straight after '(' is unary. '-' is written out as "@-", or as "@"
+                    // followed by a stacked '-' when it negates a group, and '+' as "$+" so
+                    // UnaryResult can tell it apart from the binary operators.
                     if (strInfix[i - 1] == '(' && strInfix[i] == '-')
                     {
                         res += "@";
-                        res += strInfix[i].ToString();
-                        continue;
+                        if (strInfix[i + 1] != '(')
+                        {
+                            res += strInfix[i].ToString();
+                            continue;
+                        }
                     }
                     else if (strInfix[i - 1] == '(' && strInfix[i] == '+')
                     {
@@ -676,27 +680,35 @@ namespace DravaTra.DataStructs.Utilities
                 }
                 else if (strResult[i] == '@')
                 {
-                    // Skips the '-' or '+' that follows the marker, so the sign character is not
-                    // read as an operator. A '-' marker applies to the next complete operand.
-                    i++;
-                    isNeg = true;
+                    // A marker followed by '-' skips that sign, so it is not read as an operator,
+                    // and applies to the next complete operand. A marker on its own gives the 0
+                    // left operand of the '-' stacked for a negated group.
+                    if (i + 1 < strResult.Length && strResult[i + 1] == '-')
+                    {
+                        i++;
+                        isNeg = true;
+                    }
+                    else
+                    {
+                        stkOpt.Push("0");
+                    }
                 }
                 else if (strResult[i] == '$')
                 {
                     i++;
                 }
-                else
+                else if (strResult[i] != ' ')
                 {
                     //creating a single string token, as operands doest not contain a single character
                     //they are composed of token joined together, so this helps to do this.
                     tempCount = tempCount + strResult[i].ToString();
                     // Characters build up until they equal the next non-empty piece of strarr. For
                     // "ab+12" this pushes "ab" and then "12".
-                    while (strarr[j] == "")
+                    while (strarr[j].Trim() == "")
                     {
                         j++;
                     }
-                    if (tempCount == strarr[j])
+                    if (tempCount == strarr[j].Trim())
                     {
                         if (isNeg == true)
                         {
