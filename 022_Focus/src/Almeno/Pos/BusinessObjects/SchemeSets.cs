@@ -56,6 +56,14 @@ namespace Focus.Pos.BusinessObjects
         private int _qtyActual;
         private double _FixedAmount;
         private int _CurrencyId;
+        [System.NonSerialized]
+        private bool _deserializing;
+
+        [OnDeserializing]
+        private void OnDeserializingBody(StreamingContext context) { _deserializing = true; }
+
+        [OnDeserialized]
+        private void OnDeserializedBody(StreamingContext context) { _deserializing = false; }
 
         [DataMember]
         public int ID
@@ -78,6 +86,7 @@ namespace Focus.Pos.BusinessObjects
             set
             {
                 _qty = value;
+                if (_deserializing) { OnPropertyChanged("Qty"); return; }
                 // Gross is quantity times rate, e.g. 3 * 40.0 = 120.0.
                 Gross = value * Rate;
                 double discAmt = 0.0;
