@@ -397,6 +397,7 @@ namespace Focus.Pos.BusinessObjects
         #endregion
 
         #region Properties
+        [DataMember]
         public int Id
         {
             get
@@ -410,6 +411,7 @@ namespace Focus.Pos.BusinessObjects
             }
         }
 
+        [DataMember]
         public int CreditNoteId
         {
             get
@@ -423,6 +425,7 @@ namespace Focus.Pos.BusinessObjects
             }
         }
 
+        [DataMember]
         public int EmployeeTypeId
         {
             get
@@ -436,6 +439,7 @@ namespace Focus.Pos.BusinessObjects
             }
         }
 
+        [DataMember]
         public int EmployeeId
         {
             get
