@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Runtime.Serialization;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -521,7 +522,7 @@ namespace Focus.Pos.BusinessObjects
                 // limit.
                 if (columnName == "DefaultValue")
                 {
-                    Match matchValue = defaultvalueEx.Match(PreloadValue.ToString());
+                    Match matchValue = defaultvalueEx.Match(PreloadValue.ToString(CultureInfo.InvariantCulture));
                     if (!matchValue.Success)
                     {
                         return "Default Value may only contain numeric or decimal";
