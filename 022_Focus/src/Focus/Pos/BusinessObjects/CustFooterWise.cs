@@ -58,7 +58,7 @@ namespace Focus.Pos.BusinessObjects
         #endregion
 
         [DataMember()]
-        [XmlElement(Type = typeof(int))]
+        [XmlElement(Type = typeof(double))]
         public double DefaultValue1
         {
             get { return _iDefaultValue1; }
@@ -67,7 +67,7 @@ namespace Focus.Pos.BusinessObjects
             set { _iDefaultValue1 = value; OnPropertyChanged("DefaultValue1"); }
         }
         [DataMember()]
-        [XmlElement(Type = typeof(string))]
+        [XmlElement(Type = typeof(double))]
         public double DefaultValue2
         {
             get { return _iDefaultValue2; }
