@@ -81,6 +81,7 @@ namespace Focus.Pos.BusinessObjects
          if (PropertyChanged != null)
              PropertyChanged(this, e);
      }
+     [field: NonSerialized]
      public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
      #endregion
      #region Public properties
