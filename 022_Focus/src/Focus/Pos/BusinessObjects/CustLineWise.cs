@@ -41,11 +41,15 @@ namespace Focus.Pos.BusinessObjects
         /// (ActionsApprovedBy, RMANos, RetailSetsDetails, DynamicLineFields, PricebookVals,
         /// KdsDetails) and BatchData end up shared with the source, not duplicated. This
         /// constructor does not run the default one, so ActionsApprovedBy is the source's list.
+        /// Properties declared only on a derived type of this line are skipped when the source
+        /// does not have them.
         /// </summary>
         public CustLineWise(CustLineWise LineItem)
         {
             foreach (PropertyDescriptor prop in TypeDescriptor.GetProperties(this))
             {
+                if (!prop.ComponentType.IsInstanceOfType(LineItem))
+                    continue;
                 // Push the value of the property from the source object to the destination object
                 prop.SetValue(this, prop.GetValue(LineItem));
             }

@@ -113,13 +113,13 @@ namespace Focus.Pos.BusinessObjects
         }
         /// <summary>
         /// This loop runs after base(LineItem), so whatever it copies overwrites what the base
-        /// constructor set. It copies every property TypeDescriptor reports for this instance.
+        /// constructor set. It copies every property TypeDescriptor reports for the source line.
         /// </summary>
         public CustLineWiseUIR(CustLineWise LineItem)
             : base(LineItem)
         {
 
-            var properties = TypeDescriptor.GetProperties(this);
+            var properties = TypeDescriptor.GetProperties(LineItem);
             // For each property we want to copy
             foreach (PropertyDescriptor property in properties)
             {
