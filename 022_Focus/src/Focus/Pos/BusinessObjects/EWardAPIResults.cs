@@ -49,7 +49,7 @@ namespace Focus.Pos.BusinessObjects
         /// order_time is formatted with the pattern shown, so change it only in step with the
         /// receiving service.
         /// </summary>
-        [Newtonsoft.Json.JsonConverter(typeof(DateFormatConverter), "yyyy-MM-dd hh:mm:ss")]
+        [Newtonsoft.Json.JsonConverter(typeof(DateFormatConverter), "yyyy-MM-dd HH:mm:ss")]
         public DateTime order_time { get; set; }
         public string online_bill_source { get; set; }
         public items[] items { get; set; }
