@@ -6,8 +6,8 @@ using System.Runtime.Serialization;
 namespace Focus.Pos.BusinessObjects
 {
     /// <summary>
-    /// The class is marked DataContract, but none of its members is marked DataMember, so a data
-    /// contract serializer writes no property values and they all arrive as defaults.
+    /// The class is marked DataContract and its public properties are marked DataMember, so a data
+    /// contract serializer writes their values.
     /// </summary>
     [SuppressMessage("Microsoft.Design", "CA1034:NestedTypesShouldNotBeVisible", Justification = "WCF Service.")]
     [Serializable]
@@ -55,20 +55,30 @@ namespace Focus.Pos.BusinessObjects
         /// NetAmt and TotalPaidAmt are independent stored values; nothing here recalculates one
         /// from the tender amounts.
         /// </summary>
+        [DataMember]
         public decimal NetAmt { get { return netAmt; } set { netAmt = value; } }
+        [DataMember]
         public decimal TotalPaidAmt { get { return totalPaidAmt; } set { totalPaidAmt = value; } }
+        [DataMember]
         public decimal CashPaid { get { return cashPaid; } set { cashPaid = value; } }
         private List<CashDetails> cashPaidDet;
+        [DataMember]
         public List<CashDetails> CashPaidDet { get { return cashPaidDet; } set { cashPaidDet = value; } }
+        [DataMember]
         public decimal CreditCardPaid { get { return creditCardPaid; } set { creditCardPaid = value; } }
+        [DataMember]
         public decimal DebitCardPaid { get { return debitCardPaid; } set { debitCardPaid = value; } }
+        [DataMember]
         public decimal ChequePaid { get { return chequePaid; } set { chequePaid = value; } }
+        [DataMember]
         public decimal GiftVoucherPaid { get { return giftVoucherPaid; } set { giftVoucherPaid = value; } }
         /// <summary>
         /// This is an auto-property separate from GiftVoucherPaid, and no setter here keeps the two
         /// consistent.
         /// </summary>
+        [DataMember]
         public decimal GVAmt_MemberPoints { get; set; }
+        [DataMember]
         public decimal CreditNotePaid 
         { 
             get 
@@ -84,72 +94,111 @@ namespace Focus.Pos.BusinessObjects
         /// Its element type differs from CreditNoteDetails, which holds CreditNote items; both
         /// lists can be filled on the same payment.
         /// </summary>
+        [DataMember]
         public List<CreditNoteDetails> CreditNotePaidDetails { get; set; }
+        [DataMember]
         public decimal PointsRedemptionPaid { get { return pointsRedemptionPaid; } set { pointsRedemptionPaid = value; } }
+        [DataMember]
         public decimal DiscountVoucherPaid { get { return discountVoucherPaid; } set { discountVoucherPaid = value; } }
+        [DataMember]
         public decimal CreditSalePaid { get; set; }
+        [DataMember]
         public int CreditSaleAccount { get; set; }
+        [DataMember]
         public decimal EPaymentPaid { get; set; }
+        [DataMember]
         public string EPaymentTransactionId { get; set; }
+        [DataMember]
         public AccountDetails CreditSaleAccountDets { get; set; }
+        [DataMember]
         public decimal TopupPaid { get; set; }
+        [DataMember]
         public AccountLedgerBalance TopupAccountDets { get; set; }
         /// <summary>
         /// This property is to get the total RoundOff amount
         /// </summary>
+        [DataMember]
         public decimal TotalRoundOff { get { return totalRoundOff; } set { totalRoundOff = value; } }
 
         /// <summary>
         /// This property is to get the total Change amount
         /// </summary>
+        [DataMember]
         public decimal TotalChangeAmount { get { return totalChangeAmount; } set { totalChangeAmount = value; } }
 
         /// <summary>
         /// This property is to get the total Scheme amount
         /// </summary>
+        [DataMember]
         public decimal TotalSchemeAmount { get { return totalSchemeAmount; } set { totalSchemeAmount = value; } }
 
+        [DataMember]
         public int ChequeAccount { get { return chequeAccount; } set { chequeAccount = value; } }
+        [DataMember]
         public double PointsRedeemed { get { return pointsRedeemed; } set { pointsRedeemed = value; } }
+        [DataMember]
         public double PointsBalance { get { return pointsBalance; } set { pointsBalance = value; } }
+        [DataMember]
         public decimal PreorderDeposit { get { return preorderDeposit; } set { preorderDeposit = value; } }
 
+        [DataMember]
         public List<CardDetails> CreditCardDet { get { return m_CreditCardDet; } set { m_CreditCardDet = value; } }
+        [DataMember]
         public List<CardDetails> DebitCardDet { get { return m_DebitCardDet; } set { m_DebitCardDet = value; } }
+        [DataMember]
         public List<GiftVoucherForBillSettlement> GVDet { get { return m_GVDet; } set { m_GVDet = value; } }
+        [DataMember]
         public List<CustLineWise> DummyBillFromBS { get { return _dummyBillFromBS; } set { _dummyBillFromBS = value; } }        
+        [DataMember]
         public List<SchemesPrompt> SchemesAppliedList { get; set; }
+        [DataMember]
         public string SchemesAppliedText { get { return _schemesAppliedText; } set { _schemesAppliedText = value; } }
+        [DataMember]
         public List<DiscountVoucherReg> DiscountVoucherDet { get { return m_DiscountVoucherDet; } set { m_DiscountVoucherDet = value; } }
+        [DataMember]
         public List<GvReg> GVRegDetails { get; set; }
+        [DataMember]
         public PrinterInfo PrinterInfoDets { get; set; }
+        [DataMember]
         public OrderType FoodCourtOrderType { get; set; }
+        [DataMember]
         public string CustomerName { get; set; }
+        [DataMember]
         public string PhoneNumber { get; set; }
+        [DataMember]
         public List<MemberPointsRedempCal> MemberPointsDet { get; set; }
+        [DataMember]
         public List<CardDetails> EPaymentDet { get; set; }
+        [DataMember]
         public List<CreditNote> CreditNoteDetails { get; set; }
+        [DataMember]
         public string TokenNumber { get; set; }
         #region Integrations
 
         /// <summary>
         /// This Prop will be used to specify the total payment collected via payment integration
         /// </summary>
+        [DataMember]
         public decimal PaymentIntegrationAmount { get; set; }
         /// <summary>
         /// Payment Integration Response
         /// </summary>
+        [DataMember]
         public List<CardIntegrationResponse> CardIntegrationResponses { get; set; }
         /// <summary>
         /// Wallet payments have their own amount and card list, separate from EPaymentPaid and
         /// EPaymentDet.
         /// </summary>
+        [DataMember]
         public decimal WalletIntegrationPaid { get; set; }
+        [DataMember]
         public List<CardDetails> WalletIntegrationDet { get; set; }
         #endregion
 
         #region Sodexo
+        [DataMember]
         public decimal SodexoAmountPaid { get; set; }
+        [DataMember]
         public SodexoAccountDetails SodexoAccountDets { get; set; }
         #endregion
     }
