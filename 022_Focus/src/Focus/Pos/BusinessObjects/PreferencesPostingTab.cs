@@ -246,13 +246,14 @@ namespace Focus.Pos.BusinessObjects
         [DataMember]
         public int EODWastagePostingVoucher { get; set; }
 
+        int _CreditNoteVoucher;
         [DataMember]
         public int CreditNoteVoucher
         {
-            get { return _JournalVoucher; }
+            get { return _CreditNoteVoucher; }
             set
             {
-                _JournalVoucher = value;
+                _CreditNoteVoucher = value;
             }
         }
 
