@@ -88,7 +88,7 @@ namespace Focus.Pos.BusinessObjects
         /// <summary>
         /// To store Product Image
         /// </summary>
-        [DataMemberAttribute()]
+        [IgnoreDataMember]
         public ImageSource Image
         {
             get;
