@@ -111,9 +111,9 @@ namespace Focus.Pos.BusinessObjects
     }
 
     /// <summary>
-    /// This type has no [Serializable] but sits in a List on RestCourse, which is;
-    /// binary-serializing a course that holds course bodies therefore throws.
+    /// This type sits in a List on RestCourse and is marked [Serializable] like its container.
     /// </summary>
+    [Serializable]
     [DataContract]
     public class RestCourseBody
     {
