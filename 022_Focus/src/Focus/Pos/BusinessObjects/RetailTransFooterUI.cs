@@ -45,7 +45,7 @@ namespace Focus.Pos.BusinessObjects
             set
             {
                 userWiseSubTotal = value;
-                OnPropertyChanged("UserWiseTotal");
+                OnPropertyChanged("UserWiseSubTotal");
             }
         }
 
