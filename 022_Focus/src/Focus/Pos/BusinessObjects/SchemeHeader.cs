@@ -289,7 +289,7 @@ namespace Focus.Pos.BusinessObjects
         {
             get
             {
-                if (columnName == "Name" && string.IsNullOrEmpty(columnName.Trim()))
+                if (columnName == "Name" && string.IsNullOrEmpty((this.Name ?? string.Empty).Trim()))
                 {
                     return "Please enter scheme name";
                 }
