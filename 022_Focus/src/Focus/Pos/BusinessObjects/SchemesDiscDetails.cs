@@ -856,8 +856,7 @@ namespace Focus.Pos.BusinessObjects
                 foreach (PropertyDescriptor p in TypeDescriptor.GetProperties(this))
                 {
                     // The indexer returns "" rather than null for a valid column, which this
-                    // comparison relies on. A parse failure inside the indexer is not caught here,
-                    // so a non-numeric limit makes Error throw instead of returning text.
+                    // comparison relies on. A non-numeric limit is reported by the indexer as text.
                     string errorText = this[p.Name];
                     // if there's an error, add a separator if necessary, then the text
                     if (errorText != string.Empty)
@@ -881,6 +880,12 @@ namespace Focus.Pos.BusinessObjects
         {
             get
             {
+                double minQ, maxQ;
+                if ((columnName == "MinQty" || columnName == "MaxQty") &&
+                   !string.IsNullOrEmpty(MinQty) && !string.IsNullOrEmpty(MaxQty) &&
+                   (!double.TryParse(MinQty, out minQ) || !double.TryParse(MaxQty, out maxQ)))
+                    return "Min and Max Quantity must be numbers";
+
                 if (columnName == "MinQty" &&
                    !string.IsNullOrEmpty(MinQty) && !string.IsNullOrEmpty(MaxQty) &&
                     Convert.ToDouble(MinQty) > Convert.ToDouble(MaxQty))
