@@ -282,6 +282,7 @@ namespace Focus.QC.BL
                             lstValues.Add(Convert.ToString(dr[arrExtraField[i].FieldName]));
                         }
                     }
+                    dr.Close();
                 }
                 return lstValues;
             }
@@ -324,6 +325,7 @@ namespace Focus.QC.BL
                 strNameCode[0] = Convert.ToString(dr[0]);
                 strNameCode[1] = Convert.ToString(dr[1]);
             }
+            dr.Close();
             return strNameCode;
         }
     }
