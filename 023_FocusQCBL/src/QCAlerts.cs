@@ -45,6 +45,7 @@ namespace Focus.QC.BL
         public bool SaveQCAlerts(List<int> lstEmpolyees, List<int> lstDueDates, List<int> lstSubIds, long iRecordId, QCScreen QCScreensName, MenuTypes MenuTypes, AlertPurpose AlertPurpose, Database db, int iCompanyId, bool bTotalCheck = false)
         {
             List<IdNamePair> lstUsers = new List<IdNamePair>();
+            bool bAllSaved = true;
 
             // Lookups run for every employee even when the guard below skips all alerts.
             lstUsers = GetEmployeeUsers(lstEmpolyees, db, iCompanyId);
@@ -104,13 +105,14 @@ namespace Focus.QC.BL
                         string sErrorString = string.Empty;
                         int output = 0;
 
-                        // The output value and error text are never checked, so a failed save does
-                        // not change the result of true.
-                        objAlert.SaveAlert(Alert, ref output, ref sErrorString, iCompanyId);
+                        // A failed save makes the result false; the remaining alerts are still
+                        // saved.
+                        if (!objAlert.SaveAlert(Alert, ref output, ref sErrorString, iCompanyId))
+                            bAllSaved = false;
                     }
                 }
             }
-            return true;
+            return bAllSaved;
         }
 
         /// <summary>
