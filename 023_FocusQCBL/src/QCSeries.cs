@@ -43,6 +43,7 @@ namespace Focus.QC.BL
                 using (cnDatabase = oDatabase.CreateConnection())
                 {
                     cnDatabase.Open();
+                    DbTransaction tran = cnDatabase.BeginTransaction();
 
                     string sqlCommand = string.Empty;
                     // Throws on an empty list; the catch then reports the exception message.
@@ -51,15 +52,13 @@ namespace Focus.QC.BL
                     dCmd = oDatabase.GetSqlStringCommand(sqlCommand);
                     dCmd.CommandTimeout = 0;
 
-                    // The delete and the inserts share no transaction, so a failed insert leaves
-                    // the series partly saved.
-                    iOutput = Convert.ToInt32(oDatabase.ExecuteNonQuery(dCmd));
+                    // The delete and the inserts share one transaction; it is rolled back when the
+                    // connection closes without a commit.
+                    iOutput = Convert.ToInt32(oDatabase.ExecuteNonQuery(dCmd, tran));
 
                     for (int ik = 0; ik < lstQCDocumentNumberSeries.Count; ik++)
                     {
-                        // When FieldOrValue is null the command text stays from the row before, so
-                        // that insert runs again with a null field; on the first row it is the
-                        // delete.
+                        // Rows whose FieldOrValue is null are skipped.
                         if (lstQCDocumentNumberSeries[ik].FieldOrValue != null)
                         {
                             sqlCommand = string.Empty;
@@ -75,6 +74,10 @@ namespace Focus.QC.BL
                                 lstQCDocumentNumberSeries[ik].iFieldId,
                                 lstQCDocumentNumberSeries[ik].ScreenId);
                         }
+                        else
+                        {
+                            continue;
+                        }
 
 
                         dCmd = oDatabase.GetSqlStringCommand(sqlCommand);
@@ -87,10 +90,10 @@ namespace Focus.QC.BL
 
 
                         dCmd.CommandTimeout = 0;
-                        iOutput = Convert.ToInt32(oDatabase.ExecuteNonQuery(dCmd));
+                        iOutput = Convert.ToInt32(oDatabase.ExecuteNonQuery(dCmd, tran));
 
-                        // The message and return value show only the last statement, so earlier
-                        // failures are hidden.
+                        // The message and return value show the last statement; a statement
+                        // that fails throws, and the catch reports 0 with nothing saved.
                         if (iOutput > 0)
                         {
                             sMessage = "Saved Successfully";
@@ -102,10 +105,12 @@ namespace Focus.QC.BL
 
 
                     }
+                    tran.Commit();
                 }
             }
             catch (Exception ex)
             {
+                iOutput = 0;
                 sMessage = ex.Message;
                 FConvert.LogFile(strLogFile, ex.Message);
             }
