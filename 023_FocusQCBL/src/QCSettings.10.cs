@@ -24,7 +24,7 @@ namespace Focus.QC.BL
         {
             try
             {
-                DatabaseWrapper.GetDatabase(iCompanyId).CreateConnection().Open();
+                using (DbConnection objConn = DatabaseWrapper.GetDatabase(iCompanyId).CreateConnection()) { objConn.Open(); }
 
                 List<IdNamePair> objPair = new List<IdNamePair>();
                 // Screen 1 has no product columns, so IDs 5 and 6 are left out and the list is 1
@@ -361,7 +361,7 @@ namespace Focus.QC.BL
                                                     join mCore_AlertDetails on mCore_AlertDetails.iRecordId=[tCore_QualityControlAuth].iDocumentId
                                                     where [tCore_QualityControlAuth].iStatus=0 
                                                     and mCore_AlertDetails.iAlertId= case when {0}>0 then {0} else mCore_AlertDetails.iAlertId end {3} {2}",
-                                                        iAlertId, iScreenTypeId, iDocumId > 0 ? string.Format(@" and Test.iBreakUpId={0}", iDocumId) : (iDocumId == 0 && iAlertId == 0) ? string.Format(@" and mFixA_AssetCapitalization.iMasterId={0}", iDocumId) : " ", strCondition);
+                                                        iAlertId, iScreenTypeId, iDocumId > 0 ? string.Format(@" and Test.iBreakUpId={0}", iDocumId) : " ", strCondition);
                         }
                         else if (iScreenTypeId == 5)
                         {
@@ -372,7 +372,7 @@ namespace Focus.QC.BL
                                                     join mCore_AlertDetails on mCore_AlertDetails.iRecordId=[tCore_QualityControlAuth].iDocumentId
                                                     where [tCore_QualityControlAuth].iStatus=0 
                                                     and mCore_AlertDetails.iAlertId= case when {0}>0 then {0} else mCore_AlertDetails.iAlertId end {3} {2}",
-                                            iAlertId, iScreenTypeId, iDocumId > 0 ? string.Format(@" and Test.id={0}", iDocumId) : (iDocumId == 0 && iAlertId == 0) ? string.Format(@" and mFixA_AssetCapitalization.iMasterId={0}", iDocumId) : " ", strCondition);
+                                            iAlertId, iScreenTypeId, iDocumId > 0 ? string.Format(@" and Test.id={0}", iDocumId) : " ", strCondition);
                         }
 
                     }
