@@ -153,17 +153,17 @@ namespace Focus.QC.BL
                                 case ProductionScreen.PIO:
                                     chkQuery = string.Format(@"select count(*) from tMrp_PIO_0 
                                                 join tCore_ProductionAuth Auth  on Auth.iDocumentId=tMrp_PIO_0.iPIOId
-                                                where tMrp_PIO_0.iPIOId={1} and QCTable.iAuthStatus=1 and iProductionScreenTypeId={2}  ", FConvert.GetYearId(iCompanyId), iDocumentId, (int)ProductionScreenType);
+                                                where tMrp_PIO_0.iPIOId={1} and tMrp_PIO_0.iAuthStatus=1 and iProductionScreenTypeId={2}  ", FConvert.GetYearId(iCompanyId), iDocumentId, (int)ProductionScreenType);
                                     break;
                                 case ProductionScreen.Bom:
                                     chkQuery = string.Format(@"select count(*) from mMRP_BomHeader
                                                 join tCore_ProductionAuth Auth  on Auth.iDocumentId=mMRP_BomHeader.iBomId
-                                                where mMRP_BomHeader.iBomId={1} and QCTable.iAuthStatus=1 and iProductionScreenTypeId={2}  ", FConvert.GetYearId(iCompanyId), iDocumentId, (int)ProductionScreenType);
+                                                where mMRP_BomHeader.iBomId={1} and mMRP_BomHeader.iAuthStatus=1 and iProductionScreenTypeId={2}  ", FConvert.GetYearId(iCompanyId), iDocumentId, (int)ProductionScreenType);
                                     break;
                                 case ProductionScreen.Routing:
                                     chkQuery = string.Format(@"select count(*) from mMRP_RoutingHeader 
                                                 join tCore_ProductionAuth Auth  on Auth.iDocumentId=mMRP_RoutingHeader.iRoutingId
-                                                where mMRP_RoutingHeader.iRoutingId={1} and QCTable.iAuthStatus=1 and iProductionScreenTypeId={2} ", FConvert.GetYearId(iCompanyId), iDocumentId, (int)ProductionScreenType);
+                                                where mMRP_RoutingHeader.iRoutingId={1} and mMRP_RoutingHeader.iAuthStatus=1 and iProductionScreenTypeId={2} ", FConvert.GetYearId(iCompanyId), iDocumentId, (int)ProductionScreenType);
                                     break;
                                 case ProductionScreen.QC:
                                     // An empty query here also ends in -1 rather than a count.
