@@ -224,7 +224,7 @@ namespace Focus.QC.BL
 			                                        union all
 			                                        select iTestDefHeaderId,iReqHeaderId,sDocNo,iFinalResult,iAuthStatus    
 			                                        from  tQC_TotalTestHeader_0 Group by iReqHeaderId,iTestDefHeaderId,sDocNo,iFinalResult,iAuthStatus
-			                                        ) test on test.iTestDefHeaderId=b.iTestDefHeaderId
+			                                        ) test on test.iTestDefHeaderId=b.iTestDefHeaderId and test.iReqHeaderId=b.iReqHeaderId
                                         where b.iReqHeaderId={0}", (Int32)iRequisitionId);
 
             DbCommand dbCommand = null;
@@ -244,6 +244,8 @@ namespace Focus.QC.BL
                      iAuthStatus++;
                  }
              }
+
+             dr.Close();
 
              // A requisition with no body rows leaves both counters at zero, so this still returns
              // true. Each row from the union of testing and total-test headers is counted on its
@@ -316,6 +318,7 @@ namespace Focus.QC.BL
                 _dbase = DatabaseWrapper.GetDatabase(iCompanyId, -1, false); 
                 DbConnection dbConn = _dbase.CreateConnection();
                 dbConn.Open();
+                dbConn.Close();
 
       
                 string strXmlFlatTables = string.Empty;
