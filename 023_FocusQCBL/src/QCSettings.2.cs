@@ -266,7 +266,7 @@ namespace Focus.QC.BL
                     // The selected column aliases ([PIO Number], [PIO Date] and the like) are the
                     // exact keys read from the reader below, so renaming an alias means renaming
                     // the matching lookup.
-                    sSql.Append(@String.Format(@"select sDocNo [PIO Number],iDate [PIO Date] from tMrp_PIO_0 where iPIOId={0}", iDocumentId));
+                    sSql.Append(@String.Format(@"select sDocNo [PIO Number],dbo.IntToDate(iDate) [PIO Date] from tMrp_PIO_0 where iPIOId={0}", iDocumentId));
                 }
                 else if (objProductionScreenType == ProductionScreen.BOM)
                 {
