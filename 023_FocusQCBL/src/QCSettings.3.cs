@@ -281,7 +281,7 @@ namespace Focus.QC.BL
                 if (lstUserId != null)
                 {
                     string strMessage;
-                    strMessage = "Fix Asset is rejected for Plan - " + objQualityControlAuth.QCScreenType + " ";
+                    strMessage = "Document is rejected for " + (objQualityControlAuth.ProductionScreenType == ProductionScreen.NA ? objQualityControlAuth.QCScreenType.ToString() : objQualityControlAuth.ProductionScreenType.ToString()) + " ";
                     if (objQualityControlAuth.QualityControlApproveRejectObj.StatusReason != null && objQualityControlAuth.QualityControlApproveRejectObj.StatusReason != "")
                     {
                         strMessage = strMessage + ". Reason for rejection -- " + objQualityControlAuth.QualityControlApproveRejectObj.StatusReason;
