@@ -227,8 +227,8 @@ namespace Focus.QC.BL
                         Records.Close();
                 }
             }
-            // Builds a comma list such as "12,40,40". An empty list would produce "in ()", which
-            // SQL Server rejects.
+            // Builds a comma list such as "12,40,40". With no users gathered nothing is looked up
+            // and an empty list is returned.
             string sUsers = "";
             for (int i = 0; i < lUsers.Count; i++)
             {
@@ -236,6 +236,8 @@ namespace Focus.QC.BL
                     sUsers += ",";
                 sUsers += lUsers[i].ToString();
             }
+            if (lUsers.Count == 0)
+                return new List<IdNamePair>();
             sQuery = string.Format(@"select isnull(sEmail, '') sEmail, iUserId,isnull(sUserName, '') sUserName from mSec_Users With (ReadUncommitted) 
                                             where iUserId in ({0}) ", sUsers);
             DbCmd = m_objDB.GetSqlStringCommand(sQuery);
