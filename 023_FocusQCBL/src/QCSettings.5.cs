@@ -324,6 +324,7 @@ namespace Focus.QC.BL
                                             objQualityControlAuth = new QualityControlAuth();
 
                                             objQualityControlAuth.QCScreenType = iQCScreenType;
+                                            objQualityControlAuth.ProductionScreenType = iProductionScreenType;
                                             objQualityControlAuth.DocumentId = ListAuthorizationStage[i].iMasterId;
                                             objQualityControlAuth.DetailId = ListAuthorizationStage[i].iSequenceNo;
 
@@ -455,6 +456,7 @@ namespace Focus.QC.BL
                                     // iStatus is 0, so the document status is set to 0.
                                     objQualityControlAuth = new QualityControlAuth();
                                     objQualityControlAuth.QCScreenType = iQCScreenType;
+                                    objQualityControlAuth.ProductionScreenType = iProductionScreenType;
                                     objQualityControlAuth.DocumentId = ListAuthorizationStage[i].iMasterId;
                                     objQualityControlAuth.DetailId = ListAuthorizationStage[i].iSequenceNo;
                                     objQualityControlAuth.Status = iStatus;
