@@ -128,8 +128,11 @@ namespace Focus.QC.BL
                 // status before any rule is tested.
                 if (m_iLevel == 0)
                 {
-                    objQualityControlAuth.Status = (byte)objAuthorizationMasterTrans.KeepUnpostedInitialStatus;
-                    AuthorizeQualityControlStatus(iCompanyId, objQualityControlAuth, ref Trans, ref strError);
+                    if (objAuthorizationMasterTrans != null)
+                    {
+                        objQualityControlAuth.Status = (byte)objAuthorizationMasterTrans.KeepUnpostedInitialStatus;
+                        AuthorizeQualityControlStatus(iCompanyId, objQualityControlAuth, ref Trans, ref strError);
+                    }
                     // With no rules at level 0, the document is set straight to status 1 here. The
                     // block below can then overwrite that status from the stored record.
                     if (objAuthorizationMasterTrans == null || objAuthorizationMasterTrans.AuthorizationDetails == null || objAuthorizationMasterTrans.AuthorizationDetails.Length == 0)
@@ -254,11 +257,10 @@ namespace Focus.QC.BL
                             }
                             long CheckDate = new FDateTime(DocumentDate.Year, DocumentDate.Month, DocumentDate.Day, DocumentDate.Hour, DocumentDate.Minute, DocumentDate.Second, m_objCalType).NowLong(m_objCalType);
                             // A zero bound means that side is open. When only one bound is set,
-                            // the other stays 0. So with only FromDate set, any document date
-                            // above it still fails the CheckDate > ToDateTime test.
+                            // the other stays 0 and is not checked.
                             if (FromDateTime != 0 || ToDateTime != 0)
                             {
-                                if (CheckDate < FromDateTime || CheckDate > ToDateTime)
+                                if (CheckDate < FromDateTime || (ToDateTime != 0 && CheckDate > ToDateTime))
                                 {
                                     // Once a rule on this level has matched, later misses keep
                                     // bChkAuth false. Before any match, a miss sets it true.
