@@ -294,7 +294,7 @@ namespace Focus.QC.BL
 
                 objCommand = db.GetSqlStringCommand(sqlCommand);
                 objCommand.CommandTimeout = 0;
-                IDataReader reader = db.ExecuteReader(objCommand);
+                using (IDataReader reader = db.ExecuteReader(objCommand))
                 // Only the first row is read. Created and modified fields are selected but not
                 // copied into the object here.
                 if (reader.Read())
@@ -344,7 +344,7 @@ namespace Focus.QC.BL
 
                 objCommand = db.GetSqlStringCommand(sqlCommand);
                 objCommand.CommandTimeout = 0;
-                IDataReader reader = db.ExecuteReader(objCommand);
+                using (IDataReader reader = db.ExecuteReader(objCommand))
                 if (reader.Read())
                 {
                     obj_QCBreakDownData.id = Convert.ToInt32(reader["id"]);
