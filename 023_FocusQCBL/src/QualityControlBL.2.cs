@@ -247,8 +247,8 @@ namespace Focus.QC.BL
 
                 str = string.Format(string.Format(@"select iTestDefHeaderId,sDocNo,iDate,sTestName,bTestType,ISNULL(iFailedWarehouse,0) iFailedWarehouse,
                                             ISNULL(iPassedWarehouse,0) iPassedWarehouse,ISNULL(iAllottedTo,0) iAllottedTo,iTestDurationType,
-                                            iTestDuration,bReTestApplicable,iSampleSizeType,dSampleSize,iRoundType,mPay_Employee.sName AllotedName,mPay_Employee.sCode AllotedCode,
-                                            {0} Passed.sCode PassedWarehouseCode,Passed.sName PassedWareHouseName,Failed.sCode FailedWarehouseCode,Failed.sName FailedWareHouseName
+                                            iTestDuration,bReTestApplicable,iSampleSizeType,dSampleSize,iRoundType,mPay_Employee.sName AllotedName,mPay_Employee.sCode AllotedCode
+                                            {0} ,Passed.sCode PassedWarehouseCode,Passed.sName PassedWareHouseName,Failed.sCode FailedWarehouseCode,Failed.sName FailedWareHouseName
                                             from mQC_TestDefinitionHeader TestHeader
                                             inner join mPay_Employee on mPay_Employee.iMasterId = TestHeader.iAllottedTo
                                             {1} inner join {2} Passed on Passed.iMasterId = TestHeader.iPassedWarehouse
@@ -289,6 +289,7 @@ namespace Focus.QC.BL
                     objsest.FailedWarehouseCode = strViewName.Length > 0 ? Convert.ToString(rec["FailedWarehouseCode"]) : "";
                     objsest.FailedWarehouseName = strViewName.Length > 0 ? Convert.ToString(rec["FailedWareHouseName"]) : "";
                 }
+                rec.Close();
 
                 str = string.Empty;
 
