@@ -126,9 +126,8 @@ namespace Focus.QC.BL
                         strSQL.Append(" sRequisitionNo <>@ReqNo");
                         if (iReqHeaderId != 0)
                         {
-                            // No space before "and", so the SQL relies on the text following the
-                            // @ReqNo parameter name.
-                            strSQL.Append("and rh.iReqHeaderId<" + iReqHeaderId + " ");
+                            // Leading space keeps "and" separate from the @ReqNo parameter name.
+                            strSQL.Append(" and rh.iReqHeaderId<" + iReqHeaderId + " ");
                         }
                         strSQL.Append(" order by rh.iReqHeaderId desc");
                     }
