@@ -593,7 +593,7 @@ namespace Focus.QC.BL
                                                 left  join (select isnull( iAllotedTo,0) iAllotedTo,iReqHeaderId  from tQC_RequisitionBody{0} 
                                                 group by iAllotedTo,iReqHeaderId) ReqBodyUser on ReqBodyUser.iReqHeaderId=rh.iReqHeaderId 
                                                 where rh.iReqHeaderId > {1} and 
-                                                ReqBodyUser.iAllotedTo= Case when {2} > 0 then {2} else  ReqBodyUser.iAllotedTo end ", GetSuffix(iCompanyId), iCurrentId, iEmployeeId);
+                                                ReqBodyUser.iAllotedTo= Case when {2} > 0 then {2} else  ReqBodyUser.iAllotedTo end order by rh.iReqHeaderId ", GetSuffix(iCompanyId), iCurrentId, iEmployeeId);
 
 
                     }
@@ -616,7 +616,7 @@ namespace Focus.QC.BL
                                                 left  join (select isnull( iAllotedTo,0) iAllotedTo,iReqHeaderId  from tQC_RequisitionBody{0} 
                                                 group by iAllotedTo,iReqHeaderId) ReqBodyUser on ReqBodyUser.iReqHeaderId=rh.iReqHeaderId 
                                                 where rh.iReqHeaderId < {1} and 
-                                                ReqBodyUser.iAllotedTo= Case when {2} > 0 then {2} else  ReqBodyUser.iAllotedTo end ", GetSuffix(iCompanyId), iCurrentId, iEmployeeId);
+                                                ReqBodyUser.iAllotedTo= Case when {2} > 0 then {2} else  ReqBodyUser.iAllotedTo end order by rh.iReqHeaderId desc ", GetSuffix(iCompanyId), iCurrentId, iEmployeeId);
                         }
                         else
                         {
