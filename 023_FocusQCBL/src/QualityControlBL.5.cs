@@ -213,9 +213,10 @@ namespace Focus.QC.BL
                 {
                     List<QCMapTestToProduct> lstQCMapTestToProductFormapping = lstQCMapTestToProduct.Where(p => p.ProductId == arrProducts[iProduct]).ToList();
 
-                    // Only the last group's result is kept, so true means the last product saved,
-                    // not every product; an empty list returns false.
-                    isSuccess = SaveMapTestToProduct(lstQCMapTestToProductFormapping, iCompanyId);
+                    // Every group is still attempted; true means every product saved, and an
+                    // empty list returns false.
+                    bool bSaved = SaveMapTestToProduct(lstQCMapTestToProductFormapping, iCompanyId);
+                    isSuccess = (iProduct == 0 || isSuccess) && bSaved;
                 }
             }
 
