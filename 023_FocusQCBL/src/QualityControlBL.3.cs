@@ -88,12 +88,11 @@ namespace Focus.QC.BL
                                                 Left join(select count(th.itestHeaderId) cunt,th.iReqHeaderId from tQC_Testingheader{0} th where 
                                                 th.ireqHeaderId in (select iReqHeaderId from tQC_RequisitionHeader{0})
                                                  GROUP BY th.iReqHeaderId)tempdata on tempdata.iReqHeaderId=rh.iReqHeaderId 
-                                                left  join (select isnull( iAllotedTo,0) iAllotedTo,iReqHeaderId  from tQC_RequisitionBody{0} 
-                                                group by iAllotedTo,iReqHeaderId) ReqBodyUser on ReqBodyUser.iReqHeaderId=rh.iReqHeaderId 
+                                                left  join (select case when {3}> 0 then isnull( iAllotedTo,0) else 0 end iAllotedTo,iReqHeaderId  from tQC_RequisitionBody{0} 
+                                                group by case when {3}> 0 then isnull( iAllotedTo,0) else 0 end,iReqHeaderId) ReqBodyUser on ReqBodyUser.iReqHeaderId=rh.iReqHeaderId 
                                                 where ReqBodyUser.iAllotedTo= Case when {3}>0 then {3} else  ReqBodyUser.iAllotedTo end {2} ", GetSuffix(iCompanyId), iPageSize, Regex.Replace(sWhere, @"^\s*where\s", " and "), iEmployeeId);
 
-                    // Requisitions with body lines allotted to several users come out once per
-                    // user from the ReqBodyUser join when no employee is given.
+                    // With no employee given, ReqBodyUser gives one row per requisition.
                     strSQL.Append(sFilter);
 
                     // Closes the CTE; the clause appended next completes the "where" written here,

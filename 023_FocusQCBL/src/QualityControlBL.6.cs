@@ -57,8 +57,8 @@ namespace Focus.QC.BL
                             inner join tQC_RequisitionHeader{0} ReqHeader on ReqHeader.iReqHeaderId =TestingHeader.iReqHeaderId
                             inner join vmCore_Product on TestingHeader.iProductId=vmCore_Product.iMasterId And vmCore_Product.iTreeId = 0
                             left join tCore_Batch{0} on tCore_Batch{0}.iBatchid=ReqHeader.iTransactionId
-                            left  join (select isnull( iAllotedTo,0) iAllotedTo,iReqHeaderId,iTestDefHeaderId  from tQC_RequisitionBody{0} group by
-                            iAllotedTo,iReqHeaderId,iTestDefHeaderId) ReqBodyUser on ReqBodyUser.iReqHeaderId=TestingHeader.iReqHeaderId and 
+                            left  join (select case when {2}> 0 then isnull( iAllotedTo,0) else 0 end iAllotedTo,iReqHeaderId,iTestDefHeaderId  from tQC_RequisitionBody{0} group by
+                            case when {2}> 0 then isnull( iAllotedTo,0) else 0 end,iReqHeaderId,iTestDefHeaderId) ReqBodyUser on ReqBodyUser.iReqHeaderId=TestingHeader.iReqHeaderId and 
                             ReqBodyUser.iTestDefHeaderId=TestingHeader.iTestDefHeaderId where ReqBodyUser.iAllotedTo= Case when {2}> 0 then {2} else  ReqBodyUser.iAllotedTo end", GetSuffix(iCompanyId), decimalscount,iEmploeeId);
                     strSQLComm.Append(strQuery);
 
@@ -92,7 +92,7 @@ namespace Focus.QC.BL
                         // takes the largest id below it, which is the previous record in id order.
                         strSQLComm.Append(" sDocNo <>@DocNo");
                         if (iHeaderId != 0)
-                            strSQLComm.Append("and iTestHeaderId<" + iHeaderId + " ");
+                            strSQLComm.Append(" and iTestHeaderId<" + iHeaderId + " ");
                         strSQLComm.Append(" order by iTestHeaderId desc");
                     }
                     else if (eOrder == RecordOrder.NEXT)
@@ -231,9 +231,8 @@ namespace Focus.QC.BL
                                 }
                                 else
                                 {
-                                    // This product join filters on the parameter only, not on the
-                                    // product. Any product detail row for the parameter can match,
-                                    // and several matches give several rows.
+                                    // This product join filters on the parameter and on the
+                                    // header's product.
                                     strQuerySecond = string.Format(@"select iTestDefBodyId,mQC_TestDefinitionHeader.iTestDefHeaderId,iParameterId,mQC_TestDefinitionBody.iResultType,Resultvalue,fMinSpec,
                                             fMaxSpec,case when isnull(ProductParams.fPassFrom,0)>0 then cast(  ProductParams.fPassFrom as nvarchar(100) )  else  sPassedFrom end sPassedFrom,
                                             case when ISNULL(ProductParams.fPassTo,0)>0 then cast( ProductParams.fPassTo as nvarchar(100) )  else  sPassedTo end sPassedTo,dTolerance,dSampleSize,isnull(mCore_Units.sName,'') sParameterUnits,isnull(vQC_QCParameters.sName,'') sParameterName
@@ -242,8 +241,8 @@ namespace Focus.QC.BL
                                             inner join vQC_QCParameters on mQC_TestDefinitionBody.iParameterID= vQC_QCParameters.iMasterId
                                             inner join mCore_Units on mCore_Units.iMasterId = vQC_QCParameters.iUnit
                                             left join (select iParameterName, fPassFrom,fPassTo from muCore_Product_QCParameterDetails_Details
-                                            where iParameterName={1}  ) ProductParams on ProductParams.iParameterName=mQC_TestDefinitionBody.iParameterID
-                                            where mQC_TestDefinitionHeader.iTestDefHeaderId={0}  and iParameterId={1}", sampleBody.TestDefHeaderId, sampleBody.ParameterId);
+                                            where iParameterName={1} and iMasterId={2}  ) ProductParams on ProductParams.iParameterName=mQC_TestDefinitionBody.iParameterID
+                                            where mQC_TestDefinitionHeader.iTestDefHeaderId={0}  and iParameterId={1}", sampleBody.TestDefHeaderId, sampleBody.ParameterId, lstHeaders[index].ProductId);
                                 }
                                 DbCommand orDbCmd = orHandle.GetSqlStringCommand(strQuerySecond);
                                 orDbCmd.CommandTimeout = 0;
@@ -316,10 +315,10 @@ namespace Focus.QC.BL
             List<QCSampleCheckBodyValues> objQCSampleCheckBodyValues = new List<QCSampleCheckBodyValues>();
             IDataReader orDataReader = null;
             string strSqlCommand = "";
-            // The suffix is passed as {0} but not used, and the table names are fixed. Rows are
+            // The suffix is passed as {0} and applied to the table names. Rows are
             // selected by parameter and by testing body id.
-            strSqlCommand = string.Format(@"select iParameterId, iQCSampleCheckBodyId,iQCTestDefBodyId,a.sValue,a.iResult from tQC_SampleCheckBodyValue_0 a
-            inner join tQC_TestingBody_0 b on a.iQCSampleCheckBodyId=b.iTestBodyId
+            strSqlCommand = string.Format(@"select iParameterId, iQCSampleCheckBodyId,iQCTestDefBodyId,a.sValue,a.iResult from tQC_SampleCheckBodyValue{0} a
+            inner join tQC_TestingBody{0} b on a.iQCSampleCheckBodyId=b.iTestBodyId
             where iParameterId ={1} and iQCSampleCheckBodyId={2}",FConvert.GetSuffix(iCompanyId),parameterId, testBodyId);
             orDbComm = orHandle.GetSqlStringCommand(strSqlCommand);
             orDataReader = orHandle.ExecuteReader(orDbComm);
@@ -373,7 +372,7 @@ namespace Focus.QC.BL
                     // exist.
                     strSqlComm = string.Format(@"select iTestDefBodyId,mQC_TestDefinitionHeader.iTestDefHeaderId,iParameterId,mQC_TestDefinitionBody.iResultType,Resultvalue,fMinSpec,
                                             fMaxSpec,case when isnull( ProductParams.fPassFrom,0)>0 then cast(ProductParams.fPassFrom as nvarchar(100)) else  mQC_TestDefinitionBody.sPassedFrom end sPassedFrom,
-                                            case when isnull( ProductParams.fPassTo,0)>0 then cast(ProductParams.fPassTo as nvarchar(100)) else  sPassedTo end sPassedTo,dTolerance,dSampleSize,isnull(mQC_TestDefinitionHeader.bConsumeDuringTest,0) bConsumeDuringTest,sName,mQC_TestDefinitionHeader.iSampleSizeType  from mQC_TestDefinitionBody
+                                            case when isnull( ProductParams.fPassTo,0)>0 then cast(ProductParams.fPassTo as nvarchar(100)) else  sPassedTo end sPassedTo,dTolerance,dSampleSize,isnull(mQC_TestDefinitionHeader.bConsumeDuringTest,0) bConsumeDuringTest,sName,isnull(mQC_TestDefinitionHeader.iSampleSizeType,0)  iSampleSizeType  from mQC_TestDefinitionBody
                                             Inner join mQC_TestDefinitionHeader on mQC_TestDefinitionBody.iTestDefHeaderId=mQC_TestDefinitionHeader.iTestDefHeaderId
                                             inner join vQC_QCParameters on mQC_TestDefinitionBody.iParameterID= vQC_QCParameters.iMasterId
                                             left join (select iParameterName, fPassFrom,fPassTo from muCore_Product_QCParameterDetails_Details
@@ -397,8 +396,8 @@ namespace Focus.QC.BL
                     objQcSampleCheckBody.SampleSize = Convert.ToDecimal(orDataReader["dSampleSize"]);
                     objQcSampleCheckBody.bConsumeDuringTest = Convert.ToBoolean(orDataReader["bConsumeDuringTest"]);
                     objQcSampleCheckBody.sParameterName = Convert.ToString(orDataReader["sName"]);
-                    // In the acceptance criteria query iSampleSizeType is not wrapped in isnull,
-                    // so a null value makes Convert.ToInt32 return 0.
+                    // In both queries iSampleSizeType is wrapped in isnull,
+                    // so a null value reads as 0.
                     objQcSampleCheckBody.iSampleSizeType = Convert.ToInt32(orDataReader["iSampleSizeType"]);
 
                     // Sample size type 2 takes its size from the external method, using the item
