@@ -620,14 +620,13 @@ namespace Focus.QC.BL
                         }
                         else
                         {
-                            // With an employee filter and no current id, the search covers ids
-                            // below the highest header, so the highest one itself is never
-                            // returned here.
+                            // With an employee filter and no current id, the latest header
+                            // allotted to the employee is taken.
                             strQuerySelQCRequisitionPrevoiuseOrNext = string.Format(@"select top 1 sRequisitionNo,rh.iReqHeaderId from  tQC_RequisitionHeader{0} rh 
                                                 left  join (select isnull( iAllotedTo,0) iAllotedTo,iReqHeaderId  from tQC_RequisitionBody{0} 
                                                 group by iAllotedTo,iReqHeaderId) ReqBodyUser on ReqBodyUser.iReqHeaderId=rh.iReqHeaderId 
-                                                where rh.iReqHeaderId < (select max(iReqHeaderId) from tQC_RequisitionHeader{0}) and 
-                                                ReqBodyUser.iAllotedTo= Case when {2} > 0 then {2} else  ReqBodyUser.iAllotedTo end ", GetSuffix(iCompanyId), iCurrentId, iEmployeeId);
+                                                where rh.iReqHeaderId <= (select max(iReqHeaderId) from tQC_RequisitionHeader{0}) and 
+                                                ReqBodyUser.iAllotedTo= Case when {2} > 0 then {2} else  ReqBodyUser.iAllotedTo end order by rh.iReqHeaderId desc ", GetSuffix(iCompanyId), iCurrentId, iEmployeeId);
                         }
                     }
 

@@ -99,15 +99,16 @@ namespace Focus.QC.BL
                         strQuery = string.Empty;
                         // This finds the request body with the lowest iSequence above the deleted
                         // test's sequence for the same product. Example: with sequences 1, 2 and 3
-                        // and the deleted test at 2, it picks the row at 3. The outer query is not
-                        // limited to the deleted test's requisition.
+                        // and the deleted test at 2, it picks the row at 3. The outer query is
+                        // limited to the deleted test's requisition and product.
                         strQuery = string.Format(string.Format(@"select top 1  iReqBodyId from tQC_RequisitionBody{0} ReqBody
                                                 inner join mQC_ProductTestMapping MAP on ReqBody.iTestDefHeaderId=MAP.iTestDefHeaderId
                                                 inner join mQC_TestDefinitionHeader TDH on TDH.iTestDefHeaderId=ReqBody.iTestDefHeaderId
                                                 where iSequence > 
                                                 (select iSequence from tQC_RequisitionBody{1} req
                                                 inner join mQC_ProductTestMapping MAP on req.iTestDefHeaderId=MAP.iTestDefHeaderId
-                                                where iReqBodyId = {2} and MAP.iProductId = {3} ) order by iSequence asc"
+                                                where iReqBodyId = {2} and MAP.iProductId = {3} ) and MAP.iProductId = {3}
+                                                and ReqBody.iReqHeaderId = (select iReqHeaderId from tQC_RequisitionBody{1} where iReqBodyId = {2}) order by iSequence asc"
                                                         , GetSuffix(iCompanyId), GetSuffix(iCompanyId), reqBodyId, productId));
 
                         // No following test gives a null scalar, which converts to 0, so the alert
@@ -318,7 +319,8 @@ namespace Focus.QC.BL
                                                 where iSequence > 
                                                 (select iSequence from tQC_RequisitionBody{1} req
                                                 inner join mQC_ProductTestMapping MAP on req.iTestDefHeaderId=MAP.iTestDefHeaderId
-                                                where iReqBodyId = {2} and MAP.iProductId = {3} ) order by iSequence asc"
+                                                where iReqBodyId = {2} and MAP.iProductId = {3} ) and MAP.iProductId = {3}
+                                                and ReqBody.iReqHeaderId = (select iReqHeaderId from tQC_RequisitionBody{1} where iReqBodyId = {2}) order by iSequence asc"
                                                             , GetSuffix(iCompanyId), GetSuffix(iCompanyId), reqBodyId, productId));
 
                             int newiReqBodyId = Convert.ToInt32(database.ExecuteScalar(CommandType.Text, strQuery));
@@ -488,7 +490,7 @@ namespace Focus.QC.BL
                                                     group by iAllotedTo,iReqHeaderId,iTestDefHeaderId) ReqBodyUser on ReqBodyUser.iReqHeaderId=th.iReqHeaderId and 
                                                     ReqBodyUser.iTestDefHeaderId=th.iTestDefHeaderId 
                                                     where th.iTestHeaderId > {1} and 
-                                                    ReqBodyUser.iAllotedTo= Case when {2} > 0 then {2} else  ReqBodyUser.iAllotedTo end"
+                                                    ReqBodyUser.iAllotedTo= Case when {2} > 0 then {2} else  ReqBodyUser.iAllotedTo end order by th.iTestHeaderId"
                                                     , GetSuffix(iCompanyId), iCurrentId, iEmployeeId);
                     }
                 }
@@ -512,20 +514,19 @@ namespace Focus.QC.BL
                                                     group by iAllotedTo,iReqHeaderId,iTestDefHeaderId) ReqBodyUser on ReqBodyUser.iReqHeaderId=th.iReqHeaderId and 
                                                     ReqBodyUser.iTestDefHeaderId=th.iTestDefHeaderId 
                                                     where th.iTestHeaderId < {1} and 
-                                                    ReqBodyUser.iAllotedTo= Case when {2} > 0 then {2} else  ReqBodyUser.iAllotedTo end"
+                                                    ReqBodyUser.iAllotedTo= Case when {2} > 0 then {2} else  ReqBodyUser.iAllotedTo end order by th.iTestHeaderId desc"
                                                     , GetSuffix(iCompanyId), iCurrentId, iEmployeeId);
                         }
                         else
                         {
-                            // This branch compares header ids against the largest iTestDefHeaderId
-                            // and ignores iCurrentId, even though iCurrentId is passed as an
-                            // argument.
+                            // This branch has no current id, so it takes the latest header allotted
+                            // to the employee. iCurrentId is passed as an argument but not used.
                             strQuery = string.Format(@"select top 1 sDocNo,th.iTestHeaderId from  tQC_TestingHeader{0} th 
                                                     left  join (select isnull( iAllotedTo,0) iAllotedTo,iReqHeaderId,iTestDefHeaderId from tQC_RequisitionBody{0}
                                                     group by iAllotedTo,iReqHeaderId,iTestDefHeaderId) ReqBodyUser on ReqBodyUser.iReqHeaderId=th.iReqHeaderId and 
                                                     ReqBodyUser.iTestDefHeaderId=th.iTestDefHeaderId 
-                                                    where th.iTestHeaderId < (select max(iTestDefHeaderId) from tQC_TestingHeader{0}) and 
-                                                    ReqBodyUser.iAllotedTo= Case when {2} > 0 then {2} else  ReqBodyUser.iAllotedTo end"
+                                                    where th.iTestHeaderId <= (select max(iTestHeaderId) from tQC_TestingHeader{0}) and 
+                                                    ReqBodyUser.iAllotedTo= Case when {2} > 0 then {2} else  ReqBodyUser.iAllotedTo end order by th.iTestHeaderId desc"
                                                     , GetSuffix(iCompanyId), iCurrentId, iEmployeeId);
                         }
 
@@ -573,7 +574,7 @@ namespace Focus.QC.BL
                                             from tQC_RequisitionBody{0} as b 
                                             inner join tQC_RequisitionHeader{1} H on H.iReqHeaderId=b.iReqHeaderId
                                             inner join mQC_TestDefinitionHeader as a On a.iTestDefHeaderId=b.iTestDefHeaderId  
-                                            inner join mQC_ProductTestMapping Map on Map.iTestDefHeaderId=b.iTestDefHeaderId 
+                                            inner join mQC_ProductTestMapping Map on Map.iTestDefHeaderId=b.iTestDefHeaderId and Map.iProductId=H.iProductId 
                                             left join (
                                             select iTestDefHeaderId,iReqHeaderId from  tQC_TestingHeader{2} Group by iReqHeaderId,iTestDefHeaderId
                                             union all
