@@ -398,11 +398,14 @@ namespace Focus.QC.BL
                     // the product test mapping, so its pending alerts can be reassigned.
                     strSql = string.Format(@"select top 1  iReqBodyId from tQC_RequisitionBody{0} ReqBody
                                                 inner join mQC_ProductTestMapping MAP on ReqBody.iTestDefHeaderId=MAP.iTestDefHeaderId
+                                                inner join tQC_RequisitionHeader{0} ReqHeader on ReqHeader.iReqHeaderId=ReqBody.iReqHeaderId and ReqHeader.iProductId=MAP.iProductId
                                                 inner join mQC_TestDefinitionHeader TDH on TDH.iTestDefHeaderId=ReqBody.iTestDefHeaderId
                                                 where iSequence > 
                                                 (select iSequence from tQC_RequisitionBody{1} req
                                                 inner join mQC_ProductTestMapping MAP on req.iTestDefHeaderId=MAP.iTestDefHeaderId
-                                                where iReqBodyId = {2} ) order by iSequence asc", GetSuffix(iCompanyId), GetSuffix(iCompanyId), iReqBodyId);
+                                                inner join tQC_RequisitionHeader{1} rh on rh.iReqHeaderId=req.iReqHeaderId and rh.iProductId=MAP.iProductId
+                                                where iReqBodyId = {2} )
+                                                and ReqBody.iReqHeaderId = (select iReqHeaderId from tQC_RequisitionBody{1} where iReqBodyId = {2}) order by iSequence asc", GetSuffix(iCompanyId), GetSuffix(iCompanyId), iReqBodyId);
                     // ExecuteScalar returns null when no later line exists, which Convert.ToInt32
                     // turns into 0 and skips the alert step.
                     int iNextBodyId = Convert.ToInt32(db.ExecuteScalar(CommandType.Text, strSql));
