@@ -57,6 +57,7 @@ namespace Focus.QC.BL
                     output[0] = Convert.ToByte(dr["bPrefix"]);
                     output[1] = Convert.ToString(dr["sPrefix"]);
                 }
+                dr.Close();
 
             }
             return output;
@@ -131,6 +132,7 @@ namespace Focus.QC.BL
                     output.lstRMAData = listRMAData;
 
                 }
+                dr.Close();
             }
 
             return output;
@@ -275,6 +277,7 @@ namespace Focus.QC.BL
 
 
                 }
+                dr.Close();
 
             }
             return output;
