@@ -20,13 +20,15 @@ namespace Focus.QC.BL
     {
         #region Calendar
         public static CalendarType m_objCalType;
+        private static int m_iCalTypeCompanyId;
         public static CalendarType GetCalType(int iCompanyId)
         {
-            if (m_objCalType == CalendarType.None)
+            if (m_objCalType == CalendarType.None || m_iCalTypeCompanyId != iCompanyId)
             {
                 Database objDb = DatabaseWrapper.GetDatabase(iCompanyId);
                 string strSql = @"select ISNULL(iCalendarType, 1) from mCore_Company";
                 m_objCalType = (CalendarType)Convert.ToByte(objDb.ExecuteScalar(CommandType.Text, strSql));
+                m_iCalTypeCompanyId = iCompanyId;
             }
             return m_objCalType;
         }
@@ -151,7 +153,7 @@ namespace Focus.QC.BL
                     if (eOrder != RecordOrder.Next && eOrder != RecordOrder.First && strDocNo.ToString() == "")
                     {
                         objbuilder.Append(@" sequence>(" + PageId + "*" + iTotalRecords + ") and sequence<=(" + PageId + ")*" + iTotalRecords + "+" + iTotalRecords);
-                        objbuilder.Append(@" order by mQC_TestDefinitionHeader.iTestDefHeaderId desc; select count(*) iCount from  mQC_TestDefinitionHeader ");
+                        objbuilder.Append(@" order by temp.iTestDefHeaderId desc; select count(*) iCount from  mQC_TestDefinitionHeader ");
                     }
                     else if (eOrder == RecordOrder.Next)
                     {
@@ -160,7 +162,7 @@ namespace Focus.QC.BL
                         objbuilder.Append(" sDocNo <>@sDocNo");
                         if (iTestDefId != 0)
                         {
-                            objbuilder.Append("and mQC_TestDefinitionHeader.iTestDefHeaderId<" + iTestDefId + " ");
+                            objbuilder.Append(" and mQC_TestDefinitionHeader.iTestDefHeaderId<" + iTestDefId + " ");
                         }
                         objbuilder.Append(" order by mQC_TestDefinitionHeader.iTestDefHeaderId desc");
                     }
