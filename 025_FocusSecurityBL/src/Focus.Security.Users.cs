@@ -543,6 +543,7 @@ namespace Focus.Security.BL
                 for (int i = 0; i < arrProfiles.Length; i++)
                 {
                     arrProfiles[i].CreatedBy = iLoginId;
+                    bIsLocationpresent = false;
                     // CheckProfileName returns, by ref, the local ID of a profile that already has
                     // this name. That local ID replaces the exported one.
                     bool bNameExists = objRole.CheckProfileName(arrProfiles[i].ProfileName, ref iProfileId, iCompanyId);
@@ -640,6 +641,7 @@ namespace Focus.Security.BL
                                                 // no detail row is written for this action.
                                                 continue;
                                             }
+                                            arrActionIDs = arrActionIDs.Concat(new int[] { arrProfiles[i].MenuPermission[col].ActionData[row].ID }).ToArray();
                                         }
 
                                         // The count check stops duplicate detail rows when the
@@ -816,10 +818,11 @@ namespace Focus.Security.BL
                 objUserData.UserID = 0;
                 // With no local user, both the user ID and the POS user ID are reset to 0, so the
                 // export's IDs are never carried over.
-                objUserData.POSData.UserId = 0;
+                if (objUserData.POSData != null)
+                    objUserData.POSData.UserId = 0;
             }
             objDr.Close();
-            if (objUserData.UserID > 0)
+            if (objUserData.UserID > 0 && objUserData.POSData != null)
             {
                 //// There is a chance the POS data would be null, in that case we need not check for  it (POS is NULL only if FACAPPOS is not being used)
                 strSqlCmd = String.Format("select iUserId from mSec_UsersPOS where iUserId = {0}", objUserData.UserID);
