@@ -118,7 +118,7 @@ namespace Focus.Security.BL
         [OperationContract]
         int SaveUsageLog(UsageLog objUsageLog, int iCompanyId);
 
-        [OperationContract]
+        [OperationContract(Name = "GetUserNamesByCompany")]
         IdNamePair[] GetUserNames(int iCompanyId);
 
         [OperationContract]
