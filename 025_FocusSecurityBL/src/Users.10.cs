@@ -229,7 +229,7 @@ namespace Focus.Security.BL
                         strProfileIds.Append(string.Format("({0}", objExportSecurity.ArrRoles[0].Profiles[0].ID));
                         lstLinkedRoles.Add(objExportSecurity.ArrRoles[0].Profiles[0].ID);
                     }
-                    for (int iCount = 1; iCount < objExportSecurity.ArrRoles.Length; iCount++)
+                    for (int iCount = 0; iCount < objExportSecurity.ArrRoles.Length; iCount++)
                     {
                         if (objExportSecurity.ArrRoles[iCount].Profiles != null)
                         {
