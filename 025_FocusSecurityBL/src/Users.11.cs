@@ -269,6 +269,9 @@ namespace Focus.Security.BL
                         // is thrown away here. Only this type's "id > last max id" terms reach its
                         // new-record query.
                         sbWhere = new StringBuilder();
+                        sbStartDate = new StringBuilder();
+                        sbEndDate = new StringBuilder();
+                        sbEditedDates = new StringBuilder();
                         
                         if (arrSyncStatus[iDocIndex].arrSyncStatusDetails != null && arrSyncStatus[iDocIndex].arrSyncStatusDetails.Length != 0)
                         {
@@ -335,14 +338,13 @@ namespace Focus.Security.BL
                             case 0:
                                 if (iStartDate > 0)
                                 {
-                                    // Only the password-policy block prefixes OR here. The other
-                                    // data types prefix AND.
-                                    sbStartDate.Append(string.Format("{0} dbo.fCore_DateTimeToInt( dbo.IntToDate(PwdPolicy.iCreatedDate)+' '+ dbo.fCore_IntToTime(PwdPolicy.iCreatedTime)) >= {1}", sbWhere.Length > 0 ? "OR" : "", iStartDateTime));
+                                    // Every data type prefixes AND here.
+                                    sbStartDate.Append(string.Format("{0} dbo.fCore_DateTimeToInt( dbo.IntToDate(PwdPolicy.iCreatedDate)+' '+ dbo.fCore_IntToTime(PwdPolicy.iCreatedTime)) >= {1}", "AND", iStartDateTime));
                                 }
 
                                 if (iEndDate > 0)
                                 {
-                                    sbEndDate.Append(string.Format("{0} dbo.fCore_DateTimeToInt( dbo.IntToDate(PwdPolicy.iCreatedDate)+' '+ dbo.fCore_IntToTime(PwdPolicy.iCreatedTime)) <= {1} ", sbWhere.Length > 0 ? "OR" : "", iEndDateTime));
+                                    sbEndDate.Append(string.Format("{0} dbo.fCore_DateTimeToInt( dbo.IntToDate(PwdPolicy.iCreatedDate)+' '+ dbo.fCore_IntToTime(PwdPolicy.iCreatedTime)) <= {1} ", "AND", iEndDateTime));
                                 }
 
                                 // New records are those never edited, so their created and
@@ -407,7 +409,7 @@ namespace Focus.Security.BL
                                                             full join mSec_RoleHeader RoleHeader on RoleHeader.iRoleId = Roles.iERPRole
                                                             full join mSec_RolesProfiles RolesProfile on RolesProfile.iRoleId = RoleHeader.iRoleId
                                                             full join mSec_ProfileHeader ProfileHeader on ProfileHeader.iProfileId = RolesProfile.iProfileId  
-                                                        WHERE {0} {1} {2} {3} AND Users.iLocationId <> {4} AND PwdPolicy.iLocationId <> {4} AND RoleHeader.iLocationId <> {4} AND ProfileHeader.iLocationId <> {4}"
+                                                        WHERE {0} {1} {2} {3} AND ISNULL(Users.iLocationId, 0) <> {4} AND ISNULL(PwdPolicy.iLocationId, 0) <> {4} AND ISNULL(RoleHeader.iLocationId, 0) <> {4} AND ISNULL(ProfileHeader.iLocationId, 0) <> {4}"
                                                             , sbWhere, sbEditedDates.ToString(), sbStartDate.ToString(), sbEndDate.ToString(), iDestinationLocId));
                         }
 
@@ -420,8 +422,8 @@ namespace Focus.Security.BL
                                                             full join mSec_RoleHeader RoleHeader on RoleHeader.iRoleId = Roles.iERPRole
                                                             full join mSec_RolesProfiles RolesProfile on RolesProfile.iRoleId = RoleHeader.iRoleId
                                                             full join mSec_ProfileHeader ProfileHeader on ProfileHeader.iProfileId = RolesProfile.iProfileId  
-                                                        WHERE {0} {1} {2} {3} AND Users.iLocationId <> {4} AND PwdPolicy.iLocationId <> {4} AND RoleHeader.iLocationId <> {4} AND ProfileHeader.iLocationId <> {4}"
-                                                            , sbWhere, sbEditedDates.ToString(), sbStartDate.Length > 0 ? " OR " + sbStartDate.ToString() : sbStartDate.ToString(),
+                                                        WHERE {0} {1} {2} {3} AND ISNULL(Users.iLocationId, 0) <> {4} AND ISNULL(PwdPolicy.iLocationId, 0) <> {4} AND ISNULL(RoleHeader.iLocationId, 0) <> {4} AND ISNULL(ProfileHeader.iLocationId, 0) <> {4}"
+                                                            , sbWhere, sbEditedDates.ToString(), sbStartDate.ToString(),
                                                             sbEndDate.ToString(), iDestinationLocId));                        
                         }
                         sbTransfers.Append(" UNION ");
@@ -557,9 +559,9 @@ namespace Focus.Security.BL
                                                             full join mSec_RoleHeader RoleHeader on RoleHeader.iRoleId = Roles.iERPRole
                                                             full join mSec_RolesProfiles RolesProfile on RolesProfile.iRoleId = RoleHeader.iRoleId
                                                             full join mSec_ProfileHeader ProfileHeader on ProfileHeader.iProfileId = RolesProfile.iProfileId  
-                                                        WHERE {0} {1} {2} AND Users.iLocationId <> {3} AND PwdPolicy.iLocationId <> {3} AND RoleHeader.iLocationId <> {3} AND ProfileHeader.iLocationId <> {3} 
+                                                        WHERE 1 = 1 {0} {1} {2} AND ISNULL(Users.iLocationId, 0) <> {3} AND ISNULL(PwdPolicy.iLocationId, 0) <> {3} AND ISNULL(RoleHeader.iLocationId, 0) <> {3} AND ISNULL(ProfileHeader.iLocationId, 0) <> {3} 
                                                             AND ISNULL(Users.iEditingLocation, 0) <> {3} AND ISNULL(PwdPolicy.iEditingLocation, 0) <> {3} AND ISNULL(RoleHeader.iEditingLocation, 0) <> {3} AND ISNULL(ProfileHeader.iEditingLocation, 0) <> {3}"
-                                                            , sbStartDate, sbEndDate, sbCondition.Length > 0 ? "AND" + sbCondition : "", iDestinationLocId));
+                                                            , sbStartDate.Length > 0 ? "AND " + sbStartDate : "", sbEndDate.Length > 0 ? "AND " + sbEndDate : "", sbCondition.Length > 0 ? "AND" + sbCondition : "", iDestinationLocId));
                         // UNION ALL only joins the two edited queries. The outer UNION between
                         // data types still removes duplicate id rows, and the reader below also
                         // removes duplicates per id list.
@@ -574,10 +576,10 @@ namespace Focus.Security.BL
                                                             full join mSec_RoleHeader RoleHeader on RoleHeader.iRoleId = Roles.iERPRole
                                                             full join mSec_RolesProfiles RolesProfile on RolesProfile.iRoleId = RoleHeader.iRoleId
                                                             full join mSec_ProfileHeader ProfileHeader on ProfileHeader.iProfileId = RolesProfile.iProfileId  
-                                                        WHERE {0} {1} {2} AND Users.iLocationId = {3} AND PwdPolicy.iLocationId = {3} AND RoleHeader.iLocationId = {3} AND ProfileHeader.iLocationId = {3}
+                                                        WHERE 1 = 1 {0} {1} {2} AND Users.iLocationId = {3} AND PwdPolicy.iLocationId = {3} AND RoleHeader.iLocationId = {3} AND ProfileHeader.iLocationId = {3}
                                                             AND (Users.bModifiedDiffLoc = {4} OR PwdPolicy.bModifiedDiffLoc = {4} OR RoleHeader.bModifiedDiffLoc = {4} OR ProfileHeader.bModifiedDiffLoc = {4}) 
                                                             AND ISNULL(Users.iEditingLocation, 0) <> {3} AND ISNULL(PwdPolicy.iEditingLocation, 0) <> {3} AND ISNULL(RoleHeader.iEditingLocation, 0) <> {3} AND ISNULL(ProfileHeader.iEditingLocation, 0) <> {3}"
-                                                            , sbStartDate, sbEndDate, sbCondition.Length > 0 ? "AND" + sbCondition : "", iDestinationLocId, bNew));
+                                                            , sbStartDate.Length > 0 ? "AND " + sbStartDate : "", sbEndDate.Length > 0 ? "AND " + sbEndDate : "", sbCondition.Length > 0 ? "AND" + sbCondition : "", iDestinationLocId, bNew));
                         sbTransfers.Append(" UNION ");
                     }
                 }
@@ -640,10 +642,14 @@ namespace Focus.Security.BL
                     {
                         for (int ifaild = 0; ifaild < arrSyncStatus[iDocIndex].iFailedIds.Length; ifaild++)
                         {
-                            // Ids that failed in an earlier export are sent again. They are always
-                            // added to the user list, whatever their array index, and may
-                            // duplicate ids already in the list.
-                            userids.Add(arrSyncStatus[iDocIndex].iFailedIds[ifaild]);
+                            // Ids that failed in an earlier export are sent again. They are added
+                            // to the id list of the data type given by the array index.
+                            int iFailedId = arrSyncStatus[iDocIndex].iFailedIds[ifaild];
+                            List<int> failedIdList = iDocIndex == 0 ? PasswordPolicyIds : iDocIndex == 1 ? profileIds : iDocIndex == 2 ? roleids : userids;
+                            if (!failedIdList.Contains(iFailedId))
+                            {
+                                failedIdList.Add(iFailedId);
+                            }
                         }
                     }
 
@@ -659,7 +665,7 @@ namespace Focus.Security.BL
                 }
 
                 // The closing parenthesis is added here. With no known and no incoming locations,
-                // sbWhere1 stays empty.
+                // sbWhere1 is "(NULL)", which matches no row.
                 if (sbWhere1.Length > 0)
                 {
                     if (detailLocations.Count > 0)
@@ -692,6 +698,10 @@ namespace Focus.Security.BL
                         }
 
                         sbWhere1.Append(")");
+                    }
+                    else
+                    {
+                        sbWhere1.Append("(NULL)");
                     }
                 }
 
@@ -772,7 +782,7 @@ namespace Focus.Security.BL
 
                 StringBuilder RoleIds = new StringBuilder();
                 // The ids are formatted as an IN list, for example "(4, 9, 15)". When the list is
-                // empty the text stays empty, and the query below then ends in "in " with no list.
+                // empty the text is "(NULL)", which matches no row.
                 if (profileIds.Count > 0)
                 {
                     RoleIds.Append(String.Format("({0}", profileIds[0]));
@@ -781,6 +791,10 @@ namespace Focus.Security.BL
                         RoleIds.Append(String.Format(", {0}", profileIds[iUserId]));
                     }
                     RoleIds.Append(")");
+                }
+                else
+                {
+                    RoleIds.Append("(NULL)");
                 }
 
                 exportFaildLocations.Clear();
@@ -830,6 +844,10 @@ namespace Focus.Security.BL
                     }
                     RoleIds.Append(")");
                 }
+                else
+                {
+                    RoleIds.Append("(NULL)");
+                }
                 exportFaildLocations.Clear();
                 syncStatus.Clear();
                 // Role ids collected from the joins are loaded the same way, through
@@ -876,6 +894,10 @@ namespace Focus.Security.BL
                         UserIds.Append(String.Format(", {0}", userids[iUserId]));
                     }
                     UserIds.Append(")");
+                }
+                else
+                {
+                    UserIds.Append("(NULL)");
                 }
 
                 exportFaildLocations.Clear();
