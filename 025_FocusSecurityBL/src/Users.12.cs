@@ -424,9 +424,9 @@ namespace Focus.Security.BL
                 objFingerPrintDetails.iUserId = Convert.ToInt32(dataReader["iUserId"]);
                 objFingerPrintDetails.sUserName = Convert.ToString(dataReader["sLoginName"]);
                 objFingerPrintDetails.sPassword = Encryption.Decrypt(Convert.ToString(dataReader["sPassword"]));
-                objFingerPrintDetails.ASCIPrint1 = Convert.ToBase64String((byte[])dataReader["ASCIPrint1"]);
-                objFingerPrintDetails.ASCIPrint2 = Convert.ToBase64String((byte[])dataReader["ASCIPrint2"]);
-                objFingerPrintDetails.ASCIPrint3 = Convert.ToBase64String((byte[])dataReader["ASCIPrint3"]);
+                objFingerPrintDetails.ASCIPrint1 = Convert.ToBase64String(dataReader["ASCIPrint1"] as byte[] ?? new byte[0]);
+                objFingerPrintDetails.ASCIPrint2 = Convert.ToBase64String(dataReader["ASCIPrint2"] as byte[] ?? new byte[0]);
+                objFingerPrintDetails.ASCIPrint3 = Convert.ToBase64String(dataReader["ASCIPrint3"] as byte[] ?? new byte[0]);
                 objFingerPrint.Add(objFingerPrintDetails);
             }
             dataReader.Close();
@@ -502,7 +502,7 @@ namespace Focus.Security.BL
                     oraConnection.Close();
                     if (oraConnection.State != ConnectionState.Closed)
                         oraConnection.Close();
-                    if ((oraCmd != null) && (oraCmd.Connection.State == ConnectionState.Open))
+                    if ((oraCmd != null) && (oraCmd.Connection != null) && (oraCmd.Connection.State == ConnectionState.Open))
                         oraCmd.Connection.Close();
                 }
             }
@@ -540,12 +540,12 @@ namespace Focus.Security.BL
 
                     objFp.iFingerPrintId = Convert.ToInt32(dataReader["FingerPrintId"]);
                     objFp.iUserId = Convert.ToInt32(dataReader["iUserId"]);
-                    objFp.sBase64Finger1 = Convert.ToBase64String((byte[])dataReader["FingerPrint1"]);
-                    objFp.sBase64Finger2 = Convert.ToBase64String((byte[])dataReader["FingerPrint2"]); ;
-                    objFp.sBase64Finger3 = Convert.ToBase64String((byte[])dataReader["FingerPrint3"]);
-                    objFp.sASCIFinger1 = Convert.ToBase64String((byte[])dataReader["ASCIPrint1"]);
-                    objFp.sASCIFinger2 = Convert.ToBase64String((byte[])dataReader["ASCIPrint2"]);
-                    objFp.sASCIFinger3 = Convert.ToBase64String((byte[])dataReader["ASCIPrint3"]);
+                    objFp.sBase64Finger1 = Convert.ToBase64String(dataReader["FingerPrint1"] as byte[] ?? new byte[0]);
+                    objFp.sBase64Finger2 = Convert.ToBase64String(dataReader["FingerPrint2"] as byte[] ?? new byte[0]); ;
+                    objFp.sBase64Finger3 = Convert.ToBase64String(dataReader["FingerPrint3"] as byte[] ?? new byte[0]);
+                    objFp.sASCIFinger1 = Convert.ToBase64String(dataReader["ASCIPrint1"] as byte[] ?? new byte[0]);
+                    objFp.sASCIFinger2 = Convert.ToBase64String(dataReader["ASCIPrint2"] as byte[] ?? new byte[0]);
+                    objFp.sASCIFinger3 = Convert.ToBase64String(dataReader["ASCIPrint3"] as byte[] ?? new byte[0]);
                     objFp.sMACAddress = Convert.ToString((dataReader["sMacAddrress"]));
                 }
                 dataReader.Close();
@@ -763,9 +763,18 @@ namespace Focus.Security.BL
                 strSQLCommBase64 = string.Format(@"select FP.iUserId, sPassword,users.sLoginName,FP.sMacAddrress  from mSec_FingerPrint FP
                                         inner join mSec_Users users on users.iUserId=FP.iUserId
                                         where ISNULL(FP.bInbuiltFingerPrint,0)<>0 ");
-
+                if (iUserId > 0)
+                    strSQLCommBase64 += string.Format(" and FP.iUserId = {0}", iUserId);
+                if (!string.IsNullOrEmpty(sUserName))
+                    strSQLCommBase64 += " and users.sLoginName = @sLoginName";
+                if (!string.IsNullOrEmpty(sMACAddress))
+                    strSQLCommBase64 += " and FP.sMacAddrress = @sMacAddress";
 
                 oraCmd = oraDatabase.GetSqlStringCommand(strSQLCommBase64);
+                if (!string.IsNullOrEmpty(sUserName))
+                    oraDatabase.AddInParameter(oraCmd, "@sLoginName", DbType.String, sUserName);
+                if (!string.IsNullOrEmpty(sMACAddress))
+                    oraDatabase.AddInParameter(oraCmd, "@sMacAddress", DbType.String, sMACAddress);
                 oraCmd.CommandTimeout = 0;
                 IDataReader dataReader = oraDatabase.ExecuteReader(oraCmd);
                 while (dataReader.Read())
