@@ -280,7 +280,10 @@ namespace Focus.Security.BL
             {
                 m_strCatchError = ex.Message;
                 iOutput = -1;
-                trans.Rollback();
+                if (trans != null)
+                {
+                    trans.Rollback();
+                }
                 FConvert.LogFile("FSecurity.log", string.Format("User ID {0} failed while error: {1}", iUserID, ex.Message));
                 return DeleteUserandGroupStatus.DatabaseError;
             }
@@ -487,8 +490,8 @@ namespace Focus.Security.BL
             }
             dr.Close();
 
-            sSQL = string.Format("select sValue from cCore_PreferenceText_{0} WITH (READUNCOMMITTED) where iCategory = {1} AND iFieldId = {2}", iYearID, (int)PreferenceCategory.AlertSettings, (int)PreferenceConstText.AlertFrom);
-            string sEmailId = Convert.ToString(db.ExecuteScalar(CommandType.Text, sSQL));
+            sSQL = string.Format("select sValue from cCore_PreferenceText_{0} WITH (READUNCOMMITTED) where iCategory = {1} AND iFieldId = {2}", iYearID, (int)FPreferenceCategory.SMSOTP, (int)FOTPPreferences.OTPUrl);
+            string sSMSUrl = Convert.ToString(db.ExecuteScalar(CommandType.Text, sSQL));
             #endregion
 
             string email = "";
@@ -531,7 +534,7 @@ namespace Focus.Security.BL
                                                                                   Date and Time:    {1}
                                                                                   your One time password will expire after {2} minutes", iOTP, DateTime.Now, m_iOTPExpiryTime);
             FConvert.LogFile("OnlyOTPLogin.Log", "OTP Generated and Expiry time :" + m_iOTPExpiryTime);
-            SendEmailAndSMS(objmsg, settings, sEmailId, strMessege);
+            SendEmailAndSMS(objmsg, settings, sSMSUrl, mobile);
             FConvert.LogFile("OnlyOTPLogin.Log", "OTP send via email and sms");
 
             otpData.iUserId = iUserId;
