@@ -355,7 +355,7 @@ namespace Focus.Security.BL
                         }
 
                         DateTime dtPWDChange = new Date(enumCalendarType).IntToDate(Convert.ToInt32(drUsers["iPWDChangeDate"]));
-                        if (Convert.ToDouble(drUsers["ExpiryDays"]) > 0 && DateTime.Now > dtPWDChange.AddDays(Convert.ToDouble(drUsers["ExpiryDays"])))
+                        if (drUsers["ExpiryDays"] != DBNull.Value && Convert.ToDouble(drUsers["ExpiryDays"]) > 0 && DateTime.Now > dtPWDChange.AddDays(Convert.ToDouble(drUsers["ExpiryDays"])))
                         {
                             return new LoginStruct { Status = LoginStatus.PasswordExpired, SessionId = "", iLoginId = iLoginId, bChangePassword = true, iLogId = iLogId, objCalType = enumCalendarType };
                         }
@@ -377,14 +377,14 @@ namespace Focus.Security.BL
                                 {
                                     if (iToday > lBlockToDate)
                                     {
-                                        bValidBlockDate = false;
+                                        bValidBlockDate = true;
                                     }
                                 }
                                 else if (lBlockFromDate > 0 && lBlockToDate == 0)
                                 {
                                     if (iToday < lBlockFromDate)
                                     {
-                                        bValidBlockDate = false;
+                                        bValidBlockDate = true;
                                     }
                                 }
                                 else if (lBlockFromDate > 0 && lBlockToDate > 0)
