@@ -119,8 +119,9 @@ namespace Focus.Security.BL
             List<IdNamePair> arrUserData = new List<IdNamePair>();
             try
             {
-                strQurey = string.Format("select iUserId,sLoginName,sRoleName from mSec_Users join mSec_RoleHeader on  iRoleId = iUserId");
+                strQurey = string.Format("select users.iUserId,sLoginName,sRoleName from mSec_Users users join mSec_Users_Roles roles on users.iUserId = roles.iUserId and roles.iYearId = @iYearId join mSec_RoleHeader on mSec_RoleHeader.iRoleId = roles.iERPRole");
                 dbCom = db.GetSqlStringCommand(strQurey);
+                db.AddInParameter(dbCom, "@iYearId", DbType.Int32, FConvert.GetYearId(iCompanyId));
                 IDataReader iReader = db.ExecuteReader(dbCom);
                 while (iReader.Read())
                 {
@@ -410,7 +411,7 @@ namespace Focus.Security.BL
                 }
                 else
                 {
-                    strQuery = string.Format("Update tCore_OTPLogin Set iStatus ='{0}' WHERE iOPTId=(SELECT MAX(iOPTId) FROM tCore_OTPLogin) and iUserId = {1}", objOTP.iStatus, objOTP.iUserId);
+                    strQuery = string.Format("Update tCore_OTPLogin Set iStatus ='{0}' WHERE iOPTId=(SELECT MAX(iOPTId) FROM tCore_OTPLogin WHERE iUserId = {1}) and iUserId = {1}", objOTP.iStatus, objOTP.iUserId);
                     dbCom = db.GetSqlStringCommand(strQuery);
                     iRetCode = db.ExecuteNonQuery(dbCom);
                 }
