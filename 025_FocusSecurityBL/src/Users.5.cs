@@ -446,7 +446,7 @@ namespace Focus.Security.BL
 
             objLoginData = GetUserAllData(iUserId, dbSession);
 
-            if (objOTP != null)
+            if (objOTP != null && objOTP.iStatus != 2 && objOTP.iStatus != 3)
             {
                 if (objOTP.iOTPNumber == iOTPCode)
                 {

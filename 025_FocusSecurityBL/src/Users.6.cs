@@ -83,7 +83,7 @@ namespace Focus.Security.BL
             iLogId = UpdateUserLogTable(iUserId, fdtDateTime, strRemoteHost, objDB, m_strDomain, "", false, bLoginFrom);
 
             objLogin = GetUserAllData(sUserName, objDB);
-            if (objOTP != null)
+            if (objOTP != null && objOTP.iStatus != 2 && objOTP.iStatus != 3)
             {
                 if (objOTP.iOTPNumber == iOTPCode)
                 {
