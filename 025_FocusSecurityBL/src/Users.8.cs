@@ -118,6 +118,7 @@ namespace Focus.Security.BL
             string sSql;
 
             DbCommand cmdSearch = null;
+            bool bLoadFailed = false;
 
             // User 1 gets every menu through its type rights, minus menu exceptions, plus
             // menu-specific rights; role and profile rights are not consulted.
@@ -301,12 +302,13 @@ namespace Focus.Security.BL
             {
                 // On failure the result is a single entry with MenuId -1 and the error text as its
                 // name, mirroring GetLanguages; callers must check for that id. This error result
-                // is still cached below when not called from the API.
+                // is not cached below.
                 dms.Clear();
                 DetailedMenuPermission dmPermission = new DetailedMenuPermission();
                 dmPermission.MenuId = -1;
                 dmPermission.MenuName = ex.Message;
                 dms.Add(dmPermission);
+                bLoadFailed = true;
             }
             finally
             {
@@ -314,22 +316,21 @@ namespace Focus.Security.BL
                     cmdSearch.Connection.Close();
             }
 
-            // Groups are gathered once before pruning; a group with no non-group child is removed
+            // Groups are gathered once before pruning; a group with no remaining child is removed
             // from the list.
             var arrGroups = dms.Where(p => p.IsGroup).ToArray();
 
             for (int i = arrGroups.Length - 1; i >= 0; i--)
             {
-                if (dms.Where(p => p.MenuGroupId == arrGroups[i].MenuId && p.IsGroup == false).ToArray().Length == 0)
+                if (dms.Where(p => p.MenuGroupId == arrGroups[i].MenuId).ToArray().Length == 0)
                     dms.Remove(arrGroups[i]);
             }
 
-            // The same pass runs twice over the same group snapshot; removing a group in one pass
-            // can leave an enclosing group without members only if that group itself counts as a
-            // non-group child, so this second pass does not cascade through nested groups.
+            // The same pass runs twice over the same group snapshot, so a group left without
+            // members by removing its empty subgroups in the first pass is removed here.
             for (int i = arrGroups.Length - 1; i >= 0; i--)
             {
-                if (dms.Where(p => p.MenuGroupId == arrGroups[i].MenuId && p.IsGroup == false).ToArray().Length == 0)
+                if (dms.Where(p => p.MenuGroupId == arrGroups[i].MenuId).ToArray().Length == 0)
                     dms.Remove(arrGroups[i]);
             }
 
@@ -370,7 +371,7 @@ namespace Focus.Security.BL
             }
 
             //Cache menus
-            if (!bFromAPI)
+            if (!bFromAPI && !bLoadFailed)
             {
                 // The cache is only appended to; a second call with the same key on a cache miss
                 // (such as after an API call) adds a duplicate entry, and the lookup takes the
