@@ -569,6 +569,10 @@ namespace Focus.Security.BL
                 if (dbTransaction != null) dbTransaction.Rollback();
                 Common.DataStructs.FConvert.LogFile(sLogFile, "Error Occur : " + ex.Message);
             }
+            finally
+            {
+                if (dbConnection != null) dbConnection.Dispose();
+            }
 
         }
     }
