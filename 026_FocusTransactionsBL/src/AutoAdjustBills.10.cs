@@ -188,11 +188,13 @@ namespace Focus.Transactions.BL
                                             m_dMisAdjAmountTranCurr = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(m_dMisAdjAmountTranCurr + (m_arrAdjustedReferences[BAloop].mNativeCurrency), m_TransactionCurrency.GeneralRoundOff, m_TransactionCurrency.RoundingType, m_TransactionCurrency.NoofDecimals)); 
                                         }
                                     }
+                                    // Rows of the filtered body and customer stop here; only rows
+                                    // from another body or customer reach the pass below.
+                                    continue;
                                 }
                             }
-                            // This pass matches bills by iRef alone. It runs for every non-null
-                            // reference, whatever its body, customer or type, unless a continue
-                            // above skipped it.
+                            // This pass matches bills by iRef alone, for references of another
+                            // body or customer.
                             for (int intPBInner = 0; intPBInner < m_lstPendingBills.Count; intPBInner++)
                             {
                                 if (m_lstPendingBills[intPBInner].iRef == m_arrAdjustedReferences[BAloop].iRef)
