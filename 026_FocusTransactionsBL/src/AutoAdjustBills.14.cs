@@ -457,8 +457,11 @@ namespace Focus.Transactions.BL
                         }
                         objBillAdjust.MaintainInInviceCurrency = bMaintainInInvoiceCurrency;
                         objBillAdjust.iCurrencyId = bMaintainInInvoiceCurrency == true ? m_objBillFilter.iCurrencyId : m_objBillFilter.iBaseCurrencyId;
-                        objBillAdjust.mApplyPTOnAmt = m_arrBreakupByTag[0].mApplyPTOnAmt;
-                        objBillAdjust.mApplyPTOnAmtTC = bMaintainInInvoiceCurrency == true ? m_arrBreakupByTag[0].mApplyPTOnAmtTC : m_arrBreakupByTag[0].mApplyPTOnAmt;
+                        if (m_arrBreakupByTag.Length != 0)
+                        {
+                            objBillAdjust.mApplyPTOnAmt = m_arrBreakupByTag[0].mApplyPTOnAmt;
+                            objBillAdjust.mApplyPTOnAmtTC = bMaintainInInvoiceCurrency == true ? m_arrBreakupByTag[0].mApplyPTOnAmtTC : m_arrBreakupByTag[0].mApplyPTOnAmt;
+                        }
                         lstBillAdjustments.Add(objBillAdjust);
                     }
                     if (iRefOnAcc > 0 || m_dOnAccountAmount > 0)
