@@ -204,7 +204,7 @@ namespace Focus.Transactions.BL
                                 }
                             }
                             objAdjBill.iBodyId = objTrans.BodyData[j].BodyId;
-                            objAdjBill.dDueDate = objTrans.BodyData[j].DueDate;
+                            objAdjBill.dDueDate = objTrans.BodyData[j].DueDate != 0 ? objTrans.BodyData[j].DueDate : objTrans.Header.Date;
                             
                             objAdjBills.Add(objAdjBill);
                             // The PT amounts are only ever stored on the first collected entry.
@@ -467,9 +467,9 @@ namespace Focus.Transactions.BL
                                 else if (arrAdjustedBills[i].sReference != "")
                                 {
                                     // Keeps the first two colon-separated parts; for example,
-                                    // "A:B:C" becomes "A:B". A reference without a colon throws
-                                    // here.
-                                    objAdjustVouch.VoucherNo = arrAdjustedBills[i].sReference.Split(':')[0] + ":" + arrAdjustedBills[i].sReference.Split(':')[1];
+                                    // "A:B:C" becomes "A:B". A reference without a colon is used
+                                    // as it is.
+                                    objAdjustVouch.VoucherNo = arrAdjustedBills[i].sReference.Contains(":") ? arrAdjustedBills[i].sReference.Split(':')[0] + ":" + arrAdjustedBills[i].sReference.Split(':')[1] : arrAdjustedBills[i].sReference;
                                 }
                                 objAdjustVouch.RefType = arrAdjustedBills[i].iRefType;
                                 objAdjustVouch.CurrencyId = arrAdjustedBills[i].iCurrencyId;
@@ -509,7 +509,7 @@ namespace Focus.Transactions.BL
                                 objAdjustVouch.Amount = arrAdjustedBills[i].OriginalAmountTC == 0 ? arrAdjustedBills[i].mBATDBillCurrency : arrAdjustedBills[i].OriginalAmountTC;
                                 if (arrAdjustedBills[i].sReference != "")
                                 {
-                                    objAdjustVouch.VoucherNo = arrAdjustedBills[i].sReference.Split(':')[0] + ":" + arrAdjustedBills[i].sReference.Split(':')[1];
+                                    objAdjustVouch.VoucherNo = arrAdjustedBills[i].sReference.Contains(":") ? arrAdjustedBills[i].sReference.Split(':')[0] + ":" + arrAdjustedBills[i].sReference.Split(':')[1] : arrAdjustedBills[i].sReference;
                                 }
                                 objAdjustVouch.RefType = arrAdjustedBills[i].iRefType;
                                 objAdjustVouch.CurrencyId = arrAdjustedBills[i].iCurrencyId;
@@ -595,7 +595,7 @@ namespace Focus.Transactions.BL
 
                                 if (arrAdjustedBills[i].sReference != "")
                                 {
-                                    sRefs = sRefs + arrAdjustedBills[i].sReference.Split(':')[0] + ":" + arrAdjustedBills[i].sReference.Split(':')[1] + ",";
+                                    sRefs = sRefs + (arrAdjustedBills[i].sReference.Contains(":") ? arrAdjustedBills[i].sReference.Split(':')[0] + ":" + arrAdjustedBills[i].sReference.Split(':')[1] : arrAdjustedBills[i].sReference) + ",";
                                 }
                             }
                             else if (arrAdjustedBills[i].iRef != 0 && arrAdjustedBills[i].iRefType == 2)
