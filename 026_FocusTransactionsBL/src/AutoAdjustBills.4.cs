@@ -570,9 +570,8 @@ namespace Focus.Transactions.BL
                                         {
                                             // Only the first two ':'-separated parts of sReference
                                             // are kept, so "A:B:C" becomes "A:B". A reference with
-                                            // no ':' makes Split return one element, and the [1]
-                                            // index then throws.
-                                            _billWiseAdjustVouch.VoucherNo = bAdjs[j].sReference.Split(':')[0] + ":" + bAdjs[j].sReference.Split(':')[1];
+                                            // no ':' is kept whole.
+                                            _billWiseAdjustVouch.VoucherNo = bAdjs[j].sReference.Contains(':') ? bAdjs[j].sReference.Split(':')[0] + ":" + bAdjs[j].sReference.Split(':')[1] : bAdjs[j].sReference;
                                         }
                                         _billWiseAdjustVouch.RefType = bAdjs[j].iRefType;
                                         _billWiseAdjustVouch.CurrencyId = bAdjs[j].iCurrencyId;
@@ -580,12 +579,10 @@ namespace Focus.Transactions.BL
                                     }
                                     else
                                     {//if found merge it to refrenc eitself
-                                        // This merge uses OriginalAmountTC whatever
-                                        // MaintainInInviceCurrency says, while the first row of
-                                        // the group picked OriginalAmount or OriginalAmountTC by
-                                        // that flag. The total for a group can therefore mix the
-                                        // two amounts.
-                                        vch[vch.Count - 1].Amount = vch[vch.Count - 1].Amount + (bAdjs[j].OriginalAmountTC == decimal.Zero ? bAdjs[j].mBATDBillCurrency : bAdjs[j].OriginalAmountTC);
+                                        // This merge picks OriginalAmount or OriginalAmountTC by
+                                        // MaintainInInviceCurrency, the same way as the first row
+                                        // of the group.
+                                        vch[vch.Count - 1].Amount = vch[vch.Count - 1].Amount + (bAdjs[j].MaintainInInviceCurrency ? (bAdjs[j].OriginalAmountTC == decimal.Zero ? bAdjs[j].mBATDBillCurrency : bAdjs[j].OriginalAmountTC) : (bAdjs[j].OriginalAmount == decimal.Zero ? bAdjs[j].mBATDBillCurrency : bAdjs[j].OriginalAmount));
                                     }
                                 }
                                 else if (iFoundRef == 1)//refno not found but bill no found
@@ -618,7 +615,7 @@ namespace Focus.Transactions.BL
                                         _billWiseAdjustVouch.Amount = bAdjs[j].OriginalAmountTC == decimal.Zero ? bAdjs[j].mBATDBillCurrency : bAdjs[j].OriginalAmountTC;
                                         if (bAdjs[j].sReference != "")
                                         {
-                                            _billWiseAdjustVouch.VoucherNo = bAdjs[j].sReference.Split(':')[0] + ":" + bAdjs[j].sReference.Split(':')[1];
+                                            _billWiseAdjustVouch.VoucherNo = bAdjs[j].sReference.Contains(':') ? bAdjs[j].sReference.Split(':')[0] + ":" + bAdjs[j].sReference.Split(':')[1] : bAdjs[j].sReference;
                                         }
                                         _billWiseAdjustVouch.RefType = bAdjs[j].iRefType;
                                         _billWiseAdjustVouch.CurrencyId = bAdjs[j].iCurrencyId;
@@ -713,7 +710,7 @@ namespace Focus.Transactions.BL
                                             // This fallback leaves a trailing comma, for example
                                             // "A:1,B:2,", unlike the other branches. The same
                                             // two-part split rule applies.
-                                            sBillNames = sBillNames + bAdjs[z].sReference.Split(':')[0] + ":" + bAdjs[z].sReference.Split(':')[1] + ",";
+                                            sBillNames = sBillNames + (bAdjs[z].sReference.Contains(':') ? bAdjs[z].sReference.Split(':')[0] + ":" + bAdjs[z].sReference.Split(':')[1] : bAdjs[z].sReference) + ",";
                                         }
                                     }
                                     else
