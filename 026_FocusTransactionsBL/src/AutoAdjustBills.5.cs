@@ -161,7 +161,7 @@ namespace Focus.Transactions.BL
                 // When the voucher allows all methods, the same voucher families that start on
                 // index 1 in AdjustBills use unadjusted-bill matching, and all others fall back to
                 // oldest-first.
-                if (FConvert.IsItSales(objAdjustments.iVTType) || (objAdjustments.iVTType & 0xFF00) == 0xf00 || (objAdjustments.iVTType & 0xFF00) == 0x1000 || (objAdjustments.iVTType & 0xFF00) == 0x0100 || m_iVTType==Common.DataStructs.VTTYPE.BillPassing || m_iVTType == Common.DataStructs.VTTYPE.BillSettlement || m_iVTType == Common.DataStructs.VTTYPE.Payroll)
+                if (FConvert.IsItSales(objAdjustments.iVTType) || (objAdjustments.iVTType & 0xFF00) == 0xf00 || (objAdjustments.iVTType & 0xFF00) == 0x1000 || (objAdjustments.iVTType & 0xFF00) == 0x0100 || (objAdjustments.iVTType & 0xFF00) == (int)Common.DataStructs.VTTYPE.BillPassing || (objAdjustments.iVTType & 0xFF00) == (int)Common.DataStructs.VTTYPE.BillSettlement || (objAdjustments.iVTType & 0xFF00) == (int)Common.DataStructs.VTTYPE.Payroll)
                 {
                     CallingType = Focus.Transactions.DataStructs.CallingType.UnAdjustedBill;
                 }
@@ -204,6 +204,8 @@ namespace Focus.Transactions.BL
             // Split rows with no currency take the base currency, so the base id must be read
             // before the loop.
             m_objBillFilter.iBaseCurrencyId = Convert.ToInt32( objVoucherPopups.GetPreferenceValue(4, 10, ref objDb, iYearId, iCompanyId));                        
+            m_iVTType = (Focus.Common.DataStructs.VTTYPE)(iVTType & 0xFF00);
+            m_iAccountTypes = iAccountTypes;
             for (int iIndex1 = 0; iIndex1 < objBreakupByTag.Length; iIndex1 ++)
             {
                 if (objBreakupByTag[iIndex1].iCurrencyId == 0)
