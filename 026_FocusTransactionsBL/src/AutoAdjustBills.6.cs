@@ -38,6 +38,11 @@ namespace Focus.Transactions.BL
                 // This assignment aliases the sorted element rather than copying it. Sums added
                 // into objupdate therefore change the first row of each group.
                 objupdate = objSort[0];
+                if (!bMaintainInInvoiceCurrency)
+                {
+                    objupdate.mBATDBillCurrency = objupdate.mBATDBaseCurrency;
+                    objupdate.mNativeCurrency = objupdate.mBATDBaseCurrency;
+                }
                 objupdate.iLocalCurrencyId=m_LocalCurrency.CurrencyId;
                 objupdate.mBATDLocalConversionRate =Convert.ToDecimal(m_LocalCurrency.ExchangeRate);
                 // Local value = bill amount × local exchange rate, rounded by the local currency's
@@ -97,6 +102,11 @@ namespace Focus.Transactions.BL
                                         }
                                         i = k;
                                         objupdate = objSort[i];
+                                        if (!bMaintainInInvoiceCurrency)
+                                        {
+                                            objupdate.mBATDBillCurrency = objupdate.mBATDBaseCurrency;
+                                            objupdate.mNativeCurrency = objupdate.mBATDBaseCurrency;
+                                        }
                                     }
                                 }
                                 // The skip above can run past the last row, so the keys are read
