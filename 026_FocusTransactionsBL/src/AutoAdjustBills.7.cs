@@ -71,10 +71,9 @@ namespace Focus.Transactions.BL
                             {
                                 objBillAdjustment.mBAIDInvoiceCurrency = Math.Abs(objBillAdjustment.mBAIDInvoiceCurrency) + Math.Abs(groupBreakupByTag[i].mBAIDInvoiceCurrency);
                                 objBillAdjustment.mBATDBaseCurrency = DecimalPrecisionVal.GetDecimalValueWithNoOfDecimal(Math.Abs(objBillAdjustment.mBATDBaseCurrency) + Math.Abs(groupBreakupByTag[i].mBATDBaseCurrency), m_objBillFilter.DefaultCurrency.GeneralRoundOff, (RoundingType)m_objBillFilter.DefaultCurrency.RoundingType, m_objBillFilter.DefaultCurrency.NoofDecimals);
-                                // The bill amount here is summed unrounded and unsigned. It is
-                                // rebuilt from the base amount on the next pass or in the final
-                                // rounding after the loop.
-                                objBillAdjustment.mBATDBillCurrency = objBillAdjustment.mBATDBillCurrency + groupBreakupByTag[i].mBATDBillCurrency;
+                                // The bill amount is derived from the summed base amount, so it
+                                // follows the base total's rounding.
+                                objBillAdjustment.mBATDBillCurrency = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(Math.Abs(objBillAdjustment.mBATDBaseCurrency) / objBillAdjustment.mBAIDConversionRate, m_TransactionCurrency.GeneralRoundOff, (RoundingType)m_TransactionCurrency.RoundingType, m_TransactionCurrency.NoofDecimals));
                                 objBillAdjustment.mAAIDBaseCurrency = Math.Abs(objBillAdjustment.mAAIDBaseCurrency) + Math.Abs(groupBreakupByTag[i].mAAIDBaseCurrency);
                                 objBillAdjustment.mApplyPTOnAmt = objBillAdjustment.mApplyPTOnAmt + groupBreakupByTag[i].mApplyPTOnAmt;
                                 objBillAdjustment.mApplyPTOnAmtTC = objBillAdjustment.mApplyPTOnAmtTC + groupBreakupByTag[i].mApplyPTOnAmtTC;
@@ -215,10 +214,10 @@ namespace Focus.Transactions.BL
                             objBillAdjustment.mAAIDBaseCurrency = Math.Abs(objBillAdjustment.mAAIDBaseCurrency) + Math.Abs(groupBreakupByTag[i].mAAIDBaseCurrency);
                             objBillAdjustment.mBATDBillCurrency = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(Math.Abs(objBillAdjustment.mBATDBaseCurrency) / objBillAdjustment.mBAIDConversionRate, m_TransactionCurrency.GeneralRoundOff, (RoundingType)m_TransactionCurrency.RoundingType, m_TransactionCurrency.NoofDecimals));
                             objBillAdjustment.mBATDConversionRate = objBillAdjustment.mBAIDConversionRate;
-                            // In this branch the payment-term amounts are not summed. The total
-                            // keeps the absolute value of what it already held.
-                            objBillAdjustment.mApplyPTOnAmt = Math.Abs(objBillAdjustment.mApplyPTOnAmt);
-                            objBillAdjustment.mApplyPTOnAmtTC = Math.Abs(objBillAdjustment.mApplyPTOnAmtTC);
+                            // In this branch the payment-term amounts are summed as absolute
+                            // values.
+                            objBillAdjustment.mApplyPTOnAmt = Math.Abs(objBillAdjustment.mApplyPTOnAmt) + Math.Abs(groupBreakupByTag[i].mApplyPTOnAmt);
+                            objBillAdjustment.mApplyPTOnAmtTC = Math.Abs(objBillAdjustment.mApplyPTOnAmtTC) + Math.Abs(groupBreakupByTag[i].mApplyPTOnAmtTC);
                             objBillAdjustment.iLocalCurrencyId = m_LocalCurrency.CurrencyId;
                             objBillAdjustment.mBATDLocalConversionRate = Convert.ToDecimal(m_LocalCurrency.ExchangeRate);
                             objBillAdjustment.mBATDLocalCurrency = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(objBillAdjustment.mBATDBillCurrency * m_LocalCurrency.ExchangeRate, m_LocalCurrency.GeneralRoundOff, (RoundingType)m_LocalCurrency.RoundingType, m_LocalCurrency.NoofDecimals));
@@ -385,13 +384,10 @@ namespace Focus.Transactions.BL
                                 }
                             }
                             // Index i reaches the last total only when no earlier total matched.
-                            // In that case the reference's base amount is set to zero, and so is
-                            // the last total's mAAIDBaseCurrency, whether or not that last total
-                            // matched.
+                            // In that case the reference's base amount is set to zero.
                             if (i == m_arrBreakupByTag.Length - 1)
                             {
                                 m_arrAdjustedReferences[j].mBATDBaseCurrency = 0;
-                                m_arrBreakupByTag[i].mAAIDBaseCurrency = 0;
                             }
                         }
                     }

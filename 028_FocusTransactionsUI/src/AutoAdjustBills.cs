@@ -517,13 +517,11 @@ namespace Focus.Transactions.UI
                                     break;
                                 }
                             }
-                            // This runs on the last row before that row is compared, so the
-                            // reference's amount and the last row's adjusted amount are zeroed
-                            // even when the last row would have matched.
+                            // Reached on the last row only when no row matched; the
+                            // reference's amount is then zeroed.
                             if (i == m_arrBreakupByTag.Length - 1)
                             {
                                 m_arrAdjustedReferences[j].mBATDBaseCurrency = 0;
-                                m_arrBreakupByTag[i].mAAIDBaseCurrency = 0;
                             }
                         }
                     }
