@@ -356,8 +356,8 @@ namespace Focus.Transactions.BL
 
         /// <summary>
         /// Drops type 2 and type 5 adjustments of the filter's master type when no breakup row
-        /// carries a tag other than 0 or -1. Once a row is removed, the index is stepped back, but
-        /// never below 0, so the following item is still visited.
+        /// carries a tag other than 0 or -1. Once a row is removed, the index is stepped back so
+        /// the following item is still visited.
         /// </summary>
         private void RemoveChangedAgainstRefOnTagChange()
         {
@@ -375,8 +375,7 @@ namespace Focus.Transactions.BL
                     {
                         for (int iLoop = 0; iLoop < m_objBillFilter.BreakUpFilter.Length; iLoop++)
                         {
-                            // The Count guard is needed because a row can be removed inside this
-                            // inner loop, and later iterations index lstAdj again.
+                            // The Count guard keeps lstAdj from being indexed when it is empty.
                             if (m_objBillFilter.BreakUpFilter[iLoop].iTag != 0 && lstAdj.Count > 0 && lstAdj[iAdjustLoop].iMasterTypeId == m_objBillFilter.iMasterTypeId)
                             {
                                 
@@ -384,7 +383,7 @@ namespace Focus.Transactions.BL
                                 {
                                     lstAdj.RemoveAt(iAdjustLoop);
                                     iAdjustLoop--;
-                                    if (iAdjustLoop < 0) iAdjustLoop = 0;
+                                    break;
                                 }
                             }
                         }

@@ -788,11 +788,11 @@ namespace Focus.Transactions.UI
                             {
                                 if (m_objBillFilter.BreakUpFilter.Where(p => p.iTag == lstAdj[iAdjustLoop].iTag).ToArray().Select(f => f.iTag).Distinct().Count() == 0)
                                 {
-                                    // The row is removed inside the loop over filter entries,
-                                    // which keeps running on the same index and so may look at the
-                                    // next row before the outer loop does.
+                                    // Once the row is removed, the loop over filter entries
+                                    // stops, so the next row is checked by the outer loop.
                                     lstAdj.RemoveAt(iAdjustLoop);
                                     iAdjustLoop--;
+                                    break;
                                 }
                             }
                         }
