@@ -121,10 +121,10 @@ namespace Focus.Transactions.BL
                 // new-reference amount.
                 if (m_arrInstallments == null || Convert.ToInt32(iTotalInstallments) != m_arrInstallments.Length || dAmount != dNewRefAmount)
                 {
-                    // iCount is not reset. If the loop above re-dated existing instalments, iCount
-                    // already equals iLength, so no new instalments are built here and the
-                    // previous list is kept.
-                    for (; iCount < iLength; iCount++)
+                    // The schedule restarts from the first tag's due date, so every instalment is
+                    // rebuilt even if the loop above re-dated existing instalments.
+                    Today = new Date(m_arrBreakupByTag[0].dDueDate, CalendarType.Application);
+                    for (iCount = 0; iCount < iLength; iCount++)
                     {
                         objInstallment = new Focus.Transactions.DataStructs.BillAdjustment();
                         objInstallment.sReference = "";

@@ -1038,8 +1038,7 @@ namespace Focus.Transactions.UI
                     }
 
                     // If the frequency has changed and there are enough existing installments,
-                    // their due dates are reset from the first breakup date. iLoop then carries on
-                    // from there, so only the remaining installments are created below.
+                    // their due dates are reset from the first breakup date.
                     if (iSelectedIndex != RecFrequencySelectedIndex && iInstallment <= m_arrInstallments.Length)
                     {
                         for (iLoop = 0; iLoop < iInstallment; iLoop++)
@@ -1080,7 +1079,9 @@ namespace Focus.Transactions.UI
                 // when the amount differs.
                 if (m_arrInstallments == null || Convert.ToInt32(iTotalInstallments) != m_arrInstallments.Length || (TotAdjusAmt != dBalanceToBeAdjusted))
                 {
-                    for (; iLoop < iInstallment; iLoop++)
+                    // Every installment is rebuilt from the first breakup date.
+                    dTemp = new Date(m_arrBreakupByTag[0].dDueDate, GlobalPref.CalType);
+                    for (iLoop = 0; iLoop < iInstallment; iLoop++)
                     {
                         objInstallment = new BillAdjustment();
                         objInstallment.sReference = "";
