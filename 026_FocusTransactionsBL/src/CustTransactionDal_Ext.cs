@@ -555,15 +555,19 @@ namespace Focus.Transactions.BL
 
                 CustTransSchemesAppliedData.TranSchemesPrompts = SchemesPromptList;
             }
-            catch{}
+            catch (Exception ex)
+            {
+                ExceptionMessage += ex.Message;
+                throw;
+            }
         }
 
         void GetSchemesAppliedBody2(ref SchemesPrompt Prompt)
         {
             try
             {
-                // The list is created before the query, so a prompt without stored items, or one
-                // whose read fails, ends up with an empty list rather than null.
+                // The list is created before the query, so a prompt without stored items ends up
+                // with an empty list rather than null.
                 Prompt.BaseItems = new List<CustLineWise>();
 
                 StringBuilder sbSQL = new StringBuilder();
@@ -588,7 +592,11 @@ namespace Focus.Transactions.BL
                 }
 
             }
-            catch { }
+            catch (Exception ex)
+            {
+                ExceptionMessage += ex.Message;
+                throw;
+            }
         }
 
         void GetSchemesAppliedBody3(SchemesPrompt Prompt)
@@ -615,7 +623,11 @@ namespace Focus.Transactions.BL
                 }
 
             }
-            catch { }
+            catch (Exception ex)
+            {
+                ExceptionMessage += ex.Message;
+                throw;
+            }
         }
     }
 }
