@@ -379,7 +379,7 @@ namespace Focus.Transactions.BL
                                                             // data that may not be saved yet.
                                                             objTransaction = new Transaction();
                                                             objTransaction.Header = objHeader;
-                                                            objTransaction.BodyData = arrBodyData;
+                                                            objTransaction.BodyData = arrBodyData.Where(P => P.TransactionId == lTransactionId).ToArray();
                                                         }
                                                     }
                                                     int flag = 0;
@@ -1001,7 +1001,7 @@ namespace Focus.Transactions.BL
             if (Convert.ToInt32(db.ExecuteScalar(Trans, CommandType.Text, strSQL)) > 0)
             {
                 // The quantity comparison is done in SQL against the stored dQtyAvailable.
-                strSQL = string.Format("Select Case when dQtyAvailable = {0} Then 1 else 0 End  From tQC_RequisitionHeader_{1} where iTransactionId = {2}", dQtyAvailable, nYearId, iTransactionId);
+                strSQL = string.Format("Select Case when dQtyAvailable = {0} Then 1 else 0 End  From tQC_RequisitionHeader_{1} where iTransactionId = {2}", dQtyAvailable.ToString(System.Globalization.CultureInfo.InvariantCulture), nYearId, iTransactionId);
                 if (Convert.ToInt32(db.ExecuteScalar(Trans, CommandType.Text, strSQL)) == 0)
                 {
                     // Adds together the testing and total-test rows that refer to this
@@ -1019,7 +1019,7 @@ namespace Focus.Transactions.BL
                     }
                     else
                     {
-                        strSQL = string.Format("Update tQC_RequisitionHeader_{0} Set dQtyAvailable = {1} where iTransactionId = {2}", nYearId, dQtyAvailable, iTransactionId);
+                        strSQL = string.Format("Update tQC_RequisitionHeader_{0} Set dQtyAvailable = {1} where iTransactionId = {2}", nYearId, dQtyAvailable.ToString(System.Globalization.CultureInfo.InvariantCulture), iTransactionId);
                         return Convert.ToInt32(db.ExecuteScalar(Trans, CommandType.Text, strSQL)) == 0 ? MessagesFromQC.UpdateQuantity : MessagesFromQC.UpdateQuantity;
                     }
                 }
