@@ -21,6 +21,7 @@ namespace Focus.Transactions.BL
         /// </summary>
         private static Timer m_TaskTimer = new Timer();
         private static List<Task> m_arrTask = new List<Task>();
+        private static readonly object m_objLock = new object();
         private static Focus.Common.DataStructs.Scheduler m_objScheduler;
         /// <summary>
         /// Identify the task the timer is currently aimed at; GetCurrentTask matches on all three,
@@ -47,13 +48,19 @@ namespace Focus.Transactions.BL
         /// </summary>
         public void SetTasks(Task[] arrTasks)
         {
-            m_arrTask.AddRange(arrTasks);
+            lock (m_objLock)
+            {
+                m_arrTask.AddRange(arrTasks);
+            }
             UpdateTimer();
         }
 
         public Task[] GetAllTask()
         {
-            return m_arrTask.ToArray();
+            lock (m_objLock)
+            {
+                return m_arrTask.ToArray();
+            }
         }
 
 
@@ -63,6 +70,8 @@ namespace Focus.Transactions.BL
         /// </summary>
         public Task[] EndTask(int[] arrTaskId)
         {
+            lock (m_objLock)
+            {
             int iIndex = 0;
             int iCounter = 0;
 
@@ -82,6 +91,7 @@ namespace Focus.Transactions.BL
                 }
             }
             return m_arrTask.ToArray();
+            }
         }
 
 
@@ -91,6 +101,8 @@ namespace Focus.Transactions.BL
         /// </summary>
         public void EndTask(int iModuleId, int iId, int iCompId)
         {
+            lock (m_objLock)
+            {
             for (int iCounter = 0; iCounter < m_arrTask.Count; iCounter++)
             {
                 if (m_arrTask[iCounter].Module == iModuleId &&
@@ -103,6 +115,7 @@ namespace Focus.Transactions.BL
                     break;
                 }
             }
+            }
         }
 
         /// <summary>
@@ -110,6 +123,8 @@ namespace Focus.Transactions.BL
         /// </summary>
         public void DeactivateSchedule(int iModuleId, int iId, int iCompId)
         {
+            lock (m_objLock)
+            {
             for (int iCounter = 0; iCounter < m_arrTask.Count; iCounter++)
             {
                 if (m_arrTask[iCounter].Module == iModuleId &&
@@ -121,6 +136,7 @@ namespace Focus.Transactions.BL
                     new Focus.Common.BL.Scheduler().DeactivateSchedule(iModuleId, iId, iCompId);
                     break;
                 }
+            }
             }
         }
 
@@ -141,6 +157,10 @@ namespace Focus.Transactions.BL
         /// </summary>
         void tmScheduleTask_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
+            lock (m_objLock)
+            {
+            try
+            {
             int iIndex = -1;
             Task objTask = GetCurrentTask(out iIndex);
 
@@ -214,8 +234,13 @@ namespace Focus.Transactions.BL
                         , false, objTask.CompanyId);
             }
 
+            }
+            finally
+            {
             // Runs even when no task matched, so the timer is always re-aimed.
             UpdateTimer();
+            }
+            }
            
           
         }
@@ -226,6 +251,8 @@ namespace Focus.Transactions.BL
         /// </summary>
         public void UpdateTimer()
         {
+            lock (m_objLock)
+            {
             object[] arrData = null;
             Task objTask = null;
             int iIndex = -1;
@@ -256,6 +283,7 @@ namespace Focus.Transactions.BL
 
                 m_TaskTimer.Start();
             }
+            }
         }
 
         /// <summary>
@@ -266,6 +294,8 @@ namespace Focus.Transactions.BL
             object[] arrParams, Focus.Common.DataStructs.TaskSchedule objRecurrence, int iCompanyId,
             FDateTime dtLastFired,int iNoOfRecurrence)
         {
+            lock (m_objLock)
+            {
             int iIndex = IsTaskAlreadyAdded(iId, iModule, iCompanyId);
 
             if (iIndex == -1)
@@ -278,6 +308,7 @@ namespace Focus.Transactions.BL
             {
                 m_arrTask[iIndex].RecurrenceType = objRecurrence;
                 m_arrTask[iIndex].LastFired = dtLastFired;
+            }
             }
             
             UpdateTimer();
@@ -293,6 +324,8 @@ namespace Focus.Transactions.BL
             object[] arrParams, Focus.Common.DataStructs.TaskSchedule objRecurrence, int iCompanyId,
             FDateTime dtLastFired, int iNoOfRecurrence)
         {
+            lock (m_objLock)
+            {
             int iIndex = IsTaskAlreadyAdded(iId, iModule, iCompanyId);
 
             if (iIndex == -1)
@@ -317,6 +350,7 @@ namespace Focus.Transactions.BL
                 // covers edits.
                 m_arrTask[iIndex].NextFire = new Focus.Common.DataStructs.FDateTime(0,CalendarType.Gregorian);
                 objScheduler.SaveSchedule(m_arrTask[iIndex]); 
+            }
             }
 
             UpdateTimer();
