@@ -507,6 +507,7 @@ namespace DravaTra.BL
                         objResult.strProduct = Convert.ToString(rd["ProductName"]);
                         objResult.strProductCode = Convert.ToString(rd["ProductCode"]);
                     }
+                    rd.Close();
                     return objResult;
                 }
                 return objResult;

@@ -363,6 +363,7 @@ namespace DravaTra.BL
                         objResult.strProduct = Convert.ToString(dr["ProductName"]);
                         objResult.strProductCode = Convert.ToString(dr["ProductCode"]);
                     }
+                    dr.Close();
                     return objResult;
                 }
             }
@@ -479,7 +480,7 @@ namespace DravaTra.BL
 
                 //Check if first or last nodes are OSR, if they are put it as the finished node
                 //We'll see below if there are more than one finished nodes
-                if (!ToBeSCheduled(objProd, objP.iFrom) || !ToBeSCheduled(objProd, objP.iTo))
+                if ((!ToBeSCheduled(objProd, objP.iFrom) && !IsFinished(objP.iFrom)) || (!ToBeSCheduled(objProd, objP.iTo) && !IsFinished(objP.iTo)))
                 {
                     bool blFrom = false;
                     Allocations data = new Allocations();
@@ -497,8 +498,9 @@ namespace DravaTra.BL
 
                     data.arrData[0].arrTimeData.Add(time);
 
-                    // When both ends are rejected, only the from node is booked for this path.
-                    if (!ToBeSCheduled(objProd, objP.iFrom))
+                    // When both ends are rejected and not yet finished, only the from node is
+                    // booked for this path.
+                    if (!ToBeSCheduled(objProd, objP.iFrom) && !IsFinished(objP.iFrom))
                         blFrom = true;
 
                     for (int j = 0; j < objProd.lstRoutingDet.Count; ++j)

@@ -73,6 +73,7 @@ namespace DravaTra.BL
                             objRes.strProduct = Convert.ToString(idrParent["ProductName"]);
                             objRes.strProductCode = Convert.ToString(idrParent["ProductCode"]);
                         }
+                        idrParent.Close();
                         return objRes;
                     }
                 }
@@ -172,15 +173,15 @@ namespace DravaTra.BL
                                                 new FDateTime(CalendarType.Gregorian).MinValue, objDB, iCompanyId);
                         }
                     }
-                    if (path.iTo != 0 && !IsFinished(path.iTo) && ToBeSCheduled(routingInfo, path.iFrom))
+                    if (path.iTo != 0 && !IsFinished(path.iTo) && ToBeSCheduled(routingInfo, path.iTo))
                     {
                         ReverseAllotThisNode(iRoutingId, routingInfo, dQty, i, path, false,
                                                 new FDateTime(CalendarType.Gregorian).MinValue, objDB, iCompanyId);
                     }
-                    // A node flagged not to be scheduled still gets a zero-capacity allocation and
-                    // a FinishedList entry at the due date. Without them the node would be missing
+                    // A node flagged not to be scheduled still gets one zero-capacity allocation and
+                    // one FinishedList entry at the due date. Without them the node would be missing
                     // from the saved allocations and from the finish and start dates.
-                    if (!ToBeSCheduled(routingInfo, path.iFrom) || !ToBeSCheduled(routingInfo, path.iTo))
+                    if ((!ToBeSCheduled(routingInfo, path.iFrom) && !IsFinished(path.iFrom)) || (!ToBeSCheduled(routingInfo, path.iTo) && !IsFinished(path.iTo)))
                     {
                         var bFirst = false;
                         var objAlloc = new Allocations { arrData = new AllocationData[1] };
@@ -202,9 +203,9 @@ namespace DravaTra.BL
                         objAlloc.arrData[0].arrTimeData.Add(objData);
 
                         // bFirst selects which end of the path is the unscheduled node. If both
-                        // ends are unscheduled, only the predecessor gets the placeholder on this
-                        // pass.
-                        if (!ToBeSCheduled(routingInfo, path.iFrom))
+                        // ends are unscheduled and not yet finished, only the predecessor gets the
+                        // placeholder on this pass.
+                        if (!ToBeSCheduled(routingInfo, path.iFrom) && !IsFinished(path.iFrom))
                             bFirst = true;
 
                         for (var i1 = 0; i1 < routingInfo.lstRoutingDet.Count; i1++)
