@@ -30,6 +30,13 @@ namespace Focus.Tests.MRP
         }
 
         [Fact]
+        public void SpacesAroundNamesAndOperatorsAreIgnored()
+        {
+            Assert.Equal(250.0, Eval(" qty * sta + bqty ", "qty", 20.0, "sta", 12.0, "bqty", 10.0), 6);
+            Assert.Equal(-5.0, Eval(" -(sta + stb)", "sta", 2.0, "stb", 3.0), 6);
+        }
+
+        [Fact]
         public void AddingAVariableAgainOverwritesIt()
         {
             CFormula f = new CFormula();

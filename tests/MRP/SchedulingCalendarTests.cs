@@ -73,6 +73,34 @@ namespace Focus.Tests.MRP
         }
 
         [Fact]
+        public void AMaintenanceWindowInsideABackwardRunMovesItsStart()
+        {
+            SchedulingCalendar cal = Calendar();
+            CalendarStaticMethods.m_lstBreakTimings.Add(new BreakTimings { iWorkcenterId = WorkCenter, dtStart = new DateTime(2024, 1, 1, 12, 0, 0), dtEnd = new DateTime(2024, 1, 1, 13, 0, 0) });
+            FDateTime dtEnd = new FDateTime(new DateTime(2024, 1, 1, 15, 0, 0), CalendarType.Gregorian);
+            bool bSameShift = false;
+            Assert.Equal(new DateTime(2024, 1, 1, 10, 0, 0), cal.BackwardSchedule(WorkCenter, ref dtEnd, 4, Cal, ref bSameShift, 1).DateTime);
+        }
+
+        [Fact]
+        public void ForwardScheduleRunsAfterABackwardScheduleOnTheSameCalendar()
+        {
+            SchedulingCalendar cal = Calendar();
+            FDateTime dtEnd = new FDateTime(new DateTime(2024, 1, 1, 15, 0, 0), CalendarType.Gregorian);
+            bool bSameShift = false;
+            Assert.Equal(new DateTime(2024, 1, 1, 13, 0, 0), cal.BackwardSchedule(WorkCenter, ref dtEnd, 2, Cal, ref bSameShift, 1).DateTime);
+            Assert.Equal(new DateTime(2024, 1, 1, 12, 0, 0), Forward(cal, new DateTime(2024, 1, 1, 10, 0, 0), 2));
+        }
+
+        [Fact]
+        public void TheAvailableShiftForTodayIsTheNextDaysShiftStart()
+        {
+            DateTime dtToday = DateTime.Now.Date;
+            FDateTime dtAt = new FDateTime(dtToday.AddHours(10), CalendarType.Gregorian);
+            Assert.Equal(dtToday.AddDays(1).AddHours(9), Calendar().GetAvailableShiftOnDate(dtAt, WorkCenter, Cal, 1));
+        }
+
+        [Fact]
         public void ForwardScheduleSkipsAHoliday()
         {
             Assert.Equal(new DateTime(2024, 1, 3, 12, 0, 0), Forward(Calendar(new DateTime(2024, 1, 2)), new DateTime(2024, 1, 1, 10, 0, 0), 10));
