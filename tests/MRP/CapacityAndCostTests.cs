@@ -1,9 +1,14 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
 using System.Reflection;
 using DravaTra.BL;
 using DravaTra.DataStructs;
 using Focus.Common.DataStructs;
+using Microsoft.Practices.EnterpriseLibrary.Data;
+using Microsoft.Practices.EnterpriseLibrary.Data.Sql;
 using Xunit;
 
 namespace Focus.Tests.MRP
@@ -11,7 +16,8 @@ namespace Focus.Tests.MRP
     // A re-schedule moves an order whose capacity slots clash with a work centre's bookings
     // (AdvanceScheduling's clash check); a pre-schedule plan's cost is its input material at rate
     // times quantity and its out-sourced processes' quantity at the job rate; production order
-    // and plan numbers count on from the last one (FConvert.GetNextNo).
+    // and plan numbers count on from the last one (FConvert.GetNextNo); a receipt's costing
+    // (MRPCosting.ProductCostingNew) that fails undoes the caller's transaction and reports it.
     public class CapacityAndCostTests
     {
         static TimeData Slot(int iFrom, int iTo)
@@ -55,6 +61,27 @@ namespace Focus.Tests.MRP
         public void TheNextNumberCountsOnInTheDigitsWidth(string strLast, string strNext)
         {
             Assert.Equal(strNext, FConvert.GetNextNo(strLast));
+        }
+
+        class RecordingTransaction : DbTransaction
+        {
+            public bool bRolledBack;
+            protected override DbConnection DbConnection { get { return null; } }
+            public override IsolationLevel IsolationLevel { get { return IsolationLevel.ReadUncommitted; } }
+            public override void Commit() { }
+            public override void Rollback() { bRolledBack = true; }
+        }
+
+        [Fact]
+        public void ACostingThatFailsRollsBackAndThrows()
+        {
+            Database db = new SqlDatabase("Data Source=127.0.0.1;Connect Timeout=1");
+            RecordingTransaction objTran = new RecordingTransaction();
+            DbTransaction tran = objTran;
+            string strCostIds = "", strCapCostIds = "";
+            Assert.ThrowsAny<Exception>(() => new MRPCosting().ProductCostingNew(new Costing { ProductionOrderId = 5, ProductId = 11, iNode = 2, dDone = 4 }, false, 0, ref db, ref tran,
+                new ArrayList(), false, 0, 0, ref strCostIds, new List<TotalPlannedDetailsAtThisLevel>(), ref strCapCostIds, new List<DetailCosting>(), 72));
+            Assert.True(objTran.bRolledBack);
         }
     }
 }
