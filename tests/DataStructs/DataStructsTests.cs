@@ -178,5 +178,17 @@ namespace Focus.Tests.DataStructs
         {
             Assert.Equal(CoreTransactionDS.BPImportFilter.code, DataContractRoundTrip(CoreTransactionDS.BPImportFilter.code));
         }
+
+        // An MRP costing price and a routing node pair keep their values through the data
+        // contract serializer.
+        [Fact]
+        public void MrpPriceAndNodePairGoThroughTheDataContractSerializer()
+        {
+            DetailPricesMaster objPrice = DataContractRoundTrip(new DetailPricesMaster { CostingType = 2, CategoryName = "Labour", CategoryWiseCost = 12.5 });
+            Assert.Equal(2, objPrice.CostingType);
+            Assert.Equal("Labour", objPrice.CategoryName);
+            Assert.Equal(12.5, objPrice.CategoryWiseCost);
+            Assert.Equal(3, DataContractRoundTrip(new NodeFromTo { iFrom = 1, iTo = 3, iHeaderid = 7 }).iTo);
+        }
     }
 }

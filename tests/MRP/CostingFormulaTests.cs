@@ -29,6 +29,19 @@ namespace Focus.Tests.MRP
             Assert.Equal(20.0, Eval("(sta+stb)*stc", "sta", 2.0, "stb", 3.0, "stc", 4.0), 6);
         }
 
+        // The capacity formulas of advance scheduling (021's Formula) with spaces around the
+        // operators and comparisons, and with a minus before a group.
+        [Fact]
+        public void CapacityFormulaReadsSpacesAndNegatedGroups()
+        {
+            DravaTra.DataStructs.Utilities.Formula f = new DravaTra.DataStructs.Utilities.Formula();
+            f.AddVar("qty", 20);
+            f.AddVar("sta", 12);
+            Assert.Equal("252", f.Result("qty * sta + 12")[1]);
+            Assert.Equal("-32", f.Result("-(qty+sta)")[1]);
+            Assert.Equal("5", f.Result("qty > 10 ? 5 : 7")[1]);
+        }
+
         [Fact]
         public void SpacesAroundNamesAndOperatorsAreIgnored()
         {
