@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Runtime.Serialization;
+using System.Threading;
+using System.Xml.Serialization;
 using DravaTra.DataStructs;
 using Focus.Common.DataStructs;
 using Focus.Pos.BusinessObjects;
@@ -189,6 +192,95 @@ namespace Focus.Tests.DataStructs
             Assert.Equal("Labour", objPrice.CategoryName);
             Assert.Equal(12.5, objPrice.CategoryWiseCost);
             Assert.Equal(3, DataContractRoundTrip(new NodeFromTo { iFrom = 1, iTo = 3, iHeaderid = 7 }).iTo);
+        }
+
+        // A scheme set line keeps its received gross and net through the data contract serializer.
+        [Fact]
+        public void SchemeSetLineKeepsItsAmountsThroughTheDataContractSerializer()
+        {
+            SchemeSetsBody objBody = new SchemeSetsBody { Rate = 40, Discount = 10, DiscType = 1 };
+            objBody.Qty = 3;
+            objBody = DataContractRoundTrip(objBody);
+            Assert.Equal(120.0, objBody.Gross);
+            Assert.Equal(108.0, objBody.Net);
+        }
+
+        // Payment details, a credit note's bonus, the posting vouchers and a search kind go through
+        // the data contract serializer.
+        [Fact]
+        public void PosPaymentAndPreferencesGoThroughTheDataContractSerializer()
+        {
+            PaymentDetails objPayment = DataContractRoundTrip(new PaymentDetails
+            {
+                CashPaid = 250m,
+                CreditNoteDetails = new List<CreditNote> { new CreditNote { Bonus = new Bonus { EmployeeId = 7 } } }
+            });
+            Assert.Equal(250m, objPayment.CashPaid);
+            Assert.Equal(7, objPayment.CreditNoteDetails[0].Bonus.EmployeeId);
+            PreferencesPostingTab objPosting = DataContractRoundTrip(new PreferencesPostingTab { JournalVoucher = 5, CreditNoteVoucher = 9 });
+            Assert.Equal(5, objPosting.JournalVoucher);
+            Assert.Equal(9, objPosting.CreditNoteVoucher);
+            Assert.Equal(SearchType.ByPhone, DataContractRoundTrip(SearchType.ByPhone));
+        }
+
+        // Footer defaults are written and read by XmlSerializer; a course keeps its bodies through
+        // the services' packing.
+        [Fact]
+        public void PosLayoutObjectsGoThroughXmlAndBinaryPacking()
+        {
+            XmlSerializer objXml = new XmlSerializer(typeof(CustFooterWise));
+            using (MemoryStream objStream = new MemoryStream())
+            {
+                objXml.Serialize(objStream, new CustFooterWise { DefaultValue1 = 2.5, DefaultValue2 = 7 });
+                objStream.Position = 0;
+                CustFooterWise objFooter = (CustFooterWise)objXml.Deserialize(objStream);
+                Assert.Equal(2.5, objFooter.DefaultValue1);
+                Assert.Equal(7.0, objFooter.DefaultValue2);
+            }
+            RestCourse objCourse = Compression.DeConvert<RestCourse>(Compression.Convert(new RestCourse { CourseBodyList = new List<RestCourseBody> { new RestCourseBody { MasterId = 3 } } }));
+            Assert.Equal(3, objCourse.CourseBodyList[0].MasterId);
+        }
+
+        // An afternoon settlement is sent with its 24-hour order time.
+        [Fact]
+        public void EWardSettlementOrderTimeIsOnTheTwentyFourHourClock()
+        {
+            string strJson = Newtonsoft.Json.JsonConvert.SerializeObject(new transaction { order_time = new DateTime(2024, 3, 5, 14, 30, 0) });
+            Assert.Contains("\"order_time\":\"2024-03-05 14:30:00\"", strJson);
+        }
+
+        // POS validation: an empty scheme name, non-numeric limits and a decimal default under a
+        // comma culture.
+        [Fact]
+        public void PosValidationReportsEmptyNameAndNonNumericLimitsAndTakesLocalDecimals()
+        {
+            Assert.Equal("Please enter scheme name", new SchemeHeader { Name = "" }["Name"]);
+            SchemesDiscDetails objDetails = new SchemesDiscDetails { MinQty = "abc", MaxQty = "5" };
+            Assert.NotEqual("", objDetails["MinQty"]);
+            Assert.NotEqual("", objDetails.Error);
+            CultureInfo objCulture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal("", new CustBodyPanel { PreloadValue = 12.5 }["DefaultValue"]);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = objCulture;
+            }
+        }
+
+        private class ReturnLine : CustLineWise
+        {
+            public double Returned { get; set; }
+            public ReturnLine(CustLineWise objLine) : base(objLine) { }
+        }
+
+        // A line of a derived kind is built from a plain sale line.
+        [Fact]
+        public void DerivedLineIsBuiltFromAPlainSaleLine()
+        {
+            Assert.Equal(42L, new ReturnLine(new CustLineWise { TransactionId = 42 }).TransactionId);
         }
     }
 }
