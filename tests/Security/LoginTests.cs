@@ -1,4 +1,5 @@
 using System;
+using System.ServiceModel.Description;
 using Focus.Common.DataStructs;
 using Focus.Security.BL;
 using Focus.Security.DataStructs;
@@ -34,6 +35,16 @@ namespace Focus.Tests.Security
             Assert.Equal(strCipher, Encryption.Encrypt("Secret#1".ToCharArray()));
             Assert.NotEqual(strCipher, Encryption.Encrypt("secret#1".ToCharArray()));
             Assert.Equal("Secret#1", Encryption.Decrypt(strCipher));
+        }
+
+        [Fact]
+        public void UsersServiceContractLoadsWithBothGetUserNamesOperations()
+        {
+            // A WCF host or channel for IUsers reads this description; two operations of one
+            // name would make it throw.
+            ContractDescription objContract = ContractDescription.GetContract(typeof(IUsers));
+            Assert.NotNull(objContract.Operations.Find("GetUserNames"));
+            Assert.NotNull(objContract.Operations.Find("GetUserNamesByCompany"));
         }
     }
 }
