@@ -31,10 +31,7 @@ namespace DravaTra.BL
         {
             this.iCalId = iCalId;
             this.iCompanyId = iCompanyId;
-            if (CalendarStaticMethods.m_lstAllShiftList.Count == 0 || (CalendarStaticMethods.m_lstAllShiftList[0].iCalId != iCalId))
-            {
-                this.GetAllShiftsForCalender();
-            }
+            LoadShiftsWhenOtherCalendar();
             if (CalendarStaticMethods.m_lstWorkCenterRestrictions.Count == 0)
             {
                 this.GetAllWorkCenterRistriction();
@@ -74,6 +71,16 @@ namespace DravaTra.BL
             }
             if (!idr.IsClosed)
                 idr.Close();
+        }
+        /// <summary>
+        /// Reloads the shared shift cache when it is empty or holds another calendar than iCalId.
+        /// </summary>
+        private void LoadShiftsWhenOtherCalendar()
+        {
+            if (CalendarStaticMethods.m_lstAllShiftList.Count == 0 || (CalendarStaticMethods.m_lstAllShiftList[0].iCalId != iCalId))
+            {
+                this.GetAllShiftsForCalender();
+            }
         }
         /// <summary>
         /// Loads the shift times of iCalId into the shared cache in ascending from-time order.
@@ -224,10 +231,7 @@ namespace DravaTra.BL
                 dtStartDt1.Hour, dtStartDt1.Minutes, dtStartDt1.Seconds);
             this.iCalId = iCalId;
             this.iCompanyId = iCompanyId;
-            if (CalendarStaticMethods.m_lstAllShiftList.Count == 0 || (CalendarStaticMethods.m_lstAllShiftList[0].iCalId != iCalId))
-            {
-                this.GetAllShiftsForCalender();
-            }
+            LoadShiftsWhenOtherCalendar();
             TimeSpan tspDuration1 = new TimeSpan(0, Convert.ToInt32(dDuration*60), 0);
             DateTime dtEndDate = AddDurationForward1(iWorkCenterId,dtStartDate,tspDuration1, false, ref bExistsInSameShift);
             DateTime dtOriginalStartDt = m_dtfinalStartDateTime;
@@ -1119,10 +1123,7 @@ namespace DravaTra.BL
             DateTime dtDateTimeIssue = new FDateTime(CalendarType.Default).IntToDateTime(dtEndDtTemp.Value);
             this.iCalId = iCalId;
             this.iCompanyId = iCompanyId;
-            if (CalendarStaticMethods.m_lstAllShiftList.Count == 0 || (CalendarStaticMethods.m_lstAllShiftList[0].iCalId != iCalId))
-            {
-                this.GetAllShiftsForCalender();
-            }
+            LoadShiftsWhenOtherCalendar();
             TimeSpan tspDuration1 = new TimeSpan(0, Convert.ToInt32(dDuration * 60), 0);
             DateTime dtStartDate = AddDurationBackword1(iWorkCenterId,dtDateTimeIssue, tspDuration1, false, ref bExistsInSameShift);
             DateTime dtOriginalEndDt = dtStartDate;
