@@ -1627,31 +1627,17 @@ namespace DravaTra.BL
                         dtEndTime = dtEndDateTemp;
                         dtEndTime = dtEndDateTemp.AddDays(-1);
                         shiftsTemp = GetShiftsForTheDateBackWord1(iWorkCenterId,ref m_bHoliday, ref dtEndTime, bGetCurrentDayShifts);
-                        // The round-the-clock branch takes the end time from shiftsTemp, which
-                        // was re-read for the previous day. The other branch takes it from
-                        // shifts, the list of the original day.
-                        if (shiftsTemp[0].bRoundClockShift == true)
-                        {
-                            dtEndTime = shiftsTemp[shiftsTemp.Count-1].dtEndTime;
-                            m_dtfinalEndDateTime = dtEndTime;
-                            iFirstShiftId = shiftsTemp[shiftsTemp.Count-1].iShiftId;
-                            bConsiderLastShiftTime = true;
-                            bCheckLastShift = true;
-                            setFinalBreak = true;
-                            break;
-                        }
-
-                        else
-                        {
-
-                            dtEndTime = shifts[shifts.Count - 1].dtEndTime;
-                            m_dtfinalEndDateTime = dtEndTime;
-                            iFirstShiftId = shifts[shifts.Count - 1].iShiftId;
-                            bConsiderLastShiftTime = true;
-                            bCheckLastShift = true;
-                            setFinalBreak = true; 
-                            break;
-                        }
+                        // A round-the-clock shift takes the end time from shiftsTemp, which was
+                        // re-read for the previous day. Otherwise it comes from shifts, the list
+                        // of the original day.
+                        List<Shifts> lstEndShifts = shiftsTemp[0].bRoundClockShift == true ? shiftsTemp : shifts;
+                        dtEndTime = lstEndShifts[lstEndShifts.Count - 1].dtEndTime;
+                        m_dtfinalEndDateTime = dtEndTime;
+                        iFirstShiftId = lstEndShifts[lstEndShifts.Count - 1].iShiftId;
+                        bConsiderLastShiftTime = true;
+                        bCheckLastShift = true;
+                        setFinalBreak = true;
+                        break;
                     }
 
                 }
