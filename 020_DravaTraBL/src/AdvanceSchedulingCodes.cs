@@ -59,6 +59,7 @@ namespace DravaTra.BL
             }
             else
             {
+                string strExcludedOrders = ToIdList(strProductionOrderList);
                 strQuery = string.Format(@"select iProdOrderId ID, schedule.iStartDate OrderStartDt,iOrderStatus OrderStatus, isnull(ProdOrder.iScheduleId, 0) iScheduleId from tMrp_ProdOrder{0} ProdOrder
                                             inner join (select min(details.iStartDate) iStartDate,max( details.iEndDate) iEndDate,Header.iScheduleId from tMrp_AllocHeader{0}  Header
                                            inner join tMrp_AllocDetails{0} details  on Header.iScheduleId=details.iScheduleId group by Header.iScheduleId) schedule
@@ -66,7 +67,7 @@ namespace DravaTra.BL
                                            where iMainProdId = 0  And iOrderStatus < 2 {2} and (schedule.iStartDate >= {1} Or schedule.iEndDate > {1}) 
                                            order by OrderStartDt,  isnull(ProdOrder.iScheduleID, 0)  desc",
                         FConvert.GetSuffix(iCoId), dtStartDateTime.Value,
-                        string.IsNullOrEmpty(ToIdList(strProductionOrderList)) ? "" : "And iProdOrderId Not in (" + ToIdList(strProductionOrderList) + ")");
+                        string.IsNullOrEmpty(strExcludedOrders) ? "" : "And iProdOrderId Not in (" + strExcludedOrders + ")");
             }
 
             int i = 0;
