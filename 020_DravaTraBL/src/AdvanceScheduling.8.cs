@@ -480,9 +480,11 @@ namespace DravaTra.BL
 
                 //Check if first or last nodes are OSR, if they are put it as the finished node
                 //We'll see below if there are more than one finished nodes
-                if ((!ToBeSCheduled(objProd, objP.iFrom) && !IsFinished(objP.iFrom)) || (!ToBeSCheduled(objProd, objP.iTo) && !IsFinished(objP.iTo)))
+                // When both ends are rejected and not yet finished, only the from node is
+                // booked for this path.
+                bool blFrom = !ToBeSCheduled(objProd, objP.iFrom) && !IsFinished(objP.iFrom);
+                if (blFrom || (!ToBeSCheduled(objProd, objP.iTo) && !IsFinished(objP.iTo)))
                 {
-                    bool blFrom = false;
                     Allocations data = new Allocations();
                     data.arrData = new AllocationData[1];
                     data.arrData[0] = new AllocationData();
@@ -497,11 +499,6 @@ namespace DravaTra.BL
                     };
 
                     data.arrData[0].arrTimeData.Add(time);
-
-                    // When both ends are rejected and not yet finished, only the from node is
-                    // booked for this path.
-                    if (!ToBeSCheduled(objProd, objP.iFrom) && !IsFinished(objP.iFrom))
-                        blFrom = true;
 
                     for (int j = 0; j < objProd.lstRoutingDet.Count; ++j)
                     {

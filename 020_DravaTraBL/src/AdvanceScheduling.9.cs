@@ -181,9 +181,12 @@ namespace DravaTra.BL
                     // A node flagged not to be scheduled still gets one zero-capacity allocation and
                     // one FinishedList entry at the due date. Without them the node would be missing
                     // from the saved allocations and from the finish and start dates.
-                    if ((!ToBeSCheduled(routingInfo, path.iFrom) && !IsFinished(path.iFrom)) || (!ToBeSCheduled(routingInfo, path.iTo) && !IsFinished(path.iTo)))
+                    // bFirst selects which end of the path is the unscheduled node. If both
+                    // ends are unscheduled and not yet finished, only the predecessor gets the
+                    // placeholder on this pass.
+                    var bFirst = !ToBeSCheduled(routingInfo, path.iFrom) && !IsFinished(path.iFrom);
+                    if (bFirst || (!ToBeSCheduled(routingInfo, path.iTo) && !IsFinished(path.iTo)))
                     {
-                        var bFirst = false;
                         var objAlloc = new Allocations { arrData = new AllocationData[1] };
 
                         objAlloc.arrData[0] = new AllocationData();
@@ -201,12 +204,6 @@ namespace DravaTra.BL
                         // created. This relies on the AllocationData constructor creating the
                         // list.
                         objAlloc.arrData[0].arrTimeData.Add(objData);
-
-                        // bFirst selects which end of the path is the unscheduled node. If both
-                        // ends are unscheduled and not yet finished, only the predecessor gets the
-                        // placeholder on this pass.
-                        if (!ToBeSCheduled(routingInfo, path.iFrom) && !IsFinished(path.iFrom))
-                            bFirst = true;
 
                         for (var i1 = 0; i1 < routingInfo.lstRoutingDet.Count; i1++)
                         {
