@@ -92,13 +92,6 @@ namespace DravaTra.BL
                 sDueDateSOs = " dbo.DateToInt( dbo.GregorianToPersian(((Convert(varchar, DATEADD(day,-(isnull(iSafetyLeadTime,0)), dbo.IntToGregDate(A.DueDate)),23)))) )";
 
             }
-            else if ((MRPGlobal.m_objCalType == CalendarType.GregorianWithTime))
-            {
-                sDueDateSal = String.Format(" dbo.DateToInt(DATEADD(day, -(isnull(iSafetyLeadTime, 0)), dbo.IntToDate(b.iDueDate))) as DueDate");
-                sDueDatePiOs = String.Format(" dbo.DateToInt(DATEADD(day, -(isnull(iSafetyLeadTime, 0)), dbo.IntToDate(A.DueDate))) as DueDate");
-                sDueDatePio = "dbo.DateToInt(DATEADD(day, -(isnull(iSafetyLeadTime, 0)), dbo.IntToDate(b.iDueDate)))";
-                sDueDateSOs = "dbo.DateToInt(DATEADD(day, -(isnull(iSafetyLeadTime, 0)), dbo.IntToDate(A.DueDate)))";
-            }
             else
             {
                 // The due date is moved earlier by the product's safety lead time, and a NULL lead
