@@ -669,7 +669,6 @@ namespace DravaTra.BL
                                 // A costing expression is evaluated in the node's formula object,
                                 // so the ir/iq/or/oq variables set above are visible to it. The
                                 // second element of the result is used as the value.
-                                cPreProd = cPreProd ?? new CFormula();
                                 rVal = cPreProd.Result(strCosting);
                                 dConstVal = Convert.ToDouble(rVal[1]);
                             }
