@@ -1385,8 +1385,9 @@ namespace DravaTra.BL
                                     // Matches issues to nodes by whole id in the comma-joined
                                     // node list, so an iProcess of 1 does not match a list
                                     // such as "12".
+                                    string strNodeList = "," + strNodes.TrimEnd(',') + ",";
                                     var arrIssueList = arrIssuesMain.OfType<IdRateQtyReceipt>().ToList();
-                                    arrIssueList = arrIssueList.Where(s => ("," + strNodes.TrimEnd(',') + ",").Contains("," + s.iProcess.ToString() + ",")).ToList();
+                                    arrIssueList = arrIssueList.Where(s => strNodeList.Contains("," + s.iProcess.ToString() + ",")).ToList();
 
                                     if (arrIssueList != null & arrIssueList.Count > 0)
                                     {
