@@ -151,7 +151,7 @@ namespace DravaTra.BL
                         IDataReader dr = dbHandle.ExecuteReader(dbCommand);
                         if (dr.Read())
                         {                          
-                            iEmployeeId = dr["iLinkId"] == DBNull.Value ? 0 : Convert.ToInt32(dr["iLinkId"]);                           
+                            iEmployeeId = ParameterizedSql.ToInt(dr["iLinkId"]);                           
                         }
                         dr.Close();
 

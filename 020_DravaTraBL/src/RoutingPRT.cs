@@ -428,13 +428,13 @@ namespace DravaTra.BL
                     oGroupWorkCenter.sWorkCenter = Convert.ToString(dataReader["sName"]);
                     // The default values come from a left join, so a work centre with no
                     // RoutingValues row yields DBNull, which is read as 0.
-                    oGroupWorkCenter.dStdDefVal0 = Convert.IsDBNull(dataReader["staDefaultValue"]) ? 0m : Convert.ToDecimal(dataReader["staDefaultValue"]);
-                    oGroupWorkCenter.dStdDefVal1 = Convert.IsDBNull(dataReader["stbDefaultValue"]) ? 0m : Convert.ToDecimal(dataReader["stbDefaultValue"]);
-                    oGroupWorkCenter.dStdDefVal2 = Convert.IsDBNull(dataReader["stcDefaultValue"]) ? 0m : Convert.ToDecimal(dataReader["stcDefaultValue"]);
-                    oGroupWorkCenter.dStdDefVal3 = Convert.IsDBNull(dataReader["stdDefaultValue"]) ? 0m : Convert.ToDecimal(dataReader["stdDefaultValue"]);
-                    oGroupWorkCenter.dStdDefVal4 = Convert.IsDBNull(dataReader["steDefaultValue"]) ? 0m : Convert.ToDecimal(dataReader["steDefaultValue"]);
-                    oGroupWorkCenter.dStdDefVal5 = Convert.IsDBNull(dataReader["stfDefaultValue"]) ? 0m : Convert.ToDecimal(dataReader["stfDefaultValue"]);
-                    oGroupWorkCenter.dStdDefVal6 = Convert.IsDBNull(dataReader["stgDefaultValue"]) ? 0m : Convert.ToDecimal(dataReader["stgDefaultValue"]);
+                    oGroupWorkCenter.dStdDefVal0 = ParameterizedSql.ToDec(dataReader["staDefaultValue"]);
+                    oGroupWorkCenter.dStdDefVal1 = ParameterizedSql.ToDec(dataReader["stbDefaultValue"]);
+                    oGroupWorkCenter.dStdDefVal2 = ParameterizedSql.ToDec(dataReader["stcDefaultValue"]);
+                    oGroupWorkCenter.dStdDefVal3 = ParameterizedSql.ToDec(dataReader["stdDefaultValue"]);
+                    oGroupWorkCenter.dStdDefVal4 = ParameterizedSql.ToDec(dataReader["steDefaultValue"]);
+                    oGroupWorkCenter.dStdDefVal5 = ParameterizedSql.ToDec(dataReader["stfDefaultValue"]);
+                    oGroupWorkCenter.dStdDefVal6 = ParameterizedSql.ToDec(dataReader["stgDefaultValue"]);
                     lstGroupWorkCenter.Add(oGroupWorkCenter);
                 }
                 dataReader.Close();
