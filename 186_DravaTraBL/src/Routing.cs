@@ -152,9 +152,7 @@ namespace DravaTra.BL
         private bool CheckRoutingExternal(string sCode, ref Database db, int iCompanyId, DbTransaction Trans = null)
         {
             db = db ?? DatabaseWrapper.GetDatabase(iCompanyId);
-            DbCommand cmd = db.GetSqlStringCommand("select count(*) from mMRP_RoutingHeader where sCode=@sCode");
-            db.AddInParameter(cmd, "@sCode", DbType.String, sCode ?? string.Empty);
-            return Convert.ToInt32(Trans == null ? db.ExecuteScalar(cmd) : db.ExecuteScalar(cmd, Trans)) > 0;
+            return Convert.ToInt32(Scalar(db, Trans, "select count(*) from mMRP_RoutingHeader where sCode=@p0", sCode ?? string.Empty)) > 0;
         }
 
         /// <summary>
