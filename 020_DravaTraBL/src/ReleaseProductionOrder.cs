@@ -303,10 +303,10 @@ namespace DravaTra.BL
                     // Rows with a zero or negative release quantity are dropped before any
                     // database write.
                     lstSaveReleaseProductionOrder = lstSaveReleaseProductionOrder.Where(p => p.fQuantity > 0).ToList();
-                    // TransIds holds only the ids from the last voucher posted. The detail save
-                    // uses the ids kept per voucher, indexed by row position within each group.
+                    // The detail save uses the transaction ids kept per voucher, indexed by row
+                    // position within each group.
                     if (SaveReleaseProductionOrderDetails(lstSaveReleaseProductionOrder.ToArray(), objRPOPosting.iPostingVoucherType,
-                        lstVoucherNos.ToArray(), objRPOPosting.sBatchNo, objRPOPosting.dTotalCost, iCompanyId, ref db, ref Trans, TransIds.ToArray(), iLoginId))
+                        lstVoucherNos.ToArray(), objRPOPosting.sBatchNo, objRPOPosting.dTotalCost, iCompanyId, ref db, ref Trans, iLoginId))
                     {
                         if (lstVoucherNos.Count > 0)
                         {
@@ -352,7 +352,7 @@ namespace DravaTra.BL
         /// caller's transaction. It commits that transaction itself on success and returns false on
         /// any exception, leaving rollback to the caller.
         /// </summary>
-        private bool SaveReleaseProductionOrderDetails(ReleaseProductionOrderData[] arrReleaseProductionOrderData, object postingVoucherType, string[] sVoucherNos, string strBatchNo, decimal dTotalCost, int iCompanyId, ref Database db, ref DbTransaction trans, long[] TransIds, int iLoginId)
+        private bool SaveReleaseProductionOrderDetails(ReleaseProductionOrderData[] arrReleaseProductionOrderData, object postingVoucherType, string[] sVoucherNos, string strBatchNo, decimal dTotalCost, int iCompanyId, ref Database db, ref DbTransaction trans, int iLoginId)
         {
             int iPOId = 0;
            
@@ -905,7 +905,6 @@ namespace DravaTra.BL
         {
             try
             {
-                List<long> TransIds = new List<long>();
                 MRPReleaseJobOrder[] arrRJO = null;
                 string strBatchNo = "";
 
@@ -922,7 +921,7 @@ namespace DravaTra.BL
                         // The return value is 1 when posted, 0 when not posted and -1 on an
                         // exception. Only 1 marks the rows, so rows of a failed vendor keep an
                         // empty job order number.
-                        int iPosting = PostingToJobOrderVoucher(objRJOPostingDetails, arrRJO, ref strBatchNo, ref TransIds, ref sError, iLogId, iLoginId, iCompanyId);
+                        int iPosting = PostingToJobOrderVoucher(objRJOPostingDetails, arrRJO, ref strBatchNo, ref sError, iLogId, iLoginId, iCompanyId);
 
                         if (iPosting > 0)
                         {
@@ -950,9 +949,9 @@ namespace DravaTra.BL
                 if (lstVoucherNos.Count > 0)
                 {
 
-                    // TransIds comes from the last voucher posted only. The detail save uses the
-                    // ids kept per voucher, indexed per row within each voucher.
-                    if (SaveReleaseJobOrderDetails(lstSaveReleaseJobOrder.ToArray(), objRJOPostingDetails.PostingVoucherType, lstVoucherNos.ToArray(), strBatchNo, objRJOPostingDetails.TotalCost, objRJOPostingDetails.PerUnit, ref TransIds, iLogId, iLoginId, iCompanyId))
+                    // The detail save uses the transaction ids kept per voucher, indexed per row
+                    // within each voucher.
+                    if (SaveReleaseJobOrderDetails(lstSaveReleaseJobOrder.ToArray(), objRJOPostingDetails.PostingVoucherType, lstVoucherNos.ToArray(), strBatchNo, objRJOPostingDetails.TotalCost, objRJOPostingDetails.PerUnit, iLogId, iLoginId, iCompanyId))
                     {
                         RetlstVoucherNos = lstVoucherNos.ToArray();
                     }
@@ -987,7 +986,7 @@ namespace DravaTra.BL
         /// Runs in its own connection and transaction. A failed update or insert rolls back
         /// everything written in this call.
         /// </summary>
-        private bool SaveReleaseJobOrderDetails(MRPReleaseJobOrder[] arrMRPReleaseJobOrder, int postingVoucherType, string[] sVoucherNos, string strBatchNo, decimal dTotalCost, bool bPerUnit, ref List<long> TransIds, int iLogId, int iLoginId, int iCompanyId)
+        private bool SaveReleaseJobOrderDetails(MRPReleaseJobOrder[] arrMRPReleaseJobOrder, int postingVoucherType, string[] sVoucherNos, string strBatchNo, decimal dTotalCost, bool bPerUnit, int iLogId, int iLoginId, int iCompanyId)
         {
             Database db = DatabaseWrapper.GetDatabase(iCompanyId, -1);
             DbCommand cmd = null;
@@ -1090,7 +1089,7 @@ namespace DravaTra.BL
         /// and -1 on an exception. strVchNo here is a by-ref parameter that hides the field, and it
         /// is never assigned.
         /// </summary>
-        private int PostingToJobOrderVoucher(MRPRJOPostingDetails objRJOPostingDetails, MRPReleaseJobOrder[] arrSaveReleaseJobOrderFiltered, ref string strVchNo, ref List<long> transIds, ref string sError, int iLogId, int iLoginId, int iCompanyId)
+        private int PostingToJobOrderVoucher(MRPRJOPostingDetails objRJOPostingDetails, MRPReleaseJobOrder[] arrSaveReleaseJobOrderFiltered, ref string strVchNo, ref string sError, int iLogId, int iLoginId, int iCompanyId)
         {
             try
             {
@@ -1214,8 +1213,7 @@ namespace DravaTra.BL
                     objRJOPostingDetails.VoucherNo = VPS.VoucherNo;
 
                     lstVoucherNos.Add(VPS.VoucherNo);
-                    transIds = VPS.TransIds.ToList();
-                    m_dictVoucherTransIds[VPS.VoucherNo] = transIds.ToArray();
+                    m_dictVoucherTransIds[VPS.VoucherNo] = VPS.TransIds.ToArray();
                     return 1;
                 }
                 else
