@@ -209,7 +209,7 @@ namespace DravaTra.BL
                 Query = string.Format(@"select ReorderPolicy,SafetyStock,ReorderCycle,MaxOrderQty,MinOrderQty,ReordePoint,MaxInventory,ReorderQty,SaftyLeadTime,0 iRoutingId from fMRP_Product({1})
                                        where iMasterId= {0}", iProductId, iWareHouseId);
             }
-            else if (p)
+            else
             {
                 // The routing is joined on the product's VariantId as the BOM id. A product
                 // without a routing header gets routing id 0.
