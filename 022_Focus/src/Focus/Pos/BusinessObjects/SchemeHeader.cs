@@ -289,7 +289,7 @@ namespace Focus.Pos.BusinessObjects
         {
             get
             {
-                if (columnName == "Name" && string.IsNullOrEmpty((this.Name ?? string.Empty).Trim()))
+                if (columnName == "Name" && string.IsNullOrWhiteSpace(this.Name))
                 {
                     return "Please enter scheme name";
                 }
