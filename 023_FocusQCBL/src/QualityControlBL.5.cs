@@ -209,14 +209,15 @@ namespace Focus.QC.BL
 
             if (arrProducts != null && arrProducts.Length > 0)
             {
+                isSuccess = true;
                 for (int iProduct = 0; iProduct < arrProducts.Length; iProduct++)
                 {
                     List<QCMapTestToProduct> lstQCMapTestToProductFormapping = lstQCMapTestToProduct.Where(p => p.ProductId == arrProducts[iProduct]).ToList();
 
-                    // Every group is still attempted; true means every product saved, and an
-                    // empty list returns false.
-                    bool bSaved = SaveMapTestToProduct(lstQCMapTestToProductFormapping, iCompanyId);
-                    isSuccess = (iProduct == 0 || isSuccess) && bSaved;
+                    // Every group is still attempted, because the save runs before the result so
+                    // far is looked at; true means every product saved, and an empty list returns
+                    // false.
+                    isSuccess = SaveMapTestToProduct(lstQCMapTestToProductFormapping, iCompanyId) && isSuccess;
                 }
             }
 
