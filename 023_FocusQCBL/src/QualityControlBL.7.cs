@@ -96,24 +96,8 @@ namespace Focus.QC.BL
                     // true.
                     if (Convert.ToInt32(database.ExecuteNonQuery(dbCmd)) > 0)
                     {
-                        strQuery = string.Empty;
-                        // This finds the request body with the lowest iSequence above the deleted
-                        // test's sequence for the same product. Example: with sequences 1, 2 and 3
-                        // and the deleted test at 2, it picks the row at 3. The outer query is
-                        // limited to the deleted test's requisition and product.
-                        strQuery = string.Format(string.Format(@"select top 1  iReqBodyId from tQC_RequisitionBody{0} ReqBody
-                                                inner join mQC_ProductTestMapping MAP on ReqBody.iTestDefHeaderId=MAP.iTestDefHeaderId
-                                                inner join mQC_TestDefinitionHeader TDH on TDH.iTestDefHeaderId=ReqBody.iTestDefHeaderId
-                                                where iSequence > 
-                                                (select iSequence from tQC_RequisitionBody{1} req
-                                                inner join mQC_ProductTestMapping MAP on req.iTestDefHeaderId=MAP.iTestDefHeaderId
-                                                where iReqBodyId = {2} and MAP.iProductId = {3} ) and MAP.iProductId = {3}
-                                                and ReqBody.iReqHeaderId = (select iReqHeaderId from tQC_RequisitionBody{1} where iReqBodyId = {2}) order by iSequence asc"
-                                                        , GetSuffix(iCompanyId), GetSuffix(iCompanyId), reqBodyId, productId));
-
-                        // No following test gives a null scalar, which converts to 0, so the alert
-                        // update is skipped.
-                        int newiReqBodyId = Convert.ToInt32(database.ExecuteScalar(CommandType.Text, strQuery));
+                        // No following test gives 0, so the alert update is skipped.
+                        int newiReqBodyId = GetNextRequisitionBodyId(database, reqBodyId, productId, iCompanyId);
                         if (newiReqBodyId > 0)
                         {
                             strQuery = string.Empty;
@@ -312,18 +296,7 @@ namespace Focus.QC.BL
 
                         if (Convert.ToInt32(database.ExecuteNonQuery(dbCmd)) > 0)
                         {
-                            strQuery = string.Empty;
-                            strQuery = string.Format(string.Format(@"select top 1  iReqBodyId from tQC_RequisitionBody{0} ReqBody
-                                                inner join mQC_ProductTestMapping MAP on ReqBody.iTestDefHeaderId=MAP.iTestDefHeaderId
-                                                inner join mQC_TestDefinitionHeader TDH on TDH.iTestDefHeaderId=ReqBody.iTestDefHeaderId
-                                                where iSequence > 
-                                                (select iSequence from tQC_RequisitionBody{1} req
-                                                inner join mQC_ProductTestMapping MAP on req.iTestDefHeaderId=MAP.iTestDefHeaderId
-                                                where iReqBodyId = {2} and MAP.iProductId = {3} ) and MAP.iProductId = {3}
-                                                and ReqBody.iReqHeaderId = (select iReqHeaderId from tQC_RequisitionBody{1} where iReqBodyId = {2}) order by iSequence asc"
-                                                            , GetSuffix(iCompanyId), GetSuffix(iCompanyId), reqBodyId, productId));
-
-                            int newiReqBodyId = Convert.ToInt32(database.ExecuteScalar(CommandType.Text, strQuery));
+                            int newiReqBodyId = GetNextRequisitionBodyId(database, reqBodyId, productId, iCompanyId);
                             if (newiReqBodyId > 0)
                             {
                                 strQuery = string.Empty;
@@ -384,6 +357,26 @@ namespace Focus.QC.BL
         }
 
 
+
+        /// <summary>
+        /// Returns the request body with the lowest iSequence above the sequence of reqBodyId,
+        /// within reqBodyId's requisition and for productId. Example: with sequences 1, 2 and 3
+        /// and reqBodyId at 2, it returns the row at 3. With no following test the scalar is null,
+        /// which converts to 0.
+        /// </summary>
+        private int GetNextRequisitionBodyId(Database database, int reqBodyId, int productId, int iCompanyId)
+        {
+            string strQuery = string.Format(string.Format(@"select top 1  iReqBodyId from tQC_RequisitionBody{0} ReqBody
+                                                inner join mQC_ProductTestMapping MAP on ReqBody.iTestDefHeaderId=MAP.iTestDefHeaderId
+                                                inner join mQC_TestDefinitionHeader TDH on TDH.iTestDefHeaderId=ReqBody.iTestDefHeaderId
+                                                where iSequence > 
+                                                (select iSequence from tQC_RequisitionBody{1} req
+                                                inner join mQC_ProductTestMapping MAP on req.iTestDefHeaderId=MAP.iTestDefHeaderId
+                                                where iReqBodyId = {2} and MAP.iProductId = {3} ) and MAP.iProductId = {3}
+                                                and ReqBody.iReqHeaderId = (select iReqHeaderId from tQC_RequisitionBody{1} where iReqBodyId = {2}) order by iSequence asc"
+                                                        , GetSuffix(iCompanyId), GetSuffix(iCompanyId), reqBodyId, productId));
+            return Convert.ToInt32(database.ExecuteScalar(CommandType.Text, strQuery));
+        }
 
         /// <summary>
         /// Lists every test defined for the requisition's product, with whether a testing record
