@@ -224,11 +224,6 @@ namespace Focus.Security.BL
                 {
                     //Gets list of profile ids
                     lstLinkedRoles = new List<int>();
-                    if (objExportSecurity.ArrRoles[0].Profiles != null && objExportSecurity.ArrRoles[0].Profiles.Length > 0 && !lstLinkedRoles.Contains(objExportSecurity.ArrRoles[0].Profiles[0].ID))
-                    {
-                        strProfileIds.Append(string.Format("({0}", objExportSecurity.ArrRoles[0].Profiles[0].ID));
-                        lstLinkedRoles.Add(objExportSecurity.ArrRoles[0].Profiles[0].ID);
-                    }
                     for (int iCount = 0; iCount < objExportSecurity.ArrRoles.Length; iCount++)
                     {
                         if (objExportSecurity.ArrRoles[iCount].Profiles != null)
