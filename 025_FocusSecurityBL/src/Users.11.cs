@@ -396,14 +396,12 @@ namespace Focus.Security.BL
                                 break;
                         }
 
-                        if (iDocIndex == 0)
-                        {
-                            // All four security tables are full-joined so that a record is found
-                            // even when it has no link to the others. A missing side comes back as
-                            // 0 through isnull, and the reader below skips 0 ids. Every row must
-                            // also belong to a location other than the destination, so records
-                            // that came from the destination are not sent back.
-                            sbTransfers.Append(string.Format(@"SELECT isnull(PwdPolicy.iPwdPolicyId, 0) [PasswordPolicyId], isnull(ProfileHeader.iProfileId, 0) [ProfileId], isnull(RoleHeader.iRoleId, 0) [RoleId], isnull(Users.iUserId, 0) [UserId] FROM mSec_Users Users
+                        // All four security tables are full-joined so that a record is found
+                        // even when it has no link to the others. A missing side comes back as
+                        // 0 through isnull, and the reader below skips 0 ids. Every row must
+                        // also belong to a location other than the destination, so records
+                        // that came from the destination are not sent back.
+                        sbTransfers.Append(string.Format(@"SELECT isnull(PwdPolicy.iPwdPolicyId, 0) [PasswordPolicyId], isnull(ProfileHeader.iProfileId, 0) [ProfileId], isnull(RoleHeader.iRoleId, 0) [RoleId], isnull(Users.iUserId, 0) [UserId] FROM mSec_Users Users
                                                             full join mSec_PasswordPolicy PwdPolicy on Users.iPwdPolicyId = PwdPolicy.iPwdPolicyId
                                                             full join mSec_Users_Roles Roles on Users.iUserId = Roles.iUserId 
                                                             full join mSec_RoleHeader RoleHeader on RoleHeader.iRoleId = Roles.iERPRole
@@ -411,21 +409,6 @@ namespace Focus.Security.BL
                                                             full join mSec_ProfileHeader ProfileHeader on ProfileHeader.iProfileId = RolesProfile.iProfileId  
                                                         WHERE {0} {1} {2} {3} AND ISNULL(Users.iLocationId, 0) <> {4} AND ISNULL(PwdPolicy.iLocationId, 0) <> {4} AND ISNULL(RoleHeader.iLocationId, 0) <> {4} AND ISNULL(ProfileHeader.iLocationId, 0) <> {4}"
                                                             , sbWhere, sbEditedDates.ToString(), sbStartDate.ToString(), sbEndDate.ToString(), iDestinationLocId));
-                        }
-
-                        if (iDocIndex > 0)
-                        {
-
-                            sbTransfers.Append(string.Format(@"SELECT isnull(PwdPolicy.iPwdPolicyId, 0) [PasswordPolicyId], isnull(ProfileHeader.iProfileId, 0) [ProfileId], isnull(RoleHeader.iRoleId, 0) [RoleId], isnull(Users.iUserId, 0) [UserId] FROM mSec_Users Users
-                                                            full join mSec_PasswordPolicy PwdPolicy on Users.iPwdPolicyId = PwdPolicy.iPwdPolicyId
-                                                            full join mSec_Users_Roles Roles on Users.iUserId = Roles.iUserId 
-                                                            full join mSec_RoleHeader RoleHeader on RoleHeader.iRoleId = Roles.iERPRole
-                                                            full join mSec_RolesProfiles RolesProfile on RolesProfile.iRoleId = RoleHeader.iRoleId
-                                                            full join mSec_ProfileHeader ProfileHeader on ProfileHeader.iProfileId = RolesProfile.iProfileId  
-                                                        WHERE {0} {1} {2} {3} AND ISNULL(Users.iLocationId, 0) <> {4} AND ISNULL(PwdPolicy.iLocationId, 0) <> {4} AND ISNULL(RoleHeader.iLocationId, 0) <> {4} AND ISNULL(ProfileHeader.iLocationId, 0) <> {4}"
-                                                            , sbWhere, sbEditedDates.ToString(), sbStartDate.ToString(),
-                                                            sbEndDate.ToString(), iDestinationLocId));                        
-                        }
                         sbTransfers.Append(" UNION ");
                     }
 
