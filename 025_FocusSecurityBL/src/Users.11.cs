@@ -339,12 +339,12 @@ namespace Focus.Security.BL
                                 if (iStartDate > 0)
                                 {
                                     // Every data type prefixes AND here.
-                                    sbStartDate.Append(string.Format("{0} dbo.fCore_DateTimeToInt( dbo.IntToDate(PwdPolicy.iCreatedDate)+' '+ dbo.fCore_IntToTime(PwdPolicy.iCreatedTime)) >= {1}", "AND", iStartDateTime));
+                                    sbStartDate.Append(string.Format("AND dbo.fCore_DateTimeToInt( dbo.IntToDate(PwdPolicy.iCreatedDate)+' '+ dbo.fCore_IntToTime(PwdPolicy.iCreatedTime)) >= {0}", iStartDateTime));
                                 }
 
                                 if (iEndDate > 0)
                                 {
-                                    sbEndDate.Append(string.Format("{0} dbo.fCore_DateTimeToInt( dbo.IntToDate(PwdPolicy.iCreatedDate)+' '+ dbo.fCore_IntToTime(PwdPolicy.iCreatedTime)) <= {1} ", "AND", iEndDateTime));
+                                    sbEndDate.Append(string.Format("AND dbo.fCore_DateTimeToInt( dbo.IntToDate(PwdPolicy.iCreatedDate)+' '+ dbo.fCore_IntToTime(PwdPolicy.iCreatedTime)) <= {0} ", iEndDateTime));
                                 }
 
                                 // New records are those never edited, so their created and
