@@ -518,7 +518,6 @@ namespace Focus.Security.BL
 
             #region Send OTP with email and sms
             FMailMesseges objmsg = new FMailMesseges();
-            string strMessege = null;
             OneTimePasswordData otpData = null;
             int iOTP = 0;
             otpData = new OneTimePasswordData();
