@@ -529,7 +529,6 @@ namespace Focus.Security.BL
             int iMenuId = 0;
             int iProfileId = 0;
             int iLocationId = 0;
-            bool bIsLocationpresent = false;
 
             if (arrProfiles != null)
             {
@@ -543,7 +542,7 @@ namespace Focus.Security.BL
                 for (int i = 0; i < arrProfiles.Length; i++)
                 {
                     arrProfiles[i].CreatedBy = iLoginId;
-                    bIsLocationpresent = false;
+                    bool bIsLocationpresent = false;
                     // CheckProfileName returns, by ref, the local ID of a profile that already has
                     // this name. That local ID replaces the exported one.
                     bool bNameExists = objRole.CheckProfileName(arrProfiles[i].ProfileName, ref iProfileId, iCompanyId);
