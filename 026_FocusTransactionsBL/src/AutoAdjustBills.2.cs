@@ -204,7 +204,6 @@ namespace Focus.Transactions.BL
                                 }
                             }
                             objAdjBill.iBodyId = objTrans.BodyData[j].BodyId;
-                            objAdjBill.dDueDate = objTrans.BodyData[j].DueDate != 0 ? objTrans.BodyData[j].DueDate : objTrans.Header.Date;
                             
                             objAdjBills.Add(objAdjBill);
                             // The PT amounts are only ever stored on the first collected entry.
