@@ -430,7 +430,8 @@ namespace Focus.Transactions.BL
                         objBillAdjust.iMasterTypeId = m_iNewRefMasterTypeId;
                         // Due date, tag, account and product come from the first breakup row when
                         // one exists. Otherwise they come from the filter's first breakup entry
-                        // and the first adjusted reference.
+                        // and the first adjusted reference. The payment-term amounts come only
+                        // from a breakup row.
                         if (m_arrBreakupByTag.Length != 0)
                         {
                             objBillAdjust.dDueDate = m_arrBreakupByTag[0].dDueDate;
@@ -439,6 +440,8 @@ namespace Focus.Transactions.BL
                             objBillAdjust.iProduct = m_arrBreakupByTag[0].iProduct;
                             objBillAdjust.sNarration = m_sNarration;
                             objBillAdjust.NegetiveAmount = !m_bPositiveAmount;
+                            objBillAdjust.mApplyPTOnAmt = m_arrBreakupByTag[0].mApplyPTOnAmt;
+                            objBillAdjust.mApplyPTOnAmtTC = bMaintainInInvoiceCurrency == true ? m_arrBreakupByTag[0].mApplyPTOnAmtTC : m_arrBreakupByTag[0].mApplyPTOnAmt;
                         }
                         else
                         {
@@ -457,11 +460,6 @@ namespace Focus.Transactions.BL
                         }
                         objBillAdjust.MaintainInInviceCurrency = bMaintainInInvoiceCurrency;
                         objBillAdjust.iCurrencyId = bMaintainInInvoiceCurrency == true ? m_objBillFilter.iCurrencyId : m_objBillFilter.iBaseCurrencyId;
-                        if (m_arrBreakupByTag.Length != 0)
-                        {
-                            objBillAdjust.mApplyPTOnAmt = m_arrBreakupByTag[0].mApplyPTOnAmt;
-                            objBillAdjust.mApplyPTOnAmtTC = bMaintainInInvoiceCurrency == true ? m_arrBreakupByTag[0].mApplyPTOnAmtTC : m_arrBreakupByTag[0].mApplyPTOnAmt;
-                        }
                         lstBillAdjustments.Add(objBillAdjust);
                     }
                     if (iRefOnAcc > 0 || m_dOnAccountAmount > 0)
