@@ -204,6 +204,8 @@ namespace Focus.Transactions.BL
             // Split rows with no currency take the base currency, so the base id must be read
             // before the loop.
             m_objBillFilter.iBaseCurrencyId = Convert.ToInt32( objVoucherPopups.GetPreferenceValue(4, 10, ref objDb, iYearId, iCompanyId));                        
+            // The low byte carries the voucher variant; masking with 0xFF00 leaves only the
+            // voucher family, which is what the VTTYPE comparisons below expect.
             m_iVTType = (Focus.Common.DataStructs.VTTYPE)(iVTType & 0xFF00);
             m_iAccountTypes = iAccountTypes;
             for (int iIndex1 = 0; iIndex1 < objBreakupByTag.Length; iIndex1 ++)
@@ -281,11 +283,7 @@ namespace Focus.Transactions.BL
             }
 
             m_sNarration = sNarration;
-            // The low byte carries the voucher variant; masking with 0xFF00 leaves only the
-            // voucher family, which is what the VTTYPE comparisons below expect.
-            m_iVTType = (Focus.Common.DataStructs.VTTYPE)(iVTType & 0xFF00);
             m_bInvType = FConvert.IsItSales((int)m_iVTType);
-            m_iAccountTypes = iAccountTypes;
             m_iHeaderId = iHeaderId;
             m_bPositiveAmount = bPositiveAmount;
             
