@@ -161,7 +161,7 @@ namespace Focus.Transactions.BL
                 // When the voucher allows all methods, the same voucher families that start on
                 // index 1 in AdjustBills use unadjusted-bill matching, and all others fall back to
                 // oldest-first.
-                if (FConvert.IsItSales(objAdjustments.iVTType) || (objAdjustments.iVTType & 0xFF00) == 0xf00 || (objAdjustments.iVTType & 0xFF00) == 0x1000 || (objAdjustments.iVTType & 0xFF00) == 0x0100 || (objAdjustments.iVTType & 0xFF00) == (int)Common.DataStructs.VTTYPE.BillPassing || (objAdjustments.iVTType & 0xFF00) == (int)Common.DataStructs.VTTYPE.BillSettlement || (objAdjustments.iVTType & 0xFF00) == (int)Common.DataStructs.VTTYPE.Payroll)
+                if (IsIndexOneVoucherFamily(objAdjustments.iVTType))
                 {
                     CallingType = Focus.Transactions.DataStructs.CallingType.UnAdjustedBill;
                 }
@@ -178,6 +178,17 @@ namespace Focus.Transactions.BL
                 objAdjustments.dDueDate, objAdjustments.iFATagId, objAdjustments.iVTType, iAccountType,CallingType, 
                 objAdjustments.sNarration, objAdjustments.VoucherNo, objAdjustments.iAdjustBy, m_bExchRateChanged,iCompanyId);
            
+        }
+
+        /// <summary>
+        /// Sales-type vouchers, the 0x0F00, 0x1000 and 0x0100 families, bill passing, bill
+        /// settlement and payroll: the voucher families that start on index 1 in AdjustBills.
+        /// Only the family (iVTType &amp; 0xFF00) is compared.
+        /// </summary>
+        private static bool IsIndexOneVoucherFamily(int iVTType)
+        {
+            int iFamily = iVTType & 0xFF00;
+            return FConvert.IsItSales(iFamily) || iFamily == 0xf00 || iFamily == 0x1000 || iFamily == 0x0100 || iFamily == (int)Common.DataStructs.VTTYPE.BillPassing || iFamily == (int)Common.DataStructs.VTTYPE.BillSettlement || iFamily == (int)Common.DataStructs.VTTYPE.Payroll;
         }
         public AutoAdjustBills(long iInvoiceDate, BillAdjustment[] objBreakupByTag, BillAdjustment[] objAdjustedReferences, ReferenceType ReferenceType, bool bInvType, int iCustomerId, bool bPositiveAmount, int iHeaderId,
                 int iDate, int iFATagId, int iVTType, AccountTypes iAccountTypes, CallingType CallingType, string sNarration, bool bExchRateChanged,int iCompanyId)
@@ -361,7 +372,7 @@ namespace Focus.Transactions.BL
             m_arrAdjustedReferences = objAdjustedReferences;
             // Sales-type vouchers, the 0x0F00, 0x1000 and 0x0100 families, bill passing, bill
             // settlement and payroll start on index 1; all other voucher types start on index 0.
-            if (FConvert.IsItSales((int)m_iVTType) || ((int)m_iVTType & 0xFF00) == 0xf00 || ((int)m_iVTType & 0xFF00) == 0x1000 || ((int)m_iVTType & 0xFF00) == 0x0100 || m_iVTType == Common.DataStructs.VTTYPE.BillPassing || m_iVTType == Common.DataStructs.VTTYPE.BillSettlement || m_iVTType == Common.DataStructs.VTTYPE.Payroll)
+            if (IsIndexOneVoucherFamily((int)m_iVTType))
             {
                 AdjustBillsSelectedIndex = 1;
                 iAdjustBillsPreviousIndex = 1;
