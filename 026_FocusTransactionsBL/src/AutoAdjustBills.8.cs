@@ -375,8 +375,7 @@ namespace Focus.Transactions.BL
                     {
                         for (int iLoop = 0; iLoop < m_objBillFilter.BreakUpFilter.Length; iLoop++)
                         {
-                            // The Count guard keeps lstAdj from being indexed when it is empty.
-                            if (m_objBillFilter.BreakUpFilter[iLoop].iTag != 0 && lstAdj.Count > 0 && lstAdj[iAdjustLoop].iMasterTypeId == m_objBillFilter.iMasterTypeId)
+                            if (m_objBillFilter.BreakUpFilter[iLoop].iTag != 0 && lstAdj[iAdjustLoop].iMasterTypeId == m_objBillFilter.iMasterTypeId)
                             {
                                 
                                 if (m_objBillFilter.BreakUpFilter.Where(p => p.iTag != -1 && p.iTag != 0).Select(i => i.iTag).Distinct().Count() == 0)
