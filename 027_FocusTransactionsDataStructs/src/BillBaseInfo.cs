@@ -136,6 +136,7 @@ namespace Focus.Transactions.DataStructs
             this.mConversionRate = objAdjustments.mConversionRate;
             this.mAmount = objAdjustments.mAmount;
             this.mLocalConversionRate = objAdjustments.mLocalConversionRate;
+            this.iAdjustBy = objAdjustments.iAdjustBy;
         }
     }
 
@@ -350,6 +351,7 @@ namespace Focus.Transactions.DataStructs
             NegetiveAmount = objBillAdjustment.NegetiveAmount;
             CurrentRow = objBillAdjustment.CurrentRow;
             OriginalAmount = objBillAdjustment.OriginalAmount;
+            OriginalAmountTC = objBillAdjustment.OriginalAmountTC;
             // This assigns the backing field directly while the neighbouring lines go through
             // properties; both paths store the same value because the property has no extra logic.
             bMaintainInInviceCurrency = objBillAdjustment.MaintainInInviceCurrency;
@@ -364,6 +366,8 @@ namespace Focus.Transactions.DataStructs
             dDiscountPercentage = objBillAdjustment.dDiscountPercentage;
             dDiscountAmount = objBillAdjustment.dDiscountAmount;
             dActualDiscountAmount = objBillAdjustment.dActualDiscountAmount;
+            dDiscountAmountLC = objBillAdjustment.dDiscountAmountLC;
+            dActualDiscountAmountLC = objBillAdjustment.dActualDiscountAmountLC;
             iRoundingType = objBillAdjustment.iRoundingType;
             dGeneralRoundOff = objBillAdjustment.dGeneralRoundOff;
             sSymbol = objBillAdjustment.sSymbol;
