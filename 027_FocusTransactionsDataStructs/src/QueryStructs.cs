@@ -27,6 +27,7 @@ namespace Focus.Transactions.DataStructs
         /// <summary>
         /// PRODUCTS.CODE
         /// </summary>
+        [DataMember]
         public int ProductId{ get; set; }
         /// <summary>
         /// Value entered in master for allocation under item basis.
