@@ -731,13 +731,21 @@ namespace Focus.Transactions.DataStructs
     [DataContract]
     public class ReleaseStock
     {
+        [DataMember]
         public Int64 ReqTransactionId { get; set; }
+        [DataMember]
         public Int64 TransationId { get; set; }
+        [DataMember]
         public Int64 FullFillTransId { get; set; }
+        [DataMember]
         public String[] RMA { get; set; }
+        [DataMember]
         public decimal Quantity { get; set; }
+        [DataMember]
         public BinsQuantity[] BinData { get; set; }
+        [DataMember]
         public Boolean IsTransfer { get; set; }
+        [DataMember]
         public Boolean IsAlternatePick { get; set; }
     }
     #endregion ReleaseStock
@@ -770,12 +778,16 @@ namespace Focus.Transactions.DataStructs
     [DataContract]
     public class ReservationType
     {
+        [DataMember]
         public ReserveType ReserveType { get; set; }
 
+        [DataMember]
         public Boolean ReserveByBatch { get; set; }
 
+        [DataMember]
         public Boolean ReserveByBin { get; set; }
 
+        [DataMember]
         public Boolean ReserveByRMA { get; set; }
 
     }
