@@ -1142,6 +1142,7 @@ namespace Focus.Transactions.DataStructs
       SchemeSource = obj.SchemeSource;
       SchemeBodyId = obj.SchemeBodyId;
       SetId = obj.SetId;
+      ComboId = obj.ComboId;
       QCStatus = obj.QCStatus;
       // Called even when the source's RelAllocation is null, so the StockAllocation copy
       // constructor receives that value as it stands.
