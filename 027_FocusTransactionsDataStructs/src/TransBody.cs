@@ -78,6 +78,7 @@ namespace Focus.Transactions.DataStructs
             this.Sales = new TransSales(obj.Sales);
             this.TransactionId = obj.TransactionId;
             this.BodyId = obj.BodyId;
+            this.Sequence = obj.Sequence;
             this.FATag = obj.FATag;
             this.InvTag = obj.InvTag;
             this.Code = obj.Code;
