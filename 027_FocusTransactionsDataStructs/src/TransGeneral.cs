@@ -267,12 +267,12 @@ namespace Focus.Transactions.DataStructs
                     iTemp1 = arrBaseTagFlds[iCounter].iNewDocFieldId & 16777215;
                     if (iTemp1 == iFATagId)
                     {
-                        for (int i = 0; i < objTrans.BodyData.Length; i++)
+                        for (int i = 0; i < objTransNew.BodyData.Length; i++)
                             objTransNew.BodyData[i].FATag = Convert.ToInt32(arrBaseTagFlds[iCounter].sValue);
                     }
                     else if (iTemp1 == iInvTagId)
                     {
-                        for (int i = 0; i < objTrans.BodyData.Length; i++)
+                        for (int i = 0; i < objTransNew.BodyData.Length; i++)
                             objTransNew.BodyData[i].InvTag = Convert.ToInt32(arrBaseTagFlds[iCounter].sValue);
                     }
                     else
@@ -282,7 +282,7 @@ namespace Focus.Transactions.DataStructs
                             {
                                 if (objTransNew.BodyData[0].Tags[i].ID == iTemp1)
                                 {
-                                    for (int j = 0; j < objTrans.BodyData.Length; j++)
+                                    for (int j = 0; j < objTransNew.BodyData.Length; j++)
                                         objTransNew.BodyData[j].Tags[i].Tag = Convert.ToInt32(arrBaseTagFlds[iCounter].sValue);
                                     break;
                                 }
@@ -290,7 +290,7 @@ namespace Focus.Transactions.DataStructs
                         }
                         else
                         {
-                            for (int j = 0; j < objTrans.BodyData.Length; j++)
+                            for (int j = 0; j < objTransNew.BodyData.Length; j++)
                                 objTransNew.BodyData[j].Tags = new IdNamePair[] { new IdNamePair() { ID = iTemp1, Tag = Convert.ToInt32(arrBaseTagFlds[iCounter].sValue) } };
                         }
                 }
@@ -431,16 +431,14 @@ namespace Focus.Transactions.DataStructs
                             case VTFIELDID.OrgQty:
                                 if (objTransNew.BodyData[0].Sales == null)
                                     break;
-                                // This loop runs over the source row count while indexing new
-                                // rows, so it relies on the two counts matching when this mapping
-                                // is used.
-                                for (int i = 0; i < objTrans.BodyData.Length; i++)
+                                // This loop runs over the new row count.
+                                for (int i = 0; i < objTransNew.BodyData.Length; i++)
                                     objTransNew.BodyData[i].Sales.Quantity = dMappingValue;
                                 break;
                             case VTFIELDID.OrgRate:
                                 if (objTransNew.BodyData[0].Sales != null)
                                 {
-                                    for (int i = 0; i < objTrans.BodyData.Length; i++)
+                                    for (int i = 0; i < objTransNew.BodyData.Length; i++)
                                         objTransNew.BodyData[i].Sales.OrigRate = dMappingValue;
                                 }
                                 break;
@@ -539,7 +537,7 @@ namespace Focus.Transactions.DataStructs
                     {
                         if (objTrans.BodyData[0].Sales != null && objTrans.BodyData[0].Sales.ScreenData != null)
                         {
-                            ScreenData[] scrDatas = objTrans.BodyData[0].Sales.ScreenData.Where(p => p.FieldId == arrScreenBodyFlds[iCounter].iCurrDocFieldId).ToArray();
+                            ScreenData[] scrDatas = objTrans.BodyData[0].Sales.ScreenData.Where(p => p.FieldId == (arrScreenBodyFlds[iCounter].iCurrDocFieldId & 16777215)).ToArray();
                             if (scrDatas.Length > 0)
                             {
                                 lstHeaderExtra.Add(new IdNamePair(iFieldId, scrDatas[0].Input));
@@ -561,7 +559,8 @@ namespace Focus.Transactions.DataStructs
                             {
                                 for (int j = 0; j < objTrans.BodyData.Length; j++)
                                 {
-                                    lstBodyExtra[j].Add(new IdNamePair(iFieldId, "", objTrans.BodyData[j].Sales.ScreenData[i].Value));
+                                    if (objTrans.BodyData[j].Sales != null && objTrans.BodyData[j].Sales.ScreenData != null)
+                                        lstBodyExtra[j].Add(new IdNamePair(iFieldId, "", objTrans.BodyData[j].Sales.ScreenData[i].Input));
                                 }
                             }
                         }
@@ -642,7 +641,7 @@ namespace Focus.Transactions.DataStructs
                     {
                         if (objTrans.BodyData[0].Sales != null && objTrans.BodyData[0].Sales.ScreenData != null)
                         {
-                            ScreenData[] scrDatas = objTrans.BodyData[0].Sales.ScreenData.Where(p => p.FieldId == arrScreenBodyOpFlds[iCounter].iCurrDocFieldId).ToArray();
+                            ScreenData[] scrDatas = objTrans.BodyData[0].Sales.ScreenData.Where(p => p.FieldId == (arrScreenBodyOpFlds[iCounter].iCurrDocFieldId & 16777215)).ToArray();
                             if (scrDatas.Length > 0)
                             {
                                 lstHeaderExtra.Add(new IdNamePair(iFieldId, scrDatas[0].Value));
@@ -791,6 +790,7 @@ namespace Focus.Transactions.DataStructs
                     }
                     else if (iFieldId < 200)
                     {
+                        if (objTrans.Footer == null) continue;
                         Decimal dValue = 0;
                         // When the source footer has no such field, the value stays 0 and is still
                         // written to every row.
