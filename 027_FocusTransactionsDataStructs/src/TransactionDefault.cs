@@ -599,13 +599,13 @@ namespace Focus.Transactions.DataStructs
                         {
                             // Transfers appear to hold paired rows, the second half mirroring the
                             // first. With 4 Default rows and iRowIndex 1, this reads row 3. The
-                            // count uses Default rows, but the index goes into the full BodyData
-                            // array.
-                            iRows = objTran.BodyData.Where(p => p.RowType == _RowType.Default).Count();
+                            // count and the index both use the Default rows.
+                            arrRowDataBody = objTran.BodyData.Where(p => p.RowType == _RowType.Default).ToArray();
+                            iRows = arrRowDataBody.Length;
                             iRowIndex = (iRows / 2) + iRowIndex;
                             if (iRowIndex >= iRows)
                                 iRowIndex = 0;
-                            return objTran.BodyData[iRowIndex].InvTag;
+                            return arrRowDataBody[iRowIndex].InvTag;
                         }
                         return objTran.BodyData[iRowIndex].InvTag;
                     }
@@ -951,13 +951,11 @@ namespace Focus.Transactions.DataStructs
                                 break;
                             }
                         }
-                        // This compares against the length of arrViewFields, not arrFields. After
-                        // the inner search, iFIndex equals arrFields.Count when nothing matched. A
-                        // document field is inserted only when that count reaches the original
-                        // view length. It goes after the last matched position (iSearchFIdIndex +
-                        // 1), which is carried over from earlier document fields and is 0 when
-                        // none has matched yet.
-                        if (iFIndex >= arrViewFields.Length)
+                        // After the inner search, iFIndex equals arrFields.Count when nothing
+                        // matched, and the document field is then inserted. It goes after the
+                        // last matched position (iSearchFIdIndex + 1), which is carried over from
+                        // earlier document fields and is 0 when none has matched yet.
+                        if (iFIndex >= arrFields.Count)
                         {
                             objTemp = new VWVoucherFields(arrDocFields[iIndex]);
                             arrFields.Insert(iSearchFIdIndex + 1, objTemp);
@@ -1068,10 +1066,9 @@ namespace Focus.Transactions.DataStructs
                             case (int)_SectionFieldPrefs.AfterProduct:
                                 {
                                     // Moving to iRowIdSp places the field just before Quantity.
-                                    // When Quantity is absent iRowIdSp is -1, so any found field
-                                    // satisfies the test and Insert(-1, ...) throws
-                                    // ArgumentOutOfRangeException.
-                                    if (iRowIdSearch > iRowIdSp)
+                                    // When Quantity is absent iRowIdSp is -1 and the field stays
+                                    // where it is.
+                                    if (iRowIdSp >= 0 && iRowIdSearch > iRowIdSp)
                                     {
                                         objTemp = arrFields[iRowIdSearch];
                                         arrFields.RemoveAt(iRowIdSearch);
@@ -1099,8 +1096,12 @@ namespace Focus.Transactions.DataStructs
                                         {
                                             arrFields.Insert(iRowIdRate, objTemp);
                                         }
+                                        else
+                                        {
+                                            arrFields.Insert(iRowIdSearch, objTemp);
+                                        }
                                     }
-                                    else if (iRowIdSearch > iRowIdSp)
+                                    else if (iRowIdSp >= 0 && iRowIdSearch > iRowIdSp)
                                     {
                                         objTemp = arrFields[iRowIdSearch];
                                         arrFields.RemoveAt(iRowIdSearch);
@@ -1126,8 +1127,12 @@ namespace Focus.Transactions.DataStructs
                                         {
                                             arrFields.Insert(iRowIdGross, objTemp);
                                         }
+                                        else
+                                        {
+                                            arrFields.Insert(iRowIdSearch, objTemp);
+                                        }
                                     }
-                                    else if (iRowIdSearch > iRowIdRate)
+                                    else if (iRowIdRate >= 0 && iRowIdSearch > iRowIdRate)
                                     {
                                         objTemp = arrFields[iRowIdSearch];
                                         arrFields.RemoveAt(iRowIdSearch);
