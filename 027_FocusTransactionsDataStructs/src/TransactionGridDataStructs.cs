@@ -5,8 +5,8 @@ namespace Focus.Transactions.DataStructs
     using System.Runtime.Serialization;
 
     /// <summary>
-    /// Grid layout for the transaction view. None of its properties carry DataMember, so
-    /// DataContract serialization sends none of them.
+    /// Grid layout for the transaction view. Its properties carry DataMember, so
+    /// DataContract serialization sends them.
     /// </summary>
     [Serializable, DataContract]
     public class TranGridField
@@ -17,6 +17,7 @@ namespace Focus.Transactions.DataStructs
         private Focus.Transactions.DataStructs.TranViewInput objTranViewInput;
 
         // Properties
+        [DataMember]
         public Focus.Transactions.DataStructs.GridFieldInfo[] GridFieldsInfo
         {
             get
@@ -29,6 +30,7 @@ namespace Focus.Transactions.DataStructs
             }
         }
 
+        [DataMember]
         public Focus.Transactions.DataStructs.TranViewInput ViewInput
         {
             get
@@ -41,6 +43,7 @@ namespace Focus.Transactions.DataStructs
             }
         }
 
+        [DataMember]
         public int[] CustomizeFields
         {
             get
@@ -144,7 +147,7 @@ namespace Focus.Transactions.DataStructs
 }
 
     /// <summary>
-    /// View options. Its properties carry no DataMember, so DataContract serialization drops them.
+    /// View options. Its properties carry DataMember, so DataContract serialization sends them.
     /// </summary>
     [Serializable, DataContract]
     public class TranViewInput
@@ -155,6 +158,7 @@ namespace Focus.Transactions.DataStructs
         private bool bSummary;
 
         // Properties
+        [DataMember]
         public bool IsSalPurInvRet
         {
             get
@@ -167,6 +171,7 @@ namespace Focus.Transactions.DataStructs
             }
         }
 
+        [DataMember]
         public bool IsSalesVoucher
         {
             get
@@ -179,6 +184,7 @@ namespace Focus.Transactions.DataStructs
             }
         }
 
+        [DataMember]
         public bool IsSummary
         {
             get
