@@ -302,7 +302,7 @@ namespace Focus.Transactions.DataStructs
                     oTemplateField.DataType = MasterDataType.ACCOUNT;
                     oTemplateField.MasterType = 800;
                 }
-                else if(oField.Name.Contains("Signature"))
+                else if(oField.Name.IndexOf("Signature", StringComparison.OrdinalIgnoreCase) >= 0)
 
                 { oTemplateField.DataType = MasterDataType.BLOB; }
 
@@ -652,6 +652,7 @@ namespace Focus.Transactions.DataStructs
                 {
                     // Cleared per row so each row's joined text holds only its own references.
                     lstDetails.Clear();
+                    mValue = 0;
                     if(objTran.BodyData[iRow].BillwiseData != null)
                     {
                         for (int iCol = 0; iCol < objTran.BodyData[iRow].BillwiseData.Length; iCol++)
@@ -1002,7 +1003,7 @@ namespace Focus.Transactions.DataStructs
                                     if (objTran.BodyData[iRow].Sales.POSData == null
                                         || (objTran.BodyData[iRow].Sales.POSData != null && objTran.BodyData[iRow].Sales.POSData.ModifierId == 0))
                                     {
-                                        lstValues.Add(Convert.ToString(2, objTran.BodyData[iRow].Sales.Product));
+                                        lstValues.Add(Convert.ToString(objTran.BodyData[iRow].Sales.Product));
                                     }
                                     else
                                         lstValues.Add(string.Empty);
