@@ -69,7 +69,7 @@ namespace Focus.Transactions.UI
                             m_arrInstallments[e.RowIndex].mBATDBillCurrency = Convert.ToDecimal(0);
                         }
                     }
-                    else if (Convert.ToDecimal(fgInstallment.GetText(e.RowIndex, "mBATDBillCurrency")) >= Convert.ToDecimal(fgInstallment.GetText(e.RowIndex, "dPreviousAdjustedAmountTC")))
+                    else if (Convert.ToDecimal(fgInstallment.GetText(e.RowIndex, "mBATDBaseCurrency")) >= Convert.ToDecimal(fgInstallment.GetText(e.RowIndex, "dPreviousAdjustedAmount")))
                     {
                         // Bill amount = base amount / conversion rate, rounded with the
                         // transaction currency's round-off, rounding type and decimals. Example:
@@ -102,6 +102,7 @@ namespace Focus.Transactions.UI
                             // The bill cell falls back to the row's mAAdIDInvoiceCurrency value,
                             // so it does not drop below the amount already settled.
                             fgInstallment.SetCellText(e.RowIndex, "mBATDBillCurrency", fgInstallment.GetText(e.RowIndex, "mAAdIDInvoiceCurrency"));
+                            m_arrInstallments[e.RowIndex].mBATDBillCurrency = Convert.ToDecimal(fgInstallment.GetText(e.RowIndex, "mAAdIDInvoiceCurrency"));
                         }
                         else
                         {
