@@ -649,8 +649,9 @@ namespace Focus.Transactions.UI
                 GlobalPref.TraceError(err.Message);
             }
             // If the exception happened before the root was created, tviRoot is still null here
-            // and this line throws.
-            tviRoot.IsExpanded = true;
+            // and is returned as is.
+            if (tviRoot != null)
+                tviRoot.IsExpanded = true;
             return tviRoot;
         }
 
