@@ -76,7 +76,7 @@ namespace Focus.Transactions.UI
                 grdBinBatch.Columns[8].Visibility = System.Windows.Visibility.Hidden;
                 grdRMAWiseReservation.Columns[3].Visibility = System.Windows.Visibility.Hidden;
                 grdStockReservation.Columns[2].Visibility = System.Windows.Visibility.Hidden;
-                grdBinReservation.Columns[2].Visibility = System.Windows.Visibility.Hidden;
+                grdBinReservation.Columns[3].Visibility = System.Windows.Visibility.Hidden;
                 grdProductDetails.Columns[2].Visibility = System.Windows.Visibility.Hidden;
                 bFilterInvTag = null;
             }
@@ -187,8 +187,8 @@ namespace Focus.Transactions.UI
                         // list to copy from.
                         if (arrRes[iIndex1].ToString() != "Focus.Transactions.DataStructs.Reservations" && ((StockReservationList)arrRes[iIndex1]).StockList.Where(p => p.VoucherNo == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].VoucherNo && p.InvTagId == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].InvTagId && p.FullFillTransId == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].FullFillTransId && p.DocumentId == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].DocumentId).Count() > 0)
                         {
-                            decimal dReserveQty = ((StockReservationList)arrRes[iIndex1]).StockList.Where(p => p.VoucherNo == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].VoucherNo && p.InvTagId == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].InvTagId && p.FullFillTransId == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].FullFillTransId).First().ReserveQty;
-                            decimal dReleaseQty = ((StockReservationList)arrRes[iIndex1]).StockList.Where(p => p.VoucherNo == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].VoucherNo && p.InvTagId == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].InvTagId && p.FullFillTransId == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].FullFillTransId).First().ReleasedQty;
+                            decimal dReserveQty = ((StockReservationList)arrRes[iIndex1]).StockList.Where(p => p.VoucherNo == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].VoucherNo && p.InvTagId == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].InvTagId && p.FullFillTransId == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].FullFillTransId && p.DocumentId == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].DocumentId).First().ReserveQty;
+                            decimal dReleaseQty = ((StockReservationList)arrRes[iIndex1]).StockList.Where(p => p.VoucherNo == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].VoucherNo && p.InvTagId == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].InvTagId && p.FullFillTransId == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].FullFillTransId && p.DocumentId == ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].DocumentId).First().ReleasedQty;
                             ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].ReserveQty = dReserveQty;
                             ((StockReservationList)arrReservations[iIndex1]).StockList[iIndex2].ReleasedQty = dReleaseQty;
                         }
