@@ -47,22 +47,24 @@ namespace Focus.Transactions.UI.VoucherPopups
 									&& p.FullFillTransId == ((BinReservationList)arrReservations[i]).BinList[j].FullFillTransId
 									&& p.DocumentId == ((BinReservationList)arrReservations[i]).BinList[j].DocumentId).Count() > 0)
 								{
-									// This match leaves out DocumentId, so when several entries
-									// share the other keys, First() takes the earliest of them.
+									// This match also requires DocumentId, so First() takes the
+									// entry saved for the same document.
 									decimal dReserve = ((BinReservationList)arrRes[i]).BinList.Where(p => p.BinId == ((BinReservationList)arrReservations[i]).BinList[j].BinId
 												&& p.SkidId == ((BinReservationList)arrReservations[i]).BinList[j].SkidId
 												&& p.Flag == ((BinReservationList)arrReservations[i]).BinList[j].Flag
 												&& p.LotNo == ((BinReservationList)arrReservations[i]).BinList[j].LotNo
 												&& p.AllocStatusId == ((BinReservationList)arrReservations[i]).BinList[j].AllocStatusId
 												&& p.InvTagId == ((BinReservationList)arrReservations[i]).BinList[j].InvTagId
-												&& p.FullFillTransId == ((BinReservationList)arrReservations[i]).BinList[j].FullFillTransId).First().ReserveQty;
+												&& p.FullFillTransId == ((BinReservationList)arrReservations[i]).BinList[j].FullFillTransId
+												&& p.DocumentId == ((BinReservationList)arrReservations[i]).BinList[j].DocumentId).First().ReserveQty;
 									decimal dRelease = ((BinReservationList)arrRes[i]).BinList.Where(p => p.BinId == ((BinReservationList)arrReservations[i]).BinList[j].BinId
 												&& p.SkidId == ((BinReservationList)arrReservations[i]).BinList[j].SkidId
 												&& p.Flag == ((BinReservationList)arrReservations[i]).BinList[j].Flag
 												&& p.LotNo == ((BinReservationList)arrReservations[i]).BinList[j].LotNo
 												&& p.AllocStatusId == ((BinReservationList)arrReservations[i]).BinList[j].AllocStatusId
 												&& p.InvTagId == ((BinReservationList)arrReservations[i]).BinList[j].InvTagId
-												&& p.FullFillTransId == ((BinReservationList)arrReservations[i]).BinList[j].FullFillTransId).First().ReleasedQty;
+												&& p.FullFillTransId == ((BinReservationList)arrReservations[i]).BinList[j].FullFillTransId
+												&& p.DocumentId == ((BinReservationList)arrReservations[i]).BinList[j].DocumentId).First().ReleasedQty;
 									((BinReservationList)arrReservations[i]).BinList[j].ReserveQty = dReserve;
 									((BinReservationList)arrReservations[i]).BinList[j].ReleasedQty = dRelease;
 								}
