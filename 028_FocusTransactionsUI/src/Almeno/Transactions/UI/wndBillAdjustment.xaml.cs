@@ -27,6 +27,7 @@ namespace Focus.Transactions.UI
         /// </summary>
         private void OK()
         {
+            decimal dAmountAtStart = m_dAmount;
             try
             {
                 // Empty boxes become "0" so the Convert.ToDecimal calls below get a number instead
@@ -139,11 +140,14 @@ namespace Focus.Transactions.UI
                                 arrCurrentReferences[iCnt].iMasterTypeId = m_iNewRefMasterTypeId;
                                 arrCurrentReferences[iCnt].mBATDConversionRate = m_objBillFilter.dRate;
                                 // Account, product and sign are copied from the first tag breakup,
-                                // so m_arrBreakupByTag must hold at least one entry.
-                                arrCurrentReferences[iCnt].iAccount = m_arrBreakupByTag[0].iAccount;
-                                arrCurrentReferences[iCnt].iProduct = m_arrBreakupByTag[0].iProduct;
+                                // when the breakup has entries.
+                                if (m_arrBreakupByTag.Length != 0)
+                                {
+                                    arrCurrentReferences[iCnt].iAccount = m_arrBreakupByTag[0].iAccount;
+                                    arrCurrentReferences[iCnt].iProduct = m_arrBreakupByTag[0].iProduct;
+                                    arrCurrentReferences[iCnt].NegetiveAmount = m_arrBreakupByTag[0].NegetiveAmount;
+                                }
                                 arrCurrentReferences[iCnt].MaintainInInviceCurrency = bMaintainInInvoiceCurrency;
-                                arrCurrentReferences[iCnt].NegetiveAmount = m_arrBreakupByTag[0].NegetiveAmount;
                                 arrCurrentReferences[iCnt].iBodyId = 0;
                                 // m_dAmount is built up from the lines only when no amount to
                                 // adjust was entered. Otherwise the amount entered earlier is kept
@@ -377,9 +381,9 @@ namespace Focus.Transactions.UI
                             }
                             else
                             {
-                                // This reads m_arrAdjustedReferences.Length without a null check
-                                // on this path.
-                                if(m_arrAdjustedReferences.Length != 0)
+                                // The due date comes from the first earlier adjustment, when
+                                // there is one.
+                                if(m_arrAdjustedReferences != null && m_arrAdjustedReferences.Length != 0)
                                 {
                                     objBTNewRef.dDueDate = m_arrAdjustedReferences[0].dDueDate;
                                 }
@@ -419,15 +423,29 @@ namespace Focus.Transactions.UI
                                 objBTOnAccount.mBATDLocalCurrency = objBTOnAccount.mBATDBillCurrency * Convert.ToDecimal(tbLocalConversionRateValue.Text);
                                 objBTOnAccount.iLocalCurrencyId = m_DefaultCurrency.CurrencyId;
                             }
-                            // The on-account entry always reads m_arrBreakupByTag[0], so the
-                            // breakup must not be empty on this path.
-                            objBTOnAccount.dDueDate = m_arrBreakupByTag[0].dDueDate;
+                            // The on-account entry reads m_arrBreakupByTag[0] when the breakup has
+                            // entries, and the first BreakUpFilter entry otherwise.
                             objBTOnAccount.iMasterTypeId = m_iNewRefMasterTypeId;
-                            objBTOnAccount.iTag = m_arrBreakupByTag[0].iTag;
-                            objBTOnAccount.iAccount = m_arrBreakupByTag[0].iAccount;
-                            objBTOnAccount.iProduct = m_arrBreakupByTag[0].iProduct;
                             objBTOnAccount.sNarration = "";
-                            objBTOnAccount.NegetiveAmount = m_arrBreakupByTag[0].NegetiveAmount;
+                            if (m_arrBreakupByTag.Length != 0)
+                            {
+                                objBTOnAccount.dDueDate = m_arrBreakupByTag[0].dDueDate;
+                                objBTOnAccount.iTag = m_arrBreakupByTag[0].iTag;
+                                objBTOnAccount.iAccount = m_arrBreakupByTag[0].iAccount;
+                                objBTOnAccount.iProduct = m_arrBreakupByTag[0].iProduct;
+                                objBTOnAccount.NegetiveAmount = m_arrBreakupByTag[0].NegetiveAmount;
+                            }
+                            else
+                            {
+                                if (m_arrAdjustedReferences != null && m_arrAdjustedReferences.Length != 0)
+                                {
+                                    objBTOnAccount.dDueDate = m_arrAdjustedReferences[0].dDueDate;
+                                }
+                                objBTOnAccount.iTag = m_objBillFilter.BreakUpFilter[0].iTag;
+                                objBTOnAccount.iAccount = m_objBillFilter.BreakUpFilter[0].iAccount;
+                                objBTOnAccount.iProduct = m_objBillFilter.BreakUpFilter[0].iProduct;
+                                objBTOnAccount.NegetiveAmount = !m_bPositiveAmount;
+                            }
                             objBTOnAccount.MaintainInInviceCurrency = bMaintainInInvoiceCurrency;
                             objBTOnAccount.iCurrencyId = bMaintainInInvoiceCurrency == true ? m_objBillFilter.iCurrencyId : m_objBillFilter.iBaseCurrencyId;
                             if (Convert.ToDecimal(tbAmountToAdjustInBaseCurrencyValue.Text) == 0)
@@ -492,10 +510,13 @@ namespace Focus.Transactions.UI
                                         }
 
                                     }
-                                    // Every adjusted bill gets the dialog's sign and the due date
-                                    // of the first tag breakup.
+                                    // Every adjusted bill gets the dialog's sign and, when there is
+                                    // one, the due date of the first tag breakup.
                                     arrCurrentReferences[iCnt].NegetiveAmount = !m_bPositiveAmount;
-                                    arrCurrentReferences[iCnt].dDueDate = m_arrBreakupByTag[0].dDueDate;
+                                    if (m_arrBreakupByTag.Length != 0)
+                                    {
+                                        arrCurrentReferences[iCnt].dDueDate = m_arrBreakupByTag[0].dDueDate;
+                                    }
                                     arrAdjustedBills.Add(arrCurrentReferences[iCnt]);
                                     if (Convert.ToDecimal(tbAmountToAdjustInBaseCurrencyValue.Text) == 0)
                                     {
@@ -520,6 +541,7 @@ namespace Focus.Transactions.UI
             {
                 // Any failure, such as bad number text or a rate of zero, shows a message and
                 // leaves the dialog open with no result set.
+                m_dAmount = dAmountAtStart;
                 MessageBox.Show(ex.Message);
             }
    
