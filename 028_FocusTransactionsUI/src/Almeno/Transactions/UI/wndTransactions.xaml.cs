@@ -212,7 +212,7 @@ namespace Focus.Transactions.UI
 
                 // Re-printed documents cant be edited.
                 arrAuthorize = Enumerable.ToArray(Enumerable.Where(m_arrSecurityRights, p => p == 20));
-                if (m_objTrans.Header.PrintCount > 0 && arrItemEdit.Length == 0 && !bDisableButtonStatus)
+                if (m_objTrans.Header.PrintCount > 0 && arrAuthorize.Length == 0 && !bDisableButtonStatus)
                 {
                     rbnTrans.DisableButton("btn_Save");
                     rbnTrans.DisableButton("btn_SaveVersion");
