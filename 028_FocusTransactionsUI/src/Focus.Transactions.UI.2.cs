@@ -310,8 +310,8 @@ namespace Focus.Transactions.UI {
                                  this.m_TransactionCurrency.NoofDecimals);
             // New-reference balance is the entered amount less the absolute amount already set
             // against it, so either sign of the adjusted value reduces it.
-            this.tbNewRefBalAmountValue.Text = DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(Convert.ToDecimal(this.txtNewref.Text) - Math.Abs(Convert.ToDecimal(this.tbNewRefAmountAdjValue.Text)));
-            this.tbNewRefBalAmountValueTranCurr.Text = DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(Convert.ToDecimal(this.txtNewrefTranCurr.Text) - Math.Abs(Convert.ToDecimal(this.tbNewRefAmountAdjValueTranCurr.Text)), (double)this.m_TransactionCurrency.GeneralRoundOff, (Focus.Common.DataStructs.RoundingType)this.m_TransactionCurrency.RoundingType, this.m_TransactionCurrency.NoofDecimals);
+            this.tbNewRefBalAmountValue.Text = DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal((string.IsNullOrEmpty(this.txtNewref.Text) ? 0 : Convert.ToDecimal(this.txtNewref.Text)) - Math.Abs(Convert.ToDecimal(this.tbNewRefAmountAdjValue.Text)));
+            this.tbNewRefBalAmountValueTranCurr.Text = DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal((string.IsNullOrEmpty(this.txtNewrefTranCurr.Text) ? 0 : Convert.ToDecimal(this.txtNewrefTranCurr.Text)) - Math.Abs(Convert.ToDecimal(this.tbNewRefAmountAdjValueTranCurr.Text)), (double)this.m_TransactionCurrency.GeneralRoundOff, (Focus.Common.DataStructs.RoundingType)this.m_TransactionCurrency.RoundingType, this.m_TransactionCurrency.NoofDecimals);
             // Only one currency's totals are shown. Base mode hides the transaction-currency
             // labels, and invoice-currency mode hides the base ones.
             if ((this.bMaintainInInvoiceCurrency == false)) {
@@ -324,7 +324,7 @@ namespace Focus.Transactions.UI {
                         this.btnOk.IsEnabled = false;
                     }
                     else if (((Convert.ToDecimal(this.txtNewref.Tag) != 0) 
-                                && (Convert.ToDecimal(this.txtNewref.Tag) > Convert.ToDecimal(this.txtNewref.Text)))) {
+                                && (Convert.ToDecimal(this.txtNewref.Tag) > (string.IsNullOrEmpty(this.txtNewref.Text) ? 0 : Convert.ToDecimal(this.txtNewref.Text))))) {
                         this.btnOk.IsEnabled = false;
                     }
                     else {
