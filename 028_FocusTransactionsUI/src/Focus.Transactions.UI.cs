@@ -397,13 +397,13 @@ namespace Focus.Transactions.UI {
                                 m_iIssueWHCol = Convert.ToInt16(this.grdBody.Columns.Count);
                                 // The warehouse column sets m_bHeaderIssues and is added to the
                                 // tag list used for view-mode dependency lookups.
-                                m_lstTagsColIndex.Add(i + 1);
+                                m_lstTagsColIndex.Add(this.grdBody.Columns.Count);
                             }
                             else if (newCol.MasterTypeId > 0) {
                                 // Other master columns enter the tag list only when the field has
                                 // a dependency or cascading-dependency flag.
                                 if ((arrBodyFields[i].iFieldId & (int)global::Focus.Common.DataStructs.FIGenericDependencies.Cascading_Dependency) > 0 || (arrBodyFields[i].iFieldId & (int)global::Focus.Common.DataStructs.FIGenericDependencies.Dependency) > 0 || arrBodyFields[i].iFieldId == (int)global::Focus.Common.DataStructs.VTFIELDID.WAREHOUSE) {
-                                    m_lstTagsColIndex.Add(i + 1);
+                                    m_lstTagsColIndex.Add(this.grdBody.Columns.Count);
                                 }
                             }
                             
@@ -790,7 +790,7 @@ namespace Focus.Transactions.UI {
                 for (int cmb = 0; cmb < arrBodyFields.Length; cmb++) {
                     if ((arrBodyFields[cmb].iFieldId & (int)FIGenericDependencies.Dependency) > 0) {
                         int depTag = arrBodyFields[cmb].iMasterTypeId;
-                        int[] iGridCol = null;
+                        int[] iGridCol = new int[0];
                         
                         // A Product dependency always maps to the single item column.
                         if (depTag == (int)TranAttributeDependancy.Product) {
