@@ -190,9 +190,15 @@ namespace Focus.Transactions.UI
                             {
                                 System.Windows.Controls.ComboBox c = (System.Windows.Controls.ComboBox)item;
                                 // A combo with no selection, or one filled with literal
-                                // ComboBoxItem entries, is not collected at all. Such a combo
-                                // never shows the mandatory message and never affects
-                                // CanSaveRecord.
+                                // ComboBoxItem entries, is not collected at all. A mandatory
+                                // plain ComboBox with no selection still shows the mandatory
+                                // message and clears CanSaveRecord; an FComboBox is checked in
+                                // its own section below.
+                                if (c.GetType() == typeof(System.Windows.Controls.ComboBox) && c.SelectedValue == null && c.Tag is VWVoucherFields && (c.Tag as VWVoucherFields).bMandatory == true)
+                                {
+                                    MessageBox.Show((c.Tag as VWVoucherFields).sCaption + GlobalPref.GetResourceValueResx("isMandatory"));
+                                    bSave = false;
+                                }
                                 if (c.SelectedValue != null && c.SelectedValue.GetType() != typeof(System.Windows.Controls.ComboBoxItem))
                                 {
                                     if (lstControlValues.Where(p => p.Name == ((System.Windows.Controls.ComboBox)item).Name).Count() == 0)
@@ -781,12 +787,12 @@ namespace Focus.Transactions.UI
                 {
                     if (item is FrameworkElement)
                     {
-                        if (item.GetType() == typeof(System.Windows.Controls.RadioButton))
+                        if (item.GetType() == typeof(System.Windows.Controls.ComboBox))
                         {
                             System.Windows.Controls.ComboBox cmb = (System.Windows.Controls.ComboBox)item;
                             if (lstIdNames.Where(p => p.Name == cmb.Name).Count() > 0)
                             {
-                                cmb.SelectedValue = Convert.ToBoolean(lstIdNames.Where(p => p.Name == cmb.Name).ToArray()[0].Tag);
+                                cmb.SelectedValue = lstIdNames.Where(p => p.Name == cmb.Name).ToArray()[0].Tag;
                             }
                         }
                     }
@@ -857,14 +863,15 @@ namespace Focus.Transactions.UI
                                         // Tag must be a VWVoucherFields here, since only a null
                                         // check is done above. List fields accept only a boxed
                                         // int; any other value is ignored. Combo fields take any
-                                        // non-null value as text.
+                                        // non-null value as text, and a numeric one also selects
+                                        // the item with that value.
                                         if ((cmb.Tag as VWVoucherFields).iDataTypeId == (Int16)ETransactionFieldTypes.List)
                                         {
                                             if (uk != null)
                                             {
                                                 if (uk is int)
                                                 {
-                                                    cmb.SelectedValue = Convert.ToInt32(uk);
+                                                    cmb.SelectedIndex = Convert.ToInt32(uk);
                                                 }
                                             }
                                         }
@@ -875,7 +882,7 @@ namespace Focus.Transactions.UI
                                                 cmb.Text = uk.ToString();
                                             }
                                         }
-                                        if (lstIdNames.Where(p => p.Name == cmb.Name).Count() > 0)
+                                        if ((cmb.Tag as VWVoucherFields).iDataTypeId != (Int16)ETransactionFieldTypes.List && ((cmb.Tag as VWVoucherFields).iDataTypeId != (Int16)ETransactionFieldTypes.Combo || int.TryParse(Convert.ToString(uk), out int iValue)) && lstIdNames.Where(p => p.Name == cmb.Name).Count() > 0)
                                         {
                                             cmb.SelectedValue = Convert.ToInt32(lstIdNames.Where(p => p.Name == cmb.Name).ToArray()[0].Tag);
                                         }
