@@ -347,7 +347,7 @@ namespace Focus.Transactions.UI
                             }
                         }
                     }
-                    else if (objTran.Header.HeaderId == 0 || objTran.BodyData != null)
+                    else if (objTran.BodyData != null)
                     {
                         for (iIndex = 0; iIndex < objTran.BodyData.Length; iIndex++)
                         {
@@ -357,8 +357,8 @@ namespace Focus.Transactions.UI
                             }
                         }
                     }
-                    // This line is also reached when there is no authorization data, HeaderId is
-                    // non-zero and BodyData is null.
+                    // This line is also reached when there is no authorization data and BodyData
+                    // is null.
                     return "Authorized";
                 case VTFIELDID.VTFIELDID_STATUSDATE:
                     // The status date is shown only once every authorization entry has status 1.
