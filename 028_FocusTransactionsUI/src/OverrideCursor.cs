@@ -17,6 +17,7 @@ namespace Focus.Transactions.UI
         public OverrideCursor(Cursor changeToCursor)
         {
             s_Stack.Push(changeToCursor);
+            m_Pushed = true;
 
             if (Mouse.OverrideCursor != changeToCursor)
                 Mouse.OverrideCursor = changeToCursor;
@@ -24,6 +25,10 @@ namespace Focus.Transactions.UI
 
         public void Dispose()
         {
+            if (!m_Pushed)
+                return;
+
+            m_Pushed = false;
             s_Stack.Pop();
 
             // An empty stack yields null, which clears the override.
@@ -34,5 +39,6 @@ namespace Focus.Transactions.UI
         }
 
         static Stack<Cursor> s_Stack = new Stack<Cursor>();
+        bool m_Pushed;
     }
 }
