@@ -54,13 +54,12 @@ namespace Focus.Transactions.UI
                     for (int j = 0; j < arrProductWiseResDetail.Length - 1; j++)
                     {
                         // Groups are not stored contiguously, so a null slot only means that this
-                        // index started no group. Breaking here treats the product as new, so a
-                        // product whose group sits after an earlier merged line's null slot is not
-                        // found.
+                        // index started no group. The scan skips it and goes on to the groups
+                        // further on.
                         if (arrProductWiseResDetail[j] == null)
                         {
                             count = false;
-                            break;
+                            continue;
                         }
                         else if (arrProductWiseResDetail[j].ProductId == arrReservations[i].ProductId)
                         {
@@ -115,13 +114,12 @@ namespace Focus.Transactions.UI
                         else
                         {
                             count = false;
-                            // When the product already has a group further on, the scan stops and
-                            // count stays false. Line i then gets a second group of its own for
-                            // the same product.
+                            // When the product already has a group further on, the scan goes on
+                            // until it reaches that group.
                             var oQuery = (from p in arrProductWiseResDetail where p != null select p.ProductId).ToList();
                             if (oQuery.Contains(arrReservations[i].ProductId))
                             {
-                                break;
+                                continue;
                             }
                         }
                     }
@@ -132,7 +130,7 @@ namespace Focus.Transactions.UI
                         // Each branch copies the header fields from the line and starts an empty
                         // detail list of the matching subtype, then fills it with the line's own
                         // rows by passing -1. A combination that matches no branch, such as bin
-                        // plus batch, leaves the slot null and adds no rows.
+                        // plus batch plus RMA, leaves the slot null and adds no rows.
                         if (arrReservations[i].ReserveType == Productreserve.Bins)
                         {
                             arrProductWiseResDetail[i] = new StockReservationList();
@@ -174,6 +172,20 @@ namespace Focus.Transactions.UI
                             arrProductWiseResDetail[i].InvTagName = arrReservations[i].InvTagName;
                             ((RMAReservationList)arrProductWiseResDetail[i]).RMAList = new List<RMAWiseReservationDetails>();
                             FillRMAWiseReserveDetails(arrReservations[i], i, -1);
+                        }
+                        else if (arrReservations[i].ReserveType == Productreserve.Batch && arrReservations[i].ReserveByBatch && arrReservations[i].ReserveByBin && !arrReservations[i].ReserveByRMA)
+                        {
+                            arrProductWiseResDetail[i] = new BatchReservationList();
+                            arrProductWiseResDetail[i].ProductId = arrReservations[i].ProductId;
+                            arrProductWiseResDetail[i].ProductCode = arrReservations[i].ProductCode;
+                            arrProductWiseResDetail[i].ProductName = arrReservations[i].ProductName;
+                            arrProductWiseResDetail[i].BaseUnitName = arrReservations[i].BaseUnitName;
+                            arrProductWiseResDetail[i].Quantity = arrReservations[i].Quantity;
+                            arrProductWiseResDetail[i].ReserveType = arrReservations[i].ReserveType;
+                            arrProductWiseResDetail[i].InvTagId = arrReservations[i].InvTagId;
+                            arrProductWiseResDetail[i].InvTagName = arrReservations[i].InvTagName;
+                            ((BatchReservationList)arrProductWiseResDetail[i]).BatchList = new List<BatchWiseReservationDetails>();
+                            FillBinBatchWiseReserveDetails(arrReservations[i], i, -1);
                         }
                         // This is a separate if rather than else if. The conditions exclude the
                         // branches above, so at most one branch runs.
