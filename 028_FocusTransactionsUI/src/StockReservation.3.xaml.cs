@@ -206,11 +206,11 @@ namespace Focus.Transactions.UI
 								}
 								else
 								{
-									// Plain batch reservations are bound to grdBinBatch while tab
-									// 1 shows tpBatch; selection changes bind grdBatch for the
-									// same case instead.
+									// Plain batch reservations are bound to grdBatch, the grid
+									// that tab 1 (tpBatch) shows, as selection changes also do
+									// for the same case.
 									if (((BatchReservationList)arrReservations[i]).BatchList.Count > 0)
-										this.grdBinBatch.ItemsSource = ((BatchReservationList)arrReservations[i]).BatchList.ToArray();
+										this.grdBatch.ItemsSource = ((BatchReservationList)arrReservations[i]).BatchList.ToArray();
 
 									this.grdProductDetails.SelectedIndex = i;
 
