@@ -137,6 +137,9 @@ namespace Focus.Transactions.UI
                 }
             }
 
+            if (arrInvTag == null)
+                return;
+
             // One record is built per tag. The branch taken here must match the branch that filled
             // arrInvTag above, because each branch reads only its own detail array.
             for (int i = 0; i < arrInvTag.Length; i++)
