@@ -45,12 +45,11 @@ namespace Focus.Transactions.UI {
                 this.arrSplittedResStock[0].ProductCode = arrReservations.Where(p => p.IsSelected).First().ProductCode;
                 this.arrSplittedResStock[0].ProductName = arrReservations.Where(p => p.IsSelected).First().ProductName;
                 this.arrSplittedResStock[0].BaseUnitName = arrReservations.Where(p => p.IsSelected).First().BaseUnitName;
-                // Quantity and InvTagId come from the first line of arrReservations, not from the
-                // selected line. The header can therefore differ from the selected line when
-                // another line is first.
-                this.arrSplittedResStock[0].Quantity = this.arrReservations[0].Quantity;
+                // Quantity and InvTagId come from the selected line, so the header matches the
+                // selected line.
+                this.arrSplittedResStock[0].Quantity = arrReservations.Where(p => p.IsSelected).First().Quantity;
                 this.arrSplittedResStock[0].ReserveType = arrReservations.Where(p => p.IsSelected).First().ReserveType;
-                this.arrSplittedResStock[0].InvTagId = this.arrReservations[0].InvTagId;
+                this.arrSplittedResStock[0].InvTagId = arrReservations.Where(p => p.IsSelected).First().InvTagId;
                 ((StockReservationList)(this.arrSplittedResStock[0])).StockList = new List<StockReservationDetails>();
                 // ToArray takes a snapshot, so later changes to the source StockList do not affect
                 // this loop. An empty StockList gives an empty list in the new entry.
@@ -88,12 +87,12 @@ namespace Focus.Transactions.UI {
                 this.arrSplittedResStock[0].ProductCode = arrReservations.Where(p => p.IsSelected).First().ProductCode;
                 this.arrSplittedResStock[0].ProductName = arrReservations.Where(p => p.IsSelected).First().ProductName;
                 this.arrSplittedResStock[0].BaseUnitName = arrReservations.Where(p => p.IsSelected).First().BaseUnitName;
-                this.arrSplittedResStock[0].Quantity = this.arrReservations[0].Quantity;
+                this.arrSplittedResStock[0].Quantity = arrReservations.Where(p => p.IsSelected).First().Quantity;
                 this.arrSplittedResStock[0].ReserveType = arrReservations.Where(p => p.IsSelected).First().ReserveType;
                 this.arrSplittedResStock[0].ReserveByBatch = arrReservations.Where(p => p.IsSelected).First().ReserveByBatch;
                 this.arrSplittedResStock[0].ReserveByBin = arrReservations.Where(p => p.IsSelected).First().ReserveByBin;
                 this.arrSplittedResStock[0].ReserveByRMA = arrReservations.Where(p => p.IsSelected).First().ReserveByRMA;
-                this.arrSplittedResStock[0].InvTagId = this.arrReservations[0].InvTagId;
+                this.arrSplittedResStock[0].InvTagId = arrReservations.Where(p => p.IsSelected).First().InvTagId;
 
                 ((BatchReservationList)(this.arrSplittedResStock[0])).BatchList = new List<BatchWiseReservationDetails>();
                 // The selected line is cast to BatchReservationList. The cast throws
@@ -134,7 +133,7 @@ namespace Focus.Transactions.UI {
                 this.arrSplittedResStock[0].ReserveByBatch = arrReservations.Where(p => p.IsSelected).First().ReserveByBatch;
                 this.arrSplittedResStock[0].ReserveByBin = arrReservations.Where(p => p.IsSelected).First().ReserveByBin;
                 this.arrSplittedResStock[0].ReserveByRMA = arrReservations.Where(p => p.IsSelected).First().ReserveByRMA;
-                this.arrSplittedResStock[0].InvTagId = this.arrReservations[0].InvTagId;
+                this.arrSplittedResStock[0].InvTagId = arrReservations.Where(p => p.IsSelected).First().InvTagId;
                 ((RMAReservationList)(this.arrSplittedResStock[0])).RMAList = new List<RMAWiseReservationDetails>();
                 // The selected line is cast to RMAReservationList. The cast throws
                 // InvalidCastException if the line's runtime type does not match its flags.
