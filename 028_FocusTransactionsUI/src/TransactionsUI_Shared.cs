@@ -111,7 +111,7 @@ namespace Focus.Transactions.UI
             #region DataBase Structure Setting
             grdInvoiceDesigner designerWnd = null;
             designerWnd = new grdInvoiceDesigner();
-            designerWnd.ReportID = (int)global::Focus.Common.DataStructs.Report.VATReturn;
+            designerWnd.ReportID = m_bCST ? (int)global::Focus.Common.DataStructs.Report.VATControlReturn : (int)global::Focus.Common.DataStructs.Report.VATReturn;
             designerWnd.ModuleType = Module.Transactions;
             // The designer is built once. Later buttons update SubReportId, Layout and
             // HeaderGroups on the same instance rather than creating a new one.
@@ -156,6 +156,7 @@ namespace Focus.Transactions.UI
             m_arrIdValue = LoadVatFormsValue();
             ((grdInvoiceDesigner)this.Children[1]).HeaderGroups.Clear();
             ((grdInvoiceDesigner)this.Children[1]).HeaderGroups.AddRange(GetHeaderFields());
+            ((grdInvoiceDesigner)this.Children[1]).MiscellaneousValue = GetMiscValues();
             ((grdInvoiceDesigner)this.Children[1]).Layout = new Focus.RD.DataStructs.ComboData { ID = optLayout.SelectedID, Name = optLayout.Text };
             ((grdInvoiceDesigner)this.Children[1]).ExecuteClickEvent("btnPrint");
         }
