@@ -67,6 +67,7 @@ namespace Focus.Transactions.UI.VoucherPopups
                 arrRMAReservedDetails[k].RMANo = ((Focus.Transactions.DataStructs.RMAReservationList)m_arrReservations.Where(p => p.IsSelected).First()).RMAList[k].RMANo;
                 arrRMAReservedDetails[k].ReleasedQty = ((Focus.Transactions.DataStructs.RMAReservationList)m_arrReservations.Where(p => p.IsSelected).First()).RMAList[k].ReleasedQty;
                 arrRMAReservedDetails[k].RMAQty = ((Focus.Transactions.DataStructs.RMAReservationList)m_arrReservations.Where(p => p.IsSelected).First()).RMAList[k].RMAQty;
+                arrRMAReservedDetails[k].ReservedQty = ((Focus.Transactions.DataStructs.RMAReservationList)m_arrReservations.Where(p => p.IsSelected).First()).RMAList[k].ReservedQty;
                 // Selected starts false so that it is set only by a match against the current row
                 // in the next pass.
                 arrRMAReservedDetails[k].Selected = false;
@@ -182,6 +183,7 @@ namespace Focus.Transactions.UI.VoucherPopups
                 arrRMAReservedDetails[k].RMANo = ((Focus.Transactions.DataStructs.RMAReservationList)m_arrReservations.Where(p => p.IsSelected).First()).RMAList[k].RMANo;
                 arrRMAReservedDetails[k].ReleasedQty = ((Focus.Transactions.DataStructs.RMAReservationList)arrReservations.Where(p => p.IsSelected).First()).RMAList[k].ReleasedQty;
                 arrRMAReservedDetails[k].RMAQty = ((Focus.Transactions.DataStructs.RMAReservationList)arrReservations.Where(p => p.IsSelected).First()).RMAList[k].RMAQty;
+                arrRMAReservedDetails[k].ReservedQty = ((Focus.Transactions.DataStructs.RMAReservationList)arrReservations.Where(p => p.IsSelected).First()).RMAList[k].ReservedQty;
                 // Selected is reset here and is set again only where the current row has chosen
                 // the line.
                 arrRMAReservedDetails[k].Selected = false;
