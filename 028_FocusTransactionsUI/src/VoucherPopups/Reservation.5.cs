@@ -86,10 +86,9 @@ namespace Focus.Transactions.UI.VoucherPopups
                                 // below is skipped.
                                 if (dQuantity == dAlreadyReserved)
                                 {
-                                    // This break ends the whole row loop, not just this row, so
-                                    // any selected rows after this one get no automatic allocation
-                                    // in this pass.
-                                    break;
+                                    // Only this row is skipped; selected rows after this one are
+                                    // still allocated in this pass.
+                                    continue;
                                 }
 
                                 // Earlier reserve quantities are cleared first, so a second run
@@ -102,9 +101,9 @@ namespace Focus.Transactions.UI.VoucherPopups
 
                                     if (arrReservations[iRow].Bins == null)
                                     {
-                                        // A missing bin breakdown returns from the method, so rows
-                                        // after this one are not allocated either.
-                                        return;
+                                        // A missing bin breakdown skips only this row; rows after
+                                        // this one are still allocated.
+                                        continue;
                                     }
                                     ((Reservations)(BatchReservationList)arrReservations[iRow]).Bins = ((Reservations)(BatchReservationList)arrReservations[iRow]).Bins.OrderBy(p => p.BinId).ToArray();
 
@@ -112,39 +111,45 @@ namespace Focus.Transactions.UI.VoucherPopups
                                     // per batch line, so each batch line resumes at the next bin.
                                     // After a bin is used, the increment before the break moves on
                                     // to the next bin; the loop's own increment never runs on a
-                                    // break.
+                                    // break. dBinTaken is what earlier batch lines already took
+                                    // from the current bin.
+                                    decimal dBinTaken = decimal.Zero;
                                     for (int iBinList = 0, iList = 0; iList < ((BatchReservationList)arrReservations[iRow]).BatchList.Count; iList++)
                                     {
                                         for (; iBinList < arrReservations[iRow].Bins.Length; iBinList++)
                                         {
                                             List<BatchWiseReservationDetails> _lstQtys = new List<BatchWiseReservationDetails>();
                                             // This filtered list is rebuilt on every bin pass, and
-                                            // only its first entry's BalanceQty is used as the
-                                            // available quantity. Example: with batches of free
-                                            // balance 5 and 8, every bin is measured against 5.
+                                            // the current batch line's BalanceQty is used as the
+                                            // available quantity.
                                             _lstQtys = ((BatchReservationList)arrReservations[iRow]).BatchList.Where(p => p.AvailableForReserveQty + p.ReleasedQty - p.AlreadyReserved > 0).ToList();
 
                                             decimal dAvailableQty = decimal.Zero;
 
                                             if (_lstQtys.Count() > 0)
                                             {
-                                                dAvailableQty = _lstQtys[0].BalanceQty;
+                                                dAvailableQty = ((BatchReservationList)arrReservations[iRow]).BatchList[iList].BalanceQty;
 
-                                                if (dAvailableQty == Convert.ToDecimal("0"))
-                                                    continue;
+                                                // A batch line with nothing left is passed over; the
+                                                // same bin goes to the next batch line.
+                                                if (dAvailableQty <= Convert.ToDecimal("0"))
+                                                    break;
 
-                                                // When the bin asks for more than is available, the
-                                                // batch line takes the available quantity and the
-                                                // bin loop carries on, so a later bin can overwrite
-                                                // ReserveQty on the same batch line.
-                                                if (arrReservations[iRow].Bins[iBinList].Quantity > dAvailableQty)
+                                                // When the rest of the bin is more than is available,
+                                                // the batch line takes the available quantity and the
+                                                // next batch line is tried for the rest of the same
+                                                // bin.
+                                                if (arrReservations[iRow].Bins[iBinList].Quantity - dBinTaken > dAvailableQty)
                                                 {
                                                     ((BatchReservationList)arrReservations[iRow]).BatchList[iList].ReserveQty = dAvailableQty;
                                                     dQuantity -= dAvailableQty;
+                                                    dBinTaken += dAvailableQty;
+                                                    break;
                                                 }
-                                                else if (arrReservations[iRow].Bins[iBinList].Quantity <= dAvailableQty && dQuantity != decimal.Zero)
+                                                else if (arrReservations[iRow].Bins[iBinList].Quantity - dBinTaken <= dAvailableQty && dQuantity != decimal.Zero)
                                                 {
-                                                    ((BatchReservationList)arrReservations[iRow]).BatchList[iList].ReserveQty = arrReservations[iRow].Bins[iBinList].Quantity;
+                                                    ((BatchReservationList)arrReservations[iRow]).BatchList[iList].ReserveQty = arrReservations[iRow].Bins[iBinList].Quantity - dBinTaken;
+                                                    dBinTaken = decimal.Zero;
                                                     iBinList++;
                                                     break;
                                                 }
@@ -200,9 +205,8 @@ namespace Focus.Transactions.UI.VoucherPopups
                                 }
                                 else if (dQuantity == 0)
                                 {
-                                    // A quantity of zero returns from the method rather than
-                                    // moving to the next row.
-                                    return;
+                                    // A quantity of zero moves on to the next row.
+                                    break;
                                 }
                             }
                         }
@@ -211,7 +215,7 @@ namespace Focus.Transactions.UI.VoucherPopups
                             decimal dQuantity = arrReservations[iRow].Quantity;
                             if (dQuantity == dAlreadyReserved)
                             {
-                                break;
+                                continue;
                             }
 
                             // Earlier reserve quantities are cleared before filling, so repeated
@@ -247,7 +251,7 @@ namespace Focus.Transactions.UI.VoucherPopups
 
                             if (dQuantity == dAlreadyReserved)
                             {
-                                break;
+                                continue;
                             }
 
                             // Earlier reserve quantities are cleared before filling, so repeated
@@ -258,9 +262,9 @@ namespace Focus.Transactions.UI.VoucherPopups
                             {
                                 if (((Reservations)(BinReservationList)arrReservations[iRow]).Bins == null)
                                 {
-                                    // A missing bin breakdown returns from the method, so no later
-                                    // row is allocated.
-                                    return;
+                                    // A missing bin breakdown skips only this row; later rows are
+                                    // still allocated.
+                                    continue;
                                 }
                                 for (int iBinList = 0; iBinList < ((Reservations)(BinReservationList)arrReservations[iRow]).Bins.Length; iBinList++)
                                 {
@@ -343,10 +347,10 @@ namespace Focus.Transactions.UI.VoucherPopups
                             }
                             else if (dQuantity == 0)
                             {
-                                // Returning here also skips every remaining row. A fractional
+                                // Leaving here moves on to the next row. A fractional
                                 // quantity never reaches exactly zero, so it ticks one unit more
                                 // than the whole part.
-                                return;
+                                break;
                             }
                         }
                     }
