@@ -66,9 +66,9 @@ namespace Focus.Transactions.UI.VoucherPopups
         public int Item { get; set; }
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
-            // This check guards only the upper end. On an empty list, any index is at least 0, so
-            // OK just returns.
-            if (grdBody.CurrentRowIndex >= m_arrData.Length)
+            // This check guards both ends. With no row selected or on an empty list, OK just
+            // returns.
+            if (grdBody.CurrentRowIndex < 0 || grdBody.CurrentRowIndex >= m_arrData.Length)
                 return; 
             // Column 0 holds the ID, but the ID comes from m_arrData, which works because rows are
             // added in array order. Sorting the grid rows would break that link.
