@@ -191,10 +191,11 @@ namespace Focus.Transactions.UI.VoucherPopups
         {
             int iStartDate = dtStartDate.Date, iEndDate = dtEndDate.Date;
             Focus.RD.DataStructs.DateOptions enuSelectedValue = (Focus.RD.DataStructs.DateOptions)Convert.ToInt32((sender as ComboBox).SelectedValue);
+            int iStartOfWeek = 0;
             if (enuSelectedValue == DateOptions.Weekly || enuSelectedValue == DateOptions.Monthly)
-                LoadStartOfWeek(); 
+                iStartOfWeek = Math.Max(0, LoadStartOfWeek()); 
 
-            RDCommon.ApplyDateSetting(enuSelectedValue, GlobalPref.CalType, (int)CurrentData.get().AccountingDate, 0, ref iStartDate, ref iEndDate);
+            RDCommon.ApplyDateSetting(enuSelectedValue, GlobalPref.CalType, (int)CurrentData.get().AccountingDate, iStartOfWeek, ref iStartDate, ref iEndDate);
 
             switch (enuSelectedValue)
             {
@@ -230,13 +231,15 @@ namespace Focus.Transactions.UI.VoucherPopups
 
             if (objInput != null)
             {
+                m_lstStatus.Clear();
                 HoldStock[] arrHold = (HoldStock[])GlobalPref.CallServeRequest(TransMethods.GetHoldStock, objInput).ReturnData;
                 string strStatus = string.Empty;
                 if (arrHold != null && arrHold.Length > 0)
                 {
                     // The grid is resized and rebound before any cells are filled, so row indexes
                     // 0 to Length-1 exist for SetCellText. When nothing is returned, the grid
-                    // keeps its previous rows.
+                    // is reset to one row and its cells, which keep the previous first row, are
+                    // cleared.
                     grdData.GridRows = arrHold.Length;
                     grdData.DataBind();
 
@@ -261,6 +264,12 @@ namespace Focus.Transactions.UI.VoucherPopups
                             strStatus = "UnHold";
                         grdData.SetCellText(i, 8, strStatus, true);      
                     }
+                }
+                else
+                {
+                    grdData.GridRows = 1;
+                    grdData.DataBind();
+                    grdData.Clear();
                 }
             }
         }
@@ -314,6 +323,7 @@ namespace Focus.Transactions.UI.VoucherPopups
                 }
                 else
                 {
+                    m_lstStatus.Clear();
                     General.ShowMessage(GlobalPref.GetResourceValueResx("DataSavedSucessfully"));
                 }
             }
