@@ -102,6 +102,7 @@ namespace Focus.Transactions.UI.VoucherPopups
             // This replaces arrReservations with the server's result. From here on arrRes (the
             // caller's array) and arrReservations are matched by position, so the server must
             // return entries in the same order and count.
+            objResPref = objResPrefVWSettings;
             GetReservationDetails(arrProductReservation, objResPref);
             // bPopUpLoad is raised only for the length of a reload, as a marker that the data is
             // being rebuilt.
@@ -445,7 +446,8 @@ namespace Focus.Transactions.UI.VoucherPopups
             StockReservationDetails[] arrReserResStock = null;
             BatchWiseReservationDetails[] arrBatchResStock = null;
             RMAWiseReservationDetails[] arrRMAWiseResMaster = null;
-            int[] arrInvTag = null;
+            int[] arrInvTag = new int[0];
+            arrSplittedResStock = new Reservations[0];
             // Exactly one of these branches has to fill arrInvTag for the loop below to run.
             if (arrReservations[iAllowRowEditIndex].ReserveType == 2)
             {
@@ -1105,6 +1107,10 @@ namespace Focus.Transactions.UI.VoucherPopups
             // The request sends one transaction id slot for each line, and the server's boolean
             // answer decides which message is shown.
             long[] iReqTransId = new long[arrReservations.Length];
+            for (int i = 0; i < arrReservations.Length; i++)
+            {
+                iReqTransId[i] = Convert.ToInt64(arrReservations[i].ReqTransactionId);
+            }
             Output objOutput = new Output();
             if (Convert.ToBoolean(Connection.CallServeRequest(ServiceType.Transaction, new object[]{TransMethods.CancelReservations_112,
                                                  iReqTransId}).ReturnData))
