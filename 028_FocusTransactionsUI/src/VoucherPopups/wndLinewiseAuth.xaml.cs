@@ -38,6 +38,11 @@ namespace Focus.Transactions.UI.VoucherPopups
         private List<int> lstRej;
         private List<int> lstStop;
 
+        /// <summary>
+        /// BodyId of each grdBody row, in row order.
+        /// </summary>
+        private List<int> m_lstRowBodyIds = new List<int>();
+
         public wndLinewiseAuth()
         {
             InitializeComponent();
@@ -115,6 +120,7 @@ namespace Focus.Transactions.UI.VoucherPopups
                 }
             }
 
+            m_lstRowBodyIds = lstData;
             this.grdBody.GridRows = lstTemp.Count;
             this.grdBody.ArrayDataSource = lstTemp.ToArray();
 
@@ -170,7 +176,7 @@ namespace Focus.Transactions.UI.VoucherPopups
 
             // Entries whose body row is not a Product row are dropped. Entries with no matching
             // body row stay in the list. The grid row indexes stored in lstAuth, lstRej and
-            // lstStop are then used as positions in this filtered list.
+            // lstStop are then mapped to their rows' BodyIds to select entries from this list.
             List<AuthData> lstNextData = m_arrAuthData.ToList();
             for (int iCtr = 0; iCtr < lstNextData.Count; iCtr++)
             {
@@ -199,7 +205,7 @@ namespace Focus.Transactions.UI.VoucherPopups
                 {
                     // Every entry sharing the marked row's BodyId receives that row's remark and
                     // joins the batch.
-                    if (lstNextData[iCtr1].BodyId == lstNextData[lstAuth[iCtr]].BodyId)
+                    if (lstNextData[iCtr1].BodyId == m_lstRowBodyIds[lstAuth[iCtr]])
                     {
                         lstNextData[iCtr1].Remarks = Convert.ToString(this.grdBody.GetText(lstAuth[iCtr], 0));
                         lstAD.Add(lstNextData[iCtr1]);
@@ -211,7 +217,7 @@ namespace Focus.Transactions.UI.VoucherPopups
             {
                 for (int iCtr1 = 0; iCtr1 < lstNextData.Count; iCtr1++)
                 {
-                    if (lstNextData[iCtr1].BodyId == lstNextData[lstRej[iCtr]].BodyId)
+                    if (lstNextData[iCtr1].BodyId == m_lstRowBodyIds[lstRej[iCtr]])
                     {
                         lstNextData[iCtr1].Remarks = Convert.ToString(this.grdBody.GetText(lstRej[iCtr], 0));
                         lstDisApprove.Add(lstNextData[iCtr1]);
@@ -223,7 +229,7 @@ namespace Focus.Transactions.UI.VoucherPopups
             {
                 for (int iCtr1 = 0; iCtr1 < lstNextData.Count; iCtr1++)
                 {
-                    if (lstNextData[iCtr1].BodyId == lstNextData[lstStop[iCtr]].BodyId)
+                    if (lstNextData[iCtr1].BodyId == m_lstRowBodyIds[lstStop[iCtr]])
                     {
                         lstNextData[iCtr1].Remarks = Convert.ToString(this.grdBody.GetText(lstStop[iCtr], 0));
                         lstStopApprove.Add(lstNextData[iCtr1]);
