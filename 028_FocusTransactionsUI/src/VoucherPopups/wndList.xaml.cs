@@ -26,8 +26,8 @@ namespace Focus.Transactions.UI.VoucherPopups
 
             lstViews.Items.Clear();
 
-            // A list with a single entry is not shown at all; at least two items are needed.
-            if (arrList != null && arrList.Length > 1)
+            // A missing or empty list leaves the view empty; otherwise every entry is shown.
+            if (arrList != null && arrList.Length > 0)
             {
                 for (int iCtr = 0; iCtr < arrList.Length; iCtr++)
                 {
