@@ -168,6 +168,7 @@ namespace Focus.Transactions.UI.VoucherPopups
                 if (!m_bStop)
                 {
                     m_bProcessing = false;
+                    m_bStartFresh = true;
                     btnOK.IsEnabled = true;
                     btnOK.Content = "OK";
                     var dtElapse = (DateTime.Now - m_dtStart);
