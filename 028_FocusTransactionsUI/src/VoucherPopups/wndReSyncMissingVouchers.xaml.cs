@@ -81,13 +81,15 @@ namespace Focus.Transactions.UI.VoucherPopups
             }
             try
             {
-                // If this call throws, the exception is only logged and objOutput still holds the
-                // local result. arrServer then equals arrLocal and no vouchers show as missing.
+                // If this call throws, the exception is logged, shown to the user and the
+                // comparison stops.
                 objOutput = GlobalPref.CallServeRequest(TransMethods.GetVoucherNoServer, arrVoucherTypeId, iStartDate, iEndDate, m_objVoucherTypeId.ID, sIP, Convert.ToInt32(m_objVoucherTypeId.Name));
             }
             catch (Exception ex)
             {
                 FConvert.LogFile("ResyncLog.txt", string.Format("{0} - Exception : {1}", DateTime.Now, ex.Message));
+                MessageBox.Show(ex.Message);
+                return;
             }
             arrServer = (IdNamePair[])objOutput.ReturnData;
             // ReSync is enabled even when nothing is missing, in which case it sends an empty
@@ -112,17 +114,19 @@ namespace Focus.Transactions.UI.VoucherPopups
             string[] arrFSeVoucher;
             #endregion
             lst = new List<IdNamePair>();
-            // If either side is empty or null, nothing is reported, so vouchers that exist only
-            // locally are not listed when the server returns none.
-            if (arrLocal != null && arrLocal.Length > 0 && arrServer != null && arrServer.Length > 0)
+            // If the local side is empty or null, nothing is reported. Local vouchers whose type
+            // the server does not return are all listed as missing.
+            if (arrLocal != null && arrLocal.Length > 0)
             {
                 for (i = 0; i < arrLocal.Length; i++)
                 {
                     lstVouchers = new List<string>();
-                    for (j = 0; j < arrServer.Length; j++)
+                    bool bFound = false;
+                    for (j = 0; arrServer != null && j < arrServer.Length; j++)
                     {
                         if (arrLocal[i].ID == arrServer[j].ID)
                         {
+                            bFound = true;
                             arrFSVoucher = (string[])arrServer[j].Tag;
                             arrFSeVoucher = (string[])arrLocal[i].Tag;
                             // A voucher number counts as missing when it appears in the local Tag
@@ -143,6 +147,8 @@ namespace Focus.Transactions.UI.VoucherPopups
                             }
                         }
                     }
+                    if (!bFound)
+                        lstVouchers.AddRange((string[])arrLocal[i].Tag);
                     if (lstVouchers.Count > 0)
                     {
                         // The display name is taken from the sync voucher type list. Where() never
