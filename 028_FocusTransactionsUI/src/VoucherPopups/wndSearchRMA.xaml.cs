@@ -126,6 +126,8 @@ namespace Focus.Transactions.UI.VoucherPopups
 
         private void chkSelect_Click(object sender, RoutedEventArgs e)
         {
+            int iQty;
+            if (!int.TryParse(txtQuantity.Text, out iQty)) txtQuantity.Text = "0";
             if ((sender as CheckBox).IsChecked == true)
             {
                 // In this mode the quantity follows the ticks. When the quantity is 0, or the
@@ -346,6 +348,7 @@ namespace Focus.Transactions.UI.VoucherPopups
                     {
                         m_arrGridData[i].Select = false;
                     }
+                    lblItems.Content = "0";
                     // With no quantity given, every row is ticked and the quantity box is set to
                     // the row count.
                     if (m_dQuantity == 0 && (txtQuantity.Text.Trim() == "" || txtQuantity.Text.Trim() == "0"))
