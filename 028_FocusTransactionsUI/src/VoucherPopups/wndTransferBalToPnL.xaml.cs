@@ -91,7 +91,7 @@ namespace Focus.Transactions.UI.VoucherPopups
             this.optDocType.SelectedID = 8704;
 
             int lReturn = CurrentData.Get().GetPreferenceValue(PreferenceCategories.General, 1);
-            int lPnLId = CurrentData.Get().GetPreferenceValue(PreferenceCategories.General, 0);
+            int lPnLId = CurrentData.Get().GetPreferenceValue(PreferenceCategories.TranVouchers, 13);
 
             var lFA = ((IdNamePair[])Connection.CallServeRequest(ServiceType.Master,
                                 new object[] { CompanyMethods.RePublishShortLedgers, CurrentData.Get().CompanyId, 
