@@ -133,17 +133,21 @@ namespace Focus.Transactions.UI.VoucherPopups
                         sTempVoucherType = lstAllocationDetails[j].VoucherType;
                         iTransacId = lstAllocationDetails[j].TransactionId;
                         var arrFilteredAlloc = arrStockAllocation.Where(p => p.BatchId == iCurrentBatchId).ToArray();
+                        if (arrFilteredAlloc.Any(p => p.iReleaseTransId > 0))
+                        {
+                            // If any input allocation on this batch already has a release
+                            // transaction, the stored release is given back to the allocated
+                            // amount once, so the user can re-release it.
+                            lstAllocationDetails[j].AllocatedQuantity = lstAllocationDetails[j].AllocatedQuantity + lstAllocationDetails[j].ReleaseQuantity;
+                        }
+                        // Clears the release quantity when the batch has a non-current
+                        // allocation, before any current-row allocation sets it again.
+                        if (arrFilteredAlloc.Any(p => !p.CurrentRow))
+                        {
+                            lstAllocationDetails[j].ReleaseQuantity = 0;
+                        }
                         for (int k = 0; k < arrFilteredAlloc.Length; k++)
                         {
-                            if (arrFilteredAlloc[k].iReleaseTransId > 0)
-                            {
-                                // Each input allocation on this batch that already has a release
-                                // transaction gives its stored release back to the allocated
-                                // amount, so the user can re-release it. Because this sits inside
-                                // the loop, a batch with two such allocations adds the release
-                                // twice.
-                                lstAllocationDetails[j].AllocatedQuantity = lstAllocationDetails[j].AllocatedQuantity + lstAllocationDetails[j].ReleaseQuantity;
-                            }
                             //Subtract Qty for all others than current product
                             if (arrFilteredAlloc[k].BatchId == lstAllocationDetails[j].BatchId && !arrFilteredAlloc[k].CurrentRow)
                             {
@@ -153,10 +157,6 @@ namespace Focus.Transactions.UI.VoucherPopups
                                 // releasing 4 leaves 6.
                                 lstAllocationDetails[j].AllocatedQuantity = lstAllocationDetails[j].AllocatedQuantity -
                                     arrFilteredAlloc[k].objAllocationDetails.Where(p => p.BatchId == iCurrentBatchId && p.VoucherNo == sTempVoucherNo && p.VoucherType == sTempVoucherType).Sum(q=>q.ReleaseQuantity);
-                                // Clears the release quantity only when a non-current allocation
-                                // for the batch is met. A current-row allocation handled later in
-                                // the loop can set it again.
-                                lstAllocationDetails[j].ReleaseQuantity = 0;                                
                             }
                             //Add Qty for Current product
                             for (int l = 0; l < arrFilteredAlloc[k].objAllocationDetails.Length; l++)
@@ -238,10 +238,13 @@ namespace Focus.Transactions.UI.VoucherPopups
 
                 for (int i = 0; i < lstStockAllocNew.Count(); i++)
                 {
-                    // Reads ReleaseQuantity from grid row i, where i counts batches, not rows. The
-                    // running total is compared with the line quantity, so the check covers only
-                    // as many rows as there are batches.
-                    TotalRLS += Convert.ToDecimal(grdStockAllocation.GetText(i, "ReleaseQuantity"));
+                    // Adds the ReleaseQuantity of every grid row of this batch. The running total
+                    // is compared with the line quantity.
+                    for (int r = 0; r < grdStockAllocation.ArrayDataSource.Count(); r++)
+                    {
+                        if (lstStockAllocNew[i].BatchId == Convert.ToInt32(grdStockAllocation.GetText(r, "BatchId")))
+                            TotalRLS += Convert.ToDecimal(grdStockAllocation.GetText(r, "ReleaseQuantity"));
+                    }
                     if (TotalRLS > TotalQuantity)
                     {
                         System.Windows.MessageBox.Show("Selected quantity cannot be greater than product quantity.");
