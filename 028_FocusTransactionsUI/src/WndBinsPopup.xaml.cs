@@ -787,7 +787,7 @@ namespace Focus.Transactions.UI
             SetProductId();
             // Batch names are copied onto bins only when this row has a batch id or a non-empty
             // batch name.
-            if (m_iBatchId > 0 || m_strBatch.Length > 0)
+            if (m_iBatchId > 0 || !string.IsNullOrEmpty(m_strBatch))
             {
                 SetBatch();
             }
@@ -1263,8 +1263,27 @@ namespace Focus.Transactions.UI
         private void Ok_Click(object sender, RoutedEventArgs e)
         {
             // The grid's current rows are read back because in-grid edits may not yet be in the
-            // held array. With a search filter active, this keeps only the visible rows.
-            m_Binsdata.BinDetails = grdBin.DataSource.OfType<BinsDetails>().ToArray();
+            // held array. With a search filter active, the visible amounts are copied into the
+            // full list by bin Id.
+            BinsDetails[] arrGridRows = grdBin.DataSource.OfType<BinsDetails>().ToArray();
+            if (txtSearch.Text.Trim() == string.Empty)
+            {
+                m_Binsdata.BinDetails = arrGridRows;
+            }
+            else
+            {
+                for (int iRow = 0; iRow < arrGridRows.Length; iRow++)
+                {
+                    for (int iHeld = 0; iHeld < m_Binsdata.BinDetails.Length; iHeld++)
+                    {
+                        if (ReferenceEquals(arrGridRows[iRow], m_Binsdata.BinDetails[iHeld]) || arrGridRows[iRow].Id == m_Binsdata.BinDetails[iHeld].Id)
+                        {
+                            m_Binsdata.BinDetails[iHeld].ToBeAllocated = arrGridRows[iRow].ToBeAllocated;
+                            break;
+                        }
+                    }
+                }
+            }
             #region Single Bin validation
             // In single-selection mode, more than one bin with a positive amount blocks saving.
             if (m_bSingleSelection)
@@ -1350,7 +1369,7 @@ namespace Focus.Transactions.UI
         /// </summary>
         private void AutoAllocateGroup_Click(object sender, RoutedEventArgs e)
         {
-            if (grdBin.SelectedRowIndex != null)
+            if (grdBin.SelectedRowIndex != null && grdBin.SelectedRowIndex.Length > 0)
             {
                 int iRowIndex = Convert.ToInt32(grdBin.SelectedRowIndex[0]);
                 // Group is a checkbox column, so "1" is taken to mean the selected row is a group.
@@ -2276,14 +2295,17 @@ namespace Focus.Transactions.UI
                     {
                         if (arrBins[iIndex].Type == (int)BinsTypes.Cuboidal)
                         {
-                            if (arrBins[iIndex].Batch == m_strBatch)
+                            if (string.IsNullOrEmpty(arrBins[iIndex].Batch) || arrBins[iIndex].Batch == m_strBatch)
                             {
                                 lstTempBins.Add(arrBins[iIndex]);
                             }
                         }
+                        else
+                        {
+                            lstTempBins.Add(arrBins[iIndex]);
+                        }
                     }
                 }
-                lstTempBins.AddRange(arrBins);
             }
             else
             {
