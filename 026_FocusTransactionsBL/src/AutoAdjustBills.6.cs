@@ -28,8 +28,8 @@ namespace Focus.Transactions.BL
                 int iAcc = 0;
                 int iProd = 0;
 
-                // Sort with tag,Acc and Prod
-                BillAdjustment[] objSort = objBreakupByTag.OrderBy(c1 => c1.iTag).ThenBy(c2 => c2.iAccount).ThenBy(c3 => c3.iProduct).ToArray();
+                // Sort with tag,Acc and Prod (account left out when only product splits rows)
+                BillAdjustment[] objSort = objBreakupByTag.OrderBy(c1 => c1.iTag).ThenBy(c2 => (!m_bAccountNewRef && m_bProductNewRef) ? 0 : c2.iAccount).ThenBy(c3 => c3.iProduct).ToArray();
 
                 BillAdjustment objupdate = new BillAdjustment();
                 iTag = objSort[0].iTag;

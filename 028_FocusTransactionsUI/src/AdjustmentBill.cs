@@ -461,9 +461,9 @@ namespace Focus.Transactions.UI
                 List<BillAdjustment> objBillAdjustmentList = new List<BillAdjustment>();
                 int iTag = 0, iAccount = 0, iProduct = 0;
                 #region Sorting &Assinging objbilladj to list
-                // Sorting by tag, then account, then product lets merging compare each line with
-                // the group in progress only.
-                BillAdjustment[] objSortArray = objBreakupByTag.OrderBy(c1 => c1.iTag).ThenBy(c2 => c2.iAccount).ThenBy(c3 => c3.iProduct).ToArray();
+                // Sorting by tag, then account (left out when only product splits lines), then
+                // product lets merging compare each line with the group in progress only.
+                BillAdjustment[] objSortArray = objBreakupByTag.OrderBy(c1 => c1.iTag).ThenBy(c2 => (!m_bAccountNewRef && m_bProductNewRef) ? 0 : c2.iAccount).ThenBy(c3 => c3.iProduct).ToArray();
                 BillAdjustment objByTagBreakup = new BillAdjustment();
                 // An empty input throws here, the catch swallows it, and the array is left
                 // unchanged.

@@ -231,7 +231,7 @@ namespace Focus.Transactions.UI
                 BillAdjustment objBillAdjustment = new BillAdjustment();
 
                 BillAdjustment[] m_arrBillAdjustment = (from c1 in objBreakupByTag
-                                                        orderby c1.iTag ascending, c1.iAccount ascending, c1.iProduct ascending
+                                                        orderby c1.iTag ascending, ((!m_bAccountNewRef && m_bProductNewRef) ? 0 : c1.iAccount) ascending, c1.iProduct ascending
                                                         select c1).ToArray();
 
                 iTag = m_arrBillAdjustment[0].iTag;

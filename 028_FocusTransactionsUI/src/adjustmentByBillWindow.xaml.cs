@@ -32,9 +32,18 @@ namespace Focus.Transactions.UI
                     int iSerialNo = 0, iAccount = 0, iProduct = 0;
                     // Grouping only compares each row with the group being built, so rows with the
                     // same key must sit next to each other. This sort by tag, then account, then
-                    // product provides that. OrderBy is stable, so rows with equal keys keep their
-                    // input order.
-                    BillAdjustment[] arrSortedbyTagAccProd = objBreakupByTag.OrderBy(c1 => c1.iTag).ThenBy(c2 => c2.iAccount).ThenBy(c3 => c3.iProduct).ToArray();
+                    // product (product before account when only the product flag is set) provides
+                    // that. OrderBy is stable, so rows with equal keys keep their input order.
+                    bool bProductOnly = m_bAccountNewRef == false && m_bProductNewRef == true;
+                    BillAdjustment[] arrSortedbyTagAccProd = objBreakupByTag.OrderBy(c1 => c1.iTag).ThenBy(c2 => bProductOnly ? c2.iProduct : c2.iAccount).ThenBy(c3 => bProductOnly ? c3.iAccount : c3.iProduct).ToArray();
+                    if (!bMaintainInInvoiceCurrency)
+                    {
+                        for (int iRow = 0; iRow < arrSortedbyTagAccProd.Length; iRow++)
+                        {
+                            arrSortedbyTagAccProd[iRow].mBATDBillCurrency = arrSortedbyTagAccProd[iRow].mBATDBaseCurrency;
+                            arrSortedbyTagAccProd[iRow].mNativeCurrency = arrSortedbyTagAccProd[iRow].mBATDBaseCurrency;
+                        }
+                    }
                     BillAdjustment ColData = new BillAdjustment();
                     // Indexing the first element throws on an empty input; the catch below handles
                     // it. The key variables start from the first sorted row.
@@ -54,9 +63,8 @@ namespace Focus.Transactions.UI
                     for (int index = 1; index < arrSortedbyTagAccProd.Length; index++)
                     {
                         // When amounts are not kept in invoice currency, the bill and native
-                        // amounts are replaced by the base amount before the row is summed. This
-                        // happens only for rows from index 1 on; the first row keeps its own
-                        // values.
+                        // amounts are replaced by the base amount before the row is summed. Every
+                        // row, including the first, was already replaced before the loop.
                         if (!bMaintainInInvoiceCurrency)
                         {
                             arrSortedbyTagAccProd[index].mBATDBillCurrency = arrSortedbyTagAccProd[index].mBATDBaseCurrency;
@@ -178,9 +186,8 @@ namespace Focus.Transactions.UI
                             }
                             else if (m_bAccountNewRef == false && m_bProductNewRef == true)
                             {
-                                // The sort is by account before product. The same product under
-                                // two accounts can therefore appear twice, split by a different
-                                // product, and then forms two separate groups.
+                                // In this mode the sort is by product before account, so rows of
+                                // one product stay together even when their accounts differ.
                                 if (iProduct == arrSortedbyTagAccProd[index].iProduct)
                                 {
                                     ColData.mBATDBaseCurrency = ColData.mBATDBaseCurrency + arrSortedbyTagAccProd[index].mBATDBaseCurrency;
