@@ -85,12 +85,6 @@ namespace Focus.Transactions.UI
             if (m_objCompactReport != null)
             {
                 SetCellText(m_objCompactReport);
-                if (m_objCompactReport.ColumnData.Length > 0)
-                {
-                    // SetCellText already adds this many rows, so the grid ends up with twice as
-                    // many rows as the report has data rows.
-                    rgdData.AddRows(m_objCompactReport.ColumnData.Length);
-                }
             }
             #endregion
 
@@ -321,10 +315,6 @@ namespace Focus.Transactions.UI
                     if (m_objNormalReport != null)
                     {
                         SetCellText(m_objNormalReport);
-                        if (m_objNormalReport.ColumnData.Length > 0)
-                        {
-                            rgdData.AddRows(m_objNormalReport.ColumnData.Length);
-                        }
                     }
                 }
             }
@@ -335,10 +325,6 @@ namespace Focus.Transactions.UI
                 CreateColumns(m_objCompactColumns);
                 // No null check on the compact report here, unlike in Window_Loaded.
                 SetCellText(m_objCompactReport);
-                if (m_objCompactReport.ColumnData.Length > 0)
-                {
-                    rgdData.AddRows(m_objCompactReport.ColumnData.Length);
-                }
             }
             // Flipped after drawing, so the flag always names the layout the next click will show.
             m_bFullScreen = !m_bFullScreen;
