@@ -744,11 +744,10 @@ namespace Focus.Transactions.UI
             }
             for (int fieldRow = 0; fieldRow < fgrd.GridRows - 1; fieldRow++)// FGridRows 
             {
-                // The row check stops at the first row with no type chosen, and the remaining rows
-                // are not checked.
+                // A row with no type chosen makes the grid invalid.
                 if (fgrd.GetValue(fieldRow, 0) < 0 || fgrd.GetText(fieldRow, 0) == null)
                 {
-                    break;
+                    return false;
                 }
                 lstFieldtype = new List<IdNamePair>() { new IdNamePair(0, "Text", new TranMasterInfo() { DataType = (int)MasterDataType.Text, MasterType = 0 }) };
                 lstFieldtype.AddRange(m_lstFieldTypeItemsSource.ToArray());
@@ -757,11 +756,15 @@ namespace Focus.Transactions.UI
                 objcmbType.DisplayMemberPath = "Name";
                 objcmbType.SelectedValuePath = "ID";
                 objcmbType.SelectedValue = fgrd.GetValue(fieldRow, 0);
-                // A Date, Time or Master field with no part chosen also ends the check without
-                // failing it.
+                if (objcmbType.SelectedItem == null)
+                {
+                    return false;
+                }
+                // A Date, Time or Master field with no part chosen passes, and the check goes on
+                // with the next row.
                 if ((((objcmbType.SelectedItem as IdNamePair).Tag as TranMasterInfo).DataType == (int)MasterDataType.Date || ((objcmbType.SelectedItem as IdNamePair).Tag as TranMasterInfo).DataType == (int)MasterDataType.Time || ((objcmbType.SelectedItem as IdNamePair).Tag as TranMasterInfo).DataType == (int)MasterDataType.Master) && (fgrd.GetText(fieldRow, 1) == null)) //fieldValue is empty
                 {
-                    break;
+                    continue;
                 }
                 if (fgrd.GetText(fieldRow, 1) != null) // FieldValue is Not Empty
                 {
@@ -841,8 +844,8 @@ namespace Focus.Transactions.UI
             // Selecting the voucher raises SelectionChanged. That fills the field type list and
             // filter before the division grids are built below.
             cmbTranSet.SelectedValue = objTransetData.TransactionSet;
-            // Filter must not be null here, or ToArray throws.
-            advfilter.AdvanceFilterQuery = objTransetData.Filter.ToArray();
+            // A null filter loads as an empty query.
+            advfilter.AdvanceFilterQuery = objTransetData.Filter == null ? new AdvanceFilterQuery[0] : objTransetData.Filter.ToArray();
             (this.Parent as FocusWpfControls.MDITabItem).Header = (cmbTranSet.SelectedItem as VWVoucherTree).VoucherName;
             objReplist = objTransetData.DivisionWiseData.ToList();
             // The loop runs over division numbers 2 to 7, matching the section grid Tags in the
@@ -947,7 +950,7 @@ namespace Focus.Transactions.UI
         /// </summary>
         private string SetFgridFieldValue(MasterDataType objDataType, string strFieldValue)
         {
-            if (strFieldValue != "")
+            if (!string.IsNullOrEmpty(strFieldValue))
             {
                 if (objDataType == MasterDataType.Date)
                 {
