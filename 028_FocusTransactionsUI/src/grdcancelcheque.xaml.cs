@@ -45,12 +45,15 @@ namespace Focus.Transactions.UI
 
         /// <summary>
         /// Both ends of the range count, so with From 100 and To 150, numbers 100 and 150 both pass
-        /// while 99 and 151 fail. Text that is not a whole number within Int32 throws here, because
-        /// Convert.ToInt32 does not return false.
+        /// while 99 and 151 fail. Text that is not a whole number within Int32 returns false.
         /// </summary>
         private bool ValidateChequeNo(string strChequeNo)
         {
-            int iChequeNo = Convert.ToInt32(strChequeNo);
+            int iChequeNo;
+            if (!int.TryParse(strChequeNo, out iChequeNo))
+            {
+                return false;
+            }
             if (iChequeNo >= m_FromChequeNo && iChequeNo <= m_ToChequeNo)    //Validate no Series Wise
             {
                 return true;
@@ -194,6 +197,10 @@ namespace Focus.Transactions.UI
 
             m_FromChequeNo = m_ToChequeNo = 0;
             lblChequeSeries.Content = string.Empty;
+            if (opBank.SelectedID != m_iAccountId)
+            {
+                btnCancel.IsEnabled = false;
+            }
 
             if (opBank.SelectedID > 0)
             {
