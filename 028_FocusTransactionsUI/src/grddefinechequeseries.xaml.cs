@@ -96,6 +96,7 @@ namespace Focus.Transactions.UI
             // ToList throws if the server returns no series array, so the null check below does
             // not cover that case.
             arrChequeSeries = ((Focus.Transactions.DataStructs.ChequeSeriesDefinition)result.ReturnData).ChequeSeries.ToList<Focus.Transactions.DataStructs.ChequeSeries>();
+            btnSave.IsEnabled = true;
             if (arrChequeSeries != null && arrChequeSeries.Count > 0)
             {
                 int iRow = 0;
@@ -203,16 +204,17 @@ namespace Focus.Transactions.UI
 
         /// <summary>
         /// Needs both boxes filled with whole numbers and From no greater than To. From equal to To
-        /// is a one-cheque series. Non-numeric text throws instead of returning false.
+        /// is a one-cheque series. Non-numeric text returns false.
         /// </summary>
         private bool IsValid()
         {
             if (txtFrom.Text.Length > 0 && txtTo.Text.Length > 0)
             {
-                int iFromValue = Convert.ToInt32(txtFrom.Text);
-                int iToValue = Convert.ToInt32(txtTo.Text);
+                int iFromValue;
+                int iToValue;
+                bool bNumeric = int.TryParse(txtFrom.Text, out iFromValue) & int.TryParse(txtTo.Text, out iToValue);
                
-                if (txtTo.Text.Length == 0 || txtFrom.Text.Length == 0 || iToValue < iFromValue)
+                if (!bNumeric || txtTo.Text.Length == 0 || txtFrom.Text.Length == 0 || iToValue < iFromValue)
                 {
                     General.StatusBar.SetMessage(FStatusControl.ImageType.Error, "Invalid data " + string.Empty);
                     return false;
@@ -264,9 +266,8 @@ namespace Focus.Transactions.UI
             {
                 iFromValue = Convert.ToInt32(txtFrom.Text);
                 iToValue = Convert.ToInt32(txtTo.Text);
-                // When adding, a highlighted row is still skipped, so a new range may overlap that
-                // row without being caught.
-                iSelectedRow = grdChequesSeries.CurrentRowIndex;
+                // When adding, no row is skipped, so a new range is checked against every row.
+                iSelectedRow = btnAdd.Content.ToString() == "_Update Cheque" ? grdChequesSeries.CurrentRowIndex : -1;
 
                 if (grdChequesSeries.DataSource != null && ((Object[])grdChequesSeries.DataSource).Length > 0)
                 {
@@ -329,9 +330,8 @@ namespace Focus.Transactions.UI
             chkUsed.IsChecked = false;
             grdChequesSeries.SelectedRowIndex = new int[] { };
 
-            // DataSource is cast without a null check, so it must be set before a row can be
-            // clicked.
-            if (e.RowIndex < ((Object[])grdChequesSeries.DataSource).Length)
+            // A click while DataSource is null leaves the editor empty in add mode.
+            if (grdChequesSeries.DataSource != null && e.RowIndex < ((Object[])grdChequesSeries.DataSource).Length)
             {
                 txtFrom.Text = Convert.ToString(grdChequesSeries.GetCellText(e.RowIndex, iFromCol));
                 txtTo.Text = Convert.ToString(grdChequesSeries.GetCellText(e.RowIndex, iToCol));
@@ -352,7 +352,7 @@ namespace Focus.Transactions.UI
 
             // When the selection is removed, only the reset above runs, which leaves the button in
             // add mode.
-            if (e.RowIndex < ((Object[])grdChequesSeries.DataSource).Length && e.IsSelected == true)
+            if (grdChequesSeries.DataSource != null && e.RowIndex < ((Object[])grdChequesSeries.DataSource).Length && e.IsSelected == true)
             {
                 txtFrom.Text = Convert.ToString(grdChequesSeries.GetCellText(e.RowIndex, iFromCol));
                 txtTo.Text = Convert.ToString(grdChequesSeries.GetCellText(e.RowIndex, iToCol));
