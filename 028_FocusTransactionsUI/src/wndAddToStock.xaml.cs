@@ -51,8 +51,8 @@ namespace Focus.Transactions.UI
         VWVoucherFields[] m_arrBodyFields;
         Transaction m_objTrans;
         /// <summary>
-        /// Ceiling used by PostVoucher: the summed field-to-post column must not exceed it. It is
-        /// set only by the (int, double) constructor, so the other constructors leave it at 0.
+        /// Ceiling used by PostVoucher: the summed field-to-post column must not exceed it. Each
+        /// constructor sets it to the total it shows in txtTot.
         /// </summary>
         double m_dAmount=0;
         
@@ -65,6 +65,7 @@ namespace Focus.Transactions.UI
             // Starting total shown when no amount is passed; ApplyOnField parses this text, so it
             // must stay numeric.
             txtTot.Text = "100.000";
+            m_dAmount = Convert.ToDouble(txtTot.Text);
         }
         /// <summary>
         /// Constructor takes parameter as total amount
@@ -75,9 +76,10 @@ namespace Focus.Transactions.UI
             InitializeComponent();
             m_lstScreenColIndex = new List<IdNamePair>();
             m_lstTagColIndex = new List<IdValuePair>();
-            // Three decimals, e.g. 1234.5m shows as "1234.500". m_dAmount is not set here, so
-            // PostVoucher compares against 0.
+            // Three decimals, e.g. 1234.5m shows as "1234.500". m_dAmount holds the same total
+            // for PostVoucher.
             txtTot.Text = string.Format("{0:f3}", dTotal);
+            m_dAmount = Convert.ToDouble(dTotal);
         }
         /// <summary>
         /// Constructor takes parameters as voucherType and Total amount
@@ -175,9 +177,9 @@ namespace Focus.Transactions.UI
                             }
                         }
                     }
-                    // Replaces the body with the filtered list, so Remarks rows are not part of
+                    // The edited lines are shared with the full body, so Remarks rows stay part of
                     // what is posted.
-                    m_objTrans.BodyData = lstBody.ToArray();
+                    m_objTrans.BodyData = m_objTrans.BodyData ?? lstBody.ToArray();
 
                     // The window stays open when posting fails or the amount exceeds the total, so
                     // the user can correct the grid.
