@@ -186,6 +186,7 @@ namespace Focus.Transactions.UI
                                     Duedate = Duedate.Add(1, DateAdd.Month);
                                 }
                             }
+                            Duedate = new BusSysDate(dtDueDate.Date, GlobalPref.CalType);
                         }
                     }
 
