@@ -269,18 +269,18 @@ namespace Focus.Transactions.UI
                     {
                         if (bMaintainInInvoiceCurrency)
                         {
-                            l_dAdjustedAmountBaseCurrency = m_lstPendingBills[m_iPickAmountControl].mAAIDInvoiceCurrency;
+                            l_dAdjustedAmountBaseCurrency = m_lstPendingBills[m_iPickAmountControl].mAAdIDInvoiceCurrency;
                             // For a reference adjustment, the room left on the new reference
                             // equals the reference amount, minus what is already adjusted against
                             // it, minus what all bills hold in their AAdID fields, plus this
                             // bill's own earlier share. That share is added back because the Sum
                             // also counts it.
-                            if (l_dAmountToAdjustTranCurrency >= Convert.ToDecimal(txtNewrefTranCurr.Text) + l_dAdjustedAmountBaseCurrency - Convert.ToDecimal(tbNewRefAmountAdjValueTranCurr.Text) - m_lstPendingBills.Sum(p => p.mAAdIDInvoiceCurrency))
+                            if (l_dAmountToAdjustTranCurrency >= l_dRefAmountTransaction + l_dAdjustedAmountBaseCurrency - Convert.ToDecimal(tbNewRefAmountAdjValueTranCurr.Text) - m_lstPendingBills.Sum(p => p.mAAdIDInvoiceCurrency))
                             {
 
-                                // The check above reads txtNewrefTranCurr, but this assignment
-                                // uses l_dRefAmountTransaction. For on-account references the two
-                                // can differ, since that value was summed from the breakup rows.
+                                // The check above and this assignment both use
+                                // l_dRefAmountTransaction, which for on-account references is
+                                // summed from the breakup rows.
                                 l_dAmountToAdjustTranCurrency = l_dRefAmountTransaction + l_dAdjustedAmountBaseCurrency - Convert.ToDecimal(tbNewRefAmountAdjValueTranCurr.Text) - m_lstPendingBills.Sum(p => p.mAAdIDInvoiceCurrency);
                                 l_dAmountToAdjustBaseCurrency = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(l_dAmountToAdjustTranCurrency * l_dAmtNativeCurrency));
                             }
@@ -296,7 +296,7 @@ namespace Focus.Transactions.UI
                         }
                         else
                         {
-                            l_dAdjustedAmountBaseCurrency = m_lstPendingBills[m_iPickAmountControl].mAAIDBaseCurrency;
+                            l_dAdjustedAmountBaseCurrency = m_lstPendingBills[m_iPickAmountControl].mAAdIDBaseCurrency;
                             // This is the same capacity rule as above, but in base currency and
                             // using the AAdID base sums.
                             if (l_dAmountToAdjustBaseCurrency >= Convert.ToDecimal(txtNewref.Text) + l_dAdjustedAmountBaseCurrency - Convert.ToDecimal(tbNewRefAmountAdjValue.Text) - m_lstPendingBills.Sum(p => p.mAAdIDBaseCurrency)) //Handling Payment Currency != Transaciton Currency
