@@ -150,19 +150,19 @@ namespace Focus.Transactions.UI
                         fgAdjustment.SetCellText(m_iPickAmountControl, "mAAdIDBaseCurrency", dBillAmt);
                         if (m_objBillFilter.iCurrencyId == iLineSelCurrID)
                         {
-                            dTempTotAccRefAmt = Convert.ToDecimal(fgAdjustment.GetText(m_iPickAmountControl, "mAAIDInvoiceCurrency"));
+                            dTempTotAccRefAmt = Convert.ToDecimal(fgAdjustment.GetText(m_iPickAmountControl, "mAAdIDInvoiceCurrency"));
                             // This adds the remaining amount still to be adjusted in transaction
                             // currency to whatever this row already held. The result is the new
                             // total for the row.
                             dBillAmt = Convert.ToDecimal(txtblkAmounttobeadjustTranCurr.Text) + dTempTotAccRefAmt;
-                            fgAdjustment.SetCellText(m_iPickAmountControl, "mAAIDInvoiceCurrency", dBillAmt);
-                            fgAdjustment.SetCellText(m_iPickAmountControl, "mAAIDLocalCurrency", dBillAmt * BaseLocalRate);
+                            fgAdjustment.SetCellText(m_iPickAmountControl, "mAAdIDInvoiceCurrency", dBillAmt);
+                            fgAdjustment.SetCellText(m_iPickAmountControl, "mAAdIDLocalCurrency", dBillAmt * BaseLocalRate);
                             fgAdjustment.SetCellText(m_iPickAmountControl, "mNativeCurrency", dBillAmt);//Direct Conversion
                         }
                         else
                         {
-                            fgAdjustment.SetCellText(m_iPickAmountControl, "mAAIDInvoiceCurrency", dBillAmt / CurrencyRate);
-                            fgAdjustment.SetCellText(m_iPickAmountControl, "mAAIDLocalCurrency", (dBillAmt / CurrencyRate) * BaseLocalRate);
+                            fgAdjustment.SetCellText(m_iPickAmountControl, "mAAdIDInvoiceCurrency", dBillAmt / CurrencyRate);
+                            fgAdjustment.SetCellText(m_iPickAmountControl, "mAAdIDLocalCurrency", (dBillAmt / CurrencyRate) * BaseLocalRate);
                             fgAdjustment.SetCellText(m_iPickAmountControl, "mNativeCurrency", dBillAmt / m_objBillFilter.dRate);
                         }
                         fgAdjustment.SetCellText(m_iPickAmountControl, "dDiscountAmount", 0);
