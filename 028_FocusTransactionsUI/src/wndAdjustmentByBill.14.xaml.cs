@@ -35,7 +35,7 @@ namespace Focus.Transactions.UI
                 // With NewRef reference type, only one of new reference or on account may be
                 // non-zero; the entered on-account amount is cleared.
                 if (m_objReferenceType == ReferenceType.NewRef &&
-                    ((TextBox)txtOnAccount).Text.Trim().Length > 0 && Convert.ToDecimal(((TextBox)txtOnAccount).Text) > 0 && Convert.ToDecimal(((TextBox)txtNewref).Text) > 0)
+                    ((TextBox)txtOnAccount).Text.Trim().Length > 0 && Convert.ToDecimal(((TextBox)txtOnAccount).Text) > 0 && Convert.ToDecimal(((TextBox)txtNewref).Text.Trim().Length == 0 ? "0" : ((TextBox)txtNewref).Text) > 0)
                 {
                     MessageBox.Show("When Breakup By tag is enabled use can enter either in New Referene or On Account no both");
                     ((TextBox)txtOnAccount).Text = "0";
@@ -62,7 +62,7 @@ namespace Focus.Transactions.UI
             else
             {
                 if (m_objReferenceType == ReferenceType.NewRef &&
-                ((TextBox)txtOnAccountTranCurr).Text.Trim().Length > 0 && Convert.ToDecimal(((TextBox)txtOnAccountTranCurr).Text) > 0 && Convert.ToDecimal(((TextBox)txtNewrefTranCurr).Text) > 0)
+                ((TextBox)txtOnAccountTranCurr).Text.Trim().Length > 0 && Convert.ToDecimal(((TextBox)txtOnAccountTranCurr).Text) > 0 && Convert.ToDecimal(((TextBox)txtNewrefTranCurr).Text.Trim().Length == 0 ? "0" : ((TextBox)txtNewrefTranCurr).Text) > 0)
                 {
                     MessageBox.Show("When Breakup By tag is enabled use can enter either in New Referene or On Account no both");
                     ((TextBox)txtOnAccount).Text = "0";
@@ -402,6 +402,7 @@ namespace Focus.Transactions.UI
             grdAdjustedGrid.Columns.Add(new ColumnDetails() { HeaderText = "Vou No", Width = 50 });
             grdAdjustedGrid.Columns.Add(new ColumnDetails() { HeaderText = "Amount", Width = 70 });
             grdAdjustedGrid.Columns.Add(new ColumnDetails() { HeaderText = "Base Amount", Width = 85 });
+            grdAdjustedGrid.Columns.Add(new ColumnDetails() { HeaderText = "Exchange Diff" });
             // With no adjusted vouchers, the header-only grid is still refreshed so earlier rows
             // do not remain.
             if (arrAdjustedVouchers == null || arrAdjustedVouchers.Length == 0)
@@ -440,18 +441,20 @@ namespace Focus.Transactions.UI
                 return;
             }
             Date objdate = new Date();
+            int iRow = 0;
             for (int i = 0; i < m_arrAdjustedReferences.Length; i++)
             {
 
                 // Only current-row misc references (iRefType 5) are shown; the grid row index
-                // follows i, so rows are written at the source position even when earlier entries
+                // counts only the rows added, so rows stay contiguous even when earlier entries
                 // were skipped.
                 if (m_arrAdjustedReferences[i].CurrentRow && m_arrAdjustedReferences[i].iRefType == 5)
                 {
                     grdMisAdjustedGrid.AddRows(1);
-                    grdMisAdjustedGrid.SetCellText(i, 0, objdate.IntToDate(m_arrAdjustedReferences[i].dDueDate));
-                    grdMisAdjustedGrid.SetCellText(i, 1, m_arrAdjustedReferences[i].mAAIDInvoiceCurrency.ToString());
-                    grdMisAdjustedGrid.SetCellText(i, 2, m_arrAdjustedReferences[i].mAAIDBaseCurrency.ToString());
+                    grdMisAdjustedGrid.SetCellText(iRow, 0, objdate.IntToDate(m_arrAdjustedReferences[i].dDueDate));
+                    grdMisAdjustedGrid.SetCellText(iRow, 1, m_arrAdjustedReferences[i].mAAIDInvoiceCurrency.ToString());
+                    grdMisAdjustedGrid.SetCellText(iRow, 2, m_arrAdjustedReferences[i].mAAIDBaseCurrency.ToString());
+                    iRow++;
                 }
 
             }
