@@ -221,6 +221,7 @@ namespace Focus.Transactions.BL
                 // entry, so bills are loaded regardless of tag.
                 if (m_iAgainstRefMasterTypeId == 0 && m_iNewRefMasterTypeId == 0)
                 {
+                    if (m_objBillFilter.BreakUpFilter != null)
                     for (int iCount = 0; iCount <= m_objBillFilter.BreakUpFilter.Length - 1; iCount++)
                     {
                         m_objBillFilter.BreakUpFilter[iCount].iTag = 0;

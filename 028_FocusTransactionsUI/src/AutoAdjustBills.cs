@@ -1160,6 +1160,7 @@ namespace Focus.Transactions.UI
                 m_objBillFilter.bMaintainInInvoiceCurrency = bMaintainInInvoiceCurrency;
                 if (m_iAgainstRefMasterTypeId == 0 && m_iNewRefMasterTypeId == 0)
                 {
+                    if (m_objBillFilter.BreakUpFilter != null)
                     for (int i = 0; i <= m_objBillFilter.BreakUpFilter.Length - 1; i++)
                     {
                         m_objBillFilter.BreakUpFilter[i].iTag = 0;

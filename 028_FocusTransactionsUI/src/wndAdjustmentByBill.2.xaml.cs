@@ -55,12 +55,11 @@ namespace Focus.Transactions.UI
                                         {
                                             // Stepping the index back after RemoveAt makes the
                                             // outer loop look again at the entry that moved into
-                                            // this slot. The index is kept at zero or above so the
-                                            // element access below stays in range.
+                                            // this slot. The inner loop stops here, since this
+                                            // entry is already removed.
                                             lstAdj.RemoveAt(iAdjustLoop);
                                             iAdjustLoop--;
-                                            if (iAdjustLoop < 0)
-                                                iAdjustLoop = 0;
+                                            break;
                                         }                               
                                     }
                                 }
@@ -457,6 +456,8 @@ namespace Focus.Transactions.UI
                 // the master type are cleared, so bills are fetched without tag restriction.
                 if (m_iAgainstRefMasterTypeId == 0 && m_iNewRefMasterTypeId == 0)
                 {
+                    m_objBillFilter.iMasterTypeId = 0;
+                    if (m_objBillFilter.BreakUpFilter != null)
                     for (int i = 0; i <= m_objBillFilter.BreakUpFilter.Length - 1; i++)
                     {
                         m_objBillFilter.BreakUpFilter[i].iTag = 0;
