@@ -88,9 +88,9 @@ namespace Focus.Transactions.UI
                                             else
                                             {
                                                 // With a differing rate outside invoice-currency
-                                                // mode, the bill-currency amount is used for both
-                                                // totals.
-                                                dMisAmount = m_arrAdjustedReferences[j].mBATDBillCurrency;
+                                                // mode, the base and bill-currency amounts are used
+                                                // as they are.
+                                                dMisAmount = m_arrAdjustedReferences[j].mBATDBaseCurrency;
                                                 dMisTranAmount = m_arrAdjustedReferences[j].mBATDBillCurrency;
                                             }
                                         }
