@@ -445,7 +445,7 @@ namespace Focus.Transactions.BL
                         }
                         else
                         {
-                            if (m_arrAdjustedReferences.Length != 0)
+                            if (m_arrAdjustedReferences != null && m_arrAdjustedReferences.Length != 0)
                             {
                                 objBillAdjust.dDueDate = m_arrAdjustedReferences[0].dDueDate;
                             }
@@ -610,6 +610,7 @@ namespace Focus.Transactions.BL
                                 // Invoice-currency discount = base discount / the bill's own
                                 // conversion rate, rounded per the bill. The native figure on the
                                 // next line uses the filter rate instead.
+                                objAdjustment.mAAdIDBaseCurrency = objAdjustment.dDiscountAmount;
                                 objAdjustment.mAAdIDInvoiceCurrency = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(Convert.ToDecimal(objAdjustment.mAAdIDBaseCurrency) / Convert.ToDecimal(objAdjustment.mBATDConversionRate)
                                     , arrMatBillAdjustments[i].dGeneralRoundOff, (RoundingType)arrMatBillAdjustments[i].iRoundingType, arrMatBillAdjustments[i].iNoOfDecimals));
                                 objAdjustment.mNativeCurrency = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(Convert.ToDecimal(objAdjustment.mAAdIDBaseCurrency) / m_objBillFilter.dRate, m_TransactionCurrency.GeneralRoundOff, (RoundingType)m_TransactionCurrency.RoundingType, m_TransactionCurrency.NoofDecimals));

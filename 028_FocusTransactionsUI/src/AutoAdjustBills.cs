@@ -2632,7 +2632,7 @@ namespace Focus.Transactions.UI
                         }
                         else
                         {
-                            if(m_arrAdjustedReferences.Length>0)
+                            if(m_arrAdjustedReferences != null && m_arrAdjustedReferences.Length>0)
                             objBillAdjustment.dDueDate = m_arrAdjustedReferences[0].dDueDate;
                             objBillAdjustment.iTag = m_objBillFilter.BreakUpFilter[0].iTag;
                             objBillAdjustment.iAccount = m_objBillFilter.BreakUpFilter[0].iAccount;

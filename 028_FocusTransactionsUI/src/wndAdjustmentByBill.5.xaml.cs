@@ -471,7 +471,7 @@ namespace Focus.Transactions.UI
                         }
                         else
                         {
-                            if (m_arrAdjustedReferences.Length != 0)
+                            if (m_arrAdjustedReferences != null && m_arrAdjustedReferences.Length != 0)
                             {
                                 objBillAdjustmentNewRef.dDueDate = m_arrAdjustedReferences[0].dDueDate;
                             }
@@ -485,8 +485,11 @@ namespace Focus.Transactions.UI
                         }
                         objBillAdjustmentNewRef.MaintainInInviceCurrency = bMaintainInInvoiceCurrency;
                         objBillAdjustmentNewRef.iCurrencyId = (bMaintainInInvoiceCurrency ? m_objBillFilter.iCurrencyId : m_objBillFilter.iBaseCurrencyId);
-                        objBillAdjustmentNewRef.mApplyPTOnAmt = m_arrBreakupByTag[0].mApplyPTOnAmt;
-                        objBillAdjustmentNewRef.mApplyPTOnAmtTC = (bMaintainInInvoiceCurrency ? m_arrBreakupByTag[0].mApplyPTOnAmtTC : m_arrBreakupByTag[0].mApplyPTOnAmt);
+                        if (m_arrBreakupByTag.Length != 0)
+                        {
+                            objBillAdjustmentNewRef.mApplyPTOnAmt = m_arrBreakupByTag[0].mApplyPTOnAmt;
+                            objBillAdjustmentNewRef.mApplyPTOnAmtTC = (bMaintainInInvoiceCurrency ? m_arrBreakupByTag[0].mApplyPTOnAmtTC : m_arrBreakupByTag[0].mApplyPTOnAmt);
+                        }
                         lstBillAdjustment2.Add(objBillAdjustmentNewRef);
                     }
 
@@ -610,6 +613,7 @@ namespace Focus.Transactions.UI
                                 objBillAdjustment.mBAIDLocalConversionRate = objBillAdjustment.mBATDLocalConversionRate;
                                 // For advances, the invoice-currency value is derived from the
                                 // advance base amount using the row's own rate and rounding.
+                                objBillAdjustment.mAAdIDBaseCurrency = objBillAdjustment.dDiscountAmount;
                                 objBillAdjustment.mAAdIDInvoiceCurrency = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(Convert.ToDecimal(objBillAdjustment.mAAdIDBaseCurrency) / objBillAdjustment.mBATDConversionRate, arrBillAdjustments[iLoop].dGeneralRoundOff, (RoundingType)arrBillAdjustments[iLoop].iRoundingType, arrBillAdjustments[iLoop].iNoOfDecimals));
                                 objBillAdjustment.mNativeCurrency = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(Convert.ToDecimal(objBillAdjustment.mAAdIDBaseCurrency) / m_objBillFilter.dRate, m_TransactionCurrency.GeneralRoundOff, (RoundingType)m_TransactionCurrency.RoundingType, m_TransactionCurrency.NoofDecimals));
                                 objBillAdjustment.mExchangeDifference = 0;
