@@ -836,6 +836,7 @@ namespace Focus.Transactions.UI
                 fgAdjustment.GotFocus -= new System.Windows.RoutedEventHandler(fgAdjustment_GotFocus);
                 fgAdjustment.GotFocus += new System.Windows.RoutedEventHandler(fgAdjustment_GotFocus);
 
+                fgAdjustment.DoubleClick -= new FControls.FGrid.DoubleClickEventHandler(fgAdjustment_DoubleClick);
                 fgAdjustment.DoubleClick += new FControls.FGrid.DoubleClickEventHandler(fgAdjustment_DoubleClick);
 
                 // Rows come only from the pending bill list. Users cannot add rows or insert them.

@@ -697,6 +697,7 @@ namespace Focus.Transactions.UI
                 fgAdjustment.CheckedChanged += new FGrid.CheckedChangedEventHandler(fgAdjustment_CheckedChanged);
                 fgAdjustment.GotFocus -= new RoutedEventHandler(fgAdjustment_GotFocus);
                 fgAdjustment.GotFocus += new RoutedEventHandler(fgAdjustment_GotFocus);
+                fgAdjustment.DoubleClick -= new FGrid.DoubleClickEventHandler(fgAdjustment_DoubleClick);
                 fgAdjustment.DoubleClick += new FGrid.DoubleClickEventHandler(fgAdjustment_DoubleClick);
                 // Rows come only from m_lstPendingBills. The user cannot add bills in the grid.
                 fgAdjustment.AllowUserToAddRows = false;
