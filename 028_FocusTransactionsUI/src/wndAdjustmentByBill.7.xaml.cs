@@ -215,15 +215,16 @@ namespace Focus.Transactions.UI
                 else if (ColumnName == "mAAdIDInvoiceCurrency")
                 {
                     decimal dRFBase = Convert.ToDecimal(fgAdjustment.GetText(RowIndex, "mAAdIDInvoiceCurrency")) * (fgAdjustment.GetText(RowIndex, "mBAIDConversionRate") == null ? 1 : Convert.ToDecimal(fgAdjustment.GetText(RowIndex, "mBAIDConversionRate")));
-                    // For an advance edit in invoice currency, the row's advance base, native and
-                    // invoice values are cleared in both grid and list before the base-column
-                    // branch below runs. That branch therefore starts from zero values.
-                    fgAdjustment.SetCellText(RowIndex, "mAAdIDBaseCurrency", 0);
+                    // For an advance edit in invoice currency, the row's advance base value is set
+                    // to the converted amount, and its native and invoice values are cleared, in
+                    // both grid and list before the base-column branch below runs. That branch
+                    // therefore works from the converted base amount.
+                    fgAdjustment.SetCellText(RowIndex, "mAAdIDBaseCurrency", dRFBase);
                     fgAdjustment.SetCellText(RowIndex, "mNativeCurrency", 0);
                     fgAdjustment.SetCellText(RowIndex, "mAAdIDInvoiceCurrency", 0);
                     ColumnName = "mAAdIDBaseCurrency";
 
-                    m_lstPendingBills[RowIndex].mAAdIDBaseCurrency = 0;
+                    m_lstPendingBills[RowIndex].mAAdIDBaseCurrency = dRFBase;
                     m_lstPendingBills[RowIndex].mNativeCurrency = 0;
                     m_lstPendingBills[RowIndex].mAAdIDInvoiceCurrency = 0;
                 }
