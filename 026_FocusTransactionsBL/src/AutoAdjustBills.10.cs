@@ -434,16 +434,15 @@ namespace Focus.Transactions.BL
                 }
                 else
                 {
-                    // When the limit is exceeded, the stored amount comes only from the first
-                    // other bill with the same tag, because of the break. The row at iRowIndex is
-                    // left out. The method then returns false.
+                    // When the limit is exceeded, the stored amount is the sum of the other bills
+                    // with the same tag. The row at iRowIndex is left out. The method then returns
+                    // false.
                     dPreAdjustmentAmt = 0;
                     for (int RefLoop = 0; RefLoop < m_arrPendingBills.Length; RefLoop++)
                     {
                         if (m_arrPendingBills[RefLoop].iTag == iTag && iRowIndex != RefLoop)
                         {
                             dPreAdjustmentAmt = dPreAdjustmentAmt + m_arrPendingBills[RefLoop].mAAIDBaseCurrency + m_arrPendingBills[RefLoop].mAAdIDBaseCurrency;
-                            break;
                         }
                     }
 

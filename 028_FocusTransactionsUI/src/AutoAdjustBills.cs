@@ -1574,12 +1574,10 @@ namespace Focus.Transactions.UI
                     mAAIDAmount = 0;
                     for (int j = 0; j < m_arrPendingBills.Length; j++)
                     {
-                        // When over the limit, only the first other bill with the same tag is
-                        // counted, because of the break.
+                        // When over the limit, every other bill with the same tag is counted.
                         if (m_arrPendingBills[j].iTag == iTag && iRowIndex != j)
                         {
                             mAAIDAmount = mAAIDAmount + m_arrPendingBills[j].mAAIDBaseCurrency + m_arrPendingBills[j].mAAdIDBaseCurrency;
-                            break;
                         }
                     }
 

@@ -69,12 +69,13 @@ namespace Focus.Transactions.UI
                     // and decimal count. For example, 125 × 2 gives 250 before rounding.
                     m_arrBreakupByTag[i].mAAIDLocalCurrency = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(m_arrBreakupByTag[i].mAAIDInvoiceCurrency * m_arrBreakupByTag[i].mBATDLocalConversionRate, Convert.ToDouble(m_arrBreakupByTag[i].dLocalGeneralRoundOff),m_arrBreakupByTag[i].iLocalRoundingType,Convert.ToInt32(m_arrBreakupByTag[i].iLocalNoOfDecimals)));
 
-					// Assigning the array back to the grid is what makes the recalculated amounts
-					// appear on screen.
-					this.fgTagWiseBreakUp.DataSource = m_arrBreakupByTag;
-
-					return (true);
 				}
+
+				// Assigning the array back to the grid is what makes the recalculated amounts
+				// appear on screen.
+				this.fgTagWiseBreakUp.DataSource = m_arrBreakupByTag;
+
+				return (true);
 			}
 			catch(Exception exp)
 			{
@@ -169,8 +170,6 @@ namespace Focus.Transactions.UI
 						if(arrPendingBills[i].iTag == iTagId && iRowIndex != i)
 						{
 							mAmountAdjustedByBillWise += arrPendingBills[i].mAAIDBaseCurrency + arrPendingBills[i].mAAdIDBaseCurrency;
-
-							break;
 						}
 					}
 
