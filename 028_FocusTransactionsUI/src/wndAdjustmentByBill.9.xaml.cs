@@ -28,7 +28,7 @@ namespace Focus.Transactions.UI
 
                 cmbRecFrequency.SelectedIndex = 3;
             }
-            else if (Convert.ToInt16((txtNoInstallment as TextBox).Text) > 600)
+            else if (Convert.ToInt32((txtNoInstallment as TextBox).Text) > 600)
             {
                 FControls.FMessageBox.Show(GlobalPref.GetResourceValueResx("msgNoOfInstallmentsCannotExceed600"), this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
                 (txtNoInstallment as TextBox).Text = "600";
