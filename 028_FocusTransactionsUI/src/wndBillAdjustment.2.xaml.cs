@@ -254,10 +254,10 @@ namespace Focus.Transactions.UI
                 return;
 
             // The on-account box gets focus when it holds a positive amount; otherwise the new
-            // reference box does. Convert.ToDecimal throws on an empty box here.
-            if (Convert.ToDecimal(txtOnAccount.Text) > 0)
+            // reference box does. A blank box is read as 0.
+            if (Convert.ToDecimal(txtOnAccount.Text == string.Empty ? "0" : txtOnAccount.Text) > 0)
                 txtOnAccount.Focus();
-            else if (Convert.ToDecimal(txtNewref.Text) > 0)
+            else if (Convert.ToDecimal(txtNewref.Text == string.Empty ? "0" : txtNewref.Text) > 0)
                 txtNewref.Focus();
             else
                 txtNewref.Focus();
@@ -305,6 +305,8 @@ namespace Focus.Transactions.UI
                 }
                 else
                 {
+                    // The hidden local rate box holds 0, so the code that reads it gets a number.
+                    tbLocalConversionRateValue.Text = "0";
                     stkLocalAmt.Visibility = Visibility.Collapsed;
                     stkLocalRate.Visibility = Visibility.Collapsed;
                 }
@@ -432,6 +434,7 @@ namespace Focus.Transactions.UI
                 // bills are not narrowed by tag.
                 if (m_objReferenceType != ReferenceType.AgainstReference)
                 {
+                    if (m_objBillFilter.BreakUpFilter != null)
                     for (int i = 0; i <= m_objBillFilter.BreakUpFilter.Length - 1; i++)
                     {
                         m_objBillFilter.BreakUpFilter[i].iTag = 0;
@@ -524,9 +527,9 @@ namespace Focus.Transactions.UI
                             objbillAdjustment.mBATDBillCurrency = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(m_arrAdjustedReferences[i].mBATDBaseCurrency)) / Convert.ToDecimal(tbConversionRateValue.Text);
                             objbillAdjustment.iLocalCurrencyId = m_DefaultCurrency.CurrencyId;
                             // The local rate is parsed from its text box. When local currency is
-                            // hidden that box was never filled by RefreshScreenData.
-                            objbillAdjustment.mBATDLocalConversionRate = Convert.ToDecimal(tbLocalConversionRateValue.Text);
-                            objbillAdjustment.mBATDLocalCurrency = objbillAdjustment.mBATDBillCurrency * Convert.ToDecimal(tbLocalConversionRateValue.Text);
+                            // hidden RefreshScreenData fills that box with 0.
+                            objbillAdjustment.mBATDLocalConversionRate = Convert.ToDecimal(tbLocalConversionRateValue.Text == string.Empty ? "0" : tbLocalConversionRateValue.Text);
+                            objbillAdjustment.mBATDLocalCurrency = objbillAdjustment.mBATDBillCurrency * objbillAdjustment.mBATDLocalConversionRate;
                             objbillAdjustment.mAAIDBaseCurrency = m_arrAdjustedReferences[i].mAAIDBaseCurrency;
                             objbillAdjustment.sNarration = m_arrAdjustedReferences[i].sNarration;
                             objbillAdjustment.NegetiveAmount = m_arrAdjustedReferences[i].NegetiveAmount;
