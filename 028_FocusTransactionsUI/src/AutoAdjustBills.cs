@@ -1432,7 +1432,7 @@ namespace Focus.Transactions.UI
                                     }
                                     else 
                                     {
-                                        m_lstPendingBills[j].mBATDBillCurrency = m_lstPendingBills[j].mBATDBillCurrency - m_arrAdjustedReferences[i].mBATDBillCurrency;
+                                        m_lstPendingBills[j].mBATDBillCurrency = m_lstPendingBills[j].mBATDBillCurrency - m_arrAdjustedReferences[i].mAAIDInvoiceCurrency;
                                         m_lstPendingBills[j].mBATDBaseCurrency = m_lstPendingBills[j].mBATDBillCurrency * m_lstPendingBills[j].mBATDConversionRate;
                                         m_lstPendingBills[j].mBAIDInvoiceCurrency = m_lstPendingBills[j].mBATDBillCurrency * m_lstPendingBills[j].mBAIDConversionRate;
                                         m_lstPendingBills[j].mBAIDLocalCurrency = m_lstPendingBills[j].mBAIDLocalCurrency - m_arrAdjustedReferences[i].mAAIDLocalCurrency;

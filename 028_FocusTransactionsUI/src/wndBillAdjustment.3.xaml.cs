@@ -125,14 +125,13 @@ namespace Focus.Transactions.UI
                                         m_lstPendingBills[i1].sNarration = m_arrAdjustedReferences[i].sNarration;
                                     }
 
-                                    // This mirrors the branch above, but the bill-currency and
-                                    // invoice figures are reduced by different source fields than
-                                    // in the matched-customer path.
+                                    // This mirrors the branch above, but the local figures are
+                                    // reduced differently than in the matched-customer path.
                                     if (!m_arrAdjustedReferences[i].CurrentRow)
                                     {
                                         m_lstPendingBills[i1].mBATDBaseCurrency = m_lstPendingBills[i1].mBATDBaseCurrency - m_arrAdjustedReferences[i].mAAIDBaseCurrency + m_arrAdjustedReferences[i].mExchangeDifference;
-                                        m_lstPendingBills[i1].mBATDBillCurrency = m_lstPendingBills[i1].mBATDBillCurrency - m_arrAdjustedReferences[i].mBATDBillCurrency;
-                                        m_lstPendingBills[i1].mBAIDInvoiceCurrency = m_lstPendingBills[i1].mBAIDInvoiceCurrency - m_arrAdjustedReferences[i].mAAIDBaseCurrency;
+                                        m_lstPendingBills[i1].mBATDBillCurrency = m_lstPendingBills[i1].mBATDBillCurrency - m_arrAdjustedReferences[i].mAAIDInvoiceCurrency;
+                                        m_lstPendingBills[i1].mBAIDInvoiceCurrency = m_lstPendingBills[i1].mBAIDInvoiceCurrency - m_arrAdjustedReferences[i].mAAIDInvoiceCurrency;
                                         m_lstPendingBills[i1].mBAIDLocalCurrency = m_lstPendingBills[i1].mBAIDLocalCurrency - m_arrAdjustedReferences[i].mAAIDLocalCurrency;
                                     }
                                 }
