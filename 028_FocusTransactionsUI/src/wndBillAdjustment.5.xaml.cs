@@ -535,6 +535,7 @@ namespace Focus.Transactions.UI
                 fgAdjustment.GotFocus -= new RoutedEventHandler(fgAdjustment_GotFocus);
                 fgAdjustment.GotFocus += new RoutedEventHandler(fgAdjustment_GotFocus);
 
+                fgAdjustment.DoubleClick -= new FControls.FGrid.DoubleClickEventHandler(fgAdjustment_DoubleClick);
                 fgAdjustment.DoubleClick += new FControls.FGrid.DoubleClickEventHandler(fgAdjustment_DoubleClick);
 
                 fgAdjustment.AllowUserToAddRows = false;
