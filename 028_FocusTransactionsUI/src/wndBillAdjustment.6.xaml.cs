@@ -76,10 +76,11 @@ namespace Focus.Transactions.UI
                         FControls.FMessageBox.Show(GlobalPref.GetResourceValueResx("msgTotalAdjustmentAmountCannotBeGreaterThanAvailableAdjustmentAmount"), this.Title, MessageBoxButton.OK, MessageBoxImage.Hand);
                         fgAdjustment.SetCellText(RowIndex, ColumnIndex, 0, true);
                         // In multi-currency mode, or when invoice currency is maintained, the base
-                        // amount is also cleared explicitly.
+                        // and invoice amounts are also cleared explicitly.
                         if (!m_bBaseCurrencyOnly || bMaintainInInvoiceCurrency==true)
                         {
                             fgAdjustment.SetCellText(RowIndex, "mAAIDBaseCurrency", 0);
+                            fgAdjustment.SetCellText(RowIndex, "mAAIDInvoiceCurrency", 0);
 
                         }
                     }
@@ -328,7 +329,6 @@ namespace Focus.Transactions.UI
                         if (arrAdjustment[i].iTag == iTag && iRowIndex != i)
                         {
                             decAdjustmentAmount = decAdjustmentAmount + arrAdjustment[i].mAAIDBaseCurrency + arrAdjustment[i].mAAdIDBaseCurrency;
-                            break;
                         }
                     }
                     for (int i = 0; i < m_arrBreakupByTag.Length; i++)
