@@ -537,12 +537,12 @@ namespace Focus.Transactions.UI
             // The count may not exceed the new reference amount rounded to a whole number, e.g. 12
             // installments on an amount of 9.6 is cut to 10. This check applies only up to 600;
             // above that, the 600 cap below applies instead.
-            if (Convert.ToInt16(txtNoInstallment.Text) > Math.Round(Convert.ToDecimal(txtNewref.Text)) && Convert.ToInt16(txtNoInstallment.Text) <= 600)
+            if (txtNewref.Text != string.Empty && Convert.ToInt32(txtNoInstallment.Text) > Math.Round(Convert.ToDecimal(txtNewref.Text)) && Convert.ToInt32(txtNoInstallment.Text) <= 600)
             {
                 FMessageBox.Show(GlobalPref.GetResourceValueResx("msgNoOfInstallmentsCannotExceedAmount"), this.Title, MessageBoxButton.OK, MessageBoxImage.Hand);
                 txtNoInstallment.Text = Math.Round(Convert.ToDecimal(txtNewref.Text)).ToString();
             }
-            else if (Convert.ToInt16(txtNoInstallment.Text) > 600)
+            else if (Convert.ToInt32(txtNoInstallment.Text) > 600)
             {
                 FMessageBox.Show(GlobalPref.GetResourceValueResx("msgNoOfInstallmentsCannotExceed600"), this.Title, MessageBoxButton.OK, MessageBoxImage.Hand);
                 txtNoInstallment.Text = "600";
