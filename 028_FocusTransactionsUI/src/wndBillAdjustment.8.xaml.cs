@@ -128,8 +128,9 @@ namespace Focus.Transactions.UI
             if (cboAdjustBills.SelectedIndex == 1)
             {
                 decimal mTotal = Convert.ToDecimal(fgAdjustment.GetTotal("mAAdIDBaseCurrency"));
+                m_iColIndex = fgAdjustment.GetColumnIndex("mAAdIDBaseCurrency");
                 // When advances already reach or exceed the available new reference amount,
-                // m_iColIndex is not reset here and keeps the column from the last cell entered.
+                // the advance column is targeted but the cell keeps its existing value.
                 if (mTotal <= Convert.ToDecimal(txtNewref.Text == string.Empty ? "0" : txtNewref.Text) - Convert.ToDecimal(tbNewRefAmountAdjValue.Text))
                 {
                     m_iColIndex = fgAdjustment.GetColumnIndex("mAAdIDBaseCurrency");
@@ -147,7 +148,7 @@ namespace Focus.Transactions.UI
                 }
                 else if (mAmount >= 0)
                 {
-                    fgAdjustment.SetCellText(m_iPickAmountControl, m_iColIndex, mAmount, true);
+                    fgAdjustment.SetCellText(m_iPickAmountControl, m_iColIndex, Convert.ToDecimal(fgAdjustment.GetText(m_iPickAmountControl, m_iColIndex)), true);
                 }
             }
             else
@@ -189,13 +190,13 @@ namespace Focus.Transactions.UI
             try
             {
                 // The total of advances may not exceed the new reference amount. If it does, the
-                // user is warned and the mAAIDBaseCurrency column is cleared on every row.
+                // user is warned and the mAAdIDBaseCurrency column is cleared on every row.
                 if (Convert.ToDecimal(fgAdjustment.GetTotal("mAAdIDBaseCurrency")) > Convert.ToDecimal(txtNewref.Text == string.Empty ? "0" : txtNewref.Text))
                 {
                     FControls.FMessageBox.Show(GlobalPref.GetResourceValueResx("msgTotalAdvanceAdjustmentAmountCannotBeMoreThanNewReferenceAmount"), base.Title, System.Windows.MessageBoxButton.OK, MessageBoxImage.Hand);
                     for (int mrowIndex = 0; mrowIndex < fgAdjustment.GridRows; mrowIndex++)
                     {
-                        fgAdjustment.SetCellText(mrowIndex, "mAAIDBaseCurrency", 0);
+                        fgAdjustment.SetCellText(mrowIndex, "mAAdIDBaseCurrency", 0);
                     }
                 }
             }
@@ -498,11 +499,11 @@ namespace Focus.Transactions.UI
                         }
                     }
                     // When amount is left after all bills of a tag, the breakup row records the
-                    // invoice amount minus that leftover as adjusted.
+                    // tag's base amount minus that leftover as adjusted.
                     if (mAmount > 0)
                     {
-                        m_arrBreakupByTag[i].mAAdIDBaseCurrency = m_arrBreakupByTag[i].mBAIDInvoiceCurrency - mAmount;
-                        m_arrBreakupByTag[i].mAAdIDInvoiceCurrency = (m_arrBreakupByTag[i].mBAIDInvoiceCurrency - mAmount) / m_arrBreakupByTag[i].mBAIDConversionRate;
+                        m_arrBreakupByTag[i].mAAdIDBaseCurrency = Math.Abs(m_arrBreakupByTag[i].mBATDBaseCurrency) - mAmount;
+                        m_arrBreakupByTag[i].mAAdIDInvoiceCurrency = m_arrBreakupByTag[i].mAAdIDBaseCurrency / m_arrBreakupByTag[i].mBAIDConversionRate;
                     }
                 }
                 // The arrays are edited in place, so they are rebound and totals refreshed before
