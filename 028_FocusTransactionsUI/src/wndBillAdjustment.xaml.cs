@@ -282,10 +282,11 @@ namespace Focus.Transactions.UI
 				int i = 0;
 				int iAccount = 0;
 				int iProduct = 0;
-				// Sorting by tag, then account, then product puts rows with the same key next to
-				// each other. The loop below merges each run of matching rows into one entry. It
-				// only compares each row with the row just before it, so it depends on this order.
-				var objorderedData = objBreakupByTag.OrderBy(c1 => c1.iTag).ThenBy(c2 => c2.iAccount).ThenBy(c3 => c3.iProduct);
+				// Sorting by tag, then account (skipped when only product splits entries), then
+				// product puts rows with the same key next to each other. The loop below merges
+				// each run of matching rows into one entry. It only compares each row with the row
+				// just before it, so it depends on this order.
+				var objorderedData = objBreakupByTag.OrderBy(c1 => c1.iTag).ThenBy(c2 => (!m_bAccountNewRef && m_bProductNewRef) ? 0 : c2.iAccount).ThenBy(c3 => c3.iProduct);
 
 				BillAdjustment objBA = new BillAdjustment();
                 var objBreakupByTagArray = objorderedData.ToArray();
@@ -599,12 +600,10 @@ namespace Focus.Transactions.UI
 							}
 							// Reached only when the last row did not match, because a match breaks
 							// out of the loop first. In that case the reference's base amount is
-							// set to zero, and so is the mAAIDBaseCurrency of the last breakup
-							// row.
+							// set to zero.
 							if (iCol == m_arrBreakupByTag.Length - 1)
 							{
 								m_arrAdjustedReferences[i].mBATDBaseCurrency = 0;
-								m_arrBreakupByTag[iCol].mAAIDBaseCurrency = 0;
 							}
 						}
 					}
