@@ -265,7 +265,7 @@ namespace Focus.Transactions.UI
                     // The reprint range must end before the current start number. For example,
                     // with start "CT100" the limit is 99. Max count 95 with quantity 5 reaches 99
                     // and is allowed, but quantity 6 is refused.
-                    int Numeric = Convert.ToInt32(match.Groups["Numeric"].Value) - 1;
+                    int Numeric = (match.Groups["Numeric"].Value == String.Empty ? 0 : Convert.ToInt32(match.Groups["Numeric"].Value)) - 1;
                     if ((Convert.ToInt32(m_grdCartonGen.txtMaxCount.Text) <= Numeric) && ((Convert.ToInt32(m_grdCartonGen.txtMaxCount.Text) + Convert.ToInt32(m_grdCartonGen.txtQty.Text) - 1) <= Numeric))
                     {
                         // The reprint number is the letters of the start number joined to the
@@ -360,7 +360,7 @@ namespace Focus.Transactions.UI
 
         private void m_grdCartonGen_TextBoxPreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            e.Handled = Array.TrueForAll<char>(e.Text.ToCharArray(), delegate(char c) { return Char.IsDigit(c) | Char.IsControl(c); });
+            e.Handled = !Array.TrueForAll<char>(e.Text.ToCharArray(), delegate(char c) { return Char.IsDigit(c) | Char.IsControl(c); });
         }
 
         private void btnCancel_Click()
