@@ -230,9 +230,9 @@ namespace Focus.Transactions.UI
             {
                 if (ocVoucherType.Filter != "")
                 {
-                    // The added OR is not wrapped in parentheses. Because AND binds tighter than
-                    // OR, the permission filter before it applies only to the first alternative.
-                    ocVoucherType.Filter += " AND (iVoucherType & " + ((int)VTTYPE.BITWISE_VOUCHERTYPE).ToString() + ") = " + ((int)VTTYPE.III_DELIVERYCHALLAN).ToString() + " or " + "(iVoucherType & " + ((int)VTTYPE.BITWISE_VOUCHERTYPE).ToString() + ") = " + ((int)VTTYPE.IV_DELIVERYCHALLAN_RETURN).ToString();
+                    // The added OR is wrapped in parentheses, so the permission filter before it
+                    // applies to both alternatives.
+                    ocVoucherType.Filter += " AND ((iVoucherType & " + ((int)VTTYPE.BITWISE_VOUCHERTYPE).ToString() + ") = " + ((int)VTTYPE.III_DELIVERYCHALLAN).ToString() + " or " + "(iVoucherType & " + ((int)VTTYPE.BITWISE_VOUCHERTYPE).ToString() + ") = " + ((int)VTTYPE.IV_DELIVERYCHALLAN_RETURN).ToString() + ")";
 
                 }
                 else
@@ -373,10 +373,11 @@ namespace Focus.Transactions.UI
             switch (tag)
             {
                 case "txtPage":
-                    // Convert.ToInt32 throws if the page box holds text that is not a number.
+                    // Text in the page box that is not a number keeps the current page.
                     // Setting m_iGoToPage before clamping lets SetDataToHeaderGrid fetch forward
                     // up to the requested page.
-                    m_iCurrentPage = Convert.ToInt32(txtpageNumber.Text); m_iCurrentPage--;
+                    int iPage;
+                    m_iCurrentPage = int.TryParse(txtpageNumber.Text, out iPage) ? iPage : m_iCurrentPage + 1; m_iCurrentPage--;
                     m_iGoToPage = m_iCurrentPage;
                     if (m_iCurrentPage < 0) m_iCurrentPage = 0;
                     // The page number is clamped to the last page only once the end of the data is
@@ -435,7 +436,7 @@ namespace Focus.Transactions.UI
             try
             {
                 List<TransBody> arrValidData = new List<TransBody>();
-                List<int> voucherNoBody = new List<int>();
+                List<string> voucherNoBody = new List<string>();
                 if (m_bFindAndLoad)
                 {
                     int[] iRowIndex = m_gridHeader.SelectedRowIndex;
@@ -468,17 +469,18 @@ namespace Focus.Transactions.UI
                             {
                                 for (int i = 0; i < iRowIndex.Length; i++)
                                 {
-                                    // Column 1 of a body row is taken as the voucher number.
+                                    // Column 0 (DocNo) of a body row is taken as the voucher number.
                                     // Distinct numbers across the selected lines set
-                                    // IsCopiedFromDiffDocs. The row is read before the range check
-                                    // below, so an index past the end throws first and is caught
-                                    // by the catch block.
-                                    voucherNoBody.Add(Convert.ToInt32(m_lstBodyData[iRowIndex[i]][1]));
+                                    // IsCopiedFromDiffDocs. When clubbing is on, grid rows are
+                                    // merged rows, so the unmerged lines behind each one are copied.
+                                    if (chkClubSimilarTrans.IsChecked == true)
+                                    {
+                                        AddClubbedLines(m_lstBodyData[iRowIndex[i]], arrValidData, voucherNoBody);
+                                        continue;
+                                    }
+                                    voucherNoBody.Add(Convert.ToString(m_lstBodyData[iRowIndex[i]][0]));
                                     if (iRowIndex[i] <= m_lstBodyData.Count)
                                     {
-                                        // When clubbing is on, grid rows are merged rows, so their
-                                        // indices may not line up with the unmerged m_lstTransBody
-                                        // list.
                                         arrValidData.Add(m_lstTransBody[iRowIndex[i]]);
                                     }
                                 }
@@ -510,6 +512,29 @@ namespace Focus.Transactions.UI
             catch (Exception ex)
             {
                 FMessageBox.Show(ex.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
+
+        /// <summary>
+        /// Adds every unmerged line whose item matches the merged row, with its DocNo.
+        /// </summary>
+        private void AddClubbedLines(object[] arrMergedRow, List<TransBody> arrValidData, List<string> voucherNoBody)
+        {
+            int iLine = 0;
+            foreach (HeaderData hd in this.m_arrMainData)
+            {
+                if (hd.BodyData == null)
+                {
+                    break;
+                }
+                for (int j = 0; j < hd.BodyData.Length; j++, iLine++)
+                {
+                    if (Convert.ToInt32(hd.BodyData[j][m_iItemCol]) == Convert.ToInt32(arrMergedRow[m_iItemCol]))
+                    {
+                        arrValidData.Add(m_lstTransBody[iLine]);
+                        voucherNoBody.Add(Convert.ToString(hd.BodyData[j][0]));
+                    }
+                }
             }
         }
 
@@ -1075,6 +1100,7 @@ namespace Focus.Transactions.UI
         {
             this.m_lstTagsColIndex.Clear();
             this.m_lstScreenColIndex.Clear();
+            this.m_arrFieldIndex.Clear();
             this.m_iSeq = 0;
             CopyDocFields objFieldData = null;
             try
@@ -1568,9 +1594,8 @@ namespace Focus.Transactions.UI
                     arrobjTemp = new object[m_iSeq + 1];
                     arrobjTemp[0] = objTrans.Header.DocNo;
                     arrobjTemp[m_iSeq] = objTrans.BodyData[i].BodyId;
-                    // m_arrFieldIndex is added to on every column rebuild and never cleared here.
-                    // After a voucher type change, old entries stay and can point to columns
-                    // beyond the array; the bounds check skips those.
+                    // m_arrFieldIndex is rebuilt with the body columns, so its entries match the
+                    // current voucher type; the bounds check skips any column beyond the array.
                     for (j = 0; j < m_arrFieldIndex.Count; j++)
                     {
                         objTemplate = new TemplateFields();
@@ -2354,6 +2379,8 @@ namespace Focus.Transactions.UI
             {
                 m_bEndOfData = false;
                 this.m_iCurrentRowIndex = 0;
+                m_iCurrentPage = m_iGoToPage = 0;
+                m_lstPages.Clear();
                 m_arrFilters = frmFilter.FilterSource;
                 EndReport();
                 CreateHeaderFieldGrid(false);
