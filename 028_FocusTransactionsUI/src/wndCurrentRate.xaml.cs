@@ -160,7 +160,7 @@ namespace Focus.Transactions.UI
             // can be saved with its own date unchanged.
             for (int intCounter = 0; intCounter < m_objCurrentRate.Count; intCounter++)
             {
-                if (intCounter != rgrd.CurrentRowIndex)
+                if (btnAdd.Content.ToString() != "Edit" || intCounter != rgrd.CurrentRowIndex)
                 {
                     if (m_objCurrentRate[intCounter].EffectiveDate == txtEffectiveDate.Date)
                     {
@@ -307,6 +307,7 @@ namespace Focus.Transactions.UI
             // Moves the current row to the first row of the chosen page, e.g. page 2 at 10 rows
             // per page gives row 20.
             this.rgrd.CurrentRowIndex = Convert.ToInt32(e.CurrentPage) * this.rgrd.RowsPerPage;
+            btnAdd.Content = "Add";
             this.UpdatePage((rgrd.DataSource as Object[]).Length);
         }
 
@@ -366,7 +367,7 @@ namespace Focus.Transactions.UI
         /// </summary>
         private void btnImport_Click(object sender, RoutedEventArgs e)
         {
-            m_objCurrentRate.Clear();
+            List<CurrentRate> lstImportRate = new List<CurrentRate>();
             OpenFileDialog ofdBrowse = new OpenFileDialog();
             ofdBrowse.Filter = "Excel Files | *.xlsx";
             if (FMessageBox.Show(GlobalPref.GetResourceValueResx("ImportCurRate"), GlobalPref.GetResourceValueResx("TitleCurRate"),
@@ -450,12 +451,12 @@ namespace Focus.Transactions.UI
                                     objCurrentRate.ItemId = iItemId;
                                     objCurrentRate.EffectiveDate = effdate;
                                     objCurrentRate.Rate = Convert.ToDouble(oImport.GetCellText(iRowStart, iRate));
-                                    m_objCurrentRate.Add(objCurrentRate);
+                                    lstImportRate.Add(objCurrentRate);
                                 }
                             }
                         }
                         // The server returns a count; any value above zero is reported as success.
-                        if (Convert.ToInt32(GlobalPref.CallServeRequest(TransMethods.ImportCurRate, m_objCurrentRate.ToArray()).ReturnData) > 0)
+                        if (Convert.ToInt32(GlobalPref.CallServeRequest(TransMethods.ImportCurRate, lstImportRate.ToArray()).ReturnData) > 0)
                         {
                             General.ShowMessage("Import from Excel Sucessfully");
                         }
