@@ -256,8 +256,14 @@ namespace Focus.Transactions.UI
 					return false;
 				}
 
+				if (!int.TryParse(txtFrom.Text, out i) || !int.TryParse(txtTo.Text, out j))
+				{
+					General.TraceError("Enter series number");
+					return false;
+				}
+
 				// To must be strictly greater than From, so a range like 100–100 is rejected.
-				if (Convert.ToInt32(txtTo.Text) <= Convert.ToInt32(txtFrom.Text))
+				if (j <= i)
 				{
 					General.TraceError("To series number can not be less than the From series number");
 					txtTo.Text = string.Empty;
@@ -281,8 +287,10 @@ namespace Focus.Transactions.UI
 						General.TraceError("Cheque series no already using");
 						return false;
 					}
-					if (j >= Convert.ToInt32(m_arrChequeSeries[z].From) &&
-						j <= Convert.ToInt32(m_arrChequeSeries[z].To))
+					if ((j >= Convert.ToInt32(m_arrChequeSeries[z].From) &&
+						j <= Convert.ToInt32(m_arrChequeSeries[z].To)) ||
+						(i <= Convert.ToInt32(m_arrChequeSeries[z].From) &&
+						j >= Convert.ToInt32(m_arrChequeSeries[z].To)))
 					{
 						General.TraceError("Cheque series no already using");
 						return false;
