@@ -98,7 +98,7 @@ namespace Focus.Transactions.UI
             // CreateDeptwiseBudgetGridColumns.
             double dAmtApport = fgDeptwiseBudget.GetTotal(2);
             txtAmtApportioned.Text = dAmtApport.ToString();
-            txtAmtToBeApportioned.Text = (Convert.ToDouble(txtAmtToApportion.Text) - Convert.ToDouble(txtAmtApportioned.Text)).ToString();            
+            txtAmtToBeApportioned.Text = Convert.ToDouble(Convert.ToDecimal(Convert.ToDouble(txtAmtToApportion.Text)) - Convert.ToDecimal(dAmtApport)).ToString();            
             btnOk.IsEnabled = txtAmtToBeApportioned.Text == "0" ? true : false;
         }
 
@@ -120,7 +120,7 @@ namespace Focus.Transactions.UI
                 fgDeptwiseBudget.DataBind();
                 double dAmtApport = fgDeptwiseBudget.GetTotal(2);
                 txtAmtApportioned.Text = dAmtApport.ToString();
-                txtAmtToBeApportioned.Text = (Convert.ToDouble(txtAmtToApportion.Text) - Convert.ToDouble(txtAmtApportioned.Text)).ToString();
+                txtAmtToBeApportioned.Text = Convert.ToDouble(Convert.ToDecimal(Convert.ToDouble(txtAmtToApportion.Text)) - Convert.ToDecimal(dAmtApport)).ToString();
                 btnOk.IsEnabled = txtAmtToBeApportioned.Text == "0" ? true : false;
             }
         }
@@ -208,7 +208,7 @@ namespace Focus.Transactions.UI
             m_iCurrentRow = e.RowIndex;
             double dAmtApport = fgDeptwiseBudget.GetTotal(2);
             txtAmtApportioned.Text = dAmtApport.ToString();
-            txtAmtToBeApportioned.Text = (Convert.ToDouble(txtAmtToApportion.Text) - Convert.ToDouble(txtAmtApportioned.Text)).ToString();            
+            txtAmtToBeApportioned.Text = Convert.ToDouble(Convert.ToDecimal(Convert.ToDouble(txtAmtToApportion.Text)) - Convert.ToDecimal(dAmtApport)).ToString();            
             btnOk.IsEnabled = txtAmtToBeApportioned.Text == "0" ? true : false;
         }
 
