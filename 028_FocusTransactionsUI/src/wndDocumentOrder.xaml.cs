@@ -72,8 +72,13 @@ namespace Focus.Transactions.UI
 
             if (lstData != null && lstData.Count > 0)
             {                
-                // Only rows 0 to GridRows-1 are filled. A stored pair whose ID is at or past the
-                // row count is neither shown nor kept.
+                // The grid grows to hold the highest stored row index, then rows 0 to GridRows-1 are filled.
+                int iRows = lstData.Max(a => Convert.ToInt32(a.ID)) + 1;
+                if (iRows > fgrdVouchers.GridRows)
+                {
+                    fgrdVouchers.GridRows = iRows;
+                    fgrdVouchers.DataBind();
+                }
                 for (int i = 0; i < fgrdVouchers.GridRows; i++)
                 {                    
                     var oData = lstData.Where(a => a.ID == i).Select(a=>a);
@@ -157,9 +162,10 @@ namespace Focus.Transactions.UI
             }
             else
             {
-                if (m_lstVouchers != null && m_lstVouchers.Count > e.RowIndex)
+                IdValuePair oPair = m_lstVouchers.FirstOrDefault(a => Convert.ToInt32(a.ID) == e.RowIndex);
+                if (oPair != null)
                 {
-                    m_lstVouchers[e.RowIndex].Value = iVoucher;
+                    oPair.Value = iVoucher;
                 }
             }
         }       
