@@ -477,12 +477,12 @@ namespace Focus.Transactions.UI
                     if (objResultTmp.DocumentBody.Length > 0)
                     {
                         SetData(objResultTmp);
-                        // The id is kept only when the set has body rows; otherwise the form stays
-                        // bound to the previous id.
+                        // The id of the matched set is kept so a save updates that set.
                         m_iHeaderId = objResultTmp.HeaderId;
                     }
                     else
                     {
+                        m_iHeaderId = objResultTmp.HeaderId;
                         chkEjectPaper.IsChecked = false;
                         grdBody.Reset();
                     }
@@ -564,8 +564,7 @@ namespace Focus.Transactions.UI
                         {
                             lblMessage.Text = strResult;
                             lblMessage.Foreground = Brushes.Red;
-                            // The form is cleared even on failure, so the entered rows are lost.
-                            Reset();
+                            // The form is kept on failure, so the entered rows can be saved again.
                         }
                     }
                     else
