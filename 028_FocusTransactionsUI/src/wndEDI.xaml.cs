@@ -441,6 +441,12 @@ namespace Focus.Transactions.UI
                                     General.StatusBar.SetMessage(FStatusControl.ImageType.Failed, "Error while saving data", objRes.Name);
                                     return;
                                 }
+                                if (objEDIData.TemplateId == 0)
+                                {
+                                    m_iTemplateId = objRes.ID;
+                                    btnSave.Content = "Update";
+                                    btnDelete.IsEnabled = true;
+                                }
                                 General.StatusBar.SetMessage(FStatusControl.ImageType.Information, "Data saved successfully", "");
                             }
                         }
