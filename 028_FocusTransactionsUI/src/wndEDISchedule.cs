@@ -191,15 +191,15 @@ namespace Focus.Transactions.UI
                 if (recToTime < recFromTime)
                 {
                     General.TraceMessage("End time should not less than from time");
-                    // In WPF, assigning DialogResult on a window shown with ShowDialog closes it,
-                    // so an invalid end closes the dialog with a false result.
-                    DialogResult = false;
+                    // An invalid end is reported to the user and the dialog stays open, so the
+                    // edits are kept.
+                    MessageBox.Show("End time should not less than from time");
                 }
             }
             else if (recToDate < recFromDate)
             {
                 General.TraceMessage("End date should not less than from date");
-                DialogResult = false;
+                MessageBox.Show("End date should not less than from date");
             }
         }
 
