@@ -217,6 +217,7 @@ namespace Focus.Transactions.UI
                             string[] strArrComboValues = arrFields[iArrayIndex].sDefaultValue.Split(',');
 
                             arrDynamicFilterFields[iPkID].ComboBoxSettings = new ComboboxDet();
+                            arrDynamicFilterFields[iPkID].ComboBoxSettings.ComboItemSource = new IdNamePair[strArrComboValues.Length];
                             for (int i = 0; i < strArrComboValues.Length; i++)
                             {
                                 arrDynamicFilterFields[iPkID].ComboBoxSettings.ComboItemSource[i] = new IdNamePair(0, strArrComboValues[i]);
@@ -269,6 +270,7 @@ namespace Focus.Transactions.UI
 
             
                 m_lstScreenColIndex.Clear();
+                m_iSeq = 0;
 
                 GridColumnDetails objGridCol;
                 bool bo = true;
@@ -485,8 +487,8 @@ namespace Focus.Transactions.UI
                     // field.
                     objGridCol.Tag = m_arrBodyFields[iArrayIndex].iFieldId;
 
-                    // m_iSeq is not reset here, so ArrayIndex keeps counting up across repeated
-                    // calls.
+                    // m_iSeq is reset before the loop, so ArrayIndex starts from 0 on every
+                    // call.
                     objGridCol.ArrayIndex = m_iSeq++;
                     // Both flags come from bo, so a column is either hidden and customizable or
                     // visible and fixed.
