@@ -250,7 +250,7 @@ namespace Focus.Transactions.UI
             else
             {
                 MessageBox.Show(Convert.ToString(objOutput.ReturnData), this.Title, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
-                ClearData();
+                return;
             }
 
             // Close runs on every path; in the edit branch it is reached after the window has
@@ -318,13 +318,13 @@ namespace Focus.Transactions.UI
         /// <returns> Iddpair list</returns>
         private IdNamePair[] LoadVoucherFields(int VType)
         {
-            // The result is cached on the first call and then returned for every VType, since the
-            // list is built from m_iVoucherType and not from VType.
-            if (m_arrDefualtFields == null)
+            // The list for the voucher's own type is cached on the first call; lists for a pending
+            // base are built from VType on each call.
+            if (m_arrDefualtFields == null || VType != m_iVoucherType)
             {
                 CVArrSource objSource = new CVArrSource();
                 List<IdNamePair> lstPair = new List<IdNamePair>();
-                lstPair.AddRange(objSource.GetDocFieldsForHome(m_iVoucherType));
+                lstPair.AddRange(objSource.GetDocFieldsForHome(VType));
 
                 // Adds fixed system fields that are not part of the document fields: authorization
                 // status as text, print and email counts as numbers.
@@ -332,6 +332,10 @@ namespace Focus.Transactions.UI
                 lstPair.Add(new IdNamePair(116,"Print count", new TranMasterInfo() { IsBodyField = false, DataType = (byte)EnumDataTypes.Numeric, MasterType = 0 , Filter =string.Empty }));
                 lstPair.Add(new IdNamePair(166, "Email count", new TranMasterInfo() { IsBodyField = false, DataType = (byte)EnumDataTypes.Numeric, MasterType = 0, Filter = string.Empty }));
 
+                if (VType != m_iVoucherType)
+                {
+                    return lstPair.ToArray();
+                }
                  m_arrDefualtFields = lstPair.ToArray();
             }
             return m_arrDefualtFields;
