@@ -818,7 +818,7 @@ namespace Focus.Transactions.UI
             } while (!m_bEndOfData);
 
             // Create a LinkLineData Object for Selize Purpose
-            if (lstNewReport.Count > 0 && objReportMatrix.ColumnData != null && objReportMatrix.ColumnData.Length > 0)
+            if (lstNewReport.Count > 0)
             {
                 // Rows are turned into LinkLineData before customization runs, so the ids, voucher
                 // numbers and pending values come from the raw server columns, not from the

@@ -161,14 +161,10 @@ namespace Focus.Transactions.UI
             }
             while (!m_bEndOfData);
 
-            // The accumulated rows from every page replace the last page's rows only when that
-            // final page itself carried rows.
+            // The accumulated rows from every page replace the last page's rows.
             if (lstLD.Count > 0)
             {
-                if (objRM.ColumnData != null && objRM.ColumnData.Length > 0)
-                {
-                    objRM.ColumnData = lstLD.ToArray();
-                }
+                objRM.ColumnData = lstLD.ToArray();
             }
             // Customization is applied once, to the combined rows, not page by page.
             if (m_objRec.ReportCustomize != null)
