@@ -214,9 +214,11 @@ namespace Focus.Transactions.UI
                     // TotalLabels gets one entry per counted item row, in body order, and
                     // TotalLabel holds their sum; for example, quantities 3, 0 and 2 give [3, 1,
                     // 2] and 6.
+                    int iGridRow = -1;
                     for (iRow = 0; iRow < m_objTransaction.BodyData.Length; iRow++)
                     {
                         dcInputQty = 0;
+                        if (m_objTransaction.BodyData[iRow].Sales != null) iGridRow++;
 
                         // Only top-level item rows with sales data are counted; rows with
                         // MainBodyId above zero are sub-rows, which are passed through only when
@@ -224,15 +226,15 @@ namespace Focus.Transactions.UI
                         if (m_objTransaction.BodyData[iRow].Sales != null && m_objTransaction.BodyData[iRow].RowType == _RowType.ITEM && m_objTransaction.BodyData[iRow].MainBodyId <= 0)
                         {
                             if (rdoFVoucher.IsChecked == true) dcInputQty = Math.Abs(Convert.ToDecimal(m_objTransaction.BodyData[iRow].Sales.Quantity));
-                            else if (rdoFManual.IsChecked == true) dcInputQty = Convert.ToDecimal(txtInputQty.Text);
+                            else if (rdoFManual.IsChecked == true) decimal.TryParse(txtInputQty.Text, out dcInputQty);
                             else
                             {
-                                // In Item Selection mode, iRow indexes both BodyData and the grid,
-                                // so grid rows must line up one-to-one with body rows; rows not
+                                // In Item Selection mode, iGridRow counts only body rows with
+                                // sales data, matching how the grid was filled; rows not
                                 // ticked are skipped and add no label count.
-                                if (Convert.ToString(fgrdItemSeletion.GetText(iRow, SELECT_COLUMN)) != "True") continue;
+                                if (Convert.ToString(fgrdItemSeletion.GetText(iGridRow, SELECT_COLUMN)) != "True") continue;
 
-                                dcInputQty = Convert.ToDecimal(fgrdItemSeletion.GetText(iRow, PRODUCT_QTY));
+                                dcInputQty = Convert.ToDecimal(fgrdItemSeletion.GetText(iGridRow, PRODUCT_QTY));
 
                                 if (oEvent == ClickButton.Preview) lstTransBody.Add(m_objTransaction.BodyData[iRow]);
                             }
@@ -307,19 +309,21 @@ namespace Focus.Transactions.UI
                 // empty id array skips printing entirely.
                 if ((m_arrTranIds != null ? m_arrTranIds.Length : 1) > 0)
                 {
+                    int iGridRow = -1;
                     for (iRow = 0; iRow < m_objTransaction.BodyData.Length; iRow++)
                     {
                         dcInputQty = 0;
+                        if (m_objTransaction.BodyData[iRow].Sales != null) iGridRow++;
 
                         if (m_objTransaction.BodyData[iRow].Sales != null && m_objTransaction.BodyData[iRow].RowType == _RowType.ITEM && m_objTransaction.BodyData[iRow].MainBodyId <= 0)
                         {
                             if (rdoFVoucher.IsChecked == true) dcInputQty = Math.Abs(Convert.ToDecimal(m_objTransaction.BodyData[iRow].Sales.Quantity));
-                            else if (rdoFManual.IsChecked == true) dcInputQty = Convert.ToDecimal(txtInputQty.Text);
+                            else if (rdoFManual.IsChecked == true) decimal.TryParse(txtInputQty.Text, out dcInputQty);
                             else
                             {
-                                if (Convert.ToString(fgrdItemSeletion.GetText(iRow, SELECT_COLUMN)) != "True") continue;
+                                if (Convert.ToString(fgrdItemSeletion.GetText(iGridRow, SELECT_COLUMN)) != "True") continue;
 
-                                dcInputQty = Convert.ToDecimal(fgrdItemSeletion.GetText(iRow, PRODUCT_QTY));
+                                dcInputQty = Convert.ToDecimal(fgrdItemSeletion.GetText(iGridRow, PRODUCT_QTY));
                                 lstTransBody.Add(m_objTransaction.BodyData[iRow]);
 
                             }
