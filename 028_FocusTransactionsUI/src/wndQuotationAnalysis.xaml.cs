@@ -89,7 +89,7 @@ namespace Focus.Transactions.UI
         {
             if (ocProduct.SelectedID > 0)
             {
-                btnView.Items.RemoveAt(0);
+                btnView.RemoveItem("Product");
             }
         }
 
