@@ -443,6 +443,7 @@ namespace Focus.Transactions.UI
 								else if (txtSerialNumber.Text.Trim() != "" && (txtQuantity.Text.Trim() == "" || txtQuantity.Text.Trim() == "0"))
 								{
 									FMessageBox.Show("Enter Quantity For RMA", "RMA", MessageBoxButton.OK, MessageBoxImage.Warning);
+									return;
 								}
 								else
 								{
@@ -465,7 +466,7 @@ namespace Focus.Transactions.UI
 									}
 									else
 									{
-										lblItems.Content = fgRMA.GridRows;
+										lblItems.Content = Enumerable.Range(0, fgRMA.GridRows).Count(r => Convert.ToString(fgRMA[r, 0]) != string.Empty);
 										for (int i = fgRMA.GridRows; i < iCreateQty; i++)
 										{
 											fgRMA.AddRowToGrid();
@@ -724,6 +725,7 @@ namespace Focus.Transactions.UI
 			RMANo = new string[Convert.ToInt32(this.Quantity)];
 			int j = 0;
 			bool bIsWefound = false;
+			List<int> lstGridRows = new List<int>();
 			for (int i = 0; i < this.fgRMA.GridRows; i++)
 			{
 				if (fgRMA[i, 0] == null || fgRMA[i, 0].ToString().Trim() == string.Empty)
@@ -738,6 +740,7 @@ namespace Focus.Transactions.UI
 						if (!RMANo.Contains(Convert.ToString(fgRMA[i, 0]), StringComparer.OrdinalIgnoreCase) && !this.m_lstOtherRowsRMA.Contains(Convert.ToString(fgRMA[i, 0]), StringComparer.OrdinalIgnoreCase))	
 						{
 							RMANo[j] = Convert.ToString(fgRMA[i, 0]);
+							lstGridRows.Add(i);
 							j = j + 1;
 						}
 						else
@@ -763,12 +766,12 @@ namespace Focus.Transactions.UI
 				{
 					if (arrResult[i] == 1)
 					{
-						iSerial.Add(i);
+						iSerial.Add(lstGridRows[i]);
 					}
 				}
 				if (iSerial.Count > 0)
 				{
-					// The flag positions are used directly as grid row indexes when marking rows
+					// The flag positions are mapped back to grid row indexes when marking rows
 					// and clearing their numbers.
 					fgRMA.MarkRows(iSerial.ToArray());
 					for (int i = 0; i < iSerial.Count; i++)
