@@ -114,6 +114,11 @@ namespace Focus.Transactions.UI
                 if (m_grdSkidDefinition.optLayoutName.SelectedID > 0)
                 {
                     m_grdSkidDefinition.lblLayout.Foreground = Brushes.Black;
+                    if (m_grdSkidDefinition.txtMaxCount.Text.Trim() == string.Empty)
+                    {
+                        m_grdSkidDefinition.lblStartNo.Foreground = Brushes.Red;
+                        return;
+                    }
                     m_grdSkidDefinition.lblStartNo.Foreground = Brushes.Black;
                     DoAction(true);
                     Save();
@@ -398,7 +403,7 @@ namespace Focus.Transactions.UI
                     if ((Convert.ToInt32(Application.Current.Properties["ModulesImplemented"]) & (int)Modules.CoreMasters) > 0)
                     {
                         object oStartingNo = optSkid.GetMandatoryValue("sStartingNumber");
-                        if (oStartingNo != null && Convert.ToString(oStartingNo) != null)
+                        if (oStartingNo != null && !string.IsNullOrWhiteSpace(Convert.ToString(oStartingNo)))
                         {
                             sValue = Convert.ToString(oStartingNo);
                         }
@@ -436,7 +441,7 @@ namespace Focus.Transactions.UI
                         if (m_grdSkidDefinition.txtMaxCount.Text.Trim() != string.Empty)
                         {
                             m_grdSkidDefinition.lblStartNo.Foreground = Brushes.Black;
-                            var _lMaxCount = m_lstPrefixAndMaxCount.Where(p => p.Name == m_grdSkidDefinition.txtPrefix.Text && p.ID == optSkid.SelectedID).Select(p => Convert.ToInt64(p.Tag)).ToList().First();
+                            var _lMaxCount = m_lstPrefixAndMaxCount.Where(p => p.Name == m_grdSkidDefinition.txtPrefix.Text && p.ID == optSkid.SelectedID).Select(p => (long?)Convert.ToInt64(p.Tag)).ToList().FirstOrDefault();
                             // Neither the first nor the last number may exceed the saved last
                             // number. With last 50 and start 45, quantity 6 ends at 50 and passes,
                             // while quantity 7 ends at 51 and fails.
