@@ -232,6 +232,7 @@ namespace Focus.Transactions.UI
 				arrRMAWiseReservationDetails[i].RMAId = ((RMAReservationList)arrReservations[grdProductDetails.SelectedIndex]).RMAList[i].RMAId;
 				arrRMAWiseReservationDetails[i].RMANo = ((RMAReservationList)arrReservations[grdProductDetails.SelectedIndex]).RMAList[i].RMANo;
 				arrRMAWiseReservationDetails[i].ReleasedQty = ((RMAReservationList)arrReservations[grdProductDetails.SelectedIndex]).RMAList[i].ReleasedQty;
+				arrRMAWiseReservationDetails[i].ReservedQty = ((RMAReservationList)arrReservations[grdProductDetails.SelectedIndex]).RMAList[i].ReservedQty;
 				arrRMAWiseReservationDetails[i].RMAQty = ((RMAReservationList)arrReservations[grdProductDetails.SelectedIndex]).RMAList[i].RMAQty;
 				// Selected starts false and is set again below from the selected row's own
 				// entries.
