@@ -59,6 +59,7 @@ namespace Focus.Transactions.UI
                 arrData[iRMAIndex].RMAId = ((RMAReservationList)arrReservations[grdProductDetails.SelectedIndex]).RMAList[iRMAIndex].RMAId;
                 arrData[iRMAIndex].RMANo = ((RMAReservationList)arrReservations[grdProductDetails.SelectedIndex]).RMAList[iRMAIndex].RMANo;
                 arrData[iRMAIndex].ReleasedQty = ((RMAReservationList)arrReservations[grdProductDetails.SelectedIndex]).RMAList[iRMAIndex].ReleasedQty;
+                arrData[iRMAIndex].ReservedQty = ((RMAReservationList)arrReservations[grdProductDetails.SelectedIndex]).RMAList[iRMAIndex].ReservedQty;
                 arrData[iRMAIndex].RMAQty = ((RMAReservationList)arrReservations[grdProductDetails.SelectedIndex]).RMAList[iRMAIndex].RMAQty;
                 arrData[iRMAIndex].Selected = false;
             }
