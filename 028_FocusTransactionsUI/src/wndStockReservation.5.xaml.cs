@@ -135,10 +135,10 @@ namespace Focus.Transactions.UI
                                     }
                                     else if (dQtyToSelect == decimal.Zero)
                                     {
-                                        // Returns from the whole method, not just this loop, so
-                                        // any selected lines after this one are left unallocated
-                                        // once this serial list reaches zero.
-                                        return;
+                                        // Leaves only this loop once this serial list reaches
+                                        // zero, so selected lines after this one are still
+                                        // allocated.
+                                        break;
                                     }
 
                                 }
@@ -192,10 +192,10 @@ namespace Focus.Transactions.UI
                                 }
                                 else if (dQtyToSelect == decimal.Zero)
                                 {
-                                    // Returns from the whole method, so selected lines later in
-                                    // arrReservations are not processed once this serial list
+                                    // Leaves only this loop, so selected lines later in
+                                    // arrReservations are still processed once this serial list
                                     // reaches zero.
-                                    return;
+                                    break;
                                 }
 
                             }
@@ -548,8 +548,14 @@ namespace Focus.Transactions.UI
             for (int i = 0; i < grdBatch.Items.Count; i++)
             {
                 DataGridRow row = (DataGridRow)grdBatch.ItemContainerGenerator.ContainerFromIndex(i);
-                // Rows that are virtualised have no container yet, so scanning stops at the first
-                // row that has not been generated. Later matches are not highlighted.
+                // Rows that are virtualised have no container yet, so such a row is scrolled into
+                // view to generate it before it is checked.
+                if (row == null)
+                {
+                    grdBatch.ScrollIntoView(grdBatch.Items[i]);
+                    grdBatch.UpdateLayout();
+                    row = (DataGridRow)grdBatch.ItemContainerGenerator.ContainerFromIndex(i);
+                }
                 if (row == null)
                     break;
                 // The comparison is case-sensitive against upper-cased input, so it matches only
@@ -569,6 +575,12 @@ namespace Focus.Transactions.UI
             for (int i = 0; i < grdBinBatch.Items.Count; i++)
             {
                 DataGridRow row = (DataGridRow)grdBinBatch.ItemContainerGenerator.ContainerFromIndex(i);
+                if (row == null)
+                {
+                    grdBinBatch.ScrollIntoView(grdBinBatch.Items[i]);
+                    grdBinBatch.UpdateLayout();
+                    row = (DataGridRow)grdBinBatch.ItemContainerGenerator.ContainerFromIndex(i);
+                }
                 if (row == null)
                     break;
                 if (((batchReservation[])grdBinBatch.ItemsSource)[i].BatchNo.Contains(txtSearchmaster.Text.ToUpper()))
