@@ -368,10 +368,10 @@ namespace Focus.Transactions.UI
 						optD.GotFocus += new RoutedEventHandler(optFooter_GotFocus);
                         optD.Tag = (String)arrfields[iRow + 1].sDefaultValue;
 						//Load default account
-						if (!String.IsNullOrEmpty(arrfields[iRow + 1].sDefaultValue))
+						if (!String.IsNullOrEmpty(arrfields[iRow + 1].sDefaultValue) && FConvert.IsNumeric(arrfields[iRow + 1].sDefaultValue))
 						{
-							// A non-empty default on the picker entry must be numeric, as it is
-							// stored as the debit account id.
+							// A numeric default on the picker entry is stored as the debit
+							// account id.
 							arrfields[iRow].iDebitAccount = Convert.ToInt32(arrfields[iRow + 1].sDefaultValue);
 						}
 						// Flag 2048 in the misc settings turns off account restriction for footer
@@ -419,7 +419,7 @@ namespace Focus.Transactions.UI
 						optC.MasterTypeId = 1;
                         optC.Tag = (String)arrfields[iSelectedRow].sDefaultValue;
 						//Load default account
-						if (!String.IsNullOrEmpty(arrfields[iSelectedRow].sDefaultValue))
+						if (!String.IsNullOrEmpty(arrfields[iSelectedRow].sDefaultValue) && FConvert.IsNumeric(arrfields[iSelectedRow].sDefaultValue))
 						{
 							arrfields[iRow].iCreditAccount = Convert.ToInt32(arrfields[iSelectedRow].sDefaultValue);
 						}
@@ -463,7 +463,17 @@ namespace Focus.Transactions.UI
 			m_objLastControl = (FOptionControl)sender; // has to be a optionControl
 			
 			FOptionControl objOption = sender as FOptionControl;
-			string sDefValue = Convert.ToString(objOption.Tag);
+			// The picker's Tag holds its label, so the default comes from the picker's own field
+			// entry: the debit entry follows the amount field, the credit entry follows the
+			// debit entry when there is one.
+			string sDefValue = null;
+			FooterFieldProperties objFooter = m_lstFooterFields.FirstOrDefault(p => p.CtrlAcc1 == objOption || p.CtrlAcc2 == objOption);
+			if (objFooter != null)
+			{
+				VWVoucherFields[] arrfields = m_arrFields.Where(p => (p.iFieldId & 0x8000000) == 0x8000000).ToArray();
+				int iField = Array.FindIndex(arrfields, p => p.iFieldId == objFooter.FieldId);
+				sDefValue = arrfields[iField + ((objOption == objFooter.CtrlAcc2 && objFooter.CtrlAcc1 != null) ? 2 : 1)].sDefaultValue;
+			}
 			
 			// A default is applied only when no account is selected yet, so a user's choice is
 			// kept.
