@@ -454,7 +454,7 @@ namespace Focus.Transactions.UI
                                 // This call is synchronous, unlike the other service calls here,
                                 // so it blocks the UI thread until it returns.
                                 Output objOut = GlobalPref.CallServeRequest(TransMethods.GetBinsQuantity, lstSrcIds.ToArray());
-                                if (objOut.ReturnData != null)
+                                if (objOut != null && objOut.ReturnData != null)
                                 {
                                     BinsQuantity[] arrTemp1 = (objOut.ReturnData as List<BinsQuantity>).ToArray();
                                     if (arrTemp1 != null && arrTemp1.Length > 0)
@@ -852,8 +852,7 @@ namespace Focus.Transactions.UI
                                         // Name holds the grid row of the set's header item, or
                                         // that row's own row number when it is the header. The
                                         // search runs backward through earlier rows and stores the
-                                        // arrBodyData index j. That equals a grid row only when
-                                        // the load starts at row 0.
+                                        // grid row of arrBodyData index j.
                                         if (arrBodyData[i].Sales.SetId == arrBodyData[i].Sales.Product)
                                             objTemp.Name = iRow.ToString();
                                         else
@@ -862,7 +861,7 @@ namespace Focus.Transactions.UI
                                             {
                                                 if (arrBodyData[j].Sales != null && arrBodyData[j].Sales.Product == arrBodyData[i].Sales.SetId)
                                                 {
-                                                    objTemp.Name = j.ToString();
+                                                    objTemp.Name = (iRow - i + j).ToString();
                                                     break;
                                                 }
                                             }
@@ -1051,8 +1050,9 @@ namespace Focus.Transactions.UI
 
                     // A negative amount goes to debit as a positive value and a positive amount
                     // goes to credit. For example, -200 gives debit 200, and 150 gives credit 150.
-                    // When the amount is 0, debit is 0 and credit is left unchanged.
+                    // When the amount is 0, both debit and credit are 0.
                     dTempAmt = arrBodyData[i].OriginalAmounts[0];
+                    dTempCr = default(decimal);
                     if (dTempAmt < 0)
                     {
                         dTempCr = default(decimal);
@@ -1221,8 +1221,8 @@ namespace Focus.Transactions.UI
                     }
 
                     // When not loading, default values of the form "&?…#…" are evaluated. The
-                    // first two characters are dropped before evaluation. These calls pass i, not
-                    // iRow, as the row.
+                    // first two characters are dropped before evaluation. These calls pass iRow
+                    // as the row.
                     if (!m_bLoading)
                     {
                         for (int j = 0; j < m_lstLayoutColIndex.Count; j++)
@@ -1234,15 +1234,15 @@ namespace Focus.Transactions.UI
                                 {
                                     VariablePar objVariable = new VariablePar();
                                     objVariable.Var = strDefaultValue.Substring(2);
-                                    grdBody.SetCellText(i, m_lstLayoutColIndex[j], GetVariableValue(objVariable, i));
+                                    grdBody.SetCellText(iRow, m_lstLayoutColIndex[j], GetVariableValue(objVariable, iRow));
                                 }
                                 else
                                 {
-                                    decimal dValue = EvaluateBodyFormula(strDefaultValue.Substring(2), i);
+                                    decimal dValue = EvaluateBodyFormula(strDefaultValue.Substring(2), iRow);
                                     if (grdBody.Columns[m_lstLayoutColIndex[j]].ColumnType == GridColumnType.CheckControl)
-                                        grdBody.SetCellText(i, m_lstLayoutColIndex[j], Convert.ToInt32(dValue));
+                                        grdBody.SetCellText(iRow, m_lstLayoutColIndex[j], Convert.ToInt32(dValue));
                                     else
-                                        grdBody.SetCellText(i, m_lstLayoutColIndex[j], dValue);
+                                        grdBody.SetCellText(iRow, m_lstLayoutColIndex[j], dValue);
                                 }
                             }
                         }
@@ -1274,7 +1274,7 @@ namespace Focus.Transactions.UI
                                         if (m_objVoucherSettings.ArrVoucherRules != null && m_objVoucherSettings.ArrVoucherRules.Length != 0
                                             && m_objVoucherSettings.ArrVoucherRules.Where(p => p.onLeave && p.IsRuleActive &&
                                             IsFieldInRule(m_objVoucherSettings.ArrVoucherRules, ((int)arrBodyData[i].Sales.ScreenData[k].FieldId | (int)RuleFormulaFieldTypes.Product))).ToArray().Length > 0)
-                                            grdBody_CellLeave(grdBody, new FGrid.CellLeaveEventArgs(i, m_lstScreenColIndex[j], null, ""));
+                                            grdBody_CellLeave(grdBody, new FGrid.CellLeaveEventArgs(iRow, m_lstScreenColIndex[j], null, ""));
                                         break;
                                     }
                                 }
@@ -1303,25 +1303,25 @@ namespace Focus.Transactions.UI
             // Calculate Bins for transfers. 
             int iRowCount = 0;
             // When GRN auto-select is on and not loading, each bin cell is entered and left so
-            // bins are allocated automatically. These calls address rows 0 to n-1, not the rows
-            // just filled.
+            // bins are allocated automatically. These calls address the rows just filled.
             if (!m_bLoading && Convert.ToBoolean(Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.BusinessRules, (int)BusinessRules.GRNAutoSelect)))
             {
                 if (m_iBinsCol > 0 || m_iBins2Col > 0)
                 {
                     iRowCount = arrBodyData.Length;
+                    iRow = iOrigRow;
 
                     for (int i = 0; i < iRowCount; i++)
                     {
                         if (m_iBinsCol > 0)
                         {
-                            grdBody_CellEnter(grdBody, new FGrid.CellEnterEventArgs(i, (int)m_iBinsCol, null, ""));
-                            grdBody_CellLeave(grdBody, new FGrid.CellLeaveEventArgs(i, (int)m_iBinsCol, null, ""));
+                            grdBody_CellEnter(grdBody, new FGrid.CellEnterEventArgs(iRow, (int)m_iBinsCol, null, ""));
+                            grdBody_CellLeave(grdBody, new FGrid.CellLeaveEventArgs(iRow, (int)m_iBinsCol, null, ""));
                         }
                         if (m_iBins2Col > 0)
                         {
-                            grdBody_CellEnter(grdBody, new FGrid.CellEnterEventArgs(i, (int)m_iBins2Col, null, ""));
-                            grdBody_CellLeave(grdBody, new FGrid.CellLeaveEventArgs(i, (int)m_iBins2Col, null, ""));
+                            grdBody_CellEnter(grdBody, new FGrid.CellEnterEventArgs(iRow, (int)m_iBins2Col, null, ""));
+                            grdBody_CellLeave(grdBody, new FGrid.CellLeaveEventArgs(iRow, (int)m_iBins2Col, null, ""));
                         }
 
                         iRow++;
