@@ -142,12 +142,12 @@ namespace Focus.Transactions.UI
 
             bool bTransfer = FConvert.IsItTransfer(m_iVoucherType);
             _AuthStatus aStatus = _AuthStatus.Authentic;
-            // aStatus is not reset per row. A row with no matching entry in m_lstLoadedData
-            // inherits the status of the last row that had one, or Authentic if none did yet.
+            // aStatus is reset per row. A row with no matching entry in m_lstLoadedData
+            // is treated as Authentic.
             for (int i = 0; i < m_objTrans.BodyData.Length; i++)
             {
                 LoadedData[] arrLatestBody = m_lstLoadedData.Where(p => p.BodyId == m_objTrans.BodyData[i].BodyId).ToArray();
-                if (arrLatestBody.Length != 0) aStatus = arrLatestBody[0].AuthStatus;
+                aStatus = (arrLatestBody.Length != 0) ? arrLatestBody[0].AuthStatus : _AuthStatus.Authentic;
 
                 // A row with SuspendFA is left out only while its status is Authentic; under any
                 // other status it still counts toward the total.
@@ -175,7 +175,7 @@ namespace Focus.Transactions.UI
                     if (!m_objTrans.BodyData[i].Flags.FooterRow)
                         continue;
                     LoadedData[] arrLatestBody = m_lstLoadedData.Where(p => p.BodyId == m_objTrans.BodyData[i].BodyId).ToArray();
-                    if (arrLatestBody.Length != 0) aStatus = arrLatestBody[0].AuthStatus;
+                    aStatus = (arrLatestBody.Length != 0) ? arrLatestBody[0].AuthStatus : _AuthStatus.Authentic;
                     if (m_objTrans.BodyData[i].Flags.SuspendFA && aStatus == _AuthStatus.Authentic)
                         continue;
                     if (m_objTrans.BodyData[i].Book != m_objTrans.BodyData[0].Book)
