@@ -65,6 +65,7 @@ namespace Focus.Transactions.UI
                         if (iMasterId > 0 || strArrFormulas.Length == 1)//formulas availables for masters
                         {
                             object objValue = GetVariableValue(objPar, 0, null);
+                            strValue = Convert.ToString(objValue);
 
                             if (objProp.Control is FControls.FOptionControl)
                             {
