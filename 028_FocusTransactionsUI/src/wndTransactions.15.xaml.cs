@@ -227,15 +227,12 @@ namespace Focus.Transactions.UI
                                     objColProp.Account2 = iVatConfig2AC;
                                     objColProp.AddToNet = bAdd;
 
-                                    // Without a tax code column, continue skips both the posting
-                                    // of the VAT column and the restore step at the end of the
-                                    // loop. The accounts set just above are what stay in place.
-                                    if (iTaxCodeCol < 0)
-                                        continue;
-
-                                    // This assumes BodyExtra is present and reaches iTaxCodeCol.
+                                    // Without a tax code column, or when the row has no tax code
+                                    // entry, the tax type is 0 and the VAT column is posted with
+                                    // the accounts set just above.
                                     // Convert.ToInt32 turns a null Tag into 0.
-                                    int iTaxType = Convert.ToInt32(lstBody[i].BodyExtra[iTaxCodeCol].Tag);
+                                    int iTaxType = (iTaxCodeCol >= 0 && lstBody[i].BodyExtra != null && lstBody[i].BodyExtra.Length > iTaxCodeCol)
+                                        ? Convert.ToInt32(lstBody[i].BodyExtra[iTaxCodeCol].Tag) : 0;
 
                                     if (iTaxType == (int)TaxType.Exempt || iTaxType == (int)TaxType.ZeroRated)
                                     {
@@ -544,10 +541,10 @@ namespace Focus.Transactions.UI
                                 int itype = 0;
                                 // For the VAT column the accounts are chosen by voucher type, by
                                 // the row's account types and by the tax code. A missing tax code
-                                // column leaves itype at 0.
+                                // column, or a row without a tax code entry, leaves itype at 0.
                                 if (j == iVatCol2)
                                 {
-                                    if (iTaxCodeCol >= 0)
+                                    if (iTaxCodeCol >= 0 && lstBody[i].BodyExtra != null && lstBody[i].BodyExtra.Length > iTaxCodeCol)
                                     {
                                         itype = Convert.ToInt32(lstBody[i].BodyExtra[iTaxCodeCol].Tag);
                                         if (itype == (int)TaxType.Exempt || itype == (int)TaxType.ZeroRated)
@@ -986,7 +983,7 @@ namespace Focus.Transactions.UI
                                         }
                                         // In production planning, reverse-charge and RCM rows post
                                         // no VAT amount, whatever accounts were chosen above.
-                                        if (iTaxCodeCol >= 0)
+                                        if (iTaxCodeCol >= 0 && lstBody[i].BodyExtra != null && lstBody[i].BodyExtra.Length > iTaxCodeCol)
                                         {
                                             itype = Convert.ToInt32(lstBody[i].BodyExtra[iTaxCodeCol].Tag);
                                             if (itype == (int)TaxType.ReverseCharge || itype == (int)TaxType.RCM)
@@ -1462,7 +1459,7 @@ namespace Focus.Transactions.UI
                                 bCode = true;
                             }
 
-                            if (objColProp.Account2 <= 0 || objColProp.Account1 == m_objTrans.BodyData[i].Book)
+                            if (objColProp.Account2 <= 0 || objColProp.Account2 == m_objTrans.BodyData[i].Book)
                             {
                                 lstBody[i].OriginalAmounts[1] += dAmount;
                                 bBook = true;
@@ -1524,6 +1521,7 @@ namespace Focus.Transactions.UI
                                         {
                                             lstExtraBody[k].OriginalAmounts[0] += objExtraBody.OriginalAmounts[0];
                                             lstExtraBody[k].OriginalAmounts[1] += objExtraBody.OriginalAmounts[1];
+                                            break;
                                         }
                                     }
                                 }
@@ -2039,8 +2037,9 @@ namespace Focus.Transactions.UI
                         else
                             // set the contri factor for screen column based Apportion
                         {
-                            // dApportionValue is not reset between footers, so for field-based
-                            // apportioning it adds to the value left by the previous footer.
+                            // dApportionValue is reset here, so for field-based apportioning it
+                            // holds only this footer's basis.
+                            dApportionValue = decimal.Zero;
                             for (int apportion = 0; apportion < m_objTrans.BodyData.Length; apportion++)
                             {
                                 if (m_objTrans.BodyData[apportion].Sales != null && m_objTrans.BodyData[apportion].Sales.ScreenData != null)
@@ -2380,9 +2379,9 @@ namespace Focus.Transactions.UI
                             break;
 
                             // AddToNet 2 takes the shares straight out of the original amounts,
-                            // without Amount3 in the basis. On the book side the balance is made
-                            // positive first, so a negative footer leaves twice its value as the
-                            // remainder on row 0. The detail rows are reduced only when the
+                            // without Amount3 in the basis. On the book side the balance keeps
+                            // the footer's sign, so only the rounding remainder goes to row 0.
+                            // The detail rows are reduced only when the
                             // footer's book account is the first row's book.
                             case 2:
                                 if (objColProp.Account2 > 0)
@@ -2390,9 +2389,7 @@ namespace Focus.Transactions.UI
                                     if (dApportionValue != decimal.Zero)
                                     {
                                         decimal dApportionBalance = ((ScreenData)m_objTrans.Footer[i]).Value;
-                                        // for negative footers!
-                                        if (dApportionBalance < decimal.Zero)
-                                            dApportionBalance *= -1;
+                                        // for negative footers the balance keeps its sign, like the shares.
                                         for (int k = 0; k < lstBody.Count; k++)
                                         {
                                             if (lstBody[k].Flags.Void == false && lstBody[k].RowType == _RowType.Details)
@@ -2547,7 +2544,8 @@ namespace Focus.Transactions.UI
                                 if (objColProp.AddToNet == 1 && objColProp.VATType == 0 && objColProp.Account2 > 0
                                     && ((ScreenData)m_objTrans.Footer[i]).Value > decimal.Zero)
                                     objBody.Quantity = 0;
-                                lstExtraCodeTypes.Add(objColProp.Account1Type);
+                                if (code > 0)
+                                    lstExtraCodeTypes.Add(objColProp.Account1Type);
                             }
                             if (objColProp.AddToNet != 2 || !bBook)
                             {
@@ -2671,6 +2669,7 @@ namespace Focus.Transactions.UI
                                 {
                                     lstTemp[j].OriginalAmounts[0] += objBody.OriginalAmounts[0];
                                     lstTemp[j].OriginalAmounts[1] += objBody.OriginalAmounts[1];
+                                    break;
                                 }
                             }
                         }
