@@ -323,6 +323,7 @@ namespace Focus.Transactions.UI
             }
             catch (Exception exc)
             {
+                IsEnabled = true;
                 General.TraceError(exc.Message);
             }
         }

@@ -499,8 +499,8 @@ namespace Focus.Transactions.UI
 
 			try
 			{
-				// The screen is disabled during the load; if the load throws, the catch below only
-				// traces, so IsEnabled stays false.
+				// The screen is disabled during the load; if the load throws, the catch below
+				// enables it again.
 				IsEnabled = false;
 				using (new OverrideCursor(Cursors.Wait))
 				{
@@ -594,6 +594,7 @@ namespace Focus.Transactions.UI
 			}
 			catch (Exception ex)
 			{
+				IsEnabled = true;
 				General.TraceError(ex.Message);
 			}
 			finally { }
