@@ -466,9 +466,9 @@ namespace Focus.Transactions.UI
                 catch (Exception ex)
                 {
                     General.TraceError(ex.Message);
+                    return;
                 }
-                // If the server call threw, arrBodyData is still null and this line throws. The
-                // same filter-agreement rule as CanClub applies here.
+                // The same filter-agreement rule as CanClub applies here.
                 if (arrBodyData.Length > 1)
                 {
                     // Do not load transactions if filter fields are not equal for all transactions
