@@ -44,8 +44,8 @@ namespace Focus.Transactions.UI
             // that takes no bins, so nothing is loaded for it.
             if ((bool)m_lstNoBins.Where(p => p.ID == iRowIndex).ToArray()[0].Tag) return;
             // The per-row Warehouse2 flag is read only when m_lstNoWH2Bins is non-empty and its
-            // count reaches the row index; otherwise the single m_bNoWH2Bin flag decides.
-            if (m_lstNoWH2Bins.Count >= iRowIndex && m_lstNoWH2Bins.Count != 0)
+            // count exceeds the row index; otherwise the single m_bNoWH2Bin flag decides.
+            if (m_lstNoWH2Bins.Count > iRowIndex && m_lstNoWH2Bins.Count != 0)
             { if ((bool)m_lstNoWH2Bins.Where(p => p.ID == iRowIndex).ToArray()[0].Tag) return; }
             else { if (m_bNoWH2Bin) return; }
 
