@@ -310,14 +310,14 @@ namespace Focus.Transactions.UI
                 bool bIsASV = ((m_iVoucherType & 65280) == 7168 || (m_iVoucherType & 65280) == 5888) ? true : false;
 
                 // Row count for the properties group. m_bSalesType gives 5 rows; a payment voucher
-                // or masked type 8704 gives 4; anything else gives 3. The rows hold the fixed
+                // or masked type 8704 or 2816 gives 4; anything else gives 3. The rows hold the fixed
                 // buttons in rows 0 and 1, the optional buttons in row 2, and Auto allocate with
                 // Update stock value reaching row 3.
                 iGroup = rbnTrans.AddGroup
                 (
                     "grpProperties",
                     3,
-                    (m_bSalesType) ? 5 : (bIsPayment || (m_iVoucherType & 65280) == 8704) ? 4 : (m_bSalesType) ? 4 : 3,
+                    (m_bSalesType) ? 5 : (bIsPayment || (m_iVoucherType & 65280) == 8704) ? 4 : ((m_iVoucherType & 65280) == 2816) ? 4 : 3,
                     false,
                     iTab
                 );
