@@ -209,10 +209,10 @@ namespace Focus.Transactions.UI
                         bool bReceivables = false;
                         if (m_lstBodyCodeType.Count > e.RowIndex)
                         {
-                            // This reads the first entry with an AccountTypes tag, not the entry
-                            // for e.RowIndex. The Count check only makes sure enough entries
-                            // exist.
-                            AccountTypes eType = (AccountTypes)m_lstBodyCodeType.Where(p => p.Tag is AccountTypes).ToArray()[0].Tag;
+                            // This reads the entry for e.RowIndex. A row without one counts as
+                            // no account type.
+                            var arrRowCodeType = m_lstBodyCodeType.Where(p => p.ID == e.RowIndex && p.Tag is AccountTypes).ToArray();
+                            AccountTypes eType = arrRowCodeType.Length != 0 ? (AccountTypes)arrRowCodeType[0].Tag : AccountTypes.None;
                             if (eType == AccountTypes.Receivables || eType == AccountTypes.CreditCard || eType == AccountTypes.Credit)
                             {
                                 bReceivables = true;
@@ -220,7 +220,8 @@ namespace Focus.Transactions.UI
                         }
                         if (!bReceivables && m_lstBodyBookType.Count > e.RowIndex)
                         {
-                            AccountTypes eType = (AccountTypes)m_lstBodyBookType.Where(p => p.Tag is AccountTypes).ToArray()[0].Tag;
+                            var arrRowBookType = m_lstBodyBookType.Where(p => p.ID == e.RowIndex && p.Tag is AccountTypes).ToArray();
+                            AccountTypes eType = arrRowBookType.Length != 0 ? (AccountTypes)arrRowBookType[0].Tag : AccountTypes.None;
                             if (eType == AccountTypes.Receivables || eType == AccountTypes.CreditCard || eType == AccountTypes.Credit)
                             {
                                 bReceivables = true;
@@ -464,10 +465,9 @@ namespace Focus.Transactions.UI
                                     // row without an item.
                                     if (iProd <= 0)
                                         return;
-                                    // First() throws when the item is missing from the issue data.
-                                    // The outer catch then ends the handler silently, so the null
-                                    // check after it never sees a missing item.
-                                    var issueInfo = objProductionRetData.arrIssuesData.ToList().Where(p => p.iItemId == iProd).First();
+                                    // An item missing from the issue data gives null, and the null
+                                    // check after it skips the limit.
+                                    var issueInfo = objProductionRetData.arrIssuesData.ToList().Where(p => p.iItemId == iProd).FirstOrDefault();
 
                                     if (issueInfo != null && dValue > issueInfo.BalanceQuantity)
                                     {
@@ -1320,10 +1320,8 @@ namespace Focus.Transactions.UI
                             }
                             bool bPreloadOfRateApplied = false;
                             decimal dPreloadRateValue = 0.0M;
-                            // This reads the rate column's Tag before the m_iRateCol > 0 check, so
-                            // a missing rate column (-1) throws here and the catch ends the
-                            // handler.
-                            FieldProperties objFieldProp = (FieldProperties)((FGrid)Sndr).Columns[m_iRateCol].Tag;
+                            // The rate column's Tag is read only when a rate column exists.
+                            FieldProperties objFieldProp = m_iRateCol >= 0 ? (FieldProperties)((FGrid)Sndr).Columns[m_iRateCol].Tag : null;
 
                             if (m_iRateCol > 0)
                             {
@@ -1380,7 +1378,7 @@ namespace Focus.Transactions.UI
                             {
                                 // In a bill of material, the output item takes the stored rate
                                 // preload when its rate column has no preload formula of its own.
-                                if (iItem == m_iOutputiItem && string.IsNullOrEmpty(objFieldProp.Preload))
+                                if (iItem == m_iOutputiItem && objFieldProp != null && string.IsNullOrEmpty(objFieldProp.Preload))
                                 {
                                     dPreloadRateValue = m_dRatePreload;
                                     grdBody.SetCellText(e.RowIndex, m_iRateCol, dPreloadRateValue.ToString(), true);
