@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Threading;
 using System.Xml.Serialization;
@@ -274,6 +275,105 @@ namespace Focus.Tests.DataStructs
         {
             public double Returned { get; set; }
             public ReturnLine(CustLineWise objLine) : base(objLine) { }
+        }
+
+        // A bin line takes back the quantities saved for its own document, not another
+        // document's line on the same bin.
+        [Fact]
+        public void BinReservationTakesTheQuantitiesOfItsOwnDocument()
+        {
+            Func<BinReservationDetails[], Reservations> bins = arr => new BinReservationList { ReserveType = 3, ReserveByBin = true, ProductId = 1, BinList = new List<BinReservationDetails>(arr) };
+            AutoReservation objAuto = new AutoReservation();
+            objAuto.arrReservations = new[] { bins(new[] { new BinReservationDetails { BinId = 5, DocumentId = 2 } }) };
+            objAuto.arrRes = new[] { bins(new[] { new BinReservationDetails { BinId = 5, DocumentId = 1, ReserveQty = 4 }, new BinReservationDetails { BinId = 5, DocumentId = 2, ReserveQty = 7 } }) };
+            objAuto.AssignBinReservedValue(objAuto.arrReservations, objAuto.arrRes, 0);
+            Assert.Equal(7m, ((BinReservationList)objAuto.arrReservations[0]).BinList[0].ReserveQty);
+        }
+
+        private static Transaction MappingSource(params TransBody[] arrBody)
+        {
+            Transaction objTrans = new Transaction();
+            objTrans.BodyData = arrBody;
+            return objTrans;
+        }
+
+        private static Transaction Map(Transaction objTrans, VWVoucherTriggersFldMap objMap)
+        {
+            return new TransGeneral().CreateTransactionFromMapping(objTrans, 0x0901, new List<VWVoucherTriggersFldMap> { objMap }, false, 0, 0, 5, 7);
+        }
+
+        // A fixed inventory tag reaches the new document when the source also has rows that are
+        // not carried over.
+        [Fact]
+        public void FixedTagMappingSkipsTheRowsNotCarriedOver()
+        {
+            Transaction objNew = Map(MappingSource(new TransBody(), new TransBody { RowType = _RowType.Other }), new VWVoucherTriggersFldMap { iNewDocFieldId = 268435456 | 7, sValue = "9", MapType = MapType.FixedMap });
+            Assert.Equal(9, objNew.BodyData.Single().InvTag);
+        }
+
+        // A footer field mapped to a standard field makes the document even when the source has
+        // no footer.
+        [Fact]
+        public void FooterMappingWithoutASourceFooterStillMakesTheDocument()
+        {
+            Assert.Single(Map(MappingSource(new TransBody()), new VWVoucherTriggersFldMap { iCurrDocFieldId = 134217728 | 1, iNewDocFieldId = 5, MapType = MapType.DirectMap }).BodyData);
+        }
+
+        // A body screen field mapped to a header extra field carries its input.
+        [Fact]
+        public void BodyScreenFieldGoesToTheHeaderExtraField()
+        {
+            TransBody objBody = new TransBody { Sales = new TransSales { ScreenData = new[] { new ScreenData { FieldId = 7, Input = 12 } } } };
+            Transaction objNew = Map(MappingSource(objBody), new VWVoucherTriggersFldMap { iCurrDocFieldId = 33554432 | 7, iNewDocFieldId = 67108864 | 9, MapType = MapType.DirectMap });
+            Assert.Equal(12m, objNew.HeaderExtra.Single(p => p.ID == (67108864 | 9)).Tag);
+        }
+
+        private static VWVoucherFields ViewField(int iFieldId, string sName, _SectionFieldPrefs ePosition = _SectionFieldPrefs.AfterProduct)
+        {
+            return new VWVoucherFields { iFieldId = iFieldId, sFieldName = sName, sCaption = sName, iPosition = (byte)ePosition };
+        }
+
+        private static string[] Refreshed(VWVoucherFields[] arrDoc, VWVoucherFields[] arrView)
+        {
+            return TransactionDefault.RefreshViewFields(arrDoc, arrView).Select(p => p.sFieldName).ToArray();
+        }
+
+        // A document field the view lacks is added even when the view had fields that are gone.
+        [Fact]
+        public void RefreshedViewGetsTheNewDocumentFieldAfterADroppedOne()
+        {
+            Assert.Equal(new[] { "A", "B" }, Refreshed(new[] { ViewField(1, "A"), ViewField(2, "B") }, new[] { ViewField(9, "X"), ViewField(1, "A") }));
+        }
+
+        // A multi-row field stays in a layout that has no Quantity, and one already between
+        // Quantity and Rate keeps its place.
+        [Fact]
+        public void MultiRowFieldsStayInTheRefreshedView()
+        {
+            VWVoucherFields[] arrNoQty = { ViewField((int)VTFIELDFLAG.MULTIROW | 1, "M") };
+            Assert.Equal(new[] { "M" }, Refreshed(arrNoQty, arrNoQty));
+            VWVoucherFields[] arrFields = { ViewField((int)VTFIELDID.QUANTITY, "Qty"), ViewField((int)VTFIELDFLAG.MULTIROW | 1, "M", _SectionFieldPrefs.AfterQuantityUnit), ViewField((int)VTFIELDID.RATE, "Rate") };
+            Assert.Equal(new[] { "Qty", "M", "Rate" }, Refreshed(arrFields, arrFields));
+        }
+
+        // The main product prints as its id, and a summed bill field prints each row's own total.
+        [Fact]
+        public void PrintValuesAreThoseOfEachRow()
+        {
+            TransactionPrintCommon objPrint = new TransactionPrintCommon();
+            Transaction objTrans = MappingSource(new TransBody { Sales = new TransSales { Product = 17 } });
+            Assert.Equal(new object[] { "17" }, objPrint.GetVoucherSpecificValues((int)VOUCHER_FIELD.MAINPRODUCT, objTrans, ModifierPrintOption.PRINT_MODIFIER));
+            Func<decimal, TransBody> billRow = mAmount => new TransBody { BillwiseData = new[] { new BillAdjustment { BillBaseInfo = new BillBaseInfo(), mBAIDInvoiceCurrency = mAmount } } };
+            objTrans = MappingSource(billRow(100), billRow(50));
+            Assert.Equal(new object[] { "100", "50" }, objPrint.GetReferenceValues((int)BILLWISE_FIELD.BILL_BASE_AMT, objTrans, CalendarType.Gregorian, false));
+        }
+
+        // The creator's and modifier's signatures are images whatever the case of their names.
+        [Fact]
+        public void CreatorSignatureIsAnImageField()
+        {
+            TemplateFields[] arrFields = new TransactionPrintCommon().GetUserSpecificTemplate(new UserContactDetails[0], 1);
+            Assert.Equal(MasterDataType.BLOB, arrFields.Single(p => p.FieldId == 30).DataType);
         }
 
         // A line of a derived kind is built from a plain sale line.
