@@ -1265,9 +1265,8 @@ namespace Focus.Transactions.UI
                             objBillAdjustment.iProduct = m_arrAdjustedReferences[j].iProduct;
                             objBillAdjustment.iCode = m_arrAdjustedReferences[j].iCode;
                             objBillAdjustment.mBATDConversionRate = m_arrAdjustedReferences[j].mBATDConversionRate;
-                            // Here the bill-currency amount is divided by the local rate, not the
-                            // invoice rate.
-                            objBillAdjustment.mBATDBillCurrency = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(m_arrAdjustedReferences[j].mBATDBaseCurrency)) / Convert.ToDecimal(m_LocalCurrency.ExchangeRate);
+                            // Here the bill-currency amount is divided by the invoice rate.
+                            objBillAdjustment.mBATDBillCurrency = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(m_arrAdjustedReferences[j].mBATDBaseCurrency)) / Convert.ToDecimal(m_arrBreakupByTag[0].mBAIDConversionRate);
                             objBillAdjustment.iLocalCurrencyId = m_LocalCurrency.CurrencyId;
                             objBillAdjustment.mBATDLocalConversionRate = Convert.ToDecimal(m_LocalCurrency.ExchangeRate);
                             objBillAdjustment.mBATDLocalCurrency = objBillAdjustment.mBATDBillCurrency * Convert.ToDecimal(m_LocalCurrency.ExchangeRate);
@@ -2706,13 +2705,13 @@ namespace Focus.Transactions.UI
                                 m_arrPendingBills[i].mAAdIDInvoiceCurrency = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(Convert.ToDecimal(m_arrPendingBills[i].mAAdIDBaseCurrency)/ Convert.ToDecimal(m_arrPendingBills[i].mBAIDConversionRate)));
                                 m_arrPendingBills[i].mNativeCurrency = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(Convert.ToDecimal(m_arrPendingBills[i].mAAdIDBaseCurrency) / Convert.ToDecimal(m_objBillFilter.dRate)));
                                 decimal dExchange=0;
-                                if (Convert.ToDecimal(m_arrPendingBills[i].mAAIDBaseCurrency) == Convert.ToDecimal(m_arrPendingBills[i].mBAIDInvoiceCurrency))
+                                if (Convert.ToDecimal(m_arrPendingBills[i].mAAdIDBaseCurrency) == Convert.ToDecimal(m_arrPendingBills[i].mBAIDInvoiceCurrency))
                                 {
-                                    dExchange = m_arrPendingBills[i].dPreviousAdjustedAmount + m_arrPendingBills[i].mAAIDBaseCurrency - m_arrPendingBills[i].OriginalAmount;
+                                    dExchange = m_arrPendingBills[i].dPreviousAdjustedAmount + m_arrPendingBills[i].mAAdIDBaseCurrency - m_arrPendingBills[i].OriginalAmount;
                                 }
                                 else
                                 {
-                                    dExchange = (Convert.ToDecimal(m_arrPendingBills[i].mBAIDConversionRate) - Convert.ToDecimal(m_arrPendingBills[i].mBATDConversionRate)) * Convert.ToDecimal(m_arrPendingBills[i].mAAIDInvoiceCurrency);
+                                    dExchange = (Convert.ToDecimal(m_arrPendingBills[i].mBAIDConversionRate) - Convert.ToDecimal(m_arrPendingBills[i].mBATDConversionRate)) * Convert.ToDecimal(m_arrPendingBills[i].mAAdIDInvoiceCurrency);
                                 }
                                 m_arrPendingBills[i].mExchangeDifference = dExchange* (m_bPositiveAmount ? 1 : -1);
                                 if (bUseLocalCurrency && m_iFATagId > 0)
@@ -2756,6 +2755,7 @@ namespace Focus.Transactions.UI
                                 objExtraDetails.MaintainInInviceCurrency = bMaintainInInvoiceCurrency;
                                 objExtraDetails.mBAIDConversionRate = objExtraDetails.mBATDConversionRate;
                                 objExtraDetails.mBAIDLocalConversionRate = objExtraDetails.mBATDLocalConversionRate;
+                                objExtraDetails.mAAdIDBaseCurrency = objExtraDetails.dDiscountAmount;
                                 objExtraDetails.mAAdIDInvoiceCurrency = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(Convert.ToDecimal(objExtraDetails.mAAdIDBaseCurrency) / Convert.ToDecimal(objExtraDetails.mBATDConversionRate)));
                                 objExtraDetails.mNativeCurrency = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(Convert.ToDecimal(objExtraDetails.mAAdIDBaseCurrency) / Convert.ToDecimal(m_objBillFilter.dRate)));
                                 objExtraDetails.mExchangeDifference = 0;
