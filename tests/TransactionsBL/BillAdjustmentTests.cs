@@ -138,5 +138,49 @@ namespace Focus.Tests.TransactionsBL
             Assert.Equal(new[] { 150m, 150m }, arrInstalments.Select(i => i.mBATDBaseCurrency));
             Assert.Equal(new Date(2024, 1, 17, CalendarType.Application).Value, arrInstalments[1].dDueDate);
         }
+
+        // With only the product splitting a tag, rows of one product merge whatever their account.
+        [Fact]
+        public void ProductOnlyTotalsMergeAProductAcrossAccounts()
+        {
+            AutoAdjustBills objAdjust = Adjuster();
+            Set(objAdjust, "m_bProductNewRef", true);
+            BillAdjustment[] arrRows = { Row(1, 100), Row(1, 50), Row(1, 30) };
+            arrRows[0].iAccount = arrRows[1].iAccount = 1;
+            arrRows[2].iAccount = 2;
+            arrRows[0].iProduct = arrRows[2].iProduct = 1;
+            arrRows[1].iProduct = 2;
+            BillAdjustment[] arrTotal = Run<BillAdjustment[]>(objAdjust, "FormBreakupByTagData", "m_arrBreakupByTag", new object[] { arrRows });
+            Assert.Equal(new[] { 130m, 50m }, arrTotal.Select(t => t.mBATDBaseCurrency));
+        }
+
+        // Over the tag's limit, the tag keeps what all the other bills of the tag hold.
+        [Fact]
+        public void OverTheTagLimitTheOtherBillsOfTheTagAreSummed()
+        {
+            AutoAdjustBills objAdjust = Adjuster();
+            BillAdjustment[] arrBills = { Bill(1, 50), Bill(1, 40), Bill(1, 30) };
+            foreach (BillAdjustment objBill in arrBills)
+                objBill.mAAIDBaseCurrency = objBill.mBAIDInvoiceCurrency;
+            BillAdjustment[] arrTags = { Row(1, 100) };
+            Set(objAdjust, "m_arrPendingBills", arrBills);
+            Set(objAdjust, "m_arrBreakupByTag", arrTags);
+            Assert.False((bool)typeof(AutoAdjustBills).GetMethod("CheckAdjustmentAmountWithBreakupAmount", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(objAdjust, new object[] { 0 }));
+            Assert.Equal(70m, arrTags[0].mAAIDBaseCurrency);
+        }
+
+        // An advance on a bill with a discount gets a discount row of the discount alone.
+        [Fact]
+        public void TheDiscountRowOfAnAdvanceCarriesTheDiscount()
+        {
+            AutoAdjustBills objAdjust = Adjuster();
+            BillAdjustment objBill = Bill(1, 500);
+            objBill.mAAdIDBaseCurrency = 480;
+            objBill.dDiscountAmount = 20;
+            Set(objAdjust, "m_arrPendingBills", new[] { objBill });
+            Set(objAdjust, "m_arrBreakupByTag", new[] { Row(1, 500) });
+            BillAdjustment[] arrOut = Run<BillAdjustment[]>(objAdjust, "OK", "m_arrAdjustedBills");
+            Assert.Equal(new[] { 480m, 20m }, arrOut.Select(b => b.mAAdIDBaseCurrency));
+        }
     }
 }
