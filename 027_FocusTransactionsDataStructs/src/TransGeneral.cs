@@ -535,13 +535,9 @@ namespace Focus.Transactions.DataStructs
                     }
                     if ((iFieldId & 67108864) > 0)
                     {
-                        if (objTrans.BodyData[0].Sales != null && objTrans.BodyData[0].Sales.ScreenData != null)
+                        if (iScreenPos >= 0)
                         {
-                            ScreenData[] scrDatas = objTrans.BodyData[0].Sales.ScreenData.Where(p => p.FieldId == (arrScreenBodyFlds[iCounter].iCurrDocFieldId & 16777215)).ToArray();
-                            if (scrDatas.Length > 0)
-                            {
-                                lstHeaderExtra.Add(new IdNamePair(iFieldId, scrDatas[0].Input));
-                            }
+                            lstHeaderExtra.Add(new IdNamePair(iFieldId, objTrans.BodyData[0].Sales.ScreenData[iScreenPos].Input));
                         }
                     }
                     else if ((iFieldId & 16777216) > 0)
@@ -639,13 +635,9 @@ namespace Focus.Transactions.DataStructs
                     }
                     if ((iFieldId & 67108864) > 0)
                     {
-                        if (objTrans.BodyData[0].Sales != null && objTrans.BodyData[0].Sales.ScreenData != null)
+                        if (iScreenPos >= 0)
                         {
-                            ScreenData[] scrDatas = objTrans.BodyData[0].Sales.ScreenData.Where(p => p.FieldId == (arrScreenBodyOpFlds[iCounter].iCurrDocFieldId & 16777215)).ToArray();
-                            if (scrDatas.Length > 0)
-                            {
-                                lstHeaderExtra.Add(new IdNamePair(iFieldId, scrDatas[0].Value));
-                            }
+                            lstHeaderExtra.Add(new IdNamePair(iFieldId, objTrans.BodyData[0].Sales.ScreenData[iScreenPos].Value));
                         }
                     }
                     else if ((iFieldId & 16777216) > 0)
