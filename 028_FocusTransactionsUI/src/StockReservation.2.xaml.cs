@@ -113,18 +113,12 @@ namespace Focus.Transactions.UI
                         }
                         else
                         {
-                            count = false;
                             // When the product already has a group further on, the scan goes on
                             // until it reaches that group.
-                            var oQuery = (from p in arrProductWiseResDetail where p != null select p.ProductId).ToList();
-                            if (oQuery.Contains(arrReservations[i].ProductId))
-                            {
-                                continue;
-                            }
+                            count = false;
                         }
                     }
-                    // This runs for a new product, or when the scan stopped early as described
-                    // above.
+                    // This runs for a new product.
                     if (!count)
                     {
                         // Each branch copies the header fields from the line and starts an empty
