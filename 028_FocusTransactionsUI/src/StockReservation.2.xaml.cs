@@ -139,7 +139,7 @@ namespace Focus.Transactions.UI
                             ((StockReservationList)arrProductWiseResDetail[i]).StockList = new List<StockReservationDetails>();
                             FillStockWiseReserveDetails(arrReservations[i], i, -1);
                         }
-                        else if (arrReservations[i].ReserveType == Productreserve.Batch && arrReservations[i].ReserveByBatch && !arrReservations[i].ReserveByBin && !arrReservations[i].ReserveByRMA)
+                        else if (arrReservations[i].ReserveType == Productreserve.Batch && arrReservations[i].ReserveByBatch && !arrReservations[i].ReserveByRMA)
                         {
                             arrProductWiseResDetail[i] = new BatchReservationList();
                             arrProductWiseResDetail[i].ProductId = arrReservations[i].ProductId;
@@ -151,7 +151,10 @@ namespace Focus.Transactions.UI
                             arrProductWiseResDetail[i].InvTagId = arrReservations[i].InvTagId;
                             arrProductWiseResDetail[i].InvTagName = arrReservations[i].InvTagName;
                             ((BatchReservationList)arrProductWiseResDetail[i]).BatchList = new List<BatchWiseReservationDetails>();
-                            FillBatchWiseReserveDetails(arrReservations[i], i, -1);
+                            if (arrReservations[i].ReserveByBin)
+                                FillBinBatchWiseReserveDetails(arrReservations[i], i, -1);
+                            else
+                                FillBatchWiseReserveDetails(arrReservations[i], i, -1);
                         }
                         else if (arrReservations[i].ReserveType == Productreserve.Batch && !arrReservations[i].ReserveByBatch && !arrReservations[i].ReserveByBin && arrReservations[i].ReserveByRMA)
                         {
@@ -166,20 +169,6 @@ namespace Focus.Transactions.UI
                             arrProductWiseResDetail[i].InvTagName = arrReservations[i].InvTagName;
                             ((RMAReservationList)arrProductWiseResDetail[i]).RMAList = new List<RMAWiseReservationDetails>();
                             FillRMAWiseReserveDetails(arrReservations[i], i, -1);
-                        }
-                        else if (arrReservations[i].ReserveType == Productreserve.Batch && arrReservations[i].ReserveByBatch && arrReservations[i].ReserveByBin && !arrReservations[i].ReserveByRMA)
-                        {
-                            arrProductWiseResDetail[i] = new BatchReservationList();
-                            arrProductWiseResDetail[i].ProductId = arrReservations[i].ProductId;
-                            arrProductWiseResDetail[i].ProductCode = arrReservations[i].ProductCode;
-                            arrProductWiseResDetail[i].ProductName = arrReservations[i].ProductName;
-                            arrProductWiseResDetail[i].BaseUnitName = arrReservations[i].BaseUnitName;
-                            arrProductWiseResDetail[i].Quantity = arrReservations[i].Quantity;
-                            arrProductWiseResDetail[i].ReserveType = arrReservations[i].ReserveType;
-                            arrProductWiseResDetail[i].InvTagId = arrReservations[i].InvTagId;
-                            arrProductWiseResDetail[i].InvTagName = arrReservations[i].InvTagName;
-                            ((BatchReservationList)arrProductWiseResDetail[i]).BatchList = new List<BatchWiseReservationDetails>();
-                            FillBinBatchWiseReserveDetails(arrReservations[i], i, -1);
                         }
                         // This is a separate if rather than else if. The conditions exclude the
                         // branches above, so at most one branch runs.
