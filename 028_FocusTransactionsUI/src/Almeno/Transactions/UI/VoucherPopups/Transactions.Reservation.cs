@@ -48,23 +48,18 @@ namespace Focus.Transactions.UI.VoucherPopups
 									&& p.DocumentId == ((BinReservationList)arrReservations[i]).BinList[j].DocumentId).Count() > 0)
 								{
 									// This match also requires DocumentId, so First() takes the
-									// entry saved for the same document.
-									decimal dReserve = ((BinReservationList)arrRes[i]).BinList.Where(p => p.BinId == ((BinReservationList)arrReservations[i]).BinList[j].BinId
+									// entry saved for the same document, and both quantities are
+									// read from that one entry.
+									BinReservationDetails objSaved = ((BinReservationList)arrRes[i]).BinList.Where(p => p.BinId == ((BinReservationList)arrReservations[i]).BinList[j].BinId
 												&& p.SkidId == ((BinReservationList)arrReservations[i]).BinList[j].SkidId
 												&& p.Flag == ((BinReservationList)arrReservations[i]).BinList[j].Flag
 												&& p.LotNo == ((BinReservationList)arrReservations[i]).BinList[j].LotNo
 												&& p.AllocStatusId == ((BinReservationList)arrReservations[i]).BinList[j].AllocStatusId
 												&& p.InvTagId == ((BinReservationList)arrReservations[i]).BinList[j].InvTagId
 												&& p.FullFillTransId == ((BinReservationList)arrReservations[i]).BinList[j].FullFillTransId
-												&& p.DocumentId == ((BinReservationList)arrReservations[i]).BinList[j].DocumentId).First().ReserveQty;
-									decimal dRelease = ((BinReservationList)arrRes[i]).BinList.Where(p => p.BinId == ((BinReservationList)arrReservations[i]).BinList[j].BinId
-												&& p.SkidId == ((BinReservationList)arrReservations[i]).BinList[j].SkidId
-												&& p.Flag == ((BinReservationList)arrReservations[i]).BinList[j].Flag
-												&& p.LotNo == ((BinReservationList)arrReservations[i]).BinList[j].LotNo
-												&& p.AllocStatusId == ((BinReservationList)arrReservations[i]).BinList[j].AllocStatusId
-												&& p.InvTagId == ((BinReservationList)arrReservations[i]).BinList[j].InvTagId
-												&& p.FullFillTransId == ((BinReservationList)arrReservations[i]).BinList[j].FullFillTransId
-												&& p.DocumentId == ((BinReservationList)arrReservations[i]).BinList[j].DocumentId).First().ReleasedQty;
+												&& p.DocumentId == ((BinReservationList)arrReservations[i]).BinList[j].DocumentId).First();
+									decimal dReserve = objSaved.ReserveQty;
+									decimal dRelease = objSaved.ReleasedQty;
 									((BinReservationList)arrReservations[i]).BinList[j].ReserveQty = dReserve;
 									((BinReservationList)arrReservations[i]).BinList[j].ReleasedQty = dRelease;
 								}
