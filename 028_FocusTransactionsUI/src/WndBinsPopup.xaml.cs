@@ -1276,7 +1276,7 @@ namespace Focus.Transactions.UI
                 {
                     for (int iHeld = 0; iHeld < m_Binsdata.BinDetails.Length; iHeld++)
                     {
-                        if (ReferenceEquals(arrGridRows[iRow], m_Binsdata.BinDetails[iHeld]) || arrGridRows[iRow].Id == m_Binsdata.BinDetails[iHeld].Id)
+                        if (arrGridRows[iRow].Id == m_Binsdata.BinDetails[iHeld].Id)
                         {
                             m_Binsdata.BinDetails[iHeld].ToBeAllocated = arrGridRows[iRow].ToBeAllocated;
                             break;
