@@ -133,7 +133,6 @@ namespace Focus.Transactions.UI
                 // the advance column is targeted but the cell keeps its existing value.
                 if (mTotal <= Convert.ToDecimal(txtNewref.Text == string.Empty ? "0" : txtNewref.Text) - Convert.ToDecimal(tbNewRefAmountAdjValue.Text))
                 {
-                    m_iColIndex = fgAdjustment.GetColumnIndex("mAAdIDBaseCurrency");
                     mExsistingAmount = Convert.ToDecimal(fgAdjustment.GetText(m_iPickAmountControl, m_iColIndex));
 
                     if (Convert.ToDecimal((Convert.ToDecimal(txtNewref.Text == string.Empty ? "0" : txtNewref.Text)) - Convert.ToDecimal(tbNewRefAmountAdjValue.Text) - mTotal) <= mAmount)
