@@ -270,8 +270,6 @@ namespace Focus.Transactions.UI
 					txtTo.Focus();
 					return false;
 				}
-				i = Convert.ToInt32(txtFrom.Text);
-				j = Convert.ToInt32(txtTo.Text);
 			}
 			k = Convert.ToInt32(rgrdChequeSeries.CurrentRowIndex);
 			for (z = 0; z < m_arrChequeSeries.Count; z++)
