@@ -250,13 +250,7 @@ namespace Focus.Transactions.UI
 			}
 			else
 			{
-				if (txtTo.Text.Length == 0 || txtFrom.Text.Length == 0)
-				{
-					General.TraceError("Enter series number");
-					return false;
-				}
-
-				if (!int.TryParse(txtFrom.Text, out i) || !int.TryParse(txtTo.Text, out j))
+				if (txtTo.Text.Length == 0 || txtFrom.Text.Length == 0 || !int.TryParse(txtFrom.Text, out i) || !int.TryParse(txtTo.Text, out j))
 				{
 					General.TraceError("Enter series number");
 					return false;
