@@ -35,7 +35,7 @@ namespace Focus.Transactions.UI
                 // With NewRef reference type, only one of new reference or on account may be
                 // non-zero; the entered on-account amount is cleared.
                 if (m_objReferenceType == ReferenceType.NewRef &&
-                    ((TextBox)txtOnAccount).Text.Trim().Length > 0 && Convert.ToDecimal(((TextBox)txtOnAccount).Text) > 0 && Convert.ToDecimal(((TextBox)txtNewref).Text.Trim().Length == 0 ? "0" : ((TextBox)txtNewref).Text) > 0)
+                    ((TextBox)txtOnAccount).Text.Trim().Length > 0 && Convert.ToDecimal(((TextBox)txtOnAccount).Text) > 0 && LIB.ConvertToDecimal(((TextBox)txtNewref).Text) > 0)
                 {
                     MessageBox.Show("When Breakup By tag is enabled use can enter either in New Referene or On Account no both");
                     ((TextBox)txtOnAccount).Text = "0";
@@ -62,7 +62,7 @@ namespace Focus.Transactions.UI
             else
             {
                 if (m_objReferenceType == ReferenceType.NewRef &&
-                ((TextBox)txtOnAccountTranCurr).Text.Trim().Length > 0 && Convert.ToDecimal(((TextBox)txtOnAccountTranCurr).Text) > 0 && Convert.ToDecimal(((TextBox)txtNewrefTranCurr).Text.Trim().Length == 0 ? "0" : ((TextBox)txtNewrefTranCurr).Text) > 0)
+                ((TextBox)txtOnAccountTranCurr).Text.Trim().Length > 0 && Convert.ToDecimal(((TextBox)txtOnAccountTranCurr).Text) > 0 && LIB.ConvertToDecimal(((TextBox)txtNewrefTranCurr).Text) > 0)
                 {
                     MessageBox.Show("When Breakup By tag is enabled use can enter either in New Referene or On Account no both");
                     ((TextBox)txtOnAccount).Text = "0";
