@@ -528,7 +528,7 @@ namespace Focus.Transactions.UI
                             objbillAdjustment.iLocalCurrencyId = m_DefaultCurrency.CurrencyId;
                             // The local rate is parsed from its text box. When local currency is
                             // hidden RefreshScreenData fills that box with 0.
-                            objbillAdjustment.mBATDLocalConversionRate = Convert.ToDecimal(tbLocalConversionRateValue.Text == string.Empty ? "0" : tbLocalConversionRateValue.Text);
+                            objbillAdjustment.mBATDLocalConversionRate = Convert.ToDecimal(tbLocalConversionRateValue.Text);
                             objbillAdjustment.mBATDLocalCurrency = objbillAdjustment.mBATDBillCurrency * objbillAdjustment.mBATDLocalConversionRate;
                             objbillAdjustment.mAAIDBaseCurrency = m_arrAdjustedReferences[i].mAAIDBaseCurrency;
                             objbillAdjustment.sNarration = m_arrAdjustedReferences[i].sNarration;
