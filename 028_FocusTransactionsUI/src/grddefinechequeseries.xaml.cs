@@ -102,7 +102,6 @@ namespace Focus.Transactions.UI
                 int iRow = 0;
                 int iCol = 0;
                 btnDelete.IsEnabled = true;
-                btnSave.IsEnabled = true;
                 grdChequesSeries.AddRows(arrChequeSeries.Count);                
 
                 for (iRow = 0; iRow < arrChequeSeries.Count; iRow++)
