@@ -377,7 +377,7 @@ namespace Focus.Transactions.UI
                     // Setting m_iGoToPage before clamping lets SetDataToHeaderGrid fetch forward
                     // up to the requested page.
                     int iPage;
-                    m_iCurrentPage = int.TryParse(txtpageNumber.Text, out iPage) ? iPage : m_iCurrentPage + 1; m_iCurrentPage--;
+                    if (int.TryParse(txtpageNumber.Text, out iPage)) m_iCurrentPage = iPage - 1;
                     m_iGoToPage = m_iCurrentPage;
                     if (m_iCurrentPage < 0) m_iCurrentPage = 0;
                     // The page number is clamped to the last page only once the end of the data is
