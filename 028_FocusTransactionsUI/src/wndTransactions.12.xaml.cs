@@ -1055,7 +1055,6 @@ namespace Focus.Transactions.UI
                     dTempCr = default(decimal);
                     if (dTempAmt < 0)
                     {
-                        dTempCr = default(decimal);
                         dTempAmt *= -1;
                     }
                     else if (dTempAmt > 0)
