@@ -317,7 +317,7 @@ namespace Focus.Transactions.UI
                 (
                     "grpProperties",
                     3,
-                    (m_bSalesType) ? 5 : (bIsPayment || (m_iVoucherType & 65280) == 8704) ? 4 : ((m_iVoucherType & 65280) == 2816) ? 4 : 3,
+                    (m_bSalesType) ? 5 : (bIsPayment || (m_iVoucherType & 65280) == 8704 || (m_iVoucherType & 65280) == 2816) ? 4 : 3,
                     false,
                     iTab
                 );
