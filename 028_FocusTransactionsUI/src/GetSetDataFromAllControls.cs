@@ -881,10 +881,14 @@ namespace Focus.Transactions.UI
                                             {
                                                 cmb.Text = uk.ToString();
                                             }
+                                            if (int.TryParse(Convert.ToString(uk), out _))
+                                            {
+                                                cmb.SelectedValue = Convert.ToInt32(uk);
+                                            }
                                         }
-                                        if ((cmb.Tag as VWVoucherFields).iDataTypeId != (Int16)ETransactionFieldTypes.List && ((cmb.Tag as VWVoucherFields).iDataTypeId != (Int16)ETransactionFieldTypes.Combo || int.TryParse(Convert.ToString(uk), out int iValue)) && lstIdNames.Where(p => p.Name == cmb.Name).Count() > 0)
+                                        else
                                         {
-                                            cmb.SelectedValue = Convert.ToInt32(lstIdNames.Where(p => p.Name == cmb.Name).ToArray()[0].Tag);
+                                            cmb.SelectedValue = Convert.ToInt32(uk);
                                         }
                                     }
                                 }
