@@ -945,7 +945,7 @@ namespace Focus.Transactions.UI
 
         /// <summary>
         /// This reverses the ID mapping used when saving. For example, Time "1" shows as "Hours".
-        /// An empty string is returned unchanged, and text that is not a number throws in
+        /// A null or empty string is returned unchanged, and text that is not a number throws in
         /// Convert.ToInt32.
         /// </summary>
         private string SetFgridFieldValue(MasterDataType objDataType, string strFieldValue)

@@ -253,8 +253,8 @@ namespace Focus.Transactions.UI
                 return;
             }
 
-            // Close runs on every path; in the edit branch it is reached after the window has
-            // already been closed once.
+            // Close runs on every path but a failed save; in the edit branch it is reached after
+            // the window has already been closed once.
             Close();
         }
 
