@@ -446,17 +446,17 @@ namespace Focus.CoreTransaction.BL
                             for (int i = 0; i < lstBudgetApproveDetails.Count; i++)
                             {
                                 strActiveFlag = string.Format("Select  iBudgetConfirmId from mCore_ReviseBudget_Details where iReviseDetailId = {0}", lstBudgetApproveDetails[i].BudgetDetailId);
-                                DbCommand dCommand1 = null;
-                                dCommand1 = m_objDB.GetSqlStringCommand(strActiveFlag);
-                                dCommand1.CommandTimeout = 0;
-                                iBudgetConfirmId = Convert.ToInt32(m_objDB.ExecuteScalar(dCommand1, Trans));
+                                DbCommand dCommand = null;
+                                dCommand = m_objDB.GetSqlStringCommand(strActiveFlag);
+                                dCommand.CommandTimeout = 0;
+                                iBudgetConfirmId = Convert.ToInt32(m_objDB.ExecuteScalar(dCommand, Trans));
                                 if (iBudgetConfirmId > 0)
                                 {
                                     strActiveFlag = "update mCore_ConfirmedBudget_Details set bActive = 1 where iBudgetConfirmId = " + iBudgetConfirmId;
-                                    dCommand1 = null;
-                                    dCommand1 = m_objDB.GetSqlStringCommand(strActiveFlag);
-                                    dCommand1.CommandTimeout = 0;
-                                    m_objDB.ExecuteNonQuery(dCommand1, Trans);
+                                    dCommand = null;
+                                    dCommand = m_objDB.GetSqlStringCommand(strActiveFlag);
+                                    dCommand.CommandTimeout = 0;
+                                    m_objDB.ExecuteNonQuery(dCommand, Trans);
 
                                     List<SplitDBudget> lstSplitBudget = new List<SplitDBudget>();
 
@@ -468,12 +468,12 @@ namespace Focus.CoreTransaction.BL
                                     for (int j = 0; j < lstSplitBudget.Count; j++)
                                     {
                                         strActiveFlag = string.Format(" Insert Into {4} Values({0},{1},{2},{3})", iBudgetConfirmId, lstSplitBudget[j].FromDate, lstSplitBudget[j].Quantity, lstSplitBudget[j].BudgetValue, strTable);
-                                        dCommand1 = null;
-                                        dCommand1 = m_objDB.GetSqlStringCommand(strActiveFlag);
-                                        dCommand1.CommandTimeout = 0;
+                                        dCommand = null;
+                                        dCommand = m_objDB.GetSqlStringCommand(strActiveFlag);
+                                        dCommand.CommandTimeout = 0;
                                         // A split insert that affects no rows aborts the whole
                                         // approval.
-                                        if (m_objDB.ExecuteNonQuery(dCommand1, Trans) <= 0)
+                                        if (m_objDB.ExecuteNonQuery(dCommand, Trans) <= 0)
                                         {
                                             Trans.Rollback();
                                             return false;
@@ -484,7 +484,7 @@ namespace Focus.CoreTransaction.BL
                         }
                         else
                         {
-                            DbCommand dCommand1 = null;
+                            DbCommand dCommand = null;
                             decimal iValue = 0;
                             decimal iQuantity = 0;
                             int iCid = 0;
@@ -504,10 +504,10 @@ namespace Focus.CoreTransaction.BL
                                     string strTable = (lstBudgetApproveDetails[i].BudgetSplitType == (int)BudgetSplitType.QuarterWise) ? "mCore_Budget_Quarterly" : "mCore_Budget_Monthly";
 
                                     strActiveFlag = "update mCore_ConfirmedBudget_Details set fValue = fValue + (" + lstBudgetApproveDetails[i].Value + ") , fQuantity = fQuantity + (" + lstBudgetApproveDetails[i].Quantity + ") where iBudgetConfirmId = " + lstBudgetApproveDetails[i].BudgetConfirmId;
-                                    dCommand1 = null;
-                                    dCommand1 = m_objDB.GetSqlStringCommand(strActiveFlag);
-                                    dCommand1.CommandTimeout = 0;
-                                    m_objDB.ExecuteNonQuery(dCommand1, Trans);
+                                    dCommand = null;
+                                    dCommand = m_objDB.GetSqlStringCommand(strActiveFlag);
+                                    dCommand.CommandTimeout = 0;
+                                    m_objDB.ExecuteNonQuery(dCommand, Trans);
 
                                     // Every split period must already exist. An update that hits
                                     // no row rolls everything back.
@@ -515,10 +515,10 @@ namespace Focus.CoreTransaction.BL
                                     {
 
                                         strActiveFlag = string.Format(" Update {4} set fValue = fValue + ({3}) , fQuantity = fQuantity + ({2}) where iBudgetConfirmId = {0} and iFromDate = {1}", lstBudgetApproveDetails[i].BudgetConfirmId, lstSplitBudget[j].FromDate, lstSplitBudget[j].Quantity, lstSplitBudget[j].BudgetValue, strTable);
-                                        dCommand1 = null;
-                                        dCommand1 = m_objDB.GetSqlStringCommand(strActiveFlag);
-                                        dCommand1.CommandTimeout = 0;
-                                        if (m_objDB.ExecuteNonQuery(dCommand1, Trans) <= 0)
+                                        dCommand = null;
+                                        dCommand = m_objDB.GetSqlStringCommand(strActiveFlag);
+                                        dCommand.CommandTimeout = 0;
+                                        if (m_objDB.ExecuteNonQuery(dCommand, Trans) <= 0)
                                         {
                                             Trans.Rollback();
                                             return false;
@@ -555,18 +555,18 @@ namespace Focus.CoreTransaction.BL
                                         dReader.Close();
 
                                         strActiveFlag = "update mCore_ConfirmedBudget_Details set fValue = fValue + (" + iValue + ") , fQuantity = fQuantity + (" + iQuantity + ") where iBudgetConfirmId = " + iCid;
-                                        dCommand1 = null;
-                                        dCommand1 = m_objDB.GetSqlStringCommand(strActiveFlag);
-                                        dCommand1.CommandTimeout = 0;
-                                        m_objDB.ExecuteNonQuery(dCommand1, Trans);
+                                        dCommand = null;
+                                        dCommand = m_objDB.GetSqlStringCommand(strActiveFlag);
+                                        dCommand.CommandTimeout = 0;
+                                        m_objDB.ExecuteNonQuery(dCommand, Trans);
 
                                         // The counterpart revise row is marked with status 1 so it
                                         // is not processed again as a pending row.
                                         strActiveFlag = "update mCore_ReviseBudget_Details set iStatus=1 where iReviseDetailId = " + iRid;
-                                        dCommand1 = null;
-                                        dCommand1 = m_objDB.GetSqlStringCommand(strActiveFlag);
-                                        dCommand1.CommandTimeout = 0;
-                                        m_objDB.ExecuteNonQuery(dCommand1, Trans);
+                                        dCommand = null;
+                                        dCommand = m_objDB.GetSqlStringCommand(strActiveFlag);
+                                        dCommand.CommandTimeout = 0;
+                                        m_objDB.ExecuteNonQuery(dCommand, Trans);
                                         
                                         strTable = (iSplitType == (int)BudgetSplitType.QuarterWise) ? "mCore_Budget_Quarterly" : "mCore_Budget_Monthly";
                                         lstSplitBudget = new List<SplitDBudget>();
@@ -576,10 +576,10 @@ namespace Focus.CoreTransaction.BL
                                         {
 
                                             strActiveFlag = string.Format(" Update {4} set fValue = fValue + ({3}) , fQuantity = fQuantity + ({2}) where iBudgetConfirmId = {0} and iFromDate = {1}", iCid, lstSplitBudget[j].FromDate, lstSplitBudget[j].Quantity, lstSplitBudget[j].BudgetValue, strTable);
-                                            dCommand1 = null;
-                                            dCommand1 = m_objDB.GetSqlStringCommand(strActiveFlag);
-                                            dCommand1.CommandTimeout = 0;
-                                            if (m_objDB.ExecuteNonQuery(dCommand1, Trans) <= 0)
+                                            dCommand = null;
+                                            dCommand = m_objDB.GetSqlStringCommand(strActiveFlag);
+                                            dCommand.CommandTimeout = 0;
+                                            if (m_objDB.ExecuteNonQuery(dCommand, Trans) <= 0)
                                             {
                                                 Trans.Rollback();
                                                 return false;

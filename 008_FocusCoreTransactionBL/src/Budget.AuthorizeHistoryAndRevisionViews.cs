@@ -324,17 +324,17 @@ namespace Focus.CoreTransaction.BL
                 // year's table. A value above zero is a master type id. A value of zero or less
                 // leaves the column as an empty string, so the reader always finds Tag1Name,
                 // Tag2Name and Tag3Name.
-                string sTemp1 = string.Format(@"select iValue from cCore_PreferenceVal_{0} where iCategory ={1} and iFieldId ={2};", Converter.GetYearId(iCompanyId), Convert.ToInt32(PreferenceCategories.Budget), Convert.ToInt32(Budgets.ExportTag1));
+                string sLookupQuery = string.Format(@"select iValue from cCore_PreferenceVal_{0} where iCategory ={1} and iFieldId ={2};", Converter.GetYearId(iCompanyId), Convert.ToInt32(PreferenceCategories.Budget), Convert.ToInt32(Budgets.ExportTag1));
                 // A missing preference row gives null from ExecuteScalar. Convert.ToInt32 turns
                 // that into 0, so the tag is treated as not configured.
-                int iTag1MasterTypeId = Convert.ToInt32(m_objDB.ExecuteScalar(CommandType.Text, sTemp1));
+                int iTag1MasterTypeId = Convert.ToInt32(m_objDB.ExecuteScalar(CommandType.Text, sLookupQuery));
                 if (iTag1MasterTypeId > 0)
                 {
                     // The master table name is built as 'm' + module + '_' + master name and then
                     // joined under the alias Tag1, Tag2 or Tag3. Rows with status 5 in that master
                     // are excluded.
-                    sTemp1 = string.Format(@"select 'm'+sModule + '_'+sMasterName from cCore_MasterDef where iMasterTypeId={0}", iTag1MasterTypeId);
-                    sTag1Table = Convert.ToString(m_objDB.ExecuteScalar(CommandType.Text, sTemp1));
+                    sLookupQuery = string.Format(@"select 'm'+sModule + '_'+sMasterName from cCore_MasterDef where iMasterTypeId={0}", iTag1MasterTypeId);
+                    sTag1Table = Convert.ToString(m_objDB.ExecuteScalar(CommandType.Text, sLookupQuery));
                     sTag1Table = string.Format(@" join {0} Tag1 on Tag1.iMasterId = cd.iTag1 and Tag1.iStatus<>5 ", sTag1Table);
                     // The trailing comma matters because the quantity and value columns follow
                     // directly in the select list.
@@ -343,24 +343,24 @@ namespace Focus.CoreTransaction.BL
                 else
                     sTag1MasterType = @"'' Tag1Name,  ";
 
-                sTemp1 = string.Format(@"select iValue from cCore_PreferenceVal_{0} where iCategory ={1} and iFieldId ={2};", Converter.GetYearId(iCompanyId), Convert.ToInt32(PreferenceCategories.Budget), Convert.ToInt32(Budgets.ExportTag2));
-                int iTag2MasterTypeId = Convert.ToInt32(m_objDB.ExecuteScalar(CommandType.Text, sTemp1));
+                sLookupQuery = string.Format(@"select iValue from cCore_PreferenceVal_{0} where iCategory ={1} and iFieldId ={2};", Converter.GetYearId(iCompanyId), Convert.ToInt32(PreferenceCategories.Budget), Convert.ToInt32(Budgets.ExportTag2));
+                int iTag2MasterTypeId = Convert.ToInt32(m_objDB.ExecuteScalar(CommandType.Text, sLookupQuery));
                 if (iTag2MasterTypeId > 0)
                 {
-                    sTemp1 = string.Format(@"select 'm'+sModule + '_'+sMasterName from cCore_MasterDef where iMasterTypeId={0}", iTag2MasterTypeId);
-                    sTag2Table = Convert.ToString(m_objDB.ExecuteScalar(CommandType.Text, sTemp1));
+                    sLookupQuery = string.Format(@"select 'm'+sModule + '_'+sMasterName from cCore_MasterDef where iMasterTypeId={0}", iTag2MasterTypeId);
+                    sTag2Table = Convert.ToString(m_objDB.ExecuteScalar(CommandType.Text, sLookupQuery));
                     sTag2Table = string.Format(@" join {0} Tag2 on Tag2.iMasterId =cd.iTag2 and Tag2.iStatus<>5 ", sTag2Table);
                     sTag2MasterType = @"Tag2.sName Tag2Name ,";
                 }
                 else
                     sTag2MasterType = @" '' Tag2Name,  ";
 
-                sTemp1 = string.Format(@"select iValue from cCore_PreferenceVal_{0} where iCategory ={1} and iFieldId ={2};", Converter.GetYearId(iCompanyId), Convert.ToInt32(PreferenceCategories.Budget), Convert.ToInt32(Budgets.ExportTag3));
-                int iTag3MasterTypeId = Convert.ToInt32(m_objDB.ExecuteScalar(CommandType.Text, sTemp1));
+                sLookupQuery = string.Format(@"select iValue from cCore_PreferenceVal_{0} where iCategory ={1} and iFieldId ={2};", Converter.GetYearId(iCompanyId), Convert.ToInt32(PreferenceCategories.Budget), Convert.ToInt32(Budgets.ExportTag3));
+                int iTag3MasterTypeId = Convert.ToInt32(m_objDB.ExecuteScalar(CommandType.Text, sLookupQuery));
                 if (iTag3MasterTypeId > 0)
                 {
-                    sTemp1 = string.Format(@"select 'm'+sModule + '_'+sMasterName from cCore_MasterDef where iMasterTypeId={0}", iTag3MasterTypeId);
-                    sTag3Table = Convert.ToString(m_objDB.ExecuteScalar(CommandType.Text, sTemp1));
+                    sLookupQuery = string.Format(@"select 'm'+sModule + '_'+sMasterName from cCore_MasterDef where iMasterTypeId={0}", iTag3MasterTypeId);
+                    sTag3Table = Convert.ToString(m_objDB.ExecuteScalar(CommandType.Text, sLookupQuery));
                     sTag3Table = string.Format(@" join {0} Tag3 on Tag3.iMasterId = cd.iTag3 and Tag3.iStatus<>5 ", sTag3Table);
                     sTag3MasterType = @"Tag3.sName Tag3Name,";
                 }

@@ -136,8 +136,8 @@ where B.iBudgetId = {0} and A.bBudgetTypeId = {1} and R.iRevisionId = {2}", Budg
 
         public List<Focus.CoreTransaction.DataStructs.BudgetApproveDetails> GetRejectedBudgetPlanNames(int iCompanyId, int iUserId, ref int iErrorNo, ref string strErrorMsg, int iReviseId)
         {
-            string str = string.Empty;
-            string str1 = string.Empty;
+            string strReviseFilter = string.Empty;
+            string strAuthFilter = string.Empty;
 
             if (m_objDB == null)
             {
@@ -148,17 +148,17 @@ where B.iBudgetId = {0} and A.bBudgetTypeId = {1} and R.iRevisionId = {2}", Budg
 
             if (iReviseId > 0)
             {
-                str1 = " and c.iDetailId=" + iReviseId;
-                str = "and b.iReviseDetailId = " + iReviseId;
+                strAuthFilter = " and c.iDetailId=" + iReviseId;
+                strReviseFilter = "and b.iReviseDetailId = " + iReviseId;
             }
-            else { str = ""; str1 = ""; }
+            else { strReviseFilter = ""; strAuthFilter = ""; }
 
             try
             {
                 DbCommand cmd = null;
-                string str2 = string.Empty;
+                string strQuery = string.Empty;
 
-                str2 = string.Format(@"Select distinct a.iBudgetId, sPlanName, sRevisionNo Version , a.iRevisionId, {1} RevisionBudgetType,iValidFrom,iValidTo,a.iDate,a.iCreatedBy,e.sLoginName
+                strQuery = string.Format(@"Select distinct a.iBudgetId, sPlanName, sRevisionNo Version , a.iRevisionId, {1} RevisionBudgetType,iValidFrom,iValidTo,a.iDate,a.iCreatedBy,e.sLoginName
                                             from mCore_Budget_Revisions a Inner Join
                                             mCore_Budget b on a.iBudgetId = b.iBudgetId 
                                             join (select * from mCore_Budget_Details where iStatus =2) BD on BD.iRevisionId=a.iRevisionId
@@ -177,10 +177,10 @@ where B.iBudgetId = {0} and A.bBudgetTypeId = {1} and R.iRevisionId = {2}", Budg
 				                            tCore_BudgetAuth f on f.iRevisonReviseId = a.iReviseId and f.bBudgetTypeId = 1 Inner Join
 				                            tCore_BudgetAuthUser g on g.iAuthId = f.iAuthId Inner Join
                                             mSec_Users h on h.iUserId=a.iCreatedBy
-                                            Where g.iStatus=2 and a.iCreatedby={0} {3}", iUserId, 3, str1, str);
+                                            Where g.iStatus=2 and a.iCreatedby={0} {3}", iUserId, 3, strAuthFilter, strReviseFilter);
 
 
-                cmd = m_objDB.GetSqlStringCommand(str2);
+                cmd = m_objDB.GetSqlStringCommand(strQuery);
 
                 IDataReader idr = m_objDB.ExecuteReader(cmd);
 
@@ -225,16 +225,16 @@ where B.iBudgetId = {0} and A.bBudgetTypeId = {1} and R.iRevisionId = {2}", Budg
             List<Focus.CoreTransaction.DataStructs.BudgetApproveRevisionDetails> details = new List<Focus.CoreTransaction.DataStructs.BudgetApproveRevisionDetails>();
 
             DbCommand cmd = null;
-            string str = string.Empty;
+            string strDetailsQuery = string.Empty;
 
             try
             {
-                string str1 = string.Empty;
-                string str2 = string.Empty;
-                string str3 = string.Empty;
-                string str4 = string.Empty;
-                string str5 = string.Empty;
-                string str6 = string.Empty;
+                string strTag1 = string.Empty;
+                string strTag2 = string.Empty;
+                string strTag3 = string.Empty;
+                string strTag1Join = string.Empty;
+                string strTag2Join = string.Empty;
+                string strTag3Join = string.Empty;
                 string strQuery = string.Empty;
                 string wh = string.Empty;
 
@@ -250,15 +250,15 @@ where B.iBudgetId = {0} and A.bBudgetTypeId = {1} and R.iRevisionId = {2}", Budg
                 if (iMasterTypeId > 0)
                 {
                     strQuery = string.Format("select 'm'+sModule + '_'+sMasterName from cCore_MasterDef where iMasterTypeId={0}", iMasterTypeId);
-                    str1 = Convert.ToString(m_objDB.ExecuteScalar(CommandType.Text, strQuery));
+                    strTag1 = Convert.ToString(m_objDB.ExecuteScalar(CommandType.Text, strQuery));
 
-                    str4 = string.Format(" join {0} Tag1 on Tag1.iMasterId = b.iTag1 and Tag1.iStatus<>5 ", str1);
+                    strTag1Join = string.Format(" join {0} Tag1 on Tag1.iMasterId = b.iTag1 and Tag1.iStatus<>5 ", strTag1);
 
-                    str1 = " b.iTag1, Tag1.sName Tag1Name , ";
+                    strTag1 = " b.iTag1, Tag1.sName Tag1Name , ";
                 }
                 else
                 {
-                    str1 = " 0 iTag1, '' Tag1Name,  ";
+                    strTag1 = " 0 iTag1, '' Tag1Name,  ";
                 }
 
                 strQuery = string.Format("select iValue from cCore_PreferenceVal_{0} where iCategory ={1} and iFieldId ={2};", FConvert.GetYearId(iCompanyId), (int)Focus.TranSettings.DataStructs.PreferenceCategories.BudgetParameters, (int)Focus.TranSettings.DataStructs.Budgets.Tag2);
@@ -267,15 +267,15 @@ where B.iBudgetId = {0} and A.bBudgetTypeId = {1} and R.iRevisionId = {2}", Budg
                 if (iMasterTypeId > 0)
                 {
                     strQuery = string.Format("select 'm'+sModule + '_'+sMasterName from cCore_MasterDef where iMasterTypeId={0}", iMasterTypeId);
-                    str2 = Convert.ToString(m_objDB.ExecuteScalar(CommandType.Text, strQuery));
+                    strTag2 = Convert.ToString(m_objDB.ExecuteScalar(CommandType.Text, strQuery));
 
-                    str5 = string.Format(" join {0} Tag2 on Tag2.iMasterId = b.iTag2 and Tag2.iStatus<>5 ", str2);
+                    strTag2Join = string.Format(" join {0} Tag2 on Tag2.iMasterId = b.iTag2 and Tag2.iStatus<>5 ", strTag2);
 
-                    str2 = " b.iTag2, Tag2.sName Tag2Name , ";
+                    strTag2 = " b.iTag2, Tag2.sName Tag2Name , ";
                 }
                 else
                 {
-                    str2 = " 0 iTag2, '' Tag2Name,  ";
+                    strTag2 = " 0 iTag2, '' Tag2Name,  ";
                 }
 
 
@@ -285,22 +285,22 @@ where B.iBudgetId = {0} and A.bBudgetTypeId = {1} and R.iRevisionId = {2}", Budg
                 if (iMasterTypeId > 0)
                 {
                     strQuery = string.Format("select 'm'+sModule + '_'+sMasterName from cCore_MasterDef where iMasterTypeId={0}", iMasterTypeId);
-                    str3 = Convert.ToString(m_objDB.ExecuteScalar(CommandType.Text, strQuery));
+                    strTag3 = Convert.ToString(m_objDB.ExecuteScalar(CommandType.Text, strQuery));
 
-                    str6 = string.Format(" join {0} Tag3 on Tag3.iMasterId = b.iTag3 and Tag3.iStatus<>5 ", str3);
+                    strTag3Join = string.Format(" join {0} Tag3 on Tag3.iMasterId = b.iTag3 and Tag3.iStatus<>5 ", strTag3);
 
-                    str3 = " b.iTag3, Tag3.sName Tag3Name";
+                    strTag3 = " b.iTag3, Tag3.sName Tag3Name";
 
                 }
                 else
                 {
-                    str3 = "0 iTag3, '' Tag3Name ";
+                    strTag3 = "0 iTag3, '' Tag3Name ";
                 }
 
                 string strwhere = string.Empty;
-                string str12 = string.Empty;
+                string strAuthDetailJoin = string.Empty;
 
-                str12 = " and b.iBudgetDetailId=e.iDetailId";
+                strAuthDetailJoin = " and b.iBudgetDetailId=e.iDetailId";
                 strwhere = "  and c.iDetailId = b.iReviseDetailId";
 
 
@@ -308,7 +308,7 @@ where B.iBudgetId = {0} and A.bBudgetTypeId = {1} and R.iRevisionId = {2}", Budg
 
                 if (iTypeId == 3)
                 {
-                    str = string.Format(@"Select distinct a.iRevisionId,a.sRevisionNo iReviseNo, b.iBudgetDetailId, b.iAccountId, c.sName Account , b.iProductId, d.sName Product, b.fValue , 
+                    strDetailsQuery = string.Format(@"Select distinct a.iRevisionId,a.sRevisionNo iReviseNo, b.iBudgetDetailId, b.iAccountId, c.sName Account , b.iProductId, d.sName Product, b.fValue , 
                                                     b.fQuantity, {2} RevisionBudgetType, iBudgetType, {3} {4} {5}, 0 iBudgetConfirmId, 0 iMainBudgetConfirmId,b.iSplitType,isnull(b.iSpillOver,0) iSpillOver
                                             from mCore_Budget_Revisions a Inner Join
                                                 mCore_Budget_Details b On b.iRevisionId = a.iRevisionId Inner Join
@@ -318,15 +318,15 @@ where B.iBudgetId = {0} and A.bBudgetTypeId = {1} and R.iRevisionId = {2}", Budg
 				                                tCore_BudgetAuthUser f on f.iAuthId = e.iAuthId
                                                 {6} {7} {8}
                                             Where f.iStatus=2 and b.iCreatedBy={0} and a.iRevisionId = {1} and b.iStatus<>5 {9}
-                                            ", iUserId, iReviseId, (int)Focus.CoreTransaction.DataStructs.ReviseBudgetType.Budget, str1, str2, str3, str4, str5, str6, wh, str12);
+                                            ", iUserId, iReviseId, (int)Focus.CoreTransaction.DataStructs.ReviseBudgetType.Budget, strTag1, strTag2, strTag3, strTag1Join, strTag2Join, strTag3Join, wh, strAuthDetailJoin);
 
 
                 }
                 else if (iTypeId == 2)
                 {
-                    string str22 = "join (Select iAccountId, iBudgetConfirmId from mCore_ReviseBudget_Details) FilterJoin on  FilterJoin.iBudgetConfirmId= Case when iMainBudgetConfirmId=0 then b.iBudgetConfirmId else iMainBudgetConfirmId end";
+                    string strFilterJoin = "join (Select iAccountId, iBudgetConfirmId from mCore_ReviseBudget_Details) FilterJoin on  FilterJoin.iBudgetConfirmId= Case when iMainBudgetConfirmId=0 then b.iBudgetConfirmId else iMainBudgetConfirmId end";
 
-                    str = string.Format(@"Select distinct a.iReviseId iRevisionId,a.iReviseNo,b.iReviseDetailId iBudgetDetailId,b.iAccountId,e.sName Account, b.iProductId,f.sName Product,b.fValue,
+                    strDetailsQuery = string.Format(@"Select distinct a.iReviseId iRevisionId,a.iReviseNo,b.iReviseDetailId iBudgetDetailId,b.iAccountId,e.sName Account, b.iProductId,f.sName Product,b.fValue,
                                                     b.fQuantity , a.iType RevisionBudgetType,iBudgetType, {3} {4} {5},b.iBudgetConfirmId, b.iMainBudgetConfirmId,g.iSplitType,isnull(g.iSpillOver,0) iSpillOver
                                             From mCore_ReviseBudget a INNER JOIN  
                                                  mCore_ReviseBudget_Details b ON a.iReviseId = b.iReviseId INNER JOIN  
@@ -337,12 +337,12 @@ where B.iBudgetId = {0} and A.bBudgetTypeId = {1} and R.iRevisionId = {2}", Budg
                                                  mCore_ConfirmedBudget_Details g on g.iBudgetConfirmId = b.iBudgetConfirmId --or g.iBudgetConfirmId = b.iMainBudgetConfirmId
                                                  {6} {7} {8} {11}
                                             Where d.iStatus=2 and a.iCreatedBy={0} and a.iReviseId = {1} and a.iType = {9} and b.iStatus<>5 {10}
-                                            ", iUserId, iReviseId, (int)Focus.CoreTransaction.DataStructs.ReviseBudgetType.Budget, str1, str2, str3, str4, str5, str6, iTypeId, wh, str22);
+                                            ", iUserId, iReviseId, (int)Focus.CoreTransaction.DataStructs.ReviseBudgetType.Budget, strTag1, strTag2, strTag3, strTag1Join, strTag2Join, strTag3Join, iTypeId, wh, strFilterJoin);
 
                 }
                 else
                 {
-                    str = string.Format(@"Select distinct a.iReviseId iRevisionId,a.iReviseNo,b.iReviseDetailId iBudgetDetailId,b.iAccountId,e.sName Account, b.iProductId,f.sName Product,b.fValue,
+                    strDetailsQuery = string.Format(@"Select distinct a.iReviseId iRevisionId,a.iReviseNo,b.iReviseDetailId iBudgetDetailId,b.iAccountId,e.sName Account, b.iProductId,f.sName Product,b.fValue,
                                                     b.fQuantity , a.iType RevisionBudgetType,iBudgetType, {3} {4} {5},b.iBudgetConfirmId, b.iMainBudgetConfirmId,g.iSplitType,isnull(g.iSpillOver,0) iSpillOver
                                             From mCore_ReviseBudget a INNER JOIN  
                                                  mCore_ReviseBudget_Details b ON a.iReviseId = b.iReviseId INNER JOIN  
@@ -353,13 +353,13 @@ where B.iBudgetId = {0} and A.bBudgetTypeId = {1} and R.iRevisionId = {2}", Budg
                                                  mCore_ConfirmedBudget_Details g on g.iBudgetConfirmId = b.iBudgetConfirmId
                                                  {6} {7} {8}
                                             Where d.iStatus=2 and a.iCreatedBy={0} and a.iReviseId = {1} and a.iType = {9} and b.iStatus<>5 {10}
-                                            ", iUserId, iReviseId, (int)Focus.CoreTransaction.DataStructs.ReviseBudgetType.Budget, str1, str2, str3, str4, str5, str6, iTypeId, wh, strwhere);
+                                            ", iUserId, iReviseId, (int)Focus.CoreTransaction.DataStructs.ReviseBudgetType.Budget, strTag1, strTag2, strTag3, strTag1Join, strTag2Join, strTag3Join, iTypeId, wh, strwhere);
 
                 }
 
 
 
-                cmd = m_objDB.GetSqlStringCommand(str);
+                cmd = m_objDB.GetSqlStringCommand(strDetailsQuery);
                 idr = m_objDB.ExecuteReader(cmd);
 
 

@@ -41,7 +41,7 @@ namespace Focus.CoreTransaction.BL
                 string strSql = string.Empty;
                 DbCommand dbCommand = null;
                 bool returnResult = false;
-                bool returnResult1 = false;
+                bool bNewRevisionInserted = false;
                 string BudgetRowIds = string.Empty;
                 List<int> samedates = new List<int>();
 
@@ -153,10 +153,10 @@ namespace Focus.CoreTransaction.BL
                             m_objDB.AddInParameter(dbCommand, "@Param5", System.Data.DbType.Boolean, objDefineBudget.lstDefineBudgetRevision[i].Confirm);
                             m_objDB.AddInParameter(dbCommand, "@Param6", System.Data.DbType.String, objDefineBudget.lstDefineBudgetRevision[i].Remarks == null ? "" : objDefineBudget.lstDefineBudgetRevision[i].Remarks);
                             iRevisionId = Convert.ToInt32(m_objDB.ExecuteScalar(dbCommand, m_Trans));
-                            // returnResult1 is set here and never reset. Once one new revision is
+                            // bNewRevisionInserted is set here and never reset. Once one new revision is
                             // inserted, every later revision in this call also takes the branch
                             // below.
-                            returnResult1 = true;
+                            bNewRevisionInserted = true;
                             objDefineBudget.lstDefineBudgetRevision[i].RevisionId = iRevisionId;
                         }
                         else
@@ -177,7 +177,7 @@ namespace Focus.CoreTransaction.BL
                         }
 
                         bool IsDetailsSaved = false;
-                        if (returnResult1)
+                        if (bNewRevisionInserted)
                         {
                             if (objDefineBudget.lstDefineBudgetRevision[i].lstBudgetDetails?.Count > 0)
                             {
