@@ -361,8 +361,7 @@ namespace Focus.CoreTransaction.BL
                 objhg.Add(new TemplateFields { Name = "Fax", Values = mFax.ToArray() });
                 objhg.Add(new TemplateFields { Name = "Tax Registration Number", Values = mTaxRegno.ToArray() });
                 objhg.Add(new TemplateFields { Name = "Excise Registration Number", Values = mExciseRegno.ToArray() });
-                HeaderGroup objHeaderGroup = new HeaderGroup { GroupName = "Company", Fields = objhg.ToArray() };
-                return objHeaderGroup;
+                return new HeaderGroup { GroupName = "Company", Fields = objhg.ToArray() };
             }
             catch
             {
@@ -417,8 +416,7 @@ namespace Focus.CoreTransaction.BL
                 objhg.Add(new TemplateFields { Name = "Logged in Username", Values = mloginName.ToArray() });
                 objhg.Add(new TemplateFields { Name = "Logged in Login Abbreviation", Values = mLoginAbbr.ToArray() });
                 objhg.Add(new TemplateFields { Name = "End User", Values = mEndUser.ToArray() });
-                HeaderGroup objHeaderGroup = new HeaderGroup { GroupName = "Users", Fields = objhg.ToArray() };
-                return objHeaderGroup;
+                return new HeaderGroup { GroupName = "Users", Fields = objhg.ToArray() };
             }
             catch
             {
