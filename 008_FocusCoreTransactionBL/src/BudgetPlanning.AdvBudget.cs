@@ -101,15 +101,15 @@ namespace Focus.CoreTransaction.BL
                     {
                         if (iSpilloverParam == 2 || iSpilloverParam == 3)
                         {
-                            int i1 = MonthDiff((DateTime)new Focus.Common.DataStructs.Date(iAccountingDate, this.m_objCalType), (DateTime)new Focus.Common.DataStructs.Date(iDate, this.m_objCalType));
+                            int iMonthsFromStart = MonthDiff((DateTime)new Focus.Common.DataStructs.Date(iAccountingDate, this.m_objCalType), (DateTime)new Focus.Common.DataStructs.Date(iDate, this.m_objCalType));
                             int accMonth = new Focus.Common.DataStructs.Date(iAccountingDate, m_objCalType).Month;
-                            // i1 / 3 is integer division before the conversion, so i2 is the
+                            // iMonthsFromStart / 3 is integer division before the conversion, so iQuarterNo is the
                             // 1-based quarter of the financial year. For example, 7 months after
-                            // the accounting start date gives 7 / 3 = 2, so i2 = 3 and the period
+                            // the accounting start date gives 7 / 3 = 2, so iQuarterNo = 3 and the period
                             // starts 6 months after the accounting month.
-                            int i2 = Convert.ToInt32(Math.Floor(Decimal.One + Convert.ToDecimal(i1 / 3)));
+                            int iQuarterNo = Convert.ToInt32(Math.Floor(Decimal.One + Convert.ToDecimal(iMonthsFromStart / 3)));
                             iValidFrom = new Focus.Common.DataStructs.Date(new Focus.Common.DataStructs.Date(iAccountingDate, this.m_objCalType).Year, new Focus.Common.DataStructs.Date(iAccountingDate, this.m_objCalType).Month,
-                        1, this.m_objCalType).Add((i2 - 1) * 3, Focus.Common.DataStructs.DateAdd.Month).Value;
+                        1, this.m_objCalType).Add((iQuarterNo - 1) * 3, Focus.Common.DataStructs.DateAdd.Month).Value;
                             // The quarter ends on the last day of the start month pushed two
                             // months on. This relies on Add keeping a valid end-of-month day when
                             // the target month is shorter.
@@ -133,13 +133,13 @@ namespace Focus.CoreTransaction.BL
                     {
                         if (iSpilloverParam == 2)
                         {
-                            int i1 = MonthDiff((DateTime)new Focus.Common.DataStructs.Date(iAccountingDate, this.m_objCalType), (DateTime)new Focus.Common.DataStructs.Date(iDate, this.m_objCalType));
-                            int i2 = Convert.ToInt32(Math.Floor(Decimal.One + Convert.ToDecimal(i1 / 3)));
+                            int iMonthsFromStart = MonthDiff((DateTime)new Focus.Common.DataStructs.Date(iAccountingDate, this.m_objCalType), (DateTime)new Focus.Common.DataStructs.Date(iDate, this.m_objCalType));
+                            int iQuarterNo = Convert.ToInt32(Math.Floor(Decimal.One + Convert.ToDecimal(iMonthsFromStart / 3)));
                             // Quarter spill-over under a yearly split: the start moves to the
                             // first day of the current quarter, and the end to the end of iDate's
                             // month instead of the end of the quarter.
                             iValidFrom = new Focus.Common.DataStructs.Date(new Focus.Common.DataStructs.Date(iAccountingDate, this.m_objCalType).Year, new Focus.Common.DataStructs.Date(iAccountingDate, this.m_objCalType).Month,
-                        1, this.m_objCalType).Add((i2 - 1) * 3, Focus.Common.DataStructs.DateAdd.Month).Value;
+                        1, this.m_objCalType).Add((iQuarterNo - 1) * 3, Focus.Common.DataStructs.DateAdd.Month).Value;
                             iValidTo = new Focus.Common.DataStructs.Date(new Focus.Common.DataStructs.Date(iDate, this.m_objCalType).Year, new Focus.Common.DataStructs.Date(iDate, this.m_objCalType).Month,
                           new Focus.Common.DataStructs.Date(iDate, this.m_objCalType).LastDayOfMonth(), this.m_objCalType).Value;
                         }

@@ -78,20 +78,20 @@ namespace Focus.CoreTransaction.BL
         private int MonthDiff(DateTime d1, DateTime d2)
         {
             int monthDiff;
-            int monthDiff1;
+            int yearDiffInMonths;
 
             if (d1 < d2)
             {
                 monthDiff = d2.Month - d1.Month;
-                monthDiff1 = (d2.Year - d1.Year) * 12;
+                yearDiffInMonths = (d2.Year - d1.Year) * 12;
             }
             else
             {
                 monthDiff = d1.Month - d2.Month;
-                monthDiff1 = (d1.Year - d2.Year) * 12;
+                yearDiffInMonths = (d1.Year - d2.Year) * 12;
             }
 
-            return monthDiff + monthDiff1;
+            return monthDiff + yearDiffInMonths;
         }
 
         #endregion
