@@ -151,12 +151,12 @@ namespace Focus.CoreTransaction.BL
                 int iChequeDiscAccID;
 
                 //Loop the vouchers and post PDC discounting
-                for (int i1 = 0; i1 < objChequeDisc.Data.Count(); i1++)
+                for (int iChequeIndex = 0; iChequeIndex < objChequeDisc.Data.Count(); iChequeIndex++)
                 {
                     //Normal PDR posting
                     #region Post PDR
 
-                    int iBranchAccountRef = objChequeDisc.Data[i1].iPDCDiscountedAC;
+                    int iBranchAccountRef = objChequeDisc.Data[iChequeIndex].iPDCDiscountedAC;
                     // A positive per-cheque account overrides the company default, so cheques
                     // discounted through different branches can post to different accounts.
                     if (iBranchAccountRef > 0)
@@ -169,7 +169,7 @@ namespace Focus.CoreTransaction.BL
                     }
 
                     Transactions.Transaction objDSTransPDRDiscounting = new Transactions.Transaction();
-                    objDSTransPDRDiscounting.Header = FillHeaderDetails_ChequeDiscounting(iPDC, objChequeDisc.Data[i1].PostOnDate, "", objChequeDisc.UserId);
+                    objDSTransPDRDiscounting.Header = FillHeaderDetails_ChequeDiscounting(iPDC, objChequeDisc.Data[iChequeIndex].PostOnDate, "", objChequeDisc.UserId);
 
                     Transactions.VoucherFlags objVouchFlags = new Transactions.VoucherFlags()
                     {
@@ -177,12 +177,12 @@ namespace Focus.CoreTransaction.BL
                     };
                     objDSTransPDRDiscounting.Header.Flags = objVouchFlags;
 
-                    int iCustAccId = objChequeDisc.Data[i1].CustAccId;
+                    int iCustAccId = objChequeDisc.Data[iChequeIndex].CustAccId;
 
                     // The source transaction id holds a year id in its bits above 2^56. For
                     // example, an id of 3*2^56+17 gives 3. A quotient of -1 or below leaves the
                     // company id unchanged.
-                    double dCompanyId = Math.Truncate((double)(objChequeDisc.Data[i1].TransactionId / (Math.Pow(2, 56))));
+                    double dCompanyId = Math.Truncate((double)(objChequeDisc.Data[iChequeIndex].TransactionId / (Math.Pow(2, 56))));
                     int iCompanyID = iCompanyId;
                     if (dCompanyId > -1)
                     {
@@ -197,16 +197,16 @@ namespace Focus.CoreTransaction.BL
                     // MarginAmount is a percentage of the cheque amount. For example, Amount 1000
                     // with margin 2 posts 1000-20=980 here, and the remaining 20 goes to the
                     // margin voucher.
-                    if (objChequeDisc.Data[i1].MarginAmount > 0)
+                    if (objChequeDisc.Data[iChequeIndex].MarginAmount > 0)
                     {
-                        dcAmtConsidering = objChequeDisc.Data[i1].Amount - Converts.ToDecimal(objChequeDisc.Data[i1].Amount * objChequeDisc.Data[i1].MarginAmount / 100);
+                        dcAmtConsidering = objChequeDisc.Data[iChequeIndex].Amount - Converts.ToDecimal(objChequeDisc.Data[iChequeIndex].Amount * objChequeDisc.Data[iChequeIndex].MarginAmount / 100);
                     }
                     else
                     {
-                        dcAmtConsidering = objChequeDisc.Data[i1].Amount;
+                        dcAmtConsidering = objChequeDisc.Data[iChequeIndex].Amount;
                     }
 
-                    long iPdcPdrTransId = objChequeDisc.Data[i1].TransactionId;
+                    long iPdcPdrTransId = objChequeDisc.Data[iChequeIndex].TransactionId;
 
                     //Body Fill
                     List<Transactions.TransBody> objDSListTransBodyPDR = new List<Transactions.TransBody>();
@@ -267,7 +267,7 @@ namespace Focus.CoreTransaction.BL
                     objTransactionExt.bInfPresent = bInfPresent;
                     // Loads the original post-dated cheque voucher. Its extra fields, tags,
                     // currency and exchange rate are carried onto the discounting voucher.
-                    Transactions.Transaction objPDRTransaction = objTransactionExt.LoadVoucherById(Converts.ToInt32(VoucherTypes.PDR), objChequeDisc.Data[i1].TransactionId, Transactions.LoadTransactionBy.TransactionId, iCompanyID, objChequeDisc.UserId, false, false, true);
+                    Transactions.Transaction objPDRTransaction = objTransactionExt.LoadVoucherById(Converts.ToInt32(VoucherTypes.PDR), objChequeDisc.Data[iChequeIndex].TransactionId, Transactions.LoadTransactionBy.TransactionId, iCompanyID, objChequeDisc.UserId, false, false, true);
 
                     object oFieldValue = new object();
 
@@ -304,7 +304,7 @@ namespace Focus.CoreTransaction.BL
                             // Only source lines that belong to this cheque's transaction are
                             // copied. Every line of the new voucher receives the same source
                             // values.
-                            if (objChequeDisc.Data[i1].TransactionId == objPDRTransaction.BodyData[iTransCount].TransactionId)
+                            if (objChequeDisc.Data[iChequeIndex].TransactionId == objPDRTransaction.BodyData[iTransCount].TransactionId)
                             {
                                 if (arrBodyMandatoryFields != null && arrBodyMandatoryFields.Count<CDataStructs.IdNamePair>() > 0)
                                 {
@@ -397,7 +397,7 @@ namespace Focus.CoreTransaction.BL
                     #endregion
 
                         #region Post Margin Amount
-                        if (objChequeDisc.Data[i1].MarginAmount > 0)
+                        if (objChequeDisc.Data[iChequeIndex].MarginAmount > 0)
                         {
                             objDSTransPDRDiscounting = new Transactions.Transaction();
 
@@ -411,11 +411,11 @@ namespace Focus.CoreTransaction.BL
                             };
                             objDSTransPDRDiscounting.Header.Flags = objVouchFlags;
 
-                            int MarginAccId = objChequeDisc.Data[i1].MarginAccId;
+                            int MarginAccId = objChequeDisc.Data[iChequeIndex].MarginAccId;
 
                             // Margin portion of the cheque. For example, Amount 1000 at 2 gives
                             // 20; together with the 980 above it adds up to the full amount.
-                            dcAmtConsidering = Converts.ToDecimal(objChequeDisc.Data[i1].Amount * objChequeDisc.Data[i1].MarginAmount / 100);
+                            dcAmtConsidering = Converts.ToDecimal(objChequeDisc.Data[iChequeIndex].Amount * objChequeDisc.Data[iChequeIndex].MarginAmount / 100);
 
                             //Body Fill
                             objDSListTransBodyPDR = new List<Transactions.TransBody>();
@@ -470,7 +470,7 @@ namespace Focus.CoreTransaction.BL
                             objTransactionExt = new TBL.Transactions();
                             // The source cheque is reloaded so its extras and tags are copied
                             // afresh onto the margin voucher.
-                            objPDRTransaction = objTransactionExt.LoadVoucherById(Converts.ToInt32(VoucherTypes.PDR), objChequeDisc.Data[i1].TransactionId, Transactions.LoadTransactionBy.TransactionId, iCompanyID, objChequeDisc.UserId, false, false, true);
+                            objPDRTransaction = objTransactionExt.LoadVoucherById(Converts.ToInt32(VoucherTypes.PDR), objChequeDisc.Data[iChequeIndex].TransactionId, Transactions.LoadTransactionBy.TransactionId, iCompanyID, objChequeDisc.UserId, false, false, true);
 
                             oFieldValue = new object();
 
@@ -501,7 +501,7 @@ namespace Focus.CoreTransaction.BL
                             {
                                 for (int iPDRCount = 0; iPDRCount < objDSTransPDRDiscounting.BodyData.Length; iPDRCount++)
                                 {
-                                    if (objChequeDisc.Data[i1].TransactionId == objPDRTransaction.BodyData[iTransCount].TransactionId)
+                                    if (objChequeDisc.Data[iChequeIndex].TransactionId == objPDRTransaction.BodyData[iTransCount].TransactionId)
                                     {
                                         if (arrBodyMandatoryFields != null && arrBodyMandatoryFields.Count<CDataStructs.IdNamePair>() > 0)
                                         {
