@@ -317,8 +317,7 @@ namespace Focus.CoreTransaction.BL
                         objSecurityLog.ScreenId = 25;
                         iLogIds = objUtilities.UpdateLog(objSecurityLog, iCompanyId, iLogIds, m_objCalType);
                     }
-                    ChequeDiscountingData[] chequeDiscountingData = chequeDiscountingDataList.ToArray();
-                    return chequeDiscountingData;
+                    return chequeDiscountingDataList.ToArray();
                 }
             }
             catch (Exception objException)
@@ -501,8 +500,7 @@ namespace Focus.CoreTransaction.BL
         public int GetPrefVal(int iCategory, int iFieldId, ref Database objDB, int iCompanyId)
         {
             string stQuery = string.Format(@"select iValue from cCore_PreferenceVal_{0} where iCategory ={1} and iFieldId ={2};", FConvert.GetYearId(iCompanyId), iCategory, iFieldId);
-            int iPrefTagValueEmployee = Convert.ToInt32(objDB.ExecuteScalar(CommandType.Text, stQuery));
-            return iPrefTagValueEmployee;
+            return Convert.ToInt32(objDB.ExecuteScalar(CommandType.Text, stQuery));
         }
         /// <summary>
         /// Posts a voucher that reverses a discounting and stores its header id against the cheque.

@@ -578,8 +578,7 @@ namespace Focus.CoreTransaction.BL
                 dr.Close();
                 dr.Dispose();
 
-                var arrPDC = alPDCDetails.ToArray();
-                return arrPDC;
+                return alPDCDetails.ToArray();
 
             }
             catch (SqlException objSqlEx)
