@@ -52,14 +52,14 @@ namespace Focus.CoreTransaction.BL
                                                  cCore_MasterFields.sFieldName in ('sMallCode','sAssetId','sTenantCode','sTillNo','sMachineCode','iSerialNo','sDateFormat','FileExtn')
                                         Order By cCore_MasterFields.iFieldOrder", iOutletId);
 
-                IDataReader dr1 = m_Db.ExecuteReader(CommandType.Text, sql);
+                IDataReader drFieldNames = m_Db.ExecuteReader(CommandType.Text, sql);
 
-                while (dr1.Read())
+                while (drFieldNames.Read())
                 {
-                    sFields.Add(dr1["sFieldName"].ToString());
+                    sFields.Add(drFieldNames["sFieldName"].ToString());
                 }
-                dr1.Close();
-                dr1.Dispose();
+                drFieldNames.Close();
+                drFieldNames.Dispose();
 
                 // IndexOf gives -1 when the field is not configured for the outlet, so these
                 // positions must be range-checked before use.
@@ -71,13 +71,13 @@ namespace Focus.CoreTransaction.BL
                 // the statement fails, and the catch block logs the error and returns null.
                 sql = string.Format(@"select {1} from vmPos_Outlet with (readUncommitted) where iOutletType=6 and iMasterId={0}", iOutletId, string.Join(",", sFields.ToArray()));
 
-                IDataReader dr2 = m_Db.ExecuteReader(CommandType.Text, sql);
+                IDataReader drOutletValues = m_Db.ExecuteReader(CommandType.Text, sql);
 
                 // On this path the method returns null with iErrorNo set to -1 and strErrorMessage
                 // holding the comma-joined field names, for example "sMallCode,iSerialNo".
                 iErrorNo = -1;
                 strErrorMessage = string.Join(",", sFields.ToArray()) ?? "";
-                dr2.Close();
+                drOutletValues.Close();
 
 
                 return null;

@@ -38,13 +38,13 @@ namespace Focus.CoreTransaction.BL
 
                     short iModuleId = 0;//For Day-in
 
-                    string sSqlStr1 = string.Format("Select iSNULL(iEODId,0) from tCore_EOD_{0} with (readUncommitted)  where iCounterId={1}", FConvert.GetYearId(iComapnyId),iCounterId);
-                    int iCount = Convert.ToInt32(m_Db.ExecuteScalar(CommandType.Text, sSqlStr1));
+                    string sEODCountSql = string.Format("Select iSNULL(iEODId,0) from tCore_EOD_{0} with (readUncommitted)  where iCounterId={1}", FConvert.GetYearId(iComapnyId),iCounterId);
+                    int iCount = Convert.ToInt32(m_Db.ExecuteScalar(CommandType.Text, sEODCountSql));
 
 
                     string StrSql = string.Empty;
-                    string StrSql1 = string.Empty;
-                    string StrSql2 = string.Empty;
+                    string StrCashOutSql = string.Empty;
+                    string StrCashCollectionSql = string.Empty;
 
                     string strId = string.Empty;
 
@@ -64,12 +64,12 @@ namespace Focus.CoreTransaction.BL
                                         inner join mPos_CashInOutBody Body with (readUncommitted) on mPos_CashInOut.iId=Body.iCashInOutId         
                                         where iTCounterId={0} {1} and iId >{2}", iCounterId, strId, iCount == 0 ? 0 : objDayIn.FirstCashInId);
 
-                    StrSql1 = string.Format(@"select isnull(sum(Body.mAmount*Body.mExchangeRate),0) Cashout  
+                    StrCashOutSql = string.Format(@"select isnull(sum(Body.mAmount*Body.mExchangeRate),0) Cashout  
                                         from mPos_CashInOut   with (readUncommitted)                 
                                         inner join mPos_CashInOutBody Body with (readUncommitted) on mPos_CashInOut.iId=Body.iCashInOutId
                                         where  iFCounterId={0} {1} and  iType in (1,2) and iId >{2}", iCounterId, strId, iCount == 0 ? 0 : objDayIn.FirstCashInId);
 
-                    StrSql2 = string.Format(@"select isnull(sum(Body.mAmount*Body.mExchangeRate),0) CashCollection
+                    StrCashCollectionSql = string.Format(@"select isnull(sum(Body.mAmount*Body.mExchangeRate),0) CashCollection
                                         from mPos_CashInOut  with (readUncommitted)                 
                                         inner join mPos_CashInOutBody Body with (readUncommitted) on mPos_CashInOut.iId=Body.iCashInOutId
                                         where iFCounterId={0} {1} and  iType=3 and iId >{2}", iCounterId, strId, iCount == 0 ? 0 : objDayIn.FirstCashInId);
@@ -80,9 +80,9 @@ namespace Focus.CoreTransaction.BL
                     object objCashAmt = m_Db.ExecuteScalar(CommandType.Text, StrSql);
                     decimal dCashIn = Convert.ToDecimal(objCashAmt != System.DBNull.Value ? objCashAmt : 0);
 
-                    object objCashOutAmt = m_Db.ExecuteScalar(CommandType.Text, StrSql1);
+                    object objCashOutAmt = m_Db.ExecuteScalar(CommandType.Text, StrCashOutSql);
                     decimal dCashOut = Convert.ToDecimal(objCashOutAmt != System.DBNull.Value ? objCashOutAmt : 0);
-                    object objCaCollectionAmt = m_Db.ExecuteScalar(CommandType.Text, StrSql2);
+                    object objCaCollectionAmt = m_Db.ExecuteScalar(CommandType.Text, StrCashCollectionSql);
                     decimal dCashCollection = Convert.ToDecimal(objCaCollectionAmt != System.DBNull.Value ? objCaCollectionAmt : 0);
 
 
@@ -177,15 +177,15 @@ namespace Focus.CoreTransaction.BL
 
 
                     string strId = bUserWise ? "iUserId" : "iCounterId";
-                    string sSqlStr1 = string.Format(@"Declare @iVoucherRefNo int
+                    string sMaxVoucherNoSql = string.Format(@"Declare @iVoucherRefNo int
                                                           Select @iVoucherRefNo=Max(ISNULL(iVoucherRefNo,0))+1 from tCore_EOD_{0} with (readUncommitted) 
                                                           Select Case when isnull(@iVoucherRefNo,0)=0 then 1 else isnull(@iVoucherRefNo,0) end  as VoucherNo",FConvert.GetYearId(iCompanyId));
-                    object maxVouhcerNo = m_Db.ExecuteScalar(CommandType.Text, sSqlStr1);
+                    object maxVouhcerNo = m_Db.ExecuteScalar(CommandType.Text, sMaxVoucherNoSql);
                     objDayInStruct.VoucherRefNo = Convert.ToString(maxVouhcerNo != DBNull.Value ? maxVouhcerNo : 0);
 
                      
-                    string sSqlStr11 = string.Format(@"select Max(iTransactionId) OpeningTransId  from tCore_Data_{0}  where (iTransactionId & 0xFFFFFFFF00000000)/4294967296 = {1}",FConvert.GetYearId(iCompanyId),iLocationId);
-                    object objTransId = m_Db.ExecuteScalar(CommandType.Text, sSqlStr11);
+                    string sOpeningTransIdSql = string.Format(@"select Max(iTransactionId) OpeningTransId  from tCore_Data_{0}  where (iTransactionId & 0xFFFFFFFF00000000)/4294967296 = {1}",FConvert.GetYearId(iCompanyId),iLocationId);
+                    object objTransId = m_Db.ExecuteScalar(CommandType.Text, sOpeningTransIdSql);
                     objDayInStruct.TransactionId = Convert.ToInt64(objTransId != DBNull.Value ? objTransId : 0);
 
                     #region Get First Sales Int Id
@@ -236,14 +236,14 @@ namespace Focus.CoreTransaction.BL
 
                     #endregion
 
-                    string sSqlStr2 = string.Empty;
+                    string sDayOutStatusSql = string.Empty;
 
-                    sSqlStr2 = string.Format(@"  if not exists (Select Top 1 bDayOut  as bDayOut From tCore_EOD_{2} with (readUncommitted)  Where {0}={1} Order by iEODId desc)
+                    sDayOutStatusSql = string.Format(@"  if not exists (Select Top 1 bDayOut  as bDayOut From tCore_EOD_{2} with (readUncommitted)  Where {0}={1} Order by iEODId desc)
 	                Select 1 as bDayOut
 	                else
 	                Select Top 1 bDayOut  as bDayOut From tCore_EOD_{2} with (readUncommitted)  Where {0}={1} Order by iEODId desc ", strId, bUserWise ? iUserId : iCounterId, FConvert.GetYearId(iCompanyId));
 
-                    object objDayOutStatus = m_Db.ExecuteScalar(CommandType.Text, sSqlStr2);
+                    object objDayOutStatus = m_Db.ExecuteScalar(CommandType.Text, sDayOutStatusSql);
                     objDayInStruct.DayOut = Convert.ToInt16(objDayOutStatus != DBNull.Value ? objDayOutStatus : 1);
                     string sSqlClosingBal = string.Empty;
                     string sSqlCashInDrawer = string.Empty;
@@ -267,9 +267,9 @@ namespace Focus.CoreTransaction.BL
                     objDayInStruct.ClosingCashBal = Convert.ToDecimal(objCashBal != DBNull.Value ? objCashBal : 0);
                     objDayInStruct.CashInDrawer = Convert.ToDecimal(objCashInDrawer != DBNull.Value ? objCashInDrawer : 0);
                     string StrSql = string.Empty;
-                    string StrSql1 = string.Empty;
+                    string StrCashOutSql = string.Empty;
 
-                    string StrSql2 = string.Empty;
+                    string StrCashCollectionSql = string.Empty;
                    
 
 
@@ -292,12 +292,12 @@ namespace Focus.CoreTransaction.BL
                                         inner join mPos_CashInOutBody Body with (readUncommitted) on mPos_CashInOut.iId=Body.iCashInOutId         
                                         where  iTCounterId={0} {1} and iId >{2}", iCounterId, sId, iCount == 0 ? 0 : objDayInStruct.FirstCashInId);
 
-                    StrSql1 = string.Format(@"select isnull(sum(Body.mAmount*Body.mExchangeRate),0) Cashout  
+                    StrCashOutSql = string.Format(@"select isnull(sum(Body.mAmount*Body.mExchangeRate),0) Cashout  
                                         from mPos_CashInOut   with (readUncommitted)                   
                                         inner join mPos_CashInOutBody Body with (readUncommitted) on mPos_CashInOut.iId=Body.iCashInOutId
                                         where  iFCounterId={0} {1} and  iType in (1,2) and iId >{2}", iCounterId, sId, iCount == 0 ? 0 : objDayInStruct.FirstCashInId);
 
-                    StrSql2 = string.Format(@"select isnull(sum(Body.mAmount*Body.mExchangeRate),0) CashCollection
+                    StrCashCollectionSql = string.Format(@"select isnull(sum(Body.mAmount*Body.mExchangeRate),0) CashCollection
                                         from mPos_CashInOut  with (readUncommitted)                   
                                         inner join mPos_CashInOutBody Body with (readUncommitted) on mPos_CashInOut.iId=Body.iCashInOutId
                                         where iFCounterId={0} {1} and  iType=3 and iId >{2}", iCounterId, sId, iCount == 0 ? 0 : objDayInStruct.FirstCashInId);
@@ -312,16 +312,16 @@ namespace Focus.CoreTransaction.BL
                     object objCashAmt = m_Db.ExecuteScalar(CommandType.Text, StrSql);
                     objDayInStruct.CashIn = Convert.ToDecimal(objCashAmt != DBNull.Value ? objCashAmt : 0);
 
-                    object objCashOutAmt = m_Db.ExecuteScalar(CommandType.Text, StrSql1);
+                    object objCashOutAmt = m_Db.ExecuteScalar(CommandType.Text, StrCashOutSql);
                     objDayInStruct.CashOut = Convert.ToDecimal(objCashOutAmt != DBNull.Value ? objCashOutAmt : 0);
 
-                    object objCashCollection = m_Db.ExecuteScalar(CommandType.Text,StrSql2);
+                    object objCashCollection = m_Db.ExecuteScalar(CommandType.Text,StrCashCollectionSql);
                     objDayInStruct.CashCollection = Convert.ToDecimal(objCashCollection != DBNull.Value ? objCashCollection : 0);
 
                     #region Get Counter Name
-                    string StrSql3 = string.Empty;
-                    StrSql3 = string.Format(@"select sCode from mPos_Counter with (readUncommitted)  where iMasterId={0}", iCounterId);
-                    IDataReader reader = (IDataReader)m_Db.ExecuteReader(CommandType.Text, StrSql3);
+                    string StrCounterCodeSql = string.Empty;
+                    StrCounterCodeSql = string.Format(@"select sCode from mPos_Counter with (readUncommitted)  where iMasterId={0}", iCounterId);
+                    IDataReader reader = (IDataReader)m_Db.ExecuteReader(CommandType.Text, StrCounterCodeSql);
                     objDayInStruct.CounterName = string.Empty;
 
                     while (reader.Read())
