@@ -58,20 +58,20 @@ namespace Focus.CoreTransaction.BL
                 decimal[] Amounts = new decimal[] { lstConsolidatedPosting[i].Amount1, lstConsolidatedPosting[i].Amount2 };
 
                 TransBody Body = new TransBody();
-                Body.Code = (int)lstConsolidatedPosting[i].Code;
-                Body.Book = (int)lstConsolidatedPosting[i].BookNo;
+                Body.Code = lstConsolidatedPosting[i].Code;
+                Body.Book = lstConsolidatedPosting[i].BookNo;
                 Body.Amounts = Amounts;
                 // Amounts and OriginalAmounts refer to the same array, so changing one changes the
                 // other.
                 Body.OriginalAmounts = Amounts;
-                Body.CurrencyId = (int)lstConsolidatedPosting[i].CurrencyId;
+                Body.CurrencyId = lstConsolidatedPosting[i].CurrencyId;
                 Body.FATag = lstConsolidatedPosting[i].FATag;
                 Body.InvTag = lstConsolidatedPosting[i].InvTag;
                 Body.ExchangeRate = lstConsolidatedPosting[i].ExchangeRate;
                 Body.Tags = lstConsolidatedPosting[i].arrIdNamePair;
 
                 TransSales objTranSales = new TransSales();
-                objTranSales.Product = (int)lstConsolidatedPosting[i].Product;
+                objTranSales.Product = lstConsolidatedPosting[i].Product;
                 // Quantities are stored as absolute values, so the sign of QtyInBase does not
                 // reach the voucher line.
                 objTranSales.BaseQuantity = Math.Abs(lstConsolidatedPosting[i].QtyInBase);

@@ -321,7 +321,7 @@ namespace Focus.CoreTransaction.BL
                     #region Get Counter Name
                     string StrCounterCodeSql = string.Empty;
                     StrCounterCodeSql = string.Format(@"select sCode from mPos_Counter with (readUncommitted)  where iMasterId={0}", iCounterId);
-                    IDataReader reader = (IDataReader)m_Db.ExecuteReader(CommandType.Text, StrCounterCodeSql);
+                    IDataReader reader = m_Db.ExecuteReader(CommandType.Text, StrCounterCodeSql);
                     objDayInStruct.CounterName = string.Empty;
 
                     while (reader.Read())
