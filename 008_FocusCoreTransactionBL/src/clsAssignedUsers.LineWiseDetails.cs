@@ -539,7 +539,7 @@ namespace Focus.CoreTransaction.BL
                     {
                         //If available qty is less than transaction qty then the details will be sent for deletion while saving
                         StringBuilder sb = new StringBuilder();
-                        for (int i1 = 0; i1 < objULDataArray.Count; i1++)
+                        for (int iLine = 0; iLine < objULDataArray.Count; iLine++)
                         {
                             sb = new StringBuilder();
                             sb.Append(string.Format(@"
@@ -556,16 +556,16 @@ namespace Focus.CoreTransaction.BL
                                 tCore_Indta_{0} CI on CI.iBodyId=CD.iBodyId inner JOIN
                                 tCore_Bins_{0} B2 on  B2.iBodyId=CD.iMainBodyId
                                 where CD.iTransactionId={1} and B.iBin={2} and B2.iBin={3}) ",
-                                    iYearId, Convert.ToInt64(objULDataArray[i1][0]),
-                                    Convert.ToInt32(objULDataArray[i1][8]), Convert.ToInt32(objULDataArray[i1][10]))); //Qty is taken from the source location
+                                    iYearId, Convert.ToInt64(objULDataArray[iLine][0]),
+                                    Convert.ToInt32(objULDataArray[iLine][8]), Convert.ToInt32(objULDataArray[iLine][10]))); //Qty is taken from the source location
 
                                 // The having clause returns a row only when the allocations cover
                                 // @IndQty, so ExecuteScalar gives null (which becomes 0) when the
                                 // line is still open.
                                 sb.Append(string.Format(" select count(*) from tCore_AllocateUserDetails_{0} {5} where iTransactionId ={1} and iBinId ={2} and iToBinId={3} having @IndQty<=isnull(sum(dAllocatedQty),0) ;",
-                                    iYearId, Convert.ToInt64(objULDataArray[i1][0]),
-                                    Convert.ToInt32(objULDataArray[i1][8]), Convert.ToInt32(objULDataArray[i1][10]),
-                                    Convert.ToDecimal(objULDataArray[i1][5]), strReadUnCommitted));
+                                    iYearId, Convert.ToInt64(objULDataArray[iLine][0]),
+                                    Convert.ToInt32(objULDataArray[iLine][8]), Convert.ToInt32(objULDataArray[iLine][10]),
+                                    Convert.ToDecimal(objULDataArray[iLine][5]), strReadUnCommitted));
                                 iQty = Convert.ToInt32(objDB.ExecuteScalar(CommandType.Text, sb.ToString()));
                             }
                             else
@@ -578,15 +578,15 @@ namespace Focus.CoreTransaction.BL
                                 tCore_Bins_{0} B on  b.iBodyId=CD.iBodyId  left join 
                                 tCore_Indta_{0} CI on CI.iBodyId=CD.iBodyId 
                                 where CD.iTransactionId={1} and B.iBin={2}) ",
-                                        iYearId, Convert.ToInt64(objULDataArray[i1][0]),
-                                        Convert.ToInt32(objULDataArray[i1][8]),
-                                        Convert.ToInt32(objULDataArray[i1][10])));
+                                        iYearId, Convert.ToInt64(objULDataArray[iLine][0]),
+                                        Convert.ToInt32(objULDataArray[iLine][8]),
+                                        Convert.ToInt32(objULDataArray[iLine][10])));
                                     // Format arguments 3 and 4 are not used by this string; only
                                     // the from bin is matched.
                                     sb.Append(string.Format(" select count(*) from tCore_AllocateUserDetails_{0} {5} where iTransactionId ={1} and iBinId ={2} having abs(@IndQty) <=isnull(sum(dAllocatedQty),0) ;",
-                                        iYearId, Convert.ToInt64(objULDataArray[i1][0]),
-                                        Convert.ToInt32(objULDataArray[i1][8]), Convert.ToInt32(objULDataArray[i1][10]),
-                                        Convert.ToDecimal(objULDataArray[i1][5]), strReadUnCommitted));
+                                        iYearId, Convert.ToInt64(objULDataArray[iLine][0]),
+                                        Convert.ToInt32(objULDataArray[iLine][8]), Convert.ToInt32(objULDataArray[iLine][10]),
+                                        Convert.ToDecimal(objULDataArray[iLine][5]), strReadUnCommitted));
                                     iQty = Convert.ToInt32(objDB.ExecuteScalar(CommandType.Text, sb.ToString()));
                                 }
                                 else
@@ -597,10 +597,10 @@ namespace Focus.CoreTransaction.BL
                                 tCore_Data_{0} CD on CH.iHeaderId=CD.iHeaderId inner join 
                                 tCore_Indta_{0} CI on CI.iBodyId=CD.iBodyId 
                                 where CD.iTransactionId={1}) ",
-                                        iYearId, Convert.ToInt64(objULDataArray[i1][0])));
+                                        iYearId, Convert.ToInt64(objULDataArray[iLine][0])));
                                     sb.Append(string.Format(" select count(*) from tCore_AllocateUserDetails_{0} {3} where iTransactionId ={1} having @IndQty<=isnull(sum(dAllocatedQty),0) ;",
-                                        iYearId, Convert.ToInt64(objULDataArray[i1][0]),
-                                        Convert.ToDecimal(objULDataArray[i1][5]), strReadUnCommitted));
+                                        iYearId, Convert.ToInt64(objULDataArray[iLine][0]),
+                                        Convert.ToDecimal(objULDataArray[iLine][5]), strReadUnCommitted));
                                     iQty = Convert.ToInt32(objDB.ExecuteScalar(CommandType.Text, sb.ToString()));
                                 }
 
@@ -609,7 +609,7 @@ namespace Focus.CoreTransaction.BL
                             // result.
                             if (iQty == 0)
                             {
-                                fdl.Add(objULDataArray[i1]);
+                                fdl.Add(objULDataArray[iLine]);
                             }
                         }
                     }

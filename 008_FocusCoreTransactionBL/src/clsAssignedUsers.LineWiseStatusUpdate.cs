@@ -86,28 +86,28 @@ namespace Focus.CoreTransaction.BL
 
                     if (objLstAssignedUsers1.Count() > 0)
                     {
-                        int i1 = 0;
+                        int iLineWithoutEmployee = 0;
                         for (int i = 0; i < objLstAssignedUsers1.Count(); i++)
                         {
                             // If any incoming line has no employee, the method returns false
                             // before any allocation row is written.
                             if (objLstAssignedUsers1[i].EmployeeId <= 0)
                             {
-                                i1 = 1;
+                                iLineWithoutEmployee = 1;
                                 break;
                             }
                         }
-                        if (i1 == 0)
+                        if (iLineWithoutEmployee == 0)
                         {
                             var TargetVoucherHeaderResult = 0;
                             var strQuery1 = "";
                             //--Below logic is created to handle duplicate transactionId,same fromBinid,same toBinid and user(=0) entries 
                             //---and net of these (0) entires should be added with current qty of tranxn..--Doesn't consider alternate pick
                             // so if duplicate entry but alternate pick=TRUE and shortpickstatus=TRUE --then also added with current transaction--6029
-                            var _obj = new List<AllocationBodyProgress>();
+                            var lstMergedLines = new List<AllocationBodyProgress>();
                             List<AllocationBodyProgress> objLstAssignedUsers = new List<AllocationBodyProgress>();
                             // Duplicate detection reads this deep copy, but the entries added to
-                            // _obj below are the caller's own array elements. Confirmed quantities
+                            // lstMergedLines below are the caller's own array elements. Confirmed quantities
                             // summed into them, and the EmployeeId and HeaderId filled in later,
                             // therefore show up in the caller's objects after the call.
                             objLstAssignedUsers = objLstAssignedUsers1.DeepCopy<AllocationBodyProgress[]>().ToList();
@@ -125,26 +125,26 @@ namespace Focus.CoreTransaction.BL
                                     // all match. For example, two lines with the same key
                                     // confirming 4 and 6 become one entry confirming 10, so the
                                     // SQL below runs once with the net quantity.
-                                    var temp = _obj.FindIndex(p => p.TransactionId == objLstAssignedUsers[i].TransactionId && p.FromBinId == objLstAssignedUsers[i].FromBinId
+                                    var iMergedIndex = lstMergedLines.FindIndex(p => p.TransactionId == objLstAssignedUsers[i].TransactionId && p.FromBinId == objLstAssignedUsers[i].FromBinId
                                         && p.BinId == objLstAssignedUsers[i].BinId && p.Status == objLstAssignedUsers[i].Status && p.UserId == objLstAssignedUsers[i].UserId);
-                                    if (temp == -1)
+                                    if (iMergedIndex == -1)
                                     {
                                         FConvert.LogFile("MobileInsertion.txt", "Filling Structure -1 " + i.ToString() + DateTime.Now.ToString());
                                         // The first line with a given key becomes the entry, and
                                         // later matching lines add only their confirmed quantity
                                         // to it. Other fields keep the first line's values.
-                                        _obj.Add(objLstAssignedUsers1[i]);
+                                        lstMergedLines.Add(objLstAssignedUsers1[i]);
                                     }
                                     else
                                     {
                                         FConvert.LogFile("MobileInsertion.txt", "Filling Structure !=-1 " + i.ToString() + DateTime.Now.ToString());
-                                        _obj[temp].ConfirmedQty = _obj[temp].ConfirmedQty + objLstAssignedUsers[i].ConfirmedQty;
+                                        lstMergedLines[iMergedIndex].ConfirmedQty = lstMergedLines[iMergedIndex].ConfirmedQty + objLstAssignedUsers[i].ConfirmedQty;
                                     }
                                 }
                             }
 
                             // The second pass runs only when at least one line is flagged as an
-                            // alternate pick or move. Otherwise _obj already holds every plain
+                            // alternate pick or move. Otherwise lstMergedLines already holds every plain
                             // line from the first pass.
                             if (objLstAssignedUsers.Where(p => p.AlternatePick).Count() <= 0
                                 && (objLstAssignedUsers.Where(p => p.AlternateMove).Count() <= 0))
@@ -173,7 +173,7 @@ namespace Focus.CoreTransaction.BL
                                         //then both should come as incomplete so that user is able to relocate that
                                         //(2 rows for same transactionid and fromBin is increased to 4 rows
                                         //2 rows for same transactionid and Bin--for altenate qty and done)
-                                        int temp;
+                                        int iMergedIndex;
                                         // For an alternate pick the from-bin is left out of the
                                         // key, because the picked bin differs from the planned
                                         // one. Lines are matched on transaction, bin, status and
@@ -182,7 +182,7 @@ namespace Focus.CoreTransaction.BL
                                         { 
                                             //As fromBinId would be assigned as user would get redirected to resumed bin
                                             //So no where tran would get missed
-                                            temp = _obj.FindIndex(p => p.TransactionId == objLstAssignedUsers[i].TransactionId &&
+                                            iMergedIndex = lstMergedLines.FindIndex(p => p.TransactionId == objLstAssignedUsers[i].TransactionId &&
                                                 p.BinId == objLstAssignedUsers[i].BinId && p.Status == objLstAssignedUsers[i].Status && p.UserId == objLstAssignedUsers[i].UserId);
                                         }
                                         else
@@ -192,16 +192,16 @@ namespace Focus.CoreTransaction.BL
                                             // from-bin, status and user. This differs from the
                                             // alternate pick key above, and the two must stay
                                             // distinct.
-                                            temp = _obj.FindIndex(p => p.TransactionId == objLstAssignedUsers[i].TransactionId && p.FromBinId == objLstAssignedUsers[i].FromBinId
+                                            iMergedIndex = lstMergedLines.FindIndex(p => p.TransactionId == objLstAssignedUsers[i].TransactionId && p.FromBinId == objLstAssignedUsers[i].FromBinId
                                                                                    && p.Status == objLstAssignedUsers[i].Status && p.UserId == objLstAssignedUsers[i].UserId);
                                         }
-                                        if (temp == -1)
+                                        if (iMergedIndex == -1)
                                         {
                                             FConvert.LogFile("MobileInsertion.txt", "Filling Structure AlternatePick or Move -1 " + i.ToString() + DateTime.Now.ToString());
                                             // An alternate line with no match becomes its own
                                             // entry. It is then written separately from any plain
                                             // line for the same transaction.
-                                            _obj.Add(objLstAssignedUsers1[i]);
+                                            lstMergedLines.Add(objLstAssignedUsers1[i]);
                                         }
                                         else
                                         {
@@ -210,19 +210,19 @@ namespace Focus.CoreTransaction.BL
                                             // the later line. The merged entry then goes through
                                             // the alternate branch of the SQL even if the first
                                             // line matched was a plain one.
-                                            _obj[temp].ConfirmedQty = _obj[temp].ConfirmedQty + objLstAssignedUsers[i].ConfirmedQty;
+                                            lstMergedLines[iMergedIndex].ConfirmedQty = lstMergedLines[iMergedIndex].ConfirmedQty + objLstAssignedUsers[i].ConfirmedQty;
                                             //Casting handles the case (If already tran is resumed then and pick through alternate
                                             //bin then it would be suspended..if this batch again comes to system then it should complete
                                             //with status 3 ..So adding casting resolves this problem)--6033-b
-                                            _obj[temp].AlternatePick = objLstAssignedUsers[i].AlternatePick;
-                                            _obj[temp].AlternateMove = objLstAssignedUsers[i].AlternateMove;
+                                            lstMergedLines[iMergedIndex].AlternatePick = objLstAssignedUsers[i].AlternatePick;
+                                            lstMergedLines[iMergedIndex].AlternateMove = objLstAssignedUsers[i].AlternateMove;
                                         }
                                     }
                                 }
                             }
 
-                            FConvert.LogFile("MobileInsertion.txt", "After Filling Structure count " + _obj.Count() + " " + DateTime.Now.ToString());
-                            foreach (var all_User in _obj)
+                            FConvert.LogFile("MobileInsertion.txt", "After Filling Structure count " + lstMergedLines.Count() + " " + DateTime.Now.ToString());
+                            foreach (var all_User in lstMergedLines)
                             {
                                 // The employee is resolved through the user's link to the employee
                                 // master, and only for user type 1. If no row is found, the scalar

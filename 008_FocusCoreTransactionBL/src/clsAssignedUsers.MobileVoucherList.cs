@@ -491,10 +491,10 @@ namespace Focus.CoreTransaction.BL
                 // lines are limited to that role's tag values plus 0.
                 if (bAllocated == false && iUserId > 0)
                 {
-                    String str2 = string.Format("select iValue from cCore_PreferenceVal_{0} where iCategory ={1} and iFieldId ={2};", FConvert.GetYearId(iCompanyId), Convert.ToInt32(PreferenceCategories.TAGS), Convert.ToInt32(Focus.TranSettings.DataStructs.Tags.InventoryTag));
-                    int iUserBasedStockTransfer = Convert.ToInt32(objDB.ExecuteScalar(CommandType.Text, str2));
-                    String str = string.Format("select top 1  ISNULL(iUserId, 0) from mSec_Users where iUserType = 1 \r\n                            and iLinkId = {0} and iStatus!= 5 ", iUserId);
-                    int iUserType = Convert.ToInt32(objDB.ExecuteScalar(CommandType.Text, str));
+                    String strInvTagQuery = string.Format("select iValue from cCore_PreferenceVal_{0} where iCategory ={1} and iFieldId ={2};", FConvert.GetYearId(iCompanyId), Convert.ToInt32(PreferenceCategories.TAGS), Convert.ToInt32(Focus.TranSettings.DataStructs.Tags.InventoryTag));
+                    int iUserBasedStockTransfer = Convert.ToInt32(objDB.ExecuteScalar(CommandType.Text, strInvTagQuery));
+                    String strUserTypeQuery = string.Format("select top 1  ISNULL(iUserId, 0) from mSec_Users where iUserType = 1 \r\n                            and iLinkId = {0} and iStatus!= 5 ", iUserId);
+                    int iUserType = Convert.ToInt32(objDB.ExecuteScalar(CommandType.Text, strUserTypeQuery));
                     if (iUserType > 0)
                     {
                         List<Focus.Common.DataStructs.FieldData> lstfields = new List<Focus.Common.DataStructs.FieldData>();
