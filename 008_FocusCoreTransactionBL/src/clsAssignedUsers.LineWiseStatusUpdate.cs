@@ -103,7 +103,7 @@ namespace Focus.CoreTransaction.BL
                             var strQuery1 = "";
                             //--Below logic is created to handle duplicate transactionId,same fromBinid,same toBinid and user(=0) entries 
                             //---and net of these (0) entires should be added with current qty of tranxn..--Doesn't consider alternate pick
-                            // so if duplicate entry but alternate pick=TRUE and shortpickstatus=TRUE --then also added with current transaction--6029
+                            // so if duplicate entry but alternate pick=TRUE and shortpickstatus=TRUE --then also added with current transaction
                             var lstMergedLines = new List<AllocationBodyProgress>();
                             List<AllocationBodyProgress> objLstAssignedUsers = new List<AllocationBodyProgress>();
                             // Duplicate detection reads this deep copy, but the entries added to
@@ -163,7 +163,7 @@ namespace Focus.CoreTransaction.BL
                                     }
                                     else
                                     {
-                                        //Join with status for alt conf--6033-a (If Tran is resume then issue will come if the tran revert
+                                        //Join with status for alt conf (If Tran is resume then issue will come if the tran revert
                                         //to incomplete again. So as per newly added data the status should be incomplete(status-0) for planned->resumed->suspended)
                                         // and this code would work if only AlternatePick exists
                                         //-------------------------
@@ -213,7 +213,7 @@ namespace Focus.CoreTransaction.BL
                                             lstMergedLines[iMergedIndex].ConfirmedQty = lstMergedLines[iMergedIndex].ConfirmedQty + objLstAssignedUsers[i].ConfirmedQty;
                                             //Casting handles the case (If already tran is resumed then and pick through alternate
                                             //bin then it would be suspended..if this batch again comes to system then it should complete
-                                            //with status 3 ..So adding casting resolves this problem)--6033-b
+                                            //with status 3 ..So adding casting resolves this problem)
                                             lstMergedLines[iMergedIndex].AlternatePick = objLstAssignedUsers[i].AlternatePick;
                                             lstMergedLines[iMergedIndex].AlternateMove = objLstAssignedUsers[i].AlternateMove;
                                         }

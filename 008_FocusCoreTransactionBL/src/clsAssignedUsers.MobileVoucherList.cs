@@ -485,7 +485,7 @@ namespace Focus.CoreTransaction.BL
                 // under the same test. The two conditions must stay identical, or the SQL will
                 // reference a missing alias.
                 if (bAllocated && AllocStatus != AllocationStatus.COMPLETED)//V2-776
-                    closedFormAndCondition = " and CloseTransIds.iRefId  IS  NULL  ";//LH_51_546
+                    closedFormAndCondition = " and CloseTransIds.iRefId  IS  NULL  ";
                 // For a linked user found in mSec_Users, this looks up the masters tied to the
                 // user's role. If one of them is the inventory tag configured for stock transfer,
                 // lines are limited to that role's tag values plus 0.
