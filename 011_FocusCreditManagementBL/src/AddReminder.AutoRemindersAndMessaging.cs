@@ -107,13 +107,13 @@ namespace Focus.CreditManagement.BL
                                     else
                                     {
                                         // Otherwise go back into the previous week. For example, a
-                                        // Sunday (0) due date with a Monday (1) target gives diff1
+                                        // Sunday (0) due date with a Monday (1) target gives iDaysAfterTarget
                                         // = 5 and iDays = 5 + 0 + 1 = 6, which is the Monday six
                                         // days earlier. The same weekday as the due date also
                                         // lands here and gives a full 7 days back.
-                                        int diff1 = 6 - Convert.ToInt16((DayOfWeek)(-objRmdrTermsDs.DueDateVal - 1));
+                                        int iDaysAfterTarget = 6 - Convert.ToInt16((DayOfWeek)(-objRmdrTermsDs.DueDateVal - 1));
                                         dateTime = new Date(m_objCalType).IntToDate(objPendingBill.DueDate);
-                                        iDays = diff1 + Convert.ToInt16(dateTime.DayOfWeek) + 1;
+                                        iDays = iDaysAfterTarget + Convert.ToInt16(dateTime.DayOfWeek) + 1;
                                     }
 
                                     Date = new Date(objPendingBill.DueDate, m_objCalType).Add(-iDays, DateAdd.Day).Value;
@@ -218,13 +218,13 @@ namespace Focus.CreditManagement.BL
                                     DateTime dateTime = new Date(m_objCalType).IntToDate(iToday);
                                     if (Convert.ToInt16(dateTime.DayOfWeek) >= Convert.ToInt16((DayOfWeek)(objRmdrTermsDs.DueDateVal - 1)))
                                     {
-                                        int diff1 = 7;
+                                        int iDaysInWeek = 7;
                                         dateTime = new Date(m_objCalType).IntToDate(iToday);
                                         // If today is already on or past the target weekday, the
                                         // next occurrence is taken. For example, a Friday (5)
                                         // today with a Monday (1) target gives 7 - 5 + 1 = 3 days.
                                         // A target equal to today's weekday gives 7, never 0.
-                                        iDays = diff1 - Convert.ToInt16(dateTime.DayOfWeek) + Convert.ToInt16((DayOfWeek)(objRmdrTermsDs.DueDateVal - 1));
+                                        iDays = iDaysInWeek - Convert.ToInt16(dateTime.DayOfWeek) + Convert.ToInt16((DayOfWeek)(objRmdrTermsDs.DueDateVal - 1));
                                     }
                                     else
                                     {

@@ -226,10 +226,10 @@ namespace Focus.CreditManagement.BL
                 {
                     // Logs the sender, the first recipient and the SMTP host and ports for each
                     // attempt.
-                    string str = objMailMessage.FromEmail + "--" + objMailMessage.TO.ToArray()[0] + "--" + objSMTPSettings.FromUserName +
+                    string strMailDetails = objMailMessage.FromEmail + "--" + objMailMessage.TO.ToArray()[0] + "--" + objSMTPSettings.FromUserName +
                                  "--" + objSMTPSettings.FullEmailId + "--" + objSMTPSettings.Port + "--" + objSMTPSettings.SMTPAdress + "--" + objSMTPSettings.SSLPort;
 
-                    FConvert.LogFile("RemindersLog.txt", string.Format("Method: {0}    INFO:{1} ", System.Reflection.MethodBase.GetCurrentMethod().Name, "Mail Credentials :" + str));
+                    FConvert.LogFile("RemindersLog.txt", string.Format("Method: {0}    INFO:{1} ", System.Reflection.MethodBase.GetCurrentMethod().Name, "Mail Credentials :" + strMailDetails));
 
                     if (objMailStatus.ErrorMessege != null && objMailStatus.ErrorMessege.Length > 0)
                     {

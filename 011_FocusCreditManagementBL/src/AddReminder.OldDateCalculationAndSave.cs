@@ -102,11 +102,11 @@ namespace Focus.CreditManagement.BL
                                 // The account id is concatenated straight into the SQL text.
                                 // ExecuteScalar returns null when there is no row, and the
                                 // ToString call then throws.
-                                string sqlStr1 = "select  sEMail from vmCore_Account where iMasterId=" + objRmdrCons.AccountId + "";
+                                string strEmailQuery = "select  sEMail from vmCore_Account where iMasterId=" + objRmdrCons.AccountId + "";
                                 using (System.Data.Common.DbConnection connection = dbObj.CreateConnection())
                                 {
                                     connection.Open();
-                                    strToMail = dbObj.ExecuteScalar(CommandType.Text, sqlStr1).ToString();
+                                    strToMail = dbObj.ExecuteScalar(CommandType.Text, strEmailQuery).ToString();
                                     connection.Close();
                                 }
 

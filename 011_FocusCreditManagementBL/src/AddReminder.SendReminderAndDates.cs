@@ -231,7 +231,7 @@ namespace Focus.CreditManagement.BL
             m_objDB = DatabaseWrapper.GetDatabase(iCompanyId);
             DbConnection objCon = null;
             IDataReader objread = null;
-            string str = String.Empty;
+            string strReminderLevelsQuery = String.Empty;
             try
             {
                 objCon = m_objDB.CreateConnection();
@@ -251,7 +251,7 @@ namespace Focus.CreditManagement.BL
 
                     List<ReminderLevelsNDate> lstReminderDetailsIds = new List<ReminderLevelsNDate>();
 
-                    str = String.Format(@"SELECT DET.iReminderTermId, iRTDetailsId, sLevelDescription, mMinimumAmt, iDueDateType, 
+                    strReminderLevelsQuery = String.Format(@"SELECT DET.iReminderTermId, iRTDetailsId, sLevelDescription, mMinimumAmt, iDueDateType, 
                     iDueDateValue, iRepeatType, iRepeatTypeValue, iEmailTemplateId,iSMSTemplateId, 
                     bConfirmBeforePosting FROM mCore_ReminderTermsDetails DET 
                     JOIN mCore_ReminderTerms RT ON RT.iReminderTermId = DET.iReminderTermId join
@@ -260,7 +260,7 @@ namespace Focus.CreditManagement.BL
 
                     // The reader is closed before the bill loop, so only one reader is open on
                     // this database at a time.
-                    objread = m_objDB.ExecuteReader(CommandType.Text, str);
+                    objread = m_objDB.ExecuteReader(CommandType.Text, strReminderLevelsQuery);
                     List<ReminderTermsDetailsDs> lstReminderLevels = new List<ReminderTermsDetailsDs>();
                     while (objread.Read())
                     {
