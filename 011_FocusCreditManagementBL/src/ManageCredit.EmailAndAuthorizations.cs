@@ -171,8 +171,7 @@ namespace Focus.CreditManagement.BL
             CreditApprovalDef flow = new CreditApprovalDef();
             // Any error from the lookup comes back through strErrorMsg rather than as an exception
             // from this method.
-            List<CreditApprovalDefinition> flows = flow.GetCreditApprovalDefinitionDetails(CompanyId, ref strErrorMsg, FlowId);
-            return flows;
+            return flow.GetCreditApprovalDefinitionDetails(CompanyId, ref strErrorMsg, FlowId);
         }  
   
         #endregion
