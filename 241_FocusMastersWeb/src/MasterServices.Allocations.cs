@@ -15,7 +15,7 @@ namespace Focus.Masters.Web
     {
         /// <summary>
         /// The parameters follow the code in the order the windows send them; an error comes back
-        /// as the Message. Other codes go to the budget planning (MasterServices.4.cs).
+        /// as the Message. Other codes go to the budget planning (MasterServices.BudgetPlanning.cs).
         /// </summary>
         private static Param ServeAllocations(Object[] arrParams, Common.DataStructs.Session objSession)
         {

@@ -14,7 +14,7 @@ namespace Focus.Masters.Web
     {
         /// <summary>
         /// The parameters follow the code in the order the windows send them. Other codes go to the
-        /// POS codes (MasterServices.5.cs).
+        /// POS codes (MasterServices.PosAndLoginChecks.cs).
         /// </summary>
         private static Param ServeBudgetPlanning(Object[] arrParams, Common.DataStructs.Session objSession)
         {

@@ -16,7 +16,7 @@ namespace Focus.Masters.Web
         /// 010's PDC conversion and cheque discounting, handed to PDCToVoucherConversion. The
         /// parameters follow the code in the order the windows send them (the log id last, not
         /// used here); an error comes back as the Message. Other codes go to the allocations
-        /// (MasterServices.3.cs).
+        /// (MasterServices.Allocations.cs).
         /// </summary>
         private static Param ServeCoreTransactions(Object[] arrParams, Common.DataStructs.Session objSession)
         {

@@ -29,7 +29,7 @@ namespace Focus.Masters.Web
 
         /// <summary>
         /// The parameters follow the code in the order the windows send them; an error comes back
-        /// as the Message. Other codes go to the stock reconciliation's (MasterServices.7.cs).
+        /// as the Message. Other codes go to the stock reconciliation's (MasterServices.StockReconciliation.cs).
         /// </summary>
         private static Param ServePos(Object[] arrParams, Common.DataStructs.Session objSession)
         {
