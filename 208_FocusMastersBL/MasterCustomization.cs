@@ -11,7 +11,7 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 namespace Focus.Masters.BL
 {
     /// <summary>
-    /// Members of the masters import/export (MasterCustomization.12–.16) that no piece holds: the
+    /// Members of the masters import/export (the MasterCustomization.Import* pieces) that no piece holds: the
     /// export of chosen master types, the views of every master, the creation of the imported
     /// master types, their tabs and tables and their fields in the import's transaction, the
     /// reports attached to a master and a master's info panel.

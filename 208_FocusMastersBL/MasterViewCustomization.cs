@@ -7,7 +7,7 @@ namespace Focus.Masters.BL
     /// <summary>
     /// The views of a master (cCore_MasterView): a view shows the master's fields with its own
     /// captions and settings (cCore_MasterViewFields). Only creating a view is asked for (the
-    /// masters import, MasterCustomization.13); IMasterViewCustomization's other members are called
+    /// masters import, MasterCustomization.ImportViewsConstraintsAndRules); IMasterViewCustomization's other members are called
     /// by nothing.
     /// </summary>
     public class MasterViewCustomization

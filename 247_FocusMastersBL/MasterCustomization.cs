@@ -72,7 +72,7 @@ namespace Focus.Masters.BL
         /// Writes a new master type in the caller's transaction: its definition (cCore_MasterDef),
         /// caption/alias, default view, menu entry, and its m{Module}_{Name}, Language and
         /// TreeDetails tables with the root row. Gives the new master type id. (SaveMaster and the
-        /// masters import, MasterCustomization.12's CreateAllMasters, create master types through it.)
+        /// masters import, MasterCustomization.ImportMasters' CreateAllMasters, create master types through it.)
         /// </summary>
         private int InsertMasterDef(MasterDef objMasterDef, int iMenuUnder, int iMenuIndex, DbTransaction objTran)
         {
