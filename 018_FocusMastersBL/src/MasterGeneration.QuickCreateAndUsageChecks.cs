@@ -27,19 +27,19 @@ using Focus.Pronghorn.BL;
             try
             {
                 List<BackTrack> list = new List<BackTrack>();
-                string str = string.Empty;
+                string strStockTransferFilter = string.Empty;
                 if (objBackTrackSaving.IsIgnoreStockTransfer)
                 {
                     // Masking with 0xff00 keeps only the high byte of the voucher type, so every
                     // subtype in the stock-transfer family is excluded together. The clause starts
                     // with "and" because it is appended to a join condition inside the query.
-                    str = string.Format("and (header.iVoucherType&0xff00)<>{0}", Convert.ToInt16(VTTYPE.VT_STOCKTRANSFER));
+                    strStockTransferFilter = string.Format("and (header.iVoucherType&0xff00)<>{0}", Convert.ToInt16(VTTYPE.VT_STOCKTRANSFER));
                 }
                 if (this.m_db == null)
                 {
                     this.m_db = DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
                 }
-                string str2 = "";
+                string strBackTrackQuery = "";
                 // IsMonth picks between one row per month and one row per day within SelectedMonth
                 // and SelectedYear. The reader loop below reads Date_ only in the daily case,
                 // because the monthly query has no such column.
@@ -50,7 +50,7 @@ using Focus.Pronghorn.BL;
                     // positive with abs. OpeningBal uses mAmount1, not quantity, for vouchers
                     // whose masked type equals 512. Placeholder 0 is the product, 1 the year id in
                     // the table names, and 2 the optional stock-transfer filter.
-                    str2 = string.Format("Select Year_, InnerQuery.Month_,abs(sum(OpeningBal)) OpeningBal,abs(SUM(Issues)) Issues,\r\n                                            SUM(Receipts) Receipts \r\n                                            from\r\n                                            (\r\n                                            select\r\n                                             --substring(cast(dbo.IntToDate(iDate) as varchar(11)),8,4)Year_,\r\n                                            DATEPART(year, dbo.IntToDate(iDate)) AS Year_,\r\n                                            --substring(cast(dbo.IntToDate(iDate)as varchar(11)),6,2)   Month_,\r\n                                            DATEPART(month, dbo.IntToDate(iDate)) AS Month_,\r\n                                            case when ((iVoucherType&0xff00)=512) then sum(mAmount1) else 0 end OpeningBal,\r\n                                            case when ((iVoucherType&0xff00)=512) then 0 else case when Sign(fQuantityInBase) =-1 \r\n                                            then sum(fQuantityInBase) else 0 end end  Issues,\r\n                                            case when Sign(fQuantityInBase) =1 then sum(fQuantityInBase)   else 0 end Receipts\r\n                                            from tCore_Data_{1} data   \r\n                                               join tCore_Indta_{1} indta   on data.iBodyId=indta.iBodyId\r\n                                            inner join tCore_Header_{1} header   on data.iHeaderId=  header.iHeaderId\r\n                                            inner join dbo.fCore_GetProductTreeSequence( {0} ,0) Tree on indta.iProduct=Tree.iMasterId\r\n                                            --where indta.iProduct={0} --Product Id18572   \r\n                                            and bUpdateStocks=1 {2}\r\n                                            group by iDate,Sign(fQuantityInBase),iVoucherType\r\n\r\n                                            )\r\n                                            InnerQuery\r\n                                            group by Year_,Month_\r\n                                            order by Year_,Month_ --,  Receipts ", objBackTrackSaving.SelectedRowId, FConvert.GetYearId(iCompanyId), str);
+                    strBackTrackQuery = string.Format("Select Year_, InnerQuery.Month_,abs(sum(OpeningBal)) OpeningBal,abs(SUM(Issues)) Issues,\r\n                                            SUM(Receipts) Receipts \r\n                                            from\r\n                                            (\r\n                                            select\r\n                                             --substring(cast(dbo.IntToDate(iDate) as varchar(11)),8,4)Year_,\r\n                                            DATEPART(year, dbo.IntToDate(iDate)) AS Year_,\r\n                                            --substring(cast(dbo.IntToDate(iDate)as varchar(11)),6,2)   Month_,\r\n                                            DATEPART(month, dbo.IntToDate(iDate)) AS Month_,\r\n                                            case when ((iVoucherType&0xff00)=512) then sum(mAmount1) else 0 end OpeningBal,\r\n                                            case when ((iVoucherType&0xff00)=512) then 0 else case when Sign(fQuantityInBase) =-1 \r\n                                            then sum(fQuantityInBase) else 0 end end  Issues,\r\n                                            case when Sign(fQuantityInBase) =1 then sum(fQuantityInBase)   else 0 end Receipts\r\n                                            from tCore_Data_{1} data   \r\n                                               join tCore_Indta_{1} indta   on data.iBodyId=indta.iBodyId\r\n                                            inner join tCore_Header_{1} header   on data.iHeaderId=  header.iHeaderId\r\n                                            inner join dbo.fCore_GetProductTreeSequence( {0} ,0) Tree on indta.iProduct=Tree.iMasterId\r\n                                            --where indta.iProduct={0} --Product Id18572   \r\n                                            and bUpdateStocks=1 {2}\r\n                                            group by iDate,Sign(fQuantityInBase),iVoucherType\r\n\r\n                                            )\r\n                                            InnerQuery\r\n                                            group by Year_,Month_\r\n                                            order by Year_,Month_ --,  Receipts ", objBackTrackSaving.SelectedRowId, FConvert.GetYearId(iCompanyId), strStockTransferFilter);
                 }
                 else
                 {
@@ -58,9 +58,9 @@ using Focus.Pronghorn.BL;
                     // and year through DATEPART. The placeholders are in a different order here: 0
                     // is the product, 1 the month, 2 the year, 3 the year id in the table names,
                     // and 4 the stock-transfer filter.
-                    str2 = string.Format("Select Year_, Month_,InnerQuery.Date_,abs(sum(OpeningBal)) OpeningBal,\r\n                                abs(SUM(Issues)) Issues, SUM(Receipts) Receipts \r\n                                from(select \r\n                                --substring(cast(dbo.IntToDate(iDate) as varchar(11)),8,4)Year_,\r\n                                DATEPART(year, dbo.IntToDate(iDate)) AS Year_,\r\n                                --substring(cast(dbo.IntToDate(iDate)as varchar(11)),6,2)   Month_,\r\n                                DATEPART(month, dbo.IntToDate(iDate)) AS Month_,\r\n                                --substring(cast(dbo.IntToDate(iDate)as varchar(11)),7,2)   Date_,\r\n                                DATEPART(day, dbo.IntToDate(iDate)) AS Date_,\r\n                                case when ((iVoucherType&0xff00)=512) then sum(mAmount1) else 0 end OpeningBal,\r\n                                case when ((iVoucherType&0xff00)=512) then 0 else case when Sign(fQuantityInBase) =-1 then sum(fQuantityInBase) else 0 end end  Issues,\r\n                                case when Sign(fQuantityInBase) =1 then sum(fQuantityInBase)   else 0 end Receipts\r\n                                from  tCore_Data_{3} data    \r\n                                join tCore_Indta_{3} indta   on data.iBodyId=indta.iBodyId   --   and data.Date_/32=775 \r\n                                inner join tCore_Header_{3} header   on data.iHeaderId=  header.iHeaderId \r\n                                inner join dbo.fCore_GetProductTreeSequence( {0} ,0) Tree on indta.iProduct=Tree.iMasterId\r\n                                --where iProduct={0} --Product ID 18572\r\n                                and \r\n                                --substring(cast(dbo.IntToDate(iDate) as varchar(11)),5,2)={1} --ex 2 Month\r\n                                DATEPART(month, dbo.IntToDate(iDate))={1}\r\n                                and \r\n                                --substring(cast(dbo.IntToDate(iDate) as varchar(11)),8,4)={2} --ex 2011 Year \r\n                                DATEPART(year, dbo.IntToDate(iDate))={2}\r\n                                and bUpdateStocks=1 {4}\r\n                                group by iDate,Sign(fQuantityInBase),iVoucherType\r\n                                ) InnerQuery\r\n                                group by Year_,Month_,Date_\r\n                                order by Year_,Month_,Date_", new object[] { objBackTrackSaving.SelectedRowId, objBackTrackSaving.SelectedMonth, objBackTrackSaving.SelectedYear, FConvert.GetYearId(iCompanyId), str });
+                    strBackTrackQuery = string.Format("Select Year_, Month_,InnerQuery.Date_,abs(sum(OpeningBal)) OpeningBal,\r\n                                abs(SUM(Issues)) Issues, SUM(Receipts) Receipts \r\n                                from(select \r\n                                --substring(cast(dbo.IntToDate(iDate) as varchar(11)),8,4)Year_,\r\n                                DATEPART(year, dbo.IntToDate(iDate)) AS Year_,\r\n                                --substring(cast(dbo.IntToDate(iDate)as varchar(11)),6,2)   Month_,\r\n                                DATEPART(month, dbo.IntToDate(iDate)) AS Month_,\r\n                                --substring(cast(dbo.IntToDate(iDate)as varchar(11)),7,2)   Date_,\r\n                                DATEPART(day, dbo.IntToDate(iDate)) AS Date_,\r\n                                case when ((iVoucherType&0xff00)=512) then sum(mAmount1) else 0 end OpeningBal,\r\n                                case when ((iVoucherType&0xff00)=512) then 0 else case when Sign(fQuantityInBase) =-1 then sum(fQuantityInBase) else 0 end end  Issues,\r\n                                case when Sign(fQuantityInBase) =1 then sum(fQuantityInBase)   else 0 end Receipts\r\n                                from  tCore_Data_{3} data    \r\n                                join tCore_Indta_{3} indta   on data.iBodyId=indta.iBodyId   --   and data.Date_/32=775 \r\n                                inner join tCore_Header_{3} header   on data.iHeaderId=  header.iHeaderId \r\n                                inner join dbo.fCore_GetProductTreeSequence( {0} ,0) Tree on indta.iProduct=Tree.iMasterId\r\n                                --where iProduct={0} --Product ID 18572\r\n                                and \r\n                                --substring(cast(dbo.IntToDate(iDate) as varchar(11)),5,2)={1} --ex 2 Month\r\n                                DATEPART(month, dbo.IntToDate(iDate))={1}\r\n                                and \r\n                                --substring(cast(dbo.IntToDate(iDate) as varchar(11)),8,4)={2} --ex 2011 Year \r\n                                DATEPART(year, dbo.IntToDate(iDate))={2}\r\n                                and bUpdateStocks=1 {4}\r\n                                group by iDate,Sign(fQuantityInBase),iVoucherType\r\n                                ) InnerQuery\r\n                                group by Year_,Month_,Date_\r\n                                order by Year_,Month_,Date_", new object[] { objBackTrackSaving.SelectedRowId, objBackTrackSaving.SelectedMonth, objBackTrackSaving.SelectedYear, FConvert.GetYearId(iCompanyId), strStockTransferFilter });
                 }
-                DbCommand sqlStringCommand = this.m_db.GetSqlStringCommand(str2);
+                DbCommand sqlStringCommand = this.m_db.GetSqlStringCommand(strBackTrackQuery);
                 // A timeout of zero means the command never times out. History queries over a
                 // whole product tree can run long.
                 sqlStringCommand.CommandTimeout = 0;
@@ -211,7 +211,7 @@ using Focus.Pronghorn.BL;
                 create.FieldsDtls = list.ToArray();
                 sqlStringCommand.Connection.Close();
                 string strIncre = "";
-                List<IdNamePair> list2 = new List<IdNamePair>();
+                List<IdNamePair> lstIncrementData = new List<IdNamePair>();
                 if ((create.FieldsDtls != null) && (create.FieldsDtls.Length > 0))
                 {
                     for (int i = 0; i < create.FieldsDtls.Length; i++)
@@ -229,7 +229,7 @@ using Focus.Pronghorn.BL;
                             pair.ID = create.FieldsDtls[i].FieldId;
                             pair.Name = create.FieldsDtls[i].FieldName;
                             pair.Tag = this.GetIncrementalConditions(pair.ID, ref strIncre);
-                            list2.Add(pair);
+                            lstIncrementData.Add(pair);
                         }
                         if (this.bWriteLog)
                         {
@@ -239,9 +239,9 @@ using Focus.Pronghorn.BL;
                 }
                 // IncrementData is left untouched when no field qualifies, so it keeps whatever
                 // value QuickCreate gives it by default.
-                if ((list2 != null) && (list2.Count > 0))
+                if ((lstIncrementData != null) && (lstIncrementData.Count > 0))
                 {
-                    create.IncrementData = list2;
+                    create.IncrementData = lstIncrementData;
                     if (this.bWriteLog)
                     {
                         FConvert.LogFile("PosQuickCreate.txt", "Quick create increment setting data to structure");
@@ -298,10 +298,10 @@ using Focus.Pronghorn.BL;
                     sqlStringCommand.CommandType = CommandType.Text;
                     sqlStringCommand = this.m_db.GetSqlStringCommand(sqlString);
                     sqlStringCommand.CommandTimeout = 0;
-                    object obj2 = this.m_db.ExecuteScalar(sqlStringCommand);
+                    object objSearchBy = this.m_db.ExecuteScalar(sqlStringCommand);
                     // ExecuteScalar returns null when no row matches and DBNull for a null column.
                     // Both give false here.
-                    flag = (obj2 != DBNull.Value) && ((obj2 != null) && Convert.ToBoolean(obj2));
+                    flag = (objSearchBy != DBNull.Value) && ((objSearchBy != null) && Convert.ToBoolean(objSearchBy));
                 }
                 return flag;
             }
@@ -334,8 +334,8 @@ using Focus.Pronghorn.BL;
                 sqlStringCommand.CommandType = CommandType.Text;
                 sqlStringCommand = this.m_db.GetSqlStringCommand(sqlString);
                 sqlStringCommand.CommandTimeout = 0;
-                object obj2 = this.m_db.ExecuteScalar(sqlStringCommand);
-                flag = (obj2 != DBNull.Value) && ((obj2 != null) && Convert.ToBoolean(obj2));
+                object objDepreciationPosted = this.m_db.ExecuteScalar(sqlStringCommand);
+                flag = (objDepreciationPosted != DBNull.Value) && ((objDepreciationPosted != null) && Convert.ToBoolean(objDepreciationPosted));
                 return flag;
             }
             catch (Exception exception)
@@ -367,8 +367,8 @@ using Focus.Pronghorn.BL;
                 sqlStringCommand.CommandType = CommandType.Text;
                 sqlStringCommand = this.m_db.GetSqlStringCommand(sqlString);
                 sqlStringCommand.CommandTimeout = 0;
-                object obj2 = this.m_db.ExecuteScalar(sqlStringCommand);
-                flag = (obj2 != DBNull.Value) && ((obj2 != null) && Convert.ToBoolean(obj2));
+                object objSkidUsed = this.m_db.ExecuteScalar(sqlStringCommand);
+                flag = (objSkidUsed != DBNull.Value) && ((objSkidUsed != null) && Convert.ToBoolean(objSkidUsed));
                 return flag;
             }
             catch (Exception exception)
@@ -417,11 +417,11 @@ using Focus.Pronghorn.BL;
         {
             strError = "";
             StringBuilder builder = new StringBuilder();
-            StringBuilder builder2 = new StringBuilder();
+            StringBuilder sbColumns = new StringBuilder();
             // objDefaultFields.FieldsDtls must not be null, because ToList is called before the
             // try block and would throw to the caller.
             List<FieldsDtls> list = objDefaultFields.FieldsDtls.ToList<FieldsDtls>();
-            List<IdNamePair> list2 = new List<IdNamePair>();
+            List<IdNamePair> lstFieldValues = new List<IdNamePair>();
             if (this.m_db == null)
             {
                 this.m_db = DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
@@ -441,10 +441,10 @@ using Focus.Pronghorn.BL;
                 DbCommand sqlStringCommand = this.m_db.GetSqlStringCommand(sqlString);
                 sqlStringCommand.CommandTimeout = 0;
                 IDataReader reader = this.m_db.ExecuteReader(sqlStringCommand);
-                string str4 = "";
+                string strAlias = "";
                 while (reader.Read())
                 {
-                    str4 = Convert.ToString(reader["sName"]);
+                    strAlias = Convert.ToString(reader["sName"]);
                 }
                 reader.Close();
                 IdNamePair pair = new IdNamePair();
@@ -455,13 +455,13 @@ using Focus.Pronghorn.BL;
                     {
                         if (i > 0)
                         {
-                            builder2.Append(",");
+                            sbColumns.Append(",");
                         }
                         // Each field name is quoted as a bracketed identifier so names with spaces
                         // or reserved words still work as columns.
-                        builder2.Append(QuoteQuickCreateColumn(list[i].FieldName));
+                        sbColumns.Append(QuoteQuickCreateColumn(list[i].FieldName));
                     }
-                    builder.Append(string.Format(" {0} from {1}  where iMasterId = {2} and iStatus<5 ", builder2.ToString(), viewNameByMasterTypeId, objDefaultFields.iMasterId));
+                    builder.Append(string.Format(" {0} from {1}  where iMasterId = {2} and iStatus<5 ", sbColumns.ToString(), viewNameByMasterTypeId, objDefaultFields.iMasterId));
                     sqlStringCommand = this.m_db.GetSqlStringCommand(builder.ToString());
                     sqlStringCommand.CommandTimeout = 0;
                     reader = this.m_db.ExecuteReader(sqlStringCommand);
@@ -483,19 +483,19 @@ using Focus.Pronghorn.BL;
                             {
                                 pair.Tag = Convert.ToString(reader[list[j].FieldName]);
                             }
-                            list2.Add(pair);
+                            lstFieldValues.Add(pair);
                         }
                     }
                     reader.Close();
                 }
                 // Alias is added only when field values were found. Callers can treat its presence
                 // as a sign that the record exists.
-                if (list2.Count > 0)
+                if (lstFieldValues.Count > 0)
                 {
                     pair = new IdNamePair();
                     pair.Name = "Alias";
-                    pair.Tag = str4;
-                    list2.Add(pair);
+                    pair.Tag = strAlias;
+                    lstFieldValues.Add(pair);
                 }
             }
             catch (Exception exception)
@@ -503,7 +503,7 @@ using Focus.Pronghorn.BL;
                 FConvert.LogFile(this.strImportLogBC, string.Format("Master -Log:\t{0}\t METHOD:{1} \t  Message-:{2}", DateTime.Now, MethodBase.GetCurrentMethod().Name, "Errro: " + exception.ToString()));
                 strError = exception.Message;
             }
-            return list2.ToArray();
+            return lstFieldValues.ToArray();
         }
 
         /// <summary>
