@@ -16,20 +16,20 @@ namespace Focus.Masters.BL
         {
             try
             {
-                DbCommand command2 = null;
-                command2 = this.m_F8db.DbProviderFactory.CreateCommand();
-                command2.CommandType = CommandType.Text;
-                string str2 = "";
+                DbCommand command = null;
+                command = this.m_F8db.DbProviderFactory.CreateCommand();
+                command.CommandType = CommandType.Text;
+                string strQuery = "";
                 // iLinkTypeId values 0 and 1 are both updated, so every row for this master in the
                 // alternate language gets the same caption. A null alias is written as an empty
                 // string rather than a database null.
-                str2 = string.Format("Update cCore_MasterLanguage set sCaption=@Caption where iLinkTypeId in(0,1) and iLinkId={0} and iLanguageId={1}", iMasterTypeId, this.m_iAlternateLanguage);
-                command2 = this.m_F8db.GetSqlStringCommand(str2.ToString());
+                strQuery = string.Format("Update cCore_MasterLanguage set sCaption=@Caption where iLinkTypeId in(0,1) and iLinkId={0} and iLanguageId={1}", iMasterTypeId, this.m_iAlternateLanguage);
+                command = this.m_F8db.GetSqlStringCommand(strQuery.ToString());
                 // The caption is passed as a parameter, so quotes in the alias do not affect the
                 // SQL text.
-                this.m_F8db.AddInParameter(command2, "@Caption", DbType.String, strAlias ?? "");
-                command2.CommandTimeout = 0;
-                this.m_F8db.ExecuteNonQuery(command2);
+                this.m_F8db.AddInParameter(command, "@Caption", DbType.String, strAlias ?? "");
+                command.CommandTimeout = 0;
+                this.m_F8db.ExecuteNonQuery(command);
             }
             catch (Exception ex)
             {
@@ -46,19 +46,19 @@ namespace Focus.Masters.BL
         {
             try
             {
-                DbCommand command2 = null;
-                command2 = this.m_F7db.DbProviderFactory.CreateCommand();
-                command2.CommandType = CommandType.Text;
-                string str2 = "";
+                DbCommand command = null;
+                command = this.m_F7db.DbProviderFactory.CreateCommand();
+                command.CommandType = CommandType.Text;
+                string strQuery = "";
                 // The script runs as one batch on the old database. It collects every whole-number
                 // custom field (type 2 with display style 0, or type 3) and blanks any positive
                 // value with more digits than the field's declared Length. For example, a field
                 // with Length 4 holding 123456 becomes 0, while 1234 is kept. Only values above
                 // zero are tested, so negative values are left unchanged.
-                str2 = string.Format("declare @iRowCount int\r\n                                            declare @iLoop int=0\r\n                                            declare @Query varchar(max)\r\n                                            declare @Table table (id int identity(0,1), TableName varchar(100), FieldName varchar(100),MaxSize int)\r\n                                            insert into @Table (TableName , FieldName ,MaxSize )\r\n                                            Select TableName, dbo.GetF7FieldName(Name)+'YH'  FieldName, \r\n                                            Length MaxSize\r\n                                            from [dbo].[custflds] \r\n                                            where  ((cast( ExtraFieldType as int)=2 and cast(DisplayStyle as int)=0) or (cast( ExtraFieldType as int)=3))\r\n                                            order by  TableName\r\n                                            set @iRowCount=@@rowcount\r\n                                            while @iLoop<@iRowCount\r\n                                            begin\r\n                                                Select @Query='Update '+ TableName +' Set ' + FieldName +'= 0 where '+ FieldName +'>0 and  len('+ FieldName +')>'+ cast(MaxSize as varchar(5)) from @Table where id =@iLoop\r\n                                                print @Query\r\n                                                exec(@Query)\r\n                                                set @iLoop=@iLoop+1\r\n                                            end\r\n                                            delete from vtypes where VoucherType<0\r\n                                            update TblSalesScreenColumn set Roff= '0.01' where len(Roff)>5\r\n");
-                command2 = this.m_F7db.GetSqlStringCommand(str2.ToString());
-                command2.CommandTimeout = 0;
-                this.m_F7db.ExecuteNonQuery(command2);
+                strQuery = string.Format("declare @iRowCount int\r\n                                            declare @iLoop int=0\r\n                                            declare @Query varchar(max)\r\n                                            declare @Table table (id int identity(0,1), TableName varchar(100), FieldName varchar(100),MaxSize int)\r\n                                            insert into @Table (TableName , FieldName ,MaxSize )\r\n                                            Select TableName, dbo.GetF7FieldName(Name)+'YH'  FieldName, \r\n                                            Length MaxSize\r\n                                            from [dbo].[custflds] \r\n                                            where  ((cast( ExtraFieldType as int)=2 and cast(DisplayStyle as int)=0) or (cast( ExtraFieldType as int)=3))\r\n                                            order by  TableName\r\n                                            set @iRowCount=@@rowcount\r\n                                            while @iLoop<@iRowCount\r\n                                            begin\r\n                                                Select @Query='Update '+ TableName +' Set ' + FieldName +'= 0 where '+ FieldName +'>0 and  len('+ FieldName +')>'+ cast(MaxSize as varchar(5)) from @Table where id =@iLoop\r\n                                                print @Query\r\n                                                exec(@Query)\r\n                                                set @iLoop=@iLoop+1\r\n                                            end\r\n                                            delete from vtypes where VoucherType<0\r\n                                            update TblSalesScreenColumn set Roff= '0.01' where len(Roff)>5\r\n");
+                command = this.m_F7db.GetSqlStringCommand(strQuery.ToString());
+                command.CommandTimeout = 0;
+                this.m_F7db.ExecuteNonQuery(command);
             }
             catch (Exception ex)
             {
@@ -73,18 +73,18 @@ namespace Focus.Masters.BL
         {
             try
             {
-                DbCommand command2 = null;
-                command2 = this.m_F7db.DbProviderFactory.CreateCommand();
-                command2.CommandType = CommandType.Text;
-                string str2 = "";
+                DbCommand command = null;
+                command = this.m_F7db.DbProviderFactory.CreateCommand();
+                command.CommandType = CommandType.Text;
+                string strQuery = "";
                 // Custom fields of type 2 with display style 0 or 2, and types 3, 4, 17, 18 and
                 // 19, are reset to 0 when they are above 2147483648. The same applies to srate
                 // columns Vals0 through Vals13, because the loop runs from 0 up to and including
                 // 13.
-                str2 = string.Format("declare @TableName nVarchar(200)=''\r\n                                            declare @FieldName nVarchar(200)=''\r\n                                            declare @iLoop int=1\r\n                                            declare @iRowCount int=0\r\n                                            declare @Query nvarchar(max)=''\r\n                                            declare @Table table(Id int identity(1,1),TableName nVarchar(200), FieldName nVarchar(200))\r\n                                            insert into @Table(TableName , FieldName )\r\n                                            Select TableName,dbo.GetF7FieldName(Name)+'YH'  FieldName\r\n                                            from [dbo].[custflds] \r\n                                            where (cast( ExtraFieldType as int) =2 and  cast(DisplayStyle as int) in(0,2)) or (cast( ExtraFieldType as int) in(3,4,17,18,19) )\r\n                                            order by  TableName\r\n                                            set @iRowCount=@@ROWCOUNT\r\n                                            while @iLoop<=@iRowCount\r\n                                            begin\r\n\t                                            Select @TableName=TableName,@FieldName=FieldName from @Table where Id=@iLoop\r\n\t                                            set @Query='Update '+ @TableName +' set '+@FieldName+'=case when '+@FieldName+' >2147483648 then 0 else '+@FieldName+' end'\r\n\t                                            print @Query\r\n\t                                            exec(@Query)\r\n\t                                            set @iLoop=@iLoop+1\r\n                                            end\r\n                                           \r\n                                            set @iLoop =0\r\n                                            while @iLoop<=13\r\n                                            begin\r\n                                            set @Query='Update srate set Vals'+cast(@iLoop as varchar(3))+ ' = 0 where Vals'+cast(@iLoop as varchar(3))+ ' > 2147483648'\r\n                                            exec(@Query)\r\n                                            set @iLoop=@iLoop+1\r\n                                            end");
-                command2 = this.m_F7db.GetSqlStringCommand(str2.ToString());
-                command2.CommandTimeout = 0;
-                this.m_F7db.ExecuteNonQuery(command2);
+                strQuery = string.Format("declare @TableName nVarchar(200)=''\r\n                                            declare @FieldName nVarchar(200)=''\r\n                                            declare @iLoop int=1\r\n                                            declare @iRowCount int=0\r\n                                            declare @Query nvarchar(max)=''\r\n                                            declare @Table table(Id int identity(1,1),TableName nVarchar(200), FieldName nVarchar(200))\r\n                                            insert into @Table(TableName , FieldName )\r\n                                            Select TableName,dbo.GetF7FieldName(Name)+'YH'  FieldName\r\n                                            from [dbo].[custflds] \r\n                                            where (cast( ExtraFieldType as int) =2 and  cast(DisplayStyle as int) in(0,2)) or (cast( ExtraFieldType as int) in(3,4,17,18,19) )\r\n                                            order by  TableName\r\n                                            set @iRowCount=@@ROWCOUNT\r\n                                            while @iLoop<=@iRowCount\r\n                                            begin\r\n\t                                            Select @TableName=TableName,@FieldName=FieldName from @Table where Id=@iLoop\r\n\t                                            set @Query='Update '+ @TableName +' set '+@FieldName+'=case when '+@FieldName+' >2147483648 then 0 else '+@FieldName+' end'\r\n\t                                            print @Query\r\n\t                                            exec(@Query)\r\n\t                                            set @iLoop=@iLoop+1\r\n                                            end\r\n                                           \r\n                                            set @iLoop =0\r\n                                            while @iLoop<=13\r\n                                            begin\r\n                                            set @Query='Update srate set Vals'+cast(@iLoop as varchar(3))+ ' = 0 where Vals'+cast(@iLoop as varchar(3))+ ' > 2147483648'\r\n                                            exec(@Query)\r\n                                            set @iLoop=@iLoop+1\r\n                                            end");
+                command = this.m_F7db.GetSqlStringCommand(strQuery.ToString());
+                command.CommandTimeout = 0;
+                this.m_F7db.ExecuteNonQuery(command);
             }
             catch (Exception ex)
             {
@@ -99,18 +99,18 @@ namespace Focus.Masters.BL
         {
             try
             {
-                DbCommand command2 = null;
-                command2 = this.m_F8db.DbProviderFactory.CreateCommand();
-                command2.CommandType = CommandType.Text;
-                string str2 = "";
+                DbCommand command = null;
+                command = this.m_F8db.DbProviderFactory.CreateCommand();
+                command.CommandType = CommandType.Text;
+                string strQuery = "";
                 // FieldName is placed directly into the SQL text as a column name, so it must be
                 // an existing column of cCore_MasterDef. Value is always sent as a string
                 // parameter, and null becomes an empty string.
-                str2 = string.Format("Update cCore_MasterDef set {1}=@Value where iMasterTypeId={0}", iMasterTypeId, FieldName);
-                command2 = this.m_F8db.GetSqlStringCommand(str2.ToString());
-                this.m_F8db.AddInParameter(command2, "@Value", DbType.String, Value ?? "");
-                command2.CommandTimeout = 0;
-                this.m_F8db.ExecuteNonQuery(command2);
+                strQuery = string.Format("Update cCore_MasterDef set {1}=@Value where iMasterTypeId={0}", iMasterTypeId, FieldName);
+                command = this.m_F8db.GetSqlStringCommand(strQuery.ToString());
+                this.m_F8db.AddInParameter(command, "@Value", DbType.String, Value ?? "");
+                command.CommandTimeout = 0;
+                this.m_F8db.ExecuteNonQuery(command);
             }
             catch (Exception ex)
             {
