@@ -71,19 +71,19 @@ namespace Focus.Masters.BL
                             && !string.IsNullOrEmpty(dr["sTableName"].ToString()))
                         {
                             sQuery = string.Empty;
-                            string s13 = string.Empty;
+                            string sTableHint = string.Empty;
                             // Table names that start with "vm" get no table hint, and every other
                             // table is read with ReadUncommitted.
                             if (dr["sTableName"].ToString().Substring(0, 2) != "vm")
                             {
-                                s13 = " With (ReadUncommitted)";
+                                sTableHint = " With (ReadUncommitted)";
                             }
                             // The column, table and hint are placed into the SQL text itself. Only
                             // the id is passed as the @Value parameter, and it is sent as a
                             // string.
                             sQuery = string.Format(@"Select isnull({1},'') {1} From {2} {4} where {0} = {3}",
                                dr["sValueMember"].ToString(), dr["sDisplayName"].ToString(), dr["sTableName"].ToString(),
-                               "@Value", s13);
+                               "@Value", sTableHint);
                             dbCommand = m_db.GetSqlStringCommand(sQuery);
                             m_db.AddInParameter(dbCommand, "@Value", DbType.String, dr["sValue"].ToString().Split(new char[] { ',' })[0]);
                             object oValue = m_db.ExecuteScalar(dbCommand);
