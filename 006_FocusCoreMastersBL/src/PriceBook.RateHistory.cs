@@ -76,9 +76,9 @@ namespace Focus.CoreMasters.BL
                 idr.Close();
                 string strTags = string.Empty;
                 string strTable = string.Empty;
-                string str = string.Empty;
-                string str1 = string.Empty;
-                string str2 = string.Empty;
+                string strTagJoin = string.Empty;
+                string strTagNameColumn = string.Empty;
+                string strTagCodeColumn = string.Empty;
                 if (iInvTag > 0)
                 {
                     strTags = string.Format("Select 'm'+sModule+'_'+sMasterName from cCore_MasterDef With (ReadUncommitted) where iMasterTypeId= {0}", iInvTag);
@@ -87,9 +87,9 @@ namespace Focus.CoreMasters.BL
                     strTable = Convert.ToString(m_objDB.ExecuteScalar(System.Data.CommandType.Text, strTags));
                     // The tag join is inner, so when an inventory tag is requested, detail rows
                     // whose tag is missing or has status 5 drop out of the history entirely.
-                    str = String.Format("inner join {0} T on T.iMasterId = D.iTagId AND T.iStatus <> 5", strTable);
-                    str1 = ",T.sName TagName";
-                    str2 = ",T.sCode TagCode";
+                    strTagJoin = String.Format("inner join {0} T on T.iMasterId = D.iTagId AND T.iStatus <> 5", strTable);
+                    strTagNameColumn = ",T.sName TagName";
+                    strTagCodeColumn = ",T.sCode TagCode";
                 }
                 string strHeader = bFlag ? "mCore_BuyingPriceBookHeader" : "mCore_SellingPriceBookHeader";
                 string strDetails = bFlag ? "mCore_BuyingPriceBookDetails" : "mCore_SellingPriceBookDetails";
@@ -131,7 +131,7 @@ namespace Focus.CoreMasters.BL
                 {5}
                 inner join mCore_Currency C on C.iCurrencyId = D.iCurrency
                 inner join mCore_Units U on U.iMasterId = D.iUnit
-                where D.iProductId={4} and H.bMarkDeleted=0 and D.bMarkDeleted=0", strHeader, strDetails, column, strTable, iProductId, str, str1, str2,com);
+                where D.iProductId={4} and H.bMarkDeleted=0 and D.bMarkDeleted=0", strHeader, strDetails, column, strTable, iProductId, strTagJoin, strTagNameColumn, strTagCodeColumn,com);
                 IDataReader dr = m_objDB.ExecuteReader(System.Data.CommandType.Text, strSelectQry);
                 List<object> startDate = new List<object>();
                 List<object> endDate = new List<object>();
