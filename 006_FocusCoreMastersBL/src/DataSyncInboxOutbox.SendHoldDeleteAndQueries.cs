@@ -265,8 +265,8 @@ namespace Focus.CoreMasters.BL
                 objDB.ExecuteNonQuery(CommandType.Text, str);
 
                 // Reloads both Pending and Held rows so the list shows the result of the toggle.
-                string str1 = GetQueryForOutboxVoucherHeader(string.Format(@"{0},{1}", (int)InboxOutboxStatus.Pending, (int)InboxOutboxStatus.Held), iCompanyId, iDestCompanyId);
-                IDataReader drReader = objDB.ExecuteReader(CommandType.Text, str1);
+                string strOutboxQuery = GetQueryForOutboxVoucherHeader(string.Format(@"{0},{1}", (int)InboxOutboxStatus.Pending, (int)InboxOutboxStatus.Held), iCompanyId, iDestCompanyId);
+                IDataReader drReader = objDB.ExecuteReader(CommandType.Text, strOutboxQuery);
 
                 while (drReader.Read())
                 {

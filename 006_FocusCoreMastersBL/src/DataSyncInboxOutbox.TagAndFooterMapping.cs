@@ -39,42 +39,43 @@ namespace Focus.CoreMasters.BL
                 VWVoucherFields[] objMandatoryDocFields = objDocFields.Where(p => p.bMandatory).ToArray();
 
                 bIsSuspended = false;
-                int i = 0;
+                int iMappedMandatory = 0;
 
                 // When the target voucher has no tag fields, FA and Inv tags are zeroed on every
                 // row so no source-company ids survive.
                 if (objDocFields.Length == 0)
                 {
-                    for (int i2 = 0; i2 < objMapTransaction.BodyData.Length; i2++)
+                    for (int iRow = 0; iRow < objMapTransaction.BodyData.Length; iRow++)
                     {
-                        objMapTransaction.BodyData[i2].FATag =0;
-                        objMapTransaction.BodyData[i2].InvTag =0;
+                        objMapTransaction.BodyData[iRow].FATag =0;
+                        objMapTransaction.BodyData[iRow].InvTag =0;
                     }
                     return true;
                 }
                 else
                 {
                     // Counts mandatory target tag fields that have at least one mapping row; the
-                    // break keeps each field counted once, so i never exceeds the mandatory count.
+                    // break keeps each field counted once, so iMappedMandatory never exceeds the
+                    // mandatory count.
                     for (int j = 0; j < objMandatoryDocFields.Length; ++j)
                     {
                         for (int k = 0; k < objMappingData.objTagsMapping.Length; ++k)
                         {
                             if (objMandatoryDocFields[j].iMasterTypeId == objMappingData.objTagsMapping[k].CurrDocTypeId)
                             {
-                                ++i;
+                                ++iMappedMandatory;
                                 break;
                             }
                         }
                     }
 
                     // Suspension is only flagged here; rows are still mapped below.
-                    if (i < objMandatoryDocFields.Length)
+                    if (iMappedMandatory < objMandatoryDocFields.Length)
                     {
                         bIsSuspended = true;
                         FConvert.LogFile(m_strLogFileName, "Mandatory Tags Mapping does not exists.");
                     }
-                    for (int i1 = 0; i1 < objSrcTransaction.BodyData.Length; i1++)
+                    for (int iRow = 0; iRow < objSrcTransaction.BodyData.Length; iRow++)
 				    {
                         string strFieldName = "";
                         // The preference entry whose Tag is 0 gives the FA tag id and the one
@@ -88,16 +89,16 @@ namespace Focus.CoreMasters.BL
                         // First try a direct mapping of the row's FA tag value from the source FA
                         // tag type to the target FA tag type.
                         int iMappedAcc = (from p in objMappingData.objTagsMapping
-                                          where p.CurrDocTypeId == iTargetFATagId && p.MapDocTypeId == iScrFATagId && p.MapDocId == objSrcTransaction.BodyData[i1].FATag
+                                          where p.CurrDocTypeId == iTargetFATagId && p.MapDocTypeId == iScrFATagId && p.MapDocId == objSrcTransaction.BodyData[iRow].FATag
                                           select p.CurrDocId).FirstOrDefault();
 
                         // Reset before mapping so an unmapped row ends with 0 instead of the
                         // source-company id copied in the mapped transaction.
-                        objMapTransaction.BodyData[i1].FATag = 0;
+                        objMapTransaction.BodyData[iRow].FATag = 0;
 
                         if (iMappedAcc > 0)
                         {
-                            objMapTransaction.BodyData[i1].FATag = iMappedAcc;
+                            objMapTransaction.BodyData[iRow].FATag = iMappedAcc;
                         }
                         else
                         {
@@ -107,7 +108,7 @@ namespace Focus.CoreMasters.BL
                                                where p.CurrDocTypeId == iTargetFATagId
                                                select p.MapDocTypeId).FirstOrDefault();
 
-                            object objSrcTagValue = objSrcTransaction.BodyData[i1].Tags == null ? null : objSrcTransaction.BodyData[i1].Tags.Where(p => p.ID == iSrcFATagId).Select(q => q.Tag).FirstOrDefault();
+                            object objSrcTagValue = objSrcTransaction.BodyData[iRow].Tags == null ? null : objSrcTransaction.BodyData[iRow].Tags.Where(p => p.ID == iSrcFATagId).Select(q => q.Tag).FirstOrDefault();
 
                             object objTagMapping = (from r in objMappingData.objTagsMapping
                                                     where r.CurrDocTypeId == iTargetFATagId
@@ -119,7 +120,7 @@ namespace Focus.CoreMasters.BL
                             {
                                 if (Convert.ToInt64(objTagMapping) > 0)
                                 {
-                                    objMapTransaction.BodyData[i1].FATag = Convert.ToInt32(objTagMapping);
+                                    objMapTransaction.BodyData[iRow].FATag = Convert.ToInt32(objTagMapping);
                                 }
                             }
                         }
@@ -129,12 +130,12 @@ namespace Focus.CoreMasters.BL
 
                          // Same two-step lookup as for the FA tag, applied to the Inv tag.
                          int iMappedProd =  (from p in objMappingData.objTagsMapping
-                                          where p.CurrDocTypeId == iTargetInvTagId && p.MapDocTypeId == iScrInvTagId && p.MapDocId == objSrcTransaction.BodyData[i1].InvTag 
+                                          where p.CurrDocTypeId == iTargetInvTagId && p.MapDocTypeId == iScrInvTagId && p.MapDocId == objSrcTransaction.BodyData[iRow].InvTag 
                                           select p.CurrDocId).FirstOrDefault();
-                         objMapTransaction.BodyData[i1].InvTag = 0;
+                         objMapTransaction.BodyData[iRow].InvTag = 0;
                          if (iMappedProd > 0)
                         {
-                            objMapTransaction.BodyData[i1].InvTag = iMappedProd;
+                            objMapTransaction.BodyData[iRow].InvTag = iMappedProd;
                         }
                         else
                         {
@@ -142,7 +143,7 @@ namespace Focus.CoreMasters.BL
                                                 where p.CurrDocTypeId == iTargetInvTagId
                                                 select p.MapDocTypeId).FirstOrDefault();
 
-                            object objSrcTagValue = objSrcTransaction.BodyData[i1].Tags == null ? null : objSrcTransaction.BodyData[i1].Tags.Where(p => p.ID == iSrcInvTagId).Select(q => q.Tag).FirstOrDefault();
+                            object objSrcTagValue = objSrcTransaction.BodyData[iRow].Tags == null ? null : objSrcTransaction.BodyData[iRow].Tags.Where(p => p.ID == iSrcInvTagId).Select(q => q.Tag).FirstOrDefault();
 
                             object objTagMapping = (from r in objMappingData.objTagsMapping
                                                     where r.CurrDocTypeId == iTargetInvTagId 
@@ -154,24 +155,24 @@ namespace Focus.CoreMasters.BL
                             {
                                 if (Convert.ToInt64(objTagMapping) > 0)
                                 {
-                                    objMapTransaction.BodyData[i1].InvTag = Convert.ToInt32(objTagMapping);
+                                    objMapTransaction.BodyData[iRow].InvTag = Convert.ToInt32(objTagMapping);
                                 }
                             }
                         }
 
                         // Rows with no source tags get an empty array, so the target never keeps
                         // tag ids from the source company.
-                        if (objSrcTransaction.BodyData[i1].Tags == null || (objSrcTransaction.BodyData[i1].Tags != null && objSrcTransaction.BodyData[i1].Tags.Length==0))
+                        if (objSrcTransaction.BodyData[iRow].Tags == null || (objSrcTransaction.BodyData[iRow].Tags != null && objSrcTransaction.BodyData[iRow].Tags.Length==0))
                         {
-                            objMapTransaction.BodyData[i1].Tags=new IdNamePair[0];
+                            objMapTransaction.BodyData[iRow].Tags=new IdNamePair[0];
                         }
                         else
                         {
                             List<IdNamePair> objIOSrcTransTags = new List<IdNamePair>();
 
-                            for (int j1 = 0; j1 < objDocFields.Length; j1++)
+                            for (int iDocField = 0; iDocField < objDocFields.Length; iDocField++)
                             {
-                                int iTargetTagId = objDocFields[j1].iMasterTypeId;
+                                int iTargetTagId = objDocFields[iDocField].iMasterTypeId;
 
                                 // Each target tag field is fed from the first source tag type
                                 // mapped to it; 0 means no mapping and the field is skipped.
@@ -181,7 +182,7 @@ namespace Focus.CoreMasters.BL
 
                                 if (iSrcTagId > 0)
                                 {
-                                    object objSrcTagValue = objSrcTransaction.BodyData[i1].Tags.Where(p => p.ID == iSrcTagId).Select(q => q.Tag).FirstOrDefault();
+                                    object objSrcTagValue = objSrcTransaction.BodyData[iRow].Tags.Where(p => p.ID == iSrcTagId).Select(q => q.Tag).FirstOrDefault();
 
                                     object objTagMapping = (from r in objMappingData.objTagsMapping
                                                             where r.CurrDocTypeId == iTargetTagId && r.MapDocTypeId == iSrcTagId && r.MapDocId == Convert.ToInt32(objSrcTagValue)
@@ -202,7 +203,7 @@ namespace Focus.CoreMasters.BL
                                         IdNamePair objIONewTag = new IdNamePair
                                         {
                                             ID = iTargetTagId,
-                                            Tag = objMappingData.objTagsMapping.Where(r => r.CurrDocTypeId == iTargetTagId && r.MapDocTypeId == iSrcTagId && r.MapDocId == objSrcTransaction.BodyData[i1].InvTag).Select(s => s.CurrDocId).FirstOrDefault()
+                                            Tag = objMappingData.objTagsMapping.Where(r => r.CurrDocTypeId == iTargetTagId && r.MapDocTypeId == iSrcTagId && r.MapDocId == objSrcTransaction.BodyData[iRow].InvTag).Select(s => s.CurrDocId).FirstOrDefault()
                                         };
                                         objIOSrcTransTags.Add(objIONewTag);
                                     }
@@ -211,7 +212,7 @@ namespace Focus.CoreMasters.BL
                                         IdNamePair objIONewTag = new IdNamePair
                                         {
                                             ID = iTargetTagId,
-                                            Tag = objMappingData.objTagsMapping.Where(r => r.CurrDocTypeId == iTargetTagId && r.MapDocTypeId == iSrcTagId && r.MapDocId == objSrcTransaction.BodyData[i1].FATag).Select(s => s.CurrDocId).FirstOrDefault()
+                                            Tag = objMappingData.objTagsMapping.Where(r => r.CurrDocTypeId == iTargetTagId && r.MapDocTypeId == iSrcTagId && r.MapDocId == objSrcTransaction.BodyData[iRow].FATag).Select(s => s.CurrDocId).FirstOrDefault()
                                         };
                                         objIOSrcTransTags.Add(objIONewTag);
                                     }
@@ -219,7 +220,7 @@ namespace Focus.CoreMasters.BL
                             }
                             // Target FA and Inv tag ids are removed from the list because they are
                             // already held in the FATag and InvTag properties set above.
-                            objMapTransaction.BodyData[i1].Tags = objIOSrcTransTags.Where(p => p.ID != iTargetInvTagId && p.ID != iTargetFATagId).ToArray();
+                            objMapTransaction.BodyData[iRow].Tags = objIOSrcTransTags.Where(p => p.ID != iTargetInvTagId && p.ID != iTargetFATagId).ToArray();
                         }
                     }
                             }
