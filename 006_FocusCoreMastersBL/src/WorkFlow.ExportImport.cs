@@ -354,12 +354,12 @@ namespace Focus.CoreMasters.BL
                                     // The list is scanned in full. When several nodes share a
                                     // voucher type, the last match wins for both FromLinkId and
                                     // ToLinkId.
-                                    for (int i1 = 0; i1 < objNodeList.Count; i1++)
+                                    for (int iNode = 0; iNode < objNodeList.Count; iNode++)
                                     {
-                                        if (objNodeList[i1].iVoucherId == fvoucherType)
-                                            objWNInfo.LinkPath[j].FromLinkId = objNodeList[i1].iId;
-                                        if (objNodeList[i1].iVoucherId == tvoucherType)
-                                            objWNInfo.LinkPath[j].ToLinkId = objNodeList[i1].iId;
+                                        if (objNodeList[iNode].iVoucherId == fvoucherType)
+                                            objWNInfo.LinkPath[j].FromLinkId = objNodeList[iNode].iId;
+                                        if (objNodeList[iNode].iVoucherId == tvoucherType)
+                                            objWNInfo.LinkPath[j].ToLinkId = objNodeList[iNode].iId;
                                     }
 
                                     // The path id is derived from the voucher pair: from-type
@@ -422,11 +422,11 @@ namespace Focus.CoreMasters.BL
                                     StringBuilder sqlBuilder = new StringBuilder();
                                     // All link-field inserts for the path go out in one batch.
                                     // Nothing is sent when the path has none.
-                                    for (int i2 = 0; i2 < objWNInfo.LinkPath[j].LinkFields.Length; i2++)
+                                    for (int iLinkField = 0; iLinkField < objWNInfo.LinkPath[j].LinkFields.Length; iLinkField++)
                                     {
 
                                         sqlBuilder = sqlBuilder.Append(string.Format("INSERT INTO mCore_LinkFields_{0}(iLinkPathId,iFieldId) VALUES({1},{2});",
-                                            iYearId, objWNInfo.LinkPath[j].LinkPathId, objWNInfo.LinkPath[j].LinkFields[i2].FieldId));
+                                            iYearId, objWNInfo.LinkPath[j].LinkPathId, objWNInfo.LinkPath[j].LinkFields[iLinkField].FieldId));
                                     }
                                     if (sqlBuilder.Length > 0)
                                     {
@@ -450,12 +450,12 @@ namespace Focus.CoreMasters.BL
                                     }
                                     if (mapfields != null && mapfields.Length > 0)
                                     {
-                                        for (int i3 = 0; i3 < mapfields.Length; i3++)
+                                        for (int iMapField = 0; iMapField < mapfields.Length; iMapField++)
                                         {
 
                                             sqlBuilder.Append(string.Format(@"INSERT INTO mCore_MapLinkFields_{0}(iLinkPathId,iBaseFieldId,iLinkFieldId,iBaseVoucherTypeId)
                                                  VALUES({1},{2},{3},{4});", iYearId
-                                            , objWNInfo.LinkPath[j].LinkPathId, mapfields[i3].BaseFieldId, mapfields[i3].LinkFieldId, mapfields[i3].BaseVoucherTypeId));
+                                            , objWNInfo.LinkPath[j].LinkPathId, mapfields[iMapField].BaseFieldId, mapfields[iMapField].LinkFieldId, mapfields[iMapField].BaseVoucherTypeId));
 
                                         }
                                     }
