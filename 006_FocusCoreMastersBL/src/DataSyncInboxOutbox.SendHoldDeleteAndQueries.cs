@@ -23,7 +23,7 @@ namespace Focus.CoreMasters.BL
 
             List<int> lstYearIds = new List<int>();
 
-            lstYearIds = lstInbxOutbxAndYearIds.Select(p => (int)p.ID).ToList();
+            lstYearIds = lstInbxOutbxAndYearIds.Select(p => p.ID).ToList();
 
             //getting distinct YearIds
             lstYearIds = lstYearIds.Distinct().ToList();
@@ -315,7 +315,7 @@ namespace Focus.CoreMasters.BL
             //getting YearIds
             List<int> lstYearIds = new List<int>();
 
-            lstYearIds = lstIOAndYearIds.Select(p => (int)p.ID).ToList();
+            lstYearIds = lstIOAndYearIds.Select(p => p.ID).ToList();
 
             //getting distinct YearIds
             lstYearIds = lstYearIds.Distinct().ToList();
