@@ -316,10 +316,10 @@ namespace Focus.CoreMasters.BL
                     if (objAuthResult.ApprovedAlertMsg > 0)
                     {
                         var lstHeaderFieldGroup = GetPricebookFieldsWithData(iCompanyId, objCreditAuth, iAlertDateFormat, ref iErrorNo, ref strError);
-                        var strMessage = objMasterCustomization.GetTemplateMessage((int)objAuthResult.ApprovedAlertMsg,
+                        var strMessage = objMasterCustomization.GetTemplateMessage(objAuthResult.ApprovedAlertMsg,
                             lstHeaderFieldGroup.ToArray(), iUserId, iCompanyId, ref strError);
 
-                        List<IdNamePair> LevelUsers = GetLevelUserIds((UserLevelTypes)((int)objAuthResult.ApprovedRecipientId), objAuthResult.AuthorizationDetailId, objAuthResult.Level, iSequenceNos[0]);
+                        List<IdNamePair> LevelUsers = GetLevelUserIds((UserLevelTypes)objAuthResult.ApprovedRecipientId, objAuthResult.AuthorizationDetailId, objAuthResult.Level, iSequenceNos[0]);
                         if (LevelUsers != null)
                             SendAlerts(iCompanyId, objCreditAuth, strMessage, LevelUsers, 0, AlertPurpose.None);
                     }
@@ -367,10 +367,10 @@ namespace Focus.CoreMasters.BL
                             if (objAuthResults.RejectedAlertMsg > 0)
                             {
                                 var lstHeaderFieldGroup = GetPricebookFieldsWithData(iCompanyId, objCreditAuth, iAlertDateFormat, ref iErrorNo, ref strError);
-                                var strMessage = objMasterCustomization.GetTemplateMessage((int)objAuthResults.RejectedAlertMsg,
+                                var strMessage = objMasterCustomization.GetTemplateMessage(objAuthResults.RejectedAlertMsg,
                                     lstHeaderFieldGroup.ToArray(), iUserId, iCompanyId, ref strError);
                                 //alert 
-                                List<IdNamePair> LevelUsers = GetLevelUserIds((UserLevelTypes)((int)objAuthResults.RejectedRecipientId),
+                                List<IdNamePair> LevelUsers = GetLevelUserIds((UserLevelTypes)objAuthResults.RejectedRecipientId,
                                     objAuthResults.AuthorizationDetailId, objAuthResults.Level, iSequenceNos[0]);
                                 if (LevelUsers != null)
                                     SendAlerts(iCompanyId, objCreditAuth, strMessage, LevelUsers, 0, AlertPurpose.None);
