@@ -252,7 +252,7 @@ namespace Focus.CoreMasters.BL
 
             // Convert.ToInt32 turns a missing row (null) into 0, so with no general tab mTabId is
             // 0.
-            sSql = string.Format(@"select top 1 iTabId from cCore_MasterTabs where sTabName='tp_General' and  iMasterId =" + (int)MasterTypeID);
+            sSql = string.Format(@"select top 1 iTabId from cCore_MasterTabs where sTabName='tp_General' and  iMasterId =" + MasterTypeID);
             dbCmd = m_db.GetSqlStringCommand(sSql);
             int mTabId = Convert.ToInt32(m_db.ExecuteScalar(dbCmd));
             int iExTableID = 0;
@@ -351,7 +351,7 @@ namespace Focus.CoreMasters.BL
 
 
             // With no Units tab, mTabId becomes 0.
-            sSql = string.Format(@"select top 1 iTabId from cCore_MasterTabs where sTabName='Units' and  iMasterId =" + (int)MasterTypeID);
+            sSql = string.Format(@"select top 1 iTabId from cCore_MasterTabs where sTabName='Units' and  iMasterId =" + MasterTypeID);
             dbCmd = m_db.GetSqlStringCommand(sSql);
             int mTabId = Convert.ToInt32(m_db.ExecuteScalar(dbCmd));
             int iExTableID = 0;
@@ -485,7 +485,7 @@ namespace Focus.CoreMasters.BL
             int MasterTypeID = Convert.ToInt32(m_db.ExecuteScalar(dbCmd));
 
 
-            sSql = string.Format(@"select top 1 iTabId from cCore_MasterTabs where sTabName='tp_General' and  iMasterId =" + (int)MasterTypeID);
+            sSql = string.Format(@"select top 1 iTabId from cCore_MasterTabs where sTabName='tp_General' and  iMasterId =" + MasterTypeID);
             dbCmd = m_db.GetSqlStringCommand(sSql);
             int mTabId = Convert.ToInt32(m_db.ExecuteScalar(dbCmd));
             int iExTableID = 0;
@@ -544,7 +544,7 @@ namespace Focus.CoreMasters.BL
 
 
             // With no Units tab, mTabId becomes 0.
-            sSql = string.Format(@"select top 1 iTabId from cCore_MasterTabs where sTabName='Units' and  iMasterId =" + (int)MasterTypeID);
+            sSql = string.Format(@"select top 1 iTabId from cCore_MasterTabs where sTabName='Units' and  iMasterId =" + MasterTypeID);
             dbCmd = m_db.GetSqlStringCommand(sSql);
             int mTabId = Convert.ToInt32(m_db.ExecuteScalar(dbCmd));
             int iExTableID = 0;
