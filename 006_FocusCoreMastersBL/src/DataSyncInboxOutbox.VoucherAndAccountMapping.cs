@@ -218,7 +218,7 @@ namespace Focus.CoreMasters.BL
                 //Check whether immediate stage/prime stage voucher with more than one debit toJournal/JournalToDebit note
                 if ((objSrcTransaction.Header.VoucherType & (int)VoucherClasses.ClassTypes) == (int)VoucherClasses.Credit || (objSrcTransaction.Header.VoucherType & (int)VoucherClasses.ClassTypes) == (int)VoucherClasses.Debit)
                 {
-                    if ((objMappedTransaction.Header.VoucherType & (int)VoucherClasses.ClassTypes) == (int)VoucherClasses.Journal || (objMappedTransaction.Header.VoucherType & 65280) == (int)VoucherClasses.JApproval || (objMappedTransaction.Header.VoucherType & 65280) == (int)VoucherClasses.JReversing || (objMappedTransaction.Header.VoucherType & 65280) == (int)VoucherClasses.JAutoReversing || (objMappedTransaction.Header.VoucherType & 65280) == 8448)
+                    if ((objMappedTransaction.Header.VoucherType & (int)VoucherClasses.ClassTypes) == (int)VoucherClasses.Journal || (objMappedTransaction.Header.VoucherType & (int)VoucherClasses.ClassTypes) == (int)VoucherClasses.JApproval || (objMappedTransaction.Header.VoucherType & (int)VoucherClasses.ClassTypes) == (int)VoucherClasses.JReversing || (objMappedTransaction.Header.VoucherType & (int)VoucherClasses.ClassTypes) == (int)VoucherClasses.JAutoReversing || (objMappedTransaction.Header.VoucherType & (int)VoucherClasses.ClassTypes) == 8448)
                     {
                         if (objSrcTransaction.BodyData.Length > 1)
                         {
@@ -235,7 +235,7 @@ namespace Focus.CoreMasters.BL
                 // two journal rows is error -8.
                 if ((objMappedTransaction.Header.VoucherType & (int)VoucherClasses.ClassTypes) == (int)VoucherClasses.Credit || (objMappedTransaction.Header.VoucherType & (int)VoucherClasses.ClassTypes) == (int)VoucherClasses.Debit)
                 {
-                    if ((objSrcTransaction.Header.VoucherType & (int)VoucherClasses.ClassTypes) == (int)VoucherClasses.Journal || (objSrcTransaction.Header.VoucherType & 65280) == (int)VoucherClasses.JApproval || (objSrcTransaction.Header.VoucherType & 65280) == (int)VoucherClasses.JReversing || (objSrcTransaction.Header.VoucherType & 65280) == (int)VoucherClasses.JAutoReversing || (objSrcTransaction.Header.VoucherType & 65280) == 8448)
+                    if ((objSrcTransaction.Header.VoucherType & (int)VoucherClasses.ClassTypes) == (int)VoucherClasses.Journal || (objSrcTransaction.Header.VoucherType & (int)VoucherClasses.ClassTypes) == (int)VoucherClasses.JApproval || (objSrcTransaction.Header.VoucherType & (int)VoucherClasses.ClassTypes) == (int)VoucherClasses.JReversing || (objSrcTransaction.Header.VoucherType & (int)VoucherClasses.ClassTypes) == (int)VoucherClasses.JAutoReversing || (objSrcTransaction.Header.VoucherType & (int)VoucherClasses.ClassTypes) == 8448)
                     {
                         if (objSrcTransaction.BodyData.Length > 2)
                         {
@@ -412,10 +412,10 @@ namespace Focus.CoreMasters.BL
                 decimal[] arrAmount = new decimal[2];
                 int iDrAc = 0;
                 int iCrAc = 0;
-                // The switch compares the voucher type masked with 65280, as the caller does, so
-                // only these class values take the reversing branches and every other journal
+                // The switch compares the voucher type masked with ClassTypes, as the caller does,
+                // so only these class values take the reversing branches and every other journal
                 // falls to default.
-                switch(objSrcTransaction.Header.VoucherType & 65280)
+                switch(objSrcTransaction.Header.VoucherType & (int)VoucherClasses.ClassTypes)
                 {
                     case (int)VoucherClasses.JReversing:
                         if ((objMappedTransaction.Header.VoucherType & (int)VoucherClasses.ClassTypes) == (int)VoucherClasses.Credit)
