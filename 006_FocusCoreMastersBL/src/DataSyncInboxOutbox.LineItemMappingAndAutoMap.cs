@@ -514,8 +514,7 @@ namespace Focus.CoreMasters.BL
 
                 // SaveMaster is assumed to return the new master id. Any exception is turned into
                 // -1, and details are left only in strErrorMsg when SaveMaster sets it.
-                var id = objMasterGen.SaveMaster(objMasterAPI, ref strErrorMsg, iCompanyId, iUserId);
-                return id;
+                return objMasterGen.SaveMaster(objMasterAPI, ref strErrorMsg, iCompanyId, iUserId);
             }
             catch (Exception)
             {
