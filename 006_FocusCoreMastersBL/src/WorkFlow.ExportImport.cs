@@ -623,8 +623,7 @@ namespace Focus.CoreMasters.BL
 
                     // The value must fit in a byte. A larger value throws, and the method then
                     // returns 0 with the error text.
-                    byte iResID = Convert.ToByte(m_db.ExecuteScalar(cmd));
-                    return iResID;
+                    return Convert.ToByte(m_db.ExecuteScalar(cmd));
                 }
                 catch (Exception Ex)
                 {
