@@ -330,9 +330,7 @@ namespace Focus.Masters.BL
 
                 string strQuery = String.Format("select iModifiedDate  from {0} where iFormId={1}", strFormName, m_iNewlyCreatedFormId);
                 DbCommand dbCmd = m_db.GetSqlStringCommand(strQuery);
-                long lDate = Convert.ToInt64(m_db.ExecuteScalar(dbCmd));
-
-                return lDate;
+                return Convert.ToInt64(m_db.ExecuteScalar(dbCmd));
             }
             catch (Exception ex)
             {
@@ -380,8 +378,7 @@ namespace Focus.Masters.BL
                 dbCmd = m_db.DbProviderFactory.CreateCommand();
                 dbCmd = m_db.GetSqlStringCommand(strQuery);
                 dbCmd.CommandTimeout = 0;
-                int iCnt = Convert.ToInt32(m_db.ExecuteScalar(dbCmd));
-                return iCnt;
+                return Convert.ToInt32(m_db.ExecuteScalar(dbCmd));
             }
             catch (Exception ex)
             {
@@ -814,8 +811,7 @@ namespace Focus.Masters.BL
                                             and iFormId ={2}) AuthUsers
                                             where iUserId={1}", FormTypeId, UserId, FormId);
 
-                bool bAuthStatus = Convert.ToBoolean(m_db.ExecuteScalar(CommandType.Text, strQuery) == DBNull.Value ? 0 : m_db.ExecuteScalar(CommandType.Text, strQuery));
-                return bAuthStatus;
+                return Convert.ToBoolean(m_db.ExecuteScalar(CommandType.Text, strQuery) == DBNull.Value ? 0 : m_db.ExecuteScalar(CommandType.Text, strQuery));
             }
             catch (Exception ex)
             {
