@@ -189,8 +189,7 @@ namespace Focus.Masters.BL
                 m_db = DatabaseWrapper.GetDatabase(iCompanyId);
                 
             }
-            Rules[] objRules = GetRule(0, iMasterTypeId, 1, 0, ref strErrorMsg);
-            return objRules;
+            return GetRule(0, iMasterTypeId, 1, 0, ref strErrorMsg);
         }
         /// <summary>
         /// Builds the whole Master definition: header, captions, rules, external modules, unique

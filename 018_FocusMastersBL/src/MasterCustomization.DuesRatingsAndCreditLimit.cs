@@ -108,8 +108,7 @@ namespace Focus.Masters.BL
 
             // A NULL month count, for example when the company details table is empty, makes this
             // throw, since nothing here catches the error.
-            int iNoofMonths = Convert.ToInt32(m_db.ExecuteScalar(dbCommand));          
-            return iNoofMonths;
+            return Convert.ToInt32(m_db.ExecuteScalar(dbCommand));
         }
         #region Payable,Receivable,Credit Due,Receivable, Payable, Statistics
         /// <summary>
@@ -140,8 +139,7 @@ namespace Focus.Masters.BL
                 objAmountPayableDue = m_db.ExecuteScalar(dbCommand);
                 // An empty sum is already turned into 0 by isnull in the query. The DBNull and
                 // null checks only cover the cases where no row or no value comes back.
-                decimal fAmountPayableDue = objAmountPayableDue == DBNull.Value || objAmountPayableDue==null ? 0 : Convert.ToDecimal(objAmountPayableDue);
-                return fAmountPayableDue;
+                return objAmountPayableDue == DBNull.Value || objAmountPayableDue==null ? 0 : Convert.ToDecimal(objAmountPayableDue);
             }
             catch (Exception ex)
             {
@@ -179,8 +177,7 @@ namespace Focus.Masters.BL
                 Object objAmountPayableDue = new Object();
                 dbCommand = m_db.GetSqlStringCommand(strQuery);
                 objAmountPayableDue = m_db.ExecuteScalar(dbCommand);
-                decimal fAmountPayableDue = objAmountPayableDue == DBNull.Value || objAmountPayableDue == null ? 0 : Convert.ToDecimal(objAmountPayableDue);
-                return fAmountPayableDue;
+                return objAmountPayableDue == DBNull.Value || objAmountPayableDue == null ? 0 : Convert.ToDecimal(objAmountPayableDue);
             }
             catch (Exception ex)
             {

@@ -76,9 +76,7 @@ namespace Focus.Masters.BL
                                                          where iMasterId={0}", iMasterTypeId);
 
             m_dbCmd = m_db.GetSqlStringCommand(sqry);
-            int iCountValue = Convert.ToInt32(m_db.ExecuteScalar(m_dbCmd));
-
-            return iCountValue;
+            return Convert.ToInt32(m_db.ExecuteScalar(m_dbCmd));
         }
 
         /// <summary>

@@ -604,9 +604,7 @@ namespace Focus.Masters.BL
                 m_db.AddInParameter(dbcmd, "@iMasterId", DbType.Int32, iMasterTypeId);
                 // A missing match gives null from ExecuteScalar, which Convert.ToInt32 turns into
                 // 0. Errors also return 0, so 0 means "not found or failed".
-                int fieldId = Convert.ToInt32(m_db.ExecuteScalar(dbcmd));
-
-                return fieldId;
+                return Convert.ToInt32(m_db.ExecuteScalar(dbcmd));
             }
             catch (Exception ex)
             {

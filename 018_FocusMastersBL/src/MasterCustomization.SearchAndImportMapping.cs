@@ -87,8 +87,7 @@ namespace Focus.Masters.BL
                 objCmd = m_db.GetSqlStringCommand(strSql);
                 objResult = m_db.ExecuteScalar(objCmd);
                 // A null or DBNull scalar counts as 0.
-                decimal iResult = (objResult != DBNull.Value && objResult != null) ? Convert.ToDecimal(objResult) : 0;
-                return iResult;
+                return (objResult != DBNull.Value && objResult != null) ? Convert.ToDecimal(objResult) : 0;
             }
             catch (Exception ex)
             {
