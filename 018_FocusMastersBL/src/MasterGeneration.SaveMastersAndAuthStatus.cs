@@ -204,8 +204,7 @@ namespace Focus.Masters.BL
             cmd.CommandTimeout = 0;
 
             // When no row matches, ExecuteScalar returns null, which converts to status 0.
-            Int16 iRes = Convert.ToInt16(m_db.ExecuteScalar(cmd));
-            return iRes;
+            return Convert.ToInt16(m_db.ExecuteScalar(cmd));
         }
 
         /// <summary>
@@ -856,8 +855,7 @@ namespace Focus.Masters.BL
                                             and tCore_MasterAuthUsers.iRoleOrUserId = case when bRole = 0 then {1} else iRoleOrUserId end 
                                             and iMasterId ={2}) AuthUsers
                                             where iUserId={1}", MasterTypeId, UserId, MasterId);
-                bool bRes = Convert.ToBoolean(m_db.ExecuteScalar(CommandType.Text, strSQL) == DBNull.Value ? 0 : m_db.ExecuteScalar(CommandType.Text, strSQL));
-                return bRes;
+                return Convert.ToBoolean(m_db.ExecuteScalar(CommandType.Text, strSQL) == DBNull.Value ? 0 : m_db.ExecuteScalar(CommandType.Text, strSQL));
             }
             catch (Exception ex)
             {
