@@ -397,8 +397,7 @@ namespace Focus.Masters.BL
                     {
                         if (objcomp.Links.Where(p => p.Base == link).Count() > 0)
                         {
-                            Childlink[] arrlnk = objcomp.Links.Where(p => p.Base == link).ToArray();
-                            return arrlnk;
+                            return objcomp.Links.Where(p => p.Base == link).ToArray();
                         }
                     }
                 }
@@ -427,8 +426,7 @@ namespace Focus.Masters.BL
                     {
                         if (objcomp.Links.Where(p => p.Link == link).Count() > 0)
                         {
-                            Childlink[] arrlnk = objcomp.Links.Where(p => p.Link == link).ToArray();
-                            return arrlnk;
+                            return objcomp.Links.Where(p => p.Link == link).ToArray();
                         }
                     }
                 }
