@@ -185,7 +185,7 @@ namespace Focus.CoreMasters.BL
                 objMapTransaction.HeaderDocs = objDocs.ToArray();
 
                 // Body Extra Fields
-                for (int b = 0; b < objSrcTransaction.BodyData.Length; b++)
+                for (int iRow = 0; iRow < objSrcTransaction.BodyData.Length; iRow++)
                 {
                     List<Common.DataStructs.IdNamePair> objBodyExtra = new List<Common.DataStructs.IdNamePair>();
                     for (int x = 0; x < objBodyExtraFields.Length; x++)
@@ -202,23 +202,23 @@ namespace Focus.CoreMasters.BL
                                 // A line without source extras clears the target line's extras and
                                 // skips only this field. The assignment after the inner loop then
                                 // overwrites that null with whatever was collected.
-                                if (objSrcTransaction.BodyData[b].BodyExtra == null)
+                                if (objSrcTransaction.BodyData[iRow].BodyExtra == null)
                                 {
-                                    objMapTransaction.BodyData[b].BodyExtra = null;
+                                    objMapTransaction.BodyData[iRow].BodyExtra = null;
                                     continue;
                                 }
                                 else
                                 {
-                                    objValue = objSrcTransaction.BodyData[b].BodyExtra.Where(p => p.ID == iSourceFieldId).Select(q => q.Tag).FirstOrDefault();
+                                    objValue = objSrcTransaction.BodyData[iRow].BodyExtra.Where(p => p.ID == iSourceFieldId).Select(q => q.Tag).FirstOrDefault();
                                     objTmpHE = new Common.DataStructs.IdNamePair { ID = iTargetFldId, Tag = objValue };
                                     objBodyExtra.Add(objTmpHE);
                                 }
                             }
                             else if ((iSourceFieldId & 33554432) > 0)
                             {
-                                if (objSrcTransaction.BodyData[b].Sales != null && objSrcTransaction.BodyData[b].Sales.ScreenData != null)
+                                if (objSrcTransaction.BodyData[iRow].Sales != null && objSrcTransaction.BodyData[iRow].Sales.ScreenData != null)
                                 {
-                                    objValue = objSrcTransaction.BodyData[b].Sales.ScreenData.Where(p => Convert.ToInt32((Common.DataStructs.VTFIELDFLAG)(p.FieldId + 33554432)) == iSourceFieldId).Select(q => q.Input).FirstOrDefault();
+                                    objValue = objSrcTransaction.BodyData[iRow].Sales.ScreenData.Where(p => Convert.ToInt32((Common.DataStructs.VTFIELDFLAG)(p.FieldId + 33554432)) == iSourceFieldId).Select(q => q.Input).FirstOrDefault();
                                     objTmpHE = new Common.DataStructs.IdNamePair { ID = iTargetFldId, Tag = objValue };
                                     objBodyExtra.Add(objTmpHE);
                                 }
@@ -256,7 +256,7 @@ namespace Focus.CoreMasters.BL
                     }
                     else
                     {
-                        objMapTransaction.BodyData[b].BodyExtra = objBodyExtra.ToArray();
+                        objMapTransaction.BodyData[iRow].BodyExtra = objBodyExtra.ToArray();
                     }
                 }
 
@@ -265,7 +265,7 @@ namespace Focus.CoreMasters.BL
                 if (Common.DataStructs.FConvert.IsItSales(objSrcTransaction.Header.VoucherType))
                 {
                     // Sales Fields
-                    for (int b = 0; b < objSrcTransaction.BodyData.Length; b++)
+                    for (int iRow = 0; iRow < objSrcTransaction.BodyData.Length; iRow++)
                     {
                         List<Focus.Transactions.DataStructs.ScreenData> objHFooter = new List<Focus.Transactions.DataStructs.ScreenData>();
                         for (int x = 0; x < objHeadSalesFields.Length; x++)
@@ -282,20 +282,20 @@ namespace Focus.CoreMasters.BL
                                     // A source line missing Sales or ScreenData clears the
                                     // matching target part and skips only this field. The outcome
                                     // is settled after the inner loop.
-                                    if (objSrcTransaction.BodyData[b].Sales == null)
+                                    if (objSrcTransaction.BodyData[iRow].Sales == null)
                                     {
-                                        objMapTransaction.BodyData[b].Sales = null;
+                                        objMapTransaction.BodyData[iRow].Sales = null;
                                         continue;
                                     }
-                                    else if (objSrcTransaction.BodyData[b].Sales.ScreenData == null)
+                                    else if (objSrcTransaction.BodyData[iRow].Sales.ScreenData == null)
                                     {
-                                        objMapTransaction.BodyData[b].Sales.ScreenData = null;
+                                        objMapTransaction.BodyData[iRow].Sales.ScreenData = null;
                                         continue;
                                     }
                                     else
                                     {
-                                        decimal iValue = objSrcTransaction.BodyData[b].Sales.ScreenData.Where(p => Convert.ToInt32((Common.DataStructs.VTFIELDFLAG)(p.FieldId + 33554432)) == iSourceFieldId).Select(q => q.Value).FirstOrDefault();
-                                        decimal iInput = objSrcTransaction.BodyData[b].Sales.ScreenData.Where(p => Convert.ToInt32((Common.DataStructs.VTFIELDFLAG)(p.FieldId + 33554432)) == iSourceFieldId).Select(q => q.Input).FirstOrDefault();
+                                        decimal iValue = objSrcTransaction.BodyData[iRow].Sales.ScreenData.Where(p => Convert.ToInt32((Common.DataStructs.VTFIELDFLAG)(p.FieldId + 33554432)) == iSourceFieldId).Select(q => q.Value).FirstOrDefault();
+                                        decimal iInput = objSrcTransaction.BodyData[iRow].Sales.ScreenData.Where(p => Convert.ToInt32((Common.DataStructs.VTFIELDFLAG)(p.FieldId + 33554432)) == iSourceFieldId).Select(q => q.Input).FirstOrDefault();
                                         // The target FieldId is stored without the sales flag,
                                         // which is the stored form of screen entries. ColMap is
                                         // reset to 0.
@@ -305,14 +305,14 @@ namespace Focus.CoreMasters.BL
                                 }
                                 else if ((iSourceFieldId & 16777216) > 0)
                                 {
-                                    if (objSrcTransaction.BodyData[b].BodyExtra == null)
+                                    if (objSrcTransaction.BodyData[iRow].BodyExtra == null)
                                     {
-                                        objMapTransaction.BodyData[b].BodyExtra = null;
+                                        objMapTransaction.BodyData[iRow].BodyExtra = null;
                                         continue;
                                     }
                                     else
                                     {
-                                        objValue = objSrcTransaction.BodyData[b].BodyExtra.Where(p => p.ID == iSourceFieldId).Select(q => q.Tag).FirstOrDefault();
+                                        objValue = objSrcTransaction.BodyData[iRow].BodyExtra.Where(p => p.ID == iSourceFieldId).Select(q => q.Tag).FirstOrDefault();
                                         // Line extra and header extra values are converted to
                                         // decimal. A non-numeric value throws, which ends the
                                         // whole mapping with -10.
@@ -330,19 +330,19 @@ namespace Focus.CoreMasters.BL
                         }
                         // Target screen data is replaced only when the source line has both Sales
                         // and ScreenData. Otherwise the same part of the target line is nulled.
-                        if (objSrcTransaction.BodyData[b].Sales == null)
+                        if (objSrcTransaction.BodyData[iRow].Sales == null)
                         {
-                            objMapTransaction.BodyData[b].Sales = null;
+                            objMapTransaction.BodyData[iRow].Sales = null;
                             continue;
                         }
-                        else if (objSrcTransaction.BodyData[b].Sales.ScreenData == null)
+                        else if (objSrcTransaction.BodyData[iRow].Sales.ScreenData == null)
                         {
-                            objMapTransaction.BodyData[b].Sales.ScreenData = null;
+                            objMapTransaction.BodyData[iRow].Sales.ScreenData = null;
                             continue;
                         }
                         else
                         {
-                            objMapTransaction.BodyData[b].Sales.ScreenData = objHFooter.ToArray();
+                            objMapTransaction.BodyData[iRow].Sales.ScreenData = objHFooter.ToArray();
                         }
                     }
 

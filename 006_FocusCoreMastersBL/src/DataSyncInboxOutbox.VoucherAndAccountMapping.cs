@@ -86,9 +86,9 @@ namespace Focus.CoreMasters.BL
                         {
                             // The account filter matches when the setting's account appears as
                             // either the Code or the BookNo of any row.
-                            List<int> temp1 = lstVoucherDtls.Select(p => p.Code).ToList();
-                            List<int> temp2 = lstVoucherDtls.Select(p => p.BookNo).ToList();
-                            if (temp1.Concat(temp2).Distinct().ToList().Contains(lstCompanySettings[i].AccountId))
+                            List<int> lstCodes = lstVoucherDtls.Select(p => p.Code).ToList();
+                            List<int> lstBookNos = lstVoucherDtls.Select(p => p.BookNo).ToList();
+                            if (lstCodes.Concat(lstBookNos).Distinct().ToList().Contains(lstCompanySettings[i].AccountId))
                                 bIsExist = true;
                             else
                             {
