@@ -461,11 +461,11 @@ namespace Focus.Masters.BL
                     {
                         while (reader.Read())
                         {
-                            var temp1 = reader["CurrCount"];
+                            var objCurrCount = reader["CurrCount"];
                             CurrencyCount lstC = new CurrencyCount()
                             {
                                 CompanyCode = CompanyCodes[i],
-                                CuurrInDB = temp1 == System.DBNull.Value ? 0: Convert.ToInt32(reader["CurrCount"])
+                                CuurrInDB = objCurrCount == System.DBNull.Value ? 0: Convert.ToInt32(reader["CurrCount"])
                             };
                             lstCurrCount.Add(lstC);
                         }
