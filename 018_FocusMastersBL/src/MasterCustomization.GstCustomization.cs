@@ -890,18 +890,18 @@ namespace Focus.Masters.BL
             }
 
             DbCommand m_dbCmd = null;
-            int iFieldId = 0;
+            int iDefViewId = 0;
             try
             {
                 string sqry = string.Format(@"select iViewId  from cCore_MasterView  With (ReadUncommitted) where iMasterId={0} and bDefault =1", iMasterTypeId);
 
-                object obj = new object();
+                object objViewId = new object();
                 m_dbCmd = m_db.GetSqlStringCommand(sqry);
-                obj = m_db.ExecuteScalar(m_dbCmd);
+                objViewId = m_db.ExecuteScalar(m_dbCmd);
                 // Handles both the no-row case (null) and a NULL column (DBNull). Convert.ToInt32
                 // would throw on DBNull.
-                iFieldId = (obj != DBNull.Value && obj != null) ? Convert.ToInt32(obj) : 0;
-                return iFieldId;
+                iDefViewId = (objViewId != DBNull.Value && objViewId != null) ? Convert.ToInt32(objViewId) : 0;
+                return iDefViewId;
             }
             catch (Exception ex)
             {
@@ -923,7 +923,7 @@ namespace Focus.Masters.BL
             }
 
             DbCommand m_dbCmd = null;
-            IdNamePair p    =   null;            
+            IdNamePair objTable    =   null;            
 
             try
             {
@@ -940,7 +940,7 @@ namespace Focus.Masters.BL
                     // When several rows match, the last one read wins.
                     while (dataReader.Read())
                     {
-                        p = new IdNamePair()
+                        objTable = new IdNamePair()
                         { 
                             ID   = Convert.ToInt32(dataReader["iTableId"]),
                             Name = dataReader["sTableName"].ToString()
@@ -953,7 +953,7 @@ namespace Focus.Masters.BL
                 strErrorMsg = ex.ToString();
                 return null;
             }
-            return p;
+            return objTable;
         }
 
         /// <summary>
@@ -969,25 +969,25 @@ namespace Focus.Masters.BL
             }
 
             DbCommand m_dbCmd = null;
-            int p = 0;
+            int iTableId = 0;
 
 
             try
             {
                 string sqry = string.Format(@"select iTableId  from vmuCore_MasterFields With (ReadUncommitted)  where iMasterId ={0} and sFieldName=@sFieldName", iMasterTypeId);
 
-                object obj = new object();
+                object objTableId = new object();
                 m_dbCmd = m_db.GetSqlStringCommand(sqry);
                 m_db.AddInParameter(m_dbCmd, "@sFieldName", DbType.String, OtherFieldName ?? string.Empty);
-                obj = m_db.ExecuteScalar(m_dbCmd);
-                p = (obj != DBNull.Value && obj != null) ? Convert.ToInt32(obj) : 0;
+                objTableId = m_db.ExecuteScalar(m_dbCmd);
+                iTableId = (objTableId != DBNull.Value && objTableId != null) ? Convert.ToInt32(objTableId) : 0;
             }
             catch (Exception ex)
             {
                 strErrorMsg = ex.ToString();
                 return 0;
             }
-            return p;
+            return iTableId;
 
 
         }
@@ -1005,7 +1005,7 @@ namespace Focus.Masters.BL
             }
 
             DbCommand m_dbCmd = null;
-            int p = 0;
+            int iFieldId = 0;
 
 
             try
@@ -1013,18 +1013,18 @@ namespace Focus.Masters.BL
                 string sqry = string.Format(@"select iFieldId from vmuCore_MasterFields  WITH (READUNCOMMITTED) 
 join cCore_MasterTables   WITH (READUNCOMMITTED) on cCore_MasterTables.iTableId = vmuCore_MasterFields.iTableId and cCore_MasterTables.bMainTable = 1  where iMasterId = {0} and sFieldName = @sFieldName  ", iMasterTypeId);
 
-                object obj = new object();
+                object objFieldId = new object();
                 m_dbCmd = m_db.GetSqlStringCommand(sqry);
                 m_db.AddInParameter(m_dbCmd, "@sFieldName", DbType.String, OtherFieldName ?? string.Empty);
-                obj = m_db.ExecuteScalar(m_dbCmd);
-                p = (obj != DBNull.Value && obj != null) ? Convert.ToInt32(obj) : 0;
+                objFieldId = m_db.ExecuteScalar(m_dbCmd);
+                iFieldId = (objFieldId != DBNull.Value && objFieldId != null) ? Convert.ToInt32(objFieldId) : 0;
             }
             catch (Exception ex)
             {
                 strErrorMsg = ex.ToString();
                 return 0;
             }
-            return p;
+            return iFieldId;
         }
         #endregion
 
