@@ -112,10 +112,10 @@ namespace Focus.Masters.BL
                                         // Values is rebuilt as a new array on every row, so
                                         // appending n rows copies n times; the cast assumes Values
                                         // was set as an object array.
-                                        List<object> obj = ((object[])lsttempfield.Where(s => s.Name == strCaption).First().Values).ToList();
-                                        obj.Add(dr[lstColumnNames[i].Name]);
+                                        List<object> lstValues = ((object[])lsttempfield.Where(s => s.Name == strCaption).First().Values).ToList();
+                                        lstValues.Add(dr[lstColumnNames[i].Name]);
 
-                                        lsttempfield.Where(s => (s.Name == strCaption)).First().Values = obj.ToArray();
+                                        lsttempfield.Where(s => (s.Name == strCaption)).First().Values = lstValues.ToArray();
                                     }
                                 }
                                 else
@@ -130,10 +130,10 @@ namespace Focus.Masters.BL
                             {
                                 if (lsttempfield.Where(s => s.Name == strCaption).Count() > 0)
                                 {
-                                    List<object> obj = ((object[])lsttempfield.Where(s => s.Name == strCaption).First().Values).ToList();
-                                    obj.Add(dr[lstColumnNames[i].Name]);
+                                    List<object> lstValues = ((object[])lsttempfield.Where(s => s.Name == strCaption).First().Values).ToList();
+                                    lstValues.Add(dr[lstColumnNames[i].Name]);
 
-                                    lsttempfield.Where(s => (s.Name == strCaption)).First().Values = obj.ToArray();
+                                    lsttempfield.Where(s => (s.Name == strCaption)).First().Values = lstValues.ToArray();
                                 }
                             }
                             else
