@@ -31,7 +31,7 @@ namespace Focus.Masters.BL
 
             try
             {
-                List<object[]> obj = new List<object[]>();
+                List<object[]> lstRows = new List<object[]>();
                 int iDPPref = 0;
                 if (objInfoPanel.Buildfrom == 3)
                 {
@@ -799,8 +799,8 @@ namespace Focus.Masters.BL
                         if (isNumeric == true)
                             objArr[j] = Convert.ToDecimal(objArr[j].ToString() == "" ? 0 : objArr[j]).ToString(string.Format("N{0}", objInfoPanel.Precision), objInfoPanel.Culture);
                     }
-                    obj.Add(objArr);
-                    return obj.ToArray();
+                    lstRows.Add(objArr);
+                    return lstRows.ToArray();
                 }
                 if (objInfoPanel.Buildfrom == 1)
                 {
@@ -865,10 +865,10 @@ namespace Focus.Masters.BL
                     {
                         objArr1 = new object[dr.FieldCount];
                         dr.GetValues(objArr1);
-                        obj.Add(objArr1);
+                        lstRows.Add(objArr1);
                     }
                 }
-                return obj.ToArray();
+                return lstRows.ToArray();
 
             }
             catch (Exception ex)
