@@ -852,20 +852,20 @@ namespace Focus.Masters.BL
                 {
                     if (objInfoPanel.Query.Length > 0)
                     {
-                        string strQuery1 = objInfoPanel.Query.Replace("@iMasterId", objInfoPanel.RecordId.ToString());
+                        string strPanelQuery = objInfoPanel.Query.Replace("@iMasterId", objInfoPanel.RecordId.ToString());
                         string strColumns = string.Join(",", objInfoPanel.FieldsColumns.Select(p => p.FieldName).ToArray());
-                        strQuery = string.Format(@"select {1} from ({0} With (ReadUncommitted) ) s", strQuery1, strColumns);
+                        strQuery = string.Format(@"select {1} from ({0} With (ReadUncommitted) ) s", strPanelQuery, strColumns);
                     }
                 }
                 objCmd = m_db.GetSqlStringCommand(strQuery);
                 using (IDataReader dr = m_db.ExecuteReader(objCmd))
                 {
-                    object[] objArr1 = new object[dr.FieldCount];
+                    object[] objRowValues = new object[dr.FieldCount];
                     while (dr.Read())
                     {
-                        objArr1 = new object[dr.FieldCount];
-                        dr.GetValues(objArr1);
-                        lstRows.Add(objArr1);
+                        objRowValues = new object[dr.FieldCount];
+                        dr.GetValues(objRowValues);
+                        lstRows.Add(objRowValues);
                     }
                 }
                 return lstRows.ToArray();
