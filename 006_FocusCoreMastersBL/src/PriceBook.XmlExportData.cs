@@ -350,7 +350,7 @@ namespace Focus.CoreMasters.BL
                             }
                         }
                     }
-                    SyncStatus objStatus1 = null;
+                    SyncStatus objMasterSyncStatus = null;
                     if (lstMasterSyncStatus.Count(p => p.iDocumentType == (int)Common.DataStructs.DocumentType.ACCOUNT || p.iDocumentType == (int)Common.DataStructs.DocumentType.VENDOR) > 0)
                     {
                         if (lstAccounts != null && lstAccounts.Count > 0)
@@ -360,16 +360,16 @@ namespace Focus.CoreMasters.BL
                     }
                     else
                     {
-                        objStatus1 = new SyncStatus()
+                        objMasterSyncStatus = new SyncStatus()
                        {
                            iDocumentType = (int)Common.DataStructs.DocumentType.ACCOUNT,
                            iFailedIds = lstAccounts.ToArray(),
                        bNew=true,
                        bEdited=true
                        };
-                        if (objStatus1.iDocumentType > 0 && objStatus1.iFailedIds != null && objStatus1.iFailedIds.Length != 0)
+                        if (objMasterSyncStatus.iDocumentType > 0 && objMasterSyncStatus.iFailedIds != null && objMasterSyncStatus.iFailedIds.Length != 0)
                         {
-                            lstMasterSyncStatus.Add(objStatus1);
+                            lstMasterSyncStatus.Add(objMasterSyncStatus);
                         }
                     }
 
@@ -382,16 +382,16 @@ namespace Focus.CoreMasters.BL
                     }
                     else
                     {
-                        objStatus1 = new SyncStatus()
+                        objMasterSyncStatus = new SyncStatus()
                         {
                             iDocumentType = (int)Common.DataStructs.DocumentType.PRODUCT,
                             iFailedIds = lstProducts.ToArray(),
                        bNew=true,
                        bEdited=true
                         };
-                        if (objStatus1.iDocumentType > 0 && objStatus1.iFailedIds != null && objStatus1.iFailedIds.Length != 0)
+                        if (objMasterSyncStatus.iDocumentType > 0 && objMasterSyncStatus.iFailedIds != null && objMasterSyncStatus.iFailedIds.Length != 0)
                         {
-                            lstMasterSyncStatus.Add(objStatus1);
+                            lstMasterSyncStatus.Add(objMasterSyncStatus);
                         }
                     }
 
@@ -404,16 +404,16 @@ namespace Focus.CoreMasters.BL
                     }
                     else
                     {
-                        objStatus1 = new SyncStatus()
+                        objMasterSyncStatus = new SyncStatus()
                        {
                            iDocumentType = iTagValue,
                            iFailedIds = lstTags.ToArray(),
                        bNew=true,
                        bEdited=true
                        };
-                        if (objStatus1.iDocumentType > 0 && objStatus1.iFailedIds != null && objStatus1.iFailedIds.Length != 0)
+                        if (objMasterSyncStatus.iDocumentType > 0 && objMasterSyncStatus.iFailedIds != null && objMasterSyncStatus.iFailedIds.Length != 0)
                         {
-                            lstMasterSyncStatus.Add(objStatus1);
+                            lstMasterSyncStatus.Add(objMasterSyncStatus);
                         }
                     }
 
@@ -426,16 +426,16 @@ namespace Focus.CoreMasters.BL
                     }
                     else
                     {
-                        objStatus1 = new SyncStatus()
+                        objMasterSyncStatus = new SyncStatus()
                         {
                             iDocumentType = (int)Common.DataStructs.DocumentType.UNIT,
                             iFailedIds = lstUnits.ToArray(),
                         bNew=true,
                         bEdited=true
                         };
-                        if (objStatus1.iDocumentType > 0 && objStatus1.iFailedIds != null && objStatus1.iFailedIds.Length != 0)
+                        if (objMasterSyncStatus.iDocumentType > 0 && objMasterSyncStatus.iFailedIds != null && objMasterSyncStatus.iFailedIds.Length != 0)
                         {
-                            lstMasterSyncStatus.Add(objStatus1);
+                            lstMasterSyncStatus.Add(objMasterSyncStatus);
                         }
                     }
 
