@@ -386,7 +386,7 @@ namespace Focus.CoreMasters.BL
             string strQuery = null;
             List<string> lstEmployee = null;
             List<IdNamePair> lstRolemstrs = null;
-            List<IdNamePair> lstRolemstrs1 = null;
+            List<IdNamePair> lstMergedRolemstrs = null;
 
             DbCommand cmdCmd = null;
             IDataReader drRead = null;
@@ -412,7 +412,7 @@ namespace Focus.CoreMasters.BL
                 cmdCmd = objDb.GetSqlStringCommand(strQuery);
 
                 drRead = objDb.ExecuteReader(cmdCmd);
-                lstRolemstrs1 = new List<IdNamePair>();
+                lstMergedRolemstrs = new List<IdNamePair>();
 
                 lstRolemstrs = new List<IdNamePair>();
 
@@ -484,21 +484,21 @@ namespace Focus.CoreMasters.BL
                     // From here on, ID is the master type id, so entries are grouped per type
                     // rather than per master.
                     lstRolemstrs[j].ID = Convert.ToInt32(lstRolemstrs[j].Tag);
-                    for (k = 0; k < lstRolemstrs1.Count; k++)
+                    for (k = 0; k < lstMergedRolemstrs.Count; k++)
                     {
-                        if (lstRolemstrs1[k].ID == lstRolemstrs[j].ID)
+                        if (lstMergedRolemstrs[k].ID == lstRolemstrs[j].ID)
                         {
                             // A type seen before gets its ids appended to the existing comma list.
                             // Duplicates across roles are not removed.
-                            lstRolemstrs1[k].Tag = string.Format("{0},{1}", lstRolemstrs1[k].Tag, string.Join(",", lstEmployee.ToArray()));
+                            lstMergedRolemstrs[k].Tag = string.Format("{0},{1}", lstMergedRolemstrs[k].Tag, string.Join(",", lstEmployee.ToArray()));
                             break;
                         }
                     }
                     // k only reaches the count when no matching type was found, so a new entry is
                     // added.
-                    if (k >= lstRolemstrs1.Count)
+                    if (k >= lstMergedRolemstrs.Count)
                     {
-                        lstRolemstrs1.Add(
+                        lstMergedRolemstrs.Add(
                             new IdNamePair(lstRolemstrs[j].ID, lstRolemstrs[j].Name,
                             (object)string.Join(",", lstEmployee.ToArray())));
                     }
@@ -506,7 +506,7 @@ namespace Focus.CoreMasters.BL
             }
             #endregion
 
-            return lstRolemstrs1;
+            return lstMergedRolemstrs;
         }
 
         //Get Query for Header
