@@ -748,7 +748,7 @@ namespace FControls
             AddRowToGrid();
             // Store old values to temp variable
             object[][] arrTempData = m_arrData;
-            int l1;
+            int iRowLength;
 
             // Redim m_arrData for new row
             m_arrData = new object[GridRows + 1][];
@@ -757,14 +757,14 @@ namespace FControls
             // layout used in AddColumn.
             if (m_iBindingColumns <= 0)
             {
-                l1 = Convert.ToInt32(Columns.Count + 1);
+                iRowLength = Convert.ToInt32(Columns.Count + 1);
             }
             else
-            { l1 = m_iBindingColumns; }
+            { iRowLength = m_iBindingColumns; }
 
             for (J = 0; J < Convert.ToInt32(GridRows + 1); J++)
             {
-                m_arrData[J] = new object[l1];
+                m_arrData[J] = new object[iRowLength];
             }
 
             // Rows above RowIndex keep their positions.
@@ -837,21 +837,21 @@ namespace FControls
             object[][] arrTempData = m_arrData;
 
             int J=0;
-            int l1;
+            int iRowLength;
 
             // Redim m_arrData for new row
             m_arrData = new object[GridRows + 1][];
 
             if (m_iBindingColumns <= 0)
             {
-                l1 = Convert.ToInt32(Columns.Count + 1);
+                iRowLength = Convert.ToInt32(Columns.Count + 1);
             }
             else
-            { l1 = m_iBindingColumns; }
+            { iRowLength = m_iBindingColumns; }
 
             for (J = 0; J < Convert.ToInt32(GridRows + 1); J++)
             {
-                m_arrData[J] = new object[l1];
+                m_arrData[J] = new object[iRowLength];
             }
             // Rows above RowIndex keep their positions.
             for (J = 0; J < RowIndex; J++)

@@ -824,8 +824,8 @@ namespace FControls
                     strValue[iCountI] = new object[RowHeaderVisible ? m_iGrColumns - 1 : m_iGrColumns];
                 }
 
-                int cnt2 = 0;
-                // Data rows start at 1 in m_arrData, and output row cnt2 is the grid row minus
+                int iOutRow = 0;
+                // Data rows start at 1 in m_arrData, and output row iOutRow is the grid row minus
                 // one.
                 for (int iCntRow = 1; iCntRow <= iRowCnt; iCntRow++)
                 {
@@ -842,36 +842,36 @@ namespace FControls
                                 ComboData objValues = (ComboData)m_arrData[iCntRow][iColCnt];
                                 if (objValues.objValueMember != null)
                                 {
-                                    strValue[cnt2][iCnt] = objValues.objValueMember;
+                                    strValue[iOutRow][iCnt] = objValues.objValueMember;
                                 }
                             }
                             else if (m_arrData[iCntRow][iColCnt].GetType() == typeof(TimePickerData))
                             {
                                 TimePickerData objValues = (TimePickerData)m_arrData[iCntRow][iColCnt];
-                                strValue[cnt2][iCnt] = objValues.iTime;
+                                strValue[iOutRow][iCnt] = objValues.iTime;
                             }
                             else if (m_arrData[iCntRow][iColCnt].GetType() == typeof(DateTimePickerData))
                             {
                                 DateTimePickerData objValues = (DateTimePickerData)m_arrData[iCntRow][iColCnt];
-                                strValue[cnt2][iCnt] = objValues.iDate;
+                                strValue[iOutRow][iCnt] = objValues.iDate;
                             }
                             else if (m_arrData[iCntRow][iColCnt].GetType() == typeof(OptionData))
                             {
-                                strValue[cnt2][iCnt] = (OptionData)m_arrData[iCntRow][iColCnt];
+                                strValue[iOutRow][iCnt] = (OptionData)m_arrData[iCntRow][iColCnt];
                             }
                             else
                             {
-                                strValue[cnt2][iCnt] = m_arrData[iCntRow][iColCnt];
+                                strValue[iOutRow][iCnt] = m_arrData[iCntRow][iColCnt];
                             }
                         }
                         else
                         {
                             // Empty cells get the column default instead of null.
-                            strValue[cnt2][iCnt] = DefaultValue(iColCnt);
+                            strValue[iOutRow][iCnt] = DefaultValue(iColCnt);
                         }
                         iCnt++;
                     }
-                    cnt2++;
+                    iOutRow++;
                 }
 
                 return strValue;
@@ -1316,10 +1316,10 @@ namespace FControls
         {
             int iCount = 0;
 
-            for (int iCount1 = 0; iCount1 < this.Columns.Count; iCount1++)
+            for (int iColumn = 0; iColumn < this.Columns.Count; iColumn++)
             {
                 // Only columns with no DataPropertyname are counted.
-                if (string.IsNullOrEmpty(this.Columns[iCount1].DataPropertyname))
+                if (string.IsNullOrEmpty(this.Columns[iColumn].DataPropertyname))
                 {
                     iCount++;
                 }

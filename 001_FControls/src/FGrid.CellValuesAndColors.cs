@@ -319,9 +319,9 @@ namespace FControls
                 // total for that column.
                 if (grdCalculateTotal.dblStoreNumericValue != null)
                 {
-                    for (int i1 = 0; i1 < grdCalculateTotal.dblStoreNumericValue.Length; i1++)
+                    for (int iTotalCol = 0; iTotalCol < grdCalculateTotal.dblStoreNumericValue.Length; iTotalCol++)
                     {
-                        grdCalculateTotal.dblStoreNumericValue[i1].Tag = 0;
+                        grdCalculateTotal.dblStoreNumericValue[iTotalCol].Tag = 0;
                     }
                 }
 
@@ -396,20 +396,20 @@ namespace FControls
                 m_arrRowType.Clear();
                 if (grdCalculateTotal.dblStoreNumericValue != null)
                 {
-                    for (int i3 = 0; i3 < grdCalculateTotal.dblStoreNumericValue.Length; i3++)
+                    for (int iTotalCol = 0; iTotalCol < grdCalculateTotal.dblStoreNumericValue.Length; iTotalCol++)
                     {
-                        grdCalculateTotal.dblStoreNumericValue[i3].Tag = 0;
+                        grdCalculateTotal.dblStoreNumericValue[iTotalCol].Tag = 0;
                     }
                 }
 
                 // Unlike Reset, every entry of each IsChecked array is cleared, including index 0.
                 if (m_lstCheckboxStatus.Count > 0)
                 {
-                    for (int i1 = 0; i1 < m_lstCheckboxStatus.Count; i1++)
+                    for (int iCheckboxCol = 0; iCheckboxCol < m_lstCheckboxStatus.Count; iCheckboxCol++)
                     {
-                        for (int j = 0; j < m_lstCheckboxStatus[i1].IsChecked.Length; j++)
+                        for (int j = 0; j < m_lstCheckboxStatus[iCheckboxCol].IsChecked.Length; j++)
                         {
-                            m_lstCheckboxStatus[i1].IsChecked[j] = false;
+                            m_lstCheckboxStatus[iCheckboxCol].IsChecked[j] = false;
                         }
                     }
                 }

@@ -135,29 +135,30 @@ namespace FControls
                 m_arrData[iRow][iColIndex] = objData[iRow][1];
                 m_arrData[iRow][iLastVisibleColumn] = objData[iRow][0];
             }
-            // From here on, i1/i2 index Columns, while iColIndex/iLastVisibleColumn index the data
-            // arrays and side lists. Mixing the two shifts everything by one column when the row
-            // header is shown.
-            int i1 = RowHeaderVisible ? iColIndex - 1 : iColIndex;
-            int i2 = RowHeaderVisible ? iLastVisibleColumn - 1 : iLastVisibleColumn;
+            // From here on, iColumnsIndex/iLastColumnsIndex index Columns, while
+            // iColIndex/iLastVisibleColumn index the data arrays and side lists. Mixing the two
+            // shifts everything by one column when the row header is shown.
+            int iColumnsIndex = RowHeaderVisible ? iColIndex - 1 : iColIndex;
+            int iLastColumnsIndex = RowHeaderVisible ? iLastVisibleColumn - 1 : iLastVisibleColumn;
 
-            GridColumnDetails oCol = Columns[i1];
-            GridColumnDetails oLastCol = Columns[i2];
-            // Removing and inserting at i1 first, then at i2, keeps Columns.Count the same after
-            // each pair, so i2 still points at the right slot. When i1 equals i2, the same object
-            // is put back in place.
-            Columns.RemoveAt(i1);
-            Columns.Insert(i1, oLastCol);
-            Columns.RemoveAt(i2);
-            Columns.Insert(i2, oCol);
+            GridColumnDetails oCol = Columns[iColumnsIndex];
+            GridColumnDetails oLastCol = Columns[iLastColumnsIndex];
+            // Removing and inserting at iColumnsIndex first, then at iLastColumnsIndex, keeps
+            // Columns.Count the same after each pair, so iLastColumnsIndex still points at the
+            // right slot. When iColumnsIndex equals iLastColumnsIndex, the same object is put back
+            // in place.
+            Columns.RemoveAt(iColumnsIndex);
+            Columns.Insert(iColumnsIndex, oLastCol);
+            Columns.RemoveAt(iLastColumnsIndex);
+            Columns.Insert(iLastColumnsIndex, oCol);
 
             m_arrColumnWidth[iLastVisibleColumn] = Convert.ToInt32(oCol.Width);
             m_arrColumnWidth[iColIndex] = Convert.ToInt32(oLastCol.Width);
 
             //Getting all columns values of check box,options, combo type
             int[] iColIndexArray = new int[2];
-            iColIndexArray[0] = i1;
-            iColIndexArray[1] = i2;
+            iColIndexArray[0] = iColumnsIndex;
+            iColIndexArray[1] = iLastColumnsIndex;
             bool blnFlag = false;
             bool arrCmb = false;
             bool arrDoc = false;

@@ -121,9 +121,9 @@ namespace FControls
                             {
                                 // Each row gets a fresh DateTimePickerData; the template in row 0
                                 // is replaced on each pass.
-                                DateTimePickerData obj1 = new DateTimePickerData();
-                                m_arrData[0][dttimepicker.iColIndex] = obj1;
-                                m_arrData[iInnerCount + 1][dttimepicker.iColIndex] = obj1;
+                                DateTimePickerData objNewDatePicker = new DateTimePickerData();
+                                m_arrData[0][dttimepicker.iColIndex] = objNewDatePicker;
+                                m_arrData[iInnerCount + 1][dttimepicker.iColIndex] = objNewDatePicker;
                             }
                             break;
                         }
@@ -138,9 +138,9 @@ namespace FControls
                         {
                             for (int iInnerCount = 0; iInnerCount < obj.Length; iInnerCount++)
                             {
-                                TimePickerData obj1 = new TimePickerData();
-                                m_arrData[0][tmepckr.iColIndex] = obj1;
-                                m_arrData[iInnerCount + 1][tmepckr.iColIndex] = obj1;
+                                TimePickerData objNewTimePicker = new TimePickerData();
+                                m_arrData[0][tmepckr.iColIndex] = objNewTimePicker;
+                                m_arrData[iInnerCount + 1][tmepckr.iColIndex] = objNewTimePicker;
                             }
                             break;
                         }
@@ -163,9 +163,9 @@ namespace FControls
                             // iArrayRowLength + 1 rows.
                             for (int iInnerCount = 0; iInnerCount < iArrayRowLength; iInnerCount++)
                             {
-                                DateTimePickerData obj1 = new DateTimePickerData();
-                                m_arrData[0][dttimepicker.iColIndex] = obj1;
-                                m_arrData[iInnerCount + 1][dttimepicker.iColIndex] = obj1;
+                                DateTimePickerData objNewDatePicker = new DateTimePickerData();
+                                m_arrData[0][dttimepicker.iColIndex] = objNewDatePicker;
+                                m_arrData[iInnerCount + 1][dttimepicker.iColIndex] = objNewDatePicker;
                             }
                             break;
                         }
@@ -180,9 +180,9 @@ namespace FControls
                         {
                             for (int iInnerCount = 0; iInnerCount < iArrayRowLength; iInnerCount++)
                             {
-                                TimePickerData obj1 = new TimePickerData();
-                                m_arrData[0][tmepckr.iColIndex] = obj1;
-                                m_arrData[iInnerCount + 1][tmepckr.iColIndex] = obj1;
+                                TimePickerData objNewTimePicker = new TimePickerData();
+                                m_arrData[0][tmepckr.iColIndex] = objNewTimePicker;
+                                m_arrData[iInnerCount + 1][tmepckr.iColIndex] = objNewTimePicker;
                             }
                             break;
                         }

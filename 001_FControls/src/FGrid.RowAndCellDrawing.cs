@@ -89,9 +89,9 @@ namespace FControls
 
                 if (Columns[i].ColumnFormatting != null)
                 {
-                    SolidColorBrush t = new SolidColorBrush();
-                    t.Color = generalMethods.ConvertToColor(Columns[i].ColumnFormatting.Background);
-                    Columns[i].Color = t;
+                    SolidColorBrush brColumnBack = new SolidColorBrush();
+                    brColumnBack.Color = generalMethods.ConvertToColor(Columns[i].ColumnFormatting.Background);
+                    Columns[i].Color = brColumnBack;
                 }
                 else
                 {

@@ -459,14 +459,14 @@ namespace FControls
             }
             else if (Columns[iColIndex].ColumnType == GridColumnType.Combobox)
             {
-                foreach (StoreComboColumns obj100 in m_arrComboColumnList)
+                foreach (StoreComboColumns objComboColumn in m_arrComboColumnList)
                 {
-                    if (obj100.iColIndex == iCol)
+                    if (objComboColumn.iColIndex == iCol)
                     {
-                        obj100.cmb.SelectedIndex = -1;
-                        obj = obj100.cmb;
+                        objComboColumn.cmb.SelectedIndex = -1;
+                        obj = objComboColumn.cmb;
                         if (bCheck)
-                            SetControl(iRowIndex, iColIndex, obj100.cmb);
+                            SetControl(iRowIndex, iColIndex, objComboColumn.cmb);
                     }
                 }
             }
