@@ -48,12 +48,12 @@ namespace FControls
 
                 //Next 4 lines of strange code. Just to avoid collectoin changed error while looping
                 //the data collection
-                arrTempData = new object[Convert.ToInt32(GridRows + 1)][];
+                arrTempData = new object[GridRows + 1][];
                 // The existing row values are copied into new, wider row arrays, so values already
                 // stored keep their row and column positions while columns are added.
-                for (J = 0; J < Convert.ToInt32(GridRows + 1); J++)
+                for (J = 0; J < GridRows + 1; J++)
                 {
-                    arrTempData[J] = new object[Convert.ToInt32(Columns.Count + 1)];
+                    arrTempData[J] = new object[Columns.Count + 1];
                 }
                 // Each existing row's values are copied into the new row array of the same index. A
                 // row already wider than that, as sized for a bound source, keeps its width.
@@ -80,16 +80,16 @@ namespace FControls
                 }
                 else
                 {
-                    m_iBindingColumns = Convert.ToInt32(Columns.Count + 1);
+                    m_iBindingColumns = Columns.Count + 1;
                 }
 
                 m_iBindingColumns = m_iBindingColumns + GetColumnLength();
 
                 // Row 0 is included in every row array allocation, so data rows are addressed from
                 // 1 up to GridRows.
-                m_arrData = new object[Convert.ToInt32(GridRows + 1)][];
+                m_arrData = new object[GridRows + 1][];
 
-                for (J = 0; J < Convert.ToInt32(GridRows + 1); J++)
+                for (J = 0; J < GridRows + 1; J++)
                 {
                     m_arrData[J] = new object[m_iBindingColumns];
                 }
@@ -103,11 +103,11 @@ namespace FControls
                 }
                 else
                 {
-                    m_iBindingColumns = Convert.ToInt32(Columns.Count + 1);
+                    m_iBindingColumns = Columns.Count + 1;
                 }
-                m_arrData = new object[Convert.ToInt32(GridRows + 1)][];
+                m_arrData = new object[GridRows + 1][];
 
-                for (J = 0; J < Convert.ToInt32(GridRows + 1); J++)
+                for (J = 0; J < GridRows + 1; J++)
                 {
                     m_arrData[J] = new object[m_iBindingColumns];
                 }
@@ -115,21 +115,21 @@ namespace FControls
             else
             {
                 //Array size is (column count + 1), because start Index is 0
-                m_arrData = new object[Convert.ToInt32(GridRows + 1)][];
-                for (J = 0; J < Convert.ToInt32(GridRows + 1); J++)
+                m_arrData = new object[GridRows + 1][];
+                for (J = 0; J < GridRows + 1; J++)
                 {
-                    m_arrData[J] = new object[Convert.ToInt32(Columns.Count + 1)];
+                    m_arrData[J] = new object[Columns.Count + 1];
                 }
             }
 
             // Per-column arrays hold one slot more than Columns.Count. Slot 0 is the row header
             // when it is visible, and every configured column then sits one position to the right.
-            m_arrColumnWidth = new int[Convert.ToInt32(Columns.Count + 1)];
-            m_arrIslnFrozenColumn = new bool[Convert.ToInt32(Columns.Count + 1)];
-            m_arrIsSuperVisibleColumns = new bool[Convert.ToInt32(Columns.Count + 1)];
-            m_arrIsHiddenColumns = new bool[Convert.ToInt32(Columns.Count + 1)];
-            m_arrIslnSortColumnList = new bool[Convert.ToInt32(Columns.Count + 1)];
-            m_arrSortedAscending = new int[Convert.ToInt32(Columns.Count + 1)];
+            m_arrColumnWidth = new int[Columns.Count + 1];
+            m_arrIslnFrozenColumn = new bool[Columns.Count + 1];
+            m_arrIsSuperVisibleColumns = new bool[Columns.Count + 1];
+            m_arrIsHiddenColumns = new bool[Columns.Count + 1];
+            m_arrIslnSortColumnList = new bool[Columns.Count + 1];
+            m_arrSortedAscending = new int[Columns.Count + 1];
 
             m_arrRowWidth = new double[GridRows + 1];
             m_arrRowHeight = new double[GridRows + 1];
@@ -757,12 +757,12 @@ namespace FControls
             // layout used in AddColumn.
             if (m_iBindingColumns <= 0)
             {
-                iRowLength = Convert.ToInt32(Columns.Count + 1);
+                iRowLength = Columns.Count + 1;
             }
             else
             { iRowLength = m_iBindingColumns; }
 
-            for (J = 0; J < Convert.ToInt32(GridRows + 1); J++)
+            for (J = 0; J < GridRows + 1; J++)
             {
                 m_arrData[J] = new object[iRowLength];
             }
@@ -844,12 +844,12 @@ namespace FControls
 
             if (m_iBindingColumns <= 0)
             {
-                iRowLength = Convert.ToInt32(Columns.Count + 1);
+                iRowLength = Columns.Count + 1;
             }
             else
             { iRowLength = m_iBindingColumns; }
 
-            for (J = 0; J < Convert.ToInt32(GridRows + 1); J++)
+            for (J = 0; J < GridRows + 1; J++)
             {
                 m_arrData[J] = new object[iRowLength];
             }

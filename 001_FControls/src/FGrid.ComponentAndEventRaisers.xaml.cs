@@ -344,7 +344,7 @@ namespace FControls
             int iCnt = 0;
 
             //Update Values
-            iCnt = m_iBindingColumns > 0 ? m_iBindingColumns : Convert.ToInt32(Columns.Count + 1);
+            iCnt = m_iBindingColumns > 0 ? m_iBindingColumns : Columns.Count + 1;
             arrIndex = 0;
             for (arrIndex = 0; arrIndex < 2; arrIndex++)
             {

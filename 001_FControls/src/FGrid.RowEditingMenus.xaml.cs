@@ -264,7 +264,7 @@ namespace FControls
             }
 
             object[][] arrOldData = m_arrData;
-            int iColumns = m_iBindingColumns > 0 ? m_iBindingColumns : Convert.ToInt32(Columns.Count + 1);
+            int iColumns = m_iBindingColumns > 0 ? m_iBindingColumns : Columns.Count + 1;
             int i;
 
             // The last remaining row is never removed. Its cells are cleared instead and GridRows
@@ -286,8 +286,8 @@ namespace FControls
             // The new array has length GridRows, one less than the old GridRows + 1, because one
             // row is dropped. Row 0 (the templates) is copied with the rows before the deleted
             // one.
-            m_arrData = new object[Convert.ToInt32(GridRows)][];
-            for (int iRow = 0; iRow < Convert.ToInt32(GridRows); iRow++)
+            m_arrData = new object[GridRows][];
+            for (int iRow = 0; iRow < GridRows; iRow++)
             {
                 m_arrData[iRow] = new object[iColumns];
             }

@@ -687,7 +687,7 @@ namespace FControls
                     }
                     // Width of each output row. Without bound columns it is Columns.Count + 1,
                     // which leaves room for the row-header column.
-                    int iCols = m_iBindingColumns > 0 ? m_iBindingColumns : Convert.ToInt32(Columns.Count + 1);
+                    int iCols = m_iBindingColumns > 0 ? m_iBindingColumns : Columns.Count + 1;
 
                     // Builds a fresh jagged array the same height as m_arrData, then fills it in
                     // tree order. Slot 0 is never written, so the header row is empty after the
@@ -831,7 +831,7 @@ namespace FControls
 
                     if (!arrStoreExistingId.Contains(iCurRowId))
                     {
-                        arrStoreExistingId.Add(Convert.ToInt32(iCurRowId));
+                        arrStoreExistingId.Add(iCurRowId);
                     }
 
                     List<int> lstHeirarchyIndex = new List<int>();

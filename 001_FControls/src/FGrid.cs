@@ -732,7 +732,7 @@ namespace FControls
 								int iDate = Convert.ToInt32(m_arrDataSorce[iCount][m_arrMapping[i]]);
 								if (iDate > 0)
 								{
-									m_dtPicker.Date = (int)iDate;
+									m_dtPicker.Date = iDate;
 								}
 								// A column's own DateFormat takes priority over
 								// m_strDefDateFormat. The format is set before the picker text is
@@ -755,7 +755,7 @@ namespace FControls
 								int iTime = Convert.ToInt32(m_arrDataSorce[iCount][m_arrMapping[i]]);
 								if (iTime > 0)
 								{
-									m_tmPicker.Time = (int)iTime;
+									m_tmPicker.Time = iTime;
 								}
 								objTimePicker.iTime = Convert.ToInt32(m_arrDataSorce[iCount][m_arrMapping[i]]);
 								objTimePicker.strTime = iTime > 0 ? m_tmPicker.txtTime.Text : "";

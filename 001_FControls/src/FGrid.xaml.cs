@@ -928,7 +928,7 @@ namespace FControls
 		// The copy width is m_iBindingColumns when it is set, otherwise Columns.Count + 1 to leave
 		// room for the row-header slot. The write-back loops below use m_iGrColumns instead, so
 		// they only restore that many leading columns.
-		iCnt	= m_iBindingColumns > 0 ? m_iBindingColumns : System.Convert.ToInt32(Columns.Count + 1);
+		iCnt	= m_iBindingColumns > 0 ? m_iBindingColumns : Columns.Count + 1;
 
 		int iStartIndex		= iOriginRow;
 

@@ -197,8 +197,8 @@ namespace FControls
                     }
                     // There are GridRows + 1 rows, because row 0 is reserved for the column
                     // templates. Sources with more than GridRows entries overflow this storage.
-                    m_arrData = new object[Convert.ToInt32(GridRows + 1)][];
-                    for (int i = 0; i < Convert.ToInt32(GridRows + 1); i++)
+                    m_arrData = new object[GridRows + 1][];
+                    for (int i = 0; i < GridRows + 1; i++)
                     {
                         m_arrData[i] = new object[m_iBindingColumns];
 
@@ -663,8 +663,8 @@ namespace FControls
                     {
                         m_iBindingColumns++;
                     }
-                    m_arrData = new object[Convert.ToInt32(GridRows + 1)][];
-                    for (int i = 0; i < Convert.ToInt32(GridRows + 1); i++)
+                    m_arrData = new object[GridRows + 1][];
+                    for (int i = 0; i < GridRows + 1; i++)
                     {
                         m_arrData[i] = new object[m_iBindingColumns];
                     }
