@@ -573,7 +573,7 @@ namespace FControls
                 m_arrColumnName[m_iGrColumns] = col.Name;
 
                 m_arrIsSuperVisibleColumns[m_iGrColumns] = col.SuperHidden;
-                if (col.Customizable) //IssueId:30294-Grid Customization
+                if (col.Customizable) //Grid Customization
                 {
                     // The separator between the freeze items and the column visibility items is
                     // added once, before the first customizable column.
