@@ -210,17 +210,17 @@ namespace FControls
                     Clear();
                 }
 
-                for (int i1 = 0; i1 < objData.Length; i1++)
+                for (int iRecord = 0; iRecord < objData.Length; iRecord++)
                 {
 
-                    if (objData[i1] != null)
+                    if (objData[iRecord] != null)
                     {
-                        ClassFieldInfo[] classField = generalMethods.GetEnumarateClass(objData[i1]);
+                        ClassFieldInfo[] classField = generalMethods.GetEnumarateClass(objData[iRecord]);
 
                         // Special column objects are placed once, while the first record is
                         // processed. MappingColumn must run first, because the matching below uses
                         // m_arrMapping.
-                        if (i1 == 0)
+                        if (iRecord == 0)
                         {
                             MappingColumn(false, classField, "");
                             foreach (StoreComboColumns objcol in m_arrComboColumnList)
@@ -343,16 +343,16 @@ namespace FControls
                                 {
                                     // A null field value leaves the cell unchanged from the
                                     // template or from an earlier bind.
-                                    if (classField[j1].fldValue != null && m_arrMapping[j1] < m_arrData[i1 + 1].Length)
+                                    if (classField[j1].fldValue != null && m_arrMapping[j1] < m_arrData[iRecord + 1].Length)
                                     {
                                         // An empty cell means the column has no special type, so
                                         // the raw field value is stored as is.
-                                        if (IsNotNullOrEmpty(m_arrData[i1 + 1][m_arrMapping[j1]]))
+                                        if (IsNotNullOrEmpty(m_arrData[iRecord + 1][m_arrMapping[j1]]))
                                         {
 
-                                            if (m_arrData[i1 + 1][m_arrMapping[j1]].GetType() == typeof(ComboData))
+                                            if (m_arrData[iRecord + 1][m_arrMapping[j1]].GetType() == typeof(ComboData))
                                             {
-                                                ComboData objComboData = (ComboData)m_arrData[i1 + 1][m_arrMapping[j1]];
+                                                ComboData objComboData = (ComboData)m_arrData[iRecord + 1][m_arrMapping[j1]];
                                                 // The ComboBox shared by the whole column is used to
                                                 // turn the stored value into display text. Setting
                                                 // SelectedValue changes that control's selection.
@@ -368,27 +368,27 @@ namespace FControls
                                                 {
                                                     objComboData.strDisplayMember = cmb.Text;
                                                     objComboData.objValueMember = cmb.SelectedValue;
-                                                    this.m_arrData[i1 + 1][m_arrMapping[j1]] = objComboData;
+                                                    this.m_arrData[iRecord + 1][m_arrMapping[j1]] = objComboData;
                                                 }
                                                 else
                                                 {
                                                     objComboData.strDisplayMember = classField[j1].fldValue.ToString();
                                                     objComboData.objValueMember = classField[j1].fldValue.ToString();
-                                                    this.m_arrData[i1 + 1][m_arrMapping[j1]] = objComboData;
+                                                    this.m_arrData[iRecord + 1][m_arrMapping[j1]] = objComboData;
                                                 }
 
                                             }
 
-                                            else if (m_arrData[i1 + 1][m_arrMapping[j1]].GetType() == typeof(DocumentData))
+                                            else if (m_arrData[iRecord + 1][m_arrMapping[j1]].GetType() == typeof(DocumentData))
                                             {
-                                                DocumentData objDocument = (DocumentData)m_arrData[i1 + 1][m_arrMapping[j1]];
+                                                DocumentData objDocument = (DocumentData)m_arrData[iRecord + 1][m_arrMapping[j1]];
                                                 objDocument.FileName = classField[j1].fldValue.ToString();
-                                                this.m_arrData[i1 + 1][m_arrMapping[j1]] = objDocument;
+                                                this.m_arrData[iRecord + 1][m_arrMapping[j1]] = objDocument;
                                             }
 
-                                            else if (m_arrData[i1 + 1][m_arrMapping[j1]].GetType() == typeof(OptionData))
+                                            else if (m_arrData[iRecord + 1][m_arrMapping[j1]].GetType() == typeof(OptionData))
                                             {
-                                                OptionData objOptionData = (OptionData)m_arrData[i1 + 1][m_arrMapping[j1]];
+                                                OptionData objOptionData = (OptionData)m_arrData[iRecord + 1][m_arrMapping[j1]];
                                                 int iMapIndex = -1;
                                                 // When a display property is set, the display text
                                                 // comes from another field of the same record
@@ -403,7 +403,7 @@ namespace FControls
                                                     // so each row shows the text of its own record.
                                                     objOptionData.strDisplayMember = Convert.ToString(classField[iMapIndex].fldValue);
                                                     objOptionData.objPrimaryMember = classField[j1].fldValue;
-                                                    this.m_arrData[i1 + 1][m_arrMapping[j1]] = objOptionData;
+                                                    this.m_arrData[iRecord + 1][m_arrMapping[j1]] = objOptionData;
                                                 }
                                                 else
                                                 {
@@ -419,14 +419,14 @@ namespace FControls
 
                                                         objOptionData.strDisplayMember = oCOptionControl.Text;
                                                         objOptionData.objPrimaryMember = oCOptionControl.SelectedID;
-                                                        this.m_arrData[i1 + 1][m_arrMapping[j1]] = objOptionData;
+                                                        this.m_arrData[iRecord + 1][m_arrMapping[j1]] = objOptionData;
                                                     }
                                                     else
                                                     {
 
                                                         objOptionData.strDisplayMember = classField[j1].fldValue.ToString();
                                                         objOptionData.objPrimaryMember = classField[j1].fldValue.ToString();
-                                                        this.m_arrData[i1 + 1][m_arrMapping[j1]] = objOptionData;
+                                                        this.m_arrData[iRecord + 1][m_arrMapping[j1]] = objOptionData;
                                                     }
                                                 }
 
@@ -434,13 +434,13 @@ namespace FControls
                                             else
                                             {
 
-                                                this.m_arrData[i1 + 1][m_arrMapping[j1]] = classField[j1].fldValue;
+                                                this.m_arrData[iRecord + 1][m_arrMapping[j1]] = classField[j1].fldValue;
                                             }
                                         }
                                         else
                                         {
 
-                                            this.m_arrData[i1 + 1][m_arrMapping[j1]] = classField[j1].fldValue;
+                                            this.m_arrData[iRecord + 1][m_arrMapping[j1]] = classField[j1].fldValue;
                                         }
 
                                     }
@@ -464,9 +464,9 @@ namespace FControls
                 int iRows, iColumns = 0;
                 iRows = m_arrDataSorce.GetLength(0);
                 iColumns = m_arrDataSorce[0].Length;
-                for (int i1 = 0; i1 < iRows; i1++)
+                for (int iRecord = 0; iRecord < iRows; iRecord++)
                 {
-                    if (i1 == 0)
+                    if (iRecord == 0)
                     {
                         MappingColumn(false,null,"");
                         foreach (StoreComboColumns objcol in m_arrComboColumnList)
@@ -539,7 +539,7 @@ namespace FControls
                         {
                             // m_arrMapping gives the source column for each grid column. Null
                             // source cells leave the grid cell unchanged.
-                            if (m_arrDataSorce[i1][m_arrMapping[i]] != null)
+                            if (m_arrDataSorce[iRecord][m_arrMapping[i]] != null)
                             {
                                 int iIndex = -1;
                                 // Storage columns are shifted by one when the row header is
@@ -553,44 +553,44 @@ namespace FControls
                                     iIndex = i;
                                 }
 
-                                if (IsNotNullOrEmpty(m_arrData[i1 + 1][iIndex]))
+                                if (IsNotNullOrEmpty(m_arrData[iRecord + 1][iIndex]))
                                 {
 
-                                    if (m_arrData[i1 + 1][iIndex].GetType() == typeof(ComboData))
+                                    if (m_arrData[iRecord + 1][iIndex].GetType() == typeof(ComboData))
                                     {
-                                        ComboData objComboData = (ComboData)m_arrData[i1 + 1][iIndex];
+                                        ComboData objComboData = (ComboData)m_arrData[iRecord + 1][iIndex];
                                         System.Windows.Controls.ComboBox cmb = ((ComboData)m_arrData[1][iIndex]).CmbControl;
-                                        cmb.SelectedValue = m_arrDataSorce[i1][m_arrMapping[i]];
+                                        cmb.SelectedValue = m_arrDataSorce[iRecord][m_arrMapping[i]];
                                         if (cmb.SelectedValue != null)
                                         {
                                             objComboData.strDisplayMember = cmb.Text;
                                             objComboData.objValueMember = cmb.SelectedValue;
-                                            this.m_arrData[i1 + 1][iIndex] = objComboData;
+                                            this.m_arrData[iRecord + 1][iIndex] = objComboData;
                                         }
                                         else
                                         {
-                                            objComboData.strDisplayMember = m_arrDataSorce[i1][m_arrMapping[i]].ToString();
-                                            objComboData.objValueMember = m_arrDataSorce[i1][m_arrMapping[i]].ToString();
-                                            this.m_arrData[i1 + 1][iIndex] = objComboData;
+                                            objComboData.strDisplayMember = m_arrDataSorce[iRecord][m_arrMapping[i]].ToString();
+                                            objComboData.objValueMember = m_arrDataSorce[iRecord][m_arrMapping[i]].ToString();
+                                            this.m_arrData[iRecord + 1][iIndex] = objComboData;
                                         }
 
                                     }
-                                    else if (m_arrData[i1 + 1][iIndex].GetType() == typeof(DocumentData))
+                                    else if (m_arrData[iRecord + 1][iIndex].GetType() == typeof(DocumentData))
                                     {
-                                        DocumentData objDocument = (DocumentData)m_arrData[i1 + 1][iIndex];
-                                        objDocument.FileName = m_arrDataSorce[i1][m_arrMapping[i]].ToString();
-                                        this.m_arrData[i1 + 1][iIndex] = objDocument;
+                                        DocumentData objDocument = (DocumentData)m_arrData[iRecord + 1][iIndex];
+                                        objDocument.FileName = m_arrDataSorce[iRecord][m_arrMapping[i]].ToString();
+                                        this.m_arrData[iRecord + 1][iIndex] = objDocument;
                                     }
-                                    else if (m_arrData[i1 + 1][iIndex].GetType() == typeof(OptionData))
+                                    else if (m_arrData[iRecord + 1][iIndex].GetType() == typeof(OptionData))
                                     {
-                                        OptionData objOptionData = (OptionData)m_arrData[i1 + 1][iIndex];
+                                        OptionData objOptionData = (OptionData)m_arrData[iRecord + 1][iIndex];
                                         FOptionControl oCOptionControl = ((OptionData)m_arrData[1][iIndex]).CtrlOption;
                                         // The control's SelectedID is set from the source value
                                         // before it is tested. A value that is not an int gives
                                         // -1, which falls back to raw text.
                                         try
                                         {
-                                            oCOptionControl.SelectedID = Convert.ToInt32(m_arrDataSorce[i1][m_arrMapping[i]]);
+                                            oCOptionControl.SelectedID = Convert.ToInt32(m_arrDataSorce[iRecord][m_arrMapping[i]]);
                                         }
                                         catch (Exception ex)
                                         {
@@ -602,14 +602,14 @@ namespace FControls
 
                                             objOptionData.strDisplayMember = oCOptionControl.Text;
                                             objOptionData.objPrimaryMember = oCOptionControl.SelectedID;
-                                            this.m_arrData[i1 + 1][iIndex] = objOptionData;
+                                            this.m_arrData[iRecord + 1][iIndex] = objOptionData;
                                         }
                                         else
                                         {
 
-                                            objOptionData.strDisplayMember = m_arrDataSorce[i1][m_arrMapping[i]].ToString();
-                                            objOptionData.objPrimaryMember = m_arrDataSorce[i1][m_arrMapping[i]].ToString();
-                                            this.m_arrData[i1 + 1][iIndex] = objOptionData;
+                                            objOptionData.strDisplayMember = m_arrDataSorce[iRecord][m_arrMapping[i]].ToString();
+                                            objOptionData.objPrimaryMember = m_arrDataSorce[iRecord][m_arrMapping[i]].ToString();
+                                            this.m_arrData[iRecord + 1][iIndex] = objOptionData;
                                         }
 
                                     }
@@ -618,13 +618,13 @@ namespace FControls
                                     {
                                         // Plain cells from an array source are always stored as
                                         // strings.
-                                        this.m_arrData[i1 + 1][iIndex] = m_arrDataSorce[i1][m_arrMapping[i]].ToString();
+                                        this.m_arrData[iRecord + 1][iIndex] = m_arrDataSorce[iRecord][m_arrMapping[i]].ToString();
                                     }
 
                                 }
                                 else
                                 {
-                                    this.m_arrData[i1 + 1][iIndex] = m_arrDataSorce[i1][m_arrMapping[i]].ToString();
+                                    this.m_arrData[iRecord + 1][iIndex] = m_arrDataSorce[iRecord][m_arrMapping[i]].ToString();
                                 }
 
                             }
@@ -670,17 +670,17 @@ namespace FControls
                     }
                 }
 
-                for (int i1 = 0; i1 < objData.Length; i1++)
+                for (int iRecord = 0; iRecord < objData.Length; iRecord++)
                 {
-                    if (objData[i1] != null)
+                    if (objData[iRecord] != null)
                     {
-                        ClassFieldInfo[] classField = generalMethods.GetEnumarateClass(objData[i1]);
-                        if (i1 == 0)
+                        ClassFieldInfo[] classField = generalMethods.GetEnumarateClass(objData[iRecord]);
+                        if (iRecord == 0)
                         {
                             MappingColumn(false, classField, "");
                             FillControlClassToArray(objData, classField, 0, 0);
                         }
-                        SetDataSourceValueToArray(blnCheck, classField, i1, 0);
+                        SetDataSourceValueToArray(blnCheck, classField, iRecord, 0);
                     }
                 }
             }
@@ -689,16 +689,16 @@ namespace FControls
                 int iRows, iColumns = 0;
                 iRows = m_arrDataSorce.GetLength(0);
                 iColumns = m_arrDataSorce[0].Length;
-                for (int i1 = 0; i1 < iRows; i1++)
+                for (int iRecord = 0; iRecord < iRows; iRecord++)
                 {
-                    if (i1 == 0)
+                    if (iRecord == 0)
                     {
                         MappingColumn(false, null, "");
                         // The width given to the helper includes the row header slot when it is
                         // shown.
                         FillControlClassToArray(null, null, RowHeaderVisible ? iColumns + 1 : iColumns, iRows);
                     }
-                    SetDataSourceValueToArray(blnCheck, null, i1, iColumns);
+                    SetDataSourceValueToArray(blnCheck, null, iRecord, iColumns);
                 }
             }
             if (m_bShowCalculateGrid)
