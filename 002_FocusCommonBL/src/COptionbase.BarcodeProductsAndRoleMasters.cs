@@ -335,15 +335,15 @@ namespace Focus.Common.BL
         }
         public List<MasterRights> CheckRoleMasters(int UserId, string strActionTypeFilter, ref List<FieldData> arrMasterField, Database objDb, int iCompId)
         {
-            int iLoop = 0, iLoop1 = 0;
+            int iLoop = 0, iRightIndex = 0;
             string strSql = null;
             IdNamePair objPair = null;
             FieldData objField = null;
-            List<string> arrResult1 = null;
-            List<IdNameTag> arrResult2 = null;
+            List<string> arrMasterIds = null;
+            List<IdNameTag> arrMasterGroups = null;
             List<MasterRights> arrRights = null;
             DbCommand cmdRecord = null;
-            IDataReader reader1 = null;
+            IDataReader objReader = null;
             if (UserId > 1)
             {
                 if (!string.IsNullOrEmpty(strActionTypeFilter))
@@ -384,41 +384,41 @@ namespace Focus.Common.BL
                 strSql += " ORDER BY cCore_MasterDef.iMasterTypeId,case when iType & 0x8 > 0 then 1 else 0 end";
 
                 cmdRecord = objDb.GetSqlStringCommand(strSql);
-                reader1 = objDb.ExecuteReader(cmdRecord);
-                arrResult2 = new List<IdNameTag>();
-                arrResult1 = new List<string>();
-                while (reader1.Read())//Collecting Master Table Name
+                objReader = objDb.ExecuteReader(cmdRecord);
+                arrMasterGroups = new List<IdNameTag>();
+                arrMasterIds = new List<string>();
+                while (objReader.Read())//Collecting Master Table Name
                 {
                     if (objPair != null)
                     {
                         if (objPair.ID <= 0) { }
-                        else if ((objPair.ID != Convert.ToInt32(reader1["iMasterTypeId"])) || Convert.ToBoolean(objPair.Tag) != Convert.ToBoolean(reader1["iType"]))
+                        else if ((objPair.ID != Convert.ToInt32(objReader["iMasterTypeId"])) || Convert.ToBoolean(objPair.Tag) != Convert.ToBoolean(objReader["iType"]))
                         {
                             IdNameTag objItem = new IdNameTag();
                             objItem.Tag = objPair;
-                            objItem.Name = string.Join(",", arrResult1.ToArray());
+                            objItem.Name = string.Join(",", arrMasterIds.ToArray());
                             objItem.ID = objPair.ID;
-                            arrResult2.Add(objItem);
+                            arrMasterGroups.Add(objItem);
                             objPair = null;
-                            arrResult1.Clear();
+                            arrMasterIds.Clear();
                         }
                     }
-                    arrResult1.Add(Convert.ToString(reader1["iMasterId"]));
+                    arrMasterIds.Add(Convert.ToString(objReader["iMasterId"]));
                     objPair = new IdNamePair();
-                    objPair.Name = Convert.ToString(reader1["sMasterName"]);
-                    objPair.ID = Convert.ToInt32(reader1["iMasterTypeId"]);
-                    objPair.Tag = Convert.ToBoolean(reader1["iType"]);
+                    objPair.Name = Convert.ToString(objReader["sMasterName"]);
+                    objPair.ID = Convert.ToInt32(objReader["iMasterTypeId"]);
+                    objPair.Tag = Convert.ToBoolean(objReader["iType"]);
                 }
-                reader1.Close();
-                if (objPair != null && objPair.ID > 0 && arrResult1.Count > 0)// Adding the last master
+                objReader.Close();
+                if (objPair != null && objPair.ID > 0 && arrMasterIds.Count > 0)// Adding the last master
                 {
                     IdNameTag objItem = new IdNameTag();
                     objItem.Tag = objPair;
-                    objItem.Name = string.Join(",", arrResult1.ToArray());
+                    objItem.Name = string.Join(",", arrMasterIds.ToArray());
                     objItem.ID = objPair.ID;
-                    arrResult2.Add(objItem);
+                    arrMasterGroups.Add(objItem);
                 }
-                if (arrResult2.Count > 0)
+                if (arrMasterGroups.Count > 0)
                 {
                     // to Get MasterField with SubParentID as the MasterType ID
                     strSql = string.Format(@"SELECT iFieldId, 'vr'+sModule+'_'+sMasterName+'.sName'[MasterName],cCore_MasterDef.iMasterTypeId
@@ -428,27 +428,27 @@ namespace Focus.Common.BL
                     JOIN cCore_MasterDef ON cCore_MasterDef.iMasterTypeId = cCore_MasterTabs.iMasterId
                     WHERE cCore_MasterDef.iMasterTypeId IN({0})
                     AND bMainTable = 1 and sFieldName = 'sName'",
-                    string.Join(",", arrResult2.Select(p => p.ID.ToString()).ToArray()));
+                    string.Join(",", arrMasterGroups.Select(p => p.ID.ToString()).ToArray()));
                     cmdRecord = objDb.GetSqlStringCommand(strSql);
-                    reader1 = objDb.ExecuteReader(cmdRecord);
+                    objReader = objDb.ExecuteReader(cmdRecord);
                     arrMasterField = new List<FieldData>();
-                    while (reader1.Read())
+                    while (objReader.Read())
                     {
                         objField = new FieldData();
-                        objField.FieldName = Convert.ToString(reader1["MasterName"]);
-                        objField.FieldId = Convert.ToInt32(reader1["iFieldId"]);
-                        objField.SubParentId = Convert.ToInt32(reader1["iMasterTypeId"]);
+                        objField.FieldName = Convert.ToString(objReader["MasterName"]);
+                        objField.FieldId = Convert.ToInt32(objReader["iFieldId"]);
+                        objField.SubParentId = Convert.ToInt32(objReader["iMasterTypeId"]);
                         arrMasterField.Add(objField);
                     }
-                    reader1.Close();
+                    objReader.Close();
                 }
 
                 arrRights = new List<MasterRights>();
-                for (iLoop = 0; iLoop < arrResult2.Count; iLoop++)
+                for (iLoop = 0; iLoop < arrMasterGroups.Count; iLoop++)
                 {
-                    arrResult1 = new List<string>();
-                    objPair = arrResult2[iLoop].Tag as IdNamePair;
-                    if (!m_bFetchActualDataOnly || (m_bFetchActualDataOnly && arrResult2[iLoop].ID > 2))
+                    arrMasterIds = new List<string>();
+                    objPair = arrMasterGroups[iLoop].Tag as IdNamePair;
+                    if (!m_bFetchActualDataOnly || (m_bFetchActualDataOnly && arrMasterGroups[iLoop].ID > 2))
                     {
                         string strTable = objPair.Name.Remove(0, 2);
                         strTable = 'm' + strTable;
@@ -461,31 +461,31 @@ namespace Focus.Common.BL
                             SELECT R1.iMasterId, R1.iParentId, R1.bGroup
                             FROM {0} R1 
                             JOIN RecursionCTE AS R2 ON R1.iParentId = R2.iMasterId WHERE R1.iTreeId = 0
-                        )SELECT iMasterId  FROM RecursionCTE WHERE bGroup = 0 ", strMasterTable, arrResult2[iLoop].Name);
+                        )SELECT iMasterId  FROM RecursionCTE WHERE bGroup = 0 ", strMasterTable, arrMasterGroups[iLoop].Name);
                         cmdRecord = objDb.GetSqlStringCommand(strSql);
-                        reader1 = objDb.ExecuteReader(cmdRecord);
-                        while (reader1.Read())
+                        objReader = objDb.ExecuteReader(cmdRecord);
+                        while (objReader.Read())
                         {
-                            arrResult1.Add(Convert.ToString(reader1["iMasterId"]));
+                            arrMasterIds.Add(Convert.ToString(objReader["iMasterId"]));
                         }
-                        reader1.Close();
+                        objReader.Close();
                     }
 
-                    if (arrResult1.Count == 0)
-                        arrResult1.Add(arrResult2[iLoop].Name);//As it dont have Sub Groups, directly adding it..Not Checking whether 0
+                    if (arrMasterIds.Count == 0)
+                        arrMasterIds.Add(arrMasterGroups[iLoop].Name);//As it dont have Sub Groups, directly adding it..Not Checking whether 0
                     else if (!Convert.ToBoolean(objPair.Tag))
-                        arrResult1.Add("0");//Extra Adding 0 as we are exporting data from MASTER
-                    for (iLoop1 = 0; iLoop1 < arrRights.Count; iLoop1++)
+                        arrMasterIds.Add("0");//Extra Adding 0 as we are exporting data from MASTER
+                    for (iRightIndex = 0; iRightIndex < arrRights.Count; iRightIndex++)
                     {
-                        if (arrRights[iLoop1].ID == arrResult2[iLoop].ID)
+                        if (arrRights[iRightIndex].ID == arrMasterGroups[iLoop].ID)
                         {
-                            arrRights[iLoop1].Tag = string.Format("{0},{1}", arrRights[iLoop1].Tag, string.Join(",", arrResult1.ToArray()));//Adding more rights
+                            arrRights[iRightIndex].Tag = string.Format("{0},{1}", arrRights[iRightIndex].Tag, string.Join(",", arrMasterIds.ToArray()));//Adding more rights
                             break;
                         }
                     }
-                    if (iLoop1 >= arrRights.Count)
+                    if (iRightIndex >= arrRights.Count)
                     {
-                        arrRights.Add(new MasterRights(objPair.ID, objPair.Name, string.Join(",", arrResult1.ToArray()), Convert.ToBoolean(objPair.Tag)));//Adding more rights
+                        arrRights.Add(new MasterRights(objPair.ID, objPair.Name, string.Join(",", arrMasterIds.ToArray()), Convert.ToBoolean(objPair.Tag)));//Adding more rights
                     }
                 }
             }
