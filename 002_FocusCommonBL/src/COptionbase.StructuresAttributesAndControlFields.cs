@@ -251,9 +251,7 @@ namespace Focus.Common.BL
 			// Check if the Retrieved Attribute value exists for the Product
 			dc = db.GetSqlStringCommand("SELECT MasterId FROM prodattrsmap With (ReadUnCommitted) WHERE ProductGroupId=" + strQry);					
 				
-			int iAttrId = Convert.ToInt32(db.ExecuteScalar(dc));
-
-			return iAttrId;
+			return Convert.ToInt32(db.ExecuteScalar(dc));
 
 		}
 		#endregion GetProductAttributeId - To return the Id for the Product attributes Over
