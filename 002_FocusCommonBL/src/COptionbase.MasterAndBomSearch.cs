@@ -90,7 +90,7 @@ namespace Focus.Common.BL
 
                     if (!optVals.IsMasterName && LoadBalance)
                     {
-                        //Added for PH-519 to implement the RBAC for the advance search for Balance Load
+                        //RBAC for the advance search for Balance Load
                         if (Convert.ToInt32(optVals.MasterName) == (int)MastersEnum.Master.ItemMaster)
                         {
                             int iRoleId = 0;
@@ -175,7 +175,7 @@ namespace Focus.Common.BL
                         else
                             if (Convert.ToInt32(optVals.MasterName) == (int)MastersEnum.Master.Account)
                         {
-                            //Added for PH-519 to implement the RBAC for the advance search for Balance Load
+                            //RBAC for the advance search for Balance Load
                             string sJoin1 = string.Empty;
                             if (optVals.UserIdId > 1)
                             {
@@ -200,7 +200,6 @@ namespace Focus.Common.BL
                                     }
                                 }
                             }
-                            //If condition added for PH-519
                             if (optVals.LoadBalance)
                             {
                                 sLoadBal = string.Format(@"left join
@@ -236,7 +235,7 @@ namespace Focus.Common.BL
                                                             group by iBookNo
                                                             {1}
                                                         )a group by iAccount
-                                                    ) obal on a.iMasterId = obal.iAccount", iCoId.GetSuffix(), // PH-1360
+                                                    ) obal on a.iMasterId = obal.iAccount", iCoId.GetSuffix(),
                                                      YearId == 0 ? "" :
                                                      string.Format(@"union all
                                                         select iAccount, sum(mBalance) amt from tCore_abalsOb_{0}
@@ -433,7 +432,7 @@ namespace Focus.Common.BL
                                             szVar = "";
                                             break;
                                         }
-                                        Int16 x = Convert.ToInt16(szVar); // Bug : PH-317
+                                        Int16 x = Convert.ToInt16(szVar);
                                         szVar = ss[2].Split(";"[0])[x];
                                     }
                                     catch (Exception ex)
@@ -595,7 +594,7 @@ namespace Focus.Common.BL
                                                 szVar = "";
                                                 break;
                                             }
-                                            Int16 x = Convert.ToInt16(szVar); // Bug : PH-317
+                                            Int16 x = Convert.ToInt16(szVar);
                                             szVar = ss[2].Split(";"[0])[x];
                                             break;
                                         }
@@ -746,7 +745,7 @@ namespace Focus.Common.BL
                                                 break;
                                             }
 
-                                            Int16 x = Convert.ToInt16(szVar); // Bug : PH-317
+                                            Int16 x = Convert.ToInt16(szVar);
                                             szVar = ss[2].Split(";"[0])[x];
 
                                         }
