@@ -31,7 +31,7 @@ public partial class QCSettings
 
         List<QualityControlApproveDetails> QCList = new List<QualityControlApproveDetails>();
         DbCommand cmd = null;
-        string q = string.Empty;
+        string strQuery = string.Empty;
         Focus.Common.BL.Utilities utilities = new Common.BL.Utilities();
 
         //** Log
@@ -73,7 +73,7 @@ public partial class QCSettings
                         // documentNo, date, iQualityControlScreenTypeId, quantity, iAuthId,
                         // iAuthNodeId, iUserId, sUserName) because the reader loop below reads
                         // them by name; a new query must keep these aliases.
-                        q = @"select iTestDefHeaderId as documentId,sDocNo as documentNo,iDate as date,iQualityControlScreenTypeId,dSampleSize as quantity,
+                        strQuery = @"select iTestDefHeaderId as documentId,sDocNo as documentNo,iDate as date,iQualityControlScreenTypeId,dSampleSize as quantity,
                                                 tCore_QualityControlAuth.iAuthId,iAuthNodeId,mSec_Users.iUserId,sUserName 
                                                 from mQC_TestDefinitionHeader with (readuncommitted)
                                                 JOIN [tCore_QualityControlAuth] ON [tCore_QualityControlAuth].iDocumentId=mQC_TestDefinitionHeader.iTestDefHeaderId and [tCore_QualityControlAuth].iQualityControlScreenTypeId=1
@@ -86,7 +86,7 @@ public partial class QCSettings
 
                     //Testing Header
                     case QCScreen.Requisition:
-                        q = @"select iReqHeaderId  as documentId,sRequisitionNo as documentNo,iDate as date,iQualityControlScreenTypeId,dQtyAvailable as quantity,tCore_QualityControlAuth.iAuthId,iAuthNodeId,mSec_Users.iUserId,sUserName 
+                        strQuery = @"select iReqHeaderId  as documentId,sRequisitionNo as documentNo,iDate as date,iQualityControlScreenTypeId,dQtyAvailable as quantity,tCore_QualityControlAuth.iAuthId,iAuthNodeId,mSec_Users.iUserId,sUserName 
                                                     from tQC_RequisitionHeader_0 with (readuncommitted)
                                                     JOIN [tCore_QualityControlAuth] ON [tCore_QualityControlAuth].iDocumentId=tQC_RequisitionHeader_0.iReqHeaderId and [tCore_QualityControlAuth].iQualityControlScreenTypeId=3
                                                     JOIN tCore_QualityControlAuthUser  on tCore_QualityControlAuthUser.iAuthId = [tCore_QualityControlAuth].iAuthId
@@ -97,7 +97,7 @@ public partial class QCSettings
                         break;
                     // Test Results
                     case QCScreen.TestResults:
-                        q = @"select iTestHeaderId as documentId,sDocNo as documentNo,iDate as date,iQualityControlScreenTypeId,dQtyTested as quantity,tCore_QualityControlAuth.iAuthId,iAuthNodeId,mSec_Users.iUserId,sUserName 
+                        strQuery = @"select iTestHeaderId as documentId,sDocNo as documentNo,iDate as date,iQualityControlScreenTypeId,dQtyTested as quantity,tCore_QualityControlAuth.iAuthId,iAuthNodeId,mSec_Users.iUserId,sUserName 
                                                     from tQC_TestingHeader_0 with (readuncommitted)
                                                     JOIN [tCore_QualityControlAuth] ON [tCore_QualityControlAuth].iDocumentId=tQC_TestingHeader_0.iTestHeaderId and [tCore_QualityControlAuth].iQualityControlScreenTypeId=4
                                                     JOIN tCore_QualityControlAuthUser  on tCore_QualityControlAuthUser.iAuthId = [tCore_QualityControlAuth].iAuthId
@@ -106,7 +106,7 @@ public partial class QCSettings
                         break;
                     //Total Test
                     case QCScreen.TotalTest:
-                        q = @"select iTotalTestHeaderId as documentId,sDocNo  as documentNo,iDate as date,iQualityControlScreenTypeId,
+                        strQuery = @"select iTotalTestHeaderId as documentId,sDocNo  as documentNo,iDate as date,iQualityControlScreenTypeId,
                                                     fQtyAvailable  as quantity,tCore_QualityControlAuth.iAuthId,iAuthNodeId,mSec_Users.iUserId,sUserName 
 
                                                     from tQC_TotalTestHeader_0 with (readuncommitted)
@@ -119,7 +119,7 @@ public partial class QCSettings
                         break;
                     // QtyBreakup
                     case QCScreen.QuantityBreakup:
-                        q = @"select iBreakUpId as documentId,sDocNo as documentNo,iDate as date,iQualityControlScreenTypeId,fQuantity as quantity,tCore_QualityControlAuth.iAuthId,iAuthNodeId,mSec_Users.iUserId,sUserName 
+                        strQuery = @"select iBreakUpId as documentId,sDocNo as documentNo,iDate as date,iQualityControlScreenTypeId,fQuantity as quantity,tCore_QualityControlAuth.iAuthId,iAuthNodeId,mSec_Users.iUserId,sUserName 
                                                 from tQC_QuantityBreakupHeader_0 with (readuncommitted)
                                                 JOIN [tCore_QualityControlAuth] ON [tCore_QualityControlAuth].iDocumentId=tQC_QuantityBreakupHeader_0.iBreakUpId and [tCore_QualityControlAuth].iQualityControlScreenTypeId=7
                                                 JOIN tCore_QualityControlAuthUser  on tCore_QualityControlAuthUser.iAuthId = [tCore_QualityControlAuth].iAuthId
@@ -131,7 +131,7 @@ public partial class QCSettings
                     case QCScreen.ModifyResults:
                         // Modify results carry no quantity, so a constant 0 is selected to keep
                         // the column set uniform.
-                        q = @"select id as documentId,sDocNo as documentNo,iDate as date,iQualityControlScreenTypeId,0 as quantity,tCore_QualityControlAuth.iAuthId,iAuthNodeId,mSec_Users.iUserId,sUserName 
+                        strQuery = @"select id as documentId,sDocNo as documentNo,iDate as date,iQualityControlScreenTypeId,0 as quantity,tCore_QualityControlAuth.iAuthId,iAuthNodeId,mSec_Users.iUserId,sUserName 
                                                 from tQC_ModifyResult_0 with (readuncommitted)
                                                 JOIN [tCore_QualityControlAuth] ON [tCore_QualityControlAuth].iDocumentId=tQC_ModifyResult_0.id and [tCore_QualityControlAuth].iQualityControlScreenTypeId=5
                                                 JOIN tCore_QualityControlAuthUser  on tCore_QualityControlAuthUser.iAuthId = [tCore_QualityControlAuth].iAuthId
@@ -152,7 +152,7 @@ public partial class QCSettings
                         // Production documents use tCore_ProductionAuth instead of the QC auth
                         // tables, and alias iProductionScreenTypeId as iQualityControlScreenTypeId
                         // so the shared reader loop can read it unchanged.
-                        q = @"select iPIOId as documentId,sDocNo as documentNo,iDate as date,iProductionScreenTypeId iQualityControlScreenTypeId,0 as quantity,
+                        strQuery = @"select iPIOId as documentId,sDocNo as documentNo,iDate as date,iProductionScreenTypeId iQualityControlScreenTypeId,0 as quantity,
                                                         [tCore_ProductionAuth].iAuthId,iAuthNodeId,mSec_Users.iUserId,sUserName 
                                                         from tMrp_PIO_0 with (readuncommitted)
                                                         JOIN [tCore_ProductionAuth] ON [tCore_ProductionAuth].iDocumentId=tMrp_PIO_0.iPIOId and [tCore_ProductionAuth].iProductionScreenTypeId=14
@@ -165,7 +165,7 @@ public partial class QCSettings
                     case ProductionScreen.BomHeader:
                         // BOMs and routings have no document date, so their created date is
                         // returned as the date column.
-                        q = @" select iBomId as documentId,sCode as documentNo,mMRP_BomHeader.iCreatedDate as date,iProductionScreenTypeId iQualityControlScreenTypeId,0 as quantity,
+                        strQuery = @" select iBomId as documentId,sCode as documentNo,mMRP_BomHeader.iCreatedDate as date,iProductionScreenTypeId iQualityControlScreenTypeId,0 as quantity,
                                                 [tCore_ProductionAuth].iAuthId,iAuthNodeId,mSec_Users.iUserId,sUserName 
                                                 from mMRP_BomHeader with (readuncommitted)
                                                 JOIN [tCore_ProductionAuth] ON [tCore_ProductionAuth].iDocumentId=mMRP_BomHeader.iBomId and [tCore_ProductionAuth].iProductionScreenTypeId=11
@@ -176,7 +176,7 @@ public partial class QCSettings
                         break;
                     // Routing List
                     case ProductionScreen.RoutingHeader:
-                        q = @"select iRoutingId as documentId,sCode as documentNo,mMRP_RoutingHeader.iCreatedDate as date,iProductionScreenTypeId iQualityControlScreenTypeId,0 as quantity,
+                        strQuery = @"select iRoutingId as documentId,sCode as documentNo,mMRP_RoutingHeader.iCreatedDate as date,iProductionScreenTypeId iQualityControlScreenTypeId,0 as quantity,
                                                 [tCore_ProductionAuth].iAuthId,iAuthNodeId,mSec_Users.iUserId,sUserName 
                                                 from mMRP_RoutingHeader with (readuncommitted)
                                                 JOIN [tCore_ProductionAuth] ON [tCore_ProductionAuth].iDocumentId=mMRP_RoutingHeader.iRoutingId and [tCore_ProductionAuth].iProductionScreenTypeId=21
@@ -187,7 +187,7 @@ public partial class QCSettings
                         break;
                     //Production Order List
                     case ProductionScreen.ProductionOrder:
-                        q = @"select iProdOrderId as documentId,sProdOrderNo as documentNo,tMrp_ProdOrder_0.iDate as date,iProductionScreenTypeId iQualityControlScreenTypeId,0 as quantity,
+                        strQuery = @"select iProdOrderId as documentId,sProdOrderNo as documentNo,tMrp_ProdOrder_0.iDate as date,iProductionScreenTypeId iQualityControlScreenTypeId,0 as quantity,
                                                 [tCore_ProductionAuth].iAuthId,iAuthNodeId,mSec_Users.iUserId,sUserName 
                                                 from tMrp_ProdOrder_0 with (readuncommitted)
                                                 JOIN [tCore_ProductionAuth] ON [tCore_ProductionAuth].iDocumentId=tMrp_ProdOrder_0.iProdOrderId and [tCore_ProductionAuth].iProductionScreenTypeId=8
@@ -199,10 +199,10 @@ public partial class QCSettings
                 }
             }
 
-            // q is only filled in for the listed screens; for any other QCScreen or
+            // strQuery is only filled in for the listed screens; for any other QCScreen or
             // ProductionScreen it stays empty and the command is built from an empty string, so a
             // new screen must get its own case here.
-            cmd = m_objDB.GetSqlStringCommand(q);
+            cmd = m_objDB.GetSqlStringCommand(strQuery);
             // Both parameters are always added, and every query uses both inside its CASE
             // expression.
             m_objDB.AddInParameter(cmd, "@iUserId", DbType.Int32, iUserId);

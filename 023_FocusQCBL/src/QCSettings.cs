@@ -318,8 +318,8 @@ namespace Focus.QC.BL
                                 // A positive result means the document satisfies this rule's
                                 // filter. A rule with no FilterCondition skips this block entirely
                                 // and never applies.
-                                int t = EvaluateCondition(iCompanyId, objQualityControlAuth, sFilter, ref strError);
-                                if (t > 0)
+                                int iMatchCount = EvaluateCondition(iCompanyId, objQualityControlAuth, sFilter, ref strError);
+                                if (iMatchCount > 0)
                                 {
                                     // The rule's status is written, then the auth row is inserted
                                     // with status 0 so the approval starts pending. After that the

@@ -26,20 +26,20 @@ namespace Focus.QC.BL
             DbCommand cmd = null;
             db = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
 
-            string str = "";
+            string strQuery = "";
             try
             {
                 for (int i = 0; i < arrTestDefheaderId.Count(); i++)
                 {
                     // Adds the references from requisition bodies, testing headers and product
                     // mappings. Any total above zero counts as in use.
-                    str = String.Format(@"select sum(Cunt) from (
+                    strQuery = String.Format(@"select sum(Cunt) from (
                                             select Count(*) Cunt from tQC_RequisitionBody{0} where iTestDefHeaderId={1}
                                             Union All
                                             select Count(*) Cunt from tQC_TestingHeader{0} where iTestDefHeaderId={1}
                                             Union All
                                             select Count(*) Cunt from mQC_ProductTestMapping where iTestDefHeaderId={1}) #temp", GetSuffix(iCompanyId), arrTestDefheaderId[i].ID);
-                    cmd = db.GetSqlStringCommand(str);
+                    cmd = db.GetSqlStringCommand(strQuery);
                     cmd.CommandTimeout = 0;
                     int iRows = Convert.ToInt32(db.ExecuteScalar(cmd));
                     if (iRows <= 0)
@@ -69,21 +69,21 @@ namespace Focus.QC.BL
                         // Order matters: tag details and extra body rows, then body rows, then the
                         // extra header, then the header itself. Child rows go before the rows they
                         // point to.
-                        str = String.Format(@"{1};
+                        strQuery = String.Format(@"{1};
                                                 delete from mQC_TestDefinitionBody where iTestDefHeaderId={0};
                                                 {2};
                                                 delete from mQC_TestDefinitionHeader where iTestDefHeaderId={0};", arrTestDefheaderId[i].ID,strTestDefDeaderTag,strTestDefExtraHeader);
 
-                        cmd = db.GetSqlStringCommand(str);
+                        cmd = db.GetSqlStringCommand(strQuery);
                         cmd.CommandTimeout = 0;
                         // The count covers every statement in the batch, not only the header
                         // delete.
                         int iRowAffected = db.ExecuteNonQuery(cmd);
 
-                        str = string.Empty;
+                        strQuery = string.Empty;
                         // Runs whether or not the batch above removed any rows.
-                        str = String.Format("delete from mQC_TestDefPRT where iTestDefHeaderId = {0}", arrTestDefheaderId[i].ID);
-                        cmd = db.GetSqlStringCommand(str);
+                        strQuery = String.Format("delete from mQC_TestDefPRT where iTestDefHeaderId = {0}", arrTestDefheaderId[i].ID);
+                        cmd = db.GetSqlStringCommand(strQuery);
                         cmd.CommandTimeout = 0;
                         db.ExecuteNonQuery(cmd);
 
@@ -128,8 +128,8 @@ namespace Focus.QC.BL
             try
             {
                 string sTrimmedName = sTestName.Trim();
-                string str = "select Count(*) from mQC_TestDefinitionHeader where sTestName=@sTestName";
-                cmd = db.GetSqlStringCommand(str);
+                string strQuery = "select Count(*) from mQC_TestDefinitionHeader where sTestName=@sTestName";
+                cmd = db.GetSqlStringCommand(strQuery);
                 cmd.CommandTimeout = 0;
                 db.AddInParameter(cmd, "@sTestName", DbType.String, sTrimmedName);
                 int iRows = Convert.ToInt32(db.ExecuteScalar(cmd));
@@ -166,21 +166,21 @@ namespace Focus.QC.BL
             {
                 int iId = 0;
 
-                string str = string.Empty;
+                string strQuery = string.Empty;
                 if (!bPreviuse && iCurrentId > 0)
                 {
-                    str = string.Format(@"select top 1 isnull(iTestDefHeaderId,0) iTestDefHeaderId, sDocNo from mQC_TestDefinitionHeader where iTestDefHeaderId>{0}", iCurrentId);
+                    strQuery = string.Format(@"select top 1 isnull(iTestDefHeaderId,0) iTestDefHeaderId, sDocNo from mQC_TestDefinitionHeader where iTestDefHeaderId>{0}", iCurrentId);
                 }
                 else
                 {
                     // ISNULL makes the subquery give 0 when no lower id exists, and the outer
                     // select then matches no row.
-                    str = string.Format(@"select sDocNo, iTestDefHeaderId from mQC_TestDefinitionHeader where iTestDefHeaderId in(
+                    strQuery = string.Format(@"select sDocNo, iTestDefHeaderId from mQC_TestDefinitionHeader where iTestDefHeaderId in(
                                                 select ISNULL(max(iTestDefHeaderId), 0) iTestDefHeaderId from mQC_TestDefinitionHeader  where 1=1 {0} )",
                        iCurrentId == 0 ? "" : " and iTestDefHeaderId <" + iCurrentId.ToString());
                 }
 
-                cmd = db.GetSqlStringCommand(str);
+                cmd = db.GetSqlStringCommand(strQuery);
                 cmd.CommandTimeout = 0;
 
                 IDataReader rec = db.ExecuteReader(cmd);
@@ -224,7 +224,7 @@ namespace Focus.QC.BL
                 DbCommand cmd;
 
                 TestDefinitionHeaderXL objsest = new TestDefinitionHeaderXL();
-                string str = string.Empty;
+                string strQuery = string.Empty;
                 string strViewName = string.Empty;
                 // Used as the decimal scale in the body query, so specs come back as
                 // decimal(18,2). For example, a MinSpec of 12.345 is cast to 12.35.
@@ -234,8 +234,8 @@ namespace Focus.QC.BL
                 {
                     // The view name is built from the master's module and name: 'v' + module + '_'
                     // + master name.
-                    str = string.Format(string.Format(@"select 'v' + sModule + '_' + sMasterName as ViewName  from cCore_MasterDef where iMasterTypeId = {0}", InvMasterId));
-                    strViewName = Convert.ToString(db.ExecuteScalar(CommandType.Text, str));
+                    strQuery = string.Format(string.Format(@"select 'v' + sModule + '_' + sMasterName as ViewName  from cCore_MasterDef where iMasterTypeId = {0}", InvMasterId));
+                    strViewName = Convert.ToString(db.ExecuteScalar(CommandType.Text, strQuery));
                 }
 
                 // When there is no view, "--" comments out the warehouse columns and both
@@ -243,9 +243,9 @@ namespace Focus.QC.BL
                 // the query.
                 string comment = strViewName.Length > 0 ? "" : "--";
 
-                str = string.Empty;
+                strQuery = string.Empty;
 
-                str = string.Format(string.Format(@"select iTestDefHeaderId,sDocNo,iDate,sTestName,bTestType,ISNULL(iFailedWarehouse,0) iFailedWarehouse,
+                strQuery = string.Format(string.Format(@"select iTestDefHeaderId,sDocNo,iDate,sTestName,bTestType,ISNULL(iFailedWarehouse,0) iFailedWarehouse,
                                             ISNULL(iPassedWarehouse,0) iPassedWarehouse,ISNULL(iAllottedTo,0) iAllottedTo,iTestDurationType,
                                             iTestDuration,bReTestApplicable,iSampleSizeType,dSampleSize,iRoundType,mPay_Employee.sName AllotedName,mPay_Employee.sCode AllotedCode
                                             {0} ,Passed.sCode PassedWarehouseCode,Passed.sName PassedWareHouseName,Failed.sCode FailedWarehouseCode,Failed.sName FailedWareHouseName
@@ -255,7 +255,7 @@ namespace Focus.QC.BL
                                             {3} inner join {4} Failed on Failed.iMasterId = TestHeader.iFailedWarehouse
                                             where TestHeader.iTestDefHeaderId = {5}", comment,comment, strViewName, comment, strViewName, iTestHeaderId));
 
-                cmd = db.GetSqlStringCommand(str.ToString());
+                cmd = db.GetSqlStringCommand(strQuery.ToString());
                 cmd.CommandTimeout = 0;
                 rec = db.ExecuteReader(cmd);
 
@@ -291,14 +291,14 @@ namespace Focus.QC.BL
                 }
                 rec.Close();
 
-                str = string.Empty;
+                strQuery = string.Empty;
 
-                str = string.Format(@"select mQC_TestDefinitionBody.iTestDefBodyId,iParameterId,iResultType,cast(dMinSpec as decimal(18,{1}))dMinSpec,cast(dMaxSpec as decimal(18,{1}))dMaxSpec,
+                strQuery = string.Format(@"select mQC_TestDefinitionBody.iTestDefBodyId,iParameterId,iResultType,cast(dMinSpec as decimal(18,{1}))dMinSpec,cast(dMaxSpec as decimal(18,{1}))dMaxSpec,
                                             sPassedFrom,sPassedTo,mQC_QCParameters.sName ParameterName,mQC_QCParameters.sCode ParameterCode
                                             ,cast(dTolerance as decimal(18,{1}))dTolerance from mQC_TestDefinitionBody 
                                             inner join mQC_QCParameters on mQC_QCParameters.iMasterId = mQC_TestDefinitionBody.iParameterId where iTestDefHeaderId = {0}", iTestHeaderId, Row);
 
-                cmd = db.GetSqlStringCommand(str);
+                cmd = db.GetSqlStringCommand(strQuery);
                 cmd.CommandTimeout = 0;
                 rec = db.ExecuteReader(cmd);
 
@@ -344,8 +344,8 @@ namespace Focus.QC.BL
                 db = DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
 
                 DbCommand cmd;
-                string str = string.Format(string.Format(@"select * From mQC_TestDefPRT where iTestDefHeaderId = {0}", iTestDefHeaderID));
-                cmd = db.GetSqlStringCommand(str);
+                string strQuery = string.Format(string.Format(@"select * From mQC_TestDefPRT where iTestDefHeaderId = {0}", iTestDefHeaderID));
+                cmd = db.GetSqlStringCommand(strQuery);
                 cmd.CommandTimeout = 0;
                 rec = db.ExecuteReader(cmd);
                 while (rec.Read())

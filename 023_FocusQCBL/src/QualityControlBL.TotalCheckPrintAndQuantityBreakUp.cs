@@ -505,10 +505,10 @@ namespace Focus.QC.BL
                 output = Convert.ToInt32(db.ExecuteNonQuery(sqlDbCommand));
                 if (output > 0)
                 {
-                    Alert a = new Alert();
+                    Alert objAlert = new Alert();
                     // Alerts are removed only when some row was deleted. The breakup id is
                     // narrowed to int here, so an id above int.MaxValue would overflow.
-                    a.DeleteAlert(0, (int)TaskType.QualityQuantityBreakup, (int)record_type.QCBreakUp, (int)iBreakUpId, iCompanyId);
+                    objAlert.DeleteAlert(0, (int)TaskType.QualityQuantityBreakup, (int)record_type.QCBreakUp, (int)iBreakUpId, iCompanyId);
 
                 }
                 return output;
