@@ -84,8 +84,7 @@ namespace Focus.QC.BL
                 arrFields.Add(new TemplateFields { Name = "Fax", Values = arrFax.ToArray() });
                 arrFields.Add(new TemplateFields { Name = "Tax Registration Number", Values = arrTaxNo.ToArray() });
                 arrFields.Add(new TemplateFields { Name = "Excise Registration Number", Values = arrExciseNo.ToArray() });
-                var grp = new HeaderGroup { GroupName = "Company", Fields = arrFields.ToArray() };
-              return grp;
+                return new HeaderGroup { GroupName = "Company", Fields = arrFields.ToArray() };
             }
             catch
             {
@@ -142,8 +141,7 @@ namespace Focus.QC.BL
                 arrFields.Add(new TemplateFields { Name = "Logged in Username", Values = arrUserName.ToArray() });
                 arrFields.Add(new TemplateFields { Name = "Logged in Login Abbreviation", Values = arrUserAbbr.ToArray() });
                 arrFields.Add(new TemplateFields { Name = "End User", Values = arrLogName.ToArray() });
-                var grp = new HeaderGroup { GroupName = "Users", Fields = arrFields.ToArray() };
-                return grp;
+                return new HeaderGroup { GroupName = "Users", Fields = arrFields.ToArray() };
             }
             catch
             {
@@ -485,13 +483,11 @@ namespace Focus.QC.BL
                 if (objProductionScreenType == ProductionScreen.None)
                 {
 
-                    var grp = new HeaderGroup { GroupName = "QC Fields", Fields = arrFields.ToArray() };
-                    return grp;
+                    return new HeaderGroup { GroupName = "QC Fields", Fields = arrFields.ToArray() };
                 }
                 else
                 {
-                    var grp = new HeaderGroup { GroupName = "MRP Fields", Fields = arrFields.ToArray() };
-                    return grp;
+                    return new HeaderGroup { GroupName = "MRP Fields", Fields = arrFields.ToArray() };
                 }
              }
             catch(Exception)

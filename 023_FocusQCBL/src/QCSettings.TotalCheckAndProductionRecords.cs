@@ -201,8 +201,7 @@ namespace Focus.QC.BL
             // A timeout of 0 makes ADO.NET wait indefinitely for the query.
             dbCommand.CommandTimeout = 0;
             // The batch selects 1 or 0, which converts to true or false.
-            bool exists = Convert.ToBoolean(_dbase.ExecuteScalar(dbCommand));
-            return exists;
+            return Convert.ToBoolean(_dbase.ExecuteScalar(dbCommand));
         
         }
 
