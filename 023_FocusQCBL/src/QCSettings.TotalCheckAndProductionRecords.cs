@@ -194,7 +194,7 @@ namespace Focus.QC.BL
                                         select 1 
                                         else 
                                         select 0
-                                        ", (int)iAuthorizationType, (int)iScreenTypeId);
+                                        ", iAuthorizationType, (int)iScreenTypeId);
             DbCommand dbCommand = null;
             dbCommand = null;
             dbCommand = _dbase.GetSqlStringCommand(strQuery);

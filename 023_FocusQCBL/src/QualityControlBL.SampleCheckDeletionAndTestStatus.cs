@@ -119,7 +119,7 @@ namespace Focus.QC.BL
                             strQuery = string.Format(string.Format(@"SELECT mCore_Alert.iAlertId,iUserId FROM mCore_Alert
                                                     INNER JOIN mCore_AlertDetails ON mCore_Alert.iAlertId=mCore_AlertDetails.iAlertId and iStatus not in (2,5) AND iModuleId=25 and iScreenId = {0}
                                                     AND iRecordId= {1}"
-                                                    , (int)iScreenId, newiReqBodyId));
+                                                    , iScreenId, newiReqBodyId));
 
                             IDataReader reader = database.ExecuteReader(CommandType.Text, strQuery);
                             List<IdNamePair> alertIds = new List<IdNamePair>();
@@ -312,7 +312,7 @@ namespace Focus.QC.BL
                                 strQuery = string.Format(string.Format(@"SELECT mCore_Alert.iAlertId,iUserId FROM mCore_Alert
                                                     INNER JOIN mCore_AlertDetails ON mCore_Alert.iAlertId=mCore_AlertDetails.iAlertId and iStatus not in (2,5) AND iModuleId=25 and iScreenId = {0}
                                                     AND iRecordId= {1}"
-                                                    , (int)iScreenId, newiReqBodyId));
+                                                    , iScreenId, newiReqBodyId));
 
                                 IDataReader reader = database.ExecuteReader(CommandType.Text, strQuery);
                                 List<IdNamePair> alertIds = new List<IdNamePair>();
