@@ -176,7 +176,7 @@ namespace Focus.Security.BL
                                                                         if (iOutput >= 0)
                                                                         {
 
-                                                                            //ELOG-172 16/05/2011 - Delete user unauthorized data as well
+                                                                            //Delete user unauthorized data as well
                                                                             strSQL = string.Format(@"declare @iUserId int
                                                                             set @iUserId = {0}
                                                                             delete tSec_Users_RestrictionentryLogDetails where iAuditId in (select iAuditId from tSec_Users_LogHeader where iUserId = @iUserId)
