@@ -236,7 +236,7 @@ namespace Focus.Masters.Web
                     return Compression.Convert(new Output { ReturnData = new Focus.TranSettings.BL.Preference().LoadPreference(objSession.CompanyId).ArrExternalModules, Message = string.Empty });
 
                 // 010's stock reconciliation: a product's id by its name or code, an inventory
-                // tag's id by one field (MasterServices.9)
+                // tag's id by one field (MasterServices.StockReconciliationMasterIdLookUp)
                 case MastersMethods.GetExistingMasterIdBN:
                 case MastersMethods.SearchMasterIdBySingleField:
                     return ServeMasterIdLookUp((MastersMethods)arrParams[0], arrParams, objSession.CompanyId);
