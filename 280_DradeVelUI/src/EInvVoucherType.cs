@@ -1,7 +1,7 @@
 namespace DradeVel.UI
 {
     /// <summary>
-    /// An e-invoice voucher mapping's screen type (VoucherMapping.iVType): IRSA the purchase (2), whose mapping 013's BLEInvoice.12 skips in the same check.
+    /// An e-invoice voucher mapping's screen type (VoucherMapping.iVType): IRSA the purchase (2), whose mapping 013's BLEInvoice.PrintEWayBill skips in the same check.
     /// </summary>
     public enum EInvVoucherType
     {
