@@ -27,7 +27,7 @@ namespace DradeVel.DataStructs
         public string DocType2 { get; set; }
         public System.Collections.Generic.List<ValidateProduct> ConfigUpdatename { get; set; }
         public System.Collections.Generic.List<B2BIMPRCMInvoices> InvNofromConfig { get; set; }
-        // the annual return's (BLGSTR9.2) rows: the key a purchase debit note shares with the bill it
+        // the annual return's (BLGSTR9.GSTR3BData) rows: the key a purchase debit note shares with the bill it
         // offsets in the 180-day reversal (a KeyID column of the debit notes' query), and the business
         // type it files an inward row under
         public int KeyID { get; set; }

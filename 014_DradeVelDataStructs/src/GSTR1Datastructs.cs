@@ -470,7 +470,7 @@ namespace DradeVel.DataStructs
         public int iVoucherDate { get; set; }
         public string VoucherNumber { get => VoucherNo; set => VoucherNo = value; }
         public int VoucherType { get; set; }
-        // the voucher type's name and invoice number the annual return (BLGSTR9.2) keeps for its check
+        // the voucher type's name and invoice number the annual return (BLGSTR9.GSTR3BData) keeps for its check
         public string VName { get; set; }
         public string InvNo { get; set; }
         public string VoucherNo { get; set; }

@@ -268,7 +268,7 @@ namespace DradeVel.DataStructs
     public class SelectedData
     {
         public int VType { get; set; }
-        // the voucher type's name, as the annual return (BLGSTR9.2) lists the invoices it takes
+        // the voucher type's name, as the annual return (BLGSTR9.GSTR3BData) lists the invoices it takes
         public string VName { get; set; }
         public string InvNo { get; set; }
         public string InvDate { get; set; }

@@ -7,7 +7,7 @@ using Focus.Common.DataStructs;
 namespace DradeVel.BL
 {
     /// <summary>
-    /// The members of BLGSTR1 that its callers (the annual return BLGSTR9.2, BLGSTR2B, 016's GSTR-2A)
+    /// The members of BLGSTR1 that its callers (the annual return BLGSTR9.GSTR3BData, BLGSTR2B, 016's GSTR-2A)
     /// use and no piece holds.
     /// </summary>
     public partial class BLGSTR1
