@@ -1246,7 +1246,7 @@ namespace Focus.Transactions.Web
                         ReturnStatus status1 = SaveVoucherSettings((VWVoucherSettings)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2], (Int32)((Object[])input.Params)[3], strSessionId);
                         return Compression.Convert(new Output { ReturnData = status1 });
 
-                    // 013's self-invoice voucher type (BLPreferences.22): its mandatory GST fields
+                    // 013's self-invoice voucher type (BLPreferences.RCMSelfInvoiceSetup): its mandatory GST fields
                     case TransMethods.GESTSaveMandateGST:
                     case TransMethods.SaveVoucherScreenFields:
                         int intScreenId = 0;

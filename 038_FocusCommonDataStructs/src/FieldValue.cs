@@ -2,7 +2,7 @@ namespace Focus.Common.DataStructs
 {
     /// <summary>
     /// What a voucher field's id is ORed with to name its value in a posted voucher (013's
-    /// BLPreferences.26), as BLPreferences.24/.25 write the numbers for the same fields: a header
+    /// BLPreferences.SelfInvoiceRowDelete), as BLPreferences.PostRCMSelfInvoices/.PostMonthDiffRCMVouchers write the numbers for the same fields: a header
     /// (extra) field's tag 0x04000000, a line field's 0x01000000; Account is the account tag id
     /// (the sub-ledger tag 50) a line's tag carries.
     /// </summary>

@@ -44,7 +44,7 @@ namespace Focus.Common.DataStructs
         General = Transaction,
         TransportType = Transaction,
         Simple = Transaction,
-        // the name 013's BLPreferences.23 gives it when it reposts a voucher (TransMethods.PostVoucher)
+        // the name 013's BLPreferences.RCMVoucherDataSave gives it when it reposts a voucher (TransMethods.PostVoucher)
         Trans = Transaction,
         ExternalCall = GeneralRequest + 1,
         // the name 015's GSTIN state load gives the masters service (it sends it MastersMethods)

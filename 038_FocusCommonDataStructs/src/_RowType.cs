@@ -32,7 +32,7 @@ namespace Focus.Common.DataStructs
         TransferToPnL = 25,
         // 008's PDC conversion: an inventory row (a product row)
         InvTransaction = Product,
-        // 013's BLPreferences.23 keeps only the ordinary rows of a voucher it reposts
+        // 013's BLPreferences.RCMVoucherDataSave keeps only the ordinary rows of a voucher it reposts
         normalItem = Normal,
         // 028's posting details: a debit/credit posting row; numbered on
         DrCr = 26,

@@ -25,8 +25,8 @@ namespace Focus.Masters.DataStructs
         DateTimeOffset = 17,
         // the voucher entry screen's names; no source gives their numbers: numbered on
         AccountBook = 33,
-        // the names the GST voucher field creation (013's BLPreferences.10) gives the types that
-        // BLPreferences.8 writes as numbers for the same fields: text 0, amount 6, list 9, master link 12
+        // the names the GST voucher field creation (013's BLPreferences.AddInFieldsCreation) gives the types that
+        // BLPreferences.VoucherFieldsCreation writes as numbers for the same fields: text 0, amount 6, list 9, master link 12
         PlainText = Text,
         DecimalNumber = StrongDecimal,
         Control = Enum,

@@ -67,7 +67,7 @@ namespace DradeVel.BL
         }
 
         /// <summary>
-        /// Creates a vendor account (the account master, type 1 as BLPreferences.20 reads it) named
+        /// Creates a vendor account (the account master, type 1 as BLPreferences.InvoiceNoAndReturnChecks reads it) named
         /// sName, its code the name, with the line's business type (B2B/B2C/EXP/IMP stored as
         /// BusinessTypes 0–3); when the name is the line's GSTIN (the window passes it when the line
         /// has no vendor name) it is also the account's GSTIN. Saved through the masters service;

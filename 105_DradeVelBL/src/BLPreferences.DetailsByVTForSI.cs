@@ -11,7 +11,7 @@ namespace DradeVel.BL
     public partial class BLPreferences
     {
         /// <summary>
-        /// The query GetDetailsByVTForSI (BLPreferences.17) runs for one invoice in year iYearId:
+        /// The query GetDetailsByVTForSI (BLPreferences.SelfInvoiceReturnsTax) runs for one invoice in year iYearId:
         /// one row per invoice and book with the voucher's abbreviation and name (sAbbr, sName),
         /// iVoucherType, InvoiceNo (abbreviation:number), iDate, InvoiceValue (the lines' amounts),
         /// PlaceofSupply and IsIGST (the voucher's header data, 0 where its table has no such

@@ -73,7 +73,7 @@ namespace DradeVel.BL
             return Focus.GSTN.API.GSTNConstants.GSTReturnsAPIEnable;
         }
 
-        // BLPreferences.22 declares objBLGen and objBLReg; no piece sets them: this constructor does.
+        // BLPreferences.RCMSelfInvoiceSetup declares objBLGen and objBLReg; no piece sets them: this constructor does.
         public BLPreferences()
         {
             objBLGen = new BL_General();
@@ -262,7 +262,7 @@ namespace DradeVel.BL
         }
 
         /// <summary>
-        /// BLPreferences.18: whether the voucher type's GST section has the e-way bill on (bEWaybill of
+        /// BLPreferences.InsertTriggers: whether the voucher type's GST section has the e-way bill on (bEWaybill of
         /// the year's cGST_Sections_, as BL_General.IsEWayBillEnabled reads it, on this company).
         /// </summary>
         public bool IsEwaybillEnable(int iCompId, int iVType, ref string strError)
@@ -273,7 +273,7 @@ namespace DradeVel.BL
         }
 
         /// <summary>
-        /// BLPreferences.18: whether the e-invoice is on for the voucher type (BLEWaybill.IsEInvoiceEnabled).
+        /// BLPreferences.InsertTriggers: whether the e-invoice is on for the voucher type (BLEWaybill.IsEInvoiceEnabled).
         /// </summary>
         public bool IsEInvoiceEnable(int iCompId, int iVType, ref string strError)
         {

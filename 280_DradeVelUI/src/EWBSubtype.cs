@@ -1,7 +1,7 @@
 namespace DradeVel.UI
 {
     /// <summary>
-    /// An e-way bill's sub supply type as the voucher's SubType field stores it (013's BLPreferences.29 lists it: 0 Supply … 11 Exhibition or Fairs).
+    /// An e-way bill's sub supply type as the voucher's SubType field stores it (013's BLPreferences.EWayBillFieldsCreation lists it: 0 Supply … 11 Exhibition or Fairs).
     /// </summary>
     public enum EWBSubtype
     {

@@ -1,7 +1,7 @@
 namespace DradeVel.UI
 {
     /// <summary>
-    /// The transport mode Ship-ODC of the voucher's TransMode field (6, as 013's BLPreferences.29 lists it).
+    /// The transport mode Ship-ODC of the voucher's TransMode field (6, as 013's BLPreferences.EWayBillFieldsCreation lists it).
     /// </summary>
     public enum EWayBillTransMode
     {
