@@ -1,8 +1,8 @@
 namespace DradeVel.BL
 {
     /// <summary>
-    /// The constructor of BLReturnsOnline: BLReturnsOnline.3 declares its helpers _BLGen and _BLDT
-    /// and reads them, and no piece sets them. The helpers BLReturnsOnline.2 reads and no piece
+    /// The constructor of BLReturnsOnline: BLReturnsOnline.DateRanges declares its helpers _BLGen and _BLDT
+    /// and reads them, and no piece sets them. The helpers BLReturnsOnline.NotAvailableData reads and no piece
     /// declares: the GST preferences (_BLPref), the returns' database reads (_BLReturnsDB) and the
     /// GSTIN and voucher-number checks (_BEntities).
     /// </summary>
