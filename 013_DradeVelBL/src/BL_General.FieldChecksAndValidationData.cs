@@ -120,8 +120,7 @@ namespace DradeVel.BL
                 {
                     // DsToList returns null if any row fails to convert, so callers can get null
                     // even when the query succeeded.
-                    List<IdNamePair> lVouchers = DsToList(ds);
-                    return lVouchers;
+                    return DsToList(ds);
                 } 
                 else
                 {
@@ -149,8 +148,7 @@ namespace DradeVel.BL
                 DataSet ds = objBLreg.GetData(sQuery, ref error,0);
                 if (ds != null)
                 {
-                    List<IdNamePair> lVouchers = DsToList(ds);
-                    return lVouchers;
+                    return DsToList(ds);
                 }
                 else
                 {
@@ -178,8 +176,7 @@ namespace DradeVel.BL
                 DataSet ds = objBLreg.GetData("select Pref.iValue iValue,cCore_MasterDef.sMasterName sMasterName,Pref.iFieldId from cCore_PreferenceVal_" + GetiYearID.iYearID.ToString() + " Pref JOIN cCore_MasterDef ON cCore_MasterDef.iMasterTypeId = Pref.iValue JOIN cCore_MasterView ON cCore_MasterView.iMasterId = cCore_MasterDef.iMasterTypeId where iCategory = 0 and iFieldId =0",ref strError,0);
                 if (ds != null)
                 {
-                    List<IdNamePair> lVouchers = DsToList(ds);
-                    return lVouchers;
+                    return DsToList(ds);
                 }
                 else
                 {
@@ -558,8 +555,7 @@ namespace DradeVel.BL
                 DataSet ds = objBLreg.GetData(sQuery, ref error, iCompanyId);
                 if(ds != null)
                 {
-                    List<IdNamePair> lVouchers = DsToList(ds);
-                    return lVouchers;
+                    return DsToList(ds);
                 }
                 else
                 {

@@ -635,8 +635,7 @@ namespace DradeVel.BL
             {
                 string sSpecialChar = "%!@#$%^&*()?>.<,:;'\\|}]{[_~`+=\"";
                 char[] arrSPchar = sSpecialChar.ToCharArray();
-                int iIndex = sInputString.IndexOfAny(arrSPchar);
-                return iIndex;
+                return sInputString.IndexOfAny(arrSPchar);
             }
 
         }
@@ -653,8 +652,7 @@ namespace DradeVel.BL
             {
                 string sSpecialChar = "^><:\\|}]\"{[`";
                 char[] arrSPchar = sSpecialChar.ToCharArray();
-                int iIndex = sInputString.IndexOfAny(arrSPchar);
-                return iIndex;
+                return sInputString.IndexOfAny(arrSPchar);
             }
 
         }
@@ -669,8 +667,7 @@ namespace DradeVel.BL
                 // separator inside a code is rejected.
                 string sSpecialChar = "-/%!@#$%^&*()?>.<,:;'\\|}]{[_~`+=\" ";
                 char[] arrSPchar = sSpecialChar.ToCharArray();
-                int iIndex = sInputString.IndexOfAny(arrSPchar);
-                return iIndex;
+                return sInputString.IndexOfAny(arrSPchar);
             }
 
         }
