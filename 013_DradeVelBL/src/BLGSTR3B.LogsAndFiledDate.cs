@@ -123,15 +123,13 @@ namespace DradeVel.BL
 
                 if (isData == false)
                 {
-                    string sMsg = "As GSTR2B reconciliation has been not done for the selected period, the ITC shown blank. Remove the tick \'Based on Filed Date\' to view the ITC as per Accounts.";
-                    return sMsg;
+                    return "As GSTR2B reconciliation has been not done for the selected period, the ITC shown blank. Remove the tick \'Based on Filed Date\' to view the ITC as per Accounts.";
                 }
 
             }
             catch (Exception ex)
             {
-                string sMsg = ex.Message.ToString();
-                return sMsg;
+                return ex.Message.ToString();
             }
 
             return "";
