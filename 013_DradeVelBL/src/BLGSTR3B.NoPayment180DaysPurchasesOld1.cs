@@ -190,7 +190,7 @@ namespace DradeVel.BL
                 sbQry.AppendFormat("SELECT tCore_Header_{0}.iHeaderId,refrn.iRef PurRef,ISNULL(ABS(refrn.mAmount), 0) PurRefAmount,cCore_Vouchers_{0}.sName VName,tCore_Header_{0}.iVoucherType VType,tCore_Header_{0}.sVoucherNo InvNo,", iYearId);
                 sbQry.AppendFormat("dbo.fGST_GetDateMonth(tCore_Header_{0}.iDate) InvDate,",iYearId);
                 sbQry.AppendFormat("bookac.iAccountType AccountType,");
-                //CR0073 - Changes for Month End Date
+                // Month End Date
                 if (iMonthEndDate > 0)
                 {
                     sbQry.AppendFormat("DATEDIFF(DAY, dbo.IntToDate(tCore_Header_{0}.iDate), dbo.IntToDate({1})) iNoPaymentDays,", iYearId, iMonthEndDate);
@@ -665,7 +665,7 @@ namespace DradeVel.BL
                 sbQry.AppendFormat(" AND (ISNULL(tCore_Refrn_{0}.iRefType,0) = 0)", iYearId);
                 sbQry.Append(")y on y.iHeaderId = x.iHeaderId");
                 sbQry.AppendFormat(")a LEFT JOIN (");
-                //CR0073 - Changes for Month End Date
+                // Month End Date
                 sbQry.AppendFormat(" select tCore_Refrn_{0}.iRef AdjustedRef,ISNULL(SUM(ABS(tCore_Refrn_{0}.mAmount)), 0) PmtAmount", iYearId);
                 sbQry.AppendFormat(" FROM tCore_Header_{0}", iYearId);
                 sbQry.AppendFormat(" JOIN tCore_Data_{0} ON tCore_Data_{0}.iHeaderId = tCore_Header_{0}.iHeaderId", iYearId);
