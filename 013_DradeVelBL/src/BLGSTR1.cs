@@ -662,8 +662,7 @@ namespace DradeVel.BL
         {
             try
             {
-                int ret = 2;
-                return ret;
+                return 2;
             }
             catch (Exception ex)
             {
