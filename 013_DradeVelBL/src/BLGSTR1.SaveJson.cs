@@ -82,9 +82,9 @@ namespace DradeVel.BL
                     // The rows must be sorted by ctin and then inum. A customer or invoice is
                     // opened only when its key differs from the row just before, so unsorted rows
                     // would produce duplicate customers or invoices.
-                    foreach (DataRow dt4 in dsB2bData.Rows)
+                    foreach (DataRow drB2B in dsB2bData.Rows)
                     {
-                        prNm4 = dt4["ctin"].ToString();
+                        prNm4 = drB2B["ctin"].ToString();
                         // This reads the previous row directly from the table, so i has to equal
                         // the row index. That is why i is incremented once at the end of every
                         // iteration.
@@ -96,7 +96,7 @@ namespace DradeVel.BL
                             {
                                 lstInv.Add(new B2B_Outward
                                 {
-                                    ctin = dt4["ctin"].ToString(),
+                                    ctin = drB2B["ctin"].ToString(),
                                     inv = new List<B2BInv>()
                                 });
                             }
@@ -117,7 +117,7 @@ namespace DradeVel.BL
                                 #endregion
                                 lstInv.Add(new B2B_Outward
                                 {
-                                    ctin = dt4["ctin"].ToString(),
+                                    ctin = drB2B["ctin"].ToString(),
                                     inv = new List<B2BInv>()
                                 });
                                 // Fresh lists are needed here because the old ones are now
@@ -128,7 +128,7 @@ namespace DradeVel.BL
                             }
                         }
 
-                        SO1 = dt4["inum"].ToString();
+                        SO1 = drB2B["inum"].ToString();
                         // An empty invoice list after a customer change makes SO empty, so the
                         // first invoice of each customer always opens a new entry unless its
                         // number is itself empty.
@@ -149,13 +149,13 @@ namespace DradeVel.BL
                             j = 0;
                             lstInv4.Add(new B2BInv
                             {
-                                inum = dt4["inum"].ToString(),
-                                idt = dt4["idt"].ToString(),
-                                val = Convert.ToDecimal(string.Format("{0:F2}", dt4["val"])),
-                                pos = dt4["pos"].ToString(),
-                                rchrg = dt4["rchrg"].ToString(),
-                                etin = string.IsNullOrWhiteSpace(Convert.ToString(dt4["etin"])) ? null : Convert.ToString(dt4["etin"]),
-                                inv_typ = dt4["inv_typ"].ToString(),
+                                inum = drB2B["inum"].ToString(),
+                                idt = drB2B["idt"].ToString(),
+                                val = Convert.ToDecimal(string.Format("{0:F2}", drB2B["val"])),
+                                pos = drB2B["pos"].ToString(),
+                                rchrg = drB2B["rchrg"].ToString(),
+                                etin = string.IsNullOrWhiteSpace(Convert.ToString(drB2B["etin"])) ? null : Convert.ToString(drB2B["etin"]),
+                                inv_typ = drB2B["inv_typ"].ToString(),
                                 itms = new List<B2Bitem>(),
                             });
                         }
@@ -166,12 +166,12 @@ namespace DradeVel.BL
                             num = j + 1,
                             itm_det = new ItmDet
                             {
-                                rt = Convert.ToDecimal(string.Format("{0:F2}", dt4["rt"])),
-                                txval = Convert.ToDecimal(string.Format("{0:F2}", dt4["txval"])),
-                                iamt = Convert.ToDecimal(string.Format("{0:F2}", dt4["iamt"])),
-                                camt = Convert.ToDecimal(string.Format("{0:F2}", dt4["camt"])),
-                                samt = Convert.ToDecimal(string.Format("{0:F2}", dt4["samt"])),
-                                csamt = Convert.ToDecimal(string.Format("{0:F2}", dt4["csamt"]))
+                                rt = Convert.ToDecimal(string.Format("{0:F2}", drB2B["rt"])),
+                                txval = Convert.ToDecimal(string.Format("{0:F2}", drB2B["txval"])),
+                                iamt = Convert.ToDecimal(string.Format("{0:F2}", drB2B["iamt"])),
+                                camt = Convert.ToDecimal(string.Format("{0:F2}", drB2B["camt"])),
+                                samt = Convert.ToDecimal(string.Format("{0:F2}", drB2B["samt"])),
+                                csamt = Convert.ToDecimal(string.Format("{0:F2}", drB2B["csamt"]))
                             }
                         });
                         j++;
@@ -209,9 +209,9 @@ namespace DradeVel.BL
                     int k = 0;
                     int j = 0;
 
-                    foreach (DataRow dt5 in dsB2CLData.Rows)
+                    foreach (DataRow drB2CL in dsB2CLData.Rows)
                     {
-                        prNm5 = dt5["pos"].ToString();
+                        prNm5 = drB2CL["pos"].ToString();
                         if (j > 0)
                             prNme2 = dsB2CLData.Rows[j - 1]["pos"].ToString();
                         // Business-to-consumer large invoices are grouped by place of supply and
@@ -222,7 +222,7 @@ namespace DradeVel.BL
                             {
                                 lstInv2.Add(new B2CL_Outward
                                 {
-                                    pos = dt5["pos"].ToString(),
+                                    pos = drB2CL["pos"].ToString(),
                                     inv = new List<B2CLInv>()
                                 });
                             }
@@ -232,7 +232,7 @@ namespace DradeVel.BL
                                 lstInv2[lstInv2.Count - 1].inv = lstInv5;
                                 lstInv2.Add(new B2CL_Outward
                                 {
-                                    pos = dt5["pos"].ToString(),
+                                    pos = drB2CL["pos"].ToString(),
                                     inv = new List<B2CLInv>()
                                 });
                                 lstInv5 = new List<B2CLInv>();
@@ -240,7 +240,7 @@ namespace DradeVel.BL
                             }
                         }
 
-                        SO1 = dt5["inum"].ToString();
+                        SO1 = drB2CL["inum"].ToString();
                         if (lstInv5.Count > 0)
                             SO = lstInv5[lstInv5.Count - 1].inum;
                         else
@@ -256,10 +256,10 @@ namespace DradeVel.BL
                             k = 0;
                             lstInv5.Add(new B2CLInv
                             {
-                                inum = dt5["inum"].ToString(),
-                                idt = dt5["idt"].ToString(),
-                                val = Convert.ToDecimal(string.Format("{0:F2}", dt5["val"])),
-                                etin = string.IsNullOrWhiteSpace(Convert.ToString(dt5["etin"])) ? null : Convert.ToString(dt5["etin"]),
+                                inum = drB2CL["inum"].ToString(),
+                                idt = drB2CL["idt"].ToString(),
+                                val = Convert.ToDecimal(string.Format("{0:F2}", drB2CL["val"])),
+                                etin = string.IsNullOrWhiteSpace(Convert.ToString(drB2CL["etin"])) ? null : Convert.ToString(drB2CL["etin"]),
                                 itms = new List<B2CLitem>()
                             });
 
@@ -269,10 +269,10 @@ namespace DradeVel.BL
                             num = k + 1,
                             itm_det = new B2CLItmDet
                             {
-                                rt = Convert.ToDecimal(string.Format("{0:F2}", dt5["rt"])),
-                                txval = Convert.ToDecimal(string.Format("{0:F2}", dt5["txval"])),
-                                iamt = Convert.ToDecimal(string.Format("{0:F2}", dt5["iamt"])),
-                                csamt = Convert.ToDecimal(string.Format("{0:F2}", dt5["csamt"]))
+                                rt = Convert.ToDecimal(string.Format("{0:F2}", drB2CL["rt"])),
+                                txval = Convert.ToDecimal(string.Format("{0:F2}", drB2CL["txval"])),
+                                iamt = Convert.ToDecimal(string.Format("{0:F2}", drB2CL["iamt"])),
+                                csamt = Convert.ToDecimal(string.Format("{0:F2}", drB2CL["csamt"]))
                             }
                         });
                         k++;
@@ -296,20 +296,20 @@ namespace DradeVel.BL
                     String sply_ty = string.Empty;
 
                     // Small consumer supplies are not grouped. Each row becomes one summary entry.
-                    foreach (DataRow dt6 in dsB2CSData.Rows)
+                    foreach (DataRow drB2CS in dsB2CSData.Rows)
                     {
                         lstInv3.Add(new B2CS_Outward
                         {
-                            sply_ty = dt6["sply_ty"].ToString(),
-                            txval = Convert.ToDecimal(string.Format("{0:F2}", dt6["txval"])),
-                            typ = Convert.ToString(dt6["typ"]),
-                            etin = string.IsNullOrWhiteSpace(Convert.ToString(dt6["etin"])) ? null : Convert.ToString(dt6["etin"]),
-                            pos = dt6["pos"].ToString(),
-                            rt = Convert.ToDecimal(string.Format("{0:F2}", dt6["rt"])),
-                            iamt = Convert.ToDecimal(string.Format("{0:F2}", dt6["iamt"])),
-                            camt = Convert.ToDecimal(string.Format("{0:F2}", dt6["camt"])),
-                            samt = Convert.ToDecimal(string.Format("{0:F2}", dt6["samt"])),
-                            csamt = Convert.ToDecimal(string.Format("{0:F2}", dt6["csamt"]))
+                            sply_ty = drB2CS["sply_ty"].ToString(),
+                            txval = Convert.ToDecimal(string.Format("{0:F2}", drB2CS["txval"])),
+                            typ = Convert.ToString(drB2CS["typ"]),
+                            etin = string.IsNullOrWhiteSpace(Convert.ToString(drB2CS["etin"])) ? null : Convert.ToString(drB2CS["etin"]),
+                            pos = drB2CS["pos"].ToString(),
+                            rt = Convert.ToDecimal(string.Format("{0:F2}", drB2CS["rt"])),
+                            iamt = Convert.ToDecimal(string.Format("{0:F2}", drB2CS["iamt"])),
+                            camt = Convert.ToDecimal(string.Format("{0:F2}", drB2CS["camt"])),
+                            samt = Convert.ToDecimal(string.Format("{0:F2}", drB2CS["samt"])),
+                            csamt = Convert.ToDecimal(string.Format("{0:F2}", drB2CS["csamt"]))
                         });
                     }
                     objGSTR1.b2cs = lstInv3;
@@ -328,9 +328,9 @@ namespace DradeVel.BL
                     String prNme10 = string.Empty;
                     int j = 0;
 
-                    foreach (DataRow dt7 in dsEXPData.Rows)
+                    foreach (DataRow drEXP in dsEXPData.Rows)
                     {
-                        prNm11 = dt7["exp_typ"].ToString();
+                        prNm11 = drEXP["exp_typ"].ToString();
                         if (j > 0)
                             prNme10 = dsEXPData.Rows[j - 1]["exp_typ"].ToString();
                         // Exports are grouped by exp_typ and then invoice number. The rows must be
@@ -341,7 +341,7 @@ namespace DradeVel.BL
                             {
                                 lstInv6.Add(new EXP_Outward
                                 {
-                                    exp_typ = dt7["exp_typ"].ToString(),
+                                    exp_typ = drEXP["exp_typ"].ToString(),
                                     inv = new List<ExpInv>()
                                 });
                             }
@@ -352,7 +352,7 @@ namespace DradeVel.BL
 
                                 lstInv6.Add(new EXP_Outward
                                 {
-                                    exp_typ = dt7["exp_typ"].ToString(),
+                                    exp_typ = drEXP["exp_typ"].ToString(),
                                     inv = new List<ExpInv>()
                                 });
                                 lstInv7 = new List<ExpInv>();
@@ -360,7 +360,7 @@ namespace DradeVel.BL
                             }
                         }
 
-                        SO1 = dt7["inum"].ToString();
+                        SO1 = drEXP["inum"].ToString();
                         if (lstInv7.Count > 0)
                             SO = lstInv7[lstInv7.Count - 1].inum;
                         else
@@ -375,22 +375,22 @@ namespace DradeVel.BL
                             ilstItmDet4 = new List<ExpItmDet>();
                             lstInv7.Add(new ExpInv
                             {
-                                inum = dt7["inum"].ToString(),
-                                idt = (dt7["idt"].ToString()),
+                                inum = drEXP["inum"].ToString(),
+                                idt = (drEXP["idt"].ToString()),
 
-                                val = Convert.ToDecimal(string.Format("{0:F2}", dt7["val"])),
-                                sbnum = Convert.ToString(dt7["sbnum"]).Trim(),
-                                sbdt = string.IsNullOrWhiteSpace(Convert.ToString(dt7["sbdt"])) ? null : Convert.ToString(dt7["sbdt"]),
-                                sbpcode = string.IsNullOrWhiteSpace(Convert.ToString(dt7["sbpcode"])) ? null : Convert.ToString(dt7["sbpcode"]),
+                                val = Convert.ToDecimal(string.Format("{0:F2}", drEXP["val"])),
+                                sbnum = Convert.ToString(drEXP["sbnum"]).Trim(),
+                                sbdt = string.IsNullOrWhiteSpace(Convert.ToString(drEXP["sbdt"])) ? null : Convert.ToString(drEXP["sbdt"]),
+                                sbpcode = string.IsNullOrWhiteSpace(Convert.ToString(drEXP["sbpcode"])) ? null : Convert.ToString(drEXP["sbpcode"]),
                                 itms = new List<ExpItmDet>()
                             });
                         }
 
                         ilstItmDet4.Add(new ExpItmDet
                         {
-                            txval = Convert.ToDecimal(string.Format("{0:F2}", dt7["txval"])),
-                            rt = Convert.ToDecimal(string.Format("{0:F2}", dt7["rt"])),
-                            iamt = Convert.ToDecimal(string.Format("{0:F2}", dt7["iamt"]))
+                            txval = Convert.ToDecimal(string.Format("{0:F2}", drEXP["txval"])),
+                            rt = Convert.ToDecimal(string.Format("{0:F2}", drEXP["rt"])),
+                            iamt = Convert.ToDecimal(string.Format("{0:F2}", drEXP["iamt"]))
                         });
 
                         // This closes the final invoice and export group on the last row.
@@ -420,9 +420,9 @@ namespace DradeVel.BL
                     int k = 0;
                     int j = 0;
 
-                    foreach (DataRow dt7 in dsCDNData.Rows)
+                    foreach (DataRow drCDNR in dsCDNData.Rows)
                     {
-                        prNm11 = dt7["ctin"].ToString();
+                        prNm11 = drCDNR["ctin"].ToString();
                         if (j > 0)
                             prNme10 = dsCDNData.Rows[j - 1]["ctin"].ToString();
                         // Notes to registered customers are grouped by ctin and then note number.
@@ -433,7 +433,7 @@ namespace DradeVel.BL
                             {
                                 lstInv2.Add(new CDNR_Outward
                                 {
-                                    ctin = dt7["ctin"].ToString(),
+                                    ctin = drCDNR["ctin"].ToString(),
                                     nt = new List<CdnInv>()
                                 });
                             }
@@ -448,7 +448,7 @@ namespace DradeVel.BL
 
                                 lstInv2.Add(new CDNR_Outward
                                 {
-                                    ctin = dt7["ctin"].ToString(),
+                                    ctin = drCDNR["ctin"].ToString(),
                                     nt = new List<CdnInv>()
                                 });
                                 lstInv6 = new List<CdnInv>();
@@ -456,7 +456,7 @@ namespace DradeVel.BL
                             }
                         }
 
-                        SO1 = dt7["nt_num"].ToString();
+                        SO1 = drCDNR["nt_num"].ToString();
                         if (lstInv6.Count > 0)
                             SO = lstInv6[lstInv6.Count - 1].nt_num;
                         else
@@ -472,10 +472,10 @@ namespace DradeVel.BL
                             k = 0;
                             lstInv6.Add(new CdnInv
                             {
-                                ntty = dt7["ntty"].ToString(),
-                                nt_num = dt7["nt_num"].ToString(),
-                                nt_dt = dt7["nt_dt"].ToString(),
-                                val = Convert.ToDecimal(string.Format("{0:F2}", dt7["val"])),
+                                ntty = drCDNR["ntty"].ToString(),
+                                nt_num = drCDNR["nt_num"].ToString(),
+                                nt_dt = drCDNR["nt_dt"].ToString(),
+                                val = Convert.ToDecimal(string.Format("{0:F2}", drCDNR["val"])),
                                 itms = new List<CDNR_ItmDet>(),
 
 
@@ -487,12 +487,12 @@ namespace DradeVel.BL
                             num = k + 1,
                             itm_det = new CDNRItmDet
                             {
-                                txval = Convert.ToDecimal(string.Format("{0:F2}", dt7["txval"])),
-                                rt = Convert.ToDecimal(string.Format("{0:F2}", dt7["rt"])),
-                                iamt = Convert.ToDecimal(string.Format("{0:F2}", dt7["iamt"])),
-                                camt = Convert.ToDecimal(string.Format("{0:F2}", dt7["camt"])),
-                                samt = Convert.ToDecimal(string.Format("{0:F2}", dt7["samt"])),
-                                csamt = Convert.ToDecimal(string.Format("{0:F2}", dt7["csamt"]))
+                                txval = Convert.ToDecimal(string.Format("{0:F2}", drCDNR["txval"])),
+                                rt = Convert.ToDecimal(string.Format("{0:F2}", drCDNR["rt"])),
+                                iamt = Convert.ToDecimal(string.Format("{0:F2}", drCDNR["iamt"])),
+                                camt = Convert.ToDecimal(string.Format("{0:F2}", drCDNR["camt"])),
+                                samt = Convert.ToDecimal(string.Format("{0:F2}", drCDNR["samt"])),
+                                csamt = Convert.ToDecimal(string.Format("{0:F2}", drCDNR["csamt"]))
                             }
                         });
 
@@ -524,11 +524,11 @@ namespace DradeVel.BL
                     int j = 0;
 
 
-                    foreach (DataRow dt7 in dsCDNUData.Rows)
+                    foreach (DataRow drCDNUR in dsCDNUData.Rows)
                     {
                         // Credit/debit notes to unregistered buyers have no customer level. Each
                         // note is its own top-level entry, and rows are grouped by note number.
-                        prNm11 = dt7["nt_num"].ToString();
+                        prNm11 = drCDNUR["nt_num"].ToString();
                         // This compares with the last note built, not the previous table row. Rows
                         // of one note must still be adjacent, otherwise the note appears twice.
                         if (j > 0)
@@ -549,11 +549,11 @@ namespace DradeVel.BL
                             k = 0;
                             lstInv2.Add(new CDNUR_Outward
                             {
-                                typ = dt7["typ"].ToString(),
-                                ntty = dt7["ntty"].ToString(),
-                                nt_num = dt7["nt_num"].ToString(),
-                                nt_dt = dt7["nt_dt"].ToString(),
-                                val = Convert.ToDecimal(string.Format("{0:F2}", dt7["val"])),
+                                typ = drCDNUR["typ"].ToString(),
+                                ntty = drCDNUR["ntty"].ToString(),
+                                nt_num = drCDNUR["nt_num"].ToString(),
+                                nt_dt = drCDNUR["nt_dt"].ToString(),
+                                val = Convert.ToDecimal(string.Format("{0:F2}", drCDNUR["val"])),
                                 itms = new List<CDNUR_ItmDet>(),
                             });
                         }
@@ -563,10 +563,10 @@ namespace DradeVel.BL
                             num = k + 1,
                             itm_det = new CDNURItmDet
                             {
-                                txval = Convert.ToDecimal(string.Format("{0:F2}", dt7["txval"])),
-                                rt = Convert.ToDecimal(string.Format("{0:F2}", dt7["rt"])),
-                                iamt = Convert.ToDecimal(string.Format("{0:F2}", dt7["iamt"])),
-                                csamt = Convert.ToDecimal(string.Format("{0:F2}", dt7["csamt"]))
+                                txval = Convert.ToDecimal(string.Format("{0:F2}", drCDNUR["txval"])),
+                                rt = Convert.ToDecimal(string.Format("{0:F2}", drCDNUR["rt"])),
+                                iamt = Convert.ToDecimal(string.Format("{0:F2}", drCDNUR["iamt"])),
+                                csamt = Convert.ToDecimal(string.Format("{0:F2}", drCDNUR["csamt"]))
                             }
                         });
 
@@ -590,9 +590,9 @@ namespace DradeVel.BL
                     string pos = string.Empty;
                     string prpos = string.Empty;
                     int j = 0;
-                    foreach (DataRow dt7 in dsATData.Rows)
+                    foreach (DataRow drAT in dsATData.Rows)
                     {
-                        pos = Convert.ToString(dt7["pos"]);
+                        pos = Convert.ToString(drAT["pos"]);
 
                         // Rows with no place of supply are skipped entirely. The counter still
                         // advances so that it stays equal to the row index used for the
@@ -620,8 +620,8 @@ namespace DradeVel.BL
                             {
                                 lstInv6.Add(new AT_Outward
                                 {
-                                    pos = Convert.ToString(dt7["pos"]),
-                                    sply_ty = Convert.ToString(dt7["sply_ty"]),
+                                    pos = Convert.ToString(drAT["pos"]),
+                                    sply_ty = Convert.ToString(drAT["sply_ty"]),
                                     itms = new List<ATmDet>()
                                 });
                             }
@@ -630,8 +630,8 @@ namespace DradeVel.BL
                                 lstInv6[lstInv6.Count - 1].itms = ilstItmDet4;
                                 lstInv6.Add(new AT_Outward
                                 {
-                                    pos = Convert.ToString(dt7["pos"]),
-                                    sply_ty = Convert.ToString(dt7["sply_ty"]),
+                                    pos = Convert.ToString(drAT["pos"]),
+                                    sply_ty = Convert.ToString(drAT["sply_ty"]),
                                     itms = new List<ATmDet>()
                                 });
 
@@ -641,12 +641,12 @@ namespace DradeVel.BL
 
                         ilstItmDet4.Add(new ATmDet
                         {
-                            rt = Convert.ToDecimal(string.Format("{0:F2}", dt7["rt"])),
-                            ad_amt = Convert.ToDecimal(string.Format("{0:F2}", dt7["ad_amt"])),
-                            iamt = Convert.ToDecimal(string.Format("{0:F2}", dt7["iamt"])),
-                            camt = Convert.ToDecimal(string.Format("{0:F2}", dt7["camt"])),
-                            samt = Convert.ToDecimal(string.Format("{0:F2}", dt7["samt"])),
-                            csamt = Convert.ToDecimal(string.Format("{0:F2}", dt7["csamt"]))
+                            rt = Convert.ToDecimal(string.Format("{0:F2}", drAT["rt"])),
+                            ad_amt = Convert.ToDecimal(string.Format("{0:F2}", drAT["ad_amt"])),
+                            iamt = Convert.ToDecimal(string.Format("{0:F2}", drAT["iamt"])),
+                            camt = Convert.ToDecimal(string.Format("{0:F2}", drAT["camt"])),
+                            samt = Convert.ToDecimal(string.Format("{0:F2}", drAT["samt"])),
+                            csamt = Convert.ToDecimal(string.Format("{0:F2}", drAT["csamt"]))
                         });
                         j++;
                     }
@@ -663,9 +663,9 @@ namespace DradeVel.BL
                     string pos = string.Empty;
                     string prpos = string.Empty;
                     int j = 0;
-                    foreach (DataRow dt7 in dsATAdJData.Rows)
+                    foreach (DataRow drATADJ in dsATAdJData.Rows)
                     {
-                        pos = Convert.ToString(dt7["pos"]);
+                        pos = Convert.ToString(drATADJ["pos"]);
 
                         if (j > 0)
                             prpos = Convert.ToString(dsATAdJData.Rows[j - 1]["pos"]);
@@ -681,8 +681,8 @@ namespace DradeVel.BL
                             {
                                 lstInv8.Add(new TaxPaidData_Outward
                                 {
-                                    pos = Convert.ToString(dt7["pos"]),
-                                    sply_ty = Convert.ToString(dt7["sply_ty"]),
+                                    pos = Convert.ToString(drATADJ["pos"]),
+                                    sply_ty = Convert.ToString(drATADJ["sply_ty"]),
                                     itms = new List<TXPitms>()
                                 });
                             }
@@ -691,8 +691,8 @@ namespace DradeVel.BL
                                 lstInv8[lstInv8.Count - 1].itms = ilstItmDet4;
                                 lstInv8.Add(new TaxPaidData_Outward
                                 {
-                                    pos = Convert.ToString(dt7["pos"]),
-                                    sply_ty = Convert.ToString(dt7["sply_ty"]),
+                                    pos = Convert.ToString(drATADJ["pos"]),
+                                    sply_ty = Convert.ToString(drATADJ["sply_ty"]),
                                     itms = new List<TXPitms>()
                                 });
 
@@ -702,12 +702,12 @@ namespace DradeVel.BL
 
                         ilstItmDet4.Add(new TXPitms
                         {
-                            rt = Convert.ToDecimal(string.Format("{0:F2}", dt7["rt"])),
-                            ad_amt = Convert.ToDecimal(string.Format("{0:F2}", dt7["ad_amt"])),
-                            iamt = Convert.ToDecimal(string.Format("{0:F2}", dt7["iamt"])),
-                            camt = Convert.ToDecimal(string.Format("{0:F2}", dt7["camt"])),
-                            samt = Convert.ToDecimal(string.Format("{0:F2}", dt7["samt"])),
-                            csamt = Convert.ToDecimal(string.Format("{0:F2}", dt7["csamt"]))
+                            rt = Convert.ToDecimal(string.Format("{0:F2}", drATADJ["rt"])),
+                            ad_amt = Convert.ToDecimal(string.Format("{0:F2}", drATADJ["ad_amt"])),
+                            iamt = Convert.ToDecimal(string.Format("{0:F2}", drATADJ["iamt"])),
+                            camt = Convert.ToDecimal(string.Format("{0:F2}", drATADJ["camt"])),
+                            samt = Convert.ToDecimal(string.Format("{0:F2}", drATADJ["samt"])),
+                            csamt = Convert.ToDecimal(string.Format("{0:F2}", drATADJ["csamt"]))
                         });
                         // This attaches the collected items to the final place-of-supply group.
                         if (j == dsATAdJData.Rows.Count - 1)
@@ -726,12 +726,12 @@ namespace DradeVel.BL
                     string pos = string.Empty;
                     string prpos = string.Empty;
                     int j = 0;
-                    foreach (DataRow dt7 in dsHSNsummaryData.Rows)
+                    foreach (DataRow drHSN in dsHSNsummaryData.Rows)
                     {
                         // fetch hsn null or not
-                        if (Convert.ToString(dt7["hsn_sc"]).Replace("'", "").Trim() != "")
+                        if (Convert.ToString(drHSN["hsn_sc"]).Replace("'", "").Trim() != "")
                         {
-                            string uqc = Convert.ToString(dt7["uqc"]);
+                            string uqc = Convert.ToString(drHSN["uqc"]);
                             if (!string.IsNullOrWhiteSpace(uqc))
                             {
                                 // A non-blank unit is cut to its first three characters, for
@@ -740,13 +740,13 @@ namespace DradeVel.BL
                                 // through the catch.
                                 uqc = uqc.Substring(0, 3);
                             }
-                            var qty = Convert.ToDecimal(string.Format("{0:F2}", dt7["qty"]));
-                            var val = Convert.ToDecimal(string.Format("{0:F2}", dt7["val"]));
-                            var rt = Convert.ToDecimal(string.Format("{0:F2}", dt7["rt"]));
+                            var qty = Convert.ToDecimal(string.Format("{0:F2}", drHSN["qty"]));
+                            var val = Convert.ToDecimal(string.Format("{0:F2}", drHSN["val"]));
+                            var rt = Convert.ToDecimal(string.Format("{0:F2}", drHSN["rt"]));
                             // The check uses the code with apostrophes stripped and trimmed. A
                             // stored value such as "'9983" therefore counts as a 99 code, but
                             // hsn_sc itself is written unchanged with the apostrophe.
-                            if (Convert.ToString(dt7["hsn_sc"]).Replace("'", "").Trim().StartsWith("99"))
+                            if (Convert.ToString(drHSN["hsn_sc"]).Replace("'", "").Trim().StartsWith("99"))
                             {
                                 // For 99 codes, any unit and quantity in the row are replaced by
                                 // "NA" and 0.00.
@@ -764,16 +764,16 @@ namespace DradeVel.BL
                             ilstItmDet9.Add(new HSNdetails
                             {
                                 num = j + 1,
-                                hsn_sc = Convert.ToString(dt7["hsn_sc"]),
+                                hsn_sc = Convert.ToString(drHSN["hsn_sc"]),
                                 uqc = uqc,
                                 qty = qty,
                                 rt = rt,
                                 val = val,
-                                txval = Convert.ToDecimal(string.Format("{0:F2}", dt7["txval"])),
-                                iamt = Convert.ToDecimal(string.Format("{0:F2}", dt7["iamt"])),
-                                camt = Convert.ToDecimal(string.Format("{0:F2}", dt7["camt"])),
-                                samt = Convert.ToDecimal(string.Format("{0:F2}", dt7["samt"])),
-                                csamt = Convert.ToDecimal(string.Format("{0:F2}", dt7["csamt"]))
+                                txval = Convert.ToDecimal(string.Format("{0:F2}", drHSN["txval"])),
+                                iamt = Convert.ToDecimal(string.Format("{0:F2}", drHSN["iamt"])),
+                                camt = Convert.ToDecimal(string.Format("{0:F2}", drHSN["camt"])),
+                                samt = Convert.ToDecimal(string.Format("{0:F2}", drHSN["samt"])),
+                                csamt = Convert.ToDecimal(string.Format("{0:F2}", drHSN["csamt"]))
                             });
                         }
                         // The counter advances for dropped rows too, so num follows the row
@@ -790,14 +790,14 @@ namespace DradeVel.BL
                     NilRated_Outward objHSN_S = new NilRated_Outward();
                     string pos = string.Empty;
                     string prpos = string.Empty;
-                    foreach (DataRow dt7 in dsNILData.Rows)
+                    foreach (DataRow drNIL in dsNILData.Rows)
                     {
                         ilstItmDet9.Add(new NilSupply
                         {
-                            sply_ty = Convert.ToString(dt7["sply_ty"]),
-                            nil_amt = Convert.ToDecimal(string.Format("{0:F2}", dt7["nil_amt"])),
-                            expt_amt = Convert.ToDecimal(string.Format("{0:F2}", dt7["expt_amt"])),
-                            ngsup_amt = Convert.ToDecimal(string.Format("{0:F2}", dt7["ngsup_amt"]))
+                            sply_ty = Convert.ToString(drNIL["sply_ty"]),
+                            nil_amt = Convert.ToDecimal(string.Format("{0:F2}", drNIL["nil_amt"])),
+                            expt_amt = Convert.ToDecimal(string.Format("{0:F2}", drNIL["expt_amt"])),
+                            ngsup_amt = Convert.ToDecimal(string.Format("{0:F2}", drNIL["ngsup_amt"]))
                         });
                     }
                     objHSN_S.inv = ilstItmDet9;
@@ -813,9 +813,9 @@ namespace DradeVel.BL
                     string prpos = string.Empty;
                     int sno = 0;
                     int j = 0;
-                    foreach (DataRow dt7 in dsDOCsData.Rows)
+                    foreach (DataRow drDOC in dsDOCsData.Rows)
                     {
-                        docNumber = Convert.ToString(dt7["doc_num"]);
+                        docNumber = Convert.ToString(drDOC["doc_num"]);
 
                         if (j > 0)
                             prevDocNumber = Convert.ToString(dsDOCsData.Rows[j - 1]["doc_num"]);
@@ -832,7 +832,7 @@ namespace DradeVel.BL
                             {
                                 ilstItmDetail.Add(new Doc_Details
                                 {
-                                    doc_num = Convert.ToInt32(dt7["doc_num"]),
+                                    doc_num = Convert.ToInt32(drDOC["doc_num"]),
                                     docs = new List<Doc_linewiseDetails>()
                                 });
                             }
@@ -842,7 +842,7 @@ namespace DradeVel.BL
 
                                 ilstItmDetail.Add(new Doc_Details
                                 {
-                                    doc_num = Convert.ToInt32(dt7["doc_num"]),
+                                    doc_num = Convert.ToInt32(drDOC["doc_num"]),
 
                                     docs = new List<Doc_linewiseDetails>()
                                 });
@@ -855,11 +855,11 @@ namespace DradeVel.BL
                         lstDetails.Add(new Doc_linewiseDetails
                         {
                             num = sno + 1,
-                            from = Convert.ToString(dt7["from"]),
-                            to = Convert.ToString(dt7["to"]),
-                            totnum = Convert.ToInt32(dt7["totnum"]),
-                            cancel = Convert.ToInt32(dt7["cancel"]),
-                            net_issue = Convert.ToInt32(dt7["totnum"]) - Convert.ToInt32(dt7["cancel"]),
+                            from = Convert.ToString(drDOC["from"]),
+                            to = Convert.ToString(drDOC["to"]),
+                            totnum = Convert.ToInt32(drDOC["totnum"]),
+                            cancel = Convert.ToInt32(drDOC["cancel"]),
+                            net_issue = Convert.ToInt32(drDOC["totnum"]) - Convert.ToInt32(drDOC["cancel"]),
                         });
                         sno++;
 
