@@ -591,28 +591,28 @@ namespace DradeVel.BL
                 string Currentpos = string.Empty;
                 int ictr = 0;
 
-                int data = 0;
-                DataTable drrw = dsATData;
-                while (data < drrw.Rows.Count)
+                int iRow = 0;
+                DataTable dtAT = dsATData;
+                while (iRow < dtAT.Rows.Count)
                 {
-                    DataRow rw = drrw.Rows[data];
+                    DataRow rw = dtAT.Rows[iRow];
                     pos = Convert.ToString(rw["pos"]);
                     // Advance rows with a blank place of supply are skipped entirely. A skipped
                     // row is still read as "previous" by the next row, so a new group can start
                     // after it even when the place matches the earlier group.
                     if (string.IsNullOrWhiteSpace(pos))
                     {
-                        data++;
+                        iRow++;
                         continue;
                     }
-                    if (data > 0)
-                        Currentpos = Convert.ToString(drrw.Rows[data - 1]["pos"]);
+                    if (iRow > 0)
+                        Currentpos = Convert.ToString(dtAT.Rows[iRow - 1]["pos"]);
                     else
                         Currentpos = "";
 
                     // A group's sply_ty comes only from its first row. A later row under the same
                     // place with a different supply type is absorbed into that group.
-                    if (data == 0 || pos != Currentpos)
+                    if (iRow == 0 || pos != Currentpos)
                     {
                         if (at.Count == 0)
                             at.Add(new AT_Outward() { pos = Convert.ToString(rw["pos"]), sply_ty = Convert.ToString(rw["sply_ty"]), itms = new List<ATmDet>() });
@@ -635,7 +635,7 @@ namespace DradeVel.BL
                     }
                         );
 
-                    data++;
+                    iRow++;
                 }
                 // The final group receives its items after the loop, so it is closed even when
                 // the last row is one of the skipped blank-place rows.
