@@ -452,18 +452,18 @@ namespace DradeVel.BL
                     FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] SaveGSTFieldsMappingData : GetExecute_Delete - " + sError);
                 }
                 bool isSave = true;
-                for (int o1 = 0; o1 < lstFM.Count; o1++)
+                for (int iMapping = 0; iMapping < lstFM.Count; iMapping++)
                 {
-                    iSDId = lstFM[o1].iSDId;
-                    sParameterName = lstFM[o1].sParameterName;
-                    sFocusFieldName = lstFM[o1].sFocusFieldName;
-                    sColumn = lstFM[o1].sColumn;
-                    sTableName = lstFM[o1].sTableName;
-                    sTablePkey = lstFM[o1].sTablePkey;
-                    sJoinTableName = lstFM[o1].sJoinTableName;
-                    sJoinPKey = lstFM[o1].sJoinPKey;
-                    iHBSFM = lstFM[o1].iHBSFM;
-                    bCustField = lstFM[o1].bCustField;
+                    iSDId = lstFM[iMapping].iSDId;
+                    sParameterName = lstFM[iMapping].sParameterName;
+                    sFocusFieldName = lstFM[iMapping].sFocusFieldName;
+                    sColumn = lstFM[iMapping].sColumn;
+                    sTableName = lstFM[iMapping].sTableName;
+                    sTablePkey = lstFM[iMapping].sTablePkey;
+                    sJoinTableName = lstFM[iMapping].sJoinTableName;
+                    sJoinPKey = lstFM[iMapping].sJoinPKey;
+                    iHBSFM = lstFM[iMapping].iHBSFM;
+                    bCustField = lstFM[iMapping].bCustField;
                     // The vehicle number is stored under the parameter name EWayBillVehicleNo.
                     // When the entry carries a column, the automatic vehicle mapping at the end is
                     // skipped so that it does not add a second one.
@@ -598,18 +598,18 @@ namespace DradeVel.BL
                     FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] SaveGSTFieldsMappingDataReindex : GetExecute_Delete - " + sError);
                 }
                 bool isSave = true;
-                for (int o1 = 0; o1 < lstFM.Count; o1++)
+                for (int iMapping = 0; iMapping < lstFM.Count; iMapping++)
                 {
-                    iSDId = lstFM[o1].iSDId;
-                    sParameterName = lstFM[o1].sParameterName;
-                    sFocusFieldName = lstFM[o1].sFocusFieldName;
-                    sColumn = lstFM[o1].sColumn;
-                    sTableName = lstFM[o1].sTableName;
-                    sTablePkey = lstFM[o1].sTablePkey;
-                    sJoinTableName = lstFM[o1].sJoinTableName;
-                    sJoinPKey = lstFM[o1].sJoinPKey;
-                    iHBSFM = lstFM[o1].iHBSFM;
-                    bCustField = lstFM[o1].bCustField;
+                    iSDId = lstFM[iMapping].iSDId;
+                    sParameterName = lstFM[iMapping].sParameterName;
+                    sFocusFieldName = lstFM[iMapping].sFocusFieldName;
+                    sColumn = lstFM[iMapping].sColumn;
+                    sTableName = lstFM[iMapping].sTableName;
+                    sTablePkey = lstFM[iMapping].sTablePkey;
+                    sJoinTableName = lstFM[iMapping].sJoinTableName;
+                    sJoinPKey = lstFM[iMapping].sJoinPKey;
+                    iHBSFM = lstFM[iMapping].iHBSFM;
+                    bCustField = lstFM[iMapping].bCustField;
                     // The vehicle number is stored under EWayBillVehicleNo. An entry with a column
                     // turns off the automatic vehicle mapping at the end.
                     if (sParameterName == "VehicleNo")
