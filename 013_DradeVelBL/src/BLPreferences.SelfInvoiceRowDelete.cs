@@ -201,21 +201,21 @@ namespace DradeVel.BL
                         else
                             TrAINfo.HeaderExtra[1].Tag = 0;
                         TrAINfo.BodyData = new TransBody[lstsiData.Count()];
-                        for (int iI2 = 0; iI2 < lstsiData.Count(); iI2++)
+                        for (int iLine = 0; iLine < lstsiData.Count(); iLine++)
                         {
-                            string sVNo2 = string.Empty;
-                            TrAINfo.BodyData[iI2] = new TransBody();
-                            TrAINfo.BodyData[iI2].FATag = lstsiData[iI2].iTagValue;
-                            TrAINfo.BodyData[iI2].Sales = new TransSales();
-                            TrAINfo.BodyData[iI2].Sales.Product = lstsiData[iI2].iProductCode;
+                            string sPrefixedVNo = string.Empty;
+                            TrAINfo.BodyData[iLine] = new TransBody();
+                            TrAINfo.BodyData[iLine].FATag = lstsiData[iLine].iTagValue;
+                            TrAINfo.BodyData[iLine].Sales = new TransSales();
+                            TrAINfo.BodyData[iLine].Sales.Product = lstsiData[iLine].iProductCode;
 
                             // With no voucher type on the line, the type is found from the
                             // abbreviation before the first colon of the voucher number. For
                             // example, "ABC:15" looks up "ABC".
-                            if (lstsiData[iI2].iVoucherType == 0)
+                            if (lstsiData[iLine].iVoucherType == 0)
                             {
-                                string[] sVNo1 = lstsiData[iI2].sVNO.Split(':');
-                                string sAbbr = sVNo1[0];
+                                string[] arrVNoParts = lstsiData[iLine].sVNO.Split(':');
+                                string sAbbr = arrVNoParts[0];
                                 int iVoucherT = objBLGen.GetVoucherTypebyAbbr(iCompId, sAbbr);
                                 string sVType = PurchasePaymentVoucher(iCompId, iVoucherT);
                                 // Purchase lines keep the absolute quantity, so a stored -3 is
@@ -223,82 +223,82 @@ namespace DradeVel.BL
                                 // and carries only its amount.
                                 if (sVType == "Purchase")
                                 {
-                                    TrAINfo.BodyData[iI2].Sales.Quantity = Math.Abs(lstsiData[iI2].dQty);
+                                    TrAINfo.BodyData[iLine].Sales.Quantity = Math.Abs(lstsiData[iLine].dQty);
                                 }
                                 else
                                 {
-                                    TrAINfo.BodyData[iI2].Sales.Quantity = 1;
+                                    TrAINfo.BodyData[iLine].Sales.Quantity = 1;
                                 }
                             }
                             else
                             {
-                                string sVType = PurchasePaymentVoucher(iCompId, lstsiData[iI2].iVoucherType);
+                                string sVType = PurchasePaymentVoucher(iCompId, lstsiData[iLine].iVoucherType);
                                 if (sVType == "Purchase")
                                 {
-                                    TrAINfo.BodyData[iI2].Sales.Quantity = Math.Abs(lstsiData[iI2].dQty);
+                                    TrAINfo.BodyData[iLine].Sales.Quantity = Math.Abs(lstsiData[iLine].dQty);
                                 }
                                 else
                                 {
-                                    TrAINfo.BodyData[iI2].Sales.Quantity = 1;
+                                    TrAINfo.BodyData[iLine].Sales.Quantity = 1;
                                 }
                             }
                             if (bSubLedger)
                             {
-                                TrAINfo.BodyData[iI2].Tags = new IdNamePair[1];
-                                TrAINfo.BodyData[iI2].Tags[0] = new IdNamePair();
-                                TrAINfo.BodyData[iI2].Tags[0].ID = (int)FieldValue.Account;
-                                TrAINfo.BodyData[iI2].Tags[0].Tag = lstsiData[iI2].iSubLedger;
+                                TrAINfo.BodyData[iLine].Tags = new IdNamePair[1];
+                                TrAINfo.BodyData[iLine].Tags[0] = new IdNamePair();
+                                TrAINfo.BodyData[iLine].Tags[0].ID = (int)FieldValue.Account;
+                                TrAINfo.BodyData[iLine].Tags[0].Tag = lstsiData[iLine].iSubLedger;
 
                             }
                             // Gross and OrigGross are both set to the stored amount, so the
                             // reposted line keeps its original value.
-                            TrAINfo.BodyData[iI2].Sales.Gross = lstsiData[iI2].Amount;
-                            TrAINfo.BodyData[iI2].Sales.OrigGross = lstsiData[iI2].Amount;
+                            TrAINfo.BodyData[iLine].Sales.Gross = lstsiData[iLine].Amount;
+                            TrAINfo.BodyData[iLine].Sales.OrigGross = lstsiData[iLine].Amount;
                             // The four body extras are written in a fixed order: voucher number,
                             // bill number, bill date, remarks.
-                            TrAINfo.BodyData[iI2].BodyExtra = new IdNamePair[4];
+                            TrAINfo.BodyData[iLine].BodyExtra = new IdNamePair[4];
 
                             // Voucher numbers without a colon get their type abbreviation
                             // prefixed, giving "ABBR:number". This keeps the format that the
                             // abbreviation lookup above splits on.
-                            if (!lstsiData[iI2].sVNO.Contains(":"))
+                            if (!lstsiData[iLine].sVNO.Contains(":"))
                             {
-                                string sAbrr2 = objBLGen.GetsAbbrByVType(lstsiData[iI2].iVoucherType, ref sMsg);
-                                sVNo2 = sAbrr2 + ":" + lstsiData[iI2].sVNO;
-                                TrAINfo.BodyData[iI2].BodyExtra[0] = new IdNamePair();
-                                TrAINfo.BodyData[iI2].BodyExtra[0].ID = iVNO;
-                                TrAINfo.BodyData[iI2].BodyExtra[0].Tag = sVNo2;
+                                string sLineAbbr = objBLGen.GetsAbbrByVType(lstsiData[iLine].iVoucherType, ref sMsg);
+                                sPrefixedVNo = sLineAbbr + ":" + lstsiData[iLine].sVNO;
+                                TrAINfo.BodyData[iLine].BodyExtra[0] = new IdNamePair();
+                                TrAINfo.BodyData[iLine].BodyExtra[0].ID = iVNO;
+                                TrAINfo.BodyData[iLine].BodyExtra[0].Tag = sPrefixedVNo;
                             }
                             else
                             {
 
-                                TrAINfo.BodyData[iI2].BodyExtra[0] = new IdNamePair();
-                                TrAINfo.BodyData[iI2].BodyExtra[0].ID = iVNO;
-                                TrAINfo.BodyData[iI2].BodyExtra[0].Tag = lstsiData[iI2].sVNO;
+                                TrAINfo.BodyData[iLine].BodyExtra[0] = new IdNamePair();
+                                TrAINfo.BodyData[iLine].BodyExtra[0].ID = iVNO;
+                                TrAINfo.BodyData[iLine].BodyExtra[0].Tag = lstsiData[iLine].sVNO;
                             }
-                            TrAINfo.BodyData[iI2].BodyExtra[1] = new IdNamePair();
-                            TrAINfo.BodyData[iI2].BodyExtra[1].ID = iBillNo;
-                            TrAINfo.BodyData[iI2].BodyExtra[1].Tag = lstsiData[iI2].sBillNo;
-                            TrAINfo.BodyData[iI2].BodyExtra[2] = new IdNamePair();
-                            TrAINfo.BodyData[iI2].BodyExtra[2].ID = iBillDate;
-                            TrAINfo.BodyData[iI2].BodyExtra[2].Tag = lstsiData[iI2].iBillDate;
-                            TrAINfo.BodyData[iI2].BodyExtra[3] = new IdNamePair();
-                            TrAINfo.BodyData[iI2].BodyExtra[3].ID = iRemarks;
-                            TrAINfo.BodyData[iI2].BodyExtra[3].Tag = lstsiData[iI2].sRemarks;
+                            TrAINfo.BodyData[iLine].BodyExtra[1] = new IdNamePair();
+                            TrAINfo.BodyData[iLine].BodyExtra[1].ID = iBillNo;
+                            TrAINfo.BodyData[iLine].BodyExtra[1].Tag = lstsiData[iLine].sBillNo;
+                            TrAINfo.BodyData[iLine].BodyExtra[2] = new IdNamePair();
+                            TrAINfo.BodyData[iLine].BodyExtra[2].ID = iBillDate;
+                            TrAINfo.BodyData[iLine].BodyExtra[2].Tag = lstsiData[iLine].iBillDate;
+                            TrAINfo.BodyData[iLine].BodyExtra[3] = new IdNamePair();
+                            TrAINfo.BodyData[iLine].BodyExtra[3].ID = iRemarks;
+                            TrAINfo.BodyData[iLine].BodyExtra[3].Tag = lstsiData[iLine].sRemarks;
 
-                            TrAINfo.BodyData[iI2].Sales.ScreenData = new ScreenData[3];
-                            TrAINfo.BodyData[iI2].Sales.ScreenData[0] = new ScreenData();
-                            TrAINfo.BodyData[iI2].Sales.ScreenData[0].FieldId = iCGST;
-                            TrAINfo.BodyData[iI2].Sales.ScreenData[0].ColMap = iCGSTColMap;
-                            TrAINfo.BodyData[iI2].Sales.ScreenData[0].Input = lstsiData[iI2].CGST;
-                            TrAINfo.BodyData[iI2].Sales.ScreenData[1] = new ScreenData();
-                            TrAINfo.BodyData[iI2].Sales.ScreenData[1].FieldId = iSGST;
-                            TrAINfo.BodyData[iI2].Sales.ScreenData[1].ColMap = iSGSTColMap;
-                            TrAINfo.BodyData[iI2].Sales.ScreenData[1].Input = lstsiData[iI2].SGST;
-                            TrAINfo.BodyData[iI2].Sales.ScreenData[2] = new ScreenData();
-                            TrAINfo.BodyData[iI2].Sales.ScreenData[2].FieldId = iIGST;
-                            TrAINfo.BodyData[iI2].Sales.ScreenData[2].ColMap = iIGSTColMap;
-                            TrAINfo.BodyData[iI2].Sales.ScreenData[2].Input = lstsiData[iI2].IGST;
+                            TrAINfo.BodyData[iLine].Sales.ScreenData = new ScreenData[3];
+                            TrAINfo.BodyData[iLine].Sales.ScreenData[0] = new ScreenData();
+                            TrAINfo.BodyData[iLine].Sales.ScreenData[0].FieldId = iCGST;
+                            TrAINfo.BodyData[iLine].Sales.ScreenData[0].ColMap = iCGSTColMap;
+                            TrAINfo.BodyData[iLine].Sales.ScreenData[0].Input = lstsiData[iLine].CGST;
+                            TrAINfo.BodyData[iLine].Sales.ScreenData[1] = new ScreenData();
+                            TrAINfo.BodyData[iLine].Sales.ScreenData[1].FieldId = iSGST;
+                            TrAINfo.BodyData[iLine].Sales.ScreenData[1].ColMap = iSGSTColMap;
+                            TrAINfo.BodyData[iLine].Sales.ScreenData[1].Input = lstsiData[iLine].SGST;
+                            TrAINfo.BodyData[iLine].Sales.ScreenData[2] = new ScreenData();
+                            TrAINfo.BodyData[iLine].Sales.ScreenData[2].FieldId = iIGST;
+                            TrAINfo.BodyData[iLine].Sales.ScreenData[2].ColMap = iIGSTColMap;
+                            TrAINfo.BodyData[iLine].Sales.ScreenData[2].Input = lstsiData[iLine].IGST;
 
                         }
 
