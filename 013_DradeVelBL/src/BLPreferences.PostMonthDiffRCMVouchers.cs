@@ -86,11 +86,11 @@ namespace DradeVel.BL
                             // Header field ids are ORed with one constant and body field ids with
                             // another. Because this is an OR and not an addition, an id that
                             // already has those bits keeps its value.
-                            iNarration = objScreenFldId.Where(y => y.Tag == "sNarration").ToList()[0].Id | 67108864;
+                            iNarration = objScreenFldId.Where(y => y.Tag == "sNarration").ToList()[0].Id | (int)FieldValue.Tag;
                         }
                         if (objScreenFldId.Where(y => y.Tag == "VendorAC").ToList().Count > 0)
                         {
-                            iVendorAC = objScreenFldId.Where(y => y.Tag == "VendorAC").ToList()[0].Id | 67108864;
+                            iVendorAC = objScreenFldId.Where(y => y.Tag == "VendorAC").ToList()[0].Id | (int)FieldValue.Tag;
                         }
                     }
 
@@ -98,19 +98,19 @@ namespace DradeVel.BL
                     {
                         if (objScreenFldId2.Where(y => y.Tag == "VNO").ToList().Count > 0)
                         {
-                            iRCInvNo = objScreenFldId2.Where(y => y.Tag == "VNO").ToList()[0].Id | 16777216;
+                            iRCInvNo = objScreenFldId2.Where(y => y.Tag == "VNO").ToList()[0].Id | (int)FieldValue.Abrevation;
                         }
                         if (objScreenFldId2.Where(y => y.Tag == "BillNo").ToList().Count > 0)
                         {
-                            iEntryNo = objScreenFldId2.Where(y => y.Tag == "BillNo").ToList()[0].Id | 16777216;
+                            iEntryNo = objScreenFldId2.Where(y => y.Tag == "BillNo").ToList()[0].Id | (int)FieldValue.Abrevation;
                         }
                         if (objScreenFldId2.Where(y => y.Tag == "BillDate").ToList().Count > 0)
                         {
-                            iRCInvDate = objScreenFldId2.Where(y => y.Tag == "BillDate").ToList()[0].Id | 16777216;
+                            iRCInvDate = objScreenFldId2.Where(y => y.Tag == "BillDate").ToList()[0].Id | (int)FieldValue.Abrevation;
                         }
                         if (objScreenFldId2.Where(y => y.Tag == "Remarks").ToList().Count > 0)
                         {
-                            iRemarks = objScreenFldId2.Where(y => y.Tag == "Remarks").ToList()[0].Id | 16777216;
+                            iRemarks = objScreenFldId2.Where(y => y.Tag == "Remarks").ToList()[0].Id | (int)FieldValue.Abrevation;
                         }
                     }
 

@@ -77,21 +77,21 @@ namespace DradeVel.BL
                     if (gridTags.Count > 0)
                     {
                         if (gridTags.Where(y => y.Tag == "sNarration").ToList().Count > 0)
-                            iNarTag = gridTags.Where(y => y.Tag == "sNarration").ToList()[0].Id | 0x04000000;
+                            iNarTag = gridTags.Where(y => y.Tag == "sNarration").ToList()[0].Id | (int)FieldValue.Tag;
                         if (gridTags.Where(y => y.Tag == "VendorAC").ToList().Count > 0)
-                            iVendorACId = gridTags.Where(y => y.Tag == "VendorAC").ToList()[0].Id | 0x04000000;
+                            iVendorACId = gridTags.Where(y => y.Tag == "VendorAC").ToList()[0].Id | (int)FieldValue.Tag;
                     }
 
                     if (gridTags1.Count > 0)
                     {
                         if (gridTags1.Where(y => y.Tag == "VNO").ToList().Count > 0)
-                            iVNOTag = gridTags1.Where(y => y.Tag == "VNO").ToList()[0].Id | 0x01000000;
+                            iVNOTag = gridTags1.Where(y => y.Tag == "VNO").ToList()[0].Id | (int)FieldValue.Abrevation;
                         if (gridTags1.Where(y => y.Tag == "BillNo").ToList().Count > 0)
-                            iBillNoTag = gridTags1.Where(y => y.Tag == "BillNo").ToList()[0].Id | 0x01000000;
+                            iBillNoTag = gridTags1.Where(y => y.Tag == "BillNo").ToList()[0].Id | (int)FieldValue.Abrevation;
                         if (gridTags1.Where(y => y.Tag == "BillDate").ToList().Count > 0)
-                            iBillDateTag = gridTags1.Where(y => y.Tag == "BillDate").ToList()[0].Id | 0x01000000;
+                            iBillDateTag = gridTags1.Where(y => y.Tag == "BillDate").ToList()[0].Id | (int)FieldValue.Abrevation;
                         if (gridTags1.Where(y => y.Tag == "Remarks").ToList().Count > 0)
-                            iRemarksTag = gridTags1.Where(y => y.Tag == "Remarks").ToList()[0].Id | 0x01000000;
+                            iRemarksTag = gridTags1.Where(y => y.Tag == "Remarks").ToList()[0].Id | (int)FieldValue.Abrevation;
                     }
 
                     if (gridTags2.Count > 0)

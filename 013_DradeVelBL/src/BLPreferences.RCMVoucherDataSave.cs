@@ -173,7 +173,7 @@ namespace DradeVel.BL
                                         // The header narration field id is combined with the
                                         // 0x04000000 flag bit before being sent in HeaderExtra.
                                         // Body fields use 0x01000000 instead.
-                                        Trans.HeaderExtra[0].ID = iNrtTag | 0x04000000;
+                                        Trans.HeaderExtra[0].ID = iNrtTag | (int)FieldValue.Tag;
                                         Trans.HeaderExtra[0].Tag = lstGrid[0].snarration;
 
                                         for (int j = 0; j < lstGrid.Count(); j++)
@@ -381,7 +381,7 @@ namespace DradeVel.BL
 
 
                                         var iNrtTag = lstObjRCMResetSave.Where(x => x.iVoucherType == objRCMResetSave.iVoucherType).ToList()[0].HeaderFlds.Where(x => x.Tag == "sNarration").ToList()[0].Id;
-                                        Trans.HeaderExtra[0].ID = iNrtTag | 0x04000000;
+                                        Trans.HeaderExtra[0].ID = iNrtTag | (int)FieldValue.Tag;
                                         Trans.HeaderExtra[0].Tag = lstGrid[0].snarration;
 
                                         for (int j = 0; j < lstGrid.Count(); j++)
@@ -395,18 +395,18 @@ namespace DradeVel.BL
                                             // Body-extra ids carry the 0x01000000 flag bit. The
                                             // five slots are remarks, item, units, CGST and SGST,
                                             // in that order.
-                                            Trans.BodyData[j].BodyExtra[0].ID = iRemarksTag | 0x01000000;
+                                            Trans.BodyData[j].BodyExtra[0].ID = iRemarksTag | (int)FieldValue.Abrevation;
                                             Trans.BodyData[j].BodyExtra[0].Tag = lstGrid[j].sRemarks;
 
 
                                             var iItemTag = lstObjRCMResetSave.Where(x => x.iVoucherType == objRCMResetSave.iVoucherType).ToList()[0].BodyFlds.Where(x => x.Tag == "Item").ToList()[0].Id;
                                             Trans.BodyData[j].BodyExtra[1] = new IdNamePair();
-                                            Trans.BodyData[j].BodyExtra[1].ID = iItemTag | 0x01000000;
+                                            Trans.BodyData[j].BodyExtra[1].ID = iItemTag | (int)FieldValue.Abrevation;
                                             Trans.BodyData[j].BodyExtra[1].Tag = lstGrid[j].iProductCode;
 
                                             var iUnitTag = lstObjRCMResetSave.Where(x => x.iVoucherType == objRCMResetSave.iVoucherType).ToList()[0].BodyFlds.Where(x => x.Tag == "Units").ToList()[0].Id;
                                             Trans.BodyData[j].BodyExtra[2] = new IdNamePair();
-                                            Trans.BodyData[j].BodyExtra[2].ID = iUnitTag | 0x01000000;
+                                            Trans.BodyData[j].BodyExtra[2].ID = iUnitTag | (int)FieldValue.Abrevation;
                                             // A unit id of 0 means no unit, and an empty name is
                                             // sent. Any other id is resolved to its name.
                                             if (lstGrid[j].iUnits != 0)
@@ -428,7 +428,7 @@ namespace DradeVel.BL
                                             decimal dCGST = Math.Round((lstGrid[j].Amount) * (lstGrid[j].CGST / 100), 2);
 
                                             Trans.BodyData[j].BodyExtra[3] = new IdNamePair();
-                                            Trans.BodyData[j].BodyExtra[3].ID = iCGSTTag | 0x01000000;
+                                            Trans.BodyData[j].BodyExtra[3].ID = iCGSTTag | (int)FieldValue.Abrevation;
                                             Trans.BodyData[j].BodyExtra[3].Tag = dCGST;
 
                                             var iSGSTTag = lstObjRCMResetSave.Where(x => x.iVoucherType == objRCMResetSave.iVoucherType).ToList()[0].BodyFlds.Where(x => x.Tag == objRCMResetSave.sSGSTCol).ToList()[0].Id;
@@ -436,7 +436,7 @@ namespace DradeVel.BL
                                             decimal dSGST = Math.Round((lstGrid[j].Amount) * (lstGrid[j].SGST / 100), 2);
 
                                             Trans.BodyData[j].BodyExtra[4] = new IdNamePair();
-                                            Trans.BodyData[j].BodyExtra[4].ID = iSGSTTag | 0x01000000;
+                                            Trans.BodyData[j].BodyExtra[4].ID = iSGSTTag | (int)FieldValue.Abrevation;
                                             Trans.BodyData[j].BodyExtra[4].Tag = dSGST;
                                         }
                                     }
