@@ -74,7 +74,7 @@ namespace DradeVel.BL
                     short iIGSTColMap = 0;
 
                     List<IDNameTag> objScreenFldId = objBLGen.GetFieldsId(iCompId, iVoucherType, "'sNarration','VendorAC'", 1);
-                    List<IDNameTag> objScreenFldId2 = objBLGen.GetFieldsId(iCompId, iVoucherType, "'VNO','BillNo','BillDate','Remarks'", 0);
+                    List<IDNameTag> objBodyFldId = objBLGen.GetFieldsId(iCompId, iVoucherType, "'VNO','BillNo','BillDate','Remarks'", 0);
                     List<ClsScreenFields> objScreenColFrmCap = objBLGen.GetScreenFieldIds(iVoucherType, "'CGST','SGST','IGST'");
 
                     // Any field missing from the screen keeps id 0 and is still sent in
@@ -94,23 +94,23 @@ namespace DradeVel.BL
                         }
                     }
 
-                    if (objScreenFldId2.Count > 0)
+                    if (objBodyFldId.Count > 0)
                     {
-                        if (objScreenFldId2.Where(y => y.Tag == "VNO").ToList().Count > 0)
+                        if (objBodyFldId.Where(y => y.Tag == "VNO").ToList().Count > 0)
                         {
-                            iRCInvNo = objScreenFldId2.Where(y => y.Tag == "VNO").ToList()[0].Id | (int)FieldValue.Abrevation;
+                            iRCInvNo = objBodyFldId.Where(y => y.Tag == "VNO").ToList()[0].Id | (int)FieldValue.Abrevation;
                         }
-                        if (objScreenFldId2.Where(y => y.Tag == "BillNo").ToList().Count > 0)
+                        if (objBodyFldId.Where(y => y.Tag == "BillNo").ToList().Count > 0)
                         {
-                            iEntryNo = objScreenFldId2.Where(y => y.Tag == "BillNo").ToList()[0].Id | (int)FieldValue.Abrevation;
+                            iEntryNo = objBodyFldId.Where(y => y.Tag == "BillNo").ToList()[0].Id | (int)FieldValue.Abrevation;
                         }
-                        if (objScreenFldId2.Where(y => y.Tag == "BillDate").ToList().Count > 0)
+                        if (objBodyFldId.Where(y => y.Tag == "BillDate").ToList().Count > 0)
                         {
-                            iRCInvDate = objScreenFldId2.Where(y => y.Tag == "BillDate").ToList()[0].Id | (int)FieldValue.Abrevation;
+                            iRCInvDate = objBodyFldId.Where(y => y.Tag == "BillDate").ToList()[0].Id | (int)FieldValue.Abrevation;
                         }
-                        if (objScreenFldId2.Where(y => y.Tag == "Remarks").ToList().Count > 0)
+                        if (objBodyFldId.Where(y => y.Tag == "Remarks").ToList().Count > 0)
                         {
-                            iRemarks = objScreenFldId2.Where(y => y.Tag == "Remarks").ToList()[0].Id | (int)FieldValue.Abrevation;
+                            iRemarks = objBodyFldId.Where(y => y.Tag == "Remarks").ToList()[0].Id | (int)FieldValue.Abrevation;
                         }
                     }
 

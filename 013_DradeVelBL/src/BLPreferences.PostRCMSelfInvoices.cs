@@ -71,8 +71,8 @@ namespace DradeVel.BL
 
                     // Field ids not found stay 0 and are still written into the voucher with id 0.
                     var gridTags = objBLGen.GetFieldsId(iCompId, iVoucherType, "'sNarration','VendorAC'", 1);
-                    var gridTags1 = objBLGen.GetFieldsId(iCompId, iVoucherType, "'VNO','BillNo','BillDate','Remarks'", 0);
-                    var gridTags2 = objBLGen.GetScreenFieldIds(iVoucherType, "'CGST','SGST','IGST'");
+                    var gridBodyTags = objBLGen.GetFieldsId(iCompId, iVoucherType, "'VNO','BillNo','BillDate','Remarks'", 0);
+                    var gridScreenFields = objBLGen.GetScreenFieldIds(iVoucherType, "'CGST','SGST','IGST'");
 
                     if (gridTags.Count > 0)
                     {
@@ -82,36 +82,36 @@ namespace DradeVel.BL
                             iVendorACId = gridTags.Where(y => y.Tag == "VendorAC").ToList()[0].Id | (int)FieldValue.Tag;
                     }
 
-                    if (gridTags1.Count > 0)
+                    if (gridBodyTags.Count > 0)
                     {
-                        if (gridTags1.Where(y => y.Tag == "VNO").ToList().Count > 0)
-                            iVNOTag = gridTags1.Where(y => y.Tag == "VNO").ToList()[0].Id | (int)FieldValue.Abrevation;
-                        if (gridTags1.Where(y => y.Tag == "BillNo").ToList().Count > 0)
-                            iBillNoTag = gridTags1.Where(y => y.Tag == "BillNo").ToList()[0].Id | (int)FieldValue.Abrevation;
-                        if (gridTags1.Where(y => y.Tag == "BillDate").ToList().Count > 0)
-                            iBillDateTag = gridTags1.Where(y => y.Tag == "BillDate").ToList()[0].Id | (int)FieldValue.Abrevation;
-                        if (gridTags1.Where(y => y.Tag == "Remarks").ToList().Count > 0)
-                            iRemarksTag = gridTags1.Where(y => y.Tag == "Remarks").ToList()[0].Id | (int)FieldValue.Abrevation;
+                        if (gridBodyTags.Where(y => y.Tag == "VNO").ToList().Count > 0)
+                            iVNOTag = gridBodyTags.Where(y => y.Tag == "VNO").ToList()[0].Id | (int)FieldValue.Abrevation;
+                        if (gridBodyTags.Where(y => y.Tag == "BillNo").ToList().Count > 0)
+                            iBillNoTag = gridBodyTags.Where(y => y.Tag == "BillNo").ToList()[0].Id | (int)FieldValue.Abrevation;
+                        if (gridBodyTags.Where(y => y.Tag == "BillDate").ToList().Count > 0)
+                            iBillDateTag = gridBodyTags.Where(y => y.Tag == "BillDate").ToList()[0].Id | (int)FieldValue.Abrevation;
+                        if (gridBodyTags.Where(y => y.Tag == "Remarks").ToList().Count > 0)
+                            iRemarksTag = gridBodyTags.Where(y => y.Tag == "Remarks").ToList()[0].Id | (int)FieldValue.Abrevation;
                     }
 
-                    if (gridTags2.Count > 0)
+                    if (gridScreenFields.Count > 0)
                     {
-                        if (gridTags2.Where(y => y.sCaption == "CGST").ToList().Count > 0)
+                        if (gridScreenFields.Where(y => y.sCaption == "CGST").ToList().Count > 0)
                         {
-                            iCGSTFId = gridTags2.Where(y => y.sCaption == "CGST").ToList()[0].iFieldId;
+                            iCGSTFId = gridScreenFields.Where(y => y.sCaption == "CGST").ToList()[0].iFieldId;
                             // Convert.ToInt16 throws if the column map is outside the short range;
                             // the outer catch then returns 0.
-                            iCGSTMap = System.Convert.ToInt16(gridTags2.Where(y => y.sCaption == "CGST").ToList()[0].iColMap);
+                            iCGSTMap = System.Convert.ToInt16(gridScreenFields.Where(y => y.sCaption == "CGST").ToList()[0].iColMap);
                         }
-                        if (gridTags2.Where(y => y.sCaption == "SGST").ToList().Count > 0)
+                        if (gridScreenFields.Where(y => y.sCaption == "SGST").ToList().Count > 0)
                         {
-                            iSGSTFId = gridTags2.Where(y => y.sCaption == "SGST").ToList()[0].iFieldId;
-                            iSGSTMap = System.Convert.ToInt16(gridTags2.Where(y => y.sCaption == "SGST").ToList()[0].iColMap);
+                            iSGSTFId = gridScreenFields.Where(y => y.sCaption == "SGST").ToList()[0].iFieldId;
+                            iSGSTMap = System.Convert.ToInt16(gridScreenFields.Where(y => y.sCaption == "SGST").ToList()[0].iColMap);
                         }
-                        if (gridTags2.Where(y => y.sCaption == "IGST").ToList().Count > 0)
+                        if (gridScreenFields.Where(y => y.sCaption == "IGST").ToList().Count > 0)
                         {
-                            iIGSTFId = gridTags2.Where(y => y.sCaption == "IGST").ToList()[0].iFieldId;
-                            iIGSTMap = System.Convert.ToInt16(gridTags2.Where(y => y.sCaption == "IGST").ToList()[0].iColMap);
+                            iIGSTFId = gridScreenFields.Where(y => y.sCaption == "IGST").ToList()[0].iFieldId;
+                            iIGSTMap = System.Convert.ToInt16(gridScreenFields.Where(y => y.sCaption == "IGST").ToList()[0].iColMap);
                         }
                     }
 
@@ -302,8 +302,8 @@ namespace DradeVel.BL
 
                                 // The reference combines the source voucher type abbreviation and
                                 // number, for example "PV:123".
-                                string sAbbr1 = objBLGen.GetsAbbrByVType(lstVouch[i].iVoucherType, ref sVoucherPrefix);
-                                string refno = sAbbr1 + ":" + lstVouch[i].sVNO;
+                                string sRefAbbr = objBLGen.GetsAbbrByVType(lstVouch[i].iVoucherType, ref sVoucherPrefix);
+                                string refno = sRefAbbr + ":" + lstVouch[i].sVNO;
 
                                 objPre.BodyData[i] = new TransBody();
                                 objPre.BodyData[i].FATag = lstVouch[i].iTagValue;
@@ -474,8 +474,8 @@ namespace DradeVel.BL
                             objPre.HeaderExtra[0].ID = iNarTag;
                             objPre.HeaderExtra[0].Tag = lstGridData[i].snarration;
 
-                            string sAbbr1 = objBLGen.GetsAbbrByVType(lstGridData[i].iVoucherType, ref sVoucherPrefix);
-                            string refno = sAbbr1 + ":" + lstGridData[i].sVNO;
+                            string sRefAbbr = objBLGen.GetsAbbrByVType(lstGridData[i].iVoucherType, ref sVoucherPrefix);
+                            string refno = sRefAbbr + ":" + lstGridData[i].sVNO;
 
                             objPre.BodyData[i] = new TransBody();
                             objPre.BodyData[i].FATag = lstGridData[i].iTagValue;
