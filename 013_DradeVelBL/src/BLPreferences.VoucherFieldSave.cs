@@ -67,11 +67,11 @@ namespace DradeVel.BL
                     {
                         for (int i = 0; i < lstVoucherFlds.Count; i++)
                         {
-                            int iFieldId1 = 0;
+                            int iSavedFieldId = 0;
                             ClsVoucherFieldsCreation objVoucherFlds = lstVoucherFlds[i];
 
-                            SaveVoucherFields(objVoucherFlds, sGroup, ref iFieldId1);
-                            iFieldId = iFieldId1;
+                            SaveVoucherFields(objVoucherFlds, sGroup, ref iSavedFieldId);
+                            iFieldId = iSavedFieldId;
                         }
                     }
                 }
@@ -82,9 +82,9 @@ namespace DradeVel.BL
                     {
                         for (int i = 0; i < lstVoucherScreenFlds.Count; i++)
                         {
-                            int iFieldId1 = 0;
+                            int iSavedFieldId = 0;
                             ClsVoucherFieldsCreation objVoucherScrFlds = lstVoucherScreenFlds[i];
-                            SaveVoucherScreenFields(objVoucherScrFlds, ref iFieldId1);
+                            SaveVoucherScreenFields(objVoucherScrFlds, ref iSavedFieldId);
                         }
                     }
                 }
@@ -106,7 +106,7 @@ namespace DradeVel.BL
         {
             try
             {
-                Focus.TranSettings.DataStructs.VWVoucherFields objVoucherFlds1 = new Focus.TranSettings.DataStructs.VWVoucherFields();
+                Focus.TranSettings.DataStructs.VWVoucherFields objVWVoucherFlds = new Focus.TranSettings.DataStructs.VWVoucherFields();
                                 
                 // A group name on the field itself wins over sGroup. If both are null or empty, no
                 // group name is set.
@@ -114,45 +114,45 @@ namespace DradeVel.BL
                 {
                     if (!string.IsNullOrEmpty(sGroup))
                     {
-                        objVoucherFlds1.sGroupName = sGroup;
+                        objVWVoucherFlds.sGroupName = sGroup;
                     }
                 }
                 else
                 {
-                    objVoucherFlds1.sGroupName = objVoucherFlds.sGroupName;
+                    objVWVoucherFlds.sGroupName = objVoucherFlds.sGroupName;
                 }
 
-                objVoucherFlds1.sCaption = objVoucherFlds.sCaption;
-                objVoucherFlds1.sFieldName = objVoucherFlds.sFieldName;
+                objVWVoucherFlds.sCaption = objVoucherFlds.sCaption;
+                objVWVoucherFlds.sFieldName = objVoucherFlds.sFieldName;
                 // The casts to byte are unchecked by default, so data type ids and decimal counts
                 // above 255 wrap instead of failing.
-                objVoucherFlds1.iDataTypeId = (byte)objVoucherFlds.iDataTypeId;
-                objVoucherFlds1.sColumnToType = objVoucherFlds.sColumnToType;
-                objVoucherFlds1.bBody = objVoucherFlds.bBody;
-                objVoucherFlds1.iMaxSize = objVoucherFlds.iMaxSize;
-                objVoucherFlds1.sDefaultValue = objVoucherFlds.sDefaultValue;
-                objVoucherFlds1.iNoDecimal = (byte)objVoucherFlds.iNoDecimal;
-                objVoucherFlds1.bReadOnly = objVoucherFlds.bReadOnly;
-                objVoucherFlds1.bHidden = objVoucherFlds.bHidden;
-                objVoucherFlds1.bMandatory = objVoucherFlds.bMandatory;
-                objVoucherFlds1.iMasterTypeId = objVoucherFlds.iMasterTypeId;
-                objVoucherFlds1.FormulaBehaviour = 0;
-                objVoucherFlds1.iMasterLink = objVoucherFlds.iMasterLink;
-                objVoucherFlds1.sMandatoryFields = objVoucherFlds.sMandatoryFields;
-                objVoucherFlds1.sExternalDisplayMember = objVoucherFlds.sExternalDisplayMember;
-                objVoucherFlds1.sExternalTableName = objVoucherFlds.sExternalTableName;
-                objVoucherFlds1.sExternalValueMember = objVoucherFlds.sExternalValueMember;
-                objVoucherFlds1.bExternalModuleAttached = objVoucherFlds.bExternalModuleAttached;
-                objVoucherFlds1.iVoucherType = objVoucherFlds.iVoucherType;
+                objVWVoucherFlds.iDataTypeId = (byte)objVoucherFlds.iDataTypeId;
+                objVWVoucherFlds.sColumnToType = objVoucherFlds.sColumnToType;
+                objVWVoucherFlds.bBody = objVoucherFlds.bBody;
+                objVWVoucherFlds.iMaxSize = objVoucherFlds.iMaxSize;
+                objVWVoucherFlds.sDefaultValue = objVoucherFlds.sDefaultValue;
+                objVWVoucherFlds.iNoDecimal = (byte)objVoucherFlds.iNoDecimal;
+                objVWVoucherFlds.bReadOnly = objVoucherFlds.bReadOnly;
+                objVWVoucherFlds.bHidden = objVoucherFlds.bHidden;
+                objVWVoucherFlds.bMandatory = objVoucherFlds.bMandatory;
+                objVWVoucherFlds.iMasterTypeId = objVoucherFlds.iMasterTypeId;
+                objVWVoucherFlds.FormulaBehaviour = 0;
+                objVWVoucherFlds.iMasterLink = objVoucherFlds.iMasterLink;
+                objVWVoucherFlds.sMandatoryFields = objVoucherFlds.sMandatoryFields;
+                objVWVoucherFlds.sExternalDisplayMember = objVoucherFlds.sExternalDisplayMember;
+                objVWVoucherFlds.sExternalTableName = objVoucherFlds.sExternalTableName;
+                objVWVoucherFlds.sExternalValueMember = objVoucherFlds.sExternalValueMember;
+                objVWVoucherFlds.bExternalModuleAttached = objVoucherFlds.bExternalModuleAttached;
+                objVWVoucherFlds.iVoucherType = objVoucherFlds.iVoucherType;
 
                 // The layout values are copied only when behaviour, column span and row span are
                 // all positive. If any is zero or negative, none of the three is copied and the
                 // new object's own values stay.
                 if (objVoucherFlds.iBehaviour > 0 && objVoucherFlds.iColSpan > 0 && objVoucherFlds.iRowSpan > 0)
                 {
-                    objVoucherFlds1.iBehaviour = objVoucherFlds.iBehaviour;
-                    objVoucherFlds1.iColSpan = objVoucherFlds.iColSpan;
-                    objVoucherFlds1.iRowSpan = objVoucherFlds.iRowSpan;
+                    objVWVoucherFlds.iBehaviour = objVoucherFlds.iBehaviour;
+                    objVWVoucherFlds.iColSpan = objVoucherFlds.iColSpan;
+                    objVWVoucherFlds.iRowSpan = objVoucherFlds.iRowSpan;
                 }
 
                 // A non-null AppDomainAppId means the code runs inside an ASP.NET application.
@@ -161,14 +161,14 @@ namespace DradeVel.BL
                 if (HttpRuntime.AppDomainAppId != null)
                 {
                     Focus.TranSettings.BL.VoucherWiz objWiz = new Focus.TranSettings.BL.VoucherWiz();
-                    int iOutput = objWiz.SaveVoucherFields(objVoucherFlds1, Convert.ToInt32(HttpContext.Current.Session["CompanyId"]));
+                    int iOutput = objWiz.SaveVoucherFields(objVWVoucherFlds, Convert.ToInt32(HttpContext.Current.Session["CompanyId"]));
                     FieldId = iOutput; return true;
                 }
                 else
                 {
                     // The service path treats a null ReturnData as failure. It logs the service
                     // message and reports -1 as the field id.
-                    Output objTrnOutput = Connection.CallServeRequest(ServiceType.TranSettings, new object[] { TransMethods.SaveVoucherFields, objVoucherFlds1, true });
+                    Output objTrnOutput = Connection.CallServeRequest(ServiceType.TranSettings, new object[] { TransMethods.SaveVoucherFields, objVWVoucherFlds, true });
                     if (objTrnOutput.ReturnData != null)
                     {
                         FieldId = (int)objTrnOutput.ReturnData;
