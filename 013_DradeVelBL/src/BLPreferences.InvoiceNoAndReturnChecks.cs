@@ -290,12 +290,12 @@ namespace DradeVel.BL
                             else
                             {
 
-                                Output outData1 = Connection.CallServeRequest(ServiceType.GeneralRequest, MastersMethods.SaveMaster, stDetails, strError);
+                                Output outSaveMaster = Connection.CallServeRequest(ServiceType.GeneralRequest, MastersMethods.SaveMaster, stDetails, strError);
                                 if (!string.IsNullOrEmpty(strError))
                                 {
                                     FConvert.LogFile("Almeno8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] SaveMastersFileds : CallServeRequest - " + strError);
                                 }
-                                int iRetId = Convert.ToInt32(outData1.ReturnData);
+                                int iRetId = Convert.ToInt32(outSaveMaster.ReturnData);
                                 if (iRetId == 0)
                                 {
                                     FConvert.LogFile("Almeno8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] SaveMastersFileds : '" + lstDetails[i].iMasterId.ToString() + "' creation failed.");
@@ -361,13 +361,13 @@ namespace DradeVel.BL
                             }
                             else
                             {
-                                Output outData1 = Connection.CallServeRequest(ServiceType.GeneralRequest, MastersMethods.SaveMaster, stDetails, strError);
+                                Output outSaveMaster = Connection.CallServeRequest(ServiceType.GeneralRequest, MastersMethods.SaveMaster, stDetails, strError);
                                 if (!string.IsNullOrEmpty(strError))
                                 {
                                     StrError = strError;
                                     FConvert.LogFile("Almeno8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] SaveMastersFileds : CallServeRequest - " + strError);
                                 }
-                                int iRetId = Convert.ToInt32(outData1.ReturnData);
+                                int iRetId = Convert.ToInt32(outSaveMaster.ReturnData);
                                 if (iRetId == 0)
                                 {
                                     FConvert.LogFile("Almeno8GSTBL.log", DateTime.Now.ToString() + " [BLPreferences] SaveMastersFileds : '" + lstDetails[i].iMasterId.ToString() + "' creation failed.");
@@ -527,26 +527,26 @@ namespace DradeVel.BL
                 if (icount == 1)
                 {
                     sQry = "select sd.* from cGST_Sections_"+GetiYearID.iYearID+" s Join cGST_Sectiondetails_"+GetiYearID.iYearID+" sd on s.iSId=sd.iSId where s.iVoucherType="+iVoucherType+"";
-                    DataSet iData1 = objBLReg.GetData(sQry, ref sErr,iCompId);
-                    if (iData1 != null)
+                    DataSet dsSectionDetails = objBLReg.GetData(sQry, ref sErr,iCompId);
+                    if (dsSectionDetails != null)
                     {
                         
-                        for (int i = 0; i < iData1.Tables[0].Rows.Count; i++)
+                        for (int i = 0; i < dsSectionDetails.Tables[0].Rows.Count; i++)
                         {
-                            if (Convert.ToString(iData1.Tables[0].Rows[i]["sParameterName"]) == "crt")
+                            if (Convert.ToString(dsSectionDetails.Tables[0].Rows[i]["sParameterName"]) == "crt")
                             {
-                                sColumnQry = Convert.ToString(iData1.Tables[0].Rows[i]["sFocusFieldName"]) ?? "";
-                                sColumnQry = sColumnQry + "," + Convert.ToString(iData1.Tables[0].Rows[i]["sColumn"]);
+                                sColumnQry = Convert.ToString(dsSectionDetails.Tables[0].Rows[i]["sFocusFieldName"]) ?? "";
+                                sColumnQry = sColumnQry + "," + Convert.ToString(dsSectionDetails.Tables[0].Rows[i]["sColumn"]);
                             }
-                            if (Convert.ToString(iData1.Tables[0].Rows[i]["sParameterName"]) == "srt")
+                            if (Convert.ToString(dsSectionDetails.Tables[0].Rows[i]["sParameterName"]) == "srt")
                             {
-                                sColumnQry = sColumnQry + "^" + Convert.ToString(iData1.Tables[0].Rows[i]["sFocusFieldName"]);
-                                sColumnQry = sColumnQry + "," + Convert.ToString(iData1.Tables[0].Rows[i]["sColumn"]);
+                                sColumnQry = sColumnQry + "^" + Convert.ToString(dsSectionDetails.Tables[0].Rows[i]["sFocusFieldName"]);
+                                sColumnQry = sColumnQry + "," + Convert.ToString(dsSectionDetails.Tables[0].Rows[i]["sColumn"]);
                             }
-                            if (Convert.ToString(iData1.Tables[0].Rows[i]["sParameterName"]) == "irt")
+                            if (Convert.ToString(dsSectionDetails.Tables[0].Rows[i]["sParameterName"]) == "irt")
                             {
-                                sColumnQry = sColumnQry + "^" + Convert.ToString(iData1.Tables[0].Rows[i]["sFocusFieldName"]);
-                                sColumnQry = sColumnQry + "," + Convert.ToString(iData1.Tables[0].Rows[i]["sColumn"]);
+                                sColumnQry = sColumnQry + "^" + Convert.ToString(dsSectionDetails.Tables[0].Rows[i]["sFocusFieldName"]);
+                                sColumnQry = sColumnQry + "," + Convert.ToString(dsSectionDetails.Tables[0].Rows[i]["sColumn"]);
                                 break;
                             }
                         }                       
