@@ -92,19 +92,19 @@ namespace DradeVel.BL
                                         // splits the same way.
                                         if (HttpRuntime.AppDomainAppId != null)
                                         {
-                                            string sError3 = string.Empty;
-                                            string sError4 = string.Empty;
+                                            string sAPIDataErr = string.Empty;
+                                            string sTableInfoErr = string.Empty;
                                             MasterGeneration objMgr = new MasterGeneration(iCompId);
-                                            mapi = objMgr.GetMasterAPIData(_iMasterTypeId, iCountryId, 0, 1, 0, objMgr.GetTableInfo(_iMasterTypeId, iCountryId, ref sError4), false, ref sError3, iCompId);
+                                            mapi = objMgr.GetMasterAPIData(_iMasterTypeId, iCountryId, 0, 1, 0, objMgr.GetTableInfo(_iMasterTypeId, iCountryId, ref sTableInfoErr), false, ref sAPIDataErr, iCompId);
 
-                                            if (!string.IsNullOrEmpty(sError4))
+                                            if (!string.IsNullOrEmpty(sTableInfoErr))
                                             {
-                                                FConvert.LogFile("Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLPreferences] CreateUpdateCountryMasters : GetTableInfo - " + sError4);
+                                                FConvert.LogFile("Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLPreferences] CreateUpdateCountryMasters : GetTableInfo - " + sTableInfoErr);
                                             }
 
-                                            if (!string.IsNullOrEmpty(sError3))
+                                            if (!string.IsNullOrEmpty(sAPIDataErr))
                                             {
-                                                FConvert.LogFile("Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLPreferences] CreateUpdateCountryMasters : GetMasterAPIData - " + sError3);
+                                                FConvert.LogFile("Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLPreferences] CreateUpdateCountryMasters : GetMasterAPIData - " + sAPIDataErr);
                                             }
                                         }
                                         else
@@ -127,27 +127,27 @@ namespace DradeVel.BL
                                         // one.
                                         if (!string.IsNullOrWhiteSpace(item.ISOAlpha2Code))
                                         {
-                                            string sError5 = string.Empty;
+                                            string sUpdateErr = string.Empty;
 
                                             if (HttpRuntime.AppDomainAppId != null)
                                             {
-                                                int iret = objMG.SaveMaster(mapi, ref sError5, iCompId, LoginId);
+                                                int iret = objMG.SaveMaster(mapi, ref sUpdateErr, iCompId, LoginId);
 
-                                                if (!string.IsNullOrEmpty(sError5))
+                                                if (!string.IsNullOrEmpty(sUpdateErr))
                                                 {
-                                                    FConvert.LogFile("Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLPreferences] CreateUpdateCountryMasters : Update - SaveMaster (" + item.Name + ") - " + sError5);
+                                                    FConvert.LogFile("Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLPreferences] CreateUpdateCountryMasters : Update - SaveMaster (" + item.Name + ") - " + sUpdateErr);
                                                 }
                                             }
                                             else
                                             {
-                                                // sError5 is passed by value into the request, so it
+                                                // sUpdateErr is passed by value into the request, so it
                                                 // stays empty here and this log line does not fire
                                                 // from the call's own result.
-                                                Output objOut = Connection.CallServeRequest(ServiceType.Masters, MastersMethods.SaveMaster, mapi, sError5);
+                                                Output objOut = Connection.CallServeRequest(ServiceType.Masters, MastersMethods.SaveMaster, mapi, sUpdateErr);
 
-                                                if (!string.IsNullOrEmpty(sError5))
+                                                if (!string.IsNullOrEmpty(sUpdateErr))
                                                 {
-                                                    FConvert.LogFile("Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLPreferences] CreateUpdateCountryMasters : Update - CallServeRequest (" + item.Name + ") - " + sError5);
+                                                    FConvert.LogFile("Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLPreferences] CreateUpdateCountryMasters : Update - CallServeRequest (" + item.Name + ") - " + sUpdateErr);
                                                 }
                                             }
                                         }
@@ -190,24 +190,24 @@ namespace DradeVel.BL
 
                                     if (!string.IsNullOrWhiteSpace(item.ISOAlpha2Code))
                                     {
-                                        string sError2 = string.Empty;
+                                        string sCreateErr = string.Empty;
 
                                         if (HttpRuntime.AppDomainAppId != null)
                                         {
-                                            int iret = objMG.SaveMaster(objAPI, ref sError2, iCompId, LoginId);
+                                            int iret = objMG.SaveMaster(objAPI, ref sCreateErr, iCompId, LoginId);
 
-                                            if (!string.IsNullOrEmpty(sError2))
+                                            if (!string.IsNullOrEmpty(sCreateErr))
                                             {
-                                                FConvert.LogFile("Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLPreferences] CreateUpdateCountryMasters : Update - SaveMaster (" + item.Name + ") - " + sError2);
+                                                FConvert.LogFile("Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLPreferences] CreateUpdateCountryMasters : Update - SaveMaster (" + item.Name + ") - " + sCreateErr);
                                             }
                                         }
                                         else
                                         {
-                                            Output objOut = Connection.CallServeRequest(ServiceType.Masters, MastersMethods.SaveMaster, objAPI, sError2);
+                                            Output objOut = Connection.CallServeRequest(ServiceType.Masters, MastersMethods.SaveMaster, objAPI, sCreateErr);
 
-                                            if (!string.IsNullOrEmpty(sError2))
+                                            if (!string.IsNullOrEmpty(sCreateErr))
                                             {
-                                                FConvert.LogFile("Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLPreferences] CreateUpdateCountryMasters : Create - CallServeRequest (" + item.Name + ") - " + sError2);
+                                                FConvert.LogFile("Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLPreferences] CreateUpdateCountryMasters : Create - CallServeRequest (" + item.Name + ") - " + sCreateErr);
                                             }
                                         }
                                     }
@@ -327,7 +327,7 @@ namespace DradeVel.BL
 
                     MasterAPI mapi = new MasterAPI();
 
-                    string sError1 = string.Empty;
+                    string sSaveErr = string.Empty;
                     // Lookup is first by exact name, then by TIN through GetPOSStateiMasterId, so
                     // a state renamed in the list still matches its existing record through the
                     // TIN and gets the new name written over it.
@@ -363,21 +363,21 @@ namespace DradeVel.BL
                         if (HttpRuntime.AppDomainAppId != null)
                         {
                             string sInfo = string.Empty;
-                            string sError1_2 = string.Empty;
+                            string sAPIDataErr = string.Empty;
                             // In the web process the company comes from the session's CompanyId,
                             // not from iCompId, so the fetch can read a different company than the
                             // one SaveMaster writes to if the two differ.
-                            MasterGeneration objMg1_3 = new MasterGeneration(Convert.ToInt32(HttpContext.Current.Session["CompanyId"]));
-                            mapi = objMg1_3.GetMasterAPIData(iMasterTypeId, iStateMastiId, 0, 1, 0, objMg1_3.GetTableInfo(iMasterTypeId, iStateMastiId, ref sInfo), false, ref sError1_2, Convert.ToInt32(HttpContext.Current.Session["CompanyId"]));
+                            MasterGeneration objWebMasterGen = new MasterGeneration(Convert.ToInt32(HttpContext.Current.Session["CompanyId"]));
+                            mapi = objWebMasterGen.GetMasterAPIData(iMasterTypeId, iStateMastiId, 0, 1, 0, objWebMasterGen.GetTableInfo(iMasterTypeId, iStateMastiId, ref sInfo), false, ref sAPIDataErr, Convert.ToInt32(HttpContext.Current.Session["CompanyId"]));
 
                             if (!string.IsNullOrEmpty(sInfo))
                             {
                                 FConvert.LogFile("Focus8GSTBLW.log", System.DateTime.Now.ToString() + " [BLPreferences] StateMastersCreation : GetMasterAPIData - " + sInfo);
                             }
 
-                            if (!string.IsNullOrEmpty(sError1_2))
+                            if (!string.IsNullOrEmpty(sAPIDataErr))
                             {
-                                FConvert.LogFile("Focus8GSTBLW.log", System.DateTime.Now.ToString() + " [BLPreferences] StateMastersCreation : GetMasterAPIData - " + sError1_2);
+                                FConvert.LogFile("Focus8GSTBLW.log", System.DateTime.Now.ToString() + " [BLPreferences] StateMastersCreation : GetMasterAPIData - " + sAPIDataErr);
                             }
                         }
                         else
@@ -403,20 +403,20 @@ namespace DradeVel.BL
                     {
                         if (HttpRuntime.AppDomainAppId != null)
                         {
-                            int iret = objMG.SaveMaster(mapi, ref sError1, iCompId, LoginId);
+                            int iret = objMG.SaveMaster(mapi, ref sSaveErr, iCompId, LoginId);
 
-                            if (!string.IsNullOrEmpty(sError1))
+                            if (!string.IsNullOrEmpty(sSaveErr))
                             {
-                                FConvert.LogFile("Focus8GSTBLW.log", System.DateTime.Now.ToString() + " [BLPreferences] StateMastersCreation : SaveMaster - " + sError1);
+                                FConvert.LogFile("Focus8GSTBLW.log", System.DateTime.Now.ToString() + " [BLPreferences] StateMastersCreation : SaveMaster - " + sSaveErr);
                             }
                         }
                         else
                         {
-                            Output objOut = Connection.CallServeRequest(ServiceType.Masters, MastersMethods.SaveMaster, mapi, sError1);
+                            Output objOut = Connection.CallServeRequest(ServiceType.Masters, MastersMethods.SaveMaster, mapi, sSaveErr);
 
-                            if (!string.IsNullOrEmpty(sError1))
+                            if (!string.IsNullOrEmpty(sSaveErr))
                             {
-                                FConvert.LogFile("Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLPreferences] StateMastersCreation : CallServeRequest - " + sError1);
+                                FConvert.LogFile("Focus8GSTBL.log", System.DateTime.Now.ToString() + " [BLPreferences] StateMastersCreation : CallServeRequest - " + sSaveErr);
                             }
 
                             // Only the server-call branch reads the returned id; a ReturnData of 0
@@ -577,18 +577,18 @@ namespace DradeVel.BL
                         if (HttpRuntime.AppDomainAppId != null)
                         {
                             string sInfo = string.Empty;
-                            string sError1_2 = string.Empty;
-                            MasterGeneration objMg1_3 = new MasterGeneration(Convert.ToInt32(HttpContext.Current.Session["CompanyId"]));
-                            mapi = objMg1_3.GetMasterAPIData(iMasterTypeId, iMastiId, 0, 1, 0, objMg1_3.GetTableInfo(iMasterTypeId, iMastiId, ref sInfo), false, ref sError1_2, Convert.ToInt32(HttpContext.Current.Session["CompanyId"]));
+                            string sAPIDataErr = string.Empty;
+                            MasterGeneration objWebMasterGen = new MasterGeneration(Convert.ToInt32(HttpContext.Current.Session["CompanyId"]));
+                            mapi = objWebMasterGen.GetMasterAPIData(iMasterTypeId, iMastiId, 0, 1, 0, objWebMasterGen.GetTableInfo(iMasterTypeId, iMastiId, ref sInfo), false, ref sAPIDataErr, Convert.ToInt32(HttpContext.Current.Session["CompanyId"]));
 
                             if (!string.IsNullOrEmpty(sInfo))
                             {
                                 FConvert.LogFile("Focus8GSTBLW.log", System.DateTime.Now.ToString() + " [BLPreferences] DamanDiuMastersCreation : GetMasterAPIData - " + sInfo);
                             }
 
-                            if (!string.IsNullOrEmpty(sError1_2))
+                            if (!string.IsNullOrEmpty(sAPIDataErr))
                             {
-                                FConvert.LogFile("Focus8GSTBLW.log", System.DateTime.Now.ToString() + " [BLPreferences] DamanDiuMastersCreation : GetMasterAPIData - " + sError1_2);
+                                FConvert.LogFile("Focus8GSTBLW.log", System.DateTime.Now.ToString() + " [BLPreferences] DamanDiuMastersCreation : GetMasterAPIData - " + sAPIDataErr);
                             }
                         }
                         else
