@@ -288,12 +288,12 @@ namespace DradeVel.BL
                                     // Re-queries after the post, so the method returns an id only
                                     // if the master row now exists. It is also reached when no URL
                                     // was given.
-                                    DataSet dsmast1 = objBLReg.GetData("select iMasterTypeId from cCore_MasterDef where sMasterName='" + EscapeSqlText(sMasterName) + "'", ref sError, iCompId);
-                                    if (dsmast1 != null)
+                                    DataSet dsNewMaster = objBLReg.GetData("select iMasterTypeId from cCore_MasterDef where sMasterName='" + EscapeSqlText(sMasterName) + "'", ref sError, iCompId);
+                                    if (dsNewMaster != null)
                                     {
-                                        if (dsmast1.Tables[0].Rows.Count > 0)
+                                        if (dsNewMaster.Tables[0].Rows.Count > 0)
                                         {
-                                            iMasterTypeId = Convert.ToInt32(dsmast1.Tables[0].Rows[0]["iMasterTypeId"]);
+                                            iMasterTypeId = Convert.ToInt32(dsNewMaster.Tables[0].Rows[0]["iMasterTypeId"]);
                                         }
                                     }
                                 }
@@ -327,13 +327,13 @@ namespace DradeVel.BL
                 Enblelyte = GETLytePreferences(iCompId, IyearID, ref icount);
                 if (Enblelyte != null)
                 {
-                    string sSql1 = string.Empty;
+                    string sSaveQuery = string.Empty;
                     if (icount > 0)
                     {
                         // The row matching IyearID is updated, but iYearId is set to
                         // objEnblLytePref.YearId. If the two differ, the row moves to the other
                         // year.
-                        sSql1 = "Update cGST_Enable_Corepreferences set iYearId=" + objEnblLytePref.YearId.ToString() + ","
+                        sSaveQuery = "Update cGST_Enable_Corepreferences set iYearId=" + objEnblLytePref.YearId.ToString() + ","
                        + "bBillwise=" + (objEnblLytePref.bBillwise == true ? 1 : 0).ToString() + ""
                        + ",bBatch=" + (objEnblLytePref.bBatch == true ? 1 : 0).ToString() + "" +
                        ",bSMS=" + (objEnblLytePref.bSMS == true ? 1 : 0).ToString() + "" + ",bEmail=" + (objEnblLytePref.bEmail == true ? 1 : 0).ToString() +
@@ -346,7 +346,7 @@ namespace DradeVel.BL
                     }
                     else
                     {
-                        sSql1 = "INSERT INTO cGST_Enable_Corepreferences(iYearId,bBillwise,bBatch,bSMS,bEmail,bTAG,bMultiTAG,bEnablePOS,sTagname,bNegativestock,iEmailSendType) VALUES(" + objEnblLytePref.YearId.ToString() + "," +
+                        sSaveQuery = "INSERT INTO cGST_Enable_Corepreferences(iYearId,bBillwise,bBatch,bSMS,bEmail,bTAG,bMultiTAG,bEnablePOS,sTagname,bNegativestock,iEmailSendType) VALUES(" + objEnblLytePref.YearId.ToString() + "," +
                             " " + (objEnblLytePref.bBillwise == true ? 1 : 0).ToString() + "" +
                             "," + (objEnblLytePref.bBatch == true ? 1 : 0).ToString() + "" +
                             "," + (objEnblLytePref.bSMS == true ? 1 : 0).ToString() + "" +
@@ -358,7 +358,7 @@ namespace DradeVel.BL
                             "," + (objEnblLytePref.bNegativestock == true ? 1 : 0).ToString() + "" +
                             "," + objEnblLytePref.iEmailSendType.ToString() + ")";
                     }
-                    rslt = objBLReg.GetExecute(sSql1, ref sError, iCompId);
+                    rslt = objBLReg.GetExecute(sSaveQuery, ref sError, iCompId);
                 }
                 return rslt;
             }
@@ -383,18 +383,18 @@ namespace DradeVel.BL
                 InvoiceEmailSettings InvEmail = GETInvoiceEmailSettings(iCompId, IyearID, ref icount);
                 if (InvEmail != null)
                 {
-                    string sSql1 = string.Empty;
+                    string sSaveQuery = string.Empty;
                     if (icount > 0)
                     {
-                        sSql1 = "update cCore_PreferenceVal_" + IyearID.ToString() + " set iValue=" + iEmailSendType.ToString() + " where iCategory=4 and iFieldId=32";
+                        sSaveQuery = "update cCore_PreferenceVal_" + IyearID.ToString() + " set iValue=" + iEmailSendType.ToString() + " where iCategory=4 and iFieldId=32";
                     }
                     else
                     {
                         // The positional INSERT assumes the table's columns are exactly
                         // (iCategory, iFieldId, iValue) in that order.
-                        sSql1 = "INSERT INTO cCore_PreferenceVal_" + IyearID.ToString() + " VALUES (4,32," + iEmailSendType.ToString() + ")";
+                        sSaveQuery = "INSERT INTO cCore_PreferenceVal_" + IyearID.ToString() + " VALUES (4,32," + iEmailSendType.ToString() + ")";
                     }
-                    iResult = objBLReg.GetExecute(sSql1, ref sSql, iCompId);
+                    iResult = objBLReg.GetExecute(sSaveQuery, ref sSql, iCompId);
                 }
                 return iResult;
             }
@@ -518,13 +518,13 @@ namespace DradeVel.BL
                     // The stored bSelfInvoicesPosted is passed back unchanged, so a save from this
                     // screen never resets it. When there is no row it becomes 0.
                     // bMonthlySelfInvoicesPosted is still taken from the caller.
-                    string sSql1 = "select bSelfInvoicesPosted,bMonthlySelfInvoicesPosted from cGST_Preferences where sCompanyCode='"+EscapeSqlText(objPref.sCompanyCode)+"'";
-                    DataSet Dsdata1 = objBLReg.GetData(sSql1, ref sSql, objPref.iCompanyId);
-                    if(Dsdata1!=null)
+                    string sPostedQuery = "select bSelfInvoicesPosted,bMonthlySelfInvoicesPosted from cGST_Preferences where sCompanyCode='"+EscapeSqlText(objPref.sCompanyCode)+"'";
+                    DataSet dsPosted = objBLReg.GetData(sPostedQuery, ref sSql, objPref.iCompanyId);
+                    if(dsPosted!=null)
                     {
-                        if(Dsdata1.Tables[0].Rows.Count>0)
+                        if(dsPosted.Tables[0].Rows.Count>0)
                         {
-                            bSelfInvoicesPosted = Convert.ToInt32(Dsdata1.Tables[0].Rows[0]["bSelfInvoicesPosted"]);
+                            bSelfInvoicesPosted = Convert.ToInt32(dsPosted.Tables[0].Rows[0]["bSelfInvoicesPosted"]);
                         }
                     }
                     // Numeric values are formatted with the current culture by ToString. Floats
