@@ -834,13 +834,13 @@ namespace DradeVel.BL
                 _SqlCmdText.AppendFormat(" ORDER BY a.PlaceofSupply");
                 string _SqlCommandText = _SqlCmdText.ToString();
 
-                DataSet ds1 = _BLReg.GetData(_SqlCommandText, ref error, iCompId);
-                if (ds1 != null && ds1.Tables.Count > 0)
+                DataSet dsNotes = _BLReg.GetData(_SqlCommandText, ref error, iCompId);
+                if (dsNotes != null && dsNotes.Tables.Count > 0)
                 {
-                    DataTable dt1 = ds1.Tables[0];
-                    if (dt1 != null && dt1.Rows.Count > 0)
+                    DataTable dtNotes = dsNotes.Tables[0];
+                    if (dtNotes != null && dtNotes.Rows.Count > 0)
                     {
-                        _Vouchers = _BLGen.ConvertToList<CDNRCDNURInvoices>(dt1);
+                        _Vouchers = _BLGen.ConvertToList<CDNRCDNURInvoices>(dtNotes);
                     }
                 }
                 else

@@ -957,10 +957,10 @@ namespace DradeVel.BL
                 sbBuilder.AppendFormat(" )a ");
                 sbBuilder.AppendFormat(" ORDER BY a.PlaceofSupply");
 
-                string s1 = sbBuilder.ToString();
+                string sNotesQuery = sbBuilder.ToString();
 
                 DataSet ds = null;
-                ds = _BLReg.GetData(s1, ref sVoucherTypes, iCompId);
+                ds = _BLReg.GetData(sNotesQuery, ref sVoucherTypes, iCompId);
                 if (ds != null && ds.Tables.Count > 0)
                 {
                     DataTable dtCDNR = ds.Tables[0];

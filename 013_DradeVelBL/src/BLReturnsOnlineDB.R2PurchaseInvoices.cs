@@ -734,8 +734,8 @@ namespace DradeVel.BL
                 }
                 sb.AppendFormat(" ORDER BY tCore_Header_{0}.sVoucherNo,tCore_Data_{0}.iBodyId", iYearId);
                 #endregion
-                string s1 = sb.ToString();
-                DataSet ds = _BLReg.GetData(s1, ref strErr, iCompId);
+                string sPurchaseQuery = sb.ToString();
+                DataSet ds = _BLReg.GetData(sPurchaseQuery, ref strErr, iCompId);
                 if (ds != null && ds.Tables.Count > 0)
                 {
                     DataTable dt = ds.Tables[0];
