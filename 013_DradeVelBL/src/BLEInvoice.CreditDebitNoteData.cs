@@ -206,12 +206,12 @@ namespace DradeVel.BL
                 sSqlCmd = sSqlcmd.ToString();
                 // A null DataSet means the query failed, and in that case sSql carries the error
                 // text back to the caller.
-                DataSet ds1 = _BLReg.GetData(sSqlCmd, ref sSql, iCompanyId);
-                if (ds1 != null)
+                DataSet dsNote = _BLReg.GetData(sSqlCmd, ref sSql, iCompanyId);
+                if (dsNote != null)
                 {
-                    if (ds1.Tables.Count > 0)
+                    if (dsNote.Tables.Count > 0)
                     {
-                        dtNote = ds1.Tables[0];
+                        dtNote = dsNote.Tables[0];
                     }
                 }
                 else
