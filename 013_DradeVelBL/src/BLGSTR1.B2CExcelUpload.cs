@@ -982,12 +982,12 @@ namespace DradeVel.BL
                 }
                 else
                 {
-                    DataSet ds2 = objBLReg.GetBulkData(sQry, ref sFilingStatus, iCompId);
+                    DataSet dsBulk = objBLReg.GetBulkData(sQry, ref sFilingStatus, iCompId);
 
-                    if (ds2 != null)
+                    if (dsBulk != null)
                     {
-                        if (ds2.Tables.Count > 0)
-                            dtResult = ds2.Tables[0];
+                        if (dsBulk.Tables.Count > 0)
+                            dtResult = dsBulk.Tables[0];
                     }
                     else
                     {
