@@ -435,13 +435,13 @@ namespace DradeVel.BL
 
                         for (int j = 0; j < lstinv.Count; j++)
                         {
-                            var strinum1 = string.Empty;
-                            var strinum11 = string.Empty;
-                            strinum1 = lstinv[j].inum;
+                            var strCurInum = string.Empty;
+                            var strPrevInum = string.Empty;
+                            strCurInum = lstinv[j].inum;
                             if (j > 0)
-                                strinum11 = Convert.ToString(lstinv[j - 1].inum);
+                                strPrevInum = Convert.ToString(lstinv[j - 1].inum);
 
-                            if (j > 0 && strinum1 != strinum11)
+                            if (j > 0 && strCurInum != strPrevInum)
                             {
                                 intrec++;
                                 lstb2bitems.Add(new B2BJs
@@ -571,13 +571,13 @@ namespace DradeVel.BL
 
                         for (int j = 0; j < lstitem.Count; j++)
                         {
-                            var strinum1 = string.Empty;
-                            var strinum11 = string.Empty;
-                            strinum1 = lstitem[j].nt_num;
+                            var strCurNtNum = string.Empty;
+                            var strPrevNtNum = string.Empty;
+                            strCurNtNum = lstitem[j].nt_num;
                             if (j > 0)
-                                strinum11 = Convert.ToString(lstitem[j - 1].nt_num);
+                                strPrevNtNum = Convert.ToString(lstitem[j - 1].nt_num);
 
-                            if (j > 0 && strinum1 != strinum11)
+                            if (j > 0 && strCurNtNum != strPrevNtNum)
                             {
                                 intrec++;
                                 lstitemscdn.Add(new CDNRJs
@@ -745,13 +745,13 @@ namespace DradeVel.BL
 
                         for (int j = 0; j < lstinv.Count; j++)
                         {
-                            var strinum1 = string.Empty;
-                            var strinum11 = string.Empty;
-                            strinum1 = lstinv[j].inum;
+                            var strCurInum = string.Empty;
+                            var strPrevInum = string.Empty;
+                            strCurInum = lstinv[j].inum;
                             if (j > 0)
-                                strinum11 = Convert.ToString(lstinv[j - 1].inum);
+                                strPrevInum = Convert.ToString(lstinv[j - 1].inum);
 
-                            if (j > 0 && strinum1 != strinum11)
+                            if (j > 0 && strCurInum != strPrevInum)
                             {
                                 intrec++;
                                 lstb2clitems.Add(new B2CLJs
@@ -853,13 +853,13 @@ namespace DradeVel.BL
 
                         for (int j = 0; j < lstinv.Count; j++)
                         {
-                            var strinum1 = string.Empty;
-                            var strinum11 = string.Empty;
-                            strinum1 = lstinv[j].inum;
+                            var strCurInum = string.Empty;
+                            var strPrevInum = string.Empty;
+                            strCurInum = lstinv[j].inum;
                             if (j > 0)
-                                strinum11 = Convert.ToString(lstinv[j - 1].inum);
+                                strPrevInum = Convert.ToString(lstinv[j - 1].inum);
 
-                            if (j > 0 && strinum1 != strinum11)
+                            if (j > 0 && strCurInum != strPrevInum)
                             {
                                 intrec++;
                                 lstexpitems.Add(new EXPJs
