@@ -745,56 +745,56 @@ namespace DradeVel.BL
                 {
                     strQrySec = "select sSectionName,sd.* from cGST_Sections_" + GetiYearID.iYearID + " s Join cGST_Sectiondetails_" + GetiYearID.iYearID + " sd on s.iSId=sd.iSId where s.iVoucherType=" + iVoucherType;
 
-                    DataSet dsRefNoSec1 = objBLreg.GetData(strQrySec, ref sErrorPref, 0);
+                    DataSet dsSectionDetails = objBLreg.GetData(strQrySec, ref sErrorPref, 0);
 
-                    if (dsRefNoSec1 != null)
+                    if (dsSectionDetails != null)
                     {
                         // Builds "field,column" pairs joined by '^'. For example, crt(F1,C1),
                         // srt(F2,C2), irt(F3,C3) and csrt(F4,C4) give "F1,C1^F2,C2^F3,C3^F4,C4".
                         // Rows after the first csrt row are never read, so the result depends on
                         // the order the rows come back in.
-                        for (int iSec = 0; iSec < dsRefNoSec1.Tables[0].Rows.Count; iSec++)
+                        for (int iSec = 0; iSec < dsSectionDetails.Tables[0].Rows.Count; iSec++)
                         {
                             // In the IMP section only irt and csrt are used, and irt starts the
                             // string afresh. Every other section starts afresh at crt.
-                            if (Convert.ToString(dsRefNoSec1.Tables[0].Rows[iSec]["sSectionName"]) == "IMP")
+                            if (Convert.ToString(dsSectionDetails.Tables[0].Rows[iSec]["sSectionName"]) == "IMP")
                             {
-                                if (Convert.ToString(dsRefNoSec1.Tables[0].Rows[iSec]["sParameterName"]) == "irt")
+                                if (Convert.ToString(dsSectionDetails.Tables[0].Rows[iSec]["sParameterName"]) == "irt")
                                 {
                                     // Convert.ToString never returns null for a DataRow value, so
                                     // a DBNull field gives an empty text here.
-                                    sColumnQry = Convert.ToString(dsRefNoSec1.Tables[0].Rows[iSec]["sFocusFieldName"]) ?? "";
-                                    sColumnQry = sColumnQry + "," + Convert.ToString(dsRefNoSec1.Tables[0].Rows[iSec]["sColumn"]);
+                                    sColumnQry = Convert.ToString(dsSectionDetails.Tables[0].Rows[iSec]["sFocusFieldName"]) ?? "";
+                                    sColumnQry = sColumnQry + "," + Convert.ToString(dsSectionDetails.Tables[0].Rows[iSec]["sColumn"]);
                                 }
-                                if (Convert.ToString(dsRefNoSec1.Tables[0].Rows[iSec]["sParameterName"]) == "csrt")
+                                if (Convert.ToString(dsSectionDetails.Tables[0].Rows[iSec]["sParameterName"]) == "csrt")
                                 {
-                                    sColumnQry = sColumnQry + "^" + Convert.ToString(dsRefNoSec1.Tables[0].Rows[iSec]["sFocusFieldName"]);
-                                    sColumnQry = sColumnQry + "," + Convert.ToString(dsRefNoSec1.Tables[0].Rows[iSec]["sColumn"]);
+                                    sColumnQry = sColumnQry + "^" + Convert.ToString(dsSectionDetails.Tables[0].Rows[iSec]["sFocusFieldName"]);
+                                    sColumnQry = sColumnQry + "," + Convert.ToString(dsSectionDetails.Tables[0].Rows[iSec]["sColumn"]);
                                     break;
                                 }
                             }
                             else
                             {
-                                if (Convert.ToString(dsRefNoSec1.Tables[0].Rows[iSec]["sParameterName"]) == "crt")
+                                if (Convert.ToString(dsSectionDetails.Tables[0].Rows[iSec]["sParameterName"]) == "crt")
                                 {
-                                    sColumnQry = Convert.ToString(dsRefNoSec1.Tables[0].Rows[iSec]["sFocusFieldName"]) ?? "";
-                                    sColumnQry = sColumnQry + "," + Convert.ToString(dsRefNoSec1.Tables[0].Rows[iSec]["sColumn"]);
+                                    sColumnQry = Convert.ToString(dsSectionDetails.Tables[0].Rows[iSec]["sFocusFieldName"]) ?? "";
+                                    sColumnQry = sColumnQry + "," + Convert.ToString(dsSectionDetails.Tables[0].Rows[iSec]["sColumn"]);
                                 }
-                                if (Convert.ToString(dsRefNoSec1.Tables[0].Rows[iSec]["sParameterName"]) == "srt")
+                                if (Convert.ToString(dsSectionDetails.Tables[0].Rows[iSec]["sParameterName"]) == "srt")
                                 {
-                                    sColumnQry = sColumnQry + "^" + Convert.ToString(dsRefNoSec1.Tables[0].Rows[iSec]["sFocusFieldName"]);
-                                    sColumnQry = sColumnQry + "," + Convert.ToString(dsRefNoSec1.Tables[0].Rows[iSec]["sColumn"]);
+                                    sColumnQry = sColumnQry + "^" + Convert.ToString(dsSectionDetails.Tables[0].Rows[iSec]["sFocusFieldName"]);
+                                    sColumnQry = sColumnQry + "," + Convert.ToString(dsSectionDetails.Tables[0].Rows[iSec]["sColumn"]);
                                 }
 
-                                if (Convert.ToString(dsRefNoSec1.Tables[0].Rows[iSec]["sParameterName"]) == "irt")
+                                if (Convert.ToString(dsSectionDetails.Tables[0].Rows[iSec]["sParameterName"]) == "irt")
                                 {
-                                    sColumnQry = sColumnQry + "^" + Convert.ToString(dsRefNoSec1.Tables[0].Rows[iSec]["sFocusFieldName"]);
-                                    sColumnQry = sColumnQry + "," + Convert.ToString(dsRefNoSec1.Tables[0].Rows[iSec]["sColumn"]);
+                                    sColumnQry = sColumnQry + "^" + Convert.ToString(dsSectionDetails.Tables[0].Rows[iSec]["sFocusFieldName"]);
+                                    sColumnQry = sColumnQry + "," + Convert.ToString(dsSectionDetails.Tables[0].Rows[iSec]["sColumn"]);
                                 }
-                                if (Convert.ToString(dsRefNoSec1.Tables[0].Rows[iSec]["sParameterName"]) == "csrt")
+                                if (Convert.ToString(dsSectionDetails.Tables[0].Rows[iSec]["sParameterName"]) == "csrt")
                                 {
-                                    sColumnQry = sColumnQry + "^" + Convert.ToString(dsRefNoSec1.Tables[0].Rows[iSec]["sFocusFieldName"]);
-                                    sColumnQry = sColumnQry + "," + Convert.ToString(dsRefNoSec1.Tables[0].Rows[iSec]["sColumn"]);
+                                    sColumnQry = sColumnQry + "^" + Convert.ToString(dsSectionDetails.Tables[0].Rows[iSec]["sFocusFieldName"]);
+                                    sColumnQry = sColumnQry + "," + Convert.ToString(dsSectionDetails.Tables[0].Rows[iSec]["sColumn"]);
                                     break;
                                 }
                             }
