@@ -74,9 +74,9 @@ namespace DradeVel.BL
                     objItmDel = new ItmDet();
 
                     string sCtin = string.Empty;
-                    string sCtin1 = string.Empty;
+                    string sPrevCtin = string.Empty;
                     string sInum = string.Empty;
-                    string sInum1 = string.Empty;
+                    string sLastInum = string.Empty;
                     int itemno = 0;
                     for (int i = 0; i < dsB2bData.Rows.Count; i++)
                     {
@@ -84,8 +84,8 @@ namespace DradeVel.BL
                         sCtin = Convert.ToString(dr["ctin"]);
                         // A party change is detected by comparing this row with the previous row,
                         // not with the last group built.
-                        if (i > 0) sCtin1 = Convert.ToString(dsB2bData.Rows[i - 1]["ctin"]);
-                        if (i == 0 || sCtin != sCtin1)
+                        if (i > 0) sPrevCtin = Convert.ToString(dsB2bData.Rows[i - 1]["ctin"]);
+                        if (i == 0 || sCtin != sPrevCtin)
                         {
                             // The first party only opens a group. Every later party first attaches
                             // the invoices and items collected so far to the group before it.
@@ -109,8 +109,8 @@ namespace DradeVel.BL
                         // The invoice number is compared with the last invoice of the current
                         // party only. Because lstInv is renewed on each party change, the same
                         // invoice number under a new party starts a fresh invoice.
-                        if (lstInv.Count > 0) sInum1 = lstInv[lstInv.Count - 1].inum; else sInum1 = "";
-                        if (i == 0 || sInum != sInum1)
+                        if (lstInv.Count > 0) sLastInum = lstInv[lstInv.Count - 1].inum; else sLastInum = "";
+                        if (i == 0 || sInum != sLastInum)
                         {
                             // Item numbers restart at 1 for each invoice.
                             itemno = 0;
@@ -149,18 +149,18 @@ namespace DradeVel.BL
 
                     string sInum = string.Empty;
                     string sInum1 = string.Empty;
-                    string scin2 = string.Empty;
-                    string cdnrCtin = string.Empty;
+                    string sCurInum = string.Empty;
+                    string sLastInum = string.Empty;
                     int itemno = 0;
                     for (int i = 0; i < dsB2bURData.Rows.Count; i++)
                     {
                         DataRow dr = dsB2bURData.Rows[i];
 
-                        scin2 = Convert.ToString(dr["inum"]);
+                        sCurInum = Convert.ToString(dr["inum"]);
                         // Unregistered purchases have no party level. They are grouped by invoice
                         // number alone, compared with the last invoice built.
-                        if (i > 0) cdnrCtin = lstB2BURInv[lstB2BURInv.Count - 1].inum; else cdnrCtin = "";
-                        if (i == 0 || scin2 != cdnrCtin)
+                        if (i > 0) sLastInum = lstB2BURInv[lstB2BURInv.Count - 1].inum; else sLastInum = "";
+                        if (i == 0 || sCurInum != sLastInum)
                         {
                             itemno = 0;
                             if (i > 0 && lstB2BURInv.Count > 0) lstB2BURInv[lstB2BURInv.Count - 1].itms = lstB2BURkk;
@@ -190,7 +190,7 @@ namespace DradeVel.BL
                     string inum = string.Empty;
                     string inum1 = string.Empty;
                     string inum2 = string.Empty;
-                    string ntinv = string.Empty;
+                    string sLastInum = string.Empty;
                     int itemno = 0;
                     for (int i = 0; i < dsIMPSData.Rows.Count; i++)
                     {
@@ -200,8 +200,8 @@ namespace DradeVel.BL
                         // Imports of services are grouped by invoice number like the unregistered
                         // purchases. They carry only integrated tax and cess, with no central or
                         // state amount.
-                        if (i > 0) ntinv = lstImpServ[lstImpServ.Count - 1].inum; else ntinv = "";
-                        if (i == 0 || inum != ntinv)
+                        if (i > 0) sLastInum = lstImpServ[lstImpServ.Count - 1].inum; else sLastInum = "";
+                        if (i == 0 || inum != sLastInum)
                         {
                             itemno = 0;
                             if (i > 0 && lstImpServ.Count > 0) lstImpServ[lstImpServ.Count - 1].itms = lstCDNkk;
@@ -226,25 +226,25 @@ namespace DradeVel.BL
                 {
                     List<AT> lstat = new List<AT>();
                     List<ATmDet> lstatdet = new List<ATmDet>();
-                    string pos1 = string.Empty;
-                    string pos2 = string.Empty;
+                    string sCurPos = string.Empty;
+                    string sPrevPos = string.Empty;
                     int itemno = 0;
                     for (int i = 0; i < dsAPData.Rows.Count; i++)
                     {
                         DataRow dr = dsAPData.Rows[i];
-                        pos1 = Convert.ToString(dr["pos"]);
+                        sCurPos = Convert.ToString(dr["pos"]);
 
                         // Rows with a blank place of supply are dropped. The previous-row
                         // comparison below still reads the raw row before, even if that row was
                         // dropped. So a blank row between two rows with the same place of supply
                         // splits them into two groups.
-                        if (string.IsNullOrWhiteSpace(pos1))
+                        if (string.IsNullOrWhiteSpace(sCurPos))
                             continue;
 
-                        if (i > 0) pos2 = Convert.ToString(dsAPData.Rows[i - 1]["pos"]); else pos2 = "";
+                        if (i > 0) sPrevPos = Convert.ToString(dsAPData.Rows[i - 1]["pos"]); else sPrevPos = "";
                         // Advance rows are grouped by place of supply. flag and sply_ty are taken
                         // from the first row of each group.
-                        if (i == 0 || pos1 != pos2)
+                        if (i == 0 || sCurPos != sPrevPos)
                         {
                             itemno = 0;
                             if (lstat.Count == 0)
@@ -282,22 +282,22 @@ namespace DradeVel.BL
                 {
                     List<txpd> lsttxpd = new List<txpd>();
                     List<TXPitms> lsttxpitem = new List<TXPitms>();
-                    string spos1 = string.Empty;
-                    string spos2 = string.Empty;
+                    string sCurPos = string.Empty;
+                    string sPrevPos = string.Empty;
                     int sitemno = 0;
                     for (int j = 0; j < dsAPADJData.Rows.Count; j++)
                     {
                         DataRow dr = dsAPADJData.Rows[j];
-                        spos1 = Convert.ToString(dr["pos"]);
+                        sCurPos = Convert.ToString(dr["pos"]);
 
                         // Blank places of supply are dropped here as in the advance table. The
                         // same splitting applies when a dropped row sits between equal places of
                         // supply.
-                        if (string.IsNullOrWhiteSpace(spos1))
+                        if (string.IsNullOrWhiteSpace(sCurPos))
                             continue;
 
-                        if (j > 0) spos2 = Convert.ToString(dsAPADJData.Rows[j - 1]["pos"]); else spos2 = "";
-                        if (j == 0 || spos1 != spos2)
+                        if (j > 0) sPrevPos = Convert.ToString(dsAPADJData.Rows[j - 1]["pos"]); else sPrevPos = "";
+                        if (j == 0 || sCurPos != sPrevPos)
                         {
                             sitemno = 0;
                             if (lsttxpd.Count == 0)
@@ -335,11 +335,11 @@ namespace DradeVel.BL
                     List<CDNItm> lstCDNItm = new List<CDNItm>();
 
                     string ctin = string.Empty;
-                    string ctin1 = string.Empty;
-                    string ctin3 = string.Empty;
-                    string ntinv = string.Empty;
-                    string ntinv1 = string.Empty;
-                    string ntinv2 = string.Empty;
+                    string sPrevCtin = string.Empty;
+                    string sLastNtty = string.Empty;
+                    string sCurNtNum = string.Empty;
+                    string sCurNtty = string.Empty;
+                    string sLastNtNum = string.Empty;
                     int itemno = 0;
                     for (int i = 0; i < dsCDNData.Rows.Count; i++)
                     {
@@ -348,8 +348,8 @@ namespace DradeVel.BL
                         ctin = Convert.ToString(dr["ctin"]);
                         // Credit and debit notes are grouped first by party (compared with the
                         // previous row), then by note.
-                        if (i > 0) ctin1 = Convert.ToString(dsCDNData.Rows[i - 1]["ctin"]);
-                        if (i == 0 || ctin != ctin1)
+                        if (i > 0) sPrevCtin = Convert.ToString(dsCDNData.Rows[i - 1]["ctin"]);
+                        if (i == 0 || ctin != sPrevCtin)
                         {
                             if (lstsCDNR.Count == 0)
                             {
@@ -368,21 +368,21 @@ namespace DradeVel.BL
                         }
 
                         // Condition to chock the entries in lstinv
-                        ntinv = Convert.ToString(dr["nt_num"]);
-                        ntinv1 = Convert.ToString(dr["ntty"]);
+                        sCurNtNum = Convert.ToString(dr["nt_num"]);
+                        sCurNtty = Convert.ToString(dr["ntty"]);
                         if (lstCDNR.Count > 0)
                         {
-                            ntinv2 = lstCDNR[lstCDNR.Count - 1].nt_num;
-                            ctin3 = lstCDNR[lstCDNR.Count - 1].ntty;
+                            sLastNtNum = lstCDNR[lstCDNR.Count - 1].nt_num;
+                            sLastNtty = lstCDNR[lstCDNR.Count - 1].ntty;
                         }
                         else
                         {
-                            ntinv2 = "";
-                            ctin3 = "";
+                            sLastNtNum = "";
+                            sLastNtty = "";
                         }
                         // A note is identified by both its number and its type. The same number
                         // with a different ntty starts a separate note.
-                        if (i == 0 || ntinv != ntinv2 || ntinv1 != ctin3)
+                        if (i == 0 || sCurNtNum != sLastNtNum || sCurNtty != sLastNtty)
                         {
                             if (i > 0 && lstCDNR.Count > 0) lstCDNR[lstCDNR.Count - 1].itms = lstCDNItm;
                             lstCDNItm = new List<CDNItm>();
@@ -413,34 +413,34 @@ namespace DradeVel.BL
                     List<CDNUR> lstCDNURItm = new List<CDNUR>();
                     List<CDNURItm> lstCDNURkk = new List<CDNURItm>();
 
-                    string ntinvType = string.Empty;
-                    string ntinvType1 = string.Empty;
+                    string sCurNtty = string.Empty;
+                    string sLastNtty = string.Empty;
                     string ntinv = string.Empty;
                     string ntinv2 = string.Empty;
-                    string ntinv3 = string.Empty;
-                    string ntinv4 = string.Empty;
+                    string sCurNtNum = string.Empty;
+                    string sLastNtNum = string.Empty;
                     int itemno = 0;
                     for (int i = 0; i < dsCDNUData.Rows.Count; i++)
                     {
                         DataRow dr = dsCDNUData.Rows[i];
 
-                        ntinv3 = Convert.ToString(dr["nt_num"]);
-                        ntinvType = Convert.ToString(dr["ntty"]);
+                        sCurNtNum = Convert.ToString(dr["nt_num"]);
+                        sCurNtty = Convert.ToString(dr["ntty"]);
                         // From the second row on, the list always holds at least the note added
                         // for row 0, so reading its last entry is within range.
                         if (i > 0)
                         {
-                            ntinv4 = lstCDNURItm[lstCDNURItm.Count - 1].nt_num;
-                            ntinvType1 = lstCDNURItm[lstCDNURItm.Count - 1].ntty;
+                            sLastNtNum = lstCDNURItm[lstCDNURItm.Count - 1].nt_num;
+                            sLastNtty = lstCDNURItm[lstCDNURItm.Count - 1].ntty;
                         }
                         else
                         {
-                            ntinv4 = "";
-                            ntinvType1 = "";
+                            sLastNtNum = "";
+                            sLastNtty = "";
                         }
                         // Unregistered notes have no party level. They are grouped by note number
                         // and note type, compared with the last note built.
-                        if (i == 0 || ntinv3 != ntinv4 || ntinvType != ntinvType1)
+                        if (i == 0 || sCurNtNum != sLastNtNum || sCurNtty != sLastNtty)
                         {
                             itemno = 0;
                             if (i > 0 && lstCDNURItm.Count > 0) lstCDNURItm[lstCDNURItm.Count - 1].itms = lstCDNURkk;
