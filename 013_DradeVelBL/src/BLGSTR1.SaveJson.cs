@@ -72,10 +72,10 @@ namespace DradeVel.BL
                     objItem_B2b = new B2Bitem();
 
 
-                    String SO1 = string.Empty;
-                    String prNm4 = string.Empty;
-                    String SO = string.Empty;
-                    String prNme = string.Empty;
+                    String sCurInum = string.Empty;
+                    String sCurCtin = string.Empty;
+                    String sLastInum = string.Empty;
+                    String sPrevCtin = string.Empty;
                     int i = 0;
                     int j = 0;
 
@@ -84,13 +84,13 @@ namespace DradeVel.BL
                     // would produce duplicate customers or invoices.
                     foreach (DataRow drB2B in dsB2bData.Rows)
                     {
-                        prNm4 = drB2B["ctin"].ToString();
+                        sCurCtin = drB2B["ctin"].ToString();
                         // This reads the previous row directly from the table, so i has to equal
                         // the row index. That is why i is incremented once at the end of every
                         // iteration.
                         if (i > 0)
-                            prNme = dsB2bData.Rows[i - 1]["ctin"].ToString();
-                        if (i == 0 || prNm4 != prNme)
+                            sPrevCtin = dsB2bData.Rows[i - 1]["ctin"].ToString();
+                        if (i == 0 || sCurCtin != sPrevCtin)
                         {
                             if (lstInv.Count == 0)
                             {
@@ -128,15 +128,15 @@ namespace DradeVel.BL
                             }
                         }
 
-                        SO1 = drB2B["inum"].ToString();
-                        // An empty invoice list after a customer change makes SO empty, so the
+                        sCurInum = drB2B["inum"].ToString();
+                        // An empty invoice list after a customer change makes sLastInum empty, so the
                         // first invoice of each customer always opens a new entry unless its
                         // number is itself empty.
                         if (lstInv4.Count > 0)
-                            SO = lstInv4[lstInv4.Count - 1].inum;
+                            sLastInum = lstInv4[lstInv4.Count - 1].inum;
                         else
-                            SO = "";
-                        if (i == 0 || SO1 != SO)
+                            sLastInum = "";
+                        if (i == 0 || sCurInum != sLastInum)
                         {
                             if (i > 0)
                             {
@@ -202,21 +202,21 @@ namespace DradeVel.BL
                     List<B2CLitem> ilstItm_B2Cl = new List<B2CLitem>();
 
 
-                    String SO1 = string.Empty;
-                    String prNm5 = string.Empty;
-                    String SO = string.Empty;
-                    String prNme2 = string.Empty;
+                    String sCurInum = string.Empty;
+                    String sCurPos = string.Empty;
+                    String sLastInum = string.Empty;
+                    String sPrevPos = string.Empty;
                     int k = 0;
                     int j = 0;
 
                     foreach (DataRow drB2CL in dsB2CLData.Rows)
                     {
-                        prNm5 = drB2CL["pos"].ToString();
+                        sCurPos = drB2CL["pos"].ToString();
                         if (j > 0)
-                            prNme2 = dsB2CLData.Rows[j - 1]["pos"].ToString();
+                            sPrevPos = dsB2CLData.Rows[j - 1]["pos"].ToString();
                         // Business-to-consumer large invoices are grouped by place of supply and
                         // then invoice number. The rows must be sorted in that order.
-                        if (j == 0 || prNm5 != prNme2)
+                        if (j == 0 || sCurPos != sPrevPos)
                         {
                             if (lstInv2.Count == 0)
                             {
@@ -240,12 +240,12 @@ namespace DradeVel.BL
                             }
                         }
 
-                        SO1 = drB2CL["inum"].ToString();
+                        sCurInum = drB2CL["inum"].ToString();
                         if (lstInv5.Count > 0)
-                            SO = lstInv5[lstInv5.Count - 1].inum;
+                            sLastInum = lstInv5[lstInv5.Count - 1].inum;
                         else
-                            SO = "";
-                        if (j == 0 || SO1 != SO)
+                            sLastInum = "";
+                        if (j == 0 || sCurInum != sLastInum)
                         {
                             if (j > 0)
                             {
@@ -322,20 +322,20 @@ namespace DradeVel.BL
                     ilstItmDet = new List<ItmDet>();
                     List<ExpItmDet> ilstItmDet4 = new List<ExpItmDet>();
 
-                    String SO1 = string.Empty;
-                    String prNm11 = string.Empty;
-                    String SO = string.Empty;
-                    String prNme10 = string.Empty;
+                    String sCurInum = string.Empty;
+                    String sCurExpTyp = string.Empty;
+                    String sLastInum = string.Empty;
+                    String sPrevExpTyp = string.Empty;
                     int j = 0;
 
                     foreach (DataRow drEXP in dsEXPData.Rows)
                     {
-                        prNm11 = drEXP["exp_typ"].ToString();
+                        sCurExpTyp = drEXP["exp_typ"].ToString();
                         if (j > 0)
-                            prNme10 = dsEXPData.Rows[j - 1]["exp_typ"].ToString();
+                            sPrevExpTyp = dsEXPData.Rows[j - 1]["exp_typ"].ToString();
                         // Exports are grouped by exp_typ and then invoice number. The rows must be
                         // sorted that way.
-                        if (j == 0 || prNm11 != prNme10)
+                        if (j == 0 || sCurExpTyp != sPrevExpTyp)
                         {
                             if (lstInv6.Count == 0)
                             {
@@ -360,12 +360,12 @@ namespace DradeVel.BL
                             }
                         }
 
-                        SO1 = drEXP["inum"].ToString();
+                        sCurInum = drEXP["inum"].ToString();
                         if (lstInv7.Count > 0)
-                            SO = lstInv7[lstInv7.Count - 1].inum;
+                            sLastInum = lstInv7[lstInv7.Count - 1].inum;
                         else
-                            SO = "";
-                        if (j == 0 || SO1 != SO)
+                            sLastInum = "";
+                        if (j == 0 || sCurInum != sLastInum)
                         {
                             if (j > 0)
                             {
@@ -413,21 +413,21 @@ namespace DradeVel.BL
                     List<CdnInv> lstInv6 = new List<CdnInv>();
                     List<CDNR_ItmDet> ilstItmDet4 = new List<CDNR_ItmDet>();
 
-                    String SO1 = string.Empty;
-                    String prNm11 = string.Empty;
-                    String SO = string.Empty;
-                    String prNme10 = string.Empty;
+                    String sCurNtNum = string.Empty;
+                    String sCurCtin = string.Empty;
+                    String sLastNtNum = string.Empty;
+                    String sPrevCtin = string.Empty;
                     int k = 0;
                     int j = 0;
 
                     foreach (DataRow drCDNR in dsCDNData.Rows)
                     {
-                        prNm11 = drCDNR["ctin"].ToString();
+                        sCurCtin = drCDNR["ctin"].ToString();
                         if (j > 0)
-                            prNme10 = dsCDNData.Rows[j - 1]["ctin"].ToString();
+                            sPrevCtin = dsCDNData.Rows[j - 1]["ctin"].ToString();
                         // Notes to registered customers are grouped by ctin and then note number.
                         // The rows must be sorted in that order.
-                        if (j == 0 || prNm11 != prNme10)
+                        if (j == 0 || sCurCtin != sPrevCtin)
                         {
                             if (lstInv2.Count == 0)
                             {
@@ -456,12 +456,12 @@ namespace DradeVel.BL
                             }
                         }
 
-                        SO1 = drCDNR["nt_num"].ToString();
+                        sCurNtNum = drCDNR["nt_num"].ToString();
                         if (lstInv6.Count > 0)
-                            SO = lstInv6[lstInv6.Count - 1].nt_num;
+                            sLastNtNum = lstInv6[lstInv6.Count - 1].nt_num;
                         else
-                            SO = "";
-                        if (j == 0 || SO1 != SO)
+                            sLastNtNum = "";
+                        if (j == 0 || sCurNtNum != sLastNtNum)
                         {
                             if (j > 0)
                             {
@@ -517,9 +517,9 @@ namespace DradeVel.BL
                     List<CDNUR_ItmDet> ilstItmDet4 = new List<CDNUR_ItmDet>();
 
                     String prNm10 = string.Empty;
-                    String prNm11 = string.Empty;
+                    String sCurNtNum = string.Empty;
                     String SO2 = string.Empty;
-                    String prNme10 = string.Empty;
+                    String sLastNtNum = string.Empty;
                     int k = 0;
                     int j = 0;
 
@@ -528,14 +528,14 @@ namespace DradeVel.BL
                     {
                         // Credit/debit notes to unregistered buyers have no customer level. Each
                         // note is its own top-level entry, and rows are grouped by note number.
-                        prNm11 = drCDNUR["nt_num"].ToString();
+                        sCurNtNum = drCDNUR["nt_num"].ToString();
                         // This compares with the last note built, not the previous table row. Rows
                         // of one note must still be adjacent, otherwise the note appears twice.
                         if (j > 0)
-                            prNme10 = lstInv2[lstInv2.Count - 1].nt_num;
+                            sLastNtNum = lstInv2[lstInv2.Count - 1].nt_num;
                         else
-                            prNme10 = "";
-                        if (j == 0 || prNm11 != prNme10)
+                            sLastNtNum = "";
+                        if (j == 0 || sCurNtNum != sLastNtNum)
                         {
                             // The finished note gets its items before a new note is started. The
                             // first row has nothing to close.
