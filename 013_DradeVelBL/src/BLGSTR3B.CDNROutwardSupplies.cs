@@ -650,7 +650,7 @@ namespace DradeVel.BL
                             string sPostAccountsValueConId = string.Empty, sPostAccountsValueCESSConId = string.Empty, sPostAccountsValueCESSCon = string.Empty;
                             // This fills the three posting flags for the voucher type. Each one
                             // defaults to "NO" when it is not overwritten.
-                            objBLGen.GetBodyFieldsPostAccountsValue((int)iVoucherType, ref sPostAccountsValue, ref sPostAccountsValue2, ref sPostOneAccountsValue, ref sErrDesc);
+                            objBLGen.GetBodyFieldsPostAccountsValue(iVoucherType, ref sPostAccountsValue, ref sPostAccountsValue2, ref sPostOneAccountsValue, ref sErrDesc);
 
                             // When posting to one account is "YES", the cess amount is added into
                             // the inclusive-tax denominators below.
@@ -724,7 +724,7 @@ namespace DradeVel.BL
                             sbBuild.AppendFormat("'Y' HSN,'' Units,'' FUnits,", companyDateId);
 
                             string sPostAccountsValueConId = string.Empty, sPostAccountsValueCESSConId = string.Empty, sPostAccountsValueCESSCon = string.Empty;
-                            objBLGen.GetBodyFieldsPostAccountsValue((int)iVoucherType, ref sPostAccountsValue, ref sPostAccountsValue2, ref sPostOneAccountsValue, ref sErrDesc);
+                            objBLGen.GetBodyFieldsPostAccountsValue(iVoucherType, ref sPostAccountsValue, ref sPostAccountsValue2, ref sPostOneAccountsValue, ref sErrDesc);
 
                             if (sPostOneAccountsValue == "YES")
                             { sPostAccountsValueCESSCon = "+ CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.csrt) as decimal(20,5))"; }
