@@ -255,7 +255,7 @@ namespace DradeVel.BL
                     }
                     else
                     {
-                        string strErr1 = (string)javaScriptSerializer.Serialize(fASPAccessTokenResponse.error);
+                        string strErr1 = javaScriptSerializer.Serialize(fASPAccessTokenResponse.error);
                         FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " EWaybillGSTINTRANSIDAPI-FocusASP_EWaybillAccessToken : " + strErr1);
                         // The raw serialized error is passed back as strErr, with no special case
                         // for an expired validity.
