@@ -255,11 +255,11 @@ namespace DradeVel.BL
                     }
                     else
                     {
-                        string strErr1 = javaScriptSerializer.Serialize(fASPAccessTokenResponse.error);
-                        FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " EWaybillGSTINTRANSIDAPI-FocusASP_EWaybillAccessToken : " + strErr1);
+                        string strAccessTokenError = javaScriptSerializer.Serialize(fASPAccessTokenResponse.error);
+                        FConvert.LogFile("Focus8GSTBL.log", DateTime.Now.ToString() + " EWaybillGSTINTRANSIDAPI-FocusASP_EWaybillAccessToken : " + strAccessTokenError);
                         // The raw serialized error is passed back as strErr, with no special case
                         // for an expired validity.
-                        strErr = strErr1;
+                        strErr = strAccessTokenError;
                     }
                 }
                 else
