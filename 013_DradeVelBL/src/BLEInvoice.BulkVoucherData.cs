@@ -106,36 +106,36 @@ namespace DradeVel.BL
                         }
                     }
                 }
-                var sQry1 = new StringBuilder();
-                var sVouschrQry1 = string.Empty;
+                var sbBulkQuery = new StringBuilder();
+                var sGroupByColumns = string.Empty;
                 // The outer select re-aggregates the inner rows into one row per voucher. Every
                 // non-aggregated column named here must also be listed in the outer GROUP BY
                 // further down.
-                sQry1.AppendFormat("SELECT VType,VoucherNo,VoucherDate,VoucherName,VoucherType,CustomerName,CustomerGSTIN,HeaderId,Suspended,TypeofTaxpayers,AckNo,AckDt,IRNNumber,EINVCancelDt,", new object[0]);
-                sQry1.AppendFormat("EINVReason,TransactionType,iSupplyType,SupplyType,ExportMap,ExportType,BusinessType,EWBNumber,EWBDistance,EWBGenDt,EWBValiduptoDt,EWBCancelDt,CAST(ISNULL(SUM(TaxableValue), 0) as decimal(20,2)) TaxableValue", new object[0]);
-                sQry1.AppendFormat(" FROM (", new object[0]);
+                sbBulkQuery.AppendFormat("SELECT VType,VoucherNo,VoucherDate,VoucherName,VoucherType,CustomerName,CustomerGSTIN,HeaderId,Suspended,TypeofTaxpayers,AckNo,AckDt,IRNNumber,EINVCancelDt,", new object[0]);
+                sbBulkQuery.AppendFormat("EINVReason,TransactionType,iSupplyType,SupplyType,ExportMap,ExportType,BusinessType,EWBNumber,EWBDistance,EWBGenDt,EWBValiduptoDt,EWBCancelDt,CAST(ISNULL(SUM(TaxableValue), 0) as decimal(20,2)) TaxableValue", new object[0]);
+                sbBulkQuery.AppendFormat(" FROM (", new object[0]);
                 // In item view there is no inner GROUP BY. BodyId stays in the DISTINCT row so
                 // that two lines with equal amounts are not collapsed before the outer SUM.
-                sQry1.AppendFormat("SELECT DISTINCT {0} as VType,v.VoucherNo,VoucherDate,VoucherName,v.VoucherType,ISNULL(bookac.sName, '') CustomerName,ISNULL(BuyerGstin, '') CustomerGSTIN,header.iHeaderId HeaderId,ISNULL(header.bSuspended, 0) Suspended,", (object)iVType);
-                sQry1.AppendFormat("ISNULL(bookac.TypeofTaxpayers, 0) TypeofTaxpayers,", new object[0]);
+                sbBulkQuery.AppendFormat("SELECT DISTINCT {0} as VType,v.VoucherNo,VoucherDate,VoucherName,v.VoucherType,ISNULL(bookac.sName, '') CustomerName,ISNULL(BuyerGstin, '') CustomerGSTIN,header.iHeaderId HeaderId,ISNULL(header.bSuspended, 0) Suspended,", (object)iVType);
+                sbBulkQuery.AppendFormat("ISNULL(bookac.TypeofTaxpayers, 0) TypeofTaxpayers,", new object[0]);
                 if (isItemView)
                 {
-                    sQry1.AppendFormat("data.iBodyId BodyId,", new object[0]);
+                    sbBulkQuery.AppendFormat("data.iBodyId BodyId,", new object[0]);
                     if (_BLGen.CheckVoucherHdrBodyFlds(iCompanyId, iVoucherType, "OtherCharges", 0, ref sQry) == true)
                     {
                         isOtherChrgs = true;
                         // Lines flagged as other charges count as zero. Only the remaining lines
                         // add up to TaxableValue.
-                        sQry1.AppendFormat("CASE WHEN (ISNULL(tbody.OtherCharges,0) = 0) THEN ISNULL(CAST(ABS(data.mAmount2) as decimal(20, 2)),0) ELSE CAST(0 as decimal(20, 2)) END as TaxableValue", new object[0]);
+                        sbBulkQuery.AppendFormat("CASE WHEN (ISNULL(tbody.OtherCharges,0) = 0) THEN ISNULL(CAST(ABS(data.mAmount2) as decimal(20, 2)),0) ELSE CAST(0 as decimal(20, 2)) END as TaxableValue", new object[0]);
                     }
                     else
                     {
-                        sQry1.AppendFormat("ISNULL(CAST(ABS(data.mAmount2) as decimal(20, 2)),0) TaxableValue", new object[0]);
+                        sbBulkQuery.AppendFormat("ISNULL(CAST(ABS(data.mAmount2) as decimal(20, 2)),0) TaxableValue", new object[0]);
                     }
                 }
                 else
                 {
-                    sQry1.AppendFormat("0 BodyId,", new object[0]);
+                    sbBulkQuery.AppendFormat("0 BodyId,", new object[0]);
                     // If the e-invoice Discount column is mapped with iHBSFM 4, the
                     // quantity-times-price fallback does not subtract ItemDiscountCalcValue.
                     bool isDiscountInThem = false; List<EInvoiceMapping> row;
@@ -162,18 +162,18 @@ namespace DradeVel.BL
                                     // ItemTotAmtCalcValue is used when its sum is positive.
                                     // Otherwise qty × price minus discount is used. For example,
                                     // qty 10 at price 50 with a discount of 40 gives 460.00.
-                                    sQry1.Append("CASE WHEN (SUM(ItemTotAmtCalcValue) > 0) THEN CAST(ISNULL(SUM(ABS(ItemTotAmtCalcValue)), 0) as decimal(20,2)) ELSE CAST((ISNULL(SUM(ABS(ItemQty * ItemUnitPrice)), 0) - ISNULL(SUM(ABS(ItemDiscountCalcValue)), 0)) as decimal(20,2)) END as TaxableValue");
+                                    sbBulkQuery.Append("CASE WHEN (SUM(ItemTotAmtCalcValue) > 0) THEN CAST(ISNULL(SUM(ABS(ItemTotAmtCalcValue)), 0) as decimal(20,2)) ELSE CAST((ISNULL(SUM(ABS(ItemQty * ItemUnitPrice)), 0) - ISNULL(SUM(ABS(ItemDiscountCalcValue)), 0)) as decimal(20,2)) END as TaxableValue");
                                 }
                                 else
                                 {
-                                    sQry1.Append("CASE WHEN (SUM(ItemTotAmtCalcValue) > 0) THEN CAST(ISNULL(SUM(ABS(ItemTotAmtCalcValue)), 0) as decimal(20,2)) ELSE CAST(ISNULL(SUM(ABS(ItemQty * ItemUnitPrice)), 0) as decimal(20,2)) END as TaxableValue");
+                                    sbBulkQuery.Append("CASE WHEN (SUM(ItemTotAmtCalcValue) > 0) THEN CAST(ISNULL(SUM(ABS(ItemTotAmtCalcValue)), 0) as decimal(20,2)) ELSE CAST(ISNULL(SUM(ABS(ItemQty * ItemUnitPrice)), 0) as decimal(20,2)) END as TaxableValue");
                                 }
                             }
                             else
-                                sQry1.Append("CASE WHEN (SUM(ItemTotAmtCalcValue) > 0) THEN CAST(ISNULL(SUM(ABS(ItemTotAmtCalcValue)), 0) as decimal(20,2)) ELSE CAST(ISNULL(SUM(ABS(ItemQty * ItemUnitPrice)), 0) as decimal(20,2)) END as TaxableValue");
+                                sbBulkQuery.Append("CASE WHEN (SUM(ItemTotAmtCalcValue) > 0) THEN CAST(ISNULL(SUM(ABS(ItemTotAmtCalcValue)), 0) as decimal(20,2)) ELSE CAST(ISNULL(SUM(ABS(ItemQty * ItemUnitPrice)), 0) as decimal(20,2)) END as TaxableValue");
                         }
                         else
-                            sQry1.Append("CAST(ISNULL(SUM(ABS(ItemQty * ItemUnitPrice)), 0) as decimal(20,2)) TaxableValue");
+                            sbBulkQuery.Append("CAST(ISNULL(SUM(ABS(ItemQty * ItemUnitPrice)), 0) as decimal(20,2)) TaxableValue");
                     }
                     else
                     {
@@ -183,43 +183,43 @@ namespace DradeVel.BL
                             {
                                 if (_BLGen.CheckEInvViewFlds(iVoucherType, "ItemDiscountCalcValue", ref sQry) == true)
                                 {
-                                    sQry1.Append("CASE WHEN (SUM(ItemTotAmtCalcValue) > 0) THEN CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(SUM(ABS(ItemTotAmtCalcValue)), 0) as decimal(20,2)) ELSE CAST(ISNULL(mCurrency.fExchangeRate, 1) * (ISNULL(SUM(ABS(ItemQty * ItemUnitPrice)), 0) - ISNULL(SUM(ABS(ItemDiscountCalcValue)), 0)) as decimal(20,2)) END as TaxableValue");
+                                    sbBulkQuery.Append("CASE WHEN (SUM(ItemTotAmtCalcValue) > 0) THEN CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(SUM(ABS(ItemTotAmtCalcValue)), 0) as decimal(20,2)) ELSE CAST(ISNULL(mCurrency.fExchangeRate, 1) * (ISNULL(SUM(ABS(ItemQty * ItemUnitPrice)), 0) - ISNULL(SUM(ABS(ItemDiscountCalcValue)), 0)) as decimal(20,2)) END as TaxableValue");
                                 }
                                 else
                                 {
-                                    sQry1.Append("CASE WHEN (SUM(ItemTotAmtCalcValue) > 0) THEN CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(SUM(ABS(ItemTotAmtCalcValue)), 0) as decimal(20,2)) ELSE CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(SUM(ABS(ItemQty * ItemUnitPrice)), 0) as decimal(20,2)) END as TaxableValue");
+                                    sbBulkQuery.Append("CASE WHEN (SUM(ItemTotAmtCalcValue) > 0) THEN CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(SUM(ABS(ItemTotAmtCalcValue)), 0) as decimal(20,2)) ELSE CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(SUM(ABS(ItemQty * ItemUnitPrice)), 0) as decimal(20,2)) END as TaxableValue");
                                 }
                             }
                             else
-                                sQry1.Append("CASE WHEN (SUM(ItemTotAmtCalcValue) > 0) THEN CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(SUM(ABS(ItemTotAmtCalcValue)), 0) as decimal(20,2)) ELSE CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(SUM(ABS(ItemQty * ItemUnitPrice)), 0) as decimal(20,2)) END as TaxableValue");
+                                sbBulkQuery.Append("CASE WHEN (SUM(ItemTotAmtCalcValue) > 0) THEN CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(SUM(ABS(ItemTotAmtCalcValue)), 0) as decimal(20,2)) ELSE CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(SUM(ABS(ItemQty * ItemUnitPrice)), 0) as decimal(20,2)) END as TaxableValue");
                         }
                         else
-                            sQry1.Append("CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(SUM(ABS(ItemQty * ItemUnitPrice)), 0) as decimal(20,2)) TaxableValue");
+                            sbBulkQuery.Append("CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(SUM(ABS(ItemQty * ItemUnitPrice)), 0) as decimal(20,2)) TaxableValue");
                         // fExchangeRate is not aggregated, so it has to appear in the inner GROUP
                         // BY.
-                        sVouschrQry1 = sVouschrQry1 + ",mCurrency.fExchangeRate";
+                        sGroupByColumns = sGroupByColumns + ",mCurrency.fExchangeRate";
                     }
                 }
                 if (IRNExist == true)
                 {
-                    sQry1.Append(",ISNULL(theader.AckNo, '') AckNo,ISNULL(theader.AckDt, '') AckDt,ISNULL(theader.IRNNumber, '') IRNNumber,ISNULL(theader.EINVCancelDt, '') EINVCancelDt,ISNULL(theader.EINVReason, 0) EINVReason");
-                    // sVouschrQry1 gathers every non-aggregated theader or bookac column that is
+                    sbBulkQuery.Append(",ISNULL(theader.AckNo, '') AckNo,ISNULL(theader.AckDt, '') AckDt,ISNULL(theader.IRNNumber, '') IRNNumber,ISNULL(theader.EINVCancelDt, '') EINVCancelDt,ISNULL(theader.EINVReason, 0) EINVReason");
+                    // sGroupByColumns gathers every non-aggregated theader or bookac column that is
                     // added to the inner select. Each column appended there must also be appended
                     // here, or the grouped (non-item) query will not run.
-                    sVouschrQry1 = sVouschrQry1 + ",theader.AckNo,theader.AckDt,theader.IRNNumber,theader.EINVCancelDt,theader.EINVReason";
+                    sGroupByColumns = sGroupByColumns + ",theader.AckNo,theader.AckDt,theader.IRNNumber,theader.EINVCancelDt,theader.EINVReason";
                 }
                 else
                 {
-                    sQry1.Append(",'' AckNo,'' AckDt,'' IRNNumber,'' EINVCancelDt,0 EINVReason");
+                    sbBulkQuery.Append(",'' AckNo,'' AckDt,'' IRNNumber,'' EINVCancelDt,0 EINVReason");
                 }
                 if (IsTransactionType == true)
                 {
-                    sQry1.Append(",ISNULL(theader.TransactionType, 0) TransactionType");
-                    sVouschrQry1 = sVouschrQry1 + ",theader.TransactionType";
+                    sbBulkQuery.Append(",ISNULL(theader.TransactionType, 0) TransactionType");
+                    sGroupByColumns = sGroupByColumns + ",theader.TransactionType";
                 }
                 else
                 {
-                    sQry1.Append(",0 TransactionType");
+                    sbBulkQuery.Append(",0 TransactionType");
                 }
                 // Item views and screen type 3 read the supply type from SupplyNoteType. Values 1
                 // to 8 map to labels, and null or any other value gives an empty label.
@@ -227,16 +227,16 @@ namespace DradeVel.BL
                 {
                     if (IsSupplyOrTxnType == true)
                     {
-                        sQry1.AppendFormat(",ISNULL(theader.SupplyNoteType,0) iSupplyType,CASE WHEN (ISNULL(theader.SupplyNoteType,0) = 1) THEN 'B2B' WHEN (ISNULL(theader.SupplyNoteType,0) = 2) THEN 'B2CS' WHEN (ISNULL(theader.SupplyNoteType,0) = 3) THEN 'B2CL' WHEN (ISNULL(theader.SupplyNoteType,0) = 4) THEN 'EXPWP' WHEN (ISNULL(theader.SupplyNoteType,0) = 5) THEN 'EXPWOP' WHEN (ISNULL(theader.SupplyNoteType,0) = 6) THEN 'SEZWP' WHEN (ISNULL(theader.SupplyNoteType,0) = 7) THEN 'SEZWOP' WHEN (ISNULL(theader.SupplyNoteType,0) = 8) THEN 'DEXP' ELSE '' END as SupplyType", new object[0]);
-                        sVouschrQry1 = sVouschrQry1 + ",theader.SupplyNoteType";
+                        sbBulkQuery.AppendFormat(",ISNULL(theader.SupplyNoteType,0) iSupplyType,CASE WHEN (ISNULL(theader.SupplyNoteType,0) = 1) THEN 'B2B' WHEN (ISNULL(theader.SupplyNoteType,0) = 2) THEN 'B2CS' WHEN (ISNULL(theader.SupplyNoteType,0) = 3) THEN 'B2CL' WHEN (ISNULL(theader.SupplyNoteType,0) = 4) THEN 'EXPWP' WHEN (ISNULL(theader.SupplyNoteType,0) = 5) THEN 'EXPWOP' WHEN (ISNULL(theader.SupplyNoteType,0) = 6) THEN 'SEZWP' WHEN (ISNULL(theader.SupplyNoteType,0) = 7) THEN 'SEZWOP' WHEN (ISNULL(theader.SupplyNoteType,0) = 8) THEN 'DEXP' ELSE '' END as SupplyType", new object[0]);
+                        sGroupByColumns = sGroupByColumns + ",theader.SupplyNoteType";
                     }
                     else
                     {
-                        sQry1.Append(",0 iSupplyType,'' SupplyType");
+                        sbBulkQuery.Append(",0 iSupplyType,'' SupplyType");
                     }
                     // Export and business type do not apply on these screens, so they are fixed to
                     // zero or blank.
-                    sQry1.Append(",0 ExportMap,0 ExportType,'' BusinessType");
+                    sbBulkQuery.Append(",0 ExportMap,0 ExportType,'' BusinessType");
                 }
                 else
                 {
@@ -245,13 +245,13 @@ namespace DradeVel.BL
                     // type column then carries the split.
                     if (iVMCount == 1 && SupplyType == "B2B")
                     {
-                        sQry1.Append(",0 iSupplyType,'B2B' SupplyType");
-                        sQry1.Append(",0 ExportMap,0 ExportType,'' BusinessType");
+                        sbBulkQuery.Append(",0 iSupplyType,'B2B' SupplyType");
+                        sbBulkQuery.Append(",0 ExportMap,0 ExportType,'' BusinessType");
                     }
                     else if (iVMCount == 1 && SupplyType == "B2C")
                     {
-                        sQry1.Append(",0 iSupplyType,'B2C' SupplyType");
-                        sQry1.Append(",0 ExportMap,0 ExportType,'' BusinessType");
+                        sbBulkQuery.Append(",0 iSupplyType,'B2C' SupplyType");
+                        sbBulkQuery.Append(",0 ExportMap,0 ExportType,'' BusinessType");
                     }
                     else if (iVMCount == 1 && SupplyType == "EXP")
                     {
@@ -259,18 +259,18 @@ namespace DradeVel.BL
                         {
                             // ex_tp uses its own codes, 0 to 4, unlike SupplyNoteType. A null
                             // ex_tp is reported as EXPWP.
-                            sQry1.Append(",ISNULL(theader.ex_tp, 0) iSupplyType,CASE WHEN (ISNULL(theader.ex_tp,0) = 0) THEN 'EXPWP' WHEN (theader.ex_tp = 1) THEN 'EXPWOP' WHEN (theader.ex_tp = 2) THEN 'SEZWP' WHEN (theader.ex_tp = 3) THEN 'SEZWOP' WHEN(theader.ex_tp = 4) THEN 'DEXP' ELSE '' END as SupplyType");
-                            sVouschrQry1 = sVouschrQry1 + ",theader.ex_tp";
+                            sbBulkQuery.Append(",ISNULL(theader.ex_tp, 0) iSupplyType,CASE WHEN (ISNULL(theader.ex_tp,0) = 0) THEN 'EXPWP' WHEN (theader.ex_tp = 1) THEN 'EXPWOP' WHEN (theader.ex_tp = 2) THEN 'SEZWP' WHEN (theader.ex_tp = 3) THEN 'SEZWOP' WHEN(theader.ex_tp = 4) THEN 'DEXP' ELSE '' END as SupplyType");
+                            sGroupByColumns = sGroupByColumns + ",theader.ex_tp";
                         }
                         else
                         {
-                            sQry1.Append(",0 iSupplyType,'' SupplyType");
+                            sbBulkQuery.Append(",0 iSupplyType,'' SupplyType");
                         }
-                        sQry1.Append(",1 ExportMap,0 ExportType,'' BusinessType");
+                        sbBulkQuery.Append(",1 ExportMap,0 ExportType,'' BusinessType");
                     }
                     else
                     {
-                        sQry1.Append(",0 iSupplyType,'BTMM' SupplyType");
+                        sbBulkQuery.Append(",0 iSupplyType,'BTMM' SupplyType");
                         // ExportMap 1 tells the caller that ExportType holds the voucher's ex_tp.
                         // This happens only when the EXP supply type was requested and the field
                         // exists.
@@ -278,32 +278,32 @@ namespace DradeVel.BL
                         {
                             if (IsExport == true)
                             {
-                                sQry1.Append(",1 ExportMap,ISNULL(theader.ex_tp, 0) ExportType");
-                                sVouschrQry1 = sVouschrQry1 + ",theader.ex_tp";
+                                sbBulkQuery.Append(",1 ExportMap,ISNULL(theader.ex_tp, 0) ExportType");
+                                sGroupByColumns = sGroupByColumns + ",theader.ex_tp";
                             }
                             else
-                                sQry1.Append(",0 ExportMap,0 ExportType");
+                                sbBulkQuery.Append(",0 ExportMap,0 ExportType");
                         }
                         else
-                            sQry1.Append(",0 ExportMap,0 ExportType");
+                            sbBulkQuery.Append(",0 ExportMap,0 ExportType");
                         // The voucher's own BusinessTypes is used when that option is on and the
                         // field exists. Otherwise the account master's value is used. In both
                         // cases a null counts as 0 and is reported as 'B2B'.
                         if (bVouBusinessType == true && IsBusinessType == true)
                         {
-                            sQry1.AppendFormat(",CASE WHEN (ISNULL(theader.BusinessTypes, 0) = 0) THEN 'B2B' WHEN (ISNULL(theader.BusinessTypes, 0) = 1) THEN 'B2C' WHEN (ISNULL(theader.BusinessTypes, 0) = 2) THEN 'EXP' WHEN (ISNULL(theader.BusinessTypes, 0) = 3) THEN 'IMP' ELSE '' END as BusinessType", new object[0]);
-                            sVouschrQry1 = sVouschrQry1 + ",theader.BusinessTypes";
+                            sbBulkQuery.AppendFormat(",CASE WHEN (ISNULL(theader.BusinessTypes, 0) = 0) THEN 'B2B' WHEN (ISNULL(theader.BusinessTypes, 0) = 1) THEN 'B2C' WHEN (ISNULL(theader.BusinessTypes, 0) = 2) THEN 'EXP' WHEN (ISNULL(theader.BusinessTypes, 0) = 3) THEN 'IMP' ELSE '' END as BusinessType", new object[0]);
+                            sGroupByColumns = sGroupByColumns + ",theader.BusinessTypes";
                         }
                         else
                         {
-                            sQry1.AppendFormat(",CASE WHEN (ISNULL(bookac.BusinessTypes, 0) = 0) THEN 'B2B' WHEN (ISNULL(bookac.BusinessTypes, 0) = 1) THEN 'B2C' WHEN (ISNULL(bookac.BusinessTypes, 0) = 2) THEN 'EXP' WHEN (ISNULL(bookac.BusinessTypes, 0) = 3) THEN 'IMP' ELSE '' END as BusinessType", new object[0]);
-                            sVouschrQry1 = sVouschrQry1 + ",bookac.BusinessTypes";
+                            sbBulkQuery.AppendFormat(",CASE WHEN (ISNULL(bookac.BusinessTypes, 0) = 0) THEN 'B2B' WHEN (ISNULL(bookac.BusinessTypes, 0) = 1) THEN 'B2C' WHEN (ISNULL(bookac.BusinessTypes, 0) = 2) THEN 'EXP' WHEN (ISNULL(bookac.BusinessTypes, 0) = 3) THEN 'IMP' ELSE '' END as BusinessType", new object[0]);
+                            sGroupByColumns = sGroupByColumns + ",bookac.BusinessTypes";
                         }
                     }
                 }
                 if (isItemView)
                 {
-                    sQry1.Append(",'' EWBNumber,0 EWBDistance,'' EWBGenDt,'' EWBValiduptoDt,'' EWBCancelDt");
+                    sbBulkQuery.Append(",'' EWBNumber,0 EWBDistance,'' EWBGenDt,'' EWBValiduptoDt,'' EWBCancelDt");
                 }
                 else
                 {
@@ -311,65 +311,65 @@ namespace DradeVel.BL
                     {
                         // The e-way bill distance defaults to 0 and the e-way bill number to an
                         // empty string when unset.
-                        sQry1.Append(",ISNULL(theader.EWaybillNo, '') EWBNumber,ISNULL(theader.ApproxKM,0) as EWBDistance");
+                        sbBulkQuery.Append(",ISNULL(theader.EWaybillNo, '') EWBNumber,ISNULL(theader.ApproxKM,0) as EWBDistance");
                         // The generation, valid-upto and cancel dates are read only when the
                         // EWBGenDt field exists. Otherwise they come back blank.
                         if (EWaybGenDt == true)
                         {
-                            sQry1.Append(",ISNULL(theader.EWBGenDt, '') as EWBGenDt, ISNULL(theader.EWBValiduptoDt, '') as EWBValiduptoDt, ISNULL(theader.EWBCancelDt, '') as EWBCancelDt");
-                            sVouschrQry1 = sVouschrQry1 + ",theader.EWBGenDt,theader.EWBValiduptoDt,theader.EWBCancelDt";
+                            sbBulkQuery.Append(",ISNULL(theader.EWBGenDt, '') as EWBGenDt, ISNULL(theader.EWBValiduptoDt, '') as EWBValiduptoDt, ISNULL(theader.EWBCancelDt, '') as EWBCancelDt");
+                            sGroupByColumns = sGroupByColumns + ",theader.EWBGenDt,theader.EWBValiduptoDt,theader.EWBCancelDt";
                         }
                         else
                         {
-                            sQry1.Append(",'' EWBGenDt,'' EWBValiduptoDt,'' EWBCancelDt");
+                            sbBulkQuery.Append(",'' EWBGenDt,'' EWBValiduptoDt,'' EWBCancelDt");
                         }
-                        sVouschrQry1 = sVouschrQry1 + ",theader.EWaybillNo,theader.ApproxKM";
+                        sGroupByColumns = sGroupByColumns + ",theader.EWaybillNo,theader.ApproxKM";
                     }
                     else
                     {
-                        sQry1.Append(",'' EWBNumber,0 EWBDistance,'' EWBGenDt,'' EWBValiduptoDt,'' EWBCancelDt");
+                        sbBulkQuery.Append(",'' EWBNumber,0 EWBDistance,'' EWBGenDt,'' EWBValiduptoDt,'' EWBCancelDt");
                     }
                 }
                 // Table and view names carry the voucher type and year id. The view joins back to
                 // the header on both voucher type and number, because a voucher number alone can
                 // repeat across types.
-                sQry1.AppendFormat(" FROM vGST_EInvoice{0}_{1} v", (object)iVoucherType, (object)iYearId);
-                sQry1.AppendFormat(" JOIN tCore_Header_{0} header ON (header.iVoucherType = v.VoucherType AND header.sVoucherNo = v.VoucherNo)", (object)iYearId);
-                sQry1.AppendFormat(" JOIN tCore_Data_{0} data ON data.iHeaderId = header.iHeaderId", (object)iYearId);
+                sbBulkQuery.AppendFormat(" FROM vGST_EInvoice{0}_{1} v", (object)iVoucherType, (object)iYearId);
+                sbBulkQuery.AppendFormat(" JOIN tCore_Header_{0} header ON (header.iVoucherType = v.VoucherType AND header.sVoucherNo = v.VoucherNo)", (object)iYearId);
+                sbBulkQuery.AppendFormat(" JOIN tCore_Data_{0} data ON data.iHeaderId = header.iHeaderId", (object)iYearId);
                 if (bSubLedger == true)
                 {
                     // In sub-ledger mode the customer comes from the line's tag. The LEFT JOINs
                     // keep lines that have no tag, and those lines get blank customer fields.
-                    sQry1.AppendFormat(" LEFT JOIN tCore_Data_Tags_{0} subledgertag ON (subledgertag.iBodyId = data.iBodyId)", (object)iYearId);
-                    sQry1.AppendFormat(" LEFT JOIN vmCore_SubLedger bookac ON bookac.iMasterId = subledgertag.iTag{1} ", (object)iYearId, (object)50);
+                    sbBulkQuery.AppendFormat(" LEFT JOIN tCore_Data_Tags_{0} subledgertag ON (subledgertag.iBodyId = data.iBodyId)", (object)iYearId);
+                    sbBulkQuery.AppendFormat(" LEFT JOIN vmCore_SubLedger bookac ON bookac.iMasterId = subledgertag.iTag{1} ", (object)iYearId, (object)50);
                 }
                 else
                 {
                     // In regular mode the inner join drops any line whose book account has no
                     // account master row.
-                    sQry1.AppendFormat(" JOIN vmCore_Account bookac ON bookac.iMasterId = data.iBookNo", (object)iYearId);
+                    sbBulkQuery.AppendFormat(" JOIN vmCore_Account bookac ON bookac.iMasterId = data.iBookNo", (object)iYearId);
                 }
                 if (isOtherChrgs == true)
                 {
-                    sQry1.AppendFormat(" LEFT JOIN tCore_Data{0}_{1} tbody ON tbody.iBodyId = data.iBodyId", (object)iVoucherType, (object)iYearId);
+                    sbBulkQuery.AppendFormat(" LEFT JOIN tCore_Data{0}_{1} tbody ON tbody.iBodyId = data.iBodyId", (object)iVoucherType, (object)iYearId);
                 }
-                sQry1.AppendFormat(" LEFT JOIN tCore_HeaderData{0}_{1} theader ON theader.iHeaderId = header.iHeaderId", (object)iVoucherType, (object)iYearId);
-                sQry1.AppendFormat(" LEFT JOIN tCore_Data_FX_{0} mCurrency ON mCurrency.iBodyId = data.iBodyId", (object)iYearId);
+                sbBulkQuery.AppendFormat(" LEFT JOIN tCore_HeaderData{0}_{1} theader ON theader.iHeaderId = header.iHeaderId", (object)iVoucherType, (object)iYearId);
+                sbBulkQuery.AppendFormat(" LEFT JOIN tCore_Data_FX_{0} mCurrency ON mCurrency.iBodyId = data.iBodyId", (object)iYearId);
                 // Both ends of the date range are inclusive.
-                sQry1.AppendFormat(" WHERE (v.iDate BETWEEN {0} AND {1})", (object)iStartDate, (object)iEndDate);
+                sbBulkQuery.AppendFormat(" WHERE (v.iDate BETWEEN {0} AND {1})", (object)iStartDate, (object)iEndDate);
                 // Only rows whose bookac.iTreeId is 0 are kept. Rows where the LEFT JOIN found no
                 // customer also pass, because a null iTreeId counts as 0.
-                sQry1.AppendFormat(" AND ISNULL(bookac.iTreeId, 0) = 0", new object[0]);
+                sbBulkQuery.AppendFormat(" AND ISNULL(bookac.iTreeId, 0) = 0", new object[0]);
                 // Only data rows with iType 0 and authorised headers (iAuth 1) are counted.
-                sQry1.AppendFormat(" AND (data.iType = 0)", (object)iYearId);
-                sQry1.AppendFormat(" AND header.iAuth = 1 ", (object)iYearId);
+                sbBulkQuery.AppendFormat(" AND (data.iType = 0)", (object)iYearId);
+                sbBulkQuery.AppendFormat(" AND header.iAuth = 1 ", (object)iYearId);
                 if (string.IsNullOrEmpty(sTagMasterIds) == false)
                 {
                     // The tag list is reduced to entries made only of digits before it is placed
                     // into the SQL. For example, " 12, a3,,7" becomes "12,7". If nothing survives,
                     // IN (0) is used, so the filter still applies rather than being dropped.
                     string sTagIds = string.Join(",", sTagMasterIds.Split(',').Select(x => x.Trim()).Where(x => x.Length > 0 && x.All(char.IsDigit)));
-                    sQry1.Append(" and data.iFaTag IN (" + (sTagIds.Length > 0 ? sTagIds : "0") + ") ");
+                    sbBulkQuery.Append(" and data.iFaTag IN (" + (sTagIds.Length > 0 ? sTagIds : "0") + ") ");
                 }
                 // A customer id of 0 or less means no customer filter. The column compared depends
                 // on the ledger mode, to match the join used above.
@@ -377,21 +377,21 @@ namespace DradeVel.BL
                 {
                     if (bSubLedger == true)
                     {
-                        sQry1.AppendFormat(" AND bookac.iMasterId = {0} ", (object)iCustomer);
+                        sbBulkQuery.AppendFormat(" AND bookac.iMasterId = {0} ", (object)iCustomer);
                     }
                     else
-                        sQry1.AppendFormat(" AND data.iBookNo = {0}", (object)iCustomer);
+                        sbBulkQuery.AppendFormat(" AND data.iBookNo = {0}", (object)iCustomer);
                 }
                 if (isItemView == false)
                 {
                     // The inner grouping includes data.iBodyId, so it yields one row per body
                     // line. The outer query then sums these lines into a single voucher total.
-                    sQry1.AppendFormat(" GROUP BY v.VoucherNo,VoucherDate,VoucherName,v.VoucherType,bookac.sName,BuyerGstin,header.iHeaderId,header.bSuspended,bookac.TypeofTaxpayers,data.iBodyId", new object[0]);
-                    sQry1.AppendFormat("{0}", (object)sVouschrQry1);
+                    sbBulkQuery.AppendFormat(" GROUP BY v.VoucherNo,VoucherDate,VoucherName,v.VoucherType,bookac.sName,BuyerGstin,header.iHeaderId,header.bSuspended,bookac.TypeofTaxpayers,data.iBodyId", new object[0]);
+                    sbBulkQuery.AppendFormat("{0}", (object)sGroupByColumns);
                 }
-                sQry1.AppendFormat(")a GROUP BY VType,VoucherNo,VoucherDate,VoucherName,VoucherType,CustomerName,CustomerGSTIN,HeaderId,Suspended,TypeofTaxpayers,", new object[0]);
-                sQry1.AppendFormat("AckNo,AckDt,IRNNumber,EINVCancelDt,EINVReason,TransactionType,iSupplyType,SupplyType,ExportMap,ExportType,BusinessType,EWBNumber,EWBDistance,EWBGenDt,EWBValiduptoDt,EWBCancelDt", new object[0]);
-                sVouschrQry = sQry1.ToString();
+                sbBulkQuery.AppendFormat(")a GROUP BY VType,VoucherNo,VoucherDate,VoucherName,VoucherType,CustomerName,CustomerGSTIN,HeaderId,Suspended,TypeofTaxpayers,", new object[0]);
+                sbBulkQuery.AppendFormat("AckNo,AckDt,IRNNumber,EINVCancelDt,EINVReason,TransactionType,iSupplyType,SupplyType,ExportMap,ExportType,BusinessType,EWBNumber,EWBDistance,EWBGenDt,EWBValiduptoDt,EWBCancelDt", new object[0]);
+                sVouschrQry = sbBulkQuery.ToString();
 
                 // A null DataSet is treated as a query error. The text the call leaves in sQry is
                 // logged and returned through strError.
