@@ -16,9 +16,9 @@ namespace DradeVel.BL
             try
             {
                 string sError = string.Empty;
-                string sQuery = string.Empty, sQuery1 = string.Empty, sJoin1 = string.Empty, sGroup1 = string.Empty;
+                string sQuery = string.Empty, sQuery1 = string.Empty, sScreenDataJoin = string.Empty, sGroupBy = string.Empty;
                 string sColumnIGSTRate = string.Empty, sColumnCGSTRate = string.Empty, sColumnSGSTRate = string.Empty, sColumnCessRate = string.Empty, sColumnTaxableValue = string.Empty,
-                sColumnRoundOff = string.Empty, sColumnOtherCharges = string.Empty, sColumnDiscount = string.Empty, sColumnCess1 = string.Empty, sColumnStateCessRate = string.Empty, sColumnStateCess1 = string.Empty;
+                sColumnRoundOff = string.Empty, sColumnOtherCharges = string.Empty, sColumnDiscount = string.Empty, sColumnCessNonAdvl = string.Empty, sColumnStateCessRate = string.Empty, sColumnStateCessNonAdvl = string.Empty;
                 string sInclusive = "NO", sOutExclusive = "NO", sBodyCSRT = "NO";
                 bool bRoundOffTaxable = false, bOtherCharges = false, bDiscount = false;
                 var bItem = false;
@@ -126,7 +126,7 @@ namespace DradeVel.BL
                         {
                             if (!string.IsNullOrEmpty(cessnonadval.ToList()[0].sColumn))
                             {
-                                sColumnCess1 = cessnonadval.ToList()[0].sTableName + iSec + "." + cessnonadval.ToList()[0].sColumn;
+                                sColumnCessNonAdvl = cessnonadval.ToList()[0].sTableName + iSec + "." + cessnonadval.ToList()[0].sColumn;
                             }
                         }
                     }
@@ -146,7 +146,7 @@ namespace DradeVel.BL
                         {
                             if (!string.IsNullOrEmpty(statecessnonadvlamt.ToList()[0].sColumn))
                             {
-                                sColumnStateCess1 = statecessnonadvlamt.ToList()[0].sTableName + iSec + "." + statecessnonadvlamt.ToList()[0].sColumn;
+                                sColumnStateCessNonAdvl = statecessnonadvlamt.ToList()[0].sTableName + iSec + "." + statecessnonadvlamt.ToList()[0].sColumn;
                             }
                         }
                     }
@@ -285,7 +285,7 @@ namespace DradeVel.BL
                     {
                         sQuery += "CASE WHEN (tbody.TypeofPurchase IS NULL) THEN '' WHEN (ISNULL(tbody.TypeofPurchase, 0) = 0) THEN 'Non Business(T1)' WHEN (ISNULL(tbody.TypeofPurchase, 0) = 1) THEN 'Exempt Supply(T2)' WHEN (ISNULL(tbody.TypeofPurchase, 0) = 2) THEN 'CR not available(T3)' WHEN(ISNULL(tbody.TypeofPurchase, 0) = 3) THEN 'Taxable Supply(T4)' WHEN(ISNULL(tbody.TypeofPurchase, 0) = 4) THEN 'CC Non Business' WHEN(ISNULL(tbody.TypeofPurchase, 0) = 5) THEN 'CC Exempt Supply' ELSE 'Ineligible Credit Section 17(5)' END as TypeofPurchase, ";
                         sQuery += "CASE WHEN (ISNULL(tbody.TypeofPurchase, 0) = 3) THEN 1 ELSE 0 END as iITCAvbl,";
-                        sGroup1 += ",tbody.TypeofPurchase";
+                        sGroupBy += ",tbody.TypeofPurchase";
                         if (iTypeofPurchase > -1)
                         {
                             sCondition = sCondition + " and ISNULL(tbody.TypeofPurchase, 0) = " + iTypeofPurchase;
@@ -310,7 +310,7 @@ namespace DradeVel.BL
                             {
                                 sQuery += "CASE WHEN ((ISNULL(" + sColumnIGSTRate + ",0) + ISNULL(" + sColumnCGSTRate + ",0) + ISNULL(" + sColumnSGSTRate + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_" + iSec + ".mAmount2) as decimal(20, 2)), 0)) ELSE (CASE WHEN (ISNULL(" + sColumnIGSTRate + ",0) > 0) THEN ISNULL(ABS(CAST(ABS(ISNULL(" + sColumnIGSTRate.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(" + sColumnTaxableValue.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) ELSE ISNULL(ABS(CAST(ABS(ISNULL(" + sColumnCGSTRate.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ABS(ISNULL(" + sColumnSGSTRate.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(" + sColumnTaxableValue.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) END) END as InvValue,";
                             }
-                            sGroup1 += ",ISNULL(" + sColumnIGSTRate + ",0),ISNULL(" + sColumnCGSTRate + ",0),ISNULL(" + sColumnSGSTRate + ",0),ISNULL(" + sColumnIGSTRate.Replace("Input", "Val") + ",0),ISNULL(" + sColumnCGSTRate.Replace("Input", "Val") + ",0),ISNULL(" + sColumnSGSTRate.Replace("Input", "Val") + ",0)";
+                            sGroupBy += ",ISNULL(" + sColumnIGSTRate + ",0),ISNULL(" + sColumnCGSTRate + ",0),ISNULL(" + sColumnSGSTRate + ",0),ISNULL(" + sColumnIGSTRate.Replace("Input", "Val") + ",0),ISNULL(" + sColumnCGSTRate.Replace("Input", "Val") + ",0),ISNULL(" + sColumnSGSTRate.Replace("Input", "Val") + ",0)";
                         }
                         else if (!string.IsNullOrEmpty(sColumnIGSTRate))
                         {
@@ -324,7 +324,7 @@ namespace DradeVel.BL
                             {
                                 sQuery += "CASE WHEN (ISNULL(" + sColumnIGSTRate + ",0) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_" + iSec + ".mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ABS(ISNULL(" + sColumnIGSTRate.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(" + sColumnTaxableValue.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) ,0)) END as InvValue,";
                             }
-                            sGroup1 += ",ISNULL(" + sColumnIGSTRate + ",0),ISNULL(" + sColumnIGSTRate.Replace("Input", "Val") + ",0)";
+                            sGroupBy += ",ISNULL(" + sColumnIGSTRate + ",0),ISNULL(" + sColumnIGSTRate.Replace("Input", "Val") + ",0)";
                         }
                         else if (!string.IsNullOrEmpty(sColumnCGSTRate) && !string.IsNullOrEmpty(sColumnSGSTRate))
                         {
@@ -338,7 +338,7 @@ namespace DradeVel.BL
                             {
                                 sQuery += "CASE WHEN ((ISNULL(" + sColumnCGSTRate + ",0) + ISNULL(" + sColumnSGSTRate + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_" + iSec + ".mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ABS(ISNULL(" + sColumnCGSTRate.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ABS(ISNULL(" + sColumnSGSTRate.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(" + sColumnTaxableValue.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0)) END as InvValue,";
                             }
-                            sGroup1 += ",ISNULL(" + sColumnCGSTRate + ",0),ISNULL(" + sColumnSGSTRate + ",0),ISNULL(" + sColumnCGSTRate.Replace("Input", "Val") + ",0),ISNULL(" + sColumnSGSTRate.Replace("Input", "Val") + ",0)";
+                            sGroupBy += ",ISNULL(" + sColumnCGSTRate + ",0),ISNULL(" + sColumnSGSTRate + ",0),ISNULL(" + sColumnCGSTRate.Replace("Input", "Val") + ",0),ISNULL(" + sColumnSGSTRate.Replace("Input", "Val") + ",0)";
                         }
                         else
                         {
@@ -347,7 +347,7 @@ namespace DradeVel.BL
                         if (!string.IsNullOrEmpty(sColumnTaxableValue))
                         {
                             sQuery += "CAST(ISNULL(" + sColumnTaxableValue.Replace("Input", "Val") + ", 0) as decimal(20, 2)) TaxableValue,";
-                            sGroup1 += ",ISNULL(" + sColumnTaxableValue.Replace("Input", "Val") + ",0)";
+                            sGroupBy += ",ISNULL(" + sColumnTaxableValue.Replace("Input", "Val") + ",0)";
                         }
                         else
                         {
@@ -358,7 +358,7 @@ namespace DradeVel.BL
                             if (!string.IsNullOrEmpty(sColumnRoundOff))
                             {
                                 sQuery += "CAST(ISNULL(" + sColumnRoundOff.Replace("Input", "Val") + ",0) as decimal(20,2)) RoundOff,";
-                                sGroup1 += ",ISNULL(" + sColumnRoundOff.Replace("Input", "Val") + ",0)";
+                                sGroupBy += ",ISNULL(" + sColumnRoundOff.Replace("Input", "Val") + ",0)";
                             }
                             else
                             {
@@ -376,13 +376,13 @@ namespace DradeVel.BL
                             if (bOtherCharges)
                             {
                                 sQuery += "CAST(ISNULL(" + sColumnOtherCharges.Replace("Input", "Val") + ",0) as decimal(20,2)) OtherCharges,";
-                                sGroup1 += ",ISNULL(" + sColumnOtherCharges.Replace("Input", "Val") + ",0)";
+                                sGroupBy += ",ISNULL(" + sColumnOtherCharges.Replace("Input", "Val") + ",0)";
                             }
                             else
                             {
                                 sQuery += "(select CAST(ISNULL(SUM(" + sColumnOtherCharges.Replace("tCore_IndtaBodyScreenData_" + iSec, "idoth").Replace("Input", "Val") + "), 0) as decimal(20,2)) from tCore_Data_" + iSec +
                                     " dataoth JOIN tCore_IndtaBodyScreenData_" + iSec + " idoth ON idoth.iBodyId = dataoth.iBodyId WHERE dataoth.iHeaderId = tCore_Header_" + iSec + ".iHeaderId) OtherCharges,";
-                                sGroup1 += ",tCore_Header_" + iSec + ".iHeaderId";
+                                sGroupBy += ",tCore_Header_" + iSec + ".iHeaderId";
                             }
                         }
                         else
@@ -402,7 +402,7 @@ namespace DradeVel.BL
                             if (bDiscount)
                             {
                                 sQuery += "CAST(ISNULL(" + sColumnDiscount.Replace("Input", "Val") + ",0) * -1 as decimal(20,2)) Discount,";
-                                sGroup1 += ",ISNULL(" + sColumnDiscount.Replace("Input", "Val") + ",0)";
+                                sGroupBy += ",ISNULL(" + sColumnDiscount.Replace("Input", "Val") + ",0)";
                             }
                             else
                             {
@@ -426,31 +426,31 @@ namespace DradeVel.BL
                         {
                             arrCessareLegs.Add("CAST(ISNULL(" + sColumnCessRate.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
                             sQuery += "CAST(ISNULL(" + sColumnCessRate + ",0) as decimal(20,2)) CessRate,";
-                            sGroup1 += ",ISNULL(" + sColumnCessRate + ",0),ISNULL(" + sColumnCessRate.Replace("Input", "Val") + ",0)";
+                            sGroupBy += ",ISNULL(" + sColumnCessRate + ",0),ISNULL(" + sColumnCessRate.Replace("Input", "Val") + ",0)";
                         }
                         else
                         {
                             sQuery += "CAST(ISNULL(0, 0) as decimal(20,2)) CessRate,";
                         }
-                        if (!string.IsNullOrEmpty(sColumnCess1))
+                        if (!string.IsNullOrEmpty(sColumnCessNonAdvl))
                         {
-                            arrCessareLegs.Add("CAST(ISNULL(" + sColumnCess1.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
-                            sGroup1 += ",ISNULL(" + sColumnCess1.Replace("Input", "Val") + ",0)";
+                            arrCessareLegs.Add("CAST(ISNULL(" + sColumnCessNonAdvl.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
+                            sGroupBy += ",ISNULL(" + sColumnCessNonAdvl.Replace("Input", "Val") + ",0)";
                         }
                         if (!string.IsNullOrEmpty(sColumnStateCessRate))
                         {
                             arrCessareLegs.Add("CAST(ISNULL(" + sColumnStateCessRate.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
                             sQuery += "CAST(ISNULL(" + sColumnStateCessRate + ",0) as decimal(20,2)) StateCesRate,";
-                            sGroup1 += ",ISNULL(" + sColumnStateCessRate + ",0),ISNULL(" + sColumnStateCessRate.Replace("Input", "Val") + ",0)";
+                            sGroupBy += ",ISNULL(" + sColumnStateCessRate + ",0),ISNULL(" + sColumnStateCessRate.Replace("Input", "Val") + ",0)";
                         }
                         else
                         {
                             sQuery += "CAST(ISNULL(0,0) as decimal(20,2)) StateCesRate,";
                         }
-                        if (!string.IsNullOrEmpty(sColumnStateCess1))
+                        if (!string.IsNullOrEmpty(sColumnStateCessNonAdvl))
                         {
-                            arrCessareLegs.Add("CAST(ISNULL(" + sColumnStateCess1.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
-                            sGroup1 += ",ISNULL(" + sColumnStateCess1.Replace("Input", "Val") + ",0)";
+                            arrCessareLegs.Add("CAST(ISNULL(" + sColumnStateCessNonAdvl.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
+                            sGroupBy += ",ISNULL(" + sColumnStateCessNonAdvl.Replace("Input", "Val") + ",0)";
                         }
                         if (arrCessareLegs.Count > 0)
                         {
@@ -461,7 +461,7 @@ namespace DradeVel.BL
                         {
                             sQuery += "CAST(ISNULL(0,0) as decimal(20,2)) Cess";
                         }
-                        sGroup1 += ",mCurrency.fExchangeRate";
+                        sGroupBy += ",mCurrency.fExchangeRate";
                     }
                     else
                     {
@@ -477,7 +477,7 @@ namespace DradeVel.BL
                             {
                                 sQuery += "CASE WHEN ((ISNULL(" + sColumnIGSTRate + ",0) + ISNULL(" + sColumnCGSTRate + ",0) + ISNULL(" + sColumnSGSTRate + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_" + iSec + ".mAmount2) as decimal(20, 2)), 0)) ELSE (CASE WHEN (ISNULL(" + sColumnIGSTRate + ",0) > 0) THEN ISNULL(ABS(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sColumnIGSTRate.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sColumnTaxableValue.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) ELSE ISNULL(ABS(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sColumnCGSTRate.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sColumnSGSTRate.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sColumnTaxableValue.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) END) END as InvValue,";
                             }
-                            sGroup1 += ",ISNULL(" + sColumnIGSTRate + ",0),ISNULL(" + sColumnCGSTRate + ",0),ISNULL(" + sColumnSGSTRate + ",0),ISNULL(" + sColumnIGSTRate.Replace("Input", "Val") + ",0),ISNULL(" + sColumnCGSTRate.Replace("Input", "Val") + ",0),ISNULL(" + sColumnSGSTRate.Replace("Input", "Val") + ",0)";
+                            sGroupBy += ",ISNULL(" + sColumnIGSTRate + ",0),ISNULL(" + sColumnCGSTRate + ",0),ISNULL(" + sColumnSGSTRate + ",0),ISNULL(" + sColumnIGSTRate.Replace("Input", "Val") + ",0),ISNULL(" + sColumnCGSTRate.Replace("Input", "Val") + ",0),ISNULL(" + sColumnSGSTRate.Replace("Input", "Val") + ",0)";
                         }
                         else if (!string.IsNullOrEmpty(sColumnIGSTRate))
                         {
@@ -491,7 +491,7 @@ namespace DradeVel.BL
                             {
                                 sQuery += "CASE WHEN (ISNULL(" + sColumnIGSTRate + ",0) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_" + iSec + ".mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sColumnIGSTRate.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sColumnTaxableValue.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) ,0)) END as InvValue,";
                             }
-                            sGroup1 += ",ISNULL(" + sColumnIGSTRate + ",0),ISNULL(" + sColumnIGSTRate.Replace("Input", "Val") + ",0)";
+                            sGroupBy += ",ISNULL(" + sColumnIGSTRate + ",0),ISNULL(" + sColumnIGSTRate.Replace("Input", "Val") + ",0)";
                         }
                         else if (!string.IsNullOrEmpty(sColumnCGSTRate) && !string.IsNullOrEmpty(sColumnSGSTRate))
                         {
@@ -505,7 +505,7 @@ namespace DradeVel.BL
                             {
                                 sQuery += "CASE WHEN ((ISNULL(" + sColumnCGSTRate + ",0) + ISNULL(" + sColumnSGSTRate + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_" + iSec + ".mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sColumnCGSTRate.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sColumnSGSTRate.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sColumnTaxableValue.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0)) END as InvValue,";
                             }
-                            sGroup1 += ",ISNULL(" + sColumnCGSTRate + ",0),ISNULL(" + sColumnSGSTRate + ",0),ISNULL(" + sColumnCGSTRate.Replace("Input", "Val") + ",0),ISNULL(" + sColumnSGSTRate.Replace("Input", "Val") + ",0)";
+                            sGroupBy += ",ISNULL(" + sColumnCGSTRate + ",0),ISNULL(" + sColumnSGSTRate + ",0),ISNULL(" + sColumnCGSTRate.Replace("Input", "Val") + ",0),ISNULL(" + sColumnSGSTRate.Replace("Input", "Val") + ",0)";
                         }
                         else
                         {
@@ -514,7 +514,7 @@ namespace DradeVel.BL
                         if (!string.IsNullOrEmpty(sColumnTaxableValue))
                         {
                             sQuery += "CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sColumnTaxableValue.Replace("Input", "Val") + ", 0) as decimal(20, 2)) TaxableValue,";
-                            sGroup1 += ",ISNULL(" + sColumnTaxableValue.Replace("Input", "Val") + ",0)";
+                            sGroupBy += ",ISNULL(" + sColumnTaxableValue.Replace("Input", "Val") + ",0)";
                         }
                         else
                         {
@@ -525,7 +525,7 @@ namespace DradeVel.BL
                             if (!string.IsNullOrEmpty(sColumnRoundOff))
                             {
                                 sQuery += "CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sColumnRoundOff.Replace("Input", "Val") + ",0) as decimal(20,2)) RoundOff,";
-                                sGroup1 += ",ISNULL(" + sColumnRoundOff.Replace("Input", "Val") + ",0)";
+                                sGroupBy += ",ISNULL(" + sColumnRoundOff.Replace("Input", "Val") + ",0)";
                             }
                             else
                             {
@@ -543,13 +543,13 @@ namespace DradeVel.BL
                             if (bOtherCharges)
                             {
                                 sQuery += "CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sColumnOtherCharges.Replace("Input", "Val") + ",0) as decimal(20,2)) OtherCharges,";
-                                sGroup1 += ",ISNULL(" + sColumnOtherCharges.Replace("Input", "Val") + ",0)";
+                                sGroupBy += ",ISNULL(" + sColumnOtherCharges.Replace("Input", "Val") + ",0)";
                             }
                             else
                             {
                                 sQuery += "(select CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(SUM(" + sColumnOtherCharges.Replace("tCore_IndtaBodyScreenData_" + iSec, "idoth").Replace("Input", "Val") + "), 0) as decimal(20,2)) from tCore_Data_" + iSec +
                                     " dataoth JOIN tCore_IndtaBodyScreenData_" + iSec + " idoth ON idoth.iBodyId = dataoth.iBodyId WHERE dataoth.iHeaderId = tCore_Header_" + iSec + ".iHeaderId) OtherCharges,";
-                                sGroup1 += ",tCore_Header_" + iSec + ".iHeaderId";
+                                sGroupBy += ",tCore_Header_" + iSec + ".iHeaderId";
                             }
                         }
                         else
@@ -569,7 +569,7 @@ namespace DradeVel.BL
                             if (bDiscount)
                             {
                                 sQuery += "CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sColumnDiscount.Replace("Input", "Val") + ",0) * -1 as decimal(20,2)) Discount,";
-                                sGroup1 += ",ISNULL(" + sColumnDiscount.Replace("Input", "Val") + ",0)";
+                                sGroupBy += ",ISNULL(" + sColumnDiscount.Replace("Input", "Val") + ",0)";
                             }
                             else
                             {
@@ -593,31 +593,31 @@ namespace DradeVel.BL
                         {
                             arrCessareLegsFX.Add("CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sColumnCessRate.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
                             sQuery += "CAST(ISNULL(" + sColumnCessRate + ",0) as decimal(20,2)) CessRate,";
-                            sGroup1 += ",ISNULL(" + sColumnCessRate + ",0),ISNULL(" + sColumnCessRate.Replace("Input", "Val") + ",0)";
+                            sGroupBy += ",ISNULL(" + sColumnCessRate + ",0),ISNULL(" + sColumnCessRate.Replace("Input", "Val") + ",0)";
                         }
                         else
                         {
                             sQuery += "CAST(ISNULL(0, 0) as decimal(20,2)) CessRate,";
                         }
-                        if (!string.IsNullOrEmpty(sColumnCess1))
+                        if (!string.IsNullOrEmpty(sColumnCessNonAdvl))
                         {
-                            arrCessareLegsFX.Add("CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sColumnCess1.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
-                            sGroup1 += ",ISNULL(" + sColumnCess1.Replace("Input", "Val") + ",0)";
+                            arrCessareLegsFX.Add("CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sColumnCessNonAdvl.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
+                            sGroupBy += ",ISNULL(" + sColumnCessNonAdvl.Replace("Input", "Val") + ",0)";
                         }
                         if (!string.IsNullOrEmpty(sColumnStateCessRate))
                         {
                             arrCessareLegsFX.Add("CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sColumnStateCessRate.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
                             sQuery += "CAST(ISNULL(" + sColumnStateCessRate + ",0) as decimal(20,2)) StateCesRate,";
-                            sGroup1 += ",ISNULL(" + sColumnStateCessRate + ",0),ISNULL(" + sColumnStateCessRate.Replace("Input", "Val") + ",0)";
+                            sGroupBy += ",ISNULL(" + sColumnStateCessRate + ",0),ISNULL(" + sColumnStateCessRate.Replace("Input", "Val") + ",0)";
                         }
                         else
                         {
                             sQuery += "CAST(ISNULL(0,0) as decimal(20,2)) StateCesRate,";
                         }
-                        if (!string.IsNullOrEmpty(sColumnStateCess1))
+                        if (!string.IsNullOrEmpty(sColumnStateCessNonAdvl))
                         {
-                            arrCessareLegsFX.Add("CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sColumnStateCess1.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
-                            sGroup1 += ",ISNULL(" + sColumnStateCess1.Replace("Input", "Val") + ",0)";
+                            arrCessareLegsFX.Add("CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sColumnStateCessNonAdvl.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
+                            sGroupBy += ",ISNULL(" + sColumnStateCessNonAdvl.Replace("Input", "Val") + ",0)";
                         }
                         if (arrCessareLegsFX.Count > 0)
                         {
@@ -628,13 +628,13 @@ namespace DradeVel.BL
                         {
                             sQuery += "CAST(ISNULL(0,0) as decimal(20,2)) Cess";
                         }
-                        sGroup1 += ",mCurrency.fExchangeRate";
+                        sGroupBy += ",mCurrency.fExchangeRate";
                     }
 
-                    sGroup1 += ",vmCore_Product.HSNSAC,tCore_Indta_" + iSec + ".fQuantity,vmCore_Product.iDefaultBaseUnitName,tCore_Data_" + iSec + ".iSerialNo";
-                    sJoin1 = " LEFT JOIN tCore_IndtaBodyScreenData_" + iSec + " ON tCore_IndtaBodyScreenData_" + iSec + ".iBodyId = tCore_Data_" + iSec + ".iBodyId";
+                    sGroupBy += ",vmCore_Product.HSNSAC,tCore_Indta_" + iSec + ".fQuantity,vmCore_Product.iDefaultBaseUnitName,tCore_Data_" + iSec + ".iSerialNo";
+                    sScreenDataJoin = " LEFT JOIN tCore_IndtaBodyScreenData_" + iSec + " ON tCore_IndtaBodyScreenData_" + iSec + ".iBodyId = tCore_Data_" + iSec + ".iBodyId";
 
-                    sJoin1 += " LEFT JOIN tCore_IndtaFooterScreenData_" + iSec + " ON tCore_IndtaFooterScreenData_" + iSec + ".iHeaderId = tCore_Header_" + iSec + ".iHeaderId";
+                    sScreenDataJoin += " LEFT JOIN tCore_IndtaFooterScreenData_" + iSec + " ON tCore_IndtaFooterScreenData_" + iSec + ".iHeaderId = tCore_Header_" + iSec + ".iHeaderId";
                 }
                 else
                 {
@@ -646,7 +646,7 @@ namespace DradeVel.BL
                         {
                             bItem = true;
                             sQuery += "CASE WHEN (bItem.ProductCategory = 4) THEN 1 ELSE 0 END as iRevChrg,";
-                            sGroup1 += ",bItem.ProductCategory";
+                            sGroupBy += ",bItem.ProductCategory";
                         }
                         else
                         {
@@ -656,7 +656,7 @@ namespace DradeVel.BL
                         {
                             sQuery += "CASE WHEN (tbody.TypeofPurchase IS NULL) THEN '' WHEN (ISNULL(tbody.TypeofPurchase, 0) = 0) THEN 'Non Business(T1)' WHEN (ISNULL(tbody.TypeofPurchase, 0) = 1) THEN 'Exempt Supply(T2)' WHEN (ISNULL(tbody.TypeofPurchase, 0) = 2) THEN 'CR not available(T3)' WHEN(ISNULL(tbody.TypeofPurchase, 0) = 3) THEN 'Taxable Supply(T4)' WHEN(ISNULL(tbody.TypeofPurchase, 0) = 4) THEN 'CC Non Business' WHEN(ISNULL(tbody.TypeofPurchase, 0) = 5) THEN 'CC Exempt Supply' ELSE 'Ineligible Credit Section 17(5)' END as TypeofPurchase, ";
                             sQuery += "CASE WHEN (ISNULL(tbody.TypeofPurchase, 0) = 3) THEN 1 ELSE 0 END as iITCAvbl,";
-                            sGroup1 += ",tbody.TypeofPurchase";
+                            sGroupBy += ",tbody.TypeofPurchase";
                             if (iTypeofPurchase > -1)
                             {
                                 sCondition = sCondition + " and ISNULL(tbody.TypeofPurchase, 0) = " + iTypeofPurchase;
@@ -685,7 +685,7 @@ namespace DradeVel.BL
                         sQuery += "CASE WHEN (ISNULL(tbody.InclusiveTaxb, 0) = 0) THEN ISNULL(SUM(ABS(CAST((100 * ISNULL((+cast(tbody.csrt as decimal(20,5))), 0)) / NULLIF((+cast(ABS(tCore_Data_" + iSec + ".mAmount2) as decimal(20,5))), 0) as decimal(20,5)))),0) ELSE (CASE WHEN ('" + sBodyCSRT + "' = 'NO' OR '" + sBodyCSRT + "' = '') THEN CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(tbody.csrt as decimal(20,5)) / (NULLIF((cast(ABS(tCore_Data_" + iSec + ".mAmount2) as decimal(20,5))), 0) - (ISNULL((+cast(tbody.irt as decimal(20,5))), 0) + ISNULL((+cast(tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(tbody.csrt as decimal(20,5))), 0)))) * 100 as decimal(20,5)))),0) ,0) as decimal(10,3)) ELSE CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(tbody.csrt as decimal(20,5)) / (NULLIF((cast(ABS(tCore_Data_" + iSec + ".mAmount2) as decimal(20,5)) + CAST(ABS(tbody.crt) as decimal(20,5)) + CAST(ABS(tbody.srt) as decimal(20,5)) + CAST(ABS(tbody.irt) as decimal(20,5)) + CAST(ABS(tbody.csrt) as decimal(20,5))), 0) - (ISNULL((+cast(tbody.irt as decimal(20,5))), 0) + ISNULL((+cast(tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(tbody.csrt as decimal(20,5))), 0)))) * 100 as decimal(20,5)))),0) ,0) as decimal(10,3)) END) END as CessRate,";
                         sQuery += "ISNULL(CAST(SUM(ABS(tCore_Data_" + iSec + ".mAmount2)) as decimal(20, 2)), 0) InvValue, CAST(ISNULL((CASE WHEN (ISNULL(tbody.InclusiveTaxb,0) = 1 AND '" + sEformula + "' = 'NO') THEN (CAST(ISNULL(SUM(ABS(tCore_Data_" + iSec + ".mAmount2)), 0) as decimal(20,5)) - (CAST(ISNULL(tbody.crt, 0) as decimal(20,5)) + CAST(ISNULL(tbody.srt, 0) as decimal(20,5))+ CAST(ISNULL(tbody.irt, 0) as decimal(20,5)) + CAST(ISNULL(tbody.csrt, 0) as decimal(20,5)))) ELSE (CAST(ISNULL(SUM(ABS(tCore_Data_" + iSec + ".mAmount2)), 0) as decimal(20,5)) " + sclosingformula + ") END),0) as decimal(20,2)) TaxableValue,";
                         sQuery += "CAST(ISNULL(tbody.crt, 0) as decimal(20, 2)) as CGST,CAST(ISNULL(tbody.srt, 0) as decimal(20, 2)) as SGST,CAST(ISNULL(tbody.irt, 0) as decimal(20, 2)) as IGST,CAST(SUM(ISNULL(tbody.csrt,0)) as decimal(20,2)) Cess ";
-                        sGroup1 += ",tbody.InclusiveTaxb";
+                        sGroupBy += ",tbody.InclusiveTaxb";
                     }
                     else
                     {
@@ -697,7 +697,7 @@ namespace DradeVel.BL
                             {
                                 bItem = true;
                                 sQuery += "CASE WHEN (bItem.ProductCategory = 4) THEN 1 ELSE 0 END as iRevChrg,";
-                                sGroup1 += ",bItem.ProductCategory";
+                                sGroupBy += ",bItem.ProductCategory";
                             }
                             else
                             {
@@ -707,7 +707,7 @@ namespace DradeVel.BL
                             {
                                 sQuery += "CASE WHEN (tbody.TypeofPurchase IS NULL) THEN '' WHEN (ISNULL(tbody.TypeofPurchase, 0) = 0) THEN 'Non Business(T1)' WHEN (ISNULL(tbody.TypeofPurchase, 0) = 1) THEN 'Exempt Supply(T2)' WHEN (ISNULL(tbody.TypeofPurchase, 0) = 2) THEN 'CR not available(T3)' WHEN(ISNULL(tbody.TypeofPurchase, 0) = 3) THEN 'Taxable Supply(T4)' WHEN(ISNULL(tbody.TypeofPurchase, 0) = 4) THEN 'CC Non Business' WHEN(ISNULL(tbody.TypeofPurchase, 0) = 5) THEN 'CC Exempt Supply' ELSE 'Ineligible Credit Section 17(5)' END as TypeofPurchase, ";
                                 sQuery += "CASE WHEN (ISNULL(tbody.TypeofPurchase, 0) = 3) THEN 1 ELSE 0 END as iITCAvbl,";
-                                sGroup1 += ",tbody.TypeofPurchase";
+                                sGroupBy += ",tbody.TypeofPurchase";
                                 if (iTypeofPurchase > -1)
                                 {
                                     sCondition = sCondition + " and ISNULL(tbody.TypeofPurchase, 0) = " + iTypeofPurchase;
@@ -735,7 +735,7 @@ namespace DradeVel.BL
                                 sQuery += "CASE WHEN (ISNULL(tbody.irt,0) > 0) THEN (CASE WHEN (ISNULL(tbody.GSTRate,0) > 0) THEN CAST(ISNULL(tbody.GSTRate, 0) as decimal(20, 3)) ELSE (CASE WHEN (ISNULL(theader.InclusiveTax, 0) = 0) THEN ISNULL(SUM(ABS(CAST((100 * ISNULL((+cast(tbody.irt as decimal(20,5))), 0)) / NULLIF((+cast(ABS(mCurrency.mFxAmount2) as decimal(20,5))), 0) as decimal(20,5)))),0) ELSE (CASE WHEN ('" + sOutExclusive + "' = 'NO' OR '" + sOutExclusive + "' = '') THEN CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(tbody.irt as decimal(20,5)) / (NULLIF((cast(ABS(mCurrency.mFxAmount2) as decimal(20,5))), 0) - (ISNULL((+cast(tbody.irt as decimal(20,5))), 0) + ISNULL((+cast(tbody.csrt as decimal(20,5))), 0)))) * 100 as decimal(20,5)))),0) ,0) as decimal(10,3)) ELSE CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(tbody.irt as decimal(20,5)) / (NULLIF((cast(ABS(mCurrency.mFxAmount2) as decimal(20,5)) + CAST(ABS(tbody.crt) as decimal(20,5)) + CAST(ABS(tbody.srt) as decimal(20,5)) + CAST(ABS(tbody.irt) as decimal(20,5)) + CAST(ABS(tbody.csrt) as decimal(20,5))), 0) - (ISNULL((+cast(tbody.irt as decimal(20,5))), 0) + ISNULL((+cast(tbody.csrt as decimal(20,5))), 0)))) * 100 as decimal(20,5)))),0) ,0) as decimal(10,3)) END) END) END) ELSE CAST(ISNULL(0, 0) as decimal(20, 3)) END as IGSTRate,";
                                 sQuery += "CASE WHEN (ISNULL(tbody.irt,0) <= 0) THEN (CASE WHEN (ISNULL(tbody.GSTRate,0) > 0) THEN CAST(ISNULL(tbody.GSTRate/2, 0) as decimal(20, 3)) ELSE (CASE WHEN (ISNULL(theader.InclusiveTax, 0) = 0) THEN ISNULL(SUM(ABS(CAST((100 * ISNULL((+cast(tbody.crt as decimal(20,5))), 0)) / NULLIF((+cast(ABS(mCurrency.mFxAmount2) as decimal(20,5))), 0) as decimal(20,5)))),0) ELSE (CASE WHEN ('" + sInclusive + "' = 'NO' OR '" + sInclusive + "' = '') THEN CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(tbody.crt as decimal(20,5)) / (NULLIF((cast(ABS(mCurrency.mFxAmount2) as decimal(20,5))), 0) - (ISNULL((+cast(tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(tbody.csrt as decimal(20,5))), 0)))) *100 as decimal(20,5)))),0) ,0) as decimal(10,3)) ELSE CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(tbody.crt as decimal(20,5)) / (NULLIF((cast(ABS(mCurrency.mFxAmount2) as decimal(20,5)) + CAST(ABS(tbody.crt) as decimal(20,5)) + CAST(ABS(tbody.srt) as decimal(20,5)) + CAST(ABS(tbody.irt) as decimal(20,5)) + CAST(ABS(tbody.csrt) as decimal(20,5))), 0) - (ISNULL((+cast(tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(tbody.csrt as decimal(20,5))), 0)))) *100 as decimal(20,5)))),0) ,0) as decimal(10,3)) END) END) END) ELSE CAST(ISNULL(0, 0) as decimal(20, 3)) END as CGSTRate,";
                                 sQuery += "CASE WHEN (ISNULL(tbody.irt,0) <= 0) THEN (CASE WHEN (ISNULL(tbody.GSTRate,0) > 0) THEN CAST(ISNULL(tbody.GSTRate/2, 0) as decimal(20, 3)) ELSE (CASE WHEN (ISNULL(theader.InclusiveTax, 0) = 0) THEN ISNULL(SUM(ABS(CAST((100 * ISNULL((+cast(tbody.srt as decimal(20,5))), 0)) / NULLIF((+cast(ABS(mCurrency.mFxAmount2) as decimal(20,5))), 0) as decimal(20,5)))),0) ELSE (CASE WHEN ('" + sInclusive + "' = 'NO' OR '" + sInclusive + "' = '') THEN CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(tbody.srt as decimal(20,5)) / (NULLIF((cast(ABS(mCurrency.mFxAmount2) as decimal(20,5))), 0) - (ISNULL((+cast(tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(tbody.csrt as decimal(20,5))), 0)))) *100 as decimal(20,5)))),0) ,0) as decimal(10,3)) ELSE CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(tbody.srt as decimal(20,5)) / (NULLIF((cast(ABS(mCurrency.mFxAmount2) as decimal(20,5)) + CAST(ABS(tbody.crt) as decimal(20,5)) + CAST(ABS(tbody.srt) as decimal(20,5)) + CAST(ABS(tbody.irt) as decimal(20,5)) + CAST(ABS(tbody.csrt) as decimal(20,5))), 0) - (ISNULL((+cast(tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(tbody.csrt as decimal(20,5))), 0)))) *100 as decimal(20,5)))),0) ,0) as decimal(10,3)) END) END) END) ELSE CAST(ISNULL(0, 0) as decimal(20, 3)) END as SGSTRate,";
-                                sGroup1 += ",tbody.GSTRate";
+                                sGroupBy += ",tbody.GSTRate";
                             }
                             else
                             {
@@ -746,8 +746,8 @@ namespace DradeVel.BL
                             sQuery += "CASE WHEN (ISNULL(theader.InclusiveTax, 0) = 0) THEN ISNULL(SUM(ABS(CAST((100 * ISNULL((+cast(tbody.csrt as decimal(20,5))), 0)) / NULLIF((+cast(ABS(mCurrency.mFxAmount2) as decimal(20,5))), 0) as decimal(20,5)))),0) ELSE (CASE WHEN ('" + sBodyCSRT + "' = 'NO' OR '" + sBodyCSRT + "' = '') THEN CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(tbody.csrt as decimal(20,5)) / (NULLIF((cast(ABS(mCurrency.mFxAmount2) as decimal(20,5))), 0) - (ISNULL((+cast(tbody.irt as decimal(20,5))), 0) + ISNULL((+cast(tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(tbody.csrt as decimal(20,5))), 0)))) * 100 as decimal(20,5)))),0) ,0) as decimal(10,3)) ELSE CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(tbody.csrt as decimal(20,5)) / (NULLIF((cast(ABS(mCurrency.mFxAmount2) as decimal(20,5)) + CAST(ABS(tbody.crt) as decimal(20,5)) + CAST(ABS(tbody.srt) as decimal(20,5)) + CAST(ABS(tbody.irt) as decimal(20,5)) + CAST(ABS(tbody.csrt) as decimal(20,5))), 0) - (ISNULL((+cast(tbody.irt as decimal(20,5))), 0) + ISNULL((+cast(tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(tbody.csrt as decimal(20,5))), 0)))) * 100 as decimal(20,5)))),0) ,0) as decimal(10,3)) END) END as CessRate,";
                             sQuery += "ISNULL(CAST(SUM(ABS(mCurrency.mFxAmount2)) as decimal(20, 2)), 0) InvValue, CAST(ISNULL((CASE WHEN (ISNULL(theader.InclusiveTax,0) = 1 AND '" + sEformula + "' = 'NO') THEN (CAST(ISNULL(SUM(ABS(mCurrency.mFxAmount2)), 0) as decimal(20,5)) - (CAST(ISNULL(tbody.crt, 0) as decimal(20,5)) + CAST(ISNULL(tbody.srt, 0) as decimal(20,5))+ CAST(ISNULL(tbody.irt, 0) as decimal(20,5)) + CAST(ISNULL(tbody.csrt, 0) as decimal(20,5)))) ELSE (CAST(ISNULL(SUM(ABS(mCurrency.mFxAmount2)), 0) as decimal(20,5)) " + sclosingformula + ") END),0) as decimal(20,2)) TaxableValue,";
                             sQuery += "CAST(ISNULL(tbody.crt, 0) as decimal(20, 2)) as CGST,CAST(ISNULL(tbody.srt, 0) as decimal(20, 2)) as SGST,CAST(ISNULL(tbody.irt, 0) as decimal(20, 2)) as IGST,CAST(SUM(ISNULL(tbody.csrt,0)) as decimal(20,2)) Cess ";
-                            sGroup1 += ",mCurrency.fExchangeRate,mCurrency.mFxAmount2";
-                            sGroup1 += ",theader.InclusiveTax";
+                            sGroupBy += ",mCurrency.fExchangeRate,mCurrency.mFxAmount2";
+                            sGroupBy += ",theader.InclusiveTax";
                         }
                         else
                         {
@@ -757,7 +757,7 @@ namespace DradeVel.BL
                             {
                                 bItem = true;
                                 sQuery += "CASE WHEN (bItem.ProductCategory = 4) THEN 1 ELSE 0 END as iRevChrg,";
-                                sGroup1 += ",bItem.ProductCategory";
+                                sGroupBy += ",bItem.ProductCategory";
                             }
                             else
                             {
@@ -767,7 +767,7 @@ namespace DradeVel.BL
                             {
                                 sQuery += "CASE WHEN (tbody.TypeofPurchase IS NULL) THEN '' WHEN (ISNULL(tbody.TypeofPurchase, 0) = 0) THEN 'Non Business(T1)' WHEN (ISNULL(tbody.TypeofPurchase, 0) = 1) THEN 'Exempt Supply(T2)' WHEN (ISNULL(tbody.TypeofPurchase, 0) = 2) THEN 'CR not available(T3)' WHEN(ISNULL(tbody.TypeofPurchase, 0) = 3) THEN 'Taxable Supply(T4)' WHEN(ISNULL(tbody.TypeofPurchase, 0) = 4) THEN 'CC Non Business' WHEN(ISNULL(tbody.TypeofPurchase, 0) = 5) THEN 'CC Exempt Supply' ELSE 'Ineligible Credit Section 17(5)' END as TypeofPurchase, ";
                                 sQuery += "CASE WHEN (ISNULL(tbody.TypeofPurchase, 0) = 3) THEN 1 ELSE 0 END as iITCAvbl,";
-                                sGroup1 += ",tbody.TypeofPurchase";
+                                sGroupBy += ",tbody.TypeofPurchase";
                                 if (iTypeofPurchase > -1)
                                 {
                                     sCondition = sCondition + " and ISNULL(tbody.TypeofPurchase, 0) = " + iTypeofPurchase;
@@ -795,7 +795,7 @@ namespace DradeVel.BL
                                 sQuery += "CASE WHEN (ISNULL(tbody.irt,0) > 0) THEN (CASE WHEN (ISNULL(tbody.GSTRate,0) > 0) THEN CAST(ISNULL(tbody.GSTRate, 0) as decimal(20, 3)) ELSE (CASE WHEN (ISNULL(theader.InclusiveTax, 0) = 0) THEN ISNULL(SUM(ABS(CAST((100 * ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.irt as decimal(20,5))), 0)) / NULLIF((+cast(ABS(tCore_Data_" + iSec + ".mAmount2) as decimal(20,5))), 0) as decimal(20,5)))),0) ELSE (CASE WHEN ('" + sOutExclusive + "' = 'NO' OR '" + sOutExclusive + "' = '') THEN CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(ISNULL(mCurrency.fExchangeRate, 1) * tbody.irt as decimal(20,5)) / (NULLIF((cast(ABS(tCore_Data_" + iSec + ".mAmount2) as decimal(20,5))), 0) - (ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.irt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.csrt as decimal(20,5))), 0)))) * 100 as decimal(20,5)))),0) ,0) as decimal(10,3)) ELSE CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(ISNULL(mCurrency.fExchangeRate, 1) * tbody.irt as decimal(20,5)) / (NULLIF((cast(ABS(tCore_Data_" + iSec + ".mAmount2) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.crt) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.srt) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.irt) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.csrt) as decimal(20,5))), 0) - (ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.irt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.csrt as decimal(20,5))), 0)))) * 100 as decimal(20,5)))),0) ,0) as decimal(10,3)) END) END) END) ELSE CAST(ISNULL(0, 0) as decimal(20, 3)) END as IGSTRate,";
                                 sQuery += "CASE WHEN (ISNULL(tbody.irt,0) <= 0) THEN (CASE WHEN (ISNULL(tbody.GSTRate,0) > 0) THEN CAST(ISNULL(tbody.GSTRate/2, 0) as decimal(20, 3)) ELSE (CASE WHEN (ISNULL(theader.InclusiveTax, 0) = 0) THEN ISNULL(SUM(ABS(CAST((100 * ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.crt as decimal(20,5))), 0)) / NULLIF((+cast(ABS(tCore_Data_" + iSec + ".mAmount2) as decimal(20,5))), 0) as decimal(20,5)))),0) ELSE (CASE WHEN ('" + sInclusive + "' = 'NO' OR '" + sInclusive + "' = '') THEN CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(ISNULL(mCurrency.fExchangeRate, 1) * tbody.crt as decimal(20,5)) / (NULLIF((cast(ABS(tCore_Data_" + iSec + ".mAmount2) as decimal(20,5))), 0) - (ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.csrt as decimal(20,5))), 0)))) *100 as decimal(20,5)))),0) ,0) as decimal(10,3)) ELSE CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(ISNULL(mCurrency.fExchangeRate, 1) * tbody.crt as decimal(20,5)) / (NULLIF((cast(ABS(tCore_Data_" + iSec + ".mAmount2) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.crt) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.srt) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.irt) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.csrt) as decimal(20,5))), 0) - (ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.csrt as decimal(20,5))), 0)))) *100 as decimal(20,5)))),0) ,0) as decimal(10,3)) END) END) END) ELSE CAST(ISNULL(0, 0) as decimal(20, 3)) END as CGSTRate,";
                                 sQuery += "CASE WHEN (ISNULL(tbody.irt,0) <= 0) THEN (CASE WHEN (ISNULL(tbody.GSTRate,0) > 0) THEN CAST(ISNULL(tbody.GSTRate/2, 0) as decimal(20, 3)) ELSE (CASE WHEN (ISNULL(theader.InclusiveTax, 0) = 0) THEN ISNULL(SUM(ABS(CAST((100 * ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.srt as decimal(20,5))), 0)) / NULLIF((+cast(ABS(tCore_Data_" + iSec + ".mAmount2) as decimal(20,5))), 0) as decimal(20,5)))),0) ELSE (CASE WHEN ('" + sInclusive + "' = 'NO' OR '" + sInclusive + "' = '') THEN CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(ISNULL(mCurrency.fExchangeRate, 1) * tbody.srt as decimal(20,5)) / (NULLIF((cast(ABS(tCore_Data_" + iSec + ".mAmount2) as decimal(20,5))), 0) - (ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.csrt as decimal(20,5))), 0)))) *100 as decimal(20,5)))),0) ,0) as decimal(10,3)) ELSE CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(ISNULL(mCurrency.fExchangeRate, 1) * tbody.srt as decimal(20,5)) / (NULLIF((cast(ABS(tCore_Data_" + iSec + ".mAmount2) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.crt) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.srt) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.irt) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.csrt) as decimal(20,5))), 0) - (ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.csrt as decimal(20,5))), 0)))) *100 as decimal(20,5)))),0) ,0) as decimal(10,3)) END) END) END) ELSE CAST(ISNULL(0, 0) as decimal(20, 3)) END as SGSTRate,";
-                                sGroup1 += ",tbody.GSTRate";
+                                sGroupBy += ",tbody.GSTRate";
                             }
                             else
                             {
@@ -806,11 +806,11 @@ namespace DradeVel.BL
                             sQuery += "CASE WHEN (ISNULL(theader.InclusiveTax, 0) = 0) THEN ISNULL(SUM(ABS(CAST((100 * ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.csrt as decimal(20,5))), 0)) / NULLIF((+cast(ABS(tCore_Data_" + iSec + ".mAmount2) as decimal(20,5))), 0) as decimal(20,5)))),0) ELSE (CASE WHEN ('" + sBodyCSRT + "' = 'NO' OR '" + sBodyCSRT + "' = '') THEN CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(ISNULL(mCurrency.fExchangeRate, 1) * tbody.csrt as decimal(20,5)) / (NULLIF((cast(ABS(tCore_Data_" + iSec + ".mAmount2) as decimal(20,5))), 0) - (ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.irt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.csrt as decimal(20,5))), 0)))) * 100 as decimal(20,5)))),0) ,0) as decimal(10,3)) ELSE CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(ISNULL(mCurrency.fExchangeRate, 1) * tbody.csrt as decimal(20,5)) / (NULLIF((cast(ABS(tCore_Data_" + iSec + ".mAmount2) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.crt) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.srt) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.irt) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.csrt) as decimal(20,5))), 0) - (ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.irt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.csrt as decimal(20,5))), 0)))) * 100 as decimal(20,5)))),0) ,0) as decimal(10,3)) END) END as CessRate,";
                             sQuery += "ISNULL(CAST(SUM(ABS(tCore_Data_" + iSec + ".mAmount2)) as decimal(20, 2)), 0) InvValue, CAST(ISNULL((CASE WHEN (ISNULL(theader.InclusiveTax,0) = 1 AND '" + sEformula + "' = 'NO') THEN (CAST(ISNULL(SUM(ABS(tCore_Data_" + iSec + ".mAmount2)), 0) as decimal(20,5)) - (CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(tbody.crt, 0) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(tbody.srt, 0) as decimal(20,5))+ CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(tbody.irt, 0) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(tbody.csrt, 0) as decimal(20,5)))) ELSE (CAST(ISNULL(SUM(ABS(tCore_Data_" + iSec + ".mAmount2)), 0) as decimal(20,5)) " + sclosingformula + ") END),0) as decimal(20,2)) TaxableValue,";
                             sQuery += "CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(tbody.crt, 0) as decimal(20, 2)) as CGST,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(tbody.srt, 0) as decimal(20, 2)) as SGST,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(tbody.irt, 0) as decimal(20, 2)) as IGST,CAST(ISNULL(mCurrency.fExchangeRate, 1) * SUM(ISNULL(tbody.csrt,0)) as decimal(20,2)) Cess ";
-                            sGroup1 += ",mCurrency.fExchangeRate";
-                            sGroup1 += ",theader.InclusiveTax";
+                            sGroupBy += ",mCurrency.fExchangeRate";
+                            sGroupBy += ",theader.InclusiveTax";
                         }
                     }
-                    sGroup1 += ",ISNULL(tbody.irt, 0),ISNULL(tbody.crt, 0),ISNULL(tbody.srt, 0),ISNULL(tbody.csrt, 0)";
+                    sGroupBy += ",ISNULL(tbody.irt, 0),ISNULL(tbody.crt, 0),ISNULL(tbody.srt, 0),ISNULL(tbody.csrt, 0)";
                 }
                 if (!string.IsNullOrEmpty(sColumns.Trim()))
                 {
@@ -827,9 +827,9 @@ namespace DradeVel.BL
                 sQuery += " LEFT JOIN cCore_Vouchers_" + iSec + " ON cCore_Vouchers_" + iSec + ".iVoucherType = tCore_Header_" + iSec + ".iVoucherType";
                 sQuery += " LEFT JOIN tCore_HeaderData" + iVoucherType + "_" + iSec + " theader ON theader.iHeaderId = tCore_Header_" + iSec + ".iHeaderId";
                 sQuery += " LEFT JOIN tCore_Data" + iVoucherType + "_" + iSec + " tbody ON tbody.iBodyId = tCore_Data_" + iSec + ".iBodyId";
-                if (!string.IsNullOrEmpty(sJoin1))
+                if (!string.IsNullOrEmpty(sScreenDataJoin))
                 {
-                    sQuery += sJoin1;
+                    sQuery += sScreenDataJoin;
                 }
                 if (bSubLedger)
                 {
@@ -877,7 +877,7 @@ namespace DradeVel.BL
                 {
                     sQuery += (sColumnsGroupBy.Trim().StartsWith(",") ? sColumnsGroupBy : "," + sColumnsGroupBy) + "";
                 }
-                sQuery += (sGroup1.Trim().StartsWith(",") ? sGroup1 : "," + sGroup1) + "";
+                sQuery += (sGroupBy.Trim().StartsWith(",") ? sGroupBy : "," + sGroupBy) + "";
                 if (bValidateGSTIN)
                 {
                     sQuery += ",theader.VendorName,theader.GSTIN";
