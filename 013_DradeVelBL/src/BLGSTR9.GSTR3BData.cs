@@ -66,10 +66,10 @@ namespace DradeVel.BL
                 DataTable dtsNonGst = new DataTable();
                 DataTable dtUnReg = new DataTable();
                 string sDateWhere = string.Empty;
-                string StrWhere3 = string.Empty;
+                string StrExtraWhere = string.Empty;
                 string sStateCode = string.Empty;
-                string StrWhere1 = string.Empty;
-                string StrWhere12 = string.Empty;
+                string StrExtraColumns = string.Empty;
+                string StrExtraGroupBy = string.Empty;
                 DataTable dsClub = new DataTable();
                 List<GSTFieldsMapping> lstEcom = new List<GSTFieldsMapping>();
 
@@ -226,9 +226,9 @@ namespace DradeVel.BL
 
                     int iBusinessType = -1;
                     sStateCode = string.Empty;
-                    StrWhere3 = string.Empty;
-                    StrWhere1 = string.Empty;
-                    StrWhere12 = string.Empty;
+                    StrExtraWhere = string.Empty;
+                    StrExtraColumns = string.Empty;
+                    StrExtraGroupBy = string.Empty;
 
                     // Sections other than B2B, B2C, EXP and IMP keep iBusinessType -1 and get no
                     // business-type columns or filters.
@@ -292,8 +292,8 @@ namespace DradeVel.BL
                                 // give B2B, 1 gives B2C, 2 gives EXP and any other value gives
                                 // IMP. LogType 0 marks the voucher header as the source of the
                                 // business type.
-                                StrWhere1 += ",0 LogType,CASE WHEN (ISNULL(theader.BusinessTypes,0) = 0) THEN 'B2B' WHEN (ISNULL(theader.BusinessTypes,0) = 1) THEN 'B2C' WHEN (ISNULL(theader.BusinessTypes,0) = 2) THEN 'EXP' ELSE 'IMP' END as CustBType";
-                                StrWhere12 += " ,theader.BusinessTypes";
+                                StrExtraColumns += ",0 LogType,CASE WHEN (ISNULL(theader.BusinessTypes,0) = 0) THEN 'B2B' WHEN (ISNULL(theader.BusinessTypes,0) = 1) THEN 'B2C' WHEN (ISNULL(theader.BusinessTypes,0) = 2) THEN 'EXP' ELSE 'IMP' END as CustBType";
+                                StrExtraGroupBy += " ,theader.BusinessTypes";
                                 if (!(sRetrunName == "Inward") || !(sSectionName == "B2B"))
                                 {
                                     if (sSectionName == "EXP")
@@ -301,7 +301,7 @@ namespace DradeVel.BL
                                         // EXP collects three kinds of row: deemed exports (ex_tp 4
                                         // with business type 0), rows whose business type is 2,
                                         // and rows whose account has taxpayer type 8 or 14.
-                                        StrWhere3 = " and ((ISNULL(theader.ex_tp,0) = 4 and ISNULL(theader.BusinessTypes,0) = 0) or (ISNULL(theader.BusinessTypes, 0) = " + iBusinessType.ToString() + " OR (ISNULL(bookac.TypeofTaxpayers, 0) = 8 OR ISNULL(bookac.TypeofTaxpayers, 0) = 14))) ";
+                                        StrExtraWhere = " and ((ISNULL(theader.ex_tp,0) = 4 and ISNULL(theader.BusinessTypes,0) = 0) or (ISNULL(theader.BusinessTypes, 0) = " + iBusinessType.ToString() + " OR (ISNULL(bookac.TypeofTaxpayers, 0) = 8 OR ISNULL(bookac.TypeofTaxpayers, 0) = 14))) ";
                                     }
                                     else
                                     {
@@ -311,7 +311,7 @@ namespace DradeVel.BL
                                             // non-export sections exclude ex_tp 4 and taxpayer
                                             // types 8 and 14. Those rows then land only in EXP
                                             // instead of being counted twice.
-                                            StrWhere3 = " and (ISNULL(theader.ex_tp,0) != 4) and (ISNULL(theader.BusinessTypes, 0) = " + iBusinessType.ToString() + " AND ISNULL(bookac.TypeofTaxpayers, 0) != 8 AND ISNULL(bookac.TypeofTaxpayers, 0) != 14) ";
+                                            StrExtraWhere = " and (ISNULL(theader.ex_tp,0) != 4) and (ISNULL(theader.BusinessTypes, 0) = " + iBusinessType.ToString() + " AND ISNULL(bookac.TypeofTaxpayers, 0) != 8 AND ISNULL(bookac.TypeofTaxpayers, 0) != 14) ";
                                         }
                                         else
                                         {
@@ -319,7 +319,7 @@ namespace DradeVel.BL
                                             // business type is compared, so ex_tp 4 rows and
                                             // taxpayer types 8 and 14 are not excluded from this
                                             // section.
-                                            StrWhere3 = " and ISNULL(theader.BusinessTypes, 0) = " + iBusinessType.ToString() + " ";
+                                            StrExtraWhere = " and ISNULL(theader.BusinessTypes, 0) = " + iBusinessType.ToString() + " ";
                                         }
                                     }
                                 }
@@ -334,7 +334,7 @@ namespace DradeVel.BL
                                         // lives in the ternary, so any change to it must keep the
                                         // brackets balanced. The filter is added only when some
                                         // remaining mapping validates GSTIN.
-                                        StrWhere3 = StrWhere3 + " and (theader.BusinessTypes = " + iBusinessType.ToString() + " " + (iBusinessType != 0 ? ")" : " or theader.BusinessTypes IS NULL) and (theader.BusinessTypes != 3)");
+                                        StrExtraWhere = StrExtraWhere + " and (theader.BusinessTypes = " + iBusinessType.ToString() + " " + (iBusinessType != 0 ? ")" : " or theader.BusinessTypes IS NULL) and (theader.BusinessTypes != 3)");
                                     }
                                 }
                             }
@@ -344,23 +344,23 @@ namespace DradeVel.BL
                                 // (bookac). LogType 1 marks the account as the source, and the
                                 // business-type log below uses this to report per account instead
                                 // of per voucher.
-                                StrWhere1 += ",1 LogType,CASE WHEN (ISNULL(bookac.BusinessTypes,0) = 0) THEN 'B2B' WHEN (ISNULL(bookac.BusinessTypes,0) = 1) THEN 'B2C' WHEN (ISNULL(bookac.BusinessTypes,0) = 2) THEN 'EXP' ELSE 'IMP' END as CustBType";
-                                StrWhere12 += " ,bookac.BusinessTypes";
+                                StrExtraColumns += ",1 LogType,CASE WHEN (ISNULL(bookac.BusinessTypes,0) = 0) THEN 'B2B' WHEN (ISNULL(bookac.BusinessTypes,0) = 1) THEN 'B2C' WHEN (ISNULL(bookac.BusinessTypes,0) = 2) THEN 'EXP' ELSE 'IMP' END as CustBType";
+                                StrExtraGroupBy += " ,bookac.BusinessTypes";
                                 if (!(sRetrunName == "Inward") || !(sSectionName == "B2B"))
                                 {
                                     if (sSectionName == "EXP")
                                     {
-                                        StrWhere3 = " and ((ISNULL(theader.ex_tp,0) = 4 and ISNULL(bookac.BusinessTypes,0) = 0) or (ISNULL(bookac.BusinessTypes, 0) = " + iBusinessType.ToString() + " OR (ISNULL(bookac.TypeofTaxpayers, 0) = 8 OR ISNULL(bookac.TypeofTaxpayers, 0) = 14))) ";
+                                        StrExtraWhere = " and ((ISNULL(theader.ex_tp,0) = 4 and ISNULL(bookac.BusinessTypes,0) = 0) or (ISNULL(bookac.BusinessTypes, 0) = " + iBusinessType.ToString() + " OR (ISNULL(bookac.TypeofTaxpayers, 0) = 8 OR ISNULL(bookac.TypeofTaxpayers, 0) = 14))) ";
                                     }
                                     else
                                     {
                                         if (lstGRBTemp.Where(data1 => data1.iVoucherType == iVoucherType && data1.sSectionName == "B2C").Count() > 0)
                                         {
-                                            StrWhere3 = " and (ISNULL(theader.ex_tp,0) != 4) and (ISNULL(bookac.BusinessTypes, 0) = " + iBusinessType.ToString() + " AND ISNULL(bookac.TypeofTaxpayers, 0) != 8 AND ISNULL(bookac.TypeofTaxpayers, 0) != 14) ";
+                                            StrExtraWhere = " and (ISNULL(theader.ex_tp,0) != 4) and (ISNULL(bookac.BusinessTypes, 0) = " + iBusinessType.ToString() + " AND ISNULL(bookac.TypeofTaxpayers, 0) != 8 AND ISNULL(bookac.TypeofTaxpayers, 0) != 14) ";
                                         }
                                         else
                                         {
-                                            StrWhere3 = " and ISNULL(bookac.BusinessTypes, 0) = " + iBusinessType.ToString();
+                                            StrExtraWhere = " and ISNULL(bookac.BusinessTypes, 0) = " + iBusinessType.ToString();
                                         }
                                     }
                                 }
@@ -370,14 +370,14 @@ namespace DradeVel.BL
                                     {
                                         // Account-side counterpart of the inward B2B filter above,
                                         // producing the same text with bookac in place of theader.
-                                        StrWhere3 = StrWhere3 + " and (bookac.BusinessTypes = " + iBusinessType.ToString() + " " + (iBusinessType != 0 ? ")" : " or bookac.BusinessTypes IS NULL) and (bookac.BusinessTypes != 3)");
+                                        StrExtraWhere = StrExtraWhere + " and (bookac.BusinessTypes = " + iBusinessType.ToString() + " " + (iBusinessType != 0 ? ")" : " or bookac.BusinessTypes IS NULL) and (bookac.BusinessTypes != 3)");
                                     }
                                 }
                             }
                         }
                         // Every row fetched for this section carries the section name as
                         // BusinessType, and the validation messages below branch on that value.
-                        StrWhere1 = StrWhere1 + ",'" + sSectionName + "' as BusinessType";
+                        StrExtraColumns = StrExtraColumns + ",'" + sSectionName + "' as BusinessType";
                     }
 
                     if (sRetrunName == "Inward")
@@ -401,11 +401,11 @@ namespace DradeVel.BL
                             // Inward B2B rows get fixed placeholder bill-of-entry and IsIGST
                             // columns marked valid. Only the bill number and place of supply can
                             // therefore fail from these columns.
-                            StrWhere1 += " ,CASE WHEN(ISNULL(theader.PlaceofSupply, 0) > 0) THEN 1 ELSE 0 END as ValidPlaceofSupply";
-                            StrWhere1 += " ,'' BillofEntryNo,1 ValidBillofEntryNo";
-                            StrWhere1 += " ,'' BillofEntryDate";
-                            StrWhere1 += " ,CAST(ISNULL(0, 0) as decimal(20,2)) BillofEntryVal,1 ValidBillofEntryVal";
-                            StrWhere1 += " ,0 IsIGST,1 ValidIsIGST";
+                            StrExtraColumns += " ,CASE WHEN(ISNULL(theader.PlaceofSupply, 0) > 0) THEN 1 ELSE 0 END as ValidPlaceofSupply";
+                            StrExtraColumns += " ,'' BillofEntryNo,1 ValidBillofEntryNo";
+                            StrExtraColumns += " ,'' BillofEntryDate";
+                            StrExtraColumns += " ,CAST(ISNULL(0, 0) as decimal(20,2)) BillofEntryVal,1 ValidBillofEntryVal";
+                            StrExtraColumns += " ,0 IsIGST,1 ValidIsIGST";
 
                             // With no BILLNO mapping, or an empty column name, ValidBillNo is 0
                             // and every row of this voucher type fails the Bill No check below.
@@ -414,17 +414,17 @@ namespace DradeVel.BL
                                 sColumn = lstEcom.Where(data => data.sDictDesc == "BILLNO").ToList()[0].sColumn;
                                 if (!string.IsNullOrEmpty(sColumn))
                                 {
-                                    StrWhere1 += " ,ISNULL(theader." + sColumn + ", '') BillNo,CASE WHEN(ISNULL(theader." + sColumn + ", '') <> '') THEN 1 ELSE 0 END as ValidBillNo";
-                                    StrWhere12 += " ,theader." + sColumn;
+                                    StrExtraColumns += " ,ISNULL(theader." + sColumn + ", '') BillNo,CASE WHEN(ISNULL(theader." + sColumn + ", '') <> '') THEN 1 ELSE 0 END as ValidBillNo";
+                                    StrExtraGroupBy += " ,theader." + sColumn;
                                 }
                                 else
                                 {
-                                    StrWhere1 += " ,'' BillNo,0 ValidBillNo";
+                                    StrExtraColumns += " ,'' BillNo,0 ValidBillNo";
                                 }
                             }
                             else
                             {
-                                StrWhere1 += " ,'' BillNo,0 ValidBillNo";
+                                StrExtraColumns += " ,'' BillNo,0 ValidBillNo";
                             }
                             // A missing BILLDT mapping gives an empty BillDate but sets no
                             // validity flag, so it never fails validation.
@@ -433,17 +433,17 @@ namespace DradeVel.BL
                                 sColumn = lstEcom.Where(data => data.sDictDesc == "BILLDT").ToList()[0].sColumn;
                                 if (!string.IsNullOrEmpty(sColumn))
                                 {
-                                    StrWhere1 += " , dbo.fGST_GetDate(theader." + sColumn + ") BillDate";
-                                    StrWhere12 += " ,theader." + sColumn;
+                                    StrExtraColumns += " , dbo.fGST_GetDate(theader." + sColumn + ") BillDate";
+                                    StrExtraGroupBy += " ,theader." + sColumn;
                                 }
                                 else
                                 {
-                                    StrWhere1 += " ,'' BillDate";
+                                    StrExtraColumns += " ,'' BillDate";
                                 }
                             }
                             else
                             {
-                                StrWhere1 += " ,'' BillDate";
+                                StrExtraColumns += " ,'' BillDate";
                             }
                         }
                         else if (sSectionName == "IMP")
@@ -451,9 +451,9 @@ namespace DradeVel.BL
                             // Import rows always pass the place-of-supply and bill-number checks.
                             // IsIGST must be 1 on the header, or ValidIsIGST is 0 and the row
                             // fails.
-                            StrWhere1 += " ,1 ValidPlaceofSupply,ISNULL(theader.IsIGST, 0) IsIGST,CASE WHEN(ISNULL(theader.IsIGST, 0) = 1) THEN 1 ELSE 0 END as ValidIsIGST ";
-                            StrWhere1 += " ,'' BillNo,1 ValidBillNo";
-                            StrWhere1 += " ,'' BillDate";
+                            StrExtraColumns += " ,1 ValidPlaceofSupply,ISNULL(theader.IsIGST, 0) IsIGST,CASE WHEN(ISNULL(theader.IsIGST, 0) = 1) THEN 1 ELSE 0 END as ValidIsIGST ";
+                            StrExtraColumns += " ,'' BillNo,1 ValidBillNo";
+                            StrExtraColumns += " ,'' BillDate";
 
                             // As with the bill number, a missing BILLENTNO mapping or column sets
                             // ValidBillofEntryNo to 0 and fails every import row of the voucher
@@ -463,17 +463,17 @@ namespace DradeVel.BL
                                 sColumn = lstEcom.Where(data => data.sDictDesc == "BILLENTNO").ToList()[0].sColumn;
                                 if (!string.IsNullOrEmpty(sColumn))
                                 {
-                                    StrWhere1 += " ,ISNULL(theader." + sColumn + ", '') BillofEntryNo, CASE WHEN(ISNULL(theader." + sColumn + ", '') <> '') THEN 1 ELSE 0 END as ValidBillofEntryNo ";
-                                    StrWhere12 += " ,theader." + sColumn;
+                                    StrExtraColumns += " ,ISNULL(theader." + sColumn + ", '') BillofEntryNo, CASE WHEN(ISNULL(theader." + sColumn + ", '') <> '') THEN 1 ELSE 0 END as ValidBillofEntryNo ";
+                                    StrExtraGroupBy += " ,theader." + sColumn;
                                 }
                                 else
                                 {
-                                    StrWhere1 += " ,'' BillofEntryNo,0 ValidBillofEntryNo";
+                                    StrExtraColumns += " ,'' BillofEntryNo,0 ValidBillofEntryNo";
                                 }
                             }
                             else
                             {
-                                StrWhere1 += " ,'' BillofEntryNo,0 ValidBillofEntryNo";
+                                StrExtraColumns += " ,'' BillofEntryNo,0 ValidBillofEntryNo";
                             }
                             // A missing BILLENTDT mapping only leaves the date empty; there is no
                             // validity flag for it.
@@ -482,17 +482,17 @@ namespace DradeVel.BL
                                 sColumn = lstEcom.Where(data => data.sDictDesc == "BILLENTDT").ToList()[0].sColumn;
                                 if (!string.IsNullOrEmpty(sColumn))
                                 {
-                                    StrWhere1 += " , dbo.fGST_GetDate(theader." + sColumn + ") BillofEntryDate";
-                                    StrWhere12 += " ,theader." + sColumn;
+                                    StrExtraColumns += " , dbo.fGST_GetDate(theader." + sColumn + ") BillofEntryDate";
+                                    StrExtraGroupBy += " ,theader." + sColumn;
                                 }
                                 else
                                 {
-                                    StrWhere1 += " ,'' BillofEntryDate";
+                                    StrExtraColumns += " ,'' BillofEntryDate";
                                 }
                             }
                             else
                             {
-                                StrWhere1 += " ,'' BillofEntryDate";
+                                StrExtraColumns += " ,'' BillofEntryDate";
                             }
                             // A missing BILLENTVAL mapping sets ValidBillofEntryVal to 0, so every
                             // import row of the voucher type fails.
@@ -503,25 +503,25 @@ namespace DradeVel.BL
                                 {
                                     // A bill-of-entry value is valid only when it is above zero; a
                                     // NULL value counts as 0 and fails.
-                                    StrWhere1 += " ,CAST(ISNULL(theader." + sColumn + ", 0) as decimal(20,2)) BillofEntryVal,CASE WHEN(ISNULL(theader." + sColumn + ", 0) > 0) THEN 1 ELSE 0 END as ValidBillofEntryVal ";
-                                    StrWhere12 += " ,theader." + sColumn;
+                                    StrExtraColumns += " ,CAST(ISNULL(theader." + sColumn + ", 0) as decimal(20,2)) BillofEntryVal,CASE WHEN(ISNULL(theader." + sColumn + ", 0) > 0) THEN 1 ELSE 0 END as ValidBillofEntryVal ";
+                                    StrExtraGroupBy += " ,theader." + sColumn;
                                 }
                                 else
                                 {
-                                    StrWhere1 += " ,CAST(0 as decimal(20,2)) BillofEntryVal,0 ValidBillofEntryVal";
+                                    StrExtraColumns += " ,CAST(0 as decimal(20,2)) BillofEntryVal,0 ValidBillofEntryVal";
                                 }
                             }
                             else
                             {
-                                StrWhere1 += " ,CAST(0 as decimal(20,2)) BillofEntryVal,0 ValidBillofEntryVal";
+                                StrExtraColumns += " ,CAST(0 as decimal(20,2)) BillofEntryVal,0 ValidBillofEntryVal";
                             }
                             // IsIGST is read in the select list above, so it is added to
-                            // StrWhere12 as well.
-                            StrWhere12 += " ,theader.IsIGST";
+                            // StrExtraGroupBy as well.
+                            StrExtraGroupBy += " ,theader.IsIGST";
                         }
                         // FiledDate is an empty column added for every inward section so the
                         // merged tables share it.
-                        StrWhere1 += ",'' FiledDate";
+                        StrExtraColumns += ",'' FiledDate";
                     }
 
                     // This second pass keeps one mapping per dictionary description, because the
@@ -553,7 +553,7 @@ namespace DradeVel.BL
 
                     if ((sSectionName == "B2B" || sSectionName == "IMP") && sRetrunName == "Inward")
                     {
-                        DataTable dtTemp = objGSTR3B.Get3BPurchaseInvoicesforInwardSupplies(iCompId, bIsTransSubLedger, objPref, iVoucherType, sSectionName, lstEcom, sDateWhere, objPref.iTag, iTagSelectedvalue, StrWhere, StrWhere3, iBusinessType, sStateCode, StrWhere1, StrWhere12, iEcom_Compliance, iHeader_BodyTransfer, objPref.bReportUOM, ref sMsg, false);
+                        DataTable dtTemp = objGSTR3B.Get3BPurchaseInvoicesforInwardSupplies(iCompId, bIsTransSubLedger, objPref, iVoucherType, sSectionName, lstEcom, sDateWhere, objPref.iTag, iTagSelectedvalue, StrWhere, StrExtraWhere, iBusinessType, sStateCode, StrExtraColumns, StrExtraGroupBy, iEcom_Compliance, iHeader_BodyTransfer, objPref.bReportUOM, ref sMsg, false);
                         if (dtTemp != null)
                         {
                             if (dtTemp.Rows.Count > 0)
@@ -576,7 +576,7 @@ namespace DradeVel.BL
                         // type.
                         if (objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVoucherType, "ITCEligible", 1, ref sMsg) == true)
                         {
-                            dtTemp = objGSTR3B.Get3B180DaysNoPaymentPurchases(iCompId, false, objPref, iVoucherType, sSectionName, lstEcom, sWhereTmpV, objPref.iTag, iTagSelectedvalue, StrWhere, StrWhere3, iBusinessType, sStateCode, StrWhere1, StrWhere12, iEcom_Compliance, iHeader_BodyTransfer, objPref.bReportUOM, iEndDate, iStartDate, ref sMsg, bValidateGSTIN);
+                            dtTemp = objGSTR3B.Get3B180DaysNoPaymentPurchases(iCompId, false, objPref, iVoucherType, sSectionName, lstEcom, sWhereTmpV, objPref.iTag, iTagSelectedvalue, StrWhere, StrExtraWhere, iBusinessType, sStateCode, StrExtraColumns, StrExtraGroupBy, iEcom_Compliance, iHeader_BodyTransfer, objPref.bReportUOM, iEndDate, iStartDate, ref sMsg, bValidateGSTIN);
                             if (dtTemp != null)
                             {
                                 if (dtTemp.Rows.Count > 0)
@@ -598,7 +598,7 @@ namespace DradeVel.BL
                         {
                             // Credit notes on purchases go into the same table as the unpaid
                             // bills, so the Rule37 step handles them alongside the bills.
-                            DataTable dtTemp = objGSTR3B.Get3B180DaysNoPaymentCreditNotes(iCompId, false, objPref, iVoucherType, sSectionName, lstEcom, sWhereTmpV, objPref.iTag, iTagSelectedvalue, StrWhere, StrWhere3, iBusinessType, sStateCode, StrWhere1, StrWhere12, 0, iEndDate, iStartDate, ref sMsg, bValidateGSTIN, false);
+                            DataTable dtTemp = objGSTR3B.Get3B180DaysNoPaymentCreditNotes(iCompId, false, objPref, iVoucherType, sSectionName, lstEcom, sWhereTmpV, objPref.iTag, iTagSelectedvalue, StrWhere, StrExtraWhere, iBusinessType, sStateCode, StrExtraColumns, StrExtraGroupBy, 0, iEndDate, iStartDate, ref sMsg, bValidateGSTIN, false);
                             if (dtTemp != null)
                             {
                                 if (dtTemp.Rows.Count > 0)
@@ -617,7 +617,7 @@ namespace DradeVel.BL
                     {
                         // Purchase debit notes use the period filter, not the accounting-year one.
                         // Their rows offset the unpaid bills by KeyID in the Rule37 step.
-                        DataTable dtTemp = objGSTR3B.Get3B180DaysPurRetDebitNotesPurchases(iCompId, bIsTransSubLedger, objPref, iVoucherType, sSectionName, lstEcom, sDateWhere, objPref.iTag, iTagSelectedvalue, StrWhere, StrWhere3, iBusinessType, sStateCode, StrWhere1, StrWhere12, 0, iEndDate, iStartDate, ref sMsg, bValidateGSTIN, 0, false);
+                        DataTable dtTemp = objGSTR3B.Get3B180DaysPurRetDebitNotesPurchases(iCompId, bIsTransSubLedger, objPref, iVoucherType, sSectionName, lstEcom, sDateWhere, objPref.iTag, iTagSelectedvalue, StrWhere, StrExtraWhere, iBusinessType, sStateCode, StrExtraColumns, StrExtraGroupBy, 0, iEndDate, iStartDate, ref sMsg, bValidateGSTIN, 0, false);
                         if (dtTemp != null)
                         {
                             if (dtTemp.Rows.Count > 0)
@@ -1156,9 +1156,9 @@ namespace DradeVel.BL
 
                     int iBusinessType = -1;
                     sStateCode = string.Empty;
-                    StrWhere3 = string.Empty;
-                    StrWhere1 = string.Empty;
-                    StrWhere12 = string.Empty;
+                    StrExtraWhere = string.Empty;
+                    StrExtraColumns = string.Empty;
+                    StrExtraGroupBy = string.Empty;
 
                     switch (sSectionName)
                     {
@@ -1209,23 +1209,23 @@ namespace DradeVel.BL
                         {
                             if (iBTypeFrom == 0)
                             {
-                                StrWhere1 += ",0 LogType,CASE WHEN (ISNULL(theader.BusinessTypes,0) = 0) THEN 'B2B' WHEN (ISNULL(theader.BusinessTypes,0) = 1) THEN 'B2C' WHEN (ISNULL(theader.BusinessTypes,0) = 2) THEN 'EXP' ELSE 'IMP' END as CustBType";
-                                StrWhere12 += " ,theader.BusinessTypes";
+                                StrExtraColumns += ",0 LogType,CASE WHEN (ISNULL(theader.BusinessTypes,0) = 0) THEN 'B2B' WHEN (ISNULL(theader.BusinessTypes,0) = 1) THEN 'B2C' WHEN (ISNULL(theader.BusinessTypes,0) = 2) THEN 'EXP' ELSE 'IMP' END as CustBType";
+                                StrExtraGroupBy += " ,theader.BusinessTypes";
                                 if (!(sRetrunName == "Inward") || !(sSectionName == "B2B"))
                                 {
                                     if (sSectionName == "EXP")
                                     {
-                                        StrWhere3 = " and ((ISNULL(theader.ex_tp,0) = 4 and ISNULL(theader.BusinessTypes,0) = 0) or (ISNULL(theader.BusinessTypes, 0) = " + iBusinessType.ToString() + " OR (ISNULL(bookac.TypeofTaxpayers, 0) = 8 OR ISNULL(bookac.TypeofTaxpayers, 0) = 14))) ";
+                                        StrExtraWhere = " and ((ISNULL(theader.ex_tp,0) = 4 and ISNULL(theader.BusinessTypes,0) = 0) or (ISNULL(theader.BusinessTypes, 0) = " + iBusinessType.ToString() + " OR (ISNULL(bookac.TypeofTaxpayers, 0) = 8 OR ISNULL(bookac.TypeofTaxpayers, 0) = 14))) ";
                                     }
                                     else
                                     {
                                         if (lstGRBTemp.Where(data1 => data1.iVoucherType == iVoucherType && data1.sSectionName == "B2C").Count() > 0)
                                         {
-                                            StrWhere3 = " and (ISNULL(theader.ex_tp,0) != 4) and (ISNULL(theader.BusinessTypes, 0) = " + iBusinessType.ToString() + " AND ISNULL(bookac.TypeofTaxpayers, 0) != 8 AND ISNULL(bookac.TypeofTaxpayers, 0) != 14) ";
+                                            StrExtraWhere = " and (ISNULL(theader.ex_tp,0) != 4) and (ISNULL(theader.BusinessTypes, 0) = " + iBusinessType.ToString() + " AND ISNULL(bookac.TypeofTaxpayers, 0) != 8 AND ISNULL(bookac.TypeofTaxpayers, 0) != 14) ";
                                         }
                                         else
                                         {
-                                            StrWhere3 = " and ISNULL(theader.BusinessTypes, 0) = " + iBusinessType.ToString() + " ";
+                                            StrExtraWhere = " and ISNULL(theader.BusinessTypes, 0) = " + iBusinessType.ToString() + " ";
                                         }
                                     }
                                 }
@@ -1233,29 +1233,29 @@ namespace DradeVel.BL
                                 {
                                     if (lstSD.Where(data1 => data1.bValidateGSTIN == true).ToList().Count() > 0)
                                     {
-                                        StrWhere3 = StrWhere3 + " and (theader.BusinessTypes = " + iBusinessType.ToString() + " " + (iBusinessType != 0 ? ")" : " or theader.BusinessTypes IS NULL) and (theader.BusinessTypes != 3)");
+                                        StrExtraWhere = StrExtraWhere + " and (theader.BusinessTypes = " + iBusinessType.ToString() + " " + (iBusinessType != 0 ? ")" : " or theader.BusinessTypes IS NULL) and (theader.BusinessTypes != 3)");
                                     }
                                 }
                             }
                             else
                             {
-                                StrWhere1 += ",1 LogType,CASE WHEN (ISNULL(bookac.BusinessTypes,0) = 0) THEN 'B2B' WHEN (ISNULL(bookac.BusinessTypes,0) = 1) THEN 'B2C' WHEN (ISNULL(bookac.BusinessTypes,0) = 2) THEN 'EXP' ELSE 'IMP' END as CustBType";
-                                StrWhere12 += " ,bookac.BusinessTypes";
+                                StrExtraColumns += ",1 LogType,CASE WHEN (ISNULL(bookac.BusinessTypes,0) = 0) THEN 'B2B' WHEN (ISNULL(bookac.BusinessTypes,0) = 1) THEN 'B2C' WHEN (ISNULL(bookac.BusinessTypes,0) = 2) THEN 'EXP' ELSE 'IMP' END as CustBType";
+                                StrExtraGroupBy += " ,bookac.BusinessTypes";
                                 if (!(sRetrunName == "Inward") || !(sSectionName == "B2B"))
                                 {
                                     if (sSectionName == "EXP")
                                     {
-                                        StrWhere3 = " and ((ISNULL(theader.ex_tp,0) = 4 and ISNULL(bookac.BusinessTypes,0) = 0) or (ISNULL(bookac.BusinessTypes, 0) = " + iBusinessType.ToString() + " OR (ISNULL(bookac.TypeofTaxpayers, 0) = 8 OR ISNULL(bookac.TypeofTaxpayers, 0) = 14))) ";
+                                        StrExtraWhere = " and ((ISNULL(theader.ex_tp,0) = 4 and ISNULL(bookac.BusinessTypes,0) = 0) or (ISNULL(bookac.BusinessTypes, 0) = " + iBusinessType.ToString() + " OR (ISNULL(bookac.TypeofTaxpayers, 0) = 8 OR ISNULL(bookac.TypeofTaxpayers, 0) = 14))) ";
                                     }
                                     else
                                     {
                                         if (lstGRBTemp.Where(data1 => data1.iVoucherType == iVoucherType && data1.sSectionName == "B2C").Count() > 0)
                                         {
-                                            StrWhere3 = " and (ISNULL(theader.ex_tp,0) != 4) and (ISNULL(bookac.BusinessTypes, 0) = " + iBusinessType.ToString() + " AND ISNULL(bookac.TypeofTaxpayers, 0) != 8 AND ISNULL(bookac.TypeofTaxpayers, 0) != 14) ";
+                                            StrExtraWhere = " and (ISNULL(theader.ex_tp,0) != 4) and (ISNULL(bookac.BusinessTypes, 0) = " + iBusinessType.ToString() + " AND ISNULL(bookac.TypeofTaxpayers, 0) != 8 AND ISNULL(bookac.TypeofTaxpayers, 0) != 14) ";
                                         }
                                         else
                                         {
-                                            StrWhere3 = " and ISNULL(bookac.BusinessTypes, 0) = " + iBusinessType.ToString();
+                                            StrExtraWhere = " and ISNULL(bookac.BusinessTypes, 0) = " + iBusinessType.ToString();
                                         }
                                     }
                                 }
@@ -1263,48 +1263,48 @@ namespace DradeVel.BL
                                 {
                                     if (lstSD.Where(data1 => data1.bValidateGSTIN == true).ToList().Count() > 0)
                                     {
-                                        StrWhere3 = StrWhere3 + " and (bookac.BusinessTypes = " + iBusinessType.ToString() + " " + (iBusinessType != 0 ? ")" : " or bookac.BusinessTypes IS NULL) and (bookac.BusinessTypes != 3)");
+                                        StrExtraWhere = StrExtraWhere + " and (bookac.BusinessTypes = " + iBusinessType.ToString() + " " + (iBusinessType != 0 ? ")" : " or bookac.BusinessTypes IS NULL) and (bookac.BusinessTypes != 3)");
                                     }
                                 }
                             }
                         }
-                        StrWhere1 = StrWhere1 + ",'" + sSectionName + "' as BusinessType";
+                        StrExtraColumns = StrExtraColumns + ",'" + sSectionName + "' as BusinessType";
                     }
 
                     // B2B and B2C sales get fixed placeholder e-commerce and export columns marked
                     // valid, so only the place of supply can fail from these columns.
                     if (sSectionName == "B2B" || sSectionName == "B2C")
                     {
-                        StrWhere1 += " ,'OE' as EcomType , '' as EcomTIN,CASE WHEN(ISNULL(theader.PlaceofSupply, 0) > 0) THEN 1 ELSE 0 END as ValidPlaceofSupply";
-                        StrWhere1 += " ,'Regular' as InvType";
-                        StrWhere1 += " ,'' ExportType";
-                        StrWhere1 += " ,'' PortCode,1 ValidPortCode";
-                        StrWhere1 += " ,'' ShippingBillNo,1 ValidShippingBillNo";
-                        StrWhere1 += " ,'' ShippingBillDate";
+                        StrExtraColumns += " ,'OE' as EcomType , '' as EcomTIN,CASE WHEN(ISNULL(theader.PlaceofSupply, 0) > 0) THEN 1 ELSE 0 END as ValidPlaceofSupply";
+                        StrExtraColumns += " ,'Regular' as InvType";
+                        StrExtraColumns += " ,'' ExportType";
+                        StrExtraColumns += " ,'' PortCode,1 ValidPortCode";
+                        StrExtraColumns += " ,'' ShippingBillNo,1 ValidShippingBillNo";
+                        StrExtraColumns += " ,'' ShippingBillDate";
                     }
                     else if (sSectionName == "EXP")
                     {
                         // Place of supply is always valid for ex_tp NULL, 0 or 1. Any other ex_tp
                         // requires PlaceofSupply above zero.
-                        StrWhere1 += " ,'OE' as EcomType , '' as EcomTIN,CASE WHEN (theader.ex_tp IS NULL OR theader.ex_tp IN (0,1)) THEN 1 ELSE (CASE WHEN(ISNULL(theader.PlaceofSupply, 0) > 0) THEN 1 ELSE 0 END) END as ValidPlaceofSupply";
+                        StrExtraColumns += " ,'OE' as EcomType , '' as EcomTIN,CASE WHEN (theader.ex_tp IS NULL OR theader.ex_tp IN (0,1)) THEN 1 ELSE (CASE WHEN(ISNULL(theader.PlaceofSupply, 0) > 0) THEN 1 ELSE 0 END) END as ValidPlaceofSupply";
                         // ex_tp maps to the invoice type as follows: NULL or 0 is WPAY and 1 is
                         // WOPAY. Values 2 and 3 are the two SEZ kinds, 4 is Deemed Exp, and
                         // anything else becomes an empty string. The export checks below compare
                         // against the WPAY text, so these strings must stay in step with them.
-                        StrWhere1 += " ,CASE WHEN (theader.ex_tp IS NULL OR theader.ex_tp IN (0)) THEN 'WPAY' WHEN (theader.ex_tp = 1) THEN 'WOPAY' WHEN (theader.ex_tp = 2) THEN 'SEZ supplies with payment' WHEN(theader.ex_tp = 3) THEN 'SEZ supplies without payment' WHEN(theader.ex_tp = 4) THEN 'Deemed Exp' ELSE '' END as InvType ";
+                        StrExtraColumns += " ,CASE WHEN (theader.ex_tp IS NULL OR theader.ex_tp IN (0)) THEN 'WPAY' WHEN (theader.ex_tp = 1) THEN 'WOPAY' WHEN (theader.ex_tp = 2) THEN 'SEZ supplies with payment' WHEN(theader.ex_tp = 3) THEN 'SEZ supplies without payment' WHEN(theader.ex_tp = 4) THEN 'Deemed Exp' ELSE '' END as InvType ";
                         // Only ex_tp NULL, 0 or 1 are reported as EXP; every other export sub-type
                         // is reported with ExportType B2B.
-                        StrWhere1 += " ,CASE WHEN (theader.ex_tp IS NULL OR theader.ex_tp IN (0,1)) THEN 'EXP' ELSE 'B2B' END as ExportType ";
+                        StrExtraColumns += " ,CASE WHEN (theader.ex_tp IS NULL OR theader.ex_tp IN (0,1)) THEN 'EXP' ELSE 'B2B' END as ExportType ";
                         // A port code is required only for ex_tp NULL, 0 or 1; other ex_tp values
                         // are valid without one. A shipping bill number is required for every
                         // ex_tp.
-                        StrWhere1 += " ,ISNULL(theader.sbpcode,'') PortCode,CASE WHEN (ISNULL(theader.sbpcode,'') <> '' OR ISNULL(theader.ex_tp,0) NOT IN (0,1)) then 1 else 0 END ValidPortCode ";
-                        StrWhere1 += " ,ISNULL(theader.sbnum,'') ShippingBillNo,CASE WHEN (ISNULL(theader.sbnum,'') <> '') then 1 else 0 END ValidShippingBillNo ";
-                        StrWhere1 += " ,dbo.fGST_GetDate(theader.sbdt) ShippingBillDate ";
-                        // Every header column that StrWhere1 reads is also appended to StrWhere12
+                        StrExtraColumns += " ,ISNULL(theader.sbpcode,'') PortCode,CASE WHEN (ISNULL(theader.sbpcode,'') <> '' OR ISNULL(theader.ex_tp,0) NOT IN (0,1)) then 1 else 0 END ValidPortCode ";
+                        StrExtraColumns += " ,ISNULL(theader.sbnum,'') ShippingBillNo,CASE WHEN (ISNULL(theader.sbnum,'') <> '') then 1 else 0 END ValidShippingBillNo ";
+                        StrExtraColumns += " ,dbo.fGST_GetDate(theader.sbdt) ShippingBillDate ";
+                        // Every header column that StrExtraColumns reads is also appended to StrExtraGroupBy
                         // here. The two fragments are passed together and must be extended
                         // together.
-                        StrWhere12 += " ,theader.ex_tp,theader.sbpcode,theader.sbnum,theader.sbdt ";
+                        StrExtraGroupBy += " ,theader.ex_tp,theader.sbpcode,theader.sbnum,theader.sbdt ";
                     }
 
                     lstEcom = lstEcom.GroupBy(t => t.sDictDesc).Select(g => g.First()).ToList();
@@ -1332,7 +1332,7 @@ namespace DradeVel.BL
                     // dtUnReg below.
                     if ((sSectionName == "B2B" || sSectionName == "B2C" || sSectionName == "EXP") && sRetrunName != "Inward")
                     {
-                        DataTable dtTemp = objGSTR3B.Get3BSalesInvoicesforOutwardSupplies(iCompId, bIsTransSubLedger, objPref, iVoucherType, sSectionName, lstEcom, sDateWhere, objPref.iTag, iTagSelectedvalue, StrWhere, StrWhere3, iBusinessType, sStateCode, StrWhere1, StrWhere12, objPref.bReportUOM, 0, ref sMsg);
+                        DataTable dtTemp = objGSTR3B.Get3BSalesInvoicesforOutwardSupplies(iCompId, bIsTransSubLedger, objPref, iVoucherType, sSectionName, lstEcom, sDateWhere, objPref.iTag, iTagSelectedvalue, StrWhere, StrExtraWhere, iBusinessType, sStateCode, StrExtraColumns, StrExtraGroupBy, objPref.bReportUOM, 0, ref sMsg);
                         if (dtTemp != null)
                         {
                             if (dtTemp.Rows.Count > 0)
@@ -1351,11 +1351,11 @@ namespace DradeVel.BL
                     {
                         // FiledDate is added only when missing, so the column is never selected
                         // twice.
-                        if (!(StrWhere1.Contains("FiledDate")))
+                        if (!(StrExtraColumns.Contains("FiledDate")))
                         {
-                            StrWhere1 += ",'' FiledDate";
+                            StrExtraColumns += ",'' FiledDate";
                         }
-                        DataTable dtTemp = objGSTR3B.Get3BCDNRInvoicesforOutwardSupplies(iCompId, bIsTransSubLedger, objPref, iVoucherType, sSectionName, lstEcom, sDateWhere, objPref.iTag, iTagSelectedvalue, StrWhere, StrWhere3, iBusinessType, sStateCode, StrWhere1, StrWhere12, 0, ref sMsg, false, 0, false);
+                        DataTable dtTemp = objGSTR3B.Get3BCDNRInvoicesforOutwardSupplies(iCompId, bIsTransSubLedger, objPref, iVoucherType, sSectionName, lstEcom, sDateWhere, objPref.iTag, iTagSelectedvalue, StrWhere, StrExtraWhere, iBusinessType, sStateCode, StrExtraColumns, StrExtraGroupBy, 0, ref sMsg, false, 0, false);
                         if (dtTemp != null)
                         {
                             if (dtTemp.Rows.Count > 0)
@@ -1383,9 +1383,9 @@ namespace DradeVel.BL
                     for (int iVType = 0; iVType < lstiVouchers.Count; iVType++)
                     {
                         sStateCode = string.Empty;
-                        StrWhere3 = string.Empty;
-                        StrWhere1 = string.Empty;
-                        StrWhere12 = string.Empty;
+                        StrExtraWhere = string.Empty;
+                        StrExtraColumns = string.Empty;
+                        StrExtraGroupBy = string.Empty;
                         StrWhere = string.Empty;
                         iVoucherType = lstiVouchers[iVType];
                         // Only voucher types mapped to more than one section are checked for
@@ -2333,14 +2333,14 @@ namespace DradeVel.BL
                                                     // Single quotes in the reference number are doubled
                                                     // for the SQL literal, so A'12 becomes 'A''12'. A
                                                     // null reference becomes an empty literal.
-                                                    StrWhere3 = "tCore_Header_" + GetiYearID.iYearID.ToString() + ".iVoucherType = " + lstTempBType[i].ToString() + " and tCore_Header_" + GetiYearID.iYearID.ToString() + ".sVoucherNo = '" + (note.RefAdjNo ?? string.Empty).Replace("'", "''") + "'";
+                                                    StrExtraWhere = "tCore_Header_" + GetiYearID.iYearID.ToString() + ".iVoucherType = " + lstTempBType[i].ToString() + " and tCore_Header_" + GetiYearID.iYearID.ToString() + ".sVoucherNo = '" + (note.RefAdjNo ?? string.Empty).Replace("'", "''") + "'";
                                                     if (sBType == "IMP")
                                                     {
-                                                        lstEIData = objBLGSTR1.GetAdjustedInvoiceData(iCompId, 1, false, lstTempBType[i], StrWhere3, ref sMsg, bIsTransSubLedger);
+                                                        lstEIData = objBLGSTR1.GetAdjustedInvoiceData(iCompId, 1, false, lstTempBType[i], StrExtraWhere, ref sMsg, bIsTransSubLedger);
                                                     }
                                                     else
                                                     {
-                                                        lstEIData = objBLGSTR1.GetAdjustedInvoiceData(iCompId, 1, true, lstTempBType[i], StrWhere3, ref sMsg, bIsTransSubLedger);
+                                                        lstEIData = objBLGSTR1.GetAdjustedInvoiceData(iCompId, 1, true, lstTempBType[i], StrExtraWhere, ref sMsg, bIsTransSubLedger);
                                                     }
                                                     List<CDNRCDNURInvoices> lstSameNotes = lstNotesWithRef.Where(data => data.iVoucherType == note.iVoucherType && data.RefAdjNo == note.RefAdjNo).ToList();
                                                     lstSameNotes.ForEach(data => data.BusinessType = (lstEIData != null && lstEIData.Count > 0) ? lstEIData[0].BusinessType : sBType);
@@ -2358,14 +2358,14 @@ namespace DradeVel.BL
                                             {
                                                 sMsg = string.Empty;
                                                 List<AdjustedInvoiceData> lstEIData = new List<AdjustedInvoiceData>();
-                                                StrWhere3 = "tCore_Header_" + GetiYearID.iYearID.ToString() + ".iVoucherType = " + lstTempBType[i].ToString() + " and tCore_Header_" + GetiYearID.iYearID.ToString() + ".sVoucherNo = '" + (note.RefAdjNo ?? string.Empty).Replace("'", "''") + "'";
+                                                StrExtraWhere = "tCore_Header_" + GetiYearID.iYearID.ToString() + ".iVoucherType = " + lstTempBType[i].ToString() + " and tCore_Header_" + GetiYearID.iYearID.ToString() + ".sVoucherNo = '" + (note.RefAdjNo ?? string.Empty).Replace("'", "''") + "'";
                                                 if (lstTempSD.Where(data => data.iVoucherType == lstTempBType[i] && data.sSectionName == "EXP").Count() > 0)
                                                 {
-                                                    lstEIData = objBLGSTR1.GetAdjustedInvoiceData(iCompId, 0, true, lstTempBType[i], StrWhere3, ref sMsg, bIsTransSubLedger);
+                                                    lstEIData = objBLGSTR1.GetAdjustedInvoiceData(iCompId, 0, true, lstTempBType[i], StrExtraWhere, ref sMsg, bIsTransSubLedger);
                                                 }
                                                 else
                                                 {
-                                                    lstEIData = objBLGSTR1.GetAdjustedInvoiceData(iCompId, 0, false, lstTempBType[i], StrWhere3, ref sMsg, bIsTransSubLedger);
+                                                    lstEIData = objBLGSTR1.GetAdjustedInvoiceData(iCompId, 0, false, lstTempBType[i], StrExtraWhere, ref sMsg, bIsTransSubLedger);
                                                 }
                                                 List<CDNRCDNURInvoices> lstSameNotes = lstNotesWithRef.Where(data => data.iVoucherType == note.iVoucherType && data.RefAdjNo == note.RefAdjNo).ToList();
                                                 lstSameNotes.ForEach(data =>
