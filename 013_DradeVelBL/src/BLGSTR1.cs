@@ -173,16 +173,16 @@ namespace DradeVel.BL
                 }
                 string Fromdate = "01-" + FrMonth + "-" + ufyear;
                 Date FDate = objBLDt.StringToDate(Fromdate);
-                int iTDate1 = objBLDt.DateToInt(FDate);
+                int iFromDate = objBLDt.DateToInt(FDate);
 
                 // DaysInMonth gives the true last day, including leap years, e.g. February 2024
                 // gives 29.
                 int daysinmonth = DateTime.DaysInMonth(ufyear, ToMonth);
                 string ToDate = daysinmonth + "-" + ToMonth + "-" + ufyear;
                 Date TDate = objBLDt.StringToDate(ToDate);
-                int iTDate2 = objBLDt.DateToInt(TDate);
+                int iToDate = objBLDt.DateToInt(TDate);
 
-                sDates = " tCore_Header_" + GetiYearID.iYearID + ".iDate between " + iTDate1 + " and " + iTDate2 + "";
+                sDates = " tCore_Header_" + GetiYearID.iYearID + ".iDate between " + iFromDate + " and " + iToDate + "";
             }
             catch (Exception ex)
             {
@@ -225,13 +225,13 @@ namespace DradeVel.BL
 
                 string Fromdate = "01-" + FromMonth + "-" + fyear;
                 Date FDate = objBLDt.StringToDate(Fromdate);
-                int iTDate1 = objBLDt.DateToInt(FDate);
+                int iFromDate = objBLDt.DateToInt(FDate);
 
                 string ToDate = daysinmonth + "-" + ToMonth + "-" + ufyear;
                 Date TDate = objBLDt.StringToDate(ToDate);
-                int iTDate2 = objBLDt.DateToInt(TDate);
+                int iToDate = objBLDt.DateToInt(TDate);
 
-                sDates = " tCore_Header_" + GetiYearID.iYearID + ".iDate between " + iTDate1 + " and " + iTDate2 + "";
+                sDates = " tCore_Header_" + GetiYearID.iYearID + ".iDate between " + iFromDate + " and " + iToDate + "";
                 var iEnableCrDrLine = 0; var iAggregateTurnover = 0;
 
                 var strDateRng = GetSEDatesQry(sDate, ref iEnableCrDrLine, ref iAggregateTurnover);
@@ -288,13 +288,13 @@ namespace DradeVel.BL
 
                 string Fromdate = "01-" + FromMonth + "-" + fyear;
                 Date FDate = objBLDt.StringToDate(Fromdate);
-                int iTDate1 = objBLDt.DateToInt(FDate);
+                int iFromDate = objBLDt.DateToInt(FDate);
 
                 string ToDate = daysinmonth + "-" + ToMonth + "-" + ufyear;
                 Date TDate = objBLDt.StringToDate(ToDate);
-                int iTDate2 = objBLDt.DateToInt(TDate);
+                int iToDate = objBLDt.DateToInt(TDate);
 
-                sDates = " tCore_Header_" + GetiYearID.iYearID + ".iDate between " + iTDate1 + " and " + iTDate2 + "";
+                sDates = " tCore_Header_" + GetiYearID.iYearID + ".iDate between " + iFromDate + " and " + iToDate + "";
             }
             catch (Exception ex)
             {
@@ -333,13 +333,13 @@ namespace DradeVel.BL
 
                 string Fromdate = "01-" + FromMonth + "-" + fyear;
                 Date FDate = objBLDt.StringToDate(Fromdate);
-                int iTDate1 = objBLDt.DateToInt(FDate);
+                int iFromDate = objBLDt.DateToInt(FDate);
 
                 string ToDate = daysinmonth + "-" + ToMonth + "-" + ufyear;
                 Date TDate = objBLDt.StringToDate(ToDate);
-                int iTDate2 = objBLDt.DateToInt(TDate);
+                int iToDate = objBLDt.DateToInt(TDate);
 
-                sDates = " tCore_Header_" + GetiYearID.iYearID + ".iDate between " + iTDate1 + " and " + iTDate2 + "";
+                sDates = " tCore_Header_" + GetiYearID.iYearID + ".iDate between " + iFromDate + " and " + iToDate + "";
             }
             catch (Exception ex)
             {
@@ -434,9 +434,9 @@ namespace DradeVel.BL
                 int iGSTYearId = GetiYearID.iYearID;
                 for (int i = 0; i < lstGRB.Count; i++)
                 {
-                    string q2 = "update cGST_Sectiondetails_" + iGSTYearId + " set bCustField = '" + lstGRB[i].bCustField + "' ";
-                    q2 = q2 + "from cGST_Sections_"+ iGSTYearId + " where cGST_Sections_" + iGSTYearId + ".iSId=cGST_Sectiondetails_" + iGSTYearId + ".iSId and cGST_Sections_" + iGSTYearId + ".sRetrunName='GSTR1' and sFocusFieldName='" + SqlText(lstGRB[i].sFocusFieldName) + "'";
-                    iRowsEffected = objBLReg.GetExecute(q2, ref strTemp, iCompId);
+                    string sQuery = "update cGST_Sectiondetails_" + iGSTYearId + " set bCustField = '" + lstGRB[i].bCustField + "' ";
+                    sQuery = sQuery + "from cGST_Sections_"+ iGSTYearId + " where cGST_Sections_" + iGSTYearId + ".iSId=cGST_Sectiondetails_" + iGSTYearId + ".iSId and cGST_Sections_" + iGSTYearId + ".sRetrunName='GSTR1' and sFocusFieldName='" + SqlText(lstGRB[i].sFocusFieldName) + "'";
+                    iRowsEffected = objBLReg.GetExecute(sQuery, ref strTemp, iCompId);
 
                     if (iRowsEffected <= 0)
                     {
@@ -462,11 +462,11 @@ namespace DradeVel.BL
             try
             {
                 string strTemp = string.Empty;
-                string q2 = "select case D.iFlag when 0 then 'F' when 1 then 'A' when 2 then 'D' when 3 then 'M' when 4 then 'P' when 5 then 'R' when 1 then 'D' End as Flag" +
+                string sQuery = "select case D.iFlag when 0 then 'F' when 1 then 'A' when 2 then 'D' when 3 then 'M' when 4 then 'P' when 5 then 'R' when 1 then 'D' End as Flag" +
                " from tGST_Header H join tGST_Data D on H.iGSTRId=D.iGSTRId where sReturnForm = '" + SqlText(objGH.sReturnForm) + "' and iReturnType =" + objGH.iReturnType +
                " and iMonth = " + objGH.iMonth + " and sMain_Tabid = '" + SqlText(objGH.sMain_Tabid) + "' and sSub_Tabid = '" + SqlText(objGH.sSub_Tabid) + "' and iUserId = " + objGH.iUserId +
                " and D.iVoucherType = " + iVType + " and D.sVoucherNo = '" + SqlText(sVNo) + "'";
-                DataSet ds = objBLReg.GetData(q2, ref strTemp, iCompId);
+                DataSet ds = objBLReg.GetData(sQuery, ref strTemp, iCompId);
                 if (ds != null)
                 {
                     if (ds.Tables[0].Rows.Count > 0)
@@ -540,7 +540,7 @@ namespace DradeVel.BL
                 string sPath = "GSTR1Validation" + DateTime.Now.ToString("dd-MM-yyyy") + ".log";
                 for (int i = 0; i < lstTemp.Count; i++)
                 {
-                    int iRes1 = 1;
+                    int iRowStatus = 1;
                     int iRes = -1;
                     if (lstTemp[i].BusinessType == "B2B")
                     {
@@ -548,16 +548,16 @@ namespace DradeVel.BL
                         if (iRes == 0)
                         {
                             bool bLogFile = FConvert.LogFile(sPath, DateTime.Now.ToString("hh:mm:ss") + " [" + lstTemp[i].VType + " : " + lstTemp[i].VNo + " (" + lstTemp[i].BusinessType + ")] GSTIN can not be empty.");
-                            iRes1 = 0;
+                            iRowStatus = 0;
                         }
                         else if (iRes == 1)
                         {
                             bool bLogFile = FConvert.LogFile(sPath, DateTime.Now.ToString("hh:mm:ss") + " [" + lstTemp[i].VType + " : " + lstTemp[i].VNo + " (" + lstTemp[i].BusinessType + ")] Invalid GSTIN.");
-                            iRes1 = 0;
+                            iRowStatus = 0;
                         }
                         // For B2B this value is set again after the later checks, so the final
                         // Status also reflects the date and note checks.
-                        lstTemp[i].Status = iRes1.ToString();
+                        lstTemp[i].Status = iRowStatus.ToString();
                     }
                     else
                     {
@@ -567,7 +567,7 @@ namespace DradeVel.BL
                         if (iRes == 1)
                         {
                             bool bLogFile = FConvert.LogFile(sPath, DateTime.Now.ToString("hh:mm:ss") + " [" + lstTemp[i].VType + " : " + lstTemp[i].VNo + " (" + lstTemp[i].BusinessType + ")] Invalid GSTIN.");
-                            iRes1 = 0;
+                            iRowStatus = 0;
                         }
                     }
                     // Only B2B and export invoices get the return-period and age check on the
@@ -579,12 +579,12 @@ namespace DradeVel.BL
                         if (iRes == 0)
                         {
                             bool bLogFile = FConvert.LogFile(sPath, DateTime.Now.ToString("hh:mm:ss") + " [" + lstTemp[i].VType + " : " + lstTemp[i].VNo + " (" + lstTemp[i].BusinessType + ")] Invoice Date should not greater than return period.");
-                            iRes1 = 0;
+                            iRowStatus = 0;
                         }
                         else if (iRes == 1)
                         {
                             bool bLogFile = FConvert.LogFile(sPath, DateTime.Now.ToString("hh:mm:ss") + " [" + lstTemp[i].VType + " : " + lstTemp[i].VNo + " (" + lstTemp[i].BusinessType + ")] Invoice Date should not be 18 months older.");
-                            iRes1 = 0;
+                            iRowStatus = 0;
                         }
                     }
 
@@ -600,7 +600,7 @@ namespace DradeVel.BL
                             if (string.IsNullOrEmpty(sInvDateFrCrDrNt))
                             {
                                 bool bLogFile = FConvert.LogFile(sPath, DateTime.Now.ToString("hh:mm:ss") + " [" + lstTemp[i].VType + " : " + lstTemp[i].VNo + " (" + lstTemp[i].BusinessType + ")] invoice does not exists.");
-                                iRes1 = 0;
+                                iRowStatus = 0;
                             }
                         }
                         else
@@ -608,7 +608,7 @@ namespace DradeVel.BL
                             if (string.IsNullOrEmpty(sInvDateFrCrDrNt))
                             {
                                 bool bLogFile = FConvert.LogFile(sPath, DateTime.Now.ToString("hh:mm:ss") + " [" + lstTemp[i].VType + " : " + lstTemp[i].VNo + " (" + lstTemp[i].BusinessType + ")] invoice does not exists.");
-                                iRes1 = 0;
+                                iRowStatus = 0;
                             }
                             else
                             {
@@ -618,12 +618,12 @@ namespace DradeVel.BL
                                 if (Convert.ToDateTime(lstTemp[i].VDate) < DateTime.ParseExact(sInvDateFrCrDrNt, "dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture))
                                 {
                                     bool bLogFile = FConvert.LogFile(sPath, DateTime.Now.ToString("hh:mm:ss") + " [" + lstTemp[i].VType + " : " + lstTemp[i].VNo + " (" + lstTemp[i].BusinessType + ")]  Credit/Debit note date should be after the invoice date.");
-                                    iRes1 = 0;
+                                    iRowStatus = 0;
                                 }
                             }
                         }
                     }
-                    lstTemp[i].Status = iRes1.ToString();
+                    lstTemp[i].Status = iRowStatus.ToString();
                 }
                 return lstTemp;
             }
