@@ -168,13 +168,13 @@ namespace DradeVel.BL
                         sMonth = "0" + sMonth;
                     }
                 }
-                string myear = sMonth.Substring(0, 2);
-                string myear1 = sMonth.Substring(2);
+                string sMonthPart = sMonth.Substring(0, 2);
+                string sYearPart = sMonth.Substring(2);
                 int iMonth = 0, iYear = 0;
-                if (int.TryParse(myear, out iMonth))
+                if (int.TryParse(sMonthPart, out iMonth))
                 {
                 }
-                if (int.TryParse(myear1, out iYear))
+                if (int.TryParse(sYearPart, out iYear))
                 {
                 }
                 if (iYear > 2021)

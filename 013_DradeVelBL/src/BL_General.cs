@@ -309,12 +309,12 @@ namespace DradeVel.BL
             int idx = sInputString.IndexOfAny(specialChar);
             sSpecials = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz";
             specialChar = sSpecials.ToCharArray();
-            int idx1 = sInputString.IndexOfAny(specialChar);
-            if (idx1 > -1)
+            int idxLetter = sInputString.IndexOfAny(specialChar);
+            if (idxLetter > -1)
             {
-                if (idx == -1 || idx1 < idx)
+                if (idx == -1 || idxLetter < idx)
                 {
-                    idx = idx1;
+                    idx = idxLetter;
                 }
             }
             return idx;
