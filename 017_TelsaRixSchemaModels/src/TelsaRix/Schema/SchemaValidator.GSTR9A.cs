@@ -127,12 +127,12 @@ namespace TelsaRix.Schema
                                 isTaxErrorsexists = true;
                             }
                             var rs = results.ToList();
-                            foreach (var item1 in rs)
+                            foreach (var validationResult in rs)
                             {
                                 // The line number is part of the message. The same rule failing on
                                 // two different lines therefore gives two distinct entries, and
                                 // the later Distinct keeps both.
-                                strErrors.Add("(" + item1.MemberNames.ToList()[0] + ") line item No:" + lineitemNo.ToString() + "-" + item1.ErrorMessage.ToString());
+                                strErrors.Add("(" + validationResult.MemberNames.ToList()[0] + ") line item No:" + lineitemNo.ToString() + "-" + validationResult.ErrorMessage.ToString());
                             }
                         }
                     }
