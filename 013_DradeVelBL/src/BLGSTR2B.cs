@@ -1580,14 +1580,14 @@ namespace DradeVel.BL
                         {
                             iIsItcAvbl = 2; // partially available
                         }
-                        foreach (var item34 in b2brows)
+                        foreach (var invRow in b2brows)
                         {
-                            item34.InvValue = item.InvValue;
-                            item34.iRevChrg = iRevCharge == 2 ? 2 : item34.iRevChrg;
+                            invRow.InvValue = item.InvValue;
+                            invRow.iRevChrg = iRevCharge == 2 ? 2 : invRow.iRevChrg;
                             // The voucher's own ITC value is saved before the invoice-level value
                             // may overwrite it.
-                            item34.iVoucherITCAvbl = item34.iITCAvbl;
-                            item34.iITCAvbl = iIsItcAvbl == 2 ? 2 : item34.iITCAvbl;
+                            invRow.iVoucherITCAvbl = invRow.iITCAvbl;
+                            invRow.iITCAvbl = iIsItcAvbl == 2 ? 2 : invRow.iITCAvbl;
                         }
                     }
 
@@ -1677,12 +1677,12 @@ namespace DradeVel.BL
                         {
                             iIsItcAvbl = 2; // partially available
                         }
-                        foreach (var item34 in rcmrows)
+                        foreach (var invRow in rcmrows)
                         {
-                            item34.InvValue = item.InvValue;
-                            item34.iRevChrg = iRevCharge == 2 ? 2 : item34.iRevChrg;
-                            item34.iVoucherITCAvbl = item34.iITCAvbl;
-                            item34.iITCAvbl = iIsItcAvbl == 2 ? 2 : item34.iITCAvbl;
+                            invRow.InvValue = item.InvValue;
+                            invRow.iRevChrg = iRevCharge == 2 ? 2 : invRow.iRevChrg;
+                            invRow.iVoucherITCAvbl = invRow.iITCAvbl;
+                            invRow.iITCAvbl = iIsItcAvbl == 2 ? 2 : invRow.iITCAvbl;
                         }
                     }
 
@@ -1764,12 +1764,12 @@ namespace DradeVel.BL
                         {
                             iIsItcAvbl = 2; // partially available
                         }
-                        foreach (var item34 in b2brows)
+                        foreach (var invRow in b2brows)
                         {
-                            item34.InvValue = item.InvValue;
-                            item34.iRevChrg = iRevCharge == 2 ? 2 : item34.iRevChrg;
-                            item34.iVoucherITCAvbl = item34.iITCAvbl;
-                            item34.iITCAvbl = iIsItcAvbl == 2 ? 2 : item34.iITCAvbl;
+                            invRow.InvValue = item.InvValue;
+                            invRow.iRevChrg = iRevCharge == 2 ? 2 : invRow.iRevChrg;
+                            invRow.iVoucherITCAvbl = invRow.iITCAvbl;
+                            invRow.iITCAvbl = iIsItcAvbl == 2 ? 2 : invRow.iITCAvbl;
                         }
                     }
 
@@ -1927,12 +1927,12 @@ namespace DradeVel.BL
                         {
                             iIsItcAvbl = 2; // partially available
                         }
-                        foreach (var item34 in rcmrows)
+                        foreach (var invRow in rcmrows)
                         {
-                            item34.InvValue = item.InvValue;
-                            item34.iRevChrg = iRevCharge == 2 ? 2 : item34.iRevChrg;
-                            item34.iVoucherITCAvbl = item34.iITCAvbl;
-                            item34.iITCAvbl = iIsItcAvbl == 2 ? 2 : item34.iITCAvbl;
+                            invRow.InvValue = item.InvValue;
+                            invRow.iRevChrg = iRevCharge == 2 ? 2 : invRow.iRevChrg;
+                            invRow.iVoucherITCAvbl = invRow.iITCAvbl;
+                            invRow.iITCAvbl = iIsItcAvbl == 2 ? 2 : invRow.iITCAvbl;
                         }
                     }
 
