@@ -2633,11 +2633,11 @@ namespace DradeVel.BL
                         {
                             if (mydataFocusReco != null && mydataFocusReco.Count > 0)
                             {
-                                List<GSTR2Report> gstr2ReportFocus2 = new List<GSTR2Report>();
-                                List<GSTR2Report> gstr2ReportFocus3 = new List<GSTR2Report>();
-                                List<GSTR2Report> gstr2ReportFocus4 = new List<GSTR2Report>();
-                                List<GSTR2Report> gstr2ReportFocus5 = new List<GSTR2Report>();
-                                List<GSTR2Report> gstr2ReportFocus6 = new List<GSTR2Report>();
+                                List<GSTR2Report> lstMatchedData = new List<GSTR2Report>();
+                                List<GSTR2Report> lstPartialMatchedData = new List<GSTR2Report>();
+                                List<GSTR2Report> lstProbableMatchedData = new List<GSTR2Report>();
+                                List<GSTR2Report> lstMismatchedData = new List<GSTR2Report>();
+                                List<GSTR2Report> lstNotAvailableAcctsData = new List<GSTR2Report>();
 
                                 List<GSTR2Report> mydataFocus1 = mydataFocusReco;
                                 List<GSTR2Report> mydataJson1 = mydataJson;
@@ -2654,23 +2654,23 @@ namespace DradeVel.BL
 
                                     if (objMatchedNotMatched4.MatchedData != null && objMatchedNotMatched4.MatchedData.Count > 0)
                                     {
-                                        gstr2ReportFocus2 = gstr2ReportFocus2.Concat(objMatchedNotMatched4.MatchedData).ToList();
+                                        lstMatchedData = lstMatchedData.Concat(objMatchedNotMatched4.MatchedData).ToList();
                                     }
                                     if (objMatchedNotMatched4.PartialMatchedData != null && objMatchedNotMatched4.PartialMatchedData.Count > 0)
                                     {
-                                        gstr2ReportFocus3 = gstr2ReportFocus3.Concat(objMatchedNotMatched4.PartialMatchedData).ToList();
+                                        lstPartialMatchedData = lstPartialMatchedData.Concat(objMatchedNotMatched4.PartialMatchedData).ToList();
                                     }
                                     if (objMatchedNotMatched4.ProbableMatchedData != null && objMatchedNotMatched4.ProbableMatchedData.Count > 0)
                                     {
-                                        gstr2ReportFocus4 = gstr2ReportFocus4.Concat(objMatchedNotMatched4.ProbableMatchedData).ToList();
+                                        lstProbableMatchedData = lstProbableMatchedData.Concat(objMatchedNotMatched4.ProbableMatchedData).ToList();
                                     }
                                     if (objMatchedNotMatched4.MismatchedData != null && objMatchedNotMatched4.MismatchedData.Count > 0)
                                     {
-                                        gstr2ReportFocus5 = gstr2ReportFocus5.Concat(objMatchedNotMatched4.MismatchedData).ToList();
+                                        lstMismatchedData = lstMismatchedData.Concat(objMatchedNotMatched4.MismatchedData).ToList();
                                     }
                                     if (objMatchedNotMatched4.NotAvailableAcctsData != null && objMatchedNotMatched4.NotAvailableAcctsData.Count > 0)
                                     {
-                                        gstr2ReportFocus6 = gstr2ReportFocus6.Concat(objMatchedNotMatched4.NotAvailableAcctsData).ToList();
+                                        lstNotAvailableAcctsData = lstNotAvailableAcctsData.Concat(objMatchedNotMatched4.NotAvailableAcctsData).ToList();
                                     }
                                 }
 
@@ -2682,23 +2682,23 @@ namespace DradeVel.BL
 
                                     if (objMatchedNotMatched4.MatchedData != null && objMatchedNotMatched4.MatchedData.Count > 0)
                                     {
-                                        gstr2ReportFocus2 = gstr2ReportFocus2.Concat(objMatchedNotMatched4.MatchedData).ToList();
+                                        lstMatchedData = lstMatchedData.Concat(objMatchedNotMatched4.MatchedData).ToList();
                                     }
                                     if (objMatchedNotMatched4.PartialMatchedData != null && objMatchedNotMatched4.PartialMatchedData.Count > 0)
                                     {
-                                        gstr2ReportFocus3 = gstr2ReportFocus3.Concat(objMatchedNotMatched4.PartialMatchedData).ToList();
+                                        lstPartialMatchedData = lstPartialMatchedData.Concat(objMatchedNotMatched4.PartialMatchedData).ToList();
                                     }
                                     if (objMatchedNotMatched4.ProbableMatchedData != null && objMatchedNotMatched4.ProbableMatchedData.Count > 0)
                                     {
-                                        gstr2ReportFocus4 = gstr2ReportFocus4.Concat(objMatchedNotMatched4.ProbableMatchedData).ToList();
+                                        lstProbableMatchedData = lstProbableMatchedData.Concat(objMatchedNotMatched4.ProbableMatchedData).ToList();
                                     }
                                     if (objMatchedNotMatched4.MismatchedData != null && objMatchedNotMatched4.MismatchedData.Count > 0)
                                     {
-                                        gstr2ReportFocus5 = gstr2ReportFocus5.Concat(objMatchedNotMatched4.MismatchedData).ToList();
+                                        lstMismatchedData = lstMismatchedData.Concat(objMatchedNotMatched4.MismatchedData).ToList();
                                     }
                                     if (objMatchedNotMatched4.NotAvailableAcctsData != null && objMatchedNotMatched4.NotAvailableAcctsData.Count > 0)
                                     {
-                                        gstr2ReportFocus6 = gstr2ReportFocus6.Concat(objMatchedNotMatched4.NotAvailableAcctsData).ToList();
+                                        lstNotAvailableAcctsData = lstNotAvailableAcctsData.Concat(objMatchedNotMatched4.NotAvailableAcctsData).ToList();
                                     }
                                 }
 
@@ -2713,23 +2713,23 @@ namespace DradeVel.BL
 
                                     if (objMatchedNotMatched4.MatchedData != null && objMatchedNotMatched4.MatchedData.Count > 0)
                                     {
-                                        gstr2ReportFocus2 = gstr2ReportFocus2.Concat(objMatchedNotMatched4.MatchedData).ToList();
+                                        lstMatchedData = lstMatchedData.Concat(objMatchedNotMatched4.MatchedData).ToList();
                                     }
                                     if (objMatchedNotMatched4.PartialMatchedData != null && objMatchedNotMatched4.PartialMatchedData.Count > 0)
                                     {
-                                        gstr2ReportFocus3 = gstr2ReportFocus3.Concat(objMatchedNotMatched4.PartialMatchedData).ToList();
+                                        lstPartialMatchedData = lstPartialMatchedData.Concat(objMatchedNotMatched4.PartialMatchedData).ToList();
                                     }
                                     if (objMatchedNotMatched4.ProbableMatchedData != null && objMatchedNotMatched4.ProbableMatchedData.Count > 0)
                                     {
-                                        gstr2ReportFocus4 = gstr2ReportFocus4.Concat(objMatchedNotMatched4.ProbableMatchedData).ToList();
+                                        lstProbableMatchedData = lstProbableMatchedData.Concat(objMatchedNotMatched4.ProbableMatchedData).ToList();
                                     }
                                     if (objMatchedNotMatched4.MismatchedData != null && objMatchedNotMatched4.MismatchedData.Count > 0)
                                     {
-                                        gstr2ReportFocus5 = gstr2ReportFocus5.Concat(objMatchedNotMatched4.MismatchedData).ToList();
+                                        lstMismatchedData = lstMismatchedData.Concat(objMatchedNotMatched4.MismatchedData).ToList();
                                     }
                                     if (objMatchedNotMatched4.NotAvailableAcctsData != null && objMatchedNotMatched4.NotAvailableAcctsData.Count > 0)
                                     {
-                                        gstr2ReportFocus6 = gstr2ReportFocus6.Concat(objMatchedNotMatched4.NotAvailableAcctsData).ToList();
+                                        lstNotAvailableAcctsData = lstNotAvailableAcctsData.Concat(objMatchedNotMatched4.NotAvailableAcctsData).ToList();
                                     }
                                 }
 
@@ -2744,23 +2744,23 @@ namespace DradeVel.BL
 
                                     if (objMatchedNotMatched4.MatchedData != null && objMatchedNotMatched4.MatchedData.Count > 0)
                                     {
-                                        gstr2ReportFocus2 = gstr2ReportFocus2.Concat(objMatchedNotMatched4.MatchedData).ToList();
+                                        lstMatchedData = lstMatchedData.Concat(objMatchedNotMatched4.MatchedData).ToList();
                                     }
                                     if (objMatchedNotMatched4.PartialMatchedData != null && objMatchedNotMatched4.PartialMatchedData.Count > 0)
                                     {
-                                        gstr2ReportFocus3 = gstr2ReportFocus3.Concat(objMatchedNotMatched4.PartialMatchedData).ToList();
+                                        lstPartialMatchedData = lstPartialMatchedData.Concat(objMatchedNotMatched4.PartialMatchedData).ToList();
                                     }
                                     if (objMatchedNotMatched4.ProbableMatchedData != null && objMatchedNotMatched4.ProbableMatchedData.Count > 0)
                                     {
-                                        gstr2ReportFocus4 = gstr2ReportFocus4.Concat(objMatchedNotMatched4.ProbableMatchedData).ToList();
+                                        lstProbableMatchedData = lstProbableMatchedData.Concat(objMatchedNotMatched4.ProbableMatchedData).ToList();
                                     }
                                     if (objMatchedNotMatched4.MismatchedData != null && objMatchedNotMatched4.MismatchedData.Count > 0)
                                     {
-                                        gstr2ReportFocus5 = gstr2ReportFocus5.Concat(objMatchedNotMatched4.MismatchedData).ToList();
+                                        lstMismatchedData = lstMismatchedData.Concat(objMatchedNotMatched4.MismatchedData).ToList();
                                     }
                                     if (objMatchedNotMatched4.NotAvailableAcctsData != null && objMatchedNotMatched4.NotAvailableAcctsData.Count > 0)
                                     {
-                                        gstr2ReportFocus6 = gstr2ReportFocus6.Concat(objMatchedNotMatched4.NotAvailableAcctsData).ToList();
+                                        lstNotAvailableAcctsData = lstNotAvailableAcctsData.Concat(objMatchedNotMatched4.NotAvailableAcctsData).ToList();
                                     }
                                 }
 
@@ -2772,36 +2772,36 @@ namespace DradeVel.BL
 
                                     if (objMatchedNotMatched4.MatchedData != null && objMatchedNotMatched4.MatchedData.Count > 0)
                                     {
-                                        gstr2ReportFocus2 = gstr2ReportFocus2.Concat(objMatchedNotMatched4.MatchedData).ToList();
+                                        lstMatchedData = lstMatchedData.Concat(objMatchedNotMatched4.MatchedData).ToList();
                                     }
                                     if (objMatchedNotMatched4.PartialMatchedData != null && objMatchedNotMatched4.PartialMatchedData.Count > 0)
                                     {
-                                        gstr2ReportFocus3 = gstr2ReportFocus3.Concat(objMatchedNotMatched4.PartialMatchedData).ToList();
+                                        lstPartialMatchedData = lstPartialMatchedData.Concat(objMatchedNotMatched4.PartialMatchedData).ToList();
                                     }
                                     if (objMatchedNotMatched4.ProbableMatchedData != null && objMatchedNotMatched4.ProbableMatchedData.Count > 0)
                                     {
-                                        gstr2ReportFocus4 = gstr2ReportFocus4.Concat(objMatchedNotMatched4.ProbableMatchedData).ToList();
+                                        lstProbableMatchedData = lstProbableMatchedData.Concat(objMatchedNotMatched4.ProbableMatchedData).ToList();
                                     }
                                     if (objMatchedNotMatched4.MismatchedData != null && objMatchedNotMatched4.MismatchedData.Count > 0)
                                     {
-                                        gstr2ReportFocus5 = gstr2ReportFocus5.Concat(objMatchedNotMatched4.MismatchedData).ToList();
+                                        lstMismatchedData = lstMismatchedData.Concat(objMatchedNotMatched4.MismatchedData).ToList();
                                     }
                                     if (objMatchedNotMatched4.NotAvailableAcctsData != null && objMatchedNotMatched4.NotAvailableAcctsData.Count > 0)
                                     {
-                                        gstr2ReportFocus6 = gstr2ReportFocus6.Concat(objMatchedNotMatched4.NotAvailableAcctsData).ToList();
+                                        lstNotAvailableAcctsData = lstNotAvailableAcctsData.Concat(objMatchedNotMatched4.NotAvailableAcctsData).ToList();
                                     }
                                 }
 
-                                mdlReco.MatchedData = gstr2ReportFocus2;
-                                mdlReco.PartialMatchedData = gstr2ReportFocus3;
-                                mdlReco.ProbableMatchedData = gstr2ReportFocus4;
-                                mdlReco.MismatchedData = gstr2ReportFocus5;
-                                mdlReco.NotAvailableAcctsData = gstr2ReportFocus6;
+                                mdlReco.MatchedData = lstMatchedData;
+                                mdlReco.PartialMatchedData = lstPartialMatchedData;
+                                mdlReco.ProbableMatchedData = lstProbableMatchedData;
+                                mdlReco.MismatchedData = lstMismatchedData;
+                                mdlReco.NotAvailableAcctsData = lstNotAvailableAcctsData;
 
-                                lstRecoMatchedMisMatchedData = lstRecoMatchedMisMatchedData.Concat(gstr2ReportFocus2).ToList();
-                                lstRecoMatchedMisMatchedData = lstRecoMatchedMisMatchedData.Concat(gstr2ReportFocus3).ToList();
-                                lstRecoMatchedMisMatchedData = lstRecoMatchedMisMatchedData.Concat(gstr2ReportFocus4).ToList();
-                                lstRecoMatchedMisMatchedData = lstRecoMatchedMisMatchedData.Concat(gstr2ReportFocus5).ToList();
+                                lstRecoMatchedMisMatchedData = lstRecoMatchedMisMatchedData.Concat(lstMatchedData).ToList();
+                                lstRecoMatchedMisMatchedData = lstRecoMatchedMisMatchedData.Concat(lstPartialMatchedData).ToList();
+                                lstRecoMatchedMisMatchedData = lstRecoMatchedMisMatchedData.Concat(lstProbableMatchedData).ToList();
+                                lstRecoMatchedMisMatchedData = lstRecoMatchedMisMatchedData.Concat(lstMismatchedData).ToList();
                             }
                             else
                             {
@@ -2978,23 +2978,23 @@ namespace DradeVel.BL
                         // when a statement was passed in at all.
                         if (mydataFocus.Count > 0 || _G2BJsonData != null || _G2BExcelData != null)
                         {
-                            List<GSTR2Report> gstr2ReportFocus13 = new List<GSTR2Report>();
-                            List<GSTR2Report> gstr2ReportFocus14 = new List<GSTR2Report>();
+                            List<GSTR2Report> lstPositiveValueData = new List<GSTR2Report>();
+                            List<GSTR2Report> lstZeroOrNegativeValueData = new List<GSTR2Report>();
                             if (mydataFocus.Count > 0)
                             {
                                 // Positive-value rows are passed to the summary separately from
                                 // zero or negative ones.
-                                gstr2ReportFocus13 = mydataFocus.Where(x => x.InvValue > 0).ToList();
-                                gstr2ReportFocus14 = mydataFocus.Where(x => x.InvValue <= 0).ToList();
+                                lstPositiveValueData = mydataFocus.Where(x => x.InvValue > 0).ToList();
+                                lstZeroOrNegativeValueData = mydataFocus.Where(x => x.InvValue <= 0).ToList();
                             }
 
                             if (iRecoFileType == 0 || iRecoFileType == 1)
                             {
-                                GetITCSummary(sDateOption, lstReturnPeriod, _G2BJsonData, newGSTR2ReportFocus2, gstr2ReportFocus13, gstr2ReportFocus14, ref mdlReco);
+                                GetITCSummary(sDateOption, lstReturnPeriod, _G2BJsonData, newGSTR2ReportFocus2, lstPositiveValueData, lstZeroOrNegativeValueData, ref mdlReco);
                             }
                             if (iRecoFileType == 2)
                             {
-                                GetExcelITCSummary(sDateOption, lstReturnPeriod, _G2BExcelData, newGSTR2ReportFocus2, gstr2ReportFocus13, gstr2ReportFocus14, ref mdlReco);
+                                GetExcelITCSummary(sDateOption, lstReturnPeriod, _G2BExcelData, newGSTR2ReportFocus2, lstPositiveValueData, lstZeroOrNegativeValueData, ref mdlReco);
                             }
                         }
 
