@@ -35,15 +35,15 @@ namespace DradeVel.BL
                 lstVMD.ForEach(x => x.sParameterName = x.sParameterName.Trim());
 
                 List<GSTFieldsMapping> objGFM = lstVMD.Where(x => x.sParameterName == "crt" || x.sParameterName == "srt").ToList();
-                List<GSTFieldsMapping> objGFM1 = lstVMD.Where(x => x.sParameterName == "irt").ToList();
-                List<GSTFieldsMapping> objGFM2 = lstVMD.Where(x => x.sParameterName == "csrt").ToList();
-                List<GSTFieldsMapping> purLstGFM = lstVMD.Where(x => x.sParameterName == "txval").ToList();
-                List<GSTFieldsMapping> objGFM5 = lstVMD.Where(x => x.sParameterName == "roundoff").ToList();
-                List<GSTFieldsMapping> objGFM6 = lstVMD.Where(x => x.sParameterName == "OtherCharges").ToList();
-                List<GSTFieldsMapping> objGFM7 = lstVMD.Where(x => x.sParameterName == "Discount").ToList();
-                List<GSTFieldsMapping> purLstGFM3 = lstVMD.Where(x => x.sParameterName == "CesNonAdVal").ToList();
-                List<GSTFieldsMapping> purLstGFM4 = lstVMD.Where(x => x.sParameterName == "StateCes").ToList();
-                List<GSTFieldsMapping> purLstGFM4AA = lstVMD.Where(x => x.sParameterName == "StateCesNonAdvlAmt").ToList();
+                List<GSTFieldsMapping> lstIrtMapping = lstVMD.Where(x => x.sParameterName == "irt").ToList();
+                List<GSTFieldsMapping> lstCsrtMapping = lstVMD.Where(x => x.sParameterName == "csrt").ToList();
+                List<GSTFieldsMapping> lstTxvalMapping = lstVMD.Where(x => x.sParameterName == "txval").ToList();
+                List<GSTFieldsMapping> lstRoundOffMapping = lstVMD.Where(x => x.sParameterName == "roundoff").ToList();
+                List<GSTFieldsMapping> lstOtherChargesMapping = lstVMD.Where(x => x.sParameterName == "OtherCharges").ToList();
+                List<GSTFieldsMapping> lstDiscountMapping = lstVMD.Where(x => x.sParameterName == "Discount").ToList();
+                List<GSTFieldsMapping> lstCesNonAdValMapping = lstVMD.Where(x => x.sParameterName == "CesNonAdVal").ToList();
+                List<GSTFieldsMapping> lstStateCesMapping = lstVMD.Where(x => x.sParameterName == "StateCes").ToList();
+                List<GSTFieldsMapping> lstStateCesNonAdvlAmtMapping = lstVMD.Where(x => x.sParameterName == "StateCesNonAdvlAmt").ToList();
 
                 if (objGFM != null && objGFM.Count > 0)
                 {
@@ -56,107 +56,107 @@ namespace DradeVel.BL
                         strSgst = objGFM.Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYearId + "." + objGFM.Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                     }
                 }
-                if (objGFM1 != null && objGFM1.Count > 0)
+                if (lstIrtMapping != null && lstIrtMapping.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty(objGFM1.Where(x => x.sParameterName == "irt").ToList()[0].sColumn))
+                    if (!string.IsNullOrEmpty(lstIrtMapping.Where(x => x.sParameterName == "irt").ToList()[0].sColumn))
                     {
-                        strIgst = objGFM1.Where(x => x.sParameterName == "irt").ToList()[0].sTableName + iYearId + "." + objGFM1.Where(x => x.sParameterName == "irt").ToList()[0].sColumn;
+                        strIgst = lstIrtMapping.Where(x => x.sParameterName == "irt").ToList()[0].sTableName + iYearId + "." + lstIrtMapping.Where(x => x.sParameterName == "irt").ToList()[0].sColumn;
                     }
                 }
-                if (objGFM2 != null && objGFM2.Count > 0)
+                if (lstCsrtMapping != null && lstCsrtMapping.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty(objGFM2.Where(x => x.sParameterName == "csrt").ToList()[0].sColumn))
+                    if (!string.IsNullOrEmpty(lstCsrtMapping.Where(x => x.sParameterName == "csrt").ToList()[0].sColumn))
                     {
-                        strIntra = objGFM2.Where(x => x.sParameterName == "csrt").ToList()[0].sTableName + iYearId + "." + objGFM2.Where(x => x.sParameterName == "csrt").ToList()[0].sColumn;
+                        strIntra = lstCsrtMapping.Where(x => x.sParameterName == "csrt").ToList()[0].sTableName + iYearId + "." + lstCsrtMapping.Where(x => x.sParameterName == "csrt").ToList()[0].sColumn;
                     }
                 }
-                if (purLstGFM != null && purLstGFM.Count > 0)
+                if (lstTxvalMapping != null && lstTxvalMapping.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty(purLstGFM.Where(x => x.sParameterName == "txval").ToList()[0].sColumn))
+                    if (!string.IsNullOrEmpty(lstTxvalMapping.Where(x => x.sParameterName == "txval").ToList()[0].sColumn))
                     {
-                        strTxVal = purLstGFM.Where(x => x.sParameterName == "txval").ToList()[0].sTableName + iYearId + "." + purLstGFM.Where(x => x.sParameterName == "txval").ToList()[0].sColumn;
+                        strTxVal = lstTxvalMapping.Where(x => x.sParameterName == "txval").ToList()[0].sTableName + iYearId + "." + lstTxvalMapping.Where(x => x.sParameterName == "txval").ToList()[0].sColumn;
                     }
                 }
 
-                if (objGFM5 != null && objGFM5.Count > 0)
+                if (lstRoundOffMapping != null && lstRoundOffMapping.Count > 0)
                 {
-                    if (objGFM5.Where(x => x.sParameterName == "roundoff").ToList()[0].iHBSFM == (int)eBSFHelpMapping.Constant || objGFM5.Where(x => x.sParameterName == "roundoff").ToList()[0].iHBSFM == (int)eBSFHelpMapping.UserDefined)
+                    if (lstRoundOffMapping.Where(x => x.sParameterName == "roundoff").ToList()[0].iHBSFM == (int)eBSFHelpMapping.Constant || lstRoundOffMapping.Where(x => x.sParameterName == "roundoff").ToList()[0].iHBSFM == (int)eBSFHelpMapping.UserDefined)
                     {
-                        if (!string.IsNullOrEmpty(objGFM5.Where(x => x.sParameterName == "roundoff").ToList()[0].sColumn))
+                        if (!string.IsNullOrEmpty(lstRoundOffMapping.Where(x => x.sParameterName == "roundoff").ToList()[0].sColumn))
                         {
-                            strCRF = objGFM5.Where(x => x.sParameterName == "roundoff").ToList()[0].sTableName + iYearId + "." + objGFM5.Where(x => x.sParameterName == "roundoff").ToList()[0].sColumn;
+                            strCRF = lstRoundOffMapping.Where(x => x.sParameterName == "roundoff").ToList()[0].sTableName + iYearId + "." + lstRoundOffMapping.Where(x => x.sParameterName == "roundoff").ToList()[0].sColumn;
                         }
-                        if (objGFM5.Where(x => x.sParameterName == "roundoff").ToList()[0].iHBSFM == (int)eBSFHelpMapping.UserDefined)
+                        if (lstRoundOffMapping.Where(x => x.sParameterName == "roundoff").ToList()[0].iHBSFM == (int)eBSFHelpMapping.UserDefined)
                         {
                             isRO = true;
                         }
                     }
                 }
-                if (objGFM6 != null && objGFM6.Count > 0)
+                if (lstOtherChargesMapping != null && lstOtherChargesMapping.Count > 0)
                 {
-                    if (objGFM6.Where(x => x.sParameterName == "OtherCharges").ToList()[0].iHBSFM == (int)eBSFHelpMapping.Constant || objGFM6.Where(x => x.sParameterName == "OtherCharges").ToList()[0].iHBSFM == (int)eBSFHelpMapping.UserDefined)
+                    if (lstOtherChargesMapping.Where(x => x.sParameterName == "OtherCharges").ToList()[0].iHBSFM == (int)eBSFHelpMapping.Constant || lstOtherChargesMapping.Where(x => x.sParameterName == "OtherCharges").ToList()[0].iHBSFM == (int)eBSFHelpMapping.UserDefined)
                     {
-                        if (!string.IsNullOrEmpty(objGFM6.Where(x => x.sParameterName == "OtherCharges").ToList()[0].sColumn))
+                        if (!string.IsNullOrEmpty(lstOtherChargesMapping.Where(x => x.sParameterName == "OtherCharges").ToList()[0].sColumn))
                         {
-                            strOC = objGFM6.Where(x => x.sParameterName == "OtherCharges").ToList()[0].sTableName + iYearId + "." + objGFM6.Where(x => x.sParameterName == "OtherCharges").ToList()[0].sColumn;
+                            strOC = lstOtherChargesMapping.Where(x => x.sParameterName == "OtherCharges").ToList()[0].sTableName + iYearId + "." + lstOtherChargesMapping.Where(x => x.sParameterName == "OtherCharges").ToList()[0].sColumn;
                         }
-                        if (objGFM6.Where(x => x.sParameterName == "OtherCharges").ToList()[0].iHBSFM == (int)eBSFHelpMapping.UserDefined)
+                        if (lstOtherChargesMapping.Where(x => x.sParameterName == "OtherCharges").ToList()[0].iHBSFM == (int)eBSFHelpMapping.UserDefined)
                         {
                             isOC = true;
                         }
                     }
                 }
-                if (objGFM7 != null && objGFM7.Count > 0)
+                if (lstDiscountMapping != null && lstDiscountMapping.Count > 0)
                 {
-                    if (objGFM7.Where(x => x.sParameterName == "Discount").ToList()[0].iHBSFM == (int)eBSFHelpMapping.Constant || objGFM7.Where(x => x.sParameterName == "Discount").ToList()[0].iHBSFM == (int)eBSFHelpMapping.UserDefined)
+                    if (lstDiscountMapping.Where(x => x.sParameterName == "Discount").ToList()[0].iHBSFM == (int)eBSFHelpMapping.Constant || lstDiscountMapping.Where(x => x.sParameterName == "Discount").ToList()[0].iHBSFM == (int)eBSFHelpMapping.UserDefined)
                     {
-                        if (!string.IsNullOrEmpty(objGFM7.Where(x => x.sParameterName == "Discount").ToList()[0].sColumn))
+                        if (!string.IsNullOrEmpty(lstDiscountMapping.Where(x => x.sParameterName == "Discount").ToList()[0].sColumn))
                         {
-                            strDisc = objGFM7.Where(x => x.sParameterName == "Discount").ToList()[0].sTableName + iYearId + "." + objGFM7.Where(x => x.sParameterName == "Discount").ToList()[0].sColumn;
+                            strDisc = lstDiscountMapping.Where(x => x.sParameterName == "Discount").ToList()[0].sTableName + iYearId + "." + lstDiscountMapping.Where(x => x.sParameterName == "Discount").ToList()[0].sColumn;
                         }
-                        if (objGFM7.Where(x => x.sParameterName == "Discount").ToList()[0].iHBSFM == (int)eBSFHelpMapping.UserDefined)
+                        if (lstDiscountMapping.Where(x => x.sParameterName == "Discount").ToList()[0].iHBSFM == (int)eBSFHelpMapping.UserDefined)
                         {
                             isDisc = true;
                         }
                     }
                 }
-                if (purLstGFM3 != null && purLstGFM3.Count > 0)
+                if (lstCesNonAdValMapping != null && lstCesNonAdValMapping.Count > 0)
                 {
-                    if (purLstGFM3.Where(x => x.sParameterName == "CesNonAdVal").ToList()[0].iHBSFM == (int)eBSFHelpMapping.Constant || purLstGFM3.Where(x => x.sParameterName == "CesNonAdVal").ToList()[0].iHBSFM == (int)eBSFHelpMapping.UserDefined)
+                    if (lstCesNonAdValMapping.Where(x => x.sParameterName == "CesNonAdVal").ToList()[0].iHBSFM == (int)eBSFHelpMapping.Constant || lstCesNonAdValMapping.Where(x => x.sParameterName == "CesNonAdVal").ToList()[0].iHBSFM == (int)eBSFHelpMapping.UserDefined)
                     {
-                        if (!string.IsNullOrEmpty(purLstGFM3.Where(x => x.sParameterName == "CesNonAdVal").ToList()[0].sColumn))
+                        if (!string.IsNullOrEmpty(lstCesNonAdValMapping.Where(x => x.sParameterName == "CesNonAdVal").ToList()[0].sColumn))
                         {
-                            strCesNonAdv = purLstGFM3.Where(x => x.sParameterName == "CesNonAdVal").ToList()[0].sTableName + iYearId + "." + purLstGFM3.Where(x => x.sParameterName == "CesNonAdVal").ToList()[0].sColumn;
+                            strCesNonAdv = lstCesNonAdValMapping.Where(x => x.sParameterName == "CesNonAdVal").ToList()[0].sTableName + iYearId + "." + lstCesNonAdValMapping.Where(x => x.sParameterName == "CesNonAdVal").ToList()[0].sColumn;
                         }
-                        if (purLstGFM3.Where(x => x.sParameterName == "CesNonAdVal").ToList()[0].iHBSFM == (int)eBSFHelpMapping.UserDefined)
+                        if (lstCesNonAdValMapping.Where(x => x.sParameterName == "CesNonAdVal").ToList()[0].iHBSFM == (int)eBSFHelpMapping.UserDefined)
                         {
                             isCNV = true;
                         }
                     }
                 }
-                if (purLstGFM4 != null && purLstGFM4.Count > 0)
+                if (lstStateCesMapping != null && lstStateCesMapping.Count > 0)
                 {
-                    if (purLstGFM4.Where(x => x.sParameterName == "StateCes").ToList()[0].iHBSFM == (int)eBSFHelpMapping.Constant || purLstGFM4.Where(x => x.sParameterName == "StateCes").ToList()[0].iHBSFM == (int)eBSFHelpMapping.UserDefined)
+                    if (lstStateCesMapping.Where(x => x.sParameterName == "StateCes").ToList()[0].iHBSFM == (int)eBSFHelpMapping.Constant || lstStateCesMapping.Where(x => x.sParameterName == "StateCes").ToList()[0].iHBSFM == (int)eBSFHelpMapping.UserDefined)
                     {
-                        if (!string.IsNullOrEmpty(purLstGFM4.Where(x => x.sParameterName == "StateCes").ToList()[0].sColumn))
+                        if (!string.IsNullOrEmpty(lstStateCesMapping.Where(x => x.sParameterName == "StateCes").ToList()[0].sColumn))
                         {
-                            strInter = purLstGFM4.Where(x => x.sParameterName == "StateCes").ToList()[0].sTableName + iYearId + "." + purLstGFM4.Where(x => x.sParameterName == "StateCes").ToList()[0].sColumn;
+                            strInter = lstStateCesMapping.Where(x => x.sParameterName == "StateCes").ToList()[0].sTableName + iYearId + "." + lstStateCesMapping.Where(x => x.sParameterName == "StateCes").ToList()[0].sColumn;
                         }
-                        if (purLstGFM4.Where(x => x.sParameterName == "StateCes").ToList()[0].iHBSFM == (int)eBSFHelpMapping.UserDefined)
+                        if (lstStateCesMapping.Where(x => x.sParameterName == "StateCes").ToList()[0].iHBSFM == (int)eBSFHelpMapping.UserDefined)
                         {
                             isSC = true;
                         }
                     }
                 }
-                if (purLstGFM4AA != null && purLstGFM4AA.Count > 0)
+                if (lstStateCesNonAdvlAmtMapping != null && lstStateCesNonAdvlAmtMapping.Count > 0)
                 {
-                    if (purLstGFM4AA.Where(x => x.sParameterName == "StateCesNonAdvlAmt").ToList()[0].iHBSFM == (int)eBSFHelpMapping.Constant || purLstGFM4AA.Where(x => x.sParameterName == "StateCesNonAdvlAmt").ToList()[0].iHBSFM == (int)eBSFHelpMapping.UserDefined)
+                    if (lstStateCesNonAdvlAmtMapping.Where(x => x.sParameterName == "StateCesNonAdvlAmt").ToList()[0].iHBSFM == (int)eBSFHelpMapping.Constant || lstStateCesNonAdvlAmtMapping.Where(x => x.sParameterName == "StateCesNonAdvlAmt").ToList()[0].iHBSFM == (int)eBSFHelpMapping.UserDefined)
                     {
-                        if (!string.IsNullOrEmpty(purLstGFM4AA.Where(x => x.sParameterName == "StateCesNonAdvlAmt").ToList()[0].sColumn))
+                        if (!string.IsNullOrEmpty(lstStateCesNonAdvlAmtMapping.Where(x => x.sParameterName == "StateCesNonAdvlAmt").ToList()[0].sColumn))
                         {
-                            strCessRate = purLstGFM4AA.Where(x => x.sParameterName == "StateCesNonAdvlAmt").ToList()[0].sTableName + iYearId + "." + purLstGFM4AA.Where(x => x.sParameterName == "StateCesNonAdvlAmt").ToList()[0].sColumn;
+                            strCessRate = lstStateCesNonAdvlAmtMapping.Where(x => x.sParameterName == "StateCesNonAdvlAmt").ToList()[0].sTableName + iYearId + "." + lstStateCesNonAdvlAmtMapping.Where(x => x.sParameterName == "StateCesNonAdvlAmt").ToList()[0].sColumn;
                         }
-                        if (purLstGFM4AA.Where(x => x.sParameterName == "StateCesNonAdvlAmt").ToList()[0].iHBSFM == (int)eBSFHelpMapping.UserDefined)
+                        if (lstStateCesNonAdvlAmtMapping.Where(x => x.sParameterName == "StateCesNonAdvlAmt").ToList()[0].iHBSFM == (int)eBSFHelpMapping.UserDefined)
                         {
                             isSCNAA = true;
                         }
