@@ -19,7 +19,7 @@ namespace DradeVel.BL
             try
             {
                 StringBuilder sbQry = new StringBuilder();
-                string sqlQry1 = string.Empty, sqlQry2 = string.Empty, sqlQry3 = string.Empty, sqlQry4 = string.Empty, sqlQry5 = string.Empty;
+                string sGroupByColumns = string.Empty, sqlQry2 = string.Empty, sqlQry3 = string.Empty, sqlQry4 = string.Empty, sqlQry5 = string.Empty;
                 string sAmount = string.Empty, sCrt = string.Empty, sSrt = string.Empty, sIrt = string.Empty, sCsrt = string.Empty, sTxVal = string.Empty, sTblJoin = string.Empty;
                 string sRoundoffTbl = string.Empty, sOtherChargesTbl = string.Empty, sDiscountTbl = string.Empty, sCesNonAdvalTbl = string.Empty, sStateCesTbl = string.Empty, sStateCesNonAdvlAmtTbl = string.Empty;
                 bool bRoundoffDebit = false, bOthersDebit = false, bDiscDebit = false, bCesDebit = false, bStCesDebit = false, bStCesNonAdvlAmtDebit = false;
@@ -289,7 +289,7 @@ namespace DradeVel.BL
                         {
                             sbQry.AppendFormat("CASE WHEN ((ISNULL(" + sIrt + ",0) + ISNULL(" + sCrt + ",0) + ISNULL(" + sSrt + ",0)) = 0) THEN CAST(ISNULL(ABS(tCore_Data_{0}.mAmount2),0) as decimal(20, 2)) ELSE (CASE WHEN (ISNULL(" + sIrt + ",0) > 0) THEN ISNULL(ABS(CAST((ABS(ISNULL(" + sIrt.Replace("Input", "Val") + ",0))) as decimal(20, 2))) + CAST((ISNULL(" + sTxVal.Replace("Input", "Val") + ", 0)) as decimal(20, 2)) ,0) ELSE ISNULL(ABS(CAST((ABS(ISNULL(" + sCrt.Replace("Input", "Val") + ",0))) as decimal(20, 2)) + CAST((ABS(ISNULL(" + sSrt.Replace("Input", "Val") + ",0))) as decimal(20, 2))) + ISNULL(ABS(CAST(100 / NULLIF((+cast(SUM(" + sCrt + ") as decimal(20, 2)) + cast(SUM(" + sSrt + ") as decimal(20, 2))), 0) * NULLIF((+cast((SUM(" + sCrt.Replace("Input", "Val") + ")) as decimal(20, 2)) + cast((SUM(" + sSrt.Replace("Input", "Val") + ")) as decimal(20, 2))), 0) as decimal(20,2))),0) ,0) END) END as InvValue,", iYearId);
                         }
-                        sqlQry1 = sqlQry1 + (",ISNULL(" + sIrt + ",0),ISNULL(" + sCrt + ",0),ISNULL(" + sSrt + ",0),ISNULL(" + sIrt.Replace("Input", "Val") + ",0),ISNULL(" + sCrt.Replace("Input", "Val") + ",0),ISNULL(" + sSrt.Replace("Input", "Val") + ",0)");
+                        sGroupByColumns = sGroupByColumns + (",ISNULL(" + sIrt + ",0),ISNULL(" + sCrt + ",0),ISNULL(" + sSrt + ",0),ISNULL(" + sIrt.Replace("Input", "Val") + ",0),ISNULL(" + sCrt.Replace("Input", "Val") + ",0),ISNULL(" + sSrt.Replace("Input", "Val") + ",0)");
                     }
                     else if (!(string.IsNullOrEmpty(sIrt)))
                     {
@@ -305,7 +305,7 @@ namespace DradeVel.BL
                         {
                             sbQry.AppendFormat("CASE WHEN (ISNULL(" + sIrt + ",0) = 0) THEN CAST(ISNULL(ABS(tCore_Data_{0}.mAmount2),0) as decimal(20, 2)) ELSE (ISNULL(ABS(CAST((ABS(ISNULL(" + sIrt.Replace("Input", "Val") + ",0))) as decimal(20, 2))) + CAST((ISNULL(" + sTxVal.Replace("Input", "Val") + ", 0)) as decimal(20, 2)) ,0)) END as InvValue,", iYearId);
                         }
-                        sqlQry1 = sqlQry1 + (",ISNULL(" + sIrt + ",0),ISNULL(" + sIrt.Replace("Input", "Val") + ",0)");
+                        sGroupByColumns = sGroupByColumns + (",ISNULL(" + sIrt + ",0),ISNULL(" + sIrt.Replace("Input", "Val") + ",0)");
                     }
                     else if (!(string.IsNullOrEmpty(sCrt)) && !(string.IsNullOrEmpty(sSrt)))
                     {
@@ -321,7 +321,7 @@ namespace DradeVel.BL
                         {
                             sbQry.AppendFormat("CASE WHEN ((ISNULL(" + sCrt + ",0) + ISNULL(" + sSrt + ",0)) = 0) THEN CAST(ISNULL(ABS(tCore_Data_{0}.mAmount2),0) as decimal(20, 2)) ELSE (ISNULL(ABS(CAST((ABS(ISNULL(" + sCrt.Replace("Input", "Val") + ",0))) as decimal(20, 2)) + CAST((ABS(ISNULL(" + sSrt.Replace("Input", "Val") + ",0))) as decimal(20, 2))) + CAST((ISNULL(" + sTxVal.Replace("Input", "Val") + ", 0)) as decimal(20, 2)) ,0)) END as InvValue,", iYearId);
                         }
-                        sqlQry1 = sqlQry1 + (",ISNULL(" + sCrt + ",0),ISNULL(" + sSrt + ",0),ISNULL(" + sCrt.Replace("Input", "Val") + ",0),ISNULL(" + sSrt.Replace("Input", "Val") + ",0)");
+                        sGroupByColumns = sGroupByColumns + (",ISNULL(" + sCrt + ",0),ISNULL(" + sSrt + ",0),ISNULL(" + sCrt.Replace("Input", "Val") + ",0),ISNULL(" + sSrt.Replace("Input", "Val") + ",0)");
                     }
                     else
                     {
@@ -333,7 +333,7 @@ namespace DradeVel.BL
                     {
                         lstCess.Add("CAST(ISNULL(" + sCsrt.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
                         sbQry.Append("CAST(ISNULL(" + sCsrt + ",0) as decimal(20,2)) CessRate,");
-                        sqlQry1 = sqlQry1 + (",ISNULL(" + sCsrt + ",0),ISNULL(" + sCsrt.Replace("Input", "Val") + ",0)");
+                        sGroupByColumns = sGroupByColumns + (",ISNULL(" + sCsrt + ",0),ISNULL(" + sCsrt.Replace("Input", "Val") + ",0)");
                     }
                     else
                     {
@@ -342,17 +342,17 @@ namespace DradeVel.BL
                     if (!string.IsNullOrEmpty(sCesNonAdvalTbl))
                     {
                         lstCess.Add("CAST(ISNULL(" + sCesNonAdvalTbl.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
-                        sqlQry1 = sqlQry1 + (",ISNULL(" + sCesNonAdvalTbl.Replace("Input", "Val") + ",0)");
+                        sGroupByColumns = sGroupByColumns + (",ISNULL(" + sCesNonAdvalTbl.Replace("Input", "Val") + ",0)");
                     }
                     if (!string.IsNullOrEmpty(sStateCesTbl))
                     {
                         lstCess.Add("CAST(ISNULL(" + sStateCesTbl.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
-                        sqlQry1 = sqlQry1 + (",ISNULL(" + sStateCesTbl + ",0),ISNULL(" + sStateCesTbl.Replace("Input", "Val") + ",0)");
+                        sGroupByColumns = sGroupByColumns + (",ISNULL(" + sStateCesTbl + ",0),ISNULL(" + sStateCesTbl.Replace("Input", "Val") + ",0)");
                     }
                     if (!string.IsNullOrEmpty(sStateCesNonAdvlAmtTbl))
                     {
                         lstCess.Add("CAST(ISNULL(" + sStateCesNonAdvlAmtTbl.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
-                        sqlQry1 = sqlQry1 + (",ISNULL(" + sStateCesNonAdvlAmtTbl.Replace("Input", "Val") + ",0)");
+                        sGroupByColumns = sGroupByColumns + (",ISNULL(" + sStateCesNonAdvlAmtTbl.Replace("Input", "Val") + ",0)");
                     }
                     if (lstCess.Count > 0)
                     {
@@ -367,7 +367,7 @@ namespace DradeVel.BL
                     if (!string.IsNullOrEmpty(sTxVal))
                     {
                         sbQry.AppendFormat("CAST((ISNULL(" + sTxVal.Replace("Input", "Val") + ", 0)) as decimal(20, 2)) TaxableValue ");
-                        sqlQry1 = sqlQry1 + (",ISNULL(" + sTxVal.Replace("Input", "Val") + ",0)");
+                        sGroupByColumns = sGroupByColumns + (",ISNULL(" + sTxVal.Replace("Input", "Val") + ",0)");
                     }
                     else if (string.IsNullOrEmpty(sCrt) && string.IsNullOrEmpty(sSrt) && string.IsNullOrEmpty(sIrt) && string.IsNullOrEmpty(sTxVal))
                     {
@@ -377,7 +377,7 @@ namespace DradeVel.BL
                     {
                         sbQry.Remove(sbQry.Length - 1, 1);
                     }
-                    sqlQry1 = sqlQry1 + (",mCurrency.fExchangeRate");
+                    sGroupByColumns = sGroupByColumns + (",mCurrency.fExchangeRate");
                 }
                 else
                 {
@@ -398,7 +398,7 @@ namespace DradeVel.BL
                         {
                             sbQry.AppendFormat("CASE WHEN ((ISNULL(" + sIrt + ",0) + ISNULL(" + sCrt + ",0) + ISNULL(" + sSrt + ",0)) = 0) THEN CAST(ISNULL(ABS(tCore_Data_{0}.mAmount2),0) as decimal(20, 2)) ELSE (CASE WHEN (ISNULL(" + sIrt + ",0) > 0) THEN ISNULL(ABS(CAST((ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sIrt.Replace("Input", "Val") + ",0))) as decimal(20, 2))) + CAST((ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sTxVal.Replace("Input", "Val") + ", 0)) as decimal(20, 2)) ,0) ELSE ISNULL(ABS(CAST((ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sCrt.Replace("Input", "Val") + ",0))) as decimal(20, 2)) + CAST((ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sSrt.Replace("Input", "Val") + ",0))) as decimal(20, 2))) + ISNULL(ABS(CAST(100 / NULLIF((+cast(SUM(" + sCrt + ") as decimal(20, 2)) + cast(SUM(" + sSrt + ") as decimal(20, 2))), 0) * NULLIF((+cast((ISNULL(mCurrency.fExchangeRate, 1) * SUM(" + sCrt.Replace("Input", "Val") + ")) as decimal(20, 2)) + cast((ISNULL(mCurrency.fExchangeRate, 1) * SUM(" + sSrt.Replace("Input", "Val") + ")) as decimal(20, 2))), 0) as decimal(20,2))),0) ,0) END) END as InvValue,", iYearId);
                         }
-                        sqlQry1 = sqlQry1 + (",ISNULL(" + sIrt + ",0),ISNULL(" + sCrt + ",0),ISNULL(" + sSrt + ",0),ISNULL(" + sIrt.Replace("Input", "Val") + ",0),ISNULL(" + sCrt.Replace("Input", "Val") + ",0),ISNULL(" + sSrt.Replace("Input", "Val") + ",0)");
+                        sGroupByColumns = sGroupByColumns + (",ISNULL(" + sIrt + ",0),ISNULL(" + sCrt + ",0),ISNULL(" + sSrt + ",0),ISNULL(" + sIrt.Replace("Input", "Val") + ",0),ISNULL(" + sCrt.Replace("Input", "Val") + ",0),ISNULL(" + sSrt.Replace("Input", "Val") + ",0)");
                     }
                     else if (!(string.IsNullOrEmpty(sIrt)))
                     {
@@ -414,7 +414,7 @@ namespace DradeVel.BL
                         {
                             sbQry.AppendFormat("CASE WHEN (ISNULL(" + sIrt + ",0) = 0) THEN CAST(ISNULL(ABS(tCore_Data_{0}.mAmount2),0) as decimal(20, 2)) ELSE (ISNULL(ABS(CAST((ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sIrt.Replace("Input", "Val") + ",0))) as decimal(20, 2))) + CAST((ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sTxVal.Replace("Input", "Val") + ", 0)) as decimal(20, 2)) ,0)) END as InvValue,", iYearId);
                         }
-                        sqlQry1 = sqlQry1 + (",ISNULL(" + sIrt + ",0),ISNULL(" + sIrt.Replace("Input", "Val") + ",0)");
+                        sGroupByColumns = sGroupByColumns + (",ISNULL(" + sIrt + ",0),ISNULL(" + sIrt.Replace("Input", "Val") + ",0)");
                     }
                     else if (!(string.IsNullOrEmpty(sCrt)) && !(string.IsNullOrEmpty(sSrt)))
                     {
@@ -430,7 +430,7 @@ namespace DradeVel.BL
                         {
                             sbQry.AppendFormat("CASE WHEN ((ISNULL(" + sCrt + ",0) + ISNULL(" + sSrt + ",0)) = 0) THEN CAST(ISNULL(ABS(tCore_Data_{0}.mAmount2),0) as decimal(20, 2)) ELSE (ISNULL(ABS(CAST((ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sCrt.Replace("Input", "Val") + ",0))) as decimal(20, 2)) + CAST((ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + sSrt.Replace("Input", "Val") + ",0))) as decimal(20, 2))) + CAST((ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sTxVal.Replace("Input", "Val") + ", 0)) as decimal(20, 2)) ,0)) END as InvValue,", iYearId);
                         }
-                        sqlQry1 = sqlQry1 + (",ISNULL(" + sCrt + ",0),ISNULL(" + sSrt + ",0),ISNULL(" + sCrt.Replace("Input", "Val") + ",0),ISNULL(" + sSrt.Replace("Input", "Val") + ",0)");
+                        sGroupByColumns = sGroupByColumns + (",ISNULL(" + sCrt + ",0),ISNULL(" + sSrt + ",0),ISNULL(" + sCrt.Replace("Input", "Val") + ",0),ISNULL(" + sSrt.Replace("Input", "Val") + ",0)");
                     }
                     else
                     {
@@ -442,7 +442,7 @@ namespace DradeVel.BL
                     {
                         lstCess.Add("CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sCsrt.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
                         sbQry.Append("CAST(ISNULL(" + sCsrt + ",0) as decimal(20,2)) CessRate,");
-                        sqlQry1 = sqlQry1 + (",ISNULL(" + sCsrt + ",0),ISNULL(" + sCsrt.Replace("Input", "Val") + ",0)");
+                        sGroupByColumns = sGroupByColumns + (",ISNULL(" + sCsrt + ",0),ISNULL(" + sCsrt.Replace("Input", "Val") + ",0)");
                     }
                     else
                     {
@@ -451,17 +451,17 @@ namespace DradeVel.BL
                     if (!string.IsNullOrEmpty(sCesNonAdvalTbl))
                     {
                         lstCess.Add("CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sCesNonAdvalTbl.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
-                        sqlQry1 = sqlQry1 + (",ISNULL(" + sCesNonAdvalTbl.Replace("Input", "Val") + ",0)");
+                        sGroupByColumns = sGroupByColumns + (",ISNULL(" + sCesNonAdvalTbl.Replace("Input", "Val") + ",0)");
                     }
                     if (!string.IsNullOrEmpty(sStateCesTbl))
                     {
                         lstCess.Add("CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sStateCesTbl.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
-                        sqlQry1 = sqlQry1 + (",ISNULL(" + sStateCesTbl + ",0),ISNULL(" + sStateCesTbl.Replace("Input", "Val") + ",0)");
+                        sGroupByColumns = sGroupByColumns + (",ISNULL(" + sStateCesTbl + ",0),ISNULL(" + sStateCesTbl.Replace("Input", "Val") + ",0)");
                     }
                     if (!string.IsNullOrEmpty(sStateCesNonAdvlAmtTbl))
                     {
                         lstCess.Add("CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sStateCesNonAdvlAmtTbl.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
-                        sqlQry1 = sqlQry1 + (",ISNULL(" + sStateCesNonAdvlAmtTbl.Replace("Input", "Val") + ",0)");
+                        sGroupByColumns = sGroupByColumns + (",ISNULL(" + sStateCesNonAdvlAmtTbl.Replace("Input", "Val") + ",0)");
                     }
                     if (lstCess.Count > 0)
                     {
@@ -476,7 +476,7 @@ namespace DradeVel.BL
                     if (!string.IsNullOrEmpty(sTxVal))
                     {
                         sbQry.AppendFormat("CAST((ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sTxVal.Replace("Input", "Val") + ", 0)) as decimal(20, 2)) TaxableValue ");
-                        sqlQry1 = sqlQry1 + (",ISNULL(" + sTxVal.Replace("Input", "Val") + ",0)");
+                        sGroupByColumns = sGroupByColumns + (",ISNULL(" + sTxVal.Replace("Input", "Val") + ",0)");
                     }
                     else if (string.IsNullOrEmpty(sCrt) && string.IsNullOrEmpty(sSrt) && string.IsNullOrEmpty(sIrt) && string.IsNullOrEmpty(sTxVal))
                     {
@@ -486,7 +486,7 @@ namespace DradeVel.BL
                     {
                         sbQry.Remove(sbQry.Length - 1, 1);
                     }
-                    sqlQry1 = sqlQry1 + (",mCurrency.fExchangeRate");
+                    sGroupByColumns = sGroupByColumns + (",mCurrency.fExchangeRate");
                 }
 
                 sColumns = sColumns + " ," + iShippingDetails.ToString() + " iShippingDetails";
@@ -650,7 +650,7 @@ namespace DradeVel.BL
                     sbQry.AppendFormat("bookac.GSTIN,theader.PlaceofSupply,bookac.sName,");
                 }
                 sbQry.AppendFormat("vmCore_Product.HSNSAC,vmCore_Product.sName,vmCore_Product.sCode,tCore_Indta_{0}.mGross,bookac.TypeofTaxpayers,vState.TIN", iYearId);
-                sbQry.AppendFormat(sqlQry1.Trim().StartsWith(",") ? sqlQry1 : ("," + sqlQry1));
+                sbQry.AppendFormat(sGroupByColumns.Trim().StartsWith(",") ? sGroupByColumns : ("," + sGroupByColumns));
                 if (!string.IsNullOrEmpty(sColumnsGroupBy))
                 {
                     sbQry.AppendFormat(sColumnsGroupBy.Trim().StartsWith(",") ? sColumnsGroupBy : ("," + sColumnsGroupBy));
@@ -678,12 +678,12 @@ namespace DradeVel.BL
 
                 string sQuery = sbQry.ToString();
 
-                string sQuery1 = string.Empty;
-                sQuery1 = "SELECT ROW_NUMBER() over(order by t.InvNo asc) SNo, * FROM (";
-                sQuery1 = sQuery1 + sQuery;
-                sQuery1 = sQuery1 + " )t";
+                string sNumberedQuery = string.Empty;
+                sNumberedQuery = "SELECT ROW_NUMBER() over(order by t.InvNo asc) SNo, * FROM (";
+                sNumberedQuery = sNumberedQuery + sQuery;
+                sNumberedQuery = sNumberedQuery + " )t";
 
-                DataSet ds = objBLReg.GetBulkData(sQuery1, ref sLabel, iCompId);
+                DataSet ds = objBLReg.GetBulkData(sNumberedQuery, ref sLabel, iCompId);
                 if (ds != null)
                 {
                     if (ds.Tables.Count > 0)
