@@ -332,8 +332,8 @@ namespace DradeVel.BL
 
                         if (sCessColumns.Count > 0)
                         {
-                            string sCess1 = "(" + String.Join(" + ", sCessColumns) + ")";
-                            strInvoiceDataSql.AppendFormat("{0} Cess ", sCess1);
+                            string sCessSum = "(" + String.Join(" + ", sCessColumns) + ")";
+                            strInvoiceDataSql.AppendFormat("{0} Cess ", sCessSum);
                         }
                         else
                         {
@@ -433,8 +433,8 @@ namespace DradeVel.BL
 
                         if (sCessColumns.Count > 0)
                         {
-                            string sCess1 = "(" + String.Join(" + ", sCessColumns) + ")";
-                            strInvoiceDataSql.AppendFormat("{0} Cess ", sCess1);
+                            string sCessSum = "(" + String.Join(" + ", sCessColumns) + ")";
+                            strInvoiceDataSql.AppendFormat("{0} Cess ", sCessSum);
                         }
                         else
                         {

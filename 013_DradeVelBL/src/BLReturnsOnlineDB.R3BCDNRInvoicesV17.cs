@@ -32,7 +32,7 @@ namespace DradeVel.BL
 
                 int iFinYearId = FConvert.GetYearId(iCompId);
 
-                string sGrp1 = string.Empty;
+                string sGroupByColumns = string.Empty;
                 string TxVal = string.Empty;
                 string TxCRAmt = string.Empty;
                 string TxSRAmt = string.Empty;
@@ -299,7 +299,7 @@ namespace DradeVel.BL
                     if (_Prefrences.bEnableSectionNineFive)
                     {
                         sb.Append("CASE WHEN (ISNULL(vmCore_Product.EComProduct, 0) = 1) THEN 'Sec 9(5) notified' ELSE 'NA' END as EComProduct,");
-                        sGrp1 += ",vmCore_Product.EComProduct";
+                        sGroupByColumns += ",vmCore_Product.EComProduct";
                     }
                     else
                     {
@@ -310,7 +310,7 @@ namespace DradeVel.BL
                     if (_InvoiceReturns.sBusinessType == "CN-Purchase" || _InvoiceReturns.sBusinessType == "DN-Purchase")
                     {
                         sb.AppendFormat("CASE WHEN (tbody.TypeofPurchase IS NULL) THEN '' WHEN (ISNULL(tbody.TypeofPurchase, 0) = 0) THEN 'Non Business(T1)' WHEN (ISNULL(tbody.TypeofPurchase, 0) = 1) THEN 'Exempt Supply(T2)' WHEN (ISNULL(tbody.TypeofPurchase, 0) = 2) THEN 'CR not available(T3)' WHEN(ISNULL(tbody.TypeofPurchase, 0) = 3) THEN 'Taxable Supply(T4)' WHEN(ISNULL(tbody.TypeofPurchase, 0) = 4) THEN 'CC Non Business' WHEN(ISNULL(tbody.TypeofPurchase, 0) = 5) THEN 'CC Exempt Supply' ELSE 'Ineligible Credit Section 17(5)' END as TypeofPurchase, ", iFinYearId);
-                        sGrp1 += ",tbody.TypeofPurchase";
+                        sGroupByColumns += ",tbody.TypeofPurchase";
                     }
                     else
                     {
@@ -331,7 +331,7 @@ namespace DradeVel.BL
                             {
                                 sb.AppendFormat("CASE WHEN ((ISNULL(" + TxIRAmt + ",0) + ISNULL(" + TxCRAmt + ",0) + ISNULL(" + TxSRAmt + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (CASE WHEN (ISNULL(" + TxIRAmt + ",0) > 0) THEN ISNULL(ABS(CAST(ABS(ISNULL(" + TxIRAmt.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(" + TxVal.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) ELSE ISNULL(ABS(CAST(ABS(ISNULL(" + TxCRAmt.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ABS(ISNULL(" + TxSRAmt.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(" + TxVal.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) END) END as InvValue,", iFinYearId);
                             }
-                            sGrp1 = sGrp1 + ",ISNULL(" + TxIRAmt + ",0),ISNULL(" + TxCRAmt + ",0),ISNULL(" + TxSRAmt + ",0),ISNULL(" + TxIRAmt.Replace("Input", "Val") + ",0),ISNULL(" + TxCRAmt.Replace("Input", "Val") + ",0),ISNULL(" + TxSRAmt.Replace("Input", "Val") + ",0)";
+                            sGroupByColumns = sGroupByColumns + ",ISNULL(" + TxIRAmt + ",0),ISNULL(" + TxCRAmt + ",0),ISNULL(" + TxSRAmt + ",0),ISNULL(" + TxIRAmt.Replace("Input", "Val") + ",0),ISNULL(" + TxCRAmt.Replace("Input", "Val") + ",0),ISNULL(" + TxSRAmt.Replace("Input", "Val") + ",0)";
                         }
                         else if (!string.IsNullOrEmpty(TxIRAmt))
                         {
@@ -345,7 +345,7 @@ namespace DradeVel.BL
                             {
                                 sb.AppendFormat("CASE WHEN (ISNULL(" + TxIRAmt + ",0) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ABS(ISNULL(" + TxIRAmt.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(" + TxVal.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0)) END as InvValue,", iFinYearId);
                             }
-                            sGrp1 = sGrp1 + ",ISNULL(" + TxIRAmt + ",0),ISNULL(" + TxIRAmt.Replace("Input", "Val") + ",0)";
+                            sGroupByColumns = sGroupByColumns + ",ISNULL(" + TxIRAmt + ",0),ISNULL(" + TxIRAmt.Replace("Input", "Val") + ",0)";
                         }
                         else if (!string.IsNullOrEmpty(TxCRAmt) && !string.IsNullOrEmpty(TxSRAmt))
                         {
@@ -359,7 +359,7 @@ namespace DradeVel.BL
                             {
                                 sb.AppendFormat("CASE WHEN ((ISNULL(" + TxCRAmt + ",0) + ISNULL(" + TxSRAmt + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ABS(ISNULL(" + TxCRAmt.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ABS(ISNULL(" + TxSRAmt.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(" + TxVal.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0)) END as InvValue,", iFinYearId);
                             }
-                            sGrp1 = sGrp1 + ",ISNULL(" + TxCRAmt + ",0),ISNULL(" + TxSRAmt + ",0),ISNULL(" + TxCRAmt.Replace("Input", "Val") + ",0),ISNULL(" + TxSRAmt.Replace("Input", "Val") + ",0)";
+                            sGroupByColumns = sGroupByColumns + ",ISNULL(" + TxCRAmt + ",0),ISNULL(" + TxSRAmt + ",0),ISNULL(" + TxCRAmt.Replace("Input", "Val") + ",0),ISNULL(" + TxSRAmt.Replace("Input", "Val") + ",0)";
                         }
                         else
                         {
@@ -369,7 +369,7 @@ namespace DradeVel.BL
                         if (!string.IsNullOrEmpty(TxVal))
                         {
                             sb.AppendFormat("CAST(ISNULL(" + TxVal.Replace("Input", "Val") + ", 0) as decimal(20, 2)) TaxableValue,", iFinYearId);
-                            sGrp1 = sGrp1 + ",ISNULL(" + TxVal.Replace("Input", "Val") + ",0)";
+                            sGroupByColumns = sGroupByColumns + ",ISNULL(" + TxVal.Replace("Input", "Val") + ",0)";
                         }
                         else if(string.IsNullOrEmpty(TxCRAmt) && string.IsNullOrEmpty(TxSRAmt) && string.IsNullOrEmpty(TxIRAmt) && string.IsNullOrEmpty(TxVal))
                         {
@@ -381,7 +381,7 @@ namespace DradeVel.BL
                         {
                             sTERCESS.Add("CAST(ISNULL(" + TxCSRAmt.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
                             sb.Append("CAST(ISNULL(" + TxCSRAmt + ",0) as decimal(20,2)) CessRate,");
-                            sGrp1 = sGrp1 + ",ISNULL(" + TxCSRAmt + ",0),ISNULL(" + TxCSRAmt.Replace("Input", "Val") + ",0)";
+                            sGroupByColumns = sGroupByColumns + ",ISNULL(" + TxCSRAmt + ",0),ISNULL(" + TxCSRAmt.Replace("Input", "Val") + ",0)";
                         }
                         else
                         {
@@ -390,17 +390,17 @@ namespace DradeVel.BL
                         if (!string.IsNullOrEmpty(TxCVALORM))
                         {
                             sTERCESS.Add("CAST(ISNULL(" + TxCVALORM.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
-                            sGrp1 = sGrp1 + ",ISNULL(" + TxCVALORM.Replace("Input", "Val") + ",0)";
+                            sGroupByColumns = sGroupByColumns + ",ISNULL(" + TxCVALORM.Replace("Input", "Val") + ",0)";
                         }
                         if (!string.IsNullOrEmpty(TxSTCESS))
                         {
                             sTERCESS.Add("CAST(ISNULL(" + TxSTCESS.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
-                            sGrp1 = sGrp1 + ",ISNULL(" + TxSTCESS + ",0),ISNULL(" + TxSTCESS.Replace("Input", "Val") + ",0)";
+                            sGroupByColumns = sGroupByColumns + ",ISNULL(" + TxSTCESS + ",0),ISNULL(" + TxSTCESS.Replace("Input", "Val") + ",0)";
                         }
                         if (!string.IsNullOrEmpty(TxQTTOT))
                         {
                             sTERCESS.Add("CAST(ISNULL(" + TxQTTOT.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
-                            sGrp1 = sGrp1 + ",ISNULL(" + TxQTTOT.Replace("Input", "Val") + ",0)";
+                            sGroupByColumns = sGroupByColumns + ",ISNULL(" + TxQTTOT.Replace("Input", "Val") + ",0)";
                         }
                         if (sTERCESS.Count > 0)
                         {
@@ -411,7 +411,7 @@ namespace DradeVel.BL
                         {
                             sb.Append("CAST(ISNULL(0,0) as decimal(20,2)) Cess ");
                         }
-                        sGrp1 += ",mCurrency.fExchangeRate";
+                        sGroupByColumns += ",mCurrency.fExchangeRate";
                     }
                     else
                     {
@@ -428,7 +428,7 @@ namespace DradeVel.BL
                             {
                                 sb.AppendFormat("CASE WHEN ((ISNULL(" + TxIRAmt + ",0) + ISNULL(" + TxCRAmt + ",0) + ISNULL(" + TxSRAmt + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (CASE WHEN (ISNULL(" + TxIRAmt + ",0) > 0) THEN ISNULL(ABS(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + TxIRAmt.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + TxVal.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) ELSE ISNULL(ABS(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + TxCRAmt.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + TxSRAmt.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + TxVal.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0) END) END as InvValue,", iFinYearId);
                             }
-                            sGrp1 = sGrp1 + ",ISNULL(" + TxIRAmt + ",0),ISNULL(" + TxCRAmt + ",0),ISNULL(" + TxSRAmt + ",0),ISNULL(" + TxIRAmt.Replace("Input", "Val") + ",0),ISNULL(" + TxCRAmt.Replace("Input", "Val") + ",0),ISNULL(" + TxSRAmt.Replace("Input", "Val") + ",0)";
+                            sGroupByColumns = sGroupByColumns + ",ISNULL(" + TxIRAmt + ",0),ISNULL(" + TxCRAmt + ",0),ISNULL(" + TxSRAmt + ",0),ISNULL(" + TxIRAmt.Replace("Input", "Val") + ",0),ISNULL(" + TxCRAmt.Replace("Input", "Val") + ",0),ISNULL(" + TxSRAmt.Replace("Input", "Val") + ",0)";
                         }
                         else if (!string.IsNullOrEmpty(TxIRAmt))
                         {
@@ -442,7 +442,7 @@ namespace DradeVel.BL
                             {
                                 sb.AppendFormat("CASE WHEN (ISNULL(" + TxIRAmt + ",0) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + TxIRAmt.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + TxVal.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0)) END as InvValue,", iFinYearId);
                             }
-                            sGrp1 = sGrp1 + ",ISNULL(" + TxIRAmt + ",0),ISNULL(" + TxIRAmt.Replace("Input", "Val") + ",0)";
+                            sGroupByColumns = sGroupByColumns + ",ISNULL(" + TxIRAmt + ",0),ISNULL(" + TxIRAmt.Replace("Input", "Val") + ",0)";
                         }
                         else if (!string.IsNullOrEmpty(TxCRAmt) && !string.IsNullOrEmpty(TxSRAmt))
                         {
@@ -456,7 +456,7 @@ namespace DradeVel.BL
                             {
                                 sb.AppendFormat("CASE WHEN ((ISNULL(" + TxCRAmt + ",0) + ISNULL(" + TxSRAmt + ",0)) = 0) THEN (ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0)) ELSE (ISNULL(ABS(CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + TxCRAmt.Replace("Input", "Val") + ",0)) as decimal(20, 2)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(ISNULL(" + TxSRAmt.Replace("Input", "Val") + ",0)) as decimal(20, 2))) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + TxVal.Replace("Input", "Val") + ", 0) as decimal(20, 2)) ,0)) END as InvValue,", iFinYearId);
                             }
-                            sGrp1 = sGrp1 + ",ISNULL(" + TxCRAmt + ",0),ISNULL(" + TxSRAmt + ",0),ISNULL(" + TxCRAmt.Replace("Input", "Val") + ",0),ISNULL(" + TxSRAmt.Replace("Input", "Val") + ",0)";
+                            sGroupByColumns = sGroupByColumns + ",ISNULL(" + TxCRAmt + ",0),ISNULL(" + TxSRAmt + ",0),ISNULL(" + TxCRAmt.Replace("Input", "Val") + ",0),ISNULL(" + TxSRAmt.Replace("Input", "Val") + ",0)";
                         }
                         else
                         {
@@ -467,7 +467,7 @@ namespace DradeVel.BL
                         if (!string.IsNullOrEmpty(TxVal))
                         {
                             sb.AppendFormat("CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + TxVal.Replace("Input", "Val") + ", 0) as decimal(20, 2)) TaxableValue,", iFinYearId);
-                            sGrp1 = sGrp1 + ",ISNULL(" + TxVal.Replace("Input", "Val") + ",0)";
+                            sGroupByColumns = sGroupByColumns + ",ISNULL(" + TxVal.Replace("Input", "Val") + ",0)";
                         }
                         else if (string.IsNullOrEmpty(TxCRAmt) && string.IsNullOrEmpty(TxSRAmt) && string.IsNullOrEmpty(TxIRAmt) && string.IsNullOrEmpty(TxVal))
                         {
@@ -479,7 +479,7 @@ namespace DradeVel.BL
                         {
                             sTERCESS.Add("CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + TxCSRAmt.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
                             sb.Append("CAST(ISNULL(" + TxCSRAmt + ",0) as decimal(20,2)) CessRate,");
-                            sGrp1 = sGrp1 + ",ISNULL(" + TxCSRAmt + ",0),ISNULL(" + TxCSRAmt.Replace("Input", "Val") + ",0)";
+                            sGroupByColumns = sGroupByColumns + ",ISNULL(" + TxCSRAmt + ",0),ISNULL(" + TxCSRAmt.Replace("Input", "Val") + ",0)";
                         }
                         else
                         {
@@ -488,17 +488,17 @@ namespace DradeVel.BL
                         if (!string.IsNullOrEmpty(TxCVALORM))
                         {
                             sTERCESS.Add("CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + TxCVALORM.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
-                            sGrp1 = sGrp1 + ",ISNULL(" + TxCVALORM.Replace("Input", "Val") + ",0)";
+                            sGroupByColumns = sGroupByColumns + ",ISNULL(" + TxCVALORM.Replace("Input", "Val") + ",0)";
                         }
                         if (!string.IsNullOrEmpty(TxSTCESS))
                         {
                             sTERCESS.Add("CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + TxSTCESS.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
-                            sGrp1 = sGrp1 + ",ISNULL(" + TxSTCESS + ",0),ISNULL(" + TxSTCESS.Replace("Input", "Val") + ",0)";
+                            sGroupByColumns = sGroupByColumns + ",ISNULL(" + TxSTCESS + ",0),ISNULL(" + TxSTCESS.Replace("Input", "Val") + ",0)";
                         }
                         if (!string.IsNullOrEmpty(TxQTTOT))
                         {
                             sTERCESS.Add("CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + TxQTTOT.Replace("Input", "Val") + ", 0) as decimal(20, 2))");
-                            sGrp1 = sGrp1 + ",ISNULL(" + TxQTTOT.Replace("Input", "Val") + ",0)";
+                            sGroupByColumns = sGroupByColumns + ",ISNULL(" + TxQTTOT.Replace("Input", "Val") + ",0)";
                         }
                         if (sTERCESS.Count > 0)
                         {
@@ -509,9 +509,9 @@ namespace DradeVel.BL
                         {
                             sb.Append("CAST(ISNULL(0,0) as decimal(20,2)) Cess ");
                         }
-                        sGrp1 += ",mCurrency.fExchangeRate";
+                        sGroupByColumns += ",mCurrency.fExchangeRate";
                     }
-                    sGrp1 += string.Format(",tCore_Data_{0}.iSerialNo", iFinYearId);
+                    sGroupByColumns += string.Format(",tCore_Data_{0}.iSerialNo", iFinYearId);
                     sLitle = string.Format(" LEFT JOIN tCore_IndtaBodyScreenData_{0} ON tCore_IndtaBodyScreenData_{0}.iBodyId = tCore_Data_{0}.iBodyId", iFinYearId);
                     sLitle += string.Format(" LEFT JOIN tCore_IndtaFooterScreenData_{0} ON tCore_IndtaFooterScreenData_{0}.iHeaderId = tCore_Header_{0}.iHeaderId", iFinYearId);
 
@@ -536,7 +536,7 @@ namespace DradeVel.BL
                             if (_Prefrences.bEnableSectionNineFive)
                             {
                                 sb.Append("CASE WHEN (ISNULL(bItem.EComProduct, 0) = 1) THEN 'Sec 9(5) notified' ELSE 'NA' END as EComProduct,");
-                                sGrp1 += ",bItem.EComProduct";
+                                sGroupByColumns += ",bItem.EComProduct";
                             }
                             else
                             {
@@ -553,7 +553,7 @@ namespace DradeVel.BL
                             if (_InvoiceReturns.sBusinessType == "CN-Purchase" || _InvoiceReturns.sBusinessType == "DN-Purchase")
                             {
                                 sb.AppendFormat("CASE WHEN (tbody.TypeofPurchase IS NULL) THEN '' WHEN (ISNULL(tbody.TypeofPurchase, 0) = 0) THEN 'Non Business(T1)' WHEN (ISNULL(tbody.TypeofPurchase, 0) = 1) THEN 'Exempt Supply(T2)' WHEN (ISNULL(tbody.TypeofPurchase, 0) = 2) THEN 'CR not available(T3)' WHEN(ISNULL(tbody.TypeofPurchase, 0) = 3) THEN 'Taxable Supply(T4)' WHEN(ISNULL(tbody.TypeofPurchase, 0) = 4) THEN 'CC Non Business' WHEN(ISNULL(tbody.TypeofPurchase, 0) = 5) THEN 'CC Exempt Supply' ELSE 'Ineligible Credit Section 17(5)' END as TypeofPurchase, ", iFinYearId);
-                                sGrp1 += ",tbody.TypeofPurchase";
+                                sGroupByColumns += ",tbody.TypeofPurchase";
                             }
                             else
                             {
@@ -577,7 +577,7 @@ namespace DradeVel.BL
                                 sb.AppendFormat("CASE WHEN (ISNULL(tbody.irt,0) > 0) THEN (CASE WHEN (ISNULL(tbody.GSTRate,0) > 0) THEN CAST(ISNULL(tbody.GSTRate, 0) as decimal(20, 3)) ELSE (CASE WHEN (ISNULL(theader.InclusiveTax, 0) = 0) THEN ISNULL(SUM(ABS(CAST((100 * ISNULL((+cast(tbody.irt as decimal(20,5))), 0)) / NULLIF((+cast(ABS(mCurrency.mFxAmount2) as decimal(20,5))), 0) as decimal(20,5)))),0) ELSE (CASE WHEN ('" + sSRQty + "' = 'NO' OR '" + sSRQty + "' = '') THEN CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(tbody.irt as decimal(20,5)) / (NULLIF((cast(ABS(mCurrency.mFxAmount2) as decimal(20,5))), 0) - (ISNULL((+cast(tbody.irt as decimal(20,5))), 0) + ISNULL((+cast(tbody.csrt as decimal(20,5))), 0)))) * 100 as decimal(20,5)))),0) ,0) as decimal(10,3)) ELSE CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(tbody.irt as decimal(20,5)) / (NULLIF((cast(ABS(mCurrency.mFxAmount2) as decimal(20,5)) + CAST(ABS(tbody.crt) as decimal(20,5)) + CAST(ABS(tbody.srt) as decimal(20,5)) + CAST(ABS(tbody.irt) as decimal(20,5)) " + sapostaxamt + "), 0) - (ISNULL((+cast(tbody.irt as decimal(20,5))), 0) + ISNULL((+cast(tbody.csrt as decimal(20,5))), 0)))) * 100 as decimal(20,5)))),0) ,0) as decimal(10,3)) END) END) END) ELSE CAST(ISNULL(0, 0) as decimal(20, 3)) END as IGSTRate,", iFinYearId);
                                 sb.AppendFormat("CASE WHEN (ISNULL(tbody.irt,0) <= 0) THEN (CASE WHEN (ISNULL(tbody.GSTRate,0) > 0) THEN CAST(ISNULL(tbody.GSTRate/2, 0) as decimal(20, 3)) ELSE (CASE WHEN (ISNULL(theader.InclusiveTax, 0) = 0) THEN ISNULL(SUM(ABS(CAST((100 * ISNULL((+cast(tbody.crt as decimal(20,5))), 0)) / NULLIF((+cast(ABS(mCurrency.mFxAmount2) as decimal(20,5))), 0) as decimal(20,5)))),0) ELSE (CASE WHEN ('" + sCRQty + "' = 'NO' OR '" + sCRQty + "' = '') THEN CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(tbody.crt as decimal(20,5)) / (NULLIF((cast(ABS(mCurrency.mFxAmount2) as decimal(20,5))), 0) - (ISNULL((+cast(tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(tbody.csrt as decimal(20,5))), 0)))) *100 as decimal(20,5)))),0) ,0) as decimal(10,3)) ELSE CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(tbody.crt as decimal(20,5)) / (NULLIF((cast(ABS(mCurrency.mFxAmount2) as decimal(20,5)) + CAST(ABS(tbody.crt) as decimal(20,5)) + CAST(ABS(tbody.srt) as decimal(20,5)) + CAST(ABS(tbody.irt) as decimal(20,5)) " + sapostaxamt + "), 0) - (ISNULL((+cast(tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(tbody.csrt as decimal(20,5))), 0)))) *100 as decimal(20,5)))),0) ,0) as decimal(10,3)) END) END) END) ELSE CAST(ISNULL(0, 0) as decimal(20, 3)) END as CGSTRate,", iFinYearId);
                                 sb.AppendFormat("CASE WHEN (ISNULL(tbody.irt,0) <= 0) THEN (CASE WHEN (ISNULL(tbody.GSTRate,0) > 0) THEN CAST(ISNULL(tbody.GSTRate/2, 0) as decimal(20, 3)) ELSE (CASE WHEN (ISNULL(theader.InclusiveTax, 0) = 0) THEN ISNULL(SUM(ABS(CAST((100 * ISNULL((+cast(tbody.srt as decimal(20,5))), 0)) / NULLIF((+cast(ABS(mCurrency.mFxAmount2) as decimal(20,5))), 0) as decimal(20,5)))),0) ELSE (CASE WHEN ('" + sCRQty + "' = 'NO' OR '" + sCRQty + "' = '') THEN CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(tbody.srt as decimal(20,5)) / (NULLIF((cast(ABS(mCurrency.mFxAmount2) as decimal(20,5))), 0) - (ISNULL((+cast(tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(tbody.csrt as decimal(20,5))), 0)))) *100 as decimal(20,5)))),0) ,0) as decimal(10,3)) ELSE CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(tbody.srt as decimal(20,5)) / (NULLIF((cast(ABS(mCurrency.mFxAmount2) as decimal(20,5)) + CAST(ABS(tbody.crt) as decimal(20,5)) + CAST(ABS(tbody.srt) as decimal(20,5)) + CAST(ABS(tbody.irt) as decimal(20,5)) " + sapostaxamt + "), 0) - (ISNULL((+cast(tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(tbody.csrt as decimal(20,5))), 0)))) *100 as decimal(20,5)))),0) ,0) as decimal(10,3)) END) END) END) ELSE CAST(ISNULL(0, 0) as decimal(20, 3)) END as SGSTRate,", iFinYearId);
-                                sGrp1 += ",tbody.GSTRate";
+                                sGroupByColumns += ",tbody.GSTRate";
                             }
                             else
                             {
@@ -588,16 +588,16 @@ namespace DradeVel.BL
                             sb.AppendFormat("CASE WHEN (ISNULL(theader.InclusiveTax, 0) = 0) THEN ISNULL(SUM(ABS(CAST((100 * ISNULL((+cast(tbody.csrt as decimal(20,5))), 0)) / NULLIF((+cast(ABS(mCurrency.mFxAmount2) as decimal(20,5))), 0) as decimal(20,5)))),0) ELSE (CASE WHEN ('" + sCSRQty + "' = 'NO' OR '" + sCSRQty + "' = '') THEN CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(tbody.csrt as decimal(20,5)) / (NULLIF((cast(ABS(mCurrency.mFxAmount2) as decimal(20,5))), 0) - (ISNULL((+cast(tbody.irt as decimal(20,5))), 0) + ISNULL((+cast(tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(tbody.csrt as decimal(20,5))), 0)))) * 100 as decimal(20,5)))),0) ,0) as decimal(10,3)) ELSE CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(tbody.csrt as decimal(20,5)) / (NULLIF((cast(ABS(mCurrency.mFxAmount2) as decimal(20,5)) + CAST(ABS(tbody.crt) as decimal(20,5)) + CAST(ABS(tbody.srt) as decimal(20,5)) + CAST(ABS(tbody.irt) as decimal(20,5)) " + sapostaxamt + "), 0) - (ISNULL((+cast(tbody.irt as decimal(20,5))), 0) + ISNULL((+cast(tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(tbody.csrt as decimal(20,5))), 0)))) * 100 as decimal(20,5)))),0) ,0) as decimal(10,3)) END) END as CessRate,", iFinYearId);
                             sb.AppendFormat("ISNULL(CAST(SUM(ABS(mCurrency.mFxAmount2)) as decimal(20, 2)), 0) InvValue, CAST(ISNULL((CASE WHEN (ISNULL(theader.InclusiveTax,0) = 1 AND '" + sManualTax + "' = 'NO') THEN (CAST(ISNULL(SUM(ABS(mCurrency.mFxAmount2)), 0) as decimal(20,5)) - (CAST(ISNULL(tbody.crt, 0) as decimal(20,5)) + CAST(ISNULL(tbody.srt, 0) as decimal(20,5))+ CAST(ISNULL(tbody.irt, 0) as decimal(20,5)) + CAST(ISNULL(tbody.csrt, 0) as decimal(20,5)))) ELSE (CAST(ISNULL(SUM(ABS(mCurrency.mFxAmount2)), 0) as decimal(20,5)) " + sabc + ") END),0) as decimal(20,2)) TaxableValue,", iFinYearId);
                             sb.AppendFormat("CAST(ISNULL(tbody.crt, 0) as decimal(20, 2)) as CGST,CAST(ISNULL(tbody.srt, 0) as decimal(20, 2)) as SGST,CAST(ISNULL(tbody.irt, 0) as decimal(20, 2)) as IGST,CAST(SUM(ISNULL(tbody.csrt,0)) as decimal(20,2)) Cess ", iFinYearId);
-                            sGrp1 += ",theader.InclusiveTax,bItem.HSNSAC,bItem.sName,bItem.iProductType,bItem.ProductCategory,bItem.sCode";
+                            sGroupByColumns += ",theader.InclusiveTax,bItem.HSNSAC,bItem.sName,bItem.iProductType,bItem.ProductCategory,bItem.sCode";
                             if (bUOM)
                             {
-                                sGrp1 += ",bItem.iDefaultBaseUnitName";
+                                sGroupByColumns += ",bItem.iDefaultBaseUnitName";
                             }
                             else
                             {
-                                sGrp1 += ",bItemUnits.sName";
+                                sGroupByColumns += ",bItemUnits.sName";
                             }
-                            sGrp1 += ",mCurrency.fExchangeRate,mCurrency.mFxAmount2";
+                            sGroupByColumns += ",mCurrency.fExchangeRate,mCurrency.mFxAmount2";
                         }
                         else
                         {
@@ -615,7 +615,7 @@ namespace DradeVel.BL
                             if (_Prefrences.bEnableSectionNineFive)
                             {
                                 sb.Append("CASE WHEN (ISNULL(bItem.EComProduct, 0) = 1) THEN 'Sec 9(5) notified' ELSE 'NA' END as EComProduct,");
-                                sGrp1 += ",bItem.EComProduct";
+                                sGroupByColumns += ",bItem.EComProduct";
                             }
                             else
                             {
@@ -632,7 +632,7 @@ namespace DradeVel.BL
                             if (_InvoiceReturns.sBusinessType == "CN-Purchase" || _InvoiceReturns.sBusinessType == "DN-Purchase")
                             {
                                 sb.AppendFormat("CASE WHEN (tbody.TypeofPurchase IS NULL) THEN '' WHEN (ISNULL(tbody.TypeofPurchase, 0) = 0) THEN 'Non Business(T1)' WHEN (ISNULL(tbody.TypeofPurchase, 0) = 1) THEN 'Exempt Supply(T2)' WHEN (ISNULL(tbody.TypeofPurchase, 0) = 2) THEN 'CR not available(T3)' WHEN(ISNULL(tbody.TypeofPurchase, 0) = 3) THEN 'Taxable Supply(T4)' WHEN(ISNULL(tbody.TypeofPurchase, 0) = 4) THEN 'CC Non Business' WHEN(ISNULL(tbody.TypeofPurchase, 0) = 5) THEN 'CC Exempt Supply' ELSE 'Ineligible Credit Section 17(5)' END as TypeofPurchase, ", iFinYearId);
-                                sGrp1 += ",tbody.TypeofPurchase";
+                                sGroupByColumns += ",tbody.TypeofPurchase";
                             }
                             else
                             {
@@ -655,7 +655,7 @@ namespace DradeVel.BL
                                 sb.AppendFormat("CASE WHEN (ISNULL(tbody.irt,0) > 0) THEN (CASE WHEN (ISNULL(tbody.GSTRate,0) > 0) THEN CAST(ISNULL(tbody.GSTRate, 0) as decimal(20, 3)) ELSE (CASE WHEN (ISNULL(theader.InclusiveTax, 0) = 0) THEN ISNULL(SUM(ABS(CAST((100 * ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.irt as decimal(20,5))), 0)) / NULLIF((+cast(ABS(tCore_Data_{0}.mAmount2) as decimal(20,5))), 0) as decimal(20,5)))),0) ELSE (CASE WHEN ('" + sSRQty + "' = 'NO' OR '" + sSRQty + "' = '') THEN CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(ISNULL(mCurrency.fExchangeRate, 1) * tbody.irt as decimal(20,5)) / (NULLIF((cast(ABS(tCore_Data_{0}.mAmount2) as decimal(20,5))), 0) - (ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.irt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.csrt as decimal(20,5))), 0)))) * 100 as decimal(20,5)))),0) ,0) as decimal(10,3)) ELSE CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(ISNULL(mCurrency.fExchangeRate, 1) * tbody.irt as decimal(20,5)) / (NULLIF((cast(ABS(tCore_Data_{0}.mAmount2) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.crt) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.srt) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.irt) as decimal(20,5)) " + sapostaxamt + "), 0) - (ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.irt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.csrt as decimal(20,5))), 0)))) * 100 as decimal(20,5)))),0) ,0) as decimal(10,3)) END) END) END) ELSE CAST(ISNULL(0, 0) as decimal(20, 3)) END as IGSTRate,", iFinYearId);
                                 sb.AppendFormat("CASE WHEN (ISNULL(tbody.irt,0) <= 0) THEN (CASE WHEN (ISNULL(tbody.GSTRate,0) > 0) THEN CAST(ISNULL(tbody.GSTRate/2, 0) as decimal(20, 3)) ELSE (CASE WHEN (ISNULL(theader.InclusiveTax, 0) = 0) THEN ISNULL(SUM(ABS(CAST((100 * ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.crt as decimal(20,5))), 0)) / NULLIF((+cast(ABS(tCore_Data_{0}.mAmount2) as decimal(20,5))), 0) as decimal(20,5)))),0) ELSE (CASE WHEN ('" + sCRQty + "' = 'NO' OR '" + sCRQty + "' = '') THEN CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(ISNULL(mCurrency.fExchangeRate, 1) * tbody.crt as decimal(20,5)) / (NULLIF((cast(ABS(tCore_Data_{0}.mAmount2) as decimal(20,5))), 0) - (ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.csrt as decimal(20,5))), 0)))) *100 as decimal(20,5)))),0) ,0) as decimal(10,3)) ELSE CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(ISNULL(mCurrency.fExchangeRate, 1) * tbody.crt as decimal(20,5)) / (NULLIF((cast(ABS(tCore_Data_{0}.mAmount2) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.crt) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.srt) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.irt) as decimal(20,5)) " + sapostaxamt + "), 0) - (ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.csrt as decimal(20,5))), 0)))) *100 as decimal(20,5)))),0) ,0) as decimal(10,3)) END) END) END) ELSE CAST(ISNULL(0, 0) as decimal(20, 3)) END as CGSTRate,", iFinYearId);
                                 sb.AppendFormat("CASE WHEN (ISNULL(tbody.irt,0) <= 0) THEN (CASE WHEN (ISNULL(tbody.GSTRate,0) > 0) THEN CAST(ISNULL(tbody.GSTRate/2, 0) as decimal(20, 3)) ELSE (CASE WHEN (ISNULL(theader.InclusiveTax, 0) = 0) THEN ISNULL(SUM(ABS(CAST((100 * ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.srt as decimal(20,5))), 0)) / NULLIF((+cast(ABS(tCore_Data_{0}.mAmount2) as decimal(20,5))), 0) as decimal(20,5)))),0) ELSE (CASE WHEN ('" + sCRQty + "' = 'NO' OR '" + sCRQty + "' = '') THEN CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(ISNULL(mCurrency.fExchangeRate, 1) * tbody.srt as decimal(20,5)) / (NULLIF((cast(ABS(tCore_Data_{0}.mAmount2) as decimal(20,5))), 0) - (ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.csrt as decimal(20,5))), 0)))) *100 as decimal(20,5)))),0) ,0) as decimal(10,3)) ELSE CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(ISNULL(mCurrency.fExchangeRate, 1) * tbody.srt as decimal(20,5)) / (NULLIF((cast(ABS(tCore_Data_{0}.mAmount2) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.crt) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.srt) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.irt) as decimal(20,5)) " + sapostaxamt + "), 0) - (ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.csrt as decimal(20,5))), 0)))) *100 as decimal(20,5)))),0) ,0) as decimal(10,3)) END) END) END) ELSE CAST(ISNULL(0, 0) as decimal(20, 3)) END as SGSTRate,", iFinYearId);
-                                sGrp1 += ",tbody.GSTRate";
+                                sGroupByColumns += ",tbody.GSTRate";
                             }
                             else
                             {
@@ -666,20 +666,20 @@ namespace DradeVel.BL
                             sb.AppendFormat("CASE WHEN (ISNULL(theader.InclusiveTax, 0) = 0) THEN ISNULL(SUM(ABS(CAST((100 * ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.csrt as decimal(20,5))), 0)) / NULLIF((+cast(ABS(tCore_Data_{0}.mAmount2) as decimal(20,5))), 0) as decimal(20,5)))),0) ELSE (CASE WHEN ('" + sCSRQty + "' = 'NO' OR '" + sCSRQty + "' = '') THEN CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(ISNULL(mCurrency.fExchangeRate, 1) * tbody.csrt as decimal(20,5)) / (NULLIF((cast(ABS(tCore_Data_{0}.mAmount2) as decimal(20,5))), 0) - (ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.irt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.csrt as decimal(20,5))), 0)))) * 100 as decimal(20,5)))),0) ,0) as decimal(10,3)) ELSE CAST(ISNULL(ISNULL(SUM(ABS(CAST((CAST(ISNULL(mCurrency.fExchangeRate, 1) * tbody.csrt as decimal(20,5)) / (NULLIF((cast(ABS(tCore_Data_{0}.mAmount2) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.crt) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.srt) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ABS(tbody.irt) as decimal(20,5)) " + sapostaxamt + "), 0) - (ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.irt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.crt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.srt as decimal(20,5))), 0) + ISNULL((+cast(ISNULL(mCurrency.fExchangeRate, 1) * tbody.csrt as decimal(20,5))), 0)))) * 100 as decimal(20,5)))),0) ,0) as decimal(10,3)) END) END as CessRate,", iFinYearId);
                             sb.AppendFormat("ISNULL(CAST(SUM(ABS(tCore_Data_{0}.mAmount2)) as decimal(20, 2)), 0) InvValue, CAST(ISNULL((CASE WHEN (ISNULL(theader.InclusiveTax,0) = 1 AND '" + sManualTax + "' = 'NO') THEN (CAST(ISNULL(SUM(ABS(tCore_Data_{0}.mAmount2)), 0) as decimal(20,5)) - (CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(tbody.crt, 0) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(tbody.srt, 0) as decimal(20,5))+ CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(tbody.irt, 0) as decimal(20,5)) + CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(tbody.csrt, 0) as decimal(20,5)))) ELSE (CAST(ISNULL(SUM(ABS(tCore_Data_{0}.mAmount2)), 0) as decimal(20,5)) " + sabc + ") END),0) as decimal(20,2)) TaxableValue,", iFinYearId);
                             sb.AppendFormat("CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(tbody.crt, 0) as decimal(20, 2)) as CGST,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(tbody.srt, 0) as decimal(20, 2)) as SGST,CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(tbody.irt, 0) as decimal(20, 2)) as IGST,CAST(ISNULL(mCurrency.fExchangeRate, 1) * SUM(ISNULL(tbody.csrt,0)) as decimal(20,2)) Cess ", iFinYearId);
-                            sGrp1 += ",theader.InclusiveTax,bItem.HSNSAC,bItem.sName,bItem.iProductType,bItem.ProductCategory,bItem.sCode";
+                            sGroupByColumns += ",theader.InclusiveTax,bItem.HSNSAC,bItem.sName,bItem.iProductType,bItem.ProductCategory,bItem.sCode";
                             if (bUOM)
                             {
-                                sGrp1 += ",bItem.iDefaultBaseUnitName";
+                                sGroupByColumns += ",bItem.iDefaultBaseUnitName";
                             }
                             else
                             {
-                                sGrp1 += ",bItemUnits.sName";
+                                sGroupByColumns += ",bItemUnits.sName";
                             }
-                            sGrp1 += ",mCurrency.fExchangeRate";
+                            sGroupByColumns += ",mCurrency.fExchangeRate";
                         }
                     }
-                    sGrp1 += string.Format(",tCore_Data_{0}.iSerialNo", iFinYearId);
-                    sGrp1 += ",ISNULL(tbody.irt, 0),ISNULL(tbody.crt, 0),ISNULL(tbody.srt, 0),ISNULL(tbody.csrt, 0)";
+                    sGroupByColumns += string.Format(",tCore_Data_{0}.iSerialNo", iFinYearId);
+                    sGroupByColumns += ",ISNULL(tbody.irt, 0),ISNULL(tbody.crt, 0),ISNULL(tbody.srt, 0),ISNULL(tbody.csrt, 0)";
                 }
                 if (!string.IsNullOrEmpty(_InvoiceReturns.sDataColumns.Trim()))
                 {
@@ -789,7 +789,7 @@ namespace DradeVel.BL
                 {
                     sb.AppendFormat(_InvoiceReturns.sDataColumnsGroupBy.Trim().StartsWith(",") ? _InvoiceReturns.sDataColumnsGroupBy : "," + _InvoiceReturns.sDataColumnsGroupBy, iFinYearId);
                 }
-                sb.AppendFormat(sGrp1.Trim().StartsWith(",") ? sGrp1 : "," + sGrp1, iFinYearId);
+                sb.AppendFormat(sGroupByColumns.Trim().StartsWith(",") ? sGroupByColumns : "," + sGroupByColumns, iFinYearId);
                 if (_InvoiceReturns.bValidateGSTIN)
                 {
                     sb.AppendFormat(",theader.VendorName,theader.GSTIN", iFinYearId);
