@@ -224,7 +224,7 @@ namespace DradeVel.BL
                                 }
 
                                 objmasFld.MasterId = iMasterID;
-                                IdNPar1.Add(new IdNamePair((Int32)303714, "HSN", objmasFld));
+                                IdNPar1.Add(new IdNamePair(303714, "HSN", objmasFld));
                                 objPayLoad.HeaderData.MAPIDataRow.AddField(IdNPar1);
                             }
 
@@ -264,7 +264,7 @@ namespace DradeVel.BL
                             };
                             objmasFld.Name = "NOS";
                             objmasFld.MasterId = 70;
-                            IdNPar.Add(new IdNamePair((Int32)300033, "iDefaultBaseUnit", objmasFld));
+                            IdNPar.Add(new IdNamePair(300033, "iDefaultBaseUnit", objmasFld));
                             objPayLoad.HeaderData.MAPIDataRow.AddField(IdNPar);
 
                             sAliasiMasterId = objmastergenrate.SaveMaster(objPayLoad, ref Msg, Convert.ToInt32(System.Web.HttpContext.Current.Session["CompanyId"]), LoginId);
