@@ -1396,28 +1396,28 @@ namespace DradeVel.BL
                     _ValDtls.CesVal = Math.Round(dTSSCesVal, 2);
                     _ValDtls.StCesVal = Math.Round(dTSSStCesVal, 2);
 
-                    decimal dQty1 = 0;
-                    if (!string.IsNullOrEmpty(_EInvoiceData[0].ItemRndOffAmt) && decimal.TryParse(_EInvoiceData[0].ItemRndOffAmt, out dQty1))
+                    decimal dFooterAmount = 0;
+                    if (!string.IsNullOrEmpty(_EInvoiceData[0].ItemRndOffAmt) && decimal.TryParse(_EInvoiceData[0].ItemRndOffAmt, out dFooterAmount))
                     {
-                        dTSSRndOffAmt = Math.Round(dQty1 * dLocalRate, 2);
+                        dTSSRndOffAmt = Math.Round(dFooterAmount * dLocalRate, 2);
                     }
                     // A document-level discount or other charge is read from the first row only
                     // when its mapping has iHBSFM 4. In that case the per-line values were
                     // skipped, so the amount is never counted twice.
                     if (bDiscount)
                     {
-                        dQty1 = 0;
-                        if (!string.IsNullOrEmpty(_EInvoiceData[0].ItemDiscountCalcValue) && decimal.TryParse(_EInvoiceData[0].ItemDiscountCalcValue, out dQty1))
+                        dFooterAmount = 0;
+                        if (!string.IsNullOrEmpty(_EInvoiceData[0].ItemDiscountCalcValue) && decimal.TryParse(_EInvoiceData[0].ItemDiscountCalcValue, out dFooterAmount))
                         {
-                            dTSSDiscount = Math.Round(dQty1 * dLocalRate, 2);
+                            dTSSDiscount = Math.Round(dFooterAmount * dLocalRate, 2);
                         }
                     }
                     if (bOtherCharges)
                     {
-                        dQty1 = 0;
-                        if (!string.IsNullOrEmpty(_EInvoiceData[0].ItemOthChrgCalcValue) && decimal.TryParse(_EInvoiceData[0].ItemOthChrgCalcValue, out dQty1))
+                        dFooterAmount = 0;
+                        if (!string.IsNullOrEmpty(_EInvoiceData[0].ItemOthChrgCalcValue) && decimal.TryParse(_EInvoiceData[0].ItemOthChrgCalcValue, out dFooterAmount))
                         {
-                            dTSSOthChrg = Math.Round(dQty1 * dLocalRate, 2);
+                            dTSSOthChrg = Math.Round(dFooterAmount * dLocalRate, 2);
                         }
                     }
                     _ValDtls.Discount = Math.Round(Math.Abs(dTSSDiscount), 2);
@@ -1764,14 +1764,14 @@ namespace DradeVel.BL
                     // ExportCntCodeMasterId is looked up.
                     if (_EInvTransDtls.SupTyp == "EXPWP" || _EInvTransDtls.SupTyp == "EXPWOP")
                     {
-                        string strWhere1 = "AND (sd.sEInvoiceColumn = 'CntCode')";
-                        List<EInvoiceMapping> _MappingData1 = GetEInvoiceSectionDetails(CompanyId, _EInvoiceData[0].VoucherType, strWhere1, ref conString);
+                        string strCntCodeWhere = "AND (sd.sEInvoiceColumn = 'CntCode')";
+                        List<EInvoiceMapping> _CntCodeMapping = GetEInvoiceSectionDetails(CompanyId, _EInvoiceData[0].VoucherType, strCntCodeWhere, ref conString);
 
-                        if (_MappingData1 != null)
+                        if (_CntCodeMapping != null)
                         {
-                            if (_MappingData1.Where(x => x.sEInvoiceColumn == "CntCode" && x.iHBSFM == 5).Count() > 0)
+                            if (_CntCodeMapping.Where(x => x.sEInvoiceColumn == "CntCode" && x.iHBSFM == 5).Count() > 0)
                             {
-                                EInvoiceMapping _MappingDataItems = _MappingData1.Where(x => x.sEInvoiceColumn == "CntCode" && x.iHBSFM == 5).ToList()[0];
+                                EInvoiceMapping _MappingDataItems = _CntCodeMapping.Where(x => x.sEInvoiceColumn == "CntCode" && x.iHBSFM == 5).ToList()[0];
                                 int CntCode = 0;
                                 if (Int32.TryParse(_MappingDataItems.sColumn, out CntCode))
                                 {
