@@ -436,8 +436,8 @@ namespace DradeVel.BL
             string sTempFilePath = string.Empty;
             try
             {
-                string sTempFilePath1 = string.Empty;
-                string sTempFilePath2 = string.Empty;
+                string sJsonToWrite = string.Empty;
+                string sSignedInvoiceJson = string.Empty;
 
                 // Element 1 must hold the signed invoice JSON. Its data field is itself a JSON
                 // string that is deserialized a second time below.
@@ -453,18 +453,18 @@ namespace DradeVel.BL
                     jsonSignedInvoiceData.data = jsonInvoiceData;
                     jsonSignedInvoiceData.iss = sSignedInvoiceData.iss;
                     // Null members are left out of the written JSON, and the output is indented.
-                    sTempFilePath2 = JsonConvert.SerializeObject(jsonSignedInvoiceData, Newtonsoft.Json.Formatting.Indented, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
+                    sSignedInvoiceJson = JsonConvert.SerializeObject(jsonSignedInvoiceData, Newtonsoft.Json.Formatting.Indented, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
                 }
 
-                sTempFilePath1 = sTempFilePath2;
-                if (!string.IsNullOrWhiteSpace(sTempFilePath1))
+                sJsonToWrite = sSignedInvoiceJson;
+                if (!string.IsNullOrWhiteSpace(sJsonToWrite))
                 {
                     // The file goes into the user temp folder as <sFileName>.json, and an existing
                     // file with that name is overwritten.
                     sTempFilePath = Path.GetTempPath() + "\\" + sFileName + ".json";
                     using (StreamWriter outputFile = new StreamWriter(sTempFilePath))
                     {
-                        outputFile.WriteLine(sTempFilePath1);
+                        outputFile.WriteLine(sJsonToWrite);
                     }
                 }
             }

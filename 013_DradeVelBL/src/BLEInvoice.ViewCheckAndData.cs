@@ -102,10 +102,10 @@ namespace DradeVel.BL
                 int _iYearId = FConvert.GetYearId(iCompanyId);
                 foreach(EInvoice _EInvoice in _EInvoiceMapping)
                 {
-                    string _EInv1DBView = "vGST_EInvoice" + _EInvoice.iVoucherType.ToString() + "_" + _iYearId.ToString(); ;
+                    string _EInvViewName = "vGST_EInvoice" + _EInvoice.iVoucherType.ToString() + "_" + _iYearId.ToString(); ;
                     // strError is shared across the loop, so after the loop it holds only the last
                     // error set.
-                    if (!IsEInvoiceViewExists(iCompanyId, _EInv1DBView, ref strError))
+                    if (!IsEInvoiceViewExists(iCompanyId, _EInvViewName, ref strError))
                     {
                         _EInvViewIsNotExistsVouchers.Add(_EInvoice.sVoucherName);
                     }
@@ -128,10 +128,10 @@ namespace DradeVel.BL
                 string strErrorText = string.Empty;
                 int _iYearId = FConvert.GetYearId(iCompanyId);
 
-                string _EInv1DBView = "vGST_EInvoice" + iVoucherType.ToString() + "_" + _iYearId.ToString();
+                string _EInvViewName = "vGST_EInvoice" + iVoucherType.ToString() + "_" + _iYearId.ToString();
                 // A missing view only sets iStatus to 2 and logs; the query below still runs, and
                 // a later success overwrites iStatus with 1.
-                if (!IsEInvoiceViewExists(iCompanyId, _EInv1DBView, ref strErrorText))
+                if (!IsEInvoiceViewExists(iCompanyId, _EInvViewName, ref strErrorText))
                 {
                     
                     iStatus = 2;
@@ -219,10 +219,10 @@ namespace DradeVel.BL
                 string strErrorText = string.Empty;
 
                 // The preferences view has no year or voucher-type suffix.
-                string _EInv1DBView = "vGST_EInvoicePreferences";
+                string _EInvViewName = "vGST_EInvoicePreferences";
                 // As in GetEInvoiceData, a missing view does not stop the query, and iStatus may
                 // end at 1 or stay 2.
-                if (!IsEInvoiceViewExists(iCompanyId, _EInv1DBView, ref strErrorText))
+                if (!IsEInvoiceViewExists(iCompanyId, _EInvViewName, ref strErrorText))
                 {
                     
                     iStatus = 2;
