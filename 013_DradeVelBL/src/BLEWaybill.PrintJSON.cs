@@ -33,16 +33,16 @@ namespace DradeVel.BL
                     string strvcUQC = string.Empty;
                     List<EWayBillExcelJSON> lstEWayBillSum = new List<EWayBillExcelJSON>();
 
-                    var res1 = (from data in lstEWayBillData
+                    var hsnUnitPairs = (from data in lstEWayBillData
                                 select new
                                 {
                                     sHSN = data.HSN,
                                     sUQC = data.Units
                                 }).Distinct();
 
-                    // res1 is lazy and reads HSN and Units, not Product, so rewriting Product
+                    // hsnUnitPairs is lazy and reads HSN and Units, not Product, so rewriting Product
                     // inside the loop does not change the pairs being enumerated.
-                    foreach (var item in res1)
+                    foreach (var item in hsnUnitPairs)
                     {
                         string sHSN = item.sHSN;
                         string sUQC = item.sUQC;
