@@ -108,12 +108,12 @@ namespace DradeVel.BL
                     }
                 }
 
-                List<IdNamePair> idNamesTransVType1 = objBLGen.GetVTypesByBaseVType("1792,6400,2048", ref str, 0);
+                List<IdNamePair> idNamesReturnVTypes = objBLGen.GetVTypesByBaseVType("1792,6400,2048", ref str, 0);
                 // Base voucher types that are purchase-side credit or debit notes get Type of
                 // Purchase only when the business type is CN-Purchase or DN-Purchase. The CN/DN
                 // section below can queue the same field again, since each check looks only at the
                 // database and not at objVouFlds.
-                if (idNamesTransVType1.Count(x => x.ID == iVType) > 0 && (sBtype == "CN-Purchase" || sBtype == "DN-Purchase"))
+                if (idNamesReturnVTypes.Count(x => x.ID == iVType) > 0 && (sBtype == "CN-Purchase" || sBtype == "DN-Purchase"))
                 {
                     if (!objBLGen.CheckVoucherHdrBodyFlds(iCompId, iVType, "TypeofPurchase", 0, ref str))
                     {

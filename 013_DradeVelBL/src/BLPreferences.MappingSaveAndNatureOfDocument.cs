@@ -211,8 +211,8 @@ namespace DradeVel.BL
             {
                 string strOutput = string.Empty;
                 // All sections of the voucher type share one flag value.
-                string sSQL1 = "update cGST_Sections_" + GetiYearID.iYearID.ToString() + " set bBTypeselection='" + bBTypeselection.ToString() + "' where iVoucherType=" + iVoucherType.ToString();
-                iResult = objBLReg.GetExecute(sSQL1, ref strOutput, iCompId);
+                string sSQL = "update cGST_Sections_" + GetiYearID.iYearID.ToString() + " set bBTypeselection='" + bBTypeselection.ToString() + "' where iVoucherType=" + iVoucherType.ToString();
+                iResult = objBLReg.GetExecute(sSQL, ref strOutput, iCompId);
 
             }
             catch (Exception ex)

@@ -167,8 +167,8 @@ namespace DradeVel.BL
                 // The mask 0xff00 keeps only the high byte of the voucher type, which is the base
                 // type, so all custom types built on one base share a value. For example, 4872 &
                 // 0xff00 = 4864. UNION (not UNION ALL) drops duplicate rows across both halves.
-                string strSql3 = "SELECT distinct s.iVoucherType,v.sName,CASE WHEN (s.iVoucherType&0xff00 = 4864) THEN 1 ELSE 0 END as PurPmtType FROM cGST_Sections_" + GetiYearID.iYearID.ToString() + " s JOIN cCore_Vouchers_" + GetiYearID.iYearID.ToString() + " v on v.iVoucherType = s.iVoucherType WHERE s.sSectionName = 'Reverse Charge (UR Dealer)' AND s.iVoucherType&0xff00 in (768,1280,2304,2560,7936,8192,4864) AND (s.iNatureOfDocument <> 2) UNION SELECT distinct iVoucherType,sName,2 as PurPmtType FROM cCore_Vouchers_" + GetiYearID.iYearID.ToString() + " WHERE sAbbr = 'RCM'";
-                DataSet ds = objBLReg.GetData(strSql3, ref strErrMsg, iCompId);
+                string strSql = "SELECT distinct s.iVoucherType,v.sName,CASE WHEN (s.iVoucherType&0xff00 = 4864) THEN 1 ELSE 0 END as PurPmtType FROM cGST_Sections_" + GetiYearID.iYearID.ToString() + " s JOIN cCore_Vouchers_" + GetiYearID.iYearID.ToString() + " v on v.iVoucherType = s.iVoucherType WHERE s.sSectionName = 'Reverse Charge (UR Dealer)' AND s.iVoucherType&0xff00 in (768,1280,2304,2560,7936,8192,4864) AND (s.iNatureOfDocument <> 2) UNION SELECT distinct iVoucherType,sName,2 as PurPmtType FROM cCore_Vouchers_" + GetiYearID.iYearID.ToString() + " WHERE sAbbr = 'RCM'";
+                DataSet ds = objBLReg.GetData(strSql, ref strErrMsg, iCompId);
                 // A null DataSet from GetData throws here and ends in the catch block, which
                 // returns whatever was collected with sErrMsg set.
                 if (ds.Tables[0].Rows.Count > 0)
