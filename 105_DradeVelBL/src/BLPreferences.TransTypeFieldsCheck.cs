@@ -11,7 +11,7 @@ namespace DradeVel.BL
     {
         /// <summary>
         /// The e-way bill fields a transaction type above Regular needs on the voucher type, as
-        /// the e-way bill checks read them after this one (016's ClsTriggersW.5, 015's e-way bill
+        /// the e-way bill checks read them after this one (016's ClsTriggersW.EWayBillValidation, 015's e-way bill
         /// entry): Bill To-Ship To (2) the ship-to state, city and PIN, Bill From-Ship From (3)
         /// the dispatch-from ones, the combination (4) both; a sales credit note (section
         /// CN-Sales) swaps 2 and 3. Each needed field that the voucher type's GST mapping lacks,
