@@ -6,7 +6,7 @@ namespace DradeVel.IXVEBEX
     {
         /// <summary>
         /// Every run of digits widened to ten places, so that a text sort follows the numbers
-        /// (GSTR1W.13 orders the advances, notes and HSN rows by it). GSTR1W.7 holds the same rule but stays
+        /// (GSTR1W.JsonFormats orders the advances, notes and HSN rows by it). GSTR1W.SettingsAndInvoiceSplit holds the same rule but stays
         /// out; when it comes in, this copy goes. A null key (a blank place of supply) comes back as it is, as .7's does.
         /// </summary>
         internal static string PadNumbers(string input)

@@ -1,7 +1,7 @@
 namespace DradeVel.DataStructs
 {
     /// <summary>
-    /// The note-row names 016's GSTR1W.9 groups and copies (see 305_TelbeDex's B2BB2CEXPInvoices),
+    /// The note-row names 016's GSTR1W.NoteAndB2CLists groups and copies (see 305_TelbeDex's B2BB2CEXPInvoices),
     /// and the note's narration.
     /// </summary>
     public partial class CDNRCDNURInvoices

@@ -1,7 +1,7 @@
 namespace DradeVel.DataStructs
 {
     /// <summary>
-    /// The amendment names 016's GSTR1W.9 copies onto a report row (see 305_TelbeDex's
+    /// The amendment names 016's GSTR1W.NoteAndB2CLists copies onto a report row (see 305_TelbeDex's
     /// B2BB2CEXPInvoices): the original invoice and whether its party was registered.
     /// </summary>
     public partial class GSTR1Report

@@ -4,7 +4,7 @@ using DradeVel.DataStructs;
 namespace DradeVel.IXVEBEX
 {
     /// <summary>
-    /// The lists GSTR1W.9 builds its note, B2CS and B2CL rows from, and the company setting it
+    /// The lists GSTR1W.NoteAndB2CLists builds its note, B2CS and B2CL rows from, and the company setting it
     /// rounds by. No source fills them: they stay empty (the pieces' methods then hand back null)
     /// and RoundOff stays 0 (no rounding).
     /// </summary>
@@ -15,14 +15,14 @@ namespace DradeVel.IXVEBEX
         GSTR1WSettings objGSTR1IXVEBEX = new GSTR1WSettings();
     }
 
-    /// <summary>The settings GSTR1W.9 reads through objGSTR1IXVEBEX.</summary>
+    /// <summary>The settings GSTR1W.NoteAndB2CLists reads through objGSTR1IXVEBEX.</summary>
     public class GSTR1WSettings
     {
         public GSTR1WCompany objCompany { get; set; } = new GSTR1WCompany();
     }
 
     /// <summary>
-    /// The company's rounding of GST invoice values as GSTR1W.9 reads it: 1 keeps the round-off
+    /// The company's rounding of GST invoice values as GSTR1W.NoteAndB2CLists reads it: 1 keeps the round-off
     /// amount, 2 also keeps other charges and discount and rounds note values to whole rupees.
     /// </summary>
     public class GSTR1WCompany

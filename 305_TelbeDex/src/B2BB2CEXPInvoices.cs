@@ -1,7 +1,7 @@
 namespace TelbeDex
 {
     /// <summary>
-    /// The invoice-row names 016's GSTR1W.9 (the GSTR-1 B2CL lists and their amended form) reads
+    /// The invoice-row names 016's GSTR1W.NoteAndB2CLists (the GSTR-1 B2CL lists and their amended form) reads
     /// and sets and no row type held: the original invoice an amendment replaces and whether the
     /// original was to a registered party; the invoice's type (3: to a consumer), whether its party
     /// is registered (1, or no value), the party's country and the product's GST category (Nil,
