@@ -10,7 +10,7 @@ namespace DradeVel.BL
 {
     /// <summary>
     /// The GSTR-2 return's upload JSON from the section rows the GSTR-2 screens build (016's
-    /// GSTR2AW.2/.4 and 015's grdMainGSTR2A give them as tables of TelsaRix.Schema.Models.GSTR2's
+    /// GSTR2AW.SaveUploadTables/.JsonGeneration and 015's grdMainGSTR2A give them as tables of TelsaRix.Schema.Models.GSTR2's
     /// rows, one row per document and rate); no piece holds it.
     /// </summary>
     public partial class BLGSTR2

@@ -4,7 +4,7 @@ using Focus.Common.DataStructs;
 namespace DradeVel.IXVEBEX
 {
     /// <summary>
-    /// The web part's error log that GSTR2AW.8 writes a failure to before it rethrows it: the
+    /// The web part's error log that GSTR2AW.Anx2Queries writes a failure to before it rethrows it: the
     /// exception's message and stack trace, stamped with the time, in NorvaRaBL.log as the other
     /// pieces log.
     /// </summary>

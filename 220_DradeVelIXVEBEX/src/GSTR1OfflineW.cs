@@ -4,7 +4,7 @@ using System.IO;
 namespace DradeVel.IXVEBEX
 {
     /// <summary>
-    /// The member of GSTR1OfflineW that its callers use and no piece holds (016's GSTR2AW.4 writes
+    /// The member of GSTR1OfflineW that its callers use and no piece holds (016's GSTR2AW.JsonGeneration writes
     /// the GSTR-2 upload file through it).
     /// </summary>
     public partial class GSTR1OfflineW

@@ -6,7 +6,7 @@ namespace DradeVel.IXVEBEX
     public partial class GSTR2AW
     {
         /// <summary>
-        /// The B2B invoices of the GSTR-2 JSON that GenerateJson (GSTR2AW.4) gathers section by section.
+        /// The B2B invoices of the GSTR-2 JSON that GenerateJson (GSTR2AW.JsonGeneration) gathers section by section.
         /// </summary>
         List<GSTR2.B2BG2Js> lstp2b = new List<GSTR2.B2BG2Js>();
     }
