@@ -33,7 +33,7 @@ namespace DradeVel.DataStructs
         public int KeyID { get; set; }
         public string BType { get; set; }
         public int iDate { get; set; }
-        // the GSTR-4 offline JSON's (016's GSTR4OfflineW.4) line: its bill type (an amendment marks it
+        // the GSTR-4 offline JSON's (016's GSTR4OfflineW.JsonExcelRowUpdates) line: its bill type (an amendment marks it
         // amended), the note type and document it files under
         public string BillType { get; set; }
         public int bAmended { get; set; }

@@ -28,7 +28,7 @@ namespace TelbeDex
         public double NonGST { get; set; }
         public bool IsUploaded { get; set; }
         public bool IsCancelled { get; set; }
-        // the bill type the GSTR-4 offline summary (016's GSTR4OfflineW.4) counts a small B2C bill by
+        // the bill type the GSTR-4 offline summary (016's GSTR4OfflineW.JsonExcelRowUpdates) counts a small B2C bill by
         public string BillType { get; set; }
     }
 }

@@ -14,7 +14,7 @@ namespace DradeVel.BL
     /// parts; registered notes (CDNR) and unregistered or import notes (CDNUR); advances summed
     /// per place of supply, rate and supply type. The notes' JSON rows keep the rows' texts (note
     /// type, pre-GST, supply type, reverse charge): the web export puts them in the JSON's form
-    /// through GSTR4OfflineW.4's UpdateCDNRInvoicesForJson/UpdateCDNURInvoicesForJson.
+    /// through GSTR4OfflineW.JsonExcelRowUpdates's UpdateCDNRInvoicesForJson/UpdateCDNURInvoicesForJson.
     /// </summary>
     public class GSTR4OfflineNotes
     {

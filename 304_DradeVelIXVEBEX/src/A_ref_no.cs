@@ -1,7 +1,7 @@
 namespace DradeVel.IXVEBEX
 {
     /// <summary>
-    /// A note or HSN row of the GSTR-4 offline JSON as GSTR4OfflineW.4 reads it
+    /// A note or HSN row of the GSTR-4 offline JSON as GSTR4OfflineW.JsonExcelRowUpdates reads it
     /// (UpdateInvoicesForJson, UpdateB2BForExcel): its rate (null when written as none), note
     /// number, type, HSN and the counterparty's GSTIN.
     /// </summary>

@@ -1,7 +1,7 @@
 namespace DradeVel.IXVEBEX
 {
     /// <summary>
-    /// An advance row of the offline JSON as GSTR4OfflineW.4 reads it: type, place of supply,
+    /// An advance row of the offline JSON as GSTR4OfflineW.JsonExcelRowUpdates reads it: type, place of supply,
     /// rate, the advance and the amount it offsets (omam), and the tax amounts.
     /// </summary>
     public class AtSupplies

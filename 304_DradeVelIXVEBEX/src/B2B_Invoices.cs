@@ -1,7 +1,7 @@
 namespace DradeVel.IXVEBEX
 {
     /// <summary>
-    /// A B2B invoice row of the offline JSON/sheet as GSTR4OfflineW.4 reads it: the counterparty's
+    /// A B2B invoice row of the offline JSON/sheet as GSTR4OfflineW.JsonExcelRowUpdates reads it: the counterparty's
     /// GSTIN, invoice type, reverse charge and flag.
     /// </summary>
     public class B2B_Invoices

@@ -1,7 +1,7 @@
 namespace DradeVel.IXVEBEX
 {
     /// <summary>
-    /// A credit/debit note row of the GSTR-4 JSON as GSTR4OfflineW.4 reads it
+    /// A credit/debit note row of the GSTR-4 JSON as GSTR4OfflineW.JsonExcelRowUpdates reads it
     /// (UpdateCDNDInvoicesForJson), with the portal's names of its twin CDNRG4Js.
     /// </summary>
     public class CDNDG4Js

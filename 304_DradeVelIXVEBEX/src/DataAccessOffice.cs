@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace DradeVel.IXVEBEX
 {
     /// <summary>
-    /// Stands in for another program's office data store that GSTR4OfflineW.4's GenerateExcelCDNR
+    /// Stands in for another program's office data store that GSTR4OfflineW.JsonExcelRowUpdates's GenerateExcelCDNR
     /// caches a note's row in when it has no GSTIN cache: the rows are kept in memory under their
     /// return and section ("GSTR4|CDNR"); nothing in this program reads them back.
     /// </summary>

@@ -1,7 +1,7 @@
 namespace DradeVel.IXVEBEX
 {
     /// <summary>
-    /// An invoice row of the offline sheet as GSTR4OfflineW.4 reads it: number (padded when InvNoF
+    /// An invoice row of the offline sheet as GSTR4OfflineW.JsonExcelRowUpdates reads it: number (padded when InvNoF
     /// is set), HSN and rate (null when shown blank).
     /// </summary>
     public class ExcelInvoices

@@ -1,7 +1,7 @@
 namespace DradeVel.IXVEBEX
 {
     /// <summary>
-    /// An exempt outward supply row as GSTR4OfflineW.4 rounds it: its value.
+    /// An exempt outward supply row as GSTR4OfflineW.JsonExcelRowUpdates rounds it: its value.
     /// </summary>
     public class ExempSaleOutward
     {

@@ -1,7 +1,7 @@
 namespace DradeVel.IXVEBEX
 {
     /// <summary>
-    /// An export invoice row of the offline JSON as GSTR4OfflineW.4 rounds it.
+    /// An export invoice row of the offline JSON as GSTR4OfflineW.JsonExcelRowUpdates rounds it.
     /// </summary>
     public class ExportInvoices
     {

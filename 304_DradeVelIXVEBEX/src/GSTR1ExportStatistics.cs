@@ -1,7 +1,7 @@
 namespace DradeVel.IXVEBEX
 {
     /// <summary>
-    /// The export summary's totals as GSTR4OfflineW.4 works them out (GenerateStaticsForResultB2B
+    /// The export summary's totals as GSTR4OfflineW.JsonExcelRowUpdates works them out (GenerateStaticsForResultB2B
     /// from the sales lines, GenerateStaticsForResultCDN from the notes): invoice counts and error
     /// counts, the rest values.
     /// </summary>

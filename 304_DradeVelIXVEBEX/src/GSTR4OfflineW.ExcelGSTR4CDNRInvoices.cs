@@ -3,7 +3,7 @@ namespace DradeVel.IXVEBEX
     public partial class GSTR4OfflineW
     {
         /// <summary>
-        /// The CDNR sheet row GSTR4OfflineW.4's GenerateExcelCDNR builds: the template's row
+        /// The CDNR sheet row GSTR4OfflineW.JsonExcelRowUpdates's GenerateExcelCDNR builds: the template's row
         /// (DradeVel.DataStructs', whose members are the template's columns in order, so it gains
         /// none) with the note's details the method also sets: pre-GST, reason, inward supply type,
         /// the GSTIN check, the tax amounts, its serial number, sheet, bill type (credit/debit) and

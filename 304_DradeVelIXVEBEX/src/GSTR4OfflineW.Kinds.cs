@@ -1,7 +1,7 @@
 namespace DradeVel.IXVEBEX
 {
     /// <summary>
-    /// The kinds GSTR4OfflineW.4 compares its rows' text with, by the names it gives them (nested,
+    /// The kinds GSTR4OfflineW.JsonExcelRowUpdates compares its rows' text with, by the names it gives them (nested,
     /// so DradeVel.DataStructs' ProductCategory enum keeps its meaning elsewhere): each enum's
     /// ToString() is the text the rows carry; the product categories are the rows' own texts
     /// ("Non-GST", as .4's other checks write them), the taxpayer types the numbers GSTR1OfflineW's

@@ -1,7 +1,7 @@
 namespace DradeVel.IXVEBEX
 {
     /// <summary>
-    /// An HSN row of the offline sheet as GSTR4OfflineW.4 writes it: its code.
+    /// An HSN row of the offline sheet as GSTR4OfflineW.JsonExcelRowUpdates writes it: its code.
     /// </summary>
     public class HSN
     {

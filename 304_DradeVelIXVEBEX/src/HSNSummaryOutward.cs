@@ -1,7 +1,7 @@
 namespace DradeVel.IXVEBEX
 {
     /// <summary>
-    /// An outward HSN summary row as GSTR4OfflineW.4 rounds it: the HSN and its tax amounts.
+    /// An outward HSN summary row as GSTR4OfflineW.JsonExcelRowUpdates rounds it: the HSN and its tax amounts.
     /// </summary>
     public class HSNSummaryOutward
     {

@@ -1,7 +1,7 @@
 namespace DradeVel.IXVEBEX
 {
     /// <summary>
-    /// A sheet row GSTR4OfflineW.4's GenerateExcelCDNR hands DataAccessOffice.CacheGSTDetail when
+    /// A sheet row GSTR4OfflineW.JsonExcelRowUpdates's GenerateExcelCDNR hands DataAccessOffice.CacheGSTDetail when
     /// it has no GSTIN cache: the row's values, its return and section. The constructor's flags are
     /// kept as they are given; nothing reads them.
     /// </summary>

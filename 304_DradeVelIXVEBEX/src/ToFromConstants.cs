@@ -1,7 +1,7 @@
 namespace DradeVel.IXVEBEX
 {
     /// <summary>
-    /// The header flags of the GSTR-4 output's columns that GSTR4OfflineW.4's UpdateIndirectGross
+    /// The header flags of the GSTR-4 output's columns that GSTR4OfflineW.JsonExcelRowUpdates's UpdateIndirectGross
     /// tells apart (the keys of OutputRecord.DataTable). No source gives their text: each is its
     /// own name, so they differ from one another and from the literal "TotalCredit"/"TotalDebit".
     /// </summary>

@@ -4,7 +4,7 @@ using DradeVel.BL;
 namespace FA.CommonFunctions.Details
 {
     /// <summary>
-    /// The database connection GSTR4OfflineW.4's AddingRRVouchers runs its query on (another
+    /// The database connection GSTR4OfflineW.JsonExcelRowUpdates's AddingRRVouchers runs its query on (another
     /// program's data layer, which no source holds): the company's database as the program reaches
     /// it (DBFactory), opened.
     /// </summary>

@@ -1,7 +1,7 @@
 namespace DradeVel.IXVEBEX
 {
     /// <summary>
-    /// An export turnover row of the offline JSON as GSTR4OfflineW.4 rounds it (the JSON names as
+    /// An export turnover row of the offline JSON as GSTR4OfflineW.JsonExcelRowUpdates rounds it (the JSON names as
     /// it reads them).
     /// </summary>
     public class exp_turnovers_js

@@ -55,7 +55,7 @@ namespace Focus.Tests.GST
 
         // The web export's notes: purchase notes only, a registered supplier's in CDNR (value
         // rebuilt from its parts, supply type from the place of supply), an unregistered
-        // purchase's (PurType 1) in CDNUR; their JSON texts put in form by GSTR4OfflineW.4's rules,
+        // purchase's (PurType 1) in CDNUR; their JSON texts put in form by GSTR4OfflineW.JsonExcelRowUpdates's rules,
         // through the export's own step (GSTR4OfflineW.BuildNotes).
         [Fact]
         public void PurchaseNotesSplitIntoRegisteredAndUnregistered()
@@ -74,7 +74,7 @@ namespace Focus.Tests.GST
             Assert.Equal("N2", n.CDNUR.Single().InvNo);
         }
 
-        // GSTR4OfflineW.4's rules: a composition taxpayer's voucher is counted with the B2B
+        // GSTR4OfflineW.JsonExcelRowUpdates's rules: a composition taxpayer's voucher is counted with the B2B
         // invoices, and a bill of supply stored as "Bill of supply" is written as EXPWT.
         [Fact]
         public void CompositionVoucherIsB2BAndBillOfSupplyIsExpwt()
@@ -88,7 +88,7 @@ namespace Focus.Tests.GST
             Assert.Equal("EXPWT", b2b.inv_typ);
         }
 
-        // GSTR4OfflineW.4's CDNR sheet rows of sales notes: the GSTIN cache is asked with the
+        // GSTR4OfflineW.JsonExcelRowUpdates's CDNR sheet rows of sales notes: the GSTIN cache is asked with the
         // note's GSTIN, and without a cache the rows are only cached, with no lookup.
         [Fact]
         public void SalesNoteGstinReachesTheCacheAndNoCacheNeedsNoLookup()
