@@ -35,7 +35,7 @@ namespace DradeVel.BL
 
         /// <summary>
         /// The GSTR-9A annual return as its upload JSON, checked against the GSTR-9A schema, as
-        /// UploadGSTR9JsonData gives the GSTR-9's (016's GSTR9AW.5 calls it).
+        /// UploadGSTR9JsonData gives the GSTR-9's (016's GSTR9AW.JsonExport calls it).
         /// </summary>
         public string UploadGSTR9AJsonData(TelsaRix.Schema.Models.GSTR9A.Save_GSTR9A objGSTR9A, ref string sSchemaLogPath, ref string strError)
         {
