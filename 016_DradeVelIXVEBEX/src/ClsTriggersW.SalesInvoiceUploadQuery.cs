@@ -28,7 +28,7 @@ namespace DradeVel.IXVEBEX
     public partial class ClsTriggersW
     {
 
-        #region %% GR_0073/IN_0612 - Sales Invoices - Upload Support %%
+        #region %% Sales Invoices - Upload Support %%
 
 
         /// <summary>
