@@ -691,27 +691,27 @@ namespace DradeVel.IXVEBEX
                         Columns = strQry.ToString();
                     }
                 }
-                string sPOS = string.Empty;
+                string sRejectedVoucherName = string.Empty;
                 // Masking with 0xff00 keeps the high byte of the voucher type, which picks its
                 // group. A row comes back only when this voucher type is in one of the listed
                 // groups.
-                string strAd2 = "select sName from cCOre_Vouchers_" + iYearId.ToString() + " where (iVoucherType&0xff00) in (4608,4864,4096,3840) and  iVoucherType = " + iVType.ToString();
+                string strVoucherGroupQry = "select sName from cCOre_Vouchers_" + iYearId.ToString() + " where (iVoucherType&0xff00) in (4608,4864,4096,3840) and  iVoucherType = " + iVType.ToString();
 
-                DataSet ds2 = objBLreg.GetData(strAd2, ref error, iCompId);
+                DataSet dsVoucherGroup = objBLreg.GetData(strVoucherGroupQry, ref error, iCompId);
 
-                if (ds2 != null)
+                if (dsVoucherGroup != null)
                 {
-                    if (ds2.Tables[0].Rows.Count > 0)
+                    if (dsVoucherGroup.Tables[0].Rows.Count > 0)
                     {
-                        sPOS = Convert.ToString(ds2.Tables[0].Rows[0]["sName"]);
+                        sRejectedVoucherName = Convert.ToString(dsVoucherGroup.Tables[0].Rows[0]["sName"]);
                     }
                 }
 
                 // A name found means the voucher belongs to a rejected group. The method stops
                 // with that name in the message.
-                if (sPOS != "")
+                if (sRejectedVoucherName != "")
                 {
-                    sErrMsg = sPOS + " is wrong, Please choose the right voucher for billwise adjustment.";
+                    sErrMsg = sRejectedVoucherName + " is wrong, Please choose the right voucher for billwise adjustment.";
                     return lstview;
                 }
 
@@ -729,22 +729,22 @@ namespace DradeVel.IXVEBEX
                 Columns = Columns.Substring(0, 1) == "," ? Columns.Remove(0, 1) : Columns;
 
                 //placeofsupply
-                string strA1 = "SELECT 1 as POS FROM INFORMATION_SCHEMA.COLUMNS WHERE COLUMN_NAME LIKE '%PlaceofSupply%' and  TABLE_NAME = 'tCore_HeaderData" + iVType + "_" + iYearId + "'";
-                DataSet ds1 = objBLreg.GetData(strA1, ref error, iCompId);
+                string strPOSColumnQry = "SELECT 1 as POS FROM INFORMATION_SCHEMA.COLUMNS WHERE COLUMN_NAME LIKE '%PlaceofSupply%' and  TABLE_NAME = 'tCore_HeaderData" + iVType + "_" + iYearId + "'";
+                DataSet dsPOSColumn = objBLreg.GetData(strPOSColumnQry, ref error, iCompId);
 
                 string strQur = string.Empty;
                 DataSet dsData = null;
                 // GetData can return null. The query only runs when the schema check itself
                 // succeeded.
-                if (ds1 != null)
+                if (dsPOSColumn != null)
                 {
                     //PlaceofSupply
 
                     strQry = new StringBuilder();
-                    bool brw = false;
-                    if (ds1.Tables[0].Rows.Count > 0)
+                    bool bHasPOSColumn = false;
+                    if (dsPOSColumn.Tables[0].Rows.Count > 0)
                     {
-                        brw = true;
+                        bHasPOSColumn = true;
                     }
                     else
                     {
@@ -757,7 +757,7 @@ namespace DradeVel.IXVEBEX
                     "h.iDate," +
                     "ABS(d.mAmount2) InvoiceValue," +
                     "ua.BusinessTypes,");
-                    if (brw)
+                    if (bHasPOSColumn)
                     {
                         strQry.AppendFormat("ISNULL(THD.PlaceofSupply, 0) PlaceofSupply,");
                     }
@@ -786,7 +786,7 @@ namespace DradeVel.IXVEBEX
                     // mCurrency is left-joined, so lines without an FX row still come back, with
                     // fExchangeRate NULL.
                     strQry.AppendFormat(" LEFT JOIN tCore_Data_FX_{0} mCurrency ON mCurrency.iBodyId = d.iBodyId", iYearId);
-                    if (brw)
+                    if (bHasPOSColumn)
                     {
                         strQry.AppendFormat(" LEFT JOIN tCore_HeaderData{1}_{0} THD on THD.iHeaderId= h.iHeaderId", iYearId, iVType);
                     }
@@ -807,7 +807,7 @@ namespace DradeVel.IXVEBEX
                     // With a sub-ledger, the same rule applies to it.
                     strQry.AppendFormat(" AND (ISNULL(ua.iTreeId, 0) = 0)");
                     strQry.Append(" GROUP BY d.iBodyId, d.iBookNo, h.sVoucherNo, ti.iProduct, h.iDate, d.mAmount2, ua.BusinessTypes");
-                    if (brw)
+                    if (bHasPOSColumn)
                     {
                         strQry.Append(", THD.PlaceofSupply");
                     }
