@@ -194,13 +194,13 @@ namespace DradeVel.IXVEBEX
                     List<DradeVel.DataStructs.Header> Subhdr = templstHeaderInfo.Where(x => x.sFieldName == "ex_tp").ToList();
                     if (Subhdr.Count > 0)
                     {
-                        int num1 = 0;
+                        int iExportType = 0;
 
-                        if (int.TryParse(Convert.ToString(Subhdr[0].FieldValue), out num1))
+                        if (int.TryParse(Convert.ToString(Subhdr[0].FieldValue), out iExportType))
                         {
 
                         }
-                        objEWayBillHeader.ExportType = num1;
+                        objEWayBillHeader.ExportType = iExportType;
                     }
                     // Without show-content or SMS there is nothing to build, and the empty list is
                     // returned.
