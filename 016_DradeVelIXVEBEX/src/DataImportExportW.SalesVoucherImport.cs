@@ -86,11 +86,11 @@ namespace DradeVel.IXVEBEX
             {
                 for (int j = 0; j < oVm.Length; j++)
                 {
-                    string str1 = oVm[j].sFieldName;
+                    string sDocFieldName = oVm[j].sFieldName;
 
                     if (!oVm[j].bBody)
                     {
-                        if (str1 == FieldName)
+                        if (sDocFieldName == FieldName)
                         {
                             id = oVm[j].iFieldId;
 
@@ -108,7 +108,7 @@ namespace DradeVel.IXVEBEX
                     }
                     else if (oVm[j].bBody)
                     {
-                        if (str1 == FieldName)
+                        if (sDocFieldName == FieldName)
                         {
                             id = oVm[j].iFieldId;
                             FieldType = 2;
