@@ -299,7 +299,7 @@ namespace DradeVel.IXVEBEX
 
 
                 //Table-6
-                List<DGVGSTR9> obj6 = new List<DGVGSTR9>{
+                List<DGVGSTR9> lstTable6 = new List<DGVGSTR9>{
                 new DGVGSTR9 { SNO = "A",Description="Taxable" ,Turnover = Convert.ToString(objD1.Turnover),RateofTax = "",CGST=Convert.ToString(objD1.CGST),
                     SGST=Convert.ToString(objD1.SGST),IGST=Convert.ToString(objD1.IGST),Cess=Convert.ToString(objD1.Cess)
                 },new DGVGSTR9 { SNO = "B",Description="Exempted,Nil-rated" ,Turnover = Convert.ToString(objD1.Turnover),RateofTax = "",CGST=Convert.ToString(objD1.CGST),
@@ -308,10 +308,10 @@ namespace DradeVel.IXVEBEX
                     SGST=Convert.ToString(objD1.SGST),IGST=Convert.ToString(objD1.IGST),Cess=Convert.ToString(objD1.Cess)
                 }};
 
-                objGSTR9A.gvPTII6 = obj6;
+                objGSTR9A.gvPTII6 = lstTable6;
 
                 //Table-7
-                List<DGVGSTR9> obj7 = new List<DGVGSTR9>{
+                List<DGVGSTR9> lstTable7 = new List<DGVGSTR9>{
                 new DGVGSTR9 { SNO = "A",Description="Inward supplies liable to reverse charge received from registered persons" ,TaxableValue=Convert.ToString(objD2.TaxableValue),
                     CGST=Convert.ToString(objD2.CGST),SGST=Convert.ToString(objD2.SGST),IGST=Convert.ToString(objD2.IGST),Cess=Convert.ToString(objD2.Cess)
                 },new DGVGSTR9 { SNO = "B",Description="Inward supplies liable to reverse charge received from unregistered persons" ,TaxableValue=Convert.ToString(objD2.TaxableValue),
@@ -322,20 +322,20 @@ namespace DradeVel.IXVEBEX
                     CGST=Convert.ToString(objD2.CGST),SGST=Convert.ToString(objD2.SGST),IGST=Convert.ToString(objD1.IGST),Cess=Convert.ToString(objD2.Cess)
                 }};
 
-                objGSTR9A.gvPTII7 = obj7;
+                objGSTR9A.gvPTII7 = lstTable7;
 
                 //Table-8
-                List<DGVGSTR9> obj8 = new List<DGVGSTR9>{
+                List<DGVGSTR9> lstTable8 = new List<DGVGSTR9>{
                 new DGVGSTR9 { SNO = "A",Description="Inward supplies from registered persons (other than 7A above)" ,TaxableValue=Convert.ToString(objD3.TaxableValue),
                     CGST=Convert.ToString(objD3.CGST),SGST=Convert.ToString(objD3.SGST),IGST=Convert.ToString(objD3.IGST),Cess=Convert.ToString(objD3.Cess)
                 },new DGVGSTR9 { SNO = "B",Description="Import of Goods" ,TaxableValue=Convert.ToString(objD2.TaxableValue),
                     CGST=Convert.ToString(objD3.CGST),SGST=Convert.ToString(objD3.SGST),IGST=Convert.ToString(objD3.IGST),Cess=Convert.ToString(objD3.Cess)
                 }};
 
-                objGSTR9A.gvPTII8 = obj8;
+                objGSTR9A.gvPTII8 = lstTable8;
 
                 //Table-9
-                List<DGVGSTR9> obj9 = new List<DGVGSTR9>{
+                List<DGVGSTR9> lstTable9 = new List<DGVGSTR9>{
                 new DGVGSTR9 { SNO = "A",Description="Integrated Tax" ,TaxPayable  = Convert.ToString(objD4.TaxPayable),
                     Paid = Convert.ToString(objD4.Paid)
                 },new DGVGSTR9 { SNO = "B",Description="Central Tax" ,TaxPayable  = Convert.ToString(objD4.TaxPayable),
@@ -350,10 +350,10 @@ namespace DradeVel.IXVEBEX
                     Paid = Convert.ToString(objD4.Paid)
                 }};
 
-                objGSTR9A.gvPTIII9 = obj9;
+                objGSTR9A.gvPTIII9 = lstTable9;
 
                 //Table-10&11&12
-                List<DGVGSTR9> obj10 = new List<DGVGSTR9>{
+                List<DGVGSTR9> lstTable10To13 = new List<DGVGSTR9>{
                 new DGVGSTR9 { SNO = "10",Description="Supplies / tax (outward) declared through Amendments (+) (net of debit notes)" ,Turnover=Convert.ToString(objD5.Turnover),
                     CGST=Convert.ToString(objD5.CGST),SGST=Convert.ToString(objD5.SGST),IGST=Convert.ToString(objD5.IGST),Cess=Convert.ToString(objD5.Cess)
                 },new DGVGSTR9 { SNO = "11",Description="Inward supplies liable to reverse charge declared through Amendments (+) (net of debit notes)" ,Turnover=Convert.ToString(objD5.Turnover),
@@ -364,10 +364,10 @@ namespace DradeVel.IXVEBEX
                     CGST=Convert.ToString(objD5.CGST),SGST=Convert.ToString(objD5.SGST),IGST=Convert.ToString(objD5.IGST),Cess=Convert.ToString(objD5.Cess)
                 }};
 
-                objGSTR9A.gvPTIV = obj10;
+                objGSTR9A.gvPTIV = lstTable10To13;
 
                 //Table-14
-                List<DGVGSTR9> obj14 = new List<DGVGSTR9>{
+                List<DGVGSTR9> lstTable14 = new List<DGVGSTR9>{
                 new DGVGSTR9 { SNO = "A",Description="Integrated Tax" ,Payable = Convert.ToString(objD6.Payable),
                     Paid = Convert.ToString(objD6.Paid)
                 },new DGVGSTR9 { SNO = "B",Description="Central Tax" ,Payable  = Convert.ToString(objD6.Payable),
@@ -380,10 +380,10 @@ namespace DradeVel.IXVEBEX
                     Paid = Convert.ToString(objD6.Paid)
                 }};
 
-                objGSTR9A.gvPT14 = obj14;
+                objGSTR9A.gvPT14 = lstTable14;
 
                 //Table-15
-                List<DGVGSTR9> obj15 = new List<DGVGSTR9>{
+                List<DGVGSTR9> lstTable15 = new List<DGVGSTR9>{
                 new DGVGSTR9 { SNO = "A",Description="Total Refund claimed" ,CGST = Convert.ToString(objD7.CGST),SGST = Convert.ToString(objD7.SGST),
                     IGST = Convert.ToString(objD7.IGST),Cess = Convert.ToString(objD7.Cess),Interest = Convert.ToString(objD7.Interest),
                     Penalty = Convert.ToString(objD7.Penalty),latefeeOthers = Convert.ToString(objD7.latefeeOthers)
@@ -413,27 +413,27 @@ namespace DradeVel.IXVEBEX
                     Penalty = Convert.ToString(objD7.Penalty),latefeeOthers = Convert.ToString(objD7.latefeeOthers)
                 }};
 
-                objGSTR9A.gvPT15 = obj15;
+                objGSTR9A.gvPT15 = lstTable15;
 
                 //Table-16
-                List<DGVGSTR9> obj16 = new List<DGVGSTR9>{
+                List<DGVGSTR9> lstTable16 = new List<DGVGSTR9>{
                 new DGVGSTR9 { SNO = "A",Description="Credit reversed on opting in the composition scheme (-) " ,CGST = Convert.ToString(objD8.CGST),
                     SGST = Convert.ToString(objD8.SGST),IGST = Convert.ToString(objD8.IGST),Cess = Convert.ToString(objD8.Cess)
                 },new DGVGSTR9 { SNO = "B",Description="Credit reversed on opting in the composition scheme (-) " ,CGST = Convert.ToString(objD8.CGST),
                     SGST = Convert.ToString(objD8.SGST),IGST = Convert.ToString(objD8.IGST),Cess = Convert.ToString(objD8.Cess)
                 }};
 
-                objGSTR9A.gvPT16 = obj16;
+                objGSTR9A.gvPT16 = lstTable16;
 
                 //Table-17
-                List<DGVGSTR9> obj17 = new List<DGVGSTR9>{
+                List<DGVGSTR9> lstTable17 = new List<DGVGSTR9>{
                 new DGVGSTR9 { SNO = "A",Description="Central Tax" ,Payable = Convert.ToString(objD9.Payable),
                     Paid = Convert.ToString(objD9.Paid)
                 },new DGVGSTR9 { SNO = "B",Description="State Tax" ,Payable  = Convert.ToString(objD9.Payable),
                     Paid = Convert.ToString(objD9.Paid)
                 }};
 
-                objGSTR9A.gvPT17 = obj17;
+                objGSTR9A.gvPT17 = lstTable17;
 
 
             }
