@@ -484,18 +484,18 @@ namespace DradeVel.IXVEBEX
                                 sBodyColumns += " ,'' BillDate";
                             }
                         }
-                        var dt1 = objBLG2.GetG2CDNRInvoicesforInwardSupplies(iCompanyId, true, bIsSLEnabled, objPref, iVoucherType, sVoucherType, lstGSTFieldsMapping,
+                        var dtVoucherCDNR = objBLG2.GetG2CDNRInvoicesforInwardSupplies(iCompanyId, true, bIsSLEnabled, objPref, iVoucherType, sVoucherType, lstGSTFieldsMapping,
                            sSEDates, sCustFilterQry + sFinFilterQry, sBusinessTypesForQry, iBusinessType, sVoucherNoForBKData, sBodyColumns, sBodyColumns1, iEnableCrDrBodyFldsQuery,
                             ref strError, iTypeofPurchase, bValidateGSTIN, bRecoClosedCompany);
-                        if (dt1 != null)
+                        if (dtVoucherCDNR != null)
                         {
-                            if (dt1.Rows.Count > 0)
+                            if (dtVoucherCDNR.Rows.Count > 0)
                             {
                                 if (!(dtCDNRInwardSlupplies.Columns.Count > 0))
                                 {
-                                    dtCDNRInwardSlupplies = dt1.Clone();
+                                    dtCDNRInwardSlupplies = dtVoucherCDNR.Clone();
                                 }
-                                dtCDNRInwardSlupplies.Merge(dt1, true, MissingSchemaAction.Ignore);
+                                dtCDNRInwardSlupplies.Merge(dtVoucherCDNR, true, MissingSchemaAction.Ignore);
                                 dtCDNRInwardSlupplies.AcceptChanges();
                             }
                         }
