@@ -346,12 +346,12 @@ namespace IxlaBex.GST.BL
             List<clsAccount> listCountries = new List<clsAccount>();
             try
             {
-                DataSet ds2 = objBLreg.GetData("select iMasterId,sName from vmCore_Country", ref strError, 0);
-                for (int i = 0; i < ds2.Tables[0].Rows.Count; i++)
+                DataSet dsCountries = objBLreg.GetData("select iMasterId,sName from vmCore_Country", ref strError, 0);
+                for (int i = 0; i < dsCountries.Tables[0].Rows.Count; i++)
                 {
                     clsAccount objCnt = new clsAccount();
-                    objCnt.iMasterId = Convert.ToInt32(ds2.Tables[0].Rows[i]["iMasterId"].ToString());
-                    objCnt.sName = ds2.Tables[0].Rows[i]["sName"].ToString();
+                    objCnt.iMasterId = Convert.ToInt32(dsCountries.Tables[0].Rows[i]["iMasterId"].ToString());
+                    objCnt.sName = dsCountries.Tables[0].Rows[i]["sName"].ToString();
                     listCountries.Add(objCnt);
                 }
                 return listCountries;
