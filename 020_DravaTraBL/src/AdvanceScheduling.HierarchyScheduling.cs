@@ -194,12 +194,12 @@ namespace DravaTra.BL
             {
                 DbCommand dbCmd = db.GetStoredProcCommand("msp_prod_GetChildWC");
                 db.AddInParameter(dbCmd, "@ID", DbType.Int32, Convert.ToInt32(arrWC[i]));
-                IDataReader dr11 = db.ExecuteReader(dbCmd);
-                while (dr11.Read())
+                IDataReader drChildWC = db.ExecuteReader(dbCmd);
+                while (drChildWC.Read())
                 {
-                    strWC = strWC + Convert.ToInt32(dr11[0]).ToString(CultureInfo.InvariantCulture) + ",";
+                    strWC = strWC + Convert.ToInt32(drChildWC[0]).ToString(CultureInfo.InvariantCulture) + ",";
                 }
-                dr11.Close();
+                drChildWC.Close();
             }
             FDateTime dtNow = new FDateTime(System.DateTime.Now, CalendarType.Regular);
             // With no child work centers there are no bookings to load, and the routing is
