@@ -50,7 +50,7 @@ namespace Focus.TranSettings.BL
         private string GetTableName(Database objDb, int iMasterTypeId)
         {
             DbCommand dbCmd = null;
-            string str1 = string.Empty;
+            string strTableName = string.Empty;
             string str = string.Empty;
             try
             {
@@ -62,8 +62,8 @@ namespace Focus.TranSettings.BL
                                         WHERE cCore_MasterDef.iMasterTypeId = {0} AND bMainTable = {1}", iMasterTypeId, 1);
                     dbCmd = objDb.GetSqlStringCommand(str);
                     // ExecuteScalar returns null when no main table matches. The resulting
-                    // exception lands in the catch, so str1 stays empty.
-                    str1 = objDb.ExecuteScalar(dbCmd).ToString();
+                    // exception lands in the catch, so strTableName stays empty.
+                    strTableName = objDb.ExecuteScalar(dbCmd).ToString();
                 }
             }
             catch (Exception ex)
@@ -74,7 +74,7 @@ namespace Focus.TranSettings.BL
             {
 
             }
-            return str1;
+            return strTableName;
         }
         /// <summary>
         /// Each slot of arrInput is an independent check, and the ID of every returned pair equals
