@@ -1218,12 +1218,12 @@ namespace DradeVel.IXVEBEX
                 }
                 else if (HeaderFlag != "TotalCredit" && HeaderFlag != "TotalDebit")
                 {
-                    roundOff = ((double)gross * 100) * tax;
+                    roundOff = (gross * 100) * tax;
                     output.DataTable[HeaderFlag] += roundOff;
                 }
                 else
                 {
-                    roundOff = ((double)gross * 100) * tax;
+                    roundOff = (gross * 100) * tax;
                     output.DataTable[HeaderFlag] += roundOff;
                 }
             }
