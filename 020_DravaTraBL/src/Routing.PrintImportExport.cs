@@ -321,8 +321,7 @@ namespace DravaTra.BL
             // null into 0, so 0 means no variant was found.
             string strFrom = string.Format(@"select iBomId from fMRP_Product(0) where iMasterId={0}", iProductId);
             var db = DatabaseWrapper.GetDatabase(iCompanyId);
-            int iResult = Convert.ToInt32(db.ExecuteScalar(CommandType.Text, strFrom));
-            return iResult;
+            return Convert.ToInt32(db.ExecuteScalar(CommandType.Text, strFrom));
         }
 
         /// <summary>
@@ -359,9 +358,7 @@ namespace DravaTra.BL
             DbCommand cmd = db.GetSqlStringCommand(strFrom);
             db.AddInParameter(cmd, "@sCode", DbType.String, sProcessCode ?? string.Empty);
             db.AddInParameter(cmd, "@sName", DbType.String, sProcessName ?? string.Empty);
-            int iResult = Convert.ToInt32(db.ExecuteScalar(cmd));
-
-            return iResult;
+            return Convert.ToInt32(db.ExecuteScalar(cmd));
         }
 
         public int GetProductIdFromProductName(string sPCode, int iCompanyId)
@@ -372,8 +369,7 @@ namespace DravaTra.BL
             string strFrom = string.Format(@"select iMasterId from mCore_Product where sCode='{0}'", sPCode);
             var db = DatabaseWrapper.GetDatabase(iCompanyId);
             // No matching product gives a null scalar, which converts to 0.
-            int iResult = Convert.ToInt32(db.ExecuteScalar(CommandType.Text, strFrom));
-            return iResult;
+            return Convert.ToInt32(db.ExecuteScalar(CommandType.Text, strFrom));
         }
 
         public int GetWCIdFormWCCode(string WCCode, int iCompanyId)
@@ -383,8 +379,7 @@ namespace DravaTra.BL
             DbCommand cmd = db.GetSqlStringCommand(strFrom);
             db.AddInParameter(cmd, "@sCode", DbType.String, WCCode ?? string.Empty);
             // An unknown work-centre code returns 0.
-            int iResult = Convert.ToInt32(db.ExecuteScalar(cmd));
-            return iResult;
+            return Convert.ToInt32(db.ExecuteScalar(cmd));
         }
 
         public bool SaveRoutingCheck(RoutingHeader objRoutingHeader, ref int iNewRoutingId, int iCompanyId, ref string strError, Database db = null, DbTransaction dbTran = null)
