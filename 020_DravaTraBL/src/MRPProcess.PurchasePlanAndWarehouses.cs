@@ -576,8 +576,7 @@ namespace DravaTra.BL
             Database db=DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
             // Reads preference category 20, field 33 from the _0 preference table regardless of
             // company; a missing row converts to 0.
-            int iDefaultSalesOrderVoucherType = System.Convert.ToInt32(db.ExecuteScalar(System.Data.CommandType.Text, "Select iValue From cCore_PreferenceVal_0 where iCategory = 20 And iFieldId = 33"));
-            return iDefaultSalesOrderVoucherType;
+            return System.Convert.ToInt32(db.ExecuteScalar(System.Data.CommandType.Text, "Select iValue From cCore_PreferenceVal_0 where iCategory = 20 And iFieldId = 33"));
         }
     }
 }
