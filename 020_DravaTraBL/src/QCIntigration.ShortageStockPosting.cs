@@ -273,8 +273,7 @@ namespace DravaTra.BL
                 // takes effect for this call.
                 objtrans.bInfPresent = true;
 
-                VoucherPostStatus vst = objtrans.PostVoucherWithTrans(trans, objShortageStockData.iLogId, iCompanyId, objShortageStockData.iUserId, ref sDocNo, false, false, null, null);
-                return vst;
+                return objtrans.PostVoucherWithTrans(trans, objShortageStockData.iLogId, iCompanyId, objShortageStockData.iUserId, ref sDocNo, false, false, null, null);
             }
             catch (Exception ex)
             {
