@@ -1308,8 +1308,7 @@ namespace DradeVel.IXVEBEX
         {
             string sFyStart = nBookEnds.ToString().Substring(0, 4);
             string sFyEnds = nBookEnds.ToString().Substring(4, 4);
-            string sFy = sFyStart + '-' + sFyEnds;
-            return sFy;
+            return sFyStart + '-' + sFyEnds;
         }
     }
 }
