@@ -252,8 +252,7 @@ namespace DradeVel.IXVEBEX
                 VoucherWiz objVoucherWiz = new VoucherWiz();
                 // The last two arguments, 1 and 0, are passed as they stand. VoucherFieldIds makes
                 // the same call with the same values.
-                VWVoucherFields[] lstVouFields = objVoucherWiz.GetDocFields(iVoucherType, Convert.ToInt32(HttpContext.Current.Session["CompanyId"]), 1, 0);
-                return lstVouFields;
+                return objVoucherWiz.GetDocFields(iVoucherType, Convert.ToInt32(HttpContext.Current.Session["CompanyId"]), 1, 0);
             }
             catch (Exception ex)
             {
