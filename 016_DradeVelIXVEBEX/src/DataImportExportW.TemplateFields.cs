@@ -431,7 +431,7 @@ namespace DradeVel.IXVEBEX
                             if (str == FieldName)
                             {
                                 id = lstVouFields[i].iFieldId;
-                                if (id == 10 || id == 11)
+                                if (id == (int)VTFIELDID.VTF_CURRENCY || id == (int)VTFIELDID.VTF_EXCHANGERATE)
                                 {
                                     FieldType = 2;
                                     break;
