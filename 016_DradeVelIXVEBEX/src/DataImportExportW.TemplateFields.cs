@@ -425,10 +425,10 @@ namespace DradeVel.IXVEBEX
                 {
                     for (int i = 0; i < lstVouFields.Length; i++)
                     {
-                        string str = lstVouFields[i].sFieldName;
+                        string sDocFieldName = lstVouFields[i].sFieldName;
                         if (lstVouFields[i].bBody == false)
                         {
-                            if (str == FieldName)
+                            if (sDocFieldName == FieldName)
                             {
                                 id = lstVouFields[i].iFieldId;
                                 if (id == (int)VTFIELDID.VTF_CURRENCY || id == (int)VTFIELDID.VTF_EXCHANGERATE)
@@ -445,7 +445,7 @@ namespace DradeVel.IXVEBEX
                         }
                         else if (lstVouFields[i].bBody == true)
                         {
-                            if (str == FieldName)
+                            if (sDocFieldName == FieldName)
                             {
                                 id = lstVouFields[i].iFieldId;
                                 FieldType = 2;
