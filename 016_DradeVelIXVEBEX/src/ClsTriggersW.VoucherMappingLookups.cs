@@ -325,8 +325,8 @@ namespace DradeVel.IXVEBEX
                         {
                             string strSQL = string.Empty;
                             string dsInvNo = Convert.ToString(ds.Tables[0].Rows[0]["sVoucherNo"]);
-                            int flag = GetSectionDetailsColumns(iCompId, iVType, ref strSQL, ref strmessage);
-                            if (flag == 0)
+                            int iHasSections = GetSectionDetailsColumns(iCompId, iVType, ref strSQL, ref strmessage);
+                            if (iHasSections == 0)
                             {
                                 sReturnErrMsg = strmessage;
                                 return lstVoucherDetails;
@@ -360,8 +360,8 @@ namespace DradeVel.IXVEBEX
                                 {
                                     string strSQL = string.Empty;
                                     string dsInvNo = Convert.ToString(ds.Tables[0].Rows[0]["sVoucherNo"]);
-                                    int flag = GetSectionDetailsColumns(iCompId, iVType, ref strSQL, ref strmessage);
-                                    if (flag == 0)
+                                    int iHasSections = GetSectionDetailsColumns(iCompId, iVType, ref strSQL, ref strmessage);
+                                    if (iHasSections == 0)
                                     {
                                         sReturnErrMsg = strmessage;
                                         return lstVoucherDetails;
@@ -552,7 +552,7 @@ namespace DradeVel.IXVEBEX
         /// </summary>
         public int GetSectionDetailsColumns(int iCompId, int iVoucherType, ref string sColumnQry, ref string strError)
         {
-            int VEx = 0;
+            int iHasSections = 0;
             try
             {
                 string errmsg = string.Empty;
@@ -566,10 +566,10 @@ namespace DradeVel.IXVEBEX
                 {
                     if (dssecs.Tables[0].Rows.Count > 0)
                     {
-                        VEx = Convert.ToInt32(dssecs.Tables[0].Rows[0][0]);
+                        iHasSections = Convert.ToInt32(dssecs.Tables[0].Rows[0][0]);
                     }
                 }
-                if (VEx == 1)
+                if (iHasSections == 1)
                 {
                     // The string is built in row order. The first pair is assigned with '=' and
                     // later pairs are appended with '^', so the crt or irt row must come before
@@ -635,7 +635,7 @@ namespace DradeVel.IXVEBEX
                     // year.
                     strError = "Against voucher ( i.e. " + iVoucherType + ") is does not mapped in preferences level"; return 0;
                 }
-                return VEx;
+                return iHasSections;
             }
             catch (Exception ex)
             {
