@@ -258,18 +258,18 @@ namespace DravaTra.BL
                 {
                     if (arrAllocations[j].iWorkCenter == iCurCapacity)
                     {
-                        int num = 0;
-                        for (num = 0; num < arrAllocations[j].Data.Count; ++num)
+                        int iDataIndex = 0;
+                        for (iDataIndex = 0; iDataIndex < arrAllocations[j].Data.Count; ++iDataIndex)
                         {
-                            if (arrAllocations[j].Data[num].iNode == 
-                                data.iNode && arrAllocations[j].Data[num].iScheduleId == data.iScheduleId)
+                            if (arrAllocations[j].Data[iDataIndex].iNode == 
+                                data.iNode && arrAllocations[j].Data[iDataIndex].iScheduleId == data.iScheduleId)
                             {
-                                arrAllocations[j].Data[num].arrTimeData.Add(tdata);
+                                arrAllocations[j].Data[iDataIndex].arrTimeData.Add(tdata);
                                 break;
                             }
                         }
 
-                        if (num == arrAllocations[j].Data.Count)
+                        if (iDataIndex == arrAllocations[j].Data.Count)
                             arrAllocations[j].Data.Add(data);
 
                         // Once the matching work center has been handled the search stops, so each
