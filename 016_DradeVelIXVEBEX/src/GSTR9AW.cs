@@ -106,23 +106,23 @@ namespace DradeVel.IXVEBEX
                                 iyes = 0;
                             }
                         }
-                        DataTable temp = objBLG9.GetSalesPurchases(iCompanyId, iyes, 0, sFilter,
+                        DataTable dtSalesPurchases = objBLG9.GetSalesPurchases(iCompanyId, iyes, 0, sFilter,
                             objPref.iTag,  foptMultyEntiyTag,  _Vm,
                              iCompoundingTaxpayer, 0, ref sError);
 
-                        if (temp != null)
+                        if (dtSalesPurchases != null)
                         {
-                            if (temp.Rows.Count > 0)
+                            if (dtSalesPurchases.Rows.Count > 0)
                             {
                                 // The first non-empty result supplies the schema. Later results
                                 // are merged with MissingSchemaAction.Ignore, so columns not in
                                 // that first schema are dropped.
                                 if (!(Dtb.Columns.Count > 0))
                                 {
-                                    Dtb = temp.Clone();
+                                    Dtb = dtSalesPurchases.Clone();
                                 }
 
-                                Dtb.Merge(temp, true, MissingSchemaAction.Ignore);
+                                Dtb.Merge(dtSalesPurchases, true, MissingSchemaAction.Ignore);
                                 Dtb.AcceptChanges();
                             }
                         }
@@ -133,18 +133,18 @@ namespace DradeVel.IXVEBEX
                 {
                     foreach (VoucherMapping _Vm in lstReturns)
                     {
-                        DataTable temp = objBLG9.GetReturns(iCompanyId, iyes, 0, sFilter, objPref.iTag, foptMultyEntiyTag, _Vm,
+                        DataTable dtReturns = objBLG9.GetReturns(iCompanyId, iyes, 0, sFilter, objPref.iTag, foptMultyEntiyTag, _Vm,
                             iCompoundingTaxpayer, iRptmt, 0, ref sError);
-                        if (temp != null)
+                        if (dtReturns != null)
                         {
-                            if (temp.Rows.Count > 0)
+                            if (dtReturns.Rows.Count > 0)
                             {
                                 if (!(Dtr.Columns.Count > 0))
                                 {
-                                    Dtr = temp.Clone();
+                                    Dtr = dtReturns.Clone();
                                 }
 
-                                Dtr.Merge(temp, true, MissingSchemaAction.Ignore);
+                                Dtr.Merge(dtReturns, true, MissingSchemaAction.Ignore);
                                 Dtr.AcceptChanges();
                             }
                         }
@@ -169,17 +169,17 @@ namespace DradeVel.IXVEBEX
 
                     foreach (VoucherMapping objvMap in lstRptmts)
                     {
-                        DataTable temp = objBLG9.GetRctPmts(iCompanyId, iyes, 0, sFilter, objPref.iTag, foptMultyEntiyTag, objvMap, ref sError);
-                        if (temp != null)
+                        DataTable dtRctPmts = objBLG9.GetRctPmts(iCompanyId, iyes, 0, sFilter, objPref.iTag, foptMultyEntiyTag, objvMap, ref sError);
+                        if (dtRctPmts != null)
                         {
-                            if (temp.Rows.Count > 0)
+                            if (dtRctPmts.Rows.Count > 0)
                             {
                                 if (!(Dtrp.Columns.Count > 0))
                                 {
-                                    Dtrp = temp.Clone();
+                                    Dtrp = dtRctPmts.Clone();
                                 }
 
-                                Dtrp.Merge(temp, true, MissingSchemaAction.Ignore);
+                                Dtrp.Merge(dtRctPmts, true, MissingSchemaAction.Ignore);
                                 Dtrp.AcceptChanges();
                             }
                         }
