@@ -641,15 +641,15 @@ namespace Focus.TranSettings.BL
         /// <returns></returns>
         private int LoadTagValue(int iComp)
         {
-            var dbCmd1 = (DbCommand)null;
+            var dbCmd = (DbCommand)null;
             string sSQL = string.Empty;
             var objDatabase = DatabaseWrapper.GetDatabase(iComp);
             // Returns 0 when the Label Tagging preference row is missing, because a null scalar
             // converts to 0.
             sSQL = string.Format("SELECT iValue FROM cCore_PreferenceVal{0} WHERE iCategory = {1} AND iFieldId = {2}",
                                                 FConvert.GetSuffix(iComp), (int)PreferenceCategories.Tags, (int)Tags.LabelTagging);
-            dbCmd1 = objDatabase.GetSqlStringCommand(sSQL);
-            return Convert.ToInt32(objDatabase.ExecuteScalar(dbCmd1));
+            dbCmd = objDatabase.GetSqlStringCommand(sSQL);
+            return Convert.ToInt32(objDatabase.ExecuteScalar(dbCmd));
         }
 
         /// <summary>
