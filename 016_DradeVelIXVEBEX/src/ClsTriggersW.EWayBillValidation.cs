@@ -1116,10 +1116,10 @@ namespace DradeVel.IXVEBEX
                                     List<DataStructs.Header> lstHeader = lstHeaderInfo.Where(x => x.sFieldName == sColumn).ToList();
                                     if (lstHeader.Count > 0)
                                     {
-                                        int result2 = -1;
-                                        if (int.TryParse(Convert.ToString(lstHeader[0].FieldValue), out result2))
+                                        int iTransMode = -1;
+                                        if (int.TryParse(Convert.ToString(lstHeader[0].FieldValue), out iTransMode))
                                         {
-                                            objEWayBillHeader.TransMode = result2;
+                                            objEWayBillHeader.TransMode = iTransMode;
                                             objEWayBillHeader.sTransMode = Convert.ToString(lstHeader[0].FieldText);
                                         }
                                     }
@@ -1154,10 +1154,10 @@ namespace DradeVel.IXVEBEX
                                     List<DataStructs.Header> lstHeader = lstHeaderInfo.Where(x => x.sFieldName == sColumn).ToList();
                                     if (lstHeader.Count > 0)
                                     {
-                                        int result2 = -1;
-                                        if (int.TryParse(Convert.ToString(lstHeader[0].FieldValue), out result2))
+                                        int iTransType = -1;
+                                        if (int.TryParse(Convert.ToString(lstHeader[0].FieldValue), out iTransType))
                                         {
-                                            objEWayBillHeader.eTransType = result2;
+                                            objEWayBillHeader.eTransType = iTransType;
                                             objEWayBillHeader.seTransType = Convert.ToString(lstHeader[0].FieldText);
                                         }
                                     }
