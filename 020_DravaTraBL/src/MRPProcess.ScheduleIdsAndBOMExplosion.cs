@@ -348,13 +348,13 @@ namespace DravaTra.BL
                         {
                             strQuery = string.Format("Select Master_Id From fMRP_GetWarehouseHierarchy({0})  --where TreeId =1", objBom.iInvTagValue);
 
-                            var reader1 = db.ExecuteReader(CommandType.Text, strQuery);
+                            var readerWarehouses = db.ExecuteReader(CommandType.Text, strQuery);
 
-                            while (reader1.Read())
+                            while (readerWarehouses.Read())
                             {
-                                objBom.lstInvTagValues.Add(Convert.ToInt32(reader1[0]));                                
+                                objBom.lstInvTagValues.Add(Convert.ToInt32(readerWarehouses[0]));                                
                             }
-                            reader1.Close();
+                            readerWarehouses.Close();
                         }
                         else
                         {
