@@ -105,8 +105,8 @@ check() {
   # error) and the version of the site's Focus.Company.UI.exe (which holds DradeVel.UI's classes), and returns
   # its view; the part ships no views.
   expect '/GST/AboutGST?iCompId=1' "~/Views/GST/AboutGST.cshtml"
-  # GSTController.LoadSettingsview (032, piece 5), the GST preferences' general tab: the product version and the
-  # company logo (piece 67's GetCompanyLogo) are not found with no SQL Server (empty logo), then its partial view;
+  # GSTController.LoadSettingsview (032, piece SettingsViews), the GST preferences' general tab: the product version and the
+  # company logo (piece TagDropDownLogoAndUserLog's GetCompanyLogo) are not found with no SQL Server (empty logo), then its partial view;
   # the part ships no views.
   expect '/GST/LoadSettingsview?id=1&iCompanyID=1' "~/Views/GST/_General.cshtml"
   # GSTTriggersController.GenerateOnlinePrint (032) draws the e-way bill posted to it as HTML: with a
@@ -130,18 +130,18 @@ check() {
   # company with GST preferences; with no SQL Server none are found (the BL logs the error), so the answer
   # (a one-value tuple, 230's ff<>) carries no message.
   expect /GSTTriggers/ValidateReturnsData '{"Item1":""}' 'CompID=1&bFocusVersion=true&iVoucherType=1&DocNo=1&iDate=1&sInvNo=&iInvDate=0&dInvValue=0'
-  # GSTController.SaveReturnsVoucherType (032, piece 15) saves the returns voucher types through DradeVel.BL's
+  # GSTController.SaveReturnsVoucherType (032, piece ReturnsVoucherTypesAndOTP) saves the returns voucher types through DradeVel.BL's
   # BLPreferences.SaveReturnsVoucherType; with no company database the save fails and the answer (230's t<,>)
   # is false with the BL's reason.
   expect /GST/SaveReturnsVoucherType '{"Item1":false,"Item2":"' 'iCompId=1&lstVT[0].iVoucherTypeId=1&lstVT[0].iVType=2'
-  # GSTController.GetCreditLedgerAPIData (032, piece 79) reads the returns credentials (DradeVel.BL's
+  # GSTController.GetCreditLedgerAPIData (032, piece CreditLedger) reads the returns credentials (DradeVel.BL's
   # BLPreferences.GetReturnsCredentials) before it asks the GST access point for the credit ledger; with no
   # company database there are none and the page answers the BL's reason. Without a program id
-  # (iFocusCDID 0) the blocked-balance page (piece 84) refuses before it reads anything.
+  # (iFocusCDID 0) the blocked-balance page (piece BlockedBalanceDataAndDateOptions) refuses before it reads anything.
   expect /GST/GetCreditLedgerAPIData '{"success":false,"errormessage":"' 'iCompId=1&iFocusCDID=5&tagname=&iDeptTag=0&fromdt=01/04/2024&todt=30/04/2024&Output=0'
   expect /GST/GetReturnBlockedbalanceAPIData '"message":"Error in GetReturnliabilitiesAPIData"' 'iCompId=1&iFocusCDID=0&tagname=&iDeptTag=0&fromdt=01/04/2024&todt=30/04/2024&Output=0'
-  # GSTController.UnRecoNotifyMail (032, piece 42) mails the suppliers from the GSTR-2B unreconciled vouchers
-  # its report kept in the session; a new session holds none. FileGSTR1 (piece 24) reads the GSTR-1 summary
+  # GSTController.UnRecoNotifyMail (032, piece GSTR2BUnreconciledData) mails the suppliers from the GSTR-2B unreconciled vouchers
+  # its report kept in the session; a new session holds none. FileGSTR1 (piece GSTR1FilingSummary) reads the GSTR-1 summary
   # through the GST network session, which only the OTP sign-in's request opens.
   expect /GST/UnRecoNotifyMail '"Message":"Session expired."' 'iCompId=1&iMultiTag=0&sellarGSTIN=&DateOption=&StartDate=&EndDate='
   expect /GST/FileGSTR1 '"message":"Invalid client details."' 'CompanyId=1&sMonth=April 2024&gstin=29AAACB1234B1Z5'
@@ -166,17 +166,17 @@ check() {
   expect /GSTTriggers/EWayBillAPIW '{"Item1":0,"Item2":""}' 'CompID=1&eWayBillAPIType=0&eWayBillAPI='
   # GSTTriggersController.EInvoiceView (032, piece 37) returns its view; the part ships no views.
   expect '/GSTTriggers/EInvoiceView?status=1&message=done' "~/Views/GSTTriggers/EInvoiceView.cshtml"
-  # GSTController.DeleteClientServerTriggers (032, piece 8) asks DradeVel.BL's UpdateDatabase.TriggersCount
+  # GSTController.DeleteClientServerTriggers (032, piece StockChecksAndTriggerDelete) asks DradeVel.BL's UpdateDatabase.TriggersCount
   # whether the company holds the other host's GST triggers; with no company database there are none.
   expect /GST/DeleteClientServerTriggers '{"Success":false}' 'CompanyId=1'
-  # GSTController.DeleteEInvCredentials (032, piece 12) deletes a tag master's e-invoice credentials through
+  # GSTController.DeleteEInvCredentials (032, piece CredentialGridsAndNatureOfDocument) deletes a tag master's e-invoice credentials through
   # DradeVel.BL's BLPreferences.DeleteEInvoiceCredentials; with no company database the delete fails and the
   # answer carries the BL's reason and no grid.
   expect /GST/DeleteEInvCredentials '{"status":false,"message":"' 'iCompanyId=1&iTagMasterId=3'
-  # GSTController.SaveMastersData (032, piece 43) adds HSN/SAC, port and PIN codes through DradeVel.BL's
+  # GSTController.SaveMastersData (032, piece NotifyListAndUpdateMaster) adds HSN/SAC, port and PIN codes through DradeVel.BL's
   # BLPreferences.SaveAddUpdateMastersData; a PIN that is not six digits is refused before anything is saved.
   expect /GST/SaveMastersData '"Item6":"Enter a valid PIN code."' 'iCompId=1&LoginId=1&_UpdateExternalMaster.bPinCode=true&_UpdateExternalMaster.iPincode=56001&_UpdateExternalMaster.sState=Goa'
-  # GSTController.GenerateOnlinePrint (032, piece 58) draws the e-way bill posted to it as HTML with its QR code.
+  # GSTController.GenerateOnlinePrint (032, piece EWayBillPrintAndJson) draws the e-way bill posted to it as HTML with its QR code.
   expect /GST/GenerateOnlinePrint "<img style='width:115px;' src='data:image/png;base64," 'EWay_Bill_no=331001234567&Mode=Road&Entered_By=29AAACE1234F1Z5&EWay_Bill_Date=01/04/2026'
   # GSTTriggersController.GenerateEWB (032, piece 28) builds a document's e-way bill (016's
   # ClsTriggersW.GetJsonFilePath) and sends it online; with no company database the document's e-invoice
@@ -185,24 +185,24 @@ check() {
   # GSTTriggersController.AuthEWBEInvPopupdata (032, piece 41) checks a voucher's e-invoice/e-way bill data
   # posted from the voucher screen before the popup opens; with no voucher posted it answers success false.
   expect /GSTTriggers/AuthEWBEInvPopupdata '{"success":false,"Errmsg":""}' 'objVoucher='
-  # GSTController.RemoveLogo (032, piece 65) clears the company's logo through DradeVel.BL's BL_Registry.GetExecute;
+  # GSTController.RemoveLogo (032, piece LogoUpdateAndTagActivation) clears the company's logo through DradeVel.BL's BL_Registry.GetExecute;
   # with no company database nothing is updated and the answer (230's GSTC.Two) is false with the reason.
   expect /GST/RemoveLogo '{"Item1":false,"Item2":"' 'iCompanyId=1'
   # GSTTriggersController.RCMExceed (032, piece 18), the RCM self-invoice check of a saved voucher: with no
   # voucher posted nothing is checked and it answers Result 0.
   expect /GSTTriggers/RCMExceed '{"Result":0,"msg":""}' 'objVoucher=&bEditing=false'
-  # GSTController.EwayBillAPIPosting (032, piece 60), the e-way bill grid's portal requests (consolidated
+  # GSTController.EwayBillAPIPosting (032, piece EWayBillAPIPosting), the e-way bill grid's portal requests (consolidated
   # bills through 160's ConsolidateEWayBill/RegenConsolEWB): it first reads the GSTWriteLog setting, which
   # this site does not set, and answers the error it met with aaa 1.
   expect /GST/EwayBillAPIPosting '"aaa":1}' 'CompanyId=1&FromDate=&Todate=&ChkProductName=false&iBtnType=0&iTagVal=0'
-  # GSTController.Savevoucher (032, piece 13) checks a voucher type's GST section against the sections mapped
+  # GSTController.Savevoucher (032, piece VoucherMappingSave) checks a voucher type's GST section against the sections mapped
   # (DradeVel.BL's BLPreferences.GetSectionsData) before it saves the mapping; with no company database there
   # are none to check and the action answers its own error.
   expect /GST/Savevoucher '{"Error":"Error"}' 'CompId=1&VoucherType=3328&txtvoucher=Sales&BusinessType=B2B&Businesstypeval=1&NatureOfDoc=1&rbBusinessTypefromVoucher=0&chkExFldDiffTab=false&chkEwayBill=false&chkValidatePurGSTIN=false&rbBTVoucherfields=false&rbBTCV=false'
   # GSTTriggersController.CheckGSTInvoice (032, piece 2), the GST checks of a voucher before it is saved: a
   # voucher posted without the program's id (iFocusCDID 0, not the lite version) is refused before any check.
   expect /GSTTriggers/CheckGSTInvoice '{"data":"failure","msg":"Error in CheckGSTInvoice"}' 'iFocusCDID=0&bHomePage=false&bEditing=false&bSuspend=false&objVoucher={"data":{"header":[{"CompanyId":1,"iVoucherType":3328},{"sFieldName":"DocNo","FieldValue":"1"},{"sFieldName":"Date","FieldValue":"1"}]}}'
-  # GSTController.EwbCheckValidity (032, piece 57) checks an e-way bill's valid-upto date (day/month/year, or
+  # GSTController.EwbCheckValidity (032, piece BulkEWayBillJsonAndExcel) checks an e-way bill's valid-upto date (day/month/year, or
   # year-month-day before a time) against today's date.
   expect /GST/EwbCheckValidity '{"certficateExpiry":false,"strErrorMessage":"Selected E-Way bill validity period is expired."}' 'Validupto=2020-1-5 10:00:00'
   # GSTTriggersController.LoginCall (032, base piece) offers the web part's patch when the published version
@@ -233,35 +233,35 @@ check() {
   # GSTTriggersController.EInvoiceImport (032, piece 38) reads an uploaded e-invoice (its signed invoice through
   # 160's EncryptDecrypt.Decode) into a voucher's items; a request with no file is refused.
   expect /GSTTriggers/EInvoiceImport '{"result":false,"message":"Selected file not exist."}' 'iCompId=1&iVoucherType=3328'
-  # GSTController.RCMSelfInvoiceCreation (032, piece 9) creates the RCM self-invoices of the voucher types mapped
+  # GSTController.RCMSelfInvoiceCreation (032, piece ProvAsstEditAndRCMSelfInvoice) creates the RCM self-invoices of the voucher types mapped
   # for RCM (BLPreferences.GetRCMVouchersSections); with no company database none are mapped and it says so.
   expect /GST/RCMSelfInvoiceCreation '"Message":"RCM vouchers are not mapped, first map the RCM vouchers."' 'iCompanyId=1&bRCMMonthly=false'
-  # GSTController.ReconciliationSettings2B (032, piece 39) draws the GSTR-2B reconciliation tolerances as an HTML
+  # GSTController.ReconciliationSettings2B (032, piece GSTR2BRecoSettingsAndNotify) draws the GSTR-2B reconciliation tolerances as an HTML
   # table of drop-downs (BLReconciliationSettings.GetReconciliationSettings2B; with no company database none kept).
   expect /GST/ReconciliationSettings2B "<select id = 'ddCGST' class='form-control'" 'iCompId=1&Name=GSTR2B'
-  # GSTController.Preference (032, piece 10) saves the company's GST preferences through DradeVel.BL's
+  # GSTController.Preference (032, piece PreferenceSave) saves the company's GST preferences through DradeVel.BL's
   # BLPreferences.SavePreferencesDetails, which first reads the kept ones; with no company database none are read,
   # the save fails and the action answers the BL's reason.
   expect /GST/Preference '{"Error":"' 'iAccountYear=0&iCompId=1&iLoginId=1&PIN=&bEcom_etinSeparateMaster=false&bEcom_etinExtranField=false&rcm=false&bReportUOM=false&ValideInvoicenumber=false&chkeWayBillShowContent=false&chkeWayBillVouchers=false&rbeWayBillSendSMS=false&rbeWayBillOnline=false&iExpImpPointPIN=0&IsEinvoiceEnabled=false&bAttachJson=false&DispatchCompDetails_checked=false&DispatchdetailsSepMas_checked=false&IsMultiEntityChecked=false'
-  # GSTController.BindEInvoiceFieldsMapping (032, piece 28), a voucher's e-invoice field mapping grid, is drawn only
+  # GSTController.BindEInvoiceFieldsMapping (032, piece EInvoiceFieldsMapping), a voucher's e-invoice field mapping grid, is drawn only
   # for a company with GST preferences (BLPreferences.GetPreferencesDetails); with no company database there are
   # none and it answers the session as expired.
   expect /GST/BindEInvoiceFieldsMapping '{"Message":"Session expired"}' 'iCompId=1&iVoucherType=3328&bEdit=false'
-  # GSTController.Ret1ANX2HSNWiseGridCreation (032, piece 74), a document's HSN lines of the ANX-2 table summary kept
+  # GSTController.Ret1ANX2HSNWiseGridCreation (032, piece Anx2AndSahajAnx1Tables), a document's HSN lines of the ANX-2 table summary kept
   # in the session (016's NewGSTReturnsBLW column names): without a voucher type nothing is drawn.
   expect /GST/Ret1ANX2HSNWiseGridCreation '{"status":1,"data":"VoucherType Value Cannot be 0;"}' 'sDocNumber=1&sDocDate=&iVoucherType=0&irowindex=1'
-  # GSTController.RecoRet1Anx2 (032, piece 74), the ANX-2 reconciliation of an uploaded GSTR-2 zip: with no file
+  # GSTController.RecoRet1Anx2 (032, piece Anx2AndSahajAnx1Tables), the ANX-2 reconciliation of an uploaded GSTR-2 zip: with no file
   # posted the matching-result tables are empty.
   expect /GST/RecoRet1Anx2 '{"status":true,"data":"","data1":""}' 'iCompanyID=1'
-  # GSTController.SahajAnx1SummarySubGrid (032, piece 74) draws a Sahaj annexure-1 row's document types from the
+  # GSTController.SahajAnx1SummarySubGrid (032, piece Anx2AndSahajAnx1Tables) draws a Sahaj annexure-1 row's document types from the
   # summary kept in the session; a new session holds none, and it answers the error it met (status 1).
   expect /GST/SahajAnx1SummarySubGrid '{"status":1,"data":"' 'rowindex=1'
-  # GSTController.RequestForOTP (032, piece 23), the GST network sign-in before a return is filed: the GSTIN and user
+  # GSTController.RequestForOTP (032, piece SummaryExcelAndOTPRequest), the GST network sign-in before a return is filed: the GSTIN and user
   # come from DradeVel.BL's BL_General.GetGSTNDetails; with no company database there is none and it says so.
-  # ExportAPISummaryDataToExcel (piece 23) writes the GSTR-1 upload's API summary to Excel: with no rows it refuses.
+  # ExportAPISummaryDataToExcel (piece SummaryExcelAndOTPRequest) writes the GSTR-1 upload's API summary to Excel: with no rows it refuses.
   expect /GST/RequestForOTP '{"success":false,"Msg":"GSTIN number is mandatory."}' 'CompanyId=1&bFileEsign_DSC=false&sMonth=April 2024&iMultiTagId=0&iFormType=1&iReqType=1'
   expect /GST/ExportAPISummaryDataToExcel '{"success":false,"Msg":"No focus data found to export"}' 'CompanyId=1&sReturnPeriod=042024&sAPISummaryJson='
-  # GSTController.PreferenceSettings (032, piece 4), the GST preferences page: the invoice-validation sections
+  # GSTController.PreferenceSettings (032, piece AttachJsonAndPreferencesPage), the GST preferences page: the invoice-validation sections
   # (BLPreferences.GetSectionsDataforInvoiceValidation) and the terms-and-conditions triggers (016's
   # PreferenceVM.InsertTermsAndConditionsTrigger) before its view; the part ships no views.
   expect '/GST/PreferenceSettings?CompanyId=1' "~/Views/GST/PreferenceSettings.cshtml"
@@ -285,7 +285,7 @@ check() {
   # GSTTriggersController.JGTASKforModifyBeforeSave (032, piece 44) asks whether the return's JSON of a voucher was
   # generated (BL_General.CheckJSONGenerated) only for a company with GST preferences: none here, so no error.
   expect '/GSTTriggers/JGTASKforModifyBeforeSave?CompID=1&iVoucherTypeNo=3328&sDocumentno=1' '{"bSaveError":false,"ErrmsgFilePath":""}'
-  # GSTController.ImportSettings (032, piece 76) reads the web import's settings (016's DataImportExportW.GetImportSettings,
+  # GSTController.ImportSettings (032, piece ImportMapping) reads the web import's settings (016's DataImportExportW.GetImportSettings,
   # mGST_ImpExpSettings); with no company database the read fails, is dropped, and the empty settings are answered.
   expect /GST/ImportSettings '{"success":true,"errorregister":"","data":{"iSId":0,' 'iCompId=1'
 }

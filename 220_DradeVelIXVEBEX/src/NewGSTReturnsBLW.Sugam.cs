@@ -11,7 +11,7 @@ namespace DradeVel.IXVEBEX
     public partial class NewGSTReturnsBLW
     {
         /// <summary>
-        /// The Sugam RET-3 tables (032's GSTController.70). Sugam's tables are Sahaj's with the
+        /// The Sugam RET-3 tables (032's GSTController.Sugam). Sugam's tables are Sahaj's with the
         /// supplies to registered persons in 3A and the debit/credit notes issued in 3C (the layout of
         /// 013's BLStatuatoryReturns.LoadSugamData); the desktop saves both forms' 4A to 8 alike, so
         /// those come from the Sahaj loader, read with the hand-edited rows saved as "Sugam RET-3".

@@ -9,7 +9,7 @@ namespace NorvaRa.Controllers
     public partial class GSTController : Controller
     {
         /// <summary>
-        /// The QR code of a text as a PNG data URI, for an img tag (piece 58's e-way bill print),
+        /// The QR code of a text as a PNG data URI, for an img tag (piece EWayBillPrintAndJson's e-way bill print),
         /// drawn as GSTTriggersController's print draws its QR code.
         /// </summary>
         private string GenerateQRCODE(string sText)

@@ -15,28 +15,33 @@ namespace NorvaRa.Controllers
     public partial class GSTController : Controller
     {
         // The controller's GST preferences and general BL objects and its last error text, which
-        // most pieces use (piece 82 declared them, as pieces 46/67/78/80/86 did without the
-        // initialisers; they compile once, here, while those pieces wait; objPref and 82's objBlWGen likewise).
+        // most pieces use (piece OtherThanLiabilityPage declared them, as pieces GSTR1OfflinePage/
+        // TagDropDownLogoAndUserLog/CashLedgerAPIData/LiabilitiesPage/ReturnsGSTR1Filing did without the
+        // initialisers; they compile once, here, while those pieces wait; objPref and OtherThanLiabilityPage's
+        // objBlWGen likewise).
         BLPreferences objBLPreferences = new BLPreferences();
         BL_General objBLGen = new BL_General();
         string strError = string.Empty;
 
-        // The customer filter's query that GSTRFilterdata (piece 15) builds from the filter's tag
-        // and the GSTR-1 pieces (17, 18, 20, 33, 52, …) pass on to the returns' queries; no piece
+        // The customer filter's query that GSTRFilterdata (piece ReturnsVoucherTypesAndOTP) builds from the filter's tag
+        // and the GSTR-1 pieces (GSTR1BooksData, GSTR1Reconciliation, GSTR1Upload, GSTR2ANotifyAndStatus,
+        // GSTR4OfflineExport, …) pass on to the returns' queries; no piece
         // declares it.
         string sCustFilterQry = string.Empty;
 
-        // Fields the pieces read and no piece declares: the web preferences' view model (pieces 4, 6,
-        // 10, 13, 14), the id/name list the voucher-mapping and account pages fill (7, 14, 44), the
-        // provisional assessment being edited and its id (6, 7; nothing sets the id, so it stays 0),
-        // the e-invoice vouchers read for the page (6, 28).
+        // Fields the pieces read and no piece declares: the web preferences' view model (pieces
+        // AttachJsonAndPreferencesPage, ProvAsstIndex, PreferenceSave, VoucherMappingSave, VoucherMappingEdit),
+        // the id/name list the voucher-mapping and account pages fill (ProvAsstList, VoucherMappingEdit,
+        // UpdateMasterGrid), the provisional assessment being edited and its id (ProvAsstIndex, ProvAsstList;
+        // nothing sets the id, so it stays 0), the e-invoice vouchers read for the page (ProvAsstIndex,
+        // EInvoiceFieldsMapping).
         DradeVel.IXVEBEX.PreferenceVM objPrefVMW = new DradeVel.IXVEBEX.PreferenceVM();
         List<IDName> lst = new List<IDName>();
         int iPublicPAId = 0;
         ProvAsst objProvAsstEditData;
         List<VoucherMapping> lstEInvoiceVouchers;
 
-        // The e-invoice BL that pieces 10, 28 and 29 read the voucher fields, e-invoice vouchers
+        // The e-invoice BL that pieces PreferenceSave, EInvoiceFieldsMapping and MasterFields read the voucher fields, e-invoice vouchers
         // and sections through (no piece declares it).
         BLEInvoice _BLEInvoice = new BLEInvoice();
 
@@ -47,7 +52,8 @@ namespace NorvaRa.Controllers
         /// <summary>
         /// Writes a step of a return's work to the company's GST transaction log of the day (the
         /// GSTTransactionLog setting 1; unset is 0, no log), as GSTTriggersController's WriteToFile
-        /// does for the triggers: pieces 17, 31, 47 and 61 call it and no piece of GSTController holds it.
+        /// does for the triggers: pieces GSTR1BooksData, GSTR2AData, GSTR1OfflineExport and GSTR9 call it and
+        /// no piece of GSTController holds it.
         /// </summary>
         private void WriteToFile(string sText, int iCompanyId)
         {

@@ -7,7 +7,7 @@ namespace NorvaRa.Controllers
     /// </summary>
     public partial class GSTController : Controller
     {
-        // The GSTR-1 grid rows that piece 27 fills from BLGSTAPICalling.FocusDataToGSTR1ReportGrid
+        // The GSTR-1 grid rows that piece VoucherLevelJsonSave fills from BLGSTAPICalling.FocusDataToGSTR1ReportGrid
         // (which no source defines) and the GSTR-1/GSTR-2 pages hand to their views; only the views
         // (not shipped) read its members.
         object fnlstgstr1;

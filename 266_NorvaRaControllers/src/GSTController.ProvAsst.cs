@@ -6,20 +6,20 @@ using DradeVel.DataStructs;
 namespace NorvaRa.Controllers
 {
     /// <summary>
-    /// The members of GSTController that pieces 9 (provisional assessment, RCM self-invoices) and 39 (GSTR-2B supplier mails) use
+    /// The members of GSTController that pieces ProvAsstEditAndRCMSelfInvoice (provisional assessment, RCM self-invoices) and GSTR2BRecoSettingsAndNotify (GSTR-2B supplier mails) use
     /// and no piece holds.
     /// </summary>
     public partial class GSTController : Controller
     {
-        // The products of the provisional assessment being edited (piece 9 fills it and hands it
+        // The products of the provisional assessment being edited (piece ProvAsstEditAndRCMSelfInvoice fills it and hands it
         // to the view).
         List<ProvAsstProducts> objprodutlist;
 
-        // The customer's CDID that piece 10's preferences save hands back (SavePreferencesDetails'
-        // ref argument); piece 9 stores it with a provisional assessment. 0 until a save sets it.
+        // The customer's CDID that piece PreferenceSave's preferences save hands back (SavePreferencesDetails'
+        // ref argument); piece ProvAsstEditAndRCMSelfInvoice stores it with a provisional assessment. 0 until a save sets it.
         int iCDID = 0;
 
-        // The GSTR-2 BL whose mail settings the GSTR-2B supplier mails read (piece 39; piece 42 too).
+        // The GSTR-2 BL whose mail settings the GSTR-2B supplier mails read (piece GSTR2BRecoSettingsAndNotify; piece GSTR2BUnreconciledData too).
         BLGSTR2 objBLG2 = new BLGSTR2();
 
         /// <summary>

@@ -7,7 +7,7 @@ namespace DradeVel.IXVEBEX
     {
         /// <summary>
         /// A list as a table, one column per public property (GSTR1W.SaveJson's upload and 032's
-        /// GSTController.19 call it on GSTR1W; no GSTR1W piece holds it): GSTR2AW's.
+        /// GSTController.SalesMetricsChart call it on GSTR1W; no GSTR1W piece holds it): GSTR2AW's.
         /// </summary>
         public static DataTable ToDataTable<T>(List<T> items)
         {

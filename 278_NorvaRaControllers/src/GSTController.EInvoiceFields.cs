@@ -5,7 +5,7 @@ using DradeVel.DataStructs;
 namespace NorvaRa.Controllers
 {
     /// <summary>
-    /// GSTController's fields that pieces 10 (the preferences save) and 28 (the e-invoice field mapping) use and no
+    /// GSTController's fields that pieces PreferenceSave (the preferences save) and EInvoiceFieldsMapping (the e-invoice field mapping) use and no
     /// piece declares; the desktop's e-invoice mapping window (015's wndEInvoiceFieldsMapping) declares the same.
     /// </summary>
     public partial class GSTController : Controller

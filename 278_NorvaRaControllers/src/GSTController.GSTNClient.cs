@@ -4,7 +4,7 @@ using Focus.GSTN.API;
 namespace NorvaRa.Controllers
 {
     /// <summary>
-    /// GSTController's field that piece 23 (the OTP sign-in to the GST network) sets and piece 24 (the GSTR-1 filing)
+    /// GSTController's field that piece SummaryExcelAndOTPRequest (the OTP sign-in to the GST network) sets and piece GSTR1FilingSummary (the GSTR-1 filing)
     /// reads, and no piece declares: the GST network session, as 015's ClsDradeVel.29 passes it on.
     /// </summary>
     public partial class GSTController : Controller

@@ -10,7 +10,7 @@ namespace DradeVel.IXVEBEX
 {
     /// <summary>
     /// The annual return (GSTR-9) filled from the period's vouchers: the web page's refresh and
-    /// monthly comparison (032's GSTController.61) and 015's GSTR-9 screen (its refresh and
+    /// monthly comparison (032's GSTController.GSTR9) and 015's GSTR-9 screen (its refresh and
     /// monthly comparison call the forms with the period as dates and pass the screen's own HSN
     /// summary). The vouchers are read as GSTR9AW.FillGSTR9AData reads them, per section the
     /// preferences map for GSTR-9.

@@ -9,7 +9,7 @@ namespace DradeVel.IXVEBEX
 {
     /// <summary>
     /// The annual return's tables computed from the period's vouchers (GSTR9Sources), on the rows
-    /// DataLoadintoGridsBeforeButtonclick lays out: what the web page (032's GSTController.61)
+    /// DataLoadintoGridsBeforeButtonclick lays out: what the web page (032's GSTController.GSTR9)
     /// and 015's GSTR-9 screen show after a refresh. The rows the screen lets the user enter
     /// (the ones its SaveEditFields saves) take the saved figures; the sub-totals follow the
     /// screen's own cell-edit rules (4M = J + K - (I + L), 5L = I + J - (H + K), 6J = I - A,

@@ -8,7 +8,7 @@ using G3B = TelsaRix.Schema.Models.GSTR3B;
 namespace DradeVel.BL
 {
     /// <summary>
-    /// The GSTR-3B return of a period (032's GSTController .91, 016's GSTR3BW.FillGSTR3BData):
+    /// The GSTR-3B return of a period (032's GSTController.ReturnsGSTR3BData, 016's GSTR3BW.FillGSTR3BData):
     /// the 3B voucher sections' rows read as BLReturnsOnlineDB's R3B queries give them, then the
     /// return's tables computed from the rows (GetR3BSections).
     /// </summary>

@@ -6,8 +6,8 @@ using DradeVel.DataStructs;
 namespace DradeVel.IXVEBEX
 {
     /// <summary>
-    /// The web part's GSTR-3B of a period (032's GSTController .50/.51): the return computed by
-    /// BLReturnsOnline.GetDradeVelR3BData, as GSTController.91 asks it, for the tag, period and
+    /// The web part's GSTR-3B of a period (032's GSTController.GSTR3BExport/.GSTR3BMonthComparison): the return computed by
+    /// BLReturnsOnline.GetDradeVelR3BData, as GSTController.ReturnsGSTR3BData asks it, for the tag, period and
     /// place of supply the caller resolved. With the filed-date option and no filed purchases
     /// in the period the message comes back in sMessage and the tables stay empty.
     /// </summary>

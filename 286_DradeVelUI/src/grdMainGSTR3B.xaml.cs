@@ -52,7 +52,7 @@ namespace DradeVel.UI
         }
 
         /// <summary>
-        /// The month's return, asked as the web part asks it (GSTController.91) for the company's
+        /// The month's return, asked as the web part asks it (GSTController.ReturnsGSTR3BData) for the company's
         /// own GSTIN and state (the old state code before the Daman/Diu merger date), into the six
         /// section tables, the return and the ITC grid.
         /// </summary>

@@ -4,7 +4,7 @@ using DradeVel.IXVEBEX;
 namespace NorvaRa.Controllers
 {
     /// <summary>
-    /// GetPrev3BQMData, which GSTController.51's month comparison calls and no piece holds: the
+    /// GetPrev3BQMData, which GSTController.GSTR3BMonthComparison's month comparison calls and no piece holds: the
     /// GSTR-3B of the period compared against, read as the selected period is (GSTR3BW's
     /// FillGSTR3BData), its filed-date message coming back in sMessage.
     /// </summary>

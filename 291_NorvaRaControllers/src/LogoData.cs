@@ -1,7 +1,7 @@
 namespace NorvaRa.Controllers
 {
     /// <summary>
-    /// The company logo that GSTController.64's UpdateCompanyLogo sends to the REST API, as a
+    /// The company logo that GSTController.DetailedViewAndLogoUpload's UpdateCompanyLogo sends to the REST API, as a
     /// base64 image.
     /// </summary>
     public class LogoData

@@ -1,7 +1,7 @@
 namespace NorvaRa.Controllers
 {
     /// <summary>
-    /// The REST API request GSTController.64's UpdateCompanyLogo serialises:
+    /// The REST API request GSTController.DetailedViewAndLogoUpload's UpdateCompanyLogo serialises:
     /// {"data":[{"CompanyLogo":"…"}]}.
     /// </summary>
     public class Test

@@ -9,7 +9,7 @@ using TelsaRix.Schema.Models.GSTR3B;
 namespace DradeVel.IXVEBEX
 {
     /// <summary>
-    /// The web part's GSTR-3B JSON and Excel export (032's GSTController.50) asks these of GSTR3BW
+    /// The web part's GSTR-3B JSON and Excel export (032's GSTController.GSTR3BExport) asks these of GSTR3BW
     /// and no piece holds them.
     /// </summary>
     public partial class GSTR3BW
@@ -30,7 +30,7 @@ namespace DradeVel.IXVEBEX
 
         /// <summary>
         /// The return's JSON file: the GSTIN and period ("Month Year") stamped on it, checked by
-        /// the GSTR-3B schema as 032's GSTController.25 checks it, written to the temp folder's
+        /// the GSTR-3B schema as 032's GSTController.ReturnsOTPAndJsonSave checks it, written to the temp folder's
         /// "GSTR3B Upload\Json". The JSON file's path, or the schema log's path (its name in
         /// sFileName) when the check fails; empty on an error.
         /// </summary>

@@ -10,7 +10,7 @@ namespace DradeVel.IXVEBEX
     public partial class GSTR1W
     {
         /// <summary>
-        /// The web GSTR-1's books data for a month (032's GSTController .17/.18/.20), as the
+        /// The web GSTR-1's books data for a month (032's GSTController.GSTR1BooksData/.GSTR1Reconciliation/.GSTR1Upload), as the
         /// desktop screen's loader reads it: the period's sections from
         /// BLReturnsOnline.GetDradeVelR1Data under the filter (lstFilter, the tags of the
         /// multi-entity choice), one report row per invoice and note; FocusData the documents not

@@ -9,7 +9,7 @@ using DradeVel.DataStructs;
 namespace DradeVel.IXVEBEX
 {
     /// <summary>
-    /// The web GSTR-1 offline export (032's GSTController.17, .20, .47 call it), which no piece
+    /// The web GSTR-1 offline export (032's GSTController.GSTR1BooksData, .GSTR1Upload, .GSTR1OfflineExport call it), which no piece
     /// holds: the offline upload window's export (wndGSTR1ExcelCSVJSON) for a web request, over the
     /// same BL (GSTR1OfflineBooks), returning what the controllers answer.
     /// </summary>

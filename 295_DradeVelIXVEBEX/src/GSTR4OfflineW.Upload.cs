@@ -8,7 +8,7 @@ using DradeVel.DataStructs;
 namespace DradeVel.IXVEBEX
 {
     /// <summary>
-    /// The web GSTR-4 offline export (032's GSTController.52 calls it), which no piece holds: the
+    /// The web GSTR-4 offline export (032's GSTController.GSTR4OfflineExport calls it), which no piece holds: the
     /// desktop window's export for a web request, returning what the controller answers.
     /// </summary>
     public partial class GSTR4OfflineW
@@ -30,7 +30,7 @@ namespace DradeVel.IXVEBEX
         /// utility's tables (GSTR4OfflineSections, GSTR4OfflineNotes) and writes the template (the
         /// "GST Template" folder's GSTR_4_Offline_Utility_v3.0.xls) when iOutput is 1 or the JSON
         /// (BLGSTR4.UploadGSTR4JsonData, also kept in sG4Json) when it is 2, in the "GSTR4 Upload"
-        /// folder; the JSON itself when iOutput is below 0 (GSTController.25's save through the returns
+        /// folder; the JSON itself when iOutput is below 0 (GSTController.ReturnsOTPAndJsonSave's save through the returns
         /// API, which passes -1 and uploads the answer, as GSTR1OfflineW answers "Lyte"). Otherwise
         /// answers the file written, the upload log's path when the export failed, the
         /// template messages the controller checks for, or empty when the quarter holds no data.

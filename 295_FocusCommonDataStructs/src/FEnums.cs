@@ -1,8 +1,8 @@
 namespace Focus.Common.DataStructs
 {
     /// <summary>
-    /// The program's kinds the web GSTR-1 offline export (032's GSTController.47) records its JSON
-    /// generation under (no source holds them): their values are those 032's GSTController.17
+    /// The program's kinds the web GSTR-1 offline export (032's GSTController.GSTR1OfflineExport) records its JSON
+    /// generation under (no source holds them): their values are those 032's GSTController.GSTR1BooksData
     /// passes in the same places of BL_General.SaveJsonGenerationTracking.
     /// </summary>
     public static class FEnums

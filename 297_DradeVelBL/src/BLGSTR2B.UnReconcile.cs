@@ -6,7 +6,7 @@ namespace DradeVel.BL
     public partial class BLGSTR2B
     {
         /// <summary>
-        /// The vouchers of the web GSTR-2B unreconciled page (032's GSTController.42) as 015's
+        /// The vouchers of the web GSTR-2B unreconciled page (032's GSTController.GSTR2BUnreconciledData) as 015's
         /// unreconciled screen reads them without a statement file: GetGSTR2BData with reco type 1
         /// (the books alone) over the period's return months and dates (sSEDates), under the
         /// multi-entity tag query and the filter; its FocusData are the period's vouchers. The check

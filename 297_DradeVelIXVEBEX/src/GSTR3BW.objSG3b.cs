@@ -6,7 +6,7 @@ namespace DradeVel.IXVEBEX
     public partial class GSTR3BW
     {
         /// <summary>
-        /// The GSTR-3B of the last FillGSTR3BData (286), which 032's GSTController.25 files through the
+        /// The GSTR-3B of the last FillGSTR3BData (286), which 032's GSTController.ReturnsOTPAndJsonSave files through the
         /// Lyte upload.
         /// </summary>
         public static GSTR3B_Total objSG3b;

@@ -8,7 +8,7 @@ namespace Focus.GSTN.API
 {
     /// <summary>
     /// A GSTIN's GSTR-1 of a return period on the GST network, through the session the OTP sign-in
-    /// opened (GSTNAuthentication), as 032's GSTR-1 filing page (GSTController.24) reads it: its
+    /// opened (GSTNAuthentication), as 032's GSTR-1 filing page (GSTController.GSTR1FilingSummary) reads it: its
     /// requests go to the access point's GSTR-1 address as BL_General.GSTGETReturnsAPI sends them.
     /// </summary>
     public class GSTR1Data

@@ -3,7 +3,7 @@ using System.Web.Mvc;
 namespace NorvaRa.Controllers
 {
     /// <summary>
-    /// GSTController's field that pieces 20, 25 and 27 set to the return's month before their uploads, and no piece
+    /// GSTController's field that pieces GSTR1Upload, ReturnsOTPAndJsonSave and VoucherLevelJsonSave set to the return's month before their uploads, and no piece
     /// declares.
     /// </summary>
     public partial class GSTController : Controller

@@ -7,7 +7,7 @@ using Focus.Common.DataStructs;
 namespace DradeVel.BL
 {
     /// <summary>
-    /// The member of BLPreferences that 032's GSTController.67 (PostPremiseUserLog) calls and no piece holds:
+    /// The member of BLPreferences that 032's GSTController.TagDropDownLogoAndUserLog (PostPremiseUserLog) calls and no piece holds:
     /// the on-premise user log posted to the maker's site, a server that can't be had here.
     /// </summary>
     public partial class BLPreferences

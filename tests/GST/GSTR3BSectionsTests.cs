@@ -115,7 +115,7 @@ namespace Focus.Tests.GST
             Assert.Equal(55, lst[2].TaxPayable);
         }
 
-        // The Lyte GSTR-3B upload (032's GSTController.25) files the last computed return with its
+        // The Lyte GSTR-3B upload (032's GSTController.ReturnsOTPAndJsonSave) files the last computed return with its
         // amounts as absolute values, nested lists too; the GSTIN and the place of supply stay.
         [Fact]
         public void LyteUploadTakesReturnsAmountsAsAbsoluteValues()

@@ -124,7 +124,7 @@ namespace Focus.Tests.Web
             Assert.Equal(true, Valid(" "));
         }
 
-        // The ANX-2 HSN grid of a document (piece 74): the HSN lines of the session's table summary of
+        // The ANX-2 HSN grid of a document (piece Anx2AndSahajAnx1Tables): the HSN lines of the session's table summary of
         // that voucher type and number; lines through an e-commerce operator only for table row 9.
         [Fact]
         public void Anx2HSNGridListsLinesOfDocument()
@@ -149,7 +149,7 @@ namespace Focus.Tests.Web
             Assert.Contains("<tr><td>2002</td>", Grid(9));
         }
 
-        // The ANX-1 document-wise table (piece 73) of the session's documents: a party name or
+        // The ANX-1 document-wise table (piece NormalAnx1Tables) of the session's documents: a party name or
         // document number is shown as text, "&" and all.
         [Fact]
         public void Anx1DocumentTableShowsNamesAsText()
@@ -175,7 +175,7 @@ namespace Focus.Tests.Web
             }
         }
 
-        // The company logo upload (piece 64) posted without a file asks for one.
+        // The company logo upload (piece DetailedViewAndLogoUpload) posted without a file asks for one.
         [Fact]
         public void LogoUploadWithoutFileAsksForOne()
         {
@@ -185,7 +185,7 @@ namespace Focus.Tests.Web
             Assert.Equal("Please select image file.", objData.GetType().GetProperty("responseText").GetValue(objData, null));
         }
 
-        // The returns liabilities (piece 81) take an end date up to the current month, today (the
+        // The returns liabilities (piece LiabilitiesAPIData) take an end date up to the current month, today (the
         // page default) included; a later month is refused.
         [Fact]
         public void LiabilitiesTakeEndDateUpToCurrentMonth()
@@ -202,7 +202,7 @@ namespace Focus.Tests.Web
             Assert.Equal("To Date cannot be beyond the current month", Liabilities(dtToday.AddMonths(1)));
         }
 
-        // The GSTR-1 upload's API summary export (piece 23): the rows posted as JSON are written to a
+        // The GSTR-1 upload's API summary export (piece SummaryExcelAndOTPRequest): the rows posted as JSON are written to a
         // workbook named after the return period's month, one row each from row 5; no rows, no workbook.
         [Fact]
         public void APISummaryExportWritesPostedRows()

@@ -97,7 +97,7 @@ namespace DradeVel.UI
                     }
                     else
                     {
-                        // The template in the "GST Template" folder, as the web export (GSTController.52) and the GSTR-9 screen look for theirs.
+                        // The template in the "GST Template" folder, as the web export (GSTController.GSTR4OfflineExport) and the GSTR-9 screen look for theirs.
                         string sTemplatePath = AppDomain.CurrentDomain.BaseDirectory.ToString() + "GST Template";
                         if (!Directory.Exists(sTemplatePath))
                         {
