@@ -126,7 +126,7 @@ check() {
   # BLGeneralW.BindQuarterChange (made with the controller from the session's company); 2017, the
   # first GST year, has only the quarters from July.
   expect '/GST/GetQueraterFromYear?sYear=2017' '"Text":"Jul-Sep"'
-  # GSTTriggersController.ValidateReturnsData (032, piece 45) checks a credit/debit note's return fields for a
+  # GSTTriggersController.ValidateReturnsData (032, piece LogsAndReturnsValidation) checks a credit/debit note's return fields for a
   # company with GST preferences; with no SQL Server none are found (the BL logs the error), so the answer
   # (a one-value tuple, 230's ff<>) carries no message.
   expect /GSTTriggers/ValidateReturnsData '{"Item1":""}' 'CompID=1&bFocusVersion=true&iVoucherType=1&DocNo=1&iDate=1&sInvNo=&iInvDate=0&dInvValue=0'
@@ -148,23 +148,23 @@ check() {
   # Transaction.ServeRequest (029, the WCF transaction service the WPF client calls) answers TestConnection
   # without a session: an Output with Status true.
   serve /Transaction.svc/wsHttpTrans ITransaction Focus.Common.DataStructs.TransMethods.TestConnection 'Status=True'
-  # GSTTriggersController.ReferenceJSON (032, piece 5) totals a voucher's reference lines posted to it: new and
+  # GSTTriggersController.ReferenceJSON (032, piece GridRowAndLookups) totals a voucher's reference lines posted to it: new and
   # against-bill references (types 0, 1) add up their bill amounts, an advance (type 2) gives its amount.
   expect /GSTTriggers/ReferenceJSON '"decBATD":14.5,"isBATD":true,"isAAID":true,"decAAID":7' 'strReference=[{"iRefType":0,"mBATDBaseCurrency":10.5},{"iRefType":1,"mBATDBaseCurrency":4},{"iRefType":2,"mAAIDBaseCurrency":7}]'
   expect /GSTTriggers/BindCurrentVouchersData '<tr><td>2</td>' 'lstRCMPurPmtVoucherData[0].sVNO=P1&lstRCMPurPmtVoucherData[0].iBillDate=132645903&lstRCMPurPmtVoucherData[1].sVNO=P2&lstRCMPurPmtVoucherData[1].iBillDate=132645903'
-  # GSTTriggersController.IsPlaceofSupply (032, piece 14) checks a voucher's place of supply against the
+  # GSTTriggersController.IsPlaceofSupply (032, piece PlaceOfSupply) checks a voucher's place of supply against the
   # company's GST preferences (016's ClsTriggersW.GetPlaceofSupply); with no SQL Server there are none.
   expect '/GSTTriggers/IsPlaceofSupply?iCompId=1&iCustVendId=1&iFATag=0&iInvTag=0&iPOS=1&iVoucherType=1&iShippingTagMasterid=0&iState=1' '"ErrorMsg":"No data available in Preferences"'
-  # GSTTriggersController.PostRctPmtsTaxReload (032, piece 14), the advance receipt's tax rows: without GST
+  # GSTTriggersController.PostRctPmtsTaxReload (032, piece PlaceOfSupply), the advance receipt's tax rows: without GST
   # preferences it answers no rows and "Stop".
   expect /GSTTriggers/PostRctPmtsTaxReload '"ird":[],"states":[],"products":[],"err":"Stop"' 'bFocusVersion=true&iCompanyId=1&iVoucherType=1&InvoiceNo=1&iVDate=1&bAdvRec=true'
-  # GSTTriggersController.PostRefundPaymentsTax (032, piece 16): a refund voucher with no data posts nothing.
+  # GSTTriggersController.PostRefundPaymentsTax (032, piece RefundPaymentsTax): a refund voucher with no data posts nothing.
   expect /GSTTriggers/PostRefundPaymentsTax '{"Item1":"success","Item2":""}' 'objVoucher='
-  # GSTTriggersController.EInvoiceAPIW (032, piece 35) and EWayBillAPIW (pieces 36/37), the e-invoice and
+  # GSTTriggersController.EInvoiceAPIW (032, piece EInvoiceAndEWayBillDelete) and EWayBillAPIW (pieces EInvoiceAPICall/EWayBillAPICall), the e-invoice and
   # e-way bill portal calls: with no API kind (0) nothing is sent and the status is 0.
   expect /GSTTriggers/EInvoiceAPIW '{"status":0,"data":"' 'iCompanyId=1&eInvoiceAPIType=0&eInvoiceAPI=&eWaybillAPI='
   expect /GSTTriggers/EWayBillAPIW '{"Item1":0,"Item2":""}' 'CompID=1&eWayBillAPIType=0&eWayBillAPI='
-  # GSTTriggersController.EInvoiceView (032, piece 37) returns its view; the part ships no views.
+  # GSTTriggersController.EInvoiceView (032, piece EWayBillAPICall) returns its view; the part ships no views.
   expect '/GSTTriggers/EInvoiceView?status=1&message=done' "~/Views/GSTTriggers/EInvoiceView.cshtml"
   # GSTController.DeleteClientServerTriggers (032, piece StockChecksAndTriggerDelete) asks DradeVel.BL's UpdateDatabase.TriggersCount
   # whether the company holds the other host's GST triggers; with no company database there are none.
@@ -178,17 +178,17 @@ check() {
   expect /GST/SaveMastersData '"Item6":"Enter a valid PIN code."' 'iCompId=1&LoginId=1&_UpdateExternalMaster.bPinCode=true&_UpdateExternalMaster.iPincode=56001&_UpdateExternalMaster.sState=Goa'
   # GSTController.GenerateOnlinePrint (032, piece EWayBillPrintAndJson) draws the e-way bill posted to it as HTML with its QR code.
   expect /GST/GenerateOnlinePrint "<img style='width:115px;' src='data:image/png;base64," 'EWay_Bill_no=331001234567&Mode=Road&Entered_By=29AAACE1234F1Z5&EWay_Bill_Date=01/04/2026'
-  # GSTTriggersController.GenerateEWB (032, piece 28) builds a document's e-way bill (016's
+  # GSTTriggersController.GenerateEWB (032, piece EWayBillGenerationAndSMS) builds a document's e-way bill (016's
   # ClsTriggersW.GetJsonFilePath) and sends it online; with no company database the document's e-invoice
   # data is not read and the action reports its own error.
   expect /GSTTriggers/GenerateEWB '{"valError":"An error occured while Generating EWay Bill..","status":1}' 'iCompanyId=1&iVoucherType=3328&sDocNumber=1&iBookNo=0&iSubLedger=0'
-  # GSTTriggersController.AuthEWBEInvPopupdata (032, piece 41) checks a voucher's e-invoice/e-way bill data
+  # GSTTriggersController.AuthEWBEInvPopupdata (032, piece AuthEWBEInvPopupData) checks a voucher's e-invoice/e-way bill data
   # posted from the voucher screen before the popup opens; with no voucher posted it answers success false.
   expect /GSTTriggers/AuthEWBEInvPopupdata '{"success":false,"Errmsg":""}' 'objVoucher='
   # GSTController.RemoveLogo (032, piece LogoUpdateAndTagActivation) clears the company's logo through DradeVel.BL's BL_Registry.GetExecute;
   # with no company database nothing is updated and the answer (230's GSTC.Two) is false with the reason.
   expect /GST/RemoveLogo '{"Item1":false,"Item2":"' 'iCompanyId=1'
-  # GSTTriggersController.RCMExceed (032, piece 18), the RCM self-invoice check of a saved voucher: with no
+  # GSTTriggersController.RCMExceed (032, piece RCMExceed), the RCM self-invoice check of a saved voucher: with no
   # voucher posted nothing is checked and it answers Result 0.
   expect /GSTTriggers/RCMExceed '{"Result":0,"msg":""}' 'objVoucher=&bEditing=false'
   # GSTController.EwayBillAPIPosting (032, piece EWayBillAPIPosting), the e-way bill grid's portal requests (consolidated
@@ -199,7 +199,7 @@ check() {
   # (DradeVel.BL's BLPreferences.GetSectionsData) before it saves the mapping; with no company database there
   # are none to check and the action answers its own error.
   expect /GST/Savevoucher '{"Error":"Error"}' 'CompId=1&VoucherType=3328&txtvoucher=Sales&BusinessType=B2B&Businesstypeval=1&NatureOfDoc=1&rbBusinessTypefromVoucher=0&chkExFldDiffTab=false&chkEwayBill=false&chkValidatePurGSTIN=false&rbBTVoucherfields=false&rbBTCV=false'
-  # GSTTriggersController.CheckGSTInvoice (032, piece 2), the GST checks of a voucher before it is saved: a
+  # GSTTriggersController.CheckGSTInvoice (032, piece GSTInvoiceCheck), the GST checks of a voucher before it is saved: a
   # voucher posted without the program's id (iFocusCDID 0, not the lite version) is refused before any check.
   expect /GSTTriggers/CheckGSTInvoice '{"data":"failure","msg":"Error in CheckGSTInvoice"}' 'iFocusCDID=0&bHomePage=false&bEditing=false&bSuspend=false&objVoucher={"data":{"header":[{"CompanyId":1,"iVoucherType":3328},{"sFieldName":"DocNo","FieldValue":"1"},{"sFieldName":"Date","FieldValue":"1"}]}}'
   # GSTController.EwbCheckValidity (032, piece BulkEWayBillJsonAndExcel) checks an e-way bill's valid-upto date (day/month/year, or
@@ -212,25 +212,25 @@ check() {
   # GSTTriggersController.IsIGSTPOSDataNew (032, base piece), a voucher's IGST/place-of-supply check: with no
   # company database the company has no GST preferences (BL_General.IsPreferencesExists) and nothing is checked.
   expect /GSTTriggers/IsIGSTPOSDataNew '{"Item1":0,"Item2":-1,"Item3":""}' 'iCompanyId=1&iVoucherType=3328&iMultiTagVal=0&iPOS=1&iBook=1&iShippingTagMasterid=0&iStateName=1&iGSTINState=1&iDocDate=1&iSubLedger=0'
-  # GSTTriggersController.PostReturnsValues (032, piece 6), a note's returns values: the sales invoice class 3328
+  # GSTTriggersController.PostReturnsValues (032, piece PostReturnsValues), a note's returns values: the sales invoice class 3328
   # is a sales voucher (iVType 1, BL_General.GetTypeOfVoucher); with no voucher posted there are no rows.
   expect /GSTTriggers/PostReturnsValues '{"lstDetails":[],"sInvNo":"","iInvDate":0,"dInvValue":0,"PostId":0,"iVType":1,' 'CompID=1&iVoucherType=3328&iPOS=1&sInvNo=&iInvDate=0&dInvValue=0&iMultiTagVal=0&iBook=0&objVoucher='
-  # GSTTriggersController.ReverseChargeDelete (032, piece 21), the RCM self-invoice of a deleted voucher: a voucher
+  # GSTTriggersController.ReverseChargeDelete (032, piece ReverseChargeDelete), the RCM self-invoice of a deleted voucher: a voucher
   # posted without its body rows and field list fails, and the action answers the error it met (Status 1).
   expect /GSTTriggers/ReverseChargeDelete '{"Status":1,"Msg":"' 'objVoucher={"data":{"header":[{"CompanyId":1,"iVoucherType":3328},{"sFieldName":"DocNo","FieldValue":"1"},{"sFieldName":"Date","FieldValue":"1"}]}}'
-  # GSTTriggersController.GenerateEInvoice (032, piece 33), GenerateEWayBillByIRN (piece 34) and QRCodeforB2C
-  # (piece 42) read the company's GST preferences first; with no company database there are none and nothing is
+  # GSTTriggersController.GenerateEInvoice (032, piece EInvoiceGeneration), GenerateEWayBillByIRN (piece EWayBillByIRN) and QRCodeforB2C
+  # (piece B2CQRCodeAndGSTINState) read the company's GST preferences first; with no company database there are none and nothing is
   # generated (status 0; the QR code's answer 1 with no message).
   expect /GSTTriggers/GenerateEInvoice '{"Item1":0,"Item2":""}' 'InvType=0&objVoucher={"data":{"header":[{"CompanyId":1,"iVoucherType":3328},{"sFieldName":"DocNo","FieldValue":"1"},{"sFieldName":"Date","FieldValue":"1"}]}}'
   expect /GSTTriggers/GenerateEWayBillByIRN '{"status":0,"message":""}' 'objVoucher={"data":{"header":[{"CompanyId":1,"iVoucherType":3328},{"sFieldName":"DocNo","FieldValue":"1"},{"sFieldName":"Date","FieldValue":"1"}]}}'
   expect /GSTTriggers/QRCodeforB2C '{"Item1":1,"Item2":""}' 'objVoucher={"data":{"header":[{"CompanyId":1,"iVoucherType":3328},{"sFieldName":"DocNo","FieldValue":"1"},{"sFieldName":"Date","FieldValue":"1"}]}}'
-  # GSTTriggersController.Get_GSTINDetails (032, piece 43) validates an account's GSTIN with the portal only for a
+  # GSTTriggersController.Get_GSTINDetails (032, piece GSTINDetails) validates an account's GSTIN with the portal only for a
   # customer or vendor (BL_General.IsCustomerVendor); with no company database it is neither and nothing is asked.
   expect /GSTTriggers/Get_GSTINDetails '{"status":1,"msg":"","data":""}' 'MasterTypeId=1&iMasteridG=1&SName=&ICompId=1&sCDID=&GSTIN=29AAACE1234F1Z5&sCode=A1'
-  # GSTTriggersController._GSTINPopup (032, piece 43) reads the portal's GSTIN details (160's GetGSTINDetails) for
+  # GSTTriggersController._GSTINPopup (032, piece GSTINDetails) reads the portal's GSTIN details (160's GetGSTINDetails) for
   # its partial view; the part ships no views, so MVC reports the view it looked for.
   expect '/GSTTriggers/_GSTINPopup?itype=0&GSTINDetails=%7B%7D' "~/Views/GSTTriggers/_GSTINPopup.cshtml"
-  # GSTTriggersController.EInvoiceImport (032, piece 38) reads an uploaded e-invoice (its signed invoice through
+  # GSTTriggersController.EInvoiceImport (032, piece EInvoiceImport) reads an uploaded e-invoice (its signed invoice through
   # 160's EncryptDecrypt.Decode) into a voucher's items; a request with no file is refused.
   expect /GSTTriggers/EInvoiceImport '{"result":false,"message":"Selected file not exist."}' 'iCompId=1&iVoucherType=3328'
   # GSTController.RCMSelfInvoiceCreation (032, piece ProvAsstEditAndRCMSelfInvoice) creates the RCM self-invoices of the voucher types mapped
@@ -265,24 +265,24 @@ check() {
   # (BLPreferences.GetSectionsDataforInvoiceValidation) and the terms-and-conditions triggers (016's
   # PreferenceVM.InsertTermsAndConditionsTrigger) before its view; the part ships no views.
   expect '/GST/PreferenceSettings?CompanyId=1' "~/Views/GST/PreferenceSettings.cshtml"
-  # GSTTriggersController.CheckGSTReturns (032, piece 4), the vendor's returns filing check before a voucher is saved,
+  # GSTTriggersController.CheckGSTReturns (032, piece GSTReturnsCheck), the vendor's returns filing check before a voucher is saved,
   # reads the company's GST preferences without a null check (as written): with no company database there are none
-  # and it answers the error it met. ResetGSTFlag (piece 4) clears a voucher's returns filing status through
-  # DradeVel.BL's BLReturnsFiling.ResetGSTFilingStatus and answers 1; GetGSTPreferenceTagNames (piece 4) names the
+  # and it answers the error it met. ResetGSTFlag (piece GSTReturnsCheck) clears a voucher's returns filing status through
+  # DradeVel.BL's BLReturnsFiling.ResetGSTFilingStatus and answers 1; GetGSTPreferenceTagNames (piece GSTReturnsCheck) names the
   # preferences' place-of-supply, item category and sub-ledger masters only for a company with GST preferences.
   expect /GSTTriggers/CheckGSTReturns '{"result":"failure","message":"' 'iFocusCDID=5&bHomePage=false&bEditing=false&bSuspend=false&objVoucher={"data":{"header":[{"CompanyId":1,"iVoucherType":3328},{"sFieldName":"DocNo","FieldValue":"1"},{"sFieldName":"Date","FieldValue":"1"}]}}'
   expect /GSTTriggers/ResetGSTFlag '{"iReturn":1,"sErrorMsg":""}' 'bEditing=false&bSuspend=false&objVoucher={"data":{"header":[{"CompanyId":1,"iVoucherType":3328},{"sFieldName":"DocNo","FieldValue":"1"},{"sFieldName":"Date","FieldValue":"1"}]}}'
   expect '/GSTTriggers/GetGSTPreferenceTagNames?iCompanyId=1' '{"poslist":"","merchantlist":"","itemlist":"","errmsg":""}'
-  # GSTTriggersController.IsVMappingExists (032, piece 4) lists a voucher type's GST section mapping (016's
+  # GSTTriggersController.IsVMappingExists (032, piece GSTReturnsCheck) lists a voucher type's GST section mapping (016's
   # ClsTriggersW.GetVoucherMapping); with no company database none is read.
   expect '/GSTTriggers/IsVMappingExists?iCompId=1&iVoucherType=3328&sBusinessType=B2B' '{"valmapping":null,'
-  # GSTTriggersController.CheckSMSCount (032, piece 44) sends a voucher's SMS to its customer or vendor when the voucher
+  # GSTTriggersController.CheckSMSCount (032, piece AlertAndVersionChecks) sends a voucher's SMS to its customer or vendor when the voucher
   # type's settings enable it (016's ClsTriggersW.IsSMSEnableForVoucher: PreferenceVM.GETGSTVoucherSettings); with no
   # company database SMS is not enabled and it returns its view (the part ships no views). GetTermsandConditionValue
-  # (piece 44) reads the voucher type's terms and conditions (ClsTriggersW.GetTandCsValue): none kept, msg 1.
+  # (piece AlertAndVersionChecks) reads the voucher type's terms and conditions (ClsTriggersW.GetTandCsValue): none kept, msg 1.
   expect /GSTTriggers/CheckSMSCount "~/Views/GSTTriggers/CheckSMSCount.cshtml" 'iCompanyId=1&sSessionId=x&iVtype=3328&iAccountId=1&sAccountName=A&sDocNo=1&iDocDate=132645903'
   expect /GSTTriggers/GetTermsandConditionValue '{"msg":1,"SPCResult":""}' 'iCompanyId=1&iVoucherType=3328&sTermsAndConditions='
-  # GSTTriggersController.JGTASKforModifyBeforeSave (032, piece 44) asks whether the return's JSON of a voucher was
+  # GSTTriggersController.JGTASKforModifyBeforeSave (032, piece AlertAndVersionChecks) asks whether the return's JSON of a voucher was
   # generated (BL_General.CheckJSONGenerated) only for a company with GST preferences: none here, so no error.
   expect '/GSTTriggers/JGTASKforModifyBeforeSave?CompID=1&iVoucherTypeNo=3328&sDocumentno=1' '{"bSaveError":false,"ErrmsgFilePath":""}'
   # GSTController.ImportSettings (032, piece ImportMapping) reads the web import's settings (016's DataImportExportW.GetImportSettings,

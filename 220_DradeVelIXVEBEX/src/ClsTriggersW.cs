@@ -19,7 +19,7 @@ namespace DradeVel.IXVEBEX
         string strError = "";
         /// <summary>
         /// The e-way bill supply types and transport modes for the e-way bill page (032's
-        /// GSTTriggersController piece 24 asks the triggers for them): BLPreferences' lists.
+        /// GSTTriggersController.EWayBillView asks the triggers for them): BLPreferences' lists.
         /// </summary>
         public List<IdNamePair> GetEWayBillETransType(ref string strError)
         {

@@ -3,7 +3,7 @@ using System;
 namespace DradeVel.BL
 {
     /// <summary>
-    /// The member of BLPreferences that GSTTriggersController piece 4's vendor returns check calls and no
+    /// The member of BLPreferences that GSTTriggersController.GSTReturnsCheck's vendor returns check calls and no
     /// piece holds.
     /// </summary>
     public partial class BLPreferences

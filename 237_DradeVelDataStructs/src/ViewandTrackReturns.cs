@@ -4,7 +4,7 @@ namespace DradeVel.DataStructs
 {
     /// <summary>
     /// The GST portal's view-and-track-returns answer: the returns a GSTIN filed (EFiledlist), as
-    /// GSTTriggersController piece 4's vendor returns check reads it.
+    /// GSTTriggersController.GSTReturnsCheck's vendor returns check reads it.
     /// </summary>
     public class ViewandTrackReturns
     {

@@ -1,7 +1,7 @@
 namespace Focus.Common.DataStructs
 {
     /// <summary>
-    /// The constants GSTTriggersController piece 4 names: the business types of an account as
+    /// The constants GSTTriggersController.GSTReturnsCheck names: the business types of an account as
     /// DradeVel.BL's BL_General.GetAccountMasterDetails gives them (B2B, B2C, EXP), and the log file
     /// its errors go to, the web GST controllers' Focus8GSTWUI (no source gives its name).
     /// </summary>

@@ -6,7 +6,7 @@ using Focus.Common.DataStructs;
 namespace DradeVel.IXVEBEX
 {
     /// <summary>
-    /// The members of ClsTriggersW that 032's GSTTriggersController piece 44 calls (a voucher's SMS to its
+    /// The members of ClsTriggersW that 032's GSTTriggersController.AlertAndVersionChecks calls (a voucher's SMS to its
     /// customer or vendor, the voucher type's terms and conditions) and no piece holds: the voucher type's
     /// SMS and terms settings as the preferences keep them (PreferenceVM.GETGSTVoucherSettings,
     /// cGST_Enable_CoreVouchersettings), the account's mobile number and type (vmCore_Account, as
