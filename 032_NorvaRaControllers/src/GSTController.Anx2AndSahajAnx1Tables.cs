@@ -363,129 +363,129 @@ namespace NorvaRa.Controllers
 
                 List<Annexure1TableSummary> oSummarySWData = oGSTReturnBLW.GetSahajTableSummaryData(0, rowindex, 1, "");
                 List<Annexure1TableSummary> oSummaryDWData = oGSTReturnBLW.GetSahajTableSummaryData(1, rowindex, 1, sDocType);
-                string str1 = string.Empty;
-                str1 += "<table class='table table-hover table-bordered pursal-tax-table' style='white-space: nowrap;'>";
-                str1 += "<thead><tr>";
+                string sSupplyWiseTable = string.Empty;
+                sSupplyWiseTable += "<table class='table table-hover table-bordered pursal-tax-table' style='white-space: nowrap;'>";
+                sSupplyWiseTable += "<thead><tr>";
                 foreach (string sColName in sColNamesFsw)
                 {
                     if (sColName == "bExpand" || sColName == "VoucherType" || sColName == "CustomerVendorCode" || sColName == "Id" || sColName == "VType" || sColName == "HeaderBodyId" || sColName == "NRBusinessType")
                     {
-                        str1 += "<th hidden='hidden'>" + sColName + "</th>";
+                        sSupplyWiseTable += "<th hidden='hidden'>" + sColName + "</th>";
                     }
                     else
                     {
-                        str1 += "<th>" + sColName + "</th>";
+                        sSupplyWiseTable += "<th>" + sColName + "</th>";
                     }
                 }
-                str1 += "</tr></thead>";
-                str1 += "<tbody id='tblbodySupplyWise'>";
+                sSupplyWiseTable += "</tr></thead>";
+                sSupplyWiseTable += "<tbody id='tblbodySupplyWise'>";
                 int j = 0;
                 foreach (var prdItem in oSummarySWData)
                 {
                     int p = j + 1;
-                    str1 += "<tr>";
+                    sSupplyWiseTable += "<tr>";
                     if (rowindex == 1)
                     {
-                        str1 += "<td style='padding: 0px;text-align-last: center;'><input style='border-radius: 0px; height: 25px; border: 1px solid #fff;' type='checkbox' class='clschkselection' id='" + p + "SWCheckbox' OnClick='selectedSWCheckbox(this);'></td>";
-                        str1 += "<td hidden='hidden'>" + prdItem.VoucherType + "</td>";
-                        str1 += "<td hidden='hidden' class='CusVendCode'>" + prdItem.CustomerVendorCode + "</td>";
-                        str1 += "<td>" + prdItem.SNO + "</td>";
-                        str1 += "<td>" + System.Web.HttpUtility.HtmlEncode(prdItem.Customervendor) + "</td>";
-                        str1 += "<td class='placeofSupl'>" + prdItem.PlaceofSupply + "</td>";
-                        str1 += "<td>" + prdItem.NoofInvoices + "</td>";
-                        str1 += "<td>" + prdItem.TotalInvoicevalue + "</td>";
-                        str1 += "<td>" + prdItem.Totaltaxablevalue + "</td>";
-                        str1 += "<td>" + prdItem.TotalIntegratedtax + "</td>";
-                        str1 += "<td>" + prdItem.TotalCentraltax + "</td>";
-                        str1 += "<td>" + prdItem.TotalStateUTtax + "</td>";
-                        str1 += "<td>" + prdItem.TotalCess + "</td>";
+                        sSupplyWiseTable += "<td style='padding: 0px;text-align-last: center;'><input style='border-radius: 0px; height: 25px; border: 1px solid #fff;' type='checkbox' class='clschkselection' id='" + p + "SWCheckbox' OnClick='selectedSWCheckbox(this);'></td>";
+                        sSupplyWiseTable += "<td hidden='hidden'>" + prdItem.VoucherType + "</td>";
+                        sSupplyWiseTable += "<td hidden='hidden' class='CusVendCode'>" + prdItem.CustomerVendorCode + "</td>";
+                        sSupplyWiseTable += "<td>" + prdItem.SNO + "</td>";
+                        sSupplyWiseTable += "<td>" + System.Web.HttpUtility.HtmlEncode(prdItem.Customervendor) + "</td>";
+                        sSupplyWiseTable += "<td class='placeofSupl'>" + prdItem.PlaceofSupply + "</td>";
+                        sSupplyWiseTable += "<td>" + prdItem.NoofInvoices + "</td>";
+                        sSupplyWiseTable += "<td>" + prdItem.TotalInvoicevalue + "</td>";
+                        sSupplyWiseTable += "<td>" + prdItem.Totaltaxablevalue + "</td>";
+                        sSupplyWiseTable += "<td>" + prdItem.TotalIntegratedtax + "</td>";
+                        sSupplyWiseTable += "<td>" + prdItem.TotalCentraltax + "</td>";
+                        sSupplyWiseTable += "<td>" + prdItem.TotalStateUTtax + "</td>";
+                        sSupplyWiseTable += "<td>" + prdItem.TotalCess + "</td>";
                     }
                     else if (rowindex == 2)
                     {
-                        str1 += "<td style='padding: 0px;text-align-last: center;'><input style='border-radius: 0px; height: 25px; border: 1px solid #fff;' type='checkbox' class='clschkselection' id='" + p + "SWCheckbox' OnClick='selectedSWCheckbox(this);'></td>";
-                        str1 += "<td hidden='hidden'>" + prdItem.VoucherType + "</td>";
-                        str1 += "<td hidden='hidden'  class='CusVendCode'>" + prdItem.CustomerVendorCode + "</td>";
-                        str1 += "<td>" + prdItem.SNO + "</td>";
-                        str1 += "<td>" + System.Web.HttpUtility.HtmlEncode(prdItem.Customervendorname) + "</td>";
-                        str1 += "<td class='GSTIN'>" + prdItem.GSTIN + "</td>";
-                        str1 += "<td>" + prdItem.NoofInvoices + "</td>";
-                        str1 += "<td class='placeofSupl'>" + prdItem.PlaceofSupply + "</td>";
-                        str1 += "<td>" + prdItem.TotalInvoicevalue + "</td>";
-                        str1 += "<td>" + prdItem.Totaltaxablevalue + "</td>";
-                        str1 += "<td>" + prdItem.TotalIntegratedtax + "</td>";
-                        str1 += "<td>" + prdItem.TotalCentraltax + "</td>";
-                        str1 += "<td>" + prdItem.TotalStateUTtax + "</td>";
-                        str1 += "<td>" + prdItem.TotalCess + "</td>";
+                        sSupplyWiseTable += "<td style='padding: 0px;text-align-last: center;'><input style='border-radius: 0px; height: 25px; border: 1px solid #fff;' type='checkbox' class='clschkselection' id='" + p + "SWCheckbox' OnClick='selectedSWCheckbox(this);'></td>";
+                        sSupplyWiseTable += "<td hidden='hidden'>" + prdItem.VoucherType + "</td>";
+                        sSupplyWiseTable += "<td hidden='hidden'  class='CusVendCode'>" + prdItem.CustomerVendorCode + "</td>";
+                        sSupplyWiseTable += "<td>" + prdItem.SNO + "</td>";
+                        sSupplyWiseTable += "<td>" + System.Web.HttpUtility.HtmlEncode(prdItem.Customervendorname) + "</td>";
+                        sSupplyWiseTable += "<td class='GSTIN'>" + prdItem.GSTIN + "</td>";
+                        sSupplyWiseTable += "<td>" + prdItem.NoofInvoices + "</td>";
+                        sSupplyWiseTable += "<td class='placeofSupl'>" + prdItem.PlaceofSupply + "</td>";
+                        sSupplyWiseTable += "<td>" + prdItem.TotalInvoicevalue + "</td>";
+                        sSupplyWiseTable += "<td>" + prdItem.Totaltaxablevalue + "</td>";
+                        sSupplyWiseTable += "<td>" + prdItem.TotalIntegratedtax + "</td>";
+                        sSupplyWiseTable += "<td>" + prdItem.TotalCentraltax + "</td>";
+                        sSupplyWiseTable += "<td>" + prdItem.TotalStateUTtax + "</td>";
+                        sSupplyWiseTable += "<td>" + prdItem.TotalCess + "</td>";
                     }
-                    str1 += "</tr>";
+                    sSupplyWiseTable += "</tr>";
                     j += 1;
                 }
-                str1 += "</tbody></table>";
+                sSupplyWiseTable += "</tbody></table>";
 
-                string str2 = string.Empty;
-                str2 += "<table class='table table-hover table-bordered pursal-tax-table' style='white-space: nowrap;'>";
-                str2 += "<thead><tr>";
+                string sDocWiseTable = string.Empty;
+                sDocWiseTable += "<table class='table table-hover table-bordered pursal-tax-table' style='white-space: nowrap;'>";
+                sDocWiseTable += "<thead><tr>";
                 foreach (string sColName in sColNamesFdw)
                 {
                     if (sColName == "bExpand" || sColName == "VoucherType" || sColName == "CustomerVendorCode" || sColName == "Id" || sColName == "VType" || sColName == "HeaderBodyId" || sColName == "NRBusinessType")
                     {
-                        str2 += "<th hidden='hidden'>" + sColName + "</th>";
+                        sDocWiseTable += "<th hidden='hidden'>" + sColName + "</th>";
                     }
                     else
                     {
-                        str2 += "<th>" + sColName + "</th>";
+                        sDocWiseTable += "<th>" + sColName + "</th>";
                     }
                 }
-                str2 += "</tr></thead>";
-                str2 += "<tbody id='tblbodyDocWise'>";
+                sDocWiseTable += "</tr></thead>";
+                sDocWiseTable += "<tbody id='tblbodyDocWise'>";
                 int i = 0;
                 foreach (var prdItem in oSummaryDWData)
                 {
                     int p = i + 1;
-                    str2 += "<tr>";
+                    sDocWiseTable += "<tr>";
                     if (rowindex == 1)
                     {
-                        str2 += "<td style='padding: 0px;text-align-last: center;'><input style='border-radius: 0px; height: 25px; border: 1px solid #fff;' type='checkbox' class='clschkselection' id='" + p + "DWCheckbox' OnClick='selectedDWCheckbox(this);'></td>";
-                        str2 += "<td hidden='hidden' class='iVoucherType'>" + prdItem.VoucherType + "</td>";
-                        str2 += "<td>" + prdItem.SNO + "</td>";
-                        str2 += "<td>" + System.Web.HttpUtility.HtmlEncode(prdItem.Customervendorname) + "</td>";
-                        str2 += "<td class='docnumber'>" + System.Web.HttpUtility.HtmlEncode(prdItem.DocumentNumber) + "</td>";
-                        str2 += "<td class='docDate'>" + prdItem.Documentdate + "</td>";
-                        str2 += "<td>" + prdItem.DocumentType + "</td>";
-                        str2 += "<td>" + prdItem.PlaceofSupply + "</td>";
-                        str2 += "<td>" + prdItem.InvoiceValue + "</td>";
-                        str2 += "<td>" + prdItem.TaxableValue + "</td>";
-                        str2 += "<td>" + prdItem.Integratedtax + "</td>";
-                        str2 += "<td>" + prdItem.Centraltax + "</td>";
-                        str2 += "<td>" + prdItem.StateUTtax + "</td>";
-                        str2 += "<td>" + prdItem.Cess + "</td>";
+                        sDocWiseTable += "<td style='padding: 0px;text-align-last: center;'><input style='border-radius: 0px; height: 25px; border: 1px solid #fff;' type='checkbox' class='clschkselection' id='" + p + "DWCheckbox' OnClick='selectedDWCheckbox(this);'></td>";
+                        sDocWiseTable += "<td hidden='hidden' class='iVoucherType'>" + prdItem.VoucherType + "</td>";
+                        sDocWiseTable += "<td>" + prdItem.SNO + "</td>";
+                        sDocWiseTable += "<td>" + System.Web.HttpUtility.HtmlEncode(prdItem.Customervendorname) + "</td>";
+                        sDocWiseTable += "<td class='docnumber'>" + System.Web.HttpUtility.HtmlEncode(prdItem.DocumentNumber) + "</td>";
+                        sDocWiseTable += "<td class='docDate'>" + prdItem.Documentdate + "</td>";
+                        sDocWiseTable += "<td>" + prdItem.DocumentType + "</td>";
+                        sDocWiseTable += "<td>" + prdItem.PlaceofSupply + "</td>";
+                        sDocWiseTable += "<td>" + prdItem.InvoiceValue + "</td>";
+                        sDocWiseTable += "<td>" + prdItem.TaxableValue + "</td>";
+                        sDocWiseTable += "<td>" + prdItem.Integratedtax + "</td>";
+                        sDocWiseTable += "<td>" + prdItem.Centraltax + "</td>";
+                        sDocWiseTable += "<td>" + prdItem.StateUTtax + "</td>";
+                        sDocWiseTable += "<td>" + prdItem.Cess + "</td>";
                     }
                     else if (rowindex == 2)
                     {
-                        str2 += "<td style='padding: 0px;text-align-last: center;'><input style='border-radius: 0px; height: 25px; border: 1px solid #fff;' type='checkbox' class='clschkselection' id='" + p + "DWCheckbox' OnClick='selectedDWCheckbox(this);'></td>";
-                        str2 += "<td hidden='hidden' class='iVoucherType'>" + prdItem.VoucherType + "</td>";
-                        str2 += "<td>" + prdItem.SNO + "</td>";
-                        str2 += "<td>" + System.Web.HttpUtility.HtmlEncode(prdItem.Customervendorname) + "</td>";
-                        str2 += "<td>" + prdItem.RecipientGSTINUIN + "</td>";
-                        str2 += "<td class='docnumber'>" + System.Web.HttpUtility.HtmlEncode(prdItem.DocumentNumber) + "</td>";
-                        str2 += "<td class='docDate'>" + prdItem.Documentdate + "</td>";
-                        str2 += "<td>" + prdItem.DocumentType + "</td>";
-                        str2 += "<td>" + prdItem.PlaceofSupply + "</td>";
-                        str2 += "<td style='text-align:right;'>" + prdItem.BillNumber + "</td>";
-                        str2 += "<td style='text-align:right;'>" + prdItem.Billdate + "</td>";
-                        str2 += "<td>" + prdItem.InvoiceValue + "</td>";
-                        str2 += "<td>" + prdItem.TaxableValue + "</td>";
-                        str2 += "<td>" + prdItem.Integratedtax + "</td>";
-                        str2 += "<td>" + prdItem.Centraltax + "</td>";
-                        str2 += "<td>" + prdItem.StateUTtax + "</td>";
-                        str2 += "<td>" + prdItem.Cess + "</td>";
+                        sDocWiseTable += "<td style='padding: 0px;text-align-last: center;'><input style='border-radius: 0px; height: 25px; border: 1px solid #fff;' type='checkbox' class='clschkselection' id='" + p + "DWCheckbox' OnClick='selectedDWCheckbox(this);'></td>";
+                        sDocWiseTable += "<td hidden='hidden' class='iVoucherType'>" + prdItem.VoucherType + "</td>";
+                        sDocWiseTable += "<td>" + prdItem.SNO + "</td>";
+                        sDocWiseTable += "<td>" + System.Web.HttpUtility.HtmlEncode(prdItem.Customervendorname) + "</td>";
+                        sDocWiseTable += "<td>" + prdItem.RecipientGSTINUIN + "</td>";
+                        sDocWiseTable += "<td class='docnumber'>" + System.Web.HttpUtility.HtmlEncode(prdItem.DocumentNumber) + "</td>";
+                        sDocWiseTable += "<td class='docDate'>" + prdItem.Documentdate + "</td>";
+                        sDocWiseTable += "<td>" + prdItem.DocumentType + "</td>";
+                        sDocWiseTable += "<td>" + prdItem.PlaceofSupply + "</td>";
+                        sDocWiseTable += "<td style='text-align:right;'>" + prdItem.BillNumber + "</td>";
+                        sDocWiseTable += "<td style='text-align:right;'>" + prdItem.Billdate + "</td>";
+                        sDocWiseTable += "<td>" + prdItem.InvoiceValue + "</td>";
+                        sDocWiseTable += "<td>" + prdItem.TaxableValue + "</td>";
+                        sDocWiseTable += "<td>" + prdItem.Integratedtax + "</td>";
+                        sDocWiseTable += "<td>" + prdItem.Centraltax + "</td>";
+                        sDocWiseTable += "<td>" + prdItem.StateUTtax + "</td>";
+                        sDocWiseTable += "<td>" + prdItem.Cess + "</td>";
                     }
-                    str2 += "</tr>";
+                    sDocWiseTable += "</tr>";
                     i += 1;
                 }
-                str2 += "</tbody></table>";
+                sDocWiseTable += "</tbody></table>";
 
-                return Json(new { status = 0, data = str2, data1 = str1 });
+                return Json(new { status = 0, data = sDocWiseTable, data1 = sSupplyWiseTable });
 
             }
             catch (Exception e)

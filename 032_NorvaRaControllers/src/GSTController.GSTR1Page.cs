@@ -139,12 +139,12 @@ namespace NorvaRa.Controllers
                 else
                 {
 
-                    clscorProducts obj1 = new clscorProducts();
-                    obj1.productinfo = new List<clscorProducts>();
+                    clscorProducts objMultiEntityData = new clscorProducts();
+                    objMultiEntityData.productinfo = new List<clscorProducts>();
                     // A single entry with iMasterId 0 and an empty name gives the view one entity
                     // item when entities don't apply.
-                    obj1.productinfo.Add(new clscorProducts() { iMasterId = 0, sName = "" });
-                    ViewBag.Multientitydata = obj1;
+                    objMultiEntityData.productinfo.Add(new clscorProducts() { iMasterId = 0, sName = "" });
+                    ViewBag.Multientitydata = objMultiEntityData;
                     var strForm = "GSTR1";
                     List<IDName> vtype = objBLPreferences.GetGSTRVTypes(iCompId, strForm, ref strError);
                     // The voucher list is filtered only for the Lyte edition with a known product

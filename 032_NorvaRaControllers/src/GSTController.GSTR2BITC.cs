@@ -62,11 +62,11 @@ namespace NorvaRa.Controllers
                         return null;
                     }
 
-                    decimal d1, d2;
-                    d1 = d2 = 0;
+                    decimal dAggregateTurnOverLFY, dAggregateTurnOverAprJun;
+                    dAggregateTurnOverLFY = dAggregateTurnOverAprJun = 0;
 
-                    sTagGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, objPref.iTag, iMultiTag, ref bGroupFlag, ref d1, ref d2, ref strError);
-                    if(d1 <= 0)
+                    sTagGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, objPref.iTag, iMultiTag, ref bGroupFlag, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref strError);
+                    if(dAggregateTurnOverLFY <= 0)
                         return Json(new { status = 0, Message = "Aggregate Turnover Last Financial Year (ATO (Last FY)) is mandatory for selected tag (" + sBranch + ")." });
 
                     int PrefPOS = 0;
@@ -90,8 +90,8 @@ namespace NorvaRa.Controllers
                         iPrefPlaceofSupply = objBLGen.GetMultiEnityTagStateIsGroup(iCompId, objPref.iTag, iMultiTag, ref bGroupFlag, ref strError);
                         sPrefGSTIN = sTagGSTIN;
                     }
-                    objPref.fAggregateTurnOverLFY = d1;
-                    objPref.fAggregateTurnOverAprJun = d2;
+                    objPref.fAggregateTurnOverLFY = dAggregateTurnOverLFY;
+                    objPref.fAggregateTurnOverAprJun = dAggregateTurnOverAprJun;
                     sFldsMSME = objBLGen.GetMultiEnityTagIsGroup(iCompId, objPref.iTag, iMultiTag, ref strError);
                     if (string.IsNullOrWhiteSpace(sFldsMSME))
                     {

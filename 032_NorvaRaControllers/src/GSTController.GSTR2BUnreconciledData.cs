@@ -253,39 +253,39 @@ namespace NorvaRa.Controllers
                     int Slno = 1;
                     foreach (var dr in objG2BDt.FocusData)
                     {
-                        DataRow dr1 = dt.NewRow();
-                        dr1["SlNo"] = Slno++;                      
-                        dr1["Voucher Type"] = dr.VName;
-                        dr1["Voucher No"] = dr.InvNo;
+                        DataRow drExcelRow = dt.NewRow();
+                        drExcelRow["SlNo"] = Slno++;                      
+                        drExcelRow["Voucher Type"] = dr.VName;
+                        drExcelRow["Voucher No"] = dr.InvNo;
                         // For IMP and SEZ rows, the bill-of-entry number and date replace the bill
                         // number and bill date. Voucher Date is filled the same way in both
                         // branches.
                         if (dr.BusinessType == "IMP" || dr.BusinessType == "SEZ")
                         {
-                            dr1["Bill No"] = dr.BillofEntryNo;
+                            drExcelRow["Bill No"] = dr.BillofEntryNo;
                             // The leading apostrophe keeps the dates as text so the spreadsheet
                             // does not reformat them.
-                            dr1["Voucher Date"] = "'" + dr.InvDate;
-                            dr1["Bill Date"] = "'" + dr.BillofEntryDate;
+                            drExcelRow["Voucher Date"] = "'" + dr.InvDate;
+                            drExcelRow["Bill Date"] = "'" + dr.BillofEntryDate;
                         }
                         else
                         {
-                            dr1["Bill No"] = dr.BillNo;
-                            dr1["Voucher Date"] = "'" + dr.InvDate;
-                            dr1["Bill Date"] = "'" + dr.BillDate;
+                            drExcelRow["Bill No"] = dr.BillNo;
+                            drExcelRow["Voucher Date"] = "'" + dr.InvDate;
+                            drExcelRow["Bill Date"] = "'" + dr.BillDate;
                         }
 
-                        dr1["GSTIN"] = dr.GSTIN;
-                        dr1["Vendor"] = dr.CustomerVendor;
-                        dr1["Business Type"] = dr.BusinessType;
-                        dr1["Invoice Value"] = dr.InvValue;
-                        dr1["Taxable Value"] = dr.TaxableValue;
-                        dr1["CGST Amount"] = dr.CGST;
-                        dr1["SGST Amount"] = dr.SGST;
-                        dr1["IGST Amount"] = dr.IGST;
-                        dr1["Cess Amount"] = dr.Cess;
+                        drExcelRow["GSTIN"] = dr.GSTIN;
+                        drExcelRow["Vendor"] = dr.CustomerVendor;
+                        drExcelRow["Business Type"] = dr.BusinessType;
+                        drExcelRow["Invoice Value"] = dr.InvValue;
+                        drExcelRow["Taxable Value"] = dr.TaxableValue;
+                        drExcelRow["CGST Amount"] = dr.CGST;
+                        drExcelRow["SGST Amount"] = dr.SGST;
+                        drExcelRow["IGST Amount"] = dr.IGST;
+                        drExcelRow["Cess Amount"] = dr.Cess;
 
-                        dt.Rows.Add(dr1);
+                        dt.Rows.Add(drExcelRow);
                     }
 
                     dt.TableName = "Summary";

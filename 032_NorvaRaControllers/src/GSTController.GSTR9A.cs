@@ -336,12 +336,12 @@ namespace NorvaRa.Controllers
             // posted.
             string[] stringSeparators = new string[] { "-" };
             string[] sFY = fcboYear.Split(stringSeparators, StringSplitOptions.None);
-            string s1 = sFY[0];
-            string e1 = sFY[1];
-            string strStartQuarterDate = "01-04-" + s1;
+            string sStartYear = sFY[0];
+            string sEndYear = sFY[1];
+            string strStartQuarterDate = "01-04-" + sStartYear;
             Date selectedStartDate = objBLDateTime.StringToDate(strStartQuarterDate);
             int iStartQuarterDate = objBLDateTime.DateToInt(selectedStartDate);
-            string strEndQuarterDate = "31-03-" + e1;
+            string strEndQuarterDate = "31-03-" + sEndYear;
             Date selectedEndDate = objBLDateTime.StringToDate(strEndQuarterDate);
             int iEndQuarterDate = objBLDateTime.DateToInt(selectedEndDate);
 

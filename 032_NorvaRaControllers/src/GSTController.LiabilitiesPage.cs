@@ -109,11 +109,11 @@ namespace NorvaRa.Controllers
             // through the int date form and are shown as dd/MM/yyyy.
             int yearstart = objBLGen.GetAccountingYear(iCompId);
             int date = yearstart;
-            Date dt = new BL_DateTime().IntToDate(date);
+            Date dtStartDate = new BL_DateTime().IntToDate(date);
             int enddate = new BL_DateTime().StringToIntDate(DateTime.Now.ToString("dd/MM/yyyy")); ;
-            Date dt1 = new BL_DateTime().IntToDate(enddate);
-            ViewBag.Startdate = Convert.ToString(dt.ToString(("dd/MM/yyyy")));
-            ViewBag.enddate = Convert.ToString(dt1.ToString(("dd/MM/yyyy")));
+            Date dtEndDate = new BL_DateTime().IntToDate(enddate);
+            ViewBag.Startdate = Convert.ToString(dtStartDate.ToString(("dd/MM/yyyy")));
+            ViewBag.enddate = Convert.ToString(dtEndDate.ToString(("dd/MM/yyyy")));
 
             return View();
         }

@@ -368,8 +368,8 @@ namespace NorvaRa.Controllers
                         List<ClsMasterFields> objMasterValues = new List<ClsMasterFields>() { new ClsMasterFields { sMasterName = "Product", sDefaultValue = "0,Normal,1,Capital Goods,2,Exempted,3,Non-GST,4,Reverse Charge,5,Nil", sFieldName = "ProductCategory" } };
 
                         List<ClsMasterFields> objLst = objMasterValues;
-                        int i1 = objBLGen.UpdateMasterDefaultValue(iCompId, objLst, ref strError);
-                        if (i1 > 0)
+                        int iUpdatedCount = objBLGen.UpdateMasterDefaultValue(iCompId, objLst, ref strError);
+                        if (iUpdatedCount > 0)
                         {
 
                             FConvert.LogFile("Focus8GSTWUI.log", DateTime.Now.ToString() + " [Controller] Preference : UpdateMasterDefaultValue - Success ");
@@ -488,16 +488,16 @@ namespace NorvaRa.Controllers
                             strError = string.Empty;
                             List<GSTEInvoice> objLstEinvData = objBLPreferences.GetMETagEInvMastersData(iCompId, ref strError);
                             List<GSTEInvoice> objLstEinv = new List<GSTEInvoice>();
-                            foreach (GSTEInvoice obj1 in objMLst)
+                            foreach (GSTEInvoice objTagEInvoice in objMLst)
                             {
                                 if (iTagIsASeperateMaster > 0)
                                 {
-                                    SaveTaxpayerdetailsMultiEntity(iCompId, iTagIsASeperateMaster, obj.sPatchVersion, iCDIDNo, sCompanyCode, obj1.iTagMasterId, "", "", obj1.sUserName, obj1.sPassword, "");
+                                    SaveTaxpayerdetailsMultiEntity(iCompId, iTagIsASeperateMaster, obj.sPatchVersion, iCDIDNo, sCompanyCode, objTagEInvoice.iTagMasterId, "", "", objTagEInvoice.sUserName, objTagEInvoice.sPassword, "");
                                 }
                                 else
                                 {
-                                    obj.seInvoiceusername = obj1.sUserName;
-                                    obj.seInvoicePassword = obj1.sPassword;
+                                    obj.seInvoiceusername = objTagEInvoice.sUserName;
+                                    obj.seInvoicePassword = objTagEInvoice.sPassword;
                                     SaveTaxpayerdetails(obj, objintegration);
                                 }
                             }
@@ -750,11 +750,11 @@ namespace NorvaRa.Controllers
                                 List<GSTEWayBill> objLstEwayData = objBLPreferences.GetMETagEWBMastersData(iCompId, ref sMsg);
                                 List<GSTEWayBill> objLstEwa = new List<GSTEWayBill>();
                                 string sSSMsg = string.Empty;
-                                foreach (GSTEWayBill obj1 in objMLst)
+                                foreach (GSTEWayBill objTagEWayBill in objMLst)
                                 {
                                     if (iTagIsASeperateMaster > -1)
                                     {
-                                        SaveTaxpayerdetailsMultiEntity(iCompId, iTagIsASeperateMaster, obj.sPatchVersion, iCDIDNo, sCompanyCode, obj1.iTagMasterId, obj1.UserName, obj1.Password, "", "", "");
+                                        SaveTaxpayerdetailsMultiEntity(iCompId, iTagIsASeperateMaster, obj.sPatchVersion, iCDIDNo, sCompanyCode, objTagEWayBill.iTagMasterId, objTagEWayBill.UserName, objTagEWayBill.Password, "", "", "");
                                     }
                                     else
                                     {
@@ -881,8 +881,8 @@ namespace NorvaRa.Controllers
                             List<ClsMasterFields> objMasterValues = new List<ClsMasterFields>() { new ClsMasterFields { sMasterName = sTagMasterName, sDefaultValue = "0,B2B,1,B2C,2,EXP,3,IMP", sFieldName = "BusinessTypes" } };
 
                             List<ClsMasterFields> objLst = objMasterValues;
-                            int i1 = objBLGen.UpdateMasterDefaultValue(iCompId, objLst, ref strError);
-                            if (i1 > 0)
+                            int iUpdatedCount = objBLGen.UpdateMasterDefaultValue(iCompId, objLst, ref strError);
+                            if (iUpdatedCount > 0)
                             {
 
                                 FConvert.LogFile("Focus8GSTWUI.log", DateTime.Now.ToString() + " [Controller] SavePreferences: UpdateMasterDefaultValue - Success ");

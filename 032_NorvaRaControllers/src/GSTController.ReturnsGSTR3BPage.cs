@@ -40,8 +40,8 @@ namespace NorvaRa.Controllers
             else
             {
                 // Uses objPref.iTag from this company's preferences, loaded above.
-                List<ReturnsCredentials> obj1 = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError);
-                if (obj1.Count > 0) 
+                List<ReturnsCredentials> lstReturnsCredentials = objBLPreferences.GetReturnsCredentials(iCompId, objPref.iTag, ref strError);
+                if (lstReturnsCredentials.Count > 0) 
                 {
                     EnableAPI = "Enable";
                 }
