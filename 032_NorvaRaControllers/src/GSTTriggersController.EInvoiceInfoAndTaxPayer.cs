@@ -17,7 +17,7 @@ namespace NorvaRa.Controllers
         {
             string msg = "";
 
-            EWayBill obj1 = new EWayBill();
+            EWayBill objDashboardClient = new EWayBill();
             string strURL = GSTNConstants.EInvoiceActiveRechargeDetailsURL;
             long iCDID = iFocusCDID;
             bool bValreNix_Version = Convert.ToBoolean(Session["bValreNix_Version"]);
@@ -29,16 +29,16 @@ namespace NorvaRa.Controllers
             int iYearId = FConvert.GetYearId(iCompanyId);
             strGSTIN = FConvert.CompanyCodeFromId(iCompanyId - iYearId);
 
-            EWayBill objCnt1 = new EWayBill();
-            Focus.GSTN.API.Models.EWayBill.CheckTaxpayer objPrms1 = new Focus.GSTN.API.Models.EWayBill.CheckTaxpayer();
-            objPrms1.iCDIDNo = iCDID; objPrms1.sGSTINNo = strGSTIN;
-            string strActionUrl1 = GSTNConstants.Check_TaxpayerURL;
-            objPrms1.iCheckEnable = 5;
-            Focus.GSTN.API.Models.EWayBill.FResult objFResult1 = objCnt1.Check_Taxpayer(strActionUrl1, objPrms1);
-            if (objFResult1.iStatus == -1 || objFResult1.iStatus == 0)
+            EWayBill objTaxpayerClient = new EWayBill();
+            Focus.GSTN.API.Models.EWayBill.CheckTaxpayer objTaxpayerParams = new Focus.GSTN.API.Models.EWayBill.CheckTaxpayer();
+            objTaxpayerParams.iCDIDNo = iCDID; objTaxpayerParams.sGSTINNo = strGSTIN;
+            string strTaxpayerUrl = GSTNConstants.Check_TaxpayerURL;
+            objTaxpayerParams.iCheckEnable = 5;
+            Focus.GSTN.API.Models.EWayBill.FResult objTaxpayerResult = objTaxpayerClient.Check_Taxpayer(strTaxpayerUrl, objTaxpayerParams);
+            if (objTaxpayerResult.iStatus == -1 || objTaxpayerResult.iStatus == 0)
             { strGSTIN = string.Empty; }
 
-            Focus.GSTN.API.Models.EWayBill.FocusDashBoardData obj = obj1.GETEInvoiceDashboard(strURL, iCDID, strGSTIN);
+            Focus.GSTN.API.Models.EWayBill.FocusDashBoardData obj = objDashboardClient.GETEInvoiceDashboard(strURL, iCDID, strGSTIN);
 
             if (obj.data != null)
             {
@@ -62,12 +62,12 @@ namespace NorvaRa.Controllers
         /// <returns></returns>
         public ActionResult GetGetTaxPayerAPIData(int iCompId, long iFocusCDID)
         {
-            EWayBill obj1 = new EWayBill();
-            Focus.GSTN.API.Models.EWayBill.FResult obj = obj1.checkpaymentgateway();
+            EWayBill objPaymentGatewayClient = new EWayBill();
+            Focus.GSTN.API.Models.EWayBill.FResult obj = objPaymentGatewayClient.checkpaymentgateway();
             if (obj.iStatus == 1)
             {
                 string msg = "";
-                EWayBill obj2 = new EWayBill();
+                EWayBill objDashboardClient = new EWayBill();
                 string strURL = GSTNConstants.EInvoiceDashboardURL;
                 if (iFocusCDID == 0)
                 {
@@ -79,17 +79,17 @@ namespace NorvaRa.Controllers
                 int iYearId = FConvert.GetYearId(iCompId);
                 string strGSTIN = FConvert.CompanyCodeFromId(iCompId);
 
-                EWayBill objCnt1 = new EWayBill();
-                Focus.GSTN.API.Models.EWayBill.CheckTaxpayer objPrms1 = new Focus.GSTN.API.Models.EWayBill.CheckTaxpayer();
-                objPrms1.iCDIDNo = iFocusCDID; objPrms1.sGSTINNo = strGSTIN;
-                string strActionUrl1 = GSTNConstants.Check_TaxpayerURL;
-                objPrms1.iCheckEnable = 5;
-                Focus.GSTN.API.Models.EWayBill.FResult objFResult1 = objCnt1.Check_Taxpayer(strActionUrl1, objPrms1);
-                if (objFResult1.iStatus == -1 || objFResult1.iStatus == 0)
+                EWayBill objTaxpayerClient = new EWayBill();
+                Focus.GSTN.API.Models.EWayBill.CheckTaxpayer objTaxpayerParams = new Focus.GSTN.API.Models.EWayBill.CheckTaxpayer();
+                objTaxpayerParams.iCDIDNo = iFocusCDID; objTaxpayerParams.sGSTINNo = strGSTIN;
+                string strTaxpayerUrl = GSTNConstants.Check_TaxpayerURL;
+                objTaxpayerParams.iCheckEnable = 5;
+                Focus.GSTN.API.Models.EWayBill.FResult objTaxpayerResult = objTaxpayerClient.Check_Taxpayer(strTaxpayerUrl, objTaxpayerParams);
+                if (objTaxpayerResult.iStatus == -1 || objTaxpayerResult.iStatus == 0)
                 {
                     strGSTIN = string.Empty;
                 }
-                Focus.GSTN.API.Models.EWayBill.FocusDashBoardData data = obj2.GETEInvoiceDashboard(strURL, iFocusCDID, strGSTIN);
+                Focus.GSTN.API.Models.EWayBill.FocusDashBoardData data = objDashboardClient.GETEInvoiceDashboard(strURL, iFocusCDID, strGSTIN);
                 if (data.data != null)
                 {
                     try

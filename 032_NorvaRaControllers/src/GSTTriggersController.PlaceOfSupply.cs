@@ -840,8 +840,8 @@ namespace NorvaRa.Controllers
                 MissingMemberHandling = MissingMemberHandling.Ignore
             };
 
-            string str1 = "{\"data\":" + strReference + "}";
-            var refres = JsonConvert.DeserializeObject<ClsReferences>(str1, settings);
+            string strReferenceJson = "{\"data\":" + strReference + "}";
+            var refres = JsonConvert.DeserializeObject<ClsReferences>(strReferenceJson, settings);
 
             return refres;
 

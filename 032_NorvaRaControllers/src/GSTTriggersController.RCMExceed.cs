@@ -335,8 +335,8 @@ namespace NorvaRa.Controllers
                                         if (Convert.ToInt32(strVType[0].Tag) == 0)
                                         {
                                             int iVendor = 0;
-                                            string str3 = Convert.ToString(data.ToList().Where(x => x.sFieldName == "VendorAC").ToList()[0].FieldValue);
-                                            if (int.TryParse(str3, out iVendor))
+                                            string strVendorAC = Convert.ToString(data.ToList().Where(x => x.sFieldName == "VendorAC").ToList()[0].FieldValue);
+                                            if (int.TryParse(strVendorAC, out iVendor))
                                             { }
                                             if (iVendor > 0)
                                             {
@@ -517,8 +517,8 @@ namespace NorvaRa.Controllers
                                                 string strVendName = string.Empty;
                                                 if (data.ToList().Where(x => x.sFieldName == "VendorAC").ToList().Count() > 0)
                                                 {
-                                                    string str3 = Convert.ToString(data.ToList().Where(x => x.sFieldName == "VendorAC").ToList()[0].FieldValue);
-                                                    if (int.TryParse(str3, out iBookCash))
+                                                    string strVendorAC = Convert.ToString(data.ToList().Where(x => x.sFieldName == "VendorAC").ToList()[0].FieldValue);
+                                                    if (int.TryParse(strVendorAC, out iBookCash))
                                                     { }
                                                     if (iBookCash > 0)
                                                     {

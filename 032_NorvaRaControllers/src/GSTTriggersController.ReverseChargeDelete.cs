@@ -337,11 +337,11 @@ namespace NorvaRa.Controllers
  Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTWUI.log", DateTime.Now.ToString() + " [GSTTriggerController] ReverseChargeDelete : " + "Self-Invoice Monthly data not enabled in Preferences level.");
  return Json(new { Status = 0, Msg = "" });
  }
- DateTime dt1 = Convert.ToDateTime(objBLDate.IntToDateTime(lNewVNODate));
- string strDateFrom1 = "01" + "-" + Convert.ToInt32(dt1.Month) + "-" + Convert.ToInt32(dt1.Year);
- lFirstDayofMonth = objBLDate.DateToInt(objBLDate.StringToDate(strDateFrom1));
- int months = DateTime.DaysInMonth(Convert.ToInt32(dt1.Year), Convert.ToInt32(dt1.Month));
- string strDateTo = months + "-" + Convert.ToInt32(dt1.Month) + "-" + Convert.ToInt32(dt1.Year);
+ DateTime dtVoucherDate = Convert.ToDateTime(objBLDate.IntToDateTime(lNewVNODate));
+ string strDateFrom = "01" + "-" + Convert.ToInt32(dtVoucherDate.Month) + "-" + Convert.ToInt32(dtVoucherDate.Year);
+ lFirstDayofMonth = objBLDate.DateToInt(objBLDate.StringToDate(strDateFrom));
+ int months = DateTime.DaysInMonth(Convert.ToInt32(dtVoucherDate.Year), Convert.ToInt32(dtVoucherDate.Month));
+ string strDateTo = months + "-" + Convert.ToInt32(dtVoucherDate.Month) + "-" + Convert.ToInt32(dtVoucherDate.Year);
  lLastDayofMonth = objBLDate.DateToInt(objBLDate.StringToDate(strDateTo));
  }
  else
