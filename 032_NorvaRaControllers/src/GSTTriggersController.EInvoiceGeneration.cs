@@ -27,7 +27,6 @@ namespace NorvaRa.Controllers
         {
             #region Decalre Variable
 
-            //223126
             Stopwatch stopwatch = new Stopwatch();
             stopwatch.Start();
 
@@ -584,7 +583,7 @@ namespace NorvaRa.Controllers
 
                                     bool IsEWBByTransaction = false;
 
-                                    #region For E-INV-D-29829 -> Credit(Sales Return)/Debit(Sales Return)
+                                    #region Credit(Sales Return)/Debit(Sales Return)
                                     if (iVType == 5 || iVType == 6)
                                     {
                                         IsDebitCreditNote = true;
@@ -1091,7 +1090,6 @@ namespace NorvaRa.Controllers
                                     Session["status_from"] = oEInvoiceAPICallResponse.status_from;
 
 
-                                    //223126
                                     stopwatch.Stop();
 
                                     TimeSpan ts = stopwatch.Elapsed;

@@ -479,7 +479,7 @@ namespace NorvaRa.Controllers
                             return string.Empty;
                         }
 
-                        #region "US72086 - Ship To Details Overwriting on Print for Export Bills"
+                        #region "Ship To Details Overwriting on Print for Export Bills"
                         string sShipToState = string.Empty;
                         string sShipToStateName = string.Empty;
                         string sDispatchStateFrom = string.Empty;
