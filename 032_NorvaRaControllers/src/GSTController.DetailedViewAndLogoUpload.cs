@@ -513,8 +513,7 @@ namespace NorvaRa.Controllers
         {
             // Reads the whole file into memory and throws if the path does not exist.
             byte[] imageBytes = System.IO.File.ReadAllBytes(imgPath);
-            string base64String = Convert.ToBase64String(imageBytes);
-            return base64String;
+            return Convert.ToBase64String(imageBytes);
         }
         #endregion
     }

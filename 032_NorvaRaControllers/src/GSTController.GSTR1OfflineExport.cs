@@ -497,8 +497,7 @@ namespace NorvaRa.Controllers
                 Value = m.iValue.ToString()
             });
 
-            JsonResult jsn = (Json(lst, JsonRequestBehavior.AllowGet));
-            return jsn;
+            return Json(lst, JsonRequestBehavior.AllowGet);
 
         }
         #endregion

@@ -293,7 +293,6 @@ namespace NorvaRa.Controllers
                     using (XLWorkbook wb = new XLWorkbook())
                     {
                         var ws = wb.Worksheets.Add("UnReconcileData");
-                        DataTable dt2 = dt;
                         ws.Cell(1, 7).Value = "From DataTable";
                         // Rows 1–3 are merged title rows across columns A to O, collected in the
                         // "Titles" named range for shared styling. Row 4 is merged as a blank
@@ -312,15 +311,15 @@ namespace NorvaRa.Controllers
 
                         // The table header sits on row 5, so data rows start on row 6. This is why
                         // iRowNo begins at 6.
-                        var table = ws.Cell(5, 1).InsertTable(dt2.AsEnumerable());
+                        var table = ws.Cell(5, 1).InsertTable(dt.AsEnumerable());
                         ws.Tables.FirstOrDefault().ShowAutoFilter = false;
                         List<string> ColList = new List<string> {"Invoice Value","Taxable Value","CGST","SGST","IGST","Cess" };
                         int iRowNo = 6;
                         // Amount columns J to O are rewritten from FocusData with a numeric
                         // format, because the DataTable columns hold them as strings. This relies
-                        // on dt2 rows being in the same order as FocusData, which holds because dt
+                        // on dt rows being in the same order as FocusData, which holds because dt
                         // was filled by iterating that list.
-                        for (int rIndex = 0; rIndex < dt2.Rows.Count; rIndex++)
+                        for (int rIndex = 0; rIndex < dt.Rows.Count; rIndex++)
                         {
                             ws.Cell(iRowNo, "J").Value = objG2BDt.FocusData[rIndex].InvValue;
                             ws.Cell(iRowNo, "J").Style.NumberFormat.Format = "#,##0.00";

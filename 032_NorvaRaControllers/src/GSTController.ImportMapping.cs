@@ -144,8 +144,7 @@ namespace NorvaRa.Controllers
                 Text = m.Name,
                 Value = m.ID.ToString(),
             });
-            JsonResult result = Json(data, JsonRequestBehavior.AllowGet);
-            return result;
+            return Json(data, JsonRequestBehavior.AllowGet);
         }
 
         public JsonResult RbMappedAccountData(int iMapperType,  int iCompID)
@@ -164,8 +163,7 @@ namespace NorvaRa.Controllers
                 Text = m.Name,
                 Value = m.ID.ToString()
             });
-            JsonResult result = Json(data, JsonRequestBehavior.AllowGet);
-            return result;
+            return Json(data, JsonRequestBehavior.AllowGet);
         }
         
         #endregion

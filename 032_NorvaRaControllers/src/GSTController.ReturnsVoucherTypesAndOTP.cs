@@ -93,8 +93,7 @@ namespace NorvaRa.Controllers
         {
             try
             {
-                string FocusHostName = Request.UrlReferrer.AbsolutePath;
-                return FocusHostName;
+                return Request.UrlReferrer.AbsolutePath;
             }
             catch (Exception) { throw; }
         }
