@@ -841,9 +841,7 @@ namespace NorvaRa.Controllers
             };
 
             string strReferenceJson = "{\"data\":" + strReference + "}";
-            var refres = JsonConvert.DeserializeObject<ClsReferences>(strReferenceJson, settings);
-
-            return refres;
+            return JsonConvert.DeserializeObject<ClsReferences>(strReferenceJson, settings);
 
         }
 
