@@ -57,7 +57,7 @@ namespace NorvaRa.Controllers
                     }
 
                     decimal fAggregateTO = 0; decimal fAggregateTO_AprJun = 0;
-                    sTagGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, objPref.iTag, (Int32)iMultiTag, ref bIsGroup, ref fAggregateTO, ref fAggregateTO_AprJun, ref strError);
+                    sTagGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, objPref.iTag, iMultiTag, ref bIsGroup, ref fAggregateTO, ref fAggregateTO_AprJun, ref strError);
 
                     // Both checks run before the tag query is built, so a tag with no turnover or
                     // no GSTIN never reaches the data load.
@@ -70,7 +70,7 @@ namespace NorvaRa.Controllers
                     // GetGSTRUnReconcileData sees the entity values.
                     objPref.fAggregateTurnOverLFY = fAggregateTO; objPref.fAggregateTurnOverAprJun = fAggregateTO_AprJun;
 
-                    string sTagIds = objBLGen.GetMultiEnityTagIsGroup(iCompId, objPref.iTag, (Int32)iMultiTag, ref strError);
+                    string sTagIds = objBLGen.GetMultiEnityTagIsGroup(iCompId, objPref.iTag, iMultiTag, ref strError);
 
                     // If no group members come back, the selected tag id alone is used as the
                     // filter list.
