@@ -496,10 +496,10 @@ namespace NorvaRa.Controllers
                                                     return Json(new { result = 0, msg = "" });
                                                 }
                                                 DateTime _DateTime = Convert.ToDateTime(objBLDate.IntToDateTime(isDateInt));
-                                                string _FromDate = "01-" + Convert.ToInt32(_DateTime.Month) + "-" + Convert.ToInt32(_DateTime.Year);
+                                                string _FromDate = "01-" + _DateTime.Month + "-" + _DateTime.Year;
                                                 iFromDate = objBLDate.DateToInt(objBLDate.StringToDate(_FromDate));
-                                                int _Days = DateTime.DaysInMonth(Convert.ToInt32(_DateTime.Year), Convert.ToInt32(_DateTime.Month));
-                                                string _ToDate = _Days + "-" + Convert.ToInt32(_DateTime.Month) + "-" + Convert.ToInt32(_DateTime.Year);
+                                                int _Days = DateTime.DaysInMonth(_DateTime.Year, _DateTime.Month);
+                                                string _ToDate = _Days + "-" + _DateTime.Month + "-" + _DateTime.Year;
                                                 iToDate = objBLDate.DateToInt(objBLDate.StringToDate(_ToDate));
                                             }
                                             else

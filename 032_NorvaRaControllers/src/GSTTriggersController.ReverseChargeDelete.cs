@@ -338,10 +338,10 @@ namespace NorvaRa.Controllers
  return Json(new { Status = 0, Msg = "" });
  }
  DateTime dtVoucherDate = Convert.ToDateTime(objBLDate.IntToDateTime(lNewVNODate));
- string strDateFrom = "01" + "-" + Convert.ToInt32(dtVoucherDate.Month) + "-" + Convert.ToInt32(dtVoucherDate.Year);
+ string strDateFrom = "01" + "-" + dtVoucherDate.Month + "-" + dtVoucherDate.Year;
  lFirstDayofMonth = objBLDate.DateToInt(objBLDate.StringToDate(strDateFrom));
- int months = DateTime.DaysInMonth(Convert.ToInt32(dtVoucherDate.Year), Convert.ToInt32(dtVoucherDate.Month));
- string strDateTo = months + "-" + Convert.ToInt32(dtVoucherDate.Month) + "-" + Convert.ToInt32(dtVoucherDate.Year);
+ int months = DateTime.DaysInMonth(dtVoucherDate.Year, dtVoucherDate.Month);
+ string strDateTo = months + "-" + dtVoucherDate.Month + "-" + dtVoucherDate.Year;
  lLastDayofMonth = objBLDate.DateToInt(objBLDate.StringToDate(strDateTo));
  }
  else
