@@ -403,12 +403,12 @@ namespace NorvaRa.Controllers
                                                                 Boolean blnCancelIRN = true;
                                                                 if (!string.IsNullOrEmpty(sEInvAckDt))
                                                                 {
-                                                                    DateTime date3 = Convert.ToDateTime(sEInvAckDt);
+                                                                    DateTime dtAckDate = Convert.ToDateTime(sEInvAckDt);
                                                                     DateTime dtNow = DateTime.Now;
-                                                                    string sDate3 = dtNow.Year + "-" + (dtNow.Month.ToString().Length == 1 ? "0" + dtNow.Month : dtNow.Month.ToString()) + "-" + (dtNow.Day.ToString().Length == 1 ? "0" + dtNow.Day : dtNow.Day.ToString());
+                                                                    string sCurrentDate = dtNow.Year + "-" + (dtNow.Month.ToString().Length == 1 ? "0" + dtNow.Month : dtNow.Month.ToString()) + "-" + (dtNow.Day.ToString().Length == 1 ? "0" + dtNow.Day : dtNow.Day.ToString());
                                                                     string sTimE = dtNow.ToString("HH:mm:ss");
-                                                                    DateTime date4 = Convert.ToDateTime(sDate3 + " " + sTimE);
-                                                                    int TimeDifference = (date4 - date3).Days;
+                                                                    DateTime dtCurrent = Convert.ToDateTime(sCurrentDate + " " + sTimE);
+                                                                    int TimeDifference = (dtCurrent - dtAckDate).Days;
                                                                     if (TimeDifference > 0)
                                                                     {
                                                                         return Json(new { data = "eInvoice", iEInv = "1", sIRN = "IRN was generated before 24 hours. Do you want to continue in Focus?" });
@@ -886,12 +886,12 @@ namespace NorvaRa.Controllers
                                                         string sEWBGenOn = objewbgendata.sEWayBillGenDt;
                                                         string strkeyValue = string.Empty;
                                                         System.Globalization.CultureInfo provider = new System.Globalization.CultureInfo("en-GB");
-                                                        DateTime date3 = DateTime.Parse(sEWBGenOn, provider);
+                                                        DateTime dtEWBGenOn = DateTime.Parse(sEWBGenOn, provider);
                                                         DateTime dtNow = DateTime.Now;
-                                                        string sDate3 = dtNow.Year + "-" + (dtNow.Month.ToString().Length == 1 ? "0" + dtNow.Month : dtNow.Month.ToString()) + "-" + (dtNow.Day.ToString().Length == 1 ? "0" + dtNow.Day : dtNow.Day.ToString());
+                                                        string sCurrentDate = dtNow.Year + "-" + (dtNow.Month.ToString().Length == 1 ? "0" + dtNow.Month : dtNow.Month.ToString()) + "-" + (dtNow.Day.ToString().Length == 1 ? "0" + dtNow.Day : dtNow.Day.ToString());
                                                         string sTimE = dtNow.ToString("HH:mm:ss");
-                                                        DateTime date4 = Convert.ToDateTime(sDate3 + " " + sTimE);
-                                                        int TimeDifference = (date4 - date3).Days;
+                                                        DateTime dtCurrent = Convert.ToDateTime(sCurrentDate + " " + sTimE);
+                                                        int TimeDifference = (dtCurrent - dtEWBGenOn).Days;
                                                         if (TimeDifference > 0)
                                                         {
                                                             return Json(new { data = "eWaybill", iEInv = "1", sIRN = "e-Way Bill was generated before 24 hours. Do you want to continue in Focus?" });

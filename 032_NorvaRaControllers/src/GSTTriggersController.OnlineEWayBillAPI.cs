@@ -189,25 +189,25 @@ namespace NorvaRa.Controllers
                         DateTime dateTime = System.DateTime.Now;
                         string currentDate = "" + ((dateTime.Day.ToString().Length == 1) ? "0" + dateTime.Day.ToString() : dateTime.Day.ToString()) + "/" + ((dateTime.Month.ToString().Length == 1) ? "0" + dateTime.Month.ToString() : dateTime.Month.ToString()) + "/" + dateTime.Year + "";
                         dateTime = (DateTime)objBLDate.StringToDate(currentDate);
-                        var date1 = _objEwb.EWBValiduptoDt.Split(' ');
+                        var validUptoParts = _objEwb.EWBValiduptoDt.Split(' ');
                         // Stored dates may be "d/m/y" or "y-m-d", optionally followed by a time
                         // after a space. Only the part before the space is used.
-                        var date2 = date1[0].Contains("/") ? date1[0].Split('/') : date1[0].Split('-');
-                        string sFinalDate11 = "";
-                        if (date1[0].Contains("/"))
+                        var validUptoDateFields = validUptoParts[0].Contains("/") ? validUptoParts[0].Split('/') : validUptoParts[0].Split('-');
+                        string sValidUptoDate = "";
+                        if (validUptoParts[0].Contains("/"))
                         {
-                            sFinalDate11 = "" + ((date2[0].Length == 1) ? "0" + date2[0] : date2[0]) + "/" + ((date2[1].Length == 1) ? "0" + date2[1] : date2[1]) + "/" + date2[2] + "";
+                            sValidUptoDate = "" + ((validUptoDateFields[0].Length == 1) ? "0" + validUptoDateFields[0] : validUptoDateFields[0]) + "/" + ((validUptoDateFields[1].Length == 1) ? "0" + validUptoDateFields[1] : validUptoDateFields[1]) + "/" + validUptoDateFields[2] + "";
                         }
                         else
                         {
                             // The dash form is reordered to day/month/year so that both shapes
                             // reach StringToDate the same way.
-                            sFinalDate11 = "" + ((date2[2].Length == 1) ? "0" + date2[2] : date2[2]) + "/" + ((date2[1].Length == 1) ? "0" + date2[1] : date2[1]) + "/" + date2[0] + "";
+                            sValidUptoDate = "" + ((validUptoDateFields[2].Length == 1) ? "0" + validUptoDateFields[2] : validUptoDateFields[2]) + "/" + ((validUptoDateFields[1].Length == 1) ? "0" + validUptoDateFields[1] : validUptoDateFields[1]) + "/" + validUptoDateFields[0] + "";
                         }
-                        DateTime dateTime11 = (DateTime)objBLDate.StringToDate(sFinalDate11);
+                        DateTime validUpto = (DateTime)objBLDate.StringToDate(sValidUptoDate);
                         // The bill counts as expired only when today's date is later than its
                         // valid-upto date. A bill valid until today still passes.
-                        if (DateTime.Compare(dateTime, dateTime11) > 0)
+                        if (DateTime.Compare(dateTime, validUpto) > 0)
                         {
                             sValidationMsg = sValidationMsg + "[VoucherType : " + _objEwb.VName + " and VoucherNo : " + _objEwb.InvNo + "] E-Way bill validity period is expired" + Environment.NewLine;
                         }
@@ -219,19 +219,19 @@ namespace NorvaRa.Controllers
                     // generation adds the message.
                     if (!string.IsNullOrEmpty(_objEwb.EWBGenDt))
                     {
-                        var date3 = _objEwb.EWBGenDt.Split(' ');
-                        var date4 = date3[0].Contains("/") ? date3[0].Split('/') : date3[0].Split('-');
+                        var genDateParts = _objEwb.EWBGenDt.Split(' ');
+                        var genDateFields = genDateParts[0].Contains("/") ? genDateParts[0].Split('/') : genDateParts[0].Split('-');
                         string sFinalDate = "";
-                        if (date3[0].Contains("/"))
+                        if (genDateParts[0].Contains("/"))
                         {
-                            sFinalDate = "" + ((date4[0].Length == 1) ? "0" + date4[0] : date4[0]) + "/" + ((date4[1].Length == 1) ? "0" + date4[1] : date4[1]) + "/" + date4[2] + "";
+                            sFinalDate = "" + ((genDateFields[0].Length == 1) ? "0" + genDateFields[0] : genDateFields[0]) + "/" + ((genDateFields[1].Length == 1) ? "0" + genDateFields[1] : genDateFields[1]) + "/" + genDateFields[2] + "";
                         }
                         else
                         {
-                            sFinalDate = "" + ((date4[2].Length == 1) ? "0" + date4[2] : date4[2]) + "/" + ((date4[1].Length == 1) ? "0" + date4[1] : date4[1]) + "/" + date4[0] + "";
+                            sFinalDate = "" + ((genDateFields[2].Length == 1) ? "0" + genDateFields[2] : genDateFields[2]) + "/" + ((genDateFields[1].Length == 1) ? "0" + genDateFields[1] : genDateFields[1]) + "/" + genDateFields[0] + "";
                         }
-                        DateTime dateTime11 = objBLDate.AddGenTime((DateTime)objBLDate.StringToDate(sFinalDate), date3);
-                        if (DateTime.Compare(System.DateTime.Now.AddHours(-24), dateTime11) > 0)
+                        DateTime generatedAt = objBLDate.AddGenTime((DateTime)objBLDate.StringToDate(sFinalDate), genDateParts);
+                        if (DateTime.Compare(System.DateTime.Now.AddHours(-24), generatedAt) > 0)
                         {
                             sValidationMsg = sValidationMsg + "[VoucherType : " + _objEwb.VName + " and VoucherNo : " + _objEwb.InvNo + "] E-Way Bill was generated before 24 hours." + Environment.NewLine;
                         }
@@ -244,19 +244,19 @@ namespace NorvaRa.Controllers
                         DateTime dateTime = System.DateTime.Now;
                         string currentDate = "" + ((dateTime.Day.ToString().Length == 1) ? "0" + dateTime.Day.ToString() : dateTime.Day.ToString()) + "/" + ((dateTime.Month.ToString().Length == 1) ? "0" + dateTime.Month.ToString() : dateTime.Month.ToString()) + "/" + dateTime.Year + "";
                         dateTime = (DateTime)objBLDate.StringToDate(currentDate);
-                        var date1 = _objEwb.EWBValiduptoDt.Split(' ');
-                        var date2 = date1[0].Contains("/") ? date1[0].Split('/') : date1[0].Split('-');
-                        string sFinalDate11 = "";
-                        if (date1[0].Contains("/"))
+                        var validUptoParts = _objEwb.EWBValiduptoDt.Split(' ');
+                        var validUptoDateFields = validUptoParts[0].Contains("/") ? validUptoParts[0].Split('/') : validUptoParts[0].Split('-');
+                        string sValidUptoDate = "";
+                        if (validUptoParts[0].Contains("/"))
                         {
-                            sFinalDate11 = "" + ((date2[0].Length == 1) ? "0" + date2[0] : date2[0]) + "/" + ((date2[1].Length == 1) ? "0" + date2[1] : date2[1]) + "/" + date2[2] + "";
+                            sValidUptoDate = "" + ((validUptoDateFields[0].Length == 1) ? "0" + validUptoDateFields[0] : validUptoDateFields[0]) + "/" + ((validUptoDateFields[1].Length == 1) ? "0" + validUptoDateFields[1] : validUptoDateFields[1]) + "/" + validUptoDateFields[2] + "";
                         }
                         else
                         {
-                            sFinalDate11 = "" + ((date2[2].Length == 1) ? "0" + date2[2] : date2[2]) + "/" + ((date2[1].Length == 1) ? "0" + date2[1] : date2[1]) + "/" + date2[0] + "";
+                            sValidUptoDate = "" + ((validUptoDateFields[2].Length == 1) ? "0" + validUptoDateFields[2] : validUptoDateFields[2]) + "/" + ((validUptoDateFields[1].Length == 1) ? "0" + validUptoDateFields[1] : validUptoDateFields[1]) + "/" + validUptoDateFields[0] + "";
                         }
-                        DateTime dateTime11 = (DateTime)objBLDate.StringToDate(sFinalDate11);
-                        if (DateTime.Compare(dateTime, dateTime11) > 0)
+                        DateTime validUpto = (DateTime)objBLDate.StringToDate(sValidUptoDate);
+                        if (DateTime.Compare(dateTime, validUpto) > 0)
                         {
                             sValidationMsg = sValidationMsg + "[VoucherType : " + _objEwb.VName + " and VoucherNo : " + _objEwb.InvNo + "] E-Way bill validity period is expired" + Environment.NewLine;
                         }

@@ -336,8 +336,8 @@ namespace NorvaRa.Controllers
                                     {
                                         if (iSubLedger > 0)
                                         {
-                                            string msgg1 = string.Empty;
-                                            MAccount objMAccount = objBLGen.GetSubLedgerMasterDetails(iSubLedger, ref msgg1);
+                                            string sAccountError = string.Empty;
+                                            MAccount objMAccount = objBLGen.GetSubLedgerMasterDetails(iSubLedger, ref sAccountError);
                                             if (objMAccount != null)
                                             {
                                                 if (objMAccount.TypeofTaxpayer == (int)GSTTaxPayerType.UNB || objMAccount.TypeofTaxpayer == (int)GSTTaxPayerType.CCD || objMAccount.TypeofTaxpayer == (int)GSTTaxPayerType.OIE)
@@ -351,8 +351,8 @@ namespace NorvaRa.Controllers
                                     {
                                         if (iBook > 0)
                                         {
-                                            string msgg1 = string.Empty;
-                                            MAccount objMAccount = objBLGen.GetAccountMasterDetails(iBook, ref msgg1);
+                                            string sAccountError = string.Empty;
+                                            MAccount objMAccount = objBLGen.GetAccountMasterDetails(iBook, ref sAccountError);
                                             if (objMAccount != null)
                                             {
                                                 if (objMAccount.TypeofTaxpayer == (int)GSTTaxPayerType.UNB || objMAccount.TypeofTaxpayer == (int)GSTTaxPayerType.CCD || objMAccount.TypeofTaxpayer == (int)GSTTaxPayerType.OIE)
@@ -794,8 +794,8 @@ namespace NorvaRa.Controllers
                                 {
                                     if (iSubLedger > 0)
                                     {
-                                        string msgg1 = string.Empty;
-                                        MAccount objMAccount = objBLGen.GetSubLedgerMasterDetails(iSubLedger, ref msgg1);
+                                        string sAccountError = string.Empty;
+                                        MAccount objMAccount = objBLGen.GetSubLedgerMasterDetails(iSubLedger, ref sAccountError);
                                         if (objMAccount != null)
                                         {
                                             if (objMAccount.TypeofTaxpayer == (int)GSTTaxPayerType.UNB || objMAccount.TypeofTaxpayer == (int)GSTTaxPayerType.CCD || objMAccount.TypeofTaxpayer == (int)GSTTaxPayerType.OIE)
@@ -809,8 +809,8 @@ namespace NorvaRa.Controllers
                                 {
                                     if (iBook > 0)
                                     {
-                                        string msgg1 = string.Empty;
-                                        MAccount objMAccount = objBLGen.GetAccountMasterDetails(iBook, ref msgg1);
+                                        string sAccountError = string.Empty;
+                                        MAccount objMAccount = objBLGen.GetAccountMasterDetails(iBook, ref sAccountError);
                                         if (objMAccount != null)
                                         {
                                             if (objMAccount.TypeofTaxpayer == (int)GSTTaxPayerType.UNB || objMAccount.TypeofTaxpayer == (int)GSTTaxPayerType.CCD || objMAccount.TypeofTaxpayer == (int)GSTTaxPayerType.OIE)
