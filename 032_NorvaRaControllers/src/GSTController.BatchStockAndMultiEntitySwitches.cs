@@ -50,50 +50,50 @@ namespace NorvaRa.Controllers
                             CategoryName = JsonObj.data[0].Name;
                         }
                     }
-                    var url2 = sURLAPI + "/utility/preferences/" + CategoryName;
+                    var urlCategoryPrefs = sURLAPI + "/utility/preferences/" + CategoryName;
                     ServicePointManager.Expect100Continue = true;
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                    var response2 = client.DownloadString(url2);
-                    var JsonObj2 = new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<IxlaBex.GST.BL.BLGeneralW.RootCategoriesObj>(response2);
-                    if (JsonObj2 != null)
+                    var responseCategoryPrefs = client.DownloadString(urlCategoryPrefs);
+                    var JsonObjCategoryPrefs = new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<IxlaBex.GST.BL.BLGeneralW.RootCategoriesObj>(responseCategoryPrefs);
+                    if (JsonObjCategoryPrefs != null)
                     {
-                        if (JsonObj2.data.Count > 0)
+                        if (JsonObjCategoryPrefs.data.Count > 0)
                         {
-                            JsonObj2.data = JsonObj2.data.Where(x => x.Description == "EnableBatchNumbers").ToList();
-                            if (JsonObj2.data.Count > 0)
+                            JsonObjCategoryPrefs.data = JsonObjCategoryPrefs.data.Where(x => x.Description == "EnableBatchNumbers").ToList();
+                            if (JsonObjCategoryPrefs.data.Count > 0)
                             {
-                                SubCaegoryId = Convert.ToString(JsonObj2.data[0].Id);
-                                SubCategoryName = JsonObj2.data[0].Name;
+                                SubCaegoryId = Convert.ToString(JsonObjCategoryPrefs.data[0].Id);
+                                SubCategoryName = JsonObjCategoryPrefs.data[0].Name;
                             }
                         }
                     }
-                    var url3 = sURLAPI + "/utility/savepreferences/help";
+                    var urlSaveHelp = sURLAPI + "/utility/savepreferences/help";
                     ServicePointManager.Expect100Continue = true;
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                    var response3 = client.DownloadString(url3);
-                    var JsonObj3 = new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<IxlaBex.GST.BL.BLGeneralW.SavePrefRootObject>(response3);
-                    if (JsonObj3.result == 1)
+                    var responseSaveHelp = client.DownloadString(urlSaveHelp);
+                    var JsonObjSavePrefs = new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<IxlaBex.GST.BL.BLGeneralW.SavePrefRootObject>(responseSaveHelp);
+                    if (JsonObjSavePrefs.result == 1)
                     {
-                        JsonObj3.data[0].CategoryId = Id;
-                        JsonObj3.data[0].CategoryName = CategoryName;
-                        JsonObj3.data[0].PreferenceIdValues[0].SubCategoryId = SubCaegoryId;
+                        JsonObjSavePrefs.data[0].CategoryId = Id;
+                        JsonObjSavePrefs.data[0].CategoryName = CategoryName;
+                        JsonObjSavePrefs.data[0].PreferenceIdValues[0].SubCategoryId = SubCaegoryId;
                         if (bBatch == true)
                         {
-                            JsonObj3.data[0].PreferenceIdValues[0].Value = "1";
+                            JsonObjSavePrefs.data[0].PreferenceIdValues[0].Value = "1";
                         }
                         else
                         {
-                            JsonObj3.data[0].PreferenceIdValues[0].Value = "0";
+                            JsonObjSavePrefs.data[0].PreferenceIdValues[0].Value = "0";
                         }
                     }
                     var serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
-                    var sJson = serializer.Serialize(JsonObj3);
+                    var sJson = serializer.Serialize(JsonObjSavePrefs);
                     client.Headers.Add("Content-Type", "application/json");
                     ServicePointManager.Expect100Continue = true;
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                    var response4 = client.UploadString(sURLAPI + "/utility/savepreferences", sJson);
-                    var JsonObj4 = new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<IxlaBex.GST.BL.BLGeneralW.ResultRootObject>(response4);
-                    if (JsonObj4.result == 1)
+                    var responseSave = client.UploadString(sURLAPI + "/utility/savepreferences", sJson);
+                    var JsonObjSaveResult = new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<IxlaBex.GST.BL.BLGeneralW.ResultRootObject>(responseSave);
+                    if (JsonObjSaveResult.result == 1)
                     {
                         List<int> liVouList = objBlWGen.GetTotalList_Vouchers();
                         for(int i = 0; i < liVouList.Count; i++)
@@ -116,7 +116,7 @@ namespace NorvaRa.Controllers
                             else
                                 FConvert.LogFile("NorvaRaLytePreference.log", System.DateTime.Now.ToString() + " Views Refresh  in VoucherType : " + liVouList[i] + " Failed Array Response" + dataView + "");
                         }
-                        return Json(new { result = 1, message = JsonObj4.data[0].Result });
+                        return Json(new { result = 1, message = JsonObjSaveResult.data[0].Result });
                     }
                     else
                     {
@@ -141,7 +141,7 @@ namespace NorvaRa.Controllers
                             else
                                 FConvert.LogFile("NorvaRaLytePreference.log", System.DateTime.Now.ToString() + " Views Refresh  in VoucherType : " + liVouList[i] + " Failed Array Response" + dataView + "");
                         }
-                        return Json(new { result = 0, message = JsonObj4.message });
+                        return Json(new { result = 0, message = JsonObjSaveResult.message });
                     }
                 }
                 catch (Exception ex)
@@ -180,56 +180,56 @@ namespace NorvaRa.Controllers
                             CategoryName = JsonObj.data[0].Name;
                         }
                     }
-                    var url2 = sURLAPI + "/utility/preferences/" + CategoryName;
+                    var urlCategoryPrefs = sURLAPI + "/utility/preferences/" + CategoryName;
                     ServicePointManager.Expect100Continue = true;
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                    var response2 = client.DownloadString(url2);
-                    var JsonObj2 = new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<IxlaBex.GST.BL.BLGeneralW.RootCategoriesObj>(response2);
-                    if (JsonObj2 != null)
+                    var responseCategoryPrefs = client.DownloadString(urlCategoryPrefs);
+                    var JsonObjCategoryPrefs = new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<IxlaBex.GST.BL.BLGeneralW.RootCategoriesObj>(responseCategoryPrefs);
+                    if (JsonObjCategoryPrefs != null)
                     {
-                        if (JsonObj2.data.Count > 0)
+                        if (JsonObjCategoryPrefs.data.Count > 0)
                         {
-                            JsonObj2.data = JsonObj2.data.Where(x => x.Description == "CheckNegativeStock").ToList();
-                            if (JsonObj2.data.Count > 0)
+                            JsonObjCategoryPrefs.data = JsonObjCategoryPrefs.data.Where(x => x.Description == "CheckNegativeStock").ToList();
+                            if (JsonObjCategoryPrefs.data.Count > 0)
                             {
-                                SubCaegoryId = Convert.ToString(JsonObj2.data[0].Id);
-                                SubCategoryName = JsonObj2.data[0].Name;
+                                SubCaegoryId = Convert.ToString(JsonObjCategoryPrefs.data[0].Id);
+                                SubCategoryName = JsonObjCategoryPrefs.data[0].Name;
                             }
                         }
                     }
-                    var url3 = sURLAPI + "/utility/savepreferences/help";
+                    var urlSaveHelp = sURLAPI + "/utility/savepreferences/help";
                     ServicePointManager.Expect100Continue = true;
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                    var response3 = client.DownloadString(url3);
-                    var JsonObj3 = new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<IxlaBex.GST.BL.BLGeneralW.SavePrefRootObject>(response3);
-                    if (JsonObj3.result == 1)
+                    var responseSaveHelp = client.DownloadString(urlSaveHelp);
+                    var JsonObjSavePrefs = new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<IxlaBex.GST.BL.BLGeneralW.SavePrefRootObject>(responseSaveHelp);
+                    if (JsonObjSavePrefs.result == 1)
                     {
-                        JsonObj3.data[0].CategoryId = Id;
-                        JsonObj3.data[0].CategoryName = CategoryName;
-                        JsonObj3.data[0].PreferenceIdValues[0].SubCategoryId = SubCaegoryId;
+                        JsonObjSavePrefs.data[0].CategoryId = Id;
+                        JsonObjSavePrefs.data[0].CategoryName = CategoryName;
+                        JsonObjSavePrefs.data[0].PreferenceIdValues[0].SubCategoryId = SubCaegoryId;
                         if(bNegitiveStock == true)
                         {
-                            JsonObj3.data[0].PreferenceIdValues[0].Value = "0";
+                            JsonObjSavePrefs.data[0].PreferenceIdValues[0].Value = "0";
                         }
                         else
                         {
-                            JsonObj3.data[0].PreferenceIdValues[0].Value = "1";
+                            JsonObjSavePrefs.data[0].PreferenceIdValues[0].Value = "1";
                         }
                     }
                     var serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
-                    var sJson = serializer.Serialize(JsonObj3);
+                    var sJson = serializer.Serialize(JsonObjSavePrefs);
                     client.Headers.Add("Content-Type", "application/json");
                     ServicePointManager.Expect100Continue = true;
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                    var response4 = client.UploadString(sURLAPI + "/utility/savepreferences", sJson);
-                    var JsonObj4 = new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<IxlaBex.GST.BL.BLGeneralW.ResultRootObject>(response4);
-                    if (JsonObj4.result == 1)
+                    var responseSave = client.UploadString(sURLAPI + "/utility/savepreferences", sJson);
+                    var JsonObjSaveResult = new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<IxlaBex.GST.BL.BLGeneralW.ResultRootObject>(responseSave);
+                    if (JsonObjSaveResult.result == 1)
                     {
-                        return Json(new { result = 1, message = JsonObj4.data[0].Result });
+                        return Json(new { result = 1, message = JsonObjSaveResult.data[0].Result });
                     }
                     else
                     {
-                        return Json(new { result = 0, message = JsonObj4.message });
+                        return Json(new { result = 0, message = JsonObjSaveResult.message });
                     }
                 }
                 catch (Exception ex)
@@ -275,43 +275,43 @@ namespace NorvaRa.Controllers
                         client.Headers.Add("Content-Type", "application/json");
                         ServicePointManager.Expect100Continue = true;
                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                        var response2 = client.UploadString(sURLAPI + "/utility/savepreferences", sJson);
-                         var JsonObj2 = new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<IxlaBex.GST.BL.BLGeneralW.ResultRootObject>(response2);
-                         if (JsonObj2.result == 1)
+                        var responseAccountingTag = client.UploadString(sURLAPI + "/utility/savepreferences", sJson);
+                         var JsonObjAccountingTagResult = new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<IxlaBex.GST.BL.BLGeneralW.ResultRootObject>(responseAccountingTag);
+                         if (JsonObjAccountingTagResult.result == 1)
                          {
                              FConvert.LogFile("NorvaRaLytePreference.log", System.DateTime.Now.ToString() + " Accounting Tag set successfully");
                          }
                          else
                          {
-                             FConvert.LogFile("NorvaRaLytePreference.log", System.DateTime.Now.ToString() + " Accounting Tag Failed Responce" + response2);
+                             FConvert.LogFile("NorvaRaLytePreference.log", System.DateTime.Now.ToString() + " Accounting Tag Failed Responce" + responseAccountingTag);
                          }
 
                         //Inventory Tag
-                        var JsonObj1 = new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<IxlaBex.GST.BL.BLGeneralW.SavePrefRootObject>(response);
-                        if (JsonObj1.result == 1)
+                        var JsonObjInventoryTag = new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<IxlaBex.GST.BL.BLGeneralW.SavePrefRootObject>(response);
+                        if (JsonObjInventoryTag.result == 1)
                         {
-                            JsonObj1.data[0].CategoryId = "0";
-                            JsonObj1.data[0].CategoryName = "Tag";
-                            JsonObj1.data[0].PreferenceIdValues[0].SubCategoryId = "1";
+                            JsonObjInventoryTag.data[0].CategoryId = "0";
+                            JsonObjInventoryTag.data[0].CategoryName = "Tag";
+                            JsonObjInventoryTag.data[0].PreferenceIdValues[0].SubCategoryId = "1";
                             if (bActiveTag == false)
                             {
-                                JsonObj1.data[0].PreferenceIdValues[0].Value = "-1";
+                                JsonObjInventoryTag.data[0].PreferenceIdValues[0].Value = "-1";
                             }
                         }
-                        var serializer1 = new System.Web.Script.Serialization.JavaScriptSerializer();
-                        var Json1 = serializer1.Serialize(JsonObj1);
+                        var serializerInventoryTag = new System.Web.Script.Serialization.JavaScriptSerializer();
+                        var sJsonInventoryTag = serializerInventoryTag.Serialize(JsonObjInventoryTag);
                         client.Headers.Add("Content-Type", "application/json");
                         ServicePointManager.Expect100Continue = true;
                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                        var response3 = client.UploadString(sURLAPI + "/utility/savepreferences", Json1);
-                         var JsonObj3 = new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<IxlaBex.GST.BL.BLGeneralW.ResultRootObject>(response3);
-                         if (JsonObj3.result == 1)
+                        var responseInventoryTag = client.UploadString(sURLAPI + "/utility/savepreferences", sJsonInventoryTag);
+                         var JsonObjInventoryTagResult = new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<IxlaBex.GST.BL.BLGeneralW.ResultRootObject>(responseInventoryTag);
+                         if (JsonObjInventoryTagResult.result == 1)
                          {
                              FConvert.LogFile("NorvaRaLytePreference.log", System.DateTime.Now.ToString() + " Inventory Tag set successfully");
                          }
                          else
                          {
-                             FConvert.LogFile("NorvaRaLytePreference.log", System.DateTime.Now.ToString() + " Inventory Tag Failed Responce" + response3);
+                             FConvert.LogFile("NorvaRaLytePreference.log", System.DateTime.Now.ToString() + " Inventory Tag Failed Responce" + responseInventoryTag);
                          }
                     }
                     return Json(new { result = 1, message = "" });

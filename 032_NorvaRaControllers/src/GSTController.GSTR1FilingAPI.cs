@@ -267,8 +267,8 @@ namespace NorvaRa.Controllers
                                 g.jsondata = "";
                                 rawEVCJsonResult = string.Empty;
                                 EVCJsonResult = new ReturnsStatusInfo();
-                                bool bResultOffline1 = objBLGen.GSTReturnsAPI(1, g, ref rawEVCJsonResult, ref EVCJsonResult, ref sSubmitError);
-                                if (bResultOffline1)
+                                bool bSubmitted = objBLGen.GSTReturnsAPI(1, g, ref rawEVCJsonResult, ref EVCJsonResult, ref sSubmitError);
+                                if (bSubmitted)
                                 {
                                     if (EVCJsonResult != null)
                                     {
@@ -302,8 +302,8 @@ namespace NorvaRa.Controllers
                                 // portal to send the EVC OTP, and the response tells the client to
                                 // collect it and call again with sEVCOTP set. That second call
                                 // skips the submit and goes straight to filing.
-                                bool bResultOffline2 = objBLGen.GSTGETReturnsAPI(1, g, ref rawEVCJsonResult, ref EVCJsonResult, ref strError);
-                                if (bResultOffline2)
+                                bool bOTPRequested = objBLGen.GSTGETReturnsAPI(1, g, ref rawEVCJsonResult, ref EVCJsonResult, ref strError);
+                                if (bOTPRequested)
                                 {
                                     return Json(new { success = false, msg = "EVCOTP", gstin = gstin, userid = userid, StateCD = StateCD });
                                 }
@@ -324,8 +324,8 @@ namespace NorvaRa.Controllers
                                 rawEVCJsonResult = string.Empty;
                                 EVCJsonResult = new ReturnsStatusInfo();
                                 strError = string.Empty;
-                                bool bResultOffline2 = objBLGen.GSTReturnsAPI(1, g, ref rawEVCJsonResult, ref EVCJsonResult, ref strError);
-                                if (bResultOffline2)
+                                bool bFiled = objBLGen.GSTReturnsAPI(1, g, ref rawEVCJsonResult, ref EVCJsonResult, ref strError);
+                                if (bFiled)
                                 {
                                     if (EVCJsonResult != null && EVCJsonResult.data != null)
                                     {
@@ -584,8 +584,8 @@ namespace NorvaRa.Controllers
                             g.jsondata = "";
                             string rawEVCJsonResult = string.Empty;
                             ReturnsStatusInfo EVCJsonResult = new ReturnsStatusInfo();
-                            bool bResultOffline1 = objBLGen.GSTReturnsAPI(1, g, ref rawEVCJsonResult, ref EVCJsonResult, ref strError);
-                            if (bResultOffline1)
+                            bool bSubmitted = objBLGen.GSTReturnsAPI(1, g, ref rawEVCJsonResult, ref EVCJsonResult, ref strError);
+                            if (bSubmitted)
                             {
                                 if (EVCJsonResult != null && EVCJsonResult.data != null)
                                 {

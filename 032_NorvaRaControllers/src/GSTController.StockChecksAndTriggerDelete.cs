@@ -89,12 +89,12 @@ namespace NorvaRa.Controllers
                                 }
 
                                 //Inventory Negitive Stock
-                                var url1 = FocusApiBaseURL + "/utility/preferences/Inventory/1";
+                                var urlNegativeStock = FocusApiBaseURL + "/utility/preferences/Inventory/1";
                                 ServicePointManager.Expect100Continue = true;
                                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                                var result1 = wc.DownloadString(url1);
-                                var ser1 = new System.Web.Script.Serialization.JavaScriptSerializer();
-                                IxlaBex.GST.BL.BLGeneralW.ResultRootObject strNegitive = ser1.Deserialize<IxlaBex.GST.BL.BLGeneralW.ResultRootObject>(result1);
+                                var resultNegativeStock = wc.DownloadString(urlNegativeStock);
+                                var serNegativeStock = new System.Web.Script.Serialization.JavaScriptSerializer();
+                                IxlaBex.GST.BL.BLGeneralW.ResultRootObject strNegitive = serNegativeStock.Deserialize<IxlaBex.GST.BL.BLGeneralW.ResultRootObject>(resultNegativeStock);
                                 if (strNegitive != null)
                                 {
                                     if (strNegitive.data != null && strNegitive.data.Count > 0)
@@ -131,12 +131,12 @@ namespace NorvaRa.Controllers
                                 }
 
                                 //Inventory Negitive Stock
-                                var url1 = FocusApiBaseURL + "/utility/preferences/Inventory/1";
+                                var urlNegativeStock = FocusApiBaseURL + "/utility/preferences/Inventory/1";
                                 ServicePointManager.Expect100Continue = true;
                                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                                var result1 = wc.DownloadString(url1);
-                                var ser1 = new System.Web.Script.Serialization.JavaScriptSerializer();
-                                IxlaBex.GST.BL.BLGeneralW.ResultRootObject strNegitive = ser1.Deserialize<IxlaBex.GST.BL.BLGeneralW.ResultRootObject>(result1);
+                                var resultNegativeStock = wc.DownloadString(urlNegativeStock);
+                                var serNegativeStock = new System.Web.Script.Serialization.JavaScriptSerializer();
+                                IxlaBex.GST.BL.BLGeneralW.ResultRootObject strNegitive = serNegativeStock.Deserialize<IxlaBex.GST.BL.BLGeneralW.ResultRootObject>(resultNegativeStock);
                                 if (strNegitive != null)
                                 {
                                     if (strNegitive.data != null && strNegitive.data.Count > 0)
