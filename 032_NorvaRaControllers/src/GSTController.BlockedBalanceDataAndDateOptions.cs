@@ -180,9 +180,9 @@ namespace NorvaRa.Controllers
                         break;
                     case 2:  //  Today - return todays as from and to date
                         DateTime today = (DateTime)DateTime.Now;
-                        DateTime today1 = new DateTime(today.Year, today.Month, today.Day);
-                        FromdueDate = today1;
-                        TodueDate = today1;
+                        DateTime todayDate = new DateTime(today.Year, today.Month, today.Day);
+                        FromdueDate = todayDate;
+                        TodueDate = todayDate;
                         break;
                     case 3:  // Current Year - return start and end date as current year 
                         DateTime currentfinyear = DateTime.Now;

@@ -372,14 +372,14 @@ namespace NorvaRa.Controllers
                                     // exception is reported through the catch as connectionValue
                                     // false.
                                     var data1 = new { connectionValue = true, iedata = sIEData, IEInvoiceNo = compairdata[0].InvNo, IEInvoiceDate = compairdata[0].InvDate, IEBillNo = sBillNo, IEBillDate = compairdata[0].BillDate, IEGSTINNo = compairdata[0].GSTIN, IECV = sCV, gridnameF = gridname };
-                                    JObject jsonData1 = JObject.FromObject(data1);
-                                    return Content(jsonData1.ToString());
+                                    JObject jsonReply = JObject.FromObject(data1);
+                                    return Content(jsonReply.ToString());
                                 }
                                 else if (gridname == "fgMismatchedData")
                                 {
                                     var data2 = new { connectionValue = true, iedata = sIEData, IEInvoiceNo = compairdata[0].InvNo, IEInvoiceDate = compairdata[0].InvDate, IEGSTINNo = compairdata[0].GSTIN, IECV = sCV, gridnameF = gridname, adata = sEData, AInvoiceNo = selectedData[0].InvNo, AInvoiceDate = selectedData[0].InvDate, ABillNo = selectedData[0].BillNo, ABillDate = selectedData[0].BillDate, AGSTINNO = selectedData[0].GSTIN, ACV = selectedData[0].CustomerVendor };
-                                    JObject jsonData1 = JObject.FromObject(data2);
-                                    return Content(jsonData1.ToString());
+                                    JObject jsonReply = JObject.FromObject(data2);
+                                    return Content(jsonReply.ToString());
                                 }
 
                             }
@@ -396,8 +396,8 @@ namespace NorvaRa.Controllers
                 // client can tell them apart from a result.
                 Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTWUI.log", DateTime.Now.ToString() + " [GSTController] : GSTR2ADetaileView1" + ex.Message);
                 var data = new { connectionValue = false, Message = ex.Message };
-                JObject jsonData1 = JObject.FromObject(data);
-                return Content(jsonData1.ToString());
+                JObject jsonReply = JObject.FromObject(data);
+                return Content(jsonReply.ToString());
             }
         }
         #endregion"

@@ -210,8 +210,8 @@ namespace NorvaRa.Controllers
                     g.sCompanyCode = FConvert.CompanyCodeFromId(CompanyId);
                     g.apiaction = "OTPREQUEST";
                     string sAccessToken = string.Empty;
-                    bool bAccessToken1 = objBLGen.GSTReturnsAPIAccessToken(g, ref sAccessToken, ref strError);
-                    if (bAccessToken1)
+                    bool bAccessTokenReceived = objBLGen.GSTReturnsAPIAccessToken(g, ref sAccessToken, ref strError);
+                    if (bAccessTokenReceived)
                     {
                         // The token call can succeed yet return no token. That means the portal
                         // session needs a one-time password, and the client is told so with the
@@ -561,8 +561,8 @@ namespace NorvaRa.Controllers
                     g.sCompanyCode = FConvert.CompanyCodeFromId(CompanyId);
                     g.apiaction = "OTPREQUEST";
                     string sAccessToken = string.Empty;
-                    bool bAccessToken1 = objBLGen.GSTReturnsAPIAccessToken(g, ref sAccessToken, ref strError);
-                    if (bAccessToken1)
+                    bool bAccessTokenReceived = objBLGen.GSTReturnsAPIAccessToken(g, ref sAccessToken, ref strError);
+                    if (bAccessTokenReceived)
                     {
                         if (string.IsNullOrWhiteSpace(sAccessToken))
                         {
@@ -687,8 +687,8 @@ namespace NorvaRa.Controllers
             g.apiaction = "OTPREQUEST";
             string sAccessToken = string.Empty;
             strError = string.Empty;
-            bool bAccessToken1 = objBLGen.GSTReturnsAPIAccessToken(g, ref sAccessToken, ref strError);
-            if (bAccessToken1)
+            bool bAccessTokenReceived = objBLGen.GSTReturnsAPIAccessToken(g, ref sAccessToken, ref strError);
+            if (bAccessTokenReceived)
             {
                 // A blank token means an OTP is needed. The popup flag is raised, no section is
                 // fetched, and an empty total is returned.

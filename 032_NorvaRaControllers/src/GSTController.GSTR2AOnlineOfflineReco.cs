@@ -299,10 +299,10 @@ namespace NorvaRa.Controllers
                         return null;
 
                     string driveName = AppDomain.CurrentDomain.BaseDirectory.ToString();
-                    string path1 = driveName + "GSTExtractJson";
-                    path1 = driveName.Substring(0, 3) + "GSTExtractJson\\" + Guid.NewGuid().ToString("N");
-                    ZipFile.ExtractToDirectory(FileNamewithPath, path1);
-                    cFileUploaded = path1;
+                    string sExtractFolder = driveName + "GSTExtractJson";
+                    sExtractFolder = driveName.Substring(0, 3) + "GSTExtractJson\\" + Guid.NewGuid().ToString("N");
+                    ZipFile.ExtractToDirectory(FileNamewithPath, sExtractFolder);
+                    cFileUploaded = sExtractFolder;
 
                     if (!Directory.Exists(cFileUploaded))
                     {

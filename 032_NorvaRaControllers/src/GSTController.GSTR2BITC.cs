@@ -412,11 +412,11 @@ namespace NorvaRa.Controllers
                         if (extension == ".zip")
                         {
                             //extract the zip file and upload all the files
-                            string path1 = Server.MapPath("~/Uploads");
+                            string sUploadFolder = Server.MapPath("~/Uploads");
                             string sUploadFileName = Guid.NewGuid().ToString("N") + Path.GetExtension(file.FileName);
-                            if (CreateFolderIfNeeded(path1))
+                            if (CreateFolderIfNeeded(sUploadFolder))
                             {
-                                file.SaveAs(System.IO.Path.Combine(path1, sUploadFileName));
+                                file.SaveAs(System.IO.Path.Combine(sUploadFolder, sUploadFileName));
                             }
                             var zipFilePath = Server.MapPath(Url.Content("~/Uploads/" + sUploadFileName)); // Get complete file path in a string variable
                             string sZipPath = zipFilePath;
@@ -478,11 +478,11 @@ namespace NorvaRa.Controllers
                     {
                         if (file.ContentLength > 0)
                         {
-                            string path1 = Server.MapPath("~/Uploads");
+                            string sUploadFolder = Server.MapPath("~/Uploads");
                             string sUploadFileName = Guid.NewGuid().ToString("N") + Path.GetExtension(file.FileName);
-                            if (CreateFolderIfNeeded(path1))
+                            if (CreateFolderIfNeeded(sUploadFolder))
                             {
-                                file.SaveAs(System.IO.Path.Combine(path1, sUploadFileName));
+                                file.SaveAs(System.IO.Path.Combine(sUploadFolder, sUploadFileName));
                             }
                             var zipFilePath = Server.MapPath(Url.Content("~/Uploads/" + sUploadFileName)); // Get complete file path in a string variable
                             string sZipPath = zipFilePath;

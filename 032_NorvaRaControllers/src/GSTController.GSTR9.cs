@@ -134,13 +134,13 @@ namespace NorvaRa.Controllers
 
             if (!(FromEinvoiceDate >= ComboYearFromDateint && ToEinvoiceDate <= ComboYearToDateint) || FromEinvoiceDate > ComboYearToDateint || ToEinvoiceDate < ComboYearFromDateint)
             {
-                string strError1 = "From Date and To Date should be in a selected financial year.";
-                return Json(new { status = 50, GSTR9 = strError1 });
+                string strValidationMsg = "From Date and To Date should be in a selected financial year.";
+                return Json(new { status = 50, GSTR9 = strValidationMsg });
             }
             else if (ToEinvoiceDate < FromEinvoiceDate)
             {
-                string strError1 = "From Date should not exceed To Date .";
-                return Json(new { status = 50, GSTR9 = strError1 });
+                string strValidationMsg = "From Date should not exceed To Date .";
+                return Json(new { status = 50, GSTR9 = strValidationMsg });
             }
             else
             {
@@ -164,8 +164,8 @@ namespace NorvaRa.Controllers
 
                             if (string.IsNullOrWhiteSpace(sPrefGSTIN))
                             {
-                                string strError1 = strMultiEntityName + " Selected tag (" + strMultiEntityName + ") GSTIN can not be empty.";
-                                return Json(new { status = 50, GSTR9 = strError1 });
+                                string strValidationMsg = strMultiEntityName + " Selected tag (" + strMultiEntityName + ") GSTIN can not be empty.";
+                                return Json(new { status = 50, GSTR9 = strValidationMsg });
                             }
 
                             sMultiCompanyName = objBLGen.GetMultiEnityTagGSTINIsGroupCmpName(iCompanyid, objPref.iTag, iLedgerOfTagid, ref strError);
@@ -244,7 +244,7 @@ namespace NorvaRa.Controllers
                         sPrefGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyid, objPref.iTag, iLedgerOfTagid1, ref bIsPromoter, ref sAggregateTurnOver, ref sThreshHold, ref strError);
                         if (string.IsNullOrWhiteSpace(sPrefGSTIN))
                         {
-                            string strError1 = strMultiEntityName + " Selected tag (" + strMultiEntityName + ") GSTIN can not be empty.";
+                            string strValidationMsg = strMultiEntityName + " Selected tag (" + strMultiEntityName + ") GSTIN can not be empty.";
                         }
                         sMultiCompanyName = objBLGen.GetMultiEnityTagGSTINIsGroupCmpName(iCompanyid, objPref.iTag, iLedgerOfTagid1, ref strError);
                         this.sPrefGSTIN = sPrefGSTIN;
@@ -355,7 +355,7 @@ namespace NorvaRa.Controllers
                         sPrefGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyid, objPref.iTag, iLedgerOfTagid, ref bIsPromoter, ref sAggregateTurnOver, ref sThreshHold, ref strError);
                         if (string.IsNullOrWhiteSpace(sPrefGSTIN))
                         {
-                            string strError1 = strMultiEntityName + " Selected tag (" + strMultiEntityName + ") GSTIN can not be empty.";
+                            string strValidationMsg = strMultiEntityName + " Selected tag (" + strMultiEntityName + ") GSTIN can not be empty.";
                         }
                         sMultiCompanyName = objBLGen.GetMultiEnityTagGSTINIsGroupCmpName(iCompanyid, objPref.iTag, iLedgerOfTagid, ref strError);
                         this.sPrefGSTIN = sPrefGSTIN;

@@ -79,10 +79,10 @@ namespace NorvaRa.Controllers
                 ViewBag.lblReleaseDateData = lastwriteTime.ToString();
 
                 DateTime year = DateTime.Now;
-                string year1 = year.Year.ToString();
-                if (year1 != "")
+                string sCurrentYear = year.Year.ToString();
+                if (sCurrentYear != "")
                 {
-                    ViewBag.lblCopyrights = @"Copyright 1992-" + year1 + "  Example Softworks (P) Ltd. All rights reserved.";
+                    ViewBag.lblCopyrights = @"Copyright 1992-" + sCurrentYear + "  Example Softworks (P) Ltd. All rights reserved.";
                 }
 
                 ViewBag.GSTActivated = "Yes";
