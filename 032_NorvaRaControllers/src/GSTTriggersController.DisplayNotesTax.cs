@@ -288,10 +288,10 @@ namespace NorvaRa.Controllers
                                         else if (sSectionName == "EXP")
                                         {
                                             string Conditions = "tCore_Header_" + GetiYearID.iYearID + ".iVoucherType = " + iVType + " and tCore_Header_" + GetiYearID.iYearID + ".sVoucherNo = '" + VType_Invoice.Replace("'", "''") + "'";
-                                            List<DradeVel.DataStructs.AdjustedInvoiceData> lstData1 = objBLPreferences.GetCNDNAdjustedInvoiceData(1, true, iVType, Conditions, ref errmsg, CompID);
-                                            if (lstData1.Count > 0)
+                                            List<DradeVel.DataStructs.AdjustedInvoiceData> lstAdjustedInvoices = objBLPreferences.GetCNDNAdjustedInvoiceData(1, true, iVType, Conditions, ref errmsg, CompID);
+                                            if (lstAdjustedInvoices.Count > 0)
                                             {
-                                                NoteSupplyType = lstData1[0].ExcelExportType;
+                                                NoteSupplyType = lstAdjustedInvoices[0].ExcelExportType;
                                             }
                                         }
                                     }
@@ -301,25 +301,25 @@ namespace NorvaRa.Controllers
                                     bool bBTypeselection = objVoucherMappingList.Where(x => x.iVoucherType == iVType).ToList()[0].bBTypeselection;
                                     if (!bBTypeselection)
                                     {
-                                        List<DradeVel.DataStructs.AdjustedInvoiceData> lstData1 = new List<DradeVel.DataStructs.AdjustedInvoiceData>();
+                                        List<DradeVel.DataStructs.AdjustedInvoiceData> lstAdjustedInvoices = new List<DradeVel.DataStructs.AdjustedInvoiceData>();
 
                                         string Conditions = "tCore_Header_" + GetiYearID.iYearID + ".iVoucherType = " + iVType + " and tCore_Header_" + GetiYearID.iYearID + ".sVoucherNo = '" + VType_Invoice.Replace("'", "''") + "'";
                                         if (objVoucherMappingList.Where(x => x.iVoucherType == iVType && x.sSectionName == "EXP").Count() > 0)
                                         {
-                                            lstData1 = objBLPreferences.GetCNDNAdjustedInvoiceData(0, true, iVType, Conditions, ref errmsg, CompID);
+                                            lstAdjustedInvoices = objBLPreferences.GetCNDNAdjustedInvoiceData(0, true, iVType, Conditions, ref errmsg, CompID);
                                         }
                                         else
                                         {
-                                            lstData1 = objBLPreferences.GetCNDNAdjustedInvoiceData(0, false, iVType, Conditions, ref errmsg, CompID);
+                                            lstAdjustedInvoices = objBLPreferences.GetCNDNAdjustedInvoiceData(0, false, iVType, Conditions, ref errmsg, CompID);
                                         }
-                                        if (lstData1.Count > 0)
+                                        if (lstAdjustedInvoices.Count > 0)
                                         {
-                                            string strBusinessType = lstData1[0].BusinessType;
+                                            string strBusinessType = lstAdjustedInvoices[0].BusinessType;
                                             if (strBusinessType == "B2B")
                                             {
-                                                if (lstData1[0].InvType == "Deemed Exp")
+                                                if (lstAdjustedInvoices[0].InvType == "Deemed Exp")
                                                 {
-                                                    NoteSupplyType = lstData1[0].ExcelExportType;
+                                                    NoteSupplyType = lstAdjustedInvoices[0].ExcelExportType;
                                                 }
                                                 else
                                                 {
@@ -340,7 +340,7 @@ namespace NorvaRa.Controllers
                                             }
                                             else if (strBusinessType == "EXP")
                                             {
-                                                NoteSupplyType = lstData1[0].ExcelExportType;
+                                                NoteSupplyType = lstAdjustedInvoices[0].ExcelExportType;
                                             }
                                         }
 
@@ -348,22 +348,22 @@ namespace NorvaRa.Controllers
                                     else
                                     {
 
-                                        List<DradeVel.DataStructs.AdjustedInvoiceData> lstData1 = new List<DradeVel.DataStructs.AdjustedInvoiceData>();
+                                        List<DradeVel.DataStructs.AdjustedInvoiceData> lstAdjustedInvoices = new List<DradeVel.DataStructs.AdjustedInvoiceData>();
                                         string Conditions = "tCore_Header_" + GetiYearID.iYearID + ".iVoucherType = " + iVType + " and tCore_Header_" + GetiYearID.iYearID + ".sVoucherNo = '" + VType_Invoice.Replace("'", "''") + "'";
                                         if (objVoucherMappingList.Where(x => x.iVoucherType == iVType && x.sSectionName == "EXP").Count() > 0)
                                         {
-                                            lstData1 = objBLPreferences.GetCNDNAdjustedInvoiceData(1, true, iVType, Conditions, ref errmsg, CompID);
+                                            lstAdjustedInvoices = objBLPreferences.GetCNDNAdjustedInvoiceData(1, true, iVType, Conditions, ref errmsg, CompID);
                                         }
                                         else
                                         {
-                                            lstData1 = objBLPreferences.GetCNDNAdjustedInvoiceData(1, false, iVType, Conditions, ref errmsg, CompID);
+                                            lstAdjustedInvoices = objBLPreferences.GetCNDNAdjustedInvoiceData(1, false, iVType, Conditions, ref errmsg, CompID);
                                         }
-                                        if (lstData1.Count > 0)
+                                        if (lstAdjustedInvoices.Count > 0)
                                         {
 
                                             if (IsLiteVoucher)
                                             {
-                                                lstData1.ForEach(x =>
+                                                lstAdjustedInvoices.ForEach(x =>
                                                 {
                                                     if (x.TypeofTaxpayers == 13 || x.TypeofTaxpayers == 10)
                                                     {
@@ -380,12 +380,12 @@ namespace NorvaRa.Controllers
                                                 });
                                             }
 
-                                            string strBusinessType = lstData1[0].BusinessType;
+                                            string strBusinessType = lstAdjustedInvoices[0].BusinessType;
                                             if (strBusinessType == "B2B")
                                             {
-                                                if (lstData1[0].InvType == "Deemed Exp")
+                                                if (lstAdjustedInvoices[0].InvType == "Deemed Exp")
                                                 {
-                                                    NoteSupplyType = lstData1[0].ExcelExportType;
+                                                    NoteSupplyType = lstAdjustedInvoices[0].ExcelExportType;
                                                 }
                                                 else
                                                 {
@@ -406,7 +406,7 @@ namespace NorvaRa.Controllers
                                             }
                                             else if (strBusinessType == "EXP")
                                             {
-                                                NoteSupplyType = lstData1[0].ExcelExportType;
+                                                NoteSupplyType = lstAdjustedInvoices[0].ExcelExportType;
                                             }
                                         }
                                     }

@@ -96,9 +96,9 @@ namespace NorvaRa.Controllers
                                     if (iTagValue > 0)
                                     {
                                         bool bIsGROUPGSTINVisible = false;
-                                        decimal dValue1 = 0;
-                                        decimal dValue2 = 0;
-                                        string sTagMasterGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(CompanyId, objPref.iTag, iTagValue, ref bIsGROUPGSTINVisible, ref dValue1, ref dValue2, ref sMailId);
+                                        decimal dAggregateTurnOverLFY = 0;
+                                        decimal dAggregateTurnOverAprJun = 0;
+                                        string sTagMasterGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(CompanyId, objPref.iTag, iTagValue, ref bIsGROUPGSTINVisible, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref sMailId);
                                         sMailId = string.Empty;
                                         GSTEInvoice objEInvoiceTagCredentials = objBLGen.GetEInvoiceTagCredentialsByGSTIN(CompanyId, sTagMasterGSTIN, ref sMailId);
 
@@ -403,9 +403,9 @@ namespace NorvaRa.Controllers
                                 iTagTypeOfTaxPayer = objBLGen.GetMultiEnityTagTypeOfTaxpayer(CompanyId, objPref.iTag, iTagValue, ref sMailId);
 
                                 bool bIsGROUPGSTINVisible = false;
-                                decimal dValue1 = 0;
-                                decimal dValue2 = 0;
-                                string sTagMasterGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(CompanyId, objPref.iTag, iTagValue, ref bIsGROUPGSTINVisible, ref dValue1, ref dValue2, ref sMailId);
+                                decimal dAggregateTurnOverLFY = 0;
+                                decimal dAggregateTurnOverAprJun = 0;
+                                string sTagMasterGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(CompanyId, objPref.iTag, iTagValue, ref bIsGROUPGSTINVisible, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref sMailId);
 
                                 sMailId = string.Empty;
                                 GSTEInvoice objEInvoiceTagCredentials = objBLGen.GetEInvoiceTagCredentialsByGSTIN(CompanyId, sTagMasterGSTIN, ref sMailId);
