@@ -179,7 +179,7 @@ namespace NorvaRa.Controllers
 
                         break;
                     case 2:  //  Today - return todays as from and to date
-                        DateTime today = (DateTime)DateTime.Now;
+                        DateTime today = DateTime.Now;
                         DateTime todayDate = new DateTime(today.Year, today.Month, today.Day);
                         FromdueDate = todayDate;
                         TodueDate = todayDate;
@@ -217,7 +217,7 @@ namespace NorvaRa.Controllers
 
                 int todate = new BL_DateTime().StringToIntDate(TodueDate.ToString("dd/MM/yyyy"));
                 Date dtodt = new BL_DateTime().IntToDate(todate);
-                return Json(new { status = isdatechanged, message = errormessage, fromdt = Convert.ToString(dfromdt.ToString("dd/MM/yyyy")), todt = Convert.ToString(dtodt.ToString("dd/MM/yyyy")) });
+                return Json(new { status = isdatechanged, message = errormessage, fromdt = dfromdt.ToString("dd/MM/yyyy"), todt = dtodt.ToString("dd/MM/yyyy") });
             }
             catch (Exception ex)
             {

@@ -132,8 +132,8 @@ namespace NorvaRa.Controllers
 
             // Both bounds go to the view as dd/MM/yyyy, defaulting the range from the accounting
             // year start to today.
-            ViewBag.Startdate = Convert.ToString(StartDate.ToString("dd/MM/yyyy"));
-            ViewBag.enddate = Convert.ToString(EndDate.ToString("dd/MM/yyyy"));
+            ViewBag.Startdate = StartDate.ToString("dd/MM/yyyy");
+            ViewBag.enddate = EndDate.ToString("dd/MM/yyyy");
 
             return View();
         }

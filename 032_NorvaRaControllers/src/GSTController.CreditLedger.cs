@@ -129,8 +129,8 @@ namespace NorvaRa.Controllers
             int OurDate = new BL_DateTime().StringToIntDate(DateTime.Now.ToString("dd/MM/yyyy"));
             Date dOurDate = new BL_DateTime().IntToDate(OurDate);
 
-            ViewBag.Startdate = Convert.ToString(dStd.ToString("dd/MM/yyyy"));
-            ViewBag.enddate = Convert.ToString(dOurDate.ToString("dd/MM/yyyy"));
+            ViewBag.Startdate = dStd.ToString("dd/MM/yyyy");
+            ViewBag.enddate = dOurDate.ToString("dd/MM/yyyy");
 
             return View();
         }

@@ -112,8 +112,8 @@ namespace NorvaRa.Controllers
             Date dtStartDate = new BL_DateTime().IntToDate(date);
             int enddate = new BL_DateTime().StringToIntDate(DateTime.Now.ToString("dd/MM/yyyy")); ;
             Date dtEndDate = new BL_DateTime().IntToDate(enddate);
-            ViewBag.Startdate = Convert.ToString(dtStartDate.ToString(("dd/MM/yyyy")));
-            ViewBag.enddate = Convert.ToString(dtEndDate.ToString(("dd/MM/yyyy")));
+            ViewBag.Startdate = dtStartDate.ToString("dd/MM/yyyy");
+            ViewBag.enddate = dtEndDate.ToString("dd/MM/yyyy");
 
             return View();
         }

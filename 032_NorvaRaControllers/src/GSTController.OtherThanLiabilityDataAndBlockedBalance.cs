@@ -221,8 +221,8 @@ namespace NorvaRa.Controllers
 
             int iTodate = new BL_DateTime().StringToIntDate(DateTime.Now.ToString("dd/MM/yyyy"));
             Date todate = new BL_DateTime().IntToDate(iTodate);
-            ViewBag.Startdate = Convert.ToString(fromDate.ToString("dd/MM/yyyy"));
-            ViewBag.enddate = Convert.ToString(todate.ToString("dd/MM/yyyy"));
+            ViewBag.Startdate = fromDate.ToString("dd/MM/yyyy");
+            ViewBag.enddate = todate.ToString("dd/MM/yyyy");
             return View();
         }
     }

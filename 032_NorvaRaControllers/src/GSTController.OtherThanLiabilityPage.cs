@@ -134,8 +134,8 @@ namespace NorvaRa.Controllers
       // format as the start.
       int inNextDate = new BL_DateTime().StringToIntDate(System.DateTime.Now.ToString("dd/MM/yyyy"));
       Focus.Common.DataStructs.Date sEndDate = new BL_DateTime().IntToDate(inNextDate);
-      ViewBag.Startdate = Convert.ToString(SDate.ToString("dd/MM/yyyy"));
-      ViewBag.enddate = Convert.ToString(sEndDate.ToString("dd/MM/yyyy"));
+      ViewBag.Startdate = SDate.ToString("dd/MM/yyyy");
+      ViewBag.enddate = sEndDate.ToString("dd/MM/yyyy");
 
       return View();
     }
