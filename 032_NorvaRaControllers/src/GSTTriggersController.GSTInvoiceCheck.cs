@@ -1453,7 +1453,7 @@ namespace NorvaRa.Controllers
                                                                         }
                                                                         else if (iExpType == 2 || iExpType == 3)
                                                                         {
-                                                                            if (objaccount.TypeofTaxpayer != 8 && objaccount.TypeofTaxpayer != 14)
+                                                                            if (objaccount.TypeofTaxpayer != (int)TaxPayerType.SEZSupplier && objaccount.TypeofTaxpayer != (int)TaxPayerType.SEZDeveloper)
                                                                             {
                                                                                 lstErrMsg.Add("SEWP or SEWOP is allowed only with taxpayer type as SEZ Unit or SEZ Developer.");
                                                                             }
@@ -3435,7 +3435,7 @@ namespace NorvaRa.Controllers
                                                         }
                                                     }
 
-                                                    if (iTaxPayerType == 8 || iTaxPayerType == 14)
+                                                    if (iTaxPayerType == (int)TaxPayerType.SEZSupplier || iTaxPayerType == (int)TaxPayerType.SEZDeveloper)
                                                     {
                                                         if (lstRowDetails[i].CGST > 0 || lstRowDetails[i].SGST > 0)
                                                         {
@@ -3489,7 +3489,7 @@ namespace NorvaRa.Controllers
                                                     {
                                                         lstErrMsg.Add("Row No: " + irow + " has CGST and SGST are different tax..");
                                                     }
-                                                    if (iTaxPayerType == 8 || iTaxPayerType == 14)
+                                                    if (iTaxPayerType == (int)TaxPayerType.SEZSupplier || iTaxPayerType == (int)TaxPayerType.SEZDeveloper)
                                                     {
                                                         if (lstRowDetails[i].CGST > 0 || lstRowDetails[i].SGST > 0)
                                                         {
