@@ -413,9 +413,8 @@ namespace NorvaRa.Controllers
                 }
 
             }
-            var ItemDetail = lstDisplaydata;
             // AllowGet is needed because MVC blocks JSON responses to GET requests by default.
-            return Json(ItemDetail, JsonRequestBehavior.AllowGet);
+            return Json(lstDisplaydata, JsonRequestBehavior.AllowGet);
 
         }
 
@@ -445,8 +444,7 @@ namespace NorvaRa.Controllers
                 }
 
             }
-            var ItemDetail = lstDisplaydata;
-            return Json(ItemDetail, JsonRequestBehavior.AllowGet);
+            return Json(lstDisplaydata, JsonRequestBehavior.AllowGet);
 
         }
     }

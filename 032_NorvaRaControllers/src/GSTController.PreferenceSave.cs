@@ -367,8 +367,7 @@ namespace NorvaRa.Controllers
                     {
                         List<ClsMasterFields> objMasterValues = new List<ClsMasterFields>() { new ClsMasterFields { sMasterName = "Product", sDefaultValue = "0,Normal,1,Capital Goods,2,Exempted,3,Non-GST,4,Reverse Charge,5,Nil", sFieldName = "ProductCategory" } };
 
-                        List<ClsMasterFields> objLst = objMasterValues;
-                        int iUpdatedCount = objBLGen.UpdateMasterDefaultValue(iCompId, objLst, ref strError);
+                        int iUpdatedCount = objBLGen.UpdateMasterDefaultValue(iCompId, objMasterValues, ref strError);
                         if (iUpdatedCount > 0)
                         {
 
@@ -880,8 +879,7 @@ namespace NorvaRa.Controllers
                         {
                             List<ClsMasterFields> objMasterValues = new List<ClsMasterFields>() { new ClsMasterFields { sMasterName = sTagMasterName, sDefaultValue = "0,B2B,1,B2C,2,EXP,3,IMP", sFieldName = "BusinessTypes" } };
 
-                            List<ClsMasterFields> objLst = objMasterValues;
-                            int iUpdatedCount = objBLGen.UpdateMasterDefaultValue(iCompId, objLst, ref strError);
+                            int iUpdatedCount = objBLGen.UpdateMasterDefaultValue(iCompId, objMasterValues, ref strError);
                             if (iUpdatedCount > 0)
                             {
 
