@@ -22,11 +22,10 @@ namespace NorvaRa.Controllers
             if (!string.IsNullOrEmpty(objVoucher))
             {
                 var xmlMsg = string.Empty;
-                var iam = objVoucher;
                 MetaDataVoucher iamx;
                 JsonSerializerSettings jss = new JsonSerializerSettings();
                 jss.NullValueHandling = NullValueHandling.Ignore;
-                iamx = JsonConvert.DeserializeObject<MetaDataVoucher>(iam, jss);
+                iamx = JsonConvert.DeserializeObject<MetaDataVoucher>(objVoucher, jss);
                 if (iamx != null)
                 {
                     var H1 = iamx.data.header.ToList()[0];

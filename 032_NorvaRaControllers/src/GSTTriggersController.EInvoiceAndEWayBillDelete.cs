@@ -312,12 +312,11 @@ namespace NorvaRa.Controllers
                 if (!string.IsNullOrWhiteSpace(eWaybillAPI))             // eWaybillAPI has data
                 {
                     //deserialize eInvoiceAPI and replace its body with the eWaybill data
-                    var jsonEInv = eInvoiceAPI;
 
                     JsonSerializerSettings jsettings = new JsonSerializerSettings();
                     jsettings.NullValueHandling = NullValueHandling.Ignore;
 
-                    DradeVel.DataStructs.EInvoiceAPICall deserializedEInv = JsonConvert.DeserializeObject<DradeVel.DataStructs.EInvoiceAPICall>(jsonEInv, jsettings);
+                    DradeVel.DataStructs.EInvoiceAPICall deserializedEInv = JsonConvert.DeserializeObject<DradeVel.DataStructs.EInvoiceAPICall>(eInvoiceAPI, jsettings);
 
                     if (deserializedEInv != null)
                     {
