@@ -131,8 +131,8 @@ namespace NorvaRa.Controllers
                             objAPICreds.focuscompanycode = objPref.sCompanyCode;
                             objAPICreds.iCDID = lCDIdCusVend;
                             objAPICreds.taxpayerip = BL_General.GetPublicIP();
-                            string sUrl1 = GSTNConstants.Focus_eINV_client_Accesstokenurl;
-                            FASPAccessTokenResponse objOutput = objEWayBill.FocusASP_AccessToken(sUrl1, objAPICreds);
+                            string sApiUrl = GSTNConstants.Focus_eINV_client_Accesstokenurl;
+                            FASPAccessTokenResponse objOutput = objEWayBill.FocusASP_AccessToken(sApiUrl, objAPICreds);
                             if (objOutput != null)
                             {
                                 if (objOutput.status == 1)
@@ -147,18 +147,18 @@ namespace NorvaRa.Controllers
                                         objGSTNReq.username = objEInvoice.sUserName;
                                         objGSTNReq.taxpayerip = BL_General.GetPublicIP();
 
-                                        sUrl1 = GSTNConstants.Focus_eINV_GSTINDetailsurl;
+                                        sApiUrl = GSTNConstants.Focus_eINV_GSTINDetailsurl;
 
-                                        APIResponse objResult1 = objEWayBill.FocusEINVGSTIN_Response(sUrl1, objGSTNReq);
-                                        if (objResult1.status == 1)
+                                        APIResponse objGSTINResponse = objEWayBill.FocusEINVGSTIN_Response(sApiUrl, objGSTNReq);
+                                        if (objGSTINResponse.status == 1)
                                         {
-                                            if (objResult1.data != null && objResult1.error == null)
+                                            if (objGSTINResponse.data != null && objGSTINResponse.error == null)
                                             {
-                                                return Json(new { status = objResult1.status, msg = "", gettype = 1, data = objResult1.data });
+                                                return Json(new { status = objGSTINResponse.status, msg = "", gettype = 1, data = objGSTINResponse.data });
                                             }
-                                            else if (objResult1.error != null)
+                                            else if (objGSTINResponse.error != null)
                                             {
-                                                foreach (EWBErrorInfo objError in objResult1.error)
+                                                foreach (EWBErrorInfo objError in objGSTINResponse.error)
                                                 {
                                                     FConvert.LogFile("Focus8GSTWUI.log", DateTime.Now.ToString() + " Error Code: " + objError.code + " and Message: " + objError.desc);
                                                 }
@@ -166,14 +166,14 @@ namespace NorvaRa.Controllers
                                         }
                                         else
                                         {
-                                            if (objResult1.error != null)
+                                            if (objGSTINResponse.error != null)
                                             {
-                                                foreach (EWBErrorInfo objError in objResult1.error)
+                                                foreach (EWBErrorInfo objError in objGSTINResponse.error)
                                                 {
                                                     FConvert.LogFile("Focus8GSTWUI.log", DateTime.Now.ToString() + " Error Code: " + objError.code + " and Message: " + objError.desc);
                                                 }
                                             }
-                                            return Json(new { status = 0, msg = "GSTIN provided is not available on the GST portal.", data = objResult1.data });
+                                            return Json(new { status = 0, msg = "GSTIN provided is not available on the GST portal.", data = objGSTINResponse.data });
                                             
                                         }
                                     }
@@ -226,9 +226,9 @@ namespace NorvaRa.Controllers
                     objAPiCreds.focuscompanycode = objPref.sCompanyCode;
                     objAPiCreds.iCDID = lCDIdCusVend;
                     objAPiCreds.taxpayerip = BLEWaybill.Getpublicip();
-                    string sUrl1 = GSTNConstants.Focusclient_Accesstokenurl;
+                    string sApiUrl = GSTNConstants.Focusclient_Accesstokenurl;
                    
-                    FASPAccessTokenResponse objOutput = objEWayBill.FocusASP_AccessToken(sUrl1, objAPiCreds);
+                    FASPAccessTokenResponse objOutput = objEWayBill.FocusASP_AccessToken(sApiUrl, objAPiCreds);
                     if (objOutput != null)
                     {
                         if (objOutput.status == 1)
@@ -242,19 +242,19 @@ namespace NorvaRa.Controllers
                                 objReq.custgstin = GSTIN;
                                 objReq.taxpayerip = BLEWaybill.Getpublicip();
 
-                                sUrl1 = GSTNConstants.Focus_EWB_GSTINDetailsurl;
+                                sApiUrl = GSTNConstants.Focus_EWB_GSTINDetailsurl;
 
-                                APIResponse objResult1 = objEWayBill.DradeVelIN_Response(sUrl1, objReq);
-                                if (objResult1.status == 1)
+                                APIResponse objGSTINResponse = objEWayBill.DradeVelIN_Response(sApiUrl, objReq);
+                                if (objGSTINResponse.status == 1)
                                 {
-                                    if (objResult1.data != null && objResult1.error == null)
+                                    if (objGSTINResponse.data != null && objGSTINResponse.error == null)
                                     {
-                                        string sData = JsonConvert.SerializeObject(objResult1.data);
-                                        return Json(new { status = objResult1.status, msg = "", gettype = 0, data = sData });
+                                        string sData = JsonConvert.SerializeObject(objGSTINResponse.data);
+                                        return Json(new { status = objGSTINResponse.status, msg = "", gettype = 0, data = sData });
                                     }
-                                    else if (objResult1.error != null)
+                                    else if (objGSTINResponse.error != null)
                                     {                                       
-                                        foreach (EWBErrorInfo objError in objResult1.error)
+                                        foreach (EWBErrorInfo objError in objGSTINResponse.error)
                                         {
                                             FConvert.LogFile("Focus8GSTWUI.log", DateTime.Now.ToString() + " Error Code: " + objError.code + " and Message: " + objError.desc);
                                         }
@@ -262,14 +262,14 @@ namespace NorvaRa.Controllers
                                 }
                                 else
                                 {
-                                    if (objResult1.error != null)
+                                    if (objGSTINResponse.error != null)
                                     {
-                                        foreach (EWBErrorInfo objError in objResult1.error)
+                                        foreach (EWBErrorInfo objError in objGSTINResponse.error)
                                         {
                                             FConvert.LogFile("Focus8GSTWUI.log", DateTime.Now.ToString() + " Error Code: " + objError.code + " and Message: " + objError.desc);
                                         }
                                     }
-                                    return Json(new { status = 0, msg = "GSTIN provided is not available on the GST portal.", data = objResult1.data });
+                                    return Json(new { status = 0, msg = "GSTIN provided is not available on the GST portal.", data = objGSTINResponse.data });
                                     
                                 }
                             }

@@ -124,11 +124,11 @@ namespace NorvaRa.Controllers
                             foreach (var item in rows)
                             {
                                 List<MetaDataRows> rows1 = item.Where(x => x != null).ToList();
-                                List<MetaDataRows> rows2 = new List<MetaDataRows>();
-                                rows2 = rows1.Where(x => x.sFieldName == "Account").ToList();
-                                if (rows2.Count > 0)
+                                List<MetaDataRows> accountRows = new List<MetaDataRows>();
+                                accountRows = rows1.Where(x => x.sFieldName == "Account").ToList();
+                                if (accountRows.Count > 0)
                                 {
-                                    accountAcId = Convert.ToString(rows2[0].FieldValue);
+                                    accountAcId = Convert.ToString(accountRows[0].FieldValue);
                                     break;
                                 }
                             }
@@ -307,12 +307,12 @@ namespace NorvaRa.Controllers
                                 {
                                     int Month = Convert.ToInt32(item.ret_prd.Substring(0, 2));
                                     int year = Convert.ToInt32(item.ret_prd.Substring(2, 4));
-                                    DateTime thisDate1 = new DateTime(year, Month, 1);
+                                    DateTime periodStart = new DateTime(year, Month, 1);
                                   
-                                    if (GSTR3BDate < thisDate1)
+                                    if (GSTR3BDate < periodStart)
                                     {
                                         LatestGSTR3B = item.ret_prd;
-                                        GSTR3BDate = thisDate1;
+                                        GSTR3BDate = periodStart;
                                     }
                                 }
                                 List<EFiledlist> eFiledLis1T = treturnInfo.EFiledlist.Where(x => x.rtntype == "GSTR1").ToList();
@@ -320,12 +320,12 @@ namespace NorvaRa.Controllers
                                 {
                                     int Month = Convert.ToInt32(item.ret_prd.Substring(0, 2));
                                     int year = Convert.ToInt32(item.ret_prd.Substring(2, 4));
-                                    DateTime thisDate1 = new DateTime(year, Month, 1);
+                                    DateTime periodStart = new DateTime(year, Month, 1);
 
-                                    if (GSTR1Date < thisDate1)
+                                    if (GSTR1Date < periodStart)
                                     {
                                         LatestGSTR1 = item.ret_prd;
-                                        GSTR1Date = thisDate1;
+                                        GSTR1Date = periodStart;
                                     }
                                 }
                             }

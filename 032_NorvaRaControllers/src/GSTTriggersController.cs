@@ -163,7 +163,7 @@ namespace NorvaRa.Controllers
                             int tempId = 0;
                             int stateid = 0;
                             string stateName = "";
-                            string strApp2 = "";
+                            string strTagId = "";
                             string tagvalue = "";
                             string sCode = "";
                             bool lbaddressenable = false;
@@ -172,9 +172,9 @@ namespace NorvaRa.Controllers
 
                             // A non-positive result means the place of supply is not set up in
                             // preferences. The ref values supply the address flag, the tag id
-                            // (strApp2), the fixed state (tagvalue) and the billing master id
+                            // (strTagId), the fixed state (tagvalue) and the billing master id
                             // (sCode).
-                            int iTag = objTriggers.GetPlaceofSupply(iCompanyId, ref lbaddressenable, ref strApp2, ref tagvalue, ref sCode);
+                            int iTag = objTriggers.GetPlaceofSupply(iCompanyId, ref lbaddressenable, ref strTagId, ref tagvalue, ref sCode);
                             if (!(iTag > 0))
                             {
                                 msg = "No data available in Preferences";
@@ -183,9 +183,9 @@ namespace NorvaRa.Controllers
 
                             if (lbaddressenable)
                             {
-                                // strApp2 must be numeric here. Any other text throws, and the
+                                // strTagId must be numeric here. Any other text throws, and the
                                 // exception message becomes the result.
-                                pos = Convert.ToInt32(strApp2);
+                                pos = Convert.ToInt32(strTagId);
                             }
 
 
@@ -646,7 +646,7 @@ namespace NorvaRa.Controllers
                         int tempId = 0;
                         int place_StateCodeFromGSTIN = 0;
                         string stateName = "";
-                        string strApp2 = "";
+                        string strTagId = "";
                         string tagvalue = "";
                         string sCode = "";
                         bool lbaddressenable = false;
@@ -661,7 +661,7 @@ namespace NorvaRa.Controllers
                             isSubLedger = true;
                         }
 
-                        int iTag = objTriggers.GetPlaceofSupply(iCompanyId, ref lbaddressenable, ref strApp2, ref tagvalue, ref sCode);
+                        int iTag = objTriggers.GetPlaceofSupply(iCompanyId, ref lbaddressenable, ref strTagId, ref tagvalue, ref sCode);
                         if (!(iTag > 0))
                         {
                             msg = "No data available in Preferences";
@@ -673,7 +673,7 @@ namespace NorvaRa.Controllers
 
                         if (lbaddressenable)
                         {
-                            pos = Convert.ToInt32(strApp2);
+                            pos = Convert.ToInt32(strTagId);
                         }
 
                         if (pos > 0)
