@@ -235,12 +235,12 @@ namespace NorvaRa.Controllers
                          new MatchingResults{ MatchingResult1 ="Probable match", NumberofRecords1 = 0, MatchingResult2="Available in Accounts", NumberofRecords2 =0 },
                     };
 
-                    string sDir3 = Path.GetTempPath();
-                    string sDir2 = sDir3 + "GSTExtractJson";
-                    sDir2 = sDir3.Substring(0, 3) + "GSTExtractJson\\" + Guid.NewGuid().ToString("N");
+                    string sTempDir = Path.GetTempPath();
+                    string sExtractDir = sTempDir + "GSTExtractJson";
+                    sExtractDir = sTempDir.Substring(0, 3) + "GSTExtractJson\\" + Guid.NewGuid().ToString("N");
 
-                    ZipFile.ExtractToDirectory(filePath, sDir2);
-                    sPath = sDir2;
+                    ZipFile.ExtractToDirectory(filePath, sExtractDir);
+                    sPath = sExtractDir;
                     if (!Directory.Exists(sPath))
                     {
                         return Json(new { status = false, message = "Selected directory not exist." });

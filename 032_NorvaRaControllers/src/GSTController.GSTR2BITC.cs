@@ -1491,21 +1491,21 @@ namespace NorvaRa.Controllers
                         Directory.CreateDirectory(sAppDirectory);
                     }
                     string sPath = sAppDirectory + "\\" + PeriodName + Digits + "_" + System.DateTime.Now.ToString("HHmmss") + "_" + sPrefGSTIN + ".xlsx";
-                    string sFilePath_1 = @"C:\\Windows\\SysWOW64\\config\\systemprofile\\Desktop";
-                    string sFilePath_2 = @"C:\\Windows\\System32\\config\\systemprofile\\Desktop";
+                    string sSysWOW64Desktop = @"C:\\Windows\\SysWOW64\\config\\systemprofile\\Desktop";
+                    string sSystem32Desktop = @"C:\\Windows\\System32\\config\\systemprofile\\Desktop";
                     try
                     {
-                        if (!Directory.Exists(sFilePath_1))
+                        if (!Directory.Exists(sSysWOW64Desktop))
                         {
                             objBLGen.GrantPermission(@"C:\\Windows\\SysWOW64\\config\\systemprofile");
                             objBLGen.GrantAccess(@"C:\\Windows\\SysWOW64\\config\\systemprofile");
-                            System.IO.Directory.CreateDirectory(sFilePath_1);
+                            System.IO.Directory.CreateDirectory(sSysWOW64Desktop);
                         }
-                        if (!Directory.Exists(sFilePath_2))
+                        if (!Directory.Exists(sSystem32Desktop))
                         {
                             objBLGen.GrantPermission(@"C:\\Windows\\System32\\config\\systemprofile");
                             objBLGen.GrantAccess(@"C:\\Windows\\System32\\config\\systemprofile");
-                            System.IO.Directory.CreateDirectory(sFilePath_2);
+                            System.IO.Directory.CreateDirectory(sSystem32Desktop);
                         }
                     }
                     catch (Exception)
