@@ -30,13 +30,13 @@ namespace Focus.Transactions.UI
         {
             FTextBox fTextBox = (FTextBox)sender;
             string sText = ((TextBox)fTextBox).Text;
-            bool flag = false;
+            bool bValueChanged = false;
             // A change counts only when a previous value was recorded and differs from the new
-            // text. With no previous value, flag stays false and every change-dependent step below
+            // text. With no previous value, bValueChanged stays false and every change-dependent step below
             // is skipped.
             if (m_objPrevCellValue != null && m_objPrevCellValue.ToString() != sText.ToString())
             {
-                flag = true;
+                bValueChanged = true;
                 SetDirty(false);
             }
             int headerField = 0;
@@ -53,7 +53,7 @@ namespace Focus.Transactions.UI
             // Defaults that start with "&" and contain "#" are re-evaluated on each real change.
             // The first two characters are dropped before the rest is treated as a variable or
             // formula.
-            if (flag && !string.IsNullOrEmpty(m_lstHeaderFields[headerField].DefaultValue) && m_lstHeaderFields[headerField].DefaultValue.Contains("#") && m_lstHeaderFields[headerField].DefaultValue.StartsWith("&"))
+            if (bValueChanged && !string.IsNullOrEmpty(m_lstHeaderFields[headerField].DefaultValue) && m_lstHeaderFields[headerField].DefaultValue.Contains("#") && m_lstHeaderFields[headerField].DefaultValue.StartsWith("&"))
             {
                 VariablePar variablePar = new VariablePar();
                 variablePar.Var = m_lstHeaderFields[headerField].DefaultValue.Substring(2);
@@ -74,7 +74,7 @@ namespace Focus.Transactions.UI
                     ((TextBoxBase)fTextBox).SelectAll();
                 }
             }
-            int lstLastRow = grdBody.GetLastEditRowIndex();
+            int iLastEditRow = grdBody.GetLastEditRowIndex();
             if (((FrameworkElement)fTextBox).Name == "ExchangeRate")
             {
                 // An empty rate becomes "1" before conversion, so Convert.ToDecimal never sees an
@@ -95,23 +95,23 @@ namespace Focus.Transactions.UI
                 // open-bill popup. A row is queued when its code or book account is a customer,
                 // supplier or duty/tax account. The check before Add keeps each row index in the
                 // queue at most once.
-                if (flag && !m_bLoading && m_iBillwiseCol > 0 && lstLastRow >= 0)
+                if (bValueChanged && !m_bLoading && m_iBillwiseCol > 0 && iLastEditRow >= 0)
                 {
-                    for (int i = 0; i < lstLastRow; i++)
+                    for (int i = 0; i < iLastEditRow; i++)
                     {
                         bool isBOnly = false;
                         if (m_lstBodyCodeType.Count > i)
                         {
-                            AccountTypes value = (AccountTypes)m_lstBodyCodeType.Where((IdNamePair p) => p.ID == i).ToArray<IdNamePair>()[0].Tag;
-                            if (value == AccountTypes.Customer || value == AccountTypes.Supplier || value == AccountTypes.DutyTaxes)
+                            AccountTypes codeAccountType = (AccountTypes)m_lstBodyCodeType.Where((IdNamePair p) => p.ID == i).ToArray<IdNamePair>()[0].Tag;
+                            if (codeAccountType == AccountTypes.Customer || codeAccountType == AccountTypes.Supplier || codeAccountType == AccountTypes.DutyTaxes)
                             {
                                 isBOnly = true;
                             }
                         }
                         if (!isBOnly && m_lstBodyBookType.Count > i)
                         {
-                            AccountTypes value2 = (AccountTypes)m_lstBodyBookType.Where((IdNamePair p) => p.ID == i).ToArray<IdNamePair>()[0].Tag;
-                            if (value2 == AccountTypes.Customer || value2 == AccountTypes.Supplier || value2 == AccountTypes.DutyTaxes)
+                            AccountTypes bookAccountType = (AccountTypes)m_lstBodyBookType.Where((IdNamePair p) => p.ID == i).ToArray<IdNamePair>()[0].Tag;
+                            if (bookAccountType == AccountTypes.Customer || bookAccountType == AccountTypes.Supplier || bookAccountType == AccountTypes.DutyTaxes)
                             {
                                 isBOnly = true;
                             }
@@ -123,18 +123,18 @@ namespace Focus.Transactions.UI
                     }
                 }
             }
-            else if (flag && ((FrameworkElement)fTextBox).Name == "sChequeNo" && m_objVoucherSettings.Misc.MaintainChequeSeries)
+            else if (bValueChanged && ((FrameworkElement)fTextBox).Name == "sChequeNo" && m_objVoucherSettings.Misc.MaintainChequeSeries)
             {
-                HeaderFieldProperties[] array = m_lstHeaderFields.Where((HeaderFieldProperties p) => p.FieldId == 4).ToArray<HeaderFieldProperties>();
+                HeaderFieldProperties[] arrAccountField = m_lstHeaderFields.Where((HeaderFieldProperties p) => p.FieldId == 4).ToArray<HeaderFieldProperties>();
                 // The cheque number is validated against the selection in header field 4.
                 // Validation only runs when that field exists. Clearing an invalid number raises
                 // this handler again with empty text.
-                if (array.Length != 0 && !(bool)GlobalPref.CallServeRequest(new object[]
+                if (arrAccountField.Length != 0 && !(bool)GlobalPref.CallServeRequest(new object[]
                 {
                     TransMethods.BillStyleValidateChequeNo,
                     m_objTrans.Header.HeaderId,
                     ((TextBox)fTextBox).Text,
-                    ((FOptionControl)array[0].Control).SelectedID
+                    ((FOptionControl)arrAccountField[0].Control).SelectedID
                 }).ReturnData)
                 {
                     FMessageBox.Show(GlobalPref.GetResourceValueResx("msgInvalidCheque"), "Focus9", MessageBoxButton.OK, MessageBoxImage.Hand);
@@ -145,7 +145,7 @@ namespace Focus.Transactions.UI
             // affect which branch runs.
             if ((m_iVoucherType & 65280) == 1792 || (m_iVoucherType & 65280) == 6400)
             {
-                if (((FrameworkElement)fTextBox).Name.ToLower() == "invoiceno" && ((TextBox)fTextBox).Text != string.Empty && flag && !m_objTrans.Header.Flags.Editing)
+                if (((FrameworkElement)fTextBox).Name.ToLower() == "invoiceno" && ((TextBox)fTextBox).Text != string.Empty && bValueChanged && !m_objTrans.Header.Flags.Editing)
                 {
                     Output output = null;
                     // The window is disabled while the server lookup runs and re-enabled once it
@@ -189,22 +189,22 @@ namespace Focus.Transactions.UI
                         {
                             if (!((TextBox)fTextBox).Text.Contains(":"))
                             {
-                                int num2 = 0;
+                                int iDashIndex = 0;
                                 // The scan walks backwards from just before the typed text to find
                                 // the dash that ends the prefix. The text is then replaced by
                                 // everything after the dash and the character that follows it.
                                 // Example: DocNo "S- 12" with typed "12" gives a start of 5-2-2=1
                                 // and finds '-' at 1. Remove(0,3) leaves "12". If no dash is
-                                // found, num2 stays 0 and the first two characters are removed.
+                                // found, iDashIndex stays 0 and the first two characters are removed.
                                 for (int m = arrTrans[0].Header.DocNo.Length - ((TextBox)fTextBox).Text.Length - 2; m >= 0; m--)
                                 {
                                     if (arrTrans[0].Header.DocNo[m] == '-')
                                     {
-                                        num2 = m;
+                                        iDashIndex = m;
                                         break;
                                     }
                                 }
-                                ((TextBox)fTextBox).Text = arrTrans[0].Header.DocNo.Remove(0, num2 + 2);
+                                ((TextBox)fTextBox).Text = arrTrans[0].Header.DocNo.Remove(0, iDashIndex + 2);
                             }
                             // The paste flag is held only for the duration of DisplayBodyData and
                             // cleared right after it.
@@ -226,24 +226,24 @@ namespace Focus.Transactions.UI
                         }
                         else
                         {
-                            List<string> list = new List<string>();
-                            for (int num3 = 0; num3 < arrTrans.Length; num3++)
+                            List<string> lstDocNos = new List<string>();
+                            for (int iMatch = 0; iMatch < arrTrans.Length; iMatch++)
                             {
-                                list.Add(arrTrans[num3].Header.DocNo);
+                                lstDocNos.Add(arrTrans[iMatch].Header.DocNo);
                             }
-                            Focus.Transactions.UI.VoucherPopups.wndOptions wndOptions = new Focus.Transactions.UI.VoucherPopups.wndOptions(list, GlobalPref.GetResourceValueResx("SelectInvoice"));
+                            Focus.Transactions.UI.VoucherPopups.wndOptions wndOptions = new Focus.Transactions.UI.VoucherPopups.wndOptions(lstDocNos, GlobalPref.GetResourceValueResx("SelectInvoice"));
                             wndOptions.ShowDialog();
                             if (wndOptions.DialogResult == true)
                             {
                                 // If the chosen DocNo has no "-", LastIndexOf returns -1 and only
                                 // the first character is removed.
-                                int num4 = arrTrans[wndOptions.SelectedIndex].Header.DocNo.LastIndexOf("-");
-                                ((TextBox)fTextBox).Text = arrTrans[wndOptions.SelectedIndex].Header.DocNo.Remove(0, num4 + 2);
+                                int iLastDashIndex = arrTrans[wndOptions.SelectedIndex].Header.DocNo.LastIndexOf("-");
+                                ((TextBox)fTextBox).Text = arrTrans[wndOptions.SelectedIndex].Header.DocNo.Remove(0, iLastDashIndex + 2);
                                 if (arrTrans[wndOptions.SelectedIndex].BodyData != null)
                                 {
-                                    for (int num5 = 0; num5 < arrTrans[wndOptions.SelectedIndex].BodyData.Length; num5++)
+                                    for (int iBodyRow = 0; iBodyRow < arrTrans[wndOptions.SelectedIndex].BodyData.Length; iBodyRow++)
                                     {
-                                        arrTrans[wndOptions.SelectedIndex].BodyData[num5].BillwiseData = null;
+                                        arrTrans[wndOptions.SelectedIndex].BodyData[iBodyRow].BillwiseData = null;
                                     }
                                 }
                                 using (new OverrideCursor(Cursors.Wait))
@@ -259,10 +259,10 @@ namespace Focus.Transactions.UI
             // Field 9 reloads production materials only when the numeric value really changed.
             // Example: "10" to "10.0" counts as a text change but is not a numeric one, so nothing
             // reloads.
-            if (m_lstHeaderFields[headerField].FieldId == 9 && flag && !string.IsNullOrWhiteSpace(sText) && (string.IsNullOrWhiteSpace(m_objPrevCellValue.ToString()) || Convert.ToDecimal(m_objPrevCellValue.ToString()) != Convert.ToDecimal(sText.ToString())))
+            if (m_lstHeaderFields[headerField].FieldId == 9 && bValueChanged && !string.IsNullOrWhiteSpace(sText) && (string.IsNullOrWhiteSpace(m_objPrevCellValue.ToString()) || Convert.ToDecimal(m_objPrevCellValue.ToString()) != Convert.ToDecimal(sText.ToString())))
             {
-                HeaderFieldProperties[] array2 = m_lstHeaderFields.Where((HeaderFieldProperties p) => p.FieldId == 8).ToArray<HeaderFieldProperties>();
-                HeaderFieldProperties[] array3 = m_lstHeaderFields.Where((HeaderFieldProperties p) => p.FieldId == 167).ToArray<HeaderFieldProperties>();
+                HeaderFieldProperties[] arrProductField = m_lstHeaderFields.Where((HeaderFieldProperties p) => p.FieldId == 8).ToArray<HeaderFieldProperties>();
+                HeaderFieldProperties[] arrBomParameterField = m_lstHeaderFields.Where((HeaderFieldProperties p) => p.FieldId == 167).ToArray<HeaderFieldProperties>();
                 bool bBomParameter = Convert.ToBoolean(Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.TransGeneral, 14));
                 // The quantity is capped at m_dMaxIssueRct before the server is asked for
                 // materials.
@@ -278,8 +278,8 @@ namespace Focus.Transactions.UI
                 if (m_dMaxIssueRct > 0m)
                 {
                     SetSummaryInfo(0m, -1, false);
-                    Output output2 = null;
-                    List<TransBody> list2 = new List<TransBody>();
+                    Output bomOutput = null;
+                    List<TransBody> lstBomRows = new List<TransBody>();
                     TimeSpan timeSpan = default(TimeSpan);
                     FConvert.LogFile("MRP1.Log", string.Format("Before Loading BOM Data : {0}", DateTime.Now));
                     using (new OverrideCursor(Cursors.Wait))
@@ -288,11 +288,11 @@ namespace Focus.Transactions.UI
                         bool isStandAloneBomWise = m_iVoucherType == 1056 || m_iVoucherType == 1057 || m_iVoucherType == 1058 || m_iVoucherType == 1059;
                         // The product comes from header field 8. The parameter comes from field
                         // 167, which is read only when the BOM-parameter preference is on.
-                        long SelectedProductId = ((FOptionControl)array2[0].Control).SelectedIdLong;
+                        long SelectedProductId = ((FOptionControl)arrProductField[0].Control).SelectedIdLong;
                         int BOMParameter = 0;
                         if (bBomParameter)
                         {
-                            BOMParameter = ((FOptionControl)array3[0].Control).SelectedID;
+                            BOMParameter = ((FOptionControl)arrBomParameterField[0].Control).SelectedID;
                         }
                         List<IdNamePair> lstCustomRate = new List<IdNamePair>();
                         IdNamePair item = new IdNamePair();
@@ -308,16 +308,16 @@ namespace Focus.Transactions.UI
                         if (m_objTrans.Header.HeaderId > 0 && Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.TransGeneral, 16) > 0)
                         {
                             lstProdOutPutCostingPerData = new List<ProdOutPutCostingPerData>();
-                            for (int num6 = 0; num6 < m_objTrans.BodyData.Length; num6++)
+                            for (int iBodyRow = 0; iBodyRow < m_objTrans.BodyData.Length; iBodyRow++)
                             {
-                                if (m_objTrans.BodyData[num6].BodyExtra != null && m_objTrans.BodyData[num6].BodyExtra.Length != 0)
+                                if (m_objTrans.BodyData[iBodyRow].BodyExtra != null && m_objTrans.BodyData[iBodyRow].BodyExtra.Length != 0)
                                 {
-                                    IdNamePair idNamePair = m_objTrans.BodyData[num6].BodyExtra.Where((IdNamePair p) => p.Name == "MRPCostingPerc").FirstOrDefault<IdNamePair>();
+                                    IdNamePair idNamePair = m_objTrans.BodyData[iBodyRow].BodyExtra.Where((IdNamePair p) => p.Name == "MRPCostingPerc").FirstOrDefault<IdNamePair>();
                                     if (idNamePair != null)
                                     {
                                         lstProdOutPutCostingPerData.Add(new ProdOutPutCostingPerData
                                         {
-                                            iProductId = m_objTrans.BodyData[num6].Sales.Product,
+                                            iProductId = m_objTrans.BodyData[iBodyRow].Sales.Product,
                                             dCostPercentageMod = Convert.ToDecimal(idNamePair.Tag),
                                             bMainOutPut = false,
                                             dCostPercentageOrg = 0m,
@@ -331,12 +331,12 @@ namespace Focus.Transactions.UI
                         decimal decmSCrapValue = 0m;
                         // In the 2816 group, a first call adds its rows with negated quantity, and
                         // their gross values are summed as decmSCrapValue. The second call below
-                        // appends its rows after them, so list2 holds both sets in that order.
+                        // appends its rows after them, so lstBomRows holds both sets in that order.
                         if ((m_iVoucherType & 65280) == 2816)
                         {
                             if (!bBomParameter)
                             {
-                                output2 = GlobalPref.CallServeRequest(new object[]
+                                bomOutput = GlobalPref.CallServeRequest(new object[]
                                 {
                                     TransMethods.BOMDetails,
                                     SelectedProductId,
@@ -347,7 +347,7 @@ namespace Focus.Transactions.UI
                             }
                             else
                             {
-                                output2 = GlobalPref.CallServeRequest(new object[]
+                                bomOutput = GlobalPref.CallServeRequest(new object[]
                                 {
                                     TransMethods.BOMDetailsWithParameter,
                                     SelectedProductId,
@@ -357,17 +357,17 @@ namespace Focus.Transactions.UI
                                     isStandAloneBomWise
                                 });
                             }
-                            // The returned rows are added to list2 only when the first call
+                            // The returned rows are added to lstBomRows only when the first call
                             // returned data.
-                            if (output2.ReturnData != null)
+                            if (bomOutput.ReturnData != null)
                             {
-                                objProductionRetData = (ProductionReturnData)output2.ReturnData;
-                                list2.AddRange(objProductionRetData.arrTransBody);
-                                for (int num7 = 0; num7 < list2.Count; num7++)
+                                objProductionRetData = (ProductionReturnData)bomOutput.ReturnData;
+                                lstBomRows.AddRange(objProductionRetData.arrTransBody);
+                                for (int iScrapRow = 0; iScrapRow < lstBomRows.Count; iScrapRow++)
                                 {
-                                    TransSales sales2 = list2[num7].Sales;
-                                    sales2.Quantity = sales2.Quantity * -1m;
-                                    decmSCrapValue += list2[num7].Sales.OrigGross;
+                                    TransSales scrapSales = lstBomRows[iScrapRow].Sales;
+                                    scrapSales.Quantity = scrapSales.Quantity * -1m;
+                                    decmSCrapValue += lstBomRows[iScrapRow].Sales.OrigGross;
                                 }
                             }
                         }
@@ -375,7 +375,7 @@ namespace Focus.Transactions.UI
                         {
                             if (isProductionDateTypeNew)
                             {
-                                output2 = GlobalPref.CallServeRequest(new object[]
+                                bomOutput = GlobalPref.CallServeRequest(new object[]
                                 {
                                     TransMethods.BOMDetails,
                                     SelectedProductId,
@@ -387,7 +387,7 @@ namespace Focus.Transactions.UI
                             else
                             {
                                 prodPreferences.ProdOutPutCostingPercentages = lstProdOutPutCostingPerData;
-                                output2 = GlobalPref.CallServeRequest(new object[]
+                                bomOutput = GlobalPref.CallServeRequest(new object[]
                                 {
                                     TransMethods.ProdStructDetails,
                                     SelectedProductId,
@@ -398,7 +398,7 @@ namespace Focus.Transactions.UI
                         }
                         else if (isProductionDateTypeNew)
                         {
-                            output2 = GlobalPref.CallServeRequest(new object[]
+                            bomOutput = GlobalPref.CallServeRequest(new object[]
                             {
                                 TransMethods.BOMDetailsWithParameter,
                                 SelectedProductId,
@@ -411,7 +411,7 @@ namespace Focus.Transactions.UI
                         else
                         {
                             prodPreferences.ProdOutPutCostingPercentages = lstProdOutPutCostingPerData;
-                            output2 = GlobalPref.CallServeRequest(new object[]
+                            bomOutput = GlobalPref.CallServeRequest(new object[]
                             {
                                 TransMethods.ProdStructDetailsWithParameter,
                                 SelectedProductId,
@@ -422,25 +422,25 @@ namespace Focus.Transactions.UI
                         }
                         // All times logged below are measured from dtStart, not from the start of
                         // this handler.
-                        if (output2.ReturnData != null)
+                        if (bomOutput.ReturnData != null)
                         {
                             timeSpan = DateTime.Now - dtStart;
                             FConvert.LogFile("MRP1.Log", string.Format("Bom Data Loaded : {0}\r\n                                                               Total Time for Body Data Prepared : {1} ", DateTime.Now, timeSpan.TotalSeconds));
                             TransBody[] arrTransbody = null;
                             if (isProductionDateTypeNew)
                             {
-                                objProductionRetData = (ProductionReturnData)output2.ReturnData;
-                                list2.AddRange(((ProductionReturnData)output2.ReturnData).arrTransBody);
-                                arrTransbody = list2.ToArray();
-                                for (int num8 = 0; num8 < arrTransbody.Length; num8++)
+                                objProductionRetData = (ProductionReturnData)bomOutput.ReturnData;
+                                lstBomRows.AddRange(((ProductionReturnData)bomOutput.ReturnData).arrTransBody);
+                                arrTransbody = lstBomRows.ToArray();
+                                for (int iNewRow = 0; iNewRow < arrTransbody.Length; iNewRow++)
                                 {
                                     // Rate and quantity are rounded first, and gross is then
                                     // recomputed from the rounded values. Example: rate 2.345
                                     // rounds to 2.35 and quantity 3.0004 rounds to 3.000, so gross
                                     // is 7.05.
-                                    arrTransbody[num8].Sales.OrigRate = FConvert.RoundOff(arrTransbody[num8].Sales.OrigRate, GlobalPref.DefaultCurrency.GeneralRoundOff, (RoundingType)GlobalPref.DefaultCurrency.RoundingType);
-                                    arrTransbody[num8].Sales.Quantity = Math.Round(arrTransbody[num8].Sales.Quantity, (int)GlobalPref.Pref.DecimalsInQty);
-                                    arrTransbody[num8].Sales.OrigGross = arrTransbody[num8].Sales.OrigRate * arrTransbody[num8].Sales.Quantity;
+                                    arrTransbody[iNewRow].Sales.OrigRate = FConvert.RoundOff(arrTransbody[iNewRow].Sales.OrigRate, GlobalPref.DefaultCurrency.GeneralRoundOff, (RoundingType)GlobalPref.DefaultCurrency.RoundingType);
+                                    arrTransbody[iNewRow].Sales.Quantity = Math.Round(arrTransbody[iNewRow].Sales.Quantity, (int)GlobalPref.Pref.DecimalsInQty);
+                                    arrTransbody[iNewRow].Sales.OrigGross = arrTransbody[iNewRow].Sales.OrigRate * arrTransbody[iNewRow].Sales.Quantity;
                                 }
                             }
                             else
@@ -448,18 +448,18 @@ namespace Focus.Transactions.UI
                                 objProductionHeader = new ProductionOrderHeader();
                                 // In this path the result is an object array. Item 0 holds the
                                 // body rows and item 1 holds the production header.
-                                object[] array4 = (object[])output2.ReturnData;
+                                object[] arrProdResult = (object[])bomOutput.ReturnData;
                                 if (bBomParameter)
                                 {
-                                    ProductionReturnData productionReturnData = (ProductionReturnData)array4[0];
-                                    list2.AddRange(productionReturnData.arrTransBody);
+                                    ProductionReturnData productionReturnData = (ProductionReturnData)arrProdResult[0];
+                                    lstBomRows.AddRange(productionReturnData.arrTransBody);
                                 }
                                 else
                                 {
-                                    list2.AddRange(((TransBody[])array4[0]).ToArray<TransBody>());
+                                    lstBomRows.AddRange(((TransBody[])arrProdResult[0]).ToArray<TransBody>());
                                 }
-                                arrTransbody = list2.ToArray();
-                                objProductionHeader = (ProductionOrderHeader)array4[1];
+                                arrTransbody = lstBomRows.ToArray();
+                                objProductionHeader = (ProductionOrderHeader)arrProdResult[1];
                             }
                             // The scrap total is spread over the last row by setting its rate to
                             // total ÷ quantity. Example: 50 over quantity 10 gives rate 5 and
@@ -473,12 +473,12 @@ namespace Focus.Transactions.UI
                             // and existing row counts match exactly.
                             if (m_objTrans.BodyData != null && arrTransbody.Length == m_objTrans.BodyData.Length)
                             {
-                                for (int num9 = 0; num9 < arrTransbody.Length; num9++)
+                                for (int iCarryRow = 0; iCarryRow < arrTransbody.Length; iCarryRow++)
                                 {
-                                    arrTransbody[num9].InvTag = m_objTrans.BodyData[num9].InvTag;
-                                    arrTransbody[num9].FATag = m_objTrans.BodyData[num9].FATag;
-                                    arrTransbody[num9].Code = m_objTrans.BodyData[num9].Code;
-                                    arrTransbody[num9].Book = m_objTrans.BodyData[num9].Book;
+                                    arrTransbody[iCarryRow].InvTag = m_objTrans.BodyData[iCarryRow].InvTag;
+                                    arrTransbody[iCarryRow].FATag = m_objTrans.BodyData[iCarryRow].FATag;
+                                    arrTransbody[iCarryRow].Code = m_objTrans.BodyData[iCarryRow].Code;
+                                    arrTransbody[iCarryRow].Book = m_objTrans.BodyData[iCarryRow].Book;
                                 }
                             }
                             timeSpan = DateTime.Now - dtStart;
@@ -510,11 +510,11 @@ namespace Focus.Transactions.UI
             }
             // Emptying the permit number recomputes the tax code of each row before the last
             // edited row.
-            if (((FrameworkElement)fTextBox).Name.ToLower() == "permitno" && flag && m_iTaxCodeCol > 0 && fTextBox.FText == "" && lstLastRow >= 0)
+            if (((FrameworkElement)fTextBox).Name.ToLower() == "permitno" && bValueChanged && m_iTaxCodeCol > 0 && fTextBox.FText == "" && iLastEditRow >= 0)
             {
-                for (int num10 = 0; num10 < lstLastRow; num10++)
+                for (int iTaxRow = 0; iTaxRow < iLastEditRow; iTaxRow++)
                 {
-                    grdBody.SetCellText(num10, (int)m_iTaxCodeCol, GetTaxCode(num10), true);
+                    grdBody.SetCellText(iTaxRow, (int)m_iTaxCodeCol, GetTaxCode(iTaxRow), true);
                 }
             }
             // A failed pattern clears the field and returns. The mandatory check, link loading,
@@ -540,33 +540,33 @@ namespace Focus.Transactions.UI
             }
             // Body columns with field id 35 whose link loads from this header field have their
             // pending documents reloaded using the new text.
-            for (int num11 = 0; num11 < grdBody.Columns.Count; num11++)
+            for (int iCol = 0; iCol < grdBody.Columns.Count; iCol++)
             {
-                if ((grdBody.Columns[num11].Tag as FieldProperties).FieldId == 35)
+                if ((grdBody.Columns[iCol].Tag as FieldProperties).FieldId == 35)
                 {
-                    FieldProperties fieldProperties = grdBody.Columns[num11].Tag as FieldProperties;
+                    FieldProperties fieldProperties = grdBody.Columns[iCol].Tag as FieldProperties;
                     LinkDefinition linkDefinition = (LinkDefinition)fieldProperties.Tag;
                     // The low 16 bits give the master id and the top byte gives the structure
                     // type. Example: 0x02000005 gives 5 and 2. The id is passed negated.
-                    int num12 = fieldProperties.MasterLink & 65535;
+                    int iLinkMasterId = fieldProperties.MasterLink & 65535;
                     byte structType = (byte)((fieldProperties.MasterLink & 4278190080L) >> 24);
                     if (linkDefinition != null && linkDefinition.LoadField == fieldId && linkDefinition.LoadPendingDoc == 1)
                     {
-                        await LoadPendingLinks(linkDefinition.LinkId, -num12, structType, null, linkDefinition, ((TextBox)fTextBox).Text, false);
+                        await LoadPendingLinks(linkDefinition.LinkId, -iLinkMasterId, structType, null, linkDefinition, ((TextBox)fTextBox).Text, false);
                     }
                 }
             }
             if (!string.IsNullOrEmpty(m_lstHeaderFields[headerField].RestrictFormula))
             {
-                string text = m_lstHeaderFields[headerField].RestrictFormula.Trim();
+                string sRestrictFormula = m_lstHeaderFields[headerField].RestrictFormula.Trim();
                 // A condition without "?" is wrapped as a ternary. Example: "Qty>10" becomes
                 // "Qty>10?1:0". A positive result only shows the restriction message; the value is
                 // kept.
-                if (!text.Contains('?'))
+                if (!sRestrictFormula.Contains('?'))
                 {
-                    text = string.Format("{0}?1:0", text);
+                    sRestrictFormula = string.Format("{0}?1:0", sRestrictFormula);
                 }
-                if (EvaluateBodyFormula(text, 0) > 0m)
+                if (EvaluateBodyFormula(sRestrictFormula, 0) > 0m)
                 {
                     FMessageBox.Show(m_lstHeaderFields[headerField].RestrictMessage, GlobalPref.GetResourceValueResx("EntryRestrict"), MessageBoxButton.OK, MessageBoxImage.Hand);
                 }
@@ -591,11 +591,11 @@ namespace Focus.Transactions.UI
             // order. Earlier fields are never recalculated here.
             if (!m_bLoading && !m_bResetting)
             {
-                for (int num13 = headerField + 1; num13 < m_lstHeaderFields.Count; num13++)
+                for (int iNextField = headerField + 1; iNextField < m_lstHeaderFields.Count; iNextField++)
                 {
-                    if (m_lstHeaderFields[num13].ReadOnly || m_lstHeaderFields[num13].Hidden)
+                    if (m_lstHeaderFields[iNextField].ReadOnly || m_lstHeaderFields[iNextField].Hidden)
                     {
-                        CheckAndEvaluateHeaderFormula(m_lstHeaderFields[num13], true);
+                        CheckAndEvaluateHeaderFormula(m_lstHeaderFields[iNextField], true);
                     }
                 }
             }
