@@ -172,7 +172,7 @@ namespace Focus.Transactions.UI
                 // Entries record cells covered by multi-row text boxes. ID holds the row and Tag
                 // holds the input column (3 or 8).
                 List<IdNamePair> lstUsedButton = new List<IdNamePair>();
-                int i2 = 0, iCol = 0, row = 0;
+                int iField = 0, iCol = 0, row = 0;
                 int defcol = 0;
                 // For sales types, the master type named by the brand preference becomes the price
                 // book tag when an option field with that master type is created.
@@ -180,59 +180,59 @@ namespace Focus.Transactions.UI
                     defcol = Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.Brand, (m_bInwardsDoc ? BrandPreferences.DefaultCustomerShowInvetoryMaster : BrandPreferences.DefaultSupplierShowInvetoryMaster));
                 // On the first tab the field loop skips field index 0, and also index 1 when that
                 // field became the date.
-                i2 = (iTab == 0 ? (bDate ? 2 : 1) : 0);
+                iField = (iTab == 0 ? (bDate ? 2 : 1) : 0);
                 row = (iTab == 0 ? 3 : 1);
                 iCol = 1;
-                while (i2 < arrGeneric.Length)
+                while (iField < arrGeneric.Length)
                 {
                     // A function field only sets m_bUpdateFA. It gets no control and takes no slot
                     // in m_lstHeaderFields.
-                    if (arrGeneric[i2].iFieldId == (int)VTFIELDID.Func)
+                    if (arrGeneric[iField].iFieldId == (int)VTFIELDID.Func)
                     {
                         m_bUpdateFA = true;
-                        i2++;
+                        iField++;
                         continue;
                     }
-                    if (!m_bLCInInf && arrGeneric[i2].iFieldId == (int)VTFIELDID.LC)
+                    if (!m_bLCInInf && arrGeneric[iField].iFieldId == (int)VTFIELDID.LC)
                     {
-                        i2++;
+                        iField++;
                         continue;
                     }
                     // In transfers, ordinary inventory-tag fields are left out of the header. Only
                     // extra info fields and the from/to bin fields get a control.
-                    if (FConvert.IsItTransfer(m_iVoucherType) && arrGeneric[i2].iMasterTypeId == GlobalPref.Pref.InvTag &&
-                        (arrGeneric[i2].iFieldId & (int)ExtraFieldType.ExtraInfo) == 0 && arrGeneric[i2].iFieldId != (int)VTFIELDID.FromBinId && arrGeneric[i2].iFieldId != (int)VTFIELDID.ToBinId)      // don't create Lable/Control for normal only extra info create
+                    if (FConvert.IsItTransfer(m_iVoucherType) && arrGeneric[iField].iMasterTypeId == GlobalPref.Pref.InvTag &&
+                        (arrGeneric[iField].iFieldId & (int)ExtraFieldType.ExtraInfo) == 0 && arrGeneric[iField].iFieldId != (int)VTFIELDID.FromBinId && arrGeneric[iField].iFieldId != (int)VTFIELDID.ToBinId)      // don't create Lable/Control for normal only extra info create
                     {
-                        i2++;
+                        iField++;
                         continue;
                     }
 
                     // A to-bin field marks the header as carrying issue data.
-                    if (arrGeneric[i2].iFieldId == (int)VTFIELDID.ToBinId)
+                    if (arrGeneric[iField].iFieldId == (int)VTFIELDID.ToBinId)
                         m_bHeaderIssues = true;
 
                     lbl = new Label();
                     // Placeholder captions are replaced with the configured master name. Each
                     // lookup takes the first match with [0], so the matching master must exist or
                     // this throws.
-                    if (arrGeneric[i2].sCaption.Contains("~InvTag~") && GlobalPref.Pref.InvTag > 0)
-                        lbl.Content = arrGeneric[i2].sCaption.Replace("~InvTag~", GlobalPref.Masters.Where(x => x.DataType == DataType.InvTags).ToArray()[0].Name);
-                    else if (arrGeneric[i2].sCaption == "~FATag~")
+                    if (arrGeneric[iField].sCaption.Contains("~InvTag~") && GlobalPref.Pref.InvTag > 0)
+                        lbl.Content = arrGeneric[iField].sCaption.Replace("~InvTag~", GlobalPref.Masters.Where(x => x.DataType == DataType.InvTags).ToArray()[0].Name);
+                    else if (arrGeneric[iField].sCaption == "~FATag~")
                         lbl.Content = GlobalPref.Masters.Where(x => x.DataType == DataType.FATags).ToArray()[0].Name;
-                    else if (!m_bView && (arrGeneric[i2].iFieldId & (int)ExtraFieldType.ExtraInfo) == 0 && arrGeneric[i2].iDataTypeId == Convert.ToInt32(MasterDataType.Option) && arrGeneric[i2].iMasterTypeId > 1)
-                        lbl.Content = GlobalPref.Masters.Where(x => x.ID == arrGeneric[i2].iMasterTypeId).ToArray()[0].Name;
+                    else if (!m_bView && (arrGeneric[iField].iFieldId & (int)ExtraFieldType.ExtraInfo) == 0 && arrGeneric[iField].iDataTypeId == Convert.ToInt32(MasterDataType.Option) && arrGeneric[iField].iMasterTypeId > 1)
+                        lbl.Content = GlobalPref.Masters.Where(x => x.ID == arrGeneric[iField].iMasterTypeId).ToArray()[0].Name;
                     else
-                        lbl.Content = m_bView ? arrGeneric[i2].sCaption : (((arrGeneric[i2].iFieldId & (int)ExtraFieldType.ExtraInfo) > 0) ? arrGeneric[i2].sCaption : GlobalPref.GetResourceValueResx(arrGeneric[i2].sFieldName));
+                        lbl.Content = m_bView ? arrGeneric[iField].sCaption : (((arrGeneric[iField].iFieldId & (int)ExtraFieldType.ExtraInfo) > 0) ? arrGeneric[iField].sCaption : GlobalPref.GetResourceValueResx(arrGeneric[iField].sFieldName));
 
                     // GetValidName is applied because a WPF Name must be a valid identifier.
-                    lbl.Name = "lbl" + FConvert.GetValidName(arrGeneric[i2].sFieldName);
+                    lbl.Name = "lbl" + FConvert.GetValidName(arrGeneric[iField].sFieldName);
                     // A font blob that cannot be read is ignored, and the caption keeps its
                     // default font.
                     try
                     {
-                        if (arrGeneric[i2].biFont != null && arrGeneric[i2].biFont.Length > 0)
+                        if (arrGeneric[iField].biFont != null && arrGeneric[iField].biFont.Length > 0)
                         {
-                            FontClass fc = FConvert.ByteArrayToObject(arrGeneric[i2].biFont) as FontClass;
+                            FontClass fc = FConvert.ByteArrayToObject(arrGeneric[iField].biFont) as FontClass;
                             if (fc != null)
                             {
                                 lbl.FontFamily = new FontFamily(fc.FontFamily);
@@ -247,10 +247,10 @@ namespace Focus.Transactions.UI
                     catch (System.Exception)
                     {
                     }
-                    lbl.Visibility = arrGeneric[i2].bHidden ? Visibility.Hidden : Visibility.Visible;
+                    lbl.Visibility = arrGeneric[iField].bHidden ? Visibility.Hidden : Visibility.Visible;
                     // A field spanning columns always starts at the left column, so when the row
                     // is half full the layout moves down one row pair.
-                    if (arrGeneric[i2].iColSpan > 1 && iCol != 1)
+                    if (arrGeneric[iField].iColSpan > 1 && iCol != 1)
                     {
                         row += 2;
                         iCol = 1;
@@ -261,7 +261,7 @@ namespace Focus.Transactions.UI
                     {
                         if (lstUsedButton[i].ID == row && Convert.ToInt32(lstUsedButton[i].Tag) == (iCol + 2))
                         {
-                            if (arrGeneric[i2].iColSpan > 1)
+                            if (arrGeneric[iField].iColSpan > 1)
                             {
                                 row += 2;
                             }
@@ -273,47 +273,47 @@ namespace Focus.Transactions.UI
                                 row += 2;
                             }
                         }
-                        else if (lstUsedButton[i].ID == row && iCol == 1 && arrGeneric[i2].iColSpan > 1 && Convert.ToInt32(lstUsedButton[i].Tag) == 8)
+                        else if (lstUsedButton[i].ID == row && iCol == 1 && arrGeneric[iField].iColSpan > 1 && Convert.ToInt32(lstUsedButton[i].Tag) == 8)
                         {
                             row += 2;
                         }
                     }
                     // Hidden fields are stacked at row 0, column 0 and do not move the layout
                     // position.
-                    Grid.SetRow(lbl, arrGeneric[i2].bHidden ? 0 : row); Grid.SetColumn(lbl, arrGeneric[i2].bHidden ? 0 : iCol);
+                    Grid.SetRow(lbl, arrGeneric[iField].bHidden ? 0 : row); Grid.SetColumn(lbl, arrGeneric[iField].bHidden ? 0 : iCol);
                     gr.Children.Add(lbl);
-                    switch (arrGeneric[i2].iDataTypeId)
+                    switch (arrGeneric[iField].iDataTypeId)
                     {
                         #region set up controls
                         case (int)MasterDataType.Document:
                         case (int)MasterDataType.Image:
                             FDocumentControl dc = new FDocumentControl();
 
-                            dc.Name = arrGeneric[i2].sFieldName;
-                            dc.IsDocument = (arrGeneric[i2].iDataTypeId == Convert.ToInt32(MasterDataType.Document) ? true : false);
-                            dc.IsEnabled = !arrGeneric[i2].bReadOnly;
-                            dc.Visibility = arrGeneric[i2].bHidden ? Visibility.Hidden : Visibility.Visible;
-                            dc.ToolTip = arrGeneric[i2].sToolTip;
+                            dc.Name = arrGeneric[iField].sFieldName;
+                            dc.IsDocument = (arrGeneric[iField].iDataTypeId == Convert.ToInt32(MasterDataType.Document) ? true : false);
+                            dc.IsEnabled = !arrGeneric[iField].bReadOnly;
+                            dc.Visibility = arrGeneric[iField].bHidden ? Visibility.Hidden : Visibility.Visible;
+                            dc.ToolTip = arrGeneric[iField].sToolTip;
                             dc.onDocumentChanged += new FControls.DocumentChanged(DcGeneric_onDocumentChanged);
 
-                            Grid.SetRow(dc, arrGeneric[i2].bHidden ? 0 : row);
+                            Grid.SetRow(dc, arrGeneric[iField].bHidden ? 0 : row);
                             // Inputs go in column 3 when the caption is in column 1, and in column
                             // 8 when the caption is in column 6.
-                            Grid.SetColumn(dc, arrGeneric[i2].bHidden ? 0 : (iCol == 1 ? 3 : 8));
+                            Grid.SetColumn(dc, arrGeneric[iField].bHidden ? 0 : (iCol == 1 ? 3 : 8));
                             gr.Children.Add(dc);
                             break;
                         case (int)MasterDataType.DateTime:
                             FDateTimePicker dtp = new FDateTimePicker();
-                            dtp.BlankDate = arrGeneric[i2].bClearDate;
-                            dtp.Name = arrGeneric[i2].sFieldName;
-                            dtp.IsEnabled = !arrGeneric[i2].bReadOnly;
-                            dtp.Visibility = arrGeneric[i2].bHidden ? Visibility.Hidden : Visibility.Visible;
-                            dtp.Visibility = arrGeneric[i2].bHidden ? Visibility.Hidden : Visibility.Visible;
-                            dtp.ToolTip = arrGeneric[i2].sToolTip;
+                            dtp.BlankDate = arrGeneric[iField].bClearDate;
+                            dtp.Name = arrGeneric[iField].sFieldName;
+                            dtp.IsEnabled = !arrGeneric[iField].bReadOnly;
+                            dtp.Visibility = arrGeneric[iField].bHidden ? Visibility.Hidden : Visibility.Visible;
+                            dtp.Visibility = arrGeneric[iField].bHidden ? Visibility.Hidden : Visibility.Visible;
+                            dtp.ToolTip = arrGeneric[iField].sToolTip;
                             dtp.DateFormat = enDateFormat.MonthYearDay;
                             dtp.CustomFormat = "dd/MM/yyyy HH:mm:ss";
-                            Grid.SetRow(dtp, arrGeneric[i2].bHidden ? 0 : row);
-                            Grid.SetColumn(dtp, arrGeneric[i2].bHidden ? 0 : (iCol == 1 ? 3 : 8));
+                            Grid.SetRow(dtp, arrGeneric[iField].bHidden ? 0 : row);
+                            Grid.SetColumn(dtp, arrGeneric[iField].bHidden ? 0 : (iCol == 1 ? 3 : 8));
                             gr.Children.Add(dtp);
                             dtp.GotFocus += new RoutedEventHandler(dtpGeneric_GotFocus);
                             dtp.LostFocus += new RoutedEventHandler(dtpGeneric_LostFocus);
@@ -321,16 +321,16 @@ namespace Focus.Transactions.UI
                         case (int)MasterDataType.Boolean:
                             CheckBox chk = new CheckBox();
                             chk.Margin = new Thickness(5, 0, 0, 0);
-                            chk.Name = arrGeneric[i2].sFieldName;
-                            chk.Content = m_bView ? arrGeneric[i2].sCaption : (((arrGeneric[i2].iFieldId & (int)ExtraFieldType.ExtraInfo) > 0) ? arrGeneric[i2].sCaption : GlobalPref.GetResourceValueResx(arrGeneric[i2].sFieldName));
-                            chk.IsEnabled = !arrGeneric[i2].bReadOnly;
-                            chk.Visibility = arrGeneric[i2].bHidden ? Visibility.Hidden : Visibility.Visible;
+                            chk.Name = arrGeneric[iField].sFieldName;
+                            chk.Content = m_bView ? arrGeneric[iField].sCaption : (((arrGeneric[iField].iFieldId & (int)ExtraFieldType.ExtraInfo) > 0) ? arrGeneric[iField].sCaption : GlobalPref.GetResourceValueResx(arrGeneric[iField].sFieldName));
+                            chk.IsEnabled = !arrGeneric[iField].bReadOnly;
+                            chk.Visibility = arrGeneric[iField].bHidden ? Visibility.Hidden : Visibility.Visible;
                             chk.Checked += new RoutedEventHandler(chkGeneric_Checked);
                             chk.Unchecked += new RoutedEventHandler(chkGeneric_Unchecked);
                             chk.GotFocus += new RoutedEventHandler(chkGeneric_GotFocus);
                             chk.LostFocus += new RoutedEventHandler(chkGeneric_LostFocus);
-                            Grid.SetRow(chk, arrGeneric[i2].bHidden ? 0 : row);
-                            Grid.SetColumn(chk, arrGeneric[i2].bHidden ? 0 : iCol);
+                            Grid.SetRow(chk, arrGeneric[iField].bHidden ? 0 : row);
+                            Grid.SetColumn(chk, arrGeneric[iField].bHidden ? 0 : iCol);
                             // A check box shows its own caption, so the separate label is taken
                             // back out of the grid. lbl is still stored for this field in
                             // m_lstHeaderFields.
@@ -339,25 +339,25 @@ namespace Focus.Transactions.UI
                             break;
                         case (int)MasterDataType.Date:
                             FDateTimePicker dtGeneric = new FDateTimePicker();
-                            dtGeneric.Name = FConvert.GetValidName(arrGeneric[i2].sFieldName);
-                            dtGeneric.IsEnabled = !arrGeneric[i2].bReadOnly;
-                            dtGeneric.Visibility = arrGeneric[i2].bHidden ? Visibility.Hidden : Visibility.Visible;
-                            dtGeneric.BlankDate = arrGeneric[i2].bClearDate;
+                            dtGeneric.Name = FConvert.GetValidName(arrGeneric[iField].sFieldName);
+                            dtGeneric.IsEnabled = !arrGeneric[iField].bReadOnly;
+                            dtGeneric.Visibility = arrGeneric[iField].bHidden ? Visibility.Hidden : Visibility.Visible;
+                            dtGeneric.BlankDate = arrGeneric[iField].bClearDate;
                             dtGeneric.Date = 0;
                             dtGeneric.GotFocus += new RoutedEventHandler(dtpGeneric_GotFocus);
                             dtGeneric.LostKeyboardFocus += new KeyboardFocusChangedEventHandler(dtpGeneric_LostKeyboardFocus);
                             dtGeneric.LostFocus += new RoutedEventHandler(dtpGeneric_LostFocus);
-                            Grid.SetRow(dtGeneric, arrGeneric[i2].bHidden ? 0 : row);
-                            Grid.SetColumn(dtGeneric, arrGeneric[i2].bHidden ? 0 : (iCol == 1 ? 3 : 8));
+                            Grid.SetRow(dtGeneric, arrGeneric[iField].bHidden ? 0 : row);
+                            Grid.SetColumn(dtGeneric, arrGeneric[iField].bHidden ? 0 : (iCol == 1 ? 3 : 8));
                             gr.Children.Add(dtGeneric);
-                            if (arrGeneric[i2].sFieldName.ToLower() == "ilrdate" || arrGeneric[i2].sFieldName.ToLower() == "lrdate")
+                            if (arrGeneric[iField].sFieldName.ToLower() == "ilrdate" || arrGeneric[iField].sFieldName.ToLower() == "lrdate")
                             {
                                 // The index is taken before this field is added to
                                 // m_lstHeaderFields below, so it equals this field's position in
                                 // that list.
                                 m_iLRDate = Convert.ToInt16(m_lstHeaderFields.Count);
                             }
-                            else if (arrGeneric[i2].iFieldId == (int)VTFIELDID.DueDate)
+                            else if (arrGeneric[iField].iFieldId == (int)VTFIELDID.DueDate)
                             {
                                 m_iHeaderDueDateIndex = Convert.ToInt16(m_lstHeaderFields.Count);
                             }
@@ -365,30 +365,30 @@ namespace Focus.Transactions.UI
                         case (int)MasterDataType.Time:
                             FTimePickerControl tmClock = new FTimePickerControl();
                             tmClock.VerticalAlignment = System.Windows.VerticalAlignment.Top;
-                            tmClock.Name = arrGeneric[i2].sFieldName;
-                            tmClock.IsEnabled = !arrGeneric[i2].bReadOnly;
-                            tmClock.Visibility = arrGeneric[i2].bHidden ? Visibility.Hidden : Visibility.Visible;
-                            Grid.SetRow(tmClock, arrGeneric[i2].bHidden ? 0 : row);
-                            Grid.SetColumn(tmClock, arrGeneric[i2].bHidden ? 0 : (iCol == 1 ? 3 : 8));
+                            tmClock.Name = arrGeneric[iField].sFieldName;
+                            tmClock.IsEnabled = !arrGeneric[iField].bReadOnly;
+                            tmClock.Visibility = arrGeneric[iField].bHidden ? Visibility.Hidden : Visibility.Visible;
+                            Grid.SetRow(tmClock, arrGeneric[iField].bHidden ? 0 : row);
+                            Grid.SetColumn(tmClock, arrGeneric[iField].bHidden ? 0 : (iCol == 1 ? 3 : 8));
                             gr.Children.Add(tmClock);
                             break;
                         case (int)MasterDataType.Option:
                             FOptionControl ocOption = new FOptionControl();
                             ocOption.VerticalAlignment = System.Windows.VerticalAlignment.Top;
-                            ocOption.Name = FConvert.GetValidName(arrGeneric[i2].sFieldName);
+                            ocOption.Name = FConvert.GetValidName(arrGeneric[iField].sFieldName);
                             ocOption.Leave += new OptionEventHandler(optGeneric_Leave);
                             ocOption.GotFocus += new RoutedEventHandler(optGeneric_GotFocus);
 
-                            if (arrGeneric[i2].iMasterTypeId > 0)
+                            if (arrGeneric[iField].iMasterTypeId > 0)
                             {
                                 // Records which option field supplies the price book master for
                                 // sales documents.
-                                if (arrGeneric[i2].iMasterTypeId == defcol)
+                                if (arrGeneric[iField].iMasterTypeId == defcol)
                                     m_iPricebookTag = defcol;
                                 ocOption.OptionType = OptionControlType.Master;
-                                ocOption.MasterTypeId = arrGeneric[i2].iMasterTypeId;
-                                ocOption.IsMandatory = arrGeneric[i2].bMandatory;
-                                ocOption.AccTypes = arrGeneric[i2].AccTypes;
+                                ocOption.MasterTypeId = arrGeneric[iField].iMasterTypeId;
+                                ocOption.IsMandatory = arrGeneric[iField].bMandatory;
+                                ocOption.AccTypes = arrGeneric[iField].AccTypes;
                                 ocOption.CheckClosing = true;
                                 ocOption.SelectExactMatch = true;
                                 ocOption.MasterEditing += new FControls.FOptionControl.MasterEditEventHandler(optGeneric_MasterEditing);
@@ -396,7 +396,7 @@ namespace Focus.Transactions.UI
                                 // The label keeps the master type, the tag and the control. The
                                 // label click and hover handlers use these, and the bold caption
                                 // shows that the label reacts to clicks.
-                                lbl.Tag = new IdNamePair(arrGeneric[i2].iMasterTypeId, arrGeneric[i2].Tag == null ? null : Convert.ToInt32(arrGeneric[i2].Tag).ToString(), ocOption);
+                                lbl.Tag = new IdNamePair(arrGeneric[iField].iMasterTypeId, arrGeneric[iField].Tag == null ? null : Convert.ToInt32(arrGeneric[iField].Tag).ToString(), ocOption);
                                 lbl.MouseLeftButtonDown += new MouseButtonEventHandler(lblGeneric_MouseLeftButtonDown);
                                 lbl.MouseEnter += new MouseEventHandler(lblGeneric_MouseEnter);
                                 lbl.MouseLeave += new MouseEventHandler(lblGeneric_MouseLeave);
@@ -404,13 +404,13 @@ namespace Focus.Transactions.UI
 
                                 // Lookup restriction is turned off for the to-bin field, and for
                                 // extra info fields when the preference marks them mandatory.
-                                if (arrGeneric[i2].iFieldId == (int)VTFIELDID.ToBinId)
+                                if (arrGeneric[iField].iFieldId == (int)VTFIELDID.ToBinId)
                                     ocOption.UseRestriction = false;
-                                else if ((arrGeneric[i2].iFieldId & (int)ExtraFieldType.ExtraInfo) > 0 && Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.Voucher, VoucherPreferences.MarkExtraInfoFieldsMandatory) > 0)
+                                else if ((arrGeneric[iField].iFieldId & (int)ExtraFieldType.ExtraInfo) > 0 && Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.Voucher, VoucherPreferences.MarkExtraInfoFieldsMandatory) > 0)
                                 {
                                     ocOption.UseRestriction = false;
                                 }
-                                if (arrGeneric[i2].iMasterTypeId == (int)MasterTypes.Account)
+                                if (arrGeneric[iField].iMasterTypeId == (int)MasterTypes.Account)
                                 {
                                     if ((m_objVoucherSettings.Misc.MiscFlag & (ulong)VTMMiscFlag.NoOverwriting) > 0)
                                         ocOption.UseRestriction = false;
@@ -429,13 +429,13 @@ namespace Focus.Transactions.UI
                                     }
                                     // Field id 4 is the account this adds the VAT columns to when
                                     // VAT posting is on.
-                                    if (m_objVoucherSettings.Misc.PostVAT && arrGeneric[i2].iFieldId == 4)
+                                    if (m_objVoucherSettings.Misc.PostVAT && arrGeneric[iField].iFieldId == 4)
                                     {
                                         ocOption.MandatoryFields += ",ReverseCharge,TRN";
                                     }
 
-                                    if (!string.IsNullOrEmpty(arrGeneric[i2].sFilterCondition))
-                                        ocOption.Filter = arrGeneric[i2].sFilterCondition;
+                                    if (!string.IsNullOrEmpty(arrGeneric[iField].sFilterCondition))
+                                        ocOption.Filter = arrGeneric[iField].sFilterCondition;
                                 }
                                 else
                                 {
@@ -451,7 +451,7 @@ namespace Focus.Transactions.UI
                                             {
                                                 // Tag holds the parent master type, and ID must be
                                                 // positive for the entry to count.
-                                                if ((int)arrDependent[j].Tag == arrGeneric[i2].iMasterTypeId && arrDependent[j].ID > 0 && !arrDependent[j].Name.EndsWith("__"))
+                                                if ((int)arrDependent[j].Tag == arrGeneric[iField].iMasterTypeId && arrDependent[j].ID > 0 && !arrDependent[j].Name.EndsWith("__"))
                                                 {
                                                     if (string.IsNullOrEmpty(ocOption.MandatoryFields))
                                                         ocOption.MandatoryFields = arrDependent[j].Name;
@@ -462,7 +462,7 @@ namespace Focus.Transactions.UI
                                         }
                                     }
                                     // Making a dependency of FA on Currency
-                                    if (arrGeneric[i2].iMasterTypeId == GlobalPref.Pref.FATag)
+                                    if (arrGeneric[iField].iMasterTypeId == GlobalPref.Pref.FATag)
                                     {
                                         if (string.IsNullOrEmpty(ocOption.MandatoryFields))
                                             ocOption.MandatoryFields = "iCurrencyId";
@@ -474,7 +474,7 @@ namespace Focus.Transactions.UI
                                     // Unlike the branches above, this one compares with
                                     // string.Empty, so a null MandatoryFields goes to the +=
                                     // branch, giving ",bDontMaintainBin".
-                                    if (arrGeneric[i2].iMasterTypeId == GlobalPref.Pref.InvTag)
+                                    if (arrGeneric[iField].iMasterTypeId == GlobalPref.Pref.InvTag)
                                     {
                                         if (ocOption.MandatoryFields == string.Empty)
                                             ocOption.MandatoryFields = "bDontMaintainBin";
@@ -483,7 +483,7 @@ namespace Focus.Transactions.UI
 
                                         if ((Convert.ToInt32(Application.Current.Properties["ModulesImplemented"]) & (int)Modules.PTS) > 0 || (Convert.ToInt32(Application.Current.Properties["ModulesImplemented"]) & (int)Modules.CRM) > 0)
                                         {
-                                            if (arrGeneric[i2].iFieldId == (int)VTFIELDID.ToBinId)
+                                            if (arrGeneric[iField].iFieldId == (int)VTFIELDID.ToBinId)
                                                 ocOption.MandatoryFields += ",iDefaultShippingFloor";
                                         }
                                         // ClassMask keeps only the class bits of the voucher type
@@ -501,7 +501,7 @@ namespace Focus.Transactions.UI
                                 ocOption.OptionType = OptionControlType.Table;
                                 // Table lookups are set up only for the field ids listed here. Any
                                 // other field id gets a table option with no view.
-                                switch ((VTFIELDID)arrGeneric[i2].iFieldId)
+                                switch ((VTFIELDID)arrGeneric[iField].iFieldId)
                                 {
                                     case VTFIELDID.Currency:    // Currency
                                         ocOption.IsMandatory = true;
@@ -561,14 +561,14 @@ namespace Focus.Transactions.UI
                                             ocOption.Filter = "iOrderStatus BETWEEN 3 AND 4";
                                         else
                                             ocOption.Filter = "iOrderStatus BETWEEN 2 AND 3";
-                                        ocOption.IsMandatory = arrGeneric[i2].bMandatory;
+                                        ocOption.IsMandatory = arrGeneric[iField].bMandatory;
                                         ocOption.UseLong = true;
                                         break;
                                     case VTFIELDID.ProcessId:     // ProcessId
                                         ocOption.TableView = "vMRP_Process_" + FConvert.GetYearId(GlobalPref.iCompId);
                                         ocOption.PrimaryColumn = "iProcessId";
                                         ocOption.DisplayColumn = "sProcessName";
-                                        ocOption.IsMandatory = arrGeneric[i2].bMandatory;
+                                        ocOption.IsMandatory = arrGeneric[iField].bMandatory;
                                         ocOption.UseLong = false;
                                         break;
                                 }
@@ -577,24 +577,24 @@ namespace Focus.Transactions.UI
                             // Read-only only turns the control off. It never turns on a field that
                             // the terms rule turned off.
                             if (ocOption.IsEnabled)
-                                ocOption.IsEnabled = !arrGeneric[i2].bReadOnly;
+                                ocOption.IsEnabled = !arrGeneric[iField].bReadOnly;
                             // Record-class documents never allow editing these lookups.
                             if ((m_iVoucherType & (int)VoucherClasses.ClassMask) == ((int)VoucherClasses.Records))
                                 ocOption.IsEnabled = false;
 
-                            ocOption.Visibility = arrGeneric[i2].bHidden ? Visibility.Hidden : Visibility.Visible;
+                            ocOption.Visibility = arrGeneric[iField].bHidden ? Visibility.Hidden : Visibility.Visible;
                             ocOption.SelectedIDChanged += new OptionEventHandler(optGeneric_SelectedIDChanged);
-                            Grid.SetRow(ocOption, arrGeneric[i2].bHidden ? 0 : row);
-                            Grid.SetColumn(ocOption, arrGeneric[i2].bHidden ? 0 : (iCol == 1 ? 3 : 8));
+                            Grid.SetRow(ocOption, arrGeneric[iField].bHidden ? 0 : row);
+                            Grid.SetColumn(ocOption, arrGeneric[iField].bHidden ? 0 : (iCol == 1 ? 3 : 8));
                             gr.Children.Add(ocOption);
                             break;
                         case (int)MasterDataType.Combobox:
                             IdNamePair[] arrCombo = null;
                             FComboBox cmbGeneric = new FComboBox();
-                            cmbGeneric.Name = arrGeneric[i2].sFieldName;
-                            cmbGeneric.IsEnabled = !arrGeneric[i2].bReadOnly;
-                            cmbGeneric.Visibility = arrGeneric[i2].bHidden ? Visibility.Hidden : Visibility.Visible;
-                            if (arrGeneric[i2].iFieldId == (int)VTFIELDID.ExpiryDays)
+                            cmbGeneric.Name = arrGeneric[iField].sFieldName;
+                            cmbGeneric.IsEnabled = !arrGeneric[iField].bReadOnly;
+                            cmbGeneric.Visibility = arrGeneric[iField].bHidden ? Visibility.Hidden : Visibility.Visible;
+                            if (arrGeneric[iField].iFieldId == (int)VTFIELDID.ExpiryDays)
                             {
                                 arrCombo = new IdNamePair[2] { new IdNamePair(0, GlobalPref.GetResourceValueResx("Issues")), new IdNamePair(1, GlobalPref.GetResourceValueResx("Receipts")) };
                                 cmbGeneric.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(CmbGeneric_SelectionChanged);
@@ -603,7 +603,7 @@ namespace Focus.Transactions.UI
                             {
                                 // sDefaultValue holds "id,name" pairs. With an odd count the last
                                 // id is dropped, and an empty id leaves a null slot at the end.
-                                string[] arr = arrGeneric[i2].sDefaultValue.Split(new char[] { ',' });
+                                string[] arr = arrGeneric[iField].sDefaultValue.Split(new char[] { ',' });
                                 arrCombo = new IdNamePair[arr.Length / 2];
                                 for (int j = 0, k = 0; j + 1 < arr.Length; j += 2)
                                 {
@@ -611,12 +611,12 @@ namespace Focus.Transactions.UI
                                         arrCombo[k++] = new IdNamePair(Convert.ToInt32(arr[j]), arr[j + 1]);
                                 }
                             }
-                            cmbGeneric.IsMandatory = arrGeneric[i2].bMandatory;
+                            cmbGeneric.IsMandatory = arrGeneric[iField].bMandatory;
                             cmbGeneric.ItemsSource = arrCombo;
                             cmbGeneric.SelectedValuePath = "ID";
                             cmbGeneric.DisplayMemberPath = "Name";
-                            Grid.SetRow(cmbGeneric, arrGeneric[i2].bHidden ? 0 : row);
-                            Grid.SetColumn(cmbGeneric, arrGeneric[i2].bHidden ? 0 : (iCol == 1 ? 3 : 8));
+                            Grid.SetRow(cmbGeneric, arrGeneric[iField].bHidden ? 0 : row);
+                            Grid.SetColumn(cmbGeneric, arrGeneric[iField].bHidden ? 0 : (iCol == 1 ? 3 : 8));
                             gr.Children.Add(cmbGeneric);
                             cmbGeneric.LostFocus += new RoutedEventHandler(cmbGeneric_LostFocus);
                             cmbGeneric.GotFocus += new RoutedEventHandler(cmbGeneric_GotFocus);
@@ -624,15 +624,15 @@ namespace Focus.Transactions.UI
                             break;
                         case (int)MasterDataType.Array:
                             // Array fields show the raw comma-separated values, with no ids.
-                            string[] strCombo = arrGeneric[i2].sDefaultValue.Split(new char[] { ',' });
+                            string[] strCombo = arrGeneric[iField].sDefaultValue.Split(new char[] { ',' });
                             FComboBox cmbBoth = new FComboBox();
-                            cmbBoth.Name = arrGeneric[i2].sFieldName;
-                            cmbBoth.IsEnabled = !arrGeneric[i2].bReadOnly;
-                            cmbBoth.Visibility = arrGeneric[i2].bHidden ? Visibility.Hidden : Visibility.Visible;
-                            cmbBoth.IsMandatory = arrGeneric[i2].bMandatory;
+                            cmbBoth.Name = arrGeneric[iField].sFieldName;
+                            cmbBoth.IsEnabled = !arrGeneric[iField].bReadOnly;
+                            cmbBoth.Visibility = arrGeneric[iField].bHidden ? Visibility.Hidden : Visibility.Visible;
+                            cmbBoth.IsMandatory = arrGeneric[iField].bMandatory;
                             cmbBoth.ItemsSource = strCombo;
-                            Grid.SetRow(cmbBoth, arrGeneric[i2].bHidden ? 0 : row);
-                            Grid.SetColumn(cmbBoth, arrGeneric[i2].bHidden ? 0 : (iCol == 1 ? 3 : 8));
+                            Grid.SetRow(cmbBoth, arrGeneric[iField].bHidden ? 0 : row);
+                            Grid.SetColumn(cmbBoth, arrGeneric[iField].bHidden ? 0 : (iCol == 1 ? 3 : 8));
                             gr.Children.Add(cmbBoth);
                             cmbBoth.LostFocus += new RoutedEventHandler(cmbGeneric_LostFocus);
                             cmbBoth.GotFocus += new RoutedEventHandler(cmbGeneric_GotFocus);
@@ -640,79 +640,79 @@ namespace Focus.Transactions.UI
                             break;
                         case (int)MasterDataType.List:
                             FOptionControl txtList = new FOptionControl();
-                            txtList.Name = arrGeneric[i2].sFieldName;
+                            txtList.Name = arrGeneric[iField].sFieldName;
                             txtList.Leave += new OptionEventHandler(optGeneric_Leave);
                             txtList.GotFocus += new RoutedEventHandler(optGeneric_GotFocus);
                             txtList.OptionType = OptionControlType.Table;
-                            txtList.TableView = arrGeneric[i2].sExternalTableName;
-                            txtList.PrimaryColumn = arrGeneric[i2].sExternalValueMember;
-                            txtList.DisplayColumn = arrGeneric[i2].sExternalDisplayMember;
-                            txtList.Filter = arrGeneric[i2].sFilterCondition;
-                            txtList.IsEnabled = !arrGeneric[i2].bReadOnly;
-                            txtList.Visibility = arrGeneric[i2].bHidden ? Visibility.Hidden : Visibility.Visible;
+                            txtList.TableView = arrGeneric[iField].sExternalTableName;
+                            txtList.PrimaryColumn = arrGeneric[iField].sExternalValueMember;
+                            txtList.DisplayColumn = arrGeneric[iField].sExternalDisplayMember;
+                            txtList.Filter = arrGeneric[iField].sFilterCondition;
+                            txtList.IsEnabled = !arrGeneric[iField].bReadOnly;
+                            txtList.Visibility = arrGeneric[iField].bHidden ? Visibility.Hidden : Visibility.Visible;
                             txtList.SelectedIDChanged += new OptionEventHandler(optGeneric_SelectedIDChanged);
-                            Grid.SetRow(txtList, arrGeneric[i2].bHidden ? 0 : row);
-                            Grid.SetColumn(txtList, arrGeneric[i2].bHidden ? 0 : (iCol == 1 ? 3 : 8));
+                            Grid.SetRow(txtList, arrGeneric[iField].bHidden ? 0 : row);
+                            Grid.SetColumn(txtList, arrGeneric[iField].bHidden ? 0 : (iCol == 1 ? 3 : 8));
                             gr.Children.Add(txtList);
                             break;
                         case (int)MasterDataType.Money:
                         case (int)MasterDataType.Label:
                         case (int)MasterDataType.TextMulti:
                         default:
-                            if (arrGeneric[i2].iBehaviour == 1)                     // Password
+                            if (arrGeneric[iField].iBehaviour == 1)                     // Password
                             {
                                 FPasswordBox pwGeneric = new FPasswordBox();
                                 // A default value that starts with "#" is not shown as text.
-                                if (!arrGeneric[i2].sDefaultValue.StartsWith("#"))
-                                    pwGeneric.Text = arrGeneric[i2].sDefaultValue;
-                                pwGeneric.WaterMarkText = arrGeneric[i2].sBannerText;
-                                pwGeneric.IsMandatory = arrGeneric[i2].bMandatory;
+                                if (!arrGeneric[iField].sDefaultValue.StartsWith("#"))
+                                    pwGeneric.Text = arrGeneric[iField].sDefaultValue;
+                                pwGeneric.WaterMarkText = arrGeneric[iField].sBannerText;
+                                pwGeneric.IsMandatory = arrGeneric[iField].bMandatory;
 
-                                pwGeneric.ToolTip = arrGeneric[i2].sToolTip;
-                                pwGeneric.Name = arrGeneric[i2].sFieldName;
-                                pwGeneric.IsEnabled = !arrGeneric[i2].bReadOnly;
-                                pwGeneric.Visibility = arrGeneric[i2].bHidden ? Visibility.Hidden : Visibility.Visible;
-                                if ((arrGeneric[i2].iFieldId & (int)ExtraFieldType.System) > 0)
+                                pwGeneric.ToolTip = arrGeneric[iField].sToolTip;
+                                pwGeneric.Name = arrGeneric[iField].sFieldName;
+                                pwGeneric.IsEnabled = !arrGeneric[iField].bReadOnly;
+                                pwGeneric.Visibility = arrGeneric[iField].bHidden ? Visibility.Hidden : Visibility.Visible;
+                                if ((arrGeneric[iField].iFieldId & (int)ExtraFieldType.System) > 0)
                                     pwGeneric.IsEnabled = false;
 
                                 pwGeneric.LostFocus += new RoutedEventHandler(txtPWGeneric_LostFocus);
                                 pwGeneric.GotFocus += new RoutedEventHandler(txtPWGeneric_GotFocus);
                                 pwGeneric.PreviewLostKeyboardFocus += new KeyboardFocusChangedEventHandler(txtPWGeneric_PreviewLostKeyboardFocus);
                                 pwGeneric.PreviewGotKeyboardFocus += new KeyboardFocusChangedEventHandler(txtPWGeneric_PreviewGotKeyboardFocus);
-                                Grid.SetRow(pwGeneric, arrGeneric[i2].bHidden ? 0 : row);
-                                Grid.SetColumn(pwGeneric, arrGeneric[i2].bHidden ? 0 : (iCol == 1 ? 3 : 8));
+                                Grid.SetRow(pwGeneric, arrGeneric[iField].bHidden ? 0 : row);
+                                Grid.SetColumn(pwGeneric, arrGeneric[iField].bHidden ? 0 : (iCol == 1 ? 3 : 8));
                                 gr.Children.Add(pwGeneric);
                             }
-                            else if (arrGeneric[i2].iBehaviour == 2)                // Header
+                            else if (arrGeneric[iField].iBehaviour == 2)                // Header
                             {
                                 FOptionControl ocHeader = new FOptionControl();
-                                ocHeader.Name = arrGeneric[i2].sFieldName;
+                                ocHeader.Name = arrGeneric[iField].sFieldName;
                                 ocHeader.OptionType = OptionControlType.Control;
                                 // Suggestions come from earlier values of this field in this
                                 // voucher type's header table for the current year.
                                 ocHeader.TableView = string.Format("tCore_HeaderData{0}_{1}", m_iVoucherType, FConvert.GetYearId(GlobalPref.iCompId));
-                                ocHeader.ToolTip = arrGeneric[i2].sToolTip;
+                                ocHeader.ToolTip = arrGeneric[iField].sToolTip;
                                 ocHeader.SelectExactMatch = false;
-                                ocHeader.DisplayColumn = arrGeneric[i2].sFieldName;
-                                if (!arrGeneric[i2].sDefaultValue.StartsWith("#"))
-                                    ocHeader.Text = arrGeneric[i2].sDefaultValue;
-                                ocHeader.IsMandatory = arrGeneric[i2].bMandatory;
-                                ocHeader.IsEnabled = !arrGeneric[i2].bReadOnly;
-                                ocHeader.Visibility = arrGeneric[i2].bHidden ? Visibility.Hidden : Visibility.Visible;
-                                if ((arrGeneric[i2].iFieldId & (int)ExtraFieldType.System) > 0)
+                                ocHeader.DisplayColumn = arrGeneric[iField].sFieldName;
+                                if (!arrGeneric[iField].sDefaultValue.StartsWith("#"))
+                                    ocHeader.Text = arrGeneric[iField].sDefaultValue;
+                                ocHeader.IsMandatory = arrGeneric[iField].bMandatory;
+                                ocHeader.IsEnabled = !arrGeneric[iField].bReadOnly;
+                                ocHeader.Visibility = arrGeneric[iField].bHidden ? Visibility.Hidden : Visibility.Visible;
+                                if ((arrGeneric[iField].iFieldId & (int)ExtraFieldType.System) > 0)
                                     ocHeader.IsEnabled = false;
                                 ocHeader.Leave += new OptionEventHandler(optGeneric_Leave);
-                                Grid.SetRow(ocHeader, arrGeneric[i2].bHidden ? 0 : row);
-                                Grid.SetColumn(ocHeader, arrGeneric[i2].bHidden ? 0 : (iCol == 1 ? 3 : 8));
+                                Grid.SetRow(ocHeader, arrGeneric[iField].bHidden ? 0 : row);
+                                Grid.SetColumn(ocHeader, arrGeneric[iField].bHidden ? 0 : (iCol == 1 ? 3 : 8));
                                 gr.Children.Add(ocHeader);
                             }
                             else
                             {
                                 FTextBox txtGeneric = new FTextBox();
-                                txtGeneric.AutoComplete = (arrGeneric[i2].iBehaviour == 3);
-                                if (arrGeneric[i2].iCharacterCasing != 0)
+                                txtGeneric.AutoComplete = (arrGeneric[iField].iBehaviour == 3);
+                                if (arrGeneric[iField].iCharacterCasing != 0)
                                 {
-                                    switch (arrGeneric[i2].iCharacterCasing)
+                                    switch (arrGeneric[iField].iCharacterCasing)
                                     {
                                         case 1:
                                             txtGeneric.CharacterCasing = CharacterCasing.Upper;
@@ -729,50 +729,50 @@ namespace Focus.Transactions.UI
                                     }
                                 }
 
-                                if (!arrGeneric[i2].sDefaultValue.StartsWith("#"))
-                                    txtGeneric.FText = arrGeneric[i2].sDefaultValue;
-                                txtGeneric.WaterMarkText = arrGeneric[i2].sBannerText;
-                                txtGeneric.IsMandatory = arrGeneric[i2].bMandatory;
+                                if (!arrGeneric[iField].sDefaultValue.StartsWith("#"))
+                                    txtGeneric.FText = arrGeneric[iField].sDefaultValue;
+                                txtGeneric.WaterMarkText = arrGeneric[iField].sBannerText;
+                                txtGeneric.IsMandatory = arrGeneric[iField].bMandatory;
 
-                                txtGeneric.ToolTip = arrGeneric[i2].sToolTip;
-                                txtGeneric.Name = FConvert.GetValidName(arrGeneric[i2].sFieldName);
-                                txtGeneric.IsEnabled = !arrGeneric[i2].bReadOnly;
+                                txtGeneric.ToolTip = arrGeneric[iField].sToolTip;
+                                txtGeneric.Name = FConvert.GetValidName(arrGeneric[iField].sFieldName);
+                                txtGeneric.IsEnabled = !arrGeneric[iField].bReadOnly;
                                 // Hidden text boxes are Collapsed while other controls are Hidden,
                                 // so a hidden text box takes no layout space.
-                                txtGeneric.Visibility = arrGeneric[i2].bHidden ? Visibility.Collapsed : Visibility.Visible;
-                                if (arrGeneric[i2].bSpellCheck)
-                                    txtGeneric.SpellCheck.IsEnabled = arrGeneric[i2].bSpellCheck;
+                                txtGeneric.Visibility = arrGeneric[iField].bHidden ? Visibility.Collapsed : Visibility.Visible;
+                                if (arrGeneric[iField].bSpellCheck)
+                                    txtGeneric.SpellCheck.IsEnabled = arrGeneric[iField].bSpellCheck;
 
-                                if ((arrGeneric[i2].iFieldId & (int)ExtraFieldType.System) > 0)
+                                if ((arrGeneric[iField].iFieldId & (int)ExtraFieldType.System) > 0)
                                     txtGeneric.IsEnabled = false;
 
                                 // Any data type other than numeric, integer or percent gets a
                                 // plain text box.
-                                txtGeneric.TextBoxType = (arrGeneric[i2].iDataTypeId == Convert.ToInt32(MasterDataType.Numeric) ? FTextBox.FTextBoxType.Numeric
-                                                           : (arrGeneric[i2].iDataTypeId == Convert.ToInt32(MasterDataType.Integer) ? FTextBox.FTextBoxType.Integer
-                                                           : (arrGeneric[i2].iDataTypeId == Convert.ToInt32(MasterDataType.Percent) ? FTextBox.FTextBoxType.Percentage : FTextBox.FTextBoxType.Text)));
+                                txtGeneric.TextBoxType = (arrGeneric[iField].iDataTypeId == Convert.ToInt32(MasterDataType.Numeric) ? FTextBox.FTextBoxType.Numeric
+                                                           : (arrGeneric[iField].iDataTypeId == Convert.ToInt32(MasterDataType.Integer) ? FTextBox.FTextBoxType.Integer
+                                                           : (arrGeneric[iField].iDataTypeId == Convert.ToInt32(MasterDataType.Percent) ? FTextBox.FTextBoxType.Percentage : FTextBox.FTextBoxType.Text)));
                                 if (txtGeneric.TextBoxType == FTextBox.FTextBoxType.Numeric)
                                 {
                                     // Exchange rate fields always keep 10 decimals. A minimum or
                                     // maximum of 0 means no limit.
-                                    txtGeneric.DecimalPrecision = (arrGeneric[i2].iFieldId == (int)VTFIELDID.Exchange || arrGeneric[i2].iFieldId == (int)VTFIELDID.LocExchange) ? 10 : arrGeneric[i2].iNoDecimal;
-                                    if (arrGeneric[i2].dMinimumValue != 0)
-                                        txtGeneric.MinValue = arrGeneric[i2].dMinimumValue;
-                                    if (arrGeneric[i2].dMaximumValue != 0)
-                                        txtGeneric.MaxValue = arrGeneric[i2].dMaximumValue;
+                                    txtGeneric.DecimalPrecision = (arrGeneric[iField].iFieldId == (int)VTFIELDID.Exchange || arrGeneric[iField].iFieldId == (int)VTFIELDID.LocExchange) ? 10 : arrGeneric[iField].iNoDecimal;
+                                    if (arrGeneric[iField].dMinimumValue != 0)
+                                        txtGeneric.MinValue = arrGeneric[iField].dMinimumValue;
+                                    if (arrGeneric[iField].dMaximumValue != 0)
+                                        txtGeneric.MaxValue = arrGeneric[iField].dMaximumValue;
                                 }
                                 if (txtGeneric.TextBoxType == FTextBox.FTextBoxType.Text)
-                                    txtGeneric.MaxLength = arrGeneric[i2].iMaxSize;
+                                    txtGeneric.MaxLength = arrGeneric[iField].iMaxSize;
 
                                 txtGeneric.LostFocus += new RoutedEventHandler(txtGeneric_LostFocus);
                                 txtGeneric.GotFocus += new RoutedEventHandler(txtGeneric_GotFocus);
                                 txtGeneric.PreviewLostKeyboardFocus += new KeyboardFocusChangedEventHandler(txtGeneric_PreviewLostKeyboardFocus);
                                 txtGeneric.PreviewGotKeyboardFocus += new KeyboardFocusChangedEventHandler(txtGeneric_PreviewGotKeyboardFocus);
 
-                                Grid.SetRow(txtGeneric, arrGeneric[i2].bHidden ? 0 : row); Grid.SetColumn(txtGeneric, arrGeneric[i2].bHidden ? 0 : (iCol == 1 ? 3 : 8));
-                                if (arrGeneric[i2].iColSpan > 1 || arrGeneric[i2].iRowSpan > 1)
+                                Grid.SetRow(txtGeneric, arrGeneric[iField].bHidden ? 0 : row); Grid.SetColumn(txtGeneric, arrGeneric[iField].bHidden ? 0 : (iCol == 1 ? 3 : 8));
+                                if (arrGeneric[iField].iColSpan > 1 || arrGeneric[iField].iRowSpan > 1)
                                 {
-                                    if (arrGeneric[i2].iColSpan > 1)
+                                    if (arrGeneric[iField].iColSpan > 1)
                                     {
                                         // A wide text box spans columns 3 to 8. Setting iCol to 6
                                         // and moving row back by 2 cancels the step done after the
@@ -781,24 +781,24 @@ namespace Focus.Transactions.UI
                                         iCol = 6;
                                         row = row - 2;
                                     }
-                                    if (arrGeneric[i2].iRowSpan > 1)
+                                    if (arrGeneric[iField].iRowSpan > 1)
                                     {
                                         // Rowspan n covers 2n − 1 grid rows at 24 units each. For
                                         // example, 3 rows give 5 × 24 = 120.
-                                        txtGeneric.Height = ((arrGeneric[i2].iRowSpan * 2) - 1) * 24;
+                                        txtGeneric.Height = ((arrGeneric[iField].iRowSpan * 2) - 1) * 24;
                                         txtGeneric.AcceptsReturn = true;
-                                        txtGeneric.TextWrapping = arrGeneric[i2].bWordWrap ? TextWrapping.Wrap : TextWrapping.NoWrap;
-                                        txtGeneric.HorizontalScrollBarVisibility = (arrGeneric[i2].iScrollBar & 0x01) > 0 ? ScrollBarVisibility.Auto : ScrollBarVisibility.Hidden;
-                                        txtGeneric.VerticalScrollBarVisibility = (arrGeneric[i2].iScrollBar & 0x02) > 0 ? ScrollBarVisibility.Visible : ScrollBarVisibility.Hidden;
-                                        Grid.SetRowSpan(txtGeneric, (arrGeneric[i2].iRowSpan * 2) - 1);
+                                        txtGeneric.TextWrapping = arrGeneric[iField].bWordWrap ? TextWrapping.Wrap : TextWrapping.NoWrap;
+                                        txtGeneric.HorizontalScrollBarVisibility = (arrGeneric[iField].iScrollBar & 0x01) > 0 ? ScrollBarVisibility.Auto : ScrollBarVisibility.Hidden;
+                                        txtGeneric.VerticalScrollBarVisibility = (arrGeneric[iField].iScrollBar & 0x02) > 0 ? ScrollBarVisibility.Visible : ScrollBarVisibility.Hidden;
+                                        Grid.SetRowSpan(txtGeneric, (arrGeneric[iField].iRowSpan * 2) - 1);
 
-                                        if (arrGeneric[i2].iColSpan <= 1)
+                                        if (arrGeneric[iField].iColSpan <= 1)
                                         {
                                             // Marks the input cells below the first row so that
                                             // later fields on that side skip them. For example, a
                                             // 3-row box starting on row 5 in column 3 marks rows 7
                                             // and 9.
-                                            for (int j = 0, k = 0; j < arrGeneric[i2].iRowSpan - 1; j++, k += 2)
+                                            for (int j = 0, k = 0; j < arrGeneric[iField].iRowSpan - 1; j++, k += 2)
                                             {
                                                 lstUsedButton.Add(new IdNamePair { ID = (row + 2) + k, Tag = (iCol == 1 ? 3 : 8) });
                                             }
@@ -807,7 +807,7 @@ namespace Focus.Transactions.UI
                                         {
                                             // A box that is both wide and tall moves the layout
                                             // past all the rows it covers.
-                                            row += arrGeneric[i2].iRowSpan * 2;
+                                            row += arrGeneric[iField].iRowSpan * 2;
                                         }
                                     }
                                     else
@@ -818,13 +818,13 @@ namespace Focus.Transactions.UI
                                 }
 
                                 gr.Children.Add(txtGeneric);
-                                if (arrGeneric[i2].iFieldId == (int)VTFIELDID.Exchange)
+                                if (arrGeneric[iField].iFieldId == (int)VTFIELDID.Exchange)
                                 {
                                     // Stored before the field is added, so the value is this
                                     // field's index in m_lstHeaderFields.
                                     m_iHeaderExchangeIndex = m_lstHeaderFields.Count;
                                 }
-                                else if (arrGeneric[i2].iFieldId == (int)VTFIELDID.LocExchange)
+                                else if (arrGeneric[iField].iFieldId == (int)VTFIELDID.LocExchange)
                                 {
                                     m_iHeaderLocExchangeIndex = m_lstHeaderFields.Count;
                                 }
@@ -834,8 +834,8 @@ namespace Focus.Transactions.UI
                         #endregion
                     // The control stored is the last child of the grid, which is the input just
                     // added. For a check box it is the check box, because the label was removed.
-                    m_lstHeaderFields.Add(new HeaderFieldProperties(arrGeneric[i2], gr.Children[gr.Children.Count - 1], lbl));
-                    if (!arrGeneric[i2].bHidden)
+                    m_lstHeaderFields.Add(new HeaderFieldProperties(arrGeneric[iField], gr.Children[gr.Children.Count - 1], lbl));
+                    if (!arrGeneric[iField].bHidden)
                     {
                         // Fields fill left then right; after the right column the layout moves
                         // down one row pair.
@@ -845,13 +845,13 @@ namespace Focus.Transactions.UI
                             row += 2;
                         }
                     }
-                    i2++;
+                    iField++;
                 }
 
                 // If the last field spans rows, the rows it covers are kept. This assumes the tab
-                // has at least one field, since i2 − 1 indexes the array.
-                if (arrGeneric[i2 - 1].iRowSpan > 1)
-                    row += arrGeneric[i2 - 1].iRowSpan * 2 - 1;
+                // has at least one field, since iField − 1 indexes the array.
+                if (arrGeneric[iField - 1].iRowSpan > 1)
+                    row += arrGeneric[iField - 1].iRowSpan * 2 - 1;
                 // Removes the surplus rows made by the estimate above, keeping rows 0 through row.
                 gr.RowDefinitions.RemoveRange(row + 1, gr.RowDefinitions.Count - row - 1);
                 #endregion
