@@ -109,30 +109,30 @@ namespace Focus.Transactions.UI
                                     continue;
                                 }
                             }
-                            for (int i1 = 0; i1 < m_lstPendingBills.Count; i1++)
+                            for (int iBill = 0; iBill < m_lstPendingBills.Count; iBill++)
                             {
-                                if (m_lstPendingBills[i1].iRef == m_arrAdjustedReferences[i].iRef)
+                                if (m_lstPendingBills[iBill].iRef == m_arrAdjustedReferences[i].iRef)
                                 {
                                     if (m_arrAdjustedReferences[i].CurrentRow)
                                     {
-                                        m_lstPendingBills[i1].Select = true;
-                                        m_lstPendingBills[i1].mAAIDBaseCurrency = (m_lstPendingBills[i1].mAAIDBaseCurrency + m_arrAdjustedReferences[i].mAAIDBaseCurrency);
-                                        m_lstPendingBills[i1].mAAIDInvoiceCurrency = m_lstPendingBills[i1].mAAIDBaseCurrency / m_lstPendingBills[i1].mBAIDConversionRate;
-                                        m_lstPendingBills[i1].mAAIDLocalCurrency = m_lstPendingBills[i1].mAAIDInvoiceCurrency * m_lstPendingBills[i1].mBAIDLocalConversionRate;
-                                        m_lstPendingBills[i1].mExchangeDifference = (m_lstPendingBills[i1].mBAIDConversionRate - m_lstPendingBills[i1].mBATDConversionRate) * m_lstPendingBills[i1].mAAIDInvoiceCurrency;
-                                        m_lstPendingBills[i1].mLocalExchangeDiff = (m_lstPendingBills[i1].mBAIDLocalConversionRate - m_lstPendingBills[i1].mBATDLocalConversionRate) * m_lstPendingBills[i1].mAAIDInvoiceCurrency;
+                                        m_lstPendingBills[iBill].Select = true;
+                                        m_lstPendingBills[iBill].mAAIDBaseCurrency = (m_lstPendingBills[iBill].mAAIDBaseCurrency + m_arrAdjustedReferences[i].mAAIDBaseCurrency);
+                                        m_lstPendingBills[iBill].mAAIDInvoiceCurrency = m_lstPendingBills[iBill].mAAIDBaseCurrency / m_lstPendingBills[iBill].mBAIDConversionRate;
+                                        m_lstPendingBills[iBill].mAAIDLocalCurrency = m_lstPendingBills[iBill].mAAIDInvoiceCurrency * m_lstPendingBills[iBill].mBAIDLocalConversionRate;
+                                        m_lstPendingBills[iBill].mExchangeDifference = (m_lstPendingBills[iBill].mBAIDConversionRate - m_lstPendingBills[iBill].mBATDConversionRate) * m_lstPendingBills[iBill].mAAIDInvoiceCurrency;
+                                        m_lstPendingBills[iBill].mLocalExchangeDiff = (m_lstPendingBills[iBill].mBAIDLocalConversionRate - m_lstPendingBills[iBill].mBATDLocalConversionRate) * m_lstPendingBills[iBill].mAAIDInvoiceCurrency;
 
-                                        m_lstPendingBills[i1].sNarration = m_arrAdjustedReferences[i].sNarration;
+                                        m_lstPendingBills[iBill].sNarration = m_arrAdjustedReferences[i].sNarration;
                                     }
 
                                     // This mirrors the branch above, but the local figures are
                                     // reduced differently than in the matched-customer path.
                                     if (!m_arrAdjustedReferences[i].CurrentRow)
                                     {
-                                        m_lstPendingBills[i1].mBATDBaseCurrency = m_lstPendingBills[i1].mBATDBaseCurrency - m_arrAdjustedReferences[i].mAAIDBaseCurrency + m_arrAdjustedReferences[i].mExchangeDifference;
-                                        m_lstPendingBills[i1].mBATDBillCurrency = m_lstPendingBills[i1].mBATDBillCurrency - m_arrAdjustedReferences[i].mAAIDInvoiceCurrency;
-                                        m_lstPendingBills[i1].mBAIDInvoiceCurrency = m_lstPendingBills[i1].mBAIDInvoiceCurrency - m_arrAdjustedReferences[i].mAAIDInvoiceCurrency;
-                                        m_lstPendingBills[i1].mBAIDLocalCurrency = m_lstPendingBills[i1].mBAIDLocalCurrency - m_arrAdjustedReferences[i].mAAIDLocalCurrency;
+                                        m_lstPendingBills[iBill].mBATDBaseCurrency = m_lstPendingBills[iBill].mBATDBaseCurrency - m_arrAdjustedReferences[i].mAAIDBaseCurrency + m_arrAdjustedReferences[i].mExchangeDifference;
+                                        m_lstPendingBills[iBill].mBATDBillCurrency = m_lstPendingBills[iBill].mBATDBillCurrency - m_arrAdjustedReferences[i].mAAIDInvoiceCurrency;
+                                        m_lstPendingBills[iBill].mBAIDInvoiceCurrency = m_lstPendingBills[iBill].mBAIDInvoiceCurrency - m_arrAdjustedReferences[i].mAAIDInvoiceCurrency;
+                                        m_lstPendingBills[iBill].mBAIDLocalCurrency = m_lstPendingBills[iBill].mBAIDLocalCurrency - m_arrAdjustedReferences[i].mAAIDLocalCurrency;
                                     }
                                 }
                             }
