@@ -86,19 +86,19 @@ namespace Focus.Transactions.UI
                 // text.
                 if ((this.m_iVoucherType & 65280) == 3840 || (this.m_iVoucherType & 65280) == 4096)
                 {    
-                    HeaderFieldProperties[] array3 = (from p in this.m_lstHeaderFields
+                    HeaderFieldProperties[] arrAccountField = (from p in this.m_lstHeaderFields
                                                       where p.FieldId == 4
                                                       select p).ToArray<HeaderFieldProperties>();
-                    if (array3.Length != 0)
+                    if (arrAccountField.Length != 0)
                     {
-                        object mandatoryValue = (array3[0].Control as FControls.FOptionControl).GetMandatoryValue("ReverseCharge");
+                        object mandatoryValue = (arrAccountField[0].Control as FControls.FOptionControl).GetMandatoryValue("ReverseCharge");
                         if (mandatoryValue == null)
                         {
                             return decimal.Zero;
                         }
                         else if (!string.IsNullOrEmpty(mandatoryValue.ToString()) && Convert.ToInt32(mandatoryValue) == 0)
                         {
-                            mandatoryValue = (array3[0].Control as FControls.FOptionControl).GetMandatoryValue("TRN");
+                            mandatoryValue = (arrAccountField[0].Control as FControls.FOptionControl).GetMandatoryValue("TRN");
                             if (mandatoryValue == null)
                             {
                                 return decimal.Zero;
@@ -148,12 +148,12 @@ namespace Focus.Transactions.UI
                         return m_dVATPerc;
                     }
                     bReverseCharge = true;
-                    HeaderFieldProperties[] array3 = (from p in this.m_lstHeaderFields
+                    HeaderFieldProperties[] arrAccountField = (from p in this.m_lstHeaderFields
                                                       where p.FieldId == 4
                                                       select p).ToArray<HeaderFieldProperties>();
-                    if (array3.Length != 0)
+                    if (arrAccountField.Length != 0)
                     {
-                        object mandatoryValue = (array3[0].Control as FControls.FOptionControl).GetMandatoryValue("ReverseCharge");
+                        object mandatoryValue = (arrAccountField[0].Control as FControls.FOptionControl).GetMandatoryValue("ReverseCharge");
                         if (mandatoryValue == null)
                         {
                             return decimal.Zero;
@@ -415,12 +415,12 @@ namespace Focus.Transactions.UI
                 // below 8 or the jurisdiction is from 41 to 60. Otherwise the table code stands.
                 if ((this.m_iVoucherType & 65280) == 3840 || (this.m_iVoucherType & 65280) == 4096)
                 {
-                    HeaderFieldProperties[] array3 = (from p in this.m_lstHeaderFields
+                    HeaderFieldProperties[] arrAccountField = (from p in this.m_lstHeaderFields
                                                       where p.FieldId == 4
                                                       select p).ToArray<HeaderFieldProperties>();
-                    if (array3.Length != 0)
+                    if (arrAccountField.Length != 0)
                     {
-                        object mandatoryValue = (array3[0].Control as FControls.FOptionControl).GetMandatoryValue("ReverseCharge");
+                        object mandatoryValue = (arrAccountField[0].Control as FControls.FOptionControl).GetMandatoryValue("ReverseCharge");
                         if (mandatoryValue == null)
                         {
                             return 0;
@@ -444,7 +444,7 @@ namespace Focus.Transactions.UI
                             }
                             else if (Convert.ToInt32(mandatoryValue) == 0)
                             {
-                                mandatoryValue = (array3[0].Control as FControls.FOptionControl).GetMandatoryValue("TRN");
+                                mandatoryValue = (arrAccountField[0].Control as FControls.FOptionControl).GetMandatoryValue("TRN");
                                 if (mandatoryValue == null)
                                 {
                                     return 0;
@@ -495,12 +495,12 @@ namespace Focus.Transactions.UI
                 if ((this.m_bInwardsDoc && (this.m_iVoucherType & 65280) != 1792) || (this.m_iVoucherType & 65280)== 6400)
                 {
                     bReverseCharge = true;
-                    HeaderFieldProperties[] array3 = (from p in this.m_lstHeaderFields
+                    HeaderFieldProperties[] arrAccountField = (from p in this.m_lstHeaderFields
                                                       where p.FieldId == 4
                                                       select p).ToArray<HeaderFieldProperties>();
-                    if (array3.Length != 0)
+                    if (arrAccountField.Length != 0)
                     {
-                        object mandatoryValue = (array3[0].Control as FControls.FOptionControl).GetMandatoryValue("ReverseCharge");
+                        object mandatoryValue = (arrAccountField[0].Control as FControls.FOptionControl).GetMandatoryValue("ReverseCharge");
                         if (mandatoryValue == null)
                         {
                             return 0;
@@ -526,7 +526,7 @@ namespace Focus.Transactions.UI
                             {
                                 if (iTaxCat == 0)
                                 {
-                                    mandatoryValue = (array3[0].Control as FControls.FOptionControl).GetMandatoryValue("TRN");
+                                    mandatoryValue = (arrAccountField[0].Control as FControls.FOptionControl).GetMandatoryValue("TRN");
                                     if (mandatoryValue == null)
                                     {
                                         return 0;
