@@ -593,15 +593,15 @@ namespace Focus.Transactions.UI
                     // field. This keeps the stored currency from being edited.
                     if (m_bLoading)
                     {
-                        int i4 = 0;
-                        for (; i4 < m_lstHeaderFields.Count; i4++)
+                        int iCurrencyField = 0;
+                        for (; iCurrencyField < m_lstHeaderFields.Count; iCurrencyField++)
                         {
-                            if (m_lstHeaderFields[i4].FieldId == (int)FieldNames.Header.Currency)
+                            if (m_lstHeaderFields[iCurrencyField].FieldId == (int)FieldNames.Header.Currency)
                                 break;
                         }
 
-                        // i4 equals Count when the header has no currency field.
-                        if ((i4 != m_lstHeaderFields.Count) && (m_BookHeader == AccountTypes.Cash))
+                        // iCurrencyField equals Count when the header has no currency field.
+                        if ((iCurrencyField != m_lstHeaderFields.Count) && (m_BookHeader == AccountTypes.Cash))
                         {
 
                             // Check if the book has an associated currency. If it does, make the
@@ -616,7 +616,7 @@ namespace Focus.Transactions.UI
 
                             if ((m_BookHeader == AccountTypes.Cash) && (iIDVal > 0))
                             {
-                                (m_lstHeaderFields[i4].Control as FControls.FOptionControl).IsEnabled = false;
+                                (m_lstHeaderFields[iCurrencyField].Control as FControls.FOptionControl).IsEnabled = false;
                             }
                         }
                     }
@@ -625,14 +625,14 @@ namespace Focus.Transactions.UI
                     // This applies to cash, employee, customer and supplier accounts.
                     if (!m_bLoading && ! m_bLinkLoading )
                     {
-                        int i3 = 0;
-                        for (; i3 < m_lstHeaderFields.Count; i3++)
+                        int iCurrencyField = 0;
+                        for (; iCurrencyField < m_lstHeaderFields.Count; iCurrencyField++)
                         {
-                            if (m_lstHeaderFields[i3].FieldId == (int)FieldNames.Header.Currency)
+                            if (m_lstHeaderFields[iCurrencyField].FieldId == (int)FieldNames.Header.Currency)
                                 break;
                         }
 
-                        if (i3 != m_lstHeaderFields.Count)
+                        if (iCurrencyField != m_lstHeaderFields.Count)
                         {
                             // Check if the book has an associated currency. If it does, make the
                             // default currency readonly
@@ -648,11 +648,11 @@ namespace Focus.Transactions.UI
 
                                 if (iIDVal > 0)
                                 {
-                                    (m_lstHeaderFields[i3].Control as FControls.FOptionControl).SelectedID = iIDVal;
+                                    (m_lstHeaderFields[iCurrencyField].Control as FControls.FOptionControl).SelectedID = iIDVal;
                                     // The currency is committed and cascaded so that rates and
                                     // bill tracking follow it.
-                                    optGeneric_Leave(m_lstHeaderFields[i3].Control as FControls.FOptionControl, null);
-                                    optGeneric_SelectedIDChanged(m_lstHeaderFields[i3].Control as FControls.FOptionControl, null);
+                                    optGeneric_Leave(m_lstHeaderFields[iCurrencyField].Control as FControls.FOptionControl, null);
+                                    optGeneric_SelectedIDChanged(m_lstHeaderFields[iCurrencyField].Control as FControls.FOptionControl, null);
 
                                     // With a local exchange field present, the rate from the
                                     // selected currency to the home currency is fetched for the FA
@@ -681,13 +681,13 @@ namespace Focus.Transactions.UI
                                 {
                                     if (iIDVal > 0)
                                     {
-                                        (m_lstHeaderFields[i3].Control as FControls.FOptionControl).IsEnabled = false;
+                                        (m_lstHeaderFields[iCurrencyField].Control as FControls.FOptionControl).IsEnabled = false;
                                     }
                                 }
                             }
-                            else if (i3 != m_lstHeaderFields.Count)
+                            else if (iCurrencyField != m_lstHeaderFields.Count)
                             {
-                                (m_lstHeaderFields[i3].Control as FControls.FOptionControl).IsEnabled = true;
+                                (m_lstHeaderFields[iCurrencyField].Control as FControls.FOptionControl).IsEnabled = true;
                             }
                         }
                     }
