@@ -2398,32 +2398,32 @@ namespace Focus.Transactions.UI
                         // The due date is stored as the cell's integer date value and pushed into
                         // every bill adjustment of the row.
                         int iAbsValue = grdBody.GetValue(e.RowIndex, e.ColumnIndex);
-                        int s = 0;
-                        for (; s < m_lstDueDates.Count; s++)
+                        int iEntry = 0;
+                        for (; iEntry < m_lstDueDates.Count; iEntry++)
                         {
-                            if (m_lstDueDates[s].ID == e.RowIndex)
+                            if (m_lstDueDates[iEntry].ID == e.RowIndex)
                             {
-                                m_lstDueDates[s].Tag = iAbsValue;
+                                m_lstDueDates[iEntry].Tag = iAbsValue;
                                 break;
                             }
                         }
-                        if (s == m_lstDueDates.Count)
+                        if (iEntry == m_lstDueDates.Count)
                             m_lstDueDates.Add(new IdNamePair(e.RowIndex, iAbsValue));
 
                         var arrBillwiseData = m_lstBillwiseData.Where(p => p.ID == e.RowIndex).ToArray();
                         if (arrBillwiseData.Length == 0)
                             break;
 
-                        for (s = 0; s < m_lstBillwiseData.Count; s++)
+                        for (iEntry = 0; iEntry < m_lstBillwiseData.Count; iEntry++)
                         {
-                            if (m_lstBillwiseData[s].ID == e.RowIndex && m_lstBillwiseData[s].Tag != null)
+                            if (m_lstBillwiseData[iEntry].ID == e.RowIndex && m_lstBillwiseData[iEntry].Tag != null)
                             {
-                                BillAdjustment[] objBillInfo = (m_lstBillwiseData[s].Tag as BillAdjustment[]);
+                                BillAdjustment[] objBillInfo = (m_lstBillwiseData[iEntry].Tag as BillAdjustment[]);
                                 for (int u = 0; u < objBillInfo.Length; u++)
                                 {
                                     objBillInfo[u].dDueDate = iAbsValue;
                                 }
-                                m_lstBillwiseData[s].Tag = objBillInfo;
+                                m_lstBillwiseData[iEntry].Tag = objBillInfo;
                                 break;
                             }
                         }
@@ -2451,19 +2451,19 @@ namespace Focus.Transactions.UI
                         // not invalidated.
                         if (!(e.Control as FTextBox).IsEnabled)
                             bIsChanged = false;
-                        string s1 = grdBody.GetText(e.RowIndex, e.ColumnIndex).ToString();
-                        if (!string.IsNullOrEmpty(s1))
+                        string sCellText = grdBody.GetText(e.RowIndex, e.ColumnIndex).ToString();
+                        if (!string.IsNullOrEmpty(sCellText))
                         {
                             // An amount goes on one side only. A non-zero value clears the
                             // opposite column, and negatives are made positive.
-                            if (Convert.ToDecimal(s1) == 0)
+                            if (Convert.ToDecimal(sCellText) == 0)
                             {
                                 grdBody.SetCellText(e.RowIndex, m_iDebitCol, "", true);
                             }
                             else
                             {
-                                if (Convert.ToDecimal(s1) < 0)
-                                    grdBody.SetCellText(e.RowIndex, e.ColumnIndex, Math.Abs(Convert.ToDecimal(s1)), true);
+                                if (Convert.ToDecimal(sCellText) < 0)
+                                    grdBody.SetCellText(e.RowIndex, e.ColumnIndex, Math.Abs(Convert.ToDecimal(sCellText)), true);
                                 grdBody.SetCellText(e.RowIndex, m_iCreditCol, "", true);
                             }
                         }
