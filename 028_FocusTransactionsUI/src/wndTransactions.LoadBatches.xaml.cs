@@ -64,11 +64,11 @@ namespace Focus.Transactions.UI{
 					if(qbr.Length == 0){
 						// A null reply is cached as an empty string, so the server is not asked
 						// again for this tag.
-						var dt2 = Connection.CallServeRequest(ServiceType.Simple, new object[]{TransMethods.GetNextBatchNo, m_iVoucherType, iInvTag});
-						if(dt2.ReturnData == null){
+						var nextBatchReply = Connection.CallServeRequest(ServiceType.Simple, new object[]{TransMethods.GetNextBatchNo, m_iVoucherType, iInvTag});
+						if(nextBatchReply.ReturnData == null){
 							m_strLastBatch = "";
 						}else{
-							m_strLastBatch =  dt2.ReturnData.ToString();
+							m_strLastBatch =  nextBatchReply.ReturnData.ToString();
 						}
 						
 						m_lstUsedBatchNo.Add(new IdNamePair{ID = iInvTag, Name = m_strLastBatch});
