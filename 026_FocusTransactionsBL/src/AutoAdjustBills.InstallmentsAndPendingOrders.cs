@@ -50,9 +50,9 @@ namespace Focus.Transactions.BL
                     int days = 0;
                     if (m_arrInstallments.Length > 1)
                     {
-                        Date dt1 = new Date(m_arrInstallments[0].dDueDate, CalendarType.Application);
-                        Date dt2 = new Date(m_arrInstallments[1].dDueDate, CalendarType.Application);
-                        days = dt2 - dt1;
+                        Date dtFirstDue = new Date(m_arrInstallments[0].dDueDate, CalendarType.Application);
+                        Date dtSecondDue = new Date(m_arrInstallments[1].dDueDate, CalendarType.Application);
+                        days = dtSecondDue - dtFirstDue;
                     }
                     else
                     {
