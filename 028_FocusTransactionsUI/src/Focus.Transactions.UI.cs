@@ -604,8 +604,8 @@ namespace Focus.Transactions.UI {
                             // "0,No,1,Yes" gives two pairs: (0, No) and (1, Yes).
                             string[] arrL = arrBodyFields[i].sDefaultValue.Split(',');
                             this.m_ComboDataSource = new Focus.Common.DataStructs.IdNamePair[arrL.Length / 2];
-                            for (int L = 0, i1 = 0; L < arrL.Length; L += 2, i1++) {
-                                this.m_ComboDataSource[i1] = new Focus.Common.DataStructs.IdNamePair(Convert.ToInt32(arrL[L]), arrL[L + 1]);
+                            for (int L = 0, iPair = 0; L < arrL.Length; L += 2, iPair++) {
+                                this.m_ComboDataSource[iPair] = new Focus.Common.DataStructs.IdNamePair(Convert.ToInt32(arrL[L]), arrL[L + 1]);
                             }
                         }
                         newCol.ComboDataSource = this.m_ComboDataSource;
