@@ -224,7 +224,7 @@ namespace Focus.Transactions.UI
         {
 
             #region New Desimal Logic
-            bool flag = true;
+            bool bPointAllowed = true;
             if (e.Text.Equals("-"))
             {
                 // A minus sign is accepted only as the first character. In that case the method
@@ -238,20 +238,20 @@ namespace Focus.Transactions.UI
             {
                 if ((sender as TextBox).Text.Contains('.'))
                 {
-                    flag = false;
+                    bPointAllowed = false;
                 }
                 else
-                    flag = true;
+                    bPointAllowed = true;
             }
 
-            // flag is false only for a second decimal point. Since "." is not an int, that
+            // bPointAllowed is false only for a second decimal point. Since "." is not an int, that
             // keystroke is rejected here.
-            if (!int.TryParse(e.Text, out int num) && !flag)
+            if (!int.TryParse(e.Text, out int _) && !bPointAllowed)
             {
                 e.Handled = true;
             }
 
-            if (!double.TryParse((sender as TextBox).Text + e.Text, out double num1))
+            if (!double.TryParse((sender as TextBox).Text + e.Text, out double _))
             {
                 e.Handled = true;
             }
@@ -259,10 +259,10 @@ namespace Focus.Transactions.UI
             if ((sender as TextBox).Text != null)
             {
 
-                string[] value = (sender as TextBox).Text.Split('.').ToArray();
+                string[] arrParts = (sender as TextBox).Text.Split('.').ToArray();
                 // This checks the text before the new character is added. With iDecPrec 2, "1.2"
                 // still accepts one more digit, and "1.23" rejects any further one.
-                if (value != null && value.Length > 1 && value[1].Length > iDecPrec - 1)
+                if (arrParts != null && arrParts.Length > 1 && arrParts[1].Length > iDecPrec - 1)
                 {
                     e.Handled = true;
                 }
