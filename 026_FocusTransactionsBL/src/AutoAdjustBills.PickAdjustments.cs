@@ -74,7 +74,7 @@ namespace Focus.Transactions.BL
                         // filter rate gives the transaction figure. For example, 100 × 0.5 = 50
                         // local, then 50 × 2 = 100 transaction.
                         decLocalAmount = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(decInvoiceAmount * decNativeConvRate, m_TransactionCurrency.GeneralRoundOff, (RoundingType)m_TransactionCurrency.RoundingType, m_TransactionCurrency.NoofDecimals));
-                        decTransAmount = decLocalAmount * m_objBillFilter.dRate;   // bug#19218,19219:Equivalent amount needed to calculate based on bill due conv rate
+                        decTransAmount = decLocalAmount * m_objBillFilter.dRate;   // Equivalent amount needed to calculate based on bill due conv rate
                     }
                     else
                     {
@@ -263,7 +263,7 @@ namespace Focus.Transactions.BL
                                 {
                                     decInvoiceAmount = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(m_lstPendingBills[m_iPickAmountControl].mBATDBillCurrency, m_lstPendingBills[m_iPickAmountControl].dGeneralRoundOff, (RoundingType)m_lstPendingBills[m_iPickAmountControl].iRoundingType, m_lstPendingBills[m_iPickAmountControl].iNoOfDecimals));
                                     decLocalAmount = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(decInvoiceAmount * decNativeConvRate, m_TransactionCurrency.GeneralRoundOff, (RoundingType)m_TransactionCurrency.RoundingType, m_TransactionCurrency.NoofDecimals));
-                                    decTransAmount = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(decLocalAmount * m_objBillFilter.dRate, m_objBillFilter.DefaultCurrency.GeneralRoundOff, (RoundingType)m_objBillFilter.DefaultCurrency.RoundingType, m_objBillFilter.DefaultCurrency.NoofDecimals));    // bug#19218,19219:Equivalent amount needed to calculate based on bill due conv rate
+                                    decTransAmount = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(decLocalAmount * m_objBillFilter.dRate, m_objBillFilter.DefaultCurrency.GeneralRoundOff, (RoundingType)m_objBillFilter.DefaultCurrency.RoundingType, m_objBillFilter.DefaultCurrency.NoofDecimals));    // Equivalent amount needed to calculate based on bill due conv rate
                                 }
                                 else
                                 {
@@ -287,7 +287,7 @@ namespace Focus.Transactions.BL
                                         else
                                         {
                                             decLocalAmount = Convert.ToDecimal(txtblkAmounttobeadjustTranCurr) + decAdjustAmountC;
-                                            decTransAmount = decLocalAmount * m_objBillFilter.dRate;   // bug#19218,19219:Equivalent amount needed to calculate based on bill due conv rate
+                                            decTransAmount = decLocalAmount * m_objBillFilter.dRate;   // Equivalent amount needed to calculate based on bill due conv rate
                                         }
                                         // Local currency is re-derived from the final transaction
                                         // amount, so both branches above end with a rounded local
