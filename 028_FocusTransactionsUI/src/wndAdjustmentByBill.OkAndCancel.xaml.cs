@@ -428,7 +428,7 @@ namespace Focus.Transactions.UI
                                 }
                                 else
                                 {
-                                    //fix for 3406 if header rounding take place and only on account is there, then 
+                                    //if header rounding take place and only on account is there, then 
                                     //on account could be rounded off and Math.AbS(1-0.00001)=0 hence it was to reset on account to 0
                                     dTotalNewRefOnAccount = decimal.Zero;
                                 }
