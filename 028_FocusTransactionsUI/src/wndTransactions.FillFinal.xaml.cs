@@ -1542,7 +1542,6 @@ namespace Focus.Transactions.UI
                 // 0. Zero rows are skipped later by the net calculation.
                 if (bConsolidate)
                 {
-                    //CR 213405 - Calculation of consilidate was wrong
                     for (i = lstBody.Count-1; i > 0;i--)
                     {
                         for (int k = i - 1; k >=0; k--)
