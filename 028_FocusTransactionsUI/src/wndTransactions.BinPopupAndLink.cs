@@ -38,7 +38,7 @@ namespace Focus.Transactions.UI
     /// </summary>
     public partial class wndTransactions : Grid, ITabMdi, ITabClose
     {
-        private void LoadBins2(int iRowIndex, bool bAutoAllocate, bool bShiftCell = true) /*// ChSegregation*/
+        private void LoadBins2(int iRowIndex, bool bAutoAllocate, bool bShiftCell = true)
         {
             // Each row is expected to have an entry in m_lstNoBins, and a true Tag marks a row
             // that takes no bins, so nothing is loaded for it.
@@ -52,7 +52,6 @@ namespace Focus.Transactions.UI
             int iProdId = grdBody.GetValue(iRowIndex, m_iItemCol);
             if (iProdId < 0) return;
 
-            // ChSegregation
             int iSegValueId = 0, shippingFloor = 0;
             // Option header fields other than the two warehouse fields; only the one whose master
             // type equals the inventory tag gives the segregation value.
@@ -129,7 +128,7 @@ namespace Focus.Transactions.UI
             // allocate a positive amount. A row past the end gets 0.
             decimal dTransQty = iRowIndex < lstBodyRows.Count ? Math.Abs(lstBodyRows[iRowIndex].Sales.BaseQuantity) : 0;
 
-            int binId = 0; /*// ChSegregation*/
+            int binId = 0;
             BinsQuantity[] arrInput = null;
             // The high byte of the voucher type selects the voucher family, e.g. 0x1234 & 0xFF00 =
             // 0x1200.
@@ -157,7 +156,6 @@ namespace Focus.Transactions.UI
                 IdNamePair[] capacityPairs = m_lstProdBinCapacity.Where(p => p.ID == iRowIndex).ToArray();
                 if (capacityPairs.Length != 0) iProdCapacity = Convert.ToInt32(capacityPairs[0].Tag);
 
-                /*// ChSegregation*/
                 IdNamePair[] arrOldBinIds = m_lstBins.Where(p => p.ID == iRowIndex).ToArray();
                 List<int> lstOldIds = new List<int>();
 
@@ -211,7 +209,6 @@ namespace Focus.Transactions.UI
                 }
                 else
                 {
-                    // ChSegregation
                     if (wndBPop.ShowDialog() == true)
                     {
                         arrInput = wndBPop.BinsQuantity;
@@ -278,7 +275,7 @@ namespace Focus.Transactions.UI
                 {
                     if (m_lstBins2[iBinIndex].ID == iRowIndex)
                     {
-                        m_lstBins2[iBinIndex].Tag = arrInput; // ChSegregation
+                        m_lstBins2[iBinIndex].Tag = arrInput;
                         m_lstBins2[iBinIndex].Name = iProdId.ToString();
                         break;
                     }
@@ -300,7 +297,6 @@ namespace Focus.Transactions.UI
             // raised during conversion or when the caller asks to stay on the cell.
             if (!m_bFromConvert && bShiftCell)
             {
-                // ChSegregation
                 grdBody.RaiseEvent(new KeyEventArgs(Keyboard.PrimaryDevice, PresentationSource.FromVisual(grdBody), 0, Key.Tab) { RoutedEvent = PreviewKeyDownEvent });
             }
         }
