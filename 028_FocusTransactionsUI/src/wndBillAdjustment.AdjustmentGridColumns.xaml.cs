@@ -39,272 +39,272 @@ namespace Focus.Transactions.UI
 
                 // Checkbox column for picking bills. It is the only leading column left visible,
                 // so it takes grid index 0.
-                GridColumnDetails f6 = new GridColumnDetails();
-                f6.Hidden = true;
-                f6.DataType = ColumnDataType.LargeInt;
-                f6.ColumnType = GridColumnType.CheckBox;
-                f6.HeaderText = GlobalPref.GetResourceValueResx("colSelect");
-                f6.DataPropertyname = "Select";
-                f6.Name = "colSelect";
-                f6.Hidden = false;
-                f6.Width = 40;
-                fgAdjustment.AddColumnToGrid(f6);
+                GridColumnDetails colSelect = new GridColumnDetails();
+                colSelect.Hidden = true;
+                colSelect.DataType = ColumnDataType.LargeInt;
+                colSelect.ColumnType = GridColumnType.CheckBox;
+                colSelect.HeaderText = GlobalPref.GetResourceValueResx("colSelect");
+                colSelect.DataPropertyname = "Select";
+                colSelect.Name = "colSelect";
+                colSelect.Hidden = false;
+                colSelect.Width = 40;
+                fgAdjustment.AddColumnToGrid(colSelect);
                 dClueSize += 40;
                 // The six hidden key columns that follow (iCode, iBodyId, iRef, iRefType, iARTag,
                 // iAPTag) take indexes 1 to 6. Adding or removing one shifts the index passed to
                 // FocusCell further down.
-                GridColumnDetails f = new GridColumnDetails();
-                f.Hidden = true;
-                f.DataType = ColumnDataType.Int;
-                f.HeaderText = GlobalPref.GetResourceValueResx("colCode");
-                f.DataPropertyname = "iCode";
-                f.Name = "iCode";
-                f.Hidden = true;
-                fgAdjustment.AddColumnToGrid(f);
+                GridColumnDetails colCode = new GridColumnDetails();
+                colCode.Hidden = true;
+                colCode.DataType = ColumnDataType.Int;
+                colCode.HeaderText = GlobalPref.GetResourceValueResx("colCode");
+                colCode.DataPropertyname = "iCode";
+                colCode.Name = "iCode";
+                colCode.Hidden = true;
+                fgAdjustment.AddColumnToGrid(colCode);
 
-                GridColumnDetails f1 = new GridColumnDetails();
-                f1.Hidden = true;
-                f1.DataType = ColumnDataType.Int;
-                f1.HeaderText = GlobalPref.GetResourceValueResx("colRefID");
-                f1.DataPropertyname = "iBodyId";
-                f1.Name = "iBodyId";
-                f1.Hidden = true;
-                fgAdjustment.AddColumnToGrid(f1);
+                GridColumnDetails colBodyId = new GridColumnDetails();
+                colBodyId.Hidden = true;
+                colBodyId.DataType = ColumnDataType.Int;
+                colBodyId.HeaderText = GlobalPref.GetResourceValueResx("colRefID");
+                colBodyId.DataPropertyname = "iBodyId";
+                colBodyId.Name = "iBodyId";
+                colBodyId.Hidden = true;
+                fgAdjustment.AddColumnToGrid(colBodyId);
 
-                GridColumnDetails f2 = new GridColumnDetails();
-                f2.Hidden = true;
-                f2.DataType = ColumnDataType.Nvarchar;
-                f2.HeaderText = GlobalPref.GetResourceValueResx("colRef");
-                f2.DataPropertyname = "iRef";
-                f2.Name = "iRef";
-                f2.Hidden = true;
-                fgAdjustment.AddColumnToGrid(f2);
+                GridColumnDetails colRef = new GridColumnDetails();
+                colRef.Hidden = true;
+                colRef.DataType = ColumnDataType.Nvarchar;
+                colRef.HeaderText = GlobalPref.GetResourceValueResx("colRef");
+                colRef.DataPropertyname = "iRef";
+                colRef.Name = "iRef";
+                colRef.Hidden = true;
+                fgAdjustment.AddColumnToGrid(colRef);
 
-                GridColumnDetails f3 = new GridColumnDetails();
-                f3.Hidden = true;
-                f3.DataType = ColumnDataType.Bit;
-                f3.HeaderText = GlobalPref.GetResourceValueResx("colRefType");
-                f3.DataPropertyname = "iRefType";
-                f3.Name = "iRefType";
-                f3.Hidden = true;
-                fgAdjustment.AddColumnToGrid(f3);
+                GridColumnDetails colRefType = new GridColumnDetails();
+                colRefType.Hidden = true;
+                colRefType.DataType = ColumnDataType.Bit;
+                colRefType.HeaderText = GlobalPref.GetResourceValueResx("colRefType");
+                colRefType.DataPropertyname = "iRefType";
+                colRefType.Name = "iRefType";
+                colRefType.Hidden = true;
+                fgAdjustment.AddColumnToGrid(colRefType);
 
-                GridColumnDetails f4 = new GridColumnDetails();
-                f4.Hidden = true;
-                f4.DataType = ColumnDataType.Int;
-                f4.HeaderText = GlobalPref.GetResourceValueResx("colARTag");
-                f4.DataPropertyname = "iARTag";
-                f4.Name = "iARTag";
-                f4.Hidden = true;
-                f4.DataType = ColumnDataType.Int;
-                fgAdjustment.AddColumnToGrid(f4);
+                GridColumnDetails colARTag = new GridColumnDetails();
+                colARTag.Hidden = true;
+                colARTag.DataType = ColumnDataType.Int;
+                colARTag.HeaderText = GlobalPref.GetResourceValueResx("colARTag");
+                colARTag.DataPropertyname = "iARTag";
+                colARTag.Name = "iARTag";
+                colARTag.Hidden = true;
+                colARTag.DataType = ColumnDataType.Int;
+                fgAdjustment.AddColumnToGrid(colARTag);
 
-                GridColumnDetails f5 = new GridColumnDetails();
-                f5.Hidden = true;
-                f5.DataType = ColumnDataType.Int;
-                f5.HeaderText = GlobalPref.GetResourceValueResx("colAPTag");
-                f5.DataPropertyname = "iAPTag";
-                f5.Name = "iAPTag";
-                f5.Hidden = true;
-                f5.DataType = ColumnDataType.Int;
-                fgAdjustment.AddColumnToGrid(f5);
+                GridColumnDetails colAPTag = new GridColumnDetails();
+                colAPTag.Hidden = true;
+                colAPTag.DataType = ColumnDataType.Int;
+                colAPTag.HeaderText = GlobalPref.GetResourceValueResx("colAPTag");
+                colAPTag.DataPropertyname = "iAPTag";
+                colAPTag.Name = "iAPTag";
+                colAPTag.Hidden = true;
+                colAPTag.DataType = ColumnDataType.Int;
+                fgAdjustment.AddColumnToGrid(colAPTag);
                 // sReference lands at column index 7, the cell that FocusCell(0, 7) targets once
                 // the grid is bound.
-                GridColumnDetails a1 = new GridColumnDetails();
-                a1.HeaderText = GlobalPref.GetResourceValueResx("colDocumentNo");
-                a1.DataPropertyname = "sReference";
-                a1.Name = "sReference";
-                a1.DataType = ColumnDataType.String;
-                a1.Width = 100;
-                a1.ReadOnly = true;
-                fgAdjustment.AddColumnToGrid(a1);
+                GridColumnDetails colReference = new GridColumnDetails();
+                colReference.HeaderText = GlobalPref.GetResourceValueResx("colDocumentNo");
+                colReference.DataPropertyname = "sReference";
+                colReference.Name = "sReference";
+                colReference.DataType = ColumnDataType.String;
+                colReference.Width = 100;
+                colReference.ReadOnly = true;
+                fgAdjustment.AddColumnToGrid(colReference);
                 dClueSize += 100;
-                GridColumnDetails a11 = new GridColumnDetails();
-                a11.HeaderText = GlobalPref.GetResourceValueResx("colDueDate");
-                a11.DataPropertyname = "dDueDate";
-                a11.Name = "dDueDate";
-                a11.ColumnType = GridColumnType.Date;
-                a11.DataType = ColumnDataType.Int;
-                a11.ReadOnly = true;
-                a11.Width = 70;
-                fgAdjustment.AddColumnToGrid(a11);
+                GridColumnDetails colDueDate = new GridColumnDetails();
+                colDueDate.HeaderText = GlobalPref.GetResourceValueResx("colDueDate");
+                colDueDate.DataPropertyname = "dDueDate";
+                colDueDate.Name = "dDueDate";
+                colDueDate.ColumnType = GridColumnType.Date;
+                colDueDate.DataType = ColumnDataType.Int;
+                colDueDate.ReadOnly = true;
+                colDueDate.Width = 70;
+                fgAdjustment.AddColumnToGrid(colDueDate);
                 dClueSize += 70;
                 // The against-reference tag column uses the header and master type supplied for
                 // this window. It is shown and counted in the width only when the reference type
                 // is TagAgainstReference.
-                GridColumnDetails b1 = new GridColumnDetails();
-                b1.HeaderText = m_strAgainstRefTagName;
-                b1.ColumnType = GridColumnType.TextBoxWithOption;
-                b1.DisplayColumn = "sName";
-                b1.PrimaryColumn = "iMasterId";
-                b1.DataPropertyname = "iTag";
-                b1.OptType = OptionControlType.Master;
-                b1.DataType = ColumnDataType.Int;
-                b1.MasterTypeId = m_iAgainstRefMasterTypeId;
-                b1.Name = "iTag";
-                b1.Width = 90;
-                b1.ReadOnly = true;
+                GridColumnDetails colTag = new GridColumnDetails();
+                colTag.HeaderText = m_strAgainstRefTagName;
+                colTag.ColumnType = GridColumnType.TextBoxWithOption;
+                colTag.DisplayColumn = "sName";
+                colTag.PrimaryColumn = "iMasterId";
+                colTag.DataPropertyname = "iTag";
+                colTag.OptType = OptionControlType.Master;
+                colTag.DataType = ColumnDataType.Int;
+                colTag.MasterTypeId = m_iAgainstRefMasterTypeId;
+                colTag.Name = "iTag";
+                colTag.Width = 90;
+                colTag.ReadOnly = true;
 
                 if (m_objReferenceType != ReferenceType.TagAgainstReference)
-                    b1.Hidden = true;
+                    colTag.Hidden = true;
                 else
                     dClueSize += 90;
 
-                fgAdjustment.AddColumnToGrid(b1);
+                fgAdjustment.AddColumnToGrid(colTag);
 
                 // The account column is shown only when the account is part of the reference. It
                 // is marked non-customizable, so it cannot be toggled from the grid settings.
-                GridColumnDetails c1 = new GridColumnDetails();
-                c1.HeaderText = GlobalPref.GetResourceValueResx("colAccount");
-                c1.ColumnType = GridColumnType.TextBoxWithOption;
-                c1.DisplayColumn = "sName";
-                c1.PrimaryColumn = "iMasterId";
-                c1.DataPropertyname = "iAccount";
-                c1.OptType = OptionControlType.Master;
-                c1.DataType = ColumnDataType.Int;
-                c1.MasterTypeId = (int)MasterType.Account;
-                c1.Name = "iAccount";
-                c1.Width = 90;
-                c1.ReadOnly = true;
+                GridColumnDetails colAccount = new GridColumnDetails();
+                colAccount.HeaderText = GlobalPref.GetResourceValueResx("colAccount");
+                colAccount.ColumnType = GridColumnType.TextBoxWithOption;
+                colAccount.DisplayColumn = "sName";
+                colAccount.PrimaryColumn = "iMasterId";
+                colAccount.DataPropertyname = "iAccount";
+                colAccount.OptType = OptionControlType.Master;
+                colAccount.DataType = ColumnDataType.Int;
+                colAccount.MasterTypeId = (int)MasterType.Account;
+                colAccount.Name = "iAccount";
+                colAccount.Width = 90;
+                colAccount.ReadOnly = true;
                 if (!m_bAccountAgainstRef)
-                    c1.Hidden = true;
+                    colAccount.Hidden = true;
                 else
                     dClueSize += 90;
-                c1.Customizable = false;
-                fgAdjustment.AddColumnToGrid(c1);
+                colAccount.Customizable = false;
+                fgAdjustment.AddColumnToGrid(colAccount);
 
-                GridColumnDetails d1 = new GridColumnDetails();
-                d1.HeaderText = GlobalPref.GetResourceValueResx("colProduct");
-                d1.ColumnType = GridColumnType.TextBoxWithOption;
-                d1.DisplayColumn = "sName";
-                d1.PrimaryColumn = "iMasterId";
-                d1.DataPropertyname = "iProduct";
-                d1.OptType = OptionControlType.Master;
-                d1.DataType = ColumnDataType.Int;
-                d1.MasterTypeId = (int)MasterType.Product;
-                d1.Name = "iProduct";
-                d1.Width = 90;
-                d1.ReadOnly = true;
+                GridColumnDetails colProduct = new GridColumnDetails();
+                colProduct.HeaderText = GlobalPref.GetResourceValueResx("colProduct");
+                colProduct.ColumnType = GridColumnType.TextBoxWithOption;
+                colProduct.DisplayColumn = "sName";
+                colProduct.PrimaryColumn = "iMasterId";
+                colProduct.DataPropertyname = "iProduct";
+                colProduct.OptType = OptionControlType.Master;
+                colProduct.DataType = ColumnDataType.Int;
+                colProduct.MasterTypeId = (int)MasterType.Product;
+                colProduct.Name = "iProduct";
+                colProduct.Width = 90;
+                colProduct.ReadOnly = true;
                 if (!m_bProductAgainstRef)
-                    d1.Hidden = true;
+                    colProduct.Hidden = true;
                 else
                     dClueSize += 90;
-                d1.Customizable = false;
-                fgAdjustment.AddColumnToGrid(d1);
+                colProduct.Customizable = false;
+                fgAdjustment.AddColumnToGrid(colProduct);
 
                 // The currency column is a plain hidden textbox when only base currency is used or
                 // invoice currency is not maintained. Otherwise it becomes a lookup on
                 // vCore_CurrencyExchange keyed by iCurrencyId. Unlike the amount columns, it stays
                 // editable.
-                GridColumnDetails i = new GridColumnDetails();
+                GridColumnDetails colCurrencyId = new GridColumnDetails();
                 if (m_bBaseCurrencyOnly || !bMaintainInInvoiceCurrency)
                 {
-                    i.ColumnType = GridColumnType.TextBox;
-                    i.DataType = ColumnDataType.Int;
+                    colCurrencyId.ColumnType = GridColumnType.TextBox;
+                    colCurrencyId.DataType = ColumnDataType.Int;
                 }
                 else
                 {
-                    i.ColumnType = GridColumnType.TextBoxWithOption;
-                    i.OptType = OptionControlType.Table;
-                    i.DataType = ColumnDataType.Int;
-                    i.TableView = "vCore_CurrencyExchange";
-                    i.PrimaryColumn = "iCurrencyId";
-                    i.DisplayColumn = "sCurrencyCode";
+                    colCurrencyId.ColumnType = GridColumnType.TextBoxWithOption;
+                    colCurrencyId.OptType = OptionControlType.Table;
+                    colCurrencyId.DataType = ColumnDataType.Int;
+                    colCurrencyId.TableView = "vCore_CurrencyExchange";
+                    colCurrencyId.PrimaryColumn = "iCurrencyId";
+                    colCurrencyId.DisplayColumn = "sCurrencyCode";
                 }
-                i.HeaderText = GlobalPref.GetResourceValueResx("colCurrency");
-                i.DataPropertyname = "iCurrencyId";
-                i.Name = "iCurrencyId";
-                i.ReadOnly = false;
-                i.Width = 50;
+                colCurrencyId.HeaderText = GlobalPref.GetResourceValueResx("colCurrency");
+                colCurrencyId.DataPropertyname = "iCurrencyId";
+                colCurrencyId.Name = "iCurrencyId";
+                colCurrencyId.ReadOnly = false;
+                colCurrencyId.Width = 50;
                 if (m_bBaseCurrencyOnly || !bMaintainInInvoiceCurrency)
-                    i.Hidden = true;
+                    colCurrencyId.Hidden = true;
                 else
                     dClueSize += 50;
-                fgAdjustment.AddColumnToGrid(i);
+                fgAdjustment.AddColumnToGrid(colCurrencyId);
 
-                // Columns j, l, m4, m5 and m all share the same show condition: base-currency-only
+                // Columns colBATDConversionRate, colBATDBillCurrency, colBAIDConversionRate, colBAIDInvoiceCurrency and colExchangeDifference all share the same show condition: base-currency-only
                 // is off and invoice currency is maintained. Keep them in step so the group
                 // headers line up.
-                GridColumnDetails j = new GridColumnDetails();
-                j.DataType = ColumnDataType.Float;
-                j.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
-                j.DataPropertyname = "mBATDConversionRate";
-                j.Width = 90;
-                j.ColumnType = GridColumnType.TextBox;
-                j.ReadOnly = true;
-                j.Name = "mBATDConversionRate";
+                GridColumnDetails colBATDConversionRate = new GridColumnDetails();
+                colBATDConversionRate.DataType = ColumnDataType.Float;
+                colBATDConversionRate.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
+                colBATDConversionRate.DataPropertyname = "mBATDConversionRate";
+                colBATDConversionRate.Width = 90;
+                colBATDConversionRate.ColumnType = GridColumnType.TextBox;
+                colBATDConversionRate.ReadOnly = true;
+                colBATDConversionRate.Name = "mBATDConversionRate";
                 // Conversion rates use a fixed 6 decimal places. Amounts use the configured
                 // decimal precision.
-                j.Precision = 6;
+                colBATDConversionRate.Precision = 6;
                 if (m_bBaseCurrencyOnly || !bMaintainInInvoiceCurrency)
-                    j.Hidden = true;
+                    colBATDConversionRate.Hidden = true;
                 else
                 {
-                    j.GroupHeader = GlobalPref.GetResourceValueResx("colBillAmountonTransactionDate");
+                    colBATDConversionRate.GroupHeader = GlobalPref.GetResourceValueResx("colBillAmountonTransactionDate");
                     dClueSize += 90;
                 }
-                fgAdjustment.AddColumnToGrid(j);
+                fgAdjustment.AddColumnToGrid(colBATDConversionRate);
 
                 // The original amount is always visible and always counted in the width, whatever
                 // the flags.
-                GridColumnDetails k = new GridColumnDetails();
-                k.DataType = ColumnDataType.Float;
-                k.HeaderText = GlobalPref.GetResourceValueResx("colOriginalAmt");
-                k.DataPropertyname = "OriginalAmount";
-                k.Width = 90;
-                k.ColumnType = GridColumnType.TextBox;
-                k.ReadOnly = true;
-                k.Name = "OriginalAmount";
-                k.ShowTotal = true;
-                k.Hidden = false;
-                k.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                GridColumnDetails colOriginalAmount = new GridColumnDetails();
+                colOriginalAmount.DataType = ColumnDataType.Float;
+                colOriginalAmount.HeaderText = GlobalPref.GetResourceValueResx("colOriginalAmt");
+                colOriginalAmount.DataPropertyname = "OriginalAmount";
+                colOriginalAmount.Width = 90;
+                colOriginalAmount.ColumnType = GridColumnType.TextBox;
+                colOriginalAmount.ReadOnly = true;
+                colOriginalAmount.Name = "OriginalAmount";
+                colOriginalAmount.ShowTotal = true;
+                colOriginalAmount.Hidden = false;
+                colOriginalAmount.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 // This test is not the exact negation of the one that hides the currency columns.
                 // When invoice currency is not maintained but base-currency-only is off, this
                 // column still gets the group header while the columns next to it are hidden.
                 if (!m_bBaseCurrencyOnly || bMaintainInInvoiceCurrency)
-                    k.GroupHeader = GlobalPref.GetResourceValueResx("colBillAmountonTransactionDate");
-                fgAdjustment.AddColumnToGrid(k);
+                    colOriginalAmount.GroupHeader = GlobalPref.GetResourceValueResx("colBillAmountonTransactionDate");
+                fgAdjustment.AddColumnToGrid(colOriginalAmount);
                 dClueSize += 90;
 
-                GridColumnDetails l = new GridColumnDetails();
-                l.DataType = ColumnDataType.Float;
-                l.HeaderText = GlobalPref.GetResourceValueResx("colBillCurrency");
-                l.DataPropertyname = "mBATDBillCurrency";
-                l.Width = 100;
-                l.ColumnType = GridColumnType.TextBox;
-                l.ReadOnly = true;
-                l.Name = "mBATDBillCurrency";
-                l.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                GridColumnDetails colBATDBillCurrency = new GridColumnDetails();
+                colBATDBillCurrency.DataType = ColumnDataType.Float;
+                colBATDBillCurrency.HeaderText = GlobalPref.GetResourceValueResx("colBillCurrency");
+                colBATDBillCurrency.DataPropertyname = "mBATDBillCurrency";
+                colBATDBillCurrency.Width = 100;
+                colBATDBillCurrency.ColumnType = GridColumnType.TextBox;
+                colBATDBillCurrency.ReadOnly = true;
+                colBATDBillCurrency.Name = "mBATDBillCurrency";
+                colBATDBillCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 if (m_bBaseCurrencyOnly || !bMaintainInInvoiceCurrency)
-                    l.Hidden = true;
+                    colBATDBillCurrency.Hidden = true;
                 else
                 {
-                    l.GroupHeader = GlobalPref.GetResourceValueResx("colBillAmountonTransactionDate");
+                    colBATDBillCurrency.GroupHeader = GlobalPref.GetResourceValueResx("colBillAmountonTransactionDate");
                     dClueSize += 100;
                 }
-                fgAdjustment.AddColumnToGrid(l);
+                fgAdjustment.AddColumnToGrid(colBATDBillCurrency);
 
                 // When the bill-amount group header is not applied, the header itself is the group
                 // caption. The base column then stands alone as the bill amount on the transaction
                 // date.
-                GridColumnDetails m3 = new GridColumnDetails();
-                m3.DataType = ColumnDataType.Float;
+                GridColumnDetails colBATDBaseCurrency = new GridColumnDetails();
+                colBATDBaseCurrency.DataType = ColumnDataType.Float;
                 if (!m_bBaseCurrencyOnly || bMaintainInInvoiceCurrency)
-                    m3.HeaderText = GlobalPref.GetResourceValueResx("colBaseCurrency");
+                    colBATDBaseCurrency.HeaderText = GlobalPref.GetResourceValueResx("colBaseCurrency");
                 else
-                    m3.HeaderText = GlobalPref.GetResourceValueResx("colBillAmountonTransactionDate");
-                m3.DataPropertyname = "mBATDBaseCurrency";
-                m3.Width = 100;
-                m3.ColumnType = GridColumnType.TextBox;
-                m3.DataType = ColumnDataType.Float;
-                m3.ReadOnly = true;
-                m3.Name = "mBATDBaseCurrency";
-                m3.ShowTotal = true;
-                m3.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                    colBATDBaseCurrency.HeaderText = GlobalPref.GetResourceValueResx("colBillAmountonTransactionDate");
+                colBATDBaseCurrency.DataPropertyname = "mBATDBaseCurrency";
+                colBATDBaseCurrency.Width = 100;
+                colBATDBaseCurrency.ColumnType = GridColumnType.TextBox;
+                colBATDBaseCurrency.DataType = ColumnDataType.Float;
+                colBATDBaseCurrency.ReadOnly = true;
+                colBATDBaseCurrency.Name = "mBATDBaseCurrency";
+                colBATDBaseCurrency.ShowTotal = true;
+                colBATDBaseCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 if (!m_bBaseCurrencyOnly || bMaintainInInvoiceCurrency)
-                    m3.GroupHeader = GlobalPref.GetResourceValueResx("colBillAmountonTransactionDate");
+                    colBATDBaseCurrency.GroupHeader = GlobalPref.GetResourceValueResx("colBillAmountonTransactionDate");
 
-                fgAdjustment.AddColumnToGrid(m3);
+                fgAdjustment.AddColumnToGrid(colBATDBaseCurrency);
                 dClueSize += 100;
 
                 // The local-currency block is visible only when local currency is in use and
@@ -380,42 +380,42 @@ namespace Focus.Transactions.UI
 
                 // The columns from here on repeat the bill amount at the invoice date, under the
                 // colBillAmountonInvoiceDate group header.
-                GridColumnDetails m4 = new GridColumnDetails();
-                m4.DataType = ColumnDataType.Float;
-                m4.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
-                m4.DataPropertyname = "mBAIDConversionRate";
-                m4.Width = 90;
-                m4.ColumnType = GridColumnType.TextBox;
-                m4.ReadOnly = true;
-                m4.Name = "mBAIDConversionRate";
-                m4.Precision = 6;
+                GridColumnDetails colBAIDConversionRate = new GridColumnDetails();
+                colBAIDConversionRate.DataType = ColumnDataType.Float;
+                colBAIDConversionRate.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
+                colBAIDConversionRate.DataPropertyname = "mBAIDConversionRate";
+                colBAIDConversionRate.Width = 90;
+                colBAIDConversionRate.ColumnType = GridColumnType.TextBox;
+                colBAIDConversionRate.ReadOnly = true;
+                colBAIDConversionRate.Name = "mBAIDConversionRate";
+                colBAIDConversionRate.Precision = 6;
                 if (m_bBaseCurrencyOnly || !bMaintainInInvoiceCurrency)
-                    m4.Hidden = true;
+                    colBAIDConversionRate.Hidden = true;
                 else
                 {
-                    m4.GroupHeader = GlobalPref.GetResourceValueResx("colBillAmountonInvoiceDate");
+                    colBAIDConversionRate.GroupHeader = GlobalPref.GetResourceValueResx("colBillAmountonInvoiceDate");
                     dClueSize += 90;
                 }
-                fgAdjustment.AddColumnToGrid(m4);
+                fgAdjustment.AddColumnToGrid(colBAIDConversionRate);
 
-                GridColumnDetails m5 = new GridColumnDetails();
-                m5.DataType = ColumnDataType.Float;
-                m5.HeaderText = GlobalPref.GetResourceValueResx("colInvoiceCurrency");
-                m5.DataPropertyname = "mBAIDInvoiceCurrency";
-                m5.Width = 115;
-                m5.ColumnType = GridColumnType.TextBox;
-                m5.ReadOnly = true;
-                m5.ShowTotal = true;
-                m5.Name = "mBAIDInvoiceCurrency";
-                m5.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                GridColumnDetails colBAIDInvoiceCurrency = new GridColumnDetails();
+                colBAIDInvoiceCurrency.DataType = ColumnDataType.Float;
+                colBAIDInvoiceCurrency.HeaderText = GlobalPref.GetResourceValueResx("colInvoiceCurrency");
+                colBAIDInvoiceCurrency.DataPropertyname = "mBAIDInvoiceCurrency";
+                colBAIDInvoiceCurrency.Width = 115;
+                colBAIDInvoiceCurrency.ColumnType = GridColumnType.TextBox;
+                colBAIDInvoiceCurrency.ReadOnly = true;
+                colBAIDInvoiceCurrency.ShowTotal = true;
+                colBAIDInvoiceCurrency.Name = "mBAIDInvoiceCurrency";
+                colBAIDInvoiceCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 if (m_bBaseCurrencyOnly || !bMaintainInInvoiceCurrency)
-                    m5.Hidden = true;
+                    colBAIDInvoiceCurrency.Hidden = true;
                 else
                 {
-                    m5.GroupHeader = GlobalPref.GetResourceValueResx("colBillAmountonInvoiceDate");
+                    colBAIDInvoiceCurrency.GroupHeader = GlobalPref.GetResourceValueResx("colBillAmountonInvoiceDate");
                     dClueSize += 115;
                 }
-                fgAdjustment.AddColumnToGrid(m5);
+                fgAdjustment.AddColumnToGrid(colBAIDInvoiceCurrency);
 
                 GridColumnDetails mBAIDLocalConversionRate = new GridColumnDetails();
                 mBAIDLocalConversionRate.DataType = ColumnDataType.Float;
@@ -464,54 +464,54 @@ namespace Focus.Transactions.UI
 
                 // The adjustment amount in base currency is one of the two user-editable amount
                 // columns. It is shown only when cboAdjustBills is not on index 1.
-                GridColumnDetails n = new GridColumnDetails();
-                n.DataType = ColumnDataType.Float;
+                GridColumnDetails colAAIDBaseCurrency = new GridColumnDetails();
+                colAAIDBaseCurrency.DataType = ColumnDataType.Float;
                 if (!m_bBaseCurrencyOnly || bMaintainInInvoiceCurrency)
-                    n.HeaderText = GlobalPref.GetResourceValueResx("colBaseCurrency");
+                    colAAIDBaseCurrency.HeaderText = GlobalPref.GetResourceValueResx("colBaseCurrency");
                 else
-                    n.HeaderText = GlobalPref.GetResourceValueResx("colAdjustmentAmount");
-                n.DataPropertyname = "mAAIDBaseCurrency";
-                n.Width = 100;
-                n.ColumnType = GridColumnType.TextBox;
-                n.ReadOnly = false;
-                n.ShowTotal = true;
-                n.Precision = DecimalPrecisionVal.GetDecimalPrescison();
-                n.Name = "mAAIDBaseCurrency";
-                // cboAdjustBills works as a switch. Index 1 hides the adjustment columns (n, o,
-                // mAAIDLocalCurrency), and index 0 hides the advance columns (o1, p,
+                    colAAIDBaseCurrency.HeaderText = GlobalPref.GetResourceValueResx("colAdjustmentAmount");
+                colAAIDBaseCurrency.DataPropertyname = "mAAIDBaseCurrency";
+                colAAIDBaseCurrency.Width = 100;
+                colAAIDBaseCurrency.ColumnType = GridColumnType.TextBox;
+                colAAIDBaseCurrency.ReadOnly = false;
+                colAAIDBaseCurrency.ShowTotal = true;
+                colAAIDBaseCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                colAAIDBaseCurrency.Name = "mAAIDBaseCurrency";
+                // cboAdjustBills works as a switch. Index 1 hides the adjustment columns (mAAIDBaseCurrency, mAAIDInvoiceCurrency,
+                // mAAIDLocalCurrency), and index 0 hides the advance columns (mAAdIDBaseCurrency, mAAdIDInvoiceCurrency,
                 // mAAdIDLocalCurrency). Adding a third index would show both sets.
                 if (cboAdjustBills.SelectedIndex == 1)
-                    n.Hidden = true;
+                    colAAIDBaseCurrency.Hidden = true;
                 else
                     dClueSize += 100;
                 if (!m_bBaseCurrencyOnly || bMaintainInInvoiceCurrency)
-                    n.GroupHeader = GlobalPref.GetResourceValueResx("colAdjustmentAmount");
-                fgAdjustment.AddColumnToGrid(n);
+                    colAAIDBaseCurrency.GroupHeader = GlobalPref.GetResourceValueResx("colAdjustmentAmount");
+                fgAdjustment.AddColumnToGrid(colAAIDBaseCurrency);
 
-                GridColumnDetails o = new GridColumnDetails();
-                o.DataType = ColumnDataType.Float;
-                o.HeaderText = GlobalPref.GetResourceValueResx("colBillCurrency");
-                o.DataPropertyname = "mAAIDInvoiceCurrency";
-                o.Width = 90;
-                o.ColumnType = GridColumnType.TextBox;
-                o.ReadOnly = true;
-                o.ShowTotal = false;
-                o.Name = "mAAIDInvoiceCurrency";
-                o.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                GridColumnDetails colAAIDInvoiceCurrency = new GridColumnDetails();
+                colAAIDInvoiceCurrency.DataType = ColumnDataType.Float;
+                colAAIDInvoiceCurrency.HeaderText = GlobalPref.GetResourceValueResx("colBillCurrency");
+                colAAIDInvoiceCurrency.DataPropertyname = "mAAIDInvoiceCurrency";
+                colAAIDInvoiceCurrency.Width = 90;
+                colAAIDInvoiceCurrency.ColumnType = GridColumnType.TextBox;
+                colAAIDInvoiceCurrency.ReadOnly = true;
+                colAAIDInvoiceCurrency.ShowTotal = false;
+                colAAIDInvoiceCurrency.Name = "mAAIDInvoiceCurrency";
+                colAAIDInvoiceCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 if (!m_bBaseCurrencyOnly || bMaintainInInvoiceCurrency)
-                    o.GroupHeader = GlobalPref.GetResourceValueResx("colAdjustmentAmount");
+                    colAAIDInvoiceCurrency.GroupHeader = GlobalPref.GetResourceValueResx("colAdjustmentAmount");
                 // The invoice-currency adjustment needs both checks. The adjust mode must not be
                 // 1, and the invoice-currency columns must be enabled.
                 if (cboAdjustBills.SelectedIndex == 1)
-                    o.Hidden = true;
+                    colAAIDInvoiceCurrency.Hidden = true;
                 else
                 {
                     if (m_bBaseCurrencyOnly || !bMaintainInInvoiceCurrency)
-                        o.Hidden = true;
+                        colAAIDInvoiceCurrency.Hidden = true;
                     else
                         dClueSize += 90;
                 }
-                fgAdjustment.AddColumnToGrid(o);
+                fgAdjustment.AddColumnToGrid(colAAIDInvoiceCurrency);
 
                 GridColumnDetails mAAIDLocalCurrencyName = new GridColumnDetails();
                 mAAIDLocalCurrencyName.DataType = ColumnDataType.Float;
@@ -541,45 +541,45 @@ namespace Focus.Transactions.UI
                 fgAdjustment.AddColumnToGrid(mAAIDLocalCurrencyName);
 
                 // The advance adjustment in base currency is the second editable amount column. It
-                // mirrors n, but it is shown only when the adjust mode is not 0.
-                GridColumnDetails o1 = new GridColumnDetails();
-                o1.DataType = ColumnDataType.Float;
+                // mirrors colAAIDBaseCurrency, but it is shown only when the adjust mode is not 0.
+                GridColumnDetails colAAdIDBaseCurrency = new GridColumnDetails();
+                colAAdIDBaseCurrency.DataType = ColumnDataType.Float;
                 if (!m_bBaseCurrencyOnly || bMaintainInInvoiceCurrency)
-                    o1.HeaderText = GlobalPref.GetResourceValueResx("colBaseCurrency");
+                    colAAdIDBaseCurrency.HeaderText = GlobalPref.GetResourceValueResx("colBaseCurrency");
                 else
-                    o1.HeaderText = GlobalPref.GetResourceValueResx("colAdvanceAdjustment");
-                o1.DataPropertyname = "mAAdIDBaseCurrency";
-                o1.Width = 100;
-                o1.ColumnType = GridColumnType.TextBox;
-                o1.ReadOnly = false;
-                o1.ShowTotal = true;
-                o1.Precision = DecimalPrecisionVal.GetDecimalPrescison();
-                o1.Name = "mAAdIDBaseCurrency";
+                    colAAdIDBaseCurrency.HeaderText = GlobalPref.GetResourceValueResx("colAdvanceAdjustment");
+                colAAdIDBaseCurrency.DataPropertyname = "mAAdIDBaseCurrency";
+                colAAdIDBaseCurrency.Width = 100;
+                colAAdIDBaseCurrency.ColumnType = GridColumnType.TextBox;
+                colAAdIDBaseCurrency.ReadOnly = false;
+                colAAdIDBaseCurrency.ShowTotal = true;
+                colAAdIDBaseCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                colAAdIDBaseCurrency.Name = "mAAdIDBaseCurrency";
                 if (cboAdjustBills.SelectedIndex == 0)
-                    o1.Hidden = true;
+                    colAAdIDBaseCurrency.Hidden = true;
                 else
                     dClueSize += 100;
                 if (!m_bBaseCurrencyOnly || bMaintainInInvoiceCurrency)
-                    o1.GroupHeader = GlobalPref.GetResourceValueResx("colAdvanceAdjustment");
-                fgAdjustment.AddColumnToGrid(o1);
+                    colAAdIDBaseCurrency.GroupHeader = GlobalPref.GetResourceValueResx("colAdvanceAdjustment");
+                fgAdjustment.AddColumnToGrid(colAAdIDBaseCurrency);
 
-                GridColumnDetails p = new GridColumnDetails();
-                p.DataType = ColumnDataType.Float;
-                p.HeaderText = GlobalPref.GetResourceValueResx("colBillCurrency");
-                p.DataPropertyname = "mAAdIDInvoiceCurrency";
-                p.Width = 90;
-                p.ColumnType = GridColumnType.TextBox;
-                p.ReadOnly = true;
-                p.Name = "mAAdIDInvoiceCurrency";
-                p.ShowTotal = false;
-                p.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                GridColumnDetails colAAdIDInvoiceCurrency = new GridColumnDetails();
+                colAAdIDInvoiceCurrency.DataType = ColumnDataType.Float;
+                colAAdIDInvoiceCurrency.HeaderText = GlobalPref.GetResourceValueResx("colBillCurrency");
+                colAAdIDInvoiceCurrency.DataPropertyname = "mAAdIDInvoiceCurrency";
+                colAAdIDInvoiceCurrency.Width = 90;
+                colAAdIDInvoiceCurrency.ColumnType = GridColumnType.TextBox;
+                colAAdIDInvoiceCurrency.ReadOnly = true;
+                colAAdIDInvoiceCurrency.Name = "mAAdIDInvoiceCurrency";
+                colAAdIDInvoiceCurrency.ShowTotal = false;
+                colAAdIDInvoiceCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 if (cboAdjustBills.SelectedIndex == 0)
-                    p.Hidden = true;
+                    colAAdIDInvoiceCurrency.Hidden = true;
                 else
                     dClueSize += 90;
                 if (!m_bBaseCurrencyOnly || bMaintainInInvoiceCurrency)
-                    p.GroupHeader = GlobalPref.GetResourceValueResx("colAdvanceAdjustment");
-                fgAdjustment.AddColumnToGrid(p);
+                    colAAdIDInvoiceCurrency.GroupHeader = GlobalPref.GetResourceValueResx("colAdvanceAdjustment");
+                fgAdjustment.AddColumnToGrid(colAAdIDInvoiceCurrency);
 
                 // The visibility rule here is nested rather than overwritten. This column shows
                 // only with local currency on, adjust mode not 0, and base-currency-only off, and
@@ -622,22 +622,22 @@ namespace Focus.Transactions.UI
 
                 // The exchange difference is visible under the same condition as the
                 // invoice-currency columns and is totalled in the footer.
-                GridColumnDetails m = new GridColumnDetails();
-                m.DataType = ColumnDataType.Float;
-                m.HeaderText = GlobalPref.GetResourceValueResx("colExchangeDifference");
-                m.DataPropertyname = "mExchangeDifference";
-                m.Width = 90;
-                m.ColumnType = GridColumnType.TextBox;
-                m.ReadOnly = true;
-                m.Name = "mExchangeDifference";
-                m.ShowTotal = true;
-                m.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                GridColumnDetails colExchangeDifference = new GridColumnDetails();
+                colExchangeDifference.DataType = ColumnDataType.Float;
+                colExchangeDifference.HeaderText = GlobalPref.GetResourceValueResx("colExchangeDifference");
+                colExchangeDifference.DataPropertyname = "mExchangeDifference";
+                colExchangeDifference.Width = 90;
+                colExchangeDifference.ColumnType = GridColumnType.TextBox;
+                colExchangeDifference.ReadOnly = true;
+                colExchangeDifference.Name = "mExchangeDifference";
+                colExchangeDifference.ShowTotal = true;
+                colExchangeDifference.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 if (m_bBaseCurrencyOnly || !bMaintainInInvoiceCurrency)
-                    m.Hidden = true;
+                    colExchangeDifference.Hidden = true;
                 else
                     dClueSize += 90;
 
-                fgAdjustment.AddColumnToGrid(m);
+                fgAdjustment.AddColumnToGrid(colExchangeDifference);
 
                 // The local exchange difference follows the local-currency flag only. Its width is
                 // not added to the window size.
@@ -663,27 +663,27 @@ namespace Focus.Transactions.UI
 
                 // The narration column is shown and editable only when narration entry is enabled.
                 // At 200 it is the widest single column.
-                GridColumnDetails e = new GridColumnDetails();
-                e.DataType = ColumnDataType.String;
-                e.HeaderText = GlobalPref.GetResourceValueResx("colNarration");
-                e.DataPropertyname = "sNarration";
-                e.Width = 200;
-                e.ColumnType = GridColumnType.String;
-                e.Name = "sNarration";
+                GridColumnDetails colNarration = new GridColumnDetails();
+                colNarration.DataType = ColumnDataType.String;
+                colNarration.HeaderText = GlobalPref.GetResourceValueResx("colNarration");
+                colNarration.DataPropertyname = "sNarration";
+                colNarration.Width = 200;
+                colNarration.ColumnType = GridColumnType.String;
+                colNarration.Name = "sNarration";
                 if (!m_bEnterNarration)
-                    e.Hidden = true;
+                    colNarration.Hidden = true;
                 else
                     dClueSize += 200;
-                fgAdjustment.AddColumnToGrid(e);
+                fgAdjustment.AddColumnToGrid(colNarration);
 
-                GridColumnDetails h = new GridColumnDetails();
-                h.Hidden = true;
-                h.DataType = ColumnDataType.Bit;
-                h.HeaderText = GlobalPref.GetResourceValueResx("colYearId");
-                h.DataPropertyname = "iYearId";
-                h.Name = "iRefType";
-                h.Hidden = true;
-                fgAdjustment.AddColumnToGrid(h);
+                GridColumnDetails colYearId = new GridColumnDetails();
+                colYearId.Hidden = true;
+                colYearId.DataType = ColumnDataType.Bit;
+                colYearId.HeaderText = GlobalPref.GetResourceValueResx("colYearId");
+                colYearId.DataPropertyname = "iYearId";
+                colYearId.Name = "iRefType";
+                colYearId.Hidden = true;
+                fgAdjustment.AddColumnToGrid(colYearId);
 
                 // The grid is set up and bound only after every column exists, so that
                 // DataPropertyname bindings resolve on the first DataBind.
