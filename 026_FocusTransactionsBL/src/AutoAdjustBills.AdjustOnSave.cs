@@ -251,7 +251,7 @@ namespace Focus.Transactions.BL
 
                 if ((mAmount > decimal.Zero && FConvert.IsItSales((int)m_iVTType)) || (mAmount < decimal.Zero && FConvert.IsItSales((int)m_iVTType) == false))
                 {
-                    if ((int)m_iVTType == (int)VTTYPE.PAYMENT_VOUCHER)
+                    if (m_iVTType == VTTYPE.PAYMENT_VOUCHER)
                     {
                         if (iARTagId > 0)
                         {
@@ -269,7 +269,7 @@ namespace Focus.Transactions.BL
                 else if ((mAmount < decimal.Zero && FConvert.IsItSales((int)m_iVTType) == true) || (mAmount > decimal.Zero && FConvert.IsItSales((int)m_iVTType) == false))
                 {
 
-                    if ((int)m_iVTType == (int)VTTYPE.RECEIPT_VOUCHER)
+                    if (m_iVTType == VTTYPE.RECEIPT_VOUCHER)
                     {
                         if (iAPTagId > 0)
                         {
@@ -296,7 +296,7 @@ namespace Focus.Transactions.BL
                 // For external calls, any row typed Agst in the user's billwise data switches to
                 // Online mode, adjusting Against. Otherwise the call runs as Remote, adjusting On.
                 // The three branches reach the same result, including for an empty array.
-                if (FConvert.IsItSales(objTrans.Header.VoucherType) == true || (objTrans.Header.VoucherType & 65280) == 3840 || (objTrans.Header.VoucherType & 65280) == 4096 || (objTrans.Header.VoucherType & 65280) == 256 || (int)m_iVTType == (int)VTTYPE.CHEQUE_REVERSAL || (int)m_iVTType == (int)VTTYPE.VOUCHER_BANK || (int)m_iVTType == (int)VTTYPE.VOUCHER_CHEQUE)
+                if (FConvert.IsItSales(objTrans.Header.VoucherType) == true || (objTrans.Header.VoucherType & 65280) == 3840 || (objTrans.Header.VoucherType & 65280) == 4096 || (objTrans.Header.VoucherType & 65280) == 256 || m_iVTType == VTTYPE.CHEQUE_REVERSAL || m_iVTType == VTTYPE.VOUCHER_BANK || m_iVTType == VTTYPE.VOUCHER_CHEQUE)
                 {
                     if (objTrans.BodyData[0].BillwiseData != null)
                     {
