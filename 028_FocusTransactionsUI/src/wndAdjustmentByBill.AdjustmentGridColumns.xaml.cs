@@ -161,47 +161,47 @@ namespace Focus.Transactions.UI
 
                 // The header comes from the against-reference tag name instead of a resource
                 // string. The column is hidden and only carries iTag.
-                GridColumnDetails objColumn13 = new GridColumnDetails();
-                objColumn13.HeaderText = m_strAgainstRefTagName;
-                objColumn13.DataPropertyname = "iTag";
-                objColumn13.DataType = ColumnDataType.NumericColumn;
-                objColumn13.Name = "iTag";
-                objColumn13.Width = 90;
-                objColumn13.Hidden = true;
-                objColumn13.ReadOnly = true;
-                fgAdjustment.AddColumnToGrid(objColumn13);
+                GridColumnDetails objColumnTag = new GridColumnDetails();
+                objColumnTag.HeaderText = m_strAgainstRefTagName;
+                objColumnTag.DataPropertyname = "iTag";
+                objColumnTag.DataType = ColumnDataType.NumericColumn;
+                objColumnTag.Name = "iTag";
+                objColumnTag.Width = 90;
+                objColumnTag.Hidden = true;
+                objColumnTag.ReadOnly = true;
+                fgAdjustment.AddColumnToGrid(objColumnTag);
 
-                GridColumnDetails objColumn14 = new GridColumnDetails();
-                objColumn14.HeaderText = GlobalPref.GetResourceValueResx("colAccount");
-                objColumn14.DataPropertyname = "iAccount";
-                objColumn14.DataType = ColumnDataType.NumericColumn;
-                objColumn14.Name = "iAccount";
-                objColumn14.Width = 90;
-                objColumn14.Hidden = true;
-                objColumn14.ReadOnly = true;
-                fgAdjustment.AddColumnToGrid(objColumn14);
+                GridColumnDetails objColumnAccount = new GridColumnDetails();
+                objColumnAccount.HeaderText = GlobalPref.GetResourceValueResx("colAccount");
+                objColumnAccount.DataPropertyname = "iAccount";
+                objColumnAccount.DataType = ColumnDataType.NumericColumn;
+                objColumnAccount.Name = "iAccount";
+                objColumnAccount.Width = 90;
+                objColumnAccount.Hidden = true;
+                objColumnAccount.ReadOnly = true;
+                fgAdjustment.AddColumnToGrid(objColumnAccount);
 
-                GridColumnDetails objColumn15 = new GridColumnDetails();
-                objColumn15.HeaderText = GlobalPref.GetResourceValueResx("colProduct");
-                objColumn15.DataPropertyname = "iProduct";
-                objColumn15.DataType = ColumnDataType.NumericColumn;
-                objColumn15.Name = "iProduct";
-                objColumn15.Width = 90;
-                objColumn15.ReadOnly = true;
-                objColumn15.Hidden = true;
-                objColumn15.Customizable = false;
-                fgAdjustment.AddColumnToGrid(objColumn15);
+                GridColumnDetails objColumnProduct = new GridColumnDetails();
+                objColumnProduct.HeaderText = GlobalPref.GetResourceValueResx("colProduct");
+                objColumnProduct.DataPropertyname = "iProduct";
+                objColumnProduct.DataType = ColumnDataType.NumericColumn;
+                objColumnProduct.Name = "iProduct";
+                objColumnProduct.Width = 90;
+                objColumnProduct.ReadOnly = true;
+                objColumnProduct.Hidden = true;
+                objColumnProduct.Customizable = false;
+                fgAdjustment.AddColumnToGrid(objColumnProduct);
 
-                GridColumnDetails objColumn16 = new GridColumnDetails();
-                objColumn16.ColumnType = GridColumnType.TextBox;
-                objColumn16.DataPropertyname = "iCurrencyId";
-                objColumn16.DataType = ColumnDataType.NumericColumn;
-                objColumn16.Hidden = true;
-                objColumn16.HeaderText = GlobalPref.GetResourceValueResx("colCurrency");
-                objColumn16.Name = "iCurrencyId";
-                objColumn16.ReadOnly = true;
-                objColumn16.Width = 30;
-                fgAdjustment.AddColumnToGrid(objColumn16);
+                GridColumnDetails objColumnCurrencyId = new GridColumnDetails();
+                objColumnCurrencyId.ColumnType = GridColumnType.TextBox;
+                objColumnCurrencyId.DataPropertyname = "iCurrencyId";
+                objColumnCurrencyId.DataType = ColumnDataType.NumericColumn;
+                objColumnCurrencyId.Hidden = true;
+                objColumnCurrencyId.HeaderText = GlobalPref.GetResourceValueResx("colCurrency");
+                objColumnCurrencyId.Name = "iCurrencyId";
+                objColumnCurrencyId.ReadOnly = true;
+                objColumnCurrencyId.Width = 30;
+                fgAdjustment.AddColumnToGrid(objColumnCurrencyId);
 
                 GridColumnDetails objCurrency = new GridColumnDetails();
                 objCurrency.HeaderText = GlobalPref.GetResourceValueResx("colCurrency");
@@ -214,63 +214,63 @@ namespace Focus.Transactions.UI
                 fgAdjustment.AddColumnToGrid(objCurrency);
                 dPopUpWidth += 40;
 
-                GridColumnDetails objColumn18 = new GridColumnDetails();
-                objColumn18.DataType = ColumnDataType.IntegerColumn;
-                objColumn18.DataPropertyname = "iRoundingType";
-                objColumn18.Name = "iRoundingType";
-                objColumn18.Hidden = true;
-                fgAdjustment.AddColumnToGrid(objColumn18);
+                GridColumnDetails objColumnRoundingType = new GridColumnDetails();
+                objColumnRoundingType.DataType = ColumnDataType.IntegerColumn;
+                objColumnRoundingType.DataPropertyname = "iRoundingType";
+                objColumnRoundingType.Name = "iRoundingType";
+                objColumnRoundingType.Hidden = true;
+                fgAdjustment.AddColumnToGrid(objColumnRoundingType);
 
-                GridColumnDetails objColumn19 = new GridColumnDetails();
-                objColumn19.DataType = ColumnDataType.IntegerColumn;
-                objColumn19.DataPropertyname = "iNoOfDecimals";
-                objColumn19.Name = "iNoOfDecimals";
-                objColumn19.Hidden = true;
-                fgAdjustment.AddColumnToGrid(objColumn19);
+                GridColumnDetails objColumnNoOfDecimals = new GridColumnDetails();
+                objColumnNoOfDecimals.DataType = ColumnDataType.IntegerColumn;
+                objColumnNoOfDecimals.DataPropertyname = "iNoOfDecimals";
+                objColumnNoOfDecimals.Name = "iNoOfDecimals";
+                objColumnNoOfDecimals.Hidden = true;
+                fgAdjustment.AddColumnToGrid(objColumnNoOfDecimals);
 
-                GridColumnDetails objColumn20 = new GridColumnDetails();
-                objColumn20.DataType = ColumnDataType.DecimalColumn;
-                objColumn20.DataPropertyname = "dGeneralRoundOff";
-                objColumn20.Name = "dGeneralRoundOff";
-                objColumn20.Hidden = true;
+                GridColumnDetails objColumnGeneralRoundOff = new GridColumnDetails();
+                objColumnGeneralRoundOff.DataType = ColumnDataType.DecimalColumn;
+                objColumnGeneralRoundOff.DataPropertyname = "dGeneralRoundOff";
+                objColumnGeneralRoundOff.Name = "dGeneralRoundOff";
+                objColumnGeneralRoundOff.Hidden = true;
                 // Base-currency amounts use the shared decimal precision setting. Conversion rates
                 // use 10 decimals, and local-currency amounts use m_iLocalPrecision.
-                objColumn20.Precision = DecimalPrecisionVal.GetDecimalPrescison();
-                fgAdjustment.AddColumnToGrid(objColumn20);
+                objColumnGeneralRoundOff.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                fgAdjustment.AddColumnToGrid(objColumnGeneralRoundOff);
 
                 #region ADJ_COLS
-                GridColumnDetails objColumn24Z = new GridColumnDetails();
-                objColumn24Z.DataType = ColumnDataType.DecimalColumn;
-                objColumn24Z.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
-                objColumn24Z.DataPropertyname = "mBATDConversionRate";
-                objColumn24Z.Width = 90;
-                objColumn24Z.ColumnType = GridColumnType.NumericTextBox;
-                objColumn24Z.ReadOnly = true;
-                objColumn24Z.Name = "mBATDConversionRate";
+                GridColumnDetails objColumnBATDConversionRate = new GridColumnDetails();
+                objColumnBATDConversionRate.DataType = ColumnDataType.DecimalColumn;
+                objColumnBATDConversionRate.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
+                objColumnBATDConversionRate.DataPropertyname = "mBATDConversionRate";
+                objColumnBATDConversionRate.Width = 90;
+                objColumnBATDConversionRate.ColumnType = GridColumnType.NumericTextBox;
+                objColumnBATDConversionRate.ReadOnly = true;
+                objColumnBATDConversionRate.Name = "mBATDConversionRate";
                 // Conversion rates keep 10 decimals, so rounding the rate does not change the
                 // amounts derived from it.
-                objColumn24Z.Precision = 10;
-                objColumn24Z.Hidden = true;
-                fgAdjustment.AddColumnToGrid(objColumn24Z);
+                objColumnBATDConversionRate.Precision = 10;
+                objColumnBATDConversionRate.Hidden = true;
+                fgAdjustment.AddColumnToGrid(objColumnBATDConversionRate);
 
-                GridColumnDetails objColumn25Z = new GridColumnDetails();
-                objColumn25Z.DataType = ColumnDataType.DecimalColumn;
-                objColumn25Z.HeaderText = GlobalPref.GetResourceValueResx("colOriginalAmt");
-                objColumn25Z.DataPropertyname = "OriginalAmountTC";
-                objColumn25Z.Width = 80;
-                objColumn25Z.ColumnType = GridColumnType.NumericTextBox;
-                objColumn25Z.ReadOnly = true;
-                objColumn25Z.Name = "OriginalAmountTC";
-                objColumn25Z.ShowTotal = true;
+                GridColumnDetails objColumnOriginalAmountTC = new GridColumnDetails();
+                objColumnOriginalAmountTC.DataType = ColumnDataType.DecimalColumn;
+                objColumnOriginalAmountTC.HeaderText = GlobalPref.GetResourceValueResx("colOriginalAmt");
+                objColumnOriginalAmountTC.DataPropertyname = "OriginalAmountTC";
+                objColumnOriginalAmountTC.Width = 80;
+                objColumnOriginalAmountTC.ColumnType = GridColumnType.NumericTextBox;
+                objColumnOriginalAmountTC.ReadOnly = true;
+                objColumnOriginalAmountTC.Name = "OriginalAmountTC";
+                objColumnOriginalAmountTC.ShowTotal = true;
                 // The original and balance amounts each come as a pair: one column in the
                 // transaction or invoice currency (precision m_iPrecision) and one in the default
                 // currency (the decimal precision setting). bMaintainInInvoiceCurrency picks which
                 // column of each pair is visible.
-                objColumn25Z.Hidden = !bMaintainInInvoiceCurrency;
-                objColumn25Z.Precision = m_iPrecision;
-                objColumn25Z.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
+                objColumnOriginalAmountTC.Hidden = !bMaintainInInvoiceCurrency;
+                objColumnOriginalAmountTC.Precision = m_iPrecision;
+                objColumnOriginalAmountTC.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
                 dPopUpWidth = dPopUpWidth + Convert.ToInt16(bMaintainInInvoiceCurrency) == 0 ? 0 : 35;
-                fgAdjustment.AddColumnToGrid(objColumn25Z);
+                fgAdjustment.AddColumnToGrid(objColumnOriginalAmountTC);
 
                 GridColumnDetails objColumnZ = new GridColumnDetails();
                 objColumnZ.DataType = ColumnDataType.DecimalColumn;
@@ -289,34 +289,34 @@ namespace Focus.Transactions.UI
                 fgAdjustment.AddColumnToGrid(objColumnZ);
                 dPopUpWidth += 90;
 
-                GridColumnDetails objColumn25 = new GridColumnDetails();
-                objColumn25.DataType = ColumnDataType.DecimalColumn;
-                objColumn25.HeaderText = GlobalPref.GetResourceValueResx("colBalanceAmount");
-                objColumn25.DataPropertyname = "mBATDBillCurrency";
-                objColumn25.Width = 100;
-                objColumn25.ColumnType = GridColumnType.NumericTextBox;
-                objColumn25.ReadOnly = true;
-                objColumn25.Name = "mBATDBillCurrency";
-                objColumn25.Precision = m_iPrecision;
-                objColumn25.Hidden = !bMaintainInInvoiceCurrency;
-                objColumn25.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
+                GridColumnDetails objColumnBATDBillCurrency = new GridColumnDetails();
+                objColumnBATDBillCurrency.DataType = ColumnDataType.DecimalColumn;
+                objColumnBATDBillCurrency.HeaderText = GlobalPref.GetResourceValueResx("colBalanceAmount");
+                objColumnBATDBillCurrency.DataPropertyname = "mBATDBillCurrency";
+                objColumnBATDBillCurrency.Width = 100;
+                objColumnBATDBillCurrency.ColumnType = GridColumnType.NumericTextBox;
+                objColumnBATDBillCurrency.ReadOnly = true;
+                objColumnBATDBillCurrency.Name = "mBATDBillCurrency";
+                objColumnBATDBillCurrency.Precision = m_iPrecision;
+                objColumnBATDBillCurrency.Hidden = !bMaintainInInvoiceCurrency;
+                objColumnBATDBillCurrency.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
                 dPopUpWidth = dPopUpWidth + Convert.ToInt16(bMaintainInInvoiceCurrency) == 0 ? 0 : 100;
-                fgAdjustment.AddColumnToGrid(objColumn25);
+                fgAdjustment.AddColumnToGrid(objColumnBATDBillCurrency);
 
-                GridColumnDetails objColumn26 = new GridColumnDetails();
-                objColumn26.DataType = ColumnDataType.DecimalColumn;
-                objColumn26.HeaderText = GlobalPref.GetResourceValueResx("colBalanceAmount") + " (" + m_objBillFilter.DefaultCurrency.Symbol + ")";
-                objColumn26.DataPropertyname = "mBATDBaseCurrency";
-                objColumn26.Width = 100;
-                objColumn26.ColumnType = GridColumnType.NumericTextBox;
-                objColumn26.DataType = ColumnDataType.DecimalColumn;
-                objColumn26.ReadOnly = true;
-                objColumn26.Name = "mBATDBaseCurrency";
-                objColumn26.ShowTotal = true;
-                objColumn26.Hidden = true;
-                objColumn26.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
-                objColumn26.Precision = DecimalPrecisionVal.GetDecimalPrescison();
-                fgAdjustment.AddColumnToGrid(objColumn26);
+                GridColumnDetails objColumnBATDBaseCurrency = new GridColumnDetails();
+                objColumnBATDBaseCurrency.DataType = ColumnDataType.DecimalColumn;
+                objColumnBATDBaseCurrency.HeaderText = GlobalPref.GetResourceValueResx("colBalanceAmount") + " (" + m_objBillFilter.DefaultCurrency.Symbol + ")";
+                objColumnBATDBaseCurrency.DataPropertyname = "mBATDBaseCurrency";
+                objColumnBATDBaseCurrency.Width = 100;
+                objColumnBATDBaseCurrency.ColumnType = GridColumnType.NumericTextBox;
+                objColumnBATDBaseCurrency.DataType = ColumnDataType.DecimalColumn;
+                objColumnBATDBaseCurrency.ReadOnly = true;
+                objColumnBATDBaseCurrency.Name = "mBATDBaseCurrency";
+                objColumnBATDBaseCurrency.ShowTotal = true;
+                objColumnBATDBaseCurrency.Hidden = true;
+                objColumnBATDBaseCurrency.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
+                objColumnBATDBaseCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                fgAdjustment.AddColumnToGrid(objColumnBATDBaseCurrency);
 
                 // This column has no DataPropertyname or Name and is always hidden. It only takes
                 // up a position in the column order.
@@ -328,229 +328,229 @@ namespace Focus.Transactions.UI
                 objColumnLocal.Width = 120;
                 fgAdjustment.AddColumnToGrid(objColumnLocal);
 
-                GridColumnDetails objColumn25L = new GridColumnDetails();
-                objColumn25L.DataType = ColumnDataType.DecimalColumn;
-                objColumn25L.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
-                objColumn25L.DataPropertyname = "mBATDLocalConversionRate";
-                objColumn25L.Width = 150;
-                objColumn25L.ColumnType = GridColumnType.NumericTextBox;
-                objColumn25L.ReadOnly = true;
-                objColumn25L.Name = "mBATDLocalConversionRate";
-                objColumn25L.Hidden = true;
-                objColumn25L.Precision = 10;//LOCAL
-                objColumn25L.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
-                fgAdjustment.AddColumnToGrid(objColumn25L);
+                GridColumnDetails objColumnBATDLocalConversionRate = new GridColumnDetails();
+                objColumnBATDLocalConversionRate.DataType = ColumnDataType.DecimalColumn;
+                objColumnBATDLocalConversionRate.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
+                objColumnBATDLocalConversionRate.DataPropertyname = "mBATDLocalConversionRate";
+                objColumnBATDLocalConversionRate.Width = 150;
+                objColumnBATDLocalConversionRate.ColumnType = GridColumnType.NumericTextBox;
+                objColumnBATDLocalConversionRate.ReadOnly = true;
+                objColumnBATDLocalConversionRate.Name = "mBATDLocalConversionRate";
+                objColumnBATDLocalConversionRate.Hidden = true;
+                objColumnBATDLocalConversionRate.Precision = 10;//LOCAL
+                objColumnBATDLocalConversionRate.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
+                fgAdjustment.AddColumnToGrid(objColumnBATDLocalConversionRate);
 
-                GridColumnDetails objColumn26L = new GridColumnDetails();
-                objColumn26L.DataType = ColumnDataType.DecimalColumn;
-                objColumn26L.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency");
-                objColumn26L.DataPropertyname = "mBATDLocalCurrency";
-                objColumn26L.Width = 150;
-                objColumn26L.ColumnType = GridColumnType.NumericTextBox;
-                objColumn26L.ReadOnly = true;
-                objColumn26L.Name = "mBATDLocalCurrency";
-                objColumn26L.ShowTotal = true;
-                objColumn26L.Hidden = true;
-                objColumn26L.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
+                GridColumnDetails objColumnBATDLocalCurrency = new GridColumnDetails();
+                objColumnBATDLocalCurrency.DataType = ColumnDataType.DecimalColumn;
+                objColumnBATDLocalCurrency.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency");
+                objColumnBATDLocalCurrency.DataPropertyname = "mBATDLocalCurrency";
+                objColumnBATDLocalCurrency.Width = 150;
+                objColumnBATDLocalCurrency.ColumnType = GridColumnType.NumericTextBox;
+                objColumnBATDLocalCurrency.ReadOnly = true;
+                objColumnBATDLocalCurrency.Name = "mBATDLocalCurrency";
+                objColumnBATDLocalCurrency.ShowTotal = true;
+                objColumnBATDLocalCurrency.Hidden = true;
+                objColumnBATDLocalCurrency.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
                 // Local-currency amounts use their own precision, m_iLocalPrecision, which is
                 // separate from the invoice and base precisions.
-                objColumn26L.Precision = m_iLocalPrecision;
-                fgAdjustment.AddColumnToGrid(objColumn26L);
+                objColumnBATDLocalCurrency.Precision = m_iLocalPrecision;
+                fgAdjustment.AddColumnToGrid(objColumnBATDLocalCurrency);
 
-                GridColumnDetails objColumn24 = new GridColumnDetails();
-                objColumn24.DataType = ColumnDataType.DecimalColumn;
-                objColumn24.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
-                objColumn24.DataPropertyname = "mBAIDConversionRate";
-                objColumn24.Width = 90;
-                objColumn24.ColumnType = GridColumnType.NumericTextBox;
-                objColumn24.ReadOnly = true;
-                objColumn24.Name = "mBAIDConversionRate";
-                objColumn24.Precision = 10;
-                objColumn24.Hidden = true;
-                objColumn24.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
-                fgAdjustment.AddColumnToGrid(objColumn24);
+                GridColumnDetails objColumnBAIDConversionRate = new GridColumnDetails();
+                objColumnBAIDConversionRate.DataType = ColumnDataType.DecimalColumn;
+                objColumnBAIDConversionRate.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
+                objColumnBAIDConversionRate.DataPropertyname = "mBAIDConversionRate";
+                objColumnBAIDConversionRate.Width = 90;
+                objColumnBAIDConversionRate.ColumnType = GridColumnType.NumericTextBox;
+                objColumnBAIDConversionRate.ReadOnly = true;
+                objColumnBAIDConversionRate.Name = "mBAIDConversionRate";
+                objColumnBAIDConversionRate.Precision = 10;
+                objColumnBAIDConversionRate.Hidden = true;
+                objColumnBAIDConversionRate.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
+                fgAdjustment.AddColumnToGrid(objColumnBAIDConversionRate);
 
-                GridColumnDetails objColumn25I = new GridColumnDetails();
-                objColumn25I.DataType = ColumnDataType.DecimalColumn;
-                objColumn25I.HeaderText = GlobalPref.GetResourceValueResx("colBalanceAmount") + " (" + m_objBillFilter.DefaultCurrency.Symbol + ")";
+                GridColumnDetails objColumnBAIDInvoiceCurrency = new GridColumnDetails();
+                objColumnBAIDInvoiceCurrency.DataType = ColumnDataType.DecimalColumn;
+                objColumnBAIDInvoiceCurrency.HeaderText = GlobalPref.GetResourceValueResx("colBalanceAmount") + " (" + m_objBillFilter.DefaultCurrency.Symbol + ")";
 
-                objColumn25I.DataPropertyname = "mBAIDInvoiceCurrency";
-                objColumn25I.Width = 115;
-                objColumn25I.ColumnType = GridColumnType.NumericTextBox;
-                objColumn25I.ReadOnly = true;
-                objColumn25I.ShowTotal = true;
-                objColumn25I.Name = "mBAIDInvoiceCurrency";
-                objColumn25I.Precision = DecimalPrecisionVal.GetDecimalPrescison(); // decimal precision for all amount related columns.
+                objColumnBAIDInvoiceCurrency.DataPropertyname = "mBAIDInvoiceCurrency";
+                objColumnBAIDInvoiceCurrency.Width = 115;
+                objColumnBAIDInvoiceCurrency.ColumnType = GridColumnType.NumericTextBox;
+                objColumnBAIDInvoiceCurrency.ReadOnly = true;
+                objColumnBAIDInvoiceCurrency.ShowTotal = true;
+                objColumnBAIDInvoiceCurrency.Name = "mBAIDInvoiceCurrency";
+                objColumnBAIDInvoiceCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison(); // decimal precision for all amount related columns.
                 // This is the default-currency balance column shown when amounts are not kept in
                 // invoice currency. It can be sorted, unlike the invoice-currency balance column.
-                objColumn25I.Hidden = bMaintainInInvoiceCurrency;
-                objColumn25I.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
-                objColumn25I.Sort = true;
+                objColumnBAIDInvoiceCurrency.Hidden = bMaintainInInvoiceCurrency;
+                objColumnBAIDInvoiceCurrency.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
+                objColumnBAIDInvoiceCurrency.Sort = true;
                 dPopUpWidth = dPopUpWidth + Convert.ToInt16(bMaintainInInvoiceCurrency) == 0 ? 115 : 0;
-                fgAdjustment.AddColumnToGrid(objColumn25I);
+                fgAdjustment.AddColumnToGrid(objColumnBAIDInvoiceCurrency);
 
-                GridColumnDetails objColumn24L = new GridColumnDetails();
-                objColumn24L.DataType = ColumnDataType.DecimalColumn;
-                objColumn24L.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
-                objColumn24L.DataPropertyname = "mBAIDLocalConversionRate";
-                objColumn24L.Width = 150;
-                objColumn24L.ColumnType = GridColumnType.NumericTextBox;
-                objColumn24L.ReadOnly = true;
-                objColumn24L.Name = "mBAIDLocalConversionRate";
-                objColumn24L.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
-                objColumn24L.Hidden = true;
-                objColumn24L.Precision = 10;
-                fgAdjustment.AddColumnToGrid(objColumn24L);
+                GridColumnDetails objColumnBAIDLocalConversionRate = new GridColumnDetails();
+                objColumnBAIDLocalConversionRate.DataType = ColumnDataType.DecimalColumn;
+                objColumnBAIDLocalConversionRate.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
+                objColumnBAIDLocalConversionRate.DataPropertyname = "mBAIDLocalConversionRate";
+                objColumnBAIDLocalConversionRate.Width = 150;
+                objColumnBAIDLocalConversionRate.ColumnType = GridColumnType.NumericTextBox;
+                objColumnBAIDLocalConversionRate.ReadOnly = true;
+                objColumnBAIDLocalConversionRate.Name = "mBAIDLocalConversionRate";
+                objColumnBAIDLocalConversionRate.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
+                objColumnBAIDLocalConversionRate.Hidden = true;
+                objColumnBAIDLocalConversionRate.Precision = 10;
+                fgAdjustment.AddColumnToGrid(objColumnBAIDLocalConversionRate);
 
-                GridColumnDetails objColumn26L1 = new GridColumnDetails();
-                objColumn26L1.DataType = ColumnDataType.DecimalColumn;
-                objColumn26L1.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency");
-                objColumn26L1.DataPropertyname = "mBAIDLocalCurrency";
-                objColumn26L1.Width = 150;
-                objColumn26L1.ColumnType = GridColumnType.NumericTextBox;
-                objColumn26L1.ReadOnly = true;
-                objColumn26L1.Name = "mBAIDLocalCurrency";
-                objColumn26L1.ShowTotal = true;
-                objColumn26L1.Hidden = true;
-                objColumn26L1.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
-                objColumn26L1.Precision = m_iLocalPrecision;
-                fgAdjustment.AddColumnToGrid(objColumn26L1);
+                GridColumnDetails objColumnBAIDLocalCurrency = new GridColumnDetails();
+                objColumnBAIDLocalCurrency.DataType = ColumnDataType.DecimalColumn;
+                objColumnBAIDLocalCurrency.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency");
+                objColumnBAIDLocalCurrency.DataPropertyname = "mBAIDLocalCurrency";
+                objColumnBAIDLocalCurrency.Width = 150;
+                objColumnBAIDLocalCurrency.ColumnType = GridColumnType.NumericTextBox;
+                objColumnBAIDLocalCurrency.ReadOnly = true;
+                objColumnBAIDLocalCurrency.Name = "mBAIDLocalCurrency";
+                objColumnBAIDLocalCurrency.ShowTotal = true;
+                objColumnBAIDLocalCurrency.Hidden = true;
+                objColumnBAIDLocalCurrency.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
+                objColumnBAIDLocalCurrency.Precision = m_iLocalPrecision;
+                fgAdjustment.AddColumnToGrid(objColumnBAIDLocalCurrency);
 
-                GridColumnDetails objColumn27 = new GridColumnDetails();
-                objColumn27.DataType = ColumnDataType.DecimalColumn;
+                GridColumnDetails objColumnAAIDBaseCurrency = new GridColumnDetails();
+                objColumnAAIDBaseCurrency.DataType = ColumnDataType.DecimalColumn;
 
                 // The currency symbol is added to the header unless only the base currency is used
                 // and amounts are not kept in invoice currency. In that case the plain caption is
                 // used.
                 if (!m_bBaseCurrencyOnly || bMaintainInInvoiceCurrency)
                 {
-                    objColumn27.HeaderText = GlobalPref.GetResourceValueResx("colAdjustmentAmount") + " (" + m_objBillFilter.DefaultCurrency.Symbol + ")";
+                    objColumnAAIDBaseCurrency.HeaderText = GlobalPref.GetResourceValueResx("colAdjustmentAmount") + " (" + m_objBillFilter.DefaultCurrency.Symbol + ")";
                 }
                 else
                 {
-                    objColumn27.HeaderText = GlobalPref.GetResourceValueResx("colAdjustmentAmount");
+                    objColumnAAIDBaseCurrency.HeaderText = GlobalPref.GetResourceValueResx("colAdjustmentAmount");
                 }
 
-                objColumn27.DataPropertyname = "mAAIDBaseCurrency";
-                objColumn27.Width = 110;
-                objColumn27.ColumnType = GridColumnType.NumericTextBox;
+                objColumnAAIDBaseCurrency.DataPropertyname = "mAAIDBaseCurrency";
+                objColumnAAIDBaseCurrency.Width = 110;
+                objColumnAAIDBaseCurrency.ColumnType = GridColumnType.NumericTextBox;
                 // For SI documents, we'll be allowing to edit the adjustment amount
-                objColumn27.ReadOnly = bMaintainInInvoiceCurrency;
-                objColumn27.ShowTotal = true;
-                objColumn27.Hidden = bMaintainInInvoiceCurrency;
-                objColumn27.Precision = DecimalPrecisionVal.GetDecimalPrescison();
-                objColumn27.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
-                objColumn27.Name = "mAAIDBaseCurrency";
+                objColumnAAIDBaseCurrency.ReadOnly = bMaintainInInvoiceCurrency;
+                objColumnAAIDBaseCurrency.ShowTotal = true;
+                objColumnAAIDBaseCurrency.Hidden = bMaintainInInvoiceCurrency;
+                objColumnAAIDBaseCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                objColumnAAIDBaseCurrency.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
+                objColumnAAIDBaseCurrency.Name = "mAAIDBaseCurrency";
                 // Convert.ToInt16 turns a null Tag into 0, so a combo without a tag is treated as
                 // the payment case. When the tag is 1 (receipt), the mAAID adjustment columns are
                 // hidden and the mAAdID columns further down are shown. A tag of 0 does the
                 // reverse.
                 if (Convert.ToInt16(cboAdjustBills.Tag) == 1) //adding receipt
                 {
-                    objColumn27.Hidden = true;
+                    objColumnAAIDBaseCurrency.Hidden = true;
                 }
                 else
                 {
                     dPopUpWidth = dPopUpWidth + Convert.ToInt16(bMaintainInInvoiceCurrency) == 1 ? 0 : 100;
                 }
-                fgAdjustment.AddColumnToGrid(objColumn27);
+                fgAdjustment.AddColumnToGrid(objColumnAAIDBaseCurrency);
 
-                GridColumnDetails objColumn26I = new GridColumnDetails();
-                objColumn26I.DataType = ColumnDataType.DecimalColumn;
-                objColumn26I.HeaderText = GlobalPref.GetResourceValueResx("colAdjustmentAmount");
-                objColumn26I.DataPropertyname = "mAAIDInvoiceCurrency";
-                objColumn26I.Width = 90;
-                objColumn26I.ColumnType = GridColumnType.NumericTextBox;
+                GridColumnDetails objColumnAAIDInvoiceCurrency = new GridColumnDetails();
+                objColumnAAIDInvoiceCurrency.DataType = ColumnDataType.DecimalColumn;
+                objColumnAAIDInvoiceCurrency.HeaderText = GlobalPref.GetResourceValueResx("colAdjustmentAmount");
+                objColumnAAIDInvoiceCurrency.DataPropertyname = "mAAIDInvoiceCurrency";
+                objColumnAAIDInvoiceCurrency.Width = 90;
+                objColumnAAIDInvoiceCurrency.ColumnType = GridColumnType.NumericTextBox;
                 // For SI documents, we'll be allowing to edit the adjustment amount
-                objColumn26I.ReadOnly = !bMaintainInInvoiceCurrency;
-                objColumn26I.ShowTotal = false;
-                objColumn26I.Name = "mAAIDInvoiceCurrency";
-                objColumn26I.Precision = m_iPrecision;
-                objColumn26I.Hidden = !bMaintainInInvoiceCurrency;
-                objColumn26I.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
+                objColumnAAIDInvoiceCurrency.ReadOnly = !bMaintainInInvoiceCurrency;
+                objColumnAAIDInvoiceCurrency.ShowTotal = false;
+                objColumnAAIDInvoiceCurrency.Name = "mAAIDInvoiceCurrency";
+                objColumnAAIDInvoiceCurrency.Precision = m_iPrecision;
+                objColumnAAIDInvoiceCurrency.Hidden = !bMaintainInInvoiceCurrency;
+                objColumnAAIDInvoiceCurrency.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
 
                 if (Convert.ToInt16(cboAdjustBills.Tag) == 1) //adding receipt
                 {
-                    objColumn26I.Hidden = true;
+                    objColumnAAIDInvoiceCurrency.Hidden = true;
                 }
-                fgAdjustment.AddColumnToGrid(objColumn26I);
+                fgAdjustment.AddColumnToGrid(objColumnAAIDInvoiceCurrency);
                 dPopUpWidth = dPopUpWidth + Convert.ToInt16(bMaintainInInvoiceCurrency) == 0 ? 0 : 90;
 
-                GridColumnDetails objColumn26IL = new GridColumnDetails();
-                objColumn26IL.DataType = ColumnDataType.DecimalColumn;
-                objColumn26IL.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency");
-                objColumn26IL.DataPropertyname = "mAAIDLocalCurrency";
-                objColumn26IL.Width = 150;
-                objColumn26IL.ColumnType = GridColumnType.NumericTextBox;
-                objColumn26IL.ReadOnly = true;
-                objColumn26IL.Name = "mAAIDLocalCurrency";
-                objColumn26IL.ShowTotal = true;
-                objColumn26IL.Hidden = true;
-                objColumn26IL.Precision = m_iLocalPrecision;
-                objColumn26IL.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
-                fgAdjustment.AddColumnToGrid(objColumn26IL);
+                GridColumnDetails objColumnAAIDLocalCurrency = new GridColumnDetails();
+                objColumnAAIDLocalCurrency.DataType = ColumnDataType.DecimalColumn;
+                objColumnAAIDLocalCurrency.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency");
+                objColumnAAIDLocalCurrency.DataPropertyname = "mAAIDLocalCurrency";
+                objColumnAAIDLocalCurrency.Width = 150;
+                objColumnAAIDLocalCurrency.ColumnType = GridColumnType.NumericTextBox;
+                objColumnAAIDLocalCurrency.ReadOnly = true;
+                objColumnAAIDLocalCurrency.Name = "mAAIDLocalCurrency";
+                objColumnAAIDLocalCurrency.ShowTotal = true;
+                objColumnAAIDLocalCurrency.Hidden = true;
+                objColumnAAIDLocalCurrency.Precision = m_iLocalPrecision;
+                objColumnAAIDLocalCurrency.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
+                fgAdjustment.AddColumnToGrid(objColumnAAIDLocalCurrency);
 
-                GridColumnDetails objColumn28L = new GridColumnDetails();
-                objColumn28L.DataType = ColumnDataType.DecimalColumn;
-                objColumn28L.HeaderText = GlobalPref.GetResourceValueResx("colAdjustmentAmount") + " (" + m_objBillFilter.DefaultCurrency.Symbol + ")";
-                objColumn28L.DataPropertyname = "mAAdIDBaseCurrency";
-                objColumn28L.Width = 110;
-                objColumn28L.ColumnType = GridColumnType.NumericTextBox;
+                GridColumnDetails objColumnAAdIDBaseCurrency = new GridColumnDetails();
+                objColumnAAdIDBaseCurrency.DataType = ColumnDataType.DecimalColumn;
+                objColumnAAdIDBaseCurrency.HeaderText = GlobalPref.GetResourceValueResx("colAdjustmentAmount") + " (" + m_objBillFilter.DefaultCurrency.Symbol + ")";
+                objColumnAAdIDBaseCurrency.DataPropertyname = "mAAdIDBaseCurrency";
+                objColumnAAdIDBaseCurrency.Width = 110;
+                objColumnAAdIDBaseCurrency.ColumnType = GridColumnType.NumericTextBox;
                 // For SI documents, we'll be allowing to edit the adjustment amount
-                objColumn28L.ReadOnly = bMaintainInInvoiceCurrency;
-                objColumn28L.ShowTotal = true;
-                objColumn28L.Precision = DecimalPrecisionVal.GetDecimalPrescison();
-                objColumn28L.Hidden = bMaintainInInvoiceCurrency;
-                objColumn28L.Name = "mAAdIDBaseCurrency";
-                objColumn28L.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
+                objColumnAAdIDBaseCurrency.ReadOnly = bMaintainInInvoiceCurrency;
+                objColumnAAdIDBaseCurrency.ShowTotal = true;
+                objColumnAAdIDBaseCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                objColumnAAdIDBaseCurrency.Hidden = bMaintainInInvoiceCurrency;
+                objColumnAAdIDBaseCurrency.Name = "mAAdIDBaseCurrency";
+                objColumnAAdIDBaseCurrency.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
                 // This mirrors the receipt check above. For a payment (tag 0), the mAAdID base and
                 // invoice adjustment columns are hidden, so only one set of adjustment columns is
                 // ever visible for tags 0 and 1.
                 if (Convert.ToInt16(cboAdjustBills.Tag) == 0) //adding payment
                 {
-                    objColumn28L.Hidden = true;
+                    objColumnAAdIDBaseCurrency.Hidden = true;
                 }
                 else
                 {
                     dPopUpWidth += 100;
                 }
-                fgAdjustment.AddColumnToGrid(objColumn28L);
+                fgAdjustment.AddColumnToGrid(objColumnAAdIDBaseCurrency);
 
-                GridColumnDetails objColumn27I = new GridColumnDetails();
-                objColumn27I.DataType = ColumnDataType.DecimalColumn;
+                GridColumnDetails objColumnAAdIDInvoiceCurrency = new GridColumnDetails();
+                objColumnAAdIDInvoiceCurrency.DataType = ColumnDataType.DecimalColumn;
 
-                objColumn27I.HeaderText = GlobalPref.GetResourceValueResx("colAdjustmentAmount");
-                objColumn27I.DataPropertyname = "mAAdIDInvoiceCurrency";
-                objColumn27I.Width = 110;
-                objColumn27I.ColumnType = GridColumnType.NumericTextBox;
+                objColumnAAdIDInvoiceCurrency.HeaderText = GlobalPref.GetResourceValueResx("colAdjustmentAmount");
+                objColumnAAdIDInvoiceCurrency.DataPropertyname = "mAAdIDInvoiceCurrency";
+                objColumnAAdIDInvoiceCurrency.Width = 110;
+                objColumnAAdIDInvoiceCurrency.ColumnType = GridColumnType.NumericTextBox;
                 // For SI documents, we'll be allowing to edit the adjustment amount
-                objColumn27I.ReadOnly = !bMaintainInInvoiceCurrency;
-                objColumn27I.Name = "mAAdIDInvoiceCurrency";
-                objColumn27I.ShowTotal = false;
-                objColumn27I.Precision = m_iPrecision;
-                objColumn27I.Hidden = !bMaintainInInvoiceCurrency;
+                objColumnAAdIDInvoiceCurrency.ReadOnly = !bMaintainInInvoiceCurrency;
+                objColumnAAdIDInvoiceCurrency.Name = "mAAdIDInvoiceCurrency";
+                objColumnAAdIDInvoiceCurrency.ShowTotal = false;
+                objColumnAAdIDInvoiceCurrency.Precision = m_iPrecision;
+                objColumnAAdIDInvoiceCurrency.Hidden = !bMaintainInInvoiceCurrency;
 
-                objColumn27I.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
+                objColumnAAdIDInvoiceCurrency.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
                 if (Convert.ToInt16(cboAdjustBills.Tag) == 0) //adding payment
                 {
-                    objColumn27I.Hidden = true;
+                    objColumnAAdIDInvoiceCurrency.Hidden = true;
                 }
-                fgAdjustment.AddColumnToGrid(objColumn27I);
+                fgAdjustment.AddColumnToGrid(objColumnAAdIDInvoiceCurrency);
 
-                GridColumnDetails objColumn27L = new GridColumnDetails();
-                objColumn27L.DataType = ColumnDataType.DecimalColumn;
+                GridColumnDetails objColumnAAdIDLocalCurrency = new GridColumnDetails();
+                objColumnAAdIDLocalCurrency.DataType = ColumnDataType.DecimalColumn;
 
-                objColumn27L.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency");
-                objColumn27L.DataPropertyname = "mAAdIDLocalCurrency";
-                objColumn27L.Width = 150;
-                objColumn27L.ColumnType = GridColumnType.NumericTextBox;
-                objColumn27L.ReadOnly = true;
-                objColumn27L.Name = "mAAdIDLocalCurrency";
-                objColumn27L.ShowTotal = true;
-                objColumn27L.Precision = m_iLocalPrecision;
-                objColumn27L.Hidden = true;
-                objColumn27L.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
-                fgAdjustment.AddColumnToGrid(objColumn27L);
+                objColumnAAdIDLocalCurrency.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency");
+                objColumnAAdIDLocalCurrency.DataPropertyname = "mAAdIDLocalCurrency";
+                objColumnAAdIDLocalCurrency.Width = 150;
+                objColumnAAdIDLocalCurrency.ColumnType = GridColumnType.NumericTextBox;
+                objColumnAAdIDLocalCurrency.ReadOnly = true;
+                objColumnAAdIDLocalCurrency.Name = "mAAdIDLocalCurrency";
+                objColumnAAdIDLocalCurrency.ShowTotal = true;
+                objColumnAAdIDLocalCurrency.Precision = m_iLocalPrecision;
+                objColumnAAdIDLocalCurrency.Hidden = true;
+                objColumnAAdIDLocalCurrency.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
+                fgAdjustment.AddColumnToGrid(objColumnAAdIDLocalCurrency);
 
                 GridColumnDetails objClmnNativeCurrency = new GridColumnDetails();
                 objClmnNativeCurrency.DataType = ColumnDataType.DecimalColumn;
@@ -601,33 +601,33 @@ namespace Focus.Transactions.UI
 
 
 
-                GridColumnDetails objColumn30 = new GridColumnDetails();
-                objColumn30.DataType = ColumnDataType.TextColumn;
-                objColumn30.HeaderText = GlobalPref.GetResourceValueResx("colNarration");
-                objColumn30.DataPropertyname = "sNarration";
-                objColumn30.Width = 150;
-                objColumn30.ColumnType = GridColumnType.TextBox;
-                objColumn30.Name = "sNarration";
+                GridColumnDetails objColumnNarration = new GridColumnDetails();
+                objColumnNarration.DataType = ColumnDataType.TextColumn;
+                objColumnNarration.HeaderText = GlobalPref.GetResourceValueResx("colNarration");
+                objColumnNarration.DataPropertyname = "sNarration";
+                objColumnNarration.Width = 150;
+                objColumnNarration.ColumnType = GridColumnType.TextBox;
+                objColumnNarration.Name = "sNarration";
                 // The narration column is visible only when narration entry is enabled. Otherwise
                 // it stays in the grid but hidden, so it does not add to the width.
                 if (!m_bEnterNarration)
                 {
-                    objColumn30.Hidden = true;
+                    objColumnNarration.Hidden = true;
                 }
                 else
                 {
                     dPopUpWidth += 150;
                 }
-                fgAdjustment.AddColumnToGrid(objColumn30);
+                fgAdjustment.AddColumnToGrid(objColumnNarration);
 
-                GridColumnDetails objColumn32 = new GridColumnDetails();
-                objColumn32.Hidden = true;
-                objColumn32.DataType = ColumnDataType.IntegerColumn;
-                objColumn32.HeaderText = GlobalPref.GetResourceValueResx("colYearId");
-                objColumn32.DataPropertyname = "iYearId";
-                objColumn32.Name = "iRefType";
-                objColumn32.Hidden = true;
-                fgAdjustment.AddColumnToGrid(objColumn32);
+                GridColumnDetails objColumnYearId = new GridColumnDetails();
+                objColumnYearId.Hidden = true;
+                objColumnYearId.DataType = ColumnDataType.IntegerColumn;
+                objColumnYearId.HeaderText = GlobalPref.GetResourceValueResx("colYearId");
+                objColumnYearId.DataPropertyname = "iYearId";
+                objColumnYearId.Name = "iRefType";
+                objColumnYearId.Hidden = true;
+                fgAdjustment.AddColumnToGrid(objColumnYearId);
 
                 GridColumnDetails objClmnDiscountPer = new GridColumnDetails();
                 objClmnDiscountPer.DataType = ColumnDataType.DecimalColumn;

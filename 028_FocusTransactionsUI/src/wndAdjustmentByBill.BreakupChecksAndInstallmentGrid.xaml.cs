@@ -212,529 +212,529 @@ namespace Focus.Transactions.UI
 				// Clearing first keeps repeated calls from stacking duplicate columns.
 				this.fgInstallment.Columns.Clear();
 
-				GridColumnDetails objCol0 = new GridColumnDetails();
-				objCol0.Hidden = true;
-				objCol0.DataType = ColumnDataType.ttInt;
-				objCol0.HeaderText = GlobalPref.GetResourceValueResx("colCode"); 
-				objCol0.DataPropertyname = "iCode";
-				objCol0.Name = "iCode";
-				objCol0.Hidden = true;
+				GridColumnDetails objColCode = new GridColumnDetails();
+				objColCode.Hidden = true;
+				objColCode.DataType = ColumnDataType.ttInt;
+				objColCode.HeaderText = GlobalPref.GetResourceValueResx("colCode"); 
+				objColCode.DataPropertyname = "iCode";
+				objColCode.Name = "iCode";
+				objColCode.Hidden = true;
 
-				this.fgInstallment.AddColumnToGrid(objCol0);
+				this.fgInstallment.AddColumnToGrid(objColCode);
 
-				GridColumnDetails objCol1 = new GridColumnDetails();
-				objCol1.Hidden = true;
-				objCol1.DataType = ColumnDataType.ttInt;
-				objCol1.HeaderText = GlobalPref.GetResourceValueResx("colRefID"); 
-				objCol1.DataPropertyname = "iBodyId";
-				objCol1.Name = "iBodyId";
-				objCol1.Hidden = true;
+				GridColumnDetails objColBodyId = new GridColumnDetails();
+				objColBodyId.Hidden = true;
+				objColBodyId.DataType = ColumnDataType.ttInt;
+				objColBodyId.HeaderText = GlobalPref.GetResourceValueResx("colRefID"); 
+				objColBodyId.DataPropertyname = "iBodyId";
+				objColBodyId.Name = "iBodyId";
+				objColBodyId.Hidden = true;
 
-				this.fgInstallment.AddColumnToGrid(objCol1);
+				this.fgInstallment.AddColumnToGrid(objColBodyId);
 
-				GridColumnDetails objCol2 = new GridColumnDetails();
-				objCol2.Hidden = true;
-				objCol2.DataType = ColumnDataType.ttLong;
-				objCol2.HeaderText = GlobalPref.GetResourceValueResx("colRef"); 
-				objCol2.DataPropertyname = "iRef";
-				objCol2.Name = "iRef";
-				objCol2.Hidden = true;
+				GridColumnDetails objColRef = new GridColumnDetails();
+				objColRef.Hidden = true;
+				objColRef.DataType = ColumnDataType.ttLong;
+				objColRef.HeaderText = GlobalPref.GetResourceValueResx("colRef"); 
+				objColRef.DataPropertyname = "iRef";
+				objColRef.Name = "iRef";
+				objColRef.Hidden = true;
 
-				this.fgInstallment.AddColumnToGrid(objCol2);
+				this.fgInstallment.AddColumnToGrid(objColRef);
 
-				GridColumnDetails objCol3 = new GridColumnDetails();
-				objCol3.Hidden = true;
-				objCol3.DataType = ColumnDataType.ttSmallInt;
-				objCol3.HeaderText = GlobalPref.GetResourceValueResx("colRefType"); 
-				objCol3.DataPropertyname = "iRefType";
-				objCol3.Name = "iRefType";
-				objCol3.Hidden = true;
+				GridColumnDetails objColRefType = new GridColumnDetails();
+				objColRefType.Hidden = true;
+				objColRefType.DataType = ColumnDataType.ttSmallInt;
+				objColRefType.HeaderText = GlobalPref.GetResourceValueResx("colRefType"); 
+				objColRefType.DataPropertyname = "iRefType";
+				objColRefType.Name = "iRefType";
+				objColRefType.Hidden = true;
 
-				this.fgInstallment.AddColumnToGrid(objCol3);
+				this.fgInstallment.AddColumnToGrid(objColRefType);
 
-				GridColumnDetails objCol4 = new GridColumnDetails();
-				objCol4.Hidden = true;
-				objCol4.DataType = ColumnDataType.ttInt;
-				objCol4.HeaderText = GlobalPref.GetResourceValueResx("colCurrency");
-				objCol4.DataPropertyname = "iCurrencyId";
-				objCol4.Name = "iCurrencyId";
-				objCol4.Hidden = true;
+				GridColumnDetails objColCurrencyId = new GridColumnDetails();
+				objColCurrencyId.Hidden = true;
+				objColCurrencyId.DataType = ColumnDataType.ttInt;
+				objColCurrencyId.HeaderText = GlobalPref.GetResourceValueResx("colCurrency");
+				objColCurrencyId.DataPropertyname = "iCurrencyId";
+				objColCurrencyId.Name = "iCurrencyId";
+				objColCurrencyId.Hidden = true;
 
-				this.fgInstallment.AddColumnToGrid(objCol4);
+				this.fgInstallment.AddColumnToGrid(objColCurrencyId);
 
-				GridColumnDetails objCol5 = new GridColumnDetails();
-				objCol5.Hidden = true;
-				objCol5.DataType = ColumnDataType.ttInt;
-				objCol5.HeaderText = GlobalPref.GetResourceValueResx("colARTag"); 
-				objCol5.DataPropertyname = "iARTag";
-				objCol5.Name = "iARTag";
-				objCol5.Hidden = true;
-				objCol5.DataType = ColumnDataType.ttInt;
+				GridColumnDetails objColARTag = new GridColumnDetails();
+				objColARTag.Hidden = true;
+				objColARTag.DataType = ColumnDataType.ttInt;
+				objColARTag.HeaderText = GlobalPref.GetResourceValueResx("colARTag"); 
+				objColARTag.DataPropertyname = "iARTag";
+				objColARTag.Name = "iARTag";
+				objColARTag.Hidden = true;
+				objColARTag.DataType = ColumnDataType.ttInt;
 
-				this.fgInstallment.AddColumnToGrid(objCol5);
+				this.fgInstallment.AddColumnToGrid(objColARTag);
 
-				GridColumnDetails objCol6 = new GridColumnDetails();
-				objCol6.Hidden = true;
-				objCol6.DataType = ColumnDataType.ttInt;
-				objCol6.HeaderText = GlobalPref.GetResourceValueResx("colAPTag"); 
-				objCol6.DataPropertyname = "iAPTag";
-				objCol6.Name = "iAPTag";
-				objCol6.Hidden = true;
-				objCol6.DataType = ColumnDataType.ttInt;
+				GridColumnDetails objColAPTag = new GridColumnDetails();
+				objColAPTag.Hidden = true;
+				objColAPTag.DataType = ColumnDataType.ttInt;
+				objColAPTag.HeaderText = GlobalPref.GetResourceValueResx("colAPTag"); 
+				objColAPTag.DataPropertyname = "iAPTag";
+				objColAPTag.Name = "iAPTag";
+				objColAPTag.Hidden = true;
+				objColAPTag.DataType = ColumnDataType.ttInt;
 
-				this.fgInstallment.AddColumnToGrid(objCol6);
+				this.fgInstallment.AddColumnToGrid(objColAPTag);
 
-				GridColumnDetails objCol7 = new GridColumnDetails();
-				objCol7.HeaderText = GlobalPref.GetResourceValueResx("colDocumentNo"); 
-				objCol7.DataPropertyname = "sReference";
-				objCol7.Name = "sReference";
-				objCol7.Width = 150;
-				objCol7.ReadOnly = true;
-				objCol7.Hidden = true;
-				objCol7.DataType = ColumnDataType.ttInt;
+				GridColumnDetails objColReference = new GridColumnDetails();
+				objColReference.HeaderText = GlobalPref.GetResourceValueResx("colDocumentNo"); 
+				objColReference.DataPropertyname = "sReference";
+				objColReference.Name = "sReference";
+				objColReference.Width = 150;
+				objColReference.ReadOnly = true;
+				objColReference.Hidden = true;
+				objColReference.DataType = ColumnDataType.ttInt;
 
-				this.fgInstallment.AddColumnToGrid(objCol7);
+				this.fgInstallment.AddColumnToGrid(objColReference);
 
-				GridColumnDetails objCol8 = new GridColumnDetails();
-				objCol8.HeaderText = GlobalPref.GetResourceValueResx("colDueDate"); 
-				objCol8.DataPropertyname = "dDueDate";
-				objCol8.Name = "dDueDate";
-				objCol8.ColumnType = GridColumnType.Date;
-				objCol8.DataType = ColumnDataType.ttInt;
-				objCol8.ReadOnly = false;
-				objCol8.Width = 150;
+				GridColumnDetails objColDueDate = new GridColumnDetails();
+				objColDueDate.HeaderText = GlobalPref.GetResourceValueResx("colDueDate"); 
+				objColDueDate.DataPropertyname = "dDueDate";
+				objColDueDate.Name = "dDueDate";
+				objColDueDate.ColumnType = GridColumnType.Date;
+				objColDueDate.DataType = ColumnDataType.ttInt;
+				objColDueDate.ReadOnly = false;
+				objColDueDate.Width = 150;
 
-				this.fgInstallment.AddColumnToGrid(objCol8);
+				this.fgInstallment.AddColumnToGrid(objColDueDate);
 
-				GridColumnDetails objCol9 = new GridColumnDetails();
-				objCol9.HeaderText = this.m_strNewRefTagName; 
-				objCol9.ColumnType = GridColumnType.Option;
-				objCol9.DisplayColumn = "sName";
-				objCol9.PrimaryColumn = "iMasterId";
-				objCol9.DataPropertyname = "iTag";
-				objCol9.OptType = OptionControlType.seloptControl;
-				objCol9.DataType = ColumnDataType.ttInt;
-				objCol9.MasterTypeId = m_iNewRefMasterTypeId;
-				objCol9.Name = "iTag";
-				objCol9.Width = 150;
-				objCol9.ReadOnly = true;
-				objCol9.Hidden = true;
+				GridColumnDetails objColTag = new GridColumnDetails();
+				objColTag.HeaderText = this.m_strNewRefTagName; 
+				objColTag.ColumnType = GridColumnType.Option;
+				objColTag.DisplayColumn = "sName";
+				objColTag.PrimaryColumn = "iMasterId";
+				objColTag.DataPropertyname = "iTag";
+				objColTag.OptType = OptionControlType.seloptControl;
+				objColTag.DataType = ColumnDataType.ttInt;
+				objColTag.MasterTypeId = m_iNewRefMasterTypeId;
+				objColTag.Name = "iTag";
+				objColTag.Width = 150;
+				objColTag.ReadOnly = true;
+				objColTag.Hidden = true;
 
-				this.fgInstallment.AddColumnToGrid(objCol9);
+				this.fgInstallment.AddColumnToGrid(objColTag);
 
-				GridColumnDetails objCol10 = new GridColumnDetails();
-				objCol10.HeaderText = GlobalPref.GetResourceValueResx("colAccount"); 
-				objCol10.ColumnType = GridColumnType.Option;
-				objCol10.DisplayColumn = "sName";
-				objCol10.PrimaryColumn = "iMasterId";
-				objCol10.DataPropertyname = "iAccount";
-				objCol10.OptType = OptionControlType.seloptControl;
-				objCol10.DataType = ColumnDataType.ttInt;
-				objCol10.MasterTypeId = 1;
-				objCol10.Name = "iAccount";
-				objCol10.Width = 150;
-				objCol10.ReadOnly = true;
+				GridColumnDetails objColAccount = new GridColumnDetails();
+				objColAccount.HeaderText = GlobalPref.GetResourceValueResx("colAccount"); 
+				objColAccount.ColumnType = GridColumnType.Option;
+				objColAccount.DisplayColumn = "sName";
+				objColAccount.PrimaryColumn = "iMasterId";
+				objColAccount.DataPropertyname = "iAccount";
+				objColAccount.OptType = OptionControlType.seloptControl;
+				objColAccount.DataType = ColumnDataType.ttInt;
+				objColAccount.MasterTypeId = 1;
+				objColAccount.Name = "iAccount";
+				objColAccount.Width = 150;
+				objColAccount.ReadOnly = true;
 
 				// The account column is shown only when new references are tracked per account. It
 				// is not customizable, so the user cannot bring it back through column settings.
 				if(!this.m_bAccountNewRef)
 				{
-					objCol10.Hidden = true;
+					objColAccount.Hidden = true;
 				}
 		
 
-				objCol10.Customizable = false;
+				objColAccount.Customizable = false;
 
-				this.fgInstallment.AddColumnToGrid(objCol10);
+				this.fgInstallment.AddColumnToGrid(objColAccount);
 				
-				GridColumnDetails objCol11 = new GridColumnDetails();
-				objCol11.HeaderText = GlobalPref.GetResourceValueResx("colProduct");
-				objCol11.ColumnType = GridColumnType.Option;
-				objCol11.DisplayColumn = "sName";
-				objCol11.PrimaryColumn = "iMasterId";
-				objCol11.DataPropertyname = "iProduct";
-				objCol11.OptType = OptionControlType.seloptControl;
-				objCol11.DataType = ColumnDataType.ttInt;
-				objCol11.MasterTypeId = 2;
-				objCol11.Name = "iProduct";
-				objCol11.Width = 150;
-				objCol11.ReadOnly = true;
+				GridColumnDetails objColProduct = new GridColumnDetails();
+				objColProduct.HeaderText = GlobalPref.GetResourceValueResx("colProduct");
+				objColProduct.ColumnType = GridColumnType.Option;
+				objColProduct.DisplayColumn = "sName";
+				objColProduct.PrimaryColumn = "iMasterId";
+				objColProduct.DataPropertyname = "iProduct";
+				objColProduct.OptType = OptionControlType.seloptControl;
+				objColProduct.DataType = ColumnDataType.ttInt;
+				objColProduct.MasterTypeId = 2;
+				objColProduct.Name = "iProduct";
+				objColProduct.Width = 150;
+				objColProduct.ReadOnly = true;
 
 				if(!this.m_bProductNewRef)
 				{
-					objCol11.Hidden = true;
+					objColProduct.Hidden = true;
 				}
 	
-				objCol11.Customizable = false;
+				objColProduct.Customizable = false;
 
-				this.fgInstallment.AddColumnToGrid(objCol11);
+				this.fgInstallment.AddColumnToGrid(objColProduct);
 
-                GridColumnDetails objCol12 = new GridColumnDetails();
-                objCol12.DataType = ColumnDataType.ttNumeric;
-                objCol12.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
-                objCol12.DataPropertyname = "mBATDConversionRate";
-                objCol12.Width = 150;
-                objCol12.ColumnType = GridColumnType.Textbox;
-                objCol12.ReadOnly = true;
-                objCol12.Name = "mBATDConversionRate";
-                objCol12.Hidden = true;
-				objCol12.Precision = 10;
+                GridColumnDetails objColBATDConversionRate = new GridColumnDetails();
+                objColBATDConversionRate.DataType = ColumnDataType.ttNumeric;
+                objColBATDConversionRate.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
+                objColBATDConversionRate.DataPropertyname = "mBATDConversionRate";
+                objColBATDConversionRate.Width = 150;
+                objColBATDConversionRate.ColumnType = GridColumnType.Textbox;
+                objColBATDConversionRate.ReadOnly = true;
+                objColBATDConversionRate.Name = "mBATDConversionRate";
+                objColBATDConversionRate.Hidden = true;
+				objColBATDConversionRate.Precision = 10;
 
 				// The conversion rate column is shown only when the document is not
 				// base-currency-only, or when it is kept in invoice currency.
 				if(!this.m_bBaseCurrencyOnly || this.bMaintainInInvoiceCurrency )
 				{
-					objCol12.Hidden = false;
+					objColBATDConversionRate.Hidden = false;
 				}
 
-                this.fgInstallment.AddColumnToGrid(objCol12);
+                this.fgInstallment.AddColumnToGrid(objColBATDConversionRate);
 
-				GridColumnDetails objCol20 = new GridColumnDetails();
-				objCol20.DataType = ColumnDataType.ttNumeric;
-				objCol20.HeaderText = GlobalPref.GetResourceValueResx("lblTransactionCurrency");
-				objCol20.DataPropertyname = "mBATDBillCurrency";
-				objCol20.Width = 150;
-				objCol20.ColumnType = GridColumnType.Textbox;
-				objCol20.ShowTotal = true;
-				objCol20.ReadOnly = true;
-				objCol20.Name = "mBATDBillCurrency";
-				objCol20.Hidden = false;
-				objCol20.Precision = m_iPrecision;
+				GridColumnDetails objColBATDBillCurrency = new GridColumnDetails();
+				objColBATDBillCurrency.DataType = ColumnDataType.ttNumeric;
+				objColBATDBillCurrency.HeaderText = GlobalPref.GetResourceValueResx("lblTransactionCurrency");
+				objColBATDBillCurrency.DataPropertyname = "mBATDBillCurrency";
+				objColBATDBillCurrency.Width = 150;
+				objColBATDBillCurrency.ColumnType = GridColumnType.Textbox;
+				objColBATDBillCurrency.ShowTotal = true;
+				objColBATDBillCurrency.ReadOnly = true;
+				objColBATDBillCurrency.Name = "mBATDBillCurrency";
+				objColBATDBillCurrency.Hidden = false;
+				objColBATDBillCurrency.Precision = m_iPrecision;
 
 				// In those multi-currency cases the transaction currency amount becomes editable.
 				// The base amount column below is then locked, so only one of the two can be typed
 				// into.
 				if(!this.m_bBaseCurrencyOnly || this.bMaintainInInvoiceCurrency)
 				{
-					objCol20.Hidden = false;
-					objCol20.ReadOnly = false;
+					objColBATDBillCurrency.Hidden = false;
+					objColBATDBillCurrency.ReadOnly = false;
 				}
 				
-				this.fgInstallment.AddColumnToGrid(objCol20);
+				this.fgInstallment.AddColumnToGrid(objColBATDBillCurrency);
 
-				GridColumnDetails objCol13 = new GridColumnDetails();
-				objCol13.DataType = ColumnDataType.ttNumeric;
-				objCol13.HeaderText = GlobalPref.GetResourceValueResx("colBaseCurrency");
-				objCol13.DataPropertyname = "mBATDBaseCurrency";
-				objCol13.Width = 150;
-				objCol13.ColumnType = GridColumnType.Textbox;
-                objCol13.ReadOnly = false;
-                objCol13.Name = "mBATDBaseCurrency";
-                objCol13.Hidden = false;
-				objCol13.ShowTotal = true;
-				objCol13.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+				GridColumnDetails objColBATDBaseCurrency = new GridColumnDetails();
+				objColBATDBaseCurrency.DataType = ColumnDataType.ttNumeric;
+				objColBATDBaseCurrency.HeaderText = GlobalPref.GetResourceValueResx("colBaseCurrency");
+				objColBATDBaseCurrency.DataPropertyname = "mBATDBaseCurrency";
+				objColBATDBaseCurrency.Width = 150;
+				objColBATDBaseCurrency.ColumnType = GridColumnType.Textbox;
+                objColBATDBaseCurrency.ReadOnly = false;
+                objColBATDBaseCurrency.Name = "mBATDBaseCurrency";
+                objColBATDBaseCurrency.Hidden = false;
+				objColBATDBaseCurrency.ShowTotal = true;
+				objColBATDBaseCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
 					
 
 				if(!this.m_bBaseCurrencyOnly || this.bMaintainInInvoiceCurrency )
 				{
-					objCol13.ReadOnly = true;
+					objColBATDBaseCurrency.ReadOnly = true;
 				}
 					
-				this.fgInstallment.AddColumnToGrid(objCol13);
+				this.fgInstallment.AddColumnToGrid(objColBATDBaseCurrency);
 
 				
-				GridColumnDetails objCol14 = new GridColumnDetails();
-				objCol14.ColumnType = GridColumnType.Option;
-				objCol14.OptType = OptionControlType.optControl;
-				objCol14.DataType = ColumnDataType.ttInt;
-				objCol14.HeaderText = GlobalPref.GetResourceValueResx("colCurrency"); 
-				objCol14.DataPropertyname = "iLocalCurrencyId";
-				objCol14.Name = "iLocalCurrencyId";
-				objCol14.Hidden = true;
-				objCol14.TableView = "vCore_CurrencyExchange";
-				objCol14.PrimaryColumn = "iCurrencyId";
-				objCol14.DisplayColumn = "sCurrencyCode";
-				objCol14.Width = 50;
+				GridColumnDetails objColLocalCurrencyId = new GridColumnDetails();
+				objColLocalCurrencyId.ColumnType = GridColumnType.Option;
+				objColLocalCurrencyId.OptType = OptionControlType.optControl;
+				objColLocalCurrencyId.DataType = ColumnDataType.ttInt;
+				objColLocalCurrencyId.HeaderText = GlobalPref.GetResourceValueResx("colCurrency"); 
+				objColLocalCurrencyId.DataPropertyname = "iLocalCurrencyId";
+				objColLocalCurrencyId.Name = "iLocalCurrencyId";
+				objColLocalCurrencyId.Hidden = true;
+				objColLocalCurrencyId.TableView = "vCore_CurrencyExchange";
+				objColLocalCurrencyId.PrimaryColumn = "iCurrencyId";
+				objColLocalCurrencyId.DisplayColumn = "sCurrencyCode";
+				objColLocalCurrencyId.Width = 50;
 
-				this.fgInstallment.AddColumnToGrid(objCol14);
+				this.fgInstallment.AddColumnToGrid(objColLocalCurrencyId);
 
-				GridColumnDetails objCol21 = new GridColumnDetails();
-				objCol21.DataType = ColumnDataType.ttNumeric;
-				objCol21.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
-				objCol21.DataPropertyname = "mBATDLocalConversionRate";
-				objCol21.Width = 150;
-				objCol21.ColumnType = GridColumnType.Textbox;
-				objCol21.ReadOnly = true;
-				objCol21.Name = "mBATDLocalConversionRate";
-				objCol21.Hidden = true;
-				objCol21.Precision = 10;
+				GridColumnDetails objColBATDLocalConversionRate = new GridColumnDetails();
+				objColBATDLocalConversionRate.DataType = ColumnDataType.ttNumeric;
+				objColBATDLocalConversionRate.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
+				objColBATDLocalConversionRate.DataPropertyname = "mBATDLocalConversionRate";
+				objColBATDLocalConversionRate.Width = 150;
+				objColBATDLocalConversionRate.ColumnType = GridColumnType.Textbox;
+				objColBATDLocalConversionRate.ReadOnly = true;
+				objColBATDLocalConversionRate.Name = "mBATDLocalConversionRate";
+				objColBATDLocalConversionRate.Hidden = true;
+				objColBATDLocalConversionRate.Precision = 10;
 
-				this.fgInstallment.AddColumnToGrid(objCol21);
+				this.fgInstallment.AddColumnToGrid(objColBATDLocalConversionRate);
 
-				GridColumnDetails objCol22 = new GridColumnDetails();
-				objCol22.DataType = ColumnDataType.ttNumeric;
-				objCol22.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency"); 
-				objCol22.DataPropertyname = "mBATDLocalCurrency";
-				objCol22.Width = 150;
-				objCol22.ColumnType = GridColumnType.Textbox;
-				objCol22.ReadOnly = true;
-				objCol22.Name = "mBATDLocalCurrency";
-				objCol22.ShowTotal = true;
-				objCol22.Precision = m_iLocalPrecision;
+				GridColumnDetails objColBATDLocalCurrency = new GridColumnDetails();
+				objColBATDLocalCurrency.DataType = ColumnDataType.ttNumeric;
+				objColBATDLocalCurrency.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency"); 
+				objColBATDLocalCurrency.DataPropertyname = "mBATDLocalCurrency";
+				objColBATDLocalCurrency.Width = 150;
+				objColBATDLocalCurrency.ColumnType = GridColumnType.Textbox;
+				objColBATDLocalCurrency.ReadOnly = true;
+				objColBATDLocalCurrency.Name = "mBATDLocalCurrency";
+				objColBATDLocalCurrency.ShowTotal = true;
+				objColBATDLocalCurrency.Precision = m_iLocalPrecision;
 
 				// The local currency column needs both local currency in use and a positive
 				// m_iFATagId before it is shown.
 				if(this.bUseLocalCurrency && this.m_iFATagId > 0)
 				{
-					objCol22.Hidden = false;
+					objColBATDLocalCurrency.Hidden = false;
 				}
 				else
 				{
-					objCol22.Hidden = true;
+					objColBATDLocalCurrency.Hidden = true;
                 }
 				// This replaces the m_iLocalPrecision set above, so the local currency's own
 				// decimal count decides the precision.
-				objCol22.Precision = m_LocalCurrency.NoofDecimals;
-                this.fgInstallment.AddColumnToGrid(objCol22);
+				objColBATDLocalCurrency.Precision = m_LocalCurrency.NoofDecimals;
+                this.fgInstallment.AddColumnToGrid(objColBATDLocalCurrency);
 				
-				GridColumnDetails objCol23 = new GridColumnDetails();
-				objCol23.DataType = ColumnDataType.ttNumeric;
-				objCol23.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
-				objCol23.DataPropertyname = "mBAIDConversionRate";
-				objCol23.Width = 150;
-				objCol23.ColumnType = GridColumnType.Textbox;
-				objCol23.ReadOnly = true;
-				objCol23.Name = "mBAIDConversionRate";
-				objCol23.Hidden = true;
-				objCol23.Precision = 10;
+				GridColumnDetails objColBAIDConversionRate = new GridColumnDetails();
+				objColBAIDConversionRate.DataType = ColumnDataType.ttNumeric;
+				objColBAIDConversionRate.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
+				objColBAIDConversionRate.DataPropertyname = "mBAIDConversionRate";
+				objColBAIDConversionRate.Width = 150;
+				objColBAIDConversionRate.ColumnType = GridColumnType.Textbox;
+				objColBAIDConversionRate.ReadOnly = true;
+				objColBAIDConversionRate.Name = "mBAIDConversionRate";
+				objColBAIDConversionRate.Hidden = true;
+				objColBAIDConversionRate.Precision = 10;
 
-				this.fgInstallment.AddColumnToGrid(objCol23);
+				this.fgInstallment.AddColumnToGrid(objColBAIDConversionRate);
 
-				GridColumnDetails objCol24 = new GridColumnDetails();
-				objCol24.DataType = ColumnDataType.ttNumeric;
-				objCol24.HeaderText = GlobalPref.GetResourceValueResx("colInvoiceCurrency"); 
-				objCol24.DataPropertyname = "mBAIDInvoiceCurrency";
-				objCol24.Width = 150;
-				objCol24.ColumnType = GridColumnType.Textbox;
-				objCol24.ReadOnly = true;
-				objCol24.ShowTotal = true;
-				objCol24.Name = "mBAIDInvoiceCurrency";
-				objCol24.Hidden = true;
-				objCol24.Precision = m_iPrecision;
+				GridColumnDetails objColBAIDInvoiceCurrency = new GridColumnDetails();
+				objColBAIDInvoiceCurrency.DataType = ColumnDataType.ttNumeric;
+				objColBAIDInvoiceCurrency.HeaderText = GlobalPref.GetResourceValueResx("colInvoiceCurrency"); 
+				objColBAIDInvoiceCurrency.DataPropertyname = "mBAIDInvoiceCurrency";
+				objColBAIDInvoiceCurrency.Width = 150;
+				objColBAIDInvoiceCurrency.ColumnType = GridColumnType.Textbox;
+				objColBAIDInvoiceCurrency.ReadOnly = true;
+				objColBAIDInvoiceCurrency.ShowTotal = true;
+				objColBAIDInvoiceCurrency.Name = "mBAIDInvoiceCurrency";
+				objColBAIDInvoiceCurrency.Hidden = true;
+				objColBAIDInvoiceCurrency.Precision = m_iPrecision;
 
-				this.fgInstallment.AddColumnToGrid(objCol24);
+				this.fgInstallment.AddColumnToGrid(objColBAIDInvoiceCurrency);
 
-				GridColumnDetails objCol25 = new GridColumnDetails();
-				objCol25.DataType = ColumnDataType.ttNumeric;
-				objCol25.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
-				objCol25.DataPropertyname = "mBAIDLocalConversionRate";
-				objCol25.Width = 150;
-				objCol25.ColumnType = GridColumnType.Textbox;
-				objCol25.ReadOnly = true;
-				objCol25.Name = "mBAIDLocalConversionRate";
-				objCol25.Hidden = true;
-				objCol25.Precision = 10;
+				GridColumnDetails objColBAIDLocalConversionRate = new GridColumnDetails();
+				objColBAIDLocalConversionRate.DataType = ColumnDataType.ttNumeric;
+				objColBAIDLocalConversionRate.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
+				objColBAIDLocalConversionRate.DataPropertyname = "mBAIDLocalConversionRate";
+				objColBAIDLocalConversionRate.Width = 150;
+				objColBAIDLocalConversionRate.ColumnType = GridColumnType.Textbox;
+				objColBAIDLocalConversionRate.ReadOnly = true;
+				objColBAIDLocalConversionRate.Name = "mBAIDLocalConversionRate";
+				objColBAIDLocalConversionRate.Hidden = true;
+				objColBAIDLocalConversionRate.Precision = 10;
 
-				this.fgInstallment.AddColumnToGrid(objCol25);
+				this.fgInstallment.AddColumnToGrid(objColBAIDLocalConversionRate);
 
-				GridColumnDetails objCol26 = new GridColumnDetails();
-				objCol26.DataType = ColumnDataType.ttNumeric;
-				objCol26.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency"); 
-				objCol26.DataPropertyname = "mBAIDLocalCurrency";
-				objCol26.Width = 150;
-				objCol26.ColumnType = GridColumnType.Textbox;
-				objCol26.ReadOnly = true;
-				objCol26.Name = "mBAIDLocalCurrency";
-				objCol26.ShowTotal = true;
-				objCol26.Hidden = true;
-				objCol26.Precision = m_LocalCurrency.NoofDecimals;
+				GridColumnDetails objColBAIDLocalCurrency = new GridColumnDetails();
+				objColBAIDLocalCurrency.DataType = ColumnDataType.ttNumeric;
+				objColBAIDLocalCurrency.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency"); 
+				objColBAIDLocalCurrency.DataPropertyname = "mBAIDLocalCurrency";
+				objColBAIDLocalCurrency.Width = 150;
+				objColBAIDLocalCurrency.ColumnType = GridColumnType.Textbox;
+				objColBAIDLocalCurrency.ReadOnly = true;
+				objColBAIDLocalCurrency.Name = "mBAIDLocalCurrency";
+				objColBAIDLocalCurrency.ShowTotal = true;
+				objColBAIDLocalCurrency.Hidden = true;
+				objColBAIDLocalCurrency.Precision = m_LocalCurrency.NoofDecimals;
 
-				this.fgInstallment.AddColumnToGrid(objCol26);
+				this.fgInstallment.AddColumnToGrid(objColBAIDLocalCurrency);
 
-				GridColumnDetails objCol27 = new GridColumnDetails();
-				objCol27.DataType = ColumnDataType.ttNumeric;
-				objCol27.DataPropertyname = "mAAIDBaseCurrency";
-				objCol27.Width = 150;
-				objCol27.ColumnType = GridColumnType.Textbox;
-				objCol27.ReadOnly = true;
-				objCol27.ShowTotal = true;
-				objCol27.Name = "mAAIDBaseCurrency";
-				objCol27.Hidden = true;
-				objCol27.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+				GridColumnDetails objColAAIDBaseCurrency = new GridColumnDetails();
+				objColAAIDBaseCurrency.DataType = ColumnDataType.ttNumeric;
+				objColAAIDBaseCurrency.DataPropertyname = "mAAIDBaseCurrency";
+				objColAAIDBaseCurrency.Width = 150;
+				objColAAIDBaseCurrency.ColumnType = GridColumnType.Textbox;
+				objColAAIDBaseCurrency.ReadOnly = true;
+				objColAAIDBaseCurrency.ShowTotal = true;
+				objColAAIDBaseCurrency.Name = "mAAIDBaseCurrency";
+				objColAAIDBaseCurrency.Hidden = true;
+				objColAAIDBaseCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
 
 
-				this.fgInstallment.AddColumnToGrid(objCol27);
+				this.fgInstallment.AddColumnToGrid(objColAAIDBaseCurrency);
 
-				GridColumnDetails objCol28 = new GridColumnDetails();
-				objCol28.DataType = ColumnDataType.ttNumeric;
-				objCol28.HeaderText = GlobalPref.GetResourceValueResx("colInvoiceCurrency");  
-				objCol28.DataPropertyname = "mAAIDInvoiceCurrency"; 
-				objCol28.Width = 150;
-				objCol28.ColumnType = GridColumnType.Textbox;
-				objCol28.ReadOnly = true;
-				objCol28.ShowTotal = false;
-                objCol28.Name = "mAAIDInvoiceCurrency";
-				objCol28.Precision = m_iPrecision;
-				objCol28.Hidden = true;
+				GridColumnDetails objColAAIDInvoiceCurrency = new GridColumnDetails();
+				objColAAIDInvoiceCurrency.DataType = ColumnDataType.ttNumeric;
+				objColAAIDInvoiceCurrency.HeaderText = GlobalPref.GetResourceValueResx("colInvoiceCurrency");  
+				objColAAIDInvoiceCurrency.DataPropertyname = "mAAIDInvoiceCurrency"; 
+				objColAAIDInvoiceCurrency.Width = 150;
+				objColAAIDInvoiceCurrency.ColumnType = GridColumnType.Textbox;
+				objColAAIDInvoiceCurrency.ReadOnly = true;
+				objColAAIDInvoiceCurrency.ShowTotal = false;
+                objColAAIDInvoiceCurrency.Name = "mAAIDInvoiceCurrency";
+				objColAAIDInvoiceCurrency.Precision = m_iPrecision;
+				objColAAIDInvoiceCurrency.Hidden = true;
 
-				this.fgInstallment.AddColumnToGrid(objCol28);
+				this.fgInstallment.AddColumnToGrid(objColAAIDInvoiceCurrency);
 
-				GridColumnDetails objCol29 = new GridColumnDetails();
-				objCol29.DataType = ColumnDataType.ttNumeric;
-				objCol29.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency"); 
-				objCol29.DataPropertyname = "mAAIDLocalCurrency";
-				objCol29.Width = 150;
-				objCol29.ColumnType = GridColumnType.Textbox;
-				objCol29.ReadOnly = true;
-				objCol29.Name = "mAAIDLocalCurrency";
-				objCol29.ShowTotal = true;
-				objCol29.Hidden = true;
-				objCol29.Precision = m_LocalCurrency.NoofDecimals;
+				GridColumnDetails objColAAIDLocalCurrency = new GridColumnDetails();
+				objColAAIDLocalCurrency.DataType = ColumnDataType.ttNumeric;
+				objColAAIDLocalCurrency.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency"); 
+				objColAAIDLocalCurrency.DataPropertyname = "mAAIDLocalCurrency";
+				objColAAIDLocalCurrency.Width = 150;
+				objColAAIDLocalCurrency.ColumnType = GridColumnType.Textbox;
+				objColAAIDLocalCurrency.ReadOnly = true;
+				objColAAIDLocalCurrency.Name = "mAAIDLocalCurrency";
+				objColAAIDLocalCurrency.ShowTotal = true;
+				objColAAIDLocalCurrency.Hidden = true;
+				objColAAIDLocalCurrency.Precision = m_LocalCurrency.NoofDecimals;
 
-				this.fgInstallment.AddColumnToGrid(objCol29);
+				this.fgInstallment.AddColumnToGrid(objColAAIDLocalCurrency);
 
-				GridColumnDetails objCol30 = new GridColumnDetails();
-				objCol30.DataType = ColumnDataType.ttNumeric;
-				objCol30.DataPropertyname = "mAAdIDBaseCurrency";
-				objCol30.Width = 150;
-				objCol30.ColumnType = GridColumnType.Textbox;
-				objCol30.ReadOnly = true;
-				objCol30.ShowTotal = false;
-				objCol30.Precision = DecimalPrecisionVal.GetDecimalPrescison();
-				objCol30.Name = "mAAdIDBaseCurrency";
-				objCol30.Hidden = true;
+				GridColumnDetails objColAAdIDBaseCurrency = new GridColumnDetails();
+				objColAAdIDBaseCurrency.DataType = ColumnDataType.ttNumeric;
+				objColAAdIDBaseCurrency.DataPropertyname = "mAAdIDBaseCurrency";
+				objColAAdIDBaseCurrency.Width = 150;
+				objColAAdIDBaseCurrency.ColumnType = GridColumnType.Textbox;
+				objColAAdIDBaseCurrency.ReadOnly = true;
+				objColAAdIDBaseCurrency.ShowTotal = false;
+				objColAAdIDBaseCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+				objColAAdIDBaseCurrency.Name = "mAAdIDBaseCurrency";
+				objColAAdIDBaseCurrency.Hidden = true;
 
-				this.fgInstallment.AddColumnToGrid(objCol30);
+				this.fgInstallment.AddColumnToGrid(objColAAdIDBaseCurrency);
 
-				GridColumnDetails objCol31 = new GridColumnDetails();
-				objCol31.DataType = ColumnDataType.ttNumeric;
-				objCol31.HeaderText = GlobalPref.GetResourceValueResx("colInvoiceCurrency");
-				objCol31.DataPropertyname = "mAAdIDInvoiceCurrency";
-				objCol31.Width = 150;
-				objCol31.ColumnType = GridColumnType.Textbox;
-				objCol31.ReadOnly = true;
-				objCol31.Name = "mAAdIDInvoiceCurrency";
-				objCol31.ShowTotal = false;
-				objCol31.Hidden = true;
-				objCol31.Precision = m_iPrecision;
+				GridColumnDetails objColAAdIDInvoiceCurrency = new GridColumnDetails();
+				objColAAdIDInvoiceCurrency.DataType = ColumnDataType.ttNumeric;
+				objColAAdIDInvoiceCurrency.HeaderText = GlobalPref.GetResourceValueResx("colInvoiceCurrency");
+				objColAAdIDInvoiceCurrency.DataPropertyname = "mAAdIDInvoiceCurrency";
+				objColAAdIDInvoiceCurrency.Width = 150;
+				objColAAdIDInvoiceCurrency.ColumnType = GridColumnType.Textbox;
+				objColAAdIDInvoiceCurrency.ReadOnly = true;
+				objColAAdIDInvoiceCurrency.Name = "mAAdIDInvoiceCurrency";
+				objColAAdIDInvoiceCurrency.ShowTotal = false;
+				objColAAdIDInvoiceCurrency.Hidden = true;
+				objColAAdIDInvoiceCurrency.Precision = m_iPrecision;
 
-				this.fgInstallment.AddColumnToGrid(objCol31);
+				this.fgInstallment.AddColumnToGrid(objColAAdIDInvoiceCurrency);
 
-				GridColumnDetails objCol32 = new GridColumnDetails();
-				objCol32.DataType = ColumnDataType.ttNumeric;
-				objCol32.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency");
-				objCol32.DataPropertyname = "mAAdIDLocalCurrency";
-				objCol32.Width = 150;
-				objCol32.ColumnType = GridColumnType.Textbox;
-				objCol32.ReadOnly = true;
-                objCol32.Name = "mAAdIDLocalCurrency";
-				objCol32.ShowTotal = true;
-				objCol32.Precision = m_LocalCurrency.NoofDecimals;
-				objCol32.Hidden = true;
+				GridColumnDetails objColAAdIDLocalCurrency = new GridColumnDetails();
+				objColAAdIDLocalCurrency.DataType = ColumnDataType.ttNumeric;
+				objColAAdIDLocalCurrency.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency");
+				objColAAdIDLocalCurrency.DataPropertyname = "mAAdIDLocalCurrency";
+				objColAAdIDLocalCurrency.Width = 150;
+				objColAAdIDLocalCurrency.ColumnType = GridColumnType.Textbox;
+				objColAAdIDLocalCurrency.ReadOnly = true;
+                objColAAdIDLocalCurrency.Name = "mAAdIDLocalCurrency";
+				objColAAdIDLocalCurrency.ShowTotal = true;
+				objColAAdIDLocalCurrency.Precision = m_LocalCurrency.NoofDecimals;
+				objColAAdIDLocalCurrency.Hidden = true;
 
-				this.fgInstallment.AddColumnToGrid(objCol32);
+				this.fgInstallment.AddColumnToGrid(objColAAdIDLocalCurrency);
 
-				GridColumnDetails objCol33 = new GridColumnDetails();
-				objCol33.DataType = ColumnDataType.ttNumeric;
-				objCol33.HeaderText = GlobalPref.GetResourceValueResx("colmNativeCurrency"); 
-				objCol33.DataPropertyname = "mNativeCurrency";
-				objCol33.Width = 90;
-				objCol33.ColumnType = GridColumnType.Textbox;
-				objCol33.ReadOnly = true;
-				objCol33.ShowTotal = true;
-				objCol33.Name = "mNativeCurrency";
-				objCol33.Precision = m_TransactionCurrency.NoofDecimals;
-				objCol33.Hidden = true;
+				GridColumnDetails objColNativeCurrency = new GridColumnDetails();
+				objColNativeCurrency.DataType = ColumnDataType.ttNumeric;
+				objColNativeCurrency.HeaderText = GlobalPref.GetResourceValueResx("colmNativeCurrency"); 
+				objColNativeCurrency.DataPropertyname = "mNativeCurrency";
+				objColNativeCurrency.Width = 90;
+				objColNativeCurrency.ColumnType = GridColumnType.Textbox;
+				objColNativeCurrency.ReadOnly = true;
+				objColNativeCurrency.ShowTotal = true;
+				objColNativeCurrency.Name = "mNativeCurrency";
+				objColNativeCurrency.Precision = m_TransactionCurrency.NoofDecimals;
+				objColNativeCurrency.Hidden = true;
 
-				this.fgInstallment.AddColumnToGrid(objCol33);
+				this.fgInstallment.AddColumnToGrid(objColNativeCurrency);
 
-				GridColumnDetails objCol34 = new GridColumnDetails();
-				objCol34.DataType = ColumnDataType.ttNumeric;
-				objCol34.HeaderText = GlobalPref.GetResourceValueResx("colExchangeDifference"); 
-				objCol34.DataPropertyname = "mExchangeDifference";
-				objCol34.Width = 150;
-				objCol34.ColumnType = GridColumnType.Textbox;
-				objCol34.ReadOnly = true;
-				objCol34.Name = "mExchangeDifference";
-				objCol34.ShowTotal = false;
-				objCol34.Hidden = true;
-				objCol34.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+				GridColumnDetails objColExchangeDifference = new GridColumnDetails();
+				objColExchangeDifference.DataType = ColumnDataType.ttNumeric;
+				objColExchangeDifference.HeaderText = GlobalPref.GetResourceValueResx("colExchangeDifference"); 
+				objColExchangeDifference.DataPropertyname = "mExchangeDifference";
+				objColExchangeDifference.Width = 150;
+				objColExchangeDifference.ColumnType = GridColumnType.Textbox;
+				objColExchangeDifference.ReadOnly = true;
+				objColExchangeDifference.Name = "mExchangeDifference";
+				objColExchangeDifference.ShowTotal = false;
+				objColExchangeDifference.Hidden = true;
+				objColExchangeDifference.Precision = DecimalPrecisionVal.GetDecimalPrescison();
 
-				this.fgInstallment.AddColumnToGrid(objCol34);
+				this.fgInstallment.AddColumnToGrid(objColExchangeDifference);
 
-				GridColumnDetails objCol35 = new GridColumnDetails();
-				objCol35.DataType = ColumnDataType.ttNumeric;
-				objCol35.HeaderText = GlobalPref.GetResourceValueResx("colLocalExchangeDifference"); 
-				objCol35.DataPropertyname = "mLocalExchangeDiff";
-				objCol35.Width = 90;
-				objCol35.ColumnType = GridColumnType.Textbox;
-				objCol35.ReadOnly = true;
-				objCol35.Name = "mLocalExchangeDiff";
-				objCol35.ShowTotal = true;
-				objCol35.Hidden = true;
-				objCol35.Precision =DecimalPrecisionVal.GetDecimalPrescison();
+				GridColumnDetails objColLocalExchangeDiff = new GridColumnDetails();
+				objColLocalExchangeDiff.DataType = ColumnDataType.ttNumeric;
+				objColLocalExchangeDiff.HeaderText = GlobalPref.GetResourceValueResx("colLocalExchangeDifference"); 
+				objColLocalExchangeDiff.DataPropertyname = "mLocalExchangeDiff";
+				objColLocalExchangeDiff.Width = 90;
+				objColLocalExchangeDiff.ColumnType = GridColumnType.Textbox;
+				objColLocalExchangeDiff.ReadOnly = true;
+				objColLocalExchangeDiff.Name = "mLocalExchangeDiff";
+				objColLocalExchangeDiff.ShowTotal = true;
+				objColLocalExchangeDiff.Hidden = true;
+				objColLocalExchangeDiff.Precision =DecimalPrecisionVal.GetDecimalPrescison();
 
-				this.fgInstallment.AddColumnToGrid(objCol35);
+				this.fgInstallment.AddColumnToGrid(objColLocalExchangeDiff);
 
-				GridColumnDetails objCol36 = new GridColumnDetails();
-				objCol36.DataType = ColumnDataType.ttNumeric;
-				objCol36.HeaderText = GlobalPref.GetResourceValueResx("colNarration");
-				objCol36.DataPropertyname = "sNarration";
-				objCol36.Width = 250;
-				objCol36.ColumnType = GridColumnType.Default;
-				objCol36.Name = "sNarration";
-				objCol36.Hidden = true;
+				GridColumnDetails objColNarration = new GridColumnDetails();
+				objColNarration.DataType = ColumnDataType.ttNumeric;
+				objColNarration.HeaderText = GlobalPref.GetResourceValueResx("colNarration");
+				objColNarration.DataPropertyname = "sNarration";
+				objColNarration.Width = 250;
+				objColNarration.ColumnType = GridColumnType.Default;
+				objColNarration.Name = "sNarration";
+				objColNarration.Hidden = true;
 
-				this.fgInstallment.AddColumnToGrid(objCol36);
+				this.fgInstallment.AddColumnToGrid(objColNarration);
 
-				GridColumnDetails objCol37 = new GridColumnDetails();
-				objCol37.Hidden = true;
-				objCol37.DataType = ColumnDataType.ttSmallInt;
-				objCol37.HeaderText = GlobalPref.GetResourceValueResx("colYearId"); 
-				objCol37.DataPropertyname = "iYearId";
-				objCol37.Name = "iRefType";
-				objCol37.Hidden = true;
+				GridColumnDetails objColYearId = new GridColumnDetails();
+				objColYearId.Hidden = true;
+				objColYearId.DataType = ColumnDataType.ttSmallInt;
+				objColYearId.HeaderText = GlobalPref.GetResourceValueResx("colYearId"); 
+				objColYearId.DataPropertyname = "iYearId";
+				objColYearId.Name = "iRefType";
+				objColYearId.Hidden = true;
 
-				this.fgInstallment.AddColumnToGrid(objCol37);
+				this.fgInstallment.AddColumnToGrid(objColYearId);
 
-				GridColumnDetails Con1 = new GridColumnDetails();
-				Con1.DataType = ColumnDataType.ttNumeric;
-				Con1.HeaderText = "OriginalAmount";
-				Con1.DataPropertyname = "OriginalAmount";
-				Con1.Width = 150;
-				Con1.ColumnType = GridColumnType.Textbox;
-				Con1.ReadOnly = true;
-				Con1.Name = "OriginalAmount";
-				Con1.ShowTotal = true;
-				Con1.Hidden = true;
-				Con1.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+				GridColumnDetails objColOriginalAmount = new GridColumnDetails();
+				objColOriginalAmount.DataType = ColumnDataType.ttNumeric;
+				objColOriginalAmount.HeaderText = "OriginalAmount";
+				objColOriginalAmount.DataPropertyname = "OriginalAmount";
+				objColOriginalAmount.Width = 150;
+				objColOriginalAmount.ColumnType = GridColumnType.Textbox;
+				objColOriginalAmount.ReadOnly = true;
+				objColOriginalAmount.Name = "OriginalAmount";
+				objColOriginalAmount.ShowTotal = true;
+				objColOriginalAmount.Hidden = true;
+				objColOriginalAmount.Precision = DecimalPrecisionVal.GetDecimalPrescison();
 
-				this.fgInstallment.AddColumnToGrid(Con1);
+				this.fgInstallment.AddColumnToGrid(objColOriginalAmount);
 
-				GridColumnDetails Con2 = new GridColumnDetails();
-				Con2.DataType = ColumnDataType.ttNumeric;
-				Con2.HeaderText = "Adjusted Amount";
-				Con2.DataPropertyname = "dPreviousAdjustedAmount";
-				Con2.Width = 90;
-				Con2.ColumnType = GridColumnType.Textbox;
-				Con2.ReadOnly = true;
-				Con2.Name = "dPreviousAdjustedAmount";
-				Con2.ShowTotal = true;
-				Con2.Precision = DecimalPrecisionVal.GetDecimalPrescison();
-				// Con2 and Con3 both show the previous adjusted amount. Exactly one of them is
+				GridColumnDetails objColPreviousAdjustedAmount = new GridColumnDetails();
+				objColPreviousAdjustedAmount.DataType = ColumnDataType.ttNumeric;
+				objColPreviousAdjustedAmount.HeaderText = "Adjusted Amount";
+				objColPreviousAdjustedAmount.DataPropertyname = "dPreviousAdjustedAmount";
+				objColPreviousAdjustedAmount.Width = 90;
+				objColPreviousAdjustedAmount.ColumnType = GridColumnType.Textbox;
+				objColPreviousAdjustedAmount.ReadOnly = true;
+				objColPreviousAdjustedAmount.Name = "dPreviousAdjustedAmount";
+				objColPreviousAdjustedAmount.ShowTotal = true;
+				objColPreviousAdjustedAmount.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+				// objColPreviousAdjustedAmount and objColPreviousAdjustedAmountTC both show the previous adjusted amount. Exactly one of them is
 				// visible: the base figure, or the transaction currency figure when the document
 				// is kept in invoice currency.
-				Con2.Hidden = this.bMaintainInInvoiceCurrency;
-				Con2.Sort = true;
-				Con2.ColumnAlignment = ColumnAlignment.MiddleCenter;
+				objColPreviousAdjustedAmount.Hidden = this.bMaintainInInvoiceCurrency;
+				objColPreviousAdjustedAmount.Sort = true;
+				objColPreviousAdjustedAmount.ColumnAlignment = ColumnAlignment.MiddleCenter;
 
-				this.fgInstallment.AddColumnToGrid(Con2);
+				this.fgInstallment.AddColumnToGrid(objColPreviousAdjustedAmount);
 
-				GridColumnDetails Con3 = new GridColumnDetails();
-				Con3.DataType = ColumnDataType.ttNumeric;
-				Con3.HeaderText = "Adjusted Amount";
-				Con3.DataPropertyname = "dPreviousAdjustedAmountTC";
-				Con3.Width = 90;
-				Con3.ColumnType = GridColumnType.Textbox;
-				Con3.ReadOnly = true;
-				Con3.Name = "dPreviousAdjustedAmountTC";
-				Con3.ShowTotal = true;
-				Con3.Precision = m_iPrecision;
-				Con3.Hidden = !this.bMaintainInInvoiceCurrency;
-				Con3.Sort = true;
-				Con3.ColumnAlignment = ColumnAlignment.MiddleCenter;
+				GridColumnDetails objColPreviousAdjustedAmountTC = new GridColumnDetails();
+				objColPreviousAdjustedAmountTC.DataType = ColumnDataType.ttNumeric;
+				objColPreviousAdjustedAmountTC.HeaderText = "Adjusted Amount";
+				objColPreviousAdjustedAmountTC.DataPropertyname = "dPreviousAdjustedAmountTC";
+				objColPreviousAdjustedAmountTC.Width = 90;
+				objColPreviousAdjustedAmountTC.ColumnType = GridColumnType.Textbox;
+				objColPreviousAdjustedAmountTC.ReadOnly = true;
+				objColPreviousAdjustedAmountTC.Name = "dPreviousAdjustedAmountTC";
+				objColPreviousAdjustedAmountTC.ShowTotal = true;
+				objColPreviousAdjustedAmountTC.Precision = m_iPrecision;
+				objColPreviousAdjustedAmountTC.Hidden = !this.bMaintainInInvoiceCurrency;
+				objColPreviousAdjustedAmountTC.Sort = true;
+				objColPreviousAdjustedAmountTC.ColumnAlignment = ColumnAlignment.MiddleCenter;
 
-				this.fgInstallment.AddColumnToGrid(Con3);
+				this.fgInstallment.AddColumnToGrid(objColPreviousAdjustedAmountTC);
 
 				// The handlers are added each time this method runs. Calling it again attaches
 				// them again, and each cell event then fires the handler once per attachment.
