@@ -37,334 +37,334 @@ namespace Focus.Transactions.UI
                 // the grid instead of adding a second set of columns.
                 fgAdjustment.Columns.Clear();
                 //create the dynamic columns one after another with all fields
-                FControls.GridColumnDetails col0 = new FControls.GridColumnDetails();
-                col0.DataType = FControls.ColumnDataType.Boolean;
-                col0.ColumnType = FControls.GridColumnType.CheckBox;
-                col0.HeaderText = GlobalPref.GetResourceValueResx("colSelect");
-                col0.DataPropertyname = "Select";
-                col0.Name = "colSelect";
-                col0.Hidden = false;
-                col0.Width = 40;
-                fgAdjustment.AddColumnToGrid(col0);
+                FControls.GridColumnDetails colSelect = new FControls.GridColumnDetails();
+                colSelect.DataType = FControls.ColumnDataType.Boolean;
+                colSelect.ColumnType = FControls.GridColumnType.CheckBox;
+                colSelect.HeaderText = GlobalPref.GetResourceValueResx("colSelect");
+                colSelect.DataPropertyname = "Select";
+                colSelect.Name = "colSelect";
+                colSelect.Hidden = false;
+                colSelect.Width = 40;
+                fgAdjustment.AddColumnToGrid(colSelect);
                 dWidth = dWidth + 40;
 
-                FControls.GridColumnDetails col11 = new FControls.GridColumnDetails();
-                col11.DataType = FControls.ColumnDataType.Integer;
-                col11.HeaderText = GlobalPref.GetResourceValueResx("colCode");
-                col11.DataPropertyname = "iCode";
-                col11.Name = "iCode";
-                col11.Hidden = true;
-                fgAdjustment.AddColumnToGrid(col11);
+                FControls.GridColumnDetails colCode = new FControls.GridColumnDetails();
+                colCode.DataType = FControls.ColumnDataType.Integer;
+                colCode.HeaderText = GlobalPref.GetResourceValueResx("colCode");
+                colCode.DataPropertyname = "iCode";
+                colCode.Name = "iCode";
+                colCode.Hidden = true;
+                fgAdjustment.AddColumnToGrid(colCode);
 
-                FControls.GridColumnDetails col1 = new FControls.GridColumnDetails();
-                col1.DataType = FControls.ColumnDataType.Integer;
-                col1.HeaderText = GlobalPref.GetResourceValueResx("colRefID");
-                col1.DataPropertyname = "iBodyId";
-                col1.Name = "iBodyId";
-                col1.Hidden = true;
-                fgAdjustment.AddColumnToGrid(col1);
+                FControls.GridColumnDetails colBodyId = new FControls.GridColumnDetails();
+                colBodyId.DataType = FControls.ColumnDataType.Integer;
+                colBodyId.HeaderText = GlobalPref.GetResourceValueResx("colRefID");
+                colBodyId.DataPropertyname = "iBodyId";
+                colBodyId.Name = "iBodyId";
+                colBodyId.Hidden = true;
+                fgAdjustment.AddColumnToGrid(colBodyId);
 
-                FControls.GridColumnDetails col12 = new FControls.GridColumnDetails();
-                col12.DataType = FControls.ColumnDataType.Text;
-                col12.HeaderText = GlobalPref.GetResourceValueResx("colRef");
-                col12.DataPropertyname = "iRef";
-                col12.Name = "iRef";
-                col12.Hidden = true;
-                fgAdjustment.AddColumnToGrid(col12);
+                FControls.GridColumnDetails colRef = new FControls.GridColumnDetails();
+                colRef.DataType = FControls.ColumnDataType.Text;
+                colRef.HeaderText = GlobalPref.GetResourceValueResx("colRef");
+                colRef.DataPropertyname = "iRef";
+                colRef.Name = "iRef";
+                colRef.Hidden = true;
+                fgAdjustment.AddColumnToGrid(colRef);
 
-                FControls.GridColumnDetails col13 = new FControls.GridColumnDetails();
-                col13.DataType = FControls.ColumnDataType.Decimal;
-                col13.HeaderText = GlobalPref.GetResourceValueResx("colRefType");
-                col13.DataPropertyname = "iRefType";
-                col13.Name = "iRefType";
-                col13.Hidden = true;
-                fgAdjustment.AddColumnToGrid(col13);
+                FControls.GridColumnDetails colRefType = new FControls.GridColumnDetails();
+                colRefType.DataType = FControls.ColumnDataType.Decimal;
+                colRefType.HeaderText = GlobalPref.GetResourceValueResx("colRefType");
+                colRefType.DataPropertyname = "iRefType";
+                colRefType.Name = "iRefType";
+                colRefType.Hidden = true;
+                fgAdjustment.AddColumnToGrid(colRefType);
 
-                FControls.GridColumnDetails col14 = new FControls.GridColumnDetails();
-                col14.DataType = FControls.ColumnDataType.Integer;
-                col14.HeaderText = GlobalPref.GetResourceValueResx("colARTag");
-                col14.DataPropertyname = "iARTag";
-                col14.Name = "iARTag";
-                col14.Hidden = true;   
-                col14.DataType = FControls.ColumnDataType.Integer;
-                fgAdjustment.AddColumnToGrid(col14);
+                FControls.GridColumnDetails colARTag = new FControls.GridColumnDetails();
+                colARTag.DataType = FControls.ColumnDataType.Integer;
+                colARTag.HeaderText = GlobalPref.GetResourceValueResx("colARTag");
+                colARTag.DataPropertyname = "iARTag";
+                colARTag.Name = "iARTag";
+                colARTag.Hidden = true;   
+                colARTag.DataType = FControls.ColumnDataType.Integer;
+                fgAdjustment.AddColumnToGrid(colARTag);
 
-                FControls.GridColumnDetails col15 = new FControls.GridColumnDetails();
-                col15.DataType = FControls.ColumnDataType.Integer;
-                col15.HeaderText = GlobalPref.GetResourceValueResx("colAPTag");
-                col15.DataPropertyname = "iAPTag";
-                col15.Name = "iAPTag";
-                col15.Hidden = true;                
-                col15.DataType = FControls.ColumnDataType.Integer;
-                fgAdjustment.AddColumnToGrid(col15);
+                FControls.GridColumnDetails colAPTag = new FControls.GridColumnDetails();
+                colAPTag.DataType = FControls.ColumnDataType.Integer;
+                colAPTag.HeaderText = GlobalPref.GetResourceValueResx("colAPTag");
+                colAPTag.DataPropertyname = "iAPTag";
+                colAPTag.Name = "iAPTag";
+                colAPTag.Hidden = true;                
+                colAPTag.DataType = FControls.ColumnDataType.Integer;
+                fgAdjustment.AddColumnToGrid(colAPTag);
 
-                FControls.GridColumnDetails col = new FControls.GridColumnDetails();
-                col.HeaderText = GlobalPref.GetResourceValueResx("colDocumentNo");
-                col.DataPropertyname = "sReference";
-                col.Name = "sReference";
-                col.DataType = FControls.ColumnDataType.String;
-                col.Width = 100;
-                col.ReadOnly = true;                
-                fgAdjustment.AddColumnToGrid(col);
+                FControls.GridColumnDetails colReference = new FControls.GridColumnDetails();
+                colReference.HeaderText = GlobalPref.GetResourceValueResx("colDocumentNo");
+                colReference.DataPropertyname = "sReference";
+                colReference.Name = "sReference";
+                colReference.DataType = FControls.ColumnDataType.String;
+                colReference.Width = 100;
+                colReference.ReadOnly = true;                
+                fgAdjustment.AddColumnToGrid(colReference);
                 dWidth = dWidth + 100;
 
-                FControls.GridColumnDetails col2 = new FControls.GridColumnDetails();
-                col2.HeaderText = GlobalPref.GetResourceValueResx("colDueDate");
-                col2.DataPropertyname = "dDueDate";
-                col2.Name = "dDueDate";
-                col2.ColumnType = FControls.GridColumnType.DatePicker;
-                col2.DataType = FControls.ColumnDataType.Integer;
-                col2.ReadOnly = true;                
-                col2.Width = 70;
-                fgAdjustment.AddColumnToGrid(col2);
+                FControls.GridColumnDetails colDueDate = new FControls.GridColumnDetails();
+                colDueDate.HeaderText = GlobalPref.GetResourceValueResx("colDueDate");
+                colDueDate.DataPropertyname = "dDueDate";
+                colDueDate.Name = "dDueDate";
+                colDueDate.ColumnType = FControls.GridColumnType.DatePicker;
+                colDueDate.DataType = FControls.ColumnDataType.Integer;
+                colDueDate.ReadOnly = true;                
+                colDueDate.Width = 70;
+                fgAdjustment.AddColumnToGrid(colDueDate);
                 dWidth = dWidth + 70;
 
-                FControls.GridColumnDetails col3 = new FControls.GridColumnDetails();
-                col3.HeaderText = m_strAgainstRefTagName;
-                col3.ColumnType = FControls.GridColumnType.Combobox;
-                col3.DisplayColumn = "sName";
-                col3.PrimaryColumn = "iMasterId";
-                col3.DataPropertyname = "iTag";
-                col3.OptType = OptionControlType.comboboxEditable;
-                col3.DataType = FControls.ColumnDataType.Integer;
-                col3.MasterTypeId = m_iAgainstRefMasterTypeId;
-                col3.Name = "iTag";
-                col3.Width = 90;
-                col3.Hidden = true;     
-                col3.ReadOnly = true;                        
-                fgAdjustment.AddColumnToGrid(col3);
+                FControls.GridColumnDetails colTag = new FControls.GridColumnDetails();
+                colTag.HeaderText = m_strAgainstRefTagName;
+                colTag.ColumnType = FControls.GridColumnType.Combobox;
+                colTag.DisplayColumn = "sName";
+                colTag.PrimaryColumn = "iMasterId";
+                colTag.DataPropertyname = "iTag";
+                colTag.OptType = OptionControlType.comboboxEditable;
+                colTag.DataType = FControls.ColumnDataType.Integer;
+                colTag.MasterTypeId = m_iAgainstRefMasterTypeId;
+                colTag.Name = "iTag";
+                colTag.Width = 90;
+                colTag.Hidden = true;     
+                colTag.ReadOnly = true;                        
+                fgAdjustment.AddColumnToGrid(colTag);
 
-                FControls.GridColumnDetails col13new = new FControls.GridColumnDetails();
-                col13new.HeaderText = GlobalPref.GetResourceValueResx("colAccount");
-                col13new.ColumnType = FControls.GridColumnType.Combobox;
-                col13new.DisplayColumn = "sName";
-                col13new.PrimaryColumn = "iMasterId";
-                col13new.DataPropertyname = "iAccount";
-                col13new.OptType = OptionControlType.comboboxEditable;
-                col13new.DataType = FControls.ColumnDataType.Integer;
-                col13new.MasterTypeId = (int)MasterType.Account;
-                col13new.Name = "iAccount";                
-                col13new.Width = 90;
-                col13new.Hidden = true;
-                col13new.ReadOnly = true;
-                fgAdjustment.AddColumnToGrid(col13new); 
+                FControls.GridColumnDetails colAccount = new FControls.GridColumnDetails();
+                colAccount.HeaderText = GlobalPref.GetResourceValueResx("colAccount");
+                colAccount.ColumnType = FControls.GridColumnType.Combobox;
+                colAccount.DisplayColumn = "sName";
+                colAccount.PrimaryColumn = "iMasterId";
+                colAccount.DataPropertyname = "iAccount";
+                colAccount.OptType = OptionControlType.comboboxEditable;
+                colAccount.DataType = FControls.ColumnDataType.Integer;
+                colAccount.MasterTypeId = (int)MasterType.Account;
+                colAccount.Name = "iAccount";                
+                colAccount.Width = 90;
+                colAccount.Hidden = true;
+                colAccount.ReadOnly = true;
+                fgAdjustment.AddColumnToGrid(colAccount); 
 
-                FControls.GridColumnDetails col17new = new FControls.GridColumnDetails();
-                col17new.HeaderText = GlobalPref.GetResourceValueResx("colProduct");
-                col17new.ColumnType = FControls.GridColumnType.Combobox;
-                col17new.DisplayColumn = "sName";
-                col17new.PrimaryColumn = "iMasterId";
-                col17new.DataPropertyname = "iProduct";
-                col17new.OptType = OptionControlType.comboboxEditable;
-                col17new.DataType = FControls.ColumnDataType.Integer;
-                col17new.MasterTypeId = (int)global::Focus.Common.DataStructs.MasterType.Product;
-                col17new.Name = "iProduct";
-                col17new.Width = 90;
-                col17new.ReadOnly = true;
-                col17new.Hidden = true;
-                col17new.Customizable = false;
-                fgAdjustment.AddColumnToGrid(col17new);
+                FControls.GridColumnDetails colProduct = new FControls.GridColumnDetails();
+                colProduct.HeaderText = GlobalPref.GetResourceValueResx("colProduct");
+                colProduct.ColumnType = FControls.GridColumnType.Combobox;
+                colProduct.DisplayColumn = "sName";
+                colProduct.PrimaryColumn = "iMasterId";
+                colProduct.DataPropertyname = "iProduct";
+                colProduct.OptType = OptionControlType.comboboxEditable;
+                colProduct.DataType = FControls.ColumnDataType.Integer;
+                colProduct.MasterTypeId = (int)global::Focus.Common.DataStructs.MasterType.Product;
+                colProduct.Name = "iProduct";
+                colProduct.Width = 90;
+                colProduct.ReadOnly = true;
+                colProduct.Hidden = true;
+                colProduct.Customizable = false;
+                fgAdjustment.AddColumnToGrid(colProduct);
 
-                FControls.GridColumnDetails col4 = new FControls.GridColumnDetails();
-                col4.ColumnType = FControls.GridColumnType.Amount;
-                col4.DataType = FControls.ColumnDataType.Integer;
-                col4.Hidden = true;
-                col4.HeaderText = GlobalPref.GetResourceValueResx("colCurrency");
-                col4.DataPropertyname = "iCurrencyId";
-                col4.Name = "iCurrencyId";
-                col4.ReadOnly = true;
-                col4.Width = 50;
-                fgAdjustment.AddColumnToGrid(col4);
+                FControls.GridColumnDetails colCurrencyId = new FControls.GridColumnDetails();
+                colCurrencyId.ColumnType = FControls.GridColumnType.Amount;
+                colCurrencyId.DataType = FControls.ColumnDataType.Integer;
+                colCurrencyId.Hidden = true;
+                colCurrencyId.HeaderText = GlobalPref.GetResourceValueResx("colCurrency");
+                colCurrencyId.DataPropertyname = "iCurrencyId";
+                colCurrencyId.Name = "iCurrencyId";
+                colCurrencyId.ReadOnly = true;
+                colCurrencyId.Width = 50;
+                fgAdjustment.AddColumnToGrid(colCurrencyId);
 
-                FControls.GridColumnDetails col5 = new FControls.GridColumnDetails();
-                col5.DataType = FControls.ColumnDataType.Number;
-                col5.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
-                col5.DataPropertyname = "mBATDConversionRate";
-                col5.Width = 90;
-                col5.ColumnType = FControls.GridColumnType.Amount;
-                col5.ReadOnly = true;
-                col5.Name = "mBATDConversionRate";
-                col5.Precision = 10;
-                col5.Hidden = true;
-                fgAdjustment.AddColumnToGrid(col5);
+                FControls.GridColumnDetails colBATDConversionRate = new FControls.GridColumnDetails();
+                colBATDConversionRate.DataType = FControls.ColumnDataType.Number;
+                colBATDConversionRate.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
+                colBATDConversionRate.DataPropertyname = "mBATDConversionRate";
+                colBATDConversionRate.Width = 90;
+                colBATDConversionRate.ColumnType = FControls.GridColumnType.Amount;
+                colBATDConversionRate.ReadOnly = true;
+                colBATDConversionRate.Name = "mBATDConversionRate";
+                colBATDConversionRate.Precision = 10;
+                colBATDConversionRate.Hidden = true;
+                fgAdjustment.AddColumnToGrid(colBATDConversionRate);
 
-                FControls.GridColumnDetails coFAO = new FControls.GridColumnDetails();
-                coFAO.DataType = FControls.ColumnDataType.Number;
-                coFAO.HeaderText = GlobalPref.GetResourceValueResx("colOriginalAmt");
-                coFAO.DataPropertyname = "OriginalAmount";
-                coFAO.Width = 90;
-                coFAO.ColumnType = FControls.GridColumnType.Amount;
-                coFAO.ReadOnly = true;
-                coFAO.Name = "OriginalAmount";
-                coFAO.ShowTotal = true;
-                coFAO.Hidden = false;
-                coFAO.Precision = DecimalPrecisionVal.GetDecimalPrescison();
-                fgAdjustment.AddColumnToGrid(coFAO);
+                FControls.GridColumnDetails colOriginalAmount = new FControls.GridColumnDetails();
+                colOriginalAmount.DataType = FControls.ColumnDataType.Number;
+                colOriginalAmount.HeaderText = GlobalPref.GetResourceValueResx("colOriginalAmt");
+                colOriginalAmount.DataPropertyname = "OriginalAmount";
+                colOriginalAmount.Width = 90;
+                colOriginalAmount.ColumnType = FControls.GridColumnType.Amount;
+                colOriginalAmount.ReadOnly = true;
+                colOriginalAmount.Name = "OriginalAmount";
+                colOriginalAmount.ShowTotal = true;
+                colOriginalAmount.Hidden = false;
+                colOriginalAmount.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                fgAdjustment.AddColumnToGrid(colOriginalAmount);
                 dWidth = dWidth + 90;
 
-                FControls.GridColumnDetails col51 = new FControls.GridColumnDetails();
-                col51.DataType = FControls.ColumnDataType.Number;
-                col51.HeaderText = GlobalPref.GetResourceValueResx("colBillCurrency");
-                col51.DataPropertyname = "mBATDBillCurrency";
-                col51.Width = 100;
-                col51.ColumnType = FControls.GridColumnType.Amount;
-                col51.ReadOnly = true;
-                col51.Name = "mBATDBillCurrency";
-                col51.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                FControls.GridColumnDetails colBATDBillCurrency = new FControls.GridColumnDetails();
+                colBATDBillCurrency.DataType = FControls.ColumnDataType.Number;
+                colBATDBillCurrency.HeaderText = GlobalPref.GetResourceValueResx("colBillCurrency");
+                colBATDBillCurrency.DataPropertyname = "mBATDBillCurrency";
+                colBATDBillCurrency.Width = 100;
+                colBATDBillCurrency.ColumnType = FControls.GridColumnType.Amount;
+                colBATDBillCurrency.ReadOnly = true;
+                colBATDBillCurrency.Name = "mBATDBillCurrency";
+                colBATDBillCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 // The bill-currency amount is shown only when the account is not limited to base
                 // currency and amounts are kept in invoice currency. The width is counted only
                 // when the column is visible.
                 if (m_bBaseCurrencyOnly || !bMaintainInInvoiceCurrency)
                 {
-                    col51.Hidden = true;
+                    colBATDBillCurrency.Hidden = true;
                 }
                 else
                 {
                     dWidth = dWidth + 100;
                 }
-                fgAdjustment.AddColumnToGrid(col51);
+                fgAdjustment.AddColumnToGrid(colBATDBillCurrency);
 
-                FControls.GridColumnDetails col6 = new FControls.GridColumnDetails();
-                col6.DataType = FControls.ColumnDataType.Number;
+                FControls.GridColumnDetails colBATDBaseCurrency = new FControls.GridColumnDetails();
+                colBATDBaseCurrency.DataType = FControls.ColumnDataType.Number;
                 // The "base currency" caption is used unless the account is base-currency-only and
                 // not kept in invoice currency. In that case the base figure is labelled as the
                 // bill amount on the transaction date.
                 if (!m_bBaseCurrencyOnly || bMaintainInInvoiceCurrency)
                 {
-                    col6.HeaderText = GlobalPref.GetResourceValueResx("colBaseCurrency");
+                    colBATDBaseCurrency.HeaderText = GlobalPref.GetResourceValueResx("colBaseCurrency");
                 }
                 else
                 {
-                    col6.HeaderText = GlobalPref.GetResourceValueResx("colBillAmountonTransactionDate");
+                    colBATDBaseCurrency.HeaderText = GlobalPref.GetResourceValueResx("colBillAmountonTransactionDate");
                 }
-                col6.DataPropertyname = "mBATDBaseCurrency";
-                col6.Width = 100;
-                col6.ColumnType = FControls.GridColumnType.Amount;
-                col6.DataType = FControls.ColumnDataType.Number;
-                col6.ReadOnly = true;
-                col6.Name = "mBATDBaseCurrency";
-                col6.ShowTotal = true;
-                col6.Precision = DecimalPrecisionVal.GetDecimalPrescison();
-                fgAdjustment.AddColumnToGrid(col6);
+                colBATDBaseCurrency.DataPropertyname = "mBATDBaseCurrency";
+                colBATDBaseCurrency.Width = 100;
+                colBATDBaseCurrency.ColumnType = FControls.GridColumnType.Amount;
+                colBATDBaseCurrency.DataType = FControls.ColumnDataType.Number;
+                colBATDBaseCurrency.ReadOnly = true;
+                colBATDBaseCurrency.Name = "mBATDBaseCurrency";
+                colBATDBaseCurrency.ShowTotal = true;
+                colBATDBaseCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                fgAdjustment.AddColumnToGrid(colBATDBaseCurrency);
                 dWidth = dWidth + 100;
 
-                FControls.GridColumnDetails col51any = new FControls.GridColumnDetails();
-                col4.ColumnType = FControls.GridColumnType.Amount;
-                col51any.Hidden = true;
-                col51any.DataType = FControls.ColumnDataType.Integer;
-                col51any.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency");
-                col51any.Width = 120;
+                FControls.GridColumnDetails colHiddenLocalCurrency = new FControls.GridColumnDetails();
+                colCurrencyId.ColumnType = FControls.GridColumnType.Amount;
+                colHiddenLocalCurrency.Hidden = true;
+                colHiddenLocalCurrency.DataType = FControls.ColumnDataType.Integer;
+                colHiddenLocalCurrency.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency");
+                colHiddenLocalCurrency.Width = 120;
                 dWidth = dWidth + 120;
-                fgAdjustment.AddColumnToGrid(col51any);
+                fgAdjustment.AddColumnToGrid(colHiddenLocalCurrency);
 
-                FControls.GridColumnDetails col51frg = new FControls.GridColumnDetails();
-                col51frg.DataType = FControls.ColumnDataType.Number;
-                col51frg.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
-                col51frg.DataPropertyname = "mBATDLocalConversionRate";
-                col51frg.Width = 150;
-                col51frg.ColumnType = FControls.GridColumnType.Amount;
-                col51frg.ReadOnly = true;
-                col51frg.Name = "mBATDLocalConversionRate";
-                col51frg.Hidden = true;
-                col51frg.Precision = 10;
-                col51frg.GroupHeader = GlobalPref.GetResourceValueResx("colBillAmountonTransactionDate");
+                FControls.GridColumnDetails colBATDLocalConversionRate = new FControls.GridColumnDetails();
+                colBATDLocalConversionRate.DataType = FControls.ColumnDataType.Number;
+                colBATDLocalConversionRate.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
+                colBATDLocalConversionRate.DataPropertyname = "mBATDLocalConversionRate";
+                colBATDLocalConversionRate.Width = 150;
+                colBATDLocalConversionRate.ColumnType = FControls.GridColumnType.Amount;
+                colBATDLocalConversionRate.ReadOnly = true;
+                colBATDLocalConversionRate.Name = "mBATDLocalConversionRate";
+                colBATDLocalConversionRate.Hidden = true;
+                colBATDLocalConversionRate.Precision = 10;
+                colBATDLocalConversionRate.GroupHeader = GlobalPref.GetResourceValueResx("colBillAmountonTransactionDate");
                 dWidth = dWidth + 150;
-                fgAdjustment.AddColumnToGrid(col51frg);
+                fgAdjustment.AddColumnToGrid(colBATDLocalConversionRate);
 
-                FControls.GridColumnDetails col51fr = new FControls.GridColumnDetails();
-                col51fr.DataType = FControls.ColumnDataType.Number;
-                col51fr.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency");
-                col51fr.DataPropertyname = "mBATDLocalCurrency";
-                col51fr.Width = 150;
-                col51fr.ColumnType = FControls.GridColumnType.Amount;
-                col51fr.ReadOnly = true;
-                col51fr.Name = "mBATDLocalCurrency";
-                col51fr.ShowTotal = true;
+                FControls.GridColumnDetails colBATDLocalCurrency = new FControls.GridColumnDetails();
+                colBATDLocalCurrency.DataType = FControls.ColumnDataType.Number;
+                colBATDLocalCurrency.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency");
+                colBATDLocalCurrency.DataPropertyname = "mBATDLocalCurrency";
+                colBATDLocalCurrency.Width = 150;
+                colBATDLocalCurrency.ColumnType = FControls.GridColumnType.Amount;
+                colBATDLocalCurrency.ReadOnly = true;
+                colBATDLocalCurrency.Name = "mBATDLocalCurrency";
+                colBATDLocalCurrency.ShowTotal = true;
                 // Local-currency amounts are shown only when local currency is in use and
                 // m_iFATagId is positive. The same condition is checked again in CheckedChanged
                 // before any local amounts are written.
                 if (bUseLocalCurrency && m_iFATagId > 0)
-                { col51fr.Hidden = false; }
+                { colBATDLocalCurrency.Hidden = false; }
                 else
-                { col51fr.Hidden = true; }
-                col51fr.Precision = DecimalPrecisionVal.GetDecimalPrescison();
-                col51fr.GroupHeader = GlobalPref.GetResourceValueResx("colBillAmountonTransactionDate");
+                { colBATDLocalCurrency.Hidden = true; }
+                colBATDLocalCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                colBATDLocalCurrency.GroupHeader = GlobalPref.GetResourceValueResx("colBillAmountonTransactionDate");
                 dWidth = dWidth + 150;
-                fgAdjustment.AddColumnToGrid(col51fr);
+                fgAdjustment.AddColumnToGrid(colBATDLocalCurrency);
 
-                FControls.GridColumnDetails col52 = new FControls.GridColumnDetails();
-                col52.DataType = FControls.ColumnDataType.Number;
-                col52.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
-                col52.DataPropertyname = "mBAIDConversionRate";
-                col52.Width = 90;
-                col52.ColumnType = FControls.GridColumnType.Amount;
-                col52.ReadOnly = true;
-                col52.Name = "mBAIDConversionRate";
-                col52.Precision = 10;
-                col52.Hidden = true;
-                fgAdjustment.AddColumnToGrid(col52);
+                FControls.GridColumnDetails colBAIDConversionRate = new FControls.GridColumnDetails();
+                colBAIDConversionRate.DataType = FControls.ColumnDataType.Number;
+                colBAIDConversionRate.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
+                colBAIDConversionRate.DataPropertyname = "mBAIDConversionRate";
+                colBAIDConversionRate.Width = 90;
+                colBAIDConversionRate.ColumnType = FControls.GridColumnType.Amount;
+                colBAIDConversionRate.ReadOnly = true;
+                colBAIDConversionRate.Name = "mBAIDConversionRate";
+                colBAIDConversionRate.Precision = 10;
+                colBAIDConversionRate.Hidden = true;
+                fgAdjustment.AddColumnToGrid(colBAIDConversionRate);
 
-                FControls.GridColumnDetails col53 = new FControls.GridColumnDetails();
-                col53.DataType = FControls.ColumnDataType.Number;
-                col53.HeaderText = GlobalPref.GetResourceValueResx("colInvoiceCurrency");
-                col53.DataPropertyname = "mBAIDInvoiceCurrency";
-                col53.Width = 115;
-                col53.ColumnType = FControls.GridColumnType.Amount;
-                col53.ReadOnly = true;
-                col53.ShowTotal = true;
-                col53.Name = "mBAIDInvoiceCurrency";
-                col53.Precision = DecimalPrecisionVal.GetDecimalPrescison();
-                col53.Hidden = true;
-                fgAdjustment.AddColumnToGrid(col53);
+                FControls.GridColumnDetails colBAIDInvoiceCurrency = new FControls.GridColumnDetails();
+                colBAIDInvoiceCurrency.DataType = FControls.ColumnDataType.Number;
+                colBAIDInvoiceCurrency.HeaderText = GlobalPref.GetResourceValueResx("colInvoiceCurrency");
+                colBAIDInvoiceCurrency.DataPropertyname = "mBAIDInvoiceCurrency";
+                colBAIDInvoiceCurrency.Width = 115;
+                colBAIDInvoiceCurrency.ColumnType = FControls.GridColumnType.Amount;
+                colBAIDInvoiceCurrency.ReadOnly = true;
+                colBAIDInvoiceCurrency.ShowTotal = true;
+                colBAIDInvoiceCurrency.Name = "mBAIDInvoiceCurrency";
+                colBAIDInvoiceCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                colBAIDInvoiceCurrency.Hidden = true;
+                fgAdjustment.AddColumnToGrid(colBAIDInvoiceCurrency);
 
-                FControls.GridColumnDetails col53fr = new FControls.GridColumnDetails();
-                col53fr.DataType = FControls.ColumnDataType.Number;
-                col53fr.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
-                col53fr.DataPropertyname = "mBAIDLocalConversionRate";
-                col53fr.Width = 150;
-                col53fr.ColumnType = FControls.GridColumnType.Amount;
-                col53fr.ReadOnly = true;
-                col53fr.Name = "mBAIDLocalConversionRate";
-                col53fr.Hidden = true;
-                col53fr.Precision = 10;
+                FControls.GridColumnDetails colBAIDLocalConversionRate = new FControls.GridColumnDetails();
+                colBAIDLocalConversionRate.DataType = FControls.ColumnDataType.Number;
+                colBAIDLocalConversionRate.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
+                colBAIDLocalConversionRate.DataPropertyname = "mBAIDLocalConversionRate";
+                colBAIDLocalConversionRate.Width = 150;
+                colBAIDLocalConversionRate.ColumnType = FControls.GridColumnType.Amount;
+                colBAIDLocalConversionRate.ReadOnly = true;
+                colBAIDLocalConversionRate.Name = "mBAIDLocalConversionRate";
+                colBAIDLocalConversionRate.Hidden = true;
+                colBAIDLocalConversionRate.Precision = 10;
                 dWidth = dWidth + 150;
-                col53fr.GroupHeader = GlobalPref.GetResourceValueResx("colBillAmountonInvoiceDate");
-                fgAdjustment.AddColumnToGrid(col53fr);
+                colBAIDLocalConversionRate.GroupHeader = GlobalPref.GetResourceValueResx("colBillAmountonInvoiceDate");
+                fgAdjustment.AddColumnToGrid(colBAIDLocalConversionRate);
 
-                FControls.GridColumnDetails col53frFgn = new FControls.GridColumnDetails();
-                col53frFgn.DataType = FControls.ColumnDataType.Number;
-                col53frFgn.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency");
-                col53frFgn.DataPropertyname = "mBAIDLocalCurrency";
-                col53frFgn.Width = 150;
-                col53frFgn.ColumnType = FControls.GridColumnType.Amount;
-                col53frFgn.ReadOnly = true;
-                col53frFgn.Name = "mBAIDLocalCurrency";
-                col53frFgn.ShowTotal = true;
-                col53frFgn.Hidden = true;
-                col53frFgn.Precision = DecimalPrecisionVal.GetDecimalPrescison();
-                col53frFgn.GroupHeader = GlobalPref.GetResourceValueResx("colBillAmountonInvoiceDate");
+                FControls.GridColumnDetails colBAIDLocalCurrency = new FControls.GridColumnDetails();
+                colBAIDLocalCurrency.DataType = FControls.ColumnDataType.Number;
+                colBAIDLocalCurrency.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency");
+                colBAIDLocalCurrency.DataPropertyname = "mBAIDLocalCurrency";
+                colBAIDLocalCurrency.Width = 150;
+                colBAIDLocalCurrency.ColumnType = FControls.GridColumnType.Amount;
+                colBAIDLocalCurrency.ReadOnly = true;
+                colBAIDLocalCurrency.Name = "mBAIDLocalCurrency";
+                colBAIDLocalCurrency.ShowTotal = true;
+                colBAIDLocalCurrency.Hidden = true;
+                colBAIDLocalCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                colBAIDLocalCurrency.GroupHeader = GlobalPref.GetResourceValueResx("colBillAmountonInvoiceDate");
                 dWidth = dWidth + 150;
-                fgAdjustment.AddColumnToGrid(col53frFgn);
+                fgAdjustment.AddColumnToGrid(colBAIDLocalCurrency);
 
-                FControls.GridColumnDetails col7 = new FControls.GridColumnDetails();
-                col7.DataType = FControls.ColumnDataType.Number;
+                FControls.GridColumnDetails colAAIDBaseCurrency = new FControls.GridColumnDetails();
+                colAAIDBaseCurrency.DataType = FControls.ColumnDataType.Number;
                 if (!m_bBaseCurrencyOnly || bMaintainInInvoiceCurrency)
                 {
-                    col7.HeaderText = GlobalPref.GetResourceValueResx("colBaseCurrency");
+                    colAAIDBaseCurrency.HeaderText = GlobalPref.GetResourceValueResx("colBaseCurrency");
                 }
-                col7.DataPropertyname = "mAAIDBaseCurrency";
-                col7.Width = 100;
-                col7.ColumnType = FControls.GridColumnType.Amount;
-                col7.ReadOnly = false;
-                col7.ShowTotal = true;
-                col7.Precision = DecimalPrecisionVal.GetDecimalPrescison();
-                col7.Name = "mAAIDBaseCurrency";
+                colAAIDBaseCurrency.DataPropertyname = "mAAIDBaseCurrency";
+                colAAIDBaseCurrency.Width = 100;
+                colAAIDBaseCurrency.ColumnType = FControls.GridColumnType.Amount;
+                colAAIDBaseCurrency.ReadOnly = false;
+                colAAIDBaseCurrency.ShowTotal = true;
+                colAAIDBaseCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                colAAIDBaseCurrency.Name = "mAAIDBaseCurrency";
                 // Index 1 of cboAdjustBills hides the adjustment amount and shows the
                 // advance-adjustment columns instead. Index 0 does the opposite, as the checks on
-                // col9 and col10 below show.
+                // colAAdIDBaseCurrency and colAAdIDInvoiceCurrency below show.
                 if (cboAdjustBills.SelectedIndex == 1)
                 {
-                    col7.Hidden = true;
+                    colAAIDBaseCurrency.Hidden = true;
                 }
                 else
                 {
@@ -372,125 +372,125 @@ namespace Focus.Transactions.UI
                 }
                 if (!m_bBaseCurrencyOnly || bMaintainInInvoiceCurrency)
                 {
-                    col7.GroupHeader = GlobalPref.GetResourceValueResx("colAdjustmentAmount");
+                    colAAIDBaseCurrency.GroupHeader = GlobalPref.GetResourceValueResx("colAdjustmentAmount");
                 }
-                fgAdjustment.AddColumnToGrid(col7);
+                fgAdjustment.AddColumnToGrid(colAAIDBaseCurrency);
 
-                FControls.GridColumnDetails col8 = new FControls.GridColumnDetails();
-                col8.DataType = FControls.ColumnDataType.Number;
-                col8.HeaderText = GlobalPref.GetResourceValueResx("colBillCurrency");
-                col8.DataPropertyname = "mAAIDInvoiceCurrency";
-                col8.Width = 90;
-                col8.ColumnType = FControls.GridColumnType.Amount;
-                col8.ReadOnly = true;
-                col8.ShowTotal = false;
-                col8.Name = "mAAIDInvoiceCurrency";
-                col8.Precision = DecimalPrecisionVal.GetDecimalPrescison();
-                col8.Hidden = true;
-                fgAdjustment.AddColumnToGrid(col8);
+                FControls.GridColumnDetails colAAIDInvoiceCurrency = new FControls.GridColumnDetails();
+                colAAIDInvoiceCurrency.DataType = FControls.ColumnDataType.Number;
+                colAAIDInvoiceCurrency.HeaderText = GlobalPref.GetResourceValueResx("colBillCurrency");
+                colAAIDInvoiceCurrency.DataPropertyname = "mAAIDInvoiceCurrency";
+                colAAIDInvoiceCurrency.Width = 90;
+                colAAIDInvoiceCurrency.ColumnType = FControls.GridColumnType.Amount;
+                colAAIDInvoiceCurrency.ReadOnly = true;
+                colAAIDInvoiceCurrency.ShowTotal = false;
+                colAAIDInvoiceCurrency.Name = "mAAIDInvoiceCurrency";
+                colAAIDInvoiceCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                colAAIDInvoiceCurrency.Hidden = true;
+                fgAdjustment.AddColumnToGrid(colAAIDInvoiceCurrency);
 
-                FControls.GridColumnDetails col810 = new FControls.GridColumnDetails();
-                col810.DataType = FControls.ColumnDataType.Number;
-                col810.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency");
-                col810.DataPropertyname = "mAAIDLocalCurrency";
-                col810.Width = 150;
-                col810.ColumnType = FControls.GridColumnType.Amount;
-                col810.ReadOnly = true;
-                col810.Name = "mAAIDLocalCurrency";
-                col810.ShowTotal = true;
-                col810.Hidden = true;
-                col810.Precision = DecimalPrecisionVal.GetDecimalPrescison();
-                fgAdjustment.AddColumnToGrid(col810);
+                FControls.GridColumnDetails colAAIDLocalCurrency = new FControls.GridColumnDetails();
+                colAAIDLocalCurrency.DataType = FControls.ColumnDataType.Number;
+                colAAIDLocalCurrency.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency");
+                colAAIDLocalCurrency.DataPropertyname = "mAAIDLocalCurrency";
+                colAAIDLocalCurrency.Width = 150;
+                colAAIDLocalCurrency.ColumnType = FControls.GridColumnType.Amount;
+                colAAIDLocalCurrency.ReadOnly = true;
+                colAAIDLocalCurrency.Name = "mAAIDLocalCurrency";
+                colAAIDLocalCurrency.ShowTotal = true;
+                colAAIDLocalCurrency.Hidden = true;
+                colAAIDLocalCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                fgAdjustment.AddColumnToGrid(colAAIDLocalCurrency);
 
-                FControls.GridColumnDetails col9 = new FControls.GridColumnDetails();
-                col9.DataType = FControls.ColumnDataType.Number;
+                FControls.GridColumnDetails colAAdIDBaseCurrency = new FControls.GridColumnDetails();
+                colAAdIDBaseCurrency.DataType = FControls.ColumnDataType.Number;
                 if (!m_bBaseCurrencyOnly || bMaintainInInvoiceCurrency)
                 {
-                    col9.HeaderText = GlobalPref.GetResourceValueResx("colBaseCurrency");
+                    colAAdIDBaseCurrency.HeaderText = GlobalPref.GetResourceValueResx("colBaseCurrency");
                 }
                 else
                 {
-                    col9.HeaderText = GlobalPref.GetResourceValueResx("colAdvanceAdjustment");
+                    colAAdIDBaseCurrency.HeaderText = GlobalPref.GetResourceValueResx("colAdvanceAdjustment");
                 }
-                col9.DataPropertyname = "mAAdIDBaseCurrency";
-                col9.Width = 100;
-                col9.ColumnType = FControls.GridColumnType.Amount;
-                col9.ReadOnly = false;
-                col9.ShowTotal = true;
-                col9.Precision = DecimalPrecisionVal.GetDecimalPrescison();
-                col9.Name = "mAAdIDBaseCurrency";
-                // This must stay the mirror image of the col7 check, so that only one of the two
+                colAAdIDBaseCurrency.DataPropertyname = "mAAdIDBaseCurrency";
+                colAAdIDBaseCurrency.Width = 100;
+                colAAdIDBaseCurrency.ColumnType = FControls.GridColumnType.Amount;
+                colAAdIDBaseCurrency.ReadOnly = false;
+                colAAdIDBaseCurrency.ShowTotal = true;
+                colAAdIDBaseCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                colAAdIDBaseCurrency.Name = "mAAdIDBaseCurrency";
+                // This must stay the mirror image of the colAAIDBaseCurrency check, so that only one of the two
                 // base-amount columns is visible at a time. CheckedChanged reads its pick amount
                 // from whichever of the two matches cboAdjustBills.SelectedIndex.
                 if (cboAdjustBills.SelectedIndex == 0)
                 {
-                    col9.Hidden = true;
+                    colAAdIDBaseCurrency.Hidden = true;
                 }
                 else
                 {
                     dWidth = dWidth + 100;
                 }
-                fgAdjustment.AddColumnToGrid(col9);
+                fgAdjustment.AddColumnToGrid(colAAdIDBaseCurrency);
 
-                FControls.GridColumnDetails col10 = new FControls.GridColumnDetails();
-                col10.DataType = FControls.ColumnDataType.Number;
-                col10.HeaderText = GlobalPref.GetResourceValueResx("colBillCurrency");
-                col10.DataPropertyname = "mAAdIDInvoiceCurrency";
-                col10.Width = 90;
-                col10.ColumnType = FControls.GridColumnType.Amount;
-                col10.ReadOnly = true;
-                col10.Name = "mAAdIDInvoiceCurrency";
-                col10.ShowTotal = false;
-                col10.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                FControls.GridColumnDetails colAAdIDInvoiceCurrency = new FControls.GridColumnDetails();
+                colAAdIDInvoiceCurrency.DataType = FControls.ColumnDataType.Number;
+                colAAdIDInvoiceCurrency.HeaderText = GlobalPref.GetResourceValueResx("colBillCurrency");
+                colAAdIDInvoiceCurrency.DataPropertyname = "mAAdIDInvoiceCurrency";
+                colAAdIDInvoiceCurrency.Width = 90;
+                colAAdIDInvoiceCurrency.ColumnType = FControls.GridColumnType.Amount;
+                colAAdIDInvoiceCurrency.ReadOnly = true;
+                colAAdIDInvoiceCurrency.Name = "mAAdIDInvoiceCurrency";
+                colAAdIDInvoiceCurrency.ShowTotal = false;
+                colAAdIDInvoiceCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
                 if (cboAdjustBills.SelectedIndex == 0)
                 {
-                    col10.Hidden = true;
+                    colAAdIDInvoiceCurrency.Hidden = true;
                 }
                 else
                 {
                     dWidth = dWidth + 90;
                 }
-                fgAdjustment.AddColumnToGrid(col10);
+                fgAdjustment.AddColumnToGrid(colAAdIDInvoiceCurrency);
 
-                FControls.GridColumnDetails col1011 = new FControls.GridColumnDetails();
-                col1011.DataType = FControls.ColumnDataType.Number;
-                col1011.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency");
-                col1011.DataPropertyname = "mAAdIDLocalCurrency";
-                col1011.Width = 150;
-                col1011.ColumnType = FControls.GridColumnType.Amount;
-                col1011.ReadOnly = true;
-                col1011.Name = "mAAdIDLocalCurrency";
-                col1011.ShowTotal = true;
-                col1011.Precision = DecimalPrecisionVal.GetDecimalPrescison();
-                col1011.Hidden = true;
-                col1011.GroupHeader = GlobalPref.GetResourceValueResx("colAdvanceAdjustment");
-                fgAdjustment.AddColumnToGrid(col1011);
+                FControls.GridColumnDetails colAAdIDLocalCurrency = new FControls.GridColumnDetails();
+                colAAdIDLocalCurrency.DataType = FControls.ColumnDataType.Number;
+                colAAdIDLocalCurrency.HeaderText = GlobalPref.GetResourceValueResx("colLocalCurrency");
+                colAAdIDLocalCurrency.DataPropertyname = "mAAdIDLocalCurrency";
+                colAAdIDLocalCurrency.Width = 150;
+                colAAdIDLocalCurrency.ColumnType = FControls.GridColumnType.Amount;
+                colAAdIDLocalCurrency.ReadOnly = true;
+                colAAdIDLocalCurrency.Name = "mAAdIDLocalCurrency";
+                colAAdIDLocalCurrency.ShowTotal = true;
+                colAAdIDLocalCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                colAAdIDLocalCurrency.Hidden = true;
+                colAAdIDLocalCurrency.GroupHeader = GlobalPref.GetResourceValueResx("colAdvanceAdjustment");
+                fgAdjustment.AddColumnToGrid(colAAdIDLocalCurrency);
 
-                FControls.GridColumnDetails col11000 = new FControls.GridColumnDetails();
-                col11000.DataType = FControls.ColumnDataType.Number;
-                col11000.HeaderText = GlobalPref.GetResourceValueResx("colExchangeDifference");
-                col11000.DataPropertyname = "mExchangeDifference";
-                col11000.Width = 90;
-                col11000.ColumnType = FControls.GridColumnType.Amount;
-                col11000.ReadOnly = true;
-                col11000.Name = "mExchangeDifference";
-                col11000.ShowTotal = true;
-                col11000.Precision = DecimalPrecisionVal.GetDecimalPrescison();
-                col11000.Hidden = true;
-                fgAdjustment.AddColumnToGrid(col11000);
+                FControls.GridColumnDetails colExchangeDifference = new FControls.GridColumnDetails();
+                colExchangeDifference.DataType = FControls.ColumnDataType.Number;
+                colExchangeDifference.HeaderText = GlobalPref.GetResourceValueResx("colExchangeDifference");
+                colExchangeDifference.DataPropertyname = "mExchangeDifference";
+                colExchangeDifference.Width = 90;
+                colExchangeDifference.ColumnType = FControls.GridColumnType.Amount;
+                colExchangeDifference.ReadOnly = true;
+                colExchangeDifference.Name = "mExchangeDifference";
+                colExchangeDifference.ShowTotal = true;
+                colExchangeDifference.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                colExchangeDifference.Hidden = true;
+                fgAdjustment.AddColumnToGrid(colExchangeDifference);
 
-                FControls.GridColumnDetails col12000 = new FControls.GridColumnDetails();
-                col12000.DataType = FControls.ColumnDataType.Number;
-                col12000.HeaderText = GlobalPref.GetResourceValueResx("colLocalExchangeDifference");
-                col12000.DataPropertyname = "mLocalExchangeDiff";
-                col12000.Width = 90;
-                col12000.ColumnType = FControls.GridColumnType.Amount;
-                col12000.ReadOnly = true;
-                col12000.Name = "mLocalExchangeDiff";
-                col12000.ShowTotal = true;
-                col12000.Hidden = true;
-                col12000.Precision = DecimalPrecisionVal.GetDecimalPrescison();
-                fgAdjustment.AddColumnToGrid(col12000);
+                FControls.GridColumnDetails colLocalExchangeDiff = new FControls.GridColumnDetails();
+                colLocalExchangeDiff.DataType = FControls.ColumnDataType.Number;
+                colLocalExchangeDiff.HeaderText = GlobalPref.GetResourceValueResx("colLocalExchangeDifference");
+                colLocalExchangeDiff.DataPropertyname = "mLocalExchangeDiff";
+                colLocalExchangeDiff.Width = 90;
+                colLocalExchangeDiff.ColumnType = FControls.GridColumnType.Amount;
+                colLocalExchangeDiff.ReadOnly = true;
+                colLocalExchangeDiff.Name = "mLocalExchangeDiff";
+                colLocalExchangeDiff.ShowTotal = true;
+                colLocalExchangeDiff.Hidden = true;
+                colLocalExchangeDiff.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+                fgAdjustment.AddColumnToGrid(colLocalExchangeDiff);
 
                 FControls.GridColumnDetails colNarration = new FControls.GridColumnDetails();
                 colNarration.DataType = FControls.ColumnDataType.String;
@@ -512,14 +512,14 @@ namespace Focus.Transactions.UI
 
                 fgAdjustment.AddColumnToGrid(colNarration);
 
-                FControls.GridColumnDetails col23 = new FControls.GridColumnDetails();
-                col23.Hidden = true;
-                col23.DataType = FControls.ColumnDataType.Decimal;
-                col23.HeaderText = GlobalPref.GetResourceValueResx("colYearId");
-                col23.DataPropertyname = "iYearId";
-                col23.Name = "iRefType";
-                col23.Hidden = true;
-                fgAdjustment.AddColumnToGrid(col23);                
+                FControls.GridColumnDetails colYearId = new FControls.GridColumnDetails();
+                colYearId.Hidden = true;
+                colYearId.DataType = FControls.ColumnDataType.Decimal;
+                colYearId.HeaderText = GlobalPref.GetResourceValueResx("colYearId");
+                colYearId.DataPropertyname = "iYearId";
+                colYearId.Name = "iRefType";
+                colYearId.Hidden = true;
+                fgAdjustment.AddColumnToGrid(colYearId);                
 
                 fgAdjustment.RowHeaderVisible = true;
                 fgAdjustment.ShowSerialNumber = true;
