@@ -636,12 +636,9 @@ namespace Focus.Transactions.UI
                     // gap.
                     if (m_arrInstallments.Length > 1)
                     {
-                        Date d1 = new Date(m_arrInstallments[0].dDueDate, GlobalPref.CalType);
-                        Date d2 = new Date(m_arrInstallments[1].dDueDate, GlobalPref.CalType);
-                        Date d3 = new Date(m_arrInstallments[0].dDueDate, GlobalPref.CalType);
-                        // d3 is the same date as d1, so the gap is the difference between the
-                        // second and first due dates.
-                        intervalGap = d2 - d3;
+                        Date dtFirstDue = new Date(m_arrInstallments[0].dDueDate, GlobalPref.CalType);
+                        Date dtSecondDue = new Date(m_arrInstallments[1].dDueDate, GlobalPref.CalType);
+                        intervalGap = dtSecondDue - dtFirstDue;
                     }
                     else
                     {
