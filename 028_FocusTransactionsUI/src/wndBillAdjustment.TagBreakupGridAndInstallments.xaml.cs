@@ -154,25 +154,25 @@ namespace Focus.Transactions.UI
             theCurrencyId.Hidden = true;
             fgTagWiseBreakUp.AddColumnToGrid(theCurrencyId);
 
-            GridColumnDetails theITag = new GridColumnDetails();
-            theITag.Hidden = true;
-            theITag.DataType = ColumnDataType.Integer;
-            theITag.HeaderText = GlobalPref.GetResourceValueResx("colAPTag");
-            theITag.DataPropertyname = "iARTag";
-            theITag.Name = "iARTag";
-            theITag.Hidden = true;
-            theITag.DataType = ColumnDataType.Integer;
-            fgTagWiseBreakUp.AddColumnToGrid(theITag);
+            GridColumnDetails theARTag = new GridColumnDetails();
+            theARTag.Hidden = true;
+            theARTag.DataType = ColumnDataType.Integer;
+            theARTag.HeaderText = GlobalPref.GetResourceValueResx("colAPTag");
+            theARTag.DataPropertyname = "iARTag";
+            theARTag.Name = "iARTag";
+            theARTag.Hidden = true;
+            theARTag.DataType = ColumnDataType.Integer;
+            fgTagWiseBreakUp.AddColumnToGrid(theARTag);
 
-            GridColumnDetails theICode = new GridColumnDetails();
-            theICode.Hidden = true;
-            theICode.DataType = ColumnDataType.Integer;
-            theICode.HeaderText = GlobalPref.GetResourceValueResx("colCode");
-            theICode.DataPropertyname = "iAPTag";
-            theICode.Name = "iAPTag";
-            theICode.Hidden = true;
-            theICode.DataType = ColumnDataType.Integer;
-            fgTagWiseBreakUp.AddColumnToGrid(theICode);
+            GridColumnDetails theAPTag = new GridColumnDetails();
+            theAPTag.Hidden = true;
+            theAPTag.DataType = ColumnDataType.Integer;
+            theAPTag.HeaderText = GlobalPref.GetResourceValueResx("colCode");
+            theAPTag.DataPropertyname = "iAPTag";
+            theAPTag.Name = "iAPTag";
+            theAPTag.Hidden = true;
+            theAPTag.DataType = ColumnDataType.Integer;
+            fgTagWiseBreakUp.AddColumnToGrid(theAPTag);
 
 
             //Non-Editable
@@ -378,17 +378,17 @@ namespace Focus.Transactions.UI
             theLocalCurrency.GroupHeader = "Bill Amount Transaction Date";
             fgTagWiseBreakUp.AddColumnToGrid(theLocalCurrency);
 
-            GridColumnDetails theConvRate2 = new GridColumnDetails();
-            theConvRate2.DataType = ColumnDataType.Decimal;
-            theConvRate2.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
-            theConvRate2.DataPropertyname = "mBAIDConversionRate";
-            theConvRate2.Width = 150;
-            theConvRate2.ColumnType = GridColumnType.Formatted;
-            theConvRate2.ReadOnly = true;
-            theConvRate2.Name = "mBAIDConversionRate";
-            theConvRate2.Hidden = true;
-            theConvRate2.Precision = 6;
-            fgTagWiseBreakUp.AddColumnToGrid(theConvRate2);
+            GridColumnDetails theInvoiceConvRate = new GridColumnDetails();
+            theInvoiceConvRate.DataType = ColumnDataType.Decimal;
+            theInvoiceConvRate.HeaderText = GlobalPref.GetResourceValueResx("colConvRate");
+            theInvoiceConvRate.DataPropertyname = "mBAIDConversionRate";
+            theInvoiceConvRate.Width = 150;
+            theInvoiceConvRate.ColumnType = GridColumnType.Formatted;
+            theInvoiceConvRate.ReadOnly = true;
+            theInvoiceConvRate.Name = "mBAIDConversionRate";
+            theInvoiceConvRate.Hidden = true;
+            theInvoiceConvRate.Precision = 6;
+            fgTagWiseBreakUp.AddColumnToGrid(theInvoiceConvRate);
 
             GridColumnDetails theInvCurrency = new GridColumnDetails();
             theInvCurrency.DataType = ColumnDataType.Decimal;
@@ -431,30 +431,30 @@ namespace Focus.Transactions.UI
             theAmountAdjustedInvCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
             fgTagWiseBreakUp.AddColumnToGrid(theAmountAdjustedInvCurrency);
 
-            GridColumnDetails theAmountAdustedBase = new GridColumnDetails();
-            theAmountAdustedBase.DataType = ColumnDataType.Decimal;
-            theAmountAdustedBase.DataPropertyname = "mAAdIDBaseCurrency";
-            theAmountAdustedBase.Width = 150;
-            theAmountAdustedBase.ColumnType = GridColumnType.Formatted;
-            theAmountAdustedBase.ReadOnly = false;
-            theAmountAdustedBase.ShowTotal = false;
-            theAmountAdustedBase.Name = "mAAdIDBaseCurrency";
-            theAmountAdustedBase.Hidden = true;
-            theAmountAdustedBase.Precision = DecimalPrecisionVal.GetDecimalPrescison();
-            fgTagWiseBreakUp.AddColumnToGrid(theAmountAdustedBase);
+            GridColumnDetails theAdvanceAdjustedBase = new GridColumnDetails();
+            theAdvanceAdjustedBase.DataType = ColumnDataType.Decimal;
+            theAdvanceAdjustedBase.DataPropertyname = "mAAdIDBaseCurrency";
+            theAdvanceAdjustedBase.Width = 150;
+            theAdvanceAdjustedBase.ColumnType = GridColumnType.Formatted;
+            theAdvanceAdjustedBase.ReadOnly = false;
+            theAdvanceAdjustedBase.ShowTotal = false;
+            theAdvanceAdjustedBase.Name = "mAAdIDBaseCurrency";
+            theAdvanceAdjustedBase.Hidden = true;
+            theAdvanceAdjustedBase.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+            fgTagWiseBreakUp.AddColumnToGrid(theAdvanceAdjustedBase);
 
-            GridColumnDetails theAmountAdjustedInvCurrency2 = new GridColumnDetails();
-            theAmountAdjustedInvCurrency2.DataType = ColumnDataType.Decimal;
-            theAmountAdjustedInvCurrency2.HeaderText = GlobalPref.GetResourceValueResx("colInvoiceCurrency");
-            theAmountAdjustedInvCurrency2.DataPropertyname = "mAAdIDInvoiceCurrency";
-            theAmountAdjustedInvCurrency2.Width = 150;
-            theAmountAdjustedInvCurrency2.ColumnType = GridColumnType.Formatted;
-            theAmountAdjustedInvCurrency2.ReadOnly = true;
-            theAmountAdjustedInvCurrency2.Name = "mAAdIDInvoiceCurrency";
-            theAmountAdjustedInvCurrency2.ShowTotal = false;
-            theAmountAdjustedInvCurrency2.Hidden = true;
-            theAmountAdjustedInvCurrency2.Precision = DecimalPrecisionVal.GetDecimalPrescison();
-            fgTagWiseBreakUp.AddColumnToGrid(theAmountAdjustedInvCurrency2);
+            GridColumnDetails theAdvanceAdjustedInvCurrency = new GridColumnDetails();
+            theAdvanceAdjustedInvCurrency.DataType = ColumnDataType.Decimal;
+            theAdvanceAdjustedInvCurrency.HeaderText = GlobalPref.GetResourceValueResx("colInvoiceCurrency");
+            theAdvanceAdjustedInvCurrency.DataPropertyname = "mAAdIDInvoiceCurrency";
+            theAdvanceAdjustedInvCurrency.Width = 150;
+            theAdvanceAdjustedInvCurrency.ColumnType = GridColumnType.Formatted;
+            theAdvanceAdjustedInvCurrency.ReadOnly = true;
+            theAdvanceAdjustedInvCurrency.Name = "mAAdIDInvoiceCurrency";
+            theAdvanceAdjustedInvCurrency.ShowTotal = false;
+            theAdvanceAdjustedInvCurrency.Hidden = true;
+            theAdvanceAdjustedInvCurrency.Precision = DecimalPrecisionVal.GetDecimalPrescison();
+            fgTagWiseBreakUp.AddColumnToGrid(theAdvanceAdjustedInvCurrency);
 
             GridColumnDetails theExchDiff = new GridColumnDetails();
             theExchDiff.DataType = ColumnDataType.Decimal;
