@@ -663,22 +663,22 @@ namespace Focus.Transactions.UI
                 objClmnActDiscountAmount.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
                 fgAdjustment.AddColumnToGrid(objClmnActDiscountAmount);
 
-                GridColumnDetails objClmnActDiscountAmount2 = new GridColumnDetails();
-                objClmnActDiscountAmount2.DataType = ColumnDataType.DecimalColumn;
+                GridColumnDetails objClmnActDiscountAmountTC = new GridColumnDetails();
+                objClmnActDiscountAmountTC.DataType = ColumnDataType.DecimalColumn;
 
-                objClmnActDiscountAmount2.HeaderText = "Eligible Discount";
-                objClmnActDiscountAmount2.DataPropertyname = "dActualDiscountAmountTC";
-                objClmnActDiscountAmount2.Width = 90;
-                objClmnActDiscountAmount2.ColumnType = GridColumnType.NumericTextBox;
-                objClmnActDiscountAmount2.ReadOnly = true;
-                objClmnActDiscountAmount2.Name = "dActualDiscountAmountTC";
-                objClmnActDiscountAmount2.ShowTotal = true;
-                objClmnActDiscountAmount2.Precision = m_iPrecision;
+                objClmnActDiscountAmountTC.HeaderText = "Eligible Discount";
+                objClmnActDiscountAmountTC.DataPropertyname = "dActualDiscountAmountTC";
+                objClmnActDiscountAmountTC.Width = 90;
+                objClmnActDiscountAmountTC.ColumnType = GridColumnType.NumericTextBox;
+                objClmnActDiscountAmountTC.ReadOnly = true;
+                objClmnActDiscountAmountTC.Name = "dActualDiscountAmountTC";
+                objClmnActDiscountAmountTC.ShowTotal = true;
+                objClmnActDiscountAmountTC.Precision = m_iPrecision;
                 // This is the TC side of the eligible discount pair. It can be visible only when
                 // bMaintainInInvoiceCurrency is set, and m_RemoveDiscountColumn still decides.
-                objClmnActDiscountAmount2.Hidden = bMaintainInInvoiceCurrency ? m_RemoveDiscountColumn : true;
-                objClmnActDiscountAmount2.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
-                fgAdjustment.AddColumnToGrid(objClmnActDiscountAmount2);
+                objClmnActDiscountAmountTC.Hidden = bMaintainInInvoiceCurrency ? m_RemoveDiscountColumn : true;
+                objClmnActDiscountAmountTC.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
+                fgAdjustment.AddColumnToGrid(objClmnActDiscountAmountTC);
 
 
                 GridColumnDetails objClmntAmount = new GridColumnDetails();
@@ -697,21 +697,21 @@ namespace Focus.Transactions.UI
                 objClmntAmount.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
                 fgAdjustment.AddColumnToGrid(objClmntAmount);
 
-                GridColumnDetails objClmntAmount2 = new GridColumnDetails();
-                objClmntAmount2.DataType = ColumnDataType.DecimalColumn;
+                GridColumnDetails objClmntAmountTC = new GridColumnDetails();
+                objClmntAmountTC.DataType = ColumnDataType.DecimalColumn;
 
-                objClmntAmount2.HeaderText = "Actual Discount";
-                objClmntAmount2.DataPropertyname = "dDiscountAmountTC";
-                objClmntAmount2.Width = 90;
-                objClmntAmount2.ColumnType = GridColumnType.NumericTextBox;
-                objClmntAmount2.ReadOnly = true;
-                objClmntAmount2.Name = "dDiscountAmountTC";
-                objClmntAmount2.ShowTotal = true;
-                objClmntAmount2.Precision = m_iPrecision;
-                objClmntAmount2.Hidden = bMaintainInInvoiceCurrency ? m_RemoveDiscountColumn : true;
-                objClmntAmount2.Sort = true;
-                objClmntAmount2.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
-                fgAdjustment.AddColumnToGrid(objClmntAmount2);
+                objClmntAmountTC.HeaderText = "Actual Discount";
+                objClmntAmountTC.DataPropertyname = "dDiscountAmountTC";
+                objClmntAmountTC.Width = 90;
+                objClmntAmountTC.ColumnType = GridColumnType.NumericTextBox;
+                objClmntAmountTC.ReadOnly = true;
+                objClmntAmountTC.Name = "dDiscountAmountTC";
+                objClmntAmountTC.ShowTotal = true;
+                objClmntAmountTC.Precision = m_iPrecision;
+                objClmntAmountTC.Hidden = bMaintainInInvoiceCurrency ? m_RemoveDiscountColumn : true;
+                objClmntAmountTC.Sort = true;
+                objClmntAmountTC.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
+                fgAdjustment.AddColumnToGrid(objClmntAmountTC);
 
 
                 GridColumnDetails objColUserPayAccId = new GridColumnDetails();
@@ -747,21 +747,21 @@ namespace Focus.Transactions.UI
                 objClmntPreviousAdjustedAmount.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
                 fgAdjustment.AddColumnToGrid(objClmntPreviousAdjustedAmount);
 
-                GridColumnDetails objClmntPreviousAdjustedAmount2 = new GridColumnDetails();
-                objClmntPreviousAdjustedAmount2.DataType = ColumnDataType.DecimalColumn;
+                GridColumnDetails objClmntPreviousAdjustedAmountTC = new GridColumnDetails();
+                objClmntPreviousAdjustedAmountTC.DataType = ColumnDataType.DecimalColumn;
 
-                objClmntPreviousAdjustedAmount2.HeaderText = "Previous Adjusted Amount";
-                objClmntPreviousAdjustedAmount2.DataPropertyname = "dPreviousAdjustedAmountTC";
-                objClmntPreviousAdjustedAmount2.Width = 90;
-                objClmntPreviousAdjustedAmount2.ColumnType = GridColumnType.NumericTextBox;
-                objClmntPreviousAdjustedAmount2.ReadOnly = true;
-                objClmntPreviousAdjustedAmount2.Name = "dPreviousAdjustedAmountTC";
-                objClmntPreviousAdjustedAmount2.ShowTotal = false;
-                objClmntPreviousAdjustedAmount2.Precision = m_iPrecision;
-                objClmntPreviousAdjustedAmount2.Hidden = !bMaintainInInvoiceCurrency;
-                objClmntPreviousAdjustedAmount2.Sort = true;
-                objClmntPreviousAdjustedAmount2.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
-                fgAdjustment.AddColumnToGrid(objClmntPreviousAdjustedAmount2);
+                objClmntPreviousAdjustedAmountTC.HeaderText = "Previous Adjusted Amount";
+                objClmntPreviousAdjustedAmountTC.DataPropertyname = "dPreviousAdjustedAmountTC";
+                objClmntPreviousAdjustedAmountTC.Width = 90;
+                objClmntPreviousAdjustedAmountTC.ColumnType = GridColumnType.NumericTextBox;
+                objClmntPreviousAdjustedAmountTC.ReadOnly = true;
+                objClmntPreviousAdjustedAmountTC.Name = "dPreviousAdjustedAmountTC";
+                objClmntPreviousAdjustedAmountTC.ShowTotal = false;
+                objClmntPreviousAdjustedAmountTC.Precision = m_iPrecision;
+                objClmntPreviousAdjustedAmountTC.Hidden = !bMaintainInInvoiceCurrency;
+                objClmntPreviousAdjustedAmountTC.Sort = true;
+                objClmntPreviousAdjustedAmountTC.ColumnAlignment = Common.DataStructs.ColumnAlignment.AlignRight;
+                fgAdjustment.AddColumnToGrid(objClmntPreviousAdjustedAmountTC);
 
                 // This is a hidden check column bound to SavedRecord. It stays in the data so rows
                 // that were already saved can be told apart without showing the flag.
