@@ -408,16 +408,16 @@ namespace Focus.Transactions.Web
             }
             objTran.m_objCalType = GetCalType(strSessionId);
             objTran.m_lstLoadedVouchers = bCheckForDuplicacySettings ? null : lst;
-            var lst1 = lstVouchersFieldSettings.Where(p => p.ID == iCompId &&
+            var arrVoucherFieldSettings = lstVouchersFieldSettings.Where(p => p.ID == iCompId &&
                  (p.Tag as VoucherFieldData).iVoucherType == iVoucherType).ToArray();
             // Without cached field settings for this company and voucher type, the lists are
             // emptied so the load starts from none.
-            if (lst1.Length > 0)
+            if (arrVoucherFieldSettings.Length > 0)
             {
-                objTran.lstScreenCols = (lst1[0].Tag as VoucherFieldData).lstScreenFlds;
-                objTran.lstFooters = (lst1[0].Tag as VoucherFieldData).lstFooterFlds;
-                objTran.lstBodyFields = (lst1[0].Tag as VoucherFieldData).lstBodyFlds;
-                objTran.lstHeaderFields = (lst1[0].Tag as VoucherFieldData).lstHeaderFlds;
+                objTran.lstScreenCols = (arrVoucherFieldSettings[0].Tag as VoucherFieldData).lstScreenFlds;
+                objTran.lstFooters = (arrVoucherFieldSettings[0].Tag as VoucherFieldData).lstFooterFlds;
+                objTran.lstBodyFields = (arrVoucherFieldSettings[0].Tag as VoucherFieldData).lstBodyFlds;
+                objTran.lstHeaderFields = (arrVoucherFieldSettings[0].Tag as VoucherFieldData).lstHeaderFlds;
             }
             else
             {
