@@ -31,8 +31,8 @@ namespace Focus.Transactions.UI
             m_bInwardsDoc = FConvert.IsItInwardVoucher(m_iVoucherType);
 
             // A non-positive or absent registry value falls back to 200 body rows.
-            var tmp = Convert.ToInt32(FConvert.GetRegistryValue("voucherrows"));
-            grdBody.GridRows = tmp > 0 ? tmp : 200;
+            var iVoucherRows = Convert.ToInt32(FConvert.GetRegistryValue("voucherrows"));
+            grdBody.GridRows = iVoucherRows > 0 ? iVoucherRows : 200;
             grdBody.AllowUserToDeleteRows = true;
             // The popup row height is captured here so it can be restored later; ActualHeight is
             // only meaningful once the layout has run, which is why this happens in Loaded.
