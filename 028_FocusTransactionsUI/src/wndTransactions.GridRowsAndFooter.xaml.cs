@@ -207,7 +207,7 @@ namespace Focus.Transactions.UI
 			{
 				if (m_objTrans.BodyData == null) return;
                 {
-                    int ii = -1;
+                    int iGridRow = -1;
 					for(int i = 0; i < m_objTrans.BodyData.Length; i++)
 					{
 			            // A null entry means the row data is not in step with the grid yet, so
@@ -217,9 +217,9 @@ namespace Focus.Transactions.UI
 			                e.Calculate = false;
 			                return;
 			            }
-			            if (m_objTrans.BodyData[i].RowType == _RowType.Body) ii++;
+			            if (m_objTrans.BodyData[i].RowType == _RowType.Body) iGridRow++;
 
-			            if (ii == e.RowIndex)
+			            if (iGridRow == e.RowIndex)
 			            {
 			                // Void rows never add to the gross or quantity totals.
 			                if (m_objTrans.BodyData[i].Flags.Void)
