@@ -1439,9 +1439,9 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output { ReturnData = DeleteCalendarStatus });
 
                     case TransMethods.GetHolidayList:
-                        ListofHolidays[] list = GetHolidayList((int)((Object[])input.Params)[1], (int)((Object[])input.Params)[2],
+                        ListofHolidays[] arrHolidays = GetHolidayList((int)((Object[])input.Params)[1], (int)((Object[])input.Params)[2],
                             (int)((Object[])input.Params)[3], (bool)((Object[])input.Params)[4], strSessionId);
-                        return Compression.Convert(new Output { ReturnData = list });
+                        return Compression.Convert(new Output { ReturnData = arrHolidays });
 
                     // 028's voucher import asks the names of the file's voucher types
                     // (GetDistinctVouchers; its trailing session id is not read)
