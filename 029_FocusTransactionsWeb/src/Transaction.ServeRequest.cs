@@ -90,8 +90,8 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output { ReturnData = views });
 
                     case TransMethods.DeleteTransVoucherDetails:
-                        Boolean satFlag10 = DeleteTransVoucherDetails((Int32)((Object[])input.Params)[1], strSessionId);
-                        return Compression.Convert(new Output { ReturnData = satFlag10 });
+                        Boolean bViewDeleted = DeleteTransVoucherDetails((Int32)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = bViewDeleted });
 
                     case TransMethods.CheckStrings:
                         Int32[] intIds = CheckStrings((Int32[])((Object[])input.Params)[1],
@@ -444,11 +444,11 @@ namespace Focus.Transactions.Web
 
 
                     case TransMethods.UpdateTransactionStatus:
-                        string satFlag16 = UpdateTransactionStatus(
+                        string strStatusUpdateResult = UpdateTransactionStatus(
                             (TransactionStatus)((Object[])input.Params)[1],
                             (IdValuePair)((Object[])input.Params)[2],
                             (Boolean)((Object[])input.Params)[3], strSessionId);
-                        return Compression.Convert(new Output { ReturnData = satFlag16 });
+                        return Compression.Convert(new Output { ReturnData = strStatusUpdateResult });
 
 
                     // 015's GST self-invoice delete (DeleteByPrefix: voucher type, number, log id;
@@ -720,22 +720,22 @@ namespace Focus.Transactions.Web
 
 
                     case TransMethods.LoadTagwiseData:
-                        var objoutput1 = new Output();
+                        var tagwiseOutput = new Output();
                         // Company and login ids are taken from the session.
                         int companyId1 = GetCompanyId(strSessionId);
                         int loginid1 = GetLoginId(strSessionId);
-                        objoutput1.ReturnData = LoadTagwiseData((Int32)((Object[])input.Params)[1], (Boolean)((Object[])input.Params)[2],
+                        tagwiseOutput.ReturnData = LoadTagwiseData((Int32)((Object[])input.Params)[1], (Boolean)((Object[])input.Params)[2],
                                                                 (Int32)((Object[])input.Params)[3], companyId1, loginid1);
-                        return Compression.Convert(objoutput1);
+                        return Compression.Convert(tagwiseOutput);
 
                     case TransMethods.LoadBinwiseData:
-                        var objoutput2 = new Output();
+                        var binwiseOutput = new Output();
                         // Company and login ids are taken from the session.
                         int companyId2 = GetCompanyId(strSessionId);
                         int loginId2 = GetLoginId(strSessionId);
-                        objoutput2.ReturnData = LoadBinwiseData((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2],
+                        binwiseOutput.ReturnData = LoadBinwiseData((Int32)((Object[])input.Params)[1], (Int32)((Object[])input.Params)[2],
                                                                companyId2,loginId2);
-                        return Compression.Convert(objoutput2);
+                        return Compression.Convert(binwiseOutput);
 
 
                     // 028's voucher formulas (accbal) ask an account's balance as AccountBalance
@@ -1019,7 +1019,7 @@ namespace Focus.Transactions.Web
                         MasterIdCollection[] arMasterIdCollections = null;
                         // The master id collections produced by the import are returned in Status
                         // beside the import status.
-                        var voucherImportStatus3 = ImportTransactions((String)((Object[])input.Params)[1],
+                        var voucherImportStatus = ImportTransactions((String)((Object[])input.Params)[1],
                                                                      (MasterIDs[])((Object[])input.Params)[2],
                                                                      ref arMasterIdCollections,
                                                                      (VoucherImportType)((Object[])input.Params)[3],
@@ -1030,7 +1030,7 @@ namespace Focus.Transactions.Web
                                                                      (Int32)((Object[])input.Params)[7],
                                                                      (bool)((Object[])input.Params)[8],
                                                                      (string)((Object[])input.Params)[9]);
-                        return Compression.Convert(new Output { ReturnData = voucherImportStatus3, Status = arMasterIdCollections });
+                        return Compression.Convert(new Output { ReturnData = voucherImportStatus, Status = arMasterIdCollections });
 
                     case TransMethods.ImportTrans:
                         MasterIdCollection[] eInvoiceMasterIdCollections = null;
@@ -1391,10 +1391,10 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output { ReturnData = strDMasterField });
 
                     case TransMethods.LoadExtraFields:
-                        IdNamePair[] xDocFld3Values = LoadExtraFields((Int32)((Object[])input.Params)[1],
+                        IdNamePair[] arrExtraFields = LoadExtraFields((Int32)((Object[])input.Params)[1],
                                                                         (Boolean)((Object[])input.Params)[2],
                                                                         (Boolean)((Object[])input.Params)[3], strSessionId);
-                        return Compression.Convert(new Output { ReturnData = xDocFld3Values });
+                        return Compression.Convert(new Output { ReturnData = arrExtraFields });
 
                     case TransMethods.LoadDocumentMasters:
                         VWDocument objVWDocument = LoadDocumentMasters((int)((Object[])input.Params)[1], strSessionId);
@@ -1423,8 +1423,8 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output { ReturnData = objRecentItems });
 
                     case TransMethods.SaveCalendar:
-                        string satFlag82 = SaveCalendar((CalendarMaster)((Object[])input.Params)[1], strSessionId);
-                        return Compression.Convert(new Output { ReturnData = satFlag82 });
+                        string strCalendarSaveResult = SaveCalendar((CalendarMaster)((Object[])input.Params)[1], strSessionId);
+                        return Compression.Convert(new Output { ReturnData = strCalendarSaveResult });
 
                     case TransMethods.LoadCalendarInfomation:
                         IdNamePair[] dtCalendar = LoadCalendarInfomation(strSessionId);
