@@ -165,8 +165,8 @@ namespace Focus.Transactions.UI
                             // Without such a permit, every category gets m_dVATPerc.
                             if (!string.IsNullOrEmpty(mandatoryValue.ToString()) && Convert.ToInt32(mandatoryValue) == 1)
                             {
-                                int index1 = this.m_lstHeaderFields.FindIndex((Predicate<HeaderFieldProperties>)(p => p.FieldName.ToLower() == "permitno"));
-                                if (index1 >= 0 && (this.m_lstHeaderFields[index1].Control as FControls.FTextBox).FText.Length > 1)
+                                int iPermitNoField = this.m_lstHeaderFields.FindIndex((Predicate<HeaderFieldProperties>)(p => p.FieldName.ToLower() == "permitno"));
+                                if (iPermitNoField >= 0 && (this.m_lstHeaderFields[iPermitNoField].Control as FControls.FTextBox).FText.Length > 1)
                                 {
                                     if (iTaxCat == 0)
                                     {
@@ -429,14 +429,14 @@ namespace Focus.Transactions.UI
                         {
                             if (Convert.ToInt32(mandatoryValue) == 1)
                             {
-                                int index1 = this.m_lstHeaderFields.FindIndex((Predicate<HeaderFieldProperties>)(p =>
+                                int iPermitNoField = this.m_lstHeaderFields.FindIndex((Predicate<HeaderFieldProperties>)(p =>
                                 {
                                     if (p.FieldName.ToLower() == "permitno")
                                         return true;
                                     return false;
                                 }
                                 ));
-                                if (index1 >= 0 && (this.m_lstHeaderFields[index1].Control as FControls.FTextBox).FText.Length > 1)
+                                if (iPermitNoField >= 0 && (this.m_lstHeaderFields[iPermitNoField].Control as FControls.FTextBox).FText.Length > 1)
                                 {
                                     return 13;
                                 }
@@ -509,14 +509,14 @@ namespace Focus.Transactions.UI
                         {
                             if (Convert.ToInt32(mandatoryValue) == 1)
                             {
-                                int index1 = this.m_lstHeaderFields.FindIndex((Predicate<HeaderFieldProperties>)(p =>
+                                int iPermitNoField = this.m_lstHeaderFields.FindIndex((Predicate<HeaderFieldProperties>)(p =>
                                 {
                                     if (p.FieldName.ToLower() == "permitno")
                                         return true;
                                     return false;
                                 }
                                 ));
-                                if (index1 >= 0 && (this.m_lstHeaderFields[index1].Control as FControls.FTextBox).FText.Length > 1)
+                                if (iPermitNoField >= 0 && (this.m_lstHeaderFields[iPermitNoField].Control as FControls.FTextBox).FText.Length > 1)
                                 {
                                     return 13;
                                 }
