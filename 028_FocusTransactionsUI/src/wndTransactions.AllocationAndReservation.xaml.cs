@@ -161,34 +161,34 @@ namespace Focus.Transactions.UI
                 DataLink[] arrNewLinks = null;
                 if (m_lstLinks.Count > 0)
                 {
-                    int iIndex1 = 0;
-                    for (; iIndex1 < m_lstLinks.Count; iIndex1++)
+                    int iLinkEntry = 0;
+                    for (; iLinkEntry < m_lstLinks.Count; iLinkEntry++)
                     {
-                        if (m_lstLinks[iIndex1].ID == iRowIndex)
+                        if (m_lstLinks[iLinkEntry].ID == iRowIndex)
                         {
                             break;
                         }
                     }
-                    if (iIndex1 != m_lstLinks.Count)
+                    if (iLinkEntry != m_lstLinks.Count)
                     {
-                        arrNewLinks = m_lstLinks[iIndex1].Tag as DataLink[];
+                        arrNewLinks = m_lstLinks[iLinkEntry].Tag as DataLink[];
                         if (arrNewLinks != null && arrNewLinks.Length != 0)
                         {
-                            for (int iIndex2 = 0; iIndex2 < arrNewLinks.Length; iIndex2++)
+                            for (int iLink = 0; iLink < arrNewLinks.Length; iLink++)
                             {
                                 // Every link on this row records the new base-unit quantity as its
                                 // used value.
-                                arrNewLinks[iIndex2].UsedValue = objDestAlloc[0].Qty;
+                                arrNewLinks[iLink].UsedValue = objDestAlloc[0].Qty;
                             }
-                            m_lstLinks[iIndex1].Tag = arrNewLinks;
+                            m_lstLinks[iLinkEntry].Tag = arrNewLinks;
                             bLinksModified = true;
                         }
                         // m_lstRelease is indexed with the position found in m_lstLinks, so this
                         // assumes both lists are kept in the same order. The release quantity is
                         // only lowered here, never raised.
-                        if (m_iMaxReleaseCol > 0 && m_lstRelease.Count > iIndex1 && (m_lstRelease[iIndex1].Tag as StockToRelease).Quantity >= objDestAlloc[0].Qty)
+                        if (m_iMaxReleaseCol > 0 && m_lstRelease.Count > iLinkEntry && (m_lstRelease[iLinkEntry].Tag as StockToRelease).Quantity >= objDestAlloc[0].Qty)
                         {
-                            (m_lstRelease[iIndex1].Tag as StockToRelease).Quantity = objDestAlloc[0].Qty;
+                            (m_lstRelease[iLinkEntry].Tag as StockToRelease).Quantity = objDestAlloc[0].Qty;
                             grdBody.SetCellText(iRowIndex, m_iMaxReleaseCol, objDestAlloc[0].Qty);
                         }
                     }
@@ -269,11 +269,11 @@ namespace Focus.Transactions.UI
                     {
                         // Any link entry already keyed to the new row is dropped, so that row ends
                         // up with exactly one link entry.
-                        for (int iIndex1 = 0; iIndex1 < m_lstLinks.Count; iIndex1++)
+                        for (int iLinkEntry = 0; iLinkEntry < m_lstLinks.Count; iLinkEntry++)
                         {
-                            if (m_lstLinks[iIndex1].ID == iRowIndex + iCount + 1)
+                            if (m_lstLinks[iLinkEntry].ID == iRowIndex + iCount + 1)
                             {
-                                m_lstLinks.RemoveAt(iIndex1);
+                                m_lstLinks.RemoveAt(iLinkEntry);
                                 break;
                             }
                         }
@@ -281,10 +281,10 @@ namespace Focus.Transactions.UI
                         // that row's allocated quantity. This way changing one row's links does
                         // not touch another row's.
                         DataLink[] arrIterLinks = new DataLink[arrNewLinks.Length];
-                        for (int iIndex2 = 0; iIndex2 < arrIterLinks.Length; iIndex2++)
+                        for (int iLink = 0; iLink < arrIterLinks.Length; iLink++)
                         {
-                            arrIterLinks[iIndex2] = new DataLink(arrNewLinks[iIndex2]);
-                            arrIterLinks[iIndex2].UsedValue = objDestAlloc[iCount + 1].Qty;
+                            arrIterLinks[iLink] = new DataLink(arrNewLinks[iLink]);
+                            arrIterLinks[iLink].UsedValue = objDestAlloc[iCount + 1].Qty;
                         }
                         m_lstLinks.Add(new IdNamePair
                         {
@@ -403,13 +403,13 @@ namespace Focus.Transactions.UI
                     int iUnitId = grdBody.GetValue(iIndex, m_iUnitCol);
                     if (m_lstUnitConversion.Count != 0)
                     {
-                        for (int iIndex1 = 0; iIndex1 < m_lstUnitConversion.Count; iIndex1++)
+                        for (int iConversion = 0; iConversion < m_lstUnitConversion.Count; iConversion++)
                         {
-                            if (m_lstUnitConversion[iIndex1].ID == iIndex)
+                            if (m_lstUnitConversion[iConversion].ID == iIndex)
                             {
                                 // Quantity is sent in base units, using the same per-row
                                 // conversion factor as the allocation path.
-                                arrReservation[iIndex].Quantity *= Convert.ToDecimal(m_lstUnitConversion[iIndex1].Tag);
+                                arrReservation[iIndex].Quantity *= Convert.ToDecimal(m_lstUnitConversion[iConversion].Tag);
                                 break;
                             }
                         }
@@ -562,11 +562,11 @@ namespace Focus.Transactions.UI
             else
             {
                 // An empty result clears the current row's reservation and its marker cell.
-                for (int iIndex1 = 0; iIndex1 < m_lstReservation.Count; iIndex1++)
+                for (int iReservation = 0; iReservation < m_lstReservation.Count; iReservation++)
                 {
-                    if (m_lstReservation[iIndex1].ID == iRowIndex)
+                    if (m_lstReservation[iReservation].ID == iRowIndex)
                     {
-                        m_lstReservation.RemoveAt(iIndex1);
+                        m_lstReservation.RemoveAt(iReservation);
                         grdBody.SetCellText(iRowIndex, iColIndex, "");
                         break;
                     }
