@@ -246,15 +246,15 @@ namespace Focus.Transactions.UI
                                 int iDiff = 0;
                                 if (m_arrInstallments.Length > 1)
                                 {
-                                    Date dtdate1 = new Date(m_arrInstallments[0].dDueDate, GlobalPref.CalType);
-                                    Date dtdate2 = new Date(m_arrInstallments[1].dDueDate, GlobalPref.CalType);
+                                    Date dtFirstDue = new Date(m_arrInstallments[0].dDueDate, GlobalPref.CalType);
+                                    Date dtSecondDue = new Date(m_arrInstallments[1].dDueDate, GlobalPref.CalType);
                                     // The frequency comes from the number of days between the
                                     // first two due dates. A single instalment counts as 30 days.
                                     // Example: due dates 10 days apart select index 1, 18 days
                                     // select index 2, and 30 days select index 3. Gaps under 7
                                     // days leave the selection unchanged. A gap of exactly 21 days
                                     // is caught by the second range.
-                                    iDiff = dtdate2 - dtdate1;
+                                    iDiff = dtSecondDue - dtFirstDue;
                                 }
                                 else
                                 {
@@ -297,9 +297,9 @@ namespace Focus.Transactions.UI
                         int iDiff = 0;
                         if (m_arrInstallments.Length > 1)
                         {
-                            Date dtdate1 = new Date(m_arrInstallments[0].dDueDate, GlobalPref.CalType);
-                            Date dtdate2 = new Date(m_arrInstallments[1].dDueDate, GlobalPref.CalType);
-                            iDiff = dtdate2 - dtdate1;
+                            Date dtFirstDue = new Date(m_arrInstallments[0].dDueDate, GlobalPref.CalType);
+                            Date dtSecondDue = new Date(m_arrInstallments[1].dDueDate, GlobalPref.CalType);
+                            iDiff = dtSecondDue - dtFirstDue;
                         }
                         else
                         {
