@@ -517,10 +517,10 @@ namespace Focus.Transactions.UI
                             // The local exchange difference uses the same rule with the local
                             // rates: (current local rate − bill local rate) × invoice amount, with
                             // the same sign rule.
-                            decimal dResult_1 = (Convert.ToDecimal(fgAdjustment.GetText(RowIndex, "mBAIDLocalConversionRate")) - Convert.ToDecimal(fgAdjustment.GetText(RowIndex, "mBATDLocalConversionRate"))) * Convert.ToDecimal(fgAdjustment.GetText(RowIndex, "mAAIDInvoiceCurrency"));
-                            fgAdjustment.SetCellText(RowIndex, "mLocalExchangeDiff", dResult_1 * (m_bPositiveAmount ? 1 : -1));
+                            decimal dLocalExchangeDiff = (Convert.ToDecimal(fgAdjustment.GetText(RowIndex, "mBAIDLocalConversionRate")) - Convert.ToDecimal(fgAdjustment.GetText(RowIndex, "mBATDLocalConversionRate"))) * Convert.ToDecimal(fgAdjustment.GetText(RowIndex, "mAAIDInvoiceCurrency"));
+                            fgAdjustment.SetCellText(RowIndex, "mLocalExchangeDiff", dLocalExchangeDiff * (m_bPositiveAmount ? 1 : -1));
                             this.m_lstPendingBills[RowIndex].mAAIDLocalCurrency = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(dAdjLocalCurrency, m_lstPendingBills[RowIndex].dLocalGeneralRoundOff, (Common.DataStructs.RoundingType)m_lstPendingBills[RowIndex].iLocalRoundingType, m_lstPendingBills[RowIndex].iLocalNoOfDecimals));
-                            this.m_lstPendingBills[RowIndex].mLocalExchangeDiff = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(dResult_1 * (m_bPositiveAmount ? 1 : -1)));
+                            this.m_lstPendingBills[RowIndex].mLocalExchangeDiff = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(dLocalExchangeDiff * (m_bPositiveAmount ? 1 : -1)));
                         }
                     }
                     else
@@ -678,10 +678,10 @@ namespace Focus.Transactions.UI
                         {
                             decimal dAdjLocalCurrency = Convert.ToDecimal(fgAdjustment.GetText(RowIndex, "mAAdIDInvoiceCurrency")) * (fgAdjustment.GetText(RowIndex, "mBAIDLocalConversionRate") == null ? 1 : Convert.ToDecimal(fgAdjustment.GetText(RowIndex, "mBAIDLocalConversionRate")));
                             fgAdjustment.SetCellText(RowIndex, "mAAdIDLocalCurrency", Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(dAdjLocalCurrency, m_lstPendingBills[RowIndex].dLocalGeneralRoundOff, (Common.DataStructs.RoundingType)m_lstPendingBills[RowIndex].iLocalRoundingType, m_lstPendingBills[RowIndex].iLocalNoOfDecimals)));
-                            decimal dResult_1 = (Convert.ToDecimal(fgAdjustment.GetText(RowIndex, "mBAIDLocalConversionRate")) - Convert.ToDecimal(fgAdjustment.GetText(RowIndex, "mBATDLocalConversionRate"))) * Convert.ToDecimal(fgAdjustment.GetText(RowIndex, "mAAdIDInvoiceCurrency"));
-                            fgAdjustment.SetCellText(RowIndex, "mLocalExchangeDiff", dResult_1 * (m_bPositiveAmount ? 1 : -1));
+                            decimal dLocalExchangeDiff = (Convert.ToDecimal(fgAdjustment.GetText(RowIndex, "mBAIDLocalConversionRate")) - Convert.ToDecimal(fgAdjustment.GetText(RowIndex, "mBATDLocalConversionRate"))) * Convert.ToDecimal(fgAdjustment.GetText(RowIndex, "mAAdIDInvoiceCurrency"));
+                            fgAdjustment.SetCellText(RowIndex, "mLocalExchangeDiff", dLocalExchangeDiff * (m_bPositiveAmount ? 1 : -1));
                             this.m_lstPendingBills[RowIndex].mAAdIDLocalCurrency = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(dAdjLocalCurrency, m_lstPendingBills[RowIndex].dLocalGeneralRoundOff, (Common.DataStructs.RoundingType)m_lstPendingBills[RowIndex].iLocalRoundingType, m_lstPendingBills[RowIndex].iLocalNoOfDecimals));
-                            this.m_lstPendingBills[RowIndex].mLocalExchangeDiff = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(dResult_1 * (m_bPositiveAmount ? 1 : -1)));
+                            this.m_lstPendingBills[RowIndex].mLocalExchangeDiff = Convert.ToDecimal(DecimalPrecisionVal.GetDecimalStringValueWithNoOfDecimal(dLocalExchangeDiff * (m_bPositiveAmount ? 1 : -1)));
                         }
                     }
                 }
