@@ -219,36 +219,36 @@ namespace Focus.Transactions.BL
             // voucher family, which is what the VTTYPE comparisons below expect.
             m_iVTType = (Focus.Common.DataStructs.VTTYPE)(iVTType & 0xFF00);
             m_iAccountTypes = iAccountTypes;
-            for (int iIndex1 = 0; iIndex1 < objBreakupByTag.Length; iIndex1 ++)
+            for (int iBreakup = 0; iBreakup < objBreakupByTag.Length; iBreakup ++)
             {
-                if (objBreakupByTag[iIndex1].iCurrencyId == 0)
-                    objBreakupByTag[iIndex1].iCurrencyId = m_objBillFilter.iBaseCurrencyId;
+                if (objBreakupByTag[iBreakup].iCurrencyId == 0)
+                    objBreakupByTag[iBreakup].iCurrencyId = m_objBillFilter.iBaseCurrencyId;
 
-                objBreakupByTag[iIndex1].dDueDate = iDueDate;
+                objBreakupByTag[iBreakup].dDueDate = iDueDate;
                 // The running base-currency total also chooses which branch below applies, so a
                 // row's branch can depend on the rows before it.
-                dflTAmountInvCurr += objBreakupByTag[iIndex1].mBATDBaseCurrency;
-                dflAmountBillCurr += objBreakupByTag[iIndex1].mBATDBillCurrency;
+                dflTAmountInvCurr += objBreakupByTag[iBreakup].mBATDBaseCurrency;
+                dflAmountBillCurr += objBreakupByTag[iBreakup].mBATDBillCurrency;
                 if (m_iAccountTypes == AccountTypes.Sundry_Debtors)
                 {
-                    if (objBreakupByTag[iIndex1].iARTag > 0)
+                    if (objBreakupByTag[iBreakup].iARTag > 0)
                         ReferenceType = ReferenceType.ByInvoice;
                 }
                 else if (m_iAccountTypes == AccountTypes.Sundry_Creditors)
                 {
-                    if (objBreakupByTag[iIndex1].iAPTag > 0)
+                    if (objBreakupByTag[iBreakup].iAPTag > 0)
                         ReferenceType = ReferenceType.ByInvoice;
                 }
                 else if ((dflTAmountInvCurr > 0 && FConvert.IsItSales((int)m_iVTType)) || (dflTAmountInvCurr < 0 && !FConvert.IsItSales((int)m_iVTType)))
                 {
                     if (m_iVTType == Focus.Common.DataStructs.VTTYPE.Sales)
                     {
-                        if (objBreakupByTag[iIndex1].iARTag > 0)
+                        if (objBreakupByTag[iBreakup].iARTag > 0)
                             ReferenceType = ReferenceType.ByInvoice;
                     }
                     else
                     {
-                        if (objBreakupByTag[iIndex1].iAPTag > 0)
+                        if (objBreakupByTag[iBreakup].iAPTag > 0)
                             ReferenceType = ReferenceType.ByInvoice;
                     }
                 }
@@ -256,12 +256,12 @@ namespace Focus.Transactions.BL
                 {
                     if (m_iVTType == Focus.Common.DataStructs.VTTYPE.Purchase)
                     {
-                        if (objBreakupByTag[iIndex1].iAPTag > 0)
+                        if (objBreakupByTag[iBreakup].iAPTag > 0)
                             ReferenceType = ReferenceType.ByInvoice;
                     }
                     else
                     {
-                        if (objBreakupByTag[iIndex1].iARTag > 0)
+                        if (objBreakupByTag[iBreakup].iARTag > 0)
                             ReferenceType = ReferenceType.ByInvoice;
                     }
                 }
@@ -414,10 +414,10 @@ namespace Focus.Transactions.BL
                 m_objBillFilter.dLocalRate = m_LocalCurrency.ExchangeRate;
 
                 // This Additional Sanity Check  is needed to insure Local Currency Id is never zero
-                for (int iIndex1 = 0; iIndex1 < objBreakupByTag.Length; iIndex1++)
+                for (int iBreakup = 0; iBreakup < objBreakupByTag.Length; iBreakup++)
                 {
-                    if (objBreakupByTag[iIndex1].iLocalCurrencyId == 0)
-                        objBreakupByTag[iIndex1].iLocalCurrencyId = iLocalCurrencyId;
+                    if (objBreakupByTag[iBreakup].iLocalCurrencyId == 0)
+                        objBreakupByTag[iBreakup].iLocalCurrencyId = iLocalCurrencyId;
                 }
             }
 
