@@ -126,8 +126,8 @@ namespace Focus.Transactions.UI
                     if (Prod.Length > 0)
                     {
                         FOptionControl objControl = (Prod[0].Control as FOptionControl);
-                        object obj = objControl.GetMandatoryValue("iDefaultreceivingFloor");
-                        iReceivingFloor = Convert.ToInt32(obj); // receipt note
+                        object objReceivingFloor = objControl.GetMandatoryValue("iDefaultreceivingFloor");
+                        iReceivingFloor = Convert.ToInt32(objReceivingFloor); // receipt note
                     }
                     iExceptionGroup = (int)(MasterExceptionGroup.StockDevtn2_FloorReceiptApprovalProd);
                 }
