@@ -326,7 +326,7 @@ namespace Focus.Transactions.UI
                             // whatever that processing did to the flags.
                             objAutoSave.Header.Flags.Draft = true;
                             GlobalPref.StatusBar.SetMessage("Auto saving...");
-                            var obj = await GlobalPref.CallServeRequestAsync(TransMethods.SaveVoucher, objAutoSave, GlobalPref.LogId, null);
+                            await GlobalPref.CallServeRequestAsync(TransMethods.SaveVoucher, objAutoSave, GlobalPref.LogId, null);
                             GlobalPref.StatusBar.SetMessage();
                         }
                         else
