@@ -47,12 +47,12 @@ namespace Focus.Transactions.UI.VoucherPopups
             ResPrefSettings.IgnoreDayInExp = Convert.ToBoolean(Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.INV_BATCH, (int)BatchPreferences.ALLOW_DURING_DAY_EXPIRE));
             ResPrefSettings.CanNotSellBatchExpInNext = Convert.ToBoolean(Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.INV_BATCH, (int)BatchPreferences.CANT_SELL_EXPIRE_IN_AFTER_DAYS));
 
-            object obj = Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.INV_BATCH, (int)BatchPreferences.CANT_SELL_EXPIRE_IN_AFTER_DAYS_NO);
+            object objExpireInNextNo = Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.INV_BATCH, (int)BatchPreferences.CANT_SELL_EXPIRE_IN_AFTER_DAYS_NO);
             // An empty preference leaves CantSellBatchesExpireInNextNo at its default instead of
             // failing the integer conversion.
-            if (Convert.ToString(obj) != "")
+            if (Convert.ToString(objExpireInNextNo) != "")
             {
-                ResPrefSettings.CantSellBatchesExpireInNextNo = Convert.ToInt32(obj);
+                ResPrefSettings.CantSellBatchesExpireInNextNo = Convert.ToInt32(objExpireInNextNo);
             }
             ResPrefSettings.CantSellBatchesExpireInNextMonth = Convert.ToByte(Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.INV_BATCH, (int)BatchPreferences.CANT_SELL_EXPIRE_IN_AFTER_DAYS_INTERVAL));
             ResPrefSettings.DecimalQuantity = Convert.ToInt16(Preference.GetValue(GlobalPref.Preferences, PreferenceCategories.PRODUCT_DIMENSIONS, (int)ProductPreferences.NO_OF_DECIMAL_QTY));
