@@ -1926,7 +1926,7 @@ namespace Focus.Transactions.UI
                         {
                             // As in type 3 above, BodyData is swapped for lstBody only while the
                             // formula runs, and the rounding of lstBody is permanent.
-                            var lstBody1 = m_objTrans.BodyData.ToList();
+                            var lstOrigBody = m_objTrans.BodyData.ToList();
                             m_objTrans.BodyData = lstBody.ToArray();
                             for (int k = 0; k < lstBody.Count; k++)
                             {
@@ -1956,7 +1956,7 @@ namespace Focus.Transactions.UI
                             ((ScreenData)m_objTrans.Footer[j]).Value =
                                                         EvaluateBodyFormula(m_lstFooterFields[j].Formula, 0);
 
-                            m_objTrans.BodyData = lstBody1.ToArray();
+                            m_objTrans.BodyData = lstOrigBody.ToArray();
                             if (m_lstFooterFields[j].ValueInBaseCurrency)
                             {
                                 ((ScreenData)m_objTrans.Footer[j]).Value /= m_objTrans.BodyData[0].ExchangeRate;
