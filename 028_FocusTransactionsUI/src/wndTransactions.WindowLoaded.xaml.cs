@@ -377,9 +377,9 @@ namespace Focus.Transactions.UI
                 }
                 else if (!m_bHideNet)
                 {
-                    var si2 = new[] { new SummaryInfoData(0, GlobalPref.GetResourceValueResx("Net"), 0, (byte)GlobalPref.DefaultCurrency.NoofDecimals, (byte)NumConstants.INFO_NET) };
-                    if (m_bToggleSummary) pnlSummaryBar.DetailMode = si2;
-                    else pnlSummaryBar.SummaryMode = si2;
+                    var netSummary = new[] { new SummaryInfoData(0, GlobalPref.GetResourceValueResx("Net"), 0, (byte)GlobalPref.DefaultCurrency.NoofDecimals, (byte)NumConstants.INFO_NET) };
+                    if (m_bToggleSummary) pnlSummaryBar.DetailMode = netSummary;
+                    else pnlSummaryBar.SummaryMode = netSummary;
                 }
 
                 // When the user chose among several views, the bar is reloaded so it picks up the
