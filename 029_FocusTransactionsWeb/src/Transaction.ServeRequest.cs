@@ -452,7 +452,7 @@ namespace Focus.Transactions.Web
 
 
                     // 015's GST self-invoice delete (DeleteByPrefix: voucher type, number, log id;
-                    // ClsDradeVel.13, not yet in the build)
+                    // ClsDradeVel.ReverseChargeExceed, not yet in the build)
                     case TransMethods.DeleteByPrefix:
                     // 015's unregistered-dealer purchase deletes its voucher in this form
                     // (DeleteTransactions)
@@ -465,7 +465,7 @@ namespace Focus.Transactions.Web
                         return Compression.Convert(new Output { ReturnData = vds });
 
                     // 015's GST self-invoices delete theirs (DeleteVouchers: voucher type, the
-                    // numbers joined by commas, log id; ClsDradeVel.14): each deleted in turn, the
+                    // numbers joined by commas, log id; ClsDradeVel.ReverseChargeDelete): each deleted in turn, the
                     // status of the last, or of the first that failed
                     case TransMethods.DeleteVouchers:
                         VoucherDeleteStatus vdsAll = null;

@@ -7,7 +7,7 @@ namespace DradeVel.DataStructs
     {
         /// <summary>
         /// The service a taxpayer check asks about (CheckTaxpayer.iCheckEnable): the e-way bill 2 and
-        /// the e-invoice 3, as the desktop's same GSTIN checks (015's ClsDradeVel.30) send them.
+        /// the e-invoice 3, as the desktop's same GSTIN checks (015's ClsDradeVel.GSTINValidation) send them.
         /// </summary>
         public enum EWayCheckTaxpayer
         {

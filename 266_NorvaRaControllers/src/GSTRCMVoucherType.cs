@@ -2,7 +2,7 @@ namespace NorvaRa.Controllers
 {
     /// <summary>
     /// The kind of an RCM voucher type in the GST preferences' RCM mapping (the Tag of
-    /// BLPreferences.GetRCMVouchersSections' rows), as 015's ClsDradeVel.14 reads the tags:
+    /// BLPreferences.GetRCMVouchersSections' rows), as 015's ClsDradeVel.ReverseChargeDelete reads the tags:
     /// 0 purchase, 1 payment, 2 the self-invoice (expense) voucher.
     /// </summary>
     public enum GSTRCMVoucherType

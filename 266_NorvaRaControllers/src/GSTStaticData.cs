@@ -7,7 +7,7 @@ namespace NorvaRa.Controllers
     {
         /// <summary>
         /// A voucher mapping's nature of document (iNatureOfDocument of cGST_Sections_): the
-        /// desktop's same e-way bill trigger check (ClsDradeVel.29, GSTPreferences) skips exports as
+        /// desktop's same e-way bill trigger check (ClsDradeVel.TriggersAndGSTNSending, GSTPreferences) skips exports as
         /// iNatureOfDocument 2.
         /// </summary>
         public enum NatureOfProcess

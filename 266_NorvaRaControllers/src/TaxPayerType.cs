@@ -3,7 +3,7 @@ namespace NorvaRa.Controllers
     /// <summary>
     /// An account's type of taxpayer (TypeofTaxpayers) as the e-invoice checks read it: the SEZ unit
     /// 8, SEZ developer 14 and exporter 10 are taken as exports, as the desktop's same check (015's
-    /// ClsDradeVel.32) lists them; no source gives Exempted, numbered on after the taxpayer types the
+    /// ClsDradeVel.EInvoiceGeneration) lists them; no source gives Exempted, numbered on after the taxpayer types the
     /// masters list (0-17).
     /// </summary>
     public enum TaxPayerType

@@ -1,7 +1,7 @@
 namespace DradeVel.UI
 {
     /// <summary>
-    /// Why a voucher's e-way bill cannot be made, as ClsDradeVel.28 sets iEWBEnable: 4 no e-way bill section matches the voucher type, 5 no transport mode (the field's 0 is NA); the popup shows them as not enabled and fields mandatory.
+    /// Why a voucher's e-way bill cannot be made, as ClsDradeVel.EInvoiceEWayBillPopup sets iEWBEnable: 4 no e-way bill section matches the voucher type, 5 no transport mode (the field's 0 is NA); the popup shows them as not enabled and fields mandatory.
     /// </summary>
     public enum EWBEnable
     {

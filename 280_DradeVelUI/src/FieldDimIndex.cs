@@ -1,7 +1,7 @@
 namespace DradeVel.UI
 {
     /// <summary>
-    /// The bit of a voucher field's id that marks a header extra field (StaticResources' bit, as ClsDradeVel.31 ORs it in by hand).
+    /// The bit of a voucher field's id that marks a header extra field (StaticResources' bit, as ClsDradeVel.VoucherValidation ORs it in by hand).
     /// </summary>
     public enum FieldDimIndex
     {

@@ -1,7 +1,7 @@
 namespace DradeVel.UI
 {
     /// <summary>
-    /// The return ClsDradeVel.25 validates products for; no source gives it: numbered in order (0, as GSTRValidateProduct's other callers pass).
+    /// The return ClsDradeVel.EWayBillValidation validates products for; no source gives it: numbered in order (0, as GSTRValidateProduct's other callers pass).
     /// </summary>
     public enum GSTTaxtype
     {

@@ -1,7 +1,7 @@
 namespace DradeVel.UI
 {
     /// <summary>
-    /// How an RCM record was made (iPurPmtType, as ClsDradeVel.16 sets it): 0 the item (purchase) path, whose tax goes to each row.
+    /// How an RCM record was made (iPurPmtType, as ClsDradeVel.OnSaveRCMVoucherData sets it): 0 the item (purchase) path, whose tax goes to each row.
     /// </summary>
     public enum PurPmtMode
     {

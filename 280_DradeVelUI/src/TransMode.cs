@@ -2,7 +2,7 @@ namespace DradeVel.UI
 {
     /// <summary>
     /// An e-way bill's transport mode as the voucher's TransMode field stores it (1 Road-Regular, 2 Rail, 3 Air,
-    /// as 013's BLPreferences.EWayBillFieldsCreation lists it), named as ClsDradeVel.26 sends the others (Road, Ship).
+    /// as 013's BLPreferences.EWayBillFieldsCreation lists it), named as ClsDradeVel.EWayBillGeneration sends the others (Road, Ship).
     /// </summary>
     public enum TransMode
     {

@@ -1,8 +1,8 @@
 namespace Focus.Transactions.DataStructs
 {
     /// <summary>
-    /// The bit of a voucher field's id that marks a header extra field (0x04000000, as ClsDradeVel.31 ORs it in
-    /// by hand), under the name ClsDradeVel.11 gives it when it protects the note's invoice fields.
+    /// The bit of a voucher field's id that marks a header extra field (0x04000000, as ClsDradeVel.VoucherValidation ORs it in
+    /// by hand), under the name ClsDradeVel.ReturnsValues gives it when it protects the note's invoice fields.
     /// </summary>
     public enum VchFieldType : long
     {

@@ -1,7 +1,7 @@
 namespace DradeVel.UI
 {
     /// <summary>
-    /// The rate slab ClsDradeVel.31 hands InvoiceValidation.ProductValidation from that date; no source gives it: numbered in order.
+    /// The rate slab ClsDradeVel.VoucherValidation hands InvoiceValidation.ProductValidation from that date; no source gives it: numbered in order.
     /// </summary>
     public enum budgetValid_ratesSlab
     {

@@ -2,7 +2,7 @@ namespace Focus.GSTN.API.Models.EWayBill
 {
     /// <summary>
     /// The e-way bill portal's details of a GSTIN (the answer's data), which the GSTIN pop-up hands
-    /// to its view and 015's ClsDradeVel.30 shows: the GSTIN, its names, address, PIN and taxpayer type.
+    /// to its view and 015's ClsDradeVel.GSTINValidation shows: the GSTIN, its names, address, PIN and taxpayer type.
     /// </summary>
     public class GetGSTINDetails
     {

@@ -8,7 +8,7 @@ namespace Focus.GSTN.API.Models.EWayBill
         public string DtDReg { get; set; }
 
         // the GSTIN, its names, address (building name and number, floor, street, locality, PIN) and
-        // registration date as 015's ClsDradeVel.30 shows them (the portal's field names)
+        // registration date as 015's ClsDradeVel.GSTINValidation shows them (the portal's field names)
         public string Gstin { get; set; }
         public string TradeName { get; set; }
         public string LegalName { get; set; }
