@@ -6,7 +6,7 @@ using DradeVel.DataStructs;
 namespace DradeVel.BL
 {
     /// <summary>
-    /// The documents-issued section's series that the GSTR-1 screen (015's grdMainGSTR1.8), the
+    /// The documents-issued section's series that the GSTR-1 screen (015's grdMainGSTR1.SaveJson), the
     /// offline export (GSTR1OfflineBooks: the window and the web) and 016's web GSTR-1 count (here, not in
     /// the screen, so that the web part, which loads no WPF class, counts them alike).
     /// </summary>

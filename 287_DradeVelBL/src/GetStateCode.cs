@@ -1,7 +1,7 @@
 namespace DradeVel.BL
 {
     /// <summary>
-    /// The state code of a place of supply, as the GSTR-1 screen (015's grdMainGSTR1.8) puts it
+    /// The state code of a place of supply, as the GSTR-1 screen (015's grdMainGSTR1.SaveJson) puts it
     /// into a section's pos.
     /// </summary>
     public static class GetStateCode

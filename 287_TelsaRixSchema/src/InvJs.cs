@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace TelsaRix.Schema.Models.GSTR1
 {
     /// <summary>
-    /// An invoice of the B2B section as the GSTR-1 screen (015's grdMainGSTR1.8) builds it, the nested form: its items under itms.
+    /// An invoice of the B2B section as the GSTR-1 screen (015's grdMainGSTR1.SaveJson) builds it, the nested form: its items under itms.
     /// </summary>
     public class InvJs
     {
