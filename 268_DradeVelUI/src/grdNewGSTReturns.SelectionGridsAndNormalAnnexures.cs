@@ -22,7 +22,7 @@ namespace DradeVel.UI
     public partial class grdNewGSTReturns : Grid
     {
         #region [Connector]
-        // The .5 piece declares IComponentConnector; the layout is built in code (.17's
+        // The .NormalAnnexure1Loading piece declares IComponentConnector; the layout is built in code (the .LayoutAndControls piece's
         // InitializeComponent), which wires the handlers itself, so no connection id is handed out.
         void IComponentConnector.InitializeComponent()
         {
