@@ -551,8 +551,8 @@ namespace DradeVel.UI
                                         // The public IP of the machine is sent with each
                                         // access-token request.
                                         obj.taxpayerip = BL_General.GetPublicIP();
-                                        var strApi2 = EwbConstants.Focus_eINV_client_Accesstokenurl;
-                                        var result = objFocusASPEway.FocusASP_AccessToken(strApi2, obj);
+                                        var strTokenUrl = EwbConstants.Focus_eINV_client_Accesstokenurl;
+                                        var result = objFocusASPEway.FocusASP_AccessToken(strTokenUrl, obj);
                                         if (result != null)
                                         {
                                             // A status of 0 is a rejection. Any other non-null
@@ -561,25 +561,25 @@ namespace DradeVel.UI
                                             if (result.status == 0)
                                             {
                                                 this.tabeInvoice.IsSelected = true;
-                                                var a = string.Empty;
+                                                var sErrorMessage = string.Empty;
                                                 if (result.error != null)
                                                 {
                                                     // The error payload is serialized and then
                                                     // deserialized to turn it into a typed list. Each
                                                     // description goes on its own line of the message.
                                                     var serializer = new JavaScriptSerializer();
-                                                    var ss = serializer.Serialize(result.error);
-                                                    List<EWBErrorInfo> sss = serializer.Deserialize<List<EWBErrorInfo>>(ss);
-                                                    foreach (EWBErrorInfo item in sss)
+                                                    var sErrorJson = serializer.Serialize(result.error);
+                                                    List<EWBErrorInfo> lstErrorInfo = serializer.Deserialize<List<EWBErrorInfo>>(sErrorJson);
+                                                    foreach (EWBErrorInfo item in lstErrorInfo)
                                                     {
-                                                        a = a + item.desc + Environment.NewLine;
+                                                        sErrorMessage = sErrorMessage + item.desc + Environment.NewLine;
                                                     }
                                                 }
                                                 using (new OverrideCursor(Cursors.Arrow))
                                                 {
-                                                    if (!string.IsNullOrWhiteSpace(a))
+                                                    if (!string.IsNullOrWhiteSpace(sErrorMessage))
                                                     {
-                                                        FControls.FMessageBox.Show(a, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
+                                                        FControls.FMessageBox.Show(sErrorMessage, "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
                                                     }
                                                     else
                                                     {
@@ -761,8 +761,8 @@ namespace DradeVel.UI
                                                 obj.focuscompanycode = sCompanyCode;
                                                 obj.iCDID = lngCDIDNo;
                                                 obj.taxpayerip = BL_General.GetPublicIP();
-                                                var strApi2 = EwbConstants.Focus_eINV_client_Accesstokenurl;
-                                                var result = objFocusASPEway.FocusASP_AccessToken(strApi2, obj);
+                                                var strTokenUrl = EwbConstants.Focus_eINV_client_Accesstokenurl;
+                                                var result = objFocusASPEway.FocusASP_AccessToken(strTokenUrl, obj);
                                                 if (result != null)
                                                 {
                                                     if (result.status > 0)
@@ -781,12 +781,12 @@ namespace DradeVel.UI
                                                         if (result.error != null)
                                                         {
                                                             var serializer = new JavaScriptSerializer();
-                                                            var ss = serializer.Serialize(result.error);
-                                                            List<EWBErrorInfo> sss = serializer.Deserialize<List<EWBErrorInfo>>(ss);
+                                                            var sErrorJson = serializer.Serialize(result.error);
+                                                            List<EWBErrorInfo> lstErrorInfo = serializer.Deserialize<List<EWBErrorInfo>>(sErrorJson);
 
-                                                            foreach (EWBErrorInfo items in sss)
+                                                            foreach (EWBErrorInfo objErrorInfo in lstErrorInfo)
                                                             {
-                                                                strApicerror = strApicerror + "User Name: " + item.sUserName + " Error desc: " + items.desc + Environment.NewLine;
+                                                                strApicerror = strApicerror + "User Name: " + item.sUserName + " Error desc: " + objErrorInfo.desc + Environment.NewLine;
                                                             }
                                                         }
                                                         // A rejected entry does not stop the loop. Its
@@ -938,8 +938,8 @@ namespace DradeVel.UI
                                         obj.focuscompanycode = sCompanyCode;
                                         obj.iCDID = lngCDIDNo;
                                         obj.taxpayerip = BL_General.GetPublicIP();
-                                        var strApi2 = EwbConstants.Focusclient_Accesstokenurl;
-                                        var result = objFocusASPEway.FocusASP_AccessToken(strApi2, obj);
+                                        var strTokenUrl = EwbConstants.Focusclient_Accesstokenurl;
+                                        var result = objFocusASPEway.FocusASP_AccessToken(strTokenUrl, obj);
                                         if (result != null)
                                         {
                                             // On rejection the fields are cleared and the option
@@ -954,9 +954,9 @@ namespace DradeVel.UI
                                                 if (result.error != null)
                                                 {
                                                     var serializer = new JavaScriptSerializer();
-                                                    var ss = serializer.Serialize(result.error);
-                                                    List<EWBErrorInfo> sss = serializer.Deserialize<List<EWBErrorInfo>>(ss);
-                                                    foreach (EWBErrorInfo item in sss)
+                                                    var sErrorJson = serializer.Serialize(result.error);
+                                                    List<EWBErrorInfo> lstErrorInfo = serializer.Deserialize<List<EWBErrorInfo>>(sErrorJson);
+                                                    foreach (EWBErrorInfo item in lstErrorInfo)
                                                     {
                                                         strEWBSMessageg = strEWBSMessageg + Environment.NewLine + item.desc;
                                                     }
@@ -1215,8 +1215,8 @@ namespace DradeVel.UI
                                         obj.focuscompanycode = sCompanyCode;
                                         obj.iCDID = lngCDIDNo;
                                         obj.taxpayerip = BL_General.GetPublicIP();
-                                        var strApi2 = EwbConstants.Focusclient_Accesstokenurl;
-                                        var result = objFocusASPEway.FocusASP_AccessToken(strApi2, obj);
+                                        var strTokenUrl = EwbConstants.Focusclient_Accesstokenurl;
+                                        var result = objFocusASPEway.FocusASP_AccessToken(strTokenUrl, obj);
                                         if (result != null)
                                         {
                                             if (result.status > 0)
@@ -1248,11 +1248,11 @@ namespace DradeVel.UI
                                                 if (result.error != null)
                                                 {
                                                     var serializer = new JavaScriptSerializer();
-                                                    var ss = serializer.Serialize(result.error);
-                                                    List<EWBErrorInfo> sss = serializer.Deserialize<List<EWBErrorInfo>>(ss);
-                                                    foreach (EWBErrorInfo item1 in sss)
+                                                    var sErrorJson = serializer.Serialize(result.error);
+                                                    List<EWBErrorInfo> lstErrorInfo = serializer.Deserialize<List<EWBErrorInfo>>(sErrorJson);
+                                                    foreach (EWBErrorInfo objErrorInfo in lstErrorInfo)
                                                     {
-                                                        strEWBSMessageg = strEWBSMessageg + Environment.NewLine + item1.desc;
+                                                        strEWBSMessageg = strEWBSMessageg + Environment.NewLine + objErrorInfo.desc;
                                                     }
                                                 }
                                                 // Once an FGSP-600 error appears, validation of the
