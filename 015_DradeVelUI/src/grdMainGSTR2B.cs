@@ -719,15 +719,15 @@ namespace DradeVel.UI
 													FMessageBox.Show("No data found in imported file.", "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
 													return;
 												}
-												GSTR2B_Data obj2 = new GSTR2B_Data();
-												obj2 = JsonConvert.DeserializeObject<GSTR2B_Data>(jsDatajson);
+												GSTR2B_Data objFileGSTR2B = new GSTR2B_Data();
+												objFileGSTR2B = JsonConvert.DeserializeObject<GSTR2B_Data>(jsDatajson);
 
 												// The first JSON file read becomes the accumulator
 												// as a whole. Later files only append their section
 												// lists to it, or replace its summaries.
 												if (objGSTR2B.data == null)
 												{
-													objGSTR2B = obj2;
+													objGSTR2B = objFileGSTR2B;
 												}
 												else
 												{
@@ -737,15 +737,15 @@ namespace DradeVel.UI
 														// which are concatenated section by section. A file
 														// without docdata is treated as a summary file and
 														// merged through itcsumm and cpsumm instead.
-														if (obj2.data.docdata != null && objGSTR2B.data.docdata == null)
+														if (objFileGSTR2B.data.docdata != null && objGSTR2B.data.docdata == null)
 														{
-															objGSTR2B.data.docdata = obj2.data.docdata;
+															objGSTR2B.data.docdata = objFileGSTR2B.data.docdata;
 														}
-														else if (obj2.data.docdata != null)
+														else if (objFileGSTR2B.data.docdata != null)
 														{
 															try
 															{
-																if (obj2.data.docdata.b2b != null)
+																if (objFileGSTR2B.data.docdata.b2b != null)
 																{
 																	if (objGSTR2B.data.docdata.b2b == null)
 																	{
@@ -754,11 +754,11 @@ namespace DradeVel.UI
 																		// side. Either way the result is a new list holding
 																		// the earlier rows followed by this file's rows.
 																		objGSTR2B.data.docdata.b2b = new List<global::TelsaRix.Schema.Models.GSTR2B.B2b>();
-																		objGSTR2B.data.docdata.b2b = objGSTR2B.data.docdata.b2b.Concat(obj2.data.docdata.b2b).ToList();
+																		objGSTR2B.data.docdata.b2b = objGSTR2B.data.docdata.b2b.Concat(objFileGSTR2B.data.docdata.b2b).ToList();
 																	}
 																	else
 																	{
-																		objGSTR2B.data.docdata.b2b = objGSTR2B.data.docdata.b2b.Concat(obj2.data.docdata.b2b).ToList();
+																		objGSTR2B.data.docdata.b2b = objGSTR2B.data.docdata.b2b.Concat(objFileGSTR2B.data.docdata.b2b).ToList();
 																	}
 																}
 															}
@@ -769,16 +769,16 @@ namespace DradeVel.UI
 															}
 															try
 															{
-																if (obj2.data.docdata.b2ba != null)
+																if (objFileGSTR2B.data.docdata.b2ba != null)
 																{
 																	if (objGSTR2B.data.docdata.b2ba == null)
 																	{
 																		objGSTR2B.data.docdata.b2ba = new List<global::TelsaRix.Schema.Models.GSTR2B.B2ba>();
-																		objGSTR2B.data.docdata.b2ba = objGSTR2B.data.docdata.b2ba.Concat(obj2.data.docdata.b2ba).ToList();
+																		objGSTR2B.data.docdata.b2ba = objGSTR2B.data.docdata.b2ba.Concat(objFileGSTR2B.data.docdata.b2ba).ToList();
 																	}
 																	else
 																	{
-																		objGSTR2B.data.docdata.b2ba = objGSTR2B.data.docdata.b2ba.Concat(obj2.data.docdata.b2ba).ToList();
+																		objGSTR2B.data.docdata.b2ba = objGSTR2B.data.docdata.b2ba.Concat(objFileGSTR2B.data.docdata.b2ba).ToList();
 																	}
 																}
 															}
@@ -789,16 +789,16 @@ namespace DradeVel.UI
 															}
 															try
 															{
-																if (obj2.data.docdata.cdnr != null)
+																if (objFileGSTR2B.data.docdata.cdnr != null)
 																{
 																	if (objGSTR2B.data.docdata.cdnr == null)
 																	{
 																		objGSTR2B.data.docdata.cdnr = new List<global::TelsaRix.Schema.Models.GSTR2B.Cdnr>();
-																		objGSTR2B.data.docdata.cdnr = objGSTR2B.data.docdata.cdnr.Concat(obj2.data.docdata.cdnr).ToList();
+																		objGSTR2B.data.docdata.cdnr = objGSTR2B.data.docdata.cdnr.Concat(objFileGSTR2B.data.docdata.cdnr).ToList();
 																	}
 																	else
 																	{
-																		objGSTR2B.data.docdata.cdnr = objGSTR2B.data.docdata.cdnr.Concat(obj2.data.docdata.cdnr).ToList();
+																		objGSTR2B.data.docdata.cdnr = objGSTR2B.data.docdata.cdnr.Concat(objFileGSTR2B.data.docdata.cdnr).ToList();
 																	}
 																}
 															}
@@ -809,16 +809,16 @@ namespace DradeVel.UI
 															}
 															try
 															{
-																if (obj2.data.docdata.cdnra != null)
+																if (objFileGSTR2B.data.docdata.cdnra != null)
 																{
 																	if (objGSTR2B.data.docdata.cdnra == null)
 																	{
 																		objGSTR2B.data.docdata.cdnra = new List<global::TelsaRix.Schema.Models.GSTR2B.Cdnra>();
-																		objGSTR2B.data.docdata.cdnra = objGSTR2B.data.docdata.cdnra.Concat(obj2.data.docdata.cdnra).ToList();
+																		objGSTR2B.data.docdata.cdnra = objGSTR2B.data.docdata.cdnra.Concat(objFileGSTR2B.data.docdata.cdnra).ToList();
 																	}
 																	else
 																	{
-																		objGSTR2B.data.docdata.cdnra = objGSTR2B.data.docdata.cdnra.Concat(obj2.data.docdata.cdnra).ToList();
+																		objGSTR2B.data.docdata.cdnra = objGSTR2B.data.docdata.cdnra.Concat(objFileGSTR2B.data.docdata.cdnra).ToList();
 																	}
 																}
 															}
@@ -829,16 +829,16 @@ namespace DradeVel.UI
 															}
 															try
 															{
-																if (obj2.data.docdata.isd != null)
+																if (objFileGSTR2B.data.docdata.isd != null)
 																{
 																	if (objGSTR2B.data.docdata.isd == null)
 																	{
 																		objGSTR2B.data.docdata.isd = new List<global::TelsaRix.Schema.Models.GSTR2B.Isd>();
-																		objGSTR2B.data.docdata.isd = objGSTR2B.data.docdata.isd.Concat(obj2.data.docdata.isd).ToList();
+																		objGSTR2B.data.docdata.isd = objGSTR2B.data.docdata.isd.Concat(objFileGSTR2B.data.docdata.isd).ToList();
 																	}
 																	else
 																	{
-																		objGSTR2B.data.docdata.isd = objGSTR2B.data.docdata.isd.Concat(obj2.data.docdata.isd).ToList();
+																		objGSTR2B.data.docdata.isd = objGSTR2B.data.docdata.isd.Concat(objFileGSTR2B.data.docdata.isd).ToList();
 																	}
 																}
 															}
@@ -849,16 +849,16 @@ namespace DradeVel.UI
 															}
 															try
 															{
-																if (obj2.data.docdata.isda != null)
+																if (objFileGSTR2B.data.docdata.isda != null)
 																{
 																	if (objGSTR2B.data.docdata.isda == null)
 																	{
 																		objGSTR2B.data.docdata.isda = new List<global::TelsaRix.Schema.Models.GSTR2B.Isda>();
-																		objGSTR2B.data.docdata.isda = objGSTR2B.data.docdata.isda.Concat(obj2.data.docdata.isda).ToList();
+																		objGSTR2B.data.docdata.isda = objGSTR2B.data.docdata.isda.Concat(objFileGSTR2B.data.docdata.isda).ToList();
 																	}
 																	else
 																	{
-																		objGSTR2B.data.docdata.isda = objGSTR2B.data.docdata.isda.Concat(obj2.data.docdata.isda).ToList();
+																		objGSTR2B.data.docdata.isda = objGSTR2B.data.docdata.isda.Concat(objFileGSTR2B.data.docdata.isda).ToList();
 																	}
 																}
 															}
@@ -869,16 +869,16 @@ namespace DradeVel.UI
 															}
 															try
 															{
-																if (obj2.data.docdata.impg != null)
+																if (objFileGSTR2B.data.docdata.impg != null)
 																{
 																	if (objGSTR2B.data.docdata.impg == null)
 																	{
 																		objGSTR2B.data.docdata.impg = new List<global::TelsaRix.Schema.Models.GSTR2B.Impg>();
-																		objGSTR2B.data.docdata.impg = objGSTR2B.data.docdata.impg.Concat(obj2.data.docdata.impg).ToList();
+																		objGSTR2B.data.docdata.impg = objGSTR2B.data.docdata.impg.Concat(objFileGSTR2B.data.docdata.impg).ToList();
 																	}
 																	else
 																	{
-																		objGSTR2B.data.docdata.impg = objGSTR2B.data.docdata.impg.Concat(obj2.data.docdata.impg).ToList();
+																		objGSTR2B.data.docdata.impg = objGSTR2B.data.docdata.impg.Concat(objFileGSTR2B.data.docdata.impg).ToList();
 																	}
 																}
 															}
@@ -889,16 +889,16 @@ namespace DradeVel.UI
 															}
 															try
 															{
-																if (obj2.data.docdata.impgsez != null)
+																if (objFileGSTR2B.data.docdata.impgsez != null)
 																{
 																	if (objGSTR2B.data.docdata.impgsez == null)
 																	{
 																		objGSTR2B.data.docdata.impgsez = new List<global::TelsaRix.Schema.Models.GSTR2B.Impgsez>();
-																		objGSTR2B.data.docdata.impgsez = objGSTR2B.data.docdata.impgsez.Concat(obj2.data.docdata.impgsez).ToList();
+																		objGSTR2B.data.docdata.impgsez = objGSTR2B.data.docdata.impgsez.Concat(objFileGSTR2B.data.docdata.impgsez).ToList();
 																	}
 																	else
 																	{
-																		objGSTR2B.data.docdata.impgsez = objGSTR2B.data.docdata.impgsez.Concat(obj2.data.docdata.impgsez).ToList();
+																		objGSTR2B.data.docdata.impgsez = objGSTR2B.data.docdata.impgsez.Concat(objFileGSTR2B.data.docdata.impgsez).ToList();
 																	}
 																}
 															}
@@ -914,17 +914,17 @@ namespace DradeVel.UI
 															{
 																// Unlike the cpsumm lists, itcsumm is not merged.
 																// The last summary file read replaces it whole.
-																if (obj2.data.itcsumm != null)
+																if (objFileGSTR2B.data.itcsumm != null)
 																{
 																	if (objGSTR2B.data.itcsumm == null)
 																	{
 
 																		objGSTR2B.data.itcsumm = new Itcsumm();
-																		objGSTR2B.data.itcsumm = obj2.data.itcsumm;
+																		objGSTR2B.data.itcsumm = objFileGSTR2B.data.itcsumm;
 																	}
 																	else
 																	{
-																		objGSTR2B.data.itcsumm = obj2.data.itcsumm;
+																		objGSTR2B.data.itcsumm = objFileGSTR2B.data.itcsumm;
 																	}
 																}
 															}
@@ -935,7 +935,7 @@ namespace DradeVel.UI
 															}
 															try
 															{
-																if (obj2.data.cpsumm != null)
+																if (objFileGSTR2B.data.cpsumm != null)
 																{
 																	// When no cpsumm exists yet, the incoming object is
 																	// taken as is. Otherwise each of its lists is
@@ -943,22 +943,22 @@ namespace DradeVel.UI
 																	if (objGSTR2B.data.cpsumm == null)
 																	{
 																		objGSTR2B.data.cpsumm = new Cpsumm();
-																		objGSTR2B.data.cpsumm = obj2.data.cpsumm;
+																		objGSTR2B.data.cpsumm = objFileGSTR2B.data.cpsumm;
 																	}
 																	else
 																	{
 																		try
 																		{
-																			if (obj2.data.cpsumm.b2b != null)
+																			if (objFileGSTR2B.data.cpsumm.b2b != null)
 																			{
 																				if (objGSTR2B.data.cpsumm.b2b == null)
 																				{
 																					objGSTR2B.data.cpsumm.b2b = new List<CpsummB2b>();
-																					objGSTR2B.data.cpsumm.b2b = objGSTR2B.data.cpsumm.b2b.Concat(obj2.data.cpsumm.b2b).ToList();
+																					objGSTR2B.data.cpsumm.b2b = objGSTR2B.data.cpsumm.b2b.Concat(objFileGSTR2B.data.cpsumm.b2b).ToList();
 																				}
 																				else
 																				{
-																					objGSTR2B.data.cpsumm.b2b = objGSTR2B.data.cpsumm.b2b.Concat(obj2.data.cpsumm.b2b).ToList();
+																					objGSTR2B.data.cpsumm.b2b = objGSTR2B.data.cpsumm.b2b.Concat(objFileGSTR2B.data.cpsumm.b2b).ToList();
 																				}
 																			}
 																		}
@@ -970,16 +970,16 @@ namespace DradeVel.UI
 
 																		try
 																		{
-																			if (obj2.data.cpsumm.b2ba != null)
+																			if (objFileGSTR2B.data.cpsumm.b2ba != null)
 																			{
 																				if (objGSTR2B.data.cpsumm.b2ba == null)
 																				{
 																					objGSTR2B.data.cpsumm.b2ba = new List<CpsummB2b>();
-																					objGSTR2B.data.cpsumm.b2ba = objGSTR2B.data.cpsumm.b2ba.Concat(obj2.data.cpsumm.b2ba).ToList();
+																					objGSTR2B.data.cpsumm.b2ba = objGSTR2B.data.cpsumm.b2ba.Concat(objFileGSTR2B.data.cpsumm.b2ba).ToList();
 																				}
 																				else
 																				{
-																					objGSTR2B.data.cpsumm.b2ba = objGSTR2B.data.cpsumm.b2ba.Concat(obj2.data.cpsumm.b2ba).ToList();
+																					objGSTR2B.data.cpsumm.b2ba = objGSTR2B.data.cpsumm.b2ba.Concat(objFileGSTR2B.data.cpsumm.b2ba).ToList();
 																				}
 																			}
 																		}
@@ -990,16 +990,16 @@ namespace DradeVel.UI
 																		}
 																		try
 																		{
-																			if (obj2.data.cpsumm.cdnr != null)
+																			if (objFileGSTR2B.data.cpsumm.cdnr != null)
 																			{
 																				if (objGSTR2B.data.cpsumm.cdnr == null)
 																				{
 																					objGSTR2B.data.cpsumm.cdnr = new List<CpsummCdnr>();
-																					objGSTR2B.data.cpsumm.cdnr = objGSTR2B.data.cpsumm.cdnr.Concat(obj2.data.cpsumm.cdnr).ToList();
+																					objGSTR2B.data.cpsumm.cdnr = objGSTR2B.data.cpsumm.cdnr.Concat(objFileGSTR2B.data.cpsumm.cdnr).ToList();
 																				}
 																				else
 																				{
-																					objGSTR2B.data.cpsumm.cdnr = objGSTR2B.data.cpsumm.cdnr.Concat(obj2.data.cpsumm.cdnr).ToList();
+																					objGSTR2B.data.cpsumm.cdnr = objGSTR2B.data.cpsumm.cdnr.Concat(objFileGSTR2B.data.cpsumm.cdnr).ToList();
 																				}
 																			}
 																		}
@@ -1010,16 +1010,16 @@ namespace DradeVel.UI
 																		}
 																		try
 																		{
-																			if (obj2.data.cpsumm.cdnra != null)
+																			if (objFileGSTR2B.data.cpsumm.cdnra != null)
 																			{
 																				if (objGSTR2B.data.cpsumm.cdnra == null)
 																				{
 																					objGSTR2B.data.cpsumm.cdnra = new List<CpsummCdnr>();
-																					objGSTR2B.data.cpsumm.cdnra = objGSTR2B.data.cpsumm.cdnra.Concat(obj2.data.cpsumm.cdnra).ToList();
+																					objGSTR2B.data.cpsumm.cdnra = objGSTR2B.data.cpsumm.cdnra.Concat(objFileGSTR2B.data.cpsumm.cdnra).ToList();
 																				}
 																				else
 																				{
-																					objGSTR2B.data.cpsumm.cdnra = objGSTR2B.data.cpsumm.cdnra.Concat(obj2.data.cpsumm.cdnra).ToList();
+																					objGSTR2B.data.cpsumm.cdnra = objGSTR2B.data.cpsumm.cdnra.Concat(objFileGSTR2B.data.cpsumm.cdnra).ToList();
 																				}
 																			}
 																		}
@@ -1030,16 +1030,16 @@ namespace DradeVel.UI
 																		}
 																		try
 																		{
-																			if (obj2.data.cpsumm.isd != null)
+																			if (objFileGSTR2B.data.cpsumm.isd != null)
 																			{
 																				if (objGSTR2B.data.cpsumm.isd == null)
 																				{
 																					objGSTR2B.data.cpsumm.isd = new List<CpsummIsd>();
-																					objGSTR2B.data.cpsumm.isd = objGSTR2B.data.cpsumm.isd.Concat(obj2.data.cpsumm.isd).ToList();
+																					objGSTR2B.data.cpsumm.isd = objGSTR2B.data.cpsumm.isd.Concat(objFileGSTR2B.data.cpsumm.isd).ToList();
 																				}
 																				else
 																				{
-																					objGSTR2B.data.cpsumm.isd = objGSTR2B.data.cpsumm.isd.Concat(obj2.data.cpsumm.isd).ToList();
+																					objGSTR2B.data.cpsumm.isd = objGSTR2B.data.cpsumm.isd.Concat(objFileGSTR2B.data.cpsumm.isd).ToList();
 																				}
 																			}
 																		}
@@ -1050,16 +1050,16 @@ namespace DradeVel.UI
 																		}
 																		try
 																		{
-																			if (obj2.data.cpsumm.isda != null)
+																			if (objFileGSTR2B.data.cpsumm.isda != null)
 																			{
 																				if (objGSTR2B.data.cpsumm.isda == null)
 																				{
 																					objGSTR2B.data.cpsumm.isda = new List<CpsummIsd>();
-																					objGSTR2B.data.cpsumm.isda = objGSTR2B.data.cpsumm.isda.Concat(obj2.data.cpsumm.isda).ToList();
+																					objGSTR2B.data.cpsumm.isda = objGSTR2B.data.cpsumm.isda.Concat(objFileGSTR2B.data.cpsumm.isda).ToList();
 																				}
 																				else
 																				{
-																					objGSTR2B.data.cpsumm.isda = objGSTR2B.data.cpsumm.isda.Concat(obj2.data.cpsumm.isda).ToList();
+																					objGSTR2B.data.cpsumm.isda = objGSTR2B.data.cpsumm.isda.Concat(objFileGSTR2B.data.cpsumm.isda).ToList();
 																				}
 																			}
 																		}
@@ -1070,16 +1070,16 @@ namespace DradeVel.UI
 																		}
 																		try
 																		{
-																			if (obj2.data.cpsumm.impgsez != null)
+																			if (objFileGSTR2B.data.cpsumm.impgsez != null)
 																			{
 																				if (objGSTR2B.data.cpsumm.impgsez == null)
 																				{
 																					objGSTR2B.data.cpsumm.impgsez = new List<CpsummImpgsez>();
-																					objGSTR2B.data.cpsumm.impgsez = objGSTR2B.data.cpsumm.impgsez.Concat(obj2.data.cpsumm.impgsez).ToList();
+																					objGSTR2B.data.cpsumm.impgsez = objGSTR2B.data.cpsumm.impgsez.Concat(objFileGSTR2B.data.cpsumm.impgsez).ToList();
 																				}
 																				else
 																				{
-																					objGSTR2B.data.cpsumm.impgsez = objGSTR2B.data.cpsumm.impgsez.Concat(obj2.data.cpsumm.impgsez).ToList();
+																					objGSTR2B.data.cpsumm.impgsez = objGSTR2B.data.cpsumm.impgsez.Concat(objFileGSTR2B.data.cpsumm.impgsez).ToList();
 																				}
 																			}
 																		}
@@ -1101,46 +1101,46 @@ namespace DradeVel.UI
 														// The monthly summaries m1Sum to m3Sum are replaced
 														// by the latest file that carries them, not
 														// combined.
-														if (obj2.data.m1Sum != null)
+														if (objFileGSTR2B.data.m1Sum != null)
 														{
 															if (objGSTR2B.data.m1Sum == null)
 															{
 																objGSTR2B.data.m1Sum = new Mthsumm();
-																objGSTR2B.data.m1Sum = obj2.data.m1Sum;
+																objGSTR2B.data.m1Sum = objFileGSTR2B.data.m1Sum;
 															}
 															else
 															{
-																objGSTR2B.data.m1Sum = obj2.data.m1Sum;
+																objGSTR2B.data.m1Sum = objFileGSTR2B.data.m1Sum;
 															}
 														}
-														if (obj2.data.m2Sum != null)
+														if (objFileGSTR2B.data.m2Sum != null)
 														{
 															if (objGSTR2B.data.m2Sum == null)
 															{
 																objGSTR2B.data.m2Sum = new Mthsumm();
-																objGSTR2B.data.m2Sum = obj2.data.m2Sum;
+																objGSTR2B.data.m2Sum = objFileGSTR2B.data.m2Sum;
 															}
 															else
 															{
-																objGSTR2B.data.m2Sum = obj2.data.m2Sum;
+																objGSTR2B.data.m2Sum = objFileGSTR2B.data.m2Sum;
 															}
 														}
-														if (obj2.data.m3Sum != null)
+														if (objFileGSTR2B.data.m3Sum != null)
 														{
 															if (objGSTR2B.data.m3Sum == null)
 															{
 																objGSTR2B.data.m3Sum = new Mthsumm();
-																objGSTR2B.data.m3Sum = obj2.data.m3Sum;
+																objGSTR2B.data.m3Sum = objFileGSTR2B.data.m3Sum;
 															}
 															else
 															{
-																objGSTR2B.data.m3Sum = obj2.data.m3Sum;
+																objGSTR2B.data.m3Sum = objFileGSTR2B.data.m3Sum;
 															}
 														}
 													}
 												}
 												// Each file's own gstin and rtnprd are checked.
-												if (obj2.data.gstin != gstn)
+												if (objFileGSTR2B.data.gstin != gstn)
 												{
 													if (!string.IsNullOrWhiteSpace(sTag))
 													{
@@ -1154,7 +1154,7 @@ namespace DradeVel.UI
 												}
 												// The file period must equal the string GetRetPeriod
 												// built from the selected month or quarter.
-												if (obj2.data.rtnprd != strReturnPeriod)
+												if (objFileGSTR2B.data.rtnprd != strReturnPeriod)
 												{
 													FMessageBox.Show("The file does not belong to the selected " + cmbMonth.Text + ". Provide correct file.", "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
 													return;
@@ -1219,40 +1219,40 @@ namespace DradeVel.UI
 											FMessageBox.Show("No data found in imported file.", "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
 											return;
 										}
-										GSTR2B_Data obj2 = new GSTR2B_Data();
-										obj2 = JsonConvert.DeserializeObject<GSTR2B_Data>(jsDatajson);
+										GSTR2B_Data objFileGSTR2B = new GSTR2B_Data();
+										objFileGSTR2B = JsonConvert.DeserializeObject<GSTR2B_Data>(jsDatajson);
 
 										// Same merge rule as the zip branch: the first JSON
 										// becomes the accumulator and later ones append to it.
 										if (objGSTR2B.data == null)
 										{
-											objGSTR2B = obj2;
+											objGSTR2B = objFileGSTR2B;
 										}
 										else
 										{
 											// A file that deserialises without a data node adds
 											// nothing. The checks below still run against the
 											// accumulator.
-											if (obj2.data != null)
+											if (objFileGSTR2B.data != null)
 											{
-												if (obj2.data.docdata != null && objGSTR2B.data.docdata == null)
+												if (objFileGSTR2B.data.docdata != null && objGSTR2B.data.docdata == null)
 												{
-													objGSTR2B.data.docdata = obj2.data.docdata;
+													objGSTR2B.data.docdata = objFileGSTR2B.data.docdata;
 												}
-												else if (obj2.data.docdata != null)
+												else if (objFileGSTR2B.data.docdata != null)
 												{
 													try
 													{
-														if (obj2.data.docdata.b2b != null)
+														if (objFileGSTR2B.data.docdata.b2b != null)
 														{
 															if (objGSTR2B.data.docdata.b2b == null)
 															{
 																objGSTR2B.data.docdata.b2b = new List<global::TelsaRix.Schema.Models.GSTR2B.B2b>();
-																objGSTR2B.data.docdata.b2b = objGSTR2B.data.docdata.b2b.Concat(obj2.data.docdata.b2b).ToList();
+																objGSTR2B.data.docdata.b2b = objGSTR2B.data.docdata.b2b.Concat(objFileGSTR2B.data.docdata.b2b).ToList();
 															}
 															else
 															{
-																objGSTR2B.data.docdata.b2b = objGSTR2B.data.docdata.b2b.Concat(obj2.data.docdata.b2b).ToList();
+																objGSTR2B.data.docdata.b2b = objGSTR2B.data.docdata.b2b.Concat(objFileGSTR2B.data.docdata.b2b).ToList();
 															}
 														}
 													}
@@ -1263,16 +1263,16 @@ namespace DradeVel.UI
 													}
 													try
 													{
-														if (obj2.data.docdata.b2ba != null)
+														if (objFileGSTR2B.data.docdata.b2ba != null)
 														{
 															if (objGSTR2B.data.docdata.b2ba == null)
 															{
 																objGSTR2B.data.docdata.b2ba = new List<global::TelsaRix.Schema.Models.GSTR2B.B2ba>();
-																objGSTR2B.data.docdata.b2ba = objGSTR2B.data.docdata.b2ba.Concat(obj2.data.docdata.b2ba).ToList();
+																objGSTR2B.data.docdata.b2ba = objGSTR2B.data.docdata.b2ba.Concat(objFileGSTR2B.data.docdata.b2ba).ToList();
 															}
 															else
 															{
-																objGSTR2B.data.docdata.b2ba = objGSTR2B.data.docdata.b2ba.Concat(obj2.data.docdata.b2ba).ToList();
+																objGSTR2B.data.docdata.b2ba = objGSTR2B.data.docdata.b2ba.Concat(objFileGSTR2B.data.docdata.b2ba).ToList();
 															}
 														}
 													}
@@ -1283,16 +1283,16 @@ namespace DradeVel.UI
 													}
 													try
 													{
-														if (obj2.data.docdata.cdnr != null)
+														if (objFileGSTR2B.data.docdata.cdnr != null)
 														{
 															if (objGSTR2B.data.docdata.cdnr == null)
 															{
 																objGSTR2B.data.docdata.cdnr = new List<global::TelsaRix.Schema.Models.GSTR2B.Cdnr>();
-																objGSTR2B.data.docdata.cdnr = objGSTR2B.data.docdata.cdnr.Concat(obj2.data.docdata.cdnr).ToList();
+																objGSTR2B.data.docdata.cdnr = objGSTR2B.data.docdata.cdnr.Concat(objFileGSTR2B.data.docdata.cdnr).ToList();
 															}
 															else
 															{
-																objGSTR2B.data.docdata.cdnr = objGSTR2B.data.docdata.cdnr.Concat(obj2.data.docdata.cdnr).ToList();
+																objGSTR2B.data.docdata.cdnr = objGSTR2B.data.docdata.cdnr.Concat(objFileGSTR2B.data.docdata.cdnr).ToList();
 															}
 														}
 													}
@@ -1303,16 +1303,16 @@ namespace DradeVel.UI
 													}
 													try
 													{
-														if (obj2.data.docdata.cdnra != null)
+														if (objFileGSTR2B.data.docdata.cdnra != null)
 														{
 															if (objGSTR2B.data.docdata.cdnra == null)
 															{
 																objGSTR2B.data.docdata.cdnra = new List<global::TelsaRix.Schema.Models.GSTR2B.Cdnra>();
-																objGSTR2B.data.docdata.cdnra = objGSTR2B.data.docdata.cdnra.Concat(obj2.data.docdata.cdnra).ToList();
+																objGSTR2B.data.docdata.cdnra = objGSTR2B.data.docdata.cdnra.Concat(objFileGSTR2B.data.docdata.cdnra).ToList();
 															}
 															else
 															{
-																objGSTR2B.data.docdata.cdnra = objGSTR2B.data.docdata.cdnra.Concat(obj2.data.docdata.cdnra).ToList();
+																objGSTR2B.data.docdata.cdnra = objGSTR2B.data.docdata.cdnra.Concat(objFileGSTR2B.data.docdata.cdnra).ToList();
 															}
 														}
 													}
@@ -1323,16 +1323,16 @@ namespace DradeVel.UI
 													}
 													try
 													{
-														if (obj2.data.docdata.isd != null)
+														if (objFileGSTR2B.data.docdata.isd != null)
 														{
 															if (objGSTR2B.data.docdata.isd == null)
 															{
 																objGSTR2B.data.docdata.isd = new List<global::TelsaRix.Schema.Models.GSTR2B.Isd>();
-																objGSTR2B.data.docdata.isd = objGSTR2B.data.docdata.isd.Concat(obj2.data.docdata.isd).ToList();
+																objGSTR2B.data.docdata.isd = objGSTR2B.data.docdata.isd.Concat(objFileGSTR2B.data.docdata.isd).ToList();
 															}
 															else
 															{
-																objGSTR2B.data.docdata.isd = objGSTR2B.data.docdata.isd.Concat(obj2.data.docdata.isd).ToList();
+																objGSTR2B.data.docdata.isd = objGSTR2B.data.docdata.isd.Concat(objFileGSTR2B.data.docdata.isd).ToList();
 															}
 														}
 													}
@@ -1343,16 +1343,16 @@ namespace DradeVel.UI
 													}
 													try
 													{
-														if (obj2.data.docdata.isda != null)
+														if (objFileGSTR2B.data.docdata.isda != null)
 														{
 															if (objGSTR2B.data.docdata.isda == null)
 															{
 																objGSTR2B.data.docdata.isda = new List<global::TelsaRix.Schema.Models.GSTR2B.Isda>();
-																objGSTR2B.data.docdata.isda = objGSTR2B.data.docdata.isda.Concat(obj2.data.docdata.isda).ToList();
+																objGSTR2B.data.docdata.isda = objGSTR2B.data.docdata.isda.Concat(objFileGSTR2B.data.docdata.isda).ToList();
 															}
 															else
 															{
-																objGSTR2B.data.docdata.isda = objGSTR2B.data.docdata.isda.Concat(obj2.data.docdata.isda).ToList();
+																objGSTR2B.data.docdata.isda = objGSTR2B.data.docdata.isda.Concat(objFileGSTR2B.data.docdata.isda).ToList();
 															}
 														}
 													}
@@ -1363,16 +1363,16 @@ namespace DradeVel.UI
 													}
 													try
 													{
-														if (obj2.data.docdata.impg != null)
+														if (objFileGSTR2B.data.docdata.impg != null)
 														{
 															if (objGSTR2B.data.docdata.impg == null)
 															{
 																objGSTR2B.data.docdata.impg = new List<global::TelsaRix.Schema.Models.GSTR2B.Impg>();
-																objGSTR2B.data.docdata.impg = objGSTR2B.data.docdata.impg.Concat(obj2.data.docdata.impg).ToList();
+																objGSTR2B.data.docdata.impg = objGSTR2B.data.docdata.impg.Concat(objFileGSTR2B.data.docdata.impg).ToList();
 															}
 															else
 															{
-																objGSTR2B.data.docdata.impg = objGSTR2B.data.docdata.impg.Concat(obj2.data.docdata.impg).ToList();
+																objGSTR2B.data.docdata.impg = objGSTR2B.data.docdata.impg.Concat(objFileGSTR2B.data.docdata.impg).ToList();
 															}
 														}
 													}
@@ -1383,16 +1383,16 @@ namespace DradeVel.UI
 													}
 													try
 													{
-														if (obj2.data.docdata.impgsez != null)
+														if (objFileGSTR2B.data.docdata.impgsez != null)
 														{
 															if (objGSTR2B.data.docdata.impgsez == null)
 															{
 																objGSTR2B.data.docdata.impgsez = new List<global::TelsaRix.Schema.Models.GSTR2B.Impgsez>();
-																objGSTR2B.data.docdata.impgsez = objGSTR2B.data.docdata.impgsez.Concat(obj2.data.docdata.impgsez).ToList();
+																objGSTR2B.data.docdata.impgsez = objGSTR2B.data.docdata.impgsez.Concat(objFileGSTR2B.data.docdata.impgsez).ToList();
 															}
 															else
 															{
-																objGSTR2B.data.docdata.impgsez = objGSTR2B.data.docdata.impgsez.Concat(obj2.data.docdata.impgsez).ToList();
+																objGSTR2B.data.docdata.impgsez = objGSTR2B.data.docdata.impgsez.Concat(objFileGSTR2B.data.docdata.impgsez).ToList();
 															}
 														}
 													}
@@ -1406,17 +1406,17 @@ namespace DradeVel.UI
 												{
 													try
 													{
-														if (obj2.data.itcsumm != null)
+														if (objFileGSTR2B.data.itcsumm != null)
 														{
 															if (objGSTR2B.data.itcsumm == null)
 															{
 
 																objGSTR2B.data.itcsumm = new Itcsumm();
-																objGSTR2B.data.itcsumm = obj2.data.itcsumm;
+																objGSTR2B.data.itcsumm = objFileGSTR2B.data.itcsumm;
 															}
 															else
 															{
-																objGSTR2B.data.itcsumm = obj2.data.itcsumm;
+																objGSTR2B.data.itcsumm = objFileGSTR2B.data.itcsumm;
 															}
 														}
 													}
@@ -1427,27 +1427,27 @@ namespace DradeVel.UI
 													}
 													try
 													{
-														if (obj2.data.cpsumm != null)
+														if (objFileGSTR2B.data.cpsumm != null)
 														{
 															if (objGSTR2B.data.cpsumm == null)
 															{
 																objGSTR2B.data.cpsumm = new Cpsumm();
-																objGSTR2B.data.cpsumm = obj2.data.cpsumm;
+																objGSTR2B.data.cpsumm = objFileGSTR2B.data.cpsumm;
 															}
 															else
 															{
 																try
 																{
-																	if (obj2.data.cpsumm.b2b != null)
+																	if (objFileGSTR2B.data.cpsumm.b2b != null)
 																	{
 																		if (objGSTR2B.data.cpsumm.b2b == null)
 																		{
 																			objGSTR2B.data.cpsumm.b2b = new List<CpsummB2b>();
-																			objGSTR2B.data.cpsumm.b2b = objGSTR2B.data.cpsumm.b2b.Concat(obj2.data.cpsumm.b2b).ToList();
+																			objGSTR2B.data.cpsumm.b2b = objGSTR2B.data.cpsumm.b2b.Concat(objFileGSTR2B.data.cpsumm.b2b).ToList();
 																		}
 																		else
 																		{
-																			objGSTR2B.data.cpsumm.b2b = objGSTR2B.data.cpsumm.b2b.Concat(obj2.data.cpsumm.b2b).ToList();
+																			objGSTR2B.data.cpsumm.b2b = objGSTR2B.data.cpsumm.b2b.Concat(objFileGSTR2B.data.cpsumm.b2b).ToList();
 																		}
 																	}
 																}
@@ -1459,16 +1459,16 @@ namespace DradeVel.UI
 
 																try
 																{
-																	if (obj2.data.cpsumm.b2ba != null)
+																	if (objFileGSTR2B.data.cpsumm.b2ba != null)
 																	{
 																		if (objGSTR2B.data.cpsumm.b2ba == null)
 																		{
 																			objGSTR2B.data.cpsumm.b2ba = new List<CpsummB2b>();
-																			objGSTR2B.data.cpsumm.b2ba = objGSTR2B.data.cpsumm.b2ba.Concat(obj2.data.cpsumm.b2ba).ToList();
+																			objGSTR2B.data.cpsumm.b2ba = objGSTR2B.data.cpsumm.b2ba.Concat(objFileGSTR2B.data.cpsumm.b2ba).ToList();
 																		}
 																		else
 																		{
-																			objGSTR2B.data.cpsumm.b2ba = objGSTR2B.data.cpsumm.b2ba.Concat(obj2.data.cpsumm.b2ba).ToList();
+																			objGSTR2B.data.cpsumm.b2ba = objGSTR2B.data.cpsumm.b2ba.Concat(objFileGSTR2B.data.cpsumm.b2ba).ToList();
 																		}
 																	}
 																}
@@ -1479,16 +1479,16 @@ namespace DradeVel.UI
 																}
 																try
 																{
-																	if (obj2.data.cpsumm.cdnr != null)
+																	if (objFileGSTR2B.data.cpsumm.cdnr != null)
 																	{
 																		if (objGSTR2B.data.cpsumm.cdnr == null)
 																		{
 																			objGSTR2B.data.cpsumm.cdnr = new List<CpsummCdnr>();
-																			objGSTR2B.data.cpsumm.cdnr = objGSTR2B.data.cpsumm.cdnr.Concat(obj2.data.cpsumm.cdnr).ToList();
+																			objGSTR2B.data.cpsumm.cdnr = objGSTR2B.data.cpsumm.cdnr.Concat(objFileGSTR2B.data.cpsumm.cdnr).ToList();
 																		}
 																		else
 																		{
-																			objGSTR2B.data.cpsumm.cdnr = objGSTR2B.data.cpsumm.cdnr.Concat(obj2.data.cpsumm.cdnr).ToList();
+																			objGSTR2B.data.cpsumm.cdnr = objGSTR2B.data.cpsumm.cdnr.Concat(objFileGSTR2B.data.cpsumm.cdnr).ToList();
 																		}
 																	}
 																}
@@ -1499,16 +1499,16 @@ namespace DradeVel.UI
 																}
 																try
 																{
-																	if (obj2.data.cpsumm.cdnra != null)
+																	if (objFileGSTR2B.data.cpsumm.cdnra != null)
 																	{
 																		if (objGSTR2B.data.cpsumm.cdnra == null)
 																		{
 																			objGSTR2B.data.cpsumm.cdnra = new List<CpsummCdnr>();
-																			objGSTR2B.data.cpsumm.cdnra = objGSTR2B.data.cpsumm.cdnra.Concat(obj2.data.cpsumm.cdnra).ToList();
+																			objGSTR2B.data.cpsumm.cdnra = objGSTR2B.data.cpsumm.cdnra.Concat(objFileGSTR2B.data.cpsumm.cdnra).ToList();
 																		}
 																		else
 																		{
-																			objGSTR2B.data.cpsumm.cdnra = objGSTR2B.data.cpsumm.cdnra.Concat(obj2.data.cpsumm.cdnra).ToList();
+																			objGSTR2B.data.cpsumm.cdnra = objGSTR2B.data.cpsumm.cdnra.Concat(objFileGSTR2B.data.cpsumm.cdnra).ToList();
 																		}
 																	}
 																}
@@ -1519,16 +1519,16 @@ namespace DradeVel.UI
 																}
 																try
 																{
-																	if (obj2.data.cpsumm.isd != null)
+																	if (objFileGSTR2B.data.cpsumm.isd != null)
 																	{
 																		if (objGSTR2B.data.cpsumm.isd == null)
 																		{
 																			objGSTR2B.data.cpsumm.isd = new List<CpsummIsd>();
-																			objGSTR2B.data.cpsumm.isd = objGSTR2B.data.cpsumm.isd.Concat(obj2.data.cpsumm.isd).ToList();
+																			objGSTR2B.data.cpsumm.isd = objGSTR2B.data.cpsumm.isd.Concat(objFileGSTR2B.data.cpsumm.isd).ToList();
 																		}
 																		else
 																		{
-																			objGSTR2B.data.cpsumm.isd = objGSTR2B.data.cpsumm.isd.Concat(obj2.data.cpsumm.isd).ToList();
+																			objGSTR2B.data.cpsumm.isd = objGSTR2B.data.cpsumm.isd.Concat(objFileGSTR2B.data.cpsumm.isd).ToList();
 																		}
 																	}
 																}
@@ -1539,16 +1539,16 @@ namespace DradeVel.UI
 																}
 																try
 																{
-																	if (obj2.data.cpsumm.isda != null)
+																	if (objFileGSTR2B.data.cpsumm.isda != null)
 																	{
 																		if (objGSTR2B.data.cpsumm.isda == null)
 																		{
 																			objGSTR2B.data.cpsumm.isda = new List<CpsummIsd>();
-																			objGSTR2B.data.cpsumm.isda = objGSTR2B.data.cpsumm.isda.Concat(obj2.data.cpsumm.isda).ToList();
+																			objGSTR2B.data.cpsumm.isda = objGSTR2B.data.cpsumm.isda.Concat(objFileGSTR2B.data.cpsumm.isda).ToList();
 																		}
 																		else
 																		{
-																			objGSTR2B.data.cpsumm.isda = objGSTR2B.data.cpsumm.isda.Concat(obj2.data.cpsumm.isda).ToList();
+																			objGSTR2B.data.cpsumm.isda = objGSTR2B.data.cpsumm.isda.Concat(objFileGSTR2B.data.cpsumm.isda).ToList();
 																		}
 																	}
 																}
@@ -1559,16 +1559,16 @@ namespace DradeVel.UI
 																}
 																try
 																{
-																	if (obj2.data.cpsumm.impgsez != null)
+																	if (objFileGSTR2B.data.cpsumm.impgsez != null)
 																	{
 																		if (objGSTR2B.data.cpsumm.impgsez == null)
 																		{
 																			objGSTR2B.data.cpsumm.impgsez = new List<CpsummImpgsez>();
-																			objGSTR2B.data.cpsumm.impgsez = objGSTR2B.data.cpsumm.impgsez.Concat(obj2.data.cpsumm.impgsez).ToList();
+																			objGSTR2B.data.cpsumm.impgsez = objGSTR2B.data.cpsumm.impgsez.Concat(objFileGSTR2B.data.cpsumm.impgsez).ToList();
 																		}
 																		else
 																		{
-																			objGSTR2B.data.cpsumm.impgsez = objGSTR2B.data.cpsumm.impgsez.Concat(obj2.data.cpsumm.impgsez).ToList();
+																			objGSTR2B.data.cpsumm.impgsez = objGSTR2B.data.cpsumm.impgsez.Concat(objFileGSTR2B.data.cpsumm.impgsez).ToList();
 																		}
 																	}
 																}
@@ -1586,48 +1586,48 @@ namespace DradeVel.UI
 														return;
 													}
 												}
-												if (obj2.data.m1Sum != null)
+												if (objFileGSTR2B.data.m1Sum != null)
 												{
 													if (objGSTR2B.data.m1Sum == null)
 													{
 														objGSTR2B.data.m1Sum = new Mthsumm();
-														objGSTR2B.data.m1Sum = obj2.data.m1Sum;
+														objGSTR2B.data.m1Sum = objFileGSTR2B.data.m1Sum;
 													}
 													else
 													{
-														objGSTR2B.data.m1Sum = obj2.data.m1Sum;
+														objGSTR2B.data.m1Sum = objFileGSTR2B.data.m1Sum;
 													}
 												}
-												if (obj2.data.m2Sum != null)
+												if (objFileGSTR2B.data.m2Sum != null)
 												{
 													if (objGSTR2B.data.m2Sum == null)
 													{
 														objGSTR2B.data.m2Sum = new Mthsumm();
-														objGSTR2B.data.m2Sum = obj2.data.m2Sum;
+														objGSTR2B.data.m2Sum = objFileGSTR2B.data.m2Sum;
 													}
 													else
 													{
-														objGSTR2B.data.m2Sum = obj2.data.m2Sum;
+														objGSTR2B.data.m2Sum = objFileGSTR2B.data.m2Sum;
 													}
 												}
-												if (obj2.data.m3Sum != null)
+												if (objFileGSTR2B.data.m3Sum != null)
 												{
 													if (objGSTR2B.data.m3Sum == null)
 													{
 														objGSTR2B.data.m3Sum = new Mthsumm();
-														objGSTR2B.data.m3Sum = obj2.data.m3Sum;
+														objGSTR2B.data.m3Sum = objFileGSTR2B.data.m3Sum;
 													}
 													else
 													{
-														objGSTR2B.data.m3Sum = obj2.data.m3Sum;
+														objGSTR2B.data.m3Sum = objFileGSTR2B.data.m3Sum;
 													}
 												}
 											}
 										}
 										// The checks are guarded because a file can lack data.
-										if (obj2.data != null)
+										if (objFileGSTR2B.data != null)
 										{
-											if (obj2.data.gstin != gstn)
+											if (objFileGSTR2B.data.gstin != gstn)
 											{
 												if (!string.IsNullOrWhiteSpace(sTag))
 												{
@@ -1639,7 +1639,7 @@ namespace DradeVel.UI
 												}
 												return;
 											}
-											if (obj2.data.rtnprd != strReturnPeriod)
+											if (objFileGSTR2B.data.rtnprd != strReturnPeriod)
 											{
 												FMessageBox.Show("The file does not belong to the selected " + cmbMonth.Text + ". Provide correct file.", "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
 												return;
