@@ -362,16 +362,16 @@ namespace DradeVel.UI
                         pos = 220; pos1 = Convert.ToInt32(PlusRow + 500); int rectHeight = 40;
                         e.Graphics.DrawRectangle(System.Drawing.Pens.Black, pos, pos1, 450, rectHeight);
                         e.Graphics.DrawString("Mode", new System.Drawing.Font("Arail", 07), Brushes.Black, new RectangleF(pos, pos1, 70, rectHeight), ast);
-                        string str1 = "Vehicle / Trans\r\n Doc No &Dt.";
-                        e.Graphics.DrawString(str1, new System.Drawing.Font("Arail", 07), Brushes.Black, new RectangleF(pos + (rectHeight - 10), pos1, 100, rectHeight), ast);
+                        string vehicleDocHeader = "Vehicle / Trans\r\n Doc No &Dt.";
+                        e.Graphics.DrawString(vehicleDocHeader, new System.Drawing.Font("Arail", 07), Brushes.Black, new RectangleF(pos + (rectHeight - 10), pos1, 100, rectHeight), ast);
                         e.Graphics.DrawString("From", new System.Drawing.Font("Arail", 07), Brushes.Black, new RectangleF(pos + 110, pos1, 60, rectHeight), ast);
                         e.Graphics.DrawString("Entered Date", new System.Drawing.Font("Arail", 07), Brushes.Black, new RectangleF(pos + 170, pos1, 130, rectHeight), ast);
                         e.Graphics.DrawString("Entered By", new System.Drawing.Font("Arail", 07), Brushes.Black, new RectangleF(pos + 270, pos1, 100, rectHeight), ast);
 
-                        string str3 = "CEWB\r\nNo.\r\n(if any)";
-                        e.Graphics.DrawString(str3, new System.Drawing.Font("Arail", 07), Brushes.Black, new RectangleF(pos + 360, pos1, 90, rectHeight), ast);
-                        string str4 = "Multi\r\nVeh.Info\r\n(if any)";
-                        e.Graphics.DrawString(str4, new System.Drawing.Font("Arail", 07), Brushes.Black, new RectangleF(pos + 405, pos1, 70, rectHeight), ast);
+                        string cewbNoHeader = "CEWB\r\nNo.\r\n(if any)";
+                        e.Graphics.DrawString(cewbNoHeader, new System.Drawing.Font("Arail", 07), Brushes.Black, new RectangleF(pos + 360, pos1, 90, rectHeight), ast);
+                        string multiVehHeader = "Multi\r\nVeh.Info\r\n(if any)";
+                        e.Graphics.DrawString(multiVehHeader, new System.Drawing.Font("Arail", 07), Brushes.Black, new RectangleF(pos + 405, pos1, 70, rectHeight), ast);
                         // The data row starts 40 below the header, and its text is moved down 5
                         // inside the 60-high box.
                         pos1 = Convert.ToInt32(PlusRow + 540);
