@@ -185,17 +185,17 @@ namespace DradeVel.UI
 
                         // The embedded line breaks stack the caption inside the 40 point row
                         // height. Longer captions would be clipped by the cell rectangle.
-                        string t1 = "Vehicle / Trans\r\n Doc No &Dt.";
-                        e.Graphics.DrawString(t1, new Font("Arail", 7), Brushes.Black, new RectangleF(x + 40, y, 100, 40), format);
+                        string vehicleDocHeader = "Vehicle / Trans\r\n Doc No &Dt.";
+                        e.Graphics.DrawString(vehicleDocHeader, new Font("Arail", 7), Brushes.Black, new RectangleF(x + 40, y, 100, 40), format);
                         e.Graphics.DrawString("From", new Font("Arail", 7), Brushes.Black, new RectangleF(x + 115, y, 150, 40), format);
                         e.Graphics.DrawString("Entered Date", new Font("Arail", 7), Brushes.Black, new RectangleF(x + 160, y, 150, 40), format);
                         e.Graphics.DrawString("Entered By", new Font("Arail", 7), Brushes.Black, new RectangleF(x + 250, y, 100, 40), format);
 
-                        string t2 = "CEWB\r\nNo.\r\n(if any)";
-                        e.Graphics.DrawString(t2, new Font("Arail", 7), Brushes.Black, new RectangleF(x + 330, y, 90, 40), format);
+                        string cewbNoHeader = "CEWB\r\nNo.\r\n(if any)";
+                        e.Graphics.DrawString(cewbNoHeader, new Font("Arail", 7), Brushes.Black, new RectangleF(x + 330, y, 90, 40), format);
 
-                        string t3 = "Multi\r\nVeh.Info\r\n(if any)";
-                        e.Graphics.DrawString(t3, new Font("Arail", 7), Brushes.Black, new RectangleF(x + 400, y, 70, 40), format);
+                        string multiVehHeader = "Multi\r\nVeh.Info\r\n(if any)";
+                        e.Graphics.DrawString(multiVehHeader, new Font("Arail", 7), Brushes.Black, new RectangleF(x + 400, y, 70, 40), format);
 
                         // The data row sits directly under the header row, 40 points lower, so the
                         // two boxes share an edge.
