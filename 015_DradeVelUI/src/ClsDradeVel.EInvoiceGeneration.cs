@@ -1253,8 +1253,8 @@ namespace DradeVel.UI
                                                                             if (infoDtl.Where(x => x.Desc.Contains("Pin-Pin calc distance")).Count() > 0)
                                                                             {
                                                                                 string InfoDesc = infoDtl.Where(x => x.Desc.Contains("Pin-Pin calc distance")).ToList()[0].Desc;
-                                                                                string[] obj1 = InfoDesc.Split(':');
-                                                                                distance = obj1[1].Replace("KM", "").Replace(" ", "");
+                                                                                string[] descParts = InfoDesc.Split(':');
+                                                                                distance = descParts[1].Replace("KM", "").Replace(" ", "");
                                                                                 objBLGen.UpdateExtraFieldData(iCompanyId, rInvParam.iVoucherType, rInvParam.sVoucherNo, "ApproxKM", distance, ref sError);
                                                                             }
                                                                         }
@@ -1582,8 +1582,8 @@ namespace DradeVel.UI
                                                                                             if (infoDtl.Where(x => x.Desc.Contains("Pin-Pin calc distance")).Count() > 0)
                                                                                             {
                                                                                                 string InfoDesc = infoDtl.Where(x => x.Desc.Contains("Pin-Pin calc distance")).ToList()[0].Desc;
-                                                                                                string[] obj1 = InfoDesc.Split(':');
-                                                                                                distance = obj1[1].Replace("KM", "").Replace(" ", "");
+                                                                                                string[] descParts = InfoDesc.Split(':');
+                                                                                                distance = descParts[1].Replace("KM", "").Replace(" ", "");
                                                                                                 objBLGen.UpdateExtraFieldData(iCompanyId, iVoucherType, sVoucherNo, "ApproxKM", distance, ref sError);
                                                                                             }
                                                                                         }
