@@ -237,10 +237,10 @@ namespace DradeVel.UI
                                 // document then gets the same OtherValue.
                                 List<int> lstGrpId = (from v in lstEWayBillExcelJSON
                                                       select v.iGroupId).Distinct().ToList<int>();
-                                foreach (int item2 in lstGrpId)
+                                foreach (int iGroupId in lstGrpId)
                                 {
                                     List<EWayBillExcelJSON> lstEWayBillExcGrp = (from re in (from v in lstEWayBillExcelJSON
-                                                                                             where v.iGroupId == item2
+                                                                                             where v.iGroupId == iGroupId
                                                                                              select v).GroupBy(v => new
                                                                                              {
                                                                                                  v.iGroupId,
@@ -259,30 +259,30 @@ namespace DradeVel.UI
                                         decimal dTotCesNonAdVal = 0.00m;
                                         decimal dStateCesAmt = 0.00m;
                                         decimal dStateCesAmtNonAdvl = 0.00m;
-                                        int i2 = 0;
+                                        int iLine = 0;
                                         // The first line's bFooter* flags decide each charge for
                                         // the whole document. With flag 0 the amount is summed
                                         // over all lines; with flag 1 the first line's amount is
                                         // used once. Example: other charges 10 and 15 on two lines
                                         // give 25 with flag 0, and 10 with flag 1.
-                                        while (i2 < lstVouchers.Count)
+                                        while (iLine < lstVouchers.Count)
                                         {
 
                                             if (lstVouchers[0].bFooterOthChg == 0)
                                             {
-                                                dOtherChargesAmt += lstVouchers[i2].OtherCharges;
+                                                dOtherChargesAmt += lstVouchers[iLine].OtherCharges;
                                             }
                                             if (lstVouchers[0].bFooterCesNonAdVal == 0)
                                             {
-                                                dTotCesNonAdVal += lstVouchers[i2].CesNonAdVal;
+                                                dTotCesNonAdVal += lstVouchers[iLine].CesNonAdVal;
                                             }
                                             if (lstVouchers[0].bFooterStateCes == 0)
                                             {
-                                                dStateCesAmt += lstVouchers[i2].StateCesAmt;
+                                                dStateCesAmt += lstVouchers[iLine].StateCesAmt;
                                             }
                                             if (lstVouchers[0].bFooterStateCesNonAdvlAmt == 0)
                                             {
-                                                dStateCesAmtNonAdvl += lstVouchers[i2].StateCesNonAdvlAmt;
+                                                dStateCesAmtNonAdvl += lstVouchers[iLine].StateCesNonAdvlAmt;
                                             }
                                             // Round-off and discount are only ever taken at footer
                                             // level. When their flag is not 1 they stay at zero.
@@ -317,7 +317,7 @@ namespace DradeVel.UI
                                             // state cess 3, non-ad-valorem state cess 2, round-off
                                             // 0.40 and discount 5 give 25.40.
                                             dOtherValue = dOtherChargesAmt + dStateCesAmt + dStateCesAmtNonAdvl + dRoundOffAmt - dDiscountAmt;
-                                            i2++;
+                                            iLine++;
                                         }
                                         lstVouchers.ForEach(delegate (EWayBillExcelJSON vouchers)
                                         {
