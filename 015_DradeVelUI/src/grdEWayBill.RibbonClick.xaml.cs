@@ -191,7 +191,7 @@ namespace DradeVel.UI
                                             bool ConsolEwayBillPrintDone = false;
                                             // Rows without a TripsheetNo are printed as single
                                             // e-way bills. Rows with one are grouped into
-                                            // consolidated prints further down (lstPrint2).
+                                            // consolidated prints further down (lstConsolidatedPrint).
                                             lstGridPrintData = lstTemp.Where(x => string.IsNullOrWhiteSpace(x.TripsheetNo)).ToList();
                                             if (lstGridPrintData.Count > 0)
                                             {
@@ -210,22 +210,22 @@ namespace DradeVel.UI
                                                     {
                                                         int iStateId = 0;
                                                         #region TestDataConsolidationApplied
-                                                        List<EInvoiceEWayBillData> lstTemp3 = new List<EInvoiceEWayBillData>();
+                                                        List<EInvoiceEWayBillData> lstVoucherEInvData = new List<EInvoiceEWayBillData>();
                                                         // E-invoice data, when present for the voucher,
                                                         // takes precedence. Otherwise the ship-to and
                                                         // dispatch-from fields stored with the row are used
                                                         // (the else branch below).
                                                         if (_EInvoiceEWayBillData != null && _EInvoiceEWayBillData.Count > 0)
                                                         {
-                                                            lstTemp3 = _EInvoiceEWayBillData.Where(x => x.VoucherType == item.VType && x.VoucherNo == item.InvNo).ToList();
+                                                            lstVoucherEInvData = _EInvoiceEWayBillData.Where(x => x.VoucherType == item.VType && x.VoucherNo == item.InvNo).ToList();
                                                         }
 
-                                                        if (lstTemp3.Count > 0)
+                                                        if (lstVoucherEInvData.Count > 0)
                                                         {
-                                                            if (!string.IsNullOrWhiteSpace(lstTemp3[0].ShippingStcd))
+                                                            if (!string.IsNullOrWhiteSpace(lstVoucherEInvData[0].ShippingStcd))
                                                             {
                                                                 iStateId = 0;
-                                                                string sShipTo = Convert.ToString(lstTemp3[0].ShippingStcd);
+                                                                string sShipTo = Convert.ToString(lstVoucherEInvData[0].ShippingStcd);
                                                                 // The state codes are numeric strings. A value that
                                                                 // does not parse leaves the state name empty instead
                                                                 // of throwing.
@@ -235,10 +235,10 @@ namespace DradeVel.UI
 
                                                                 }
                                                             }
-                                                            if (!string.IsNullOrWhiteSpace(lstTemp3[0].DispatchStcd))
+                                                            if (!string.IsNullOrWhiteSpace(lstVoucherEInvData[0].DispatchStcd))
                                                             {
                                                                 iStateId = 0;
-                                                                string sPrintD = Convert.ToString(lstTemp3[0].DispatchStcd);
+                                                                string sPrintD = Convert.ToString(lstVoucherEInvData[0].DispatchStcd);
                                                                 if (Int32.TryParse(sPrintD, out iStateId))
                                                                 {
                                                                     PrintDipatchState = objBLGen.GetStatename(iStateId);
@@ -257,7 +257,7 @@ namespace DradeVel.UI
                                                                 if (!string.IsNullOrWhiteSpace(sMasterTableName))
                                                                 {
                                                                     int iMasterId = 0;
-                                                                    if (!string.IsNullOrWhiteSpace(lstTemp3[0].BuyerShippingMasterId) && Int32.TryParse(lstTemp3[0].BuyerShippingMasterId, out iStateId))
+                                                                    if (!string.IsNullOrWhiteSpace(lstVoucherEInvData[0].BuyerShippingMasterId) && Int32.TryParse(lstVoucherEInvData[0].BuyerShippingMasterId, out iStateId))
                                                                     {
                                                                         iMasterId = iStateId;
                                                                     }
@@ -279,27 +279,27 @@ namespace DradeVel.UI
                                                                     // rather than taking a GSTIN from the invoice.
                                                                     if (item.CustGSTIN != "URP")
                                                                     {
-                                                                        item.CustGSTIN = (string.IsNullOrWhiteSpace(lstTemp3[0].BuyerGstin)) ? "" : lstTemp3[0].BuyerGstin;
+                                                                        item.CustGSTIN = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].BuyerGstin)) ? "" : lstVoucherEInvData[0].BuyerGstin;
                                                                     }
-                                                                    if (!string.IsNullOrWhiteSpace(lstTemp3[0].BuyerTrdNm))
+                                                                    if (!string.IsNullOrWhiteSpace(lstVoucherEInvData[0].BuyerTrdNm))
                                                                     {
-                                                                        item.CustName = lstTemp3[0].BuyerTrdNm;
+                                                                        item.CustName = lstVoucherEInvData[0].BuyerTrdNm;
                                                                     }
-                                                                    item.CustAddress1 = (string.IsNullOrWhiteSpace(lstTemp3[0].BuyerAddr1)) ? "" : lstTemp3[0].BuyerAddr1;
-                                                                    item.CustAddress2 = (string.IsNullOrWhiteSpace(lstTemp3[0].BuyerAddr2)) ? "" : lstTemp3[0].BuyerAddr2;
-                                                                    item.CustCity = (string.IsNullOrWhiteSpace(lstTemp3[0].BuyerLoc)) ? "" : lstTemp3[0].BuyerLoc;
+                                                                    item.CustAddress1 = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].BuyerAddr1)) ? "" : lstVoucherEInvData[0].BuyerAddr1;
+                                                                    item.CustAddress2 = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].BuyerAddr2)) ? "" : lstVoucherEInvData[0].BuyerAddr2;
+                                                                    item.CustCity = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].BuyerLoc)) ? "" : lstVoucherEInvData[0].BuyerLoc;
                                                                     // PickPinfromeInvoice keeps the existing PIN.
                                                                     // PickShipDetailsfromeInvoice then overrides both
                                                                     // city and PIN with the invoice shipping location,
                                                                     // so it wins over the buyer values set just above.
                                                                     if (!item.PickPinfromeInvoice)
                                                                     {
-                                                                        item.CustPIN = (string.IsNullOrWhiteSpace(lstTemp3[0].BuyerPin)) ? "" : lstTemp3[0].BuyerPin;
+                                                                        item.CustPIN = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].BuyerPin)) ? "" : lstVoucherEInvData[0].BuyerPin;
                                                                     }
                                                                     if (item.PickShipDetailsfromeInvoice)
                                                                     {
-                                                                        item.CustCity = (string.IsNullOrWhiteSpace(lstTemp3[0].ShippingLoc)) ? "" : lstTemp3[0].ShippingLoc;
-                                                                        item.CustPIN = (string.IsNullOrWhiteSpace(lstTemp3[0].ShippingPin)) ? "" : lstTemp3[0].ShippingPin;
+                                                                        item.CustCity = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].ShippingLoc)) ? "" : lstVoucherEInvData[0].ShippingLoc;
+                                                                        item.CustPIN = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].ShippingPin)) ? "" : lstVoucherEInvData[0].ShippingPin;
                                                                     }
                                                                 }
                                                                 else
@@ -308,13 +308,13 @@ namespace DradeVel.UI
                                                                     {
                                                                         if (objPref.iShippingDetails == (int)PrefEInvEWayBillPrintOption.DisplayShippingADDRESInvoiceOnly)
                                                                         {
-                                                                            item.CustGSTIN = (string.IsNullOrWhiteSpace(lstTemp3[0].BuyerGstin)) ? "" : lstTemp3[0].BuyerGstin;
+                                                                            item.CustGSTIN = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].BuyerGstin)) ? "" : lstVoucherEInvData[0].BuyerGstin;
                                                                         }
                                                                         else if (objPref.bShipMasterValidateGSTIN)
                                                                         {
-                                                                            if (!string.IsNullOrWhiteSpace(lstTemp3[0].BuyerShippingGstin))
+                                                                            if (!string.IsNullOrWhiteSpace(lstVoucherEInvData[0].BuyerShippingGstin))
                                                                             {
-                                                                                item.CustGSTIN = (string.IsNullOrWhiteSpace(lstTemp3[0].BuyerShippingGstin)) ? "" : lstTemp3[0].BuyerShippingGstin;
+                                                                                item.CustGSTIN = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].BuyerShippingGstin)) ? "" : lstVoucherEInvData[0].BuyerShippingGstin;
                                                                             }
                                                                         }
                                                                     }
@@ -323,29 +323,29 @@ namespace DradeVel.UI
                                                                     // trade name, but only when it is non-empty.
                                                                     if (objPref.bShipMasterValidateGSTIN)
                                                                     {
-                                                                        if (!string.IsNullOrWhiteSpace(lstTemp3[0].BuyerShippingTrdNm))
+                                                                        if (!string.IsNullOrWhiteSpace(lstVoucherEInvData[0].BuyerShippingTrdNm))
                                                                         {
-                                                                            item.CustName = lstTemp3[0].BuyerShippingTrdNm;
+                                                                            item.CustName = lstVoucherEInvData[0].BuyerShippingTrdNm;
                                                                         }
                                                                     }
                                                                     else
                                                                     {
-                                                                        if (!string.IsNullOrWhiteSpace(lstTemp3[0].BuyerTrdNm))
+                                                                        if (!string.IsNullOrWhiteSpace(lstVoucherEInvData[0].BuyerTrdNm))
                                                                         {
-                                                                            item.CustName = lstTemp3[0].BuyerTrdNm;
+                                                                            item.CustName = lstVoucherEInvData[0].BuyerTrdNm;
                                                                         }
                                                                     }
-                                                                    item.CustAddress1 = (string.IsNullOrWhiteSpace(lstTemp3[0].BuyerShippingAddr1)) ? "" : lstTemp3[0].BuyerShippingAddr1;
-                                                                    item.CustAddress2 = (string.IsNullOrWhiteSpace(lstTemp3[0].BuyerShippingAddr2)) ? "" : lstTemp3[0].BuyerShippingAddr2;
-                                                                    item.CustCity = (string.IsNullOrWhiteSpace(lstTemp3[0].BuyerShippingLoc)) ? "" : lstTemp3[0].BuyerShippingLoc;
+                                                                    item.CustAddress1 = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].BuyerShippingAddr1)) ? "" : lstVoucherEInvData[0].BuyerShippingAddr1;
+                                                                    item.CustAddress2 = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].BuyerShippingAddr2)) ? "" : lstVoucherEInvData[0].BuyerShippingAddr2;
+                                                                    item.CustCity = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].BuyerShippingLoc)) ? "" : lstVoucherEInvData[0].BuyerShippingLoc;
                                                                     if (!item.PickPinfromeInvoice)
                                                                     {
-                                                                        item.CustPIN = (string.IsNullOrWhiteSpace(lstTemp3[0].BuyerShippingPin)) ? "" : lstTemp3[0].BuyerShippingPin;
+                                                                        item.CustPIN = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].BuyerShippingPin)) ? "" : lstVoucherEInvData[0].BuyerShippingPin;
                                                                     }
                                                                     if (item.PickShipDetailsfromeInvoice)
                                                                     {
-                                                                        item.CustCity = (string.IsNullOrWhiteSpace(lstTemp3[0].ShippingLoc)) ? "" : lstTemp3[0].ShippingLoc;
-                                                                        item.CustPIN = (string.IsNullOrWhiteSpace(lstTemp3[0].ShippingPin)) ? "" : lstTemp3[0].ShippingPin;
+                                                                        item.CustCity = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].ShippingLoc)) ? "" : lstVoucherEInvData[0].ShippingLoc;
+                                                                        item.CustPIN = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].ShippingPin)) ? "" : lstVoucherEInvData[0].ShippingPin;
                                                                     }
                                                                 }
                                                             }
@@ -353,23 +353,23 @@ namespace DradeVel.UI
                                                             {
                                                                 if (item.CustGSTIN != "URP")
                                                                 {
-                                                                    item.CustGSTIN = (string.IsNullOrWhiteSpace(lstTemp3[0].BuyerGstin)) ? "" : lstTemp3[0].BuyerGstin;
+                                                                    item.CustGSTIN = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].BuyerGstin)) ? "" : lstVoucherEInvData[0].BuyerGstin;
                                                                 }
-                                                                if (!string.IsNullOrWhiteSpace(lstTemp3[0].BuyerTrdNm))
+                                                                if (!string.IsNullOrWhiteSpace(lstVoucherEInvData[0].BuyerTrdNm))
                                                                 {
-                                                                    item.CustName = lstTemp3[0].BuyerTrdNm;
+                                                                    item.CustName = lstVoucherEInvData[0].BuyerTrdNm;
                                                                 }
-                                                                item.CustAddress1 = (string.IsNullOrWhiteSpace(lstTemp3[0].BuyerAddr1)) ? "" : lstTemp3[0].BuyerAddr1;
-                                                                item.CustAddress2 = (string.IsNullOrWhiteSpace(lstTemp3[0].BuyerAddr2)) ? "" : lstTemp3[0].BuyerAddr2;
-                                                                item.CustCity = (string.IsNullOrWhiteSpace(lstTemp3[0].BuyerLoc)) ? "" : lstTemp3[0].BuyerLoc;
+                                                                item.CustAddress1 = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].BuyerAddr1)) ? "" : lstVoucherEInvData[0].BuyerAddr1;
+                                                                item.CustAddress2 = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].BuyerAddr2)) ? "" : lstVoucherEInvData[0].BuyerAddr2;
+                                                                item.CustCity = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].BuyerLoc)) ? "" : lstVoucherEInvData[0].BuyerLoc;
                                                                 if (!item.PickPinfromeInvoice)
                                                                 {
-                                                                    item.CustPIN = (string.IsNullOrWhiteSpace(lstTemp3[0].BuyerPin)) ? "" : lstTemp3[0].BuyerPin;
+                                                                    item.CustPIN = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].BuyerPin)) ? "" : lstVoucherEInvData[0].BuyerPin;
                                                                 }
                                                                 if (item.PickShipDetailsfromeInvoice)
                                                                 {
-                                                                    item.CustCity = (string.IsNullOrWhiteSpace(lstTemp3[0].ShippingLoc)) ? "" : lstTemp3[0].ShippingLoc;
-                                                                    item.CustPIN = (string.IsNullOrWhiteSpace(lstTemp3[0].ShippingPin)) ? "" : lstTemp3[0].ShippingPin;
+                                                                    item.CustCity = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].ShippingLoc)) ? "" : lstVoucherEInvData[0].ShippingLoc;
+                                                                    item.CustPIN = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].ShippingPin)) ? "" : lstVoucherEInvData[0].ShippingPin;
                                                                 }
                                                             }
 
@@ -384,16 +384,16 @@ namespace DradeVel.UI
                                                                 // value is non-empty. City and PIN are always
                                                                 // replaced, with empty text when the source is
                                                                 // blank.
-                                                                if (!string.IsNullOrWhiteSpace(lstTemp3[0].ShippingAddr1))
+                                                                if (!string.IsNullOrWhiteSpace(lstVoucherEInvData[0].ShippingAddr1))
                                                                 {
-                                                                    item.CustAddress1 = lstTemp3[0].ShippingAddr1;
+                                                                    item.CustAddress1 = lstVoucherEInvData[0].ShippingAddr1;
                                                                 }
-                                                                if (!string.IsNullOrWhiteSpace(lstTemp3[0].ShippingAddr2))
+                                                                if (!string.IsNullOrWhiteSpace(lstVoucherEInvData[0].ShippingAddr2))
                                                                 {
-                                                                    item.CustAddress2 = lstTemp3[0].ShippingAddr2;
+                                                                    item.CustAddress2 = lstVoucherEInvData[0].ShippingAddr2;
                                                                 }
-                                                                item.CustCity = (string.IsNullOrWhiteSpace(lstTemp3[0].ShippingLoc)) ? "" : lstTemp3[0].ShippingLoc;
-                                                                item.CustPIN = (string.IsNullOrWhiteSpace(lstTemp3[0].ShippingPin)) ? "" : lstTemp3[0].ShippingPin;
+                                                                item.CustCity = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].ShippingLoc)) ? "" : lstVoucherEInvData[0].ShippingLoc;
+                                                                item.CustPIN = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].ShippingPin)) ? "" : lstVoucherEInvData[0].ShippingPin;
                                                                 item.CustState = ShipState;
                                                             }
                                                             // "Bill From-Ship From" and the combination replace
@@ -401,16 +401,16 @@ namespace DradeVel.UI
                                                             // address and state.
                                                             if (item.TransactionType == "Bill From-Ship From" || item.TransactionType == "Combination of 2 and 3")
                                                             {
-                                                                if (!string.IsNullOrWhiteSpace(lstTemp3[0].DispatchAddr1))
+                                                                if (!string.IsNullOrWhiteSpace(lstVoucherEInvData[0].DispatchAddr1))
                                                                 {
-                                                                    item.PrefAddress1 = (string.IsNullOrWhiteSpace(lstTemp3[0].DispatchAddr1)) ? "" : lstTemp3[0].DispatchAddr1;
+                                                                    item.PrefAddress1 = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].DispatchAddr1)) ? "" : lstVoucherEInvData[0].DispatchAddr1;
                                                                 }
-                                                                if (!string.IsNullOrWhiteSpace(lstTemp3[0].DispatchAddr2))
+                                                                if (!string.IsNullOrWhiteSpace(lstVoucherEInvData[0].DispatchAddr2))
                                                                 {
-                                                                    item.PrefAddress2 = (string.IsNullOrWhiteSpace(lstTemp3[0].DispatchAddr2)) ? "" : lstTemp3[0].DispatchAddr2;
+                                                                    item.PrefAddress2 = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].DispatchAddr2)) ? "" : lstVoucherEInvData[0].DispatchAddr2;
                                                                 }
-                                                                item.PrefCity = (string.IsNullOrWhiteSpace(lstTemp3[0].DispatchLoc)) ? "" : lstTemp3[0].DispatchLoc;
-                                                                item.PrefPIN = (string.IsNullOrWhiteSpace(lstTemp3[0].DispatchPin)) ? "" : lstTemp3[0].DispatchPin;
+                                                                item.PrefCity = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].DispatchLoc)) ? "" : lstVoucherEInvData[0].DispatchLoc;
+                                                                item.PrefPIN = (string.IsNullOrWhiteSpace(lstVoucherEInvData[0].DispatchPin)) ? "" : lstVoucherEInvData[0].DispatchPin;
                                                                 item.PrefStateName = PrintDipatchState;
                                                             }
                                                         }
@@ -446,7 +446,7 @@ namespace DradeVel.UI
                                                 }
                                             }
 
-                                            List<EWayBillExcelJSON> lstPrint2 = lstTemp.Where(x => !string.IsNullOrWhiteSpace(x.TripsheetNo)).ToList();
+                                            List<EWayBillExcelJSON> lstConsolidatedPrint = lstTemp.Where(x => !string.IsNullOrWhiteSpace(x.TripsheetNo)).ToList();
                                             DradeVel.DataStructs.EWayBillConsolidatePrint objConsolDataForPrint;
                                             // The confirmation covers both the single and the
                                             // consolidated print, so cancelling here prints
@@ -490,67 +490,67 @@ namespace DradeVel.UI
                                                         }
                                                     }
                                                 }
-                                                if (lstPrint2 != null)
+                                                if (lstConsolidatedPrint != null)
                                                 {
-                                                    if (lstPrint2.Count > 0)
+                                                    if (lstConsolidatedPrint.Count > 0)
                                                     {
                                                         #region " CONSOLIDATE EWAYBILL PRINTING "
 
                                                         // One consolidated print entry is built for each
                                                         // distinct TripsheetNo.
-                                                        List<string> lstTemp3 = lstPrint2.Select(x => x.TripsheetNo).Distinct().ToList();
-                                                        for (int i = 0; i < lstTemp3.Count; i++)
+                                                        List<string> lstTripsheetNos = lstConsolidatedPrint.Select(x => x.TripsheetNo).Distinct().ToList();
+                                                        for (int i = 0; i < lstTripsheetNos.Count; i++)
                                                         {
                                                             // Bills within a trip sheet are printed in numeric
                                                             // e-way bill order. A number that is not numeric
                                                             // throws, and the outer catch reports it.
-                                                            List<EWayBillExcelJSON> lstGrid2 = lstPrint2.Where(x => Convert.ToString(x.TripsheetNo) == lstTemp3[i]).OrderBy(x => Convert.ToInt64(x.EWayBillNo)).ToList();
+                                                            List<EWayBillExcelJSON> lstTripsheetRows = lstConsolidatedPrint.Where(x => Convert.ToString(x.TripsheetNo) == lstTripsheetNos[i]).OrderBy(x => Convert.ToInt64(x.EWayBillNo)).ToList();
 
                                                             objConsolDataForPrint = new DradeVel.DataStructs.EWayBillConsolidatePrint();
                                                             List<ConsolidatedItemDetails> objItemDetails = new List<ConsolidatedItemDetails>();
 
-                                                            objConsolDataForPrint.ConsolidatedEWayBillNo = lstTemp3[i];
+                                                            objConsolDataForPrint.ConsolidatedEWayBillNo = lstTripsheetNos[i];
 
                                                             // Only the text before the first space is kept,
                                                             // dropping the time. For example, "05/06/2024
                                                             // 10:15:00 AM" becomes "05/06/2024". The same split
                                                             // is applied to the generation and validity dates
                                                             // below.
-                                                            if (!string.IsNullOrWhiteSpace(lstGrid2[0].TripsheetDt))
+                                                            if (!string.IsNullOrWhiteSpace(lstTripsheetRows[0].TripsheetDt))
                                                             {
-                                                                string[] words = lstGrid2[0].TripsheetDt.Split(new string[] { " " }, StringSplitOptions.None);
+                                                                string[] words = lstTripsheetRows[0].TripsheetDt.Split(new string[] { " " }, StringSplitOptions.None);
                                                                 objConsolDataForPrint.Date = words[0];
                                                             }
                                                             // The header (transporter, vehicle, origin, mode)
                                                             // comes from the first bill of the trip sheet in
                                                             // sorted order. The bills are assumed to share these
                                                             // values.
-                                                            objConsolDataForPrint.TransporterID = lstGrid2[0].PrefGSTIN;
-                                                            objConsolDataForPrint.VehicleNo = lstGrid2[0].VehicleNo;
-                                                            objConsolDataForPrint.From = lstGrid2[0].PrefCity + "-" + lstGrid2[0].PrefStateName;
-                                                            objConsolDataForPrint.Mode = lstGrid2[0].TransMode;
-                                                            foreach (var item1 in lstGrid2)
+                                                            objConsolDataForPrint.TransporterID = lstTripsheetRows[0].PrefGSTIN;
+                                                            objConsolDataForPrint.VehicleNo = lstTripsheetRows[0].VehicleNo;
+                                                            objConsolDataForPrint.From = lstTripsheetRows[0].PrefCity + "-" + lstTripsheetRows[0].PrefStateName;
+                                                            objConsolDataForPrint.Mode = lstTripsheetRows[0].TransMode;
+                                                            foreach (var objTripsheetRow in lstTripsheetRows)
                                                             {
                                                                 ConsolidatedItemDetails objItem = new ConsolidatedItemDetails();
 
-                                                                string EWayBillNoDate = item1.EWayBillNo;
-                                                                if (!string.IsNullOrWhiteSpace(item1.EWBGenDt))
+                                                                string EWayBillNoDate = objTripsheetRow.EWayBillNo;
+                                                                if (!string.IsNullOrWhiteSpace(objTripsheetRow.EWBGenDt))
                                                                 {
-                                                                    string[] words = item1.EWBGenDt.Split(new string[] { " " }, StringSplitOptions.None);
+                                                                    string[] words = objTripsheetRow.EWBGenDt.Split(new string[] { " " }, StringSplitOptions.None);
                                                                     EWayBillNoDate = EWayBillNoDate + " - " + words[0];
                                                                 }
                                                                 objItem.EWaybillNoDate = EWayBillNoDate;
-                                                                objItem.EWaybillBy = item1.PrefGSTIN;
-                                                                objItem.DocumentNoDate = item1.InvNo + " - " + item1.InvDate;
-                                                                objItem.Value = Convert.ToString(item1.InvValue);
+                                                                objItem.EWaybillBy = objTripsheetRow.PrefGSTIN;
+                                                                objItem.DocumentNoDate = objTripsheetRow.InvNo + " - " + objTripsheetRow.InvDate;
+                                                                objItem.Value = Convert.ToString(objTripsheetRow.InvValue);
                                                                 // The destination is shown as "city - state - PIN",
                                                                 // using the customer fields possibly overridden in
                                                                 // the loop above.
-                                                                objItem.To = item1.CustCity + " - " + item1.CustState + " - " + item1.CustPIN;
+                                                                objItem.To = objTripsheetRow.CustCity + " - " + objTripsheetRow.CustState + " - " + objTripsheetRow.CustPIN;
 
-                                                                if (!string.IsNullOrWhiteSpace(item1.EWBValiduptoDt))
+                                                                if (!string.IsNullOrWhiteSpace(objTripsheetRow.EWBValiduptoDt))
                                                                 {
-                                                                    string[] words = item1.EWBValiduptoDt.Split(new string[] { " " }, StringSplitOptions.None);
+                                                                    string[] words = objTripsheetRow.EWBValiduptoDt.Split(new string[] { " " }, StringSplitOptions.None);
                                                                     objItem.ValidTillDate = words[0];
                                                                 }
 
