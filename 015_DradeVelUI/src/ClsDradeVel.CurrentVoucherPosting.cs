@@ -219,9 +219,9 @@ namespace DradeVel.UI
                                     {
                                         int iPos = 2;
                                         List<BillAdjustment> deposit = TransBodyData[0].BillwiseData.Where(x => x.iRefType == 2).ToList<BillAdjustment>();
-                                        for (int i1 = 0; i1 < deposit.Count; i1++)
+                                        for (int iDeposit = 0; iDeposit < deposit.Count; iDeposit++)
                                         {
-                                            BodyBillvals[iPos] = deposit[i1];
+                                            BodyBillvals[iPos] = deposit[iDeposit];
                                             iPos = iPos + 1;
                                         }
                                     }
