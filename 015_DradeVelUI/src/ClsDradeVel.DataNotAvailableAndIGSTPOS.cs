@@ -610,8 +610,8 @@ namespace DradeVel.UI
                 // The shipping setting picks the supplier state source: 0 uses the account master,
                 // 1 uses the shipping tag, and 2 uses the voucher level state field. Any other
                 // value leaves sStateCode empty, so the defaults further below are written.
-                int ret1 = objBLGen.GetShippingDetails(ref blTPShip);
-                if (ret1 == 0)
+                int iShippingSetting = objBLGen.GetShippingDetails(ref blTPShip);
+                if (iShippingSetting == 0)
                 {
                     if (iAccountTag != 0)
                     {
@@ -648,7 +648,7 @@ namespace DradeVel.UI
 
 
                 }
-                else if (ret1 == 1)
+                else if (iShippingSetting == 1)
                 {
                     bool blShipTagDone = false;
                     // strPlaceofSupply must hold a number here. An empty or non-numeric value
@@ -840,7 +840,7 @@ namespace DradeVel.UI
                     }
 
                 }
-                else if (ret1 == 2)
+                else if (iShippingSetting == 2)
                 {
                     if (iLvlStateOld == 0)
                     {

@@ -2421,9 +2421,9 @@ namespace DradeVel.UI
 
                                                 string sSMSUnits = lsteWayBillBody.Where(x => x.sHSN == sHSN && x.sUnits == sUQC).ToList()[0].sProduct;
 
-                                                var varTemp1 = lsteWayBillBody.Where(x => x.sHSN == sHSN && x.sUnits == sUQC).ToList();
+                                                var lstSameHSNUnitLines = lsteWayBillBody.Where(x => x.sHSN == sHSN && x.sUnits == sUQC).ToList();
 
-                                                foreach (EWayBillBody eWB in varTemp1)
+                                                foreach (EWayBillBody eWB in lstSameHSNUnitLines)
                                                 {
                                                     eWB.sProduct = sSMSUnits;
                                                 }

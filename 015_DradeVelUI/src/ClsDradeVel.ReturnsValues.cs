@@ -370,10 +370,10 @@ namespace DradeVel.UI
                                                                 // Single quotes in the invoice number are doubled so
                                                                 // the number stays inside the SQL string literal.
                                                                 string query = "tCore_Header_" + GetiYearID.iYearID.ToString() + ".iVoucherType = " + iVType.ToString() + " and tCore_Header_" + GetiYearID.iYearID.ToString() + ".sVoucherNo = '" + sInvNo.Replace("'", "''") + "'";
-                                                                List<AdjustedInvoiceData> aList2 = objBLPref.GetCNDNAdjustedInvoiceData(1, true, iVType, query, ref sError, iCompId);
-                                                                if (aList2.Count > 0)
+                                                                List<AdjustedInvoiceData> lstAdjustedInvoices = objBLPref.GetCNDNAdjustedInvoiceData(1, true, iVType, query, ref sError, iCompId);
+                                                                if (lstAdjustedInvoices.Count > 0)
                                                                 {
-                                                                    sNoteSupplyType = aList2[0].ExcelExportType;
+                                                                    sNoteSupplyType = lstAdjustedInvoices[0].ExcelExportType;
                                                                 }
                                                             }
                                                         }
@@ -718,10 +718,10 @@ namespace DradeVel.UI
                                                                 else if (sectionName == "EXP")
                                                                 {
                                                                     string query2 = "tCore_Header_" + GetiYearID.iYearID.ToString() + ".iVoucherType = " + iVType.ToString() + " and tCore_Header_" + GetiYearID.iYearID.ToString() + ".sVoucherNo = '" + query.Replace("'", "''") + "'";
-                                                                    List<AdjustedInvoiceData> aList2 = objBLPref.GetCNDNAdjustedInvoiceData(1, true, iVType, query2, ref sError, iCompId);
-                                                                    if (aList2.Count > 0)
+                                                                    List<AdjustedInvoiceData> lstAdjustedInvoices = objBLPref.GetCNDNAdjustedInvoiceData(1, true, iVType, query2, ref sError, iCompId);
+                                                                    if (lstAdjustedInvoices.Count > 0)
                                                                     {
-                                                                        sNoteSupplyType = aList2[0].ExcelExportType;
+                                                                        sNoteSupplyType = lstAdjustedInvoices[0].ExcelExportType;
                                                                     }
                                                                 }
                                                             }
@@ -943,10 +943,10 @@ namespace DradeVel.UI
                                                                         else if (typeGroup == "EXP")
                                                                         {
                                                                             string query2 = "tCore_Header_" + GetiYearID.iYearID.ToString() + ".iVoucherType = " + iVType.ToString() + " and tCore_Header_" + GetiYearID.iYearID.ToString() + ".sVoucherNo = '" + query.Replace("'", "''") + "'";
-                                                                            List<AdjustedInvoiceData> aList2 = objBLPref.GetCNDNAdjustedInvoiceData(1, true, iVType, query2, ref sError, iCompId);
-                                                                            if (aList2.Count > 0)
+                                                                            List<AdjustedInvoiceData> lstAdjustedInvoices = objBLPref.GetCNDNAdjustedInvoiceData(1, true, iVType, query2, ref sError, iCompId);
+                                                                            if (lstAdjustedInvoices.Count > 0)
                                                                             {
-                                                                                sNoteSupplyType = aList2[0].ExcelExportType;
+                                                                                sNoteSupplyType = lstAdjustedInvoices[0].ExcelExportType;
                                                                             }
                                                                         }
                                                                     }

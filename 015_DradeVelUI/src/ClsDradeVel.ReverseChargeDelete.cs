@@ -405,9 +405,9 @@ namespace DradeVel.UI
                                                 }
                                                 else
                                                 {
-                                                    System.Collections.Generic.List<ClsRMCVoucherData> lstPurchases1 = new System.Collections.Generic.List<ClsRMCVoucherData>();
-                                                    lstPurchases1 = objBLPref.GetRCMExistPurchaseVoucherData(CompID, lstPurchases[i].ID, iStartDate, iEndDate, sReferAcc, ReferSection, bRCMMonthlyDataCal, sFATagPostWhere, sFATagPostSQL, bSelfInvReverseCharge, 0, FinalTransactionIDMultiple);
-                                                    lstData.AddRange(lstPurchases1);
+                                                    System.Collections.Generic.List<ClsRMCVoucherData> lstExistingRCMData = new System.Collections.Generic.List<ClsRMCVoucherData>();
+                                                    lstExistingRCMData = objBLPref.GetRCMExistPurchaseVoucherData(CompID, lstPurchases[i].ID, iStartDate, iEndDate, sReferAcc, ReferSection, bRCMMonthlyDataCal, sFATagPostWhere, sFATagPostSQL, bSelfInvReverseCharge, 0, FinalTransactionIDMultiple);
+                                                    lstData.AddRange(lstExistingRCMData);
                                                 }
                                             }
                                         }
@@ -433,9 +433,9 @@ namespace DradeVel.UI
                                                     // replaced.
                                                     if (lstData.Count > 0)
                                                     {
-                                                        System.Collections.Generic.List<ClsRMCVoucherData> lstPurchases1 = new System.Collections.Generic.List<ClsRMCVoucherData>();
-                                                        lstPurchases1 = objBLPref.GetRCMExistPaymentVoucherData(CompID, lstPayment[i].ID, iStartDate, iEndDate, sReferAcc, bRCMMonthlyDataCal, sFATagPostWhere, sFATagPostSQL, bSelfInvReverseCharge, 0, FinalTransactionIDMultiple);
-                                                        lstData.AddRange(lstPurchases1);
+                                                        System.Collections.Generic.List<ClsRMCVoucherData> lstExistingRCMData = new System.Collections.Generic.List<ClsRMCVoucherData>();
+                                                        lstExistingRCMData = objBLPref.GetRCMExistPaymentVoucherData(CompID, lstPayment[i].ID, iStartDate, iEndDate, sReferAcc, bRCMMonthlyDataCal, sFATagPostWhere, sFATagPostSQL, bSelfInvReverseCharge, 0, FinalTransactionIDMultiple);
+                                                        lstData.AddRange(lstExistingRCMData);
                                                         selectCount = 1;
                                                     }
                                                     else
@@ -446,9 +446,9 @@ namespace DradeVel.UI
                                                 }
                                                 else
                                                 {
-                                                    System.Collections.Generic.List<ClsRMCVoucherData> lstPurchases1 = new System.Collections.Generic.List<ClsRMCVoucherData>();
-                                                    lstPurchases1 = objBLPref.GetRCMExistPaymentVoucherData(CompID, lstPayment[i].ID, iStartDate, iEndDate, sReferAcc, bRCMMonthlyDataCal, sFATagPostWhere, sFATagPostSQL, bSelfInvReverseCharge, 0, FinalTransactionIDMultiple);
-                                                    lstData.AddRange(lstPurchases1);
+                                                    System.Collections.Generic.List<ClsRMCVoucherData> lstExistingRCMData = new System.Collections.Generic.List<ClsRMCVoucherData>();
+                                                    lstExistingRCMData = objBLPref.GetRCMExistPaymentVoucherData(CompID, lstPayment[i].ID, iStartDate, iEndDate, sReferAcc, bRCMMonthlyDataCal, sFATagPostWhere, sFATagPostSQL, bSelfInvReverseCharge, 0, FinalTransactionIDMultiple);
+                                                    lstData.AddRange(lstExistingRCMData);
                                                 }
                                             }
                                         }

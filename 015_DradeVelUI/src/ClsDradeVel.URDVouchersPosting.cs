@@ -34,8 +34,8 @@ namespace DradeVel.UI
 
                 // Fills the tag settings through the ref parameters. A result of 0 or less means
                 // the preferences are missing, which is only logged, not shown to the user.
-                int fg1 = objBLGen.GetPlaceofSupply(0, ref isTagSetOnMoveTag, ref sTagGroupName, ref sTagName, ref sTagOrder, ref iTagGroupId, 0);
-                if(fg1 <= 0)
+                int iPrefResult = objBLGen.GetPlaceofSupply(0, ref isTagSetOnMoveTag, ref sTagGroupName, ref sTagName, ref sTagOrder, ref iTagGroupId, 0);
+                if(iPrefResult <= 0)
                 {
                     Focus.Common.DataStructs.FConvert.LogFile("Focus8GSTUI.log", System.DateTime.Now.ToString() + " [ClsDradeVel] PostURDVouchersData : No data available in Preferences ");
                     return 0;
@@ -105,9 +105,9 @@ namespace DradeVel.UI
                         }
                         else
                         {
-                            List<ClsRMCVoucherData> lstTemp2 = new List<ClsRMCVoucherData>();
-                            lstTemp2 = objBLPref.GetRCMExistPurchaseVoucherData(iCompId, lstprdata[i].ID, iFromDate, iToDate, sURDGRGTOV, sURDGRGTOV2B, isTagSetOnMoveTag, sTagValueQry, "", bRCMMonthly, iRCMEnableAppDate,"");
-                            lstPurchaseVData.AddRange(lstTemp2);
+                            List<ClsRMCVoucherData> lstExistingRCMData = new List<ClsRMCVoucherData>();
+                            lstExistingRCMData = objBLPref.GetRCMExistPurchaseVoucherData(iCompId, lstprdata[i].ID, iFromDate, iToDate, sURDGRGTOV, sURDGRGTOV2B, isTagSetOnMoveTag, sTagValueQry, "", bRCMMonthly, iRCMEnableAppDate,"");
+                            lstPurchaseVData.AddRange(lstExistingRCMData);
                         }
                     }
                 }
@@ -130,9 +130,9 @@ namespace DradeVel.UI
                             // appends instead of replacing, so those purchase rows are kept.
                             if (lstPurchaseVData.Count() > 0)
                             {
-                                List<ClsRMCVoucherData> lstTemp2 = new List<ClsRMCVoucherData>();
-                                lstTemp2 = objBLPref.GetRCMExistPaymentVoucherData(iCompId, lstpmd[j].ID, iFromDate, iToDate, sURDGRGTOV, isTagSetOnMoveTag, sTagValueQry, "", bRCMMonthly, iRCMEnableAppDate,"");
-                                lstPurchaseVData.AddRange(lstTemp2);
+                                List<ClsRMCVoucherData> lstExistingRCMData = new List<ClsRMCVoucherData>();
+                                lstExistingRCMData = objBLPref.GetRCMExistPaymentVoucherData(iCompId, lstpmd[j].ID, iFromDate, iToDate, sURDGRGTOV, isTagSetOnMoveTag, sTagValueQry, "", bRCMMonthly, iRCMEnableAppDate,"");
+                                lstPurchaseVData.AddRange(lstExistingRCMData);
                                 iStatus = 1;
                             }
                             else
@@ -143,15 +143,15 @@ namespace DradeVel.UI
                         }
                         else
                         {
-                            List<ClsRMCVoucherData> lstTemp2 = new List<ClsRMCVoucherData>();
-                            lstTemp2 = objBLPref.GetRCMExistPaymentVoucherData(iCompId, lstpmd[j].ID, iFromDate, iToDate, sURDGRGTOV, isTagSetOnMoveTag, sTagValueQry, "", bRCMMonthly, iRCMEnableAppDate,"");
-                            lstPurchaseVData.AddRange(lstTemp2);
+                            List<ClsRMCVoucherData> lstExistingRCMData = new List<ClsRMCVoucherData>();
+                            lstExistingRCMData = objBLPref.GetRCMExistPaymentVoucherData(iCompId, lstpmd[j].ID, iFromDate, iToDate, sURDGRGTOV, isTagSetOnMoveTag, sTagValueQry, "", bRCMMonthly, iRCMEnableAppDate,"");
+                            lstPurchaseVData.AddRange(lstExistingRCMData);
                         }
                     }
                 }
 
                 int iRet = 0, iDay = 0, iRet2 = 0;
-                string sMessage1 = string.Empty; List<string> lstErrors = new List<string>();
+                string sErrorLog = string.Empty; List<string> lstErrors = new List<string>();
                 List<ClsRMCVoucherData> lstData = new List<ClsRMCVoucherData>(), chk = new List<ClsRMCVoucherData>();
                 // A null list falls through to the final return 0 without any message.
                 if (lstPurchaseVData != null)
@@ -164,15 +164,15 @@ namespace DradeVel.UI
                         var lstRes = lstPurchaseVData.GroupBy(x => new {x.iVoucherType, x.sVoucherName, x.sVNO}).Select(y => new ClsRMCVoucherData() { iVoucherType = y.Key.iVoucherType, sVoucherName = y.Key.sVoucherName, sVNO = y.Key.sVNO, Amount = y.Sum(z => z.Amount) }).ToList();
                         foreach (var item in lstRes)
                         {
-                            var lstRes1 = lstPurchaseVData.Where(x => x.iVoucherType == item.iVoucherType && x.sVNO == item.sVNO).ToList();
+                            var lstVoucherLines = lstPurchaseVData.Where(x => x.iVoucherType == item.iVoucherType && x.sVNO == item.sVNO).ToList();
                             // Joins the category code of every line of this voucher, for example
                             // "0,4,4". A voucher containing 4 together with any of 0, 1, 2, 3 or 5
                             // is rejected, so reverse-charge lines must sit alone in their
                             // voucher.
                             var sGSTTypes = string.Join(",", lstPurchaseVData.Where(x => x.iVoucherType == item.iVoucherType && x.sVNO == item.sVNO).Select(p => p.iProductCategory.ToString()));
-                            if (lstRes1 != null)
+                            if (lstVoucherLines != null)
                             {
-                                if (lstRes1.Where(x => x.iProductCode <= 0).ToList().Count > 0)
+                                if (lstVoucherLines.Where(x => x.iProductCode <= 0).ToList().Count > 0)
                                     lstErrors.Add("[VoucherType : " + item.sVoucherName + " and VoucherNo : " + item.sVNO + "] Item selection is mandatory." + Environment.NewLine);
                             }
                             if (sGSTTypes.Contains("4"))
@@ -190,9 +190,9 @@ namespace DradeVel.UI
                             string sPostingErrorPath = "RCMTransactions_" + System.DateTime.Now.ToString("ddMMyyyy") + ".log";
                             for (int k = 0; k < lstErrors.Count; k++)
                             {
-                                sMessage1 += lstErrors[k];
+                                sErrorLog += lstErrors[k];
                             }
-                            ShowErrorLog(sPostingErrorPath, sMessage1);
+                            ShowErrorLog(sPostingErrorPath, sErrorLog);
                             return 3;
                         }
                         else
