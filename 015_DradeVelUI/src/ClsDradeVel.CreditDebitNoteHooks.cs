@@ -38,7 +38,7 @@ namespace DradeVel.UI
                 // fields; otherwise it comes from the header.
                 if (BL_General.bCrDrbodyFlds)
                 {
-                    if (PostCreditDebitNotesTaxBody(objTrans, objSettings, iFieldId, strFieldName, iRowindex, (int)0))
+                    if (PostCreditDebitNotesTaxBody(objTrans, objSettings, iFieldId, strFieldName, iRowindex, 0))
                         return true;
                     else
                         return false;
@@ -50,7 +50,7 @@ namespace DradeVel.UI
 
                     // The header routine returns no status, so this branch reports success unless
                     // it throws.
-                    PostCreditDebitNotesTax(objTrans, objSettings, iFieldId, strFieldName, iRowindex, (int)0);
+                    PostCreditDebitNotesTax(objTrans, objSettings, iFieldId, strFieldName, iRowindex, 0);
 
                     return true;
                 }
@@ -77,7 +77,7 @@ namespace DradeVel.UI
 
                 if (BL_General.bCrDrbodyFlds)
                 {
-                    if (PostCreditDebitNotesTaxBody(objTrans, objSettings, iFieldId, strFieldName, iRowindex, (int)1))
+                    if (PostCreditDebitNotesTaxBody(objTrans, objSettings, iFieldId, strFieldName, iRowindex, 1))
                         return true;
                     else
                         return false;
@@ -86,7 +86,7 @@ namespace DradeVel.UI
                 else
                 {
                     // As with credit notes, only an exception can make this branch return false.
-                    PostCreditDebitNotesTax(objTrans, objSettings, iFieldId, strFieldName, iRowindex, (int)1);
+                    PostCreditDebitNotesTax(objTrans, objSettings, iFieldId, strFieldName, iRowindex, 1);
 
                     return true;
                 }
