@@ -40,7 +40,7 @@ namespace DradeVel.UI
 
                         // The column is identified by its binding path, so the names compared
                         // below must match the DGVGSTR9 property names exactly.
-                        String kray = ((column.Binding as Binding).Path).Path;
+                        String propName = ((column.Binding as Binding).Path).Path;
 
                         TextBox t = e.EditingElement as TextBox;
 
@@ -53,22 +53,22 @@ namespace DradeVel.UI
 
                         // Spaces are removed before parsing, so an entry like "1 000" is read as
                         // 1000.
-                        var strinng = t.Text.Replace(" ", "");
+                        var cellText = t.Text.Replace(" ", "");
 
                         // Rows 9 and 10 are tied to SNO "J" and "K" by their position in the grid.
                         // If the rows are reordered or new ones inserted, this mapping must change
                         // with them.
                         if (RowIndex == 9 || RowIndex == 10)
                         {
-                            if (kray == "TaxableValue" || kray == "CGST" || kray == "SGST" || kray == "IGST" || kray == "Cess")
+                            if (propName == "TaxableValue" || propName == "CGST" || propName == "SGST" || propName == "IGST" || propName == "Cess")
                             {
                                 // If the input is empty or only spaces, nothing is recomputed and
                                 // the cell keeps whatever was typed.
-                                if (!String.IsNullOrWhiteSpace(strinng))
+                                if (!String.IsNullOrWhiteSpace(cellText))
                                 {
                                     decimal d = default(decimal);
 
-                                    if (decimal.TryParse(strinng, out d))
+                                    if (decimal.TryParse(cellText, out d))
                                     {
                                         // A fresh list of clones is built on every commit. The
                                         // grid is rebound to _lstPTII5 below, so it redraws from
@@ -86,7 +86,7 @@ namespace DradeVel.UI
                                         // read and write. The formulas for L, M and N are the same
                                         // for TaxableValue, CGST, SGST, IGST and Cess, so any
                                         // change to a formula must be made in all five.
-                                        if (kray == "TaxableValue")
+                                        if (propName == "TaxableValue")
                                         {
                                             // The RowIndex test repeats the outer check, so
                                             // exactly one of J or K receives the entered value.
@@ -218,7 +218,7 @@ namespace DradeVel.UI
                                                 _lstPTII5.Where(x => x.SNO == "N").ToList()[0].TaxableValue = (chk + MandOut - NMinP).ToString("F02", CultureInfo.InvariantCulture);
                                             }
                                         }
-                                        else if (kray == "CGST")
+                                        else if (propName == "CGST")
                                         {
                                             if (RowIndex == 9)
                                             {
@@ -319,7 +319,7 @@ namespace DradeVel.UI
                                                 _lstPTII5.Where(x => x.SNO == "N").ToList()[0].CGST = (chk + MandOut - NMinP).ToString("F02", CultureInfo.InvariantCulture);
                                             }
                                         }
-                                        else if (kray == "SGST")
+                                        else if (propName == "SGST")
                                         {
                                             if (RowIndex == 9)
                                             {
@@ -420,7 +420,7 @@ namespace DradeVel.UI
                                                 _lstPTII5.Where(x => x.SNO == "N").ToList()[0].SGST = (chk + MandOut - NMinP).ToString("F02", CultureInfo.InvariantCulture);
                                             }
                                         }
-                                        else if (kray == "IGST")
+                                        else if (propName == "IGST")
                                         {
                                             if (RowIndex == 9)
                                             {
@@ -521,7 +521,7 @@ namespace DradeVel.UI
                                                 _lstPTII5.Where(x => x.SNO == "N").ToList()[0].IGST = (chk + MandOut - NMinP).ToString("F02", CultureInfo.InvariantCulture);
                                             }
                                         }
-                                        else if (kray == "Cess")
+                                        else if (propName == "Cess")
                                         {
                                             if (RowIndex == 9)
                                             {
@@ -642,7 +642,7 @@ namespace DradeVel.UI
                         else if (RowIndex == 0 || RowIndex == 1 || RowIndex == 3 || RowIndex == 4
                             || RowIndex == 5)
                         {
-                            if (kray != "TaxableValue")
+                            if (propName != "TaxableValue")
                             {
                                 t.Text = "0";
                             }
