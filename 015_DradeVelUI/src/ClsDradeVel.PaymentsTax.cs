@@ -773,7 +773,7 @@ namespace DradeVel.UI
                                         objTrans.BodyData[intCount].Code = bodydata1[0].Code;
                                         objTrans.BodyData[intCount].Tags = bodydata1[0].Tags;
                                         objTrans.BodyData[intCount].BodyExtra = new IdNamePair[arrBodyExtraold.Count()];
-                                        for (int iBodyE = 0; iBodyE < arrBodyExtraold.Count(); iBodyE++) //Ticket #4528 @09/09/2018
+                                        for (int iBodyE = 0; iBodyE < arrBodyExtraold.Count(); iBodyE++)
                                         {
                                             objTrans.BodyData[intCount].BodyExtra[iBodyE] = new IdNamePair();
                                             /*Ticket #551452*/
@@ -843,9 +843,8 @@ namespace DradeVel.UI
                                         if (dCalAmount <= 0)
                                             break;
 
-                                        //Ticket #551452
                                         objTrans.BodyData[intCount].BodyExtra = new IdNamePair[arrBodyExtraold.Count()];
-                                        for (int iBodyE = 0; iBodyE < arrBodyExtraold.Count(); iBodyE++) //Ticket #4528 @09/09/2018
+                                        for (int iBodyE = 0; iBodyE < arrBodyExtraold.Count(); iBodyE++)
                                         {
                                             objTrans.BodyData[intCount].BodyExtra[iBodyE] = new IdNamePair();
                                             if (iCGSTfieldIdWithBody == (arrBodyExtraold[iBodyE].ID | (int)FieldType.Body))
