@@ -515,7 +515,7 @@ namespace DradeVel.UI
                             // letter case.
                             if (Convert.ToString(fgBulkEWayBill.GetText(i, "Select")).ToLower().Equals("true"))
                             {
-                            //GST-12144 (transdate format for IRP)
+                            // transdate format for IRP
                             string sTransDate = System.DateTime.Now.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                             // A zero transport document date keeps today's date, set just above.
                             // The raw integer is also kept in iTransDate for later use.
