@@ -75,7 +75,6 @@ namespace DradeVel.UI
                     if (string.IsNullOrEmpty(ftxtEWaybillNo.Text.Trim()))
                     {
                         // no need to append '24',since EWAY NO will not come.here it will go previous way. 
-                        // ticket no:420869
                         DataTable dt = objBLPref.GetEWayBillExcelJSONData(iCompId, true, objEWBHeader.InvoiceType, objEWBHeader.DocumentNo, objEWBHeader.BusinessType, objPref, 0, 0, "", "", ref sError, _EWayBillCred.iExpImpPointPIN, false, false, iShipAddIsASeperateMaster, 0, false);
 
                         // If the query returns no rows, the method ends without any message, and
