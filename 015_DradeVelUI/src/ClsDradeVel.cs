@@ -31,8 +31,7 @@ namespace DradeVel.UI
         public grdNewGSTReturns NewReturns()
         {
             // The grid starts with an empty id array.
-            grdNewGSTReturns ctrl = new grdNewGSTReturns(new int[0]);
-            return ctrl;
+            return new grdNewGSTReturns(new int[0]);
         }
 
 
@@ -422,8 +421,7 @@ namespace DradeVel.UI
 
         public grdPreferences GSTPreferences()
         {
-            grdPreferences ctrl = new grdPreferences(new int[1], "");
-            return ctrl;
+            return new grdPreferences(new int[1], "");
         }
 
 
