@@ -542,8 +542,7 @@ namespace DradeVel.UI
         private int FindRowIndex(DataGridRow row)
         {
             DataGrid dataGrid = ItemsControl.ItemsControlFromItemContainer(row) as DataGrid;
-            int index = dataGrid.ItemContainerGenerator.IndexFromContainer(row);
-            return index;
+            return dataGrid.ItemContainerGenerator.IndexFromContainer(row);
         }
 
         private void DGVNA1Main_MouseDoubleClick(object sender, MouseButtonEventArgs e)
