@@ -325,7 +325,7 @@ namespace DradeVel.UI
         public void IsValidNumberTextBox(object sender, TextChangedEventArgs e)
         {
             TextBox txtBox = sender as TextBox;
-            int cc = txtBox.SelectionStart; int ll = txtBox.SelectionLength;
+            int iCaret = txtBox.SelectionStart; int iSelectionLength = txtBox.SelectionLength;
 
             String sNum = String.Empty;
             char[] chars = txtBox.Text.ToCharArray();
@@ -344,7 +344,7 @@ namespace DradeVel.UI
             // Clamps the restored caret to the new length, because removing characters can leave
             // the old position past the end. For example, "12a4" with the caret at 4 becomes
             // "124", so the caret moves to 3. The saved selection length is not restored.
-            txtBox.SelectionStart = cc > txtBox.Text.Length ? txtBox.Text.Length : cc;
+            txtBox.SelectionStart = iCaret > txtBox.Text.Length ? txtBox.Text.Length : iCaret;
         }
     }
 }
