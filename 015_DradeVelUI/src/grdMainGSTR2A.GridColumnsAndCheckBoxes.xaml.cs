@@ -374,7 +374,7 @@ namespace DradeVel.UI
         {
             try
             {
-                string str = cmb.Text;
+                string sAction = cmb.Text;
                 // A grid with no invoice numbers, including one with zero rows, is treated as
                 // empty, and nothing happens.
                 if (IsEmptyFGrid("InvNo", Fdgv) == false)
@@ -384,7 +384,7 @@ namespace DradeVel.UI
                     // With nothing ticked and no action chosen, the method returns silently. With
                     // rows ticked but no action chosen, it falls through to the reset branch
                     // below, which writes a blank status into the ticked rows.
-                    if (iChecked == 0 && str == "")
+                    if (iChecked == 0 && sAction == "")
                         return;
 
                     // If an action was chosen but no row is ticked, the user is told to tick one,
@@ -397,7 +397,7 @@ namespace DradeVel.UI
                     {
                         // "Undo Accept" and an empty choice both ask for confirmation before any
                         // row changes. Answering No leaves the grid untouched.
-                        if (str == "Undo Accept")
+                        if (sAction == "Undo Accept")
                         {
                             MessageBoxResult IfUndoAccept = FMessageBox.Show("Do you want to re-set the Accept status?", "Almeno8GST", MessageBoxButton.YesNo,
                                                                     MessageBoxImage.Question);
@@ -407,7 +407,7 @@ namespace DradeVel.UI
 
                             }
                         }
-                        else if (String.IsNullOrEmpty(str))
+                        else if (String.IsNullOrEmpty(sAction))
                         {
                             MessageBoxResult IfReSet = FMessageBox.Show("Do you want to re-set the status?", "Almeno8GST", MessageBoxButton.YesNo,
                                                                     MessageBoxImage.Question);
@@ -429,7 +429,7 @@ namespace DradeVel.UI
                                 // iRow advances on every pass, not only on ticked rows, so it
                                 // always equals iselected. The status therefore lands on the same
                                 // row whose Select cell was read.
-                                Fdgv.SetCellText(iRow, "Status", str);
+                                Fdgv.SetCellText(iRow, "Status", sAction);
                             }
 
                             iRow++;
@@ -477,11 +477,11 @@ namespace DradeVel.UI
         /// </summary>
         private bool IsEmptyFGrid(string dataPropertyName, FGrid FGridView)
         {
-            string str = string.Empty;
+            string sCellText = string.Empty;
             for (int i = 0; i < FGridView.GridRows; i++)
             {
-                str = Convert.ToString(FGridView.GetText(i, dataPropertyName));
-                if (!string.IsNullOrEmpty(str))
+                sCellText = Convert.ToString(FGridView.GetText(i, dataPropertyName));
+                if (!string.IsNullOrEmpty(sCellText))
                 {
                     return false;
                 }
