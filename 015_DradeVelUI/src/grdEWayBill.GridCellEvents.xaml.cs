@@ -549,13 +549,13 @@ namespace DradeVel.UI
                 }
                 else if (e.ColumnName == "RemaingDistance")
                 {
-                    string str = Convert.ToString((sender as FControls.FGrid).GetText(e.RowIndex, "RemaingDistance"));
+                    string sRemainingDistance = Convert.ToString((sender as FControls.FGrid).GetText(e.RowIndex, "RemaingDistance"));
                     // Non-digit or empty distance text becomes 0, so the cell always holds a
                     // number after leaving it.
-                    if (!objBE.IsValidDigit(str) || str == "")
+                    if (!objBE.IsValidDigit(sRemainingDistance) || sRemainingDistance == "")
                         (sender as FControls.FGrid).SetCellText(e.RowIndex, "RemaingDistance", 0);
                     else
-                        (sender as FControls.FGrid).SetCellText(e.RowIndex, "RemaingDistance", Convert.ToDecimal(str));
+                        (sender as FControls.FGrid).SetCellText(e.RowIndex, "RemaingDistance", Convert.ToDecimal(sRemainingDistance));
                 }
                 else if (e.ColumnName == "iShipToState")
                 {
