@@ -263,8 +263,8 @@ namespace DradeVel.UI
                                     // then blocks the save. Duplicates are removed before the ids
                                     // go into the query text.
                                     int[] idList = lstItem.Select(x => Convert.ToInt32(x.Name)).Distinct().ToArray();
-                                    string str = string.Join(",", idList);
-                                    lstAccount = objBLGen.GetAccountData(iComp, str, ref sError);
+                                    string sAccountIds = string.Join(",", idList);
+                                    lstAccount = objBLGen.GetAccountData(iComp, sAccountIds, ref sError);
                                     if (lstAccount != null)
                                     {
                                         // Only unregistered suppliers count. If no selected
@@ -280,7 +280,7 @@ namespace DradeVel.UI
                                     // p_id keeps the comma-joined account ids, for example
                                     // "12,15". It narrows the lookups of existing vouchers and of
                                     // the self-invoice.
-                                    p_id = str;
+                                    p_id = sAccountIds;
                                 }
                                 if (lstIDNames.Count > 0)
                                 {
