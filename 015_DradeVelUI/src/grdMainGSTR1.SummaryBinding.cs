@@ -126,7 +126,7 @@ namespace DradeVel.UI
                         // The raw CDNR rows are replaced by the one netted row added after the
                         // loop.
                         lstGSTR1DT = lstGSTR1DT.Except(lstGSTR1DT.Where(x => x.BusinessType == "CDNR").ToList()).ToList();
-                        var chk = lstCDNR.GroupBy(x => new { x.Document })
+                        var lstNoteTotals = lstCDNR.GroupBy(x => new { x.Document })
                                          .Select(y => new GSTR1Report()
                                          {
                                              Document = y.Key.Document,
@@ -140,37 +140,37 @@ namespace DradeVel.UI
                                              IGST = y.Sum(z => z.IGST),
                                              Cess = y.Sum(z => z.Cess)
                                          }).ToList();
-                        for (int i = 0; i < chk.Count; i++)
+                        for (int i = 0; i < lstNoteTotals.Count; i++)
                         {
                             // Only CN-Sales and DN-Sales documents affect the CDNR totals. Any
                             // other document type in this category is dropped without being
                             // counted.
-                            if (chk[i].Document == "CN-Sales")
+                            if (lstNoteTotals[i].Document == "CN-Sales")
                             {
                                 // Credit notes reduce every amount, including invoice value and
                                 // adjustments. For example, a DN of 500 and a CN of 200 net to
                                 // 300.
-                                CGST = CGST - chk[i].CGST;
-                                SGST = SGST - chk[i].SGST;
-                                IGST = IGST - chk[i].IGST;
-                                Cess = Cess - chk[i].Cess;
-                                TaxableValue = TaxableValue - chk[i].TaxableValue;
-                                InvValue = InvValue - chk[i].InvValue;
-                                RoundOff = RoundOff - chk[i].RoundOff;
-                                OtherCharges = OtherCharges - chk[i].OtherCharges;
-                                Discount = Discount - chk[i].Discount;
+                                CGST = CGST - lstNoteTotals[i].CGST;
+                                SGST = SGST - lstNoteTotals[i].SGST;
+                                IGST = IGST - lstNoteTotals[i].IGST;
+                                Cess = Cess - lstNoteTotals[i].Cess;
+                                TaxableValue = TaxableValue - lstNoteTotals[i].TaxableValue;
+                                InvValue = InvValue - lstNoteTotals[i].InvValue;
+                                RoundOff = RoundOff - lstNoteTotals[i].RoundOff;
+                                OtherCharges = OtherCharges - lstNoteTotals[i].OtherCharges;
+                                Discount = Discount - lstNoteTotals[i].Discount;
                             }
-                            else if (chk[i].Document == "DN-Sales")
+                            else if (lstNoteTotals[i].Document == "DN-Sales")
                             {
-                                CGST = CGST + chk[i].CGST;
-                                SGST = SGST + chk[i].SGST;
-                                IGST = IGST + chk[i].IGST;
-                                Cess = Cess + chk[i].Cess;
-                                TaxableValue = TaxableValue + chk[i].TaxableValue;
-                                InvValue = InvValue + chk[i].InvValue;
-                                RoundOff = RoundOff + chk[i].RoundOff;
-                                OtherCharges = OtherCharges + chk[i].OtherCharges;
-                                Discount = Discount + chk[i].Discount;
+                                CGST = CGST + lstNoteTotals[i].CGST;
+                                SGST = SGST + lstNoteTotals[i].SGST;
+                                IGST = IGST + lstNoteTotals[i].IGST;
+                                Cess = Cess + lstNoteTotals[i].Cess;
+                                TaxableValue = TaxableValue + lstNoteTotals[i].TaxableValue;
+                                InvValue = InvValue + lstNoteTotals[i].InvValue;
+                                RoundOff = RoundOff + lstNoteTotals[i].RoundOff;
+                                OtherCharges = OtherCharges + lstNoteTotals[i].OtherCharges;
+                                Discount = Discount + lstNoteTotals[i].Discount;
                             }
                         }
 
@@ -192,7 +192,7 @@ namespace DradeVel.UI
                     if (lstCDNUR.Count > 0)
                     {
                         lstGSTR1DT = lstGSTR1DT.Except(lstGSTR1DT.Where(x => x.BusinessType == "CDNUR").ToList()).ToList();
-                        var chk = lstCDNUR.GroupBy(x => new { x.Document })
+                        var lstNoteTotals = lstCDNUR.GroupBy(x => new { x.Document })
                                          .Select(y => new GSTR1Report()
                                          {
                                              BusinessType = "CDNUR",
@@ -211,33 +211,33 @@ namespace DradeVel.UI
                         // The reset is needed even if the CDNR block was skipped, because the B2CS
                         // block may have left totals in these variables.
                         CGST = 0; SGST = 0; IGST = 0; Cess = 0; TaxableValue = 0; InvValue = 0; RoundOff = 0; OtherCharges = 0; Discount = 0;
-                        for (int j = 0; j < chk.Count; j++)
+                        for (int j = 0; j < lstNoteTotals.Count; j++)
                         {
                             // This uses the same netting rule as CDNR: CN-Sales subtracts,
                             // DN-Sales adds, and other documents are ignored.
-                            if (chk[j].Document == "CN-Sales")
+                            if (lstNoteTotals[j].Document == "CN-Sales")
                             {
-                                CGST = CGST - chk[j].CGST;
-                                SGST = SGST - chk[j].SGST;
-                                IGST = IGST - chk[j].IGST;
-                                Cess = Cess - chk[j].Cess;
-                                TaxableValue = TaxableValue - chk[j].TaxableValue;
-                                InvValue = InvValue - chk[j].InvValue;
-                                RoundOff = RoundOff - chk[j].RoundOff;
-                                OtherCharges = OtherCharges - chk[j].OtherCharges;
-                                Discount = Discount - chk[j].Discount;
+                                CGST = CGST - lstNoteTotals[j].CGST;
+                                SGST = SGST - lstNoteTotals[j].SGST;
+                                IGST = IGST - lstNoteTotals[j].IGST;
+                                Cess = Cess - lstNoteTotals[j].Cess;
+                                TaxableValue = TaxableValue - lstNoteTotals[j].TaxableValue;
+                                InvValue = InvValue - lstNoteTotals[j].InvValue;
+                                RoundOff = RoundOff - lstNoteTotals[j].RoundOff;
+                                OtherCharges = OtherCharges - lstNoteTotals[j].OtherCharges;
+                                Discount = Discount - lstNoteTotals[j].Discount;
                             }
-                            else if (chk[j].Document == "DN-Sales")
+                            else if (lstNoteTotals[j].Document == "DN-Sales")
                             {
-                                CGST = CGST + chk[j].CGST;
-                                SGST = SGST + chk[j].SGST;
-                                IGST = IGST + chk[j].IGST;
-                                Cess = Cess + chk[j].Cess;
-                                TaxableValue = TaxableValue + chk[j].TaxableValue;
-                                InvValue = InvValue + chk[j].InvValue;
-                                RoundOff = RoundOff + chk[j].RoundOff;
-                                OtherCharges = OtherCharges + chk[j].OtherCharges;
-                                Discount = Discount + chk[j].Discount;
+                                CGST = CGST + lstNoteTotals[j].CGST;
+                                SGST = SGST + lstNoteTotals[j].SGST;
+                                IGST = IGST + lstNoteTotals[j].IGST;
+                                Cess = Cess + lstNoteTotals[j].Cess;
+                                TaxableValue = TaxableValue + lstNoteTotals[j].TaxableValue;
+                                InvValue = InvValue + lstNoteTotals[j].InvValue;
+                                RoundOff = RoundOff + lstNoteTotals[j].RoundOff;
+                                OtherCharges = OtherCharges + lstNoteTotals[j].OtherCharges;
+                                Discount = Discount + lstNoteTotals[j].Discount;
                             }
                         }
 
@@ -362,18 +362,18 @@ namespace DradeVel.UI
                     for (int k = 0; k < lstGSTR1DT.Count; k++)
                     {
                         tblGST.AddRowToGrid();
-                        string temp = string.Empty;
+                        string sBusinessType = string.Empty;
                         if (lstGSTR1DT[k].BusinessType == "B2B")
                         {
                             // The merged row is labelled with all three categories it now
                             // contains.
-                            temp = "B2B,SEZ,DE";
+                            sBusinessType = "B2B,SEZ,DE";
                         }
                         else
                         {
-                            temp = lstGSTR1DT[k].BusinessType;
+                            sBusinessType = lstGSTR1DT[k].BusinessType;
                         }
-                        tblGST.SetCellText(k, "BusinessType", temp);
+                        tblGST.SetCellText(k, "BusinessType", sBusinessType);
                         // The invariant culture with two decimals keeps a dot as the decimal
                         // separator whatever the machine locale is.
                         tblGST.SetCellText(k, "InvValue", lstGSTR1DT[k].InvValue.ToString("F02", System.Globalization.CultureInfo.InvariantCulture));
