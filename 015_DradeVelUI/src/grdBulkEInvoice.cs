@@ -241,8 +241,8 @@ namespace DradeVel.UI
                         e.Graphics.DrawRectangle(Pens.Black, x, y, 450, 40);
 
                         e.Graphics.DrawString("Mode", new Font("Arail", 7), Brushes.Black, new RectangleF(x, y, 50, 40), sf);
-                        string chk = "Vehicle / Trans\r\n Doc No &Dt.";
-                        e.Graphics.DrawString(chk, new Font("Arail", 7), Brushes.Black, new RectangleF(x + 30, y, 100, 40), sf);
+                        string vehicleDocHeader = "Vehicle / Trans\r\n Doc No &Dt.";
+                        e.Graphics.DrawString(vehicleDocHeader, new Font("Arail", 7), Brushes.Black, new RectangleF(x + 30, y, 100, 40), sf);
                         e.Graphics.DrawString("From", new Font("Arail", 7), Brushes.Black, new RectangleF(x + 110, y, 60, 40), sf);
                         e.Graphics.DrawString("Entered Date", new Font("Arail", 7), Brushes.Black, new RectangleF(x + 170, y, 130, 40), sf);
                         e.Graphics.DrawString("Entered By", new Font("Arail", 7), Brushes.Black, new RectangleF(x + 270, y, 100, 40), sf);
