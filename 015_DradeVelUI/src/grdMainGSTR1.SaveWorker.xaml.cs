@@ -131,12 +131,12 @@ namespace DradeVel.UI
                                         objPayload.retperiod = sRetPeriod;
                                         objPayload.jsondata = JsonData;
 
-                                        sError = "";string sDummy1 = "";
+                                        sError = "";string sSaveResponse = "";
                                         ReturnsStatusInfo objReturnsStatusInfo = new ReturnsStatusInfo();
                                         // The first argument 1 and the "RETSAVE" action select the
                                         // save call; a true return with a null status object falls
-                                        // through to the plain success message that shows sDummy1.
-                                        ret = objBLGen.GSTReturnsAPI(1, objPayload, ref sDummy1, ref objReturnsStatusInfo, ref sError);
+                                        // through to the plain success message that shows sSaveResponse.
+                                        ret = objBLGen.GSTReturnsAPI(1, objPayload, ref sSaveResponse, ref objReturnsStatusInfo, ref sError);
                                         if (ret)
                                         {
                                             if (objReturnsStatusInfo != null)
@@ -224,7 +224,7 @@ namespace DradeVel.UI
                                             }
                                             else
                                             {
-                                                FMessageBox.Show("Save GSTR1 API success - " + sDummy1,  "BeldaVik",
+                                                FMessageBox.Show("Save GSTR1 API success - " + sSaveResponse,  "BeldaVik",
                                                                                                          MessageBoxButton.OK, MessageBoxImage.Information);
                                             }
                                         }
