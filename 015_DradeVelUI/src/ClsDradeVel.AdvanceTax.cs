@@ -163,8 +163,8 @@ namespace DradeVel.UI
                     if (iPOSMultiEntityID > 0)
                     {
                         strShippingType = "in Account master";
-                        bool bError1 = false;
-                        int iShippStatus = objBLGen.GetShippingDetails(ref bError1);
+                        bool bShipMasterValidateGSTIN = false;
+                        int iShippStatus = objBLGen.GetShippingDetails(ref bShipMasterValidateGSTIN);
                         // The place of supply comes from the account master, the inventory tag or
                         // the voucher header, depending on the shipping setting. Any other setting
                         // leaves it empty, and the TIN check is skipped.

@@ -36,7 +36,7 @@ namespace DradeVel.UI
                 long iRefType = 0;
                 decimal dOSAmt = 0;
                 bool bFind = false;
-                bool bFind1 = false;
+                bool bAdvanceFound = false;
                 decimal dRefAmt1 = 0; string sBRef = string.Empty;
                 int iBRCount = 0;
                 bool bIsGroupByAdj = true;
@@ -216,7 +216,7 @@ namespace DradeVel.UI
                                     dTotalPayment += objTrans.BodyData[cnt].BillwiseData[i].mAAIDBaseCurrency;
                                     dRefAmt1 = objTrans.BodyData[cnt].BillwiseData[i].mAAIDBaseCurrency;
                                     sBRef = objTrans.BodyData[cnt].BillwiseData[i].sReference;
-                                    bFind1 = true;
+                                    bAdvanceFound = true;
                                     iPaymentBillcount++;
                                 }
 
@@ -250,7 +250,7 @@ namespace DradeVel.UI
                         }
                         // The voucher is rejected unless at least one row holds a type 2 advance
                         // adjustment.
-                        if (!bFind1)
+                        if (!bAdvanceFound)
                         {
                             FMessageBox.Show("Voucher is not billwise adjustment.", "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
                             FConvert.LogFile("Focus8GSTUI.log", DateTime.Now.ToString() + " [ClsDradeVel] PostRefundPaymentsTax : Voucher is not billwise adjustment ");
