@@ -46,13 +46,13 @@ namespace DradeVel.UI
                         }
                         if (path == ("NoofInvoices") || path == ("NumberofRecords"))
                         {
-                            string val1 = ctrl.Text.Replace(" ", "");
-                            int iVal1 = 0;
-                            if (!int.TryParse(val1, out iVal1))
+                            string sCount = ctrl.Text.Replace(" ", "");
+                            int iCount = 0;
+                            if (!int.TryParse(sCount, out iCount))
                             {
                                 ctrl.Text = "";
                             }
-                            else if (val1 == "0")
+                            else if (sCount == "0")
                                 ctrl.Text = "";
                             return;
                         }

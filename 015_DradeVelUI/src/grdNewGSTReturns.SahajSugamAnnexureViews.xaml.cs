@@ -228,8 +228,8 @@ namespace DradeVel.UI
                                 // view.
                                 List<string> lstColNames = GetColNames(iSelectedIndex - 1, 3, cmbTypeofReturn.SelectedIndex);
 
-                                List<string> lst1 = GetColNames(iSelectedIndex - 1, 2, cmbTypeofReturn.SelectedIndex);
-                                wndInvoiceWiseSummary w1 = new wndInvoiceWiseSummary("Invoice Wise Summary", objPref, lstColNames, lst1, lstinvoicewise);
+                                List<string> lstHSNColNames = GetColNames(iSelectedIndex - 1, 2, cmbTypeofReturn.SelectedIndex);
+                                wndInvoiceWiseSummary w1 = new wndInvoiceWiseSummary("Invoice Wise Summary", objPref, lstColNames, lstHSNColNames, lstinvoicewise);
                                 w1.ShowDialog();
                                 // Ticks are cleared after a dialog closes, so a later click does
                                 // not reopen the same rows.
@@ -439,8 +439,8 @@ namespace DradeVel.UI
                                 }).ToList();
                                 List<string> lstColNames = GetColNames(iSelectedIndex - 1, 3, cmbTypeofReturn.SelectedIndex);
 
-                                List<string> lst1 = GetColNames(iSelectedIndex - 1, 2, cmbTypeofReturn.SelectedIndex);
-                                wndInvoiceWiseSummary w1 = new wndInvoiceWiseSummary("Invoice Wise Summary", objPref, lstColNames, lst1, lstinvoicewise);
+                                List<string> lstHSNColNames = GetColNames(iSelectedIndex - 1, 2, cmbTypeofReturn.SelectedIndex);
+                                wndInvoiceWiseSummary w1 = new wndInvoiceWiseSummary("Invoice Wise Summary", objPref, lstColNames, lstHSNColNames, lstinvoicewise);
                                 w1.ShowDialog();
                                 ResetFGridCheckBoxCheckedRows("Selection", FGVSahajSugamTSSWANX2);
                             }
