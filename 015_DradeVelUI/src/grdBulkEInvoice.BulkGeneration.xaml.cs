@@ -487,13 +487,13 @@ namespace DradeVel.UI
                                     {
                                         if (lstEInvoiceMapping.Where(x => x.sEInvoiceColumn == "CntCode").Count() > 0)
                                         {
-                                            var objResult1 = lstEInvoiceMapping.Where(x => x.sEInvoiceColumn == "CntCode").ToList()[0];
-                                            if (objResult1.iHBSFM == (int)enmHBSFM.Column)
+                                            var objCntCodeMapping = lstEInvoiceMapping.Where(x => x.sEInvoiceColumn == "CntCode").ToList()[0];
+                                            if (objCntCodeMapping.iHBSFM == (int)enmHBSFM.Column)
                                             {
                                                 int iColumn = 0;
                                                 // If the column setting is not numeric, iColumn
                                                 // stays 0 and the value is used as a literal code.
-                                                if (int.TryParse(objResult1.sColumn, out iColumn))
+                                                if (int.TryParse(objCntCodeMapping.sColumn, out iColumn))
                                                 { }
                                                 if (iColumn == 1)//Alpha-2 Code
                                                 {

@@ -57,8 +57,8 @@ namespace DradeVel.UI
                     {
                         PrintObj.QRCodepath = sPath;
                     }
-                    int iRet1 = Barcode.GenerateBarCode(_EINVEWBPrint.sEWayBillNo, BarPath, 180, 50);
-                    if (iRet1 == 1)
+                    int iBarcodeResult = Barcode.GenerateBarCode(_EINVEWBPrint.sEWayBillNo, BarPath, 180, 50);
+                    if (iBarcodeResult == 1)
                     {
                         PrintObj.BarCodepath = BarPath;
                     }
