@@ -14,25 +14,25 @@ FCGI_PORT=${FCGI_PORT:-9014}
 PKG=${NUGET_PACKAGES:-$HOME/.nuget/packages}
 
 build() {
-  dotnet build 032_NorvaRaControllers/NorvaRa.Controllers.csproj -v q -nologo -clp:ErrorsOnly
-  dotnet build 029_FocusTransactionsWeb/Focus.Transactions.Web.csproj -v q -nologo -clp:ErrorsOnly
-  dotnet build 190_FocusSecurityWeb/Focus.Security.Web.csproj -v q -nologo -clp:ErrorsOnly
-  dotnet build 205_FocusCommonWeb/Focus.Common.Web.csproj -v q -nologo -clp:ErrorsOnly
-  dotnet build 241_FocusMastersWeb/Focus.Masters.Web.csproj -v q -nologo -clp:ErrorsOnly
+  dotnet build NorvaRa.Controllers/NorvaRa.Controllers.csproj -v q -nologo -clp:ErrorsOnly
+  dotnet build Focus.Transactions.Web/Focus.Transactions.Web.csproj -v q -nologo -clp:ErrorsOnly
+  dotnet build Focus.Security.Web/Focus.Security.Web.csproj -v q -nologo -clp:ErrorsOnly
+  dotnet build Focus.Common.Web/Focus.Common.Web.csproj -v q -nologo -clp:ErrorsOnly
+  dotnet build Focus.Masters.Web/Focus.Masters.Web.csproj -v q -nologo -clp:ErrorsOnly
   rm -rf "$SITE" && mkdir -p "$SITE/bin" "$RUN"
-  cp 125_WebSite/Web.config 125_WebSite/Global.asax 125_WebSite/Transaction.svc 125_WebSite/Transaction.asmx 125_WebSite/Security.svc 125_WebSite/OptionService.svc 125_WebSite/MasterServices.svc 125_WebSite/PosService.svc 125_WebSite/Scheduler.svc "$SITE/"
+  cp WebSite/Web.config WebSite/Global.asax WebSite/Transaction.svc WebSite/Transaction.asmx WebSite/Security.svc WebSite/OptionService.svc WebSite/MasterServices.svc WebSite/PosService.svc WebSite/Scheduler.svc "$SITE/"
   # DradeVel.UI's classes (ClsDradeVel, …) are compiled into 004's Focus.Company.UI.exe, which 032 references
-  cp 032_NorvaRaControllers/bin/Debug/net48/*.dll 032_NorvaRaControllers/bin/Debug/net48/Focus.Company.UI.exe "$SITE/bin/"
-  cp -n 029_FocusTransactionsWeb/bin/Debug/net48/*.dll "$SITE/bin/"
-  cp -n 190_FocusSecurityWeb/bin/Debug/net48/*.dll "$SITE/bin/"
-  cp -n 205_FocusCommonWeb/bin/Debug/net48/*.dll "$SITE/bin/"
-  cp -n 241_FocusMastersWeb/bin/Debug/net48/*.dll "$SITE/bin/"
+  cp NorvaRa.Controllers/bin/Debug/net48/*.dll NorvaRa.Controllers/bin/Debug/net48/Focus.Company.UI.exe "$SITE/bin/"
+  cp -n Focus.Transactions.Web/bin/Debug/net48/*.dll "$SITE/bin/"
+  cp -n Focus.Security.Web/bin/Debug/net48/*.dll "$SITE/bin/"
+  cp -n Focus.Common.Web/bin/Debug/net48/*.dll "$SITE/bin/"
+  cp -n Focus.Masters.Web/bin/Debug/net48/*.dll "$SITE/bin/"
   cp "$PKG"/microsoft.aspnet.mvc/5.2.6/lib/net45/System.Web.Mvc.dll \
      "$PKG"/microsoft.aspnet.webpages/3.2.6/lib/net45/System.Web.WebPages*.dll \
      "$PKG"/microsoft.aspnet.webpages/3.2.6/lib/net45/System.Web.Helpers.dll \
      "$PKG"/microsoft.aspnet.razor/3.2.6/lib/net45/System.Web.Razor.dll "$SITE/bin/"
   sed -e "s|@RUN@|$RUN|g" -e "s|@SITE@|$SITE|g" -e "s|@PORT@|$PORT|g" -e "s|@FCGI_PORT@|$FCGI_PORT|g" \
-      125_WebSite/nginx.conf > "$RUN/nginx.conf"
+      WebSite/nginx.conf > "$RUN/nginx.conf"
 }
 
 start() {
