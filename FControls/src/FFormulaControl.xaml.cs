@@ -69,9 +69,9 @@ namespace FControls
 
         
         ComboBox cmb;
-        FTextBox txt = new FTextBox();
-        FTextBox txt1 = new FTextBox();
-        string[] arr ;
+        FTextBox txtValueCell = new FTextBox();
+        FTextBox txtVariableCell = new FTextBox();
+        string[] arrPieces ;
         Int32 iRowIndex;
         FFormula formula;
         ucFormula objUcFormula;
@@ -201,18 +201,18 @@ namespace FControls
             // Splits on the operators and brackets only, so each piece becomes one grid row, empty
             // pieces included. For example, "a+b*(c)" gives "a", "b", "", "c", "" and so five
             // rows.
-            arr = txtFormula.Text.Split(new char[] {'+','-','*','/','(',')'} );
+            arrPieces = txtFormula.Text.Split(new char[] {'+','-','*','/','(',')'} );
 
-            table.GridRows = arr.Length;
+            table.GridRows = arrPieces.Length;
 
 
-            IdNamePair[] dd = new IdNamePair[arr.Length];
-            for (int i = 0; i < arr.Length; i++)
+            IdNamePair[] arrRows = new IdNamePair[arrPieces.Length];
+            for (int i = 0; i < arrPieces.Length; i++)
             {
-                dd[i] = new IdNamePair();
-                dd[i].Name = arr[i];
+                arrRows[i] = new IdNamePair();
+                arrRows[i].Name = arrPieces[i];
             }
-            table.DataSource = dd;           
+            table.DataSource = arrRows;           
             
             table.DataBind();
             popTest.IsOpen = true;
@@ -223,13 +223,13 @@ namespace FControls
         {            
             if (e.ColumnIndex == 0)
             {
-                txt1.Text = table.GetText(e.RowIndex, e.ColumnIndex).ToString();
-                ((FGrid)Sndr).SetControl(e.RowIndex, e.ColumnIndex, txt1);
+                txtVariableCell.Text = table.GetText(e.RowIndex, e.ColumnIndex).ToString();
+                ((FGrid)Sndr).SetControl(e.RowIndex, e.ColumnIndex, txtVariableCell);
             }
             else
             {
-                txt.Text = table.GetText(e.RowIndex, e.ColumnIndex).ToString();
-                ((FGrid)Sndr).SetControl(e.RowIndex, e.ColumnIndex, txt);
+                txtValueCell.Text = table.GetText(e.RowIndex, e.ColumnIndex).ToString();
+                ((FGrid)Sndr).SetControl(e.RowIndex, e.ColumnIndex, txtValueCell);
             }
         }
 
@@ -242,19 +242,19 @@ namespace FControls
             {
                 // A name already used in an earlier row is rejected by clearing it to an empty
                 // string.
-                if (CheckValidations(txt1.Text) == false)
+                if (CheckValidations(txtVariableCell.Text) == false)
                 {                                       
-                     txt1.Text = "";
+                     txtVariableCell.Text = "";
                 }
-                 ((FGrid)Sndr).SetText = txt1.Text;                	
+                 ((FGrid)Sndr).SetText = txtVariableCell.Text;                	
 
             }
             else
             {
                 // An empty value cell is stored as "0" so the Test loop always reads a number.
-                if(txt.Text.Length == 0)
-                     txt.Text = "0";
-                 ((FGrid)Sndr).SetText = txt.Text;
+                if(txtValueCell.Text.Length == 0)
+                     txtValueCell.Text = "0";
+                 ((FGrid)Sndr).SetText = txtValueCell.Text;
 
                 btnTest.IsEnabled = CheckAllVariables();
                 
@@ -269,29 +269,29 @@ namespace FControls
 
 		private void FillTable()
         {
-            GridColumnDetails obj1 = new GridColumnDetails();
-            obj1.Frozen = false;
-            obj1.Width = 120;
-            obj1.HeaderText = "Variable";
-            obj1.DataType = ColumnDataType.String;
-            obj1.ColumnType = GridColumnType.FTextBox;
-            obj1.Name = "Variable";
+            GridColumnDetails objVariableColumn = new GridColumnDetails();
+            objVariableColumn.Frozen = false;
+            objVariableColumn.Width = 120;
+            objVariableColumn.HeaderText = "Variable";
+            objVariableColumn.DataType = ColumnDataType.String;
+            objVariableColumn.ColumnType = GridColumnType.FTextBox;
+            objVariableColumn.Name = "Variable";
             // The Variable column is read-only and shows IdNamePair.Name. Values are typed into the ID
             // column.
-            obj1.DataPropertyname = "Name";
-            obj1.ReadOnly = true ;
-            table.AddColumnToGrid(obj1);
+            objVariableColumn.DataPropertyname = "Name";
+            objVariableColumn.ReadOnly = true ;
+            table.AddColumnToGrid(objVariableColumn);
            
 
-             GridColumnDetails obj2 = new GridColumnDetails();
-            obj2.Frozen = false;
-            obj2.Width = 120;
-            obj2.HeaderText = "Value";
-            obj2.DataType = ColumnDataType.Decimal;
-            obj2.ColumnType = GridColumnType.FTextBox;
-            obj2.Name = "Value";
-            obj2.DataPropertyname = "ID";
-            table.AddColumnToGrid(obj2);
+             GridColumnDetails objValueColumn = new GridColumnDetails();
+            objValueColumn.Frozen = false;
+            objValueColumn.Width = 120;
+            objValueColumn.HeaderText = "Value";
+            objValueColumn.DataType = ColumnDataType.Decimal;
+            objValueColumn.ColumnType = GridColumnType.FTextBox;
+            objValueColumn.Name = "Value";
+            objValueColumn.DataPropertyname = "ID";
+            table.AddColumnToGrid(objValueColumn);
 
             
 
@@ -353,8 +353,8 @@ namespace FControls
                     {  
                         System.Reflection.PropertyInfo pi;
                         pi = be.DataItem.GetType().GetProperty(be.ParentBinding.Path.Path);
-                        string txt1 = txtFormula.Text.Trim();
-                        pi.SetValue(be.DataItem, txt1, null);
+                        string strTrimmed = txtFormula.Text.Trim();
+                        pi.SetValue(be.DataItem, strTrimmed, null);
                     }
                     catch { }
 
