@@ -44,7 +44,7 @@ namespace FControls
 
             bSelected = false;
             strToolTip = null;
-            feChild = (FrameworkElement)null;
+            feChild = null;
         }
 
         public CNode(short i, string str1, string str2, FrameworkElement fe, string strHeaderText)
@@ -148,13 +148,13 @@ namespace FControls
         }
         public Int32 Tag
         {
-            set { m_iTag = (Int32)value; }
-            get { return (Int32)m_iTag; }
+            set { m_iTag = value; }
+            get { return m_iTag; }
         }
         public Int32 Sequence
         {
-            set { m_Seq = (Int32)value; }
-            get { return (Int32)m_Seq; }
+            set { m_Seq = value; }
+            get { return m_Seq; }
         }
         /// <summary>
         /// Sets or retrieves the node location
