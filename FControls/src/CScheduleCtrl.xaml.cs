@@ -311,7 +311,7 @@ namespace FControls {
                         // the bottom up.
                         if(e.iType == 1) {
                             if(bInitial) {
-                                ArrayList ar1   = new ArrayList();
+                                ArrayList arClipped = new ArrayList();
                                 Rect TmpR       = Rect.Empty;
 
                                 for(j = 0; j < rects.Length; j ++) {
@@ -322,10 +322,10 @@ namespace FControls {
                                     if(TmpR.Bottom > rcTmp1.Bottom) {
                                         TmpR.Height = rcTmp1.Bottom - TmpR.Y;
                                     }
-                                    ar1.Add(TmpR);
+                                    arClipped.Add(TmpR);
                                 }
-                                rects           = (Rect[])ar1.ToArray(typeof(Rect));
-                                ar1.Clear();
+                                rects           = (Rect[])arClipped.ToArray(typeof(Rect));
+                                arClipped.Clear();
                                 j               = 0;
                             }
 
@@ -402,10 +402,10 @@ namespace FControls {
                     ptStart.Y                   = 0.00;
                 }
 
-                // bTrue is set only when the first column is blocked. In that case gaps are
-                // consumed against the linked total, as for iType 0, and the loop stops once it is
+                // bFirstColumnBlocked is set only when the first column is blocked. In that case gaps
+                // are consumed against the linked total, as for iType 0, and the loop stops once it is
                 // used up. Otherwise every free gap up to e.dt1 is taken whole.
-                bool bTrue                      = false;
+                bool bFirstColumnBlocked        = false;
                 while(ptStart.X <= pt2.X) {
                     if(ptStart.X >= this.canDrawing.MaxWidth){
                         MessageBox.Show("Schedule will not possible ", this.strCaption, MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -415,7 +415,7 @@ namespace FControls {
                     if(FreeCellsAfterBreaks(ref rects, ptStart, bInitial)) {
                         ptStart                 = new Point(ptStart.X + RULER, 0.00);
                         if(bInitial) {
-                            bTrue               = true;
+                            bFirstColumnBlocked = true;
                         }
                         bInitial                = false;
                         continue;
@@ -427,7 +427,7 @@ namespace FControls {
 
                         // Only the last column is clipped at the end time of e.dt1.
                         if(ptStart.X == pt2.X) {
-                            ArrayList ar1   = new ArrayList();
+                            ArrayList arClipped = new ArrayList();
                             Rect TmpR       = Rect.Empty;
 
                             for(j = 0; j < rects.Length; j ++) {
@@ -438,23 +438,23 @@ namespace FControls {
                                 if(TmpR.Bottom > rcTmp1.Bottom) {
                                     TmpR.Height = rcTmp1.Bottom - TmpR.Y;
                                 }
-                                ar1.Add(TmpR);
+                                arClipped.Add(TmpR);
                             }
-                            rects           = (Rect[])ar1.ToArray(typeof(Rect));
-                            ar1.Clear();
+                            rects           = (Rect[])arClipped.ToArray(typeof(Rect));
+                            arClipped.Clear();
                             j               = 0;
                         }
                         foreach(Rect rect in rects) {
-                            // With bTrue false, iDiff is the gap height, so every gap with any
-                            // height is taken whole and cell2 is not reduced.
-                            iDiff               = (short)(bTrue ? cell2 - Convert.ToInt16(rect.Height) : rect.Height);
+                            // With bFirstColumnBlocked false, iDiff is the gap height, so every gap
+                            // with any height is taken whole and cell2 is not reduced.
+                            iDiff               = (short)(bFirstColumnBlocked ? cell2 - Convert.ToInt16(rect.Height) : rect.Height);
                             if(iDiff > 0) {
                                 if(!checkforschedule(rect)) {
                                     gotoPreviousPlace(e.Ctrl);
                                     return;
                                 }
                                 rcPoints.Add(rect);
-                                if(bTrue) {
+                                if(bFirstColumnBlocked) {
                                     cell2       -=  (short)rect.Height;
                                 }
                             }
@@ -470,7 +470,7 @@ namespace FControls {
                         }
                         ptStart                 = new Point(ptStart.X + RULER, 0.00);
                         bInitial                = false;
-                        if(bTrue && cell2 <= 0) {
+                        if(bFirstColumnBlocked && cell2 <= 0) {
                             break;
 
                         }
@@ -1562,21 +1562,21 @@ namespace FControls {
                     return null;
                 }
                 i_Value                         = LinkedCtrls.Count;
-                ScheduleStructure str           = (LinkedCtrls[0].Tag as ScheduleStructure);
+                ScheduleStructure schFirst      = (LinkedCtrls[0].Tag as ScheduleStructure);
                 this.dt1                        = this.StartDate.Date;
-                short days                      = (short)(str.ptRect.X / RULER);
+                short days                      = (short)(schFirst.ptRect.X / RULER);
                 this.dt1                        = this.dt1.AddDays(days);
-                days                            = (short)(str.ptRect.Y / RULER);
-                short min                       = (short)(str.ptRect.Y % RULER);
+                days                            = (short)(schFirst.ptRect.Y / RULER);
+                short min                       = (short)(schFirst.ptRect.Y % RULER);
                 dt[0]                           = new DateTime(this.dt1.Year, this.dt1.Month, 
                                                                this.dt1.Day, days, min, 0);
 
-                ScheduleStructure str1          = (LinkedCtrls[i_Value - 1].Tag as ScheduleStructure);
+                ScheduleStructure schLast       = (LinkedCtrls[i_Value - 1].Tag as ScheduleStructure);
                 this.dt1                        = this.StartDate.Date;
-                days                            = (short)(str1.ptRect.X / RULER);
+                days                            = (short)(schLast.ptRect.X / RULER);
                 this.dt1                        = this.dt1.AddDays(days);
-                days                            = (short)(str1.Bounds.Bottom / RULER);
-                min                             = (short)(str1.Bounds.Bottom % RULER);
+                days                            = (short)(schLast.Bounds.Bottom / RULER);
+                min                             = (short)(schLast.Bounds.Bottom % RULER);
                 if(days >= 24) {
                     this.dt1                    = this.dt1.AddDays(1);
                     days                        -= 24;
