@@ -229,20 +229,20 @@ namespace DravaTra.BL
             int j = 0;
             string stgr = "";
             string str = "";
-            string str1 = "";
-            string str2 = "";
+            string strLeft = "";
+            string strOperator = "";
 
             for (j = 0; j < strInfix.Length; j++)
             {
                 if (strInfix[j] == '>' || strInfix[j] == '<' || strInfix[j] == '!' || strInfix[j] == '=')
                 {
-                    str2 = strInfix[j].ToString();
+                    strOperator = strInfix[j].ToString();
                     if (strInfix[j + 1] == '=')
                     {
-                        str2 += (strInfix[j + 1]).ToString();
+                        strOperator += (strInfix[j + 1]).ToString();
                         j++;
                     }
-                    str1 = str;
+                    strLeft = str;
                     str = "";
                 }
                 else
@@ -250,7 +250,7 @@ namespace DravaTra.BL
                     str += strInfix[j].ToString();
                 }
             }
-            bool bl = TempResult(UnaryResult(str1), UnaryResult(str), str2);
+            bool bl = TempResult(UnaryResult(strLeft), UnaryResult(str), strOperator);
             return bl.ToString();
         }
         /// <summary>
@@ -434,8 +434,8 @@ namespace DravaTra.BL
         /// </summary>
         double UnaryResult(string strInfix)
         {
-            string str, str1;
-            string str2 = "";
+            string str, strLeft;
+            string strOperand = "";
             int i = 0, neg = 0;
             double opd1, opd2;
             int j = 0, k = 0, stackempty = 0;
@@ -462,11 +462,11 @@ namespace DravaTra.BL
                     }
                     try
                     {
-                        str1 = (string)stkOpt.Pop();
+                        strLeft = (string)stkOpt.Pop();
                     }
                     catch (Exception)
                     {
-                        str1 = "0";
+                        strLeft = "0";
                     }
                     try
                     {
@@ -486,12 +486,12 @@ namespace DravaTra.BL
                     }
                     try
                     {
-                        opd2 = Convert.ToDouble(str1);
+                        opd2 = Convert.ToDouble(strLeft);
                     }
                     catch (Exception)
                     {
-                        opd2 = eVal(str1);
-                        if (str1[0] == '-')
+                        opd2 = eVal(strLeft);
+                        if (strLeft[0] == '-')
                         {
                             opd2 *= -1D;
                         }
@@ -516,20 +516,20 @@ namespace DravaTra.BL
                         j++;
                         continue;
                     }
-                    str2 += result[j];
+                    strOperand += result[j];
                     i = 0;
                     while (strarr[k] == "") k++;
-                    if (str2 == strarr[k])
+                    if (strOperand == strarr[k])
                     {
                         if (neg == 1)
                         {
                             neg = 0;
                             // The sign is stored in the operand text. eVal strips it for lookup,
                             // and the caller negates the looked-up value.
-                            str2 = "-" + str2;
+                            strOperand = "-" + strOperand;
                         }
-                        stkOpt.Push(str2);
-                        str2 = "";
+                        stkOpt.Push(strOperand);
+                        strOperand = "";
                         k++;
                     }
                 }
@@ -556,18 +556,18 @@ namespace DravaTra.BL
         /// </summary>
         public void AddVar(string strVar, double dVal)
         {
-            bool bAdd = false;
+            bool bFound = false;
             for (int i = 0; i < VarList.Count; i++)
             {
                 Variable v = (Variable)VarList[i];
                 if (v.strVar == strVar)
                 {
                     ((Variable)VarList[i]).dVal = dVal;
-                    bAdd = true;
+                    bFound = true;
                     break;
                 }
             }
-            if (!bAdd)
+            if (!bFound)
             {
                 Variable v = new Variable();
                 v.strVar = strVar;
