@@ -113,10 +113,10 @@ namespace DravaTra.DataStructs.Utilities
             int i = 0;
             // Only the condition before '?' becomes postfix here. The branches after it are
             // evaluated later by TernaryResult.
-            string[] str1 = strInfix.Split('?');
+            string[] ternstrarr = strInfix.Split('?');
             // The added outer parentheses make the final ')' flush every operator still stacked,
             // so a well-formed condition leaves the stack empty.
-            strInfix = "(" + str1[0] + ")";
+            strInfix = "(" + ternstrarr[0] + ")";
             // Splitting on single '|' and '&' turns "a>1&&b<2" into "(a>1", "", "b<2)", with empty
             // pieces between the doubled characters. TernaryResult skips those pieces and matches
             // the rest against the postfix text.
@@ -227,15 +227,15 @@ namespace DravaTra.DataStructs.Utilities
             int j = 0;
             bstkOpt.Clear();
             //split the conditional part from the rest
-            string[] spstr1 = strInfix.Split('?');
+            string[] ternstrarr = strInfix.Split('?');
             //TernaryPostfix() will convert conditional part i.e before'?' into Postfix exp.
-            string s2 = TernaryPostfix(strInfix); // return Postfix expression in s2
+            string strPostfix = TernaryPostfix(strInfix); // return Postfix expression in strPostfix
             // Both invalid markers give 0 rather than an exception.
-            if (s2 == "")
+            if (strPostfix == "")
             {
                 return 0;
             }
-            if (s2 == "NaN")
+            if (strPostfix == "NaN")
             {
                 return 0;
             }
@@ -243,16 +243,16 @@ namespace DravaTra.DataStructs.Utilities
             //expression will be evaluated when they are convert to its simple form
             // like a<x becomes 1 | 0 (true or false)
 
-            for (i = 0; i < s2.Length; i++)
+            for (i = 0; i < strPostfix.Length; i++)
             {
                 //separting the postfix expression in array
                 //like x>a => x>a ,,add;; but if 
                 //x>a&&b<4 => x>a,,&&,,b<4,,add||
-                if (s2[i] != ' ')
+                if (strPostfix[i] != ' ')
                 {
                     // Spaces are dropped so characters collect into the same text as the trimmed
                     // pieces in Tstrarr.
-                    strDoubleCharacter = strDoubleCharacter + s2[i].ToString();
+                    strDoubleCharacter = strDoubleCharacter + strPostfix[i].ToString();
                 }
                 // Stops one short of the end, so j never runs past the last piece even when only
                 // empty pieces remain.
@@ -295,15 +295,15 @@ namespace DravaTra.DataStructs.Utilities
             // The text after '?' must contain ':'. The part before ':' is returned when the
             // condition holds, the part after when it fails, and each is evaluated as a plain
             // arithmetic expression.
-            spstr1 = spstr1[1].Split(':');
+            ternstrarr = ternstrarr[1].Split(':');
             b1 = Convert.ToBoolean((string)bstkOpt.Pop());
             if (b1 == true)
             {
-                return UnaryResult(spstr1[0].Trim());
+                return UnaryResult(ternstrarr[0].Trim());
             }
             else
             {
-                return UnaryResult(spstr1[1].Trim());
+                return UnaryResult(ternstrarr[1].Trim());
             }
         }
         /// <summary>
@@ -322,36 +322,36 @@ namespace DravaTra.DataStructs.Utilities
             return false;
         }
         /// <summary>
-        /// Splits one comparison at its operator: the text before it goes to str1 and the text
-        /// after to str2. For "a&gt;=2" with a=3, str3 is "&gt;=", str1 is "a", str2 is "2", and
-        /// the result is "True".
+        /// Splits one comparison at its operator: the text before it goes to strLeft and the text
+        /// after to strOperand. For "a&gt;=2" with a=3, strOperator is "&gt;=", strLeft is "a",
+        /// strOperand is "2", and the result is "True".
         /// </summary>
         string TempResult(string strInfix)
         {
             int i = 0;
-            string str1 = string.Empty, str2 = string.Empty, str3 = string.Empty;
+            string strLeft = string.Empty, strOperand = string.Empty, strOperator = string.Empty;
             for (i = 0; i < strInfix.Length; i++)
             {
                 if (strInfix[i] == '>' || strInfix[i] == '<' || strInfix[i] == '!' || strInfix[i] == '=')
                 {
-                    str3 = strInfix[i].ToString();
+                    strOperator = strInfix[i].ToString();
                     // Looks one character ahead so that "<=", ">=", "==" and "!=" are read as one
                     // operator. A lone "!" or "=" is not matched later, so it compares as false.
                     if (strInfix[i + 1] == '=')
                     {
-                        str3 = str3 + strInfix[i + 1].ToString();
+                        strOperator = strOperator + strInfix[i + 1].ToString();
                         i++;
                     }
-                    str1 = str2;
-                    str2 = "";
+                    strLeft = strOperand;
+                    strOperand = "";
                     continue;
                 }
-                str2 = str2 + strInfix[i].ToString();
+                strOperand = strOperand + strInfix[i].ToString();
             }
             // Each side is a full arithmetic expression, so "a+1>b" compares the value of a+1 with
             // b.
-            bool b3 = TempResult(UnaryResult(str1), UnaryResult(str2), str3);
-            return b3.ToString();
+            bool bResult = TempResult(UnaryResult(strLeft), UnaryResult(strOperand), strOperator);
+            return bResult.ToString();
         }
         /// <summary>
         /// opd1 is the top of the stack, which is the right operand, so '/' and '-' reverse the
@@ -575,7 +575,7 @@ namespace DravaTra.DataStructs.Utilities
         {
             string tempCount = "";
             string k;
-            string k2;
+            string strLeft;
             int i;
             double d1 = 0;
             double d2 = 0;
@@ -610,11 +610,11 @@ namespace DravaTra.DataStructs.Utilities
                     }
                     try
                     {
-                        k2 = (string)stkOpt.Pop();
+                        strLeft = (string)stkOpt.Pop();
                     }
                     catch (Exception)
                     {
-                        k2 = "0";
+                        strLeft = "0";
                     }
                     try
                     {
@@ -648,10 +648,10 @@ namespace DravaTra.DataStructs.Utilities
                     }
                     try
                     {
-                        if (!double.TryParse(Convert.ToString(k2), out d2))
+                        if (!double.TryParse(Convert.ToString(strLeft), out d2))
                         {
-                            d2 = eVal(k2);
-                            if (k2[0] == '-')
+                            d2 = eVal(strLeft);
+                            if (strLeft[0] == '-')
                             {
                                 d2 *= -1;
                             }
@@ -663,8 +663,8 @@ namespace DravaTra.DataStructs.Utilities
                     }
                     catch (Exception)
                     {
-                        d2 = eVal(k2);
-                        if (k2[0] == '-')
+                        d2 = eVal(strLeft);
+                        if (strLeft[0] == '-')
                         {
                             d2 *= -1;
                         }
@@ -761,17 +761,17 @@ namespace DravaTra.DataStructs.Utilities
         {
             // Names match exactly. An existing name has its value replaced, and a new name is
             // appended, so each name appears only once.
-            bool b = false;
+            bool bFound = false;
             for (int i = 0; i < VarList.Count; i++)
             {
                 if (((Variable)VarList[i]).strVar == strVar)
                 {
                     ((Variable)VarList[i]).dVal = dVal;
-                    b = true;
+                    bFound = true;
                     break;
                 }
             }
-            if (b == false)
+            if (bFound == false)
             {
                 Variable v = new Variable();
                 v.strVar = strVar;
