@@ -141,54 +141,54 @@ namespace DravaTra.BL
                         // overflows its shift is cut to what fits in one shift window.
                         if(!bFullAllot && bShiftPriority && flowOver)
                         {
-                            double temp = dTotalQty;
+                            double dBookQty = dTotalQty;
                             int z = 0;
-                            while(flowOver && temp>0)
+                            while(flowOver && dBookQty>0)
                             {
-                                FDateTime[] dtShiftEndTimeAndNextDummy = cal.GetShiftStartTimeAndEndTimesForForward(dtStartAfter, iWorkCenter, iCal);
-                                if (dtShiftEndTimeAndNextDummy[0] > dtStartAfter)
-                                    dtStartAfter = dtShiftEndTimeAndNextDummy[0];
+                                FDateTime[] dtShiftStartAndEnd = cal.GetShiftStartTimeAndEndTimesForForward(dtStartAfter, iWorkCenter, iCal);
+                                if (dtShiftStartAndEnd[0] > dtStartAfter)
+                                    dtStartAfter = dtShiftStartAndEnd[0];
                                 // If the next booking starts inside this shift, the window ends at
                                 // that booking so the split part cannot overlap it.
-                                if (t.dtStart > dtShiftEndTimeAndNextDummy[0] && t.dtStart < dtShiftEndTimeAndNextDummy[1])
+                                if (t.dtStart > dtShiftStartAndEnd[0] && t.dtStart < dtShiftStartAndEnd[1])
                                 {
-                                    dtShiftEndTimeAndNextDummy[1] = t.dtStart;
+                                    dtShiftStartAndEnd[1] = t.dtStart;
                                 }
 
-                                TimeSpan tsAvail = (cal.GetTimeSpan(dtShiftEndTimeAndNextDummy[1].DateTime) - cal.GetTimeSpan(dtShiftEndTimeAndNextDummy[0].DateTime)).Duration();
-                                double dtAvailHrs = tsAvail.TotalHours;
+                                TimeSpan tsAvail = (cal.GetTimeSpan(dtShiftStartAndEnd[1].DateTime) - cal.GetTimeSpan(dtShiftStartAndEnd[0].DateTime)).Duration();
+                                double dAvailHrs = tsAvail.TotalHours;
                                 // The window cannot hold setup plus teardown plus one unit, so
                                 // scheduling moves on to the next shift, or past the booking that ends the window.
-                                if(dtAvailHrs<=0 || dtAvailHrs<i || dtAvailHrs<h || dtAvailHrs -(i+p) < h)
+                                if(dAvailHrs<=0 || dAvailHrs<i || dAvailHrs<h || dAvailHrs -(i+p) < h)
                                 {
                                     //move to next day
-                                    dtStartAfter = dtShiftEndTimeAndNextDummy[1] < t.dtStart ? dtShiftEndTimeAndNextDummy[1] : (t.dtEnd > dtShiftEndTimeAndNextDummy[1] ? t.dtEnd : dtShiftEndTimeAndNextDummy[1]);
+                                    dtStartAfter = dtShiftStartAndEnd[1] < t.dtStart ? dtShiftStartAndEnd[1] : (t.dtEnd > dtShiftStartAndEnd[1] ? t.dtEnd : dtShiftStartAndEnd[1]);
                                 }
                                 else
                                 {
                                     // This is how many whole units fit after setup and teardown.
                                     // For example, an 8 h window with setup 1, teardown 0.5 and
                                     // 0.25 h per unit gives floor(6.5/0.25) = 26.
-                                    double temp1=Math.Floor((dtAvailHrs - (i+p)) / h);
+                                    double dFitQty=Math.Floor((dAvailHrs - (i+p)) / h);
                                     // Each retry asks for z fewer units, so a fit that still
                                     // overflows keeps shrinking. A result of 0 leaves the quantity
                                     // as it was.
-                                    if(z>0) temp1-=z; 
-                                    if(temp1<0)
+                                    if(z>0) dFitQty-=z; 
+                                    if(dFitQty<0)
                                     {
-                                        dtStartAfter = dtShiftEndTimeAndNextDummy[1] < t.dtStart ? dtShiftEndTimeAndNextDummy[1] : (t.dtEnd > dtShiftEndTimeAndNextDummy[1] ? t.dtEnd : dtShiftEndTimeAndNextDummy[1]);
+                                        dtStartAfter = dtShiftStartAndEnd[1] < t.dtStart ? dtShiftStartAndEnd[1] : (t.dtEnd > dtShiftStartAndEnd[1] ? t.dtEnd : dtShiftStartAndEnd[1]);
                                         z = 0;
                                         continue;
                                     }
-                                    if(temp1<temp) temp = (temp1==0 ? temp : temp1);
-                                    dtStart =  cal.ForwardSchedule(iWorkCenter, ref dtStartAfter, i + p + (h * temp), iCal, ref flowOver,iCompanyId);
+                                    if(dFitQty<dBookQty) dBookQty = (dFitQty==0 ? dBookQty : dFitQty);
+                                    dtStart =  cal.ForwardSchedule(iWorkCenter, ref dtStartAfter, i + p + (h * dBookQty), iCal, ref flowOver,iCompanyId);
                                     z++;
                                 }
                             }
                             ttemp.dtStart = dtStartAfter; ttemp.dtEnd = dtStart;
                             ttemp.dtEndMat = dtStart + tsCooldown;
-                            ttemp.fQty = m_bStaticHrs ? Convert.ToDecimal(dPlannedQty) : Convert.ToDecimal(temp);
-                            ttemp.fCapValue = i + p + (h * temp);
+                            ttemp.fQty = m_bStaticHrs ? Convert.ToDecimal(dPlannedQty) : Convert.ToDecimal(dBookQty);
+                            ttemp.fCapValue = i + p + (h * dBookQty);
                             // The split portion replaces the full-quantity entry added above. Only
                             // the part that fits is recorded.
                             arrData[arrData.Count-1] = ttemp;
@@ -205,50 +205,50 @@ namespace DravaTra.BL
                         {
                             dtStartAfter = TimeSlotsColl[TimeSlotsColl.Count - 1].dtEnd > dtStartAfter ? TimeSlotsColl[TimeSlotsColl.Count - 1].dtEnd : dtStartAfter;
                         }
-                        double temp = dTotalQty;
+                        double dBookQty = dTotalQty;
                         TimeData ttemp;
                         flowOver = true;
-                        while (flowOver && temp > 0)
+                        while (flowOver && dBookQty > 0)
                         {
-                            FDateTime[] dtShiftEndTimeAndNextDummy = cal.GetShiftStartTimeAndEndTimesForForward(dtStartAfter, iWorkCenter, iCal);
-                            if (dtShiftEndTimeAndNextDummy[0] > dtStartAfter)
-                                dtStartAfter = dtShiftEndTimeAndNextDummy[0];
-                            if (dtShiftEndTimeAndNextDummy[1] > TimeSlotsColl[TimeSlotsColl.Count - 1].dtStart && TimeSlotsColl[TimeSlotsColl.Count - 1].dtStart > dtShiftEndTimeAndNextDummy[0])
+                            FDateTime[] dtShiftStartAndEnd = cal.GetShiftStartTimeAndEndTimesForForward(dtStartAfter, iWorkCenter, iCal);
+                            if (dtShiftStartAndEnd[0] > dtStartAfter)
+                                dtStartAfter = dtShiftStartAndEnd[0];
+                            if (dtShiftStartAndEnd[1] > TimeSlotsColl[TimeSlotsColl.Count - 1].dtStart && TimeSlotsColl[TimeSlotsColl.Count - 1].dtStart > dtShiftStartAndEnd[0])
                             {
-                                dtShiftEndTimeAndNextDummy[1] = TimeSlotsColl[TimeSlotsColl.Count - 1].dtStart;
-                                dtShiftEndTimeAndNextDummy[0] = dtStartAfter;
+                                dtShiftStartAndEnd[1] = TimeSlotsColl[TimeSlotsColl.Count - 1].dtStart;
+                                dtShiftStartAndEnd[0] = dtStartAfter;
                             }
-                            TimeSpan tsAvail = (cal.GetTimeSpan(dtShiftEndTimeAndNextDummy[1].DateTime) - cal.GetTimeSpan(dtShiftEndTimeAndNextDummy[0].DateTime)).Duration();
-                            double dtAvailHrs = tsAvail.TotalHours;
-                            if (dtAvailHrs <= 0 || dtAvailHrs < i || dtAvailHrs < h || dtAvailHrs - (i + p) < h)
+                            TimeSpan tsAvail = (cal.GetTimeSpan(dtShiftStartAndEnd[1].DateTime) - cal.GetTimeSpan(dtShiftStartAndEnd[0].DateTime)).Duration();
+                            double dAvailHrs = tsAvail.TotalHours;
+                            if (dAvailHrs <= 0 || dAvailHrs < i || dAvailHrs < h || dAvailHrs - (i + p) < h)
                             {
                                 //move to next day
-                                dtShiftEndTimeAndNextDummy = cal.GetShiftStartTimeAndEndTimesForForward(dtStartAfter, iWorkCenter, iCal);
+                                dtShiftStartAndEnd = cal.GetShiftStartTimeAndEndTimesForForward(dtStartAfter, iWorkCenter, iCal);
                                 // No room is left in this window. The search restarts at the later
                                 // of the shift end and the booking's end.
-                                dtStartAfter = (TimeSlotsColl[TimeSlotsColl.Count - 1].dtEnd <= dtShiftEndTimeAndNextDummy[1] ? dtShiftEndTimeAndNextDummy[1] : TimeSlotsColl[TimeSlotsColl.Count - 1].dtEnd);
+                                dtStartAfter = (TimeSlotsColl[TimeSlotsColl.Count - 1].dtEnd <= dtShiftStartAndEnd[1] ? dtShiftStartAndEnd[1] : TimeSlotsColl[TimeSlotsColl.Count - 1].dtEnd);
                             }
                             else
                             {
-                                double temp1 = Math.Floor((dtAvailHrs - (i + p)) / h);
+                                double dFitQty = Math.Floor((dAvailHrs - (i + p)) / h);
 
-                                if (z > 0) temp1 -= z;
-                                if (temp1 < 0)
+                                if (z > 0) dFitQty -= z;
+                                if (dFitQty < 0)
                                 {
-                                    dtStartAfter = (TimeSlotsColl[TimeSlotsColl.Count - 1].dtEnd <= dtShiftEndTimeAndNextDummy[1] ? dtShiftEndTimeAndNextDummy[1] : TimeSlotsColl[TimeSlotsColl.Count - 1].dtEnd);
+                                    dtStartAfter = (TimeSlotsColl[TimeSlotsColl.Count - 1].dtEnd <= dtShiftStartAndEnd[1] ? dtShiftStartAndEnd[1] : TimeSlotsColl[TimeSlotsColl.Count - 1].dtEnd);
                                     z = 0;
                                     continue;
                                 }
-                                if (temp1 < temp) temp = (temp1 == 0 ? temp : temp1);
-                                dtStart = cal.ForwardSchedule(iWorkCenter, ref dtStartAfter, i + p + (h * temp), iCal, ref flowOver,iCompanyId);
+                                if (dFitQty < dBookQty) dBookQty = (dFitQty == 0 ? dBookQty : dFitQty);
+                                dtStart = cal.ForwardSchedule(iWorkCenter, ref dtStartAfter, i + p + (h * dBookQty), iCal, ref flowOver,iCompanyId);
                                 z++;
                             }
                         }
                         ttemp = new TimeData();
                         ttemp.dtStart = dtStartAfter; ttemp.dtEnd = dtStart;
                         ttemp.dtEndMat = dtStart + tsCooldown;
-                        ttemp.fQty = m_bStaticHrs ? Convert.ToDecimal(dPlannedQty) : Convert.ToDecimal(temp);
-                        ttemp.fCapValue = i + p + (h * temp);
+                        ttemp.fQty = m_bStaticHrs ? Convert.ToDecimal(dPlannedQty) : Convert.ToDecimal(dBookQty);
+                        ttemp.fCapValue = i + p + (h * dBookQty);
 
                         arrData.Add(ttemp);
                         data.arrTimeData = arrData;
@@ -284,39 +284,39 @@ namespace DravaTra.BL
 
                         if (!bFullAllot && bShiftPriority && flowOver)
                         {
-                            double temp = dTotalQty;
+                            double dBookQty = dTotalQty;
                             int z = 0;
-                            while (flowOver && temp > 0)
+                            while (flowOver && dBookQty > 0)
                             {
-                                FDateTime[] dtShiftEndTimeAndNextDummy = cal.GetShiftStartTimeAndEndTimesForForward(dtStartAfter, iWorkCenter, iCal);
-                                if (dtShiftEndTimeAndNextDummy[0] > dtStartAfter)
-                                    dtStartAfter = dtShiftEndTimeAndNextDummy[0];
-                                TimeSpan tsAvail = (cal.GetTimeSpan(dtShiftEndTimeAndNextDummy[1].DateTime) - cal.GetTimeSpan(dtShiftEndTimeAndNextDummy[0].DateTime)).Duration();
-                                double dtAvailHrs = tsAvail.TotalHours;
-                                if (dtAvailHrs <= 0 || dtAvailHrs < i || dtAvailHrs < h || dtAvailHrs - (i + p) < h)
+                                FDateTime[] dtShiftStartAndEnd = cal.GetShiftStartTimeAndEndTimesForForward(dtStartAfter, iWorkCenter, iCal);
+                                if (dtShiftStartAndEnd[0] > dtStartAfter)
+                                    dtStartAfter = dtShiftStartAndEnd[0];
+                                TimeSpan tsAvail = (cal.GetTimeSpan(dtShiftStartAndEnd[1].DateTime) - cal.GetTimeSpan(dtShiftStartAndEnd[0].DateTime)).Duration();
+                                double dAvailHrs = tsAvail.TotalHours;
+                                if (dAvailHrs <= 0 || dAvailHrs < i || dAvailHrs < h || dAvailHrs - (i + p) < h)
                                 {
                                     //move to next day
-                                    dtStartAfter = dtShiftEndTimeAndNextDummy[1];
+                                    dtStartAfter = dtShiftStartAndEnd[1];
                                 }
                                 else
                                 {
-                                    double temp1 = Math.Floor((dtAvailHrs - (i + p)) / h);
-                                    if (z > 0) temp1 -= z;
-                                    if (temp1 < 0)
+                                    double dFitQty = Math.Floor((dAvailHrs - (i + p)) / h);
+                                    if (z > 0) dFitQty -= z;
+                                    if (dFitQty < 0)
                                     {
-                                        dtStartAfter = dtShiftEndTimeAndNextDummy[1];
+                                        dtStartAfter = dtShiftStartAndEnd[1];
                                         z = 0;
                                         continue;
                                     }
-                                    if (temp1 < temp) temp = (temp1 == 0 ? temp : temp1);
-                                    dtStart = cal.ForwardSchedule(iWorkCenter, ref dtStartAfter, i + p + (h * temp), iCal, ref flowOver, iCompanyId);
+                                    if (dFitQty < dBookQty) dBookQty = (dFitQty == 0 ? dBookQty : dFitQty);
+                                    dtStart = cal.ForwardSchedule(iWorkCenter, ref dtStartAfter, i + p + (h * dBookQty), iCal, ref flowOver, iCompanyId);
                                     z++;
                                 }
                             }
                             ttemp.dtStart = dtStartAfter; ttemp.dtEnd = dtStart;
                             ttemp.dtEndMat = dtStart + tsCooldown;
-                            ttemp.fQty = m_bStaticHrs ? Convert.ToDecimal(dPlannedQty) : Convert.ToDecimal(temp);
-                            ttemp.fCapValue =  i + p + (h * temp);
+                            ttemp.fQty = m_bStaticHrs ? Convert.ToDecimal(dPlannedQty) : Convert.ToDecimal(dBookQty);
+                            ttemp.fCapValue =  i + p + (h * dBookQty);
                             arrData[arrData.Count - 1] = ttemp;
                         }
                         data.arrTimeData = arrData;
@@ -343,26 +343,26 @@ namespace DravaTra.BL
                             {
                                 int z = 0;
                                 flowOver = true;
-                                double temp = dTotalQty;
+                                double dBookQty = dTotalQty;
                                 bool bCountOverflow = false;
                                 flowOver = true;
                                 // This loop has no quantity guard. It ends only when the work
                                 // stops overflowing or the window becomes too small.
                                 while (flowOver)
                                 {
-                                    FDateTime[] dtShiftEndTimeAndNextDummy = cal.GetShiftStartTimeAndEndTimesForForward(dtStartAfter, iWorkCenter, iCal);
-                                    if (dtShiftEndTimeAndNextDummy[0] > dtStartAfter)
-                                        dtStartAfter = dtShiftEndTimeAndNextDummy[0];
+                                    FDateTime[] dtShiftStartAndEnd = cal.GetShiftStartTimeAndEndTimesForForward(dtStartAfter, iWorkCenter, iCal);
+                                    if (dtShiftStartAndEnd[0] > dtStartAfter)
+                                        dtStartAfter = dtShiftStartAndEnd[0];
                                     // The window is capped at the next booking's start so work
                                     // cannot run into it.
-                                    if (dtShiftEndTimeAndNextDummy[1] > tNext.dtStart)
+                                    if (dtShiftStartAndEnd[1] > tNext.dtStart)
                                     {
-                                        dtShiftEndTimeAndNextDummy[1] = tNext.dtStart;
-                                        dtShiftEndTimeAndNextDummy[0] = dtStartAfter;
+                                        dtShiftStartAndEnd[1] = tNext.dtStart;
+                                        dtShiftStartAndEnd[0] = dtStartAfter;
                                     }
-                                    TimeSpan tsAvail = (cal.GetTimeSpan(dtShiftEndTimeAndNextDummy[1].DateTime) - cal.GetTimeSpan(dtShiftEndTimeAndNextDummy[0].DateTime)).Duration();
-                                    double dtAvailHrs = tsAvail.TotalHours;
-                                    if (dtAvailHrs <= 0 || dtAvailHrs < i || dtAvailHrs < h || dtAvailHrs - (i + p) < h)
+                                    TimeSpan tsAvail = (cal.GetTimeSpan(dtShiftStartAndEnd[1].DateTime) - cal.GetTimeSpan(dtShiftStartAndEnd[0].DateTime)).Duration();
+                                    double dAvailHrs = tsAvail.TotalHours;
+                                    if (dAvailHrs <= 0 || dAvailHrs < i || dAvailHrs < h || dAvailHrs - (i + p) < h)
                                     {
                                         //move to next day
                                         dtStartAfter = tNext.dtEnd;
@@ -373,16 +373,16 @@ namespace DravaTra.BL
                                     }
                                     else
                                     {
-                                        double temp1 = Math.Floor((dtAvailHrs - (i + p)) / h);
-                                        if (z > 0) temp1 -= z;
-                                        if (temp1 < 0)
+                                        double dFitQty = Math.Floor((dAvailHrs - (i + p)) / h);
+                                        if (z > 0) dFitQty -= z;
+                                        if (dFitQty < 0)
                                         {
                                             dtStartAfter = tNext.dtEnd;
                                             bCountOverflow = true;
                                             break;
                                         }
-                                        if (temp1 < temp) temp = (temp1 == 0 ? temp : temp1);
-                                        dtStart = cal.ForwardSchedule(iWorkCenter, ref dtStartAfter, i + p + (h * temp), iCal, ref flowOver,iCompanyId);
+                                        if (dFitQty < dBookQty) dBookQty = (dFitQty == 0 ? dBookQty : dFitQty);
+                                        dtStart = cal.ForwardSchedule(iWorkCenter, ref dtStartAfter, i + p + (h * dBookQty), iCal, ref flowOver,iCompanyId);
                                         z++;
                                     }
                                 }
@@ -392,8 +392,8 @@ namespace DravaTra.BL
                                     TimeData ttemp = new TimeData();
                                     ttemp.dtStart = dtStartAfter; ttemp.dtEnd = dtStart;
                                     ttemp.dtEndMat = dtStart + tsCooldown;
-                                    ttemp.fQty = m_bStaticHrs ? Convert.ToDecimal(dPlannedQty) : Convert.ToDecimal(temp);
-                                    ttemp.fCapValue = i + p + (h * temp);
+                                    ttemp.fQty = m_bStaticHrs ? Convert.ToDecimal(dPlannedQty) : Convert.ToDecimal(dBookQty);
+                                    ttemp.fCapValue = i + p + (h * dBookQty);
                                     arrData.Add(ttemp);
                                     data.arrTimeData = arrData;
                                     obj.arrData = new AllocationData[] { data };
@@ -429,39 +429,39 @@ namespace DravaTra.BL
 
                                 if (!bFullAllot && bShiftPriority && flowOver)
                                 {
-                                    double temp = dTotalQty;
+                                    double dBookQty = dTotalQty;
                                     int z = 0;
-                                    while (flowOver && temp > 0)
+                                    while (flowOver && dBookQty > 0)
                                     {
-                                        FDateTime[] dtShiftEndTimeAndNextDummy = cal.GetShiftStartTimeAndEndTimesForForward(dtStartAfter, iWorkCenter, iCal);
-                                        if (dtShiftEndTimeAndNextDummy[0] > dtStartAfter)
-                                            dtStartAfter = dtShiftEndTimeAndNextDummy[0];
-                                        TimeSpan tsAvail = (cal.GetTimeSpan(dtShiftEndTimeAndNextDummy[1].DateTime) - cal.GetTimeSpan(dtShiftEndTimeAndNextDummy[0].DateTime)).Duration();
-                                        double dtAvailHrs = tsAvail.TotalHours;
-                                        if (dtAvailHrs <= 0 || dtAvailHrs < i || dtAvailHrs < h || dtAvailHrs - (i + p) < h)
+                                        FDateTime[] dtShiftStartAndEnd = cal.GetShiftStartTimeAndEndTimesForForward(dtStartAfter, iWorkCenter, iCal);
+                                        if (dtShiftStartAndEnd[0] > dtStartAfter)
+                                            dtStartAfter = dtShiftStartAndEnd[0];
+                                        TimeSpan tsAvail = (cal.GetTimeSpan(dtShiftStartAndEnd[1].DateTime) - cal.GetTimeSpan(dtShiftStartAndEnd[0].DateTime)).Duration();
+                                        double dAvailHrs = tsAvail.TotalHours;
+                                        if (dAvailHrs <= 0 || dAvailHrs < i || dAvailHrs < h || dAvailHrs - (i + p) < h)
                                         {
                                             //move to next day
-                                            dtStartAfter = dtShiftEndTimeAndNextDummy[1];
+                                            dtStartAfter = dtShiftStartAndEnd[1];
                                         }
                                         else
                                         {
-                                            double temp1 = Math.Floor((dtAvailHrs - (i + p)) / h);
-                                            if (z > 0) temp1 -= z;
-                                            if (temp1 < 0)
+                                            double dFitQty = Math.Floor((dAvailHrs - (i + p)) / h);
+                                            if (z > 0) dFitQty -= z;
+                                            if (dFitQty < 0)
                                             {
-                                                dtStartAfter = dtShiftEndTimeAndNextDummy[1];
+                                                dtStartAfter = dtShiftStartAndEnd[1];
                                                 z = 0;
                                                 continue;
                                             }
-                                            if (temp1 < temp) temp = (temp1 == 0 ? temp : temp1);
-                                            dtStart = cal.ForwardSchedule(iWorkCenter, ref dtStartAfter, i + p + (h * temp), iCal, ref flowOver, iCompanyId);
+                                            if (dFitQty < dBookQty) dBookQty = (dFitQty == 0 ? dBookQty : dFitQty);
+                                            dtStart = cal.ForwardSchedule(iWorkCenter, ref dtStartAfter, i + p + (h * dBookQty), iCal, ref flowOver, iCompanyId);
                                             z++;
                                         }
                                     }
                                     ttemp.dtStart = dtStartAfter; ttemp.dtEnd = dtStart;
                                     ttemp.dtEndMat = dtStart + tsCooldown;
-                                    ttemp.fQty = m_bStaticHrs ? Convert.ToDecimal(dPlannedQty) : Convert.ToDecimal(temp);
-                                    ttemp.fCapValue = i + p + (h * temp);
+                                    ttemp.fQty = m_bStaticHrs ? Convert.ToDecimal(dPlannedQty) : Convert.ToDecimal(dBookQty);
+                                    ttemp.fCapValue = i + p + (h * dBookQty);
                                     arrData[arrData.Count - 1] = ttemp;
                                 }
                                 data.arrTimeData = arrData;
@@ -497,39 +497,39 @@ namespace DravaTra.BL
 
                 if (!bFullAllot && bShiftPriority && flowOver)
                 {
-                    double temp = dTotalQty;
+                    double dBookQty = dTotalQty;
                     int z = 0;
-                    while (flowOver && temp > 0)
+                    while (flowOver && dBookQty > 0)
                     {
-                        FDateTime[] dtShiftEndTimeAndNextDummy = cal.GetShiftStartTimeAndEndTimesForForward(dtStartAfter, iWorkCenter, iCal);
-                        if (dtShiftEndTimeAndNextDummy[0] > dtStartAfter)
-                            dtStartAfter = dtShiftEndTimeAndNextDummy[0];
-                        TimeSpan tsAvail = (cal.GetTimeSpan(dtShiftEndTimeAndNextDummy[1].DateTime) - cal.GetTimeSpan(dtShiftEndTimeAndNextDummy[0].DateTime)).Duration();
-                        double dtAvailHrs = tsAvail.TotalHours;
-                        if (dtAvailHrs <= 0 || dtAvailHrs < i || dtAvailHrs < h || dtAvailHrs - (i + p) < h)
+                        FDateTime[] dtShiftStartAndEnd = cal.GetShiftStartTimeAndEndTimesForForward(dtStartAfter, iWorkCenter, iCal);
+                        if (dtShiftStartAndEnd[0] > dtStartAfter)
+                            dtStartAfter = dtShiftStartAndEnd[0];
+                        TimeSpan tsAvail = (cal.GetTimeSpan(dtShiftStartAndEnd[1].DateTime) - cal.GetTimeSpan(dtShiftStartAndEnd[0].DateTime)).Duration();
+                        double dAvailHrs = tsAvail.TotalHours;
+                        if (dAvailHrs <= 0 || dAvailHrs < i || dAvailHrs < h || dAvailHrs - (i + p) < h)
                         {
                             //move to next day
-                            dtStartAfter = dtShiftEndTimeAndNextDummy[1];
+                            dtStartAfter = dtShiftStartAndEnd[1];
                         }
                         else
                         {
-                            double temp1 = Math.Floor((dtAvailHrs - (i + p)) / h);
-                            if (z > 0) temp1 -= z;
-                            if (temp1 < 0)
+                            double dFitQty = Math.Floor((dAvailHrs - (i + p)) / h);
+                            if (z > 0) dFitQty -= z;
+                            if (dFitQty < 0)
                             {
-                                dtStartAfter = dtShiftEndTimeAndNextDummy[1];
+                                dtStartAfter = dtShiftStartAndEnd[1];
                                 z = 0;
                                 continue;
                             }
-                            if (temp1 < temp) temp = (temp1 == 0 ? temp : temp1);
-                            dtStart = cal.ForwardSchedule(iWorkCenter, ref dtStartAfter, i + p + (h * temp), iCal, ref flowOver, iCompanyId);
+                            if (dFitQty < dBookQty) dBookQty = (dFitQty == 0 ? dBookQty : dFitQty);
+                            dtStart = cal.ForwardSchedule(iWorkCenter, ref dtStartAfter, i + p + (h * dBookQty), iCal, ref flowOver, iCompanyId);
                             z++;
                         }
                     }
                     ttemp.dtStart = dtStartAfter; ttemp.dtEnd = dtStart;
                     ttemp.dtEndMat = dtStart + tsCooldown;
-                    ttemp.fQty = m_bStaticHrs ? Convert.ToDecimal(dPlannedQty) : Convert.ToDecimal(temp);
-                    ttemp.fCapValue = i + p + (h * temp);
+                    ttemp.fQty = m_bStaticHrs ? Convert.ToDecimal(dPlannedQty) : Convert.ToDecimal(dBookQty);
+                    ttemp.fCapValue = i + p + (h * dBookQty);
                     arrData[arrData.Count - 1] = ttemp;
                 }
             }
