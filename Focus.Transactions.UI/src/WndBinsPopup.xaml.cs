@@ -186,204 +186,204 @@ namespace Focus.Transactions.UI
             // columns are hidden.
             bool bCheckProduct = m_BinsParam.Inward && Convert.ToBoolean(CurrentData.@get().GetPreferenceValue(PreferenceCategories.Others, (int)OthersPreferences.HidisplayFreeSpaceQuantityInInwardVoucher1));
             //Column 1 contains the parent id of the bin
-            GridColumnDetails objColumn1 = new GridColumnDetails();
-            objColumn1.Name = "iParent";
-            objColumn1.HeaderText = "iParent";
-            objColumn1.DataPropertyname = "Parent";
-            objColumn1.DataType = ColumnDataType.NumericType;
-            objColumn1.Hidden = true;
-            grdBin.AddColumnToGrid(objColumn1);
+            GridColumnDetails objParentColumn = new GridColumnDetails();
+            objParentColumn.Name = "iParent";
+            objParentColumn.HeaderText = "iParent";
+            objParentColumn.DataPropertyname = "Parent";
+            objParentColumn.DataType = ColumnDataType.NumericType;
+            objParentColumn.Hidden = true;
+            grdBin.AddColumnToGrid(objParentColumn);
 
             //Column 2 contains the id of the bin 
-            GridColumnDetails objColumn2 = new GridColumnDetails();
-            objColumn2.Name = "iId";
-            objColumn2.HeaderText = "iId";
-            objColumn2.DataPropertyname = "Id";
-            objColumn2.DataType = ColumnDataType.NumericType;
-            objColumn2.Hidden = true;
-            grdBin.AddColumnToGrid(objColumn2);
+            GridColumnDetails objIdColumn = new GridColumnDetails();
+            objIdColumn.Name = "iId";
+            objIdColumn.HeaderText = "iId";
+            objIdColumn.DataPropertyname = "Id";
+            objIdColumn.DataType = ColumnDataType.NumericType;
+            objIdColumn.Hidden = true;
+            grdBin.AddColumnToGrid(objIdColumn);
 
             //Column 3 contains the name of the bin
-            GridColumnDetails objColumn3 = new GridColumnDetails();
-            objColumn3.Name = "iBin";
-            objColumn3.HeaderText = GlobalPref.GetResourceValueResx("Bin");
-            objColumn3.TreeStructure = true;
-            objColumn3.ReadOnly = true;
-            objColumn3.Width = 200;
-            objColumn3.DataPropertyname = "Name";
-            grdBin.AddColumnToGrid(objColumn3);
+            GridColumnDetails objBinColumn = new GridColumnDetails();
+            objBinColumn.Name = "iBin";
+            objBinColumn.HeaderText = GlobalPref.GetResourceValueResx("Bin");
+            objBinColumn.TreeStructure = true;
+            objBinColumn.ReadOnly = true;
+            objBinColumn.Width = 200;
+            objBinColumn.DataPropertyname = "Name";
+            grdBin.AddColumnToGrid(objBinColumn);
 
             if (!string.IsNullOrEmpty(m_strBatch) && m_BinsParam.Inward == false)
             {
                 //Column 4 contains the batch
-                GridColumnDetails objColumn4 = new GridColumnDetails();
-                objColumn4.Name = "iBatch";
-                objColumn4.HeaderText = GlobalPref.GetResourceValueResx("Batch");
-                objColumn4.ReadOnly = true;
-                objColumn4.Width = 60;
-                objColumn4.DataPropertyname = "Batch";
-                grdBin.AddColumnToGrid(objColumn4);
+                GridColumnDetails objBatchColumn = new GridColumnDetails();
+                objBatchColumn.Name = "iBatch";
+                objBatchColumn.HeaderText = GlobalPref.GetResourceValueResx("Batch");
+                objBatchColumn.ReadOnly = true;
+                objBatchColumn.Width = 60;
+                objBatchColumn.DataPropertyname = "Batch";
+                grdBin.AddColumnToGrid(objBatchColumn);
             }
 
             //Column 5 contains the quantity in that product
-            GridColumnDetails objColumn5 = new GridColumnDetails();
-            objColumn5.Name = "iQuantity";
-            objColumn5.HeaderText = "Stock";
-            objColumn5.DataPropertyname = "Quantity";
-            objColumn5.Width = 75;
-            objColumn5.ReadOnly = true;
-            objColumn5.ColumnAlignment = ColumnAlignment.Right;
-            objColumn5.DataType = ColumnDataType.DoubleType;
-            objColumn5.Precision = Convert.ToInt32(CurrentData.@get().GetPreferenceValue(PreferenceCategories.General, (int)OthersPreferences.VoucherPrecision));
-            objColumn5.Hidden = bCheckProduct;
-            grdBin.AddColumnToGrid(objColumn5);
+            GridColumnDetails objQuantityColumn = new GridColumnDetails();
+            objQuantityColumn.Name = "iQuantity";
+            objQuantityColumn.HeaderText = "Stock";
+            objQuantityColumn.DataPropertyname = "Quantity";
+            objQuantityColumn.Width = 75;
+            objQuantityColumn.ReadOnly = true;
+            objQuantityColumn.ColumnAlignment = ColumnAlignment.Right;
+            objQuantityColumn.DataType = ColumnDataType.DoubleType;
+            objQuantityColumn.Precision = Convert.ToInt32(CurrentData.@get().GetPreferenceValue(PreferenceCategories.General, (int)OthersPreferences.VoucherPrecision));
+            objQuantityColumn.Hidden = bCheckProduct;
+            grdBin.AddColumnToGrid(objQuantityColumn);
 
             if (!m_BinsParam.Inward && !string.IsNullOrEmpty(m_strUnit))
             {
                 //Contains the quantity in the transaction unit
-                GridColumnDetails objColumn6 = new GridColumnDetails();
-                objColumn6.Name = "iTransQuantity";
-                objColumn6.HeaderText = "Stock (" + m_strUnit + ")";
-                objColumn6.DataPropertyname = "TransQuantity";
-                objColumn6.Width = 75;
-                objColumn6.ReadOnly = true;
-                objColumn6.ColumnAlignment = ColumnAlignment.Right;
-                objColumn6.DataType = ColumnDataType.DoubleType;
-                objColumn6.Precision = Convert.ToInt32(CurrentData.@get().GetPreferenceValue(PreferenceCategories.General, (int)OthersPreferences.VoucherPrecision));
-                grdBin.AddColumnToGrid(objColumn6);
+                GridColumnDetails objTransQuantityColumn = new GridColumnDetails();
+                objTransQuantityColumn.Name = "iTransQuantity";
+                objTransQuantityColumn.HeaderText = "Stock (" + m_strUnit + ")";
+                objTransQuantityColumn.DataPropertyname = "TransQuantity";
+                objTransQuantityColumn.Width = 75;
+                objTransQuantityColumn.ReadOnly = true;
+                objTransQuantityColumn.ColumnAlignment = ColumnAlignment.Right;
+                objTransQuantityColumn.DataType = ColumnDataType.DoubleType;
+                objTransQuantityColumn.Precision = Convert.ToInt32(CurrentData.@get().GetPreferenceValue(PreferenceCategories.General, (int)OthersPreferences.VoucherPrecision));
+                grdBin.AddColumnToGrid(objTransQuantityColumn);
             }
 
             //Column 6 contains the capacity in that Bin
-            GridColumnDetails objColumn7 = new GridColumnDetails();
-            objColumn7.Name = "iCapacity";
-            objColumn7.HeaderText = GlobalPref.GetResourceValueResx("CapacityVolume");
-            objColumn7.DataPropertyname = "Capacity";
-            objColumn7.Width = 80;
-            objColumn7.ReadOnly = true;
-            objColumn7.ColumnAlignment = ColumnAlignment.Right;
-            objColumn7.DataType = ColumnDataType.DoubleType;
-            objColumn7.Hidden = bCheckProduct;
-            grdBin.AddColumnToGrid(objColumn7);
+            GridColumnDetails objCapacityColumn = new GridColumnDetails();
+            objCapacityColumn.Name = "iCapacity";
+            objCapacityColumn.HeaderText = GlobalPref.GetResourceValueResx("CapacityVolume");
+            objCapacityColumn.DataPropertyname = "Capacity";
+            objCapacityColumn.Width = 80;
+            objCapacityColumn.ReadOnly = true;
+            objCapacityColumn.ColumnAlignment = ColumnAlignment.Right;
+            objCapacityColumn.DataType = ColumnDataType.DoubleType;
+            objCapacityColumn.Hidden = bCheckProduct;
+            grdBin.AddColumnToGrid(objCapacityColumn);
 
             //Column 7 has the filled up percentage
-            GridColumnDetails objColumn8 = new GridColumnDetails();
-            objColumn8.Name = "iLoad";
-            objColumn8.HeaderText = GlobalPref.GetResourceValueResx("LoadVolume");
-            objColumn8.DataPropertyname = "Load";
-            objColumn8.Width = 80;
-            objColumn8.ColumnAlignment = ColumnAlignment.Right;
-            objColumn8.ReadOnly = true;
-            objColumn8.DataType = ColumnDataType.DoubleType;
-            objColumn8.Precision = Convert.ToInt32(CurrentData.@get().GetPreferenceValue(PreferenceCategories.General, (int)OthersPreferences.VoucherPrecision));
-            objColumn8.Hidden = bCheckProduct;
-            grdBin.AddColumnToGrid(objColumn8);
+            GridColumnDetails objLoadColumn = new GridColumnDetails();
+            objLoadColumn.Name = "iLoad";
+            objLoadColumn.HeaderText = GlobalPref.GetResourceValueResx("LoadVolume");
+            objLoadColumn.DataPropertyname = "Load";
+            objLoadColumn.Width = 80;
+            objLoadColumn.ColumnAlignment = ColumnAlignment.Right;
+            objLoadColumn.ReadOnly = true;
+            objLoadColumn.DataType = ColumnDataType.DoubleType;
+            objLoadColumn.Precision = Convert.ToInt32(CurrentData.@get().GetPreferenceValue(PreferenceCategories.General, (int)OthersPreferences.VoucherPrecision));
+            objLoadColumn.Hidden = bCheckProduct;
+            grdBin.AddColumnToGrid(objLoadColumn);
 
             //Column 8 contains the free space in bins
-            GridColumnDetails objColumn9 = new GridColumnDetails();
-            objColumn9.Name = "iFreeSpace";
-            objColumn9.HeaderText = GlobalPref.GetResourceValueResx("FreeSpaceVolume");
-            objColumn9.DataPropertyname = "FreeSpace";
-            objColumn9.Width = 80;
-            objColumn9.ReadOnly = true;
-            objColumn9.ColumnAlignment = ColumnAlignment.Right;
-            objColumn9.DataType = ColumnDataType.DoubleType;
-            objColumn9.Hidden = bCheckProduct;
-            grdBin.AddColumnToGrid(objColumn9);
+            GridColumnDetails objFreeSpaceColumn = new GridColumnDetails();
+            objFreeSpaceColumn.Name = "iFreeSpace";
+            objFreeSpaceColumn.HeaderText = GlobalPref.GetResourceValueResx("FreeSpaceVolume");
+            objFreeSpaceColumn.DataPropertyname = "FreeSpace";
+            objFreeSpaceColumn.Width = 80;
+            objFreeSpaceColumn.ReadOnly = true;
+            objFreeSpaceColumn.ColumnAlignment = ColumnAlignment.Right;
+            objFreeSpaceColumn.DataType = ColumnDataType.DoubleType;
+            objFreeSpaceColumn.Hidden = bCheckProduct;
+            grdBin.AddColumnToGrid(objFreeSpaceColumn);
 
             //Column 9 contains the free quantity in bins
-            GridColumnDetails objColumn10 = new GridColumnDetails();
-            objColumn10.Name = "iFreeQuantity";
-            objColumn10.HeaderText = "Free Quantity";
-            objColumn10.DataPropertyname = "FreeQuantity";
-            objColumn10.Width = 80;
-            objColumn10.ReadOnly = true;
-            objColumn10.ColumnAlignment = ColumnAlignment.Right;
-            objColumn10.DataType = ColumnDataType.DoubleType;
-            objColumn10.Precision = Convert.ToInt32(CurrentData.@get().GetPreferenceValue(PreferenceCategories.General, (int)OthersPreferences.VoucherPrecision));
-            objColumn10.Hidden = bCheckProduct;
-            grdBin.AddColumnToGrid(objColumn10);
+            GridColumnDetails objFreeQuantityColumn = new GridColumnDetails();
+            objFreeQuantityColumn.Name = "iFreeQuantity";
+            objFreeQuantityColumn.HeaderText = "Free Quantity";
+            objFreeQuantityColumn.DataPropertyname = "FreeQuantity";
+            objFreeQuantityColumn.Width = 80;
+            objFreeQuantityColumn.ReadOnly = true;
+            objFreeQuantityColumn.ColumnAlignment = ColumnAlignment.Right;
+            objFreeQuantityColumn.DataType = ColumnDataType.DoubleType;
+            objFreeQuantityColumn.Precision = Convert.ToInt32(CurrentData.@get().GetPreferenceValue(PreferenceCategories.General, (int)OthersPreferences.VoucherPrecision));
+            objFreeQuantityColumn.Hidden = bCheckProduct;
+            grdBin.AddColumnToGrid(objFreeQuantityColumn);
             this.btnAltCategory.Visibility = System.Windows.Visibility.Collapsed;
             if (Convert.ToBoolean(CurrentData.@get().GetPreferenceValue(PreferenceCategories.Others, (int)OthersPreferences.InwardCategoryAllocation)))
             {
-                GridColumnDetails objColumn11 = new GridColumnDetails();
-                objColumn11.Name = "iCategory";
-                objColumn11.HeaderText = "Category";
-                objColumn11.DataPropertyname = "Category";
-                objColumn11.DataType = ColumnDataType.NumericType;
-                objColumn11.Width = 90;
-                objColumn11.ReadOnly = true;
-                objColumn11.ColumnType = GridColumnType.ComboBox;
-                objColumn11.OptType = OptionControlType.ProductCategory;
-                objColumn11.MasterTypeId = 1104;
-                grdBin.AddColumnToGrid(objColumn11);
+                GridColumnDetails objCategoryColumn = new GridColumnDetails();
+                objCategoryColumn.Name = "iCategory";
+                objCategoryColumn.HeaderText = "Category";
+                objCategoryColumn.DataPropertyname = "Category";
+                objCategoryColumn.DataType = ColumnDataType.NumericType;
+                objCategoryColumn.Width = 90;
+                objCategoryColumn.ReadOnly = true;
+                objCategoryColumn.ColumnType = GridColumnType.ComboBox;
+                objCategoryColumn.OptType = OptionControlType.ProductCategory;
+                objCategoryColumn.MasterTypeId = 1104;
+                grdBin.AddColumnToGrid(objCategoryColumn);
                 if (m_BinsParam.Inward == true)
                 {
                     this.btnAltCategory.Visibility = System.Windows.Visibility.Visible;
                 }
             }
-            GridColumnDetails objColumn12 = new GridColumnDetails();
-            objColumn12.Name = "iDistance";
-            objColumn12.HeaderText = "Distance";
-            objColumn12.DataType = ColumnDataType.NumericType;
-            objColumn12.DataPropertyname = "Distance";
-            objColumn12.Hidden = true;
-            grdBin.AddColumnToGrid(objColumn12);
+            GridColumnDetails objDistanceColumn = new GridColumnDetails();
+            objDistanceColumn.Name = "iDistance";
+            objDistanceColumn.HeaderText = "Distance";
+            objDistanceColumn.DataType = ColumnDataType.NumericType;
+            objDistanceColumn.DataPropertyname = "Distance";
+            objDistanceColumn.Hidden = true;
+            grdBin.AddColumnToGrid(objDistanceColumn);
 
-            GridColumnDetails objColumn13 = new GridColumnDetails();
-            objColumn13.Name = "iLevel";
-            objColumn13.HeaderText = "Level";
-            objColumn13.DataType = ColumnDataType.NumericType;
-            objColumn13.DataPropertyname = "Level";
-            objColumn13.Hidden = true;
-            grdBin.AddColumnToGrid(objColumn13);
+            GridColumnDetails objLevelColumn = new GridColumnDetails();
+            objLevelColumn.Name = "iLevel";
+            objLevelColumn.HeaderText = "Level";
+            objLevelColumn.DataType = ColumnDataType.NumericType;
+            objLevelColumn.DataPropertyname = "Level";
+            objLevelColumn.Hidden = true;
+            grdBin.AddColumnToGrid(objLevelColumn);
 
-            GridColumnDetails objColumn14 = new GridColumnDetails();
-            objColumn14.Name = "Group";
-            objColumn14.HeaderText = "Group";
-            objColumn14.DataType = ColumnDataType.CheckBoxType;
-            objColumn14.DataPropertyname = "Group";
-            objColumn14.Hidden = true;
-            grdBin.AddColumnToGrid(objColumn14);
+            GridColumnDetails objGroupColumn = new GridColumnDetails();
+            objGroupColumn.Name = "Group";
+            objGroupColumn.HeaderText = "Group";
+            objGroupColumn.DataType = ColumnDataType.CheckBoxType;
+            objGroupColumn.DataPropertyname = "Group";
+            objGroupColumn.Hidden = true;
+            grdBin.AddColumnToGrid(objGroupColumn);
 
-            GridColumnDetails objColumn15 = new GridColumnDetails();
-            objColumn15.Name = "Products";
-            objColumn15.HeaderText = "Products";
-            objColumn15.DataType = ColumnDataType.NumericArrayType;
-            objColumn15.DataPropertyname = "Products";
-            objColumn15.Hidden = true;
-            grdBin.AddColumnToGrid(objColumn15);
+            GridColumnDetails objProductsColumn = new GridColumnDetails();
+            objProductsColumn.Name = "Products";
+            objProductsColumn.HeaderText = "Products";
+            objProductsColumn.DataType = ColumnDataType.NumericArrayType;
+            objProductsColumn.DataPropertyname = "Products";
+            objProductsColumn.Hidden = true;
+            grdBin.AddColumnToGrid(objProductsColumn);
 
             //Column 10 has the quantity to be allocated
-            GridColumnDetails objColumn16 = new GridColumnDetails();
-            objColumn16.Name = "iToBeAllocated";
-            objColumn16.HeaderText = m_BinsParam.Inward ? GlobalPref.GetResourceValueResx("Tobeallocated") : GlobalPref.GetResourceValueResx("Tobepicked");
-            objColumn16.DataPropertyname = "ToBeAllocated";
-            objColumn16.Width = 80;
-            objColumn16.ColumnAlignment = ColumnAlignment.Right;
-            objColumn16.ReadOnly = false;
-            objColumn16.ShowTotal = true;
-            objColumn16.ColumnType = GridColumnType.TextBox;
-            objColumn16.DataType = ColumnDataType.DoubleType;
-            objColumn16.Precision = Convert.ToInt32(CurrentData.@get().GetPreferenceValue(PreferenceCategories.General, (int)OthersPreferences.VoucherPrecision));
-            grdBin.AddColumnToGrid(objColumn16);
+            GridColumnDetails objToBeAllocatedColumn = new GridColumnDetails();
+            objToBeAllocatedColumn.Name = "iToBeAllocated";
+            objToBeAllocatedColumn.HeaderText = m_BinsParam.Inward ? GlobalPref.GetResourceValueResx("Tobeallocated") : GlobalPref.GetResourceValueResx("Tobepicked");
+            objToBeAllocatedColumn.DataPropertyname = "ToBeAllocated";
+            objToBeAllocatedColumn.Width = 80;
+            objToBeAllocatedColumn.ColumnAlignment = ColumnAlignment.Right;
+            objToBeAllocatedColumn.ReadOnly = false;
+            objToBeAllocatedColumn.ShowTotal = true;
+            objToBeAllocatedColumn.ColumnType = GridColumnType.TextBox;
+            objToBeAllocatedColumn.DataType = ColumnDataType.DoubleType;
+            objToBeAllocatedColumn.Precision = Convert.ToInt32(CurrentData.@get().GetPreferenceValue(PreferenceCategories.General, (int)OthersPreferences.VoucherPrecision));
+            grdBin.AddColumnToGrid(objToBeAllocatedColumn);
 
             if (m_BinsParam.WMS && !(m_BinsParam.Inward))
             {
                 //Contains the skid of the bin
-                GridColumnDetails objColumn17 = new GridColumnDetails();
-                objColumn17.Name = "SkidName";
-                objColumn17.HeaderText = "Skid";
-                objColumn17.ReadOnly = true;
-                objColumn17.Width = 80;
-                objColumn17.DataPropertyname = "SkidName";
-                grdBin.AddColumnToGrid(objColumn17);
-                GridColumnDetails objColumn18 = new GridColumnDetails();
-                objColumn18.Name = "LocationName";
-                objColumn18.HeaderText = "Allocation status";
-                objColumn18.ReadOnly = true;
-                objColumn18.Width = 100;
-                objColumn18.DataPropertyname = "LocationName";
-                grdBin.AddColumnToGrid(objColumn18);
+                GridColumnDetails objSkidColumn = new GridColumnDetails();
+                objSkidColumn.Name = "SkidName";
+                objSkidColumn.HeaderText = "Skid";
+                objSkidColumn.ReadOnly = true;
+                objSkidColumn.Width = 80;
+                objSkidColumn.DataPropertyname = "SkidName";
+                grdBin.AddColumnToGrid(objSkidColumn);
+                GridColumnDetails objLocationColumn = new GridColumnDetails();
+                objLocationColumn.Name = "LocationName";
+                objLocationColumn.HeaderText = "Allocation status";
+                objLocationColumn.ReadOnly = true;
+                objLocationColumn.Width = 100;
+                objLocationColumn.DataPropertyname = "LocationName";
+                grdBin.AddColumnToGrid(objLocationColumn);
             }
 
             if (m_BinsParam.Inward)
@@ -413,15 +413,15 @@ namespace Focus.Transactions.UI
                 objCol.Hidden = true;
                 grdBin.AddColumnToGrid(objCol);
 
-                GridColumnDetails objCol1 = new GridColumnDetails();
-                objCol1.Name = "ExpiryDate";
-                objCol1.HeaderText = GlobalPref.GetResourceValueResx("Expirydate");
-                objCol1.DataType = ColumnDataType.NumericType;
-                objCol1.ColumnType = GridColumnType.Date;
-                objCol1.DataPropertyname = "Expirydate";
-                objCol1.ReadOnly = true;
-                objCol1.Hidden = true;
-                grdBin.AddColumnToGrid(objCol1);
+                GridColumnDetails objExpiryDateColumn = new GridColumnDetails();
+                objExpiryDateColumn.Name = "ExpiryDate";
+                objExpiryDateColumn.HeaderText = GlobalPref.GetResourceValueResx("Expirydate");
+                objExpiryDateColumn.DataType = ColumnDataType.NumericType;
+                objExpiryDateColumn.ColumnType = GridColumnType.Date;
+                objExpiryDateColumn.DataPropertyname = "Expirydate";
+                objExpiryDateColumn.ReadOnly = true;
+                objExpiryDateColumn.Hidden = true;
+                grdBin.AddColumnToGrid(objExpiryDateColumn);
             }
 
             grdBin.RowHeaderVisible = true;
@@ -844,7 +844,7 @@ namespace Focus.Transactions.UI
         private bool UpdateData(BinsQuantity[] arrData, string sBatch, bool bNew)
         {
             int iIndex = 0;
-            int iIndex1 = 0;
+            int iEntryIndex = 0;
 
             // With no entries there is nothing to merge; false tells the caller that no bin was
             // updated.
@@ -855,18 +855,18 @@ namespace Focus.Transactions.UI
             {
                 if (m_Binsdata.BinDetails[iIndex].Group == true)
                     continue;
-                for (iIndex1 = 0; iIndex1 < arrData.Length; iIndex1++)
+                for (iEntryIndex = 0; iEntryIndex < arrData.Length; iEntryIndex++)
                 {
-                    if (m_Binsdata.BinDetails[iIndex].Id == arrData[iIndex1].BinId)
+                    if (m_Binsdata.BinDetails[iIndex].Id == arrData[iEntryIndex].BinId)
                     {
                         if (m_BinsParam.DefaultBinId != null && m_BinsParam.DefaultBinId.Length > 0
                         && m_BinsParam.DefaultBinId[0] > 0 &&
                         (m_Binsdata.BinDetails[iIndex].Id == m_BinsParam.DefaultBinId[0]))
                         {
-                            m_lstDefaultBinsRow.Add(iIndex1);
+                            m_lstDefaultBinsRow.Add(iEntryIndex);
                         }
                         //For Different batches
-                        if (m_BinsParam.DiffBatches == true && string.IsNullOrEmpty(sBatch) == false && sBatch != arrData[iIndex1].Batch)
+                        if (m_BinsParam.DiffBatches == true && string.IsNullOrEmpty(sBatch) == false && sBatch != arrData[iEntryIndex].Batch)
                         {
                             m_Binsdata.BinDetails[iIndex].FreeSpace = 0;
                         }
@@ -876,22 +876,22 @@ namespace Focus.Transactions.UI
                             {
                                 // Cuboidal entries larger than the bin capacity are ignored, apart
                                 // from the clamp below.
-                                if (arrData[iIndex1].Quantity <= m_Binsdata.BinDetails[iIndex].Capacity)
+                                if (arrData[iEntryIndex].Quantity <= m_Binsdata.BinDetails[iIndex].Capacity)
                                 {
                                     if (m_BinsParam.Inward)
                                     {
                                         if (bNew)
                                         {
-                                            if (arrData[iIndex1].BodyId == 0)
-                                                m_Binsdata.BinDetails[iIndex].ToBeAllocated += arrData[iIndex1].Quantity;
+                                            if (arrData[iEntryIndex].BodyId == 0)
+                                                m_Binsdata.BinDetails[iIndex].ToBeAllocated += arrData[iEntryIndex].Quantity;
                                         }
                                         else
                                         {
-                                            if (arrData[iIndex1].BodyId != 0)
+                                            if (arrData[iEntryIndex].BodyId != 0)
                                             {
                                                 if (m_Binsdata.BinDetails[iIndex].FreeSpace != m_Binsdata.BinDetails[iIndex].Capacity)
                                                 {
-                                                    m_Binsdata.BinDetails[iIndex].FreeSpace += arrData[iIndex1].Quantity;
+                                                    m_Binsdata.BinDetails[iIndex].FreeSpace += arrData[iEntryIndex].Quantity;
                                                     m_Binsdata.BinDetails[iIndex].FreeQuantity = m_Binsdata.BinDetails[iIndex].FreeSpace;
                                                     m_Binsdata.BinDetails[iIndex].Load = m_Binsdata.BinDetails[iIndex].Capacity - m_Binsdata.BinDetails[iIndex].FreeSpace;
                                                     if (m_iProdCapacity == 0 || m_iProdCapacity == 1)
@@ -901,9 +901,9 @@ namespace Focus.Transactions.UI
                                                 }
                                                 else
                                                 {
-                                                    m_Binsdata.BinDetails[iIndex].FreeSpace = m_Binsdata.BinDetails[iIndex].Capacity - arrData[iIndex1].Quantity;
+                                                    m_Binsdata.BinDetails[iIndex].FreeSpace = m_Binsdata.BinDetails[iIndex].Capacity - arrData[iEntryIndex].Quantity;
                                                     m_Binsdata.BinDetails[iIndex].FreeQuantity = m_Binsdata.BinDetails[iIndex].FreeSpace;
-                                                    m_Binsdata.BinDetails[iIndex].Load += arrData[iIndex1].Quantity;
+                                                    m_Binsdata.BinDetails[iIndex].Load += arrData[iEntryIndex].Quantity;
                                                     if (m_iProdCapacity == 0 || m_iProdCapacity == 1)
                                                     {
                                                         m_Binsdata.BinDetails[iIndex].Quantity = m_Binsdata.BinDetails[iIndex].Load;
@@ -913,9 +913,9 @@ namespace Focus.Transactions.UI
                                             // An inward entry is carried into the grid only when
                                             // it equals this row's whole quantity. Any partial
                                             // split is cleared.
-                                            if (arrData[iIndex1].Quantity == m_dQuantity)
+                                            if (arrData[iEntryIndex].Quantity == m_dQuantity)
                                             {
-                                                m_Binsdata.BinDetails[iIndex].ToBeAllocated = arrData[iIndex1].Quantity;
+                                                m_Binsdata.BinDetails[iIndex].ToBeAllocated = arrData[iEntryIndex].Quantity;
                                             }
                                             else
                                             {
@@ -928,12 +928,12 @@ namespace Focus.Transactions.UI
                                         if (bNew)
                                         {
                                             if ((m_Binsdata.BinDetails[iIndex].Products != null && m_Binsdata.BinDetails[iIndex].Products.Length > 0
-                                                && arrData[iIndex1].Item == m_Binsdata.BinDetails[iIndex].Products[0])
-                                                && (arrData[iIndex1].BodyId == 0 && m_Binsdata.BinDetails[iIndex].BatchId == arrData[iIndex1].BatchId))
+                                                && arrData[iEntryIndex].Item == m_Binsdata.BinDetails[iIndex].Products[0])
+                                                && (arrData[iEntryIndex].BodyId == 0 && m_Binsdata.BinDetails[iIndex].BatchId == arrData[iEntryIndex].BatchId))
                                             {
-                                                m_Binsdata.BinDetails[iIndex].ToBeAllocated += arrData[iIndex1].Quantity;
+                                                m_Binsdata.BinDetails[iIndex].ToBeAllocated += arrData[iEntryIndex].Quantity;
                                             }
-                                            else if (m_Binsdata.BinDetails[iIndex].BatchId == arrData[iIndex1].BatchId)
+                                            else if (m_Binsdata.BinDetails[iIndex].BatchId == arrData[iEntryIndex].BatchId)
                                             {
                                                 // On outward, an entry for another item with the
                                                 // same batch resets the bin and accumulates the
@@ -942,7 +942,7 @@ namespace Focus.Transactions.UI
                                                 // free space, with load set to capacity minus it.
                                                 m_Binsdata.BinDetails[iIndex].Load = 0;
                                                 m_Binsdata.BinDetails[iIndex].FreeSpace = m_Binsdata.BinDetails[iIndex].Capacity;
-                                                m_dRowsQty += arrData[iIndex1].Quantity;
+                                                m_dRowsQty += arrData[iEntryIndex].Quantity;
                                                 m_Binsdata.BinDetails[iIndex].FreeSpace = m_dRowsQty;
                                                 m_Binsdata.BinDetails[iIndex].Load = m_Binsdata.BinDetails[iIndex].Capacity - m_dRowsQty;
                                                 if (m_iProdCapacity == 0 || m_iProdCapacity == 1)
@@ -954,13 +954,13 @@ namespace Focus.Transactions.UI
                                         else
                                         {
 
-                                            if (arrData[iIndex1].BodyId != 0)
+                                            if (arrData[iEntryIndex].BodyId != 0)
                                             {
                                                 if (m_Binsdata.BinDetails[iIndex].Load != m_Binsdata.BinDetails[iIndex].Capacity)
                                                 {
                                                     if (m_Binsdata.BinDetails[iIndex].Load != m_Binsdata.BinDetails[iIndex].FreeSpace)
                                                     {
-                                                        m_Binsdata.BinDetails[iIndex].Load += arrData[iIndex1].Quantity;
+                                                        m_Binsdata.BinDetails[iIndex].Load += arrData[iEntryIndex].Quantity;
                                                         if (m_iProdCapacity == 0 || m_iProdCapacity == 1)
                                                         {
                                                             m_Binsdata.BinDetails[iIndex].Quantity = m_Binsdata.BinDetails[iIndex].Load;
@@ -971,9 +971,9 @@ namespace Focus.Transactions.UI
                                                     }
                                                 }
                                             }
-                                            if (arrData[iIndex1].Quantity == m_dQuantity)
+                                            if (arrData[iEntryIndex].Quantity == m_dQuantity)
                                             {
-                                                m_Binsdata.BinDetails[iIndex].ToBeAllocated = arrData[iIndex1].Quantity;
+                                                m_Binsdata.BinDetails[iIndex].ToBeAllocated = arrData[iEntryIndex].Quantity;
                                             }
                                             else
                                             {
@@ -999,18 +999,18 @@ namespace Focus.Transactions.UI
                                 if (bNew)
                                 {
                                     if (m_Binsdata.BinDetails[iIndex].Products != null && m_Binsdata.BinDetails[iIndex].Products.Length > 0
-                                        && arrData[iIndex1].Item == m_Binsdata.BinDetails[iIndex].Products[0] && arrData[iIndex1].BodyId == 0 && m_Binsdata.BinDetails[iIndex].BatchId == arrData[iIndex1].BatchId)
+                                        && arrData[iEntryIndex].Item == m_Binsdata.BinDetails[iIndex].Products[0] && arrData[iEntryIndex].BodyId == 0 && m_Binsdata.BinDetails[iIndex].BatchId == arrData[iEntryIndex].BatchId)
                                     {
-                                        m_Binsdata.BinDetails[iIndex].ToBeAllocated += arrData[iIndex1].Quantity;
+                                        m_Binsdata.BinDetails[iIndex].ToBeAllocated += arrData[iEntryIndex].Quantity;
                                     }
                                 }
                                 else
                                 {
-                                    if (arrData[iIndex1].BodyId != 0 && m_BinsParam.Inward)
+                                    if (arrData[iEntryIndex].BodyId != 0 && m_BinsParam.Inward)
                                     {
                                         if (m_Binsdata.BinDetails[iIndex].FreeSpace != m_Binsdata.BinDetails[iIndex].Capacity)
                                         {
-                                            m_Binsdata.BinDetails[iIndex].FreeSpace += arrData[iIndex1].Quantity;
+                                            m_Binsdata.BinDetails[iIndex].FreeSpace += arrData[iEntryIndex].Quantity;
                                             m_Binsdata.BinDetails[iIndex].FreeQuantity = m_Binsdata.BinDetails[iIndex].FreeSpace;
                                             m_Binsdata.BinDetails[iIndex].Load = m_Binsdata.BinDetails[iIndex].Capacity - m_Binsdata.BinDetails[iIndex].FreeSpace;
                                             if (m_iProdCapacity == 0 || m_iProdCapacity == 1)
@@ -1020,9 +1020,9 @@ namespace Focus.Transactions.UI
                                         }
 
                                     }
-                                    if (arrData[iIndex1].BodyId != 0 && !m_BinsParam.Inward)
+                                    if (arrData[iEntryIndex].BodyId != 0 && !m_BinsParam.Inward)
                                     {
-                                        m_Binsdata.BinDetails[iIndex].Load += arrData[iIndex1].Quantity;
+                                        m_Binsdata.BinDetails[iIndex].Load += arrData[iEntryIndex].Quantity;
                                         m_Binsdata.BinDetails[iIndex].FreeQuantity = m_Binsdata.BinDetails[iIndex].FreeSpace;
                                         if (m_iProdCapacity == 0 || m_iProdCapacity == 1)
                                         {
@@ -1200,7 +1200,7 @@ namespace Focus.Transactions.UI
         private void SetBatch()
         {
             int index = 0;
-            int index1 = 0;
+            int entryIndex = 0;
             int subindex = 0;
             BinsQuantity[] arrData = null;
             List<BinsQuantity> lstBins = new List<BinsQuantity>();
@@ -1234,11 +1234,11 @@ namespace Focus.Transactions.UI
                 {
                     if (m_Binsdata.BinDetails[index].Group == false)
                     {
-                        for (index1 = 0; index1 < lstBins.Count; index1++)
+                        for (entryIndex = 0; entryIndex < lstBins.Count; entryIndex++)
                         {
-                            if (m_Binsdata.BinDetails[index].Id == lstBins[index1].BinId)
+                            if (m_Binsdata.BinDetails[index].Id == lstBins[entryIndex].BinId)
                             {
-                                m_Binsdata.BinDetails[index].Batch = lstBins[index1].Batch;
+                                m_Binsdata.BinDetails[index].Batch = lstBins[entryIndex].Batch;
                                 // The first matching entry wins, and this row's own allocations
                                 // come first in the list.
                                 break;
@@ -2324,19 +2324,19 @@ namespace Focus.Transactions.UI
         private bool ValidateBinsManual(int iBinId)
         {
             bool bProductValidation = false;
-            int iLoopCounter1 = 0;
-            for (iLoopCounter1 = 0; iLoopCounter1 < m_Binsdata.BinDetails.Length; iLoopCounter1++)
+            int iLoopCounter = 0;
+            for (iLoopCounter = 0; iLoopCounter < m_Binsdata.BinDetails.Length; iLoopCounter++)
             {
                 // The check applies only to non-group cuboidal bins with this Id. An empty bin, or
                 // a bin that is not found, passes. Any product other than this one in the bin
                 // fails it.
-                if ((m_Binsdata.BinDetails[iLoopCounter1].Group == false) && (m_Binsdata.BinDetails[iLoopCounter1].Id == iBinId) && (m_Binsdata.BinDetails[iLoopCounter1].Type == (int)BinsTypes.Cuboidal))
+                if ((m_Binsdata.BinDetails[iLoopCounter].Group == false) && (m_Binsdata.BinDetails[iLoopCounter].Id == iBinId) && (m_Binsdata.BinDetails[iLoopCounter].Type == (int)BinsTypes.Cuboidal))
                 {
-                    if (m_Binsdata.BinDetails[iLoopCounter1].Products.Length > 0)
+                    if (m_Binsdata.BinDetails[iLoopCounter].Products.Length > 0)
                     {
-                        for (int ii = 0; ii < m_Binsdata.BinDetails[iLoopCounter1].Products.Length; ii++)
+                        for (int ii = 0; ii < m_Binsdata.BinDetails[iLoopCounter].Products.Length; ii++)
                         {
-                            if (m_Binsdata.BinDetails[iLoopCounter1].Products[ii] != m_BinsParam.ProductId)
+                            if (m_Binsdata.BinDetails[iLoopCounter].Products[ii] != m_BinsParam.ProductId)
                             {
                                 bProductValidation = true;
                             }
