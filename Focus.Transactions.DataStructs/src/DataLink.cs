@@ -128,8 +128,8 @@ namespace Focus.Transactions.DataStructs
             {
                 DataLink link = (DataLink)data2;
                 long refId = this.RefId;
-                long num2 = link.RefId;
-                return refId.CompareTo(num2);
+                long linkRefId = link.RefId;
+                return refId.CompareTo(linkRefId);
             }
             catch
             {
