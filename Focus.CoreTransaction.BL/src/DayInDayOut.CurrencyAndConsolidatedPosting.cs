@@ -32,7 +32,7 @@ namespace Focus.CoreTransaction.BL
             string[] arrStr = new string[8];
             List<string> sFields = new List<string>(); 
             int iSerialNoIndex = -1;
-            int iSDateFormat = -1;
+            int iDateFormatIndex = -1;
             
 
             m_Db = DatabaseWrapper.GetDatabase(iCompanyId);
@@ -64,7 +64,7 @@ namespace Focus.CoreTransaction.BL
                 // IndexOf gives -1 when the field is not configured for the outlet, so these
                 // positions must be range-checked before use.
                 iSerialNoIndex = sFields.IndexOf("iSerialNo");
-                iSDateFormat = sFields.IndexOf("sDateFormat");
+                iDateFormatIndex = sFields.IndexOf("sDateFormat");
 
                 sql = string.Empty;
                 // The select list is built from the names just read. If none matched, it is empty,
@@ -109,12 +109,12 @@ namespace Focus.CoreTransaction.BL
             // serial, not the next one.
             iSerialNo = iSerialNo + 1;
             
-            DbConnection conn1 = m_Db.CreateConnection();
+            DbConnection conn = m_Db.CreateConnection();
 
 
             try
             {
-                conn1.Open();
+                conn.Open();
 
                 // Both statements run as one batch. The outlet's modified date is refreshed along
                 // with the serial number.
@@ -123,7 +123,7 @@ namespace Focus.CoreTransaction.BL
                 update mPos_Outlet set iModifiedDate=dbo.fCore_DateTimeToInt(dbo.fCore_GetDate()) where iMasterId={0}",iOutletId,iSerialNo);
                 int iResult = Convert.ToInt32(m_Db.ExecuteNonQuery(CommandType.Text, sSql));
 
-                conn1.Close();
+                conn.Close();
 
                 // A non-negative result counts as success, so a batch that matched no outlet row
                 // still returns true.
@@ -141,9 +141,9 @@ namespace Focus.CoreTransaction.BL
             finally
             {
                 // Ensures the connection is closed when an exception skips the Close call above.
-                if (conn1 != null && conn1.State == ConnectionState.Open)
+                if (conn != null && conn.State == ConnectionState.Open)
                 {
-                    conn1.Close();
+                    conn.Close();
                 }
             }
         }
