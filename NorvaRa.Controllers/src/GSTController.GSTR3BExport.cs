@@ -329,21 +329,21 @@ namespace NorvaRa.Controllers
                     }
                 }
 
-                DataTable dt4 = new DataTable();
+                DataTable dtInterStateSupplies = new DataTable();
                 // With no inter-state rows the table is still built, from an empty list, so
                 // section 3.2 prints its header with no data.
                 if ((objG3B.lst3BInterURCompositionUINSupplies == null) || !(objG3B.lst3BInterURCompositionUINSupplies.Count > 0))
                 {
-                    List<GST3BInterURCompositionUINSuppliesRevised> lstInterState4_1 = new List<GST3BInterURCompositionUINSuppliesRevised>();
-                    dt4 = GSTR3BW.ToDataTable(lstInterState4_1);
+                    List<GST3BInterURCompositionUINSuppliesRevised> lstInterStateSupplies = new List<GST3BInterURCompositionUINSuppliesRevised>();
+                    dtInterStateSupplies = GSTR3BW.ToDataTable(lstInterStateSupplies);
                 }
                 if (objG3B.lst3BInterURCompositionUINSupplies != null && objG3B.lst3BInterURCompositionUINSupplies.Count > 0)
                 {
-                    List<GST3BInterURCompositionUINSuppliesRevised> lstInterState4_1 = new List<GST3BInterURCompositionUINSuppliesRevised>();
+                    List<GST3BInterURCompositionUINSuppliesRevised> lstInterStateSupplies = new List<GST3BInterURCompositionUINSuppliesRevised>();
                     // The first row of every table is written with header styling in the loops
                     // below. This placeholder therefore shows as a row of column numbers, 1 to 7,
                     // beneath the headings.
-                    lstInterState4_1.Add(new GST3BInterURCompositionUINSuppliesRevised { PlaceofSupply = "1", TaxableValueUR = 2, IGSTAmountUR = 3, TaxableValueCT = 4, IGSTAmountCT = 5, TaxableValueUN = 6, IGSTAmountUN = 7 });
+                    lstInterStateSupplies.Add(new GST3BInterURCompositionUINSuppliesRevised { PlaceofSupply = "1", TaxableValueUR = 2, IGSTAmountUR = 3, TaxableValueCT = 4, IGSTAmountCT = 5, TaxableValueUN = 6, IGSTAmountUN = 7 });
                     List<string> lstplaceofsupplies = new List<string>();
                     // Places of supply are ordered by PadNumbers of each code and then
                     // de-duplicated. Distinct keeps first-seen order, so the sort survives and
@@ -363,22 +363,22 @@ namespace NorvaRa.Controllers
                         double IGSTAmoountCT = objG3B.lst3BInterURCompositionUINSupplies.Where(x => x.PlaceofSupply == sPOS && x.NatureofSupplies == "Supplies made to Composition Taxable Persons").ToList().Sum(x => x.IGSTAmount);
                         double TaxableValueUN = objG3B.lst3BInterURCompositionUINSupplies.Where(x => x.PlaceofSupply == sPOS && x.NatureofSupplies == "Supplies made to UIN holders").ToList().Sum(x => x.TaxableValue);
                         double IGSTAmountUN = objG3B.lst3BInterURCompositionUINSupplies.Where(x => x.PlaceofSupply == sPOS && x.NatureofSupplies == "Supplies made to UIN holders").ToList().Sum(x => x.IGSTAmount);
-                        lstInterState4_1.Add(new GST3BInterURCompositionUINSuppliesRevised { PlaceofSupply = sPOS, TaxableValueUR = TaxableValueUR, IGSTAmountUR = IGSTAmountUR, TaxableValueCT = TaxableValueCT, IGSTAmountCT = IGSTAmoountCT, TaxableValueUN = TaxableValueUN, IGSTAmountUN = IGSTAmountUN });
+                        lstInterStateSupplies.Add(new GST3BInterURCompositionUINSuppliesRevised { PlaceofSupply = sPOS, TaxableValueUR = TaxableValueUR, IGSTAmountUR = IGSTAmountUR, TaxableValueCT = TaxableValueCT, IGSTAmountCT = IGSTAmoountCT, TaxableValueUN = TaxableValueUN, IGSTAmountUN = IGSTAmountUN });
                     }
-                    dt4 = GSTR3BW.ToDataTable(lstInterState4_1);
-                    if (dt4.Rows.Count > 0)
+                    dtInterStateSupplies = GSTR3BW.ToDataTable(lstInterStateSupplies);
+                    if (dtInterStateSupplies.Rows.Count > 0)
                     {
                         // These renames rely on the property order of the revised class: place of
                         // supply first, then UR, CT and UN pairs. The two-letter suffixes are cut
                         // off again when the header is written, so each pair ends in exactly two
                         // characters.
-                        dt4.Columns[0].ColumnName = "Place of Supply (State/UT)";
-                        dt4.Columns[1].ColumnName = "Total Taxable valueUR";
-                        dt4.Columns[2].ColumnName = "Amount of Integrated TaxUR";
-                        dt4.Columns[3].ColumnName = "Total Taxable valueCT";
-                        dt4.Columns[4].ColumnName = "Amount of Integrated TaxCT";
-                        dt4.Columns[5].ColumnName = "Total Taxable valueUN";
-                        dt4.Columns[6].ColumnName = "Amount of Integrated TaxUN";
+                        dtInterStateSupplies.Columns[0].ColumnName = "Place of Supply (State/UT)";
+                        dtInterStateSupplies.Columns[1].ColumnName = "Total Taxable valueUR";
+                        dtInterStateSupplies.Columns[2].ColumnName = "Amount of Integrated TaxUR";
+                        dtInterStateSupplies.Columns[3].ColumnName = "Total Taxable valueCT";
+                        dtInterStateSupplies.Columns[4].ColumnName = "Amount of Integrated TaxCT";
+                        dtInterStateSupplies.Columns[5].ColumnName = "Total Taxable valueUN";
+                        dtInterStateSupplies.Columns[6].ColumnName = "Amount of Integrated TaxUN";
                     }
                 }
                 string Sfilldate = sDateMonth;
@@ -386,11 +386,11 @@ namespace NorvaRa.Controllers
                 // the catch reports it. Example: "Month Year" splits into "Month" and "Year".
                 string sfmonth = Sfilldate.Substring(0, Sfilldate.IndexOf(" "));
                 string syear = Sfilldate.Substring(Sfilldate.IndexOf(" ") + 1);
-                DataTable dt3_1 = GSTR3BW.ToDataTable(objG3B.lst3BOutwardSuppliesInwardReverseCharge);
-                DataTable dt3_1_1 = GSTR3BW.ToDataTable(objG3B.lstEcomSupplies);
-                DataTable dt5_1 = GSTR3BW.ToDataTable(objG3B.lstGST3BEligibleITC);
-                DataTable dt5_2 = GSTR3BW.ToDataTable(objG3B.lstGST3BExemptNilNonGSTInward);
-                DataTable dt6 = GSTR3BW.ToDataTable(objG3B.lst3BGST3BPaymentofTax);
+                DataTable dtOutwardAndReverseCharge = GSTR3BW.ToDataTable(objG3B.lst3BOutwardSuppliesInwardReverseCharge);
+                DataTable dtEcomSupplies = GSTR3BW.ToDataTable(objG3B.lstEcomSupplies);
+                DataTable dtEligibleITC = GSTR3BW.ToDataTable(objG3B.lstGST3BEligibleITC);
+                DataTable dtExemptNilNonGSTInward = GSTR3BW.ToDataTable(objG3B.lstGST3BExemptNilNonGSTInward);
+                DataTable dtPaymentOfTax = GSTR3BW.ToDataTable(objG3B.lst3BGST3BPaymentofTax);
 
                 using (XLWorkbook wb = new XLWorkbook())
                 {
@@ -400,7 +400,7 @@ namespace NorvaRa.Controllers
                     int iColOffset = 2;
 
                     var worksheet = wb.Worksheets.Add("Sheet1");
-                    DataTable dataTable = dt3_1;
+                    DataTable dataTable = dtOutwardAndReverseCharge;
 
                     // Both title ranges are added to the "Titles" named range, and the olive title
                     // style is applied to that range at the end.
@@ -524,7 +524,7 @@ namespace NorvaRa.Controllers
                     iBase = iBase + 1;
 
                     int LineItemStart1 = iBase;
-                    DataTable dataTable3_1_1 = dt3_1_1;
+                    DataTable dataTable3_1_1 = dtEcomSupplies;
                     for (int dc = 0; dc < dataTable3_1_1.Columns.Count; dc++)
                     {
 
@@ -612,11 +612,11 @@ namespace NorvaRa.Controllers
                     // The 3.2 header spans two rows. The first column is merged down both rows,
                     // each pair of amount columns gets a group title merged across two columns
                     // (C:D, E:F, G:H), and the sub-headings go in the second row.
-                    for (int dc = 0; dc < dt4.Columns.Count; dc++)
+                    for (int dc = 0; dc < dtInterStateSupplies.Columns.Count; dc++)
                     {
                         if (dc == 0)
                         {
-                            worksheet.Cell(iBase, iColOffset).Value = dt4.Columns[dc].ColumnName;
+                            worksheet.Cell(iBase, iColOffset).Value = dtInterStateSupplies.Columns[dc].ColumnName;
                             worksheet.Cell(iBase, iColOffset).Style.Font.FontSize = 9;
                             worksheet.Cell(iBase, iColOffset).Style.Font.Bold = true;
                             worksheet.Cell(iBase, iColOffset).Style.Font.FontName = "arial";
@@ -638,7 +638,7 @@ namespace NorvaRa.Controllers
 
                             // Dropping the last two characters removes the UR/CT/UN suffix.
                             // Example: "Total Taxable valueUR" becomes "Total Taxable value".
-                            worksheet.Cell(iBase + 1, iColOffset).Value = dt4.Columns[dc].ColumnName.Substring(0, dt4.Columns[dc].ColumnName.Length - 2);
+                            worksheet.Cell(iBase + 1, iColOffset).Value = dtInterStateSupplies.Columns[dc].ColumnName.Substring(0, dtInterStateSupplies.Columns[dc].ColumnName.Length - 2);
                             worksheet.Cell(iBase, iColOffset).Worksheet.ColumnWidth = 12;
                             worksheet.Cell(iBase, iColOffset).Style.Fill.BackgroundColor = XLColor.FromHtml("#666699");
                             worksheet.Cell(iBase, iColOffset).Style.Font.FontSize = 9;
@@ -667,7 +667,7 @@ namespace NorvaRa.Controllers
                             worksheet.Range(worksheet.Cell(iBase, 5), worksheet.Cell(iBase, 6)).Style.Alignment.SetVertical(XLAlignmentVerticalValues.Center);
                             worksheet.Range(worksheet.Cell(iBase, iColOffset), worksheet.Cell(iBase + 1, iColOffset)).Style.Alignment.SetHorizontal(XLAlignmentHorizontalValues.Center);
                             worksheet.Range(worksheet.Cell(iBase, iColOffset), worksheet.Cell(iBase + 1, iColOffset)).Style.Alignment.SetVertical(XLAlignmentVerticalValues.Center);
-                            worksheet.Cell(iBase + 1, iColOffset).Value = dt4.Columns[dc].ColumnName.Substring(0, dt4.Columns[dc].ColumnName.Length - 2);
+                            worksheet.Cell(iBase + 1, iColOffset).Value = dtInterStateSupplies.Columns[dc].ColumnName.Substring(0, dtInterStateSupplies.Columns[dc].ColumnName.Length - 2);
                             worksheet.Cell(iBase, iColOffset).Worksheet.ColumnWidth = 12;
                             worksheet.Cell(iBase, iColOffset).Style.Fill.BackgroundColor = XLColor.FromHtml("#666699");
                             worksheet.Cell(iBase, iColOffset).Style.Font.FontSize = 9;
@@ -698,7 +698,7 @@ namespace NorvaRa.Controllers
                             worksheet.Range(worksheet.Cell(iBase, iColOffset), worksheet.Cell(iBase + 1, iColOffset)).Style.Alignment.SetHorizontal(XLAlignmentHorizontalValues.Center);
                             worksheet.Range(worksheet.Cell(iBase, iColOffset), worksheet.Cell(iBase + 1, iColOffset)).Style.Alignment.SetVertical(XLAlignmentVerticalValues.Center);
 
-                            worksheet.Cell(iBase + 1, iColOffset).Value = dt4.Columns[dc].ColumnName.Substring(0, dt4.Columns[dc].ColumnName.Length - 2);
+                            worksheet.Cell(iBase + 1, iColOffset).Value = dtInterStateSupplies.Columns[dc].ColumnName.Substring(0, dtInterStateSupplies.Columns[dc].ColumnName.Length - 2);
                             worksheet.Cell(iBase, iColOffset).Style.Fill.BackgroundColor = XLColor.FromHtml("#666699");
                             worksheet.Cell(iBase, iColOffset).Worksheet.ColumnWidth = 12;
                             worksheet.Cell(iBase, iColOffset).Style.Font.FontSize = 9;
@@ -720,7 +720,7 @@ namespace NorvaRa.Controllers
                         }
                         else
                         {
-                            worksheet.Cell(iBase, iColOffset).Value = dt4.Columns[dc].ColumnName;
+                            worksheet.Cell(iBase, iColOffset).Value = dtInterStateSupplies.Columns[dc].ColumnName;
                             worksheet.Cell(iBase, iColOffset).Style.Alignment.WrapText = true;
 
                             worksheet.Cell(iBase, iColOffset).Style.Font.Bold = true;
@@ -738,15 +738,15 @@ namespace NorvaRa.Controllers
                     iBase = iBase + 1;
                     iColOffset = 2;
 
-                    for (int dr = 0; dr < dt4.Rows.Count; dr++)
+                    for (int dr = 0; dr < dtInterStateSupplies.Rows.Count; dr++)
                     {
                         if (dr == 0)
                         {
-                            for (int dc = 0; dc < dt4.Columns.Count; dc++)
+                            for (int dc = 0; dc < dtInterStateSupplies.Columns.Count; dc++)
                             {
                                 // The placeholder row 1 to 7 is written in header colours and
                                 // shows as the numbering line under the headings.
-                                worksheet.Cell(iBase + 1, iColOffset).Value = dt4.Rows[dr][dc].ToString();
+                                worksheet.Cell(iBase + 1, iColOffset).Value = dtInterStateSupplies.Rows[dr][dc].ToString();
 
                                 worksheet.Cell(iBase + 1, iColOffset).Style.Font.FontSize = 9;
                                 worksheet.Cell(iBase + 1, iColOffset).Style.Font.Bold = true;
@@ -762,11 +762,11 @@ namespace NorvaRa.Controllers
                         }
                         else
                         {
-                            for (int dc = 0; dc < dt4.Columns.Count; dc++)
+                            for (int dc = 0; dc < dtInterStateSupplies.Columns.Count; dc++)
                             {
                                 if (dc == 0)
                                 {
-                                    worksheet.Cell(iBase + 1, iColOffset).Value = dt4.Rows[dr][dc].ToString();
+                                    worksheet.Cell(iBase + 1, iColOffset).Value = dtInterStateSupplies.Rows[dr][dc].ToString();
                                     worksheet.Cell(iBase + 1, iColOffset).Style.Font.FontSize = 10;
                                     worksheet.Cell(iBase + 1, iColOffset).Style.Font.FontName = "arial";
                                     worksheet.Cell(iBase + 1, iColOffset).Style.Alignment.WrapText = true;
@@ -776,7 +776,7 @@ namespace NorvaRa.Controllers
                                 }
                                 else
                                 {
-                                    worksheet.Cell(iBase + 1, iColOffset).Value = string.Format("{0:0.00}", dt4.Rows[dr][dc]);
+                                    worksheet.Cell(iBase + 1, iColOffset).Value = string.Format("{0:0.00}", dtInterStateSupplies.Rows[dr][dc]);
                                     worksheet.Cell(iBase + 1, iColOffset).Style.Font.FontName = "arial";
                                     worksheet.Cell(iBase + 1, iColOffset).Style.Font.FontSize = 10;
 
@@ -806,7 +806,7 @@ namespace NorvaRa.Controllers
                     // the sheet shows the caller's figures for that row.
                     int LineItemStart4 = iBase;
 
-                    DataTable dataTable4 = dt5_1;
+                    DataTable dataTable4 = dtEligibleITC;
                     for (int dc = 0; dc < dataTable4.Columns.Count; dc++)
                     {
                         if (dc == 0)
@@ -897,7 +897,7 @@ namespace NorvaRa.Controllers
                     worksheet.Range("B" + iBase + ":J" + iBase).Style.Font.Bold = true;
                     iBase += 1;
                     int LineItemStart5 = iBase;
-                    DataTable dataTable5 = dt5_2;
+                    DataTable dataTable5 = dtExemptNilNonGSTInward;
                     for (int dc = 0; dc < dataTable5.Columns.Count; dc++)
                     {
                         if (dc == 0)
@@ -987,7 +987,7 @@ namespace NorvaRa.Controllers
                     iBase += 1;
 
                     int LineItemStart6 = iBase;
-                    DataTable dataTable6 = dt6;
+                    DataTable dataTable6 = dtPaymentOfTax;
 
                     for (int dc = 0; dc < dataTable6.Columns.Count; dc++)
                     {
