@@ -91,25 +91,26 @@ namespace DradeVel.UI
                 // Rounds the invoice value to a whole unit. The same amount moves TaxableValue, so
                 // taxable value plus taxes still equals InvValue. The first test skips values with
                 // no fractional part, including whole numbers shown without a decimal point.
-                bool checked1 = x.InvValue.ToString().IndexOf(".") > -1 && !(x.InvValue - Convert.ToInt32(x.InvValue) == 0);
-                if (checked1)
+                bool bHasFraction = x.InvValue.ToString().IndexOf(".") > -1 && !(x.InvValue - Convert.ToInt32(x.InvValue) == 0);
+                if (bHasFraction)
                 {
-                    // s is the fractional part and num the distance to the next whole unit. For
-                    // 105.73, s is 0.73 and num is 0.27. For 105.23, s is 0.23 and num is 0.77.
-                    double s = x.InvValue - Math.Floor(x.InvValue);
-                    double num = 1.0 - s;
-                    // If num is 0.5 or less, the value is raised to the next whole unit: 105.73 +
-                    // 0.27 = 106.00. Otherwise the fraction is dropped: 105.23 - 0.23 = 105.00. An
+                    // dFraction is the fractional part and dToNextWhole the distance to the next
+                    // whole unit. For 105.73, dFraction is 0.73 and dToNextWhole is 0.27. For
+                    // 105.23, dFraction is 0.23 and dToNextWhole is 0.77.
+                    double dFraction = x.InvValue - Math.Floor(x.InvValue);
+                    double dToNextWhole = 1.0 - dFraction;
+                    // If dToNextWhole is 0.5 or less, the value is raised to the next whole unit:
+                    // 105.73 + 0.27 = 106.00. Otherwise the fraction is dropped: 105.23 - 0.23 = 105.00. An
                     // exact half (.50) rounds up.
-                    bool flag2 = num <= 0.5;
-                    if (flag2)
+                    bool bRoundUp = dToNextWhole <= 0.5;
+                    if (bRoundUp)
                     {
-                        x.TaxableValue += num;
+                        x.TaxableValue += dToNextWhole;
                         x.InvValue = Math.Floor(x.InvValue) + 1.0;
                     }
                     else
                     {
-                        x.TaxableValue -= s;
+                        x.TaxableValue -= dFraction;
                         x.InvValue = Math.Floor(x.InvValue);
                     }
                 }
