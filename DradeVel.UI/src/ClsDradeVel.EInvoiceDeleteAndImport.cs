@@ -84,9 +84,9 @@ namespace DradeVel.UI
                                 string strTableName = objBLGen.GetMasterTableName(iComapanyId, objGSTPref.iTag, ref sError);
                                 string strEntity = strTableName.Substring(strTableName.LastIndexOf("_") + 1);
                                 bool bCessAmount = false;
-                                decimal dDecimalCess = 0;
-                                decimal dNonDecimalCess = 0;
-                                sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iComapanyId, objGSTPref.iTag, iTag, ref bCessAmount, ref dDecimalCess, ref dNonDecimalCess, ref sError);
+                                decimal dAggregateTurnOverLFY = 0;
+                                decimal dAggregateTurnOverAprJun = 0;
+                                sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iComapanyId, objGSTPref.iTag, iTag, ref bCessAmount, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref sError);
                                 sError = string.Empty;
                                 FGSTDS.GSTEInvoice objGSTEINVMul = objBLGen.GetEInvoiceTagCredentialsByGSTIN(iComapanyId, sGSTIN, ref sError);
                                 if (objGSTEINVMul.iTagMasterId > 0)
@@ -533,9 +533,9 @@ namespace DradeVel.UI
                                 string strTableName = objBLGen.GetMasterTableName(iComapanyId, objGSTPref.iTag, ref sError);
                                 string strEntity = strTableName.Substring(strTableName.LastIndexOf("_") + 1);
                                 bool bCessAmount = false;
-                                decimal dDecimalCess = 0;
-                                decimal dNonDecimalCess = 0;
-                                sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iComapanyId, objGSTPref.iTag, iTag, ref bCessAmount, ref dDecimalCess, ref dNonDecimalCess, ref sError);
+                                decimal dAggregateTurnOverLFY = 0;
+                                decimal dAggregateTurnOverAprJun = 0;
+                                sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iComapanyId, objGSTPref.iTag, iTag, ref bCessAmount, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref sError);
                               
                             }
                             else

@@ -129,9 +129,9 @@ namespace DradeVel.UI
                                     sError = string.Empty;
 
                                     bool isGroup = false;
-                                    decimal dPer = 0;
-                                    decimal dMaxAmt = 0;
-                                    sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objPrefDtls.iTag, iFATag, ref isGroup, ref dPer, ref dMaxAmt, ref sError);
+                                    decimal dAggregateTurnOverLFY = 0;
+                                    decimal dAggregateTurnOverAprJun = 0;
+                                    sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objPrefDtls.iTag, iFATag, ref isGroup, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref sError);
 
                                     // The credentials returned here are copied over the
                                     // company-wide user name, password and GSTIN. Every API call
@@ -802,12 +802,13 @@ namespace DradeVel.UI
                                             else
                                             {
                                                 string sEIGSTIN = string.Empty;
-                                                decimal dPer = 0;
-                                                decimal dMaxAmt = 0;
+                                                decimal dAggregateTurnOverLFY = 0;
+                                                decimal dAggregateTurnOverAprJun = 0;
                                                 // In the tag case, the taxpayer type and GSTIN come
-                                                // from the tag master for this FA tag. dPer and
-                                                // dMaxAmt are not used here.
-                                                int iTypeOfTaxPayer = objBLGen.GetMETagTypeofTaxpayersGSTIN(iCompanyId, objPrefDtls.iTag, iFATag, ref sEIGSTIN, ref sError, ref dPer, ref dMaxAmt);
+                                                // from the tag master for this FA tag.
+                                                // dAggregateTurnOverLFY and dAggregateTurnOverAprJun
+                                                // are not used here.
+                                                int iTypeOfTaxPayer = objBLGen.GetMETagTypeofTaxpayersGSTIN(iCompanyId, objPrefDtls.iTag, iFATag, ref sEIGSTIN, ref sError, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun);
                                                 if (iTypeOfTaxPayer == 5)
                                                 {
                                                     objTransDtls.EcmGstin = sEIGSTIN;

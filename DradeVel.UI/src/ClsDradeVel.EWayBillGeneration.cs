@@ -286,21 +286,21 @@ namespace DradeVel.UI
                                         if (string.IsNullOrEmpty(sGSTIN))
                                         {
                                             string sGSTIN_L = string.Empty;
-                                            decimal iAggreTurnOverLFY_L = 0;
-                                            decimal iAggreTurnOver_L = 0;
+                                            decimal dAggregateTurnOverLFY = 0;
+                                            decimal dAggregateTurnOverAprJun = 0;
                                             bool bisGroup = false; WriteMsg = string.Empty;
 
-                                            sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objGSTPref.iTag, iTag, ref bisGroup, ref iAggreTurnOverLFY_L, ref iAggreTurnOver_L, ref WriteMsg);
-                                            objTagData.dATOLastFY = iAggreTurnOverLFY_L;
+                                            sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objGSTPref.iTag, iTag, ref bisGroup, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref WriteMsg);
+                                            objTagData.dATOLastFY = dAggregateTurnOverLFY;
                                         }
                                         else
                                         {
-                                            decimal iAggreTurnOverLFY_L = 0;
-                                            decimal iAggreTurnOver_L = 0;
+                                            decimal dAggregateTurnOverLFY = 0;
+                                            decimal dAggregateTurnOverAprJun = 0;
                                             string sGSTIN_L = string.Empty;
 
-                                            int itypeofTaxPayer = objBLGen.GetMETagTypeofTaxpayersGSTIN(iCompanyId, objGSTPref.iTag, iTag, ref sGSTIN_L, ref WriteMsg, ref iAggreTurnOverLFY_L, ref iAggreTurnOver_L);
-                                            objTagData.dATOLastFY = iAggreTurnOverLFY_L;
+                                            int itypeofTaxPayer = objBLGen.GetMETagTypeofTaxpayersGSTIN(iCompanyId, objGSTPref.iTag, iTag, ref sGSTIN_L, ref WriteMsg, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun);
+                                            objTagData.dATOLastFY = dAggregateTurnOverLFY;
                                         }
 
                                         // A zero or negative last-FY turnover stops processing.

@@ -410,20 +410,20 @@ namespace DradeVel.UI
                                             if (string.IsNullOrEmpty(sGSTIN))
                                             {
                                                 bool bIsGroup = false;
-                                                decimal dGSTINLFY = 0, dTagLF = 0;
+                                                decimal dAggregateTurnOverLFY = 0, dAggregateTurnOverAprJun = 0;
                                                 // No GSTIN on the tag itself: the GSTIN and
                                                 // last-year turnover are taken from the tag's group.
-                                                sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, objPref.iTag, iTempTagBook, ref bIsGroup, ref dGSTINLFY, ref dTagLF, ref sError);
+                                                sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, objPref.iTag, iTempTagBook, ref bIsGroup, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref sError);
 
-                                                objPref.fAggregateTurnOverLFY = dGSTINLFY;
+                                                objPref.fAggregateTurnOverLFY = dAggregateTurnOverLFY;
                                             }
                                             else
                                             {
-                                                decimal dGSTINLFY = 0, dTagLF = 0;
+                                                decimal dAggregateTurnOverLFY = 0, dAggregateTurnOverAprJun = 0;
                                                 string sTaxpayerType = string.Empty;
-                                                int iTypeofTaxpayer = objBLGen.GetMETagTypeofTaxpayersGSTIN(iCompId, objPref.iTag, iTempTagBook, ref sTaxpayerType, ref sError, ref dGSTINLFY, ref dTagLF);
+                                                int iTypeofTaxpayer = objBLGen.GetMETagTypeofTaxpayersGSTIN(iCompId, objPref.iTag, iTempTagBook, ref sTaxpayerType, ref sError, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun);
 
-                                                objPref.fAggregateTurnOverLFY = dGSTINLFY;
+                                                objPref.fAggregateTurnOverLFY = dAggregateTurnOverLFY;
                                             }
 
                                             // The last-year aggregate turnover comes from the tag
@@ -1380,9 +1380,9 @@ namespace DradeVel.UI
                                             if (objPref.iTag > 0)
                                             {
                                                 bool bIsGroup = false;
-                                                decimal dGSTINLFY = 0, dTagLF = 0;
+                                                decimal dAggregateTurnOverLFY = 0, dAggregateTurnOverAprJun = 0;
 
-                                                string sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, objPref.iTag, objTrans.BodyData[0].FATag, ref bIsGroup, ref dGSTINLFY, ref dTagLF, ref sError);
+                                                string sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, objPref.iTag, objTrans.BodyData[0].FATag, ref bIsGroup, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref sError);
                                                 sError = string.Empty;
                                                 GSTEInvoice MultiEntitytag = objBLGen.GetEInvoiceTagCredentialsByGSTIN(iCompId, sGSTIN, ref sError);
                                                 if (MultiEntitytag.iTagMasterId > 0)

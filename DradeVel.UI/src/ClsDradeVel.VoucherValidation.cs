@@ -560,20 +560,20 @@ namespace DradeVel.UI
                                 {
                                     if (!string.IsNullOrEmpty(sTag_MasterTable))
                                     {
-                                        Decimal decTDSLmt = 0;
-                                        Decimal decTCSLmt = 0;
-                                        iMETagId = objBLGen.GetMETagTypeofTaxpayersGSTIN(iCompanyId, objSetting.iTag, itranNarrIdx, ref sMasterTag, ref sError, ref decTDSLmt, ref decTCSLmt);
+                                        Decimal dAggregateTurnOverLFY = 0;
+                                        Decimal dAggregateTurnOverAprJun = 0;
+                                        iMETagId = objBLGen.GetMETagTypeofTaxpayersGSTIN(iCompanyId, objSetting.iTag, itranNarrIdx, ref sMasterTag, ref sError, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun);
                                         iTaxpayerType = objBLGen.GetMultiEnityTagTypeOfTaxpayer(iCompanyId, objSetting.iTag, itranNarrIdx, ref sError);
 
                                         // The last-year turnover returned here is stored in
                                         // fAggregateTurnOverLFY and later passed to the product
                                         // validation.
-                                        if (decTDSLmt <= 0)
+                                        if (dAggregateTurnOverLFY <= 0)
                                         {
                                             lst.Add("Aggregate Turnover Last Financial Year (ATO (Last FY)) is mandatory in " + sTagName + ".");
                                         }
 
-                                        objSetting.fAggregateTurnOverLFY = decTDSLmt;
+                                        objSetting.fAggregateTurnOverLFY = dAggregateTurnOverLFY;
                                         iStateMasterId = objBLGen.GetMEPOSMasterId(iCompanyId, objSetting.iTag, itranNarrIdx, ref sError);
                                     }
                                 }
@@ -2118,10 +2118,10 @@ namespace DradeVel.UI
                                                     if (objSetting.iTag > 0)
                                                     {
                                                         bool bIsGroup = false;
-                                                        Decimal decTDSLmt = 0, decTCSLmt = 0;
+                                                        Decimal dAggregateTurnOverLFY = 0, dAggregateTurnOverAprJun = 0;
                                                         // With a multi-entity tag, the e-invoice credentials
                                                         // are looked up by the tag's GSTIN.
-                                                        string sTaggstin = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objSetting.iTag, itranNarrIdx, ref bIsGroup, ref decTDSLmt, ref decTCSLmt, ref sError);
+                                                        string sTaggstin = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objSetting.iTag, itranNarrIdx, ref bIsGroup, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref sError);
 
                                                         sError = string.Empty;
                                                         GSTEInvoice objEInvoice_GSTIN = objBLGen.GetEInvoiceTagCredentialsByGSTIN(iCompanyId, sTaggstin, ref sError);
