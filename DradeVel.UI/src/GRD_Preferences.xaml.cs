@@ -477,10 +477,10 @@ namespace DradeVel.UI
                         if (string.IsNullOrWhiteSpace(sGSTIN))
                         {
                             int iTagMasterId = Convert.ToInt32(fgReturnsMultiEntity.GetValue(iRowIndex, "sMETagId"));
-                            decimal dState = 0;
-                            decimal dCountry = 0;
+                            decimal dAggregateTurnOverLFY = 0;
+                            decimal dAggregateTurnOverAprJun = 0;
                             bool bGroup = true;
-                            sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, foptMultiEntity.SelectedID, iTagMasterId, ref bGroup, ref dState, ref dCountry, ref sError);
+                            sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, foptMultiEntity.SelectedID, iTagMasterId, ref bGroup, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref sError);
                         }
                         if (string.IsNullOrWhiteSpace(sGSTIN))
                         {

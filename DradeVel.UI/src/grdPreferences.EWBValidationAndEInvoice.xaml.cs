@@ -77,11 +77,11 @@ namespace DradeVel.UI
                             bool bGSTIN = false;
                             if (string.IsNullOrEmpty(sGSTIN))
                             {
-                                decimal iCGSTUTGST = 0;
-                                decimal iIGST = 0;
+                                decimal dAggregateTurnOverLFY = 0;
+                                decimal dAggregateTurnOverAprJun = 0;
                                 // The GSTIN typed in the grid takes priority. The tag master's
                                 // GSTIN is looked up only when the row has none.
-                                sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, foptMultiEntity.SelectedID, item.iTagMasterId, ref bGSTIN, ref iCGSTUTGST, ref iIGST, ref sError);
+                                sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, foptMultiEntity.SelectedID, item.iTagMasterId, ref bGSTIN, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref sError);
                             }
                             // The company name is always read from the tag master, never from the
                             // grid.
@@ -664,17 +664,17 @@ namespace DradeVel.UI
                         // is blank is it looked up through the tag master.
                         string sGSTIN = Convert.ToString(fgEInvMultiEntity.GetMandatoryValues("sMETagId", rowIndex, "GSTIN", 0));
                         int iMetaTagId = Convert.ToInt32(fgEInvMultiEntity.GetValue(rowIndex, "sMETagId"));
-                        decimal iCGSTUTGST = 0;
-                        decimal iIGST = 0;
+                        decimal dAggregateTurnOverLFY = 0;
+                        decimal dAggregateTurnOverAprJun = 0;
                         if (string.IsNullOrWhiteSpace(sGSTIN))
                         {
                             bool bGSTIN = true;
-                            sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, foptMultiEntity.SelectedID, iMetaTagId, ref bGSTIN, ref iCGSTUTGST, ref iIGST, ref sError);
+                            sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, foptMultiEntity.SelectedID, iMetaTagId, ref bGSTIN, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref sError);
                         }
                         string sTerm = string.Empty;
                         // TOP is read whichever way the GSTIN was found, so the SEZ check below
                         // always applies.
-                        TOP = objBLGen.GetMETagTypeofTaxpayersGSTIN(iCompId, foptMultiEntity.SelectedID, iMetaTagId, ref sTerm, ref sError, ref iCGSTUTGST, ref iIGST);
+                        TOP = objBLGen.GetMETagTypeofTaxpayersGSTIN(iCompId, foptMultiEntity.SelectedID, iMetaTagId, ref sTerm, ref sError, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun);
 
                         if (string.IsNullOrWhiteSpace(sGSTIN))
                         {

@@ -432,10 +432,10 @@ namespace DradeVel.UI
                         if (string.IsNullOrWhiteSpace(sigstin))
                         {
                             int iTagMasterId = Convert.ToInt32(fgEWBCredentials.GetValue(iRowIndex, "sMETagId"));
-                            decimal sgstrate = 0;
-                            decimal cgstrate = 0;
+                            decimal dAggregateTurnOverLFY = 0;
+                            decimal dAggregateTurnOverAprJun = 0;
                             bool bInterState = true;
-                            sigstin = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, foptMultiEntity.SelectedID, iTagMasterId, ref bInterState, ref sgstrate, ref cgstrate, ref sError);
+                            sigstin = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, foptMultiEntity.SelectedID, iTagMasterId, ref bInterState, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref sError);
                         }
                         if (string.IsNullOrWhiteSpace(sigstin))
                         {

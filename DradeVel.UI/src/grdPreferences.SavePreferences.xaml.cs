@@ -1062,9 +1062,9 @@ namespace DradeVel.UI
                                                     // A blank grid GSTIN is looked up from the entity
                                                     // master. The turnover values returned by that
                                                     // lookup are not used here.
-                                                    decimal GSTINTURNOVER = 0;
-                                                    decimal AGGREGATETURNOVER = 0;
-                                                    strGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, foptMultiEntity.SelectedID, item.iTagMasterId, ref bIsGroup, ref GSTINTURNOVER, ref AGGREGATETURNOVER, ref sError);
+                                                    decimal dAggregateTurnOverLFY = 0;
+                                                    decimal dAggregateTurnOverAprJun = 0;
+                                                    strGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, foptMultiEntity.SelectedID, item.iTagMasterId, ref bIsGroup, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref sError);
                                                 }
                                                 if (string.IsNullOrEmpty(item.sCompanyName))
                                                 {
