@@ -336,11 +336,11 @@ namespace DradeVel.UI
                                                 {
                                                     sMultyCDIDOrGST = string.Empty;
                                                     bool bIsGroup = false;
-                                                    decimal dAmount = default, dReychagePrice = default;
+                                                    decimal dAggregateTurnOverLFY = default, dAggregateTurnOverAprJun = default;
                                                     // This call also returns group, amount, recharge
                                                     // price and CDID values through out parameters. Of
                                                     // these, only the GSTIN is used in this handler.
-                                                    sGSTINS = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, objPref.iTag, iMultyEntiyTagCode, ref bIsGroup, ref dAmount, ref dReychagePrice,ref sMultyCDIDOrGST);
+                                                    sGSTINS = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, objPref.iTag, iMultyEntiyTagCode, ref bIsGroup, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun,ref sMultyCDIDOrGST);
                                                 }
                                             }
                                             else
