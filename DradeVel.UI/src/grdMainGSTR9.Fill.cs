@@ -43,8 +43,8 @@ namespace DradeVel.UI
             if (foptMultyEntiyTag.IsEnabled)
             {
                 bool bIsPromoter = false;
-                decimal dAggregateTurnOver = 0, dThreshHold = 0;
-                sPrefGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, objPref.iTag, foptMultyEntiyTag.SelectedID, ref bIsPromoter, ref dAggregateTurnOver, ref dThreshHold, ref sError);
+                decimal dAggregateTurnOverLFY = 0, dAggregateTurnOverAprJun = 0;
+                sPrefGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, objPref.iTag, foptMultyEntiyTag.SelectedID, ref bIsPromoter, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref sError);
                 if (string.IsNullOrWhiteSpace(sPrefGSTIN))
                 {
                     FMessageBox.Show("Selected tag (" + Convert.ToString(lblMultyentity.Content) + ") GSTIN can not be empty.", "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Error);
