@@ -78,12 +78,12 @@ namespace DradeVel.UI
                 if (objPref.iTag > -1)
                 {
                     bool bGroup = false;
-                    decimal dSalesMinAmt = 0;
-                    decimal dPurMinAmt = 0;
+                    decimal dAggregateTurnOverLFY = 0;
+                    decimal dAggregateTurnOverAprJun = 0;
                     // Both lookups write to the same bGroup, so the value left after this line is
-                    // whatever the state lookup below sets. dSalesMinAmt and dPurMinAmt are read
-                    // here but not used afterwards in this method.
-                    sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, objPref.iTag, foptMultyEntiyTag.SelectedID, ref bGroup, ref dSalesMinAmt, ref dPurMinAmt, ref sError);
+                    // whatever the state lookup below sets. dAggregateTurnOverLFY and
+                    // dAggregateTurnOverAprJun are read here but not used afterwards in this method.
+                    sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompId, objPref.iTag, foptMultyEntiyTag.SelectedID, ref bGroup, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref sError);
                     iPrefPOSCode = objBLGen.GetMultiEnityTagStateIsGroup(iCompId, objPref.iTag, foptMultyEntiyTag.SelectedID, ref bGroup, ref sError);
                     // The GSTIN is checked only after both lookups have run. An empty GSTIN stops
                     // the run before any dates or grids are touched.
