@@ -89,12 +89,12 @@ public partial class GSTController : Controller
                                     // value.
                                     return null;
                                 }
-                                decimal fAOT = 0;
-                                decimal fTAOT = 0;
-                                sPreGSTinO = objBLGen.GetMultiEnityTagGSTINIsGroup(CompanyId, objPref.iTag, iMultiTag, ref bgGrp, ref fAOT, ref fTAOT, ref strError);
+                                decimal dAggregateTurnOverLFY = 0;
+                                decimal dAggregateTurnOverAprJun = 0;
+                                sPreGSTinO = objBLGen.GetMultiEnityTagGSTINIsGroup(CompanyId, objPref.iTag, iMultiTag, ref bgGrp, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref strError);
                                 // A tag with no last-year aggregate turnover is rejected before
                                 // any data is loaded.
-                                if (fAOT <= 0)
+                                if (dAggregateTurnOverLFY <= 0)
                                 {
                                     return Json(new { valid = false, msg = "Aggregate Turnover Last Financial Year (ATO (Last FY)) is mandatory for selected tag (" + TagName + ")." });
                                 }
@@ -130,8 +130,8 @@ public partial class GSTController : Controller
 								// The tag's turnover figures replace the preference values for
 								// this request only, and are passed to FillGSTR2Data through
 								// objPref.
-								objPref.fAggregateTurnOverLFY = fAOT;
-								objPref.fAggregateTurnOverAprJun = fTAOT;
+								objPref.fAggregateTurnOverLFY = dAggregateTurnOverLFY;
+								objPref.fAggregateTurnOverAprJun = dAggregateTurnOverAprJun;
 							}
                             else
                             {

@@ -114,11 +114,11 @@ namespace NorvaRa.Controllers
                                         {
                                             return Json(new { Javascript = true, Response = "Selected tag (" + sTagname + ")  selection is mandatory." });
                                         }
-                                        decimal ulAsOndAte;
-                                        ulAsOndAte = 0;
-                                        decimal ulEndDate;
-                                        ulEndDate = 0;
-                                        sGSTNIs = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objPref.iTag, iMultiTag, ref bulflag, ref ulAsOndAte, ref ulEndDate, ref strError);
+                                        decimal dAggregateTurnOverLFY;
+                                        dAggregateTurnOverLFY = 0;
+                                        decimal dAggregateTurnOverAprJun;
+                                        dAggregateTurnOverAprJun = 0;
+                                        sGSTNIs = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objPref.iTag, iMultiTag, ref bulflag, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref strError);
                                         if (string.IsNullOrWhiteSpace(sGSTNIs))
                                         {
                                             return Json(new { Javascript = true, Response = "Selected tag (" + sTagname + ") in filter GSTIN can not be empty." });

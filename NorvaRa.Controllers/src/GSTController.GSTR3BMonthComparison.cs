@@ -151,11 +151,11 @@ namespace NorvaRa.Controllers
 
                 if (objPref.iTag > 0)
                 {
-                    decimal dblAggETO = 0,dblAggHFY=0;
-                    string sGsin = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objPref.iTag, iTagValue, ref bErrorMessage, ref dblAggETO, ref dblAggHFY, ref strError);
+                    decimal dAggregateTurnOverLFY = 0,dAggregateTurnOverAprJun=0;
+                    string sGsin = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objPref.iTag, iTagValue, ref bErrorMessage, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref strError);
                     // An entity tag with no positive aggregate turnover for the last financial
                     // year is rejected before any GSTIN lookup.
-                    if (dblAggETO <= 0)
+                    if (dAggregateTurnOverLFY <= 0)
                     {
                         ViewBag.GSTINMessage = "Aggregate Turnover Last Financial Year (ATO (Last FY)) is mandatory for selected tag (" + sMultientitytext + ").";
                         return null;
@@ -206,8 +206,8 @@ namespace NorvaRa.Controllers
                         }
                     }
 
-                    objPref.fAggregateTurnOverLFY = dblAggETO;
-                    objPref.fAggregateTurnOverAprJun = dblAggHFY;
+                    objPref.fAggregateTurnOverLFY = dAggregateTurnOverLFY;
+                    objPref.fAggregateTurnOverAprJun = dAggregateTurnOverAprJun;
                     sMultiEntityInitial = objBLGen.GetMultiEnityTagIsGroup(iCompanyId, objPref.iTag, iTagValue, ref strError);
                     // An empty but non-null result falls back to the tag value itself, while null
                     // aborts the request. The order of these two checks matters because

@@ -44,16 +44,16 @@ namespace NorvaRa.Controllers
                 bool isGroup = false;
                 string strGSTIN = string.Empty;
                 string sGSTTin = string.Empty;
-                decimal Company_None = 0;
-                decimal Unit_None = 0;
+                decimal dAggregateTurnOverLFY = 0;
+                decimal dAggregateTurnOverAprJun = 0;
 
                 // Besides the GSTIN, this call fills isGroup and both turnover figures through ref
                 // parameters. Everything after it depends on those values, so it has to run first.
-                strGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objPref.iTag, iMultiEntity, ref isGroup, ref Company_None, ref Unit_None, ref strError);
+                strGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objPref.iTag, iMultiEntity, ref isGroup, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref strError);
                 // A tag with zero or negative last-FY aggregate turnover stops the export before
                 // any GSTIN is worked out. The JSON message shows the tag's display text, while
                 // the ViewBag message shows the numeric id.
-                if (Company_None <= 0)
+                if (dAggregateTurnOverLFY <= 0)
                 {
                     ViewBag.GSTINMessage = "Aggregate Turnover Last Financial Year (ATO (Last FY)) is mandatory for selected tag (" + iMultiEntity + ").";
                     return Json(new { output = 0, Message = "Aggregate Turnover Last Financial Year (ATO (Last FY)) is mandatory for selected tag (" + sMultientityTxt + ")." });
@@ -90,8 +90,8 @@ namespace NorvaRa.Controllers
                     }
                     // These preference values are replaced by the tag's own turnover figures, so
                     // the export works from the tag's numbers and not the company's.
-                    objPref.fAggregateTurnOverLFY = Company_None;
-                    objPref.fAggregateTurnOverAprJun = Unit_None;
+                    objPref.fAggregateTurnOverLFY = dAggregateTurnOverLFY;
+                    objPref.fAggregateTurnOverAprJun = dAggregateTurnOverAprJun;
                     if (isGroup == true)
                     {
                         sMultiEntityParameter = objBLGen.GetMultiEnityTagIsGroup(iCompanyId, objPref.iTag, iMultiEntity, ref strError);
@@ -111,10 +111,10 @@ namespace NorvaRa.Controllers
                     }
                     sGSTTin = sCustFilterQry;
                     sMultiCompanyName = objBLGen.GetMultiEnityTagGSTINIsGroupCmpName(iCompanyId, objPref.iTag, iMultiEntity, ref strError);
-                    // Company_None and Unit_None are passed by ref again here, after they have
-                    // already been copied into objPref, so later changes to them do not reach the
-                    // export.
-                    objPref.iTypeofTaxPayer = objBLGen.GetMETagTypeofTaxpayersGSTIN(iCompanyId, objPref.iTag, iMultiEntity, ref strGSTIN, ref strError, ref Company_None, ref Unit_None);
+                    // dAggregateTurnOverLFY and dAggregateTurnOverAprJun are passed by ref again
+                    // here, after they have already been copied into objPref, so later changes to
+                    // them do not reach the export.
+                    objPref.iTypeofTaxPayer = objBLGen.GetMETagTypeofTaxpayersGSTIN(iCompanyId, objPref.iTag, iMultiEntity, ref strGSTIN, ref strError, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun);
                 }
             }
             else

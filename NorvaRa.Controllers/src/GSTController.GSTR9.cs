@@ -157,10 +157,10 @@ namespace NorvaRa.Controllers
                             string sPrefGSTIN = string.Empty;
                             string sMultiCompanyAddress = string.Empty;
                             bool bIsPromoter = false;
-                            decimal sAggregateTurnOver = default(decimal);
-                            decimal sThreshHold = default(decimal);
+                            decimal dAggregateTurnOverLFY = default(decimal);
+                            decimal dAggregateTurnOverAprJun = default(decimal);
                             Int32 iLedgerOfTagid = foptMultyEntiyTag;                            
-                            sPrefGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyid, objPref.iTag, iLedgerOfTagid, ref bIsPromoter, ref sAggregateTurnOver, ref sThreshHold, ref strError);
+                            sPrefGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyid, objPref.iTag, iLedgerOfTagid, ref bIsPromoter, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref strError);
 
                             if (string.IsNullOrWhiteSpace(sPrefGSTIN))
                             {
@@ -238,10 +238,10 @@ namespace NorvaRa.Controllers
                         string sPrefGSTIN = string.Empty;
                         string sMultiCompanyAddress = string.Empty;
                         bool bIsPromoter = false;
-                        decimal sAggregateTurnOver = default(decimal);
-                        decimal sThreshHold = default(decimal);
+                        decimal dAggregateTurnOverLFY = default(decimal);
+                        decimal dAggregateTurnOverAprJun = default(decimal);
                         Int32 iLedgerOfTagid1 = foptMultyEntiyTag;
-                        sPrefGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyid, objPref.iTag, iLedgerOfTagid1, ref bIsPromoter, ref sAggregateTurnOver, ref sThreshHold, ref strError);
+                        sPrefGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyid, objPref.iTag, iLedgerOfTagid1, ref bIsPromoter, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref strError);
                         if (string.IsNullOrWhiteSpace(sPrefGSTIN))
                         {
                             string strValidationMsg = strMultiEntityName + " Selected tag (" + strMultiEntityName + ") GSTIN can not be empty.";
@@ -349,10 +349,10 @@ namespace NorvaRa.Controllers
                         string sPrefGSTIN = string.Empty;
                         string sMultiCompanyAddress = string.Empty;
                         bool bIsPromoter = false;
-                        decimal sAggregateTurnOver = default(decimal);
-                        decimal sThreshHold = default(decimal);
+                        decimal dAggregateTurnOverLFY = default(decimal);
+                        decimal dAggregateTurnOverAprJun = default(decimal);
                         Int32 iLedgerOfTagid = foptMultyEntiyTag;
-                        sPrefGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyid, objPref.iTag, iLedgerOfTagid, ref bIsPromoter, ref sAggregateTurnOver, ref sThreshHold, ref strError);
+                        sPrefGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyid, objPref.iTag, iLedgerOfTagid, ref bIsPromoter, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref strError);
                         if (string.IsNullOrWhiteSpace(sPrefGSTIN))
                         {
                             string strValidationMsg = strMultiEntityName + " Selected tag (" + strMultiEntityName + ") GSTIN can not be empty.";

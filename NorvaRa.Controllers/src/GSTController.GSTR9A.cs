@@ -146,9 +146,9 @@ namespace NorvaRa.Controllers
                             string ssPrefGSTIN = string.Empty;
                             string strMultiEntityCmpGSTIN = string.Empty;
                             bool bIsGroup = false;
-                            decimal TO = 0, STO = 0;
+                            decimal dAggregateTurnOverLFY = 0, dAggregateTurnOverAprJun = 0;
                             int multiEntityItemTagId = foptMultyEntiyTag;
-                            ssPrefGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyid, objPref.iTag, multiEntityItemTagId, ref bIsGroup, ref TO, ref STO, ref strMsg);
+                            ssPrefGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyid, objPref.iTag, multiEntityItemTagId, ref bIsGroup, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref strMsg);
                             if (string.IsNullOrWhiteSpace(ssPrefGSTIN))
                             {
                                 string strMesg = tbName + " Selected tag (" + tbName + ") GSTIN can not be empty.";
@@ -218,8 +218,9 @@ namespace NorvaRa.Controllers
 
             sPrefGSTIN = string.Empty;
             decimal CRDecimal = 0;
-            // The turnover passed to the export is the tag's TO value when a tag is set. Otherwise
-            // it is the preferences' aggregate turnover of the last financial year.
+            // The turnover passed to the export is the tag's last-financial-year turnover
+            // (dAggregateTurnOverLFY) when a tag is set. Otherwise it is the preferences'
+            // aggregate turnover of the last financial year.
             if (objPref.iTag > 0)
             {
                 List<TagDetails> lstTagDetails = objBLPreferences.GetTagsData(iCompanyid, objPref.iTag, ref strMasterName);
@@ -231,16 +232,16 @@ namespace NorvaRa.Controllers
                         string ssPrefGSTIN = string.Empty;
                         string strMultiEntityCmpGSTIN = string.Empty;
                         bool bIsGroup = false;
-                        decimal TO = 0, STO = 0;
+                        decimal dAggregateTurnOverLFY = 0, dAggregateTurnOverAprJun = 0;
                         int multiEntityItemTagId = foptMultyEntiyTag;
-                        ssPrefGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyid, objPref.iTag, multiEntityItemTagId, ref bIsGroup, ref TO, ref STO, ref strMasterName);
+                        ssPrefGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyid, objPref.iTag, multiEntityItemTagId, ref bIsGroup, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref strMasterName);
                         // When the tag GSTIN is empty, the export still continues with an empty
                         // GSTIN.
                         if (string.IsNullOrWhiteSpace(ssPrefGSTIN))
                         {
                             string strMesg = tbName + " Selected tag (" + tbName + ") GSTIN can not be empty.";
                         }
-                        CRDecimal = TO;
+                        CRDecimal = dAggregateTurnOverLFY;
                         strMultiEntityCompName = objBLGen.GetMultiEnityTagGSTINIsGroupCmpName(iCompanyid, objPref.iTag, multiEntityItemTagId, ref strMasterName);
                         sPrefGSTIN = ssPrefGSTIN;
                     }

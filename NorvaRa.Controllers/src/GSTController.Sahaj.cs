@@ -108,16 +108,16 @@ namespace NorvaRa.Controllers
             if (objPref.iTag > 0)
             {
                 bool tagGSTINIsGroup = false;
-                decimal tagGSTINGroupTurnOver = 0;
-                decimal tagGSTINGroupMax = 0;
+                decimal dAggregateTurnOverLFY = 0;
+                decimal dAggregateTurnOverAprJun = 0;
 
                 sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(
                             iCompanyId,
                             objPref.iTag,
                             objRetSes.iTag,
                             ref tagGSTINIsGroup,
-                            ref tagGSTINGroupTurnOver,
-                            ref tagGSTINGroupMax,
+                            ref dAggregateTurnOverLFY,
+                            ref dAggregateTurnOverAprJun,
                             ref strError);
 
                 objPref.sGSTIN = sGSTIN;

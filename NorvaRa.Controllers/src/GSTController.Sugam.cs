@@ -88,9 +88,9 @@ namespace NorvaRa.Controllers
             {
                 // Multi Entity Preferences
                 bool bIsGroup = false;
-                decimal decTotalValue = 0, decTotalTax = 0;
+                decimal dAggregateTurnOverLFY = 0, dAggregateTurnOverAprJun = 0;
 
-                sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objPref.iTag, objSta.iTag, ref bIsGroup, ref decTotalValue, ref decTotalTax, ref strError);
+                sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objPref.iTag, objSta.iTag, ref bIsGroup, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref strError);
                 objPref.sGSTIN = sGSTIN;
                 iPrefPOSCode = objBLGen.GetMultiEnityTagStateIsGroup(iCompanyId, objPref.iTag, objSta.iTag, ref bIsGroup, ref strError);
 

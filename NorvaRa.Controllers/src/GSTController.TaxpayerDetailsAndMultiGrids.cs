@@ -443,14 +443,14 @@ namespace NorvaRa.Controllers
                 int iTag = objPref.iTag;
 
                 bool bIsGroup = false;
-                decimal iCompanyId1 = 0;
-                decimal iCompanyStatus = 0;
+                decimal dAggregateTurnOverLFY = 0;
+                decimal dAggregateTurnOverAprJun = 0;
                 strError = string.Empty;
                 
-                sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, iTag, iTagMasterId, ref bIsGroup,ref iCompanyId1, ref iCompanyStatus, ref strError);
+                sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, iTag, iTagMasterId, ref bIsGroup,ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref strError);
 
                 string iTypeofTaxpayerValue = string.Empty;
-                iTypeofTaxpayer = objBLGen.GetMETagTypeofTaxpayersGSTIN(iCompanyId, iTag, iTagMasterId, ref iTypeofTaxpayerValue, ref strError,ref iCompanyId1, ref iCompanyStatus);
+                iTypeofTaxpayer = objBLGen.GetMETagTypeofTaxpayersGSTIN(iCompanyId, iTag, iTagMasterId, ref iTypeofTaxpayerValue, ref strError,ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun);
              }
             return Json(new { sGSTIN = sGSTIN, iTypeOfTaxPayers = iTypeofTaxpayer });
         }
