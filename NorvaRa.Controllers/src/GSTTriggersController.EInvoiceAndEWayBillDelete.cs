@@ -67,9 +67,9 @@ namespace NorvaRa.Controllers
                 }
                 int iTagId = objBLGen.GetFATagByVoucherNo(iVoucherType, sVoucherNo, ref sRetMessage);
                 bool bIsGroupTag = false;
-                decimal dTagSeqFrom = 0;
-                decimal dTagSeqTo = 0;
-                string sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(CompID, objPref.iTag, iTagId, ref bIsGroupTag, ref dTagSeqFrom, ref dTagSeqTo, ref sRetMessage);
+                decimal dAggregateTurnOverLFY = 0;
+                decimal dAggregateTurnOverAprJun = 0;
+                string sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(CompID, objPref.iTag, iTagId, ref bIsGroupTag, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref sRetMessage);
 
                 sRetMessage = string.Empty;
                 GSTEInvoice gSTEInvoice = objBLGen.GetEInvoiceTagCredentialsByGSTIN(CompID, sGSTIN, ref sRetMessage);
@@ -222,9 +222,9 @@ namespace NorvaRa.Controllers
                 }
                 int iTagId = objBLGen.GetFATagByVoucherNo(iVoucherType, sVoucherNo, ref sRetMessage);
                 bool bIsGroupTag = false;
-                decimal dTagSeqFrom = 0;
-                decimal dTagSeqTo = 0;
-                sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(CompID, objPref.iTag, iTagId, ref bIsGroupTag, ref dTagSeqFrom, ref dTagSeqTo, ref sRetMessage);
+                decimal dAggregateTurnOverLFY = 0;
+                decimal dAggregateTurnOverAprJun = 0;
+                sGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(CompID, objPref.iTag, iTagId, ref bIsGroupTag, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref sRetMessage);
             }
             else
             {

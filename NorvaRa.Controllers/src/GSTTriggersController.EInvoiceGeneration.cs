@@ -317,10 +317,10 @@ namespace NorvaRa.Controllers
                                 TagFlag = true;
 
                                 bool bGroupByBillToShipTo = false;
-                                decimal iBillTo = 0;
-                                decimal iShipTo = 0;
+                                decimal dAggregateTurnOverLFY = 0;
+                                decimal dAggregateTurnOverAprJun = 0;
                                 //Get [Multi Entity : Tag Grand GSTIN? IsGroup?]
-                                var SelectedTagGrandGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objPref.iTag, iFATag, ref bGroupByBillToShipTo, ref iBillTo, ref iShipTo, ref sErrorMsg);
+                                var SelectedTagGrandGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objPref.iTag, iFATag, ref bGroupByBillToShipTo, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref sErrorMsg);
                                 sErrorMsg = string.Empty;
                                 //Get EInvoice Tag Credentials
                                 objGSTEInvoice = objBLGen.GetEInvoiceTagCredentialsByGSTIN(iCompanyId, SelectedTagGrandGSTIN, ref sErrorMsg);
@@ -773,9 +773,9 @@ namespace NorvaRa.Controllers
                                     else
                                     {
                                         string sGSTIN = string.Empty;
-                                        decimal iBillTo = 0, iShipTo = 0;
+                                        decimal dAggregateTurnOverLFY = 0, dAggregateTurnOverAprJun = 0;
 
-                                        int typeoftaxpayer = objBLGen.GetMETagTypeofTaxpayersGSTIN(iCompanyId, objPref.iTag, iFATag, ref sGSTIN, ref sErrorMsg, ref iBillTo, ref iShipTo);
+                                        int typeoftaxpayer = objBLGen.GetMETagTypeofTaxpayersGSTIN(iCompanyId, objPref.iTag, iFATag, ref sGSTIN, ref sErrorMsg, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun);
                                         if (typeoftaxpayer == 5)
                                         {
                                             objeInvTranDtls.EcmGstin = sGSTIN;

@@ -304,9 +304,9 @@ namespace NorvaRa.Controllers
                                 }
 
                                 bool bIsGroup = false;
-                                decimal dMinAmount = 0;
-                                decimal dMinPcent = 0;
-                                string spGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objPref.iTag, iFATag, ref bIsGroup, ref dMinAmount, ref dMinPcent, ref sError);
+                                decimal dAggregateTurnOverLFY = 0;
+                                decimal dAggregateTurnOverAprJun = 0;
+                                string spGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objPref.iTag, iFATag, ref bIsGroup, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref sError);
 
                                 sError = string.Empty;
                                 GSTEInvoice objTagEInvoice = objBLGen.GetEInvoiceTagCredentialsByGSTIN(iCompanyId, spGSTIN, ref sError);

@@ -354,9 +354,9 @@ namespace NorvaRa.Controllers
                                                     if (iTagId > 0)
                                                     {
                                                         bool bIsGroup = false;
-                                                        decimal dThreshold = 0;
-                                                        decimal dSecThreshold = 0;
-                                                        string sMultiEntGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objPref.iTag, iTagId, ref bIsGroup, ref dThreshold, ref dSecThreshold, ref sValidation);
+                                                        decimal dAggregateTurnOverLFY = 0;
+                                                        decimal dAggregateTurnOverAprJun = 0;
+                                                        string sMultiEntGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objPref.iTag, iTagId, ref bIsGroup, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref sValidation);
                                                         sValidation = string.Empty;
                                                         GSTEInvoice objgsteinvoice = objBLGen.GetEInvoiceTagCredentialsByGSTIN(iCompanyId, sMultiEntGSTIN, ref sValidation);
                                                         if (objgsteinvoice.iTagMasterId > 0)
@@ -869,9 +869,9 @@ namespace NorvaRa.Controllers
                                                     if (iTagId > 0)
                                                     {
                                                         bool bIsGroup = false;
-                                                        decimal dThreshold = 0;
-                                                        decimal dSecThreshold = 0;
-                                                        sEWBGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objPref.iTag, iTagId, ref bIsGroup, ref dThreshold, ref dSecThreshold, ref sValidation);
+                                                        decimal dAggregateTurnOverLFY = 0;
+                                                        decimal dAggregateTurnOverAprJun = 0;
+                                                        sEWBGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objPref.iTag, iTagId, ref bIsGroup, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref sValidation);
                                                     }
                                                 }
                                                 else
@@ -1173,9 +1173,9 @@ namespace NorvaRa.Controllers
                                 if (bEInvoice)
                                 {
                                     bool bIsGroup = false;
-                                    decimal dThreshold = 0;
-                                    decimal dSecThreshold = 0;
-                                    string sMultiEntGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objPref.iTag, iMETag, ref bIsGroup, ref dThreshold, ref dSecThreshold, ref sValidation);
+                                    decimal dAggregateTurnOverLFY = 0;
+                                    decimal dAggregateTurnOverAprJun = 0;
+                                    string sMultiEntGSTIN = objBLGen.GetMultiEnityTagGSTINIsGroup(iCompanyId, objPref.iTag, iMETag, ref bIsGroup, ref dAggregateTurnOverLFY, ref dAggregateTurnOverAprJun, ref sValidation);
                                     sValidation = string.Empty;
                                     GSTEInvoice objgsteinvoice = objBLGen.GetEInvoiceTagCredentialsByGSTIN(iCompanyId, sMultiEntGSTIN, ref sValidation);
                                     if (objgsteinvoice != null && objgsteinvoice.iTagMasterId > 0)
