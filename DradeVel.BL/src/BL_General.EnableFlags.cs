@@ -681,11 +681,11 @@ namespace DradeVel.BL
             {
                 // The following command is used for granting permission for 
                 // IIS_USRS group with the following permissions.
-                // (OI)(CI) F - For applying the permissions to all the child folders and files inside that folder.
+                // (AD) - For creating a folder (the Desktop folder) inside that folder, and nothing more.
 
                 System.Diagnostics.Process p = new System.Diagnostics.Process();
                 p.StartInfo.FileName = "icacls.exe";
-                p.StartInfo.Arguments = "\"" + strFolder + "\" /grant IIS_IUSRS:(OI)(CI)(F)";
+                p.StartInfo.Arguments = "\"" + strFolder + "\" /grant IIS_IUSRS:(AD)";
                 p.StartInfo.CreateNoWindow = true;
                 p.StartInfo.UseShellExecute = false;
                 p.Start();
@@ -702,13 +702,13 @@ namespace DradeVel.BL
             {
                 DirectoryInfo dInfo = new DirectoryInfo(fullPath);
                 DirectorySecurity dSecurity = dInfo.GetAccessControl();
-                dSecurity.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null), FileSystemRights.FullControl,
-                    InheritanceFlags.ObjectInherit | InheritanceFlags.ContainerInherit, PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
+                dSecurity.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null), FileSystemRights.CreateDirectories,
+                    InheritanceFlags.None, PropagationFlags.None, AccessControlType.Allow));
                 dInfo.SetAccessControl(dSecurity);
                 DirectoryInfo dsInfo = new DirectoryInfo(fullPath);
                 DirectorySecurity dsSecurity = dInfo.GetAccessControl();
-                dsSecurity.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl,
-                    InheritanceFlags.ObjectInherit | InheritanceFlags.ContainerInherit, PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
+                dsSecurity.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.CreateDirectories,
+                    InheritanceFlags.None, PropagationFlags.None, AccessControlType.Allow));
                 dsInfo.SetAccessControl(dsSecurity);
             }
             catch (Exception ex)
