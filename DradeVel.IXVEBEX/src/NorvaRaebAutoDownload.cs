@@ -123,7 +123,7 @@ namespace DradeVel.IXVEBEX
                 {
                     wcFgst.DownloadProgressChanged += new DownloadProgressChangedEventHandler(wcFgst_DownloadProgressChanged);
                     wcFgst.DownloadFileCompleted += new System.ComponentModel.AsyncCompletedEventHandler(wcFgst_DownloadFileCompleted);
-                    wcFgst.DownloadFile(new Uri("http://www.updates.example/gst/NorvaRa.msi"), sDownloadPath);
+                    wcFgst.DownloadFile(new Uri("https://www.updates.example/gst/NorvaRa.msi"), sDownloadPath);
                 }
 
                 if (File.Exists(sDownloadPath))

@@ -153,7 +153,7 @@ namespace ValreNixUpdater
                 {
                     wc.DownloadProgressChanged += wcFgst_DownloadProgressChanged;
                     wc.DownloadFileCompleted += wcFgst_DownloadFileCompleted;
-                    wc.DownloadFileAsync(new Uri("http://download.example/pc/NorvaRa.msi"), sPath);
+                    wc.DownloadFileAsync(new Uri("https://download.example/pc/NorvaRa.msi"), sPath);
                 }
             }
         }
@@ -322,7 +322,7 @@ namespace ValreNixUpdater
                 {
                     wc.DownloadProgressChanged += wcFLS_DownloadProgressChanged;
                     wc.DownloadFileCompleted += wcFLS_DownloadFileCompleted;
-                    wc.DownloadFileAsync(new Uri("http://download.example/pc/ValreNixSetup.zip"), sPath);
+                    wc.DownloadFileAsync(new Uri("https://download.example/pc/ValreNixSetup.zip"), sPath);
                 }
             }
         }
