@@ -2540,8 +2540,8 @@ namespace Focus.CoreTransaction.UI
             }
         }
         /// <summary>
-        /// Runs on the UI thread. It re-enables the buttons, pairs the statement with the vouchers
-        /// and shows any worker message.
+        /// Runs on the UI thread. It re-enables the buttons that the user's actions allow, pairs
+        /// the statement with the vouchers and shows any worker message.
         /// </summary>
         private void WorkerCompleted_LoadDetails(object sender, RunWorkerCompletedEventArgs e)
         {
@@ -2553,10 +2553,10 @@ namespace Focus.CoreTransaction.UI
                     SetValidationMessage(true, m_strWorkerErrorMsg);
                 }
                 btnSelectMatchedData.IsEnabled = true;
-                btnLoad.IsEnabled = true;
-                btnCustomize.IsEnabled = true;
+                btnLoad.IsEnabled = LoadActions(MenuActions.LOAD);
+                btnCustomize.IsEnabled = LoadActions(MenuActions.ACCOMP_VIEW_CUSTOMIZECOLUMNS);
                 btnCancel.IsEnabled = true;
-                btnPost.IsEnabled = true;
+                btnPost.IsEnabled = LoadActions(MenuActions.POST_TO_VOUCHER);
                 ctrlLoadAnimation.Visibility = System.Windows.Visibility.Hidden;
                 BindToGrids(m_objBankData, (Object[][])m_objBankReconciliationDtls.DataArray);
 
@@ -2639,10 +2639,10 @@ namespace Focus.CoreTransaction.UI
             try
             {
                 btnSelectMatchedData.IsEnabled = true;
-                btnLoad.IsEnabled = true;
-                btnCustomize.IsEnabled = true;
+                btnLoad.IsEnabled = LoadActions(MenuActions.LOAD);
+                btnCustomize.IsEnabled = LoadActions(MenuActions.ACCOMP_VIEW_CUSTOMIZECOLUMNS);
                 btnCancel.IsEnabled = true;
-                btnPost.IsEnabled = true;
+                btnPost.IsEnabled = LoadActions(MenuActions.POST_TO_VOUCHER);
                 ctrlLoadAnimation.Visibility = System.Windows.Visibility.Hidden;
 
                 if (m_strWorkerErrorMsg.Length > 0)
