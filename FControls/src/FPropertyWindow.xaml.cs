@@ -802,7 +802,7 @@ namespace FControls
 									(grdMain.Children[iIndex + 1] as FTextBox).Text = objValue == null ? string.Empty : objValue.ToString();
 									else
 									{
-										pdProperty.SetValue(Data, (grdMain.Children[iIndex + 1] as FTextBox).Text);
+										pdProperty.SetValue(Data, pdProperty.Converter.ConvertFromString((grdMain.Children[iIndex + 1] as FTextBox).Text));
 									}
 								}
 								else if (grdMain.Children[iIndex + 1].GetType() == typeof(ComboBox))
