@@ -100,8 +100,18 @@ namespace FControls
         {
             if (txtString.Text.Trim().Length > 0)
             {
-                // A malformed pattern makes the Regex constructor throw ArgumentException.
-                Regex regexExp = new Regex(txtRExpression.Text);
+                // A malformed pattern makes the Regex constructor throw ArgumentException; its
+                // message is shown and the check fails.
+                Regex regexExp;
+                try
+                {
+                    regexExp = new Regex(txtRExpression.Text);
+                }
+                catch (ArgumentException ex)
+                {
+                    MessageBox.Show(ex.Message);
+                    return false;
+                }
                 if (regexExp.IsMatch(txtString.Text))
                 {
                     
@@ -216,7 +226,16 @@ namespace FControls
             // pattern that can match empty text reports it as valid.
             if (txtRExpression.Text.Trim().Length > 0)
             {
-                Regex regexExp = new Regex(txtRExpression.Text);
+                Regex regexExp;
+                try
+                {
+                    regexExp = new Regex(txtRExpression.Text);
+                }
+                catch (ArgumentException ex)
+                {
+                    MessageBox.Show(ex.Message);
+                    return;
+                }
                 if (regexExp.IsMatch(txtString.Text))
                 {
                     MessageBox.Show("Valid String");
