@@ -78,7 +78,14 @@ namespace NorvaRa.Controllers
             {
                 if (!String.IsNullOrWhiteSpace(sOTP))
                 {
-                    return Json(new af<bool, string>(true, ""));
+                    GSTNResult<Focus.GSTN.API.Models.Auth.AuthTokenResponseModel> objResult = new GSTNAuthentication(gstin, userid).RequestAuthToken(sOTP);
+                    if (objResult.Data != null && objResult.Data.status_cd == "1")
+                    {
+                        objBLGen.SaveAPIDetails(CompanyId, gstin, userid, fp, "Request for AuthToken", "AUTHTOKEN", "", "1", Environment.MachineName, DateTime.Now, true);
+                        return Json(new af<bool, string>(new BLGSPAPI().SaveSession(CompanyId, gstin, userid, objResult.Data.auth_token, objResult.Data.sek, objResult.Data.expiry) > 0, ""));
+                    }
+                    objBLGen.SaveAPIDetails(CompanyId, gstin, userid, fp, "Request for AuthToken", "AUTHTOKEN", "", "0", Environment.MachineName, DateTime.Now, true);
+                    return Json(new af<bool, string>(false, string.IsNullOrEmpty(objResult.Message) ? "OTP not verified" : objResult.Message));
                 }
             }
             catch (Exception ex)

@@ -263,5 +263,14 @@ namespace Focus.Tests.Web
             object objData = ((JsonResult)WebSession.Make(() => new GSTController()).FileGSTR1(1, "April 2024", "29AAACB1234B1Z5")).Data;
             Assert.Equal("Invalid client details.", objData.GetType().GetProperty("message").GetValue(objData, null));
         }
+
+        // The OTP sign-in's verification (VerifyOTP) asks the GST network for the session's auth
+        // token with the OTP typed; an OTP the network does not take (here none answers) is not verified.
+        [Fact]
+        public void OTPNotTakenByNetworkIsNotVerified()
+        {
+            af<bool, string> objAnswer = (af<bool, string>)((JsonResult)WebSession.Make(() => new GSTController()).VerifyOTP(1, "29AAACB1234B1Z5", "user", "042024", "123456")).Data;
+            Assert.False(objAnswer.Item1);
+        }
     }
 }
