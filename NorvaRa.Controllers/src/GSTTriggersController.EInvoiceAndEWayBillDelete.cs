@@ -143,8 +143,6 @@ namespace NorvaRa.Controllers
                     EInvAPIHeader.iVoucherType = iVoucherType;
                     EInvAPIHeader.sVoucherNo = sVoucherNo;
                     EInvAPIHeader.sCompanyCode = FConvert.CompanyCodeFromId(CompID);
-                    EInvAPIHeader.sUserName = gSTEInv.sUserName;
-                    EInvAPIHeader.sPassword = gSTEInv.sPassword;
                     EInvAPIHeader.sGSTIN = gSTEInv.sGSTIN;
                     EInvAPIHeader.sAPIaction = "CANCEL";
                     objCallData = new DradeVel.DataStructs.EInvoiceAPICall();
@@ -308,6 +306,27 @@ namespace NorvaRa.Controllers
 
                 int iStatus = 0;
                 DradeVel.DataStructs.EWBResponse eWBResponse = null;
+
+                // The portal credentials stay on the server: the header posted back gets them here,
+                // from the e-invoice preferences (a multi-entity tag's by the header's GSTIN).
+                if (!string.IsNullOrWhiteSpace(eInvoiceAPI))
+                {
+                    DradeVel.DataStructs.EInvoiceAPICall objCallData = JsonConvert.DeserializeObject<DradeVel.DataStructs.EInvoiceAPICall>(eInvoiceAPI);
+                    if (objCallData != null && objCallData.sHeader != null)
+                    {
+                        string sError = string.Empty;
+                        GSTPreferences objGSTPref = objBLPreferences.GetPreferencesDetails(iCompanyId, FConvert.GetYearId(iCompanyId), ref sError);
+                        GSTEInvoice gSTEInv = objBLPreferences.GetEInvoiceDetails(iCompanyId, ref sError);
+                        GSTEInvoice gSTEInvoice = objGSTPref.iTag > 0 ? objBLGen.GetEInvoiceTagCredentialsByGSTIN(iCompanyId, objCallData.sHeader.sGSTIN, ref sError) : null;
+                        if (gSTEInvoice != null && gSTEInvoice.iTagMasterId > 0)
+                        {
+                            gSTEInv = gSTEInvoice;
+                        }
+                        objCallData.sHeader.sUserName = gSTEInv.sUserName;
+                        objCallData.sHeader.sPassword = gSTEInv.sPassword;
+                        eInvoiceAPI = JsonConvert.SerializeObject(objCallData);
+                    }
+                }
 
                 if (!string.IsNullOrWhiteSpace(eWaybillAPI))             // eWaybillAPI has data
                 {

@@ -444,8 +444,6 @@ namespace NorvaRa.Controllers
                                                 oEInvoiceAPI.iVoucherType = iVoucherType;
                                                 oEInvoiceAPI.sVoucherNo = sVoucherNo;
                                                 oEInvoiceAPI.sCompanyCode = FConvert.CompanyCodeFromId(iCompanyId);
-                                                oEInvoiceAPI.sUserName = objEInvDetails.sUserName;
-                                                oEInvoiceAPI.sPassword = objEInvDetails.sPassword;
                                                 oEInvoiceAPI.sGSTIN = objEInvDetails.sGSTIN;
                                                 oEInvoiceAPI.sAPIaction = "CANCEL";
 
