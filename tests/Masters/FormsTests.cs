@@ -22,10 +22,16 @@ namespace Focus.Tests.Masters
         [Fact]
         public void SearchComparesEachFieldAsTheConditionSays()
         {
-            Assert.Equal("LOWER(vsCrm_Lead.sName) Like LOWER(N'ab%')  or LOWER(sCity) Like LOWER(N'ab%') ",
+            Assert.Equal("LOWER(vsCrm_Lead.sName) Like LOWER(N'ab%')  or LOWER([sCity]) Like LOWER(N'ab%') ",
                 Filter(new[] { "sName", "sCity" }, "ab", Searchcondition.StartsWith));
-            Assert.Equal("LOWER(sCity)=LOWER( N'ab')", Filter(new[] { "sCity" }, "ab", Searchcondition.Equalsto));
-            Assert.Equal("LOWER(sCity) Like LOWER(N'%ab%') ", Filter(new[] { "sCity" }, "ab", (Searchcondition)9));
+            Assert.Equal("LOWER([sCity])=LOWER( N'ab')", Filter(new[] { "sCity" }, "ab", Searchcondition.Equalsto));
+            Assert.Equal("LOWER([sCity]) Like LOWER(N'%ab%') ", Filter(new[] { "sCity" }, "ab", (Searchcondition)9));
+        }
+
+        [Fact]
+        public void SearchFieldNameIsQuotedAsOneColumn()
+        {
+            Assert.Equal("LOWER([sCode]]) or (1=1])=LOWER( N'ab')", Filter(new[] { "sCode]) or (1=1" }, "ab", Searchcondition.Equalsto));
         }
 
         [Fact]
