@@ -38,24 +38,24 @@ namespace Focus.Common.BL
                 sSQL = string.Format("delete from  cCore_RibbonButtons where iGroupId in (select iGroupId  from  cCore_RibbonGroups where iRibbonId  in (select iRibbonId  from cCore_Ribbon where iUserId={0} and sFormName=@p1))",iUserId);
                 objDBCom = objDb.GetSqlStringCommand(sSQL);
                 objDb.AddInParameter(objDBCom, "@p1", DbType.String, objData.FormName ?? string.Empty);
-                objDb.ExecuteNonQuery(objDBCom);
+                objDb.ExecuteNonQuery(objDBCom, objTrans);
                 sSQL = string.Format("delete from cCore_RibbonGroups where iRibbonId in (select iRibbonId  from cCore_Ribbon where iUserId={0} and sFormName=@p1)",iUserId);
                 objDBCom = objDb.GetSqlStringCommand(sSQL);
                 objDb.AddInParameter(objDBCom, "@p1", DbType.String, objData.FormName ?? string.Empty);
-                objDb.ExecuteNonQuery(objDBCom);
+                objDb.ExecuteNonQuery(objDBCom, objTrans);
                 sSQL = string.Format("delete from cCore_Ribbon where iUserId={0} and sFormName=@p1",iUserId);
                 objDBCom = objDb.GetSqlStringCommand(sSQL);
                 objDb.AddInParameter(objDBCom, "@p1", DbType.String, objData.FormName ?? string.Empty);
-                objDb.ExecuteNonQuery(objDBCom);
+                objDb.ExecuteNonQuery(objDBCom, objTrans);
 
                 // Creating new Ribbon for that user, with the given form
                 sSQL1 = string.Format("Insert into cCore_Ribbon (sFormName,iUserId) \r\n                Values (@p1,{0});SELECT @@IDENTITY",iUserId);
                 objDBCom = objDb.GetSqlStringCommand(sSQL1);
                 objDb.AddInParameter(objDBCom, "@p1", DbType.String, objData.FormName ?? string.Empty);
-                iRibbonId = Convert.ToInt32(objDb.ExecuteScalar(objDBCom));
+                iRibbonId = Convert.ToInt32(objDb.ExecuteScalar(objDBCom, objTrans));
 
-                // A null RibbonGroup array throws here and lands in the catch, after the old
-                // layout has already been deleted.
+                // A null RibbonGroup array throws here and lands in the catch, whose rollback
+                // restores the old layout.
                 for (i = 0; i < objData.RibbonGroup.Length; i++)
                 {
                     objDBCom = (DbCommand)objDb.DbProviderFactory.CreateCommand();
@@ -64,7 +64,7 @@ namespace Focus.Common.BL
                     objDBCom = objDb.GetSqlStringCommand(sSQL1);
                     // The new group's identity is held in iFormId and becomes the iGroupId of
                     // every button inserted for this group.
-                    iFormId = Convert.ToInt32(objDb.ExecuteScalar(objDBCom));
+                    iFormId = Convert.ToInt32(objDb.ExecuteScalar(objDBCom, objTrans));
 
                     //inserting the empty buttons, if they are expanded by the user.
                     for (k = 0; k < objData.RibbonGroup[i].RibbonFormButtons.Length; k++)
@@ -77,9 +77,10 @@ namespace Focus.Common.BL
                         objDb.AddInParameter(objDBCom, "@p2", DbType.String, objData.RibbonGroup[i].RibbonFormButtons[k].Content ?? string.Empty);
                         objDb.AddInParameter(objDBCom, "@p3", DbType.String, objData.RibbonGroup[i].RibbonFormButtons[k].BGImageSource ?? string.Empty);
                         objDb.AddInParameter(objDBCom, "@p4", DbType.String, objData.RibbonGroup[i].RibbonFormButtons[k].ImageSource ?? string.Empty);
-                        objDb.ExecuteScalar(objDBCom);
+                        objDb.ExecuteScalar(objDBCom, objTrans);
                     }
                 }
+                objTrans.Commit();
             }
             catch (Exception exp)
             {
