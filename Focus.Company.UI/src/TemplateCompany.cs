@@ -335,16 +335,17 @@ namespace Focus.Company.UI
                 }
                 else
                 {
-                    // Returns early only for error 2 or when m_strErrorMsg, which DeleteCompany
-                    // and other helpers fill, is non-empty. Otherwise execution falls through to
-                    // the import steps.
+                    // The company was not created, so the import steps do not run. Error 2 is
+                    // reported as the existing database; any other failure that left no message
+                    // is reported as the company details not loading.
                     if (m_iErrorNo == 2)
                     {
                         strErrorMsg = strErrorMsg + GlobalPref.GetResourceValueResx("msgDbExisted");
                         return;
                     }
-                    if (!string.IsNullOrEmpty(m_strErrorMsg))
-                        return;
+                    if (strErrorMsg.Length == 0)
+                        strErrorMsg = "Errror Loading Company Details";
+                    return;
                 }
 
                 if (bWriteLog)
