@@ -2553,10 +2553,8 @@ namespace Focus.CoreTransaction.UI
                     SetValidationMessage(true, m_strWorkerErrorMsg);
                 }
                 btnSelectMatchedData.IsEnabled = true;
-                btnLoad.IsEnabled = LoadActions(MenuActions.LOAD);
-                btnCustomize.IsEnabled = LoadActions(MenuActions.ACCOMP_VIEW_CUSTOMIZECOLUMNS);
+                EnableDisableButtons();
                 btnCancel.IsEnabled = true;
-                btnPost.IsEnabled = LoadActions(MenuActions.POST_TO_VOUCHER);
                 ctrlLoadAnimation.Visibility = System.Windows.Visibility.Hidden;
                 BindToGrids(m_objBankData, (Object[][])m_objBankReconciliationDtls.DataArray);
 
@@ -2639,10 +2637,8 @@ namespace Focus.CoreTransaction.UI
             try
             {
                 btnSelectMatchedData.IsEnabled = true;
-                btnLoad.IsEnabled = LoadActions(MenuActions.LOAD);
-                btnCustomize.IsEnabled = LoadActions(MenuActions.ACCOMP_VIEW_CUSTOMIZECOLUMNS);
+                EnableDisableButtons();
                 btnCancel.IsEnabled = true;
-                btnPost.IsEnabled = LoadActions(MenuActions.POST_TO_VOUCHER);
                 ctrlLoadAnimation.Visibility = System.Windows.Visibility.Hidden;
 
                 if (m_strWorkerErrorMsg.Length > 0)
