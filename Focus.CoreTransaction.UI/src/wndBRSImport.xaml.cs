@@ -1940,7 +1940,7 @@ namespace Focus.CoreTransaction.UI
                             objBankReconciliationDtls.ScreenTypeId = Convert.ToInt16(m_objScreenTypeId);
                             objBankReconciliationDtls.ImportFileName = txtDataFilePath.Text;
                             m_objBRSPostDtls = objBankReconciliationDtls;
-                            BackgroundWorkerProcess_PostDetails();
+                            DoWork_PostDetails(null, null);
                             if (m_strWorkerErrorMsg != null && m_strWorkerErrorMsg.Length > 0)
                             {
                                 FMessageBox.Show(m_strWorkerErrorMsg, GlobalPref.GetResourceValueResx("msgErrorHead").ToString(), MessageBoxButton.OK, MessageBoxImage.Error);
