@@ -27,14 +27,20 @@ namespace Focus.CoreTransaction.UI
 
         private void btnok_Click(object sender, RoutedEventArgs e)
         {
-            // Empty or non-numeric text makes Convert.ToDecimal throw, and nothing here catches
-            // it. A negative value keeps the window open and leaves m_dBudgetValue unchanged.
-            if (Convert.ToDecimal((txtBudget.Text)) < 0)
+            // Empty, non-numeric or negative text keeps the window open and leaves m_dBudgetValue
+            // unchanged.
+            decimal dValue;
+            if (!decimal.TryParse(txtBudget.Text, out dValue))
+            {
+                FMessageBox.Show(GlobalPref.GetResourceValueResx("msgEnterCorrectValue").ToString());
+                return;
+            }
+            if (dValue < 0)
             {
                 FMessageBox.Show(GlobalPref.GetResourceValueResx("Budget_ValueShouldNotNegative").ToString());
                 return;
             }
-            m_dBudgetValue = Convert.ToDecimal((txtBudget.Text));
+            m_dBudgetValue = dValue;
             this.DialogResult = true;
             this.Close();
         }
