@@ -186,6 +186,17 @@ namespace Focus.CoreTransaction.UI
             objGridStockEntryCol.ColumnType = GridColumnType.TextBox;
             objGridStockEntryCol.DataType = ColumnDataType.Decimal;
             this.grdStockEntry.Columns.Add(objGridStockEntryCol);
+
+            // Column 2 holds the unit that grdStockEntry_CellLeave fills from the product's
+            // default base unit.
+            objGridStockEntryCol = new GridColumnDetails();
+            objGridStockEntryCol.HeaderText = "UnitId";
+            objGridStockEntryCol.Name = "UnitId";
+            objGridStockEntryCol.DataPropertyname = "UnitId";
+            objGridStockEntryCol.ColumnType = GridColumnType.TextBlock;
+            objGridStockEntryCol.DataType = ColumnDataType.Int;
+            objGridStockEntryCol.Hidden = true;
+            this.grdStockEntry.Columns.Add(objGridStockEntryCol);
             
             RefreshGrid();
         }
