@@ -60,13 +60,10 @@ namespace DradeVel.UI
                                 }
                                
                                 // PrevId persists between calls, so the field check runs only when
-                                // the selected type differs from the last one checked. When the
-                                // type is unchanged, strErrMsg stays as set by IsVoucherMapped and
-                                // no repeated error is shown.
+                                // the selected type differs from the last one that passed it. A
+                                // type that failed is checked, and its error shown, again.
                                 if(PrevId != i)
                                 {
-                                    PrevId = i;
-
                                     int iCategoriOfService = 0;
                                     List<IDNameTag> lstHeaderFlds = objBLGen.GetFieldsId(iLocId, iVoucherTypeId, "'ex_tp'", 1);
                                     if (lstHeaderFlds.ToList().Where(y => y.Tag == "ex_tp").ToList().Count > 0)
@@ -83,6 +80,8 @@ namespace DradeVel.UI
                                     }
 
                                     strErrMsg = objBLPref.TransTypeFieldsCheck(iLocId, i, iVoucherTypeId, iBookId, 0, iCategoriOfService);
+                                    if (strErrMsg == "")
+                                        PrevId = i;
                                 }
                                
                                 if (strErrMsg != "")
