@@ -278,7 +278,7 @@ namespace DradeVel.BL
             string sTagQry = string.Empty;
             try
             {
-                sTagQry = " " + (iTag > -1 ? "TDT.iTagValue  = " + iTagValue.ToString() + " " : "");
+                sTagQry = " " + (iTag > -1 ? "d.iFaTag  = " + iTagValue.ToString() + " " : "");
 
             }
             catch (Exception exc)

@@ -65,5 +65,13 @@ namespace Focus.Tests.DradeVelBL
             Assert.Equal(new[] { "I2" }, r.AvailableAcctsData.Select(x => x.InvNo));
             Assert.Equal(new[] { "N2" }, r.NotAvailableAcctsData.Select(x => x.InvNo));
         }
+
+        // The GSTR-1A report's tag filter, added to its books query, is on the voucher line's tag
+        // (the line table d that query joins), as the GSTR-1 filters are.
+        [Fact]
+        public void GSTR1ATagFilterIsOnTheVoucherLine()
+        {
+            Assert.Equal("d.iFaTag  = 5", new BLGSTR1A().GetTagQry(3, 5).Trim());
+        }
     }
 }
