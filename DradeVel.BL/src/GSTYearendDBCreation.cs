@@ -334,9 +334,9 @@ namespace DradeVel.BL
         }
 
         /// <summary>
-        /// Re-executes the stored definition of every view whose name contains vGST_EInvoice, as
-        /// long as the current year has a preferences row. Returns an empty string on success or
-        /// the exception message on failure.
+        /// Makes the next year's copy of every current-year view whose name contains
+        /// vGST_EInvoice and whose next-year copy is missing, as long as the current year has a
+        /// preferences row. Returns an empty string on success or the exception message on failure.
         /// </summary>
         public static string Einvoice_Views_YearWise(Database objDatabase, int iNextYearId, string sComcode, int iCompId, int iCurrentYearid)
         {
@@ -359,6 +359,15 @@ namespace DradeVel.BL
                                 {
                                     string sViewName = string.Empty;
                                     sViewName = dset.Tables[0].Rows[i][0].ToString();
+                                    // Only the current year's views are copied (not
+                                    // vGST_EInvoicePreferences nor other years' views), and only
+                                    // when the next year's copy, which TablesCreationYearWise
+                                    // makes first, is not there yet.
+                                    string sYearName = "_" + iCurrentYearid.ToString();
+                                    string sYearName2 = "_" + iNextYearId.ToString();
+                                    string sNextViewName = sViewName.EndsWith(sYearName) ? sViewName.Substring(0, sViewName.Length - sYearName.Length) + sYearName2 : string.Empty;
+                                    if (sNextViewName == string.Empty || dset.Tables[0].Rows.Cast<DataRow>().Any(x => x[0].ToString() == sNextViewName))
+                                        continue;
                                     string sql2 = "sp_helptext '" + sViewName.Replace("'", "''") + "'";
                                     DataSet dset2 = objDatabase.ExecuteDataSet(CommandType.Text, sql2);
                                     if (dset2 != null)
@@ -370,12 +379,10 @@ namespace DradeVel.BL
                                             {
                                                 Binding_Query += dset2.Tables[0].Rows[rowindex][0].ToString();
                                             }
-                                            // Unlike the year-end copy in TablesCreationYearWise,
-                                            // no year suffix is replaced here and
-                                            // vGST_EInvoicePreferences is not excluded. Each
-                                            // view's own definition is re-executed as-is, so any
-                                            // view that already exists makes the statement throw.
-                                            sqr1 = Binding_Query;
+                                            // The year suffix is replaced as in the year-end copy
+                                            // in TablesCreationYearWise, so the view is made under
+                                            // the next year's name over the next year's tables.
+                                            sqr1 = Binding_Query.Replace(sYearName, sYearName2);
                                             int iExe = objDatabase.ExecuteNonQuery(CommandType.Text, sqr1);
                                         }
                                     }
