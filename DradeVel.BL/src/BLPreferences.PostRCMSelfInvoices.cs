@@ -188,9 +188,10 @@ namespace DradeVel.BL
 
                         foreach (ClsRMCVoucherData item in lstMonthYear)
                         {
-                            // The delete list is built up across groups. Deletion runs at the
-                            // start of every group before that group's voucher is built, so the
-                            // same number can be passed to DeleteSInvVouchers more than once.
+                            // The replaced self invoice is deleted once, at the start of the
+                            // first group, before that group's voucher is built. The number is
+                            // cleared once the first group takes it (below), so later groups
+                            // neither delete it again nor reuse it.
                             if (!string.IsNullOrEmpty(sDelReverseChargeSelfInvNo))
                             {
                                 lstDelInvNo.Add(sDelReverseChargeSelfInvNo);
@@ -198,6 +199,7 @@ namespace DradeVel.BL
                             if (lstDelInvNo.Count > 0)
                             {
                                 int iRet = DeleteSInvVouchers(iVoucherType, lstDelInvNo, objTrVoucherW);
+                                lstDelInvNo.Clear();
                             }
 
                             List<ClsRMCVoucherData> lstVouch = new List<ClsRMCVoucherData>();
@@ -266,11 +268,13 @@ namespace DradeVel.BL
                                     objPre.Header.VoucherType = iVoucherType;
 
                                     // When a self invoice is being replaced, its old number is
-                                    // reused as DocNo so the document keeps its number. A new sVNo
-                                    // is still drawn above but is not used.
+                                    // reused as DocNo of the first group's voucher so the document
+                                    // keeps its number; the new sVNo drawn above is not used then.
+                                    // Later groups post under their own new sVNo.
                                     if (!string.IsNullOrEmpty(sDelReverseChargeSelfInvNo))
                                     {
                                         objPre.Header.DocNo = sDelReverseChargeSelfInvNo;
+                                        sDelReverseChargeSelfInvNo = null;
                                     }
                                     else { objPre.Header.DocNo = sVNo; }
 
