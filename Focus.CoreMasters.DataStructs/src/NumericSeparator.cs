@@ -16,10 +16,10 @@ namespace Focus.CoreMasters.DataStructs
         [Description("Default Global Preference")]
         DefaultGlobalPreference,
         [EnumMember]
-        [Description("##,##,###.00")]
+        [Description("#,###,###.00")]
         million,
         [EnumMember]
-        [Description("#,###,###.00")]
+        [Description("##,##,###.00")]
         Lakhs,
     }
 }

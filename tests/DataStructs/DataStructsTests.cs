@@ -107,6 +107,14 @@ namespace Focus.Tests.DataStructs
             Assert.Equal("1234567.50", RDCommon.InsertComma(1234567.5, 2, false));
         }
 
+        // Million groups every three digits; lakhs group the last three, then every two.
+        [Fact]
+        public void NumericSeparatorPatternsGroupAsTheirNames()
+        {
+            Assert.Equal("#,###,###.00", CoreMastersDS.NumericSeparator.million.Description());
+            Assert.Equal("##,##,###.00", CoreMastersDS.NumericSeparator.Lakhs.Description());
+        }
+
         [Fact]
         public void PreferenceNeverSetReadsAsOff()
         {
