@@ -269,13 +269,9 @@ namespace Focus.CoreTransaction.BL
         {
             try
             {
-                // An objDB already set by an earlier call is reused without checking iCompanyId.
-                // LoadSummary and LoadDetailsbyEmpId clear objDB when they finish, but
-                // LoadCustomization does not.
-                if (objDB == null)
-                {
-                    objDB = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
-                }
+                // The database is taken for iCompanyId on every call, as an earlier call may
+                // have left objDB on another company.
+                objDB = Focus.DatabaseFactory.DatabaseWrapper.GetDatabase(iCompanyId);
                 string StrCmd = string.Format("Select isnull(bMemoryDB,0) from tCore_Company_Details");
                 // A null bMemoryDB counts as false through isnull. Convert.ToBoolean takes the
                 // first row's value.

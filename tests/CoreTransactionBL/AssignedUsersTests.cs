@@ -1,6 +1,9 @@
 using System.Collections.Generic;
+using System.Reflection;
 using Focus.CoreTransaction.BL;
 using Focus.CoreTransaction.DataStructs;
+using Focus.Tests.Masters;
+using Microsoft.Practices.EnterpriseLibrary.Data;
 using Xunit;
 
 namespace Focus.Tests.CoreTransactionBL
@@ -26,6 +29,18 @@ namespace Focus.Tests.CoreTransactionBL
             AllocationBodyProgress[] arrLines = { new AllocationBodyProgress { TransactionId = 5 } };
             Assert.Equal(-1, new clsAssignedUsers().UpdateAllocatedStatusfromDesktop(arrLines, ref strError, 72));
             Assert.NotEmpty(strError);
+        }
+
+        // The memory database flag is read from the company asked, not from the database an
+        // earlier call of the same object opened for another company.
+        [Fact]
+        public void MemoryDbFlagIsNotReadFromTheCompanyOfAnEarlierCall()
+        {
+            var objDb = new MasterGenerationTests.NotedDb();
+            clsAssignedUsers objAssigned = new clsAssignedUsers();
+            typeof(clsAssignedUsers).GetField("objDB", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(objAssigned, new GenericDatabase("", objDb));
+            objAssigned.IsMemoryDb(72);
+            Assert.Empty(objDb.Sql);
         }
     }
 }

@@ -70,7 +70,7 @@ namespace Focus.Tests.Masters
             return objMasterGeneration;
         }
 
-        private sealed class NotedDb : DbProviderFactory
+        internal sealed class NotedDb : DbProviderFactory
         {
             public readonly List<string> Sql = new List<string>();
             public readonly DataTable Rows = new DataTable();
