@@ -91,6 +91,17 @@ namespace Focus.CoreTransaction.BL
                         // above.
                         objTransferBudget.ReviseNo = GetMaxRevisioNo(iCompanyId, BudgetId, ref strError);
                         drd.Close();
+                        // The body is that of the newest transfer made on this budget's confirmed
+                        // details.
+                        dbCmd = m_objDB.GetSqlStringCommand(@"select top 1 A.iReviseId from mCore_ReviseBudget A
+                                    join mCore_ReviseBudget_Details B on B.iReviseId = A.iReviseId
+                                    join mCore_ConfirmedBudget_Details C on C.iBudgetConfirmId = B.iBudgetConfirmId
+                                    join mCore_Budget_Revisions D on D.iRevisionId = C.iRevisionId
+                                    where D.iBudgetId = @Param0 and A.iType = @Param1
+                                    order by A.iReviseId desc");
+                        m_objDB.AddInParameter(dbCmd, "@Param0", DbType.Int32, BudgetId);
+                        m_objDB.AddInParameter(dbCmd, "@Param1", DbType.Int16, Convert.ToInt16(ReviseBudgetType.TransferBudget));
+                        iMasterId = Convert.ToInt32(m_objDB.ExecuteScalar(dbCmd));
                         objTransferBudget.lstTransferBudgetBody = LoadTransferBudgetDetails(iMasterId, iCompanyId).ToList();
                     }
                     else

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Data;
 using System.Reflection;
 using Focus.Common.DataStructs;
 using Focus.CoreTransaction.BL;
@@ -39,6 +40,33 @@ namespace Focus.Tests.CoreTransactionBL
             Assert.Null(objCheck.Invoke(new Budget(), new object[] { lstRows, string.Empty }));
             lstRows.Add(new BudgetDetails { AccountId = 4, Tag1 = 2, ProductId = 3 });
             Assert.Equal(2, ((List<string>)objCheck.Invoke(new Budget(), new object[] { lstRows, string.Empty })).Count);
+        }
+
+        // A budget's transfer is loaded from the budget's newest transfer (revise 7 here).
+        [Fact]
+        public void TransferBudgetLoadsTheRowsOfItsNewestTransfer()
+        {
+            var objDb = new NotedBudgetDb();
+            objDb.Scalar = strSql => strSql.Contains("Count(*)") ? 1 : strSql.Contains("top 1 A.iReviseId") ? (object)7 : null;
+            objDb.Rows = strSql => !strSql.Contains("where iReviseId=7") ? null : Table(
+                "iBudgetConfirmId,iAccountId,Account,iProductId,Product,iTag1,Tag1Name,iTag2,Tag2Name,iTag3,Tag3Name,fQuantity,fValue,iMainBudgetConfirmId",
+                new object[] { 11, 4, "Rent", 0, "", 0, "", 0, "", 0, "", 0m, -500m, 0 },
+                new object[] { 12, 5, "Travel", 0, "", 0, "", 0, "", 0, "", 0m, 500m, 11 });
+            string strError = string.Empty;
+            ReviseBudget objTransfer = objDb.Into(new Budget(), "m_objDB").LoadTransferBudget(72, 3, ref strError);
+            Assert.Equal("Travel", objTransfer.lstTransferBudgetBody[0].TransferBudgetTo.Account);
+        }
+
+        // A table of the given columns, typed as the first row's values.
+        internal static DataTable Table(string strColumns, params object[][] arrRows)
+        {
+            DataTable objTable = new DataTable();
+            string[] arrColumns = strColumns.Split(',');
+            for (int i = 0; i < arrColumns.Length; i++)
+                objTable.Columns.Add(arrColumns[i], arrRows[0][i].GetType());
+            foreach (object[] arrRow in arrRows)
+                objTable.Rows.Add(arrRow);
+            return objTable;
         }
     }
 }

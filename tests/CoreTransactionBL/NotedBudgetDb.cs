@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Data.SqlClient;
+using System.Reflection;
+using Microsoft.Practices.EnterpriseLibrary.Data;
+
+namespace Focus.Tests.CoreTransactionBL
+{
+    /// <summary>
+    /// A budget database whose commands are only noted: a scalar gives what Scalar answers for
+    /// the command's text and a read gives the rows Rows answers for it (none by default).
+    /// </summary>
+    internal sealed class NotedBudgetDb : DbProviderFactory
+    {
+        public readonly List<string> Sql = new List<string>();
+        public Func<string, object> Scalar = strSql => null;
+        public Func<string, DataTable> Rows = strSql => null;
+
+        public override DbCommand CreateCommand() { return new NotedCommand(this); }
+        public override DbConnection CreateConnection() { return new NotedConnection(this); }
+
+        /// <summary>Puts this database into the given private field of the object.</summary>
+        public T Into<T>(T objTarget, string strField)
+        {
+            typeof(T).GetField(strField, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(objTarget, new GenericDatabase("", this));
+            return objTarget;
+        }
+
+        public DbTransaction Transaction() { return new NotedTransaction(new NotedConnection(this)); }
+
+        private sealed class NotedCommand : DbCommand
+        {
+            private readonly NotedBudgetDb m_objDb;
+            private readonly DbParameterCollection m_colParameters = new SqlCommand().Parameters;
+            public NotedCommand(NotedBudgetDb objDb) { m_objDb = objDb; }
+            public override string CommandText { get; set; }
+            public override int CommandTimeout { get; set; }
+            public override CommandType CommandType { get; set; }
+            public override UpdateRowSource UpdatedRowSource { get; set; }
+            public override bool DesignTimeVisible { get; set; }
+            protected override DbConnection DbConnection { get; set; }
+            protected override DbTransaction DbTransaction { get; set; }
+            protected override DbParameterCollection DbParameterCollection => m_colParameters;
+            public override void Cancel() { }
+            public override void Prepare() { }
+            protected override DbParameter CreateDbParameter() { return new SqlParameter(); }
+            public override int ExecuteNonQuery() { m_objDb.Sql.Add(CommandText); return 1; }
+            public override object ExecuteScalar() { m_objDb.Sql.Add(CommandText); return m_objDb.Scalar(CommandText); }
+            protected override DbDataReader ExecuteDbDataReader(CommandBehavior eBehavior)
+            {
+                m_objDb.Sql.Add(CommandText);
+                return (m_objDb.Rows(CommandText) ?? new DataTable()).CreateDataReader();
+            }
+        }
+
+        private sealed class NotedConnection : DbConnection
+        {
+            private readonly NotedBudgetDb m_objDb;
+            private ConnectionState m_eState = ConnectionState.Closed;
+            public NotedConnection(NotedBudgetDb objDb) { m_objDb = objDb; }
+            public override string ConnectionString { get; set; }
+            public override string Database => "";
+            public override string DataSource => "";
+            public override string ServerVersion => "";
+            public override ConnectionState State => m_eState;
+            public override void ChangeDatabase(string strDatabase) { }
+            public override void Open() { m_eState = ConnectionState.Open; }
+            public override void Close() { m_eState = ConnectionState.Closed; }
+            protected override DbTransaction BeginDbTransaction(IsolationLevel eLevel) { return new NotedTransaction(this); }
+            protected override DbCommand CreateDbCommand() { return new NotedCommand(m_objDb); }
+        }
+
+        private sealed class NotedTransaction : DbTransaction
+        {
+            private readonly DbConnection m_objConnection;
+            public NotedTransaction(DbConnection objConnection) { m_objConnection = objConnection; }
+            protected override DbConnection DbConnection => m_objConnection;
+            public override IsolationLevel IsolationLevel => IsolationLevel.ReadCommitted;
+            public override void Commit() { }
+            public override void Rollback() { }
+        }
+    }
+}
