@@ -223,9 +223,8 @@ namespace Focus.CoreTransaction.BL
                 // Rows are paired by position. Even rows (0, 2, 4…) start a new body and fill its
                 // From side. Each odd row fills the To side of that same body. The reader must
                 // return each From row directly before its To row, which is the order
-                // ReSaveTransferBudgetDetails inserts them in. After each row the current body is
-                // added to the list, so one pair object is added once for its From row and again
-                // for its To row.
+                // ReSaveTransferBudgetDetails inserts them in. Each body is added to the list once,
+                // when its From row is read.
                 if (dRow % 2 == 0)
                 {
                     transferBudgetbody = new ReviseBudgetDetails();
@@ -244,6 +243,7 @@ namespace Focus.CoreTransaction.BL
                     transferBudgetFrom.Quantity = Convert.ToDecimal(drd["fQuantity"]);
                     transferBudgetFrom.BudgetValue = Convert.ToDecimal(drd["fValue"]);
                     transferBudgetbody.TransferBudgetFrom = transferBudgetFrom;
+                    reviseBudgetBody.Add(transferBudgetbody);
                 }
                 else
                 {
@@ -268,7 +268,6 @@ namespace Focus.CoreTransaction.BL
                     transferBudgetbody.TransferBudgetTo = transferBudgetTo;
                 } 
                 dRow += 1;
-                reviseBudgetBody.Add(transferBudgetbody);
             }
             drd.Close();
             return reviseBudgetBody;

@@ -42,7 +42,8 @@ namespace Focus.Tests.CoreTransactionBL
             Assert.Equal(2, ((List<string>)objCheck.Invoke(new Budget(), new object[] { lstRows, string.Empty })).Count);
         }
 
-        // A budget's transfer is loaded from the budget's newest transfer (revise 7 here).
+        // A budget's transfer is loaded from the budget's newest transfer (revise 7 here), one
+        // body per From and To pair.
         [Fact]
         public void TransferBudgetLoadsTheRowsOfItsNewestTransfer()
         {
@@ -54,7 +55,7 @@ namespace Focus.Tests.CoreTransactionBL
                 new object[] { 12, 5, "Travel", 0, "", 0, "", 0, "", 0, "", 0m, 500m, 11 });
             string strError = string.Empty;
             ReviseBudget objTransfer = objDb.Into(new Budget(), "m_objDB").LoadTransferBudget(72, 3, ref strError);
-            Assert.Equal("Travel", objTransfer.lstTransferBudgetBody[0].TransferBudgetTo.Account);
+            Assert.Equal("Travel", Assert.Single(objTransfer.lstTransferBudgetBody).TransferBudgetTo.Account);
         }
 
         // A table of the given columns, typed as the first row's values.
