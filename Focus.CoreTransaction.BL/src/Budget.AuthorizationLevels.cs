@@ -213,8 +213,8 @@ namespace Focus.CoreTransaction.BL
                             { bLastRow = true; }
                             // A mode-0 stage that passed moves on only when its whole level is
                             // satisfied. If the level is not satisfied, or the check fails and
-                            // returns false, the budget detail is finalised in the else branch
-                            // below.
+                            // returns false, the budget detail stays pending until the level's
+                            // other stages are approved.
                             if (CheckCanGoToNextLevel(AutorizList[i].iAuthNodeId, AutorizList[i].iMasterId, AutorizList[i].iSequenceNo, ref strError))
                             {
                                 if (DoesNextLevelExists(AutorizList[i].iAuthNodeId, ref strError))
@@ -249,17 +249,6 @@ namespace Focus.CoreTransaction.BL
                                     AuthorizeBudgetStatus(iCompanyId, objBudgetAuth, ref Trans, ref strError);
                                     bChkAuth = true;
                                 }
-                            }
-                            else
-                            {
-                                objBudgetAuth = new BudgetAuth();
-                                objBudgetAuth.BudgetType = bBudgetType;
-                                objBudgetAuth.RevisonReviseId = AutorizList[i].iMasterId;
-                                objBudgetAuth.DetailId = AutorizList[i].iSequenceNo;
-                                objBudgetAuth.Status = btStatus;
-                                objBudgetAuth.ScreenType = eReviseBudgetType;
-                                AuthorizeBudgetStatus(iCompanyId, objBudgetAuth, ref Trans, ref strError);
-                                bChkAuth = true;
                             }
                         }
                     }

@@ -58,6 +58,23 @@ namespace Focus.Tests.CoreTransactionBL
             Assert.Equal("Travel", Assert.Single(objTransfer.lstTransferBudgetBody).TransferBudgetTo.Account);
         }
 
+        // A level that needs all its stages: one passed stage does not settle the budget line.
+        [Fact]
+        public void OneStageOfALevelNeedingAllLeavesTheBudgetLinePending()
+        {
+            var objDb = new NotedBudgetDb();
+            objDb.Rows = strSql => !strSql.Contains("AuthorisedCount") ? null : Table(
+                "iAuthId,AuthorisedCount,TotalCount,iUserSelectionTypeId,fPercentage,iRevisonReviseId,iAuthNodeId,iAuthorizationMode,iKeepUnpostedFinalStatus,iDetailId",
+                new object[] { 21, 1, 1, 0, 0m, 9, 31, 0, 0, 15 });
+            objDb.Scalar = strSql => strSql.Contains("FlagStatus") ? (object)0 : null;
+            Budget objBudget = objDb.Into(new Budget(), "m_objDB");
+            typeof(Budget).GetField("strSeqNos", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(objBudget, "15");
+            object[] arrArgs = { 2, objDb.Transaction(), 0, string.Empty, 72, string.Empty, 0, new BudgetAuth { RevisonReviseId = 9, DetailId = 15 } };
+            typeof(Budget).GetMethod("UpdateAuthorizationDetailsStatus", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(objBudget, arrArgs);
+            Assert.Contains(objDb.Sql, strSql => strSql.Contains("update tCore_BudgetAuth set iStatus=1 where iAuthId=21"));
+            Assert.DoesNotContain(objDb.Sql, strSql => strSql.Contains("update mCore_Budget_Details"));
+        }
+
         // A table of the given columns, typed as the first row's values.
         internal static DataTable Table(string strColumns, params object[][] arrRows)
         {
