@@ -33,8 +33,8 @@ namespace Focus.CoreTransaction.BL
         {
 
             // iProductId in ({1},0) lets budgets kept at product 0 match any product. Ordering by
-            // iProductId descending puts the product-specific group ahead of the product-0 group
-            // for the same revision, and only the first row is read.
+            // iProductId descending first puts the product-specific group ahead of the product-0
+            // group whatever their revisions, and only the first row is read.
             string SQL = string.Format(" Select   Sum(d.fQuantity) fQuantity,Sum(d.fValue) fValue" +
                                                        "\r\n From    mCore_Budget a with (readuncommitted) Join " +
                                                                                "\r\n (" +
@@ -47,7 +47,7 @@ namespace Focus.CoreTransaction.BL
                                                        "\r\n where   iAccountId = {0} and iProductId in ({1},0) and iTag1 = {2} and iTag2 = {3} and " +
                                                                "\r\n iTag3 = {4} and iFromDate between {5} and {6} and bActive = 1  " +
                                                        "\r\n Group By b.iRevisionId , iProductId " +
-                                                       "\r\n Order By b.iRevisionId desc, iProductId Desc", iAccountId, iProductId, iTag1Id, iTag2Id, iTag3Id, iFDate, iTDate, (iSplitType == 2 ? "mCore_Budget_Quarterly" : "mCore_Budget_Monthly"));
+                                                       "\r\n Order By iProductId Desc, b.iRevisionId desc", iAccountId, iProductId, iTag1Id, iTag2Id, iTag3Id, iFDate, iTDate, (iSplitType == 2 ? "mCore_Budget_Quarterly" : "mCore_Budget_Monthly"));
 
             {
                 if (bWriteQuery)
@@ -58,8 +58,8 @@ namespace Focus.CoreTransaction.BL
             IDataReader dr;
 
             dr = objDB.ExecuteReader(objCmd);
-            // Only the first row is used, which is the highest revision with its specific product
-            // before product 0. Every later group is ignored.
+            // Only the first row is used, which is the specific product before product 0, each at
+            // its highest revision. Every later group is ignored.
             if (dr.Read())
             {
                 objBudgetInfo.BudgetQty = Convert.ToDecimal(dr["fQuantity"]);

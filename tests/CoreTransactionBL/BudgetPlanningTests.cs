@@ -1,8 +1,11 @@
 using System.Collections.Generic;
+using System.Data.Common;
 using System.Linq;
 using System.Reflection;
 using Focus.Common.DataStructs;
 using Focus.CoreTransaction.BL;
+using Focus.CoreTransaction.DataStructs;
+using Microsoft.Practices.EnterpriseLibrary.Data;
 using Xunit;
 
 namespace Focus.Tests.CoreTransactionBL
@@ -48,6 +51,18 @@ namespace Focus.Tests.CoreTransactionBL
             Assert.Equal(new[] { 50m, 70m, 70m, 70m, 100m, 140m }, lstValues.Take(6));
             Assert.Equal(lstWeeks.Count, lstValues.Count);
             Assert.Equal(920m, lstValues.Sum());
+        }
+
+        // The budget a saved entry counts against: the product's own budget comes before a
+        // product-0 one, whatever their revisions, and only then the latest revision.
+        [Fact]
+        public void SavedEntryTakesTheProductsOwnBudgetBeforeAProductZeroOne()
+        {
+            var objDb = new NotedBudgetDb();
+            Database objDatabase = new GenericDatabase("", objDb);
+            DbTransaction objTrans = objDb.Transaction();
+            new BudgetPlanning().SaveAdvBudget(new BudgetInput { AccountId = 4, ProductId = 2, VDate = D(2026, 5, 4) }, BudgetCheckingType.Spent, ref objDatabase, ref objTrans, 72);
+            Assert.Contains("Order By iProductId Desc, b.iRevisionId desc", objDb.Sql[0]);
         }
     }
 }

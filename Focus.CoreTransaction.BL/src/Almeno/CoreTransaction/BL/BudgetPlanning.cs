@@ -43,7 +43,7 @@ namespace Focus.CoreTransaction.BL
 
                 // Finds the latest revision of an active budget covering the account, the three
                 // tags and the voucher date. A budget for the exact product is preferred over a
-                // product-0 one, because iProductId sorts descending within the same revision.
+                // product-0 one, because iProductId sorts descending before the revision.
                 sSQL = string.Format(@" Select  Top 1 iProductId, fQuantity,fValue,a.iValidFrom,a.iValidTo   
                                                    From    mCore_Budget a with (readuncommitted) Join 
                                                            (Select Max(iRevisionId) iRevisionId,iBudgetid From mCore_Budget_Revisions with (readuncommitted)
@@ -51,7 +51,7 @@ namespace Focus.CoreTransaction.BL
                                                            mCore_ConfirmedBudget_Details c with (readuncommitted) on c.iRevisionId =b.iRevisionId
                                                    where   iAccountId = {0} and iProductId in ({1},0) and iTag1 = {2} and iTag2 = {3} and 
                                                            iTag3 = {4} and {5} between a.iValidFrom and a.iValidTo and bActive = 1  
-                                                   Order By b.iRevisionId desc, iProductId Desc", objBudgetInput.AccountId, objBudgetInput.ProductId, objBudgetInput.Tag1Id, objBudgetInput.Tag2Id, objBudgetInput.Tag3Id, objBudgetInput.VDate);
+                                                   Order By iProductId Desc, b.iRevisionId desc", objBudgetInput.AccountId, objBudgetInput.ProductId, objBudgetInput.Tag1Id, objBudgetInput.Tag2Id, objBudgetInput.Tag3Id, objBudgetInput.VDate);
                 if (bWriteQuery)
                 {
                     FConvert.LogFile("SaveBudgetQuery.log", string.Format("{0} - {1} ", "Budget-", sSQL));
