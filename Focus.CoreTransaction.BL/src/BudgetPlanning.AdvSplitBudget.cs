@@ -378,8 +378,8 @@ namespace Focus.CoreTransaction.BL
                      {
                          if (objBudgetInfoSplitDetails.Where(p => p.Date == Convert.ToInt32(drRead1["StartDate"])).Count() > 0)
                          {
-                             objBudgetInfoSplitDetails.Where(p => p.Date == Convert.ToInt32(drRead1["StartDate"])).First().SpentBudget = Convert.ToDecimal(drRead1["SpentAmt"]);
-                             objBudgetInfoSplitDetails.Where(p => p.Date == Convert.ToInt32(drRead1["StartDate"])).First().SpentQty = Convert.ToDecimal(drRead1["Qty"]);
+                             objBudgetInfoSplitDetails.Where(p => p.Date == Convert.ToInt32(drRead1["StartDate"])).First().ReturnBudget = Convert.ToDecimal(drRead1["SpentAmt"]);
+                             objBudgetInfoSplitDetails.Where(p => p.Date == Convert.ToInt32(drRead1["StartDate"])).First().ReturnQty = Convert.ToDecimal(drRead1["Qty"]);
                          }
 
                      }
