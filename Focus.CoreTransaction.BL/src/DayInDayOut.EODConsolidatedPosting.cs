@@ -59,12 +59,11 @@ namespace Focus.CoreTransaction.BL
                         continue;
 
                     List<VoucherTags> lstVTag;
-                    // The loop index is compared with the DayInDayOut voucher value. When they are
-                    // equal the whole method returns true at once, and no later entries are
-                    // processed.
-                    if (i == (int)Vouchers.DayInDayOut)
+                    // The day-in/day-out's own entry has nothing to consolidate. It is skipped,
+                    // and the later entries are still processed.
+                    if (lstConsVType[i].VoucherType == (int)Vouchers.DayInDayOut)
                     {   
-                        return true;
+                        continue;
                     }
 
                     else

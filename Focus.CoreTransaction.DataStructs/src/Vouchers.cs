@@ -1,10 +1,10 @@
 namespace Focus.CoreTransaction.DataStructs
 {
     /// <summary>
-    /// The POS documents whose postings the day-end consolidates (ConsolidatedPostingVType.VoucherType, and the
-    /// position of their entry in the list of consolidation types): sales, billing, orders, returns, gift
-    /// vouchers, cash in/out/collected, kitting, void adjustments, the cash difference; the day-in/day-out's
-    /// own entry last, where the consolidation ends. No source gives the numbers: numbered in order.
+    /// The POS documents whose postings the day-end consolidates (ConsolidatedPostingVType.VoucherType): sales,
+    /// billing, orders, returns, gift vouchers, cash in/out/collected, kitting, void adjustments, the cash
+    /// difference; the day-in/day-out's own entry last, which the consolidation skips. No source gives the
+    /// numbers: numbered in order.
     /// </summary>
     public enum Vouchers
     {
