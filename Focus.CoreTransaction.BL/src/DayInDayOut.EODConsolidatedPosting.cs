@@ -69,6 +69,7 @@ namespace Focus.CoreTransaction.BL
                     else
                     {
                         String sAddWhere = "";
+                        sAddFrom = "";
                         bool bIsSales = FConvert.IsItSales((int)lstConsVType[i].PostVoucherType);
 
                         // Each voucher type narrows the rows by transaction type or by a substring
@@ -112,9 +113,8 @@ namespace Focus.CoreTransaction.BL
                         else if (lstConsVType[i].VoucherType == (int)Vouchers.Kitting)
                         {
                             sAddWhere = string.Format(" and sBillReferenceNo like '%{0}%' ", "CashCollection");
-                            // sAddFrom is declared outside the loop and is never reset. After a
-                            // Kitting or Dekitting entry, its join text carries over into the
-                            // queries for every later voucher type.
+                            // sAddFrom is cleared for every entry, so the Kitting or Dekitting
+                            // join applies to that voucher type's queries only.
                             sAddFrom = string.Format(" Join mPos_KittingHeader with (ReadUncommitted) on D.iTransactionId = mPos_KittingHeader.iTransactionId ");
                         }
 

@@ -50,6 +50,20 @@ namespace Focus.Tests.CoreTransactionBL
             Assert.Equal(3, objDb.Sql.Count(strSql => strSql.Contains("cCore_VoucherMasters")));
         }
 
+        [Fact]
+        public void KittingJoinStaysOnTheKittingType()
+        {
+            var objDb = new NotedDb();
+            DataTable tblTypes = objDb.Answer("fPos_PosPreferenceVoucherType", "iVoucherType", "iPosVoucherId", "iConsolidatedVooucherId");
+            tblTypes.Rows.Add((int)Vouchers.Kitting, 3329, 9);
+            tblTypes.Rows.Add((int)Vouchers.Sales, 3330, 9);
+            objDb.Answer("cCore_VoucherMasters", "iMasterType", "MasterName").Rows.Add(5, "mCore_Region");
+            With(objDb).PostConsolidateData(72, 1, 100, 1);
+            string[] arrSalesSql = objDb.Sql.Where(strSql => strSql.Contains("H.iVoucherType = 3330")).ToArray();
+            Assert.Equal(2, arrSalesSql.Length);
+            Assert.DoesNotContain(arrSalesSql, strSql => strSql.Contains("mPos_KittingHeader"));
+        }
+
         private static DayInDayOut With(NotedDb objDb)
         {
             var objDayInDayOut = new DayInDayOut();
