@@ -908,13 +908,13 @@ namespace Focus.CoreTransaction.BL
                                                     {
                                                         item.ID = lstMaster.Where(p => p.Name == item.Name).First().ID;  /// pick given pdc voucher tag mapping with corresponding BodyextraUdf for pdc containing the PI
 
-                                                        if (iInvId == (int)item.Tag)   /// incase if it is tagged with invmaster
+                                                        if (iInvId == item.ID)   /// incase if it is tagged with invmaster
                                                         {
-                                                            objTrans.BodyData[iBodyCount].InvTag = objTrans1.BodyData[iBodyCount].InvTag;
+                                                            objTrans.BodyData[index].InvTag = objTrans1.BodyData[iBodyCount].InvTag;
                                                         }
-                                                        else if (iFaId == (int)item.Tag)  /// incase if it is tagged with FaMaster
+                                                        else if (iFaId == item.ID)  /// incase if it is tagged with FaMaster
                                                         {
-                                                            objTrans.BodyData[iBodyCount].FATag = objTrans1.BodyData[iBodyCount].FATag;
+                                                            objTrans.BodyData[index].FATag = objTrans1.BodyData[iBodyCount].FATag;
                                                         }
                                                         else   /// is user defined master
                                                         {
