@@ -205,8 +205,8 @@ namespace Focus.CoreTransaction.BL
             string strQuery = string.Empty;
 
             // The batch returns result sets in this order: printer rows, header flag, menu tree,
-            // then layouts for report 3331. The menu tree set is produced only when at least one
-            // active template exists. Placeholder 0 is the year id, which picks the
+            // then layouts for report 3331. The menu tree set is empty when no active template
+            // exists. Placeholder 0 is the year id, which picks the
             // cCore_InvoiceLayout table for that year. The isnull defaults (0, '' and -1) let the
             // reader convert every column without DBNull checks.
             strQuery = string.Format(@"
@@ -265,6 +265,8 @@ namespace Focus.CoreTransaction.BL
             drop table #RestMenu 
             drop table #Template
             End
+            Else
+            select iRestMenuId, iMenuTemplateId, bGroup, iParentId, sName, 0 iType, iSequence from cPos_RestMenu where 1=0
 
             select iLayoutId,sLayout from cCore_InvoiceLayout_{0} where iReportId =3331             
             ", Convert.ToString(FConvert.GetYearId(iCompnayId)));
