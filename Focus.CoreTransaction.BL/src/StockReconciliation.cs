@@ -1319,7 +1319,7 @@ Group by tCore_Bins_0.iBin, mCore_Bins.sName, mCore_Bins.sCode, iBatchId,sBatchN
                     return -1;
                 }
 
-                return 1;
+                return -1;
 
             }
             catch (Exception expExec)
