@@ -1,9 +1,6 @@
 using System.Collections.Generic;
-using System.Reflection;
 using Focus.CoreTransaction.BL;
 using Focus.CoreTransaction.DataStructs;
-using Focus.Tests.Masters;
-using Microsoft.Practices.EnterpriseLibrary.Data;
 using Xunit;
 
 namespace Focus.Tests.CoreTransactionBL
@@ -36,10 +33,8 @@ namespace Focus.Tests.CoreTransactionBL
         [Fact]
         public void MemoryDbFlagIsNotReadFromTheCompanyOfAnEarlierCall()
         {
-            var objDb = new MasterGenerationTests.NotedDb();
-            clsAssignedUsers objAssigned = new clsAssignedUsers();
-            typeof(clsAssignedUsers).GetField("objDB", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(objAssigned, new GenericDatabase("", objDb));
-            objAssigned.IsMemoryDb(72);
+            var objDb = new NotedDb();
+            objDb.Into(new clsAssignedUsers(), "objDB").IsMemoryDb(72);
             Assert.Empty(objDb.Sql);
         }
     }

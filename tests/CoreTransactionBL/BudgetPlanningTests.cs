@@ -58,7 +58,7 @@ namespace Focus.Tests.CoreTransactionBL
         [Fact]
         public void SavedEntryTakesTheProductsOwnBudgetBeforeAProductZeroOne()
         {
-            var objDb = new NotedBudgetDb();
+            var objDb = new NotedDb();
             Database objDatabase = new GenericDatabase("", objDb);
             DbTransaction objTrans = objDb.Transaction();
             new BudgetPlanning().SaveAdvBudget(new BudgetInput { AccountId = 4, ProductId = 2, VDate = D(2026, 5, 4) }, BudgetCheckingType.Spent, ref objDatabase, ref objTrans, 72);

@@ -47,7 +47,7 @@ namespace Focus.Tests.CoreTransactionBL
         [Fact]
         public void TransferBudgetLoadsTheRowsOfItsNewestTransfer()
         {
-            var objDb = new NotedBudgetDb();
+            var objDb = new NotedDb();
             objDb.Scalar = strSql => strSql.Contains("Count(*)") ? 1 : strSql.Contains("top 1 A.iReviseId") ? (object)7 : null;
             objDb.Rows = strSql => !strSql.Contains("where iReviseId=7") ? null : Table(
                 "iBudgetConfirmId,iAccountId,Account,iProductId,Product,iTag1,Tag1Name,iTag2,Tag2Name,iTag3,Tag3Name,fQuantity,fValue,iMainBudgetConfirmId",
@@ -62,7 +62,7 @@ namespace Focus.Tests.CoreTransactionBL
         [Fact]
         public void OneStageOfALevelNeedingAllLeavesTheBudgetLinePending()
         {
-            var objDb = new NotedBudgetDb();
+            var objDb = new NotedDb();
             objDb.Rows = strSql => !strSql.Contains("AuthorisedCount") ? null : Table(
                 "iAuthId,AuthorisedCount,TotalCount,iUserSelectionTypeId,fPercentage,iRevisonReviseId,iAuthNodeId,iAuthorizationMode,iKeepUnpostedFinalStatus,iDetailId",
                 new object[] { 21, 1, 1, 0, 0m, 9, 31, 0, 0, 15 });

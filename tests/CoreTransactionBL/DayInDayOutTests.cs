@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Data;
-using System.Data.Common;
-using System.Data.SqlClient;
 using System.Linq;
 using System.Reflection;
 using Focus.CoreTransaction.BL;
@@ -69,59 +67,6 @@ namespace Focus.Tests.CoreTransactionBL
             var objDayInDayOut = new DayInDayOut();
             typeof(DayInDayOut).GetField("m_Db", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(objDayInDayOut, new GenericDatabase("", objDb));
             return objDayInDayOut;
-        }
-
-        private sealed class NotedDb : DbProviderFactory
-        {
-            public readonly List<string> Sql = new List<string>();
-            private readonly Dictionary<string, DataTable> m_dicRows = new Dictionary<string, DataTable>();
-            // the rows a read gets when its text names the table; other reads get none, scalars get null
-            public DataTable Answer(string strTable, params string[] arrColumns)
-            {
-                DataTable tblRows = new DataTable();
-                foreach (string strColumn in arrColumns)
-                    tblRows.Columns.Add(strColumn, strColumn[0] == 'i' ? typeof(int) : typeof(string));
-                return m_dicRows[strTable] = tblRows;
-            }
-            public DataTable RowsFor(string strSql) { return m_dicRows.Where(p => strSql.Contains(p.Key)).Select(p => p.Value).FirstOrDefault() ?? new DataTable(); }
-            public override DbCommand CreateCommand() { return new NotedCommand(this); }
-            public override DbConnection CreateConnection() { return new NotedConnection(); }
-        }
-
-        private sealed class NotedCommand : DbCommand
-        {
-            private readonly NotedDb m_objDb;
-            private readonly DbParameterCollection m_colParameters = new SqlCommand().Parameters;
-            public NotedCommand(NotedDb objDb) { m_objDb = objDb; }
-            public override string CommandText { get; set; }
-            public override int CommandTimeout { get; set; }
-            public override CommandType CommandType { get; set; }
-            public override UpdateRowSource UpdatedRowSource { get; set; }
-            public override bool DesignTimeVisible { get; set; }
-            protected override DbConnection DbConnection { get; set; }
-            protected override DbTransaction DbTransaction { get; set; }
-            protected override DbParameterCollection DbParameterCollection => m_colParameters;
-            public override void Cancel() { }
-            public override void Prepare() { }
-            protected override DbParameter CreateDbParameter() { return new SqlParameter(); }
-            public override int ExecuteNonQuery() { m_objDb.Sql.Add(CommandText); return 1; }
-            public override object ExecuteScalar() { m_objDb.Sql.Add(CommandText); return null; }
-            protected override DbDataReader ExecuteDbDataReader(CommandBehavior eBehavior) { m_objDb.Sql.Add(CommandText); return m_objDb.RowsFor(CommandText).CreateDataReader(); }
-        }
-
-        private sealed class NotedConnection : DbConnection
-        {
-            private ConnectionState m_eState = ConnectionState.Closed;
-            public override string ConnectionString { get; set; }
-            public override string Database => "";
-            public override string DataSource => "";
-            public override string ServerVersion => "";
-            public override ConnectionState State => m_eState;
-            public override void ChangeDatabase(string strDatabase) { }
-            public override void Open() { m_eState = ConnectionState.Open; }
-            public override void Close() { m_eState = ConnectionState.Closed; }
-            protected override DbTransaction BeginDbTransaction(IsolationLevel eLevel) { throw new System.NotSupportedException(); }
-            protected override DbCommand CreateDbCommand() { return new NotedCommand(new NotedDb()); }
         }
     }
 }

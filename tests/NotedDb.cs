@@ -3,23 +3,42 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
+using System.Linq;
 using System.Reflection;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
-namespace Focus.Tests.CoreTransactionBL
+namespace Focus.Tests
 {
     /// <summary>
-    /// A budget database whose commands are only noted: a scalar gives what Scalar answers for
-    /// the command's text and a read gives the rows Rows answers for it (none by default).
+    /// A database whose commands are only noted: a scalar gives what Scalar answers for the
+    /// command's text and a read gives the rows set by Answer for a text it contains, else the
+    /// rows Rows answers for it (none by default).
     /// </summary>
-    internal sealed class NotedBudgetDb : DbProviderFactory
+    internal sealed class NotedDb : DbProviderFactory
     {
         public readonly List<string> Sql = new List<string>();
         public Func<string, object> Scalar = strSql => null;
         public Func<string, DataTable> Rows = strSql => null;
+        private readonly List<KeyValuePair<string, DataTable>> m_lstAnswers = new List<KeyValuePair<string, DataTable>>();
+
+        /// <summary>The rows that a read whose text contains strText gets; columns i… are int, b… bool, d… double, others text.</summary>
+        public DataTable Answer(string strText, params string[] arrColumns)
+        {
+            DataTable tblRows = new DataTable();
+            foreach (string strColumn in arrColumns)
+                tblRows.Columns.Add(strColumn, strColumn[0] == 'i' ? typeof(int) : strColumn[0] == 'b' ? typeof(bool) : strColumn[0] == 'd' ? typeof(double) : typeof(string));
+            m_lstAnswers.Add(new KeyValuePair<string, DataTable>(strText, tblRows));
+            return tblRows;
+        }
+
+        private DataTable RowsFor(string strSql)
+        {
+            return m_lstAnswers.Where(p => strSql.Contains(p.Key)).Select(p => p.Value).FirstOrDefault() ?? Rows(strSql) ?? new DataTable();
+        }
 
         public override DbCommand CreateCommand() { return new NotedCommand(this); }
         public override DbConnection CreateConnection() { return new NotedConnection(this); }
+        public override DbDataAdapter CreateDataAdapter() { return new NotedAdapter(); }
 
         /// <summary>Puts this database into the given private field of the object.</summary>
         public T Into<T>(T objTarget, string strField)
@@ -30,11 +49,13 @@ namespace Focus.Tests.CoreTransactionBL
 
         public DbTransaction Transaction() { return new NotedTransaction(new NotedConnection(this)); }
 
+        private sealed class NotedAdapter : DbDataAdapter { }
+
         private sealed class NotedCommand : DbCommand
         {
-            private readonly NotedBudgetDb m_objDb;
+            private readonly NotedDb m_objDb;
             private readonly DbParameterCollection m_colParameters = new SqlCommand().Parameters;
-            public NotedCommand(NotedBudgetDb objDb) { m_objDb = objDb; }
+            public NotedCommand(NotedDb objDb) { m_objDb = objDb; }
             public override string CommandText { get; set; }
             public override int CommandTimeout { get; set; }
             public override CommandType CommandType { get; set; }
@@ -51,15 +72,15 @@ namespace Focus.Tests.CoreTransactionBL
             protected override DbDataReader ExecuteDbDataReader(CommandBehavior eBehavior)
             {
                 m_objDb.Sql.Add(CommandText);
-                return (m_objDb.Rows(CommandText) ?? new DataTable()).CreateDataReader();
+                return m_objDb.RowsFor(CommandText).CreateDataReader();
             }
         }
 
         private sealed class NotedConnection : DbConnection
         {
-            private readonly NotedBudgetDb m_objDb;
+            private readonly NotedDb m_objDb;
             private ConnectionState m_eState = ConnectionState.Closed;
-            public NotedConnection(NotedBudgetDb objDb) { m_objDb = objDb; }
+            public NotedConnection(NotedDb objDb) { m_objDb = objDb; }
             public override string ConnectionString { get; set; }
             public override string Database => "";
             public override string DataSource => "";
