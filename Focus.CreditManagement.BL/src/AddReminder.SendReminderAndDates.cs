@@ -39,7 +39,7 @@ namespace Focus.CreditManagement.BL
 	                declare @iYearId tinyint,@RowCount int, @Loop int
 	                Set @Loop=1
 	                insert into @Table (iYearId)
-	                Select iYearId from tCore_RefrnOb_{0}
+	                Select distinct iYearId from tCore_RefrnOb_{0}
 	                Set @RowCount=@@RowCount
 
 	                while @Loop<=@RowCount

@@ -1073,7 +1073,7 @@ select * from tCore_PostInterestDetails_{0} where iAccountId = {1} and iFinanceT
                                 declare @iYearId tinyint,@RowCount int, @Loop int
                                 Set @Loop=1
                                 insert into @Table (iYearId)
-                                Select iYearId from tCore_RefrnOb_{0}
+                                Select distinct iYearId from tCore_RefrnOb_{0}
                                 Set @RowCount=@@RowCount
                                 
                                 while @Loop<=@RowCount
@@ -1144,7 +1144,7 @@ select * from tCore_PostInterestDetails_{0} where iAccountId = {1} and iFinanceT
                                 declare @iYearId tinyint,@RowCount int, @Loop int
                                 Set @Loop=1
                                 insert into @Table (iYearId)
-                                Select iYearId from tCore_RefrnOb_{0}
+                                Select distinct iYearId from tCore_RefrnOb_{0}
                                 Set @RowCount=@@RowCount
                                 
                                 while @Loop<=@RowCount
