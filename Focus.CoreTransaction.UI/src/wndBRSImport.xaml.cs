@@ -1943,7 +1943,8 @@ namespace Focus.CoreTransaction.UI
                             DoWork_PostDetails(null, null);
                             if (m_strWorkerErrorMsg != null && m_strWorkerErrorMsg.Length > 0)
                             {
-                                FMessageBox.Show(m_strWorkerErrorMsg, GlobalPref.GetResourceValueResx("msgErrorHead").ToString(), MessageBoxButton.OK, MessageBoxImage.Error);
+                                // The server's message is a resource key, shown as its localized text.
+                                FMessageBox.Show(GlobalPref.GetResourceValueResx(m_strWorkerErrorMsg).ToString(), GlobalPref.GetResourceValueResx("msgErrorHead").ToString(), MessageBoxButton.OK, MessageBoxImage.Error);
                                 return true;
                             }
                             SetValidationMessage(false, GlobalPref.GetResourceValueResx("msgPOstSuccess_BI").ToString());
