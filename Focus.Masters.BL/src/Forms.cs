@@ -664,7 +664,7 @@ namespace Focus.Masters.BL
                     }
                     else
                     {
-                        strSql.Append(FilterType(iFilterType, strSearchText, "[" + arrFeildName[i].Replace("]", "]]") + "]"));
+                        strSql.Append(FilterType(iFilterType, strSearchText, QuoteTableName(arrFeildName[i])));
                     }
 
                 }

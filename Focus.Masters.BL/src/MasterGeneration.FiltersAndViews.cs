@@ -216,7 +216,7 @@ namespace Focus.Masters.BL
                     }//query for feild
                     else
                     {
-                        strQry.Append(FilterType(iFilterType, strSearchText, "[" + arrFeildName[j].Replace("]", "]]") + "]"));
+                        strQry.Append(FilterType(iFilterType, strSearchText, QuoteColumnName(arrFeildName[j])));
                     }
                 }
                 if (bcheckSecondAlise && bRowCount == false)
