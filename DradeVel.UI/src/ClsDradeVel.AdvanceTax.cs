@@ -584,31 +584,31 @@ namespace DradeVel.UI
                                             }
                                         }
                                         // Get Body body extra
-                                        for (int bID = 0; bID < (objTrans.BodyData[j].BodyExtra).Count(); bID++)// For body extra field
+                                        for (int bID = 0; bID < (objTrans.BodyData[lstadjamount[j].Id].BodyExtra).Count(); bID++)// For body extra field
                                         {
-                                            if (objTrans.BodyData[j].BodyExtra[bID].ID == TagBCGSTID)
+                                            if (objTrans.BodyData[lstadjamount[j].Id].BodyExtra[bID].ID == TagBCGSTID)
                                             {
-                                                dCGST = Convert.ToDecimal(objTrans.BodyData[j].BodyExtra[bID].Tag);
+                                                dCGST = Convert.ToDecimal(objTrans.BodyData[lstadjamount[j].Id].BodyExtra[bID].Tag);
                                                 dTotalAmountBodyExtra = dTotalAmountBodyExtra + dCGST;
                                             }
-                                            if (objTrans.BodyData[j].BodyExtra[bID].ID == TagBSGSTID)
+                                            if (objTrans.BodyData[lstadjamount[j].Id].BodyExtra[bID].ID == TagBSGSTID)
                                             {
-                                                dSGST = Convert.ToDecimal(objTrans.BodyData[j].BodyExtra[bID].Tag);
+                                                dSGST = Convert.ToDecimal(objTrans.BodyData[lstadjamount[j].Id].BodyExtra[bID].Tag);
                                                 dTotalAmountBodyExtra = dTotalAmountBodyExtra + dSGST;
                                             }
-                                            if (objTrans.BodyData[j].BodyExtra[bID].ID == TagBIGSTID)
+                                            if (objTrans.BodyData[lstadjamount[j].Id].BodyExtra[bID].ID == TagBIGSTID)
                                             {
-                                                dIGST = Convert.ToDecimal(objTrans.BodyData[j].BodyExtra[bID].Tag);
+                                                dIGST = Convert.ToDecimal(objTrans.BodyData[lstadjamount[j].Id].BodyExtra[bID].Tag);
                                                 dTotalAmountBodyExtra = dTotalAmountBodyExtra + dIGST;
                                             }
-                                            if (objTrans.BodyData[j].BodyExtra[bID].ID == TagBCessID)
+                                            if (objTrans.BodyData[lstadjamount[j].Id].BodyExtra[bID].ID == TagBCessID)
                                             {
-                                                dCess = Convert.ToDecimal(objTrans.BodyData[j].BodyExtra[bID].Tag);
+                                                dCess = Convert.ToDecimal(objTrans.BodyData[lstadjamount[j].Id].BodyExtra[bID].Tag);
                                                 dTotalAmountBodyExtra = dTotalAmountBodyExtra + dCess;
                                             }
-                                            if (objTrans.BodyData[j].BodyExtra[bID].ID == TagItemID)
+                                            if (objTrans.BodyData[lstadjamount[j].Id].BodyExtra[bID].ID == TagItemID)
                                             {
-                                                iProductId = Convert.ToInt32(objTrans.BodyData[j].BodyExtra[bID].Tag);
+                                                iProductId = Convert.ToInt32(objTrans.BodyData[lstadjamount[j].Id].BodyExtra[bID].Tag);
                                             }
                                         }
                                         // Calculation tax from percentage
