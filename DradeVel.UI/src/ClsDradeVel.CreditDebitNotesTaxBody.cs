@@ -449,9 +449,9 @@ namespace DradeVel.UI
                                             iRoundOFF = 5;
                                         }
                                         // While editing, existing rows are reused in order. Extra
-                                        // rows are based on the first row with BodyId 0 so they
+                                        // rows are copies of the first row with BodyId 0 so they
                                         // are treated as new. On a new voucher every row starts
-                                        // from the first row.
+                                        // from its own copy of the first row.
                                         if (bEdit)
                                         {
                                             if (i <= objBodyTemp.Length - 1)
@@ -460,13 +460,13 @@ namespace DradeVel.UI
                                             }
                                             else
                                             {
-                                                objBody[i] = objBodyTemp[0];
+                                                objBody[i] = new Focus.Transactions.DataStructs.TransBody(objBodyTemp[0]);
                                                 objBody[i].BodyId = 0;
                                             }
                                         }
                                         else
                                         {
-                                            objBody[i] = objBodyTemp[0];
+                                            objBody[i] = new Focus.Transactions.DataStructs.TransBody(objBodyTemp[0]);
                                         }
                                         // Each row's tax is first computed as amount times rate,
                                         // which is the exclusive form. The inclusive branch below
