@@ -227,7 +227,7 @@ namespace DradeVel.IXVEBEX
                     InvDate = x.InvDate,
                     GSTIN = x.GSTIN,
                     CustomerVendor = x.CustomerVendor,
-                    InvValue = Convert.ToDecimal(x.TaxableValue + x.CGST + x.SGST + x.IGST),
+                    InvValue = Convert.ToDecimal(x.TaxableValue + x.CGST + x.SGST + x.IGST + x.Cess),
                     TaxableValue = Convert.ToDecimal(x.TaxableValue),
                     CGST = Convert.ToDecimal(x.CGST),
                     SGST = Convert.ToDecimal(x.SGST),
@@ -366,7 +366,7 @@ namespace DradeVel.IXVEBEX
                     InvDate = x.InvDate,
                     GSTIN = x.GSTIN,
                     CustomerVendor = x.CustomerVendor,
-                    InvValue = Convert.ToDecimal(x.TaxableValue + x.CGST + x.SGST + x.IGST),
+                    InvValue = Convert.ToDecimal(x.TaxableValue + x.CGST + x.SGST + x.IGST + x.Cess),
                     TaxableValue = Convert.ToDecimal(x.TaxableValue),
                     CGST = Convert.ToDecimal(x.CGST),
                     SGST = Convert.ToDecimal(x.SGST),
@@ -440,9 +440,8 @@ namespace DradeVel.IXVEBEX
 
                 }).ToList();
 
-                // Unlike the credit-note rows, InvValue here is the sum of the grouped lines
-                // without cess. Taxable 1000 with CGST 90 and SGST 90 gives 1180, whatever the
-                // cess is.
+                // Unlike the credit-note rows, InvValue here is the sum of the grouped lines with
+                // cess. Taxable 1000 with CGST 90, SGST 90 and cess 10 gives 1190.
                 var dnurlst2 = cdnurlstdn.GroupBy(x => new { x.VType, x.VName, x.InvNo, x.InvDate, x.InvValue, x.CustomerVendor, x.GSTIN, x.BusinessType, x.Document, x.Rate }).
                     Select(y => new GSTR2Report
                     {
@@ -452,7 +451,7 @@ namespace DradeVel.IXVEBEX
                         InvDate = y.Key.InvDate,
                         GSTIN = y.Key.GSTIN,
                         CustomerVendor = y.Key.CustomerVendor,
-                        InvValue = Convert.ToDecimal(y.Sum(z => z.TaxableValue + z.CGST + z.SGST + z.IGST)),
+                        InvValue = Convert.ToDecimal(y.Sum(z => z.TaxableValue + z.CGST + z.SGST + z.IGST + z.Cess)),
                         TaxableValue = Convert.ToDecimal(y.Sum(z => z.TaxableValue)),
                         CGST = Convert.ToDecimal(y.Sum(z => z.CGST)),
                         SGST = Convert.ToDecimal(y.Sum(z => z.SGST)),

@@ -17,8 +17,7 @@ namespace DradeVel.UI
 
             /// <summary>
             /// Builds a report row from one credit/debit-note row. InvValue here is taxable value
-            /// plus the three taxes only. Cess is copied into its own column but left out of
-            /// InvValue, unlike fzr, which adds Cess. Each Convert.ToDecimal(double) throws
+            /// plus the three taxes and Cess, as in fzr. Each Convert.ToDecimal(double) throws
             /// OverflowException on NaN, infinity or a value outside decimal range.
             /// </summary>
             internal GSTR2Report fzp(CDNRCDNURInvoices x) => new GSTR2Report
@@ -29,7 +28,7 @@ namespace DradeVel.UI
                 InvDate = x.InvDate,
                 GSTIN = x.GSTIN,
                 CustomerVendor = x.CustomerVendor,
-                InvValue = Convert.ToDecimal(x.TaxableValue + x.CGST + x.SGST + x.IGST),
+                InvValue = Convert.ToDecimal(x.TaxableValue + x.CGST + x.SGST + x.IGST + x.Cess),
                 TaxableValue = Convert.ToDecimal(x.TaxableValue),
                 CGST = Convert.ToDecimal(x.CGST),
                 SGST = Convert.ToDecimal(x.SGST),
@@ -95,7 +94,7 @@ namespace DradeVel.UI
                 Filing = y.FirstOrDefault().Filing
             };
             /// <summary>
-            /// Same mapping as fzp, and InvValue again excludes Cess.
+            /// Same mapping as fzp, and InvValue again includes Cess.
             /// </summary>
             internal GSTR2Report gaa(CDNRCDNURInvoices x) => new GSTR2Report
             {
@@ -105,7 +104,7 @@ namespace DradeVel.UI
                 InvDate = x.InvDate,
                 GSTIN = x.GSTIN,
                 CustomerVendor = x.CustomerVendor,
-                InvValue = Convert.ToDecimal(x.TaxableValue + x.CGST + x.SGST + x.IGST),
+                InvValue = Convert.ToDecimal(x.TaxableValue + x.CGST + x.SGST + x.IGST + x.Cess),
                 TaxableValue = Convert.ToDecimal(x.TaxableValue),
                 CGST = Convert.ToDecimal(x.CGST),
                 SGST = Convert.ToDecimal(x.SGST),
