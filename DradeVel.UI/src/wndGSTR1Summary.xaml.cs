@@ -51,14 +51,13 @@ namespace DradeVel.UI
                     // This is stored only when sections exist, and btnSubmit_Click depends on it.
                     // Without it, Submit finds sec_sum null and returns without producing JSON.
                     _GSTSummary = objSOtw;
-                    // SingleOrDefault throws when a section name appears more than once and
-                    // returns null when it is absent. Each of these sections must therefore appear
-                    // exactly once for the rows below to be built. Otherwise the exception ends
-                    // the whole constructor, and the grids after this point stay unbound.
-                    SecSum objB2B = objSOtw.sec_sum.Where(x => x.sec_nm == "B2B").SingleOrDefault();
-                    SecSum objB2BA = objSOtw.sec_sum.Where(x => x.sec_nm == "B2BA").SingleOrDefault();
-                    SecSum objCDNR = objSOtw.sec_sum.Where(x => x.sec_nm == "CDNR").SingleOrDefault();
-                    SecSum objCDNRA = objSOtw.sec_sum.Where(x => x.sec_nm == "CDNRA").SingleOrDefault();
+                    // SingleOrDefault throws when a section name appears more than once, and the
+                    // exception ends the whole constructor, leaving the grids after this point
+                    // unbound. An absent section is shown as an empty one, with zero totals.
+                    SecSum objB2B = objSOtw.sec_sum.Where(x => x.sec_nm == "B2B").SingleOrDefault() ?? new SecSum();
+                    SecSum objB2BA = objSOtw.sec_sum.Where(x => x.sec_nm == "B2BA").SingleOrDefault() ?? new SecSum();
+                    SecSum objCDNR = objSOtw.sec_sum.Where(x => x.sec_nm == "CDNR").SingleOrDefault() ?? new SecSum();
+                    SecSum objCDNRA = objSOtw.sec_sum.Where(x => x.sec_nm == "CDNRA").SingleOrDefault() ?? new SecSum();
                     // Each row holds one summary field, with one column per section. sPName keeps
                     // the JSON field name and sDescription holds the visible label.
                     List<GSTR1Sum> lstB2BDetails = new List<GSTR1Sum>
@@ -73,9 +72,9 @@ namespace DradeVel.UI
                         new GSTR1Sum{ sPName = "ttl_cess", sDescription = "Total Cess", B2BValue = Convert.ToString(objB2B.ttl_cess),B2BAValue = Convert.ToString(objB2BA.ttl_cess), CDNRValue = Convert.ToString(objCDNR.ttl_cess), CDNRAValue = Convert.ToString(objCDNRA.ttl_cess)},
                         new GSTR1Sum{ sPName = "ttl_tax", sDescription = "Total taxable value of records", B2BValue = Convert.ToString(objB2B.ttl_tax),B2BAValue = Convert.ToString(objB2BA.ttl_tax), CDNRValue = Convert.ToString(objCDNR.ttl_tax), CDNRAValue = Convert.ToString(objCDNRA.ttl_tax)}
                     };
-                    // The same rule applies here: B2CL and CDNUR must each occur exactly once.
-                    SecSum objB2CL = objSOtw.sec_sum.Where(x => x.sec_nm == "B2CL").SingleOrDefault();
-                    SecSum objCDNUR = objSOtw.sec_sum.Where(x => x.sec_nm == "CDNUR").SingleOrDefault();
+                    // The same rule applies here: B2CL and CDNUR must each occur at most once.
+                    SecSum objB2CL = objSOtw.sec_sum.Where(x => x.sec_nm == "B2CL").SingleOrDefault() ?? new SecSum();
+                    SecSum objCDNUR = objSOtw.sec_sum.Where(x => x.sec_nm == "CDNUR").SingleOrDefault() ?? new SecSum();
 
                     List<GSTR1Sum> lstB2CLDetails = new List<GSTR1Sum>
                     {
@@ -91,9 +90,9 @@ namespace DradeVel.UI
                     };
                     // This grid reads the "TXPDA" section, not "TXPD". Its column is labelled
                     // "TXPDA Value" and is bound to TXPDAValue.
-                    SecSum objTXPD = objSOtw.sec_sum.Where(x => x.sec_nm == "TXPDA").SingleOrDefault();
-                    SecSum objAT = objSOtw.sec_sum.Where(x => x.sec_nm == "AT").SingleOrDefault();
-                    SecSum objHSN = objSOtw.sec_sum.Where(x => x.sec_nm == "HSN").SingleOrDefault();
+                    SecSum objTXPD = objSOtw.sec_sum.Where(x => x.sec_nm == "TXPDA").SingleOrDefault() ?? new SecSum();
+                    SecSum objAT = objSOtw.sec_sum.Where(x => x.sec_nm == "AT").SingleOrDefault() ?? new SecSum();
+                    SecSum objHSN = objSOtw.sec_sum.Where(x => x.sec_nm == "HSN").SingleOrDefault() ?? new SecSum();
 
                     List<GSTR1Sum> lstTXPDDetails = new List<GSTR1Sum>
                     {
@@ -107,8 +106,8 @@ namespace DradeVel.UI
                         new GSTR1Sum{ sPName = "ttl_cess", sDescription = "Total Cess",TXPDAValue = Convert.ToString(objTXPD.ttl_cess),  ATValue = Convert.ToString(objAT.ttl_cess), HSNValue = Convert.ToString(objHSN.ttl_cess) },
                         new GSTR1Sum{ sPName = "ttl_tax", sDescription = "Total taxable value of records",TXPDAValue = Convert.ToString(objTXPD.ttl_tax),  ATValue = Convert.ToString(objAT.ttl_tax), HSNValue = Convert.ToString(objHSN.ttl_tax) }
                     };
-                    SecSum objB2CS = objSOtw.sec_sum.Where(x => x.sec_nm == "B2CS").SingleOrDefault();
-                    SecSum objB2CSA = objSOtw.sec_sum.Where(x => x.sec_nm == "B2CSA").SingleOrDefault();
+                    SecSum objB2CS = objSOtw.sec_sum.Where(x => x.sec_nm == "B2CS").SingleOrDefault() ?? new SecSum();
+                    SecSum objB2CSA = objSOtw.sec_sum.Where(x => x.sec_nm == "B2CSA").SingleOrDefault() ?? new SecSum();
 
                     // sec_nm and chksum are assigned directly, without Convert.ToString, so these
                     // two properties must already be strings. This list has no ttl_val row, so the
@@ -125,8 +124,8 @@ namespace DradeVel.UI
                         new GSTR1Sum{ sPName = "ttl_tax", sDescription = "Total taxable value of records",B2CSValue = Convert.ToString(objB2CS.ttl_tax),  B2CSAValue = Convert.ToString(objB2CSA.ttl_tax) }
                     };
 
-                    SecSum objEXP = objSOtw.sec_sum.Where(x => x.sec_nm == "EXP").SingleOrDefault();
-                    SecSum objEXPA = objSOtw.sec_sum.Where(x => x.sec_nm == "EXPA").SingleOrDefault();
+                    SecSum objEXP = objSOtw.sec_sum.Where(x => x.sec_nm == "EXP").SingleOrDefault() ?? new SecSum();
+                    SecSum objEXPA = objSOtw.sec_sum.Where(x => x.sec_nm == "EXPA").SingleOrDefault() ?? new SecSum();
 
                     // The export grid shows IGST only. CGST, SGST and Cess rows are not built for
                     // EXP/EXPA.
@@ -174,7 +173,7 @@ namespace DradeVel.UI
 
                     // DOC_ISSUE and NIL use the single Value column, so only sValue is filled. The
                     // numeric totals are turned into text with ToString.
-                    SecSum objDOC = objSOtw.sec_sum.Where(x => x.sec_nm == "DOC_ISSUE").SingleOrDefault();
+                    SecSum objDOC = objSOtw.sec_sum.Where(x => x.sec_nm == "DOC_ISSUE").SingleOrDefault() ?? new SecSum();
                     List<GSTR1Sum> lstDOCDetails = new List<GSTR1Sum>
                     {
                         new GSTR1Sum{ sPName = "sec_nm", sDescription = "Return Section", sValue = objDOC.sec_nm  },
@@ -184,7 +183,7 @@ namespace DradeVel.UI
                         new GSTR1Sum{ sPName = "net_doc_issued", sDescription = "Net Document Issued", sValue = objDOC.net_doc_issued.ToString()  }
                     };
 
-                    SecSum objNIL = objSOtw.sec_sum.Where(x => x.sec_nm == "NIL").SingleOrDefault();
+                    SecSum objNIL = objSOtw.sec_sum.Where(x => x.sec_nm == "NIL").SingleOrDefault() ?? new SecSum();
                     List<GSTR1Sum> lstNILDetails = new List<GSTR1Sum>
                     {
                         new GSTR1Sum{ sPName = "sec_nm", sDescription = "Return Section", sValue = objNIL.sec_nm  },
