@@ -500,9 +500,11 @@ namespace DradeVel.UI
                                 {
                                     if (objTrans.BodyData[iRow].RowType == Focus.Common.DataStructs._RowType.AccLedger)
                                     {
-                                        // The flag is reset per row so each entry in lstadjamount
-                                        // says whether that row had any New or Against reference.
+                                        // The flag and amount are reset per row so each entry in
+                                        // lstadjamount says whether that row had any New or Against
+                                        // reference, and holds that row's own amount.
                                         bILPosted = false;
+                                        dAmount = 0;
                                         // The bill entries of a ledger row are folded into one
                                         // amount. A New entry resets the running total and each
                                         // Against entry adds to it. An Advance entry is kept apart
@@ -519,9 +521,6 @@ namespace DradeVel.UI
                                                 }
                                                 else if (iBillwiseReference == (long)Focus.Transactions.DataStructs.ReferenceType.Against)
                                                 {
-                                                    // dAmount is not reset between rows, so a row that
-                                                    // starts with an Against entry adds to the previous
-                                                    // row's total.
                                                     dAmount = dAmount + objTrans.BodyData[iRow].BillwiseData[j].mBATDBaseCurrency;   //Bill Amount
                                                     bILPosted = true;
                                                 }
