@@ -121,12 +121,12 @@ namespace DradeVel.IXVEBEX
                         List<GSTFieldsMapping> lstStateCess = lstFlds.Where(x => x.sParameterName == "StateCes").ToList();
                         List<GSTFieldsMapping> lstStateCessAmt = lstFlds.Where(x => x.sParameterName == "StateCesNonAdvlAmt").ToList();
                         // crt and srt share one list. Inside this block the code takes element [0]
-                        // of each name, so it expects both names to be present whenever either one
-                        // is.
+                        // of each name that is present; a name missing from the list leaves its
+                        // field empty.
                         if (lstIGTCrSrt.Count > 0)
                         {
 
-                            if (!string.IsNullOrEmpty(lstIGTCrSrt.ToList().Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
+                            if (lstIGTCrSrt.Any(x => x.sParameterName == "crt") && !string.IsNullOrEmpty(lstIGTCrSrt.ToList().Where(x => x.sParameterName == "crt").ToList()[0].sColumn))
                             {
                                 // Example: sTableName "tCore_IndtaBodyScreenData_", year 5 and
                                 // column "CGSTInput" give "tCore_IndtaBodyScreenData_5.CGSTInput".
@@ -139,7 +139,7 @@ namespace DradeVel.IXVEBEX
                                 // joined under that name.
                                 sCrateField = sCrateField.Replace("tCore_IndtaBodyScreenData_" + iYearId.ToString(), "TBD").Replace("tCore_IndtaFooterScreenData_" + iYearId.ToString(), "TFT");
                             }
-                            if (!string.IsNullOrEmpty(lstIGTCrSrt.ToList().Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
+                            if (lstIGTCrSrt.Any(x => x.sParameterName == "srt") && !string.IsNullOrEmpty(lstIGTCrSrt.ToList().Where(x => x.sParameterName == "srt").ToList()[0].sColumn))
                             {
                                 sSrateField = lstIGTCrSrt.ToList().Where(x => x.sParameterName == "srt").ToList()[0].sTableName + iYearId.ToString() + "." + lstIGTCrSrt.ToList().Where(x => x.sParameterName == "srt").ToList()[0].sColumn;
                                 sSrateField = sSrateField.Replace("tCore_IndtaBodyScreenData_" + iYearId.ToString(), "TBD").Replace("tCore_IndtaFooterScreenData_" + iYearId.ToString(), "TFT");
@@ -295,7 +295,7 @@ namespace DradeVel.IXVEBEX
                         // This shape holds both IGST and CGST/SGST columns. A line may use either
                         // set, so Rate and the derived values pick IGST when its rate is above 0
                         // and fall back to CGST+SGST otherwise.
-                        if ((!string.IsNullOrEmpty(sCrateField) || !string.IsNullOrEmpty(sSrateField)) && !string.IsNullOrEmpty(sIrateField))
+                        if (!string.IsNullOrEmpty(sCrateField) && !string.IsNullOrEmpty(sSrateField) && !string.IsNullOrEmpty(sIrateField))
                         {
                             // The "Input" column holds the rate. The amount is read from the
                             // sibling column named with "Val" in place of "Input", and every
@@ -395,13 +395,14 @@ namespace DradeVel.IXVEBEX
                         }
                         // Exactly one TaxableValue column must be emitted. A mapped txval always
                         // supplies it here. The derived form above is used only when txval is
-                        // empty, and the zero form only when nothing at all is mapped.
+                        // empty, and the zero form when neither IGST nor both CGST and SGST are
+                        // mapped.
                         if (!string.IsNullOrEmpty(sTxValField))
                         {
                             sbQuery.AppendFormat("CAST(ISNULL(" + sTxValField.Replace("Input", "Val") + ", 0) as decimal(20, 2)) TaxableValue,");
                             sValField = sValField + ",ISNULL(" + sTxValField.Replace("Input", "Val") + ",0)";
                         }
-                        else if (string.IsNullOrEmpty(sCrateField) && string.IsNullOrEmpty(sSrateField) && string.IsNullOrEmpty(sIrateField) && string.IsNullOrEmpty(sTxValField))
+                        else if (string.IsNullOrEmpty(sIrateField) && (string.IsNullOrEmpty(sCrateField) || string.IsNullOrEmpty(sSrateField)))
                         {
                             sbQuery.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue, ");
                         }
@@ -519,7 +520,7 @@ namespace DradeVel.IXVEBEX
                     {
                         // Same shapes as the branch above, but every amount is multiplied by the
                         // line's exchange rate. A missing exchange rate counts as 1.
-                        if ((!string.IsNullOrEmpty(sCrateField) || !string.IsNullOrEmpty(sSrateField)) && !string.IsNullOrEmpty(sIrateField))
+                        if (!string.IsNullOrEmpty(sCrateField) && !string.IsNullOrEmpty(sSrateField) && !string.IsNullOrEmpty(sIrateField))
                         {
                             sbQuery.AppendFormat("CAST(ISNULL(" + sIrateField + ",0) as decimal(20,2)) IGST,"
                                                 + "CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sIrateField.Replace("Input", "Val") + ",0) as decimal(20,2)) IGSTAmount,"
@@ -607,7 +608,7 @@ namespace DradeVel.IXVEBEX
                             sbQuery.AppendFormat("CAST(ISNULL(mCurrency.fExchangeRate, 1) * ISNULL(" + sTxValField.Replace("Input", "Val") + ", 0) as decimal(20, 2)) TaxableValue,");
                             sValField = sValField + ",ISNULL(" + sTxValField.Replace("Input", "Val") + ",0)";
                         }
-                        else if (string.IsNullOrEmpty(sCrateField) && string.IsNullOrEmpty(sSrateField) && string.IsNullOrEmpty(sIrateField) && string.IsNullOrEmpty(sTxValField))
+                        else if (string.IsNullOrEmpty(sIrateField) && (string.IsNullOrEmpty(sCrateField) || string.IsNullOrEmpty(sSrateField)))
                         {
                             sbQuery.AppendFormat("CAST(ISNULL(0,0) as decimal(20,2)) TaxableValue, ");
                         }

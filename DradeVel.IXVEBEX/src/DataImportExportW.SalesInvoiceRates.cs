@@ -56,11 +56,11 @@ namespace DradeVel.IXVEBEX
                 }
                 if (lstCGSTSGSTInp.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty(lstCGSTSGSTInp.Where(x => x.sFocusFieldName == "CGSTInp").ToList()[0].sColumn))
+                    if (lstCGSTSGSTInp.Any(x => x.sFocusFieldName == "CGSTInp") && !string.IsNullOrEmpty(lstCGSTSGSTInp.Where(x => x.sFocusFieldName == "CGSTInp").ToList()[0].sColumn))
                     {
                         sColSFSGST = lstCGSTSGSTInp.Where(x => x.sFocusFieldName == "CGSTInp").ToList()[0].sTableName + iYearId + "." + lstCGSTSGSTInp.Where(x => x.sFocusFieldName == "CGSTInp").ToList()[0].sColumn;
                     }
-                    if (!string.IsNullOrEmpty(lstCGSTSGSTInp.Where(x => x.sFocusFieldName == "SGSTInp").ToList()[0].sColumn))
+                    if (lstCGSTSGSTInp.Any(x => x.sFocusFieldName == "SGSTInp") && !string.IsNullOrEmpty(lstCGSTSGSTInp.Where(x => x.sFocusFieldName == "SGSTInp").ToList()[0].sColumn))
                     {
                         sColSSGST = lstCGSTSGSTInp.Where(x => x.sFocusFieldName == "SGSTInp").ToList()[0].sTableName + iYearId + "." + lstCGSTSGSTInp.Where(x => x.sFocusFieldName == "SGSTInp").ToList()[0].sColumn;
                     }
@@ -111,7 +111,7 @@ namespace DradeVel.IXVEBEX
 
                 if (sBType == "EXP")
                 {
-                    if ((!string.IsNullOrEmpty(sColSFSGST) || !string.IsNullOrEmpty(sColSSGST)) && !string.IsNullOrEmpty(sIGST))
+                    if (!string.IsNullOrEmpty(sColSFSGST) && !string.IsNullOrEmpty(sColSSGST) && !string.IsNullOrEmpty(sIGST))
                     {
                         sQry += sExTpCase + " THEN CAST(ISNULL(0, 0) as decimal(20, 2)) ELSE CAST(ISNULL(" + sIGST + ",0) as decimal(20,2)) END as IGST," + sExTpCase + " THEN CAST(ISNULL(0, 0) as decimal(20, 2)) ELSE CAST(ISNULL(" + sIGSTVal + ",0) as decimal(20,2)) END as IGSTAmount,";
                         sQry += sExTpCase + " THEN CAST(ISNULL(0, 0) as decimal(20, 2)) ELSE CAST(ISNULL(" + sColSFSGST + ",0) as decimal(20,2)) END as CGST," + sExTpCase + " THEN CAST(ISNULL(0, 0) as decimal(20, 2)) ELSE CAST(ISNULL(" + sCGSTVal + ",0) as decimal(20,2)) END as CGSTAmount,";
@@ -195,7 +195,7 @@ namespace DradeVel.IXVEBEX
                 }
                 else
                 {
-                    if ((!string.IsNullOrEmpty(sColSFSGST) || !string.IsNullOrEmpty(sColSSGST)) && !string.IsNullOrEmpty(sIGST))
+                    if (!string.IsNullOrEmpty(sColSFSGST) && !string.IsNullOrEmpty(sColSSGST) && !string.IsNullOrEmpty(sIGST))
                     {
                         sQry += "CAST(ISNULL(" + sIGST + ",0) as decimal(20,2)) IGST,CAST(ISNULL(" + sIGSTVal + ",0) as decimal(20,2)) IGSTAmount,CAST(ISNULL(" + sColSFSGST + ",0) as decimal(20,2)) CGST,CAST(ISNULL(" + sCGSTVal + ",0) as decimal(20,2)) CGSTAmount,CAST(ISNULL(" + sColSSGST + ",0) as decimal(20,2)) SGST,CAST(ISNULL(" + sSGSTVal + ",0) as decimal(20,2)) SGSTAmount,";
                         sQry += "CASE WHEN (ISNULL(" + sIGST + ",0) > 0) THEN CAST(ISNULL(" + sIGST + ",0) as decimal(20,2)) ELSE (CAST(ISNULL(" + sColSFSGST + ",0) as decimal(20,2)) + CAST(ISNULL(" + sColSSGST + ",0) as decimal(20,2))) END as GSTRate,";
