@@ -39,9 +39,9 @@ namespace DradeVel.IXVEBEX
                 var lstTXB = lstVMD.Where(x => x.sFocusFieldName == "Taxable ValueInp").ToList();
                 if (lstCGSTInp.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty((lstVMD.Where(x => x.sFocusFieldName == "CGSTInp").ToList())[0].sColumn))
+                    if (lstVMD.Any(x => x.sFocusFieldName == "CGSTInp") && !string.IsNullOrEmpty((lstVMD.Where(x => x.sFocusFieldName == "CGSTInp").ToList())[0].sColumn))
                         InpCGST = (lstVMD.Where(x => x.sFocusFieldName == "CGSTInp").ToList())[0].sTableName + iYearId + "." + (lstVMD.Where(x => x.sFocusFieldName == "CGSTInp").ToList())[0].sColumn;
-                    if (!string.IsNullOrEmpty((lstVMD.Where(x => x.sFocusFieldName == "CGSTInp").ToList())[0].sColumn))
+                    if (lstVMD.Any(x => x.sFocusFieldName == "SGSTInp") && !string.IsNullOrEmpty((lstVMD.Where(x => x.sFocusFieldName == "SGSTInp").ToList())[0].sColumn))
                         InpSGST = (lstVMD.Where(x => x.sFocusFieldName == "SGSTInp").ToList())[0].sTableName + iYearId + "." + (lstVMD.Where(x => x.sFocusFieldName == "SGSTInp").ToList())[0].sColumn;
                 }
                 if (lstIGSTInp.Count > 0)
@@ -86,7 +86,7 @@ namespace DradeVel.IXVEBEX
                 qryBld.AppendFormat(" CASE WHEN ((ISNULL(CAST(ABS(tCore_Data_{0}.mAmount2) as decimal(20, 2)), 0) > 0) OR (tCore_Data_{0}.iSerialNo > 0)) THEN 1 ELSE 0 END as ValidInvValue,", iYearId);
                 qryBld.AppendFormat(" CASE WHEN (vmCore_Product.ProductCategory = 4) THEN 'Y' ELSE 'N' END as ReverseCharge,");
                 qryBld.AppendFormat("" + sCheck + "");
-                if ((!string.IsNullOrEmpty(InpCGST) || !string.IsNullOrEmpty(InpSGST)) && !string.IsNullOrEmpty(InpIGST))
+                if (!string.IsNullOrEmpty(InpCGST) && !string.IsNullOrEmpty(InpSGST) && !string.IsNullOrEmpty(InpIGST))
                 {
                     qryBld.AppendFormat("CAST(ISNULL(" + InpIGST + ",0) as decimal(20,2)) IGST,CAST(ISNULL(" + InpIGST.Replace("Input", "Val") + ",0) as decimal(20,2)) IGSTAmount,CAST(ISNULL(" + InpCGST + ",0) as decimal(20,2)) CGST,CAST(ISNULL(" + InpCGST.Replace("Input", "Val") + ",0) as decimal(20,2)) CGSTAmount,CAST(ISNULL(" + InpSGST + ",0) as decimal(20,2)) SGST,CAST(ISNULL(" + InpSGST.Replace("Input", "Val") + ",0) as decimal(20,2)) SGSTAmount,");
                     qryBld.AppendFormat("CASE WHEN (ISNULL(" + InpIGST + ",0) > 0) THEN CAST(ISNULL(" + InpIGST + ",0) as decimal(20,2)) ELSE (CAST(ISNULL(" + InpCGST + ",0) as decimal(20,2)) + CAST(ISNULL(" + InpSGST + ",0) as decimal(20,2))) END as GSTRate,");
