@@ -249,7 +249,7 @@ namespace DradeVel.IXVEBEX
                     else
                     {
                         sQry += "CAST(ISNULL(0,0) as decimal(20,2)) IGST,CAST(ISNULL(0,0) as decimal(20,2)) CGST,CAST(ISNULL(0,0) as decimal(20,2)) SGST,CAST(ISNULL(0,0) as decimal(20,2)) IGSTAmount,CAST(ISNULL(0,0) as decimal(20,2)) CGSTAmount,CAST(ISNULL(0,0) as decimal(20,2)) SGSTAmount,";
-                        sQry += "CAST(ISNULL(0,0) as decimal(20,2)) Rate, 0 ValidRate, CAST(ISNULL(0,0) as decimal(20,2)) InvValue,";
+                        sQry += "CAST(ISNULL(0,0) as decimal(20,2)) GSTRate, 0 ValidRate, CAST(ISNULL(0,0) as decimal(20,2)) InvValue,";
                     }
 
                     if (!string.IsNullOrEmpty(sCess))
