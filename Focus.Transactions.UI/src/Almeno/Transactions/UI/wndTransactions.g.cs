@@ -13,7 +13,7 @@ namespace Focus.Transactions.UI {
                         case global::Focus.Common.DataStructs.MasterDataType.Document:
                         case global::Focus.Common.DataStructs.MasterDataType.Image:
                             if (arrDocs != null && arrDocs.Length > 0) {
-                                Focus.Common.DataStructs.IdNamePair[] arrSource = arrDocs.Where(x => ((int)(x.Tag as Focus.Common.DataStructs.IdNamePair).Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                Focus.Common.DataStructs.IdNamePair[] arrSource = arrDocs.Where(x => (x.ID == m_lstHeaderFields[i].FieldId)).ToArray();
                                 if (arrSource.Length > 0) {
                                     (m_lstHeaderFields[i].Control as FControls.FDocumentControl).DocName = (arrSource[0].Tag as Focus.Common.DataStructs.IdNamePair).Name;
                                     (m_lstHeaderFields[i].Control as FControls.FDocumentControl).ByteSource = (arrSource[0].Tag as Focus.Common.DataStructs.IdNamePair).Tag as byte[];
@@ -26,28 +26,31 @@ namespace Focus.Transactions.UI {
                             else if (m_lstHeaderFields[i].FieldId == 21)
                                 (m_lstHeaderFields[i].Control as System.Windows.Controls.CheckBox).IsChecked = objHeader.Flags.PostCashEntry;
                             else if ((m_lstHeaderFields[i].FieldId & 0x4000000) > 0 && arrHeaderExtra != null && arrHeaderExtra.Length > 0) {
-                                Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => (x.ID == m_lstHeaderFields[i].FieldId)).ToArray();
                                 if (arrSource.Length > 0) {
                                     string strObj = arrSource[0].Tag.ToString();
-                                    (m_lstHeaderFields[i].Control as System.Windows.Controls.CheckBox).IsChecked = !string.IsNullOrEmpty(strObj) && (bool)arrSource[0].Tag;
+                                    (m_lstHeaderFields[i].Control as System.Windows.Controls.CheckBox).IsChecked = !string.IsNullOrEmpty(strObj) && Convert.ToBoolean(arrSource[0].Tag);
                                 }
                             }
                             break;
                         case global::Focus.Common.DataStructs.MasterDataType.Date:
                             if (arrHeaderExtra != null && arrHeaderExtra.Length > 0) {
-                                Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
-                                if (arrSource.Length > 0
-                                    && string.IsNullOrEmpty(arrSource[0].Tag.ToString())) {
-                                    int iToday = new Focus.Common.DataStructs.Date().GetToday(GlobalPref.CalType).Value;
-                                    iToday.ToString();
-                                    lstEmptyFields.Add(m_lstHeaderFields[i].Label.Content.ToString());
+                                Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => (x.ID == m_lstHeaderFields[i].FieldId)).ToArray();
+                                if (arrSource.Length > 0) {
+                                    string strObj = arrSource[0].Tag.ToString();
+                                    if (string.IsNullOrEmpty(strObj)) {
+                                        int iToday = new Focus.Common.DataStructs.Date().GetToday(GlobalPref.CalType).Value;
+                                        strObj = iToday.ToString();
+                                        lstEmptyFields.Add(m_lstHeaderFields[i].Label.Content.ToString());
+                                    }
+                                    (m_lstHeaderFields[i].Control as FControls.FDateTimePicker).Date = Convert.ToInt32(strObj);
                                 }
                             }
                             break;
                         case global::Focus.Common.DataStructs.MasterDataType.DateTime:
                             if ((m_lstHeaderFields[i].FieldId & 0x4000000) > 0) {
                                 if (arrHeaderExtra != null && arrHeaderExtra.Length > 0) {
-                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => (x.ID == m_lstHeaderFields[i].FieldId)).ToArray();
                                     if (arrSource.Length > 0) {
                                         string strObj = arrSource[0].Tag.ToString();
                                         if (string.IsNullOrEmpty(strObj)) {
@@ -67,7 +70,7 @@ namespace Focus.Transactions.UI {
                             break;
                         case global::Focus.Common.DataStructs.MasterDataType.Time:
                             if ((m_lstHeaderFields[i].FieldId & 0x4000000) > 0 && arrHeaderExtra != null && arrHeaderExtra.Length > 0) {
-                                Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => (x.ID == m_lstHeaderFields[i].FieldId)).ToArray();
                                 if (arrSource.Length > 0) {
                                     string strObj = arrSource[0].Tag.ToString();
                                     if (string.IsNullOrEmpty(strObj)) {
@@ -160,13 +163,13 @@ namespace Focus.Transactions.UI {
                                 }
                             } else if ((m_lstHeaderFields[i].FieldId & 0x4000000) > 0 && arrHeaderExtra != null && arrHeaderExtra.Length > 0) {
                                 if (m_bPasteFromClipboard) {
-                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => (x.ID == m_lstHeaderFields[i].FieldId)).ToArray();
                                     if (arrSource.Length > 0) {
                                         (m_lstHeaderFields[i].Control as FControls.FOptionControl).SelectedID =
                                             string.IsNullOrEmpty(arrSource[0].Tag.ToString()) ? -1 : Convert.ToInt32(arrSource[0].Tag);
                                     }
                                 } else {
-                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => (x.ID == m_lstHeaderFields[i].FieldId)).ToArray();
                                     if (arrSource.Length > 0) {
                                         string strObj = arrSource[0].Tag.ToString();
                                         if (string.IsNullOrEmpty(strObj)) {
@@ -201,13 +204,13 @@ namespace Focus.Transactions.UI {
                                 }
 
                                 if (m_bPasteFromClipboard) {
-                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => (x.ID == m_lstHeaderFields[i].FieldId)).ToArray();
                                     if (arrSource.Length > 0) {
                                         (m_lstHeaderFields[i].Control as FControls.FOptionControl).SelectedID =
                                             string.IsNullOrEmpty(arrSource[0].Tag.ToString()) ? -1 : Convert.ToInt32(arrSource[0].Tag);
                                     }
                                 } else {
-                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => (x.ID == m_lstHeaderFields[i].FieldId)).ToArray();
                                     if (arrSource.Length > 0) {
                                         (m_lstHeaderFields[i].Control as FControls.FOptionControl).SelectedID =
                                             string.IsNullOrEmpty(arrSource[0].Tag.ToString()) ? -1 : Convert.ToInt32(arrSource[0].Tag);
@@ -224,13 +227,13 @@ namespace Focus.Transactions.UI {
                                     m_objTrans.BodyData[0].Sales.Quantity < 0 ? 0 : 1;
                             } else if (arrHeaderExtra != null && arrHeaderExtra.Length > 0) {
                                 if (m_bPasteFromClipboard) {
-                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => (x.ID == m_lstHeaderFields[i].FieldId)).ToArray();
                                     if (arrSource.Length > 0) {
                                         (m_lstHeaderFields[i].Control as FControls.FComboBox).SelectedValue =
                                             string.IsNullOrEmpty(arrSource[0].Tag.ToString()) ? -1 : Convert.ToInt32(arrSource[0].Tag);
                                     }
                                 } else {
-                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => (x.ID == m_lstHeaderFields[i].FieldId)).ToArray();
                                     if (arrSource.Length > 0) {
                                         (m_lstHeaderFields[i].Control as FControls.FComboBox).SelectedValue =
                                             string.IsNullOrEmpty(arrSource[0].Tag.ToString()) ? -1 : Convert.ToInt32(arrSource[0].Tag);
@@ -244,12 +247,12 @@ namespace Focus.Transactions.UI {
                         case global::Focus.Common.DataStructs.MasterDataType.ComboBox:
                             if (arrHeaderExtra != null && arrHeaderExtra.Length > 0) {
                                 if (m_bPasteFromClipboard) {
-                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => (x.ID == m_lstHeaderFields[i].FieldId)).ToArray();
                                     if (arrSource.Length > 0) {
                                         (m_lstHeaderFields[i].Control as FControls.FComboBox).SelectedValue = arrSource[0].Tag.ToString();
                                     }
                                 } else {
-                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => (x.ID == m_lstHeaderFields[i].FieldId)).ToArray();
                                     if (arrSource.Length > 0) {
                                         if (string.IsNullOrEmpty(arrSource[0].Tag.ToString())) {
                                             (m_lstHeaderFields[i].Control as FControls.FComboBox).SelectedValue = -1;
@@ -274,7 +277,7 @@ namespace Focus.Transactions.UI {
                                 (m_lstHeaderFields[i].Control as FControls.FTextBox).FText = m_objTrans.Header.ProductionSize.ToString();
                             } else if ((m_lstHeaderFields[i].FieldId & 0x4000000) > 0) {
                                 if (arrHeaderExtra != null && arrHeaderExtra.Length > 0) {
-                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                    Focus.Common.DataStructs.IdNamePair[] arrSource = arrHeaderExtra.Where(x => (x.ID == m_lstHeaderFields[i].FieldId)).ToArray();
                                     if (arrSource.Length > 0) {
                                         if (m_lstHeaderFields[i].FieldBehaviour == 1) {
                                             (m_lstHeaderFields[i].Control as FControls.FPasswordBox).Text = arrSource[0].Tag.ToString();
@@ -284,7 +287,7 @@ namespace Focus.Transactions.UI {
                                             (m_lstHeaderFields[i].Control as FControls.FTextBox).FText = arrSource[0].Tag.ToString();
                                         }
                                     } else {
-                                        arrSource = arrHeaderExtra.Where(x => ((int)x.Tag == m_lstHeaderFields[i].FieldId)).ToArray();
+                                        arrSource = arrHeaderExtra.Where(x => (x.ID == m_lstHeaderFields[i].FieldId)).ToArray();
                                         if (arrSource.Length > 0) {
                                             if (m_lstHeaderFields[i].FieldBehaviour == 1) {
                                                 (m_lstHeaderFields[i].Control as FControls.FPasswordBox).Text = arrSource[0].Tag.ToString();
