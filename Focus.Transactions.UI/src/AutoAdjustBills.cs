@@ -1297,8 +1297,8 @@ namespace Focus.Transactions.UI
         {
             try
             {
-                decimal dNewRefAmount = 0;
-                decimal dNewRefAmountTranCurr = 0;
+                m_dNewRefAmount = 0;
+                m_dNewRefAmountTranCurr = 0;
 
 
                 //To Calculate New Ref Amount
@@ -1316,14 +1316,14 @@ namespace Focus.Transactions.UI
                                     {
                                         if (m_arrAdjustedReferences[i].CurrentRow == true)
                                         {
-                                            dNewRefAmount = dNewRefAmount + m_arrAdjustedReferences[i].mBATDBaseCurrency;
-                                            dNewRefAmountTranCurr = dNewRefAmountTranCurr + m_arrAdjustedReferences[i].mBATDBillCurrency;
+                                            m_dNewRefAmount = m_dNewRefAmount + m_arrAdjustedReferences[i].mBATDBaseCurrency;
+                                            m_dNewRefAmountTranCurr = m_dNewRefAmountTranCurr + m_arrAdjustedReferences[i].mBATDBillCurrency;
                                         }
                                     }
                                     else if (m_arrAdjustedReferences[i].iRefType == 1)
                                     {
-                                        decimal dBATDBaseCurrency = m_arrAdjustedReferences[i].mBATDBaseCurrency;
-                                        decimal dBATDTranCurrency = m_arrAdjustedReferences[i].mBATDBillCurrency;
+                                        m_dOnAccountAmount = m_arrAdjustedReferences[i].mBATDBaseCurrency;
+                                        m_dOnAccountAmountTranCurr = m_arrAdjustedReferences[i].mBATDBillCurrency;
                                     }
                                     else if (m_arrAdjustedReferences[i].iRefType == 2)
                                     {
