@@ -88,11 +88,9 @@ namespace Focus.Transactions.UI {
                                 }
                             }
                             // Reached only when the last breakup row did not match, because every
-                            // match breaks out first. It then clears this reference's base amount
-                            // and also the last breakup row's accumulated amount.
+                            // match breaks out first. It then clears this reference's base amount.
                             if (j == m_arrBreakupByTag.Length - 1) {
                                 m_arrAdjustedReferences[i].mBATDBaseCurrency = 0;
-                                m_arrBreakupByTag[j].mAAIDBaseCurrency = 0;
                             }
                         }
                     }
