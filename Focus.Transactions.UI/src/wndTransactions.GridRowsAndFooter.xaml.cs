@@ -190,10 +190,12 @@ namespace Focus.Transactions.UI
 			// references still point at the same data.
 			IncrementIndices(iPrevRowPos - 1, 1, 0);
 			
-            // The array is rebuilt from Body rows only, so rows of any other type are dropped here
-            // and the blank TransBody lands at the grid's index.
-            List<TransBody> lstBodyData = m_objTrans.BodyData.Where(p => p.RowType == _RowType.Body).ToList();
-			lstBodyData.Insert(e.RowIndex, new TransBody());
+            // Rows of every type are kept; the blank TransBody goes before the Body row that held
+            // the grid's index, or at the end when no Body row is left at or after it.
+            List<TransBody> lstBodyData = m_objTrans.BodyData.ToList();
+            int iBodyRow = 0;
+            int iStructIndex = lstBodyData.FindIndex(p => p.RowType == _RowType.Body && iBodyRow++ == e.RowIndex);
+			lstBodyData.Insert(iStructIndex < 0 ? lstBodyData.Count : iStructIndex, new TransBody());
 			m_objTrans.BodyData = lstBodyData.ToArray();
 		}
 
