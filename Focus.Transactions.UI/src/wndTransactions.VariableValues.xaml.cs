@@ -1580,7 +1580,7 @@ namespace Focus.Transactions.UI
 
                                 if (objLRTs.Length > 0)
                                 {
-                                    return objLRTs[0].Rate;
+                                    return objLRTs[0].Rate * iSign;
                                 }
                             }
 
@@ -1588,7 +1588,7 @@ namespace Focus.Transactions.UI
                             // variant is rounded except rtstknr.
                             var dRetVal = Convert.ToDecimal(((StockData)Connection.CallServeRequest(ServiceType.Transactions,
                               new object[] { TransMethods.StockAndValueByCode, iItem, dtDate.Date, true, iInvTag, GetTagValue(iRowIndex,
-                 GlobalPref.Pref.FATag, true), lTransactionId, dTransQty, iBatchId, false, dTransClBalQty }).ReturnData).Internal) * iSign;
+                 GlobalPref.Pref.FATag, true), lTransactionId, dTransQty, iBatchId, false, dTransClBalQty }).ReturnData).Internal);
 
                             if (objVar.Var != "rtstknr")
                             {
@@ -1596,7 +1596,8 @@ namespace Focus.Transactions.UI
                             }
 
                             // Stock-statement rates are never cached. The other valuation methods
-                            // are cached per item, tag, date and variable.
+                            // are cached per item, tag, date and variable, without the sign, which
+                            // is applied on return.
                             if (iVM != ValuationMethod.StockStatement)
                             {
                                 m_lstItemRates.Add(new ItemRates()
@@ -1609,7 +1610,7 @@ namespace Focus.Transactions.UI
                                 });
                             }
 
-                            return dRetVal;
+                            return dRetVal * iSign;
                         }
                     case "prl":
                         {
