@@ -116,10 +116,10 @@ namespace Focus.Transactions.UI
                     await LoadLink(objProp);
                     break;
                 case VTFIELDID.VTF_BIN2:
-                    LoadBins(e.RowIndex, false, true);
+                    LoadBins2(e.RowIndex, false, true);
                     break;
                 case VTFIELDID.VTF_BIN1:
-                    LoadBins2(e.RowIndex, false, true);
+                    LoadBins(e.RowIndex, false, true);
                     break;
                 case VTFIELDID.VTF_ITBATCHID:
                     // A row flagged in m_lstNoBatches opens nothing on an outward document; on an
