@@ -99,7 +99,7 @@ namespace Focus.Transactions.UI
 			else
 				bInvoiceApplicable = false;
 
-			// Unlike the AR check, a row with no tag list counts as AP-applicable.
+			// As with the AR check, a row with no tag list is not AP-applicable.
 			if( iAPTag == GlobalPref.Pref.InvTag && m_objTrans.BodyData[ iBodyIndex ].InvTag > 0 )
 				bAccountApplicable = true;
 			else if( iAPTag == GlobalPref.Pref.FATag && m_objTrans.BodyData[ iBodyIndex ].FATag > 0 )
@@ -107,7 +107,7 @@ namespace Focus.Transactions.UI
 			else if( m_objTrans.BodyData[ iBodyIndex ].Tags != null )
 				bAccountApplicable = m_objTrans.BodyData[ iBodyIndex ].Tags.Where( X => X.ID == iAPTag ).ToArray().Length > 0;
 			else
-				bAccountApplicable = true;
+				bAccountApplicable = false;
 
 			dAmount = 0;
 			bExchangeChanged = false;
