@@ -601,17 +601,19 @@ namespace DradeVel.IXVEBEX
                 invoices1 = invoices1.Concat(afterATadj).ToArray();
 
                 // ToList copies the array, but the elements are shared references, so the
-                // assignments below change the objects held in invoices1.
+                // assignments below change the objects held in invoices1. The sums are taken over
+                // a copy of the amounts, so rows already given their totals are not added again.
+                ATInvoices[] amounts = invoices1.Select(c => new ATInvoices { Rate = c.Rate, PlaceofSupply = c.PlaceofSupply, TaxableValue = c.TaxableValue, CGSTAmount = c.CGSTAmount, SGSTAmount = c.SGSTAmount, IGSTAmount = c.IGSTAmount, Cess = c.Cess, }).ToArray();
                 invoices1.ToList<ATInvoices>().ForEach(c =>
                 {
                     // Each row is given the sum over all rows with the same Rate and
                     // PlaceofSupply, including rows from afterATadj that were concatenated above.
                     // Duplicates that remain are not removed here.
-                    c.TaxableValue = invoices1.Where(x => x.Rate == c.Rate && x.PlaceofSupply == c.PlaceofSupply).Sum(x => x.TaxableValue);
-                    c.CGSTAmount = invoices1.Where(x => x.Rate == c.Rate && x.PlaceofSupply == c.PlaceofSupply).Sum(x => x.CGSTAmount);
-                    c.SGSTAmount = invoices1.Where(x => x.Rate == c.Rate && x.PlaceofSupply == c.PlaceofSupply).Sum(x => x.SGSTAmount);
-                    c.IGSTAmount = invoices1.Where(x => x.Rate == c.Rate && x.PlaceofSupply == c.PlaceofSupply).Sum(x => x.IGSTAmount);
-                    c.Cess = invoices1.Where(x => x.Rate == c.Rate && x.PlaceofSupply == c.PlaceofSupply).Sum(x => x.Cess);
+                    c.TaxableValue = amounts.Where(x => x.Rate == c.Rate && x.PlaceofSupply == c.PlaceofSupply).Sum(x => x.TaxableValue);
+                    c.CGSTAmount = amounts.Where(x => x.Rate == c.Rate && x.PlaceofSupply == c.PlaceofSupply).Sum(x => x.CGSTAmount);
+                    c.SGSTAmount = amounts.Where(x => x.Rate == c.Rate && x.PlaceofSupply == c.PlaceofSupply).Sum(x => x.SGSTAmount);
+                    c.IGSTAmount = amounts.Where(x => x.Rate == c.Rate && x.PlaceofSupply == c.PlaceofSupply).Sum(x => x.IGSTAmount);
+                    c.Cess = amounts.Where(x => x.Rate == c.Rate && x.PlaceofSupply == c.PlaceofSupply).Sum(x => x.Cess);
                 });
             }
             return invoices1;
@@ -659,16 +661,18 @@ namespace DradeVel.IXVEBEX
                 invoices = invoices.Concat(afterATadj).ToArray();
 
                 // ToList makes a new list, but it holds the same objects as invoices, so the
-                // totals written here are visible in the returned array.
+                // totals written here are visible in the returned array. The sums are taken over
+                // a copy of the amounts, so rows already given their totals are not added again.
+                ATInvoices[] amounts = invoices.Select(c => new ATInvoices { Rate = c.Rate, PlaceofSupply = c.PlaceofSupply, TaxableValue = c.TaxableValue, CGSTAmount = c.CGSTAmount, SGSTAmount = c.SGSTAmount, IGSTAmount = c.IGSTAmount, Cess = c.Cess, }).ToArray();
                 invoices.ToList<ATInvoices>().ForEach(c =>
                 {
                     // Totals are taken over every row sharing Rate and PlaceofSupply, so rows of
                     // the same group end up with the same amounts.
-                    c.TaxableValue = invoices.Where(x => x.Rate == c.Rate && x.PlaceofSupply == c.PlaceofSupply).Sum(x => x.TaxableValue);
-                    c.CGSTAmount = invoices.Where(x => x.Rate == c.Rate && x.PlaceofSupply == c.PlaceofSupply).Sum(x => x.CGSTAmount);
-                    c.SGSTAmount = invoices.Where(x => x.Rate == c.Rate && x.PlaceofSupply == c.PlaceofSupply).Sum(x => x.SGSTAmount);
-                    c.IGSTAmount = invoices.Where(x => x.Rate == c.Rate && x.PlaceofSupply == c.PlaceofSupply).Sum(x => x.IGSTAmount);
-                    c.Cess = invoices.Where(x => x.Rate == c.Rate && x.PlaceofSupply == c.PlaceofSupply).Sum(x => x.Cess);
+                    c.TaxableValue = amounts.Where(x => x.Rate == c.Rate && x.PlaceofSupply == c.PlaceofSupply).Sum(x => x.TaxableValue);
+                    c.CGSTAmount = amounts.Where(x => x.Rate == c.Rate && x.PlaceofSupply == c.PlaceofSupply).Sum(x => x.CGSTAmount);
+                    c.SGSTAmount = amounts.Where(x => x.Rate == c.Rate && x.PlaceofSupply == c.PlaceofSupply).Sum(x => x.SGSTAmount);
+                    c.IGSTAmount = amounts.Where(x => x.Rate == c.Rate && x.PlaceofSupply == c.PlaceofSupply).Sum(x => x.IGSTAmount);
+                    c.Cess = amounts.Where(x => x.Rate == c.Rate && x.PlaceofSupply == c.PlaceofSupply).Sum(x => x.Cess);
                 });
             }
             return invoices;
