@@ -586,11 +586,11 @@ namespace DradeVel.IXVEBEX {
 
                     var B2CSn = new List<GridB2CSInvoices>();
 
-                    // The combined list (B2CSA) merges the base rows, both value bands and the
-                    // negated credit notes. They are grouped by type, e-commerce GSTIN, InvDate,
-                    // rate and place of supply. The credit-note rows keep only the month part of
-                    // InvDate, so they group with sales rows of the same month.
-                    B2CSn = b2CSGrid1.Concat(b2CSGrid2).Concat(b2CSGrid4).Concat(b2CSGrid22).Select(x => new GridB2CSInvoices()
+                    // The combined list (B2CSA) merges the base rows, both value bands, the
+                    // negated credit notes and the sign-adjusted note rows. They are grouped by type,
+                    // e-commerce GSTIN, InvDate, rate and place of supply. The credit-note rows keep
+                    // only the month part of InvDate, so they group with sales rows of the same month.
+                    B2CSn = b2CSGrid1.Concat(b2CSGrid2).Concat(b2CSGrid4).Concat(b2CSGrid22).Concat(b2ccbl).Select(x => new GridB2CSInvoices()
                     {
                         EcomTIN = x.EcomTIN,
                         Type = x.Type,
