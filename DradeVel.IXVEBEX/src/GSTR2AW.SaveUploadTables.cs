@@ -63,20 +63,20 @@ namespace DradeVel.IXVEBEX
                         {
                             if (intVType == 0)
                             {
-                                if (itemInd.ProdType == "Goods" && itemInd.ProdType == "Normal" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
+                                if (itemInd.ProdType == "Goods" && itemInd.ProdCategory == "Normal" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
                                 {
                                     itemInd.elg = "ip";
                                 }
-                                else if (itemInd.ProdType == "Goods" && itemInd.ProdType == "Capital Goods" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
+                                else if (itemInd.ProdType == "Goods" && itemInd.ProdCategory == "Capital Goods" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
                                 {
                                     itemInd.elg = "cp";
                                 }
-                                else if (itemInd.ProdType == "Service" && itemInd.ProdType == "Normal" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
+                                else if (itemInd.ProdType == "Service" && itemInd.ProdCategory == "Normal" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
                                 {
-                                    itemInd.elg = "cp";
+                                    itemInd.elg = "is";
                                 }
-                                else if ((itemInd.ProdType == "Goods" && (itemInd.ProdType == "Normal" || itemInd.ProdType == "Capital Goods")
-                                        || (itemInd.ProdType == "Service" && itemInd.ProdType == "Normal"))
+                                else if ((itemInd.ProdType == "Goods" && (itemInd.ProdCategory == "Normal" || itemInd.ProdCategory == "Capital Goods")
+                                        || (itemInd.ProdType == "Service" && itemInd.ProdCategory == "Normal"))
                                         && (itemInd.TypeofTaxpayers == 0 || itemInd.TypeofTaxpayers == 1 || itemInd.TypeofTaxpayers == 2))
                                 {
                                     itemInd.elg = "no";
@@ -215,20 +215,20 @@ namespace DradeVel.IXVEBEX
                         {
                             if (intVType == 0)
                             {
-                                if (itemInd.ProdType == "Goods" && itemInd.ProdType == "Normal" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
+                                if (itemInd.ProdType == "Goods" && itemInd.ProdCategory == "Normal" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
                                 {
                                     itemInd.elg = "ip";
                                 }
-                                else if (itemInd.ProdType == "Goods" && itemInd.ProdType == "Capital Goods" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
+                                else if (itemInd.ProdType == "Goods" && itemInd.ProdCategory == "Capital Goods" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
                                 {
                                     itemInd.elg = "cp";
                                 }
-                                else if (itemInd.ProdType == "Service" && itemInd.ProdType == "Normal" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
+                                else if (itemInd.ProdType == "Service" && itemInd.ProdCategory == "Normal" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
                                 {
-                                    itemInd.elg = "cp";
+                                    itemInd.elg = "is";
                                 }
-                                else if ((itemInd.ProdType == "Goods" && (itemInd.ProdType == "Normal" || itemInd.ProdType == "Capital Goods")
-                                        || (itemInd.ProdType == "Service" && itemInd.ProdType == "Normal"))
+                                else if ((itemInd.ProdType == "Goods" && (itemInd.ProdCategory == "Normal" || itemInd.ProdCategory == "Capital Goods")
+                                        || (itemInd.ProdType == "Service" && itemInd.ProdCategory == "Normal"))
                                         && (itemInd.TypeofTaxpayers == 0 || itemInd.TypeofTaxpayers == 1 || itemInd.TypeofTaxpayers == 2))
                                 {
                                     itemInd.elg = "no";
@@ -366,20 +366,20 @@ namespace DradeVel.IXVEBEX
                             {
                                 if (intVType == 0)
                                 {
-                                    if (itemInd.ProdType == "Goods" && itemInd.ProdType == "Normal" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
+                                    if (itemInd.ProdType == "Goods" && itemInd.ProdCategory == "Normal" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
                                     {
                                         itemInd.elg = "ip";
                                     }
-                                    else if (itemInd.ProdType == "Goods" && itemInd.ProdType == "Capital Goods" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
+                                    else if (itemInd.ProdType == "Goods" && itemInd.ProdCategory == "Capital Goods" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
                                     {
                                         itemInd.elg = "cp";
                                     }
-                                    else if (itemInd.ProdType == "Service" && itemInd.ProdType == "Normal" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
+                                    else if (itemInd.ProdType == "Service" && itemInd.ProdCategory == "Normal" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
                                     {
-                                        itemInd.elg = "cp";
+                                        itemInd.elg = "is";
                                     }
-                                    else if ((itemInd.ProdType == "Goods" && (itemInd.ProdType == "Normal" || itemInd.ProdType == "Capital Goods")
-                                            || (itemInd.ProdType == "Service" && itemInd.ProdType == "Normal"))
+                                    else if ((itemInd.ProdType == "Goods" && (itemInd.ProdCategory == "Normal" || itemInd.ProdCategory == "Capital Goods")
+                                            || (itemInd.ProdType == "Service" && itemInd.ProdCategory == "Normal"))
                                             && (itemInd.TypeofTaxpayers == 0 || itemInd.TypeofTaxpayers == 1 || itemInd.TypeofTaxpayers == 2))
                                     {
                                         itemInd.elg = "no";
@@ -463,20 +463,20 @@ namespace DradeVel.IXVEBEX
                             {
                                 if (intVType == 0)
                                 {
-                                    if (itemInd.ProdType == "Goods" && itemInd.ProdType == "Normal" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
+                                    if (itemInd.ProdType == "Goods" && itemInd.ProdCategory == "Normal" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
                                     {
                                         itemInd.elg = "ip";
                                     }
-                                    else if (itemInd.ProdType == "Goods" && itemInd.ProdType == "Capital Goods" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
+                                    else if (itemInd.ProdType == "Goods" && itemInd.ProdCategory == "Capital Goods" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
                                     {
                                         itemInd.elg = "cp";
                                     }
-                                    else if (itemInd.ProdType == "Service" && itemInd.ProdType == "Normal" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
+                                    else if (itemInd.ProdType == "Service" && itemInd.ProdCategory == "Normal" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
                                     {
-                                        itemInd.elg = "cp";
+                                        itemInd.elg = "is";
                                     }
-                                    else if ((itemInd.ProdType == "Goods" && (itemInd.ProdType == "Normal" || itemInd.ProdType == "Capital Goods")
-                                            || (itemInd.ProdType == "Service" && itemInd.ProdType == "Normal"))
+                                    else if ((itemInd.ProdType == "Goods" && (itemInd.ProdCategory == "Normal" || itemInd.ProdCategory == "Capital Goods")
+                                            || (itemInd.ProdType == "Service" && itemInd.ProdCategory == "Normal"))
                                             && (itemInd.TypeofTaxpayers == 0 || itemInd.TypeofTaxpayers == 1 || itemInd.TypeofTaxpayers == 2))
                                     {
                                         itemInd.elg = "no";
@@ -717,20 +717,20 @@ namespace DradeVel.IXVEBEX
                             {
                                 if (intVType == 0)
                                 {
-                                    if (itemInd.ProdType == "Goods" && itemInd.ProdType == "Normal" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
+                                    if (itemInd.ProdType == "Goods" && itemInd.ProdCategory == "Normal" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
                                     {
                                         itemInd.elg = "ip";
                                     }
-                                    else if (itemInd.ProdType == "Goods" && itemInd.ProdType == "Capital Goods" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
+                                    else if (itemInd.ProdType == "Goods" && itemInd.ProdCategory == "Capital Goods" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
                                     {
                                         itemInd.elg = "cp";
                                     }
-                                    else if (itemInd.ProdType == "Service" && itemInd.ProdType == "Normal" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
+                                    else if (itemInd.ProdType == "Service" && itemInd.ProdCategory == "Normal" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
                                     {
-                                        itemInd.elg = "cp";
+                                        itemInd.elg = "is";
                                     }
-                                    else if ((itemInd.ProdType == "Goods" && (itemInd.ProdType == "Normal" || itemInd.ProdType == "Capital Goods")
-                                            || (itemInd.ProdType == "Service" && itemInd.ProdType == "Normal"))
+                                    else if ((itemInd.ProdType == "Goods" && (itemInd.ProdCategory == "Normal" || itemInd.ProdCategory == "Capital Goods")
+                                            || (itemInd.ProdType == "Service" && itemInd.ProdCategory == "Normal"))
                                             && (itemInd.TypeofTaxpayers == 0 || itemInd.TypeofTaxpayers == 1 || itemInd.TypeofTaxpayers == 2))
                                     {
                                         itemInd.elg = "no";
@@ -825,20 +825,20 @@ namespace DradeVel.IXVEBEX
                             {
                                 if (intVType == 0)
                                 {
-                                    if (itemInd.ProdType == "Goods" && itemInd.ProdType == "Normal" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
+                                    if (itemInd.ProdType == "Goods" && itemInd.ProdCategory == "Normal" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
                                     {
                                         itemInd.elg = "ip";
                                     }
-                                    else if (itemInd.ProdType == "Goods" && itemInd.ProdType == "Capital Goods" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
+                                    else if (itemInd.ProdType == "Goods" && itemInd.ProdCategory == "Capital Goods" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
                                     {
                                         itemInd.elg = "cp";
                                     }
-                                    else if (itemInd.ProdType == "Service" && itemInd.ProdType == "Normal" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
+                                    else if (itemInd.ProdType == "Service" && itemInd.ProdCategory == "Normal" && (itemInd.TypeofTaxpayers == 3 || itemInd.TypeofTaxpayers == 4 || itemInd.TypeofTaxpayers == 5))
                                     {
-                                        itemInd.elg = "cp";
+                                        itemInd.elg = "is";
                                     }
-                                    else if ((itemInd.ProdType == "Goods" && (itemInd.ProdType == "Normal" || itemInd.ProdType == "Capital Goods")
-                                            || (itemInd.ProdType == "Service" && itemInd.ProdType == "Normal"))
+                                    else if ((itemInd.ProdType == "Goods" && (itemInd.ProdCategory == "Normal" || itemInd.ProdCategory == "Capital Goods")
+                                            || (itemInd.ProdType == "Service" && itemInd.ProdCategory == "Normal"))
                                             && (itemInd.TypeofTaxpayers == 0 || itemInd.TypeofTaxpayers == 1 || itemInd.TypeofTaxpayers == 2))
                                     {
                                         itemInd.elg = "no";

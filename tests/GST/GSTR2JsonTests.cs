@@ -73,6 +73,22 @@ namespace Focus.Tests.GST
             Assert.Equal("ip", (string)inv["itms"][0]["itc"]["elg"]);
         }
 
+        // SaveGstr2Data: a ticked B2B voucher's eligibility comes from its product type and
+        // category: goods inputs "ip", input services "is".
+        [Fact]
+        public void SaveGstr2DataSetsB2BEligibilityFromTypeAndCategory()
+        {
+            GSTR2AW objW = new GSTR2AW();
+            B2BIMPRCMInvoices goods = new B2BIMPRCMInvoices { VType = 1, InvNo = "P1", ProdType = "Goods", ProdCategory = "Normal", TypeofTaxpayers = 3 };
+            B2BIMPRCMInvoices service = new B2BIMPRCMInvoices { VType = 1, InvNo = "P2", ProdType = "Service", ProdCategory = "Normal", TypeofTaxpayers = 3 };
+            typeof(GSTR2AW).GetField("lstB2BJs", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(objW, new List<B2BIMPRCMInvoices> { goods, service });
+            List<GSTRReportDataSaving> lstGrid = new List<GSTRReportDataSaving> { new GSTRReportDataSaving { Vtype = "1", InvoiceNo = "P1" }, new GSTRReportDataSaving { Vtype = "1", InvoiceNo = "P2" } };
+
+            objW.SaveGstr2Data("April 2024", null, lstGrid, null, null, null, null, new GSTPreferences());
+
+            Assert.Equal(new[] { "ip", "is" }, new[] { goods.elg, service.elg });
+        }
+
         // A portal credit note ticked on the matched grid goes into the file's cdn section also
         // when no invoice is ticked.
         [Fact]
