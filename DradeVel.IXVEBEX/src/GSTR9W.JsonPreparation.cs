@@ -54,6 +54,7 @@ namespace DradeVel.IXVEBEX
                     decimal IGST = 0.00m;
                     decimal Cess = 0.00m;
                     DGVGSTR9 row = lstGSTR9.gvPTII4[rec];
+                    bool bNegative = rec == 0 || rec == 5;
                     // Indexes 7, 12 and 13 produce no output, so their properties stay unset.
                     // Shifting the grid's row order changes which table field every later row
                     // fills.
@@ -63,14 +64,15 @@ namespace DradeVel.IXVEBEX
                     else
                     {
                         // Each amount is kept only if its text parses as a decimal greater than
-                        // zero. Blank, unparsable, zero and negative entries all become 0.00. For
-                        // example, "-250" is sent as 0.00, not -250.
+                        // zero, or as any decimal on the B2C and advances rows, whose payload types
+                        // take negative values. Blank, unparsable, zero and other negative entries
+                        // become 0.00. For example, "-250" on the B2B row is sent as 0.00.
                         if (!string.IsNullOrWhiteSpace(Convert.ToString(row.TaxableValue)))
                         {
                             decimal GrossTaxableValue = 0;
                             if (decimal.TryParse(Convert.ToString(row.TaxableValue), out GrossTaxableValue))
                             {
-                                if (GrossTaxableValue > 0)
+                                if (GrossTaxableValue > 0 || bNegative)
                                 {
                                     // The value is converted a second time with Convert.ToDecimal
                                     // rather than reusing the parsed GrossTaxableValue. Both
@@ -84,7 +86,7 @@ namespace DradeVel.IXVEBEX
                             decimal GCentralTax = 0;
                             if (decimal.TryParse(Convert.ToString(row.CGST), out GCentralTax))
                             {
-                                if (GCentralTax > 0)
+                                if (GCentralTax > 0 || bNegative)
                                 {
                                     CentralTax = Convert.ToDecimal(row.CGST);
                                 }
@@ -95,7 +97,7 @@ namespace DradeVel.IXVEBEX
                             decimal GStateGST = 0;
                             if (decimal.TryParse(Convert.ToString(row.SGST), out GStateGST))
                             {
-                                if (GStateGST > 0)
+                                if (GStateGST > 0 || bNegative)
                                 {
                                     StateGST = Convert.ToDecimal(row.SGST);
                                 }
@@ -106,7 +108,7 @@ namespace DradeVel.IXVEBEX
                             decimal GIGST = 0;
                             if (decimal.TryParse(Convert.ToString(row.IGST), out GIGST))
                             {
-                                if (GIGST > 0)
+                                if (GIGST > 0 || bNegative)
                                 {
                                     IGST = Convert.ToDecimal(row.IGST);
                                 }
@@ -117,7 +119,7 @@ namespace DradeVel.IXVEBEX
                             decimal GCess = 0;
                             if (decimal.TryParse(Convert.ToString(row.Cess), out GCess))
                             {
-                                if (GCess > 0)
+                                if (GCess > 0 || bNegative)
                                 {
                                     Cess = Convert.ToDecimal(row.Cess);
                                 }

@@ -8,9 +8,9 @@ namespace Focus.Tests.GST
     public class GSTR9JsonTests
     {
         // The annual return's table 4 is read from its grid by row position (A: B2C, B: B2B);
-        // amounts that are not positive numbers go out as 0.00.
+        // amounts that are not numbers go out as 0.00, negative ones too except on B2C and advances.
         [Fact]
-        public void Table4RowsGoToTheirFieldsByPositionAndNonPositiveAmountsAreZero()
+        public void Table4RowsGoToTheirFieldsByPositionAndOnlyB2CAndAdvancesKeepNegatives()
         {
             GSTR9W objGSTR9 = new GSTR9W();
             LstGSTR9 lst = objGSTR9.DataLoadintoGridsBeforeButtonclick();
@@ -18,12 +18,14 @@ namespace Focus.Tests.GST
             lst.gvPTII4[0].IGST = "-250";
             lst.gvPTII4[1].TaxableValue = "1000";
             lst.gvPTII4[1].CGST = "abc";
+            lst.gvPTII4[1].IGST = "-250";
             lst.gvPTII4[1].SGST = "90.005";
 
             Save_GSTR9 json = objGSTR9.PrepareJSONData(lst);
 
             Assert.Equal(1234.50m, json.table4.b2c.txval);
-            Assert.Equal(0m, json.table4.b2c.iamt);
+            Assert.Equal(-250m, json.table4.b2c.iamt);
+            Assert.Equal(0m, json.table4.b2b.iamt);
             Assert.Equal(1000m, json.table4.b2b.txval);
             Assert.Equal(0m, json.table4.b2b.camt);
             Assert.Equal(90.01m, json.table4.b2b.samt);
