@@ -53,7 +53,9 @@ namespace DradeVel.UI
                 while (rowCount4 < dgPTII4.Items.Count)
                 {
                     // Each value defaults to zero with scale two, so it prints as 0.00. A cell
-                    // that is blank, non-numeric, zero or negative keeps this default.
+                    // that is blank, non-numeric, zero or negative keeps this default, except
+                    // that the B2C and advances rows, whose payload type takes negative values,
+                    // keep a negative amount.
                     var Taxable = new decimal(00, 00, 00, false, 2);
                     var CGST = new decimal(00, 00, 00, false, 2);
                     var SGST = new decimal(00, 00, 00, false, 2);
@@ -63,6 +65,7 @@ namespace DradeVel.UI
                     // The cast assumes every item in the grid is a DGVGSTR9. Any other item type
                     // throws, and the method returns null.
                     DGVGSTR9 rows = (DGVGSTR9)dgPTII4.Items[rowCount4];
+                    bool bNegative = rowCount4 == 0 || rowCount4 == 5;
 
                     // Rows 7, 12 and 13 are read past without touching the payload. The indices on
                     // both sides of them are fixed, so row 8 is still cr_nt.
@@ -78,14 +81,14 @@ namespace DradeVel.UI
                         if (!string.IsNullOrWhiteSpace(Convert.ToString(rows.TaxableValue)))
                         {
                             decimal Number4;
-                            // Only values that parse and are greater than zero are kept, so a
-                            // negative entry is sent as 0.00. TryParse and Convert.ToDecimal both
+                            // Only values that parse and are greater than zero, or any value on
+                            // the B2C and advances rows, are kept. TryParse and Convert.ToDecimal both
                             // use the current culture, so they agree on what counts as a number.
                             if (decimal.TryParse(Convert.ToString(rows.TaxableValue), out Number4))
                             {
                                 // After TryParse succeeds, this conversion reads the same text in
                                 // the same culture, so it does not throw here.
-                                if (Convert.ToDecimal(rows.TaxableValue) > 00.00M)
+                                if (Convert.ToDecimal(rows.TaxableValue) > 00.00M || bNegative)
                                 {
                                     Taxable = Convert.ToDecimal(rows.TaxableValue);
                                 }
@@ -99,7 +102,7 @@ namespace DradeVel.UI
                             decimal Number4;
                             if (decimal.TryParse(Convert.ToString(rows.CGST), out Number4))
                             {
-                                if (Convert.ToDecimal(rows.CGST) > 00.00M)
+                                if (Convert.ToDecimal(rows.CGST) > 00.00M || bNegative)
                                 {
                                     CGST = Convert.ToDecimal(rows.CGST);
                                 }
@@ -114,7 +117,7 @@ namespace DradeVel.UI
                             decimal Number4;
                             if (decimal.TryParse(Convert.ToString(rows.SGST), out Number4))
                             {
-                                if (Convert.ToDecimal(rows.SGST) > 00.00M)
+                                if (Convert.ToDecimal(rows.SGST) > 00.00M || bNegative)
                                 {
                                     SGST = Convert.ToDecimal(rows.SGST);
                                 }
@@ -128,7 +131,7 @@ namespace DradeVel.UI
                             decimal Number4;
                             if (decimal.TryParse(Convert.ToString(rows.IGST), out Number4))
                             {
-                                if (Convert.ToDecimal(rows.IGST) > 00.00M)
+                                if (Convert.ToDecimal(rows.IGST) > 00.00M || bNegative)
                                 {
                                     IGST = Convert.ToDecimal(rows.IGST);
                                 }
@@ -142,7 +145,7 @@ namespace DradeVel.UI
                             decimal Number4;
                             if (decimal.TryParse(Convert.ToString(rows.Cess), out Number4))
                             {
-                                if (Convert.ToDecimal(rows.Cess) > 00.00M)
+                                if (Convert.ToDecimal(rows.Cess) > 00.00M || bNegative)
                                 {
                                     Cess = Convert.ToDecimal(rows.Cess);
                                 }
