@@ -39,7 +39,7 @@ namespace DravaTra.BL
             double dBlockedQtyFrom = 0, dBlockedQtyTo = 0;
             string strMsg = "0";
             List<NodeCapacitiesData> lstNcdWc = new List<NodeCapacitiesData>();
-            int k = 0, l = 0;
+            int k = 0, l = 0, k1 = 0;
             FDateTime dtSlotStart = new FDateTime(CalendarType.Gregorian).MinValue;
             // Each routing detail is checked against the path. bFrom picks whether the from node
             // or the to node of the path is being booked.
@@ -242,7 +242,7 @@ namespace DravaTra.BL
                                 // its work center when one exists.
                                 for (int j = 0; j < lstAllocData.Count; j++)
                                 {
-                                    for (int k1 = 0; k1 < Allocations.Count; k1++)
+                                    for (k1 = 0; k1 < Allocations.Count; k1++)
                                     {
                                         if (lstAllocData[j].iWorkCenter == Allocations[k1].iWorkCenter)
                                         {
@@ -250,7 +250,7 @@ namespace DravaTra.BL
                                             break;
                                         }
                                     }
-                                    if (j == lstAllocData.Count)
+                                    if (k1 == Allocations.Count)
                                     {
                                         Allocations objAlloc = new Allocations();
                                         objAlloc.iWorkCenter = lstAllocData[j].iWorkCenter;
@@ -423,7 +423,7 @@ namespace DravaTra.BL
                             // any booking already filed above.
                             for (int j = 0; j < lstAllocData.Count; j++)
                             {
-                                for (int k1 = 0; k1 < Allocations.Count; k1++)
+                                for (k1 = 0; k1 < Allocations.Count; k1++)
                                 {
                                     if (lstAllocData[j].iWorkCenter == Allocations[k1].iWorkCenter)
                                     {
@@ -432,7 +432,7 @@ namespace DravaTra.BL
                                         break;
                                     }
                                 }
-                                if (j == lstAllocData.Count)
+                                if (k1 == Allocations.Count)
                                 {
                                     Allocations objAlloc = new Allocations();
                                     objAlloc.iWorkCenter = lstAllocData[j].iWorkCenter;
@@ -544,7 +544,7 @@ namespace DravaTra.BL
                                                 }
                                                 for (int j = 0; j < lstAllocData1.Count; j++)
                                                 {
-                                                    for (int k1 = 0; k1 < Allocations.Count; k1++)
+                                                    for (k1 = 0; k1 < Allocations.Count; k1++)
                                                     {
                                                         if (lstAllocData1[j].iWorkCenter == Allocations[k1].iWorkCenter)
                                                         {
@@ -552,7 +552,7 @@ namespace DravaTra.BL
                                                             break;
                                                         }
                                                     }
-                                                    if (j == lstAllocData1.Count)
+                                                    if (k1 == Allocations.Count)
                                                     {
                                                         Allocations objAlloc = new Allocations();
                                                         objAlloc.iWorkCenter = lstAllocData1[j].iWorkCenter;
@@ -685,7 +685,7 @@ namespace DravaTra.BL
                                             arrCapacitiesAlloc.Add(ncdObj1);
                                             for (int j = 0; j < lstAllocData1.Count; j++)
                                             {
-                                                for (int k1 = 0; k1 < Allocations.Count; k1++)
+                                                for (k1 = 0; k1 < Allocations.Count; k1++)
                                                 {
                                                     if (lstAllocData1[j].iWorkCenter == Allocations[k1].iWorkCenter)
                                                     {
@@ -694,7 +694,7 @@ namespace DravaTra.BL
                                                         break;
                                                     }
                                                 }
-                                                if (j == lstAllocData1.Count)
+                                                if (k1 == Allocations.Count)
                                                 {
                                                     Allocations objAlloc = new Allocations();
                                                     objAlloc.iWorkCenter = lstAllocData1[j].iWorkCenter;
@@ -786,7 +786,7 @@ namespace DravaTra.BL
                                             }
                                             for (int j = 0; j < lstAllocData.Count; j++)
                                             {
-                                                for (int k1 = 0; k1 < Allocations.Count; k1++)
+                                                for (k1 = 0; k1 < Allocations.Count; k1++)
                                                 {
                                                     if (lstAllocData[j].iWorkCenter == Allocations[k1].iWorkCenter)
                                                     {
@@ -794,7 +794,7 @@ namespace DravaTra.BL
                                                         break;
                                                     }
                                                 }
-                                                if (j == lstAllocData.Count)
+                                                if (k1 == Allocations.Count)
                                                 {
                                                     Allocations objAlloc = new Allocations();
                                                     objAlloc.iWorkCenter = lstAllocData[j].iWorkCenter;
@@ -923,7 +923,7 @@ namespace DravaTra.BL
                                         arrCapacitiesAlloc.Add(ncdObj);
                                         for (int j = 0; j < lstAllocData.Count; j++)
                                         {
-                                            for (int k1 = 0; k1 < Allocations.Count; k1++)
+                                            for (k1 = 0; k1 < Allocations.Count; k1++)
                                             {
                                                 if (lstAllocData[j].iWorkCenter == Allocations[k1].iWorkCenter)
                                                 {
@@ -932,7 +932,7 @@ namespace DravaTra.BL
                                                     break;
                                                 }
                                             }
-                                            if (j == lstAllocData.Count)
+                                            if (k1 == Allocations.Count)
                                             {
                                                 Allocations objAlloc = new Allocations();
                                                 objAlloc.iWorkCenter = lstAllocData[j].iWorkCenter;
@@ -1152,7 +1152,7 @@ namespace DravaTra.BL
 
                                 for (int j = 0; j < lstAllocData.Count; j++)
                                 {
-                                    for (int k1 = 0; k1 < Allocations.Count; k1++)
+                                    for (k1 = 0; k1 < Allocations.Count; k1++)
                                     {
                                         if (lstAllocData[j].iWorkCenter == Allocations[k1].iWorkCenter)
                                         {
@@ -1160,7 +1160,7 @@ namespace DravaTra.BL
                                             break;
                                         }
                                     }
-                                    if (j == lstAllocData.Count)
+                                    if (k1 == Allocations.Count)
                                     {
                                         Allocations objAlloc = new Allocations();
                                         objAlloc.iWorkCenter = lstAllocData[j].iWorkCenter;
@@ -1294,7 +1294,7 @@ namespace DravaTra.BL
                             arrCapacitiesAlloc.Add(ncdObj1);
                             for (int j = 0; j < lstAllocData.Count; j++)
                             {
-                                for (int k1 = 0; k1 < Allocations.Count; k1++)
+                                for (k1 = 0; k1 < Allocations.Count; k1++)
                                 {
                                     if (lstAllocData[j].iWorkCenter == Allocations[k1].iWorkCenter)
                                     {
@@ -1303,7 +1303,7 @@ namespace DravaTra.BL
                                         break;
                                     }
                                 }
-                                if (j == lstAllocData.Count)
+                                if (k1 == Allocations.Count)
                                 {
                                     Allocations objAlloc = new Allocations();
                                     objAlloc.iWorkCenter = lstAllocData[j].iWorkCenter;
@@ -1432,7 +1432,7 @@ namespace DravaTra.BL
 
                                         for (int j = 0; j < lstAllocData.Count; j++)
                                         {
-                                            for (int k1 = 0; k1 < Allocations.Count; k1++)
+                                            for (k1 = 0; k1 < Allocations.Count; k1++)
                                             {
                                                 if (lstAllocData[j].iWorkCenter == Allocations[k1].iWorkCenter)
                                                 {
@@ -1440,7 +1440,7 @@ namespace DravaTra.BL
                                                     break;
                                                 }
                                             }
-                                            if (j == lstAllocData.Count)
+                                            if (k1 == Allocations.Count)
                                             {
                                                 Allocations objAlloc = new Allocations();
                                                 objAlloc.iWorkCenter = lstAllocData[j].iWorkCenter;
@@ -1581,7 +1581,7 @@ namespace DravaTra.BL
                                     arrCapacitiesAlloc.Add(ncdObj1);
                                     for (int j = 0; j < lstAllocData.Count; j++)
                                     {
-                                        for (int k1 = 0; k1 < Allocations.Count; k1++)
+                                        for (k1 = 0; k1 < Allocations.Count; k1++)
                                         {
                                             if (lstAllocData[j].iWorkCenter == Allocations[k1].iWorkCenter)
                                             {
@@ -1590,7 +1590,7 @@ namespace DravaTra.BL
                                                 break;
                                             }
                                         }
-                                        if (j == lstAllocData.Count)
+                                        if (k1 == Allocations.Count)
                                         {
                                             Allocations objAlloc = new Allocations();
                                             objAlloc.iWorkCenter = lstAllocData[j].iWorkCenter;
