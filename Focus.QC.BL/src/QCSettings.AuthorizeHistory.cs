@@ -277,7 +277,7 @@ namespace Focus.QC.BL
                                             FROM tCore_productionAuthUser WITH (READUNCOMMITTED) 
                                             JOIN tCore_ProductionAuth WITH (READUNCOMMITTED) ON tCore_productionAuthUser.iAuthId = tCore_ProductionAuth.iAuthId
                                             JOIN mMRP_BomHeader  WITH (READUNCOMMITTED) ON mMRP_BomHeader.iBomId=tCore_ProductionAuth.iDocumentId 
-                                            and tCore_ProductionAuth.iProductionScreenTypeId = 1
+                                            and tCore_ProductionAuth.iProductionScreenTypeId = 11
                                             join (select * from mMRP_BomHeader  WITH (READUNCOMMITTED) 
                                             where mMRP_BomHeader.iBomId = {1}
                                             ) A on mMRP_BomHeader.iBomId = A.iBomId 
@@ -306,7 +306,7 @@ namespace Focus.QC.BL
                                             FROM tCore_productionAuthUser WITH (READUNCOMMITTED) 
                                             JOIN tCore_ProductionAuth WITH (READUNCOMMITTED) ON tCore_productionAuthUser.iAuthId = tCore_ProductionAuth.iAuthId
                                             JOIN mMRP_RoutingHeader  WITH (READUNCOMMITTED) ON mMRP_RoutingHeader.iRoutingId=tCore_ProductionAuth.iDocumentId 
-                                            and tCore_ProductionAuth.iProductionScreenTypeId = 1
+                                            and tCore_ProductionAuth.iProductionScreenTypeId = 21
                                             join (select * from mMRP_RoutingHeader  WITH (READUNCOMMITTED) 
                                             where mMRP_RoutingHeader.iRoutingId = {1}
                                             ) A on mMRP_RoutingHeader.iRoutingId = A.iRoutingId 
@@ -333,7 +333,7 @@ namespace Focus.QC.BL
                                             FROM tCore_productionAuthUser WITH (READUNCOMMITTED) 
                                             JOIN tCore_ProductionAuth WITH (READUNCOMMITTED) ON tCore_productionAuthUser.iAuthId = tCore_ProductionAuth.iAuthId
                                             JOIN tMrp_ProdOrder_0  WITH (READUNCOMMITTED) ON tMrp_ProdOrder_0.iProdOrderId=tCore_ProductionAuth.iDocumentId 
-                                            and tCore_ProductionAuth.iProductionScreenTypeId = 1
+                                            and tCore_ProductionAuth.iProductionScreenTypeId = 8
                                             join (select * from tMrp_ProdOrder_0  WITH (READUNCOMMITTED) 
                                             where tMrp_ProdOrder_0.iProdOrderId = {1}
                                             ) A on tMrp_ProdOrder_0.iProdOrderId = A.iProdOrderId 
