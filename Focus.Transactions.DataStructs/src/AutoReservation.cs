@@ -491,7 +491,7 @@ RMAListReserved[j].Selected = ((RMAReservationList)m_arrReservations[iIndex]).RM
 /// </summary>
 public void AutoAllocationReservationNew(int iAllowRowEditIndex)
 {
-AutoReservation AutoReservation = new AutoReservation();
+AutoReservation AutoReservation = this;
 for (int iIndex = 0; iIndex < this.arrReservations.Length; iIndex++)
 {
 if (iAllowRowEditIndex == iIndex)

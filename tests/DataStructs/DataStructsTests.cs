@@ -298,6 +298,17 @@ namespace Focus.Tests.DataStructs
             Assert.Equal(7m, ((BinReservationList)objAuto.arrReservations[0]).BinList[0].ReserveQty);
         }
 
+        // With bins and batches switched on, a batch-and-bin row reserves what its bin picks ask for.
+        [Fact]
+        public void AutoAllocationFollowsTheBinPicksWhenBinsAndBatchesAreOn()
+        {
+            BatchReservationList objLine = new BatchReservationList { ReserveType = 3, ReserveByBatch = true, ReserveByBin = true, Quantity = 10,
+                Bins = new[] { new BinsQuantity { BinId = 1, Quantity = 3 } },
+                BatchList = new List<BatchWiseReservationDetails> { new BatchWiseReservationDetails { BinId = 1, AvailableForReserveQty = 10, BalanceQty = 10 } } };
+            new AutoReservation { arrReservations = new Reservations[] { objLine }, IsBinEnabled = true, IsBatchEnabled = true }.AutoAllocationReservationNew(0);
+            Assert.Equal(3m, objLine.BatchList[0].ReserveQty);
+        }
+
         private static Transaction MappingSource(params TransBody[] arrBody)
         {
             Transaction objTrans = new Transaction();
