@@ -155,7 +155,7 @@ namespace Focus.Tests.Schema
         }
 
         // Amounts without a fractional part (whole values, and the zero of an unused tax, discount
-        // or advance) are valid e-invoice values.
+        // or advance) are valid e-invoice values, as are batch expiry and warranty dates after 2029.
         [Fact]
         public void EInvoice_WholeAndZeroAmountsPass()
         {
@@ -166,7 +166,8 @@ namespace Focus.Tests.Schema
                 SellerDtls = new SellerDtls { Gstin = Gstin, LglNm = "Seller Ltd", Addr1 = "Road 1", Loc = "Pune", Pin = 411001, Stcd = "27" },
                 BuyerDtls = new BuyerDtls { Gstin = Buyer, LglNm = "Buyer Ltd", Pos = "29", Addr1 = "Road 2", Loc = "Bengaluru", Pin = 560001, Stcd = "29" },
                 ValDtls = new ValDtls { AssVal = 1000m, IgstVal = 180m, TotInvVal = 1180m },
-                ItemList = new List<TelsaRix.Schema.Models.EInvoice.ItemList> { new TelsaRix.Schema.Models.EInvoice.ItemList { SlNo = "1", IsServc = "N", HsnCd = "1001", Unit = "NOS", Qty = 10m, UnitPrice = 100m, TotAmt = 1000m, AssAmt = 1000m, GstRt = 18m, IgstAmt = 180m, TotItemVal = 1180m } },
+                ItemList = new List<TelsaRix.Schema.Models.EInvoice.ItemList> { new TelsaRix.Schema.Models.EInvoice.ItemList { SlNo = "1", IsServc = "N", HsnCd = "1001", Unit = "NOS", Qty = 10m, UnitPrice = 100m, TotAmt = 1000m, AssAmt = 1000m, GstRt = 18m, IgstAmt = 180m, TotItemVal = 1180m,
+                    BchDtls = new BchDtls { Nm = "B-1", ExpDt = "31/12/2031", WrDt = "31/03/2030" } } },
                 PayDtls = new PayDtls(),
             };
             var r = v.ValidateEInvoiceSchema(e, ref err);

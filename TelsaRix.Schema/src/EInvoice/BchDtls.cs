@@ -23,7 +23,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         [Display(Name = "Batch Expiry Date")]
         [FMinLength(10, "ExpDt", ErrorMessage = "Batch Expiry Date length must be 10.")]
         [MaxLength(10, ErrorMessage = "Batch Expiry Date length can not exceed 10.")]
-        [RegularExpression("^[0-3][0-9]/[0-1][0-9]/[2][0][1-2][0-9]$", ErrorMessage = "Batch Expiry Date is not valid.")]
+        [RegularExpression("^[0-3][0-9]/[0-1][0-9]/[2][0][0-9][0-9]$", ErrorMessage = "Batch Expiry Date is not valid.")]
         public string ExpDt { get; set; }
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace TelsaRix.Schema.Models.EInvoice
         [Display(Name = "Warranty Date")]
         [FMinLength(10, "WrDt", ErrorMessage = "Warranty Date length must be 10.")]
         [MaxLength(10, ErrorMessage = "Warranty Date length can not exceed 10.")]
-        [RegularExpression("^[0-3][0-9]/[0-1][0-9]/[2][0][1-2][0-9]$", ErrorMessage = "Warranty Date is not valid.")]
+        [RegularExpression("^[0-3][0-9]/[0-1][0-9]/[2][0][0-9][0-9]$", ErrorMessage = "Warranty Date is not valid.")]
         public string WrDt { get; set; }
     }
 }
