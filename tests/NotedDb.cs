@@ -11,14 +11,13 @@ namespace Focus.Tests
 {
     /// <summary>
     /// A database whose commands are only noted: a scalar gives what Scalar answers for the
-    /// command's text and a read gives the rows set by Answer for a text it contains, else the
-    /// rows Rows answers for it (none by default).
+    /// command's text and a read gives the rows set by Answer for a text it contains (none
+    /// otherwise).
     /// </summary>
     internal sealed class NotedDb : DbProviderFactory
     {
         public readonly List<string> Sql = new List<string>();
         public Func<string, object> Scalar = strSql => null;
-        public Func<string, DataTable> Rows = strSql => null;
         private readonly List<KeyValuePair<string, DataTable>> m_lstAnswers = new List<KeyValuePair<string, DataTable>>();
 
         /// <summary>The rows that a read whose text contains strText gets; columns i… are int, b… bool, d… double, others text.</summary>
@@ -33,7 +32,7 @@ namespace Focus.Tests
 
         private DataTable RowsFor(string strSql)
         {
-            return m_lstAnswers.Where(p => strSql.Contains(p.Key)).Select(p => p.Value).FirstOrDefault() ?? Rows(strSql) ?? new DataTable();
+            return m_lstAnswers.Where(p => strSql.Contains(p.Key)).Select(p => p.Value).FirstOrDefault() ?? new DataTable();
         }
 
         public override DbCommand CreateCommand() { return new NotedCommand(this); }

@@ -49,10 +49,9 @@ namespace Focus.Tests.CoreTransactionBL
         {
             var objDb = new NotedDb();
             objDb.Scalar = strSql => strSql.Contains("Count(*)") ? 1 : strSql.Contains("top 1 A.iReviseId") ? (object)7 : null;
-            objDb.Rows = strSql => !strSql.Contains("where iReviseId=7") ? null : Table(
-                "iBudgetConfirmId,iAccountId,Account,iProductId,Product,iTag1,Tag1Name,iTag2,Tag2Name,iTag3,Tag3Name,fQuantity,fValue,iMainBudgetConfirmId",
-                new object[] { 11, 4, "Rent", 0, "", 0, "", 0, "", 0, "", 0m, -500m, 0 },
-                new object[] { 12, 5, "Travel", 0, "", 0, "", 0, "", 0, "", 0m, 500m, 11 });
+            DataTable tblRows = objDb.Answer("where iReviseId=7", "iBudgetConfirmId", "iAccountId", "Account", "iProductId", "Product", "iTag1", "Tag1Name", "iTag2", "Tag2Name", "iTag3", "Tag3Name", "fQuantity", "fValue", "iMainBudgetConfirmId");
+            tblRows.Rows.Add(11, 4, "Rent", 0, "", 0, "", 0, "", 0, "", 0m, -500m, 0);
+            tblRows.Rows.Add(12, 5, "Travel", 0, "", 0, "", 0, "", 0, "", 0m, 500m, 11);
             string strError = string.Empty;
             ReviseBudget objTransfer = objDb.Into(new Budget(), "m_objDB").LoadTransferBudget(72, 3, ref strError);
             Assert.Equal("Travel", Assert.Single(objTransfer.lstTransferBudgetBody).TransferBudgetTo.Account);
@@ -63,9 +62,8 @@ namespace Focus.Tests.CoreTransactionBL
         public void OneStageOfALevelNeedingAllLeavesTheBudgetLinePending()
         {
             var objDb = new NotedDb();
-            objDb.Rows = strSql => !strSql.Contains("AuthorisedCount") ? null : Table(
-                "iAuthId,AuthorisedCount,TotalCount,iUserSelectionTypeId,fPercentage,iRevisonReviseId,iAuthNodeId,iAuthorizationMode,iKeepUnpostedFinalStatus,iDetailId",
-                new object[] { 21, 1, 1, 0, 0m, 9, 31, 0, 0, 15 });
+            objDb.Answer("AuthorisedCount", "iAuthId", "AuthorisedCount", "TotalCount", "iUserSelectionTypeId", "fPercentage", "iRevisonReviseId", "iAuthNodeId", "iAuthorizationMode", "iKeepUnpostedFinalStatus", "iDetailId")
+                .Rows.Add(21, 1, 1, 0, 0m, 9, 31, 0, 0, 15);
             objDb.Scalar = strSql => strSql.Contains("FlagStatus") ? (object)0 : null;
             Budget objBudget = objDb.Into(new Budget(), "m_objDB");
             typeof(Budget).GetField("strSeqNos", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(objBudget, "15");
@@ -73,18 +71,6 @@ namespace Focus.Tests.CoreTransactionBL
             typeof(Budget).GetMethod("UpdateAuthorizationDetailsStatus", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(objBudget, arrArgs);
             Assert.Contains(objDb.Sql, strSql => strSql.Contains("update tCore_BudgetAuth set iStatus=1 where iAuthId=21"));
             Assert.DoesNotContain(objDb.Sql, strSql => strSql.Contains("update mCore_Budget_Details"));
-        }
-
-        // A table of the given columns, typed as the first row's values.
-        internal static DataTable Table(string strColumns, params object[][] arrRows)
-        {
-            DataTable objTable = new DataTable();
-            string[] arrColumns = strColumns.Split(',');
-            for (int i = 0; i < arrColumns.Length; i++)
-                objTable.Columns.Add(arrColumns[i], arrRows[0][i].GetType());
-            foreach (object[] arrRow in arrRows)
-                objTable.Rows.Add(arrRow);
-            return objTable;
         }
     }
 }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using Focus.CoreTransaction.BL;
 using Focus.CoreTransaction.DataStructs;
-using Microsoft.Practices.EnterpriseLibrary.Data;
 using Xunit;
 
 namespace Focus.Tests.CoreTransactionBL
@@ -64,9 +63,7 @@ namespace Focus.Tests.CoreTransactionBL
 
         private static DayInDayOut With(NotedDb objDb)
         {
-            var objDayInDayOut = new DayInDayOut();
-            typeof(DayInDayOut).GetField("m_Db", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(objDayInDayOut, new GenericDatabase("", objDb));
-            return objDayInDayOut;
+            return objDb.Into(new DayInDayOut(), "m_Db");
         }
     }
 }

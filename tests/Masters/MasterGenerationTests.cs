@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using Focus.Masters.BL;
 using Focus.Masters.DataStructs;
-using Microsoft.Practices.EnterpriseLibrary.Data;
 using Xunit;
 
 namespace Focus.Tests.Masters
@@ -61,9 +60,7 @@ namespace Focus.Tests.Masters
 
         private static MasterGeneration With(NotedDb objDb)
         {
-            var objMasterGeneration = new MasterGeneration();
-            typeof(MasterGeneration).GetField("m_db", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(objMasterGeneration, new GenericDatabase("", objDb));
-            return objMasterGeneration;
+            return objDb.Into(new MasterGeneration(), "m_db");
         }
     }
 }
