@@ -191,11 +191,9 @@ namespace Focus.Transactions.UI
 			IncrementIndices(iPrevRowPos - 1, 1, 0);
 			
             // Rows of every type are kept; the blank TransBody goes before the Body row that held
-            // the grid's index, or at the end when no Body row is left at or after it.
+            // the grid's index (GetStructIndex), or at the end when no Body row is left at or after it.
             List<TransBody> lstBodyData = m_objTrans.BodyData.ToList();
-            int iBodyRow = 0;
-            int iStructIndex = lstBodyData.FindIndex(p => p.RowType == _RowType.Body && iBodyRow++ == e.RowIndex);
-			lstBodyData.Insert(iStructIndex < 0 ? lstBodyData.Count : iStructIndex, new TransBody());
+			lstBodyData.Insert(e.RowIndex < lstBodyData.Count(p => p.RowType == _RowType.Body) ? GetStructIndex(e.RowIndex) : lstBodyData.Count, new TransBody());
 			m_objTrans.BodyData = lstBodyData.ToArray();
 		}
 
