@@ -438,7 +438,7 @@ namespace Focus.TranSettings.BL
                                 {
                                     for (iVFCount = 0; iVFCount < arrVWVoucherFields.Count; iVFCount++)
                                     {
-                                        switch ((Focus.Common.DataStructs.MasterDataType)iMasterType)
+                                        switch ((Focus.Common.DataStructs.MasterDataType)arrVWVoucherFields[iVFCount].iDataTypeId)
                                         {
                                             case Focus.Common.DataStructs.MasterDataType.TYPETEXT:
                                             case Focus.Common.DataStructs.MasterDataType.TYPEFORMULA:
