@@ -416,7 +416,7 @@ namespace Focus.TranSettings.BL
                                                 }
                                                 else
                                                     objExportData.ArrVoucherSettings[iVCreated].VoucherFields[iVFCount].sColumnToType = GetDataType(arrVWVoucherFields[iVFCount].iDataTypeId,
-                                                        objExportData.ArrVoucherSettings[iVCreated].VoucherFields[iVFCount].iVoucherType);
+                                                        objExportData.ArrVoucherSettings[iVCreated].VoucherFields[iVFCount].iMaxSize);
                                             // The reader is closed on every pass because a new one
                                             // is opened for each pair of fields.
                                             objReader.Close();
