@@ -103,7 +103,7 @@ namespace Focus.TranSettings.BL
                 // and reference tables use the company suffix.
                 int iYearId=FConvert.GetYearId(iComp);
                 int iValueFAtag = GetPrefValue(string.Format("_{0}",iYearId), 0, 0, objDb);
-                int iValueINVtag = GetPrefValue(string.Format("_{0}", iYearId), 0, 0, objDb);
+                int iValueINVtag = GetPrefValue(string.Format("_{0}", iYearId), 0, 1, objDb);
                 id = FConvert.GetInputValue(arrInput, 0);
                 if ( id > 0)
                 {
