@@ -187,9 +187,9 @@ namespace Focus.TranSettings.BL
                     }
                    else if (id == iValueFAtag)
                   {
-                        // This branch and the one below reuse strTableName from the most recent
-                        // earlier lookup; no new lookup is made for id here. An empty name skips
-                        // the count, so nothing is added for slot 2.
+                        // This branch and the one below look up the table of id itself. An empty
+                        // name skips the count, so nothing is added for slot 2.
+                        strTableName = GetTableName(objDb, id);
                         if (!string.IsNullOrEmpty(strTableName))
                         {
                             strQry = string.Format(@"SELECT Count(1)[FATag] FROM tCore_Data{0} 
@@ -212,6 +212,7 @@ namespace Focus.TranSettings.BL
                     }
                   else if (id == iValueINVtag)
                   {
+                        strTableName = GetTableName(objDb, id);
                         if (!string.IsNullOrEmpty(strTableName))
                         {
                             strQry = string.Format(@"SELECT Count(1)[InvTag] FROM tCore_Data{0}
@@ -261,6 +262,7 @@ namespace Focus.TranSettings.BL
                     }
                    else if (id == iValueFAtag)
                   {
+                        strTableName = GetTableName(objDb, id);
                         if (!string.IsNullOrEmpty(strTableName))
                         {
                             strQry = string.Format(@"SELECT Count(1)[FATag] FROM tCore_Data{0} 
@@ -281,6 +283,7 @@ namespace Focus.TranSettings.BL
                     }
                   else if (id == iValueINVtag)
                   {
+                        strTableName = GetTableName(objDb, id);
                         if (!string.IsNullOrEmpty(strTableName))
                         {
                             strQry = string.Format(@"SELECT Count(1)[InvTag] FROM tCore_Data{0}
