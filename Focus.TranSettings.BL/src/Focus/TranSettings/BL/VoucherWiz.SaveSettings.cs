@@ -717,6 +717,7 @@ namespace Focus.TranSettings.BL
 
                             #endregion
                             transBase.Commit();
+                            iRet = ReturnStatus.Success;
                             if (isMemoryDB)
                             {
                                 if (voucher.Documents.VoucherMasters != null && voucher.Documents.VoucherMasters.Length > 0)    //! Masters
