@@ -17,10 +17,17 @@ namespace DradeVel.BL
     public class GSTDBCreation
     {
         /// <summary>
-        /// Static, so one value is shared by every instance in the process. EnableGST hands it to
-        /// menu creation, where it helps choose which menu set is inserted.
+        /// Static, so one value is shared by every instance in the process; a web request that sets
+        /// it keeps its own value for the rest of that request, whatever other requests set
+        /// meanwhile. EnableGST hands it to menu creation, where it helps choose which menu set is
+        /// inserted.
         /// </summary>
-        public static bool bLyte_Version = false;
+        public static bool bLyte_Version
+        {
+            get { return HttpContext.Current != null && HttpContext.Current.Items["bLyte_Version"] != null ? (bool)HttpContext.Current.Items["bLyte_Version"] : m_bLyte_Version; }
+            set { m_bLyte_Version = value; if (HttpContext.Current != null) HttpContext.Current.Items["bLyte_Version"] = value; }
+        }
+        private static bool m_bLyte_Version = false;
         BL_Registry objBLReg = new BL_Registry();
 
         #region Enabling GST

@@ -377,9 +377,8 @@ namespace NorvaRa.Controllers
         [HttpGet]
         public ActionResult GetstrDateValue(bool bFocusVersion, string sF8Session, int iCompanyId, int iVoucherType, string InvoiceNo, int iInvoiceDate)
         {
-            // The version flag is stored both in the session and in a static field on
-            // GSTDBCreation, so the static value is shared by every request in the process and is
-            // changed by the latest caller.
+            // The version flag is stored both in the session and on GSTDBCreation, which keeps it
+            // for the rest of this request.
             Session["bValreNix_Version"] = bFocusVersion;
             DradeVel.BL.GSTDBCreation.bLyte_Version = bFocusVersion;
             Session["sSessionId"] = sF8Session;

@@ -255,6 +255,34 @@ namespace Focus.Tests.Web
             Assert.Equal("Company Name is not defined in the respective Tag.", Mail(new List<GSTR2Report> { new GSTR2Report { InvNo = "P1", GSTIN = "29AAACB1234B1Z5", CustomerVendor = "Vendor" } }));
         }
 
+        // The module's entry (Home) keeps the lite flag of its own request for the rest of that
+        // request, though another request sets the other flag meanwhile.
+        [Fact]
+        public void HomeKeepsLiteFlagOfItsOwnRequest()
+        {
+            System.Func<bool, HttpContext> Home = bLite =>
+            {
+                GSTController objController = WebSession.Make(() => new GSTController());
+                objController.ControllerContext = new ControllerContext(new TestContext(), new RouteData(), objController);
+                objController.ViewEngineCollection = new ViewEngineCollection();
+                HttpContext ctx = WebSession.Start();
+                objController.Home(null, null, null, bLite);
+                return ctx;
+            };
+            try
+            {
+                HttpContext ctxLite = Home(true);
+                Home(false);
+                HttpContext.Current = ctxLite;
+                Assert.True(DradeVel.BL.GSTDBCreation.bLyte_Version);
+            }
+            finally
+            {
+                WebSession.End();
+                DradeVel.BL.GSTDBCreation.bLyte_Version = false;
+            }
+        }
+
         // The GSTR-1 filing summary (FileGSTR1) reads the return through the GST network session
         // the OTP sign-in opens: without one it asks for the client details and fetches nothing.
         [Fact]
