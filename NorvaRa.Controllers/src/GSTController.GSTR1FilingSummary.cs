@@ -21,8 +21,9 @@ namespace NorvaRa.Controllers
     {
         /// <summary>
         /// Builds the return summary for one company period as HTML table rows and sends them back
-        /// as JSON. Every failure, including a missing return section, ends in the catch block and
-        /// comes back with result false and the exception message. The method does not throw.
+        /// as JSON. A return section missing from the summary leaves its cells empty. Every failure
+        /// ends in the catch block and comes back with result false and the exception message. The
+        /// method does not throw.
         /// </summary>
         public ActionResult FileGSTR1(int CompanyId, string sMonth, string gstin)
         {
@@ -50,7 +51,7 @@ namespace NorvaRa.Controllers
                 if(displayGSTR==null) { return Json(new { result = false, message = "Internal Server Error.", data = "" }); }
 
                 // Every table below looks sections up in Records.sec_sum by their exact upper-case
-                // sec_nm. A section code that does not match any entry produces no row for it.
+                // sec_nm. A section code that does not match any entry leaves its cells empty.
                 var Records = GstData;
                 // This holds the cpty_sum list of each B2B section, one list per matching section.
                 // Only element [0] is read further down, and it is used for the per-counterparty
@@ -70,90 +71,90 @@ namespace NorvaRa.Controllers
                     "<td>1</td>" +
                     "<td hidden=\"hidden\">sec_nm</td>" +
                     "<td>Return Section</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2B" select x).SingleOrDefault().sec_nm) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2BA" select x).SingleOrDefault().sec_nm) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNR" select x).SingleOrDefault().sec_nm) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNRA" select x).SingleOrDefault().sec_nm) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2B" select x).SingleOrDefault()?.sec_nm) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2BA" select x).SingleOrDefault()?.sec_nm) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNR" select x).SingleOrDefault()?.sec_nm) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNRA" select x).SingleOrDefault()?.sec_nm) + "</td>" +
                     "</tr>";
 
                 FirstTable += "<tr>" +
                     "<td>2</td>" +
                     "<td hidden=\"hidden\">chksum</td>" +
                     "<td>Invoice Check sum value</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2B" select x).SingleOrDefault().chksum) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2BA" select x).SingleOrDefault().chksum) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNR" select x).SingleOrDefault().chksum) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNRA" select x).SingleOrDefault().chksum) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2B" select x).SingleOrDefault()?.chksum) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2BA" select x).SingleOrDefault()?.chksum) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNR" select x).SingleOrDefault()?.chksum) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNRA" select x).SingleOrDefault()?.chksum) + "</td>" +
                     "</tr>";
 
                 FirstTable += "<tr>" +
                     "<td>3</td>" +
                     "<td hidden=\"hidden\">ttl_rec</td>" +
                     "<td>Total Record Count</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2B" select x).SingleOrDefault().ttl_rec) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2BA" select x).SingleOrDefault().ttl_rec) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNR" select x).SingleOrDefault().ttl_rec) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNRA" select x).SingleOrDefault().ttl_rec) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2B" select x).SingleOrDefault()?.ttl_rec) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2BA" select x).SingleOrDefault()?.ttl_rec) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNR" select x).SingleOrDefault()?.ttl_rec) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNRA" select x).SingleOrDefault()?.ttl_rec) + "</td>" +
                     "</tr>";
 
                 FirstTable += "<tr>" +
                     "<td>4</td>" +
                     "<td hidden=\"hidden\">ttl_rec</td>" +
                     "<td>Total records value</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2B" select x).SingleOrDefault().ttl_val) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2BA" select x).SingleOrDefault().ttl_val) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNR" select x).SingleOrDefault().ttl_val) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNRA" select x).SingleOrDefault().ttl_val) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2B" select x).SingleOrDefault()?.ttl_val) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2BA" select x).SingleOrDefault()?.ttl_val) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNR" select x).SingleOrDefault()?.ttl_val) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNRA" select x).SingleOrDefault()?.ttl_val) + "</td>" +
                     "</tr>";
 
                 FirstTable += "<tr>" +
                     "<td>5</td>" +
                     "<td hidden=\"hidden\">ttl_rec</td>" +
                     "<td>Total IGST</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2B" select x).SingleOrDefault().ttl_igst) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2BA" select x).SingleOrDefault().ttl_igst) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNR" select x).SingleOrDefault().ttl_igst) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNRA" select x).SingleOrDefault().ttl_igst) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2B" select x).SingleOrDefault()?.ttl_igst) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2BA" select x).SingleOrDefault()?.ttl_igst) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNR" select x).SingleOrDefault()?.ttl_igst) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNRA" select x).SingleOrDefault()?.ttl_igst) + "</td>" +
                     "</tr>";
 
                 FirstTable += "<tr>" +
                     "<td>6</td>" +
                     "<td hidden=\"hidden\">ttl_rec</td>" +
                     "<td>Total CGST</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2B" select x).SingleOrDefault().ttl_cgst) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2BA" select x).SingleOrDefault().ttl_cgst) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNR" select x).SingleOrDefault().ttl_cgst) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNRA" select x).SingleOrDefault().ttl_cgst) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2B" select x).SingleOrDefault()?.ttl_cgst) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2BA" select x).SingleOrDefault()?.ttl_cgst) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNR" select x).SingleOrDefault()?.ttl_cgst) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNRA" select x).SingleOrDefault()?.ttl_cgst) + "</td>" +
                     "</tr>";
 
                 FirstTable += "<tr>" +
                     "<td>7</td>" +
                     "<td hidden=\"hidden\">ttl_rec</td>" +
                     "<td>Total SGST</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2B" select x).SingleOrDefault().ttl_sgst) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2BA" select x).SingleOrDefault().ttl_sgst) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNR" select x).SingleOrDefault().ttl_sgst) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNRA" select x).SingleOrDefault().ttl_sgst) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2B" select x).SingleOrDefault()?.ttl_sgst) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2BA" select x).SingleOrDefault()?.ttl_sgst) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNR" select x).SingleOrDefault()?.ttl_sgst) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNRA" select x).SingleOrDefault()?.ttl_sgst) + "</td>" +
                     "</tr>";
 
                 FirstTable += "<tr>" +
                     "<td>8</td>" +
                     "<td hidden=\"hidden\">ttl_rec</td>" +
                     "<td>Total Cess</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2B" select x).SingleOrDefault().ttl_cess) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2BA" select x).SingleOrDefault().ttl_cess) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNR" select x).SingleOrDefault().ttl_cess) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNRA" select x).SingleOrDefault().ttl_cess) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2B" select x).SingleOrDefault()?.ttl_cess) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2BA" select x).SingleOrDefault()?.ttl_cess) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNR" select x).SingleOrDefault()?.ttl_cess) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNRA" select x).SingleOrDefault()?.ttl_cess) + "</td>" +
                     "</tr>";
 
                 FirstTable += "<tr>" +
                     "<td>9</td>" +
                     "<td hidden=\"hidden\">ttl_rec</td>" +
                     "<td>Total taxable value of records</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2B" select x).SingleOrDefault().ttl_tax) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2BA" select x).SingleOrDefault().ttl_tax) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNR" select x).SingleOrDefault().ttl_tax) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNRA" select x).SingleOrDefault().ttl_tax) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2B" select x).SingleOrDefault()?.ttl_tax) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2BA" select x).SingleOrDefault()?.ttl_tax) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNR" select x).SingleOrDefault()?.ttl_tax) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNRA" select x).SingleOrDefault()?.ttl_tax) + "</td>" +
 
                     "</tr>";
 
@@ -165,56 +166,56 @@ namespace NorvaRa.Controllers
                     "<td>1</td>" +
                     "<td hidden=\"hidden\">sec_nm</td>" +
                     "<td>Return Section</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CL" select x).SingleOrDefault().sec_nm) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNUR" select x).SingleOrDefault().sec_nm) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CL" select x).SingleOrDefault()?.sec_nm) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNUR" select x).SingleOrDefault()?.sec_nm) + "</td>" +
                     "</tr>";
 
                 SecondTable += "<tr>" +
                     "<td>2</td>" +
                     "<td hidden=\"hidden\">chksum</td>" +
                     "<td>Invoice Check sum value</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CL" select x).SingleOrDefault().chksum) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNUR" select x).SingleOrDefault().chksum) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CL" select x).SingleOrDefault()?.chksum) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNUR" select x).SingleOrDefault()?.chksum) + "</td>" +
                     "</tr>";
 
                 SecondTable += "<tr>" +
                     "<td>3</td>" +
                     "<td hidden=\"hidden\">ttl_rec</td>" +
                     "<td>Total Record Count</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CL" select x).SingleOrDefault().ttl_rec) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNUR" select x).SingleOrDefault().ttl_rec) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CL" select x).SingleOrDefault()?.ttl_rec) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNUR" select x).SingleOrDefault()?.ttl_rec) + "</td>" +
                     "</tr>";
 
                 SecondTable += "<tr>" +
                     "<td>4</td>" +
                     "<td hidden=\"hidden\">ttl_rec</td>" +
                     "<td>Total records value</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CL" select x).SingleOrDefault().ttl_val) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNUR" select x).SingleOrDefault().ttl_val) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CL" select x).SingleOrDefault()?.ttl_val) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNUR" select x).SingleOrDefault()?.ttl_val) + "</td>" +
                     "</tr>";
 
                 SecondTable += "<tr>" +
                     "<td>5</td>" +
                     "<td hidden=\"hidden\">ttl_rec</td>" +
                     "<td>Total IGST</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CL" select x).SingleOrDefault().ttl_igst) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNUR" select x).SingleOrDefault().ttl_igst) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CL" select x).SingleOrDefault()?.ttl_igst) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNUR" select x).SingleOrDefault()?.ttl_igst) + "</td>" +
                     "</tr>";
 
                 SecondTable += "<tr>" +
                     "<td>6</td>" +
                     "<td hidden=\"hidden\">ttl_rec</td>" +
                     "<td>Total Cess</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CL" select x).SingleOrDefault().ttl_cess) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNUR" select x).SingleOrDefault().ttl_cess) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CL" select x).SingleOrDefault()?.ttl_cess) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNUR" select x).SingleOrDefault()?.ttl_cess) + "</td>" +
                     "</tr>";
 
                 SecondTable += "<tr>" +
                     "<td>7</td>" +
                     "<td hidden=\"hidden\">ttl_rec</td>" +
                     "<td>Total taxable value of records</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CL" select x).SingleOrDefault().ttl_tax) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNUR" select x).SingleOrDefault().ttl_tax) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CL" select x).SingleOrDefault()?.ttl_tax) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "CDNUR" select x).SingleOrDefault()?.ttl_tax) + "</td>" +
                     "</tr>";
 
                 // This table holds the TXPDA, AT and HSN sections, in that column order.
@@ -224,81 +225,81 @@ namespace NorvaRa.Controllers
                       "<td>1</td>" +
                       "<td hidden=\"hidden\">sec_nm</td>" +
                       "<td>Return Section</td>" +
-                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "TXPDA" select x).SingleOrDefault().sec_nm) + "</td>" +
-                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "AT" select x).SingleOrDefault().sec_nm) + "</td>" +
-                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "HSN" select x).SingleOrDefault().sec_nm) + "</td>" +
+                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "TXPDA" select x).SingleOrDefault()?.sec_nm) + "</td>" +
+                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "AT" select x).SingleOrDefault()?.sec_nm) + "</td>" +
+                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "HSN" select x).SingleOrDefault()?.sec_nm) + "</td>" +
                       "</tr>";
 
                 ThirdTable += "<tr>" +
                      "<td>2</td>" +
                      "<td hidden=\"hidden\">chksum</td>" +
                      "<td>Invoice Check sum value</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "TXPDA" select x).SingleOrDefault().chksum) + "</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "AT" select x).SingleOrDefault().chksum) + "</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "HSN" select x).SingleOrDefault().chksum) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "TXPDA" select x).SingleOrDefault()?.chksum) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "AT" select x).SingleOrDefault()?.chksum) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "HSN" select x).SingleOrDefault()?.chksum) + "</td>" +
                      "</tr>";
 
                 ThirdTable += "<tr>" +
                      "<td>3</td>" +
                      "<td hidden=\"hidden\">ttl_rec</td>" +
                      "<td>Total Record Count</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "TXPDA" select x).SingleOrDefault().ttl_rec) + "</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "AT" select x).SingleOrDefault().ttl_rec) + "</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "HSN" select x).SingleOrDefault().ttl_rec) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "TXPDA" select x).SingleOrDefault()?.ttl_rec) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "AT" select x).SingleOrDefault()?.ttl_rec) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "HSN" select x).SingleOrDefault()?.ttl_rec) + "</td>" +
                      "</tr>";
 
                 ThirdTable += "<tr>" +
                      "<td>4</td>" +
                      "<td hidden=\"hidden\">ttl_rec</td>" +
                      "<td>Total records value</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "TXPDA" select x).SingleOrDefault().ttl_val) + "</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "AT" select x).SingleOrDefault().ttl_val) + "</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "HSN" select x).SingleOrDefault().ttl_val) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "TXPDA" select x).SingleOrDefault()?.ttl_val) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "AT" select x).SingleOrDefault()?.ttl_val) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "HSN" select x).SingleOrDefault()?.ttl_val) + "</td>" +
                      "</tr>";
 
                 ThirdTable += "<tr>" +
                      "<td>5</td>" +
                      "<td hidden=\"hidden\">ttl_rec</td>" +
                      "<td>Total IGST</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "TXPDA" select x).SingleOrDefault().ttl_igst) + "</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "AT" select x).SingleOrDefault().ttl_igst) + "</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "HSN" select x).SingleOrDefault().ttl_igst) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "TXPDA" select x).SingleOrDefault()?.ttl_igst) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "AT" select x).SingleOrDefault()?.ttl_igst) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "HSN" select x).SingleOrDefault()?.ttl_igst) + "</td>" +
                      "</tr>";
 
                 ThirdTable += "<tr>" +
                       "<td>6</td>" +
                       "<td hidden=\"hidden\">ttl_rec</td>" +
                       "<td>Total CGST</td>" +
-                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "TXPDA" select x).SingleOrDefault().ttl_cgst) + "</td>" +
-                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "AT" select x).SingleOrDefault().ttl_cgst) + "</td>" +
-                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "HSN" select x).SingleOrDefault().ttl_cgst) + "</td>" +
+                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "TXPDA" select x).SingleOrDefault()?.ttl_cgst) + "</td>" +
+                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "AT" select x).SingleOrDefault()?.ttl_cgst) + "</td>" +
+                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "HSN" select x).SingleOrDefault()?.ttl_cgst) + "</td>" +
                       "</tr>";
 
                 ThirdTable += "<tr>" +
                       "<td>7</td>" +
                       "<td hidden=\"hidden\">ttl_rec</td>" +
                       "<td>Total SGST</td>" +
-                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "TXPDA" select x).SingleOrDefault().ttl_sgst) + "</td>" +
-                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "AT" select x).SingleOrDefault().ttl_sgst) + "</td>" +
-                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "HSN" select x).SingleOrDefault().ttl_sgst) + "</td>" +
+                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "TXPDA" select x).SingleOrDefault()?.ttl_sgst) + "</td>" +
+                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "AT" select x).SingleOrDefault()?.ttl_sgst) + "</td>" +
+                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "HSN" select x).SingleOrDefault()?.ttl_sgst) + "</td>" +
                       "</tr>";
 
                 ThirdTable += "<tr>" +
                     "<td>8</td>" +
                     "<td hidden=\"hidden\">ttl_rec</td>" +
                     "<td>Total Cess</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "TXPDA" select x).SingleOrDefault().ttl_cess) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "AT" select x).SingleOrDefault().ttl_cess) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "HSN" select x).SingleOrDefault().ttl_cess) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "TXPDA" select x).SingleOrDefault()?.ttl_cess) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "AT" select x).SingleOrDefault()?.ttl_cess) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "HSN" select x).SingleOrDefault()?.ttl_cess) + "</td>" +
                     "</tr>";
 
                 ThirdTable += "<tr>" +
                     "<td>9</td>" +
                     "<td hidden=\"hidden\">ttl_rec</td>" +
                     "<td>Total taxable value of records</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "TXPDA" select x).SingleOrDefault().ttl_tax) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "AT" select x).SingleOrDefault().ttl_tax) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "HSN" select x).SingleOrDefault().ttl_tax) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "TXPDA" select x).SingleOrDefault()?.ttl_tax) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "AT" select x).SingleOrDefault()?.ttl_tax) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "HSN" select x).SingleOrDefault()?.ttl_tax) + "</td>" +
                     "</tr>";
 
                 // This table holds the B2CS and B2CSA sections. It has no "Total records value"
@@ -309,64 +310,64 @@ namespace NorvaRa.Controllers
                       "<td>1</td>" +
                       "<td hidden=\"hidden\">sec_nm</td>" +
                       "<td>Return Section</td>" +
-                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CS" select x).SingleOrDefault().sec_nm) + "</td>" +
-                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CSA" select x).SingleOrDefault().sec_nm) + "</td>" +
+                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CS" select x).SingleOrDefault()?.sec_nm) + "</td>" +
+                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CSA" select x).SingleOrDefault()?.sec_nm) + "</td>" +
                       "</tr>";
 
                 FourthTable += "<tr>" +
                      "<td>2</td>" +
                      "<td hidden=\"hidden\">chksum</td>" +
                      "<td>Invoice Check sum value</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CS" select x).SingleOrDefault().chksum) + "</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CSA" select x).SingleOrDefault().chksum) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CS" select x).SingleOrDefault()?.chksum) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CSA" select x).SingleOrDefault()?.chksum) + "</td>" +
                      "</tr>";
 
                 FourthTable += "<tr>" +
                      "<td>3</td>" +
                      "<td hidden=\"hidden\">ttl_rec</td>" +
                      "<td>Total Record Count</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CS" select x).SingleOrDefault().ttl_rec) + "</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CSA" select x).SingleOrDefault().ttl_rec) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CS" select x).SingleOrDefault()?.ttl_rec) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CSA" select x).SingleOrDefault()?.ttl_rec) + "</td>" +
                      "</tr>";
 
                 FourthTable += "<tr>" +
                       "<td>4</td>" +
                       "<td hidden=\"hidden\">ttl_igst</td>" +
                       "<td>Total IGST</td>" +
-                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CS" select x).SingleOrDefault().ttl_igst) + "</td>" +
-                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CSA" select x).SingleOrDefault().ttl_igst) + "</td>" +
+                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CS" select x).SingleOrDefault()?.ttl_igst) + "</td>" +
+                      "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CSA" select x).SingleOrDefault()?.ttl_igst) + "</td>" +
                       "</tr>";
 
                 FourthTable += "<tr>" +
                      "<td>5</td>" +
                      "<td hidden=\"hidden\">ttl_cgst</td>" +
                      "<td>Total CGST</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CS" select x).SingleOrDefault().ttl_cgst) + "</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CSA" select x).SingleOrDefault().ttl_cgst) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CS" select x).SingleOrDefault()?.ttl_cgst) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CSA" select x).SingleOrDefault()?.ttl_cgst) + "</td>" +
                      "</tr>";
 
                 FourthTable += "<tr>" +
                      "<td>6</td>" +
                      "<td hidden=\"hidden\">ttl_sgst</td>" +
                      "<td>Total SGST</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CS" select x).SingleOrDefault().ttl_sgst) + "</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CSA" select x).SingleOrDefault().ttl_sgst) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CS" select x).SingleOrDefault()?.ttl_sgst) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CSA" select x).SingleOrDefault()?.ttl_sgst) + "</td>" +
                      "</tr>";
 
                 FourthTable += "<tr>" +
                      "<td>7</td>" +
                      "<td hidden=\"hidden\">ttl_cess</td>" +
                      "<td>Total Cess</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CS" select x).SingleOrDefault().ttl_cess) + "</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CSA" select x).SingleOrDefault().ttl_cess) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CS" select x).SingleOrDefault()?.ttl_cess) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CSA" select x).SingleOrDefault()?.ttl_cess) + "</td>" +
                      "</tr>";
 
                 FourthTable += "<tr>" +
                      "<td>8</td>" +
                      "<td hidden=\"hidden\">ttl_tax</td>" +
                      "<td>Total taxable value of records</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CS" select x).SingleOrDefault().ttl_tax) + "</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CSA" select x).SingleOrDefault().ttl_tax) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CS" select x).SingleOrDefault()?.ttl_tax) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "B2CSA" select x).SingleOrDefault()?.ttl_tax) + "</td>" +
                      "</tr>";
 
                 // This table holds the EXP and EXPA sections. It carries IGST only, with no CGST,
@@ -377,58 +378,56 @@ namespace NorvaRa.Controllers
                     "<td>1</td>" +
                     "<td hidden=\"hidden\">sec_nm</td>" +
                     "<td>Return Section</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "EXP" select x).SingleOrDefault().sec_nm) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "EXPA" select x).SingleOrDefault().sec_nm) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "EXP" select x).SingleOrDefault()?.sec_nm) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "EXPA" select x).SingleOrDefault()?.sec_nm) + "</td>" +
                     "</tr>";
 
                 SeventhTable += "<tr>" +
                     "<td>2</td>" +
                     "<td hidden=\"hidden\">chksum</td>" +
                     "<td>Invoice Check sum value</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "EXP" select x).SingleOrDefault().chksum) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "EXPA" select x).SingleOrDefault().chksum) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "EXP" select x).SingleOrDefault()?.chksum) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "EXPA" select x).SingleOrDefault()?.chksum) + "</td>" +
                     "</tr>";
 
                 SeventhTable += "<tr>" +
                     "<td>3</td>" +
                     "<td hidden=\"hidden\">ttl_rec</td>" +
                     "<td>Total Record Count</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "EXP" select x).SingleOrDefault().ttl_rec) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "EXPA" select x).SingleOrDefault().ttl_rec) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "EXP" select x).SingleOrDefault()?.ttl_rec) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "EXPA" select x).SingleOrDefault()?.ttl_rec) + "</td>" +
                     "</tr>";
 
                 SeventhTable += "<tr>" +
                     "<td>4</td>" +
                     "<td hidden=\"hidden\">ttl_val</td>" +
                     "<td>Total records value</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "EXP" select x).SingleOrDefault().ttl_val) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "EXPA" select x).SingleOrDefault().ttl_val) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "EXP" select x).SingleOrDefault()?.ttl_val) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "EXPA" select x).SingleOrDefault()?.ttl_val) + "</td>" +
                     "</tr>";
 
                 SeventhTable += "<tr>" +
                     "<td>5</td>" +
                     "<td hidden=\"hidden\">ttl_igst</td>" +
                     "<td>Total IGS</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "EXP" select x).SingleOrDefault().ttl_igst) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "EXPA" select x).SingleOrDefault().ttl_igst) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "EXP" select x).SingleOrDefault()?.ttl_igst) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "EXPA" select x).SingleOrDefault()?.ttl_igst) + "</td>" +
                     "</tr>";
 
                 SeventhTable += "<tr>" +
                     "<td>6</td>" +
                     "<td hidden=\"hidden\">ttl_tax</td>" +
                     "<td>Total taxable value of records</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "EXP" select x).SingleOrDefault().ttl_tax) + "</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "EXPA" select x).SingleOrDefault().ttl_tax) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "EXP" select x).SingleOrDefault()?.ttl_tax) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "EXPA" select x).SingleOrDefault()?.ttl_tax) + "</td>" +
                     "</tr>";
 
                 // These are per-counterparty rows for the first B2B section, one row per ctin,
                 // numbered from 1.
                 string EleventhTable1 = String.Empty;
 
-                // Indexing [0] throws when no B2B section exists, because the list is then empty.
-                // That case ends in the catch block. A section whose cpty_sum is null or empty
-                // simply yields no rows.
-                if (FirstTable_ttl_B2B[0] != null && FirstTable_ttl_B2B[0].Count > 0)
+                // No B2B section, or one whose cpty_sum is null or empty, simply yields no rows.
+                if (FirstTable_ttl_B2B.Count > 0 && FirstTable_ttl_B2B[0] != null && FirstTable_ttl_B2B[0].Count > 0)
                 {
                     // The cell order here is ctin, chksum, value, IGST, CGST, SGST, cess, record
                     // count, taxable value. This order differs from the section tables, where
@@ -454,9 +453,9 @@ namespace NorvaRa.Controllers
                 // its name, the table is built from FirstTable_ttl_CDNR, which holds B2CL data.
                 string CdnTable = string.Empty;
 
-                // The same rule applies as for the B2B rows. No B2CL section means [0] throws. A
-                // null or empty cpty_sum means no rows.
-                if (FirstTable_ttl_CDNR[0] != null && FirstTable_ttl_CDNR[0].Count > 0)
+                // The same rule applies as for the B2B rows. No B2CL section, or a null or empty
+                // cpty_sum, means no rows.
+                if (FirstTable_ttl_CDNR.Count > 0 && FirstTable_ttl_CDNR[0] != null && FirstTable_ttl_CDNR[0].Count > 0)
                 {
                     for (int i = 0; i < FirstTable_ttl_CDNR[0].Count(); i++)
                     {
@@ -486,35 +485,35 @@ namespace NorvaRa.Controllers
                 "<td>1</td>" +
                 "<td hidden=\"hidden\">sec_nm</td>" +
                 "<td>Return Section</td>" +
-                "<td>" + ((from x in Records.sec_sum where x.sec_nm == "DOC_ISSUE" select x).SingleOrDefault().sec_nm) + "</td>" +
+                "<td>" + ((from x in Records.sec_sum where x.sec_nm == "DOC_ISSUE" select x).SingleOrDefault()?.sec_nm) + "</td>" +
                 "</tr>";
 
                 EighthTable += "<tr>" +
                 "<td>2</td>" +
                 "<td hidden=\"hidden\">chksum</td>" +
                 "<td>Invoice Check sum value</td>" +
-                "<td>" + ((from x in Records.sec_sum where x.sec_nm == "DOC_ISSUE" select x).SingleOrDefault().chksum) + "</td>" +
+                "<td>" + ((from x in Records.sec_sum where x.sec_nm == "DOC_ISSUE" select x).SingleOrDefault()?.chksum) + "</td>" +
                 "</tr>";
 
                 EighthTable += "<tr>" +
                  "<td>3</td>" +
                  "<td hidden=\"hidden\">ttl_doc_issued</td>" +
                  "<td>Total document Issued</td>" +
-                 "<td>" + ((from x in Records.sec_sum where x.sec_nm == "DOC_ISSUE" select x).SingleOrDefault().ttl_doc_issued) + "</td>" +
+                 "<td>" + ((from x in Records.sec_sum where x.sec_nm == "DOC_ISSUE" select x).SingleOrDefault()?.ttl_doc_issued) + "</td>" +
                  "</tr>";
 
                 EighthTable += "<tr>" +
                 "<td>4</td>" +
                 "<td hidden=\"hidden\">ttl_doc_cancelled</td>" +
                 "<td>Total Document Cancelled</td>" +
-                "<td>" + ((from x in Records.sec_sum where x.sec_nm == "DOC_ISSUE" select x).SingleOrDefault().ttl_doc_cancelled) + "</td>=" +
+                "<td>" + ((from x in Records.sec_sum where x.sec_nm == "DOC_ISSUE" select x).SingleOrDefault()?.ttl_doc_cancelled) + "</td>=" +
                 "</tr>";
 
                 EighthTable += "<tr>" +
                 "<td>5</td>" +
                 "<td hidden=\"hidden\">net_doc_issued</td>" +
                 "<td>Net Document Issued</td>" +
-                "<td>" + ((from x in Records.sec_sum where x.sec_nm == "DOC_ISSUE" select x).SingleOrDefault().net_doc_issued) + "</td>=" +
+                "<td>" + ((from x in Records.sec_sum where x.sec_nm == "DOC_ISSUE" select x).SingleOrDefault()?.net_doc_issued) + "</td>=" +
                 "</tr>";
 
                 // The NIL section reports nil-rated, exempted and non-GST supply amounts in a
@@ -525,35 +524,35 @@ namespace NorvaRa.Controllers
                        "<td>1</td>" +
                        "<td hidden=\"hidden\">sec_nm</td>" +
                        "<td>Return Section</td>" +
-                         "<td>" + ((from x in Records.sec_sum where x.sec_nm == "NIL" select x).SingleOrDefault().sec_nm) + "</td>" +
+                         "<td>" + ((from x in Records.sec_sum where x.sec_nm == "NIL" select x).SingleOrDefault()?.sec_nm) + "</td>" +
                          "</tr>";
 
                 NineTable += "<tr>" +
                     "<td>2</td>" +
                     "<td hidden=\"hidden\">chksum</td>" +
                     "<td>Invoice Check sum value</td>" +
-                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "NIL" select x).SingleOrDefault().chksum) + "</td>" +
+                    "<td>" + ((from x in Records.sec_sum where x.sec_nm == "NIL" select x).SingleOrDefault()?.chksum) + "</td>" +
                     "</tr>";
 
                 NineTable += "<tr>" +
                      "<td>3</td>" +
                      "<td hidden=\"hidden\">ttl_nilsup_amt</td>" +
                      "<td>Total Nil rated outward supplies</td>" +
-                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "NIL" select x).SingleOrDefault().ttl_nilsup_amt) + "</td>" +
+                     "<td>" + ((from x in Records.sec_sum where x.sec_nm == "NIL" select x).SingleOrDefault()?.ttl_nilsup_amt) + "</td>" +
                      "</tr>";
 
                 NineTable += "<tr>" +
                    "<td>4</td>" +
                    "<td hidden=\"hidden\">ttl_expt_amt</td>" +
                    "<td>Total Exempted outward supplies</td>" +
-                   "<td>" + ((from x in Records.sec_sum where x.sec_nm == "NIL" select x).SingleOrDefault().ttl_expt_amt) + "</td>=" +
+                   "<td>" + ((from x in Records.sec_sum where x.sec_nm == "NIL" select x).SingleOrDefault()?.ttl_expt_amt) + "</td>=" +
                    "</tr>";
 
                 NineTable += "<tr>" +
                    "<td>5</td>" +
                    "<td hidden=\"hidden\">ttl_ngsup_amt</td>" +
                    "<td>Total Non GST outward supplies</td>" +
-                   "<td>" + ((from x in Records.sec_sum where x.sec_nm == "NIL" select x).SingleOrDefault().ttl_ngsup_amt) + "</td>=" +
+                   "<td>" + ((from x in Records.sec_sum where x.sec_nm == "NIL" select x).SingleOrDefault()?.ttl_ngsup_amt) + "</td>=" +
                    "</tr>";
 
                 // The response keys do not follow the local variable names. For example, CdnTable
