@@ -458,7 +458,7 @@ namespace NorvaRa.Controllers
                 }
                 if (NotAvblInAClist != null && NotAvblInAClist.Count > 0)
                 {
-                    List<GSTR2BNotify> lstNotAvblInAClistData = GetCustomerWiseData(4, NotAvblInAClist, objG2B.ProbableMatchedData);
+                    List<GSTR2BNotify> lstNotAvblInAClistData = GetCustomerWiseData(5, NotAvblInAClist, objG2B.NotAvailableAcctsData);
                     foreach (GSTR2BNotify item in lstNotAvblInAClistData)
                     {
                         if (lstGSTR2BNotifyData.Where(x => x.sEmail == item.sEmail && x.sGSTIN == item.sGSTIN).Count() <= 0)
