@@ -356,7 +356,7 @@ namespace NorvaRa.Controllers
                     string strJson1 = string.Empty;
                     sRetDate = sDate;
                     // This local copy shadows the field. The 3B branch reads the field through
-                    // this, and the 4 branch reads the copy, which holds the same value.
+                    // this, and the 1 and 4 branches read the copy, which holds the same value.
                     string sPrefGSTIN = this.sPrefGSTIN;
                     string strFilenameLyte = string.Empty;
 
@@ -415,6 +415,18 @@ namespace NorvaRa.Controllers
                             strJson1 = objG4W.UploadExcelDataToOfflineTool(Convert.ToBoolean(Session["bValreNix_Version"]), CompanyId, Convert.ToInt32(sMonth[1]), sMonth[0], sQuery, objPref,
                                 li1, sCustFilterQry, iMultiTag, iPrefPlaceofSupply, true, sPrefGSTIN, "",
                                 sBL, iGSTR1Exists, ref sErrLogFilePath, iTotalRow, iPages);
+                        }
+                    }
+                    else if (iFormType == 1)
+                    {
+                        int iRecordCount = 0;
+                        string sUploadLog = string.Empty;
+                        strJson1 = objGW1.UploadExcelDataToOfflineTool(CompanyId, sDate, sQuery, li1, sCustFilterQry, iMultiTag, iPrefPlaceofSupply, true, sPrefGSTIN, sBL, objPref, sOutput, ref iRecordCount, iTotalRow, iPages, false, ref sUploadLog);
+                        // A log written by the export is handed back instead of uploading, as the
+                        // 3B schema log is.
+                        if (sUploadLog.Contains(".log"))
+                        {
+                            return Json(new { bFlag = false, msg = "", path = sUploadLog });
                         }
                     }
 
