@@ -31,6 +31,8 @@ namespace NorvaRa.Controllers
         {
             string sProfile = string.Empty;
 
+            // The company's preferences, as the GSTR-2A data loads them, for the filter and the books side.
+            objPref = objBLPreferences.GetPreferencesDetails(iCompanyId, Focus.Common.DataStructs.FConvert.GetYearId(iCompanyId), ref strError);
             List<GSTR1Filter> lstFIlters = GSTRFilterdata(iCompanyId, objfilter);
 
             GSTR2AW objGSTR2AW = new GSTR2AW();
