@@ -48,6 +48,11 @@ namespace NorvaRa.Controllers
             ViewBag.iCompId = iCompId;
             ViewBag.TagMasterId = TagMasterId;
             bool IsLyte_Version = false;
+            string sError = string.Empty;
+            // The year id comes from the company, not from sDate.
+            int iYearId = FConvert.GetYearId(iCompId);
+            // Preferences are loaded for the current year here.
+            objPref = objBLPreferences.GetPreferencesDetails(iCompId, iYearId, ref sError);
             if (Session["bValreNix_Version"] != null)
             {
                 if (Convert.ToBoolean(Session["bValreNix_Version"]) == true)
@@ -68,11 +73,6 @@ namespace NorvaRa.Controllers
             }
 
             string sEnableAPI = "Disable";
-            string sError = string.Empty;
-            // The year id comes from the company, not from sDate.
-            int iYearId = FConvert.GetYearId(iCompId);
-            // Preferences are loaded for the current year here.
-            objPref = objBLPreferences.GetPreferencesDetails(iCompId, iYearId, ref sError);
             // The API is enabled only when it is switched on globally and the company has at least
             // one returns credential stored for its tag.
             if (!GSTNConstants.GSTReturnsAPIEnable)
