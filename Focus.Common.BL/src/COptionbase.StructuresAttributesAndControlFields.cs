@@ -358,7 +358,9 @@ namespace Focus.Common.BL
 
                 if (rd.Read())
                 {
-                    return Convert.ToInt32(rd[0]);
+                    int iMasterId = Convert.ToInt32(rd[0]);
+                    rd.Close();
+                    return iMasterId;
                 }
                 rd.Close();
             }
