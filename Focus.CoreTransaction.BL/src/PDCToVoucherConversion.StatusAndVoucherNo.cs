@@ -119,8 +119,6 @@ namespace Focus.CoreTransaction.BL
             m_objDB = DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
             System.Data.Common.DbConnection m_Connection = m_objDB.CreateConnection();
             m_Connection.Open();
-            this.m_Connection = m_objDB.CreateConnection();
-            this.m_Connection.Open();
             try
             {
                 int m_iYearId;
@@ -194,6 +192,7 @@ namespace Focus.CoreTransaction.BL
             }
             finally
             {
+                m_Connection.Close();
             }
         }
 
@@ -207,8 +206,6 @@ namespace Focus.CoreTransaction.BL
             m_objDB = DatabaseWrapper.GetDatabase(iCompanyId, -1, false);
             System.Data.Common.DbConnection m_Connection = m_objDB.CreateConnection();
             m_Connection.Open();
-            this.m_Connection = m_objDB.CreateConnection();
-            this.m_Connection.Open();
             try
             {
                 int m_iYearId;
@@ -362,6 +359,7 @@ namespace Focus.CoreTransaction.BL
             }
             finally
             {
+                m_Connection.Close();
             }
         }
 
