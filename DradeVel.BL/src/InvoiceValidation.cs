@@ -12,8 +12,8 @@ namespace DradeVel.BL
         BL_General _BLGen = new BL_General();
         BussinessEntities _BEntities = new BussinessEntities();
         /// <summary>
-        /// Returns an empty list when no products are found, when the checker returns null or
-        /// nothing, or when an exception is thrown. sErrMsg takes the read error or the exception text.
+        /// Returns an empty list when no products are found or the checker finds nothing. When the
+        /// product read, the checker or the check fails, sErrMsg and the list take its error text.
         /// </summary>
         public List<string> ProductValidation(string sMasterIds, ref string sErrMsg, int iAggregateTurnover,decimal dLastFYTurnover,bool bEInvoiceValidate, int iCompanyid = 0)
         {
@@ -73,12 +73,17 @@ namespace DradeVel.BL
                             }
                         }
                 }
+                else
+                {
+                    sErrMsg = sErrMsg1;
+                    Errorlist.Add(sErrMsg1);
+                }
             }
             }
             catch (Exception ex)
             {
-                // Exceptions are logged and swallowed, so callers see the messages collected so
-                // far rather than a failure.
+                // Exceptions are logged and their text is returned as an error, so callers see a
+                // failure rather than products taken as valid.
                 if (HttpRuntime.AppDomainAppId != null)
                 {
                     FConvert.LogFile("NorvaRaBL", System.DateTime.Now.ToString() + " InvoiceValidation ProductValidation : " + ex.Message);
@@ -88,6 +93,7 @@ namespace DradeVel.BL
                     FConvert.LogFile("Almeno8GSTBL.log", System.DateTime.Now.ToString() + " InvoiceValidation ProductValidation : " + ex.Message);
                 }
                 sErrMsg = ex.Message;
+                Errorlist.Add(ex.Message);
             }
             return Errorlist;
         }

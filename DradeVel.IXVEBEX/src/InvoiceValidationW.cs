@@ -9,7 +9,7 @@ namespace DradeVel.IXVEBEX
 {
     /// <summary>
     /// Checks the products behind the given master ids and returns each validation message once; an
-    /// empty list means nothing was found or the check failed.
+    /// empty list means nothing was found. A failed check returns its error text.
     /// </summary>
     public class InvoiceValidationW
     {
@@ -68,15 +68,21 @@ namespace DradeVel.IXVEBEX
                                 
                             }
                         }
+                        else
+                        {
+                            sErrMsg = sError;
+                            sErrorList.Add(sError);
+                        }
                     }
                 }
             }
             catch (Exception ex)
             {
-                // Errors are logged, not rethrown, so callers get whatever messages were gathered
-                // before the failure.
+                // Errors are logged, not rethrown, and their text is returned as a message, so
+                // callers see the failure.
                 FConvert.LogFile("NorvaRaBL", DateTime.Now.ToString() + " InvoiceValidationW ProductValidation : " + ex.Message);
                 sErrMsg = ex.Message;
+                sErrorList.Add(ex.Message);
             }
             return sErrorList;
         }
