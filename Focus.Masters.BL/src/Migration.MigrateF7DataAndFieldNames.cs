@@ -158,8 +158,9 @@ namespace Focus.Masters.BL
                             string.Format("Method : {1} Import Import OtherTable Data Starts at {0}", DateTime.Now, "ImportOtherTableData"));
 
                 // strErrorMessage is cleared before each step so that the "Ends" log entry
-                // reflects only that step. An error from one step is overwritten by the next step
-                // and is only left behind in the log.
+                // reflects only that step. The errors of the steps so far are kept in strStepErrors
+                // and handed back with the last step's error at the end.
+                string strStepErrors = strErrorMessage;
                 strErrorMessage = "";
                 ImportOtherTableData(ref strErrorMessage);
                 // The end entry is written only when the step reported no error. A failed step
@@ -181,6 +182,7 @@ namespace Focus.Masters.BL
                 // Documents are migrated before the price book date correction and price book
                 // import. The start log entry above refers to the price book, not to this call.
                 MigrateDocuments();
+                strStepErrors += strErrorMessage;
                 strErrorMessage = "";
                 // Price book dates are corrected in the source data before MigratePriceBookData
                 // reads it.
@@ -201,6 +203,7 @@ namespace Focus.Masters.BL
                                           "MigrateExchangeRateData"));
                 // The two exchange rate steps run one after the other. The first step's error text
                 // is cleared before the second step starts.
+                strStepErrors += strErrorMessage;
                 strErrorMessage = "";
                 MigrateExchangeRateData(ref strErrorMessage);
                 if (strErrorMessage.Length == 0)
@@ -214,6 +217,7 @@ namespace Focus.Masters.BL
                     FConvert.LogFile("MigrationLog.txt",
                             string.Format("Method : {1} Migrate Exchange Rate from Data Table Starts at {0}", DateTime.Now,
                                           "MigrateExchangeRateFromDataTable"));
+                strStepErrors += strErrorMessage;
                 strErrorMessage = "";
                 MigrateExchangeRateFromDataTable(ref strErrorMessage);
                 if (strErrorMessage.Length == 0)
@@ -227,6 +231,7 @@ namespace Focus.Masters.BL
                     FConvert.LogFile("MigrationLog.txt",
                             string.Format("Method : {1} Migrate UnitConversion Starts at {0}", DateTime.Now,
                                           "MigrateUnitConversion"));
+                strStepErrors += strErrorMessage;
                 strErrorMessage = "";
                 MigrateUnitConversion(ref strErrorMessage);
                 if (strErrorMessage.Length == 0)
@@ -239,6 +244,7 @@ namespace Focus.Masters.BL
                 if (bWriteLog)
                     FConvert.LogFile("MigrationLog.txt",
                             string.Format("Method : {1} Migrate AssetUsage Data Starts at {0}", DateTime.Now, "MigrateAssetUsageData"));
+                strStepErrors += strErrorMessage;
                 strErrorMessage = "";
                 MigrateAssetUsageData(ref strErrorMessage);
                 if (strErrorMessage.Length == 0)
@@ -252,6 +258,7 @@ namespace Focus.Masters.BL
                     FConvert.LogFile("MigrationLog.txt",
                             string.Format("Method : {1} Migrate Change AssetValue Data Starts at {0}", DateTime.Now,
                                           "MigrateChangeAssetValueData"));
+                strStepErrors += strErrorMessage;
                 strErrorMessage = "";
                 MigrateChangeAssetValueData(ref strErrorMessage);
                 if (strErrorMessage.Length == 0)
@@ -265,6 +272,7 @@ namespace Focus.Masters.BL
                     FConvert.LogFile("MigrationLog.txt",
                             string.Format("Method : {1} Migrate AssetDisposal Data Starts at {0}", DateTime.Now,
                                           "MigrateAssetDisposalData"));
+                strStepErrors += strErrorMessage;
                 strErrorMessage = "";
                 MigrateAssetDisposalData(ref strErrorMessage);
                 if (strErrorMessage.Length == 0)
@@ -278,6 +286,7 @@ namespace Focus.Masters.BL
                     FConvert.LogFile("MigrationLog.txt",
                             string.Format("Method : {1} Migrate AssetTransfer Data Starts at {0}", DateTime.Now,
                                           "MigrateAssetTransferData"));
+                strStepErrors += strErrorMessage;
                 strErrorMessage = "";
                 MigrateAssetTransferData(ref strErrorMessage);
                 if (strErrorMessage.Length == 0)
@@ -292,6 +301,7 @@ namespace Focus.Masters.BL
                     FConvert.LogFile("MigrationLog.txt",
                             string.Format("Method : {1} Migrate BudgetDetails Starts at {0}", DateTime.Now,
                                           "MigrateBudgetDetails"));
+                strStepErrors += strErrorMessage;
                 strErrorMessage = "";
                 MigrateBudgetDetails(m_sF7CompanyCode, m_iCompanyId, Companies.AccountingDate, Companies.iDayOfWeek, ref strErrorMessage);
                 if (strErrorMessage.Length == 0)
@@ -338,6 +348,7 @@ namespace Focus.Masters.BL
                 }
                 
 
+                strStepErrors += strErrorMessage;
                 strErrorMessage = "";
                 MigrateLCData(ref strErrorMessage);
                 if (strErrorMessage != "")
@@ -377,6 +388,7 @@ namespace Focus.Masters.BL
                     FConvert.LogFile("MigrationLog.txt",
                             string.Format("Method : {1} MigrateLink Starts at {0}", DateTime.Now,
                                           "MigrateLinksDefination"));
+                strStepErrors += strErrorMessage;
                 strErrorMessage = "";
                 // The array is rebuilt from Companies.MasterName just before links are migrated.
                 // Any change made to m_arrMasterNames in between is dropped, and MigrateLinks sees
@@ -398,6 +410,7 @@ namespace Focus.Masters.BL
                     FConvert.LogFile("MigrationLog.txt",
                                 string.Format("Method : {1} Migrate Authorization Starts at {0}", DateTime.Now,
                                               "MigrateAuthorization"));
+                strStepErrors += strErrorMessage;
                 strErrorMessage = "";
 
                 MigrateAuthorization(iCompanyId, Companies.CompanyCode, ref strErrorMessage);
@@ -547,6 +560,7 @@ namespace Focus.Masters.BL
                 // Voucher views are cleared at the end, after the voucher wizard migration earlier
                 // in this method has run.
                 DropVoucherViews(m_iYearId);
+                strErrorMessage = strStepErrors + strErrorMessage;
                 if (bWriteLog)
                     FConvert.LogFile("MigrationLog.txt",
                        string.Format("Method : {1} Migrate End at {0}", DateTime.Now,
