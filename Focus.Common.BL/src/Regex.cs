@@ -50,6 +50,8 @@ namespace Focus.Common.BL
         }
         public bool SaveRegexValues(Param ret, int iComp)
         {
+            DbConnection objCon = null;
+            DbTransaction objTrans = null;
             try
             {
                 string strQuery = null;
@@ -57,12 +59,15 @@ namespace Focus.Common.BL
                 string[][] strRecs = (string[][])Compression.DeConvert(ret);
                 DbCommand db_cmd = null;
                 db = DatabaseWrapper.GetDatabase(iComp);
+                objCon = db.CreateConnection();
+                objCon.Open();
+                objTrans = objCon.BeginTransaction();
                 // Saving replaces the whole table: every existing row is deleted before the new
-                // set is inserted. The steps do not run in a transaction, so a failure midway
-                // leaves only the rows inserted so far.
+                // set is inserted. The steps run in one transaction, so a failure midway keeps
+                // the rows as they were.
                 strQuery = "DELETE FROM cCore_RegularExpressions";
                 db_cmd = db.GetSqlStringCommand(strQuery);
-                db.ExecuteNonQuery(db_cmd);
+                db.ExecuteNonQuery(db_cmd, objTrans);
                 for (int irec = 0; irec < strRecs.Length; irec++)
                 {
                     strQuery = "INSERT INTO cCore_RegularExpressions (sName,sRegularExp,sDesc,sTestString) VALUES (@sName,@sRegularExp,@sDesc,@sTestString)";
@@ -73,13 +78,21 @@ namespace Focus.Common.BL
                     db.AddInParameter(db_cmd, "@sRegularExp", DbType.String, strRecs[irec][1]);
                     db.AddInParameter(db_cmd, "@sDesc", DbType.String, strRecs[irec][2]);
                     db.AddInParameter(db_cmd, "@sTestString", DbType.String, strRecs[irec][3]);
-                    db.ExecuteNonQuery(db_cmd);
+                    db.ExecuteNonQuery(db_cmd, objTrans);
                 }
+                objTrans.Commit();
             }
             catch (Exception ex)
             {
                 m_strMsg = ex.Message;
+                if (objTrans != null)
+                    objTrans.Rollback();
                 return false;
+            }
+            finally
+            {
+                if (objCon != null)
+                    objCon.Close();
             }
             return true;
         }
