@@ -416,6 +416,8 @@ namespace Focus.Common.BL
         {
             DbCommand dc = null;
             Database db = null;            
+            DbConnection objCon = null;
+            DbTransaction objTrans = null;
             string strQry = null;
             string ret = string.Empty;
 
@@ -452,6 +454,11 @@ namespace Focus.Common.BL
                         return "";
                 }
 
+                // The old settings are deleted and the new ones inserted in one transaction, so a
+                // failed insert keeps the old settings.
+                objCon = db.CreateConnection();
+                objCon.Open();
+                objTrans = objCon.BeginTransaction();
                 if (iRecords > 0)
                 {
                     strQry = string.Format("SELECT Id FROM cCore_OptCtrlFieldSettings{0} WHERE OptionType = {1} AND ViewForm = '{2}'",
@@ -460,15 +467,15 @@ namespace Focus.Common.BL
                     if (Id > 0)
                     {
                         strQry = string.Format("DELETE FROM cCore_OptCtrlColumnsFields{0} WHERE Id = {1}", FConvert.GetSuffix(iCompId), Id);
-                        db.ExecuteScalar(CommandType.Text, strQry);
+                        db.ExecuteScalar(objTrans, CommandType.Text, strQry);
                         strQry = string.Format("DELETE FROM cCore_OptCtrlFieldSettings{0} WHERE Id = {1}", FConvert.GetSuffix(iCompId), Id);
-                        db.ExecuteScalar(CommandType.Text, strQry);
+                        db.ExecuteScalar(objTrans, CommandType.Text, strQry);
                     }
                 }
                 strQry = string.Format(@"INSERT INTO cCore_OptCtrlFieldSettings{0} ( OptionType, ViewForm ) " +
                     "VALUES ( {1}, '{2}');SELECT @@IDENTITY", FConvert.GetSuffix(iCompId), (int)objColFields.OptionType, objColFields.ViewForm);
                 dc = db.GetSqlStringCommand(strQry);
-                Id = Convert.ToInt32(db.ExecuteScalar(dc));
+                Id = Convert.ToInt32(db.ExecuteScalar(dc, objTrans));
                 for (i = 0; i < objColFields.OptionCntrColumns.Length; i++)
                 {
                     strQry = string.Format(@"INSERT INTO cCore_OptCtrlColumnsFields{0} ( Id, Name, Display, TableType, Width, Alignment ) 
@@ -476,12 +483,20 @@ namespace Focus.Common.BL
                                             objColFields.OptionCntrColumns[i].Name, objColFields.OptionCntrColumns[i].Display,
                                             objColFields.OptionCntrColumns[i].TableType, objColFields.OptionCntrColumns[i].Width, objColFields.OptionCntrColumns[i].Alignment);
                     dc = db.GetSqlStringCommand(strQry);
-                    db.ExecuteNonQuery(dc);
+                    db.ExecuteNonQuery(dc, objTrans);
                 }
+                objTrans.Commit();
             }
             catch (Exception excp)
             {
                 ret = excp.Message;
+                if (objTrans != null)
+                    objTrans.Rollback();
+            }
+            finally
+            {
+                if (objCon != null)
+                    objCon.Close();
             }
             return ret;
         }
