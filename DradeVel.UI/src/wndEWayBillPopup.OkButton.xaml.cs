@@ -144,6 +144,11 @@ namespace DradeVel.UI
                             }
                         }
                     }
+                    if (lstJson.Count == 0)
+                    {
+                        FMessageBox.Show(dt == null ? sError : "No Invoice data found.", "Focus8GST", MessageBoxButton.OK, MessageBoxImage.Hand);
+                        return;
+                    }
                 }
                 else
                 {

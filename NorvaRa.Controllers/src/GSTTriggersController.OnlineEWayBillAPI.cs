@@ -144,6 +144,10 @@ namespace NorvaRa.Controllers
                         }
                     }
                 }
+                if (_lstEwaybills.Count == 0)
+                {
+                    return Json(new { sMsgAtClient = dtEWB == null ? sMsgAtClient : "No Invoice data found.", result = 0 }, JsonRequestBehavior.AllowGet);
+                }
             }
             else
             {

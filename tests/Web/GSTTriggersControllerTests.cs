@@ -101,5 +101,24 @@ namespace Focus.Tests.Web
             object objData = WebSession.Make(() => new GSTTriggersController()).GetVoucherMappingRateFields(1, 1).Data;
             Assert.Equal(false, objData.GetType().GetProperty("success").GetValue(objData, null));
         }
+
+        // A trip sheet whose invoices can't be read (no company database answers here) is not
+        // reported as cancelled: nothing was sent.
+        [Fact]
+        public void TripsheetWithoutInvoicesNotReportedDone()
+        {
+            GSTTriggersController objController = WebSession.Make(() => new GSTTriggersController());
+            objController.ControllerContext = new ControllerContext(new System.Web.HttpContextWrapper(WebSession.Start()), new System.Web.Routing.RouteData(), objController);
+            try
+            {
+                var lstHeader = new List<EWayBillHeader> { new EWayBillHeader { EWaybillNo = "331001234567", EWBReason = 2 } };
+                object objData = ((JsonResult)objController.OnlineEWayBillAPI(1, 1, "1", 0, lstHeader, (int)EWayBillAPIs.CANEWB, "T1")).Data;
+                Assert.Equal(0, objData.GetType().GetProperty("result").GetValue(objData, null));
+            }
+            finally
+            {
+                WebSession.End();
+            }
+        }
     }
 }
