@@ -624,8 +624,8 @@ namespace Focus.Transactions.UI.VoucherPopups
 
         /// <summary>
         /// Asks the server for reservation detail for every line, applying the tag filter and the
-        /// due-date checkbox, then rebinds both grids. An exception leaves the earlier data and
-        /// grids as they were.
+        /// due-date checkbox, then rebinds both grids. An exception is shown; on a reload it leaves
+        /// the earlier data and grids as they were, and on the first load it ends the constructor.
         /// </summary>
         private void GetReservationDetails(Reservations[] arrProductReservation, ResPrefVWSettings objResPrefVWSettings)
         {
@@ -641,7 +641,11 @@ namespace Focus.Transactions.UI.VoucherPopups
             }
             catch (Exception e)
             {
-                e.ToString();
+                FMessageBox.Show(e.Message);
+                // A window still being built has no earlier details to keep showing, so it is not
+                // built at all.
+                if (!IsLoaded)
+                    throw;
             }
         }
 

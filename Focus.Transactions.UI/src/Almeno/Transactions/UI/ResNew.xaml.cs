@@ -167,7 +167,11 @@ namespace Focus.Transactions.UI
             }
             catch (Exception ex)
             {
-                string ss = ex.ToString();
+                FControls.FMessageBox.Show(ex.Message);
+                // A window still being built has no earlier details to keep showing, so it is not
+                // built at all.
+                if (!IsLoaded)
+                    throw;
             }
         }
 
