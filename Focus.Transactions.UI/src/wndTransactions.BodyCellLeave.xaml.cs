@@ -41,8 +41,8 @@ namespace Focus.Transactions.UI
         /// external hooks. It is also called directly for synthetic cells (set rows, the account,
         /// currency, unit and dependent master columns). Those nested calls share the window
         /// fields, so m_objPrevCellValue and m_bLoading at the time of the call decide how they
-        /// behave. Any exception is swallowed by the empty catch at the end, so a failure partway
-        /// through leaves the row half updated and shows no message.
+        /// behave. Any exception is shown on the status bar by the catch at the end, and a failure
+        /// partway through leaves the row half updated.
         /// </summary>
         async void grdBody_CellLeave(object Sndr, FGrid.CellLeaveEventArgs e)
         {
@@ -124,7 +124,7 @@ namespace Focus.Transactions.UI
                     return;
 
                 // The regex check runs on objData.ToString(), so a null cell here would throw and
-                // be swallowed. A failed match clears the cell and stops all further processing.
+                // end the processing. A failed match clears the cell and stops all further processing.
                 if (!string.IsNullOrEmpty(objField.RegularExpression))
                 {
                     if (!System.Text.RegularExpressions.Regex.IsMatch(objData.ToString(), objField.RegularExpression))
@@ -2827,8 +2827,7 @@ namespace Focus.Transactions.UI
 
                     int iSetId = 0;
 
-                    // When the row belongs to no set, arrSetId stays empty and [0] throws, which
-                    // the catch swallows.
+                    // When the row belongs to no set, arrSetId stays empty and iSetId stays 0.
                     var arrSetId = m_lstSetIds.Where(p => p.ID == e.RowIndex).ToArray();
 
                     if (arrSetId.Length != 0)
@@ -3172,8 +3171,9 @@ namespace Focus.Transactions.UI
                 objField = null;
                 objData = null;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                General.TraceError(ex.Message);
             }
         }
     }
