@@ -817,8 +817,7 @@ namespace FControls
                     }
                     if (objValue is Time)
                     {
-                        // When a Time is passed, the shared time picker is not updated. strTime
-                        // then reflects whatever the picker last held.
+                        m_tmPicker.Time = (int)((Time)objValue);
                         stTemp.iTime = (int)((Time)objValue);
                     }
                     else
