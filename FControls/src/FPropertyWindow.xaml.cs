@@ -220,6 +220,12 @@ namespace FControls
 							{
 								int nJ = -1;
 								IdNamePair[] arrtIdNamePair = (grdMain.Children[iIndex + 1] as ComboBox).ItemsSource as IdNamePair[];
+								// A Boolean row holds the plain strings "True" and "False".
+								if (arrtIdNamePair == null)
+								{
+									(grdMain.Children[iIndex + 1] as ComboBox).SelectedItem = Convert.ToString(Value);
+									break;
+								}
 								// An int matches the ID column, and anything else matches the Name
 								// column.
 								if (Value.GetType() == typeof(int))
@@ -703,6 +709,12 @@ namespace FControls
 							{
 								int nJ = -1;
 								IdNamePair[] arrtIdNamePair = (grdMain.Children[iIndex + 1] as ComboBox).ItemsSource as IdNamePair[];
+								// A Boolean row holds the plain strings "True" and "False".
+								if (arrtIdNamePair == null)
+								{
+									(grdMain.Children[iIndex + 1] as ComboBox).SelectedItem = Convert.ToString(Value);
+									break;
+								}
 								if (Value.GetType() == typeof(int))
 								{
 									for (nJ = 0; nJ < arrtIdNamePair.Length; nJ++)
@@ -809,6 +821,16 @@ namespace FControls
 								{
 									int nJ = -1;
 									IdNamePair[] arrtIdNamePair = (grdMain.Children[iIndex + 1] as ComboBox).ItemsSource as IdNamePair[];
+									// A Boolean row holds the plain strings "True" and "False", matched and written back
+									// as text.
+									if (arrtIdNamePair == null)
+									{
+										if (bSet)
+											(grdMain.Children[iIndex + 1] as ComboBox).SelectedItem = Convert.ToString(objValue);
+										else
+											pdProperty.SetValue(Data, pdProperty.Converter.ConvertFromString(Convert.ToString((grdMain.Children[iIndex + 1] as ComboBox).SelectedItem)));
+										break;
+									}
 									// With a null value, nJ stays -1. The ID retry then fails on
 									// Convert.ToInt32(null) = 0 only if no ID is 0.
 									if (objValue != null)
