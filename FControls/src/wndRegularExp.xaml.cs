@@ -813,7 +813,8 @@ namespace FControls
         private void FGridRegExp_Click(object sender, FGrid.ClickEventArgs e)
         {
             // Grid rows are filled in list order, so the row index is also the index into
-            // m_RegularExp.
+            // m_RegularExp. A blank row past the list's end holds no entry.
+            if (e.RowIndex >= m_RegularExp.Count) return;
             txtRExpression.Text = m_RegularExp[e.RowIndex][1].ToString();
             txtName.Text = m_RegularExp[e.RowIndex][0].ToString();
             txtDescription.Text = m_RegularExp[e.RowIndex][2].ToString();
