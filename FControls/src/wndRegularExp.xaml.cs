@@ -137,7 +137,7 @@ namespace FControls
 
             m_RegularExp = new ObservableCollection<string[]>(Compression.DeConvertToArray<string[]>((Param)GlobalPref.CallServeRequest(CommonMethods.GetRegularExp)));
             // ToList makes a separate list, so later Add and RemoveAt on m_RegularExp change its
-            // count but not the snapshot's. btnOk1_Click compares the two counts.
+            // entries but not the snapshot's. btnOk1_Click compares the two lists.
             m_Temp_RegularExp = m_RegularExp.ToList<string[]>();
             FillRegExpSavedDetails();
         }
@@ -784,9 +784,9 @@ namespace FControls
 
         private void btnOk1_Click(object sender, RoutedEventArgs e)
         {
-            // The list is sent to the server only when its entry count differs from the count
-            // loaded last.
-            if (m_RegularExp.Count != m_Temp_RegularExp.Count)
+            // The list is sent to the server only when entries were added or removed since it
+            // was loaded last.
+            if (!m_RegularExp.SequenceEqual(m_Temp_RegularExp))
             {
                 SaveRE();
             }
